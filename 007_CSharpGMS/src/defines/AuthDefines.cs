@@ -1,0 +1,8 @@
+namespace CSharpGMS.defines;
+
+/// <summary>
+/// Type with no members.
+/// </summary>
+internal class AuthDefines
+{
+}

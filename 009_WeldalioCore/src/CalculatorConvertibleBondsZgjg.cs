@@ -1,0 +1,42 @@
+using Weldalio.Core.Protocols;
+using System;
+
+namespace Weldalio.Core
+{
+    class CalculatorConvertibleBondsZgjg : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
+    {
+        public CalculatorConvertibleBondsZgjg()
+            : base(Weldalio.DataModel.Business.QuoteFields.ZGJG, null, new QuoteField[]{
+                Weldalio.DataModel.Business.QuoteFields.latest
+            })
+        {
+
+        }
+
+        /// <summary>
+        /// Returns the latest price of the security that BondsQuery relates to this one, without
+        /// any conversion.
+        /// </summary>
+        public object Calculator(Security security)
+        {
+            try
+            {
+                return DataPool.GetValue(this.CalculatorCenter.BondsQuery(security), Weldalio.DataModel.Business.QuoteFields.latest);
+
+            }
+            catch (Exception)
+            {
+
+            }
+            return double.NaN;
+        }
+        #region ICalculatorInterface 成员
+
+        public QuoteField GetCalcField()
+        {
+            return calc_field;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,54 @@
+using Weldalio.Core.DataModel;
+using Weldalio.Core.Protocols;
+using System;
+
+namespace Weldalio.Core
+{
+    class CalculatorConvertibleBondsZgzt : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
+    {
+        public CalculatorConvertibleBondsZgzt()
+            : base(Weldalio.DataModel.Business.QuoteFields.ConvertStatus, new QuoteField[] { 
+                Weldalio.DataModel.Business.QuoteFields.BusinessStatus
+            }, null)
+        {
+
+        }
+
+        /// <summary>
+        /// Reads the fourth character of the status string: 'T' gives Convert and 'F' gives
+        /// CannotConvert.
+        /// </summary>
+        public object Calculator(Security security)
+        {
+            try
+            {
+                string BusinessStatus = DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.BusinessStatus).ToString();
+
+                if (BusinessStatus[3] == 'T')
+                {
+                    return DefineText.Convert;
+                }
+                else if (BusinessStatus[3] == 'F')
+                {
+                    return DefineText.CannotConvert;
+                }
+            }
+            catch (Exception ex)
+            {
+
+                Logger.Error("CalculatorConvertibleBondsZgzt Calc Error " + ex.ToString(), true);
+            }
+            // Any other character, or a string that is too short, yields the literal "--" rather
+            // than DefineText.NullText.
+            return "--";
+        }
+        #region ICalculatorInterface 成员
+
+        public QuoteField GetCalcField()
+        {
+            return calc_field;
+        }
+
+        #endregion
+    }
+}

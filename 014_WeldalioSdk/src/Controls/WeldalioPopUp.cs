@@ -1,0 +1,34 @@
+using System;
+using System.Windows;
+using System.Windows.Controls.Primitives;
+using Weldalio.UI;
+
+namespace Weldalio.Sdk.Controls
+{
+    /// <summary>
+    /// Registers with the central window tracker only while open: added on Opened, removed on
+    /// Closed.
+    /// </summary>
+    public class WeldalioPopUp : Popup
+    {
+        #region Construct
+        public WeldalioPopUp()
+        {
+            this.Closed += new EventHandler(this.HandleClosed);
+            this.Opened += new EventHandler(this.HandleOpend);
+        }
+        #endregion
+       
+        #region Event handlers
+        private void HandleOpend(object sender, EventArgs e)
+        {
+            WindowsControlCenter.Instance.AddPopup(this);
+        }
+
+        private void HandleClosed(object sender, EventArgs e)
+        {
+            WindowsControlCenter.Instance.RemovePopup(this);
+        }
+        #endregion
+    }
+}

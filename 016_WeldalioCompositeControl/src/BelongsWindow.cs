@@ -1,0 +1,10 @@
+namespace Weldalio.CompositeControl
+{
+    public static class BelongsWindow
+    {
+        /// <summary>
+        /// Shared instance created once when BelongsWindow is first used.
+        /// </summary>
+        public static belongs_window Current = new belongs_window();
+    }
+}

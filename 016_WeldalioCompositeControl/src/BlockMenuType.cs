@@ -1,0 +1,15 @@
+namespace Weldalio.CompositeControl
+{
+    /// <summary>
+    /// 板块菜单类型
+    /// </summary>
+    public enum BlockMenuType
+    {
+        /// <summary>
+        /// Kinds of block menu.
+        /// </summary>
+        region,
+        Industry,
+        Idea
+    }
+}

@@ -1,0 +1,13 @@
+namespace Weldalio.CompositeControl
+{
+    /// <summary>
+    /// 附加数据类型
+    /// </summary>
+    public enum ExtraDataType
+    {
+        /// <summary>
+        /// 当前证券
+        /// </summary>
+        CurrentSecurity,
+    }
+}

@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace Weldalio.CompositeControl.FuturePro
+{
+    public partial class FuturesDiy : ResourceDictionary
+    {
+        
+    }
+}

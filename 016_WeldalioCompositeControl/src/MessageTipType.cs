@@ -1,0 +1,16 @@
+using Weldalio.UI;
+using Weldalio.UI.Controls;
+using Weldalio.UI.Converter;
+
+namespace Weldalio.CompositeControl
+{
+    /// <summary>
+    /// Result style of a message tip.
+    /// </summary>
+    public enum MessageTipType
+    {
+        Success,
+        Warn,
+        Error,
+    }
+}

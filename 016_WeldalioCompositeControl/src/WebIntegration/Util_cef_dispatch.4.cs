@@ -1,0 +1,57 @@
+using System;
+using System.Text;
+using Jalsavan.Sdk;
+using Weldalio.Core;
+using Weldalio.Sdk;
+using CefSharp;
+
+
+namespace Weldalio.CompositeControl.WebIntegration
+{
+	public class Util_cef_dispatch : base_cef_dispatch
+	{
+		public void registerSuccess(dynamic dictionary = null)
+		{
+			Jalsavan.Sdk.NewProtocol.UserRecordHistory.DeleteGuestUser();
+
+			IJavascriptCallback callback = cefWebCenter.get_instance().GetCallbackProperty(dictionary, "success");
+			dynamic cefParams = cefWebCenter.get_instance().GetArrayProperty(dictionary, "cefparams");
+			Jalsavan.Sdk.NewProtocol.UserRecordHistory.SetActiveUser(new UserRecord(cefParams[0], Convert.ToBase64String(Encoding.ASCII.GetBytes(cefParams[1])), true, false, string.Empty, false));
+
+			//写数据
+			Jalsavan.Sdk.NewProtocol.UserRecordHistory.Save(Jalsavan.Sdk.NewProtocol.UserHistoryMD5Path);
+			callback?.ExecuteAsync();
+		}
+
+		public void restartClient(dynamic dictionary = null)
+		{
+			Jalsavan.Sdk.NewProtocol.UserRecordHistory.DeleteGuestUser();
+			BratenorControl.SendActionAnywhere(24869, PageNames.GlobalPage, Weldalio.Bratenor.BratenorKeyInput.NoneKey, Weldalio.Bratenor.BratenorMouseInput.LeftButtonDown, 0, null, new string[1] { "游客转正成功" });
+
+			IJavascriptCallback callback = cefWebCenter.get_instance().GetCallbackProperty(dictionary, "success");
+			dynamic cefParams = cefWebCenter.get_instance().GetArrayProperty(dictionary, "cefparams");
+			Jalsavan.Sdk.NewProtocol.UserRecordHistory.SetActiveUser(new UserRecord(cefParams[0], Convert.ToBase64String(Encoding.ASCII.GetBytes(cefParams[1])), true, false, string.Empty, false));
+
+			Jalsavan.Sdk.NewProtocol.UserRecordHistory.Save(Jalsavan.Sdk.NewProtocol.UserHistoryMD5Path);
+
+			Helpers.NotifyRestart(true);
+			callback?.ExecuteAsync();
+		}
+
+		/// <summary>
+		/// 试玩客户端注册成功后调用，并直接登录试玩客户端
+		/// </summary>
+		public void restartClient(dynamic account, dynamic password_src)
+		{
+			Jalsavan.Sdk.NewProtocol.UserRecordHistory.DeleteGuestUser();
+			Jalsavan.Sdk.NewProtocol.UserRecordHistory.Save(Jalsavan.Sdk.NewProtocol.UserHistoryMD5Path);
+			BratenorControl.SendActionAnywhere(24869, PageNames.GlobalPage, Weldalio.Bratenor.BratenorKeyInput.NoneKey, Weldalio.Bratenor.BratenorMouseInput.LeftButtonDown, 0, null, new string[1] { "游客转正成功" });
+			CefWindowHelper.OnWebControlCall("free_reg_success_and_login", account.ToString(), password_src.ToString());
+		}
+
+		public void reStartHX(dynamic dictionary = null)
+		{
+			Helpers.NotifyRestart(true);
+		}
+	}
+}

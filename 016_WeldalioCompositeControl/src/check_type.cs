@@ -1,0 +1,26 @@
+namespace Weldalio.CompositeControl
+{
+    /// <summary>
+    /// 判断窗体类型
+    /// </summary>
+    public enum check_type
+    {
+        /// <summary>
+        /// 数字
+        /// </summary>
+        number_type,
+        /// <summary>
+        /// 颜色
+        /// </summary>
+        color_type,
+        /// <summary>
+        /// 便签备注
+        /// </summary>
+        StickyNote_Type,
+        /// <summary>
+        /// 格子恢复
+        /// </summary>
+        recover_type
+
+    }
+}

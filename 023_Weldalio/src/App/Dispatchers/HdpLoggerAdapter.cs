@@ -1,0 +1,22 @@
+using Weldalio.Core.Protocols;
+using TalreVel;
+namespace App.Dispatchers
+{
+    class HdpLoggerAdapter : IHdpLogger
+    {
+        public void Error(string content)
+        {
+            Logger.Error(content);
+        }
+
+        public void Info(string content)
+        {
+            Logger.Error(content);
+        }
+
+        public void Warning(string content)
+        {
+            Logger.Warning(content);
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using Weldalio.Core.Interfaces.Parser;
+using Weldalio.Core.Common;
+using Weldalio.Core.Interfaces.Response;
+using System.Collections.Generic;
+using Weldalio.Core;
+using Weldalio.Core.Protocols;
+using Weldalio.Core.Interfaces.Filter;
+using Weldalio.Core.Interfaces.Interface.Reponse;
+using System.Linq;
+using Snapshots;
+
+namespace App.Dispatchers
+{
+    internal class RankParser : IRankParser
+    {
+        /// <summary>
+        /// Only a SecurityResponse is read; any other response, or a bad inner response, leaves
+        /// data untouched.
+        /// </summary>
+        public void Parse(IResponse response, IRankReplyData data)
+        {
+            if (response is SecurityResponse mr)
+            {
+                if (mr.GetInnerResponse() is DataResponseV2 resp && !resp.IsBad)
+                {
+                    // Rows are appended to Data only when the caller has already created it; a
+                    // null Data is skipped, not created.
+                    List<Dictionary<Field, object>> ary = resp.AsListDictionary();
+                    if (((ITimeTableReplyData)data).Data != null)
+                    {
+                        foreach (Dictionary<Field, object> d in ary)
+                        {
+                            ((ITimeTableReplyData)data).Data.Add(d.ToDictionary(aa => (QuoteField)aa.Key, aa => aa.Value));
+                        }
+                    }
+                    // The extra fields from the first quote overwrite same-key entries in DataEx;
+                    // only V2 replies carry them.
+                    Dictionary<QuoteField, FieldValue> dict = resp.GetFirstQuoteFields();
+                    if (dict != null)
+                    {
+                        foreach (KeyValuePair<QuoteField, FieldValue> pair in dict)
+                        {
+                            ((ITimeTableReplyData)data).DataEx[pair.Key] = pair.Value;
+                        }
+                    }
+                }
+                else if (mr.GetInnerResponse() is DataResponseV1 resp2 && !resp2.IsBad)
+                {
+                    // V1 rows are already keyed by QuoteField, so they are copied without a key
+                    // cast.
+                    List<Dictionary<QuoteField, object>> ary = resp2.AsListDictionary();
+                    if (((ITimeTableReplyData)data).Data != null)
+                    {
+                        foreach (Dictionary<QuoteField, object> d in ary)
+                        {
+                            ((ITimeTableReplyData)data).Data.Add(d.ToDictionary(aa => aa.Key, aa => aa.Value));
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

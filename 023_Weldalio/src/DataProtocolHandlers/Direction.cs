@@ -1,0 +1,8 @@
+namespace DataProtocolHandlers
+{
+    internal enum Direction
+    {
+        Ascending = 0,
+        Descending = 1,
+    }
+}

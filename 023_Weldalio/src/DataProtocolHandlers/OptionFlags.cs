@@ -1,0 +1,8 @@
+namespace DataProtocolHandlers
+{
+    internal enum OptionFlags
+    {
+        None = 0,
+        Enabled = 16,
+    }
+}

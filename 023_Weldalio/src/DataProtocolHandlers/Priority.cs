@@ -1,0 +1,10 @@
+namespace DataProtocolHandlers
+{
+    internal enum Priority
+    {
+        Low = 0,
+        Normal = 1,
+        High = 2,
+        Urgent = 3,
+    }
+}

@@ -1,0 +1,8 @@
+namespace DataProtocolHandlers
+{
+    internal enum Toggle
+    {
+        Off = 0,
+        On = 1,
+    }
+}

@@ -1,0 +1,15 @@
+using App.Dispatchers;
+using Weldalio.Serialization;
+using Weldalio.Serialization.Property;
+namespace KlineRequests
+{
+    /// <summary>
+    /// Single-security kline request tagged with the post_market trade class.
+    /// </summary>
+    [Weldalio.Serialization.Protocol("V4")]
+    [ProtocolJsonGMSReq("single_kline")]
+    [ProtocolAdditionAttirbute("trade_class", "post_market", "req")]
+    class SingleKlinePostMarketRequest : TrendQuoteParameters
+    {
+    }
+}

@@ -1,0 +1,21 @@
+using Weldalio.Api.Quotes.DataModel.Params;
+using Weldalio.Api.Quotes.DataModel.Protocols.V4.Tick;
+using Weldalio.Api.Quotes.Protocols.Api.Define;
+using Weldalio.Core.Interfaces.DataCenter;
+using Weldalio.Core.Interfaces.Dto;
+using Weldalio.Core.Interfaces.Interface.Param;
+using Weldalio.Core.Interfaces.Model;
+using Weldalio.Core.Interfaces.Response;
+
+namespace Weldalio.Api.Quotes.Protocols.Api.Request.Tick
+{
+    class PreMarketTickV4Dispatcher : TickV4Dispatcher<TickPreMarketSingleRequestParmetersV4>
+    {
+        public PreMarketTickV4Dispatcher()
+        {
+            // Only the owner id and the parameter type differ from the post-market dispatcher. The
+            // request logic comes from TickV4Dispatcher.
+            OwenerUId = ApiGuids.PreMarketTick;
+        }
+    }
+}

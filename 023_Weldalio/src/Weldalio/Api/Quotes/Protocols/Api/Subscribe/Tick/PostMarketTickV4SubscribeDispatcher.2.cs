@@ -1,0 +1,74 @@
+using System.Collections.Generic;
+using System.Linq;
+using Weldalio.Api.Quotes.Protocols.Api.Helper;
+using Weldalio.Api.Quotes.Protocols.DataModel.Params;
+using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
+using Weldalio.Api.Quotes.Protocols.DataModel.Tick;
+using Weldalio.Api.Quotes.DataModel.Protocols.V4.Tick;
+using Weldalio.Core;
+using Weldalio.Core.DataModel.RPC;
+using Weldalio.Core.Entities.Protocols;
+using Weldalio.Core.Interfaces.Interface.Models;
+using Weldalio.Core.Interfaces.Interface.Param;
+using Weldalio.Core.Interfaces.Model;
+using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
+using ProtocolV4TagsDefines = Weldalio.Gms.Protocolton.Channel.ProtocolV4TagsDefines;
+using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe.V4;
+
+namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Tick
+{
+    public class PostMarketTickV4SubscribeDispatcher : ITickSubscribeDispatcher
+    {
+        /// <summary>
+        /// One V4 job per ISubscribeV4 model; anything else gets no job, so results cannot be
+        /// matched to inputs by index.
+        /// </summary>
+        public IList<DataPushJob> DoSubScribe(DataCenter dataCenter, IList<ITickQuoteParameter> dataModelList)
+        {
+            List<DataPushJob> pushJobs = new List<DataPushJob>();
+            foreach (var dataModel in dataModelList)
+            {
+                if (dataModel is ISubscribeV4 request)
+                {
+                    // V4.0.4：订阅实际返回的数据结构为分市场：QuoteSecuritiesSubscribeData；
+                    pushJobs.Add(dataCenter.SubscribeDataV4Async(request));
+                }
+            }
+
+            return pushJobs;
+        }
+
+        /// <summary>
+        /// All supported securities go into a single post-market V4 model with no server tag,
+        /// unlike intraday, which groups by host. Unsupported securities return as a separate tick
+        /// model with the same fields; with no supported security the input model is handed back
+        /// whole.
+        /// </summary>
+        public IParamsTable<ITickQuoteParameter> GetRequestModel(ITickQuoteParameter dataModel) 
+        {
+            var table = new DivideParamsTable<ITickQuoteParameter>();
+
+            var securityParams = CommonParseHelper.GetRequestSecuritiesV4Rules(dataModel.Securities);
+            if (securityParams.SupportedSecurities.Any())
+            {
+                if (securityParams.UnSupportedSecurities.Any())
+                {
+                    table.UnRequstModels.Add(new TickSubscribeModel() { Securities = securityParams.UnSupportedSecurities, Fields = dataModel.Fields });
+                }
+
+                table.RequstModels.Add(new TickPostMarketSubscribeParametersV4()
+                {
+                    Securities = securityParams.SupportedSecurities,
+                    Fields = dataModel.Fields
+                });
+            }
+            else
+            {
+                table.UnRequstModels.Add(dataModel);
+            }
+
+            return table;
+        }
+    }
+}

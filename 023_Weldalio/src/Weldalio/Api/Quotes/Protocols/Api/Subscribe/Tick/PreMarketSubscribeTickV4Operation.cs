@@ -1,0 +1,46 @@
+using Weldalio.Api.Quotes.Protocols.Api.Helper;
+using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
+using Weldalio.Core;
+using Weldalio.Core.DataModel.Interface.Model;
+using Weldalio.Core.Interfaces.Interface.Models;
+using Weldalio.Core.Protocols;
+using Weldalio.Serialization;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using static Weldalio.Api.Quotes.Protocols.Api.Define.DataClassDefinition;
+using static Weldalio.Api.Quotes.Protocols.Api.Subscribe._Helpers.SubscribeHelper;
+
+namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Tick
+{
+    /// <summary>
+    /// Pre-market tick subscription; server changes go through TickParseHelper and the data passes
+    /// through unchanged.
+    /// </summary>
+    class PreMarketSubscribeTickV4Operation : ISubscribeOperation
+    {
+        public async Task<DataSubscription> ChangeSubscribeToServer(IDataSession dataSession, List<DataPushJob> pushJobs, DataSubscription changedSubscription, DataSubscription serverSubscribe)
+        {
+            return await TickParseHelper.ChangeSubscribeToServer(dataSession, this, pushJobs, changedSubscription, serverSubscribe);
+        }
+
+        public bool IsFilter(ISubscribe subscribe, DataPushKey key)
+        {
+            // Accepts a push when any of its share keys starts with the tick prefix.
+            if (key.ShareKeys.Any(a => a.StartsWith(Define.DataClassDefinition.Tick)))
+            {
+                return true;
+            }
+
+            return false;
+        }
+
+        public ISubscribeDataBase ParseData(DataPushJob pushJob, ISubscribeDataBase prePaseData, DataResponse sourceData)
+        {
+            return prePaseData;
+        }
+
+        public ISerializer CreateInstance() => new Weldalio.Api.Quotes.DataModel.Protocols.V4.Tick.TickPreMarketSubscribeParametersV4();
+    }
+}

@@ -1,0 +1,19 @@
+using Weldalio.Core;
+using Weldalio.Core.Interfaces.Splitter;
+using Weldalio.Core.Protocols.Dto;
+using Weldalio.Serialization;
+using System.Collections.Generic;
+
+namespace Weldalio.Api.Quotes.Protocols.DataModel.Subscribe
+{
+    /// <summary>
+    /// Tick tables pushed for one security, appended in arrival order.
+    /// </summary>
+    public class TickSecuritySubscribeData : List<Dictionary<Field, object>>
+    {
+        public TickSecuritySubscribeData(int capacity):base(capacity)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using Weldalio.Core;
+using Weldalio.Core.Protocols.BinaryModel;
+
+namespace Weldalio.Api.Quotes.Protocols.DataModel.Telsatix
+{
+    /// <summary>
+    /// Sort direction for ranking requests; desc is the zero value, so an unset field sorts
+    /// descending.
+    /// </summary>
+    public enum TelsatixSortMode
+    {
+        desc = 0,
+
+        asc = 1,
+
+    }
+}

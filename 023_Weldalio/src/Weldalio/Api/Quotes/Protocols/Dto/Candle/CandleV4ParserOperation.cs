@@ -1,0 +1,73 @@
+using System;
+
+using Weldalio.Core;
+using System.Text.Json;
+using Weldalio.Core.Interfaces.Dto;
+using Weldalio.Core.Interfaces.Model;
+using Weldalio.Core.Interfaces.Interface.Response;
+using Weldalio.Core.Interfaces.Interface.Reponse;
+using Weldalio.Core.Interfaces.Response;
+using Weldalio.Core.Interfaces.DataCenter;
+using Weldalio.Core.Interfaces.Interface.Param;
+using Weldalio.Core.Interfaces.Parser;
+using Weldalio.Api.Quotes.Protocols.Api.Helper;
+using Weldalio.Core.Protocols.Slot;
+using Weldalio.Core.Protocols.Slot.GMS;
+using Weldalio.Core.Helpers;
+using Weldalio.Core.Protocols.TcpConfigure;
+using AcntErr = Weldalio.ProtocolDefines.AccountApi.ErrorCode;
+using Weldalio.ProtocolDefines;
+using AccountApiProtocols = Weldalio.ProtocolDefines.AccountApi.ApiProtocols;
+using Weldalio.Api.Quotes.Protocols.Api.Define;
+
+namespace Weldalio.Api.Quotes.Protocols.Dto.Candle
+{
+    /// <summary>
+    /// Parses V4 candle replies and keeps the first series that parses.
+    /// </summary>
+    class CandleV4ParserOperation : ICandleParser
+    {
+        public ICandleReplyData CreateReplyInstance(Security security, int count)
+        {
+            return new CandleMarketReplyData(security, count);
+        }
+
+        public void Parse(IResponse response, ICandleQuoteParameters parameters, ref ICandleReplyData data)
+        {
+            if (response.IsBad)
+            {
+                return;
+            }
+            if (response is DataResponseSlot dataResponse && dataResponse.Pack is GmsBinaryPack gmsBinaryPack)
+            {
+                using (var doc = JsonHelper.Parse(gmsBinaryPack.SourcePack.Body))
+                {
+                    // A null document or a not-OK status is logged and leaves the reply data as it
+                    // was.
+                    if (doc == null || !doc.IsResponseOK())
+                    {
+          
+                        ResponseHelpser.PrintPackErrorMessage(gmsBinaryPack);
+                        return;
+                    }
+                    // GetProperty throws if the data or quote-data member is missing, so an OK
+                    // reply must carry both.
+                    var root = doc.RootElement.GetProperty(ResponseDefinition.Data).GetProperty(ResponseDefinition.QuoteData);
+                    if (root.ValueKind == JsonValueKind.Array)
+                    {
+                        foreach (var item in root.EnumerateArray())
+                        {
+                            // Each array item is tried in turn; the first non-null result wins and
+                            // the rest are ignored.
+                            data = CommonParseHelper.ParseTimeTableV4Data<ICandleReplyData>(item, CreateReplyInstance);
+                            if (data != null)
+                            {
+                                return;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,29 @@
+namespace Weldalio.Bratenor
+{
+    public enum BratenorBurying
+    {
+        /// <summary>
+        /// BuryingType maps each member to its log string, so a new member must also be added to
+        /// that map.
+        /// </summary>
+        action,
+        status,
+        show,
+        dis
+    }
+
+    public enum BratenorUserInput
+    {
+        click,
+        d_click,
+        c_roll,
+        hover,
+        /// <summary>
+        /// MouseInput writes 0 for none; the roll members are used only for the wheel slot.
+        /// </summary>
+        none,
+        up_roll,
+        down_roll
+    }
+
+}

@@ -1,0 +1,9 @@
+namespace Weldalio.Core.Auth.V1
+{
+    public enum AuthAccountType
+    {
+        Unkonw = 0,
+        Normal = 1,
+        Thirty = 2,
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using Weldalio.Core.Extension;
+using Weldalio.Core.Protocols;
+
+namespace Weldalio.Core
+{
+	/// <summary>
+	/// 计算方式 =  现价 - 昨结算（昨结算无效时用昨收）
+    /// null  =   当现价为0，或昨收为0或者为空或非数字时
+	/// </summary>
+	public class CalculatorFuturesRiseAmount : CalculatorBase, ICalculatorInterface
+	{
+		public  CalculatorFuturesRiseAmount(): base(QuoteFields.futures_rise_amount , new QuoteField[] 
+        {
+			QuoteFields.pre_settlement,QuoteFields.latest,QuoteFields.prev_close
+        }){ }
+
+
+		public object Calculator(Security security)
+		{
+			try
+			{
+				var latest =DataPool.GetValue (security, QuoteFields.latest);
+				if (latest == null) {
+					return double.NaN;
+				}
+				if (IsDouble(latest)) {
+					double last = 0;
+					var lastvalue = DataPool.GetValue (security, QuoteFields.prev_close);
+					var settlevalue = DataPool.GetValue (security, QuoteFields.pre_settlement);
+					if (IsDouble (lastvalue)) {
+						last = (double)lastvalue;
+					}
+					// Pre-settlement overrides prev close whenever it is a real number, so the
+					// order of these two assignments matters.
+					if (IsDouble (settlevalue) && !double.IsNaN((double)settlevalue))
+                    {
+						last = (double)settlevalue;
+					}
+					double latestvalue = (double)latest;
+                    // A zero latest or zero reference returns NaN instead of a difference.
+                    // Example: latest 3520 against settlement 3500 gives 20.
+                    if (latestvalue != 0 && last != 0 && !double.IsNaN(last))
+					{
+						return latestvalue - last;
+					}
+				}
+			}
+			catch (Exception)
+			{
+
+			}
+			return double.NaN;
+		}
+		public QuoteField GetCalcField()
+		{
+			return calc_field;
+		}
+	}
+}

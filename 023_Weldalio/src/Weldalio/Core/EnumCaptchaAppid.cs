@@ -1,0 +1,7 @@
+namespace Weldalio.Core
+{
+    public enum EnumCaptchaAppid
+    {
+        pc_yhb = 0,
+    }
+}

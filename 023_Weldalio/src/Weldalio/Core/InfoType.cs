@@ -1,0 +1,45 @@
+namespace Weldalio.Core
+{
+    /// <summary>
+    /// 资讯类型
+    /// </summary>
+    public enum InfoType
+    {
+        /// <summary>
+        /// Several members share a value: hk_news and usa_news are both 32770, so parsing that
+        /// number gives whichever name the runtime picks and a switch cannot tell them apart.
+        /// </summary>
+        bad = -1, // 不合法的
+        histroy_time = 2053,// 历史分时图数据
+        real_time = 2054,// 实时分时图推送
+        jalsavan_news_report = 8193,// 机构推荐 A股
+        stock_info = 14339,// A股资讯
+        announcement = 14341,// A股公告
+        stock_research_report = 14342,// A股研报
+        industry_info = 14340,// 行业资讯
+        industry_research_report = 14343,// 行业研报
+        market_tape_reading = 14355, // 市场解读
+        market_news = 14356, // 市场资讯
+        market_trend_reading = 14359, // 市场趋势
+        glt_msg = 14363, // 资管资讯
+        jalsavan_tape_reading = 14348,// 资管解读
+        sh_to_hk_news = 32769,// 港股通资讯 用户中心获取
+        hk_news = 32770, // 用户中心获取
+        hk_pan_info = 32771,// 港股盘面信息 用户中心获取
+        usa_news = 32770, // 美股资讯 用户中心获取
+        into_kxyd = 14371 ,//快讯要点入口
+        index_futures = 14349,//股指期货
+        sh_sz_fund = 10240,// 沪深基金
+        foreign_exchange_news = 10241,// 外汇资讯
+        foreign_exchange_fx = 10242,// 外汇分析
+        foreign_exchange_cj = 10243,// 外汇财经资讯
+        golabl_market = 10244,// 全球行情
+        golabl_finance   = 10245,  // 全球财经
+        golabl_economic_data = 10246,// 全球经济数据
+        new_storck_info = 14364, // 新三板资讯
+        multiply_futures = 14365, // 多省期货
+        guzhuan_news = 14366, // 股转系统盘面资讯
+        guzhuan_news2 = 14367, // 股转自选资讯 new 不限盘面
+        commodityindex = 14368,
+    }
+}

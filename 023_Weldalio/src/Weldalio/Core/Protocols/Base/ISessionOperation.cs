@@ -1,0 +1,7 @@
+namespace Weldalio.Core.Protocols.Base
+{
+    public interface ISessionOperation
+    {
+        IBinaryPackClient CreateBinaryClient(string tagString);
+    }
+}

@@ -1,0 +1,12 @@
+namespace Weldalio.Core
+{
+    public class RightArgs
+    {
+        /// <summary>
+        /// Defaults to no price adjustment, so a new instance asks for unadjusted data.
+        /// </summary>
+        public RightStatus Status { get; set; } = RightStatus.NoRight;
+
+        public bool IsVolumeExclude { get; set; } = false;
+    }
+}

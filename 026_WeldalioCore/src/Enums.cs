@@ -1,0 +1,54 @@
+using System.ComponentModel;
+
+namespace Weldalio.Core
+{
+    /// <summary>
+    /// Fund page codes; none_type is a negative sentinel kept apart from the real codes, which run
+    /// 50 to 53.
+    /// </summary>
+    public enum page_type
+    {
+        none_type = -100,
+        /// <summary>
+        /// 沪深封闭基金
+        /// </summary>
+        sh_sz_close_fund_type = 50,
+        /// <summary>
+        /// T+0/LOF
+        /// </summary>
+        t_zeroor_lofts_fund_type = 51,
+        /// <summary>
+        /// ETF
+        /// </summary>
+        etf_fund_type = 52,
+        /// <summary>
+        /// 分级基金
+        /// </summary>
+        classification_fund_type = 53
+    }
+
+    /// <summary>
+    /// Values are fixed codes, so renumbering changes what stored or sent categories mean.
+    /// </summary>
+    public enum Category
+    {
+        /// <summary>
+        /// The watchlist entry is the only negative value.
+        /// </summary>
+        自选股 = -1,
+        自定义 = 0,
+        概念 = 1,
+        地域 = 2,
+        行业 = 3,
+        其他 = 4,
+    }
+
+    /// <summary>
+    /// Primary is 0, so a default value selects the primary group.
+    /// </summary>
+    public enum DataServerGroupPriority
+    {
+        Primary,
+        Secondary
+    }
+}

@@ -1,0 +1,18 @@
+using Weldalio.Core.Helpers;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+using System.Text.Json.Serialization;
+
+namespace Weldalio.Core.Protocols.Model
+{
+    /// <summary>
+    /// No explicit values, so the order here fixes each member's number; V1 is 2, not 0.
+    /// </summary>
+    public enum ProtocolType
+    {
+        V2,
+        V3,
+        V1,
+        Slot,
+    }
+}

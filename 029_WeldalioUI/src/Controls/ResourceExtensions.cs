@@ -1,0 +1,275 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Documents;
+using System.Windows.Input;
+
+namespace Weldalio.UI.Controls
+{
+    /// <summary>
+    /// Each helper below uses SetResourceReference rather than assigning a value, so the property
+    /// follows later changes to the resource under that key.
+    /// </summary>
+    public static class TextBlockExtension
+    {
+        /// <summary>
+        /// A null or empty key falls back to FontKeys.Normal instead of binding to an empty key.
+        /// </summary>
+        public static void SetFontSizeKey(this TextBlock text_block, string font_size_key)
+        {
+            if (string.IsNullOrEmpty(font_size_key))
+            {
+                text_block.SetResourceReference(TextBlock.FontSizeProperty, FontKeys.Normal);
+                return;
+            }
+            
+            // A key that is missing from every dictionary leaves the property at its default
+            // value, with no error raised here.
+            text_block.SetResourceReference(TextBlock.FontSizeProperty, font_size_key);
+        }
+        
+        /// <summary>Set Text using Resource Key</summary>
+        public static void SetTextKey(this TextBlock text_block, string resource_key)
+        {
+            text_block.SetResourceReference(TextBlock.TextProperty, resource_key);
+        }
+
+        public static void SetBackgroundKey(this TextBlock text_block, string background_key)
+        {
+            text_block.SetResourceReference(TextBlock.BackgroundProperty, background_key);
+        }
+
+        public static void SetForegroundKey(this TextBlock text_block, string foreground_key)
+        {
+            text_block.SetResourceReference(TextBlock.ForegroundProperty, foreground_key);
+        }
+    }    
+
+    /// <summary>
+    /// Same resource-reference binding as the TextBlock helpers, for TextBox.
+    /// </summary>
+    public static class TextBoxExtension
+    {
+        /// <summary>Set Text using Resource Key</summary>
+        public static void SetTextKey(this TextBox text_box, string resource_key)
+        {
+            text_box.SetResourceReference(TextBox.TextProperty, resource_key);
+        }
+
+        public static void SetBackgroundKey(this TextBox text_box, string background_key)
+        {
+            text_box.SetResourceReference(TextBox.BackgroundProperty, background_key);
+        }
+
+        public static void SetForegroundKey(this TextBox text_box, string foreground_key)
+        {
+            text_box.SetResourceReference(TextBox.ForegroundProperty, foreground_key);
+        }
+    }
+
+    /// <summary>
+    /// Run is a text element inside a paragraph or TextBlock, not a control, so it gets its own
+    /// helpers.
+    /// </summary>
+    public static class RunExtension
+    {
+        public static void SetForegroundKey(this Run run, string foreground_key)
+        {
+            run.SetResourceReference(Run.ForegroundProperty, foreground_key);
+        }
+
+        public static void SetFontSizeKey(this Run run, string font_size_key)
+        {
+            run.SetResourceReference(Run.FontSizeProperty, font_size_key);
+        }
+
+        public static void SetTextKey(this Run run, string text_key)
+        {
+            run.SetResourceReference(Run.TextProperty, text_key);
+        }
+    }
+    
+
+    /// <summary>
+    /// These apply to every ContentControl, including the buttons above. For calls on a
+    /// ContentControl, C# picks these over the Control overloads of the same name because the type
+    /// is more specific.
+    /// </summary>
+    public static class ContentControlExtension
+    {
+        public static void SetBorderBrushKey(this ContentControl content_control, string border_brush_key)
+        {
+            content_control.SetResourceReference(ContentControl.BorderBrushProperty, border_brush_key);
+        }
+
+        public static void SetContentKey(this ContentControl content_control, string content_key)
+        {
+            content_control.SetResourceReference(ContentControl.ContentProperty, content_key);
+        }
+
+        public static void SetForegroundKey(this ContentControl content_control, string foreground_key)
+        {
+            content_control.SetResourceReference(ContentControl.ForegroundProperty, foreground_key);
+        }
+
+        public static void SetBackgroundKey(this ContentControl content_control,
+                                            string background_key)
+        {
+            content_control.SetResourceReference(ContentControl.BackgroundProperty, background_key);
+        }
+    }
+
+    /// <summary>
+    /// Fallback helpers for any Control that has no more specific overload.
+    /// </summary>
+    public static class ControlExtension
+    {
+        public static void SetFontSizeKey(this Control control, string font_size_key)
+        {
+            control.SetResourceReference(Control.FontSizeProperty, font_size_key);
+        }
+
+        public static void SetBorderBrushKey(this Control control, string border_brush_key)
+        {
+            control.SetResourceReference(Control.BorderBrushProperty, border_brush_key);
+        }
+
+        public static void SetBackgroundKey(this Control control, string background_key)
+        {
+            control.SetResourceReference(Control.BackgroundProperty, background_key);
+        }
+
+        public static void SetForegroundKey(this Control control, string foreground_key)
+        {
+            control.SetResourceReference(Control.ForegroundProperty, foreground_key);
+        }
+
+        /// <summary>
+        /// Set Foreground and FontSize (not Content)
+        /// </summary>
+        public static void SetText(this ContentControl control, string foreground_key, string font_size_key)
+        {
+            control.SetResourceReference(Control.ForegroundProperty, foreground_key);
+            control.SetResourceReference(Control.FontSizeProperty, font_size_key);
+        }
+    }
+
+    /// <summary>
+    /// Border, Panel and DockPanel are not Controls, so they need their own Background and
+    /// BorderBrush helpers.
+    /// </summary>
+    public static class BorderExtension
+    {
+        public static void SetBorderBrushKey(this Border border, string border_brush_key)
+        {
+            border.SetResourceReference(Border.BorderBrushProperty, border_brush_key);
+        }
+
+        public static void SetBackgroundKey(this Border border, string background_key)
+        {
+            border.SetResourceReference(Border.BackgroundProperty, background_key);
+        }
+    }
+
+    public static class PanelExtension
+    {
+        public static void SetBackgroundKey(this Panel panel, string background_key)
+        {
+            panel.SetResourceReference(Panel.BackgroundProperty, background_key);
+        }
+    }
+
+    public static class DockPanelExtension
+    {
+        /// <summary>
+        /// The dock value is set on the element before it is added, so the first layout pass
+        /// already uses it.
+        /// </summary>
+        public static void AddChild(this DockPanel dock_panel, UIElement element, Dock dock)
+        {
+            DockPanel.SetDock(element, dock);
+            dock_panel.Children.Add(element);
+        }
+
+        public static void SetBackgroundKey(this DockPanel dock_panel, string background_key)
+        {
+            dock_panel.SetResourceReference(DockPanel.BackgroundProperty, background_key);
+        }
+    }
+
+    public static class UserControlExtension
+    {
+        public static void SetBackgroundKey(this UserControl user_control, string background_key)
+        {
+            user_control.SetResourceReference(UserControl.BackgroundProperty, background_key);
+        }
+    }
+
+    /// <summary>
+    /// The helpers from here to the end give these control types their own SetBackgroundKey
+    /// overload; C# would otherwise pick the ControlExtension overload, which binds the same
+    /// property.
+    /// </summary>
+    public static class GridSplitterExtension
+    {
+        public static void SetBackgroundKey(this GridSplitter grid_splitter,
+                                            string background_key)
+        {
+            grid_splitter.SetResourceReference(GridSplitter.BackgroundProperty, background_key);
+        }
+    }
+
+    public static class DataGridExtension
+    {
+        public static void SetBackgroundKey(this DataGrid data_grid,
+                                            string background_key)
+        {
+            data_grid.SetResourceReference(DataGrid.BackgroundProperty, background_key);
+        }
+    }
+
+    public static class DataGridColumnHeaderExtension
+    {
+        public static void SetBackgroundKey(this DataGridColumnHeader data_grid_column_header,
+                                            string background_key)
+        {
+            data_grid_column_header.SetResourceReference(DataGridColumnHeader.BackgroundProperty, background_key);
+        }
+    }
+
+    public static class ListBoxExtension
+    {
+        public static void SetBackgroundKey(this ListBox list_box,
+                                            string background_key)
+        {
+            list_box.SetResourceReference(ListBox.BackgroundProperty, background_key);
+        }
+    }
+
+    public static class ListBoxItemExtension
+    {
+        public static void SetBackgroundKey(this ListBoxItem list_box_item,
+                                            string background_key)
+        {
+            list_box_item.SetResourceReference(ListBoxItem.BackgroundProperty, background_key);
+        }
+    }
+
+    public static class SeparatorExtension
+    {
+        public static void SetBackgroundKey(this Separator separator,
+                                            string background_key)
+        {
+            separator.SetResourceReference(Separator.BackgroundProperty, background_key);
+        }
+    }
+
+    public static class ScrollViewerExtension
+    {
+        public static void SetBackgroundKey(this ScrollViewer scroll_viewer,
+                                            string background_key)
+        {
+            scroll_viewer.SetResourceReference(ScrollViewer.BackgroundProperty, background_key);
+        }
+    }
+}

@@ -1,0 +1,33 @@
+namespace Weldalio.UI.Attach
+{
+    /// <summary>
+    /// 气泡中的图标定义
+    /// </summary>
+    public enum TipIconType
+    {
+        /// <summary>
+        /// 无图标
+        /// </summary>
+        NoIcon,
+
+        /// <summary>
+        /// 小筹图标
+        /// </summary>
+        Success,
+
+        /// <summary>
+        /// 红X
+        /// </summary>
+        Failure,
+
+        /// <summary>
+        /// 蓝文字，对勾
+        /// </summary>
+        Normal,
+
+        /// <summary>
+        /// 黄文字，叹号
+        /// </summary>
+        Warn
+    }
+}

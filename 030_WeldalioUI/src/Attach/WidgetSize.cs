@@ -1,0 +1,38 @@
+namespace Weldalio.UI.Attach
+{
+    /// <summary>
+    /// 按钮大小模式
+    /// </summary>
+    public enum WidgetSize
+    {
+        /// <summary>
+        /// 小模式
+        /// </summary>
+        Small,
+
+        /// <summary>
+        /// 标准模式
+        /// </summary>
+        Normal,
+
+        /// <summary>
+        /// 大模式
+        /// </summary>
+        Large,
+
+        /// <summary>
+        /// 小模式，不带标准布局的边距
+        /// </summary>
+        SmallNP,
+
+        /// <summary>
+        /// 标准模式，不带标准布局的边距
+        /// </summary>
+        NormalNP,
+
+        /// <summary>
+        /// 大模式，不带标准布局的边距
+        /// </summary>
+        LargeNP
+    }
+}

@@ -1,0 +1,18 @@
+namespace Weldalio.UI.Controls
+{
+    /// <summary>
+    /// 当用户编辑已有板块时产生的动作定义
+    /// </summary>
+    public enum ActionType
+    {
+        /// <summary>
+        /// 新增证券时相关动作
+        /// </summary>
+        Add,
+
+        /// <summary>
+        /// 删除证券时相关动作
+        /// </summary>
+        Delete
+    }
+}

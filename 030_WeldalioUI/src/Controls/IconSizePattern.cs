@@ -1,0 +1,50 @@
+namespace Weldalio.UI.Controls
+{
+    /// <summary>
+    /// The order runs roughly from smallest to largest, but DialogPrompt sits between Control and
+    /// Bigger. Temp1 and Temp2 are placeholders, and Adaptive means the size is not fixed.
+    /// </summary>
+    public enum IconSizePattern
+    {
+        /// <summary>
+        /// 超微图标，极小的按钮使用
+        /// </summary>
+        Tiny,
+        /// <summary>
+        /// 微小图标，一般工具条按钮使用
+        /// </summary>
+        Mini,
+        /// <summary>
+        /// 控件图标，一般控件按钮使用
+        /// </summary>
+        Control,
+        /// <summary>
+        /// 弹出框或提示框图标
+        /// </summary>
+        DialogPrompt,
+        /// <summary>
+        /// 较大图标，较大的按钮使用
+        /// </summary>
+        Bigger,
+        /// <summary>
+        /// 大图标，特大按钮使用
+        /// </summary>
+        Big,
+        /// <summary>
+        /// 主视图图标
+        /// </summary>
+        LargeLogo,
+        /// <summary>
+        /// 临时占位使用
+        /// </summary>
+        Temp1,
+        /// <summary>
+        /// 临时占位使用
+        /// </summary>
+        Temp2,
+        /// <summary>
+        /// 自适应大小
+        /// </summary>
+        Adaptive
+    }
+}

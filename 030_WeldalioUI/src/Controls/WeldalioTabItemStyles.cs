@@ -1,0 +1,18 @@
+namespace Weldalio.UI.Controls
+{
+    /// <summary>    
+    /// 列选项卡类型
+    /// </summary>
+    public enum WeldalioTabItemStyles
+    {
+        /// <summary>
+        /// 无
+        /// </summary>
+        None,
+
+        /// <summary>
+        /// 交易元素风格
+        /// </summary>
+        LineTopTabItem
+    }
+}

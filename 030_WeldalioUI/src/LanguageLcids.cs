@@ -1,0 +1,18 @@
+namespace Weldalio.UI
+{
+    /// <summary>
+    /// Windows LCID values. Both constants are treated here as Traditional Chinese variants.
+    /// </summary>
+    public static class LanguageLcids
+    {
+        /// <summary>
+        /// 繁体中文(港)
+        /// </summary>
+        public const int zh_HK = 1028;
+
+        /// <summary>
+        /// 繁体中文
+        /// </summary>
+        public const int zh_TW = 3076;
+    }
+}

@@ -1,0 +1,14 @@
+using Weldalio.Core;
+using Weldalio.NanoApps;
+
+
+namespace Product.B2B.DalteNo
+{
+    /// <summary>
+    /// 自选股页
+    /// </summary>
+    internal class FavouritePageSpecial : FavouritePage
+    {
+    }
+
+}

@@ -1,0 +1,18 @@
+using Weldalio.NanoApps.LegacyPages;
+using Weldalio.Sdk;
+
+namespace Product.B2B.DormeRen
+{
+    /// <summary>
+    /// News tabs for this variant. Each entry pairs a tab key and caption with the page it loads.
+    /// </summary>
+    class InfomationPageSpecial : InformationPage
+    {
+        protected override InfomationPageTabItemData[] AllTabItems { get; } = new InfomationPageTabItemData[] {
+            new InfomationPageTabItemData(TabNames.InformationPage.InfoIndex, "资讯首页", "http://news.example/clientinfo/index.html"),
+            new InfomationPageTabItemData(TabNames.InformationPage.FinancialHeadlines, "财经头条", "http://news.example/clientinfo/finance.html"),
+            new InfomationPageTabItemData(TabNames.InformationPage.CompanyNews, "公司新闻", "http://news.example/clientinfo/news.html"),
+            new InfomationPageTabItemData(TabNames.InformationPage.FullTimeScroll, "24小时滚动", "http://news.example/clientinfo/24hourscroll.html"),
+        };
+    }
+}

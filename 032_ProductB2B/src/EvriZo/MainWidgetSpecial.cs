@@ -1,0 +1,18 @@
+namespace Product.B2B.EvriZo
+{
+    using Weldalio.Core;
+    using Weldalio.Core.Framework;
+    using Weldalio.Sdk.ModuleModel;
+    using Weldalio.Sdk.NanoApps;
+
+    internal class MainWidgetSpecial : MainWidget
+    {
+        /// <summary>
+        /// Adds no behaviour; it only passes the module on to the base widget.
+        /// </summary>
+        public MainWidgetSpecial(ViewableModule parent_module)
+            : base(parent_module)
+        {
+        }
+    }
+}

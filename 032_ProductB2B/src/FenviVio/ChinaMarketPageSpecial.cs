@@ -1,0 +1,181 @@
+#nullable disable
+namespace Product.B2B.FenviVio
+{
+	using System.Collections.Generic;
+	using System.Windows;
+	using Weldalio.NanoApps.LegacyPages;
+	using Weldalio.Sdk;
+	using Weldalio.Sdk.ModuleModel;
+	using Weldalio.UI.Controls;
+
+	/// <summary>
+	/// Market page for this edition, which opens on the market view tab and limits the second-level
+	/// tabs to the list below.
+	/// </summary>
+	internal class ChinaMarketPageSpecial : ChinaMarketPage
+	{
+		/// <summary>
+		/// This key must also be in EnableSecondPageKeys, or the default tab would point at a
+		/// disabled tab.
+		/// </summary>
+		protected override string DefaultPageKey
+		{
+			get
+			{
+				return TabNames.ChineseMarketPage.MarketView;
+			}
+		}
+
+		/// <summary>
+		/// Only these second-level keys are enabled, mixing a TabNames constant with plain
+		/// resource-style keys.
+		/// </summary>
+		protected override string[] EnableSecondPageKeys { get; } =
+			new[]
+			{
+				TabNames.ChineseMarketPage.MarketView,
+
+				"Product.HsIndex",
+                "Product.HSJ",
+                "Product.HotBlock",
+                "Product.CapitalFlow",
+                "Product.NewShare",
+                "Product.SsHk",
+                "Product.KCB",
+                "Product.CDR",
+                "Product.StockIndexFuture",
+                "Product.HsB",
+                "Product.JalsavanFund",
+                "Product.REITs",
+            };
+	}
+
+	internal class EnableTabConfigSpecial : EnableTabConfig
+	{
+	}
+
+	/// <summary>
+	/// Only the news access key is overridden; every other key falls back to PublicKeysConfig.
+	/// </summary>
+	public class PublicKeyConfigSpecial : PublicKeysConfig
+	{
+        public override string NewsAccessKey => "<NEWS_ACCESS_KEY>";
+	}
+
+	internal class FavouritePageSpecial : FavouritePage
+	{
+	}
+
+    public class HkPageSpecial : HkPage
+    {
+        protected override List<string> EnabledPages { get; set; } = new List<string>()
+        {
+            TabNames.HkPage.HkHome,
+            TabNames.HkPage.HKIndex,
+            TabNames.HkPage.AllHK,
+            TabNames.HkPage.SsHk,
+            TabNames.HkPage.ChinaHkComparision,
+            TabNames.HkPage.HKInfo,
+            HongKongSecondAndThirdPageKeys.HongKongBlocks,
+        };
+	}
+
+	/// <summary>
+	/// Information page whose tabs each pair a tab key, a display title and the page URL loaded for
+	/// it.
+	/// </summary>
+	internal class InfomationPageSpecial : InformationPage
+	{
+		protected override InfomationPageTabItemData[] AllTabItems { get; } =
+		{
+			new (TabNames.InformationPage.InfoIndex, "资讯首页", "http://news.example/clientinfo/index.html"),
+			new (TabNames.InformationPage.FinancialHeadlines, "财经头条", "http://news.example/clientinfo/finance.html"),
+			new (TabNames.InformationPage.CompanyNews, "公司新闻", "http://news.example/clientinfo/news.html"),
+			new (TabNames.InformationPage.FullTimeScroll, "24小时滚动", "http://news.example/clientinfo/24hourscroll.html"),
+		};
+	}
+
+	/// <summary>
+	/// Factory for this edition. The login box comes from the FenviVioLogin namespace, and it uses
+	/// the TitleBarWidgetSpecial type visible from this namespace.
+	/// </summary>
+	internal class InstanceFactory : B2BInstanceFactory
+	{
+		public override HkPage CreateHkPageInstance()
+		{
+			return new HkPageSpecial();
+		}
+
+        public override IConfig CreateSpecialConfigInstance()
+        {
+            return new SpecialConfig();
+        }
+
+        public override EnableTabConfig CreateEnableTabConfigInstance()
+		{
+			return new EnableTabConfigSpecial();
+		}
+
+		public override ILoginable CreateLoginBoxInstance()
+		{
+			return new FenviVioLogin.LoginBoxContentSpecial();
+		}
+
+		public override MainWidget CreateMainWidgetInstance(ViewableModule module)
+		{
+			return new MainWidgetSpecial(module);
+		}
+
+		public override TitleBarWidget CreateTitleBarWidgetInstance(ViewableModule module)
+		{
+			return new TitleBarWidgetSpecial(module);
+		}
+
+		public override FavouritePage CreateFavouritePageInstance()
+		{
+			return new FavouritePageSpecial();
+		}
+
+		/// <summary>
+		/// The Name is set here to the shared page name so the page matches its InfoPage entry in
+		/// the title bar.
+		/// </summary>
+		public override InformationPage CreateInformationPageInstance()
+		{
+			return new InfomationPageSpecial()
+			{
+				Name = Weldalio.Sdk.PageNames.InfoPage,
+			};
+		}
+
+		public override IwencaiTagPages CreateIwencaiTagPagesInstance()
+		{
+			return new IwencaiTagPagesSpecial()
+			{
+				Name = Weldalio.Sdk.PageNames.IwencaiPage,
+			};
+		}
+
+		public override ChinaMarketPage CreateChineseMarketPageInstance()
+		{
+			return new ChinaMarketPageSpecial();
+		}
+
+		public override PublicKeysConfig CreateRsaPublicKeyConfigInstance()
+		{
+			return new PublicKeyConfigSpecial();
+		}
+	}
+
+	internal class IwencaiTagPagesSpecial : IwencaiTagPages
+	{
+	}
+
+	internal class MainWidgetSpecial : MainWidget
+	{
+		public MainWidgetSpecial(ViewableModule parent_module)
+			: base(parent_module)
+		{
+		}
+	}
+}

@@ -1,0 +1,23 @@
+using Weldalio.NanoApps.LegacyPages;
+using Weldalio.Sdk;
+using System.Collections.Generic;
+
+namespace Product.B2B.GaldaTia
+{
+    /// <summary>
+    /// Only the listed Hong Kong tabs are shown, in this order.
+    /// </summary>
+    public class HkPageSpecial : HkPage
+    {
+        protected override List<string> EnabledPages { get; set; } = new List<string>()
+        {
+            TabNames.HkPage.HkHome,
+            TabNames.HkPage.HKIndex,
+            TabNames.HkPage.AllHK,
+            TabNames.HkPage.SsHk,
+            TabNames.HkPage.ChinaHkComparision,
+            TabNames.HkPage.HKInfo,
+            HongKongSecondAndThirdPageKeys.HongKongBlocks
+        };
+    }
+}

@@ -1,0 +1,32 @@
+using Weldalio;
+using Weldalio.Core;
+using Weldalio.Core.Protocols;
+using Weldalio.NanoApps.LegacyPages;
+using Weldalio.NanoApps.LegacyPages.Quote;
+using Weldalio.NanoApps.LegacyPages.Quote.Columns;
+using Weldalio.Sdk;
+using Weldalio.Sdk.Auth;
+using Weldalio.UI.Controls;
+using Weldalio.UI.Extensions;
+using Weldalio.UI.Theme;
+using Weldalio.NanoApps.LegacyPages.Quote.ChangePriceIndicator;
+using Weldalio.NanoApps.LegacyPages.Quote.ColoringSecurities;
+using Weldalio.Sdk.ComponentModel;
+using Weldalio.UI;
+using System.Windows;
+using System.Windows.Controls;
+using china_hk_connect = Weldalio.NanoApps.LegacyPages.china_hk_connect;
+
+namespace Product.B2B.GaltaLia
+{
+    /// <summary>
+    /// HK page for this build. It uses the same custom Connect panel as the China market page.
+    /// </summary>
+    class HkPageSpecial : HkPage
+    {
+        protected override china_hk_connect MakeChinaHKConnect()
+        {
+            return new ChinaHkConnectSpecial();
+        }
+    }
+}

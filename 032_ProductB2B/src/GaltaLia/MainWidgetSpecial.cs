@@ -1,0 +1,31 @@
+using Newtonsoft.Json;
+using Weldalio.TelnoRex;
+using Weldalio.Common;
+using Weldalio.Widgets;
+using System.Windows;
+
+using Weldalio.UnifiedControl.Sdk;
+using Weldalio.UnifiedControl.Sdk.Model;
+using Weldalio.UnifiedControl.Sdk.Model.Plugin;
+using Weldalio.UGC.Service.Framework.UnifiedControl;
+
+using Weldalio.Sdk;
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk.ViewModels;
+using Weldalio.Common.Widgets;
+using Weldalio.Api;
+
+namespace Product.B2B.GaltaLia
+{
+    /// <summary>
+    /// Adds nothing to MainWidget yet; it exists so this product has its own type to override
+    /// later.
+    /// </summary>
+    class MainWidgetSpecial : MainWidget
+    {
+        public MainWidgetSpecial(ViewableModule parent_module) : base(parent_module)
+        {
+
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using Weldalio.Core;
+using Weldalio.Core.Business;
+using Weldalio.Core.Protocols;
+using Weldalio.Snappy;
+using Weldalio.Sdk;
+using Weldalio.Widgets;
+using Weldalio.Core.DataModel;
+using Weldalio.Core.Security;
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.NanoApps.LegacyPages;
+
+namespace Product.B2B
+{
+    public class HkHomePage : Weldalio.NanoApps.LegacyPages.HkHomePage
+    {
+        public HkHomePage()
+            : base()
+        {
+        }
+        /// <summary>
+        /// Left empty so the business-client overview shows no ad label in its bar.
+        /// </summary>
+        protected override void MakeAdLabel(DockPanel bar)
+        {
+        }
+    }
+}

@@ -1,0 +1,48 @@
+using System;
+using System.Windows.Controls;
+using System.Windows;
+using Weldalio.UI.Controls;
+namespace Product.B2B.JalbeRio
+{
+  /// <summary>
+  /// Client-number login with only a local code and the shared product name.
+  /// </summary>
+  class LoginBoxWidgetSpecial : LoginBoxWidget
+  {
+    public override AccountListItem[] AccountItemList { get; } =  
+    {
+      new AccountListItem(AccountType.ClientID, "客户号"),
+    };
+
+    public override VerifyListItem[] VerifyItemList { get; } =  
+    {
+      new VerifyListItem(VerifyType.LocalAuthCode, "验证码"),
+    };
+    public override String Title
+    {
+      get
+      {
+        return ApplicationSpecial.ProductName;
+      }
+    }
+    /// <summary>
+    /// Standard rolling banner, 100 by 100, horizontal, interval and continue 2, rebuilt on every
+    /// read.
+    /// </summary>
+    public override RollPictureSetting RollSetting
+    {
+      get
+      {
+        return new RollPictureSetting
+        {
+          EnableRollPicture = true,
+          ImageHeight = 100,
+          ImageWidth = 100,
+          RollPictureInterval = 2,//2最流畅
+          RollPictureContinue = 2,//速度才舒适
+          RollType = ImgRollType.HorizontalHide
+        };
+      }
+    }
+  }
+}

@@ -1,0 +1,15 @@
+using Weldalio.NanoApps.LegacyPages;
+using Weldalio.Sdk.Widgets.ToolBars;
+
+namespace Product.B2B.LorroZa
+{
+	/// <summary>
+	/// Empty subclass, so the base favourites page behaviour applies unchanged.
+	/// </summary>
+	internal class FavouritePageSpecial : FavouritePage
+	{
+		public FavouritePageSpecial()
+		{
+		}
+	}
+}

@@ -1,0 +1,70 @@
+using Weldalio.Sdk;
+using Weldalio.Sdk.Ext;
+using Weldalio.NanoApps.LegacyPages;
+
+namespace Product.B2B.LorroZa
+{
+    /// <summary>
+    /// Left navigation bar for this edition. The class contributes nothing but its tab list to
+    /// LeftIndexBarWidget.
+    /// </summary>
+    public class LeftIndexBarWidgetSpecial : LeftIndexBarWidget
+    {
+        /// <summary>
+        /// Twelve tabs, each pairing a title with a ControlKeys value. The setter lets other code
+        /// swap the whole array later. This initializer only fixes what each new instance starts
+        /// with.
+        /// </summary>
+        protected override IndexTagInfo[] AllAddTitlePageList { get; set; } = new IndexTagInfo[]
+        {
+            new(
+                TabNames.ChineseMarketPage.MarketView,
+                ControlKeys.Left_HSQJ
+            ),
+            new(
+                TabNames.ChineseMarketPage.MarketBlock,
+                ControlKeys.HSBK
+            ),
+            new(
+                TabNames.ChineseMarketPage.RankedStocks,
+                ControlKeys.GGPM
+            ),
+            new(
+                TabNames.ChineseMarketPage.SelfStock,
+                ControlKeys.SelfStock
+            ),
+            new(
+                "Product.Left.IWG",
+                ControlKeys.Left_IWG
+            ),
+            new(
+                "Product.Left.GGSD",
+                ControlKeys.Left_GGSD
+            ),
+            new(
+                "Product.Left.HGSJ",
+                ControlKeys.Left_HGSJ
+            ),
+            new(
+                "Product.Left.CJRL",
+                ControlKeys.Left_CJRL
+            ),
+            new(
+                "Product.Left.SJZX",
+                ControlKeys.Left_SJZX
+            ),
+            new(
+                "Product.Left.DZJY",
+                ControlKeys.Left_DZJY
+            ),
+            new(
+                "Product.Left.LHB",
+                ControlKeys.Left_LHB
+            ),
+            new(
+                "Product.Left.YBZX",
+                ControlKeys.Left_YBZX
+            ),
+        };
+    }
+}

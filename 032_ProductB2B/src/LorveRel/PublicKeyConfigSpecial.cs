@@ -1,0 +1,14 @@
+using Weldalio.Common;
+using Weldalio.Core;
+using Weldalio.NanoApps.LegacyPages;
+using Product.B2BMainResource;
+
+namespace Product.B2B.LorveRel
+{
+    /// <summary>
+    /// Adds nothing, so every key comes from PublicKeysConfig.
+    /// </summary>
+    public class PublicKeyConfigSpecial : PublicKeysConfig
+    {
+    }
+}

@@ -1,0 +1,20 @@
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk;
+using Weldalio.UI;
+using Weldalio.Sdk.UserApp;
+using Weldalio.Sdk.Configuration;
+using Product.B2B;
+using Weldalio.Config;
+using Weldalio.Sdk.UI;
+using Weldalio.Core; namespace Product.B2B.ZalvoTro
+{
+    /// <summary>
+    /// Main widget with no changes, kept as its own type for the factory.
+    /// </summary>
+    class MainWidgetSpecial : MainWidget
+    {
+        public MainWidgetSpecial(ViewableModule parent_module) : base(parent_module)
+        {
+        }
+    }
+}

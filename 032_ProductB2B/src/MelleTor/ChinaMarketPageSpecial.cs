@@ -1,0 +1,32 @@
+using Weldalio.NanoApps.LegacyPages;
+using Weldalio.NanoApps.LegacyPages.TabNames;
+using Weldalio.NanoApps.NewPage;
+using Weldalio.Sdk;
+using System.Windows;
+using WeldalioNext.Sdk.AppRouting;
+using Weldalio.NanoApps.New.Page;
+
+namespace Product.B2B.MelleTor
+{
+    class ChinaMarketPageSpecial : ChinaMarketPage
+    {
+        protected override string[] EnableSecondPageKeys { get; } = new string[]
+        {
+            Weldalio.NanoApps.LegacyPages.TabNames.ChineseMarketPage.MarketView,
+            "Product.HsIndex",
+            "Product.HSJ",
+            "Product.HotBlock",
+            "Product.CapitalFlow",
+            "Product.NewShare",
+            "Product.SsHk",
+            "Product.KCB",
+            "Product.CDR",
+            "Product.StockIndexFuture",
+            "Product.HsB",
+            "Product.JalsavanFund",
+            "Product.REITs"
+        };
+
+        protected override string DefaultPageKey => Weldalio.NanoApps.LegacyPages.TabNames.ChineseMarketPage.MarketView;
+    }
+}

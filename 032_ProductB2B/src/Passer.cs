@@ -1,0 +1,14 @@
+using WeldalioNext.B2B.Modules.File;
+using System.Collections.Generic;
+
+namespace Product.B2B
+{
+    public static class Passer
+    {
+        public static SaveDataHandler SaveData;
+        /// <summary>
+        /// Shared static list visible to every caller; nothing here clears it.
+        /// </summary>
+        public static List<object> RemoveList = new List<object>();
+    }
+}

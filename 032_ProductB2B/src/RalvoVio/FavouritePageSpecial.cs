@@ -1,0 +1,6 @@
+namespace Product.B2B.RalvoVio
+{
+    internal class FavouritePageSpecial : FavouritePage
+    {
+    }
+}

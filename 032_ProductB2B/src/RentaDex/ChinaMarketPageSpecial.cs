@@ -1,0 +1,31 @@
+using Weldalio.NanoApps.LegacyPages;
+using Weldalio.NanoApps.LegacyPages.TabNames;
+using Weldalio.NanoApps.NewPage;
+using Weldalio.NanoApps.New.Page;
+using Weldalio.Sdk;
+using System.Windows;
+using System.Windows.Controls;
+using WeldalioNext.Sdk.AppRouting;
+
+namespace Product.B2B.RentaDex
+{
+    class ChinaMarketPageSpecial : ChinaMarketPage
+    {
+        protected override string[] EnableSecondPageKeys { get; } = new string[]
+        { 
+            Weldalio.NanoApps.LegacyPages.TabNames.ChineseMarketPage.MarketView,
+            "Product.HsIndex",
+            "Product.HSJ",
+            "Product.HotBlock",
+            "Product.CapitalFlow",
+            "Product.NewShare",
+            "Product.SsHk",
+            "Product.KCB",
+            "Product.CDR",
+            "Product.StockIndexFuture",
+            "Product.HsB",
+            "Product.JalsavanFund",
+            "Product.REITs"
+        };
+    }
+}

@@ -1,0 +1,8 @@
+using Weldalio.Sdk;
+
+namespace Product.B2B.RentaDex
+{
+    class EnableTabConfigSpecial : EnableTabConfig
+    {
+    }
+}

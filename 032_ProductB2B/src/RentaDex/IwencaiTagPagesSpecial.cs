@@ -1,0 +1,12 @@
+using Weldalio.NanoApps.TagPages.Iwencai;
+using Weldalio.NanoApps.TagPages.Iwencai.Page;
+using System.Net.Http;
+using System.Windows;
+
+namespace Product.B2B.RentaDex
+{
+    class IwencaiTagPagesSpecial : IwencaiTagPages
+    {
+       
+    }
+}

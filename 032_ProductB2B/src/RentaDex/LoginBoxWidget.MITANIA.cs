@@ -1,0 +1,32 @@
+using System;
+
+namespace Product.B2B.RentaDex
+{
+  /// <summary>
+  /// Fund-account login only, with a local code or a communication password.
+  /// </summary>
+  class LoginBoxWidgetSpecial : LoginBoxWidget
+  {
+    public override AccountListItem[] AccountItemList { get; } =  
+    {
+      new AccountListItem(AccountType.FundAccount, "请输入普通/融资融券账号"),
+      };
+
+    public override VerifyListItem[] VerifyItemList { get; } =  
+    {
+      new VerifyListItem(VerifyType.LocalAuthCode, "验证码"),
+      new VerifyListItem(VerifyType.Communication, "通讯密码"),
+      };
+    /// <summary>
+    /// The title comes from the shared product name rather than a fixed string.
+    /// </summary>
+    public override String Title
+    {
+      get
+      {
+        return ApplicationSpecial.ProductName;
+      }
+    }
+
+  }
+}

@@ -1,0 +1,16 @@
+using Weldalio.NanoApps.LegacyPages;
+using Weldalio.NanoApps.LegacyPages.TabNames;
+
+namespace Product.B2B.SydeNo
+{
+    internal class EnableTabConfigSpecial : EnableTabConfig
+    {
+        /// <summary>
+        /// Adds nothing, so the base tab configuration applies unchanged.
+        /// </summary>
+        public EnableTabConfigSpecial()
+        {
+
+        }
+    }
+}

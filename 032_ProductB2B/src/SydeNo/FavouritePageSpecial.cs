@@ -1,0 +1,14 @@
+using Weldalio.B2B.Service;
+
+namespace Product.B2B.SydeNo
+{
+    internal class FavouritePageSpecial : FavouritePage
+    {
+        /// <summary>
+        /// Adds nothing; it exists so the factory can return a brokerage type.
+        /// </summary>
+        public FavouritePageSpecial()
+        {
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Weldalio.Common;
+using Weldalio.Core;
+using Weldalio.NanoApps.LegacyPages;
+using Product.B2BMainResource;
+
+namespace Product.B2B.SydeNo
+{
+    public class PublicKeyConfigSpecial : PublicKeysConfig
+    {
+        /// <summary>
+        /// The value returned here is a placeholder text, not a usable key.
+        /// </summary>
+        public override string NewsAccessKey => "YOUR_NEWS_ACCESS_KEY";
+    }
+}

@@ -1,0 +1,9 @@
+using Weldalio.Sdk;
+
+namespace Product.B2B.ValvoLin
+{
+    class TradeCommandsConfigSpecial : TradeCommandsConfig
+    {
+
+    }
+}

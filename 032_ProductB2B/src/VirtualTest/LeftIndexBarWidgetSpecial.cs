@@ -1,0 +1,71 @@
+using Weldalio.Sdk;
+using Weldalio.Sdk.Ext;
+using Weldalio.NanoApps.LegacyPages;
+using Weldalio.Sdk.Ext;
+
+namespace Product.B2B.VirtualTest
+{
+    /// <summary>
+    /// Left navigation bar for this edition. Besides LeftIndexBarWidget's behaviour, the class only
+    /// sets the tab list below.
+    /// </summary>
+    public class LeftIndexBarWidgetSpecial : LeftIndexBarWidget
+    {
+        /// <summary>
+        /// Twelve tabs, each pairing a title with a ControlKeys value. The initializer runs before
+        /// the base constructor, so the list is already present if LeftIndexBarWidget reads it
+        /// while constructing.
+        /// </summary>
+        protected override IndexTagInfo[] AllAddTitlePageList { get; set; } = new IndexTagInfo[]
+        {
+            new(
+                TabNames.ChineseMarketPage.MarketView,
+                ControlKeys.Left_HSQJ
+            ),
+            new(
+                TabNames.ChineseMarketPage.MarketBlock,
+                ControlKeys.HSBK
+            ),
+            new(
+                TabNames.ChineseMarketPage.RankedStocks,
+                ControlKeys.GGPM
+            ),
+            new(
+                TabNames.ChineseMarketPage.SelfStock,
+                ControlKeys.SelfStock
+            ),
+            new(
+                "Product.Left.IWG",
+                ControlKeys.Left_IWG
+            ),
+            new(
+                "Product.Left.GGSD",
+                ControlKeys.Left_GGSD
+            ),
+            new(
+                "Product.Left.HGSJ",
+                ControlKeys.Left_HGSJ
+            ),
+            new(
+                "Product.Left.CJRL",
+                ControlKeys.Left_CJRL
+            ),
+            new(
+                "Product.Left.SJZX",
+                ControlKeys.Left_SJZX
+            ),
+            new(
+                "Product.Left.DZJY",
+                ControlKeys.Left_DZJY
+            ),
+            new(
+                "Product.Left.LHB",
+                ControlKeys.Left_LHB
+            ),
+            new(
+                "Product.Left.YBZX",
+                ControlKeys.Left_YBZX
+            ),
+        };
+    }
+}

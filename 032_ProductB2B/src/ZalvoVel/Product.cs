@@ -1,0 +1,19 @@
+using Weldalio.NanoApps.B2BBase;
+using Weldalio.NanoApps.LegacyPages.TabNames;
+using Weldalio.Sdk.ModuleModel;
+
+namespace Product.B2B.ZalvoVel
+{
+    public class Product : B2BProduct
+    {
+        /// <summary>
+        /// The factory fixes every broker-specific instance that the base product builds.
+        /// </summary>
+        public Product() : base(new InstanceFactory())
+        {
+
+        }
+
+        public override string DisplayName => ApplicationSpecial.ProductName;
+    }
+}

@@ -1,0 +1,110 @@
+using System.ComponentModel.Composition;
+using System.Windows;
+using System.Windows.Controls;
+using Weldalio.Sdk;
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk.Quotes;
+
+namespace Module.ForwardLooking
+{
+    [Export(typeof(ViewableModule))]
+    public class ForwardLookingModule : ViewableModule
+    {
+        public override ModuleKey key
+        {
+            get { return InternalKeys.ForwardLooking; }
+        }
+
+        public override Widget CreateWidget()
+        {
+            return new ForwardLookingWidget(this);
+        }
+    }
+
+    public class ForwardLookingWidget : Widget, ISecuritySettable
+    {
+        Security _security = Security.bad_value;
+
+        private void do_request()
+        {
+            // Cancels any request still tracked before sending a new one. This call never assigns
+            // requestor, so here it only acts on a value set from outside.
+            if (requestor != null)
+            {
+                requestor.Cancel();
+            }
+
+            var args = new http_RequestArgs("http://zx.10jqka.com.cn/hotblock/api/calendar");
+
+            DataService.Current.Provider.SendRequest(args)
+                       .DoneUI((__, da) => 
+                       {
+                           try
+                           {
+                               // Parse failures inside the panel are dropped, so a bad reply
+                               // leaves the previous list on screen.
+                               panel.GetInfoData(da as http_ReplyData);
+                           }
+                           catch
+                           {
+                           }
+                       
+                       });
+        }
+
+        InfoPanel panel;
+        public  Requestor requestor;
+
+        public ForwardLookingWidget(ViewableModule parent_module) : base(parent_module)
+        {
+        }
+
+        public Security security
+        {
+            get
+            {
+                return _security;
+            }
+            set
+            {
+                // Equal or bad securities are ignored, so the last valid one is kept.
+                if (_security == value) return;
+
+                if (value.IsBad) return;
+
+                _security = value;
+            }
+        }
+
+        public override WidgetLayout CreateDefaultLayout()
+        {
+            // The panel is created here and do_request uses it, so the layout must be built before
+            // StartDataFeed.
+            panel = new InfoPanel();
+
+            return new WidgetLayout
+            {
+                Content = panel
+            };
+        }
+
+        public override void MarketChanged(string market)
+        {
+        }
+
+        public override void StartDataFeed()
+        {
+            do_request();
+        }
+
+        public override void StopDataFeed()
+        {
+            if (requestor != null)
+            {
+                requestor.Cancel();
+
+                requestor = null;
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Weldalio.Core.Auth.V1
+{
+    public enum GroupType
+    {
+        GroupV2,
+        GroupV3,
+    }
+}

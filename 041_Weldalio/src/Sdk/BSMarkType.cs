@@ -1,0 +1,51 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// 买卖标识类型
+    /// </summary>
+    public enum BSMarkType
+    {
+        /// <summary>
+        /// 开多
+        /// </summary>
+        [System.ComponentModel.Description("买")]
+        OpenLong,
+
+        /// <summary>
+        /// 开空
+        /// </summary>
+        [System.ComponentModel.Description("卖")]
+        OpenShort,
+
+        /// <summary>
+        /// 平多
+        /// </summary>
+        [System.ComponentModel.Description("平")]
+        CloseLong,
+
+        /// <summary>
+        /// 平空
+        /// </summary>
+        [System.ComponentModel.Description("平")]
+        CloseShort,
+
+        /// <summary>
+        /// 双开
+        /// </summary>
+        [System.ComponentModel.Description("开")]
+        BothOpen,
+
+        /// <summary>
+        /// 双平
+        /// </summary>
+        [System.ComponentModel.Description("平")]
+        BothClose,
+
+        /// <summary>
+        /// 双
+        /// </summary>
+        [System.ComponentModel.Description("T")]
+        OpenClose
+    }
+
+}

@@ -1,0 +1,27 @@
+namespace Weldalio.Sdk.Config
+{
+    /// <summary>
+    /// 竞价显示模式
+    /// </summary>
+    public enum AuctionType
+    {
+        /// <summary>
+        /// 动态显示
+        /// 中继状态显示09:25。
+        /// 非中继模式隐藏，09:15正式显示。
+        /// </summary>
+        Auto,
+        /// <summary>
+        /// 一直显示
+        /// </summary>
+        Visable,
+        /// <summary>
+        /// 一直隐藏
+        /// </summary>
+        Hidden,
+        /// <summary>
+        /// 无竞价时间段
+        /// </summary>
+        None = -1
+    }
+}

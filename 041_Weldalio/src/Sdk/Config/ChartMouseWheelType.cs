@@ -1,0 +1,17 @@
+namespace Weldalio.Sdk.Config
+{
+    /// <summary>
+    /// K线鼠标滚轮类型
+    /// </summary>
+    public enum ChartMouseWheelType
+    {
+        /// <summary>
+        /// 纯鼠标滚轮
+        /// </summary>
+        MouseWheel,
+        /// <summary>
+        /// 鼠标滚轮组合Ctrl键
+        /// </summary>
+        CtrlMouseWheel
+    }
+}

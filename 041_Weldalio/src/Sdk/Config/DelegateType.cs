@@ -1,0 +1,21 @@
+namespace Weldalio.Sdk.Config
+{
+    /// <summary>
+    /// 委托条显示模式
+    /// </summary>
+    public enum DelegateType
+    {
+        /// <summary>
+        /// 隐藏委托条
+        /// </summary>
+        Hidden,
+        /// <summary>
+        /// 标准模式委托条
+        /// </summary>
+        StandardMode,
+        /// <summary>
+        /// 全屏模式委托条
+        /// </summary>
+        FullMode,
+    }
+}

@@ -1,0 +1,49 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// Members take implicit values from 0 in declaration order, so Attention is 0 and MarginNet is
+    /// 37. Adding or reordering a member renumbers every later one.
+    /// </summary>
+    public enum DataAnalysis
+    {
+
+        Attention,
+        HistoricalPeak,
+        HSGTindex,
+        IndexVane,
+        Invest,
+        MoneyEffectDrawing,
+        OffshoreFundsDrawing,
+        SSEVolumeTopten,
+        Strength,
+        JALSAVANHotStock,
+        WeightExpression,
+        YesterdayBoomStock,
+        YesterdayChangeHands,
+        YesterdayFundsTopten,
+        YesterdayHighAmp,
+        YesterdayVolumeTopten,
+        LgtCumulative,
+        LgtMoney,
+        FinancingBalance,
+        FinancingNet,
+        NewStock,
+        SellingShort,
+        NorthLgtMoney,
+        NorthLgtCumulative,
+        FullScreenOffshoreFundsDrawing,
+        FullScreenLgtMoneyRatio,
+        FullScreenFinancingRatio,
+        FullScreenFinancingNet,
+        MiniTrend,
+        MiniCandle,
+        SouthLgtMoney,
+        SouthLgtCumulative,
+        SouthLgtToday,
+        NorthLgtToday,
+        CelebrityEarning,
+        HSTurnover60,
+        FinanceData,
+        MarginNet
+    }
+}

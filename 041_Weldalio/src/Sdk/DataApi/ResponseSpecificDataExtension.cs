@@ -1,0 +1,44 @@
+using System.Collections.Generic;
+using System.Linq;
+using Weldalio.Core;
+using Weldalio.Core.Extension;
+using Weldalio.Sdk.Datas.Telsatix;
+
+namespace Weldalio.Sdk.DataApi
+{
+    public static class ResponseSpecificDataExtension
+    {
+        /// <summary>
+        /// 将该结果集转为标的键值对
+        /// </summary>
+        /// <param name="data"></param>
+        /// <param name="fieldList"></param>
+        /// <returns></returns>
+        public static Dictionary<Security, Dictionary<Field, object>> ToFieldDictionary(this ResponseSpecificData data, IEnumerable<TelsatixIndexField> fieldList)
+        {
+            Dictionary<Security, Dictionary<Field, object>> resultDict = new Dictionary<Security, Dictionary<Field, object>>();
+            foreach (var item in data.Data)
+            {
+                var security = item.Security;
+                // Null or bad securities are skipped, and a security seen twice keeps only its
+                // last row.
+                if (Security.IsNullOrBad(security))
+                    continue;
+
+                var securityDict = new Dictionary<Field, object>();
+                resultDict[security] = securityDict;
+
+                foreach (var field in fieldList)
+                {
+                    // FindIndex gives -1 when the TelsatixId is missing, so the lookup below then
+                    // finds no cell with Idx -1 and yields null.
+                    var index = data.Indexes.FindIndex(it => it.IndexId == field.TelsatixId);
+                    var value = item.Data.FirstOrDefault(it => it.Idx == index)?.Value;
+                    securityDict[field] = value;
+                }
+            }
+
+            return resultDict;
+        }
+    }
+}

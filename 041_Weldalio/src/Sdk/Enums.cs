@@ -1,0 +1,414 @@
+namespace Weldalio.Sdk
+{
+    public enum AddStockDirectionType
+    {
+        Top,
+        Bottom,
+    }
+
+    public enum AppAccessType
+    {
+        NoPermission,
+        UsedOutTimes,
+        IsAccessable,
+        IsExpired,
+        Default,
+    }
+
+    internal enum AutoUpgradeType
+    {
+        Normal,
+        AutoDownload,
+    }
+
+    public enum BlockListChangedAction
+    {
+        Add,
+        Remove,
+        Modify,
+        Sort,
+        Update,
+    }
+
+    public enum BlockMenuType
+    {
+        Region,
+        Industry,
+        Idea,
+        Index,
+    }
+
+    /// <summary>
+    /// Several names share a value: L2HKP1 equals SelfStockAtRight (2) and L2HKP2 equals
+    /// BottomIndexesBar (3). So a switch cannot have both names as cases, and ToString may print
+    /// either name.
+    /// </summary>
+    public enum BriefBoardType
+    {
+        Normal = 0,
+        Financial = 1,
+        SelfStockAtRight = 2,
+        BottomIndexesBar = 3,
+        NormalAtRight = 4,
+        L2HKP1 = 2,
+        L2HKP2 = 3,
+        UnlistedStock = 5,
+        NewBoradType = 6,
+        KZZRightBoard = 7,
+    }
+
+    public enum BsHistoryRepairSource
+    {
+        Manual,
+        Weekly,
+    }
+
+    public enum BsHistoryRepairStage
+    {
+        WaitingReply,
+        WaitingTimeout,
+        WaitingTimeoutPartial,
+    }
+
+    public enum BratenorBurying
+    {
+        action,
+        status,
+        show,
+    }
+
+    public enum BratenorInputDevice
+    {
+        mouse,
+        keyborad,
+        touch_pad,
+        none,
+    }
+
+    public enum BratenorUserInput
+    {
+        click,
+        d_click,
+        c_roll,
+        roll,
+        roll_right,
+        extra,
+        hover,
+        none,
+        up_roll,
+        down_roll,
+    }
+
+    public enum ChartGroupBarTypes
+    {
+        None,
+        Default,
+        DefaultWithTimeArea,
+        NormalMini,
+        NormalMiniWithMenu,
+        MultiPeriodMini,
+        MultiStockMini,
+        GlobalIndex,
+        CustomMini,
+        TrendPalyback,
+        NewHistoryTrend,
+        MyLanguageIndex,
+    }
+
+    public enum ChartPostions
+    {
+        None,
+        Number01,
+        Number02,
+        Number03,
+        Number04,
+        Number05,
+        Number06,
+    }
+
+    public enum ChartSize
+    {
+        Small,
+        Big,
+    }
+
+    internal enum ClounState
+    {
+        Initial,
+        Running,
+        Stopped,
+    }
+
+    public enum CommandMessageType
+    {
+        ShowPriceOederBox,
+        RequestPositionAndResting,
+        StopPositionAndResting,
+        ClosePriceOrder,
+        WarnShowFutureWin,
+        ReqForQuote,
+        QryForQuote,
+        RequestConditionOrder,
+        ConditionLineSet,
+        ShowConditionWindow,
+        OperateConditionOrder,
+        ConditionSetButtonStatus,
+        SmallWindowRequestPosition,
+    }
+
+    public enum ConvertMethod
+    {
+        First,
+        Whole,
+    }
+
+    public enum DataOperateTypes
+    {
+        Default,
+        Add,
+        Update,
+        Delete,
+    }
+
+    public enum EventTypes
+    {
+        MovePositionLine,
+        MoveRestingLine,
+        MoveStopLine,
+        LoadConditionLine,
+        ClearAllConditionLine,
+        ConditionLineSet,
+        ConditionEraser,
+        ConditionStatusCancel,
+    }
+
+    /// <summary>
+    /// Explicit uint values starting at 1; these are passed to native code, so they must not be
+    /// renumbered.
+    /// </summary>
+    internal enum FO_Func : uint
+    {
+        FO_MOVE = 1,
+        FO_COPY = 2,
+        FO_DELETE = 3,
+        FO_RENAME = 4,
+    }
+
+    public enum Function
+    {
+        Ad,
+        Quit,
+    }
+
+    public enum FutureCommandType
+    {
+        RegitEvent,
+        CancelEvent,
+        SendMessage,
+    }
+
+    /// <summary>
+    /// Members use implicit values, so inserting or reordering any of them shifts every later
+    /// number; any stored or serialized numeric value would then map to a different member.
+    /// </summary>
+    public enum GridBoardTypes
+    {
+        default_type,
+        index_type,
+        sh_through_type,
+        hot_block_industry_type,
+        hot_block_stock_type,
+        compare_sh_stock_type,
+        hk_stock_type,
+        hk_stock_through_type,
+        important_stock_type,
+        china_hongkong_compare_type,
+        future_block_sameCol_type,
+        block_sameCol_type,
+        block_sameCol_ChinaMarkettype,
+        selected_securities_type,
+        small_helper_selfstock_type,
+        foreign_exchange_type,
+        new_three_board_type,
+        IssuingTransaction,
+        hq_can_add_issuing,
+        negative_stock_pool_type,
+        multitray_stock_pool_type,
+        strategy_stock_pool_type,
+        AchievementExpectedIncreasel_stock_pool_type,
+        ai_similarty_type,
+        ai_similarty_belong_block_type,
+        shanghai_gold_type,
+        link_futures_stock_type,
+        main_contract,
+        futures_stock_type,
+        foreign_block,
+        foreign_futures_type,
+        bonds_type,
+        convertible_bonds_type,
+        golbal_type,
+        CDR_type,
+        multiple_futures_goods_type,
+        multiple_futures_foreign_goods_type,
+        multiple_futures_finance_type,
+        multiple_futures_exchange_type,
+        selected_focus_block,
+        selfstock_type,
+        recent_type,
+        american_type,
+        usa_home_type,
+        usa_home_etf_type,
+        index_futures,
+        uk_type,
+        sh_sz_close_fund,
+        hk_sz_etf,
+        sh_sz_otc_fund,
+        sh_sz_reits,
+        show_index,
+        related_block_type,
+        MarketView_SelfStock,
+        MarketView_AsiaPacific,
+        MarketView_ExChange,
+        MarketView_Index,
+        Industry_block_type,
+        limitUp_block_type,
+        q_Industry_block_type,
+        related_stock_type,
+        index_short_list_type,
+        block_short_list_type,
+        compare_list_type,
+        hk_index_short_list_type,
+        jgc_type,
+        hq_can_add,
+        cw_can_add,
+        special_can_add,
+        hide_index,
+        hq_can_add_index,
+        cw_can_add_index,
+        special_can_add_index,
+        hq_can_add_block,
+        cw_can_add_block,
+        special_can_add_block,
+        hq_can_add_futures,
+        cw_can_add_futures,
+        special_can_add_futures,
+        hq_can_add_usa,
+        cw_can_add_usa,
+        special_can_add_usa,
+        hq_can_add_uk,
+        cw_can_add_uk,
+        special_can_add_uk,
+        hq_can_add_hk,
+        cw_can_add_hk,
+        special_can_add_hk,
+        hq_can_add_fund,
+        hq_can_add_reits,
+        cw_can_add_fund,
+        special_can_add_fund,
+        convertible_hq_can_add_bonds,
+        hq_can_add_bonds,
+        cw_can_add_bonds,
+        special_can_add_bonds,
+        hq_can_add_foreign_exchange,
+        cw_can_add_foreign_exchange,
+        hq_can_add_foreign_block,
+        cw_can_add_foreign_block,
+        special_can_add_foreign_exchange,
+        hq_can_add_futures_stock_type,
+        cw_can_add_futures_stock_type,
+        special_can_add_futures_stock_type,
+        hq_can_add_link_futures_stock_type,
+        cw_can_add_link_futures_stock_type,
+        special_can_add_link_futures_stock_type,
+        hq_can_add_cdr,
+        cw_can_add_cdr,
+        special_can_add_cdr,
+        hq_can_add_shanghai_gold_type,
+        cw_can_add_shanghai_gold_type,
+        hq_can_add_foreign_trans_type,
+        secondary_stock_type,
+        unlisted_stock_type,
+        szxl_index_type,
+        full_screen_type,
+        full_screen_type1,
+        full_screen_type2,
+        bonds_huigou_type,
+        bonds_xiaogongmu_type,
+        common_short_list_type,
+        calloption_hq_type,
+        putoption_hq_type,
+        exercise_price_type,
+        future_for_option_type,
+        capital_flow_type,
+        hsag_type,
+        kcb_type,
+        hsbg_type,
+        MarketView_ZTGG,
+        MarketView_ZBGG,
+        all_type,
+        limitdown_stock_pool,
+        rocker_stock_pool,
+        limitup_stock_pool,
+        boom_stock_pool,
+        MultipleContract,
+        ke_zhuan_zhai_type,
+        hsgt_type,
+        hsgt_top10_type,
+        main_increase,
+        hk_index_type,
+        HkHomePage_24H,
+        HkHomePage_ZMGS,
+        HkHomePage_AH,
+        HkHomePage_ZB,
+        HkHomePage_CYB,
+        HkHomePage_SSXG,
+        HkHomePage_GGDX,
+        full_screen_type_hot_block,
+        full_screen_type_rise_order,
+        full_screen_type_limit_up,
+        full_screen_type_history_highest,
+        full_screen_type_lgt,
+        full_screen_type_rzrq,
+        full_screen_type_sbzc,
+        full_screen_type_qfiizc,
+        full_screen_type_boom,
+        full_screen_type_future,
+        full_screen_type_exchange,
+        futures_index_contract_type,
+        london_gold_type,
+        futures_small_window_type,
+        b2b_hsbg_type,
+        b2b_hsgt_type,
+        ETF_heavystock,
+        ETFHoldSharesStock,
+        hq_can_add_etf,
+        cw_can_add_etf,
+        special_can_add_etf,
+        local_strategy_type,
+        hk_block,
+        hq_hk_block,
+        hk_block_stock,
+        hq_hk_block_stock,
+        hk_wolun,
+        hq_hk_wolun,
+        usa_etf,
+        hq_usa_etf,
+        hk_etf,
+        hq_hk_etf,
+        limit_up_pool,
+        sprint_limit_up,
+        connect_broad_pool,
+        open_limit_up_pool,
+        limit_down_pool,
+        PopuplarRanking,
+        block_rise,
+        auction_monitor,
+        block_rotation_history,
+    }
+
+    internal enum HandlingThread
+    {
+        NotUI,
+        UI,
+    }
+}

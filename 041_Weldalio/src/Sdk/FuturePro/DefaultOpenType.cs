@@ -1,0 +1,18 @@
+using System.ComponentModel;
+namespace Weldalio.Sdk.FuturePro
+{
+
+	/// <summary>
+	/// Description attributes hold display text; the values are MainWindow 0, SmallWindow 1 and
+	/// Both 2.
+	/// </summary>
+	public enum DefaultOpenType
+	{
+		[Description("主界面")]
+		MainWindow,
+		[Description("小窗")]
+		SmallWindow,
+		[Description("主界面+小窗")]
+		Both
+	}
+}

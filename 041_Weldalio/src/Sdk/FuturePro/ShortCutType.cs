@@ -1,0 +1,40 @@
+namespace Weldalio.Sdk.FuturePro
+{
+    /// <summary>
+    /// Shortcut actions. None means no shortcut is bound.
+    /// </summary>
+    public enum ShortCutType
+    {
+        None,
+        Embed,
+        Layout,
+        RefreshTitle,
+        Setting,
+        SwitchQuotesBoard,
+        LockSecuritySearch,
+        RefreshInputVolumn,
+        CloseTrade,
+        Transfer,
+        TradeToolBar,
+        SettlementQueryAndPasswordModify,
+        CFMMC,
+        ShowOrHiddenTrade,
+        SwitchCandlePeriod,
+        /// <summary>
+        /// Each Reverse value steps through the list in the opposite direction to its pair.
+        /// </summary>
+        ReverseSwitchCandlePeriod,
+        SwitchCandlMainIndicator,
+        ReverseSwitchCandlMainIndicator,
+        HideCandlMainIndicator,
+        SwitchCandlSubIndicator,
+        ReverseSwitchCandlSubIndicator,
+        HideCandlSubIndicator,
+        DrawLine,
+        OverLap,
+        DrawWarnLine,
+        DrawConditionLine,
+        ConditionOrder,
+        StopLossOpen
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace Weldalio.Sdk
+{
+    public class HttpClientHelper
+    {
+        private static readonly HttpClient _httpclient;
+
+        /// <summary>
+        /// The static constructor blocks on a HEAD request and throws on a non-success status, so
+        /// any failure here makes the whole type unusable for the rest of the process.
+        /// </summary>
+        static HttpClientHelper()
+        {
+            _httpclient = Singleton<System.Net.Http.HttpClient>.getInstance();
+            _httpclient
+                .SendAsync(new HttpRequestMessage
+                {
+                    Method = new HttpMethod("HEAD"),
+                    RequestUri = new Uri("about:blank")
+                })
+                .Result.EnsureSuccessStatusCode();
+        }
+
+        public static async Task<HttpResponseMessage> Get(string url)
+        {
+            return await _httpclient.GetAsync(url);
+        }
+
+        public static async Task<HttpResponseMessage> Post(string url, HttpContent content)
+        {
+            return await _httpclient.PostAsync(url, content);
+        }
+
+        public static async Task<HttpResponseMessage> Patch(string url)
+        {
+            return await _httpclient.SendAsync(new HttpRequestMessage
+            {
+                Method = new HttpMethod("PATCH"),
+                RequestUri = new Uri(url)
+            });
+        }
+    }
+}

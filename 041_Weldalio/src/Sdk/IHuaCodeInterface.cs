@@ -1,0 +1,10 @@
+namespace Weldalio.Sdk
+{
+    public interface IHuaCodeInterface
+    {
+        /// <summary>
+        /// Passes the HuaCodeHead header together with its raw text body.
+        /// </summary>
+        void SetData(HuaCodeHead head, string Data);
+    }
+}

@@ -1,0 +1,11 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// Tells whether an icon comes from a resource or from a bitmap.
+    /// </summary>
+    public enum IconType
+    {
+        Resource,
+        Bitmap
+    }
+}

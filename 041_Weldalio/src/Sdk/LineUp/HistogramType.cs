@@ -1,0 +1,18 @@
+namespace Weldalio.Sdk.LineUp
+{
+    /// <summary>
+    /// 柱状图枚举
+    /// </summary>
+    public enum HistogramType
+    {
+        /// <summary>
+        /// 右侧单向柱状图
+        /// </summary>
+        OneWayHistogram = 0,
+
+        /// <summary>
+        /// 双向柱状图
+        /// </summary>
+        TwoWayHistogram = 1
+    }
+}

@@ -1,0 +1,11 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// How far the list moves per scroll.
+    /// </summary>
+    public enum ListScrollType
+    {
+        ThreeRows, //上下移动三行
+        OneScreen, //以屏为单位翻页
+    }
+}

@@ -1,0 +1,7 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// Handler for market change notifications.
+    /// </summary>
+    public delegate void MarketChangedEventHandler(object sender, MarketChangedEventArgs e);
+}

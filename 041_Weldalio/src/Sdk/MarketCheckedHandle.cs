@@ -1,0 +1,7 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// Raised when a market's check state changes.
+    /// </summary>
+    public delegate void MarketCheckedHandle(string Market, bool isRight);
+}

@@ -1,0 +1,14 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// Kinds of page messages.
+    /// </summary>
+    public enum MessageType
+    {
+        CreateNewSubPage,
+        Left,
+        Right,
+        BottomHeader,
+        Bottom,
+    }
+}

@@ -1,0 +1,21 @@
+#region Using Directives
+
+
+#endregion Using Directives
+
+namespace Weldalio.Sdk
+{
+//自选股页、板块页、观察助手、大盘异动、i问财web
+    public enum MinAppType
+    {
+        /// <summary>
+        /// One entry per tab kind; None marks that no tab applies.
+        /// </summary>
+        SelfStockTab,
+        BlockTab,
+        WatchAssistTab,
+        DaPanUnsualTab,
+        IWenCaiWebTab,
+        None,
+    }
+}

@@ -1,0 +1,14 @@
+namespace Weldalio.Sdk.Misc
+{
+    /// <summary>
+    /// Cloud chart type.
+    /// </summary>
+    public enum CloudType
+    {
+        Normal,
+
+        HuoYanShan,
+
+        HuoYueDu
+    }
+}

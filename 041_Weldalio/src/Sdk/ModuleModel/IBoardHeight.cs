@@ -1,0 +1,10 @@
+namespace Weldalio.Sdk.ModuleModel
+{
+    public interface IBoardHeight
+    {
+        /// <summary>
+        /// Height the board needs.
+        /// </summary>
+        double GetBoardHeight();
+    }
+}

@@ -1,0 +1,169 @@
+using Weldalio.Table.BaseModel;
+using Weldalio.UI;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Weldalio.Sdk.ModuleModel
+{
+    public class LabelConfig : IWeakEventListener
+    {
+        public string FontSizeKey
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// The 12.0 initializer only holds until the constructor body runs, which always replaces
+        /// it with the theme value.
+        /// </summary>
+        public double fontsize
+        {
+            get;
+            set;
+        } = 12.0;
+
+        public double Width
+        {
+            get;
+            set;
+        }
+
+        public TextAlignment TextAlignment
+        {
+            get;
+            set;
+        }
+
+        public TextTrimming TextTrimming
+        {
+            get;
+            set;
+        } = TextTrimming.WordEllipsis;
+
+
+        public FieldValueColor ValueColor
+        {
+            get;
+            set;
+        }
+
+        public FieldValueFormat ValueFormat
+        {
+            get;
+            set;
+        }
+
+        public Thickness margin_th
+        {
+            get;
+            set;
+        } = ThickNessHelper.zero;
+
+        public bool is_show_tip
+        {
+            get;
+            set;
+        }
+
+        public bool is_tip_fixed
+        {
+            get;
+            set;
+        }
+
+        public bool bold_font
+        {
+            get;
+            set;
+        }
+
+        public object tooltip
+        {
+            get;
+            set;
+        }
+
+        public bool IsSpan2Columns
+        {
+            get;
+            set;
+        }
+
+        public FieldValueColor field_name_color
+        {
+            get;
+            set;
+        }
+
+        public bool is_custom
+        {
+            get;
+            set;
+        }
+
+        public DockPanel customPanel
+        {
+            get;
+            set;
+        }
+
+        public Thickness field_left_padding
+        {
+            get;
+            set;
+        }
+
+        public Thickness fieldvalue_right_padding
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// 是否显示字段名称
+        /// </summary>
+        public bool IsShowFieldName
+        {
+            get;
+            set;
+        }
+        
+        public bool ForceSetWidth
+        {
+            get;
+            set;
+        }
+        /// <summary>
+        /// Width defaults to NaN, WPF's auto value for a width. TextAlignment is always Left here,
+        /// whatever arguments are passed, and field names are hidden unless show_field_name is
+        /// true.
+        /// </summary>
+        public LabelConfig(double dx = double.NaN, bool show_field_name = false, FieldValueColor color = FieldValueColor.Normal, FieldValueFormat format = FieldValueFormat.Normal, FieldValueColor field_name_color = FieldValueColor.Header, bool forceSetWidth = false)
+        {
+            Width = dx;
+            TextAlignment = TextAlignment.Left;
+            IsShowFieldName = show_field_name;
+            // FontSizeKey must be assigned before the next line, because the Theme.Fonts lookup
+            // reads it. Swapping the two lines would look up whatever key was there before.
+            FontSizeKey = FontKeys.Normal;
+            fontsize = Theme.Fonts[FontSizeKey];
+
+            ValueColor = color;
+            ValueFormat = format;
+            is_show_tip = is_show_tip;
+            bold_font = bold_font;
+            this.field_name_color = field_name_color;
+            ForceSetWidth = forceSetWidth;
+        }
+        /// <summary>
+        /// Always returns true, so every weak event delivered here is reported as handled and
+        /// changes no state.
+        /// </summary>
+        bool IWeakEventListener.ReceiveWeakEvent(Type managerType, object sender, EventArgs e)
+        {
+            return true;
+        }
+    }
+}

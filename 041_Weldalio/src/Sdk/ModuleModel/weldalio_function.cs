@@ -1,0 +1,78 @@
+namespace Weldalio.Sdk.ModuleModel
+{
+    /// <summary>
+    /// Members have no explicit values, so each equals its position, from no_func at 0 to
+    /// option_exercise_price at 40, as the trailing comments record.
+    /// </summary>
+    public enum weldalio_function
+    {
+        /// <summary>
+        /// Being 0, no_func is also the default value of an unset field.
+        /// </summary>
+        no_func,//默认0功能
+        add_chart_title_expand_func,//添加股票图标签控件伸缩功能1
+        add_security_grid_head_setting_func,//添加参考色表头设置铵钮2
+        add_chart_title_code_type,//添加图标签控件更改代码类型3
+        hide_chart_title_code_type,//隐藏图标签控件更改代码类型4
+        show_chart_title_code_type,//显示图标签控件更改代码类型5      
+        releted_page_double_click_setting_func,//关联页面打开功能按键的右击设置功能6
+        unactive_unsell_func,//按TAB键，暂不激活码表的SELL功能7
+        datagrid_first_unsell_func,//联动时，第一张图激活内, 不增加SELL8
+        datagrid_first_focus_func, //联动时第一弓单元格激活暂不获取焦点9
+        datagrid_BlockSame_func,//增加屏蔽相同板块，相同行业功能10
+        float_horizontal_scrollbar,//增加码表最底层水平滚动条功能11
+        datagrid_second_focus_func,//联动时第二张单元格激活暂不获取焦点 12
+        datagrid_clear_data,//清除所有的码表数据（包括快捷键，因为快捷键也要和观察著联动）13
+        re_update_trend_and_ma,//缩小放大时，重新调整容器大小时，重绘MA和趋势线14
+        foreign_auto_add_list_head,//将国外机会加入到“自已关注许表”里 15
+        futures_stock_link,//股票和期货的联动16
+        CastIndexStock,//左击指数干涉17
+        strategy_stock_mode,//策略选股模式，冻结码表18
+        MiancontractorKind,//期货合约种类化19
+        MiancontractorList,//期货合约分离功能化20
+        second_futures_stock_link,//观察员孪生小窗期货联动21
+        add_multi_trend_contros,//增加标签右击多角图控件分时图功能22
+        releted_page_unlinkage,//关闭多窗口码表穿行页面键解除联动的23
+        set_in_quotion_page,// 行情窗口管理功能24
+        Industry_in_quotion_page,//行情窗口泡泡图显示行业板块首页功能25
+        // 添加分析设置的点击右键的从内部获取顶层窗口，以避免当启动分析设置界处于惰性下
+        GetTopperParent,//26
+        ShowMiniTrend,//界面内触发分时图右击显示微度分时图，享受多窗口待遇27
+        futures_mutiples_page,//期货多页字段设置28
+        futures_main,//增加60日震幅异动预警功能29
+        block_custom_sorting,//增加板块自定义列表功能30
+        market_custom_sorting,//市场指数自定义列表功能31
+        uk_market,//行情功能32
+        new_three_self,//33 新三版自选功能
+        option_second,//34 期权孪生表分离
+        new_three_new,//新三板分离 35
+        new_three_add,//新增功 36
+        quamevik_for_option,//手续费功能-期货 37
+        call_option,//看涨期权38
+        put_option,//看跌期权39
+        option_exercise_price,//行权价40
+        /// <summary>
+        /// Members without numbered comments continue the count, with FuturesSelfStock at 41. Add
+        /// new switches only at the end, because inserting one above shifts every later value.
+        /// </summary>
+        FuturesSelfStock,
+        StockSelfStock,
+        BothSelfStock,
+        AddStockRecommendClock,
+        DataFromGarvitiaExe,
+        ShowWaterEffect,
+        CellAddSecurity,
+        LocalStrategyStockMode,
+        /// <summary>
+        /// 压缩行高，用于缩放行高的
+        /// </summary>
+        CompressRowHeight,
+        /// <summary>
+        ///用于判断是否支持排序设置，因为期权不支持排序设置
+        /// </summary>
+        SupportSortSettting,
+        NotifyBeginEdit,
+        NotifyEndEdit,
+        ReSelectSecurity
+    }
+}

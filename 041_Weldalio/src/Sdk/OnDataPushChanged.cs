@@ -1,0 +1,11 @@
+using Weldalio.Context.Misc;
+using Weldalio.Core;
+using Weldalio.Sdk;
+
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// Pushed trade history data for a security.
+    /// </summary>
+    public delegate void OnDataPushChanged(Security code, TradeHistoryReplyData data);
+}

@@ -1,0 +1,11 @@
+using Weldalio.UI.Controls;
+using Weldalio.Core.UI;
+using Weldalio.Core;
+
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// 点击
+    /// </summary>
+    public delegate void OnFieldBorderClickHandle(Field field, Weldalio.UI.Controls.ActionType actionType);
+}

@@ -1,0 +1,25 @@
+using System;
+
+namespace Weldalio.Sdk
+{
+    public class OpenQuotePageRightEventArgs : EventArgs
+    {
+        public string IndicatorName { get; set; }
+        public string UniqueId { get; set; }
+        public string Code { get; set; }
+        public Action Operation { get; set; }
+        public bool ForceRefresh { get; set; }
+        /// <summary>
+        /// Defaults to true, so opening navigates unless a caller turns it off.
+        /// </summary>
+        public bool ShouldNavigate { get; set; } = true;
+        /// <summary>
+        /// Nested Action hides System.Action inside this class.
+        /// </summary>
+        public enum Action
+        {
+            Open,
+            Close
+        }
+    }
+}

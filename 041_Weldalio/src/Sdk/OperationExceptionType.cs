@@ -1,0 +1,13 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// The reasons an operation can stop.
+    /// </summary>
+    public enum OperationExceptionType
+    {
+        NoAccessToken,
+        AccessTokenUnvalid,
+        NetWorkError,
+        AbortByUser
+    }
+}

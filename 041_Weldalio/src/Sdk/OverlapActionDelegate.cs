@@ -1,0 +1,87 @@
+using Weldalio.Core;
+
+namespace Weldalio.Sdk
+{
+    // 重叠指示数据框X轴对应个股证券类型
+    public enum OverlapKind
+    {
+        // 当前证券
+        CurrentStock,//currentStock
+
+        // 同市场证券
+        SameMarket,
+        // 市场指数
+        MarketIndex,
+
+        // 行业指数
+        IndustryIndex,
+        //可转债
+        ConvertibleBond,
+
+        //B股
+        BStock,
+        //港股
+        HongKongStock,
+
+        // 上证指数
+        ShangHaiCompositeIndex,
+
+        // 深成指数
+        ShenZhengComponentIndex,
+
+        // 创业板指
+        GemIndex,
+
+        // 恒生指数
+        HengShengIndex,
+
+        // 道琼斯指数
+        DowJonesIndex,
+
+        //自选股
+        SelfStock = 12,
+    }
+
+    // 重叠操作
+    public enum OverlapOperation
+    {
+        // 添加证券
+        Add,
+        // 删除指定证券
+        Remove,
+        // 清除全部证券
+        Clear,
+        // 更新界面
+        Update,
+
+        // 隐藏副K线
+        HideLine,
+
+        // 显示副K线
+        ShowLine,
+
+        // 添加市场指数
+        AddMarketIndex,
+
+        // 添加行业指数
+        AddIndustryIndex,
+
+        //添加B股对应的可转债评级
+        AddBHStockConvertibleBond,
+
+        // 取消市场指数
+        CancelMarketIndex,
+
+        // 取消行业指数
+        CancelIndustryIndex,
+
+        //取消B股对应的可转债评级
+        CancelBHStockConvertibleBond,
+
+        //清空所有
+        ClearAll,
+    }
+
+    // 委托交易页面点击表格时发送指令转到行情页面
+    public delegate void OverlapActionDelegate(Security security, string name);
+}

@@ -1,0 +1,7 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// Raised when the product status changes.
+    /// </summary>
+    public delegate void ProductStatusChangedHandler(object sender, ProductStatusChangedEventArgs e);
+}

@@ -1,0 +1,12 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// Upload progress of the self-selected list. Default means no upload is in progress.
+    /// </summary>
+    public enum SelfState
+    {
+        Default = 0,
+        Uploading = 1,
+        Uploaded = 2,
+    }
+}

@@ -1,0 +1,13 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// Flags that change how a self-stock edit is applied. none requests neither a rollback nor a
+    /// change notification.
+    /// </summary>
+    public enum SelfStockOptions
+    {
+        none = 0,
+        RollBack = 1,
+        NeedNotifyChanged = 2,
+    }
+}

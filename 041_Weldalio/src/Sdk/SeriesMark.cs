@@ -1,0 +1,13 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// 系列标记
+    /// </summary>
+    public enum SeriesMark
+    {
+        /// <summary>
+        /// Whether a series is marked as rising, falling or fixed.
+        /// </summary>
+        None, Rise, Fall, Fixed
+    }
+}

@@ -1,0 +1,56 @@
+using Weldalio.Core.Common.Extensions;
+using Weldalio.Core.Protocols;
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using System.Threading.Tasks;
+
+namespace Weldalio.Sdk.Trace
+{
+    public static class ElkLoggerService
+    {
+        /// <summary>
+        /// Never throws: every failure is caught and only logged. The response is not inspected.
+        /// </summary>
+        public static async Task SendLoggerToElk(string elkId, string codeResult, string moduleName, string subName, string loggerString, string userId)
+        {
+            try
+            {
+                //系统时间
+                DateTime currentTime = DateTime.Now;
+                //格式化时间
+                var datetimestring = currentTime.ToString("[yyyy-MM-dd HH:mmm:ss.fff]");
+                //拼日志字符串
+                var logStr = datetimestring + " [TRACE] [" + elkId + "] [ixlera-weldalio-client] [" + moduleName+ "] "
+                    + "[{\"code\":\"" + codeResult + "\",\"filever\":\"" + Helpers.GetExeVersion() + "\",\"flags\":\"1\",\"kind\":\"CLIENT\",\"message\":\"\",\"name\":\"\",\"output_0\":[\"" + loggerString + "\"],\"parent_span_id\":\"\",\"result\":\"N\",\"rt\":\"0\",\"span_id\":\"0\",\"subname\":\"" + subName + "\",\"user_id\":\"" + userId + "\",\"ver\":\"1.1\"}]\n"
+                    ;
+
+                var rl = "http://apm.tracing.example/trace";
+                var url = rl + "?appId=4&isZip=1";
+                var client = new HttpClient() { BaseAddress = new Uri(rl) };
+                byte[] bytes = Encoding.UTF8.GetBytes(logStr);
+                MemoryStream outStream = new MemoryStream();
+                // leaveOpen keeps outStream usable after the gzip stream is disposed. Disposing
+                // first writes the gzip footer, so the body is complete before it is sent.
+                using (GZipStream gzipStream = new GZipStream(outStream, CompressionMode.Compress, true))
+                {
+                    gzipStream.Write(bytes, 0, bytes.Length);
+                }
+                // Rewind so StreamContent sends from the first compressed byte.
+                outStream.Position = 0;
+                StreamContent requestContent = new StreamContent(outStream);
+                requestContent.Headers.ContentType = MediaTypeHeaderValue.Parse("application/x-www-form-urlencoded");
+                // Together with isZip=1 in the query, this marks the body as gzip-compressed.
+                requestContent.Headers.ContentEncoding.Add("gzip");
+                HttpResponseMessage response = await client.PostAsyncWithLog(url, requestContent);
+            }
+            catch (Exception ex)
+            {
+                Logger.Info("SendLoggerToElk Error, Message:"+ ex.Message, true);
+            }
+        }
+    }
+}

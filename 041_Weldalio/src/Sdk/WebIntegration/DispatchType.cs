@@ -1,0 +1,32 @@
+namespace Weldalio.Sdk.WebIntegration
+{
+    /// <summary>
+    /// Each bridge kind has a fixed explicit number, so keep existing numbers unchanged and add new
+    /// kinds after EscReceipt.
+    /// </summary>
+    public enum DispatchType
+    {
+        WeldalioCef = 0,
+        CefExternal = 1,
+        external = 2,
+        Quote = 3,
+        Util = 4,
+        WindowOperation = 5,
+        HeadScheme = 6,
+        Passport = 7,
+        JsObj = 8,
+        Session = 9,
+        Cache = 10,
+        fileReader = 11,
+        fileWriter = 12,
+        XdMgr = 13,
+        Info = 14,
+        ExtendDispather = 15,
+        HelpManual = 16,
+        Announcement = 17,
+        NewsBox = 18,
+        Blazer = 19,
+        Questionnaire = 20,
+        EscReceipt = 21
+    }
+}

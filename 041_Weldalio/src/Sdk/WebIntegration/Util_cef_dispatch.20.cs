@@ -1,0 +1,144 @@
+using CefSharp;
+using Weldalio.Api.Web;
+using Weldalio.Core;
+using Weldalio.Core.Command;
+using Weldalio.Core.DataModel;
+using Weldalio.Core.DataModel.Transaction;
+using Weldalio.Core.Event;
+using Weldalio.Core.Serialize;
+using Weldalio.Indicator;
+using Weldalio.Indicator.Plugin;
+using Weldalio.Indicator.PluginIndicator;
+using Weldalio.Indicator.ScriptIndicator.ScriptMarketData;
+using Weldalio.Util;
+using Weldalio.Logger;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using Newtonsoft.Json.Serialization;
+using Syleren.Identity.Client;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Collections.Immutable;
+using System.IO.Compression;
+using System.Net.Http;
+using System.Windows.Forms;
+using MessageBox = System.Windows.MessageBox;
+
+namespace Weldalio.Sdk.WebIntegration
+{
+    internal partial class Util_cef_dispatch : base_cef_dispatch
+    {
+        private class CustomBlock
+        {
+            public int id { get; set; }
+
+            public int isSelect { get; set; }
+
+            public string name { get; set; }
+
+            public int num { get; set; }
+
+            public string query { get; set; }
+        }
+
+        private class ElfBase
+        {
+            public string stock { get; set; }
+
+            public string showcode { get; set; }
+
+            public string name { get; set; }
+
+            public string py { get; set; }
+
+            public string pyjc { get; set; }
+        }
+
+        private class ElfWithMarket : ElfBase
+        {
+            public string market { get; set; }
+        }
+
+        private class CodeListItemWrapper
+        {
+            public CodeListItem Item { get; set; }
+
+            public Market Market { get; set; }
+        }
+
+        private class StrategySubscribeInfo
+        {
+            public Security security { get; set; }
+
+            public int period { get; set; }
+
+            public string scriptId { get; set; }
+
+            /// <summary>
+            /// Two keys match when security, period and scriptId all agree. A null security matches
+            /// only another null one.
+            /// </summary>
+            public override bool Equals(object obj)
+            {
+                if (!(obj is StrategySubscribeInfo other))
+                {
+                    return false;
+                }
+                if (security != null && other.security != null)
+                {
+                    return this.security.Equals(other.security) && period == other.period && scriptId == other.scriptId;
+                }
+                return security == other.security && period == other.period && scriptId == other.scriptId;
+            }
+
+            /// <summary>
+            /// Must agree with Equals so the key can be found in the subscription map. This relies
+            /// on Security hashing consistently with its own Equals.
+            /// </summary>
+            public override int GetHashCode()
+            {
+                return HashCode.Combine(this.security, this.period,this.scriptId);
+            }
+        }
+
+        public static Dictionary<string, IJavascriptCallback> DicCefCallback = new Dictionary<string, IJavascriptCallback>();
+
+        public void UnsubscribeStrategyBackTestData(dynamic dic = null)
+        {
+            try
+            {
+
+                var market = cefWebCenter.instance.getStringProperty(dic, "market");
+                var code = cefWebCenter.instance.getStringProperty(dic, "code");
+                // "period" holds the script id and "period2" holds the numeric period.
+                var period = cefWebCenter.instance.getStringProperty(dic, "scriptId");
+                var period2 = cefWebCenter.instance.getProperty<int>(dic, "period");
+                // Input with a missing value or a period of zero or less is dropped without any
+                // callback to the page.
+                if (string.IsNullOrEmpty(market) || string.IsNullOrEmpty(code) || string.IsNullOrEmpty(period) || period2 <= 0) return;
+
+                var ss = new StrategySubscribeInfo
+                {
+                    security = new Core.Security(market, code),
+                    period = (int)period2,
+                    scriptId = (string)period
+                };
+                // TryRemove lets only one caller take a given subscription, so the engine is told
+                // to stop it once. When nothing matches, no reply goes back to the page.
+                if (_mapStrategySubscribeInfoToGuid.TryRemove(ss, out var info))
+                {
+                    // If no engine is present, the entry is still removed and success is still
+                    // reported.
+                    WeldalioContextHelper.IndictorEngine?.UnsubscribeBacktest(info);
+                    cefWebCenter.CallSuccess(dic, "success");
+                }
+            }
+            catch (Exception e)
+            {
+                // Errors are only logged, and the page gets no callback.
+                LoggerAi.Error($"UnsubscribeStrategyBackTestData 错误: {e.Message}");
+            }
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using CefSharp;
+using System;
+using System.IO;
+
+namespace Weldalio.Sdk.WebIntegration
+{
+    class fileReader_cef_dispatch : base_cef_dispatch
+    {
+        static StreamReader default_writer;
+        public fileReader_cef_dispatch(CefWinformBrowser webbrowser) : base(webbrowser)
+		{
+
+        }
+
+        public override string name
+        {
+            get
+            {
+                return "fileReader";
+            }
+        }
+
+        public async void open(dynamic dic = null)
+        {
+
+            IJavascriptCallback async_callback = cefWebCenter.instance.getCallbackProperty(dic, "success");
+			var path = cefWebCenter.instance.getStringProperty(dic, "cefparams");
+			if (String.IsNullOrEmpty(path))
+			{
+				return;
+			}
+			if (!File.Exists(path))
+			{
+				if (async_callback != null && !async_callback.IsDisposed)
+				{
+					await async_callback.ExecuteAsync(0);
+				}
+				return;
+			}
+
+			if (default_writer == null)
+			{
+				default_writer = new StreamReader(path);
+			}
+			if (async_callback != null && !async_callback.IsDisposed)
+			{
+				await async_callback.ExecuteAsync(1);
+			}
+
+        }
+
+		public void close(dynamic dic = null)
+		{
+			if (default_writer != null)
+			{
+				default_writer.Close();
+				default_writer = null;
+				cefWebCenter.CallSuccess(dic, 1);
+			}
+
+		}
+
+		public void read(dynamic dic = null)
+		{
+			if (default_writer != null)
+			{
+				var str = default_writer.ReadToEnd();
+				cefWebCenter.CallSuccess(dic, str);
+			}
+		}
+    }
+}

@@ -1,0 +1,14 @@
+using Weldalio.Core;
+using Weldalio.Context;
+using GalvoLin.Abstractions;
+
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// Callback raised when the trend chart's BTS date data has arrived.
+    /// </summary>
+    public interface ITrendBTSDateReplyed
+    {
+        void BTSTrendDateReply();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// Opens the block stock management window from a module.
+    /// </summary>
+    public interface IBlockStockManageOpen
+    {
+        void OpenBlockStockManage();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// Gives a module the shared global tooltip control.
+    /// </summary>
+    public interface IGloabalTipInterface
+    {
+        Controls.GlobalToolTip GlobalTip { set;get; }
+    }
+}

@@ -1,0 +1,602 @@
+using System.Runtime.CompilerServices;
+namespace Weldalio.Sdk
+{
+	/// <summary>
+	/// Identifies which quote list or board a screen shows. Every member has an explicit value, and
+	/// the values run from 0 to 184 with no gaps or repeats. Give a new member the next unused
+	/// number so no two names share a value. When two names share a value, ToString and
+	/// Enum.GetName return only one of them.
+	/// </summary>
+	public enum board_type
+	{
+		/// <summary>
+		/// Value 0 is what default(board_type), an unassigned field and a failed Enum.TryParse
+		/// produce, so such a value reads as this member rather than as an error.
+		/// </summary>
+		default_type = 0,
+		
+		index_type = 1,
+		
+		sh_through_type = 2,
+		
+		hot_block_industry_type = 3,
+		
+		hot_block_stock_type = 4,
+		
+		compare_sh_stock_type = 5,
+		
+		hk_stock_type = 6,
+		
+		hk_stock_through_type = 7,
+		
+		important_stock_type = 8,
+		
+		china_hongkong_compare_type = 9,
+		
+		future_block_sameCol_type = 10,
+		
+		block_sameCol_type = 11,
+		
+		block_sameCol_ChinaMarkettype = 12,
+		
+		selected_securities_type = 13,
+		
+		small_helper_selfstock_type = 14,
+		
+		foreign_exchange_type = 15,
+		
+		new_three_board_type = 16,
+		
+		IssuingTransaction = 17,
+		
+		/// <summary>
+		/// This add-position marker sits at 18, far from the 70–116 run of the other hq_can_add
+		/// members, and hq_can_add_etf sits at 171. A numeric range test cannot pick out the whole
+		/// family.
+		/// </summary>
+		hq_can_add_issuing = 18,
+		
+		negative_stock_pool_type = 19,
+		
+		multitray_stock_pool_type = 20,		//多层池
+		
+		strategy_stock_pool_type = 21,//!<策略池
+		
+		AchievementExpectedIncreasel_stock_pool_type = 22,//!<预增业绩池
+		
+		ai_similarty_type = 23,//!<AI相似个股
+		
+		ai_similarty_belong_block_type = 24,//!<AI相似个股中的板块 
+		
+		shanghai_gold_type = 25,//!<上金所
+		
+		link_futures_stock_type = 26,	//连续合约
+		
+		main_contract = 27,	//主力连续
+		
+		futures_stock_type = 28,//!<期货个股
+		
+		foreign_block = 29,//境外板块
+		
+		foreign_futures_type = 30,//境外期货
+		
+		bonds_type = 31,//!<债券
+		
+		convertible_bonds_type = 32,/**<可转债*/
+		
+		golbal_type = 33,/***全球概念***/
+		
+		CDR_type = 34,/**CDR * 新增*/
+		
+		multiple_futures_goods_type = 35,/**商品*/
+		
+		multiple_futures_foreign_goods_type = 36,/**境外商品*/
+		
+		multiple_futures_finance_type = 37,/**中金所*/
+		
+		multiple_futures_exchange_type = 38,/**上期所、大连商品所、郑州商品所*/
+		
+		selected_focus_block = 39, /*精选个股-主题标签列表-点击比较指数，2021.05.06 replace*/
+		
+		selfstock_type = 40, /***自选股***/
+		
+		selfstock_type2 = 41,
+		
+		selfstock_type3 = 42,
+		
+		selfstock_type4 = 43,
+		
+		selfstock_type5 = 44,
+		
+		recent_type = 45, /**近期浏览***/
+		
+		american_type = 46, /**美股*/
+		
+		usa_home_type = 47,/**优选美股*/
+		
+		usa_home_etf_type = 48,/**精选美股ETF*/
+		
+		index_futures = 49,/**指数期货*/
+		
+		uk_type = 50, /**英股*/
+		
+		sh_sz_close_fund = 51,/*场内基金*/
+		
+		hk_sz_etf = 52,/*沪深ETF 指数列表*/
+		
+		sh_sz_otc_fund = 53,/*场外基金*/
+		
+		sh_sz_reits = 54,/*沪深REITS 指数列表*/
+		
+		show_index = 55,/*强制显示指数类型 2019 2.25 add */
+		
+		related_block_type = 56,/*关联板块简表*/
+		
+		MarketView_SelfStock = 57, /*市场总览自选股 */
+		
+		MarketView_AsiaPacific = 58, /*市场总览亚太市场   */
+		
+		MarketView_ExChange = 59,  /*市场总览中国台湾   */
+		
+		MarketView_Index = 60,  /*市场总览全球指数    */
+		
+		Industry_block_type = 61,//行业板块
+		
+		limitUp_block_type = 62,	//涨停板块
+		
+		q_Industry_block_type = 63,	//行业板块sort by 价格
+		
+		related_stock_type = 64, //关联个股简表
+		
+		index_short_list_type = 65, //指数简表
+		
+		block_short_list_type = 66,/*板块简表*/
+		
+		compare_list_type = 67, /*比较指数 */
+		
+		hk_index_short_list_type = 68, /*港股指数简表 */
+		
+		jgc_type = 69,//聚焦车型，	2021.06.02 add
+		
+		/// <summary>
+		/// From here on, the markers come in per-market groups of hq, cw and special members, but
+		/// not every market has all three. Reits and foreign trans have only hq, and foreign_block
+		/// and shanghai_gold_type have no special member. Check for the exact member rather than
+		/// assuming a sibling exists.
+		/// </summary>
+		hq_can_add = 70,//!<行情 可参与任何类型增加的模组使用的位置标记
+		
+		cw_can_add = 71,//!<财务
+		
+		special_can_add = 72,//!<智能特色
+		
+		hide_index = 73,//!<隐藏指数（为了切换指数使用的）2021.7.26 add
+		
+		hq_can_add_index = 74,//!<行情 支持指数类型增加 的位置
+		
+		cw_can_add_index = 75,//!<财务
+		
+		special_can_add_index = 76,//!<智能特色
+		
+		hq_can_add_block = 77,//!<行情 支持板块类型增加 的位置
+		
+		cw_can_add_block = 78,//!<财务
+		
+		special_can_add_block = 79,//!<智能特色
+		
+		hq_can_add_futures = 80,//!<行情 支持期货类型增加 的位置
+		
+		cw_can_add_futures = 81,//!<财务
+		
+		special_can_add_futures = 82,//!<智能特色
+		
+		hq_can_add_usa = 83,//!<行情 支持美股类型增加 的位置
+		
+		cw_can_add_usa = 84,//!<财务
+		
+		special_can_add_usa = 85,//!<智能特色
+		
+		hq_can_add_uk = 86,//!<行情 支持英股类型增加 的位置
+		
+		cw_can_add_uk = 87,//!<财务
+		
+		special_can_add_uk = 88,//!<智能特色
+		
+		hq_can_add_hk = 89,//!<行情 支持港股类型增加 的位置
+		
+		cw_can_add_hk = 90,//!<财务
+		
+		special_can_add_hk = 91,//!<智能特色
+		
+		hq_can_add_fund = 92,//!<行情 支持基金类型增加 的位置
+		
+		hq_can_add_reits = 93,//!<行情 支持REITS类型增加 的位置
+		
+		cw_can_add_fund = 94,//!<财务
+		
+		special_can_add_fund = 95,//!<智能特色
+		
+		convertible_hq_can_add_bonds = 96,//!<行情 支持可转债类型增加 的位置
+		
+		hq_can_add_bonds = 97,//!<行情 支持债券类型增加 的位置 2021.7.26 add
+		
+		cw_can_add_bonds = 98,//!<财务
+		
+		special_can_add_bonds = 99,//!<智能特色
+		
+		hq_can_add_foreign_exchange = 100,//!<行情 支持境外外汇类型增加 的位置
+		
+		cw_can_add_foreign_exchange = 101,//!<财务
+		
+		hq_can_add_foreign_block = 102,//!<行情 支持境外板块类型增加 的位置
+		
+		cw_can_add_foreign_block = 103,//!<财务
+		
+		special_can_add_foreign_exchange = 104, //!<智能特色
+		
+		hq_can_add_futures_stock_type = 105, //!<行情 支持期货个股类型增加 的位置
+		
+		cw_can_add_futures_stock_type = 106,//!<财务
+		
+		special_can_add_futures_stock_type = 107, //!<智能特色
+		
+		hq_can_add_link_futures_stock_type = 108,//!<行情 支持连续合约类型增加 的位置
+		
+		cw_can_add_link_futures_stock_type = 109,//!<财务
+		
+		special_can_add_link_futures_stock_type = 110,//!<智能特色
+		
+		hq_can_add_cdr = 111,//!<行情 支持CDR类型增加 的位置
+		
+		cw_can_add_cdr = 112,//!<财务
+		
+		special_can_add_cdr = 113,//!<智能特色
+		
+		hq_can_add_shanghai_gold_type = 114,//!<行情 支持上金所类型增加 的位置
+		
+		cw_can_add_shanghai_gold_type = 115,//!<财务
+		
+		hq_can_add_foreign_trans_type = 116,	//行情，境外交易所型增加
+		
+		secondary_stock_type = 117,    /*次新股*/
+		
+		unlisted_stock_type = 118,    /*在审企业*/
+		
+		szxl_index_type = 119, /*深圳新兴指数 */
+		
+		/// <summary>
+		/// The full-screen boards are split between 120–122 and 153–163, so they do not form one
+		/// numeric range either.
+		/// </summary>
+		full_screen_type = 120, /*全屏个股*/
+		full_screen_type1 = 121,/*全屏个股 rise 排序*/
+		full_screen_type2 = 122,/*全屏个股注册制*/
+		
+		bonds_huigou_type = 123, //回购
+		
+		bonds_xiaogongmu_type = 124,//小公募
+		
+		common_short_list_type=125,/*常用简表*/
+		
+		calloption_hq_type = 126,  // 沪市认购期权表
+		
+		putoption_hq_type = 127,//沪市认沽期权表
+		
+		exercise_price_type = 128,//行权价行情表
+		
+		future_for_option_type = 129,//标的期货
+		
+		capital_flow_type = 130, /*个股资金流向表 */
+		
+		hsag_type = 131, /*沪深A股非重复表*/
+		
+		kcb_type = 132, /*科创板*/
+		
+		hsbg_type = 133, /*沪深B股*/
+		
+		MarketView_ZTGG = 134, /*市场总览 涨停公告 */
+		
+		MarketView_ZBGG = 135, /*市场总览 炸板公告*/
+		
+		all_type = 136, /*全部*/
+		
+		limitdown_stock_pool = 137, /*跌停池*/
+		
+		rocker_stock_pool = 138,/*炸板池*/
+		
+		limitup_stock_pool = 139,/*涨停池*/
+		
+		boom_stock_pool = 140, /*开板池*/
+		
+		MultipleContract = 141, /*多图联动*/
+		
+		ke_zhuan_zhai_type = 142, /*可转债量能*/
+		
+		hsgt_type = 143,/*沪深港通 */
+		
+		main_increase = 144, /*主力增持 */
+		
+		hk_index_type = 145, /*港股指数 */
+		
+		HkHomePage_24H = 146, /*港股产品中心24H剧透专区 */
+		
+		HkHomePage_ZMGS = 147, /*港股产品中心科技专区 */
+		
+		HkHomePage_AH = 148, /*港股产品中心AH优选专区 */
+		
+		HkHomePage_ZB = 149, /*港股产品中心今日涨停 */
+		
+		HkHomePage_CYB = 150, /*港股产品中心创新药 */
+		
+		HkHomePage_SSXG = 151, /*港股产品中心IPO周报 */
+		
+		HkHomePage_GGDX = 152, /*港股产品中心公告打新 */
+		
+		full_screen_type_hot_block = 153,/*全屏个股热门板块 */
+		
+		full_screen_type_rise_order = 154,/*全屏个股涨速排序 */
+		
+		full_screen_type_limit_up = 155,/*全屏个股涨停个数 */
+		
+		full_screen_type_history_highest = 156,/*全屏个股历史高低 */
+		
+		full_screen_type_lgt = 157,/*全屏个股沪港通 */
+		
+		full_screen_type_rzrq = 158,/*全屏个股融资融券 */
+		
+		full_screen_type_sbzc = 159,/*全屏个股社保增仓 */
+		
+		full_screen_type_qfiizc = 160,/*全屏个股qfii增仓 */
+		
+		full_screen_type_boom = 161,
+		
+		full_screen_type_future = 162, /*全屏个股期货上市*/
+		
+		full_screen_type_exchange = 163, /*全屏个股境外交易所*/
+		
+		futures_index_contract_type = 164, /*期指合约*/
+		
+		london_gold_type = 165, /*伦敦金表 */
+		
+		futures_small_window_type = 166, /*国际期货 - 期货主连表*/
+		
+		b2b_hsbg_type = 167, /*沪深B股的B2B折价表 */
+		
+		b2b_hsgt_type = 168, /**B2B折价，新增于5.12 replace老的b2b折价 2021.10.27*/
+		
+		ETF_heavystock = 169, /*场内基金重仓股*/
+		
+		ETFHoldSharesStock = 170, /*场内基金持股股份 */
+		
+		hq_can_add_etf = 171,/*ETF行情列表增加列*/
+		
+		cw_can_add_etf = 172,/*ETF财务列表增加列*/
+		
+		special_can_add_etf = 173,/*ETF特色列表增加列*/
+		
+		local_strategy_type = 174, /*策略表，增加于 2021.9.24*/
+		
+		hk_block = 175, /*港股，新行业板块的一个表*/
+		
+		hq_hk_block = 176, /*港股，新行业板块中查行情的表*/
+		
+		hk_block_stock = 177, /*港股，新行业板块中内部个股表*/
+		
+		hq_hk_block_stock = 178, /*港股，新行业板块中内部个股表查行情表*/
+		
+		hk_wolun = 179,/*港股窝轮表 2021.11.9  add(行情)*/
+		
+		hq_hk_wolun = 180,/*港股窝轮   2021.11.9  add(行情)*/
+		
+		usa_etf = 181,/*美股ETF  (行情)*/
+		
+		hq_usa_etf = 182,/*美股ETF    (行情)*/
+		
+		hk_etf = 183,/*港股ETF  (行情)*/
+		
+		/// <summary>
+		/// The highest value is 184. Casting any other int to this enum still compiles and runs
+		/// without error, so test numbers that come from outside with Enum.IsDefined.
+		/// </summary>
+		hq_hk_etf = 184,
+		}
+}
+
+namespace Weldalio.Sdk.ModuleModel
+{
+	/// <summary>
+	/// Chooses how a displayed field is colored. It is either a fixed color or a rule comparing the
+	/// value with the previous close, the previous settlement, zero or the rise percentage. The
+	/// values run from 0 to 29 without gaps.
+	/// </summary>
+	public enum FieldValueColor
+	{
+		/// <summary>
+		/// Value 0 is what default(FieldValueColor), an unassigned field and a failed parse
+		/// produce.
+		/// </summary>
+		custom = 0,//自定义
+		
+		code_name = 1,//异名同股
+		
+		self_name = 2,//自选股
+		
+		check_number = 3,//勾选数量
+		
+		check_color = 4,//勾选异动指标
+		
+		focus_list = 5,//关注列表
+		
+		index_check = 6,//指数勾选
+		
+		plain = 7,//通用
+		
+		macro = 8,//宏观反义
+		
+		rise_fall_by_preclose = 9,//通用红绿 ==  名字即涨跌字
+		
+		rise_fall_by_preclose_for_ah = 10,   /*AH产品专用颜色，涨跌变色，闭市灰色 1, 2, 3 */
+		
+		negate_rise_fall_by_zero = 11,/*涨跌取反 self_data < 0 && self_data > 50 */
+		
+		rise_fall_by_zero = 12, /*涨跌随数字反变色(0-50)*/
+		
+		internal_external_ratio = 13, /*做多绿 任何数字<=0 或 [50-100]  ; 做空红 */
+		
+		long_short_ratio = 14,  /*做多绿 [0-50(不含) ]  ; 做空红 */
+		
+		rise_fall_by_zero_and_limitup = 15, /*涨跌随数字反变色(0-50)  + 50% 以上红（+-50%） 涨停版 */
+		
+		rise_fall_by_rise_percentage = 16,//通用红绿，按照涨跌幅（"涨跌幅"属性）
+		
+		rise_fall_by_pre_settlement = 17,//通用红绿，按照昨结算价（"昨结算价"属性）
+		
+		/// <summary>
+		/// Unlike the rise_fall_* rules, these two give one fixed color whatever the value is.
+		/// </summary>
+		rise = 18,//红：涨（前端使用）
+		
+		fall = 19,//绿：跌（前端使用）
+		
+		rise_fall_by_zhangdiefu = 20, /*通用红绿3种 == 按涨跌幅来 */
+		
+		white = 21, //白
+		
+		yellow = 22,//黄
+		
+		purple = 23,//紫
+		
+		green = 24,//绿
+		
+		blue = 25,//蓝
+		
+		black = 26,//黑
+		
+		notify = 27,//公告类颜色  等于#585586
+		
+		rise_fall_by_text = 28,/*按涨跌幅的 B2B 折价的颜色 */
+
+		white_text = 29,  //白文本
+	}
+	
+	/// <summary>
+	/// Chooses how a displayed field's value is turned into text. The values run from 0 to 53
+	/// without gaps. Several members name the same precision but stay separate values, so each can
+	/// be handled on its own. For example, market_precise, etfPrecise, ggdx_precise,
+	/// market_precise_with_arrow and brand_precise all state three decimals.
+	/// </summary>
+	public enum FieldValueFormat 
+	{
+		/// <summary>
+		/// Value 0 is what default(FieldValueFormat), an unassigned field and a failed parse
+		/// produce, so they all fall back to text.
+		/// </summary>
+		text = 0,//文本
+		
+		number = 1,//数值
+		
+		check = 2,//勾选
+		
+		percentage = 3,//百分比
+		
+		precise = 4,//保留2位小数
+		
+		precise_3 = 5,//保留3位小数
+		
+		precise_4 = 6,//保留4位小数
+		
+		market_precise = 7,//保留3位小数
+		
+		etfPrecise = 8, /*ETF保留三位小数*/
+		
+		ggdx_precise = 9, /*公告打新保留三位小数*/
+		
+		market_precise_with_arrow= 10,//保留3位小数
+		
+		selfstock_precise = 11,//自选股模块特殊样式
+		
+		option_precise = 12,//期权保留4位小数
+		
+		volume = 13,//成交量的剩余位数缩短显示。没有单位，只是字符替换
+		
+		detail_volume = 14,//成交量的剩余位数缩短显示,添加单位 1234=1.23万+20% // detail_volume
+		
+		market_volume = 15,//同firadtradedmsum3，忽略后面的万+20缩短 // market_volume
+		
+		plus_volume = 16,//有正负号,后面缩短 // plus_volume
+		
+		plus_precise = 17, /*有正负号三位小数，市场专用 // plus_precise*/
+		
+		plus_int = 18,//有正负号,后面缩短// plus_int
+		
+		plus_unit_int = 19,//有正负号,后面缩短// plus_unit_int
+		
+		plus_market_precise = 20,//有正负号,3位小数// plus_market_precise
+		
+		plus_market_volume = 21,//有正负号,后面缩短// plus_market_volume
+		
+		market_volume_no_plus = 22,//有单位 // market_volume_no_plus
+		
+		number_no_plus = 23,//不含加号的数字，保留3位小数 // number_no_plus
+		
+		no_demo_money = 24,//1244,800.34 ===> 124万(金钱单位缩写，没有千分符）
+		
+		time = 25,//时间类型
+		
+		earning_ratio = 26,//市盈率，亏损显示--
+		
+		earning_ratio3 = 27,//市盈率三位小数，亏损显示--
+		
+		earning_ratio_money = 28,//市盈率金额，亏损显示--
+		
+		number_with_minus = 29,
+		
+		market_volume_no_unit = 30,//成交量的剩余数字 
+		
+		percentage_no_plus = 31,//强制去除百分号前的加号
+
+		percentage_no_plus_nodecimal = 32,//强制去除百分号前的加号，不要小数
+		
+		ratio_to_percentage = 33,/*比例转换成百分数*/
+		
+		r_text = 34,/*r文本专用类型  */
+		
+		ggdx_text = 35,//公告打新中金额和成交额进行单位化的关系
+		
+		annual_seasons_report= 36, //年报季报类型// annual_seasons_report
+		
+		percentage_with_limitup = 37,  /*比较指数+涨跌幅，含涨跌停变色 */
+		
+		brand_precise = 38,  /*比较三位小数 */
+		
+		brand_percentage = 39,  /*比较指数涨跌幅 */
+		
+		new_share = 40,
+		
+		cdr_earning_text = 41,
+		
+		cdr_tpq_text = 42,
+		
+		money = 43,//funds_ratio // money
+		
+		money_precise = 44,//faccountreceivableyoy // money_precise
+		
+		RiseUpLimitState= 45,//romeResearch // 异动类型状态
+		
+		RiseUpLimitType = 46,//romeResearch // 异动类型
+		
+		number_of_uint32 = 47, /*tempName => 体检的一种解法，对uint32 类型的 00 00 20 00 小标数标记位转换成数量，如果根据目前的切小数来，差距达到 111111.000000 */
+		
+		percentage_show_historylimitUp = 48, //百分比类型带一个括号（单括号数字）
+		
+		classification_tag = 49,  //分类标签
+		
+		precise2EndWithX = 50, 
+		
+		number_negate = 51, /*like claco ，negateField(modelColumn.needValue) */
+		
+		timestamp_to_normaltime = 52, //timestamp _to_normaltime
+		
+		DefineText = 53,  //自定义文本
+	}
+}

@@ -1,0 +1,60 @@
+using Weldalio.Core;
+using System;
+
+namespace Weldalio.Util
+{
+    /// <summary>
+    /// 时间相关操作类
+    /// </summary>
+    public static class TimeHelper
+    {
+        /// <summary>
+        /// 在universal timezone下，获取最近的交易时间点.
+        /// </summary>
+        public static DateTime GetTradeTimePosition(DateTime dateTime, TradeTimeSpanCollection timeSpans)
+        {
+            // MaxValue is returned when timeSpans is empty.
+            DateTime nearestTimePoint = DateTime.MaxValue;
+            // Spans are assumed ordered by start; the loop stops at the first span starting after
+            // dateTime.
+            foreach (TradeTimeSpan timeSpan in timeSpans)
+            {
+                if (IsTradeTime(dateTime, timeSpan))
+                {
+                    // Start is inclusive and stop exclusive, so a time equal to stop is not
+                    // trading time.
+                    return dateTime;
+                }
+                else if (DateTime.Compare(dateTime, timeSpan.start) < 0)
+                {
+                    // Before any span has ended, nearestTimePoint is still MaxValue, so the first
+                    // future start is returned.
+                    if (DateTime.Compare(dateTime, nearestTimePoint) < 0)
+                    {
+                        nearestTimePoint = timeSpan.start;
+                    }
+                    // If a span already ended, its stop is returned rather than the next start.
+                    return nearestTimePoint;
+                }
+                else if (DateTime.Compare(dateTime, timeSpan.stop) > 0)
+                {
+                    // Past spans leave the latest stop seen, returned when no later span follows.
+                    nearestTimePoint = timeSpan.stop;
+                }
+            }
+            // 如果还没找到
+            return nearestTimePoint;
+        }
+
+        public static bool IsTradeTime(DateTime dateTime, TradeTimeSpan timeSpan)
+        {
+            return DateTime.Compare(dateTime, timeSpan.start) >= 0 && DateTime.Compare(dateTime, timeSpan.stop) < 0;
+        }
+
+        /// <summary>
+        /// 重试间隔
+        /// </summary>
+        public static readonly TimeSpan RETRY_DELAY_TIME = TimeSpan.FromSeconds(3);
+
+    }
+}

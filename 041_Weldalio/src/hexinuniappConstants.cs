@@ -1,0 +1,8 @@
+/// <summary>
+/// Compile-time constant. Assemblies built against it embed the value and must be rebuilt to see a
+/// change.
+/// </summary>
+public static class hexinuniappConstants
+{
+	public const string version = "1.0.0.0";
+};

@@ -1,0 +1,24 @@
+namespace Weldalio.Core.Interfaces.DataAccess.Business
+{
+    /// <summary>
+    /// Success is 0; any other code means the call did not succeed.
+    /// </summary>
+    public enum BussinessResponseCode
+    {
+        Success = 0,
+        TimeOut = 1,
+        Forbidden = 2,
+        Failed = 3,
+        InternalError = 4,
+        Unknow = 5,
+    }
+
+    /// <summary>
+    /// Shared error fields for every business response.
+    /// </summary>
+    public interface IBusinessResponse
+    {
+        BussinessResponseCode ErrorCode { get; set; }
+        string ErrorMsg { get; set; }
+    }
+}

@@ -1,0 +1,49 @@
+using Weldalio.Core.Interfaces.Dto;
+using Weldalio.Core.Interfaces.Interface.Param;
+using Weldalio.Core.Interfaces.Model;
+using Weldalio.Core.Interfaces.Parser;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Weldalio.Core.Interfaces.DataCenter;
+using Weldalio.Core.Interfaces.Distractor;
+
+namespace Weldalio.Core.Interfaces.Interface.Distractor
+{
+    /// <summary>
+    /// 市場 最高最低量市場搜尋
+    /// - 使用GetRequestParam(IList<ISortMarketModel>)，進行 IList<ISortMarketModel>排序.
+    /// - 使用GetDataAsync(IList<ISortMarketModel>)，從 IList<ISortMarketModel> 搜尋排序.
+    /// - 使用IsEnable屬性用於啟動或停止使用ISortMarketReplyData.
+    /// </summary>
+    public interface ISortMarketRequestDistractor : IDataDistractor
+    {
+        /// <summary>
+        /// Switches this ranking handler on or off; only the flag is defined here, so each
+        /// implementation decides how a disabled handler behaves.
+        /// </summary>
+        bool IsEnable { get; set; }
+
+        /// <summary>
+        /// 請求飲子.
+        /// 此方法可以實現將訂閱列表中的數據進行排序以獲得更高效的搜索參數。
+        /// </summary>
+        /// <param name="dataModelList"> 獲取模型 </param>
+        /// <returns></returns>
+        IList<ISortRequestParam> GetRequestParam(IList<ISortMarketModel> dataModelList);
+
+        /// <summary>
+        /// 取得訂閱項目列表中得每日行情資料.
+        /// 如果訂閱的列表存在簡繁轉換錯誤,則建議 此異步處理 以引發。
+        /// </summary>
+        /// <param name="dataCenter"> 數據中心 </param>
+        /// <param name="dataModelList"> 獲取模型 </param>
+        /// <returns></returns>
+        /// <exception cref="ReplyUnknowDataEx"> 資料不存在 </exception>
+        Task<IList<IResponseMessage>> GetDataAsync(IDataCenter dataCenter, IList<ISortMarketModel> dataModelList);
+
+        /// <summary>
+        /// 取得呼叫端使用的解析器.
+        /// </summary>
+        ISortParser ParserOperation { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+using System.Collections.Generic;
+using Weldalio.Core.Interfaces.Model;
+
+#pragma warning disable 1591
+
+namespace Weldalio.Core.Interfaces.Interface.Param
+{
+    /// <summary>
+    /// Splits candle parameters into those to request and those not to request.
+    /// </summary>
+    public interface ICandleSubscribeParam
+    {
+        /// <summary>
+        /// 需要请求的参数
+        /// </summary>
+        IList<ICandleQuoteParameters> RequstModels { get; set; }
+
+        /// <summary>
+        /// Parameters left out of the request.
+        /// </summary>
+        IList<ICandleQuoteParameters> UnRequstModels { get; set; }
+    }
+}

@@ -1,0 +1,19 @@
+namespace Weldalio.Context
+{
+    /// <summary>
+    /// User gesture for a telemetry event; none is 7, not the zero value.
+    /// </summary>
+    public enum BratenorUserInput
+    {
+        click = 0,
+        d_click = 1,
+        c_roll = 2,
+        roll = 3,
+        roll_right = 4,
+        extra = 5,
+        hover = 6,
+        none = 7,
+        up_roll = 8,
+        down_roll = 9,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Weldalio.Context
+{
+    /// <summary>
+    /// For components that take an index.
+    /// </summary>
+    public interface IIndexSettable
+    {
+        int Index { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+using Weldalio.Core;
+
+#nullable enable
+namespace Weldalio.Context
+{
+}
+#nullable restore

@@ -1,0 +1,8 @@
+using Weldalio.Context;
+using System.Windows;
+
+#nullable enable
+namespace Weldalio.Context
+{
+}
+#nullable restore

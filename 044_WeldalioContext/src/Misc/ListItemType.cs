@@ -1,0 +1,5 @@
+#nullable enable
+namespace Weldalio.Context.Misc
+{
+}
+#nullable restore

@@ -1,0 +1,8 @@
+namespace Cosmos.FriendlyAccessor
+{
+    public interface IFriendlyFactory
+    {
+        IFriendlyData GetFriendlyData();
+        IFriendlyGui CreateGuiElement(string guiName);
+    }
+}

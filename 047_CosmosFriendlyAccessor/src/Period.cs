@@ -1,0 +1,13 @@
+namespace Cosmos.FriendlyAccessor
+{
+    public enum Period
+    {
+        Minute,
+        Hour,
+        Day,
+        Week,
+        Month,
+        Season,
+        Year,
+    }
+}

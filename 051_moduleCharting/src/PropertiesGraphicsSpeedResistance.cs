@@ -1,0 +1,141 @@
+using Weldalio.Sdk;
+using Weldalio.Sdk.Context;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Media;
+using System.Windows;
+using Weldalio.Sdk.Helpers;
+using System.Windows.Controls;
+using Weldalio.SDK.OP;
+using System.Windows.Documents;
+
+namespace Module.Charting
+{
+    /// <summary>
+    /// Stored form of speed-resistance lines: two anchors as time and price, rebuilt on the chart
+    /// that is currently shown.
+    /// </summary>
+    [Serializable]
+    public class PropertiesGraphicsSpeedResistance : PropertiesGraphicsBase
+    {
+        public PropertiesGraphicsSpeedResistance() { }
+
+        public PropertiesGraphicsSpeedResistance(GraphicsSpeedResistance line)
+        {
+            // Start goes in before End. CreateGraphics reads the first stored anchor as the start
+            // and places the second relative to it.
+            List<Point> list = new List<Point>();
+            list.Add(line.Start);
+            list.Add(line.End);
+            init_param(line, list);      
+        }
+        public double LineWidth
+        {
+            get { return this.lineWidth; }
+            set { this.lineWidth = value; }
+        }
+
+        public System.Windows.Media.Color ObjectColor
+        {
+            get { return this.objectColor; }
+            set { this.objectColor = value; }
+        }
+
+        /// <summary>
+        /// A point stays at (-1, -1) when its anchor is missing. Anchors beyond the second are
+        /// ignored.
+        /// </summary>
+        public override GraphicsBase CreateGraphics()
+        {
+            int step_time_index = 0;
+            Point AnchorStart = new Point(-1, -1);
+            Point AnchorEnd = new Point(-1, -1);
+
+            // A visible candle canvas means candlestick mode. Otherwise the intraday chart is
+            // used, which alters the slot width and how the first time is parsed.
+            bool state = Module.Charting.drawline_instance.get_instance().get_cur_page_candle_DrawingCanvas().IsVisible;
+            int group_id = Module.Charting.drawline_instance.get_instance()._Widget.candle_group_id;
+            candle_info info = candle_instance.get_instance().get_candle_info(group_id);
+            double per_candle_width = -1;
+            if (state)
+            {
+                per_candle_width = info.point_width + info.interval_width;
+            }
+            else
+            {
+                // Intraday slot width is the axis width split evenly. For example, a 480 px axis
+                // gives 2 px per slot.
+                per_candle_width = Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x_area.Width / 240.0;
+            }
+            DateTime startTime = DateTime.MinValue;
+            int xIndex = -1;
+            double fq_right = 0.0;
+
+            foreach (struct_time_price tmp in list_time_with_price)
+            {
+                DateTime curTime = new DateTime();
+                if (step_time_index == 0)
+                {
+                    if (state)
+                    {
+                        curTime = TryParseExactDateTime(tmp.time.ToString());
+                    }
+                    else
+                    {
+                        curTime = Helpers.from_garvitia_time(tmp.time);
+                    }
+                    startTime = curTime;
+                    double x = Module.Charting.drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
+                    xIndex = Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.value_to_index(curTime);
+                    fq_right = get_right_value(curTime, tmp.open_price, step_time_index);
+                    double y = Module.Charting.drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * fq_right);
+                    AnchorStart = new Point(x, y);
+                }
+                else if (step_time_index == 1)
+                {
+                    double x2 = 0.0;
+                    // A value above 100000000 is a stored time. A value at or below it is a slot
+                    // offset from the start anchor.
+                    if (tmp.time > 100000000)
+                    {
+                        curTime = Helpers.from_garvitia_time(tmp.time);
+                    }
+                    else
+                    {
+                        curTime = long_distance_to_time(tmp.time, startTime, per_candle_width);
+                    }
+
+                    // Offsets beyond the axis scales are extrapolated from the start X. For
+                    // example, start X 100, slot 8 px and offset 5 give 140.
+                    if (tmp.time <= 100000000
+                        && (xIndex >= 0 && xIndex + tmp.time > Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count
+                        || tmp.time > Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count))
+                    {
+                        x2 = AnchorStart.X + per_candle_width * tmp.time;
+                    }
+                    else if (tmp.time <= 100000000 && curTime.Year == 1)
+                    {
+                        // A year-1 time from long_distance_to_time is also placed by pixels.
+                        x2 = AnchorStart.X + per_candle_width * tmp.time;
+                    }
+                    else
+                    {
+                        x2 = Module.Charting.drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
+                    }
+                    // The end price uses a factor computed at the end anchor's own time, not
+                    // fq_right from the start.
+                    double y2 = Module.Charting.drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * get_right_value(curTime, tmp.open_price, step_time_index));
+                    AnchorEnd = new Point(x2, y2);
+                }
+                step_time_index++;
+            }
+            GraphicsBase gx = new GraphicsSpeedResistance(AnchorStart, AnchorEnd, lineWidth, objectColor, fuquan_state, version, false);
+
+            // A zero ID keeps the Id from construction.
+            if (ID != 0)
+                gx.Id = ID;
+            return gx;
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Windows;
+using System.Windows.Input;
+using Weldalio.Sdk.Quotes;
+
+namespace Module.Charting
+{
+    /// <summary>
+    /// Amplitude-ruler tool: a click starts a ruler whose second point is then dragged into place.
+    /// </summary>
+    class ToolAmplitudeRuler : ToolObject
+    {
+        public ToolAmplitudeRuler()
+        {
+            try
+            {
+                MemoryStream curTool = new MemoryStream(Resource.Line);
+                ToolCursor = new Cursor(curTool);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public override void OnMouseDown(DrawingCanvas drawingCanvas, MouseButtonEventArgs e)
+        {
+            Point point = e.GetPosition(drawingCanvas);
+
+
+            // A false result from BaseOnMouseDown ends this click with nothing added.
+            if (!BaseOnMouseDown(ref point))
+                return;
+
+
+            DrawingCanvas_instance.get_instance()._drawline_state = drawline_state.add_drawline;
+            double real_width = drawline_instance.get_instance()._Widget.get_real_width();
+
+            // X is capped at the real data width, so the ruler starts on or before the last
+            // candle.
+            if (point.X > real_width)
+            {
+                point.X = real_width;
+            }
+
+
+
+            AddNewObject(drawingCanvas, new GraphicsAmplitudeRuler(point, new Point(point.X + 1, point.Y + 1),
+                drawingCanvas.LineWidth,
+                DrawingCanvas_instance.get_instance().ObjectColor, 0, 1, true), true);
+        }
+    }
+}

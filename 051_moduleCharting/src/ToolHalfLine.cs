@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Windows;
+using System.Windows.Input;
+using Weldalio.Sdk.Quotes;
+
+namespace Module.Charting
+{
+    /// <summary>
+    /// Half-line tool: a click starts a half line whose second point is then dragged into place.
+    /// </summary>
+    class ToolHalfLine : ToolObject
+    {
+        public ToolHalfLine()
+        {
+            try
+            {
+                MemoryStream curTool = new MemoryStream(Resource.Line);
+                ToolCursor = new Cursor(curTool);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public override void OnMouseDown(DrawingCanvas drawingCanvas, MouseButtonEventArgs e)
+        {
+            Point point = e.GetPosition(drawingCanvas);
+
+
+            // A false result from BaseOnMouseDown ends this click with nothing added.
+            if (!BaseOnMouseDown(ref point))
+                return;
+
+
+            DrawingCanvas_instance.get_instance()._drawline_state = drawline_state.add_drawline;
+            double real_width = drawline_instance.get_instance()._Widget.get_real_width();
+
+            if (point.X > real_width)
+            {
+                point.X = real_width;
+            }
+
+
+
+            // The second point has the same Y, so the starting segment is flat and 1 pixel long.
+            AddNewObject(drawingCanvas, new GraphicsHalfLine(point, new Point(point.X + 1, point.Y),
+                drawingCanvas.LineWidth,
+                DrawingCanvas_instance.get_instance().ObjectColor, 0, 1, true),true);
+        }
+
+
+    }
+}

@@ -1,0 +1,14 @@
+using Weldalio.Core;
+using Weldalio.Core.StockAlert;
+using Weldalio.Core.StockAlert.Database;
+using Weldalio.Logger;
+
+namespace Weldalio.Context
+{
+    /// <summary>
+    /// Price-alert manager with no members of its own; it only binds to IStockAlertManager.
+    /// </summary>
+    public class StockAlertManager : IStockAlertManager
+    {
+    }
+}

@@ -1,0 +1,36 @@
+#region
+
+using System.Threading.Tasks;
+
+#endregion
+
+namespace Weldalio.Context
+{
+    /// <summary>
+    /// Membership is checked against a fresh list each time; a null function or a null list means
+    /// not contained.
+    /// </summary>
+    internal class UserDefinedSecurityGroup : IReadOnlySecurityGroup
+    {
+        private GetSecuritiesFunc _getSecuritiesFunc;
+
+        public UserDefinedSecurityGroup(GetSecuritiesFunc getSecuritiesFunc)
+        {
+            _getSecuritiesFunc = getSecuritiesFunc;
+        }
+
+        public bool Contains(Core.Security security)
+        {
+            return _getSecuritiesFunc?.Invoke()?.Contains(security) == true;
+        }
+
+        /// <summary>
+        /// The returned task is created but not started, so awaiting it never finishes unless the
+        /// caller calls Start.
+        /// </summary>
+        public Task<bool> ContainsAsync(Core.Security security)
+        {
+            return new Task<bool>(() => Contains(security));
+        }
+    }
+}

@@ -1,0 +1,15 @@
+namespace Weldalio.Core
+{
+  /// <summary>
+  /// The data type of a field, which decides how its values are parsed and shown.
+  /// </summary>
+  public enum FieldDataType
+  {
+    Integer,
+    Floating,
+    Boolean,
+    Text,
+    UserDefined,
+    Money,
+  }
+}

@@ -1,0 +1,16 @@
+namespace Weldalio.Core
+{
+  /// <summary>
+  /// Trading session states; UnKnow is last and None comes before it.
+  /// </summary>
+  public enum TradeClass
+  {
+    PreMarket,
+    Intraday,
+    PostMarket,
+    Closed,
+    Current,
+    None,
+    UnKnow,
+  }
+}

@@ -1,0 +1,12 @@
+namespace Product.Voyager
+{
+    /// <summary>
+    /// Result of reading a file: missing and unparsable are reported separately.
+    /// </summary>
+    enum ReadError
+    {
+        Success,
+        FileNotFound,
+        ParseError
+    }
+}

@@ -1,0 +1,253 @@
+using Weldalio.Api.Quotes;
+using Weldalio.Api.Quotes.Protocols.Api;
+using Weldalio.Api.Quotes.Protocols.Api.Define;
+using Weldalio.Core;
+using Weldalio.Core.Auth.V1;
+using Weldalio.Core.Interfaces;
+using Weldalio.Core.Protocols;
+using Weldalio.Core.Proxy;
+using Weldalio.Infrastructure.HttpClients;
+using Weldalio.LayoutManager.Protocols;
+using Weldalio.Measurablity;
+using Weldalio.Plugins;
+using Weldalio.Sdk;
+using Weldalio.Sdk.Internals;
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk.Sylelia;
+using Weldalio.Sdk.Util;
+using Weldalio.Tool;
+using Weldalio.UI;
+using Weldalio.UI.Theming;
+using Weldalio.UI.Theming.JsonThemeProject;
+using Weldalio.UIComponent;
+using Weldalio.Util;
+using Weldalio.Widgets;
+using PrefabComponent;
+using PrefabComponent.Resource;
+using Product.Voyager.Abiliity;
+using Product.Voyager.Apm;
+using Product.Voyager.Authorization.ArchietectDecoration;
+using Product.Voyager.WeldalioContext;
+using Product.Voyager.WeldalioContext.DataAccessor;
+using Product.Voyager.InitOperation;
+using Product.Voyager.Utils;
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Interop;
+using System.Windows.Media;
+using Logger = Weldalio.Core.Protocols.Logger;
+
+namespace Product.Voyager
+{
+    public class VoyagerApplication : Application
+    {
+        private static string[]? AppDrawingPaths = new string[]
+            {
+                "pack://Application:,,,/Weldalio.Widgets;component/Drawings/Drawings.xaml",
+                "pack://Application:,,,/Weldalio.Widgets;component/Drawings/ModuleSvg.xaml",
+                "pack://Application:,,,/Weldalio.Widgets;component/Drawings/ThemeDrawings.xaml",
+                "pack://Application:,,,/Weldalio.Widgets;component/Drawings/ThemeDrawingsConst.xaml",
+            };
+        private static string[]? AppDefaultStylePaths = new string[]
+        {
+
+                 "pack://application:,,,/Weldalio.Sdk;component/ThemeModuleStyles.xaml",
+                "pack://application:,,,/Weldalio.UIComponent;component/ThemeControlStyles.xaml"
+                , "pack://application:,,,/Weldalio.Plugins;component/Resources/PluginStyles.xaml",
+                "pack://application:,,,/Weldalio.LocalUI;component/WeldalioUI.xaml",
+                "pack://application:,,,/Weldalio.NanoApps;component/WidgetBoxStyle.xaml",
+        };
+
+        public static string ProductName { get; } = "远航版";
+
+        public static string ProductId { get; } = "WeldalioB2C";
+
+        public const string DNSAppId = "<dns-app-id>";
+
+        public const string ProductTypeName = "Product.Voyager.VoyagerProduct";
+
+        public VoyagerApplication()
+        {
+            Startup += OnStartup;
+        }
+
+        public static void RunInstance(string[] args)
+        {
+            InjectInfrastructure();
+
+            WeldalioInterfaceHelper.GetInstance().RegisterInterfaces();
+            var productApplication = new VoyagerApplication();
+            ProxyProvider.InitHttpAutoConfigProxy();
+
+            Current.DispatcherUnhandledException += ProductHelpers.FinalHandler;
+            TaskScheduler.UnobservedTaskException += ProductHelpers.TaskExceptionHandler;
+
+            ProductInfo.Current.ProductId = ProductId;
+            TelnoRex.LocalFilePath = Path.GetTempPath() + @"Weldalio\" + ProductId + "\\" +
+                                    WeldalioHelper.GetExeVersion();
+            LoadAssemblysInterface();
+            LoadSoftSettings();
+            var path = AppDomain.CurrentDomain.BaseDirectory + "Product.xml";
+            Action action = new Action(() =>
+            {
+                LoggerAbilityControl.InitLogger(new LoggerAbility(ProductInfo.Current.ProductName));
+            });
+            ProductInfo.Current.Init(path, action);
+
+            AppDomain.CurrentDomain.UnhandledException += ProductHelpers.FinalHandlerFromUnUIThread;
+
+            InitTheme(productApplication.Resources);
+
+            InitOperation.InitOperation.Init(args);
+
+
+            ModuleHost.start();
+            HttpClientFactoryInit();
+            InitialAuthCenter();
+            InitialDataCenter();
+            ModuleHost.RunProduct(Current, ProductTypeName);
+
+            WeldalioContextHelper.WeldalioContext.GetInterface<Weldalio.Context.IClawEntry>()?.Save();
+            PipeServiceHost.Instance.SendCommandAsync("notify", "Close");
+            ApmReport.PerformanceMonitor.Stop();
+            HxDaemonManager.ClearCacheInstruction();
+            WinApi.TerminateProcess(WinApi.GetCurrentProcess(), 0);
+        }
+
+        public void OnStartup(object sender, StartupEventArgs e)
+        {
+            if (AdTrackingService.Instance.TryGetAdWrapper<IMicrosoftAdTrackingWrapper>(AdServiceProvider.MicrosoftUED, out var microsoftAdTrackingWrapper))
+            {
+                var result = microsoftAdTrackingWrapper.UETInit("WeldalioSoft", microsoftAdTrackingWrapper.UEDProductId, microsoftAdTrackingWrapper.UEDTagId);
+                if (result == 0)
+                {
+                    Logger.Info("UetSdkWrapper init success");
+                }
+                else
+                {
+                    Logger.Info($@"UetSdk init Failed! InitFlag: {result}");
+                }
+            }
+        }
+
+        private static void InitTheme(ResourceDictionary appResources)
+        {
+            Theme.SourceType = ThemeSourceType.LocalDirectory;
+            var paths = AppDefaultStylePaths.Concat(PrefabComponent.Resource.InitializeResource.AppDefaultStylePaths);
+            Theme.Init(AppDrawingPaths, paths.ToArray());
+
+            LanguageManager.Current.Init(false);
+
+            // 理论上有外部样式的情况, 外部的样式表应该晚于应用初始化加载
+            // 否则本地样式表加载将会把外部样式表覆盖
+            // 所以这个方法需放到外部样式表加载之前执行
+            WeldalioLanguageControler.Current.AddLanguePath();
+
+            var themeName = ThemeManager.Current.GetValue(ThemeConfigKeys.ThemeName);
+            var language = LanguageManager.GetLanguageType();
+            var customBaseSize = LanguageManager.Current.GetValue(LanguageConfigKeys.BaseFontSize);
+            var customFontWeight = LanguageManager.Current.GetValue(LanguageConfigKeys.FontWeight);
+            var scheme = Theme.CloneColorScheme(themeName);
+
+            Theme.ThemeManager.ApplyTo(appResources, themeName, scheme, language, customBaseSize, customFontWeight);
+
+
+        }
+
+        private static void LoadSoftSettings()
+        {
+            SetSoftLink();
+      
+            ProductHelpers.ApplyGlobalSetting();
+        }
+
+        private static void SetSoftLink()
+        {
+            var softLinkFlag = AppDomain.CurrentDomain.BaseDirectory + @"users\" + ProductHelpers.SoftLinkName;
+            if (File.Exists(softLinkFlag))
+            {
+                RenderOptions.ProcessRenderMode = RenderMode.SoftwareOnly;
+                Logger.Info("切换为软链接模式");
+            }
+        }
+
+        private static void InitialNormal()
+        {
+            AuthCenter.Initial(ProductName,
+                new AuthAppInfo()
+                {
+                    Appid = "<auth-app-id>",
+                    EncryptedKey = "<encrypted-key>",
+                    InitialValue = "<initial-value>",
+                },
+                LoginPostLogToApmService.Intance
+            );
+
+        }
+
+        private static void InitialAuthCenter()
+        {
+            InitialNormal();
+        }
+
+        private static void InitialDataCenter()
+        {
+            var settings = new DataCenterSettings();
+            settings.ApplicationAbility = new ApplicationAbility();
+            DataCenter.Current.Initialize(settings);
+            DataCenter.Current.InitMarketDataService();
+            RegisterDispatcher();
+
+            PluginLoadersHelper.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PluginSdks"));
+            PrefabComponent.PrefabLibraryClass.Initialize(WeldalioContextImpl.GetInstance());
+        }
+
+        private static void RegisterDispatcher()
+        {
+            var sortDispatcher = new SubdivideBlockDispatcher();
+            DataCenterService.Current.RegisterApi(ApiGuids.Sort.ToString(), sortDispatcher.Name, sortDispatcher);
+        }
+
+        public static void LoadAssemblysInterface()
+        {
+            ModuleHost.InjectProct(ModuleHost.GetTypesByInterfaceFromFile<IProduct>(Assembly.GetExecutingAssembly()));
+            WidgetPluginService.Start(WeldalioContextImpl.GetInstance());
+            PluginHelps.RegistPluguins(WeldalioContextImpl.GetInstance());
+        }
+
+
+        private static void HttpClientFactoryInit()
+        {
+            try
+            {
+                HttpClientFactory.Instance.Init(new HttpClientFactoryOptions()
+                {
+                    AppId = DNSAppId,
+                    AppVersion = AppHelpers.GetExeVersion()
+                });
+                Logger.Info("HttpClientFactory Init Success! Appid:" + DNSAppId + "; Version:" + AppHelpers.GetExeVersion());
+            }
+            catch (Exception ex)
+            {
+                Logger.Error($"HttpClientFactoryInit Error! Ex Type:{ex.GetType()} Msg:{ex.Message} StackTrace:{ex.StackTrace}");
+                Weldalio.Sdk.Apm.StatisticApmCenter.Instance.GenerateWidgetApmInfo(new Weldalio.Sdk.Apm.WidgetStatisticInfo() { WidgetName = "VoyagerProduct", Business = "HttpClientFactory" }, ex);
+            }
+
+        }
+
+        /// <summary>
+        /// 使用本地公私有库，需要再进入主流程前装配ToolSet类的属性。
+        /// </summary>
+        private static void InjectInfrastructure()
+        {
+            ToolSet.Current.Logger = new Utils.Logger();
+            ToolSet.Current.BratenorControl = new BratenorControl();
+            ToolSet.Current.PerformanceMonitor = new PerformanceMonitor();
+        }
+    }
+}

@@ -1,0 +1,137 @@
+using Weldalio.Context;
+using Weldalio.Util;
+using System;
+using System.Collections.Concurrent;
+
+namespace Product.Voyager
+{
+    /// <summary>
+    /// Lookup order: stored instances, then singleton types (created once and stored), then
+    /// resolvers (called on every lookup, not stored).
+    /// </summary>
+    class WeldalioInterfaceFactory : Singleton<WeldalioInterfaceFactory>, IInterfaceFactory
+    {
+        ConcurrentDictionary<Type, IWeldalioInterface> _interfaces = new ConcurrentDictionary<Type, IWeldalioInterface>();
+        ConcurrentDictionary<Type, Func<IWeldalioInterface>> _interfacesFactory = new ConcurrentDictionary<Type, Func<IWeldalioInterface>>();
+        /// <summary>
+        /// All registrations use TryAdd, so the first registration for a type wins and later ones
+        /// return false.
+        /// </summary>
+        ConcurrentDictionary<Type, Type> _interfacesSingleTypes = new ConcurrentDictionary<Type, Type>();
+
+        private WeldalioInterfaceFactory()
+        {
+        }
+
+        public void RegisterInterfaces()
+        {
+            AddInterfaceResolver<ILogger>(() =>
+            {
+                return Singleton<Logger>.GetInstance();
+            });
+
+            AddInterfaceResolver<IFunctionCommand>(() =>
+            {
+                return Singleton<FunctionCommand>.GetInstance();
+            });
+
+            AddInterfaceResolver<ILeftSideBarCommand>(() =>
+            {
+                return Singleton<LeftSideBarCommand>.GetInstance();
+            });
+
+            AddInterfaceResolver<ILoginCommand>(() =>
+            {
+                return Singleton<LoginCommand>.GetInstance();
+            });
+
+            AddInterfaceResolver<IPageCommand>(() =>
+            {
+                return Singleton<PageCommand>.GetInstance();
+            });
+
+            AddInterfaceResolver<IPluginCommand>(() =>
+            {
+                return Singleton<PluginCommand>.GetInstance();
+            });
+
+            AddInterfaceResolver<ISupportCommand>(() =>
+            {
+                return Singleton<SupportCommand>.GetInstance();
+            });
+
+            AddInterfaceResolver<ISystemSettingCommand>(() =>
+            {
+                return Singleton<SystemSettingCommand>.GetInstance();
+            });
+
+            AddInterfaceResolver<IVersionCommand>(() =>
+            {
+                return Singleton<VersionCommand>.GetInstance();
+            });
+            AddInterfaceResolver<IAppInfo>(() => Singleton<AppInfo>.GetInstance());
+            AddInterfaceResolver<IClawEntry>(() => Singleton<ClawEntry>.GetInstance());
+		}
+
+        /// <summary>
+        /// 获取接口实例
+        /// </summary>
+        public T GetInterface<T>() where T : IWeldalioInterface
+        {
+            // 先从接口集合中读
+            _interfaces.TryGetValue(typeof(T), out var rsl);
+            if (rsl is T iface) return iface;
+
+            // 如果是单例接口，则查找类型集合，创建实例并保存在接口集合中，然后返回
+            _interfacesSingleTypes.TryGetValue(typeof(T), out var type);
+            if (type != null)
+            {
+                // Two threads racing here can each create an instance. TryAdd keeps the first, yet
+                // the loser still returns its own object.
+                var obj = Activator.CreateInstance(type);
+                if (obj is T singleIface)
+                {
+                    _interfaces.TryAdd(typeof(T), singleIface);
+                    return singleIface;
+                }
+                // A stored type that does not implement T returns default without falling through
+                // to the resolvers.
+                return default(T);
+            }
+
+            // 查找接口实例构造器
+            _interfacesFactory.TryGetValue(typeof(T), out var resolver);
+            if (resolver != null)
+            {
+                // 构建接口实例
+                var obj = resolver();
+                if (obj is T t) return t;
+            }
+			return default(T);
+		}
+
+        /// <summary>
+        /// 添加接口实例至接口集合中
+        /// </summary>
+        public bool AddInterfaceInstance<T>(T iface) where T : IWeldalioInterface
+        {
+            return _interfaces.TryAdd(typeof(T), iface);
+        }
+
+        /// <summary>
+        /// 添加接口实例构建器
+        /// </summary>
+        public bool AddInterfaceResolver<T>(Func<IWeldalioInterface> resolver) where T : IWeldalioInterface
+        {
+            return _interfacesFactory.TryAdd(typeof(T), resolver);
+        }
+
+        /// <summary>
+        /// 添加单例接口实例类型
+        /// </summary>
+        public bool AddInterfaceSingleton<T, TImpl>() where T : IWeldalioInterface where TImpl : T, new()
+        {
+            return _interfacesSingleTypes.TryAdd(typeof(T), typeof(TImpl));
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System.Windows.Input;
+using Drawing.Abstraction.DrawLineToolInterface;
+using Weldalio.Bratenor;
+using Weldalio.Sdk;
+using Weldalio.UI.Controls;
+
+namespace Weldalio.DataVisualization.Component.DrawLineTool
+{
+    /// <summary>
+    /// Sends the drawing tool's tracking events to BratenorControl, always tagged with the draw-line
+    /// page id whatever page is passed in.
+    /// </summary>
+    internal class DrawLineBratenorController : IBratenorController
+    {
+        private const int DrawLinePageId = 25032;
+
+        public void SendActionHandler(IBratenorController.ActionPage actionPage, KeyEventArgs keyEventArgs, IBratenorController.MouseType mouseType, params string[] action)
+        {
+            BratenorControl.SendActionInPage(DrawLinePageId, BratenorKeyInput.NoneKey, BratenorMouseInput.LeftButtonDown, action);
+        }
+
+        public void SendShowHandler(IBratenorController.ActionPage actionPage, string[] action)
+        {
+            BratenorControl.SendActionInPage(DrawLinePageId, BratenorBurying.Show, action);
+        }
+
+        public void SendStatusHandler(IBratenorController.ActionPage actionPage, params string[] action)
+        {
+            // Status events go through SendActionAnywhere under the global page name, with no key
+            // or mouse input and a null argument, unlike the click and show events above.
+            BratenorControl.SendActionAnywhere(DrawLinePageId,
+                PageNames.GlobalPage,
+                BratenorKeyInput.NoneKey,
+                BratenorMouseInput.NoneMouse,
+                BratenorBurying.Status, null, action);
+        }
+    }
+}

@@ -1,0 +1,23 @@
+using Weldalio.DataVisualization.Interface;
+using System.Windows;
+using System.Windows.Input;
+
+namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
+{
+    internal class ToolNewBoxLine : ToolRectangleBase
+    {
+        public ToolNewBoxLine()
+        {
+            // A failed cursor load here is not caught.
+            System.IO.MemoryStream stream = new System.IO.MemoryStream(DrawLineResource.Rectangle);
+            this.ToolCursor = new Cursor(stream);
+        }
+
+        public override GraphicsBase GreateGraphics(Point point)
+        {
+            // Starts as a 5-unit box at the click, e.g. (100, 50) to (105, 55); mouse move resizes
+            // it.
+            return new GraphicsNewBoxLine(point.X, point.Y, point.X + 5, point.Y + 5);
+        }
+    }
+}

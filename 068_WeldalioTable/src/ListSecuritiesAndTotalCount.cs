@@ -1,0 +1,17 @@
+using Weldalio.Widgets.WeldalioTable.InternalModule.Base;
+using System.Collections.Generic;
+
+namespace Weldalio.Table
+{
+    /// <summary>
+    /// TotalCount is set on its own and is not kept in step with ListSecurities. The lists start
+    /// empty, but CustomModels starts null.
+    /// </summary>
+    public class ListSecuritiesAndTotalCount
+    {
+        public int TotalCount { get; set; }
+        public List<Core.Security> ListSecurities { get; set; } = new List<Core.Security>();
+        public Dictionary<string,List<Core.Security>> LinkedAreaSecurities { get; set; } = new Dictionary<string, List<Core.Security>>();
+        public List<CustomModelBase> CustomModels { get; set; }
+    }
+}

@@ -1,0 +1,43 @@
+using System.Windows;
+using Weldalio.Context;
+using Weldalio.UI.Controls;
+
+namespace Weldalio.NanoApps.LegacyPages;
+
+/// <summary>
+/// Tab bound to a DragTabItemDataModel; QuoteName and FullName read and write the model directly,
+/// so edits persist on save.
+/// </summary>
+public class SaveableDragTabItem : DragTabItem
+{
+    public DragTabItemDataModel DataModel { get; private set; }
+
+    public string QuoteName
+    {
+        get => DataModel.Name;
+        set => DataModel.Name = value;
+    }
+
+    public string FullName
+    {
+        get => DataModel.FullName;
+        set => DataModel.FullName = value;
+    }
+
+    public SaveableDragTabItem()
+    {
+        // Height is pinned at 23 so every tab in the strip has the same height.
+        Height = 23d;
+        MinHeight = 23d;
+        MaxHeight = 23d;
+        DataModel = new DragTabItemDataModel();
+    }
+
+    public SaveableDragTabItem(DragTabItemDataModel dataModel)
+    {
+        Height = 23d;
+        MinHeight = 23d;
+        MaxHeight = 23d;
+        DataModel = dataModel;
+    }
+}

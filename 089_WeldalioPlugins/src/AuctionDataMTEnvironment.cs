@@ -1,0 +1,19 @@
+using Weldalio.Plugin.Interface;
+
+namespace Weldalio.Plugins
+{
+    /// <summary>
+    /// 组件 环境变量
+    /// </summary>
+    public class AuctionDataMTEnvironment: EnvironmentBase
+    {
+        /// <summary>
+        /// 全局——根据组件类型指定的环境变量:名称
+        /// </summary>
+        public const string PluginName = "AuctionDataMTPluginName";
+
+    }
+
+
+
+}

@@ -1,0 +1,9 @@
+namespace Weldalio.Plugins
+{
+    /// <summary>
+    /// Holds no secure fields.
+    /// </summary>
+    public class BalanceDataAnalysisMTSecureSettings
+    {
+    }
+}

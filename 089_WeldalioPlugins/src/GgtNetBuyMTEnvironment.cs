@@ -1,0 +1,20 @@
+using Weldalio.Plugin.Interface;
+
+namespace Weldalio.Plugins
+{
+    /// <summary>
+    /// 相当于资源字典
+    /// </summary>
+    public class GgtNetBuyMTEnvironment : EnvironmentBase
+    {
+        /// <summary>
+        /// The constant holds the key text, not the display name.
+        /// </summary>
+        public const string PluginName = "PluginName";
+
+
+        public GgtNetBuyMTEnvironment()
+        {
+        }
+    }
+}

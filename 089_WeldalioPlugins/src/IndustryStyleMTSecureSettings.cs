@@ -1,0 +1,9 @@
+namespace Weldalio.Plugins
+{
+    /// <summary>
+    /// Secure settings of a plugin.
+    /// </summary>
+    public class IndustryStyleMTSecureSettings
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using Weldalio.Core.DataModel;
+
+namespace Weldalio.Plugins
+{
+    /// <summary>
+    /// Has no members; it fills the secure settings type argument.
+    /// </summary>
+    public class MarketCloudMapMTSecureSettings
+    { }
+}

@@ -1,0 +1,40 @@
+using Weldalio.Plugin.Settings;
+
+namespace Weldalio.Plugins
+{
+    /// <summary>
+    /// 安全设置
+    /// </summary>
+    public class MarketTurnoverMTSecureSettings
+    {
+
+    }
+
+    /// <summary>
+    /// 市场成交额设置对象
+    /// </summary>
+    public  class MarketTurnoverMTOptions :
+        Weldalio.Plugin.Settings.PluginSettingsObject<MarketTurnoverMTGeneralSettings, MarketTurnoverMTSecureSettings>
+    {
+        /// <summary>
+        /// 创建插件设置默认实例
+        /// 该构造函数只在生成默认设置时调用
+        /// </summary>
+        /// <param name="generalSettings">常规设置实例</param>
+        /// <param name="secureSettings">安全设置实例</param>
+        public MarketTurnoverMTOptions(MarketTurnoverMTGeneralSettings generalSettings, MarketTurnoverMTSecureSettings secureSettings)
+            : base(generalSettings, secureSettings)
+        {
+        }
+
+        /// <summary>
+        /// [框架调用]创建插件设置实例
+        /// </summary>
+        /// <param name="serializedSettings">序列化后的设置数据</param>
+
+        public MarketTurnoverMTOptions(PluginSettings serializedSettings) : base(serializedSettings)
+        {
+        }
+
+    }
+}

@@ -1,0 +1,19 @@
+using Weldalio.Plugin.Interface;
+
+namespace Weldalio.Plugins
+{
+    /// <summary>
+    /// 盘面异动 环境变量
+    /// </summary>
+    public class MarketVolatilityMTEnvironment: EnvironmentBase
+    {
+        /// <summary>
+        /// 全局——根据组件类型指定的环境变量:名称
+        /// </summary>
+        public const string PluginName = "PluginName";
+
+    }
+
+
+
+}

@@ -1,0 +1,22 @@
+using Weldalio.Core;
+using Weldalio.UI.ViewModels.SettingViewModels;
+
+namespace Weldalio.Plugins
+{
+    /// <summary>
+    /// 环境设置
+    /// </summary>
+    public class MarketVolatilityMTGeneralSettings : IPluginGroupSettings
+    {
+        /// <summary>
+        /// 同步组
+        /// </summary>
+        public PluginGroupIDs PluginGroupID { get; set; } = PluginGroupIDs.One;
+
+        /// <summary>
+        /// 组件通道
+        /// </summary>
+        public ChannelIDs ChannelID { get; set; }
+
+    }
+}

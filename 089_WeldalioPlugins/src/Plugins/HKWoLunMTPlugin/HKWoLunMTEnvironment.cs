@@ -1,0 +1,13 @@
+using Weldalio.Plugin.Interface;
+using Weldalio.Plugin.Lib;
+
+namespace Weldalio.Plugins.Plugins.HKWoLunMTPlugin
+{
+    public class HKWoLunMTEnvironment : EnvironmentBase
+    {
+        /// <summary>
+        /// Same literal as the other panel environments.
+        /// </summary>
+        public const string PluginName = @"PluginName";
+    }
+}

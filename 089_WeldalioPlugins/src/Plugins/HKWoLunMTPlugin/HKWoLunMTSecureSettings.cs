@@ -1,0 +1,10 @@
+namespace Weldalio.Plugins.Plugins.HKWoLunMTPlugin
+{
+    /// <summary>
+    /// Nothing is stored securely for this panel.
+    /// </summary>
+    public class HKWoLunMTSecureSettings
+    {
+
+    }
+}

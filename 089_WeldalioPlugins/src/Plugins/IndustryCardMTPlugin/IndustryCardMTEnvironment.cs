@@ -1,0 +1,13 @@
+using Weldalio.Plugin.Interface;
+using Weldalio.Plugin.Lib;
+
+namespace Weldalio.Plugins.Plugins.IndustryCardMTPlugin
+{
+    public class IndustryCardMTEnvironment : EnvironmentBase
+    {
+        /// <summary>
+        /// Holds the literal "PluginName", the same text as in the other panels.
+        /// </summary>
+        public const string PluginName = @"PluginName";
+    }
+}

@@ -1,0 +1,4 @@
+namespace Weldalio.Plugins
+{
+
+}

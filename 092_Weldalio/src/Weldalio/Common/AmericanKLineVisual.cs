@@ -1,0 +1,701 @@
+using System.Drawing;
+using System.Windows;
+using Drawing.Abstraction.Interface;
+
+namespace Weldalio.Common
+{
+	public class AmericanKLineVisual : CandleVisual
+	{
+		private System.Collections.Generic.List<Weldalio.Interface.LinePoint> list_rise_line = new System.Collections.Generic.List<Weldalio.Interface.LinePoint>();
+		private System.Collections.Generic.List<Weldalio.Interface.LinePoint> list_rise_rectangle = new System.Collections.Generic.List<Weldalio.Interface.LinePoint>();
+		private System.Collections.Generic.List<Weldalio.Interface.LinePoint> list_fall_line = new System.Collections.Generic.List<Weldalio.Interface.LinePoint>();
+		private System.Collections.Generic.List<Weldalio.Interface.LinePoint> list_fall_rectangle = new System.Collections.Generic.List<Weldalio.Interface.LinePoint>();
+		private System.Windows.Media.StreamGeometry streamGeoRedLine = new System.Windows.Media.StreamGeometry();
+		private System.Windows.Media.StreamGeometry streamGeoRedRectangle = new System.Windows.Media.StreamGeometry();
+		private System.Windows.Media.StreamGeometry streamGeoGreenLine = new System.Windows.Media.StreamGeometry();
+		private System.Windows.Media.StreamGeometry streamGeoGreenRectangle = new System.Windows.Media.StreamGeometry();
+
+		/// <summary>
+		/// Rebuilds the whole drawing on every call; anything drawn before is replaced once
+		/// RenderOpen is used.
+		/// </summary>
+		public override void DoPlot()
+		{
+			System.Windows.Media.DrawingContext dc = RenderOpen();
+			//前面的都可以画出剪切的内容
+			dc.PushClip(new System.Windows.Media.RectangleGeometry(CandleParameter.plot_area));
+
+			// The four lists are refilled on each plot so bars from the previous data never stay
+			// on screen.
+			list_rise_line.Clear();
+			list_rise_rectangle.Clear();
+			list_fall_line.Clear();
+			list_fall_rectangle.Clear();
+
+			// With no data the context is still closed, which leaves the visual empty instead of
+			// showing stale bars.
+			if (CandleParameter.series_data == null || CandleParameter.series_data.is_empty)
+			{
+				dc.Close();
+				return;
+			}
+
+			Drawing.Abstraction.Interface.CandleLineDataSet current_series_data = CandleParameter.series_data;
+			// Each candle takes stickWidth plus stickInterval; for example width 6 and interval 2
+			// give 8, and a plot width of 803 allows (int)(803 / 8) = 100 candles.
+			double single_width = current_series_data.stickInterval + current_series_data.stickWidth; //小区间的长度
+			int count = (int)(CandleParameter.plot_area.Width / single_width);//区域宽度内能显示的总蜡烛数
+			int i = 0;
+			foreach (Drawing.Abstraction.Interface.CandlePoint point_data in current_series_data.points)
+			{
+				// Only the first count points are laid out; points past the visible width are
+				// dropped.
+				if (i == count)
+				{
+					break;
+				}
+
+				// The flipped axis takes its own layout path, because the body bands must be
+				// tested in the opposite vertical direction.
+				if (IsOverTurn)
+				{
+					CalculatePointToListWhenOverTurn(i, point_data, current_series_data, CandleParameter.plot_area);
+				}
+				else
+				{
+					CalculatePointToList(i, point_data, current_series_data, CandleParameter.plot_area);
+				}
+				i++;
+			}
+
+			streamGeoRedLine.Clear();
+			streamGeoRedRectangle.Clear();
+			streamGeoRedLine.Clear();
+			streamGeoGreenRectangle.Clear();
+			// Auto line width or a stick narrower than 6 draws every candle from the line lists;
+			// otherwise only the rectangle lists are drawn.
+			if (CandleParameter.auto_line_width || current_series_data.stickWidth < 6.0)
+			{
+				// red line
+				if (IsUseDrawLine)
+				{
+					foreach (Weldalio.Interface.LinePoint v in list_rise_line)
+					{
+						dc.DrawLine(CandleParameter.rise_pen, v.Start, v.End);
+					}
+
+					foreach (Weldalio.Interface.LinePoint v in list_fall_line)
+					{
+						dc.DrawLine(CandleParameter.fall_pen, v.Start, v.End);
+					}
+				}
+				else
+				{
+					using (var geoCtx = streamGeoRedLine.Open())
+					{
+						foreach (Weldalio.Interface.LinePoint v in list_rise_line)
+						{
+							// Each segment is its own open, unfilled figure so no connecting line
+							// joins one stick to the next.
+							geoCtx.BeginFigure(v.Start, false, false);
+							geoCtx.LineTo(v.End, true, false);
+						}
+						geoCtx.Close();
+					}
+
+					// The figures are unfilled, so only the rise pen is visible even though a
+					// brush is passed.
+					dc.DrawGeometry(Weldalio.UI.Theme.Brushes[Weldalio.UI.BrushKeys.F1], CandleParameter.rise_pen, streamGeoRedLine);
+
+					using (var geoCtx = streamGeoGreenLine.Open())
+					{
+						foreach (Weldalio.Interface.LinePoint v in list_fall_line)
+						{
+							geoCtx.BeginFigure(v.Start, false, false);
+							geoCtx.LineTo(v.End, true, false);
+						}
+						geoCtx.Close();
+					}
+
+					dc.DrawGeometry(Weldalio.UI.Theme.Brushes[Weldalio.UI.BrushKeys.F1], CandleParameter.fall_pen, streamGeoGreenLine);
+				}
+
+			}
+			else
+			{
+				using (var geoCtx = streamGeoRedRectangle.Open())
+				{
+					foreach (Weldalio.Interface.LinePoint v in list_rise_rectangle)
+					{
+						System.Windows.Point point = v.Start;
+						System.Windows.Point point2 = v.End;
+						// Start and End are opposite corners; the four sides form a closed, filled
+						// rectangle painted with the pen's own brush, so it shows as a solid band.
+						geoCtx.BeginFigure(new System.Windows.Point(point.X, point.Y), true, true);
+						geoCtx.LineTo(new System.Windows.Point(point2.X, point.Y), true, false);
+						geoCtx.LineTo(new System.Windows.Point(point2.X, point2.Y), true, false);
+						geoCtx.LineTo(new System.Windows.Point(point.X, point2.Y), true, false);
+						geoCtx.LineTo(new System.Windows.Point(point.X, point.Y), true, false);
+					}
+					geoCtx.Close();
+				}
+				dc.DrawGeometry(CandleParameter.rise_pen.Brush, CandleParameter.rise_pen, streamGeoRedRectangle);
+
+
+				using (var geoCtx = streamGeoGreenRectangle.Open())
+				{
+					foreach (Weldalio.Interface.LinePoint v in list_fall_rectangle)
+					{
+						System.Windows.Point point = v.Start;
+						System.Windows.Point point2 = v.End;
+						geoCtx.BeginFigure(new System.Windows.Point(point.X, point.Y), true, true);
+						geoCtx.LineTo(new System.Windows.Point(point2.X, point.Y), true, false);
+						geoCtx.LineTo(new System.Windows.Point(point2.X, point2.Y), true, false);
+						geoCtx.LineTo(new System.Windows.Point(point.X, point2.Y), true, false);
+						geoCtx.LineTo(new System.Windows.Point(point.X, point.Y), true, false);
+
+
+					}
+					geoCtx.Close();
+				}
+				dc.DrawGeometry(CandleParameter.fall_pen.Brush, CandleParameter.fall_pen, streamGeoGreenRectangle);
+			}
+			// Nothing becomes visible until the context is closed.
+			dc.Close();
+		}
+
+		public override System.Windows.Media.DrawingVisual AsDrawingVisual()
+		{
+			return this;
+		}
+
+		/// <summary>
+		/// Turns one candle into shadow and body pieces and adds them to the rise or fall lists;
+		/// returns without adding anything when the candle has no x slot.
+		/// </summary>
+		private void CalculatePointToList(int i, Drawing.Abstraction.Interface.CandlePoint point_data, Drawing.Abstraction.Interface.CandleLineDataSet current_series_data, System.Windows.Rect plot_area)
+		{
+			System.Windows.Point topLeft = plot_area.TopLeft;
+			double width = plot_area.Width;
+			double height = plot_area.Height;
+			bool flag;
+			// Close above open rises. With close equal to open, the candle rises only if the
+			// previous close was below this open; the first candle compares its close with
+			// pre_close instead.
+			if (point_data.close > point_data.open)
+			{
+				flag = true;
+			}
+			else if (point_data.close == point_data.open && i > 0)
+			{
+				flag = current_series_data.points[i - 1].close < point_data.open;
+			}
+			else if (point_data.close == point_data.open && i == 0)
+			{
+				flag = point_data.close > current_series_data.pre_close;
+			}
+			else
+			{
+				flag = false;
+			}
+			int num;
+			// The main candle series places candles by loop order; other series look up their slot
+			// on the x axis by time, and a negative slot skips the candle.
+			if (CandleParameter.isMainCandle)
+			{
+				num = i;
+			}
+			else
+			{
+				num = CandleParameter.axis_x.value_to_index(point_data.date_time);
+			}
+			if (num < 0)
+			{
+				return;
+			}
+			double stickWidth = current_series_data.stickWidth;
+			// Left edge of the slot, and num3 its centre; for example slot 3, width 7, interval 2
+			// and margin 4 give 3 * 9 + 4 = 31, and the centre is 31 + 3 = 34.
+			double num2 = (double)num * (stickWidth + current_series_data.stickInterval) + current_series_data.leftDefaultMargin;
+			double num3 = num2 + (stickWidth - 1.0) / 2.0;
+			// A ratio of 1 maps to the top of the area and 0 to the bottom, so a higher price gets
+			// a smaller y; prices are scaled against the first candle's open.
+			double num4 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.high, current_series_data.points[0].open, IsUsePercentage));
+			double num5 = num3;
+			double num6 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.low, current_series_data.points[0].open, IsUsePercentage));
+			System.Windows.Point p = new System.Windows.Point(num3 + topLeft.X, num4 + topLeft.Y);
+			System.Windows.Point p2 = new System.Windows.Point(num5 + topLeft.X, num6 + topLeft.Y);
+			// The shadow runs from the high (point) down to the low (point2).
+			System.Windows.Point[] array = Weldalio.Interface.ChartHelpers.FixStraightLinePoints(p, p2, 1.0);
+			System.Windows.Point point = array[0];
+			System.Windows.Point point2 = array[1];
+			// A one-pixel stick has no body, only the shadow line.
+			if (stickWidth == 1.0)
+			{
+				if (flag)
+				{
+					list_rise_line.Add(new Weldalio.Interface.LinePoint
+					{
+						Start = point,
+						End = point2
+					});
+				}
+				else
+				{
+					list_fall_line.Add(new Weldalio.Interface.LinePoint
+					{
+						Start = point,
+						End = point2
+					});
+				}
+			}
+			else
+			{
+				if (flag)
+				{
+					// A wide stick without auto line width draws the shadow as a rectangle
+					// (stickWidth - 1) / 6 to each side of the centre; width 7 gives 1 on each
+					// side.
+					if (!CandleParameter.auto_line_width && stickWidth > 5.0)
+					{
+						list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point.Y),
+							End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point2.Y)
+						});
+					}
+					else
+					{
+						list_rise_line.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = point,
+							End = point2
+						});
+					}
+				}
+				else if (!CandleParameter.auto_line_width && stickWidth > 5.0)
+				{
+					list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+					{
+						Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point.Y),
+						End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point2.Y)
+					});
+				}
+				else
+				{
+					list_fall_line.Add(new Weldalio.Interface.LinePoint
+					{
+						Start = point,
+						End = point2
+					});
+				}
+				// num7 is the top y of the body and num8 its height; the higher of open and close
+				// is on top, so a rising candle starts from close.
+				double num7 = 0.0;
+				double num8 = 0.0;
+				if (flag)
+				{
+					num7 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.close, current_series_data.points[0].open, IsUsePercentage));
+					num8 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.open, current_series_data.points[0].open, IsUsePercentage)) - num7;
+				}
+				else
+				{
+					num7 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.open, current_series_data.points[0].open, IsUsePercentage));
+					num8 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.close, current_series_data.points[0].open, IsUsePercentage)) - num7;
+				}
+				System.Windows.Point p3 = new System.Windows.Point(num2 + topLeft.X, num7 + topLeft.Y);
+				System.Windows.Point p4 = new System.Windows.Point(num2 + topLeft.X + stickWidth, num7 + num8 + topLeft.Y);
+				// The body corners are snapped through the helpers; the right edge uses the x
+				// variant.
+				p3.X = Weldalio.Interface.ChartHelpers.fix_delta_value(p3.X);
+				p3.Y = Weldalio.Interface.ChartHelpers.fix_delta_value(p3.Y);
+				p4.X = Weldalio.Interface.ChartHelpers.fix_delta_x_value(p4.X);
+				p4.Y = Weldalio.Interface.ChartHelpers.fix_delta_value(p4.Y);
+				if (flag)
+				{
+					if (!CandleParameter.auto_line_width && stickWidth > 5.0)
+					{
+						// The body is drawn as top and bottom edges, each a band (stickWidth - 1)
+						// / 6 on either side of p3.Y or p4.Y. When the top band reaches past the
+						// high end of the shadow, the band is added as two pieces split at
+						// point.Y.
+						if (p3.Y - (stickWidth - 1.0) / 6.0 < point.Y)
+						{
+							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							{
+								Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, p3.Y - (stickWidth - 1.0) / 6.0),
+								End = new System.Windows.Point(p4.X, point.Y)
+							});
+							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							{
+								Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, point.Y),
+								End = new System.Windows.Point(p4.X, p3.Y + (stickWidth - 1.0) / 6.0)
+							});
+						}
+						else
+						{
+							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							{
+								Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p3.Y - (stickWidth - 1.0) / 6.0),
+								End = new System.Windows.Point(p4.X, p3.Y + (stickWidth - 1.0) / 6.0)
+							});
+						}
+						// Same split for the bottom band when it reaches past the low end of the
+						// shadow at point2.Y.
+						if (p4.Y + (stickWidth - 1.0) / 6.0 > point2.Y)
+						{
+							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							{
+								Start = new System.Windows.Point(p3.X, point2.Y),
+								End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, p4.Y + (stickWidth - 1.0) / 6.0)
+							});
+							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							{
+								Start = new System.Windows.Point(p3.X, p4.Y - (stickWidth - 1.0) / 6.0),
+								End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, point2.Y)
+							});
+						}
+						else
+						{
+							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							{
+								Start = new System.Windows.Point(p3.X, p4.Y - (stickWidth - 1.0) / 6.0),
+								End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p4.Y + (stickWidth - 1.0) / 6.0)
+							});
+						}
+					}
+					else
+					{
+						// In line mode the body shows only as two horizontal strokes, at the top
+						// and bottom edges, each running from one side of the body to the shadow's
+						// x.
+						list_rise_line.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(p4.X, p3.Y),
+							End = new System.Windows.Point(point.X, p3.Y)
+						});
+						list_rise_line.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(p3.X, p4.Y),
+							End = new System.Windows.Point(point.X, p4.Y)
+						});
+					}
+				}
+				else if (!CandleParameter.auto_line_width && stickWidth > 5.0)
+				{
+					// Falling bodies use the same band and split rule, with the pieces mirrored to
+					// the other side of the shadow.
+					if (p3.Y - (stickWidth - 1.0) / 6.0 < point.Y)
+					{
+						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(p3.X, p3.Y - (stickWidth - 1.0) / 6.0),
+							End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point.Y)
+						});
+						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(p3.X, point.Y),
+							End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p3.Y + (stickWidth - 1.0) / 6.0)
+						});
+					}
+					else
+					{
+						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(p3.X, p3.Y - (stickWidth - 1.0) / 6.0),
+							End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p3.Y + (stickWidth - 1.0) / 6.0)
+						});
+					}
+					if (p4.Y + (stickWidth - 1.0) / 6.0 > point2.Y)
+					{
+						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point2.Y),
+							End = new System.Windows.Point(p4.X, p4.Y + (stickWidth - 1.0) / 6.0)
+						});
+						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p4.Y - (stickWidth - 1.0) / 6.0),
+							End = new System.Windows.Point(p4.X, point2.Y)
+						});
+					}
+					else
+					{
+						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p4.Y - (stickWidth - 1.0) / 6.0),
+							End = new System.Windows.Point(p4.X, p4.Y + (stickWidth - 1.0) / 6.0)
+						});
+					}
+				}
+				else
+				{
+					// Line-mode strokes for a falling body start at the body corners p3 and p4 and
+					// run to the shadow's x.
+					list_fall_line.Add(new Weldalio.Interface.LinePoint
+					{
+						Start = p3,
+						End = new System.Windows.Point(point.X, p3.Y)
+					});
+					list_fall_line.Add(new Weldalio.Interface.LinePoint
+					{
+						Start = p4,
+						End = new System.Windows.Point(point.X, p4.Y)
+					});
+				}
+			}
+		}
+
+		/// <summary>
+		/// Same layout as CalculatePointToList for a flipped vertical axis; the band tests run in
+		/// the opposite direction, and percentage scaling is always off.
+		/// </summary>
+		private void CalculatePointToListWhenOverTurn(int i, Drawing.Abstraction.Interface.CandlePoint point_data, Drawing.Abstraction.Interface.CandleLineDataSet current_series_data, Rect plot_area)
+		{
+			System.Windows.Point topLeft = plot_area.TopLeft;
+			double width = plot_area.Width;
+			double height = plot_area.Height;
+			bool flag;
+			if (point_data.close > point_data.open)
+			{
+				flag = true;
+			}
+			else if (point_data.close == point_data.open && i > 0)
+			{
+				flag = current_series_data.points[i - 1].close < point_data.open;
+			}
+			else if (point_data.close == point_data.open && i == 0)
+			{
+				flag = point_data.close > current_series_data.pre_close;
+			}
+			else
+			{
+				flag = false;
+			}
+			int num;
+			if (CandleParameter.isMainCandle)
+			{
+				num = i;
+			}
+			else
+			{
+				num = CandleParameter.axis_x.value_to_index(point_data.date_time);
+			}
+			if (num < 0)
+			{
+				return;
+			}
+			double stickWidth = current_series_data.stickWidth;
+			double num2 = (double)num * (stickWidth + current_series_data.stickInterval) + current_series_data.leftDefaultMargin;
+			double num3 = num2 + (stickWidth - 1.0) / 2.0;
+			// Percentage scaling is always passed as false here, whatever IsUsePercentage holds.
+			double num4 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.high, current_series_data.points[0].open, false));
+			double num5 = num3;
+			double num6 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.low, current_series_data.points[0].open, false));
+			System.Windows.Point p = new System.Windows.Point(num3 + topLeft.X, num4 + topLeft.Y);
+			System.Windows.Point p2 = new System.Windows.Point(num5 + topLeft.X, num6 + topLeft.Y);
+			System.Windows.Point[] array = Weldalio.Interface.ChartHelpers.FixStraightLinePoints(p, p2, 1.0);
+			System.Windows.Point point = array[0];
+			System.Windows.Point point2 = array[1];
+			if (stickWidth == 1.0)
+			{
+				if (flag)
+				{
+					list_rise_line.Add(new Weldalio.Interface.LinePoint
+					{
+						Start = point,
+						End = point2
+					});
+				}
+				else
+				{
+					list_fall_line.Add(new Weldalio.Interface.LinePoint
+					{
+						Start = point,
+						End = point2
+					});
+				}
+			}
+			else
+			{
+				if (flag)
+				{
+					if (!CandleParameter.auto_line_width && stickWidth > 5.0)
+					{
+						list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point.Y),
+							End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point2.Y)
+						});
+					}
+					else
+					{
+						list_rise_line.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = point,
+							End = point2
+						});
+					}
+				}
+				else if (!CandleParameter.auto_line_width && stickWidth > 5.0)
+				{
+					list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+					{
+						Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point.Y),
+						End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point2.Y)
+					});
+				}
+				else
+				{
+					list_fall_line.Add(new Weldalio.Interface.LinePoint
+					{
+						Start = point,
+						End = point2
+					});
+				}
+				double num7 = 0.0;
+				double num8 = 0.0;
+				if (flag)
+				{
+					num7 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.close, current_series_data.points[0].open, false));
+					num8 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.open, current_series_data.points[0].open, false)) - num7;
+				}
+				else
+				{
+					num7 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.open, current_series_data.points[0].open, false));
+					num8 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.close, current_series_data.points[0].open, false)) - num7;
+				}
+				System.Windows.Point p3 = new System.Windows.Point(num2 + topLeft.X, num7 + topLeft.Y);
+				System.Windows.Point p4 = new System.Windows.Point(num2 + topLeft.X + stickWidth, num7 + num8 + topLeft.Y);
+				p3.X = Weldalio.Interface.ChartHelpers.fix_delta_value(p3.X);
+				p3.Y = Weldalio.Interface.ChartHelpers.fix_delta_value(p3.Y);
+				p4.X = Weldalio.Interface.ChartHelpers.fix_delta_x_value(p4.X);
+				p4.Y = Weldalio.Interface.ChartHelpers.fix_delta_value(p4.Y);
+				if (flag)
+				{
+					if (!CandleParameter.auto_line_width && stickWidth > 5.0)
+					{
+						// On a flipped axis the body top lies below the high, so the band is
+						// tested with + against point.Y instead of -.
+						if (p3.Y + (stickWidth - 1.0) / 6.0 > point.Y)
+						{
+							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							{
+								Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, p3.Y + (stickWidth - 1.0) / 6.0),
+								End = new System.Windows.Point(p4.X, point.Y)
+							});
+							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							{
+								Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, point.Y),
+								End = new System.Windows.Point(p4.X, p3.Y - (stickWidth - 1.0) / 6.0)
+							});
+						}
+						else
+						{
+							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							{
+								Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p3.Y - (stickWidth - 1.0) / 6.0),
+								End = new System.Windows.Point(p4.X, p3.Y + (stickWidth - 1.0) / 6.0)
+							});
+						}
+						// The bottom band is likewise tested with - against point2.Y.
+						if (p4.Y - (stickWidth - 1.0) / 6.0 < point2.Y)
+						{
+							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							{
+								Start = new System.Windows.Point(p3.X, point2.Y),
+								End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, p4.Y - (stickWidth - 1.0) / 6.0)
+							});
+							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							{
+								Start = new System.Windows.Point(p3.X, p4.Y + (stickWidth - 1.0) / 6.0),
+								End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, point2.Y)
+							});
+						}
+						else
+						{
+							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							{
+								Start = new System.Windows.Point(p3.X, p4.Y - (stickWidth - 1.0) / 6.0),
+								End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p4.Y + (stickWidth - 1.0) / 6.0)
+							});
+						}
+					}
+					else
+					{
+						list_rise_line.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(p4.X, p3.Y),
+							End = new System.Windows.Point(point.X, p3.Y)
+						});
+						list_rise_line.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(p3.X, p4.Y),
+							End = new System.Windows.Point(point.X, p4.Y)
+						});
+					}
+				}
+				else if (!CandleParameter.auto_line_width && stickWidth > 5.0)
+				{
+					// Falling bodies on a flipped axis use the same reversed tests.
+					if (p3.Y + (stickWidth - 1.0) / 6.0 > point.Y)
+					{
+						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(p3.X, p3.Y + (stickWidth - 1.0) / 6.0),
+							End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point.Y)
+						});
+						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(p3.X, point.Y),
+							End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p3.Y - (stickWidth - 1.0) / 6.0)
+						});
+					}
+					else
+					{
+						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(p3.X, p3.Y - (stickWidth - 1.0) / 6.0),
+							End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p3.Y + (stickWidth - 1.0) / 6.0)
+						});
+					}
+					if (p4.Y - (stickWidth - 1.0) / 6.0 < point2.Y)
+					{
+						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point2.Y),
+							End = new System.Windows.Point(p4.X, p4.Y - (stickWidth - 1.0) / 6.0)
+						});
+						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p4.Y + (stickWidth - 1.0) / 6.0),
+							End = new System.Windows.Point(p4.X, point2.Y)
+						});
+					}
+					else
+					{
+						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						{
+							Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p4.Y - (stickWidth - 1.0) / 6.0),
+							End = new System.Windows.Point(p4.X, p4.Y + (stickWidth - 1.0) / 6.0)
+						});
+					}
+				}
+				else
+				{
+					list_fall_line.Add(new Weldalio.Interface.LinePoint
+					{
+						Start = p3,
+						End = new System.Windows.Point(point.X, p3.Y)
+					});
+					list_fall_line.Add(new Weldalio.Interface.LinePoint
+					{
+						Start = p4,
+						End = new System.Windows.Point(point.X, p4.Y)
+					});
+				}
+			}
+		}
+	}
+
+}

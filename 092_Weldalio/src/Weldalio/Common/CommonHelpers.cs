@@ -1,0 +1,456 @@
+using CefSharp;
+using Weldalio.Bratenor;
+using Weldalio.Core;
+using Weldalio.Core.DataModel;
+using Weldalio.Interface;
+using Weldalio.Sdk;
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk.WebIntegration;
+using Weldalio.UI;
+using Weldalio.UI.Controls;
+using Weldalio.UI.Sys;
+using Weldalio.UI.Theming;
+using Weldalio.Util;
+using Jalsavan.Sdk;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using Color = System.Windows.Media.Color;
+namespace Weldalio.Common
+{
+	/// <summary>
+	/// Static helpers for the market-data client's shared dialogs, period lists, single-instance
+	/// check and reflection copy.
+	/// </summary>
+	public class CommonHelpers
+	{
+		[Localizable(false)]
+		private const string new_register = "new_register";
+
+		public static List<Widget> ShowedWeldalioWindows = new List<Widget>();
+
+		private static readonly string bad_value = "bad_value";
+
+		public static WeldalioWindow ShowFeedbackWindow(Window ownerWindow)
+		{
+			// A new window is built on every call, so IsVisible is always false here and the setup
+			// branch always runs.
+			WeldalioWindow weldalioWindow = new WeldalioWindow(isResizable: true, isSnapable: false);
+			weldalioWindow.EnableEscapeQuit();
+			if (!weldalioWindow.IsVisible)
+			{
+				weldalioWindow.Owner = ownerWindow;
+				weldalioWindow.Width = 768.0;
+				weldalioWindow.Height = 480.0;
+				weldalioWindow.Title = "反馈";
+				CefWinformBrowser browserControl = new CefWinformBrowser();
+				browserControl.Loaded += BrowserControl_Loaded;
+				weldalioWindow.Content = browserControl;
+				weldalioWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+				weldalioWindow.Loaded += delegate
+				{
+					weldalioWindow.SetTitleContent("");
+					weldalioWindow.MinimizeButton.Visibility = Visibility.Collapsed;
+				};
+				// Disposes the embedded browser when the window closes and drops the reference so
+				// a second close does nothing.
+				weldalioWindow.Closed += delegate
+				{
+					browserControl?.CefDisposed();
+					browserControl = null;
+				};
+				weldalioWindow.Show();
+			}
+			return weldalioWindow;
+		}
+
+		[Localizable(false)]
+		private static void BrowserControl_Loaded(object sender, RoutedEventArgs e)
+		{
+			// The feedback URL takes the user id as placeholder {0} and the running exe version as
+			// {1}.
+			string id = NewProtocol.CurrentToken.UserId;
+			string nowversion = ApplicationHelper.GetExeVersion();
+			string url = string.Format(HttpManager.GetReplaceUrl(UrlType.sys_feedback_ys_share), id, nowversion);
+			(sender as CefWinformBrowser).nagevite(url);
+		}
+
+		public static WeldalioWindow ShowBlockStockAddSecuritesWindow(string titleKey, WeldalioWindow ParentWindow, IBlockStockChangeSetable iSet, Block block)
+		{
+			// Only one add-securities window per title key stays open; an earlier one is closed
+			// before the new one is built.
+			Window window = WindowsControlCenter.instance.GetWindow(titleKey);
+			if (window != null)
+			{
+				window.Close();
+			}
+			WeldalioWindow weldalioWindow = new WeldalioWindow(isResizable: false, isSnapable: false)
+			{
+				WindowStartupLocation = WindowStartupLocation.CenterOwner,
+				ResizeMode = ResizeMode.NoResize
+			};
+			weldalioWindow.SetTitleContentByKey(titleKey);
+			// The widget is cast to IHeaderSet, IBlockStockSetable and IBlockSettable with "as",
+			// so a widget lacking any of these throws a NullReferenceException.
+			Widget widget = ModuleHost.CreateWidget(WidgetKeys.BlockStockAddSecurities);
+			(widget as IHeaderSet).ShowHeader();
+			weldalioWindow.Content = widget;
+			weldalioWindow.Owner = ParentWindow;
+			weldalioWindow.SizeToContent = SizeToContent.WidthAndHeight;
+			weldalioWindow.EnableEscapeQuit();
+			weldalioWindow.EnableDragging();
+			weldalioWindow.SetShowInTaskbar(isShow: false);
+			weldalioWindow.HideCaptionBar();
+			(widget as IBlockStockSetable).BlockManager = iSet;
+			(widget as IBlockSettable).block = block;
+			weldalioWindow.Show();
+			return weldalioWindow;
+		}
+
+		/// <summary>
+		/// Returns true only when another process with the same name and the same exe path exists
+		/// and its window could be brought forward.
+		/// </summary>
+		public static bool HandleDuplicateExe()
+		{
+			Process process = null;
+			Process currentProcess = Process.GetCurrentProcess();
+			// ".vshost" is stripped so a run under the Visual Studio hosting process still matches
+			// the plain exe name.
+			Process[] processesByName = Process.GetProcessesByName(currentProcess.ProcessName.Replace(".vshost", string.Empty));
+			// The entry path is normalised to backslashes so it compares equal to the path read
+			// from the other process.
+			string text = Assembly.GetEntryAssembly().Location.Replace("/", "\\");
+			IntPtr mainWindowHandle = default(IntPtr);
+			Process[] array = processesByName;
+			foreach (Process process2 in array)
+			{
+				// Same name alone is not enough; a copy installed in another folder is not treated
+				// as a duplicate.
+				if (process2.Id != currentProcess.Id && text == GetExcutablePath(process2))
+				{
+					process = process2;
+					mainWindowHandle = process.MainWindowHandle;
+					// A process without a main window handle falls back to a lookup by product
+					// name as the window title.
+					if (mainWindowHandle.ToInt32() == 0)
+					{
+						mainWindowHandle = new IntPtr(WinApi.FindWindow(null, ProductInfo.Current.ProductName));
+					}
+				}
+			}
+			// If several copies match, the last one found is the one activated.
+			if (process == null)
+			{
+				return false;
+			}
+			try
+			{
+				WinApi.SwitchToThisWindow(mainWindowHandle, blnRestore: true);
+				return true;
+			}
+			catch
+			{
+				return false;
+			}
+		}
+
+		/// <summary>
+		/// Returns an empty string when the path cannot be read, which then never equals the entry
+		/// path.
+		/// </summary>
+		public static string GetExcutablePath(Process process)
+		{
+			try
+			{
+				// Major version 6 and up uses QueryFullProcessImageName; older systems read
+				// MainModule, which can fail across bitness or access rights.
+				if (Environment.OSVersion.Version.Major >= 6)
+				{
+					return GetExcuteablePathAboveVista(process.Id);
+				}
+				return process.MainModule.FileName;
+			}
+			catch
+			{
+				return string.Empty;
+			}
+		}
+
+		private static string GetExcuteablePathAboveVista(int processId)
+		{
+			// The 1024-char buffer limits path length; capacity is passed by ref and receives the
+			// written length.
+			StringBuilder stringBuilder = new StringBuilder(1024);
+			IntPtr intPtr = WinApi.OpenProcess(WinApi.ProcessAccessFlags.AllAccess, bInheritHandle: false, processId);
+			if (intPtr != IntPtr.Zero)
+			{
+				try
+				{
+					int capacity = stringBuilder.Capacity;
+					if (WinApi.QueryFullProcessImageName(intPtr, 0, stringBuilder, ref capacity))
+					{
+						return stringBuilder.ToString();
+					}
+				}
+				finally
+				{
+					// The process handle is closed whether or not the query succeeded.
+					WinApi.CloseHandle(intPtr);
+				}
+			}
+			return string.Empty;
+		}
+
+		/// <summary>
+		/// The setting is a comma list of "id|name" entries; for example "1|1分,5|5分" gives two
+		/// periods, and entries without '|' or with a non-integer id are skipped.
+		/// </summary>
+		public static List<Period> GetShowPeriods(bool is_with_day)
+		{
+			string value = personal_center.instance.GetValue("periods/show_period");
+			if (value == bad_value || string.IsNullOrEmpty(value))
+			{
+				// The default list is returned directly when no day is wanted, so callers share
+				// and can change DefaultPeriods.periods.
+				List<Period> list = DefaultPeriods.periods;
+				if (is_with_day)
+				{
+					list = (from period in list
+					where !period.IsBad
+					select period).ToList();
+					list.Add(Periods.day);
+				}
+				return list;
+			}
+			List<Period> list2 = new List<Period>();
+			// A stored value containing "日线" yields an empty list, with no default fallback and no
+			// day period added.
+			if (value.IndexOf("日线") >= 0)
+			{
+				return list2;
+			}
+			string[] array = value.Split(',');
+			foreach (string text in array)
+			{
+				string[] array2 = text.Split('|');
+				if (array2.Length < 2)
+				{
+					continue;
+				}
+				int result = 0;
+				if (int.TryParse(array2[0], out result))
+				{
+					list2.Add(new Period(result, array2[1]));
+				}
+			}
+			// When nothing parses, the defaults are copied and the day period is not appended even
+			// if requested.
+			if (list2.Count <= 0)
+			{
+				foreach (Period period2 in DefaultPeriods.periods)
+				{
+					list2.Add(new Period(period2.Id(), period2.name));
+				}
+				return list2;
+			}
+			if (is_with_day)
+			{
+				list2.Add(Periods.day);
+			}
+			return list2;
+		}
+
+		public static bool is_contans_period(string code)
+		{
+			// Compares by period name, not id, against the full list including the day period.
+			List<Period> allPeiods = GetAllPeiods(isWithDay: true);
+			foreach (Period item in allPeiods)
+			{
+				if (item.name == code)
+				{
+					return true;
+				}
+			}
+			return false;
+		}
+
+		/// <summary>
+		/// Same "id|name" format as GetShowPeriods, but it also upgrades a stored list that lacks
+		/// newer periods.
+		/// </summary>
+		public static List<Period> GetAllPeiods(bool isWithDay, bool isWithSecond = true)
+		{
+			string value = personal_center.instance.GetValue("periods/all_period");
+			if (value == bad_value || string.IsNullOrEmpty(value))
+			{
+				List<Period> list2 = DefaultPeriods.all_periods;
+				if (isWithDay)
+				{
+					list2 = (from period in list2
+					where !period.IsBad
+					select period).ToList();
+					list2.Add(Periods.day);
+				}
+				// When the day period is not wanted, the removals below act on the shared
+				// DefaultPeriods.all_periods list itself.
+				if (!isWithSecond)
+				{
+					list2.Remove(Periods.five_sec);
+					list2.Remove(Periods.ten_sec);
+					list2.Remove(Periods.fifteen_sec);
+					list2.Remove(Periods.thirty_sec);
+				}
+				return list2;
+			}
+			// Each check looks for "id|name," with a trailing comma, so an entry that is last in
+			// the string is not found and gets added again.
+			string text = $"{Periods.three_min.Id()}|{Periods.three_min.name},";
+			if (!value.Contains(text))
+			{
+				value = value + "," + text;
+				personal_center.instance.SetValue("periods/all_period", value, show_in_subscriber_center: true);
+			}
+			string text2 = $"{Periods.tick.Id()}|{Periods.tick.name},";
+			if (!value.Contains(text2))
+			{
+				value = text2 + "," + value;
+				personal_center.instance.SetValue("periods/all_period", value, show_in_subscriber_center: false);
+			}
+			string text3 = $"{Periods.five_sec.Id()}|{Periods.five_sec.name},";
+			if (!value.Contains(text3))
+			{
+				// Prepends the four second periods; the doubled commas leave empty entries that
+				// the parser skips.
+				value = text3 + "," + $"{Periods.ten_sec.Id()}|{Periods.ten_sec.name}," + "," + $"{Periods.fifteen_sec.Id()}|{Periods.fifteen_sec.name}," + "," + $"{Periods.thirty_sec.Id()}|{Periods.thirty_sec.name}," + "," + value;
+				personal_center.instance.SetValue("periods/all_period", value, show_in_subscriber_center: false);
+			}
+			List<Period> list = new List<Period>();
+			string[] array = value.Split(',');
+			foreach (string text4 in array)
+			{
+				string[] array2 = text4.Split('|');
+				if (array2.Length < 2)
+				{
+					continue;
+				}
+				int result = 0;
+				if (int.TryParse(array2[0], out result))
+				{
+					list.Add(new Period(result, array2[1]));
+				}
+			}
+			// The fallback uses the short default list, not all_periods, and skips the day and
+			// second filters.
+			if (list.Count <= 0)
+			{
+				foreach (Period period in DefaultPeriods.periods)
+				{
+					list.Add(new Period(period.Id(), period.name));
+				}
+				return list;
+			}
+			if (isWithDay)
+			{
+				list.Add(Periods.day);
+			}
+			if (!isWithSecond)
+			{
+				// Removal relies on Period equality with the freshly parsed instances; if that is
+				// reference equality, these calls remove nothing.
+				list.Remove(Periods.five_sec);
+				list.Remove(Periods.ten_sec);
+				list.Remove(Periods.fifteen_sec);
+				list.Remove(Periods.thirty_sec);
+			}
+			return list;
+		}
+
+		public static Image SetResImage(string image_path)
+		{
+			BitmapImage source = new BitmapImage(new Uri(image_path));
+			return new Image
+			{
+				Source = source
+			};
+		}
+
+		public static Block ShowRenameBlockWindow(WeldalioWindow parentWindow, Block block)
+		{
+			RenameBlockCtrl renameBlockCtrl = new RenameBlockCtrl(block);
+			renameBlockCtrl.MessageTitle.Visibility = Visibility.Collapsed;
+			renameBlockCtrl.RightButton.SetContentKey("Common.DialogCancel");
+			WeldalioIcon content = new WeldalioIcon("DrawingGroup.About")
+			{
+				SizePattern = IconSizePattern._20x20
+			};
+			renameBlockCtrl.ImageLabel.Content = content;
+			renameBlockCtrl.ImageLabel.Visibility = Visibility.Visible;
+			renameBlockCtrl.ImageLabel.VerticalContentAlignment = VerticalAlignment.Center;
+			renameBlockCtrl.ImageLabel.HorizontalContentAlignment = HorizontalAlignment.Left;
+			WeldalioWindow weldalioWindow = renameBlockCtrl.MakeNotifyWindow(renameBlockCtrl, 325.0, 180.0, WindowStartupLocation.CenterOwner, Application.Current.MainWindow, "添加板块");
+			weldalioWindow.Owner = parentWindow;
+			// Only an explicit true dialog result returns the renamed block; cancel or close
+			// returns Blocks.bad.
+			bool? dialogResult = weldalioWindow.ShowDialog();
+			bool? flag = dialogResult;
+			if (flag.HasValue && flag.Value)
+			{
+				return renameBlockCtrl.ReNameBlock;
+			}
+			return Blocks.bad;
+		}
+
+		/// <summary>
+		/// 默认的对象深度拷贝，core.datamodel等导出类型的深拷贝可以调用这个
+		/// </summary>
+		public static T DeepCopy<T>(T source)
+		{
+			// Strings, value types and IList instances are returned as-is, so lists inside a
+			// copied object stay shared with the source.
+			if (source == null)
+			{
+				return source;
+			}
+			if (source is string)
+			{
+				return source;
+			}
+			if (source.GetType().IsValueType)
+			{
+				return source;
+			}
+			if (source is IList)
+			{
+				return source;
+			}
+			// Needs a public parameterless constructor on the runtime type; static fields are
+			// included and reassigned on every copy.
+			object obj = Activator.CreateInstance(source.GetType());
+			FieldInfo[] fields = source.GetType().GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+			foreach (FieldInfo fieldInfo in fields)
+			{
+				try
+				{
+					// A field that fails to copy is logged and left at its default while the other
+					// fields still copy.
+					fieldInfo.SetValue(obj, DeepCopy(fieldInfo.GetValue(source)));
+				}
+				catch (Exception ex)
+				{
+					LogHelper.Quote.LogError("深拷贝对象失败！\r\n" + ex.ToString());
+				}
+			}
+			return (T)obj;
+		}
+	}
+}

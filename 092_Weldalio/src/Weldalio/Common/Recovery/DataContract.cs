@@ -1,0 +1,59 @@
+using System;
+using System.IO;
+using System.Text;
+using Weldalio.Util;
+
+namespace Weldalio.Common.Recovery
+{
+    public static class Contract
+    {
+        public static string FileName { get; } = "Recovery.bin";
+    }
+
+    /// <summary>
+    /// Crash-recovery record. BadValue stands for "no record", and EncodeToFile writes nothing for
+    /// it.
+    /// </summary>
+    public class DataContract
+    {
+        public static DataContract BadValue { get; } = new DataContract { IsBad = true };
+
+        public string ToPage { get; set; }
+        public Exception Exception { get; set; }
+        public bool IsBad { get; private set; }
+        public string BRATENORPath { get; set; }
+        public string Account { get; set; }
+        public string SecurityPassword { get; set; }
+        
+    }
+
+    public class ServiceContract : Singleton<ServiceContract>
+    {
+        public void EncodeToFile(DataContract data)
+        {
+            if(data.IsBad) return;
+            
+            var json = JsonHelper.SerializeObjectByModel(data);
+
+            var bytes = Encoding.UTF8.GetBytes(json);
+
+            // FileMode.Create overwrites any earlier record with the UTF-8 JSON text.
+            using (var stream = new FileStream(AppDomain.CurrentDomain.BaseDirectory +Contract.FileName, FileMode.Create, FileAccess.Write))
+            {
+                stream.Write(bytes, 0, bytes.Length);
+            }
+        }
+
+        public DataContract DecodeFromFile()
+        {
+            // A missing file returns BadValue rather than null, so callers check IsBad.
+            if (!File.Exists(Contract.FileName)) return DataContract.BadValue;
+            var file1 = new FileStream(Contract.FileName, FileMode.Open, FileAccess.Read, FileShare.None);
+            var file2 = new StreamReader(file1, Encoding.UTF8);
+            var dataContract = JsonHelper.DeserializeObjectByString<DataContract>(file2.ReadToEnd(), false);
+            file2.Dispose();
+            file1.Dispose();
+            return dataContract;
+        }
+    }
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Xml;
+using System.Xml.Linq;
+using Weldalio.Util;
+using Jalsavan.Sdk;
+namespace Weldalio.Sdk
+{
+    public class TradeAccountManger
+    {
+        protected static TradeAccountManger _magger;
+        /// <summary>
+        /// Created on first access. The private constructor means this is the only way to get an
+        /// instance.
+        /// </summary>
+        public static TradeAccountManger instance
+        {
+            get
+            {
+                if (_magger == null)
+                {
+                    _magger = new TradeAccountManger();
+                }
+                return _magger;
+            }
+        }
+        /// <summary>
+        /// Built once, when the instance is created, from the token's account at that moment.
+        /// </summary>
+        private string accountMenupath = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "users", NewProtocol.CurrentToken.Info.Account, "config", "accountMenu.xml");
+        public event AccountInfosChangedHandler AccountInfosChanged;
+        public delegate void AccountInfosChangedHandler(List<global::AccountInfo> listinfos);
+        private List<global::AccountInfo> AccountList = new List<global::AccountInfo>();
+        private TradeAccountManger()
+        {
+        }
+        /// <summary>
+        /// Searches only the list already loaded, so it returns false until GetTradeAccountList has
+        /// run. MoNiInfo is changed only on success.
+        /// </summary>
+        public bool GetTradeMoNiAccount(ref global::AccountInfo MoNiInfo)
+        {
+            if (AccountList.Count > 0)
+            {
+                global::AccountInfo accountInfo = AccountList.Find((global::AccountInfo item) => item.qsid == "356");
+                if (accountInfo != null)
+                {
+                    MoNiInfo = accountInfo;
+                    return true;
+                }
+            }
+            return false;
+        }
+        public List<global::AccountInfo> GetTradeAccountList()
+        {
+            // Returns the same list each time, so earlier callers see it cleared and refilled.
+            AccountList.Clear();
+            if (File.Exists(accountMenupath))
+            {
+                try
+                {
+                    XElement xElement = XElement.Load(accountMenupath);
+                    foreach (XElement item in xElement.Elements("item"))
+                    {
+                        // An item missing any attribute throws here and only that item is skipped.
+                        try
+                        {
+                            global::AccountInfo accountInfo = new global::AccountInfo(item.Attribute("account").Value, item.Attribute("accounttype").Value, item.Attribute("cursel").Value, item.Attribute("drawsel").Value, item.Attribute("lastsel").Value, item.Attribute("pwd").Value, item.Attribute("qsid").Value, item.Attribute("qsname").Value, item.Attribute("rzrqtype").Value, item.Attribute("status").Value, item.Attribute("usekey").Value, item.Attribute("username").Value, item.Attribute("yybrid").Value);
+                            // Duplicates are dropped according to AccountInfo's equality.
+                            if (!AccountList.Contains(accountInfo))
+                            {
+                                AccountList.Add(accountInfo);
+                            }
+                        }
+                        catch
+                        {
+                        }
+                    }
+                }
+                catch (Exception)
+                {
+                    // A file that cannot be loaded leaves the list empty, because it was cleared
+                    // first.
+                    return AccountList;
+                }
+            }
+            return AccountList;
+        }
+        public void SaveTradeAccount(string xmldata)
+        {
+            LogHelper.Quote.LogInfo("xmldata length=" + (xmldata == null ? 0 : xmldata.Length));
+            try
+            {
+                // The old file is deleted before xmldata is parsed. Invalid or null data leaves no
+                // file, and no event is raised.
+                if (File.Exists(accountMenupath))
+                {
+                    File.Delete(accountMenupath);
+                }
+                LogHelper.Quote.LogInfo("删除" + accountMenupath + "文件");
+                XmlDocument xmlDocument = new XmlDocument();
+                // Without a resolver, DTDs and external entities in xmldata are not fetched.
+                xmlDocument.XmlResolver = null;
+                xmlDocument.LoadXml(xmldata);
+                xmlDocument.Save(accountMenupath);
+                // Listeners get the list reloaded from the file just written.
+                this.AccountInfosChanged?.Invoke(GetTradeAccountList());
+            }
+            catch (Exception ex)
+            {
+                LogHelper.Quote.LogInfo(ex.ToString());
+            }
+        }
+    }
+}

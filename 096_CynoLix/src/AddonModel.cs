@@ -1,0 +1,103 @@
+using System.Collections.Generic;
+using System.Text.Json.Serialization;
+
+namespace CynoLix
+{
+    /// <summary>
+    /// 附加资源配置数据
+    /// </summary>
+    public class AddonConfigData
+    {
+        /// <summary>
+        /// 配置字典，key为附加资源标识
+        /// </summary>
+        [JsonPropertyName("config")]
+        public Dictionary<string, AddonResource>? Config { get; set; }
+    }
+
+    /// <summary>
+    /// API 原始插件数据（字段可能为数字或字符串，需灵活解析）
+    /// </summary>
+    public class RawAddonResource
+    {
+        [JsonPropertyName("key")]
+        public System.Text.Json.JsonElement Key { get; set; }
+
+        [JsonPropertyName("name")]
+        public System.Text.Json.JsonElement Name { get; set; }
+
+        [JsonPropertyName("downloadUrl")]
+        public System.Text.Json.JsonElement DownloadUrl { get; set; }
+
+        [JsonPropertyName("md5")]
+        public System.Text.Json.JsonElement MD5 { get; set; }
+
+        [JsonPropertyName("targetFolder")]
+        public System.Text.Json.JsonElement TargetFolder { get; set; }
+
+        [JsonPropertyName("size")]
+        public System.Text.Json.JsonElement Size { get; set; }
+
+        [JsonPropertyName("defaultInstall")]
+        public System.Text.Json.JsonElement DefaultInstall { get; set; }
+
+        [JsonPropertyName("version")]
+        public System.Text.Json.JsonElement Version { get; set; }
+
+        [JsonPropertyName("priority")]
+        public System.Text.Json.JsonElement Priority { get; set; }
+
+        [JsonPropertyName("depended")]
+        public System.Text.Json.JsonElement Depended { get; set; }
+
+        [JsonPropertyName("visible")]
+        public System.Text.Json.JsonElement Visible { get; set; }
+
+        [JsonPropertyName("update_description")]
+        public System.Text.Json.JsonElement UpgradeDescription { get; set; }
+    }
+
+    /// <summary>
+    /// API 原始响应结构
+    /// </summary>
+    public class RawAddonConfigResponse
+    {
+        [JsonPropertyName("data")]
+        public RawAddonConfigData? Data { get; set; }
+
+        /// <summary>
+        /// The status code is a raw element, but IsSuccess reads it with GetInt32, so it must be a
+        /// JSON number; a string such as "0" makes the check throw.
+        /// </summary>
+        [JsonPropertyName("status_code")]
+        public System.Text.Json.JsonElement StatusCode { get; set; }
+
+        [JsonPropertyName("status_msg")]
+        public string? StatusMsg { get; set; }
+
+        /// <summary>
+        /// Success requires status code 0 and a non-null config dictionary; an empty dictionary
+        /// still counts as success.
+        /// </summary>
+        public bool IsSuccess => StatusCode.GetInt32() == 0 && Data?.Config != null;
+    }
+
+    public class RawAddonConfigData
+    {
+        [JsonPropertyName("config")]
+        public Dictionary<string, RawAddonResource>? Config { get; set; }
+    }
+
+    /// <summary>
+    /// 安装记录配置
+    /// </summary>
+    public class InstalledAddonsConfig
+    {
+        /// <summary>
+        /// Starts as an empty list, so reading an install record without this field gives an empty
+        /// list instead of null.
+        /// </summary>
+        [JsonPropertyName("installedAddons")]
+        public List<InstalledAddon> InstalledAddons { get; set; } = new();
+    }
+}

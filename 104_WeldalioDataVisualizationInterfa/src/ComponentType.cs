@@ -1,0 +1,73 @@
+namespace Weldalio.DataVisualization.Interface
+{
+    /// <summary>
+    /// 图表组件类型
+    /// </summary>
+    public enum ComponentType
+    {
+        /// <summary>
+        /// Numbers follow declaration order, so new members go at the end to keep the existing
+        /// values stable.
+        /// </summary>
+        AuctionControl,
+        BussinessLine,
+        ChipsDistribution,
+        DrawLineTool,
+        FloatWindow,
+        DrawLineEditor,
+        DrawLineDisplay,
+        PositionLine,
+        TradeConditionLine,
+        HistoryTrend,
+        IndicatorManagement,
+        IndicatorSetting,
+        LimitUpAndDown,
+        OverIndicatorManage,
+        OverIndicatorTitle,
+        Overlapping,
+        OverlapTile,
+        CoordinateManager,
+        ChangeAxisY,
+        ShowCap,
+        LastPriceTag,
+        KAverigeShowOrHide,
+        KAverageLineSetting,
+        AllowFloatWinDrag,
+        ChuFuQuan,
+        IntervalStatistics,
+        KLineType,
+        RiseType,
+        SimpleF10,
+        BTSpoints,
+        TradeCondition,
+        LimitUpAnalysisNotice,
+        CandleBottomLine,
+        TrendInfoMine,
+        CandleInfoMine,
+        KLineChange,
+        NewStockIssuePrice,
+        TrendBigTrade,
+        Danmaku,
+        Chips,
+        GarviTiaCourier,
+        ValuationLine,
+        UnderlyingStockLine,
+        CandleReport,
+        DataExport,
+        CandlePriceLimits,
+        TimeAreaShadow,
+        IndicatorTitle,
+        TrendPlayback,
+        HistoryTrendBTSpoints,
+        MeasureDistanceLine,
+        TrendPriceCage,
+        TrendAiTopBottom,
+        QuickTradeFeature,
+        ChartNotify,
+        CommonShowMask,
+        TrendDelegate,
+        TrendOrderLine,
+        TrendOrderLineBidMenuItem,
+        TrendOrderLineAskMenuItem,
+    }
+}

@@ -1,0 +1,457 @@
+using System;
+
+namespace Weldalio.DataVisualization.Interface
+{
+    /// <summary>
+    /// Chart notifications carry only the event kind and its args; the host variant also passes the
+    /// sender.
+    /// </summary>
+    public delegate void ChartNotifyEventHandler(EventType type, EventArgs e);
+    public delegate void ChartNotifyHostEventHandler(EventType type, object sender, EventArgs e);
+    public delegate void ChartNotifyInternalEventHandler(EventNotify.Chart.TrendChartInternalType type, EventArgs e);
+
+    /// <summary>
+    /// Values come from declaration order and have no explicit numbers, so new events are appended
+    /// at the end to keep existing values stable.
+    /// </summary>
+    public enum EventType
+    {
+        /// <summary>
+        /// 主图大小变化
+        /// </summary>
+        MasterChartSizeChanged,
+        /// <summary>
+        /// 请求数据源
+        /// </summary>
+        StartDataFeed,
+        /// <summary>
+        /// 副图大小变化
+        /// </summary>
+        DeputyChartSizeChanged,
+        /// <summary>
+        /// 取消数据源请求
+        /// </summary>
+	    StopDataFeed,
+        /// <summary>
+        /// 股票代码变化
+        /// </summary>
+	    SecurityChanged,
+        /// <summary>
+        /// 加载完成
+        /// </summary>
+	    Loaded,
+        /// <summary>
+        /// 主图IsVisible属性变化
+        /// </summary>
+	    MasterChartIsVisibleChanged,
+        /// <summary>
+        /// 副图IsVisible属性变化
+        /// </summary>
+	    DeputyChartIsVisibleChanged,
+        /// <summary>
+        /// 取消所有订阅（分时图当中已注册的数据服务
+        /// </summary>
+        CancleAllRegister,
+        /// <summary>
+        /// Undocumented; its name suggests it stops event subscriptions, as CancleAllRegister stops
+        /// the registered data services.
+        /// </summary>
+        CancleEventSubscribe,
+
+        /// <summary>
+        /// 重新计算指标（在设置指标参数时使用
+        /// </summary>
+        ReplotIndicator,
+
+        /// <summary>
+        /// 显示/隐藏Chart（IChart）
+        /// </summary>
+        ShowChart,
+        /// <summary>
+        /// Paired with ShowChart, which shows or hides a chart, while this removes it.
+        /// </summary>
+        RemoveChart,
+
+        /// <summary>
+        /// 设置十字线是否显示
+        /// </summary>
+        SetShowCrossLine,
+
+        /// <summary>
+        /// 重置指标子视图位置：Kline-use //mouseWheel
+        /// </summary>
+        ResetIndicatorRectPostion,
+
+        /// <summary>
+        /// 工具栏事件：Kline-use
+        /// </summary>
+        ToolsetNotify,
+        /// <summary>
+        /// 指标编辑器：Kline-use
+        /// </summary>
+        IndicatorEditNotify,
+
+        /// <summary>
+        /// 鼠标在主图滚动：Kline-use
+        /// </summary>
+        MouseWheel,
+        /// <summary>
+        /// Right-click on the master chart, handled apart from MasterChartMouseDown.
+        /// </summary>
+        MasterChartMouseRightButtonDown,
+        /// <summary>
+        /// 主图鼠标按下Trend-Down
+        /// </summary>
+        MasterChartMouseDown,
+        /// <summary>
+        /// 主图十字线以上，鼠标弹起Trend-Up
+        /// </summary>
+        MasterChartMouseUp,
+        /// <summary>
+        /// 主图鼠标移动Trend-Move
+        /// </summary>
+        MasterChartMouseMove,
+        /// <summary>
+        /// 副图鼠标按下Trend-Down
+        /// </summary>
+        DeputyChartMouseDown,
+        /// <summary>
+        /// 副图鼠标弹起Trend-Up
+        /// </summary>
+        DeputyChartMouseUp,
+        /// <summary>
+        /// 副图鼠标双击
+        /// </summary>
+        DeputyChartMouseDoubleClick,
+        /// <summary>
+        /// 主图鼠标双击
+        /// </summary>
+        MasterChartMouseDoubleClick,
+        /// <summary>
+        /// 主图鼠标移出
+        /// </summary>
+        MasterChartMouseLeave,
+        /// <summary>
+        /// Esc键删除指标
+        /// </summary>
+        Esc,
+        /// <summary>
+        /// Back键删除指标
+        /// </summary>
+        Back,
+        /// <summary>
+        /// 键按下
+        ///当点击键盘上的（两个图表绑定快捷键）时触发。
+        ///点击键盘上的方向键“Right”时触发，图表上的十字线将向右移动1个周期；如果已经是最后一个周期，则提示“已经到最后一个点”
+        ///点击键盘上的方向键“Left”时触发，图表上的十字线将向左移动1个周期；如果已经是第一个周期，则提示“已经到第一个点”
+        ///点击键盘上的方向键“Up”时触发，图表上的十字线将向上移动5个像素点（浪标）。（只有K线图）
+        ///点击键盘上的方向键“Down”时触发，图表上的十字线将向下移动5个像素点（滴标）。（只有K线图）
+        /// </summary>
+        KeyDown,
+
+        /// <summary>
+        /// 最新提示历史节点
+        /// </summary>
+	    TradeNoticeHistoryPoint,
+
+        /// <summary>
+        /// 交易提示
+        /// </summary>
+        TradeNotice,
+        /// <summary>
+        /// 鼠标移动引起的交易日期变化
+        /// </summary>
+        CrossTimeChanged,
+        /// <summary>
+        /// Y轴坐标缩放引起的变化：Trend-Use
+        /// </summary>
+        YRangeChanged,
+        /// <summary>
+        /// 推送数据
+        /// </summary>
+        TrendPushed,
+        /// <summary>
+        /// 推送数据
+        /// </summary>
+        CandlePushed,
+        /// <summary>
+        /// 推送数据
+        /// </summary>
+        TickPushed,
+
+        /// <summary>
+        /// 拖拽K线：kline-use
+        /// </summary>
+        DragKLine,
+
+        /// <summary>
+        /// 隐藏十字线：trend-use
+        /// </summary>
+        HideCrossLine,
+
+        /// <summary>
+        /// 显示十字线：trend-use
+        /// </summary>
+	    ShowCrossLine,
+
+        /// <summary>
+        /// 打开指标管理界面：trend-use
+        /// </summary>
+	    OpenIndicatorManage,
+        /// <summary>
+        /// 打开指标设置界面：trend-use
+        /// </summary>
+        OpenIndicatorSetting,
+        /// <summary>
+        /// 打开指标详情界面：trend-use
+        /// </summary>
+	    OpenIndicatorDetail,
+        /// <summary>
+        /// X轴变化，Trend
+        /// </summary>
+        OnXAxisChanged,
+
+        /// <summary>
+        /// 品种叠加：开启
+        /// </summary>
+        VarityOverlappingOpen,
+        /// <summary>
+        /// 品种叠加：新增品种
+        /// </summary>
+        VarityOverlappingAdded,
+        /// <summary>
+        /// 品种叠加：删除品种
+        /// </summary>
+	    VarityOverlappingDeleted,
+        /// <summary>
+        /// 品种叠加：重置
+        /// </summary>
+        VarityOverlappingReset,
+        /// <summary>
+        /// 间隔缩小
+        /// </summary>
+	    IntervalZoomOut,
+        /// <summary>
+        /// 品种叠加：加载品种
+        /// </summary>
+	    VarityOverlappingLoad,
+        /// <summary>
+        /// 品种叠加标题样式修改
+        /// </summary>
+	    OverlapTitleType,
+        /// <summary>
+        /// 集合竞价设置
+        /// </summary>
+	    AuctionSet,
+        /// <summary>
+        /// 集合竞价刷新
+        /// </summary>
+	    AuctionRefresh,
+        /// <summary>
+        /// 涨跌停坐标设置
+        /// </summary>
+	    LimitUpDownCoordinateSet,
+        /// <summary>
+        /// 历史分时状态设置
+        /// </summary>
+	    HistoryTrendStateSet,
+        /// <summary>
+        /// 涨停板分析提示
+        /// </summary>
+        LimitUpAnalysisNoticeSet,
+        /// <summary>
+        /// 坐标轴设置
+        /// </summary>
+	    ChangeAxisY,
+        /// <summary>
+        /// 均线显示开关
+        /// </summary>
+	    KAverigeShowOrHide,
+        /// <summary>
+        /// K线均线线样式设置
+        /// </summary>
+	    KAverageLineSetting,
+        /// <summary>
+        /// 是否允许浮窗拖动
+        /// </summary>
+	    AllowFloatWinDrag,
+        /// <summary>
+        /// 删除线
+        /// </summary>
+	    DeleteLine,
+        /// <summary>
+        /// 除复权
+        /// </summary>
+	    ChuFuQuan,
+        /// <summary>
+        /// 区间统计
+        /// </summary>
+	    IntervalStatistics,
+        /// <summary>
+        /// 分时图主图重绘
+        /// </summary>
+	    TrendReplotMain,
+        /// <summary>
+        /// K线周期切换
+        /// </summary>
+	    CandlePeriodChange,
+        /// <summary>
+        /// K线图主图重绘
+        /// </summary>
+	    CandleReplotMain,
+        /// <summary>
+        /// 分时图全部重绘
+        /// </summary>
+	    TrendReplotAllChart,
+        /// <summary>
+        /// K线图全部重绘
+        /// </summary>
+	    CandleReplotAllChart,
+        /// <summary>
+        /// 清除区间统计
+        /// </summary>
+	    ClearIntervalStatistics,
+        /// <summary>
+        /// 关闭分时历史窗口
+        /// </summary>
+	    CloseHistoryTrendWindow,
+        /// <summary>
+        /// 打开历史分时
+        /// </summary>
+	    OpenHistoryTrend,
+        /// <summary>
+        /// 设置浮窗cursor
+        /// </summary>
+	    SetCursor,
+        /// <summary>
+        /// 显示阴影
+        /// </summary>
+	    TimeAreaShadow,
+        /// <summary>
+        /// K线周期切换
+        /// </summary>
+	    KLineType,
+        /// <summary>
+        /// 涨连板样式设置
+        /// </summary>
+	    RiseAndFallModeConfig,
+        /// <summary>
+        /// 修改自编指标参数
+        /// </summary>
+        ModifyIndicatorSetting,
+        /// <summary>
+        /// 打开自编指标界面
+        /// </summary>
+        OpenMyLanguageModifyWindow,
+        /// <summary>
+        /// 设置画图指标绘图函数
+        /// </summary>
+        SetIndicateDrawlineChartFunction,
+        /// <summary>
+        /// 画线界面回撤事件
+        /// </summary>
+        DrawlineUndo,
+        /// <summary>
+        /// 画线复制
+        /// </summary>
+        DrawlineCopy,
+        /// <summary>
+        /// 画线隐藏
+        /// </summary>
+        DrawlineHide,
+        /// <summary>
+        /// 画线删除
+        /// </summary>
+        DrawlineDelete,
+        /// <summary>
+        /// 画线锁定
+        /// </summary>
+        DrawlineLock,
+        /// <summary>
+        /// 画线属性显示显示
+        /// </summary>
+        DrawlineShowProperty,
+        /// <summary>
+        /// 画线继续
+        /// </summary>
+        DrawlineContinue,
+        /// <summary>
+        /// k线周期变化
+        /// </summary>
+        KLineChange,
+        /// <summary>
+        /// 浮窗系列菜单事件
+        /// </summary>
+        CourierSeriesAction,
+        /// <summary>
+        /// 数据服务重置:清除已缓存数据
+        /// </summary>
+        DataHandlerReSet,
+        /// <summary>
+        /// Raised by the measure-distance line tool.
+        /// </summary>
+        MeasureDistance,
+        /// <summary>
+        /// 交叉品种隐藏
+        /// </summary>
+        VarityOverlappingHided,
+        /// <summary>
+        /// 交叉品种显示
+        /// </summary>
+        VarityOverlappingShowed,
+        /// <summary>
+        /// 选择回溯相似区间的叠加点击事件
+        /// </summary>
+        HistoryTrendOverlapAction,
+        /// <summary>
+        /// K线涨跌停价格
+        /// </summary>
+        CandlePriceLimits,
+        /// <summary>
+        /// 指标标题
+        /// </summary>
+        IndicatorTitle,
+        /// <summary>
+        /// The playback time changed during trend playback.
+        /// </summary>
+        TrendPlaybackTimeChanged,
+        /// <summary>
+        /// 叠加指标标题样式
+        /// </summary>
+        OverIndicatorTitleType,
+        /// <summary>
+        /// 叠加指标添加
+        /// </summary>
+        OverIndicatorAdded,
+        /// <summary>
+        /// 分时价格笼子
+        /// </summary>
+        TrendPriceCage,
+        /// <summary>
+        /// 叠加指标删除
+        /// </summary>
+        OverIndicatorDeleted,
+        /// <summary>
+        /// 叠加指标隐藏
+        /// </summary>
+        OverIndicatorHided,
+        /// <summary>
+        /// 叠加指标显示
+        /// </summary>
+        OverIndicatorShowed,
+        /// <summary>
+        /// 叠加指标类型变更
+        /// </summary>
+        OverIndicatorTypeChange,
+        /// <summary>Trend-Use
+        /// 推送数据
+        /// </summary>
+        TrendDataPush,
+        /// <summary>
+        /// The last three members have no summary; new members still go after DateLink.
+        /// </summary>
+        TestMouseHotArea,
+        ChartGrid,
+        DateLink,
+    }
+}

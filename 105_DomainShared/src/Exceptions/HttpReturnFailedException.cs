@@ -1,0 +1,14 @@
+using System;
+
+namespace Domain.Shared.Exceptions
+{
+    /// <summary>
+    /// Raised when an HTTP call to the alert service does not succeed.
+    /// </summary>
+    public class HttpReturnFailedException : WeldalioException
+    {
+        public HttpReturnFailedException(string msg, Exception innerException) : base(msg, innerException)
+        {
+        }
+    }
+}

@@ -1,0 +1,42 @@
+namespace Weldalio.Widgets
+{
+    using System;
+    using Weldalio.Sdk;
+    using Weldalio.Sdk.ModuleModel;
+    using Weldalio.Sdk.Operations.Defines;
+    using Weldalio.Table;
+
+    /// <summary>
+    /// 表格控件创建实现
+    /// </summary>
+    public static class WeldalioTableControlFactory
+    {
+        /// <summary>
+        /// Refresh throttle used only when the optimized-rendering switch is on.
+        /// </summary>
+        private static readonly TimeSpan OptimizedRenderInterval = TimeSpan.FromMilliseconds(400);
+
+        // 创建表格控件
+        public static QuotationTableControl CreateQuotationTableControl()
+        {
+            // The switch defaults to off, so a plain control is created unless the switch is
+            // enabled.
+            return !OperationSwitches.Instance.IsOpen(OperationDefines.WeldalioTableOptimizedRendering, false) ? new QuotationTableControl() : new QuotationTableControl(
+                       true, OptimizedRenderInterval);
+        }
+    }
+
+    /// <summary>
+    /// 个股-盘口-表格中心模块
+    /// </summary>
+    public class WeldalioTableOldModule : ViewableModule
+    {
+        public override string WidgetKey => WidgetKeys.WeldalioTableWidget;
+
+        // 创建widget
+        public override Weldalio.Sdk.ModuleModel.Widget CreateWidget()
+        {
+            return new WeldalioTableWidget(this);
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Xml.Serialization;
+
+using Weldalio.Core;
+using Weldalio.Core.Extensions;
+using Weldalio.Core.Interfaces;
+using Weldalio.UnifiedControl;
+
+namespace Weldalio.Widgets
+{
+    /// <summary>
+    /// Carries the editing state for a grid edit event; false unless set.
+    /// </summary>
+    internal class EventGridEditArgs : EventArgs
+    {
+        public bool IsOnEditing = false;
+    }
+}

@@ -1,0 +1,24 @@
+using Weldalio.Sdk;
+using Weldalio.Sdk.ModuleModel;
+
+namespace Weldalio.Widgets
+{
+    public class FuturesMiniTrendModule : ViewableModule
+    {
+        public FuturesMiniTrendModule()
+        {
+
+        }
+        public override string WidgetKey => WidgetKeys.FuturesMiniTrend;
+
+        /// <summary>
+        /// Each call makes a new widget bound to this module.
+        /// </summary>
+        public override Widget CreateWidget()
+        {
+            return new FuturesMiniTrendWidget(this);
+        }
+    }
+
+
+}

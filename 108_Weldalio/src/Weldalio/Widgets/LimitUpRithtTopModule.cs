@@ -1,0 +1,37 @@
+using Weldalio.Sdk.ModuleModel;
+using System.Windows;
+using Weldalio.Api.Quotes.Protocol;
+using Weldalio.Core;
+using Weldalio.Sdk;
+using Weldalio.Sdk.Api;
+using Weldalio.Sdk.Layout;
+using System.Windows.Controls;
+using System.Windows.Forms;
+using Weldalio.Resource.Cursors;
+using Weldalio.UI.Controls;
+using Weldalio.UI.Theme;
+using Weldalio.DataModel.Protocol;
+using Weldalio.Sdk.WeldalioCache;
+using Weldalio.UI;
+
+namespace Weldalio.Widgets
+{
+    /// <summary>
+    /// Module that creates LimitUpRightTopWidget under the SmallWidget key.
+    /// </summary>
+    public class LimitUpRithtTopModule : ViewableModule
+    {
+        public override string WidgetKey
+        {
+            get
+            {
+                return WidgetKeys.SmallWidget;
+            }
+        }
+
+        public override Widget CreateWidget()
+        {
+            return new LimitUpRightTopWidget(this);
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using Weldalio.Context;
+using Weldalio.Resources.String;
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.UIComponent;
+using Weldalio.Widgets;
+
+namespace Weldalio.Widgets
+{
+    /// <summary>
+    /// Module that creates the notification center widget registered under
+    /// WidgetKeys.NotificationCenter.
+    /// </summary>
+    public class NotificationCenterModule : ViewableModule
+    {
+        public override string WidgetKey
+        {
+            get
+            {
+                return WidgetKeys.NotificationCenter;
+            }
+        }
+
+        public override Widget CreateWidget()
+        {
+            return new NotificationCenterWidget(this);
+        }
+    }
+}

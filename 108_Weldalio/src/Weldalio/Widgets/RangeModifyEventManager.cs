@@ -1,0 +1,78 @@
+using Weldalio.TickTrader.Core.Util;
+using System;
+using System.Windows;
+using Weldalio.Base.Base;
+using Weldalio.Core.Framework;
+using Weldalio.TickTrader.Core.Defines;
+using Weldalio.TickTrader.Core.EventUtil;
+using Weldalio.Core.Trans.Buss;
+using Weldalio.Core.DataModel;
+using Weldalio.Sdk.Util;
+
+using Weldalio.Widgets.UserControls;
+using Weldalio.Interface.Entity;
+using Flight.Sdk.BusinessModel;
+using Weldalio.Core.Quote.Core;
+
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.Base.DataModel;
+using Weldalio.Parameters.BusinessType;
+using Unity;
+using Weldalio.Base.Common;
+using Weldalio.WPF.Base.Message;
+
+namespace Weldalio.Widgets
+{
+    /// <summary>
+    /// Relays DiySecurityRangeWindow.OnModified through weak references, so a listener does not
+    /// stay alive just because the static event holds it.
+    /// </summary>
+    public class RangeModifyEventManager : WeakEventManager
+    {
+        public static void AddListener(object source, IWeakEventListener e)
+        {
+            CurrentManager.ProtectedAddListener(source, e);
+        }
+
+        public static void RemoveListener(object source, IWeakEventListener e)
+        {
+            CurrentManager.ProtectedRemoveListener(source, e);
+        }
+
+        internal static RangeModifyEventManager CurrentManager
+        {
+            get
+            {
+                // One manager per type is kept by the WPF manager table. It is created on first
+                // access and reused afterwards.
+                RangeModifyEventManager manager = GetCurrentManager(typeof(RangeModifyEventManager)) as RangeModifyEventManager;
+                if (manager == null)
+                {
+                    manager = new RangeModifyEventManager();
+                    SetCurrentManager(typeof(RangeModifyEventManager), manager);
+                }
+                return manager;
+            }
+        }
+
+        protected override void StartListening(object source)
+        {
+            // Subscribes to a static event, so the source argument is not used for the hookup. WPF
+            // calls this when the first listener is added.
+            DiySecurityRangeWindow.OnModified += this.InvokeModified;
+        }
+
+        protected override void StopListening(object source)
+        {
+            // Must mirror StartListening exactly, or the static event keeps this manager alive.
+            DiySecurityRangeWindow.OnModified -= this.InvokeModified;
+        }
+
+        private void InvokeModified(object sender, EventArgs args)
+        {
+            // Delivers with ObjMark as the sender, so listeners must have registered with ObjMark
+            // as their source to receive it.
+            base.DeliverEvent(DiySecurityRangeWindow.ObjMark, args);
+        }
+    }
+}

@@ -1,0 +1,244 @@
+using GlobalContextDemoForAdvUI;
+using Weldalio.Api.DataModel;
+using Weldalio.Api.DataModel.JavaScript;
+using Weldalio.Api.Quotes;
+using Weldalio.Api.ScriptModel;
+using Weldalio.Base.FrontTools;
+using Weldalio.Context;
+using Weldalio.Context.Background.Interface;
+using Weldalio.Context.Interface;
+using Weldalio.Context.Interface.Dotnet;
+using Weldalio.Context.Interface.MCP;
+using Weldalio.Context.Interface.Quote;
+using Weldalio.Context.Tools;
+using Weldalio.Core;
+using Weldalio.Core.CondOrder;
+using Weldalio.Core.DataModel;
+using Weldalio.Core.FastMenu;
+using Weldalio.Core.FormatFunc;
+using Weldalio.Core.HeatMap;
+using Weldalio.Core.Interfaces.Trade;
+using Weldalio.Core.PersonalNotifyData;
+using Weldalio.Core.Protocols;
+using Weldalio.Core.RealtimeEvent;
+using Weldalio.Core.TA;
+using Weldalio.Core.TradeData;
+using Weldalio.Core.Trigger;
+using Weldalio.Core.VIP;
+using Weldalio.DataModel.Business;
+using Weldalio.DataModel.Quote;
+using Weldalio.DataModel.Quote.Block;
+using Weldalio.Dotnet.Interface2;
+using Weldalio.LocalUI;
+using Weldalio.Resource.Cursors;
+using Weldalio.Sdk;
+using Weldalio.Sdk.ActionProtocol;
+using Weldalio.Sdk.Apm;
+using Weldalio.Sdk.Cards;
+using Weldalio.Sdk.Controls;
+using Weldalio.Sdk.Datas;
+using Weldalio.Sdk.Enums;
+using Weldalio.Sdk.Gui;
+using Weldalio.Sdk.Interface;
+using Weldalio.Sdk.Internals;
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk.NewGrid;
+using Weldalio.Sdk.NewGrid.Builders;
+using Weldalio.Sdk.NewGrid.Builders.futrueCompareChange;
+using Weldalio.Sdk.NewProtocol;
+using Weldalio.Sdk.Plugin;
+using Weldalio.Sdk.QuoteType.Menu;
+using Weldalio.Sdk.Quotes;
+using Weldalio.Sdk.Script;
+using Weldalio.Sdk.SkinModels;
+using Weldalio.Sdk.Style;
+using Weldalio.Sdk.Trade;
+using Weldalio.Sdk.TradeData;
+using Weldalio.Sdk.TradeMenuData;
+using Weldalio.SecurityGrid.Utilities;
+using Weldalio.Table;
+using Weldalio.Table.BaseModel;
+using Weldalio.Table.BaseModel.Cell;
+using Weldalio.Table.BaseModel.Cell.TextCell;
+using Weldalio.Table.BaseModel.Header;
+using Weldalio.Table.DataBinder;
+using Weldalio.Table.Event;
+using Weldalio.Table.Formatter;
+using Weldalio.Table.NewTable;
+using Weldalio.Table.Style;
+using Weldalio.Table.Table;
+using Weldalio.Table.Utility;
+using Weldalio.UI;
+using Weldalio.Util;
+using Weldalio.Util.Response;
+using Weldalio.Util.SerializeObject;
+using Weldalio.Util.UIntUtility;
+using Weldalio.Widgets.Utilities;
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using System.Xml.Serialization;
+using Weldalio.Base.FrontTools.Quote;
+using MarketBlock = Weldalio.Core.DataModel.MarketBlock;
+using Block = Weldalio.Core.DataModel.Block;
+using SortDirection = Weldalio.Core.SortDirection;
+using TechParamItem = Weldalio.Context.Interface.Quote.TechParamItem;
+using TradeStatisticsResponse = Weldalio.Context.Interface.Quote.TradeStatisticsResponse;
+using CompareDataV2Response = Weldalio.Context.Interface.Quote.CompareDataV2Response;
+using CompareDataInfo = Weldalio.Core.Protocols.CompareDataInfo;
+using QuoteContextSubscribeKey = Weldalio.DataModel.QuoteContextSubscribeKey;
+using reply_datas_sr = Weldalio.Sdk.Datas.reply_datas_sr;
+
+namespace Weldalio.Widgets
+{
+    public partial class SecurityGridWidget : Widget, ISecuritiesSettable, IFieldsSettable, ISecurityCastable,
+                                          IBlockSettable, ISecuritySettable, ISpecialTemp,
+                                          ISecurityGridConfigurable, IMarketSupportable, IFunctionSettable,
+                                          ILocalSecuritiesSettable, IFavoriteSchemeSettable, IBoardTypeSettable,
+                                          IBoardTypeSettable2, IBelongsLocation, IConstituentStock, IGridConf, IMiniAppConfig,
+                                          ISecondCastGroup, IIndexSettable, IScollToSpecifyIndex, IMainAndFollow, ISetStockPoolDataSettable, IShanghaiFuturesGettabe, IWeekEventLanguage,
+                                          IChangeCodeNotify, ILocalDataSettable, INotSupportSortFieldsSettable, ISecuritiesChangedable, IGotoMainWindow,
+                                          IFrozenColumnCountSettable, IResetColumnSettable, ISecurityGridConfig, ISetSecurityGridUI, ISecurityGridVScrollPositionChanged, IInjectMenus, ISmallWindowConfig, ILocalSecuritiesCallBackAble, INewThemeColorChangedInterface,IOverlapFunction, IStoreBlockSettable, ITimerCallBackSettable, ICellShowProvider, ICustomBusinessCast,
+                                          IMcpGetDataInterface,ISealedContainerInterface, IClawContext
+        {
+            private async Task<bool> HandleLocalSort(List<Core.Security> local_sec = null,
+                                                     bool useLocalSecurities = false,
+                                                     SortArgs grid_sort_args = null,
+                                                     short visible_row_count = 0)
+            {
+                try
+                {
+                    List<Weldalio.Core.Security> list = new List<Weldalio.Core.Security>();
+                    // The order of these branches sets priority: custom block sorting wins over
+                    // custom market sorting, which wins over local lists, then the favourites,
+                    // self or strategy, recent and held sources.
+                    if (is_block_custom_sorting && !is_market_request)
+                    {
+                        list = good_future_compare_data.instance.get_stock_list(_block);
+                    }
+                    else if (is_market_custom_sorting)
+                    {
+                        // Custom market sorting only fills the list for market blocks; for any
+                        // other block the list stays empty and the server fallback below is used.
+                        if (_block.isMarketBlock())
+                        {
+                            Core.Market market = null;
+                            get_block_market(_block, ref market);
+                            list = market_future_compare_data.instance.get_stock_list(market);
+                        }
+                    }
+                    else if (is_MainContractorKind || is_quamevik_for_option || is_special_grid || useLocalSecurities)
+                    {
+                        // Uses the stored local list itself, not a copy, so the sort reads
+                        // whatever that list holds at this moment.
+                        list = _local_securities;
+                    }
+                    else if (_block.Equals(Blocks.my_favourite))
+                    {
+                        list = await GetSelfSecurities(_currentSelfStockShowType);
+                    }
+                    else if (_block.IsSelfBlockOrStrategyBlock())
+                    {
+                        // Bad or null codes are dropped so they are never sent in the quote
+                        // request.
+                        list = (from code in BlockStockManager.current.GetBlockSecurities(_block.id)
+                                where !Core.Security.IsNullOrBad(code)
+                                select code).ToList();
+                    }
+                    else if (_block == Blocks.my_recent)
+                    {
+                        list = UserConfig.Current.securities;
+                    }
+                    else if (_block == Blocks.HoldStock)
+                    {
+                        list = await TradeData.PositionManager.ToSecurities();
+                    }
+                    // An empty list, whether no branch matched or the chosen source had nothing,
+                    // falls back to the server-sorted collection for the block, starting at
+                    // visible_begin with visible_row_count rows.
+                    if (list.Count == 0)
+                    {
+                        // The server request excludes one-stop items and the long-option block.
+                        SortArgs request = new(visible_begin,
+                            visible_row_count,
+                            sort_order_type,
+                            sort_field,
+                            ExcludeOption.EXCLUDE_ONE_STOP,
+                            null, ExcludeBlockIds.EXCLUDE_BLOCK_LONGOPT);
+
+                        var rsp = await NewProtocol.DataCenter.RequestSortedCollectionV2(_block.id, request);
+                        Core.SortedCollectionReplyData data = new Core.SortedCollectionReplyData(rsp, request);
+
+                        list = data.securities;
+                    }
+
+                    // The scrollbar range is set from the full list size before any sorting, so it
+                    // reflects every security, not just the visible page.
+                    SetScrollbarMaxvalue(list.Count);
+                    if (list.Any())
+                    {
+                        // Limit-up state and type fields take their own sort path, which also
+                        // handles the display; a false result from it is passed on to the caller.
+                        if (sort_field.FieldID.Equals(QuoteFields.RiseLimitState.FieldID) ||
+                            sort_field.FieldID.Equals(QuoteFields.RiseLimitType.FieldID))
+                        {
+                            var sort_result = await SecuritiesSortByFieldV3(list, visible_row_count);
+                            if (sort_result == false)
+                                return false;
+                        }
+                        else
+                        {
+                            //Get the quote
+                            var rsp_v2 = await NewProtocol.DataCenter.RequestRealtimeV2(list, new List<QuoteField>() { sort_field as QuoteField });
+                            // Fails only when every quote reply is bad; if some are good the sort
+                            // goes ahead with them.
+                            if (rsp_v2.All(rsp => rsp.IsBad))
+                                return false;
+
+                            //Sort
+                            var data = await Task.Run<Core.SortedCollectionReplyData>(() =>
+                            {
+                                var reply_datas = rsp_v2.ToReplyDatas();
+                                // The count comes from grid_sort_args, so a caller reaching this
+                                // path with the default null grid_sort_args throws here; the
+                                // exception is caught below and the method still returns true.
+                                var sorted = sort_datas_with_fnsh(reply_datas, new Tuple<QuoteField, SortDirectionV2, uint>(sort_field as QuoteField,
+                                                                  (SortDirectionV2)sort_order_type,
+                                                                  (uint)grid_sort_args.count_.rs), grid_sort_args);
+                                return new Core.SortedCollectionReplyData()
+                                {
+                                    total = sorted.total,
+                                    securities = (from d in sorted.datas
+                                                  select d.code).ToList()
+                                };
+                            });
+                            handle_security_list_request(new SortedResult()
+                            {
+                                TotalCount = data.total,
+                                Securities = data.securities
+                            });
+                        }
+                    }
+                    else
+                    {
+                        // Nothing to show, even after the server fallback, so the caller is told
+                        // the sort failed.
+                        return false;
+                    }
+                }
+                catch (Exception e)
+                {
+                    // Failures are logged under the widget and method name and not rethrown, so
+                    // the grid keeps running.
+                    StatisticApmCenter.Instance.GenerateWidgetApmInfo(
+                        new WidgetStatisticInfo("SecurityGridWidget", "HandleLocalSort", ""), e);
+                }
+                // Reached after a successful sort and also after any caught exception, so true
+                // means only that no early exit fired, not that the page was shown.
+                return true;
+            }
+        }
+}

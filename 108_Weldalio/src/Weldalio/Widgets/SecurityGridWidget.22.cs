@@ -1,0 +1,362 @@
+using Weldalio.Context;
+using Weldalio.Core;
+using Weldalio.Core.Android;
+using Weldalio.Core.DataModel;
+using Weldalio.Core.DataModel.Android;
+using Weldalio.Core.Extensions;
+using Weldalio.Core.Events;
+using Weldalio.Core.Protocols;
+using Weldalio.Core.Protocols.Entities;
+using Weldalio.Core.Protocols.Enums;
+using Weldalio.Core.Protocols.Requests;
+using Weldalio.Core.Protocols.Utils;
+using Weldalio.Core.Randoms;
+using Weldalio.Core.Uids;
+using Weldalio.Core.Util;
+using Weldalio.Core.Utils;
+using Weldalio.DataModel.Business;
+using Weldalio.EventAggregator;
+using Weldalio.ModuleManager;
+using Weldalio.ModuleManager.SmallWindow;
+using Weldalio.Protocol.Common.Parser.Entity;
+using Weldalio.Protocol.QBPlus;
+using Weldalio.Resource.Properties;
+using Weldalio.Sdk;
+using Weldalio.Sdk.Api;
+using Weldalio.Sdk.Commands;
+using Weldalio.Sdk.Common;
+using Weldalio.Sdk.Communication;
+using Weldalio.Sdk.ConditionText;
+using Weldalio.Sdk.Configuration;
+using Weldalio.Sdk.Control;
+using Weldalio.Sdk.Controls;
+using Weldalio.Sdk.Controls.Docking;
+using Weldalio.Sdk.Converters;
+using Weldalio.Sdk.Datas;
+using Weldalio.Sdk.Enums;
+using Weldalio.Sdk.Events;
+using Weldalio.Sdk.Interface;
+using Weldalio.Sdk.Internals;
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk.Notify;
+using Weldalio.Sdk.Sound;
+using Weldalio.Sdk.Style;
+using Weldalio.Sdk.Tools;
+using Weldalio.Sdk.Tools.Communication;
+using Weldalio.Sdk.Tools.Extensions;
+using Weldalio.Sdk.TradeData;
+using Weldalio.Sdk.Util;
+using Weldalio.Sdk.Util.Fish;
+using Weldalio.Sdk.Util.License.Interface;
+using Weldalio.Sdk.Util.RightsPrivilege;
+using Weldalio.Sdk.Util.Security;
+using Weldalio.Sdk.Util.ThemeManager;
+using Weldalio.Sdk.Util.Windows;
+using Weldalio.SimpleCharting;
+using Weldalio.Sdk.Plugin;
+using Weldalio.UI;
+using Weldalio.Util;
+using Hi.JsonUtils.Utils;
+using Garnonex.Sdk.Mechanism;
+using NLog;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using System;
+using System.Buffers;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Timers;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Threading;
+using Weldalio.UIComponent;
+using Weldalio.Sdk.Extensions;
+using Weldalio.Table.Memory;
+using System.Collections.Concurrent;
+using ICell = Weldalio.Table.BaseModel.ICell;
+using Weldalio.Context.Interface;
+using Weldalio.Core.Interfaces;
+using Weldalio.Core.VIP;
+using Weldalio.Widgets.ViewModels;
+using Weldalio.EventAggragetor;
+using Weldalio.Table;
+using Weldalio.Table.RenderingControl;
+using System.Text.Json;
+
+namespace Weldalio.Widgets
+{
+    public partial class SecurityGridWidget : Widget,
+     Context.ISecuritiesSettable, Context.IFieldsSettable,
+     ISecurityCastable, Context.IBlockSettable,
+     Context.ISecuritySettable, ISpecialTemp,
+     ISecurityGridConfigurable, IMarketSupportable,
+     IFunctionSettable, ILocalSecuritiesSettable,
+     IFavoriteSchemeSettable, IBoardTypeSettable,
+     IBoardTypeSettable2, IBelongsLocation,
+     IConstituentStock, IGridConf,
+     IMiniAppConfig, ISecondCastGroup,
+     Context.IIndexSettable, IScollToSpecifyIndex,
+     IMainAndFollow, ISetStockPoolDataSettable,
+     IShanghaiFuturesGettabe, UI.IWeekEventLanguage,
+     IChangeCodeNotify, ILocalDataSettable,
+     INotSupportSortFieldsSettable, ISecuritiesChangedable,
+     IGotoMainWindow, IFrozenColumnCountSettable,
+     IResetColumnSettable, ISecurityGridConfig,
+     ISetSecurityGridUI, ISecurityGridVScrollPositionChanged,
+     IInjectMenus, ISmallWindowConfig,
+     ILocalSecuritiesCallBackAble, INewThemeColorChangedInterface,
+     IOverlapFunction, IStoreBlockSettable,
+     ITimerCallBackSettable, ICellShowProvider, ICustomBusinessCast,
+     Context.Interface.MCP.IMcpGetDataInterface, ISealedContainerInterface, IClawContext
+    {
+        private async void reset_columns()
+        {
+            // Nothing is raised without a usable block and a valid follow security, so every
+            // branch below may assume both.
+            if (_block.IsBad || Security.IsNullOrBad(followcode)) return;
+            // A multi-row selection overrides the block: only the selected rows are opened, with
+            // the first one focused. If the selection resolves to no securities, the normal block
+            // handling below still runs.
+            if (((MultiSelector) data_grid).SelectedItems.Count > 1)
+            {
+                var selected_securities = get_selected_securities();
+                if (selected_securities.Count > 0)
+                {
+                    WeldalioRiseSecuritiesEvent(_block, selected_securities, selected_securities[0]);
+                    return;
+                }
+            }
+
+            // Window for sorted requests: starts up to 200 rows above the first visible row,
+            // clamped at zero. The size passed is that start plus 400, so with visible_begin 500
+            // it is offset 300, size 700; with visible_begin 50 it is offset 0, size 400.
+            SortArgs args = new SortArgs(
+                offset: Math.Max(0, visible_begin - 200), 
+                size: Math.Max(0, visible_begin - 200) + 400,
+                order_type: sort_order_type, 
+                sort_by: sort_field);
+
+            // 判断是自选股 + 默认排序
+            if (_block == Blocks.my_favourite && sort_field == QuoteFields.zero)
+            {
+                // Default sort keeps the favourites in their stored order, so they go straight to
+                // the detail page without a sort request.
+                var secs = await GetSelfSecurities(_currentSelfStockShowType);
+                WeldalioRiseSecuritiesEvent(_block, secs, followcode);
+                return;
+            }
+            // 判断是最近浏览 + 默认排序
+            else if (_block == Blocks.my_recent && sort_field == QuoteFields.zero)
+            {
+                // Recently viewed with default sort is raised as stored in the user configuration,
+                // even when that list is empty.
+                WeldalioRiseSecuritiesEvent(_block, UserConfig.Current.securities, followcode);
+                return;
+            }
+            else if (_block == Blocks.my_recent)
+            {
+                var securities = UserConfig.Current.securities;
+                // An empty recent list does not open the detail page once a sort field is set.
+                if (securities.Count <= 0) return;
+                HandleSortedSecuritiesThenGotoMultiStockPage(securities, args, true);
+                return;
+            }
+
+            // 判断是持仓股 + 默认排序
+            else if (_block == Blocks.HoldStock && sort_field == QuoteFields.zero)
+            {
+                // Holdings are re-read from the position manager each time instead of taken from
+                // the grid rows.
+                var secs = await PositionManager.ToSecurities();
+                WeldalioRiseSecuritiesEvent(_block, secs, followcode);
+                return;
+            }
+            else if (_block == Blocks.HoldStock)
+            {
+                var securities = await PositionManager.ToSecurities();
+                if (securities.Count <= 0) return;
+                HandleSortedSecuritiesThenGotoMultiStockPage(securities, args, true);
+                return;
+            }
+            else if (_block.IsSelfBlockOrStrategyBlock())
+            {
+                // Self and strategy blocks use the locally held list; null or empty stops here
+                // before any sort is attempted.
+                var securities = _local_securities;
+                if (securities == null || securities.Count <= 0) return;
+                // 对默认排序进行处理
+                if (sort_field.Equals(QuoteFields.zero))
+                {
+                    WeldalioRiseSecuritiesEvent(_block, securities, followcode);
+                    return;
+                }
+                HandleSortedSecuritiesThenGotoMultiStockPage(securities, args, true);
+                return;
+            }
+            else if (_block == Blocks.local_securities || IsStockPool)
+            {
+                var securities = _local_securities;
+               
+                if (securities == null || securities.Count <= 0) return;  // 为空则不切换到明细
+
+                // 这是默认排序处理
+                if (args.sort_by.IsBelongsToLocal())
+                {
+                    WeldalioRiseSecuritiesEvent(_block, securities, followcode);
+                    return;
+                }
+
+                HandleSortedSecuritiesThenGotoMultiStockPage(securities, args, true);
+                return;
+            }
+            else if (_block == Blocks.my_favourite)
+            {
+                var secs = await GetSelfSecurities(_currentSelfStockShowType);
+
+                // Favourites with a real sort field are sorted as a whole list, offset 0 and size
+                // equal to the count, not with the visible window used elsewhere.
+                HandleSortedSecuritiesThenGotoMultiStockPage(secs, new SortArgs(
+                    offset: 0, 
+                    size: secs.Count, 
+                    order_type: sort_order_type, 
+                    sort_by: sort_field), true);
+                return;
+            }
+            else if (IsLimitUpPool)
+            {
+
+                // The limit-up pool gets its rows from the enclosing change grid; without one
+                // there is nothing to open.
+                ChangeGridWidget grid = WindowHelpers.GetNearestLogicalParentWithType<ChangeGridWidget>(this);
+                if (grid == null)
+                    return;
+                var request_tuple = await grid!.Request(with_board: true);
+                List<Security>? limitupPoolSecuritites = request_tuple.Item1;
+                // Only a name sort is applied on this side; for any other field the order returned
+                // by the request is kept.
+                if (sort_field.Equals(QuoteFields.security_name))
+                    limitupPoolSecuritites = (await SortHelper.SecuriteisSortedAsync(request_tuple.Item1, new SortArgs(offset: 0, size: limitupPoolSecuritites.Count, order_type: sort_order_type, sort_by: sort_field))).Securities.ToList();
+                // An empty pool opens nothing.
+                if (limitupPoolSecuritites.Count > 0)
+                {
+                    var sorted_result_1 = new SortedResult()
+                    {
+                        Securities = limitupPoolSecuritites,
+                    };
+                    handle_multistock_request(sorted_result_1);
+                }
+                return;
+            }
+            else if (_block == Blocks.china_hongkong_compare && sort_field.Equals(QuoteFields.AH_PREMIUM))
+            {
+                return;
+            }
+            else if (_block == Blocks.jgc ||_block == Blocks.today_focus_block || _block == Blocks.recent_focus_block)
+            {
+                if ( _local_securities != null && _local_securities.Count > 0)
+                {
+                    // These blocks are raised under a new block carrying the same id and this
+                    // widget's name, not the shared block instance.
+                    WeldalioRiseSecuritiesEvent(new Block(_block.id, this.Name), _local_securities, followcode);
+                }
+                return;
+            }
+            else if (_block == Blocks.china_hongkong_compare && (int)sort_field.FieldID > 0)
+            {
+                var stock_list = await china_hongkong_compare_data.instance.stock_list;
+                if (stock_list == null) return;
+                // The fetched comparison list replaces the local list before sorting, so later
+                // local lookups see the same securities.
+                _local_securities = stock_list;
+                var result = await SortHelper.SecuriteisSortedAsync(stock_list, new SortArgs(offset: 0, size: stock_list.Count, order_type: sort_order_type, sort_by: sort_field), true);
+                handle_multistock_request(result);
+            }
+            else if (_block == Blocks.china_hongkong_compare && (int)sort_field.FieldID < 0)
+            {
+                var stock_list = await china_hongkong_compare_data.instance.stock_list;
+                stock_list = china_hongkong_compare_data.instance.get_hk_security_list(stock_list); 
+                var sort_by_field = sort_field;
+                sort_by_field = (sort_field.FieldID == 0 - QuoteFields.latest.FieldID) ? QuoteFields.latest : QuoteFields.rise_percentage;
+                // Unlike the positive branch, this one sorts only the visible window: offset is
+                // the first visible row and size is the viewport size.
+                var result = await SortHelper.SecuriteisSortedAsync(stock_list, new SortArgs(offset: visible_begin, size: (short)manager.portview_size, order_type: sort_order_type, sort_by: sort_by_field));
+                handle_multistock_request(result);
+            }
+            else if (_block == Blocks.industry_type)
+            {
+                // The industry request needs a valid current security and valid sort arguments.
+                if (_security == null ||  Security.IsNullOrBad(_security) || args.IsBad) {
+                    return;
+                }
+                // Both zeros are passed as offset and size, and the reply total is carried into
+                // the result.
+                var result0 = await DataCenter.RequestRelatedSecuritiesV2(_security, 0, 0, sort_field as QuoteField, order_type: sort_order_type);
+                var replyData = new SortedCollectionReplyData(result0);
+                handle_multistock_request(new SortedResult()
+                {
+                    Securities = replyData.securities.ToList(),
+                    TotalCount = replyData.total
+                });
+                return;
+            }
+            else if (is_market_request)
+            {
+                // Same 200-above, 400-row window as args, but fetched by market. A second market
+                // request follows after the detail page is handed the first result.
+                var result0 = await GetReqeustSecurityByMarket(this._block, Math.Max(0, visible_begin - 200), (short)(Math.Max(0, visible_begin - 200) + 400));
+                var request_data0 = new Weldalio.Core.SortedCollectionReplyData(result0.securities, result0.total_count);
+                handle_multistock_request(
+                    new SortedResult { Securities = request_data0.securities, TotalCount = request_data0.total });
+                ResquestSecurityByMarket(this._block);
+                return;
+            }
+            // 真股市类型
+            else if (_block == Blocks.market_type)
+            {
+                // Only the UK flag yields a market; in every other case the branch returns without
+                // raising anything.
+                Market? old_market = null;
+                if (is_uk_market)
+                    old_market = Markets.UKQBYG;
+                if (old_market.IsBad)
+                {
+                    return;
+                }
+                var result0 = await DataCenter.RequestMarketSecurityListV2(
+                    old_market,
+                    0, 0,
+                    sort_field, order_type: sort_order_type);
+                var request_data0 = new Weldalio.Core.MarketListReplyData(result0);
+
+                // The reply list is raised even when it may be null.
+                WeldalioRiseSecuritiesEvent(_block, request_data0?.securities, followcode);
+                return;
+            }
+            else if (sort_field.FieldID == Weldalio.DataModel.Business.QuoteFields.LocalSecurities.FieldID)
+            {
+                // A local-securities sort field reloads the list from the block definition. An
+                // assignment at line 309 keeps the grid's local list in step with what is raised.
+                var securities = InitTransXml.GetSecuritiesByBlockId(this.Block);
+                if (securities == null) {
+                    return;
+                }
+                _local_securities = securities; // 解决本地重启，fc，自定义的同步问题
+                WeldalioRiseSecuritiesEvent(_block, securities, followcode);
+                return;
+            }
+            else
+            {
+                // The generic path asks for a block-wide sort over the window and does nothing
+                // when the arguments are bad.
+                if (args.IsBad) {
+                    return;
+                }
+                var sorted_result2 = await SortHelper.BlockSortedAsync(this._block.id, args);
+                handle_multistock_request(sorted_result2);
+                return;
+            }
+        }
+    }
+}

@@ -1,0 +1,46 @@
+using System.Windows;
+using Microsoft.Expression.Drawing;
+using System.Windows.Markup;
+using Weldalio.UI;
+using System.Xml.Serialization;
+using Weldalio.Widgets;
+using Weldalio.Core;
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk;
+using Weldalio.Sdk.@base;
+using Weldalio.Sdk.DataVisualization;
+using System.Windows.Controls.Primitives;
+using Weldalio.Sdk.@global;
+using Weldalio.UI.Controls;
+using Weldalio.UI.Theme;
+using System.Windows.Controls;
+using DataVisualization.CommonPopupToolTip;
+using System.Security.AccessControl;
+using System.Timers;
+using Weldalio.EventAggragetor;
+using Weldalio.EventAggragetor.Messages.BidAskMessage;
+
+namespace Weldalio.Widgets
+{
+    /// <summary>
+    /// Handler for a change of the board's head scheme selection.
+    /// </summary>
+    internal delegate void BoadTypeChangedHandler(head_scheme_selected_change_EventArgs args);
+
+    public delegate void OnCheckChanged(int id);
+
+    /// <summary>
+    /// Order of the full-speed tick rows. It picks the edge row for the tip offset and the sell or
+    /// buy labels. The member name "discending" is used as it is spelled.
+    /// </summary>
+    public enum Index_sorting
+    {
+        ascending,
+        discending,
+    }
+
+    public enum BlockStockBarItemType
+    {
+        Simple,
+    }
+}

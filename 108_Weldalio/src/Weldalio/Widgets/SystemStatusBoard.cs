@@ -1,0 +1,132 @@
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk;
+using System.Windows.Controls;
+using System;
+using System.Windows;
+using System.Timers;
+using Weldalio.Util;
+using Weldalio.Sdk.Managers;
+using Weldalio.Sdk.Util;
+using System.Linq;
+using Weldalio.Core;
+using System.Threading.Tasks;
+using Weldalio.Core.Protocols;
+using Weldalio.Core.QuoteLib;
+
+namespace Weldalio.Widgets
+{
+    /// <summary>
+    /// Clock panel: ticks once a second, updates the time label, and once an hour (when enabled)
+    /// refreshes stock recommendations at a randomly chosen second.
+    /// </summary>
+    public class SystemStatusBoardWidget : Widget,IFunctionSettable
+    {
+        private Timer timer = new Timer();
+        private bool EnableRecommendClock = false;
+
+        /// <summary>
+        /// Seeded from the current second, so only 60 different seed sequences are possible.
+        /// </summary>
+        private static Random TimeRandom { get; set; } = new Random(DateTime.Now.Second);
+
+        public SystemStatusBoardWidget(ViewableModule parent_module) : base(parent_module)
+        {
+            Child = CreateDefaultLayout();
+        }
+
+        public override bool isLogicSealMember { get => true; set { } }
+        public weldalio_function weldalio_func
+        {
+            // The getter always returns 0. Only the enable_recommend_clock value has any effect,
+            // and once set it is never cleared.
+            get => 0;
+            set
+            {
+                if(value == weldalio_function.enable_recommend_clock)
+                {
+                    EnableRecommendClock = true;
+                }
+            }
+        }
+
+        public bool IsNeedCollectData { get; set; }
+
+        public UserControl CreateDefaultLayout()
+        {
+            Label label = new Label() { Content = DateTime.Now.ToString("HH:mm:ss") };
+            label.VerticalContentAlignment = VerticalAlignment.Center;
+            timer.Interval = 1000;
+            timer.Enabled = false;
+
+            Random randon = new Random();
+            // Offset in seconds within the hour, 0 to 299, so the refresh falls in the first five
+            // minutes. Example: 125 fires at mm:ss = 02:05 of every hour.
+            int randomTime = randon.Next(0, 5 * 60);
+            // The handler runs on a timer thread, so all label and data work is marshalled to the
+            // UI dispatcher.
+            timer.Elapsed += (object sender, ElapsedEventArgs e) =>
+            {
+
+                Dispatcher.BeginInvoke(new Action(async () =>
+                {
+                    label.Content = DateTime.Now.ToString("HH:mm:ss");
+
+                    // Minute*60+Second gives the second of the hour, 0 to 3599. The refresh fires
+                    // only when this equals randomTime exactly, so a skipped tick misses that
+                    // hour.
+                    if (EnableRecommendClock && DateTime.Now.Minute * 60 + DateTime.Now.Second == randomTime)
+                    {
+                        if (SelfStockRecommendMng.Instance.IsOpen)
+                        {
+                            await SelfStockRecommendMng.Instance.DoUpadate();
+                            SelfStockRecommendMng.Instance.NotifySecuritiesChanged();
+                        }
+                    }
+
+
+                    var markets = MarketInitial.Current.CheckLossInitialMsg(new string[] { "SH",
+                        "SZ" });
+                    if (markets.Any())
+                    {
+                        // Waits a random 0 to 59 whole seconds before raising market events. Later
+                        // ticks keep running meanwhile and can see the same markets still missing,
+                        // so events may be raised more than once.
+                        await Task.Delay(TimeRandom.Next(0, 60) * 1000);
+                        markets.ForEach(ma =>
+                        {
+                            DataService.RaiseMarketChangedEvent(ma);
+                        });
+                    }
+                }));
+
+            };
+
+            return new UserControl() { Content = label };
+        }
+
+        public override void StartDataFeed()
+        {
+            // The timer starts disabled, so no tick or refresh happens before StartDataFeed.
+            timer.Start();
+        }
+
+        public override void StopDataFeed()
+        {
+            timer.Stop();
+        }
+
+        public override void MarketChanged(string market)
+        {
+        }
+    }
+
+    public class SystemStatusBoardModule : ViewableModule
+    {
+        public override string WidgetKey => WidgetKeys.SystemStatusBoard;
+
+        public override Widget CreateWidget()
+        {
+            return new SystemStatusBoardWidget(this);
+        }
+    }
+}

@@ -1,0 +1,24 @@
+using Weldalio.Table.BaseModel;
+using System.Collections.Generic;
+
+namespace Weldalio.Widgets.WeldalioTable
+{
+    /// <summary>
+    /// 更新列宽事件
+    /// 从表格视图同步表头后保存方案
+    /// </summary>
+    public class UpdateColumnWidthStrategy : IWeldalioTableEventStrategy
+    {
+        public bool HandleEvent(WeldalioTableEventArgs args, WeldalioTableWidget weldalioTable)
+        {
+            // The view's header list becomes the business list, so both now point to the same list
+            // before the scheme is saved.
+            List<IDDtos> listAllHeaders = weldalioTable.TableView.ListAllHeaderItems;
+            weldalioTable.Bussiness.ListAllHeaderItems = listAllHeaders;
+            HeadSchemeManager.UpdateSchemeOrder(weldalioTable.Bussiness.GridIdentity, listAllHeaders);
+            weldalioTable.HeadSchemeManager.InitDicitionary(listAllHeaders);
+            weldalioTable.TableView.SetColumnsInfo(listAllHeaders);
+            return false;
+        }
+    }
+}

@@ -1,0 +1,391 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using Weldalio.DataVisualization.Interface;
+using Weldalio.Table.BaseModel;
+using Weldalio.UI;
+
+using WeldalioWindows = Weldalio.UI;
+using System.Windows.Media;
+using Weldalio.Sdk;
+
+namespace Weldalio.Widgets.WeldalioTable
+{
+    /// <summary>
+    /// Equality, hashing and ordering use only FieldID; two entries with the same ID but different
+    /// Field count as duplicates.
+    /// </summary>
+    public class FieldIdData : IComparable<FieldIdData>
+    {
+        public uint FieldID;
+        public Core.Field Field;
+
+        public int CompareTo(FieldIdData other)
+        {
+            return FieldID.CompareTo(other.FieldID);
+        }
+
+        public override bool Equals(object obj)
+        {
+            if (obj is not FieldIdData other)
+            {
+                return false;
+            }
+            return other.FieldID == this.FieldID;
+        }
+
+        public override int GetHashCode()
+        {
+            return FieldID.GetHashCode();
+        }
+    }
+
+    public class RowInfo
+    {
+        public int RowY;
+        public int RowHeight;
+    }
+
+    public class ColumnInfo
+    {
+        public double StartX;
+        public double Width;
+    }
+
+    /// <summary>
+    /// Per-redraw cache of column layout; ListColumnWidthInfo is indexed by display column index.
+    /// </summary>
+    public class TableColumnInfo
+    {
+        // 作为一个类提供一些在重绘时使用的缓存信息
+        public double VisbleColumnWidth; // 可视部分的column宽度
+        public double TotalColumnWidth;
+        public double OffsetColumn; // offset column的宽度
+        public int ForzenColumnCount; // 冻结的列数
+        public List<IDDtos> ListCurrentDisplayHeaderItems;
+        public List<ColumnInfo> ListColumnWidthInfo;
+    }
+
+    public class TableFunctionParameter
+    {
+        public Core.Block Block { set; get; }
+        public IReadOnlySet<Core.Security> SelectedSecurities { get; set; }
+        public Core.Field SortField { get; set; }
+        public Core.SortOrder SortOrder { get; set; }
+        public int RowBeginIndex { set; get; }
+        public int VisibleRowCount { get; set; }
+        public System.Windows.Controls.Panel ViewPanel { set; get; }
+        public Func<int, int, Core.SortOrder, Core.Field, Weldalio.Sdk.Datas.BlockSortType, System.Threading.Tasks.Task<ListSecuritiesAndTotalCount>> GetSecuritiesHandler { set; get; }
+
+        public IMenuFunctionHandler MenuFunctionHandler { set; get; }
+    }
+
+    public class TableBaseArgs
+    {
+        public Core.Field SortField { get; set; }
+        public Core.SortOrder SortOrder { get; set; }
+        public int RowBeginIndex;
+        public int ScreenRowCount;
+        public TableColumnInfo tableColumnInfo;
+    }
+
+    public class ColumnVisual : DrawingVisual
+    {
+        public ColumnVisual(int columnIndex)
+        {
+            ColumnIndex = columnIndex;
+        }
+
+        public int ColumnIndex { get; set; }
+        /// <summary>
+        /// colIndex must be a valid index into ListColumnWidthInfo; rows beyond listRowInfo are not
+        /// drawn.
+        /// </summary>
+        public void DoPlot(DisplayColumnData perRowDatas, int colIndex, double actualWidth, double actualHeight, TableColumnInfo columnInfo, List<RowInfo> listRowInfo, IDDtos iddtos)
+        {
+            var columnWidthInfos = columnInfo.ListColumnWidthInfo;
+            using (var dc = this.RenderOpen())
+            {
+                bool bHasClip = false;
+                // Scrolling columns are clipped to start at the right edge of the last frozen
+                // column so they never paint over frozen ones. Example: frozen columns ending at
+                // StartX 200 + Width 80 give a clip starting at x = 280.
+                if (columnInfo.ForzenColumnCount > 0 && colIndex >= columnInfo.ForzenColumnCount)
+                {
+                    int forzenColumCount = columnInfo.ForzenColumnCount;
+                    if (forzenColumCount - 1 < columnWidthInfos.Count && forzenColumCount >= 1 && listRowInfo.Count >= 1)
+                    {
+                        double maxX = columnWidthInfos[forzenColumCount - 1].StartX + columnWidthInfos[forzenColumCount - 1].Width;
+                        // Clip height is at least one row height plus 5 so the last row is not cut
+                        // off when actualHeight is small.
+                        dc.PushClip(new RectangleGeometry(new Rect(maxX, 0, Math.Max(0, actualWidth - maxX), Math.Max(actualHeight, listRowInfo[listRowInfo.Count - 1].RowHeight) + 5)));
+                        bHasClip = true;
+                    }
+                }
+                var posX = columnWidthInfos[colIndex].StartX;
+                var columnWidth = columnWidthInfos[colIndex].Width;
+                for (int i = 0; i < perRowDatas.ListCellDataBase.Count; i++)
+                {
+                    if (i >= listRowInfo.Count) break;
+                    DrawText(dc, perRowDatas.ListCellDataBase[i], iddtos, posX, listRowInfo[i].RowY, listRowInfo[i].RowHeight, columnWidth);
+                }
+                if (bHasClip)
+                {
+                    dc.Pop(); // Close the clip
+                }
+            }
+        }
+
+        public void DrawText(DrawingContext dc, CellDataBase cellData, IDDtos IDDtos, double posX, double posY, double rowHeight, double columnWidth)
+        {
+            // Empty or null text draws nothing, not even the background.
+            if (cellData == null || cellData.FormattedText == null || cellData.ShowText == null || cellData.ShowText.Length == 0)
+            {
+                return;
+            }
+
+            // 有背景颜色才填充背景颜色
+            Brush bgBrush = GetBackGroundBrush(cellData);
+            if (bgBrush != null)
+            {
+                // Offset and shrunk by 1 so the fill stays inside the grid lines drawn at +0.5.
+                dc.DrawRectangle(bgBrush, null, new Rect(posX + 1, posY + 1, columnWidth - 1, rowHeight - 1));
+            }
+
+            // A negative value marks the size as not yet measured; once set it is reused, so later
+            // text changes must reset it to a negative value.
+            if (cellData.TextHeightCache < 0)
+            {
+                cellData.TextHeightCache = cellData.FormattedText.Height;
+            }
+            if (cellData.TextWidthCache < 0)
+            {
+                cellData.TextWidthCache = cellData.FormattedText.Width;
+            }
+
+            cellData.FormattedText.MaxTextWidth = Math.Max(0, columnWidth - 8);
+            // Vertically centres the text, truncated to whole pixels. Example: rowHeight 24, text
+            // height 15 gives an offset of 4.
+            posY = posY + (int)((rowHeight - cellData.TextHeightCache) / 2);
+            if (cellData is SecurityNameCellData)
+            {
+                (cellData as SecurityNameCellData).RowHeight = rowHeight;
+            }
+            cellData.FormattedText.MaxTextHeight = rowHeight;
+            cellData.DrawText(dc, IDDtos, cellData.FormattedText, posX + 1, posY + 1, cellData.TextWidthCache);
+        }
+
+        public Brush GetBackGroundBrush(CellDataBase cellData)
+        {
+            Brush bgBrush = null;
+            // Extra takes precedence over BackgroundKey; if Extra is set without a known
+            // ForegroundKey there is no background at all.
+            if (cellData.Extra != null)
+            {
+                // 这个目前只能用于具体的基本面数据，比如涨跌颜色，在百分比和数字对比颜色对比的时候具有含义
+                if (cellData.Extra.ForegroundKey == null)
+                {
+                    return null;
+                }
+
+                if (cellData.Extra.ForegroundKey == "Rise_Brush")
+                {
+                    bgBrush = background_color_converter.Get_Rise_Brush();
+                }
+                else if (cellData.Extra.ForegroundKey == "fall_Brush")
+                {
+                    bgBrush = background_color_converter.Get_fall_Brush();
+                }
+            }
+            else if (cellData.BackgroundKey != null)
+            {
+                // One key gives a solid brush; two or more give a left-to-right gradient from the
+                // first two keys, later keys are ignored. An empty list reaches index 0 and
+                // throws.
+                if (cellData.BackgroundKey.Count == 1)
+                {
+                    bgBrush = Theme.Brushes[cellData.BackgroundKey[0]];
+                }
+                else
+                {
+                    var bgLinearGraientBrush = new LinearGradientBrush
+                    {
+                        StartPoint = new Point(0, 0),
+                        EndPoint = new Point(1, 0),
+                    };
+                    var gradientStop1 = new GradientStop
+                    {
+                        Offset = 0,
+                        Color = Theme.SolidColorBrushes[cellData.BackgroundKey[0]].Color,
+                    };
+                    var gradientStop2 = new GradientStop
+                    {
+                        Offset = 1,
+                        Color = Theme.SolidColorBrushes[cellData.BackgroundKey[1]].Color,
+                    };
+                    bgLinearGraientBrush.GradientStops.Add(gradientStop1);
+                    bgLinearGraientBrush.GradientStops.Add(gradientStop2);
+                    bgBrush = bgLinearGraientBrush;
+                }
+            }
+            return bgBrush;
+        }
+
+        /// <summary>
+        /// Opening and closing an empty context clears the previous drawing.
+        /// </summary>
+        public void PlotEmpty()
+        {
+            using (var dc = this.RenderOpen())
+            {
+            }
+        }
+    }
+
+    public class DragVisual : DrawingVisual
+    {
+        private Pen ColumnPen;
+        private Pen RowPen;
+        private Brush ColumnBrush;
+        private Brush RowBrush;
+
+        public DragVisual()
+        {
+            InitPen();
+        }
+
+        /// <summary>
+        /// The brushes are cloned before the opacity change so the shared theme brushes are not
+        /// altered, then frozen.
+        /// </summary>
+        public void InitPen()
+        {
+            ColumnPen = Theme.Pens.MakePen(BrushKeys.C1);
+            ColumnBrush = Theme.Brushes[BrushKeys.F1].Clone();
+            ColumnBrush.Opacity = 0.5;
+            ColumnBrush.Freeze();
+
+            RowPen = Theme.Pens.MakePen(BrushKeys.T4);
+            RowBrush = Theme.Brushes[BrushKeys.T3].Clone();
+            RowBrush.Opacity = 0.5;
+            RowBrush.Freeze();
+        }
+
+        /// <summary>
+        /// Draws a column outline centred on the mouse with a translucent header, and marks the
+        /// first column edge right of the dragged column's left edge as the drop position.
+        /// </summary>
+        public void PlotDragColumnRectangle(double mouseX, TableColumnInfo curScreenColumnInfo, double columnWidth, String fieldName, double actualHeight, double rowHeaderHeight)
+        {
+            var dc = this.RenderOpen();
+            dc.DrawRectangle(null, ColumnPen, new Rect(mouseX - columnWidth / 2, 0, columnWidth, actualHeight));
+
+            var ft = ChartHelpers.GetFormattedText(Theme.Languages.GetCurrentLanguageText(fieldName), Theme.Brushes[BrushKeys.DataUnchanged], Theme.Fonts.Smaller);
+            dc.DrawText(ft, new Point(mouseX + columnWidth / 2 - ft.Width, 2));
+            dc.DrawRectangle(ColumnBrush, null, new Rect(mouseX - columnWidth / 2, 0, columnWidth, rowHeaderHeight));
+
+            foreach (var columnInfo in curScreenColumnInfo.ListColumnWidthInfo)
+            {
+                if (columnInfo.StartX > mouseX - columnWidth / 2)
+                {
+                    dc.DrawRectangle(null, ColumnPen, new Rect(columnInfo.StartX, 0, 1, rowHeaderHeight));
+                    break;
+                }
+            }
+            dc.Close();
+        }
+
+        public void Clear()
+        {
+            using (var dc = this.RenderOpen())
+            {
+            }
+        }
+
+        /// <summary>
+        /// listRowY must be non-empty; the first row's height is used as the dragged row's height.
+        /// </summary>
+        public void PlotDragRowRectangle(double mouseY, String showText, double actualWidth, List<RowInfo> listRowY)
+        {
+            var dc = this.RenderOpen();
+            dc.DrawRectangle(RowBrush, null,
+                             new Rect(0, mouseY - listRowY[0].RowHeight / 2,
+                                      actualWidth, listRowY[0].RowHeight));
+
+            var ft = ChartHelpers.GetFormattedText(Theme.Languages.GetCurrentLanguageText(showText), Theme.Brushes[BrushKeys.SecurityName], Theme.Fonts.Normal);
+            dc.DrawText(ft, new Point(0, mouseY - listRowY[0].RowHeight / 2 + 3));
+            var showLine = false;
+            var index = 0;
+            foreach (var row in listRowY)
+            {
+                // The drop line goes at the top of the row under the mouse; if the mouse is over
+                // no row no line is drawn.
+                if (mouseY >= row.RowY && mouseY <= row.RowY + row.RowHeight)
+                {
+                    showLine = true;
+                    break;
+                }
+                ++index;
+            }
+
+            if (showLine)
+            {
+                dc.DrawLine(RowPen, new Point(0, listRowY[index].RowY), new Point(actualWidth, listRowY[index].RowY));
+            }
+
+            dc.Close();
+        }
+    }
+
+    public class GridLineVisual : DrawingVisual
+    {
+        public GridLineVisual()
+        {
+        }
+        /// <summary>
+        /// A theme change is detected in LinePen by comparing colours; replacing the pen instead of
+        /// mutating it keeps lines drawn earlier from mixing two colours.
+        /// </summary>
+        private Pen _linePen; // 标题线的颜色，如果需要动态修改_linePen的颜色，不要直接修改_linePen变量内部的颜色，重新赋值给_linePen，否则可能导致两条横线，一条横线用白色背景，一条用灰色背景的问题。
+
+        public Pen LinePen
+        {
+            get
+            {
+                if (_linePen is null || _linePen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.L1]) == false)
+                {
+                    _linePen = Theme.Pens.MakePen(BrushKeys.L1);
+                }
+                return _linePen;
+            }
+        }
+
+        public void DoPlot(double rowHeaderHeight, double ActualWidth, double ActualHeight, TableColumnInfo columnInfo, List<RowInfo> listRowInfo)
+        {
+            DrawingContext dc = RenderOpen();
+            // The +0.5 puts 1-pixel lines on pixel centres so they render sharp rather than
+            // blurred over two pixels.
+            dc.DrawLine(LinePen, new System.Windows.Point(0, (int)rowHeaderHeight + 0.5), new System.Windows.Point(ActualWidth, (int)rowHeaderHeight + 0.5));
+
+            double lastY = 0d;
+            // Row 0 starts under the header line, so horizontal lines begin at row 1; lastY ends
+            // at the top of the last row and bounds the vertical lines.
+            for (int i = 1; i < listRowInfo.Count; ++i)
+            {
+                lastY = listRowInfo[i].RowY + 0.5;
+                dc.DrawLine(LinePen, new System.Windows.Point(0, lastY), new System.Windows.Point(ActualWidth, lastY));
+            }
+
+            foreach (var columnInfo1 in columnInfo.ListColumnWidthInfo)
+            {
+                // 画竖线
+                if (columnInfo1.StartX + columnInfo1.Width < 0) continue;
+                if (columnInfo1.StartX + columnInfo1.Width > ActualWidth) break;
+                dc.DrawLine(LinePen, new System.Windows.Point(columnInfo1.StartX + columnInfo1.Width + 0.5, 0), new System.Windows.Point(columnInfo1.StartX + columnInfo1.Width + 0.5, lastY));
+            }
+
+            dc.Close();
+        }
+    }
+}

@@ -1,0 +1,758 @@
+using Weldalio.Core;
+using Weldalio.Core.Common;
+using Weldalio.Core.Framework;
+using Weldalio.Sdk;
+using Weldalio.UI;
+using Weldalio.UI.Framework;
+using Weldalio.UI.ThemeManager;
+using Weldalio.Widgets;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media;
+
+namespace Weldalio.Widgets
+{
+    public class column_series : BaseSeries, INewThemeColorChangedInterface
+    {
+        public bool is_zero_mode;
+
+        public bool is_little_column;
+
+        public bool is_qzx_column;
+
+        private static string RiseBrushkey = BrushKeys.F1;
+
+        private static WeldalioPen RisePen = new WeldalioPen() { Brushkey = BrushKeys.CandleRise };
+
+        private static WeldalioPen FallPen = new WeldalioPen() { Brushkey = BrushKeys.CandleFall };
+
+        private static WeldalioPen UnchangedPen = new WeldalioPen() { Brushkey = BrushKeys.DataUnchanged };
+
+        private bool isDrawCapitalWareHouseColumn;
+
+        private bool _is_draw_vr_volume = true;
+
+        private Period _candle_period = Periods.day;
+
+        public DateTime volume_last_time;
+
+        public column_series()
+        {
+        }
+
+        private void HandleColorProfileChanged(object sender, EventArgs e)
+        {
+            replot();
+        }
+
+        public void HandleThemeColorChanged()
+        {
+            DoThemeColorChanged();
+        }
+
+        public override void DoThemeColorChanged()
+        {
+            replot();
+        }
+
+        public bool IsDrawCapitalWareHouseColumn
+        {
+            get
+            {
+                return isDrawCapitalWareHouseColumn;
+            }
+            set
+            {
+                isDrawCapitalWareHouseColumn = value;
+            }
+        }
+
+        public bool is_draw_vr_volume
+        {
+            get
+            {
+                return _is_draw_vr_volume;
+            }
+            set
+            {
+                _is_draw_vr_volume = value;
+            }
+        }
+
+        public Period volume_candle_period
+        {
+            get
+            {
+                return _candle_period;
+
+            }
+            set
+            {
+                _candle_period = value;
+            }
+        }
+
+        public Tuple<Point, Point> column_point_to_drawing_point(column_point ppt, Point offset_point, double width, double height)
+        {
+            double num = Misc.fix_position_value(width * parent_canvas.axis_x.value_to_ratio(ppt.date_time, -1.0)) + offset_point.X + 0.5;
+            double num2 = Misc.fix_position_value(height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.begin_value, double.NaN))) + offset_point.Y;
+            double num3 = Misc.fix_position_value(height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.end_value, double.NaN))) + offset_point.Y;
+            Point item = new Point(num, num2);
+            Point item2 = new Point(num, num3);
+            return new Tuple<Point, Point>(item, item2);
+        }
+
+        public Tuple<Point, Point> column_point_to_drawing_point_candle(column_point ppt, Point offset_point, double width, double height)
+        {
+            double num = Misc.fix_position_value(width * parent_canvas.axis_x.value_to_ratio(ppt.date_time, -1.0)) + offset_point.X + 0.5;
+            double num2 = Misc.fix_delta_yvalue(height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.begin_value, double.NaN))) + offset_point.Y;
+            double num3 = Misc.fix_delta_yvalue(height * (1.0 - parent_canvas.axis_y.value_to_ratio(ppt.end_value, double.NaN))) + offset_point.Y;
+            Point item = new Point(num, num2);
+            Point item2 = new Point(num, num3);
+            return new Tuple<Point, Point>(item, item2);
+        }
+
+        public override Point get_move_next_point(int offest, DateTime date_time, ref double value)
+        {
+            if (parent_canvas.main_series.series_data == null)
+            {
+                return new Point(0.0, 0.0);
+            }
+            List<column_point> points = ((parent_canvas.main_series.series_data as column_series_data)).points;
+            List<date_to_value_point> list = new List<date_to_value_point>();
+            foreach (column_point item in points)
+            {
+                list.Add(new date_to_value_point(item.date_time, item.end_value));
+            }
+            int number = TimeIndexSearch(list, 0, list.Count - 1, date_time);
+            int indexnum = 0;
+            if (offest == -1)
+            {
+                indexnum = number - 1;
+            }
+            else if (offest == 1)
+            {
+                indexnum = number + 1;
+            }
+            else if (offest == -1000)
+            {
+                indexnum = 0;
+            }
+            else if (offest == 1000)
+            {
+                indexnum = list.Count - 1;
+            }
+            if (indexnum < 0)
+            {
+                indexnum = 0;
+            }
+            if (indexnum > list.Count - 1)
+            {
+                indexnum = list.Count - 1;
+            }
+            Point result = new Point(0.0, 0.0);
+            if (list.Count == 0)
+            {
+                return result;
+            }
+            if (parent_canvas.main_series.family == chart_family.trend || parent_canvas.main_series.family == chart_family.time_series)
+            {
+                result = point_to_trend_crosee_line_drawing_point(list.Count - 1, list[indexnum].value, list[indexnum].date);
+                value = list[indexnum].value;
+            }
+            else
+            {
+                result = point_to_candle_crosee_line_drawing_point(indexnum, points[indexnum].end_value, ((parent_canvas.main_series.series_data as column_series_data)).stick_width, ((parent_canvas.main_series.series_data as column_series_data)).stick_interval);
+                value = points[indexnum].end_value;
+            }
+            return result;
+        }
+
+        public override int move_mouse_offset(int offset, bool is_mouse_over, DateTime date_time)
+        {
+            List<column_point> points = ((parent_canvas.main_series.series_data as column_series_data)).points;
+            List<date_to_value_point> list = new List<date_to_value_point>();
+            foreach (column_point item in points)
+            {
+                list.Add(new date_to_value_point(item.date_time, item.end_value));
+            }
+            if (parent_canvas.main_series.family == chart_family.trend)
+            {
+                return move_trend_series_crosee_line_with_offset(offset, list, ((parent_canvas.main_series.series_data as column_series_data)).stick_width, ((parent_canvas.main_series.series_data as column_series_data)).stick_interval, is_mouse_over, date_time);
+            }
+            if (parent_canvas.main_series.family == chart_family.time_series)
+            {
+                return move_trade_series_crosee_line_with_offset(offset, list, 0.0, 0.0, is_mouse_over, date_time);
+            }
+            return move_candle_series_crosee_line_with_offset(offset, list, ((parent_canvas.main_series.series_data as column_series_data)).stick_width, ((parent_canvas.main_series.series_data as column_series_data)).stick_interval, is_mouse_over, date_time);
+        }
+
+        private void candle_plot(ISeriesData series_data)
+        {
+            if (series_data == null || series_data.is_empty || !(series_data is column_series_data))
+            {
+                RenderOpen().Close();
+                return;
+            }
+            Rect plot_area = parent_canvas.plot_area;
+            Point topLeft = plot_area.TopLeft;
+            plot_area = parent_canvas.plot_area;
+            double width = plot_area.Width;
+            plot_area = parent_canvas.plot_area;
+            double height = plot_area.Height;
+            column_series_data column_series_data = (series_data as column_series_data);
+            int num = 0;
+            int count = column_series_data.points.Count;
+            // Number of column slots that fit across the plot area; the draw loop stops at this
+            // index, so points beyond it are never drawn.
+            int num2 = (int)(width / (column_series_data.stick_width + column_series_data.stick_interval));
+            if (count > 0)
+            {
+                // Thinning stride: when columns are narrower than a pixel and there are more than
+                // 100 spare slots, only every num-th point is drawn. For example, width 0.3 and
+                // interval 0.2 give (int)(1/0.5)*2 = 4.
+                if (column_series_data.stick_width < 1.0 && num2 > count + 100)
+                {
+                    num = (int)(1.0 / (column_series_data.stick_width + column_series_data.stick_interval)) * 2;
+                }
+                else
+                {
+                    // With a single point this divides by zero and gives infinity, so num becomes
+                    // 0 and no thinning happens.
+                    double num3 = parent_canvas.ActualWidth / (double)(count - 1);
+                    num = (int)(1.0 / num3) * 4;
+                }
+            }
+            DrawingContext drawingContext = RenderOpen();
+            // The x axis is filled from the points only when it is still empty, so an axis that
+            // was already set up keeps its own dates.
+            if (parent_canvas.axis_x.is_empty())
+            {
+                foreach (column_point point in column_series_data.points)
+                {
+                    parent_canvas.axis_x.add(point.date_time);
+                }
+                parent_canvas.plot_gridlines();
+                parent_canvas.plot_axes();
+            }
+            int num4 = 0;
+            double num5 = 0.0;
+            plot_area = parent_canvas.plot_area;
+            double x = plot_area.TopLeft.X;
+            double highest = column_series_data.highest;
+            double stick_width = column_series_data.stick_width;
+            // X of the first column's centre; each column is offset from it by its slot index
+            // times (stick_width + stick_interval).
+            double num6 = x + stick_width / 2.0;
+            Pen val = RisePen.FormatPen();
+            Pen val2 = FallPen.FormatPen();
+            foreach (column_point point2 in column_series_data.points)
+            {
+                if (num4 == num2)
+                {
+                    break;
+                }
+                // A NaN point still uses up a slot, so the counter moves on and later columns keep
+                // their positions.
+                if (double.IsNaN(point2.end_value))
+                {
+                    num4++;
+                    continue;
+                }
+                // Thinned-out points still advance the counter, but the highest value is always
+                // drawn so the peak column is never dropped.
+                if (num > 0 && num4 % num != 0 && point2.end_value != highest)
+                {
+                    num4++;
+                    continue;
+                }
+                double x2 = (double)num4 * (column_series_data.stick_width + column_series_data.stick_interval) + parent_canvas.default_margin_x + num6;
+                Tuple<Point, Point> tuple = column_point_to_drawing_point_candle(point2, topLeft, width, height);
+                Point item = tuple.Item1;
+                Point item2 = tuple.Item2;
+                item.X = x2;
+                item2.X = x2;
+                Pen val3 = val;
+                // A zero-height column cannot be drawn as a rectangle, so it is drawn as a
+                // horizontal line across the stick width instead.
+                if (tuple.Item1.Y == tuple.Item2.Y)
+                {
+                    item2.X -= stick_width / 2.0 + 0.5;
+                    item.X += stick_width / 2.0 - 1.5;
+                    if (!double.IsNaN(point2.close_price) && !double.IsNaN(point2.open_price))
+                    {
+                        // Both price branches use the rise pen, so a flat column with prices
+                        // always draws in the rise colour. An unchanged close draws nothing.
+                        if (point2.close_price > point2.open_price)
+                        {
+                            drawingContext.DrawLine(val, Misc.fix_y_point(item), Misc.fix_y_point(item2));
+                        }
+                        else if (point2.close_price < point2.open_price)
+                        {
+                            drawingContext.DrawLine(val, Misc.fix_y_point(item), Misc.fix_y_point(item2));
+                        }
+                    }
+                    else if (!double.IsNaN(point2.begin_value) && !double.IsNaN(point2.end_value))
+                    {
+                        if (point2.end_value > 0.0)
+                        {
+                            drawingContext.DrawLine(val, Misc.fix_y_point(item), Misc.fix_y_point(item2));
+                        }
+                        else if (point2.end_value < 0.0)
+                        {
+                            drawingContext.DrawLine(val2, Misc.fix_y_point(item), Misc.fix_y_point(item2));
+                        }
+                    }
+                    num4++;
+                    continue;
+                }
+                if (tuple.Item1.Y < tuple.Item2.Y)
+                {
+                    val3 = val2;
+                }
+                // Families other than candle get a simple vertical line rather than a filled body.
+                if (family != chart_family.candle)
+                {
+                    drawingContext.DrawLine(val3, Misc.fix_new_point(item), Misc.fix_new_point(item2));
+                    num4++;
+                    continue;
+                }
+                bool flag = true;
+                Brush brush = val.Brush;
+                Brush brush2 = val2.Brush;
+                Brush brush3 = brush;
+                if (!double.IsNaN(point2.close_price) && !double.IsNaN(point2.open_price))
+                {
+                    // A close within 1E-05 of the open counts as unchanged and is coloured against
+                    // the previous close (num5). num5 starts at 0, so the first such bar with a
+                    // positive close is treated as a rise.
+                    if (point2.close_price - point2.open_price < 1E-05 && point2.close_price - point2.open_price > -1E-05)
+                    {
+                        if (point2.close_price > num5)
+                        {
+                            brush3 = brush;
+                        }
+                        else
+                        {
+                            brush3 = brush2;
+                            flag = false;
+                        }
+                    }
+                    else if (point2.close_price > point2.open_price)
+                    {
+                        brush3 = brush;
+                    }
+                    else
+                    {
+                        brush3 = brush2;
+                        flag = false;
+                    }
+                    // num5 is updated only for points with both prices, so the comparison uses the
+                    // last priced point.
+                    num5 = point2.close_price;
+                }
+                else if (!double.IsNaN(point2.begin_value) && !double.IsNaN(point2.end_value))
+                {
+                    if (point2.end_value >= 0.0)
+                    {
+                        brush3 = brush;
+                    }
+                    else
+                    {
+                        brush3 = brush2;
+                        flag = false;
+                    }
+                }
+                if (brush3 == brush2)
+                {
+                    val3 = val2;
+                }
+                if (is_little_column)
+                {
+                    item.X -= 1.0;
+                    item2.X -= 1.0;
+                    drawingContext.DrawLine(val3, Misc.fix_new_point(item), Misc.fix_new_point(item2));
+                    num4++;
+                    continue;
+                }
+                item2.X -= stick_width / 2.0 + 0.5;
+                item.X += stick_width / 2.0 - 1.5;
+                // A dashed estimate of the full day's volume is drawn only on the last point, for
+                // daily periods, when that point is today and the capital-warehouse mode is off.
+                if (column_series_data.points.IndexOf(point2) == column_series_data.points.Count - 1 && is_show && _is_draw_vr_volume && volume_candle_period == Periods.day && !IsDrawCapitalWareHouseColumn)
+                {
+                    DateTime d = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day);
+                    if (point2.date_time == d)
+                    {
+                        // Scales the partial volume by 241 over the minutes traded so far. For
+                        // example, 1000 after 60 minutes gives 1000*241/60 ≈ 4017. Zero minutes
+                        // would give infinity.
+                        double num7 = point2.end_value * 241.0 / Weldalio.Sdk.Misc.OS.minutes;
+                        Tuple<Point, Point> tuple2 = column_point_to_drawing_point_candle(new column_point(point2.begin_value, num7, point2.date_time, point2.open_price, point2.close_price, ""), topLeft, width, height);
+                        Point item3 = tuple2.Item1;
+                        Point item4 = tuple2.Item2;
+                        item3.X = x2;
+                        item4.X = x2;
+                        item4.X -= stick_width / 2.0 + 0.5;
+                        item3.X += stick_width / 2.0 - 1.5;
+                        DoubleCollection val4 = new DoubleCollection
+                        {
+                            4.0,
+                            2.0
+                        };
+                        Pen val5 = Theme.Pens.MakePen(BrushKeys.SecurityName, _line_width, new DashStyle(val4, 0.0));
+                        // The dashed box is skipped when the estimate equals the actual value,
+                        // such as once the session is complete.
+                        if (Math.Abs(num7 - point2.end_value) > 1E-05)
+                        {
+                            drawingContext.DrawRectangle(null, val5, new Rect(item4, item3));
+                        }
+                    }
+                }
+                // In capital-warehouse mode colour depends only on the value: below 50 uses the
+                // fall pen, otherwise the rise pen. This overrides the price-based colour.
+                if (IsDrawCapitalWareHouseColumn)
+                {
+                    if (point2.end_value < 50.0)
+                    {
+                        brush3 = val2.Brush;
+                        val3 = val2;
+                    }
+                    else
+                    {
+                        brush3 = val.Brush;
+                        val3 = val;
+                        flag = false;
+                    }
+                    if (point2.end_value.Equals(100.0))
+                    {
+                        item2.Y += 1.0; // 加1个像素，让柱子和最下方的线重合
+                    }
+                    // A zero value is not drawn. A qzx column is skipped when it collapses onto
+                    // the bottom edge of the plot.
+                    if (!point2.end_value.Equals(0.0) && (!is_qzx_column || item.Y != item2.Y || item.Y != topLeft.Y + height))
+                    {
+                        drawingContext.DrawRectangle(brush3, val3, new Rect(item2, item));
+                    }                    
+                }
+                else if (!is_qzx_column || item.Y != item2.Y || item.Y != topLeft.Y + height)
+                {
+                    // flag is true for rising columns, which are filled with the RiseBrushkey
+                    // brush and outlined with the rise pen. Falling columns are filled and
+                    // outlined with the fall pen.
+                    if (flag)
+                    {
+                        drawingContext.DrawRectangle(Theme.Brushes[RiseBrushkey], val, new Rect(item2, item));
+                    }
+                    else
+                    {
+                        drawingContext.DrawRectangle(val2.Brush, val2, new Rect(item2, item));
+                    }
+                }
+                num4++;
+            }
+            drawingContext.Close();
+        }
+
+        public override DateTime GetLastTime()
+        {
+            // Any failure while reading the series gives default(DateTime) instead of an
+            // exception.
+            try
+            {
+                if (!(parent_canvas.main_series.series_data is column_series_data))
+                {
+                    return default(DateTime);
+                }
+                List<column_point> points = ((parent_canvas.main_series.series_data as column_series_data)).points;
+                if (points.Count > 0)
+                {
+                    return points.Last().date_time;
+                }
+                return default(DateTime);
+            }
+            catch
+            {
+                return default(DateTime);
+            }
+        }
+
+        /// <summary>
+        /// Fixed nine-bar distribution chart: the first four bars use the fall colour, the fifth is
+        /// orange, and the rest use the rise colour.
+        /// </summary>
+        private void invest_plot(ISeriesData series_data)
+        {
+            if (series_data == null || series_data.is_empty || !(series_data is column_series_data))
+            {
+                RenderOpen().Close();
+                return;
+            }
+            Point topLeft = parent_canvas.plot_area.TopLeft;
+            double width = parent_canvas.plot_area.Width;
+            double height = parent_canvas.plot_area.Height;
+            column_series_data column_series_data = (series_data as column_series_data);
+            // Bar width and gap each take 1/18 of the width less 10, so 9 bars with 9 gaps fill
+            // the area. For example, width 370 gives 20 each.
+            double stick_interval2 = (width - 10.0) / 18.0;
+            column_series_data.stick_interval = stick_interval2;
+            column_series_data.stick_width = (width - 10.0) / 18.0;
+            DrawingContext drawingContext = RenderOpen();
+            if (parent_canvas.axis_x.is_empty())
+            {
+                for (int i = 0; i < 9; i++)
+                {
+                    // The x axis gets nine tick-based placeholder times, 0 to 8, only as slot
+                    // positions.
+                    DateTime time = new DateTime(i);
+                    parent_canvas.axis_x.add(time);
+                }
+                parent_canvas.axis_y.format_string = "F0";
+            }
+            // Nothing can be placed without a y range. The drawing context is left open in this
+            // case.
+            if (parent_canvas.axis_y.ranges.Count == 0)
+            {
+                return;
+            }
+            parent_canvas.plot_gridlines();
+            parent_canvas.plot_axes();
+            int num = 0;
+            int num2 = (int)(width / (column_series_data.stick_width + column_series_data.stick_interval));
+            double x = parent_canvas.plot_area.TopLeft.X;
+            double stick_width = column_series_data.stick_width;
+            double num3 = x + stick_width / 2.0;
+            Pen val = RisePen.FormatPen();
+            Pen val2 = FallPen.FormatPen();
+            foreach (column_point point in column_series_data.points)
+            {
+                if (num == num2)
+                {
+                    break;
+                }
+                if (double.IsNaN(point.end_value))
+                {
+                    num++;
+                    continue;
+                }
+                // A bar whose begin and end are both zero is skipped but keeps its slot, so
+                // colours stay tied to position.
+                if (point.begin_value == 0.0 && point.end_value == 0.0)
+                {
+                    num++;
+                    continue;
+                }
+                double x2 = (double)num * (column_series_data.stick_width + column_series_data.stick_interval) + parent_canvas.default_margin_x + num3;
+                Tuple<Point, Point> tuple = column_point_to_drawing_point(point, topLeft, width, height);
+                Point item = tuple.Item1;
+                Point item2 = tuple.Item2;
+                item.X = Misc.fix_delta_value(x2) + 0.5;
+                item2.X = Misc.fix_delta_value(x2 + column_series_data.stick_width) + 0.5;
+                item.Y += 0.5;
+                item2.Y += 0.5;
+                Rect val3 = new Rect(item, item2);
+                if (num < 4)
+                {
+                    drawingContext.DrawRectangle(val2.Brush, val2, val3);
+                }
+                else if (num == 4)
+                {
+                    drawingContext.DrawRectangle(Brushes.Orange, Factory.CreateFrozenPen(Brushes.Orange, 1.0, null), val3);
+                }
+                else
+                {
+                    drawingContext.DrawRectangle(val.Brush, val, val3);
+                }
+                FormattedText val4 = Theme.Fonts.MakeFormattedText(point.end_value.ToString(), Theme.Brushes[BrushKeys.C2], Constants.LabelFontSize);
+                // Label width is estimated as 7 px per integer digit. For example, 345 gives 3*7 =
+                // 21, so the text is shifted left by about 10 px. A value of 0 or less makes Log10
+                // non-finite.
+                int num4 = ((int)Math.Log10(point.end_value) + 1) * 7;
+                Point val5 = new Point(val3.Left + val3.Width / 2.0 - num4 / 2, val3.Top - 15.0);
+                drawingContext.DrawText(val4, val5);
+                num++;
+            }
+            drawingContext.Close();
+        }
+
+        public override void plot(ISeriesData series_data)
+        {
+            if (!parent_canvas.IsVisible)
+            {
+                return;
+            }
+            if (series_data == null || series_data.is_empty)
+            {
+                RenderOpen().Close();
+                return;
+            }
+            // Data that is not column data only updates the axes; main_column data seeds the x
+            // axis dates when it is empty.
+            if (!(series_data is column_series_data))
+            {
+                if (parent_canvas.axis_x.is_empty() && series_data is main_column_series_data)
+                {
+                    foreach (main_column_point point in (series_data as main_column_series_data).points)
+                    {
+                        parent_canvas.axis_x.add(point.date_time);
+                    }
+                }
+                DrawingContext drawingContext2 = RenderOpen();
+                parent_canvas.plot_gridlines();
+                parent_canvas.plot_axes();
+                drawingContext2.Close();
+                return;
+            }
+            Point topLeft = parent_canvas.plot_area.TopLeft;
+            double width = parent_canvas.plot_area.Width;
+            double height = parent_canvas.plot_area.Height;
+            // Candle, invest and hlz families have their own routines, and each opens its own
+            // drawing context.
+            if (family == chart_family.candle)
+            {
+                candle_plot(series_data);
+                return;
+            }
+            if (family == chart_family.invest)
+            {
+                invest_plot(series_data);
+                return;
+            }
+            if (family == chart_family.hlz)
+            {
+                hlz_plot(series_data);
+                return;
+            }
+            column_series_data column_series_data = (series_data as column_series_data);
+            int num = 0;
+            if (parent_canvas.axis_x.get_count() > 0)
+            {
+                // Thinning stride from pixels per axis point. It is non-zero only when points are
+                // denser than one per pixel, for example 0.25 px gives every 4th point.
+                double num2 = parent_canvas.ActualWidth / (double)(parent_canvas.axis_x.get_count() - 1);
+                num = (int)(1.0 / num2);
+            }
+            if (family == chart_family.time_series)
+            {
+                num = 0;
+            }
+            int num3 = 0;
+            DrawingContext drawingContext = RenderOpen();
+
+            
+            parent_canvas.plot_gridlines();
+            parent_canvas.plot_axes();
+            column_point column_point2 = null;
+            Pen val = RisePen.FormatPen();
+            Pen val2 = FallPen.FormatPen();
+            Pen val3 = UnchangedPen.FormatPen();
+            foreach (column_point point2 in column_series_data.points)
+            {
+                if (num > 0 && num3 % num != 0)
+                {
+                    num3++;
+                    continue;
+                }
+                num3++;
+                Tuple<Point, Point> tuple = column_point_to_drawing_point(point2, topLeft, width, height);
+                Pen val4 = val;
+                if (tuple.Item1.Y < tuple.Item2.Y)
+                {
+                    val4 = val2;
+                }
+                // Only points with a close price are drawn. Their colour comes from the change in
+                // close, or in zero mode from the sign of the close; an unchanged close uses the
+                // unchanged pen.
+                if (!double.IsNaN(point2.close_price))
+                {
+                    val4 = val3;
+                    if (column_point2 != null && ((column_point2.close_price - point2.close_price) > 1E-05 || (column_point2.close_price - point2.close_price) < -1E-05))
+                    {
+                        if (is_zero_mode)
+                        {
+                            if (point2.close_price > 0.0)
+                            {
+                                val4 = val;
+                            }
+                            else
+                            {
+                                val4 = val2;
+                            }
+                        }
+                        else if (point2.close_price > column_point2.close_price)
+                        {
+                            val4 = val;
+                        }
+                        else
+                        {
+                            val4 = val2;
+                        }
+                    }
+                    column_point2 = point2;
+                    // A positive value shorter than one pixel is drawn as a 1 px stub so it stays
+                    // visible.
+                    if (point2.end_value > 0.0 && Math.Abs(tuple.Item2.Y - tuple.Item1.Y) < 1.0)
+                    {
+                        drawingContext.DrawLine(val4, tuple.Item1, new Point(tuple.Item1.X, tuple.Item1.Y - 1.0));
+                    }
+                    else
+                    {
+                        drawingContext.DrawLine(val4, tuple.Item1, tuple.Item2);
+                    }
+                }
+            }
+            drawingContext.Close();
+        }
+
+        public void hlz_plot(ISeriesData series_data)
+        {
+            if (!parent_canvas.IsVisible)
+            {
+                return;
+            }
+            if (series_data == null || series_data.is_empty || !(series_data is column_series_data))
+            {
+                RenderOpen().Close();
+                return;
+            }
+            Point topLeft = parent_canvas.plot_area.TopLeft;
+            double width = parent_canvas.plot_area.Width;
+            double height = parent_canvas.plot_area.Height;
+            column_series_data column_series_data = (series_data as column_series_data);
+            DrawingContext drawingContext = RenderOpen();
+            Pen val = new WeldalioPen
+            {
+                Brushkey = BrushKeys.Red6
+            }.FormatPen();
+            Pen val2 = new WeldalioPen
+            {
+                Brushkey = BrushKeys.Green5
+            }.FormatPen();
+            Pen val3 = UnchangedPen.FormatPen();
+            foreach (column_point point in column_series_data.points)
+            {
+                Tuple<Point, Point> tuple = column_point_to_drawing_point(point, topLeft, width, height);
+                Pen val4 = val;
+                if (tuple.Item1.Y < tuple.Item2.Y)
+                {
+                    val4 = val2;
+                }
+                // Colour depends only on the sign of close_price; the earlier direction-based
+                // choices are overwritten.
+                val4 = val3;
+                if (point.close_price > 0.0)
+                {
+                    val4 = val;
+                }
+                else
+                {
+                    val4 = val2;
+                }
+                drawingContext.DrawLine(val4, tuple.Item1, tuple.Item2);
+            }
+            drawingContext.Close();
+        }
+    }
+}

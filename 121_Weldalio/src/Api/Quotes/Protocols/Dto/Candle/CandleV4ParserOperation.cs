@@ -1,0 +1,67 @@
+using System.Text.Json;
+using Weldalio.Api.Quotes.Protocols.Api.Define;
+using Weldalio.Api.Quotes.Protocols.Api.Helper;
+using Weldalio.Core;
+using Weldalio.Core.Helpers;
+using Weldalio.Core.Interfaces.Interface.Reponse;
+using Weldalio.Core.Interfaces.Parser;
+using Weldalio.Core.Interfaces.Response;
+using Weldalio.Core.Protocols.Slot;
+using Weldalio.Core.Protocols.Slot.GMS;
+
+namespace Weldalio.Api.Quotes.Protocols.Dto.Candle;
+
+class CandleV4ParserOperation : ICandleParser
+{
+    public ICandleReplyData CreateReplyInstance(Security security, int count)
+    {
+        return new CandleMarketReplyData(security, count);
+    }
+
+    /// <summary>
+    /// data is replaced rather than filled. The first entry that yields a non-null instance wins,
+    /// and later entries are ignored. If every entry yields null, data ends as null. An empty array
+    /// leaves it unchanged.
+    /// </summary>
+    public void Parse(IResponse response, ref ICandleReplyData data)
+    {
+        // data is not checked for null here, because it is assigned below.
+        if (response.IsBad || response is not DataResponseSlot { Pack: GmsBinaryPack gmsBinaryPack })
+            return;
+
+        var jsonDocument = JsonHelper.Parse(gmsBinaryPack.SourcePack.Body);
+        try
+        {
+            if (jsonDocument == null || !jsonDocument.IsResponseOK())
+            {
+                ResponseHelpser.PrintPackErrorMessage(gmsBinaryPack);
+                return;
+            }
+
+            var dataElement = jsonDocument.RootElement.GetProperty(ResponseDefinition.Data);
+            // Both the data and quote_data nodes must exist, or GetProperty throws.
+            var quoteElement = dataElement.GetProperty(ResponseDefinition.QuoteData);
+
+            if (quoteElement.ValueKind != JsonValueKind.Array)
+            {
+                return;
+            }
+
+            foreach (JsonElement info in quoteElement.EnumerateArray())
+            {
+                // CreateReplyInstance serves as the factory, so the result is a
+                // CandleMarketReplyData sized by the helper.
+                data = CommonParseHelper.ParseTimeTableV4Data(info, CreateReplyInstance);
+
+                if (data != null)
+                {
+                    return;
+                }
+            }
+        }
+        finally
+        {
+            jsonDocument?.Dispose();
+        }
+    }
+}

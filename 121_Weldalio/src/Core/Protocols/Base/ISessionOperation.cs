@@ -1,0 +1,10 @@
+namespace Weldalio.Core.Protocols.Base
+{
+    public interface ISessionOperation
+    {
+        /// <summary>
+        /// 创建IBinaryPackClient的方式
+        /// </summary>
+        IBinaryPackClient CreateBinaryClient(string tagString);
+    }
+}
