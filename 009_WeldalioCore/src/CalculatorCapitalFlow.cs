@@ -16,7 +16,7 @@ namespace Weldalio.Core
         /// inflow, four outflow, then float value), Big reads five (two, two, float value), any
         /// other size reads three (inflow, outflow, float value).
         /// </summary>
-        public CalculatorCapitalFlow(QuoteField calcId, CalculatorCapitalFlowMoneySize size, CalculatorCapitalFlowDataType type, QuoteField[] list)
+        public CalculatorCapitalFlow(QuoteField calcId, CalculatorCapitalFlowMoneySize size, CalculatorCapitalFlowDataType type, params QuoteField[] list)
             : base(calcId, list, null)
         {
             _Size = size;
@@ -43,7 +43,7 @@ namespace Weldalio.Core
 
                 // For All, inflow is the sum of the first four fields and outflow the sum of the
                 // next four; for example 10 + 20 + 30 + 40 gives an inflow of 100.
-                if (_Size == CalculatorCapitalFlowMoneySize.All)
+                if (_Size == CalculatorCapitalFlowMoneySize.ALL)
                 {
                     object SuperPurchaseAmountTransaction = DataPool.GetValue(security, _QuoteList[0]);
                     object SuperSaleAmountTransaction = DataPool.GetValue(security, _QuoteList[1]);
@@ -181,7 +181,7 @@ namespace Weldalio.Core
         /// Batch form of the same calculation that reads fields from a preloaded dictionary instead
         /// of DataPool; a missing security returns NaN.
         /// </summary>
-        public object Calculator(Security security, Dictionary<Security, Dictionary<Weldalio.Core.DataModel.Field, object>> data)
+        public object Calculator(Security security, Dictionary<Security, Dictionary<Field, object>> data)
         {
             #region 计算
 
@@ -200,7 +200,7 @@ namespace Weldalio.Core
                 Bills = null;
 
 
-                if (_Size == CalculatorCapitalFlowMoneySize.All)
+                if (_Size == CalculatorCapitalFlowMoneySize.ALL)
                 {
                     // A missing field key throws KeyNotFoundException here, which the catch below
                     // turns into NaN.

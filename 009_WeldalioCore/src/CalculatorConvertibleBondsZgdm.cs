@@ -17,7 +17,7 @@ namespace Weldalio.Core
         {
             try
             {
-                Security relSecurity = this.CalculatorCenter.BondsQuery(security);
+                Security relSecurity = CalculatorCenter.BondsQuery(security);
                 return relSecurity.Code.ToString();
 
             }

@@ -28,7 +28,7 @@ namespace Weldalio.Core
             set { defaultAttributes = value; }
         }
 
-        public DataApiField(string indexId, uint fieldId, string displayName = Constants.UserDefine, FieldDataType dataType = FieldDataType.UserDefined, TradeClass tradeClass = TradeClass.Intraday) : base(fieldId, displayName, dataType, tradeClass)
+        public DataApiField(string indexId, uint fieldId, string displayName = DataModelConstants.UserDefine, FieldDataType dataType = FieldDataType.UserDefined, TradeClass tradeClass = TradeClass.Intraday) : base(fieldId, displayName, dataType, tradeClass)
         {
             this.IndexId = indexId;
             this.DefaultAttributes = new Dictionary<string, string>();
@@ -38,7 +38,7 @@ namespace Weldalio.Core
         /// A null attribute dictionary is replaced by an empty one, so later hashing and equality
         /// see a non-null dictionary.
         /// </summary>
-        public DataApiField(string indexId, uint fieldId, Dictionary<string, string> defaultAttributes, string displayName = Constants.UserDefine, FieldDataType dataType = FieldDataType.UserDefined, TradeClass tradeClass = TradeClass.Intraday) : base(fieldId, displayName, dataType, tradeClass)
+        public DataApiField(string indexId, uint fieldId, Dictionary<string, string> defaultAttributes, string displayName = DataModelConstants.UserDefine, FieldDataType dataType = FieldDataType.UserDefined, TradeClass tradeClass = TradeClass.Intraday) : base(fieldId, displayName, dataType, tradeClass)
         {
             this.IndexId = indexId;
             this.DefaultAttributes = defaultAttributes ?? new Dictionary<string, string>();
@@ -149,7 +149,7 @@ namespace Weldalio.Core
     public class DataApiFieldDefinition
     {
         private string indexId;
-        private string displayName = Constants.UserDefine;
+        private string displayName = DataModelConstants.UserDefine;
         private Dictionary<string, string> attributes;
         private FieldDataType dataType = FieldDataType.UserDefined;
         private TradeClass tradeClass = TradeClass.Intraday;

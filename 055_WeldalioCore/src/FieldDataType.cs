@@ -11,5 +11,6 @@ namespace Weldalio.Core
     Text,
     UserDefined,
     Money,
+    String,
   }
 }

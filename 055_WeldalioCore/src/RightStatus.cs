@@ -8,5 +8,9 @@ namespace Weldalio.Core
     Exclude,
     Forward,
     Backward,
+    /// <summary>
+    /// The V4 protocol's name ("actual") for unadjusted prices, the same value as Exclude.
+    /// </summary>
+    Actual = Exclude,
   }
 }

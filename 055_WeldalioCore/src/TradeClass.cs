@@ -1,7 +1,7 @@
 namespace Weldalio.Core
 {
   /// <summary>
-  /// Trading session states; UnKnow is last and None comes before it.
+  /// Trading session states, then the classes that quote fields are registered under.
   /// </summary>
   public enum TradeClass
   {
@@ -12,5 +12,10 @@ namespace Weldalio.Core
     Current,
     None,
     UnKnow,
+    Stock,
+    Generic,
+    ExchangeTrade,
+    Normal,
+    Security,
   }
 }

@@ -94,7 +94,7 @@ namespace Weldalio.Serialization
         /// built afterwards.
         /// </summary>
         public static string Language { get; set; } = "en_us";
-        public static string ToSerializer(ISerializer serializerData)
+        public static string ToSerializer(this ISerializer serializerData)
         {
 
             // Null input gives an empty string rather than an exception.

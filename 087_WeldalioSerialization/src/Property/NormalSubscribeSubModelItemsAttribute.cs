@@ -40,6 +40,14 @@ namespace Weldalio.Serialization.Property
             return false;
         }
 
+        /// <summary>
+        /// A list of nested objects has no key=value form, as with the other list attributes.
+        /// </summary>
+        public string ToKeyValueString()
+        {
+            throw new NotSupportedException();
+        }
+
         public JProperty ToJsonElement(ISerializer obj, PropertyInfo info)
         {
             JArray jarr = new JArray();

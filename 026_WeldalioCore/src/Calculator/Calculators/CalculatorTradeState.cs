@@ -6,7 +6,7 @@ namespace Weldalio.Core.Calculator.Calculators
     {
 
         public CalculatorTradeState()
-            : base(QuoteFields.TradeState, QuoteFields.stop_brand)
+            : base(QuoteFields.TradeState, new[] { QuoteFields.stop_brand })
         {
         }
 

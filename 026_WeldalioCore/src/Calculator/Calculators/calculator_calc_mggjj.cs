@@ -7,7 +7,7 @@ namespace Weldalio.Core.Calculator.Calculators
 
 
         public calculator_calc_mggjj()
-            : base(QuoteFields.MGGJJ, QuoteFields.GJJ, QuoteFields.total_capital_stock)
+            : base(QuoteFields.MGGJJ, new[] { QuoteFields.GJJ, QuoteFields.total_capital_stock })
         {   
         }
 
