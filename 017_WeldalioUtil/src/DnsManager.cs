@@ -1,6 +1,14 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Xml;
+using Weldalio.Infrastructure.HttpClients.DNSResolver;
 
 namespace Weldalio.Util;
 

@@ -1,3 +1,5 @@
+using Weldalio.Measurablity;
+
 namespace Weldalio.Util.Bratenor
 {
 
