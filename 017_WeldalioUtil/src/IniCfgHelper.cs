@@ -110,7 +110,7 @@ namespace Weldalio.Util {
         }
 
         private static string GetKeyValue( string line ) {
-            return line.Split( '=', 2 )[1].Trim();
+            return line.Split( new[] { '=' }, 2 )[1].Trim();
         }
 
         private static KeyValuePair<string, string> GetKeyValuePair( string line ) {
