@@ -18,7 +18,7 @@ namespace Weldalio.Util {
         public static string ReadValue( string iniPath, string section, string key, string defaultValue ) {
 
             if ( !File.Exists( iniPath ) ) {
-                ToolSet.Current.Logger.Info( $"[IniCfgHelper] 配置文件{iniPath}不存在" );
+                ToolSet.Current.Logger?.Info( $"[IniCfgHelper] 配置文件{iniPath}不存在" );
                 return defaultValue;
             }
 

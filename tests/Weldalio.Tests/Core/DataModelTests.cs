@@ -1,0 +1,109 @@
+using System.Collections.Generic;
+using Weldalio.Core;
+using Weldalio.Core.Data;
+using Weldalio.DataModel.Business;
+using Xunit;
+
+namespace Weldalio.Tests.Core
+{
+    public class DataModelTests
+    {
+        [Fact]
+        public void SecurityTextIsParsedIntoMarketAndCode()
+        {
+            Security pufa = Security.FromString("USHA600000");
+            Assert.Equal(Markets.ShanghaiStockA, pufa.Market);
+            Assert.Equal("600000", pufa.Code.ToString());
+            Assert.Same(pufa, Security.FromString("USHA600000"));
+            Assert.Same(pufa, Security.FromString(Markets.ShanghaiStockA, "600000"));
+
+            Security soy = Security.FromString("dce:m2405");
+            Assert.Equal("DCE", soy.Market.ToString());
+            Assert.Equal("m2405", soy.Code.ToString());
+
+            foreach (string bad in new[] { null, "USHA", ":600000", "600000" })
+            {
+                Assert.Same(Security.BadSecurity, Security.FromString(bad));
+            }
+            // bad securities equal nothing, not even themselves by value
+            Assert.False(Security.BadSecurity.Equals(new Security(Market.BadMarket, Code.BadCode)));
+        }
+
+        [Fact]
+        public void LegacyMarketIdsResolveThroughTheMarketTable()
+        {
+            Market parent = Market.Parse("UTPA"), child = Market.Parse("UTPB");
+            DataModelConstants.MarketDictionary[parent] = new MarketInfo { OldID = 0x7100 };
+            DataModelConstants.MarketDictionary[child] = new MarketInfo { OldID = 0x7123 };
+
+            Assert.Equal(child, Market.Parse("28963"));
+            Assert.Equal(child, Market.ParseFromOldID((short)0x7123));
+            Assert.Equal(parent, child.ParentMarket);
+            Assert.Equal((uint)0x7100, child.ParentOldId);
+            // an id no market has keeps its digits; the short form reports a bad market
+            Assert.Equal("29000", Market.Parse("29000").ToString());
+            Assert.True(Market.ParseFromOldID("29001").IsBad);
+            // a market missing from the table gets placeholder info
+            Assert.Equal(100u, Market.Parse("UTPC").Info.ShareCountPerUnit);
+        }
+
+        [Fact]
+        public void MarketKindsFollowTheBusinessMarketSets()
+        {
+            Assert.True(Markets.ShanghaiStockA.IsOneOfShanghaiShenzhenStockA());
+            Assert.True(Markets.ShanghaiRisk.IsOneOfShanghaiShenzhenStockA());
+            Assert.False(Markets.HongkongStock.IsOneOfShanghaiShenzhenStockA());
+            Assert.True(Markets.HongkongStock.IsOneOfHongkong());
+            Assert.True(Markets.ShangHaiFutures.IsFutureStock());
+            Assert.True(Markets.ShangHaiFutures.IsCalRisePercentByPreSettle());
+            Assert.False(Markets.ShanghaiStockA.IsCalRisePercentByPreSettle());
+            Assert.True(Markets.ShanghaiStockA.IsNotOneOf(Markets.HongkongStock));
+        }
+
+        [Fact]
+        public void QuoteFieldsAreOnePerIdAndTradeClass()
+        {
+            Assert.Same(QuoteFields.latest, DataModelConstants.GetQuoteField(10, TradeClass.Stock));
+            QuoteField intraday = DataModelConstants.GetQuoteField(10, TradeClass.Intraday);
+            Assert.False(QuoteFields.latest.Equals(intraday));
+            Assert.True(QuoteFields.latest != intraday);
+            Assert.Equal(QuoteFields.latest.GetHashCode(), intraday.GetHashCode());
+            Assert.True(QuoteFields.latest == new QuoteField(10, "", FieldDataType.UserDefined, TradeClass.Stock));
+            Assert.True(QuoteFields.latest.IsValid());
+            Assert.False(QuoteFields.separator.IsValid());
+        }
+
+        [Fact]
+        public void DataApiFieldsAreSharedByIndexAndAttributes()
+        {
+            DataApiField rise = DataApiFieldPool.Instance.GetOrCreateField("price_change_ratio_pct", null, "涨幅", FieldDataType.UserDefined, TradeClass.Intraday);
+            Assert.Same(DataApiFields.PriceChangeRatio, rise);
+            Assert.Equal("涨幅", rise.DisplayName);
+            Assert.NotEqual(DataApiFields.PriceChangeRatio5D, DataApiFields.PriceChangeRatio10D);
+            Assert.NotEqual(DataApiFields.PriceChangeRatio5D.FieldID, DataApiFields.PriceChangeRatio10D.FieldID);
+            Assert.Same(rise, DataModelConstants.GetDataApiFieldByIndexId("price_change_ratio_pct"));
+            Assert.Null(DataModelConstants.GetDataApiFieldByIndexId("no_such_index"));
+
+            IndicatorField name = IndicatorFields.Name;
+            Assert.Same(name, DataApiFieldPool.Instance.GetIndicatorFieldById(name.FieldID));
+            Assert.Null(DataApiFieldPool.Instance.GetIndicatorFieldById(1));
+        }
+
+        [Fact]
+        public void PeriodsClassifyTheirIds()
+        {
+            Assert.True(Periods.fifteen_min.IsMinute);
+            Assert.Equal(0x300F, Periods.fifteen_min.GetRealId());
+            Assert.Equal(15, Periods.fifteen_min.GetCount());
+            Assert.True(Periods.week.IsOverDay);
+            Assert.True(Periods.Day5.IsOverDay && Periods.Day5.IsCustom);
+            Assert.Equal("D5", Periods.Day5.Key);
+            Assert.True(Periods.ten_sec.IsSecond && !Periods.ten_sec.IsMinute);
+            Assert.Equal(Periods.day, new Period(5, "other name"));
+            Assert.True(Period._bad_value.IsBad);
+
+            Periods.SetPeridsName(new Dictionary<int, string> { { Periods.month.Id(), "Month" } });
+            Assert.Equal("Month", Periods.month.ToString());
+        }
+    }
+}
