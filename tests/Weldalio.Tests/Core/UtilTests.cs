@@ -1,0 +1,79 @@
+using System.Collections.Generic;
+using System.IO;
+using Weldalio.Core;
+using Weldalio.Core.Helpers;
+using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
+using Weldalio.Util;
+using Xunit;
+
+namespace Weldalio.Tests.Core
+{
+    public class UtilTests
+    {
+        [Fact]
+        public void IniValuesAreWrittenIntoTheirSectionAndReadBack()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".ini");
+            try
+            {
+                Assert.Equal("fallback", IniCfgHelper.ReadValue(path, "net", "proxy", "fallback"));
+                IniCfgHelper.WriteValue(path, "net", "proxy", "socks");
+                IniCfgHelper.WriteValue(path, "ui", "theme", "dark");
+                IniCfgHelper.WriteValue(path, "net", "timeout", "30");
+                IniCfgHelper.WriteValue(path, "net", "proxy", "http=1");
+
+                Assert.Equal(new[] { "[net]", "timeout=30", "proxy=http=1", "[ui]", "theme=dark" }, File.ReadAllLines(path));
+                Assert.Equal("http=1", IniCfgHelper.ReadValue(path, "net", "proxy", null));
+                Assert.Equal("dark", IniCfgHelper.ReadValue(path, "ui", "theme", null));
+                Assert.Null(IniCfgHelper.ReadValue(path, "ui", "proxy", null));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void UsAmountsAndPricesAreScaledAndRounded()
+        {
+            Assert.Equal("999.00", UnitHelper.GetUsUnit(999.9));
+            Assert.Equal("1000.00", UnitHelper.GetUsUnit(1000));
+            Assert.Equal("-2.50 千", UnitHelper.GetUsUnit(-2500));
+            Assert.Equal("3.00 亿", UnitHelper.GetUsUnit(3e9));
+            Assert.Equal("--", UnitHelper.GetUsUnit(double.NaN));
+            Assert.Equal("2500000", UnitHelper.GetValWithoutUnit("2.5万"));
+            Assert.Equal("2.5M", UnitHelper.GetValWithoutUnit("2.5M"));
+
+            Assert.Equal("0.1235", UnitHelper.UsPriceRule(-0.12345));
+            Assert.Equal("4.500", UnitHelper.UsPriceRule(4.5));
+            Assert.Equal("-4.500", UnitHelper.UsPriceRule("-4.5"));
+            Assert.Equal("--", UnitHelper.UsPriceRule("n/a"));
+            Assert.Equal(3, UnitHelper.UsTradePrecision(-20));
+        }
+
+        [Fact]
+        public void PushedValuesThatMeanNoUpdateAreRecognised()
+        {
+            Assert.True(double.MinValue.IsPushNoUpdate());
+            Assert.True(0.0.IsPushNoUpdate(QuoteFields.latest));
+            Assert.False(0.0.IsPushNoUpdate(QuoteFields.transaction_volume));
+            Assert.True(0.0.IsPushNoUpdate($"Field_{QuoteFields.high.FieldID}"));
+            Assert.False(0.0.IsPushNoUpdate("field_" + QuoteFields.high.FieldID));
+            Assert.True(string.Empty.IsPushNoUpdate());
+        }
+
+        [Fact]
+        public void ConfiguredAddressesReplaceTheBuiltInOnes()
+        {
+            List<ReplaceConfig> saved = HttpManager.HttpReplaceConfig = new List<ReplaceConfig>();
+            string builtIn = WeldalioHttpReplaceUrl.ReplaceUrls[UrlType.FeedBackUrl];
+            Assert.Equal(builtIn, HttpManager.GetReplaceUrl(UrlType.FeedBackUrl));
+
+            saved.Add(new ReplaceConfig { MatchKeyString = UrlType.FeedBackUrl, NewUrlString = "https://mirror.example/feedback" });
+            saved.Add(new ReplaceConfig { MatchKeyString = UrlType.FeedBackUrl, NewUrlString = "https://second.example/feedback" });
+            Assert.Equal("https://mirror.example/feedback", HttpManager.GetReplaceUrl(UrlType.FeedBackUrl));
+            Assert.Equal(WeldalioHttpReplaceUrl.ReplaceUrls[UrlType.CircleUrl], HttpManager.GetReplaceUrl(UrlType.CircleUrl));
+        }
+    }
+}
