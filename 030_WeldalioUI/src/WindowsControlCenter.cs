@@ -86,6 +86,20 @@ namespace Weldalio.UI
             System.Diagnostics.Debugger.Log(0, "", "UIDBG:INewThemeColorChangedInterface接口调用结束\r\n");
         }
 
+        /// <summary>
+        /// Adds to the list every T under the root, in its logical and its visual tree, each once.
+        /// </summary>
+        private static void GetAllInterfaces<T>(DependencyObject root, List<T> list) where T : class
+        {
+            foreach (var item in find_logic_children<T>(root).Concat(find_visual_Wiget_children<T>(root)))
+            {
+                if (!list.Contains(item))
+                {
+                    list.Add(item);
+                }
+            }
+        }
+
         public void AddWindow(WeldalioWindow window)
         {
             windows.Add(window);

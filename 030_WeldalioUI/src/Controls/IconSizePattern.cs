@@ -15,6 +15,10 @@ namespace Weldalio.UI.Controls
         /// </summary>
         Mini,
         /// <summary>
+        /// 控件中等图标
+        /// </summary>
+        ControlMedium,
+        /// <summary>
         /// 控件图标，一般控件按钮使用
         /// </summary>
         Control,

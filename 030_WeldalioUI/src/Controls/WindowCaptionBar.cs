@@ -55,6 +55,72 @@ namespace Weldalio.UI.Controls
         }
 
         /// <summary>
+        /// Logo, title and short title on the left, the system buttons on the right. Double-click
+        /// toggles the window state; pressing the bar drags the window when IsDragMove is set.
+        /// </summary>
+        public WindowCaptionBar()
+        {
+            Height = 32;
+            BorderThickness = new Thickness(0, 0, 0, 1);
+            this.SetBackgroundKey(BrushKeys.F3);
+            this.SetForegroundKey(BrushKeys.C2);
+            this.SetBorderBrushKey(BrushKeys.L2);
+            Title = MakeLabel();
+            ShortTitle = MakeLabel();
+            ShortTitle.Visibility = Visibility.Collapsed;
+            SystemButtons = new SystemButtonGroup();
+            dock_panel = new DockPanel { LastChildFill = true };
+
+            IconImageSource ??= CreateIconImageSource();
+            logo_image = new System.Windows.Controls.Image { Width = 20, Height = 20, Source = IconImageSource };
+            logo_image_box = new Border { Margin = new Thickness(6, 0, 6, 0), Child = logo_image };
+            DockPanel.SetDock(logo_image_box, Dock.Left);
+            DockPanel.SetDock(ShortTitle, Dock.Left);
+            DockPanel.SetDock(SystemButtons, Dock.Right);
+            DockPanel.SetDock(Title, Dock.Left);
+            dock_panel.Children.Add(logo_image_box);
+            dock_panel.Children.Add(ShortTitle);
+            dock_panel.Children.Add(SystemButtons);
+            dock_panel.Children.Add(Title);
+            Content = dock_panel;
+
+            SetCanHitControl();
+            MouseLeftButtonDown += on_mouse_down;
+            MouseDoubleClick += on_double_click;
+        }
+
+        /// <summary>
+        /// A caption bar whose title is the resource string under the key.
+        /// </summary>
+        public WindowCaptionBar(string title_key) : this()
+        {
+            SetContentByKey(title_key);
+        }
+
+        private static Label MakeLabel()
+        {
+            return new Label
+            {
+                Padding = new Thickness(0),
+                VerticalContentAlignment = VerticalAlignment.Center,
+                HorizontalContentAlignment = HorizontalAlignment.Left,
+            };
+        }
+
+        /// <summary>
+        /// The application's icon as an image source, or null when the program has none.
+        /// </summary>
+        public static ImageSource CreateIconImageSource()
+        {
+            if (AppIcon == null)
+            {
+                return null;
+            }
+            return System.Windows.Interop.Imaging.CreateBitmapSourceFromHIcon(AppIcon.Handle, Int32Rect.Empty,
+                System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+        }
+
+        /// <summary>
         /// 图标
         /// </summary>
         public static System.Drawing.Icon AppIcon { get; }
