@@ -175,10 +175,10 @@ namespace Weldalio.CompositeControl.WebIntegration
                 set.CachePath = AppDomain.CurrentDomain.BaseDirectory + @"\CefSharp\cache";
 
                 set.BrowserSubprocessPath = baseDir + @"\CefSharp.BrowserSubprocess.exe";
-                Cef.Initialize(set, false);
+                CefSharp.Cef.Initialize(set, false);
                 if (File.Exists(baseDir + @"\users\cefHighDPI.txt"))
                 {
-                    Cef.EnableHighDPISupport();
+                    CefSharp.Cef.EnableHighDPISupport();
                     LogHelper.Quote.LogInfo("Cef High Dpi Open");
                 }
 
@@ -685,7 +685,7 @@ namespace Weldalio.CompositeControl.WebIntegration
                 {
                     return;
                 }
-                ICookieManager cookieManager = Cef.GetGlobalCookieManager();
+                ICookieManager cookieManager = CefSharp.Cef.GetGlobalCookieManager();
                 var cookieArr = cookies.Split(';');
                 foreach (string cookie in cookieArr)
                 {

@@ -758,7 +758,7 @@ namespace Weldalio.Sdk.WebIntegration
                 Environment.SetEnvironmentVariable("ComSpec", bin + "\\dummy_cmd.exe");
 
                 System.Windows.Forms.Application.ApplicationExit += Application_ApplicationExit;
-                Cef.EnableHighDPISupport();
+                CefSharp.Cef.EnableHighDPISupport();
                 CefSettings settings = new CefSettings();
                 settings.CefCommandLineArgs.Add("--disable-web-security", "");
                 settings.CefCommandLineArgs.Add("--disable-site-isolation-trials", "");
@@ -781,7 +781,7 @@ namespace Weldalio.Sdk.WebIntegration
                 }
                 settings.BrowserSubprocessPath = subprocesspath;
                 settings.LogSeverity = LogSeverity.Disable;
-                var initTask = Cef.InitializeAsync(settings, true, null);
+                var initTask = CefSharp.Cef.InitializeAsync(settings, true, null);
                 if (PrimaryModeRuntime.IsLumiChild)
                 {
                     // 独立进程模式：只观测初始化结果，成功则预加载 CEF 缓存。
