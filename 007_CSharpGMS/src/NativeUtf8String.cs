@@ -14,7 +14,7 @@ namespace CSharpGMS
             {
                 // Copies the text as null-terminated UTF-8 into COM task memory; a null string
                 // gives a zero handle.
-                _handle = Marshal.StringToCoTaskMemUTF8(originalString);
+                _handle = StringToCoTaskMemUTF8(originalString);
             }
             catch (OutOfMemoryException)
             {

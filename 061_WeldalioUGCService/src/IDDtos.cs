@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json;
+using Weldalio.UGC.Service;
 
-namespace Weldalio.UGC.Service
+namespace Weldalio.Table.BaseModel
 {
     /// <summary>
     /// Names are read and written as JSON text, and unknow is 0, so it is also the default value.
@@ -595,7 +596,7 @@ namespace Weldalio.UGC.Service
 
             // Matching on names is case-sensitive: "telsatix" reads as telsatix, while "Telsatix" and any
             // non-string token read as unknow. Numeric strings also parse.
-            if (value.Type == Newtonsoft.Json.Linq.JTokenType.String && Enum.TryParse(typeof(IDDtosTypes), value.ToString(), out var stringValue))
+            if (value.Type == Newtonsoft.Json.Linq.JTokenType.String && Enum.TryParse<IDDtosTypes>(value.ToString(), out var stringValue))
             {
                 return (IDDtosTypes)stringValue;
             }

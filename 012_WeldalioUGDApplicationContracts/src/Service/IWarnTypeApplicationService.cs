@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 
 using Weldalio.UGD.Application.Contracts.Dto.WarnType;
-using Weldalio.UGD.Domain.Shared;
+using Domain.Shared;
 
 namespace Weldalio.UGD.Application.Contracts.Service
 {

@@ -19,7 +19,7 @@ namespace Weldalio.UGD.Application.Profile
             // Channel is not taken from the client; it is always set to Configs.WarnChannel.
             this.CreateMap<Contracts.Dto.StockWarnSetting.StockWarnDataGetDto, StockWarnSettingGetRequest>()
                 .ForMember(des => des.Channel,
-                           opt => opt.UseValue(Configs.WarnChannel));
+                           opt => opt.MapFrom(src => Configs.WarnChannel));
         }
     }
 }

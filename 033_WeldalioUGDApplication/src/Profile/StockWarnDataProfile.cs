@@ -2,7 +2,7 @@ namespace Weldalio.UGD.Application.Profile
 {
     #region
 
-    using Infrastructure.Common;
+    using global::Infrastructure.Common;
 
 
     using Weldalio.UGD.Domain.Entity.StockWarnSetting;
@@ -34,7 +34,7 @@ namespace Weldalio.UGD.Application.Profile
                 .ForMember(des => des.Name,
                            opt => opt.MapFrom(src => src.StkName))
                 .ForMember(des => des.PushSetting,
-                           opt => opt.ResolveUsing(
+                           opt => opt.MapFrom(
                                (src, result) =>
                                {
                                    var push = new Contracts.Dto.WarnPush.WarnPushSettingDto() { Weldalio = new Contracts.Dto.WarnPush.WeldalioWarnPushSettingDto(), Others = new System.Collections.Generic.List<Contracts.Dto.WarnPush.OtherWarnPushSettingDto>() };

@@ -22,7 +22,7 @@ namespace Weldalio.UGD.Application.Profile
                 .ForMember(des => des.StkCode,
                            opt => opt.MapFrom(src => src.Code))
                 .ForMember(des => des.Channel,
-                           opt => opt.UseValue(Configs.WarnChannel));
+                           opt => opt.MapFrom(src => Configs.WarnChannel));
         }
     }
 }

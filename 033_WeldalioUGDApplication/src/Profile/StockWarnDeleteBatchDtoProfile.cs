@@ -22,9 +22,9 @@ namespace Weldalio.UGD.Application.Profile
             // comma-separated string for the request.
             this.CreateMap<StockWarnDeleteBatchDto, StockWarnDeleteBatchRequest>()
                 .ForMember(des => des.Channel,
-                           opt => opt.UseValue(Configs.WarnChannel))
+                           opt => opt.MapFrom(src => Configs.WarnChannel))
                 .ForMember(des => des.WarnIds,
-                           opt => opt.ResolveUsing(
+                           opt => opt.MapFrom(
                                (src, result) =>
                                {
                                    // Each id is followed by a comma, then the trailing comma is

@@ -21,7 +21,7 @@ namespace Weldalio.UGD.Application.Profile
             // affects that channel.
             this.CreateMap<StockWarnDisableSetDto, WarnDisableSetRequest>()
                 .ForMember(des => des.Channel,
-                           opt => opt.UseValue(Configs.WarnChannel));
+                           opt => opt.MapFrom(src => Configs.WarnChannel));
         }
     }
 }

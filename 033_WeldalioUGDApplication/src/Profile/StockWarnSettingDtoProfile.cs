@@ -41,24 +41,24 @@ namespace Weldalio.UGD.Application.Profile
                 {
                     // The fixed app name from configuration replaces any value supplied by the
                     // caller.
-                    opt.UseValue(Configs.WarnAppName);
+                    opt.MapFrom(src => Configs.WarnAppName);
                 })
                 .ForMember(des => des.Channel, opt =>
                 {
-                    opt.UseValue(Configs.WarnChannel);
+                    opt.MapFrom(src => Configs.WarnChannel);
                 })
                 .ForMember(des => des.WarnIndexs, opt =>
                 {
                     // The index list is sent to the backend as a JSON string, not as an object; a
                     // null list serializes to the text "null".
-                    opt.ResolveUsing((src, result) =>
+                    opt.MapFrom((src, result) =>
                     {
                         return JsonConvert.SerializeObject(src.WarnIndexs, serializerSettings);
                     });
                 })
                 .ForMember(des => des.PushInfo, opt =>
                 {
-                    opt.ResolveUsing((src, result) =>
+                    opt.MapFrom((src, result) =>
                     {
                         // Order matters: the other clients come first and the app's own entry is
                         // appended last.

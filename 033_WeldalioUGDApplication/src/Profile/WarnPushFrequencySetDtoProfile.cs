@@ -21,7 +21,7 @@ namespace Weldalio.UGD.Application.Profile
                 {
                     // The channel is always taken from configuration, never from the incoming
                     // object, so callers cannot choose it.
-                    opt.UseValue(Configs.WarnChannel);
+                    opt.MapFrom(src => Configs.WarnChannel);
                 });
         }
     }

@@ -30,7 +30,7 @@ namespace Weldalio.UGD.Application.Profile
                 .ForMember(des => des.Channel, opt =>
                 {
                     // The channel is always taken from configuration, not from the query object.
-                    opt.UseValue(Configs.WarnChannel);
+                    opt.MapFrom(src => Configs.WarnChannel);
                 });
         }
     }

@@ -30,11 +30,11 @@ namespace Weldalio.UGD.Application.Profile
             CreateMap<WarnPushSettingSetDto, WarnPushSettingSetRequest>()
                 .ForMember(des => des.Channel, opt =>
                 {
-                    opt.UseValue(Configs.WarnChannel);
+                    opt.MapFrom(src => Configs.WarnChannel);
                 })
                 .ForMember(des => des.PushInfo, opt =>
                 {
-                    opt.ResolveUsing((src, result) =>
+                    opt.MapFrom((src, result) =>
                     {
                         var infoList = new List<OtherWarnPushSettingDto>();
                         // Null-conditional checks on src and Setting mean a missing setting gives

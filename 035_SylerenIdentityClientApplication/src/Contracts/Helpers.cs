@@ -24,10 +24,14 @@ namespace Syleren.Identity.Client.Application.Contracts
         public static string GetCord()
         {
             var sb = new StringBuilder();
+            using var rng = RandomNumberGenerator.Create();
+            var digit = new byte[1];
             for (int i = 1; i < 10; i++)
             {
-                // The upper bound is exclusive, so step i yields a value from i*10 to i*10+9.
-                sb.Append(RandomNumberGenerator.GetInt32(i*10, (i + 1) * 10));
+                // Step i yields a value from i*10 to i*10+9; bytes from 250 up are drawn again so
+                // each last digit is equally likely.
+                do rng.GetBytes(digit); while (digit[0] >= 250);
+                sb.Append(i * 10 + digit[0] % 10);
             }
 
             return sb.ToString();

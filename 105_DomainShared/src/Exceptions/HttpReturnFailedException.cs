@@ -7,7 +7,7 @@ namespace Domain.Shared.Exceptions
     /// </summary>
     public class HttpReturnFailedException : WeldalioException
     {
-        public HttpReturnFailedException(string msg, Exception innerException) : base(msg, innerException)
+        public HttpReturnFailedException(string msg, Exception innerException = null) : base(msg, innerException)
         {
         }
     }

@@ -7,7 +7,7 @@ namespace Domain.Shared.Exceptions
     /// </summary>
     public class HttpReturnNullOrEmptyException : WeldalioException
     {
-        public HttpReturnNullOrEmptyException(string msg, Exception innerException) : base(msg, innerException)
+        public HttpReturnNullOrEmptyException(string msg, Exception innerException = null) : base(msg, innerException)
         {
         }
     }

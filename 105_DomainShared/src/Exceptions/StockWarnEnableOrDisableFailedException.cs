@@ -7,7 +7,7 @@ namespace Domain.Shared.Exceptions
     /// </summary>
     public class StockWarnEnableOrDisableFailedException : WeldalioException
     {
-        public StockWarnEnableOrDisableFailedException(string msg, Exception innerException) : base(msg, innerException)
+        public StockWarnEnableOrDisableFailedException(string msg, Exception innerException = null) : base(msg, innerException)
         {
         }
     }

@@ -7,7 +7,7 @@ namespace Domain.Shared.Exceptions
     /// </summary>
     public class StockWarnSettingAddFailedException : WeldalioException
     {
-        public StockWarnSettingAddFailedException(string msg, Exception innerException) : base(msg, innerException)
+        public StockWarnSettingAddFailedException(string msg, Exception innerException = null) : base(msg, innerException)
         {
         }
     }

@@ -7,7 +7,7 @@ namespace Domain.Shared.Exceptions
     /// </summary>
     public class StockWarnSettingDeleteFailedException : WeldalioException
     {
-        public StockWarnSettingDeleteFailedException(string msg, Exception innerException) : base(msg, innerException)
+        public StockWarnSettingDeleteFailedException(string msg, Exception innerException = null) : base(msg, innerException)
         {
         }
     }

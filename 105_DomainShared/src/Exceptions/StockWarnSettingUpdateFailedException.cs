@@ -7,7 +7,7 @@ namespace Domain.Shared.Exceptions
     /// </summary>
     public class StockWarnSettingUpdateFailedException : WeldalioException
     {
-        public StockWarnSettingUpdateFailedException(string msg, Exception innerException) : base(msg, innerException)
+        public StockWarnSettingUpdateFailedException(string msg, Exception innerException = null) : base(msg, innerException)
         {
         }
     }

@@ -7,7 +7,7 @@ namespace Domain.Shared.Exceptions
     /// </summary>
     public class WarnPushFrequencySetFailedException : WeldalioException
     {
-        public WarnPushFrequencySetFailedException(string msg, Exception innerException) : base(msg, innerException)
+        public WarnPushFrequencySetFailedException(string msg, Exception innerException = null) : base(msg, innerException)
         {
         }
     }

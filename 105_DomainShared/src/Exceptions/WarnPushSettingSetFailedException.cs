@@ -7,7 +7,7 @@ namespace Domain.Shared.Exceptions
     /// </summary>
     public class WarnPushSettingSetFailedException : WeldalioException
     {
-        public WarnPushSettingSetFailedException(string msg, Exception innerException) : base(msg, innerException)
+        public WarnPushSettingSetFailedException(string msg, Exception innerException = null) : base(msg, innerException)
         {
         }
     }

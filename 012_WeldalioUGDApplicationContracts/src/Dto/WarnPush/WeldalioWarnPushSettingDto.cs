@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-using Weldalio.UGD.Domain.Shared.Enum;
+using Domain.Shared.Enum;
 
 namespace Weldalio.UGD.Application.Contracts.Dto.WarnPush
 {

@@ -151,8 +151,8 @@ namespace CSharpGMS.Business.Session
         /// </summary>
         private void OnServerPushHandle(IntPtr hSession, IntPtr header, UInt32 headerLength, IntPtr body, UInt32 bodyLength)
         {
-            var bodyStr = Marshal.PtrToStringUTF8(body, (int)bodyLength);
-            var bodyHeadStr = Marshal.PtrToStringUTF8(header, (int)headerLength);
+            var bodyStr = PtrToStringUTF8(body, (int)bodyLength);
+            var bodyHeadStr = PtrToStringUTF8(header, (int)headerLength);
             var head = JsonSerializer.Deserialize<ResponseHeadExt>(bodyHeadStr);
             PushHandler?.Invoke(new ResponsePack() { Head = head, Body = bodyStr, IsPushPack = true });
         }
@@ -192,7 +192,7 @@ namespace CSharpGMS.Business.Session
                     Code = sessionEvent,
                     ErrorType = GetConnectErrorType(error)
                 };
-                if (sessionEvent != SessoionEvent.ConnectReady)
+                if (sessionEvent != SessoionEvent.Ready)
                 {
                     connectInfo.Message = msg;
                     // Flags the shared auth as expired, so later Connect calls refuse to run until
@@ -226,10 +226,10 @@ namespace CSharpGMS.Business.Session
         /// </summary>
         private void OnResponseDelegate(IntPtr pContent, Int32 result, IntPtr header, UInt32 headLength, IntPtr body, UInt32 bodyLength)
         {
-            if (result == (int)GmsConnectErrorType.ErrorNone)
+            if (result == (int)GmsConnectErrorType.NoError)
             {
-                var bodyStr = Marshal.PtrToStringUTF8(body, (int)bodyLength);
-                var bodyHeadStr = Marshal.PtrToStringUTF8(header, (int)headLength);
+                var bodyStr = PtrToStringUTF8(body, (int)bodyLength);
+                var bodyHeadStr = PtrToStringUTF8(header, (int)headLength);
                 var head = JsonSerializer.Deserialize<ResponseHeadExt>(bodyHeadStr);
                 DataPackReceived?.Invoke(new ResponsePack() { Head = head, Body = bodyStr, ContextId = pContent });
             }

@@ -8,23 +8,31 @@ namespace Syleren.Identity.Client.Application.Contracts.Request.Interface
 {
     public interface IAuthProtocolAbility:IAuthProtocolBase
     {
+    }
+
+    /// <summary>
+    /// The steps built on the IAuthProtocolBase primitives; extension methods, because the
+    /// net48 runtime has no default interface methods.
+    /// </summary>
+    public static class AuthProtocolAbilityExtensions
+    {
         // 这个方法是算法加密的流程：取字符串的GBK编码byte[]值 ->加密->Byte[]值 -》Base64编码 -》将base64编码进行特殊化处理
-        public string EncryptString(string value, RSAParameters rsa)
+        public static string EncryptString(this IAuthProtocolAbility ability, string value, RSAParameters rsa)
         {
             //取字符串的GBK编码byte[]值   
-            var enGbk = ToGBKBytes(value);
-            var enResultDataArr = RSAEncrypt(enGbk, rsa, false);
-            var enBase64 = ToHXBase64Encode(enResultDataArr);
-            var encodedString = EncodeUrl(enBase64);
+            var enGbk = ability.ToGBKBytes(value);
+            var enResultDataArr = ability.RSAEncrypt(enGbk, rsa, false);
+            var enBase64 = ability.ToHXBase64Encode(enResultDataArr);
+            var encodedString = ability.EncodeUrl(enBase64);
             return encodedString;
         }
 
-        public string EncryptPasswordWidthSalt(string password, string crnd, AuthSaltResponse saltRsp,
+        public static string EncryptPasswordWidthSalt(this IAuthProtocolAbility ability, string password, string crnd, AuthSaltResponse saltRsp,
             AuthPublicKeyInfo public_key)
         {
             // This hash is the XOR key for the decoded Ssv, so it must be at least as long as that
             // string.
-            var result = SHA256Encrypt(crnd+saltRsp.Result.Dsk);
+            var result = ability.SHA256Encrypt(crnd+saltRsp.Result.Dsk);
 
             var ssv = Convert.FromBase64String(saltRsp.Result.Ssv);
 
@@ -40,7 +48,7 @@ namespace Syleren.Identity.Client.Application.Contracts.Request.Interface
             // makes the [1] index throw.
             foreach (var innerString in sArr1)
             {
-                if (innerString.Contains('='))
+                if (innerString.Contains("="))
                 {
                     salt = innerString.Split(new[] {'='}, StringSplitOptions.RemoveEmptyEntries)[1];
                 }
@@ -50,21 +58,21 @@ namespace Syleren.Identity.Client.Application.Contracts.Request.Interface
             {
                 throw new ArithmeticException("Salt Arithmetic error");
             }
-            var passwordEncoded = HmacSHA256(password, salt);
-            return SecondEncryptPasswordWidthSalt(passwordEncoded,saltRsp.Result.Dsv, public_key);
+            var passwordEncoded = ability.HmacSHA256(password, salt);
+            return ability.SecondEncryptPasswordWidthSalt(passwordEncoded,saltRsp.Result.Dsv, public_key);
         }
 
         /// <summary>
         /// The HMAC output is XORed with SHA256(dsv), then Base64'd before RSA. ASCII encoding
         /// turns any byte above 127 into '?'.
         /// </summary>
-        public string SecondEncryptPasswordWidthSalt(string password, string dsv, AuthPublicKeyInfo public_key)
+        public static string SecondEncryptPasswordWidthSalt(this IAuthProtocolAbility ability, string password, string dsv, AuthPublicKeyInfo public_key)
         {
-            var result = SHA256Encrypt(dsv);
+            var result = ability.SHA256Encrypt(dsv);
             password = Helpers.HandleXOR(password, result);
             var byteArr = Encoding.ASCII.GetBytes(password);
             var base64 = Convert.ToBase64String(byteArr);
-            return EncryptString(base64, public_key.Parameters);
+            return ability.EncryptString(base64, public_key.Parameters);
         }
     }
 }

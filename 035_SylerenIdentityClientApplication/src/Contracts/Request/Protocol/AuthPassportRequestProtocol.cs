@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using Syleren.Identity.Client.Application.Contracts.Request.Interface;
-using Syleren.Identity.Client.Domain.Shared.Extension.C_Sharp_Extension;
 using Syleren.Identity.Client.Application.Contracts.Response;
-using Syleren.Identity.Client.Domain.Auth.V1.Entity.Extension.EntityExtension;
 
 using Syleren.Identity.Client.Application.Contracts.Dto;
 

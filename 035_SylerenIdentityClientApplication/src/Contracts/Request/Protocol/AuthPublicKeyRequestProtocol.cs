@@ -4,7 +4,6 @@ using Syleren.Identity.Client.Application.Auth.V1;
 using Syleren.Identity.Client.Application.Contracts.Request;
 using Syleren.Identity.Client.Application.Contracts.Request.Interface;
 using Syleren.Identity.Client.Application.Contracts.Response;
-using Syleren.Identity.Client.Domain.Auth.V1.Entity.Extension.EntityExtension;
 using System.Net.Http;
 
 namespace Syleren.Identity.Client.Application.Contracts.Request.Protocol

@@ -6,9 +6,7 @@ using System.Threading.Tasks;
 using Syleren.Identity.Client.Application.Auth.V1;
 using Syleren.Identity.Client.Application.Contracts.Request.Interface;
 using Syleren.Identity.Client.Domain.Shared.Enum;
-using Syleren.Identity.Client.Domain.Shared.Extension.C_Sharp_Extension;
 using Syleren.Identity.Client.Application.Contracts.Response;
-using Syleren.Identity.Client.Domain.Auth.V1.Entity.Extension.EntityExtension;
 
 namespace Syleren.Identity.Client.Application.Contracts.Request.Protocol
 {

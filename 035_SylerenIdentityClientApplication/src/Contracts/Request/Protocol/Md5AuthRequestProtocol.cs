@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Syleren.Identity.Client.Application.Auth.V1;
 using Syleren.Identity.Client.Application.Contracts.Request.Interface;
 using Syleren.Identity.Client.Application.Contracts.Response;
-using Syleren.Identity.Client.Domain.Shared.Extension.C_Sharp_Extension;
 using Syleren.Identity.Client.Application.Contracts.Dto;
 
 namespace Syleren.Identity.Client.Application.Contracts.Request.Protocol
@@ -69,7 +68,7 @@ namespace Syleren.Identity.Client.Application.Contracts.Request.Protocol
             return await _service.Process<AuthSessionInfo>(reqMsg, request, nameof(GetAuthInfoAsync));
         }
 
-        public bool IsMatch(AuthRequestType type) => type == AuthRequestType.Md5 || type == AuthRequestType.Pwd;
+        public bool IsMatch(AuthRequestType type) => type == AuthRequestType.MD5 || type == AuthRequestType.Pwd;
 
         /// <summary>
         /// Anything other than an AuthInfoRequest, including null, throws ArgumentNullException.
