@@ -13,7 +13,7 @@ namespace Flight.TradeCore.Simulation
     /// are read with the indexer, so a reply missing one throws KeyNotFoundException; only a few
     /// optional keys go through TryGetValue.
     /// </summary>
-    class SimTradeConvert
+    static class SimTradeConvert
     {
         /// <summary>
         /// 郑商所合约代码只保留三位数字，如 SR2001 转为 SR001
@@ -21,7 +21,7 @@ namespace Flight.TradeCore.Simulation
         /// <param name="code"></param>
         /// <param name="exchange"></param>
         /// <returns></returns>
-        public static string GetSymbol(string code, Exchange_F exchange)
+        public static string GetSymbol(this string code, Exchange_F exchange)
         {
             if (exchange == Exchange_F.CZCE)
             {
@@ -217,7 +217,7 @@ namespace Flight.TradeCore.Simulation
         #region 合约手续费
 
 
-        public static ContractCommision GetContractCommision(Dictionary<string, string> dic)
+        public static ContractCommision GetContractCommision(this Dictionary<string, string> dic)
         {
             var contractCommision = new ContractCommision();
             contractCommision.Exchange = SimTradeConvert.GetExchange(dic["exchange_id"]);
@@ -495,14 +495,14 @@ namespace Flight.TradeCore.Simulation
         /// </summary>
         /// <param name="orderSide"></param>
         /// <returns></returns>
-        public static string ToOrderSide(OrderSide orderSide)
+        public static string ToOrderSide(this OrderSide orderSide)
         {
             // Sell becomes "2". Every other side, including undefined values, becomes "1".
             return orderSide == OrderSide.Short ? "2" : "1";
         }
 
 
-        public static int ToOffset(Offset offset)
+        public static int ToOffset(this Offset offset)
         {
             switch (offset)
             {
@@ -527,7 +527,7 @@ namespace Flight.TradeCore.Simulation
 
         #region Decode
 
-        public static string DecodeBase64(string encodeText)
+        public static string DecodeBase64(this string encodeText)
         {
             // The decoder reports the real byte count through len, and only that many bytes are
             // read as UTF-8.
