@@ -1,0 +1,93 @@
+// Plain stand-in for Flight.FutureTrader, the futures trading application (login window, trading
+// main window and toolbar) that 115_FlightFutureTraderInterface opens for the host program. The
+// application itself is not part of this code base; this stand-in keeps its windows' bookkeeping
+// so the interface can open, find and close them, and shows empty windows and controls.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Flight.FutureTrader
+{
+    /// <summary>
+    /// The trading area's open windows.
+    /// </summary>
+    public class AppManager
+    {
+        private static readonly AppManager _instance = new AppManager();
+        private readonly List<Window> _windows = new List<Window>();
+
+        public static AppManager GetInstance()
+        {
+            return _instance;
+        }
+
+        /// <summary>The trading main window, set while it is open.</summary>
+        public Window TradeMainWindow { get; set; }
+
+        /// <summary>The widget that hosts the trading area inside another window.</summary>
+        public Controls.Widget TradeMainWidget { get; set; }
+
+        public void Register(Window window)
+        {
+            _windows.Add(window);
+            window.Closed += (s, e) => _windows.Remove(window);
+        }
+
+        public T GetOpenedWin<T>() where T : Window
+        {
+            return _windows.OfType<T>().FirstOrDefault();
+        }
+
+        public void CloseAll()
+        {
+            foreach (var window in _windows.ToList())
+            {
+                window.Close();
+            }
+            TradeMainWindow?.Close();
+            TradeMainWindow = null;
+            TradeMainWidget = null;
+        }
+    }
+
+    /// <summary>
+    /// The logged-in user's session data.
+    /// </summary>
+    public class UserManger
+    {
+        public static UserManger Current { get; } = new UserManger();
+
+        public string[] ProgramArgs { get; set; }
+    }
+
+    /// <summary>
+    /// The trading login window (isRelogin: a second login of the same session, which the
+    /// stand-in does not tell apart).
+    /// </summary>
+    public class LoginWindow : Window
+    {
+        public LoginWindow(bool isRelogin)
+        {
+            Title = "期货交易登录";
+            Width = 360;
+            Height = 280;
+            AppManager.GetInstance().Register(this);
+        }
+    }
+}
+
+namespace Flight.FutureTrader.Controls
+{
+    public class Widget : UserControl
+    {
+    }
+}
+
+namespace Flight.FutureTrader.TradeToolBar
+{
+    public class TradeToolBarWidget : UserControl
+    {
+    }
+}
