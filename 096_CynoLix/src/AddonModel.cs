@@ -100,4 +100,81 @@ namespace CynoLix
         [JsonPropertyName("installedAddons")]
         public List<InstalledAddon> InstalledAddons { get; set; } = new();
     }
+    /// <summary>
+    /// 附加资源（插件）：后台配置校验后的一项，或内置 Lumi 清单
+    /// </summary>
+    public class AddonResource
+    {
+        [JsonPropertyName("key")]
+        public string Key { get; set; }
+
+        [JsonPropertyName("name")]
+        public string Name { get; set; }
+
+        [JsonPropertyName("downloadUrl")]
+        public string DownloadUrl { get; set; }
+
+        [JsonPropertyName("md5")]
+        public string MD5 { get; set; }
+
+        /// <summary>安装根目录下的目标文件夹</summary>
+        [JsonPropertyName("targetFolder")]
+        public string TargetFolder { get; set; }
+
+        [JsonPropertyName("size")]
+        public double Size { get; set; }
+
+        [JsonPropertyName("defaultInstall")]
+        public bool DefaultInstall { get; set; }
+
+        [JsonPropertyName("version")]
+        public string Version { get; set; }
+
+        [JsonPropertyName("priority")]
+        public int Priority { get; set; }
+
+        /// <summary>所依赖插件的 key</summary>
+        [JsonPropertyName("depended")]
+        public string Depended { get; set; }
+
+        [JsonPropertyName("visible")]
+        public bool Visible { get; set; } = true;
+
+        [JsonPropertyName("update_description")]
+        public string UpgradeDescription { get; set; }
+
+        /// <summary>安装包内置的 Lumi ZIP 文件名（仅内置清单有值）</summary>
+        [JsonPropertyName("bundledFile")]
+        public string BundledFileName { get; set; }
+    }
+
+    /// <summary>
+    /// addon_installed.json 中的一条安装记录
+    /// </summary>
+    public class InstalledAddon
+    {
+        [JsonPropertyName("key")]
+        public string Key { get; set; }
+
+        [JsonPropertyName("name")]
+        public string Name { get; set; }
+
+        [JsonPropertyName("version")]
+        public string Version { get; set; }
+
+        [JsonPropertyName("targetFolder")]
+        public string TargetFolder { get; set; }
+
+        [JsonPropertyName("installPath")]
+        public string InstallPath { get; set; }
+
+        [JsonPropertyName("downloadUrl")]
+        public string DownloadUrl { get; set; }
+
+        [JsonPropertyName("md5")]
+        public string MD5 { get; set; }
+
+        [JsonPropertyName("installedTime")]
+        public string InstalledTime { get; set; }
+    }
 }

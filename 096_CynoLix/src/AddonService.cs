@@ -12,35 +12,6 @@ using System.Threading.Tasks;
 namespace CynoLix
 {
     /// <summary>
-    /// 附加资源安装进度阶段
-    /// </summary>
-    public enum AddonInstallPhase
-    {
-        /// <summary>下载阶段</summary>
-        Download,
-        /// <summary>安装阶段</summary>
-        Install
-    }
-
-    /// <summary>
-    /// 进度回调委托
-    /// </summary>
-    /// <param name="current">当前资源序号（从1开始）</param>
-    /// <param name="total">资源总数</param>
-    /// <param name="resourceName">当前资源名称</param>
-    /// <param name="phase">当前阶段</param>
-    /// <param name="percent">当前阶段进度（0-100）</param>
-    public delegate void AddonProgressCallback(int current, int total, string resourceName, AddonInstallPhase phase, double percent);
-
-    /// <summary>
-    /// 单个插件结果回调委托
-    /// </summary>
-    /// <param name="key">插件标识</param>
-    /// <param name="phase">当前阶段（仅失败时有效）</param>
-    /// <param name="success">安装结果</param>
-    public delegate Task AddonInstallResultCallback(string key, AddonInstallPhase phase, bool success);
-
-    /// <summary>
     /// 附加资源安装服务类
     /// </summary>
     public class AddonInstallService

@@ -226,7 +226,7 @@ namespace CynoLix
         /// 版本或 MD5 不同即视为需要更新；
         /// Lumi 按版本号比较，仅新版本或版本相同但 MD5 不同时覆盖。
         /// </summary>
-        private List<AddonResource> GetNeedUpdateAddons(List<InstalledAddon> localInstalled, List<AddonResource> availableAddons)
+        internal List<AddonResource> GetNeedUpdateAddons(List<InstalledAddon> localInstalled, List<AddonResource> availableAddons)
         {
             // 修复安装模式：强制重装 Lumi，跳过所有版本/MD5 对比，直接把后台返回的 Lumi 资源视为待更新。
             if (_forceLumiRepair)

@@ -34,48 +34,29 @@ namespace CynoLix
 
             //命令行参数解析
             CommandLineArgs cmd = new CommandLineArgs(args);
-            if (cmd.ContainsKey("RunMode"))
+            var layout = ChooseLayout(cmd);
+            if (layout == Layout.PluginUpdate)
             {
-                var RunMode = cmd["RunMode"];
-                // Any RunMode value other than RunUpdate or RunPluginUpdate falls through to the
-                // install screen.
-                if (RunMode == "RunUpdate")
-                {
-                    //运行更新
-                    if (cmd.ContainsKey("SilentUpdate"))
-                    {
-                        mainWindow.Content = new WeldalioAutoUpdateLayout(args);
-                    }
-                    else
-                    {
-                        mainWindow.Content = new UpdateLayout(args);
-                    }
-                }
-                else if(RunMode == "RunPluginUpdate")
-                {
-                    //隐藏主程序窗口
-                    mainWindow.Hide();
+                //隐藏主程序窗口
+                mainWindow.Hide();
 
-                    // The plugin updater is created without being placed in the window; it runs
-                    // its own flow while the hidden main window keeps the message loop alive.
-                    new PluginUpdateLayout(args);
+                // The plugin updater is created without being placed in the window; it runs
+                // its own flow while the hidden main window keeps the message loop alive.
+                new PluginUpdateLayout(args);
 
-                    app.Run();
-                    return;
-                }
-                else
-                {
-                    //运行安装逻辑:安装软件
-                    mainWindow.Content = new InstallWidget(args);
-                }
+                app.Run();
+                return;
             }
-            else
+            mainWindow.Content = layout switch
             {
-                mainWindow.Content = "命令行参数错误！";
-            }
+                Layout.Update => new UpdateLayout(args),
+                Layout.AutoUpdate => new WeldalioAutoUpdateLayout(args),
+                Layout.Install => new InstallWidget(args),
+                _ => "命令行参数错误！"
+            };
             // A silent flag hides the window even when RunMode picked a visible layout, or when
             // the arguments were invalid and only the error text would have been shown.
-            if (cmd.ContainsKey("SilentUpdate") || cmd.ContainsKey("SilentInstall") || cmd.ContainsKey("AddonOnly"))
+            if (HidesWindow(cmd))
             {
                 //隐藏主窗口
                 Helps.OutPut("Hide PrimaryWindow when SilentUpdate");
@@ -95,6 +76,46 @@ namespace CynoLix
             Helps.OutPut("CynoLix运行结束");
         }
 
+
+        /// <summary>
+        /// 命令行选出的页面
+        /// </summary>
+        internal enum Layout
+        {
+            ArgumentError,
+            Update,
+            AutoUpdate,
+            PluginUpdate,
+            Install
+        }
+
+        /// <summary>
+        /// Any RunMode value other than RunUpdate or RunPluginUpdate falls through to the install
+        /// screen; without RunMode only the error text is shown.
+        /// </summary>
+        internal static Layout ChooseLayout(CommandLineArgs cmd)
+        {
+            if (!cmd.ContainsKey(CommandLineKeys.RunMode))
+            {
+                return Layout.ArgumentError;
+            }
+            switch (cmd[CommandLineKeys.RunMode])
+            {
+                case CommandLineValues.RunUpdate:
+                    //运行更新
+                    return cmd.ContainsKey(CommandLineKeys.SilentUpdate) ? Layout.AutoUpdate : Layout.Update;
+                case CommandLineValues.RunPluginUpdate:
+                    return Layout.PluginUpdate;
+                default:
+                    //运行安装逻辑:安装软件
+                    return Layout.Install;
+            }
+        }
+
+        internal static bool HidesWindow(CommandLineArgs cmd)
+        {
+            return cmd.ContainsKey(CommandLineKeys.SilentUpdate) || cmd.ContainsKey(CommandLineKeys.SilentInstall) || cmd.ContainsKey(CommandLineKeys.AddonOnly);
+        }
 
         private static void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {

@@ -24,6 +24,13 @@ namespace CynoLix
             Loaded += UpdateLayout_Loaded;
         }
 
+        public UpdateLayout(string[] args) : this()
+        {
+            InitData(args);
+            InitTheme();
+            InitLayou();
+        }
+
         private async void UpdateLayout_Loaded(object sender, RoutedEventArgs e)
         {
             ShowWindowInTaskbar(false);
@@ -62,7 +69,7 @@ namespace CynoLix
             Helps.OutPut("updatevalue=" + update);
             _info = new UpdateInfo(update);
         }
-        private void InitTheme()
+        internal static void InitTheme()
         {
             var msStylesSkin = new ResourceDictionary { Source = new Uri("pack://Application:,,,/CynoLix;component/Themes/InstallStyles.xaml") };
             var msStylesColors = new ResourceDictionary { Source = new Uri("pack://Application:,,,/CynoLix;component/Themes/ColorGray.xaml") };

@@ -22,5 +22,10 @@ namespace CynoLix
 		{
 			content_control.SetResourceReference(Control.ForegroundProperty, foreground_key);
 		}
+
+		public static void SetForegroundKey(this TextBlock text_block, string foreground_key)
+		{
+			text_block.SetResourceReference(TextBlock.ForegroundProperty, foreground_key);
+		}
 	}
 }

@@ -1049,7 +1049,7 @@ namespace CynoLix
                         {
                             return;
                         }
-                        string step = phase == AddonInstallPhase.Downloading ? "下载" : "安装";
+                        string step = phase == AddonInstallPhase.Download ? "下载" : "安装";
                         string stepDesc = $"{addonKey}{(isSuccess ? $"{step}成功" : $"{step}失败")}";
                         await Helps.SendAddonElk(_currentElkId, isSuccess ? 1 : 0, _currentRunMode, stepDesc);
                     },

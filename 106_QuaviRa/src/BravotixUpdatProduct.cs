@@ -55,10 +55,10 @@ namespace QuaviRa
         {
             try
             {
-                var path = System.AppDomain.CurrentDomain.BaseDirectory + "Product.xml";
+                var path = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Product.xml");
                 if (System.IO.File.Exists(path))
                 {
-                    XElement xe = XElement.Load(System.AppDomain.CurrentDomain.BaseDirectory + "Product.xml");
+                    XElement xe = XElement.Load(path);
                     ProductId = xe.Element("Product").Element("ProductId").Value;
                     ProductName = xe.Element("Product").Element("ProductName").Value;
                     OfficialDownloadUrl = xe.Element("Product").Element("OfficialDownloadUrl").Value;

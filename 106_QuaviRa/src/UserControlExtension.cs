@@ -16,5 +16,13 @@ namespace QuaviRa
         {
             content_control.SetResourceReference(Control.ForegroundProperty, foreground_key);
         }
+        public static void SetFontSizeKey(this TextBlock text_block, string font_size_key)
+        {
+            text_block.SetResourceReference(TextBlock.FontSizeProperty, font_size_key);
+        }
+        public static void SetForegroundKey(this TextBlock text_block, string foreground_key)
+        {
+            text_block.SetResourceReference(TextBlock.ForegroundProperty, foreground_key);
+        }
     }
 }
