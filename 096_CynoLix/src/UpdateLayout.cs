@@ -806,9 +806,9 @@ namespace CynoLix
         private string _userBinDir;
         private string _userTransactionDir;
         private Timer _updateTime = new Timer(50);
-        private string _currentElkId { get; set; }
-        private string _errorCode { get; set; }
-        private string _currentRunMode { get; set; }
+        private string _currentElkId { get; set; } = ElkIds.WeldalioB2CRunUpdateId;
+        private string _errorCode { get; set; } = ErrorCodes.UpdateFailed;
+        private string _currentRunMode { get; set; } = CommandLineValues.RunUpdate;
         private int _codeReuslt { get; set; }
         private CommandLineArgs _cmdArgs;
         private int percentage = 0;

@@ -17,7 +17,7 @@ namespace CynoLix
         // 安装路径
         private string _userBinDir = string.Empty;
         private string _userTransactionDir = string.Empty;
-        private string _currentElkId = "ELK_ID_PLACEHOLDER";
+        private string _currentElkId = ElkIds.WeldalioB2CRunUpdateId;
         private string _errorCode = "升级失败";
         private string _currentRunMode = "RunUpdate";
         private CommandLineArgs _cmdArgs;

@@ -13,7 +13,7 @@ namespace Weldalio.Tests.Programs
 
         public void Dispose() => Directory.Delete(_dir, true);
 
-        /// <summary>A server reply naming the trade component of Product.xml (xiadan) and one that Product.xml does not list.</summary>
+        /// <summary>A server reply naming the trade component of 096_CynoLix/Product.xml (xiadan) and one that it does not list.</summary>
         private static string Reply(string tradeMd5) =>
             "<Reply><WeldalioUpdate><UpdateUrl>u</UpdateUrl><UpdateDescription>d</UpdateDescription><IsUpdate>true</IsUpdate>"
             + "<ForceUpdate>true</ForceUpdate><UpdateSize>3</UpdateSize><MD5Value>M</MD5Value><TargetVersion>2.0</TargetVersion><ComponentItems>"
