@@ -269,7 +269,9 @@ namespace CynoLix
             }
             finally
             {
-                AddonInstallService.CleanupBundledLumiPackages(installDir);
+                // 安装包内置的 Lumi ZIP 随 install.7z 解压到安装目录，用完即删
+                if (!_addonOnly)
+                    AddonInstallService.CleanupBundledLumiPackages(installDir);
             }
             Helps.OutPut(ok ? "本次安装成功" : "本次安装失败");
             if (ProductInfo.Current.ProductId == "WeldalioB2C")
@@ -353,7 +355,7 @@ namespace CynoLix
                 (index, total, name, phase, percent) => ShowProgress(
                     $"正在{(phase == AddonInstallPhase.Download ? "下载" : "安装")} {name} ({index}/{total})",
                     (index - 1 + percent / 100) * 100 / total),
-                null, CancellationToken.None, installDir);
+                null, CancellationToken.None, _addonOnly ? null : installDir);
             Helps.OutPut($"插件安装完成: 成功 {result.SuccessResources.Count}, 失败 {result.FailedResources.Count}");
             if (result.SuccessResources.Count > 0)
                 SaveInstalledAddons(result.SuccessResources);
