@@ -2,6 +2,7 @@ using CefSharp;
 using System;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -17,10 +18,12 @@ namespace BrisaLio
         [STAThread]
         public static void Main(string[]args)
         {
+            // The resolver must be in place before a method that names a CefSharp type is compiled,
+            // so the sub-process itself runs in RunSelfHost.
+            AppDomain.CurrentDomain.AssemblyResolve += OnResolveAssembly;
             try
             {
-                // This SelfHost class is part of the CefSharp.BrowserSubprocess.Core library.
-                BrowserSubprocess.SelfHost.Main(args);
+                RunSelfHost(args);
             }
             catch (Exception ex)
             {
@@ -76,6 +79,13 @@ namespace BrisaLio
 
                 window.ShowDialog();
             }
+        }
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private static void RunSelfHost(string[] args)
+        {
+            // This SelfHost class is part of the CefSharp.BrowserSubprocess.Core library.
+            CefSharp.BrowserSubprocess.SelfHost.Main(args);
         }
 
         /// <summary>
