@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
-using ISVPlatform.Protocol.Quotes;
 using ZenveFen.NET.SDK;
-using Weldalio.Api.Common;
 using Google.Protobuf;
 using Weldalio.Core.Common;
 using System.Text.Json;
@@ -75,8 +73,8 @@ namespace ZenveFen.NET.SDK
         public void SetException(int code, string msg)
         {
             _isSucceed = false;
-            _exception = new Exception(msg);
-            _exception.HResult = code;
+            // ExternalException carries the code as HResult, whose setter net48 keeps protected.
+            _exception = new ExternalException(msg, code);
             _semaphoreSlim.Release();
         }
 
@@ -166,7 +164,7 @@ namespace ZenveFen.NET.SDK
         /// Ids start above 100, so the first subscription receives 101; 0 is kept as the failure
         /// value for the native side.
         /// </summary>
-        private UInt64 _subscriptionId = 100;
+        private long _subscriptionId = 100;
 
         public static Blazer Instance
         {

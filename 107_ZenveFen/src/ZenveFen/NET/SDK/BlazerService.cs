@@ -6,9 +6,6 @@ using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
 using Base;
-using BlazerRadarTrade.Cache;
-using BlazerRadarTrade.Extension;
-using BlazerRadarTrade.Core;
 using Cef;
 using Google.Protobuf;
 using Weldalio.Core;
@@ -440,9 +437,10 @@ namespace ZenveFen.NET.SDK
             {
                 case Quotation.RequestType.RealTime:
                 case Quotation.RequestType.KeyboardElf:
-                case Quotation.RequestType.FullElf:
-                case Quotation.RequestType.FuzzyElf:
-                case Quotation.RequestType.DealDetail:
+                case Quotation.RequestType.FuzzySecurities:
+                case Quotation.RequestType.MarketInfo:
+                case Quotation.RequestType.KlineData:
+                case Quotation.RequestType.TrendTimeLine:
                 case Quotation.RequestType.TrendData:
                 case Quotation.RequestType.FilterSecurities:
                     response = await WorkerFactory.Instance.Execute(request.RequestType, request.RequestData);

@@ -38,6 +38,9 @@ namespace ZenveFen.NET.SDK
 		None,
 		Auth,
 		Closed,
-		Language
+		Language,
+		Record,
+		user_info,
+		qs_repwd
     }
 }
