@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using Xunit;
+using ZenveFen.NET.SDK;
+
+namespace Weldalio.Tests.Sdks
+{
+    /// <summary>
+    /// The JSON that the trade page and the host exchange through the ZenveFen SDK's models.
+    /// </summary>
+    public class ZenveFenJsonModelTests
+    {
+        [Fact]
+        public void SelfStocksSerializeUnderThePageFieldNames()
+        {
+            var stocks = new List<SelfStockExMode> { new SelfStockExMode { Code = "600000", Market = 17, ShowCode = "600000" } };
+
+            Assert.Equal("[{\"code\":\"600000\",\"market\":17,\"showcode\":\"600000\"}]", stocks.SerializerArrayToJson());
+        }
+
+        [Fact]
+        public void TransferDataFromThePageIsReadByItsFieldNames()
+        {
+            TransferData data = BlazerJsonModeBase<TransferData>.DeserializeArrayFromJson("[{\"key\":\"qs_repwd\",\"value\":\"1\"}]")[0];
+
+            Assert.Equal("qs_repwd", data.Key);
+            Assert.Equal("1", data.Value);
+        }
+    }
+}
