@@ -1759,6 +1759,11 @@ namespace Weldalio.DataModel.Business
 		public static QuoteField IsEarningCYB { get; } = DataModelConstants.GetQuoteField(0xDBBAE, TradeClass.Stock); //是否盈利 双创板
 
 		/// <summary>
+		/// Trade state (0xDBBAD = 900013), worked out locally from stop_brand.
+		/// </summary>
+		public static QuoteField TradeState { get; } = DataModelConstants.GetQuoteField(900013, TradeClass.Stock);
+
+		/// <summary>
 		/// This and the next four ids (900016–900020) are built here with FieldDataType.String and
 		/// their own display names, rather than taken from the shared DataModelConstants table.
 		/// </summary>

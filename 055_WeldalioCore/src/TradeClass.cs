@@ -17,5 +17,6 @@ namespace Weldalio.Core
     ExchangeTrade,
     Normal,
     Security,
+    Position,
   }
 }

@@ -1,5 +1,6 @@
 using System;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.DataModel;
 

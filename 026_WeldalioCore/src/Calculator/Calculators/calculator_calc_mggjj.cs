@@ -1,4 +1,5 @@
 using System;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Core.Calculator.Calculators
 {
