@@ -304,12 +304,41 @@ public static partial class APMImport
          // have run first; otherwise the value is 0.
          var info = new JsonObject
                     {
-                         { "app_id", "weldalio-client-future" }, { "moduleName", "weldalio-client-future" }, { "delayCheckWnd", _hideWinHandle.ToInt64() }, { "currentProcessId", Process.GetCurrentProcess().Id }
+                         { "app_id", "weldalio-client-future" }, { "moduleName", "weldalio-client-future" }, { "delayCheckWnd", ((IntPtr)_hideWinHandle).ToInt64() }, { "currentProcessId", Process.GetCurrentProcess().Id }
                     }.ToJsonString();
           
           if (StartHungMonitorModule(info) != 0)
           {
                LogHelper.Quote.LogError("APM StartHungMonitorModule failed");
+          }
+     }
+
+     /// <summary>
+     /// Starts the monitoring engine for this app from its folder; the other modules start only
+     /// after it (_isStarted). The engine's reply is released at once.
+     /// </summary>
+     private static bool StartHxPerformance()
+     {
+          var info = new JsonObject { { "app_id", "weldalio-client-future" }, { "workDir", GetPerformanceDirectory() }, { "currentProcessId", Process.GetCurrentProcess().Id } }.ToJsonString();
+          // Zero-terminated, as the engine reads a C string.
+          var pInfo = GCHandle.Alloc(Encoding.UTF8.GetBytes(info + "\0"), GCHandleType.Pinned);
+          try
+          {
+               int code = StartHxPerformance(pInfo.AddrOfPinnedObject(), out IntPtr pOutInfo, out _);
+               if (pOutInfo != IntPtr.Zero)
+               {
+                    ReleaseData(pOutInfo);
+               }
+               _isStarted = code == 0;
+               if (!_isStarted)
+               {
+                    LogHelper.Quote.LogError("APM StartHxPerformance failed: " + code);
+               }
+               return _isStarted;
+          }
+          finally
+          {
+               pInfo.Free();
           }
      }
 

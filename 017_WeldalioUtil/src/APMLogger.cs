@@ -207,7 +207,7 @@ public class APMLogger
         }
         catch(Exception ae)
         {
-            Logger.LogFatal(ae.ToString());
+            LogHelper.Quote.LogFatal(ae.ToString());
         }
     }
 

@@ -26,6 +26,7 @@ internal static class HttpClientFactory
 
     private static HttpClient CreateClient(int timeout)
     {
+#if NETCOREAPP
         var handler = new SocketsHttpHandler
         {
             // 自定义连接回调，支持IPv6自动fallback
@@ -46,6 +47,19 @@ internal static class HttpClientFactory
             // 不使用Cookie
             UseCookies = false
         };
+#else
+        // .NET Framework has no SocketsHttpHandler: this handler keeps the redirect, decompression,
+        // cookie and pool settings, and connects through the system's own address choice, without
+        // the IPv6 fallback callback below.
+        var handler = new HttpClientHandler
+        {
+            AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate,
+            AllowAutoRedirect = true,
+            MaxAutomaticRedirections = 10,
+            MaxConnectionsPerServer = 10,
+            UseCookies = false
+        };
+#endif
 
         var client = new HttpClient(handler)
         {
@@ -55,6 +69,7 @@ internal static class HttpClientFactory
         return client;
     }
 
+#if NETCOREAPP
     private static async ValueTask<Stream> ConnectCallbackAsync(SocketsHttpConnectionContext context, CancellationToken cancellationToken)
     {
         // The outer catch only logs; every failure still reaches SocketsHttpHandler.
@@ -187,6 +202,8 @@ internal static class HttpClientFactory
         }
     }
     
+#endif
+
     public static void ClearAllClients()
     {
         HttpClient[] clients;

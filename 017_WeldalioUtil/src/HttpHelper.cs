@@ -263,7 +263,7 @@ namespace Weldalio.Util
                 {
                     // Simple cookie parsing - extract name=value part before first semicolon
                     var cookiePart = setCookie.Split(';')[0].Trim();
-                    var parts = cookiePart.Split('=', 2);
+                    var parts = cookiePart.Split(new[] { '=' }, 2);
                     
                     if (parts.Length == 2)
                     {
