@@ -211,3 +211,28 @@ namespace Flight.Base
         GoldStock,
     }
 }
+
+namespace Flight.Base
+{
+    /// <summary>
+    /// 行情登录的各步骤（按先后顺序），用于统计登录耗时
+    /// </summary>
+    public enum QuoteLoginStep
+    {
+        DoLogin,
+        ServerConnected,
+        AuthEnd,
+        MainWindowShown,
+    }
+
+    /// <summary>
+    /// 交易登录的各步骤（按先后顺序），用于统计登录耗时
+    /// </summary>
+    public enum TradeLoginStep
+    {
+        DoLogin,
+        CounterInited,
+        ContractInited,
+        MainWindowShown,
+    }
+}

@@ -1,7 +1,7 @@
 using System;
 using System.Diagnostics;
 
-namespace Flight.Util
+namespace Flight.Base
 {
     /// <summary>
     /// 交易模块日志，写到 Trace 监听器（调试器或配置的日志文件）。
@@ -16,6 +16,11 @@ namespace Flight.Util
         public static void LogError(string msg)
         {
             Trace.TraceError("{0:HH:mm:ss.fff} {1}", DateTime.Now, msg);
+        }
+
+        public static void LogFatal(string msg)
+        {
+            Trace.TraceError("{0:HH:mm:ss.fff} FATAL {1}", DateTime.Now, msg);
         }
     }
 }
