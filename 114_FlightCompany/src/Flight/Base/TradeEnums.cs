@@ -236,3 +236,19 @@ namespace Flight.Base
         MainWindowShown,
     }
 }
+
+namespace Flight.Base
+{
+    /// <summary>
+    /// 交易确认框的操作类型
+    /// </summary>
+    public enum TradeType
+    {
+        /// <summary>下单</summary>
+        Order,
+        /// <summary>期权持仓操作</summary>
+        OptPostion,
+        /// <summary>改价</summary>
+        ModifyPrice,
+    }
+}
