@@ -1,0 +1,199 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace Weldalio.Sdk.ModuleModel
+{
+    /// <summary>
+    /// A screen part made by a ViewableModule. A widget shows its default layout (or whatever
+    /// child it sets itself), feeds data while it is visible, joins a link group for security
+    /// casting, and passes the weak events it listens to (theme, language, font) on to itself as
+    /// an IWeekEventListenerNode.
+    /// </summary>
+    public class Widget : Border, IWeakEventListener, ILogicSealMember, IGroupable, IMarketChanged, IDisposable
+    {
+        private WidgetLayout _default_layout;
+        private bool _is_logic_seal_member;
+
+        public Widget()
+        {
+            Loaded += OnWidgetLoaded;
+            IsVisibleChanged += OnWidgetVisibleChanged;
+        }
+
+        public Widget(ViewableModule parent_module)
+            : this()
+        {
+            ParentModule = parent_module;
+            if (parent_module != null)
+                WidgetKey = parent_module.WidgetKey;
+        }
+
+        /// <summary>
+        /// The module that made this widget.
+        /// </summary>
+        public ViewableModule ParentModule { get; set; }
+
+        /// <summary>
+        /// The key of the module kind this widget belongs to, used to save and restore layouts.
+        /// </summary>
+        public ModuleKey WidgetKey { get; set; }
+
+        /// <summary>
+        /// The element in which this widget looks for the widgets it casts securities to: its
+        /// own layout unless set otherwise.
+        /// </summary>
+        public DependencyObject ParentModuleGroupObject
+        {
+            get => _parent_module_group_object ?? (DependencyObject)WidgetLayout.Of(this) ?? this;
+            set => _parent_module_group_object = value;
+        }
+        private DependencyObject _parent_module_group_object;
+
+        public WidgetGroup CastGroup { get; set; } = WidgetGroups.InLayout;
+
+        public WidgetGroupType CastGroupType { get; set; }
+
+        /// <summary>
+        /// A sealed member hides its own children from searches of the logical tree.
+        /// </summary>
+        public virtual bool isLogicSealMember
+        {
+            get => _is_logic_seal_member;
+            set => _is_logic_seal_member = value;
+        }
+
+        /// <summary>
+        /// The window that hosts this widget, or null before it is shown.
+        /// </summary>
+        public Window ParentWindow => Window.GetWindow(this);
+
+        /// <summary>
+        /// The widget's single child, under the name layouts and content hosts use.
+        /// </summary>
+        public UIElement Content
+        {
+            get => Child;
+            set => Child = value;
+        }
+
+        #region layout
+
+        /// <summary>
+        /// Builds the layout the widget shows when it has not set a child of its own; null when
+        /// the widget builds its content itself.
+        /// </summary>
+        public virtual WidgetLayout CreateDefaultLayout()
+        {
+            return null;
+        }
+
+        /// <summary>
+        /// The default layout, built once on first use.
+        /// </summary>
+        public WidgetLayout GetDefaultLayout()
+        {
+            return _default_layout ?? (_default_layout = CreateDefaultLayout());
+        }
+
+        /// <summary>
+        /// Builds the controller shown in the widget's layout.
+        /// </summary>
+        public virtual WidgetController CreateController()
+        {
+            return new WidgetController(this);
+        }
+
+        /// <summary>
+        /// Called once before the default layout is attached, for widgets that build visual
+        /// parts lazily.
+        /// </summary>
+        protected virtual void InitVisualTemplate()
+        {
+        }
+
+        private void OnWidgetLoaded(object sender, RoutedEventArgs e)
+        {
+            Loaded -= OnWidgetLoaded;
+            if (Child == null)
+            {
+                InitVisualTemplate();
+                var layout = GetDefaultLayout();
+                if (layout != null && layout.Parent == null)
+                    Child = layout;
+            }
+        }
+
+        #endregion
+
+        #region data feed
+
+        /// <summary>
+        /// Starts requests and subscriptions; called when the widget becomes visible.
+        /// </summary>
+        public virtual void StartDataFeed()
+        {
+        }
+
+        /// <summary>
+        /// Stops what StartDataFeed started; called when the widget is hidden.
+        /// </summary>
+        public virtual void StopDataFeed()
+        {
+        }
+
+        public virtual void RestartDataFeed()
+        {
+            StopDataFeed();
+            StartDataFeed();
+        }
+
+        /// <summary>
+        /// Told when the market data of a market changes (its trading day, its list).
+        /// </summary>
+        public virtual void MarketChanged(string market)
+        {
+        }
+
+        /// <summary>
+        /// Subscriptions held only while the widget is visible.
+        /// </summary>
+        public virtual void SubscribeWhenVisible()
+        {
+        }
+
+        public virtual void UnSubscribeWhenDisvisible()
+        {
+        }
+
+        private void OnWidgetVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if ((bool)e.NewValue)
+            {
+                SubscribeWhenVisible();
+                StartDataFeed();
+            }
+            else
+            {
+                StopDataFeed();
+                UnSubscribeWhenDisvisible();
+            }
+        }
+
+        #endregion
+
+        /// <summary>
+        /// Passes a weak event on to this widget when it is an IWeekEventListenerNode.
+        /// </summary>
+        public virtual bool ReceiveWeakEvent(Type managerType, object sender, EventArgs e)
+        {
+            return this is IWeekEventListenerNode node && node.ForwardWeakEvent(managerType, sender, e);
+        }
+
+        public virtual void Dispose()
+        {
+            StopDataFeed();
+            UnSubscribeWhenDisvisible();
+        }
+    }
+}

@@ -1,0 +1,58 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using Weldalio.Sdk.Util;
+
+namespace Weldalio.Sdk.ModuleModel
+{
+    /// <summary>
+    /// A page or the default layout of a widget: the element that holds a group of widgets, links
+    /// them for security casting and starts and stops their data feeds together.
+    /// </summary>
+    public class WidgetLayout : Border
+    {
+        /// <summary>
+        /// The layout's single child, under the name widgets and pages use.
+        /// </summary>
+        public UIElement Content
+        {
+            get => Child;
+            set => Child = value;
+        }
+
+        /// <summary>
+        /// Starts the data feeds of the widgets in this layout.
+        /// </summary>
+        public virtual void start_data_service()
+        {
+            foreach (var widget in LogicTreeHelpers.FindLogicChildren<Widget>(this))
+                widget.StartDataFeed();
+        }
+
+        /// <summary>
+        /// Stops the data feeds of the widgets in this layout.
+        /// </summary>
+        public virtual void stop_data_service()
+        {
+            foreach (var widget in LogicTreeHelpers.FindLogicChildren<Widget>(this))
+                widget.StopDataFeed();
+        }
+
+        /// <summary>
+        /// The nearest layout that holds the element, searching logical then visual parents.
+        /// </summary>
+        public static WidgetLayout Of(DependencyObject element)
+        {
+            var current = element;
+            while (current != null)
+            {
+                var parent = LogicalTreeHelper.GetParent(current)
+                    ?? (current is Visual ? VisualTreeHelper.GetParent(current) : null);
+                if (parent is WidgetLayout layout)
+                    return layout;
+                current = parent;
+            }
+            return null;
+        }
+    }
+}
