@@ -75,9 +75,9 @@ namespace Weldalio.Context.Misc
         {
             return op switch
             {
-                ThreadOption.Default => EventAggragetor.Abstraction.ThreadOption.Default,
-                ThreadOption.UiThread => EventAggragetor.Abstraction.ThreadOption.UiThread,
-                ThreadOption.AsnyOfPublisher => EventAggragetor.Abstraction.ThreadOption.AsnyOfPublisher,
+                ThreadOption.PublisherThread => EventAggragetor.Abstraction.ThreadOption.PublisherThread,
+                ThreadOption.UIThread => EventAggragetor.Abstraction.ThreadOption.UIThread,
+                ThreadOption.BackgroundThread => EventAggragetor.Abstraction.ThreadOption.BackgroundThread,
                 _ => throw new NotImplementedException(),
             };
         }

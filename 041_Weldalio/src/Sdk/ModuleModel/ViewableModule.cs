@@ -7,7 +7,7 @@ namespace Weldalio.Sdk.ModuleModel
     /// [Export(typeof(ViewableModule))] and found by the ModuleHost through its key or its widget
     /// key. A module names itself by overriding either key or WidgetKey; the other follows from it.
     /// </summary>
-    public abstract class ViewableModule : IViewable, IModule
+    public abstract partial class ViewableModule : IViewable, IModule
     {
         public virtual ModuleKey key => WidgetKey;
 

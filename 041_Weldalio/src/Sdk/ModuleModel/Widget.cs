@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -12,6 +13,11 @@ namespace Weldalio.Sdk.ModuleModel
     /// </summary>
     public class Widget : Border, IWeakEventListener, ILogicSealMember, IGroupable, IMarketChanged, IDisposable
     {
+        /// <summary>
+        /// The resource key of the brush a widget's default layout is painted with.
+        /// </summary>
+        public const string ModuleBackgroundKey = "Brush.Module";
+
         private WidgetLayout _default_layout;
         private bool _is_logic_seal_member;
 
@@ -53,6 +59,22 @@ namespace Weldalio.Sdk.ModuleModel
         public WidgetGroup CastGroup { get; set; } = WidgetGroups.InLayout;
 
         public WidgetGroupType CastGroupType { get; set; }
+
+        /// <summary>
+        /// Further groups this widget casts its security to, besides CastGroup; null for none.
+        /// </summary>
+        public List<WidgetGroup> CastGroups { get; set; }
+
+        /// <summary>
+        /// A widget shown inside another widget; it takes its parent's background instead of
+        /// painting its own.
+        /// </summary>
+        public bool IsChildWidget { get; set; }
+
+        /// <summary>
+        /// Whether the default layout paints the module background.
+        /// </summary>
+        public bool IsLayoutBackgroundEnabled { get; set; } = true;
 
         /// <summary>
         /// A sealed member hides its own children from searches of the logical tree.
@@ -120,7 +142,11 @@ namespace Weldalio.Sdk.ModuleModel
                 InitVisualTemplate();
                 var layout = GetDefaultLayout();
                 if (layout != null && layout.Parent == null)
+                {
+                    if (IsLayoutBackgroundEnabled && !IsChildWidget)
+                        layout.SetResourceReference(BackgroundProperty, ModuleBackgroundKey);
                     Child = layout;
+                }
             }
         }
 

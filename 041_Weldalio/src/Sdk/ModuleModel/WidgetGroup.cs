@@ -10,14 +10,14 @@ namespace Weldalio.Sdk.ModuleModel
     {
         public WidgetGroup(int id)
         {
-            Id = id;
+            GroupID = id;
         }
 
-        public int Id { get; }
+        public int GroupID { get; }
 
         public bool Equals(WidgetGroup other)
         {
-            return !ReferenceEquals(other, null) && Id == other.Id;
+            return !ReferenceEquals(other, null) && GroupID == other.GroupID;
         }
 
         public override bool Equals(object obj)
@@ -27,7 +27,7 @@ namespace Weldalio.Sdk.ModuleModel
 
         public override int GetHashCode()
         {
-            return Id;
+            return GroupID;
         }
 
         public static bool operator ==(WidgetGroup left, WidgetGroup right)
@@ -42,7 +42,7 @@ namespace Weldalio.Sdk.ModuleModel
 
         public override string ToString()
         {
-            return Id.ToString();
+            return GroupID.ToString();
         }
     }
 

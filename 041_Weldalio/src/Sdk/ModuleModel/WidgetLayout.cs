@@ -9,7 +9,7 @@ namespace Weldalio.Sdk.ModuleModel
     /// A page or the default layout of a widget: the element that holds a group of widgets, links
     /// them for security casting and starts and stops their data feeds together.
     /// </summary>
-    public class WidgetLayout : Border
+    public partial class WidgetLayout : Border
     {
         /// <summary>
         /// The layout's single child, under the name widgets and pages use.
@@ -36,6 +36,20 @@ namespace Weldalio.Sdk.ModuleModel
         {
             foreach (var widget in LogicTreeHelpers.FindLogicChildren<Widget>(this))
                 widget.StopDataFeed();
+        }
+
+        /// <summary>
+        /// Clears the layout's "more" marker; layouts that show one override this.
+        /// </summary>
+        public virtual void reset_dot3()
+        {
+        }
+
+        /// <summary>
+        /// Shows the layout's "more" marker where it applies; layouts that show one override this.
+        /// </summary>
+        public virtual void RegisteredSetDot3()
+        {
         }
 
         /// <summary>
