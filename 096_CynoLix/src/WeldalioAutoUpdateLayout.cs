@@ -17,7 +17,7 @@ namespace CynoLix
         // 安装路径
         private string _userBinDir = string.Empty;
         private string _userTransactionDir = string.Empty;
-        private string _currentElkId = "ELK_ID_PLACEHOLDER";
+        private string _currentElkId = ElkIds.WeldalioB2CRunUpdateId;
         private string _errorCode = "升级失败";
         private string _currentRunMode = "RunUpdate";
         private CommandLineArgs _cmdArgs;
@@ -1049,7 +1049,7 @@ namespace CynoLix
                         {
                             return;
                         }
-                        string step = phase == AddonInstallPhase.Downloading ? "下载" : "安装";
+                        string step = phase == AddonInstallPhase.Download ? "下载" : "安装";
                         string stepDesc = $"{addonKey}{(isSuccess ? $"{step}成功" : $"{step}失败")}";
                         await Helps.SendAddonElk(_currentElkId, isSuccess ? 1 : 0, _currentRunMode, stepDesc);
                     },
