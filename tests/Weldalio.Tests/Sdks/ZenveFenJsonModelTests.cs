@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Xunit;
 using ZenveFen.NET.SDK;
@@ -18,12 +19,13 @@ namespace Weldalio.Tests.Sdks
         }
 
         [Fact]
-        public void TransferDataFromThePageIsReadByItsFieldNames()
+        public void TransferDataFromThePageNamesAKnownKey()
         {
-            TransferData data = BlazerJsonModeBase<TransferData>.DeserializeArrayFromJson("[{\"key\":\"qs_repwd\",\"value\":\"1\"}]")[0];
+            TransferData data = BlazerJsonModeBase<TransferData>.DeserializeArrayFromJson("[{\"key\":\"QS_REPWD\",\"value\":\"1\"}]")[0];
 
-            Assert.Equal("qs_repwd", data.Key);
             Assert.Equal("1", data.Value);
+            Assert.True(Enum.TryParse(data.Key, true, out TransferDataType key));
+            Assert.Equal(TransferDataType.qs_repwd, key);
         }
     }
 }
