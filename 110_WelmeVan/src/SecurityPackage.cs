@@ -121,14 +121,14 @@ namespace WelmeVan
         /// 时间对转换的配置，因为consumer那边对转换时间有要求，转换成北京时间
         /// </summary>
         /// <returns></returns>
-        public static Core.ConvertTimeArg GetBJTimeConvertArg() {
-            Core.ConvertTimeArg arg = new Core.ConvertTimeArg();
+        public static Weldalio.Core.ConvertTimeArg GetBJTimeConvertArg() {
+            Weldalio.Core.ConvertTimeArg arg = new Weldalio.Core.ConvertTimeArg();
             ITimeZoneMarketInfoService infoservice = WeldalioContexHelper.WeldalioConext.GetInterface<ITimeZoneMarketInfoService>();
             // Time-zone values are offsets in seconds with east of UTC negative, so -28800 is
             // UTC+8, that is -8 × 3600. That value is the fallback when the service is unavailable
             // or returns null.
-            arg.TimeZone = infoservice?.get_time_zone(Core.Security.BadSecurity) ?? -28800;
-            arg.IsDayLight = infoservice?.get_time_daylights(Core.Security.BadSecurity) ?? false;
+            arg.TimeZone = infoservice?.get_time_zone(Weldalio.Core.Security.BadSecurity) ?? -28800;
+            arg.IsDayLight = infoservice?.get_time_daylights(Weldalio.Core.Security.BadSecurity) ?? false;
             // The conversion target is fixed at UTC+8 without daylight saving, whatever the source
             // zone is, because the consumer expects Beijing time.
             arg.TimeZoneConvert = -28800;
