@@ -1,6 +1,6 @@
 using Weldalio.Sdk.ModuleModel;
 
-namespace Weldalio.Sdk
+namespace Weldalio.Sdk.ModuleModel
 {
     /// <summary>
     /// Module keys. The string value, not the property name, is the key, and several differ from

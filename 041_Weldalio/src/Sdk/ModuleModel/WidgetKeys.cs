@@ -513,5 +513,88 @@ namespace Weldalio.Sdk.ModuleModel
         /// 公告内容
         /// </summary>
         public static string AnnouncementContent { get; } = "AnnouncementContent";
+
+        // The keys below name modules that register under these keys (most of them the string
+        // value of the module's InternalKeys entry, which is the widget key a module reports by
+        // default).
+        public static string AchievementExpectedIncreaselPool { get; } = "AchievementExpectedIncreasel";
+        public static string BigTradeAnlysis { get; } = "BigTradeAnlysis";
+        public static string BlockStrategyFilterBorad { get; } = "BlockStrategyFilterBorad";
+        public static string BlockStrategyHelperBar { get; } = "BlockStrategyHelperBar";
+        public static string CapitalFlow { get; } = "CapitalFlow";
+        public static string ChartGrid { get; } = "ChartGrid";
+        public static string ChartGroup { get; } = "ChartGroup";
+        public static string Charting { get; } = "Charting";
+        public static string ChartingHeader { get; } = "ChartingHeader";
+        public static string CheckVersion { get; } = "CheckVersion";
+        public static string ChipsDistribution { get; } = "ChipsDistribution";
+        public static string DiyBidAskBoard { get; } = "DiyBidAskBoard";
+        public static string DiyFuturesNews { get; } = "DiyFuturesNews";
+        public static string DiyPositionAnalysis { get; } = "DiyPositionAnalysis";
+        public static string DiySecurityBriefBoard { get; } = "DiySecurityBriefBoard";
+        public static string DiySecurityGridBlock { get; } = "DiySecurityGridBlock";
+        public static string DiySecurityGridList { get; } = "DiySecurityGridList";
+        public static string DiySecurityGridWatchList { get; } = "DiySecurityGridWatchList";
+        public static string DiySecurityHeader { get; } = "DiySecurityHeader";
+        public static string DiyTradeHistory { get; } = "DiyTradeHistory";
+        public static string DrawLineTools { get; } = "DrawLineTools";
+        public static string DrawlineControl { get; } = "DrawlineControl";
+        public static string ExpressNews { get; } = "ExpressNews";
+        public static string FinancePage { get; } = "FinancePage";
+        public static string FutureKeyboardElf { get; } = "FutureKeyboardElf";
+        public static string FutureQuotationPageLeftItem { get; } = "FutureQuotationPageLeftItem";
+        public static string FutureSecurityList { get; } = "FutureSecurityList";
+        public static string FuturesBidAskBoard { get; } = "FuturesBidAskBoard";
+        public static string FuturesFilter { get; } = "FuturesFilter";
+        public static string FuturesFilterWindow { get; } = "FuturesFilterWindow";
+        public static string FuturesMainInvest { get; } = "FuturesMainInvest";
+        public static string FuturesMiniTrend { get; } = "FuturesMiniTrend";
+        public static string FuturesMiniTrendNew { get; } = "FuturesMiniTrendNew";
+        public static string FuturesNews { get; } = "FuturesNews";
+        public static string FuturesOneBidAsk { get; } = "FuturesOneBidAsk";
+        public static string FuturesProductChains { get; } = "FuturesProductChains";
+        public static string FuturesSecurityGrid { get; } = "FuturesSecurityGrid";
+        public static string FuturesTradeHistory { get; } = "FuturesTradeHistory";
+        public static string FuturesTradeHistoryPie { get; } = "FuturesTradeHistoryPie";
+        public static string Gulingtong { get; } = "Gulingtong";
+        public static string HeatRectangleMap { get; } = "HeatRectangleMap";
+        public static string ImpliedVolatilityChart { get; } = "ImpliedVolatilityChart";
+        public static string KeyboardElf { get; } = "KeyboardElf";
+        public static string LightChartGroup { get; } = "LightChartGroup";
+        public static string LimitupGene { get; } = "LimitupGene";
+        public static string LiveShow { get; } = "LiveShow";
+        public static string LiveView { get; } = "LiveView";
+        public static string MarketVolatilityMT { get; } = "MarketVolatilityMT";
+        public static string MiniChartGroupWidget { get; } = "MiniChartGroupWidget";
+        public static string MiniMarketTradeAnlysis { get; } = "MiniMarketTradeAnlysis";
+        public static string MultitrayStockPool { get; } = "MultitrayStockPool";
+        public static string NegativeStockPool { get; } = "NegativeStockPool";
+        public static string NewBidAskBoard { get; } = "NewBidAskBoard";
+        public static string NewTradingDetails { get; } = "NewTradingDetails";
+        public static string NewTradingHistory { get; } = "NewTradingHistory";
+        public static string NewWatchWidget { get; } = "NewWatchWidget";
+        public static string OperationActivity { get; } = "OperationActivity";
+        public static string OptionAnalysis { get; } = "OptionAnalysis";
+        public static string OptionCalculate { get; } = "OptionCalculate";
+        public static string OptionExpectProfit { get; } = "OptionExpectProfit";
+        public static string OptionPageSecurityGrid { get; } = "OptionPageSecurityGrid";
+        public static string OptionRankSecurityGrid { get; } = "OptionRankSecurityGrid";
+        public static string OptionSenstiveChart { get; } = "OptionSenstiveChart";
+        public static string OptionStrategyTrend { get; } = "OptionStrategyTrend";
+        public static string OptionTargetSecurity { get; } = "OptionTargetSecurity";
+        public static string OptionWatchBoard { get; } = "OptionWatchBoard";
+        public static string OptionWatchSecurityGrid { get; } = "OptionWatchSecurityGrid";
+        public static string PaintGridComponent { get; } = "PaintGridComponent";
+        public static string PositionProfit { get; } = "PositionProfit";
+        public static string RefactoryComponent { get; } = "RefactoryComponent";
+        public static string SecurityGridManager { get; } = "SecurityGridManager";
+        public static string SecurityHeader { get; } = "SecurityHeader";
+        public static string SecurityPaintBaseGrid { get; } = "SecurityPaintBaseGrid";
+        public static string SecurityPaintGridAgent { get; } = "SecurityPaintGridAgent";
+        public static string StategyBlockSelectedSecurities { get; } = "StategyBlockSelectedSecurities";
+        public static string VolumStatistic { get; } = "VolumStatistic";
+        public static string WatchAssist { get; } = "WatchAssist";
+        public static string WeiTuoDetailBottom { get; } = "WeiTuoDetailBottom";
+        public static string WeldalioTableOldWidget { get; } = "WeldalioTableOldWidget";
     }
 }
