@@ -1,3 +1,5 @@
+using System.ComponentModel;
+
 namespace Weldalio.UGD.Domain.Dto.WarnType
 {
     /// <summary>
@@ -5,6 +7,7 @@ namespace Weldalio.UGD.Domain.Dto.WarnType
     /// </summary>
     public class WarnTypeGetRequest : WarnRequestBase
     {
+        [Description("marketcode")]
         public string MarketCode { get; set; }
     }
 }
