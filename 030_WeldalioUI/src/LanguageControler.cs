@@ -32,7 +32,7 @@ namespace Weldalio.UI
         private readonly List<string> Urls = new List<string>
         {
 
-            "pack://Application:,,,/Weldalio.UnifiedControl.Sdk;component/Themes/Language/Common_lang_"
+            "pack://Application:,,,/Weldalio;component/Themes/Language/Common_lang_"
         };
         /// <summary>
         /// 1.0.1获取rul

@@ -82,6 +82,8 @@ namespace Weldalio.UI.Controls
             this.SetForegroundKey(BrushKeys.C2);
 
             CaptionBar = new WindowCaptionBar { IsDragMove = true };
+            // The caption shows the window's Title until SetTitleContent gives it other content.
+            CaptionBar.Title.SetBinding(ContentControl.ContentProperty, new System.Windows.Data.Binding(nameof(Title)) { Source = this });
             DockPanel.SetDock(CaptionBar, Dock.Top);
             frame.Children.Add(CaptionBar);
             frame.Children.Add(Child);
