@@ -18,7 +18,7 @@ namespace Weldalio.Util {
         public static string ReadValue( string iniPath, string section, string key, string defaultValue ) {
 
             if ( !File.Exists( iniPath ) ) {
-                ToolSet.Current.Logger.Info( $"[IniCfgHelper] 配置文件{iniPath}不存在" );
+                ToolSet.Current.Logger?.Info( $"[IniCfgHelper] 配置文件{iniPath}不存在" );
                 return defaultValue;
             }
 
@@ -110,7 +110,7 @@ namespace Weldalio.Util {
         }
 
         private static string GetKeyValue( string line ) {
-            return line.Split( '=', 2 )[1].Trim();
+            return line.Split( new[] { '=' }, 2 )[1].Trim();
         }
 
         private static KeyValuePair<string, string> GetKeyValuePair( string line ) {
