@@ -118,9 +118,9 @@ namespace Weldalio.Sdk.Util
                         int index = i * kv.Value.Count + j;
                         if (word.Length > 0)
                         {
-                            if (convertMethod == ConvertMethod.FirstLetter)
+                            if (convertMethod == ConvertMethod.First)
                             {
-                                // With FirstLetter only the initial of each reading is appended,
+                                // With First only the initial of each reading is appended,
                                 // so different readings can produce duplicate entries, and those
                                 // are not removed.
                                 result[index] += word.Substring(0, 1).ToUpper();
