@@ -106,5 +106,10 @@ namespace Weldalio.Sdk.ModuleModel
         public InternalKeys()
         {
         }
+
+        public static ModuleKey SelectStockFunction { get; } = (ModuleKey)("SelectStockFunction");
+        public static ModuleKey ShanghaiHongkongTitle { get; } = (ModuleKey)("ShanghaiHongkongTitle");
+        public static ModuleKey TradePanel { get; } = (ModuleKey)("TradePanel");
+        public static ModuleKey UserPositions { get; } = (ModuleKey)("UserPositions");
     }
 }

@@ -28,12 +28,21 @@ namespace Weldalio.Sdk.ModuleModel
         private static readonly List<Type> _product_types = new List<Type>();
         private static ModuleAccessor _catalog;
         private static ModuleContainer _container;
-        private static ResourceDictionary _shared_resources;
+
+        private static List<ViewableModule> _loaded_modules;
 
         /// <summary>
-        /// Every module the host knows, in the order they were found.
+        /// Every module the host knows, in the order they were found. Made on first use, so the
+        /// host's other services load without the module types.
         /// </summary>
-        public static List<ViewableModule> LoadedModules { get; } = new List<ViewableModule>();
+        public static List<ViewableModule> LoadedModules
+        {
+            get
+            {
+                lock (_lock)
+                    return _loaded_modules ?? (_loaded_modules = new List<ViewableModule>());
+            }
+        }
 
         /// <summary>
         /// The running product, set by RunProduct.
@@ -51,14 +60,7 @@ namespace Weldalio.Sdk.ModuleModel
         /// Resources shared by all widgets (brushes, drawings), merged by widgets that need them
         /// in their own resources.
         /// </summary>
-        public static ResourceDictionary SharedResources
-        {
-            get
-            {
-                lock (_lock)
-                    return _shared_resources ?? (_shared_resources = new ResourceDictionary());
-            }
-        }
+        public static ResourceDictionary SharedResources => SharedResourcesHolder.Resources;
 
         /// <summary>
         /// Raised by apply_settings after the user changed the program settings.
@@ -229,6 +231,14 @@ namespace Weldalio.Sdk.ModuleModel
             if (!LoadedModules.Any(m => m.GetType() == module.GetType()))
                 LoadedModules.Add(module);
         }
+    }
+
+    /// <summary>
+    /// Made on first use only, so the host itself needs no WPF resources to load.
+    /// </summary>
+    internal static class SharedResourcesHolder
+    {
+        internal static readonly ResourceDictionary Resources = new ResourceDictionary();
     }
 
     /// <summary>

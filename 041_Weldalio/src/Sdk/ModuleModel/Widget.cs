@@ -91,13 +91,16 @@ namespace Weldalio.Sdk.ModuleModel
         public Window ParentWindow => Window.GetWindow(this);
 
         /// <summary>
-        /// The widget's single child, under the name layouts and content hosts use.
+        /// What the widget shows: an element becomes its child, any other value is shown through a
+        /// content presenter.
         /// </summary>
-        public UIElement Content
+        public object Content
         {
-            get => Child;
-            set => Child = value;
+            get => Child is ContentPresenter presenter && presenter.Tag == ContentPresenterTag ? presenter.Content : Child;
+            set => Child = value as UIElement ?? (value == null ? null : new ContentPresenter { Content = value, Tag = ContentPresenterTag });
         }
+
+        private static readonly object ContentPresenterTag = new object();
 
         #region layout
 

@@ -12,13 +12,16 @@ namespace Weldalio.Sdk.ModuleModel
     public partial class WidgetLayout : Border
     {
         /// <summary>
-        /// The layout's single child, under the name widgets and pages use.
+        /// What the layout shows: an element becomes its child, any other value is shown through a
+        /// content presenter.
         /// </summary>
-        public UIElement Content
+        public object Content
         {
-            get => Child;
-            set => Child = value;
+            get => Child is ContentPresenter presenter && presenter.Tag == ContentPresenterTag ? presenter.Content : Child;
+            set => Child = value as UIElement ?? (value == null ? null : new ContentPresenter { Content = value, Tag = ContentPresenterTag });
         }
+
+        private static readonly object ContentPresenterTag = new object();
 
         /// <summary>
         /// Starts the data feeds of the widgets in this layout.
