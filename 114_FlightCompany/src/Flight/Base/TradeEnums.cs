@@ -211,3 +211,44 @@ namespace Flight.Base
         GoldStock,
     }
 }
+
+namespace Flight.Base
+{
+    /// <summary>
+    /// 行情登录的各步骤（按先后顺序），用于统计登录耗时
+    /// </summary>
+    public enum QuoteLoginStep
+    {
+        DoLogin,
+        ServerConnected,
+        AuthEnd,
+        MainWindowShown,
+    }
+
+    /// <summary>
+    /// 交易登录的各步骤（按先后顺序），用于统计登录耗时
+    /// </summary>
+    public enum TradeLoginStep
+    {
+        DoLogin,
+        CounterInited,
+        ContractInited,
+        MainWindowShown,
+    }
+}
+
+namespace Flight.Base
+{
+    /// <summary>
+    /// 交易确认框的操作类型
+    /// </summary>
+    public enum TradeType
+    {
+        /// <summary>下单</summary>
+        Order,
+        /// <summary>期权持仓操作</summary>
+        OptPostion,
+        /// <summary>改价</summary>
+        ModifyPrice,
+    }
+}
