@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Core.Data;
@@ -104,6 +105,31 @@ namespace Weldalio.Tests.Core
 
             Periods.SetPeridsName(new Dictionary<int, string> { { Periods.month.Id(), "Month" } });
             Assert.Equal("Month", Periods.month.ToString());
+        }
+
+        [Fact]
+        public void FieldIdsFallIntoTheirSourceRanges()
+        {
+            Assert.True(QuoteFields.latest.IsBelongsToHQ());
+            Assert.False(new QuoteField(0).IsBelongsToHQ());
+            Assert.True(new QuoteField(0x912D).IsBelongsToHQFinance());
+            Assert.False(new QuoteField(300).IsBelongsToHQFinance());
+            Assert.True(QuoteFields.TradeState.IsBelongsToLocal());
+            Assert.True(new QuoteField(0x040AC4 + 0x0B).IsBelongsToTelsaTix());
+            Assert.False(new QuoteField(0x040AC4 + 0x0C).IsBelongsToTelsaTix());
+            Assert.True(new QuoteField(0x02010000).IsBelongsToWenCai());
+        }
+
+        [Fact]
+        public void TimesAreMovedBetweenZonesBySecondsOffsets()
+        {
+            var beijing = new ConvertTimeArg { Time = new DateTime(2024, 3, 1, 21, 30, 0), TimeZone = -28800, TimeZoneConvert = 18000, IsDayLightConvert = true };
+            Assert.Equal(new DateTime(2024, 3, 1, 9, 30, 0), TimeConvertHelper.TimeToOtherDateTime(beijing));
+
+            var stamped = new ConvertTimeArg { TimeStamp = 86400, TimeZone = -28800, TimeZoneConvert = -28800 };
+            Assert.Equal(new DateTime(1970, 1, 2, 8, 0, 0), TimeConvertHelper.TimeToOtherDateTime(stamped));
+            Assert.Equal(new DateTime(2024, 3, 1, 9, 30, 0), TimeConvertHelper.StringToDatetime("202403010930"));
+            Assert.Throws<FormatException>(() => TimeConvertHelper.StringToDatetime("2024-03-01 09:30"));
         }
     }
 }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using Weldalio.Core;
 using Weldalio.Core.Helpers;
 using Weldalio.Core.Protocols;
@@ -74,6 +75,30 @@ namespace Weldalio.Tests.Core
             saved.Add(new ReplaceConfig { MatchKeyString = UrlType.FeedBackUrl, NewUrlString = "https://second.example/feedback" });
             Assert.Equal("https://mirror.example/feedback", HttpManager.GetReplaceUrl(UrlType.FeedBackUrl));
             Assert.Equal(WeldalioHttpReplaceUrl.ReplaceUrls[UrlType.CircleUrl], HttpManager.GetReplaceUrl(UrlType.CircleUrl));
+        }
+
+        [Fact]
+        public void TextEncodingIsDetectedFromTheMarkOrTheBytes()
+        {
+            Encoding Detect(byte[] bytes)
+            {
+                using (var stream = new MemoryStream(bytes))
+                {
+                    Encoding found = EncodeHelper.DetectEncoding(stream);
+                    Assert.Equal(0, stream.Position);
+                    return found;
+                }
+            }
+
+            Assert.Same(Encoding.UTF8, Detect(new byte[] { 0xEF, 0xBB, 0xBF, 0x41 }));
+            Assert.Same(Encoding.Unicode, Detect(new byte[] { 0xFF, 0xFE, 0x41, 0x00 }));
+            Assert.Same(Encoding.BigEndianUnicode, Detect(new byte[] { 0xFE, 0xFF, 0x00, 0x41 }));
+            Encoding plain = Detect(Encoding.UTF8.GetBytes("浦发银行"));
+            Assert.Equal(65001, plain.CodePage);
+            Assert.Empty(plain.GetPreamble());
+            Assert.Equal(65001, Detect(new byte[0]).CodePage);
+            // 0xC6 0xD6 is not UTF-8, so the text is read as GBK
+            Assert.Equal(936, Detect(new byte[] { 0xC6, 0xD6, 0xB7, 0xA2 }).CodePage);
         }
     }
 }
