@@ -100,5 +100,26 @@ namespace Weldalio.Tests.Core
             // 0xC6 0xD6 is not UTF-8, so the text is read as GBK
             Assert.Equal(936, Detect(new byte[] { 0xC6, 0xD6, 0xB7, 0xA2 }).CodePage);
         }
+
+        [Fact]
+        public void GbkIniFilesKeepTheFirstSectionAndKeyAndTrimValuesOnRequest()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".ini");
+            try
+            {
+                File.WriteAllText(path, "orphan=1\r\n[快捷键]\r\n  buy = F1 \r\nbuy=F9\r\nformula=a=b\r\n[快捷键]\r\nsell=F2\r\n", IniHelpers.GbkEncoding);
+
+                Assert.Equal("F1", IniHelpers.GetPrivateProfileString("快捷键", "buy ", "none", path));
+                Assert.Equal("a=b", IniHelpers.GetPrivateProfileString("快捷键", "formula", "none", path));
+                Assert.Equal("none", IniHelpers.GetPrivateProfileString("快捷键", "sell", "none", path));
+                Assert.Equal(" F1 ", IniHelpers.ParseIniFile(path)["快捷键"]["buy "]);
+                Assert.Single(IniHelpers.ParseIniFile(path));
+                Assert.Empty(IniHelpers.ParseIniFile(path + ".missing"));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }
