@@ -47,7 +47,7 @@ namespace CefSharp.WinForms
             }
         }
 
-        public IBrowser GetBrowser() => IsBrowserInitialized ? browser : null;
+        public IBrowser GetBrowser() => browser;
 
         protected override void OnHandleCreated(EventArgs e)
         {

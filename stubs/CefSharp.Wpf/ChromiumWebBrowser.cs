@@ -77,7 +77,7 @@ namespace CefSharp.Wpf.Internals
             }
         }
 
-        public IBrowser GetBrowser() => IsBrowserInitialized ? browser : null;
+        public IBrowser GetBrowser() => browser;
 
         public void Dispose()
         {

@@ -97,23 +97,19 @@ namespace CefSharp
     /// <summary>Calls made on any browser control or browser.</summary>
     public static class WebBrowserExtensions
     {
-        public static void ExecuteScriptAsync(this IWebBrowser browser, string script) => browser.GetMainFrame()?.ExecuteJavaScriptAsync(script);
+        public static void ExecuteScriptAsync(this IWebBrowser browser, string script) => browser.GetMainFrame().ExecuteJavaScriptAsync(script);
 
         public static void ExecuteScriptAsyncWhenPageLoaded(this IWebBrowser browser, string script, bool oneTime = true) => browser.ExecuteScriptAsync(script);
 
-        public static Task<JavascriptResponse> EvaluateScriptAsync(this IWebBrowser browser, string script, TimeSpan? timeout = null) => browser.GetMainFrame().EvaluateScriptAsync(script, timeout: timeout);
-
-        public static IFrame GetMainFrame(this IWebBrowser browser) => browser.GetBrowser()?.MainFrame;
+        public static IFrame GetMainFrame(this IWebBrowser browser) => browser.GetBrowser().MainFrame;
 
         public static Task<string> GetSourceAsync(this IWebBrowser browser) => Task.FromResult((browser.GetMainFrame() as Internals.PlainFrame)?.Source ?? "");
 
         public static void LoadHtml(this IWebBrowser browser, string html) => browser.Load(Internals.PlainFrame.HtmlAddress(html));
 
-        public static void Reload(this IWebBrowser browser, bool ignoreCache = false) => browser.GetBrowser()?.Reload(ignoreCache);
+        public static void Reload(this IWebBrowser browser, bool ignoreCache = false) => browser.GetBrowser().Reload(ignoreCache);
 
         public static void ShowDevTools(this IBrowser browser) => browser.GetHost().ShowDevTools();
-
-        public static void ShowDevTools(this IWebBrowser browser) => browser.GetBrowser()?.ShowDevTools();
 
         public static DevTools.DevToolsClient GetDevToolsClient(this IWebBrowser browser) => new DevTools.DevToolsClient(browser.GetBrowser());
     }
