@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
-using TalreVel.Interop;
 using TalreVel.Protocol;
 
 namespace TalreVel

@@ -1,4 +1,3 @@
-using TalreVel.Interop;
 namespace TalreVel
 {
     /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using TalreVel.Interop;
 using TalreVel.Protocol;
 
 namespace TalreVel

@@ -2,7 +2,6 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Text.Encodings.Web;
 using TalreVel;
-using TalreVel.Interop;
 
 namespace TalreVel
 {

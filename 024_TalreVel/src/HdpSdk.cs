@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Concurrent;
-using TalreVel.Interop;
 using TalreVel.Protocol;
 
 namespace TalreVel

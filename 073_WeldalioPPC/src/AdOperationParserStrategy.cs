@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text.Json;
 
-using Weldalio.PPC.InterfaceRequest;
 using Weldalio.PPC.PushDataModel;
 
 namespace Weldalio.PPC

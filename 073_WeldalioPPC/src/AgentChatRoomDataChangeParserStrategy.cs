@@ -1,7 +1,6 @@
 using System;
 using System.Text.Json;
 
-using Weldalio.PPC.InterfaceRequest;
 
 namespace Weldalio.PPC
 {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Text.Json;
 
-using Weldalio.PPC.InterfaceRequest;
 
 namespace Weldalio.PPC
 {

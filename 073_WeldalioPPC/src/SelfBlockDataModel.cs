@@ -1,6 +1,5 @@
 using System.Text.Json.Serialization;
 
-using Weldalio.PPC.InterfaceRequest;
 
 namespace Weldalio.PPC
 {

@@ -3,7 +3,6 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Collections.Generic;
 using Weldalio.Core;
-using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.Helpers;
 using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.Dto.Realtime.Intraday;
@@ -12,7 +11,6 @@ using Weldalio.Core.Interfaces.Reponse;
 using Weldalio.Core.Interfaces.Response;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
-using Weldalio.Measurablity.Interface;
 
 namespace CodeStatus
 {

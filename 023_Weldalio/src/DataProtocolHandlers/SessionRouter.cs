@@ -1,9 +1,7 @@
 using App.Parsing;
 using Weldalio.Core;
-using Weldalio.Core.Data.Constants;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Base;
-using Weldalio.Core.Protocols.Exception;
 using Weldalio.Core.Protocols.Slot;
 using System;
 using System.Collections.Generic;

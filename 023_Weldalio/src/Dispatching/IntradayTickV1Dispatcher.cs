@@ -9,7 +9,6 @@ using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Api.Subscribe.Tick;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Core;
-using Weldalio.Core.Common.Logging;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Interface.Models;

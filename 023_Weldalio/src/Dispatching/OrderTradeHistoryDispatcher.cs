@@ -5,22 +5,18 @@ using System.Runtime.InteropServices;
 using App.Parsing;
 using DataProtocolHandlers;
 using Weldalio.Api.Quotes;
-using Weldalio.Api.Quotes.DataModel.Request;
 using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Api.Subscribe.Tick;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Core;
-using Weldalio.Core.Interfaces.Constants.SecurityPools;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Interface;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Model;
-using Weldalio.Core.Interfaces.Protocols;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Protocols.Interfaces.Protocols;
 
 namespace Dispatching
 {

@@ -7,7 +7,6 @@ using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Protocols.Extension;
 using Api.Quotes.OrdersLevel;
 using App.Parsing;
 using RealtimeCalcFields;

@@ -4,7 +4,6 @@ using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
-using Weldalio.Serialization.Extensions;
 
 namespace LegacyTickDispatchers
 {

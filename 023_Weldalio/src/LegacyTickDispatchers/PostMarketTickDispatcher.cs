@@ -7,7 +7,6 @@ using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Protocols;
-using Weldalio.Serialization.Extensions;
 
 namespace LegacyTickDispatchers
 {

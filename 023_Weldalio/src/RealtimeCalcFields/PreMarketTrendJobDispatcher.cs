@@ -5,7 +5,6 @@ using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Protocols.Extension;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 

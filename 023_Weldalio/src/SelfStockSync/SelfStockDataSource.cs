@@ -1,9 +1,5 @@
-using Weldalio.Api.Quotes.Converter;
 using Weldalio.Core;
-using Weldalio.Core.Common.Helpers;
-using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.Helpers;
-using Weldalio.Core.Http;
 using Weldalio.Core.Protocols;
 using Weldalio.Infrastructure.HttpClients;
 using Weldalio.Serialization;

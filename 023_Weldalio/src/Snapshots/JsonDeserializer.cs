@@ -1,6 +1,5 @@
 using Weldalio.Core.Helpers;
 using Weldalio.Core.Interfaces.DataAccess.DataProviders;
-using Weldalio.Core.Interfaces.Market.Data;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -9,19 +9,16 @@ using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Api.Request.Sort;
 using Weldalio.Api.Quotes.Protocols.Dto.Sort;
 using Weldalio.Core;
-using Weldalio.Core.DataModel.SnapFluxQuote;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Interface.Dispatcher;
 using Weldalio.Core.Interfaces.Interface.Param;
-using Weldalio.Core.Interfaces.MarketData;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Parser;
 using Weldalio.Core.Interfaces.Response;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Synchronization;
 using Weldalio.Serialization;
 
 namespace Snapshots

@@ -9,7 +9,6 @@ using Weldalio.Api.Quotes.Protocols.Dto.Telsatix;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Dto;
-using Weldalio.Core.Interfaces.Enums;
 using Weldalio.Core.Interfaces.Interface.Dispatcher;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Parser;
@@ -20,9 +19,7 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Threading.Tasks;
-using Weldalio.Api.Quotes.Protocols.Api.Response.Security;
 using Weldalio.Core;
-using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.DataModel.Statistic;
 using Weldalio.Serialization;
 

@@ -2,7 +2,6 @@ using App.Parsing;
 using Weldalio.Core.Interfaces.DataAccess.DataProviders;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.Core.Interfaces.Interface.Dispatcher;
-using Weldalio.Core.Interfaces.Market.Data;
 
 namespace Snapshots
 {

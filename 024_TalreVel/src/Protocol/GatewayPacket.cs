@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using TalreVel.Interop;
 
 namespace TalreVel.Protocol
 {

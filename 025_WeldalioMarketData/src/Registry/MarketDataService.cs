@@ -4,10 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Weldalio.Core;
-using Weldalio.MarketData.Events;
-using Weldalio.MarketData.Models;
 using Weldalio.MarketData.Parsing;
-using Weldalio.EventAggragetor.Abstraction;
 
 namespace Weldalio.MarketData.Registry
 {

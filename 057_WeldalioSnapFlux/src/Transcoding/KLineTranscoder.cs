@@ -2,13 +2,7 @@ using System;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.DataModel.Business;
-using Weldalio.MarketData.Models;
 using Weldalio.MarketData.Registry;
-using Weldalio.SnapFlux.Filters;
-using Weldalio.SnapFlux.Services.DataProcessing;
-using Weldalio.SnapFlux.Services.DataProcessing.Interfaces;
-using Weldalio.SnapFlux.Services.Time.Interfaces;
-using Weldalio.SnapFlux.Services.Time.Models;
 using Microsoft.Extensions.Logging;
 
 namespace Weldalio.SnapFlux.Transcoding

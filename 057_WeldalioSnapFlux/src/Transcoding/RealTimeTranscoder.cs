@@ -4,9 +4,7 @@ using System.Linq;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.DataModel.Business;
-using Weldalio.MarketData.Models;
 using Weldalio.MarketData.Registry;
-using Weldalio.SnapFlux.Filters;
 using Microsoft.Extensions.Logging;
 
 namespace Weldalio.SnapFlux.Transcoding

@@ -4,7 +4,6 @@ using System.Linq;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.DataModel.Business;
-using Weldalio.SnapFlux.Filters;
 using Microsoft.Extensions.Logging;
 
 namespace Weldalio.SnapFlux.Transcoding

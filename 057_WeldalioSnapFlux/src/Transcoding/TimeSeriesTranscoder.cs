@@ -4,7 +4,6 @@ using System.Linq;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.DataModel.Business;
-using Weldalio.MarketData.Models;
 using Weldalio.MarketData.Registry;
 using Microsoft.Extensions.Logging;
 

@@ -1,6 +1,4 @@
 using System.Data;
-using Weldalio.Api.Core.Configuration;
-using Weldalio.Api.Quotes.Configuration;
 using Weldalio.Core.Data;
 using Weldalio.Core.Protocols;
 

@@ -1,10 +1,7 @@
 using Battlefield.Core;
 using Weldalio.Api.Quotes.Cache;
-using Weldalio.Core.Common.Extensions;
-using Weldalio.Core.CrossFirmQuoter;
 using Weldalio.Core.DataModel.Cache;
 using Weldalio.Core.DataModel.Statistic;
-using Weldalio.Core.DataModel.UserToken;
 using Weldalio.Core.Interfaces.ELK;
 using Weldalio.Core.Operations;
 using Weldalio.Core.Protocols;

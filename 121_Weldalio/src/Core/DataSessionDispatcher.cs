@@ -2,7 +2,6 @@ using Weldalio.Core.Auth.V1;
 using Weldalio.Core.Interfaces.Auth;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Base;
-using Weldalio.Core.Protocols.Logs;
 using Weldalio.Core.Protocols.Slot;
 using Weldalio.Core.Protocols.V3;
 using Weldalio.Gms.Protocolton.Channel;

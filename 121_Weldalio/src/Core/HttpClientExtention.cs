@@ -1,5 +1,4 @@
 using Weldalio.Core.Common;
-using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.Proxy;
 using Syleren.Identity.Client.Application.Contracts.Request;
 using Syleren.Identity.Client.Application.Contracts.Response;

@@ -1,7 +1,5 @@
-using Weldalio.Core.Api.API.Protocol;
 using Weldalio.Core.Data;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Protocols.V4;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,8 +1,6 @@
 using Weldalio.Core.Data;
 using Weldalio.Core.Interfaces;
-using Weldalio.Core.MarketData;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Protocols.V4;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

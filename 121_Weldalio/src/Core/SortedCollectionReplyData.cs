@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Data;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Data;
-using Weldalio.GMS.Protocols.Api.Define;
 
 
 

@@ -10,7 +10,6 @@ using System.Text;
 using System.Text.Json;
 using System.Threading.Tasks;
 using System.Xml;
-using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.Helpers;
 using Weldalio.Core.Protocols;
 

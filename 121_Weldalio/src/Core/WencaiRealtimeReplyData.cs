@@ -6,7 +6,6 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using Weldalio.Core;
 using Weldalio.Core.Data;
-using Weldalio.Core.Message;
 using Weldalio.Core.Protocols;
 
 namespace Weldalio.Core

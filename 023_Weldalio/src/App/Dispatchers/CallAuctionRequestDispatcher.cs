@@ -1,17 +1,10 @@
-using Weldalio.Api.Quotes.DataModel.Protocols.V4.CallAuction;
-using Weldalio.Api.Quotes.Exceptions;
-using Weldalio.Api.Quotes.Logging;
 using Weldalio.Api.Quotes.Protocols;
 using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
-using Weldalio.Api.Quotes.Service;
-using Weldalio.Api.Quotes.Worker;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.DataCenter;
-using Weldalio.Core.Interfaces.DataModel;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Model;
-using Weldalio.Core.Logging;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.MarketData;

@@ -6,7 +6,6 @@ using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Parser;
 using Weldalio.Core.Interfaces.Response;
 using Weldalio.Core.Protocols;
-using Weldalio.Messages.Util;
 using Newtonsoft.Json;
 
 namespace App.Dispatchers

@@ -4,7 +4,6 @@ using Weldalio.Core.Interfaces.Response;
 using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Interfaces.Filter;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using System.Linq;
 using Snapshots;

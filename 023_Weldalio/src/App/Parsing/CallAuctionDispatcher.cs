@@ -2,7 +2,6 @@ using Api.Quotes.OrdersLevel;
 using App.Text;
 using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
-using Weldalio.Api.Quotes.Protocols.Dto.CallAuction;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dispatcher;

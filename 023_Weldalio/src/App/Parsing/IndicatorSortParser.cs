@@ -8,7 +8,6 @@ using Weldalio.Api.Quotes.Protocols.Dto.Sort;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.DataAccess.Business;
-using Weldalio.Core.Interfaces.DataAccess.Business.Response;
 using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Interface.Reponse;

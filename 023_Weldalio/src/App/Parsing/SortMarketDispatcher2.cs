@@ -11,7 +11,6 @@ using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.DataAccess.Business;
-using Weldalio.Core.Interfaces.DataAccess.Business.Response;
 using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Parser;

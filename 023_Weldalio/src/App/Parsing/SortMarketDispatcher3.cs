@@ -15,7 +15,6 @@ using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Parser;
 using Weldalio.Core.Interfaces.Response;
 using Weldalio.DataModel.Business;
-using Weldalio.Measurablity.Interface;
 
 namespace App.Parsing
 {

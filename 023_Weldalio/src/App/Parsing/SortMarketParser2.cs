@@ -12,7 +12,6 @@ using Weldalio.Core.Interfaces.Parser;
 using Weldalio.Core.Interfaces.Response;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
-using Weldalio.Measurablity.Interface;
 
 namespace App.Parsing
 {

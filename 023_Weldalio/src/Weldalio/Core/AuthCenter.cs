@@ -15,8 +15,6 @@ using Weldalio.Core;
 using Weldalio.Core.Auth.Protocal;
 using Weldalio.Core.Auth.V1;
 using Weldalio.Core.Common;
-using Weldalio.Core.Common.Extensions;
-using Weldalio.Core.Data.Constants;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Helpers;
 using Weldalio.Core.Operations;

@@ -1,11 +1,8 @@
-using Weldalio.Core.Traditional;
 using System;
 using System.Collections.Generic;
-using Weldalio.Core.Queries;
 using System.Collections;
 using Weldalio.Core.Data;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Web;
 using Weldalio.Api.Quotes.Trace;
 using App.Text;
 

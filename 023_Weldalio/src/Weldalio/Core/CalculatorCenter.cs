@@ -1,5 +1,4 @@
 using Autofac;
-using Weldalio.CPP;
 using Weldalio.DataModel.Business;
 using System;
 using System.Collections.Concurrent;

@@ -6,16 +6,11 @@ using System.Diagnostics;
 using App.Text;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Data;
-using Weldalio.Core.Interfaces.Protocols.Request;
-using Weldalio.Core.Interfaces.Protocols.Reply;
 using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.DataModel.Business;
 using Weldalio.Core.Interfaces;
-using Weldalio.Core.UseProtocols;
 using Weldalio.Core.Common;
-using Weldalio.MarketData.Interface;
-using Weldalio.Core.UseProtocols.ThreeLayerModel;
 
 namespace Weldalio.Core
 {

@@ -1,6 +1,4 @@
 using Weldalio.Core.Auth.V1;
-using Weldalio.Core.DataModel.Servers;
-using Weldalio.Core.DataModel.Stocks;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Protocols;
 using System.Threading.Tasks;

@@ -11,7 +11,6 @@ using App.Parsing;
 using App.Text;
 using DataProtocolHandlers;
 using Snapshots;
-using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.Auth;
 using Weldalio.Core.Interfaces.DataCenter;

@@ -3,7 +3,6 @@ using DataProtocolHandlers;
 using Weldalio.Api.Quotes.Cache;
 using Weldalio.Core.DataModel.Cache;
 using Weldalio.Core.DataModel.Statistic;
-using Weldalio.Core.DataModel.SubTopics;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
 using System;

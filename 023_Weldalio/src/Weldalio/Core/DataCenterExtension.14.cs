@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using App.Text;
 using Weldalio.Core.Common;
 using Weldalio.Core.DataModel.Statistic;
-using Weldalio.Core.OptionModel;
 using Weldalio.Core.Protocols;
 using Weldalio.SnapFlux;
 

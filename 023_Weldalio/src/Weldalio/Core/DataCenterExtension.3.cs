@@ -2,13 +2,8 @@ using DNSResolve;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Protocols.DataFormat;
-using Weldalio.Core.Protocols.Login;
 using Weldalio.Core.Protocols.Model;
 using Weldalio.DataModel.Business;
-using Weldalio.Serialization.DataProtocol;
-using Weldalio.Serialization.DataProtocol.DataStructType;
-using Weldalio.Serialization.DataProtocol.Rstu2009;
 using k8;
 using System;
 using System.Collections.Concurrent;
@@ -18,24 +13,12 @@ using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading.Tasks;
-using Weldalio.DataModel.Response;
-using GsmuLog;
-using Weldalio.Core.Constants;
-using Weldalio.Core.GsmuLog;
 using Weldalio.Core.Interfaces;
-using Weldalio.Core.Utilities;
 using Weldalio.Core.Common;
 using me;
 using m;
 using declare;
-using Weldalio.Core.Common.Protocols;
-using Weldalio.Core.Common.DataType;
-using Weldalio.Core.Common.Protocols.Login;
-using Weldalio.Core.Common.Protocols.DataFormat;
-using Weldalio.DataModel.Common;
 using Syleren.Identity.Client;
-using Weldalio.Infrastructure.HttpClients.Core;
-using Weldalio.Infrastructure.HttpClients.MqApiV1;
 
 namespace Weldalio.Core
 {

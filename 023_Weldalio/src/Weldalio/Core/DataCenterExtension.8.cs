@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using App.Text;
-using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.Protocols;
-using Weldalio.DataModel.Argument;
 
 namespace Weldalio.Core
 {

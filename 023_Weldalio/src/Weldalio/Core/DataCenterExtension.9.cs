@@ -2,7 +2,6 @@ using Weldalio.Core.DataModel.Statistic;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Base;
 using Weldalio.Core.Protocols.Model;
-using Weldalio.Core.Serialization;
 using Weldalio.DataModel.Business;
 using App.Text;
 using System;

@@ -5,9 +5,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using App.Text;
-using Weldalio.Core.SylerenFramework;
-using Weldalio.Core.Parameters.SnapStandard.Dispatchers;
-using Weldalio.Core.Parameters.SnapStandard.Dispatchers.DataModel;
 
 namespace Weldalio.Core
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Core.Data;
-using Weldalio.Core.Infrastructure.Logging;
 using Weldalio.Core.Protocols;
 
 namespace Weldalio.Core

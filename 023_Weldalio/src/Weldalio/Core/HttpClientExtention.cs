@@ -7,7 +7,6 @@ using System.Net.Sockets;
 using System.Threading.Tasks;
 using App.Text;
 using Weldalio.Core.Common;
-using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.Proxy;
 using Syleren.Identity.Client.Application.Contracts.Response;
 using Syleren.Identity.Client.Application.Contracts.Request;

@@ -13,12 +13,8 @@ using Weldalio.Core.Protocols;
 using system = System;
 using App.Text;
 using Weldalio.Core.Common;
-using Weldalio.Core.Utilities;
 using System.Xml.XPath;
-using Weldalio.Core.Tools;
-using Weldalio.Core.ServiceProxy;
 using System.Net.Http;
-using Weldalio.Core.HttpsEx.Wencai;
 
 namespace Weldalio.Core
 {

@@ -2,7 +2,6 @@ using App.Text;
 using Weldalio.Core.Data;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Helpers;
-using Weldalio.Core.Interfaces.Interface.Access;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;

@@ -11,8 +11,6 @@ using System.Xml.Linq;
 using System.Xml.XPath;
 using App.Text;
 using Weldalio.Core;
-using Weldalio.Core.Common.Extensions;
-using Weldalio.Core.Common.Http;
 using Weldalio.Core.Helpers;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;

@@ -1,4 +1,3 @@
-using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Helpers;
 using System;

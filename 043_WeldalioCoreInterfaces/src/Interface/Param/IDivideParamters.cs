@@ -9,17 +9,23 @@ namespace Weldalio.Core.Interfaces.Interface.Param
     public interface IDivideParamters<TParameters>
     {
         IParamsTable<TParameters> GetRequestModel(TParameters dataModel);
+    }
 
+    /// <summary>
+    /// GetRequestParameters of every divider (net48 has no default interface methods).
+    /// </summary>
+    public static class DivideParamtersExtension
+    {
         /// <summary>
         /// Mutates its argument: afterwards parameters holds only the models that were not turned
         /// into requests.
         /// </summary>
-        IList<TParameters> GetRequestParameters(List<TParameters> parameters)
+        public static IList<TParameters> GetRequestParameters<TParameters>(this IDivideParamters<TParameters> divider, List<TParameters> parameters)
         {
             var result = new List<TParameters>();
             // Every model is converted before the list is cleared, because clearing first would
             // leave nothing to convert.
-            var t = parameters.Select(param => GetRequestModel(param)).ToList();
+            var t = parameters.Select(param => divider.GetRequestModel(param)).ToList();
             parameters.Clear();
             t.ForEach(item =>
             {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Weldalio.Core.DataModel;
 
 namespace Weldalio.Core.Extension

@@ -1,18 +1,12 @@
 using CSharpGMS.Business.Core.Define;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.DataModel.Health;
 using Weldalio.Api.Quotes.Protocols.Events;
 using Weldalio.Core.Operations;
-using Weldalio.Core.Protocols.Api.Agent;
-using Weldalio.Net.Model;
 using System.Collections.Concurrent;
 using System.Net.NetworkInformation;
 using Weldalio.Api.Quotes.Protocols;
-using Weldalio.Api.Quotes.Protocols.Net.Model;
-using Weldalio.Net.Model.Health;
 using System.Net.Http;
 using Weldalio.Api.Quotes.Protocols.Api;
-using Weldalio.Api.Quotes.Protocols.Api.Model;
 
 namespace Weldalio.Core.Operations
 {

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Net;
 using System.Security.Cryptography;
 using System.Text;

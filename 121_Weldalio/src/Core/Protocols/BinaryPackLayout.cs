@@ -1,6 +1,5 @@
 using System;
 using Weldalio.Core.Data;
-using Weldalio.Core.Data.Interfaces;
 namespace Weldalio.Core.Protocols
 {
     public class BinaryPackLayout

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Core;
-using Weldalio.Core.Extensions;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.DataAccess.Business;
 using Weldalio.Core.Interfaces.Response;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Weldalio.Api.Quotes.Protocols.DataModel.Tick;
 using Weldalio.Core;
-using Weldalio.Core.Interfaces.Main.Quote.TickQuote;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 

@@ -5,7 +5,6 @@ using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.Api.Subscribe;
 using Weldalio.Api.Quotes.Protocols.DataModel.Tick;
 using Weldalio.Core;
-using Weldalio.Core.Interfaces.Main.Quote.TickQuote;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 

@@ -3,11 +3,9 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces;
-using Weldalio.Core.Protocol.Push;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Api.Quotes;
-using Weldalio.Core.Protocol.Api;
 using Weldalio.Gms.Wrapper;
 
 namespace Weldalio.Api.Quotes

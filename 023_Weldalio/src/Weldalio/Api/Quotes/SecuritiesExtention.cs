@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using System.Threading.Tasks;
 using Weldalio.Core.Interfaces;
-using Weldalio.Core.Common.Extensions;
 using System.Linq;
 using System.Collections.Generic;
 using Weldalio.Core.Protocols;

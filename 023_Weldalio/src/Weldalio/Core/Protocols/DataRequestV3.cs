@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Weldalio.Core.Infrastructure.Json;
 
 namespace Weldalio.Core.Protocols
 {

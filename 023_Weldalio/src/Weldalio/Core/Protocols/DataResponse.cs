@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using Weldalio.Core.Data;
-using Weldalio.Core.Infrastructure.Logging;
 using Weldalio.Core.Protocols;
 
 namespace Weldalio.Core.Protocols

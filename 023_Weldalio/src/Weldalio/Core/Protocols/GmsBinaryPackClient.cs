@@ -6,8 +6,6 @@ using Weldalio.Api.Quotes.Protocols.Api;
 using CSharpGMS.Business.Resposne;
 using Weldalio.Core.Protocols.Slot;
 using TalreVel;
-using TalreVel.Interop;
-using Weldalio.Infrastructure.HdpCommon;
 using Weldalio.Measurablity;
 
 namespace Weldalio.Core.Protocols

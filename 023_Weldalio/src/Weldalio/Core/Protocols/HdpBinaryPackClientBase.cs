@@ -4,14 +4,10 @@ using System.Threading;
 using System.Threading.Channels;
 using System.Threading.Tasks;
 using TalreVel;
-using TalreVel.Interop;
-using Weldalio.Core.Constants;
 using Weldalio.Core.DataModel.Statistic;
 using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.Events;
 using Weldalio.Core.Interfaces.Auth;
-using Weldalio.Core.SystemDependence;
-using Weldalio.Infrastructure.HdpCommon;
 
 namespace Weldalio.Core.Protocols
 {

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Api.Quotes.Protocols.Api;
-using Weldalio.Core.Constants;
-using Weldalio.Core.Extends;
 using Weldalio.Core.Interfaces;
-using Weldalio.Core.SystemDependence;
 
 namespace Weldalio.Core.Protocols
 {

@@ -1,6 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using static System.Environment;
 using Weldalio.Core;
-using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.Protocols;
 
 namespace Weldalio.Api.Quotes.Cache;

@@ -1,13 +1,10 @@
 using Weldalio.Core;
-using Weldalio.Core.DataModel.Protocols.V2.Subscribe;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Protocols;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
-using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe.RequestModel;
-using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe.ResponseModel;
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Api.Quotes.Protocols.Api.Subscribe.OptionBlockTrade;

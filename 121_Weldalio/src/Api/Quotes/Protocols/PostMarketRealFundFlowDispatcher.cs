@@ -3,7 +3,6 @@ using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Api.Quotes.Protocols.Common;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
-using Weldalio.Api.Quotes.Protocols.V4.Realtime;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.DataCenter;

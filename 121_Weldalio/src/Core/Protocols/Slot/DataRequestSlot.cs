@@ -1,5 +1,4 @@
 using Weldalio.Core.Data;
-using Weldalio.Core.Protocols.Api.Model;
 using Weldalio.Util;
 
 namespace Weldalio.Core.Protocols.Slot

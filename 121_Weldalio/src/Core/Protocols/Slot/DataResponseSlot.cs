@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using Weldalio.Core.Protocols.Extenstions;
 using Weldalio.Core.Protocols.Slot.GMS;
 using Weldalio.Serialization;
 using Weldalio.Api.Quotes.Protocols;
@@ -7,7 +6,6 @@ using CSharpGMS.Business.Resposne;
 using Weldalio.Api.Quotes.Protocols.Api;
 using System.Text.Json.Nodes;
 using System.Collections.Concurrent;
-using Weldalio.Core.Protocols.Extenstions.JsonParserExtentions;
 using System.Text.Json;
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Util;

@@ -1,5 +1,4 @@
 using Weldalio.Core.Protocols.Model;
-using Weldalio.Session.Model;
 using System.Linq;
 
 namespace Weldalio.Core.Protocols.Slot

@@ -1,7 +1,5 @@
 using Weldalio.Core.Protocols.Base;
 using Weldalio.Core.Protocols.Model;
-using Weldalio.Session.Interfaces;
-using Weldalio.Session.Model;
 
 namespace Weldalio.Core.Protocols.Slot
 {

@@ -1,4 +1,3 @@
-using Weldalio.Api.Core.Tools;
 using Weldalio.Api.Quotes.Protocols.Base;
 using Weldalio.Core;
 using Weldalio.Core.Protocols.Base;

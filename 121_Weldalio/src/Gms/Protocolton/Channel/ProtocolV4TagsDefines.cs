@@ -1,8 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Core.Protocols.Base;
-using Weldalio.Core.Protocols.Slot.Base;
 using Weldalio.Core.Protocols.Slot.GMS;
-using Weldalio.Core.Protocols.Unit.Base;
 using Weldalio.Gms.Protocol.Biz;
 using ChannelOption = Weldalio.Core.Options.ChannelOption;
 

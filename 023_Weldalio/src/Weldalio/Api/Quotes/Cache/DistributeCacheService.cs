@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Core.DataModel.Cache;
 using Weldalio.Core.Interfaces;
-using Weldalio.Core.Interfaces.Cache.QuoteCaching;
 using Weldalio.Core.Protocols;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Api.Quotes.Protocols.Common;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
 using Weldalio.Core;
-using Weldalio.Core.DataModel.Attributes;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dispatcher;

@@ -1,6 +1,4 @@
-using Weldalio.Api.Quotes.DataModel.Protocols.V4.Extension.Unadjusted;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Tick;
-using Weldalio.Core.DataModel.Attributes;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dto;

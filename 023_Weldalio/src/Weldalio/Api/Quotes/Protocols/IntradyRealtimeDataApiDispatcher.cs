@@ -1,6 +1,4 @@
 using Weldalio.Api.Quotes.Protocols.Api;
-using Weldalio.Api.Quotes.Protocols.Api.DataParserWrapper;
-using Weldalio.Api.Quotes.Protocols.Api.Operations;
 using Weldalio.Api.Quotes.Protocols.Common;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.DataAccess.Business;
@@ -13,7 +11,6 @@ using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Model;
-using Weldalio.Core.Interfaces.Query;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -6,7 +6,6 @@ using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Parser;
-using Weldalio.Core.Interfaces.Protocols;
 using Weldalio.Gms.Protocolton.Channel;
 using Weldalio.Serialization;
 using System.Collections.Generic;

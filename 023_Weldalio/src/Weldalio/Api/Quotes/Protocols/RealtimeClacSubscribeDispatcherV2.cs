@@ -6,7 +6,6 @@ using System.Linq;
 using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.DataModel;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
-using Weldalio.Api.Quotes.Protocols.Interfaces;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Api.Quotes.Protocols.Common;

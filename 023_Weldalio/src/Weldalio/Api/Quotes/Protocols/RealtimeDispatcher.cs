@@ -16,7 +16,6 @@ using Weldalio.Core.Interfaces.Interface.Dispatcher;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Parser;
-using Weldalio.Core.Interfaces.V4.Parser.Realtime;
 using Weldalio.Core.Protocols;
 using Weldalio.Gms.Protocolton.Channel;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Api.Quotes.Protocols.DataModel;
-using Weldalio.Api.Quotes.Protocols.Interfaces;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Api.Quotes.Protocols.Common;

@@ -2,10 +2,7 @@ using Weldalio.Core;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Operations;
 using Weldalio.Core.Protocols;
-using TalreVel.Config;
-using TalreVel.UserToken;
 using Newtonsoft.Json;
-using TalreVel.Consts;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -14,7 +11,6 @@ using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
-using Weldalio.Core.Common.Extensions;
 using App.Text;
 
 namespace Weldalio.Api.Quotes.Trace

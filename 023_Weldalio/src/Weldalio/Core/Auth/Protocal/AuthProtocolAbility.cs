@@ -1,4 +1,3 @@
-using Weldalio.Core.Interfaces.AppAbilityControler;
 using Weldalio.Core.Protocols;
 using Syleren.Identity.Client.Application.Contracts.Request.Interface;
 using System;

@@ -12,7 +12,6 @@ using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.Auth;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Internals;
-using Weldalio.Core.Internals.Connection;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Operations;
 

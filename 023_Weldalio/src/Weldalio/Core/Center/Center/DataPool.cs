@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Weldalio.Core.Configuration;
 using Microsoft.Extensions.Caching.Memory;
 using Weldalio.Core.Protocols;
 

@@ -1,5 +1,4 @@
 using Weldalio.Core.Center.Center;
-using Weldalio.Core.Configuration;
 using Weldalio.Core.Protocols;
 using System;
 using System.Collections.Concurrent;

@@ -1,4 +1,3 @@
-using Weldalio.Core.Protocols.Protocol;
 
 namespace Weldalio.Core.Protocols.Base
 {

@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Core.Protocols.Slot;
 using TalreVel;
-using TalreVel.Interop;
 using System.Collections.Generic;
 using System.Data;
 using System.Text;

@@ -1,5 +1,4 @@
 using App.Text;
-using Weldalio.Core.Data.Constants;
 using Weldalio.Core.Interfaces.Auth;
 using Weldalio.Core.Operations;
 using System;
@@ -7,11 +6,7 @@ using System;
 using System.Text.Json;
 using System.Runtime.CompilerServices;
 using TalreVel;
-using TalreVel.Interop;
-using Weldalio.Core.Interfaces.LogHelper;
 using Weldalio.Core.Proxy;
-using Weldalio.Core.Protocols.Exception;
-using Weldalio.Core.Protocols.XApi.Protocol.Define;
 using Action = System.Func<Weldalio.Core.Protocols.XApi.Protocol.Define.IActionBinaryPack, Weldalio.Core.Protocols.XApi.Protocol.Define.IActionResult<Weldalio.Core.Protocols.XApi.Protocol.Define.IRequestItemData>>;
 
 namespace Weldalio.Core.Protocols.Base

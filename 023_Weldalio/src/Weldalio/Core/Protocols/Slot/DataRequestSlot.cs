@@ -1,10 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Core.Protocols.Base;
-using Weldalio.Core.Protocols.Domain;
-using Weldalio.Core.Protocols.Protocol;
-using Weldalio.Core.Protocols.XApi;
-using Weldalio.Core.Protocols.XApi.Protocol;
-using Weldalio.Core.Protocols.XApi.Protocol.Define;
 
 namespace Weldalio.Core.Protocols.Slot
 {

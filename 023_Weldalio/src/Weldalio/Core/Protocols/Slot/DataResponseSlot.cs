@@ -1,18 +1,12 @@
 using App.Dispatchers;
 using CSharpGMS.Business.Resposne;
 using Weldalio.Core.Protocols.Base;
-using Weldalio.Core.Protocols.Protocol;
-using Weldalio.Core.Protocols.Protocol.Define;
-using Weldalio.Core.Protocols.XApi;
 using Snapshots;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using Action = System.Func<Weldalio.Core.Protocols.XApi.Protocol.Define.IActionBinaryPack, Weldalio.Core.Protocols.XApi.Protocol.Define.IActionResult<Weldalio.Core.Protocols.XApi.Protocol.Define.IRequestItemData>>;
 using Constants = Weldalio.Core.Protocols.XApi.Constants;
-using Weldalio.Core.Protocols.XApi.Protocol.Define;
-using Weldalio.Core.Data.Constants;
-using Weldalio.Core.Protocols.Domain;
 using Weldalio.Core.Protocols;
 using Weldalio.Core;
 using System.Text.Json;

@@ -1,7 +1,5 @@
 using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Core.Protocols.Base;
-using Weldalio.Core.Protocols.Protocol;
-using Weldalio.Core.Protocols.Protocol.Define;
 
 namespace Weldalio.Core.Protocols.Slot
 {

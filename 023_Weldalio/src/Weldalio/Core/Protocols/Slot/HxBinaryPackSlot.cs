@@ -1,7 +1,5 @@
 using Weldalio.Core.Protocols.Base;
 using Weldalio.Core.Protocols.Model;
-using Weldalio.Core.Protocols.Protocol;
-using Weldalio.Core.Protocols.Protocol.Define;
 
 namespace Weldalio.Core.Protocols.Slot
 {

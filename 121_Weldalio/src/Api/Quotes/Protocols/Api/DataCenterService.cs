@@ -1,5 +1,4 @@
 using Autofac;
-using Weldalio.Api.Quotes.DataModel.Intraday.Telsatix;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Realtime;
 using Weldalio.Api.Quotes.Protocols.Api.AspectProxy;
@@ -13,7 +12,6 @@ using Weldalio.Api.Quotes.Protocols.CodeStatus;
 using Weldalio.Api.Quotes.Protocols.Dto.Realtime.Intraday;
 using Weldalio.Api.Quotes.Protocols.Factory;
 using Weldalio.Api.Quotes.Protocols.Telsatix;
-using Weldalio.Api.Quotes.Protocols.OptionBlock;
 using Weldalio.Api.Quotes.Protocols.Realtime;
 using Weldalio.Api.Quotes.Protocols.Sort;
 using Weldalio.Api.Quotes.Protocols.StockWatch;

@@ -4,7 +4,6 @@ using Weldalio.Api.Quotes.Protocols.Candle;
 using Weldalio.Api.Quotes.Protocols.CodeStatus;
 using Weldalio.Api.Quotes.Protocols.DataAccess;
 using Weldalio.Api.Quotes.Protocols.Dto;
-using Weldalio.Api.Quotes.Protocols.OptionBlock;
 using Weldalio.Api.Quotes.Protocols.Realtime;
 using Weldalio.Api.Quotes.Protocols.Sort;
 using Weldalio.Api.Quotes.Protocols.Tick;

@@ -1,5 +1,4 @@
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
-using Weldalio.Api.Quotes.Protocols.Model;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;

@@ -2,7 +2,6 @@ using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Api.Request.Realtime.Sort;
 using Weldalio.Api.Quotes.Protocols.Api.Request.Sort;
-using Weldalio.Api.Quotes.Protocols.Data;
 using Weldalio.Api.Quotes.Protocols.Dto.Sort;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.DataCenter;

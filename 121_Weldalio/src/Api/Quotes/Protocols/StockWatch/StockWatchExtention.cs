@@ -1,15 +1,12 @@
 using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Api.StockWatch;
-using Weldalio.Api.Quotes.Protocols.Data;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe.StockWatch;
-using Weldalio.Api.Quotes.Protocols.Dto.Subscribe;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Interface.Dispatcher;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
-using Weldalio.Core.Interfaces.Protocols.Api.StockWatch;
 using Weldalio.Core.Protocols;
 using System;
 using System.Collections.Generic;

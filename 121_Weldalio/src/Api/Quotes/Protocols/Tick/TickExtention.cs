@@ -1,27 +1,20 @@
 using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
-using Weldalio.Api.Quotes.Protocols.Api.Request.Realtime.Tick;
 using Weldalio.Api.Quotes.Protocols.Api.Request.Tick;
 using Weldalio.Api.Quotes.Protocols.Api.Subscribe.Tick;
-using Weldalio.Api.Quotes.Protocols.Data;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Interface.Dispatcher;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Model;
-using Weldalio.Core.Interfaces.Protocols.Api.Subscribe.Tick;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Weldalio.Api.Quotes.Protocols.Dto.RealTime.Tick;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Interfaces.Interface;
 using Weldalio.Core.Interfaces.Interface.Models;
-using Weldalio.Core.Interfaces.Protocols.Api.Tick;
-using Weldalio.Core.Interfaces.Dto.Tick;
-using Weldalio.Core.Interfaces.Protocols.Api;
 
 namespace Weldalio.Api.Quotes.Protocols.Tick
 {

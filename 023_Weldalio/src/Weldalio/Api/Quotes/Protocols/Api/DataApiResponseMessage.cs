@@ -1,6 +1,5 @@
 using Weldalio.Core.Interfaces.DataAccess.Business;
 using Weldalio.Core.Interfaces.Response;
-using Weldalio.Serialization.Xml;
 using System.Diagnostics;
 
 namespace Weldalio.Api.Quotes.Protocols.Api

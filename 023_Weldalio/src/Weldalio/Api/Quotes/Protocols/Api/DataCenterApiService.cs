@@ -7,7 +7,6 @@ namespace Weldalio.Api.Quotes.Protocols.Api
     using Weldalio.Api.Quotes.Protocols.Api.Define;
     using Weldalio.Api.Quotes.Protocols.Candle;
     using Weldalio.Api.Quotes.Protocols.CodeStatus;
-    using Weldalio.Api.Quotes.Protocols.MarketStatus;
     using Weldalio.Api.Quotes.Protocols.Realtime;
     using Weldalio.Api.Quotes.Protocols.Sort;
     using Weldalio.Api.Quotes.Protocols.Tick;

@@ -26,7 +26,6 @@ using Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime;
 using Weldalio.Api.Quotes.Protocols.Candle;
 using Weldalio.Api.Quotes.Protocols.CodeStatus;
 using Weldalio.Api.Quotes.Protocols.Telsatix;
-using Weldalio.Api.Quotes.Protocols.OptionBlock;
 using Weldalio.Api.Quotes.Protocols.Realtime;
 using Weldalio.Api.Quotes.Protocols.Sort;
 using Weldalio.Api.Quotes.Protocols.StockWatch;

@@ -1,4 +1,3 @@
-using Weldalio.Core.Protocols.TcpConfigure;
 using Weldalio.DataModel.Business;
 using System;
 using TradeProtocol = Weldalio.ProtocolDefines.Quote.TradeProtocol;

@@ -2,8 +2,6 @@ using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
 using System;
 using System.Collections.Generic;
-using Weldalio.Core.DataModel.Interface;
-using Weldalio.Core.DataModel.Interface.Model;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces.Interface;
 using Weldalio.Core.Interfaces.Interface.Models;

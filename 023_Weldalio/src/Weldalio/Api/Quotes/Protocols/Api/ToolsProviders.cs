@@ -1,15 +1,8 @@
 using Weldalio.Core.DataModel;
-using Weldalio.Core.DataModel.Protocols;
-using Weldalio.Core.DataModel.Protocols.Request;
 using Weldalio.Core.Interfaces.DataAccess.DataProviders;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
-using Weldalio.Core.Interfaces.Interface.DataAccess.Request;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.PublicRequest;
-using Weldalio.Core.Serialization;
-using Weldalio.Core.Serialization.Stream;
-using Weldalio.Core.Validators;
 
 namespace Weldalio.Api.Quotes.Protocols.Api
 {

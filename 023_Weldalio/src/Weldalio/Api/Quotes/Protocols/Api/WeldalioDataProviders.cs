@@ -3,12 +3,9 @@ using Weldalio.Core.Interfaces.DataAccess.DataFetch.DataProviders;
 using Weldalio.Core.Interfaces.DataAccess.DataProviders;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.DataCenter.Providers;
-using Weldalio.Core.DataCenter;
 using Weldalio.Api.Quotes.Protocols;
 using Weldalio.Api.Quotes.Protocols.Api.Subscribe;
 using Weldalio.Core;
-using Weldalio.Core.DataModel.Interface.Model.Keyboards;
 
 namespace Weldalio.Api.Quotes.Protocols.Api
 { 

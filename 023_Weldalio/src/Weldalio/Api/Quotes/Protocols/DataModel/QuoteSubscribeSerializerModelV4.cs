@@ -1,12 +1,8 @@
 using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
-using Weldalio.Api.Quotes.Protocols.Api.Define.ProtocolV3;
 using Weldalio.Core;
-using Weldalio.Core.Protocols.Dto;
-using Weldalio.Core.Protocols.GMS;
 using Weldalio.Core.Protocols.Slot;
 using Weldalio.Core.Protocols.Slot.GMS;
-using Weldalio.Core.RegisterKey;
 using Weldalio.Serialization;
 using Weldalio.Serialization.Property;
 using System.Collections.Generic;

@@ -3,8 +3,6 @@ using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Api.Quotes.Protocols.GMS;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Protocols.DataModel;
-using Weldalio.Core.Protocols.Dto;
 using Weldalio.Serialization;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,6 @@ using System.Data;
 using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Core.Common;
-using Weldalio.Core.Exceptions;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using System.Collections.Concurrent;

@@ -3,7 +3,6 @@ using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Api.Request;
 using Weldalio.Api.Quotes.Protocols.Dto.Sort;
 using Weldalio.Core;
-using Weldalio.Core.DataAccess.Business.DataMode.Record;
 using Weldalio.Core.Interfaces.DataAccess.Business;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dispatcher;

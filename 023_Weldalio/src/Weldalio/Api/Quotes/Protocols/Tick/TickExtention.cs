@@ -12,7 +12,6 @@ using Weldalio.Api.Quotes.Protocols.Api.Subscribe.BidAsk500Rank;
 using Weldalio.Api.Quotes.Protocols.Api.Subscribe.Tick;
 using Weldalio.Core;
 using Weldalio.Core.Common;
-using Weldalio.Core.Dto.Response;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Interface;

@@ -5,7 +5,6 @@ using Weldalio.Core.Interfaces.DataAccess.Business;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Interface.Reponse;
-using Weldalio.Core.Interfaces.Interface.Request;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Protocols;
 using Newtonsoft.Json;
@@ -17,7 +16,6 @@ using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Api.Request;
 using Weldalio.Api.Quotes.Protocols.Api.Request.Trend;
-using Weldalio.Core.Protocols.ProtocolProperty;
 
 namespace Weldalio.Api.Quotes.Protocols.Trend
 {

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using System.Text.Json;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;

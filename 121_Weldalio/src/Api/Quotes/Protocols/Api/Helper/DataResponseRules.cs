@@ -3,7 +3,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Model;
 using Weldalio.Core.Protocols.Slot;
 using Weldalio.Core.Interfaces.Interface.Models;
-using Weldalio.Core.Interfaces.Interface.Requests;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Helper;
 

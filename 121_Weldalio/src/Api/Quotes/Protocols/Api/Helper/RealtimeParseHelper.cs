@@ -1,9 +1,8 @@
+using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Text.Json;
 using Weldalio.Core;
-using Weldalio.Core.Common.Transform;
 using Weldalio.Core.Interfaces.Reponse;
-using Weldalio.Core.Interfaces.Request;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Slot;
 using Weldalio.Gms.Protocolton.Channel;
@@ -12,7 +11,6 @@ using Weldalio.Api.Quotes.Protocols.GMS;
 using Weldalio.Api.Quotes.Protocols.DataModel;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
-using Weldalio.Api.Quotes.Protocols.Api.Models;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Realtime;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Helper;

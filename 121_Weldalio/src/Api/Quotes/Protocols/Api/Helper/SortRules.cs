@@ -1,6 +1,5 @@
 using System.Text.Json;
 using Weldalio.Core;
-using Weldalio.Core.Common.Transform;
 using System.Transactions;
 using System.Data.SqlTypes;
 using Weldalio.Core.Interfaces.Reponse;

@@ -6,7 +6,6 @@ using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe.StockWatch;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
-using Weldalio.Core.Interfaces.Subscibe;
 using Weldalio.Core.Protocols;
 namespace Weldalio.Api.Quotes.Protocols.Api.StockWatch
 {

@@ -1,13 +1,10 @@
 using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.Api.Request;
 using Weldalio.Core;
-using Weldalio.Core.Common.Extensions;
-using Weldalio.Core.Common.Extensions.HttpClient;
 using Weldalio.Core.Helpers;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Parser;
 using Weldalio.Core.Interfaces.Response;
-using Weldalio.Core.Meta;
 
 namespace Weldalio.Api.Quotes.Protocols.Dto.Telsatix;
 

@@ -3,10 +3,8 @@ using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.DataAccess.DataProviders;
-using Weldalio.Core.Interfaces.Enums;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
-using Weldalio.Core.Interfaces.ModelParameters;
 using IntervalType = Weldalio.Core.Interfaces.Enums.IntervalType;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Candle

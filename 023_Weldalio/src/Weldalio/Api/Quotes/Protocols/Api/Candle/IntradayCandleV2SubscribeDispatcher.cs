@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 using Weldalio.Api.Quotes.Protocols.DataModel;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
-using Weldalio.Api.Quotes.Protocols.Interfaces;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Api.Quotes.Protocols.Common;

@@ -6,7 +6,6 @@ using Weldalio.Api.Quotes.Protocols.DataModel;
 using Weldalio.Api.Quotes.Protocols.DataModel.Candle;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Candle;
-using Weldalio.Api.Quotes.Protocols.Interfaces;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Api.Quotes.Protocols.Common;

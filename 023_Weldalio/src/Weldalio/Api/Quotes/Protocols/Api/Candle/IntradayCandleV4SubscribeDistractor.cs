@@ -4,7 +4,6 @@ using Weldalio.Api.Quotes.Protocols.Api.Rules;
 using Weldalio.Api.Quotes.Protocols.DataModel.Request.Candle.Intraday;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Core;
-using Weldalio.Core.Application.IOC;
 using Weldalio.Core.Interfaces.Distractor;
 using Weldalio.Core.Interfaces.Interface;
 using Weldalio.Core.Interfaces.Interface.Param;

@@ -8,7 +8,6 @@ using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.Interface;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Protocols;
-using Weldalio.Protocols;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Helper
 {

@@ -1,7 +1,6 @@
 using Weldalio.Api.Quotes.Protocols.Api.Realtime;
 using Weldalio.Api.Quotes.Protocols.DataModel;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
-using Weldalio.Api.Quotes.Protocols.Dto.PersonalMessage;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Base;

@@ -1,4 +1,3 @@
-using Weldalio.Api.Quotes.Protocols.ModelEx;
 using Weldalio.Core.Protocols;
 using System.Collections.Generic;
 

@@ -1,9 +1,7 @@
 using System.Collections.Generic;
-using Weldalio.Api.Quotes.Protocols.Api.Container;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe.StockWatch;
 using Weldalio.Core;
-using Weldalio.Core.DataModels;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
 

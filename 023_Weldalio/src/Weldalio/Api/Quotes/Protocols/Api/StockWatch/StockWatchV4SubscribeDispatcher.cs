@@ -5,7 +5,6 @@ using App.Parsing;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Realtime;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
-using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe.Base;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe.StockWatch;
 
 using Weldalio.Core;

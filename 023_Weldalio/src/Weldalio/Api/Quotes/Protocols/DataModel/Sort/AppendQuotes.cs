@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Serialization;
 using Weldalio.Serialization.Property;
-using Weldalio.Core.Interfaces.Main.Quote.TickQuote;
 using Weldalio.Core.Interfaces.Model;
 
 namespace Weldalio.Api.Quotes.Protocols.DataModel.Sort

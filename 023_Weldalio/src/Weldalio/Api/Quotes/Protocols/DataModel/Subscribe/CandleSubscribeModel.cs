@@ -1,12 +1,9 @@
 using Weldalio.Api.Quotes.Protocols.Api.Define;
-using Weldalio.Api.Quotes.Protocols.Api.Define.ProtocolV3;
 using Weldalio.Api.Quotes.Protocols.DataModel;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Model;
-using Weldalio.Core.Protocols.Dto;
 using Weldalio.Core.Protocols.Slot.GMS;
-using Weldalio.Core.RegisterKey;
 using Weldalio.Serialization;
 using Weldalio.Serialization.Property;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Reponse;
 using Weldalio.DataModel.Business;
 using Weldalio.Serialization;
-using Weldalio.Serialization.Helpers;
 using System.Collections.Generic;
 
 namespace Weldalio.Api.Quotes.Protocols.DataModel.Subscribe

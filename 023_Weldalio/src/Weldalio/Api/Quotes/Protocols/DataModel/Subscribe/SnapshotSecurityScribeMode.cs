@@ -1,10 +1,7 @@
 using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Core;
-using Weldalio.Core.Protocols.Dto;
-using Weldalio.Core.Protocols.GMS;
 using Weldalio.Core.Protocols.Slot;
 using Weldalio.Core.Protocols.Slot.GMS;
-using Weldalio.Core.RegisterKey;
 using Weldalio.Serialization;
 using Weldalio.Serialization.Property;
 

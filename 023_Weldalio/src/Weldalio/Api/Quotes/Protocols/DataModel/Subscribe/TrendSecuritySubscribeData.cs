@@ -1,6 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Interfaces.Splitter;
-using Weldalio.Core.Protocols.Dto;
 using Weldalio.Serialization;
 using System.Collections.Generic;
 

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Protocols.BinaryModel;
 
 namespace Weldalio.Api.Quotes.Protocols.DataModel.Telsatix
 {

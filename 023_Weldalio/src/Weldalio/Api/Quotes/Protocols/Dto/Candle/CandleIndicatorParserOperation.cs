@@ -3,7 +3,6 @@ using System.Text.Json;
 using ApiProtocol = Weldalio.ProtocolDefines.ApiProtocol;
 using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Model;
-using Weldalio.Core.Interfaces.Interface.Response;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Response;
 using Weldalio.Core.Interfaces.DataCenter;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Model;
-using Weldalio.Core.Interfaces.Interface.Response;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 
 namespace Weldalio.Api.Quotes.Protocols.Dto.Candle

@@ -4,7 +4,6 @@ using Weldalio.Core;
 using System.Text.Json;
 using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Model;
-using Weldalio.Core.Interfaces.Interface.Response;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Response;
 using Weldalio.Core.Interfaces.DataCenter;
@@ -14,9 +13,7 @@ using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Core.Protocols.Slot;
 using Weldalio.Core.Protocols.Slot.GMS;
 using Weldalio.Core.Helpers;
-using Weldalio.Core.Protocols.TcpConfigure;
 using AcntErr = Weldalio.ProtocolDefines.AccountApi.ErrorCode;
-using Weldalio.ProtocolDefines;
 using AccountApiProtocols = Weldalio.ProtocolDefines.AccountApi.ApiProtocols;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 

@@ -1,4 +1,3 @@
-using Weldalio.Api.Quotes.Protocols.Slots;
 using Weldalio.Core;
 using Weldalio.Core.Helpers;
 using Weldalio.Core.Interfaces.DataAccess.Business;
@@ -6,7 +5,6 @@ using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Slot;
-using Weldalio.Core.Protocols.Slot.BinaryBody;
 using Weldalio.DataModel.Business;
 
 namespace Weldalio.Api.Quotes.Protocols.Dto.CodeStatus

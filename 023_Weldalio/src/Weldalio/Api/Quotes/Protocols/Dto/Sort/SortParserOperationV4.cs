@@ -6,7 +6,6 @@ using Weldalio.Core.Interfaces.Parser;
 using Weldalio.Core.Interfaces.Response;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Slot;
-using Weldalio.Core.Protocols.Slot.DataResponseSlots;
 using Weldalio.Core.Protocols.Slot.GMS;
 using System;
 using System.Text.Json;

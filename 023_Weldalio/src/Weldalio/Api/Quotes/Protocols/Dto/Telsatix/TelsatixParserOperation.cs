@@ -4,7 +4,6 @@ using App.Text;
 using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.Api.Request;
 using Weldalio.Core;
-using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.Helpers;
 using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Interface.Reponse;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Serialization;
 using Weldalio.Serialization.Property;

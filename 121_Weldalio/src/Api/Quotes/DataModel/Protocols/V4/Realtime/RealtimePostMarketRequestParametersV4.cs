@@ -1,5 +1,5 @@
+using System.Collections.Generic;
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
-using Weldalio.Api.Quotes.Protocols.Api.Utilitys;
 using Weldalio.Core;
 using Weldalio.Serialization;
 using Weldalio.Serialization.Property;

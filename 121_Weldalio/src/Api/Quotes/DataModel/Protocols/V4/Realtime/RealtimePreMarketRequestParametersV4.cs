@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Core;
-using Weldalio.Core.Common.Extensions;
 using Weldalio.Serialization;
 using Weldalio.Serialization.Base;
 using Weldalio.Serialization.Property;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Serialization.Property;

@@ -1,7 +1,8 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
 using Weldalio.Api.Quotes.Protocols.DataModel.Realtime;
 using Weldalio.Api.Quotes.Protocols.Common;
-using Weldalio.Api.Quotes.Protocols.Parser.Realtime;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Dto;
@@ -10,7 +11,6 @@ using Weldalio.Core.Interfaces.Interface.Dispatcher;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Parser;
-using Weldalio.DataContract;
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Core;
 

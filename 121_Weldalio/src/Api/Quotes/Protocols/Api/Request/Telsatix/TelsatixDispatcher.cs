@@ -4,13 +4,10 @@ using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Interface.Dispatcher;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Parser;
-using Weldalio.Core.Protocols.Dispatcher;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Reflection;
 using Weldalio.Serialization;
 using Weldalio.Api.Quotes.Protocols.Common;
 using Weldalio.Api.Quotes.Protocols.Dto.Telsatix;
-using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.DataModel.Statistic;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
@@ -24,7 +21,6 @@ using System.Net;
 using Weldalio.Core.Interfaces.ELK;
 using Weldalio.Core.Interfaces.Dto;
 using System.Net.Http.Json;
-using Weldalio.Core.Api;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Request.Telsatix
 {

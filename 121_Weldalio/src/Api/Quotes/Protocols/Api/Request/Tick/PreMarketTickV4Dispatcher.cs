@@ -2,7 +2,6 @@ using Weldalio.Api.Quotes.DataModel.Protocols.V4.Tick;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Dto;
-using Weldalio.DataContract;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Request.Tick;
 

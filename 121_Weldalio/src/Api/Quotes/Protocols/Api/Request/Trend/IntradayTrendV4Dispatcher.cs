@@ -9,7 +9,6 @@ using Weldalio.Core.Interfaces.Interface;
 using Weldalio.Core.Interfaces.Interface.Dispatcher;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
-using Weldalio.DataContract;
 using Weldalio.Gms.Protocolton.Channel;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Request.Trend;

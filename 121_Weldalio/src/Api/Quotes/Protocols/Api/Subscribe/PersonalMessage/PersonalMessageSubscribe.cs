@@ -4,7 +4,6 @@ using Weldalio.Api.Quotes.Protocols.DataModel;
 using Weldalio.Api.Quotes.Protocols.DataModel.PersonalMessage;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Core;
-using Weldalio.Core.Collections;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Model;

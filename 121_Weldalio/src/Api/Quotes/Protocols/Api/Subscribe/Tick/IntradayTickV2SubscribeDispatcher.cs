@@ -8,7 +8,6 @@ using Weldalio.Core.Interfaces.Interface;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Protocols;
-using Weldalio.DataContract;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Tick;
 

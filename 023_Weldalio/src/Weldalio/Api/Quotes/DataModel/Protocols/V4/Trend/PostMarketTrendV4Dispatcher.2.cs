@@ -1,6 +1,5 @@
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Trend;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
-using Weldalio.Core.DataModel.Attributes;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dto;

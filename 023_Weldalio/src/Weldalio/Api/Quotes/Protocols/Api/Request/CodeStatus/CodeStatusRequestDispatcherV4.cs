@@ -1,8 +1,6 @@
-using Weldalio.Core.DataCenterAPI;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.DataCenter;
-using Weldalio.Core.Interfaces.DataModel;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Interface.Dispatcher;
@@ -12,7 +10,6 @@ using Weldalio.Core.Interfaces.Parser;
 using Weldalio.Core.Interfaces.Reponse;
 using Weldalio.Core.Interfaces.Response;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Protocols.ProtocolOperation;
 using Weldalio.DataModel.Business;
 using System;
 using System.Collections.Generic;
@@ -22,7 +19,6 @@ using System.ComponentModel.DataAnnotations;
 using System.Web;
 using Weldalio.Core.Interfaces.DataAccess.Business;
 using System.Text.Json;
-using Weldalio.Core.Interfaces.DataModel.Business;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Request.CodeStatus
 {

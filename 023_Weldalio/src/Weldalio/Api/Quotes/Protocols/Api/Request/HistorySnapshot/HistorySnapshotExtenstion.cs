@@ -10,7 +10,6 @@ using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Reponse;
 using Weldalio.Core.Protocols;
-using Weldalio.Api.Quotes.Repository.DataAccess.Business;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Request.HistorySnapshot
 {

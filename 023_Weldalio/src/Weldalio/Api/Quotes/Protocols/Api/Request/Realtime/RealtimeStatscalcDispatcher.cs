@@ -1,8 +1,5 @@
 using Weldalio.Api.Quotes.Protocols.Common;
 using Weldalio.Core;
-using Weldalio.Core.Authority;
-using Weldalio.Core.DataCenter;
-using Weldalio.Core.Interfaces.AuthorityInterfaces;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Dto;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Weldalio.Core;
-using Weldalio.Core.Dto;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dispatcher;

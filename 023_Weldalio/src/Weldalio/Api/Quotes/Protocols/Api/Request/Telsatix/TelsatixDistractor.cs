@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Dto.Telsatix;
 using Weldalio.Core;
-using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.DataModel.Statistic;
 using Weldalio.Core.Interfaces.Interface.Distractor;
 using Weldalio.Core.Interfaces.Model;

@@ -1,4 +1,3 @@
-using Weldalio.Api.Quotes.DataModel.Params;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Tick;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Core.Interfaces.DataCenter;

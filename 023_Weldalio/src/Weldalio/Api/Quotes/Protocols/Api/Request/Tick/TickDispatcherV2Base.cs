@@ -1,4 +1,3 @@
-using Weldalio.Api.Quotes.DataModel.Params;
 using Weldalio.Api.Quotes.Protocols.Api.Request.Trend;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
 using Weldalio.Core;

@@ -1,9 +1,7 @@
 using System.Linq;
-using Weldalio.Api.Quotes.Protocols.Dto.Internal.GMS;
 using Weldalio.Api.Quotes.Protocols.Dto.Realtime.Intraday;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
-using Weldalio.Core.Geniuses;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Parser;

@@ -6,7 +6,6 @@ using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Interface.Dispatcher;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
-using Weldalio.Core.Interfaces.Request;
 using Weldalio.Core.Interfaces.Response;
 using Weldalio.Core.Protocols;
 using System;

@@ -8,7 +8,6 @@ using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.DataModel.Statistic;
-using Weldalio.Api.Quotes.Protocols.Api.Model;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Request.Trend

@@ -12,7 +12,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.Api.Quotes.Protocols.V2;
 using Weldalio.DataModel.Business;
 using Weldalio.Core.Common;
-using Weldalio.Core.Common.Extensions;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Request.Trend
 {

@@ -11,8 +11,6 @@ using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Slot;
 using Weldalio.DataModel.Business;
-using Weldalio.DataModel.Business.Order;
-using Weldalio.DataModel.Business.Time;
 using Weldalio.Gms.Protocolton.Channel;
 using Weldalio.Serialization;
 using System;

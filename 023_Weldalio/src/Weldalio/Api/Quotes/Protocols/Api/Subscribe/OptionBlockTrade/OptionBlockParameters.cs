@@ -5,7 +5,6 @@ using Weldalio.Api.Quotes.DataModel.Protocols.V4.OptionBlock;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Api.Subscribe;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
-using Weldalio.Api.Quotes.Protocols.Serialization;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Models;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.OptionBlock;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
-using Weldalio.Api.Quotes.Protocols.Serialization;
 using Weldalio.Core.Interfaces.Models;
 using Weldalio.Core.Protocols;
 using Weldalio.Gms.Protocolton.Channel;

@@ -9,7 +9,6 @@ using Weldalio.Api.Quotes.Protocols.DataModel;
 using Weldalio.Api.Quotes.Protocols.DataModel.PersonalMessage;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Core;
-using Weldalio.Core.Interfaces.DataModel;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Interfaces.Model;

@@ -1,11 +1,9 @@
 using Weldalio.Api.Quotes.Protocols.Api.Define;
-using Weldalio.Api.Quotes.Protocols.Api.FrequentData;
 using Weldalio.Api.Quotes.Protocols.Api.Rules;
 using Weldalio.Api.Quotes.Protocols.DataModel.Realtime.Intraday;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Api.Quotes.Protocols.Dto;
 using Weldalio.Core;
-using Weldalio.Core.Application.MemoryPool;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Slot;
 using Weldalio.Core.Protocols.Slot.GMS;

@@ -1,12 +1,10 @@
 using Battlefield.Core;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Api.Quotes.Protocols.Factory;
-using Weldalio.Api.Quotes.Protocols.Field;
 using Weldalio.Api.Quotes.Protocols.Realtime;
 using Weldalio.Core;
 using Weldalio.Core.Data;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.DataModel.Subscribe;
 using Weldalio.Core.Interfaces.DataAccess.Business;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.Core.Interfaces.Interface.Models;

@@ -1,5 +1,4 @@
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
-using Weldalio.Api.Quotes.Protocols.Api.Subscribe._Helpers;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe.StockWatch;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;

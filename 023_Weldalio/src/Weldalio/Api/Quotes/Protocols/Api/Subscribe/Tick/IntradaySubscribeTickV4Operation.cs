@@ -1,13 +1,8 @@
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
-using Weldalio.Api.Quotes.Protocols.Api.Subscribe._Helpers;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Tick;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Core;
-using Weldalio.Core.DataModel.Interface;
-using Weldalio.Core.DataModel.Interface.Model;
-using Weldalio.Core.DataModel.Interface.Model.Keyboards;
 using Weldalio.Core.Interfaces.Interface.Models;
-using Weldalio.Core.Model.Interface;
 using Weldalio.Core.Protocols;
 using Weldalio.Serialization;
 using System;

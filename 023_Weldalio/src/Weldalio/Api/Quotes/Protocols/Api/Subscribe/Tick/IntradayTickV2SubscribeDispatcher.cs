@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Core;
-using Weldalio.Core.Entities.Protocols;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Protocols;

@@ -6,15 +6,12 @@ using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Api.Quotes.Protocols.DataModel.Tick;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Tick;
 using Weldalio.Core;
-using Weldalio.Core.DataModel.RPC;
-using Weldalio.Core.Entities.Protocols;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using ProtocolV4TagsDefines = Weldalio.Gms.Protocolton.Channel.ProtocolV4TagsDefines;
-using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe.V4;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Tick
 {

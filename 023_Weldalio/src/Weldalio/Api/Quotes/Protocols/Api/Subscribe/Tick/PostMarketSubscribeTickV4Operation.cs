@@ -1,7 +1,6 @@
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Core;
-using Weldalio.Core.DataModel.Interface.Model;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Protocols;
 using Weldalio.Serialization;

@@ -4,7 +4,6 @@ using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Api.Quotes.Protocols.DataModel;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Trend;
-using Weldalio.Api.Quotes.Protocols.Interfaces;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Api.Quotes.Protocols.Common;

@@ -1,9 +1,7 @@
 using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Api.Quotes.Protocols.Factory;
-using Weldalio.Api.Quotes.Protocols.Factory.ParamFactory;
 using Weldalio.Core;
-using Weldalio.Core.DataCenter;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Protocols;
 using Weldalio.Serialization;
@@ -12,7 +10,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Weldalio.Api.Quotes.Protocols.Api.Subscribe;
-using Weldalio.Core.DataModel.Interface.Model;
 using System.Timers;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend

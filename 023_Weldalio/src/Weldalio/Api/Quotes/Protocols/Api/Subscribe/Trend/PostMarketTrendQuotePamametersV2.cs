@@ -1,6 +1,5 @@
 using Weldalio.Api.Quotes.Protocols.Api.Subscribe;
 using Weldalio.Core;
-using Weldalio.Core.DataModel.Interface.Model;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Protocols;

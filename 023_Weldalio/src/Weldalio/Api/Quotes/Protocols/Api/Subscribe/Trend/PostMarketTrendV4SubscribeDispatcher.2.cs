@@ -3,8 +3,6 @@ using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Core;
-using Weldalio.Core.DataModel.RPC;
-using Weldalio.Core.Entities.Protocols;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
@@ -12,7 +10,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using ProtocolV4TagsDefines = Weldalio.Gms.Protocolton.Channel.ProtocolV4TagsDefines;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Trend;
-using Weldalio.Core.DataModel.Protocols;
 
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend

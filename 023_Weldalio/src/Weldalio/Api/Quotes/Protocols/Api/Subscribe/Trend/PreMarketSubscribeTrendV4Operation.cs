@@ -2,8 +2,6 @@ using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Core;
 using Weldalio.Core.Data;
-using Weldalio.Core.DataModel.Interface;
-using Weldalio.Core.DataModel.Interface.Model;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;

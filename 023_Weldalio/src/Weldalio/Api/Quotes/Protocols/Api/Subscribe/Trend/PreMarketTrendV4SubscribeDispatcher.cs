@@ -5,7 +5,6 @@ using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Protocols.Extension;
 using App.Parsing;
 using PackLayouts;
 using Snapshots;

@@ -4,15 +4,12 @@ using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Core;
-using Weldalio.Core.Entities.Protocols;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Serialization.Protocols;
 using Weldalio.DataModel.Business;
-using Weldalio.Core.DataModel.Protocols;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
 {

@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using System.Collections.Generic;
 using Weldalio.Core.Interfaces.Model;
-using Weldalio.Core.DataModel.Interface.Model;
 using Weldalio.Serialization;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend

@@ -1,10 +1,8 @@
-using Weldalio.Api.Quotes.Protocols.Slots;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Parser;
 using Weldalio.Core.Interfaces.Response;
 using Weldalio.DataModel.Business;
-using Weldalio.Serialization.Slot;
 using System.Collections.Generic;
 
 namespace Weldalio.Api.Quotes.Protocols.Dto.Realtime.Intraday

@@ -4,7 +4,6 @@ using Weldalio.Api.Quotes.DataModel.Protocols.V4.Candle;
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
 using Weldalio.Core;
-using Weldalio.Core.Enums;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Dto;

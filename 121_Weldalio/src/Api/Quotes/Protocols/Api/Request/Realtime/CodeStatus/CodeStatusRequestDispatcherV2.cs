@@ -6,8 +6,6 @@ using Weldalio.Core.Interfaces.Interface.Dispatcher;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Parser;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Protocols.Dispatcher;
-using Weldalio.Core.Reflection;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.DataModel;

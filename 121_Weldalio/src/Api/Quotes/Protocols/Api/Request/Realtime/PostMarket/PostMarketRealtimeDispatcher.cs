@@ -4,21 +4,17 @@ using System.Collections.Immutable;
 using System.Linq;
 using System.Threading.Tasks;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Realtime;
-using Weldalio.Api.Quotes.Protocols.Api.DataModel;
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Api.Quotes.Protocols.Common;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
-using Weldalio.Api.Quotes.Protocols.Helper;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Dto;
-using Weldalio.Core.Interfaces.Helper;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Parser;
-using Weldalio.Core.Interfaces.Service;
 using Weldalio.Gms.Protocolton.Channel;
 
 

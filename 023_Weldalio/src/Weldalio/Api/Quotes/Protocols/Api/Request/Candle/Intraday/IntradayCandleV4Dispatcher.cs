@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Candle;
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
-using Weldalio.Api.Quotes.Protocols.DataModel.Protocols.V4.Candle;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dispatcher;

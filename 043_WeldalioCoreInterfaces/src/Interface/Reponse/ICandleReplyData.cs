@@ -1,0 +1,14 @@
+using System;
+using System.Collections.Generic;
+using Weldalio.Core;
+using Weldalio.Core.Interfaces.Dto;
+
+namespace Weldalio.Core.Interfaces.Interface.Reponse
+{
+    /// <summary>
+    /// Candle reply of one security.
+    /// </summary>
+    public interface ICandleReplyData : ITimeTableReplyData
+    {
+    }
+}

@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using Weldalio.Core;
+using Weldalio.Serialization;
+
+namespace Weldalio.Core.Interfaces.Model
+{
+    /// <summary>
+    /// Candle request of the older distractor API.
+    /// </summary>
+    public interface ICandleMarketModel : ISerializer
+    {
+        IEnumerable<Security> Securities { get; set; }
+
+        IEnumerable<QuoteField> Fields { get; set; }
+
+        long BeginTime { get; set; }
+
+        long EndTime { get; set; }
+
+        int TradeDate { get; set; }
+
+        Period TimePeriod { get; set; }
+
+        string AdjustTtype { get; set; }
+    }
+}

@@ -1,0 +1,22 @@
+using System.Collections.Generic;
+using Weldalio.Core;
+using Weldalio.Serialization;
+
+namespace Weldalio.Core.Interfaces.Model
+{
+    /// <summary>
+    /// Tick request of the older distractor API.
+    /// </summary>
+    public interface ITickMarketModel : ISerializer
+    {
+        IEnumerable<Security> Securities { get; set; }
+
+        IEnumerable<QuoteField> Fields { get; set; }
+
+        long BeginTime { get; set; }
+
+        long EndTime { get; set; }
+
+        int TradeDate { get; set; }
+    }
+}

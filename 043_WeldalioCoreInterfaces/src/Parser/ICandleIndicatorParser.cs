@@ -1,0 +1,17 @@
+using Weldalio.Core;
+using Weldalio.Core.Interfaces.DataAccess.Business;
+using Weldalio.Core.Interfaces.Interface.Reponse;
+using Weldalio.Core.Interfaces.Model;
+using Weldalio.Core.Interfaces.Reponse;
+using Weldalio.Core.Interfaces.Response;
+
+namespace Weldalio.Core.Interfaces.Parser
+{
+    /// <summary>
+    /// Fills an indicator reply from one response.
+    /// </summary>
+    public interface ICandleIndicatorParser
+    {
+        void Parse(IResponse response, ref ICandleIndicatorReplyData data);
+    }
+}

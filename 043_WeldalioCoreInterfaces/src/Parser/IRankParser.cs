@@ -1,0 +1,17 @@
+using Weldalio.Core;
+using Weldalio.Core.Interfaces.DataAccess.Business;
+using Weldalio.Core.Interfaces.Interface.Reponse;
+using Weldalio.Core.Interfaces.Model;
+using Weldalio.Core.Interfaces.Reponse;
+using Weldalio.Core.Interfaces.Response;
+
+namespace Weldalio.Core.Interfaces.Parser
+{
+    /// <summary>
+    /// Fills a rank reply from one response.
+    /// </summary>
+    public interface IRankParser
+    {
+        void Parse(IResponse response, IRankReplyData data);
+    }
+}
