@@ -1,6 +1,6 @@
 using Weldalio.Sdk.ModuleModel;
 
-namespace Weldalio.Sdk
+namespace Weldalio.Sdk.ModuleModel
 {
     /// <summary>
     /// Module keys. The string value, not the property name, is the key, and several differ from
@@ -106,5 +106,10 @@ namespace Weldalio.Sdk
         public InternalKeys()
         {
         }
+
+        public static ModuleKey SelectStockFunction { get; } = (ModuleKey)("SelectStockFunction");
+        public static ModuleKey ShanghaiHongkongTitle { get; } = (ModuleKey)("ShanghaiHongkongTitle");
+        public static ModuleKey TradePanel { get; } = (ModuleKey)("TradePanel");
+        public static ModuleKey UserPositions { get; } = (ModuleKey)("UserPositions");
     }
 }

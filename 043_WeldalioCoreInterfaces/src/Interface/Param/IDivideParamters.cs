@@ -10,9 +10,15 @@ namespace Weldalio.Core.Interfaces.Interface.Param
     {
         IParamsTable<TParameters> GetRequestModel(TParameters dataModel);
     }
+}
+
+namespace Weldalio.Core
+{
+    using Weldalio.Core.Interfaces.Interface.Param;
 
     /// <summary>
-    /// GetRequestParameters of every divider (net48 has no default interface methods).
+    /// The division every IDivideParamters does, written once for all of them (in
+    /// Weldalio.Core, which the quote dispatchers' callers import).
     /// </summary>
     public static class DivideParamtersExtension
     {
