@@ -17,6 +17,4 @@ namespace Weldalio.Core
     public delegate void OnlinedEventHandler();
 
     public delegate void SelfStockNoCookieDelegate();
-
-    public delegate void V3OnlinedEventHandler();
 }
