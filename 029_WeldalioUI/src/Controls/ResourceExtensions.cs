@@ -97,6 +97,10 @@ namespace Weldalio.UI.Controls
     /// </summary>
     public static class ContentControlExtension
     {
+        public static void SetStyleKey(this ContentControl content_control, string style_key)
+        {
+            content_control.SetResourceReference(ContentControl.StyleProperty, style_key);
+        }
         public static void SetBorderBrushKey(this ContentControl content_control, string border_brush_key)
         {
             content_control.SetResourceReference(ContentControl.BorderBrushProperty, border_brush_key);

@@ -3,7 +3,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using Weldalio.UI.Theme.Enum;
 
 #endregion
 

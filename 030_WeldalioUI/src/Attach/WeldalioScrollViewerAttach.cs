@@ -2,6 +2,7 @@
 
 using System.Windows;
 using Weldalio.UI.Data;
+using Weldalio.UI.Theming.Data;
 
 #endregion
 

@@ -1,4 +1,3 @@
-using Weldalio.Theme;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;

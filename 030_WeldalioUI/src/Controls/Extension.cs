@@ -73,10 +73,6 @@ namespace Weldalio.UI.Controls
         {
             content_control.SetResourceReference(ContentControl.BackgroundProperty, background_key);
         }
-        public static void SetStyleKey(this ContentControl content_control, string style_key)
-        {
-            content_control.SetResourceReference(ContentControl.StyleProperty, style_key);
-        }
     }
     /// <summary>
     /// TextBox, ContentControl and their subclasses resolve to their more specific extension

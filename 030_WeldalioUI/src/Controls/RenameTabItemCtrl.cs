@@ -1,4 +1,3 @@
-using Weldalio.Theme;
 using Weldalio.Theme.Converter;
 using System;
 using System.Linq;

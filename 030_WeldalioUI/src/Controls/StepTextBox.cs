@@ -235,7 +235,7 @@ namespace Weldalio.UI.Controls
             {
                 if (this.Decimal > 0)
                 {
-                    if (tb.Text.Contains('.'))
+                    if (tb.Text.Contains("."))
                     {
                         e.Handled = true;
                     }

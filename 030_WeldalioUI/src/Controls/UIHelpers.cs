@@ -1,4 +1,3 @@
-using Weldalio.Theme;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -35,6 +35,10 @@ namespace Weldalio.UI.Controls
             DependencyProperty.Register("IconStretch", typeof(Stretch), typeof(WeldalioIcon),
                 new FrameworkPropertyMetadata(Stretch.Uniform, FrameworkPropertyMetadataOptions.AffectsRender));
 
+        public static readonly DependencyProperty IsEnableHoverChangeProperty =
+            DependencyProperty.Register("IsEnableHoverChange", typeof(bool), typeof(WeldalioIcon),
+                new FrameworkPropertyMetadata(true, FrameworkPropertyMetadataOptions.AffectsRender));
+
         public static readonly DependencyProperty IsForceHoverProperty =
             DependencyProperty.Register("IsForceHover", typeof(bool), typeof(WeldalioIcon),
                 new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.AffectsRender));
@@ -106,6 +110,15 @@ namespace Weldalio.UI.Controls
         {
             get => (Stretch)GetValue(IconStretchProperty);
             set => SetValue(IconStretchProperty, value);
+        }
+
+        /// <summary>
+        /// Off keeps the normal fill under the mouse; IsForceHover still shows the hover fill.
+        /// </summary>
+        public bool IsEnableHoverChange
+        {
+            get => (bool)GetValue(IsEnableHoverChangeProperty);
+            set => SetValue(IsEnableHoverChangeProperty, value);
         }
 
         /// <summary>
@@ -229,7 +242,7 @@ namespace Weldalio.UI.Controls
             switch (content)
             {
                 case Geometry geometry:
-                    drawingContext.DrawGeometry(IsMouseOver || IsForceHover ? IconHoverFill : IconFill, null, geometry);
+                    drawingContext.DrawGeometry((IsMouseOver && IsEnableHoverChange) || IsForceHover ? IconHoverFill : IconFill, null, geometry);
                     break;
                 case Drawing drawing:
                     drawingContext.DrawDrawing(drawing);
