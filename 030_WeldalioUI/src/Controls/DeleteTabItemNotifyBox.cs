@@ -1,4 +1,6 @@
 using System.Windows;
+using Weldalio.Sdk;
+using static Weldalio.UI.Theme;
 using System.Windows.Controls;
 using System.Windows.Media;
 

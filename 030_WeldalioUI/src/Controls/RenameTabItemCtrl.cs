@@ -1,4 +1,4 @@
-using Weldalio.Theme.Converter;
+using Weldalio.Sdk;
 using System;
 using System.Linq;
 using System.Windows;

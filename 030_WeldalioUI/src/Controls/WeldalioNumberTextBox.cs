@@ -180,7 +180,7 @@ namespace Weldalio.UI.Controls
                 // A dot is allowed only when decimals are permitted, and only once in the text.
                 if (DecimalPlaces > 0 || NoLimitDecimal)
                 {
-                    if (Text.Contains('.'))
+                    if (Text.Contains("."))
                     {
                         e.Handled = true;
                     }
