@@ -3,7 +3,7 @@ using Weldalio.Core;
 namespace Weldalio.Sdk.ModuleModel
 {
     /// <summary>
-    /// The security a layout shows, and the keyboard assistant results it takes.
+    /// The security a layout shows.
     /// </summary>
     public partial class WidgetLayout
     {
@@ -53,15 +53,6 @@ namespace Weldalio.Sdk.ModuleModel
         public virtual void resload_default_layout(Security security)
         {
             current_security = security;
-        }
-
-        /// <summary>
-        /// Lets the page switch to the tab that fits the keyboard assistant result; returns
-        /// whether it switched.
-        /// </summary>
-        public virtual bool change_page_show_tab(KeyboardElfResultCastArgs args)
-        {
-            return this is IChangePageShowTab page && page.ChangePageShowTab(args);
         }
     }
 }
