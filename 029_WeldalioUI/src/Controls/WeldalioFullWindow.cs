@@ -124,7 +124,7 @@ namespace Weldalio.UI.Controls
         {
             try
             {
-                this.EnableBlur(this);
+                EnableBlur(this);
                 this.WindowStyle = WindowStyle.None;
                 this.SetBackgroundKey(Theme.SolidColorBrushes.MakeOpacityBrushKey(BrushKeys.F3, OpacityKeys.Opacity7));
             }
@@ -139,7 +139,7 @@ namespace Weldalio.UI.Controls
             {
                 // Sets the accent state to disabled so blur stops, and resets the background to
                 // transparent.
-                this.SetAccentState(this, AccentState.ACCENT_DISABLED);
+                SetAccentState(this, AccentState.ACCENT_DISABLED);
                 this.SetResourceReference(BackgroundProperty, BrushKeys.Transparent);
             }
             catch (Exception)
@@ -348,7 +348,7 @@ namespace Weldalio.UI.Controls
         /// </summary>
         public int GetWin32Handle() => (int)(new WindowInteropHelper(this).Handle);
 
-        private void EnableBlur(Window win)
+        internal static void EnableBlur(Window win)
         {
             var windowHelper = new WindowInteropHelper(win);
 
@@ -372,7 +372,7 @@ namespace Weldalio.UI.Controls
             Marshal.FreeHGlobal(accentPtr);
         }
 
-        private void SetAccentState(Window win, AccentState accentStatus)
+        internal static void SetAccentState(Window win, AccentState accentStatus)
         {
             var windowHelper = new WindowInteropHelper(win);
 

@@ -66,17 +66,24 @@ namespace Weldalio.UI.Controls
         private readonly Grid root = new Grid();
         private readonly Border layer = new Border { Visibility = Visibility.Collapsed, Background = new SolidColorBrush(Color.FromArgb(0x66, 0, 0, 0)) };
 
-        public WeldalioWindow()
+        /// <param name="is_need_resize_border">the window can be resized at its edges</param>
+        /// <param name="need_aero">the window shows the blurred, translucent backdrop</param>
+        public WeldalioWindow(bool is_need_resize_border = false, bool need_aero = false)
         {
             WindowStyle = WindowStyle.None;
             BorderThickness = new Thickness(1);
+            ResizeMode = is_need_resize_border ? ResizeMode.CanResize : ResizeMode.NoResize;
             WindowChrome.SetWindowChrome(this, new WindowChrome
             {
                 CaptionHeight = 0,
                 GlassFrameThickness = new Thickness(0),
-                ResizeBorderThickness = new Thickness(6),
+                ResizeBorderThickness = new Thickness(is_need_resize_border ? 6 : 0),
                 UseAeroCaptionButtons = false,
             });
+            if (need_aero)
+            {
+                SourceInitialized += (sender, e) => EnableAero();
+            }
             this.SetBackgroundKey(BrushKeys.F1);
             this.SetBorderBrushKey(BrushKeys.L2);
             this.SetForegroundKey(BrushKeys.C2);
@@ -385,9 +392,20 @@ namespace Weldalio.UI.Controls
             Loaded += (sender, e) => board.Begin();
         }
 
-        public void EnableAero() => this.SetBackgroundKey(Theme.SolidColorBrushes.MakeOpacityBrushKey(BrushKeys.F3, OpacityKeys.Opacity7));
+        /// <summary>
+        /// Blurs what lies behind the window and makes its background translucent.
+        /// </summary>
+        public void EnableAero()
+        {
+            WeldalioFullWindow.EnableBlur(this);
+            this.SetBackgroundKey(Theme.SolidColorBrushes.MakeOpacityBrushKey(BrushKeys.F3, OpacityKeys.Opacity7));
+        }
 
-        public void DisableEaro() => SetResourceReference(BackgroundProperty, BrushKeys.Transparent);
+        public void DisableEaro()
+        {
+            WeldalioFullWindow.SetAccentState(this, WeldalioFullWindow.AccentState.ACCENT_DISABLED);
+            SetResourceReference(BackgroundProperty, BrushKeys.Transparent);
+        }
 
         #endregion
 
