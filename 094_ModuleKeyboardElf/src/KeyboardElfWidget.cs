@@ -671,7 +671,7 @@ namespace Module.KeyboardElf {
       }
 
       //当前界面
-      var content = (ModuleHost.Current.Product.MainWidget.LayoutSlider as TabControl).SelectedContent;
+      var content = (ModuleHost.Current.Product.MainWidget.LayoutTab as TabControl).SelectedContent;
       // With no page selected, the function returns here. Quick orders, period keys, securities
       // and the correction text are then not added.
       if (content == null) {

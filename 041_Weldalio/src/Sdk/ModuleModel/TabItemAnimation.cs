@@ -1,35 +1,65 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace Weldalio.Sdk.ModuleModel
 {
     /// <summary>
-    /// A tab of a WidgetContainer. Its content is a widget, or a widget key whose widget the
-    /// ModuleHost makes when the tab is first selected.
+    /// Where a tab's header text sits.
+    /// </summary>
+    public enum TabItemOrientation
+    {
+        Left,
+        Right,
+    }
+
+    /// <summary>
+    /// A tab of a WidgetContainer whose header is the text resource of a language key. Its
+    /// content is a widget, or a widget key whose widget the ModuleHost makes when the tab is
+    /// first selected.
     /// </summary>
     public class TabItemAnimation : TabItem
     {
-        private readonly string _header_name;
+        /// <summary>
+        /// The header text.
+        /// </summary>
+        public readonly TextBlock tb = new TextBlock();
 
-        public TabItemAnimation(object content, string header_name)
+        public TabItemAnimation(string header_name_key, object content, WidgetContainer container)
         {
-            _header_name = header_name;
+            Container = container;
+            if (!string.IsNullOrEmpty(header_name_key))
+                tb.SetResourceReference(TextBlock.TextProperty, header_name_key);
+            Header = tb;
             if (content is string widget_key)
                 PendingWidgetKey = string.IsNullOrEmpty(widget_key) ? null : widget_key;
-            else
+            else if (content != null)
                 Content = content;
+            if (container != null && container.TabItemMinWidth > 0)
+                MinWidth = container.TabItemMinWidth;
         }
+
+        /// <summary>
+        /// The container the tab was made for.
+        /// </summary>
+        public WidgetContainer Container { get; }
 
         /// <summary>
         /// The widget key whose widget is still to be made, or null.
         /// </summary>
         public string PendingWidgetKey { get; private set; }
 
-        public string GetHeaderName()
+        public TabItemOrientation TbOriention
         {
-            return _header_name;
+            get => tb.HorizontalAlignment == HorizontalAlignment.Right ? TabItemOrientation.Right : TabItemOrientation.Left;
+            set => tb.HorizontalAlignment = value == TabItemOrientation.Right ? HorizontalAlignment.Right : HorizontalAlignment.Left;
         }
 
-        protected override void OnSelected(System.Windows.RoutedEventArgs e)
+        public string GetHeaderName()
+        {
+            return tb.Text;
+        }
+
+        protected override void OnSelected(RoutedEventArgs e)
         {
             if (PendingWidgetKey != null)
             {

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.Core;
+using Weldalio.Sdk.Util;
 
 namespace Weldalio.Sdk.ModuleModel
 {
@@ -51,10 +53,15 @@ namespace Weldalio.Sdk.ModuleModel
         /// </summary>
         public DependencyObject ParentModuleGroupObject
         {
-            get => _parent_module_group_object ?? (DependencyObject)WidgetLayout.Of(this) ?? this;
+            get => _parent_module_group_object ?? (DependencyObject)ParentLayout ?? this;
             set => _parent_module_group_object = value;
         }
         private DependencyObject _parent_module_group_object;
+
+        /// <summary>
+        /// The nearest layout that holds this widget, or null.
+        /// </summary>
+        public WidgetLayout ParentLayout => WidgetLayout.Of(this);
 
         public WidgetGroup CastGroup { get; set; } = WidgetGroups.InLayout;
 
@@ -210,6 +217,23 @@ namespace Weldalio.Sdk.ModuleModel
         }
 
         #endregion
+
+        /// <summary>
+        /// Hands the security to the other widgets of this widget's link groups (CastGroup and
+        /// CastGroups) within ParentModuleGroupObject. A widget in no group casts nothing.
+        /// </summary>
+        public virtual void cast_security(Security security)
+        {
+            if (CastGroup == WidgetGroups.NoGroup)
+                return;
+            foreach (var settable in LogicTreeHelpers.FindLogicWigetChildren<ISecuritySettable>(ParentModuleGroupObject))
+            {
+                if (ReferenceEquals(settable, this) || !(settable is IGroupable groupable))
+                    continue;
+                if (groupable.CastGroup == CastGroup || (CastGroups != null && CastGroups.Contains(groupable.CastGroup)))
+                    settable.Security = security;
+            }
+        }
 
         /// <summary>
         /// Passes a weak event on to this widget when it is an IWeekEventListenerNode.

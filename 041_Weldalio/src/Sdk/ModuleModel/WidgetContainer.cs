@@ -119,11 +119,14 @@ namespace Weldalio.Sdk.ModuleModel
 
         /// <summary>
         /// Adds a tab for a widget or, when the content is a widget key, for the widget that key
-        /// makes once the tab is first shown; the tab is selected unless isStop is set.
+        /// makes once the tab is first shown; the tab is selected unless isStop is set. Without a
+        /// language key the header shows the title.
         /// </summary>
         public TabItemAnimation AddWidget_Animation(object content, string header_key, string title, object info = null)
         {
-            var item = (TabItemAnimation)MakeTab(new TabItemAnimation(content, title) { Tag = info }, null, header_key, title, HeaderDefualtVisibility);
+            var item = new TabItemAnimation(header_key, content, this) { Tag = info, Visibility = HeaderDefualtVisibility };
+            if (string.IsNullOrEmpty(header_key))
+                item.tb.Text = title;
             AddItem(item);
             if (!isStop)
                 SelectedItem = item;
@@ -136,6 +139,16 @@ namespace Weldalio.Sdk.ModuleModel
         public TabItemAnimation AddObject_Animation(object content, string name, object info)
         {
             return AddWidget_Animation(content, null, name, info);
+        }
+
+        /// <summary>
+        /// Adds a tab whose header is the text of a language key.
+        /// </summary>
+        public TabItem add_tag_and_item(string header_key, object content)
+        {
+            var item = MakeTab(new TabItem(), content, header_key, header_key, HeaderDefualtVisibility);
+            AddItem(item);
+            return item;
         }
 
         private TabItem MakeTab(TabItem item, object content, string header_key, string title, Visibility header_visibility)
