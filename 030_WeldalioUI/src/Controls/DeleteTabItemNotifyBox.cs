@@ -1,5 +1,6 @@
-using Weldalio.Theme;
 using System.Windows;
+using Weldalio.Sdk;
+using static Weldalio.UI.Theme;
 using System.Windows.Controls;
 using System.Windows.Media;
 
