@@ -1,8 +1,4 @@
 using Weldalio.Core.StockAlert;
-using Weldalio.Core.StockAlert.Database;
-using Weldalio.Core.StockAlert.Interface;
-using Weldalio.Core.StockAlert.Types;
-using Weldalio.Logger;
 using System;
 
 namespace Weldalio.Context

@@ -1,7 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Core.StockAlert;
-using Weldalio.Core.StockAlert.Database;
-using Weldalio.Logger;
 
 namespace Weldalio.Context
 {

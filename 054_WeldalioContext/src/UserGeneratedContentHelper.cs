@@ -1,15 +1,5 @@
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
-using Weldalio.Sdk.UserGeneratedContent;
-using Weldalio.Sdk.UserGeneratedContent.Csv;
-using Weldalio.Sdk.UserGeneratedContent.HoldStock;
-using Weldalio.Sdk.UserGeneratedContent.Mark;
-using Weldalio.Sdk.UserGeneratedContent.RecentSecurity;
-using Weldalio.Sdk.UserGeneratedContent.SelfBlock;
-using Weldalio.Sdk.UserGeneratedContent.SelfStock;
-using Weldalio.Sdk.UserGeneratedContent.SpecialAttention;
-using Weldalio.Sdk.UserGeneratedContent.StickyNote;
-using Weldalio.Sdk.UserGeneratedContent.StrategyBlock;
 using Weldalio.Util;
 using System.Collections.Generic;
 

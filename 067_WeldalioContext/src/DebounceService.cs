@@ -120,7 +120,8 @@ namespace Weldalio.Context
 
         /// <summary>
         /// Runs only if this exact operation is still registered under the key; a later Debounce,
-        /// Cancel or Flush replaces or removes it. TryRemove with a pair also matches the value.
+        /// Cancel or Flush replaces or removes it. Removing the pair (ICollection.Remove on .NET
+        /// Framework) also matches the value.
         /// </summary>
         private void ExecuteIfCurrent(string key, PendingOperation operation)
         {
@@ -128,7 +129,7 @@ namespace Weldalio.Context
             {
                 KeyValuePair<string, PendingOperation> current =
                     new KeyValuePair<string, PendingOperation>(key, operation);
-                if (_operations.TryRemove(current))
+                if (((ICollection<KeyValuePair<string, PendingOperation>>)_operations).Remove(current))
                 {
                     operation.Action();
                 }

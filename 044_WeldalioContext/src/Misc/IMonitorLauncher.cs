@@ -1,4 +1,3 @@
-using Weldalio.Core.Messaging;
 
 namespace Weldalio.Context.Misc
 {

@@ -1,4 +1,3 @@
-using Weldalio.Core.Messaging;
 using System.Collections.Generic;
 
 namespace Weldalio.Context.Misc

@@ -1,4 +1,3 @@
-using Weldalio.Core.Application;
 using System.Threading.Tasks;
 using System.Windows;
 

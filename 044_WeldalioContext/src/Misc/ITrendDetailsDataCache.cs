@@ -1,6 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Frame;
-using Weldalio.Core.Protocol;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Application;
 using System.Collections.Generic;
 
 namespace Weldalio.Context.Misc

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.Object;
 
 namespace Weldalio.Context.Misc
 {

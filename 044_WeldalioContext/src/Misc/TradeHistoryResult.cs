@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Weldalio.Core;
-using Weldalio.Object;
 
 namespace Weldalio.Context.Misc
 {

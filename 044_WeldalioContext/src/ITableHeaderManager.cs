@@ -1,0 +1,9 @@
+namespace Weldalio.Context
+{
+    /// <summary>
+    /// The user's table-header manager (IUserBusiness.TableHeaderManager).
+    /// </summary>
+    public interface ITableHeaderManager
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Weldalio.Core.StockAlert
+{
+    /// <summary>
+    /// The user's price-alert manager (IUserBusiness.StockAlertManager).
+    /// </summary>
+    public interface IStockAlertManager
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Weldalio.Context
+{
+    /// <summary>
+    /// Marks a service that ContextServiceLocator resolves.
+    /// </summary>
+    public interface IContextService
+    {
+    }
+}
