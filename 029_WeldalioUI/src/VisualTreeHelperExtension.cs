@@ -35,7 +35,7 @@ namespace Weldalio.UI
         /// Returns the closest visual ancestor of that type, or null when the chain ends or leaves
         /// the visual tree. The child itself is never tested.
         /// </summary>
-        public static parent_type get_nearest_parent_with_type<parent_type>(DependencyObject child)where parent_type:class
+        public static parent_type get_nearest_parent_with_type<parent_type>(this DependencyObject child)where parent_type:class
         {
             DependencyObject parent = null;
             try

@@ -1,4 +1,3 @@
-using Weldalio.UI.Theming.Buttons;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -11,6 +11,16 @@ using System.Windows.Shell;
 
 namespace Weldalio.UI.Controls
 {
+    /// <remarks>
+    /// 1.自定义操作表操作模式定义
+    /// FlowOutFromStart 输出模式左中停靠按钮，从最上面那行开始向下遍历处理
+    /// FlowOutFromEnd   输出模式左下停靠按钮，从列表靠后行开始向上遍历处理
+    /// FlowInFromEnd    输入模式右下停靠按钮，从列表靠后行开始向下遍历处理
+    /// FlowInFromStart  输入模式右中停靠按钮，从最上面那行开始向下遍历处理
+    /// 2.找到当前输入位置相邻的上下左右不同最近的退出遍历。找工作是从用户鼠标所在的顶点开始
+    /// FlowOutFromStart输出：上左，FlowOutFromEnd输出：下左
+    /// FlowInFromEnd  输入：下右，FlowInFromStart  输入：上右
+    /// </remarks>
     public enum FlowType
     {
         /// <summary>

@@ -72,7 +72,7 @@ public class WeldalioIconElement
     /// The default brush is created once at registration and shared by every element that does not
     /// set Fill.
     /// </summary>
-    public static readonly DependencyProperty FillProperty = DependencyProperty.RegisterAttached("Fill", typeof(Brush), typeof(WeldalioIconElement), new PropertyMetadata(Theming.Theme.SolidColorBrushes.MakeOpacityBrush(BrushKeys.C2, 1)));
+    public static readonly DependencyProperty FillProperty = DependencyProperty.RegisterAttached("Fill", typeof(Brush), typeof(WeldalioIconElement), new PropertyMetadata(Theme.SolidColorBrushes.MakeOpacityBrush(BrushKeys.C2, 1)));
 
     public static void SetFill(DependencyObject element, Brush value)
     {
