@@ -10,7 +10,7 @@ using System.Windows;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.DataVisualization.Component;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Sdk.Apm;
 
 namespace Weldalio.DataVisualization

@@ -18,7 +18,7 @@ using Weldalio.Sdk.Foundation;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using Weldalio.Util.Misc;
 using System.Windows.Controls;

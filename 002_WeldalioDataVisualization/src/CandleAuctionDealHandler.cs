@@ -3,7 +3,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.DataApi;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;

@@ -4,7 +4,7 @@ using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Interface.Axis;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows;
 using Flight.Base;
 using Weldalio.UI.SettingService;

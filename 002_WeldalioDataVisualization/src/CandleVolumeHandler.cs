@@ -11,7 +11,7 @@ using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using Newtonsoft.Json.Linq;
 using System;

@@ -11,7 +11,7 @@ using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 
 using System;

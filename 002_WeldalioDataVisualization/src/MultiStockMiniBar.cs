@@ -18,7 +18,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Settings;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.DataVisualization.Component;
 
 namespace Weldalio.DataVisualization

@@ -20,7 +20,7 @@ using Weldalio.Sdk.Indicator;
 using Weldalio.Sdk.Push;
 using Weldalio.Sdk.Tip;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using static Weldalio.DataVisualization.Interface.ChartHelpers;
 
 namespace Weldalio.DataVisualization

@@ -8,7 +8,7 @@ using GalvoLin.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using System.Windows.Media;
 using System.Linq;

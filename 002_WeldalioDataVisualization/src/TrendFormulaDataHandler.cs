@@ -17,7 +17,7 @@ namespace Weldalio.DataVisualization
     using Weldalio.Sdk.Indicator;
     using Weldalio.Util;
     using Weldalio.UI;
-    using Weldalio.UI.Theme;
+    using static Weldalio.UI.Theme;
 
     /// <summary>
     /// Draws a formula indicator on the intraday trend chart: the script is pre-parsed through the

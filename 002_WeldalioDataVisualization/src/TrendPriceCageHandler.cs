@@ -10,7 +10,7 @@ using Weldalio.DataVisualization.Interface;
 using GalvoLin.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Config;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.DataVisualization
 {

@@ -5,7 +5,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Handlers;
 using Weldalio.UI.Messages;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 
 namespace Weldalio.CompositeControl

@@ -13,7 +13,7 @@ using System.Windows.Interop;
 using Weldalio.UI.Base;
 using Weldalio.Sdk.HTMessageBox;
 using Weldalio.UI.Quote.ViewContainer;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Bratenor;
 using Weldalio.UI.Common.TipBox;
 using Weldalio.Core.Chart;

@@ -2,7 +2,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Windows;
 using System.Windows.Controls;

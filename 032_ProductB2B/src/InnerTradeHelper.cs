@@ -4,7 +4,7 @@ using System.Windows.Controls.Primitives;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Sdk.Controls;
 
 namespace Product.B2B

@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Product.B2B
 {

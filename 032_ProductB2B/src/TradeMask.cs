@@ -9,7 +9,7 @@ using Interop.ZenveFen;
 using Weldalio.Probuf.Protocols;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Product.B2B
 {

@@ -6,7 +6,7 @@ using Weldalio.Sdk.Auth;
 using WeldalioNext.B2B.Core;
 using System;
 using System.Collections.Generic;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Product.B2B
 {

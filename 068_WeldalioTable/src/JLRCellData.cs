@@ -12,7 +12,7 @@ using Weldalio.UI;
 using Weldalio.Util;
 using DataAccessor.DataProviders;
 using Weldalio.Table.DE.QuoteTable;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 using System.Windows;
 

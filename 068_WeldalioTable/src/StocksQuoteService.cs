@@ -2,7 +2,7 @@ using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Widgets.WeldalioTable.InternalModule.HeadSchemesServices;
 using Weldalio.Widgets.WeldalioTable.InternalModule.Menus;
 using Weldalio.Widgets.WeldalioTable.InternalModule.Menus.MenuService;

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Media;
 using Weldalio.Table.BaseModel;
 using Weldalio.DataModel.Business;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Core;
 
 namespace Weldalio.Table

@@ -3,7 +3,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.DataModel.Business.Subject;
 using DataAccessor.DataProviders;
 using Weldalio.Table.DE.Table;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Text;

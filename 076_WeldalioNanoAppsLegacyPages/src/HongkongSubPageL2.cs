@@ -9,7 +9,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 #if !Client
 using Weldalio.UIComponent;
 using Weldalio.UnifiedControl.Sdk.Tools;

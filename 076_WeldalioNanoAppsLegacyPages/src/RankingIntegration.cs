@@ -11,7 +11,7 @@ using Weldalio.Sdk.Page;
 using Weldalio.Sdk.Plugin;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Windows;

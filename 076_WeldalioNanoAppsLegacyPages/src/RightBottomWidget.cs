@@ -7,7 +7,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Linq;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;

@@ -2,7 +2,7 @@ using Flight.Base;
 using Weldalio.UI;
 using Weldalio.UI.Popups;
 using Weldalio.UI.StandardWindows;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using Jalsavan.Sdk;
 using System;

@@ -19,7 +19,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Converters;
 using Weldalio.UI.Modules.Common;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 
 namespace Weldalio.CompositeControl.OptionControl

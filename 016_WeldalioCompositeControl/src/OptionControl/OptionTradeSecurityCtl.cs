@@ -3,7 +3,7 @@ using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

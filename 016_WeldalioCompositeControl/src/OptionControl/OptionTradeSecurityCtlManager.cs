@@ -31,7 +31,7 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Interop;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Flight.Sdk.Message;
 using Jalsavan.Sdk.Trade.TraderObject;
 using Weldalio.Core.DataModel;

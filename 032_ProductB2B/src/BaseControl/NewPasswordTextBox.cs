@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Product.B2B.BaseControl {
     /// <summary>

@@ -4,7 +4,7 @@ using Weldalio.NanoApps.LegacyPages;
 using Weldalio.NanoApps.LegacyPages.Quote;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Product.B2B.GaltaLia
 {

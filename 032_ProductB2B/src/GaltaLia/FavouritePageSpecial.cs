@@ -6,7 +6,7 @@ using Weldalio.NanoApps.LegacyPages.Quote.Columns;
 using Weldalio.NanoApps.LegacyPages.Quote;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Collections.Generic;
 
 namespace Product.B2B.GaltaLia

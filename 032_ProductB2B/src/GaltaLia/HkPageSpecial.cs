@@ -8,7 +8,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Auth;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Extensions;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.NanoApps.LegacyPages.Quote.ChangePriceIndicator;
 using Weldalio.NanoApps.LegacyPages.Quote.ColoringSecurities;
 using Weldalio.Sdk.ComponentModel;

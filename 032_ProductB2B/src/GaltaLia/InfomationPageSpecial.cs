@@ -6,7 +6,7 @@ using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Plugins;
 using Weldalio.Sdk;
 using Weldalio.Sdk.LayoutManager;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Controls;

@@ -1,6 +1,6 @@
 using Base;
 using Product.B2B.BaseControl;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Fund;

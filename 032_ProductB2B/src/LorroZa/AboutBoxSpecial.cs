@@ -1,7 +1,7 @@
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Core.Theme;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Diagnostics;
 using System.Windows;

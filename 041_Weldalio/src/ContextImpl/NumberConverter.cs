@@ -4,7 +4,7 @@ using Weldalio.Context;
 using System.Linq;
 using Weldalio.UI;
 using System.Globalization;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 
 namespace Weldalio.ContextImpl

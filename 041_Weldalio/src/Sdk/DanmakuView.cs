@@ -6,7 +6,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Types;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -1,7 +1,7 @@
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -7,7 +7,7 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Security;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -14,7 +14,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Configs;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Publish;
 using publishMem.Dal;
 

@@ -7,7 +7,7 @@ using Weldalio.Core.Common;
 using Weldalio.Core.DataModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI.Theme.Colorful;
 using Weldalio.UI.Util;
 using System;

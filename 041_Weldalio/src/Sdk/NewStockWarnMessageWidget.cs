@@ -17,7 +17,7 @@ using Weldalio.Sdk.Util;
 using VeldaFen;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Sdk
 {

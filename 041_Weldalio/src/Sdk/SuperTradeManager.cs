@@ -5,7 +5,7 @@ using Weldalio.Core;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Globalization;
 using Weldalio.UI;
 using Weldalio.Core.Protocols;

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using Weldalio.Core;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Sdk.Misc;
 using Weldalio.Context;
 using Weldalio.UI;

@@ -3,7 +3,7 @@ using Weldalio.UI.Tools;
 using System.Windows.Automation.Peers;
 using System.Windows.Interop;
 using Weldalio.UI.Debug;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Diagnostics.Contracts;
 using System.Runtime.CompilerServices;
 using Weldalio.UI;

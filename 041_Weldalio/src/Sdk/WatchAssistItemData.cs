@@ -10,7 +10,7 @@ using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk.Apm;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Sdk;
 

@@ -2,7 +2,7 @@ using Jalsavan.Sdk;
 using Weldalio.Core;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.CompositeControl.WatchAssist.Model;
 using System.Windows;
 using System.Windows.Controls;

@@ -8,7 +8,7 @@ using Weldalio.DataModel.Business.Market;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineLib.Graphics;
 using Weldalio.DrawLineLib.Interfaces;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using Weldalio.Util.Extend;
 using Weldalio.Utility.Guid;

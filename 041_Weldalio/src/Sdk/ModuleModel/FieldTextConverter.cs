@@ -7,7 +7,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Table;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UnifiedControl.Sdk;
 using System;
 using System.Collections.Generic;

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.WinUI;
 using Weldalio.Sdk.Config;
 

@@ -4,7 +4,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.UGD.Application.Contracts.Dto.WarnType;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -27,7 +27,7 @@ using Weldalio.UGD.Application.Contracts.Dto.WarnType;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UnifiedControl;
 using Weldalio.Util;
 using Weldalio.Util.VirtulAccount;

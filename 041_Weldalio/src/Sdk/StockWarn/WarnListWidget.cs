@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows.Threading;
 
 namespace Weldalio.Sdk.StockWarn;

@@ -20,7 +20,7 @@ using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Logger = Weldalio.Core.Protocols.Logger;
 
 namespace Weldalio.Sdk.StockWarn

@@ -17,7 +17,7 @@ using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.UI.Theme;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows.Controls.Primitives;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Framework;

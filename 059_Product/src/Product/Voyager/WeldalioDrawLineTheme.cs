@@ -1,6 +1,6 @@
 using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows.Media;
 
 namespace Product.Voyager

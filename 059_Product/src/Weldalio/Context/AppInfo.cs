@@ -1,7 +1,7 @@
 using Weldalio.Context;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using Product;
 using Product.Voyager;

@@ -4,7 +4,7 @@ using Weldalio.Core.Extension;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UGC.Service;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Context
 {

@@ -3,7 +3,7 @@ using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UGC.Service;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Collections.Generic;
 
 namespace Weldalio.Context

@@ -4,7 +4,7 @@ using Weldalio.UnifiedControl.Sdk.Controls;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Core;
 using Weldalio.Context;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI.Theming;
 using System.Drawing;
 using Point = System.Windows.Point;

@@ -6,7 +6,7 @@ using Weldalio.Sdk.WINX;
 using Weldalio.UnifiedControl.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Linq;
 using System.Windows;

@@ -20,7 +20,7 @@ using Weldalio.Sdk.Config;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 
 namespace Weldalio.DataVisualization.Component

@@ -11,7 +11,7 @@ using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Tip;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization.Component.KLine;
 using Weldalio.UI.Theming;

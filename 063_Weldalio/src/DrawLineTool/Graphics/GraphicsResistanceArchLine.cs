@@ -7,7 +7,7 @@ using Weldalio.DrawLineTool.Business;
 using Weldalio.DrawLineTool.Model;
 using Weldalio.Interface;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.DrawLineTool.Graphics
 {

@@ -22,7 +22,7 @@ using Weldalio.Sdk.ModuleModel.Extension;
 using Weldalio.Sdk.Trade;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Linq;

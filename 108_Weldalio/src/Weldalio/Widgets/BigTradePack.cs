@@ -1,7 +1,7 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Sdk.Controls;
 using System;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using Weldalio.Sdk.Interface;
 using Weldalio.Sdk.Services;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Windows;

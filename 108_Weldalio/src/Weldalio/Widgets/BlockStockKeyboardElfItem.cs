@@ -1,7 +1,7 @@
 using Weldalio.Core;
 using Weldalio.Sdk.Services.NewsKeyWordService;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows;
 using System.Windows.Controls;
 

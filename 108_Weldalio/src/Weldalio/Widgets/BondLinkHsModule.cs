@@ -19,7 +19,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
 using Weldalio.Core.Interfaces.Interface;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Table.BaseModel;
 
 namespace Weldalio.Widgets

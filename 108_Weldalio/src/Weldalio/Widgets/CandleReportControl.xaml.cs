@@ -12,7 +12,7 @@ using Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Tip;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI.Theming;
 using Weldalio.UnifiedControl.Sdk.Widget;
 using System;

@@ -22,7 +22,7 @@ using Weldalio.Sdk.QuoteModel;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;

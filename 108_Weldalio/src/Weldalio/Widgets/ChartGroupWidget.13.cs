@@ -11,7 +11,7 @@ using Weldalio.Resource;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Panels;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI.Widgets;
 using Weldalio.Widgets.Container;
 using Weldalio.Widgets.ProtoBuf;

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows.Media.Animation;
 using Weldalio.Sdk.Select;
 using Weldalio.Sdk.Interface;

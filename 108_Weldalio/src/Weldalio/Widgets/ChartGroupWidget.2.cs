@@ -33,7 +33,7 @@ using Weldalio.Sdk.Indicator;
 using Weldalio.Sdk.ProtoBuf;
 using System.Windows.Threading;
 using Weldalio.Sdk.Service;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Web;
 using System.Windows.Media.Effects;
 

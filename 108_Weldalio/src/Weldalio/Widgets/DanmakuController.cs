@@ -30,7 +30,7 @@ using Weldalio.Sdk.WebIntegration.CefBrowser;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Widgets.Danmaku.BarrageRules;
 using static Weldalio.Sdk.Helpers;
 using static Weldalio.Sdk.NewProtocol;

@@ -4,7 +4,7 @@ using Weldalio.Sdk.ModuleModel;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio;
 using Weldalio.LocalWidget.Holiday.Control;
 using System.Windows.Threading;

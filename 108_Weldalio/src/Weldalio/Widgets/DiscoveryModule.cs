@@ -1,6 +1,6 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Widgets
 {

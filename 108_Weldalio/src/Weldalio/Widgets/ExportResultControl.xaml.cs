@@ -1,5 +1,5 @@
 using Weldalio.KLine;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using System.Diagnostics;
 using System.IO;

@@ -21,7 +21,7 @@ using Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Modularization;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI.Theme.Cn;
 using Weldalio.UI.Theme.En;
 using Weldalio.UnifiedControl.Sdk;

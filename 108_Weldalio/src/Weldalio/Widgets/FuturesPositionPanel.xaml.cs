@@ -1,5 +1,5 @@
 using Weldalio.Core;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.ComponentModel;
 using System.Windows;
 

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Image = System.Windows.Controls.Image;
 using Label = System.Windows.Controls.Label;
 using Path = System.IO.Path;

@@ -25,7 +25,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using Weldalio;
 using System.Text.Json;

@@ -9,7 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Forms;
 using Weldalio.Resource.Cursors;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.DataModel.Protocol;
 using Weldalio.Sdk.WeldalioCache;
 using Weldalio.UI;

@@ -18,7 +18,7 @@ using Weldalio.Sdk.Views;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.StockPick;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI.UserControls;
 using Weldalio.Widgets.BidAskBoard;
 using Weldalio.Widgets.StockPick;

@@ -10,7 +10,7 @@ using Weldalio.UI.CSS3;
 using Weldalio.UI.Data;
 using Weldalio.UI.Extensions;
 using Weldalio.UI.Management;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI.Utility;
 using Weldalio.UI.ViewModels;
 using Weldalio.Core;

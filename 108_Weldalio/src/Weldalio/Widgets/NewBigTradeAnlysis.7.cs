@@ -17,7 +17,7 @@ using Weldalio.Sdk.Quote;
 using Weldalio.Sdk.Quote.Enumeration;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UnifiedControl.Sdk;
 using WeldalioWarnSdk;
 using System.Windows.Controls.DataVisualization;

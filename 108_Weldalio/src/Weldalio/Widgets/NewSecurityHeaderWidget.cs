@@ -22,7 +22,7 @@ using Weldalio.Sdk.TradingControl;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Table.BaseModel;
 using Weldalio.UnifiedControl.Sdk.Model.SplitChart;
 using Microsoft.Scripting.Utils;

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.Sdk.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI;
 using Weldalio.UIComponent.UIControls.Components;
 

@@ -22,7 +22,7 @@ using GalvoLin;
 using GalvoLin.Abstractions;
 using GalvoLin.Charting;
 using Weldalio.Interface.GroupInstrument;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI;
 using Jalsavan.Sdk;
 using Weldalio.Util.Extensions;

@@ -16,7 +16,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.OptionStrategy;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using Weldalio.Widgets.Analysis.Piplines;
 using GalvoLin;

@@ -3,7 +3,7 @@ using GalvoLin;
 using GalvoLin.Abstractions;
 using GalvoLin.Charting;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Widgets.Analysis;
 using Weldalio.Widgets.Analysis.Piplines;
 using Weldalio.Widgets.SeriesPacks;

@@ -2,7 +2,7 @@ using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;

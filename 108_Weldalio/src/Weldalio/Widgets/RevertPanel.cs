@@ -7,7 +7,7 @@ using Weldalio.UI.Core;
 using System.Windows.Media.Effects;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Widgets
 {

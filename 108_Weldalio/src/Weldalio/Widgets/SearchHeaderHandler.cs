@@ -5,7 +5,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Table;
 using Weldalio.Table.InternalModule.ViewStrategy.Interface;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Windows;
 using System.Windows.Controls.Primitives;

@@ -49,7 +49,7 @@ using Weldalio.Table.DataModel;
 using Weldalio.Table.Serializer;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Widgets.Contextmenu;
 using Weldalio.Widgets.SecurityGrid;
 using Weldalio.Widgets.ViewModel;

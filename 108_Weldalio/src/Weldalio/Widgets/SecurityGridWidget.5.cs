@@ -34,7 +34,7 @@ using Weldalio.Sherlock.IwencaiSdk;
 using Weldalio.Sherlock.IwencaiSdk.Entity.Financial;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI.Windows;
 using Weldalio.Util;
 using Weldalio.Widgets.DetailResourceGrid;

@@ -29,7 +29,7 @@ using Weldalio.Sdk.Plugin;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UnifiedControl.DataGridColumn;
 using Weldalio.UnifiedControl.Prefab.Popup;
 using Weldalio.Windows.Controls;

@@ -12,7 +12,7 @@ using Weldalio.Sdk.DataVisualization;
 using System.Windows.Controls.Primitives;
 using Weldalio.Sdk.@global;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows.Controls;
 using DataVisualization.CommonPopupToolTip;
 using System.Security.AccessControl;

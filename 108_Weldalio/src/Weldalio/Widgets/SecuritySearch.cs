@@ -12,7 +12,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.DragDrop;
 using Weldalio.UI.Messages;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;

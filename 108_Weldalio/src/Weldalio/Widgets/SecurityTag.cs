@@ -9,7 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Config;
 using System.Windows.Input;

@@ -8,7 +8,7 @@ using Weldalio.Core;
 using Weldalio.Sdk; 
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI;
 
 namespace Weldalio.Widgets

@@ -1,5 +1,5 @@
 using System.Text.Json.Serialization;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Widgets
 {

@@ -15,7 +15,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Core.Protocols;
 
 using Timer = System.Timers.Timer;

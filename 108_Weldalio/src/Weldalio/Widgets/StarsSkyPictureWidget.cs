@@ -19,7 +19,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Context;
 using Weldalio.Core.Protocols;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.InputParameter;
 using Weldalio.Sdk.Data;

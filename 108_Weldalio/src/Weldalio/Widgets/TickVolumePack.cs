@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Widgets;
 using Weldalio.Sdk.Controls;
 using System.Windows;

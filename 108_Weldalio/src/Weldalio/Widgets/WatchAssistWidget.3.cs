@@ -10,7 +10,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Widgets.WatchAssist;
 using Newtonsoft.Json;
 using ITrendLine = Weldalio.DataVisualization.Interface.ITrendLine;

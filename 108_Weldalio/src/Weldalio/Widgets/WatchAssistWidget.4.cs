@@ -13,7 +13,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Widget;
 using Weldalio.Widgets.WatchAssist;
 using Newtonsoft.Json;

@@ -10,7 +10,7 @@ using Weldalio.UI.Balloon;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Dock;
 using Weldalio.UI.Panels;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Web.ViewModel;
 using Weldalio.Widgets.WatchAssist;
 using Weldalio.Widgets.WatchAssist.FiltrateStocks;

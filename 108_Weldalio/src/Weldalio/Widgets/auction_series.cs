@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using Weldalio.DataVisualization;
 using System.Globalization;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI;
 
 namespace Weldalio.Widgets

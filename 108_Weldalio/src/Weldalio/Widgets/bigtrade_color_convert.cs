@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Data;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI;
 using System.Globalization;
 using Weldalio.Core;

@@ -3,7 +3,7 @@ using Weldalio.Sdk.Abstractions;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows;
 
 using System.Windows.Controls;

@@ -11,7 +11,7 @@ using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Config;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 
 namespace Weldalio.Sdk.Service.WatchAssist

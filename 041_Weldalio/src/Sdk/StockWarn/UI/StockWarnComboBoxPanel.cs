@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Core.Protocols;
 using System.Windows.Controls;
 using System.Windows;

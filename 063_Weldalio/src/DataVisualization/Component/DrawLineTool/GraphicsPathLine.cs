@@ -3,7 +3,7 @@ using Weldalio.Bratenor.Xml.DataContract;
 using Weldalio.Core.Language;
 using Weldalio.Interface;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util.Theme;
 using System;
 using System.Collections.Generic;

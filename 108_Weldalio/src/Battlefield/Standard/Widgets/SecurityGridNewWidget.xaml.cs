@@ -17,7 +17,7 @@ using Weldalio.Sdk.Stocks;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Controls.ListHead;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Widgets.SecurityConf;
 using Weldalio.Widgets.SecurityConf.Account;
 using Weldalio.Widgets.SecurityConf.Domestic;

@@ -15,7 +15,7 @@ using Weldalio.Sdk.Trade;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

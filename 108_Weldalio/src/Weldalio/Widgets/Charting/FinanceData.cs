@@ -9,7 +9,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Widgets.Analysis.Piplines;
 using Weldalio.Widgets.SeriesPacks;
 using Weldalio.Widgets.Templates;

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Widgets.Analysis.Piplines;
 using Weldalio.Widgets.SeriesPacks;
 using System;

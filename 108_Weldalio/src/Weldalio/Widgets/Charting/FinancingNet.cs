@@ -5,7 +5,7 @@ using GalvoLin.Abstractions;
 using GalvoLin.Charting;
 using Weldalio.Sdk.Controls;
 using Weldalio.Widgets.Templates;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Widgets.Analysis.Piplines;
 using Weldalio.Widgets.SeriesPacks;
 using System;

@@ -1,4 +1,4 @@
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Core;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;

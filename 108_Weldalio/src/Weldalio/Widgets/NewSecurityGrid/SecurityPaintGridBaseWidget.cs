@@ -10,7 +10,7 @@ using System.Threading;
 using System.Timers;
 using Weldalio.Api.Quotes;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Sdk;
 using Weldalio.Core;
 using Weldalio.Sdk.ModuleModel;

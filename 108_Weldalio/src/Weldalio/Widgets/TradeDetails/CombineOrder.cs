@@ -3,7 +3,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using System.Collections.Generic;
 using System.Windows;

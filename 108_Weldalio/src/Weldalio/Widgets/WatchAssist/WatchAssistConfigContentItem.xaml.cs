@@ -5,7 +5,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Widgets.WatchAssist;
 using Weldalio.Widgets.NewElfKeyBoard;
 using Newtonsoft.Json;

@@ -10,7 +10,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System.IO;
 using System.Windows.Controls.Primitives;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Widgets.WatchAssist
 {

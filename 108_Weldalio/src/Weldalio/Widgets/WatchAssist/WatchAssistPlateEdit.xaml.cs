@@ -14,7 +14,7 @@ using Weldalio.Widgets.NewElfKeyBoard.StockPool;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Theming.Attach;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Widgets.WatchAssist
 {

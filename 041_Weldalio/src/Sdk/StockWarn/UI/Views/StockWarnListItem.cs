@@ -2,7 +2,7 @@ using Weldalio.Core;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.StockWarn.Core.Model;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;

@@ -4,7 +4,7 @@ using System.Windows;
 using Weldalio.Core;
 using Weldalio.Sdk.StockWarn.Core.Model;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Sdk.StockWarn.UI.Views
 {

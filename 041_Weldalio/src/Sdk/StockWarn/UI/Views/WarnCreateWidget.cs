@@ -19,7 +19,7 @@ using Weldalio.Sdk.Tip;
 using Weldalio.UI.Common;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Presentation.Navigation;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Sdk.StockWarn.UI.Views
 {

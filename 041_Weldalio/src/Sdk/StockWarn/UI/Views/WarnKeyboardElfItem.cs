@@ -5,7 +5,7 @@ using Weldalio.Core;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Sdk.StockWarn.UI.Views;
 

@@ -3,7 +3,7 @@ using Weldalio.Sdk.StockWarn.App;
 using Weldalio.Sdk.StockWarn.Core.Model;
 using Weldalio.Sdk.StockWarn.UI.Presentation;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;

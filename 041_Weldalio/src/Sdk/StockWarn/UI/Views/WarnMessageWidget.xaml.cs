@@ -4,7 +4,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk.StockWarn.Core;
 using Weldalio.Sdk.StockWarn.Core.Model;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using SDKBase;
 using System;
 using System.Collections.Generic;

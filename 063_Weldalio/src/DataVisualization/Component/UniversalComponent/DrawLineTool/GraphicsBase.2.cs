@@ -1,7 +1,7 @@
 using Weldalio.DataVisualization.UIConfig;
 using Weldalio.DrawLineLib.JsonModel;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -6,7 +6,7 @@ using Weldalio.Widgets.SeriesPacks;
 using GalvoLin.Abstractions;
 using Weldalio.UI;
 
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Linq;

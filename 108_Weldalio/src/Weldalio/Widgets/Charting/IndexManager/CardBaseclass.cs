@@ -2,7 +2,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Tip;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.IO;
 using System.Windows;

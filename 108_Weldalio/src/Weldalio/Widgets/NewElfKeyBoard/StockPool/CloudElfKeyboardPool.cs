@@ -1,7 +1,7 @@
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
