@@ -168,11 +168,11 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
         {
             if (isEnable)
             {
-                Controls.BorderExtension.SetBackgroundKey(MainBorder, BrushKeys.F1);
+                UI.Controls.BorderExtension.SetBackgroundKey(MainBorder, BrushKeys.F1);
             }
             else
             {
-                Controls.BorderExtension.SetBackgroundKey(MainBorder, BrushKeys.F3);
+                UI.Controls.BorderExtension.SetBackgroundKey(MainBorder, BrushKeys.F3);
             }
         }
 

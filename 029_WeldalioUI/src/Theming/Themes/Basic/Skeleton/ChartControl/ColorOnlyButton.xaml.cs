@@ -105,11 +105,11 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
         {
             if (isEnabled)
             {
-                Controls.BorderExtension.SetBackgroundKey(border, BrushKeys.F1);
+                UI.Controls.BorderExtension.SetBackgroundKey(border, BrushKeys.F1);
             }
             else
             {
-                Controls.BorderExtension.SetBackgroundKey(border, BrushKeys.F3);
+                UI.Controls.BorderExtension.SetBackgroundKey(border, BrushKeys.F3);
             }
         }
 

@@ -1,5 +1,4 @@
 using Weldalio.UI.Controls;
-using Weldalio.UI.Helper;
 using System;
 using System.Windows;
 using System.Windows.Controls;

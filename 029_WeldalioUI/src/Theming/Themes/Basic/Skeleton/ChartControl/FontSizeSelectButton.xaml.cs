@@ -1,4 +1,3 @@
-using Weldalio.UI.Helper;
 using System;
 using System.Windows;
 using System.Windows.Controls;

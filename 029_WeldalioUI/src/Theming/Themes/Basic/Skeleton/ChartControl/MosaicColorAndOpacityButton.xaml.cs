@@ -1,4 +1,3 @@
-using Weldalio.UI.Controls.Popup;
 using System;
 using System.Windows;
 using System.Windows.Controls;
