@@ -15,7 +15,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using WeldalioButton = Weldalio.UI.Controls.WeldalioButton;
 using WeldalioWindow = Weldalio.UI.Controls.WeldalioWindow;
 

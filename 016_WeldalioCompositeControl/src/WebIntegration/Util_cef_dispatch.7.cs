@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using System.IO;
 
 namespace Weldalio.CompositeControl.WebIntegration

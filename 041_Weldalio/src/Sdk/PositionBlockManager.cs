@@ -4,7 +4,7 @@ using Flight.Base;
 using Weldalio.Core;
 using Weldalio.Sdk.Internals;
 using Weldalio.UI;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 
 namespace Weldalio.Sdk;
 

@@ -8,7 +8,7 @@ using System.Linq;
 
 using System.Windows;
 using System.IO;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using Flight.Base;
 
 namespace Weldalio.DrawLineTool

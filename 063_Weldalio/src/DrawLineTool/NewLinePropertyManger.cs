@@ -3,7 +3,7 @@ using Weldalio.Util;
 using System;
 using System.IO;
 using System.Reflection;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 
 namespace Weldalio.DrawLineTool
 {

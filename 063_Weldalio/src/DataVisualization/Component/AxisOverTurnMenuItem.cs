@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.Bratenor;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using Weldalio.Sdk;
 using Flight.Base;
 using Weldalio.Interface;

@@ -5,7 +5,7 @@ using Weldalio.Core;
 using Weldalio.Interface;
 using Flight.Base;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using Weldalio.Sdk;
 using Weldalio.Bratenor;
 using Jalsavan.Sdk.Ui;

@@ -9,7 +9,7 @@ using Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 namespace Weldalio.DataVisualization.Component {
     /// <summary>
     /// 昨收价线

@@ -14,7 +14,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Theme;
 using System.Windows.Input;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using Jalsavan.Sdk;
 using Weldalio.Bratenor;
 using System.Threading.Tasks;

@@ -7,7 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using static Weldalio.DataVisualization.Component.DrawLineTool.DrawLineChartFunction;
 
 namespace Weldalio.DrawLineTool.Graphics

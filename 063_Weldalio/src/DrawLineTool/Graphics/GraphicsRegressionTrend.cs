@@ -2,7 +2,7 @@ using Weldalio.DrawLineTool.Model;
 using Weldalio.DrawLineTool.Util;
 using Weldalio.Core;
 using Weldalio.UI;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -18,7 +18,7 @@ using Weldalio.UI.Controls;
 using Weldalio.Util;
 using Weldalio.DrawLineTool.UIControl;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using Weldalio.Interface;
 using Weldalio.Interface.CustomizedArgs;
 using Weldalio.Interface.EnumType;

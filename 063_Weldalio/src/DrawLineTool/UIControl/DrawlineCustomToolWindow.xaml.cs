@@ -10,7 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Util;

@@ -24,7 +24,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Xml;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 
 #nullable disable
 namespace Weldalio.DataVisualization.Component.DrawLineTool

@@ -1,5 +1,5 @@
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using System;
 using System.Collections.Generic;
 using System.Linq;

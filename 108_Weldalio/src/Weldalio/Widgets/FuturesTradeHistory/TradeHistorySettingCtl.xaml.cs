@@ -8,7 +8,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 
 namespace Weldalio.Widgets.FuturesTradeHistory
 {

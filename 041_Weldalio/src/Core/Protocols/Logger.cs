@@ -1,0 +1,50 @@
+using Weldalio.Util;
+
+namespace Weldalio.Core.Protocols
+{
+    /// <summary>
+    /// The client's log, written through the Quote area of LogHelper (Serilog). Debug lines are
+    /// written only while EnableDebugLog is on, unless the caller forces them; DebugLogLevel is the
+    /// level the user chose (4 Info, 2 Warning, anything else Debug), read by loggers that filter
+    /// on it.
+    /// </summary>
+    public static class Logger
+    {
+        public static bool EnableDebugLog
+        {
+            get => LogHelper.Quote.EnableDebugLog;
+            set => LogHelper.Quote.EnableDebugLog = value;
+        }
+
+        public static int DebugLogLevel { get; set; }
+
+        public static void Debug(string content, bool force = false)
+        {
+            if (force)
+            {
+                LogHelper.Quote.LogInfo(content);
+            }
+            else
+            {
+                LogHelper.Quote.LogDebug(content);
+            }
+        }
+
+        public static void Info(string content, bool force = false) => LogHelper.Quote.LogInfo(content);
+
+        public static void Ok(string content, bool force = false) => LogHelper.Quote.LogInfo(content);
+
+        public static void Prompt(string content, bool force = false) => LogHelper.Quote.LogInfo(content);
+
+        public static void Warning(string content, bool force = false) => LogHelper.Quote.LogWarn(content);
+
+        public static void Error(string content, bool force = false) => LogHelper.Quote.LogError(content);
+
+        /// <summary>
+        /// Chart (K-line) tracing: a debug line, forced like Debug.
+        /// </summary>
+        public static void KLineLog(string content, bool force = false) => Debug(content, force);
+
+        public static void PerformanceOutput(string content) => LogHelper.Quote.PerformanceLog(content);
+    }
+}
