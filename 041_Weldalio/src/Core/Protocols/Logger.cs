@@ -4,7 +4,8 @@ namespace Weldalio.Core.Protocols
 {
     /// <summary>
     /// The client's log, written through the Quote area of LogHelper (Serilog). Debug lines are
-    /// written only while EnableDebugLog is on, unless the caller forces them; DebugLogLevel is the
+    /// written only while EnableDebugLog is on, unless the caller asks for them in the log file
+    /// (addLineFile); every line also reaches LogHelper's listeners (the log page). DebugLogLevel is the
     /// level the user chose (4 Info, 2 Warning, anything else Debug), read by loggers that filter
     /// on it.
     /// </summary>
@@ -18,9 +19,9 @@ namespace Weldalio.Core.Protocols
 
         public static int DebugLogLevel { get; set; }
 
-        public static void Debug(string content, bool force = false)
+        public static void Debug(string content, bool addLineFile = false)
         {
-            if (force)
+            if (addLineFile)
             {
                 LogHelper.Quote.LogInfo(content);
             }
@@ -30,7 +31,7 @@ namespace Weldalio.Core.Protocols
             }
         }
 
-        public static void Info(string content, bool force = false) => LogHelper.Quote.LogInfo(content);
+        public static void Info(string content, bool outputToUi = false) => LogHelper.Quote.LogInfo(content);
 
         public static void Ok(string content, bool force = false) => LogHelper.Quote.LogInfo(content);
 
@@ -38,12 +39,12 @@ namespace Weldalio.Core.Protocols
 
         public static void Warning(string content, bool force = false) => LogHelper.Quote.LogWarn(content);
 
-        public static void Error(string content, bool force = false) => LogHelper.Quote.LogError(content);
+        public static void Error(string content, bool toPrompt = false) => LogHelper.Quote.LogError(content);
 
         /// <summary>
-        /// Chart (K-line) tracing: a debug line, forced like Debug.
+        /// Chart (K-line) tracing: a debug line, written to the file like Debug's when asked.
         /// </summary>
-        public static void KLineLog(string content, bool force = false) => Debug(content, force);
+        public static void KLineLog(string content, bool addLineFile = false) => Debug(content, addLineFile);
 
         public static void PerformanceOutput(string content) => LogHelper.Quote.PerformanceLog(content);
     }

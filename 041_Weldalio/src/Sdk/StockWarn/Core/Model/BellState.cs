@@ -1,5 +1,6 @@
 using System;
 using Weldalio.Core;
+using Weldalio.Sdk.Warn;
 
 namespace Weldalio.Sdk.StockWarn.Core.Model;
 
