@@ -1,6 +1,7 @@
 using PropertyChanged;
 using Weldalio.Plugin.Settings;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     /// <summary>

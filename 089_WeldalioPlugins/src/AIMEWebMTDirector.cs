@@ -29,7 +29,7 @@ namespace Weldalio.Plugins
         /// </summary>
         public override string FriendlyName => Environment["AIMEWebMTPluginName"];
         public override string CopyrightText => PluginHelps.CopyrightText;
-        public override WeldalioIconConst DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.IntelligentDiagnosisModule");
+        public override object DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.IntelligentDiagnosisModule");
         public override PluginSize DefaultSize => new PluginSize(252, 402);
 
         public override IPluginBusiness CreatePlugin(PluginDirectorBase director)

@@ -32,7 +32,7 @@ namespace Weldalio.Plugins
         }
         public override string PluginID => "AllASharesMT";
         public override string FriendlyName => Environment["PluginName"];
-        public override WeldalioIconConst DisplayIcon
+        public override object DisplayIcon
         {
             get => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.AllASharesMT");
         }

@@ -41,7 +41,7 @@ namespace Weldalio.Plugins
             get { return Environment["AmplitudeRankName"]; }
         }
 
-        public override WeldalioIconConst DisplayIcon
+        public override object DisplayIcon
         {
             get
             {

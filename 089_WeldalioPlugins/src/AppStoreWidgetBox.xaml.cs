@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using Action = System.Action;
 using Weldalio.Plugin.Interface;
 using System.Windows.Input;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI.Controls;
 
 namespace Weldalio.Plugins

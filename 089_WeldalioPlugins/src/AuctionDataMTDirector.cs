@@ -36,7 +36,7 @@ namespace Weldalio.Plugins
             get { return Environment["AuctionDataMTPluginName"]; }
         }
 
-        public override WeldalioIconConst DisplayIcon
+        public override object DisplayIcon
         {
             get { return PluginHelps.CreatePluginDisplayIcon("DrawingGroup.AuctionData"); }
         }

@@ -1,5 +1,6 @@
 using Weldalio.UI;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     /// <summary>

@@ -35,7 +35,7 @@ namespace Weldalio.Plugins
             get { return Environment["AuctionMonitorMTEnvironment"]; }
         }
 
-        public override WeldalioIconConst DisplayIcon
+        public override object DisplayIcon
         {
             get { return PluginHelps.CreatePluginDisplayIcon("DrawingGroup.AuctionMonitor");}
         }

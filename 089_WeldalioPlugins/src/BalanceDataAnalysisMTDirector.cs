@@ -26,7 +26,7 @@ namespace Weldalio.Plugins
 
         public override string CopyrightText => PluginHelps.CopyrightText;
 
-        public override Weldalio.UI.Controls.WeldalioIconConst DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.RongZiYuEModule");
+        public override object DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.RongZiYuEModule");
         /// <summary>
         /// Default panel size in width and height units of PluginSize.
         /// </summary>

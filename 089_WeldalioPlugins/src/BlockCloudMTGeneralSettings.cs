@@ -1,5 +1,6 @@
 using System.Runtime.Serialization;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     /// <summary>

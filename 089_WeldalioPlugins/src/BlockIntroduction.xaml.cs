@@ -1,6 +1,6 @@
 using System.Windows.Data;
 using Weldalio.Sdk;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows.Input;
 using Weldalio.Util;
 using System.Linq.Expressions;

@@ -32,7 +32,7 @@ namespace Weldalio.Plugins
 
         public override string FriendlyName => Environment["PluginName"];
 
-        public override WeldalioIconConst DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.ZiJingModule");
+        public override object DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.ZiJingModule");
 
         /// <summary>
         /// Initial plugin size, 252 by 229.

@@ -2,6 +2,7 @@ using System;
 using System.Windows.Data;
 using System.Globalization;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     public class ChannelIDsToBoolConverter : IValueConverter

@@ -6,7 +6,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using PrefabComponent.UI;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,6 @@
 using Weldalio.Plugin.Settings;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     /// <summary>

@@ -11,6 +11,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 
+using Weldalio.Plugin.Interface;
+using Weldalio.Plugin.Settings;
 namespace Weldalio.Plugins
 {
     /// <summary>

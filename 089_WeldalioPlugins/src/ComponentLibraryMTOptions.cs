@@ -1,6 +1,7 @@
 using Weldalio.Plugin.Settings;
 using System.ComponentModel.DataAnnotations;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     /// <summary>

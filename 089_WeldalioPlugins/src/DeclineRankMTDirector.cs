@@ -33,7 +33,7 @@ namespace Weldalio.Plugins
             get { return Environment["DeclineRankName"]; }
         }
 
-        public override UI.Controls.WeldalioIconConst DisplayIcon
+        public override object DisplayIcon
         {
             get { return PluginHelps.CreatePluginDisplayIcon("DrawingGroup.SummaryRankMT"); }
         }

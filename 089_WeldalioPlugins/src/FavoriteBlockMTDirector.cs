@@ -42,7 +42,7 @@ public class FavoriteBlockMTDirector : PluginDirectorBase
     }
         
     //图标
-    public override WeldalioIconConst DisplayIcon
+    public override object DisplayIcon
     {
         get
         {

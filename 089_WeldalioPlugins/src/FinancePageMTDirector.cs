@@ -31,7 +31,7 @@ namespace Weldalio.Plugins
 
         public override string FriendlyName => Environment["PluginName"];
 
-        public override WeldalioIconConst DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.CaiWuModule");
+        public override object DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.CaiWuModule");
 
         public override PluginSize DefaultSize => new PluginSize(252.0, 229.0);
 

@@ -8,6 +8,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.Util;
 using Newtonsoft.Json.Linq;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     /// <summary>

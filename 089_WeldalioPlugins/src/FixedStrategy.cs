@@ -6,7 +6,7 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI.Theme.Manager;
 using System;
 using System.Threading.Tasks;

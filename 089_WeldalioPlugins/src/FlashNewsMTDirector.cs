@@ -30,7 +30,7 @@ namespace Weldalio.Plugins
         /// </summary>
         public override String FriendlyName { get { return this.Environment[@"PluginName"]; } }
 
-        public override WeldalioIconConst DisplayIcon { get { return PluginHelps.CreatePluginDisplayIcon(@"DrawingGroup.FlashNewsMT"); } }
+        public override object DisplayIcon { get { return PluginHelps.CreatePluginDisplayIcon(@"DrawingGroup.FlashNewsMT"); } }
 
         public override PluginSize DefaultSize { get { return new PluginSize(250, 550); } }
 

@@ -2,6 +2,7 @@ using PropertyChanged;
 using Weldalio.DataModel.Business;
 using Weldalio.Plugin.Settings;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     /// <summary>

@@ -11,7 +11,7 @@ using Weldalio.Sdk.DataApi;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Setting;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using Weldalio.Widgets;
 using Newtonsoft.Json.Linq;

@@ -3,7 +3,7 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

@@ -30,7 +30,7 @@ namespace Weldalio.Plugins
         /// </summary>
         public override string FriendlyName => Environment["PluginName"];
 
-        public override WeldalioIconConst DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.IndexHeatmapMT");
+        public override object DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.IndexHeatmapMT");
 
         /// <summary>
         /// This is the default size when the panel opens; the user may resize it later.

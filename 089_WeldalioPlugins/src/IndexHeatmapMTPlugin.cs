@@ -5,7 +5,7 @@ using Weldalio.Plugin.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UIComponent;
 using PrefabComponent.Business;
 using PrefabComponent.UI;

@@ -2,7 +2,7 @@ using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Plugin.Interface;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Linq;

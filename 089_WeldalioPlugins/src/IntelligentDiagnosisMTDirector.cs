@@ -60,7 +60,7 @@ namespace Weldalio.Plugins
         /// It will be displayed in ToolBox.
         /// It will be used in GroupActive/Inactive Menu.
         /// </summary>
-        public override Weldalio.UI.Controls.WeldalioIconConst DisplayIcon
+        public override object DisplayIcon
         {
             // The resource key is passed as it stands and must match an existing drawing resource.
             get { return PluginHelps.CreatePluginDisplayIcon("DrawingGroup.IntelligentDiagnosisModule"); }

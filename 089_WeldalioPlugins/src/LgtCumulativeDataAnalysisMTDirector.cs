@@ -49,7 +49,7 @@ public class LgtCumulativeDataAnalysisMTDirector : PluginDirectorBase
     public override string CopyrightText => PluginHelps.CopyrightText;
         
     //图标
-    public override WeldalioIconConst DisplayIcon
+    public override object DisplayIcon
     {
         get
         {

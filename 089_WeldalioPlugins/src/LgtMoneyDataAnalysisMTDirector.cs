@@ -42,7 +42,7 @@ public class LgtMoneyDataAnalysisMTDirector : PluginDirectorBase
     public override string CopyrightText => PluginHelps.CopyrightText;
         
     //图标
-    public override WeldalioIconConst DisplayIcon
+    public override object DisplayIcon
     {
         get
         {

@@ -27,7 +27,7 @@ namespace Weldalio.Plugins
         public override string PluginID => "LgtWebMT";
         public override string FriendlyName => Environment["LgtWebMTPluginName"];
         public override string CopyrightText => PluginHelps.CopyrightText;
-        public override WeldalioIconConst DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.IntelligentDiagnosisModule");
+        public override object DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.IntelligentDiagnosisModule");
         public override PluginSize DefaultSize => new PluginSize(252, 402);
 
         public override IPluginBusiness CreatePlugin(PluginDirectorBase director)

@@ -32,7 +32,7 @@ namespace Weldalio.Plugins
         {
             get { return Environment["PluginName"]; }
         }
-        public override WeldalioIconConst DisplayIcon
+        public override object DisplayIcon
         {
             get
             {

@@ -1,4 +1,4 @@
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Plugins
 {

@@ -29,7 +29,7 @@ namespace Weldalio.Plugins
         /// </summary>
         public override string FriendlyName { get { return Environment["PluginName"]; } }
 
-        public override WeldalioIconConst DisplayIcon { get { return PluginHelps.CreatePluginDisplayIcon("DrawingGroup.GuXingModule"); } }
+        public override object DisplayIcon { get { return PluginHelps.CreatePluginDisplayIcon("DrawingGroup.GuXingModule"); } }
 
         /// <summary>
         /// The default size is given in the host's plugin size units.

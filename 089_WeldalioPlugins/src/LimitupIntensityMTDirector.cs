@@ -28,7 +28,7 @@ namespace Weldalio.Plugins
         /// </summary>
         public override string FriendlyName => Environment["PluginName"];
 
-        public override WeldalioIconConst DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.LimitupIntensityMT");
+        public override object DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.LimitupIntensityMT");
 
         public override Weldalio.Plugin.Interface.PluginSize DefaultSize => new PluginSize(355, 220);
 

@@ -1,6 +1,7 @@
 using Weldalio.Context.Interface;
 using Weldalio.Core.DataModel;
-namespace Weldalio.Plugins
+
+using Weldalio.Plugin.Interface;namespace Weldalio.Plugins
 {
     /// <summary>
     /// Both filter flags start true and are persisted with the general settings.

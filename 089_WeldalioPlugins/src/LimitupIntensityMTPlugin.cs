@@ -1,7 +1,7 @@
 using Weldalio.Plugin.Interface;
 using Weldalio.Sdk.Biz;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using PrefabComponent.UI;
 using System;
 using System.Windows;

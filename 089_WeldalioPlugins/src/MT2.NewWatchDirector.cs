@@ -35,7 +35,7 @@ namespace Weldalio.Plugins
             get { return Environment["PluginName"]; }
         }
 
-        public override WeldalioIconConst DisplayIcon
+        public override object DisplayIcon
         {
             get
             {

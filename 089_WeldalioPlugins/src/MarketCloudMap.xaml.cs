@@ -14,7 +14,7 @@ using Weldalio.Plugins.Event.NotificationEvents;
 using Weldalio.Plugins.Model;
 using Weldalio.Plugins.Widgets.Adorner;
 using Weldalio.Sdk;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using ComboBox = System.Windows.Controls.ComboBox;
 using Point = System.Windows.Point;
 using UserControl = System.Windows.Controls.UserControl;

@@ -1,6 +1,7 @@
 using Weldalio.Context.Interface;
 using Weldalio.Core.DataModel;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     /// <summary>

@@ -27,7 +27,7 @@ using Rect = System.Drawing.Rectangle;
 using Weldalio.Sdk.LgtPublish;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.Sdk.Misc;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows.Data;
 using System.Windows.Controls;
 using PrefabComponent.UI;

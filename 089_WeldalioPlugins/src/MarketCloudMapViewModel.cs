@@ -12,7 +12,7 @@ using Weldalio.Plugins.Model;
 using Weldalio.Plugins.ViewModel;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Plugins
 {

@@ -3,6 +3,7 @@ using Weldalio.Sdk;
 using Weldalio.UI.ViewModels;
 using Weldalio.UI.ViewModels.SettingViewModels;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     /// <summary>

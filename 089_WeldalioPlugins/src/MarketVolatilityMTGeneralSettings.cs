@@ -1,6 +1,7 @@
 using Weldalio.Core;
 using Weldalio.UI.ViewModels.SettingViewModels;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     /// <summary>

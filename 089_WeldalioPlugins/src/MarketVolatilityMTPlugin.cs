@@ -16,7 +16,7 @@ using PrefabComponent.Business;
 using PrefabComponent.Util.TradeTime;
 using PrefabComponent.UI;
 using PrefabComponent.ViewModel;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Plugins
 {

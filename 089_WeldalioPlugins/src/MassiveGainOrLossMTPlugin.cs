@@ -6,7 +6,7 @@ using Weldalio.Plugin.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.MT;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Newtonsoft.Json.Linq;
 using OxyPlot;
 using PrefabComponent.Business;

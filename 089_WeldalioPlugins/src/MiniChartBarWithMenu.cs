@@ -4,7 +4,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using PrefabComponent.UI;
 using System;
 using System.Collections.Generic;

@@ -21,7 +21,7 @@ namespace Weldalio.Plugins
         /// </summary>
         public override string FriendlyName => Environment["PluginName"];
 
-        public override WeldalioIconConst DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.FenXiTuModule");
+        public override object DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.FenXiTuModule");
 
         public override PluginSize DefaultSize => new PluginSize(400d, 229d);
 

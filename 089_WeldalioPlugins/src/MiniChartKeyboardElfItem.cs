@@ -6,7 +6,7 @@ using System.Windows;
 using Weldalio.Sdk.Controls;
 
 using Weldalio.Sdk;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Plugins
 {

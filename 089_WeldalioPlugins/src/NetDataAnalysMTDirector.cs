@@ -45,7 +45,7 @@ public class NetDataAnalysMTDirector : PluginDirectorBase
     public override string CopyrightText => PluginHelps.CopyrightText;
         
     //图标
-    public override WeldalioIconConst DisplayIcon
+    public override object DisplayIcon
     {
         get
         {

@@ -36,6 +36,7 @@ using Weldalio.Widgets;
 using Weldalio.Widgets.BidAskBoard;
 using Timer = System.Timers.Timer;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptions,

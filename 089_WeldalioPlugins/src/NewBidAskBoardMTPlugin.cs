@@ -58,6 +58,7 @@ using Weldalio.Context.Interface.MCP;
 using Weldalio.LayoutManager.Interface;
 using Newtonsoft.Json.Serialization;
 
+using Weldalio.Plugin.Interface;
 // ReSharper disable InconsistentNaming
 
 namespace Weldalio.Plugins;

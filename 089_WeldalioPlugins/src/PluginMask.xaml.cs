@@ -1,6 +1,6 @@
 using Weldalio.Core.Auth.V1;
 using Weldalio.Sdk.NewProtocol;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Windows;
 using System.Windows.Controls;

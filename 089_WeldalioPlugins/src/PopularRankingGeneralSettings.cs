@@ -2,6 +2,7 @@ using Weldalio.Plugin.Settings;
 using Weldalio.Plugin.Settings.Conversion;
 using Weldalio.Plugin.Settings.Attributes;
 
+using Weldalio.Plugin.Interface;
 
 namespace Weldalio.Plugins
 {

@@ -46,7 +46,7 @@ namespace Weldalio.Plugins
             }
         }
 
-        public override WeldalioIconConst DisplayIcon
+        public override object DisplayIcon
         {
             get
             {

@@ -45,7 +45,7 @@ namespace Weldalio.Plugins
             }
         }
 
-        public override WeldalioIconConst DisplayIcon
+        public override object DisplayIcon
         {
             get
             {

@@ -39,7 +39,7 @@ namespace Weldalio.Plugins
             }
         }
 
-        public override WeldalioIconConst DisplayIcon
+        public override object DisplayIcon
         {
             get
             {

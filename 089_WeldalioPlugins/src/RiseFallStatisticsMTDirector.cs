@@ -1,6 +1,6 @@
 using Weldalio.Plugin.Interface;
 using RiseFallStatistics.Views;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
 

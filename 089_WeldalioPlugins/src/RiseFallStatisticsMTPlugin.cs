@@ -3,7 +3,7 @@ using Weldalio.DataVisualization.Component.Model.DataModel;
 using Weldalio.DataVisualization.Component.Model.UIModel;
 using Weldalio.Plugin.Interface;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UIComponent;
 using PrefabComponent.UI;
 using RiseFallStatistics.Views;

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.Plugin.Interface;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Plugins
 {

@@ -5,7 +5,7 @@ using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Widget;
 using System;
 using System.Collections.Specialized;

@@ -2,6 +2,7 @@ using Weldalio.Cloud.Core;
 
 using PrefabLibrary;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     /// <summary>

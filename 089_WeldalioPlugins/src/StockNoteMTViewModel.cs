@@ -1,6 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Context;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

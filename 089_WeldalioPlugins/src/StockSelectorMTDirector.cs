@@ -32,7 +32,7 @@ namespace Weldalio.Plugins {
             get { return Environment[" StockSelectorMTEnvironment"]; }
         }
 
-        public override Weldalio.UI.Controls.WeldalioIconConst DisplayIcon {
+        public override object DisplayIcon {
             get { return PluginHelps.CreatePluginDisplayIcon("DrawingGroup.StockSelect"); }
         }
 

@@ -15,6 +15,7 @@ using ContextMenu = System.Windows.Controls.ContextMenu;
 using StringTable = PrefabComponent.Util.BusinessTool.StringTable;
 using ToggleButton = System.Windows.Controls.Primitives.ToggleButton;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins {
     using Weldalio.Context.Interface.MCP;
     using Newtonsoft.Json.Linq;

@@ -12,7 +12,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.SkinColors;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using Weldalio.Util.AsynEvent;
 using Weldalio.Util.Interface;
@@ -28,6 +28,7 @@ using Weldalio.Core;
 using Weldalio.Context.Interface.MCP;
 using Newtonsoft.Json.Linq;
 
+using Weldalio.Plugin.Settings;
 namespace Weldalio.Plugins
 {
     public class SummaryRankMTPlugin : MTPluginBase<SummaryRankMTOptions, SummaryRankMTGeneralSettings,

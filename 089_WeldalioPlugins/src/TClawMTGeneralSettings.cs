@@ -1,3 +1,5 @@
+using Weldalio.Plugin.Interface;
+
 namespace Weldalio.Plugins
 {
     /// <summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     /// <summary>

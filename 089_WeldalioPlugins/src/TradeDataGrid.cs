@@ -1,6 +1,6 @@
 using Weldalio.DataVisualization.Interface;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,7 @@
 using Weldalio.Plugin.Interface;
 using System;
 using System.Windows.Media;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Sdk.Interface;
 using Weldalio.UI.Controls;
 
@@ -40,7 +40,7 @@ namespace Weldalio.Plugins
             }
         }
 
-        public override WeldalioIconConst DisplayIcon
+        public override object DisplayIcon
         {
             get
             {

@@ -5,6 +5,7 @@ using Weldalio.UI.Controls;
 using Weldalio.Plugin.Presets;
 using Weldalio.Util;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     /// <summary>

@@ -1,5 +1,6 @@
 using Weldalio.Trading;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     public class TransactionDetailsMTGeneralSettings : IPluginGroupSettings

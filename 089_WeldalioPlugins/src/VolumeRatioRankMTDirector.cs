@@ -43,7 +43,7 @@ namespace Weldalio.Plugins
 			get { return Environment["VolumeRatioRankName"]; }
 		}
 
-		public override WeldalioIconConst DisplayIcon
+		public override object DisplayIcon
 		{
 			get { return PluginHelps.CreatePluginDisplayIcon("DrawingGroup.SummaryRankMT"); }
 		}

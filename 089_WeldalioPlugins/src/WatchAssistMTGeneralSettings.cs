@@ -1,5 +1,6 @@
 using Weldalio.Sdk.Theme;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     /// <summary>

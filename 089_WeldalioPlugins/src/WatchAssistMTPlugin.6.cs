@@ -17,7 +17,7 @@ using Weldalio.Plugins.WatchAssist;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Fonts = Weldalio.UI.Theme.Fonts;

@@ -1,6 +1,6 @@
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugin.Settings;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 
 namespace Weldalio.Plugins

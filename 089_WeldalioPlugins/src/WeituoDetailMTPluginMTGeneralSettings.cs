@@ -1,5 +1,6 @@
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
+using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins
 {
     public class WeituoDetailMTPluginMTGeneralSettings : IPluginGroupSettings

@@ -7,7 +7,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UnifiedControl.Sdk;
 using Weldalio.Util;
 using Weldalio.Widgets;

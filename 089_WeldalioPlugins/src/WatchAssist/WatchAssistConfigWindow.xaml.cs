@@ -6,7 +6,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Config;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Newtonsoft.Json;
 using System.IO;
 using System.Text;

@@ -2,7 +2,7 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Widgets.NewElfKeyBoard;
 using Weldalio.Widgets.NewElfKeyBoard.StockPool;
 using Newtonsoft.Json;

@@ -4,7 +4,7 @@ using Weldalio.Plugin.Interface;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using PrefabComponent.Base;
 using PrefabComponent.UI;
 using Weldalio.Core.Protocols;

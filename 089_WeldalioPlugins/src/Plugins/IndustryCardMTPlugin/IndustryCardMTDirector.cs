@@ -1,5 +1,5 @@
 using Weldalio.Plugin.Interface;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Plugins.Plugins.IndustryCardMTPlugin
 {

@@ -1,0 +1,26 @@
+using System.Windows;
+using System.Windows.Controls;
+
+using Weldalio.LayoutManager.Interface;
+
+namespace Weldalio.Plugin.Interface
+{
+    /// <summary>
+    /// A plug-in shown as a widget: its content, its context menu and the docking layout that
+    /// holds it (null while it is not docked).
+    /// </summary>
+    public interface ICustomBusiness
+    {
+        IPluginDirectorCommon Director { get; set; }
+
+        UIElement MTPluginContent { get; }
+
+        ContextMenu MTPluginContextMenu { get; }
+
+        bool IsDockingLayout { get; }
+
+        ILayoutContent DockingLayout { get; }
+
+        bool IsVisible { get; }
+    }
+}
