@@ -28,6 +28,7 @@ using Weldalio.Core;
 using Weldalio.Context.Interface.MCP;
 using Newtonsoft.Json.Linq;
 
+using Weldalio.Plugin.Settings;
 namespace Weldalio.Plugins
 {
     public class SummaryRankMTPlugin : MTPluginBase<SummaryRankMTOptions, SummaryRankMTGeneralSettings,
