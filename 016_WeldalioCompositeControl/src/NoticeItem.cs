@@ -10,7 +10,7 @@ using System.Windows.Shapes;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using System.Timers;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI;
 using Weldalio.Sdk;
 using System.Threading;

@@ -7,7 +7,7 @@ using System.Windows.Media;
 using Weldalio.Core;
 using System.Collections.Generic;
 using System.Windows.Media.Animation;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 
 namespace Weldalio.CompositeControl

@@ -11,7 +11,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Service.WatchAssist;
 using Weldalio.Sdk.Util;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

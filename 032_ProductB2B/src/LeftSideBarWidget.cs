@@ -3,7 +3,7 @@ using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.LayoutManager;
 using Weldalio.LayoutManager.Layout;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Config;
 using Weldalio.Sdk.Model;

@@ -15,7 +15,7 @@ using Weldalio.Sdk.ModuleModel.Interfaces;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Product.B2B.Code.ViewModel;
 using Product.B2B.IntelliCode.preferences;
 using System;

@@ -8,7 +8,7 @@ using Weldalio.Sdk.WebIntegration;
 using Weldalio.Api.Quotes;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -14,7 +14,7 @@ using Weldalio.Table.Core.OptimizedRendering;
 using Weldalio.Table.Core.Rendering;
 using Weldalio.Table.Core.Table.ViewModels.Column;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Runtime.CompilerServices;
 using System.Timers;
 using System.Windows.Threading;

@@ -18,7 +18,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Core.Interfaces;
 
 namespace Weldalio.NanoApps.LegacyPages

@@ -22,7 +22,7 @@ using Weldalio.Sdk.StockWarn;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

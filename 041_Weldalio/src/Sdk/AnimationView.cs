@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Timers;
 using System.Collections.Generic;
 using Weldalio.Core.Provider;

@@ -16,7 +16,7 @@ using Weldalio.UGD.Application.Contracts.Dto.StockWarnSetting;
 using Weldalio.UGD.Application.Contracts.Dto.WarnPush;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UnifiedControl.Sdk;
 using Fonts = Weldalio.UI.Theme.Fonts;
 

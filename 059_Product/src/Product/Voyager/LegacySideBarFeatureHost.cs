@@ -8,7 +8,7 @@ using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Core.DataModel;
 using Weldalio.LayoutManager.Layout;

@@ -60,7 +60,7 @@ using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Controls.CopyData;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI.Theming;
 using Weldalio.Core.DataModel;
 using Weldalio.DataModel.Business;

@@ -19,7 +19,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Managers;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 
 namespace Weldalio.DataVisualization.Component

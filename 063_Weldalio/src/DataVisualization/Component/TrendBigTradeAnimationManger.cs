@@ -1,6 +1,6 @@
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Collections.Generic;
 using System.Linq;
 using System;

@@ -15,7 +15,7 @@ using Weldalio.UI;
 using Weldalio.Sdk.Charts;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Sdk.Controls;
 using Weldalio.Widgets.Controls;
 

@@ -6,7 +6,7 @@ using System.Windows;
 using Weldalio.UI;
 using static Weldalio.Widgets.GraphicsLineSegment;
 using System.Windows.Input;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Widgets
 {

@@ -16,7 +16,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Services;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Sdk.Misc;
 using Weldalio.Common;
 using Weldalio.UI.Controls;

@@ -15,7 +15,7 @@ namespace Weldalio.Widgets
     using static Weldalio.Sdk.UiTextExtension;
     using Weldalio.UI;
     using Weldalio.UI.Controls;
-    using Weldalio.UI.Theme;
+    using static Weldalio.UI.Theme;
     using Microsoft.Xaml.Behaviors;
     using Weldalio.Sdk;
 

@@ -8,7 +8,7 @@ using Weldalio.Sdk.Tip;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;

@@ -16,7 +16,7 @@ using Weldalio.Sdk.Apm;
 using Weldalio.Core;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.WebIntegration.CefBrowser;

@@ -9,7 +9,7 @@ using System.Windows.Media.Imaging;
 using Weldalio.UI;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Widgets
 {

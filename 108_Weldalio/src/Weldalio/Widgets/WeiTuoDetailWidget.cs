@@ -6,7 +6,7 @@ using Weldalio.Sdk.Extension;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Core.Markets.Extension;
 using Weldalio.Sdk;
 using System;

@@ -5,7 +5,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Attached;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,7 +9,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.ProtocolImpl;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Linq;
