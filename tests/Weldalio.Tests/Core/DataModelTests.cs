@@ -103,8 +103,16 @@ namespace Weldalio.Tests.Core
             Assert.Equal(Periods.day, new Period(5, "other name"));
             Assert.True(Period._bad_value.IsBad);
 
-            Periods.SetPeridsName(new Dictionary<int, string> { { Periods.month.Id(), "Month" } });
-            Assert.Equal("Month", Periods.month.ToString());
+            string shown = Periods.month.name;
+            try
+            {
+                Periods.SetPeridsName(new Dictionary<int, string> { { Periods.month.Id(), "Month" } });
+                Assert.Equal("Month", Periods.month.ToString());
+            }
+            finally
+            {
+                Periods.month.name = shown;
+            }
         }
 
         [Fact]

@@ -46,10 +46,11 @@ namespace Weldalio.Tests.Core
         [Fact]
         public void V4RequestIsWrittenUnderItsApiWithCodesGroupedByMarket()
         {
-            DataModelConstants.MarketDictionary[Markets.ShenzhenStockA] = new MarketInfo { OldID = 33 };
+            Market legacy = Market.Parse("UTSL");
+            DataModelConstants.MarketDictionary[legacy] = new MarketInfo { OldID = 0x7133 };
             var request = new CandleRequest
             {
-                Securities = new List<Security> { Security.FromString("USHA600000"), Security.FromString("USZA000001"), Security.FromString("USHA600519") },
+                Securities = new List<Security> { Security.FromString("USHA600000"), Security.FromString(legacy, "000001"), Security.FromString("USHA600519") },
                 Fields = new List<QuoteField> { QuoteFields.latest, QuoteFields.prev_close },
                 Period = Periods.fifteen_min,
                 Adjust = RightStatus.Forward,
@@ -64,7 +65,7 @@ namespace Weldalio.Tests.Core
             Assert.Equal("USHA", (string)codes[0]["market"]);
             Assert.Equal(new[] { "600000", "600519" }, codes[0]["codes"].ToObject<string[]>());
             // a market with a legacy id is sent by that id
-            Assert.Equal("33", (string)codes[1]["market"]);
+            Assert.Equal("28979", (string)codes[1]["market"]);
             Assert.Equal(new[] { QuoteFields.latest.FieldID.ToString(), QuoteFields.prev_close.FieldID.ToString() }, json["req"]["fields"].ToObject<string[]>());
             Assert.Equal("min_15", (string)json["req"]["period"]);
             Assert.Equal("forward", (string)json["req"]["adjust_type"]);

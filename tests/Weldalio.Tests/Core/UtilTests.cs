@@ -67,14 +67,23 @@ namespace Weldalio.Tests.Core
         [Fact]
         public void ConfiguredAddressesReplaceTheBuiltInOnes()
         {
-            List<ReplaceConfig> saved = HttpManager.HttpReplaceConfig = new List<ReplaceConfig>();
-            string builtIn = WeldalioHttpReplaceUrl.ReplaceUrls[UrlType.FeedBackUrl];
-            Assert.Equal(builtIn, HttpManager.GetReplaceUrl(UrlType.FeedBackUrl));
+            try
+            {
+                var saved = new List<ReplaceConfig>();
+                HttpManager.HttpReplaceConfig = saved;
+                string builtIn = WeldalioHttpReplaceUrl.ReplaceUrls[UrlType.FeedBackUrl];
+                Assert.Equal(builtIn, HttpManager.GetReplaceUrl(UrlType.FeedBackUrl));
 
-            saved.Add(new ReplaceConfig { MatchKeyString = UrlType.FeedBackUrl, NewUrlString = "https://mirror.example/feedback" });
-            saved.Add(new ReplaceConfig { MatchKeyString = UrlType.FeedBackUrl, NewUrlString = "https://second.example/feedback" });
-            Assert.Equal("https://mirror.example/feedback", HttpManager.GetReplaceUrl(UrlType.FeedBackUrl));
-            Assert.Equal(WeldalioHttpReplaceUrl.ReplaceUrls[UrlType.CircleUrl], HttpManager.GetReplaceUrl(UrlType.CircleUrl));
+                saved.Add(new ReplaceConfig { MatchKeyString = UrlType.FeedBackUrl, NewUrlString = "https://mirror.example/feedback" });
+                saved.Add(new ReplaceConfig { MatchKeyString = UrlType.FeedBackUrl, NewUrlString = "https://second.example/feedback" });
+                Assert.Equal("https://mirror.example/feedback", HttpManager.GetReplaceUrl(UrlType.FeedBackUrl));
+                Assert.Equal(WeldalioHttpReplaceUrl.ReplaceUrls[UrlType.CircleUrl], HttpManager.GetReplaceUrl(UrlType.CircleUrl));
+            }
+            finally
+            {
+                // back to unloaded, so the next reader loads the configuration file again
+                HttpManager.HttpReplaceConfig = null;
+            }
         }
 
         [Fact]
