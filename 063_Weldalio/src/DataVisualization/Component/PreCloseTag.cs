@@ -5,11 +5,11 @@ using Weldalio.Interface;
 using Weldalio.Interface.CustomizedArgs;
 using Weldalio.Interface.DataProvider;
 using Weldalio.Sdk;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 namespace Weldalio.DataVisualization.Component {
     /// <summary>
     /// 昨收价线
