@@ -5,6 +5,6 @@ namespace Weldalio.Core.Interfaces.Model
     /// </summary>
     public interface ITradeClassHolder
     {
-        string TradeClass { get; set; }
+        string TradeClass { get; }
     }
 }

@@ -126,9 +126,4 @@ namespace Weldalio.Core
         }
     }
 
-    public class CalculatorReleatedCodeInfo
-    {
-        public ICollection<QuoteField> Fields;
-        public ICollection<Security> Securities;
-    }
 }

@@ -24,17 +24,6 @@ namespace Weldalio.Core.Protocols
     public delegate void RequestingEventHandler(DataRequest data_request);
 
     /// <summary>
-    /// How much of the stock name data to fetch; diff is the zero value and is the default when
-    /// unset.
-    /// </summary>
-    public enum StockNameSize
-    {
-        diff = 0,
-        full = 1,
-        none = 2
-    }
-
-    /// <summary>
     /// The Description text is the string form of each tag and must not change if it is sent or
     /// matched elsewhere.
     /// </summary>

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Weldalio.Core.Common.Protocols;
-using Weldalio.Core.Interfaces.Interface.Enums;
 using Weldalio.Api.Quotes.Protocols.Api.AspectProxy;
 using Weldalio.Core.Interfaces.DataAccess.Business;
 using Weldalio.Core.Interfaces.DataAccess.Context;
@@ -9,8 +7,6 @@ using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Models;
-using Weldalio.Core.Interfaces.Protocols.Business;
-using Weldalio.Core.Interfaces.Protocols.Enums;
 using Weldalio.Core.Interfaces.Reponse;
 
 namespace Weldalio.Core.Interfaces.Interface.DataAccess

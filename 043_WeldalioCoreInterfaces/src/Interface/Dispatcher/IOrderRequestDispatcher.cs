@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using Weldalio.Core.Common.Protocols;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dto;

@@ -5,7 +5,6 @@ using Weldalio.Core.Interfaces.DataAccess.Business;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Parser;
-using Weldalio.Core.Common.Protocols;
 
 #pragma warning disable 1591
 

@@ -1,5 +1,4 @@
 using Weldalio.Core.Interfaces.Interface.Models;
-using Weldalio.Core.Interfaces.Protocols.Enums;
 
 #pragma warning disable 1591
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Xml.Linq;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Internals;

@@ -62,7 +62,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api
         /// <summary>
         /// 订阅服务器Tag
         /// </summary>
-        string ServerTag { get; set; }
+        string ServerTag { get; }
 
         /// <summary>
         /// 订阅类型 0 个股订阅，1 非个股订阅 的基础服务类型

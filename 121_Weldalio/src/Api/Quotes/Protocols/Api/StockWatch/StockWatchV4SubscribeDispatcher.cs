@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Api.Quotes.Protocols.Api.StockWatch;

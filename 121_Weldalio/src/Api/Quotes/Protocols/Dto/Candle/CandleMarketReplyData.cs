@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Interface.Reponse;
