@@ -54,18 +54,18 @@ namespace Weldalio.UI
         #region Override
 
         /// <summary>
-        /// Subscribes to the static Theme.LanguageChanged whatever the source is, so the source
+        /// Subscribes to Theme.Languages.LanguageChanged whatever the source is, so the source
         /// only decides which listeners are matched on delivery.
         /// </summary>
         protected override void StartListening(object source)
         {
-            Theme.LanguageChanged += language_changed;
+            Theme.Languages.LanguageChanged += language_changed;
 
         }
 
         protected override void StopListening(object source)
         {
-            Theme.LanguageChanged -= language_changed;
+            Theme.Languages.LanguageChanged -= language_changed;
         }
 
         #endregion Override
@@ -79,7 +79,7 @@ namespace Weldalio.UI
         {
             ThemeLanguageEventArgs e = new ThemeLanguageEventArgs()
             {
-                Lang_Id = lang_id
+                LanguageId = lang_id
             };
             // Delivery is keyed on Theme.ColorSchemes as the source, so only listeners added with
             // that object as source receive this event.

@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
-using Weldalio.UI.Common;
 using TextBlock = System.Windows.Controls.TextBlock;
 
 namespace Weldalio.UI.Controls

@@ -1,4 +1,3 @@
-using Weldalio.Common.Helpers;
 using System;
 using System.Windows;
 using System.Windows.Automation;

@@ -1,4 +1,5 @@
 using Weldalio.UI;
+using Weldalio.UI.Controls;
 using System;
 using System.Collections.Generic;
 using System.Windows;
