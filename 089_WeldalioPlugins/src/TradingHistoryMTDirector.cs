@@ -40,7 +40,7 @@ namespace Weldalio.Plugins
             }
         }
 
-        public override WeldalioIconConst DisplayIcon
+        public override object DisplayIcon
         {
             get
             {

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.Core;
+using Weldalio.Sdk.Util;
 
 namespace Weldalio.Sdk.ModuleModel
 {
@@ -51,10 +53,15 @@ namespace Weldalio.Sdk.ModuleModel
         /// </summary>
         public DependencyObject ParentModuleGroupObject
         {
-            get => _parent_module_group_object ?? (DependencyObject)WidgetLayout.Of(this) ?? this;
+            get => _parent_module_group_object ?? (DependencyObject)ParentLayout ?? this;
             set => _parent_module_group_object = value;
         }
         private DependencyObject _parent_module_group_object;
+
+        /// <summary>
+        /// The nearest layout that holds this widget, or null.
+        /// </summary>
+        public WidgetLayout ParentLayout => WidgetLayout.Of(this);
 
         public WidgetGroup CastGroup { get; set; } = WidgetGroups.InLayout;
 
@@ -91,13 +98,16 @@ namespace Weldalio.Sdk.ModuleModel
         public Window ParentWindow => Window.GetWindow(this);
 
         /// <summary>
-        /// The widget's single child, under the name layouts and content hosts use.
+        /// What the widget shows: an element becomes its child, any other value is shown through a
+        /// content presenter.
         /// </summary>
-        public UIElement Content
+        public object Content
         {
-            get => Child;
-            set => Child = value;
+            get => Child is ContentPresenter presenter && presenter.Tag == ContentPresenterTag ? presenter.Content : Child;
+            set => Child = value as UIElement ?? (value == null ? null : new ContentPresenter { Content = value, Tag = ContentPresenterTag });
         }
+
+        private static readonly object ContentPresenterTag = new object();
 
         #region layout
 
@@ -207,6 +217,23 @@ namespace Weldalio.Sdk.ModuleModel
         }
 
         #endregion
+
+        /// <summary>
+        /// Hands the security to the other widgets of this widget's link groups (CastGroup and
+        /// CastGroups) within ParentModuleGroupObject. A widget in no group casts nothing.
+        /// </summary>
+        public virtual void cast_security(Security security)
+        {
+            if (CastGroup == WidgetGroups.NoGroup)
+                return;
+            foreach (var settable in LogicTreeHelpers.FindLogicWigetChildren<ISecuritySettable>(ParentModuleGroupObject))
+            {
+                if (ReferenceEquals(settable, this) || !(settable is IGroupable groupable))
+                    continue;
+                if (groupable.CastGroup == CastGroup || (CastGroups != null && CastGroups.Contains(groupable.CastGroup)))
+                    settable.Security = security;
+            }
+        }
 
         /// <summary>
         /// Passes a weak event on to this widget when it is an IWeekEventListenerNode.
