@@ -4,7 +4,7 @@ using Weldalio.Core.Protocols;
 
 namespace Weldalio.Sdk
 {
-    public static partial class Quotes
+    namespace Quotes
     {
         /// <summary>
         /// Field maps for pushed quotes, one per security. Each map stores its Security under
