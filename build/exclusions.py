@@ -59,8 +59,11 @@ def prune():
         failing = {}
         for line in out.splitlines():
             m = ERROR.match(line.strip())
-            if m and m.group(1) not in failing:
-                failing[m.group(1)] = short(m.group(3), m.group(4))
+            if not m:
+                continue
+            path = re.sub(r"\.g(\.i)?\.cs$", ".xaml", m.group(1))  # errors in the code generated from a .xaml
+            if path not in failing:
+                failing[path] = short(m.group(3), m.group(4))
         if not failing:
             if "error" in out and "Build FAILED" in out:
                 print(out[-3000:])
@@ -73,6 +76,8 @@ def prune():
             entries[path] = (kind, reason)
             if path.endswith(".xaml.cs") and os.path.exists(os.path.join(ROOT, path[:-3])):
                 entries[path[:-3]] = ("Page", "its code-behind does not compile yet")
+            if path.endswith(".xaml") and os.path.exists(os.path.join(ROOT, path + ".cs")):
+                entries[path + ".cs"] = ("Compile", "its view does not compile yet")
         write(head, entries, tail)
         print(f"{len(failing)} files put back on the list")
 
