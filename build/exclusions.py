@@ -71,6 +71,9 @@ def prune():
             print("build passes")
             return
         head, entries, tail = read()
+        if all(path in entries for path in failing):
+            print(out[-3000:])
+            sys.exit("the failing files are all on the list already: mend the error above by hand")
         for path, reason in failing.items():
             kind = "Page" if path.endswith(".xaml") else "Compile"
             entries[path] = (kind, reason)
