@@ -74,6 +74,19 @@ namespace Weldalio.UI
             LanguageControler.Current.AddLanguePath(appLangPaths);
         }
 
+        /// <summary>
+        /// Init of the single instance, for programs whose language tables are added elsewhere.
+        /// </summary>
+        public static void Init(string[] appDrawingPaths, string[] appDefaultStylePaths)
+        {
+            GetInstance().Init(appDrawingPaths, null, appDefaultStylePaths);
+        }
+
+        /// <summary>
+        /// The single instance, through which programs apply a theme.
+        /// </summary>
+        public static Theme ThemeManager => GetInstance();
+
         private void InitFactory()
         {
             Brushes.Init();
