@@ -1,4 +1,3 @@
-using PropertyChanged;
 using Weldalio.Plugin.Settings;
 
 using Weldalio.Plugin.Interface;

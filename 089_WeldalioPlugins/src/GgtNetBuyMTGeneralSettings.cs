@@ -1,4 +1,3 @@
-using PropertyChanged;
 using Weldalio.DataModel.Business;
 using Weldalio.Plugin.Settings;
 

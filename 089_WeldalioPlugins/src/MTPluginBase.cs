@@ -4,7 +4,6 @@ using Weldalio.Context.Interface.MCP;
 using PrefabComponent.Base;
 using PrefabComponent.Interfaces;
 using Weldalio.LayoutManager.Interface;
-using Weldalio.LayoutManager.Layout;
 using Weldalio.LayoutManager.Model;
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugin.Settings;

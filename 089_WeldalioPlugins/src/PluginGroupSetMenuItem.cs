@@ -9,6 +9,7 @@ using Weldalio.Plugin.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using BrushKeys = Weldalio.UI.BrushKeys;
 using PrefabComponent.Business;
 
 namespace Weldalio.Plugins

@@ -1,14 +1,37 @@
+using System.ComponentModel;
 using PrefabComponent.Plugin.Interface;
-using PropertyChanged;
 
 namespace Weldalio.Plugins
 {
     /// <summary>
-    /// Fody weaves change notification into PluginSetting, so setting it raises PropertyChanged.
+    /// Settings base that raises PropertyChanged for PluginSetting and for whatever its subclasses
+    /// report through OnPropertyChanged, RaisePropertyChanged or NotifyPropertyChanged.
     /// </summary>
-    [AddINotifyPropertyChangedInterface]
-    public class PropertyChangedViewModel : IPluginSetting
+    public class PropertyChangedViewModel : IPluginSetting, INotifyPropertyChanged
     {
-        public string PluginSetting { get; set; }
+        private string _pluginSetting;
+
+        public string PluginSetting
+        {
+            get => _pluginSetting;
+            set
+            {
+                if (_pluginSetting == value)
+                    return;
+                _pluginSetting = value;
+                OnPropertyChanged(nameof(PluginSetting));
+            }
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        protected void OnPropertyChanged(string propertyName)
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        protected void RaisePropertyChanged(string propertyName) => OnPropertyChanged(propertyName);
+
+        protected void NotifyPropertyChanged(string propertyName) => OnPropertyChanged(propertyName);
     }
 }
