@@ -1,4 +1,5 @@
 using Weldalio.DataModel.Business;
+using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;

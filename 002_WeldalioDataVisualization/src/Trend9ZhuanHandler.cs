@@ -82,9 +82,9 @@ namespace Weldalio.DataVisualization
             List<double> items = new List<double>();
             foreach (var item in trend_replied.data)
             {
-                if (item.field_values.ContainsKey(Weldalio.DataModel.Business.QuoteFields.latest))
+                if (item.field_values.ContainsKey(Weldalio.Core.QuoteFields.latest))
                 {
-                    items.Add(item.field_values[Weldalio.DataModel.Business.QuoteFields.latest].ValueAsDouble());
+                    items.Add(item.field_values[Weldalio.Core.QuoteFields.latest].ValueAsDouble());
                 }
             }
             var datas = items.ToArray();

@@ -59,7 +59,7 @@ namespace Weldalio.DataVisualization
                 // previous close of 9.00 gives "10.00 +11.11%" at two decimals.
                 dictionary.Add(index, new List<string>()
         {
-          this.GetRealtimeFieldValue(index, Weldalio.DataModel.Business.QuoteFields.security_name) ?? "",
+          this.GetRealtimeFieldValue(index, Weldalio.Core.QuoteFields.security_name) ?? "",
           str1 + " " + str2
         });
             }
@@ -321,7 +321,7 @@ namespace Weldalio.DataVisualization
             if (this.GetCachedTrendRepliedData() == null)
                 return double.NaN;
             IEnumerable<TrendReplyDataItem> dataItems = this.GetCachedTrendRepliedData().data.Where<TrendReplyDataItem>((Func<TrendReplyDataItem, bool>)(item => item.date_time == dateTime));
-            return dataItems.Any<TrendReplyDataItem>() ? dataItems.First<TrendReplyDataItem>().field_values[Weldalio.DataModel.Business.QuoteFields.latest].ValueAsDouble() : double.NaN;
+            return dataItems.Any<TrendReplyDataItem>() ? dataItems.First<TrendReplyDataItem>().field_values[Weldalio.Core.QuoteFields.latest].ValueAsDouble() : double.NaN;
         }
 
         /// <summary>

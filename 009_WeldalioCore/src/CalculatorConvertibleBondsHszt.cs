@@ -7,8 +7,8 @@ namespace Weldalio.Core
     class CalculatorConvertibleBondsHszt : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
     {
         public CalculatorConvertibleBondsHszt()
-            : base(Weldalio.DataModel.Business.QuoteFields.SellBackStatus, new QuoteField[] { 
-                Weldalio.DataModel.Business.QuoteFields.BusinessStatus
+            : base(Weldalio.Core.QuoteFields.SellBackStatus, new QuoteField[] { 
+                Weldalio.Core.QuoteFields.BusinessStatus
             }, null)
         {
 
@@ -20,7 +20,7 @@ namespace Weldalio.Core
         {
             try
             {
-                string BusinessStatus = Protocols.DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.BusinessStatus).ToString();
+                string BusinessStatus = Protocols.DataPool.GetValue(security, Weldalio.Core.QuoteFields.BusinessStatus).ToString();
 
                 if (BusinessStatus[2] == 'T')
                 {

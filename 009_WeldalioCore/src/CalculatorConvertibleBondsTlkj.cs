@@ -7,11 +7,11 @@ namespace Weldalio.Core
     class CalculatorConvertibleBondsTlkj : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
     {
         public CalculatorConvertibleBondsTlkj()
-            : base(Weldalio.DataModel.Business.QuoteFields.TLKJ, new QuoteField[] { 
-                Weldalio.DataModel.Business.QuoteFields.latest,
-                Weldalio.DataModel.Business.QuoteFields.GZJG
+            : base(Weldalio.Core.QuoteFields.TLKJ, new QuoteField[] { 
+                Weldalio.Core.QuoteFields.latest,
+                Weldalio.Core.QuoteFields.GZJG
             }, new QuoteField[]{
-                Weldalio.DataModel.Business.QuoteFields.latest
+                Weldalio.Core.QuoteFields.latest
             })
         {
 
@@ -24,9 +24,9 @@ namespace Weldalio.Core
         {
             try
             {
-                double calc_field_GZJG = DataPool.GetDoubleValue(security, Weldalio.DataModel.Business.QuoteFields.GZJG);
-                double calc_field_latest = DataPool.GetDoubleValue(this.CalculatorCenter.BondsQuery(security), Weldalio.DataModel.Business.QuoteFields.latest);
-                double src_field_latest = DataPool.GetDoubleValue(security, Weldalio.DataModel.Business.QuoteFields.latest);
+                double calc_field_GZJG = DataPool.GetDoubleValue(security, Weldalio.Core.QuoteFields.GZJG);
+                double calc_field_latest = DataPool.GetDoubleValue(this.CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.latest);
+                double src_field_latest = DataPool.GetDoubleValue(security, Weldalio.Core.QuoteFields.latest);
                 if (double.IsNaN(src_field_latest) || double.IsNaN(calc_field_GZJG) || double.IsNaN(calc_field_latest))
                 {
                     return double.NaN;

@@ -5,7 +5,7 @@ namespace Weldalio.Core
     class CalculatorConvertibleBondsZgdm : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
     {
         public CalculatorConvertibleBondsZgdm()
-            : base(Weldalio.DataModel.Business.QuoteFields.ZGDM, null, null)
+            : base(Weldalio.Core.QuoteFields.ZGDM, null, null)
         {
 
         }

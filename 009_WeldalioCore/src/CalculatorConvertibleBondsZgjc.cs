@@ -6,8 +6,8 @@ namespace Weldalio.Core
     class CalculatorConvertibleBondsZgjc : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
     {
         public CalculatorConvertibleBondsZgjc()
-            : base(Weldalio.DataModel.Business.QuoteFields.ZGJC, null, new QuoteField[]{
-                Weldalio.DataModel.Business.QuoteFields.security_name
+            : base(Weldalio.Core.QuoteFields.ZGJC, null, new QuoteField[]{
+                Weldalio.Core.QuoteFields.security_name
             })
         {
 
@@ -21,7 +21,7 @@ namespace Weldalio.Core
         {
             try
             {
-                return DataPool.GetValue(this.CalculatorCenter.BondsQuery(security), Weldalio.DataModel.Business.QuoteFields.security_name);
+                return DataPool.GetValue(this.CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.security_name);
 
             }
             catch (Exception)

@@ -6,8 +6,8 @@ namespace Weldalio.Core
     class CalculatorConvertibleBondsZgjg : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
     {
         public CalculatorConvertibleBondsZgjg()
-            : base(Weldalio.DataModel.Business.QuoteFields.ZGJG, null, new QuoteField[]{
-                Weldalio.DataModel.Business.QuoteFields.latest
+            : base(Weldalio.Core.QuoteFields.ZGJG, null, new QuoteField[]{
+                Weldalio.Core.QuoteFields.latest
             })
         {
 
@@ -21,7 +21,7 @@ namespace Weldalio.Core
         {
             try
             {
-                return DataPool.GetValue(this.CalculatorCenter.BondsQuery(security), Weldalio.DataModel.Business.QuoteFields.latest);
+                return DataPool.GetValue(this.CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.latest);
 
             }
             catch (Exception)

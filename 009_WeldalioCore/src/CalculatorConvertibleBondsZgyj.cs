@@ -6,11 +6,11 @@ namespace Weldalio.Core
     class CalculatorConvertibleBondsZgyj : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
     {
         public CalculatorConvertibleBondsZgyj()
-            : base(Weldalio.DataModel.Business.QuoteFields.ZGYJ, new QuoteField[] { 
-                Weldalio.DataModel.Business.QuoteFields.latest,
-                Weldalio.DataModel.Business.QuoteFields.GZJG
+            : base(Weldalio.Core.QuoteFields.ZGYJ, new QuoteField[] { 
+                Weldalio.Core.QuoteFields.latest,
+                Weldalio.Core.QuoteFields.GZJG
             }, new QuoteField[]{
-                Weldalio.DataModel.Business.QuoteFields.latest
+                Weldalio.Core.QuoteFields.latest
             })
         {
 
@@ -24,10 +24,10 @@ namespace Weldalio.Core
         {
             try
             {
-                double src_field_latest = DataPool.GetDoubleValue(security, Weldalio.DataModel.Business.QuoteFields.latest);
-                double calc_field_GZJG = DataPool.GetDoubleValue(security, Weldalio.DataModel.Business.QuoteFields.GZJG);
+                double src_field_latest = DataPool.GetDoubleValue(security, Weldalio.Core.QuoteFields.latest);
+                double calc_field_GZJG = DataPool.GetDoubleValue(security, Weldalio.Core.QuoteFields.GZJG);
 
-                double calc_field_latest = DataPool.GetDoubleValue(this.CalculatorCenter.BondsQuery(security), Weldalio.DataModel.Business.QuoteFields.latest);
+                double calc_field_latest = DataPool.GetDoubleValue(this.CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.latest);
 
                 // This is computed before the NaN check, but a NaN input still makes the result
                 // NaN, so the check below only short-circuits the return.

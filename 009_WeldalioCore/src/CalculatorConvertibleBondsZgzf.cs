@@ -6,8 +6,8 @@ namespace Weldalio.Core
     class CalculatorConvertibleBondsZgzf : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
     {
         public CalculatorConvertibleBondsZgzf()
-            : base(Weldalio.DataModel.Business.QuoteFields.ZGZF, null, new QuoteField[]{
-                Weldalio.DataModel.Business.QuoteFields.rise_percentage
+            : base(Weldalio.Core.QuoteFields.ZGZF, null, new QuoteField[]{
+                Weldalio.Core.QuoteFields.rise_percentage
             })
         {
 
@@ -20,7 +20,7 @@ namespace Weldalio.Core
         {
             try
             {
-                return DataPool.GetDoubleValue(this.CalculatorCenter.BondsQuery(security), Weldalio.DataModel.Business.QuoteFields.rise_percentage);
+                return DataPool.GetDoubleValue(this.CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.rise_percentage);
 
             }
             catch (Exception)

@@ -6,10 +6,10 @@ namespace Weldalio.Core
     class CalculatorConvertibleBondsZgzj : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
     {
         public CalculatorConvertibleBondsZgzj()
-            : base(Weldalio.DataModel.Business.QuoteFields.ZGJZ, new QuoteField[] { 
-                Weldalio.DataModel.Business.QuoteFields.GZJG
+            : base(Weldalio.Core.QuoteFields.ZGJZ, new QuoteField[] { 
+                Weldalio.Core.QuoteFields.GZJG
             }, new QuoteField[]{
-                Weldalio.DataModel.Business.QuoteFields.latest
+                Weldalio.Core.QuoteFields.latest
             })
         {
 
@@ -23,8 +23,8 @@ namespace Weldalio.Core
         {
             try
             {
-                double calc_GZJG = DataPool.GetDoubleValue(security, Weldalio.DataModel.Business.QuoteFields.GZJG);
-                double convert_bonds_latest = DataPool.GetDoubleValue(this.CalculatorCenter.BondsQuery(security), Weldalio.DataModel.Business.QuoteFields.latest);
+                double calc_GZJG = DataPool.GetDoubleValue(security, Weldalio.Core.QuoteFields.GZJG);
+                double convert_bonds_latest = DataPool.GetDoubleValue(this.CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.latest);
 
                 // Only NaN is filtered here; a GZJG of zero passes through to the division.
                 if (double.IsNaN(convert_bonds_latest) || double.IsNaN(calc_GZJG))

@@ -7,8 +7,8 @@ namespace Weldalio.Core
     class CalculatorConvertibleBondsZgzt : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
     {
         public CalculatorConvertibleBondsZgzt()
-            : base(Weldalio.DataModel.Business.QuoteFields.ConvertStatus, new QuoteField[] { 
-                Weldalio.DataModel.Business.QuoteFields.BusinessStatus
+            : base(Weldalio.Core.QuoteFields.ConvertStatus, new QuoteField[] { 
+                Weldalio.Core.QuoteFields.BusinessStatus
             }, null)
         {
 
@@ -22,7 +22,7 @@ namespace Weldalio.Core
         {
             try
             {
-                string BusinessStatus = DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.BusinessStatus).ToString();
+                string BusinessStatus = DataPool.GetValue(security, Weldalio.Core.QuoteFields.BusinessStatus).ToString();
 
                 if (BusinessStatus[3] == 'T')
                 {

@@ -10,9 +10,9 @@ namespace Weldalio.Core
     class CalculatorDynamicMarketPriceToEarningRatio : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
     {
         public CalculatorDynamicMarketPriceToEarningRatio()
-            : base(Weldalio.DataModel.Business.QuoteFields.dynamic_price_earning_ratio, new QuoteField[] { 
-                Weldalio.DataModel.Business.QuoteFields.total_capitalization ,
-                Weldalio.DataModel.Business.QuoteFields.dynamic_market_net_profit,
+            : base(Weldalio.Core.QuoteFields.dynamic_price_earning_ratio, new QuoteField[] { 
+                Weldalio.Core.QuoteFields.total_capitalization ,
+                Weldalio.Core.QuoteFields.dynamic_market_net_profit,
             }, null)
         {
 
@@ -25,8 +25,8 @@ namespace Weldalio.Core
         {
             try
             {
-                object TotalCapitalization = DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.total_capitalization);
-                object DynamicMarketNetProfit = DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.dynamic_market_net_profit);
+                object TotalCapitalization = DataPool.GetValue(security, Weldalio.Core.QuoteFields.total_capitalization);
+                object DynamicMarketNetProfit = DataPool.GetValue(security, Weldalio.Core.QuoteFields.dynamic_market_net_profit);
 
                 if (IsDouble(TotalCapitalization) && (double)TotalCapitalization > 0 &&
                     IsDouble(DynamicMarketNetProfit) && (double)DynamicMarketNetProfit > 0)

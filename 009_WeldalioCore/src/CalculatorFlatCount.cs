@@ -6,10 +6,10 @@ namespace Weldalio.Core
     class CalculatorFlatCount : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
     {
         public CalculatorFlatCount()
-            : base(Weldalio.DataModel.Business.QuoteFields.PPJS, new QuoteField[] { 
-                Weldalio.DataModel.Business.QuoteFields.total_stock_count_in_current_kind ,
-                Weldalio.DataModel.Business.QuoteFields.rise_count ,
-                Weldalio.DataModel.Business.QuoteFields.fall_count ,
+            : base(Weldalio.Core.QuoteFields.PPJS, new QuoteField[] { 
+                Weldalio.Core.QuoteFields.total_stock_count_in_current_kind ,
+                Weldalio.Core.QuoteFields.rise_count ,
+                Weldalio.Core.QuoteFields.fall_count ,
             }, null)
         {
 
@@ -22,9 +22,9 @@ namespace Weldalio.Core
         {
             try
             {
-                object total_stock_count_in_current_kind = DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.total_stock_count_in_current_kind);
-                object rise_count = DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.rise_count);
-                object fall_count = DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.fall_count);
+                object total_stock_count_in_current_kind = DataPool.GetValue(security, Weldalio.Core.QuoteFields.total_stock_count_in_current_kind);
+                object rise_count = DataPool.GetValue(security, Weldalio.Core.QuoteFields.rise_count);
+                object fall_count = DataPool.GetValue(security, Weldalio.Core.QuoteFields.fall_count);
 
                 // All three values must box as int; any other numeric type makes the result NaN.
                 if (IsInt(total_stock_count_in_current_kind) && IsInt(rise_count) && IsInt(fall_count))

@@ -6,9 +6,9 @@ namespace Weldalio.Core
     class CalculatorFundOutPrice : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
     {
         public CalculatorFundOutPrice()
-            : base(Weldalio.DataModel.Business.QuoteFields.ETFYJ, new QuoteField[] { 
-                Weldalio.DataModel.Business.QuoteFields.latest ,
-                Weldalio.DataModel.Business.QuoteFields.YJLX,
+            : base(Weldalio.Core.QuoteFields.ETFYJ, new QuoteField[] { 
+                Weldalio.Core.QuoteFields.latest ,
+                Weldalio.Core.QuoteFields.YJLX,
             }, null)
         {
 
@@ -21,11 +21,11 @@ namespace Weldalio.Core
             try
             {
                 // 溢价 = 现价 - 基金份额参考净值
-                double IOPV = Convert.ToDouble(DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.YJLX));
+                double IOPV = Convert.ToDouble(DataPool.GetValue(security, Weldalio.Core.QuoteFields.YJLX));
                 if (IOPV == 0)
                     return double.NaN;
 
-                double latest = Convert.ToDouble(DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.latest));
+                double latest = Convert.ToDouble(DataPool.GetValue(security, Weldalio.Core.QuoteFields.latest));
 
                 return latest - IOPV;
 

@@ -10,9 +10,9 @@ namespace Weldalio.Core
     class CalculatorFutureCommissionDifference : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
     {
         public CalculatorFutureCommissionDifference()
-            : base(Weldalio.DataModel.Business.QuoteFields.futures_commission_difference, new QuoteField[] { 
-                Weldalio.DataModel.Business.QuoteFields.bid_count,
-                Weldalio.DataModel.Business.QuoteFields.ask_count,
+            : base(Weldalio.Core.QuoteFields.futures_commission_difference, new QuoteField[] { 
+                Weldalio.Core.QuoteFields.bid_count,
+                Weldalio.Core.QuoteFields.ask_count,
             }, null)
         {
 
@@ -24,8 +24,8 @@ namespace Weldalio.Core
         {
             try
             {
-                object bid_count = DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.bid_count);
-                object ask_count = DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.ask_count);
+                object bid_count = DataPool.GetValue(security, Weldalio.Core.QuoteFields.bid_count);
+                object ask_count = DataPool.GetValue(security, Weldalio.Core.QuoteFields.ask_count);
 
                 if (IsDouble(bid_count) && IsDouble(ask_count))
                 {

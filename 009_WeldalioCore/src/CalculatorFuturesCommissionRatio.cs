@@ -9,9 +9,9 @@ namespace Weldalio.Core
     class CalculatorFuturesCommissionRatio : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
     {
         public CalculatorFuturesCommissionRatio()
-            : base(Weldalio.DataModel.Business.QuoteFields.futures_commission_ratio, new QuoteField[] { 
-                Weldalio.DataModel.Business.QuoteFields.bid_count,
-                Weldalio.DataModel.Business.QuoteFields.ask_count,
+            : base(Weldalio.Core.QuoteFields.futures_commission_ratio, new QuoteField[] { 
+                Weldalio.Core.QuoteFields.bid_count,
+                Weldalio.Core.QuoteFields.ask_count,
             }, null)
         {
 
@@ -23,8 +23,8 @@ namespace Weldalio.Core
         {
             try
             {
-                object bid_count = DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.bid_count);
-                object ask_count = DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.ask_count);
+                object bid_count = DataPool.GetValue(security, Weldalio.Core.QuoteFields.bid_count);
+                object ask_count = DataPool.GetValue(security, Weldalio.Core.QuoteFields.ask_count);
 
                 if (IsDouble(bid_count) && IsDouble(ask_count))
                 {

@@ -9,10 +9,10 @@ namespace Weldalio.Core
     class CalculatorFuturesRisePercentage : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
     {
         public CalculatorFuturesRisePercentage()
-            : base(Weldalio.DataModel.Business.QuoteFields.futures_rise_percentage, new QuoteField[] {
-                Weldalio.DataModel.Business.QuoteFields.pre_settlement,
-                Weldalio.DataModel.Business.QuoteFields.latest,
-                Weldalio.DataModel.Business.QuoteFields.prev_close,
+            : base(Weldalio.Core.QuoteFields.futures_rise_percentage, new QuoteField[] {
+                Weldalio.Core.QuoteFields.pre_settlement,
+                Weldalio.Core.QuoteFields.latest,
+                Weldalio.Core.QuoteFields.prev_close,
             }, null)
         {
 
@@ -25,7 +25,7 @@ namespace Weldalio.Core
         {
             try
             {
-                object latestValue = DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.latest);
+                object latestValue = DataPool.GetValue(security, Weldalio.Core.QuoteFields.latest);
                 if (latestValue == null)
                 {
                     return double.NaN;
@@ -33,8 +33,8 @@ namespace Weldalio.Core
                 if (IsDouble(latestValue))
                 {
                     double calcPrevClose = 0;
-                    object prev_close = DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.prev_close);
-                    object pre_settlement = DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.pre_settlement);
+                    object prev_close = DataPool.GetValue(security, Weldalio.Core.QuoteFields.prev_close);
+                    object pre_settlement = DataPool.GetValue(security, Weldalio.Core.QuoteFields.pre_settlement);
                     if (IsDouble(prev_close))
                     {
                         calcPrevClose = (double)prev_close;

@@ -6,9 +6,9 @@ namespace Weldalio.Core
     class CalculatorInVolume : CalculatorBase, Weldalio.Core.Interfaces.ICalculatorInterface
     {
         public CalculatorInVolume()
-            : base(Weldalio.DataModel.Business.QuoteFields.in_volume, new QuoteField[] { 
-                Weldalio.DataModel.Business.QuoteFields.transaction_volume ,
-                Weldalio.DataModel.Business.QuoteFields.out_volume ,
+            : base(Weldalio.Core.QuoteFields.in_volume, new QuoteField[] { 
+                Weldalio.Core.QuoteFields.transaction_volume ,
+                Weldalio.Core.QuoteFields.out_volume ,
             }, null)
         {
         }
@@ -19,8 +19,8 @@ namespace Weldalio.Core
         {
             try
             {
-                object transaction_volume = DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.transaction_volume);
-                object out_volume = DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.out_volume);
+                object transaction_volume = DataPool.GetValue(security, Weldalio.Core.QuoteFields.transaction_volume);
+                object out_volume = DataPool.GetValue(security, Weldalio.Core.QuoteFields.out_volume);
 
                 if (IsDouble(transaction_volume) && IsDouble(out_volume))
                 {

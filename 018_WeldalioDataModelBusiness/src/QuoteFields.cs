@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Core.Data;
 
-namespace Weldalio.DataModel.Business
+namespace Weldalio.Core
 {
 	/// <summary>
 	/// This class is a catalogue of quote field descriptors, mostly fetched from DataModelConstants

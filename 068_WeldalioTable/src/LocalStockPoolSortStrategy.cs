@@ -38,10 +38,10 @@ namespace Weldalio.Table
         /// </summary>
         private HashSet<QuoteField> V3Fields = new HashSet<QuoteField>()
         {
-            Weldalio.DataModel.Business.QuoteFields.RiseLimitState,
-            Weldalio.DataModel.Business.QuoteFields.RiseLimitType,
-            Weldalio.DataModel.Business.QuoteFields.SCZTTIME,
-            Weldalio.DataModel.Business.QuoteFields.ZZZTTIME
+            Weldalio.Core.QuoteFields.RiseLimitState,
+            Weldalio.Core.QuoteFields.RiseLimitType,
+            Weldalio.Core.QuoteFields.SCZTTIME,
+            Weldalio.Core.QuoteFields.ZZZTTIME
         };
         /// <summary>
         /// Returns one page of securities and the total count. Any exception is logged and an empty

@@ -189,7 +189,7 @@ namespace Weldalio.NanoApps.LegacyPages
         /// <param name="dragTabItem"></param>
         private ModuleGroupContentControl CreateShanghaiGold(SaveableDragTabItem dragTabItem)
         {
-            var buyLayouter = make_layouter(create_security_grid_by_collection_id(Weldalio.Sdk.GridBoardTypes.ShLightCard, Weldalio.DataModel.Business.QuoteFields.full_code, Weldalio.Core.SortOrder.Desc));
+            var buyLayouter = make_layouter(create_security_grid_by_collection_id(Weldalio.Sdk.GridBoardTypes.ShLightCard, Weldalio.Core.QuoteFields.full_code, Weldalio.Core.SortOrder.Desc));
             var control = new ModuleGroupContentControl(buyLayouter);
             // Kept so that a later request for the same key can reuse the control instead of
             // creating another.

@@ -21,11 +21,11 @@ namespace Weldalio.Plugins
         /// <summary>
         /// 基于颜色的指标选择
         /// </summary>
-        public uint SelectColorId { get; set; } = Weldalio.DataModel.Business.QuoteFields.rise_percentage.FieldID;
+        public uint SelectColorId { get; set; } = Weldalio.Core.QuoteFields.rise_percentage.FieldID;
 
         /// <summary>
         /// 基于面积的指标选择
         /// </summary>
-        public uint SelectAreaId { get; set; } = Weldalio.DataModel.Business.QuoteFields.market_capitalization.FieldID;
+        public uint SelectAreaId { get; set; } = Weldalio.Core.QuoteFields.market_capitalization.FieldID;
     }
 }

@@ -1,6 +1,7 @@
 namespace Weldalio.Plugins
 {
 	using Weldalio.DataModel.Business;
+	using Weldalio.Core;
 	using Weldalio.Sdk;
 	using Weldalio.Table;
 	using PrefabComponent.Business;

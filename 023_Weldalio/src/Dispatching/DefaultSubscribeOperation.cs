@@ -27,8 +27,8 @@ namespace Dispatching
         public ISubscribeDataBase ParseData(DataPushJob pushJob,
             ISubscribeDataBase prePaseData, DataResponse sourceData)
         {
-           var latestField = DataModelConstants.GetQuoteField(Weldalio.DataModel.Business.QuoteFields.latest.FieldID, TradeClass.Pre);
-           var closeField = DataModelConstants.GetQuoteField(Weldalio.DataModel.Business.QuoteFields.close.FieldID, TradeClass.Pre);
+           var latestField = DataModelConstants.GetQuoteField(Weldalio.Core.QuoteFields.latest.FieldID, TradeClass.Pre);
+           var closeField = DataModelConstants.GetQuoteField(Weldalio.Core.QuoteFields.close.FieldID, TradeClass.Pre);
 
 
             if (prePaseData is TrendSubScribeData trend)

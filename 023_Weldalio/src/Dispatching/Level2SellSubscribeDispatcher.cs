@@ -115,8 +115,8 @@ namespace Dispatching
                 // V2 record keys are cast to QuoteField so the trade_time lookup and the result
                 // dictionary use the same key type as the V1 dispatchers.
                 var obj = data.ToDictionary(k => (Weldalio.Core.QuoteField)k.Key, v => v.Value);
-                if (obj.TryGetValue(Weldalio.DataModel.Business.QuoteFields.trade_time, out object trade_time))
-                    obj[Weldalio.DataModel.Business.QuoteFields.trade_time] = Weldalio.Core.Protocols.WeldalioHelper.UnixTimeStampToDateTime(trade_time.ValueAsInt32());
+                if (obj.TryGetValue(Weldalio.Core.QuoteFields.trade_time, out object trade_time))
+                    obj[Weldalio.Core.QuoteFields.trade_time] = Weldalio.Core.Protocols.WeldalioHelper.UnixTimeStampToDateTime(trade_time.ValueAsInt32());
                 #endregion
                 subData.Add(obj);
             }

@@ -86,11 +86,11 @@ namespace Dispatching
             {
                 Dictionary<QuoteField, object> v2 = rsp.ToDictionary(h => (QuoteField)h.Key, h => h.Value);
 
-                if (v2.TryGetValue(Weldalio.DataModel.Business.QuoteFields.trade_time, out var time1))
+                if (v2.TryGetValue(Weldalio.Core.QuoteFields.trade_time, out var time1))
                 {
                     // Unix timestamp to DateTime, read as a 32-bit int; for example 0 becomes the
                     // Unix epoch, 1970-01-01 00:00:00.
-                    v2[Weldalio.DataModel.Business.QuoteFields.trade_time] = Weldalio.Core.Protocols.WeldalioHelper.UnixTimeStampToDateTime(time1.ValueAsInt32());
+                    v2[Weldalio.Core.QuoteFields.trade_time] = Weldalio.Core.Protocols.WeldalioHelper.UnixTimeStampToDateTime(time1.ValueAsInt32());
                 }
 
                 quoteSecuritySubscribeData.Add(v2);

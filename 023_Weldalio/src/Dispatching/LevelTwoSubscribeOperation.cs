@@ -25,8 +25,8 @@ namespace Dispatching
             // Only trend payloads are changed; other data is returned as is.
             if (prePaseData is TrendSubScribeData trend)
             {
-                var latestField = DataModelConstants.GetQuoteField(Weldalio.DataModel.Business.QuoteFields.latest.FieldID, TradeClass.Post);
-                var closeField = DataModelConstants.GetQuoteField(Weldalio.DataModel.Business.QuoteFields.close.FieldID, TradeClass.Post);
+                var latestField = DataModelConstants.GetQuoteField(Weldalio.Core.QuoteFields.latest.FieldID, TradeClass.Post);
+                var closeField = DataModelConstants.GetQuoteField(Weldalio.Core.QuoteFields.close.FieldID, TradeClass.Post);
 
                 // After-hours (TradeClass.Post) latest price is copied into close for subscribers.
                 TrendSubscriptions.CopyFieldValue(trend, latestField, closeField);

@@ -128,8 +128,8 @@ namespace Dispatching
                 var obj = data.ToDictionary(k => k.Key, v => v.Value);
                 // trade_time is read as Int32 Unix seconds and replaced with a DateTime; records
                 // without it pass through unchanged.
-                if (obj.TryGetValue(Weldalio.DataModel.Business.QuoteFields.trade_time, out object trade_time))
-                    obj[Weldalio.DataModel.Business.QuoteFields.trade_time] = Weldalio.Core.Protocols.WeldalioHelper.UnixTimeStampToDateTime(trade_time.ValueAsInt32());
+                if (obj.TryGetValue(Weldalio.Core.QuoteFields.trade_time, out object trade_time))
+                    obj[Weldalio.Core.QuoteFields.trade_time] = Weldalio.Core.Protocols.WeldalioHelper.UnixTimeStampToDateTime(trade_time.ValueAsInt32());
                 #endregion
                 subData.Add(obj);
             }

@@ -99,11 +99,11 @@ namespace Dispatching
                 // response's own dictionaries.
                 Dictionary<QuoteField, object> v2 = rsp.ToDictionary(h => h.Key, h => h.Value);
 
-                if (v2.TryGetValue(Weldalio.DataModel.Business.QuoteFields.trade_time, out var time1))
+                if (v2.TryGetValue(Weldalio.Core.QuoteFields.trade_time, out var time1))
                 {
                     // trade_time arrives as a Unix timestamp and is replaced by a DateTime; the
                     // value is read as a 32-bit int, so it must fit that range.
-                    v2[Weldalio.DataModel.Business.QuoteFields.trade_time] = Weldalio.Core.Protocols.WeldalioHelper.UnixTimeStampToDateTime(time1.ValueAsInt32());
+                    v2[Weldalio.Core.QuoteFields.trade_time] = Weldalio.Core.Protocols.WeldalioHelper.UnixTimeStampToDateTime(time1.ValueAsInt32());
                 }
 
                 quoteSecuritySubscribeData.Add(v2);

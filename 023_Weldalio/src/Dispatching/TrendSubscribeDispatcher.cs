@@ -134,20 +134,20 @@ namespace Dispatching
 
             // The first record carrying full_code decides whether anything is built. With none, an
             // empty result is returned and the handler raises nothing.
-            var args = datas.FirstOrDefault(i => i.ContainsKey(Weldalio.DataModel.Business.QuoteFields.full_code));
-            if (args == null || !args.TryGetValue(Weldalio.DataModel.Business.QuoteFields.full_code, out object market_code))
+            var args = datas.FirstOrDefault(i => i.ContainsKey(Weldalio.Core.QuoteFields.full_code));
+            if (args == null || !args.TryGetValue(Weldalio.Core.QuoteFields.full_code, out object market_code))
                 return ret;
             Security subSecuritie = Security.FromString(market_code.ValueAsString());
             QuoteSecuritySubscribeData subData = new QuoteSecuritySubscribeData(datas.Count);
             foreach (var data in datas)
             {
                 var obj = data.ToDictionary(k => k.Key, v => v.Value);
-                if (obj.TryGetValue(Weldalio.DataModel.Business.QuoteFields.date_time, out object time))
+                if (obj.TryGetValue(Weldalio.Core.QuoteFields.date_time, out object time))
                 {
                     long result = GarvitiaMinuteTime.GarvitiaToUnixTimestamp(time.ValueAsInt32());
                     // date_time arrives as an Int32 in the Garvitia minute format and is replaced by
                     // a DateTime, so consumers see a readable time instead of the raw number.
-                    obj[Weldalio.DataModel.Business.QuoteFields.date_time] = DateTimeOffset.FromUnixTimeSeconds(result).DateTime;
+                    obj[Weldalio.Core.QuoteFields.date_time] = DateTimeOffset.FromUnixTimeSeconds(result).DateTime;
                 }
                 subData.Add(obj);
             }

@@ -14,6 +14,7 @@ using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Util;
 using Weldalio.DataModel.Business;
+using Weldalio.Core;
 using Weldalio.Context;
 
 namespace Weldalio.ContextImpl

@@ -84,7 +84,7 @@ namespace App.Parsing
         /// </summary>
         public static async Task<DataResponseV2> GetSortedDataAsync(DataCenter dataCenter, ISortQuoteParmeters para, SortArgs args)
         {
-            if (args.sort_by.Equals(Weldalio.DataModel.Business.QuoteFields.industry))
+            if (args.sort_by.Equals(Weldalio.Core.QuoteFields.industry))
             {
                 return await dataCenter.RequestIndustrySortedSecuritiesV2(para.BlockID.id, args, StringTable.Text64(), null);
             }

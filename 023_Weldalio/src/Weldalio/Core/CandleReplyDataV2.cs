@@ -168,7 +168,7 @@ namespace Weldalio.Core
                 if (command_showAllCandleField)
                 {
                     dict = new Dictionary<Field, FieldValue>();
-                    dict[Weldalio.DataModel.Business.QuoteFields.date_time] = dict_key;
+                    dict[Weldalio.Core.QuoteFields.date_time] = dict_key;
                     // If the base response repeats a timestamp, the map keeps the last dictionary,
                     // but data holds both.
                     TimeToDictionary[dict_key] = dict;
@@ -203,7 +203,7 @@ namespace Weldalio.Core
                     QuoteField quoteField = DataModelConstants.GetQuoteField(fieldID, TradeClass.Stock_Candle);
                     // The date_time column is taken from the computed timestamp rather than the
                     // cell, so it matches the dictionary key, including after a time-zone shift.
-                    if (quoteField == Weldalio.DataModel.Business.QuoteFields.date_time)
+                    if (quoteField == Weldalio.Core.QuoteFields.date_time)
                     {
                         FieldValue dt;
                         if (period.IsMinute)
@@ -268,7 +268,7 @@ namespace Weldalio.Core
                         itemDic[fieldQuote] = fieldFieldValue;
                     }
                     // Set after the copy so it replaces any date_time value the reply carried.
-                    itemDic[Weldalio.DataModel.Business.QuoteFields.date_time] = itemFieldValueDateTime;
+                    itemDic[Weldalio.Core.QuoteFields.date_time] = itemFieldValueDateTime;
                     // Equal keys overwrite in the map, but each item is still appended to data.
                     TimeToDictionary[itemFieldValueDateTime] = itemDic;
                     data.Add(itemDic);

@@ -2046,8 +2046,8 @@ namespace Weldalio.Core
                 if (response.IsHxFile && response.GetFirstQuoteFields() != null)
                 {
                     var quotes = response.GetFirstQuoteFields();
-                    if (quotes.ContainsKey(Weldalio.DataModel.Business.QuoteFields.ServerDelay))
-                        serverDelay = (uint)quotes[Weldalio.DataModel.Business.QuoteFields.ServerDelay].ValueAsInt32();
+                    if (quotes.ContainsKey(Weldalio.Core.QuoteFields.ServerDelay))
+                        serverDelay = (uint)quotes[Weldalio.Core.QuoteFields.ServerDelay].ValueAsInt32();
                 }
             }
             catch(Exception)

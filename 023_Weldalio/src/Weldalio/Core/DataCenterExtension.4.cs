@@ -91,35 +91,35 @@ namespace Weldalio.Core
 
         private static readonly List<QuoteField> BlockAccerFields = new System.Collections.Generic.List<Weldalio.DataModel.Business.QuoteField>
         {
-            Weldalio.DataModel.Business.QuoteFields.BLOCK_ACCER,
+            Weldalio.Core.QuoteFields.BLOCK_ACCER,
         };
 
         private static readonly List<QuoteField> ZhangDiFuFields = new System.Collections.Generic.List<Weldalio.DataModel.Business.QuoteField>
         {
-            Weldalio.DataModel.Business.QuoteFields.ZHANGDIFU_5D,
-            Weldalio.DataModel.Business.QuoteFields.ZHANGDIFU_10D,
-            Weldalio.DataModel.Business.QuoteFields.ZHANGDIFU_20D
+            Weldalio.Core.QuoteFields.ZHANGDIFU_5D,
+            Weldalio.Core.QuoteFields.ZHANGDIFU_10D,
+            Weldalio.Core.QuoteFields.ZHANGDIFU_20D
         };
 
         private static readonly List<QuoteField> IndustryFields = new System.Collections.Generic.List<Weldalio.DataModel.Business.QuoteField>
         {
-            Weldalio.DataModel.Business.QuoteFields.industry,
+            Weldalio.Core.QuoteFields.industry,
         };
 
         private static readonly List<QuoteField> PositionFields = new System.Collections.Generic.List<Weldalio.DataModel.Business.QuoteField>
         {
-            Weldalio.DataModel.Business.QuoteFields.pre_posistion,
-            Weldalio.DataModel.Business.QuoteFields.position_increase_daily,
+            Weldalio.Core.QuoteFields.pre_posistion,
+            Weldalio.Core.QuoteFields.position_increase_daily,
         };
 
         private static readonly List<QuoteField> CdrFields = new System.Collections.Generic.List<Weldalio.DataModel.Business.QuoteField>
         {
-            Weldalio.DataModel.Business.QuoteFields.CDR_YJL,
+            Weldalio.Core.QuoteFields.CDR_YJL,
         };
 
         internal static readonly List<QuoteField> NczjFields = new System.Collections.Generic.List<Weldalio.DataModel.Business.QuoteField>
         {
-            Weldalio.DataModel.Business.QuoteFields.NCZJ,
+            Weldalio.Core.QuoteFields.NCZJ,
         };
 
         /// <summary>

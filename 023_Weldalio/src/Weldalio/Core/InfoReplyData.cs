@@ -465,9 +465,9 @@ namespace Weldalio.Core
 
                 var ps = data_response.GetFirstQuoteFields();
                 // Without a total_count field, total_count stays 0 even when rows exist.
-                if (ps.ContainsKey(Weldalio.DataModel.Business.QuoteFields.total_count))
+                if (ps.ContainsKey(Weldalio.Core.QuoteFields.total_count))
                 {
-                    total_count = ps[Weldalio.DataModel.Business.QuoteFields.total_count].ValueAsInt32();
+                    total_count = ps[Weldalio.Core.QuoteFields.total_count].ValueAsInt32();
                 }
                 AddStatisticInfo(new List<DataResponseV2> { data_response }, start);
             }
@@ -493,11 +493,11 @@ namespace Weldalio.Core
                 total_count = resultSources.Count();
 
                 var ps = dataResponse.GetFirstQuoteFields();
-                if (ps.ContainsKey(Weldalio.DataModel.Business.QuoteFields.total_count))
+                if (ps.ContainsKey(Weldalio.Core.QuoteFields.total_count))
                 {
                     // The page size is capped by the server total; for example, with sortBegin 0,
                     // sortCount 1024 and a total of 300, at most 300 securities are taken.
-                    sortCount = Math.Min(sortCount, ps[Weldalio.DataModel.Business.QuoteFields.total_count].ValueAsInt32());
+                    sortCount = Math.Min(sortCount, ps[Weldalio.Core.QuoteFields.total_count].ValueAsInt32());
                 }
                 securities = resultSources.Skip(sortBegin).Take(sortCount).ToList();
 
@@ -549,7 +549,7 @@ namespace Weldalio.Core
                 this.securities = wencaiSortReplay.securities;
                 this.total = wencaiSortReplay.total;
             }
-            else if (sort_args.sort_by.Equals(Weldalio.DataModel.Business.QuoteFields.industry))
+            else if (sort_args.sort_by.Equals(Weldalio.Core.QuoteFields.industry))
             {
                 // Only the first response is read on this path, and First throws if the sequence
                 // is empty.
@@ -611,7 +611,7 @@ namespace Weldalio.Core
                 // result might be sliced by length, but fields such as 昨收 (which is i_38990 in all_platestock)
                 // will be occupied by 子行業 (which is also i_38990 in lxhk_sw_first_industry.wc.xml)
             }
-            else if (sort_args.sort_by.Equals(Weldalio.DataModel.Business.QuoteFields.industry))
+            else if (sort_args.sort_by.Equals(Weldalio.Core.QuoteFields.industry))
             {
                 if (rsp_v2s.IsBad)
                 {
@@ -670,9 +670,9 @@ namespace Weldalio.Core
                 var ps = dataResponse.GetFirstQuoteFields();
                 // Without a total_count field, total keeps its default of 0 even when rows were
                 // parsed.
-                if (ps.ContainsKey(Weldalio.DataModel.Business.QuoteFields.total_count))
+                if (ps.ContainsKey(Weldalio.Core.QuoteFields.total_count))
                 {
-                    total = ps[Weldalio.DataModel.Business.QuoteFields.total_count].ValueAsInt32();
+                    total = ps[Weldalio.Core.QuoteFields.total_count].ValueAsInt32();
                 }
             }
         }

@@ -71,7 +71,7 @@ namespace Weldalio.Core
         {
             var data0 = rsp_v2.GetFirstQuoteFields();
             FieldValue val_security_code;
-            if (data0.TryGetValue(Weldalio.DataModel.Business.QuoteFields.full_code, out val_security_code))
+            if (data0.TryGetValue(Weldalio.Core.QuoteFields.full_code, out val_security_code))
             {
                 this.code = Security.FromString(val_security_code.ToString());
             }
@@ -170,7 +170,7 @@ namespace Weldalio.Core
                 var bDayLight = false;
                 if (rsp_v2.GetFirstQuoteFields() != null)
                 {
-                    var codeStr = rsp_v2.GetFirstQuoteFields()[Weldalio.DataModel.Business.QuoteFields.full_code].ValueAsString();
+                    var codeStr = rsp_v2.GetFirstQuoteFields()[Weldalio.Core.QuoteFields.full_code].ValueAsString();
                     Code = Security.FromString(codeStr);
                     timeZone = PublicDictionary.instance.get_time_zone(Code);
                     bDayLight = PublicDictionary.instance.get_time_daylights(Code);
@@ -194,7 +194,7 @@ namespace Weldalio.Core
                     }
                     // Every row must contain date_time; its value is read as a 32-bit number and
                     // converted with the security's zone offset and daylight flag.
-                    item2.date_time = WeldalioHelper.ToDateTime((long)item3_dict[Weldalio.DataModel.Business.QuoteFields.date_time].ValueAsInt32(), timeZone, bDayLight);
+                    item2.date_time = WeldalioHelper.ToDateTime((long)item3_dict[Weldalio.Core.QuoteFields.date_time].ValueAsInt32(), timeZone, bDayLight);
                     item2.values = item3_dict;
                     repay.Add(item2);
                 }
@@ -230,9 +230,9 @@ namespace Weldalio.Core
 
                 // timeConvertArgs is shared and changed per tick, so its Time ends as the last
                 // tick's time.
-                timeConvertArgs.Time = (DateTime)dict[Weldalio.DataModel.Business.QuoteFields.date_time].value;
+                timeConvertArgs.Time = (DateTime)dict[Weldalio.Core.QuoteFields.date_time].value;
                 item2.date_time = WeldalioHelper.DateTimeToOtherDateTime(timeConvertArgs);
-                dict[Weldalio.DataModel.Business.QuoteFields.date_time] = new FieldValue(item2.date_time);
+                dict[Weldalio.Core.QuoteFields.date_time] = new FieldValue(item2.date_time);
                 item2.values = dict;
                 repay.Add(item2);
             }
@@ -259,9 +259,9 @@ namespace Weldalio.Core
                     dict[fieldVal.Key] = new FieldValue(fieldVal.Value);
                 }
 
-                timeConvertArgs.Time = (DateTime)dict[Weldalio.DataModel.Business.QuoteFields.date_time].value;
+                timeConvertArgs.Time = (DateTime)dict[Weldalio.Core.QuoteFields.date_time].value;
                 item2.date_time = WeldalioHelper.DateTimeToOtherDateTime(timeConvertArgs);
-                dict[Weldalio.DataModel.Business.QuoteFields.date_time] = new FieldValue(item2.date_time);
+                dict[Weldalio.Core.QuoteFields.date_time] = new FieldValue(item2.date_time);
                 item2.values = dict;
                 repay.Add(item2);
             }

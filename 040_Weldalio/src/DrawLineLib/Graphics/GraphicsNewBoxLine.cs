@@ -510,7 +510,7 @@ namespace Weldalio.DrawLineLib.Graphics
                     var kvs = cachedData.GetCacheValueData(seri);
                     // A missing latest price leaves the default value, which becomes NaN or is
                     // skipped, so gaps do not affect high or low.
-                    kvs.Item2.TryGetValue(Weldalio.DataModel.Business.QuoteFields.latest, out var price);
+                    kvs.Item2.TryGetValue(Weldalio.Core.QuoteFields.latest, out var price);
                     var _lastPrice = price.ValueAsDouble();
 
                     if (!double.IsNaN(_lastPrice))
@@ -527,9 +527,9 @@ namespace Weldalio.DrawLineLib.Graphics
             // Volume and amount are read from the end index because the cache holds running
             // totals. The interval's figure is the end value minus the start value.
             var getkv = cachedData.GetCacheValueData(endIndex);
-            getkv.Item2.TryGetValue(Weldalio.DataModel.Business.QuoteFields.transaction_volume, out var v1);
+            getkv.Item2.TryGetValue(Weldalio.Core.QuoteFields.transaction_volume, out var v1);
             var v = v1.ValueAsDouble();
-            getkv.Item2.TryGetValue(Weldalio.DataModel.Business.QuoteFields.transaction_amount, out var v2);
+            getkv.Item2.TryGetValue(Weldalio.Core.QuoteFields.transaction_amount, out var v2);
             var a = v2.ValueAsDouble();
 
             if (ChartFunction.CurrentSecurity.Market.IsOneOf(new[] { Weldalio.DataModel.Business.Markets.ShanghaiStockA, Weldalio.DataModel.Business.Markets.ShenzhenStockA }))
@@ -543,9 +543,9 @@ namespace Weldalio.DrawLineLib.Graphics
                 else
                 {
                     var prevkv = cachedData.GetCacheValueData(startIndex);
-                    prevkv.Item2.TryGetValue(Weldalio.DataModel.Business.QuoteFields.transaction_volume, out var v11);
+                    prevkv.Item2.TryGetValue(Weldalio.Core.QuoteFields.transaction_volume, out var v11);
                     var v1v = v11.ValueAsDouble();
-                    prevkv.Item2.TryGetValue(Weldalio.DataModel.Business.QuoteFields.transaction_amount, out var v21);
+                    prevkv.Item2.TryGetValue(Weldalio.Core.QuoteFields.transaction_amount, out var v21);
                     var a1 = v21.ValueAsDouble();
 
                     // The average uses the change in cumulative amount divided by the change in
@@ -600,8 +600,8 @@ namespace Weldalio.DrawLineLib.Graphics
                     var b = cachedData.GetKlineData(_time, out var _highPrice, out var _openPrice, out var _lowPrice, out double _endPrice);
                     if (b)
                     {
-                        b = cachedData.GetKlineData(_time, Weldalio.DataModel.Business.QuoteFields.transaction_volume, out double _volume);
-                        b = cachedData.GetKlineData(_time, Weldalio.DataModel.Business.QuoteFields.transaction_amount, out double _amount);
+                        b = cachedData.GetKlineData(_time, Weldalio.Core.QuoteFields.transaction_volume, out double _volume);
+                        b = cachedData.GetKlineData(_time, Weldalio.Core.QuoteFields.transaction_amount, out double _amount);
 
                         if (!double.IsNaN(_highPrice) && !double.IsNaN(_lowPrice))
                         {
@@ -634,7 +634,7 @@ namespace Weldalio.DrawLineLib.Graphics
                                 // the interval, falling back to this bar's close.
                                 var _preTime = timeList[startIndex - 1];
 
-                                if (cachedData.GetKlineData(_preTime, Weldalio.DataModel.Business.QuoteFields.close, out double _preEndPrice))
+                                if (cachedData.GetKlineData(_preTime, Weldalio.Core.QuoteFields.close, out double _preEndPrice))
                                 {
                                     data.StartPrice = _preEndPrice;
                                 }
@@ -648,7 +648,7 @@ namespace Weldalio.DrawLineLib.Graphics
                                 // At the first cached bar there is no earlier bar, so the
                                 // reference is this bar's previous close, falling back to its
                                 // open.
-                                if (cachedData.GetKlineData(_time, Weldalio.DataModel.Business.QuoteFields.prev_close, out double _prevEndPrice))
+                                if (cachedData.GetKlineData(_time, Weldalio.Core.QuoteFields.prev_close, out double _prevEndPrice))
                                 {
                                     data.StartPrice = _prevEndPrice;
                                 }

@@ -1,6 +1,7 @@
 using Weldalio.Api.Quotes.Data;
 using Weldalio.Context.Misc;
 using Weldalio.DataModel.Business;
+using Weldalio.Core;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

@@ -231,48 +231,48 @@ namespace Weldalio.Sdk.WebIntegration
         /// </summary>
         public Dictionary<string, Weldalio.Core.QuoteField> field_dictionary = new Dictionary<string, Weldalio.Core.QuoteField>(StringComparer.CurrentCultureIgnoreCase)
                                                             {
-                                                                {"NEW",  Weldalio.DataModel.Business.QuoteFields.latest},
-                                                                {"PRE",  Weldalio.DataModel.Business.QuoteFields.prev_close},
-                                                                {"OPEN",  Weldalio.DataModel.Business.QuoteFields.open},
-                                                                {"CLOSE",  Weldalio.DataModel.Business.QuoteFields.close},
-                                                                {"ZHANGDIEFU",  Weldalio.DataModel.Business.QuoteFields.rise_percentage},
-                                                                {"ZQMC", Weldalio.DataModel.Business.QuoteFields.security_name},
-                                                                {"HUANSHOU", Weldalio.DataModel.Business.QuoteFields.turnover_rate },
-                                                                {"ZONGSHOU", Weldalio.DataModel.Business.QuoteFields.transaction_volume },
-                                                                {"LTSZ", Weldalio.DataModel.Business.QuoteFields.shared_capitalization },
-                                                                {"3153", Weldalio.DataModel.Business.QuoteFields.price_earnings_ttm },      //市盈率
-                                                                {"市净率", Weldalio.DataModel.Business.QuoteFields.price_to_book_ratio },
-                                                                {"VOL", Weldalio.DataModel.Business.QuoteFields.transaction_volume },
-                                                                {"KZHANGDIEFU", Weldalio.DataModel.Business.QuoteFields.krise_percent },    //	涨跌幅
-                                                                {"KZHANGDIE",  Weldalio.DataModel.Business.QuoteFields.kzhangdie},         //  涨跌额
-                                                                {"JUNJIA",  Weldalio.DataModel.Business.QuoteFields.kaverage_price},
-                                                                {"money",  Weldalio.DataModel.Business.QuoteFields.transaction_amount},
-                                                                {"LOW", Weldalio.DataModel.Business.QuoteFields.low},
-                                                                {"INDUSTRY", Weldalio.DataModel.Business.QuoteFields.industry},                //所属行业
-                                                                {"LIANGBI" ,Weldalio.DataModel.Business.QuoteFields.volume_ratio},
-                                                                {"SHIYING" ,Weldalio.DataModel.Business.QuoteFields.price_to_earning_ratio},
-                                                                {"WEIBI", Weldalio.DataModel.Business.QuoteFields.commission_ratio},
-                                                                {"ZHANGSHU", Weldalio.DataModel.Business.QuoteFields.rise_per_five_minutes},
-                                                                {"ZHENGFU", Weldalio.DataModel.Business.QuoteFields.amplitude},
-                                                                {"ZSZ", Weldalio.DataModel.Business.QuoteFields.market_capitalization},
-                                                                {"大单净量实时", Weldalio.DataModel.Business.QuoteFields.DDE },                 //全  大单净量
-                                                                {"MGSY", Weldalio.DataModel.Business.QuoteFields.MGSY },                        //全  市盈率（静态）
-                                                                {"JZCMG", Weldalio.DataModel.Business.QuoteFields.JZCMG },                      //全  每股净资产
-                                                                {"JLR", Weldalio.DataModel.Business.QuoteFields.JLR },                          //全  净利润
-                                                                {"净利润增长率", Weldalio.DataModel.Business.QuoteFields.JLRZZL },              //全  净利润增长率
-                                                                {"JZCSYL", Weldalio.DataModel.Business.QuoteFields.jzcsyl },                    //全  净资产收益率
-                                                                {"CAPITAL", Weldalio.DataModel.Business.QuoteFields.CAPITAL },                  //全  流通股本
-                                                                {"TOTALCAPITAL", Weldalio.DataModel.Business.QuoteFields.TOTALCAPITAL },        //全  总股本
-                                                                {"ZHANGFU_5D", Weldalio.DataModel.Business.QuoteFields.ZHANGDIFU_5D },          // 仅指数用  5日涨幅
-                                                                {"ZHANGFU_10D", Weldalio.DataModel.Business.QuoteFields.ZHANGDIFU_10D },        // 仅指数用   10日涨幅
-                                                                {"ZHANGFU_20D", Weldalio.DataModel.Business.QuoteFields.ZHANGDIFU_20D },        // 仅指数用   20日涨幅
-                                                                {"DATETIME", Weldalio.DataModel.Business.QuoteFields.date_time },               // 日期时间
-                                                                {"DPCHZJ", Weldalio.DataModel.Business.QuoteFields.DPCHZJ},                     // 流入资金
-                                                                {"DPDHZJ", Weldalio.DataModel.Business.QuoteFields.DPDHZJ},                     // 流出资金
-                                                                {"DPCHZJ+DPDHZJ", Weldalio.DataModel.Business.QuoteFields.SZBBD},               // 上证盘前笔单
-                                                                {"2947",Weldalio.DataModel.Business.QuoteFields.price_to_book_ratio},
-                                                                {"JTSYL",Weldalio.DataModel.Business.QuoteFields.JTPE},
-                                                                {"HIGH",Weldalio.DataModel.Business.QuoteFields.high},
+                                                                {"NEW",  Weldalio.Core.QuoteFields.latest},
+                                                                {"PRE",  Weldalio.Core.QuoteFields.prev_close},
+                                                                {"OPEN",  Weldalio.Core.QuoteFields.open},
+                                                                {"CLOSE",  Weldalio.Core.QuoteFields.close},
+                                                                {"ZHANGDIEFU",  Weldalio.Core.QuoteFields.rise_percentage},
+                                                                {"ZQMC", Weldalio.Core.QuoteFields.security_name},
+                                                                {"HUANSHOU", Weldalio.Core.QuoteFields.turnover_rate },
+                                                                {"ZONGSHOU", Weldalio.Core.QuoteFields.transaction_volume },
+                                                                {"LTSZ", Weldalio.Core.QuoteFields.shared_capitalization },
+                                                                {"3153", Weldalio.Core.QuoteFields.price_earnings_ttm },      //市盈率
+                                                                {"市净率", Weldalio.Core.QuoteFields.price_to_book_ratio },
+                                                                {"VOL", Weldalio.Core.QuoteFields.transaction_volume },
+                                                                {"KZHANGDIEFU", Weldalio.Core.QuoteFields.krise_percent },    //	涨跌幅
+                                                                {"KZHANGDIE",  Weldalio.Core.QuoteFields.kzhangdie},         //  涨跌额
+                                                                {"JUNJIA",  Weldalio.Core.QuoteFields.kaverage_price},
+                                                                {"money",  Weldalio.Core.QuoteFields.transaction_amount},
+                                                                {"LOW", Weldalio.Core.QuoteFields.low},
+                                                                {"INDUSTRY", Weldalio.Core.QuoteFields.industry},                //所属行业
+                                                                {"LIANGBI" ,Weldalio.Core.QuoteFields.volume_ratio},
+                                                                {"SHIYING" ,Weldalio.Core.QuoteFields.price_to_earning_ratio},
+                                                                {"WEIBI", Weldalio.Core.QuoteFields.commission_ratio},
+                                                                {"ZHANGSHU", Weldalio.Core.QuoteFields.rise_per_five_minutes},
+                                                                {"ZHENGFU", Weldalio.Core.QuoteFields.amplitude},
+                                                                {"ZSZ", Weldalio.Core.QuoteFields.market_capitalization},
+                                                                {"大单净量实时", Weldalio.Core.QuoteFields.DDE },                 //全  大单净量
+                                                                {"MGSY", Weldalio.Core.QuoteFields.MGSY },                        //全  市盈率（静态）
+                                                                {"JZCMG", Weldalio.Core.QuoteFields.JZCMG },                      //全  每股净资产
+                                                                {"JLR", Weldalio.Core.QuoteFields.JLR },                          //全  净利润
+                                                                {"净利润增长率", Weldalio.Core.QuoteFields.JLRZZL },              //全  净利润增长率
+                                                                {"JZCSYL", Weldalio.Core.QuoteFields.jzcsyl },                    //全  净资产收益率
+                                                                {"CAPITAL", Weldalio.Core.QuoteFields.CAPITAL },                  //全  流通股本
+                                                                {"TOTALCAPITAL", Weldalio.Core.QuoteFields.TOTALCAPITAL },        //全  总股本
+                                                                {"ZHANGFU_5D", Weldalio.Core.QuoteFields.ZHANGDIFU_5D },          // 仅指数用  5日涨幅
+                                                                {"ZHANGFU_10D", Weldalio.Core.QuoteFields.ZHANGDIFU_10D },        // 仅指数用   10日涨幅
+                                                                {"ZHANGFU_20D", Weldalio.Core.QuoteFields.ZHANGDIFU_20D },        // 仅指数用   20日涨幅
+                                                                {"DATETIME", Weldalio.Core.QuoteFields.date_time },               // 日期时间
+                                                                {"DPCHZJ", Weldalio.Core.QuoteFields.DPCHZJ},                     // 流入资金
+                                                                {"DPDHZJ", Weldalio.Core.QuoteFields.DPDHZJ},                     // 流出资金
+                                                                {"DPCHZJ+DPDHZJ", Weldalio.Core.QuoteFields.SZBBD},               // 上证盘前笔单
+                                                                {"2947",Weldalio.Core.QuoteFields.price_to_book_ratio},
+                                                                {"JTSYL",Weldalio.Core.QuoteFields.JTPE},
+                                                                {"HIGH",Weldalio.Core.QuoteFields.high},
                                                             };
 
         internal Dictionary<CefWinformBrowser, Dictionary<string, SessionContent>> sessionid_dic = new Dictionary<CefWinformBrowser, Dictionary<string, SessionContent>>();

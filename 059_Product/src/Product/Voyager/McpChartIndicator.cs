@@ -676,7 +676,7 @@ namespace Product.Voyager
                     {
                         ["symbol"]   = candleChartGroup.Security.ToString(),
                         ["period"]   = period,
-                        ["codeName"] = Weldalio.Core.Protocols.DataPool.GetValue(candleChartGroup.Security, Weldalio.DataModel.Business.QuoteFields.security_name)?.ToString(),
+                        ["codeName"] = Weldalio.Core.Protocols.DataPool.GetValue(candleChartGroup.Security, Weldalio.Core.QuoteFields.security_name)?.ToString(),
                         ["code"]     = candleChartGroup.Security.Code.ToString(),
                         ["market"]   = candleChartGroup.Security.Market.ToString(),
                         ["marketId"] = candleChartGroup.Security.Market.OldIdOrNewMarket

@@ -43,7 +43,7 @@ namespace Weldalio.DataVisualization.Component
             this.security = security;
             if (!Security.IsNullOrBad(security))
             {
-                _securityName = Weldalio.Core.Protocols.DataPool.GetValue(security, Weldalio.DataModel.Business.QuoteFields.security_name)?.ToString();
+                _securityName = Weldalio.Core.Protocols.DataPool.GetValue(security, Weldalio.Core.QuoteFields.security_name)?.ToString();
             }
         }
         private string _HeaderTextKey = "Charting.OwningBlock";

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using Weldalio.DataModel.Business;
+using Weldalio.Core;
 
 namespace Weldalio.Table.InternalModule.Helpers
 {

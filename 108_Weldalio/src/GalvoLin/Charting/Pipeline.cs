@@ -130,7 +130,7 @@ namespace GalvoLin.Charting
                 var seriesPack = Chart.FindById(ChartFields.ZT.Id);
                 if (seriesPack != null
                     && Data.TryGetDataFromAggrate<SeriesReplyData>(seriesPack, out var replyData)
-                    && replyData.ExtraData.TryGetValue(Weldalio.DataModel.Business.QuoteFields.security_name, out var value)
+                    && replyData.ExtraData.TryGetValue(Weldalio.Core.QuoteFields.security_name, out var value)
                     && value is Security security)
                 {
                     return security;

@@ -339,7 +339,7 @@ namespace Weldalio.Widgets
             #region 慢速 拿一次根据Datetime倒序根据最新时间排列的数据
             // Pages older orders from LastTopTime. That value is still -1 before any data has
             // arrived.
-            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OredrV2(security, new List<QuoteField>() { Weldalio.DataModel.Business.QuoteFields.latest }, isRequestAll: false, NoReply: "9999", lastTopTime: LastTopTime.ToString());
+            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OredrV2(security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: false, NoReply: "9999", lastTopTime: LastTopTime.ToString());
             // Returns -1 on a bad response so callers can tell a failure from an empty page, which
             // returns 0.
             if (j.IsBad) return -1;
@@ -444,7 +444,7 @@ namespace Weldalio.Widgets
         {
             // With isCheckNew the request is not for all data. lastTopTime "0" asks from the
             // newest data.
-            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OredrV2(security, new List<QuoteField>() { Weldalio.DataModel.Business.QuoteFields.latest }, isRequestAll: !isCheckNew, NoReply: "9999", lastTopTime: "0");
+            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OredrV2(security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: !isCheckNew, NoReply: "9999", lastTopTime: "0");
             // A reply whose code no longer matches the current security belongs to an earlier
             // selection and is dropped.
             if (j.Request != null && j.Request.Parameters.ContainsKey("code") && security.Code.ToString() != j.Request.Parameters["code"]) return;
@@ -474,7 +474,7 @@ namespace Weldalio.Widgets
         private async Task DelBuyRequestAsync(bool isRequestAll)
         {
             // 221 is used for buy-side cancellations and 222 for sell-side ones.
-            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OneByeOneV2(221, security, new List<QuoteField>() { Weldalio.DataModel.Business.QuoteFields.latest }, isRequestAll: isRequestAll, "9999", lastTopTime: "0");
+            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OneByeOneV2(221, security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: isRequestAll, "9999", lastTopTime: "0");
             if (j.Request != null && j.Request.Parameters.ContainsKey("code") && security.Code.ToString() != j.Request.Parameters["code"]) return;
 
             Level2OrderData reply = new Level2OrderData(j);
@@ -498,7 +498,7 @@ namespace Weldalio.Widgets
         #region 卖单撤单
         private async Task DelSellRequestAsync(bool isRequestAll)
         {
-            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OneByeOneV2(222, security, new List<QuoteField>() { Weldalio.DataModel.Business.QuoteFields.latest }, isRequestAll: isRequestAll, "9999", lastTopTime: "0");
+            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OneByeOneV2(222, security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: isRequestAll, "9999", lastTopTime: "0");
             if (j.Request != null && j.Request.Parameters.ContainsKey("code") && security.Code.ToString() != j.Request.Parameters["code"]) return;
 
             Level2OrderData reply = new Level2OrderData(j);
@@ -537,7 +537,7 @@ namespace Weldalio.Widgets
         {
             //买方 撤单
             int oldCount = _cheDanData.Count;
-            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OneByeOneV2(221, security, new List<QuoteField>() { Weldalio.DataModel.Business.QuoteFields.latest }, isRequestAll: false, NoReply: "9999"
+            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OneByeOneV2(221, security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: false, NoReply: "9999"
                 , lastTopTime: LastTopTimeCD.ToString());
             // Unlike the order path, a reply without a request object stops paging and returns 0.
             if (j.Request == null || (j.Request.Parameters.ContainsKey("code") && security.Code.ToString() != j.Request.Parameters["code"])) return 0;
@@ -545,7 +545,7 @@ namespace Weldalio.Widgets
             Level2OrderData reply = new Level2OrderData(j);
             OnCancelOrderCacheReply(reply, IsFromButtonClick, isMore: true, isBuy: true);
             //卖方 撤单
-            j = await NewProtocol.DataCenter.RequestLevel2OneByeOneV2(222, security, new List<QuoteField>() { Weldalio.DataModel.Business.QuoteFields.latest }, isRequestAll: false, NoReply: "9999"
+            j = await NewProtocol.DataCenter.RequestLevel2OneByeOneV2(222, security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: false, NoReply: "9999"
                 , lastTopTime: LastTopTimeCD.ToString());
             if (j.Request == null || (j.Request.Parameters.ContainsKey("code") && security.Code.ToString() != j.Request.Parameters["code"])) return 0;
 
@@ -573,16 +573,16 @@ namespace Weldalio.Widgets
                     foreach (Dictionary<Field, object> item in data)
                     {
                         // The date_time field is used as the order number for deduplication.
-                        long orderNumb = new Core.FieldValue(item[Weldalio.DataModel.Business.QuoteFields.date_time]).ValueAsInt64();
+                        long orderNumb = new Core.FieldValue(item[Weldalio.Core.QuoteFields.date_time]).ValueAsInt64();
                         if (isRequestMore && setOrderNumbs.Contains(orderNumb)) continue;
 
-                        int volclass = new Weldalio.Core.FieldValue(item[Weldalio.DataModel.Business.QuoteFields.volclass]).ValueAsInt32();
-                        double pri = new Weldalio.Core.FieldValue(item[Weldalio.DataModel.Business.QuoteFields.latest]).ValueAsDouble();
-                        int vol = new Weldalio.Core.FieldValue(item[Weldalio.DataModel.Business.QuoteFields.transaction_volume]).ValueAsInt32();
+                        int volclass = new Weldalio.Core.FieldValue(item[Weldalio.Core.QuoteFields.volclass]).ValueAsInt32();
+                        double pri = new Weldalio.Core.FieldValue(item[Weldalio.Core.QuoteFields.latest]).ValueAsDouble();
+                        int vol = new Weldalio.Core.FieldValue(item[Weldalio.Core.QuoteFields.transaction_volume]).ValueAsInt32();
                         // This is integer division into lots. For example, 1250 shares with 100
                         // per unit gives 12 lots, and the remainder is dropped.
                         int volUnit = vol / (int)security.Market.Info.ShareCountPerUnit;
-                        long dateTime = new Weldalio.Core.FieldValue(item[Weldalio.DataModel.Business.QuoteFields.trade_time]).ValueAsInt64();
+                        long dateTime = new Weldalio.Core.FieldValue(item[Weldalio.Core.QuoteFields.trade_time]).ValueAsInt64();
                         // Only request replies move LastTopTime back to an older trade_time. A
                         // push either leaves it unchanged or, if it is still -1, sets it to 0.
                         if (LastTopTime == -1 || dateTime < LastTopTime)
@@ -766,11 +766,11 @@ namespace Weldalio.Widgets
 
                         // For cancellations, the price comes from buy_in and the paging time comes
                         // from REQUESTTime, not trade_time.
-                        double pri = new Weldalio.Core.FieldValue(item[Weldalio.DataModel.Business.QuoteFields.buy_in]).ValueAsDouble();
-                        long cheDanTime = new Weldalio.Core.FieldValue(item[Weldalio.DataModel.Business.QuoteFields.REQUESTTime]).ValueAsInt64();
-                        int vol = new Weldalio.Core.FieldValue(item[Weldalio.DataModel.Business.QuoteFields.transaction_volume]).ValueAsInt32();
+                        double pri = new Weldalio.Core.FieldValue(item[Weldalio.Core.QuoteFields.buy_in]).ValueAsDouble();
+                        long cheDanTime = new Weldalio.Core.FieldValue(item[Weldalio.Core.QuoteFields.REQUESTTime]).ValueAsInt64();
+                        int vol = new Weldalio.Core.FieldValue(item[Weldalio.Core.QuoteFields.transaction_volume]).ValueAsInt32();
                         int volUnit = vol / (int)security.Market.Info.ShareCountPerUnit;
-                        long dateTime = new Weldalio.Core.FieldValue(item[Weldalio.DataModel.Business.QuoteFields.trade_time]).ValueAsInt64();
+                        long dateTime = new Weldalio.Core.FieldValue(item[Weldalio.Core.QuoteFields.trade_time]).ValueAsInt64();
 
                         // Same rule as LastTopTime, but keyed on cancellation time.
                         if (LastTopTimeCD == -1 || cheDanTime < LastTopTimeCD)

@@ -659,7 +659,7 @@ namespace Weldalio.Widgets
                     item.SetData(Data.isBuy, TrackList[index], type, index);
                     index++;
                 }
-                double preClose = Convert.ToDouble(Protocols.DataPool.GetValue(DataSec, Weldalio.DataModel.Business.QuoteFields.prev_close));
+                double preClose = Convert.ToDouble(Protocols.DataPool.GetValue(DataSec, Weldalio.Core.QuoteFields.prev_close));
                 BidData.mainPanel.level2_show.SetData(isbuy, total_ShareValue, Data.Time, Data.Price, Data.Money, preClose, true);
                 BidData.mainPanel.level3_show.SetData(isbuy, Data.ActiveVolume * 1.0 / ShareCountPerUnit, Data.ActiveMoney, Data.PasstiveVolume * 1.0 / ShareCountPerUnit, Data.PasstiveMoney);
                 BidData.mainPanel.last_show.SetData(isbuy, cancel_ShareValue, Data.CheDanTime, Data.Price, Data.Price * Data.CancelVolume, preClose, false);
@@ -687,7 +687,7 @@ namespace Weldalio.Widgets
                 item.SetData(Data.isBuy, TrackList2[index2], type2, index2);
                 index2++;
             }
-            double preClose2 = Protocols.DataPool.GetDoubleValue(DataSec, Weldalio.DataModel.Business.QuoteFields.prev_close);
+            double preClose2 = Protocols.DataPool.GetDoubleValue(DataSec, Weldalio.Core.QuoteFields.prev_close);
             BidData.mainPanel.level2_show.SetData(isbuy2, CalRealData(Data.OringinVolume, ShareCountPerUnit), Data.Time, Data.Price, Data.Money, preClose2, true);
             BidData.mainPanel.level3_show.SetData(isbuy2, CalRealData(Data.ActiveVolume, ShareCountPerUnit), Data.ActiveMoney, CalRealData(Data.PasstiveVolume, ShareCountPerUnit), Data.PasstiveMoney);
             BidData.mainPanel.last_show.SetData(isbuy2, CalRealData(Data.CancelVolume, ShareCountPerUnit), Data.CheDanTime, Data.Price, Data.Price * Data.CancelVolume, preClose2, false);

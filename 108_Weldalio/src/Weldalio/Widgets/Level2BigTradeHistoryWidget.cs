@@ -19,7 +19,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Resources;
 using Weldalio.UI.Theming;
-using QuoteFields = Weldalio.DataModel.Business.QuoteFields;
+using QuoteFields = Weldalio.Core.QuoteFields;
 using WidgetKeys = Weldalio.Sdk.ModuleModel.WidgetKeys;
 #pragma warning disable DF0000
 

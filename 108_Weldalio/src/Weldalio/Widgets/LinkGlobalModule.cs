@@ -146,36 +146,36 @@ namespace Weldalio.Widgets
 
                     // Add throws if the same security appears twice in the reply.
                     text_list.Add(item.Key, TextValue);
-                    StrBlock.Text = Languages.GetCurrentLanguageText($"{item.Value[Weldalio.DataModel.Business.QuoteFields.security_name].ValueAsString()}：");
+                    StrBlock.Text = Languages.GetCurrentLanguageText($"{item.Value[Weldalio.Core.QuoteFields.security_name].ValueAsString()}：");
                     StrBlock.SetForegroundKey(BrushKeys.C2);
                     
                     string riseStr = "";
                     // Positive changes get an explicit "+". For example, 1.234 shows as "+1.23"
                     // and -0.5 shows as "-0.50", and each gets its own rise or fall brush.
-                    if (item.Value[Weldalio.DataModel.Business.QuoteFields.rise_percentage].ValueAsDouble() > 0)
+                    if (item.Value[Weldalio.Core.QuoteFields.rise_percentage].ValueAsDouble() > 0)
                     {
-                        riseStr = "+" + item.Value[Weldalio.DataModel.Business.QuoteFields.rise_percentage].ValueAsDouble().ToString("F2");
+                        riseStr = "+" + item.Value[Weldalio.Core.QuoteFields.rise_percentage].ValueAsDouble().ToString("F2");
                         TextValue.SetForegroundKey(BrushKeys.DataRise);
 
                     }
-                    else if (item.Value[Weldalio.DataModel.Business.QuoteFields.rise_percentage].ValueAsDouble() < 0)
+                    else if (item.Value[Weldalio.Core.QuoteFields.rise_percentage].ValueAsDouble() < 0)
                     {
-                        riseStr =  item.Value[Weldalio.DataModel.Business.QuoteFields.rise_percentage].ValueAsDouble().ToString("F2");
+                        riseStr =  item.Value[Weldalio.Core.QuoteFields.rise_percentage].ValueAsDouble().ToString("F2");
                         TextValue.SetForegroundKey(BrushKeys.DataFall);
                     }
                     else
                     {
-                        riseStr =  item.Value[Weldalio.DataModel.Business.QuoteFields.rise_percentage].ValueAsDouble().ToString("F2");
+                        riseStr =  item.Value[Weldalio.Core.QuoteFields.rise_percentage].ValueAsDouble().ToString("F2");
                         TextValue.SetForegroundKey(BrushKeys.DataUnchanged);
                     }
 
                     // If either the price or the change is NaN, the whole value shows as "--(--)"
                     // rather than "NaN". The price uses three decimals: 3.14159 shows as 3.142.
-                    if (double.IsNaN(item.Value[Weldalio.DataModel.Business.QuoteFields.latest].ValueAsDouble())
-                        || double.IsNaN(item.Value[Weldalio.DataModel.Business.QuoteFields.rise_percentage].ValueAsDouble()))
+                    if (double.IsNaN(item.Value[Weldalio.Core.QuoteFields.latest].ValueAsDouble())
+                        || double.IsNaN(item.Value[Weldalio.Core.QuoteFields.rise_percentage].ValueAsDouble()))
                         TextValue.Text = "--(--)";
                     else
-                        TextValue.Text =  item.Value[Weldalio.DataModel.Business.QuoteFields.latest].ValueAsDouble().ToString("F3") + "(" + riseStr + "%)";
+                        TextValue.Text =  item.Value[Weldalio.Core.QuoteFields.latest].ValueAsDouble().ToString("F3") + "(" + riseStr + "%)";
 
                   
 

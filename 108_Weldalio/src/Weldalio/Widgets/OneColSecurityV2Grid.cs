@@ -224,7 +224,7 @@ namespace Weldalio.Widgets
                 LoadingWrapper = lw;
                 Widget = widget;
                 ((IFunctionSettable)Widget).weldalio_func =  Weldalio.Sdk.ModuleModel.weldalio_function.SecurityGrid;
-                ((IBoardTypeSettable2)Widget).LoadAllType(Weldalio.DataModel.Business.QuoteFields.rise_percentage);
+                ((IBoardTypeSettable2)Widget).LoadAllType(Weldalio.Core.QuoteFields.rise_percentage);
 
 
             }

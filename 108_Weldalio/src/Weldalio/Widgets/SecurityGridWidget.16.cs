@@ -182,7 +182,7 @@ namespace Weldalio.Widgets
 
                 var grid_sort_args = new SortArgs(this.visible_begin, (int)(short)visible_row_count, this.sort_order_type, this.sort_field);
 
-                if (_block == Weldalio.DataModel.Business.Blocks.my_favourite && sort_field == Weldalio.DataModel.Business.QuoteFields.zero)
+                if (_block == Weldalio.DataModel.Business.Blocks.my_favourite && sort_field == Weldalio.Core.QuoteFields.zero)
                 {
                     // Favourites with no sort field keep their local order. The guard below
                     // empties the grid when the offset is at or past the end, so GetRange never
@@ -231,7 +231,7 @@ namespace Weldalio.Widgets
                         // With no sort field, custom and strategy blocks are paged locally. They
                         // are reordered first only for the securityType and BlockManage sort
                         // types.
-                        if (sort_field.Equals(Weldalio.DataModel.Business.QuoteFields.zero))
+                        if (sort_field.Equals(Weldalio.Core.QuoteFields.zero))
                         {
                             if (SelfStockManager.instance.sort_type == SelfStockSortType.securityType ||
                                 SelfStockManager.instance.sort_type == SelfStockSortType.BlockManage)

@@ -572,11 +572,11 @@ namespace Weldalio.Widgets
 			// Without any sort column nothing is fetched and the method returns null.
 			if (grid_sort_args.Sortings.Count != 0)
 			{
-				IEnumerable<DataResponseV2> rsp_v2 = await request_all_securities_v2(options.To<Weldalio.DataModel.Business.QuoteFields>());
+				IEnumerable<DataResponseV2> rsp_v2 = await request_all_securities_v2(options.To<Weldalio.Core.QuoteFields>());
 				var reply = new RealtimeReplyData(rsp_v2, new List<QuoteField>{sort_field as QuoteField}, null);
 				// For the futures price spread sort, these three index rows are removed so that
 				// only futures are ranked.
-				if (sort_field.Equals(Weldalio.DataModel.Business.QuoteFields.futures_price_diff) && reply.data != null && reply.data.Count>0)
+				if (sort_field.Equals(Weldalio.Core.QuoteFields.futures_price_diff) && reply.data != null && reply.data.Count>0)
 				{
 					reply.data.Remove(Security.FromString("USHI1B0016"));
 					reply.data.Remove(Security.FromString("USHI1B0905"));

@@ -334,7 +334,7 @@ namespace Weldalio.Widgets
                 WeldalioRiseSecuritiesEvent(_block, request_data0?.securities, followcode);
                 return;
             }
-            else if (sort_field.FieldID == Weldalio.DataModel.Business.QuoteFields.LocalSecurities.FieldID)
+            else if (sort_field.FieldID == Weldalio.Core.QuoteFields.LocalSecurities.FieldID)
             {
                 // A local-securities sort field reloads the list from the block definition. An
                 // assignment at line 309 keeps the grid's local list in step with what is raised.

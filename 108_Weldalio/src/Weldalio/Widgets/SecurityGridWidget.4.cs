@@ -83,13 +83,13 @@ namespace Weldalio.Widgets
 					// For this block the list is fetched again with the unusual_type field, unless
 					// that field is marked as not sortable.
 					if (keyboard_elf_args.block == Weldalio.DataModel.Business.Blocks.ShanghaiEngery &&
-					    !NotSupportSortFields.Contains(Weldalio.DataModel.Business.QuoteFields.unusual_type))
+					    !NotSupportSortFields.Contains(Weldalio.Core.QuoteFields.unusual_type))
 					{
 						marketListReplyData = new MarketListReplyData(
 							(await NewProtocol.DataCenter.RequestRealtimeV2(
 								marketListReplyData.securities, new List<QuoteField>()
 								{
-									Weldalio.DataModel.Business.QuoteFields.unusual_type
+									Weldalio.Core.QuoteFields.unusual_type
 								})).FirstOrDefault(), keyboard_elf_args.block.GetExchangeIdByBlock(), 0, 1024);
 					}
 
@@ -111,7 +111,7 @@ namespace Weldalio.Widgets
 							StopDataFeed();
 							// The zero field means no sort column, so the block's own order is
 							// used as it is.
-							if (sort_field.FieldID == Weldalio.DataModel.Business.QuoteFields.zero.FieldID)
+							if (sort_field.FieldID == Weldalio.Core.QuoteFields.zero.FieldID)
 							{
 								locate_by_sercurities(block_securities, keyboard_elf_args, false);
 							}
@@ -137,7 +137,7 @@ namespace Weldalio.Widgets
 				// Favourites keep the current sort. After locating, the selection is set again to
 				// the followed security, and the quote subscription is renewed at the end.
 				List<Security> list = await GetSelfSecurities(_currentSelfStockShowType);
-				if (sort_field.FieldID == Weldalio.DataModel.Business.QuoteFields.zero.FieldID)
+				if (sort_field.FieldID == Weldalio.Core.QuoteFields.zero.FieldID)
 				{
 					this.locate_by_sercurities(list, keyboard_elf_args, true);
 					this.data_grid.SelectedIndex = this.find_security_index(this.followcode);
@@ -189,9 +189,9 @@ namespace Weldalio.Widgets
 			    !Block.Equals(Weldalio.DataModel.Business.Blocks.hy_index_bk) &&
 			    !Block.Equals(Weldalio.DataModel.Business.Blocks.dy_index_bk))
 			{
-				update_header(Weldalio.DataModel.Business.QuoteFields.full_code, SortOrder.None);
+				update_header(Weldalio.Core.QuoteFields.full_code, SortOrder.None);
 				sort_order_type = SortOrder.None;
-				sort_field = Weldalio.DataModel.Business.QuoteFields.full_code;
+				sort_field = Weldalio.Core.QuoteFields.full_code;
 			}
 
 			short portview_size = (short)manager.portview_size;

@@ -134,7 +134,7 @@ namespace Weldalio.Widgets
         private void Restore_head_text_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             // QuoteFields.zero means "no sort", which is the default server order.
-            this.sort_field = Weldalio.DataModel.Business.QuoteFields.zero;
+            this.sort_field = Weldalio.Core.QuoteFields.zero;
             if (this._block.Equals(Blocks.my_favourite))
             {
                 // The watchlist keeps its own sort type, and it has to be cleared as well or the
@@ -206,7 +206,7 @@ namespace Weldalio.Widgets
 
         private void HandleNameHeadRestore(object obj, EventArgs e)
         {
-            this.sort_field = Weldalio.DataModel.Business.QuoteFields.zero;
+            this.sort_field = Weldalio.Core.QuoteFields.zero;
             // Unlike the settings-menu restore, this path clears the watchlist sort type for every
             // block.
             SelfStockManager.instance.sort_type = SelfStockSortType.None;
@@ -311,18 +311,18 @@ namespace Weldalio.Widgets
                 this.sort_field = text;
                 // JLR_NEW is requested by sorting on zxjlr. The header still tracks the clicked
                 // JLR_NEW column.
-                if (this.sort_field.Equals(Weldalio.DataModel.Business.QuoteFields.JLR_NEW))
+                if (this.sort_field.Equals(Weldalio.Core.QuoteFields.JLR_NEW))
                 {
-                    this.sort_field = Weldalio.DataModel.Business.QuoteFields.zxjlr;
+                    this.sort_field = Weldalio.Core.QuoteFields.zxjlr;
                 }
                 TarggerSortingAsync();
             }
             else
             {
                 Field sort_ext_field = text;
-                if (sort_ext_field.Equals(Weldalio.DataModel.Business.QuoteFields.JLR_NEW))
+                if (sort_ext_field.Equals(Weldalio.Core.QuoteFields.JLR_NEW))
                 {
-                    sort_ext_field = Weldalio.DataModel.Business.QuoteFields.zxjlr;
+                    sort_ext_field = Weldalio.Core.QuoteFields.zxjlr;
                 }
                 // Fields with an ID of 0 or below, and fields that is_can_click_column rejects,
                 // are ignored. The current sort column and field stay as they were.
@@ -411,7 +411,7 @@ namespace Weldalio.Widgets
             // DropMenu
 
             if ((this.IsHasCheckNameBlock || this.is_support_sort_settting)
-                && field.Equals(Weldalio.DataModel.Business.QuoteFields.zero) && !is_new_three_self && !is_new_three_add && !is_new_three_new)
+                && field.Equals(Weldalio.Core.QuoteFields.zero) && !is_new_three_self && !is_new_three_add && !is_new_three_new)
             {//只有表头第一列的恢复控件才需要添加设置
                 this.add_sort_settting(column_header, field);
                 ResetRestoreHeadVisibility();
@@ -445,7 +445,7 @@ namespace Weldalio.Widgets
                 }
                 // "恢复" while a sort is active and "序号" otherwise. The same control serves as both
                 // the index title and the restore button.
-                this.name_restore_head_text.Text = this.sort_field != Weldalio.DataModel.Business.QuoteFields.zero ? "恢复" : "序号";
+                this.name_restore_head_text.Text = this.sort_field != Weldalio.Core.QuoteFields.zero ? "恢复" : "序号";
                 this.name_restore_head_text.PreviewMouseDown += Name_restore_head_text_PreviewMouseDown;
                 column_header.Content = name_restore_head_text;
             }
@@ -454,7 +454,7 @@ namespace Weldalio.Widgets
                 TextBlock text_block = this.add_header_textblock(field);
                 // When headers are rebuilt while a sort is active, the sorted column gets its
                 // arrow back and becomes the tracked header again. ↓ means descending.
-                if (field.Equals(this.sort_field) && !field.Equals(Weldalio.DataModel.Business.QuoteFields.zero))
+                if (field.Equals(this.sort_field) && !field.Equals(Weldalio.Core.QuoteFields.zero))
                 {
                     text_block.Text = (field.GetFieldDisplayName().Contains("股票分类标记") ? String.Empty : field.GetFieldDisplayName())
                                         + (this.sort_order_type == SortOrder.DESCEND ? "↓" : "↑");
@@ -541,7 +541,7 @@ namespace Weldalio.Widgets
 
         private async Task OnRestoreHeaderSortingAsync()
         {
-            this.sort_field = Weldalio.DataModel.Business.QuoteFields.zero;
+            this.sort_field = Weldalio.Core.QuoteFields.zero;
             SelfStockManager.instance.sort_type = SelfStockSortType.None;
             // If no column is sorted, nothing is refreshed, and only the stored sort field and
             // type are reset.

@@ -240,7 +240,7 @@ namespace Weldalio.Widgets
                )
             {
                 List<Security> sp = new List<Security> { _security };
-                List<Weldalio.Core.QuoteField> fp = new List<Core.QuoteField>() { Weldalio.DataModel.Business.QuoteFields.security_name };
+                List<Weldalio.Core.QuoteField> fp = new List<Core.QuoteField>() { Weldalio.Core.QuoteFields.security_name };
 
                 var cr = await NewProtocol.DataCenter.RequestRealTimeV2WithCache(sp, fp);
                 var cc = new RealtimeReplyDataWithCache(cr);
@@ -249,7 +249,7 @@ namespace Weldalio.Widgets
                     // The response is reset before its value is read, so the name comes from the
                     // cached reply data wrapped in cc.
                     cr.RealTimeResponse.Reset();
-                    string block_name = cc.Data[_security][Weldalio.DataModel.Business.QuoteFields.security_name].ValueAsString();
+                    string block_name = cc.Data[_security][Weldalio.Core.QuoteFields.security_name].ValueAsString();
                     handle_go_to_quotation_page(new Block(_block.id, block_name), data);
                 }
                 catch (Exception ex)

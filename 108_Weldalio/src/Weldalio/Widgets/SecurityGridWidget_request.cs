@@ -599,7 +599,7 @@ namespace Weldalio.Widgets
                     RequestBondsSpecialCalcSortSecurites();
                     return;
                 }
-                else if (_block == Blocks.kezhuan_bonds && sort_field is QuoteField && sort_field.Equals(Weldalio.DataModel.Business.QuoteFields.ZGIndustry))
+                else if (_block == Blocks.kezhuan_bonds && sort_field is QuoteField && sort_field.Equals(Weldalio.Core.QuoteFields.ZGIndustry))
                 {
                     RequestBondsSpecialCalcSortSecuritesByZGIndustry();
                     return;

@@ -45,8 +45,8 @@ namespace Weldalio.Widgets
         private DockPanel dock_main = new DockPanel() { LastChildFill = false, Margin = new Thickness(0,4,0,0) };
         private ScrollViewer viewer = new ScrollViewer();
         private RecommendBlockData _recommendBlockData;
-        private static List<Weldalio.Core.QuoteField> requestFields = new List<Weldalio.Core.QuoteField> { Weldalio.DataModel.Business.QuoteFields.rise_percentage, Weldalio.DataModel.Business.QuoteFields.security_name };
-        private static List<Weldalio.Core.QuoteField> subscribeFields = new List<Weldalio.Core.QuoteField> { Weldalio.DataModel.Business.QuoteFields.rise_percentage };
+        private static List<Weldalio.Core.QuoteField> requestFields = new List<Weldalio.Core.QuoteField> { Weldalio.Core.QuoteFields.rise_percentage, Weldalio.Core.QuoteFields.security_name };
+        private static List<Weldalio.Core.QuoteField> subscribeFields = new List<Weldalio.Core.QuoteField> { Weldalio.Core.QuoteFields.rise_percentage };
         private List<Weldalio.Core.Protocols.DataPushJob> RealtimePushSecuritiesJobs = new List<Weldalio.Core.Protocols.DataPushJob>();
         private ReaderWriterLockSlim rwLocker = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
         /// <summary>

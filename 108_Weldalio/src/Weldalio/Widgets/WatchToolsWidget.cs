@@ -494,7 +494,7 @@ namespace Weldalio.Widgets
                                 // the item that carried it.
                                 base.Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action<object, Dictionary<Field, object>>((o, d) =>
                                 {
-                                    tb.SetData(Weldalio.DataModel.Business.QuoteFields.rise_percentage, o, d);
+                                    tb.SetData(Weldalio.Core.QuoteFields.rise_percentage, o, d);
                                 }), value_obj, new[] { item });
                             }
                         }                        

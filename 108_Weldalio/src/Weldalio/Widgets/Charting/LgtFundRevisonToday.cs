@@ -3,6 +3,7 @@ using Weldalio.Core.Common.Utils;
 using Weldalio.Core.DataModel.Business;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
+using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.DataApi;

@@ -252,7 +252,7 @@ namespace Weldalio.Widgets.LineUp
 
             // The default two-way sort is set here but is always overwritten below when the field
             // has a configured header function.
-            if (!field.Equals(Weldalio.DataModel.Business.QuoteFields.zero))
+            if (!field.Equals(Weldalio.Core.QuoteFields.zero))
             {
                 customGridHeader.GridHeaderSortType = SortType.AscendAndDescend;
             }
@@ -264,7 +264,7 @@ namespace Weldalio.Widgets.LineUp
                 // Among summary-row columns, full_code gets the market histogram and every other
                 // column gets a graph; both are registered for replotting.
                 if (headerFunc.IsSummaryRow
-                    && field.Equals(Weldalio.DataModel.Business.QuoteFields.full_code))
+                    && field.Equals(Weldalio.Core.QuoteFields.full_code))
                 {
                     _gridHeaderHistogram = new GridHeaderHistogram(_requestSummaryInstance,
                         GridHeaderFilterManager,
@@ -276,7 +276,7 @@ namespace Weldalio.Widgets.LineUp
 
                 }
                 if (headerFunc.IsSummaryRow
-                    && !field.Equals(Weldalio.DataModel.Business.QuoteFields.full_code))
+                    && !field.Equals(Weldalio.Core.QuoteFields.full_code))
                 {
                     GridHeaderGraph gridHeaderGraph = new GridHeaderGraph(_requestSummaryInstance,
                         GridHeaderFilterManager,

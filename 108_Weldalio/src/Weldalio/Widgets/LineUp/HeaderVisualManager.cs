@@ -123,10 +123,10 @@ namespace Weldalio.Widgets.LineUp
 
                 // A column bar on the latest price is drawn from the rise percentage, so both the
                 // value and the peak lookup switch to that field.
-                if (Weldalio.DataModel.Business.QuoteFields.latest.Equals(field)
+                if (Weldalio.Core.QuoteFields.latest.Equals(field)
                     && (ReturnData.VisualType == VisualMenuType.Column))
                 {
-                    field = Weldalio.DataModel.Business.QuoteFields.rise_percentage;
+                    field = Weldalio.Core.QuoteFields.rise_percentage;
                     value = SecuritiesGridToHeader.GetCellValue(security, field);
                 }
 

@@ -7,7 +7,7 @@ using Weldalio.Sdk;
 using GalvoLin;
 using GalvoLin.Abstractions;
 using GalvoLin.Charting;
-using static Weldalio.DataModel.Business.QuoteFields;
+using static Weldalio.Core.QuoteFields;
 namespace Weldalio.Widgets.SeriesPacks
 {
     /// <summary>
@@ -20,7 +20,7 @@ namespace Weldalio.Widgets.SeriesPacks
         {
             return !(oldSecurity == security);
         }
-        System.Collections.Generic.List<Weldalio.Core.QuoteField> fields = new System.Collections.Generic.List<Weldalio.Core.QuoteField> { Weldalio.DataModel.Business.QuoteFields.close, Weldalio.DataModel.Business.QuoteFields.date_time };
+        System.Collections.Generic.List<Weldalio.Core.QuoteField> fields = new System.Collections.Generic.List<Weldalio.Core.QuoteField> { Weldalio.Core.QuoteFields.close, Weldalio.Core.QuoteFields.date_time };
         public CandlePack60(params SeriesVisual[] packs) : base(packs)
         {
         }

@@ -1,4 +1,5 @@
 using Weldalio.DataModel.Business;
+using Weldalio.Core;
 using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Widgets.WeldalioTable

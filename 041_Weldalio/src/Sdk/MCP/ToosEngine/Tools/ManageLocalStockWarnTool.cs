@@ -720,7 +720,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
         {
             var container = WarnController.Instance.SecurityDataPool;
             string stockName;
-            if (container.TryGetValue(security, out var value) && value.TryGetValue((Field)Weldalio.DataModel.Business.QuoteFields.security_name, out var nameValue))
+            if (container.TryGetValue(security, out var value) && value.TryGetValue((Field)Weldalio.Core.QuoteFields.security_name, out var nameValue))
             {
                 stockName = nameValue?.ToString() ?? security.ToString();
             }

@@ -76,7 +76,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Realtime.Sort
         {
             // Sorting by industry goes to a separate industry query; every other field uses the
             // block server request.
-            if (sort_args.sort_by.Equals(Weldalio.DataModel.Business.QuoteFields.industry))
+            if (sort_args.sort_by.Equals(Weldalio.Core.QuoteFields.industry))
             {
                 return await DataCenterExtension.RequestIndustrySortedSecuritiesV2(dataCenter, parameter.BlockID.id, sort_args);
             }
