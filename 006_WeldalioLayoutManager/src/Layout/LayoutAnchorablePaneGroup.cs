@@ -1,0 +1,9 @@
+namespace Weldalio.LayoutManager.Layout
+{
+    /// <summary>
+    /// Panes (or further groups) set side by side inside a panel.
+    /// </summary>
+    public class LayoutAnchorablePaneGroup : LayoutOrientableGroup
+    {
+    }
+}
