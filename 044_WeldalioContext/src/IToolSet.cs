@@ -11,7 +11,7 @@ namespace Weldalio.Context
         IMathTool MathTool { get; }
         IXmlHelper XmlHelper { get; }
         IJsonHelper JsonHelper { get; }
-        IIniFileHelper IniFileHelper { get; }
+        Tools.IIniFileHelper IniFileHelper { get; }
         IFileHelper FileHelper { get; }
         IDirectoryHelper DirectoryHelper { get; }
         ISbcDbc SbcDbcTool { get; }

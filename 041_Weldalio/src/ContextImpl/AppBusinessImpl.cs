@@ -1,8 +1,4 @@
 using Weldalio.Context;
-using Weldalio.Context.Entity.Infobar;
-using Weldalio.ContextImpl.BlockAndSecurityImpl;
-using Weldalio.ContextImpl.LimitStateImpl;
-using Weldalio.ContextImpl.MarketTimeImpl;
 using Weldalio.Sdk;
 using Weldalio.Util;
 

@@ -1,5 +1,4 @@
 using Weldalio.Context;
-using Weldalio.Context.CmdInterface;
 using Weldalio.Sdk;
 using Weldalio.Util;
 

@@ -1,6 +1,7 @@
 using Weldalio.Context;
 using Weldalio.Context.Tools;
 using Weldalio.Util;
+using IIniFileHelper = Weldalio.Context.Tools.IIniFileHelper;
 
 namespace Weldalio.ContextImpl
 {

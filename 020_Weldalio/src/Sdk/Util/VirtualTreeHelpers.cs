@@ -46,6 +46,30 @@ namespace Weldalio.Sdk.Util
         }
 
         /// <summary>
+        /// Same depth-first order as GetFirstVisualChild. Returns default(T), which is null, when
+        /// nothing matches.
+        /// </summary>
+        public static T GetVisualChild<T>(Visual parent) where T : Visual
+        {
+            T child = default(T);
+            int numVisuals = VisualTreeHelper.GetChildrenCount(parent);
+            for (int i = 0; i < numVisuals; i++)
+            {
+                Visual v = (Visual)VisualTreeHelper.GetChild(parent, i);
+                child = v as T;
+                if (child == null)
+                {
+                    child = GetVisualChild<T>(v);
+                }
+                if (child != null)
+                {
+                    break;
+                }
+            }
+            return child;
+        }
+
+        /// <summary>
         /// Lazy; the tree is walked only while enumerating, and matches nested inside matches are
         /// also yielded.
         /// </summary>

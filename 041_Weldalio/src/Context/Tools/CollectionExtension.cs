@@ -29,7 +29,7 @@ namespace Weldalio.Context.Tools
         /// </summary>
         public HashSet<T> TryTakeAll<T>(ConcurrentBag<T> deques)
         {
-            return Weldalio.Util.CollectionExtension.TryTakeAll(deques);
+            return Weldalio.Sdk.Util.CollectionsHelper.TryTakeAll(deques);
         }
 
         public IBulkObservableCollection<T> CreateBulkObservableCollection<T>()

@@ -3,7 +3,6 @@ using Weldalio.Util;
 
 namespace Weldalio.Context.Tools
 {
-    using Weldalio.Context.Entity.Infobar;
     /// <summary>
     /// 将功能还原到系统sdk中
     /// </summary>

@@ -64,7 +64,7 @@ namespace Weldalio.Context.Tools
         public List<string> GetTotalPingYin(string str, PinYinConvertMethod convertMethod)
         {
             // Returns a list of strings; convertMethod is passed on to the helper unchanged.
-            return Weldalio.Sdk.Util.PingYinHelpers.GetTotalPingYin(str, convertMethod);
+            return Weldalio.Sdk.Util.PingYinHelpers.GetTotalPingYin(str, (Weldalio.Sdk.ConvertMethod)convertMethod);
         }
     }
 }

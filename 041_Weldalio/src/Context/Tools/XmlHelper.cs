@@ -14,12 +14,12 @@ namespace Weldalio.Context.Tools
         /// </summary>
         public XmlDocument LoadXml(string sPath, string sFileName)
         {
-            return Weldalio.Util.XmlHelper.LoadXml(sPath, sFileName);
+            return Weldalio.Core.Helpers.XmlHelper.LoadXml(sPath, sFileName);
         }
 
         public void WriteXml(string sPath, string sFileName, string content)
         {
-            Weldalio.Util.XmlHelper.WriteXml(sPath, sFileName, content);
+            Weldalio.Core.Helpers.XmlHelper.WriteXml(sPath, sFileName, content);
         }
 
         /// <summary>
@@ -31,9 +31,9 @@ namespace Weldalio.Context.Tools
         public string XmlSerialize<T>(T xmlEntity)
             where T : class
         {
-            // Uses Weldalio.Util.XmlHelper. The Serialize and Deserialize members below use
+            // Uses Weldalio.Core.Helpers.XmlHelper. The Serialize and Deserialize members below use
             // XmlSerializeMethods or XmlExtension.
-            return Weldalio.Util.XmlHelper.XmlSerialize(xmlEntity);
+            return Weldalio.Core.Helpers.XmlHelper.XmlSerialize(xmlEntity);
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace Weldalio.Context.Tools
         public T XmlDeserialize<T>(string sPath, string sFileName)
             where T : class
         {
-            return Weldalio.Util.XmlHelper.XmlDeserialize<T>(sPath, sFileName);
+            return Weldalio.Core.Helpers.XmlHelper.XmlDeserialize<T>(sPath, sFileName);
         }
 
         /// <summary>
