@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Weldalio.Api.Web.AccountQuery;
 using Weldalio.Bratenor;
 using System.Collections.Concurrent;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Newtonsoft.Json;
 
-using Weldalio.Api.Web;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using System.Collections.Concurrent;

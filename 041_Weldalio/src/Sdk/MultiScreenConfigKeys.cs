@@ -1,7 +1,6 @@
 using System.Windows;
 using Weldalio.Core;
 using Jalsavan.Sdk;
-using Weldalio.UI.UICore;
 using Weldalio.Util;
 
 namespace Weldalio.Sdk

@@ -1,5 +1,4 @@
 using Weldalio.UI.Controls;
-using Weldalio.Core.UI;
 using Weldalio.Core;
 
 namespace Weldalio.Sdk

@@ -1,4 +1,3 @@
-using Weldalio.Api.Web.AccountQuery;
 using Weldalio.Bratenor;
 using Weldalio.Core.Protocols;
 using Weldalio.Util;

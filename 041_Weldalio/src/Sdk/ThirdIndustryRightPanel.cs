@@ -1,9 +1,7 @@
 using Weldalio.Core;
 using Weldalio.Core.Interfaces;
-using Weldalio.Sdk.Extensions;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Primitives;
 using System;
 using System.Collections.Generic;
 using System.Windows;

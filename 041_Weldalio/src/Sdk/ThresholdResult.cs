@@ -3,7 +3,6 @@ using System.Net.Http;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
-using Weldalio.Api.Web;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;

@@ -2,13 +2,10 @@ using System.Windows;
 using Weldalio.UI.Tools;
 using System.Windows.Automation.Peers;
 using System.Windows.Interop;
-using Weldalio.UI.Debug;
 using static Weldalio.UI.Theme;
 using System.Diagnostics.Contracts;
 using System.Runtime.CompilerServices;
 using Weldalio.UI;
-using Weldalio.UI.Theme.Skins;
-using Weldalio.UI.Attached;
 using Weldalio.UI.Controls;
 
 namespace Weldalio.Sdk

@@ -1,7 +1,5 @@
-using Battlefield.Engine.Properties;
 using Weldalio;
 using Weldalio.Core.Data;
-using Weldalio.Core.System;
 using Weldalio.UI;
 
 namespace Battlefield.Engine

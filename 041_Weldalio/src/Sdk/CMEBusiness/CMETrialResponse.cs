@@ -4,11 +4,9 @@ using System.Text.Json.Serialization;
 using Weldalio.Core.Auth;
 using Weldalio.Core.Auth.V1;
 using Weldalio.Context.Misc;
-using Syleren.Identity.Client.Protocol;
 using System.Net.Http.Headers;
 using System.Collections.Concurrent;
 using System.Net.Http;
-using Weldalio.Api.Web;
 
 namespace Weldalio.Sdk.CMEBusiness
 {

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
 using System.Dynamic;
-using Weldalio.Sdk.Command;
 using Weldalio.Core.Protocols;
 using Weldalio.Core;
-using Weldalio.Sdk.Controls.QuoteGridColumns;
-using Weldalio.Api.Web.Protocols.ApiModel;
 
 
 namespace Weldalio.Sdk.HeadScheme

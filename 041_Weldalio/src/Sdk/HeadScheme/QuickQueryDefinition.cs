@@ -1,4 +1,3 @@
-using Weldalio.Model;
 using Weldalio.Table.BaseModel;
 using System.Collections.Generic;
 

@@ -1,7 +1,5 @@
 using Weldalio.Core;
-using Weldalio.Core.helper;
 using Weldalio.Util;
-using Weldalio.Sdk.XmlManager.Block;
 
 namespace Weldalio.Sdk.IniManager
 {

@@ -1,5 +1,3 @@
-using Weldalio.Core.Layout;
-using Weldalio.UI.Application;
 using Weldalio.UI.Controls;
 
 namespace Weldalio.Sdk.Interface

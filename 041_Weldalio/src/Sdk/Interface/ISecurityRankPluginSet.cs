@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.UI.Application;
 using Weldalio.UI.Controls;
 using System;
 using System.Collections.Generic;

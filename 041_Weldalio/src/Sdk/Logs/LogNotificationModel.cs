@@ -1,9 +1,7 @@
 #region using Directives
 
 using System.Windows;
-using Weldalio.Api.Web;
 using Weldalio.Plugin.Interface;
-using Weldalio.UIComponent;
 using Weldalio.Util;
 
 #endregion

@@ -1,7 +1,6 @@
 namespace Weldalio.Sdk.OptionPage
 {
     using Weldalio.Sdk.MultiScreen;
-    using Weldalio.Sdk.OptionPage.OptionHygz;
 
     /// <summary>
     /// 多股同列配置接口实现

@@ -1,5 +1,3 @@
-using GalvoLin.Abstraction.Interface;
-using GalvoLin.Abstraction.IntRect;
 using System.Windows.Media;
 
 namespace Weldalio.Common

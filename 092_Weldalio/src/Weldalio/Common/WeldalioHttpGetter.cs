@@ -1,7 +1,6 @@
 using Weldalio.Interface;
 
 using System.Collections.Concurrent;
-using Weldalio.Core.XmlProtocol;
 using Jalsavan.Sdk;
 using Newtonsoft.Json.Linq;
 using Weldalio.Util;

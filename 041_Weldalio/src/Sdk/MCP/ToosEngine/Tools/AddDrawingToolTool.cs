@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using Weldalio.Sdk.Ai;
 using Newtonsoft.Json.Linq;
 using Logger = Weldalio.Core.Protocols.Logger;
 

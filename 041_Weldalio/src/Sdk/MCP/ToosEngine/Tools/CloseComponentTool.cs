@@ -1,10 +1,8 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using Weldalio.Sdk.HttpSocketService;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Util;
-using Weldalio.UIComponent;
 using Newtonsoft.Json.Linq;
 
 namespace Weldalio.Sdk.MCP.ToosEngine.Tools

@@ -1,6 +1,4 @@
 using Weldalio.Core.DataModel;
-using Weldalio.LayoutManager.Entity;
-using Weldalio.Sdk.MCP.ToosEngine.Schemas;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

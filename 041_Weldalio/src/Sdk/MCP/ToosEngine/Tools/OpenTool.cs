@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Weldalio.Core.Protocols;
-using Weldalio.Collaboration;
 using Weldalio.Indicator;
 using Weldalio.Sdk.Util;
 using Newtonsoft.Json.Linq;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Weldalio.Core.Protocols;
-using Weldalio.Sdk.MCP.IServices;
 using Newtonsoft.Json.Linq;
 
 namespace Weldalio.Sdk.MCP.ToosEngine.Tools

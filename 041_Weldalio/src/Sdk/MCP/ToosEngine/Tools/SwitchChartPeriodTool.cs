@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Threading;
 using Weldalio.Core.Protocols;
 using Weldalio.Context.Interface.MCP;
-using Weldalio.Context.Interface.PageActions;
 using Newtonsoft.Json.Linq;
 
 namespace Weldalio.Sdk.MCP.ToosEngine.Tools
