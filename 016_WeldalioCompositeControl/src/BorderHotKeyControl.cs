@@ -1,4 +1,5 @@
 using Weldalio.Interface;
+using Weldalio.Sdk;
 using System;
 using System.Collections.Generic;
 using System.Windows;

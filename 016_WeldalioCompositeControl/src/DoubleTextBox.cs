@@ -1,4 +1,5 @@
 using Flight.Base;
+using Weldalio.Interface;
 using Weldalio.Sdk.Misc;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,5 +1,7 @@
 using Flight.Base;
 using Weldalio.Interface;
+using System.Collections.Generic;
+using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;
@@ -20,6 +22,8 @@ namespace Weldalio.CompositeControl
         /// 上下按键事件集合
         /// </summary>
         public Action<HotkeyEnum, object, System.Windows.Input.KeyEventArgs> PreviewKeyDownAction { get; set; }
+        private Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> _hotKeyGlobalHandleDic;
+        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get => _hotKeyGlobalHandleDic ??= HotKeyActions.Route(() => PreviewKeyDownAction); set => _hotKeyGlobalHandleDic = value; }
 
         /// <summary>
         /// 上下按键事件集合

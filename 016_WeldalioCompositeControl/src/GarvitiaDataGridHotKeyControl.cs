@@ -1,4 +1,5 @@
 using Weldalio.Interface;
+using Weldalio.Sdk;
 using Weldalio.UI.Controls;
 using System;
 using System.Collections.Generic;
@@ -12,7 +13,7 @@ namespace Weldalio.CompositeControl
     /// 行情表格 指令集快捷键
     /// 热键
     /// </summary>
-    public class GarvitiaDataGridHotKeyControl : Weldalio.UI.Controls.GarvitiaDataGrid, IHotKeyboardGlobal
+    public class GarvitiaDataGridHotKeyControl : Weldalio.Sdk.Controls.GarvitiaDataGrid, IHotKeyboardGlobal
     {
         /// <summary>
         /// 全局的热键字典，区别于控件内的热键

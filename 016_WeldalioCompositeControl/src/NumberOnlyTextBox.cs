@@ -6,6 +6,10 @@ namespace Weldalio.CompositeControl
     using System.Windows.Input;
 
     using Weldalio.Interface;
+
+
+    using System.Collections.Generic;
+    using Weldalio.Sdk;
     using Weldalio.Sdk.Misc;
 
     /// <summary>
@@ -28,6 +32,8 @@ namespace Weldalio.CompositeControl
         public bool IsDecimal;
 
         public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+        private Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> _hotKeyGlobalHandleDic;
+        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get => _hotKeyGlobalHandleDic ??= HotKeyActions.Route(() => PreviewKeyDownAction); set => _hotKeyGlobalHandleDic = value; }
 
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
 

@@ -2,6 +2,8 @@ using System;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Weldalio.Interface;
+using System.Collections.Generic;
+using Weldalio.Sdk;
 using Weldalio.UI;
 
 namespace Weldalio.CompositeControl
@@ -13,11 +15,15 @@ namespace Weldalio.CompositeControl
     public class TextBoxHotKeyControl : TextBox, IHotKeyboardGlobal
     {
         public Action<HotkeyEnum,object,KeyEventArgs> PreviewKeyDownAction { get; set; }
+        private Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> _hotKeyGlobalHandleDic;
+        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get => _hotKeyGlobalHandleDic ??= HotKeyActions.Route(() => PreviewKeyDownAction); set => _hotKeyGlobalHandleDic = value; }
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
     }
     public class GridHotKeyControl : Grid, IHotKeyboardGlobal
     {
         public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+        private Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> _hotKeyGlobalHandleDic;
+        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get => _hotKeyGlobalHandleDic ??= HotKeyActions.Route(() => PreviewKeyDownAction); set => _hotKeyGlobalHandleDic = value; }
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
         /// <summary>
         /// Subclasses do not pick up the base type's implicit style on their own, so each
@@ -33,6 +39,8 @@ namespace Weldalio.CompositeControl
     public class ListBoxHotKeyControl : ListBox, IHotKeyboardGlobal
     {
         public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+        private Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> _hotKeyGlobalHandleDic;
+        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get => _hotKeyGlobalHandleDic ??= HotKeyActions.Route(() => PreviewKeyDownAction); set => _hotKeyGlobalHandleDic = value; }
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
         public ListBoxHotKeyControl()
         {
@@ -42,6 +50,8 @@ namespace Weldalio.CompositeControl
     public class ComboBoxHotKeyControl : ComboBox, IHotKeyboardGlobal
     {
         public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+        private Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> _hotKeyGlobalHandleDic;
+        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get => _hotKeyGlobalHandleDic ??= HotKeyActions.Route(() => PreviewKeyDownAction); set => _hotKeyGlobalHandleDic = value; }
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
         public ComboBoxHotKeyControl()
         {
@@ -55,6 +65,8 @@ namespace Weldalio.CompositeControl
     public class DataGridHotKeyControl : DataGrid, IHotKeyboardGlobal
     {
         public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+        private Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> _hotKeyGlobalHandleDic;
+        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get => _hotKeyGlobalHandleDic ??= HotKeyActions.Route(() => PreviewKeyDownAction); set => _hotKeyGlobalHandleDic = value; }
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
         public DataGridHotKeyControl()
         {
@@ -65,6 +77,8 @@ namespace Weldalio.CompositeControl
     public class WrapPanelHotKeyControl : WrapPanel, IHotKeyboardGlobal
     {
         public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+        private Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> _hotKeyGlobalHandleDic;
+        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get => _hotKeyGlobalHandleDic ??= HotKeyActions.Route(() => PreviewKeyDownAction); set => _hotKeyGlobalHandleDic = value; }
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
         public WrapPanelHotKeyControl()
         {
@@ -74,6 +88,8 @@ namespace Weldalio.CompositeControl
     public class RichTextBoxHotKeyControl : RichTextBox, IHotKeyboardGlobal
     {
         public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+        private Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> _hotKeyGlobalHandleDic;
+        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get => _hotKeyGlobalHandleDic ??= HotKeyActions.Route(() => PreviewKeyDownAction); set => _hotKeyGlobalHandleDic = value; }
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
         public RichTextBoxHotKeyControl()
         {
@@ -83,6 +99,8 @@ namespace Weldalio.CompositeControl
     public class DockPanelHotKeyControl : DockPanel, IHotKeyboardGlobal
     {
         public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+        private Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> _hotKeyGlobalHandleDic;
+        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get => _hotKeyGlobalHandleDic ??= HotKeyActions.Route(() => PreviewKeyDownAction); set => _hotKeyGlobalHandleDic = value; }
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
         public DockPanelHotKeyControl()
         {

@@ -1,5 +1,7 @@
 using Flight.Base;
 using Weldalio.Interface;
+using System.Collections.Generic;
+using Weldalio.Sdk;
 using Weldalio.UI;
 using System;
 using System.Windows;
@@ -28,6 +30,8 @@ namespace Weldalio.CompositeControl
         /// Hooks set by the derived control for global hotkey handling; both may stay null.
         /// </summary>
         public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+        private Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> _hotKeyGlobalHandleDic;
+        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get => _hotKeyGlobalHandleDic ??= HotKeyActions.Route(() => PreviewKeyDownAction); set => _hotKeyGlobalHandleDic = value; }
 
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
         #endregion

@@ -192,6 +192,8 @@ public class MultiRowColGrid : Grid, IHotKeyboardGlobal, IDisposable
     }
 
     public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+    private Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> _hotKeyGlobalHandleDic;
+    public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get => _hotKeyGlobalHandleDic ??= HotKeyActions.Route(() => PreviewKeyDownAction); set => _hotKeyGlobalHandleDic = value; }
     public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
 
     public void KeyDownHandler(HotkeyEnum hotkeyEnum, object obj, KeyEventArgs e)

@@ -264,6 +264,8 @@ namespace Weldalio.CompositeControl.OptionControl
         }
 
         public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+        private Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> _hotKeyGlobalHandleDic;
+        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get => _hotKeyGlobalHandleDic ??= HotKeyActions.Route(() => PreviewKeyDownAction); set => _hotKeyGlobalHandleDic = value; }
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
 
         public OptionChainCtl(bool isSecurityTradeEnable)

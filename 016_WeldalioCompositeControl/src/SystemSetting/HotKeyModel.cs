@@ -1,4 +1,5 @@
 using Weldalio.Interface;
+using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.Util;
 using System;

@@ -4,6 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Weldalio.Interface;
+using System.Collections.Generic;
+using Weldalio.Sdk;
 using Weldalio.UI.Controls;
 
 namespace Weldalio.CompositeControl.Trade
@@ -41,6 +43,8 @@ namespace Weldalio.CompositeControl.Trade
         }
 
         public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+        private Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> _hotKeyGlobalHandleDic;
+        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get => _hotKeyGlobalHandleDic ??= HotKeyActions.Route(() => PreviewKeyDownAction); set => _hotKeyGlobalHandleDic = value; }
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
         #endregion
 

@@ -11,6 +11,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Interop;
 using System.Xml;
+using Weldalio.Interface;
 
 namespace Weldalio.Sdk
 {

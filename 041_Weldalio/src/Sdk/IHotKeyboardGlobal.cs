@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Input;
+using Weldalio.Interface;
 
 namespace Weldalio.Sdk
 {

@@ -15,6 +15,7 @@ namespace Weldalio.Sdk
         Quote,
         Trade,
         UnGlobalKey,
-        Drawline
+        DrawLine,
+        Chart
     }
 }
