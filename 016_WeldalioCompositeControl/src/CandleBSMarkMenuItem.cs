@@ -7,7 +7,6 @@ using Weldalio.Sdk;
 using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization;
 using Weldalio.UI; using Weldalio.UI.Controls;
-using Flight.TradeCenter;
 using Jalsavan.Sdk;
 using Weldalio.Sdk.FuturePro;
 using Weldalio.Bratenor;

@@ -7,8 +7,6 @@ using System.Windows.Controls.Primitives;
 using Weldalio.Sdk;
 using Weldalio.Interface;
 using Weldalio.Bratenor;
-using Weldalio.Sdk.Business;
-using Weldalio.Sdk.Utils;
 
 namespace Weldalio.CompositeControl
 {

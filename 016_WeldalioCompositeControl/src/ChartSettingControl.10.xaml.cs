@@ -1,40 +1,20 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using Flight.Development;
-using Weldalio.Control;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Utils;
-using Flight.Utils;
-using Flight.Business.BusView.BusinessStyle;
 using Weldalio.Interface;
-using Flight.Business.Sdk.HelperColumn;
-using Weldalio.Sdk.Business;
 using Weldalio.Business;
 using Weldalio.Bratenor;
-using Weldalio.Sdk.SetCommand;
 using Weldalio.Api.Quotes;
 using Weldalio.UI;
 using Weldalio.Util;
 using Weldalio.Api.Quotes.MergeData;
 using Jalsavan.Sdk;
 using Weldalio.Api.AdditionalData;
-using Flight.Business.CompositeControl.Hkex;
-using Flight.Business.CompositeControl.DateSelector;
-using Flight.Control.Datetime;
-using Flight.Utils.Communications;
-using Flight.Self.Common;
 
 using Weldalio.Api.Quotes.ZtfData;
-using BDP.Util;
-using HKDTUtils.CallFun;
-using Flight.Control._BasicControl.TimeSharingDay;
-using CompositeControl.ChartSetting;
-using Flight.Sdk.Business.Sgx.CustomView.CustomDecorator;
 
 
-using BDP.Sycer.Library;
-using Flight.Sdk.Business.Sgx.CustomView;
 using GalvoLin.Decorator;
 using System.Media;
 

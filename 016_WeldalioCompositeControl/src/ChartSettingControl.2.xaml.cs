@@ -1,7 +1,6 @@
 using Flight.API;
 using Flight.Base;
 using Flight.Sdk;
-using Flight.TradeCenter;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.UI;

@@ -1,7 +1,5 @@
 using Weldalio.Bratenor;
-using Weldalio.Bratenor.Infrastructure;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Business;
 using Weldalio.UI;
 using System;
 using System.Windows;

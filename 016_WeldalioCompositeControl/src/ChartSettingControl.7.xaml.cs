@@ -4,12 +4,10 @@ using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Jalsavan.Sdk;
-using Weldalio.CompositeControl.AccountResource;
 using Drawing.Abstraction.Interface;
 using System.Windows.Input;
 using System.Threading.Tasks;
 using Weldalio.UI.Controls;
-using Flight.TradeCenter;
 using Flight.Base;
 using Weldalio.CompositeControl.FloatSetting;
 

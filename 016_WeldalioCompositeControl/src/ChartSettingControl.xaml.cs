@@ -9,14 +9,11 @@ using Newtonsoft.Json;
 using System.IO;
 using System.Linq.Expressions;
 using System.Windows.Resources;
-using Flight.Sdk.Enums;
-using Flight.TradeCenter;
 using Weldalio.Sdk;
 using Flight.API;
 using Weldalio.Sdk.FuturePro;
 using Jalsavan.Sdk;
 using Weldalio.UI.Controls;
-using Flight.Sdk.Condition;
 
 namespace Weldalio.CompositeControl
 {

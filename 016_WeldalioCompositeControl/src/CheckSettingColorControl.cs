@@ -8,7 +8,6 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
-using Weldalio.Util.Logging;
 
 namespace Weldalio.CompositeControl
 {

@@ -9,7 +9,6 @@ using Weldalio.UI.Controls;
 using Weldalio.Interface;
 using Weldalio.Core;
 using Weldalio.UI.StandardWindows;
-using Weldalio.Util.Logging;
 using Weldalio.Sdk;
 
 namespace Weldalio.CompositeControl

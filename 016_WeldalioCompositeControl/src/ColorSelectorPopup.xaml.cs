@@ -1,8 +1,4 @@
-using Weldalio.DTO.Architecture;
-using Weldalio.DTO.ChartComponents;
-using Weldalio.DTO.Fund;
 using Weldalio.UI;
-using Weldalio.UI.Windows;
 using Weldalio.Util;
 using System.Windows;
 using System.Windows.Controls;

@@ -2,14 +2,11 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.Core;
-using Weldalio.Ui;
 using System.Windows.Input;
 using Jalsavan.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using UserControl = System.Windows.Controls.UserControl;
-using Weldalio.UI.Info;
-using Weldalio.ControlTemplate;
 
 namespace Weldalio.CompositeControl
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.IO;
 using Weldalio.Sdk;
-using Weldalio.Ui;
 using Weldalio.Core;
 using Weldalio.UI;
 using System.Xml;

@@ -1,8 +1,6 @@
 using Weldalio.Core.Extension;
 using Weldalio.Interface;
-using Weldalio.Interface.CustomizedArgs;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Helper;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.StandardWindows;

@@ -8,18 +8,9 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Weldalio.Bratenor;
 using Weldalio.Core;
-using Weldalio.CoreUi.Layout.LeftNav;
 using Weldalio.Interface.Rpc;
-using Weldalio.Shared.Event;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Controls.AvalonEditor;
-using Weldalio.UI.Converter;
-using Weldalio.UI.Guide;
-using Weldalio.UI.Interface;
-using Weldalio.UI.ViewModels;
-using Weldalio.UI.Views.Controls.SideNavControl;
-using Weldalio.UI.Views.Controls.IndicatorControl;
 using Weldalio.Util;
 using Jalsavan.Sdk;
 

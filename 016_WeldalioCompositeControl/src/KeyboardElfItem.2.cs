@@ -6,8 +6,6 @@ using System.Windows.Media.Effects;
 using Jalsavan.Sdk;
 using Weldalio.UI;
 using Weldalio.Core;
-using Watermark;
-using Weldalio.UI.Info;
 using UserControl = System.Windows.Controls.UserControl;
 using TextBlockExtension = Weldalio.UI.Controls.TextBlockExtension;
 using LabelExtension = Weldalio.UI.Controls.LabelExtension;

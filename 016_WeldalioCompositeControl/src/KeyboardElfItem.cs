@@ -3,8 +3,6 @@ using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Handlers;
-using Weldalio.UI.Messages;
 using static Weldalio.UI.Theme;
 
 

@@ -1,9 +1,5 @@
-using Weldalio.DTO.Architecture;
-using Weldalio.DTO.ChartComponents;
-using Weldalio.DTO.Fund;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Windows;
 using Weldalio.Util;
 using System;
 using System.Windows;

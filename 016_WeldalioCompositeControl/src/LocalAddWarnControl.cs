@@ -1,5 +1,4 @@
 using Flight.Base;
-using Flight.Sdk.Extension;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
 using Weldalio.Core.Extension;

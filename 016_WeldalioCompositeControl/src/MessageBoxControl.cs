@@ -4,7 +4,6 @@ using System.Windows.Media;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
 using Weldalio.Sdk;
-using Weldalio.UI.Models;
 
 
 namespace Weldalio.CompositeControl

@@ -1,4 +1,3 @@
-using Weldalio.CompositeControl.ChartConfig.Popup;
 using Weldalio.UI;
 using System;
 using System.Windows;

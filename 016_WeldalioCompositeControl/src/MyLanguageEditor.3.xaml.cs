@@ -10,7 +10,6 @@ using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Interface;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Helper;
 using Weldalio.Sdk.IndicatorCloudModel;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.StandardWindows;

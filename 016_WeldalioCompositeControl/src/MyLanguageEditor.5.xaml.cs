@@ -1,15 +1,10 @@
 using CefSharp;
 using CefSharp.Wpf;
 using Weldalio.Core.Extension;
-using Weldalio.Core.Timers;
 using Weldalio.Interface;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Helper;
-using Weldalio.Sdk.Message;
 using Weldalio.Sdk.IndicatorCloudModel;
 using Weldalio.Util;
-using Weldalio.Util.Collections;
-using Weldalio.Util.EnvironmentHelper;
 using Microsoft.Win32;
 using System;
 using System.Linq;
@@ -18,7 +13,6 @@ using System.Text.Json.Nodes;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Weldalio.UI.General;
 using System.ComponentModel;
 using Weldalio.UI.Controls;
 

@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Helper;
 using Weldalio.Sdk.Indicator;
 using Weldalio.UI.Controls;
 using Weldalio.UI.StandardWindows;

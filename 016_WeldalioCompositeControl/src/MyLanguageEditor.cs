@@ -9,17 +9,10 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Weldalio.UI;
-using Weldalio.CompositeControl.Utils;
 using Weldalio.Interface;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Extension;
-using Weldalio.UI.Global;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Business;
-using Weldalio.Sdk.Constants;
-using Weldalio.Sdk.Helper;
 using Weldalio.UI.StandardWindows;
-using WeldalioDataModel;
 using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.CodeCompletion;
 using ICSharpCode.AvalonEdit.Editing;
@@ -29,8 +22,6 @@ using Weldalio.Util;
 using Weldalio.Core.DataModel;
 using Association = Weldalio.Sdk.Helper.Association;
 using Jalsavan.Sdk;
-using Weldalio.Sdk.Manager;
-using Weldalio.Sdk.IndicatorCalModel;
 using Weldalio.Sdk.IndicatorCloudModel;
 
 namespace Weldalio.CompositeControl

@@ -4,7 +4,6 @@ namespace Weldalio.CompositeControl
     using System.Windows.Controls;
     using System.Windows.Shapes;
 
-    using Weldalio.Sdk.UI;
     using Weldalio.UI;
     using Weldalio.UI.Controls;
     using Jalsavan.Sdk.NewProtocol;

@@ -6,7 +6,6 @@ using System.Windows.Media.Animation;
 using Jalsavan.Sdk;
 using Weldalio.UI;
 
-using Weldalio.UI.Info;
 
 using TextBlockExtension = Weldalio.UI.Controls.TextBlockExtension;
 using BorderExtension = Weldalio.UI.Controls.BorderExtension;

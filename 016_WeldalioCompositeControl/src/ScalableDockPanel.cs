@@ -4,24 +4,14 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Sdk;
 using System;
-using Weldalio.UI.Trade.WorkingOrderPositionsTable;
 using System.Windows.Media;
 using Weldalio.UI.Controls;
 using System.Windows.Media.Animation;
 using Quote = Weldalio.Sdk.Quote;
 using System.Windows.Interop;
-using Weldalio.UI.Base;
-using Weldalio.Sdk.HTMessageBox;
-using Weldalio.UI.Quote.ViewContainer;
 using static Weldalio.UI.Theme;
 using Weldalio.Bratenor;
-using Weldalio.UI.Common.TipBox;
-using Weldalio.Core.Chart;
 using Weldalio.UI;
-using Weldalio.UI.Quote.StatTable;
-using Weldalio.Sdk.Chat;
-using Weldalio.Sdk.ScalableDock;
-using Weldalio.BRATENOR;
 
 namespace Weldalio.CompositeControl
 {

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Input;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Utils;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Sdk;

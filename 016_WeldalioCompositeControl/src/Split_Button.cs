@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk;
-using Weldalio.Util.Bussiness;
 
 namespace Weldalio.CompositeControl
 {

@@ -1,7 +1,6 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.FuturePro;
 using Weldalio.Sdk.Warn;
-using Weldalio.UI.Components;
 using Weldalio.UI.StandardWindows;
 using Weldalio.Interface;
 using Weldalio.Interface.Rpc;

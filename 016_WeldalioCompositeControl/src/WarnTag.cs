@@ -1,6 +1,4 @@
-using Weldalio.S.S.Units.Message;
 using Jalsavan.S.S.Interface.Data;
-using Weldalio.Ui;
 using Weldalio.Core;
 namespace Weldalio.CompositeControl
 {

@@ -1,6 +1,5 @@
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Converter;
 
 namespace Weldalio.CompositeControl
 {

@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Threading.Tasks;
 
 namespace Weldalio.Table;
 

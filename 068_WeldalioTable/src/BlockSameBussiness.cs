@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
-using Weldalio.Table.BaseModel.Http;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets.WeldalioTable.InternalModule;

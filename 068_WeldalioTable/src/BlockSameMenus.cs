@@ -1,11 +1,7 @@
 using Weldalio.Table.Core;
 using Weldalio.UI;
 using Weldalio.Core;
-using Weldalio.UI.Common;
-using Weldalio.UI.Business.UIFunction;
 using Weldalio.DataModel.Business;
-using Weldalio.Table.QuoteTable.Datamanage.Basis;
-using Weldalio.UI.Enums;
 
 namespace Weldalio.Table
 {

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Table.BaseModel.Http;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;

@@ -1,4 +1,3 @@
-using Weldalio.DataModel.Component;
 
 namespace Weldalio.Table
 {

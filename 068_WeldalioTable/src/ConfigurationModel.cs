@@ -1,4 +1,3 @@
-using Weldalio.Widgets.WeldalioTable.InternalModule.HeadSchemesServices;
 using System.Collections.Generic;
 
 namespace Weldalio.Table

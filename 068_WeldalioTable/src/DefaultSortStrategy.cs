@@ -22,7 +22,7 @@ namespace Weldalio.Table
             // clamped at 0, and 200 rows in all, so begin 30 asks from 0.
             if (sortArgs.Count == 0)
             {
-                if (((object)sortField is Core.IwencaiField || sortField.Equals((object)QuoteFields.industry)))
+                if (((object)sortField is Weldalio.Core.IwencaiField || sortField.Equals((object)QuoteFields.industry)))
                 {
                     visibleBegin = Math.Max(0, visibleBegin - 100);
                     sortCount = 200;
@@ -37,7 +37,7 @@ namespace Weldalio.Table
 
             // These columns can come back without a usable total, so the total is taken from a
             // block-wide sort by rise percentage and cached per block id.
-            if (sortField is Core.IwencaiField || sortArgs.Field.Equals(QuoteFields.industry))
+            if (sortField is Weldalio.Core.IwencaiField || sortArgs.Field.Equals(QuoteFields.industry))
             {
                 int rspTotal = replyData.TotalCount;
                 // A positive total still misses when the block has no cached entry. TryGetValue

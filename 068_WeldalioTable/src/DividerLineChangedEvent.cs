@@ -1,3 +1,4 @@
+using System;
 namespace Weldalio.Table;
 
 public class DividerLineChangedEventArgs : EventArgs

@@ -1,6 +1,11 @@
 using System.Collections.Concurrent;
 using System.Text.Json;
 using Weldalio.Context;
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
 
 namespace Weldalio.Table;
 

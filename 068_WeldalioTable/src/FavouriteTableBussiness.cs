@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
-using Weldalio.Table.BaseModel.Http;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;

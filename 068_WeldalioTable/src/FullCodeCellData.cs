@@ -6,9 +6,10 @@ using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Table.BaseModel;
 using Weldalio.Table.Core.Rendering.Cell;
+using Weldalio.Table.Core.Rendering.Engine;
 using Weldalio.Table.Core.Rendering.Engine.Cell;
 using Weldalio.UI;
-using Languages = Weldalio.UI.Theme.Languages;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.Table;
 

@@ -4,7 +4,6 @@ using Weldalio.Table.Core.Rendering.Cell;
 using Weldalio.Table.Core.Rendering.Engine;
 using Weldalio.Table.Core.Rendering.Engine.Cell;
 using Weldalio.UI;
-using DataAccessor.DataProviders;
 using System;
 using System.Collections.Generic;
 
@@ -48,8 +47,8 @@ namespace Weldalio.Table
             //如果为正常的涨跌情况
             if (Security.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiRisk, Markets.StockOff,Markets.QuitArrange))
             {
-                var limitUpValue = DataPoolProvider.GetDoubleValue(Security, QuoteFields.upperlim);
-                var limitDownValue = DataPoolProvider.GetDoubleValue(Security, QuoteFields.lowerlim);
+                var limitUpValue = WeldalioContext.DataAccessor.DataProviders.DataPoolProvider.GetDoubleValue(Security, QuoteFields.upperlim);
+                var limitDownValue = WeldalioContext.DataAccessor.DataProviders.DataPoolProvider.GetDoubleValue(Security, QuoteFields.lowerlim);
                 //是否需要下划线
                 double result;
                 // Text that does not parse, such as "--", leaves IsUnderline unchanged instead of

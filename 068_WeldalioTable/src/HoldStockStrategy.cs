@@ -34,7 +34,7 @@ namespace Weldalio.Table
                 // length clamped so the page never runs past the list.
                 if (sortArgs.Field.Equals(QuoteFields.zero))
                 {
-                    securities.ListSecurities = ISecuritySortStrategy.ListSecuritiesGetRange(mySecurites, sortArgs.Begin, Math.Max(0, Math.Min(mySecurites.Count - (sortArgs.Begin), sortArgs.Count)));
+                    securities.ListSecurities = SecuritySortRange.ListSecuritiesGetRange(mySecurites, sortArgs.Begin, Math.Max(0, Math.Min(mySecurites.Count - (sortArgs.Begin), sortArgs.Count)));
                     securities.TotalCount = mySecurites.Count;
                 }
                 else
@@ -55,7 +55,7 @@ namespace Weldalio.Table
                         {
                             var fullReplyData = await requestService.RequestInterface.SecuriteisSortedAsync(mySecurites, SortedSecurityCompletionHelper.CreateFullSortArgs(sortArgs));
                             var completedList = SortedSecurityCompletionHelper.CompleteWithMissingSecurities(fullReplyData.Securities, mySecurites);
-                            securities.ListSecurities = ISecuritySortStrategy.ListSecuritiesGetRange(completedList, sortArgs.Begin, sortArgs.Count);
+                            securities.ListSecurities = SecuritySortRange.ListSecuritiesGetRange(completedList, sortArgs.Begin, sortArgs.Count);
                         }
                         else
                         {

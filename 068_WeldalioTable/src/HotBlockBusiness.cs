@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
-using Weldalio.Table.BaseModel.Http;
 using Weldalio.Widgets.WeldalioTable.InternalModule;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
@@ -12,7 +11,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Weldalio.Sdk.Controls;
-using Weldalio.SearchEngine.Service;
 namespace Weldalio.Table
 {
     /// <summary>

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Interface;
 using Weldalio.Table.BaseModel;
 
 namespace Weldalio.Table

@@ -1,6 +1,4 @@
 using Weldalio.Context;
-using Weldalio.Table.Business.Controller;
-using Weldalio.Table.Modules.Quotation.Public.Abstractions;
 using Weldalio.UI;
 
 namespace Weldalio.Table

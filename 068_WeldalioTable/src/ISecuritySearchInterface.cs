@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using Weldalio.Core;
-using Weldalio.Core.Interface;
 using Weldalio.Core.Interfaces;
 using Weldalio.Table.Core.Common;
 

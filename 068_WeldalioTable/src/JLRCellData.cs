@@ -10,8 +10,6 @@ using Weldalio.Table.Core.Rendering.Cell;
 using Weldalio.Table.Core.Rendering.Engine;
 using Weldalio.UI;
 using Weldalio.Util;
-using DataAccessor.DataProviders;
-using Weldalio.Table.DE.QuoteTable;
 using static Weldalio.UI.Theme;
 
 using System.Windows;

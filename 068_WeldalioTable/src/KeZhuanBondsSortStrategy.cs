@@ -29,7 +29,7 @@ namespace Weldalio.Table
                 var fieldAndValuesMapResult = await requestService.RequestInterface.RequestQuoteFieldData(seclist, codelist);
                 var fieldAndValuesMap = fieldAndValuesMapResult.Data;
 
-                var typedefine = sortArgs.Field as Core.QuoteField;
+                var typedefine = sortArgs.Field as Weldalio.Core.QuoteField;
                 // Some columns are compared by another field's values: ZGJC by security name, ZGZF
                 // by rise percentage. All other columns keep their own field.
                 if (ConvertFields.ContainsKey(typedefine))
@@ -40,7 +40,7 @@ namespace Weldalio.Table
                 seclist.Sort(new SpecialCalcFieldcomparer(fieldAndValuesMap, sortArgs.Order == SortOrder.Descending, typedefine, requestService));
                 // The length is clamped at 0 and to what remains, so a start past the end yields
                 // an empty page. For example, 10 bonds with begin 8 and count 5 take 2.
-                securities.ListSecurities = ISecuritySortStrategy.ListSecuritiesGetRange(seclist, sortArgs.Begin, Math.Max(0, Math.Min(seclist.Count - (sortArgs.Begin), sortArgs.Count)));
+                securities.ListSecurities = SecuritySortRange.ListSecuritiesGetRange(seclist, sortArgs.Begin, Math.Max(0, Math.Min(seclist.Count - (sortArgs.Begin), sortArgs.Count)));
                 securities.TotalCount = seclist.Count;
             }
             catch (Exception ex)
@@ -54,7 +54,7 @@ namespace Weldalio.Table
         {
             QuoteFields.ZGJC, QuoteFields.ZGJG, QuoteFields.ZGZF, QuoteFields.ZGJZ, QuoteFields.ZGYJ, QuoteFields.TLKJ, QuoteFields.ZGDM,
         };
-        internal Dictionary<Field, Core.QuoteField> ConvertFields = new Dictionary<Field, Core.QuoteField>()
+        internal Dictionary<Field, Weldalio.Core.QuoteField> ConvertFields = new Dictionary<Field, Weldalio.Core.QuoteField>()
         {
             { QuoteFields.ZGJC, QuoteFields.security_name},
             { QuoteFields.ZGZF, QuoteFields.rise_percentage},

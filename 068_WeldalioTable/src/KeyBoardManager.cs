@@ -1,8 +1,5 @@
 using Weldalio.Resource.Cursors.Win;
 using Weldalio.Table.Infrastructure;
-using Weldalio.Table.Modules.Quotation.Internal.ViewModels.AutoComplete;
-using Weldalio.Table.Modules.Quotation.Internal.ViewModels.List;
-using Weldalio.Table.Modules.Quotation.Internal.ViewModels.Settings;
 using Weldalio.UIComponent.Controls.AutoCompleteOption;
 using Newtonsoft.Json;
 using System;

@@ -4,12 +4,10 @@ using Weldalio.Table.Core.Rendering.Cell;
 using Weldalio.Table.Core.Rendering.Engine;
 using Weldalio.Table.Core.Rendering.Engine.Cell;
 using Weldalio.UI;
-using DataAccessor.DataProviders;
 using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using System;
 using System.Collections.Generic;
-using Weldalio.Table.DE.Table;
 
 namespace Weldalio.Table
 {
@@ -56,8 +54,8 @@ namespace Weldalio.Table
             //如果为正常的涨跌情况
             if (Security.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiRisk, Markets.StockOff, Markets.QuitArrange))
             {
-                var limitUpValue = DataPoolProvider.GetDoubleValue(Security, QuoteFields.upperlim);
-                var limitDownValue = DataPoolProvider.GetDoubleValue(Security, QuoteFields.lowerlim);
+                var limitUpValue = WeldalioContext.DataAccessor.DataProviders.DataPoolProvider.GetDoubleValue(Security, QuoteFields.upperlim);
+                var limitDownValue = WeldalioContext.DataAccessor.DataProviders.DataPoolProvider.GetDoubleValue(Security, QuoteFields.lowerlim);
                 //是否需要下划线
                 double result;
                 if (Double.TryParse(ShowText, out result))

@@ -10,8 +10,8 @@ namespace Weldalio.Table
     public class ListSecuritiesAndTotalCount
     {
         public int TotalCount { get; set; }
-        public List<Core.Security> ListSecurities { get; set; } = new List<Core.Security>();
-        public Dictionary<string,List<Core.Security>> LinkedAreaSecurities { get; set; } = new Dictionary<string, List<Core.Security>>();
+        public List<Weldalio.Core.Security> ListSecurities { get; set; } = new List<Weldalio.Core.Security>();
+        public Dictionary<string,List<Weldalio.Core.Security>> LinkedAreaSecurities { get; set; } = new Dictionary<string, List<Weldalio.Core.Security>>();
         public List<CustomModelBase> CustomModels { get; set; }
     }
 }

@@ -15,7 +15,7 @@ namespace Weldalio.Table
               var  list = requestService.RequestInterface.GetSecuritiesByBlockIdAsync(block);
                 // Count is clamped so the range never runs past the end: with 10 items, Begin 8
                 // and Count 5 it takes 2; Begin past the end gives 0.
-                securities.ListSecurities = ISecuritySortStrategy.ListSecuritiesGetRange(list, sortArgs.Begin, Math.Max(0, Math.Min(list.Count - sortArgs.Begin, sortArgs.Count)));
+                securities.ListSecurities = SecuritySortRange.ListSecuritiesGetRange(list, sortArgs.Begin, Math.Max(0, Math.Min(list.Count - sortArgs.Begin, sortArgs.Count)));
                 securities.TotalCount = list.Count;
             }
             catch (Exception ex)

@@ -62,7 +62,7 @@ namespace Weldalio.Table
                         securities.TotalCount = listSecurities.Count;
                         // The page follows the key order of the dictionary returned by the server
                         // request.
-                        securities.ListSecurities = ISecuritySortStrategy.ListSecuritiesGetRange(stocks.Keys.ToList(), sortArgs.Begin, sortArgs.Count);
+                        securities.ListSecurities = SecuritySortRange.ListSecuritiesGetRange(stocks.Keys.ToList(), sortArgs.Begin, sortArgs.Count);
                     }
                     return securities;
                 }
@@ -138,7 +138,7 @@ namespace Weldalio.Table
                     // is 29 and count is 1. An empty list gives start 0 and count 0.
                     int start = Math.Max(0, Math.Min(sortArgs.Begin, listSecurities.Count - 1));
                     int count = Math.Max(0, Math.Min(listSecurities.Count - start, sortArgs.Count));
-                    securities.ListSecurities = ISecuritySortStrategy.ListSecuritiesGetRange(listSecurities, start, count);
+                    securities.ListSecurities = SecuritySortRange.ListSecuritiesGetRange(listSecurities, start, count);
                     securities.TotalCount = listSecurities.Count;
                     return securities;
                 }
@@ -152,7 +152,7 @@ namespace Weldalio.Table
                 }
                 // The count is clamped at 0 and limited to the securities the server returned from
                 // Begin onward.
-                securities.ListSecurities = ISecuritySortStrategy.ListSecuritiesGetRange(result.Securities.ToList(),
+                securities.ListSecurities = SecuritySortRange.ListSecuritiesGetRange(result.Securities.ToList(),
                     sortArgs.Begin,
                     Math.Max(0, Math.Min(result.Securities.Count - sortArgs.Begin, sortArgs.Count)));
 

@@ -32,7 +32,7 @@ namespace Weldalio.Table
             var sortedSecurities = SortByMark(securities ?? new List<Security>(), sortArgs);
             result = new ListSecuritiesAndTotalCount
             {
-                ListSecurities = ISecuritySortStrategy.ListSecuritiesGetRange(sortedSecurities, sortArgs.Begin, sortArgs.Count),
+                ListSecurities = SecuritySortRange.ListSecuritiesGetRange(sortedSecurities, sortArgs.Begin, sortArgs.Count),
                 TotalCount = sortedSecurities.Count,
             };
             return true;

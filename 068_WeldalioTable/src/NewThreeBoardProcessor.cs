@@ -1,4 +1,3 @@
-using Weldalio.Core.Protocols.Request;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using System.Collections.Generic;

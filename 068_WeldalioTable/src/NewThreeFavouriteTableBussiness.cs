@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
-using Weldalio.Table.BaseModel.Http;
 using Weldalio.Widgets.WeldalioTable.InternalModule;
 
 namespace Weldalio.Table

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Context;
-using Weldalio.UIComponent;
 
 namespace Weldalio.Table
 {

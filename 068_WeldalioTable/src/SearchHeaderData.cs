@@ -1,12 +1,9 @@
 using Weldalio.Core;
-using Weldalio.Core.ColumnGroup;
 using Weldalio.DataModel.Business;
-using Weldalio.ObjectDataModel.Impl;
 using Weldalio.Table.BaseModel;
 using Weldalio.Table.Core.Rendering.Cell;
 using Weldalio.Table.Core.Rendering.Engine;
 using Weldalio.Table.Core.Rendering.Engine.Cell;
-using Weldalio.UIComponent;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -30,7 +30,7 @@ namespace Weldalio.Table
                 var list = marketListReplyData.ListSecurities;
                 // The count is clamped to what remains after Begin, never negative, so a Begin
                 // past the end gives an empty page.
-                securities.ListSecurities = ISecuritySortStrategy.ListSecuritiesGetRange(
+                securities.ListSecurities = SecuritySortRange.ListSecuritiesGetRange(
                     list.ToList(), sortArgs.Begin,
                     Math.Max(0, Math.Min(list.Count - sortArgs.Begin, sortArgs.Count)));
                 securities.TotalCount = marketListReplyData.TotalCount;

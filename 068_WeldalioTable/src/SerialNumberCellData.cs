@@ -5,8 +5,6 @@ using Weldalio.Table.Core.Rendering.Cell;
 using Weldalio.Table.Core.Rendering.Engine;
 using Weldalio.Table.Core.Rendering.Engine.Cell;
 using Weldalio.UI;
-using Weldalio.UI.Common;
-using Weldalio.UI.Enums;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -82,7 +80,7 @@ namespace Weldalio.Table
             var olderShownS = this.ShowText;
             var olderForegroundKey = this.ForegroundKey;
             String showText;
-            if (def.Color == FieldValueColor.AlwaysBlack)
+            if (def.Color == FieldValueColor.black)
             {
                 // With the AlwaysBlack colour rule the brush comes from the security alone and
                 // ignores field values.

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Context;
 using Weldalio.Core;
-using Weldalio.UIComponent;
 
 namespace Weldalio.Table
 {

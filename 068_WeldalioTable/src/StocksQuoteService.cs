@@ -3,9 +3,6 @@ using Weldalio.Core;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.Widgets.WeldalioTable.InternalModule.HeadSchemesServices;
-using Weldalio.Widgets.WeldalioTable.InternalModule.Menus;
-using Weldalio.Widgets.WeldalioTable.InternalModule.Menus.MenuService;
 
 namespace Weldalio.Table
 {

@@ -12,12 +12,12 @@ public static class TableFieldHelper
     /// Maps a sort field to the field that actually holds its data; unmapped fields map to
     /// themselves.
     /// </summary>
-    private static Dictionary<Core.Field, Core.Field> _dicSortFieldToField = new Dictionary<Core.Field, Core.Field>
+    private static Dictionary<Weldalio.Core.Field, Weldalio.Core.Field> _dicSortFieldToField = new Dictionary<Weldalio.Core.Field, Weldalio.Core.Field>
     {
         {QuoteFields.JLR_NEW, QuoteFields.zxjlr },
     };
 
-    public static Core.Field GetRealField(Core.Field srcField)
+    public static Weldalio.Core.Field GetRealField(Weldalio.Core.Field srcField)
     {
         return _dicSortFieldToField.TryGetValue(srcField, out var dstField) ? dstField : srcField;
     }
@@ -25,7 +25,7 @@ public static class TableFieldHelper
     /// 将IDDTOS数据项转换为Field对象
     /// </summary>
     /// <param name="item">要解析的HeaderItem</param>
-    public static Core.Field GetFieldFromIDDtos(IDDtos item)
+    public static Weldalio.Core.Field GetFieldFromIDDtos(IDDtos item)
     {
         return ParseField(item);
     }
@@ -34,7 +34,7 @@ public static class TableFieldHelper
     /// 将IDDtos转换为Field
     /// </summary>
     /// <param name="item">要转换的HeaderItem</param>
-    private static Core.Field ParseField(IDDtos item)
+    private static Weldalio.Core.Field ParseField(IDDtos item)
     {
         // Converted fields are cached in RelatedObj, so later calls return the same instance.
         switch (item.Type)
@@ -101,7 +101,7 @@ public static class TableFieldHelper
     /// 将IDDtos中保存的数据转换为DataApiField
     /// </summary>
     /// <param name="dDtos"></param>
-    private static Core.Field ParseToDataApiField(IDDtos dDtos)
+    private static Weldalio.Core.Field ParseToDataApiField(IDDtos dDtos)
     {
         if (dDtos.RelatedObj != null)
         {
@@ -125,7 +125,7 @@ public static class TableFieldHelper
         return field;
     }
 
-    public static Dictionary<Core.Block, Market> BlockMarketMap = new Dictionary<Block, Market>
+    public static Dictionary<Weldalio.Core.Block, Market> BlockMarketMap = new Dictionary<Block, Market>
         {
             { Blocks.shang_futures, Markets.ShangHaiFutures},
             { Blocks.da_shang_futures, Markets.DaLianFutures},

@@ -17,7 +17,7 @@ namespace Weldalio.Table
         /// <summary>
         /// 如果用户的设置是Unknow，则需要处理一下对齐方式；否则直接使用用户的设置
         /// </summary>
-        public static ColumnAlignment GetAlignment(Core.Field field, ColumnAlignment alignment)
+        public static ColumnAlignment GetAlignment(Weldalio.Core.Field field, ColumnAlignment alignment)
         {
             // Only Unknown is resolved here; any explicit setting is returned unchanged.
             if (alignment == ColumnAlignment.Unknown)

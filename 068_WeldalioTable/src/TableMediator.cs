@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using Weldalio.Core;
 using Weldalio.Widgets.WeldalioTable.InternalModule.Base;
+using System.Collections.Generic;
 
 namespace Weldalio.Table;
 

@@ -11,5 +11,5 @@ public class TableSortedResult
     /// 不波动的总数
     /// </summary>
     public int TotalCount { get; set; }
-    public List<Core.Security> Securities { get; set; } = new List<Core.Security>();
+    public List<Weldalio.Core.Security> Securities { get; set; } = new List<Weldalio.Core.Security>();
 }

@@ -15,16 +15,16 @@ internal class UpdateRequestDataStrategy : IWeldalioTableEventStrategy
 {
     public bool HandleEvent(WeldalioTableEventArgs args, QuotationTableControl weldalioTable)
     {
-        Dictionary<Security, IDictionary<Core.Field, object>> data = args.Args1 as Dictionary<Security, IDictionary<Core.Field, object>>;
+        Dictionary<Security, IDictionary<Weldalio.Core.Field, object>> data = args.Args1 as Dictionary<Security, IDictionary<Weldalio.Core.Field, object>>;
         // Set only for UpdateRequestData messages that carry a field list; it makes the pushed
         // columns redraw immediately instead of on the normal schedule.
         bool isRequestCancle = false;
-        var srcFields = new List<Core.Field>();
+        var srcFields = new List<Weldalio.Core.Field>();
         if (args.Args2 != null)
         {
             // A non-list Args2 leaves srcFields null, which the Args3 branch below passes straight
             // to UpdateTelsatixField.
-            srcFields = args.Args2 as List<Core.Field>;
+            srcFields = args.Args2 as List<Weldalio.Core.Field>;
             // 数据返回超时或者更新数据的时候，不会取消请求，会导致标题栏的闪烁,当前IWC对应的标题的时间戳没有发生变化，则需要取消掉请求
             if (args.MessageType == WeldalioTableEventMessageType.UpdateRequestData)
             {
@@ -107,10 +107,10 @@ internal class UpdateRequestDataStrategy : IWeldalioTableEventStrategy
     /// Syncs each TelsatixField with its metadata: timestamp, display name, value type and unit. The
     /// display name has the form "ShowName[Timestamp]", e.g. "PE[20240101]".
     /// </summary>
-    public List<Core.Field> UpdateTelsatixField(List<Core.Field> listField, IDictionary<string, ITelsatixMetaData> metaDataInfos,
-        Dictionary<Core.Field, IDDtos> dictionaryFieldToIddtos)
+    public List<Weldalio.Core.Field> UpdateTelsatixField(List<Weldalio.Core.Field> listField, IDictionary<string, ITelsatixMetaData> metaDataInfos,
+        Dictionary<Weldalio.Core.Field, IDDtos> dictionaryFieldToIddtos)
     {
-        List<Core.Field> updateFieldValue = new List<Core.Field>();
+        List<Weldalio.Core.Field> updateFieldValue = new List<Weldalio.Core.Field>();
         // A null listField throws here; callers must pass a list.
         foreach (var field in listField)
         {

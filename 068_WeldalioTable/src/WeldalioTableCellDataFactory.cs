@@ -1,8 +1,5 @@
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
-using Weldalio.DataModel.Business.Subject;
-using DataAccessor.DataProviders;
-using Weldalio.Table.DE.Table;
 using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;

@@ -1,13 +1,7 @@
 using Weldalio.DataModel.Business;
-using Weldalio.Core.Utility;
-using Weldalio.DataModel.WarnData;
 using Weldalio.Widgets.WeldalioTable;
-using Weldalio.Widgets.WeldalioTable.CustomDataInfo;
-using Weldalio.Widgets.WeldalioTable.Draw;
-using Weldalio.Widgets.WeldalioTable.HeadMenus;
 using Weldalio.Widgets.WeldalioTable.InternalModule;
 using Weldalio.Widgets.WeldalioTable.InternalModule.Base;
-using Weldalio.Widgets.WeldalioTable.Views;
 using System;
 using Weldalio.Core;
 using Weldalio.Table.InternalModule;
@@ -15,21 +9,16 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Timers;
-using Weldalio.UI.Themes;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Drawing;
 using Timer = System.Timers.Timer;
 using System.Collections.Concurrent;
-using static Weldalio.Core.SourceType;
 using Weldalio.UI;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using Weldalio.TableCommon;
 using Weldalio.Table.BaseModel;
-using Weldalio.UI.FormWindow;
 
 namespace Weldalio.Table
 {

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Weldalio.Core;
-using Weldalio.UI.Common;
 using Weldalio.UI;
 using System.Windows;
 using Weldalio.Table.BaseModel;
 using Weldalio.Table.Core.Rendering.Cell;
-using Weldalio.Table.Core.DataModel;
 using Weldalio.DataModel.Business;
 
 namespace Weldalio.Table

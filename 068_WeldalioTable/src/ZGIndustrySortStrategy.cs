@@ -1,6 +1,5 @@
 using Weldalio.Context;
 using Weldalio.Core;
-using Weldalio.UIComponent;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -28,7 +27,7 @@ namespace Weldalio.Table
             {
                 // Count 0 with Begin 0 fetches every convertible in the board; the sort field here
                 // only drives that request.
-                var allconvert = new SortArgs(0, 0, Weldalio.Core.SortOrder.Asc, QuoteFields.latest);
+                var allconvert = new SortArgs(0, 0, Weldalio.Core.SortOrder.Ascending, QuoteFields.latest);
                 var datares0 = await requestService.RequestInterface.RequestSortDataAsync(block.id, allconvert);
                 var seclist = datares0.securities;
 
@@ -60,7 +59,7 @@ namespace Weldalio.Table
 
                 // The page is taken from sortedlist again with Begin applied, and Count is clamped
                 // to the remainder, never negative.
-                securities.ListSecurities = ISecuritySortStrategy.ListSecuritiesGetRange(sortedlist,
+                securities.ListSecurities = SecuritySortRange.ListSecuritiesGetRange(sortedlist,
                     sortArgs.Begin, Math.Max(0, Math.Min(sortedlist.Count - sortArgs.Begin, sortArgs.Count)));
                 // The total counts linked stocks, not convertibles, so it can differ from
                 // sortedlist.Count.

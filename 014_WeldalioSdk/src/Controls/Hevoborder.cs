@@ -4,7 +4,6 @@ using System.Windows.Controls.Primitives;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
 using System.Windows.Media;
-using Weldalio.UI.BaseUI;
 
 namespace Weldalio.Sdk.Controls
 {

@@ -2,7 +2,6 @@ using Flight.Sdk;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Widgets;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

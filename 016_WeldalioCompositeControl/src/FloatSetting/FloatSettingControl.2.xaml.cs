@@ -5,7 +5,6 @@ using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
-using static Weldalio.Sdk.ChartConfigManager;
 using Weldalio.Bratenor;
 
 namespace Weldalio.CompositeControl.FloatSetting

@@ -1,6 +1,5 @@
 using Flight.Base;
 using Weldalio.UI;
-using Weldalio.UI.Popups;
 using Weldalio.UI.StandardWindows;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;

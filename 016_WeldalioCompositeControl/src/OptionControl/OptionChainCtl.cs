@@ -11,14 +11,11 @@ using System.Windows.Media;
 using Flight.Base;
 using Jalsavan.Sdk;
 using Weldalio.Core;
-using Weldalio.Core.Forwarding;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
-using Weldalio.UI.Converters;
-using Weldalio.UI.Modules.Common;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;
 

@@ -23,6 +23,9 @@ using Weldalio.UI.Controls;
 using Weldalio.UI.StandardWindows;
 using Weldalio.Util;
 using Jalsavan.Sdk;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace Weldalio.CompositeControl.OptionControl
 {

@@ -1,14 +1,11 @@
 using Flight.Base;
-using Flight.Sdk.Business.MarketData;
 using Weldalio.Core;
-using Weldalio.Core.Expressions;
 using Weldalio.Core.Extension;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Windows;
 using Weldalio.Util;
 using ICSharpCode.AvalonEdit.Utils;
 using System.Collections;
@@ -21,6 +18,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
 
 namespace Weldalio.CompositeControl.OptionControl
 {

@@ -1,4 +1,5 @@
 using Weldalio.CompositeControl.WatchAssist;
+using System.Collections.Generic;
 
 namespace Weldalio.CompositeControl.OptionControl
 {

@@ -1,8 +1,5 @@
 using CefSharp.Wpf.HwndHost;
 using Flight.Sdk;
-using Flight.Sdk.DataModel;
-using Flight.Sdk.DataModel.Common;
-using Flight.Sdk.QTService;
 using Weldalio.Api.Quotes;
 using Weldalio.CompositeControl;
 using Weldalio.Core;
@@ -32,17 +29,10 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Interop;
 using static Weldalio.UI.Theme;
-using Flight.Sdk.Message;
 using Jalsavan.Sdk.Trade.TraderObject;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Formats.Csv;
 using InputArgs = Weldalio.Interface.InputArgs;
 using OrderNotifyArgs = Flight.Sdk.Message.OrderNotifyArgs;
-using Weldalio.Sdk.OptionModel;
-using Weldalio.UI.Common.Convert;
-using Weldalio.Core.DataModel.Order.Actions;
-using Weldalio.Sdk.Python;
-using Weldalio.CompositeControl.WeldalioGrid;
 
 namespace Weldalio.CompositeControl.OptionControl
 {

@@ -1,6 +1,5 @@
 using Flight.Base;
 using Weldalio.CompositeControl.WatchAssist;
-using Weldalio.CompositeControl.WatchAssist.Interface;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;

@@ -4,6 +4,8 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Text.Json.Serialization;
+using System;
+using System.Collections.Generic;
 
 namespace Weldalio.CompositeControl.OptionControl
 {

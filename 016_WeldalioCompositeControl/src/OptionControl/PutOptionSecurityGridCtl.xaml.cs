@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Modules;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

@@ -3,7 +3,6 @@ namespace Weldalio.CompositeControl.OptionControl
     using Flight.Base;
     using Weldalio.Core;
     using Weldalio.UI;
-    using Weldalio.UI.Utils;
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Weldalio.Core.DataModel;
-using Weldalio.Flight.Business;
 using Weldalio.Interface;
 using Weldalio.UI.Commands;
 using Weldalio.Util;

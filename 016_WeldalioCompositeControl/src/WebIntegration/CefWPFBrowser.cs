@@ -21,7 +21,6 @@ using Weldalio.Interface;
 using HwndHost = CefSharp.Wpf.HwndHost;
 using System.Timers;
 using System.IO;
-using Weldalio.CompositeControl.WebIntegration.Property;
 using Weldalio.UI;
 using System.Text.RegularExpressions;
 using System.Threading;

@@ -9,9 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Weldalio.Util;
-using Weldalio.Configurations;
 using Weldalio.Core;
-using Weldalio.Core.Utility;
 
 namespace Weldalio.CompositeControl.WebIntegration
 {

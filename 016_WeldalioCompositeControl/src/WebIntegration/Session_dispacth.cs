@@ -1,7 +1,6 @@
 using CefSharp;
 using System.Windows.Threading;
 using CefSharp.Wpf;
-using Weldalio.Core.Utils;
 using Weldalio.Core;
 using System.Threading;
 using System.Windows;

@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using CefSharp;
 using Flight.Base;
 using Flight.Sdk;
-using Flight.Sdk.Business;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Interface.Rpc;
@@ -15,7 +14,6 @@ using Weldalio.UI;
 using Weldalio.UI.StandardWindows;
 using Weldalio.Util;
 using Jalsavan.Sdk;
-using static Weldalio.Sdk.OptionPageHelper;
 
 namespace Weldalio.CompositeControl.WebIntegration
 {

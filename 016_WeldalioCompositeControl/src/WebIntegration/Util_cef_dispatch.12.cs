@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Interface;
-using Weldalio.Sdk.Jsb;
 using Weldalio.Sdk.Monitor;
 using Weldalio.Sdk.Warn;
 using Weldalio.UI;

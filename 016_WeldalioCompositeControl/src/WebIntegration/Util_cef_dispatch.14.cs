@@ -1,9 +1,7 @@
 using CefSharp;
 using Weldalio.Core;
-using Weldalio.UI.Base;
 using System.Collections.Concurrent;
 using Thread = System.Threading.Thread;
-using EV;
 using System.Windows;
 
 namespace Weldalio.CompositeControl.WebIntegration

@@ -5,7 +5,6 @@ using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using Weldalio.Ansy;
 using CefSharp;
 using System.Runtime.CompilerServices;
 

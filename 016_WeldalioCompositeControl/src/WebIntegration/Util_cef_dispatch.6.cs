@@ -1,6 +1,4 @@
 using CefSharp;
-using Weldalio.CefCenter;
-using Weldalio.CompositeControl.WebContainer;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using CefSharp;
-using Weldalio.CompositeControl.Community;
 using Weldalio.Sdk;
 using Weldalio.UI.StandardWindows;
 using Weldalio.Util;

@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.DataModel.List;
 using Weldalio.Util;
 using CefSharp;
 using CefSharp.Wpf;
@@ -16,7 +15,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using Weldalio.UI.Controls;
 using Weldalio.CompositeControl.DrawLineTool;
-using flight.Client.WebIntegration;
 using Jalsavan.Sdk;
 
 namespace Weldalio.CompositeControl.WebIntegration

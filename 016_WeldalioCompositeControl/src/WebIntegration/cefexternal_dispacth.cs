@@ -18,11 +18,9 @@ using System.IO;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Theming;
 using System.Windows.Controls.Primitives;
-using Weldalio.Util.UtilLog;
 using System.Net.Http.Json;
 using System.Text.Json;
 using System.Dynamic;
-using Weldalio.UIDesign;
 using System.Runtime.Serialization.Json;
 
 

@@ -2,12 +2,10 @@ using System;
 using System.Collections.Generic;
 using CefSharp;
 using System.Windows;
-using Weldalio.CefService;
 using Microsoft.Win32;
 using Weldalio.UI.Theming;
 using Weldalio.UI.Controls;
 using System.Windows.Threading;
-using Weldalio.UI.Controls.Animation;
 using System.Runtime.CompilerServices;
 
 namespace Weldalio.CompositeControl.WebIntegration

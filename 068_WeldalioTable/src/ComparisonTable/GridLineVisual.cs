@@ -1,5 +1,4 @@
 using Weldalio.UI;
-using Weldalio.UI.Shapes;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

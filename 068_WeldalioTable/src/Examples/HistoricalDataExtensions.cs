@@ -1,5 +1,4 @@
 using System;
-using Weldalio.Table.Abstractions.Services;
 
 namespace Weldalio.Table.Examples
 {

@@ -1,4 +1,3 @@
-using Weldalio.CompositeControl.FlightBussinessControl.Time.Base;
 using Weldalio.Util;
 using System;
 

@@ -1,6 +1,5 @@
 using System;
 using Weldalio.Table.Core.ViewModels.Data;
-using Weldalio.Table.Core.ViewModels.Components;
 
 namespace Weldalio.Table.Core.Common
 {

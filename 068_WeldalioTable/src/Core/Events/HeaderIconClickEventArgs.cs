@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using Weldalio.Table.Core.Configuration;
 using Weldalio.Table.Core.ViewModels;
 
 namespace Weldalio.Table.Core.Events

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using Weldalio.Table.Core.Configuration;
 using Weldalio.Table.Core.Rendering.Cell;
 using Weldalio.Table.Core.Table.Sorting;
 using Weldalio.Table.Core.ViewModels;

@@ -12,9 +12,7 @@ using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.Widgets.WeldalioTable.InternalModule.Base;
-using Weldalio.Widgets.WeldalioTable.InternalModule.ViewCalculator;
 using Weldalio.DataModel.Business;
-using Weldalio.Table.ZenleTor.InternalModule.ViewCalculator;
 using Weldalio.Table.ZenleTor.InternalModule.Visuals;
 using Weldalio.UI.Controls;
 

@@ -1,4 +1,3 @@
-using Weldalio.Component.Basic.DataGrid;
 using Weldalio.UI;
 using System.Collections.Generic;
 using System.Windows;

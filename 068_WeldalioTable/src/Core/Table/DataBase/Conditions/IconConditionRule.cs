@@ -1,5 +1,4 @@
 using System;
-using Weldalio.Table.Core.Enums;
 using Weldalio.Table.Core.Table.DataBase.Conditions;
 using Weldalio.Table.Core.ViewModels.Data;
 

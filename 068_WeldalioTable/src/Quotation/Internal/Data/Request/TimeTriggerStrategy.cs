@@ -1,7 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
 using Weldalio.Core;
-using Weldalio.Table.Quotation.TableStyle;
 
 namespace Weldalio.Table.Quotation.Internal.Data.Request
 {

@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using Weldalio.Table.BaseModel;
+
+namespace Weldalio.Table
+{
+    /// <summary>
+    /// The header schemes (column lists) of the tables: per block, per grid and the favourites'.
+    /// </summary>
+    public interface IHeadSchemeInterface
+    {
+        List<IDDtos> GetBlockItems(int id);
+
+        List<IDDtos> GetDefaultBlockItems(int id);
+
+        void SetBlockItems(int id, List<IDDtos> def, TableGridIdentity identity = null);
+
+        void SetDefaultBlockItems(int id, List<IDDtos> def);
+
+        void RemoveBlockItems(int id);
+
+        List<IDDtos> GetItemsDefs(string type);
+
+        List<IDDtos> GetItemsDefs(TableGridIdentity type);
+
+        List<IDDtos> GetItemsSystemDefs(TableGridIdentity type);
+
+        List<IDDtos> GetSystemItemsDefs(TableGridIdentity type);
+
+        /// <summary>
+        /// The favourites' schemes, id to name.
+        /// </summary>
+        Dictionary<string, string> GetFavoriteSchemes();
+
+        /// <summary>
+        /// The header group id of the favourites tables.
+        /// </summary>
+        string GetFavoriteType();
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+
+namespace Weldalio.Widgets.WeldalioTable.InternalModule.Base
+{
+    /// <summary>
+    /// A row of a table that shows a control of its own (ModuleType) instead of cells; the table
+    /// creates one control per Id and binds it to DataContext.
+    /// </summary>
+    public class CustomModelBase
+    {
+        public Guid Id { get; set; } = Guid.NewGuid();
+
+        public Type ModuleType { get; set; }
+
+        public object DataContext { get; set; }
+
+        public int RowHeight { get; set; }
+
+        public bool IsVisible { get; set; }
+    }
+}
