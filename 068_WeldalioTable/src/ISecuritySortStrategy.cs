@@ -20,7 +20,7 @@ namespace Weldalio.Table
     /// The page of a sorted list that the sort strategies return (net48 has no static interface
     /// members to hold it).
     /// </summary>
-    internal static class SecuritySortRange
+    public static class SecuritySortRange
     {
         /// <summary>
         /// The securities from begin, at most count of them; a begin past the end gives none.

@@ -82,9 +82,20 @@ namespace Weldalio.Sdk
         /// used to test whether another program has registered a combination; a name may stand
         /// for more than one code (the digit row and the number pad).
         /// </summary>
-        public static readonly Dictionary<int, string> InpuKeyForRegisterDic =
-            KeyAndStringConvertDic.ToDictionary(kv => KeyInterop.VirtualKeyFromKey(kv.Key), kv => kv.Value)
-                .Concat(Enumerable.Range(1, 12).ToDictionary(i => KeyInterop.VirtualKeyFromKey(Key.F1 + i - 1), i => "F" + i))
-                .ToDictionary(kv => kv.Key, kv => kv.Value);
+        public static readonly Dictionary<int, string> InpuKeyForRegisterDic = new Dictionary<int, string>
+        {
+            { 0x1B, "Esc" }, { 0x0D, "Enter" }, { 0x09, "Tab" }, { 0x2D, "Insert" }, { 0x2E, "Delete" },
+            { 0x24, "Home" }, { 0x23, "End" }, { 0x21, "PageUp" }, { 0x22, "PageDown" },
+            { 0x26, "Up" }, { 0x28, "Down" }, { 0x25, "Left" }, { 0x27, "Right" },
+            { 0x20, "Space" }, { 0x08, "Backspace" },
+            { 0xBC, "," }, { 0xBE, "." }, { 0xBD, "-" }, { 0xBB, "=" }, { 0xBF, "/" }, { 0xBA, ";" },
+            { 0xDE, "'" }, { 0xDB, "[" }, { 0xDD, "]" }, { 0xDC, "\\" }, { 0xC0, "`" },
+            { 0x30, "0" }, { 0x31, "1" }, { 0x32, "2" }, { 0x33, "3" }, { 0x34, "4" },
+            { 0x35, "5" }, { 0x36, "6" }, { 0x37, "7" }, { 0x38, "8" }, { 0x39, "9" },
+            { 0x60, "0" }, { 0x61, "1" }, { 0x62, "2" }, { 0x63, "3" }, { 0x64, "4" },
+            { 0x65, "5" }, { 0x66, "6" }, { 0x67, "7" }, { 0x68, "8" }, { 0x69, "9" },
+            { 0x70, "F1" }, { 0x71, "F2" }, { 0x72, "F3" }, { 0x73, "F4" }, { 0x74, "F5" }, { 0x75, "F6" },
+            { 0x76, "F7" }, { 0x77, "F8" }, { 0x78, "F9" }, { 0x79, "F10" }, { 0x7A, "F11" }, { 0x7B, "F12" },
+        };
     }
 }

@@ -1,0 +1,14 @@
+namespace Weldalio.Table.Core.ViewModels.Data
+{
+    public enum CellState
+    {
+        Normal,
+        Selected,
+    }
+
+    public enum RowState
+    {
+        Normal,
+        Selected,
+    }
+}
