@@ -53,7 +53,7 @@ namespace Weldalio.Sdk
             {
                 WeldalioIcon up_icon = new WeldalioIcon("DrawingGroup.Up")
                 {
-                    SizePattern = IconSizePattern.Normal
+                    SizePattern = IconSizePattern.Control
                 };
                 up_button.Content = new Label()
                 { 
@@ -88,7 +88,7 @@ namespace Weldalio.Sdk
             {
                 WeldalioIcon down_icon = new WeldalioIcon("DrawingGroup.Down")
                 {
-                    SizePattern = IconSizePattern.Normal
+                    SizePattern = IconSizePattern.Control
                 };
                 up_button.Content = new Label()
                 {

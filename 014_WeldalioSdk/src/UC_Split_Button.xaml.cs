@@ -27,7 +27,7 @@ namespace Weldalio.Sdk
             };
             WeldalioIcon drop_icon = new WeldalioIcon("DrawingGroup.Evenodd")
             {
-                SizePattern= IconSizePattern.Middle,
+                SizePattern= IconSizePattern.ControlMedium,
                 IconStretch= Stretch.None
             };
             DropDownButton.Content = drop_icon;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Weldalio.Core.DataModel;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.B2BSdk
 {

@@ -13,13 +13,21 @@ namespace Microsoft.Expression.Media
 
 namespace Microsoft.Expression.Controls
 {
-    public sealed class Callout : ContentControl
+    /// <summary>A content control drawn as a filled, outlined shape (the base of Callout).</summary>
+    public abstract class CompositeContentShape : ContentControl
     {
         public static readonly DependencyProperty FillProperty = DependencyProperty.Register(
-            nameof(Fill), typeof(Brush), typeof(Callout), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
+            nameof(Fill), typeof(Brush), typeof(CompositeContentShape), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
 
         public static readonly DependencyProperty StrokeProperty = DependencyProperty.Register(
-            nameof(Stroke), typeof(Brush), typeof(Callout), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
+            nameof(Stroke), typeof(Brush), typeof(CompositeContentShape), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
+
+        public Brush Fill { get => (Brush)GetValue(FillProperty); set => SetValue(FillProperty, value); }
+        public Brush Stroke { get => (Brush)GetValue(StrokeProperty); set => SetValue(StrokeProperty, value); }
+    }
+
+    public sealed class Callout : CompositeContentShape
+    {
 
         public static readonly DependencyProperty AnchorPointProperty = DependencyProperty.Register(
             nameof(AnchorPoint), typeof(Point), typeof(Callout), new FrameworkPropertyMetadata(default(Point), FrameworkPropertyMetadataOptions.AffectsRender));
@@ -27,8 +35,6 @@ namespace Microsoft.Expression.Controls
         public static readonly DependencyProperty CalloutStyleProperty = DependencyProperty.Register(
             nameof(CalloutStyle), typeof(CalloutStyle), typeof(Callout), new FrameworkPropertyMetadata(CalloutStyle.Rectangle, FrameworkPropertyMetadataOptions.AffectsRender));
 
-        public Brush Fill { get => (Brush)GetValue(FillProperty); set => SetValue(FillProperty, value); }
-        public Brush Stroke { get => (Brush)GetValue(StrokeProperty); set => SetValue(StrokeProperty, value); }
         public Point AnchorPoint { get => (Point)GetValue(AnchorPointProperty); set => SetValue(AnchorPointProperty, value); }
         public CalloutStyle CalloutStyle { get => (CalloutStyle)GetValue(CalloutStyleProperty); set => SetValue(CalloutStyleProperty, value); }
 

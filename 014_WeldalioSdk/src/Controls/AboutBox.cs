@@ -29,7 +29,7 @@ namespace Weldalio.Sdk.Controls
 
             aboutDock.AddChild(new WeldalioIcon("big_logo", BrushKeys.DataRise, BrushKeys.DataRise)
             {
-                SizePattern = IconSizePattern.Size8,
+                SizePattern = IconSizePattern.LargeLogo,
                 IsEnableHoverChange = false
             }, Dock.Top);
 

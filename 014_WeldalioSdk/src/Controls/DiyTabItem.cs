@@ -111,7 +111,7 @@ namespace Weldalio.Sdk.Controls
                 }
                 else IconImg = new Label
                 {
-                    Content = new WeldalioIconConst("DrawingGroup.DefaultBrowser") { SizePattern = IconSizePattern.Size11 },
+                    Content = new WeldalioIconConst("DrawingGroup.DefaultBrowser") { SizePattern = IconSizePattern.Mini },
                     Width = 20,
                     Height = 20,
                     Visibility = Visibility.Visible,
@@ -176,7 +176,7 @@ namespace Weldalio.Sdk.Controls
                 // Any AppType except -1 treats ImageString as an icon resource key; -1 treats it
                 // as base64 image bytes.
                 if (AppType != -1)//微型应用
-                    IconImg.Content = new WeldalioIconConst(ImageString) { SizePattern = IconSizePattern.Size11 };
+                    IconImg.Content = new WeldalioIconConst(ImageString) { SizePattern = IconSizePattern.Mini };
                 else
                 {//系统小程序
                     using (var ms = new MemoryStream(Convert.FromBase64String(ImageString)))
@@ -185,7 +185,7 @@ namespace Weldalio.Sdk.Controls
             }
             catch (Exception)
             {
-                IconImg.Content = new WeldalioIconConst("DrawingGroup.DefaultBrowser") { SizePattern = IconSizePattern.Size11 };
+                IconImg.Content = new WeldalioIconConst("DrawingGroup.DefaultBrowser") { SizePattern = IconSizePattern.Mini };
             }
         }
         private void SetDefaultImage(MemoryStream ms)

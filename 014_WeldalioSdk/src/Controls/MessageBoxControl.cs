@@ -234,7 +234,7 @@ namespace Weldalio.Sdk.Controls
             var weldalioIcon = new WeldalioIcon("DrawingGroup.About",
                 IndexedPalette.IndexToBrushKey(4), IndexedPalette.IndexToBrushKey(4))
             {
-                SizePattern = IconSizePattern.IconNBiggerStandardSize,
+                SizePattern = IconSizePattern.Bigger,
                 Margin = new Thickness(35, 0, 0, 0)
             };
             main_panel.Children.Add(weldalioIcon);

@@ -201,6 +201,21 @@ namespace Weldalio.UI.Controls
         }
     }
 
+    public static class GridChildExtension
+    {
+        /// <summary>
+        /// Adds the element at a zero-based column and row, spanning one cell unless told otherwise.
+        /// </summary>
+        public static void AddChild(this Grid grid, UIElement element, int column, int row, int column_span = 1, int row_span = 1)
+        {
+            Grid.SetColumn(element, column);
+            Grid.SetRow(element, row);
+            Grid.SetColumnSpan(element, column_span);
+            Grid.SetRowSpan(element, row_span);
+            grid.Children.Add(element);
+        }
+    }
+
     public static class UserControlExtension
     {
         public static void SetBackgroundKey(this UserControl user_control, string background_key)

@@ -294,7 +294,19 @@ namespace Weldalio.UI.Controls
 
         private void OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key != Key.Escape || !CanEscapeClose)
+            if (CanEscapeClose)
+            {
+                HandleEscape(sender, e);
+            }
+        }
+
+        /// <summary>
+        /// Closes the window on Escape (or raises EscCloseWindowEvent); windows that always close
+        /// on Escape add it to their PreviewKeyDown.
+        /// </summary>
+        public void HandleEscape(object sender, KeyEventArgs e)
+        {
+            if (e.Key != Key.Escape)
             {
                 return;
             }
