@@ -17,7 +17,7 @@ using Weldalio.Interface;
 using System.Threading.Tasks;
 namespace Weldalio.CompositeControl.WebIntegration
 {
-    public class Util_cef_dispatch : base_cef_dispatch
+    public partial class Util_cef_dispatch : base_cef_dispatch
     {
         /// <summary>
         /// 发送命令

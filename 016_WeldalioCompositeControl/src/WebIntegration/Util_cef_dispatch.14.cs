@@ -17,20 +17,6 @@ namespace Weldalio.CompositeControl.WebIntegration
             public string query { get; set; }
         }
 
-        private class ElfBase
-        {
-            public string stock { get; set; }
-            public string showcode { get; set; }
-            public string name { get; set; }
-            public string py { get; set; }
-            public string pyjc { get; set; }
-        }
-
-        private class ElfWithMarket : ElfBase
-        {
-            public string market { get; set; }
-        }
-
         private class CodeListItemWrapper
         {
             public CodeListItem Item { get; set; }

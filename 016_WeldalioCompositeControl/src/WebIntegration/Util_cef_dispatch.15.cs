@@ -12,12 +12,7 @@ namespace Weldalio.CompositeControl.WebIntegration
 {
     public partial class Util_cef_dispatch : base_cef_dispatch
     {
-        public override string name => "UtilExternal";
         public override bool isAsync => false;
-        public Util_cef_dispatch(CefWPFBrowser webbrowser) : base(webbrowser)
-        {
-            
-        }
 
         public void setData(object jsion_str)
         {

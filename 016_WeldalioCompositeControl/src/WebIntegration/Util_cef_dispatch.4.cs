@@ -8,7 +8,7 @@ using CefSharp;
 
 namespace Weldalio.CompositeControl.WebIntegration
 {
-	public class Util_cef_dispatch : base_cef_dispatch
+	public partial class Util_cef_dispatch : base_cef_dispatch
 	{
 		public void registerSuccess(dynamic dictionary = null)
 		{

@@ -195,13 +195,21 @@ namespace Weldalio.UI.Controls
             dock_panel.Children.Add(element);
         }
 
+        /// <summary>
+        /// The name the trading controls dock their children by; the same as AddChild.
+        /// </summary>
+        public static void AddChildFLight(this DockPanel dock_panel, UIElement element, Dock dock)
+        {
+            dock_panel.AddChild(element, dock);
+        }
+
         public static void SetBackgroundKey(this DockPanel dock_panel, string background_key)
         {
             dock_panel.SetResourceReference(DockPanel.BackgroundProperty, background_key);
         }
     }
 
-    public static class GridChildExtension
+    public static class GridExtension
     {
         /// <summary>
         /// Adds the element at a zero-based column and row, spanning one cell unless told otherwise.
@@ -213,6 +221,14 @@ namespace Weldalio.UI.Controls
             Grid.SetColumnSpan(element, column_span);
             Grid.SetRowSpan(element, row_span);
             grid.Children.Add(element);
+        }
+
+        /// <summary>
+        /// The name the trading controls add their grid children by; the same as AddChild.
+        /// </summary>
+        public static void AddChildFLight(this Grid grid, UIElement element, int column, int row, int column_span = 1, int row_span = 1)
+        {
+            grid.AddChild(element, column, row, column_span, row_span);
         }
     }
 
