@@ -29,6 +29,11 @@ namespace Weldalio.ContextImpl
         public IntPtr EmbedHwnd { get; set; }
 
         /// <summary>
+        /// Lumi是否已嵌入：有嵌入句柄即为嵌入
+        /// </summary>
+        public bool IsEmbed => EmbedHwnd != IntPtr.Zero;
+
+        /// <summary>
         /// 爪机是否运行
         /// </summary>
         public bool IsLumiRun => false;

@@ -6,6 +6,7 @@ using Weldalio.Core;
 using System;
 using Weldalio.Sdk;
 using Weldalio.DataModel.Business;
+using LimitState = Weldalio.Context.LimitState;
 
 namespace Weldalio.ContextImpl
 {

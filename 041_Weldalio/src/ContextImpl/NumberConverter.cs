@@ -42,10 +42,11 @@ namespace Weldalio.ContextImpl
 
         private CultureInfo GetCurrentCultureInfo(CultureInfo cultureInfo)
         {
-            // A null culture falls back to the current UI language, built anew on each call.
+            // A null culture falls back to the current UI language (zh_cn, en_us, zh_tw), built
+            // anew on each call.
             if(cultureInfo == null)
             {
-                return new CultureInfo(Languages.CurrentLanguage.GetDescription());
+                return new CultureInfo(Languages.CurrentLanguageID.Replace('_', '-'));
             }
             return cultureInfo;
         }

@@ -2,6 +2,9 @@ using Weldalio.Context;
 using Weldalio.Context.Tools;
 using Weldalio.Util;
 using IIniFileHelper = Weldalio.Context.Tools.IIniFileHelper;
+using JsonHelper = Weldalio.Context.Tools.JsonHelper;
+using CollectionExtension = Weldalio.Context.Tools.CollectionExtension;
+using GarvitiaBase64 = Weldalio.Context.Tools.GarvitiaBase64;
 
 namespace Weldalio.ContextImpl
 {

@@ -1,4 +1,5 @@
 using System;
+using Weldalio.Sdk;
 
 namespace Weldalio.Context.Misc
 {
