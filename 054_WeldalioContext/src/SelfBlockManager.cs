@@ -73,7 +73,7 @@ namespace Weldalio.Context
                         }
                     }
                 }
-                else if (data.Action == BlockListChangedAction.Delete)
+                else if (data.Action == BlockListChangedAction.Remove)
                 {
                     if (BlockDeleted != null)
                     {
