@@ -1,5 +1,3 @@
-using Weldalio.UI.Controls.Sdk.HorizontalColorPicker;
-using Weldalio.UI.Controls.Sdk.Util;
 using System;
 using System.Windows;
 using System.Windows.Controls;

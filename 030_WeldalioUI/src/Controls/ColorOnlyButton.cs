@@ -1,5 +1,3 @@
-using Weldalio.UI.Controls.Editor;
-using Weldalio.UI.Controls.Sdk.HorizontalColorPicker;
 using System;
 using System.Windows;
 using System.Windows.Controls;

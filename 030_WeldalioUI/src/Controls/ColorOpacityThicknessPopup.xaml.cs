@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Forms;
 using Weldalio.UI.Controls;
-using Weldalio.UnifiedControl.Sdk;
 using System.Windows.Controls.Primitives;
 using System.Windows.Shapes;
 using System.Windows.Controls;

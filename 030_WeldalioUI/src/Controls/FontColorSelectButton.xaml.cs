@@ -1,4 +1,3 @@
-using Weldalio.UnifiedControl.Sdk;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -93,12 +93,13 @@ namespace Weldalio.UI.Controls
         /// </summary>
         public int LineThickness
         {
-            // Always at least 1; the popup list index is the thickness minus one.
+            // Always at least 1; the popup list holds thicknesses 2 to 5, so its index is the
+            // thickness minus two.
             get { return _lineThickness; }
             set
             {
-                // Values from 1 upward map to list index value-1, so list items must be ordered by
-                // thickness starting at 1.
+                // Values from 2 upward map to list index value-2 (the items are tagged 2 to 5); 1 and
+                // values past the list select no item.
                 if (value > 0)
                 {
                     _lineThickness = value;
@@ -108,7 +109,7 @@ namespace Weldalio.UI.Controls
                         // Changing the index raises ListBox_SelectionChanged, which sets
                         // LineThickness again with the same value and fires
                         // LineThicknessChangedEvent.
-                        _thicknessPopup.ThicknessLB.SelectedIndex = value - 1;
+                        _thicknessPopup.ThicknessLB.SelectedIndex = value - 2;
                     }
                 }
                 else
