@@ -21,7 +21,7 @@ namespace Weldalio.Sdk.StockWarn.Core.Conditions.Builtin
         /// <summary>
         /// Null, unlike the quote conditions, so catalogue code must handle a missing entry.
         /// </summary>
-        public Weldalio.Sdk.StockWarn.Core.Abstractions.LocalConditionInfo CatalogInfo => null;
+        public LocalConditionInfo CatalogInfo => null;
         public string DefaultValue(QuoteSnapshot snapshot, int priceDecimals) => "0.00";
     }
 }
