@@ -172,7 +172,7 @@ namespace Weldalio.DataVisualization
                 return;
             if (e.PineScript == null)
                 return;
-            if (e.ChangeType == PineScriptChangeType.Update)
+            if (e.ChangeType == PineScriptChangeType.Updated)
             {
                 //主图部分
                 foreach (var item in candlePack.currentMainIndicators)

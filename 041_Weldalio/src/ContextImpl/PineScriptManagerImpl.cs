@@ -23,7 +23,7 @@ namespace Weldalio.ContextImpl
         {
             // A null script with the single change name "Install" tells listeners to reload
             // everything rather than one script.
-            ScriptChanged?.Invoke(this, new PineScriptChangedEventArgs(PineScriptChangeType.Update, null, new List<string>() { "Install" }));
+            ScriptChanged?.Invoke(this, new PineScriptChangedEventArgs(PineScriptChangeType.Updated, null, new List<string>() { "Install" }));
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace Weldalio.ContextImpl
                 WeldalioUserScripts.Remove(script);
                 // Listeners are told before the file is removed, so they can still read the
                 // script's Type and ID.
-                ScriptChanged?.Invoke(this, new PineScriptChangedEventArgs(PineScriptChangeType.Delete, script, new List<string>()));
+                ScriptChanged?.Invoke(this, new PineScriptChangedEventArgs(PineScriptChangeType.Deleted, script, new List<string>()));
                 // The path comes from the script's current Type, so the file deleted is the one
                 // UpdateScript last wrote for that Type.
                 WeldalioFileHelper.Delete(GetScriptPath(script));
@@ -151,7 +151,7 @@ namespace Weldalio.ContextImpl
                     // If Type changed in this call, the file is written under the new Type's
                     // folder and any copy in the old folder is left behind.
                     WeldalioFileHelper.WriteAllText(GetScriptPath(script), jsonString);
-                    ScriptChanged?.Invoke(this, new PineScriptChangedEventArgs(PineScriptChangeType.Update, script, changedArgs));
+                    ScriptChanged?.Invoke(this, new PineScriptChangedEventArgs(PineScriptChangeType.Updated, script, changedArgs));
                 }
                 return true;
             }
