@@ -24,7 +24,7 @@ namespace Weldalio.Widgets
                 // The position comes from the OS cursor instead of drag event arguments, so this
                 // works while a drag is in progress. If GetCursorPos fails, nothing is drawn for
                 // that frame.
-                if (WinApi.GetCursorPos(out mouse_pos))
+                if (WinApi.GetCursorPos(ref mouse_pos))
                 {
                     var point = PointFromScreen(new Point(mouse_pos.x, mouse_pos.y));
                     var rect = new Rect(point.X, point.Y, mDraggedElement.ActualWidth, mDraggedElement.ActualHeight);
