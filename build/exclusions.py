@@ -89,7 +89,7 @@ def prune_one(project):
             m = ERROR.match(line.strip())
             if not m:
                 continue
-            path = re.sub(r"^([0-9]{3}_[^/]+/)obj/[^/]+/[^/]+/", r"\1", m.group(1))  # a part project's own obj folder
+            path = re.sub(r"^([0-9]{3}_[^/]+/)obj/[^/]+/(net[^/]*/)?", r"\1", m.group(1))  # a part project's own obj folder
             path = re.sub(r"\.g(\.i)?\.cs$", ".xaml", path)  # errors in the code generated from a .xaml
             if path not in failing:
                 failing[path] = short(m.group(3), m.group(4))
