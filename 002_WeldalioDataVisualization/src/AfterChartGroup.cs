@@ -6,13 +6,10 @@ using System.Windows.Input;
 
 using Weldalio.Core;
 using Weldalio.Core.Periods;
-using Weldalio.Net;
 using Weldalio.Sdk;
 using System.Threading.Tasks;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Context;
-using Weldalio.DataVisualization.Extension;
-using Weldalio.DataVisualization.YAxisTextBoxes;
 using Weldalio.Context.Misc;
 using Weldalio.LayoutManager;
 using Weldalio.Core.Protocols;
@@ -221,7 +218,7 @@ namespace Weldalio.DataVisualization
 
         private void CreateTrendChart()
         {
-            this.OthersTrendPack = new AfterTradingPack(indictorskeys.TrendAndMaPack);
+            this.OthersTrendPack = new AfterTradingPack(IndicatorKeys.TrendAndMaPack);
             this.OthersTrendPack.SetContainer(this.MasterChart);
 
             this.OthersTrendPack.XAxisVisiblity = false;
@@ -235,11 +232,11 @@ namespace Weldalio.DataVisualization
             this.OthersTrendPack.DataHandler.BaseYAxisHandler.RangeChanged += TrendChartGroup_RangeChanged;
             string presentName;
             // A missing key leaves presentName null; the panel is still shown.
-            system_variable_instance.instance.key_to_display_name.TryGetValue(indictorskeys.VolumePack, out presentName);
+            system_variable_instance.instance.key_to_display_name.TryGetValue(IndicatorKeys.VolumePack, out presentName);
 
             // Shown under the after-hours volume key, while the display name is looked up from the
             // regular volume key.
-            this.ShowChart(indictorskeys.AfterVolumePack, presentName, false);
+            this.ShowChart(IndicatorKeys.AfterVolumePack, presentName, false);
         }
 
         private void TrendChartGroup_RangeChanged()

@@ -22,7 +22,7 @@ public class AfterTradingChartGroupModule : ViewableModule
             CastGroup            = WidgetGroups.NoGroup
         };
         ((IRefactoryChartGroup)chartGroup).ChartGroupType = ChartGroupBusType.TradingRoom;
-        ((IindictorKeysSettable)chartGroup).AllIndicatorKeys = new HashSet<string> {indictorskeys.VolumePack};
+        ((IindictorKeysSettable)chartGroup).AllIndicatorKeys = new HashSet<string> {IndicatorKeys.VolumePack};
         ((IRefactoryChartGroup)chartGroup).InitializeLayout();
         return chartGroup;
     }

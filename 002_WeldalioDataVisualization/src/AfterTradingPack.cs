@@ -54,7 +54,7 @@ namespace Weldalio.DataVisualization
         {
             base.InitVisual();
 
-            bindChart.AdjustVisuals(_trendPolylinePlotter, VisualType.Trend);
+            bindChart.AdjustVisuals(_trendPolylinePlotter, VisualType.MainVisual);
         }
         private void PlotterInit()
         {

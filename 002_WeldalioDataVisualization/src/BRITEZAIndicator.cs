@@ -21,6 +21,7 @@ using Weldalio.UI;
 using Weldalio.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Weldalio.Widgets;
 using BrushKeys = Weldalio.UI.BrushKeys;
 using Theme = Weldalio.UI.Theme;
 

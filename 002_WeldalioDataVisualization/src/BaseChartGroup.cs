@@ -35,13 +35,13 @@ namespace Weldalio.DataVisualization
         /// </summary>
         private static List<string> IndicatorComboBoxUnSupportedPackKeys { get; } = new List<string>
         {
-            indictorskeys.candle_volume_pack,
-            indictorskeys.BigVolumePack,
-            indictorskeys.TASVolumePack,
-            indictorskeys.CandleTASVolumePack,
-            indictorskeys.VolumePack,
-            indictorskeys.Trend9ZhuanPack,
-            indictorskeys.TrendAiTopBottom
+            IndicatorKeys.candle_volume_pack,
+            IndicatorKeys.BigVolumePack,
+            IndicatorKeys.TASVolumePack,
+            IndicatorKeys.CandleTASVolumePack,
+            IndicatorKeys.VolumePack,
+            IndicatorKeys.Trend9ZhuanPack,
+            IndicatorKeys.TrendAiTopBottom
         };
 
         /// <summary>
@@ -51,15 +51,15 @@ namespace Weldalio.DataVisualization
         private static Dictionary<string, string> _redAdornerPackToKey = new Dictionary<string, string>
         {
             {
-                indictorskeys.TrendAiTopBottom,
+                IndicatorKeys.TrendAiTopBottom,
                 "function_set/information/ai_top_bottom_no_show_version"
             },
             {
-                indictorskeys.CandleMainCapitalPack,
+                IndicatorKeys.CandleMainCapitalPack,
                 "function_set/information/main_capital_first_show_version"
             },
             {
-                indictorskeys.CandleMagicWavePack,
+                IndicatorKeys.CandleMagicWavePack,
                 "function_set/information/magic_wave_first_show_version"
             }
         };
@@ -1401,8 +1401,8 @@ namespace Weldalio.DataVisualization
             {
                 foreach (var item in AllDeputyToggleBtnList)
                 {
-                    if ((item.Tag as IndicatorInfo).PackKey == indictorskeys.FutureQZXVolumePack ||
-                        (item.Tag as IndicatorInfo).PackKey == indictorskeys.CandleFutureQZXPack)
+                    if ((item.Tag as IndicatorInfo).PackKey == IndicatorKeys.FutureQZXVolumePack ||
+                        (item.Tag as IndicatorInfo).PackKey == IndicatorKeys.CandleFutureQZXPack)
                     {
                         // A button this method unchecks is remembered and rechecked when a
                         // matching security returns. A button the user unchecked stays off.
@@ -1420,8 +1420,8 @@ namespace Weldalio.DataVisualization
             {
                 foreach (var item in AllDeputyToggleBtnList)
                 {
-                    if ((item.Tag as IndicatorInfo).PackKey == indictorskeys.FutureQZXVolumePack ||
-                        (item.Tag as IndicatorInfo).PackKey == indictorskeys.CandleFutureQZXPack)
+                    if ((item.Tag as IndicatorInfo).PackKey == IndicatorKeys.FutureQZXVolumePack ||
+                        (item.Tag as IndicatorInfo).PackKey == IndicatorKeys.CandleFutureQZXPack)
                     {
                         if (isQzxAutoClose)
                         {
@@ -1437,8 +1437,8 @@ namespace Weldalio.DataVisualization
             // TAS buttons are always hidden and unchecked here.
             foreach (var item in AllDeputyToggleBtnList)
             {
-                if ((item.Tag as IndicatorInfo).PackKey == indictorskeys.TASVolumePack ||
-                    (item.Tag as IndicatorInfo).PackKey == indictorskeys.CandleTASVolumePack)
+                if ((item.Tag as IndicatorInfo).PackKey == IndicatorKeys.TASVolumePack ||
+                    (item.Tag as IndicatorInfo).PackKey == IndicatorKeys.CandleTASVolumePack)
                 {
                     if (item.IsChecked == true)
                     {
@@ -1448,8 +1448,8 @@ namespace Weldalio.DataVisualization
 
                     item.Visibility = Visibility.Collapsed;
                 }
-                else if ((item.Tag as IndicatorInfo).PackKey == indictorskeys.PositionPack ||
-                         (item.Tag as IndicatorInfo).PackKey == indictorskeys.CandlePositionPack)
+                else if ((item.Tag as IndicatorInfo).PackKey == IndicatorKeys.PositionPack ||
+                         (item.Tag as IndicatorInfo).PackKey == IndicatorKeys.CandlePositionPack)
                 {
                     // Position buttons show only for futures, spot or options. Elsewhere they are
                     // unchecked, and they are never rechecked.
@@ -1476,7 +1476,7 @@ namespace Weldalio.DataVisualization
             {
                 foreach (var item in AllDeputyToggleBtnList)
                 {
-                    if ((item.Tag as IndicatorInfo).PackKey == indictorskeys.BigVolumePack)
+                    if ((item.Tag as IndicatorInfo).PackKey == IndicatorKeys.BigVolumePack)
                     {
                         if (_isTasMuaulyClose)
                         {
@@ -1492,7 +1492,7 @@ namespace Weldalio.DataVisualization
             {
                 foreach (var item in AllDeputyToggleBtnList)
                 {
-                    if ((item.Tag as IndicatorInfo).PackKey == indictorskeys.BigVolumePack)
+                    if ((item.Tag as IndicatorInfo).PackKey == IndicatorKeys.BigVolumePack)
                     {
                         if (item.IsChecked == true)
                         {
@@ -1515,8 +1515,8 @@ namespace Weldalio.DataVisualization
             {
                 foreach (var item in AllDeputyToggleBtnList)
                 {
-                    if ((item.Tag as IndicatorInfo).PackKey == indictorskeys.VolumePack ||
-                        (item.Tag as IndicatorInfo).PackKey == indictorskeys.candle_volume_pack)
+                    if ((item.Tag as IndicatorInfo).PackKey == IndicatorKeys.VolumePack ||
+                        (item.Tag as IndicatorInfo).PackKey == IndicatorKeys.candle_volume_pack)
                     {
                         if (item.IsChecked == true)
                         {
@@ -1532,8 +1532,8 @@ namespace Weldalio.DataVisualization
             {
                 foreach (var item in AllDeputyToggleBtnList)
                 {
-                    if ((item.Tag as IndicatorInfo).PackKey == indictorskeys.VolumePack ||
-                        (item.Tag as IndicatorInfo).PackKey == indictorskeys.candle_volume_pack)
+                    if ((item.Tag as IndicatorInfo).PackKey == IndicatorKeys.VolumePack ||
+                        (item.Tag as IndicatorInfo).PackKey == IndicatorKeys.candle_volume_pack)
                     {
                         if (isVolumeAutoClose)
                         {
@@ -1768,7 +1768,7 @@ namespace Weldalio.DataVisualization
                     // An HScript formula indicator forces the recalculation below even when no
                     // request is pending.
                     if (item is CandleFormulaDataHandler handler &&
-                        handler._indicatorLanguageType == IndicatorLanguageType.HScript)
+                        handler._indicatorLanguageType == IndicatorLanguageType.MyLanguage)
                     {
                         hasMainIndicator = true;
                     }
@@ -1978,9 +1978,9 @@ namespace Weldalio.DataVisualization
             {
                 selectPackContent = "SCQX";
             }
-            else if (selectPackKey.Equals(Weldalio.Sdk.indictorskeys.CandleBollMelviNexPack))
+            else if (selectPackKey.Equals(Weldalio.Sdk.IndicatorKeys.CandleBollMelviNexPack))
             {
-                selectPackContent = Weldalio.Sdk.indictorskeys.CandleBollMelviNexPack;
+                selectPackContent = Weldalio.Sdk.IndicatorKeys.CandleBollMelviNexPack;
             }
 
             // The layout is read before any change, so the replacement edits the stored layout as
@@ -1988,8 +1988,8 @@ namespace Weldalio.DataVisualization
             var strValue =
                 personal_center.instance.GetLayoutValue(IndicatorGroupName,
                     (this is TrendChartGroup) ? "trend_index" : "candle_index");
-            var btnPackContent = btnPackKey == Weldalio.Sdk.indictorskeys.CandleBollMelviNexPack
-                ? Weldalio.Sdk.indictorskeys.CandleBollMelviNexPack
+            var btnPackContent = btnPackKey == Weldalio.Sdk.IndicatorKeys.CandleBollMelviNexPack
+                ? Weldalio.Sdk.IndicatorKeys.CandleBollMelviNexPack
                 : GetTurnBtnContent(btnPackKey);
             strValue = strValue.Replace(personal_center.instance.resetvalue(btnPackContent),
                 personal_center.instance.resetvalue(selectPackContent));
@@ -2337,11 +2337,11 @@ namespace Weldalio.DataVisualization
         private void SetButton_MouseDown(object sender, MouseButtonEventArgs e)
         {
             BasePack pack = ((Label)sender).Tag as BasePack;
-            if (pack.PackKey.Equals(Sdk.indictorskeys.BigVolumePack))
+            if (pack.PackKey.Equals(Sdk.IndicatorKeys.BigVolumePack))
             {
                 Weldalio.Sdk.BigTransactionThresholdSetting.SingletonThresholdSetting.SetSettingWindowVis();
             }
-            else if (pack.PackKey.Equals(Weldalio.Sdk.indictorskeys.TrendAndMaPack))
+            else if (pack.PackKey.Equals(Weldalio.Sdk.IndicatorKeys.TrendAndMaPack))
             {
                 // Each menu is built on the first click and reused, with PlacementTarget fixed to
                 // that first label.
@@ -2359,7 +2359,7 @@ namespace Weldalio.DataVisualization
                 }
                 trendmenu.IsOpen = true;
             }
-            else if (pack.PackKey.Equals(Weldalio.Sdk.indictorskeys.CandlePack))
+            else if (pack.PackKey.Equals(Weldalio.Sdk.IndicatorKeys.CandlePack))
             {
                 if (candlemenu == null)
                 {
@@ -2386,7 +2386,7 @@ namespace Weldalio.DataVisualization
                 }
                 candlemenu.IsOpen = true;
             }
-            else if (pack.PackKey.Equals(Sdk.indictorskeys.PositionPack))
+            else if (pack.PackKey.Equals(Sdk.IndicatorKeys.PositionPack))
             {
 
             }
@@ -2595,7 +2595,7 @@ namespace Weldalio.DataVisualization
         {
         }
 
-        public virtual void SetKlineType(KLineType kLineType = KLineType.Lump)
+        public virtual void SetKlineType(KLineType kLineType = KLineType.NormalKLine)
         {
         }
 

@@ -53,7 +53,7 @@ namespace Weldalio.DataVisualization
             List<int> paramList;
             // Stops here when the data or the two parameters are not usable; CalcADTMData reads
             // paramList[0] and paramList[1].
-            if (!this.IsDataLegalWithParamsList(indictorskeys.CandleADTMPack, out quoteHistory, out plotRawData, out paramList))
+            if (!this.IsDataLegalWithParamsList(IndicatorKeys.CandleADTMPack, out quoteHistory, out plotRawData, out paramList))
             {
                 return;
             }
@@ -168,8 +168,8 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(_adtmPolylinePlotter, VisualType.Candle, CurdType.Unique);
-            chart.AdjustVisuals(_adtmMaPolylinePlotter, VisualType.Candle, CurdType.Unique);
+            chart.AdjustVisuals(_adtmPolylinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(_adtmMaPolylinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()
@@ -185,7 +185,7 @@ namespace Weldalio.DataVisualization
         private void CreatePolyLineParameter(int index, PolyLineDataSet series_data, List<PolylineParameter> visualParamList)
         {
             PolylineParameter parameter = new PolylineParameter() { isCandle = true };
-            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleADTMPack, this._candleDataHandler.KlinePeriod);
+            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleADTMPack, this._candleDataHandler.KlinePeriod);
             // A hidden line gets no parameter, so its plotter's list stays empty and nothing is
             // drawn for it.
             if (!(lineInfoList[index].IsShow))
@@ -231,12 +231,12 @@ namespace Weldalio.DataVisualization
             // The same list instance is cleared and reused on every call, so callers should not
             // hold on to a previous result.
             this.titleArgsList.Clear();
-            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleADTMPack, this._candleDataHandler.KlinePeriod);
+            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleADTMPack, this._candleDataHandler.KlinePeriod);
             // First title entry shows the two formula parameters, e.g. "(23,8)".
             MainTitleArgs titleArgs = new MainTitleArgs($"({paramList[0]},{paramList[1]})", BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
             this.titleArgsList.Add(titleArgs);
 
-            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleADTMPack, this._candleDataHandler.KlinePeriod);
+            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleADTMPack, this._candleDataHandler.KlinePeriod);
 
             if (lineInfoList[0].IsShow)
             {

@@ -48,7 +48,7 @@ namespace Weldalio.DataVisualization
             this._arSeriesData.Points.Clear();
             this._brSeriesData.Points.Clear();
 
-            if (!this.IsDataLegalWithParamsList(indictorskeys.CandleARBRPack, out var calData, out var plotData, out var paramList))
+            if (!this.IsDataLegalWithParamsList(IndicatorKeys.CandleARBRPack, out var calData, out var plotData, out var paramList))
               return;
 
             if (calData == null || plotData == null) return;
@@ -166,8 +166,8 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(this._arPolylinePlotter, VisualType.VT_Main, CurdType.ICT_PolyLine);
-            chart.AdjustVisuals(this._brPolylinePlotter, VisualType.VT_Main, CurdType.ICT_PolyLine);
+            chart.AdjustVisuals(this._arPolylinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(this._brPolylinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()
@@ -187,7 +187,7 @@ namespace Weldalio.DataVisualization
         {
             var parameter = new PolylineParameter {isCandle = true};
             var lineInfos =
-              Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleARBRPack, this._candleDataHandler.KlinePeriod);
+              Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleARBRPack, this._candleDataHandler.KlinePeriod);
             if (!lineInfos[index].IsShow) return;
             parameter.series_pen = lineInfos[index].pen;
             parameter.plot_area = this.plotAreaData.GetPlotArea();
@@ -229,7 +229,7 @@ namespace Weldalio.DataVisualization
             }
 
             var parameter = Singleton<IndicatorParamterManager>.GetInstance()
-              .GetParamList(indictorskeys.CandleARBRPack, this._candleDataHandler.KlinePeriod);
+              .GetParamList(IndicatorKeys.CandleARBRPack, this._candleDataHandler.KlinePeriod);
 
             this.titleArgsList.Clear();
 
@@ -237,7 +237,7 @@ namespace Weldalio.DataVisualization
             this.titleArgsList.Add(targ);
 
             var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance()
-              .GetLineInfoList(indictorskeys.CandleARBRPack, this._candleDataHandler.KlinePeriod);
+              .GetLineInfoList(IndicatorKeys.CandleARBRPack, this._candleDataHandler.KlinePeriod);
 
             if (lineInfoList[0].IsShow)
             {

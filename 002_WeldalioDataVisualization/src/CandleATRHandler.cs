@@ -10,7 +10,7 @@ using System.Windows;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.DataVisualization.Component;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Sdk.Apm;
 
 namespace Weldalio.DataVisualization
@@ -50,7 +50,7 @@ namespace Weldalio.DataVisualization
             _atrSeriesData.Points.Clear();
             // Both series are cleared first, so when the data check fails the lines are drawn
             // empty rather than keeping stale points.
-            if (!IsDataLegalWithParamsList(Sdk.indictorskeys.CandleATRPack, 
+            if (!IsDataLegalWithParamsList(Sdk.IndicatorKeys.CandleATRPack, 
                 out var calData, out var plotData, out var paramList) || calData == null || plotData == null)
                 return;
             CalcATRData(plotData.points, calData, paramList);
@@ -150,8 +150,8 @@ namespace Weldalio.DataVisualization
         }
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals((Drawing.Interface.IPaintDrawingVisual)_trPolylinePlotter, VisualType.CANDLE_TEC);
-            chart.AdjustVisuals((Drawing.Interface.IPaintDrawingVisual)_atrPolylinePlotter, VisualType.CANDLE_TEC);
+            chart.AdjustVisuals((Drawing.Interface.IPaintDrawingVisual)_trPolylinePlotter, VisualType.MainVisual);
+            chart.AdjustVisuals((Drawing.Interface.IPaintDrawingVisual)_atrPolylinePlotter, VisualType.MainVisual);
         }
         public override void InitVisualParameter()
         {
@@ -165,7 +165,7 @@ namespace Weldalio.DataVisualization
         {
             var srv = new PolylineParameter { isCandle = true };
             var lineInfo_list = Singleton<IndicatorParamterManager>.GetInstance()
-                 .GetLineInfoList(indictorskeys.CandleATRPack, _candleDataHandler.KlinePeriod);
+                 .GetLineInfoList(IndicatorKeys.CandleATRPack, _candleDataHandler.KlinePeriod);
 
             // Line info is looked up by position: 0 is TR and 1 is ATR, matching the index passed
             // by InitVisualParameter. A hidden line gets no parameter and is not drawn.
@@ -204,11 +204,11 @@ namespace Weldalio.DataVisualization
             // The same list instance is cleared and returned on every call, so a caller holding an
             // earlier result sees it change.
             titleArgsList.Clear();
-            var paramList =  Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleATRPack, _candleDataHandler.KlinePeriod);
+            var paramList =  Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleATRPack, _candleDataHandler.KlinePeriod);
             MainTitleArgs title1 = new MainTitleArgs(string.Format("({0})", paramList[0]), BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
             titleArgsList.Add(title1);
             var lineInfo_list =  Singleton<IndicatorParamterManager>.GetInstance()
-                .GetLineInfoList(indictorskeys.CandleATRPack, _candleDataHandler.KlinePeriod);
+                .GetLineInfoList(IndicatorKeys.CandleATRPack, _candleDataHandler.KlinePeriod);
 
             if (lineInfo_list[0].IsShow)
             {

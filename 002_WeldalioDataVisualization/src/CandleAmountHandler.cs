@@ -11,16 +11,13 @@ using Weldalio.Core.Messaging.Model;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.Logging;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
-using Weldalio.Sdk.Foundation;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
-using Weldalio.Util.Misc;
 using System.Windows.Controls;
 using Weldalio.Context;
 using GalvoLin.Interface;
@@ -174,7 +171,7 @@ namespace Weldalio.DataVisualization
             // The MA lists must be filled before the loop below, which reads them by index.
             CalcaMa();
 
-            var candleParamList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.candle_amount_pack, _candleDataHandler.KlinePeriod);
+            var candleParamList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.candle_amount_pack, _candleDataHandler.KlinePeriod);
 
             var risebrush = CandleConfig.NormalCandleLineBodyRisePen.Brush;
             var falllbrush = CandleConfig.NormalCandleLineBodyFallPen.Brush;
@@ -289,7 +286,7 @@ namespace Weldalio.DataVisualization
             }
             // Slot 3 of the line info list is the on/off switch for the estimated column. Slots 0
             // to 2 are the MA lines.
-            return result && Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.candle_amount_pack, _candleDataHandler.KlinePeriod)[3].IsShow;
+            return result && Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.candle_amount_pack, _candleDataHandler.KlinePeriod)[3].IsShow;
         }
 
         private void InitMaParam(int index, DateTime dateTime, PolyLineDataSet polyLineData, List<MaForAmountData> amountDatas, ref double max, out double ma)
@@ -315,7 +312,7 @@ namespace Weldalio.DataVisualization
             dic_mavol_list[0].Clear();
             dic_mavol_list[1].Clear();
             dic_mavol_list[2].Clear();
-            var maList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.candle_amount_pack, _candleDataHandler.KlinePeriod);
+            var maList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.candle_amount_pack, _candleDataHandler.KlinePeriod);
             // Only enough candles for the longest MA period are fetched from the cache.
             int max = Math.Max(maList[0], maList[1]);
             max = Math.Max(max, maList[2]);
@@ -329,7 +326,7 @@ namespace Weldalio.DataVisualization
                     volumeList.Add(amount);
                 }
             }
-            var candleParamList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.candle_amount_pack, _candleDataHandler.KlinePeriod);
+            var candleParamList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.candle_amount_pack, _candleDataHandler.KlinePeriod);
             var m5List = new List<double>();
             var m10List = new List<double>();
             var m20List = new List<double>();
@@ -404,7 +401,7 @@ namespace Weldalio.DataVisualization
             // With no data for the date, a single empty gray caption is returned.
             if (amountDic.ContainsKey(dateTime) == false) return new List<MainTitleArgs> { new MainTitleArgs("", BrushKeys.Gray8, default, ChartHelpers.DefaultThickness) };
             var amount = amountDic[dateTime];
-            var candleAmountParamList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.candle_amount_pack, _candleDataHandler.KlinePeriod);
+            var candleAmountParamList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.candle_amount_pack, _candleDataHandler.KlinePeriod);
             var m5 = double.NaN;
             var m10 = double.NaN;
             var m20 = double.NaN;
@@ -435,7 +432,7 @@ namespace Weldalio.DataVisualization
             isRed = amount == lastVolume ? default(bool?) : amount > lastVolume;
             var args = new MainTitleArgs("总金额:" + GetAmountStr(amount), colorIndex, isRed, ChartHelpers.DefaultZeroThickness);
             titleArgsList.Add(args);
-            var paramet = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.candle_amount_pack, _candleDataHandler.KlinePeriod);
+            var paramet = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.candle_amount_pack, _candleDataHandler.KlinePeriod);
             if (candleAmountParamList[0].IsShow)
             {
                 isRed = m5 == lastm5 ? default(bool?) : m5 > lastm5;
@@ -486,12 +483,12 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(columnPlotter, VisualType.PaintVisual, CurdType.Normal);
-            chart.AdjustVisuals(virtualColumnPlotter, VisualType.PaintVisual, CurdType.Normal);
-            chart.AdjustVisuals(_priceLimitsColumnPlotter, VisualType.PaintVisual, CurdType.Normal);
-            chart.AdjustVisuals(ma5poLyLinePlotter, VisualType.PaintVisual, CurdType.Normal);
-            chart.AdjustVisuals(ma10poLyLinePlotter, VisualType.PaintVisual, CurdType.Normal);
-            chart.AdjustVisuals(ma20poLyLinePlotter, VisualType.PaintVisual, CurdType.Normal);
+            chart.AdjustVisuals(columnPlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(virtualColumnPlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(_priceLimitsColumnPlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(ma5poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(ma10poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(ma20poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()
@@ -539,7 +536,7 @@ namespace Weldalio.DataVisualization
         private void CreatePolyLineParameter(int index, PolyLineDataSet series_data, List<PolylineParameter> visualParamList)
         {
             var par = new PolylineParameter() { isCandle = true };
-            var candleAmountParamList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.candle_amount_pack, _candleDataHandler.KlinePeriod);
+            var candleAmountParamList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.candle_amount_pack, _candleDataHandler.KlinePeriod);
             if (!candleAmountParamList[index].IsShow)
                 return;
             par.series_pen = candleAmountParamList[index].pen;

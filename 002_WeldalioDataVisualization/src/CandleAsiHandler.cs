@@ -83,7 +83,7 @@ namespace Weldalio.DataVisualization
             var firstPoint = plotData.points[0].date_time;
 
             var paramlist = Singleton<IndicatorParamterManager>.GetInstance()
-              .GetParamList(indictorskeys.CandleAsiPack, this._candleDataHandler.KlinePeriod);
+              .GetParamList(IndicatorKeys.CandleAsiPack, this._candleDataHandler.KlinePeriod);
 
             // Fetches cached history deep enough for the larger of the two periods so values at
             // the first visible candle have warm-up bars.
@@ -208,7 +208,7 @@ namespace Weldalio.DataVisualization
             }
 
             var parameter = Singleton<IndicatorParamterManager>.GetInstance()
-              .GetParamList(indictorskeys.CandleAsiPack, this._candleDataHandler.KlinePeriod);
+              .GetParamList(IndicatorKeys.CandleAsiPack, this._candleDataHandler.KlinePeriod);
 
             this.titleArgsList.Clear();
 
@@ -216,7 +216,7 @@ namespace Weldalio.DataVisualization
             this.titleArgsList.Add(targ);
 
             var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance()
-              .GetLineInfoList(indictorskeys.CandleAsiPack, this._candleDataHandler.KlinePeriod);
+              .GetLineInfoList(IndicatorKeys.CandleAsiPack, this._candleDataHandler.KlinePeriod);
 
             if (lineInfoList[0].IsShow)
             {
@@ -256,8 +256,8 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(this.ma5poLyLinePlotter, VisualType.VT_Main, CurdType.ICT_PolyLine);
-            chart.AdjustVisuals(this.ma10poLyLinePlotter, VisualType.VT_Main, CurdType.ICT_PolyLine);
+            chart.AdjustVisuals(this.ma5poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(this.ma10poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()
@@ -271,7 +271,7 @@ namespace Weldalio.DataVisualization
         private void CreatePolyLineParameter(int index, PolyLineDataSet series_data, List<PolylineParameter> visualParamList)
         {
             var parameter = new PolylineParameter {isCandle = true};
-            var lineInfos = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleAsiPack, this._candleDataHandler.KlinePeriod);
+            var lineInfos = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleAsiPack, this._candleDataHandler.KlinePeriod);
             if (!lineInfos[index].IsShow) return;
             parameter.series_pen = lineInfos[index].pen;
             parameter.plot_area = this.plotAreaData.GetPlotArea();

@@ -3,7 +3,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.DataApi;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
@@ -216,7 +216,7 @@ namespace Weldalio.DataVisualization
         private bool IsAmountScheme()
         {
             var config = Singleton<IndicatorParamterManager>.GetInstance()
-                .GetIndicatorConfigParamter(indictorskeys.CandleAuctionDealPack, _candleDataHandler.KlinePeriod, -100);
+                .GetIndicatorConfigParamter(IndicatorKeys.CandleAuctionDealPack, _candleDataHandler.KlinePeriod, -100);
             if (config == null)
                 return true;
 

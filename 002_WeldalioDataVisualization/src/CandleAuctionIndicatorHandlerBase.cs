@@ -22,7 +22,6 @@ using GalvoLin;
 
 using Weldalio.Sdk.DataApi;
 using Weldalio.Sdk;
-using Weldalio.Core.Cache;
 
 namespace Weldalio.DataVisualization;
 

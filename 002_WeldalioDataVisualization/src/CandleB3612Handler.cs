@@ -152,8 +152,8 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(_b36PolylinePlotter, VisualType.Pruview, CurdType.Custom);
-            chart.AdjustVisuals(_b612PolylinePlotter, VisualType.Pruview, CurdType.Custom);
+            chart.AdjustVisuals(_b36PolylinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(_b612PolylinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace Weldalio.DataVisualization
         {
             PolylineParameter visual_parameter = new PolylineParameter();
             visual_parameter.isCandle = true;
-            List<Weldalio.Sdk.IndicatorLineInfo> indicatorLines = Weldalio.Util.Singleton<Weldalio.Sdk.IndicatorParamterManager>.GetInstance().GetLineInfoList(Weldalio.Sdk.indictorskeys.CandleB3612Pack, this._candleDataHandler.KlinePeriod);
+            List<Weldalio.Sdk.IndicatorLineInfo> indicatorLines = Weldalio.Util.Singleton<Weldalio.Sdk.IndicatorParamterManager>.GetInstance().GetLineInfoList(Weldalio.Sdk.IndicatorKeys.CandleB3612Pack, this._candleDataHandler.KlinePeriod);
             // Returning here leaves the plotter's list empty, which is how a hidden line is left
             // undrawn.
             if (!indicatorLines[index].IsShow) return;
@@ -224,7 +224,7 @@ namespace Weldalio.DataVisualization
 
             titleArgsList.Clear();
             titleArgsList.Add(titleArgs);
-            List<Weldalio.Sdk.IndicatorLineInfo> indicatorLines = Weldalio.Util.Singleton<Weldalio.Sdk.IndicatorParamterManager>.GetInstance().GetLineInfoList(Weldalio.Sdk.indictorskeys.CandleB3612Pack, this._candleDataHandler.KlinePeriod);
+            List<Weldalio.Sdk.IndicatorLineInfo> indicatorLines = Weldalio.Util.Singleton<Weldalio.Sdk.IndicatorParamterManager>.GetInstance().GetLineInfoList(Weldalio.Sdk.IndicatorKeys.CandleB3612Pack, this._candleDataHandler.KlinePeriod);
             if (indicatorLines[0].IsShow)
             {
 

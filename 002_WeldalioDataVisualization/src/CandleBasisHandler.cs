@@ -99,8 +99,8 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(kpoLyLinePlotter, VisualType.Candle);
-            chart.AdjustVisuals(dpoLyLinePlotter, VisualType.Candle);
+            chart.AdjustVisuals(kpoLyLinePlotter, VisualType.MainVisual);
+            chart.AdjustVisuals(dpoLyLinePlotter, VisualType.MainVisual);
         }
 
         public override void InitVisualParameter()
@@ -116,7 +116,7 @@ namespace Weldalio.DataVisualization
             var lineVisualParam = new PolylineParameter();           
             lineVisualParam.isCandle = true;
 
-            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleBasisPack, _candleDataHandler.KlinePeriod);
+            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleBasisPack, _candleDataHandler.KlinePeriod);
             // A hidden line adds no parameter, so its plotter's list stays empty and nothing is
             // drawn for it. Index 0 is the spot line and index 1 the futures line, matching the
             // title order below.
@@ -154,7 +154,7 @@ namespace Weldalio.DataVisualization
             }
 
             titleArgsList.Clear();
-            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleBasisPack, _candleDataHandler.KlinePeriod);
+            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleBasisPack, _candleDataHandler.KlinePeriod);
 
             if (lineInfoList[1].IsShow)
             {

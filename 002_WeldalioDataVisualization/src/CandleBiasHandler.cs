@@ -5,7 +5,6 @@ using System.Windows;
 using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
 using GalvoLin.Interface;
-using Weldalio.Microsoft.Extensions.DependencyInjection;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UnifiedControl.Main;
@@ -91,7 +90,7 @@ namespace Weldalio.DataVisualization
                 return;
             }
             DateTime startTime = candleSeriesData.points[0].date_time;
-            List<int> parmlist = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleBiasPack, _candleDataHandler.KlinePeriod);
+            List<int> parmlist = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleBiasPack, _candleDataHandler.KlinePeriod);
             // Asks for extra history equal to the longest of the three periods so the first shown
             // candles have a full window; with periods 6, 12 and 24 that is 24 bars back.
             int startpos = Math.Max(parmlist[0], parmlist[1]);
@@ -182,9 +181,9 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(kpoLyLinePlotter, VisualType.View, CurdType.Line);
-            chart.AdjustVisuals(dpoLyLinePlotter, VisualType.View, CurdType.Line);
-            chart.AdjustVisuals(jpoLyLinePlotter, VisualType.View, CurdType.Line);
+            chart.AdjustVisuals(kpoLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(dpoLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(jpoLyLinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()
@@ -209,7 +208,7 @@ namespace Weldalio.DataVisualization
             {
                 isCandle = true,
             };
-            List<IndicatorLineInfo> lineList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleBiasPack, _candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> lineList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleBiasPack, _candleDataHandler.KlinePeriod);
             // A hidden line gets no parameter, so nothing is drawn for it.
             if (!lineList[index].IsShow)
             {
@@ -255,7 +254,7 @@ namespace Weldalio.DataVisualization
                 value3String = item.value3.ToString("F2");
             }
 
-            List<int> parmlist = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleBiasPack, _candleDataHandler.KlinePeriod);
+            List<int> parmlist = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleBiasPack, _candleDataHandler.KlinePeriod);
             // The same list instance is cleared and returned on every call, so callers must not
             // keep it across calls.
             this.titleArgsList.Clear();
@@ -263,7 +262,7 @@ namespace Weldalio.DataVisualization
             MainTitleArgs titleArgs = new MainTitleArgs(string.Format($"({parmlist[0]},{parmlist[1]},{parmlist[2]})"), BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
             titleArgsList.Add(titleArgs);
 
-            List<IndicatorLineInfo> lineList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleBiasPack, _candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> lineList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleBiasPack, _candleDataHandler.KlinePeriod);
             if (lineList[0].IsShow)
             {
                 bool? isUp;

@@ -51,7 +51,7 @@ namespace Weldalio.DataVisualization
         public override void CalcPlotData(Core.Security calSecurity, bool isPush = false)
         {
             kdj_dic.Clear();
-            List<int> paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleBollMelviNexPack, _candleDataHandler.KlinePeriod);
+            List<int> paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleBollMelviNexPack, _candleDataHandler.KlinePeriod);
             List<double> source = new List<double>();
             // The cache is asked for the largest parameter's worth of extra history, so the band
             // values of the first visible candles are computed from earlier closes and not from a
@@ -116,7 +116,7 @@ namespace Weldalio.DataVisualization
             // finite even when all three bands are hidden.
             double xRangeStart = double.MaxValue;
             double xRangeEnd = double.MinValue;
-            List<IndicatorLineInfo> indicatorLineInfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleBollMelviNexPack, _candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> indicatorLineInfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleBollMelviNexPack, _candleDataHandler.KlinePeriod);
             // Only bands marked as shown widen the value axis. A hidden band with extreme values
             // would otherwise squeeze the candles.
             for (int index = 0; index < 3; ++index)
@@ -202,13 +202,13 @@ namespace Weldalio.DataVisualization
             // The previous candle's values set the rise or fall marker. If that candle has no
             // entry, or its value is NaN or equal to the current one, no marker is shown.
             kdj_dic.TryGetValue(perNextDate, out index_item_data index_item_data2);
-            List<int> paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleBollMelviNexPack, _candleDataHandler.KlinePeriod);
+            List<int> paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleBollMelviNexPack, _candleDataHandler.KlinePeriod);
             // The same list instance is reused and returned on every call, so callers see its
             // contents replaced by the next call.
             titleArgsList.Clear();
             MainTitleArgs item = new MainTitleArgs(string.Format("({0},{1})", paramList[0], paramList[1]), BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
             titleArgsList.Add(item);
-            List<IndicatorLineInfo> indicatorLineInfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleBollMelviNexPack, _candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> indicatorLineInfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleBollMelviNexPack, _candleDataHandler.KlinePeriod);
             if (indicatorLineInfo[0].IsShow)
             {
                 bool? isLarge;
@@ -293,7 +293,7 @@ namespace Weldalio.DataVisualization
             {
                 isCandle = true
             };
-            List<IndicatorLineInfo> indicatorLineInfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleBollMelviNexPack, _candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> indicatorLineInfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleBollMelviNexPack, _candleDataHandler.KlinePeriod);
             // Hidden lines get no parameter, so their list stays empty after the clear above and
             // nothing is drawn for them.
             if (!indicatorLineInfo[Index].IsShow)

@@ -116,7 +116,7 @@ namespace Weldalio.DataVisualization
             List<int> paramList;
             // Nothing is plotted when the data or parameters are not usable; the series were
             // already cleared above, so the pane then draws empty.
-            if (!this.IsDataLegalWithParamsList(indictorskeys.CandleCRPack, out calData, out plotData, out paramList) || calData == null || plotData == null)
+            if (!this.IsDataLegalWithParamsList(IndicatorKeys.CandleCRPack, out calData, out plotData, out paramList) || calData == null || plotData == null)
             {
                 return;
             }
@@ -248,11 +248,11 @@ namespace Weldalio.DataVisualization
         //更新视图显示
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(this._crPolylinePlotter, VisualType.Indicator);
-            chart.AdjustVisuals(this._crMa1PolylinePlotter, VisualType.Indicator);
-            chart.AdjustVisuals(this._crMa2PolylinePlotter, VisualType.Indicator);
-            chart.AdjustVisuals(this._crMa3PolylinePlotter, VisualType.Indicator);
-            chart.AdjustVisuals(this._crMa4PolylinePlotter, VisualType.Indicator);
+            chart.AdjustVisuals(this._crPolylinePlotter, VisualType.MainVisual);
+            chart.AdjustVisuals(this._crMa1PolylinePlotter, VisualType.MainVisual);
+            chart.AdjustVisuals(this._crMa2PolylinePlotter, VisualType.MainVisual);
+            chart.AdjustVisuals(this._crMa3PolylinePlotter, VisualType.MainVisual);
+            chart.AdjustVisuals(this._crMa4PolylinePlotter, VisualType.MainVisual);
         }
 
         /// <summary>
@@ -283,7 +283,7 @@ namespace Weldalio.DataVisualization
                 isCandle = true
             };
 
-            var lineList = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleCRPack,
+            var lineList = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleCRPack,
                 this._candleDataHandler.KlinePeriod);
 
             // A hidden line gets no parameter at all, so its visual draws nothing.
@@ -341,14 +341,14 @@ namespace Weldalio.DataVisualization
                 value4 = tag_data.value4.ToString("F3");
                 value5 = tag_data.value5.ToString("F3");
             }
-            var paramlist = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.CandleCRPack,
+            var paramlist = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleCRPack,
                 this._candleDataHandler.KlinePeriod);
             this.titleArgsList.Clear();
             //参数
             var paramTitleArgs = new MainTitleArgs($"({paramlist[0]},{paramlist[1]},{paramlist[2]},{paramlist[3]},{paramlist[4]})", BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
             this.titleArgsList.Add(paramTitleArgs);
 
-            var lineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleCRPack,
+            var lineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleCRPack,
                 this._candleDataHandler.KlinePeriod);
             if (lineInfoList[0].IsShow)
             {

@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
 using GalvoLin.Interface;
-using Weldalio.DrawLine;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.Util;
@@ -186,16 +185,16 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(CapitalWarehousePoLyLineVisual, Weldalio.DataVisualization.Interface.VisualType.CandleTrailVisual, Weldalio.DataVisualization.Interface.CurdType.update);
+            chart.AdjustVisuals(CapitalWarehousePoLyLineVisual, Weldalio.DataVisualization.Interface.VisualType.MainVisual, Weldalio.DataVisualization.Interface.CurdType.Add);
         }
 
         public override void InitVisualParameter()
         {
             CandleColumnLineParameter parameter = new CandleColumnLineParameter();
             var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(
-                                    indictorskeys.CandleCciPack, ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod);
+                                    IndicatorKeys.CandleCciPack, ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod);
             var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(
-                                    indictorskeys.CandleCciPack, ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod);
+                                    IndicatorKeys.CandleCciPack, ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod);
             // Only the first line entry decides whether the column visual gets parameters.
             if (lineInfoList[0].IsShow)
             {
@@ -238,7 +237,7 @@ namespace Weldalio.DataVisualization
             kdj_dic.TryGetValue(preDate, out rsi_item_prev);
 
             var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(
-                                    indictorskeys.CandleCciPack, ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod);
+                                    IndicatorKeys.CandleCciPack, ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod);
             if (lineInfoList[0].IsShow)
             {
                 // True or false only when the previous bar exists and the score changed; otherwise

@@ -120,7 +120,7 @@ namespace Weldalio.DataVisualization
             // Bars older than the first visible bar are still fed to the formula as warm-up
             // history. They are skipped only when storing results.
             var initDateTime = ksds.points[0].date_time;
-            var paramList = Singleton<Weldalio.Sdk.IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleCciPack, _candleDataHandler.KlinePeriod);
+            var paramList = Singleton<Weldalio.Sdk.IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleCciPack, _candleDataHandler.KlinePeriod);
 
             // paramList[0] is the CCI period and also decides how much cached history is fetched.
             // The parameter list must have at least one entry.
@@ -223,11 +223,11 @@ namespace Weldalio.DataVisualization
             {
                 cci1_value = cci1_data.value1.ToString("F2");
             }
-            var paramList = Singleton<Weldalio.Sdk.IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleCciPack, _candleDataHandler.KlinePeriod);
+            var paramList = Singleton<Weldalio.Sdk.IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleCciPack, _candleDataHandler.KlinePeriod);
             titleArgsList.Clear();
             MainTitleArgs mtaFront = new MainTitleArgs($"({paramList[0]})", BrushKeys.Gray8, thickness: ChartHelpers.DefaultZeroThickness);
             titleArgsList.Add(mtaFront);
-            var lineInfoList = Singleton<Weldalio.Sdk.IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleCciPack, _candleDataHandler.KlinePeriod);
+            var lineInfoList = Singleton<Weldalio.Sdk.IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleCciPack, _candleDataHandler.KlinePeriod);
             if (lineInfoList[0].IsShow)
             {
                 bool? isUp = null;
@@ -257,8 +257,8 @@ namespace Weldalio.DataVisualization
             {
                 isCandle = true,
             };
-            var lineInfoList = Singleton<Weldalio.Sdk.IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleCciPack, _candleDataHandler.KlinePeriod);
-            var paramList = Singleton<Weldalio.Sdk.IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleCciPack, _candleDataHandler.KlinePeriod);
+            var lineInfoList = Singleton<Weldalio.Sdk.IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleCciPack, _candleDataHandler.KlinePeriod);
+            var paramList = Singleton<Weldalio.Sdk.IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleCciPack, _candleDataHandler.KlinePeriod);
             if (lineInfoList[0].IsShow)
             {
                 ccipolyLineParameter.series_pen = lineInfoList[0].pen;

@@ -1,24 +1,11 @@
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.DataModel.CandleIndicators.MainIndicators;
-using Weldalio.Core.PythonParser;
-using Weldalio.Core.Utils;
 using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DrawingLib;
 using Weldalio.DrawLineLib;
-using Weldalio.FormulaEditor.Component;
-using Weldalio.HelloScript;
-using Weldalio.IndicatorSystem;
-using Weldalio.IPPotQuote.Framework;
-using Weldalio.MachineDataSupportSdk;
-using Weldalio.Model;
-using Weldalio.MyLanguage;
-using Weldalio.Security;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Tip;
-using Weldalio.StrategySystem;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
@@ -29,12 +16,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Linq;
-using weldalio.HelloScript;
-using Weldalio.Sdk.Formula;
-using Weldalio.PatternLanguageLib;
 using System.Windows.Input;
-using Weldalio.MemberManage.UI;
-using Weldalio.Cache;
 using Weldalio.Core.Protocols;
 using Weldalio.Context.Interface.MCP;
 
@@ -293,7 +275,7 @@ namespace Weldalio.DataVisualization
                     string content;
                     // The Boll sub-chart key always takes the RecoverValue path, even when a
                     // display name is registered for it.
-                    if (!key.Equals(indictorskeys.CandleBollMelviNexPack) && system_variable_instance.instance.key_to_display_name.ContainsKey(key))
+                    if (!key.Equals(IndicatorKeys.CandleBollMelviNexPack) && system_variable_instance.instance.key_to_display_name.ContainsKey(key))
                     {
                         content = GetTurnBtnContent(key);
                     }
@@ -336,8 +318,8 @@ namespace Weldalio.DataVisualization
                 // Special-config keys, the candle pack itself and the adjustment set are part of
                 // the chart, not switchable indicators, so they get no button.
                 if (Sdk.Helpers.GetSpecialConfigSet(Sdk.Functions.Indicators).Contains(packKey) ||
-                    packKey.Equals(indictorskeys.CandlePack) ||
-                    packKey.Equals(indictorskeys.CandleCFQSet))
+                    packKey.Equals(IndicatorKeys.CandlePack) ||
+                    packKey.Equals(IndicatorKeys.CandleCFQSet))
                 {
                     continue;
                 }
@@ -381,11 +363,11 @@ namespace Weldalio.DataVisualization
                     if(CheckCustomIndicatorIsExist(fileName, true, true))
                         AddIndicatorKey(fileName, true, true, false);
                 }
-                else if (packKey == indictorskeys.CandleMyLanguagePack)
+                else if (packKey == IndicatorKeys.CandleMyLanguagePack)
                 {
                     AddIndicatorKey(packKey, false, false, false, true);
                 }
-                else if (packKey == indictorskeys.CandleMainMyLanguagePack)
+                else if (packKey == IndicatorKeys.CandleMainMyLanguagePack)
                 {
                     AddIndicatorKey(packKey, true, false, false, true);
                 }
@@ -475,13 +457,13 @@ namespace Weldalio.DataVisualization
                 {
                     newBtn.Checked += MainStrategyScriptIndicatorBtnChecked;
                     newBtn.Unchecked += mainIndicatorBtn_UnChecked;
-                    newInfo.PackType = IndicatorLanguageType.StrategyScript;
+                    newInfo.PackType = IndicatorLanguageType.Strategy;
                 }
                 else if (isPattern)
                 {
                     newBtn.Checked += MainPatternScriptIndicatorBtnChecked;
                     newBtn.Unchecked += mainIndicatorBtn_UnChecked;
-                    newInfo.PackType = IndicatorLanguageType.PatternScript;
+                    newInfo.PackType = IndicatorLanguageType.Pattern;
                 }
                 else
                 {
@@ -597,7 +579,7 @@ namespace Weldalio.DataVisualization
             }
 
             // Removing the moving-average pack also turns off the two line options tied to it.
-            if (indicatorKey.Equals(indictorskeys.CandleMaPack))
+            if (indicatorKey.Equals(IndicatorKeys.CandleMaPack))
             {
                 BoolArgs boolArgs = new BoolArgs(false);
                 RaiseNotifyCustomizedEvent(EventType.LineThree, boolArgs);
@@ -631,7 +613,7 @@ namespace Weldalio.DataVisualization
             {
                 foreach (var pdv in indicatorDataHandler.visualList)
                 {
-                    (MasterChart as IGetContainer).AdjustVisuals(pdv, VisualType.Main, CurdType.Delete);
+                    (MasterChart as IGetContainer).AdjustVisuals(pdv, VisualType.MainVisual, CurdType.Remove);
                 }
             }
             MainIndicatorBtnDic.Remove(btn);

@@ -180,7 +180,7 @@ public partial class CandleChartGroup : BaseChartGroup, ICandleChartGroupGettabl
         // Each show reassigns the plot area, because the candle pack may have replaced it since
         // this handler was created.
         candleIndicatorhandler.plotAreaData = candlePack.PlotAreaData; //每次新创建都要更新一下plotAreadata
-        if (indicatorKey.Equals(indictorskeys.CandleMaPack))
+        if (indicatorKey.Equals(IndicatorKeys.CandleMaPack))
         {
             BoolArgs args = new(true);
             //执行作用：执行均线查询，在k线均线指标默认开启情况下，显示均线的值
@@ -253,7 +253,7 @@ public partial class CandleChartGroup : BaseChartGroup, ICandleChartGroupGettabl
             {
                 //查找是否有对应的指标
                 bool isfind = false;
-                IndicatorLanguageType packType = IndicatorLanguageType.Default;
+                IndicatorLanguageType packType = IndicatorLanguageType.System;
                 if (system_variable_instance.instance.list_system_packname_python.Contains(packKey))
                 {
                     isfind = true;
@@ -280,11 +280,11 @@ public partial class CandleChartGroup : BaseChartGroup, ICandleChartGroupGettabl
                     {
                         dataHandler = this.CreateMainPythonDataHandler(packKey, packName);
                     }
-                    else if (packType == IndicatorLanguageType.MyLanguageIndicator)
+                    else if (packType == IndicatorLanguageType.MyLanguage)
                     {
                         dataHandler = this.CreateMainMyLanguageDataHandler(packKey, packName);
                     }
-                    else if (packType == IndicatorLanguageType.PineScriptIndicatorMain)
+                    else if (packType == IndicatorLanguageType.PineScript)
                     {
                         dataHandler = this.CreateMainPineScriptDataHandler(packKey, packName);
                         // This cast assumes CreateMainPineScriptDataHandler returns a
@@ -434,11 +434,11 @@ public partial class CandleChartGroup : BaseChartGroup, ICandleChartGroupGettabl
         IndicatorInfo info = btn.Tag as IndicatorInfo;
         // These two indicators send their own tracking events and clear the red badge before being
         // shown.
-        if (info.PackKey.Equals(indictorskeys.CandleMainCapitalPack))
+        if (info.PackKey.Equals(IndicatorKeys.CandleMainCapitalPack))
         {
             CheckMainCapital(btn);
         }
-        if (info.PackKey.Equals(indictorskeys.CandleMagicWavePack))
+        if (info.PackKey.Equals(IndicatorKeys.CandleMagicWavePack))
         {
             CheckMagicWave(btn);
         }
@@ -672,7 +672,7 @@ public partial class CandleChartGroup : BaseChartGroup, ICandleChartGroupGettabl
         RemoveDeputyChart(indicatorKey);
         // The Bollinger sub-chart is saved under its key instead of its display name, so it gets a
         // layout entry separate from other packs sharing that name.
-        string packName = indicatorKey == indictorskeys.CandleBollMelviNexPack ? indictorskeys.CandleBollMelviNexPack : info.PackName;
+        string packName = indicatorKey == IndicatorKeys.CandleBollMelviNexPack ? IndicatorKeys.CandleBollMelviNexPack : info.PackName;
         personal_center.instance.SetLayoutValue($"layout_set/layout_btn_state/{IndicatorGroupName}/candle_index", packName, "false");
         Logger.Info("K线副图删除指标:" + info.PackName + "， 并且已经写入配置文件");
         OnUserActionHandler?.Invoke($"{module_period} 移除副图指标 {info.PackName}");
@@ -690,7 +690,7 @@ public partial class CandleChartGroup : BaseChartGroup, ICandleChartGroupGettabl
 
         // The volume chart has a dedicated row definition that is not stored in RowDefinitions, so
         // it is removed directly.
-        if (btn.Equals(indictorskeys.candle_volume_pack))  //删除之后不知道为什么有一条线,将其暴力摧毁
+        if (btn.Equals(IndicatorKeys.candle_volume_pack))  //删除之后不知道为什么有一条线,将其暴力摧毁
         {
             ChartGrid.Children.Remove(child);
             ChartGrid.RowDefinitions.Remove(RowDefinitionVolume);

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Drawline_dotnet_visible;
 using Weldalio.Api.Quotes.Entity;
 using Weldalio.Api.Quotes;
 using Weldalio.Context.Interface;
@@ -17,8 +16,6 @@ using Weldalio.Context.Interface.MCP;
 using Weldalio.LocalUI.UIComponents.Selection;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
-using Weldalio.Sdk.Documents.CacheStaff;
-using Weldalio.Sdk.PackageLib;
 using Weldalio.Sdk.Tip;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
@@ -27,35 +24,13 @@ using Weldalio.UnifiedControl.Sdk;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization.DataHandler;
-using Weldalio.DataVisualization.Helpers.PackageLib;
-using Weldalio.DataVisualization.Component.UIComponents.DataVisualization.RakingList;
 using Weldalio.Core;
-using Weldalio.Core.Common.Session;
 using Weldalio.Context;
 using Weldalio.Context.Context.SubContextImpl.Pane;
-using Weldalio.Core.Common.Sys;
-using Weldalio.Core.Common.Util;
-using Weldalio.Core.DataModel.Business;
-using Weldalio.Core.DataModel.Business.Quote;
-using Weldalio.Core.Documents;
-using Weldalio.Core.Documents.Model;
-using Weldalio.Core.Documents.Model.Content;
 using Weldalio.Core.Interfaces;
-using Weldalio.Core.Interfaces.Logic;
-using Weldalio.Core.Interfaces.Logic.Okex;
-using Weldalio.Core.Interfaces.Sys;
-using Weldalio.Core.Interfaces.UIComponent;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Protocols.AppEventBusInfo;
-using Weldalio.Core.Protocols.Constant;
-using Weldalio.Core.Protocols.Quote;
-using Weldalio.Core.Protocols.TaskInfo;
-using Weldalio.Core.Utility;
 using Weldalio.Util;
 
-using Weldalio.UI.Moderns.Dialog;
-using Weldalio.UI.Moderns.Message;
-using Weldalio.UI.Moderns.Controls;
 
 namespace Weldalio.DataVisualization
 {
@@ -89,7 +64,7 @@ namespace Weldalio.DataVisualization
 
             // The volume chart always sits in row 1, directly under the candle chart, so every
             // other sub-chart in RowDefinitions is pushed down one row to make room.
-            if (packKey.Equals(indictorskeys.candle_volume_pack))
+            if (packKey.Equals(IndicatorKeys.candle_volume_pack))
             {
                 ChartGrid.Children.Add(chart.AsFrameworkElement());
                 // RowDefinitionVolume is appended at the end of the row list but the chart is
@@ -220,7 +195,7 @@ namespace Weldalio.DataVisualization
 
                 // The BOLL sub-chart is saved by its pack key and all others by their display
                 // name, since the saved layout value is matched against one of these forms.
-                string new_pack_key = packKey == indictorskeys.CandleBollMelviNexPack ? indictorskeys.CandleBollMelviNexPack : indicatorname;
+                string new_pack_key = packKey == IndicatorKeys.CandleBollMelviNexPack ? IndicatorKeys.CandleBollMelviNexPack : indicatorname;
                 personal_center.instance.SetLayoutValue("layout_set/layout_btn_state/" + IndicatorGroupName + "/candle_index", new_pack_key);
                 Logger.Info("K线副图添加指标:" + indicatorname + "， 并且已经写入配置文件");
 
@@ -292,7 +267,7 @@ namespace Weldalio.DataVisualization
             {
                 IChart myChart = null;
                 var isNetPack = false;
-                IndicatorLanguageType pack_type = IndicatorLanguageType.K_INDICATOR; // 指标类型，默认是通用公式类型指标
+                IndicatorLanguageType pack_type = IndicatorLanguageType.System; // 指标类型，默认是通用公式类型指标
                 foreach (var packinfo in AllIndicatorInfos)
                 {
                     // A match on either key or display name counts as a known pack, and the first
@@ -317,13 +292,13 @@ namespace Weldalio.DataVisualization
                     myChart = new Chart();
                     CandleBasePack indexbll = null;
 
-                    if (pack_type == IndicatorLanguageType.PYTHON)
+                    if (pack_type == IndicatorLanguageType.Python)
                     {
                         // 动态公式类型指标
                         var is_system_pack = system_variable_instance.instance.IsSystemPack(key);
-                        indexbll = new CandleFormulaPack(key, name, candlePack.DataHandler, is_system_pack, IndicatorLanguageType.PYTHON);
+                        indexbll = new CandleFormulaPack(key, name, candlePack.DataHandler, is_system_pack, IndicatorLanguageType.Python);
                     }
-                    else if (pack_type == IndicatorLanguageType.MY_LANGUAGE)
+                    else if (pack_type == IndicatorLanguageType.MyLanguage)
                     {
                         // The chart's hash code makes the parser name unique per chart, so two
                         // charts with the same indicator name do not share one parser instance.
@@ -337,7 +312,7 @@ namespace Weldalio.DataVisualization
                         indexbll = new CandleMyLanguagePack(key, name, candlePack.DataHandler, false,
                             parserInstanceName);
                     }
-                    else if (pack_type == IndicatorLanguageType.PINE_SCRIPT)
+                    else if (pack_type == IndicatorLanguageType.PineScript)
                     {
                         indexbll = new CandlePineScriptPack(key, name, candlePack.DataHandler, false);
                         // The display name is recorded against the key so that the PineScript pack
@@ -383,7 +358,7 @@ namespace Weldalio.DataVisualization
                     }
 
                     //成交量是特殊按钮，需要屏蔽按钮控制列表
-                    if (key != indictorskeys.candle_volume_pack)
+                    if (key != IndicatorKeys.candle_volume_pack)
                     {
                         if (AllToggleBtnList.FirstOrDefault(it => (it.Tag as IndicatorInfo).PackKey == key) == null)
                         {
@@ -435,7 +410,7 @@ namespace Weldalio.DataVisualization
             IChart myChart = new Chart();
             var is_system_pack = system_variable_instance.instance.IsSystemPack(packKey);
             var pythonPack = new CandleFormulaPack(packKey, packName, candlePack.DataHandler, is_system_pack,
-                IndicatorLanguageType.PYTHON);
+                IndicatorLanguageType.Python);
             pythonPack.SetContainer(myChart);
             myChart.GetPlotAreaData().RightTagWidth = 10;
             myChart.bussinessPack = pythonPack;
@@ -469,7 +444,7 @@ namespace Weldalio.DataVisualization
             }
 
             //脚本指标跨线
-            if (pineScriptPack.PackKey != indictorskeys.CandleMyLanguagePack)
+            if (pineScriptPack.PackKey != IndicatorKeys.CandleMyLanguagePack)
             {
                 RegisterIndicatorDrawlineFuntion(pineScriptPack.PackKey, pineScriptPack.PackName,
                     myChart, candlePack.DataHandler, pineScriptPack.DataHandler);
@@ -499,7 +474,7 @@ namespace Weldalio.DataVisualization
             }
 
             //脚本指标跨线
-            if (myLanguagePack.PackKey != indictorskeys.CandleMyLanguagePack)
+            if (myLanguagePack.PackKey != IndicatorKeys.CandleMyLanguagePack)
             {
                 RegisterIndicatorDrawlineFuntion(myLanguagePack.PackKey, myLanguagePack.PackName,
                     myChart, candlePack.DataHandler, myLanguagePack.DataHandler);
@@ -519,35 +494,35 @@ namespace Weldalio.DataVisualization
             CandleIndicatorsBaseDataHandler handler = null;
             // Only the built-in main-chart indicators listed here have a handler; any other key
             // returns null and no key or name is set.
-            if (key == indictorskeys.CandleMaPack)
+            if (key == IndicatorKeys.CandleMaPack)
             {
                 handler = new CandleMaDataHandler(candlePack.DataHandler);
             }
-            else if (key == indictorskeys.CandleBollPack)
+            else if (key == IndicatorKeys.CandleBollPack)
             {
                 handler = new CandleBollDataHandler(candlePack.DataHandler);
             }
-            else if (key == indictorskeys.CandleExpmaPack)
+            else if (key == IndicatorKeys.CandleExpmaPack)
             {
                 handler = new CandleExpmaHandler(candlePack.DataHandler);
             }
-            else if (key == indictorskeys.CandleBbiPack)
+            else if (key == IndicatorKeys.CandleBbiPack)
             {
                 handler = new CandleBbiHandler(candlePack.DataHandler);
             }
-            else if (key == indictorskeys.CandleDkxPack)
+            else if (key == IndicatorKeys.CandleDkxPack)
             {
                 handler = new CandleDkxHandler(candlePack.DataHandler);
             }
-            else if (key == indictorskeys.CandleEnePack)
+            else if (key == IndicatorKeys.CandleEnePack)
             {
                 handler = new CandleEneHandler(candlePack.DataHandler);
             }
-            else if (key == indictorskeys.CandleWuXianPu)
+            else if (key == IndicatorKeys.CandleWuXianPu)
             {
                 handler = new CandleWuXianPuHandler(candlePack.DataHandler);
             }
-            else if (key == indictorskeys.Candle9ZhuanPack)
+            else if (key == IndicatorKeys.Candle9ZhuanPack)
             {
                 handler = new Candle9ZhuanHandler(candlePack.DataHandler);
             }
@@ -564,22 +539,22 @@ namespace Weldalio.DataVisualization
 
         private CandleIndicatorsBaseDataHandler CreateMainPythonDataHandler(string key, string name)
         {
-            return new CandleMainFormulaDataHandler(candlePack.DataHandler, key, name, IndicatorLanguageType.PYTHON);
+            return new CandleMainFormulaDataHandler(candlePack.DataHandler, key, name, IndicatorLanguageType.Python);
         }
 
         private CandleIndicatorsBaseDataHandler CreateMainPineScriptDataHandler(string key, string name)
         {
-            return new CandleMainFormulaDataHandler(candlePack.DataHandler, key, name, IndicatorLanguageType.PINE_SCRIPT);
+            return new CandleMainFormulaDataHandler(candlePack.DataHandler, key, name, IndicatorLanguageType.PineScript);
         }
 
         private CandleIndicatorsBaseDataHandler CreateMainPatternScriptDataHandler(string key, string name)
         {
-            return new CandleMainFormulaDataHandler(candlePack.DataHandler, key, name, IndicatorLanguageType.PATTERN_SCRIPT);
+            return new CandleMainFormulaDataHandler(candlePack.DataHandler, key, name, IndicatorLanguageType.Pattern);
         }
 
         private CandleIndicatorsBaseDataHandler CreateMainStrategyScriptDataHandler(string key, string name)
         {
-            return new CandleMainFormulaDataHandler(candlePack.DataHandler, key, name, IndicatorLanguageType.STRATEGY_SCRIPT);
+            return new CandleMainFormulaDataHandler(candlePack.DataHandler, key, name, IndicatorLanguageType.Strategy);
         }
 
         private CandleIndicatorsBaseDataHandler CreateMainMyLanguageDataHandler(string key, string name)
@@ -591,7 +566,7 @@ namespace Weldalio.DataVisualization
             MyScriptParserDllImport.CreateParserInstance(parserInstanceName);//产生ParserInstance的实例
             MyScriptParserDllImport.SetTradeTimeCallback(parserInstanceName);
             MyScriptParserDllImport.SetExtraCallback(parserInstanceName);
-            return new CandleMainFormulaDataHandler(candlePack.DataHandler, key, name, IndicatorLanguageType.MY_LANGUAGE, parserInstanceName);
+            return new CandleMainFormulaDataHandler(candlePack.DataHandler, key, name, IndicatorLanguageType.MyLanguage, parserInstanceName);
         }
 
         private static string GetParserInstanceUniqueName(string hashCode, string indicatorName)
@@ -696,7 +671,7 @@ namespace Weldalio.DataVisualization
                         PackName = pack.PackName,
                         IsSelected = true,
                         IsMainPack = false,
-                        PackType = IndicatorLanguageType.K_INDICATOR
+                        PackType = IndicatorLanguageType.System
                     }
                 }
                 };

@@ -1,8 +1,5 @@
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
-using Weldalio.DataVisualization.Component.UniversalComponent.DrawlineTool;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.Interface.KChart;
-using Weldalio.DataVisualization.Interface.KChart.KlineIndicator;
 using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.DrawLineLib.Util;
 using Weldalio.Sdk;
@@ -262,7 +259,7 @@ namespace Weldalio.DataVisualization
                     foreach (ToggleButton toggleButton in this.AllMainToggleBtnList)
                     {
                         // Only the candle MA toggle is flipped by this event.
-                        if ((toggleButton.Tag as IndicatorInfo).PackKey.Equals(indictorskeys.CandleMaPack))
+                        if ((toggleButton.Tag as IndicatorInfo).PackKey.Equals(IndicatorKeys.CandleMaPack))
                         {
                             toggleButton.IsChecked = !toggleButton.IsChecked;
                         }

@@ -15,8 +15,6 @@ using Weldalio.Context.Interface.MCP;
 using Weldalio.ContextImpl;
 using Weldalio.Core;
 using Weldalio.Core.Common;
-using Weldalio.Core.DataARB;
-using Weldalio.Core.Exceptions;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
@@ -29,12 +27,8 @@ using Weldalio.Indicator;
 using Weldalio.LayoutManager;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Config;
-using Weldalio.Sdk.Enums;
-using Weldalio.Sdk.ModulePlugin;
 using Weldalio.Util;
 using Newtonsoft.Json;
-using Weldalio.DataVisualization.Component.IndicatorRenameCommand;
-using Weldalio.DataVisualization.Component.IndicatorOperationCommand;
 using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.DataVisualization
@@ -74,7 +68,7 @@ namespace Weldalio.DataVisualization
             }
         }
 
-        public CandlePack candlePack = new CandlePack(indictorskeys.CandlePack);
+        public CandlePack candlePack = new CandlePack(IndicatorKeys.CandlePack);
         private readonly List<DataPushJob> CandlePushJobList = new List<DataPushJob>();
         private readonly Dictionary<Security, DataPushJob> OverlapPushJobDic = new Dictionary<Security, DataPushJob>();
         public RightArgs rightOpt = new RightArgs() { Status = default, IsVolumeExclude = false };
@@ -84,24 +78,24 @@ namespace Weldalio.DataVisualization
 
         private HashSet<string> SupportIndicators = new HashSet<string>()
         {
-            indictorskeys.CandleKdjPack, indictorskeys.CandleMacdPack, indictorskeys.CandleRsiPack, indictorskeys.CandleBollMelviNexPack,
-            indictorskeys.CandleBiasPack, indictorskeys.candle_volume_pack, indictorskeys.CandleKDPack, indictorskeys.CandleMTMPack,
-            indictorskeys.CandlePSYPack, indictorskeys.CandleARBRPack, indictorskeys.CandleROCPack, indictorskeys.CandleADTMPack,
-            indictorskeys.CandleATRPack, indictorskeys.CandleB3612Pack, indictorskeys.CandleCRPack, indictorskeys.CandleDBCDPack,
-            indictorskeys.candle_amount_pack, indictorskeys.CandlePositionPack, indictorskeys.CandleBasisPack, indictorskeys.CandleAsiPack,
-            indictorskeys.CandleWrPack, indictorskeys.CandleDDIPack, indictorskeys.CandleMIPack, indictorskeys.CandleMICDPack,
-            indictorskeys.CandleQHLSRPack, indictorskeys.CandleRCPack, indictorskeys.CandleRCCDPack, indictorskeys.CandleSRDMPack,
-            indictorskeys.CandleZDZBPack, indictorskeys.CandleLongLinePack, indictorskeys.CandleShortLinePack, indictorskeys.CandleVrPack,
-            indictorskeys.CandleCciPack, indictorskeys.CandleDmiPack, indictorskeys.CandleFutureQZXPack, indictorskeys.CandleTASVolumePack,
-            indictorskeys.CandleOBV_Pack, indictorskeys.CandleLgtPositionPack, indictorskeys.CandleCapitalWarehousePack,
-            indictorskeys.CandleFundBarginHuntingPack, indictorskeys.CandleMainPack, indictorskeys.CandleSCQXPack,
-            indictorskeys.CandleMainCapitalPack, indictorskeys.CandleMagicWavePack, indictorskeys.CandleLgtMoneyPack,
-            indictorskeys.CandleAuctionDealPack, indictorskeys.CandleAuctionYdRatioPack
+            IndicatorKeys.CandleKdjPack, IndicatorKeys.CandleMacdPack, IndicatorKeys.CandleRsiPack, IndicatorKeys.CandleBollMelviNexPack,
+            IndicatorKeys.CandleBiasPack, IndicatorKeys.candle_volume_pack, IndicatorKeys.CandleKDPack, IndicatorKeys.CandleMTMPack,
+            IndicatorKeys.CandlePSYPack, IndicatorKeys.CandleARBRPack, IndicatorKeys.CandleROCPack, IndicatorKeys.CandleADTMPack,
+            IndicatorKeys.CandleATRPack, IndicatorKeys.CandleB3612Pack, IndicatorKeys.CandleCRPack, IndicatorKeys.CandleDBCDPack,
+            IndicatorKeys.candle_amount_pack, IndicatorKeys.CandlePositionPack, IndicatorKeys.CandleBasisPack, IndicatorKeys.CandleAsiPack,
+            IndicatorKeys.CandleWrPack, IndicatorKeys.CandleDDIPack, IndicatorKeys.CandleMIPack, IndicatorKeys.CandleMICDPack,
+            IndicatorKeys.CandleQHLSRPack, IndicatorKeys.CandleRCPack, IndicatorKeys.CandleRCCDPack, IndicatorKeys.CandleSRDMPack,
+            IndicatorKeys.CandleZDZBPack, IndicatorKeys.CandleLongLinePack, IndicatorKeys.CandleShortLinePack, IndicatorKeys.CandleVrPack,
+            IndicatorKeys.CandleCciPack, IndicatorKeys.CandleDmiPack, IndicatorKeys.CandleFutureQZXPack, IndicatorKeys.CandleTASVolumePack,
+            IndicatorKeys.CandleOBV_Pack, IndicatorKeys.CandleLgtPositionPack, IndicatorKeys.CandleCapitalWarehousePack,
+            IndicatorKeys.CandleFundBarginHuntingPack, IndicatorKeys.CandleMainPack, IndicatorKeys.CandleSCQXPack,
+            IndicatorKeys.CandleMainCapitalPack, IndicatorKeys.CandleMagicWavePack, IndicatorKeys.CandleLgtMoneyPack,
+            IndicatorKeys.CandleAuctionDealPack, IndicatorKeys.CandleAuctionYdRatioPack
         };
 
         private readonly List<string> _detailsBtnIndicatorKeys = new List<string>()
         {
-            indictorskeys.CandleMagicWavePack, indictorskeys.CandleMainCapitalPack
+            IndicatorKeys.CandleMagicWavePack, IndicatorKeys.CandleMainCapitalPack
         };
 
         private readonly int _maxRequstCount = 3000;
@@ -357,7 +351,7 @@ namespace Weldalio.DataVisualization
                 }
                 else
                 {
-                    ihd.visualList.ForEach(plotter => { MasterChart.AdjustVisuals(plotter, VisualType.Foreground); });
+                    ihd.visualList.ForEach(plotter => { MasterChart.AdjustVisuals(plotter, VisualType.MainVisual); });
                 }
                 ihd.IsVisible = args.IsVisible;
                 MasterChart.Replot();
@@ -365,7 +359,7 @@ namespace Weldalio.DataVisualization
                 RaiseNotifyCustomizedEvent(EventType.MainChartClearData, null);
                 // The MA indicator also drives the MA title and tags, so those are told to hide
                 // together with it.
-                if (indicatorKey.Equals(indictorskeys.CandleMaPack))
+                if (indicatorKey.Equals(IndicatorKeys.CandleMaPack))
                 {
                     BoolArgs boolArgs = new BoolArgs(false);
                     RaiseNotifyCustomizedEvent(EventType.UpdateCandleMaTtitle, boolArgs);

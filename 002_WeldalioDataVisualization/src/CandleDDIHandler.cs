@@ -43,7 +43,7 @@ namespace Weldalio.DataVisualization
             _addiSeriesData.Points.Clear();
             _adSeriesData.Points.Clear();
             _ddiSeriesData.points.Clear();
-            if (!IsDataLegalWithParamsList(indictorskeys.CandleDDIPack,
+            if (!IsDataLegalWithParamsList(IndicatorKeys.CandleDDIPack,
                 out var calData, out var plotData, out var paramList) || calData == null || plotData == null)
             {
                 return;
@@ -198,7 +198,7 @@ namespace Weldalio.DataVisualization
             List<PolylineParameter> visualParamList)
         {
             PolylineParameter param = new PolylineParameter {isCandle = true};
-            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleDDIPack, _candleDataHandler.KlinePeriod);
+            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleDDIPack, _candleDataHandler.KlinePeriod);
             // A line turned off in the indicator settings gets no parameter, so its plotter list
             // stays empty and nothing is drawn for it. Index 0 is ADDI and index 1 is AD.
             if (!lineInfoList[index].IsShow)
@@ -244,7 +244,7 @@ namespace Weldalio.DataVisualization
                 adValue = valueModel.value3.ToString("F3");
             }
 
-            var parameters = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleDDIPack, _candleDataHandler.KlinePeriod);
+            var parameters = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleDDIPack, _candleDataHandler.KlinePeriod);
             // The cached list is cleared and refilled on each call, so callers must not keep the
             // returned list across calls.
             titleArgsList.Clear();
@@ -268,7 +268,7 @@ namespace Weldalio.DataVisualization
                     ddiKey = BrushKeys.CandleFall;
                 }
             }
-            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleDDIPack, _candleDataHandler.KlinePeriod);
+            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleDDIPack, _candleDataHandler.KlinePeriod);
             // Equal values leave judgeRise null, so no up or down marker is shown.
             if (valueModel != null && last != null && valueModel.value1 != last.value1)
             {

@@ -112,7 +112,7 @@ namespace Weldalio.DataVisualization
                 return;
             DateTime startDateTime = series_data.points[0].date_time;
             
-            var list = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.CandleDmiPack, _candleDataHandler.KlinePeriod);
+            var list = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleDmiPack, _candleDataHandler.KlinePeriod);
             // The larger of N and M is passed so the cache includes that many extra bars before
             // the displayed range, giving the sums and averages history to work from.
             int total = Math.Max(list[0], list[1]);
@@ -239,12 +239,12 @@ namespace Weldalio.DataVisualization
                 maCalc4 = item.value4.ToString("F2");
             }
 
-            var params_list = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.CandleDmiPack, _candleDataHandler.KlinePeriod);
+            var params_list = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleDmiPack, _candleDataHandler.KlinePeriod);
             titleArgsList.Clear();
             // The first title entry shows the N and M parameters, e.g. "(14,6)".
             MainTitleArgs args = new MainTitleArgs($"({params_list[0]},{params_list[1]})", BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
             titleArgsList.Add(args);
-            var lineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleDmiPack, _candleDataHandler.KlinePeriod);
+            var lineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleDmiPack, _candleDataHandler.KlinePeriod);
             if (lineInfoList[0].IsShow)
             {
                 // The arrow flag is null when there is no previous bar or the value is unchanged;
@@ -282,10 +282,10 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(ma1poLyLinePlotter, VisualType.PolyLineVisual, CurdType.Normal);
-            chart.AdjustVisuals(ma2poLyLinePlotter, VisualType.PolyLineVisual, CurdType.Normal);
-            chart.AdjustVisuals(ma3poLyLinePlotter, VisualType.PolyLineVisual, CurdType.Normal);
-            chart.AdjustVisuals(ma4poLyLinePlotter, VisualType.PolyLineVisual, CurdType.Normal);
+            chart.AdjustVisuals(ma1poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(ma2poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(ma3poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(ma4poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()
@@ -307,7 +307,7 @@ namespace Weldalio.DataVisualization
             {
                 isCandle = true
             };
-            var list = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleDmiPack, _candleDataHandler.KlinePeriod);
+            var list = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleDmiPack, _candleDataHandler.KlinePeriod);
             // A hidden line adds no parameter, so its plotter draws nothing.
             if (!list[index].IsShow)
             {

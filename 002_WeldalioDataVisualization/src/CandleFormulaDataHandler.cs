@@ -11,7 +11,6 @@ using System.Windows;
 using Weldalio.UI;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Controls;
-using static Weldalio.Core.Protocols.WeldalioHelper;
 using Weldalio.Sdk.Apm;
 using System.Data;
 using Weldalio.DataVisualization.Interface;
@@ -24,7 +23,6 @@ using Weldalio.Context;
 using Weldalio.ContextImpl;
 using Weldalio.Indicator;
 using Weldalio.Sdk;
-using Weldalio.UI.Style;
 using Weldalio.Util;
 using Newtonsoft.Json;
 using Formatting = Newtonsoft.Json.Formatting;
@@ -33,6 +31,7 @@ using System.Threading;
 using System.Windows.Threading;
 using System.Windows.Media.Effects;
 using System.IO;
+using Weldalio.Widgets;
 
 namespace Weldalio.DataVisualization
 {
@@ -1785,7 +1784,7 @@ namespace Weldalio.DataVisualization
             _bindChart = chart;
             foreach (var item in visualList)
             {
-                chart.AdjustVisuals(item, VisualType.Line, CurdType.Add);
+                chart.AdjustVisuals(item, VisualType.MainVisual, CurdType.Add);
             }
         }
 
@@ -1793,7 +1792,7 @@ namespace Weldalio.DataVisualization
         {
             foreach (var item in visualList)
             {
-                chart.AdjustVisuals(item, VisualType.Line, CurdType.Del);
+                chart.AdjustVisuals(item, VisualType.MainVisual, CurdType.Remove);
             }
             visualList.Clear();
         }
@@ -1860,7 +1859,7 @@ namespace Weldalio.DataVisualization
             try
             {
                 // The candle function pack has no source of its own.
-                if (packName == system_variable_instance.instance.DicKeyToPackName[indictorskeys.CandleFunctionPack])
+                if (packName == system_variable_instance.instance.DicKeyToPackName[IndicatorKeys.CandleFunctionPack])
                 {
                     return string.Empty;
                 }

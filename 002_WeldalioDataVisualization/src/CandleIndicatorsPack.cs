@@ -1,7 +1,5 @@
 using System;
 using Weldalio.Core;
-using Weldalio.DataVisualization.PlotterBasic;
-using Weldalio.DataVisualization.PlotterBasic.LineSeriesPlotter;
 using Weldalio.Core.Interfaces;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.DataVisualization.DataHandler.Candle;
@@ -58,200 +56,200 @@ namespace Weldalio.DataVisualization
         /// <summary>
         /// Maps a pack key to its indicator handler; each handler gets the shared candle data
         /// provider. Keys are compared with ordinal string equality, so a key must match an
-        /// indictorskeys value exactly.
+        /// IndicatorKeys value exactly.
         /// </summary>
         public CandleIndicatorsPack(string key, string name, ICandleInnerDataProvider candleDataHandler)
         {
             this._candleDataHandler = candleDataHandler;
-            if (key == Sdk.indictorskeys.CandleKdjPack)
+            if (key == Sdk.IndicatorKeys.CandleKdjPack)
             {
                 candleIndexDataHandler = new CandleKdjHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleMacdPack)
+            else if (key == Sdk.IndicatorKeys.CandleMacdPack)
             {
                 candleIndexDataHandler = new CandleMacdHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleRsiPack)
+            else if (key == Sdk.IndicatorKeys.CandleRsiPack)
             {
                 candleIndexDataHandler = new CandleRsiHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleBollMelviNexPack)
+            else if (key == Sdk.IndicatorKeys.CandleBollMelviNexPack)
             {
                 candleIndexDataHandler = new CandleBollMelviNexDataHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleBiasPack)
+            else if (key == Sdk.IndicatorKeys.CandleBiasPack)
             {
                 candleIndexDataHandler = new CandleBiasHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.candle_volume_pack)
+            else if (key == Sdk.IndicatorKeys.candle_volume_pack)
             {
                 candleIndexDataHandler = new CandleVolumeHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandlePositionPack)
+            else if (key == Sdk.IndicatorKeys.CandlePositionPack)
             {
                 candleIndexDataHandler = new CandlePositionHandle(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleKDPack)
+            else if (key == Sdk.IndicatorKeys.CandleKDPack)
             {
                 candleIndexDataHandler = new CandleKDHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleMTMPack)
+            else if (key == Sdk.IndicatorKeys.CandleMTMPack)
             {
                 candleIndexDataHandler = new CandleMTMHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandlePSYPack)
+            else if (key == Sdk.IndicatorKeys.CandlePSYPack)
             {
                 candleIndexDataHandler = new CandlePSYHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleARBRPack)
+            else if (key == Sdk.IndicatorKeys.CandleARBRPack)
             {
                 candleIndexDataHandler = new CandleARBRHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleROCPack)
+            else if (key == Sdk.IndicatorKeys.CandleROCPack)
             {
                 candleIndexDataHandler = new CandleROCHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleADTMPack)
+            else if (key == Sdk.IndicatorKeys.CandleADTMPack)
             {
                 candleIndexDataHandler = new CandleADTMHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleATRPack)
+            else if (key == Sdk.IndicatorKeys.CandleATRPack)
             {
                 candleIndexDataHandler = new CandleATRHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleB3612Pack)
+            else if (key == Sdk.IndicatorKeys.CandleB3612Pack)
             {
                 candleIndexDataHandler = new CandleB3612Handler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleCRPack)
+            else if (key == Sdk.IndicatorKeys.CandleCRPack)
             {
                 candleIndexDataHandler = new CandleCRHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleDBCDPack)
+            else if (key == Sdk.IndicatorKeys.CandleDBCDPack)
             {
                 candleIndexDataHandler = new CandleDBCDHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.candle_amount_pack)
+            else if (key == Sdk.IndicatorKeys.candle_amount_pack)
             {
                 candleIndexDataHandler = new CandleAmountHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleBasisPack)
+            else if (key == Sdk.IndicatorKeys.CandleBasisPack)
             {
                 candleIndexDataHandler = new CandleBasisHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleAsiPack)
+            else if (key == Sdk.IndicatorKeys.CandleAsiPack)
             {
                 candleIndexDataHandler = new CandleAsiHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleWrPack)
+            else if (key == Sdk.IndicatorKeys.CandleWrPack)
             {
                 candleIndexDataHandler = new CandleWrHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleDDIPack)
+            else if (key == Sdk.IndicatorKeys.CandleDDIPack)
             {
                 candleIndexDataHandler = new CandleDDIHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleMIPack)
+            else if (key == Sdk.IndicatorKeys.CandleMIPack)
             {
                 candleIndexDataHandler = new CandleMIHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleMICDPack)
+            else if (key == Sdk.IndicatorKeys.CandleMICDPack)
             {
                 candleIndexDataHandler = new CandleMICDHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleQHLSRPack)
+            else if (key == Sdk.IndicatorKeys.CandleQHLSRPack)
             {
                 candleIndexDataHandler = new CandleQHLSRHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleRCPack)
+            else if (key == Sdk.IndicatorKeys.CandleRCPack)
             {
                 candleIndexDataHandler = new CandleRCHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleRCCDPack)
+            else if (key == Sdk.IndicatorKeys.CandleRCCDPack)
             {
                 candleIndexDataHandler = new CandleRCCDHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleSRDMPack)
+            else if (key == Sdk.IndicatorKeys.CandleSRDMPack)
             {
                 candleIndexDataHandler = new CandleSRDMHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleZDZBPack)
+            else if (key == Sdk.IndicatorKeys.CandleZDZBPack)
             {
                 candleIndexDataHandler = new CandleZDZBHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleLongLinePack)
+            else if (key == Sdk.IndicatorKeys.CandleLongLinePack)
             {
                 candleIndexDataHandler = new CandleLongLineHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleShortLinePack)
+            else if (key == Sdk.IndicatorKeys.CandleShortLinePack)
             {
                 candleIndexDataHandler = new CandleShortLineHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleVrPack)
+            else if (key == Sdk.IndicatorKeys.CandleVrPack)
             {
                 candleIndexDataHandler = new CandleVrHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleCciPack)
+            else if (key == Sdk.IndicatorKeys.CandleCciPack)
             {
                 candleIndexDataHandler = new CandleCciHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleDmiPack)
+            else if (key == Sdk.IndicatorKeys.CandleDmiPack)
             {
                 candleIndexDataHandler = new CandleDmiHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleFutureQZXPack)
+            else if (key == Sdk.IndicatorKeys.CandleFutureQZXPack)
             {
                 candleIndexDataHandler = new CandleQZXHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleTASVolumePack)
+            else if (key == Sdk.IndicatorKeys.CandleTASVolumePack)
             {
                 candleIndexDataHandler = new Weldalio.DataVisualization.DataHandler.Candle.CandleTasVolumeHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleOBV_Pack)
+            else if (key == Sdk.IndicatorKeys.CandleOBV_Pack)
             {
                 candleIndexDataHandler = new CandleOBVHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleLgtPositionPack)
+            else if (key == Sdk.IndicatorKeys.CandleLgtPositionPack)
             {
                 candleIndexDataHandler = new CandleLgtPositionHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleLgtMoneyPack)
+            else if (key == Sdk.IndicatorKeys.CandleLgtMoneyPack)
             {
                 candleIndexDataHandler = new CandleLgtMoneyHander(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleAuctionDealPack)
+            else if (key == Sdk.IndicatorKeys.CandleAuctionDealPack)
             {
                 // The two auction handlers are the only ones that raise title updates, so only
                 // they are subscribed to OnTitleUpdateRequested.
                 candleIndexDataHandler = new CandleAuctionDealHandler(candleDataHandler);
                 (candleIndexDataHandler as ICandleAuctionIndicatorHandler).TitleUpdateRequestedEvent += OnTitleUpdateRequested;
             }
-            else if (key == Sdk.indictorskeys.CandleAuctionYdRatioPack)
+            else if (key == Sdk.IndicatorKeys.CandleAuctionYdRatioPack)
             {
                 candleIndexDataHandler = new CandleAuctionYdRatioHandler(candleDataHandler);
                 (candleIndexDataHandler as ICandleAuctionIndicatorHandler).TitleUpdateRequestedEvent += OnTitleUpdateRequested;
             }
-            else if (key == Sdk.indictorskeys.CandleMagicWavePack)
+            else if (key == Sdk.IndicatorKeys.CandleMagicWavePack)
             {
                 candleIndexDataHandler = new CandleMagicWaveHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleMainCapitalPack)
+            else if (key == Sdk.IndicatorKeys.CandleMainCapitalPack)
             {
                 candleIndexDataHandler = new CandleMainCapitalFlowSignalHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleSCQXPack)
+            else if (key == Sdk.IndicatorKeys.CandleSCQXPack)
             {
                 candleIndexDataHandler = new CandleSCQXHandler(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleCapitalWarehousePack)
+            else if (key == Sdk.IndicatorKeys.CandleCapitalWarehousePack)
             {
                 candleIndexDataHandler = new CandleCapitalWarehouseHander(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleFundBarginHuntingPack)
+            else if (key == Sdk.IndicatorKeys.CandleFundBarginHuntingPack)
             {
                 candleIndexDataHandler = new CandleFundBarginHuntingHander(candleDataHandler);
             }
-            else if (key == Sdk.indictorskeys.CandleMainPack)
+            else if (key == Sdk.IndicatorKeys.CandleMainPack)
             {
                 candleIndexDataHandler = new CandleMainHandler(candleDataHandler);
             }

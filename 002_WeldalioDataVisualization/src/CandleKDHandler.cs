@@ -50,7 +50,7 @@ namespace Weldalio.DataVisualization
 
 			// Stops when the settings or the data are not usable, so the old points stay cleared
 			// and nothing is drawn.
-			if (!IsDataLegalWithParamsList(indictorskeys.CandleKDPack, out calData, out candleSeries, out List<int> paramList)||calData==null||candleSeries==null)
+			if (!IsDataLegalWithParamsList(IndicatorKeys.CandleKDPack, out calData, out candleSeries, out List<int> paramList)||calData==null||candleSeries==null)
 				return;
 
 			CalcKDData(candleSeries.points, calData, paramList);
@@ -134,8 +134,8 @@ namespace Weldalio.DataVisualization
 		}
 		public override void InitVisual(IGetContainer chart)
 		{
-			chart.AdjustVisuals(_kPolylinePlotter, VisualType.Primary, CurdType.MainCurd);
-			chart.AdjustVisuals(_dPolylinePlotter, VisualType.Primary, CurdType.MainCurd);
+			chart.AdjustVisuals(_kPolylinePlotter, VisualType.MainVisual, CurdType.Add);
+			chart.AdjustVisuals(_dPolylinePlotter, VisualType.MainVisual, CurdType.Add);
 		}
 
 
@@ -152,7 +152,7 @@ namespace Weldalio.DataVisualization
 			// The returned line info is indexed 0 for K and 1 for D. A hidden line adds no
 			// parameter, so its plotter draws nothing.
 			var parameter = new PolylineParameter { isCandle=true };   
-			var list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleKDPack, _candleDataHandler.KlinePeriod);
+			var list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleKDPack, _candleDataHandler.KlinePeriod);
             if (!list[index].IsShow)
             {
                 return;
@@ -183,11 +183,11 @@ namespace Weldalio.DataVisualization
 				k = current_item.value1.ToString("F3");
 				d = current_item.value2.ToString("F3");
 			}
-			var paraList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleKDPack, _candleDataHandler.KlinePeriod);
+			var paraList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleKDPack, _candleDataHandler.KlinePeriod);
 			titleArgsList.Clear();
 			var argsA = new MainTitleArgs($"({paraList[0]},{paraList[1]},{paraList[2]})", BrushKeys.Gray8, thickness: ChartHelpers.DefaultZeroThickness);
 			titleArgsList.Add(argsA);
-			var list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleKDPack, _candleDataHandler.KlinePeriod);
+			var list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleKDPack, _candleDataHandler.KlinePeriod);
             if (list[0].IsShow)
             {
                 bool? up;

@@ -1,9 +1,7 @@
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
-using Weldalio.DataVisualization.Commons;
 using Weldalio.DataVisualization.Interface;
 using GalvoLin.Interface;
-using GalvoLin.Shapes;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI;
@@ -85,7 +83,7 @@ namespace Weldalio.DataVisualization
             DateTime firstDate = candleSeriesData.points[0].date_time;
             // paramList holds the three KDJ periods in order. They are passed to formulas.kdj as
             // its three period arguments, and the title shows them as "(a,b,c)".
-            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleKdjPack, _candleDataHandler.KlinePeriod);
+            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleKdjPack, _candleDataHandler.KlinePeriod);
             int maxParam = Math.Max(paramList[0], paramList[1]);
             maxParam = Math.Max(maxParam, paramList[2]);
 
@@ -215,9 +213,9 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(kpoLyLinePlotter, VisualType.mainVisual, CurdType.MainIndicator);
-            chart.AdjustVisuals(dpoLyLinePlotter, VisualType.mainVisual, CurdType.MainIndicator);
-            chart.AdjustVisuals(jpoLyLinePlotter, VisualType.mainVisual, CurdType.MainIndicator);
+            chart.AdjustVisuals(kpoLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(dpoLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(jpoLyLinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         /// <summary>
@@ -244,7 +242,7 @@ namespace Weldalio.DataVisualization
             {
                 isCandle = true
             };
-            List<IndicatorLineInfo> lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleKdjPack, _candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleKdjPack, _candleDataHandler.KlinePeriod);
             if (!lineInfoList[index].IsShow)
             {
                 return;
@@ -293,7 +291,7 @@ namespace Weldalio.DataVisualization
             }
 
             List<int> paramList = Singleton<IndicatorParamterManager>.GetInstance()
-                                                                .GetParamList(indictorskeys.CandleKdjPack,_candleDataHandler.KlinePeriod);
+                                                                .GetParamList(IndicatorKeys.CandleKdjPack,_candleDataHandler.KlinePeriod);
 
             // titleArgsList is reused between calls. Callers receive the same list instance, which
             // is cleared on the next call.
@@ -301,7 +299,7 @@ namespace Weldalio.DataVisualization
             // The first title entry shows the periods, for example "(9,3,3)".
             MainTitleArgs titleItem = new MainTitleArgs(string.Format("({0},{1},{2})", paramList[0], paramList[1], paramList[2]),BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
             titleArgsList.Add(titleItem);
-            List<IndicatorLineInfo> lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleKdjPack, _candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleKdjPack, _candleDataHandler.KlinePeriod);
             if (lineInfoList[0].IsShow)
             {
                 // The hint is null when there is no previous value or the value is unchanged.

@@ -193,9 +193,9 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(_longPolylinePlotter, VisualType.Cartesian2D, CurdType.AutoAdapt);
-            chart.AdjustVisuals(_maPolylinePlotter, VisualType.Cartesian2D, CurdType.AutoAdapt);
-            chart.AdjustVisuals(_longColumnVisualPlotter, VisualType.Cartesian2D, CurdType.AutoAdapt);           
+            chart.AdjustVisuals(_longPolylinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(_maPolylinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(_longColumnVisualPlotter, VisualType.MainVisual, CurdType.Add);           
         }
 
         public override void InitVisualParameter()
@@ -235,7 +235,7 @@ namespace Weldalio.DataVisualization
         private void CreatePolyLineParameter(int index, PolyLineDataSet series_data, List<PolylineParameter> visualParamList)
         {
             PolylineParameter parameter = new PolylineParameter { isCandle = true };
-            var list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleLongLinePack, _candleDataHandler.KlinePeriod);
+            var list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleLongLinePack, _candleDataHandler.KlinePeriod);
             // A hidden line adds no parameter, so its plotter draws nothing; index 0 is the long
             // line and index 1 its average.
             if (!list[index].IsShow) return;
@@ -278,7 +278,7 @@ namespace Weldalio.DataVisualization
             titleArgsList.Clear();
             // The indicator name always leads, followed by one readout per visible line.
             titleArgsList.Add(titleArgs);
-            var list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleLongLinePack, _candleDataHandler.KlinePeriod);
+            var list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleLongLinePack, _candleDataHandler.KlinePeriod);
             if (list[0].IsShow)
             {
                 bool? rise = (item != null && itemB != null && item.value1 != itemB.value1) ? (item.value1 > itemB.value1) : (bool?)null;

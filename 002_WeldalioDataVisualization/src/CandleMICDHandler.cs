@@ -5,7 +5,6 @@ using System.Windows;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DrawLine;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Misc;
@@ -52,7 +51,7 @@ namespace Weldalio.DataVisualization
             _difSeriesData.Points.Clear();
             _micdSeriesData.Points.Clear();
 
-            if (!IsDataLegalWithParamsList(indictorskeys.CandleMICDPack, out var calData
+            if (!IsDataLegalWithParamsList(IndicatorKeys.CandleMICDPack, out var calData
                 , out var plotData, out var paramList) || calData is null || plotData is null)
                 return;
             // plotData.points is the visible candle window; calData holds the wider history the
@@ -136,8 +135,8 @@ namespace Weldalio.DataVisualization
         }
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(_difPolylinePlotter, VisualType.FRONT_OF_SERIES);
-            chart.AdjustVisuals(_micdPolylinePlotter, VisualType.FRONT_OF_SERIES);
+            chart.AdjustVisuals(_difPolylinePlotter, VisualType.MainVisual);
+            chart.AdjustVisuals(_micdPolylinePlotter, VisualType.MainVisual);
         }
         public override void InitVisualParameter()
         {
@@ -154,7 +153,7 @@ namespace Weldalio.DataVisualization
             lineParam.isCandle = true;
             // The settings depend on the candle period, so they are read on every call rather than
             // cached.
-            var lineList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleMICDPack, _candleDataHandler.KlinePeriod);
+            var lineList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleMICDPack, _candleDataHandler.KlinePeriod);
             if (!lineList[index].IsShow)
             {
                 return;
@@ -194,13 +193,13 @@ namespace Weldalio.DataVisualization
                 str_DIF_RESULT = item.value1.ToString("F3");
                 str_MICD_RESULT = item.value2.ToString("F3");
             }
-            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleMICDPack, _candleDataHandler.KlinePeriod);
+            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleMICDPack, _candleDataHandler.KlinePeriod);
             // The returned list is this shared field, so it is overwritten by the next call.
             titleArgsList.Clear();
             MainTitleArgs title_param = new MainTitleArgs(
                 $"({paramList[0]},{paramList[1]},{paramList[2]})", BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
             titleArgsList.Add(title_param);
-            var lineList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleMICDPack, _candleDataHandler.KlinePeriod);
+            var lineList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleMICDPack, _candleDataHandler.KlinePeriod);
             if (lineList[0].IsShow)
             {
                 bool? isUp = null;

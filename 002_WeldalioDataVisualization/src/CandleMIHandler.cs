@@ -5,10 +5,8 @@ using System.Windows;
 using Weldalio.Common;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
-using Weldalio.DataModel.Quotes;
 using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DrawLine;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Misc;
@@ -53,7 +51,7 @@ namespace Weldalio.DataVisualization
             // than stale ones.
             _aSeriesData.Points.Clear();
             _miSeriesData.Points.Clear();
-            if (!IsDataLegalWithParamsList(indictorskeys.CandleMIPack, out var calData
+            if (!IsDataLegalWithParamsList(IndicatorKeys.CandleMIPack, out var calData
                 , out var plotData, out var paramList) || calData is null || plotData is null)
                 return;
             CalcMIData(plotData.points, calData, paramList);
@@ -133,8 +131,8 @@ namespace Weldalio.DataVisualization
         }
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(_aPolylinePlotter, VisualType.FRONT_OF_SERIES);
-            chart.AdjustVisuals(_miPolylinePlotter, VisualType.FRONT_OF_SERIES);
+            chart.AdjustVisuals(_aPolylinePlotter, VisualType.MainVisual);
+            chart.AdjustVisuals(_miPolylinePlotter, VisualType.MainVisual);
         }
         public override void InitVisualParameter()
         {
@@ -151,7 +149,7 @@ namespace Weldalio.DataVisualization
             lineParam.isCandle = true;
             // The settings depend on the candle period; a hidden line gets no parameter and is not
             // drawn.
-            var lineList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleMIPack, _candleDataHandler.KlinePeriod);
+            var lineList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleMIPack, _candleDataHandler.KlinePeriod);
             if (!lineList[index].IsShow)
             {
                 return;
@@ -191,13 +189,13 @@ namespace Weldalio.DataVisualization
                 str_A = item.value1.ToString("F3");
                 str_MI = item.value2.ToString("F3");
             }
-            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleMIPack, _candleDataHandler.KlinePeriod);
+            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleMIPack, _candleDataHandler.KlinePeriod);
             // The returned list is this shared field, so it is overwritten by the next call.
             titleArgsList.Clear();
             MainTitleArgs title_param = new MainTitleArgs(
                 $"({paramList[0]})", BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
             titleArgsList.Add(title_param);
-            var lineList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleMIPack, _candleDataHandler.KlinePeriod);
+            var lineList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleMIPack, _candleDataHandler.KlinePeriod);
 
             if (lineList[0].IsShow)
             {

@@ -2,7 +2,6 @@ using Weldalio.Core;
 using GalvoLin;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.Infrastructure.Language;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.UI;
@@ -54,7 +53,7 @@ namespace Weldalio.DataVisualization
 
             // Both series were cleared first, so a failed check leaves the panel empty rather than
             // showing stale lines.
-            if (!IsDataLegalWithParamsList(indictorskeys.CandleMTMPack, out var calData, out var plotData, out var paramList) || calData == null || plotData == null) return;
+            if (!IsDataLegalWithParamsList(IndicatorKeys.CandleMTMPack, out var calData, out var plotData, out var paramList) || calData == null || plotData == null) return;
 
             CalcMTMData(plotData.points, calData, paramList);
         }
@@ -154,8 +153,8 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(_mtmPolylinePlotter, VisualType.Polyline, CurdType.None);
-            chart.AdjustVisuals(_mtmmaPolylinePlotter, VisualType.Polyline, CurdType.None);
+            chart.AdjustVisuals(_mtmPolylinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(_mtmmaPolylinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()
@@ -174,7 +173,7 @@ namespace Weldalio.DataVisualization
                 isCandle = true
             };
 
-            var lineInfoList = Util.Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleMTMPack, _candleDataHandler.KlinePeriod);
+            var lineInfoList = Util.Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleMTMPack, _candleDataHandler.KlinePeriod);
 
             // A hidden line adds no parameter, so the plotter's list stays empty and nothing is
             // drawn for it.
@@ -225,7 +224,7 @@ namespace Weldalio.DataVisualization
                 data2 = curValue.value2.ToString("F3");
             }
 
-            var paramList = Util.Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleMTMPack, _candleDataHandler.KlinePeriod);
+            var paramList = Util.Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleMTMPack, _candleDataHandler.KlinePeriod);
             // The same list instance is cleared and returned on each call, so callers must not
             // keep it across calls.
             titleArgsList.Clear();
@@ -234,7 +233,7 @@ namespace Weldalio.DataVisualization
 
             titleArgsList.Add(titleArgsPara);
 
-            var lineInfoList = Util.Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleMTMPack, _candleDataHandler.KlinePeriod);
+            var lineInfoList = Util.Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleMTMPack, _candleDataHandler.KlinePeriod);
 
             if (lineInfoList[0].IsShow)
             {

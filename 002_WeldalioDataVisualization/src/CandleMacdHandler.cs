@@ -124,7 +124,7 @@ namespace Weldalio.DataVisualization
 
             // Indexes 0, 1 and 2 are passed on as the three MACD periods, so the list must hold at
             // least three entries.
-            List<int> params_list = IndicatorParamterManager.GetInstance().GetParamList(Sdk.indictorskeys.CandleMacdPack, _candleDataHandler.KlinePeriod);
+            List<int> params_list = IndicatorParamterManager.GetInstance().GetParamList(Sdk.IndicatorKeys.CandleMacdPack, _candleDataHandler.KlinePeriod);
 
             SortedDictionary<DateTime, Dictionary<Field, FieldValue>> candle_data = _candleDataHandler.GetAllCandleCacheData();
 
@@ -293,11 +293,11 @@ namespace Weldalio.DataVisualization
         {
             // All five visuals share the background layer. The order here decides the order they
             // are added.
-            chart.AdjustVisuals(diffPoLyLinePlotter, VisualType.Background, CurdType.Left);
-            chart.AdjustVisuals(deaPoLyLinePlotter, VisualType.Background, CurdType.Left);
-            chart.AdjustVisuals(macdPoLyLinePlotter, VisualType.Background, CurdType.Left);
-            chart.AdjustVisuals(straightLineVisual, VisualType.Background, CurdType.Left);
-            chart.AdjustVisuals(textVisual, VisualType.Background, CurdType.Left);
+            chart.AdjustVisuals(diffPoLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(deaPoLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(macdPoLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(straightLineVisual, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(textVisual, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()
@@ -326,7 +326,7 @@ namespace Weldalio.DataVisualization
         private void CreatePolyLineParameter(int index, PolyLineDataSet series_data, List<PolylineParameter> visualParamList)
         {
             PolylineParameter parameter = new PolylineParameter();
-            List<IndicatorLineInfo> list = IndicatorParamterManager.GetInstance().GetLineInfoList(Sdk.indictorskeys.CandleMacdPack, _candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> list = IndicatorParamterManager.GetInstance().GetLineInfoList(Sdk.IndicatorKeys.CandleMacdPack, _candleDataHandler.KlinePeriod);
 
             // A hidden line gets no parameter at all, so its visual draws nothing.
             if (!list[index].IsShow) return;
@@ -373,7 +373,7 @@ namespace Weldalio.DataVisualization
         {
             // Entry 2 of the line info list switches the divergence markers on or off. Entries 0
             // and 1 switch the DIFF and DEA lines.
-            if (!IndicatorParamterManager.GetInstance().GetLineInfoList(Sdk.indictorskeys.CandleMacdPack, _candleDataHandler.KlinePeriod)[2].IsShow) return;
+            if (!IndicatorParamterManager.GetInstance().GetLineInfoList(Sdk.IndicatorKeys.CandleMacdPack, _candleDataHandler.KlinePeriod)[2].IsShow) return;
 
             double candleWidth = _candleDataHandler.stickWidth;
             double candleInterval = _candleDataHandler.stickInterval;
@@ -461,7 +461,7 @@ namespace Weldalio.DataVisualization
                 macd = datam.value3.ToString("F3");
             }
 
-            List<int> params_list = IndicatorParamterManager.GetInstance().GetParamList(Sdk.indictorskeys.CandleMacdPack, _candleDataHandler.KlinePeriod);
+            List<int> params_list = IndicatorParamterManager.GetInstance().GetParamList(Sdk.IndicatorKeys.CandleMacdPack, _candleDataHandler.KlinePeriod);
 
             titleArgsList.Clear();
 
@@ -488,7 +488,7 @@ namespace Weldalio.DataVisualization
             MainTitleArgs macdTitleArgs = new MainTitleArgs("MACD:" + macd, BrushsTitleInfo, isUp, ChartHelpers.DefaultParamThickness);
             titleArgsList.Add(macdTitleArgs);
 
-            List<IndicatorLineInfo> list = IndicatorParamterManager.GetInstance().GetLineInfoList(Sdk.indictorskeys.CandleMacdPack, _candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> list = IndicatorParamterManager.GetInstance().GetLineInfoList(Sdk.IndicatorKeys.CandleMacdPack, _candleDataHandler.KlinePeriod);
             //diff
             if (list[0].IsShow)
             {

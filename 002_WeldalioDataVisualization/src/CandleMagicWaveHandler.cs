@@ -64,12 +64,12 @@ namespace Weldalio.DataVisualization
         public override void InitVisual(IGetContainer chart)
         {
             // 将自定义的画布添加到Chart控件中
-            chart.AdjustVisuals(_centerLineVisual, VisualType.Line, CurdType.Normal);
-            chart.AdjustVisuals(_triangleVisual, VisualType.Line, CurdType.Normal);
-            chart.AdjustVisuals(_maskRect, VisualType.Line, CurdType.Normal);
-            chart.AdjustVisuals(_maskLogo, VisualType.Line, CurdType.Normal);
-            chart.AdjustVisuals(_maskText, VisualType.Line, CurdType.Normal);
-            chart.AdjustVisuals(_maskNotSupportedText, VisualType.Line, CurdType.Normal);
+            chart.AdjustVisuals(_centerLineVisual, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(_triangleVisual, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(_maskRect, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(_maskLogo, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(_maskText, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(_maskNotSupportedText, VisualType.MainVisual, CurdType.Add);
             MasterChart = chart;
         }
 

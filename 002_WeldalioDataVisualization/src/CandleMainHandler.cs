@@ -9,7 +9,6 @@ using GalvoLin.Interface;
 using Weldalio.EventAggragetor;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.UIComponents;
 using Weldalio.Util;
 using System;
 using System.Collections.Concurrent;
@@ -148,7 +147,7 @@ namespace Weldalio.DataVisualization
             var _candleLineData = this._candleDataHandler.GetCandleSeriesData();
             this.ma5poLyLinePlotter.listParameter.Clear();
             var parameter = new PolylineParameter() { isCandle = true };
-            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleMainPack, this._candleDataHandler.KlinePeriod);
+            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleMainPack, this._candleDataHandler.KlinePeriod);
             // When the first line is hidden, the method returns before the column parameter is
             // built, so columnPlotter keeps its previous parameter.
             if (!lineInfoList[0].IsShow) { return; }
@@ -345,7 +344,7 @@ namespace Weldalio.DataVisualization
             }
             this.kdj_dic.Clear();
 
-            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleMainPack, this._candleDataHandler.KlinePeriod);
+            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleMainPack, this._candleDataHandler.KlinePeriod);
             var ma_day = paramList[0];
             formulas.ma(MR_values, MR_ma, ma_day, 1);
             formulas.ma(MC_values, MC_ma, ma_day, 1);
@@ -479,7 +478,7 @@ namespace Weldalio.DataVisualization
                 string valueStr = ave.ToString("F2");
             }
 
-            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleMainPack, this._candleDataHandler.KlinePeriod);
+            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleMainPack, this._candleDataHandler.KlinePeriod);
             this.titleArgsList.Add(new MainTitleArgs(
                $"统计：{paramList[0]}天机构买入 {buy_value.ToString("F1")}万手，卖出 {sell_value.ToString("F1")}{str}{Math.Abs(net).ToString("F1")}万手，占总成交 {perpence.ToString("F1")}%",
                     BrushKeys.C1));

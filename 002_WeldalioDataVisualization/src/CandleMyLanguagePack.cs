@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.DataVisualization.DataHandler.Candle;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.PlotterBasic;
-using Weldalio.DataVisualization.PlotterBasic.LineSeriesPlotter;
 
 namespace Weldalio.DataVisualization
 {

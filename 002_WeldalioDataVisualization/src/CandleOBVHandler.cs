@@ -235,7 +235,7 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(_linePlotter, VisualType.QuoteMA);
+            chart.AdjustVisuals(_linePlotter, VisualType.MainVisual);
   
         }
 

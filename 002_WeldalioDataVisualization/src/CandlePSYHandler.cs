@@ -45,7 +45,7 @@ namespace Weldalio.DataVisualization
             _psySeriesData.Points.Clear();
             _psyMaSeriesData.Points.Clear();
             // The two pack parameters are used as the PSY period and the MA period, in that order.
-            if(!IsDataLegalWithParamsList(indictorskeys.CandlePSYPack, out SortedDictionary<DateTime, 
+            if(!IsDataLegalWithParamsList(IndicatorKeys.CandlePSYPack, out SortedDictionary<DateTime, 
                     Dictionary<Core.Field, Core.FieldValue>> calData, out CandleLineDataSet plotData, out List<int> paramList)
                 || calData == null || plotData == null)
                 return;
@@ -139,8 +139,8 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(_psyPolylinePlotter, VisualType.Both, CurdType.Update);
-            chart.AdjustVisuals(_psyMaPolylinePlotter, VisualType.Both, CurdType.Update);
+            chart.AdjustVisuals(_psyPolylinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(_psyMaPolylinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()
@@ -160,7 +160,7 @@ namespace Weldalio.DataVisualization
             PolylineParameter visualParam = new PolylineParameter{
                 isCandle = true
             };
-            List<IndicatorLineInfo> lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandlePSYPack, _candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandlePSYPack, _candleDataHandler.KlinePeriod);
             if(!lineInfoList[index].IsShow){
                 return;
             }
@@ -198,13 +198,13 @@ namespace Weldalio.DataVisualization
                 value1Str = item.value1.ToString("F3");
                 value2Str = item.value2.ToString("F3");
             }
-            List<int> paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandlePSYPack, _candleDataHandler.KlinePeriod);
+            List<int> paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandlePSYPack, _candleDataHandler.KlinePeriod);
             titleArgsList.Clear();
             // The first title entry shows the parameters, e.g. "(12,6)".
             MainTitleArgs today = new MainTitleArgs(string.Format("({0},{1})", paramList[0], paramList[1]), BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
             titleArgsList.Add(today);
 
-            List<IndicatorLineInfo> lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandlePSYPack, _candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandlePSYPack, _candleDataHandler.KlinePeriod);
             if (lineInfoList[0].IsShow)
             {
                 var upOrDown1 = preItem != null && item.value1 != preItem.value1 ? item.value1 > preItem.value1 : null as bool?;

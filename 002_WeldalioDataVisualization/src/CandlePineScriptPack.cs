@@ -5,7 +5,6 @@ using Weldalio.Sdk;
 using Weldalio.Core.Interfaces;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.Provider;
 using GalvoLin.Interface;
 using Weldalio.Context.Interface;
 

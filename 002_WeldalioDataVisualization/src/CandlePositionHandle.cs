@@ -189,8 +189,8 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(columnPlotter, VisualType.Both, CurdType.Update);
-            chart.AdjustVisuals(positionPlotter, VisualType.Both, CurdType.Update);
+            chart.AdjustVisuals(columnPlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(positionPlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()

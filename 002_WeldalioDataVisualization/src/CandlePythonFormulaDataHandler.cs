@@ -21,7 +21,7 @@ namespace Weldalio.DataVisualization
         private bool _isMainIndicator;
 
         public CandlePythonFormulaDataHandler(ICandleInnerDataProvider candleDataHandler, string packKey, string packName, string parserUniqueName, bool isMain=false) 
-            : base(candleDataHandler, packKey, packName, parserUniqueName, IndicatorLanguageType.PYTHON)
+            : base(candleDataHandler, packKey, packName, parserUniqueName, IndicatorLanguageType.Python)
         {
             _isMainIndicator = isMain;
         }

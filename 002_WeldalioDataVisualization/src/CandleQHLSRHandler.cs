@@ -153,8 +153,8 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(_qhl5PolylinePlotter, VisualType.Main, CurdType.Mutable);
-            chart.AdjustVisuals(_qhl10PolylinePlotter, VisualType.Main, CurdType.Mutable);
+            chart.AdjustVisuals(_qhl5PolylinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(_qhl10PolylinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()
@@ -174,7 +174,7 @@ namespace Weldalio.DataVisualization
             };
             // The line settings are read per candle period, so the pen and visibility can differ
             // between periods.
-            List<IndicatorLineInfo> lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleQHLSRPack, _candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleQHLSRPack, _candleDataHandler.KlinePeriod);
 
             // A hidden line adds no parameter, so its plotter draws nothing. The line info list
             // must hold at least two entries, one per line.
@@ -227,7 +227,7 @@ namespace Weldalio.DataVisualization
             titleArgsList.Clear();
             titleArgsList.Add(titleArgs);
 
-            List<IndicatorLineInfo> lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleQHLSRPack, _candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleQHLSRPack, _candleDataHandler.KlinePeriod);
             if (lineInfoList[0].IsShow)
             {
                 bool? changed = null;

@@ -83,7 +83,7 @@ namespace Weldalio.DataVisualization
             }
 
             DateTime startTime = candleDataSet.points[0].date_time;
-            List<int> paramList = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.CandleFutureQZXPack, _candleDataHandler.KlinePeriod);
+            List<int> paramList = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleFutureQZXPack, _candleDataHandler.KlinePeriod);
 
             // The cache window must cover the longest of the three periods.
             int am = Math.Max(paramList[0], paramList[1]);
@@ -257,7 +257,7 @@ namespace Weldalio.DataVisualization
             DateTime preDateTime = BaseXAxisHandler.GetXAxis().GetPerNextDate(dateTime, -1);
             index_item_data idnex_item_data_pre;
             DataDic.TryGetValue(preDateTime, out idnex_item_data_pre);
-            List<int> paramList = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.CandleFutureQZXPack, _candleDataHandler.KlinePeriod);
+            List<int> paramList = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleFutureQZXPack, _candleDataHandler.KlinePeriod);
 
             // The same list instance is reused on each call, so callers must not hold it across
             // calls.
@@ -267,7 +267,7 @@ namespace Weldalio.DataVisualization
             MainTitleArgs ff = new MainTitleArgs("总量:" + MakeVolumeUnit(itemData.value1), BrushKeys.Gray8, null, ChartHelpers.DefaultParamThickness);           
             titleArgsList.Add(ff);
 
-            List<IndicatorLineInfo> lineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleFutureQZXPack, _candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> lineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleFutureQZXPack, _candleDataHandler.KlinePeriod);
             
             if (lineInfoList[0].IsShow)
             {
@@ -309,10 +309,10 @@ namespace Weldalio.DataVisualization
         {
             for (int i = 0; i < 3; i++)
             {
-                chart.AdjustVisuals(lineVisualList[i], VisualType.OldPolyLine, CurdType.Series);
+                chart.AdjustVisuals(lineVisualList[i], VisualType.MainVisual, CurdType.Add);
             }
 
-            chart.AdjustVisuals(macdPoLyLinePlotter, VisualType.OldColumn, CurdType.Series);
+            chart.AdjustVisuals(macdPoLyLinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         /// <summary>
@@ -339,7 +339,7 @@ namespace Weldalio.DataVisualization
         {
             PolylineParameter visualParam = new PolylineParameter() { isCandle = true };
 
-            List<IndicatorLineInfo> lineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleFutureQZXPack, _candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> lineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleFutureQZXPack, _candleDataHandler.KlinePeriod);
             if (!lineInfoList[index].IsShow)
             {
                 return null;

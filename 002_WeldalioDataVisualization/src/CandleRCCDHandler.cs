@@ -41,7 +41,7 @@ namespace Weldalio.DataVisualization
 			_difSeriesData.Points.Clear();
 
 			List<int> dictionary;
-			if (!this.IsDataLegalWithParamsList(indictorskeys.CandleRCCDPack, out System.Collections.Generic.SortedDictionary<System.DateTime, Dictionary<Field, FieldValue>> calData,
+			if (!this.IsDataLegalWithParamsList(IndicatorKeys.CandleRCCDPack, out System.Collections.Generic.SortedDictionary<System.DateTime, Dictionary<Field, FieldValue>> calData,
 				out CandleLineDataSet lineDataSet, out dictionary) || calData == null || lineDataSet == null)
 				return;
 			CalcRCCDData(lineDataSet.points, calData, dictionary);
@@ -123,8 +123,8 @@ namespace Weldalio.DataVisualization
 
 		public override void InitVisual(IGetContainer chart)
 		{
-			chart.AdjustVisuals(_rccdPolylinePlotter, VisualType.Manual);
-			chart.AdjustVisuals(_difPolylinePlotter, VisualType.Manual);
+			chart.AdjustVisuals(_rccdPolylinePlotter, VisualType.MainVisual);
+			chart.AdjustVisuals(_difPolylinePlotter, VisualType.MainVisual);
 		}
 
 		public override void InitVisualParameter()
@@ -139,7 +139,7 @@ namespace Weldalio.DataVisualization
 		{
 			var plotterParam = new PolylineParameter();
 			plotterParam.isCandle = true;
-			var lineinfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleRCCDPack, _candleDataHandler.KlinePeriod);
+			var lineinfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleRCCDPack, _candleDataHandler.KlinePeriod);
 			// A hidden line gets no parameter at all, so its plotter draws nothing. Indexes 0 and
 			// 1 are the RCCD and DIF lines.
 			if (!lineinfo[index].IsShow)
@@ -183,11 +183,11 @@ namespace Weldalio.DataVisualization
 				value2 = data.value2.ToString("F3");
 			}
 
-			var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleRCCDPack, this._candleDataHandler.KlinePeriod);
+			var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleRCCDPack, this._candleDataHandler.KlinePeriod);
 			titleArgsList.Clear();
 			var param0 = new MainTitleArgs($"({paramList[0]},{paramList[1]},{paramList[2]})", Weldalio.UI.BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
 			titleArgsList.Add(param0);
-			var lineinfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleRCCDPack, this._candleDataHandler.KlinePeriod);
+			var lineinfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleRCCDPack, this._candleDataHandler.KlinePeriod);
 
 			if (lineinfo[0].IsShow)
 			{

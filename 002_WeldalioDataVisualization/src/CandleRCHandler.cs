@@ -38,7 +38,7 @@ namespace Weldalio.DataVisualization
 		{
 			_arcSeriesData.Points.Clear();
 			List<int> dictionary;
-			if (!this.IsDataLegalWithParamsList(indictorskeys.CandleRCPack, out System.Collections.Generic.SortedDictionary<System.DateTime, Dictionary<Field, FieldValue>> calData,
+			if (!this.IsDataLegalWithParamsList(IndicatorKeys.CandleRCPack, out System.Collections.Generic.SortedDictionary<System.DateTime, Dictionary<Field, FieldValue>> calData,
 				out CandleLineDataSet lineDataSet, out dictionary) || calData == null || lineDataSet == null)
 				return;
 			CalcRCData(lineDataSet.points, calData, dictionary);
@@ -108,7 +108,7 @@ namespace Weldalio.DataVisualization
 
 		public override void InitVisual(IGetContainer chart)
 		{
-			chart.AdjustVisuals(_arcPolylinePlotter, VisualType.Manual);
+			chart.AdjustVisuals(_arcPolylinePlotter, VisualType.MainVisual);
 		}
 
 		public override void InitVisualParameter()
@@ -122,7 +122,7 @@ namespace Weldalio.DataVisualization
 			var plotterParam = new PolylineParameter();
 			plotterParam.isCandle = true;
 		
-			var lineinfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleRCPack, _candleDataHandler.KlinePeriod);
+			var lineinfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleRCPack, _candleDataHandler.KlinePeriod);
 			// With its only line hidden, the plotter gets no parameter and draws nothing.
 			if (!lineinfo[index].IsShow)
 				return;
@@ -160,14 +160,14 @@ namespace Weldalio.DataVisualization
 			}
 
 
-			var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleRCPack, this._candleDataHandler.KlinePeriod);
+			var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleRCPack, this._candleDataHandler.KlinePeriod);
 			titleArgsList.Clear();
 			var param0 = new MainTitleArgs($@"({paramList[0]})", Weldalio.UI.BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
 			titleArgsList.Add(param0);
 
 			// Line visibility and color here come from the CandleQHLSRPack entry, not CandleRCPack
 			// as used when plotting.
-			var lineinfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleQHLSRPack, this._candleDataHandler.KlinePeriod);
+			var lineinfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleQHLSRPack, this._candleDataHandler.KlinePeriod);
 			if (lineinfo[0].IsShow)
 			{
 				bool? isDown = null;

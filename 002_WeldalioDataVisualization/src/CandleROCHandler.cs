@@ -3,7 +3,6 @@ using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
-using Weldalio.Sdk.Events;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI;
 using Weldalio.Util;
@@ -58,7 +57,7 @@ namespace Weldalio.DataVisualization
         {
             _rocSeriesData.Points.Clear();
             _rocMaSeriesData.Points.Clear();
-            if (!IsDataLegalWithParamsList(indictorskeys.CandleROCPack, out SortedDictionary<DateTime, Dictionary<Field, Core.FieldValue>> rawData, out CandleLineDataSet plotData, out List<int> paramList)
+            if (!IsDataLegalWithParamsList(IndicatorKeys.CandleROCPack, out SortedDictionary<DateTime, Dictionary<Field, Core.FieldValue>> rawData, out CandleLineDataSet plotData, out List<int> paramList)
                 || rawData == null
                 || plotData == null)
                 return;
@@ -145,8 +144,8 @@ namespace Weldalio.DataVisualization
         #region InitVisual
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(_rocPolylinePlotter, VisualType.PolyLine, CurdType.TopCurd);
-            chart.AdjustVisuals(_rocMaPolylinePlotter, VisualType.PolyLine, CurdType.TopCurd);
+            chart.AdjustVisuals(_rocPolylinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(_rocMaPolylinePlotter, VisualType.MainVisual, CurdType.Add);
         }
         public override void InitVisualParameter()
         {
@@ -165,7 +164,7 @@ namespace Weldalio.DataVisualization
             {
                 isCandle = true
             };
-            var lineInfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleROCPack, _candleDataHandler.KlinePeriod);
+            var lineInfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleROCPack, _candleDataHandler.KlinePeriod);
             if (!lineInfo[index].IsShow)
                 return;
             parameter.series_pen = lineInfo[index].pen;
@@ -202,14 +201,14 @@ namespace Weldalio.DataVisualization
                 value1 = data.value1.ToString("F3");
                 value2 = data.value2.ToString("F3");
             }
-            var paramterList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleROCPack, _candleDataHandler.KlinePeriod);
+            var paramterList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleROCPack, _candleDataHandler.KlinePeriod);
             titleArgsList.Clear();
             {
                 var mainTitle = new MainTitleArgs(string.Format("({0},{1})", paramterList[0], paramterList[1]), BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
                 titleArgsList.Add(mainTitle);
             }
 
-            var lineInfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleROCPack, _candleDataHandler.KlinePeriod);
+            var lineInfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleROCPack, _candleDataHandler.KlinePeriod);
             // area_cur is true for a rise, false for a fall, and null when there is no change or
             // no previous value.
             bool? area_cur = null;

@@ -8,9 +8,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI;
 using Weldalio.Util;
-using MCUI.Component;
 using System.Windows;
-using Weldalio.Sdk.Events;
 
 namespace Weldalio.DataVisualization
 {
@@ -86,12 +84,12 @@ namespace Weldalio.DataVisualization
                 return;
             DateTime plot_start_date = plotData.points[0].date_time;
 
-            var paramters = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleRsiPack, _candleDataHandler.KlinePeriod);
+            var paramters = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleRsiPack, _candleDataHandler.KlinePeriod);
             // Fetches the longest period plus additionCount extra bars so that even the slowest
             // RSI has history before the first visible candle.
             int maxDay = Math.Max(paramters[0], paramters[1]);
             maxDay = Math.Max(maxDay, paramters[2]);
-            SortedDictionary<DateTime, Dictionary<Field, Core.FieldValue>> dataQuote = _candleDataHandler.GetPartialCacheData(maxDay + additionCount);
+            Dictionary<DateTime, Dictionary<Field, Core.FieldValue>> dataQuote = _candleDataHandler.GetPartialCacheData(maxDay + additionCount);
 
             List<double> priceList = new List<double>();
             foreach (var item in dataQuote)
@@ -184,9 +182,9 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(rsi6poLyLinePlotter, VisualType.PolyLine, CurdType.TopCurd);
-            chart.AdjustVisuals(rsi12poLyLinePlotter, VisualType.PolyLine, CurdType.TopCurd);
-            chart.AdjustVisuals(rsi24poLyLinePlotter, VisualType.PolyLine, CurdType.TopCurd);
+            chart.AdjustVisuals(rsi6poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(rsi12poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(rsi24poLyLinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()
@@ -205,7 +203,7 @@ namespace Weldalio.DataVisualization
         {
             PolylineParameter parameter = new PolylineParameter();
             parameter.isCandle = true;
-            var lineInfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleRsiPack, _candleDataHandler.KlinePeriod);
+            var lineInfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleRsiPack, _candleDataHandler.KlinePeriod);
             if (!lineInfo[index].IsShow)
                 return;
             parameter.series_pen = lineInfo[index].pen;
@@ -244,14 +242,14 @@ namespace Weldalio.DataVisualization
                 value2 = data.value2.ToString("F2");
                 value3 = data.value3.ToString("F2");
             }
-            var paramterList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleRsiPack, _candleDataHandler.KlinePeriod);
+            var paramterList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleRsiPack, _candleDataHandler.KlinePeriod);
             titleArgsList.Clear();
             {
                 var mainTitle = new MainTitleArgs(string.Format("({0},{1},{2})", paramterList[0], paramterList[1], paramterList[2]), BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
                 titleArgsList.Add(mainTitle);
             }
 
-            var lineInfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleRsiPack, _candleDataHandler.KlinePeriod);
+            var lineInfo = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleRsiPack, _candleDataHandler.KlinePeriod);
             // area_cur: true means a rise, false a fall, and null means no change or no previous
             // value.
             bool? area_cur = null;

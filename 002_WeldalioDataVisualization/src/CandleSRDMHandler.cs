@@ -51,7 +51,7 @@ namespace Weldalio.DataVisualization
             SortedDictionary<DateTime, Dictionary<Field, FieldValue>> localCalData;
             CandleLineDataSet localCandleSeriesData;
             List<int> paramList;
-            if (!IsDataLegalWithParamsList(indictorskeys.CandleSRDMPack, out localCalData, out localCandleSeriesData, out paramList))
+            if (!IsDataLegalWithParamsList(IndicatorKeys.CandleSRDMPack, out localCalData, out localCandleSeriesData, out paramList))
             {
                 return;
             }
@@ -165,8 +165,8 @@ namespace Weldalio.DataVisualization
         }
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(_srdmPolylinePlotter, VisualType.Normal);
-            chart.AdjustVisuals(_asrdmPolylinePlotter, VisualType.Normal);
+            chart.AdjustVisuals(_srdmPolylinePlotter, VisualType.MainVisual);
+            chart.AdjustVisuals(_asrdmPolylinePlotter, VisualType.MainVisual);
         }
 
         public override void InitVisualParameter()
@@ -191,7 +191,7 @@ namespace Weldalio.DataVisualization
 
             PolylineVisualPara.isCandle = true;
             //根据是否展示来获取线的颜色信息
-            List<IndicatorLineInfo> lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleSRDMPack, ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod);
+            List<IndicatorLineInfo> lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleSRDMPack, ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod);
             // The return comes before any field is filled, so the half-built parameter is dropped.
             if (!lineInfoList[index].IsShow)
             {
@@ -237,7 +237,7 @@ namespace Weldalio.DataVisualization
                 srdmScore = value.value1.ToString("F3");
                 asrdmScore = value.value2.ToString("F3");
             }
-            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleSRDMPack, ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod);
+            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleSRDMPack, ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod);
 
             // The same list instance is cleared and returned on each call, so callers see it
             // change on the next call.
@@ -248,7 +248,7 @@ namespace Weldalio.DataVisualization
             titleArgsList.Add(paramItem);
 
             //2.添加SRDM线与ASRDM线
-            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleSRDMPack, ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod);
+            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleSRDMPack, ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod);
             if (lineInfoList[0].IsShow)
             {
                 bool? isdelta = null;

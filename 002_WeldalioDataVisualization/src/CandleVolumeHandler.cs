@@ -1,9 +1,7 @@
 using Weldalio.Context;
 using Weldalio.Core;
-using Weldalio.Core.Field_extensions;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
-using Weldalio.DataModel.Business.Market_extensions;
 using Weldalio.DataVisualization.Interface;
 using GalvoLin.Interface;
 using Weldalio.Sdk;
@@ -11,7 +9,7 @@ using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using Newtonsoft.Json.Linq;
 using System;
@@ -178,7 +176,7 @@ namespace Weldalio.DataVisualization
                 }
             }
             // 支持视觉优化
-            return (bRet && IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.candle_volume_pack, _candleDataHandler.KlinePeriod)[3].IsShow);
+            return (bRet && IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.candle_volume_pack, _candleDataHandler.KlinePeriod)[3].IsShow);
         }
 
         /// <summary>
@@ -211,7 +209,7 @@ namespace Weldalio.DataVisualization
                 BaseYAxisHandler.SetYaSingleRange(column_series_data.lowest, column_series_data.highest);
                 return;
             }
-            var IndexLineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.candle_volume_pack, _candleDataHandler.KlinePeriod);
+            var IndexLineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.candle_volume_pack, _candleDataHandler.KlinePeriod);
             var normalRisePen = CandleConfig.NormalCandleLineBodyRisePen.Brush;
             var normalFallPen = CandleConfig.NormalCandleLineBodyFallPen.Brush;
 
@@ -304,7 +302,7 @@ namespace Weldalio.DataVisualization
                 return false;
             }
             DateTime minTime = candleLineData.points[0].date_time;
-            var params_list = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.candle_volume_pack, _candleDataHandler.KlinePeriod);
+            var params_list = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.candle_volume_pack, _candleDataHandler.KlinePeriod);
             int paramMax = Math.Max(params_list[0], params_list[1]);
             paramMax = Math.Max(paramMax, params_list[2]);
 
@@ -323,7 +321,7 @@ namespace Weldalio.DataVisualization
                 unFormatHr.Add(val);
             }
 
-            var _indexline_info_list = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.candle_volume_pack, _candleDataHandler.KlinePeriod);
+            var _indexline_info_list = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.candle_volume_pack, _candleDataHandler.KlinePeriod);
             List<double> collection1 = new List<double>();
             List<double> collection2 = new List<double>();
             List<double> collection3 = new List<double>();
@@ -367,16 +365,16 @@ namespace Weldalio.DataVisualization
         /// </summary>
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(columnPlotter, VisualType.plot);
-            chart.AdjustVisuals(virtualColumnPlotter, VisualType.plot);
-            chart.AdjustVisuals(_priceLimitsColumnPlotter, VisualType.plot);
+            chart.AdjustVisuals(columnPlotter, VisualType.MainVisual);
+            chart.AdjustVisuals(virtualColumnPlotter, VisualType.MainVisual);
+            chart.AdjustVisuals(_priceLimitsColumnPlotter, VisualType.MainVisual);
 
             CanvasLayered.SetZIndex(ma5poLyLinePlotter.AsDrawingVisual(), TrendCandleZIndexValue.PolyLine);
             CanvasLayered.SetZIndex(ma10poLyLinePlotter.AsDrawingVisual(), TrendCandleZIndexValue.PolyLine);
             CanvasLayered.SetZIndex(ma20poLyLinePlotter.AsDrawingVisual(), TrendCandleZIndexValue.PolyLine);
-            chart.AdjustVisuals(ma5poLyLinePlotter, VisualType.plot);
-            chart.AdjustVisuals(ma10poLyLinePlotter, VisualType.plot);
-            chart.AdjustVisuals(ma20poLyLinePlotter, VisualType.plot);
+            chart.AdjustVisuals(ma5poLyLinePlotter, VisualType.MainVisual);
+            chart.AdjustVisuals(ma10poLyLinePlotter, VisualType.MainVisual);
+            chart.AdjustVisuals(ma20poLyLinePlotter, VisualType.MainVisual);
         }
 
         public override void InitVisualParameter()
@@ -429,7 +427,7 @@ namespace Weldalio.DataVisualization
                 isCandle = true,
             };
 
-            var IndexLineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.candle_volume_pack, _candleDataHandler.KlinePeriod);
+            var IndexLineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.candle_volume_pack, _candleDataHandler.KlinePeriod);
             // Hidden lines get no parameter, so the list stays empty and nothing is drawn.
             if (!IndexLineInfoList[index].IsShow)
             {
@@ -507,8 +505,8 @@ namespace Weldalio.DataVisualization
             titleArgsList.Add(args);
 
 
-            List<int> params_list = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.candle_volume_pack, _candleDataHandler.KlinePeriod);
-            var _indexline_info_list = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.candle_volume_pack, _candleDataHandler.KlinePeriod);
+            List<int> params_list = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.candle_volume_pack, _candleDataHandler.KlinePeriod);
+            var _indexline_info_list = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.candle_volume_pack, _candleDataHandler.KlinePeriod);
             if (_indexline_info_list[0].IsShow)
             {
                 changeUp = preItem != null && tmpItem.value2 != preItem.value2 ? tmpItem.value2 > preItem.value2 : default;

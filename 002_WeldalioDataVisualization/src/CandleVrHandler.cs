@@ -73,7 +73,7 @@ namespace Weldalio.DataVisualization
                 return;
 
             InitPreData();
-            List<int> param_list = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.CandleVrPack, _candleDataHandler.KlinePeriod);
+            List<int> param_list = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleVrPack, _candleDataHandler.KlinePeriod);
             // The y-range starts from the two threshold values (A and B) so both dashed lines stay
             // inside the axis even when no VR value reaches them.
             double min_val = param_list[1];
@@ -110,7 +110,7 @@ namespace Weldalio.DataVisualization
                 return;
             }
             DateTime startTime = candleData.points[0].date_time;
-            List<int> param_list = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.CandleVrPack, _candleDataHandler.KlinePeriod);
+            List<int> param_list = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleVrPack, _candleDataHandler.KlinePeriod);
             // param_list[0] is both the amount of cached history requested and the period passed
             // to the formula.
             var cache = _candleDataHandler.GetPartialCacheData(param_list[0]);
@@ -246,7 +246,7 @@ namespace Weldalio.DataVisualization
                 value1 = preCurItemData.value1.ToString("F2");
             }
 
-            List<int> param_list = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.CandleVrPack, _candleDataHandler.KlinePeriod);
+            List<int> param_list = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleVrPack, _candleDataHandler.KlinePeriod);
             // The list is a reused field, so the returned reference is overwritten on the next
             // call.
             titleArgsList.Clear();
@@ -256,7 +256,7 @@ namespace Weldalio.DataVisualization
             MainTitleArgs titleArgs1 = new MainTitleArgs(string.Format("({0},{1},{2})",param_list[0], param_list[1], param_list[2]), BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
             titleArgsList.Add(titleArgs1);
 
-            var ailneDataList = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleVrPack, _candleDataHandler.KlinePeriod);
+            var ailneDataList = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleVrPack, _candleDataHandler.KlinePeriod);
             // Only the first line entry is used; the threshold titles are shown regardless of its
             // visibility.
             if (ailneDataList[0].IsShow)
@@ -287,9 +287,9 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(vrpoLyLineVisual, VisualType.TimeLine, CurdType.None);
-            chart.AdjustVisuals(downLineVisual, VisualType.TimeLine, CurdType.None);
-            chart.AdjustVisuals(upLineVisual, VisualType.TimeLine, CurdType.None);
+            chart.AdjustVisuals(vrpoLyLineVisual, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(downLineVisual, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(upLineVisual, VisualType.MainVisual, CurdType.Add);
         }
         public override void InitVisualParameter()
         {
@@ -301,8 +301,8 @@ namespace Weldalio.DataVisualization
             // points line up with the candles.
             PolylineParameter polylineParam = new PolylineParameter();
             polylineParam.isCandle = true;
-            var ailneDataList = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleVrPack, _candleDataHandler.KlinePeriod);
-            List<int> param_list = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.CandleVrPack, _candleDataHandler.KlinePeriod);
+            var ailneDataList = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleVrPack, _candleDataHandler.KlinePeriod);
+            List<int> param_list = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleVrPack, _candleDataHandler.KlinePeriod);
             if (ailneDataList[0].IsShow)
             {
                 polylineParam.series_pen = ailneDataList[0].pen;

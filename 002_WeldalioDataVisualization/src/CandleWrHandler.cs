@@ -1,13 +1,10 @@
 using Weldalio.DataModel.Business;
-using Weldalio.DrawLineLib.DrawControl;
-using Weldalio.DrawLineLib.Visual;
 using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Core.Common;
 using Weldalio.DataVisualization.Interface;
 using GalvoLin.Interface;
 using Weldalio.Sdk;
-using Weldalio.UI.drawing;
 using System.Windows;
 using System;
 using System.Linq;
@@ -124,7 +121,7 @@ namespace Weldalio.DataVisualization
 
             DateTime start_time = _k_candle_data.points[0].date_time;
 
-            List<int> params_list = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleWrPack, _candleDataHandler.KlinePeriod);
+            List<int> params_list = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleWrPack, _candleDataHandler.KlinePeriod);
 
             // The fetched history must cover the longer of the two periods. For example, with
             // periods 10 and 6, ten bars are requested.
@@ -273,10 +270,10 @@ namespace Weldalio.DataVisualization
             this.titleArgsList.Clear();
 
             List<IndicatorLineInfo> lineInfos = Singleton<IndicatorParamterManager>.GetInstance()
-                .GetLineInfoList(indictorskeys.CandleWrPack, _candleDataHandler.KlinePeriod);
+                .GetLineInfoList(IndicatorKeys.CandleWrPack, _candleDataHandler.KlinePeriod);
 
             List<int> params_list = Singleton<IndicatorParamterManager>.GetInstance()
-                .GetParamList(indictorskeys.CandleWrPack, _candleDataHandler.KlinePeriod);
+                .GetParamList(IndicatorKeys.CandleWrPack, _candleDataHandler.KlinePeriod);
 
             MainTitleArgs arg = new MainTitleArgs($"({params_list[0]},{params_list[1]})", Weldalio.UI.BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
             titleArgsList.Add(arg);
@@ -317,8 +314,8 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(wr1poLyLinePlotter, VisualType.CommonVisual);
-            chart.AdjustVisuals(wr2poLyLinePlotter, VisualType.CommonVisual);
+            chart.AdjustVisuals(wr1poLyLinePlotter, VisualType.MainVisual);
+            chart.AdjustVisuals(wr2poLyLinePlotter, VisualType.MainVisual);
         }
 
         public override void InitVisualParameter()
@@ -340,7 +337,7 @@ namespace Weldalio.DataVisualization
             PolylineParameter param1 = new PolylineParameter() { isCandle = true };
 
             List<IndicatorLineInfo> lineInfos = Singleton<IndicatorParamterManager>.GetInstance()
-                .GetLineInfoList(indictorskeys.CandleWrPack, _candleDataHandler.KlinePeriod);
+                .GetLineInfoList(IndicatorKeys.CandleWrPack, _candleDataHandler.KlinePeriod);
 
             if (!lineInfos[index].IsShow)
             {

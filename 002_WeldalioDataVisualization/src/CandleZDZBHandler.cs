@@ -1,18 +1,14 @@
 using Weldalio.DataModel.Business;
-using Weldalio.DrawLineLib.DrawControl;
-using Weldalio.DrawLineLib.Visual;
 using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Core.Common;
 using Weldalio.DataVisualization.Interface;
 using GalvoLin.Interface;
 using Weldalio.Sdk;
-using Weldalio.UI.drawing;
 using System.Windows;
 using System;
 using System.Linq;
 using Weldalio.Util;
-using Weldalio.Sdk.Price;
 using Weldalio.Sdk.Apm;
 
 namespace Weldalio.DataVisualization
@@ -71,7 +67,7 @@ namespace Weldalio.DataVisualization
             SortedDictionary<DateTime, Dictionary<Field, FieldValue>> _k_data;
             CandleLineDataSet _k_candle_data;
             List<int> params_list;
-            if (!IsDataLegalWithParamsList(indictorskeys.CandleZDZBPack, out _k_data, out _k_candle_data, out params_list) || _k_data == null || _k_candle_data == null)
+            if (!IsDataLegalWithParamsList(IndicatorKeys.CandleZDZBPack, out _k_data, out _k_candle_data, out params_list) || _k_data == null || _k_candle_data == null)
             {
                 return;
             }
@@ -186,8 +182,8 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(_bPolylinePlotter, VisualType.CommonVisual);
-            chart.AdjustVisuals(_dPolylinePlotter, VisualType.CommonVisual);
+            chart.AdjustVisuals(_bPolylinePlotter, VisualType.MainVisual);
+            chart.AdjustVisuals(_dPolylinePlotter, VisualType.MainVisual);
         }
 
         public override void InitVisualParameter()
@@ -205,7 +201,7 @@ namespace Weldalio.DataVisualization
             PolylineParameter param1 = new PolylineParameter() { isCandle = true };
 
             List<IndicatorLineInfo> lineInfos = Singleton<IndicatorParamterManager>.GetInstance()
-                .GetLineInfoList(indictorskeys.CandleZDZBPack, _candleDataHandler.KlinePeriod);
+                .GetLineInfoList(IndicatorKeys.CandleZDZBPack, _candleDataHandler.KlinePeriod);
 
             if (!lineInfos[index].IsShow)
             {
@@ -252,13 +248,13 @@ namespace Weldalio.DataVisualization
             }
 
             List<int> params_list = Singleton<IndicatorParamterManager>.GetInstance()
-                .GetParamList(indictorskeys.CandleZDZBPack, _candleDataHandler.KlinePeriod);
+                .GetParamList(IndicatorKeys.CandleZDZBPack, _candleDataHandler.KlinePeriod);
 
             this.titleArgsList.Clear();
             MainTitleArgs arg = new MainTitleArgs($"({params_list[0]},{params_list[1]},{params_list[2]})", Weldalio.UI.BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
             titleArgsList.Add(arg);
 
-            List<IndicatorLineInfo> lineInfos = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleZDZBPack,_candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> lineInfos = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleZDZBPack,_candleDataHandler.KlinePeriod);
             bool? riseOrFall;
             if (lineInfos[0].IsShow)
             {

@@ -8,7 +8,6 @@ using System.Windows.Shapes;
 using GalvoLin.Interface;
 using System.Collections.Generic;
 using Weldalio.UI.Controls;
-using Weldalio.Sdk.Utility;
 
 namespace Weldalio.DataVisualization
 {
@@ -81,7 +80,7 @@ namespace Weldalio.DataVisualization
             return floatElementMask;
         }
 
-        public void AdjustVisuals(IPaintDrawingVisual visual, VisualType visualType, CurdType curd)
+        public void AdjustVisuals(IPaintDrawingVisual visual, VisualType visualType = VisualType.MainVisual, CurdType curd = CurdType.Add)
         {
             chartCanvas.AdjustVisuals(visual, visualType, curd);
         }

@@ -3,7 +3,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

@@ -69,10 +69,10 @@ namespace Weldalio.DataVisualization
         /// Create of the same visual returns early, so no list gets a duplicate. Other visual types
         /// are added to the canvas but never replotted here.
         /// </summary>
-        public void AdjustVisuals(IPaintDrawingVisual visual, VisualType visualType, CurdType curd)
+        public void AdjustVisuals(IPaintDrawingVisual visual, VisualType visualType = VisualType.MainVisual, CurdType curd = CurdType.Add)
         {
 
-            if (curd == CurdType.Create)
+            if (curd == CurdType.Add)
             {
                 var paintVisual = visual.AsDrawingVisual();
 
@@ -96,7 +96,7 @@ namespace Weldalio.DataVisualization
                     DrawLineToolVisualList.Add(visual);
                 }
             }
-            else if (curd == CurdType.Delete)
+            else if (curd == CurdType.Remove)
             {
                 Visuals.Remove(visual.AsDrawingVisual());
 

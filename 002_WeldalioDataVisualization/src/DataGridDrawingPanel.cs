@@ -12,11 +12,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.Interface;
-using Weldalio.Sdk.Template;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
-using Weldalio.UI.Modules.QuotationPage.Model;
-using Weldalio.UI.Modules.QuotationPage.QuoteSearchControl;
 #endregion
 namespace Weldalio.DataVisualization
 {

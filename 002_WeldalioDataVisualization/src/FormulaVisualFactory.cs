@@ -17,6 +17,7 @@ using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Controls;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.UI;
+using Weldalio.Widgets;
 using FontFamily = System.Windows.Media.FontFamily;
 using Brush = System.Windows.Media.Brush;
 
@@ -526,7 +527,7 @@ namespace Weldalio.DataVisualization
                 // The previous close is updated only for schemes that use it, and only when both
                 // open and close are numbers.
                 if (pointOtherData.Count > 0
-                    && (schemes == Color_Schemes.COLORKLINE || schemes == Color_Schemes.VOLSTICK)
+                    && (schemes == Color_Schemes.KLine || schemes == Color_Schemes.VOLSTICK)
                     && !double.IsNaN(pointOtherData[0]) && !double.IsNaN(pointOtherData[1]))
                 {
                     previousCloseVol = pointOtherData[1];
@@ -1388,7 +1389,7 @@ namespace Weldalio.DataVisualization
                     isfill = true;
                 }
             }
-            else if (schemes == Color_Schemes.COLORKLINE || schemes == Color_Schemes.VOLSTICK)
+            else if (schemes == Color_Schemes.KLine || schemes == Color_Schemes.VOLSTICK)
             {
 
                 // A negative value first gives the fall pen. Open and close, when both are

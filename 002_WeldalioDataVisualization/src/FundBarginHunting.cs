@@ -11,7 +11,7 @@ using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 
 using System;
@@ -290,10 +290,10 @@ namespace Weldalio.DataVisualization
 		/// </summary>
 		public override void InitVisual(IGetContainer chart)
 		{
-			chart.AdjustVisuals(FundBarginHuntingPoLyLineVisual, VisualType.Indicator);
-			chart.AdjustVisuals(downLineVisual, VisualType.Indicator);
-			chart.AdjustVisuals(upLineVisual, VisualType.Indicator);
-			chart.AdjustVisuals(ArrowVisual, VisualType.Indicator);
+			chart.AdjustVisuals(FundBarginHuntingPoLyLineVisual, VisualType.MainVisual);
+			chart.AdjustVisuals(downLineVisual, VisualType.MainVisual);
+			chart.AdjustVisuals(upLineVisual, VisualType.MainVisual);
+			chart.AdjustVisuals(ArrowVisual, VisualType.MainVisual);
 		}
 		public override void InitVisualParameter()
 		{

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Weldalio.CompositeControl.DragDrop;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Localization;
 using Weldalio.Interface;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.QuoteReplay;

@@ -1,6 +1,5 @@
 namespace Weldalio.DataVisualization
 {
-    using Weldalio.Common.Attaches;
     using Weldalio.Context;
     using Weldalio.Context.Interface;
     using Weldalio.ContextImpl;
@@ -14,7 +13,6 @@ namespace Weldalio.DataVisualization
     using Weldalio.UI;
     using Weldalio.UI.Attach;
     using Weldalio.UI.Controls;
-    using Weldalio.UI.Extensions;
     using Weldalio.Util;
     using System;
     using System.Collections.Generic;
@@ -244,7 +242,7 @@ namespace Weldalio.DataVisualization
                 string name;
                 // The boll pack key is never looked up as a display name. It always goes through
                 // RecoverValue, like keys that have no display name.
-                if (!item.Equals(indictorskeys.CandleBollMelviNexPack) && system_variable_instance.instance.key_to_display_name.TryGetValue(item, out var t))
+                if (!item.Equals(IndicatorKeys.CandleBollMelviNexPack) && system_variable_instance.instance.key_to_display_name.TryGetValue(item, out var t))
                 {
                     name = t;
                 }

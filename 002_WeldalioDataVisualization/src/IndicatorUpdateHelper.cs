@@ -1,5 +1,4 @@
 using Weldalio.Context;
-using Weldalio.DataVisualization.Component.Indicator;
 using Weldalio.LocalUI;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Util;

@@ -23,7 +23,6 @@ using Weldalio.DataVisualization.DataHandler;
 using Weldalio.Context;
 using Weldalio.DataVisualization.Component.UniversalComponent;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
-using Weldalio.DrawLineTempCommon;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.DataVisualization.Component;
@@ -40,7 +39,7 @@ namespace Weldalio.DataVisualization
 {
     public class MainChartGroup : Widget, IChartGroupIndicator, ISecuritySettable, IMainChartGroupParamter, IMainChartGroupPageInteractive, IChipButtonVisble, IDisposable, ITimerCallBackSettable, IMcpGetDataInterface, IClawContext, IMcpCapabilityProvider
     {
-        private KLineType _klinetype = KLineType.StockInterval;
+        private KLineType _klinetype = KLineType.NormalKLine;
 
         public KLineType KLineType
         {
@@ -2864,8 +2863,8 @@ namespace Weldalio.DataVisualization
                 {
                     if (keyValPain.Value is CandleMaDataHandler)
                     {
-                        List<int> maParams = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleMaPack, showPeriod);
-                        List<IndicatorLineInfo> lineInfos = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleMaPack, showPeriod);
+                        List<int> maParams = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleMaPack, showPeriod);
+                        List<IndicatorLineInfo> lineInfos = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleMaPack, showPeriod);
                         // An MA line is listed only when it is shown and its parameter is not
                         // zero. maParams and lineInfos are indexed together, so they must be the
                         // same length.

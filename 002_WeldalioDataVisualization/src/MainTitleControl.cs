@@ -4,7 +4,7 @@ using System.Windows.Shapes;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.DataVisualization;
 

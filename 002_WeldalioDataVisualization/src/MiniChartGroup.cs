@@ -94,7 +94,7 @@ namespace Weldalio.DataVisualization
 
         private KLineType ResetMiniKlineType(Security security)
         {
-            return security.IsOtcFund() ? KLineType.NetValue : KLineType.Common;
+            return security.IsOtcFund() ? KLineType.LinearMap : KLineType.NormalKLine;
         }
         public ChartGroupBarTypes CurrentChartTypes
         {

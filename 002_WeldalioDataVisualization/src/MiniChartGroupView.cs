@@ -364,7 +364,7 @@ namespace Weldalio.DataVisualization
                         HashSet<string> showPackKeys = new HashSet<string>();
                         foreach (var key in pagekeys)
                         {
-                            if (key.Equals(indictorskeys.CandlePack) || key.Equals(indictorskeys.CandleCFQSet))
+                            if (key.Equals(IndicatorKeys.CandlePack) || key.Equals(IndicatorKeys.CandleCFQSet))
                             {
                                 continue;
                             }

@@ -1,10 +1,8 @@
 using Weldalio.Context.Interface;
 using Weldalio.Core.Auth.V1;
-using Weldalio.Core.Config;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Config;
-using Weldalio.Sdk.L1Component;
 using Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

@@ -11,7 +11,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.DataVisualization
 {
@@ -339,7 +339,7 @@ namespace Weldalio.DataVisualization
             foreach (var name in names)
             {
                 // These two pack keys are never offered as selectable indicators.
-                if (name.Equals(indictorskeys.CandlePack) || name.Equals(indictorskeys.CandleCFQSet))
+                if (name.Equals(IndicatorKeys.CandlePack) || name.Equals(IndicatorKeys.CandleCFQSet))
                     continue;
                 var indicator_name = GetRealIndicator(name);
                 // An indicator with a main-pack entry goes only to the main chart list. Every
@@ -363,8 +363,8 @@ namespace Weldalio.DataVisualization
             // The QZX packs are offered only for securities where IsQzxFuture is true.
             if (!security.IsQzxFuture())
             {
-                list.Remove(indictorskeys.FutureQZXVolumePack);
-                list.Remove(indictorskeys.CandleFutureQZXPack);
+                list.Remove(IndicatorKeys.FutureQZXVolumePack);
+                list.Remove(IndicatorKeys.CandleFutureQZXPack);
             }
             return list;
         }

@@ -15,10 +15,9 @@ using Weldalio.Core.Protocols;
 using Weldalio.Futures.IndicatorEngine;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Settings;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.DataVisualization.Component;
 
 namespace Weldalio.DataVisualization

@@ -1,14 +1,10 @@
 using System;
 using System.Runtime.InteropServices;
-using Weldalio.Sdk.Engine.Formula;
 using Google.Protobuf;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Component;
-using Weldalio.DataVisualization.Repository;
-using Weldalio.Proto.Formula;
-using myscript;
 
 namespace Weldalio.DataVisualization
 {

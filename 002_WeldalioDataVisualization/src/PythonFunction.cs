@@ -1,5 +1,6 @@
 using IronPython.Runtime;
 using IronPython.Runtime.Exceptions;
+using List = IronPython.Runtime.PythonList;
 using Microsoft.Scripting;
 using Microsoft.Scripting.Hosting;
 using Microsoft.Scripting.Interpreter;
@@ -25,9 +26,8 @@ using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.DrawLineLib;
 using Weldalio.Sdk;
-using Weldalio.Sdk.NewProtocol.DataCenter;
 using Weldalio.Util;
-using Weldalio.LocalUI;
+using Weldalio.Widgets;
 
 namespace Weldalio.DataVisualization
 {

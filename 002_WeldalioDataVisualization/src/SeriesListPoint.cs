@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
+using Weldalio.Widgets;
 
-using myscript;
 
 namespace Weldalio.DataVisualization
 {

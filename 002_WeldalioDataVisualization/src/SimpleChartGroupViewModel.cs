@@ -57,24 +57,24 @@ namespace Weldalio.DataVisualization
         /// </summary>
         public HashSet<string> TrendIndicators { get; } = new HashSet<string>()
         {
-            indictorskeys.VolumePack, indictorskeys.YestodayVolumePack, indictorskeys.VolumeRatioPack, indictorskeys.MacdPack, indictorskeys.KdjPack, indictorskeys.RsiPack, indictorskeys.BollfsPack,
-            indictorskeys.Trend9ZhuanPack,
+            IndicatorKeys.VolumePack, IndicatorKeys.YestodayVolumePack, IndicatorKeys.VolumeRatioPack, IndicatorKeys.MacdPack, IndicatorKeys.KdjPack, IndicatorKeys.RsiPack, IndicatorKeys.BollfsPack,
+            IndicatorKeys.Trend9ZhuanPack,
         };
         public HashSet<string> CandleMainIndicators { get; } = new HashSet<string>()
         {
-            indictorskeys.CandleMaPack, indictorskeys.CandleBollPack, indictorskeys.Candle9ZhuanPack,
-            indictorskeys.CandleWuXianPuPack, indictorskeys.CandleBbiPack, indictorskeys.CandleDkxPack,
-            indictorskeys.CandleExpmaPack,indictorskeys.CandleEnePack
+            IndicatorKeys.CandleMaPack, IndicatorKeys.CandleBollPack, IndicatorKeys.Candle9ZhuanPack,
+            IndicatorKeys.CandleWuXianPuPack, IndicatorKeys.CandleBbiPack, IndicatorKeys.CandleDkxPack,
+            IndicatorKeys.CandleExpmaPack,IndicatorKeys.CandleEnePack
         };
 
         public HashSet<string> CandleMelvinexIndicators { get; } = new HashSet<string>()
         {
-            indictorskeys.candle_volume_pack, indictorskeys.candle_amount_pack,
-            indictorskeys.CandleMacdPack,
-            indictorskeys.CandleKdjPack,
-            indictorskeys.CandleRsiPack,
-            indictorskeys.CandleBollMelviNexPack,
-            indictorskeys.CandleWrPack, indictorskeys.CandleCciPack
+            IndicatorKeys.candle_volume_pack, IndicatorKeys.candle_amount_pack,
+            IndicatorKeys.CandleMacdPack,
+            IndicatorKeys.CandleKdjPack,
+            IndicatorKeys.CandleRsiPack,
+            IndicatorKeys.CandleBollMelviNexPack,
+            IndicatorKeys.CandleWrPack, IndicatorKeys.CandleCciPack
         };
 
 

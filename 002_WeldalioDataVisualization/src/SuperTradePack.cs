@@ -6,9 +6,7 @@ using System.Windows;
 using Weldalio.Context.Misc;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Help.Setting;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Protocols.DataPush;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization.Interface;
@@ -17,10 +15,9 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Config;
 using Weldalio.Sdk.Indicator;
-using Weldalio.Sdk.Push;
 using Weldalio.Sdk.Tip;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using static Weldalio.DataVisualization.Interface.ChartHelpers;
 
 namespace Weldalio.DataVisualization

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Weldalio.Core;
-using Weldalio.Core.DataModel.Historical;
-using Weldalio.Core.Interfaces.Interface.CacheInterface;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Protocols;
 using Weldalio.Context.Misc;
@@ -326,7 +324,7 @@ namespace Weldalio.DataVisualization
         /// </summary>
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(volumePlotter, VisualType.TrendChart);
+            chart.AdjustVisuals(volumePlotter, VisualType.MainVisual);
         }
 
         /// <summary>

@@ -21,12 +21,7 @@ using Weldalio.Core;
 using Weldalio.DrawLineLib;
 using Weldalio.UI;
 using Weldalio.LayoutManager;
-using Weldalio.Sdk.Subscriber;
-using Weldalio.Event;
 using Weldalio.Common;
-using Weldalio.Core.DataModel.Logging;
-using Weldalio.Sdk.V1.EventAggregator;
-using Weldalio.Sdk.Api;
 using Weldalio.Indicator;
 using HtmlAgilityPack;
 namespace Weldalio.DataVisualization

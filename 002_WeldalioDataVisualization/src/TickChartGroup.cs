@@ -1,9 +1,7 @@
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
-using Weldalio.DataVisualization.Indicator;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.Interface.TickInterface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.UI.Controls;
@@ -65,7 +63,7 @@ namespace Weldalio.DataVisualization
             foreach (var indicatorKey in IndicatorKeys)
             {
                 //主图指标也做为副图指标，这样在资讯快捷切换时才可以用
-                if (indicatorKey.Equals(indictorskeys.TickPack))
+                if (indicatorKey.Equals(IndicatorKeys.TickPack))
                 {
                     continue;
                 }
@@ -203,7 +201,7 @@ namespace Weldalio.DataVisualization
             // InitAllParameter and UpdateTitleInfo look up every chart in ChartGrid there.
             MasterChart = new Chart();
             //主图指标
-            tickPack = new TickPack(indictorskeys.TickPack);
+            tickPack = new TickPack(IndicatorKeys.TickPack);
             tickPack.SetContainer(MasterChart);
             MasterChart.bussinessPack = tickPack;
             AddMasterChart(MasterChart);
@@ -520,7 +518,7 @@ namespace Weldalio.DataVisualization
                 }
                 // The volume sub-chart has no title bar, and its height is set to 0 so the plot
                 // area does not reserve room for it.
-                if (key.Equals(indictorskeys.TickVolumePack))
+                if (key.Equals(IndicatorKeys.TickVolumePack))
                 {
                     chart.GetPlotAreaData().TitleBarHeight = 0;
                     chart.GetElementMask().HideTopTitleBar();

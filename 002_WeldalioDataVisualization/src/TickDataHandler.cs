@@ -6,7 +6,6 @@ using Flight.Base;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Realtime;
 using Weldalio.UI;
 using Weldalio.Interface;
 using Weldalio.Interface.Axis;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.UIModulesEvents.EventArgs;
 using GalvoLin.Interface;
 using Weldalio.Core;
 using Weldalio.Sdk;
@@ -53,7 +52,7 @@ namespace Weldalio.DataVisualization
         /// </summary>
         public bool CreateDataHandler(ITickInnerDataProvider trendDataHandler)
         {
-               if(PackKey == indictorskeys.TickVolumePack)
+               if(PackKey == IndicatorKeys.TickVolumePack)
                {
                    tickIndexDataHandler =new TickVolumeDataHandler(trendDataHandler);
                }

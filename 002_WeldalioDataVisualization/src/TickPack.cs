@@ -140,8 +140,8 @@ namespace Weldalio.DataVisualization
         public override void InitVisual()
         {
             // The average line is added before the tick line.
-            bindChart.AdjustVisuals(maPolylinePlotter, VisualType.Trend);
-            bindChart.AdjustVisuals(tickPolylinePlotter, VisualType.Trend);
+            bindChart.AdjustVisuals(maPolylinePlotter, VisualType.MainVisual);
+            bindChart.AdjustVisuals(tickPolylinePlotter, VisualType.MainVisual);
         }
 
         public override void PlotParameterInit(bool isPush = false)

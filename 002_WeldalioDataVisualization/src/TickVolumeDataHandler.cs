@@ -170,7 +170,7 @@ namespace Weldalio.DataVisualization
         }
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(volumePlotter, VisualType.HigherLevel);
+            chart.AdjustVisuals(volumePlotter, VisualType.MainVisual);
         }
         public override void InitVisualParameter()
         {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using Weldalio.Core;
-using Weldalio.Core.Interfaces.Interface.CacheInterface;
 using Weldalio.Core.Protocols;
 using Weldalio.Context.Misc;
 using Weldalio.DataModel.Business;
@@ -55,7 +54,7 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(textVisual, VisualType.TrendChart);
+            chart.AdjustVisuals(textVisual, VisualType.MainVisual);
         }
 
         public override void InitVisualParameter()
@@ -88,11 +87,11 @@ namespace Weldalio.DataVisualization
                 }
             }
             var datas = items.ToArray();
-            // TD and TX fill arrays of the same length as the price array, one count per point.
+            // The rise and fall counts fill arrays of the same length as the price array, one count per point.
             int[] uptimes = new int[items.Count];
-            formulas.TD(datas, uptimes);
+            formulas.get_9zhuan_rise_data(datas, uptimes, true);
             int[] downtimes = new int[items.Count];
-            formulas.TX(datas, downtimes);
+            formulas.get_9zhuan_fall_data(datas, downtimes, true);
             int index = 0;
             textDataSet.points.Clear();
             foreach (var item in trend_replied.data)

@@ -66,8 +66,8 @@ namespace Weldalio.DataVisualization
         {
             // Both auction visuals are attached as foreground, so the shading draws over the panel
             // content.
-            bindChart.AdjustVisuals(_auctionRectVisual, VisualType.Foreground);
-            bindChart.AdjustVisuals(_auctionCloseRectVisual, VisualType.Foreground);
+            bindChart.AdjustVisuals(_auctionRectVisual, VisualType.MainVisual);
+            bindChart.AdjustVisuals(_auctionCloseRectVisual, VisualType.MainVisual);
         }
     }
 }

@@ -101,7 +101,7 @@ namespace Weldalio.DataVisualization
 
             // Same length as the inputs, so formulas.bbi writes one result per point.
             var bbi_array = new double[x_val.Count];
-            var periods = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.BbiPack, Weldalio.Core.Periods.trend);
+            var periods = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.BbiPack, Weldalio.Core.Periods.trend);
             // Only the first configured parameter of the BbiPack set is passed as the period.
             Sdk.Misc.formulas.bbi(x_array, y_array, periods[0], bbi_array);
             for (int i = 0; i < x_val.Count; i++)
@@ -122,7 +122,7 @@ namespace Weldalio.DataVisualization
         }
         public override void InitVisual(Interface.IGetContainer chart)
         {
-            chart.AdjustVisuals(bbiLinePlotter, Interface.VisualType.mainplot, Interface.CurdType.None);
+            chart.AdjustVisuals(bbiLinePlotter, Interface.VisualType.MainVisual, Interface.CurdType.Add);
         }
         public override void InitVisualParameter()
         {
@@ -137,7 +137,7 @@ namespace Weldalio.DataVisualization
         private void CreatePolyLineParameter(int index, Interface.PolyLineDataSet series_data, List<Interface.PolylineParameter> visualParamList)
         {
             var plineParam = new Interface.PolylineParameter();
-            var lineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.BbiPack, Weldalio.Core.Periods.trend);
+            var lineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.BbiPack, Weldalio.Core.Periods.trend);
             if (!lineInfoList[index].IsShow) return;
             plineParam.series_pen = lineInfoList[index].pen;
             plineParam.plot_area = plotAreaData.GetPlotArea();
@@ -191,7 +191,7 @@ namespace Weldalio.DataVisualization
             {
                 main_content = indexItem.value1.ToString("F2");
             }
-            var lineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.BbiPack, Weldalio.Core.Periods.trend);
+            var lineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.BbiPack, Weldalio.Core.Periods.trend);
             if (lineInfoList[0].IsShow)
             {
                 var mainTitleArgs1 = new Interface.MainTitleArgs(

@@ -91,7 +91,7 @@ namespace Weldalio.DataVisualization
         }
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(volumePlotter, VisualType.mainplot, CurdType.None);
+            chart.AdjustVisuals(volumePlotter, VisualType.MainVisual, CurdType.Add);
         }
         /// <summary>
         /// Rebuilds the bars from the cache rather than from _volumeSeriesData. Items are used only

@@ -8,7 +8,7 @@ using GalvoLin.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using System.Windows.Media;
 using System.Linq;
@@ -175,7 +175,7 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(BigMoneyPolyLineVisual, VisualType.mainplot, CurdType.None);
+            chart.AdjustVisuals(BigMoneyPolyLineVisual, VisualType.MainVisual, CurdType.Add);
         }
         public override void InitVisualParameter()
         {
@@ -188,7 +188,7 @@ namespace Weldalio.DataVisualization
         private void CreatePolyLineParameter(int index, PolyLineDataSet polyLineDataSet, List<PolylineParameter> polylineParameterList)
         {
             var plineParam = new PolylineParameter();
-            var lineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.TrendBigMoneyPack, Weldalio.Core.Periods.trend);
+            var lineInfoList = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.TrendBigMoneyPack, Weldalio.Core.Periods.trend);
             plineParam.series_pen = lineInfoList[index].pen;
             plineParam.plot_area = plotAreaData.GetPlotArea();
             plineParam.series_data = polyLineDataSet;

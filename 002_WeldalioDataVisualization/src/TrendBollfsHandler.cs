@@ -3,10 +3,6 @@ using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.user.visual;
-using Weldalio.DataVisualization.Visual;
-using Weldalio.DataVisualization.Visual.YAxisHandler;
-using Weldalio.DataVisualization.Visual.YAxisHandler.YAxisValue;
 using GalvoLin.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
@@ -112,7 +108,7 @@ namespace Weldalio.DataVisualization
             double[] bbi = new double[close.Count];
             double[] upr = new double[close.Count];
             double[] dwn = new double[close.Count];
-            var para_param = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.BollfsPack,Periods.trend);
+            var para_param = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.BollfsPack,Periods.trend);
           
             // The two parameters from the indicator settings are passed in order; para_param must
             // hold at least two entries or this throws. The arrays bbi, upr and dwn are filled in
@@ -167,9 +163,9 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(this.bbiLinePlotter, VisualType.main, CurdType.none);
-            chart.AdjustVisuals(this.uprLinePlotter, VisualType.main, CurdType.none);
-            chart.AdjustVisuals(this.dwnLinePlotter, VisualType.main, CurdType.none);
+            chart.AdjustVisuals(this.bbiLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(this.uprLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(this.dwnLinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()
@@ -190,7 +186,7 @@ namespace Weldalio.DataVisualization
         private void CreatePolyLineParameter(int index, PolyLineDataSet series_data, List<PolylineParameter> visualParamList)
         {
             PolylineParameter paramter = new PolylineParameter();
-            List<IndicatorLineInfo> lineInfos = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.BollfsPack,Periods.trend);
+            List<IndicatorLineInfo> lineInfos = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.BollfsPack,Periods.trend);
 
             // A hidden line gets no parameter, so its plotter's list stays empty after
             // InitVisualParameter cleared it.
@@ -220,8 +216,8 @@ namespace Weldalio.DataVisualization
             index_item_data item = null;
             if (data_dic.ContainsKey(date))
                 item = data_dic[date];
-            var lineInfos = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.BollfsPack,Periods.trend);
-            var para = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.BollfsPack, Periods.trend);
+            var lineInfos = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.BollfsPack,Periods.trend);
+            var para = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.BollfsPack, Periods.trend);
             titleArgsList.Clear();
             //para title
             MainTitleArgs para_title = new MainTitleArgs($"({para[0]},{para[1]})", BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);

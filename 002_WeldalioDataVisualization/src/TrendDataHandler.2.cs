@@ -6,14 +6,12 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using Weldalio.Api.Quotes;
-using Weldalio.Common.Data;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces.Interface;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Model;
-using Weldalio.DataModel.Business.Market;
 using Weldalio.Sdk;
 using Weldalio.DataVisualization.Interface;
 
@@ -21,13 +19,10 @@ namespace Weldalio.DataVisualization
 {
     using Weldalio.Api.Quotes.Protocols.Factory;
     using Weldalio.Core.Interfaces.DataAccess.Business;
-    using Weldalio.Core.Interfaces.Interface.Notification;
-    using Weldalio.Core.Interfaces.Interface.Protocols;
     using Weldalio.Core.Protocols;
     using Weldalio.DataModel.Business;
     using Weldalio.Sdk.Apm;
     using Weldalio.UnifiedControl.Sdk.Chart.ChartComponent.Abstractions;
-    using Weldalio.Utils.Env;
 
     public partial class TrendDataHandler : BaseDataHandler, ITrendInnerDataProvider, ITrendOuterDataProvider, ITrendLimitDataProvider
     {

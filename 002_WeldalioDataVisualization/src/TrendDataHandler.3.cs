@@ -14,8 +14,6 @@ using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Reponse;
 using Weldalio.Core.Protocols;
 using Weldalio.Common;
-using Weldalio.CoreBase;
-using Weldalio.CoreBase.Utils;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Logger = Weldalio.Core.Protocols.Logger;
@@ -25,9 +23,6 @@ using Google.Protobuf;
 using System.Collections.Concurrent;
 using System.Linq.Expressions;
 using Weldalio.Sdk.Apm;
-using Weldalio.DataModel.Extension;
-using Weldalio.DataModel.Widget.Quote.StructType;
-using Weldalio.DataVisualization.Util;
 using Weldalio.UIComponent.Layout;
 
 namespace Weldalio.DataVisualization

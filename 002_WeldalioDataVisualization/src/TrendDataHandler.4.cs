@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Api;
 using Weldalio.Core.Common;
 using Weldalio.Core.Extension;
 using Weldalio.DataModel.Business;

@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.Interface.Service;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Util;
@@ -12,7 +11,6 @@ using System.Net.Http;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
-using static Weldalio.DataVisualization.Interface.DrawExtension;
 
 namespace Weldalio.DataVisualization
 {

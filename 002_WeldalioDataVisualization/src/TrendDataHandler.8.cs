@@ -12,17 +12,13 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Component;
-using Weldalio.DataVisualization.Enum;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.Misc;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.UIComponent.DataModel;
 using Weldalio.UIComponent.UI.Common.Controls;
 using Weldalio.UnifiedControl.Sdk;
 using Weldalio.UnifiedControl.Sdk.Data;
-using Microsoft.Dynamic;
-using Weldalio.Quotes.Api.TrendSupport;
 
 namespace Weldalio.DataVisualization
 {

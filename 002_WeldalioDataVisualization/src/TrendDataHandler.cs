@@ -8,19 +8,13 @@ using Weldalio.Util;
 using Weldalio.Sdk;
 using Weldalio.Common;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Sdk;
 using Weldalio.Core.Protocols;
 using Weldalio.UIComponent;
 using Weldalio.DataModel.Business;
-using Weldalio.Core.Indicator.TrendIndicator;
-using static Weldalio.Core.DataModel.TradeTimeSpanList;
-using Weldalio.Core.Interfaces.UIComponent;
 
 using Weldalio.DataVisualization;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk.Apm;
-using Weldalio.Core.Protocols.Decoder.ProtoV2;
-using Weldalio.Core.Indicator;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces;
 

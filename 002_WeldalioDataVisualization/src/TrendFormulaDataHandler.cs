@@ -17,7 +17,7 @@ namespace Weldalio.DataVisualization
     using Weldalio.Sdk.Indicator;
     using Weldalio.Util;
     using Weldalio.UI;
-    using Weldalio.UI.Theme;
+    using static Weldalio.UI.Theme;
 
     /// <summary>
     /// Draws a formula indicator on the intraday trend chart: the script is pre-parsed through the
@@ -705,7 +705,7 @@ namespace Weldalio.DataVisualization
                 // visual's hash code is the same one stored when the level was recorded.
                 if (_trendVisualLevelsMap.TryGetValue(visual.GetHashCode(), out var visualLevel))
                 {
-                    chart.AdjustVisuals(visual, VisualType.TrendLine, visualLevel, CurdType.Add);
+                    chart.AdjustVisuals(visual, VisualType.MainVisual, visualLevel, CurdType.Add);
                 }
                 else
                 {
@@ -720,7 +720,7 @@ namespace Weldalio.DataVisualization
             {
                 if (_trendVisualLevelsMap.TryGetValue(visual.Value.GetHashCode(), out var visualLevel))
                 {
-                    chart.AdjustVisuals(visual.Value, VisualType.TrendLine, visualLevel, CurdType.Add);
+                    chart.AdjustVisuals(visual.Value, VisualType.MainVisual, visualLevel, CurdType.Add);
                 }
                 else
                 {
@@ -735,7 +735,7 @@ namespace Weldalio.DataVisualization
             {
                 if (_trendVisualLevelsMap.TryGetValue(visual.GetHashCode(), out var visualLevel))
                 {
-                    bindChart.AdjustVisuals(visual, VisualType.TrendLine, visualLevel, CurdType.Remove);
+                    bindChart.AdjustVisuals(visual, VisualType.MainVisual, visualLevel, CurdType.Remove);
                 }
                 else
                 {
@@ -756,7 +756,7 @@ namespace Weldalio.DataVisualization
                 {
                     if (_trendVisualLevelsMap.TryGetValue(trendVisual.Value.GetHashCode(), out var visualLevel))
                     {
-                        chart.AdjustVisuals(trendVisual.Value, VisualType.TrendLine, visualLevel, CurdType.Remove);
+                        chart.AdjustVisuals(trendVisual.Value, VisualType.MainVisual, visualLevel, CurdType.Remove);
                     }
                     else
                     {

@@ -7,7 +7,6 @@ using Weldalio.Api.Quotes;
 using Weldalio.Core;
 
 using Weldalio.UI;
-using Weldalio.DataVisualization.Argument;
 using Weldalio.DataVisualization.Interface;
 
 namespace Weldalio.DataVisualization
@@ -167,7 +166,7 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(volumePlotter, VisualType.Deputy, CurdType.Straightline);
+            chart.AdjustVisuals(volumePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()

@@ -8,7 +8,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI;
 using Weldalio.DataModel.Business;
-using Weldalio.DataVisualization.Argument;
 using Weldalio.DataVisualization.Interface;
 
 namespace Weldalio.DataVisualization
@@ -147,7 +146,7 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(volumnLinePlotter, VisualType.Deputy, CurdType.Straightline);
+            chart.AdjustVisuals(volumnLinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()

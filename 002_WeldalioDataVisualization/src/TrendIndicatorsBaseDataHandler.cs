@@ -8,7 +8,6 @@ using Weldalio.UI;
 using Weldalio.Core;
 using Weldalio.Sdk;
 
-using Weldalio.DataVisualization.Argument;
 using Weldalio.DataVisualization.Interface;
 
 namespace Weldalio.DataVisualization

@@ -38,67 +38,67 @@ namespace Weldalio.DataVisualization
         /// </summary>
         public bool CreateDataHandler(ITrendInnerDataProvider trendDataHandler)
         {
-            if (PackKey == indictorskeys.VolumePack)
+            if (PackKey == IndicatorKeys.VolumePack)
             {
                 trendIndexDataHandler = new TrendVolumeHandler(trendDataHandler);
             }
-            else if (PackKey == indictorskeys.PositionPack)
+            else if (PackKey == IndicatorKeys.PositionPack)
             {
                 trendIndexDataHandler = new TrendPositionHandler(trendDataHandler);
             }
-            else if (PackKey == indictorskeys.KdjPack)
+            else if (PackKey == IndicatorKeys.KdjPack)
             {
                 trendIndexDataHandler = new TrendKdjHandler(trendDataHandler);
             }
-            else if (PackKey == indictorskeys.MacdPack)
+            else if (PackKey == IndicatorKeys.MacdPack)
             {
                 trendIndexDataHandler = new TrendMacdHandler(trendDataHandler);
             }
-            else if (PackKey == indictorskeys.RsiPack)
+            else if (PackKey == IndicatorKeys.RsiPack)
             {
                 trendIndexDataHandler = new TrendRsiHandler(trendDataHandler);
             }
-            else if (PackKey == indictorskeys.BigVolumePack)
+            else if (PackKey == IndicatorKeys.BigVolumePack)
             {
                 trendIndexDataHandler = new TrendBigVolumeHandler(trendDataHandler);
             }
-            else if (PackKey == indictorskeys.FutureQZXVolumePack)
+            else if (PackKey == IndicatorKeys.FutureQZXVolumePack)
             {
                 trendIndexDataHandler = new TrendFutureQZXVolumeHandler(trendDataHandler);
             }
-            else if (PackKey == indictorskeys.YestodayVolumePack)
+            else if (PackKey == IndicatorKeys.YestodayVolumePack)
             {
                 trendIndexDataHandler = new TrendYesterdayVolumeHandler(trendDataHandler);
             }
-            else if (PackKey == indictorskeys.TASVolumePack)
+            else if (PackKey == IndicatorKeys.TASVolumePack)
             {
                 trendIndexDataHandler = new TrendTasVolumeHandler(trendDataHandler);
             }
-            else if (PackKey == indictorskeys.BeatPack)
+            else if (PackKey == IndicatorKeys.BeatPack)
             {
                 trendIndexDataHandler = new TrendBeatHandler(trendDataHandler);
             }
-            else if (PackKey == indictorskeys.TrendBigMoneyPack)
+            else if (PackKey == IndicatorKeys.TrendBigMoneyPack)
             {
                 trendIndexDataHandler = new TrendBigMoneyHandler(trendDataHandler);
             }
-            else if (PackKey == indictorskeys.BbiPack)
+            else if (PackKey == IndicatorKeys.BbiPack)
             {
                 trendIndexDataHandler = new TrendBbiHandler(trendDataHandler);
             }
-            else if (PackKey == indictorskeys.SaleStrengthPack)
+            else if (PackKey == IndicatorKeys.SaleStrengthPack)
             {
                 trendIndexDataHandler = new TrendSaleStrengthHandler(trendDataHandler);
             }
-            else if (PackKey == indictorskeys.BollfsPack)
+            else if (PackKey == IndicatorKeys.BollfsPack)
             {
                 trendIndexDataHandler = new TrendBollfsHandler(trendDataHandler);
             }
-            else if (PackKey == indictorskeys.ImmediateVolumeRatioPack)
+            else if (PackKey == IndicatorKeys.ImmediateVolumeRatioPack)
             {
                 trendIndexDataHandler = new TrendImmediateVolumeRatioHandler(trendDataHandler);
             }
-            else if (PackKey == indictorskeys.VolumeRatioPack)
+            else if (PackKey == IndicatorKeys.VolumeRatioPack)
             {
                 trendIndexDataHandler = new TrendVolumeRatioHandler(trendDataHandler);
             }

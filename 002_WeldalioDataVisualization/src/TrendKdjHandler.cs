@@ -89,7 +89,7 @@ namespace Weldalio.DataVisualization {
 					double[] d = new double[close_prices.Count];
 					double[] j = new double[close_prices.Count];
 					//使用sdk中写好的方法
-					List<int> para_list =IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.KdjPack ,Periods.trend);
+					List<int> para_list =IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.KdjPack ,Periods.trend);
 
 					formulas.kdj(closes, closes, closes, para_list[0], para_list[1], para_list[2], k, d, j);
 
@@ -116,9 +116,9 @@ namespace Weldalio.DataVisualization {
 		}
 
 		public override void InitVisual(IGetContainer chart) {
-			chart.AdjustVisuals(kpoLyLinePlotter, VisualType.Plot, CurdType.Plot);
-			chart.AdjustVisuals(dpoLyLinePlotter, VisualType.Plot, CurdType.Plot);
-			chart.AdjustVisuals(jpoLyLinePlotter, VisualType.Plot, CurdType.Plot);
+			chart.AdjustVisuals(kpoLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+			chart.AdjustVisuals(dpoLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+			chart.AdjustVisuals(jpoLyLinePlotter, VisualType.MainVisual, CurdType.Add);
 		}
 
 		public override void InitVisualParameter() {
@@ -139,7 +139,7 @@ namespace Weldalio.DataVisualization {
 		private void CreatePolyLineParameter(int index, PolyLineDataSet series_data, List<PolylineParameter> visualParamList) {
 
 			PolylineParameter pollineparam = new PolylineParameter();
-			List<IndicatorLineInfo> ilineinfo = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.KdjPack ,Periods.trend);
+			List<IndicatorLineInfo> ilineinfo = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.KdjPack ,Periods.trend);
 			// A hidden line adds no parameter, so its plotter draws nothing after the lists were
 			// cleared.
 			if(!ilineinfo[index].IsShow) {
@@ -163,7 +163,7 @@ namespace Weldalio.DataVisualization {
 					if (kdj_dic.ContainsKey(dateTime)) {
 						kdj_item_data = kdj_dic[dateTime];
 					} else {
-						List<int> list =IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.KdjPack ,Periods.trend);
+						List<int> list =IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.KdjPack ,Periods.trend);
 						titleArgsList.Clear();
 						MainTitleArgs arg = new MainTitleArgs(string.Format("({0},{1},{2})", list[0], list[1],list[2]), Weldalio.UI.BrushKeys.Gray8,null, ChartHelpers.DefaultZeroThickness);
 						titleArgsList.Add(arg);
@@ -184,12 +184,12 @@ namespace Weldalio.DataVisualization {
 						d3 = kdj_item_data.value3.ToString("F2");
 					}
 
-					List<int> list1 =IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.KdjPack ,Periods.trend);
+					List<int> list1 =IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.KdjPack ,Periods.trend);
 					titleArgsList.Clear();
 					MainTitleArgs arg1 = new MainTitleArgs(string.Format("({0},{1},{2})", list1[0], list1[1],list1[2]), Weldalio.UI.BrushKeys.Gray8,null, ChartHelpers.DefaultZeroThickness);
 					titleArgsList.Add(arg1);
 
-					List<IndicatorLineInfo> ilineinfo = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.KdjPack ,Periods.trend);
+					List<IndicatorLineInfo> ilineinfo = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.KdjPack ,Periods.trend);
 					if(ilineinfo[0].IsShow) {
 						bool? IsRise;
 						// An equal value gives null, so a flat line shows no rise or fall mark.

@@ -77,7 +77,7 @@ using Weldalio.Util;
 					double[] dea = new double[close_prices.Count];
 					double[] macd = new double[close_prices.Count];
 					//使用sdk中写好的方法
-					List<int> para_list = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.MacdPack, Periods.trend);
+					List<int> para_list = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.MacdPack, Periods.trend);
 					// The close array is passed as both price inputs.
 					formulas.diff_dea_macd(false, closes, closes, para_list[0], para_list[1], para_list[2], diff, dea, macd, null, 3);
 
@@ -121,9 +121,9 @@ using Weldalio.Util;
 		}
 
 		public override void InitVisual(IGetContainer chart) {
-			chart.AdjustVisuals(diffPoLyLinePlotter, VisualType.Plot, CurdType.Plot);
-			chart.AdjustVisuals(deaPoLyLinePlotter, VisualType.Plot, CurdType.Plot);
-			chart.AdjustVisuals(macdColumndPlotter, VisualType.Plot, CurdType.Plot);
+			chart.AdjustVisuals(diffPoLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+			chart.AdjustVisuals(deaPoLyLinePlotter, VisualType.MainVisual, CurdType.Add);
+			chart.AdjustVisuals(macdColumndPlotter, VisualType.MainVisual, CurdType.Add);
 		}
 
 		public override void InitVisualParameter() {
@@ -158,7 +158,7 @@ using Weldalio.Util;
 		private void CreatePolyLineParameter(int index, PolyLineDataSet series_data, List<PolylineParameter> visualParamList) {
 
 			PolylineParameter pollineparam = new PolylineParameter();
-			List<IndicatorLineInfo> ilineinfo = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.MacdPack, Periods.trend);
+			List<IndicatorLineInfo> ilineinfo = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.MacdPack, Periods.trend);
 			if(!ilineinfo[index].IsShow) {
 				return;
 			}
@@ -178,7 +178,7 @@ using Weldalio.Util;
 			if (macd_dic.ContainsKey(dateTime)) {
 				macd_item_data = macd_dic[dateTime];
 			} else {
-				List<int> list = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.MacdPack, Periods.trend);
+				List<int> list = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.MacdPack, Periods.trend);
 				titleArgsList.Clear();
 				MainTitleArgs arg = new MainTitleArgs(string.Format("({0},{1},{2})", list[0], list[1], list[2]), Weldalio.UI.BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
 				titleArgsList.Add(arg);
@@ -206,7 +206,7 @@ using Weldalio.Util;
 					d3 = MakeFormatData(macd_item_data.value3, "F3");
 				}
 			}
-			List<int> list1 = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.MacdPack, Periods.trend);
+			List<int> list1 = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.MacdPack, Periods.trend);
 			titleArgsList.Clear();
 			MainTitleArgs arg1 = new MainTitleArgs(string.Format("({0},{1},{2})", list1[0], list1[1], list1[2]), Weldalio.UI.BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
 			titleArgsList.Add(arg1);
@@ -230,7 +230,7 @@ using Weldalio.Util;
 			MainTitleArgs arg4 = new MainTitleArgs("MACD:" + d1, kDataRise, IsRise, ChartHelpers.DefaultParamThickness);
 			titleArgsList.Add(arg4);
 
-			List<IndicatorLineInfo> ilineinfo = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.MacdPack, Periods.trend);
+			List<IndicatorLineInfo> ilineinfo = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.MacdPack, Periods.trend);
 			// Line info index 0 is DIFF and 1 is DEA, the same order used when creating the line
 			// parameters.
 			if(ilineinfo[0].IsShow) {

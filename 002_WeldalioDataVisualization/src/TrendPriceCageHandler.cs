@@ -10,7 +10,7 @@ using Weldalio.DataVisualization.Interface;
 using GalvoLin.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Config;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.DataVisualization
 {
@@ -329,9 +329,9 @@ namespace Weldalio.DataVisualization
             CanvasLayered.SetZIndex(uprLinePlotter.AsDrawingVisual(), TrendCandleZIndexValue.TopIndex);
             CanvasLayered.SetZIndex(dwnLinePlotter.AsDrawingVisual(), TrendCandleZIndexValue.TopIndex);
 
-            chart.AdjustVisuals(textVisual, VisualType.Security, CurdType.Insert);
-            chart.AdjustVisuals(uprLinePlotter, VisualType.Security, CurdType.Insert);
-            chart.AdjustVisuals(dwnLinePlotter, VisualType.Security, CurdType.Insert);
+            chart.AdjustVisuals(textVisual, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(uprLinePlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(dwnLinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         /// <summary>
@@ -339,9 +339,9 @@ namespace Weldalio.DataVisualization
         /// </summary>
         public override void RemoveVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(textVisual, VisualType.Security, CurdType.Remove);
-            chart.AdjustVisuals(uprLinePlotter, VisualType.Security, CurdType.Remove);
-            chart.AdjustVisuals(dwnLinePlotter, VisualType.Security, CurdType.Remove);
+            chart.AdjustVisuals(textVisual, VisualType.MainVisual, CurdType.Remove);
+            chart.AdjustVisuals(uprLinePlotter, VisualType.MainVisual, CurdType.Remove);
+            chart.AdjustVisuals(dwnLinePlotter, VisualType.MainVisual, CurdType.Remove);
         }
 
         /// <summary>

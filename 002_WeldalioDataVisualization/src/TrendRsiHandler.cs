@@ -7,7 +7,6 @@ using System.Windows;
 using Weldalio.UI;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Helper;
 using Weldalio.DataModel.Business;
 using Weldalio.Util;
 namespace Weldalio.DataVisualization
@@ -87,7 +86,7 @@ namespace Weldalio.DataVisualization
             var rsi1_data = new double[price_list.Count];
             var rsi2_data = new double[price_list.Count];
             var rsi3_data = new double[price_list.Count];
-            var rsi_pack = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.RsiPack, Periods.trend);
+            var rsi_pack = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.RsiPack, Periods.trend);
             // rsi_pack must hold at least three parameters; each one feeds one line in order.
             formulas.get_rsi_data(cur_price_data, rsi1_data, rsi2_data, rsi3_data, rsi_pack[0], rsi_pack[1], rsi_pack[2]);
             for (int i = 0; i < price_list.Count; i++)
@@ -153,7 +152,7 @@ namespace Weldalio.DataVisualization
         private void CreatePolyLineParameter(int index, PolyLineDataSet series_data, List<PolylineParameter> visualParamList)
         {
             var parameter = new PolylineParameter();
-            var  lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.RsiPack, Periods.trend);
+            var  lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.RsiPack, Periods.trend);
             // Hidden lines add no parameter, so their visual draws nothing. lineInfoList must have
             // an entry at index.
             if (!lineInfoList[index].IsShow)
@@ -178,7 +177,7 @@ namespace Weldalio.DataVisualization
                 ite_val_data = index_dic[dateTime];
             else
             {
-                var arg2 = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.RsiPack, Periods.trend);
+                var arg2 = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.RsiPack, Periods.trend);
                 titleArgsList.Clear();
                 var title_args = new MainTitleArgs($"({arg2[0]},{arg2[1]},{arg2[2]})", BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
                 titleArgsList.Add(title_args);
@@ -199,11 +198,11 @@ namespace Weldalio.DataVisualization
                 rsi3_txt = MakeFormatData(ite_val_data.value3);
             }
 
-            var arg = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.RsiPack, Periods.trend);
+            var arg = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.RsiPack, Periods.trend);
             titleArgsList.Clear();
             var main_title_args = new MainTitleArgs($"({arg[0]},{arg[1]},{arg[2]})", BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
             titleArgsList.Add(main_title_args);
-            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.RsiPack, Periods.trend);
+            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.RsiPack, Periods.trend);
             if (lineInfoList[0].IsShow)
             {
                 bool? updown= null;

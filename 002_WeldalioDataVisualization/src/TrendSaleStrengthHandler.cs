@@ -208,7 +208,7 @@ namespace Weldalio.DataVisualization
           List<PolylineParameter> visualParamList)
         {
             PolylineParameter polyParam = new PolylineParameter();
-            var linelist = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.SaleStrengthPack, Periods.trend);
+            var linelist = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.SaleStrengthPack, Periods.trend);
             // A hidden line gets no parameter at all, so it is not drawn.
             if (linelist[index].IsShow == false)
             {
@@ -264,7 +264,7 @@ namespace Weldalio.DataVisualization
             var dkIndexValue = "--";
             if (!double.IsNaN(item.value4)) dkIndexValue = $"{item.value4.ToString("F2")}";
 
-            var list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.SaleStrengthPack, Periods.trend);
+            var list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.SaleStrengthPack, Periods.trend);
 
             if (list[0].IsShow)
             {

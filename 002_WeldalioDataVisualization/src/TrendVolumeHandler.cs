@@ -376,7 +376,7 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(volumePlotter, VisualType.MidLayer, CurdType.MultipleTrend);
+            chart.AdjustVisuals(volumePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         private bool IsMultipleTrend()

@@ -1,14 +1,12 @@
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.IrisedContext;
 using GalvoLin.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using GalvoLin.VisualNode;
 using Weldalio.Core.Protocols;
 using System.Linq;
 using Weldalio.Util;
@@ -125,7 +123,7 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(volumnLinePlotter, VisualType.TrendVisualType, CurdType.bottom_avader);
+            chart.AdjustVisuals(volumnLinePlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()
@@ -139,7 +137,7 @@ namespace Weldalio.DataVisualization
         void CreatePolyLineParameter(PolyLineDataSet series_data, List<PolylineParameter> visualParamList)
         {
             PolylineParameter tempParam = new PolylineParameter();
-            List<IndicatorLineInfo> volumeRatioLineInfo = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.VolumeRatioPack, Periods.trend);
+            List<IndicatorLineInfo> volumeRatioLineInfo = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.VolumeRatioPack, Periods.trend);
             // When the indicator's first line is set hidden, no parameter is added and nothing is
             // drawn.
             if (!volumeRatioLineInfo[0].IsShow) return;

@@ -51,7 +51,7 @@ namespace Weldalio.DataVisualization
             {
                 return;
             }
-            List<IndicatorParamsInfo> paramsInfoList =  Singleton<IndicatorParamterManager>.GetInstance().GetParamsInfoList(indictorskeys.YestodayVolumePack, Periods.trend);
+            List<IndicatorParamsInfo> paramsInfoList =  Singleton<IndicatorParamterManager>.GetInstance().GetParamsInfoList(IndicatorKeys.YestodayVolumePack, Periods.trend);
             DateTime? closeAuctionEndTime = null;
             if (FutureHelper.IsSupportShowCloseAuction(sec))
             {
@@ -141,7 +141,7 @@ namespace Weldalio.DataVisualization
             DateTime _todayTime = new DateTime();
             if (trendReplyData.data.Any())
                 _todayTime = trendReplyData.data.Last().date_time.Date;
-            List<IndicatorParamsInfo> paramsInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetParamsInfoList(indictorskeys.YestodayVolumePack, Periods.trend);
+            List<IndicatorParamsInfo> paramsInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetParamsInfoList(IndicatorKeys.YestodayVolumePack, Periods.trend);
             foreach (TrendReplyDataItem replyDataItem in trendReplyData.data)
             {
                  // In a multi-day trend only the last day is today's data. Earlier days get zero
@@ -255,7 +255,7 @@ namespace Weldalio.DataVisualization
         private void CreatePolyLineParameter(int index, PolyLineDataSet polyLineDataSet, List<PolylineParameter> polylineParameterList)
         {
             PolylineParameter obj = new PolylineParameter();
-            var paramsInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.YestodayVolumePack, Periods.trend);
+            var paramsInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.YestodayVolumePack, Periods.trend);
             if (!paramsInfoList[index].IsShow)
             {
                 return;
@@ -473,8 +473,8 @@ namespace Weldalio.DataVisualization
                 // The list is a shared field and is refilled on every call, so callers get the
                 // same instance back each time.
                 titleArgsList.Clear();
-                var paramsList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.YestodayVolumePack, Periods.trend);
-                var paramsInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetParamsInfoList(indictorskeys.YestodayVolumePack, Periods.trend);
+                var paramsList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.YestodayVolumePack, Periods.trend);
+                var paramsInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetParamsInfoList(IndicatorKeys.YestodayVolumePack, Periods.trend);
                 if (paramsList[0].IsShow)
                 {
                     MainTitleArgs _t;

@@ -3,11 +3,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Weldalio.Core;
-using Weldalio.Core.Model;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.Sdk.Utility;
 using System.Collections.Generic;
 using Weldalio.UI;
 using Weldalio.Core.DataModel;
@@ -178,7 +176,7 @@ namespace Weldalio.DataVisualization
             // The trend pack owns the DataHandler, and the volume pack and GetXAxisHandler depend
             // on it. OthersTrendPack is null until this runs, so Security, UsaTradingState and
             // StartDataFeed cannot be used before it.
-            OthersTrendPack = new USABeforeAndAfterPack(indictorskeys.TrendAndMaPack);
+            OthersTrendPack = new USABeforeAndAfterPack(IndicatorKeys.TrendAndMaPack);
             OthersTrendPack.SetContainer(MasterChart);
             OthersTrendPack.XAxisVisiblity = false;
             MasterChart.bussinessPack = OthersTrendPack;
@@ -189,8 +187,8 @@ namespace Weldalio.DataVisualization
             OthersTrendPack.DataHandler.BaseYAxisHandler.RangeChanged += TrendChartGroup_RangeChanged;
 
             // If the display-name lookup fails, the volume chart is created with a null name.
-            system_variable_instance.instance.key_to_display_name.TryGetValue(indictorskeys.VolumePack, out var KLineVolumInfo);
-            ShowChart(indictorskeys.USABeforeAndAfterVolumPack, KLineVolumInfo, false);
+            system_variable_instance.instance.key_to_display_name.TryGetValue(IndicatorKeys.VolumePack, out var KLineVolumInfo);
+            ShowChart(IndicatorKeys.USABeforeAndAfterVolumPack, KLineVolumInfo, false);
         }
 
         private void TrendChartGroup_RangeChanged()

@@ -542,7 +542,7 @@ namespace Weldalio.DataVisualization
                 returnValue = value.ToString(_digit);
                 return true;
             }
-            else if (YAxisValueType.Log == yAxisValueDisplay)
+            else if (YAxisValueType.Logarithm == yAxisValueDisplay)
             {
                 // Log axes store the exponent, so the label shows 10^value.
                 returnValue = Math.Pow(10, value).ToString(_digit);

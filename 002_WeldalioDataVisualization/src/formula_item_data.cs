@@ -1,4 +1,3 @@
-using myscript;
 
 namespace Weldalio.DataVisualization
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Media;
 using GalvoLin.Interface;
-using Weldalio.Utl;
 
 namespace Weldalio.DataVisualization.Interface
 {

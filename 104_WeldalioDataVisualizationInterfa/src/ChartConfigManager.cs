@@ -3,7 +3,6 @@ using Weldalio.DrawLineLib;
 using System.Windows.Media;
 using Weldalio.UI;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Protobuf;
 using Weldalio.Util;
 using System.IO;
 using Newtonsoft.Json;

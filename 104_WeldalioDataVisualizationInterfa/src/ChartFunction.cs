@@ -4,8 +4,6 @@ using System.Windows;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using System.Windows.Controls;
-using Weldalio.Sdk.Business;
-using Weldalio.Sdk.Protobuf;
 using Weldalio.UI;
 using Weldalio.Util;
 
@@ -22,6 +20,15 @@ namespace Weldalio.DataVisualization.Interface
             get;
             set;
         }
+
+        /// <summary>
+        /// The three collections read and write through DataProvider, so they throw while it is null.
+        /// </summary>
+        public ITrendOuterDataProvider trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+
+        public ICandleOuterDataProvider candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+
+        public ITickOuterDataProvider tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
 
         public abstract void OnNotifyCustomizedEvent(EventType type, EventArgs e);
 

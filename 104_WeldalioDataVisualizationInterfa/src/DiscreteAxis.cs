@@ -10,7 +10,7 @@ namespace Weldalio.DataVisualization.Interface
     /// </summary>
     public abstract class DiscreteAxis<scale_type> where scale_type : new()
     {
-        protected List<scale_type> scales = new List<scale_type>();
+        public List<scale_type> scales = new List<scale_type>();
 
         /// <summary>
         /// Linear search; subclasses replace it with binary search over sorted values.

@@ -8,7 +8,6 @@ namespace Weldalio.DataVisualization.Interface
     /// </summary>
     public delegate void ChartNotifyEventHandler(EventType type, EventArgs e);
     public delegate void ChartNotifyHostEventHandler(EventType type, object sender, EventArgs e);
-    public delegate void ChartNotifyInternalEventHandler(EventNotify.Chart.TrendChartInternalType type, EventArgs e);
 
     /// <summary>
     /// Values come from declaration order and have no explicit numbers, so new events are appended

@@ -11,7 +11,7 @@ namespace Weldalio.DataVisualization.Interface
 
         Panel AsPanel();
 
-        void AdjustVisuals(IPaintDrawingVisual visual, VisualType visualType, CurdType curd);
+        void AdjustVisuals(IPaintDrawingVisual visual, VisualType visualType = VisualType.MainVisual, CurdType curd = CurdType.Add);
 
         /// <summary>
         /// Places the given polyline visual by its index relative to the visual named

@@ -8,7 +8,7 @@ namespace Weldalio.DataVisualization.Interface
     public interface IChartContainer
     {
 
-        void AdjustVisuals(IPaintDrawingVisual visual, VisualType visualType, CurdType curd);
+        void AdjustVisuals(IPaintDrawingVisual visual, VisualType visualType = VisualType.MainVisual, CurdType curd = CurdType.Add);
 
         void ReplaceVisuals(IPaintDrawingVisual oldVisual, IPaintDrawingVisual newVisual, VisualType visualType);
 

@@ -26,26 +26,22 @@ namespace Weldalio.DataVisualization.Interface
         /// </summary>
         bool IsNeedReverseNotify { set; get; }
 
-        /// <summary>
-        /// The three collections below read and write through DataProvider, so they throw while it
-        /// is null.
-        /// </summary>
         IOuterDataProvider DataProvider { get; set; }
 
         /// <summary>
         /// 走势图时的数据集合
         /// </summary>
-        ITrendOuterDataProvider trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ITrendOuterDataProvider trendDataCollection { get; set; }
 
         /// <summary>
         /// 蜡烛图时的数据集合
         /// </summary>
-        ICandleOuterDataProvider candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ICandleOuterDataProvider candleDataCollection { get; set; }
 
         /// <summary>
         /// Tick图时的数据集合
         /// </summary>
-        ITickOuterDataProvider tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
+        ITickOuterDataProvider tickDataCollection { get; set; }
 
         /// <summary>
         /// 组件容器相关

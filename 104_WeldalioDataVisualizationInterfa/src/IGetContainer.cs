@@ -1,5 +1,4 @@
 using GalvoLin.Interface;
-using Weldalio.Handle;
 
 namespace Weldalio.DataVisualization.Interface
 {
@@ -13,20 +12,10 @@ namespace Weldalio.DataVisualization.Interface
         ICrossLineController CrossLineController { get; set; }
         bool IsMini { set; get; }
 
-        /// <summary>
-        /// These default members forward to MasterChart and throw while it is null.
-        /// </summary>
-        public void AdjustVisuals(IPaintDrawingVisual visual, VisualType visualType, CurdType curd)
-        {
-            MasterChart.AdjustVisuals(visual, visualType, curd);
-        }
-        public IPlotArea GetPlotAreaData()
-        {
-            return MasterChart.GetPlotAreaData();
-        }
-        public IElementMask GetElementMask()
-        {
-            return MasterChart.GetElementMask();
-        }
+        void AdjustVisuals(IPaintDrawingVisual visual, VisualType visualType = VisualType.MainVisual, CurdType curd = CurdType.Add);
+
+        IPlotArea GetPlotAreaData();
+
+        IElementMask GetElementMask();
     }
 }

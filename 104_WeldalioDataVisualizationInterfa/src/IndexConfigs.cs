@@ -40,7 +40,7 @@ namespace Weldalio.DataVisualization.Interface
                 // A known key counts only when its stored display name is null. Otherwise
                 // mainIndicatorKey stays empty. CandleBollMelviNexPack and unknown keys go through
                 // RecoverValue.
-                if (!item.Equals(indictorskeys.CandleBollMelviNexPack) && system_variable_instance.instance.key_to_display_name.ContainsKey(item)) //同系统布林线key值
+                if (!item.Equals(IndicatorKeys.CandleBollMelviNexPack) && system_variable_instance.instance.key_to_display_name.ContainsKey(item)) //同系统布林线key值
                 {
                     string tmpString = item;
                     system_variable_instance.instance.key_to_display_name.TryGetValue(tmpString, out tmpString);

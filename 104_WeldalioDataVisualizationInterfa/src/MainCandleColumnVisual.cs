@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Windows.Media;
 using GalvoLin.Interface;
-using GalvoLin.Transform;
-using Weldalio.Utl;
-using Weldalio.Core.Misc;
 using Weldalio.Core.DataModel;
 using Weldalio.Sdk.Controls;
 

@@ -1,6 +1,6 @@
 using System.Windows.Media;
 using Weldalio.Sdk.Config;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.DataVisualization.Interface
 {

@@ -6,7 +6,7 @@ using Weldalio.Core.Interfaces;
 using Weldalio.Interface;
 using Weldalio.Sdk.Config;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.DataVisualization.Interface
 {

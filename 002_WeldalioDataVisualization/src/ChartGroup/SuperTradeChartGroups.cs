@@ -1,15 +1,11 @@
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Util;
 using Weldalio.Context.Misc;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.LogSys;
-using Weldalio.MemorySecurity;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.System;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -699,7 +695,7 @@ namespace Weldalio.DataVisualization.ChartGroup
         /// </summary>
         private async void RefreshLabel_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            var res = await trendPack.ResolveMultipleTrendAsync(sender, MultipleOperationType.Refresh, true);
+            var res = await trendPack.ResolveMultipleTrendAsync(sender, MultipleOperationType.RESET_MULTIPLE, true);
             if (res)
             {
                 StartDataFeed();
@@ -729,7 +725,7 @@ namespace Weldalio.DataVisualization.ChartGroup
                 // click.
                 WeldalioBratenor.Current.SendActionNew(25221, e != null ? WeldalioBratenor.NoneKey : new BratenorKeyInput() { Key_value = Key.Down }, e == null ? WeldalioBratenor.NoneMouse : WeldalioBratenor.LeftButtonDown, "个股", "图表", "超级盘口", "增加多日");
 
-                await HandleMultipleTrendAsync(sender, MultipleOperationType.Add);
+                await HandleMultipleTrendAsync(sender, MultipleOperationType.ADD_MULTIPLE);
                 RaiseNotifyCustomizedEvent(EventType.HistoryClicked, new KeyEventArgs(Keyboard.PrimaryDevice, source, 0, Key.Down));
             }
         }
@@ -760,7 +756,7 @@ namespace Weldalio.DataVisualization.ChartGroup
                 WeldalioBratenor.Current.SendActionNew(25221, e != null ? WeldalioBratenor.NoneKey : new BratenorKeyInput() { Key_value = Key.Up }, e == null ? WeldalioBratenor.NoneMouse : WeldalioBratenor.LeftButtonDown, "个股", "图表", "分时", "减少多日");
 
 
-                await HandleMultipleTrendAsync(sender, MultipleOperationType.Reduce);
+                await HandleMultipleTrendAsync(sender, MultipleOperationType.REDUCE_MULTIPLE);
                 CalcAllChart(false);
                 InitAllParameter(false);
                 ReplotAllChart();
@@ -775,7 +771,7 @@ namespace Weldalio.DataVisualization.ChartGroup
         private void CreateTrendChart()
         {
             // trendPack is created here. Members that use it need this to have run first.
-            trendPack = new SuperTradePack(indictorskeys.TrendAndMaPack);
+            trendPack = new SuperTradePack(IndicatorKeys.TrendAndMaPack);
             trendPack.OnMultiDataRelyChanged = OnMultiDataRelyChanged;
             trendPack.SetContainer(MasterChart);
             trendPack.XAxisVisiblity = false;
@@ -789,8 +785,8 @@ namespace Weldalio.DataVisualization.ChartGroup
 
             //委卖委买一定要显示
             string volume_name;
-            system_variable_instance.instance.key_to_display_name.TryGetValue(indictorskeys.VolumePack, out volume_name);
-            ShowChart(indictorskeys.SuperTradeVolume, volume_name, false);
+            system_variable_instance.instance.key_to_display_name.TryGetValue(IndicatorKeys.VolumePack, out volume_name);
+            ShowChart(IndicatorKeys.SuperTradeVolume, volume_name, false);
         }
 
         private void TrendChartGroup_RangeChanged()
@@ -876,7 +872,7 @@ namespace Weldalio.DataVisualization.ChartGroup
             // by reset_popup_content.
             Child = null;
             this.Child = ContentGrid;//2015-10-25重载数据的时候 保证之前的错误信息界面会被取消。
-            trendPack.ResolveMultipleTrendAsync(null, MultipleOperationType.Refresh, true);
+            trendPack.ResolveMultipleTrendAsync(null, MultipleOperationType.RESET_MULTIPLE, true);
             // A hidden panel or a null or bad security does not request data. The multi-day
             // refresh above still runs first.
             if (Visibility != Visibility.Visible || Security.IsNullOrBad(Security))

@@ -4,7 +4,6 @@ using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DrawLine;
 using GalvoLin.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
@@ -179,7 +178,7 @@ namespace Weldalio.DataVisualization.DataHandler
             polygonDataSet.Polygons.Clear();
             polygonVisuals.ForEach(it =>
             {
-                MasterChart.AdjustVisuals(it as IPaintDrawingVisual, VisualType.DataPresentor, CurdType.Del);
+                MasterChart.AdjustVisuals(it as IPaintDrawingVisual, VisualType.MainVisual, CurdType.Remove);
             });
             polygonVisuals.Clear();
 
@@ -231,9 +230,9 @@ namespace Weldalio.DataVisualization.DataHandler
             // Both result arrays are sized to match the extra-bar data so index i lines up with
             // dataList order.
             int[] intValue_up = new int[closeList.Count];
-            formulas.get___nd9a8d4e7b296de4781c23e0b(data, intValue_up, false);
+            formulas.get_9zhuan_rise_data(data, intValue_up, false);
             int[] intValue_down = new int[closeList.Count];
-            formulas.get___nffbf2a06ae29e309486a2b69(data, intValue_down, false);
+            formulas.get_9zhuan_fall_data(data, intValue_down, false);
 
             //循环
             int i = 0;//索引，因为intValue_up,intValue_down从多取的相应数据的0开始,所以需要记录索引
@@ -313,13 +312,13 @@ namespace Weldalio.DataVisualization.DataHandler
                         if (kdj_dic[datetime].value1 == 9.0)
                         {
                             //绘制多边形
-                            MasterChart.AdjustVisuals(CreatePolygonVisual(x, y, Theme.Pens.MakePen(BrushKeys.Green6), 9), VisualType.DataPresentor, CurdType.Add);
+                            MasterChart.AdjustVisuals(CreatePolygonVisual(x, y, Theme.Pens.MakePen(BrushKeys.Green6), 9), VisualType.MainVisual, CurdType.Add);
                             brush = Theme.Brushes[BrushKeys.Green6];
                             fonts = Theme.Fonts.Smallest + 1;
                         }
                         else if (kdj_dic[datetime].value1 == -9.0)
                         {
-                            MasterChart.AdjustVisuals(CreatePolygonVisual(x, y, Theme.Pens.MakePen(BrushKeys.DataRise), -9), VisualType.DataPresentor, CurdType.Add);
+                            MasterChart.AdjustVisuals(CreatePolygonVisual(x, y, Theme.Pens.MakePen(BrushKeys.DataRise), -9), VisualType.MainVisual, CurdType.Add);
                             brush = Theme.Brushes[BrushKeys.DataRise];
                             fonts = Theme.Fonts.Smallest + 1;
                         }
@@ -460,7 +459,7 @@ namespace Weldalio.DataVisualization.DataHandler
                 // they would stay on screen.
                 polygonVisuals.ForEach(it =>
                 {
-                    MasterChart?.AdjustVisuals(it as IPaintDrawingVisual, VisualType.DataPresentor, CurdType.Del);
+                    MasterChart?.AdjustVisuals(it as IPaintDrawingVisual, VisualType.MainVisual, CurdType.Remove);
                 });
                 polygonVisuals.Clear();
                 // Unhooking here lets InitVisualParameter hook again without the handlers firing
@@ -505,8 +504,8 @@ namespace Weldalio.DataVisualization.DataHandler
             // indicator-line layer.
             CanvasLayered.SetZIndex(textVisual.AsDrawingVisual(), TrendCandleZIndexValue.Max - 1);
             CanvasLayered.SetZIndex(fillVisual.AsDrawingVisual(), TrendCandleZIndexValue.Max - 1);
-            chart.AdjustVisuals(textVisual, VisualType.DataPresentor, CurdType.Add);
-            chart.AdjustVisuals(fillVisual, VisualType.DataPresentor, CurdType.Add);
+            chart.AdjustVisuals(textVisual, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(fillVisual, VisualType.MainVisual, CurdType.Add);
             MasterChart = chart;
         }
 

@@ -5,7 +5,6 @@ using Weldalio.DataVisualization.Interface;
 using GalvoLin.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UI.Chart;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;
@@ -61,7 +60,7 @@ namespace Weldalio.DataVisualization.DataHandler
             var max = double.MinValue;
             // Index 0 controls the BBI line and index 1 the close line; a hidden line does not
             // affect the price range.
-            var paramlist = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleBbiPack, _candleDataHandler.KlinePeriod);
+            var paramlist = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleBbiPack, _candleDataHandler.KlinePeriod);
             if (paramlist[0].IsShow)
             {
                 min = Math.Min(bbiPolyLineData.Lowest, min);
@@ -89,7 +88,7 @@ namespace Weldalio.DataVisualization.DataHandler
 
             var start_time = series_data.points[0].date_time;
 
-            var paramlist = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleBbiPack, _candleDataHandler.KlinePeriod);
+            var paramlist = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleBbiPack, _candleDataHandler.KlinePeriod);
             int max_count = 0;
             for (int i = 0; i < 4; i++)
             {
@@ -162,7 +161,7 @@ namespace Weldalio.DataVisualization.DataHandler
             titleArgsList.Clear();
             titleArgsList.Add(titleArgs);
 
-            var paramlist = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleBbiPack, _candleDataHandler.KlinePeriod);
+            var paramlist = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleBbiPack, _candleDataHandler.KlinePeriod);
             if (paramlist[0].IsShow)
             {
                 bool? ownIncrease;
@@ -198,8 +197,8 @@ namespace Weldalio.DataVisualization.DataHandler
             // relative to the candles.
             CanvasLayered.SetZIndex(bbiPolyLineVisual.AsDrawingVisual(), TrendCandleZIndexValue.MovingAverage150);
             CanvasLayered.SetZIndex(closePolyLineVisual.AsDrawingVisual(), TrendCandleZIndexValue.MovingAverage150);
-            chart.AdjustVisuals(bbiPolyLineVisual, VisualType.Trend, CurdType.Candle);
-            chart.AdjustVisuals(closePolyLineVisual, VisualType.Trend, CurdType.Candle);
+            chart.AdjustVisuals(bbiPolyLineVisual, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(closePolyLineVisual, VisualType.MainVisual, CurdType.Add);
         }
         public override void InitVisualParameter()
         {
@@ -211,7 +210,7 @@ namespace Weldalio.DataVisualization.DataHandler
         private void GreatePolyLineParameter(int Index, List<PolylineParameter> polylineParameters, PolyLineDataSet data)
         {
             var polylineParameter = new PolylineParameter { isCandle = true };
-            var paramlist = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleBbiPack, _candleDataHandler.KlinePeriod);
+            var paramlist = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleBbiPack, _candleDataHandler.KlinePeriod);
             // A hidden line gets no parameter, so its visual has nothing to draw after
             // InitVisualParameter clears it.
             if (!paramlist[Index].IsShow)

@@ -84,7 +84,7 @@ namespace Weldalio.DataVisualization.DataHandler
         public override void CalcPlotData(Security calSecurity, bool isPush = false)
         {
             kdj_dic.Clear();
-            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleBollPack, _candleDataHandler.KlinePeriod);
+            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleBollPack, _candleDataHandler.KlinePeriod);
             var closeList = new List<double>();
             // Takes only as many cached bars as the largest period needs. With params 20, 2, 5, 10
             // that is 20 bars back, so the first candle's bands can use full history.
@@ -175,7 +175,7 @@ namespace Weldalio.DataVisualization.DataHandler
             double lowestValue = double.MaxValue, highestValue = double.MinValue;
             //获取线段显示和隐藏
             var lineInfoList =
-                 Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleBollPack, _candleDataHandler.KlinePeriod);
+                 Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleBollPack, _candleDataHandler.KlinePeriod);
             // Only lines set to show count toward the price range. seriesDataList and lineInfoList
             // share the order mid, upper, lower, ma1, ma2.
             for (int i = 0; i < 5; i++)
@@ -224,8 +224,8 @@ namespace Weldalio.DataVisualization.DataHandler
             // titleArgsList is reused between calls, so the list returned last time is cleared and
             // refilled here.
             titleArgsList.Add(titleArgs);
-            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleBollPack, _candleDataHandler.KlinePeriod);
-            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleBollPack, _candleDataHandler.KlinePeriod);
+            var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleBollPack, _candleDataHandler.KlinePeriod);
+            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleBollPack, _candleDataHandler.KlinePeriod);
 
             if (lineInfoList[0].IsShow)
             {
@@ -289,11 +289,11 @@ namespace Weldalio.DataVisualization.DataHandler
             CanvasLayered.SetZIndex(upperPolyLineVisual.AsDrawingVisual(), TrendCandleZIndexValue.IndicatorLayer);
             CanvasLayered.SetZIndex(ma1PolyLineVisual.AsDrawingVisual(), TrendCandleZIndexValue.IndicatorLayer);
             CanvasLayered.SetZIndex(ma2PolyLineVisual.AsDrawingVisual(), TrendCandleZIndexValue.IndicatorLayer);
-            chart.AdjustVisuals(midPolyLineVisual, VisualType.Polyline, CurdType.Cartesian);
-            chart.AdjustVisuals(upperPolyLineVisual, VisualType.Polyline, CurdType.Cartesian);
-            chart.AdjustVisuals(lowerPolyLineVisual, VisualType.Polyline, CurdType.Cartesian);
-            chart.AdjustVisuals(ma1PolyLineVisual, VisualType.Polyline, CurdType.Cartesian);
-            chart.AdjustVisuals(ma2PolyLineVisual, VisualType.Polyline, CurdType.Cartesian);
+            chart.AdjustVisuals(midPolyLineVisual, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(upperPolyLineVisual, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(lowerPolyLineVisual, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(ma1PolyLineVisual, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(ma2PolyLineVisual, VisualType.MainVisual, CurdType.Add);
         }
         public override void InitVisualParameter()
         {
@@ -313,7 +313,7 @@ namespace Weldalio.DataVisualization.DataHandler
 
 
             var lineInfoList =
-                 Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleBollPack, _candleDataHandler.KlinePeriod);
+                 Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleBollPack, _candleDataHandler.KlinePeriod);
 
             // A hidden line gets no parameter, so its visual's listParameter stays empty after
             // InitVisualParameter clears it.

@@ -65,7 +65,7 @@ namespace Weldalio.DataVisualization.DataHandler
             var minPrice = double.MaxValue;
             var maxPrice = double.MinValue;
 
-            var list = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleDkxPack, _candleDataHandler.KlinePeriod);
+            var list = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleDkxPack, _candleDataHandler.KlinePeriod);
             if (list[0].IsShow)
             {
                 minPrice = Math.Min(ma1PolyLineData.Lowest, minPrice);
@@ -91,7 +91,7 @@ namespace Weldalio.DataVisualization.DataHandler
                 return;
             var startDataTime = klindData.points[0].date_time;
 
-            var parameter = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.CandleDkxPack, _candleDataHandler.KlinePeriod);
+            var parameter = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleDkxPack, _candleDataHandler.KlinePeriod);
             // Fetches parameter[0] plus additionCount extra bars before the visible start so the
             // 20-bar weighting and the moving average have history to warm up on.
             var statData = _candleDataHandler.GetPartialCacheData(parameter[0] + additionCount);
@@ -172,7 +172,7 @@ namespace Weldalio.DataVisualization.DataHandler
 
             titleArgsList.Clear();
             titleArgsList.Add(titleArgs);
-            var list = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleDkxPack, _candleDataHandler.KlinePeriod);
+            var list = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleDkxPack, _candleDataHandler.KlinePeriod);
             if (list[0].IsShow)
             {
                 bool? trend = null;
@@ -217,7 +217,7 @@ namespace Weldalio.DataVisualization.DataHandler
         private void GreatePolyLineParameter(int Index, List<PolylineParameter> polylineParameters, PolyLineDataSet data)
         {
             PolylineParameter par = new PolylineParameter() { isCandle = true, };
-            var list = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleDkxPack, _candleDataHandler.KlinePeriod);
+            var list = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleDkxPack, _candleDataHandler.KlinePeriod);
             if (!list[Index].IsShow)
                 return;
 

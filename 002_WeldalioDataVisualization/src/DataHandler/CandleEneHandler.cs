@@ -67,7 +67,7 @@ namespace Weldalio.DataVisualization.DataHandler
             var minPrice = double.MaxValue;
             var maxPrice = double.MinValue;
 
-            var list = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleEnePack, _candleDataHandler.KlinePeriod);
+            var list = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleEnePack, _candleDataHandler.KlinePeriod);
             if (list[0].IsShow)
             {
                 minPrice = Math.Min(ma1PolyLineData.Lowest, minPrice);
@@ -100,7 +100,7 @@ namespace Weldalio.DataVisualization.DataHandler
             // visible bar are also stored.
             var startDataTime = klindData.points[0].date_time.Date;
 
-            var parameter = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.CandleEnePack, _candleDataHandler.KlinePeriod);
+            var parameter = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleEnePack, _candleDataHandler.KlinePeriod);
             // Fetches the sum of the three parameters plus additionCount bars so the calculation
             // has history before the visible start.
             var statData = _candleDataHandler.GetPartialCacheData(parameter[0] + parameter[1] + parameter[2] + additionCount);
@@ -118,7 +118,7 @@ namespace Weldalio.DataVisualization.DataHandler
             double[] medium = new double[list.Count];
             double[] lower = new double[list.Count];
 
-            formulas.get_ene_data(list, upper, medium, lower, parameter[0], parameter[1], parameter[2]);
+            formulas.get_ene_data(list, medium, upper, lower, parameter[0], parameter[1], parameter[2]);
 
             // index advances for every bar, including the skipped ones, so it stays aligned with
             // the result arrays.
@@ -169,7 +169,7 @@ namespace Weldalio.DataVisualization.DataHandler
 
             titleArgsList.Clear();
             titleArgsList.Add(titleArgs);
-            var list = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleEnePack, _candleDataHandler.KlinePeriod);
+            var list = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleEnePack, _candleDataHandler.KlinePeriod);
             if (list[0].IsShow)
             {
                 bool? trend = null;
@@ -227,7 +227,7 @@ namespace Weldalio.DataVisualization.DataHandler
         private void GreatePolyLineParameter(int Index, List<PolylineParameter> polylineParameters, PolyLineDataSet data)
         {
             PolylineParameter par = new PolylineParameter() { isCandle = true, };
-            var list = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleEnePack, _candleDataHandler.KlinePeriod);
+            var list = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleEnePack, _candleDataHandler.KlinePeriod);
             if (!list[Index].IsShow)
                 return;
 

@@ -58,8 +58,8 @@ namespace Weldalio.DataVisualization.DataHandler
             // Fills kdj_dic first; the lookup below throws if a visible candle date has no cached
             // value.
             InitPreData();
-            var line_list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleExpmaPack, _candleDataHandler.KlinePeriod);
-            var param_list = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleExpmaPack, _candleDataHandler.KlinePeriod);
+            var line_list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleExpmaPack, _candleDataHandler.KlinePeriod);
+            var param_list = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleExpmaPack, _candleDataHandler.KlinePeriod);
             // Start values that any real value replaces; if no line is shown they stay put, and
             // the Max/Min below leave the chart's range unchanged.
             double minExpma = double.MaxValue;
@@ -99,7 +99,7 @@ namespace Weldalio.DataVisualization.DataHandler
                 return;
             DateTime date = set.points[0].date_time;
 
-            var param_list = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleExpmaPack, _candleDataHandler.KlinePeriod);
+            var param_list = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleExpmaPack, _candleDataHandler.KlinePeriod);
             int maxPram = 0;
             for (int k = 0; k < 8; k++)
                 maxPram = Math.Max(maxPram, param_list[k]);
@@ -161,8 +161,8 @@ namespace Weldalio.DataVisualization.DataHandler
             {
                 return new List<MainTitleArgs>();
             }
-            var line_list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleExpmaPack, _candleDataHandler.KlinePeriod);
-            var param_list = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleExpmaPack, _candleDataHandler.KlinePeriod);
+            var line_list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleExpmaPack, _candleDataHandler.KlinePeriod);
+            var param_list = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleExpmaPack, _candleDataHandler.KlinePeriod);
             titleArgsList.Clear();
 
             titleArgsList.Add(titleArgs);
@@ -196,7 +196,7 @@ namespace Weldalio.DataVisualization.DataHandler
             for (int i = 0; i < 8; i++)
             {
                 CanvasLayered.SetZIndex(visualList[i].AsDrawingVisual(), TrendCandleZIndexValue.IndicatorLine);
-                chart.AdjustVisuals(visualList[i], VisualType.TrendPaintingVisual, CurdType.Normal);
+                chart.AdjustVisuals(visualList[i], VisualType.MainVisual, CurdType.Add);
             }
         }
 
@@ -213,7 +213,7 @@ namespace Weldalio.DataVisualization.DataHandler
         void GreatePolyLineParameter(int Index, List<PolylineParameter> polylineParameters)
         {
             PolylineParameter parameter = new PolylineParameter() { isCandle = true };
-            var line_list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleExpmaPack, _candleDataHandler.KlinePeriod);
+            var line_list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleExpmaPack, _candleDataHandler.KlinePeriod);
             if (!line_list[Index].IsShow)
                 return;
             parameter.series_pen = line_list[Index].pen;

@@ -40,8 +40,8 @@ namespace Weldalio.DataVisualization.DataHandler
 
         public override void CalcPlotData(Core.Security calSecurity, bool isPush = false)
         {
-            var param_list = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleMaPack, _candleDataHandler.KlinePeriod);
-            var line_list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleMaPack, _candleDataHandler.KlinePeriod);
+            var param_list = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleMaPack, _candleDataHandler.KlinePeriod);
+            var line_list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleMaPack, _candleDataHandler.KlinePeriod);
             List<double> CloseList = new List<double>();
             // The cache is sized by the longest period only, with no extra margin. Hidden or
             // zero-period lines still count toward that size.
@@ -135,8 +135,8 @@ namespace Weldalio.DataVisualization.DataHandler
             {
                 return null;
             }
-            var param_list = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(indictorskeys.CandleMaPack, _candleDataHandler.KlinePeriod);
-            var line_list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleMaPack, _candleDataHandler.KlinePeriod);
+            var param_list = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleMaPack, _candleDataHandler.KlinePeriod);
+            var line_list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleMaPack, _candleDataHandler.KlinePeriod);
 
             this.titleArgsList.Add(titleArgs);
             bool? compareInfo = null;
@@ -201,7 +201,7 @@ namespace Weldalio.DataVisualization.DataHandler
             foreach (var item in visualList)
             {
                 CanvasLayered.SetZIndex(item.AsDrawingVisual(), TrendCandleZIndexValue.IndicatorLine);
-                chart.AdjustVisuals(item, VisualType.TrendPaintingVisual, CurdType.Normal);
+                chart.AdjustVisuals(item, VisualType.MainVisual, CurdType.Add);
             }
         }
 
@@ -217,7 +217,7 @@ namespace Weldalio.DataVisualization.DataHandler
         void GreatePolyLineParameter(int Index, List<PolylineParameter> polylineParameters)
         {
             PolylineParameter parameter = new PolylineParameter() { isCandle = true };
-            var line_list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleMaPack, _candleDataHandler.KlinePeriod);
+            var line_list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleMaPack, _candleDataHandler.KlinePeriod);
             // Hidden or missing lines get no draw parameter, so their visuals stay blank.
             if (line_list[Index] == null || !line_list[Index].IsShow)
                 return;

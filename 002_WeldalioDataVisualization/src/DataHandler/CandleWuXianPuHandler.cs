@@ -4,17 +4,13 @@ using System.Linq;
 using System.Threading.Tasks;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.Indicator;
 using Weldalio.Util;
 using System.Windows;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using System.Windows.Input;
-using Weldalio.DataVisualization.YuShiAxisExtenstion;
 using GalvoLin.Interface;
-using Weldalio.DataVisualization.CircleStarLineExtenstion;
-using Weldalio.DataVisualization.HelperAndExtentions;
 
 namespace Weldalio.DataVisualization.DataHandler
 {
@@ -200,7 +196,7 @@ namespace Weldalio.DataVisualization.DataHandler
             var lastDT = BaseXAxisHandler.GetXAxis().GetPerNextDate(dateTime, -1);
             kdj_dic.TryGetValue(lastDT, out var lastData);
 
-            var infolist = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleWuXianPu, ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod);
+            var infolist = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleWuXianPu, ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod);
 
             bool? isUp;
             if (infolist[0].IsShow)
@@ -287,7 +283,7 @@ namespace Weldalio.DataVisualization.DataHandler
             for (int i = 0; i < 5; i++)
             {
                 CanvasLayered.SetZIndex(visualList[i].AsDrawingVisual(), TrendCandleZIndexValue.AveragePrice);
-                chart.AdjustVisuals(visualList[i], VisualType.Indicator, CurdType.Curd);
+                chart.AdjustVisuals(visualList[i], VisualType.MainVisual, CurdType.Add);
             }
         }
 
@@ -325,7 +321,7 @@ namespace Weldalio.DataVisualization.DataHandler
         private void GreatePolyLineParameter(int Index, List<PolylineParameter> polylineParameters, bool isasyncResult = false)
         {
             var polylineParameter = new PolylineParameter() { isCandle = true };
-            var infolist = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(indictorskeys.CandleWuXianPu, ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod);
+            var infolist = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleWuXianPu, ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod);
             // A hidden line adds no parameter, so its visual keeps an empty list and draws
             // nothing.
             if (!infolist[Index].IsShow)

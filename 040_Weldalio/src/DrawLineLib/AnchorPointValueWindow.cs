@@ -1,5 +1,5 @@
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

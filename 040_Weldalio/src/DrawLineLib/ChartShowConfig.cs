@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.ComponentModel;
 
-namespace Weldalio.DrawLineLib
+namespace Weldalio.Sdk
 {
     /// <summary>
     /// Chart display settings. Only KLineAxisOverTurn, TrendAxisType and KLinePositionSetting raise

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Business;
 using Weldalio.DrawLineLib.ConfigModels;
-using Weldalio.DrawLineLib.Extensions;
 using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.Resource.Cursors;
 using Weldalio.UI;

@@ -1,7 +1,6 @@
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineLib.ConfigModels;
 using Weldalio.DrawLineLib.Define;
-using Weldalio.DrawLineLib.DrawLines;
 using Weldalio.DrawLineLib.Interfaces;
 using System;
 using System.Collections.Generic;

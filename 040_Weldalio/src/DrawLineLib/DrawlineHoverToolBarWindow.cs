@@ -7,14 +7,11 @@ using System.Windows;
 using System.Windows.Input;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineLib.ConfigModels;
-using Weldalio.DrawLineLib.EnumStruct;
 using Weldalio.DrawLineLib.Graphics;
-using Weldalio.DrawLineLib.HotKey;
 using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.Measurablity;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Styles;
 using Weldalio.Util;
 using HotKeyExecute = System.Windows.Input.KeyEventHandler;
 

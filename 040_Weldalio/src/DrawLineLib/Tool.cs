@@ -1,14 +1,11 @@
-using Weldalio.DataVisualization.Base.Manager;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineLib.ConfigModels;
 using Weldalio.DrawLineLib.Graphics;
 using Weldalio.DrawLineLib.Interfaces;
-using Sdk;
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Weldalio.DrawLineLib.ViewModels;
 
 namespace Weldalio.DrawLineLib
 {

@@ -1,4 +1,3 @@
-using Weldalio.DataVisualization.Base.Manager;
 using Weldalio.DataVisualization.Component.UniversalComponent;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineLib.ConfigModels;

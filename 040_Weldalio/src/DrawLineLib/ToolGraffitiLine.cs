@@ -5,7 +5,6 @@ using Weldalio.DrawLineLib.Graphics;
 using Weldalio.Resource.Cursors;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
-using Sdk;
 using System;
 using System.Windows;
 using System.Windows.Input;

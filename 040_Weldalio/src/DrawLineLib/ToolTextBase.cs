@@ -8,7 +8,6 @@ using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineLib.ConfigModels;
 using Weldalio.DrawLineLib.Graphics;
 using Weldalio.DrawLineLib.Interfaces;
-using Weldalio.DrawLineLib.UIControl.SharedCodes;
 using Weldalio.Resource.Cursors;
 using Weldalio.UI.Controls;
 using Point = System.Windows.Point;

@@ -1,7 +1,7 @@
 using System;
 using System.Drawing;
 
-namespace Weldalio.DrawlineLib
+namespace Weldalio.DrawLineLib
 {
     public class WeldalioOSHelpers
     {

@@ -1,6 +1,5 @@
 using Flight.Base;
 using Weldalio.Api.Quotes;
-using Weldalio.Util.Wpf;
 using System.Collections.Generic;
 using Weldalio.Interface;
 using Weldalio.Interface.DataProvider;

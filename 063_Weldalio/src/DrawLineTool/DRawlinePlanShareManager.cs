@@ -6,7 +6,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization.Component.DrawLineTool;
 using Weldalio.DrawLineTool.MVVM;
 using Weldalio.DrawLineTool.Model;
-using Weldalio.DrawLineTool.Model.DrawLineShareModel;
 using Weldalio.DrawLineTool.Util;
 using Weldalio.Interface;
 using Weldalio.Sdk;

@@ -21,8 +21,6 @@ using Weldalio.DrawLineTool.Util;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Util;
-using Weldalio.VS;
-using Weldalio.VS.Component;
 
 namespace Weldalio.DrawLineTool
 {

@@ -8,12 +8,10 @@ using System.Windows.Media;
 using Weldalio.Util;
 using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
-using GalvoLin.BasicDrawing;
 using GalvoLin.Interface;
 using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization.DataHandler;
 using Weldalio.DataVisualization.DataHandler.Candle;
-using Weldalio.DataVisualization.Util;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
@@ -83,7 +81,7 @@ namespace Weldalio.DataVisualization.DataHandler.Candle
 
             DateTime firstDate = candleSeriesData.points[0].date_time;
 
-            List<int> param = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.CandleTASVolumePack, _candleDataHandler.KlinePeriod);
+            List<int> param = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleTASVolumePack, _candleDataHandler.KlinePeriod);
             var N = Math.Max(param[0], param[1]);
             N = Math.Max(N, param[2]);
 
@@ -241,7 +239,7 @@ namespace Weldalio.DataVisualization.DataHandler.Candle
             // null, as it is when the value is unchanged.
             DataDic.TryGetValue(preTime, out preItem);
 
-            List<int> param = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.CandleTASVolumePack, _candleDataHandler.KlinePeriod);
+            List<int> param = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleTASVolumePack, _candleDataHandler.KlinePeriod);
 
             // The same list instance is reused and cleared on each call, so callers must not hold
             // on to a previous result.
@@ -251,7 +249,7 @@ namespace Weldalio.DataVisualization.DataHandler.Candle
             MainTitleArgs valueStr = new MainTitleArgs("总量:" + MakeVolumeUnit(realItem.value1), BrushKeys.Gray8, null, ChartHelpers.DefaultParamThickness);
             titleArgsList.Add(valueStr);
 
-            var lineInfos = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleTASVolumePack, _candleDataHandler.KlinePeriod);
+            var lineInfos = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleTASVolumePack, _candleDataHandler.KlinePeriod);
             if (lineInfos[0].IsShow)
             {
                 MainTitleArgs valueStr1 = new MainTitleArgs(string.Format("MA{0}:{1}", param[0], MakeVolumeUnit(realItem.value2)), lineInfos[0].ColorIndex, preItem != null && realItem.value2 != preItem.value2 ? realItem.value2 > preItem.value2 : (bool?)null, ChartHelpers.DefaultParamThickness);
@@ -300,7 +298,7 @@ namespace Weldalio.DataVisualization.DataHandler.Candle
         {
             PolylineParameter lineParameter = new PolylineParameter();
             lineParameter.isCandle = true;
-            List<IndicatorLineInfo> lineInfos = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleTASVolumePack, _candleDataHandler.KlinePeriod);
+            List<IndicatorLineInfo> lineInfos = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleTASVolumePack, _candleDataHandler.KlinePeriod);
             // A hidden line gets no parameter, so its visual draws nothing even though its data
             // set is still filled.
             if (!lineInfos[index].IsShow)

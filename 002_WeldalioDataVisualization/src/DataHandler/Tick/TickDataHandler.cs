@@ -8,7 +8,6 @@ using Weldalio.LocalUI.ComponentDock;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Extension;
 using Weldalio.Sdk.NewProtocol;
-using Weldalio.Sdk.StockNameQuery;
 using Weldalio.UI;
 using System;
 using System.Collections.Generic;
@@ -16,7 +15,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using Weldalio.Core.Message;
 using Weldalio.Core.Data;
 
 namespace Weldalio.DataVisualization.DataHandler.Tick

@@ -2,17 +2,13 @@ using Weldalio.Api.Quotes.Protocols.DataModel.PersonalMessage;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Api.Quotes.Protocols.Api.Subscribe.Personal;
 using Weldalio.Core;
-using Weldalio.Core.Common.Business.Formula;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.DataModel.Business;
 using GalvoLin;
 using GalvoLin.Interface;
-using GalvoLin.VisualProcessor;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Interface;
-using Weldalio.UI.Utilities;
 using Weldalio.Util;
 using Weldalio.Sdk;
 using Weldalio.Sdk.WebIntegration;
@@ -136,7 +132,7 @@ namespace Weldalio.DataVisualization.DataHandler.Trend
         {
             visualList.ForEach(t =>
             {
-                _masterChart.AdjustVisuals(t, VisualType.Other, CurdType.Remove);
+                _masterChart.AdjustVisuals(t, VisualType.MainVisual, CurdType.Remove);
             });
             _masterChart.GetElementMask().AsCanvas().MouseMove -= TrendAiTopBottomHandler_MouseMove;
             _masterChart.GetElementMask().AsCanvas().MouseLeftButtonDown -= TrendAiTopBottomHandler_MouseLeftButtonDown;
@@ -227,7 +223,7 @@ namespace Weldalio.DataVisualization.DataHandler.Trend
 
                         var circleVisual = CreateCircleVisual(circleParameter);
                         CanvasLayered.SetZIndex(circleVisual.AsDrawingVisual(), TrendCandleZIndexValue.EType_EMargin);
-                        _masterChart.AdjustVisuals(circleVisual, VisualType.Other, CurdType.Add);
+                        _masterChart.AdjustVisuals(circleVisual, VisualType.MainVisual, CurdType.Add);
                     }
                 }
             }
@@ -686,7 +682,7 @@ namespace Weldalio.DataVisualization.DataHandler.Trend
 
             visualList.ForEach(t =>
             {
-                _masterChart?.AdjustVisuals(t, VisualType.Other, CurdType.Remove);
+                _masterChart?.AdjustVisuals(t, VisualType.MainVisual, CurdType.Remove);
             });
 
             visualList.Clear();

@@ -5,7 +5,7 @@ namespace Weldalio.Core
         /// <summary>
         /// Defaults to no price adjustment, so a new instance asks for unadjusted data.
         /// </summary>
-        public RightStatus Status { get; set; } = RightStatus.NoRight;
+        public RightStatus Status { get; set; } = RightStatus.Exclude;
 
         public bool IsVolumeExclude { get; set; } = false;
     }

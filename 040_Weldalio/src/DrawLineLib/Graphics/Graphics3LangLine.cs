@@ -6,7 +6,7 @@ using Weldalio.DrawLineLib.ConfigModels;
 using Weldalio.DrawLineLib.Models;
 using Weldalio.DrawLineLib.Util;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Pens = Weldalio.UI.Theme.Pens;
 
 namespace Weldalio.DrawLineLib.Graphics

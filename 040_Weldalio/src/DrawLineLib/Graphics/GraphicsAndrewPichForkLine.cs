@@ -1,4 +1,3 @@
-using Weldalio.DataModel.Business.UniversalComponent.DrawLine;
 using Weldalio.DataVisualization.ChartCanvas.Geometry;
 using Weldalio.DataVisualization.ChartCanvas.ViewModel;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;

@@ -1,5 +1,5 @@
 using Weldalio.DrawLineLib.Interfaces;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using System;
 using System.Linq;

@@ -10,7 +10,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool.DataModel;
 using Weldalio.Core;
 using System.Text;
 using Weldalio.DrawLineLib.Graphics;

@@ -1,7 +1,4 @@
-using Weldalio.Control.ChartCommon;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
-using GalvoLin.CrossOver;
-using Weldalio.DrawLineLib.Configs.Constants;
 using Weldalio.DrawLineLib.Define;
 using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.DrawLineLib.Models;

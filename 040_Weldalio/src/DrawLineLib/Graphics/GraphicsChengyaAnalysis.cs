@@ -1,12 +1,9 @@
-using Weldalio.Control.ChartCommon;
 using Weldalio.DrawLineLib.Define;
 using Weldalio.DrawLineLib.Graphics;
 using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.DrawLineLib.Models;
-using Weldalio.Resources;
 using Weldalio.UI;
 using Weldalio.Util;
-using Weldalio.Util.Interface;
 using System;
 using System.Windows;
 using System.Windows.Controls.Primitives;

@@ -1,5 +1,4 @@
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
-using Weldalio.DrawLineLib.Configs.Constants;
 using Weldalio.DrawLineLib.Define;
 using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.DrawLineLib.Models;

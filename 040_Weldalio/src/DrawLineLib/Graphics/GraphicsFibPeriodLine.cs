@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using Weldalio.DrawLineLib.Storage;
 using Weldalio.UI;
 
 namespace Weldalio.DrawLineLib.Graphics

@@ -4,7 +4,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineLib.Models;
-using Weldalio.DrawLineLib.Storage;
 using Weldalio.UI;
 
 namespace Weldalio.DrawLineLib.Graphics

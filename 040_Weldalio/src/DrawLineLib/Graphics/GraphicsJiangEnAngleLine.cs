@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Collections.Generic;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
-using Weldalio.DrawLineLib.Graphics.DrawLinePropertyConfig;
 using Weldalio.UI;
 using System.Linq;
 

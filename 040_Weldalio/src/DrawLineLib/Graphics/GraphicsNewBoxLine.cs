@@ -1,10 +1,7 @@
-using Weldalio.DataVisualization.Common;
-using Weldalio.DataVisualization.Common.HelperFunctions;
-using Weldalio.DataVisualization.Component.UniversalComponent.ChartUtil;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.DrawLineLib.Models;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Text;

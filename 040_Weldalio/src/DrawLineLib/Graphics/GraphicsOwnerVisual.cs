@@ -1,4 +1,3 @@
-using Weldalio.DataVisualization.Common.Canvas;
 using Weldalio.DrawLineLib.Interfaces;
 using GalvoLin.Interface;
 using System.Windows.Media;

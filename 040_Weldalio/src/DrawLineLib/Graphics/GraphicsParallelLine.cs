@@ -1,6 +1,5 @@
-using Weldalio.DataVisualization.Common;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Windows;
 using System.Windows.Media;

@@ -1,6 +1,5 @@
 using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.DrawLineLib.Models;
-using Weldalio.DrawLineLib.Serialization;
 using Weldalio.UI;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Weldalio.DrawLineLib.Serialization;
 using Weldalio.UI;
 using System;
 using System.Collections.Generic;

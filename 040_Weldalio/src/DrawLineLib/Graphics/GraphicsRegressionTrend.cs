@@ -1,17 +1,12 @@
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
 using Weldalio.Core.Data;
-using Weldalio.Core.DataModel.Msg;
-using Weldalio.Core.DataModel.Trade;
 using Weldalio.DataModel.Business;
-using Weldalio.DataModel.Business.Market;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineLib.Graphics;
 using Weldalio.DrawLineLib.Interfaces;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
-using Weldalio.Util.Extend;
-using Weldalio.Utility.Guid;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

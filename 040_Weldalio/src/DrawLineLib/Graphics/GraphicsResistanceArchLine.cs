@@ -1,7 +1,7 @@
 using Weldalio.Core.Data;
 using Weldalio.DataModel.Business;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using Newtonsoft.Json;
 using System;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Text;
 using Weldalio.UI;
-using DrawLine.LinePropertys;
 
 namespace Weldalio.DrawLineLib.Graphics
 {

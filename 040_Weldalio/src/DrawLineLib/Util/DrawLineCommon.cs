@@ -10,7 +10,6 @@ using System.Windows.Media;
 using System.Xml;
 using Weldalio.Util;
 using System.IO;
-using Weldalio.DataVisualization.global;
 
 namespace Weldalio.DrawLineLib.Util
 {

@@ -7,7 +7,6 @@ using Weldalio.DataVisualization.Interface;
 
 
 using static Weldalio.Sdk.NewProtocol;
-using Weldalio.Sdk.SelfStockExtention;
 
 namespace Weldalio.DataVisualization.Component
 {

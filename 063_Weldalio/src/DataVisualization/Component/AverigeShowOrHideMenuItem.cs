@@ -5,7 +5,6 @@ using Weldalio.Core;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.Interface.Parser;
 using Weldalio.Sdk;
 using System.ComponentModel;
 using System.Windows.Controls.Primitives;

@@ -13,7 +13,7 @@ using Point = System.Windows.Point;
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.DataVisualization.Component
 {

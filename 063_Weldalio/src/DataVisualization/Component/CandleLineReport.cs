@@ -4,7 +4,7 @@ using Weldalio.UnifiedControl.Sdk.Controls;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Core;
 using Weldalio.Context;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI.Theming;
 using System.Drawing;
 using Point = System.Windows.Point;
@@ -20,7 +20,6 @@ using System.Windows.Input;
 using Weldalio.Sdk;
 using Monitor = Weldalio.Util.Monitor;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.WINX;
 
 namespace Weldalio.DataVisualization.Component
 {

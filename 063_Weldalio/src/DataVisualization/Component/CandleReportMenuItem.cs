@@ -1,6 +1,5 @@
 using System.Windows;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Report;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Core;

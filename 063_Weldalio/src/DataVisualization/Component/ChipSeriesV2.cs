@@ -1,6 +1,5 @@
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Misc.formulas;
 using Weldalio.UI;
 using System;
 using System.Collections.Generic;
@@ -337,7 +336,7 @@ namespace Weldalio.DataVisualization.Component
                         break;
                     // Log axis bounds are powers of ten. For example, max 2 becomes a price of
                     // 100.
-                    case YAxisValueType.Log:
+                    case YAxisValueType.Logarithm:
                         yminvalue = Math.Pow(10, min);
                         ymaxvalue = Math.Pow(10, max);
                         break;
@@ -399,7 +398,7 @@ namespace Weldalio.DataVisualization.Component
                         double value1;                        
                         switch (axisType)
                         {
-                            case YAxisValueType.Log:
+                            case YAxisValueType.Logarithm:
                                 if (IsOutRange(Math.Log10(price), max, min)) continue;
                                 // Log axis bounds are log10 of price, so the price is converted
                                 // before the check and the mapping. Mapping: y = YaHeight * (1 -

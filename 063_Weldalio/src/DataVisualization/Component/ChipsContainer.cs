@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.CustomControl;
 using Weldalio.DataVisualization.Interface;
 using System;
 using System.Collections.Generic;

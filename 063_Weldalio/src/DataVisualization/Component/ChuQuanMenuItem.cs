@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.Interface.Parser;
 using Weldalio.Sdk;
 using System;
 using System.Collections.Generic;

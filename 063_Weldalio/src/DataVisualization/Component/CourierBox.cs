@@ -10,7 +10,7 @@ using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.DataVisualization.Component
 {

@@ -20,7 +20,7 @@ using Weldalio.Sdk.Config;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 
 namespace Weldalio.DataVisualization.Component
@@ -181,7 +181,7 @@ namespace Weldalio.DataVisualization.Component
         private void InitConfig()
         {
             if (Singleton<IndicatorParamterManager>.GetInstance()
-                .GetIndicatorConfigParamtersByKey(indictorskeys.TrendDelegatePack, Periods.trend,
+                .GetIndicatorConfigParamtersByKey(IndicatorKeys.TrendDelegatePack, Periods.trend,
                     out var indicatorConfigParametersInfo, false))
             {
                 var configIndicatorParamter = indicatorConfigParametersInfo

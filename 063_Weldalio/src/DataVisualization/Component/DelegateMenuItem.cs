@@ -19,7 +19,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Managers;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 
 namespace Weldalio.DataVisualization.Component
@@ -263,7 +263,7 @@ namespace Weldalio.DataVisualization.Component
                 var indicatorParamterManager = IndicatorParamterManager.GetInstance();
                 if (@in is TabControl t &&
                     indicatorParamterManager.GetIndicatorConfigParamtersByKey(
-                        indictorskeys.TrendDelegatePack,
+                        IndicatorKeys.TrendDelegatePack,
                         Periods.trend,
                         out IndicatorConfigParamters configs, false))
                 {
@@ -283,15 +283,15 @@ namespace Weldalio.DataVisualization.Component
         {
             var indicatorParamterManager = IndicatorParamterManager.GetInstance();
             if (indicatorParamterManager.GetIndicatorConfigParamtersByKey(
-                        indictorskeys.TrendDelegatePack,
+                        IndicatorKeys.TrendDelegatePack,
                         Periods.trend,
                         out IndicatorConfigParamters config, false))
             {
                 // Both schemes are reset, one per tab, and scheme 1 is selected again, so after a
                 // reset the dialog matches the money tab. The forms are then restored so the open
                 // dialog shows the defaults without being reopened.
-                indicatorParamterManager.RestorSchemeToDefault(indictorskeys.TrendDelegatePack, Periods.trend, 1);
-                indicatorParamterManager.RestorSchemeToDefault(indictorskeys.TrendDelegatePack, Periods.trend, 2);
+                indicatorParamterManager.RestorSchemeToDefault(IndicatorKeys.TrendDelegatePack, Periods.trend, 1);
+                indicatorParamterManager.RestorSchemeToDefault(IndicatorKeys.TrendDelegatePack, Periods.trend, 2);
                 var cfg = config.IndicatorConfigCollections.FirstOrDefault();
                 if (cfg!=null)
                 {

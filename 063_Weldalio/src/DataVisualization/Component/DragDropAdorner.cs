@@ -3,7 +3,7 @@ using System.Windows.Documents;
 using System.Windows.Media;
 
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI.Theming;
 
 namespace Weldalio.DataVisualization.Component

@@ -1008,7 +1008,7 @@ namespace Weldalio.DataVisualization.Component
                     switch (candleDataCollection.GetYAxis().axisYType)
                     {
                         case YAxisValueType.Percent: y_value = (y_value - candleDataCollection.GetYAxis().baseValueForPercent) / candleDataCollection.GetYAxis().baseValueForPercent; break;
-                        case YAxisValueType.Log: y_value = Math.Log10(y_value); break;
+                        case YAxisValueType.Logarithm: y_value = Math.Log10(y_value); break;
 
                     }
 

@@ -410,8 +410,8 @@ for i in range(0, total):
                 (this.candleChartGroup as IRefactoryChartGroup).is_have_cross_line = true;
                 (this.candleChartGroup as IRefactoryChartGroup).InitializeLayout();
 
-                (this.candleChartGroup as IRefactoryChartGroup).AllIndicatorKeys = new HashSet<string>() { indictorskeys.CandlePack, indictorskeys.CandleMaPack, indictorskeys.CandleFunctionPack };
-                (this.candleChartGroup as IRefactoryChartGroup).ShowIndicatorKeys = new HashSet<string>() { indictorskeys.CandleFunctionPack, indictorskeys.CandleMaPack };
+                (this.candleChartGroup as IRefactoryChartGroup).AllIndicatorKeys = new HashSet<string>() { IndicatorKeys.CandlePack, IndicatorKeys.CandleMaPack, IndicatorKeys.CandleFunctionPack };
+                (this.candleChartGroup as IRefactoryChartGroup).ShowIndicatorKeys = new HashSet<string>() { IndicatorKeys.CandleFunctionPack, IndicatorKeys.CandleMaPack };
 
                 (this.candleChartGroup as IRefactoryChartGroup).menu_is_show_cross_line = true;
                 (this.candleChartGroup as IRefactoryChartGroup).ShowIndicatorPanel = false;

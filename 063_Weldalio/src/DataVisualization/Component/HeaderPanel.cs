@@ -1,7 +1,7 @@
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -10,15 +10,10 @@ using Weldalio.Core;
 using Weldalio.Core.Extension;
 using System.Windows;
 using Weldalio.Sdk.Misc;
-using Weldalio.Core.CollectionExtension;
-using Weldalio.Core.ThreadHost;
-using Weldalio.Core.Threading;
-using Weldalio.DataVisualization.Component.Extension;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core.Auth.V1;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.UIPrimitives;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -448,8 +443,8 @@ namespace Weldalio.DataVisualization.Component
             if (_historyGrid.Children.Count == 0)
             {
                 var blackSet = new HashSet<string>(){
-                    indictorskeys.VolumePack,
-                    indictorskeys.Trend9ZhuanPack
+                    IndicatorKeys.VolumePack,
+                    IndicatorKeys.Trend9ZhuanPack
                 };
                 // Indicators named in the HISTORY_BLACK_LIST config are taken out of the set. For
                 // example, listing VolumePack leaves only Trend9ZhuanPack available.

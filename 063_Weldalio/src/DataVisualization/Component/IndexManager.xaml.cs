@@ -22,7 +22,7 @@ using Weldalio.Core.Auth.V1;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
-using static Weldalio.Sdk.indictorskeys;
+using static Weldalio.Sdk.IndicatorKeys;
 namespace Weldalio.DataVisualization.Component
 {
     /// <summary>

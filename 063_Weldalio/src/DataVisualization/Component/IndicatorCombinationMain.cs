@@ -1,7 +1,5 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.TransLanguage;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.WebIntegration.CefBrowser;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Microsoft.Xaml.Behaviors;
@@ -411,67 +409,67 @@ namespace Weldalio.DataVisualization.Component
         /// </summary>
         public static readonly System.Collections.Immutable.ImmutableList<string> listZhutuPackname = System.Collections.Immutable.ImmutableList.Create(
             new string[]{
-                indictorskeys.CandleMaPack,
-                indictorskeys.CandleBollPack,
-                indictorskeys.Candle9ZhuanPack,
-                indictorskeys.CandleWuXianPu,
-                indictorskeys.CandleBbiPack,
-                indictorskeys.CandleDkxPack,
-                indictorskeys.CandleExpmaPack,
-                indictorskeys.CandleEnePack,
+                IndicatorKeys.CandleMaPack,
+                IndicatorKeys.CandleBollPack,
+                IndicatorKeys.Candle9ZhuanPack,
+                IndicatorKeys.CandleWuXianPu,
+                IndicatorKeys.CandleBbiPack,
+                IndicatorKeys.CandleDkxPack,
+                IndicatorKeys.CandleExpmaPack,
+                IndicatorKeys.CandleEnePack,
             });
 
         /// <summary>
         /// level2的显示指标
         /// </summary>
         public static readonly System.Collections.Immutable.ImmutableList<string> Level2ListMelvinexPackname = System.Collections.Immutable.ImmutableList.Create(
-           new string[] { indictorskeys.candle_volume_pack,
-                indictorskeys.candle_amount_pack,
-                indictorskeys.CandleMacdPack,
-                indictorskeys.CandleKdjPack,
-                indictorskeys.CandleMagicWavePack,
-                indictorskeys.CandleMainCapitalPack,
-                indictorskeys.CandleFundBarginHuntingPack,
-                indictorskeys.CandleCapitalWarehousePack,
-                indictorskeys.CandleAuctionDealPack,
-                indictorskeys.CandleAuctionYdRatioPack,
-                indictorskeys.CandleMainPack,
-                indictorskeys.CandleLgtMoneyPack,
-                indictorskeys.CandleLgtPositionPack,
-                indictorskeys.CandleRsiPack,
-                indictorskeys.CandleBollMelviNexPack,
-                indictorskeys.CandleBiasPack,
-                indictorskeys.CandleWrPack,
-                indictorskeys.CandleAsiPack,
-                indictorskeys.CandleVrPack,
-                indictorskeys.CandleCciPack,
-                indictorskeys.CandleDmiPack,
-                indictorskeys.CandleOBV_Pack
+           new string[] { IndicatorKeys.candle_volume_pack,
+                IndicatorKeys.candle_amount_pack,
+                IndicatorKeys.CandleMacdPack,
+                IndicatorKeys.CandleKdjPack,
+                IndicatorKeys.CandleMagicWavePack,
+                IndicatorKeys.CandleMainCapitalPack,
+                IndicatorKeys.CandleFundBarginHuntingPack,
+                IndicatorKeys.CandleCapitalWarehousePack,
+                IndicatorKeys.CandleAuctionDealPack,
+                IndicatorKeys.CandleAuctionYdRatioPack,
+                IndicatorKeys.CandleMainPack,
+                IndicatorKeys.CandleLgtMoneyPack,
+                IndicatorKeys.CandleLgtPositionPack,
+                IndicatorKeys.CandleRsiPack,
+                IndicatorKeys.CandleBollMelviNexPack,
+                IndicatorKeys.CandleBiasPack,
+                IndicatorKeys.CandleWrPack,
+                IndicatorKeys.CandleAsiPack,
+                IndicatorKeys.CandleVrPack,
+                IndicatorKeys.CandleCciPack,
+                IndicatorKeys.CandleDmiPack,
+                IndicatorKeys.CandleOBV_Pack
                     });
 
         /// <summary>
         /// level1的显示指标
         /// </summary>
         public static readonly System.Collections.Immutable.ImmutableList<string> Level1ListMelvinexPackname = System.Collections.Immutable.ImmutableList.Create(
-           new string[] { indictorskeys.candle_volume_pack,
-                indictorskeys.candle_amount_pack,
-                indictorskeys.CandleMacdPack,
-                indictorskeys.CandleKdjPack,
-                indictorskeys.CandleAuctionDealPack,
-                indictorskeys.CandleAuctionYdRatioPack,
-                indictorskeys.CandleMainPack,
-                indictorskeys.CandleLgtMoneyPack,
-                indictorskeys.CandleLgtPositionPack,
-                indictorskeys.CandleMagicWavePack,
-                indictorskeys.CandleMainCapitalPack,
-                indictorskeys.CandleOBV_Pack,
-                indictorskeys.CandleRsiPack,
-                indictorskeys.CandleBollMelviNexPack,
-                indictorskeys.CandleBiasPack,
-                indictorskeys.CandleWrPack,
-                indictorskeys.CandleAsiPack,
-                indictorskeys.CandleVrPack,
-                indictorskeys.CandleCciPack,
-                indictorskeys.CandleDmiPack});
+           new string[] { IndicatorKeys.candle_volume_pack,
+                IndicatorKeys.candle_amount_pack,
+                IndicatorKeys.CandleMacdPack,
+                IndicatorKeys.CandleKdjPack,
+                IndicatorKeys.CandleAuctionDealPack,
+                IndicatorKeys.CandleAuctionYdRatioPack,
+                IndicatorKeys.CandleMainPack,
+                IndicatorKeys.CandleLgtMoneyPack,
+                IndicatorKeys.CandleLgtPositionPack,
+                IndicatorKeys.CandleMagicWavePack,
+                IndicatorKeys.CandleMainCapitalPack,
+                IndicatorKeys.CandleOBV_Pack,
+                IndicatorKeys.CandleRsiPack,
+                IndicatorKeys.CandleBollMelviNexPack,
+                IndicatorKeys.CandleBiasPack,
+                IndicatorKeys.CandleWrPack,
+                IndicatorKeys.CandleAsiPack,
+                IndicatorKeys.CandleVrPack,
+                IndicatorKeys.CandleCciPack,
+                IndicatorKeys.CandleDmiPack});
     }
 }

@@ -1,7 +1,7 @@
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using System;
 using System.Windows;

@@ -16,7 +16,7 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.StandardWindows;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using Jalsavan.Sdk;
 

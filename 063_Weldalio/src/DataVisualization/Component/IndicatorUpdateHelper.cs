@@ -5,7 +5,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Util;
-using Weldalio.UI.Unified;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,7 @@ using GalvoLin.Interface;
 using Weldalio.DrawLineLib;
 using Weldalio.DrawLineLib.Models;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,4 +1,3 @@
-using Weldalio.DataVisualization.ChartFunctions;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.DrawLineLib;
 using Weldalio.UI.Theming;

@@ -1,4 +1,3 @@
-using Weldalio.DataVisualization.Interface.Parser;
 
 namespace Weldalio.DataVisualization.Component
 {

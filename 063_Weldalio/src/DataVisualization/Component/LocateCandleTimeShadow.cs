@@ -5,7 +5,7 @@ using Weldalio.Interface.CustomizedArgs;
 using Weldalio.Interface.DataProvider;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Windows;

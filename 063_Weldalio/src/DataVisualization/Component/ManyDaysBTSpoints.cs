@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Node;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Config;

@@ -10,9 +10,7 @@ using jalsavan.quote.dm;
 using System.Linq;
 using Weldalio.BusinessModule;
 using Jalsavan.Sdk;
-using Weldalio.Core.Dms;
 using System;
-using System.Windows.Ex.Framework.Threading.Core;
 using Weldalio.UI.Controls;
 using jalsavan.quote.front;
 using Weldalio.UI;
@@ -20,12 +18,10 @@ using jalsavan.webui.dm;
 using System.Windows.Threading;
 using jalsavan.core;
 using Weldalio.Interface.TradingPlanner;
-using Weldalio.Config;
 using Weldalio.Util;
 using Weldalio.Core.Extension;
 using System.Windows.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.BindingProperty;
 using Weldalio.Core.Protocols;
 
 namespace Weldalio.DataVisualization.Component

@@ -13,9 +13,7 @@ using Weldalio.Sdk.Common;
 using Weldalio.Sdk.Tip;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Extension;
 using static Weldalio.UI.Theme;
-using Weldalio.UI.Unified;
 using Weldalio.Util;
 
 namespace Weldalio.DataVisualization.Component

@@ -10,7 +10,6 @@ using Weldalio.UI.Controls;
 using Weldalio.UnifiedControl.Sdk;
 using Weldalio.Sdk.Tip;
 using Weldalio.Util;
-using Weldalio.Core.DataModel.DB;
 using Weldalio.ContextImpl;
 using static Weldalio.UI.Theme;
 

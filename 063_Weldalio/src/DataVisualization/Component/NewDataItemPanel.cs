@@ -2,7 +2,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;

@@ -9,19 +9,14 @@ using Weldalio.Api.Quotes;
 using Weldalio.Context.Interface;
 using Weldalio.Core;
 using Weldalio.DataModel;
-using Weldalio.DataVisualization.Component.Strategy;
 using Weldalio.EventAggragetor;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Extension.XmlWindow;
 using Weldalio.UIComponent;
 using Weldalio.Util;
-using Garnonex.Common.Extension;
-using Garnonex.PrefabLibrary;
-using HP.Logger;
 using Newtonsoft.Json;
 
 namespace Weldalio.DataVisualization.Component

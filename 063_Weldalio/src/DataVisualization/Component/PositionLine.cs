@@ -1,22 +1,17 @@
 using Weldalio.Core;
-using Weldalio.Core.Net;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.Interface.AppData;
 using Weldalio.DataVisualization.Interface.OuterDataProvider;
 using Weldalio.DataVisualization.Interface.OuterDataProvider.OuterTrendIndexDataProvider;
-using Weldalio.DataVisualization.Interface.Properties;
 using GalvoLin.Interface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using Weldalio.DataVisualization.Interface.AppData.Trade;
 using Weldalio.Util;
 using Weldalio.Sdk.TradeData;
 using Weldalio.Sdk.Config;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Quote;
 using Weldalio.UI;
 using System.Windows.Media;
 

@@ -6,7 +6,7 @@ using Weldalio.Interface.CustomizedArgs;
 using Weldalio.Interface.Rpc;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Linq;

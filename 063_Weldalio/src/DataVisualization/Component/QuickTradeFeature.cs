@@ -1,10 +1,8 @@
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.Diagnostics;
 using GalvoLin.Interface;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Params;
 using Weldalio.Sdk.TradeData;
 using Weldalio.UI;
 using System;

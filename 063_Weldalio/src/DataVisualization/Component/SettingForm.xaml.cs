@@ -71,7 +71,7 @@ namespace Weldalio.DataVisualization.Component
             grid.AddChild(_inputChk, 0, 2);
 
             //初始化UI
-            if (Singleton<IndicatorParamterManager>.GetInstance().GetIndicatorConfigParamtersByKey(indictorskeys.TrendDelegatePack, Periods.trend, out var parameter, false))
+            if (Singleton<IndicatorParamterManager>.GetInstance().GetIndicatorConfigParamtersByKey(IndicatorKeys.TrendDelegatePack, Periods.trend, out var parameter, false))
             {
                 var scheme = parameter.GetIndicatorConfigParamter(Periods.trend).IndicatorSchemeCollections.FirstOrDefault(it => it.SchemeId == (int)type);
                 _parameters = parameter;
@@ -129,7 +129,7 @@ namespace Weldalio.DataVisualization.Component
         /// </summary>
         public void Restore()
         {
-            if (Singleton<IndicatorParamterManager>.GetInstance().GetIndicatorConfigParamtersByKey(indictorskeys.TrendDelegatePack, Periods.trend, out var parameter, false))
+            if (Singleton<IndicatorParamterManager>.GetInstance().GetIndicatorConfigParamtersByKey(IndicatorKeys.TrendDelegatePack, Periods.trend, out var parameter, false))
             {
                 var scheme = parameter.GetIndicatorConfigParamter(Periods.trend).IndicatorSchemeCollections.FirstOrDefault(it => it.SchemeId == (int)_type);
                 _parameters = parameter;

@@ -12,7 +12,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Service;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows.Input;
 using Jalsavan.Sdk.AppService;
 using Jalsavan.Sdk;

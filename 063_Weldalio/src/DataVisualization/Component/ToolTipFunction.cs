@@ -3,7 +3,6 @@ using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk.FuturePro;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.personal_center;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;

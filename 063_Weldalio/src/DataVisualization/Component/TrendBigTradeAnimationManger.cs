@@ -1,6 +1,6 @@
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Collections.Generic;
 using System.Linq;
 using System;
@@ -15,7 +15,6 @@ using Weldalio.DataVisualization.Interface;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.UI.Widget;
 
 namespace Weldalio.DataVisualization.Component
 {

@@ -1,9 +1,7 @@
-using AxisSetSpace;
 using Weldalio.Context.Interface;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
-using Weldalio.DataVisualization.Common;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;

@@ -1,7 +1,5 @@
-using AxisSetSpace;
 using Weldalio.Context.Interface;
 using Weldalio.Core;
-using Weldalio.DataVisualization.Common;
 using Weldalio.DataVisualization.Interface;
 using GalvoLin.Interface;
 using Weldalio.DrawLineLib;

@@ -7,7 +7,6 @@ using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Runtime;
-using Weldalio.Sdk.Window;
 
 namespace Weldalio.DataVisualization.Component
 {

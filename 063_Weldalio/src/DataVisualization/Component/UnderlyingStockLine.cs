@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using Weldalio.Core.DataAdapter;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.DataModel.Business;
 using GalvoLin.Interface;

@@ -422,7 +422,7 @@ namespace Weldalio.DataVisualization.Component
             {
                 // The request covers the larger of the configured count and the longest MA period,
                 // plus 10 spare days. For example, max(130, 250) + 10 = 260 daily candles.
-                return Math.Max(_additionalRequestCount, IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.CandleMaPack, KLinePeriod).Max())
+                return Math.Max(_additionalRequestCount, IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleMaPack, KLinePeriod).Max())
                     + _addRequestMaxDay;//多请求10天
             }
             set { _additionalRequestCount = value; }
@@ -604,7 +604,7 @@ namespace Weldalio.DataVisualization.Component
         {
 
             _dcTargetLineData.Clear();
-            var ls_paramlist = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.CandleMaPack, this.KLinePeriod);
+            var ls_paramlist = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleMaPack, this.KLinePeriod);
             listDateTime = GetTrendShowDayTime();
             // Passing the longest period as MoreCount supplies enough earlier closes for that
             // average to already have a value on the first shown day.
@@ -629,7 +629,7 @@ namespace Weldalio.DataVisualization.Component
             var listMaIndex = new List<int>();
             var listInfo = new List<IndicatorLineInfo>();
             //sma get ma
-            var listLineInfo = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleMaPack, KLinePeriod);
+            var listLineInfo = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleMaPack, KLinePeriod);
             var _linevisulList = new List<List<double>>();//用来绘制MA5,MA10,MA20，只要不为空，就绘制
             for (int i = 0; i < ls_paramlist.Count(); i++)
             {
@@ -683,7 +683,7 @@ namespace Weldalio.DataVisualization.Component
         {
             _dcTargetLineData.Clear();
             listDateTime = GetTrendShowDayTime();
-            var ls_paramlist = IndicatorParamterManager.GetInstance().GetParamList(indictorskeys.CandleBollPack, KLinePeriod);
+            var ls_paramlist = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleBollPack, KLinePeriod);
             // BOLL does the same, using its largest parameter as the look-back.
             var dcData = GetPartialCacheData(ls_paramlist.Max());
             if (dcData.Count == 0)
@@ -716,7 +716,7 @@ namespace Weldalio.DataVisualization.Component
             _boll_sma_data[0] = formulas.moving_average(listClose, ls_paramlist[2]);
             _boll_sma_data[1] = formulas.moving_average(listClose, ls_paramlist[3]);
             //色彩
-            var listInfo = IndicatorParamterManager.GetInstance().GetLineInfoList(indictorskeys.CandleBollPack, KLinePeriod);
+            var listInfo = IndicatorParamterManager.GetInstance().GetLineInfoList(IndicatorKeys.CandleBollPack, KLinePeriod);
             int end = 0;
             //分日，分时间点循环
             foreach (var day in listDateTime)

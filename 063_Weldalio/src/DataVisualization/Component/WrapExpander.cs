@@ -3,9 +3,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
-using Weldalio.UI.Common;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Resource;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;
@@ -226,7 +224,7 @@ namespace Weldalio.DataVisualization.Component
         foreach (IndicatorPackInfo indicatorPack in list_PackName)
         {
             // The two candle packs are never listed as tiles.
-            if (indicatorPack.PackName == indictorskeys.CandleCFQSet || indicatorPack.PackName == indictorskeys.CandlePack)
+            if (indicatorPack.PackName == IndicatorKeys.CandleCFQSet || indicatorPack.PackName == IndicatorKeys.CandlePack)
             {
                 continue;
             }

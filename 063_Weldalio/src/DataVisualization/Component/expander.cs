@@ -188,7 +188,7 @@ namespace Weldalio.DataVisualization.Component
             foreach (IndicatorPackInfo info in list_PackName)
             {
                 // The two candle packs are never listed.
-                if(info.PackName != indictorskeys.CandleCFQSet && info.PackName != indictorskeys.CandlePack)
+                if(info.PackName != IndicatorKeys.CandleCFQSet && info.PackName != IndicatorKeys.CandlePack)
                 {
                     string show_name = "";
                     // If the key has no display name, show_name ends up null or empty, and

@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Media;
 using Weldalio.DrawLineTool.Util;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.DrawLineTool.Graphics
 {

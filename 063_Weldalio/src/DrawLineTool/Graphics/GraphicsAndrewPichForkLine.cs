@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 using Weldalio.DrawLineTool.Model;
 using Weldalio.DrawLineTool.Util;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.DrawLineTool.Graphics
 {

@@ -12,7 +12,7 @@ using Weldalio.UI;
 using Weldalio.DrawLineTool.Model;
 using System.Windows.Input;
 using Weldalio.Util;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.DrawLineTool.Graphics
 {

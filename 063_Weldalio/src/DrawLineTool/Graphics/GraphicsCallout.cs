@@ -1,5 +1,4 @@
 using Weldalio.DrawLineTool.Model;
-using Weldalio.DrawLineTool.PropertyPanel.Settings.NewDrawLine;
 using Weldalio.DrawLineTool.Util;
 using Weldalio.Sdk;
 using Weldalio.Util;

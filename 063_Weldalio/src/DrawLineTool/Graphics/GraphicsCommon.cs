@@ -1,6 +1,3 @@
-using Weldalio.Drawline;
-using Weldalio.DrawLine.Business.Graphics;
-using Weldalio.DrawLine.Business.Util;
 using Weldalio.DrawLineTool.Model;
 using Weldalio.DrawLineTool.Util;
 using System;

@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Media;
 using Weldalio.DrawLineTool.Model;
 using Weldalio.Util;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.DrawLineTool.Graphics
 {

@@ -5,7 +5,6 @@ using Weldalio.UI;
 using Weldalio.DrawLineTool;
 using Weldalio.DrawLineTool.Util;
 using Weldalio.Field.Chart;
-using Weldalio.Flight.Business.Enum;
 using Weldalio.Field.Chart.Grouper;
 using Weldalio.Field.Chart.Manage;
 using Weldalio.Field.Chart.Plugin;

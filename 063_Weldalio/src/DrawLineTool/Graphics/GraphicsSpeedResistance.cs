@@ -5,9 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.UI;
-using Weldalio.DrawLineTool.Constants;
 using Weldalio.DrawLineTool.Model;
-using Weldalio.DrawLineTool.NList;
 using Weldalio.DrawLineTool.Util;
 
 

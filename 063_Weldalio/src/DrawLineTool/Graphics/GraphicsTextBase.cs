@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Media;
-using Weldalio.DrawLineTool.Interface;
 using Weldalio.DrawLineTool.Util;
 using Weldalio.UI;
 

@@ -10,7 +10,6 @@ using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using Weldalio.DrawLineTool.Model;
 using Weldalio.DrawLineTool.Util;
-using Weldalio.DrawLineTool.Graphics.Attribute;
 
 namespace Weldalio.DrawLineTool.Graphics
 {

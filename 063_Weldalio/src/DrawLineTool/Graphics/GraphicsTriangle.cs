@@ -1,8 +1,7 @@
 using System.Windows;
 using System.Windows.Media;
-using Weldalio.DrawLineTool.Business;
 using Weldalio.Interface;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI;
 
 namespace Weldalio.DrawLineTool.Graphics

@@ -1,9 +1,8 @@
 using System;
 using System.Windows;
 using System.Windows.Media;
-using Weldalio.DrawLineTool.Business;
 using Weldalio.Interface;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.DrawLineTool.Graphics
 {

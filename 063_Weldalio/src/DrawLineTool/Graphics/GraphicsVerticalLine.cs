@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Media;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.DrawLineTool.Graphics
 {

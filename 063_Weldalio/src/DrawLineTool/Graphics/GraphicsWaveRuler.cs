@@ -2,14 +2,12 @@ using System;
 using System.Windows;
 using Weldalio.Core;
 using System.Windows.Media;
-using Weldalio.Charts;
 using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using Weldalio.DrawLineTool.Model;
 using Weldalio.DrawLineTool.Util;
 using GalvoLin;
 using System.ComponentModel.DataAnnotations;
-using Weldalio.DrawLineTool.Graphics.Attribute;
 namespace Weldalio.DrawLineTool.Graphics
 {
     /// <summary>

@@ -9,7 +9,6 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using System.Windows.Controls;
 using Weldalio.CompositeControl;
-using Weldalio.DrawLineTool.View;
 using Jalsavan.Sdk;
 using Weldalio.Util;
 using Flight.Base;

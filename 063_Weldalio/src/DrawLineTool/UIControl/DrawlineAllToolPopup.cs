@@ -22,7 +22,6 @@ using Jalsavan.Sdk.AppService;
 using Weldalio.Interface;
 using Weldalio.Interface.CustomizedArgs;
 using Weldalio.Interface.EnumType;
-using Weldalio.UI.IO;
 using System.Collections.Generic;
 using Flight.Sdk.Exception;
 using Flight.Sdk;

@@ -636,25 +636,6 @@ namespace Weldalio.Sdk
         /// </summary>
         public const int LevelLine = 1;
     }
-
-    /// <summary>
-    /// 倒计时
-    /// </summary>
-    public class CountDownType
-    {
-        /// <summary>
-        /// 小
-        /// </summary>
-        public const int Small = 0;
-        /// <summary>
-        /// 中
-        /// </summary>
-        public const int Middle = 1;
-        /// <summary>
-        /// 大
-        /// </summary>
-        public const int Big = 2;
-    }
     /// <summary>
     /// 字体类型
     /// </summary>

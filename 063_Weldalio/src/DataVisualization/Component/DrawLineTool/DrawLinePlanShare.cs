@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Drawing.Abstraction.DrawLineToolInterface;
-using GalvoLin.Abstraction.Model;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;
@@ -12,7 +11,6 @@ using System.Threading.Tasks;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.CompositeControl;
 using Weldalio.Util;
-using Weldalio.Sdk.ModuleViewModel;
 using Jalsavan.Sdk.StockListService.StockListServiceData;
 using Jalsavan.Sdk.StockNameQuery;
 using System.Text.RegularExpressions;

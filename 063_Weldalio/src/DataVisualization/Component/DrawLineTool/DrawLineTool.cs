@@ -8,7 +8,6 @@ using Weldalio.Sdk.ChartConfigManager;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
-using Weldalio.Util.PinYin;
 using Jalsavan.Sdk;
 
 namespace Weldalio.DataVisualization.Component.DrawLineTool

@@ -1,6 +1,5 @@
 using Drawing.Abstraction.DrawLineToolInterface;
 using Weldalio.Sdk;
-using static Weldalio.Sdk.DrawlineSDKHelper;
 using System;
 using Jalsavan.Sdk;
 

@@ -1,4 +1,3 @@
-using Weldalio.DataQuote;
 using Weldalio.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

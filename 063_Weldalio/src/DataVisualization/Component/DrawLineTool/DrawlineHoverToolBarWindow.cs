@@ -1,11 +1,8 @@
 using Weldalio.Bratenor;
 using Weldalio.CompositeControl;
-using Weldalio.Framework.Config;
-using Weldalio.Framework.Context;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UI.Base;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 using System;

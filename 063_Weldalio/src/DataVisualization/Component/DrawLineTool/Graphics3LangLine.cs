@@ -1,5 +1,4 @@
 using Weldalio.UI;
-using Weldalio.UI.ViewModels.TreeItem;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;

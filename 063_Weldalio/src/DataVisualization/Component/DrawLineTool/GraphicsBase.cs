@@ -10,13 +10,10 @@ using Weldalio.Core;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Weldalio.Interface.UI;
-using Weldalio.Bratenor.Chart.DataSource;
 using Weldalio.Util;
-using Weldalio.Bratenor.Chart.Constant;
 using Weldalio.Interface;
 using System.Globalization;
 using Weldalio.Sdk;
-using Weldalio.UI.Layout.Blotter;
 using Flight;
 
 namespace Weldalio.DataVisualization.Component.DrawLineTool

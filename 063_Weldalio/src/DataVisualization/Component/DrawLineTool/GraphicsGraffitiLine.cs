@@ -2,7 +2,7 @@ using Weldalio.Interface;
 using Weldalio.Sdk;
 using System.Collections.Generic;
 using System.Windows;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Interface.Const;

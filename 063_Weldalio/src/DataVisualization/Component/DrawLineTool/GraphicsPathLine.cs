@@ -1,10 +1,6 @@
-using Weldalio.Bratenor.Localize;
-using Weldalio.Bratenor.Xml.DataContract;
-using Weldalio.Core.Language;
 using Weldalio.Interface;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
-using Weldalio.Util.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Linq;

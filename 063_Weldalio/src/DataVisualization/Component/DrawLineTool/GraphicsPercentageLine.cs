@@ -1,8 +1,7 @@
-using Weldalio.Bratenor.Xml.DataContract;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Linq;

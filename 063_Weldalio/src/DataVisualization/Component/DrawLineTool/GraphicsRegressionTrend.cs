@@ -2,7 +2,6 @@ using Weldalio.CompositeControl.Core.Common;
 using Weldalio.CompositeControl.Util;
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Chart.Drawline;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,5 @@
-using Weldalio.DataVisualization.Component.Drawline_tool;
 using Weldalio.Interface;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Chart.Drawline;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,7 @@
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using System;
 using System.Windows;

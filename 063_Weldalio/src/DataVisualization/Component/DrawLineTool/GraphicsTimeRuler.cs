@@ -2,7 +2,7 @@ using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Text;
 using System.Windows;

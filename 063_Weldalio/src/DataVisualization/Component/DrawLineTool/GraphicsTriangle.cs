@@ -1,6 +1,6 @@
 using Weldalio.Interface;
 using Weldalio.Sdk;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Windows;
 using System.Windows.Media;

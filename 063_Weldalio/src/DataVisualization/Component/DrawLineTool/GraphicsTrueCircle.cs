@@ -1,5 +1,5 @@
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Windows;
 using System.Windows.Media;

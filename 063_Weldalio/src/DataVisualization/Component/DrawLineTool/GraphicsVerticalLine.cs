@@ -1,4 +1,4 @@
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Windows;
 using System.Windows.Media;

@@ -1,15 +1,11 @@
 namespace Weldalio.DataVisualization.Component.DrawLineTool
 {
-    using DataVisualization.Component.Common;
-    using DataVisualization.Component.Properties;
     using global::Weldalio.Bratenor;
     using global::Weldalio.Common;
     using global::Weldalio.Interface;
     using global::Weldalio.Sdk;
     using global::Weldalio.UI.Theming;
     using global::Weldalio.Util;
-    using Weldalio.Core.Util;
-    using Weldalio.QuantLib.Indicator;
     using System;
     using System.Collections.Generic;
     using System.Linq;

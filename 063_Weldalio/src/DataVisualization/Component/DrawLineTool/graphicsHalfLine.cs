@@ -1,9 +1,7 @@
 using Weldalio.Sdk;
 using System.Windows;
 using System.Windows.Media;
-using Weldalio.DataVisualization.Common;
 using Weldalio.Interface;
-using Weldalio.Sdk.Settings;
 using Weldalio.UI;
 
 namespace Weldalio.DataVisualization.Component.DrawLineTool

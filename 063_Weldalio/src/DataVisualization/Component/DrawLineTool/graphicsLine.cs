@@ -1,7 +1,5 @@
-using Weldalio.DataVisualization.Common;
 using Weldalio.Interface;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Settings;
 using Weldalio.UI;
 using System.Windows;
 using System.Windows.Media;

@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
-using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool.Define;
 using Weldalio.DataVisualization.Component.UniversalComponent.Util;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.DrawLineLib;

@@ -9,8 +9,6 @@ using System.Windows.Input;
 using Weldalio.DrawLineTool;
 using Weldalio.Sdk;
 using Weldalio.Util;
-using Weldalio.Utils;
-using Weldalio.View;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Key = System.Windows.Input.Key;

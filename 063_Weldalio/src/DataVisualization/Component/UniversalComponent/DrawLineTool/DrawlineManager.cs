@@ -6,7 +6,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DataVisualization.Component.UniversalComponent.Util;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DrawlineLib;
+using Weldalio.DrawLineLib;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;

@@ -1,5 +1,4 @@
 using Weldalio.UI;
-using Weldalio.DataVisualization.Interface.Graphicser;
 using System.Windows;
 using System.Windows.Media;
 

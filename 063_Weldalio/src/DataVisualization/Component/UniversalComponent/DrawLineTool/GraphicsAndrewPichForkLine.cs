@@ -1,5 +1,4 @@
 using Weldalio.UI;
-using Weldalio.DataVisualization.Interface.Graphicser;
 using System;
 using System.Collections.Generic;
 using System.Linq;

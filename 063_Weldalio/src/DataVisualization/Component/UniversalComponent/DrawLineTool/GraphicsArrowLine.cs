@@ -1,6 +1,5 @@
-using Weldalio.DataVisualization.Interface.DrawLine;
 using Weldalio.Core.Protocols;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Windows;
 using System.Windows.Media;
 

@@ -1,8 +1,7 @@
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Windows;
 using System.Windows.Media;
-using Weldalio.DataVisualization.Interface.DrawLine;
 using Weldalio.Core.Protocols;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool

@@ -1,13 +1,10 @@
-using Weldalio.DataVisualization.UIConfig;
-using Weldalio.DrawLineLib.JsonModel;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using static Weldalio.DataVisualization.Component.ChartInterface;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 {

@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
-using Weldalio.DataVisualization.HMercury;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
@@ -12,10 +11,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using Weldalio.Core.Utilities;
-using Weldalio.DataVisualization.Component.Model.Domain.PeriodSwitchMemory;
-using Weldalio.DataVisualization.Component.Model.Rests;
-using Weldalio.DataVisualization.Drawline.Config;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 {

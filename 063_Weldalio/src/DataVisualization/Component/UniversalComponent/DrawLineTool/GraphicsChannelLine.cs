@@ -1,4 +1,3 @@
-using HE.Utilites.UI;
 using System;
 using System.Windows;
 using System.Windows.Media;

@@ -1,8 +1,6 @@
-using Weldalio.Core.Enums;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using HE.Utilites.UI;
 using Weldalio.DataVisualization.Interface;
 using System;
 using System.Linq;
@@ -11,7 +9,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Core;
-using static Weldalio.DataVisualization.Component.UniversalComponent.CandleData.CandleDataCollection;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 {

@@ -1,4 +1,3 @@
-using HE.Utilites.UI;
 using Weldalio.DataVisualization.Interface;
 using System;
 using System.Windows;

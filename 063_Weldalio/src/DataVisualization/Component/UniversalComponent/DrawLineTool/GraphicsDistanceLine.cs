@@ -1,8 +1,6 @@
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.Interface.JoinHelpers;
-using Weldalio.DataVisualization.Interface.ObjectFactory;
 using Weldalio.UI;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Text;

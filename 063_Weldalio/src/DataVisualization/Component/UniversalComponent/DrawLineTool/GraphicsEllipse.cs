@@ -1,4 +1,3 @@
-using HE.Utilites.UI;
 using System.Windows;
 using Weldalio.UI;
 using System.Windows.Media;

@@ -1,5 +1,4 @@
 using Weldalio.DrawLineLib;
-using HE.Utilites.UI;
 using System;
 using System.Windows;
 using System.Windows.Media;

@@ -12,7 +12,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Core.Common;
-using Weldalio.UI.Interface;
 using Weldalio.Core.Protocols;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool

@@ -3,12 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.DataVisualization.Interface;
 using System.Xml.Serialization;
 using Weldalio.DataObject.Output.ChartObject.ChartElement;
 using Weldalio.UI;
-using Weldalio.DrawLine.UIControl.Misc;
 using Weldalio.DataVisualization.Component.UniversalComponent;
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 {

@@ -5,7 +5,7 @@ using System.Windows.Media;
 using Weldalio.DataVisualization.Interface;
 using System.Xml.Serialization;
 using Weldalio.DataObject.Output.ChartObject.ChartElement;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.UI;
 using Weldalio.DataVisualization.Component.UniversalComponent;
 

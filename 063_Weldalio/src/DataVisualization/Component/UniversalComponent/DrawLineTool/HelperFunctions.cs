@@ -1,11 +1,9 @@
-using Weldalio.DataVisualization.UIConfig;
 using Weldalio.UI;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using static Weldalio.DataVisualization.Component.ChartInterface;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 {

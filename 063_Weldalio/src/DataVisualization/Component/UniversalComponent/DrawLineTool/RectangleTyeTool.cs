@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.Core.DataModel;
-using Weldalio.Sdk.CandleLit;
-using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineCixiTools;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 {

@@ -4,10 +4,7 @@ using System.Windows.Input;
 using System.Windows.Controls;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
-using Weldalio.Sdk.PlotArea;
 using Weldalio.Core.DataModel;
-using Weldalio.DataVisualization.Component.UniversalComponent.DataSource;
-using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineCixiTools;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 {

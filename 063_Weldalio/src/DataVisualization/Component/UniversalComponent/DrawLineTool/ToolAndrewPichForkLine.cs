@@ -1,5 +1,4 @@
 using Weldalio.DataVisualization.Component;
-using Weldalio.DataVisualization.Core;
 using System;
 using System.IO;
 using System.Windows.Input;
@@ -7,7 +6,6 @@ using System.Windows;
 using System.Windows.Ink;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
-using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool.Graphis;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 {

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using System.Windows.Controls;
-using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineCixiTools;
 using System.Windows;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool

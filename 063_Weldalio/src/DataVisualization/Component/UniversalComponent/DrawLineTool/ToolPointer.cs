@@ -1,5 +1,5 @@
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DrawlineLib;
+using Weldalio.DrawLineLib;
 using Weldalio.Sdk;
 using Weldalio.UI.Theming;
 using Weldalio.Util;

@@ -1,4 +1,4 @@
-using Weldalio.DrawlineLib;
+using Weldalio.DrawLineLib;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;

@@ -24,7 +24,7 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
             InitializeComponent();
             // The DPI scale is read once at construction; moving the window to a monitor with
             // another scale later is not picked up.
-            _colorOpacityDpiScale = DrawlineLib.WeldalioOSHelpers.GetDpiScale();
+            _colorOpacityDpiScale = DrawLineLib.WeldalioOSHelpers.GetDpiScale();
             PLColor.BorderMouseUp += PLColor_BorderMouseUp;
         }
 

@@ -6,7 +6,7 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
     using System.Windows.Controls.Primitives;
     using System.Windows.Media;
     using System.Windows.Media.Animation;
-    using Weldalio.DrawlineLib;
+    using Weldalio.DrawLineLib;
     using System.Windows.Forms;
 
     #region ColorOnlyPopup

@@ -7,7 +7,7 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
     using System.Windows.Input;
     using System.Windows.Media;
     using System.Windows.Shapes;
-    using Weldalio.DrawlineLib;
+    using Weldalio.DrawLineLib;
 
     #region ColorOpacityThicknessPopup
 

@@ -1,4 +1,4 @@
-using Weldalio.DrawlineLib;
+using Weldalio.DrawLineLib;
 using Weldalio.UI;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,4 @@
-using Weldalio.DrawlineLib;
+using Weldalio.DrawLineLib;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

@@ -1,0 +1,97 @@
+using System;
+using System.Linq;
+using System.Windows;
+using Newtonsoft.Json.Linq;
+using Weldalio.Core;
+using Weldalio.DataVisualization.Interface;
+
+namespace Weldalio.DataVisualization
+{
+    /// <summary>
+    /// Base of the candle-chart indicators: the indicator shares the candle provider's x axis, so
+    /// its points line up with the candles, and reads the candles through the provider.
+    /// </summary>
+    public abstract class CandleIndicatorsBaseDataHandler : IndicatorsBaseDataHandler
+    {
+        /// <summary>
+        /// Bars read before the first visible candle, on top of an indicator's longest period, so
+        /// averages and counts have warmed up by the first visible bar.
+        /// </summary>
+        protected const int additionCount = 100;
+
+        protected XAxisHandler candleXAxisHandler = new XAxisHandler();
+        protected YAxisHandler candleYAxisHandler = new DeputyChartYAxisHandler();
+
+        protected CandleIndicatorsBaseDataHandler(ICandleInnerDataProvider candleDataHandler)
+        {
+            _candleDataHandler = candleDataHandler;
+            BaseXAxisHandler.SetAxis(candleDataHandler.GetXAxis());
+        }
+
+        protected ICandleInnerDataProvider _candleDataHandler { get; set; }
+
+        /// <summary>
+        /// The candle provider under its public name.
+        /// </summary>
+        public ICandleInnerDataProvider CandleDataHandler
+        {
+            get => _candleDataHandler;
+            set => _candleDataHandler = value;
+        }
+
+        public override XAxisHandler BaseXAxisHandler => candleXAxisHandler;
+
+        public override YAxisHandler BaseYAxisHandler => candleYAxisHandler;
+
+        public override void SetYAxisHandler(YAxisHandler yAxisHandler)
+        {
+            candleYAxisHandler = yAxisHandler;
+        }
+
+        /// <summary>
+        /// Steps the cursor offest candles from date (the end keys jump to the first or last
+        /// candle) and places it on that candle's close; indicators drawn in their own pane step
+        /// along their own line instead.
+        /// </summary>
+        public override Tuple<Point, DateTime> GetMoveNextPoint(int offest, DateTime date)
+        {
+            var candles = _candleDataHandler.GetCandleSeriesData();
+            DateTime offestDate = BaseXAxisHandler.GetXAxis().GetPerNextDate(date, offest);
+            var candle = candles.points.Find(p => p.date_time == offestDate);
+            if (offest == CandleConfig.KeyLeftEnd || offest == CandleConfig.KeyRightEnd)
+            {
+                candle = offest == CandleConfig.KeyRightEnd ? candles.points.LastOrDefault() : candles.points.FirstOrDefault();
+            }
+            if (candle == null)
+            {
+                candle = offest > 0 ? candles.points.LastOrDefault() : candles.points.FirstOrDefault();
+                if (candle == null)
+                {
+                    return new Tuple<Point, DateTime>(new Point(0, 0), date);
+                }
+            }
+            Point plotTopLeft = plotAreaData.GetPlotArea().TopLeft;
+            var index = BaseXAxisHandler.GetXAxis().value_to_index(candle.date_time);
+            double x = index * (candles.stickWidth + candles.stickInterval) + plotTopLeft.X + candles.leftDefaultMargin + (candles.stickWidth - 1) / 2;
+            double y = plotAreaData.PlotAreaHeight * (1 - _candleDataHandler.GetYAxis().ConvertValueToRatio(candle.close)) + plotTopLeft.Y;
+            return new Tuple<Point, DateTime>(new Point(x, y), candle.date_time);
+        }
+
+        /// <summary>
+        /// The indicator's values as JSON for export; indicators without an export give an empty
+        /// array.
+        /// </summary>
+        public virtual JArray GetPackJsonData()
+        {
+            return new JArray();
+        }
+
+        /// <summary>
+        /// The number by which the data services know a K-line period (its period id).
+        /// </summary>
+        public static int GetPeriodType(Period period)
+        {
+            return period.Id();
+        }
+    }
+}

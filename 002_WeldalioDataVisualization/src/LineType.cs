@@ -1,0 +1,51 @@
+namespace Weldalio.DataVisualization
+{
+    /// <summary>
+    /// How a formula or script draws one output series (line, column, K-line, text, shapes, marks).
+    /// </summary>
+    public enum LineType
+    {
+        Unknown,
+        AmericanKline,
+        AngleLineStraightLine,
+        AreaChart,
+        BackGround,
+        Book,
+        BrokenAreaChart,
+        BrokenLine,
+        Column,
+        CrossPointLine,
+        Curve,
+        Curve_Right,
+        DiamondStepLine,
+        Dot_Rectangle,
+        DottedLine,
+        DrawText,
+        EmptyTitle,
+        GoldenStraightLine,
+        HorizontalStraightLine,
+        ImageBkgShape,
+        KLine,
+        LinearMap,
+        Little_Column,
+        Logger,
+        MACD_Dbl,
+        None,
+        NormalKLine,
+        Polygon,
+        PolygonFill,
+        RectBackground,
+        SlopeStraightLine_Type1,
+        SlopeStraightLine_Type2,
+        StepLine,
+        StickLine,
+        Straight_Dot_Line,
+        Straight_Line,
+        StrategyBuy,
+        StrategySell,
+        TrendStraightLine,
+        VertLine,
+        WaveRulerStraightLine,
+        YAxisRange,
+    }
+}

@@ -1,0 +1,6 @@
+namespace Weldalio.DataVisualization.Interface
+{
+    public interface ITickInnerDataProvider
+    {
+    }
+}

@@ -1,0 +1,17 @@
+namespace Weldalio.DataVisualization.Interface
+{
+    /// <summary>
+    /// How the candles of a K-line chart are drawn.
+    /// </summary>
+    public enum KLineType
+    {
+        NormalKLine,
+        AverageKLine,
+        SolidKLine,
+        AmericanLine,
+        BaseLineMap,
+        LinearMap,
+        AreaMap,
+        Daily,
+    }
+}

@@ -1,0 +1,10 @@
+namespace Weldalio.DataVisualization.Interface
+{
+    /// <summary>
+    /// What a title-bar event asks of an indicator title.
+    /// </summary>
+    public enum TitleOperationType
+    {
+        Delete,
+    }
+}

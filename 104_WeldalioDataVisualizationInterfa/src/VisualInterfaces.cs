@@ -1,0 +1,83 @@
+using System.Collections.Generic;
+using GalvoLin.Interface;
+
+namespace Weldalio.DataVisualization.Interface
+{
+    /// <summary>
+    /// Where a chart canvas files a visual: main visuals are redrawn on each replot, title visuals
+    /// on each title replot, draw-line visuals are kept apart for the draw-line tools.
+    /// </summary>
+    public enum VisualType
+    {
+        MainVisual,
+        TitleInfoVisual,
+        DrawLineVisual,
+    }
+
+    /// <summary>
+    /// Polyline series drawn from one or more polyline parameters; the tag names the line so a
+    /// canvas can place other visuals relative to it.
+    /// </summary>
+    public interface IPolyLineVisual : IPaintDrawingVisual
+    {
+        List<PolylineParameter> listParameter { get; set; }
+
+        string PolyLineTagName { get; set; }
+    }
+
+    /// <summary>
+    /// Columns (volume bars, candle columns) drawn from one column parameter.
+    /// </summary>
+    public interface IColumnVisual : IPaintDrawingVisual
+    {
+        CandleColumnLineParameter columnParameter { get; set; }
+    }
+
+    /// <summary>
+    /// Straight lines drawn from a list of line parameters.
+    /// </summary>
+    public interface IStraightLineVisual : IPaintDrawingVisual
+    {
+        List<LineParameter> ListLineParameter { get; set; }
+    }
+
+    /// <summary>
+    /// Texts placed at chart points.
+    /// </summary>
+    public interface IFormattedTextVisual : IPaintDrawingVisual
+    {
+        FormattedTextDataSet DataParameter { get; set; }
+    }
+
+    /// <summary>
+    /// Filled rectangles.
+    /// </summary>
+    public interface IRectVisual : IPaintDrawingVisual
+    {
+        List<RectParameter> rectParamter { get; set; }
+    }
+
+    /// <summary>
+    /// Filled polygons.
+    /// </summary>
+    public interface IPolygonVisual : IPaintDrawingVisual
+    {
+        PolygonDataSet DataParameter { get; set; }
+    }
+
+    /// <summary>
+    /// Vector icons placed at chart points.
+    /// </summary>
+    public interface ISvgVisual : IPaintDrawingVisual
+    {
+        List<SvgParameter> svgParameters { get; set; }
+    }
+
+    /// <summary>
+    /// Texts drawn inside rectangles.
+    /// </summary>
+    public interface IRectFormattedTextVisual : IPaintDrawingVisual
+    {
+        Dictionary<RectParameter, FormattedTextPoint> RectFormattedTextParameter { get; set; }
+    }
+}

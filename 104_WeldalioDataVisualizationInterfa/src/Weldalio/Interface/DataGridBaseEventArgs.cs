@@ -1,0 +1,16 @@
+using System;
+
+namespace Weldalio.Interface
+{
+    /// <summary>
+    /// Base of the arguments a paint grid and its functions pass with each grid event.
+    /// </summary>
+    public class DataGridBaseEventArgs : EventArgs
+    {
+    }
+
+    /// <summary>
+    /// Raised by a grid function (or the drawing panel) to ask its host grid to act on an event.
+    /// </summary>
+    public delegate void GridNotifyHostEventHandler(PaintGridEventType type, object sender, DataGridBaseEventArgs e);
+}
