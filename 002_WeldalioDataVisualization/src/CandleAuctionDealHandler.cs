@@ -216,7 +216,7 @@ namespace Weldalio.DataVisualization
         private bool IsAmountScheme()
         {
             var config = Singleton<IndicatorParamterManager>.GetInstance()
-                .GetIndicatorConfigParamter(indictorskeys.CandleAuctionDealPack, _candleDataHandler.KlinePeriod, -100);
+                .GetIndicatorConfigParamter(IndicatorKeys.CandleAuctionDealPack, _candleDataHandler.KlinePeriod, -100);
             if (config == null)
                 return true;
 

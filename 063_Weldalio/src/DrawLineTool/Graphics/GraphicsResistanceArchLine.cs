@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using Weldalio.DrawLineTool.Business;
 using Weldalio.DrawLineTool.Model;
 using Weldalio.Interface;
 using Weldalio.UI;

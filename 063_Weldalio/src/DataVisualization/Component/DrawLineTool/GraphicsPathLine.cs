@@ -1,10 +1,10 @@
-using Weldalio.Bratenor.Localize;
-using Weldalio.Bratenor.Xml.DataContract;
-using Weldalio.Core.Language;
 using Weldalio.Interface;
 using Weldalio.UI;
 using static Weldalio.UI.Theme;
+<<<<<<< HEAD
 using Weldalio.Util.Theme;
+=======
+>>>>>>> issue-12
 using System;
 using System.Collections.Generic;
 using System.Linq;

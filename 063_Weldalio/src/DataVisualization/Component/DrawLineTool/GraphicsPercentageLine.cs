@@ -1,4 +1,3 @@
-using Weldalio.Bratenor.Xml.DataContract;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;

@@ -1,4 +1,3 @@
-using Weldalio.DataVisualization.Interface.DrawLine;
 using Weldalio.Core.Protocols;
 using static Weldalio.UI.Theme;
 using System.Windows;
