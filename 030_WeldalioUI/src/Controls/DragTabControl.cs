@@ -5,14 +5,15 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using Weldalio.UI.Controls.Windows;
 
 namespace Weldalio.UI.Controls
 {
     /// <summary>
     /// A tab control whose tabs (DragTabItem) are dragged into a new order along a DragTabPanel,
     /// with an add button and content slots left and right of the tabs. A tab's menu renames it
-    /// in place, deletes it or resets it; each is told through the On...Item events, and so is a
-    /// move. The panel's Sort (item indexes in display order) follows the items.
+    /// (RenamePageDialog), deletes it or resets it; each is told through the On...Item events,
+    /// and so is a move. The panel's Sort (item indexes in display order) follows the items.
     /// </summary>
     public class DragTabControl : TabControl
     {
@@ -205,38 +206,28 @@ namespace Weldalio.UI.Controls
         }
 
         /// <summary>
-        /// The header becomes a text box; Enter or leaving it keeps a non-empty new name (and
-        /// tells OnRenameItem), Escape keeps the old one.
+        /// Asks for the new name in a RenamePageDialog; a confirmed, changed name becomes the
+        /// header and is told through OnRenameItem.
         /// </summary>
         private void RenameItem(TabItem item)
         {
-            var old = item.Header;
-            var editor = new TextBox { Text = old?.ToString() ?? "", MinWidth = 40, VerticalAlignment = VerticalAlignment.Center };
-            void Finish(bool keep)
+            var old = item.Header?.ToString() ?? "";
+            var dialog = new RenamePageDialog { PageName = old };
+            var window = new WeldalioWindow
             {
-                if (!ReferenceEquals(item.Header, editor))
-                    return;
-                var name = editor.Text.Trim();
-                var renamed = keep && name.Length > 0 && name != old?.ToString();
-                item.Header = renamed ? name : old;
-                if (renamed)
-                    OnRenameItem?.Invoke(item);
+                Title = Theme.Languages.GetCurrentLanguageText("重命名 标签名称", true),
+                Content = dialog,
+                Owner = Window.GetWindow(this),
+                Width = 320,
+                Height = 150,
+                ResizeMode = ResizeMode.NoResize,
+                WindowStartupLocation = WindowStartupLocation.CenterOwner,
+            };
+            if (window.ShowDialog() == true && dialog.PageName != old)
+            {
+                item.Header = dialog.PageName;
+                OnRenameItem?.Invoke(item);
             }
-            editor.KeyDown += (sender, e) =>
-            {
-                if (e.Key == Key.Enter || e.Key == Key.Escape)
-                {
-                    e.Handled = true;
-                    Finish(e.Key == Key.Enter);
-                }
-            };
-            editor.LostKeyboardFocus += (sender, e) => Finish(true);
-            editor.Loaded += (sender, e) =>
-            {
-                editor.Focus();
-                editor.SelectAll();
-            };
-            item.Header = editor;
         }
     }
 }
