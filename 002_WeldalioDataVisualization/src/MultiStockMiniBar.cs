@@ -15,7 +15,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.Futures.IndicatorEngine;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Settings;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;

@@ -1,4 +1,3 @@
-using Weldalio.DataVisualization.Common;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using static Weldalio.UI.Theme;
 using System;

@@ -8,7 +8,6 @@ using Weldalio.DataVisualization.Interface;
 using System.Xml.Serialization;
 using Weldalio.DataObject.Output.ChartObject.ChartElement;
 using Weldalio.UI;
-using Weldalio.DrawLine.UIControl.Misc;
 using Weldalio.DataVisualization.Component.UniversalComponent;
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 {
