@@ -1,13 +1,13 @@
 using System;
 using System.Drawing;
 
-namespace Weldalio.DrawlineLib
+namespace Weldalio.DrawLineLib
 {
     public class WeldalioOSHelpers
     {
         public static double GetDpiScale()
         {
-            using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
+            using (System.Drawing.Graphics g = System.Drawing.Graphics.FromHwnd(IntPtr.Zero))
             {
                 // Ratio to 96 DPI baseline, e.g. 144 DPI gives 1.5.
                 return g.DpiX / 96.0d;

@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Media;
-using Weldalio.DrawLineTool.Business;
 using Weldalio.Interface;
 using static Weldalio.UI.Theme;
 

@@ -2,7 +2,6 @@ using static Weldalio.UI.Theme;
 using System;
 using System.Windows;
 using System.Windows.Media;
-using Weldalio.DataVisualization.Interface.DrawLine;
 using Weldalio.Core.Protocols;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
