@@ -1,3 +1,4 @@
+using Weldalio.Context;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,8 +18,8 @@ namespace Product.B2B
             {
                 // Each configured guest name is a subfolder under the install path that may hold
                 // the self-stock file.
-                List<string> guestNames = ApplicationCore.GetService<ProductConfigbase>().GuestNames;
-                string guestSelfStockFileName = ApplicationCore.GetService<ProductConfigbase>().GuestSelfStockFileName;
+                List<string> guestNames = ApplicationCore.GetService<ProductConfigService>().GuestNames;
+                string guestSelfStockFileName = ApplicationCore.GetService<ProductConfigService>().GuestSelfStockFileName;
                 searceWatchListFilesResult.WatchListFiles = new List<FileInfo>();
                 foreach (var guestName in guestNames)
                 {

@@ -1,3 +1,4 @@
+using Weldalio.Context;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -123,7 +124,7 @@ namespace Product.B2B
 
                 // Any configured guest name is folded into the single guest key. A repeated
                 // account within one string overwrites its earlier entry.
-                var account = ApplicationCore.GetService<ProductConfigbase>().GuestNames.Contains(accountSecurityPair[0]) ? ProgramWatchListDataSource.GuestName : accountSecurityPair[0];
+                var account = ApplicationCore.GetService<ProductConfigService>().GuestNames.Contains(accountSecurityPair[0]) ? ProgramWatchListDataSource.GuestName : accountSecurityPair[0];
                 var securityStr = accountSecurityPair[1];
                 var securities = this.ParseToSecurities(securityStr);
                 accountSecurities[account] = securities;

@@ -1,3 +1,4 @@
+using Weldalio.Util;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

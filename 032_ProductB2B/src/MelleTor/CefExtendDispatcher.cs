@@ -1,3 +1,4 @@
+using Weldalio.Util;
 using CefSharp;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;

@@ -1,3 +1,4 @@
+using Weldalio.Context;
 using Autofac;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
@@ -23,7 +24,7 @@ namespace Product.B2B.ValvoLin
       // The base registrations run first, so this registration is added after them.
       base.Initialize(collection);
       // Single instance, so all consumers share the same guest list.
-      collection.AddSingleton<ProductConfigbase, ValvoLinProductConfig>();
+      collection.AddSingleton<ProductConfigService, ValvoLinProductConfig>();
     }
 
     public static string ProductName

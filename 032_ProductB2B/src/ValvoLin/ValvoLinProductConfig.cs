@@ -1,3 +1,4 @@
+using Weldalio.Context;
 using Weldalio.Sdk;
 using System.Collections.Generic;
 
@@ -6,7 +7,7 @@ namespace Product.B2B.ValvoLin
   /// <summary>
   /// Product settings for this edition; they list the guest login names.
   /// </summary>
-  public class ValvoLinProductConfig : ProductConfigbase
+  public class ValvoLinProductConfig : ProductConfigService
   {
     public override List<string> GuestNames
     {

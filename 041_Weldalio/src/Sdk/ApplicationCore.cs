@@ -1,3 +1,4 @@
+using Weldalio.Context;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -15,7 +16,7 @@ namespace Weldalio.Sdk
         private static readonly ConcurrentDictionary<Type, object> _defaultInstanceCache = new ConcurrentDictionary<Type, object>();
         private static readonly Dictionary<Type, Func<object>> _defaultImplementations = new Dictionary<Type, Func<object>>()
         {
-            { typeof(ProductConfigbase),() => { return new DefaultProductConfig(); } }
+            { typeof(ProductConfigService),() => { return new DefaultProductConfig(); } }
         };
         private static readonly object _lockObj = new object();
         private static IContainer _container;

@@ -1,4 +1,5 @@
 #nullable enable
+using Weldalio.Util;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

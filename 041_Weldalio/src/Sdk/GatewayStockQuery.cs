@@ -1,3 +1,4 @@
+using Weldalio.Util;
 using Weldalio.Core.Protocols;
 using System.Linq;
 using System.Text.Json;

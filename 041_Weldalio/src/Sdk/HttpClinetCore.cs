@@ -1,3 +1,4 @@
+using Weldalio.Util;
 using System;
 using System.Collections.Concurrent;
 using System.Net.Http;

@@ -1,3 +1,4 @@
+using Weldalio.Util;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Block;

@@ -55,7 +55,7 @@ namespace BrisaLio
                 };
                 window.ShowDialog();
             }
-            method?.Invoke(null, null);
+            method?.Invoke(null, new object[] { args });
         }
         private static Assembly OnResolveAssembly(object sender, ResolveEventArgs args) {
             if (args.Name.StartsWith("CefSharp"))

@@ -1,3 +1,4 @@
+using Weldalio.Util;
 using Weldalio.Core;
 using System;
 using System.Collections.Generic;

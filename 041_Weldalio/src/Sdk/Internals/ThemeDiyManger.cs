@@ -1,3 +1,4 @@
+using Weldalio.Util;
 using Weldalio.Plugin.Interface;
 using Weldalio.UI.Controls;
 using System.Windows;

@@ -198,7 +198,15 @@ namespace Weldalio.Sdk.ModuleModel
         /// </summary>
         public static void RunProduct(Application application, string product_type_name)
         {
-            var product = CreateProduct(product_type_name);
+            RunProduct(application, CreateProduct(product_type_name));
+        }
+
+        /// <summary>
+        /// Makes the product that the caller built the running product and runs the application
+        /// with its main window until the application shuts down.
+        /// </summary>
+        public static void RunProduct(Application application, IProduct product)
+        {
             Product = product;
             application.Run(product.CreateMainWindow());
         }

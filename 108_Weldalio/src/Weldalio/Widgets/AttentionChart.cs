@@ -1,3 +1,4 @@
+using Weldalio.Util;
 using Weldalio.Sdk;
 using Weldalio.Core;
 using Weldalio.UI;

@@ -1,3 +1,4 @@
+using Weldalio.Util;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;

@@ -1,3 +1,4 @@
+using Weldalio.Util;
 using Common.Core.Diagnostics;
 using Weldalio;
 using Weldalio.Core;

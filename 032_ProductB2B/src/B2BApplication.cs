@@ -1,0 +1,51 @@
+using System.Reflection;
+using Weldalio.Sdk;
+using Weldalio.Sdk.ModuleModel;
+
+namespace Product.B2B
+{
+    /// <summary>
+    /// The application of a B2B edition. An edition's ApplicationSpecial derives from it, names its
+    /// product and id, may register its own services in Initialize, and starts from its static
+    /// RunInstance, which the launcher calls, through RunProduct.
+    /// </summary>
+    public abstract class B2BApplication : ApplicationCore
+    {
+        /// <summary>
+        /// The full name of the edition's product class, by which the module host finds it.
+        /// </summary>
+        public abstract string ProductTypeName { get; }
+
+        /// <summary>
+        /// The edition's id.
+        /// </summary>
+        public abstract string ProductId { get; }
+
+        /// <summary>
+        /// Runs the edition with the product that ProductTypeName names.
+        /// </summary>
+        public static void RunProduct(B2BApplication application)
+        {
+            StartModuleHost();
+            ModuleHost.RunProduct(application, application.ProductTypeName);
+        }
+
+        /// <summary>
+        /// Runs the edition with the product that the edition built.
+        /// </summary>
+        public static void RunProduct(B2BApplication application, IProduct product)
+        {
+            StartModuleHost();
+            ModuleHost.RunProduct(application, product);
+        }
+
+        /// <summary>
+        /// Composes the exported modules and registers the products of this assembly.
+        /// </summary>
+        private static void StartModuleHost()
+        {
+            ModuleHost.InjectProct(ModuleHost.GetTypesByInterfaceFromFile<IProduct>(Assembly.GetExecutingAssembly()));
+            ModuleHost.start();
+        }
+    }
+}
