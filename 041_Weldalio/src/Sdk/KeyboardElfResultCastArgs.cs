@@ -1,0 +1,47 @@
+using System.Collections.Generic;
+using Weldalio.Core;
+
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// The parameter of a security cast (ConsoleCommands.keyboard_elf_result_cast and the page
+    /// commands): the security to show and, when it was picked from a list, that list, its block,
+    /// sort and position, so the target page can step through the same list.
+    /// </summary>
+    public class KeyboardElfResultCastArgs
+    {
+        public Weldalio.Core.Security new_security;
+
+        /// <summary>
+        /// The security the source showed beside the cast one (a linked index or underlying).
+        /// </summary>
+        public Weldalio.Core.Security link_security;
+
+        public List<Weldalio.Core.Security> securities;
+
+        public Weldalio.Core.Block block;
+
+        public where_from_type from_type;
+
+        public Weldalio.Core.Field sort_id = QuoteFields.zero;
+
+        public SortOrder order = SortOrder.Descending;
+
+        /// <summary>
+        /// The position of new_security in the source's whole list.
+        /// </summary>
+        public int index;
+
+        public int total_count;
+
+        /// <summary>
+        /// What a source hands its target beside the security, by name ("location_time", "Key", ...).
+        /// </summary>
+        public Dictionary<string, object> extra_params;
+
+        /// <summary>
+        /// The widget that cast the security.
+        /// </summary>
+        public object source;
+    }
+}
