@@ -1,6 +1,3 @@
-using Weldalio.DataVisualization.Common;
-using Weldalio.DataVisualization.Common.HelperFunctions;
-using Weldalio.DataVisualization.Component.UniversalComponent.ChartUtil;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.DrawLineLib.Models;

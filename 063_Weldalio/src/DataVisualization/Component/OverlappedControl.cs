@@ -13,7 +13,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Tip;
 using static Weldalio.UI.Theme;
 using Weldalio.Core.Protocols;
-using Weldalio.DataVisualization.Component.KLine;
 using Weldalio.UI.Theming;
 using System;
 using System.Threading.Tasks;

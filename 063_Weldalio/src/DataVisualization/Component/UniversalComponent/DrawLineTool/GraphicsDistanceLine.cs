@@ -1,6 +1,4 @@
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.Interface.JoinHelpers;
-using Weldalio.DataVisualization.Interface.ObjectFactory;
 using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using System.Collections.Generic;
