@@ -59,14 +59,16 @@ namespace Weldalio.Sdk.Util
 					try
 					{
 						// Max one server instance, so a second copy connecting while this one is
-						// busy waits or times out on its own Connect. CurrentUserOnly keeps other
-						// users' processes off this pipe.
+						// busy waits or times out on its own Connect. The access rule for the current
+						// user alone keeps other users' processes off this pipe.
+						var security = new System.IO.Pipes.PipeSecurity();
+						security.AddAccessRule(new System.IO.Pipes.PipeAccessRule(System.Security.Principal.WindowsIdentity.GetCurrent().User, System.IO.Pipes.PipeAccessRights.FullControl, System.Security.AccessControl.AccessControlType.Allow));
 						using var server = new NamedPipeServerStream(
 							pipeName,
 							PipeDirection.In,
 							1,
 							PipeTransmissionMode.Byte,
-							PipeOptions.CurrentUserOnly | PipeOptions.Asynchronous);
+							PipeOptions.Asynchronous, 0, 0, security);
 						await server.WaitForConnectionAsync().ConfigureAwait(false);
 						using var reader = new BinaryReader(server, Encoding.UTF8, true);
 						var length = reader.ReadInt32();

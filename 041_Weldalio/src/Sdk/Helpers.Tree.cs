@@ -1,0 +1,97 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Input;
+using System.Windows.Media;
+using Weldalio.Sdk.Util;
+using Weldalio.UI;
+
+namespace Weldalio.Sdk
+{
+    /// <summary>Visual and logical tree searches, under the names the SDK's callers use.</summary>
+    public static partial class Helpers
+    {
+        /// <summary>The closest visual ancestor of the type, the element itself excluded; null when none.</summary>
+        public static T get_nearest_parent_with_type<T>(DependencyObject child) where T : class
+            => child?.get_nearest_parent_with_type<T>();
+
+        public static T GetNearestParentWithType<T>(DependencyObject child) where T : class
+            => get_nearest_parent_with_type<T>(child);
+
+        public static T FindVisualParent<T>(DependencyObject child) where T : class
+            => get_nearest_parent_with_type<T>(child);
+
+        /// <summary>The farthest visual ancestor of the type; null when none.</summary>
+        public static T get_topmost_parent_with_type<T>(DependencyObject child) where T : class
+        {
+            T topmost = null;
+            for (var parent = get_nearest_parent_with_type<T>(child); parent != null; parent = get_nearest_parent_with_type<T>(parent as DependencyObject))
+                topmost = parent;
+            return topmost;
+        }
+
+        public static IEnumerable<T> FindVisualParents<T>(DependencyObject obj) where T : class
+            => VirtualTreeHelpers.FindVisualParents<T>(obj);
+
+        /// <summary>The closest logical ancestor of the type (a menu item finds its ContextMenu); null when none.</summary>
+        public static T get_nearest_logical_parent_with_type<T>(DependencyObject child) where T : class
+        {
+            for (var parent = child == null ? null : LogicalTreeHelper.GetParent(child); parent != null; parent = LogicalTreeHelper.GetParent(parent))
+            {
+                if (parent is T found)
+                    return found;
+            }
+            return null;
+        }
+
+        public static T GetNearestLogicalParentWithType<T>(DependencyObject child) where T : class
+            => get_nearest_logical_parent_with_type<T>(child);
+
+        public static IEnumerable<T> find_visual_children<T>(DependencyObject root) where T : class
+            => VisualTreeHelperExtension.find_visual_children<T>(root);
+
+        public static List<T> FindVisualChildren<T>(DependencyObject root) where T : class
+            => VirtualTreeHelpers.FindVisualChildren<T>(root).ToList();
+
+        /// <summary>Visual descendants of the type, not looking inside DataGrids.</summary>
+        public static IEnumerable<T> find_visual_Wiget_children<T>(DependencyObject root) where T : class
+            => WindowsControlCenter.find_visual_Wiget_children<T>(root);
+
+        public static T get_first_visual_child<T>(DependencyObject root) where T : class
+            => VirtualTreeHelpers.GetFirstVisualChild<T>(root);
+
+        public static T GetFirstVisualChild<T>(DependencyObject root) where T : class
+            => VirtualTreeHelpers.GetFirstVisualChild<T>(root);
+
+        public static IEnumerable<T> find_logic_children<T>(DependencyObject root) where T : class
+            => WindowsControlCenter.find_logic_children<T>(root);
+
+        public static IEnumerable<T> FindLogicChildren<T>(DependencyObject root) where T : class
+            => LogicTreeHelpers.FindLogicChildren<T>(root);
+
+        /// <summary>Logical descendants of the type, not looking inside DataGrids.</summary>
+        public static IEnumerable<T> find_logic_Wiget__children<T>(DependencyObject root) where T : class
+            => LogicTreeHelpers.FindLogicWigetChildren<T>(root);
+
+        /// <summary>Adds every visual descendant of the type to the list, depth first.</summary>
+        public static void FindChildControl<T>(DependencyObject parent, ref List<T> list) where T : DependencyObject
+        {
+            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
+            {
+                var child = VisualTreeHelper.GetChild(parent, i);
+                if (child is T found)
+                    list.Add(found);
+                FindChildControl(child, ref list);
+            }
+        }
+
+        /// <summary>The element under the mouse, or its closest visual ancestor of the type; null when none.</summary>
+        public static T GetElementUnderMouse<T>() where T : class
+        {
+            var element = Mouse.DirectlyOver as DependencyObject;
+            return element as T ?? get_nearest_parent_with_type<T>(element);
+        }
+
+        public static Window get_window(DependencyObject element) => element == null ? null : Window.GetWindow(element);
+    }
+}
