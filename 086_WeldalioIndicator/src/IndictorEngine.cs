@@ -13,7 +13,7 @@ using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
-using IHttpProvider = Weldalio.Core.Interfaces.Interface.DataAccess.IHttpProvider;
+using IHttpProvider = Weldalio.Core.Interfaces.DataAccess.DataProviders.IHttpProvider;
 
 namespace Weldalio.Indicator
 {
