@@ -111,11 +111,11 @@ namespace Weldalio.Plugins
                 _mTPluginContent = value;
                 if (MTPluginTitleBar !=null)
                 {
-                    this.mainDockPanel.AddChild(MTPluginTitleBar, Dock.Top);
+                    Weldalio.UI.Controls.DockPanelExtension.AddChild(this.mainDockPanel, MTPluginTitleBar, Dock.Top);
                 }
                 // LastChildFill is true, so the content, added last, fills the space below the
                 // title bar.
-                this.mainDockPanel.AddChild(value, Dock.Bottom);
+                Weldalio.UI.Controls.DockPanelExtension.AddChild(this.mainDockPanel, value, Dock.Bottom);
             }
         }
         public ILayoutContent DockingLayout
