@@ -7,7 +7,6 @@ using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using System.Windows;
 using Flight.Base;
-using Weldalio.UI.SettingService;
 using System.Windows.Media;
 using Jalsavan.Sdk;
 using Weldalio.Util;

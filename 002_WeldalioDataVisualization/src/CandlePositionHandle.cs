@@ -1,4 +1,5 @@
 using Weldalio.DataModel.Business;
+using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
@@ -189,8 +190,8 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals(columnPlotter, VisualType.Both, CurdType.Update);
-            chart.AdjustVisuals(positionPlotter, VisualType.Both, CurdType.Update);
+            chart.AdjustVisuals(columnPlotter, VisualType.MainVisual, CurdType.Add);
+            chart.AdjustVisuals(positionPlotter, VisualType.MainVisual, CurdType.Add);
         }
 
         public override void InitVisualParameter()

@@ -20,7 +20,6 @@ using System.Windows.Input;
 using Weldalio.Sdk;
 using Monitor = Weldalio.Util.Monitor;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.WINX;
 
 namespace Weldalio.DataVisualization.Component
 {

@@ -15,7 +15,6 @@ using Weldalio.DataVisualization.Interface;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.UI.Widget;
 
 namespace Weldalio.DataVisualization.Component
 {
