@@ -28,6 +28,8 @@ namespace Weldalio.DataVisualization
 {
     public class CandleMainFormulaDataHandler : CandleFormulaDataHandler, IFormulaGettable, IMcpGetDataInterface
     {
+        public bool isRunFinish { get => is_run_finish; set => is_run_finish = value; }
+
         private readonly List<MainTitleArgs> titleArgsList = new List<MainTitleArgs>();
         private string _packKey = "";
         private Period _cachedPeriod = Periods.day; 

@@ -1,6 +1,34 @@
+using System;
+using System.Windows;
+using Weldalio.Sdk;
+
 namespace Weldalio.DataVisualization.Interface
 {
+    /// <summary>
+    /// The crosshair of a chart group: its lines, sliders and mask, and where it points.
+    /// </summary>
     public interface ICrossLineController
     {
+        DateTime CurrentDateTime { get; set; }
+
+        void CollapsedMask();
+
+        void ShowMask();
+
+        void HideLines();
+
+        void ShowLines();
+
+        void ReSetSliderContent(string left, string right, string bottom);
+
+        void ReSetLocation(Point point);
+
+        Point GetCurrentPoint();
+
+        bool IsShowCrossLine();
+
+        bool IsShowDateLine();
+
+        ChartGroupBarTypes GetChartGroupBarType();
     }
 }

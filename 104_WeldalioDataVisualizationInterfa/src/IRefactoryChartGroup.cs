@@ -1,6 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using Weldalio.Core;
+using Weldalio.Sdk;
+
 namespace Weldalio.DataVisualization.Interface
 {
+    /// <summary>
+    /// A chart group (trend, candle or tick charts with their indicator panes) as modules, pages
+    /// and chart functions drive it: layout, indicators shown, crosshair and the functions it hosts.
+    /// </summary>
     public interface IRefactoryChartGroup
     {
+        ChartGroupBusType ChartGroupType { get; set; }
+
+        Period module_period { get; set; }
+
+        DateTime time { get; set; }
+
+        Grid ParentGrid { get; }
+
+        string IndicatorGroupName { get; set; }
+
+        HashSet<string> AllIndicatorKeys { get; }
+
+        HashSet<string> ShowIndicatorKeys { get; set; }
+
+        bool ShowIndicatorPanel { get; }
+
+        bool IsShowIndicatorManage { get; set; }
+
+        bool IsStockflag { get; set; }
+
+        bool DataChangeEnabled { get; set; }
+
+        ChartGroupBarTypes MiniChartGroupBarTypes { get; set; }
+
+        bool is_have_cross_line { get; }
+
+        bool menu_is_show_cross_line { get; }
+
+        void InitializeLayout();
+
+        void InitFloatMask();
+
+        void ShowChart(string packKey, string packName, bool isMain);
+
+        void RemoveChart(string packKey, string packName, bool isMain);
+
+        void RegisterFunction(IChartFunction value);
+
+        void RaiseNotifyCustomizedEvent(EventType type, EventArgs e);
+
+        void SetCrossDateAsync(DateTime time, bool needShowCrossLine);
+
+        void SetKlineType(KLineType kLineType = KLineType.NormalKLine);
+
+        void SetShowChipsWidget();
+
+        void ResetMultiTrendStatus();
+
+        void UpdateChartParam();
+
+        bool IsOutOfMainChartRange(Point point);
+
+        bool IsOutOfMainChartAutionRange(Point point);
     }
 }
