@@ -10,9 +10,7 @@ using Weldalio.Table.Core.Rendering.Cell;
 using Weldalio.Table.Core.Rendering.Engine;
 using Weldalio.UI;
 using Weldalio.Util;
-using DataAccessor.DataProviders;
-using Weldalio.Table.DE.QuoteTable;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 using System.Windows;
 

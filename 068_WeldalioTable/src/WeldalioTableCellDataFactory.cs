@@ -1,9 +1,6 @@
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
-using Weldalio.DataModel.Business.Subject;
-using DataAccessor.DataProviders;
-using Weldalio.Table.DE.Table;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.CompositeControl.Community;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
@@ -12,7 +11,7 @@ using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 
 namespace Weldalio.CompositeControl.DrawLineTool
 {

@@ -1,9 +1,7 @@
 using CefSharp;
 using Weldalio.Core;
-using Weldalio.UI.Base;
 using System.Collections.Concurrent;
 using Thread = System.Threading.Thread;
-using EV;
 using System.Windows;
 
 namespace Weldalio.CompositeControl.WebIntegration
@@ -17,20 +15,6 @@ namespace Weldalio.CompositeControl.WebIntegration
             public string name { get; set; }
             public int num { get; set; }
             public string query { get; set; }
-        }
-
-        private class ElfBase
-        {
-            public string stock { get; set; }
-            public string showcode { get; set; }
-            public string name { get; set; }
-            public string py { get; set; }
-            public string pyjc { get; set; }
-        }
-
-        private class ElfWithMarket : ElfBase
-        {
-            public string market { get; set; }
         }
 
         private class CodeListItemWrapper

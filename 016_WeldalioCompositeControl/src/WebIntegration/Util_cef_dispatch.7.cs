@@ -1,5 +1,4 @@
 using CefSharp;
-using Weldalio.CompositeControl.Community;
 using Weldalio.Sdk;
 using Weldalio.UI.StandardWindows;
 using Weldalio.Util;
@@ -7,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.AppService;
+using static Jalsavan.Sdk.AppService;
 using System.IO;
 
 namespace Weldalio.CompositeControl.WebIntegration

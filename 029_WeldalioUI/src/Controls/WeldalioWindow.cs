@@ -11,6 +11,16 @@ using System.Windows.Shell;
 
 namespace Weldalio.UI.Controls
 {
+    /// <remarks>
+    /// 1.自定义操作表操作模式定义
+    /// FlowOutFromStart 输出模式左中停靠按钮，从最上面那行开始向下遍历处理
+    /// FlowOutFromEnd   输出模式左下停靠按钮，从列表靠后行开始向上遍历处理
+    /// FlowInFromEnd    输入模式右下停靠按钮，从列表靠后行开始向下遍历处理
+    /// FlowInFromStart  输入模式右中停靠按钮，从最上面那行开始向下遍历处理
+    /// 2.找到当前输入位置相邻的上下左右不同最近的退出遍历。找工作是从用户鼠标所在的顶点开始
+    /// FlowOutFromStart输出：上左，FlowOutFromEnd输出：下左
+    /// FlowInFromEnd  输入：下右，FlowInFromStart  输入：上右
+    /// </remarks>
     public enum FlowType
     {
         /// <summary>
@@ -66,17 +76,24 @@ namespace Weldalio.UI.Controls
         private readonly Grid root = new Grid();
         private readonly Border layer = new Border { Visibility = Visibility.Collapsed, Background = new SolidColorBrush(Color.FromArgb(0x66, 0, 0, 0)) };
 
-        public WeldalioWindow()
+        /// <param name="is_need_resize_border">the window can be resized at its edges</param>
+        /// <param name="need_aero">the window shows the blurred, translucent backdrop</param>
+        public WeldalioWindow(bool is_need_resize_border = false, bool need_aero = false)
         {
             WindowStyle = WindowStyle.None;
             BorderThickness = new Thickness(1);
+            ResizeMode = is_need_resize_border ? ResizeMode.CanResize : ResizeMode.NoResize;
             WindowChrome.SetWindowChrome(this, new WindowChrome
             {
                 CaptionHeight = 0,
                 GlassFrameThickness = new Thickness(0),
-                ResizeBorderThickness = new Thickness(6),
+                ResizeBorderThickness = new Thickness(is_need_resize_border ? 6 : 0),
                 UseAeroCaptionButtons = false,
             });
+            if (need_aero)
+            {
+                SourceInitialized += (sender, e) => EnableAero();
+            }
             this.SetBackgroundKey(BrushKeys.F1);
             this.SetBorderBrushKey(BrushKeys.L2);
             this.SetForegroundKey(BrushKeys.C2);
@@ -277,7 +294,19 @@ namespace Weldalio.UI.Controls
 
         private void OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
-            if (e.Key != Key.Escape || !CanEscapeClose)
+            if (CanEscapeClose)
+            {
+                HandleEscape(sender, e);
+            }
+        }
+
+        /// <summary>
+        /// Closes the window on Escape (or raises EscCloseWindowEvent); windows that always close
+        /// on Escape add it to their PreviewKeyDown.
+        /// </summary>
+        public void HandleEscape(object sender, KeyEventArgs e)
+        {
+            if (e.Key != Key.Escape)
             {
                 return;
             }
@@ -385,9 +414,20 @@ namespace Weldalio.UI.Controls
             Loaded += (sender, e) => board.Begin();
         }
 
-        public void EnableAero() => this.SetBackgroundKey(Theme.SolidColorBrushes.MakeOpacityBrushKey(BrushKeys.F3, OpacityKeys.Opacity7));
+        /// <summary>
+        /// Blurs what lies behind the window and makes its background translucent.
+        /// </summary>
+        public void EnableAero()
+        {
+            WeldalioFullWindow.EnableBlur(this);
+            this.SetBackgroundKey(Theme.SolidColorBrushes.MakeOpacityBrushKey(BrushKeys.F3, OpacityKeys.Opacity7));
+        }
 
-        public void DisableEaro() => SetResourceReference(BackgroundProperty, BrushKeys.Transparent);
+        public void DisableEaro()
+        {
+            WeldalioFullWindow.SetAccentState(this, WeldalioFullWindow.AccentState.ACCENT_DISABLED);
+            SetResourceReference(BackgroundProperty, BrushKeys.Transparent);
+        }
 
         #endregion
 

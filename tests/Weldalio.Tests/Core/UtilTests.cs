@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Text;
 using Weldalio.Core;
 using Weldalio.Core.Helpers;
 using Weldalio.Core.Protocols;
@@ -66,14 +67,68 @@ namespace Weldalio.Tests.Core
         [Fact]
         public void ConfiguredAddressesReplaceTheBuiltInOnes()
         {
-            List<ReplaceConfig> saved = HttpManager.HttpReplaceConfig = new List<ReplaceConfig>();
-            string builtIn = WeldalioHttpReplaceUrl.ReplaceUrls[UrlType.FeedBackUrl];
-            Assert.Equal(builtIn, HttpManager.GetReplaceUrl(UrlType.FeedBackUrl));
+            try
+            {
+                var saved = new List<ReplaceConfig>();
+                HttpManager.HttpReplaceConfig = saved;
+                string builtIn = WeldalioHttpReplaceUrl.ReplaceUrls[UrlType.FeedBackUrl];
+                Assert.Equal(builtIn, HttpManager.GetReplaceUrl(UrlType.FeedBackUrl));
 
-            saved.Add(new ReplaceConfig { MatchKeyString = UrlType.FeedBackUrl, NewUrlString = "https://mirror.example/feedback" });
-            saved.Add(new ReplaceConfig { MatchKeyString = UrlType.FeedBackUrl, NewUrlString = "https://second.example/feedback" });
-            Assert.Equal("https://mirror.example/feedback", HttpManager.GetReplaceUrl(UrlType.FeedBackUrl));
-            Assert.Equal(WeldalioHttpReplaceUrl.ReplaceUrls[UrlType.CircleUrl], HttpManager.GetReplaceUrl(UrlType.CircleUrl));
+                saved.Add(new ReplaceConfig { MatchKeyString = UrlType.FeedBackUrl, NewUrlString = "https://mirror.example/feedback" });
+                saved.Add(new ReplaceConfig { MatchKeyString = UrlType.FeedBackUrl, NewUrlString = "https://second.example/feedback" });
+                Assert.Equal("https://mirror.example/feedback", HttpManager.GetReplaceUrl(UrlType.FeedBackUrl));
+                Assert.Equal(WeldalioHttpReplaceUrl.ReplaceUrls[UrlType.CircleUrl], HttpManager.GetReplaceUrl(UrlType.CircleUrl));
+            }
+            finally
+            {
+                // back to unloaded, so the next reader loads the configuration file again
+                HttpManager.HttpReplaceConfig = null;
+            }
+        }
+
+        [Fact]
+        public void TextEncodingIsDetectedFromTheMarkOrTheBytes()
+        {
+            Encoding Detect(byte[] bytes)
+            {
+                using (var stream = new MemoryStream(bytes))
+                {
+                    Encoding found = EncodeHelper.DetectEncoding(stream);
+                    Assert.Equal(0, stream.Position);
+                    return found;
+                }
+            }
+
+            Assert.Same(Encoding.UTF8, Detect(new byte[] { 0xEF, 0xBB, 0xBF, 0x41 }));
+            Assert.Same(Encoding.Unicode, Detect(new byte[] { 0xFF, 0xFE, 0x41, 0x00 }));
+            Assert.Same(Encoding.BigEndianUnicode, Detect(new byte[] { 0xFE, 0xFF, 0x00, 0x41 }));
+            Encoding plain = Detect(Encoding.UTF8.GetBytes("浦发银行"));
+            Assert.Equal(65001, plain.CodePage);
+            Assert.Empty(plain.GetPreamble());
+            Assert.Equal(65001, Detect(new byte[0]).CodePage);
+            // 0xC6 0xD6 is not UTF-8, so the text is read as GBK
+            Assert.Equal(936, Detect(new byte[] { 0xC6, 0xD6, 0xB7, 0xA2 }).CodePage);
+        }
+
+        [Fact]
+        public void GbkIniFilesKeepTheFirstSectionAndKeyAndTrimValuesOnRequest()
+        {
+            string path = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".ini");
+            try
+            {
+                File.WriteAllText(path, "orphan=1\r\n[快捷键]\r\n  buy = F1 \r\nbuy=F9\r\nformula=a=b\r\n[快捷键]\r\nsell=F2\r\n", IniHelpers.GbkEncoding);
+
+                Assert.Equal("F1", IniHelpers.GetPrivateProfileString("快捷键", "buy ", "none", path));
+                Assert.Equal("a=b", IniHelpers.GetPrivateProfileString("快捷键", "formula", "none", path));
+                Assert.Equal("none", IniHelpers.GetPrivateProfileString("快捷键", "sell", "none", path));
+                Assert.Equal(" F1 ", IniHelpers.ParseIniFile(path)["快捷键"]["buy "]);
+                Assert.Single(IniHelpers.ParseIniFile(path));
+                Assert.Empty(IniHelpers.ParseIniFile(path + ".missing"));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
     }
 }
