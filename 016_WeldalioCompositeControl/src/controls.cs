@@ -15,7 +15,7 @@ namespace Weldalio.CompositeControl
         public static Label CreateQuickLabel(object content, double height,
             Thickness th,
             HorizontalAlignment hor_type,
-            VerticalAlignment ver_type
+            VerticalAlignment ver_type = VerticalAlignment.Center
             )
         {
             Label label = new Label();
@@ -31,7 +31,7 @@ namespace Weldalio.CompositeControl
         public static Label CreateResourceLabel(string resource_key, double height,
             Thickness th,
             HorizontalAlignment hor_type,
-            VerticalAlignment ver_type
+            VerticalAlignment ver_type = VerticalAlignment.Center
             )
         {
            Label label = new Label();
@@ -127,7 +127,7 @@ namespace Weldalio.CompositeControl
             set
             {
                 _security = value;
-                (control as ISecuritySettable).security = _security;
+                (control as ISecuritySettable).Security = _security;
             }
         }
         private static void OnCellDataTextPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)

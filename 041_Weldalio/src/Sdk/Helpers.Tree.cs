@@ -15,7 +15,7 @@ namespace Weldalio.Sdk
         public static T get_nearest_parent_with_type<T>(DependencyObject child) where T : class
             => child?.get_nearest_parent_with_type<T>();
 
-        public static T GetNearestParentWithType<T>(DependencyObject child) where T : class
+        public static T GetNearestParentWithType<T>(this DependencyObject child) where T : class
             => get_nearest_parent_with_type<T>(child);
 
         public static T FindVisualParent<T>(DependencyObject child) where T : class
@@ -74,7 +74,7 @@ namespace Weldalio.Sdk
             => LogicTreeHelpers.FindLogicWigetChildren<T>(root);
 
         /// <summary>Adds every visual descendant of the type to the list, depth first.</summary>
-        public static void FindChildControl<T>(DependencyObject parent, ref List<T> list) where T : DependencyObject
+        public static void FindChildControl<T>(this DependencyObject parent, ref List<T> list) where T : DependencyObject
         {
             for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
             {
