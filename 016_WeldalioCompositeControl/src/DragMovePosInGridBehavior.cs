@@ -2,6 +2,7 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;
+using Weldalio.Resource.Cursors;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -225,7 +225,7 @@ namespace Weldalio.CompositeControl
             {
                 return false;
             }
-            else if (!string.IsNullOrEmpty(Text) && Text.Contains('-') && SelectionLength != Text.Length)
+            else if (!string.IsNullOrEmpty(Text) && Text.Contains("-") && SelectionLength != Text.Length)
             {
                 return false;
             }

@@ -20,7 +20,7 @@ namespace Weldalio.CompositeControl.Contorls
         public static readonly DependencyProperty SelectTitleProperty = DependencyProperty.Register("SelectTitle", typeof(string), typeof(CustomHeaderDragCtl), new PropertyMetadata("正在展示"));
 
         private static readonly Cursor _handCursor = Jalsavan.Sdk.CursorManager.Hand;
-        private static readonly Cursor _handgrabCursor = Jalsavan.Sdk.CursorManager.HandGrab;
+        private static readonly Cursor _handgrabCursor = Weldalio.Resource.Cursors.CursorManager.HandGrab;
 
         private const int UPDATE_INTERVAL_MS = 16;
 

@@ -103,7 +103,7 @@ namespace Weldalio.CompositeControl.OptionControl
         {
             if (this._grabCursor == null)
             {
-                this._grabCursor = Jalsavan.Sdk.CursorManager.HandGrab;
+                this._grabCursor = Weldalio.Resource.Cursors.CursorManager.HandGrab;
             }
             if (this.Cursor != this._grabCursor)
             {
