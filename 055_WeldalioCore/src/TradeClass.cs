@@ -18,5 +18,6 @@ namespace Weldalio.Core
     Normal,
     Security,
     Position,
+    Common,
   }
 }

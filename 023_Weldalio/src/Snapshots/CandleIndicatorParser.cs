@@ -1,3 +1,4 @@
+using Weldalio.Core.Protocols.Slot.GMS;
 using Weldalio.Api.Quotes.Protocols.Dto.Candle;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Parser;

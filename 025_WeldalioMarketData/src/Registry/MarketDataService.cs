@@ -1,3 +1,4 @@
+using Weldalio.EventAggragetor.Abstraction;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -769,6 +769,11 @@ namespace Weldalio.Core
             }
         }
 
+        public XElement ExportConfig()
+        {
+            throw new NotSupportedException();
+        }
+
         /// <summary>
         /// Reads the debug logging settings and any endpoint overrides from the config. The QuoteV2
         /// and QuoteV3 nodes are required, and each must have an IsOverwritten attribute. First

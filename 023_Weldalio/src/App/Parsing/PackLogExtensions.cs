@@ -1,3 +1,4 @@
+using Weldalio.Core.Protocols.Slot.GMS;
 namespace App.Parsing
 {
     using Weldalio.Core.Protocols;

@@ -1,3 +1,4 @@
+using Weldalio.DataModel.Business;
 using Weldalio.Api.Quotes;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;

@@ -1,3 +1,4 @@
+using Weldalio.DataModel.Business;
 using System;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;

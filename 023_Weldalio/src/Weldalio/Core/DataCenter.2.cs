@@ -1,15 +1,6 @@
-using Weldalio.Core.Auth.V1;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Protocols;
 using System.Threading.Tasks;
-
-namespace Weldalio.Core
-{
-    /// <summary>
-    /// Exchanges a login token for an auth token asynchronously.
-    /// </summary>
-    public delegate Task<AuthTokenV1> AuthAsyncDelegate(AuthLoginTokenV1 loginToken);
-}
 
 namespace Weldalio.Core.Protocols
 {

@@ -1,3 +1,4 @@
+using Weldalio.Core.Protocols.Slot.GMS;
 using App.Dispatchers;
 using App.Parsing;
 using App.Text;

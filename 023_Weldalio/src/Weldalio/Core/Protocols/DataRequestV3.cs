@@ -78,7 +78,7 @@ namespace Weldalio.Core.Protocols
 		/// 转换成二进制数据包
 		/// </summary>
 		/// <returns></returns>
-		public override BinaryPack ToBinaryPack()
+		public override IBinaryPack ToBinaryPack()
 		{
 			// The JSON body is packed only when it is non-empty.
 			if (String.IsNullOrEmpty(JsonString))

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
@@ -405,7 +406,7 @@ namespace Weldalio.Api.Quotes.Protocols
                                 // whatever trade class the element carries, so mixed trade classes
                                 // land in one RealtimeSubScribeData.
                                 var pushKey = dataClassValue + ":" + TradeClassDefinition.All;
-                                ProcessPushSnapshotData(GetSubscribeData<RealtimeSubScribeData>(pushDatas, order, pushKey), dataClassElement, tradeClassEnumType);
+                                ProcessPushSnapshotData(GetSubscribeData<RealtimeSubscribeData>(pushDatas, order, pushKey), dataClassElement, tradeClassEnumType);
                             }
                         }
                         else if (dataClassValue == DataClassDefinition.Tick)
@@ -491,7 +492,7 @@ namespace Weldalio.Api.Quotes.Protocols
             return data;
         }
 
-        private static void ProcessPushSnapshotData(RealtimeSubScribeData result, JsonElement subDataElement, TradeClass tradeClassKey)
+        private static void ProcessPushSnapshotData(RealtimeSubscribeData result, JsonElement subDataElement, TradeClass tradeClassKey)
         {
             var security = subDataElement.GetSecurity();
             var rawData = subDataElement.ParseSubscribeSanpshotData(tradeClassKey);

@@ -10,7 +10,6 @@ using System.Text.Json;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Slot;
 using Weldalio.Core.Protocols.Slot.GMS;
-using JsonParserExtention = Weldalio.Core.Helpers.JsonParserExtention;
 
 namespace Weldalio.Api.Quotes.Protocols
 {

@@ -260,7 +260,7 @@ public class AuthPassportV1 : IAuthPassport
                 {
                 }
 
-                var group = new DataServerGroup { HostOrIp = M_host, Port = M_port, ServiceTags = Ms_tag, TagString = Ms_conn_tag, GroupName = Ms_group_name, Priority = DataServerGroupPriority.Main };
+                var group = new DataServerGroup { HostOrIp = M_host, Port = M_port, ServiceTags = Ms_tag, TagString = Ms_conn_tag, GroupName = Ms_group_name, Priority = DataServerGroupPriority.Primary };
 
                 groups.Add(group);
                 if (kvs.Count >= 4)
@@ -302,7 +302,7 @@ public class AuthPassportV1 : IAuthPassport
                             {
                             }
 
-                            var i_group = new DataServerGroup { HostOrIp = C_M_host, Port = C_M_port, ServiceTags = Ms_tag, TagString = C_Ms_conn_tag, GroupName = C_M_group_name, Priority = DataServerGroupPriority.Backup };
+                            var i_group = new DataServerGroup { HostOrIp = C_M_host, Port = C_M_port, ServiceTags = Ms_tag, TagString = C_Ms_conn_tag, GroupName = C_M_group_name, Priority = DataServerGroupPriority.Secondary };
 
                             group.ChildrenGroups.Add(i_group);
                         }

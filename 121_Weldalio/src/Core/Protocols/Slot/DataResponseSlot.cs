@@ -145,6 +145,16 @@ namespace Weldalio.Core.Protocols.Slot
 
 
 
+        public override System.Collections.Generic.Dictionary<Security, System.Collections.Generic.List<QuoteField>> AsPushChanged()
+        {
+            return new System.Collections.Generic.Dictionary<Security, System.Collections.Generic.List<QuoteField>>();
+        }
+
+        public override string AsString()
+        {
+            return string.Empty;
+        }
+
         public JsonDocument GetJsonDocument()
         {
             return _jSonDocument;

@@ -1,3 +1,4 @@
+using Weldalio.DataModel.Business;
 using Weldalio.Core.Protocols;
 
 namespace Weldalio.Core.Calculator.Calculators

@@ -1,3 +1,4 @@
+using Weldalio.Core.Protocols;
 using Weldalio.Core;
 using Weldalio.Core.Protocols.Slot;
 using TalreVel;

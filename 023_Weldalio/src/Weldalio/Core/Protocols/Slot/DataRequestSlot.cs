@@ -17,7 +17,7 @@ namespace Weldalio.Core.Protocols.Slot
             RequestString = requestString;
         }
 
-        public override BinaryPack ToBinaryPack()
+        public override IBinaryPack ToBinaryPack()
         {
             return null;
         }

@@ -1,3 +1,4 @@
+using Weldalio.Core.Protocols.Slot.GMS;
 using App.Dispatchers;
 using CSharpGMS.Business.Resposne;
 using Weldalio.Core.Protocols.Base;
@@ -5,8 +6,6 @@ using Snapshots;
 using System;
 using System.Collections.Generic;
 using System.Data;
-using Action = System.Func<Weldalio.Core.Protocols.XApi.Protocol.Define.IActionBinaryPack, Weldalio.Core.Protocols.XApi.Protocol.Define.IActionResult<Weldalio.Core.Protocols.XApi.Protocol.Define.IRequestItemData>>;
-using Constants = Weldalio.Core.Protocols.XApi.Constants;
 using Weldalio.Core.Protocols;
 using Weldalio.Core;
 using System.Text.Json;

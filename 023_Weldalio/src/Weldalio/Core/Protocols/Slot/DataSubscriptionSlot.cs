@@ -26,7 +26,7 @@ namespace Weldalio.Core.Protocols.Slot
         }
 
         //XApi 表格订阅不支持
-        public override BinaryPack ToBinaryPack()
+        public override IBinaryPack ToBinaryPack()
         {
             return null;
         }

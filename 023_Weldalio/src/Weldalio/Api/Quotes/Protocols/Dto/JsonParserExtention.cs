@@ -1,3 +1,4 @@
+using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Api.Quotes.Protocols.GMS;
@@ -205,13 +206,13 @@ namespace Weldalio.Api.Quotes.Protocols.Dto
                         if (!pushDatas.TryGetValue(sharedkey,out ISubscribeDataBase subscribeDataBase))
                         {
                             dataPushKey.ShareKeys.Add(sharedkey);
-                            subscribeDataBase = new RealtimeSubScribeData();
+                            subscribeDataBase = new RealtimeSubscribeData();
                             pushDatas[sharedkey] = subscribeDataBase;
                         }
 
                         // An existing entry under this key of another type would make the cast
                         // null and the next use throw.
-                        var realSubscribeData = subscribeDataBase as RealtimeSubScribeData;
+                        var realSubscribeData = subscribeDataBase as RealtimeSubscribeData;
                         Security security = securityDataElement.GetSecurity();
                         var pushdata = securityDataElement.ParseSubscribeSanpshotData();
                         // Snapshot data is merged into the trade-class data pool first and then

@@ -1,3 +1,5 @@
+using Weldalio.DataModel.Business;
+using Weldalio.Serialization;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Text.Json;

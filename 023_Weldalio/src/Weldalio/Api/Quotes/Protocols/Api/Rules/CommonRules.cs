@@ -1,3 +1,4 @@
+using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Api.Quotes.Protocols.Api.Realtime;
 using Weldalio.Api.Quotes.Protocols.DataModel;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;

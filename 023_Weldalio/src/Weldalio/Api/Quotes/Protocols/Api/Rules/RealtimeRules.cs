@@ -1,3 +1,4 @@
+using Weldalio.DataModel.Business;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Api.Realtime;
 using Weldalio.Api.Quotes.Protocols.Api.Subscribe;

@@ -1,3 +1,4 @@
+using Weldalio.Core.Protocols.Slot.GMS;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Parser;
 using Weldalio.Core.Interfaces.Response;

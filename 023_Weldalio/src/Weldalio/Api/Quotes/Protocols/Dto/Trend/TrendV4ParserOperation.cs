@@ -1,3 +1,4 @@
+using Weldalio.Core.Protocols.Slot.GMS;
 using System;
 using System.Text.Json;
 using App.Dispatchers;

@@ -1,3 +1,4 @@
+using Weldalio.Core.Interfaces.DataCenter;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;

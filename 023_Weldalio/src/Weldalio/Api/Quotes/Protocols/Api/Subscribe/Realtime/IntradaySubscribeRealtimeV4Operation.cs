@@ -1,3 +1,4 @@
+using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Api.Rules;
 using Weldalio.Api.Quotes.Protocols.DataModel.Realtime.Intraday;
@@ -81,7 +82,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
         {
             // A pre-parsed result is reused: computed fields are added to it in place and the same
             // object is returned, without reparsing the source.
-            if (prePaseData is RealtimeSubScribeData preRealTimeData)
+            if (prePaseData is RealtimeSubscribeData preRealTimeData)
             {
                 // Both the securities and the field list must be present. If either is null, the
                 // pre-parsed data is returned without any calculation.
@@ -104,7 +105,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
             }
             else
             {
-                var retRealTimeData = new RealtimeSubScribeData();
+                var retRealTimeData = new RealtimeSubscribeData();
                 // Only GMS binary slot responses are parsed. Anything else returns an empty
                 // result.
                 if (sourceData is DataResponseSlot dataResponse

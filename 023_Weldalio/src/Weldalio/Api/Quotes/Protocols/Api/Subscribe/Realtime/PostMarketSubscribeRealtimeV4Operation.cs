@@ -1,3 +1,4 @@
+using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Api.Rules;
 using Weldalio.Api.Quotes.Protocols.DataModel.Realtime;
@@ -72,7 +73,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
         /// </summary>
         public ISubscribeDataBase ParseData(DataPushJob pushJob, ISubscribeDataBase prePaseData, DataResponse sourceData)
         {
-            var newSubScribeData = prePaseData as RealtimeSubScribeData;
+            var newSubScribeData = prePaseData as RealtimeSubscribeData;
             if (newSubScribeData != null)
             {
                 var securitiesHolder = pushJob.Subscription.Subscribe as ISecuritiesHolder;
@@ -91,7 +92,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
                 }
                 return newSubScribeData;
             }
-            newSubScribeData = new RealtimeSubScribeData();
+            newSubScribeData = new RealtimeSubscribeData();
             // Anything but a GMS binary slot response gives an empty result, not null.
             if (sourceData is DataResponseSlot dRs && dRs.Pack is GmsBinaryPack pack)
             {

@@ -1,3 +1,4 @@
+using Weldalio.Core.Interfaces.Reponse;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Parser;

@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+
+namespace Weldalio.Core.Protocols
+{
+    /// <summary>
+    /// Helpers of the quote protocol: the GBK text of binary packs, Unix time stamps (seconds,
+    /// milliseconds, microseconds) and the key=value texts that requests and replies carry.
+    /// </summary>
+    public static class WeldalioHelper
+    {
+        private static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+
+        public static Encoding GbkEncoding { get; } = Encoding.GetEncoding(936);
+
+        /// <summary>
+        /// Seconds since the epoch, as local time.
+        /// </summary>
+        public static DateTime UnixTimeStampToDateTime(long seconds) => UnixEpoch.AddSeconds(seconds).ToLocalTime();
+
+        public static DateTime UnixMilliTimeStampToDateTime(long milliseconds) => UnixEpoch.AddMilliseconds(milliseconds).ToLocalTime();
+
+        public static DateTime ConvertMicroSecondsStampToDateTime(long microseconds) => UnixEpoch.AddTicks(microseconds * 10).ToLocalTime();
+
+        /// <summary>
+        /// Seconds since the epoch of a local (or unspecified) time.
+        /// </summary>
+        public static long DateTimeToUnixTimeStamp(DateTime time) =>
+            (long)(time.ToUniversalTime() - UnixEpoch).TotalSeconds;
+
+        public static long UtcDateTimeToUnixTimeStamp(DateTime utcTime) =>
+            (long)(DateTime.SpecifyKind(utcTime, DateTimeKind.Utc) - UnixEpoch).TotalSeconds;
+
+        /// <summary>
+        /// Seconds from 1970-01-01 00:00 to the wall-clock time given, with no time zone applied.
+        /// </summary>
+        public static long DateTimeToLocalUnixTimeStamp(DateTime time) =>
+            (long)(DateTime.SpecifyKind(time, DateTimeKind.Utc) - UnixEpoch).TotalSeconds;
+
+        /// <summary>
+        /// Splits text into key=value entries at the separators ('&amp;' when none are given); an
+        /// entry without '=' is skipped and a later key replaces an earlier one. Keys are looked up
+        /// without regard to case when ignoreKeyCase is set.
+        /// </summary>
+        public static Dictionary<string, string> ParseKeyValueString(string text, bool ignoreKeyCase = true, params char[] separators)
+        {
+            var result = ignoreKeyCase
+                ? new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase)
+                : new Dictionary<string, string>();
+            if (string.IsNullOrEmpty(text))
+            {
+                return result;
+            }
+            var splitters = separators == null || separators.Length == 0 ? new[] { '&' } : separators;
+            foreach (var entry in text.Split(splitters, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var equal = entry.IndexOf('=');
+                if (equal > 0)
+                {
+                    result[entry.Substring(0, equal)] = entry.Substring(equal + 1);
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// key=value entries joined by '&amp;', in the dictionary's order, values URL-encoded.
+        /// </summary>
+        public static string MakeQueryString(IEnumerable<KeyValuePair<string, string>> parameters) =>
+            string.Join("&", parameters.Select(kv => kv.Key + "=" + EncodeUrl(kv.Value)));
+
+        public static string EncodeUrl(string value) => Uri.EscapeDataString(value ?? string.Empty);
+
+        public static byte[] CombineBytes(params byte[][] parts)
+        {
+            var result = new byte[parts.Sum(part => part?.Length ?? 0)];
+            var offset = 0;
+            foreach (var part in parts.Where(part => part != null))
+            {
+                Buffer.BlockCopy(part, 0, result, offset, part.Length);
+                offset += part.Length;
+            }
+            return result;
+        }
+    }
+}
