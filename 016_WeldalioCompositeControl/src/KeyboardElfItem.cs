@@ -3,9 +3,7 @@ using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Handlers;
-using Weldalio.UI.Messages;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 
 
 namespace Weldalio.CompositeControl

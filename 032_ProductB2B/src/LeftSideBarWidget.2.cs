@@ -1,3 +1,4 @@
+using Weldalio.Util;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Securities;
 using Weldalio.EventAggragetor.Abstraction;
@@ -11,7 +12,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Service.WatchAssist;
 using Weldalio.Sdk.Util;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

@@ -1,13 +1,12 @@
 using Flight.Base;
 using Weldalio.CompositeControl.WatchAssist;
-using Weldalio.CompositeControl.WatchAssist.Interface;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using System;
 using System.Collections.Concurrent;

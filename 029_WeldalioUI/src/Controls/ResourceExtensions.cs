@@ -97,6 +97,10 @@ namespace Weldalio.UI.Controls
     /// </summary>
     public static class ContentControlExtension
     {
+        public static void SetStyleKey(this ContentControl content_control, string style_key)
+        {
+            content_control.SetResourceReference(ContentControl.StyleProperty, style_key);
+        }
         public static void SetBorderBrushKey(this ContentControl content_control, string border_brush_key)
         {
             content_control.SetResourceReference(ContentControl.BorderBrushProperty, border_brush_key);
@@ -191,9 +195,40 @@ namespace Weldalio.UI.Controls
             dock_panel.Children.Add(element);
         }
 
+        /// <summary>
+        /// The name the trading controls dock their children by; the same as AddChild.
+        /// </summary>
+        public static void AddChildFLight(this DockPanel dock_panel, UIElement element, Dock dock)
+        {
+            dock_panel.AddChild(element, dock);
+        }
+
         public static void SetBackgroundKey(this DockPanel dock_panel, string background_key)
         {
             dock_panel.SetResourceReference(DockPanel.BackgroundProperty, background_key);
+        }
+    }
+
+    public static class GridExtension
+    {
+        /// <summary>
+        /// Adds the element at a zero-based column and row, spanning one cell unless told otherwise.
+        /// </summary>
+        public static void AddChild(this Grid grid, UIElement element, int column, int row, int column_span = 1, int row_span = 1)
+        {
+            Grid.SetColumn(element, column);
+            Grid.SetRow(element, row);
+            Grid.SetColumnSpan(element, column_span);
+            Grid.SetRowSpan(element, row_span);
+            grid.Children.Add(element);
+        }
+
+        /// <summary>
+        /// The name the trading controls add their grid children by; the same as AddChild.
+        /// </summary>
+        public static void AddChildFLight(this Grid grid, UIElement element, int column, int row, int column_span = 1, int row_span = 1)
+        {
+            grid.AddChild(element, column, row, column_span, row_span);
         }
     }
 

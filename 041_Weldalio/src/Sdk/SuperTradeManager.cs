@@ -1,3 +1,4 @@
+using Weldalio.Util;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -5,7 +6,7 @@ using Weldalio.Core;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Theme;
+using static Weldalio.UI.Theme;
 using System.Globalization;
 using Weldalio.UI;
 using Weldalio.Core.Protocols;
