@@ -47,5 +47,40 @@ namespace Weldalio.Core.Protocols
         public static void KLineLog(string content, bool addLineFile = false) => Debug(content, addLineFile);
 
         public static void PerformanceOutput(string content) => LogHelper.Quote.PerformanceLog(content);
+
+        /// <summary>
+        /// Whether each quote request is logged as it is sent (set from the Debug/Request node of the config).
+        /// </summary>
+        public static bool EnableRequestLog { get; set; }
+
+        /// <summary>
+        /// A line about a connection to host (and port) over the named channel (GMS, TCP ...).
+        /// </summary>
+        public static void ConnectInfo(string content, string host, string channel) => LogHelper.Quote.LogInfo($"[{channel}] {host}: {content}");
+
+        public static void ConnectInfo(string content, string host, int port, string channel) => ConnectInfo(content, $"{host}:{port}", channel);
+
+        public static void ConnectInfoSuccess() => LogHelper.Quote.LogInfo("connected");
+
+        public static void ConnectInfoSuccess(string host, int port) => LogHelper.Quote.LogInfo($"connected {host}:{port}");
+
+        public static void Output(string content, Weldalio.Core.Interfaces.LogLevel level, bool force = false)
+        {
+            switch (level)
+            {
+                case Weldalio.Core.Interfaces.LogLevel.Error:
+                    Error(content);
+                    break;
+                case Weldalio.Core.Interfaces.LogLevel.Warning:
+                    Warning(content);
+                    break;
+                case Weldalio.Core.Interfaces.LogLevel.Debug:
+                    Debug(content, force);
+                    break;
+                default:
+                    Info(content);
+                    break;
+            }
+        }
     }
 }
