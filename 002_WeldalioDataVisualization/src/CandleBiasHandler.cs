@@ -7,7 +7,6 @@ using Weldalio.DataVisualization.Interface;
 using GalvoLin.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UnifiedControl.Main;
 using Weldalio.Util;
 
 

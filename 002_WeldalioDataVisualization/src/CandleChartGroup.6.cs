@@ -12,7 +12,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Microsoft.Scripting.Runtime;
 using Newtonsoft.Json.Linq;
-using Weldalio.UnifiedControl.Sdk;
 using System.ComponentModel.Composition;
 using Weldalio.Sdk.Config;
 using Weldalio.Context.Interface.Peers;

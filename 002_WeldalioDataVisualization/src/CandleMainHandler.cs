@@ -18,7 +18,6 @@ using System.Threading.Tasks;
 using Weldalio.Sdk.Common;
 using Weldalio.Sdk.Apm;
 using Weldalio.UI;
-using Weldalio.UnifiedControl.Sdk;
 using System.Windows;
 using Weldalio.Sdk.Interface;
 

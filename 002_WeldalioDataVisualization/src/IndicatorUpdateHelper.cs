@@ -1,5 +1,4 @@
 using Weldalio.Context;
-using Weldalio.LocalUI;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Util;
 using System;
@@ -7,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Weldalio.DataModel.Business;
-using Weldalio.UnifiedControl.Sdk.Quote;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 

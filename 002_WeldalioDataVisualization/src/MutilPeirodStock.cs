@@ -6,7 +6,6 @@ using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.LocalUI;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Config;

@@ -1,4 +1,3 @@
-using Weldalio.UnifiedControl.Sdk;
 using Weldalio.Util;
 using System;
 using System.CodeDom;

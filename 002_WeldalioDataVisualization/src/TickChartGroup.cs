@@ -5,7 +5,6 @@ using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.UI.Controls;
-using Weldalio.UIComponent;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;

@@ -22,7 +22,6 @@ namespace Weldalio.DataVisualization
     using Weldalio.Core.Protocols;
     using Weldalio.DataModel.Business;
     using Weldalio.Sdk.Apm;
-    using Weldalio.UnifiedControl.Sdk.Chart.ChartComponent.Abstractions;
 
     public partial class TrendDataHandler : BaseDataHandler, ITrendInnerDataProvider, ITrendOuterDataProvider, ITrendLimitDataProvider
     {

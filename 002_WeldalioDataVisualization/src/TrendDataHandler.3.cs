@@ -23,7 +23,6 @@ using Google.Protobuf;
 using System.Collections.Concurrent;
 using System.Linq.Expressions;
 using Weldalio.Sdk.Apm;
-using Weldalio.UIComponent.Layout;
 
 namespace Weldalio.DataVisualization
 {

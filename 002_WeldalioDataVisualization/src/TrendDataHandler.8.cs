@@ -15,10 +15,6 @@ using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Interface;
 using Weldalio.Sdk;
-using Weldalio.UIComponent.DataModel;
-using Weldalio.UIComponent.UI.Common.Controls;
-using Weldalio.UnifiedControl.Sdk;
-using Weldalio.UnifiedControl.Sdk.Data;
 
 namespace Weldalio.DataVisualization
 {

@@ -9,7 +9,6 @@ using Weldalio.Sdk;
 using Weldalio.Common;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
-using Weldalio.UIComponent;
 using Weldalio.DataModel.Business;
 
 using Weldalio.DataVisualization;

@@ -16,8 +16,6 @@ using Weldalio.DataVisualization.Interface;
 using Weldalio.EventAggragetor;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
-using Weldalio.UIComponent;
-using Weldalio.UnifiedControl.Sdk;
 using Weldalio.Util;
 using System;
 using System.Collections.Concurrent;

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using Weldalio.DrawLineLib;
 using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.UIComponent;
 using Weldalio.Sdk;
 using Weldalio.Util;
 using System.Linq;

@@ -23,7 +23,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Sdk.Privilege;
 using Weldalio.Core.DataModel;
-using Weldalio.UnifiedControl.Sdk.Utils;
 using Weldalio.Sdk.Practitioner;
 using Weldalio.Sdk.Protocol;
 using Weldalio.Sdk.Update;

@@ -18,7 +18,6 @@ using Weldalio.UI.DataHub.Clientele.Data;
 using Weldalio.UI.DataHub.Clientele.Request;
 using Weldalio.UI.MessageBox;
 using Weldalio.UI.Network;
-using Weldalio.UnifiedControl;
 using Product.Staff.Exclusive;
 
 namespace Product.B2B

@@ -9,8 +9,6 @@ using Weldalio.Core.Quotes;
 using Weldalio.Core.Quotes.Initial;
 using Weldalio.ZenveFenClients.pre;
 using Weldalio.Sdk.Platform;
-using Weldalio.UnifiedControl;
-using Weldalio.UnifiedControl.QuickMenu;
 using Syleren.Identity.Client.UserInterface;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,4 @@
-using Weldalio.Resource.Cursors.Win;
 using Weldalio.Table.Infrastructure;
-using Weldalio.UIComponent.Controls.AutoCompleteOption;
 using Newtonsoft.Json;
 using System;
 using System.IO;

@@ -23,7 +23,6 @@ using Weldalio.Sdk.Plugin;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Interfaces;
-using Weldalio.UnifiedControl.Sdk;
 using Weldalio.Utils;
 using Weldalio.Widgets;
 using Newtonsoft.Json;

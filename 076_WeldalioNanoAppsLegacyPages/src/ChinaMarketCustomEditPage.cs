@@ -13,7 +13,6 @@ using Weldalio.Layout;
 using Weldalio.LayoutManager;
 using Weldalio.LayoutManager.Layout;
 using Weldalio.LayoutManager.Service;
-using Weldalio.LocalUI;
 using Weldalio.LogicCenter.CenterManager;
 using Weldalio.NanoApps.CustomControl;
 using Weldalio.NanoApps.Pages;

@@ -14,7 +14,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.DataModel.Business;
 using Weldalio.Context.Interface;
 using Weldalio.Sdk.WebIntegration;
-using Weldalio.UIComponent;
 using Weldalio.Util;
 using System.Windows.Media;
 using Weldalio.UI;

@@ -12,7 +12,6 @@ using Weldalio.Core.ServiceProtocols;
 using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.LayoutManager;
 using Weldalio.Plugins;
-using Weldalio.Resource.Multilingual;
 using Weldalio.Sdk;
 using Weldalio.Sdk.BlockStuff;
 using Weldalio.Sdk.ModuleModel;
@@ -20,7 +19,6 @@ using Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.QuoteExtension;
 using Weldalio.Sdk.TradeExtension;
 using Weldalio.UI.Controls;
-using Weldalio.UnifiedControl.Sdk;
 using Weldalio.Util;
 
 using IDockingPoolCenter = Weldalio.LayoutManager.IDockingPoolCenter;

@@ -7,7 +7,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.Core.ServiceProtocols;
 using Weldalio.LayoutManager;
 using Weldalio.LayoutManager.Layout.Serialization;
-using Weldalio.Resource.Multilingual;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.NewProtocol;

@@ -22,7 +22,6 @@ using Weldalio.Sdk.Plugin;
 using Weldalio.Table;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UIComponent;
 using Newtonsoft.Json;
 
 namespace Weldalio.NanoApps.LegacyPages

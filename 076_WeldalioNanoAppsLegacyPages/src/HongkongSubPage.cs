@@ -17,7 +17,6 @@ using Weldalio.Sdk.ModelManager;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UIComponent;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

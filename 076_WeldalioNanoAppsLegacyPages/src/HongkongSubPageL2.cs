@@ -11,8 +11,6 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 #if !Client
-using Weldalio.UIComponent;
-using Weldalio.UnifiedControl.Sdk.Tools;
 #endif
 using Weldalio.DataModel.Business;
 using Weldalio.Table;

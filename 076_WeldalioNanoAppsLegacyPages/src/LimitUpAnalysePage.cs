@@ -10,7 +10,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Weldalio.LocalUI;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

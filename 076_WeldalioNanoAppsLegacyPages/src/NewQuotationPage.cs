@@ -6,7 +6,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.Table;
-using Weldalio.UnifiedControl.Sdk;
 using System;
 using System.Linq;
 using System.Windows;

@@ -21,7 +21,6 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 using System.Threading.Tasks;
-using Weldalio.UnifiedControl.Sdk;
 using Weldalio.Widgets;
 using Weldalio.Api.Quotes;
 using Weldalio.Core.Protocols;

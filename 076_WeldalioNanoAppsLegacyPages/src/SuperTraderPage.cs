@@ -17,7 +17,6 @@ using Weldalio.Sdk.StockWarn;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UnifiedControl.Api;
 using MsLogicalTreeHelper = System.Windows.LogicalTreeHelper;
 using Weldalio.Common;
 using Weldalio.Table.BaseModel;

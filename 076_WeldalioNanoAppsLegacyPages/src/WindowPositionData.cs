@@ -9,7 +9,6 @@ using Weldalio.Util;
 using Weldalio.Widgets;
 using System.Windows;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.UIComponent;
 using Weldalio.Core;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.NotificationCenter;

@@ -6,9 +6,6 @@ using Weldalio.UI.Styles;
 using Weldalio.BaseModel;
 
 using Weldalio.Widgets;
-using Weldalio.UnifiedControl.Sdk;
-using Weldalio.UnifiedControl.Implement;
-using Weldalio.UnifiedControl.Model;
 using Weldalio.Plugin.Settings;
 using Weldalio.Plugin.Interface;
 using Weldalio.Util;

@@ -10,7 +10,6 @@ using Weldalio.UI.Controls;
 using Weldalio.Core;
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugin;
-using Weldalio.UnifiedControl.Component.BarChart;
 using PrefabComponent.Business;
 using Weldalio.Sdk;
 using Weldalio.Context;

@@ -4,7 +4,6 @@ using Weldalio.DataVisualization.Component.Model.UIModel;
 using Weldalio.Plugin.Interface;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.UIComponent;
 using PrefabComponent.UI;
 using System;
 using System.Collections.Concurrent;

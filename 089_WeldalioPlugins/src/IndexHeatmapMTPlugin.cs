@@ -6,7 +6,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.UIComponent;
 using PrefabComponent.Business;
 using PrefabComponent.UI;
 using System;

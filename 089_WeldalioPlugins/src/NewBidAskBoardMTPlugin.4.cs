@@ -40,7 +40,6 @@ using Weldalio.ViewModel.Rank;
 using Weldalio.ViewModel.EntrustQueue;
 using Weldalio.ViewModel.BidAsk;
 using Garnonex.PrefabLibrary;
-using Weldalio.UIComponent.Helpers;
 using Weldalio.Core.Interface;
 using System.Windows.Forms;
 using Weldalio.Context.Interface;

@@ -39,7 +39,6 @@ using MProteins.Contracts;
 using System.Linq.Expressions;
 using Weldalio.DataVisualization.Component;
 using Weldalio.Plugin.Interface;
-using Weldalio.UnifiedControl.Sdk;
 using Newtonsoft.Json;
 using BytellieInfo = MProteins.Contracts.BytellieInfo;
 using InnerTradeInfo = MProteins.Contracts.InnerTradeInfo;

@@ -34,7 +34,6 @@ using Weldalio.Sdk.Plugin;
 using Weldalio.Sdk.UserCenter.OperationFileAccess;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UnifiedControl.ReportForm.DataModel;
 using Weldalio.Util;
 using Weldalio.Widgets;
 using Weldalio.Widgets.TradeDetails;

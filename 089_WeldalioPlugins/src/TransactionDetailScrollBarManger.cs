@@ -5,7 +5,6 @@ using Weldalio.Base;
 using Weldalio.Plugins;
 using Weldalio.Trading;
 using Weldalio.Plugin.API.Context;
-using Weldalio.UIComponent;
 using Garnonex.Prefab;
 using Garnonex.Prefab.DataObject;
 

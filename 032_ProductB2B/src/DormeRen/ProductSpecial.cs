@@ -13,8 +13,6 @@ using System.Windows;
 using Weldalio.Sdk.AppFile;
 using Weldalio.Sdk.PopUpSearchWindow;
 using Weldalio.TelnoRex;
-using Weldalio.UnifiedControl.Sdk.Interface;
-using Weldalio.UnifiedControl.Sdk.Service.Interface;
 using ZenveFen.NET.SDK;
 using Weldalio.Sdk.OpenAPI;
 using Weldalio.Api.Quotes;

@@ -4,7 +4,6 @@ namespace Product.B2B.EvriZo
     using System.Collections.Generic;
     using System.Windows;
     using System.Windows.Controls;
-    using Weldalio.UnifiedControl.Support;
     using Weldalio.Core;
     using Weldalio.Core.Security;
     using Weldalio.Sdk;

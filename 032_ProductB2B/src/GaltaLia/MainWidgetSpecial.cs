@@ -4,9 +4,6 @@ using Weldalio.Common;
 using Weldalio.Widgets;
 using System.Windows;
 
-using Weldalio.UnifiedControl.Sdk;
-using Weldalio.UnifiedControl.Sdk.Model;
-using Weldalio.UnifiedControl.Sdk.Model.Plugin;
 using Weldalio.UGC.Service.Framework.UnifiedControl;
 
 using Weldalio.Sdk;

@@ -7,7 +7,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Serializer;
 using Weldalio.UI;
-using Weldalio.UnifiedControl.Sdk.Interface;
 using Product.B2B.WebIntegration.Interface;
 using MessageBox = System.Windows.MessageBox;
 

@@ -9,7 +9,6 @@ using System.Threading.Tasks;
 using System.Linq;
 
 using Weldalio.Sdk.Util;
-using Weldalio.UnifiedControls.Base;
 using Weldalio.Core;
 using Weldalio.Core.Auth;
 using Weldalio.Core.Auth.V1;

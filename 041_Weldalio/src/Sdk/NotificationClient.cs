@@ -6,7 +6,6 @@ using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.StockWarn;
-using Weldalio.UnifiedControl.Sdk.Util;
 using Weldalio.Util;
 using WeldalioUtils;
 using Newtonsoft.Json;

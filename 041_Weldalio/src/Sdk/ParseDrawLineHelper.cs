@@ -12,7 +12,6 @@ using Weldalio.Core.Interfaces;
 using Weldalio.Indicator;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Misc.Utils;
-using Weldalio.UIComponent;
 using Newtonsoft.Json;
 
 namespace Weldalio.Sdk

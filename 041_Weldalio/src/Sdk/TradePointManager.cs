@@ -13,7 +13,6 @@ using Weldalio.Table.BaseModel.DataModel;
 using Weldalio.Table.Interface;
 using Weldalio.Table.Model;
 using Weldalio.Table.Service;
-using Weldalio.UnifiedControl.Sdk;
 using Weldalio.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Weldalio.Table.Core.Rendering.Engine.Cell;
-using Weldalio.UnifiedControl.Sdk.UIComponent;
 
 namespace Weldalio.Table.ComparisonTable
 {

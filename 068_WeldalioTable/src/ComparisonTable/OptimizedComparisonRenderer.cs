@@ -1,7 +1,6 @@
 using Weldalio.Table.Core.OptimizedRendering;
 using Weldalio.Table.Core.Rendering.Engine.Cell;
 using Weldalio.UI;
-using Weldalio.UnifiedControl.Sdk.UIComponent;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

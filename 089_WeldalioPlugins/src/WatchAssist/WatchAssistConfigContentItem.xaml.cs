@@ -8,7 +8,6 @@ using Weldalio.Sdk.Apm;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.UnifiedControl.Sdk;
 using Weldalio.Util;
 using Weldalio.Widgets;
 using Weldalio.Widgets.NewElfKeyBoard;

@@ -4,7 +4,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.LocalUI.ComponentDock;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Extension;
 using Weldalio.Sdk.NewProtocol;

@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.UnifiedControl;
 using Weldalio.Util;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
-using Weldalio.UnifiedControl;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;

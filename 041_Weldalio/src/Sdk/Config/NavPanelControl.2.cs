@@ -7,7 +7,6 @@ using Weldalio.Sdk.ModuleModel.LumiPrimary;
 using Weldalio.SimpleCharting;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UnifiedControl;
 using WeldalioContextHelper;
 using Microsoft.Scripting.Utils;
 using System;

@@ -47,7 +47,6 @@ using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Visual;
 using Weldalio.Sdk.ModuleModel.SortModel;
-using Weldalio.UIComponent;
 
 namespace Weldalio.Sdk.Datas
 {

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Threading;
 using System.Net.Http;
 using Microsoft.Win32;
-using Weldalio.Resource;
 using System.Text.Json;
 using Weldalio.Table;
 using Weldalio.Sdk;

@@ -8,11 +8,9 @@ using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Table;
 using static Weldalio.UI.Theme;
-using Weldalio.UnifiedControl.Sdk;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static Weldalio.UnifiedControl.Sdk.Managers.PlatformManager;
 
 namespace Weldalio.Sdk.ModuleModel
 {

@@ -17,7 +17,6 @@ using Weldalio.UGD.Application.Contracts.Dto.WarnPush;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.UnifiedControl.Sdk;
 using Fonts = Weldalio.UI.Theme.Fonts;
 
 namespace Weldalio.Sdk.StockWarn

@@ -28,7 +28,6 @@ using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.UnifiedControl;
 using Weldalio.Util;
 using Weldalio.Util.VirtulAccount;
 using System;

@@ -2,8 +2,6 @@ using Weldalio;
 using Weldalio.Core;
 using Weldalio.SimpleCharting;
 using Weldalio.Table;
-using Weldalio.UnifiedControl.Sdk;
-using Weldalio.UIComponent;
 using Weldalio.Util;
 using Weldalio.WebSqlite;
 using System.Text.Json;

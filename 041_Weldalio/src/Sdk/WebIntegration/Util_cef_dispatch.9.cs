@@ -7,8 +7,6 @@ using Microsoft.Win32;
 using Weldalio.Core.Protocols;
 using System.Net.Http;
 using Weldalio.UI.Controls;
-using Weldalio.UnifiedControl.Controls;
-using Weldalio.UnifiedControl.Interface;
 using Weldalio.Core.DataModel;
 using Weldalio.UI.Controls.IndexConfig;
 using System;

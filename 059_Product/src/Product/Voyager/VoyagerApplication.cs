@@ -19,7 +19,6 @@ using Weldalio.Tool;
 using Weldalio.UI;
 using Weldalio.UI.Theming;
 using Weldalio.UI.Theming.JsonThemeProject;
-using Weldalio.UIComponent;
 using Weldalio.Util;
 using Weldalio.Widgets;
 using PrefabComponent;

@@ -1,6 +1,5 @@
 using System;
 using Weldalio.Core.DataModel;
-using Weldalio.UnifiedControl.Sdk.Controls;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Core;
 using Weldalio.Context;

@@ -8,7 +8,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UnifiedControl.Sdk;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -2,7 +2,6 @@ using Weldalio.DataVisualization.Interface;
 using Weldalio.Resource.Cursors;
 using Weldalio.Sdk;
 using Weldalio.Sdk.WebIntegration;
-using Weldalio.UnifiedControl.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;

@@ -17,8 +17,6 @@ using Weldalio.DataModel.Business;
 using Weldalio.DrawLineLib;
 using Weldalio.Sdk;
 using Weldalio.Sdk.FuturePro;
-using Weldalio.UnifiedControl.Sdk.Chart;
-using Weldalio.UnifiedControl.Sdk.Chart.Dynamic;
 using Weldalio.Util;
 
 namespace Weldalio.DataVisualization.Component

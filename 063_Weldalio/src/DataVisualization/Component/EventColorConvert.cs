@@ -7,7 +7,6 @@ using System.Windows.Media;
 using System.Windows.Controls.Primitives;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UIComponent;
 using Weldalio.Util;
 using System.Windows.Media.Effects;
 

@@ -7,7 +7,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Common;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UnifiedControl.Sdk;
 using Weldalio.Sdk.Tip;
 using Weldalio.Util;
 using Weldalio.ContextImpl;

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.UnifiedControl.Sdk;
 using Weldalio.DataModel.Business;
 
 namespace Weldalio.DataVisualization.Component

@@ -15,7 +15,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UIComponent;
 using Weldalio.Util;
 using Newtonsoft.Json;
 

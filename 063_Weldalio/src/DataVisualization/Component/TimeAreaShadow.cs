@@ -7,8 +7,6 @@ namespace Weldalio.DataVisualization.Component {
     using Weldalio.Core;
     using Weldalio.DataVisualization.Interface;
     using Weldalio.Sdk;
-    using Weldalio.UIComponent;
-    using Weldalio.UnifiedControl.Sdk;
 
     ///<summary>
     ///交易时间域覆盖

@@ -18,7 +18,6 @@ using Weldalio.SimpleCharting.DrawingTools;
 using System.Runtime.InteropServices;
 using Weldalio.Core.Utils;
 using Weldalio.Table.Gmsd;
-using Weldalio.UnifiedControl.Sdk.UserNotice;
 using System.CodeDom;
 using Weldalio.DataModel.Business;
 using System.Dynamic;

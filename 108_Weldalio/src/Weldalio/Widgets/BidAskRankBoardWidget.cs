@@ -14,7 +14,6 @@ using Weldalio.Datas;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.LocalUI.Dialog;
 using Weldalio.Sdk;
 using Weldalio.Sdk.controls.Rank;
 using Weldalio.Sdk.ModuleModel;

@@ -3,7 +3,6 @@ using System.Windows;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
-using Weldalio.UnifiedControl.Sdk;
 using Weldalio.Widgets.Common;
 using Weldalio.Widgets.Main;
 using Weldalio.Widgets.Setting;

@@ -1,4 +1,3 @@
-using Weldalio.UnifiedControl.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using Weldalio.UI;

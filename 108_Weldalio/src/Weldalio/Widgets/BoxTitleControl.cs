@@ -1,5 +1,4 @@
 using Weldalio.MoniterClient;
-using Weldalio.Resource;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using System.Xml.Serialization;
@@ -10,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
-using Weldalio.Resource.ModuleResource;
 using Weldalio.UI.Meta;
 
 namespace Weldalio.Widgets

@@ -14,7 +14,6 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio.UI.Theming;
-using Weldalio.UnifiedControl.Sdk.Widget;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -11,8 +11,6 @@ using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization;
 using Weldalio.DataVisualization.Component.chart;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.LocalUI;
-using Weldalio.LocalUI.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Config;

@@ -7,7 +7,6 @@ using Weldalio.DataVisualization.XAxis.DateTime;
 using Weldalio.Layout;
 using Weldalio.Layout.Docking;
 using Weldalio.Misc;
-using Weldalio.Resource;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Panels;

@@ -5,8 +5,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Datas;
-using Weldalio.UIComponent.Menu;
-using Weldalio.UIComponent.ViewModels;
 using Weldalio.Widgets.Dialogs;
 using Weldalio.Widgets.WeldalioTable;
 using Weldalio.Widgets.Models;

@@ -4,7 +4,6 @@ using System.Xml.Serialization;
 using Weldalio.Core;
 using Weldalio.Core.Extensions;
 using Weldalio.Core.Interfaces;
-using Weldalio.UnifiedControl;
 
 namespace Weldalio.Widgets
 {

@@ -24,7 +24,6 @@ using Weldalio.UI.Modularization;
 using static Weldalio.UI.Theme;
 using Weldalio.UI.Theme.Cn;
 using Weldalio.UI.Theme.En;
-using Weldalio.UnifiedControl.Sdk;
 using Weldalio.Widgets.Utility;
 using Microsoft.Expression.Drawing;
 using System;

@@ -41,8 +41,6 @@ using Weldalio.Sdk.StockNameQuery;
 using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
-using Weldalio.UnifiedControl.Model;
-using Weldalio.UnifiedControl.Model.DataSource;
 using Weldalio.Util;
 using Newtonsoft.Json.Linq;
 using static Weldalio.Sdk.NewProtocol;

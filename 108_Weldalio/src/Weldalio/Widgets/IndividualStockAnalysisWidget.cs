@@ -14,7 +14,6 @@ using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.EventAggragetor.Abstraction;
-using Weldalio.LocalUI.Util;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Api;
 using Weldalio.Sdk.Apm;

@@ -5,7 +5,6 @@ using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.DataModel.Structs;
 using Weldalio.Core.Protocols;
 using Weldalio.Criticize;
-using Weldalio.Resource.FlowData;
 using Weldalio.Sdk;
 using Weldalio.Sdk.CLR;
 using Weldalio.Sdk.CLR.Plugin.Enumeration;

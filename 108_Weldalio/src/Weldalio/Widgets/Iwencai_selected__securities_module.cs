@@ -7,7 +7,6 @@ using Weldalio.Sdk.Components.Controls;
 using Weldalio.Sdk.Components;
 using Weldalio.Sdk.Scene;
 using Window = Weldalio.Sdk.Components.Controls.Window;
-using Weldalio.Resource;  
 using HOP.SDK.Localization;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;

@@ -15,8 +15,6 @@ using Weldalio.Adv;
 using Weldalio.Api.Quotes;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Localization.Resources;
-using Weldalio.Resource;
-using Weldalio.Resource.Fonts;
 using Weldalio.Sdk.Components;
 using Weldalio.Sdk.Components.Controls;
 using Weldalio.Sdk.Components.Controls.Convert;

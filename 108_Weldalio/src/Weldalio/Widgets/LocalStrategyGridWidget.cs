@@ -1,7 +1,6 @@
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
-using Weldalio.Resource;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Table.BaseModel;

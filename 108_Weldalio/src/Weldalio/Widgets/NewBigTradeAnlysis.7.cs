@@ -18,7 +18,6 @@ using Weldalio.Sdk.Quote.Enumeration;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.UnifiedControl.Sdk;
 using WeldalioWarnSdk;
 using System.Windows.Controls.DataVisualization;
 using System.Windows.Controls.DataVisualization.Charting;

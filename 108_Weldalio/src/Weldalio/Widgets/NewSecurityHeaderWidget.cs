@@ -24,7 +24,6 @@ using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio.Table.BaseModel;
-using Weldalio.UnifiedControl.Sdk.Model.SplitChart;
 using Microsoft.Scripting.Utils;
 using System;
 using System.Collections.Generic;

@@ -7,7 +7,6 @@ using Weldalio.Core;
 using Weldalio.Sdk.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio.UI;
-using Weldalio.UIComponent.UIControls.Components;
 
 
 /*

@@ -14,8 +14,6 @@ using Weldalio.Sdk.NewProtocol.DataCenter;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UIComponent.ActivateExsample;
-using Weldalio.UIComponent.ActivateFunction.StockAlert;
 using Weldalio.Widgets.WeldalioPortal;
 using trade_commands = Weldalio.Sdk.trade_commands;
 

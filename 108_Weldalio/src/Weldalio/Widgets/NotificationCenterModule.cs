@@ -1,7 +1,6 @@
 using Weldalio.Context;
 using Weldalio.Resources.String;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.UIComponent;
 using Weldalio.Widgets;
 
 namespace Weldalio.Widgets

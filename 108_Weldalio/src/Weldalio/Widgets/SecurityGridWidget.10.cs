@@ -39,8 +39,6 @@ using Weldalio.Sdk.Interface;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
-using Weldalio.UnifiedControl.Sdk;
-using Weldalio.UnifiedControl.Sdk.Controls;
 using Weldalio.Util;
 using Garnonex.UIComponent;
 using Garnonex.UIComponent.Base;

@@ -17,7 +17,6 @@ using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Table;
 using Weldalio.Table.BaseModel;
-using Weldalio.UIComponent;
 using Weldalio.Context;
 using Microsoft.Scripting;
 using Weldalio.Context.Interface;

@@ -33,10 +33,8 @@ using Weldalio.Sdk.TableConfig;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.Core.Protocols;
-using Weldalio.UIComponent;
 using Weldalio.Resource.Cursors;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.UIComponent.Primitives;
 using Weldalio.Sdk.Handler.NewsHandlers;
 using Weldalio.Sdk.StockWarn;
 

@@ -11,7 +11,6 @@ using Weldalio.Sdk.Plugin;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UIComponent;
 using Weldalio.Util;
 using Microsoft.Xaml.Behaviors;
 using Newtonsoft.Json.Linq;

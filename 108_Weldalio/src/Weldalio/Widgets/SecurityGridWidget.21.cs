@@ -29,7 +29,6 @@ using Weldalio.DataModel.Business;
 using Weldalio.DataModel.Quote;
 using Weldalio.DataModel.Quote.Block;
 using Weldalio.Dotnet.Interface2;
-using Weldalio.LocalUI;
 using Weldalio.Resource.Cursors;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ActionProtocol;

@@ -30,8 +30,6 @@ using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.UnifiedControl.DataGridColumn;
-using Weldalio.UnifiedControl.Prefab.Popup;
 using Weldalio.Windows.Controls;
 using MyStockEvents.Events;
 using Microsoft.Scripting.Utils;

@@ -5,8 +5,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using static Weldalio.DataModel.Business.Blocks;
 using Weldalio.DataModel.Core;
-using Weldalio.Resource.Languages;
-using Weldalio.Resource.Languages.UIText;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

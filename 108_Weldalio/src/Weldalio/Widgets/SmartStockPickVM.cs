@@ -31,7 +31,6 @@ using Weldalio.Core.Interfaces.DataAccess.Business;
 using Weldalio.Widgets.HttpModel;
 using Weldalio.Sdk;
 using Weldalio.Widgets;
-using Weldalio.UnifiedControl.Sdk.Utils;
 using Garnonex.Prefabs.PrefabLibrary;
 using Weldalio.Core.Interfaces.DataAccess;
 using System.Collections;
@@ -45,8 +44,6 @@ using Weldalio.LayoutManager.Layout;
 using Weldalio.Context.Interface.Manager.Interface;
 using Weldalio.Layout.BaseModel;
 using Model.Sort;
-using Weldalio.UIComponent.General;
-using Weldalio.LocalUI.SimpleChartVirtual.Core.VirtualStackPanel;
 using System.Windows.Controls;
 using Weldalio.Api.Quotes;
 

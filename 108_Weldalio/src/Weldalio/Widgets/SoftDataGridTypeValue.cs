@@ -4,7 +4,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.Table.BaseModel;
-using Weldalio.Resource.Language;
 using Weldalio.Table;
 
 namespace Weldalio.Widgets

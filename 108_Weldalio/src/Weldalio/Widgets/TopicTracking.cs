@@ -8,7 +8,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Util;
 using Weldalio.Context;
-using Weldalio.UnifiedControl.Sdk;
 using System.Windows.Controls;
 using System.Threading.Tasks;
 using System.Windows;

@@ -14,7 +14,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel.Extensions;
 using Weldalio.Sdk.UI.Widgets.Control.Extend;
 using Weldalio.UI;
-using Weldalio.UIComponent;
 using Newtonsoft.Json.Linq;
 
 namespace Weldalio.Widgets

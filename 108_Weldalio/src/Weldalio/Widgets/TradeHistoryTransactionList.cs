@@ -1,8 +1,5 @@
 using Weldalio.Api.Quotes;
 using Weldalio.DataModel.Business;
-using Weldalio.LocalUI;
-using Weldalio.UIComponent;
-using Weldalio.UnifiedControl.Sdk;
 using System.Windows.Controls;
 
 namespace Weldalio.Widgets

@@ -33,8 +33,6 @@ using Weldalio.EventHandlerRuleManage;
 using Weldalio.Framework.Internal;
 using Weldalio.LayoutManager;
 using Weldalio.LayoutManager.DataModel;
-using Weldalio.LocalUI;
-using Weldalio.LocalUI.SnippetLibrary;
 using Weldalio.NewsReport.DataModels;
 using Weldalio.Sdk;
 using Weldalio.Sdk.GobauClient;

@@ -4,7 +4,6 @@ using Weldalio.Sdk.SubscriptionModel;
 using System.Windows;
 using System.Windows.Threading;
 using Weldalio.Api.Quotes;
-using Weldalio.UIComponent.Controls;
 using Weldalio.UI;
 
 namespace Weldalio.Widgets

@@ -14,16 +14,9 @@ using Weldalio.Sdk.DataStructureService;
 using Weldalio.Context;
 using Weldalio.Context.Interface;
 
-using Weldalio.UIComponent;
 using Weldalio.DataModel.Business;
 using Weldalio.Core.Protocols;
 
-using Weldalio.UIComponent.Adapter;
-using Weldalio.UIComponent.StockSelector;
-using Weldalio.UIComponent.ContextTip;
-using Weldalio.UIComponent.DatePerioder;
-using Weldalio.Resource;
-using Weldalio.LocalUI;
 using Weldalio.Sdk.Apm;
 using System.Windows;
 using Weldalio.Core.DataModel;

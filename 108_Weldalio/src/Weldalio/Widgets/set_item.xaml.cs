@@ -1,10 +1,8 @@
 using Weldalio.Sdk;
 using Weldalio.Context.Misc;
 using Weldalio.Core;
-using Weldalio.Resource.Spell;
 using Weldalio.Security;
 using Weldalio.UI.Controls;
-using Weldalio.UIComponent;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -6,7 +6,6 @@ using Weldalio.Core.Trade;
 using Weldalio.DataModel;
 using Weldalio.LayoutManager;
 using Weldalio.LayoutManager.Interface;
-using Weldalio.LocalUI;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets.Templates;

@@ -11,7 +11,6 @@ using Weldalio.Sdk.WeldalioJalsavan;
 using Weldalio.Sdk.QuoteAPI;
 using Weldalio.TablePack.Resource.Style;
 using Weldalio.UI;
-using Weldalio.UIComponents.Chart;
 using Weldalio.Widgets.Analysis.Piplines;
 using Weldalio.Widgets.DataModel.BusinessModel.Quote;
 using Weldalio.Widgets.SeriesPacks;

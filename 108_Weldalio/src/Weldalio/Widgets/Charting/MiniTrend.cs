@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Media;
 using Weldalio.Widgets.Analysis.Piplines;
 using Weldalio.Widgets.SeriesPacks;
-using Weldalio.Resource.Strings;
 using GalvoLin;
 using GalvoLin.Abstractions;
 using GalvoLin.Charting;

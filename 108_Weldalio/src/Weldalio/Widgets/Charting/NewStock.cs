@@ -7,7 +7,6 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.Widgets.Analysis.Piplines;
 using Weldalio.Widgets.SeriesPacks;
-using Weldalio.Resource.Strings;
 using GalvoLin;
 using GalvoLin.Abstractions;
 using GalvoLin.Charting;

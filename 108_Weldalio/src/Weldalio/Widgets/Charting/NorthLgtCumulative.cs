@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using Weldalio.Widgets.Analysis.Piplines;
 using Weldalio.Widgets.SeriesPacks;
-using Weldalio.Resource.Strings;
 using GalvoLin;
 using GalvoLin.Abstractions;
 using GalvoLin.Charting;

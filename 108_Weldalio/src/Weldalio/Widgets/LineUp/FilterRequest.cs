@@ -3,7 +3,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Delegate;
 using Weldalio.Sdk.LineUp;
 using Weldalio.UI;
-using Weldalio.UIComponent;
 using Weldalio.Util;
 using System.Collections.Generic;
 using System.Text.Encodings.Web;

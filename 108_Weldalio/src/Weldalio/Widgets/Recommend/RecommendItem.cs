@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.DataModel.Business;
-using Weldalio.Resource.Languages;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Images;

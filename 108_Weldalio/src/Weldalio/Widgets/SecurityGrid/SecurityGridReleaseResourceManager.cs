@@ -1,4 +1,3 @@
-using Weldalio.Resource;
 using Weldalio.Sdk;
 using Weldalio.Widgets.Recommend;
 using Weldalio.Widgets.StarSkyChart;

@@ -15,7 +15,6 @@ using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Controls;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
-using Weldalio.UnifiedControl.Sdk;
 using Weldalio.Util;
 using Newtonsoft.Json;
 using Style = System.Windows.Style;

@@ -5,7 +5,6 @@ using Weldalio.Indicator;
 using Weldalio.Sdk.HttpSocketService;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Util;
-using Weldalio.UIComponent;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Linq;

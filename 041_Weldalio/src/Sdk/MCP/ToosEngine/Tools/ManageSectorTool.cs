@@ -3,7 +3,6 @@ using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.StockNameQuery;
-using Weldalio.UnifiedControl.Sdk;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

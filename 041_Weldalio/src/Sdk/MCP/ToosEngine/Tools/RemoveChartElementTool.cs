@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 
-using Weldalio.UIComponent.Managed;
 using System.Threading.Tasks;
 using System.Windows;
 

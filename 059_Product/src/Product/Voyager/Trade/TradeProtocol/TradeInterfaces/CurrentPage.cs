@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.UIComponent;
 using Weldalio.NanoApps.LayoutObject.Widgets;
 using Weldalio.NanoApps.LegacyPages;
 using Weldalio.NanoApps.LayoutObject.WidgetInvokeProtocol.Implements;
