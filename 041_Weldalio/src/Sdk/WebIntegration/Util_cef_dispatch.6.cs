@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using CefSharp;
-using Weldalio.Api.Web.LoQueries;
 using Weldalio.Context;
 using Weldalio.ContextImpl;
 using Weldalio.Core;

@@ -2,13 +2,11 @@ using Weldalio.Context;
 using Syleren.Identity.Client;
 using System;
 using System.Linq;
-using Weldalio.Api.Web;
 using Weldalio.ContextImpl;
 using Weldalio.Util;
 using System.Windows;
 using Weldalio.Core.Data;
 using Newtonsoft.Json;
-using Weldalio.Core.Config;
 
 namespace Weldalio.Sdk.WebIntegration
 {
