@@ -11,14 +11,11 @@ using System.Windows.Media;
 using Flight.Base;
 using Jalsavan.Sdk;
 using Weldalio.Core;
-using Weldalio.Core.Forwarding;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
-using Weldalio.UI.Converters;
-using Weldalio.UI.Modules.Common;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;
 
@@ -264,6 +261,8 @@ namespace Weldalio.CompositeControl.OptionControl
         }
 
         public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
+        private Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> _hotKeyGlobalHandleDic;
+        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get => _hotKeyGlobalHandleDic ??= HotKeyActions.Route(() => PreviewKeyDownAction); set => _hotKeyGlobalHandleDic = value; }
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
 
         public OptionChainCtl(bool isSecurityTradeEnable)

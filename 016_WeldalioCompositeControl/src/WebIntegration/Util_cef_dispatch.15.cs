@@ -5,7 +5,6 @@ using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
-using Weldalio.Ansy;
 using CefSharp;
 using System.Runtime.CompilerServices;
 
@@ -13,12 +12,7 @@ namespace Weldalio.CompositeControl.WebIntegration
 {
     public partial class Util_cef_dispatch : base_cef_dispatch
     {
-        public override string name => "UtilExternal";
         public override bool isAsync => false;
-        public Util_cef_dispatch(CefWPFBrowser webbrowser) : base(webbrowser)
-        {
-            
-        }
 
         public void setData(object jsion_str)
         {

@@ -181,7 +181,7 @@ namespace Weldalio.DataVisualization.Component
         private void InitConfig()
         {
             if (Singleton<IndicatorParamterManager>.GetInstance()
-                .GetIndicatorConfigParamtersByKey(indictorskeys.TrendDelegatePack, Periods.trend,
+                .GetIndicatorConfigParamtersByKey(IndicatorKeys.TrendDelegatePack, Periods.trend,
                     out var indicatorConfigParametersInfo, false))
             {
                 var configIndicatorParamter = indicatorConfigParametersInfo

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Media;
-using Weldalio.DrawLineTool.Business;
 using Weldalio.Interface;
 using static Weldalio.UI.Theme;
 using Weldalio.UI;

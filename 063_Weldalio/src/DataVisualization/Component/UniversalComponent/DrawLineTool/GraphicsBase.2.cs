@@ -1,5 +1,3 @@
-using Weldalio.DataVisualization.UIConfig;
-using Weldalio.DrawLineLib.JsonModel;
 using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using System;
@@ -7,7 +5,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using static Weldalio.DataVisualization.Component.ChartInterface;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 {
