@@ -11,7 +11,7 @@ namespace Product.B2B
     {
         public static void RegistPluguins()
         {
-            PluginHelps.RegistPluguins(B2BpluginDirectors);
+            PluginInfoFactory.RegistPluguin(B2BpluginDirectors);
         }
 
         /// <summary>

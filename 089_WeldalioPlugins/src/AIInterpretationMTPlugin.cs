@@ -1,10 +1,6 @@
-using Weldalio.DataVisualization.Business;
-using Weldalio.DataVisualization.Component.Model.DataModel;
-using Weldalio.DataVisualization.Component.Model.UIModel;
 using Weldalio.Plugin.Interface;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.UIComponent;
 using PrefabComponent.UI;
 using System;
 using System.Collections.Concurrent;

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Input;
 using Weldalio.Context;
 using Weldalio.Core;
-using Weldalio.Core.Common.ChannelService;
 using Weldalio.LayoutManager.Model;
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugin.Settings;
@@ -14,7 +13,6 @@ using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 using System.Windows.Controls;
-using Weldalio.Sdk.CrossCloudService;
 
 namespace Weldalio.Plugins
 {

@@ -1,4 +1,3 @@
-using Weldalio.DataVisualization.Model;
 
 namespace Weldalio.Plugins
 {

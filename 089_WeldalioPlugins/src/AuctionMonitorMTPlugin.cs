@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Weldalio.Plugin.Interface;
-using Weldalio.Base.Widgets;
 using System.Windows.Input;
 using System.Windows;
 using System.Windows.Documents;
@@ -10,11 +9,9 @@ using System.Windows.Xps.Packaging;
 using System.Windows.Controls;
 
 using Weldalio.Sdk;
-using Weldalio.BaseModel;
 using Weldalio.Widgets;
 using Weldalio.Core;
 using Weldalio.DataModel;
-using Weldalio.UI.MessageBox;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Util;
 

@@ -3,7 +3,6 @@ using Weldalio.DataModel.Business;
 using Weldalio.Plugins;
 using Weldalio.Sdk;
 using Weldalio.Sdk.@global;
-using Weldalio.Sdk.DesignModel;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

@@ -2,7 +2,6 @@ using System;
 using Weldalio.Core;
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugin.Settings;
-using Weldalio.Plugin.Template;
 using Weldalio.UI.Controls;
 using System.Windows.Controls;
 using System.Windows;

@@ -6,7 +6,6 @@ namespace Weldalio.Plugins
     using System.Windows;
     using System.Windows.Controls;
     using System.Xml.Serialization;
-    using Weldalio.Api.Interface;
     using Weldalio.Core;
     using Weldalio.Core.Common;
     using Weldalio.Context;
@@ -16,7 +15,6 @@ namespace Weldalio.Plugins
     using Weldalio.Sdk;
     using Weldalio.Sdk.Config;
     using WeldalioContextHelper = Weldalio.Sdk.WeldalioContextHelper;
-    using Weldalio.Core.Converter;
 
     /// <summary>
     /// Hosts a layout toolbar in the title bar and a grid of sector lists as content, and forwards

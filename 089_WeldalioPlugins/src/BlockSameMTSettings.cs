@@ -2,23 +2,16 @@ using System;
 using System.Windows;
 
 using Weldalio.Sdk;
-using Weldalio.UI.Styles;
-using Weldalio.BaseModel;
 
 using Weldalio.Widgets;
-using Weldalio.UnifiedControl.Sdk;
-using Weldalio.UnifiedControl.Implement;
-using Weldalio.UnifiedControl.Model;
 using Weldalio.Plugin.Settings;
 using Weldalio.Plugin.Interface;
 using Weldalio.Util;
 
 using System.Xml.Serialization;
 
-using Weldalio.Sdk.ProtocolServer;
 
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.BaseUIControl;
 using PrefabComponent.Plugin.Interface;
 
 namespace Weldalio.Plugins

@@ -1,7 +1,6 @@
 using Weldalio.Sdk;
 using OxyPlot.Axes;
 using OxyPlot.Series;
-using PrefabComponent.Prefab.Component;
 using System;
 using System.Collections.Generic;
 using System.Linq;

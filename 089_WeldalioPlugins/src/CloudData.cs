@@ -1,15 +1,6 @@
-using Weldalio.Common.CommonDataSource;
-using Weldalio.Converters.Json;
-using Weldalio.Api.DataModel;
-using Weldalio.Api.Functions;
 using Weldalio.DataVisualization;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.Generic;
 using Weldalio.Plugin;
-using Weldalio.PluginManager;
-using Weldalio.Script.BasicType;
-using Weldalio.Script.BasicType.WeldalioIndex;
-using Weldalio.Widgets.Controls;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System.Net.Http;
@@ -19,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Weldalio.Plugins;
 using Weldalio.Core.Common;
-using Weldalio.DataVisualization.DataSourceProvider;
 
 namespace Weldalio.Plugins
 {

@@ -1,5 +1,4 @@
 using Weldalio.Context.Interface.MCP;
-using Weldalio.Service;
 using Weldalio.Util;
 using Newtonsoft.Json.Linq;
 using PrefabComponent.Plugin.Interface;

@@ -1,5 +1,4 @@
 using Weldalio.Plugin.Interface;
-using Weldalio.UnifiedControl.Sdk.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;

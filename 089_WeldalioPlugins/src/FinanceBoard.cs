@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Data;
 using Weldalio.DataModel;
 using Weldalio.Plugin;
 using Weldalio.Plugin.Interface;
@@ -8,8 +7,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Converters;
-using WeldalioX;
 using PrefabComponent.Interfaces;
 using System;
 using System.Collections.Generic;

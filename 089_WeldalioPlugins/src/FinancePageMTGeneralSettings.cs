@@ -1,5 +1,4 @@
 using Weldalio.UI.Controls;
-using Weldalio.Widgets.Settings;
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugin.Settings;
 

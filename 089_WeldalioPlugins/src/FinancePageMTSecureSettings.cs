@@ -1,6 +1,5 @@
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.Widgets.Settings;
 using Weldalio.Plugin.Settings;
 
 namespace Weldalio.Plugins

@@ -1,13 +1,9 @@
 using Weldalio.Core;
-using Weldalio.DataVisualization.Model;
-using Weldalio.DataVisualization.ModelBase;
-using Weldalio.DataVisualization.Utils;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.UI.Theme.Manager;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

@@ -14,7 +14,6 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio.Widgets;
-using Weldalio.Widgets.Level2Window;
 using System;
 using System.Collections.Generic;
 using System.Linq;

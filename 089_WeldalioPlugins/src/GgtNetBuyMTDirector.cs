@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
 using PrefabComponent;
-using GgtNetBuy.Views;
 using Weldalio.Plugin.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

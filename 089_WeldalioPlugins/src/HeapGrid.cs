@@ -9,7 +9,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Biz.Request;
 using Weldalio.Sdk.DataApi;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Setting;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;

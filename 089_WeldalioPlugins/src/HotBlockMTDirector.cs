@@ -1,6 +1,5 @@
 using System;
 using Weldalio.Plugin.Interface;
-using Weldalio.Sdk.Menu;
 using Weldalio.UI.Controls;
 
 namespace Weldalio.Plugins

@@ -7,8 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Weldalio.Sdk.Activity;
-using Weldalio.Sdk.NewProtocol;
 
 namespace Weldalio.Plugins
 {

@@ -1,12 +1,8 @@
-using Weldalio.DataVisualization.Business;
-using Weldalio.DataVisualization.Component.Model.DataModel;
-using Weldalio.DataVisualization.Component.Model.UIModel;
 using Weldalio.Plugin.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.UIComponent;
 using PrefabComponent.Business;
 using PrefabComponent.UI;
 using System;

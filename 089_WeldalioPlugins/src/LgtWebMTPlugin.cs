@@ -3,21 +3,14 @@ using Weldalio.Context;
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugin.Settings;
 using Weldalio.UI;
-using Weldalio.LayoutManager.Core;
-using Weldalio.UI.Core;
-using Weldalio.UI.Notifications;
 using Weldalio.Core.Common;
 using Weldalio.UGC;
-using Weldalio.UGC.DTO;
-using Weldalio.UGC.Core;
 using Weldalio.UI.Controls;
 using System.Windows.Controls;
 using Weldalio.Widgets;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
-using Weldalio.UGC.DTO.Navigation;
 using Weldalio.DataModel.Business;
-using Weldalio.ApiAIDC;
 
 namespace Weldalio.Plugins
 {

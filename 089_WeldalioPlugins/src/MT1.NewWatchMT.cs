@@ -7,8 +7,6 @@ using System.Windows.Controls;
 using Weldalio.LayoutManager.Interface;
 using Weldalio.Plugin.Interface;
 using Weldalio.UI.Controls;
-using Weldalio.Sdk.Patchs;
-using Weldalio.UI.Core;
 using Weldalio.Util;
 using System.Windows;
 using Weldalio.Plugin.Settings;
@@ -17,12 +15,8 @@ using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Patchs.Misc;
-using Weldalio.Sdk.Widgets;
 using Weldalio.UI;
-using Weldalio.UGC.Client;
 using Weldalio.UGC.Service;
-using Weldalio.Common.Context;
 
 
 

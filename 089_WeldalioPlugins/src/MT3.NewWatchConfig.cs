@@ -5,10 +5,7 @@ using Weldalio.LayoutManager.Interface;
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugin.Settings;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Patchs;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Core;
-using Weldalio.UI.Core.Event;
 using System.Windows;
 
 #endregion

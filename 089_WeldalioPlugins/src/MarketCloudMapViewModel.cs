@@ -8,7 +8,6 @@ using System.Windows.Threading;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.EventAggragetor.Abstraction;
-using Weldalio.Plugins.Model;
 using Weldalio.Plugins.ViewModel;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

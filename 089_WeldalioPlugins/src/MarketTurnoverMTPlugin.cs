@@ -1,15 +1,11 @@
 using Weldalio.Context;
 using Weldalio.Context.Interface.MCP;
-using Weldalio.Plugin.Boxing;
 using Weldalio.Plugin.Interface;
-using Weldalio.Plugins.Controls;
 using Weldalio.UI.Controls;
 using Newtonsoft.Json.Linq;
-using MarketTurnover.ViewModels;
 using PrefabComponent.Plugin.Interface;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Weldalio.Plugin.Interface.DataFlow;
 using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.Plugins

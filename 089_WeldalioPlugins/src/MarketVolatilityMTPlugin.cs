@@ -13,7 +13,6 @@ using Weldalio.Sdk.Biz.MainMarket;
 using Weldalio.Sdk.ModuleModel;
 using PrefabComponent;
 using PrefabComponent.Business;
-using PrefabComponent.Util.TradeTime;
 using PrefabComponent.UI;
 using PrefabComponent.ViewModel;
 using static Weldalio.UI.Theme;

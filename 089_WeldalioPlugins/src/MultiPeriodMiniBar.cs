@@ -1,5 +1,4 @@
 using System;
-using MiniChartBarAndSetting.Common;
 using PrefabComponent.UI;
 using System.Windows.Controls;
 using Weldalio.Sdk;
@@ -13,7 +12,6 @@ using System.Collections.Generic;
 using Weldalio.DataVisualization.Interface;
 using System.Windows;
 using Weldalio.Common;
-using PrefabComponent.ModuleModel;
 using Weldalio.DataModel.Business;
 using Weldalio.Context;
 using static Weldalio.Sdk.Loader;

@@ -20,10 +20,8 @@ using Weldalio.Context.Interface.MCP;
 using System.Text.Json.Nodes;
 using Weldalio.Widgets.BidAskBoard;
 using Weldalio.Widgets;
-using Weldalio.Core.User;
 using System.Linq;
 using Weldalio.UGC.Service;
-using DrawLineLib;
 using Weldalio.LayoutManager.Interface;
 using Weldalio.Table.BaseModel;
 

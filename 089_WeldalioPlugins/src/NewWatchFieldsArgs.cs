@@ -1,5 +1,4 @@
 using Weldalio.Plugin.Interface;
-using Weldalio.Util.Interface;
 
 using System;
 using System.Collections.Generic;

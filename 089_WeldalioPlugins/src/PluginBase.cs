@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.UIComponent.Controls;
 
 namespace Weldalio.Plugins
 {

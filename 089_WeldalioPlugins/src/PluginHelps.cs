@@ -46,7 +46,7 @@ namespace Weldalio.Plugins
                 List<PluginDirectorBase> sPlguinDirectors = new();
                 try
                 {
-                    string targerAssemblyName = "Weldalio.Plugins";
+                    string targerAssemblyName = "Weldalio";
                     // Only assemblies already loaded into the AppDomain are searched, matched by
                     // name ignoring case. Abstract types and interfaces are filtered out because
                     // Activator cannot instantiate them.

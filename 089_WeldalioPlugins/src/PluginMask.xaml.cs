@@ -1,5 +1,4 @@
 using Weldalio.Core.Auth.V1;
-using Weldalio.Sdk.NewProtocol;
 using static Weldalio.UI.Theme;
 using System;
 using System.Windows;

@@ -40,6 +40,20 @@ namespace Weldalio.Plugins
             set { _titleLabel.Content = value; }
         }
 
+        /// <summary>
+        /// The title label, for callers that set its text, key or visibility themselves.
+        /// </summary>
+        public Label TitleLabel => _titleLabel;
+
+        /// <summary>
+        /// The menu that the menu icon opens; null hides the icon (see SetContextMenu).
+        /// </summary>
+        public ContextMenu PluginMenu
+        {
+            get { return _menuLabel.ContextMenu; }
+            set { SetContextMenu(value); }
+        }
+
         public double TitleActualHeight { get { return _titleBarDockPanel.ActualHeight; } }
 
         public double TitleActualWidth { get { return _titleBarDockPanel.ActualWidth; } }
@@ -155,6 +169,22 @@ namespace Weldalio.Plugins
         public void AddTitleBarHeadElement(bool isTitleVisible,params FrameworkElement[] uIElements)
         {
             SetTitleVisible(isTitleVisible);
+            AddTitleBarElement(ElementPosition.Head, uIElements);
+        }
+
+        /// <summary>
+        /// Adds elements left of the menu icon, keeping the title as it is.
+        /// </summary>
+        public void AddTailElements(params FrameworkElement[] uIElements)
+        {
+            AddTitleBarElement(ElementPosition.Tail, uIElements);
+        }
+
+        /// <summary>
+        /// Adds elements after the title, keeping the title as it is.
+        /// </summary>
+        public void AddHeadElements(params FrameworkElement[] uIElements)
+        {
             AddTitleBarElement(ElementPosition.Head, uIElements);
         }
 

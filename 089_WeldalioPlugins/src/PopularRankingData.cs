@@ -3,10 +3,8 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Weldalio.Core;
-using Weldalio.Core.Securities;
 using Weldalio.Core.Helpers;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Common.Extensions;
 
 #endregion
 

@@ -1,6 +1,4 @@
 using Weldalio.Plugin.Settings;
-using Weldalio.Plugin.Settings.Conversion;
-using Weldalio.Plugin.Settings.Attributes;
 
 using Weldalio.Plugin.Interface;
 

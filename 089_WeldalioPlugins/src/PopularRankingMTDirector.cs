@@ -1,7 +1,5 @@
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugin.Settings;
-using Weldalio.Plugin.ViewModel;
-using Weldalio.Plugin.Widgets;
 
 namespace Weldalio.Plugins
 {

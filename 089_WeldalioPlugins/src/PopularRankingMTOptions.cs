@@ -1,12 +1,6 @@
-using DrawingGroup.Component;
 using Weldalio.Common;
 using Weldalio.Core.Common;
-using Weldalio.Core.Interface;
 using Weldalio.Plugin.Settings;
-using Weldalio.Plugin.Settings.Attributes;
-using Weldalio.Plugin.Settings.Conversion;
-using Weldalio.Plugin.Settings.UIDescription;
-using Weldalio.Table.BaseModel.Settings;
 using System.Drawing.Design;
 
 namespace Weldalio.Plugins

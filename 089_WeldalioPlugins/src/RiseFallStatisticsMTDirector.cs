@@ -1,5 +1,4 @@
 using Weldalio.Plugin.Interface;
-using RiseFallStatistics.Views;
 using static Weldalio.UI.Theme;
 using System.Windows.Media;
 using System.Windows.Media.Effects;

@@ -1,12 +1,7 @@
-using Weldalio.DataVisualization.Business;
-using Weldalio.DataVisualization.Component.Model.DataModel;
-using Weldalio.DataVisualization.Component.Model.UIModel;
 using Weldalio.Plugin.Interface;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.UIComponent;
 using PrefabComponent.UI;
-using RiseFallStatistics.Views;
 using System;
 using System.Collections.Concurrent;
 using System.Windows;

@@ -6,7 +6,6 @@ using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.Widget;
 using System;
 using System.Collections.Specialized;
 using System.ComponentModel;

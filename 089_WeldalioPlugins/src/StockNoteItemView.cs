@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using PrefabComponent.Util.Tools.Converter;
 
 namespace Weldalio.Plugins
 {

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Media;
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugin.Settings;
-using Weldalio.UnifiedControl.Sdk.UGC;
 using Weldalio.Context.Interface;
 using Weldalio.Context.Interface.MCP;
 

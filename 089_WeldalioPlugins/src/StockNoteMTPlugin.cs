@@ -3,28 +3,19 @@ using System.ComponentModel;
 using System.Threading.Tasks;
 using System.Windows;
 
-using Weldalio.Cloud.Core;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Common;
-using Weldalio.CorePlugin.Main;
 using Weldalio.Plugin.Interface;
-using Weldalio.Workspace.Sdk.Common;
 using Weldalio.Sdk;
 using Weldalio.Api.Quotes;
 using Weldalio.Core.DataModel;
-using Weldalio.UnifiedControl.Settings;
-using Weldalio.UnifiedControl.Sdk.UGC;
-using Weldalio.UnifiedControl.Sdk.Packages;
-using Weldalio.UnifiedControl.Sdk.Widget;
 using Weldalio.Widgets;
 using Weldalio.Context.Interface;
 using Weldalio.EventAggragetor.Abstraction;
 
-using WeldalioTable.RegistryNames;
 
 using Microsoft.Xaml.Behaviors;
-using Weldalio.Table.Sync;
 using Weldalio.Table;
 using Newtonsoft.Json.Linq;
 using Weldalio.Context.Interface.MCP;

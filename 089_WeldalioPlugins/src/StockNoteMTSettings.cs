@@ -1,6 +1,4 @@
-using Weldalio.Cloud.Core;
 
-using PrefabLibrary;
 
 using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins

@@ -13,7 +13,6 @@ using Weldalio.DataModel.Business;
 using Microsoft.Scripting.Utils;
 using PrefabComponent.Model;
 using PrefabComponent.ViewModel;
-using Weldalio.Widgets.Input;
 using Weldalio.Context;
 
 namespace Weldalio.Plugins

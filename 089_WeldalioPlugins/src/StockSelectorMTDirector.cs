@@ -1,6 +1,5 @@
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugin.Settings;
-using PrefabComponent.Context;
 
 namespace Weldalio.Plugins {
     /// <summary>

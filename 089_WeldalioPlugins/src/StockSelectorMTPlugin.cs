@@ -1,7 +1,5 @@
 using Weldalio.Plugin.Interface;
 using PrefabComponent.Base;
-using PrefabComponent.Components.AigcStockSelector;
-using PrefabComponent.Dialog;
 using PrefabComponent.Plugin.Interface;
 using PrefabComponent.UI;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using Weldalio.DataVisualization.Model;
 using System;
 using System.Collections.Generic;
 

@@ -3,10 +3,6 @@ using Newtonsoft.Json.Linq;
 using PrefabComponent.Base;
 using PrefabComponent.Business;
 using PrefabComponent.Plugin.Interface;
-using PrefabComponent.Util.BusinessTool;
-using PrefabComponent.Util.Tools.Mouse;
-using PrefabComponent.ViewModels;
-using StrengthRating.Views;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -19,8 +15,6 @@ using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins {
     using Weldalio.Context.Interface.MCP;
     using Newtonsoft.Json.Linq;
-    using PrefabComponent.Util;
-    using PrefabComponent.Util.ChartMaker;
     using System.Threading.Tasks;
 
     public class StrengthRatingMTPlugin : MTPluginBase<StrengthRatingMTOptions, StrengthRatingMTGeneralSettings, StrengthRatingMTSecureSettings>, Context.Interface.MCP.IMcpComponentInstance, IMcpGetDataInterface,Context.IClawContext

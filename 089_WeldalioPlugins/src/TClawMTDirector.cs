@@ -1,6 +1,5 @@
 using System;
 using Weldalio.Plugin.Interface;
-using Weldalio.Plugin.PluginManager;
 
 namespace Weldalio.Plugins
 {

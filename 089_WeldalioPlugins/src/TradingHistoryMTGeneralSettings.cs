@@ -1,8 +1,6 @@
 using System.Windows;
-using Weldalio.Util.ParameterConverter;
 using Weldalio.Plugin.Settings;
 using Weldalio.UI.Controls;
-using Weldalio.Plugin.Presets;
 using Weldalio.Util;
 
 using Weldalio.Plugin.Interface;

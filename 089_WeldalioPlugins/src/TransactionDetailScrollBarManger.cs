@@ -1,13 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
-using Weldalio.Base;
 using Weldalio.Plugins;
-using Weldalio.Trading;
-using Weldalio.Plugin.API.Context;
-using Weldalio.UIComponent;
-using Garnonex.Prefab;
-using Garnonex.Prefab.DataObject;
 
 namespace Weldalio.Plugins
 {

@@ -1,6 +1,4 @@
 using Weldalio.Plugin.Interface;
-using Weldalio.Trading;
-using Weldalio.UIComponent;
 using Microsoft.Win32;
 using System;
 

@@ -1,4 +1,3 @@
-using Weldalio.Trading;
 
 using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins

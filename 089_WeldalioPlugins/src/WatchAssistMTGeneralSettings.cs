@@ -1,4 +1,3 @@
-using Weldalio.Sdk.Theme;
 
 using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins

@@ -2,7 +2,6 @@ using Weldalio.Common;
 using Weldalio.Core.Interfaces;
 using Weldalio.Plugin.Settings;
 using Weldalio.Api.Quotes;
-using Weldalio.Util.I18n;
 using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization;
 namespace Weldalio.Plugins

@@ -8,7 +8,6 @@ using Weldalio.Context.Interface.MCP;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.UnifiedMind.App.Helpers;
 using Weldalio.Util;
 
 namespace Weldalio.Plugins

@@ -4,14 +4,8 @@ using System.Windows.Controls;
 using Weldalio.Context;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.DrawLineLib;
-using Weldalio.DrawLineLib.Comtext;
-using Weldalio.DrawLineLib.DrawTools;
-using Weldalio.DrawLineLib.Entity;
 using Weldalio.Plugin.Interface;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewtonUIComponent.Models;
-using Weldalio.Sdk.NewtonUIComponent.UIController;
-using Weldalio.Sdk.NewtonUIComponent.Views.Attach.Grid;
 using Newtonsoft.Json;
 
 namespace Weldalio.Plugins

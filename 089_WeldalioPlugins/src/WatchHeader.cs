@@ -1,7 +1,6 @@
 using Weldalio.Common;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Theme;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System.Windows;

@@ -7,7 +7,6 @@ using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Theme;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Core.Protocols;

@@ -1,10 +1,6 @@
 using Weldalio.Common;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
-using Weldalio.DataModel.Quotes;
-using Weldalio.DataVisualization.Component.Tabbar;
-using Weldalio.DataVisualization.Model;
-using Weldalio.DataVisualization.Utils.Extension;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 

@@ -8,7 +8,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.WebIntegration.CefBrowser;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;

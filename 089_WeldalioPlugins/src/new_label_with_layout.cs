@@ -1,5 +1,4 @@
 using Weldalio.DataVisualization.Component;
-using Weldalio.DataVisualization.Utils;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core;

@@ -1,6 +1,5 @@
 using Weldalio.EventAggragetor;
 using Weldalio.EventAggragetor.Abstraction;
-using Weldalio.Plugins.Model;
 using Weldalio.Sdk;
 
 namespace Weldalio.Plugins.ViewModel

@@ -1,5 +1,4 @@
 using Weldalio.Plugin.Interface;
-using Weldalio.Plugin.Lib;
 
 namespace Weldalio.Plugins.Plugins.HKWoLunMTPlugin
 {

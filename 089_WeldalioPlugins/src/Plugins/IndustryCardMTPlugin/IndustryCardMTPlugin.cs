@@ -1,7 +1,6 @@
 using PrefabComponent.Base;
 using PrefabComponent.Business;
 using PrefabComponent.UI;
-using PrefabComponent.View;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using Weldalio.Plugins.Security;
 using Weldalio.Plugin.Interface;
 
 namespace Weldalio.Plugins.Plugins.TradingStatusMTPlugin

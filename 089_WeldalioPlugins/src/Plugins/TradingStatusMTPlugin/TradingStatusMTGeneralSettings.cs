@@ -2,8 +2,6 @@
 
 using Weldalio.Plugin.Interface;
 using System.Xml.Serialization;
-using Weldalio.final.Base;
-using Weldalio.Utility.Web.Clients;
 
 #endregion
 

@@ -1,5 +1,4 @@
 using System.Xml.Serialization;
-using Weldalio.Plugins.Security;
 
 namespace Weldalio.Plugins.Plugins.TradingStatusMTPlugin
 {
