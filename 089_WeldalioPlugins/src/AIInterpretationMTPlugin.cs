@@ -1,6 +1,3 @@
-using Weldalio.DataVisualization.Business;
-using Weldalio.DataVisualization.Component.Model.DataModel;
-using Weldalio.DataVisualization.Component.Model.UIModel;
 using Weldalio.Plugin.Interface;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;

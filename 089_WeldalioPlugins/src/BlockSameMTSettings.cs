@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 
 using Weldalio.Sdk;
-using Weldalio.UI.Styles;
-using Weldalio.BaseModel;
 
 using Weldalio.Widgets;
 using Weldalio.Plugin.Settings;
@@ -12,10 +10,8 @@ using Weldalio.Util;
 
 using System.Xml.Serialization;
 
-using Weldalio.Sdk.ProtocolServer;
 
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.BaseUIControl;
 using PrefabComponent.Plugin.Interface;
 
 namespace Weldalio.Plugins

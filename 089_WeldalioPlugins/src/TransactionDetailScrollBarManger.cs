@@ -1,12 +1,14 @@
 using System;
 using System.ComponentModel;
 using System.Windows;
-using Weldalio.Base;
 using Weldalio.Plugins;
+<<<<<<< HEAD
 using Weldalio.Trading;
 using Weldalio.Plugin.API.Context;
 using Garnonex.Prefab;
 using Garnonex.Prefab.DataObject;
+=======
+>>>>>>> issue-14
 
 namespace Weldalio.Plugins
 {

@@ -1,5 +1,8 @@
 using Weldalio.Plugin.Interface;
+<<<<<<< HEAD
 using Weldalio.Trading;
+=======
+>>>>>>> issue-14
 using Microsoft.Win32;
 using System;
 

@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Security;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.UI;
