@@ -2,13 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using Weldalio.Plugins;
-<<<<<<< HEAD
-using Weldalio.Trading;
-using Weldalio.Plugin.API.Context;
-using Garnonex.Prefab;
-using Garnonex.Prefab.DataObject;
-=======
->>>>>>> issue-14
 
 namespace Weldalio.Plugins
 {

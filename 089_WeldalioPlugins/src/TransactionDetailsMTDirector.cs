@@ -1,8 +1,4 @@
 using Weldalio.Plugin.Interface;
-<<<<<<< HEAD
-using Weldalio.Trading;
-=======
->>>>>>> issue-14
 using Microsoft.Win32;
 using System;
 
