@@ -1,3 +1,4 @@
+using Weldalio.Api.Quotes.DataModel.Protocols.V4.Realtime;
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
 

@@ -1,3 +1,4 @@
+using Weldalio.Plugins;
 namespace Weldalio.Core.Interfaces.DataAccess.Business
 {
     /// <summary>

@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.Loader;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.AspectProxy
 {
@@ -86,7 +85,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.AspectProxy
             catch (Exception ex)
             {
                 // 插件加载/执行失败写入 Trace.WriteLine
-                Trace.WriteLine($"[BusinessServiceAttribute] 插件加载/执行异常, module={_moduleName} | {ex.Message}");
+                System.Diagnostics.Trace.WriteLine($"[BusinessServiceAttribute] 插件加载/执行异常, module={_moduleName} | {ex.Message}");
             }
         }
     }
