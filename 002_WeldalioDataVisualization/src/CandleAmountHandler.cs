@@ -6,8 +6,6 @@ using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.Core.Data;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Messaging;
-using Weldalio.Core.Messaging.Model;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;

@@ -1,6 +1,5 @@
 using Weldalio.Context;
 using Weldalio.Context.Interface.MCP;
-using Weldalio.Context.LocalUI;
 using Weldalio.Context.Misc;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

@@ -1,5 +1,4 @@
 using Weldalio.Context;
-using Weldalio.Context.Interfaces;
 using Weldalio.Core;
 using Weldalio.Core.Common;
 using Weldalio.Core.DataModel.Runtime.Models;

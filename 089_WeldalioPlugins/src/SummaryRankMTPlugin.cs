@@ -1,5 +1,4 @@
 using Weldalio.Api.Quotes;
-using Weldalio.Context.Interface.Subscribers;
 using Weldalio.Core.DataModel.MTPOSControl;
 using Weldalio.DataModel.Business;
 using Weldalio.LayoutManager.ModuleModel;

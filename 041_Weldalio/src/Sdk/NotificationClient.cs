@@ -1,5 +1,4 @@
 using Domain.Shared.Enum;
-using Weldalio.Context.Interface.Interface;
 using Weldalio.Context.Misc;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;

@@ -8,7 +8,7 @@ namespace Weldalio.Sdk
         /// A shared static hook; any component can overwrite it, and it is null until something
         /// assigns it.
         /// </summary>
-        public static Action<object, Weldalio.Context.Misc.NotifyIncomeArgs> B2BNotifyRceive;
+        public static Action<object, NotifyIncomeArgs> B2BNotifyRceive;
     }
 
     public static class ChinaMarketL2FullHelp

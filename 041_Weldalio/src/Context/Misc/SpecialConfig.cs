@@ -68,12 +68,11 @@ namespace Weldalio.Context.Misc
         }
 
         /// <summary>
-        /// Both names here resolve to the same enum, so the value is returned unchanged; a separate
-        /// enum would need a real mapping at this point.
+        /// The toolkit's enum holds every member of this one under the same name.
         /// </summary>
         private SdkFunctions TranslateFunctions(Functions func)
         {
-            return func;
+            return (SdkFunctions)System.Enum.Parse(typeof(SdkFunctions), func.ToString());
         }
     }
 }

@@ -6,7 +6,6 @@ using System.Windows.Interop;
 using System.IO;
 using Weldalio.Context;
 using Weldalio.Context.Misc;
-using Weldalio.Context.Utils;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Util;
 using Weldalio.Sdk.Util.Native;

@@ -2,7 +2,6 @@ using CefSharp;
 using CefSharp.JavascriptBinding;
 using CefSharp.WinForms;
 using Weldalio.Context;
-using Weldalio.Context.AppDataModel;
 using Weldalio.Core;
 using Weldalio.Core.AppLifeCycleTracker;
 using Weldalio.Core.Common;

@@ -11,7 +11,6 @@ using Weldalio.Indicator.Plugin;
 using Weldalio.Indicator.PluginIndicator;
 using Weldalio.Indicator.ScriptIndicator.ScriptMarketData;
 using Weldalio.Util;
-using Weldalio.Logger;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;

@@ -1,4 +1,3 @@
-using Weldalio.Context.Interface.Pop;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;

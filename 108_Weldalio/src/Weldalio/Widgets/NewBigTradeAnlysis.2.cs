@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Descriptions;
 using Weldalio.Core.Extensions;
-using Weldalio.Core.Messaging;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.StorageV2;
 using Weldalio.DataVisualization;

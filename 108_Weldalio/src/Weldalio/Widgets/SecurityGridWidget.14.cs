@@ -15,7 +15,6 @@ using System.Windows.Threading;
 using Weldalio.Api.Quotes;
 using Weldalio.Context;
 using Weldalio.Context.Interface;
-using Weldalio.Context.Service;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.DataModel.Business;

@@ -1,6 +1,5 @@
 using Weldalio.Api;
 using Weldalio.Context;
-using Weldalio.Context.Common;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Core;
 using Weldalio.Core.Common;

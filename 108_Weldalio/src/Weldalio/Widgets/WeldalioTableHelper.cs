@@ -1,7 +1,6 @@
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Helpers;
-using Weldalio.WeldalioContext;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Config;
 using Weldalio.Sdk.Controls;

@@ -15,7 +15,6 @@ using Weldalio.Core;
 using Weldalio.Core.Common;
 using System.Collections.ObjectModel;
 using Weldalio.Table.BaseModel;
-using Weldalio.Context.SmartStockPick;
 using System.Windows.Threading;
 using Weldalio.Table.iWencai;
 using Weldalio.Sdk;

@@ -13,7 +13,6 @@ using System.Windows.Media;
 using Weldalio.Api.Quotes;
 using Weldalio.Context;
 using Weldalio.Context.Interface;
-using Weldalio.Context.Legacy;
 using Weldalio.Context.View;
 using Weldalio.Context.View.XAML;
 using Weldalio.Core;

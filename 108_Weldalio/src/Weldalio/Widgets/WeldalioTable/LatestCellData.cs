@@ -1,5 +1,4 @@
 using Weldalio.Context;
-using Weldalio.Context.Attributes;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
