@@ -42,7 +42,7 @@ namespace Weldalio.Core.Trace
                 {
                     ServerIp = serverIp,
                     Type = type.ToString(),
-                    DnsServerType = DNSType.系统DNS.ToString(),
+                    DnsServerType = DNSType.OperatorDns.ToString(),
                     IpList = string.Join("|", iPAddresses.Select(a => a.ToString())),
                     TimeCost = timeCost,
                     ServerMarket = serverMarket,

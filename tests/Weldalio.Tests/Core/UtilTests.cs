@@ -130,5 +130,24 @@ namespace Weldalio.Tests.Core
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void ConnectRecordsKeepTheLatestPerServerAndAreDrainedAsJsonLines()
+        {
+            var addresses = new List<System.Net.IPAddress> { System.Net.IPAddress.Parse("10.0.0.1"), System.Net.IPAddress.Parse("10.0.0.2") };
+            Weldalio.Core.Trace.DnsParsingService.AddConnectInfoLog(Weldalio.Core.Trace.DnsParsingService.GetDnsOrConnectInfo(Weldalio.Core.DataModel.Enum.BusinessType.DNS, "hq.test", 5, addresses, false, "0", "", 0, "sh", true));
+            Weldalio.Core.Trace.DnsParsingService.AddConnectInfoLog(Weldalio.Core.Trace.DnsParsingService.GetDnsOrConnectInfo(Weldalio.Core.DataModel.Enum.BusinessType.ConServerInfo, "hq.test", 9, addresses, true, "7", "refused", 3, "sh", false));
+            Weldalio.Core.Trace.DnsParsingService.AddConnectInfoLog(Weldalio.Core.Trace.DnsParsingService.GetDnsOrConnectInfo(Weldalio.Core.DataModel.Enum.BusinessType.DNS, "", 1, addresses, false, "0", "", 0, "sz", true));
+
+            string lines = Weldalio.Core.Trace.DnsParsingService.GetStatisticInfos("1.2.3.4", "9.1", "u1", true);
+
+            string line = Assert.Single(lines.Split(new[] { '\n' }, System.StringSplitOptions.RemoveEmptyEntries));
+            Assert.Contains("\"type\":\"ConServerInfo\"", line);
+            Assert.Contains("\"ipList\":\"10.0.0.1|10.0.0.2\"", line);
+            Assert.Contains("\"cip\":\"1.2.3.4\"", line);
+            Assert.Contains("\"isLevel2\":1", line);
+            Assert.Equal("", Weldalio.Core.Trace.DnsParsingService.GetStatisticInfos("1.2.3.4", "9.1", "u1", true));
+            Assert.Equal(0, Weldalio.Core.Trace.DnsParsingService.GetDnsOrConnectInfo(Weldalio.Core.DataModel.Enum.BusinessType.DNS, "x", 1, null, true, "", "", 0, "", false).CanNotUse);
+        }
     }
 }
