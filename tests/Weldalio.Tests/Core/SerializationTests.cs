@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json.Linq;
 using Weldalio.Core;
 using Weldalio.Core.Data;
@@ -72,6 +73,78 @@ namespace Weldalio.Tests.Core
             // a null string property is left out
             Assert.Null(json["req"]["trade_class"]);
             Assert.Equal("quote", (string)json["subs"][0]["group"]);
+        }
+
+        [Protocol("Telsatix")]
+        [ProtocolJsonTelsatixReq]
+        public class RankRequest : ISerializer
+        {
+            [ProtocolTelsatixSecuritiesAttribute("securities")]
+            public List<Security> Securities { get; set; }
+
+            [ProtocolStringArray("columns")]
+            public List<string> Columns { get; set; }
+
+            [ProtocolCalcFields("calc_fields")]
+            public List<Weldalio.Core.Interfaces.Model.CalcFieldsClass> CalcFields { get; set; }
+
+            [ProtocolSortDirect("order", null)]
+            public int Order { get; set; }
+
+            [ProtocolNormalNumberV4("limit", 0)]
+            public int Limit { get; set; }
+        }
+
+        [Protocol("V4")]
+        [ProtocolJsonGmsSubscribe("push")]
+        public class PushSubscription : ISerializer
+        {
+            [ProtocolNormalNumberV4("interval", 0)]
+            public int Interval { get; set; }
+        }
+
+        [Fact]
+        public void TelsatixRequestsAndGmsSubscriptionsWriteEachPropertyKind()
+        {
+            var request = new RankRequest
+            {
+                Securities = new List<Security> { Security.FromString("USHA600000"), Security.FromString("USZA000001"), Security.FromString("USHA600519") },
+                Columns = new List<string> { "a", "b" },
+                CalcFields = new List<Weldalio.Core.Interfaces.Model.CalcFieldsClass>
+                {
+                    new Weldalio.Core.Interfaces.Model.CalcFieldsClass { DataField = "ma", InputParams = { ["n"] = 5 } },
+                    new Weldalio.Core.Interfaces.Model.CalcFieldsClass { DataField = "vol" },
+                },
+                Order = 1,
+            };
+
+            JObject json = JObject.Parse(request.ToSerializer());
+
+            Assert.Equal(new[] { "USHA", "USZA" }, json["securities"].Select(m => (string)m["market"]).ToArray());
+            Assert.Equal(new[] { "600000", "600519" }, json["securities"][0]["codes"].ToObject<string[]>());
+            Assert.Equal(new[] { "a", "b" }, json["columns"].ToObject<string[]>());
+            Assert.Equal(5, (int)json["calc_fields"][0]["input_params"]["n"]);
+            Assert.Null(json["calc_fields"][1]["input_params"]);
+            Assert.Equal("descend", (string)json["order"]);
+            // a number equal to its default is left out
+            Assert.Null(json["limit"]);
+            request.Order = 2;
+            Assert.Throws<IndexOutOfRangeException>(() => request.ToSerializer());
+
+            string previous = WeldalioSerialization.Language;
+            WeldalioSerialization.Language = "zh_cn";
+            try
+            {
+                JObject push = JObject.Parse(new PushSubscription { Interval = 3 }.ToSerializer());
+                Assert.Equal("push", (string)push["sub_type"]);
+                Assert.Equal("json", (string)push["accept_formats"][0]);
+                Assert.Equal("zh_cn", (string)push["lang"]);
+                Assert.Equal(3, (int)push["interval"]);
+            }
+            finally
+            {
+                WeldalioSerialization.Language = previous;
+            }
         }
 
         [Fact]
