@@ -41,5 +41,47 @@ namespace Weldalio.Tests.Core
 
             Assert.Null(await HttpHelper.HttpGetStringAsync(url, timeout: 2000));
         }
+
+        [Fact]
+        public async Task TradingDaysComeFromTheServedCalendarOrFallBackToWeekdays()
+        {
+            string url = $"http://localhost:{FreePort()}/tradedate/";
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            Task serve = Task.Run(async () =>
+            {
+                while (true)
+                {
+                    HttpListenerContext context;
+                    try { context = await listener.GetContextAsync(); }
+                    catch (System.Exception) { return; }
+                    // March 2031 trades on the 3rd and 5th only; any other month answers an error
+                    string json = context.Request.QueryString["month"] == "3"
+                        ? "{\"errorcode\":0,\"result\":\"[\\\"3\\\",\\\"5\\\"]\"}"
+                        : "{\"errorcode\":1,\"errormsg\":\"no calendar\"}";
+                    byte[] body = Encoding.UTF8.GetBytes(json);
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+            });
+            HttpManager.HttpReplaceConfig = new System.Collections.Generic.List<ReplaceConfig> { new ReplaceConfig { MatchKeyString = UrlType.TradeDateUrl, NewUrlString = url } };
+            try
+            {
+                Assert.False(await TradeDate.IsTradeDay(new System.DateTime(2031, 3, 4)));
+                Assert.True(await TradeDate.IsTradeDay(new System.DateTime(2031, 3, 5)));
+                Assert.Equal(new System.DateTime(2031, 3, 5), (await TradeDate.GetNextTradeDay(new System.DateTime(2031, 3, 3))).Data);
+                Assert.Equal(new System.DateTime(2031, 3, 3), (await TradeDate.GetLastTradeDay(new System.DateTime(2031, 3, 5))).Data);
+                // without a calendar, Monday to Friday trade
+                Assert.True(await TradeDate.IsTradeDay(new System.DateTime(2031, 4, 4)));
+                Assert.False(await TradeDate.IsTradeDay(new System.DateTime(2031, 4, 5)));
+            }
+            finally
+            {
+                HttpManager.HttpReplaceConfig = null;
+                listener.Stop();
+                await serve;
+            }
+        }
     }
 }
