@@ -1,3 +1,4 @@
+using Weldalio.PPC.InterfaceRequest;
 using System;
 using System.Text.Json;
 

@@ -1,0 +1,99 @@
+using System;
+using System.Text.Json;
+using System.Threading;
+using Weldalio.Custom.Personal;
+using Weldalio.PPC;
+using Xunit;
+
+namespace Weldalio.Tests.Quotes
+{
+    public class PushChannelTests
+    {
+        private static JsonElement Push(string json) => JsonDocument.Parse(json).RootElement;
+
+        // DataParser finds its strategies by scanning every type of the assembly, which Mono cannot
+        // load (WPF); the strategies are taken here by the names their [Parser] keys stand on.
+        private static BaseStrategy Strategy(string name) =>
+            (BaseStrategy)Activator.CreateInstance(typeof(DataParser).Assembly.GetType("Weldalio.PPC." + name));
+
+        private static T PublishAndWait<T>(string strategy, string push, out bool parsed) where T : class
+        {
+            var bus = new EventBusPersonalized();
+            T received = null;
+            var arrived = new ManualResetEventSlim();
+            Action<T> handler = data => { received = data; arrived.Set(); };
+            bus.Subscribe(handler);
+            try
+            {
+                parsed = Strategy(strategy).ParseDataAndPublish(Push(push), bus);
+                if (parsed)
+                {
+                    Assert.True(arrived.Wait(TimeSpan.FromSeconds(5)));
+                }
+                return received;
+            }
+            finally
+            {
+                bus.Unsubscribe(handler);
+                GC.KeepAlive(handler);
+            }
+        }
+
+        [Fact]
+        public void KeyedPushIsParsedAndPublishedToItsSubscriber()
+        {
+            var info = PublishAndWait<RealtimeAnalysisInfo>("RealtimeAnalysisParserStrategy",
+                "{\"key\":\"159\",\"push_type\":3,\"data\":{\"title\":\"Volume alert\",\"notify_id\":\"n-7\",\"protocol\":\"{}\"}}",
+                out bool parsed);
+
+            Assert.True(parsed);
+            Assert.Equal("Volume alert", info.Title);
+            Assert.Equal("n-7", info.NotifyId);
+        }
+
+        [Fact]
+        public void PopUpPushHasItsNestedProtocolRead()
+        {
+            var info = PublishAndWait<PopUpMessageInfo>("PopUpMsgParserStrategy",
+                "{\"key\":\"unknown\",\"push_type\":1,\"data\":{\"title\":\"Notice\",\"protocol\":\"{\\\"url\\\":\\\"https://example.test/a\\\"}\"}}",
+                out bool parsed);
+
+            Assert.True(parsed);
+            Assert.Equal("Notice", info.Title);
+            Assert.Equal("https://example.test/a", info.Protocol.Url);
+        }
+
+        [Theory]
+        [InlineData("PopUpMsgParserStrategy", "{\"key\":\"\",\"push_type\":1,\"data\":{\"title\":\"x\"}}")] // popup without its protocol
+        [InlineData("RealtimeAnalysisParserStrategy", "{\"key\":\"159\",\"data\":\"not json\"}")]   // data that is no object
+        [InlineData("RealtimeAnalysisParserStrategy", "{\"key\":\"159\"}")]                         // no data at all
+        [InlineData("LivePushParserStrategy", "{\"key\":\"k\",\"log_type\":\"t\",\"data\":{}}")] // envelope without its id
+        public void PushesThatCannotBeParsedPublishNothing(string strategy, string push)
+        {
+            var received = PublishAndWait<object>(strategy, push, out bool parsed);
+
+            Assert.False(parsed);
+            Assert.Null(received);
+        }
+
+        [Fact]
+        public void NotificationCentrePushKeepsItsEnvelope()
+        {
+            var push = PublishAndWait<Weldalio.PPC.PushDataModel.LivePush>("LivePushParserStrategy",
+                "{\"key\":\"sidebar_operation_live_notification_all\",\"log_type\":\"live\",\"id\":\"p1\",\"priority\":\"2\"," +
+                "\"push_type\":\"x\",\"endtime\":\"1700000000\",\"data\":{\"type\":\"notice\",\"time\":\"soon\"}}",
+                out bool parsed);
+
+            Assert.True(parsed);
+            Assert.Equal("p1", push.PushID);
+            Assert.Equal("live", push.AppID);
+            Assert.Equal(2, push.Priority);
+            Assert.Equal(0, push.PushType);   // not a number: left unset
+            Assert.Equal(1700000000, push.EndTime);
+            Assert.Equal("notice", push.ObjectData.Type);
+            Assert.Equal(0, push.ObjectData.Time);
+            // the whole envelope is needed: data alone is never enough
+            Assert.False(Strategy("LivePushParserStrategy").ParseData("{}", out IParseData _));
+        }
+    }
+}
