@@ -12,6 +12,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI.Controls;
 
 namespace Module.WatchAssist
 {

@@ -2,6 +2,7 @@ using System.Windows.Controls;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
 using System.Windows;
+using Weldalio.UI;
 
 namespace Weldalio.CompositeControl
 {

@@ -15,6 +15,7 @@ using Weldalio.UI;
 using Weldalio.Bratenor;
 
 using WeldalioIcon = Weldalio.UI.Controls.WeldalioIcon;
+using Weldalio.UI.Controls;
 
 
 namespace Weldalio.CompositeControl;

@@ -15,6 +15,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using DataTable = System.Data.DataTable;
 using Window = System.Windows.Window;
+using Weldalio.UI.Controls;
 
 namespace Module.SHGoldNewsBox
 {

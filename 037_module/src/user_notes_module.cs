@@ -13,6 +13,7 @@ using System.Windows;
 using System.Windows.Media;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
+using Weldalio.UI.Controls;
 
 namespace module
 {

@@ -11,6 +11,7 @@ using Weldalio.Sdk.WebIntegration;
 using System.IO;
 using System.Web;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI.Controls;
 
 namespace Module.ChipsDistribution
 {

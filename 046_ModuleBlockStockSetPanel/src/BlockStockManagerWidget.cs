@@ -11,6 +11,7 @@ using System.Windows;
 using System.ComponentModel.Composition;
 using Weldalio.Sdk;
 using Weldalio.Core;
+using Weldalio.UI.Controls;
 
 
 namespace Module.BlockStockSetPanel

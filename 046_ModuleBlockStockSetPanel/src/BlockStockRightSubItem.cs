@@ -10,6 +10,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Resources;
+using Weldalio.UI.Controls;
 
 namespace Module.BlockStockSetPanel
 {

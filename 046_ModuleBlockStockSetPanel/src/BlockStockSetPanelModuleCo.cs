@@ -13,6 +13,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Internals;
 using System.Windows.Interactivity;
 using Weldalio.Sdk.Quotes;
+using Weldalio.UI.Controls;
 namespace Module.BlockStockSetPanel
 {
     /// <summary>

@@ -17,6 +17,7 @@ using System.Windows.Documents;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Internals;
 using Weldalio.Sdk.Quotes;
+using Weldalio.UI.Controls;
 
 namespace Module.SecurityList
 {

@@ -21,6 +21,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.DependencyPropertyHepler;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Threading;
+using Weldalio.UI.Controls;
 
 namespace Module.TorteLio
 {

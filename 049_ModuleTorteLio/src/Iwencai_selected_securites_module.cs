@@ -16,6 +16,7 @@ using Weldalio.Message;
 using Weldalio.Protocol;
 using Weldalio.Message.Interfaces;
 using Weldalio.Sdk.ContentService;
+using Weldalio.UI.Controls;
 
 namespace Module.TorteLio
 {

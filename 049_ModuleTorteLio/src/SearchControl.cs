@@ -11,6 +11,7 @@ using System.Windows.Documents;
 using Weldalio.Sdk.Quotes;
 using Newtonsoft.Json.Linq;
 using System.Windows.Input;
+using Weldalio.UI.Controls;
 
 
 namespace Module.TorteLio

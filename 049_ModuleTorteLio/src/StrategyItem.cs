@@ -16,6 +16,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
 using Console = System.Console;
+using Weldalio.UI.Controls;
 
 namespace Module.TorteLio
 {

@@ -11,6 +11,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using Weldalio.UI.Controls;
 
 namespace Module.TorteLio
 {

@@ -11,6 +11,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using Weldalio.UI.Controls;
 
 namespace Module.TorteLio
 {

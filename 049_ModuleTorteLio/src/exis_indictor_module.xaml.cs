@@ -2,6 +2,7 @@ using Weldalio.Sdk.Controls;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.UI.Controls;
 
 namespace Module.TorteLio
 {

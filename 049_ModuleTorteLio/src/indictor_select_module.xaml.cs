@@ -1,6 +1,7 @@
 using Weldalio.Sdk.Controls;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.UI.Controls;
 
 namespace Module.TorteLio
 {

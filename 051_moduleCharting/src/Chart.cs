@@ -7,6 +7,7 @@ using System.Windows.Media;
 using System.Windows.Input;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
 
 namespace Module.Charting {
     /// <summary>

@@ -14,6 +14,7 @@ using Weldalio.Sdk.ControlDatas.Currency;
 using System.Linq;
 using System.Windows.Input.StylusPlugIns;
 using Weldalio.Sdk.Misc;
+using Weldalio.UI.Controls;
 
 namespace Module.Charting
 {

@@ -15,6 +15,7 @@ using Weldalio.Sdk.Log;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Settings;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI.Controls;
 
 namespace Module.Charting
 {

@@ -9,6 +9,7 @@ using System.Text;
 using Weldalio.Sdk;
 using System.IO;
 using System.Timers;
+using Weldalio.UI.Controls;
 
 namespace Module.Charting
 {

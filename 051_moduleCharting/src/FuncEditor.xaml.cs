@@ -14,6 +14,7 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
+using Weldalio.UI.Controls;
 
 namespace Module.Charting
 {

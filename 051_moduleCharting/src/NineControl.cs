@@ -11,6 +11,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
+using Weldalio.UI.Controls;
 
 
 namespace Module.Charting

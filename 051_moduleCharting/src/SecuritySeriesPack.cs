@@ -17,6 +17,7 @@ using System.IO;
 using System.Runtime.InteropServices;
 using Weldalio.Sdk.Internals;
 using Weldalio.Sdk.Misc;
+using Weldalio.UI.Controls;
 
 namespace Module.Charting
 {

@@ -15,6 +15,7 @@ using Weldalio.Sdk.Windows;
 using ICSharpCode.AvalonEdit;
 using System.Windows.Media.Effects;
 using Weldalio.Sdk.Formula;
+using Weldalio.UI.Controls;
 
 namespace Module.Charting
 {

@@ -17,6 +17,7 @@ using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
+using Weldalio.UI.Controls;
 
 namespace Module.Charting
 {

@@ -12,6 +12,7 @@ using System.Windows.Threading;
 using Newtonsoft.Json;
 using System.Xml.Linq;
 using System.Windows.Media.Animation;
+using Weldalio.UI.Controls;
 
 
 namespace Module.Charting

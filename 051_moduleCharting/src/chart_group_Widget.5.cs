@@ -9,6 +9,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Misc;
+using Weldalio.UI.Controls;
 
 namespace Module.Charting
 {

@@ -18,6 +18,7 @@ using System.Windows.Media;
 using System.Drawing.Imaging;
 using System.Xml.Serialization;
 using Microsoft.Win32;
+using Weldalio.UI.Controls;
 
 namespace Module.Charting
 {

@@ -8,6 +8,7 @@ using System.Windows.Media;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.vc_core;
 using Weldalio.Sdk.Repositories;
+using Weldalio.UI.Controls;
 namespace Module.Charting
 {
     public partial class chart_group_Widget : Widget, IChartGroup, ISecuritySettable, IChartGroupConfigurable,

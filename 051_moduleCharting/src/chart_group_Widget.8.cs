@@ -17,6 +17,7 @@ using MenuItem = System.Windows.Controls.MenuItem;
 using Screen = System.Windows.Forms.Screen;
 using TextBox = System.Windows.Controls.TextBox;
 using UserControl = System.Windows.Controls.UserControl;
+using Weldalio.UI.Controls;
 
 namespace Module.Charting
 {

@@ -30,6 +30,7 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.QuickTrade.Requests;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Controls.Charting.Layout;
+using Weldalio.UI.Controls;
 
 namespace Module.Charting
 {

@@ -6,6 +6,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using ICSharpCode.AvalonEdit.Utils;
+using Weldalio.UI.Controls;
 namespace Module.Charting
 {
 	public partial class chart_group_Widget 

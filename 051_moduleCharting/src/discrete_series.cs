@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using Weldalio.Sdk;
+using Weldalio.UI.Controls;
 
 namespace Module.Charting
 {

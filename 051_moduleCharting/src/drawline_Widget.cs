@@ -21,6 +21,7 @@ using Weldalio.Sdk.Misc.formulas;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Misc;
 using System.Windows.Input;
+using Weldalio.UI.Controls;
 
 
 namespace Module.Charting

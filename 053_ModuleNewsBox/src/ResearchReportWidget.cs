@@ -22,6 +22,7 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
+using Weldalio.UI.Controls;
 
 namespace Module.NewsBox
 {

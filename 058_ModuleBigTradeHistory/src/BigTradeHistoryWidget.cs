@@ -1,3 +1,4 @@
+using Weldalio.UI.Controls;
 namespace Module.BigTradeHistory {
 	using System;
 	using System.Collections.Generic;

@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using Weldalio.Sdk.Controls;
 using System.Windows.Input;
 using System.Linq;
+using Weldalio.UI.Controls;
 
 namespace Module.BigTradeHistory
 {

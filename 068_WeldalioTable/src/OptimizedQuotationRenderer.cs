@@ -16,7 +16,6 @@ using static Weldalio.UI.Theme;
 using System.Runtime.CompilerServices;
 using System.Timers;
 using System.Windows.Threading;
-using Fonts = Weldalio.UI.Theme.Fonts;
 
 namespace Weldalio.Table;
 
@@ -379,7 +378,7 @@ internal sealed class OptimizedQuotationRenderer : IDisposable
                 Foreground = CloneFrozenBrush(cell.ForegroundKey, brushCache),
                 Background = CloneFrozenBackground(cell, dynamicBackgroundKind, brushCache),
                 DynamicBackgroundKind = dynamicBackgroundKind,
-                FontSize = cell.FontSize > 0 ? cell.FontSize : Fonts.Normal,
+                FontSize = cell.FontSize > 0 ? cell.FontSize : Weldalio.UI.Theme.Fonts.Normal,
                 TextAlignment = cell.GetAlignment(request.Header) switch
                 {
                     ColumnAlignment.Right => TextAlignment.Right,

@@ -22,6 +22,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using Weldalio.UI.Controls;
 
 namespace Module.TransactionDetails
 {

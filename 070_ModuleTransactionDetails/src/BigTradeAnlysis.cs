@@ -9,6 +9,7 @@ using System.Windows.Shapes;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI.Controls;
 
 namespace Module.TransactionDetails
 {

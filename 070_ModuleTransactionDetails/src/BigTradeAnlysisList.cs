@@ -15,6 +15,7 @@ using System.Windows.Data;
 using System.Globalization;
 using Weldalio.Sdk.Controls;
 using System.ComponentModel;
+using Weldalio.UI.Controls;
 
 namespace Module.TransactionDetails
 {

@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
+using Weldalio.UI.Controls;
 
 namespace Module.TransactionDetails
 {

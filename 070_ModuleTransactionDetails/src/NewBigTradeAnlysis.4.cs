@@ -31,6 +31,7 @@ using Weldalio.Sdk.Account;
 using Weldalio.Sdk.Import;
 using Weldalio.TradeEngine;
 using Module.TransactionDetails;
+using Weldalio.UI.Controls;
 
 namespace Module.TransactionDetails
 {

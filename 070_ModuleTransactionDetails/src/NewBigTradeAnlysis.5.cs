@@ -21,6 +21,7 @@ using System.Timers;
 using System.Diagnostics;
 using System.Reflection;
 using System.Windows.Threading;
+using Weldalio.UI.Controls;
 
 
 

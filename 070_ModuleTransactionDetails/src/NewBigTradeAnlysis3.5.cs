@@ -18,6 +18,7 @@ using Weldalio.Sdk.Drawing;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Quotes;
 using Module.TransactionDetails.Tools;
+using Weldalio.UI.Controls;
 
 #endregion
 

@@ -13,6 +13,7 @@ using System.Windows.Threading;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI.Controls;
 
 namespace Module.TransactionDetails
 {

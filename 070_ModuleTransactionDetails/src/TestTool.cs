@@ -16,6 +16,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Xml;
+using Weldalio.UI.Controls;
 
 namespace Module.TransactionDetails
 {

@@ -17,6 +17,7 @@ using Weldalio.Sdk;
 using System.Windows.Data;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI.Controls;
 
 namespace Module.TransactionDetails
 {

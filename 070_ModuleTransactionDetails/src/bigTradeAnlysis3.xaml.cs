@@ -21,6 +21,7 @@ using Weldalio.Sdk.Communication.Message.SomethingMessage;
 using Weldalio.Sdk.Communication.Message.Response;
 using Module.TransactionDetails;
 using Viewer.MessageBox;
+using Weldalio.UI.Controls;
 
 
 namespace Module.TransactionDetails 

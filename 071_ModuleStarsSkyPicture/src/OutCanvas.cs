@@ -11,6 +11,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using Weldalio.UI.Controls;
 
 namespace Module.StarsSkyPicture
 {

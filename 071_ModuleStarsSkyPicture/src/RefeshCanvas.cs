@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
+using Weldalio.UI.Controls;
 
 namespace Module.StarsSkyPicture
 {

@@ -13,6 +13,7 @@ using System.Runtime.InteropServices;
 using Weldalio.Sdk.InitTransXml;
 using Weldalio.Core;
 using System.Windows.Threading;
+using Weldalio.UI.Controls;
 
 
 namespace Module.StarsSkyPicture

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Weldalio.UI.Controls;
 
 namespace Module.DiscoveryWidget
 {

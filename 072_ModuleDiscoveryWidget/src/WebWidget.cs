@@ -14,6 +14,7 @@ using Weldalio.Sdk.ModuleVisualCollection;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Input;
 using Weldalio.Sdk.Misc;
+using Weldalio.UI.Controls;
 namespace Module.DiscoveryWidget
 {
     class SingleUpWebWidget : UserControl

@@ -13,6 +13,7 @@ using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.TextImpl;
 using System.Timers;
 using System.Linq;
+using Weldalio.UI.Controls;
 
 
 namespace Module.BidAskBoard

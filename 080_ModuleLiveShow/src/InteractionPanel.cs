@@ -29,6 +29,7 @@ using Popup = System.Windows.Controls.Primitives.Popup;
 using ScrollBar = System.Windows.Controls.Primitives.ScrollBar;
 using UserControl = System.Windows.Controls.UserControl;
 using VerticalAlignment = System.Windows.VerticalAlignment;
+using Weldalio.UI.Controls;
 
 namespace Module.LiveShow
 {

@@ -16,6 +16,7 @@ using System.Windows.Input;
 using System.Windows.Controls.Primitives;
 
 using Newtonsoft.Json.Linq;
+using Weldalio.UI.Controls;
 
 namespace Module.LiveShow
 {

@@ -8,6 +8,7 @@ using System.ComponentModel.Composition;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Windows.Input;
+using Weldalio.UI.Controls;
 
 /// <summary>
 /// 盘观记发言记录

@@ -9,6 +9,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.WebIntegration;
+using Weldalio.UI.Controls;
 
 namespace Module.NotificationCenter
 {

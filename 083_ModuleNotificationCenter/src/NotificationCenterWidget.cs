@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using Weldalio.UI.Controls;
 
 namespace Module.NotificationCenter
 {

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
 using Weldalio.Sdk.Quotes;
+using Weldalio.UI.Controls;
 
 namespace Module.HongkongInfoBoard
 {

@@ -9,6 +9,8 @@ using Weldalio.Util;
 using Newtonsoft.Json.Linq;
 
 using Weldalio.Plugin.Interface;
+using Weldalio.UI.Controls;
+using Weldalio.UI;
 namespace Weldalio.Plugins
 {
     /// <summary>

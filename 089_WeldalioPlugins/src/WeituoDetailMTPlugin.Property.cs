@@ -15,7 +15,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Fonts = Weldalio.UI.Theme.Fonts;
 
 namespace Weldalio.Plugins
 {
@@ -62,7 +61,7 @@ namespace Weldalio.Plugins
 
             var tb = new TextBlock
             {
-                FontSize = Fonts.Bigger,
+                FontSize = Weldalio.UI.Theme.Fonts.Bigger,
                 Text = "-",
                 VerticalAlignment = VerticalAlignment.Center,
                 HorizontalAlignment = HorizontalAlignment.Center,
@@ -105,7 +104,7 @@ namespace Weldalio.Plugins
 
             tb = new TextBlock
             {
-                FontSize = Fonts.Bigger,
+                FontSize = Weldalio.UI.Theme.Fonts.Bigger,
                 Text = "-",
                 VerticalAlignment = VerticalAlignment.Center,
                 HorizontalAlignment = HorizontalAlignment.Center,
@@ -356,7 +355,7 @@ namespace Weldalio.Plugins
 
 
             _cdProgressBar = new DynamicProgressBar();
-            var lblTimeStart = new TextBlock { Text = "9:15", FontSize = Fonts.Smaller, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 2, 0) };
+            var lblTimeStart = new TextBlock { Text = "9:15", FontSize = Weldalio.UI.Theme.Fonts.Smaller, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 2, 0) };
             lblTimeStart.SetForegroundKey(BrushKeys.C2);
 
             title.AddChild(_btnMoreCheDan, Dock.Right);
@@ -711,7 +710,7 @@ namespace Weldalio.Plugins
             _orderUniformGrid.Height = _orderGridPanel.ActualHeight;
             _cheDanUniformGrid.Height = _orderGridPanel.ActualHeight;
 
-            var ft = Fonts.MakeFormattedText("0", Theme.SolidColorBrushes[BrushKeys.C2], FontSize);
+            var ft = Weldalio.UI.Theme.Fonts.MakeFormattedText("0", Theme.SolidColorBrushes[BrushKeys.C2], FontSize);
             // Row height is the font's line height plus 8px padding, rounded down to a whole pixel
             // first.
             _rowHeight = (int)ft.Height + 8;

@@ -22,7 +22,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Media;
-using Fonts = Weldalio.UI.Theme.Fonts;
 
 namespace Weldalio.Plugins
 {
@@ -295,7 +294,7 @@ namespace Weldalio.Plugins
 
             _orderProgressBar = new DynamicProgressBar();
 
-            var lblTimeStart = new TextBlock { Text = "9:15", FontSize = Fonts.Smaller, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 2, 0) };
+            var lblTimeStart = new TextBlock { Text = "9:15", FontSize = Weldalio.UI.Theme.Fonts.Smaller, VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(0, 0, 2, 0) };
             lblTimeStart.SetForegroundKey(BrushKeys.C2);
 
             clickTipLab = new Label { VerticalAlignment = VerticalAlignment.Center };

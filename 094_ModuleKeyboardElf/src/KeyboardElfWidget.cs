@@ -16,6 +16,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using Newtonsoft.Json;
 using Clipboard = System.Windows.Clipboard;
+using Weldalio.UI.Controls;
 
 #endregion
 

@@ -23,6 +23,7 @@ using Weldalio.Core;
 using Newtonsoft.Json;
 using System.Collections.ObjectModel;
 using Weldalio.Sdk.Quotes;
+using Weldalio.UI.Controls;
 
 namespace Module.LimitUpperGrid
 {

@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using BrushKeys = Weldalio.UI.BrushKeys;
 using VerticalAlignment = System.Windows.VerticalAlignment;
+using Weldalio.UI;
 
 namespace WelmeVan
 {

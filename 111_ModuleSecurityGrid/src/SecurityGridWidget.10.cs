@@ -6,6 +6,7 @@ using Weldalio.Sdk.Quotes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Weldalio.UI.Controls;
 
 namespace Module.SecurityGrid
 {

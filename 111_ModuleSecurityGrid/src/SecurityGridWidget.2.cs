@@ -16,6 +16,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
+using Weldalio.UI.Controls;
 
 namespace Module.SecurityGrid
 {

@@ -22,6 +22,7 @@ using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Wave;
 using Weldalio.Grid;
 using Weldalio.Windows;
+using Weldalio.UI.Controls;
 namespace Module.SecurityGrid
 {
 	/// <summary>

@@ -15,6 +15,7 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Data;
 using Weldalio.Sdk.ServiceMessages;
+using Weldalio.UI.Controls;
 
 namespace Module.SecurityGrid
 {

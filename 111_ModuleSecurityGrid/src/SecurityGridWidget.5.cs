@@ -16,6 +16,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Core.Log;
 using Weldalio.Core;
+using Weldalio.UI.Controls;
 
 namespace Module.SecurityGrid
 {

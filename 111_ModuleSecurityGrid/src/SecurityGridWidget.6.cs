@@ -20,6 +20,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using System.Linq;
 using System.Windows.Interactivity;
+using Weldalio.UI.Controls;
 
 namespace Module.SecurityGrid
 {

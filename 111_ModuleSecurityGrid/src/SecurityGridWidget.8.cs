@@ -24,6 +24,7 @@ using Weldalio.Sdk.Quotes.Config;
 using Weldalio.Sdk.Sort;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json.Linq;
+using Weldalio.UI.Controls;
 
 namespace Module.SecurityGrid
 {

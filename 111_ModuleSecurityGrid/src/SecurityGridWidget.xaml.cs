@@ -20,6 +20,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
 
 namespace Module.SecurityGrid
 {

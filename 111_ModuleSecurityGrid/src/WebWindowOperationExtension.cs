@@ -1,3 +1,4 @@
+using Weldalio.UI.Controls;
 namespace Module.SecurityGrid
 {
     using System.Windows;

@@ -3,6 +3,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Managers;
 using System;
 using System.Windows;
+using Weldalio.UI.Controls;
 
 namespace Weldalio.CompositeControl.FloatSetting
 {

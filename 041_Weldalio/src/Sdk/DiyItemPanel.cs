@@ -5,6 +5,7 @@ using Weldalio.Sdk.ModuleModel;
 using System.Windows.Threading;
 using Weldalio.Sdk.Controls;
 using System.Windows.Input;
+using Weldalio.UI.Controls;
 
 namespace Weldalio.Sdk
 {

@@ -12,6 +12,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 using Weldalio.Sdk.WebIntegration;
+using Weldalio.UI.Controls;
 
 namespace Weldalio.Sdk
 {

@@ -1,3 +1,4 @@
+using Weldalio.UI.Controls;
 namespace Weldalio.Sdk
 {
     using System;

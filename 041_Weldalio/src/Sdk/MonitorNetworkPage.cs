@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using System.Linq;
 using System.Windows.Media;
 using Weldalio.Core;
+using Weldalio.UI.Controls;
 
 namespace Weldalio.Sdk
 {

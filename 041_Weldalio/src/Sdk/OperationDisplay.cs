@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Weldalio.Core;
 using System.Windows.Media;
+using Weldalio.UI.Controls;
 
 
 namespace Weldalio.Sdk

@@ -1,3 +1,4 @@
+using Weldalio.UI;
 namespace Weldalio.Sdk
 {
     using System.Windows;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using Weldalio.Core;
+using Weldalio.UI;
 
 namespace Weldalio.Sdk
 {

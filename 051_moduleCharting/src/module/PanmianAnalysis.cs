@@ -8,6 +8,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Module.Charting;
+using Weldalio.UI.Controls;
 
 namespace module
 {

@@ -3,6 +3,7 @@ using Weldalio.Sdk.ModuleModel;
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.UI.Controls;
 
 namespace module
 {

@@ -15,6 +15,7 @@ using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
+using Weldalio.UI.Controls;
 
 
 

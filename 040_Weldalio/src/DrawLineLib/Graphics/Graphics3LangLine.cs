@@ -7,7 +7,6 @@ using Weldalio.DrawLineLib.Models;
 using Weldalio.DrawLineLib.Util;
 using Weldalio.UI;
 using static Weldalio.UI.Theme;
-using Pens = Weldalio.UI.Theme.Pens;
 
 namespace Weldalio.DrawLineLib.Graphics
 {
@@ -272,9 +271,9 @@ namespace Weldalio.DrawLineLib.Graphics
             this._g33.StartPoint = this._point33;
             this._g33.EndPoint = this._point34;
 
-            return this._g31.StrokeContains(Pens.MakePen(BrushKeys.Gray1, this.LineHitTestWidth), point) ||
-                this._g32.StrokeContains(Pens.MakePen(BrushKeys.Gray1, this.LineHitTestWidth), point) ||
-                this._g33.StrokeContains(Pens.MakePen(BrushKeys.Gray1, this.LineHitTestWidth), point);
+            return this._g31.StrokeContains(Weldalio.UI.Theme.Pens.MakePen(BrushKeys.Gray1, this.LineHitTestWidth), point) ||
+                this._g32.StrokeContains(Weldalio.UI.Theme.Pens.MakePen(BrushKeys.Gray1, this.LineHitTestWidth), point) ||
+                this._g33.StrokeContains(Weldalio.UI.Theme.Pens.MakePen(BrushKeys.Gray1, this.LineHitTestWidth), point);
         }
         /// <summary>
         /// These are overwritten by each Contains call.

@@ -7,7 +7,6 @@ using Weldalio.DrawLineLib.Models;
 using Weldalio.DrawLineLib.Util;
 using Weldalio.UI;
 using static Weldalio.UI.Theme;
-using Pens = Weldalio.UI.Theme.Pens;
 
 namespace Weldalio.DrawLineLib.Graphics
 {
@@ -306,11 +305,11 @@ namespace Weldalio.DrawLineLib.Graphics
             this._g55.StartPoint = this._point55;
             this._g55.EndPoint = this._point56;
 
-            return this._g51.StrokeContains(Pens.MakePen(BrushKeys.Gray1, this.LineHitTestWidth), point) ||
-                this._g52.StrokeContains(Pens.MakePen(BrushKeys.Gray1, this.LineHitTestWidth), point) ||
-                this._g53.StrokeContains(Pens.MakePen(BrushKeys.Gray1, this.LineHitTestWidth), point) ||
-                this._g54.StrokeContains(Pens.MakePen(BrushKeys.Gray1, this.LineHitTestWidth), point) ||
-                this._g55.StrokeContains(Pens.MakePen(BrushKeys.Gray1, this.LineHitTestWidth), point);
+            return this._g51.StrokeContains(Weldalio.UI.Theme.Pens.MakePen(BrushKeys.Gray1, this.LineHitTestWidth), point) ||
+                this._g52.StrokeContains(Weldalio.UI.Theme.Pens.MakePen(BrushKeys.Gray1, this.LineHitTestWidth), point) ||
+                this._g53.StrokeContains(Weldalio.UI.Theme.Pens.MakePen(BrushKeys.Gray1, this.LineHitTestWidth), point) ||
+                this._g54.StrokeContains(Weldalio.UI.Theme.Pens.MakePen(BrushKeys.Gray1, this.LineHitTestWidth), point) ||
+                this._g55.StrokeContains(Weldalio.UI.Theme.Pens.MakePen(BrushKeys.Gray1, this.LineHitTestWidth), point);
         }
 
         /// <summary>

@@ -2,6 +2,8 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
+using Weldalio.UI;
 
 namespace Weldalio.Sdk.ModuleModel
 {

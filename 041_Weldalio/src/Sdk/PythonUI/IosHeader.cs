@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
 
 namespace Weldalio.Sdk.PythonUI
 {

@@ -17,7 +17,6 @@ using Weldalio.UGD.Application.Contracts.Dto.WarnPush;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Fonts = Weldalio.UI.Theme.Fonts;
 
 namespace Weldalio.Sdk.StockWarn
 {
@@ -192,7 +191,7 @@ namespace Weldalio.Sdk.StockWarn
                     // The trigger text gets whatever width the condition and separator leave. For
                     // example, if the prefix measures 300, the limit is 140. A prefix wider than
                     // 440 gives 0, never a negative width.
-                    double width = Fonts.MakeFormattedText(warnConditionText.Text + " |", Brushes.White, Fonts.Normal).Width;
+                    double width = Weldalio.UI.Theme.Fonts.MakeFormattedText(warnConditionText.Text + " |", Brushes.White, Weldalio.UI.Theme.Fonts.Normal).Width;
                     warnTriggerModeText.MaxWidth = maxWidth - width > 0 ? maxWidth - width : 0;
                     ToolTip = text;
                 }
@@ -221,7 +220,7 @@ namespace Weldalio.Sdk.StockWarn
                     this.AddChild(new StockWarnSplitLine(), Dock.Left);
                     this.AddChild(warnTriggerModeText, Dock.Left);
                     warnTriggerModeText.TextTrimming = TextTrimming.CharacterEllipsis;
-                    double width = Fonts.MakeFormattedText(warnConditionText.Text + " |", Brushes.White, Fonts.Normal).Width;
+                    double width = Weldalio.UI.Theme.Fonts.MakeFormattedText(warnConditionText.Text + " |", Brushes.White, Weldalio.UI.Theme.Fonts.Normal).Width;
                     warnTriggerModeText.MaxWidth = maxWidth - width > 0 ? maxWidth - width : 0;
                     ToolTip = text1;
                 }
@@ -236,7 +235,7 @@ namespace Weldalio.Sdk.StockWarn
                     warnFrequencyText.TextTrimming = TextTrimming.CharacterEllipsis;
                     // Same budget as above, but the prefix also includes the trigger text. For
                     // example, a prefix of 400 leaves 40 for the frequency.
-                    var width = Fonts.MakeFormattedText(warnConditionText.Text + " | " + warnTriggerModeText.Text + " |", Brushes.White, Fonts.Normal).Width;
+                    var width = Weldalio.UI.Theme.Fonts.MakeFormattedText(warnConditionText.Text + " | " + warnTriggerModeText.Text + " |", Brushes.White, Weldalio.UI.Theme.Fonts.Normal).Width;
                     warnFrequencyText.MaxWidth = maxWidth - width > 0 ? maxWidth - width : 0;
                     ToolTip = text1;
                 }
@@ -307,7 +306,7 @@ namespace Weldalio.Sdk.StockWarn
         /// </summary>
         bool IsTextTrimmed(string text, int maxWidth)
         {//文本超出预警框
-            var width = Fonts.MakeFormattedText(text, Brushes.White, Fonts.Normal).Width;
+            var width = Weldalio.UI.Theme.Fonts.MakeFormattedText(text, Brushes.White, Weldalio.UI.Theme.Fonts.Normal).Width;
             if (width > maxWidth)
                 return true;
             return false;

@@ -8,6 +8,7 @@ using System.Windows.Media;
 using Weldalio.Sdk.Misc;
 using System.Windows.Interactivity;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI.Controls;
 
 namespace Weldalio.Sdk.Controls
 {

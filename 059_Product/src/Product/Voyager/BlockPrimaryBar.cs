@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.SystemEvents;
+using Weldalio.UI.Controls;
 namespace Product.Voyager
 {
     class BlockPrimaryBar : UserControl

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
 
 namespace Product.Voyager
 {

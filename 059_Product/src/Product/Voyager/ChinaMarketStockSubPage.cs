@@ -12,6 +12,7 @@ using Weldalio.Sdk.Quotes;
 using System.Windows.Input;
 using Weldalio.Sdk.PlayStatus;
 using Weldalio.Sdk.playback_event;
+using Weldalio.UI.Controls;
 
 namespace Product.Voyager
 {

@@ -11,6 +11,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.BlockStrategyFilter;
 using Weldalio.Core;
 using System.Windows.Shapes;
+using Weldalio.UI.Controls;
 
 namespace Product.Voyager
 {

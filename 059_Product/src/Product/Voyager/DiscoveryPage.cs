@@ -14,6 +14,7 @@ using System.Windows.Input;
 using System.Windows.Interactivity;
 using System.Windows.Media;
 using System.Windows.Threading;
+using Weldalio.UI.Controls;
 
 namespace Product.Voyager
 {

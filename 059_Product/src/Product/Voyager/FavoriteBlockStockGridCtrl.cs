@@ -11,6 +11,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 using System.Windows.Media.Animation;
 using System.ComponentModel.Composition;
+using Weldalio.UI.Controls;
 
 
 

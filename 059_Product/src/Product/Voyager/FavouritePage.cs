@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Runtime.InteropServices;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
 
 namespace Product.Voyager
 {

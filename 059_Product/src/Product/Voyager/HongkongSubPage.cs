@@ -11,6 +11,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.AutomationTest;
+using Weldalio.UI.Controls;
 
 namespace Product.Voyager
 {

@@ -17,6 +17,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 using Product.Voyager;
 using Weldalio.Sdk.Quotes;
+using Weldalio.UI.Controls;
 namespace Product.Voyager
 {
     public class Level2ChinaMarketStockSubPage : QuotationSubPage, ISubPageHandlers, IWeekEventListenerNode

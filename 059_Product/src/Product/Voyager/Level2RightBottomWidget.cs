@@ -13,6 +13,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Resources;
+using Weldalio.UI.Controls;
 
 namespace Product.Voyager
 {

@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
+using Weldalio.UI.Controls;
 namespace Product.Voyager
 {
     /// <summary>

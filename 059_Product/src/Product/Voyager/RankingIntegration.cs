@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Automation.Peers;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
+using Weldalio.UI.Controls;
 
 namespace Product.Voyager
 {

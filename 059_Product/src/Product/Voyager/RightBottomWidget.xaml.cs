@@ -12,6 +12,7 @@ using System.Windows.Documents;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Misc;
 using static Weldalio.Sdk.Markets;
+using Weldalio.UI.Controls;
 
 namespace Product.Voyager
 {

@@ -14,6 +14,7 @@ using Weldalio.Sdk.Controls;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Weldalio.Sdk.Misc;
+using Weldalio.UI.Controls;
 
 namespace Product.Voyager
 {

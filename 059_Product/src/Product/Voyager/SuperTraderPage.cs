@@ -1,3 +1,4 @@
+using Weldalio.UI.Controls;
 namespace Product.Voyager
 {
     using Weldalio.Core;

@@ -1,5 +1,6 @@
 using Weldalio.Sdk;
 using Weldalio.UI;
+using FontKeys = Weldalio.UI.FontKeys;
 using Weldalio.UI.Controls;
 using System.Collections.Generic;
 using System.Linq;

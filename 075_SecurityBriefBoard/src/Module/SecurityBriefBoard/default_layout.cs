@@ -14,6 +14,7 @@ using System.Windows.Threading;
 using Weldalio.Sdk.WebIntegration;
 using System.Windows.Media;
 using System.Text.RegularExpressions;
+using Weldalio.UI.Controls;
 
 
 namespace Module.SecurityBriefBoard

@@ -10,6 +10,8 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Trade.Controls;
 using Weldalio.Sdk.Trade;
 using Weldalio.Core.Notify;
+using Weldalio.UI.Controls;
+using Weldalio.UI;
 
 namespace Module.BidAskBoard
 {

@@ -15,6 +15,7 @@ using Weldalio.Sdk.Cache;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Settings;
+using Weldalio.UI;
 namespace Module.BidAskBoard
 {
     public partial class BidAskBoardWidget : Widget, ISecuritySettable, ISetFields, IItemsCountSettable, ITradeInterface

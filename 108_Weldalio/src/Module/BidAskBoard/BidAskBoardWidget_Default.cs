@@ -16,6 +16,7 @@ using System.Windows.Threading;
 using WeldalioLan = Weldalio.Sdk.WeldalioLanguage;
 using System.Windows.Media.Animation;
 using Weldalio.Core.Trade;
+using Weldalio.UI;
 namespace Module.BidAskBoard
 {
     partial class BidAskBoardWidget

@@ -23,6 +23,7 @@ using ICSharpCode.AvalonEdit.Highlighting.Xshd;
 using ICSharpCode.AvalonEdit;
 using System.Reflection;
 using System.Windows.Controls.Primitives;
+using Weldalio.UI.Controls;
 
 namespace Module.Charting
 {

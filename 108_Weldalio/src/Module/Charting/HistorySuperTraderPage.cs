@@ -6,6 +6,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
+using Weldalio.UI;
 
 namespace Module.Charting
 {

@@ -9,6 +9,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using static Weldalio.Sdk.Controls.PresenterFrameworkElementExtension;
+using Weldalio.UI.Controls;
+using Weldalio.UI;
 
 namespace Module.Charting
 {

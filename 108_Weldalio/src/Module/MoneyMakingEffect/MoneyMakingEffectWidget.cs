@@ -12,6 +12,7 @@ using Weldalio.Core.MessageBody;
 using System.Windows.Threading;
 using System.Timers;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI;
 
 namespace Module.MoneyMakingEffect
 {

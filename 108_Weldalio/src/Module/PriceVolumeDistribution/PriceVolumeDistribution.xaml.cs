@@ -15,6 +15,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.ComponentModel.Composition;
 using System.Data;
+using Weldalio.UI;
 
 namespace Module.PriceVolumeDistribution
 {

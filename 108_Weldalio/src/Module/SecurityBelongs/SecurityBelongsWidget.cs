@@ -19,6 +19,8 @@ using System.ComponentModel.DataAnnotations;
 using System.Windows.Controls.Primitives;
 using System.Threading.Tasks;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
+using Weldalio.UI;
 namespace Module.SecurityBelongs{
 	public class SecurityBelongsWidget : Widget, IBelongsConfigurable, ISecuritySettable,GridControllable {
 		bool _is_requested;

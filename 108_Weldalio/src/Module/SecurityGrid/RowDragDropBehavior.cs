@@ -11,6 +11,8 @@ using System.Collections.Generic;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Core;
+using Weldalio.UI.Controls;
+using Weldalio.UI;
 
 namespace Module.SecurityGrid
     {

@@ -17,6 +17,8 @@ using System.Timers;
 using Weldalio.Sdk.Controls;
 using System.Collections;
 using System.Windows.Input;
+using Weldalio.UI.Controls;
+using Weldalio.UI;
 namespace Module.SecurityGrid
 {
     public partial class SecurityGridWidget

@@ -18,6 +18,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Protocols;
 using Weldalio.Core.Protocols;
 using Weldalio.Data.Security;
+using Weldalio.UI.Controls;
 
 namespace Module.SecurityGrid
 {

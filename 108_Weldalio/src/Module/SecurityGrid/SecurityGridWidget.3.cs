@@ -21,6 +21,7 @@ using Weldalio.Sdk.WebIntegration;
 using Weldalio.Sdk.Charts;
 using Weldalio.Sdk.MasterSlave;
 using System.Windows.Media.Imaging;
+using Weldalio.UI.Controls;
 
 namespace Module.SecurityGrid {
     public partial class SecurityGridWidget : Widget,

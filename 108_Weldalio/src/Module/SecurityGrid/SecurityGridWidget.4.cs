@@ -13,6 +13,8 @@ using System.Windows.Media;
 using Weldalio.Sdk.Commands;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
+using Weldalio.UI.Controls;
+using Weldalio.UI;
 namespace Module.SecurityGrid
 {
     public partial class SecurityGridWidget : ISecuritiesSettable, IFieldsSettable, ISecurityCastable, IBlockSettable, ISecuritySettable, ISpecialTemp, ISecurityGridConfigurable, IMarketSupportable, IFunctionSettable, ILocalSecuritiesSettable, IFavoriteSchemeSettable, IBoardTypeSettable, IBelongsLocation, IConstituentStock, IGridConf, IMiniAppConfig, ISecondCastGroup, IIndexSettable, IScollToSpecifyIndex, IMainAndFollow, ISecuritySearchConfig, ISetStockPoolDataSettable, IShanghaiFuturesGettabe, IWeekEventListenerNode, IFutureProductSetable, ISendMessageToProcess

@@ -31,6 +31,8 @@ using Weldalio.Sdk.Controls.ZXGZHTools;
 using Weldalio.Product.Interface;
 using Weldalio.Sdk.controls;
 using Weldalio.Sdk.localization;
+using Weldalio.UI.Controls;
+using Weldalio.UI;
 
 namespace Module.SecurityGrid
 {

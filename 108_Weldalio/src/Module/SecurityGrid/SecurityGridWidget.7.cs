@@ -8,6 +8,7 @@ using System.Windows;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI;
 
 namespace Module.SecurityGrid {
     public partial class SecurityGridWidget : Weldalio.Sdk.ModuleModel.Widget, Weldalio.Sdk.ModuleModel.ISecuritiesSettable, Weldalio.Sdk.ModuleModel.IFieldsSettable, Weldalio.Sdk.ModuleModel.ISecurityCastable, Weldalio.Sdk.ModuleModel.IBlockSettable, Weldalio.Sdk.ModuleModel.ISecuritySettable, Weldalio.Sdk.ModuleModel.ISpecialTemp, Weldalio.Sdk.Controls.ISecurityGridConfigurable, Weldalio.Sdk.ModuleModel.IMarketSupportable, Weldalio.Sdk.ModuleModel.IFunctionSettable, Weldalio.Sdk.ModuleModel.ILocalSecuritiesSettable, Weldalio.Sdk.IFavoriteSchemeSettable, Weldalio.Sdk.IBoardTypeSettable, Weldalio.Sdk.ModuleModel.IBelongsLocation, Weldalio.Sdk.ModuleModel.IConstituentStock, Weldalio.Sdk.ModuleModel.IGridConf, Weldalio.Sdk.ModuleModel.IMiniAppConfig, Weldalio.Sdk.ModuleModel.ISecondCastGroup, Weldalio.Sdk.ModuleModel.IIndexSettable, Weldalio.Sdk.ModuleModel.IScollToSpecifyIndex, Weldalio.Sdk.ModuleModel.IMainAndFollow, Weldalio.Sdk.ModuleModel.ISecuritySearchConfig, Weldalio.Sdk.ModuleModel.ISetStockPoolDataSettable, Weldalio.Sdk.ModuleModel.IShanghaiFuturesGettabe, Weldalio.Sdk.ModuleModel.IWeekEventListenerNode, Weldalio.Sdk.IFutureProductSetable, Weldalio.Sdk.ModuleModel.ISendMessageToProcess {

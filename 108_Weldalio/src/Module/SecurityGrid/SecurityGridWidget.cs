@@ -13,6 +13,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI.Controls;
 
 namespace Module.SecurityGrid
 {

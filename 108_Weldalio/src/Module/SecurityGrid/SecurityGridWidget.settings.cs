@@ -23,6 +23,7 @@ using Weldalio.WPF.Control;
 using Weldalio.Core.Utilities;
 using Weldalio.Sdk.Windows;
 using Weldalio.Sdk.Warns;
+using Weldalio.UI;
 
 namespace Module.SecurityGrid
 {

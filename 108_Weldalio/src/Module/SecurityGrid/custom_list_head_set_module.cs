@@ -15,6 +15,8 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Newtonsoft.Json.Linq;
 using IMessageWindow = Weldalio.Sdk.WeldalioWindow;
+using Weldalio.UI.Controls;
+using Weldalio.UI;
 
 namespace Module.SecurityGrid
 {

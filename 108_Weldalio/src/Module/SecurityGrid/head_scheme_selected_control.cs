@@ -7,6 +7,8 @@ using System.Windows.Media.Effects;
 
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
+using Weldalio.UI;
 
 
 

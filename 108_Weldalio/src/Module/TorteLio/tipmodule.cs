@@ -9,6 +9,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using System.Windows.Media;
 using System.IO;
+using Weldalio.UI;
 
 namespace Module.TorteLio
 {

@@ -4,6 +4,7 @@ using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.UI;
 
 namespace Weldalio.Widgets
 {

@@ -8,6 +8,7 @@ using Weldalio.Sdk.Utilities;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Technicals;
 using System.Windows;
+using Weldalio.UI;
 
 namespace Weldalio.Widgets
 {

@@ -7,6 +7,7 @@ using Weldalio.Sdk.EventCenter;
 using Weldalio.Sdk.Utilities;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Technicals;
+using Weldalio.UI;
 
 namespace Weldalio.Widgets
 {

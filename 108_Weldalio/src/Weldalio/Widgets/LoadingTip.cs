@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.UI;
+using FontKeys = Weldalio.UI.FontKeys;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;

@@ -4,7 +4,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Keys = Weldalio.UI.BrushKeys;
-using Brushes = Weldalio.UI.Theme.SolidColorBrushes;
 
 
 namespace Weldalio.Widgets
@@ -55,7 +54,7 @@ namespace Weldalio.Widgets
 
             BorderThickness = new Thickness(1);
             ContentControlExtension.SetBorderBrushKey(this, Keys.L2);
-            UserControlExtension.SetBackgroundKey(this, Brushes.MakeOpacityBrushKey(Keys.F2, Weldalio.UI.OpacityKeys.Opacity7));
+            UserControlExtension.SetBackgroundKey(this, Weldalio.UI.Theme.SolidColorBrushes.MakeOpacityBrushKey(Keys.F2, Weldalio.UI.OpacityKeys.Opacity7));
             ContentControlExtension.SetForegroundKey(this, Keys.C2);
 
             Content = panel;

@@ -1,6 +1,7 @@
 using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.UI;
 
 namespace Weldalio.Widgets
 {

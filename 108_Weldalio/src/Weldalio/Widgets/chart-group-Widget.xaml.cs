@@ -11,6 +11,8 @@ using Weldalio.Sdk.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.IO.MemoryMappedFiles;
+using Weldalio.UI.Controls;
+using Weldalio.UI;
 
 
 

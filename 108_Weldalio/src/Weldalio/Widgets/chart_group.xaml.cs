@@ -24,6 +24,7 @@ using System.Net.Http;
 using Weldalio.UIToolKit.Dialogs;
 using Microsoft.Win32;
 using Weldalio.Sdk.Chart.View;
+using Weldalio.UI.Controls;
 namespace Weldalio.Widgets
 {
     /// <summary>

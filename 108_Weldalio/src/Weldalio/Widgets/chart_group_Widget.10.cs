@@ -14,6 +14,7 @@ using i_control_index_grid = Weldalio.Sdk.i_control_index_grid;
 using Weldalio.Sdk;
 using Weldalio.Core.Widget;
 using Microsoft.Win32;
+using Weldalio.UI.Controls;
 
 namespace Weldalio.Widgets
 {

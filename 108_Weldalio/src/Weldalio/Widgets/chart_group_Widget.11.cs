@@ -12,6 +12,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 
 using System.Xml;
+using Weldalio.UI;
 
 #endregion
 

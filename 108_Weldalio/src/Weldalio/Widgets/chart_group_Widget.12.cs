@@ -1,3 +1,4 @@
+using Weldalio.UI;
 namespace Weldalio.Widgets
 {
 	using ICSharpCode.AvalonEdit;

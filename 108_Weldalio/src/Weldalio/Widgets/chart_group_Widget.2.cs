@@ -10,6 +10,8 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
+using Weldalio.UI;
 
 namespace Weldalio.Widgets
 {

@@ -17,6 +17,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
+using Weldalio.UI.Controls;
 
 namespace Weldalio.Widgets
 {

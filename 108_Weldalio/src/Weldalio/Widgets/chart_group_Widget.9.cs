@@ -32,6 +32,8 @@ using Microsoft.Scripting;
 using Weldalio.Sdk.QuotationFormula.FormulaGallery;
 using Weldalio.Core.PeiMa;
 using Weldalio.Sdk.Charting;
+using Weldalio.UI.Controls;
+using Weldalio.UI;
 
 namespace Weldalio.Widgets
 {

@@ -16,6 +16,8 @@ using System.Windows.Threading;
 using Weldalio.Core;
 using System.Windows.Interop;
 using System.Xml.Linq;
+using Weldalio.UI.Controls;
+using Weldalio.UI;
 
 namespace Weldalio.Widgets 
 {

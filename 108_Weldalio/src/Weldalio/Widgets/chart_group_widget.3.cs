@@ -23,6 +23,7 @@ using Weldalio.Sdk.Controls;
 
 using Microsoft.Scripting;
 using Microsoft.Scripting.Hosting;
+using Weldalio.UI;
 
 namespace Weldalio.Widgets
 

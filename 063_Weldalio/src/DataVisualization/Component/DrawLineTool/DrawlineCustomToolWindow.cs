@@ -2,6 +2,7 @@ using Weldalio.Bratenor;
 using Weldalio.UI.Controls;
 using System.Windows;
 using BrushKeys = Weldalio.UI.BrushKeys;
+using Weldalio.UI;
 
 namespace Weldalio.DataVisualization.Component.DrawLineTool
 {

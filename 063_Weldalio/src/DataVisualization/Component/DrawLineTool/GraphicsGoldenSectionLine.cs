@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Media;
 using Weldalio.Interface.Const;
 using System.Linq;
+using Weldalio.UI;
 
 namespace Weldalio.DataVisualization.Component.DrawLineTool
 {

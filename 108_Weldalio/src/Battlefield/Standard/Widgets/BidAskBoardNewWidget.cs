@@ -22,6 +22,7 @@ using Weldalio.Nano;
 using Battlefield.Engine;
 using Weldalio.Widgets;
 using Weldalio.Sdk.SkinProject;
+using Weldalio.UI;
 
 namespace Battlefield.Standard.Widgets
 {

@@ -14,6 +14,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk;
+using Weldalio.UI.Controls;
 
 namespace Weldalio.Widgets.Analysis
 {

@@ -7,7 +7,6 @@ using System.Text;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
-using Fonts = Weldalio.UI.Theme.Fonts;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 {
@@ -23,7 +22,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
         /// <summary>
         /// 量度距离画线文字字体名
         /// </summary>
-        private string _textFontFamilyName = Fonts.DefaultFontFamily.ToString();
+        private string _textFontFamilyName = Weldalio.UI.Theme.Fonts.DefaultFontFamily.ToString();
         /// <summary>
         /// 量度距离画线文字字体样式
         /// </summary>
@@ -136,7 +135,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             {
                 if (string.IsNullOrEmpty(_textFontFamilyName))
                 {
-                    _textFontFamilyName = Fonts.DefaultFontFamily.ToString();
+                    _textFontFamilyName = Weldalio.UI.Theme.Fonts.DefaultFontFamily.ToString();
                 }
 
                 var tf = new Typeface(new FontFamily(_textFontFamilyName), _textFontStyle, _textFontWeight, _textFontStretch);
