@@ -22,7 +22,6 @@ using Weldalio.NanoApps.SampleModules.Controls;
 using Weldalio.NanoApps.SampleModules.Core;
 using Weldalio.Sdk;
 using Weldalio.UI.Theming;
-using Weldalio.UI.Layout;
 using Product.B2B.Center;
 using Product.B2B.Modules;
 using Product.B2B.Defines;

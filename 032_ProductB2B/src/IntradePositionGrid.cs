@@ -7,7 +7,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Language;
 namespace Product.B2B
 {
   /// <summary>

@@ -3,7 +3,6 @@ using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.DataBindingConverter;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

@@ -12,7 +12,6 @@ using Weldalio.Sdk.DataModel;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Mark;
 using Weldalio.UI.Theming;
 using System;
 using System.Collections.Generic;

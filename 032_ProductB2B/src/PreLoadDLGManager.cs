@@ -1,6 +1,5 @@
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
-using Weldalio.UI.Controls.CopyData;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Theming;
 using System;

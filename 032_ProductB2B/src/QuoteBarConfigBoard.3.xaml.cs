@@ -11,13 +11,7 @@ using Weldalio.Core.Exceptions;
 using Weldalio.Framework;
 using Weldalio.Token;
 using Weldalio.UI;
-using Weldalio.UI.Authority;
 using Weldalio.UI.Controls;
-using Weldalio.UI.DataHub.Clientele;
-using Weldalio.UI.DataHub.Clientele.Data;
-using Weldalio.UI.DataHub.Clientele.Request;
-using Weldalio.UI.MessageBox;
-using Weldalio.UI.Network;
 using Product.Staff.Exclusive;
 
 namespace Product.B2B

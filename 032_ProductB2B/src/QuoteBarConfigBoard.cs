@@ -38,7 +38,6 @@ using Syleren.Identity.Client;
 using Weldalio.ClientCore.Identity;
 using System.Collections.Concurrent;
 using Weldalio.Core.LogSystem;
-using Weldalio.UI.Controls.Theme;
 using Weldalio.B2B.QuotBar;
 using Weldalio.B2B.Forms.IntelligentAlarm;
 using Weldalio.B2B.TransactionAPI.Base;

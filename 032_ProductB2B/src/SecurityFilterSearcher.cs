@@ -3,7 +3,6 @@ using Weldalio.Core.Extension;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Converters;
 using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.UI.Common_UI;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;

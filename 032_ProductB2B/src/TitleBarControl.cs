@@ -9,7 +9,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Language;
 
 namespace Product.B2B
 {

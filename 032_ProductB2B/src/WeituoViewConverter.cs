@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using Weldalio.UI.Controls.WPF;
 using WeldalioNext.B2B.Common;
 using Product.B2B;
 using Weldalio.B2B.B2BBizUI.TradeEntry.Common;

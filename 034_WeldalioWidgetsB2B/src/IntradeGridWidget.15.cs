@@ -15,7 +15,6 @@ using System.Windows;
 using System.Runtime.CompilerServices;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.ThemeManager;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls.AlarmWarnings;

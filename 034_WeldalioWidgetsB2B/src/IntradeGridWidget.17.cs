@@ -7,7 +7,6 @@ using Weldalio.Sdk.ModuleLink;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using Weldalio.UI;
-using Weldalio.UI.Misc;
 using Weldalio.Widgets.B2B.ExtensionMethods;
 using Weldalio.Widgets.B2B.IntradeBoard;
 using Weldalio.Widgets.B2B.Market;

@@ -28,7 +28,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
-using Weldalio.UI.Helpers;
 using TextBlock = System.Windows.Controls.TextBlock;
 
 namespace Weldalio.Widgets.B2B

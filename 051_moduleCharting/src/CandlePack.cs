@@ -25,7 +25,6 @@ using Weldalio.Sdk.Client;
 using System.Windows.Controls;
 using System.Runtime.CompilerServices;
 using Weldalio.UI;
-using Weldalio.UI.Utils.WindowStyle;
 using Weldalio.Sdk.GlobalKeyHandler;
 using Newtonsoft.Json;
 using Weldalio.Sdk.BDCLoader.BDCReader;

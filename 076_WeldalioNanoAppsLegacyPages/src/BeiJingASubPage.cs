@@ -22,7 +22,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Plugin;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Interfaces;
 using Weldalio.Utils;
 using Weldalio.Widgets;
 using Newtonsoft.Json;

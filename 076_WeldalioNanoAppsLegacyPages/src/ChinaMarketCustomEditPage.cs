@@ -22,7 +22,6 @@ using Weldalio.NanoApps.WebView;
 using Weldalio.Plugins;
 using Weldalio.Skin;
 using Weldalio.UI.Controls;
-using Weldalio.UI.ViewModel;
 using Weldalio.Util;
 using Weldalio.Widgets;
 using Newtonsoft.Json;

@@ -11,7 +11,6 @@ namespace Weldalio.NanoApps.LegacyPages
     using System.Collections.Generic;
     using System.Windows.Controls;
     using System.Windows;
-    using Weldalio.UI.Keyboard;
     using Weldalio.Sdk;
     using System.Windows.Input;
 

@@ -9,7 +9,6 @@ using Weldalio.UI;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Controls.Docking;
 using Weldalio.Util;
 using Weldalio.Widgets;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.UI.Controls.Docking;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

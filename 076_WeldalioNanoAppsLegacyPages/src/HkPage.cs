@@ -24,7 +24,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Weldalio.UI.ModuleFramework;
 using TabItem = System.Windows.Controls.TabItem;
 
 namespace Weldalio.NanoApps.LegacyPages;

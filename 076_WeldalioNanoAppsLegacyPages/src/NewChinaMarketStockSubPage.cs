@@ -19,7 +19,6 @@ using Weldalio.Sdk.ProBackend.Protocol;
 using System.IO;
 using Weldalio.Sdk.CEFAdapter;
 using Weldalio.Sdk.Misc;
-using Weldalio.UI.Dialog;
 using System.Windows.Media;
 using Newtonsoft.Json.Linq;
 using Weldalio.Sdk.Chart;

@@ -12,8 +12,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Documents;
-using Weldalio.UI.Controls.SkinsProvider;
-using Weldalio.UI.Interfaces;
 using System.Windows.Input;
 using System.Windows.Controls.Primitives;
 using Weldalio.Sdk.Interface;

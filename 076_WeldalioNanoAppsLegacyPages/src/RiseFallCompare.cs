@@ -6,11 +6,9 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 
-using Weldalio.UI.Components;
 using Weldalio.UI.Controls;
 
 using Weldalio.UI;
-using Weldalio.UI.Controls.Canvan3D.Base;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

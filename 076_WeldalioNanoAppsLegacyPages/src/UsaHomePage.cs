@@ -11,7 +11,6 @@ using Weldalio.Sdk.OpenPositionMgrFrame;
 using Weldalio.Table;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Styles;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Core.Auth.V1;

@@ -12,7 +12,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Core;
 using Weldalio.Table;
 using Weldalio.UI;
-using Weldalio.UI.Models;
 using Weldalio.UI.Controls;
 
 namespace Weldalio.NanoApps.LegacyPages

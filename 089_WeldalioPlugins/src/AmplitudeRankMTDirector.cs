@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.Plugin.Interface;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Controls.DataGridExtend;
 
 #endregion
 

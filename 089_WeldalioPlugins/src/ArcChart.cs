@@ -1,7 +1,6 @@
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Resources;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -14,7 +14,6 @@ using Weldalio.BaseModel;
 using Weldalio.Widgets;
 using Weldalio.Core;
 using Weldalio.DataModel;
-using Weldalio.UI.MessageBox;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Util;
 

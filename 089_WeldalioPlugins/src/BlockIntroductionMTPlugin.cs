@@ -21,7 +21,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.TradeData;
 using Weldalio.UI.Controls;
-using Weldalio.UI.MessageBox;
 using Newtonsoft.Json.Linq;
 using PrefabComponent.Business;
 using PrefabComponent.Plugin.Interface;

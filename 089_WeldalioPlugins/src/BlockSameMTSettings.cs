@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 
 using Weldalio.Sdk;
-using Weldalio.UI.Styles;
 using Weldalio.BaseModel;
 
 using Weldalio.Widgets;

@@ -8,7 +8,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Converters;
 using WeldalioX;
 using PrefabComponent.Interfaces;
 using System;

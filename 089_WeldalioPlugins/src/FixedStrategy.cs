@@ -7,7 +7,6 @@ using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.UI.Theme.Manager;
 using System;
 using System.Threading.Tasks;
 using System.Windows;

@@ -4,7 +4,6 @@ using Weldalio.DataModel.Business;
 using Weldalio.Plugin.Interface;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Controls;
-using Weldalio.UI.SecurityBoard;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

@@ -11,7 +11,6 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.Util;
 using System.Windows;
-using Weldalio.UI.Core;
 using System.Windows.Media.Effects;
 
 namespace Weldalio.Plugins

@@ -8,7 +8,6 @@ using Weldalio.LayoutManager.Interface;
 using Weldalio.Plugin.Interface;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Patchs;
-using Weldalio.UI.Core;
 using Weldalio.Util;
 using System.Windows;
 using Weldalio.Plugin.Settings;

@@ -7,8 +7,6 @@ using Weldalio.Plugin.Settings;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Patchs;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Core;
-using Weldalio.UI.Core.Event;
 using System.Windows;
 
 #endregion

@@ -1,7 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.UI.ViewModels;
-using Weldalio.UI.ViewModels.SettingViewModels;
 
 using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins

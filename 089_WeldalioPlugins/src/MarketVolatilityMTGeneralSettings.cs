@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.UI.ViewModels.SettingViewModels;
 
 using Weldalio.Plugin.Interface;
 namespace Weldalio.Plugins

@@ -11,7 +11,6 @@ using Weldalio.Sdk.Interface;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.SkinColors;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using Weldalio.Util.AsynEvent;

@@ -50,7 +50,6 @@ using Weldalio.Plugin.Interface;
 using Weldalio.Core.Settings.Hq;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.PluginSettingCollector.PluginSettings.Watchassist;
-using Weldalio.UI.Extension;
 using Weldalio.Core.Settings.Common;
 using Weldalio.PluginSettingCollector.ViewModels.Watchassist;
 using Weldalio.Gui.Common;

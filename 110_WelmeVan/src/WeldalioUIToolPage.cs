@@ -1,6 +1,5 @@
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Themes.Office2013_Theme;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,7 +9,6 @@ using Weldalio.Core.Extension;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Decorators;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Native;
 using Weldalio.Sdk.StockNameQuery;

@@ -9,7 +9,6 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using Product.B2B.Defines;
 using Product.B2B.Modules;
-using Weldalio.UI.Layout;
 using System.IO;
 using System.Windows.Controls;
 using Weldalio.UI.Theming;

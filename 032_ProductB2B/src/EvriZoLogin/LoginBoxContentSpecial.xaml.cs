@@ -7,7 +7,6 @@ using Weldalio.Sdk.Auth;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
 using System.Windows.Controls;
-using Weldalio.UI.Controls.Win10;
 using Weldalio.Core.Protocols;
 using System.Windows.Data;
 using Product.B2B.BaseControl;

@@ -8,7 +8,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Auth;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Extensions;
 using static Weldalio.UI.Theme;
 using Weldalio.NanoApps.LegacyPages.Quote.ChangePriceIndicator;
 using Weldalio.NanoApps.LegacyPages.Quote.ColoringSecurities;

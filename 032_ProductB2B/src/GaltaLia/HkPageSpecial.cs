@@ -7,7 +7,6 @@ using Weldalio.NanoApps.LegacyPages.Quote.Columns;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Auth;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Extensions;
 using static Weldalio.UI.Theme;
 using Weldalio.NanoApps.LegacyPages.Quote.ChangePriceIndicator;
 using Weldalio.NanoApps.LegacyPages.Quote.ColoringSecurities;

@@ -1,4 +1,3 @@
-using Weldalio.UI.Widgets.RapidView;
 using Weldalio.TelnoRex;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Databases;

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Windows;
 using Weldalio.Sdk.Event;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Controls.ClosableTabControl;
 using Weldalio.Sdk.Database;
 using Weldalio.Sdk.Session.Connector;
 using System;

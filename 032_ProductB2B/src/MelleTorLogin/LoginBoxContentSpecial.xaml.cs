@@ -13,8 +13,6 @@ using Weldalio.Sdk.Text;
 using System.IO;
 using WeldalioNext.Design.Font.Resource;
 using Weldalio.Core.Protocols;
-using Weldalio.UI.Modals;
-using Weldalio.UI.Attributes;
 using WeldalioNext.B2B.SDK.Module.LoginBox.Helper;
 
 namespace Product.B2B.MelleTorLogin

@@ -5,7 +5,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ViewModels;
 using Weldalio.Sdk.WebIntegration;
-using Weldalio.UI.Layout;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Product.B2B;

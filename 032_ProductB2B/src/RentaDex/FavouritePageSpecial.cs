@@ -7,7 +7,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ExpandBusiness.CMS.Collections;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Menu;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;

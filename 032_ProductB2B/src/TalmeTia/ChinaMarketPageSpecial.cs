@@ -1,4 +1,3 @@
-using Weldalio.UI.SessionStorages;
 using WeldalioDataGrid;
 using WeldalioDataGrid.Bczz;
 using WeldalioDataGrid.Managers;

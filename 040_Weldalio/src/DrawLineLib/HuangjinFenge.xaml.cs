@@ -3,7 +3,6 @@ using System.Linq;
 using Weldalio.Business;
 using Weldalio.DataModel.Business;
 using Weldalio.DrawLineLib.Interfaces;
-using Weldalio.UI.Helper;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

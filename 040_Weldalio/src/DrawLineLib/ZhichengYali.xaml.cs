@@ -2,7 +2,6 @@ using System;
 using Weldalio.Business;
 using Weldalio.DataModel.Business;
 using Weldalio.DrawLineLib.Interfaces;
-using Weldalio.UI.Helper;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -8,8 +8,6 @@ using Weldalio.Sdk.Service;
 using Weldalio.Sdk.Utils;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Resources;
-using Weldalio.UI.Resources.QuotationPage;
 using QuoteMsg;
 using System;
 using System.Collections.Concurrent;

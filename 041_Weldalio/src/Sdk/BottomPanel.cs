@@ -5,7 +5,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.ModuleModel;
 using System;
 using System.Collections.Generic;
 using System.Windows;

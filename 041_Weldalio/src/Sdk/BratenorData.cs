@@ -12,7 +12,6 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.MsgTools;
 using Weldalio.Sdk.Util;
 using Weldalio.Table.BaseModel;
-using Weldalio.UI.PtpPane;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -21,7 +21,6 @@ using Weldalio.Indicator;
 using Weldalio.Sdk.Security;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Enums;
 
 namespace Weldalio.Sdk
 {

@@ -12,7 +12,6 @@ using TelnoRex;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
-using Weldalio.UI.Configs;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Publish;

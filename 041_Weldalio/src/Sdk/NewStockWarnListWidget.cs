@@ -8,8 +8,6 @@ using Weldalio.Core.DataModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.UI.Theme.Colorful;
-using Weldalio.UI.Util;
 using System;
 using System.Collections.Generic;
 using System.Threading;

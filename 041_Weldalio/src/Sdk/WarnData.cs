@@ -10,8 +10,6 @@ using Weldalio.GenCIF.Data;
 using Weldalio.UGD.Application.Notice.Dto;
 using Weldalio.UGD.AssistantF.Application.Contracts.Dtos.Models;
 using Weldalio.UI;
-using Weldalio.UI.StockData;
-using Weldalio.UI.StockInfo;
 using Newtonsoft.Json;
 using PinYinConverterCore;
 using System;

@@ -15,7 +15,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UGC.Service;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Controls.Basic;
 
 namespace Weldalio.Sdk
 {

@@ -45,7 +45,6 @@ using Weldalio.Sdk.HotData;
 using Weldalio.Core.Enum;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
-using Weldalio.UI.Visual;
 using Weldalio.Sdk.ModuleModel.SortModel;
 
 namespace Weldalio.Sdk.Datas

@@ -6,7 +6,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
-using Weldalio.UI.Table;
 using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;

@@ -22,7 +22,6 @@ using Weldalio.Indicator.Model;
 using Weldalio.MarketData.Interface;
 using Weldalio.MarketData.Interface.Subscribe;
 using Weldalio.SimpleCharting.Config;
-using Weldalio.UI.DLL;
 using Weldalio.WpfApi.PublishUtil;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Converters;
 using System.Collections.Generic;
 using System.Windows;
 using Weldalio.Util;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Weldalio.UI.WebIntegration;
 
 namespace Weldalio.Sdk.WebIntegration
 {

@@ -8,8 +8,6 @@ using Weldalio.Sdk.Util;
 using Weldalio.Sdk.Windows;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Core;
-using Weldalio.UI.Register;
 using HXSyleren.Share.Utility;
 using System;
 using System.Collections.Concurrent;

@@ -8,7 +8,6 @@ using Weldalio.Core.Protocols;
 using System.Net.Http;
 using Weldalio.UI.Controls;
 using Weldalio.Core.DataModel;
-using Weldalio.UI.Controls.IndexConfig;
 using System;
 using Weldalio.LayoutManager;
 using Weldalio.Context;
@@ -21,10 +20,7 @@ using Weldalio.ContextImpl;
 using Newtonsoft.Json;
 using Weldalio.Core;
 using Weldalio.Table;
-using Weldalio.UI.Controls.IndexCom;
 using System.Windows.Interop;
-using Weldalio.UI.Controls.Gold;
-using Weldalio.UI.Controls.FuzzySearch;
 using Weldalio.Api;
 
 namespace Weldalio.Sdk.WebIntegration

@@ -18,7 +18,6 @@ using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Theming;
-using Weldalio.UI.Utils;
 using NativeFile.IO;
 using NewProtocol;
 

@@ -23,7 +23,6 @@ using System.Windows.Input;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
 using Weldalio.Sdk.Plugin;
-using Weldalio.UI.Contracts;
 
 
 namespace Weldalio.Sdk.Controls

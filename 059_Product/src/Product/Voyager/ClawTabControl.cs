@@ -11,7 +11,6 @@ using Weldalio.NanoApps.BaseControl.Script;
 using Weldalio.NanoApps.Script.ScriptBase;
 using Weldalio.Widgets;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Controls.Views;
 using Weldalio.Sdk.ModuleApi.Component;
 using Weldalio.Sdk.Views;
 using Weldalio.Util;

@@ -23,7 +23,6 @@ using Weldalio.Sdk.Plugin;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.DragDrop;
 using Weldalio.Sdk.WebIntegration;
 
 using Dsp.DspManager;

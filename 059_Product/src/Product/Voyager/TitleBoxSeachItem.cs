@@ -1,6 +1,5 @@
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Media;
 using System.Windows;
 using System.Windows.Controls;
 

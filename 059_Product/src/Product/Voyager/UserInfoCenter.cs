@@ -20,7 +20,6 @@ using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using System.Windows.Controls.Primitives;
 using Weldalio.Sdk.WebIntegration;
-using Weldalio.UI.Framework;
 using System.Xml.Linq;
 using Product.Voyager.BaseControl;
 using Weldalio.Business.BusinessServices.Services;

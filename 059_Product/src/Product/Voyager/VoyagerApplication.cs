@@ -18,7 +18,6 @@ using Weldalio.Sdk.Util;
 using Weldalio.Tool;
 using Weldalio.UI;
 using Weldalio.UI.Theming;
-using Weldalio.UI.Theming.JsonThemeProject;
 using Weldalio.Util;
 using Weldalio.Widgets;
 using PrefabComponent;

@@ -1,5 +1,4 @@
 using Weldalio.Sdk;
-using Weldalio.UI.Envir;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

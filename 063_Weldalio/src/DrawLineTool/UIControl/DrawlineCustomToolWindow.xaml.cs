@@ -13,7 +13,6 @@ using System.Windows.Input;
 using static Jalsavan.Sdk.AppService;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Util;
 using Weldalio.Sdk;
 using Weldalio.DrawLineTool.Model;
 using Weldalio.DataVisualization.Component.DrawLineTool;

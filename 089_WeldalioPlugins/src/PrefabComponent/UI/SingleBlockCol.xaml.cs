@@ -6,7 +6,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
-using Weldalio.UI.FrameWork;
 using PrefabComponent.Base;
 using PrefabComponent.Business;
 using PrefabComponent.Model;

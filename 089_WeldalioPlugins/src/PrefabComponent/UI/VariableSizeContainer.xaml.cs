@@ -6,7 +6,6 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Media.Media3D;
 using Weldalio.UI.Controls;
-using Weldalio.UI.FrameWork;
 using PrefabComponent.Base;
 using PrefabComponent.Model;
 

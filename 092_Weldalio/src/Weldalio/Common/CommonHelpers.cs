@@ -8,7 +8,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Sys;
 using Weldalio.UI.Theming;
 using Weldalio.Util;
 using Jalsavan.Sdk;

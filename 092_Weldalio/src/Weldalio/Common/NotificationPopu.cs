@@ -13,7 +13,6 @@ using Weldalio.UI.Controls;
 using Weldalio.CompositeControl;
 using System.Windows.Input;
 using Weldalio.Sdk.WebIntegration;
-using Weldalio.UI.Properties;
 using Weldalio.Bratenor;
 using Weldalio.Sdk.trade_datamodel;
 using Weldalio.Sdk.ModuleModel;

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Sys;
 
 using Weldalio.CompositeControl;
 using Weldalio.Sdk;

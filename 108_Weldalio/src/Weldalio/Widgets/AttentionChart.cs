@@ -20,7 +20,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Markup;
 using System.Windows.Interactivity;
 using Weldalio.Sdk.Extensions;
-using Weldalio.UI.Themes;
 using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;

@@ -18,7 +18,6 @@ using Weldalio.Sdk.UI;
 using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Resources;
 using Weldalio.UI.Theming;
 using Weldalio.Util.Extension;
 using System;

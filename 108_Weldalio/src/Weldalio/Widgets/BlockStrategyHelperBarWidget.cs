@@ -10,7 +10,6 @@ using System.Windows.Threading;
 using Microsoft.Xaml.Behaviors;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Extensions;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;

@@ -9,7 +9,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
-using Weldalio.UI.Meta;
 
 namespace Weldalio.Widgets
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Core.Common;
-using Weldalio.UI.Controls.Charts;
 using Weldalio.UI.Controls;
 using Weldalio.Core.Protocols;
 using Weldalio.Api.ActiveQuotes;

@@ -10,7 +10,6 @@ namespace Weldalio.Widgets
     using Weldalio.UI;
     using Weldalio.UI.Controls;
     using Weldalio.UI.Theming;
-    using Weldalio.UI.Theming.Extensions;
     using System;
     using System.Collections.Concurrent;
     using System.Collections.Generic;

@@ -16,7 +16,6 @@ using Public;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Common;
 using Weldalio.Sdk.Controls.Components;
-using Weldalio.UI.Controls.Base;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;

@@ -1,7 +1,6 @@
 using Weldalio.DataVisualization;
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.UI.Default.Values;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,7 +1,6 @@
 using Weldalio.DataVisualization;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
-using Weldalio.UI.Default.Values;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -36,7 +36,6 @@ using Weldalio.DataVisualization.Common;
 using Weldalio.DataVisualization.Component;
 
 using Weldalio.UI.Controls;
-using Weldalio.UI.Reports;
 using System.Windows.Media.Animation;
 using System.Web;
 using System.Text.Json;

@@ -9,9 +9,7 @@ using Weldalio.Layout.Docking;
 using Weldalio.Misc;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Panels;
 using static Weldalio.UI.Theme;
-using Weldalio.UI.Widgets;
 using Weldalio.Widgets.Container;
 using Weldalio.Widgets.ProtoBuf;
 using System.Security.Principal;
@@ -38,8 +36,6 @@ using Weldalio.Core.Extension;
 using Weldalio.Base;
 using static Weldalio.DataVisualization.Component.chart_grid_mask;
 using Weldalio.Widgets.SuperNamespace.Entity.System;
-using Weldalio.UI.Controls.Charts;
-using Weldalio.UI.Widgets.Charting;
 using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.Widgets

@@ -12,7 +12,6 @@ using Weldalio.Sdk.Interface;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Common;
 using Weldalio.DataVisualization;
-using Weldalio.UI.Utils;
 using System.Windows.Input;
 using System.Windows.Threading;
 

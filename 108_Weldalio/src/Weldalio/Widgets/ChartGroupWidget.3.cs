@@ -6,7 +6,6 @@ using Weldalio.Sdk.LongHuBang;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.LayoutSnap;
 using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;

@@ -15,7 +15,6 @@ using Weldalio.Sdk;
 using Weldalio.DataVisualization.Controls;
 using System.Windows.Shapes;
 using Weldalio.UI;
-using Weldalio.UI.Controls.Data;
 using Weldalio.Sdk.Interface;
 using Weldalio.DataVisualization.Interface;
 using System.Windows.Interop;

@@ -11,7 +11,6 @@ using Weldalio.Sdk;
 using Weldalio.Core;
 using System.Windows.Automation;
 using Weldalio.UI;
-using Weldalio.UI.Dialog;
 using Weldalio.UI.Controls;
 using Weldalio.Core.Common;
 using Weldalio.Core.Common.Protocol;
@@ -42,7 +41,6 @@ using Weldalio.Widgets.Quotes.MarketHotAnalyzation;
 using NetFriend.Widgets.DDE;
 using StockBlockInfo = Weldalio.Widgets.Quotes.MarketHotAnalyzation.StockBlockInfo;
 using Weldalio.Sdk.IndicatorHandle;
-using Weldalio.UI.Utils;
 using Weldalio.Sdk.Navigation;
 using Weldalio.Common.MultiProcessTransfer;
 

@@ -18,7 +18,6 @@ namespace Weldalio.Widgets
     using System.Windows.Forms;
     using System.Linq;
     using Weldalio.UI.Controls;
-    using Weldalio.UI.Protocols;
 
     /// <summary>
     /// Hosts the holding-cost widget in an owned, borderless window placed beside the right edge of

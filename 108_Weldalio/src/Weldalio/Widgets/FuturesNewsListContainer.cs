@@ -8,7 +8,6 @@ using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Widgets;
 using System.Collections.Generic;
 using Jalsavan.Sdk;
 

@@ -25,7 +25,6 @@ using Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.NewProtocol.Builder;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
-using Weldalio.UI.Toast;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 using Weldalio.Api.Quotes;

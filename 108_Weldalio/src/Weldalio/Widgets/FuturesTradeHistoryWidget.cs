@@ -2,7 +2,6 @@ using Weldalio.Api.Quotes;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization;
-using Weldalio.Resources.Hans;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.NewProtocol;

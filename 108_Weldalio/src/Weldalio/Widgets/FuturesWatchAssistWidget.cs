@@ -27,7 +27,6 @@ using Weldalio.Sdk.Cache;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Domain;
 using Weldalio.Util;
 using Weldalio.Widgets;
 using Jalsavan.Sdk;

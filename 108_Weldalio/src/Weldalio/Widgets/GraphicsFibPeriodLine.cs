@@ -2,10 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using Weldalio.UI.Charts;
 using Weldalio.UI;
-using Weldalio.UI.UserControls;
-using Weldalio.UI.LineDrawer;
 using Weldalio.Core;
 
 namespace Weldalio.Widgets

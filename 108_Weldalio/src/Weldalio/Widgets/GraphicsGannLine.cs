@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using Weldalio.UI.Charts;
 using Weldalio.UI;
-using Weldalio.UI.UserControls;
-using Weldalio.UI.LineDrawer;
 using Weldalio.Core;
 
 namespace Weldalio.Widgets

@@ -14,7 +14,6 @@ using Weldalio.UI.Controls;
 using Weldalio.Widgets.Charting.IndexManager;
 using Weldalio.Widgets.Controls;
 using Weldalio.Api.Drawing;
-using Weldalio.UI.Hotkey;
 using System.Windows.Shapes;
 
 namespace Weldalio.Widgets

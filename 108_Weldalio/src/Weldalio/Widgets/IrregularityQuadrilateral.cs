@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Shapes;
 using Weldalio.UI;
-using Weldalio.UI.Util;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Weldalio.Core.Model;

@@ -17,7 +17,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Resources;
 using Weldalio.UI.Theming;
 using QuoteFields = Weldalio.Core.QuoteFields;
 using WidgetKeys = Weldalio.Sdk.ModuleModel.WidgetKeys;

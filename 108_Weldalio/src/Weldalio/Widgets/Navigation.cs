@@ -8,7 +8,6 @@ using Weldalio.UI;
 using System.Windows;
 using System.Windows.Input;
 using System.Collections.Generic;
-using Weldalio.UI.Application;
 
 namespace Weldalio.Widgets
 {

@@ -9,9 +9,6 @@ using Weldalio.Sdk.Shell;
 using Weldalio.Sdk.Ug;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Controls.LayoutHelper;
-using Weldalio.UI.Templates;
-using Weldalio.UI.Widget.Common.QuoteSelector;
 using Weldalio.Widgets.Map_Money;
 using NewControl.Controls;
 using NewControl.Model.Stroke;
@@ -35,8 +32,6 @@ using System.Windows.Shell;
 using System.Windows.Threading;
 using System.Xml;
 using Weldalio.Sdk.Misc;
-using Weldalio.UI.Controls.Grid;
-using Weldalio.UI.Controls.Charts;
 
 namespace Weldalio.Widgets
 {

@@ -40,7 +40,6 @@ using Weldalio.DataModel.Business;
 using GalvoLin.Abstractions;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Controls.AdvancedTable.Rendering;
 using Weldalio.Sdk.RealData;
 using Weldalio.DataVisualization;
 using Weldalio.DataVisualization.Contract;
@@ -55,9 +54,7 @@ using Weldalio.Core.Path;
 using Weldalio.Sdk.OperationCenter;
 using Weldalio.Sdk.ImageOperation;
 using Weldalio.Sdk.Behaviors;
-using Weldalio.UI.Controls.Converters.PseudoVectorSize;
 using Weldalio.Sdk.Markets;
-using Weldalio.UI.Controls.Converters;
 using Weldalio.Sdk.DataProcessRule;
 
 namespace Weldalio.Widgets

@@ -1,5 +1,4 @@
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.UI.Controls.Actions;
 
 namespace Weldalio.Widgets
 {

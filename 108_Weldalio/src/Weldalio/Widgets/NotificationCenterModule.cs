@@ -1,5 +1,4 @@
 using Weldalio.Context;
-using Weldalio.Resources.String;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Widgets;
 

@@ -10,7 +10,6 @@ using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.OptionStrategy;
 using Weldalio.UI;
-using Weldalio.UI.Utility;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
-using Weldalio.UI.Skins;
 
 namespace Weldalio.Widgets
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.UI;
-using Weldalio.UI.Core;
 using System.Windows.Media.Effects;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;

@@ -38,7 +38,6 @@ using Weldalio.Sdk.SettingsHelper;
 using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
-using Weldalio.UI.Settings;
 using Weldalio.Util;
 using Weldalio.Util.Log;
 using Weldalio.Util.Repository;

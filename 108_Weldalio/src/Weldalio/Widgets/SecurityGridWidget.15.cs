@@ -50,7 +50,6 @@ using Weldalio.Sdk.Util;
 using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
-using Weldalio.UI.Util;
 using Weldalio.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -24,7 +24,6 @@ using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Styles;
 using Weldalio.Util;
 using Microsoft.Xaml.Behaviors;
 using System;
@@ -78,12 +77,10 @@ using Newtonsoft.Json.Linq;
 using DrawLineTempCommon.Channel.Reply;
 using Weldalio.Core.Linq;
 using Weldalio.MGCF;
-using Weldalio.UI.StockInfoList;
 using Weldalio.Sdk.Script;
 using Weldalio.Sdk.Tracker;
 using Weldalio.DataStructure;
 using Weldalio.Widgets.DarkPool;
-using Weldalio.UI.MiniAppFramework;
 using Weldalio.MGCF.Function;
 
 namespace Weldalio.Widgets

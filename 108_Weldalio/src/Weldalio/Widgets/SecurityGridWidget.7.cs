@@ -26,7 +26,6 @@ using Weldalio.Table.BaseModel;
 using Weldalio.Table.Control;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.UserControls;
 using System;
 using System.Collections.Concurrent;
 using System.Linq;

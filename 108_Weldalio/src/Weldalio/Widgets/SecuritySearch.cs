@@ -8,8 +8,6 @@ using Weldalio.DataModel.Core;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.DragDrop;
-using Weldalio.UI.Messages;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using System;

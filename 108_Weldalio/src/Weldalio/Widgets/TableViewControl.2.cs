@@ -13,7 +13,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
-using Weldalio.UI.Meta;
 using Weldalio.ContextInterface.SecurityBaseContext;
 using Timer = System.Timers.Timer;
 using System.Threading;

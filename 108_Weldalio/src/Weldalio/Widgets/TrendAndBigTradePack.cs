@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using System.Linq;
-using Weldalio.UI.Common.Widgets.TimeSharingChart;
 using Weldalio.UI;
 
 namespace Weldalio.Widgets

@@ -11,7 +11,6 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Widgets.Startup;
 using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization;
-using Weldalio.UI.Command;
 using Talsavio.WeldalioStockLib.Widgets.CommonFunc;
 using Weldalio.Base;
 using Weldalio.Api.Quotes;

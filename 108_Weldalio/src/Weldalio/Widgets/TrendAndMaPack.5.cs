@@ -8,7 +8,6 @@ using Weldalio.Quotes;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc.formulas;
 using Weldalio.UI;
-using Weldalio.UI.filters;
 using Weldalio.UI.Theming;
 using Weldalio.Widgets;
 using System;

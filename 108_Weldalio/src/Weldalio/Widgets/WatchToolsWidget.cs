@@ -6,7 +6,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Controls.Trading;
 using PrefabComponent.Business;
 using System;
 using System.Collections.Concurrent;

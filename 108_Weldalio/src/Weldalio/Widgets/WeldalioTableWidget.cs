@@ -14,7 +14,6 @@ using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Sdk;
 using Weldalio.Widgets.WeldalioTable;
 using Weldalio.Core;
 using Weldalio.Sdk.Plugin;

@@ -25,7 +25,6 @@ using Weldalio.Table;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Attach;
 using Weldalio.Sdk.Utils;
-using Weldalio.UI.Extensions;
 using Weldalio.Dll.Wrapper;
 using Weldalio.SmartStockPick;
 

@@ -22,8 +22,6 @@ using Weldalio.Sdk.Plugin.Ai;
 using Weldalio.Sdk.Plugin.Ui;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Controls.Dialog;
-using Weldalio.UI.Controls.Trading;
 using Newtonsoft.Json;
 using PrefabComponent.Business;
 using System;

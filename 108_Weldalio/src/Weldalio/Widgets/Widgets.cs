@@ -44,9 +44,6 @@ using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.FontIcon;
-using Weldalio.UI.ProductEntries;
-using Weldalio.UI.Windows;
 
 namespace Weldalio.Widgets
 {

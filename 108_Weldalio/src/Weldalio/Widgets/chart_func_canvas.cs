@@ -1,4 +1,3 @@
-using Weldalio.UI.Extensions;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
 using System;

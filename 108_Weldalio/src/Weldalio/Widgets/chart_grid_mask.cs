@@ -3,7 +3,6 @@ using Weldalio.DataModel;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
-using Weldalio.UI.Attached;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using System;

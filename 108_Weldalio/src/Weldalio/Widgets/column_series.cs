@@ -3,8 +3,6 @@ using Weldalio.Core.Common;
 using Weldalio.Core.Framework;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UI.Framework;
-using Weldalio.UI.ThemeManager;
 using Weldalio.Widgets;
 using System;
 using System.Collections.Generic;

@@ -8,7 +8,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Helper;
 using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
-using Weldalio.UI.Messaging;
 using Weldalio.Nano;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

@@ -18,18 +18,14 @@ using System.Windows.Shapes;
 using Weldalio.Sdk.Windows;
 using System.Xml.Linq;
 using Weldalio.Sdk.Logging;
-using Weldalio.UI.MetaData;
 using Weldalio.UI.Controls;
-using Weldalio.UI.WindowModel;
 using Weldalio.Sdk.ModuleModel;
 using System.Reflection;
 using Weldalio.Sdk.Data;
 using Weldalio.Core.Compression;
 using Weldalio.Core.Components;
 using Weldalio.Compression;
-using Weldalio.UI.Util;
 using Weldalio.Core.Sdk;
-using Weldalio.UI.Switch;
 using System.Windows.Media.Animation;
 using Battlefield.Standard.Widgets.BidAskBoardModule;
 using System.Windows.Controls.Primitives;
@@ -37,7 +33,6 @@ using Battlefield.Standard.Widgets.BidAskBoardModule.Core;
 using System.Net.Http;
 using System.Windows.Interactivity;
 using Weldalio.Widgets;
-using Weldalio.UI.KeyboardManager;
 using Battlefield.Standard.Widgets.BidAskBoardModule.Object;
 
 namespace Battlefield.Standard.Widgets

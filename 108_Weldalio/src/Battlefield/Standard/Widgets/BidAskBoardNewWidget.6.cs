@@ -27,7 +27,6 @@ using Microsoft.Scripting.Utils;
 using Battlefield.Engine;
 using Battlefield.Standard.Memos;
 using Battlefield.Standard.Memos.Level2BiddingMemo.OutsideMenus;
-using Weldalio.UI.Controls.Extensions;
 
 namespace Battlefield.Standard.Widgets
 {

@@ -8,7 +8,6 @@ using Weldalio.Sdk.Business;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Logic;
 using Weldalio.Widgets;
 using System;
 using System.Collections.Generic;

@@ -13,8 +13,6 @@ using Weldalio.Standard.Configures;
 using Weldalio.Standard.QA;
 using Weldalio.Standard.Util;
 using Weldalio.UI;
-using Weldalio.UI.ViewModels;
-using Weldalio.UI.Windows;
 using Weldalio.Sdk.BlockSelector;
 using Weldalio.UI.Controls;
 using System;
@@ -33,7 +31,6 @@ using System.Windows.Threading;
 using Battlefield.Standard.Widgets.SecurityGrid;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
-using Weldalio.UI.Common;
 using System.Runtime.CompilerServices;
 using Weldalio.Sdk.BlockStock;
 

@@ -17,7 +17,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Extension;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Toolkit;
 using Weldalio.Utilities;
 
 namespace Battlefield.Standard.Widgets

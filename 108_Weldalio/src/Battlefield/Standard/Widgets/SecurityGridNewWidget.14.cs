@@ -10,8 +10,6 @@ using Weldalio.Nano;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.UI.UserTools;
-using Weldalio.UI.UserTools.Base;
 using LeafUtility;
 using System;
 using System.Collections.Generic;

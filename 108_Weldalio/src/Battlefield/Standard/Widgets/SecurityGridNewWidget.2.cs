@@ -22,7 +22,6 @@ using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
-using Weldalio.UI.Contracts;
 using System.IO;
 using Weldalio.Core.Utils;
 using Battlefield.Engine;

@@ -32,7 +32,6 @@ using Weldalio.Nano;
 using Weldalio.Sdk.Controls;
 using Cell = Weldalio.Sdk.Controls.Cell;
 using Weldalio.UI;
-using Weldalio.UI.WPF;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Custom;
 using Weldalio.Sdk.NewProtocol;

@@ -14,7 +14,6 @@ using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Settings;
 using Weldalio.UI;
-using Weldalio.UI._Controls_;
 
 using Weldalio.Sdk;
 

@@ -7,7 +7,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.HotPage;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Resources;
 using Weldalio.Widgets;
 using System;
 using System.Linq;

@@ -15,13 +15,11 @@ using System.Windows;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Controls.Primitives;
 using Weldalio.UI.Controls;
-using Weldalio.Resources.ChromeGoldStrings;
 using Weldalio.Sdk.Controls;
 using Weldalio.Widgets;
 using System.Windows.Media.Animation;
 using System.Diagnostics.Eventing.Reader;
 using Weldalio.UI;
-using Weldalio.UI.Dialogs;
 using Battlefield.Engine;
 
 namespace Battlefield.Standard.Widgets

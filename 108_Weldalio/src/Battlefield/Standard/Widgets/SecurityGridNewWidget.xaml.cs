@@ -16,7 +16,6 @@ using Weldalio.Sdk.Signals;
 using Weldalio.Sdk.Stocks;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Controls.ListHead;
 using static Weldalio.UI.Theme;
 using Weldalio.Widgets.SecurityConf;
 using Weldalio.Widgets.SecurityConf.Account;

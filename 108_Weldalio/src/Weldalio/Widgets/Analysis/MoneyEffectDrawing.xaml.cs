@@ -4,7 +4,6 @@ using Weldalio.Nano.Utilities;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.DockModel.Helper;
 using Weldalio.Widgets.args;
 using GalvoLin;
 using GalvoLin.Abstractions;

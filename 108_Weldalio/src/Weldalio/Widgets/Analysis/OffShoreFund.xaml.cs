@@ -11,7 +11,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Eventing;
 using Weldalio.Widgets.Analysis;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

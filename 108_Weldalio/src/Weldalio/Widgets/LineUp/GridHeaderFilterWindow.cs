@@ -6,7 +6,6 @@ using Weldalio.Core;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Widgets;
 
 namespace Weldalio.Widgets.LineUp
 {

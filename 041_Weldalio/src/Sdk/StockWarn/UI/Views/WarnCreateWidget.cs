@@ -16,9 +16,7 @@ using Weldalio.Sdk.StockWarn.Core.Model;
 using Weldalio.Sdk.StockWarn.UI.Presentation;
 using Weldalio.Sdk.StockWarn.UI.Views;
 using Weldalio.Sdk.Tip;
-using Weldalio.UI.Common;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Presentation.Navigation;
 using static Weldalio.UI.Theme;
 
 namespace Weldalio.Sdk.StockWarn.UI.Views

@@ -5,17 +5,14 @@ using System.Windows.Input;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.EventAggragetor;
 using Weldalio.Ui;
-using Weldalio.UI.Controls.MessageBox;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Weldalio.EventAggragetor.Event;
 using System.Windows.Controls;
-using Weldalio.UI.Utilities;
 using Weldalio.Sdk;
 using Weldalio.Core;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Resources;
 using Weldalio.Util;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool

@@ -1,7 +1,6 @@
 using System;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Windows;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
