@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Weldalio.Plugin.Interface;
-using Weldalio.Base.Widgets;
 using System.Windows.Input;
 using System.Windows;
 using System.Windows.Documents;
@@ -10,7 +9,6 @@ using System.Windows.Xps.Packaging;
 using System.Windows.Controls;
 
 using Weldalio.Sdk;
-using Weldalio.BaseModel;
 using Weldalio.Widgets;
 using Weldalio.Core;
 using Weldalio.DataModel;

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 
 using Weldalio.Sdk;
-using Weldalio.BaseModel;
 
 using Weldalio.Widgets;
 using Weldalio.Plugin.Settings;
@@ -11,10 +10,8 @@ using Weldalio.Util;
 
 using System.Xml.Serialization;
 
-using Weldalio.Sdk.ProtocolServer;
 
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.BaseUIControl;
 using PrefabComponent.Plugin.Interface;
 
 namespace Weldalio.Plugins

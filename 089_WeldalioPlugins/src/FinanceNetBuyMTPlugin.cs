@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 using Weldalio;
-using WeldalioX;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Core;

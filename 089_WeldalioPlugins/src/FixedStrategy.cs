@@ -1,7 +1,4 @@
 using Weldalio.Core;
-using Weldalio.DataVisualization.Model;
-using Weldalio.DataVisualization.ModelBase;
-using Weldalio.DataVisualization.Utils;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Attach;

@@ -5,7 +5,6 @@ using Weldalio.LayoutManager.Interface;
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugin.Settings;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Patchs;
 using Weldalio.UI.Controls;
 using System.Windows;
 

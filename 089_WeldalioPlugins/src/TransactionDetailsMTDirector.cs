@@ -1,5 +1,4 @@
 using Weldalio.Plugin.Interface;
-using Weldalio.Trading;
 using Microsoft.Win32;
 using System;
 

@@ -1,11 +1,6 @@
 using CefSharp;
-using Weldalio.Api.Web;
-using Weldalio.Components;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Logging;
-using Weldalio.Core.SDK;
-using Weldalio.Core.Utils;
 using Weldalio.Indicator;
 using Weldalio.Indicator.bean;
 using System;
