@@ -1,8 +1,9 @@
 using Weldalio.Sdk.ModuleModel;
-using Module = Weldalio.Sdk.ModuleModel.ViewableModule;
 
 namespace Weldalio.Widgets.B2B
 {
+    using Module = Weldalio.Sdk.ModuleModel.ViewableModule;
+
     /// <summary>
     /// Module that registers the auto-import watch-list widget with the host; the host matches it
     /// by WidgetKey.

@@ -1,8 +1,9 @@
 using Weldalio.Sdk.ModuleModel;
-using Module = Weldalio.Sdk.ModuleModel.ViewableModule;
 
 namespace Weldalio.Widgets.B2B
 {
+    using Module = Weldalio.Sdk.ModuleModel.ViewableModule;
+
     public class BidAskOneBoardModule : Module
     {
         public BidAskOneBoardModule()

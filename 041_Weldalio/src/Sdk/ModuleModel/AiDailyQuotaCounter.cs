@@ -82,7 +82,7 @@ namespace Weldalio.Sdk.ModuleModel
         /// </summary>
         public void Reset(string scope)
         {
-            foreach (var category in Enum.GetValues<QuotaCategory>())
+            foreach (QuotaCategory category in Enum.GetValues(typeof(QuotaCategory)))
             {
                 var key = new QuotaKey(scope, _currentDate, category);
                 // Only today's keys are removed; entries from earlier dates are left for the

@@ -231,7 +231,7 @@ internal sealed class PipeServiceCallGovernor
         };
 
         // The count passed here already includes this call's own reservation.
-        diagnostic?.Submitting(Volatile.Read(in _queuedCallCount));
+        diagnostic?.Submitting(Volatile.Read(ref _queuedCallCount));
         // If the counter admitted the call but the channel is still full, the writer polls instead
         // of waiting in WriteAsync, so the wait is limited to MaxQueueWaitMs.
         if (!_queue.Writer.TryWrite(call))
@@ -632,9 +632,9 @@ internal sealed class PipeServiceCallGovernor
         // so a concurrent enqueue is not missed.
         if (!_isProtectionMode) return;
 
-        var inflight = Volatile.Read(in _inflightCallCount);
-        var queued = Volatile.Read(in _queuedCallCount);
-        var protectedInflight = Volatile.Read(in _protectedInflightCount);
+        var inflight = Volatile.Read(ref _inflightCallCount);
+        var queued = Volatile.Read(ref _queuedCallCount);
+        var protectedInflight = Volatile.Read(ref _protectedInflightCount);
         var total = inflight + queued + protectedInflight;
 
         // Exit also requires that no queued call is still running, even when the total is below
@@ -643,9 +643,9 @@ internal sealed class PipeServiceCallGovernor
         {
             lock (_modeLock)
             {
-                inflight = Volatile.Read(in _inflightCallCount);
-                queued = Volatile.Read(in _queuedCallCount);
-                protectedInflight = Volatile.Read(in _protectedInflightCount);
+                inflight = Volatile.Read(ref _inflightCallCount);
+                queued = Volatile.Read(ref _queuedCallCount);
+                protectedInflight = Volatile.Read(ref _protectedInflightCount);
                 total = inflight + queued + protectedInflight;
 
                 if (_isProtectionMode && total < ExitProtectionThreshold && protectedInflight == 0)
