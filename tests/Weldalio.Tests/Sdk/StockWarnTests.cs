@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using Weldalio.Core;
+using Weldalio.Sdk.StockWarn.App.Monitor;
+using Weldalio.Sdk.StockWarn.Core.Conditions;
 using Weldalio.Sdk.StockWarn.Core.Abstractions;
 using Weldalio.Sdk.StockWarn.Core.Engine;
 using Weldalio.Sdk.StockWarn.Core.Model;
@@ -85,6 +89,68 @@ namespace Weldalio.Tests.Sdk
             Assert.True(flashing.HasFlashing);
             Assert.Equal(ImageType.Flashing, flashing.ToLegacyImageType());
             Assert.Equal(BellPhase.Flashing, BellStateCalculator.Compute(rules, messages, Security.BadSecurity).Phase);
+        }
+            private sealed class TestFeed : IQuoteFeed
+        {
+            public Action<QuoteTick> OnTick;
+            public List<Field> Fields = new List<Field>();
+
+            public event Action Reset { add { } remove { } }
+
+            public Task<IReadOnlyList<QuoteTick>> QueryAsync(FeedKind kind, IReadOnlyCollection<Security> securities, IReadOnlyCollection<Field> fields)
+                => Task.FromResult<IReadOnlyList<QuoteTick>>(new List<QuoteTick>());
+
+            public IDisposable Subscribe(FeedKind kind, IReadOnlyCollection<Security> securities, IReadOnlyCollection<Field> fields, Action<QuoteTick> onTick)
+            {
+                OnTick = onTick;
+                Fields.AddRange(fields);
+                return new System.IO.MemoryStream();
+            }
+        }
+
+        [Fact]
+        public void MonitorFiresEachMetConditionOnceThroughTheRegistryAndPolicy()
+        {
+            Security pufa = Security.FromString("USHA600000");
+            var feed = new TestFeed();
+            var clock = new TestClock();
+            var events = new List<WarnEvent>();
+            var monitor = new WarnMonitor(feed, ConditionRegistry.WithBuiltins(), new TriggerPolicy(clock), clock, events.Add);
+            var rule = new WarnRule
+            {
+                Id = Rule,
+                Security = pufa,
+                Conditions = new List<WarnRuleCondition> { new WarnRuleCondition("a", "10.5"), new WarnRuleCondition("d", "2"), new WarnRuleCondition("zz", "1") },
+            };
+            monitor.UpdateRulesAsync(new List<WarnRule> { rule }).Wait();
+            Assert.Contains(QuoteFields.latest, feed.Fields);
+            Assert.Contains(QuoteFields.rise_percentage, feed.Fields);
+
+            // below the price, and a rise: nothing fires
+            feed.OnTick(new QuoteTick(pufa, new Dictionary<Field, object> { { QuoteFields.latest, 10.4 }, { QuoteFields.rise_percentage, 1.0 } }));
+            Assert.Empty(events);
+
+            // a push with the price only keeps the last change; the inclusive threshold fires
+            feed.OnTick(new QuoteTick(pufa, new Dictionary<Field, object> { { QuoteFields.latest, 10.5 } }));
+            Assert.Equal("a", Assert.Single(events).ConditionKey);
+            Assert.Equal(10.5, events[0].TriggeredPrice);
+
+            // a fall of 2.5% fires "d" with the latest price as the price
+            feed.OnTick(new QuoteTick(pufa, new Dictionary<Field, object> { { QuoteFields.latest, 9.75 }, { QuoteFields.rise_percentage, -2.5 } }));
+            Assert.Equal(new[] { "a", "d" }, events.Select(e => e.ConditionKey));
+            Assert.Equal(9.75, events[1].TriggeredPrice);
+
+            // within the interval the met price condition stays quiet
+            feed.OnTick(new QuoteTick(pufa, new Dictionary<Field, object> { { QuoteFields.latest, 10.6 } }));
+            Assert.Equal(2, events.Count);
+
+            // a disabled rule never fires, though its quote is kept
+            clock.UnixSeconds = 200;
+            rule.Enabled = false;
+            feed.OnTick(new QuoteTick(pufa, new Dictionary<Field, object> { { QuoteFields.latest, 11.0 } }));
+            Assert.Equal(2, events.Count);
+            Assert.Equal("11.01", monitor.LocalDefaultValue(pufa, "a", 2));
+            Assert.Equal("2.51", monitor.LocalDefaultValue(pufa, "d", 2));
         }
     }
 }
