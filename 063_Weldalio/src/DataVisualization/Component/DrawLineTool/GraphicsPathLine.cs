@@ -1,10 +1,6 @@
 using Weldalio.Interface;
 using Weldalio.UI;
 using static Weldalio.UI.Theme;
-<<<<<<< HEAD
-using Weldalio.Util.Theme;
-=======
->>>>>>> issue-12
 using System;
 using System.Collections.Generic;
 using System.Linq;
