@@ -14,6 +14,7 @@ using Weldalio.Sdk.DataApi;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UGC.Service;
+using ITimerCallBackSettable = Weldalio.Core.ITimerCallBackSettable;
 
 namespace Weldalio.Plugins
 {

@@ -11,6 +11,7 @@ using Weldalio.Widgets;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
+using ITimerCallBackSettable = Weldalio.Core.ITimerCallBackSettable;
 
 namespace Weldalio.Plugins
 {

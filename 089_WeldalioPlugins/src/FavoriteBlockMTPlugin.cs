@@ -25,6 +25,7 @@ using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Reponse;
 using Weldalio.Table;
 using Weldalio.Table.BaseModel;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Plugins
 {

@@ -14,6 +14,7 @@ using Weldalio.Sdk;
 using Weldalio.Context;
 using Newtonsoft.Json.Linq;
 using Weldalio.Context.Interface.MCP;
+using ITimerCallBackSettable = Weldalio.Core.ITimerCallBackSettable;
 
 namespace Weldalio.Plugins
 {

@@ -24,6 +24,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Plugins
 {	

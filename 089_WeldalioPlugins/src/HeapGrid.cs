@@ -23,6 +23,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using ITimerCallBackSettable = Weldalio.Core.ITimerCallBackSettable;
 
 namespace Weldalio.Plugins
 {

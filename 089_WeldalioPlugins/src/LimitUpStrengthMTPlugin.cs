@@ -15,6 +15,7 @@ using Weldalio.Sdk;
 using Weldalio.Widgets;
 using Weldalio.Sdk.Apm;
 using Weldalio.UI.Controls;
+using ITimerCallBackSettable = Weldalio.Core.ITimerCallBackSettable;
 
 namespace Weldalio.Plugins
 {

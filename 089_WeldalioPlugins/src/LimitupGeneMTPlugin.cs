@@ -26,6 +26,7 @@ using Newtonsoft.Json.Linq;
 using Weldalio.UI;
 using Weldalio.Context.Interface.MCP;
 using LoggerAi = Weldalio.Sdk.LoggerAi;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Plugins
 {

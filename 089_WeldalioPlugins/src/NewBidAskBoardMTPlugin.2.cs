@@ -24,6 +24,7 @@ using System.Linq;
 using Weldalio.UGC.Service;
 using Weldalio.LayoutManager.Interface;
 using Weldalio.Table.BaseModel;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Plugins
 {

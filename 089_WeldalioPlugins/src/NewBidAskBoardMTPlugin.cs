@@ -38,6 +38,7 @@ using Weldalio.LayoutManager.Interface;
 using Newtonsoft.Json.Serialization;
 
 using Weldalio.Plugin.Interface;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 // ReSharper disable InconsistentNaming
 
 namespace Weldalio.Plugins;

@@ -30,6 +30,7 @@ using System.Windows.Interop;
 using static Weldalio.Core.Constants.ProductConstants;
 using CommunityToolkit.Mvvm.Input;
 using static Weldalio.Plugins.NewBidAskBoardMTPlugin;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Plugins
 {

@@ -227,7 +227,7 @@ namespace Weldalio.Plugins
                 var bubble = new BubbleWrapper(placementTarget, null, PositionType.Left, PositionType.Top)
                 {
                     ShowCloseButton = true,
-                    CloseType = BubbleCloseType.HideManually,
+                    CloseType = BubbleCloseType.OnClickCloseBtn,
                     XOffset = -13
                 };
                 bubble.SetText(Theme.Languages.GetCurrentLanguageText("若发现组件之间的联动功能失效，可优先检查分组是否一致，如：\n自选股组件（分组2或分组-）与分析图组件（分组1）不可联动 \n自选股组件（分组1）与分析图组件（分组1）可正常联动"));

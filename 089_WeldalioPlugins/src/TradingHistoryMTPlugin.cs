@@ -33,6 +33,7 @@ using Weldalio.Util;
 using Weldalio.Widgets;
 using Weldalio.Widgets.TradeDetails;
 using Newtonsoft.Json.Linq;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Plugins;
 

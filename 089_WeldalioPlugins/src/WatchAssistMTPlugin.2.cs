@@ -9,6 +9,7 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Util;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Plugins
 {

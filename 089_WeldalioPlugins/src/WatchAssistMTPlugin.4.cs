@@ -13,6 +13,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Label = System.Windows.Controls.Label;
 using Security = Weldalio.Core.Security;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Plugins
 {

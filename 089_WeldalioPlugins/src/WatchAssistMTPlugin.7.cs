@@ -7,6 +7,7 @@ using Weldalio.DrawLineLib;
 using Weldalio.Plugin.Interface;
 using Weldalio.Sdk.ModuleModel;
 using Newtonsoft.Json;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Plugins
 {
