@@ -149,5 +149,40 @@ namespace Weldalio.Tests.Core
             Assert.Equal("", Weldalio.Core.Trace.DnsParsingService.GetStatisticInfos("1.2.3.4", "9.1", "u1", true));
             Assert.Equal(0, Weldalio.Core.Trace.DnsParsingService.GetDnsOrConnectInfo(Weldalio.Core.DataModel.Enum.BusinessType.DNS, "x", 1, null, true, "", "", 0, "", false).CanNotUse);
         }
+
+        [Fact]
+        public void GzippedTarsUnpackInTwoStepsAndBrokenArchivesAreReported()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            try
+            {
+                string archive = Path.Combine(dir, "data.tar.gz");
+                byte[] content = Encoding.UTF8.GetBytes("600000,浦发银行");
+                using (var gzip = new ICSharpCode.SharpZipLib.GZip.GZipOutputStream(File.Create(archive)))
+                using (var tar = new ICSharpCode.SharpZipLib.Tar.TarOutputStream(gzip, Encoding.UTF8))
+                {
+                    var entry = ICSharpCode.SharpZipLib.Tar.TarEntry.CreateTarEntry("codes/sh.csv");
+                    entry.Size = content.Length;
+                    tar.PutNextEntry(entry);
+                    tar.Write(content, 0, content.Length);
+                    tar.CloseEntry();
+                }
+
+                string tarFile = ZipHelper.ExtractGZip(archive, dir);
+                Assert.Equal(Path.Combine(dir, "data.tar"), tarFile);
+                ZipHelper.ExtractTar(tarFile, Path.Combine(dir, "out"));
+                Assert.Equal(content, File.ReadAllBytes(Path.Combine(dir, "out", "codes", "sh.csv")));
+
+                Assert.Null(ZipHelper.ExtractGZip(Path.Combine(dir, "missing.gz"), dir));
+                File.WriteAllText(Path.Combine(dir, "broken.gz"), "not a gzip");
+                Assert.Null(ZipHelper.ExtractGZip(Path.Combine(dir, "broken.gz"), dir));
+                Assert.False(ZipHelper.Unzip7zFile(Path.Combine(dir, "broken.gz"), Path.Combine(dir, "7z")));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }
