@@ -139,5 +139,26 @@ namespace Weldalio.Tests.Core
             Assert.Equal(new DateTime(2024, 3, 1, 9, 30, 0), TimeConvertHelper.StringToDatetime("202403010930"));
             Assert.Throws<FormatException>(() => TimeConvertHelper.StringToDatetime("2024-03-01 09:30"));
         }
+
+        [Fact]
+        public void FieldValuesConvertTheirTextAndSortWithBadValuesLast()
+        {
+            Assert.Equal(3.5, new FieldValue("3.5").ValueAsDouble());
+            Assert.True(double.IsNaN(new FieldValue("abc").ValueAsDouble()));
+            Assert.Equal(3, new FieldValue(3.9).ValueAsInt32());
+            Assert.Equal(0, new FieldValue("x").ValueAsInt32());
+            Assert.False(new FieldValue((object)null).TryValueAsDouble(out _));
+            Assert.False(new FieldValue("--").TryValueAsString(out _));
+            Assert.Equal("--", new FieldValue(double.NaN).ToString());
+            // every bad value is the same value, and it hashes alike
+            Assert.Equal(new FieldValue(double.NaN), FieldValue.bad_value);
+            Assert.Equal(0, new FieldValue(double.NaN).GetHashCode());
+            Assert.NotEqual(new FieldValue(1), new FieldValue(1L));
+
+            var column = new List<FieldValue> { new FieldValue(5.0), FieldValue.bad_value, new FieldValue(2.0), FieldValue.min_value, new FieldValue(double.NaN) };
+            column.Sort();
+            Assert.Equal(new[] { double.MinValue, 2.0, 5.0 }, new[] { column[0].ValueAsDouble(), column[1].ValueAsDouble(), column[2].ValueAsDouble() });
+            Assert.True(column[3].IsBad && column[4].IsBad);
+        }
     }
 }
