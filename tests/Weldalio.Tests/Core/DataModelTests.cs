@@ -160,5 +160,39 @@ namespace Weldalio.Tests.Core
             Assert.Equal(new[] { double.MinValue, 2.0, 5.0 }, new[] { column[0].ValueAsDouble(), column[1].ValueAsDouble(), column[2].ValueAsDouble() });
             Assert.True(column[3].IsBad && column[4].IsBad);
         }
+
+        [Fact]
+        public void SelfSelectedGroupsReorderTheirSecuritiesAndTrackChanges()
+        {
+            stock_security a = new stock_security("USHA", "600000"), b = new stock_security("USHA", "600519"), c = new stock_security("USZA", "000001"), d = new stock_security("USZA", "000002");
+            var group = new BlockStockItem("mine", 7);
+            foreach (var s in new[] { a, b, c }) group.AddSecurity_by_xml(s);
+            Assert.False(group.IsChanged);
+            Assert.False(group.AddSecurity(new stock_security("USHA", "600000")));
+
+            Assert.True(group.MoveSecurityAfter(c, a));
+            Assert.Equal(new[] { b, c, a }, group.securities);
+            Assert.True(group.MoveSecurityBefore(b, a));
+            Assert.Equal(new[] { a, b, c }, group.securities);
+            Assert.False(group.MoveSecurityAfter(d, a));
+            Assert.True(group.ChangeSecurityToTop(new List<stock_security> { c }));
+            Assert.Equal(new[] { c, a, b }, group.securities);
+            group.ChangeSecurityToDown(new List<stock_security> { c });
+            Assert.Equal(new[] { a, b, c }, group.securities);
+            Assert.True(group.IsChanged);
+            group.ResetState();
+            Assert.True(group.DelSecurity(b) && group.IsChanged);
+
+            var groups = new BlockStockList();
+            groups.Add(new BlockStockItem("x", 3), false);
+            groups.Add(group, false);
+            groups.Add(new BlockStockItem("y", 9), false);
+            Assert.False(groups.bChanged);
+            groups.Sort(new List<int> { 9, 3, 7 });
+            Assert.Equal(new[] { 9, 3, 7 }, groups.GetList().ConvertAll(g => g.id));
+            groups.Sort();
+            Assert.Equal(new[] { 3, 7, 9 }, groups.GetList().ConvertAll(g => g.id));
+            Assert.True(groups.bChanged);
+        }
     }
 }
