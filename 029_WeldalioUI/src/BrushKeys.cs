@@ -734,6 +734,133 @@ namespace Weldalio.UI
         /// </summary>
         public static string Gray10 { get; } = "Brush.Gray10";
         /// <summary>
+        /// 窗口外框
+        /// </summary>
+        public static string ContainerBorder { get; } = "Brush.ContainerBorder";
+        /// <summary>
+        /// 文本
+        /// </summary>
+        public static string Text { get; } = "Brush.Text";
+        /// <summary>
+        /// 原价
+        /// </summary>
+        public static string DataPlain { get; } = "Brush.Plain";
+        /// <summary>
+        /// 高亮
+        /// </summary>
+        public static string DataWhite { get; } = "Brush.TextHighlight";
+        /// <summary>
+        /// 宏品种
+        /// </summary>
+        public static string DataMacro { get; } = "Brush.Macro";
+        /// <summary>
+        /// 边框
+        /// </summary>
+        public static string Border { get; } = "Brush.Border";
+        /// <summary>
+        /// 模块
+        /// </summary>
+        public static string Module { get; } = "Brush.Module";
+        /// <summary>
+        /// 主界面模块网线
+        /// </summary>
+        public static string GridLine { get; } = "Brush.GridLine";
+        /// <summary>
+        /// 表格区域网线
+        /// </summary>
+        public static string DataGridLine { get; } = "Brush.DataGridLine";
+        /// <summary>
+        /// 买卖盘条
+        /// </summary>
+        public static string Bar { get; } = "Brush.Bar";
+        /// <summary>
+        /// 强调色
+        /// </summary>
+        public static string TextHighlight { get; } = "Brush.TextHighlight";
+        /// <summary>
+        /// 高光
+        /// </summary>
+        public static string HighLight { get; } = "Brush.HighLight";
+        /// <summary>
+        /// banner logo图片灰色
+        /// </summary>
+        public static string ImageBlue { get; } = "Brush.ImageBlue";
+        /// <summary>
+        /// 提示
+        /// </summary>
+        public static string Notify { get; } = "Brush.Notify";
+        /// <summary>
+        /// 提示文字(由于红黄绿蓝背景下，要用白色容易看清，所以特定字体用此)
+        /// </summary>
+        public static string NotifyText { get; } = "Brush.NotifyText";
+        /// <summary>
+        /// 禁用面板
+        /// </summary>
+        public static string Mask { get; } = "Brush.Mask";
+        /// <summary>
+        /// 证券代码
+        /// </summary>
+        public static string SecurityCode { get; } = "Brush.SecurityCode";
+        /// <summary>
+        /// 交易所
+        /// </summary>
+        public static string SecurityMarket { get; } = "Brush.SecurityMarket";
+        /// <summary>
+        /// 拖拽遮罩
+        /// </summary>
+        public static string DragMask { get; } = "Brush.DragMask";
+        /// <summary>
+        /// 纱
+        /// </summary>
+        public static string Gauze { get; } = "Brush.Gauze";
+        /// <summary>
+        /// 窗口
+        /// </summary>
+        public static string Window { get; } = "Brush.Window";
+        /// <summary>
+        /// This shares the key "Brush.Transparent" with Transparent, so both always resolve to the
+        /// same brush. DataWhite and TextHighlight likewise share "Brush.TextHighlight".
+        /// </summary>
+        public static string OpacityControl { get; } = "Brush.Transparent";
+        /// <summary>
+        /// 不可用
+        /// </summary>
+        public static string Disabled { get; } = "Brush.Disabled";
+        /// <summary>
+        /// 控件
+        /// </summary>
+        public static string Control { get; } = "Brush.Control";
+        /// <summary>
+        ///表格头
+        /// </summary>
+        public static string DataGridHeader { get; } = "Brush.DataGridHeader";
+        /// <summary>
+        /// 警告色
+        /// </summary>
+        public static string Alert { get; } = "Brush.Alert";
+        /// <summary>
+        /// These keys are distinct from "Brush.Rise" and "Brush.Fall", so a skin can give them
+        /// colours apart from DataRise and DataFall.
+        /// </summary>
+        public static string FlashRise { get; } = "Brush.FlashRise";
+        public static string FlashFall { get; } = "Brush.FlashFall";
+        /// <summary>
+        /// 报价机会观察题示问号
+        /// </summary>
+        public static string QuetionTip { get; } = "Brush.QuetionTip";
+        /// <summary>
+        /// These two keys sit under "Brush.WeldalioTag." rather than directly under "Brush.", which
+        /// the property names do not show.
+        /// </summary>
+        public static string HighLightBorder { get; } = "Brush.WeldalioTag.HighLightBorder";
+        public static string OtherBorder { get; } = "Brush.WeldalioTag.OtherBorder";
+        /// <summary>
+        /// This is a separate key from NotificationCenter, so the two can differ per skin.
+        /// </summary>
+        public static string NotificationCenterWin10 { get; } = "Brush.NotificationCenterWin10";
+        public static string KxydHigh { get; } = "Brush.KxydHigh";
+        public static string KxydHide { get; } = "Brush.KxydHide";
+        /// <summary>
         /// This maps each data key to the palette brush it uses by default. For example, DataRise
         /// uses Red6 and DataFall uses Green6, while CandleFall uses Green5 rather than Green6. It
         /// holds every key in BizKeyList plus "Brush.ControlRise", which has no property of its
