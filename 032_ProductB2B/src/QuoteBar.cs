@@ -12,7 +12,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 using Weldalio.Widgets;
-using Weldalio.ModuleModel;
 using Weldalio.Core.Filter;
 using Weldalio.Core.Prices;
 using Weldalio.Core.DataModel;

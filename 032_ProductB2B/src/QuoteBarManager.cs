@@ -3,7 +3,6 @@ using Weldalio.UI;
 using Weldalio.Widgets;
 using Weldalio.Sdk;
 using Weldalio.Core;
-using Weldalio.ModuleModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Net.Sockets;

@@ -26,7 +26,6 @@ using Weldalio.DataModel.Business;
 using Weldalio.DataModel.Business.Api.Model;
 using Weldalio.DraggableHelper;
 using Weldalio.Extensions.Logs;
-using Weldalio.ModuleModel;
 using Weldalio.MyDataBase;
 using Weldalio.Quotes;
 using Weldalio.Quotes.SingleLevel;

@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.DataModel.Business;
 using Weldalio.DataModel.Model;
-using Weldalio.ModuleModel;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
