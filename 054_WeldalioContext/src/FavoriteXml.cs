@@ -470,10 +470,7 @@ namespace Weldalio.Context
 
             lock (_sync)
             {
-                if (!m_color_check_self.TryAdd(combine_code, index))
-                {
-                    m_color_check_self[combine_code] = index;
-                }
+                m_color_check_self[combine_code] = index;
 
                 isColorChanged = true;
             }

@@ -122,7 +122,7 @@ namespace Weldalio.Context
             {
                 selfBlock = new SelfBlock(block);
 
-                _selfBlocks.TryAdd(block.id, selfBlock);
+                if (!_selfBlocks.ContainsKey(block.id)) _selfBlocks.Add(block.id, selfBlock);
 
                 return selfBlock;
             }

@@ -111,7 +111,7 @@ namespace Weldalio.Context
                 if (Sdk.BlockExtension.IsStrategyBlock(block))
                 {
                     var b = new StrategyBlock(block);
-                    _strategyBlocks.TryAdd(block.id, b);
+                    if (!_strategyBlocks.ContainsKey(block.id)) _strategyBlocks.Add(block.id, b);
                     return b;
                 }
             }
