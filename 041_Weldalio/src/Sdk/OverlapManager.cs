@@ -10,7 +10,7 @@ using Weldalio.Api.Quotes.Cache;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
-using Weldalio.DataModel.Business.Blocks;
+using static Weldalio.DataModel.Business.Blocks;
 using Weldalio.Util;
 using Logger = Weldalio.Core.Protocols.Logger;
 #endregion

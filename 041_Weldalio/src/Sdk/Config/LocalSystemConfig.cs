@@ -2,7 +2,7 @@ using Weldalio.Core.Helpers;
 using Weldalio.Util;
 using System;
 using System.IO;
-using JsonHelper = Weldalio.Core.Helpers.JsonHelper;
+using JsonHelper = Weldalio.Util.JsonHelper;
 
 namespace Weldalio.Sdk.Config
 {

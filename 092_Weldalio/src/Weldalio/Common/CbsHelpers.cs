@@ -6,7 +6,7 @@ using Weldalio.Bratenor;
 using Weldalio.Sdk;
 using System.Xml;
 using Jalsavan.Sdk;
-using Weldalio.Sdk.ChartConfigManager;
+using static Weldalio.Sdk.ChartConfigManager;
 using Weldalio.Core;
 
 namespace Weldalio.Common
