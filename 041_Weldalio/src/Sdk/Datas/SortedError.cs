@@ -45,9 +45,7 @@ using Weldalio.Sdk.HotData;
 using Weldalio.Core.Enum;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
-using Weldalio.UI.Visual;
 using Weldalio.Sdk.ModuleModel.SortModel;
-using Weldalio.UIComponent;
 
 namespace Weldalio.Sdk.Datas
 {
