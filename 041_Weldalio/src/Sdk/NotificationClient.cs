@@ -1,12 +1,10 @@
 using Domain.Shared.Enum;
-using Weldalio.Context.Interface.Interface;
 using Weldalio.Context.Misc;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.StockWarn;
-using Weldalio.UnifiedControl.Sdk.Util;
 using Weldalio.Util;
 using WeldalioUtils;
 using Newtonsoft.Json;

@@ -15,7 +15,6 @@ using Weldalio.Core;
 using Weldalio.Core.Common;
 using System.Collections.ObjectModel;
 using Weldalio.Table.BaseModel;
-using Weldalio.Context.SmartStockPick;
 using System.Windows.Threading;
 using Weldalio.Table.iWencai;
 using Weldalio.Sdk;
@@ -25,7 +24,6 @@ using Weldalio.Table;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Attach;
 using Weldalio.Sdk.Utils;
-using Weldalio.UI.Extensions;
 using Weldalio.Dll.Wrapper;
 using Weldalio.SmartStockPick;
 
