@@ -34,6 +34,7 @@ using Weldalio.Widgets;
 using Weldalio.Widgets.BidAskBoard;
 using Microsoft.Expression.Drawing.Core;
 using Microsoft.Xaml.Behaviors;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Plugins
 {

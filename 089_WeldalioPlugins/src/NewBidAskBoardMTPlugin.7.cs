@@ -31,6 +31,7 @@ using Weldalio.Widgets.BidAskBoard;
 using Timer = System.Timers.Timer;
 
 using Weldalio.Plugin.Interface;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 namespace Weldalio.Plugins
 {
     public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptions,
