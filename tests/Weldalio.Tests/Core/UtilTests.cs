@@ -184,5 +184,31 @@ namespace Weldalio.Tests.Core
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void XmlSettingsAreStoredPerKeyAndABrokenFileIsRebuilt()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            try
+            {
+                var settings = new XmlFileBase { Directory = dir, FilePath = Path.Combine(dir, "config.xml") };
+                Assert.True(settings.SetValue("Theme", "Dark"));
+                Assert.False(settings.SetValue("Theme", "Dark"));
+                Assert.Equal("", settings.GetValue("Layout"));
+                var reread = new XmlFileBase { Directory = dir, FilePath = settings.FilePath };
+                Assert.Equal("Dark", reread.GetValue("Theme"));
+                Assert.Contains("<Layout value=\"\" />", File.ReadAllText(settings.FilePath));
+
+                File.WriteAllText(settings.FilePath, "garbled");
+                var broken = new XmlFileBase { Directory = dir, FilePath = settings.FilePath };
+                Assert.Equal("", broken.GetValue("Theme"));
+                Assert.True(broken.SetValue("Theme", "Light"));
+                Assert.Equal("Light", new XmlFileBase { Directory = dir, FilePath = settings.FilePath }.GetValue("Theme"));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }
