@@ -210,5 +210,24 @@ namespace Weldalio.Tests.Core
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void NativeStringsCrossAsUtf8BytesAndUnknownEnumTextGivesTheDefault()
+        {
+            var handle = StringHelperClass.GetStrGCHandleWithLenInt("浦发A", out int length);
+            try
+            {
+                Assert.Equal(7, length);
+                Assert.Equal("浦发A", StringHelperClass.GetStrFromHandle(handle.AddrOfPinnedObject(), length));
+                Assert.Equal(string.Empty, StringHelperClass.GetStrFromHandle(System.IntPtr.Zero, 0));
+            }
+            finally
+            {
+                handle.Free();
+            }
+            Assert.Equal(System.DayOfWeek.Friday, "Friday".ToEnum<System.DayOfWeek>());
+            Assert.Equal(default(System.DayOfWeek), "friday".ToEnum<System.DayOfWeek>());
+            Assert.Equal(default(System.DayOfWeek), "".ToEnum<System.DayOfWeek>());
+        }
     }
 }
