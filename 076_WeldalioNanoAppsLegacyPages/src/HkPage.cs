@@ -1,5 +1,4 @@
 using Weldalio.Context;
-using Weldalio.Context.Interfaces;
 using Weldalio.Core;
 using Weldalio.Core.Common;
 using Weldalio.Core.DataModel.Runtime.Models;
@@ -24,7 +23,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Weldalio.UI.ModuleFramework;
 using TabItem = System.Windows.Controls.TabItem;
 
 namespace Weldalio.NanoApps.LegacyPages;

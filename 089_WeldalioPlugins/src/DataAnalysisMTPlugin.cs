@@ -1,27 +1,18 @@
-using Weldalio.Component;
-using Weldalio.Component.Security;
 using Weldalio.Context;
 using Weldalio.Context.Interface.MCP;
-using Weldalio.Gui.Controls;
-using Weldalio.Gui.Controls.Interaction;
-using Weldalio.Gui.Controls.Panels;
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugin.Settings;
-using Weldalio.Settings;
 using Weldalio.Sdk;
-using Weldalio.Sdk.CoreModels;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Xmal.Core;
 using GalvoLin.Abstractions;
 using GalvoLin.Charting;
-using GalvoLin.Theme;
-using GalvoLin.Widgets;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Plugins
 {

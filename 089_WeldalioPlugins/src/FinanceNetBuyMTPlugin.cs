@@ -4,18 +4,17 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
 using Weldalio;
-using WeldalioX;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugin;
-using Weldalio.UnifiedControl.Component.BarChart;
 using PrefabComponent.Business;
 using Weldalio.Sdk;
 using Weldalio.Context;
 using Newtonsoft.Json.Linq;
 using Weldalio.Context.Interface.MCP;
+using ITimerCallBackSettable = Weldalio.Core.ITimerCallBackSettable;
 
 namespace Weldalio.Plugins
 {

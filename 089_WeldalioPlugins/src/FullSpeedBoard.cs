@@ -14,7 +14,6 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio.Widgets;
-using Weldalio.Widgets.Level2Window;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,6 +24,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Plugins
 {	

@@ -15,28 +15,23 @@ using Weldalio.Context.Interface;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Core;
 using Weldalio.Core.Common;
-using Weldalio.Core.DataModel.Api.Cache;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces.Interface;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
-using Weldalio.Core.Interfaces.Interface.Model;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
-using Weldalio.Mt.DataService.DataModel.Base;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
-using Weldalio.UI.Constants;
 using Weldalio.UI.Controls;
-using Weldalio.UI.Extension;
-using Weldalio.UI.Models;
 using Weldalio.Widgets;
 using Weldalio.Widgets.BidAskBoard;
 using Timer = System.Timers.Timer;
 
 using Weldalio.Plugin.Interface;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 namespace Weldalio.Plugins
 {
     public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptions,

@@ -1,16 +1,11 @@
-using Weldalio.Analysis;
-using Weldalio.Charting.Common;
 using Weldalio.Context;
-using Weldalio.Context.Extension;
 using Weldalio.Context.Interface;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces;
-using Weldalio.Core.Routing;
 using Weldalio.DataModel.Business;
 using Weldalio.LayoutManager.Interface;
-using Weldalio.Protocol;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Controls;
@@ -27,28 +22,15 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using Weldalio.Sdk.ServiceConsumer;
-using Weldalio.Sdk.PluginManager;
-using Weldalio.Sdk.ModuleModel.AppState;
-using Weldalio.DataModel.Business.Securities;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.RecycleManager;
 using System.Runtime.ExceptionServices;
-using Weldalio.TradeManager;
-using Weldalio.UI.Components;
-using Weldalio.Controls;
-using Weldalio.Sdk.Core.Recycling;
-using Weldalio.Sdk.Core;
 using CommunityToolkit.Mvvm.ComponentModel;
-using Weldalio.UI.Components.MultiStock;
-using Weldalio.Context.Events;
 using Weldalio.Util;
 using System.Windows.Interop;
 using static Weldalio.Core.Constants.ProductConstants;
-using Weldalio.UI.Components.Images.IndustryImages;
 using CommunityToolkit.Mvvm.Input;
-using Weldalio.Sdk.MapConverter;
 using static Weldalio.Plugins.NewBidAskBoardMTPlugin;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Plugins
 {

@@ -8,8 +8,8 @@ using Weldalio.Context.Interface.MCP;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.UnifiedMind.App.Helpers;
 using Weldalio.Util;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Plugins
 {

@@ -15,7 +15,6 @@ using System.Windows.Threading;
 using Weldalio.Api.Quotes;
 using Weldalio.Context;
 using Weldalio.Context.Interface;
-using Weldalio.Context.Service;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.DataModel.Business;
@@ -33,10 +32,8 @@ using Weldalio.Sdk.TableConfig;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.Core.Protocols;
-using Weldalio.UIComponent;
 using Weldalio.Resource.Cursors;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.UIComponent.Primitives;
 using Weldalio.Sdk.Handler.NewsHandlers;
 using Weldalio.Sdk.StockWarn;
 

@@ -1,6 +1,5 @@
 using Weldalio.Api;
 using Weldalio.Context;
-using Weldalio.Context.Common;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Core;
 using Weldalio.Core.Common;
@@ -26,7 +25,6 @@ using Weldalio.Table.BaseModel;
 using Weldalio.Table.Control;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.UserControls;
 using System;
 using System.Collections.Concurrent;
 using System.Linq;

@@ -11,10 +11,8 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk;
-using Weldalio.Sdk.ModuleModel.Extensions;
 using Weldalio.Sdk.UI.Widgets.Control.Extend;
 using Weldalio.UI;
-using Weldalio.UIComponent;
 using Newtonsoft.Json.Linq;
 
 namespace Weldalio.Widgets

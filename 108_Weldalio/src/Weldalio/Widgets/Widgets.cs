@@ -13,7 +13,6 @@ using System.Windows.Media;
 using Weldalio.Api.Quotes;
 using Weldalio.Context;
 using Weldalio.Context.Interface;
-using Weldalio.Context.Legacy;
 using Weldalio.Context.View;
 using Weldalio.Context.View.XAML;
 using Weldalio.Core;
@@ -33,8 +32,6 @@ using Weldalio.EventHandlerRuleManage;
 using Weldalio.Framework.Internal;
 using Weldalio.LayoutManager;
 using Weldalio.LayoutManager.DataModel;
-using Weldalio.LocalUI;
-using Weldalio.LocalUI.SnippetLibrary;
 using Weldalio.NewsReport.DataModels;
 using Weldalio.Sdk;
 using Weldalio.Sdk.GobauClient;
@@ -46,9 +43,6 @@ using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.UI.FontIcon;
-using Weldalio.UI.ProductEntries;
-using Weldalio.UI.Windows;
 
 namespace Weldalio.Widgets
 {
