@@ -487,6 +487,109 @@ namespace Weldalio.UI
             };
         }
 
+        #region The SDK's older Theme API (Weldalio.Sdk.Theme), which its callers still name
+
+        public static readonly string BiggerFontKey = FontKeys.Bigger;
+
+        /// <summary>
+        /// Freezing makes the returned resource read-only and usable across threads; a
+        /// non-freezable result, or a missing or wrong-typed key (which gives null), is returned as
+        /// is.
+        /// </summary>
+        public static ActualType SpecifiedResourceAs<ActualType>(ResourceDictionary rd, string resource_key) where ActualType : class
+        {
+            ActualType resource = rd[resource_key] as ActualType;
+            if (resource is Freezable freezable && freezable.CanFreeze)
+            {
+                freezable.Freeze();
+            }
+            return resource;
+        }
+
+        public static Brush ResourceBrush(string resource_key)
+        {
+            return ResourceAs<Brush>(resource_key);
+        }
+
+        /// <summary>
+        /// Unboxing throws on a missing key or a value that is not a Color.
+        /// </summary>
+        public static Color ResourceColor(string resource_key)
+        {
+            return ResourceAsBaseType<Color>(resource_key);
+        }
+
+        public static SolidColorBrush ResourceSolidColorBrush(string resource_key)
+        {
+            return ResourceAs<SolidColorBrush>(resource_key);
+        }
+
+        public static double ResourceLength(string resource_key)
+        {
+            return ResourceAsBaseType<double>(resource_key);
+        }
+
+        public static FontFamily DefaultFontFamily => ResourceAs<FontFamily>(FontKeys.Family);
+
+        public static double SmallestFontSize => ResourceAsBaseType<double>(FontKeys.Smallest);
+
+        public static double GetFontSize(string fontkey)
+        {
+            return ResourceAsBaseType<double>(fontkey);
+        }
+
+        /// <summary>
+        /// A path filled with the icon brush; with IsHoverColorChange it turns to the extra
+        /// highlight brush while the mouse is over it.
+        /// </summary>
+        public static System.Windows.Shapes.Path MakePath(string geometry_key, bool IsHoverColorChange = true)
+        {
+            var path = MakePath(geometry_key, "Brush.Icon");
+            if (IsHoverColorChange)
+            {
+                path.MouseEnter += (sender, e) => path.SetResourceReference(System.Windows.Shapes.Shape.FillProperty, "Brush.ExtraHighLight");
+                path.MouseLeave += (sender, e) => path.SetResourceReference(System.Windows.Shapes.Shape.FillProperty, "Brush.Icon");
+            }
+            return path;
+        }
+
+        public static System.Windows.Shapes.Path MakePath(string geometry_key, string brushKey)
+        {
+            var path = new System.Windows.Shapes.Path() { Stretch = Stretch.Fill };
+            path.SetResourceReference(System.Windows.Shapes.Path.DataProperty, geometry_key);
+            path.SetResourceReference(System.Windows.Shapes.Shape.FillProperty, brushKey);
+            return path;
+        }
+
+        /// <summary>
+        /// A label that swaps between two icons on each left click; Tag holds whichever icon is
+        /// not showing.
+        /// </summary>
+        public static Label MakeBoolStatusLabel(string drawing_group_key_1, string drawing_group_key_2)
+        {
+            var image_1 = new Controls.WeldalioIcon(drawing_group_key_1) { Height = 14, Width = 15, Name = "RightPanel" };
+            var image_2 = new Controls.WeldalioIcon(drawing_group_key_2) { Height = 15, Width = 14, Name = "LeftPanel" };
+            var label = new Label()
+            {
+                Background = System.Windows.Media.Brushes.Transparent,
+                Padding = new Thickness(3),
+                Focusable = false,
+                Content = image_1,
+                Tag = image_2,
+                Height = 22,
+                VerticalContentAlignment = VerticalAlignment.Center
+            };
+            label.MouseLeftButtonDown += (sender, e) =>
+            {
+                var showing = label.Content;
+                label.Content = label.Tag;
+                label.Tag = showing;
+            };
+            return label;
+        }
+
+        #endregion
+
         internal static ActualType ResourceAsBaseType<ActualType>(string resource_key) where ActualType : struct
         {
             VerifyAccess();
