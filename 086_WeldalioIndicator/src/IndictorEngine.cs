@@ -14,6 +14,7 @@ using Weldalio.Core;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using IHttpProvider = Weldalio.Core.Interfaces.DataAccess.DataProviders.IHttpProvider;
+using ILogger = Weldalio.Context.ILogger;
 
 namespace Weldalio.Indicator
 {
