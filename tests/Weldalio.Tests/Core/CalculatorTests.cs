@@ -1,0 +1,59 @@
+using System;
+using System.Collections.Generic;
+using Weldalio.Core;
+using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
+using Xunit;
+
+namespace Weldalio.Tests.Core
+{
+    /// <summary>
+    /// Derived quote fields worked out from the values merged into the DataPool. The calculators are
+    /// internal and are made the way CalculatoersPlugin makes them before registering them.
+    /// </summary>
+    public class CalculatorTests
+    {
+        private static ICalculatorInterface Make(string name)
+        {
+            return (ICalculatorInterface)Activator.CreateInstance(typeof(CalculatorBase).Assembly.GetType("Weldalio.Core." + name, true));
+        }
+
+        private static Security Quote(string code, params object[] fieldsAndValues)
+        {
+            var data = new Dictionary<QuoteField, object> { [QuoteFields.full_code] = code };
+            for (int i = 0; i < fieldsAndValues.Length; i += 2)
+            {
+                data[(QuoteField)fieldsAndValues[i]] = fieldsAndValues[i + 1];
+            }
+            // the calculators read each field from the pool of its trade class (the catalogue's
+            // price fields are TradeClass.Stock)
+            return DataPool.GetDataPool(QuoteFields.latest.FieldTradeClass).MergeDataTable(data, false);
+        }
+
+        [Fact]
+        public void RiseAndAmplitudeAreWorkedOutFromThePooledQuote()
+        {
+            Security security = Quote("USHA601001", QuoteFields.latest, 10.5, QuoteFields.prev_close, 10.0, QuoteFields.high, 10.6, QuoteFields.low, 9.9);
+
+            Assert.Equal(QuoteFields.rise_amount, Make("CalculatorRiseAmount").GetCalcField());
+            Assert.Equal(0.5, (double)Make("CalculatorRiseAmount").Calculator(security), 9);
+            Assert.Equal(5.0, (double)Make("CalculatorRisePercentage").Calculator(security), 9);
+            Assert.Equal(7.0, (double)Make("CalculatorAmplitude").Calculator(security), 9);
+        }
+
+        [Fact]
+        public void MissingOrZeroInputsGiveNaNOrZeroInsteadOfThrowing()
+        {
+            Security noPrice = Quote("USHA601002", QuoteFields.prev_close, 10.0, QuoteFields.high, 10.6);
+            Assert.True(double.IsNaN((double)Make("CalculatorRiseAmount").Calculator(noPrice)));
+            Assert.True(double.IsNaN((double)Make("CalculatorRisePercentage").Calculator(noPrice)));
+            Assert.True(double.IsNaN((double)Make("CalculatorAmplitude").Calculator(noPrice)));
+
+            Security noBase = Quote("USHA601003", QuoteFields.latest, 10.5, QuoteFields.prev_close, 0.0);
+            Assert.True(double.IsNaN((double)Make("CalculatorRiseAmount").Calculator(noBase)));
+            Assert.Equal(0, Convert.ToDouble(Make("CalculatorRisePercentage").Calculator(noBase)));
+
+            Assert.True(double.IsNaN((double)Make("CalculatorRiseAmount").Calculator(Security.FromString("USHA601009"))));
+        }
+    }
+}
