@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Input;
+using Weldalio.UI;
 
 namespace Module.WatchAssist
 {

@@ -2,6 +2,7 @@ using Weldalio.Sdk;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Weldalio.UI;
 
 namespace Module.Charting
 {

@@ -8,6 +8,7 @@ using System.Windows.Media.Effects;
 using System.Windows.Shapes;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI;
 
 namespace Module.StarsSkyPicture
 {

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Controls;
+using Weldalio.UI;
 
 namespace Weldalio.Sdk.Controls
 {
