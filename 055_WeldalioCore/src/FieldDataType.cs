@@ -12,5 +12,6 @@ namespace Weldalio.Core
     UserDefined,
     Money,
     String,
+    VALUE,
   }
 }

@@ -19,5 +19,6 @@ namespace Weldalio.Core
     Security,
     Position,
     Common,
+    EQ,
   }
 }

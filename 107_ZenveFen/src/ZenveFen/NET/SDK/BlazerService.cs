@@ -353,7 +353,7 @@ namespace ZenveFen.NET.SDK
                 FunctionalServer functionalServer = new FunctionalServer();
                 if (g.Key != null)
                 {
-                    string[] tags = g.Key.Split(",");
+                    string[] tags = g.Key.Split(',');
                     foreach (var tag in tags)
                     {
                         ServerPermission serverPermission;

@@ -9,7 +9,7 @@ namespace ZenveFen.NET.SDK
     internal static class ParseByteString
     {
         /// <summary>
-        /// Both outputs stay null when this returns false. The sequences are lazy, so they are
+        /// When this returns false the outputs are not to be used. The sequences are lazy, so they are
         /// evaluated again each time they are enumerated.
         /// </summary>
         public static bool ParseRealtimeRequest(Google.Protobuf.ByteString byteString, out IEnumerable<Security> securities,

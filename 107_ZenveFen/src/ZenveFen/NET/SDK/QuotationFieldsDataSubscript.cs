@@ -44,8 +44,8 @@ namespace ZenveFen.NET.SDK
                     _pushJobs.Clear();
                 }
 
-                var securitiesInfo = string.Join<Security>(',', _securities);
-                var fieldsInfo = string.Join<QuoteField>(',', _quoteFields);
+                var securitiesInfo = string.Join<Security>(",", _securities);
+                var fieldsInfo = string.Join<QuoteField>(",", _quoteFields);
                 Logger.Info("交易解订阅：Securities:" + securitiesInfo + ", Fields:" + fieldsInfo, true);
             }
             catch (System.Exception ex)
@@ -70,8 +70,8 @@ namespace ZenveFen.NET.SDK
                     }
                 }
 
-                var _securitiesInfo = string.Join<Security>(',', _securities);
-                var _fieldsInfo = string.Join<QuoteField>(',', _quoteFields);
+                var _securitiesInfo = string.Join<Security>(",", _securities);
+                var _fieldsInfo = string.Join<QuoteField>(",", _quoteFields);
                 Logger.Info("交易订阅：Securities:" + _securitiesInfo + ", Fields:" + _fieldsInfo, true);
             }
             catch (System.Exception ex)
