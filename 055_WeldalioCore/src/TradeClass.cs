@@ -14,11 +14,12 @@ namespace Weldalio.Core
     UnKnow,
     Stock,
     Generic,
-    ExchangeTrade,
     Normal,
     Security,
     Position,
     Common,
     EQ,
+    /// <summary>The exchange's regular trade: the pool that quotes are merged into, where the stock fields are read.</summary>
+    ExchangeTrade = Stock,
   }
 }
