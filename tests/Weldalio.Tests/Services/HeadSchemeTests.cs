@@ -1,3 +1,5 @@
+using System;
+using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Weldalio.Table.BaseModel;
 using Weldalio.UGC.Service;
@@ -26,6 +28,19 @@ namespace Weldalio.Tests.Services
             Assert.Contains("\"id\":\"20490\"", written);
             Assert.Contains("\"type\":\"hq\"", written);
             Assert.True(SchemeDataDto.IsNullOrEmpty(new SchemeDataDto()));
+        }
+
+        [Fact]
+        public async Task WriteCallWithoutCookiesIsRefusedBeforeAnyRequest()
+        {
+            var reply = await new WeldalioUGCService().DeleteHeadGroupAsync(new DeleteHeadNameParams
+            {
+                ID = "s1",
+                Head = new UGCRequestHeader { ContentType = "application/json", AppPlatform = "pc" },
+            });
+
+            Assert.Equal(-1d, reply.StateCode);
+            Assert.IsType<InvalidOperationException>(reply.Exception);
         }
     }
 }
