@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Documents;
+using Weldalio.UI;
 
 namespace Weldalio.Sdk.ModuleModel
 {
@@ -14,7 +15,7 @@ namespace Weldalio.Sdk.ModuleModel
         /// </summary>
         public static void SetDefaultFontConfig(this FrameworkElement element)
         {
-            element.SetResourceReference(TextElement.FontFamilyProperty, FontKeys.DefaultFamily);
+            element.SetResourceReference(TextElement.FontFamilyProperty, FontKeys.Family);
             element.SetResourceReference(TextElement.FontSizeProperty, FontKeys.Normal);
         }
     }
