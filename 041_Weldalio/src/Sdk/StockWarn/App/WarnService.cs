@@ -297,7 +297,7 @@ namespace Weldalio.Sdk.StockWarn.App
             if (_sync != null && _sync.IsAvailable)
                 return await _sync.GetConditionDefaultValueAsync(sec, conditionKey).ConfigureAwait(false);
             // Offline fallback. The local default is computed with the security's price decimals.
-            int dec = collection_profile.GetCodeDecimal(sec);
+            int dec = (int)collection_profile.GetCodeDecimal(sec);
             return _monitor.LocalDefaultValue(sec, conditionKey, dec);
         }
 
