@@ -406,7 +406,7 @@ namespace Weldalio.Sdk
         block_rotation_history,
     }
 
-    internal enum HandlingThread
+    public enum HandlingThread
     {
         NotUI,
         UI,

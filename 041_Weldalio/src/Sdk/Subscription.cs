@@ -2,6 +2,8 @@ namespace Weldalio.Sdk;
 
 using Weldalio.Core;
 
+public delegate void InternalSubscriptionPushHandler(PushData data);
+
 /// <summary>
 /// Base class for a live subscription; the push handler is set before OnSubscribe runs.
 /// </summary>
