@@ -152,5 +152,21 @@ namespace Weldalio.Tests.Sdk
             Assert.Equal("11.01", monitor.LocalDefaultValue(pufa, "a", 2));
             Assert.Equal("2.51", monitor.LocalDefaultValue(pufa, "d", 2));
         }
+        [Fact]
+        public void OfflineServiceGivesTheDefaultValueInTheMarketsPrecision()
+        {
+            Security pufa = Security.FromString("USHA600000");
+            var feed = new TestFeed();
+            var clock = new TestClock();
+            var monitor = new WarnMonitor(feed, ConditionRegistry.WithBuiltins(), new TriggerPolicy(clock), clock, e => { });
+            monitor.UpdateRulesAsync(new List<WarnRule> { new WarnRule { Id = Rule, Security = pufa, Conditions = new List<WarnRuleCondition> { new WarnRuleCondition("a", "12") } } }).Wait();
+            feed.OnTick(new QuoteTick(pufa, new Dictionary<Field, object> { { QuoteFields.latest, 11.0 } }));
+            var service = new Weldalio.Sdk.StockWarn.App.WarnService(null, null, monitor, null, clock, null, null);
+
+            string value = service.GetConditionDefaultValueAsync(pufa, "a").Result;
+
+            Assert.Equal(monitor.LocalDefaultValue(pufa, "a", (int)pufa.Market.Info.DecimalDigits), value);
+            Assert.NotEqual(monitor.LocalDefaultValue(pufa, "a", (int)pufa.Market.Info.DecimalDigits + 1), value);
+        }
     }
 }
