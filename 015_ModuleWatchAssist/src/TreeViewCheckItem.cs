@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Input;
 using Weldalio.UI;
+using Weldalio.UI.Controls;
 
 namespace Module.WatchAssist
 {

@@ -9,6 +9,7 @@ using System.Windows.Shapes;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
+using Weldalio.UI.Controls;
 
 namespace Module.StarsSkyPicture
 {

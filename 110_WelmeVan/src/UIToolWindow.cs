@@ -12,7 +12,7 @@ namespace WelmeVan
         WeldalioTabControl MainTab { get; }
         TabItem WeldalioIconItem;
         CheckBox btn_TopMost;
-        public UIToolWindow() : base(isMax: true, isMin: false)
+        public UIToolWindow() : base(true, false)
         {
             MainTab = new WeldalioTabControl() { Margin = new Thickness(0, 0, 0, 0) };
 

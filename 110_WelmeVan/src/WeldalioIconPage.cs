@@ -4,6 +4,7 @@ using static Weldalio.UI.Theme;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Brushes = System.Windows.Media.Brushes;
 using System.Windows.Shapes;
 
 namespace WelmeVan

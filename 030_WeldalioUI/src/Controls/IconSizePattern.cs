@@ -49,6 +49,34 @@ namespace Weldalio.UI.Controls
         /// <summary>
         /// 自适应大小
         /// </summary>
-        Adaptive
+        Adaptive,
+        /// <summary>
+        /// 按名称所示边长（像素）的固定尺寸
+        /// </summary>
+        Size4,
+        Size12,
+        Size_12,
+        Height12,
+        Designated12,
+        Twelve,
+        Size14,
+        S14,
+        Size16,
+        Size16x,
+        S16,
+        Small_16,
+        S8X8,
+        Pt20,
+        _20x20,
+        W20H20,
+        Size24,
+        SizeFix26x26,
+        Size32,
+        SP_32X32,
+        Small32X32,
+        W40H40,
+        _48x48,
+        Fixed48,
+        SP_96X96
     }
 }

@@ -44,7 +44,32 @@ namespace Weldalio.UI.Controls.Windows
             {IconSizePattern.LargeLogo,96},
             { IconSizePattern.Temp1, 25},
             { IconSizePattern.Temp2, 220},
-            {IconSizePattern.Adaptive, double.NaN}
+            {IconSizePattern.Adaptive, double.NaN},
+            {IconSizePattern.Size4, 4},
+            {IconSizePattern.Size12, 12},
+            {IconSizePattern.Size_12, 12},
+            {IconSizePattern.Height12, 12},
+            {IconSizePattern.Designated12, 12},
+            {IconSizePattern.Twelve, 12},
+            {IconSizePattern.Size14, 14},
+            {IconSizePattern.S14, 14},
+            {IconSizePattern.Size16, 16},
+            {IconSizePattern.Size16x, 16},
+            {IconSizePattern.S16, 16},
+            {IconSizePattern.Small_16, 16},
+            {IconSizePattern.S8X8, 8},
+            {IconSizePattern.Pt20, 20},
+            {IconSizePattern._20x20, 20},
+            {IconSizePattern.W20H20, 20},
+            {IconSizePattern.Size24, 24},
+            {IconSizePattern.SizeFix26x26, 26},
+            {IconSizePattern.Size32, 32},
+            {IconSizePattern.SP_32X32, 32},
+            {IconSizePattern.Small32X32, 32},
+            {IconSizePattern.W40H40, 40},
+            {IconSizePattern._48x48, 48},
+            {IconSizePattern.Fixed48, 48},
+            {IconSizePattern.SP_96X96, 96}
         };
 
         protected VisualCollection _visualCollection;
