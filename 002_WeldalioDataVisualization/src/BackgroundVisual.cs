@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Core;
 using Weldalio.Interface;
+using GalvoLin.Interface;
 using System.Windows;
 using System.Windows.Media;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 using Weldalio.Core;
 using Weldalio.Interface;
-using Weldalio.Interface.Axis;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using System.Windows;

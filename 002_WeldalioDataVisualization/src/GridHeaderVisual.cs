@@ -1,5 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Interface;
+using GalvoLin.Interface;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using System.Windows;

@@ -1,4 +1,5 @@
 using Weldalio.Interface;
+using GalvoLin.Interface;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows;
 using System.Windows.Media;

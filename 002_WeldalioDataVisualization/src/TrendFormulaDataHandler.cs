@@ -11,8 +11,8 @@ namespace Weldalio.DataVisualization
     using Weldalio.Core.Data;
     using Weldalio.Core.Extension;
     using Weldalio.Interface;
-    using Weldalio.Interface.CustomizedArgs;
-    using Weldalio.Interface.DataProvider;
+    using GalvoLin.Interface;
+    using Weldalio.DataVisualization.Interface;
     using Weldalio.Sdk;
     using Weldalio.Sdk.Indicator;
     using Weldalio.Util;

@@ -11,7 +11,7 @@ using Weldalio.DrawLineTool.Graphics;
 using Weldalio.DrawLineTool.UIControl;
 using Weldalio.DrawLineTool.Util;
 using Weldalio.Interface;
-using Weldalio.Interface.CustomizedArgs;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using System;
 using System.Collections.Concurrent;

@@ -5,10 +5,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Weldalio.Interface;
+using GalvoLin.Interface;
 using Weldalio.UI;
-using Weldalio.Interface.CustomizedArgs;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.BusinessModule;
-using Weldalio.Interface.DataProvider;
 using Weldalio.Core;
 using Jalsavan.Sdk;
 using Weldalio.Util;
@@ -18,7 +18,6 @@ using Flight.Base;
 using Weldalio.UI.Controls;
 using Flight.Sdk;
 using Weldalio.Api.Quotes;
-using Weldalio.Interface.DataProvider.Core;
 
 namespace Weldalio.DataVisualization.Component
 {

@@ -6,7 +6,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Weldalio.Core;
 using Weldalio.Interface;
-using Weldalio.Interface.Axis;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.UI;
 
 namespace Weldalio.DataVisualization.Component

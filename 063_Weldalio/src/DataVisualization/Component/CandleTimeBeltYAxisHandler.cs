@@ -1,6 +1,6 @@
 using System.Windows;
 using Weldalio.Interface;
-using Weldalio.Interface.Axis;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.UI;
 
 

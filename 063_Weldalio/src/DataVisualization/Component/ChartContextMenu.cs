@@ -8,7 +8,7 @@ using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Interface.CustomizedArgs;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Bratenor;
 using System.Linq.Expressions;
 using Flight.Base;

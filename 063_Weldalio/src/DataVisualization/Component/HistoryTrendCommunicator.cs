@@ -1,6 +1,5 @@
 using Weldalio.Interface;
-using Weldalio.Interface.CustomizedArgs;
-using Weldalio.Interface.DataProvider;
+using Weldalio.DataVisualization.Interface;
 using System;
 using System.Collections.Generic;
 using Weldalio.Core;

@@ -11,7 +11,7 @@ using Weldalio.CompositeControl;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Interface;
-using Weldalio.Interface.CustomizedArgs;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

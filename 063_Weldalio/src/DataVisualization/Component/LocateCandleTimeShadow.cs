@@ -1,8 +1,7 @@
 using Weldalio.BusinessModule;
 using Weldalio.Core;
 using Weldalio.Interface;
-using Weldalio.Interface.CustomizedArgs;
-using Weldalio.Interface.DataProvider;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using static Weldalio.UI.Theme;

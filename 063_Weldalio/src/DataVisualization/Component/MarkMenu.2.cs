@@ -1,6 +1,6 @@
 using Weldalio.Bratenor;
 using Weldalio.Core;
-using Weldalio.Interface.PaintGridInterface;
+using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Util;
 using System.Collections.Generic;

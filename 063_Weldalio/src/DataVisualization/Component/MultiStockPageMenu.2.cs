@@ -1,7 +1,6 @@
 using Weldalio.Bratenor;
 using Weldalio.Core;
 using Weldalio.Interface;
-using Weldalio.Interface.PaintGridInterface;
 using Weldalio.Sdk;
 using System.Collections.Generic;
 using System.Threading.Tasks;

@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Interface;
-using Weldalio.Interface.CustomizedArgs;
-using Weldalio.Interface.DataProvider;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;

@@ -2,7 +2,7 @@ using Flight.Base;
 using Weldalio.BusinessModule;
 using Weldalio.Core;
 using Weldalio.Interface;
-using Weldalio.Interface.CustomizedArgs;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Interface.Rpc;
 using Weldalio.Sdk;
 using Weldalio.UI;

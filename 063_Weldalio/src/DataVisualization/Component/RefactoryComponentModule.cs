@@ -1,6 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.Interface.DataProvider;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 

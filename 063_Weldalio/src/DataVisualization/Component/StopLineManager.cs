@@ -11,7 +11,7 @@ using Weldalio.Sdk;
 using Weldalio.Bratenor;
 using Weldalio.Util;
 using Weldalio.Interface;
-using Weldalio.Interface.CustomizedArgs;
+using Weldalio.DataVisualization.Interface;
 using Flight.Base;
 using Flight.Base.Contants;
 using Flight.Sdk.Base;

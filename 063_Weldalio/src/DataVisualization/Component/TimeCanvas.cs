@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Weldalio.Interface;
+using GalvoLin.Interface;
 using Weldalio.UI;
 
 using System.Linq;

@@ -1,7 +1,7 @@
 using Flight.Base;
 using Weldalio.Core;
 using Weldalio.Interface;
-using Weldalio.Interface.DataProvider;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.UI;
 using System.Windows;
 using System.Windows.Controls;

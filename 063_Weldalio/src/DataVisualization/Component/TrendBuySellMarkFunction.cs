@@ -3,8 +3,7 @@ namespace Weldalio.DataVisualization.Component
     using Flight.Base;
     using Weldalio.Core;
     using Weldalio.Interface;
-    using Weldalio.Interface.CustomizedArgs;
-    using Weldalio.Interface.DataProvider;
+    using Weldalio.DataVisualization.Interface;
     using Weldalio.Sdk;
     using Weldalio.UI;
     using Weldalio.UI.Controls;

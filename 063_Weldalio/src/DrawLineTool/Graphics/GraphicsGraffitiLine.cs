@@ -1,7 +1,7 @@
 using Flight.Base;
 using Weldalio.DataVisualization.Component.DrawLineTool;
 using Weldalio.DrawLineTool.Util;
-using Weldalio.Interface.Axis;
+using Weldalio.DataVisualization.Interface;
 using System;
 using System.Collections.Generic;
 using System.Windows;

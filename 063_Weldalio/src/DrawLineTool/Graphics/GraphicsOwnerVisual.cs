@@ -1,5 +1,6 @@
 using Weldalio.DataVisualization.Component.DrawLineTool;
 using Weldalio.Interface;
+using GalvoLin.Interface;
 using System.Windows;
 using System.Windows.Media;
 

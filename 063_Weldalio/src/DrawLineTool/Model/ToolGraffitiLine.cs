@@ -4,7 +4,7 @@ using System.Windows.Automation;
 using System.Windows.Input;
 using Weldalio.DrawLineTool.Graphics;
 using Weldalio.Interface;
-using Weldalio.Interface.CustomizedArgs;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using System.Windows.Controls;

@@ -1,4 +1,4 @@
-using Weldalio.Interface.CustomizedArgs;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using System;

@@ -2,7 +2,7 @@ using Weldalio.DrawLineTool.Graphics;
 using Weldalio.DrawLineTool.UIControl;
 using Weldalio.DrawLineTool.Util;
 using Weldalio.CompositeControl;
-using Weldalio.Interface.CustomizedArgs;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI.Theming;
 using Weldalio.Util;

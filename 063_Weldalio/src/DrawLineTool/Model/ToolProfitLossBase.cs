@@ -1,6 +1,6 @@
 using Weldalio.DrawLineTool;
 using Weldalio.DrawLineTool.Graphics;
-using Weldalio.Interface.CustomizedArgs;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Jalsavan.Sdk;
 using System;

@@ -20,7 +20,7 @@ using Weldalio.DrawLineTool.UIControl;
 using Jalsavan.Sdk;
 using static Jalsavan.Sdk.AppService;
 using Weldalio.Interface;
-using Weldalio.Interface.CustomizedArgs;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Interface.EnumType;
 using System.Collections.Generic;
 using Flight.Sdk.Exception;

@@ -15,7 +15,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Jalsavan.Sdk;
-using Weldalio.Interface.DataProvider;
+using Weldalio.DataVisualization.Interface;
 using System.Collections.ObjectModel;
 using System.Windows.Shapes;
 

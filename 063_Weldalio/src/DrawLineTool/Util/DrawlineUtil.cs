@@ -1,7 +1,7 @@
 using Flight.Base;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
-using Weldalio.Interface.DataProvider;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Util;
 using Weldalio.UI;
 using System;

@@ -1,4 +1,5 @@
 using Weldalio.Interface;
+using GalvoLin.Interface;
 using Weldalio.UI;
 using System;
 using System.Windows;

@@ -1,4 +1,5 @@
 using Weldalio.Interface;
+using GalvoLin.Interface;
 using System.Windows;
 using System.Windows.Media;
 

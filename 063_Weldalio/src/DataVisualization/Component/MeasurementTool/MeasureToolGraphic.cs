@@ -1,6 +1,7 @@
 using Weldalio.DrawLineTool.Model;
 using Weldalio.DrawLineTool.Util;
 using Weldalio.Interface;
+using GalvoLin.Interface;
 using Weldalio.UI;
 using System;
 using System.Windows;

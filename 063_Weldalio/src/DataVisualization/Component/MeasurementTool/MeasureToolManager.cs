@@ -1,7 +1,7 @@
 using Weldalio.DrawLineTool;
 using Weldalio.DrawLineTool.Util;
 using Weldalio.Interface;
-using Weldalio.Interface.CustomizedArgs;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using System.Collections.Generic;
 using System.Windows.Controls;

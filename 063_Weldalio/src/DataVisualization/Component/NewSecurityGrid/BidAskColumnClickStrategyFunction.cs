@@ -4,7 +4,6 @@ using Flight.Sdk.DataModels;
 using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Core;
 using Weldalio.Interface;
-using Weldalio.Interface.PaintGridInterface;
 using Weldalio.Util;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

@@ -1,7 +1,7 @@
 using Weldalio.CompositeControl.WatchAssist;
 using Weldalio.CompositeControl.WatchAssist.Interface;
 using Weldalio.Core;
-using Weldalio.Interface.PaintGridInterface;
+using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Util;
 using System;

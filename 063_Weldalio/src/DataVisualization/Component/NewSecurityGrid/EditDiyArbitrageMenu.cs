@@ -1,7 +1,7 @@
 using Weldalio.BusinessModule;
 using Weldalio.Bratenor;
 using Weldalio.Core;
-using Weldalio.Interface.PaintGridInterface;
+using Weldalio.Interface;
 using Weldalio.Sdk;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,7 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core;
-using Weldalio.Interface.PaintGridInterface;
+using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Jalsavan.Sdk;

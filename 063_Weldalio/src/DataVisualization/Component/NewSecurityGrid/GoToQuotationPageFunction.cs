@@ -8,7 +8,6 @@ using Weldalio.BusinessModule;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Interface;
-using Weldalio.Interface.PaintGridInterface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Internals;
 using Weldalio.Sdk.ModuleModel;

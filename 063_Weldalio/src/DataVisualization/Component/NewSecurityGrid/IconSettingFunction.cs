@@ -1,4 +1,4 @@
-using Weldalio.Interface.PaintGridInterface;
+using Weldalio.Interface;
 using System;
 using System.Collections.Generic;
 using System.Linq;

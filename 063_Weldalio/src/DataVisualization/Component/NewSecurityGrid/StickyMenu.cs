@@ -8,7 +8,6 @@ using Weldalio.BusinessModule;
 using Weldalio.CompositeControl;
 using Weldalio.Core;
 using Weldalio.Interface;
-using Weldalio.Interface.PaintGridInterface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Flight.Sdk.DataModels;
 using Weldalio.Core;
-using Weldalio.Interface.PaintGridInterface;
+using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.CompositeControl;
 using Weldalio.Sdk.ModuleModel;

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using Jalsavan.Sdk.DiyArbitrage;
 using Weldalio.CompositeControl.DiyArbitrage;
 using Weldalio.Core;
-using Weldalio.Interface.PaintGridInterface;
+using Weldalio.Interface;
 using Weldalio.Sdk;
 
 

@@ -1,4 +1,5 @@
 using Weldalio.DataVisualization.Interface;
+using GalvoLin.Interface;
 using System;
 using System.Windows;
 using System.Windows.Media;

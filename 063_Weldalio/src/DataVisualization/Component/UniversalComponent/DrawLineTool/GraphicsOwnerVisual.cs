@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Media;
 using Weldalio.DataVisualization.Interface;
+using GalvoLin.Interface;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 {

@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Windows;
 using System.Windows.Ink;
 using Weldalio.DataVisualization.Interface;
+using GalvoLin.Interface;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
