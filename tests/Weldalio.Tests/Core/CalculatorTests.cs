@@ -25,9 +25,9 @@ namespace Weldalio.Tests.Core
             {
                 data[(QuoteField)fieldsAndValues[i]] = fieldsAndValues[i + 1];
             }
-            // the calculators read each field from the pool of its trade class (the catalogue's
-            // price fields are TradeClass.Stock)
-            return DataPool.GetDataPool(QuoteFields.latest.FieldTradeClass).MergeDataTable(data, false);
+            // merged as the quote replies merge it; the calculators read each field from the pool
+            // of its trade class
+            return DataPool.MergeDataTable(data, false);
         }
 
         [Fact]
