@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Weldalio.Tests.Core
 {
+    [Collection("HttpManager.HttpReplaceConfig")]
     public class HttpHelperTests
     {
         private static int FreePort()

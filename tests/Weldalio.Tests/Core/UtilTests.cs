@@ -10,6 +10,7 @@ using Xunit;
 
 namespace Weldalio.Tests.Core
 {
+    [Collection("HttpManager.HttpReplaceConfig")]
     public class UtilTests
     {
         [Fact]
