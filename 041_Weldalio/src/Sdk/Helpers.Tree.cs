@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using System.Windows.Media;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
 
@@ -75,15 +74,7 @@ namespace Weldalio.Sdk
 
         /// <summary>Adds every visual descendant of the type to the list, depth first.</summary>
         public static void FindChildControl<T>(this DependencyObject parent, ref List<T> list) where T : DependencyObject
-        {
-            for (int i = 0; i < VisualTreeHelper.GetChildrenCount(parent); i++)
-            {
-                var child = VisualTreeHelper.GetChild(parent, i);
-                if (child is T found)
-                    list.Add(found);
-                FindChildControl(child, ref list);
-            }
-        }
+            => list.AddRange(VirtualTreeHelpers.FindVisualChildren<T>(parent));
 
         /// <summary>The element under the mouse, or its closest visual ancestor of the type; null when none.</summary>
         public static T GetElementUnderMouse<T>() where T : class
