@@ -39,6 +39,53 @@ namespace Weldalio.Core.Protocols {
             _stream.Close();
             return result;
         }
+        internal static byte[] CompressSnappyBytes(byte[] source_bytes) {
+            return Snappy.Snappy.Compress(source_bytes);
+        }
+        internal static byte[] DecompressSnappyBytes(byte[] sourceByte, int index, int count) {
+            return new Snappy.SnappyDecompressor().Decompress(sourceByte, index, count);
+        }
+        /// <summary>
+        /// Inflates a compressed pack (flag 10) to its plain body. The layout is read from the
+        /// routines of this class: after the pack's head, getul gives the body's original length;
+        /// then control bits, stepped MSB-first by dec_get_control (which loads the next control
+        /// byte as it takes the eighth bit of one), choose for each item a literal byte (bit 0) or
+        /// a back-reference (bit 1):
+        /// a 2-byte big-endian distance back into the output, then a 1-byte count, copied byte by
+        /// byte so that a reference may overlap what it writes.
+        /// </summary>
+        internal unsafe static byte[] DecompressGarvitiaResponseBytes(byte[] fullBytes) {
+            int start = BinaryPack.GarvitiaHeadLength;
+            if (fullBytes == null || fullBytes.Length < start + 5) {
+                throw new InvalidDataException("compressed pack too short.");
+            }
+            fixed (byte* src = fullBytes) {
+                byte* cp = src + start;
+                byte* end = src + fullBytes.Length;
+                byte[] result = new byte[getul(cp)];
+                cp += 4;
+                int control = *cp++, controlb = 8, getbit = 0, o = 0;
+                while (o < result.Length) {
+                    if (cp >= end) throw new InvalidDataException("compressed pack ends early.");
+                    dec_get_control(ref getbit, ref control, ref controlb, ref cp);
+                    if (getbit == 0) {
+                        if (cp >= end) throw new InvalidDataException("compressed pack ends early.");
+                        result[o++] = *cp++;
+                        continue;
+                    }
+                    if (cp + 3 > end) throw new InvalidDataException("compressed pack ends early.");
+                    int distance = (*cp++ << 8) | *cp++;
+                    int count = *cp++;
+                    if (distance == 0 || distance > o || o + count > result.Length) {
+                        throw new InvalidDataException("bad back-reference in compressed pack.");
+                    }
+                    for (int i = 0; i < count; i++, o++) {
+                        result[o] = result[o - distance];
+                    }
+                }
+                return result;
+            }
+        }
         internal static Stream CompressZipStream(Stream source_stream) {
             MemoryStream result_stream = new MemoryStream();
             // Level -1 asks zlib for its default compression level.

@@ -3335,7 +3335,7 @@ namespace Weldalio.Core
 			}
 			if (reqBytes != null)
 			{
-				string strData = Convert.ToBase64String(PackZipper.CompressSnappyBytes(reqBytes));
+				string strData = Convert.ToBase64String(PackUnzipper.CompressSnappyBytes(reqBytes));
 				string Newid = "id=1507";
 				string NewUaFlag = "UaFlag=BASED";
 				string Newdata = "data=" + strData;
@@ -3364,7 +3364,7 @@ namespace Weldalio.Core
 			byte[] res = WeldalioHelper.GbkEncoding.GetBytes(value);
 			if (res != null)
 			{
-				string strData = Convert.ToBase64String(PackZipper.CompressSnappyBytes(res));
+				string strData = Convert.ToBase64String(PackUnzipper.CompressSnappyBytes(res));
 				string Newid = "id=1509";
 				string NewUaFlag = "UaFlag=BASED";
 				string Newdata = "data=" + strData;
@@ -3414,7 +3414,7 @@ namespace Weldalio.Core
 			}
 			if (reqBytes != null)
 			{
-				string strData = Convert.ToBase64String(PackZipper.CompressSnappyBytes(reqBytes));
+				string strData = Convert.ToBase64String(PackUnzipper.CompressSnappyBytes(reqBytes));
 				string Newid = "id=1508";
 				string NewUaFlag = "UaFlag=BASED";
 				string Newdata = "data=" + strData;

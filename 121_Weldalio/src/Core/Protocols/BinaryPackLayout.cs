@@ -70,7 +70,7 @@ namespace Weldalio.Core.Protocols
         public BinaryPack DecompressToFullPack()
         {
             var pack = new BinaryPack();
-            var decompressed_bytes = PackZipper.DecompressGarvitiaResponseBytes(_OriginalPack.FullBytes);
+            var decompressed_bytes = PackUnzipper.DecompressGarvitiaResponseBytes(_OriginalPack.FullBytes);
             pack.FillBody(decompressed_bytes);
 
             return pack;

@@ -91,7 +91,7 @@ namespace Weldalio.Core.Protocols
 						if (PackLayout.CompressionMethod == CompressMethodV2.Zlib)
 						{
 							int orgLength = BitConverter.ToInt32(PackLayout.FullPack.FullBytes, PackLayout.DataStart);
-							byte[] result = PackZipper.DecompressZipBytes(PackLayout.FullPack.FullBytes, PackLayout.DataStart + 4, PackLayout.DataLength - 4);
+							byte[] result = PackUnzipper.DecompressZipBytes(PackLayout.FullPack.FullBytes, PackLayout.DataStart + 4, PackLayout.DataLength - 4);
 							_DecompressedBytes = result;
 						}
 						else
@@ -101,7 +101,7 @@ namespace Weldalio.Core.Protocols
 								throw new NotImplementedException("Unknown compress method.");
 							}
 							int orgLength = BitConverter.ToInt32(PackLayout.FullPack.FullBytes, PackLayout.DataStart);
-							byte[] result = PackZipper.DecompressSnappyBytes(PackLayout.FullPack.FullBytes, PackLayout.DataStart + 4, PackLayout.DataLength - 4);
+							byte[] result = PackUnzipper.DecompressSnappyBytes(PackLayout.FullPack.FullBytes, PackLayout.DataStart + 4, PackLayout.DataLength - 4);
 							_DecompressedBytes = result;
 						}
 					}

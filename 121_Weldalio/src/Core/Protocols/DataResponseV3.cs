@@ -128,7 +128,7 @@ namespace Weldalio.Core.Protocols
                             // taken as the first header int minus 4, so the span check uses that
                             // same length before anything is handed to the decompressor.
                             CheckSpan(this.PackLayout.FullPack.FullBytes, this.PackLayout.DataStart + 8, uncomSize - 4);
-                            byte[] decompressBytes = PackZipper.DecompressZipBytes(
+                            byte[] decompressBytes = PackUnzipper.DecompressZipBytes(
                                                         this.PackLayout.FullPack.FullBytes,
                                                         this.PackLayout.DataStart + 8,
                                                         uncomSize - 4); // 跳过两个4字节
@@ -141,7 +141,7 @@ namespace Weldalio.Core.Protocols
                             CheckSpan(this.PackLayout.FullPack.FullBytes, this.PackLayout.DataStart, 4);
                             int uncomSize = *(int*)(p + this.PackLayout.DataStart);
                             CheckSpan(this.PackLayout.FullPack.FullBytes, this.PackLayout.DataStart + 4, this.PackLayout.DataLength - 4);
-                            byte[] decompressBytes = PackZipper.DecompressSnappyBytes(
+                            byte[] decompressBytes = PackUnzipper.DecompressSnappyBytes(
                                                         this.PackLayout.FullPack.FullBytes,
                                                         this.PackLayout.DataStart + 4,
                                                         this.PackLayout.DataLength - 4);// 跳过一个4字节 uncom描述
@@ -260,7 +260,7 @@ namespace Weldalio.Core.Protocols
                     int uncomSize = *(int*)(p + offset);
                     int comSize = *(int*)(p + offset + 4); // 似乎存在DataLength已压缩数据长度+8字节描述(描述分两个int)
                     CheckSpan(this.PackLayout.FullPack.FullBytes, offset + 8, uncomSize - 4);
-                    return PackZipper.DecompressZipBytes(
+                    return PackUnzipper.DecompressZipBytes(
                                                 this.PackLayout.FullPack.FullBytes,
                                                 offset + 8,
                                                 uncomSize - 4); // 跳过两个4字节
@@ -271,7 +271,7 @@ namespace Weldalio.Core.Protocols
                     CheckSpan(this.PackLayout.FullPack.FullBytes, offset, 4);
                     int uncomSize = *(int*)(p + offset);
                     CheckSpan(this.PackLayout.FullPack.FullBytes, offset + 4, this.PackLayout.DataLength - 4);
-                    return PackZipper.DecompressSnappyBytes(
+                    return PackUnzipper.DecompressSnappyBytes(
                                                 this.PackLayout.FullPack.FullBytes,
                                                 offset + 4,
                                                 this.PackLayout.DataLength - 4);// 跳过一个4字节 uncom描述
