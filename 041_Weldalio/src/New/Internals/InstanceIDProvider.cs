@@ -29,6 +29,11 @@ namespace Weldalio.New.Internals
         }
 
         /// <summary>
+        /// ConstAuthID as the int instance ID that the pack layouts give an auth pack.
+        /// </summary>
+        public static int ConstantAuthPackInstanceID => unchecked((int)ConstAuthID());
+
+        /// <summary>
         /// Interlocked keeps ids unique across threads; past int.MaxValue the cast yields values
         /// above 2^31.
         /// </summary>

@@ -353,7 +353,7 @@ namespace Weldalio.Core.Protocols
 		{
 			return DecompressedBytes;
 		}
-		public unsafe string AsString()
+		public override unsafe string AsString()
 		{
 			if (IsBad)
 			{
@@ -603,7 +603,7 @@ namespace Weldalio.Core.Protocols
 		}
 
 		private Dictionary<Security, List<QuoteField>> push_changed;
-		public Dictionary<Security, List<QuoteField>> AsPushChanged()
+		public override Dictionary<Security, List<QuoteField>> AsPushChanged()
 		{
 			lock (_async)
 			{
@@ -679,7 +679,7 @@ namespace Weldalio.Core.Protocols
 		}
 
 		#region Stock_Order
-		public List<StockOrderData> AsStockOrderDataList()
+		public override List<StockOrderData> AsStockOrderDataList()
 		{
 			List<StockOrderData> items = new List<StockOrderData>();
 			foreach (int offset in PackLayout.DataSegmentOffsets)

@@ -292,7 +292,7 @@ namespace Weldalio.Core.Protocols
                 throw new ArgumentOutOfRangeException(nameof(length));
             }
         }
-        public string AsString()
+        public override string AsString()
         {
             if (this.IsBad)
             {

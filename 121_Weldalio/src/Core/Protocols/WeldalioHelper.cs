@@ -40,6 +40,16 @@ namespace Weldalio.Core.Protocols
             (long)(DateTime.SpecifyKind(time, DateTimeKind.Utc) - UnixEpoch).TotalSeconds;
 
         /// <summary>
+        /// The length of the zero-terminated string that starts at start (to the end of bytes
+        /// when no zero follows).
+        /// </summary>
+        public static int GetStringLength(byte[] bytes, int start)
+        {
+            var end = Array.IndexOf(bytes, (byte)0, start);
+            return (end < 0 ? bytes.Length : end) - start;
+        }
+
+        /// <summary>
         /// Splits text into key=value entries at the separators ('&amp;' when none are given); an
         /// entry without '=' is skipped and a later key replaces an earlier one. Keys are looked up
         /// without regard to case when ignoreKeyCase is set.
