@@ -57,7 +57,7 @@ namespace Weldalio.Core.Helpers
         /// Line-by-line state machine: 0 skips leading spaces, 1 collects a section name, 2 a key,
         /// 3 the value after the first '='.
         /// </summary>
-        private static IniDictionary ParseIniFile(Stream stream, ParseIniFlag parse_ini_flag = ParseIniFlag.Original)
+        internal static IniDictionary ParseIniFile(Stream stream, ParseIniFlag parse_ini_flag = ParseIniFlag.Original)
         {
             string read_line;
             var ini_container = new IniDictionary();

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using App.Text;
 using Weldalio.Api.Quotes;
+using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 
 public class NewStockLinkClass

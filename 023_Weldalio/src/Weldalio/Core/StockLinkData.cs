@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.Core;
 using System.IO;

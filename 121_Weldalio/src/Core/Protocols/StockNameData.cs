@@ -1,4 +1,5 @@
 using System.Linq;
+using Weldalio.Core.DataModel;
 
 namespace Weldalio.Core.Protocols
 {

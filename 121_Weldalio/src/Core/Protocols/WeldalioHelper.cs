@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using Weldalio.Core.DataModel;
 
 namespace Weldalio.Core.Protocols
 {
@@ -38,6 +39,58 @@ namespace Weldalio.Core.Protocols
         /// </summary>
         public static long DateTimeToLocalUnixTimeStamp(DateTime time) =>
             (long)(DateTime.SpecifyKind(time, DateTimeKind.Utc) - UnixEpoch).TotalSeconds;
+
+        /// <summary>
+        /// The ways the callers name their INI reads. The files they read (settings, link and name
+        /// tables) are all plain GBK INI text, and each is parsed the same way.
+        /// </summary>
+        [Flags]
+        public enum ParseIniFlag
+        {
+            None = 0,
+            AllowNoQuote = 1,
+            EscapeIniString = 2,
+            AddKeyword = 4,
+            Unified = 8,
+            ReadFromFile = 16,
+            FileName_WithoutPath = 32,
+            FileName_WithoutExtention = 64,
+        }
+
+        /// <summary>
+        /// Sections and key=value entries of an INI file, values trimmed (IniHelpers' reader); an
+        /// empty dictionary when the file is missing or cannot be read.
+        /// </summary>
+        public static IniDictionary ParseIniFile(string iniFilePath, ParseIniFlag flag = ParseIniFlag.None)
+        {
+            return ToIniDictionary(Weldalio.Core.Helpers.IniHelpers.ParseIniFile(iniFilePath, Weldalio.Core.Helpers.ParseIniFlag.TrimSpace));
+        }
+
+        /// <summary>
+        /// As ParseIniFile, for INI text already read (a download).
+        /// </summary>
+        public static IniDictionary ParseIniString(string iniText)
+        {
+            using (var stream = new System.IO.MemoryStream(GbkEncoding.GetBytes(iniText ?? string.Empty)))
+            {
+                return ToIniDictionary(Weldalio.Core.Helpers.IniHelpers.ParseIniFile(stream, Weldalio.Core.Helpers.ParseIniFlag.TrimSpace));
+            }
+        }
+
+        private static IniDictionary ToIniDictionary(Weldalio.Core.Helpers.IniDictionary parsed)
+        {
+            var result = new IniDictionary();
+            foreach (var section in parsed)
+            {
+                var copy = new IniSection();
+                foreach (var entry in section.Value)
+                {
+                    copy.Add(entry.Key, entry.Value);
+                }
+                result.Add(section.Key, copy);
+            }
+            return result;
+        }
 
         /// <summary>
         /// The length of the zero-terminated string that starts at start (to the end of bytes
