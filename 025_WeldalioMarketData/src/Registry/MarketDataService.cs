@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using Weldalio.Core;
+using Weldalio.MarketData.Events;
+using Weldalio.MarketData.Models;
 using Weldalio.MarketData.Parsing;
 
 namespace Weldalio.MarketData.Registry

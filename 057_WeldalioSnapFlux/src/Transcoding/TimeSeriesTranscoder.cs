@@ -6,6 +6,7 @@ using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.DataModel.Business;
 using Weldalio.MarketData.Registry;
 using Microsoft.Extensions.Logging;
+using Weldalio.MarketData.Models;
 
 namespace Weldalio.SnapFlux.Transcoding
 {

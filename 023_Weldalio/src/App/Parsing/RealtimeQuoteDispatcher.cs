@@ -20,6 +20,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Weldalio.MarketData.Models;
 
 namespace App.Parsing
 {

@@ -19,6 +19,7 @@ using Microsoft.Extensions.Logging;
 using Snapshots;
 using BinaryPack = Weldalio.Core.Protocols.Base.BinaryPack;
 using IBinaryPack = Weldalio.Core.Protocols.Base.IBinaryPack;
+using Weldalio.MarketData.Events;
 
 namespace Weldalio.Core.Protocols
 {

@@ -13,6 +13,7 @@ using Weldalio.Core.Interfaces.Response;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.MarketData.Registry;
+using Weldalio.MarketData.Models;
 
 namespace Weldalio.Api.Quotes.Protocols.Dto.Trend
 {
