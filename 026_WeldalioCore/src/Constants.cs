@@ -34,6 +34,15 @@ namespace Weldalio.Core
         /// </summary>
         [Description("ie")]
         IE = 3,
+        /// <summary>
+        /// The names the newer settings use: SOCKS4 and a plain socket proxy, reached like an HTTP
+        /// one; Socket5 is the same SOCKS5 proxy as Socks5.
+        /// </summary>
+        [Description("socks4")]
+        Socket4 = 4,
+        [Description("socket")]
+        Socket = 5,
+        Socket5 = Socks5,
     }
 
     /// <summary>
