@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Weldalio.Core;
+using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Xunit;
@@ -54,6 +55,19 @@ namespace Weldalio.Tests.Core
             Assert.Equal(0, Convert.ToDouble(Make("CalculatorRisePercentage").Calculator(noBase)));
 
             Assert.True(double.IsNaN((double)Make("CalculatorRiseAmount").Calculator(Security.FromString("USHA601009"))));
+        }
+
+        [Fact]
+        public void ConvertibleBondStatusesAreReadFromTheBusinessStatusCharacters()
+        {
+            Security bond = Quote("USHD113001", QuoteFields.BusinessStatus, "NNTF");
+            Assert.Equal(DefineText.Yes, Make("CalculatorConvertibleBondsHszt").Calculator(bond));
+            Assert.Equal(DefineText.CannotConvert, Make("CalculatorConvertibleBondsZgzt").Calculator(bond));
+
+            // too short a status: the failed read is logged, and each gives its own placeholder
+            Security shortStatus = Quote("USHD113002", QuoteFields.BusinessStatus, "NN");
+            Assert.Equal(DefineText.NullText, Make("CalculatorConvertibleBondsHszt").Calculator(shortStatus));
+            Assert.Equal("--", Make("CalculatorConvertibleBondsZgzt").Calculator(shortStatus));
         }
     }
 }
