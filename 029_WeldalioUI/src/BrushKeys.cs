@@ -798,6 +798,14 @@ namespace Weldalio.UI
         /// </summary>
         public static string Mask { get; } = "Brush.Mask";
         /// <summary>
+        /// Selected list item while its list has the focus; the list styles' own resource key.
+        /// </summary>
+        public static string SelectActive { get; } = "ListBoxItem.SelectedActive.Background";
+        /// <summary>
+        /// Selected list item while its list has lost the focus.
+        /// </summary>
+        public static string SelectInactive { get; } = "ListBoxItem.SelectedInactive.Background";
+        /// <summary>
         /// 证券代码
         /// </summary>
         public static string SecurityCode { get; } = "Brush.SecurityCode";
