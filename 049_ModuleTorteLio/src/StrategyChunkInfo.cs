@@ -5,10 +5,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Weldalio.UI.Controls;
 
 namespace Module.TorteLio
 {
+    using Weldalio.UI.Controls;
     /// <summary>
     /// 策略生成的指标
     /// </summary>

@@ -196,6 +196,14 @@ namespace Weldalio.UI.Controls
         }
 
         /// <summary>
+        /// Adds the element with the dock it already carries (Left unless set).
+        /// </summary>
+        public static void AddChild(this DockPanel dock_panel, UIElement element)
+        {
+            dock_panel.Children.Add(element);
+        }
+
+        /// <summary>
         /// The name the trading controls dock their children by; the same as AddChild.
         /// </summary>
         public static void AddChildFLight(this DockPanel dock_panel, UIElement element, Dock dock)
@@ -229,6 +237,11 @@ namespace Weldalio.UI.Controls
         public static void AddChildFLight(this Grid grid, UIElement element, int column, int row, int column_span = 1, int row_span = 1)
         {
             grid.AddChild(element, column, row, column_span, row_span);
+        }
+
+        public static void SetBackgroundKey(this Grid grid, string background_key)
+        {
+            grid.SetResourceReference(Panel.BackgroundProperty, background_key);
         }
     }
 

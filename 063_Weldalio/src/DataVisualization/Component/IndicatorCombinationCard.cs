@@ -1,7 +1,6 @@
 using Weldalio.Sdk;
 using Weldalio.UI;
 using FontKeys = Weldalio.UI.FontKeys;
-using Weldalio.UI.Controls;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
@@ -11,6 +10,7 @@ using System.Windows.Media;
 
 namespace Weldalio.DataVisualization.Component
 {
+    using Weldalio.UI.Controls;
     /// <summary>
     /// 指标组合卡片
     /// </summary>

@@ -7,10 +7,10 @@ using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Config;
 using Weldalio.UI;
-using Weldalio.UI.Controls;
 
 namespace Weldalio.DataVisualization.Component
 {
+    using Weldalio.UI.Controls;
     /// <summary>
     /// Title bar for one indicator pack; Tag holds the pack key and every host notification carries
     /// Tag.ToString(), so Tag must stay set for the life of the control.

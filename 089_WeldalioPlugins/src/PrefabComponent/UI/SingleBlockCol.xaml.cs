@@ -5,13 +5,13 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using Weldalio.Sdk;
-using Weldalio.UI.Controls;
 using PrefabComponent.Base;
 using PrefabComponent.Business;
 using PrefabComponent.Model;
 
 namespace PrefabComponent.UI
 {
+    using Weldalio.UI.Controls;
     /// <summary>
     /// 同板块 数据列
     /// </summary>

@@ -1,6 +1,5 @@
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UI.Controls;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;
@@ -11,6 +10,7 @@ using System.Windows.Threading;
 
 namespace Weldalio.Common
 {
+    using Weldalio.UI.Controls;
     /// <summary>
     /// Derives Level shades from one base colour by stepping HSB saturation and brightness around
     /// it, and can push the first four shades into the running colour scheme.

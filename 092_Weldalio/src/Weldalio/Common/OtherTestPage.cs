@@ -1,11 +1,11 @@
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UI.Controls;
 using Weldalio.Util;
 using System.Windows;
 using System.Windows.Controls;
 namespace Weldalio.Common
 {
+    using Weldalio.UI.Controls;
     public class OtherTestPage : UserControl
     {
         public OtherTestPage()

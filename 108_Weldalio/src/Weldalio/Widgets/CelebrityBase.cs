@@ -9,10 +9,10 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UI.Controls;
 
 namespace Weldalio.Widgets
 {
+    using Weldalio.UI.Controls;
     /// <summary>
     /// 购买历史记录项
     /// </summary>

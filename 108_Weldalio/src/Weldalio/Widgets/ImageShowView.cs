@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Weldalio.UI.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -14,6 +13,7 @@ using Weldalio.Sdk;
 
 namespace Weldalio.Widgets
 {
+    using Weldalio.UI.Controls;
     public class ImageShowView:UserControl
     {
         private Label arrow_left;

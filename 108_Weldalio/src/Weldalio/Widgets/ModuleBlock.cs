@@ -1,6 +1,5 @@
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using System;
 using System.Windows;
@@ -8,6 +7,7 @@ using System.Windows.Controls;
 
 namespace Weldalio.Widgets
 {
+    using Weldalio.UI.Controls;
     /// <summary>
     /// Titled panel: a header strip (dock_header) holding the localized title, with optional labels
     /// docked beside it and content below.

@@ -2,11 +2,11 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.UI;
 using FontKeys = Weldalio.UI.FontKeys;
-using Weldalio.UI.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 namespace Weldalio.Widgets
 {
+    using Weldalio.UI.Controls;
     /// <summary>
     /// Tip panel shown inside the overlay-indicator widget; all content is built in code, with no
     /// XAML.

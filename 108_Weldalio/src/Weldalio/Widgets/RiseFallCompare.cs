@@ -1,6 +1,5 @@
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UI.Controls;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +10,7 @@ using System.Windows.Shapes;
 
 namespace Weldalio.Widgets
 {
+    using Weldalio.UI.Controls;
     /// <summary>
     /// 涨跌比控件
     /// </summary>

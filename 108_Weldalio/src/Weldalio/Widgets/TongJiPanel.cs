@@ -1,11 +1,11 @@
 using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 
 namespace Weldalio.Widgets
 {
+    using Weldalio.UI.Controls;
     /// <summary>
     /// Row with a caption on the left and a value on the right; MinWidth 200 keeps the two apart.
     /// </summary>

@@ -1,10 +1,10 @@
 using Weldalio.Sdk;
-using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
 
 namespace Product.Voyager.BaseControl
 {
+    using Weldalio.UI.Controls;
     /// <summary>
     /// 登录按钮
     /// </summary>
