@@ -22,7 +22,6 @@ using Weldalio.UI.Controls;
 using Weldalio.Util;
 using Newtonsoft.Json;
 using Colors = System.Windows.Media.Colors;
-using MessageBox = Weldalio.UI.Controls.MessageBox;
 using System.Timers;
 
 

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using Drawing.Abstraction.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using MessageBox = Weldalio.UI.MessageBox;
 using UserControl = System.Windows.Controls.UserControl;
 
 namespace Weldalio.CompositeControl

@@ -8,7 +8,6 @@ using Weldalio.UI;
 using Weldalio.Core;
 using UserControl = System.Windows.Controls.UserControl;
 using TextBlockExtension = Weldalio.UI.Controls.TextBlockExtension;
-using LabelExtension = Weldalio.UI.Controls.LabelExtension;
 
 namespace Weldalio.CompositeControl
 {

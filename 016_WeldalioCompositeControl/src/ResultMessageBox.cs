@@ -9,8 +9,6 @@ using Weldalio.UI;
 
 using TextBlockExtension = Weldalio.UI.Controls.TextBlockExtension;
 using BorderExtension = Weldalio.UI.Controls.BorderExtension;
-using SliderExtension = Weldalio.UI.Controls.SliderExtension;
-using PopupExtension = Weldalio.UI.Controls.PopupExtension;
 namespace Weldalio.CompositeControl
 {
 #region 结果消息框

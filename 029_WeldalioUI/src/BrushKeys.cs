@@ -798,6 +798,10 @@ namespace Weldalio.UI
         /// </summary>
         public static string Mask { get; } = "Brush.Mask";
         /// <summary>
+        /// Fill of an icon under the mouse (WeldalioIcon's hover fill key).
+        /// </summary>
+        public static string WeldalioIconMouseOver { get; } = "WeldalioIcon.MouseOver.Fill";
+        /// <summary>
         /// Selected list item while its list has the focus; the list styles' own resource key.
         /// </summary>
         public static string SelectActive { get; } = "ListBoxItem.SelectedActive.Background";

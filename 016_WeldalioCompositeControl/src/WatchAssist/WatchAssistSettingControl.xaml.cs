@@ -16,7 +16,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Jalsavan.Sdk;
 using static Jalsavan.Sdk.AppService;
-using WeldalioButton = Weldalio.UI.Controls.WeldalioButton;
 using WeldalioWindow = Weldalio.UI.Controls.WeldalioWindow;
 
 namespace Weldalio.CompositeControl.WatchAssist

@@ -13,7 +13,7 @@ namespace Weldalio.UI.Controls
     /// area inside its Padding as IconStretch says, and follows theme changes through resource
     /// references.
     /// </summary>
-    public class WeldalioIcon : Control
+    public class WeldalioIcon : UserControl
     {
         public static readonly DependencyProperty IconFillProperty =
             DependencyProperty.Register("IconFill", typeof(Brush), typeof(WeldalioIcon),

@@ -54,7 +54,7 @@ namespace Weldalio.DataVisualization.Component
             foldBtn = new Label
             {
                 Content = iconUp,
-                FontSize = Fonts.Smaller,
+                FontSize = Theme.Fonts.Smaller,
                 FontWeight = FontWeights.Bold, 
                 VerticalAlignment = VerticalAlignment.Top,
                 Margin = new Thickness(0, 2, 0, 0),
@@ -62,7 +62,7 @@ namespace Weldalio.DataVisualization.Component
 
             CountBlock = new TextBlock
             {
-                FontSize = Fonts.Smaller,
+                FontSize = Theme.Fonts.Smaller,
                 VerticalAlignment = VerticalAlignment.Top,
                 HorizontalAlignment = HorizontalAlignment.Center,
                 Margin = new Thickness(8, 2, 0, 0),

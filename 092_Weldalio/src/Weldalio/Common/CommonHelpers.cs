@@ -43,7 +43,7 @@ namespace Weldalio.Common
 		{
 			// A new window is built on every call, so IsVisible is always false here and the setup
 			// branch always runs.
-			WeldalioWindow weldalioWindow = new WeldalioWindow(isResizable: true, isSnapable: false);
+			WeldalioWindow weldalioWindow = new WeldalioWindow(true, false);
 			weldalioWindow.EnableEscapeQuit();
 			if (!weldalioWindow.IsVisible)
 			{
@@ -92,7 +92,7 @@ namespace Weldalio.Common
 			{
 				window.Close();
 			}
-			WeldalioWindow weldalioWindow = new WeldalioWindow(isResizable: false, isSnapable: false)
+			WeldalioWindow weldalioWindow = new WeldalioWindow(false, false)
 			{
 				WindowStartupLocation = WindowStartupLocation.CenterOwner,
 				ResizeMode = ResizeMode.NoResize

@@ -50,7 +50,7 @@ namespace Weldalio.Common
 
         private void CreateWindow(Window ownerWindow = null)
         {
-            _window = new WeldalioWindow(isResizable: false, isSnapable: false)
+            _window = new WeldalioWindow(false, false)
             {
                 Height = 560,
                 Width = 870,

@@ -34,7 +34,7 @@ namespace Weldalio.Widgets
             this.wait = new BusyBox { Margin = new Thickness(30, 0, 20, 0), Width = 12, Height = 12, Content = new WeldalioIcon("Wait") };
             this.lookup = new Button()
             {
-                Background = Brushes.Transparent,
+                Background = System.Windows.Media.Brushes.Transparent,
                 BorderThickness = ThickNessHelper.zero,
             };
             this.title = new TextBlock();

@@ -5,7 +5,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 
-namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
+namespace Weldalio.UI.Controls
 {
     /// <summary>
     /// MosaicColorAndOpacityButton.xaml 的交互逻辑
