@@ -15,6 +15,7 @@ using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Widgets;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

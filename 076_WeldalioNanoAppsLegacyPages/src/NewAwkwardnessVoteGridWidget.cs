@@ -11,6 +11,7 @@ using Weldalio.UI.Controls;
 using System.Collections.Generic;
 using Weldalio.Core.Common;
 using System.Text.Json;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

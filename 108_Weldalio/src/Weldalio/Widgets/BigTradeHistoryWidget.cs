@@ -28,6 +28,7 @@ using Weldalio.UI.Theming;
 using Weldalio.Api.Quotes;
 using Weldalio.Context;
 using Newtonsoft.Json.Linq;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Widgets
 {

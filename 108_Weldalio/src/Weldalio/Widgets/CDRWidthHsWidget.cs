@@ -20,6 +20,7 @@ namespace Weldalio.Widgets
     using System.Windows.Input;
     using Weldalio;
     using Weldalio.Resource.Cursors;
+    using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
     public class CDRWidthHsWidget : Widget, ISecuritySettable, IWeekEventFont
     {
         private TextBlock StrBlock1;

@@ -8,6 +8,7 @@ using Weldalio.UI;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Sdk;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Widgets
 {

@@ -10,6 +10,7 @@ using Weldalio.Sdk;
 
 
 using Weldalio.Context;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Widgets
 {

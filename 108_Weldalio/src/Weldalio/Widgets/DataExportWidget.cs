@@ -9,6 +9,7 @@ using static Weldalio.UI.Theme;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 namespace Weldalio.Widgets
 {
     /// <summary>

@@ -18,6 +18,7 @@ using Weldalio.UI.Controls;
 using Weldalio.DataModel.Business;
 using Weldalio.Api.Quotes;
 using Weldalio.Core.Interfaces;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 namespace Weldalio.Widgets
 {
     public class GDRWidthHsWidget : Widget, ISecuritySettable, IWeekEventFont

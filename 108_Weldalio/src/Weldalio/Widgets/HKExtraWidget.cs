@@ -17,6 +17,7 @@ namespace Weldalio.Widgets
     using Weldalio.Sdk.ModuleModel;
     using Weldalio.UI;
     using Weldalio.UI.Controls;
+    using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
     /// <summary>
     /// Shows two yes/no Hong Kong flags, closing auction participation and volatility control

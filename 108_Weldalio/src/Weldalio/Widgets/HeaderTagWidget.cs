@@ -25,6 +25,7 @@ using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using GalvoLin.Abstractions;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 
 namespace Weldalio.Widgets

@@ -13,6 +13,7 @@ using System.Windows.Threading;
 using Weldalio.Context;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Apm;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Widgets
 {

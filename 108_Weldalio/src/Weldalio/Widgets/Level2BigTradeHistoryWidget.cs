@@ -20,6 +20,7 @@ using Weldalio.UI.Controls;
 using Weldalio.UI.Theming;
 using QuoteFields = Weldalio.Core.QuoteFields;
 using WidgetKeys = Weldalio.Sdk.ModuleModel.WidgetKeys;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 #pragma warning disable DF0000
 
 namespace Weldalio.Widgets {

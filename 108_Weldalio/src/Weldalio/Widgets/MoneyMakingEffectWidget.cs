@@ -14,6 +14,7 @@ using System.Text.Json;
 using Weldalio.Sdk.Apm;
 using Weldalio.Core.Extension;
 using System.Text.Json.Serialization;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Widgets
 {

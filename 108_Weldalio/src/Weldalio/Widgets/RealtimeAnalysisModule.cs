@@ -19,7 +19,7 @@ namespace Weldalio.Widgets
         /// </summary>
         public override Widget CreateWidget()
         {
-            return new BreakingNewsWidget();
+            return new BreakingNewsWidget(this);
         }
     }
 }

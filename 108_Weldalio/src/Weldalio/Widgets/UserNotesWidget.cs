@@ -9,6 +9,7 @@ using Weldalio.Context;
 using Weldalio.Sdk.Util;
 using Weldalio.Core;
 using Weldalio.Sdk.ContentSecurity;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Widgets
 {

@@ -19,6 +19,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using Block = Weldalio.Core.Block;
 using Timer = System.Timers.Timer;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 
 
