@@ -805,7 +805,7 @@ namespace Weldalio.Indicator
 
                         // Windows and Linux or macOS use different time zone IDs for New York, so
                         // the ID is chosen by platform.
-                        var timeZoneId = OperatingSystem.IsWindows()
+                        var timeZoneId = Environment.OSVersion.Platform == PlatformID.Win32NT
                             ? "Eastern Standard Time"   // Windows 的时区ID
                             : "America/New_York";       // Linux/macOS 的时区ID
                         var timeZone = TimeZoneInfo.FindSystemTimeZoneById(timeZoneId);
