@@ -252,6 +252,15 @@ namespace Weldalio.UI.Controls
             s_bubbleSequenceManager.Enqueue(this);
         }
 
+        /// <summary>Shows the bubble at once, without waiting its turn in the shared sequence.</summary>
+        public void ShowNow()
+        {
+            InternalShow();
+        }
+
+        /// <summary>Horizontal shift of the bubble from its computed place.</summary>
+        public double XOffset { get; set; }
+
         public event EventHandler Showed;
 
         public bool IsShowed { get; private set; }
@@ -516,7 +525,7 @@ namespace Weldalio.UI.Controls
             // The bubble is moved by alignOffset to stay inside its parent, and the arrow is moved
             // by the opposite amount so it still points at the target. For example, if the bubble
             // is shifted 20 to the right, the arrow offset drops by 20.
-            _bubbleContainer.Margin = new Thickness(pt.X + alignOffset.X, pt.Y + alignOffset.Y, 0, 0);
+            _bubbleContainer.Margin = new Thickness(pt.X + alignOffset.X + XOffset, pt.Y + alignOffset.Y, 0, 0);
             ptArrow.X -= alignOffset.X;
             ptArrow.Y -= alignOffset.Y;
             AddArrow(_outterPanel, arrowPos, ptArrow);
