@@ -5,6 +5,7 @@ using System.Xml;
 using Weldalio.Core;
 using Weldalio.Plugin.Interface;
 using Weldalio.UGC.Service;
+using Weldalio.Sdk.ModuleModel;
 using System.IO;
 using System.Windows.Media;
 using Weldalio.Sdk;

@@ -1,4 +1,4 @@
-using Weldalio.UGC.Service;
+using Weldalio.Sdk.ModuleModel;
 using System;
 using System.Collections.Generic;
 

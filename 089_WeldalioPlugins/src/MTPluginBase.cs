@@ -14,6 +14,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Widgets;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

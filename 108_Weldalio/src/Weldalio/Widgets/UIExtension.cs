@@ -13,10 +13,12 @@ namespace Weldalio.Widgets
         /// </summary>
         public static Border CreateBorder()
         {
-            return new Border
+            var border = new Border
             {
                 BorderThickness = new Thickness(1),
-            }.SetBorderBrushKey(UI.BrushKeys.L2);
+            };
+            border.SetBorderBrushKey(UI.BrushKeys.L2);
+            return border;
         }
 
 
@@ -33,7 +35,8 @@ namespace Weldalio.Widgets
                 VerticalScrollBarVisibility = ScrollBarVisibility.Hidden,
                 Text = txt,
                 TextWrapping = TextWrapping.Wrap,
-            }.SetBackgroundKey(UI.BrushKeys.F1);
+            };
+            desc.SetBackgroundKey(UI.BrushKeys.F1);
 
             desc.IsReadOnly = true;
             desc.BorderThickness = new Thickness(0);
