@@ -40,7 +40,7 @@ namespace Weldalio.Plugins
                 if (_pluginGroupID == value)
                     return;
                 _pluginGroupID = value;
-                targetObj.nh(na.PluginGroupID);
+                targetObj.OnPropertyChanged(nameof(PluginGroupID));
             }
         }
 
@@ -58,7 +58,7 @@ namespace Weldalio.Plugins
                 if (_channelID == value)
                     return;
                 _channelID = value;
-                targetObj.nh(na.ChannelID);
+                targetObj.OnPropertyChanged(nameof(ChannelID));
             }
         }
 
@@ -75,7 +75,7 @@ namespace Weldalio.Plugins
                 if (_modelType == value)
                     return;
                 _modelType = value;
-                targetObj.nh(na.ModelType);
+                targetObj.OnPropertyChanged(nameof(ModelType));
             }
         }
 
@@ -92,7 +92,7 @@ namespace Weldalio.Plugins
                 if (_fontSizeType == value)
                     return;
                 _fontSizeType = value;
-                targetObj.nh(na.FontSizeType);
+                targetObj.OnPropertyChanged(nameof(FontSizeType));
             }
         }
 
@@ -110,7 +110,7 @@ namespace Weldalio.Plugins
                 if (String.Equals(_currentSelectLayout,value))
                 return;
                 _currentSelectLayout = value;
-                targetObj.nh(na.CurrentSelectLayout);
+                targetObj.OnPropertyChanged(nameof(CurrentSelectLayout));
             }
         }
         #endregion
