@@ -12,13 +12,11 @@ using Weldalio.Sdk.Util;
 using Weldalio.Core;
 using Weldalio.Core.Auth;
 using Weldalio.Core.Auth.V1;
-using Weldalio.Core.Stock;
-using Weldalio.Core.Operations;
-using Weldalio.Indicator.Lang;
+using Weldalio.Sdk.Internals;
+using Weldalio.Context;
+using Weldalio.Measurablity;
 using Weldalio.UGC.Service;
 using System.Timers;
-using Weldalio.Api.Web.Models;
-using Weldalio.Api.Web.Rest;
 
 namespace Weldalio.Sdk
 {

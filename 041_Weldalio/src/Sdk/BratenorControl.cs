@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using Weldalio.Bratenor;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Operations;
+using Weldalio.Sdk.Internals;
 using Weldalio.Core.Protocols;
 using Weldalio.UI;
 using Weldalio.Util;

@@ -1,15 +1,11 @@
 using Weldalio.Api.Quotes;
 using Weldalio.Context.Misc;
 using Weldalio.Core;
-using Weldalio.Core.Libraries;
+using Weldalio.Bratenor;
+using Weldalio.Measurablity;
 using Weldalio.MarketData;
-using Weldalio.MarketData.Misc;
-using Weldalio.MarketData.MsgTools;
-using Weldalio.Sdk.AdvancedOSSockets;
-using Weldalio.Sdk.Charting;
 using Weldalio.Sdk.Config;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.MsgTools;
 using Weldalio.Sdk.Util;
 using Weldalio.Table.BaseModel;
 using System;
@@ -25,13 +21,9 @@ using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Core.Protocols;
 using Weldalio.UI;
-using Weldalio.Sdk.Widget;
-using Weldalio.Sdk.ChipsDistribution;
-using Weldalio.SimpleCharting;
 using Weldalio.LayoutManager;
 using System.Xml.Linq;
 using System.Windows.Input;
-using Weldalio.Sdk.Business.QuotationRequest;
 using System.Xml.Serialization;
 
 namespace Weldalio.Sdk

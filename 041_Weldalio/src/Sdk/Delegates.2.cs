@@ -1,21 +1,9 @@
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.DataModel.DataEnum;
 using Weldalio.MarketData;
-using Weldalio.MarketData.Py;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.HotData;
-using Weldalio.Sdk.Misc.TradeZone;
-using Weldalio.Sdk.Miscellaneous;
-using Weldalio.Sdk.Misc.Layout;
-using Weldalio.Sdk.Misc.Strategy.Stock;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Settings;
-using Weldalio.Sdk.Settings.Misc;
-using Weldalio.Sdk.Stock;
 using Weldalio.Sdk.Trade;
-using Weldalio.Sdk.Windows.Windows;
-using Weldalio.Sdk.WindowsManager;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
@@ -39,8 +27,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using System.Xml.Schema;
-using Weldalio.Sdk.Business.Trade.DataAssemble;
-using Weldalio.Sdk.Business;
 
 namespace Weldalio.Sdk
 {

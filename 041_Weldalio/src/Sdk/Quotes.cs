@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.MarketData;
 using System;
 using System.Collections.Generic;
 using Weldalio.EventAggragetor;

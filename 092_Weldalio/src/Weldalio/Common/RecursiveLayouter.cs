@@ -9,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-using GalvoLin.Abstraction;
 
 namespace Weldalio.Common
 {

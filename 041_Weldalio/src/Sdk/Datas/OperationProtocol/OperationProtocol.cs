@@ -1,19 +1,13 @@
 using Weldalio.Api.Quotes.Protocols.Api.Request;
-using Weldalio.Api.Quotes.Protocols.Parameter;
-using Weldalio.Api.Quotes.Protocols.Circuits;
 using Weldalio.Core.Interfaces;
 using System.Web;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using Weldalio.Api.Quotes.Protocols.Api;
-using Weldalio.CoreImplementation.Utils;
 using Weldalio.Core.Extension;
 using Weldalio.Core;
 using Microsoft.Win32;
 using IronPython.Runtime.Operations;
-using Weldalio.Infrastructure.FileMonitor;
-using Weldalio.Api.Quotes.Protocols.Http;
-using Weldalio.Core.Http;
 
 namespace Weldalio.Sdk.Datas.OperationProtocol
 {

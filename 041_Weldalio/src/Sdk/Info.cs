@@ -1,10 +1,12 @@
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// An Id with two names, both starting empty rather than null.
+    /// A navigation page of the analytics path: an Id with two names, both starting empty rather
+    /// than null, and whether the page ends the path.
     /// </summary>
-    public class BratenorInfo
+    public class Info
     {
+        public bool IsEndNodePage { get; set; }
         public int Id { get; set; }
         public string DisplayName { get; set; } = string.Empty;
         public string Name { get; set; } = string.Empty;
