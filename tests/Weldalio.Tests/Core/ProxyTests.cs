@@ -33,13 +33,23 @@ namespace Weldalio.Tests.Core
             NetworkManager.Current.CreateProxyProvider();
         }
 
-        private void UseProxy(string category, string userName, string password)
+        private void UseProxy(ProxyCategory category, string userName, string password)
         {
-            var saved = new XElement("NetworkManager", new XAttribute("IsTcp", "true"),
-                new XElement("ProxyManager", new XAttribute("IsEnabled", "true"), new XAttribute("Category", category),
-                    new XAttribute("Host", "127.0.0.1"), new XAttribute("Port", ((IPEndPoint)proxy.LocalEndpoint).Port),
-                    new XAttribute("UserName", userName), new XAttribute("Password", password)));
-            NetworkManager.Current.ImportConfig(XElement.Parse(saved.ToString()));
+            // set in the login box, saved to the network settings file, and read back at the next start
+            var proxySettings = ProxyManager.Current;
+            proxySettings.IsEnabled = true;
+            proxySettings.Category = category;
+            proxySettings.Host = "127.0.0.1";
+            proxySettings.Port = ((IPEndPoint)proxy.LocalEndpoint).Port;
+            proxySettings.UserName = userName;
+            proxySettings.Password = password;
+            NetworkManager.Current.IsTcp = true;
+            string saved = NetworkManager.Current.ExportConfig().ToString();
+            proxySettings.IsEnabled = false;
+            proxySettings.Category = ProxyCategory.None;
+            NetworkManager.Current.IsTcp = false;
+
+            NetworkManager.Current.ImportConfig(XElement.Parse(saved));
             NetworkManager.Current.CreateProxyProvider();
         }
 
@@ -53,7 +63,7 @@ namespace Weldalio.Tests.Core
         [Fact]
         public async Task SavedSocks5SettingsConnectThroughTheProxyWithUserAndPassword()
         {
-            UseProxy("Socket5", "ann", "pw");
+            UseProxy(ProxyCategory.Socket5, "ann", "pw");
             Assert.True(NetworkManager.Current.IsTcp);
             Assert.Equal(ProxyCategory.Socks5, ProxyProvider.Current.Category);
 
@@ -86,7 +96,7 @@ namespace Weldalio.Tests.Core
         [Fact]
         public async Task RefusedTunnelsFailAndAnUnknownCategoryIsNotRead()
         {
-            UseProxy("Http", "", "");
+            UseProxy(ProxyCategory.Http, "", "");
             Task<string> serve = Task.Run(() =>
             {
                 using (var peer = proxy.AcceptTcpClient())
