@@ -798,6 +798,18 @@ namespace Weldalio.UI
         /// </summary>
         public static string Mask { get; } = "Brush.Mask";
         /// <summary>
+        /// Fill of an icon under the mouse (WeldalioIcon's hover fill key).
+        /// </summary>
+        public static string WeldalioIconMouseOver { get; } = "WeldalioIcon.MouseOver.Fill";
+        /// <summary>
+        /// Selected list item while its list has the focus; the list styles' own resource key.
+        /// </summary>
+        public static string SelectActive { get; } = "ListBoxItem.SelectedActive.Background";
+        /// <summary>
+        /// Selected list item while its list has lost the focus.
+        /// </summary>
+        public static string SelectInactive { get; } = "ListBoxItem.SelectedInactive.Background";
+        /// <summary>
         /// 证券代码
         /// </summary>
         public static string SecurityCode { get; } = "Brush.SecurityCode";
