@@ -1,4 +1,3 @@
-using Weldalio.Common.NewThemes;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Sdk;

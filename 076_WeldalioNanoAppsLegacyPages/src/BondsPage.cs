@@ -14,7 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using RecursiveLayouter = Weldalio.UI.Controls.RecursiveLayouter;
+using RecursiveLayouter = Weldalio.Sdk.RecursiveLayouter;
 
 namespace Weldalio.NanoApps.LegacyPages;
 
@@ -112,7 +112,7 @@ public class BondsPage : UserControl, IClawBasePage
     /// Splits the area into a star-sized centre column and a right column of right_column_length.
     /// The right column is then divided evenly into two charts stacked top and bottom.
     /// </summary>
-    private Weldalio.UI.Controls.RecursiveLayouter make_layouter(UIElement wid, Widget chart1, Widget chart2)
+    private RecursiveLayouter make_layouter(UIElement wid, Widget chart1, Widget chart2)
     {
         WidgetContainer widgetContainer = new();
         widgetContainer.HideHeader(false);

@@ -1,4 +1,3 @@
-using Weldalio.Common.NewThemes;
 using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;

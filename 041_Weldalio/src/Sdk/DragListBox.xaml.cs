@@ -1,5 +1,5 @@
 using Weldalio.Core;
-using Weldalio.Ui.Controls;
+using Weldalio.UI.Controls;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;

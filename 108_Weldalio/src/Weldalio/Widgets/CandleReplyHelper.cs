@@ -2,7 +2,6 @@ namespace Weldalio.Widgets
 {
     using System;
     using Weldalio.Core;
-    using UI.Protocols;
 
     public static class CandleReplyHelper
     {

@@ -8,7 +8,6 @@ using Weldalio.UI;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc.formulas;
-using intl = Weldalio.UI.Protocols.intl;
 
 namespace Weldalio.Widgets
 {

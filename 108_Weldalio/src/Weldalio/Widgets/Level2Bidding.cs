@@ -1,6 +1,5 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.LocalUIModel;
 using System;
 using Weldalio.Core;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Input;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.EventAggragetor;
-using Weldalio.Ui;
+using Weldalio.UI;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Weldalio.EventAggragetor.Event;
