@@ -77,6 +77,11 @@ namespace Weldalio.UI.Controls
         W40H40,
         _48x48,
         Fixed48,
-        SP_96X96
+        SP_96X96,
+        /// <summary>
+        /// 不定尺寸，由使用方给出宽高
+        /// </summary>
+        Pattern2,
+        OnlyDrawingVector
     }
 }

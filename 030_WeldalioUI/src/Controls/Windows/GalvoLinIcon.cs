@@ -69,7 +69,9 @@ namespace Weldalio.UI.Controls.Windows
             {IconSizePattern.W40H40, 40},
             {IconSizePattern._48x48, 48},
             {IconSizePattern.Fixed48, 48},
-            {IconSizePattern.SP_96X96, 96}
+            {IconSizePattern.SP_96X96, 96},
+            {IconSizePattern.Pattern2, double.NaN},
+            {IconSizePattern.OnlyDrawingVector, double.NaN}
         };
 
         protected VisualCollection _visualCollection;
