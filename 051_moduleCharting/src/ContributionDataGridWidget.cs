@@ -196,7 +196,7 @@ namespace Module.Charting
                 header.Margin = new System.Windows.Thickness(8, 0, 0, 0);
                 ele_style.Setters.Add(new Setter(FrameworkElement.MarginProperty, new Thickness(8, 0, 0, 0)));
                 ele_style.Setters.Add(new Setter(TextBlock.ForegroundProperty, Weldalio.Sdk.QuickBrushes.DataSecurityName));
-                ele_style.Setters.Add(new Setter(TextBlock.FontSizeProperty, Weldalio.Sdk.Theme.SmallestFontSize));
+                ele_style.Setters.Add(new Setter(TextBlock.FontSizeProperty, Weldalio.UI.Theme.SmallestFontSize));
             }
             else if (e.PropertyName == CJL || e.PropertyName == SSHY)
             {
@@ -229,7 +229,7 @@ namespace Module.Charting
                 header.Margin = new System.Windows.Thickness(8, 0, 0, 0);
                 ele_style.Setters.Add(new Setter(FrameworkElement.MarginProperty, new Thickness(8, 0, 0, 0)));
                 ele_style.Setters.Add(new Setter(TextBlock.ForegroundProperty, Weldalio.Sdk.QuickBrushes.DataMacro));
-                ele_style.Setters.Add(new Setter(TextBlock.FontSizeProperty, Weldalio.Sdk.Theme.SmallestFontSize));
+                ele_style.Setters.Add(new Setter(TextBlock.FontSizeProperty, Weldalio.UI.Theme.SmallestFontSize));
             }
             else
             {
@@ -306,7 +306,7 @@ namespace Module.Charting
                 }
                 header.SetValue(DataGridColumnHeader.HorizontalContentAlignmentProperty, System.Windows.HorizontalAlignment.Right);
                 ele_style.Setters.Add(new Setter(TextBlock.TextAlignmentProperty, System.Windows.TextAlignment.Right));
-                ele_style.Setters.Add(new Setter(TextBlock.FontSizeProperty, Weldalio.Sdk.Theme.SmallestFontSize));
+                ele_style.Setters.Add(new Setter(TextBlock.FontSizeProperty, Weldalio.UI.Theme.SmallestFontSize));
                 head_txt.SetValue(TextBlock.MarginProperty, new Thickness(0, 0, 8, 0));
                 ele_style.Setters.Add(new Setter(TextBlock.MarginProperty, new Thickness(0, 0, 8, 0)));
 

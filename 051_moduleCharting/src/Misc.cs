@@ -11,7 +11,7 @@ namespace Module.Charting
         /// A shared typeface for all chart text, so that text measured with it matches what is
         /// drawn.
         /// </summary>
-        public static readonly Typeface tf = new Typeface(Weldalio.Sdk.Theme.DefaultFontFamily,
+        public static readonly Typeface tf = new Typeface(Weldalio.UI.Theme.DefaultFontFamily,
             FontStyles.Normal,
             FontWeights.Normal,
             FontStretches.Normal);

@@ -366,7 +366,7 @@ namespace Module.Charting
                                 series.ColorIndex = series_param_arr[1];
                                 try
                                 {
-                                    System.Windows.Media.Brush brush = Weldalio.Sdk.Theme.ResourceBrush(brushKey);
+                                    System.Windows.Media.Brush brush = Weldalio.UI.Theme.ResourceBrush(brushKey);
                                     series.series_pen = new Pen(brush, series._line_width);
                                 }
                                 catch (Exception)
@@ -432,7 +432,7 @@ namespace Module.Charting
                     series._line_width = 1;
                     try
                     {
-                        System.Windows.Media.Brush brush = Weldalio.Sdk.Theme.ResourceBrush(brushKey);
+                        System.Windows.Media.Brush brush = Weldalio.UI.Theme.ResourceBrush(brushKey);
                         series.series_pen = new Pen(brush, series._line_width);
                         if (temp < is_show_array.Count)
                         {

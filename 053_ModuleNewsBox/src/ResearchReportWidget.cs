@@ -536,12 +536,12 @@ namespace Module.NewsBox
                     case "org_info":
                         // The width of five wide glyphs at the largest font size sets the cap for
                         // the institution column. The res_info case below uses four glyphs.
-                        var formattedText = OS.make_formatted_text(@"国国国国国", Brushes.White, Weldalio.Sdk.Theme.GetFontSize("FontSize.Biggest"));
+                        var formattedText = OS.make_formatted_text(@"国国国国国", Brushes.White, Weldalio.UI.Theme.GetFontSize("FontSize.Biggest"));
                         addres = TransClomunLayout("org_info.org_name", "80", i.name,
                             maxLength: formattedText.Width);
                         break;
                     case "res_info":
-                        var formattedText2 = OS.make_formatted_text(@"国国国国", Brushes.White, Weldalio.Sdk.Theme.GetFontSize("FontSize.Biggest"));
+                        var formattedText2 = OS.make_formatted_text(@"国国国国", Brushes.White, Weldalio.UI.Theme.GetFontSize("FontSize.Biggest"));
                         addres = TransClomunLayout("res_info.res_name", "80", i.name, tI, "res_info.isVislbityV",
                             maxLength: formattedText2.Width);
                         break;

@@ -40,7 +40,7 @@ namespace Module.StarsSkyPicture
         /// <summary>
         /// 前景字体色
         /// </summary>
-        Brush Static_Text = Weldalio.Sdk.Theme.ResourceBrush("Brush.Text");
+        Brush Static_Text = Weldalio.UI.Theme.ResourceBrush("Brush.Text");
         /// <summary>
         /// 是否开始拖动
         /// </summary>

@@ -47,7 +47,7 @@ namespace Module.SecurityRank
             {
                 return null;
             }
-            return Weldalio.Sdk.Theme.ResourceBrush(model.m_brush_key);
+            return Weldalio.UI.Theme.ResourceBrush(model.m_brush_key);
         }
     }
 }

@@ -153,7 +153,7 @@ namespace Product.Voyager
         {
             DataGridTextColumn col = new DataGridTextColumn();
             //单元格样式
-            Style cell_style = Weldalio.Sdk.Theme.MakeCellStyleCopy();
+            Style cell_style = Weldalio.UI.Theme.MakeCellStyleCopy();
             //单元格内textblock样式
             Style cell_content_style = new Style(typeof(TextBlock));
             cell_content_style.Setters.Add(new Setter(TextBlock.VerticalAlignmentProperty, VerticalAlignment.Center));

@@ -145,8 +145,8 @@ namespace Module.BidAskBoard
                             Height = 6,
                             VerticalAlignment = VerticalAlignment.Center
                         };
-                        rect.SetResourceReference(Rectangle.FillProperty, Weldalio.Sdk.BrushKeys.DataRise);
-                        rect.SetResourceReference(Rectangle.StrokeProperty, Weldalio.Sdk.BrushKeys.DataRise);
+                        rect.SetResourceReference(Rectangle.FillProperty, Weldalio.UI.BrushKeys.DataRise);
+                        rect.SetResourceReference(Rectangle.StrokeProperty, Weldalio.UI.BrushKeys.DataRise);
                         labelRect.Content = rect;
                         #region 添加按钮事件
                         labelRect.PreviewMouseLeftButtonDown += (sender, e) =>
@@ -174,7 +174,7 @@ namespace Module.BidAskBoard
                             OffestPoint = point;
                             double price = (double)rect.Tag;
                             DetialControl.SetInfo(_security, "委买", price,
-                                GetBrushKey(price), Weldalio.Sdk.BrushKeys.FlashRise);
+                                GetBrushKey(price), Weldalio.UI.BrushKeys.FlashRise);
 
                             // The popup is opened only when it is not already showing; otherwise
                             // SetInfo above just refreshes its content in place.
@@ -246,7 +246,7 @@ namespace Module.BidAskBoard
                             OffestPoint = point;
                             double price = (double)rect.Tag;
                             DetialControl.SetInfo(_security, "委卖", price,
-                                GetBrushKey(price), Weldalio.Sdk.BrushKeys.FlashFall);
+                                GetBrushKey(price), Weldalio.UI.BrushKeys.FlashFall);
 
                             if (DetialControl.Parent == null || this.ShowDetial.web_window == null)//未弹出来
                             {
@@ -254,8 +254,8 @@ namespace Module.BidAskBoard
                             }
                         }; 
                         #endregion
-                        rect.SetResourceReference(Rectangle.FillProperty, Weldalio.Sdk.BrushKeys.DataFall);
-                        rect.SetResourceReference(Rectangle.StrokeProperty, Weldalio.Sdk.BrushKeys.DataFall);
+                        rect.SetResourceReference(Rectangle.FillProperty, Weldalio.UI.BrushKeys.DataFall);
+                        rect.SetResourceReference(Rectangle.StrokeProperty, Weldalio.UI.BrushKeys.DataFall);
 
                         map_id_to_rectanges[ask_count_filed_id[bid_ask_index - 1]] = labelRect;
 

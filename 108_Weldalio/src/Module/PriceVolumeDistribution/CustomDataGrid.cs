@@ -103,7 +103,7 @@ namespace Module.PriceVolumeDistribution
                 // without a background.
                 if (v.m_total_transaction == 1)
                 {
-                    return Weldalio.Sdk.Theme.ResourceBrush(Weldalio.Sdk.BrushKeys.HighLight);
+                    return Weldalio.UI.Theme.ResourceBrush(Weldalio.UI.BrushKeys.HighLight);
                 }
                 return null;
              }                        

@@ -254,7 +254,7 @@ public partial class SecurityGridWidget : Widget
                     // resource is used in its place.
                     if (scroll_bar.ActualWidth > 0)
                         return scroll_bar.ActualWidth;
-                    return Weldalio.Sdk.Theme.ResourceLength("ScrollBarThickness");
+                    return Weldalio.UI.Theme.ResourceLength("ScrollBarThickness");
                 }
             }
         }
@@ -780,7 +780,7 @@ public partial class SecurityGridWidget : Widget
                                 gubentype = "184";
                             }
                             string skin = string.Empty;
-                            switch (Weldalio.Sdk.Theme.LastThemeName)
+                            switch (Weldalio.UI.Theme.LastThemeName)
                             {
                                 case "远航深灰":
                                 case "怀旧经典":

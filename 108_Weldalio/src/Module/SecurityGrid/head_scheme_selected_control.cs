@@ -54,11 +54,11 @@ namespace Module.SecurityGrid
             // separate top highlight edge.
             this.br_other.Child = br; ;
             this.br_other.BorderThickness = this.ThiThickness_br_other;
-            br_other.BorderBrush = Weldalio.Sdk.Theme.ResourceBrush("Brush.WeldalioTag.OtherBorder");
+            br_other.BorderBrush = Weldalio.UI.Theme.ResourceBrush("Brush.WeldalioTag.OtherBorder");
 
             this.br.Child = button;
             this.br.BorderThickness = this.ThiThickness_br;
-            br.BorderBrush = Weldalio.Sdk.Theme.ResourceBrush("Brush.WeldalioTag.HighLightBorder");
+            br.BorderBrush = Weldalio.UI.Theme.ResourceBrush("Brush.WeldalioTag.HighLightBorder");
             button.BorderThickness = Weldalio.Sdk.ThickNessHelper.zero;
             // The caption always mirrors m_board_type; every path that changes the type must
             // refresh it.

@@ -92,7 +92,7 @@ namespace Weldalio.Widgets
 					}					
 
 					if(kvp.Value.show_mark == Weldalio.Sdk.SeriesMark.path_up){
-						Path p = Weldalio.Sdk.Theme.MakePath("DrawingGroup.TitleBarUpArrowRise" , BrushKeys.DataRise);						
+						Path p = Weldalio.UI.Theme.MakePath("DrawingGroup.TitleBarUpArrowRise" , BrushKeys.DataRise);						
 							p.Height = 10;						
 							p.Width = 6;						
 						p.Margin = new Thickness(2,0,0,0);						
@@ -102,7 +102,7 @@ namespace Weldalio.Widgets
 						tb.TextTrimming = TextTrimming.None;
 					}
 					else if(kvp.Value.show_mark == Weldalio.Sdk.SeriesMark.path_down){
-								var p = Weldalio.Sdk.Theme.MakePath("DrawingGroup.TitleBarDownArrowGreen" , BrushKeys.DataFall);
+								var p = Weldalio.UI.Theme.MakePath("DrawingGroup.TitleBarDownArrowGreen" , BrushKeys.DataFall);
 						
 							p.Height = 10;
 						
