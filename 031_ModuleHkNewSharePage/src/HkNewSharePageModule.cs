@@ -10,7 +10,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.World;
 using System.Windows.Media;
 using Weldalio.Sdk.Misc;
 using Newtonsoft.Json.Linq;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Collections;
 using Weldalio.Sdk.AutoImportWatchList;
 using System.Threading.Tasks;
 using System.Collections.ObjectModel;

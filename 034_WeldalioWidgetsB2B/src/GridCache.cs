@@ -14,7 +14,6 @@ using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.StockNameQuery;
 using Weldalio.UI;
 using Weldalio.Sdk.Controls;
 using System.Linq.Expressions;

@@ -5,7 +5,6 @@ using Weldalio.Core.DataModel;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Attributes;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;

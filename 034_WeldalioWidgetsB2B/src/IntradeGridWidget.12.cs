@@ -11,7 +11,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Misc;
 using System.Windows.Controls.Primitives;
 using Weldalio.Sdk;
-using Weldalio.Sdk.NewProtocol;
 using System.Windows.Threading;
 using Weldalio.Api.Quotes;
 using Weldalio.Sdk.Controls;

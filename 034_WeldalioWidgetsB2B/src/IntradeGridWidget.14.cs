@@ -19,7 +19,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.UIMessage;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 

@@ -4,7 +4,6 @@ using Weldalio.Core;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Common;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Notifications;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using System.Data.Common;
@@ -17,12 +16,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Controls.AlarmWarnings;
-using Weldalio.Sdk.Data;
 using Newtonsoft.Json;
-using Weldalio.Api.Quotes.StockPoolData;
-using Weldalio.Core.Util;
-using Weldalio.Core.StockIndex;
 
 namespace Weldalio.Widgets.B2B
 {

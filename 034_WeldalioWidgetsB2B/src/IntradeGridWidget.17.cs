@@ -1,15 +1,10 @@
 using Weldalio.Core;
-using Weldalio.ProtocolBuffer;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Internals;
-using Weldalio.Sdk.ModuleLink;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using Weldalio.UI;
-using Weldalio.Widgets.B2B.ExtensionMethods;
-using Weldalio.Widgets.B2B.IntradeBoard;
-using Weldalio.Widgets.B2B.Market;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

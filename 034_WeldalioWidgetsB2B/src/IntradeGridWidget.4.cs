@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Merchandise;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Api.Quotes;

@@ -15,13 +15,9 @@ using System.Windows.Threading;
 using System.Windows.Controls.Ribbon;
 using System.Xml.Serialization;
 
-using Weldalio.Module.Widgets.IntradeGrid;
 
 using Weldalio.Sdk;
-using Weldalio.Sdk.Services;
-using Weldalio.Sdk.Stock10Protocol;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.xSub;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 
@@ -29,25 +25,11 @@ using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Common;
-using Weldalio.Core.Utils;
 using Weldalio.Core.Protocols;
 using StockControlSvc.Model;
-using Weldalio.Sdk.AppWorkspaceProtocol;
 using Weldalio.UI;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.ModuleModel.WidgetEx;
-using Weldalio.Sdk.Stock10Settings;
-using Weldalio.Sdk.NewProtocol;
-using Weldalio.Sdk.Protocol;
-using Weldalio.Sdk.Parameters;
-using Weldalio.Sdk.VideoRecord;
 using Weldalio.Sdk.Internals;
-using Weldalio.Core.Logger;
-using Weldalio.Sdk.Parameters.Internal;
-using Weldalio.Core.Loggers;
-using Weldalio.Sdk.ModuleModel.Container;
-using Weldalio.Sdk.TemData;
-using Weldalio.Sdk.JobPublicIntegral;
 namespace Weldalio.Widgets.B2B
 {
 	public partial class IntradeGridWidget 

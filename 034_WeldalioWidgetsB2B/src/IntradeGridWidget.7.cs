@@ -15,7 +15,6 @@ using Weldalio.UI.Controls;
 using System.Windows.Controls.Primitives;
 using Weldalio.Core.Protocols;
 using System.Collections.Concurrent;
-using Weldalio.Sdk.Dialogs;
 using System.Threading.Tasks;
 using Weldalio.Core.Common;
 using System.Data;

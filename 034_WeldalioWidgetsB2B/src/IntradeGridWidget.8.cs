@@ -29,9 +29,6 @@ using Weldalio.UI.Tools;
 using Weldalio.Sdk.ModuleModel;
 using NewThreeUI;
 using static Weldalio.Sdk.CommonHelpers;
-using Weldalio.Sdk.ModuleModel.ChildDataInterfaces;
-using Weldalio.Sdk.ModuleModel.ChildSearchInterfaces;
-using Weldalio.Sdk.ModuleModel.ChildTempInterfaces;
 using WeldalioDataWidget.Model.Extension;
 using static Weldalio.Api.Quotes.IntellectSpotService;
 

@@ -14,14 +14,12 @@ using Weldalio.Core.Extension;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Modules;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
 using Weldalio.Core.Protocols;
 
 
 using Weldalio.Api.Quotes;
-using Weldalio.Api.Quotes.Linking;
 
 using StockField = Weldalio.Core.QuoteFields;
 using Newtonsoft.Json.Linq;

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
-using Weldalio.Sdk.NewProtocol;
 using System.Windows.Shapes;
 using Path = System.Windows.Shapes.Path;
 using Ellipse = System.Windows.Shapes.Ellipse;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Misc.formulas;
 using System.Windows.Media;
 using System.Windows;
 using Weldalio.Sdk.Controls;

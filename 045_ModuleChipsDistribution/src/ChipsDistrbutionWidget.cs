@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.Misc.formulas;
 using Weldalio.Sdk.Controls;
 
 namespace Module.ChipsDistribution

@@ -4,7 +4,6 @@ using Weldalio.Sdk;
 using System.Windows.Media;
 using Weldalio.Sdk.Controls;
 using System.Windows;
-using Weldalio.Sdk.Misc.formulas;
 using System.Windows.Controls;
 using System.Windows.Input;
 

@@ -9,7 +9,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.Resources;
 using Weldalio.UI.Controls;
 
 namespace Module.BlockStockSetPanel

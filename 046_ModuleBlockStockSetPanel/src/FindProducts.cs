@@ -12,7 +12,6 @@ using System.Windows.Documents;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.ThreadModel;
 using System.ComponentModel.Composition;
 
 namespace Module.BlockStockSetPanel

@@ -1,5 +1,4 @@
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Basic.Core;
 using Weldalio.Core;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,6 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Overlays;
-using Weldalio.Sdk.Pages;
-using Weldalio.Sdk.StockList;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;

@@ -18,7 +18,6 @@ using Archon.Entity;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.DependencyPropertyHepler;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Threading;
 using Weldalio.UI.Controls;

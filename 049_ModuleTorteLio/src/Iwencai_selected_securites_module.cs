@@ -1,6 +1,4 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.CommonViews;
-using Weldalio.Sdk.ContentService.Interfaces;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using System;
@@ -12,10 +10,6 @@ using System.Windows.Controls;
 using Weldalio.Sdk.Quotes;
 using Newtonsoft.Json.Linq;
 using System.Windows.Threading;
-using Weldalio.Message;
-using Weldalio.Protocol;
-using Weldalio.Message.Interfaces;
-using Weldalio.Sdk.ContentService;
 using Weldalio.UI.Controls;
 
 namespace Module.TorteLio

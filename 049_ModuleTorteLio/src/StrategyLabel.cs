@@ -1,10 +1,6 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.Commands;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Event;
-using Weldalio.Sdk.Layout;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Popup;
 using Weldalio.Sdk.WebIntegration;
 using System;
 using System.Windows;

@@ -1,8 +1,5 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.Client;
-using Weldalio.Sdk.Commands;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Event;
 using Weldalio.Sdk.ModuleModel;
 using Newtonsoft.Json.Linq;
 using System;

@@ -10,7 +10,6 @@ using Newtonsoft.Json.Linq;
 
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.Blocks;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;

@@ -8,7 +8,6 @@
   using Microsoft.Win32;
   using System.IO;
   using Weldalio.Core;
-  using Weldalio.Core.Result;
   using Weldalio.Sdk;
   using Module.TorteLio;
   using Weldalio.Sdk.Controls;

@@ -6,7 +6,6 @@ using System.Windows.Markup;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using System.ComponentModel.Composition;
-using Weldalio.Sdk.Utilities.DataStore;
 using Weldalio.Sdk.WebIntegration;
 
 namespace Module.UserPositions

@@ -1,4 +1,3 @@
-using Weldalio.Controls.ChartNavi;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;

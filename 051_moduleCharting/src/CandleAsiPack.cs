@@ -3,20 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
-using Weldalio.Core.Graphics;
 using System.Windows.Media;
 using System.Windows.Input;
 using System.Windows;
-using Weldalio.Client.Windows;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition;
-using Weldalio.Client.Application;
 using Newtonsoft.Json.Linq;
 using System.Windows.Threading;
-using Weldalio.Core.Request;
-using Weldalio.Core.Reply;
-using Weldalio.Client.Application.Bridge;
-using Weldalio.Core.Comm;
 
 
 namespace Module.Charting

@@ -1,5 +1,4 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.Chart.Misc;
 using Weldalio.Sdk.Misc;
 using System;
 using System.Collections.Generic;

@@ -6,14 +6,12 @@ using System.Collections.Generic;
 
 
 using Weldalio.Sdk;
-using Weldalio.Controls;
 
 using System.Globalization;
 using System.Linq;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Weldalio.Sdk.Commands;
 using System.Security.Policy;
 using Weldalio.Sdk.Quotes;
 

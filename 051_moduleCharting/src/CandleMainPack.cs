@@ -1,6 +1,5 @@
 #pragma warning disable 1591
 using Weldalio.Sdk;
-using Weldalio.Sdk.Visual;
 using Weldalio.Sdk.Quotes;
 using System;
 using System.Collections.Generic;

@@ -15,19 +15,14 @@ using Weldalio.Sdk;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.TransactionModel;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Cache;
 using System.IO;
-using Weldalio.Sdk.TitleBar.Configuration;
-using Weldalio.Sdk.Client;
 using System.Windows.Controls;
 using System.Runtime.CompilerServices;
 using Weldalio.UI;
-using Weldalio.Sdk.GlobalKeyHandler;
 using Newtonsoft.Json;
-using Weldalio.Sdk.BDCLoader.BDCReader;
 using System.Collections;
 
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
-using Weldalio.Core.Model;
 using System.Windows.Input;
 
 namespace Module.Charting

@@ -10,7 +10,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Core;
-using Weldalio.Sdk.ControlDatas.Currency;
 using System.Linq;
 using System.Windows.Input.StylusPlugIns;
 using Weldalio.Sdk.Misc;

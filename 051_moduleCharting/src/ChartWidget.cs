@@ -5,7 +5,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Core.Mvc;
 using System.ComponentModel.Composition;
 
 namespace Module.Charting

@@ -11,9 +11,7 @@ using System.Windows.Threading;
 using System.Windows.Input;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Log;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.Settings;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 

@@ -1,6 +1,5 @@
 namespace Module.Charting
 {
-    using Weldalio.Base.Interop;
     using System;
     using System.Windows;
     using System.Windows.Controls;

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Category;
 using Weldalio.Core;
 
 

@@ -1,6 +1,5 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.Misc.FormulaHelpers;
 using Weldalio.Sdk.Quotes;
 using System;
 using System.Threading.Tasks;

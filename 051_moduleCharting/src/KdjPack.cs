@@ -5,11 +5,8 @@ using System.Windows.Media;
 using System.Windows;
 
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.Configs;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Misc.FormulaHelpers;
-using Weldalio.Sdk.UI;
 
 namespace Module.Charting
 {

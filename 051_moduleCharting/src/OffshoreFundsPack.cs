@@ -6,7 +6,6 @@ using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Graphic2D;
 using Module.Charting;
 using System.Threading.Tasks;
 using Newtonsoft.Json;

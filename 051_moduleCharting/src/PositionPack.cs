@@ -6,7 +6,6 @@ using Weldalio.Sdk;
 using System.Windows.Media;
 using Weldalio.Sdk.Quotes;
 using System.Windows.Input;
-using Weldalio.Sdk.DataBinding;
 
 namespace Module.Charting
 {

@@ -1,13 +1,10 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.Context;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
 using System.Windows;
-using Weldalio.Sdk.Helpers;
 using System.Windows.Controls;
-using Weldalio.SDK.OP;
 using System.Windows.Documents;
 
 namespace Module.Charting

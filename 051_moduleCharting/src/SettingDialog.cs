@@ -3,18 +3,14 @@ using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Charting;
-using Weldalio.Sdk.Widget.Topic;
 using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using Weldalio.Sdk.Windows;
 using ICSharpCode.AvalonEdit;
 using System.Windows.Media.Effects;
-using Weldalio.Sdk.Formula;
 using Weldalio.UI.Controls;
 
 namespace Module.Charting

@@ -4,7 +4,6 @@ using System.Windows;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Graphic2D;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 
 using Weldalio.Sdk;
-using Weldalio.Controls.ChartNavi;
 using Weldalio.Core;
 using Weldalio.Sdk.Quotes;
 

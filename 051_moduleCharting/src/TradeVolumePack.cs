@@ -4,7 +4,6 @@ using System.Linq;
 
 using Weldalio.Sdk;
 using System.Windows;
-using Weldalio.Controls.ChartNavi;
 using Weldalio.Core;
 using Module.Charting.Indicators;
 using Weldalio.Sdk.Quotes;

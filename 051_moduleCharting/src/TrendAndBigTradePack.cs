@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.Objects;
 using Weldalio.Sdk.Quotes;
 using System;
 using System.Collections.Generic;

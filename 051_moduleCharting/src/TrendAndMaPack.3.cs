@@ -1,6 +1,5 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Orders;
 using Weldalio.Sdk.Quotes;
 using System;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@ using System.Linq;
 
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Core;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Controls;
 using System.Windows.Automation.Peers;

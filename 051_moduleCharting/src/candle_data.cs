@@ -1,5 +1,4 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.Configs;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Quotes;
 using System;

@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using Weldalio.Sdk;
 using System.Windows.Media;
 using Module.Charting;
-using Weldalio.Sdk.Grid;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 

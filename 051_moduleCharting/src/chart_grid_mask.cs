@@ -8,8 +8,6 @@ using System.Windows.Shapes;
 
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Remote;
-using Weldalio.Sdk.Reflection;
 using System.Globalization;
 
 namespace Module.Charting

@@ -2,11 +2,6 @@ namespace Module.Charting
 {
   using Weldalio;
   using Weldalio.Sdk;
-  using Weldalio.Sdk.Attributes;
-  using Weldalio.Sdk.Data;
-  using Weldalio.Sdk.EventDispatcher;
-  using Weldalio.Sdk.Messaging;
-  using Weldalio.Sdk.ModuleManager;
   using Weldalio.Sdk.ModuleModel;
   using Weldalio.Sdk.Quotes;
   using Module.Charting.Config;

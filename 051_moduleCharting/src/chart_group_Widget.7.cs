@@ -6,8 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.vc_core;
-using Weldalio.Sdk.Repositories;
 using Weldalio.UI.Controls;
 namespace Module.Charting
 {

@@ -9,8 +9,6 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.SFT;
-using Weldalio.Sdk.TextEdit;
 using CheckBox = System.Windows.Controls.CheckBox;
 using Label = System.Windows.Controls.Label;
 using MenuItem = System.Windows.Controls.MenuItem;

@@ -1,5 +1,4 @@
 using Core.Pass;
-using Weldalio.Core.StreamingData;
 using Module.Charting;
 using System;
 using System.Collections.Generic;
@@ -11,25 +10,12 @@ using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Commands;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.TimeSeries.Filters;
-using Weldalio.Sdk.Controls.Charting;
-using Weldalio.Sdk.Charting;
 using Weldalio.Sdk.Cache;
-using Weldalio.Sdk.ChartPack;
 using System.Windows.Input;
-using Weldalio.Sdk.Controls.Charting.Series;
-using Weldalio.Sdk.Controls.Charting.Axis;
-using Weldalio.Sdk.QuickTrade;
-using Weldalio.Sdk.Controls.Charting.Axis.Annotate;
-using Weldalio.Sdk.Controls.Charting.Axis.Graduation;
 using System.Windows.Controls.Primitives;
-using Weldalio.Sdk.ServiceAccepting;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.QuickTrade.Requests;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.Controls.Charting.Layout;
 using Weldalio.UI.Controls;
 
 namespace Module.Charting

@@ -17,7 +17,6 @@ using Module.Charting;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Misc.formulas;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Misc;
 using System.Windows.Input;

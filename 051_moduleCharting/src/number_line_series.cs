@@ -7,7 +7,6 @@ using Weldalio.Sdk;
 using Weldalio.Core;
 
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Animation;
 using Newtonsoft.Json;
 
 

@@ -25,14 +25,11 @@ using System.Windows.Controls;
 
 
 
-using Weldalio.Control;
 
 using Weldalio;
 
-using Weldalio.Module;
 
 using System.ComponentModel.Composition;
-using Weldalio.WPF.Control;
 
 namespace Module.NewsBox
 {

@@ -4,7 +4,6 @@ using Weldalio.Sdk.ModuleModel;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
-using Weldalio.Sdk.Style;
 using CefSharp;
 using CefSharp.WinForms;
 using Newtonsoft.Json.Linq;

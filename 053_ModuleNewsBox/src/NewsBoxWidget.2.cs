@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.TabletPlus;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.WebIntegration;
 using System;

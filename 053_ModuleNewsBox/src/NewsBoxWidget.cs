@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Bazaar;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using System;
@@ -13,8 +12,6 @@ using System.Windows.Media;
 using Newtonsoft.Json.Linq;
 using System.Windows.Interop;
 using CefSharp;
-using Weldalio.Sdk.ToolTipEx;
-using Weldalio.Sdk.WeldalioCommands;
 
 namespace Module.NewsBox
 {

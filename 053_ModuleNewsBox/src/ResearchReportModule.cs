@@ -1,7 +1,6 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Style;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,12 +1,8 @@
 using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Controls.Operation;
 using System.Windows;
 using System.Windows.Controls.Primitives;
-using Weldalio.Sdk.Extensions;
-using Weldalio.Sdk.Widget;
-using Weldalio.Sdk.Widget.RXModule;
 using System.Windows.Media.Animation;
 
 namespace Module.BigTradeHistory

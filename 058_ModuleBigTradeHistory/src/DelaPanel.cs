@@ -5,7 +5,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Controls.Operation;
 using System.Windows.Media.Effects;
 
 namespace Module.BigTradeHistory

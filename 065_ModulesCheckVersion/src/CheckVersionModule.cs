@@ -1,4 +1,3 @@
-using Weldalio.Models;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using System.ComponentModel.Composition;

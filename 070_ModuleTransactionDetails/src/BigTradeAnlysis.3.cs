@@ -2,8 +2,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Runtime.Messages;
-using Weldalio.Sdk.Widgets;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;

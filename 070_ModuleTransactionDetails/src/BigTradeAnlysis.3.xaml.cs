@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Microsoft.Win32;
-using Weldalio.Sdk.Framework;
 using System.Windows.Input;
 using System.Text;
 using System.IO;
@@ -16,17 +15,10 @@ using Weldalio.Sdk.Controls;
 using System.Windows.Media;
 using System.Globalization;
 using Module.TransactionDetails.Operations;
-using Weldalio.Sdk.Interaction;
 using System.Timers;
 using System.Collections.Concurrent;
 using W = System.Windows;
-using Weldalio.Sdk.local_service_provider;
-using Weldalio.Sdk.Quotes.MutiSearch;
-using Weldalio.Sdk.Order.Common.OrderInfo;
-using Weldalio.Sdk.Order;
-using Weldalio.Sdk.prototol.interact.Arrange;
 using System.Windows.Threading;
-using Weldalio.Sdk.Order.Common.Parser;
 
 namespace Module.TransactionDetails
 {

@@ -11,7 +11,6 @@ using System.Windows.Shapes;
 using Weldalio.Sdk;
 using System.ComponentModel.Composition;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.Utils;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Controls;
 using System.Timers;

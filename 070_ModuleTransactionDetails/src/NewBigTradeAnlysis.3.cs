@@ -10,7 +10,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Weldalio.Sdk;
-using Weldalio.Sdk.PublicModule.Common;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Controls;
 using Module.TransactionDetails.Util;

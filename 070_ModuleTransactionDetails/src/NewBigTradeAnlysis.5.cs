@@ -3,13 +3,8 @@ using System.Collections.Generic;
 
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.Utils;
-using Weldalio.Core.Markets;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Html;
-using Weldalio.Sdk.External_Link;
-using Weldalio.Sdk.Adui;
 
 using System.ComponentModel.Composition;
 using System.Windows;

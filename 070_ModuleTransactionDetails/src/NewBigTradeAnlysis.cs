@@ -2,7 +2,6 @@ using Weldalio.UI.Controls;
 namespace Module.TransactionDetails
 {
     using Weldalio;
-    using Weldalio.New.RafatorCenter;
     using Weldalio.Sdk;
     using Weldalio.Sdk.Controls;
     using Weldalio.Sdk.ModuleModel;

@@ -1,7 +1,6 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Parser;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

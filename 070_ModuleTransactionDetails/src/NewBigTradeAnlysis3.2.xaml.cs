@@ -16,7 +16,6 @@ using System.Timers;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.v2;
 
 
 

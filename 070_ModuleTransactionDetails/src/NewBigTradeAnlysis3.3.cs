@@ -8,24 +8,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Weldalio.Controls.ToolTip;
-using Weldalio.Core.Misc;
 using Weldalio.Sdk;
-using Weldalio.Sdk.ClientServerModel;
-using Weldalio.Sdk.Compare;
-using Weldalio.Sdk.Compare.RealTime;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Converters;
-using Weldalio.Sdk.DataCenter;
-using Weldalio.Sdk.DataCenterAPI;
-using Weldalio.Sdk.ExtensionMethods;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.Reversal;
-using Weldalio.Sdk.Rule;
-using Weldalio.Sdk.Threading;
-using Weldalio.Sdk.WarnModel;
 #endregion
 
 namespace Module.TransactionDetails

@@ -1,4 +1,3 @@
-using Weldalio.Core.Extensions;
 using Weldalio.Sdk;
 using System;
 using System.Collections.Concurrent;

@@ -1,4 +1,3 @@
-using Weldalio.Protocol;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
@@ -17,8 +16,6 @@ using System.Windows.Shapes;
 using System.Reflection.Emit;
 using System.ComponentModel.DataAnnotations;
 using System.Security.Principal;
-using Weldalio.Sdk.Communication.Message.SomethingMessage;
-using Weldalio.Sdk.Communication.Message.Response;
 using Module.TransactionDetails;
 using Viewer.MessageBox;
 using Weldalio.UI.Controls;

@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.InitTransXml;
 using Weldalio.Sdk.ModuleModel;
 using System.Collections.Generic;
 using System.Linq;

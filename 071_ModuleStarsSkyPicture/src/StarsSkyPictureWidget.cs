@@ -10,7 +10,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using System.Runtime.InteropServices;
-using Weldalio.Sdk.InitTransXml;
 using Weldalio.Core;
 using System.Windows.Threading;
 using Weldalio.UI.Controls;

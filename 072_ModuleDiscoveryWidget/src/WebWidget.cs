@@ -10,7 +10,6 @@ using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using System.IO;
 using System.Threading.Tasks;
-using Weldalio.Sdk.ModuleVisualCollection;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Input;
 using Weldalio.Sdk.Misc;

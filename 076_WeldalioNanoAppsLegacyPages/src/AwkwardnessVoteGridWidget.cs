@@ -1,8 +1,6 @@
-using Weldalio.Common.NewThemes;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Sdk;
-using Weldalio.Sdk.FBDataProvider;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

@@ -1,5 +1,4 @@
 using Weldalio.Api.Quotes;
-using Weldalio.Api.Quotes.Args;
 using Weldalio.Context;
 using Weldalio.Core.Common;
 using Weldalio.Core.DataModel;
@@ -26,9 +25,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Weldalio.Core.Ioc;
 using Size = Weldalio.LayoutManager.Size;
-using Weldalio.Sdk.HotKey;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

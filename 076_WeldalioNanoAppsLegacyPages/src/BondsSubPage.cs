@@ -1,17 +1,12 @@
-using Weldalio.CstmrAppIf;
 using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Plugin.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Plugin;
-using Weldalio.Sdk.PlugInCenter;
-using Weldalio.Sdk.PlugInCenter.Plugin2;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.Sdk.Common.PluginCenter.API;
-using Weldalio.Sdk.Common.PluginCenter.Plugin2;
 using System;
 using System.Linq;
 using System.Windows;

@@ -4,7 +4,6 @@ using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Util;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,6 +1,4 @@
 using CommunityToolkit.Mvvm.Messaging;
-using Weldalio.NanoApps.LegacyPages.Dragon;
-using Weldalio.NanoApps.LegacyPages.StockChart;
 using System;
 using System.Linq;
 using System.Text;
@@ -12,37 +10,22 @@ using System.Windows.Input;
 
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.Sdk.Plugin.WidgetBusinessSupport;
 
 using Weldalio.Sdk.Util;
 using Weldalio.Context;
 using Weldalio.Core;
-using Weldalio.Sdk.INews;
-using Weldalio.Sdk.KLine;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.Sdk.ConstituentStockResource;
 using Weldalio.Core.DataModel;
 using Weldalio.DataModel.Business;
 using System.Text.Json;
 using Weldalio.Sdk.Plugin;
 using Weldalio.Plugin.Interface;
 using Weldalio.Sdk.StockWarn;
-using Weldalio.Sdk.DragonTiger;
-using Weldalio.NanoApps.Qx6.Model;
-using Weldalio.Sdk.HothotAndIdea;
 using static System.Windows.Forms.AxHost;
 using System.Windows.Interop;
-using Weldalio.NanoApps.Qx6.ViewModel;
-using Weldalio.NanoApps.Qx6.Util;
-using Weldalio.NanoApps.Qx6.View.Widgets;
-using Weldalio.NanoApps.Qx6.View;
-using Weldalio.Sdk.Tape;
-using Weldalio.Sdk.DataAlerm;
-using Weldalio.NanoApps.Qx6.Util.Extension;
 using static Weldalio.NanoApps.Qx6.Util.TableColumnConfig;
-using Weldalio.Sdk.Widget;
 using Weldalio.Widgets;
 
 namespace Weldalio.NanoApps.LegacyPages

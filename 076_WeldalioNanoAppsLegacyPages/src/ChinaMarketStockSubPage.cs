@@ -22,7 +22,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using Weldalio.Sdk.StockWarn;
 using static Weldalio.Sdk.Controls.BelongsWindow;
-using Weldalio.Context.Object;
 using Weldalio.ContextImpl;
 using Weldalio.Widgets;
 using Weldalio.DataVisualization.Interface;

@@ -1,7 +1,6 @@
 using System.Windows.Controls;
 using System.Windows.Media;
 using Weldalio.Sdk.WebIntegration;
-using Weldalio.Sdk.WebIntegration.CefBrowser;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 

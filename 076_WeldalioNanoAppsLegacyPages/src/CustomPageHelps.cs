@@ -1,5 +1,4 @@
 using Weldalio.Api.Quotes;
-using Weldalio.Api.Quotes.ViewModel;
 using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
 using Weldalio.LayoutManager;
@@ -7,7 +6,6 @@ using Weldalio.LayoutManager.Model;
 using Weldalio.Plugins;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using Newtonsoft.Json;

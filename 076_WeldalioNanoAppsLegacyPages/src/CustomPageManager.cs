@@ -1,17 +1,11 @@
 using Weldalio.Core;
-using Weldalio.Core.Bar;
-using Weldalio.Core.BaseStuff;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.ServiceProtocols;
 using Weldalio.LayoutManager;
 using Weldalio.LayoutManager.Layout.Serialization;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
-using Weldalio.Sdk.QuoteExtension;
-using Weldalio.Sdk.TradeExtension;
 using Weldalio.Sdk.Util;
 using Weldalio.Util;
 using Weldalio.UI;

@@ -10,8 +10,6 @@ using System.Windows.Media;
 using WrapPanel = System.Windows.Controls.WrapPanel;
 using System.IO;
 using System.Text.Json;
-using Weldalio.DataVisualization.Kinetic;
-using Weldalio.Api.QuoteBase.InfoDatas;
 using Weldalio.Sdk.Common;
 using Weldalio.Sdk.Util;
 using Weldalio.UI.Controls;

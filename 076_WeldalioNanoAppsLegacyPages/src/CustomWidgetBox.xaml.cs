@@ -5,7 +5,6 @@ using Weldalio.UI;
 using Weldalio.Plugins;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Util;
-using Weldalio.Sdk.NewProtocol;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

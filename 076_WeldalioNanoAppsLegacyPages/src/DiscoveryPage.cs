@@ -5,7 +5,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Util;
 using Weldalio.Sdk.WebIntegration;
-using Weldalio.Sdk.WebIntegration.CefBrowser;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;

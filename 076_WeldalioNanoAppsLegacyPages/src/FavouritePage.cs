@@ -11,12 +11,9 @@ using Weldalio.Context;
 using Weldalio.Context.Interface;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Core;
-using Weldalio.Core.Data_Public;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Util;
 using Weldalio.DataModel.Business;
 using Weldalio.EventAggragetor.Abstraction;
-using Weldalio.Import;
 using Weldalio.LayoutManager;
 using Weldalio.LayoutManager.Interface;
 using Weldalio.LayoutManager.Layout;
@@ -26,8 +23,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Managers;
 using Weldalio.Sdk.Util;
-using Weldalio.Sdk.WebIntegration.CefBrowser;
-using Weldalio.Share.Util;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
@@ -39,7 +34,6 @@ using Weldalio.Sdk.ModuleModel;
 
 using Weldalio.Widgets;
 
-using Weldalio.Sdk.WeldalioGadget;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

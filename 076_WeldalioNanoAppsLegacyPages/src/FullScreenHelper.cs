@@ -1,9 +1,7 @@
 namespace Weldalio.NanoApps.LegacyPages
 {
     using Weldalio.Core;
-    using Weldalio.Core.Linq;
     using Weldalio.Core.Protocols;
-    using Weldalio.Sdk.FullWindowExtension;
     using Weldalio.Sdk.ModuleModel;
     using Weldalio.UI;
     using Weldalio.UI.Controls;

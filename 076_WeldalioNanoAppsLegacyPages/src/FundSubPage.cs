@@ -1,14 +1,10 @@
-using Weldalio.Common.NewThemes;
 using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.FBDataProvider;
-using Weldalio.Sdk.HyperQuotes;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Plugin;
 using Weldalio.Sdk.StockWarn;
-using Weldalio.Sdk.TTBaseProvider;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using DrawLineLib;

@@ -17,7 +17,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Context.Interface.MCP;
-using Weldalio.Sdk.Tab;
 using Weldalio.Core.Interfaces;
 
 namespace Weldalio.NanoApps.LegacyPages

@@ -1,4 +1,3 @@
-using Weldalio.BaseControls.Controls;
 using Weldalio.Core.Common;
 using Weldalio.Core.DataModel;
 using Weldalio.Sdk;

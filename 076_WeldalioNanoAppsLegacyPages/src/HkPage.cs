@@ -1,7 +1,6 @@
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Common;
-using Weldalio.Core.DataModel.Runtime.Models;
 using Weldalio.DataModel.Business;
 using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.Plugin.Interface;
@@ -9,8 +8,6 @@ using Weldalio.Plugins;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ApmReport;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Driver.Running;
-using Weldalio.Sdk.WeldalioContextHelper;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Util;
 using Weldalio.Table;

@@ -13,7 +13,6 @@ using Weldalio.Plugin.Interface;
 using Weldalio.Plugins;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.ModelManager;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

@@ -20,7 +20,6 @@ using Weldalio.Widgets;
 using System.Windows;
 using System.Windows.Controls;
 using static Weldalio.Sdk.ModuleModel.ModuleHost;
-using Weldalio.Sdk.ModuleModel.WidgetExtends;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

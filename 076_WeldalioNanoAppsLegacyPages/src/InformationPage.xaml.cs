@@ -12,7 +12,6 @@ using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 using Weldalio.Widgets;

@@ -3,13 +3,9 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Weldalio.LayoutManager;
 using Weldalio.LayoutManager.Layout;
-using Weldalio.NanoApps.MarketCustom;
 using Weldalio.Plugins;
-using Weldalio.Sdk.DataModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Controls;
-using Weldalio.View;
-using Weldalio.View.Util;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -1,4 +1,3 @@
-using Weldalio.Switch;
 using Hithink.PrefabLibrary.Docking;
 using System.Windows.Controls;
 using Weldalio.Plugins;

@@ -2,8 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Layout;
-using Weldalio.Sdk.LayoutModel;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Input;
 using Weldalio.Core;

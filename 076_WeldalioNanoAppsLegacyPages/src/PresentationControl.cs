@@ -1,5 +1,3 @@
-using Weldalio.BaseControls.Providers.BasePagesProvider;
-using Weldalio.Custom.BasePages.Helpers;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;

@@ -12,7 +12,6 @@ using Weldalio.Sdk.Debug;
 using Weldalio.Sdk.Internals;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.ModuleModel.LumiPrimary;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.Sdk.TradeProtocol;
 using Weldalio.Sdk.Util;

@@ -7,7 +7,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Operations;
 using Weldalio.Sdk.Operations.Defines;
-using Weldalio.Sdk.Page;
 using Weldalio.Sdk.Plugin;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

@@ -11,7 +11,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Core;
 using System.Linq;
-using Weldalio.LayoutManager.Layout.Anchorables;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

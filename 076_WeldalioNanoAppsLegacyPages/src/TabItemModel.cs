@@ -7,7 +7,6 @@ using Weldalio.UI.Controls;
 using Weldalio.EventAggragetor.Abstraction;
 using CommunityToolkit.Mvvm.Messaging;
 using Weldalio.Sdk;
-using Weldalio.Core.Extensions;
 using System.Windows;
 using Weldalio.Sdk.ModuleModel;
 

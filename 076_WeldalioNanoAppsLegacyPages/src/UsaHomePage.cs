@@ -7,7 +7,6 @@ using System.Windows.Media;
 using Weldalio.Context;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.OpenPositionMgrFrame;
 using Weldalio.Table;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

@@ -26,7 +26,6 @@ using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.Table;
-using Weldalio.Table.Modules.Quotation.Public.Abstractions;
 using Weldalio.Util;
 
 namespace Weldalio.NanoApps.LegacyPages

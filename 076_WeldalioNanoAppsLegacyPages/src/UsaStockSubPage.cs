@@ -1,5 +1,4 @@
 using Weldalio.Context;
-using Weldalio.Contracts.XMLs;
 using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
 using Weldalio.Core.DataModel;
@@ -9,14 +8,10 @@ using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.Model;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Operations.Defines;
-using Weldalio.Sdk.Stock151Order.viewmodels;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.Sdk.Util;
-using Weldalio.Sdk.ViewData.Reports;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;
@@ -24,7 +19,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core.Common;
-using Weldalio.Sdk.IOC;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

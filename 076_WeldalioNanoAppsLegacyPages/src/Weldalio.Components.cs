@@ -1,8 +1,5 @@
-using Weldalio.Common.Settings;
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Bars;
-using Weldalio.Sdk.ComponentModel;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;

@@ -11,7 +11,6 @@ using System.Windows;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.NotificationCenter;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -1,6 +1,5 @@
 using Weldalio.Context;
 using Weldalio.Core;
-using Weldalio.Core.DataModel.Security;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

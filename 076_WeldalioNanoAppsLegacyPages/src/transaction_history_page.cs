@@ -6,7 +6,6 @@ using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Util;
 using Weldalio.UI.Controls;
 

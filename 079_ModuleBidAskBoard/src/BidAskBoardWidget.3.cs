@@ -2,8 +2,6 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Util.Collection;
-using Weldalio.Sdk.Util.Props;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

@@ -9,8 +9,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Cache;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Network;
-using Weldalio.Core.Unity.Data;
 
 
 namespace Module.BidAskBoard

@@ -11,13 +11,8 @@ using Weldalio.Core;
 using Weldalio.Core.Data;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.JumpCell;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.ModuleView;
-using Weldalio.Sdk.Service.QuoteService;
 using System.Timers;
-using Weldalio.Sdk.Service.OrderService;
-using Weldalio.Sdk.Business.TradeBusiness;
 
 using System.Windows.Media.Animation;
 using System.Windows.Threading;

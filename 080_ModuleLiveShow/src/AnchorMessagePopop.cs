@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Hds;
 using Module.LiveShow;
 
 namespace Module.LiveShow

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Media.Animation;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.Controllers;
 
 using System.Collections.Generic;
 

@@ -11,7 +11,6 @@ using System.Windows.Input;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Provider.Weldalio.Quote;
 using ChinaSecurityProtocol;
 using Weldalio.Sdk.Quotes;
 

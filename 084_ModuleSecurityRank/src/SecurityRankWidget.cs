@@ -13,9 +13,7 @@ using System.Data;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.Communication;
 using Weldalio.Core;
-using Weldalio.Sdk.Bratenor;
 namespace Module.SecurityRank
 {
     /// <summary>

@@ -4,8 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.WeldalioEventBus.EventTypes;
-using Weldalio.Sdk.Model;
 using Module.SystemStatusBoard;
 
 namespace Module.SystemStatusBoard

@@ -1,4 +1,3 @@
-using Weldalio.Core.model;
 using Weldalio.Sdk;
 using Newtonsoft.Json;
 using System.ComponentModel;

@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using Weldalio.Sdk.DataFeed;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using System.ComponentModel.Composition;

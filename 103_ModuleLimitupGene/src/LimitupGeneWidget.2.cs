@@ -23,7 +23,6 @@ using Module.LimitupGene;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-using Weldalio.Sdk.Colorship;
 
 using EventHandler = Weldalio.Sdk.EventHandler;
 

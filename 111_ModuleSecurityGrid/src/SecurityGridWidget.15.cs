@@ -4,8 +4,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.Stock_Portrait;
-using Weldalio.Sdk.stock_specto;
 using System;
 using System.Collections.Generic;
 using System.Linq;

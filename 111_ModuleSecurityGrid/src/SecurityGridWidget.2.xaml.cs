@@ -15,13 +15,8 @@ using System.Windows.Interactivity;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Date;
-using Weldalio.Sdk.Time;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.Wave;
-using Weldalio.Grid;
-using Weldalio.Windows;
 using Weldalio.UI.Controls;
 namespace Module.SecurityGrid
 {

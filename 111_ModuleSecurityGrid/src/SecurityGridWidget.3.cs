@@ -7,7 +7,6 @@ using logger=Weldalio.Sdk.logger;
 using native=Weldalio.Sdk.native;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.InitTransXml;
 using System.Windows.Media;
 using Weldalio.Sdk.Controls;
 using System.Windows.Threading;

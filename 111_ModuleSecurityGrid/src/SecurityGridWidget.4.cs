@@ -14,7 +14,6 @@ using System.Windows.Media;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Data;
-using Weldalio.Sdk.ServiceMessages;
 using Weldalio.UI.Controls;
 
 namespace Module.SecurityGrid

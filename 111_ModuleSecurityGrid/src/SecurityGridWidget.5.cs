@@ -14,7 +14,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
-using Weldalio.Core.Log;
 using Weldalio.Core;
 using Weldalio.UI.Controls;
 

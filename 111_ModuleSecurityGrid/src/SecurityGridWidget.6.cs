@@ -12,9 +12,7 @@ using System.Windows;
 using System.Reflection;
 using System.Windows.Input;
 using System.Windows.Media.Effects;
-using Weldalio.Sdk.Controls.grid.column;
 using CefSharp;
-using Weldalio.Sdk.Data.Market;
 using System.Windows.Controls.Primitives;
 
 using System.Windows.Threading;

@@ -12,10 +12,8 @@ using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Internals;
 using Newtonsoft.Json;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Controls.CommonControl;
 using System.Data;
 using System.Reflection;
-using Weldalio.Sdk.WinForm;
 
 namespace Module.SecurityGrid
 {

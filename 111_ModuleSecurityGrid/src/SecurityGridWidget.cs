@@ -1,13 +1,8 @@
-using Weldalio.Core.Delegate;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.db;
-using Weldalio.Sdk.weldalio_security;
-using Weldalio.Sdk.WeldalioConsole;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.Requestors;
 using Weldalio.Sdk.WebIntegration;
 using Microsoft.Win32;
 using Newtonsoft.Json;

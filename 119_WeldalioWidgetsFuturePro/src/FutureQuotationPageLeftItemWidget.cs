@@ -10,15 +10,10 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Native;
-using Weldalio.Sdk.StockNameQuery;
 using Weldalio.Core.Protocols;
 using Weldalio.Api.Quotes;
-using Weldalio.Core.Converters.FieldValue;
 
 
-using Weldalio.Sdk.Utils.Pool;
-using Weldalio.Sdk.Utils.Synthesized;
 using System.Windows.Media.Animation;
 using System.Windows.Interop;
 using System.Windows.Threading;

@@ -11,13 +11,9 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
-using Weldalio.Core.Api.Option;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.TradeDataModel;
-using Weldalio.Core.UI;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.StockNameQuery;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
@@ -26,7 +22,6 @@ namespace Weldalio.Widgets.FuturePro
 {
     using System.Net;
 
-    using Weldalio.Core.TradeDataProtocol;
 
     public partial class FuturesNewsWidget : Widget, ISecuritySettable
     {

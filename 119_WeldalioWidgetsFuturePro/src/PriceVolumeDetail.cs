@@ -1,6 +1,4 @@
-using Weldalio.Sdk.MessageModel;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.DataModel;
 
 namespace Weldalio.Widgets.FuturePro {
     /// <summary>

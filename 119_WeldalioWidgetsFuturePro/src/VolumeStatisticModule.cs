@@ -1,6 +1,4 @@
-using Weldalio.Sdk.MessageModel;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.DataModel;
 using Weldalio.Api.Quotes;
 using Weldalio.Sdk;
 using Weldalio.UI;

@@ -1,7 +1,5 @@
 using System;
-using Weldalio.Sdk.MessageModel;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.DataModel;
 using System.Windows.Media;
 
 namespace Weldalio.Widgets.FuturePro {

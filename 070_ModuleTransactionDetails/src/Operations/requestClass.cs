@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.Order.Common.OrderInfo;
 
 namespace Module.TransactionDetails.Operations
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Core;
-using Weldalio.Core.Dsl;
 using System.Windows.Controls;
 using System.Timers;
 using Weldalio.Core.Protocols;
@@ -10,7 +9,6 @@ using System.Windows.Threading;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows;
-using Weldalio.Sdk.Dsl;
 using System.Windows.Shapes;
 using Weldalio.Sdk.Controls;
 

@@ -7,9 +7,7 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Trade.Controls;
 using Weldalio.Sdk.Trade;
-using Weldalio.Core.Notify;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
 

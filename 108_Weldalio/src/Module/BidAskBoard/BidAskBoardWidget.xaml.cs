@@ -10,11 +10,9 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.BackEnd;
 using Weldalio.Sdk.Cache;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Settings;
 using Weldalio.UI;
 namespace Module.BidAskBoard
 {

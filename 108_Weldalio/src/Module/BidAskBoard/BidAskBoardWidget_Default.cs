@@ -7,15 +7,12 @@ using System.ComponentModel.Composition;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
-using Weldalio.Core.UI;
-using Weldalio.Collections;
 using System.Windows.Shapes;
 using Req = Weldalio.Golden.Req;
 using Weldalio.Core;
 using System.Windows.Threading;
 using WeldalioLan = Weldalio.Sdk.WeldalioLanguage;
 using System.Windows.Media.Animation;
-using Weldalio.Core.Trade;
 using Weldalio.UI;
 namespace Module.BidAskBoard
 {

@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Core.Tools;
 using Module.Charting;
 using System.Windows;
 using System.Collections.Generic;

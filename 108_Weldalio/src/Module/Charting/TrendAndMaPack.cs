@@ -1,17 +1,10 @@
 using Weldalio;
-using Weldalio.Canvas;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
-using Weldalio.Data.Source;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Data;
 using Module.Help;
-using Weldalio.Sdk.DataCenter;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.StandardTools.SecurityView;
-using Weldalio.Sdk.ToolContext;
-using Weldalio.Ui.Canvas;
 using Module.Framework.Windows.Data;
 using System;
 using System.Collections.Generic;
@@ -19,7 +12,6 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using Weldalio.Sdk.Misc.Log;
 namespace Module.Charting
 {
     public sealed partial class TrendAndMaPack : TrendBasePack, IFunctionSettable

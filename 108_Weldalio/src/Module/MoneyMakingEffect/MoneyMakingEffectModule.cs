@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.WPF.Panel;
 using System.Collections.Concurrent;
 using System.ComponentModel.Composition;
 

@@ -1,14 +1,12 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.WPF.Control;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Newtonsoft.Json.Linq;
-using Weldalio.Core.MessageBody;
 using System.Windows.Threading;
 using System.Timers;
 using Weldalio.Sdk.Controls;

@@ -1,4 +1,3 @@
-using Weldalio.Core.Commands;
 using Weldalio.Sdk.ModuleModel;
 using System.ComponentModel.Composition;
 

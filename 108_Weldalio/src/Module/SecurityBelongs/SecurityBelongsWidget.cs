@@ -8,7 +8,6 @@ using Weldalio.Sdk;
 using System.Windows.Media;
 using System.ComponentModel;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
 using System.Windows.Data;
 using System.Linq;
 using System.Reflection;

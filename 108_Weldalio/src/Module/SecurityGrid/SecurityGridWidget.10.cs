@@ -12,12 +12,9 @@ using System.Reflection;
 
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Protocols;
 using Weldalio.Core.Protocols;
-using Weldalio.Data.Security;
 using Weldalio.UI.Controls;
 
 namespace Module.SecurityGrid

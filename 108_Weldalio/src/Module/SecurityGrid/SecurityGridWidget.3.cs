@@ -18,8 +18,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
-using Weldalio.Sdk.Charts;
-using Weldalio.Sdk.MasterSlave;
 using System.Windows.Media.Imaging;
 using Weldalio.UI.Controls;
 

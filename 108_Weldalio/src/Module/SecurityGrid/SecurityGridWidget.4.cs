@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Highlighting;
 using Weldalio.Sdk.ModuleModel;
 using System;
 using System.Collections.Generic;
@@ -10,7 +9,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
-using Weldalio.Sdk.Commands;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Weldalio.UI.Controls;

@@ -1,10 +1,8 @@
 using Weldalio;
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Communication;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Widgets.SecurityGridManager;
 using Weldalio.Sdk.WebIntegration;
 using iwencai_auth.templates.data;
 using Quotation.Sdk;

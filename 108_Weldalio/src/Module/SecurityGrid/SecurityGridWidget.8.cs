@@ -1,14 +1,10 @@
 namespace Module.SecurityGrid {
     using Weldalio.Core;
-    using Weldalio.Core.Combinations;
     using Weldalio.Core.Helpers;
     using Weldalio.Sdk;
-    using Weldalio.Sdk.ConditionalFormatting;
     using Weldalio.Sdk.Controls;
-    using Weldalio.Sdk.Log;
     using Weldalio.Sdk.Misc;
     using Weldalio.Sdk.ModuleModel;
-    using Weldalio.Sdk.Services.Base;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -9,18 +9,12 @@ using System.Windows.Interactivity;
 using Weldalio.Sdk;
 using System.Reflection;
 using System.Windows;
-using Weldalio.Sdk.bindings;
 using System.Windows.Threading;
 using System.Data;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Module.SecurityGrid.Properties;
 using NewProtocol;
-using Weldalio.Sdk.NewProtocol.RequestHelper.Model;
-using Weldalio.Sdk.NewProtocol;
-using Weldalio.Sdk.NewProtocol.RequestHelper.dzh;
-using Weldalio.Sdk.NewProtocol.RequestHelper;
-using Weldalio.Sdk.NewProtocol.RequestHelper.wenjing;
 using System.Runtime.CompilerServices;
 
 namespace Module.SecurityGrid

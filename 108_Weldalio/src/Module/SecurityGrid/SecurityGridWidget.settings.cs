@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.WPF.Control.Populars;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -14,15 +13,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Xml.Serialization;//xml序列化
 using System.Text.RegularExpressions;//正则匹配
-using Weldalio.WPF.Control.Warn;
 using System.ComponentModel.Composition;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Net;
 using System.ComponentModel;
-using Weldalio.WPF.Control;
-using Weldalio.Core.Utilities;
-using Weldalio.Sdk.Windows;
-using Weldalio.Sdk.Warns;
 using Weldalio.UI;
 
 namespace Module.SecurityGrid

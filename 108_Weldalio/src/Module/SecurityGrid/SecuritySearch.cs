@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Blocks;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;

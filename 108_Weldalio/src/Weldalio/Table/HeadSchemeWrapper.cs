@@ -5,9 +5,7 @@ using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Table.BaseModel;
-using Weldalio.Sdk.NewProtocol;
 using System.Windows;
-using Weldalio.Core.Utils;
 
 namespace Weldalio.Table
 {

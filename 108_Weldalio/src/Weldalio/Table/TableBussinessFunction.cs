@@ -3,8 +3,6 @@ using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.PlugInsManager;
-using Weldalio.Sdk.PlugInsUtility.Controls;
 using Weldalio.UI.Controls;
 using System;
 using System.Collections.Generic;

@@ -12,7 +12,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Weldalio.Core.Interfaces.Interface.Reponse;
-using Weldalio.Sdk.Event;
 using Weldalio.Sdk.Config;
 
 namespace Weldalio.Table

@@ -1,12 +1,10 @@
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.DataModel.Business;
-using Weldalio.DataModel.Model;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.ViewModels;
 using System;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using Weldalio.LayoutManager.Common.Controls;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

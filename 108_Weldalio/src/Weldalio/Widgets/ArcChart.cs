@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.Sdk.Messages;
 using Microsoft.Expression.Shapes;
 using System.Windows.Media.Animation;
 

@@ -8,9 +8,7 @@ using Weldalio.Core;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Controls;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Widgets.Cchart;
 using System.Windows.Media;
-using Weldalio.Core.Utility;
 
 namespace Weldalio.Widgets
 {

@@ -5,8 +5,6 @@ using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.Query;
-using Weldalio.DataModel.EntityModel.Market;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.DataAccess.Business;
 using System.Threading.Tasks;

@@ -7,7 +7,6 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.DataModel.Business;
 using System.Text.Json;
-using Weldalio.Core.ClientData.ProviderData;
 
 namespace Weldalio.Widgets
 {

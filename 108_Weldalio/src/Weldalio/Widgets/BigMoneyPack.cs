@@ -1,19 +1,14 @@
 using System;
 using System.Collections.Generic;
-using Weldalio.Common.DataModel;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.DataModel;
-using Weldalio.Sdk.Protocols;
 using Weldalio.UI;
 using System.Threading.Tasks;
 using System.Linq;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.DataVisualization.Component;
-using Weldalio.DataVisualization.Component.Behaviors;
-using Weldalio.Sdk.Data;
 using static Weldalio.Sdk.Protocols.NewProtocolConverter;
 
 namespace Weldalio.Widgets

@@ -1,5 +1,4 @@
 using Weldalio.Sdk;
-using Weldalio.Widgets.Common;
 using System;
 using System.Windows;
 using System.Windows.Controls;

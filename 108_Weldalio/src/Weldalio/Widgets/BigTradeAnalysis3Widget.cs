@@ -3,25 +3,14 @@ using System.Windows;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
-using Weldalio.Widgets.Common;
-using Weldalio.Widgets.Main;
-using Weldalio.Widgets.Setting;
-using Weldalio.Windows.Controls;
-using Weldalio.Width;
-using Weldalio.Variety;
 using Weldalio.Util;
-using Weldalio.Const;
 using System.Windows.Controls;
 
 using System.Windows.Media.Effects;
-using Weldalio.ExceptionManager;
-using Weldalio.Algorithm;
 using Weldalio.DataVisualization;
 using Weldalio.DataVisualization.Component;
-using Weldalio.Sdk.Navigation;
 using StrategyStation.Algos.Plot;
 using Weldalio.Api.Quotes;
-using Weldalio.Widgets.Common.Statistics;
 using Newtonsoft.Json;
 using System.Windows.Controls.Primitives;
 

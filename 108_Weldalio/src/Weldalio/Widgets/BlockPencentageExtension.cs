@@ -13,7 +13,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.Util;
 
 

@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Interface;
-using Weldalio.Sdk.Services;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;

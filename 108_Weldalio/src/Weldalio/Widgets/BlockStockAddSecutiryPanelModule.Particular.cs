@@ -1,7 +1,5 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.Event;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
 
 namespace Weldalio.Widgets
 {

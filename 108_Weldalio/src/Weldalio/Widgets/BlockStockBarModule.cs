@@ -3,8 +3,6 @@ using Weldalio.UI.Controls;
 using Weldalio.UI;
 using Weldalio.Sdk;
 using System.Windows.Controls;
-using Weldalio.Sdk.AttributeModel;
-using Weldalio.TextLanguage;
 
 namespace Weldalio.Widgets
 {

@@ -6,13 +6,10 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using Weldalio.Core.Quote;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.TextLanguage;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.PDM.Sdk;
 
 namespace Weldalio.Widgets
 {

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Sdk.Services.NewsKeyWordService;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using System.Windows;

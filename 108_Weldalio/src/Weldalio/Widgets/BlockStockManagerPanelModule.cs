@@ -1,4 +1,3 @@
-using Weldalio.Sdk.Event;
 using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.Widgets

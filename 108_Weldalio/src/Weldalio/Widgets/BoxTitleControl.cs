@@ -1,4 +1,3 @@
-using Weldalio.MoniterClient;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using System.Xml.Serialization;

@@ -4,7 +4,6 @@ using System.Linq;
 using Weldalio.Sdk;
 using Weldalio.Core;
 using Weldalio.Sdk.Misc;
-using Weldalio.Core.DanmuThemes;
 using Weldalio.UI;
 using Weldalio.Common;
 

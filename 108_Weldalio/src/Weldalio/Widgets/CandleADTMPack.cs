@@ -3,15 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Drawing;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Chart;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.Log;
-using Weldalio.Sdk.Consts;
-using Weldalio.Sdk.Graphics;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
 using Weldalio.Core.Common;
-using Weldalio.Api.Common;
 using Weldalio.UI;
 
 namespace Weldalio.Widgets

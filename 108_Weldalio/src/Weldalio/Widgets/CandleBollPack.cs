@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Sdk.Basal;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI;

@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.Core.Common;
 using Weldalio.DataModel;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Chart;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI;

@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Main;
 using Weldalio.UI;
 using System;
 using System.Collections.Generic;

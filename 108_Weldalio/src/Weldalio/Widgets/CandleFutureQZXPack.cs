@@ -3,7 +3,6 @@ using Weldalio.DataVisualization;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 #nullable enable
 using Weldalio.Core;
-using Weldalio.Core.Extensions;
 using Weldalio.DataVisualization;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;

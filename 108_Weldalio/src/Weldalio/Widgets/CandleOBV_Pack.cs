@@ -4,7 +4,6 @@ using System.Linq;
 using Weldalio.UI;
 using Weldalio.Widgets;
 using Weldalio.DataVisualization;
-using Weldalio.DataVisualization.component;
 using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.Sdk;

@@ -3,7 +3,6 @@ using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk;
-using Weldalio.Sdk.XNotify;
 using Weldalio.UI;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,6 @@
 namespace Weldalio.Widgets
 {
     using Weldalio.Core;
-    using Weldalio.Core.Base;
     using Weldalio.Core.Common;
     using Weldalio.Core.DataModel;
     using Weldalio.Core.Protocols;

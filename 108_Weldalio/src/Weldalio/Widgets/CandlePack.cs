@@ -25,7 +25,6 @@ namespace Weldalio.Widgets {
 	using System.Windows.Controls;
 	using ToolTip = System.Windows.Controls.ToolTip;
 	using AutoUpdater;
-	using Weldalio.Framework;
 
 	///<summary>
 	///K线主视图（包括K线、坐标系、技术指标和数据显示）

@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.EventCenter;
-using Weldalio.Sdk.Utilities;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.Technicals;
 using System.Windows;
 using Weldalio.UI;
 

@@ -8,7 +8,6 @@ using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Tip;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

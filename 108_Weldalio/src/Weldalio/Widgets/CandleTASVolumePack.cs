@@ -2,17 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Core;
-using Weldalio.Model.chart_base;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Chart;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
 using Weldalio.Sdk.Misc;
 using System.Windows.Controls;
-using Weldalio.Sdk.family;
-using Weldalio.Sdk.constants;
-using Weldalio.Sdk.Theme;
 using System.Windows;
 
 namespace Weldalio.Widgets

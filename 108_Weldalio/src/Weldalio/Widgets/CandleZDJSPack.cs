@@ -9,7 +9,6 @@ using Weldalio.Api.Quotes;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.DataModel;
-using Weldalio.Widgets.Downloading;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 namespace Weldalio.Widgets

@@ -9,7 +9,6 @@ using Weldalio.Core.Extension;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.PlugInsUtility.Controls;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.Sdk.Util;
 

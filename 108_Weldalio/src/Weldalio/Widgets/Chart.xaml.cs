@@ -12,12 +12,10 @@ using Weldalio.Core;
 using Weldalio.Widgets;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
-using Weldalio.Sdk.Charts;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.ModuleModel;
 using static Weldalio.UI.Theme;
 using Weldalio.Sdk.Controls;
-using Weldalio.Widgets.Controls;
 
 namespace Weldalio.Widgets
 {

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Common.GraphicManager;
 using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

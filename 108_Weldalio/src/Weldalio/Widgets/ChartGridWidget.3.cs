@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk_private_module;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 

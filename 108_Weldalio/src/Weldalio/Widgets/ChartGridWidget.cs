@@ -18,12 +18,9 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.DataModel;
 using Weldalio.Common;
-using Weldalio.Common.DataType;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using static Weldalio.Sdk.ConsoleCommands;
-using Weldalio.Sdk.QuoteIndicator;
-using Weldalio.Sdk.QuotesPlugin.Business;
 using Weldalio.Core;
 using Weldalio.Widgets;
 namespace Weldalio.Widgets

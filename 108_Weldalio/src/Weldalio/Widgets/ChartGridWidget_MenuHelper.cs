@@ -12,27 +12,18 @@ using Weldalio.Core.Data;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Common;
 
-using Weldalio.Core.Events;
 
 using Weldalio.Common;
 
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.ModuleModel.Permissions;
 
 using Weldalio.UI;
 
-using Weldalio.Common.Compute;
 
-using Weldalio.Sdk.Functions;
 
 using Weldalio.Api.Quotes;
-using Weldalio.Api.Personalization;
-using Weldalio.Api.Quotes.Model;
-using Weldalio.Api.Quotes.Helpers;
-using Weldalio.Api.Quotes.Schema;
 
 using Weldalio.DataVisualization;
-using Weldalio.DataVisualization.Common;
 using Weldalio.DataVisualization.Component;
 
 using Weldalio.UI.Controls;

@@ -7,14 +7,10 @@ using Weldalio.Core.DataModel;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Common;
 using System.Windows;
-using Weldalio.Sdk.ModuleKits;
 using Weldalio.Sdk.Interface;
-using Weldalio.Sdk.Dialog;
 using Weldalio.UI;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using Weldalio.Sdk.Dialog.TextChartFuturesSetDilaog;
-using Weldalio.Sdk.Text;
 using Weldalio.UI.Controls;
 
 namespace Weldalio.Widgets

@@ -13,14 +13,9 @@ using Weldalio.Sdk;
 using System.Web;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Interface;
-using Weldalio.Common.Win32;
-using Weldalio.Sdk.Plots;
 using System.Xml.Serialization;
 using Weldalio.DataVisualization;
-using Weldalio.DataVisualization.Series;
-using Weldalio.DataVisualization.DataProvider;
 using System.Net.Http;
-using Weldalio.DataVisualization.Layout;
 
 namespace Weldalio.Widgets
 {

@@ -10,13 +10,10 @@ using Weldalio.Common;
 
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Schema;
 using Weldalio.DataVisualization;
-using Weldalio.DataVisualization.Series;
 
 
 using Weldalio.Sdk;
-using Weldalio.Sdk.F10;
 using Weldalio.Sdk.Interface;
 using Weldalio.Sdk.ModuleModel;
 

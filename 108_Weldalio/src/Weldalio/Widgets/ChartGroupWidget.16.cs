@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Sdk.Extensions;
 using Weldalio.UI;
 using System;
 using System.Collections.Concurrent;

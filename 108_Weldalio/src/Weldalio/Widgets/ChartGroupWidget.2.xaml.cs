@@ -18,7 +18,6 @@ using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core.Protocols;
-using Weldalio.Sdk.QuoteDataComponent.Globals.Quote;
 
 namespace Weldalio.Widgets
 {

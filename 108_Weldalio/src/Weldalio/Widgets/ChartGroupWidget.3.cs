@@ -1,8 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Drawing;
-using Weldalio.Sdk.HQGridModel;
-using Weldalio.Sdk.LongHuBang;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

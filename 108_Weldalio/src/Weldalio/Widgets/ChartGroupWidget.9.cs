@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Interface;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Tip;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

@@ -13,9 +13,7 @@ using System.Windows.Automation;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Core.Common;
-using Weldalio.Core.Common.Protocol;
 using System.Collections.Concurrent;
-using Weldalio.Core.Protocols.Commands;
 using Weldalio.Api.Quotes;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.ModuleModel;
@@ -24,25 +22,14 @@ using System.Windows.Input.Manipulations;
 using Weldalio.DataVisualization;
 using System.Windows.Threading;
 using Weldalio.Sdk.Tip;
-using Weldalio.Api.Quotes.TickByTick;
-using Weldalio.Api.Quotes.TickByTick.Functions;
 using Weldalio.Common;
 using Collections = Weldalio.DataVisualization.Collections;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
-using Weldalio.Sdk.i_ValueChartInfo;
-using Weldalio.Widgets.Quotes.BoardVolumeRank;
-using Weldalio.Sdk.NetFriend;
 #if NETFRAMEWORK || DEBUG && !NETCOREAPP3_1
-using Weldalio.Widgets.PremiumTrade;
 #endif
-using Weldalio.Widgets.SuperTrader;
-using Weldalio.Widgets.Quotes.MarketHotAnalyzation;
 using NetFriend.Widgets.DDE;
 using StockBlockInfo = Weldalio.Widgets.Quotes.MarketHotAnalyzation.StockBlockInfo;
-using Weldalio.Sdk.IndicatorHandle;
-using Weldalio.Sdk.Navigation;
-using Weldalio.Common.MultiProcessTransfer;
 
 namespace Weldalio.Widgets {
     public partial class ChartGroupWidget : Widget, IChartGroup, ISecuritySettable, IChartGroupConfigurable, IChartFamilySettable, IRelativeSecurityType, IPeriodSettable, i_zoominable, i_can_selecteable, IStatisticConfigurable, i_set_dock_grid, i_jeton_control_setable, IChangeTrendCanldeSettable, IFunctionSettable, IDoubleClick, i_indictorKeys_settable, ITradeInterface, IHistroyCharting, IDateTimeConfigurable, IBTSDateReplyed, ICancelDrawWarnLine, INewThemeColorChangedInterface, ISmallWindowConfig, ISmallWindowIndicatorConfig, IUSATradingStateSettable, ITempChartGroupForMultiPeriod {

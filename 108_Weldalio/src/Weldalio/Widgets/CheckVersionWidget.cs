@@ -1,10 +1,8 @@
 using Weldalio.Api.Quotes;
 using Weldalio.DataModel.Business;
-using Weldalio.DataModel.Business.Internal;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Util;
-using Weldalio.ServerAccess;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;

@@ -8,7 +8,6 @@ namespace Weldalio.Widgets
     using Weldalio.Sdk;
     using Weldalio.Core;
     using Weldalio.Sdk.Misc;
-    using Weldalio.Sdk.Misc.formulas;
     using System.Windows.Controls;
     using Weldalio.Sdk.ModuleModel;
     using Weldalio.Sdk.Controls;

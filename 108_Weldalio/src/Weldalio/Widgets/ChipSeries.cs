@@ -7,7 +7,6 @@ using System.Windows.Media;
 using Weldalio.UI;
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Misc.formulas;
 using intl = Weldalio.UI.Protocols.intl;
 
 namespace Weldalio.Widgets

@@ -4,7 +4,6 @@ namespace Weldalio.Widgets
     using Weldalio.Sdk.Controls;
     using Weldalio.Sdk;
     using Weldalio.Core;
-    using Weldalio.Sdk.Misc.Constants;
 
     /// <summary>
     /// Registers the holding-cost widget under WidgetKeys.ChipsDistribution, the key ChipContainer

@@ -6,7 +6,6 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;
-using Weldalio.Widgets.ViewModels;
 using CefSharp;
 using CefSharp.WinForms;
 

@@ -8,17 +8,11 @@ using Weldalio.Util;
 using System.Text.Json.Serialization;
 using System.Windows;
 using System.Windows.Controls;
-using Weldalio.Util.Imaging;
-using Weldalio.Util.Common;
 using Newtonsoft.Json;
 using System.Windows.Input;
 using System.Windows.Interop;
 using Weldalio.Context;
-using Weldalio.Util.DataSource;
-using Weldalio.Util.Misc;
 using Weldalio.DataModel.Business;
-using Weldalio.Data;
-using Weldalio.Core.ClientOption;
 using System.Linq.Expressions;
 using Weldalio.UI.Controls;
 using Weldalio.DataVisualization.Interface;
@@ -29,7 +23,6 @@ using static Weldalio.Sdk.WeldalioContext;
 using static Weldalio.Sdk.Helpers;
 using Weldalio.Core.Common;
 using Weldalio.Core.Interfaces;
-using Weldalio.DataModel.Helper;
 
 namespace Weldalio.Widgets
 {

@@ -1,16 +1,9 @@
-using Weldalio.Core.Json;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.WeldalioCharting.Chart;
 using System.Windows.Controls;
 using System.Windows;
 using Weldalio.Plugin.Interface;
-using Weldalio.Sdk.WeldalioCharting;
-using Weldalio.Core.DataModel.BindingX;
-using Weldalio.Sdk.WeldalioCharting.DrawingTool.DrawingToolbox.Brash;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Json.DrawingLine;
-using Weldalio.Sdk.WeldalioCharting.Chart.Indication;
 using Weldalio.Api.Quotes;
 namespace Weldalio.Widgets
 {    

@@ -12,7 +12,6 @@ using Weldalio.Api.Quotes.Cache;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.Sdk.Modules;
 using Weldalio.Sdk;
 using System.Collections.Generic;
 using System.Data;

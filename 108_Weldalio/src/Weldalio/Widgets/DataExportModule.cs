@@ -1,5 +1,3 @@
-using Weldalio.DataModel.Business.CommonDataService.Service;
-using Weldalio.Function;
 using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.Widgets

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio;
-using Weldalio.LocalWidget.Holiday.Control;
 using System.Windows.Threading;
 using Weldalio.Core;
 

@@ -1,5 +1,4 @@
 using GalvoLin.Abstractions;
-using Weldalio.Widgets.DisplayFormattings;
 using System;
 
 namespace Weldalio.Widgets

@@ -1,42 +1,16 @@
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Widgets.UserControls;
-using Weldalio.Interface.Entity;
 using Weldalio.UI;
 using Weldalio.Core.DataModel;
-using Weldalio.Sdk.BusinessModel;
-using Weldalio.Base.Base;
-using Weldalio.Base.DataModel;
 using System.Windows.Controls;
-using Weldalio.Browser.Context;
-using Weldalio.Sdk.MarketModel;
-using Weldalio.Widgets.TradeCenterPages;
-using Weldalio.Control.ViewModel;
 using Flight.Sdk.BusinessModel;
 using static Weldalio.Base.Log;
-using Weldalio.Base.Misc;
-using Weldalio.Sdk.CalculationModel;
 using Weldalio.Sdk.Util;
-using Weldalio.Control;
 using System.Windows.Threading;
-using Weldalio.TradeCenter.Control;
-using Weldalio.WPF.Control;
-using Weldalio.Defines.Resource;
-using Weldalio.WPF.Base;
-using Weldalio.WPF.Common;
 using Flight.API.Util;
-using Weldalio.Defines;
-using Weldalio.Core.Base;
-using Weldalio.WPF.Control.DataGrid;
 using System.Windows;
 using static Weldalio.WPF.Control.DataGrid.HeaderUsage;
 using Flight.Base.DataModel;
-using Weldalio.Control.Adapter;
-using Weldalio.Parameters.BusinessType;
-using Weldalio.Base.Common;
-using Weldalio.Base.Globalization;
-using Weldalio.Core.EntityInfo;
 using DisplayUtil = Weldalio.TradeCenter.Core.DisplayUtil;
-using Weldalio.Base.Dialog;
 
 namespace Weldalio.Widgets
 {

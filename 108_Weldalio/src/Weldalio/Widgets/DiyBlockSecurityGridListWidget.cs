@@ -1,9 +1,5 @@
 using CefSharp;
-using Weldalio.BusinessModule;
 using Weldalio.CompositeControl;
-using Weldalio.CompositeControl.OddUnit;
-using Weldalio.CompositeControl.Odds;
-using Weldalio.CompositeControl.TradeOperateBar.FuturesData;
 using Weldalio.CompositeControl.WebIntegration;
 using Weldalio.Core;
 using Weldalio.Interface;

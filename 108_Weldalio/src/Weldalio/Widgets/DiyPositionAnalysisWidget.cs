@@ -15,10 +15,7 @@ using Grid = System.Windows.Controls.Grid;
 using System.Collections.Generic;
 using Flight.API;
 using Flight.API.Managers;
-using Weldalio.Sdk.AppFacade;
-using Weldalio.Sdk.LayoutHost;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Diy;
 
 
 namespace Weldalio.Widgets

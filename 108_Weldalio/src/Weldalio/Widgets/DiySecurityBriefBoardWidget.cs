@@ -6,8 +6,6 @@ using Weldalio.Interface;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Controls;
 using System.Linq;
-using Weldalio.Sdk.LayoutHost;
-using Weldalio.Sdk.Diy;
 namespace Weldalio.Widgets
 {
     public class DiySecurityBriefBoardModule : Weldalio.Sdk.ModuleModel.ViewableModule

@@ -1,6 +1,5 @@
 using Flight.API.WatchList;
 
-using Weldalio.BusinessModule;
 using Weldalio.CompositeControl;
 using Weldalio.Core;
 using Weldalio.Interface;

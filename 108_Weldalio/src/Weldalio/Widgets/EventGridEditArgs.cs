@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 
 using Weldalio.Core;
-using Weldalio.Core.Extensions;
 using Weldalio.Core.Interfaces;
 
 namespace Weldalio.Widgets

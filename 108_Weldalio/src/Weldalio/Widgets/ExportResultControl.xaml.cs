@@ -1,4 +1,3 @@
-using Weldalio.KLine;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using System.Diagnostics;

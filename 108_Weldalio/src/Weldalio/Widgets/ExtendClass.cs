@@ -7,7 +7,6 @@ namespace Weldalio.Widgets
     using System.Windows.Input;
     using System.Windows.Media;
     using Weldalio.Core;
-    using Weldalio.Control.DataVisualization;
     using Weldalio.UI;
     using Weldalio.UI.Controls;
     using Weldalio.Sdk;

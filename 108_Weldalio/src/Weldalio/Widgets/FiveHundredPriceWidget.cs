@@ -14,7 +14,6 @@ using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.Util.Diagnostics;
 
 using System.Windows;
 using System.Windows.Controls;

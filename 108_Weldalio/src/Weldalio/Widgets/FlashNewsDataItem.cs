@@ -1,5 +1,4 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.NewProtocol.DataCenter;
 using System;
 using System.Collections.Generic;
 

@@ -7,8 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Weldalio.Sdk.NewProtocol.DataCenter;
-using Weldalio.Api.NewProtocol.Dics;
 using Weldalio.Sdk;
 using Weldalio.Core;
 using System.Windows.Input;

@@ -7,7 +7,6 @@ using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.UI.Controls;
 using Newtonsoft.Json;
 namespace Weldalio.Widgets
 {

@@ -1,27 +1,14 @@
 using Weldalio.Api.Quotes;
-using Weldalio.Api.WCF;
-using Weldalio.Charting.Functions.Json;
-using Weldalio.Client.Common.Config;
-using Weldalio.Client.Login;
-using Weldalio.Client.Login.Events;
-using Weldalio.Client.PluginMgr;
-using Weldalio.Client.ServerManager;
-using Weldalio.Client.StockAnalyze;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
-using Weldalio.DrawingTools;
-using Weldalio.DrawingTools.Base;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.ModuleModel.WidgetEventArg;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.Widgets.Utility;
 using Microsoft.Expression.Drawing;
 using System;
 using System.Collections.Generic;
@@ -40,7 +27,6 @@ using System.Windows.Media.Effects;
 using System.Windows.Shapes;
 using System.Xml.Serialization;
 using Weldalio.UGC.Service;
-using Weldalio.Client.Common;
 namespace Weldalio.Widgets
 {
     /// <summary>

@@ -13,7 +13,6 @@ using Weldalio.UI.Controls;
 using Weldalio.Widgets.Analysis.Piplines;
 using Weldalio.Widgets.Templates;
 using Weldalio.Widgets.SeriesPacks;
-using Weldalio.Widgets.Command;
 using Rectangle = System.Windows.Shapes.Rectangle;
 
 namespace Weldalio.Widgets

@@ -1,11 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Interface;
-using Weldalio.Interface.Quote;
-using Weldalio.Sdk.Net.Models.Reading;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.UIContract;
-using Weldalio.Widgets.Packs;
 
 namespace Weldalio.Widgets
 {

@@ -10,7 +10,6 @@ using System.Threading.Tasks;
 
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Toolkit;
 using Weldalio.Core;
 using Weldalio.UI;
 

@@ -4,7 +4,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;
@@ -31,7 +30,6 @@ using RowDefinition = System.Windows.Controls.RowDefinition;
 using Style = System.Windows.Style;
 using System.Windows.Media.Animation;
 using System.Windows.Media;
-using Weldalio.Plugin.Interface.Elf;
 
 namespace Weldalio.Widgets
 {

@@ -5,8 +5,6 @@ using System.Windows.Media;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using Weldalio.Sdk.Widgets;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Tip;
 using Weldalio.Sdk;
 using Weldalio.UI;

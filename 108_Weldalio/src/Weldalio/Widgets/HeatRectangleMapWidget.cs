@@ -1,6 +1,5 @@
 using GalvoLin.Interactions;
 using Flight.Base;
-using Weldalio.BusinessModule;
 using Weldalio.CompositeControl;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;

@@ -18,7 +18,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.QuoteProfile;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 

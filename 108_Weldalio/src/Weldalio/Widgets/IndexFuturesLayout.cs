@@ -1,4 +1,3 @@
-using Weldalio.Api.Quotes.DataAgent;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Extension;

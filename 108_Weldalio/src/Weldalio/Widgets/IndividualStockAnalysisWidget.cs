@@ -8,18 +8,13 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Text;
 using System.Threading.Tasks;
-using Weldalio.Api.Quotes.Protocol.Abstract;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Api;
 using Weldalio.Sdk.Apm;
-using Weldalio.Sdk.WeldalioContextHelper;
-using Weldalio.Sdk.WeldalioDataAccess;
-using Weldalio.Sdk.Layout;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
@@ -28,7 +23,6 @@ using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using Weldalio;
 using System.Text.Json;
-using Weldalio.Sdk.WeldalioDataAccess.DataProviders;
 namespace Weldalio.Widgets
 {
     /// <summary>

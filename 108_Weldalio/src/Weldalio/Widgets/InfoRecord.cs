@@ -1,10 +1,8 @@
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Assistants;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.WebIntegration.CefBrowser;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;

@@ -1,16 +1,8 @@
-using Weldalio.Api.Common.IO;
-using Weldalio.Api.Common.Parsing;
 using Weldalio.Core.Common;
 using Weldalio.Core.Common.Extensions;
-using Weldalio.Core.DataModel.Structs;
 using Weldalio.Core.Protocols;
-using Weldalio.Criticize;
 using Weldalio.Sdk;
-using Weldalio.Sdk.CLR;
-using Weldalio.Sdk.CLR.Plugin.Enumeration;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.HgIntegration.Functions;
-using Weldalio.Sdk.NewProtocol.DataServices;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 using System;

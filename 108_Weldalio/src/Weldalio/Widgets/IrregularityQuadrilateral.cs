@@ -8,7 +8,6 @@ using System.Windows.Shapes;
 using Weldalio.UI;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Weldalio.Core.Model;
 namespace Weldalio.Widgets
 {
     public class IrregularityQuadrilateral : UserControl, INewThemeColorChangedInterface

@@ -3,18 +3,13 @@ using System.Collections.Concurrent;
 using System.Collections.Immutable;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using Weldalio.Sdk.Components.Controls;
-using Weldalio.Sdk.Components;
-using Weldalio.Sdk.Scene;
 using Window = Weldalio.Sdk.Components.Controls.Window;
 using HOP.SDK.Localization;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using Weldalio.Base.ControlBase;
 using System.Net.Http;
 using Weldalio.Api.Quotes;
 using HOP.SDK.ThirdPartyIntegration;
-using Weldalio.Sdk.Localization;
 
 namespace Weldalio.Widgets
 {

@@ -1,10 +1,6 @@
 using Weldalio.Core;
 using Weldalio.DataModel;
-using Weldalio.DataModel.Historical;
-using Weldalio.DataModel.Series;
-using Weldalio.DataModel.Trading;
 using Weldalio.DataVisualization.Component;
-using Weldalio.DataVisualization.Styles;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI;

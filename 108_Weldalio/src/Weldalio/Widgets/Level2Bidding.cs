@@ -1,6 +1,5 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.LocalUIModel;
 using System;
 using Weldalio.Core;
 using System.Collections.Generic;
@@ -8,7 +7,6 @@ using IList = System.Collections.IList;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
 using System.Windows.Controls;
-using Weldalio.Sdk.MsgFilter;
 using Weldalio.UI;
 using System.Windows;
 using System.Threading.Tasks;

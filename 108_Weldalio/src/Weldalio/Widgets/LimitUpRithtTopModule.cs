@@ -1,17 +1,12 @@
 using Weldalio.Sdk.ModuleModel;
 using System.Windows;
-using Weldalio.Api.Quotes.Protocol;
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Api;
-using Weldalio.Sdk.Layout;
 using System.Windows.Controls;
 using System.Windows.Forms;
 using Weldalio.Resource.Cursors;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.DataModel.Protocol;
-using Weldalio.Sdk.WeldalioCache;
 using Weldalio.UI;
 
 namespace Weldalio.Widgets

@@ -17,7 +17,6 @@ using System.Windows.Controls;
 using Weldalio.Core.Interfaces;
 using System.Windows.Controls.Primitives;
 using Weldalio.Context;
-using Weldalio.Sdk.NewProtocol;
 using System.Text.Json;
 using System.Net.NetworkInformation;
 using System.Windows.Input;

@@ -1,6 +1,5 @@
 using CefSharp;
 using Weldalio.CompositeControl.WebIntegration;
-using Weldalio.Interface.Utility;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.Util;

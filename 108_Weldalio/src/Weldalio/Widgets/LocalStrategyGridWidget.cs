@@ -4,7 +4,6 @@ using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Table.BaseModel;
-using Weldalio.Table.BaseModel.SortOfSpecial;
 using Weldalio.UI.Controls;
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,6 @@
 using Weldalio.DataVisualization;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.MyWealth;
 using Weldalio.Widgets;
-using Weldalio.Widgets.ChartGroup;
-using Weldalio.Widgets.ChartGroup.Managers;
 
 namespace Weldalio.Widgets
 {

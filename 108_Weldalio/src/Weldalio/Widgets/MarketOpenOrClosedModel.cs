@@ -1,7 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.time_market.time_zone;
-using Weldalio.Sdk.time_zone_market_info_service;
 
 namespace Weldalio.Widgets
 {

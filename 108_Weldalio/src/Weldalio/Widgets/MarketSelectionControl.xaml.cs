@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
-using Weldalio.Sdk.NewProtocol;
 using Newtonsoft.Json;
 
 namespace Weldalio.Widgets

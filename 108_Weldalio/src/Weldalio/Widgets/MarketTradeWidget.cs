@@ -1,8 +1,3 @@
-using Weldalio.Sdk.Order;
-using Weldalio.Sdk.Quote;
-using Weldalio.Sdk.Trans;
-using Weldalio.Sdk.UICommon;
-using Weldalio.Share;
 using Weldalio.UI;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,6 +1,4 @@
 using Weldalio.Table;
-using Weldalio.Table.ExternalInterface;
-using Weldalio.Table.InternalModule.ViewStrategy.Interface;
 using Weldalio.Widgets.WeldalioTableAdapter;
 using Weldalio.Widgets.WeldalioTableNuget.WeldalioTableAdapter.MouseEvent;
 using System;

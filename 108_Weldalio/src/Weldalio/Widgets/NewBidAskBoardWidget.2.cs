@@ -1,11 +1,7 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Controls.Chart;
 using Weldalio.Sdk.controls.Rank;
-using Weldalio.Sdk.Devices;
-using Weldalio.Sdk.GroupBroadcast;
-using Weldalio.Sdk.Messages;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

@@ -19,13 +19,10 @@ using Weldalio.Sdk.Cache;
 using System.Threading.Tasks;
 using Weldalio.Core.Extension;
 using System.Web;
-using Weldalio.Utility;
 using System.Text.Json;
 using Newtonsoft.Json;
 using System.Net.Http;
 using System.Windows.Controls.Primitives;
-using Weldalio.Common.WinformExtension;
-using Weldalio.Sdk.Drawing;
 #pragma warning disable IDE0051 // Remove unused private member
 #pragma warning disable IDE0052 // Remove unread private member
 namespace Weldalio.Widgets

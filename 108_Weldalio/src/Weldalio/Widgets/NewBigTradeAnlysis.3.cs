@@ -1,13 +1,9 @@
 using Weldalio.Core;
-using Weldalio.Network.Protocol.Impls;
-using Weldalio.Network.Protocol.NetModel;
 using Weldalio.Plugin;
 using Weldalio.Plugin.Interface;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Abstract;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Control_library;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

@@ -14,7 +14,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Services;
 using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using Weldalio.Sdk.Misc;

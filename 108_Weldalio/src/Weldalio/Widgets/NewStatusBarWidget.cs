@@ -1,5 +1,3 @@
-using Weldalio.CommonBase.Interface;
-using Weldalio.Config;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;

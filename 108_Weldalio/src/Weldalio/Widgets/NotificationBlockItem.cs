@@ -5,16 +5,12 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
-using Weldalio.Context.Broker;
 using Weldalio.Context.Misc;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Controls.WeldalioControl;
-using Weldalio.Sdk.NewProtocol.DataCenter;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.Widgets.WeldalioPortal;
 using trade_commands = Weldalio.Sdk.trade_commands;
 
 namespace Weldalio.Widgets

@@ -13,7 +13,6 @@ using Weldalio.Sdk;
 using System.Windows.Media;
 using Weldalio.UI;
 using Weldalio.Context;
-using Weldalio.Util.Serialization;
 using Weldalio.Sdk.Util;
 using Weldalio.DataVisualization;
 

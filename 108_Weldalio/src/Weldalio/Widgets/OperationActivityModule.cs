@@ -10,7 +10,6 @@ using System.Windows.Input;
 using Weldalio.Widgets.Abstractions;
 using Weldalio.Sdk.Controls;
 using Weldalio.Core;
-using Weldalio.Sdk.Windows;
 using System.Windows.Media;
 
 namespace Weldalio.Widgets

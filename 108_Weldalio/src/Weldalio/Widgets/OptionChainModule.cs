@@ -6,7 +6,6 @@ using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Util;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

@@ -6,11 +6,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using Flight.Base;
 using Fenriren;
-using Weldalio.Api.Message;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
-using Weldalio.Enums;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.OptionStrategy;
@@ -21,11 +19,9 @@ using JalsavanWindows;
 using GalvoLin;
 using GalvoLin.Abstractions;
 using GalvoLin.Charting;
-using Weldalio.Interface.GroupInstrument;
 using static Weldalio.UI.Theme;
 using Weldalio.UI;
 using Jalsavan.Sdk;
-using Weldalio.Util.Extensions;
 using Weldalio.CompositeControl.OptionControl;
 
 namespace Weldalio.Widgets

@@ -1,7 +1,5 @@
 using Weldalio.Core;
 using Weldalio.CompositeControl.OptionControl;
-using Weldalio.CompositeControl.OptionControl.OptionMonitor;
-using Weldalio.CompositeControl.OptionControl.OptionStrategyRule;
 using Weldalio.Interface;
 using Weldalio.Sdk.ModuleModel;
 using System.Collections.Generic;

@@ -18,8 +18,6 @@ using Weldalio.Interface;
 using Flight.Base;
 using Weldalio.Core;
 using Weldalio.Widgets.SeriesPacks;
-using Weldalio.Util.Colors;
-using Weldalio.Util.Resource;
 using Jalsavan.Sdk;
 using System.Linq;
 using Weldalio.Sdk;

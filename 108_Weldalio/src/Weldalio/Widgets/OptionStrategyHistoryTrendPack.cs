@@ -1,5 +1,4 @@
 using Weldalio.Interface;
-using Weldalio.SDK;
 using Flight.SDK;
 using GalvoLin;
 using GalvoLin.Abstractions;
@@ -17,14 +16,7 @@ using System.Threading;
 using Weldalio.Core.Protocols;
 using System.Collections;
 using Weldalio.Sdk.OptionStrategy;
-using Weldalio.Sdk.Protocols;
-using Weldalio.Sdk.Models;
-using Weldalio.Api.Quotes.Strategy;
-using Weldalio.BusinessModule;
-using Weldalio.Sdk.Objects;
 using Weldalio.Core.Extension;
-using Weldalio.ControlCenter.Adapter;
-using Weldalio.Util.Helpers;
 using Weldalio.Widgets.SeriesPacks;
 using static Jalsavan.Sdk.ThemeService;
 

@@ -14,17 +14,7 @@ using GalvoLin.Charting.Theming;
 
 using Weldalio.Core;
 using Weldalio.Core.Data;
-using Weldalio.Core.Config;
-using Weldalio.Core.IO;
-using Weldalio.Core.IO.Jobs;
-using Weldalio.Core.Localization;
-using Weldalio.Core.Extensions;
-using Weldalio.BusinessModule;
-using Weldalio.BusinessModule.Apis;
 using Weldalio.CompositeControl;
-using Weldalio.CompositeControl.Charting;
-using Weldalio.CompositeControl.Charting.Studies;
-using Weldalio.CompositeControl.Component;
 using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Interface;
 using Weldalio.Sdk.ModuleModel;

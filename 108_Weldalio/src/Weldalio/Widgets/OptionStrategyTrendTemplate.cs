@@ -3,7 +3,6 @@ using GalvoLin.Charting;
 using Weldalio.Core.Extension;
 using Weldalio.CompositeControl.Contorls;
 using Weldalio.Core;
-using Weldalio.Sdk.ConfigModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets.Templates;
@@ -14,7 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Interface;
 using Weldalio.CompositeControl.OptionControl;
-using Weldalio.Core.Util;
 using Weldalio.Api.Quotes;
 namespace Weldalio.Widgets
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Weldalio.Core;
-using Weldalio.Core.Enums;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 

@@ -1,5 +1,4 @@
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Core.Controls;
 
 namespace Weldalio.Widgets
 {

@@ -1,9 +1,6 @@
 using Weldalio.Api.Quotes.Cache;
-using Weldalio.Api.Quotes.Request;
 using Weldalio.Context;
 using Weldalio.Core;
-using Weldalio.Core.CacheInfo;
-using Weldalio.Core.CommonWidget;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;

@@ -1,4 +1,3 @@
-using Weldalio.Controls;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
@@ -13,13 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Weldalio.Sdk.Model;
-using Weldalio.Core.DataCenterClient;
-using Weldalio.Sdk.web_irrelevant_util;
-using Weldalio.DataVisualization.Info;
 using Weldalio.Core.Common;
-using Weldalio.DataVisualization.Common;
-using Weldalio.Sdk.web_templet_show;
 using Weldalio.UI.Controls;
 
 namespace Weldalio.Widgets

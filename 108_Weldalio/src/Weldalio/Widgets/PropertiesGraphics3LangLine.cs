@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 
-using Weldalio.ChartPackage;
 using Weldalio.Sdk;
 
 namespace  Weldalio.Widgets

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using Weldalio.ChartPackage;
 using Weldalio.Sdk;
 
 namespace  Weldalio.Widgets

@@ -1,4 +1,3 @@
-using Weldalio.Widgets.PythonClass;
 using System;
 using System.Collections.Generic;
 using System.Text;

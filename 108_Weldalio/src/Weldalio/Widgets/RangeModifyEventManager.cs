@@ -1,25 +1,12 @@
-using Weldalio.TickTrader.Core.Util;
 using System;
 using System.Windows;
-using Weldalio.Base.Base;
-using Weldalio.Core.Framework;
-using Weldalio.TickTrader.Core.Defines;
-using Weldalio.TickTrader.Core.EventUtil;
-using Weldalio.Core.Trans.Buss;
 using Weldalio.Core.DataModel;
 using Weldalio.Sdk.Util;
 
-using Weldalio.Widgets.UserControls;
-using Weldalio.Interface.Entity;
 using Flight.Sdk.BusinessModel;
-using Weldalio.Core.Quote.Core;
 
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Base.DataModel;
-using Weldalio.Parameters.BusinessType;
 using Unity;
-using Weldalio.Base.Common;
-using Weldalio.WPF.Base.Message;
 
 namespace Weldalio.Widgets
 {

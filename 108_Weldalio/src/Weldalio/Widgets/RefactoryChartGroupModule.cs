@@ -3,11 +3,7 @@ using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.DataVisualization;
 using Weldalio.DataVisualization.Component;
-using Weldalio.DataVisualization.EchartsHelps;
-using Weldalio.DataVisualization.Indicator;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.ModuleModel.Event;
-using Weldalio.Sdk.MyWealth;
 
 namespace Weldalio.Widgets
 {

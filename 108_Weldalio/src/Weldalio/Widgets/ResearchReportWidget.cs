@@ -19,7 +19,6 @@ using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.WebIntegration.CefBrowser;
 using System.Reflection;
 
 namespace Weldalio.Widgets

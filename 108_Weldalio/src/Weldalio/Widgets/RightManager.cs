@@ -1,7 +1,6 @@
 using System.IO;
 using System.Xml;
 using System;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.Core;
 
 

@@ -3,7 +3,6 @@ using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Table;
-using Weldalio.Table.InternalModule.ViewStrategy.Interface;
 using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using System;

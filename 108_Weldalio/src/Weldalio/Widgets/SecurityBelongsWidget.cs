@@ -4,14 +4,8 @@ using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
-using Weldalio.Model;
-using Weldalio.Portal;
 using Weldalio.Sdk;
-using Weldalio.Sdk.BuySellLocalApi;
-using Weldalio.Sdk.Data;
-using Weldalio.Sdk.InWeldalioWebApi;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.UIComponent;
 using Weldalio.Sdk.Util;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
@@ -31,7 +25,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Context;
-using Weldalio.Core.Protocols.Consts;
 using System.Threading.Tasks;
 
 namespace Weldalio.Widgets

@@ -2,7 +2,6 @@ using System;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 using Weldalio.Context;
-using Weldalio.Api.Datalogic;
 using Weldalio.Sdk;
 using DataRepository;
 using System.Windows.Controls;

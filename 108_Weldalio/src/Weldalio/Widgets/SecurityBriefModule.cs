@@ -1,8 +1,6 @@
-using Weldalio.Sdk.Const;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Context;
 using Weldalio.Core;
-using Weldalio.Api.Datalogic;
 using Weldalio.Sdk;
 using DataRepository;
 using System.Windows;

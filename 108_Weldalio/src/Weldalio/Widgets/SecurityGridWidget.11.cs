@@ -29,7 +29,6 @@ using Weldalio.Sdk.Interface;
 using Weldalio.Sdk.Plugin;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Common;
-using Weldalio.Core.Notify;
 using Weldalio.Core.Extension;
 
 using Weldalio.UI;

@@ -19,34 +19,20 @@ using Weldalio.Core.DataModel;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Settings;
 using Weldalio.Context;
 using Weldalio.Context.Interface;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Event;
 using Weldalio.Sdk.Interface;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.OEM;
 using Weldalio.Sdk.Plugin;
-using Weldalio.Sdk.RedisCache;
-using Weldalio.Sdk.Repository;
-using Weldalio.Sdk.Settings;
-using Weldalio.Sdk.SettingsHelper;
 using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.Util;
-using Weldalio.Util.Log;
-using Weldalio.Util.Repository;
-using Weldalio.Util.Settings;
-using Weldalio.Core.Common.ConfigOption;
 using static Weldalio.Sdk.NewProtocol;
-using Weldalio.Sdk.Controls.DataGrid;
-using Weldalio.Sdk.SettingsHelper.SecurityGridCustumize;
-using Weldalio.DataModel.Constant;
 
 namespace Weldalio.Widgets
 {

@@ -18,23 +18,17 @@ using Weldalio.Context.Interface;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.DataModel.Business;
-using Weldalio.Enum.TechAnalysis;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Interface;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Plugin;
 using Weldalio.Sdk.Util;
-using Weldalio.Security.Interface;
-using Weldalio.Security.DataModel;
 using Weldalio.Table.BaseModel;
-using Weldalio.LayoutManager.SecurityGrid;
-using Weldalio.Sdk.TableConfig;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.Core.Protocols;
 using Weldalio.Resource.Cursors;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.Sdk.Handler.NewsHandlers;
 using Weldalio.Sdk.StockWarn;
 
 namespace Weldalio.Widgets

@@ -9,7 +9,6 @@ namespace Weldalio.Widgets
     using System.Windows.Input;
     using System.Windows.Media;
     using System.Windows.Threading;
-    using Weldalio.Api.hq;
     using Weldalio.Core;
     using Weldalio.Core.Protocols;
     using Weldalio.Sdk;
@@ -24,7 +23,6 @@ namespace Weldalio.Widgets
     using FontFamily = System.Windows.Media.FontFamily;
     using Timer = System.Timers.Timer;
     using Weldalio.Sdk.Controls;
-    using Weldalio.Sdk.DataModel;
     using static Dm2poinformation;
     using Weldalio.DataModel.Business;
 

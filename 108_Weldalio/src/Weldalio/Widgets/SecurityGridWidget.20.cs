@@ -8,8 +8,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Config;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Data;
-using Weldalio.Sdk.IAccessors;
 using Weldalio.Sdk.Interface;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Plugin;

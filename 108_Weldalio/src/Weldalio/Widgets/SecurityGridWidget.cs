@@ -8,11 +8,9 @@ using System.Collections;
 
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.CommonControl;
 using Weldalio.Sdk.Util;
 using System.Linq;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.ExControl;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Interface;
 using Weldalio.Sdk.Plugin;
@@ -27,7 +25,6 @@ using Weldalio.Table.BaseModel;
 using Weldalio.Resource.Cursors;
 using Weldalio.Sdk.ApmReport;
 using System.Windows.Threading;
-using Weldalio.Sdk.ModuleModel.ExectueModel;
 using Weldalio.Context.Interface.MCP;
 using System.Text.Json.Nodes;
 

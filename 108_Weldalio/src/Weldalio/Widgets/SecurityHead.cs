@@ -8,7 +8,6 @@ using Weldalio.Core;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk;
 using Weldalio.Sdk.@base;
-using Weldalio.Sdk.DataVisualization;
 using System.Windows.Controls.Primitives;
 using Weldalio.Sdk.@global;
 using Weldalio.UI.Controls;
@@ -18,7 +17,6 @@ using DataVisualization.CommonPopupToolTip;
 using System.Security.AccessControl;
 using System.Timers;
 using Weldalio.EventAggragetor;
-using Weldalio.EventAggragetor.Messages.BidAskMessage;
 
 namespace Weldalio.Widgets
 {

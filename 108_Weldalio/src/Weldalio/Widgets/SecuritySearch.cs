@@ -4,7 +4,6 @@ using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using static Weldalio.DataModel.Business.Blocks;
-using Weldalio.DataModel.Core;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

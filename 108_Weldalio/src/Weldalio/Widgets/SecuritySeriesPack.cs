@@ -20,7 +20,6 @@ namespace Weldalio.Widgets
     using Weldalio.Sdk.Internals;
     using Weldalio.Sdk.ModuleModel;
     using Weldalio.Sdk.Misc;
-    using Weldalio.Sdk.Modules;
     using Weldalio.UI;
     using Weldalio.UI.Controls;
     using Weldalio.UI.Theming;

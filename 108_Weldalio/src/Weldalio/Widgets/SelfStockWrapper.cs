@@ -9,7 +9,6 @@ namespace Weldalio.Widgets
     using Weldalio.Sdk;
     using Weldalio.Sdk.Config;
     using Weldalio.Sdk.Internals;
-    using Weldalio.Sdk.NewProtocol;
     using Weldalio.Sdk.TradeData;
     using Weldalio.Table;
 

@@ -17,7 +17,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.AutoImportWatchList;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
-using Weldalio.SimpleCharting;
 using System.Windows.Threading;
 using Weldalio.Sdk.Apm;
 using Weldalio.DataModel.Business;

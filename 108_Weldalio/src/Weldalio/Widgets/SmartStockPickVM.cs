@@ -41,8 +41,6 @@ using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Reponse;
 using Weldalio.DataVisualization;
 using Weldalio.LayoutManager.Layout;
-using Weldalio.Context.Interface.Manager.Interface;
-using Weldalio.Layout.BaseModel;
 using Model.Sort;
 using System.Windows.Controls;
 using Weldalio.Api.Quotes;

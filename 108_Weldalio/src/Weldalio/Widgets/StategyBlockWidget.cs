@@ -11,16 +11,11 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.Core.Interfaces;
 using Weldalio.Table;
-using Weldalio.Table.Interface;
 using Weldalio.UI.Controls;
 using Weldalio.Api.Quotes;
 using Weldalio.DataModel.Business;
-using Weldalio.Core.Extensions;
-using Weldalio.Core.Sdk;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Core.QuoteModel;
 using Weldalio.Sdk.Biz.MainMarket;
-using Weldalio.Sdk.Subscription;
 using System.Windows.Media.Effects;
 using System.Windows.Media;
 

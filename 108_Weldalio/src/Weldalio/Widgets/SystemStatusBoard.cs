@@ -11,7 +11,6 @@ using System.Linq;
 using Weldalio.Core;
 using System.Threading.Tasks;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.QuoteLib;
 
 namespace Weldalio.Widgets
 {

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Controls;
 

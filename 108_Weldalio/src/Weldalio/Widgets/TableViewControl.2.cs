@@ -1,7 +1,6 @@
 using Weldalio.Widgets.NewElfKeyBoard;
 using System;
 using System.Linq;
-using Weldalio.MoniterClient;
 using Weldalio.Core;
 using Weldalio.Sdk.ModuleModel;
 using System.Xml.Serialization;
@@ -13,7 +12,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
-using Weldalio.ContextInterface.SecurityBaseContext;
 using Timer = System.Timers.Timer;
 using System.Threading;
 

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Sdk.MyWealth;
 using Weldalio.Widgets.NewElfKeyBoard;
 using System.Windows;
 

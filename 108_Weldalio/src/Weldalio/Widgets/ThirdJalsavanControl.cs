@@ -1,10 +1,6 @@
-using Weldalio.Base.Session;
-using Weldalio.CommonControl;
 using Weldalio.Context;
 using Weldalio.Core;
-using Weldalio.Core.Util;
 using Weldalio.DataModel.Business;
-using Weldalio.Proxy;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Util;

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Wizard.DataSample;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Windows;

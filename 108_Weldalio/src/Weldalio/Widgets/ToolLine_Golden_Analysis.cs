@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
-using Weldalio.Server;
 using Weldalio.Core;
 using Weldalio.Sdk.Tip;
 

@@ -16,13 +16,11 @@ using System.Windows.Threading;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using System.Threading;
-using Weldalio.Util.Serialization;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Api.Quotes;
 using Weldalio.UI.Controls;
 using Weldalio.Table.BaseModel;
-using Weldalio.Sdk.RPCProtocol;
 using System.Text.Json;
 namespace Weldalio.Widgets
 {

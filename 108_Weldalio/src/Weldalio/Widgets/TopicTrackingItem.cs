@@ -15,7 +15,6 @@ using Weldalio.Api.Quotes;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using System.Windows.Input;
-using Weldalio.Service.KeyboardElf.Interactive;
 using Weldalio.Table.BaseModel;
 
 namespace Weldalio.Widgets

@@ -11,7 +11,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk;
-using Weldalio.Sdk.UI.Widgets.Control.Extend;
 using Weldalio.UI;
 using Newtonsoft.Json.Linq;
 

@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Trade;
-using Weldalio.Widgets.Extensions;
 using Microsoft.Expression.Drawing.Core;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using Weldalio.DataVisualization;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Time;
 using Weldalio.UI;
 using ICSharpCode.AvalonEdit.Document;
 using System;

@@ -1,12 +1,8 @@
 using Weldalio.Core;
-using Weldalio.Core.CBData;
-using Weldalio.Core.CommonWrapper;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
-using Weldalio.Quotes;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Misc.formulas;
 using Weldalio.UI;
 using Weldalio.UI.Theming;
 using Weldalio.Widgets;
@@ -21,7 +17,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Quotes.Data;  
 using System.Threading;
 namespace Weldalio.Widgets
 {

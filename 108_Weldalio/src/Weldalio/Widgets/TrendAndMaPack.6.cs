@@ -4,12 +4,10 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Tip;
 using Weldalio.UI;
 using Weldalio.DataVisualization;
-using Weldalio.Sdk.Utils;
 using System.Collections.Generic;
 using System;
 using System.Threading.Tasks;
 using System.Linq;
-using Weldalio.Sdk.NewProtocol;
 using System.Collections.Concurrent;
 
 namespace Weldalio.Widgets

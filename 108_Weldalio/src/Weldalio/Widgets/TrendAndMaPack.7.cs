@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Weldalio.UI;
-using Weldalio.Sdk.Attributes;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.ViewModel;
 

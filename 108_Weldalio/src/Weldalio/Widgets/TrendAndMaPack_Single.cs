@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization.Component;
-using Weldalio.DataVisualization.Model;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using System;

@@ -12,8 +12,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.Core.Extension;
-using Weldalio.Sdk.SettingsModel;
-using Weldalio.Sdk.KLineModel;
 
 namespace Weldalio.Widgets
 {

@@ -1,4 +1,3 @@
-using Weldalio.Base.Quote;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
-using Weldalio.Domain;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI;

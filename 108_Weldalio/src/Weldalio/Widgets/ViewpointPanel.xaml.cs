@@ -4,8 +4,6 @@ using Weldalio.Plugin.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.Misc.DataApi.Quotes;
-using Weldalio.Sdk.WebIntegration.CefBrowser;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;

@@ -1,4 +1,3 @@
-using Weldalio.Base.Quote;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization.Component;

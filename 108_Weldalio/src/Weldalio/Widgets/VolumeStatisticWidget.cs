@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
-using Weldalio.Core.BratenorUtility;
 using Weldalio.Core.Data;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
@@ -8,7 +7,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using protocols = Weldalio.Sdk.NewProtocol;
-using Weldalio.Sdk.Service.BusinessLogic;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;

@@ -1,18 +1,10 @@
 using Weldalio.Sdk.Common;
-using Weldalio.Sdk.DataProvider;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.ViewerMessage;
-using Weldalio.Widgets.HTML;
-using Weldalio.Widgets.Interfaces;
-using Weldalio.Widgets.Optimize;
-using Weldalio.Widgets.QuoteOrgin;
 using Weldalio.Widgets.WatchAssist;
-using Weldalio.Widgets.ModuleSetting;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Security;
-using Weldalio.Widgets.HistoryBase;
 
 namespace Weldalio.Widgets
 {

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using Weldalio.Common.Utility;
 using Weldalio.Core;
 using Weldalio.Core.Common;
 using Weldalio.Core.DataModel;
@@ -14,7 +13,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using static Weldalio.UI.Theme;
-using Weldalio.Widget;
 using Weldalio.Widgets.WatchAssist;
 using Newtonsoft.Json;
 

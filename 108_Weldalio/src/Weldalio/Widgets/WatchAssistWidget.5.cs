@@ -4,12 +4,9 @@ using System.Windows;
 using MultiLanguageConvertor;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Subscriber;
 using System.Linq;
 using Weldalio.Widgets.WatchAssist;
-using Weldalio.Sdk.Context;
 using Weldalio.Sdk.Apm;
-using Weldalio.Sdk.SettingWindows.WatchSetings;
 using Weldalio.Core.Protocols;
 
 namespace Weldalio.Widgets

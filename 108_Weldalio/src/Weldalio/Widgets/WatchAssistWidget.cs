@@ -1,16 +1,12 @@
 using Weldalio;
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.WeldalioComponets;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.SelfStockExtention;
 using Weldalio.Sdk.Tip;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.Web.ViewModel;
 using Weldalio.Widgets.WatchAssist;
-using Weldalio.Widgets.WatchAssist.FiltrateStocks;
 using IronPython.Hosting;
 using System;
 using System.Collections;

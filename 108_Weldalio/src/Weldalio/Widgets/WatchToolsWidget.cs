@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Core.Extension;
-using Weldalio.Core.Utils;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

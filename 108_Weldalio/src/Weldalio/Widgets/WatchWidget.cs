@@ -1,10 +1,7 @@
 using Weldalio.Api.Quotes;
 using Weldalio.Context;
 using Weldalio.Core;
-using Weldalio.Core.DataCenterServiceReference;
-using Weldalio.Core.NewProtocol;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Skins;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows;

@@ -1,6 +1,5 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Gui;
 
 namespace Weldalio.Widgets
 {

@@ -7,7 +7,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.Core.Markets.Extension;
 using Weldalio.Sdk;
 using System;
 using System.Collections.Generic;

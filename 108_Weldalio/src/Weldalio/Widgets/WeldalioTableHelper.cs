@@ -9,7 +9,6 @@ using Weldalio.Sdk.StockWarn;
 using Weldalio.Sdk.Util;
 using Weldalio.Table;
 using Weldalio.Table.Core.Rendering.Engine.Pool;
-using Weldalio.Table.InternalModule.ViewStrategy.Interface;
 using Weldalio.Util;
 using Weldalio.Widgets.WeldalioTableNuget.CommandFunctions;
 using Weldalio.Widgets.WeldalioTableNuget.WeldalioTableAdapter.MouseEvent;

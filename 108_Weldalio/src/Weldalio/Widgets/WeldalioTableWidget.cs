@@ -26,7 +26,6 @@ using Newtonsoft.Json;
 using ICustomBusinessCast = Weldalio.Sdk.Plugin.ICustomBusinessCast;
 
 using WeldalioLayout;
-using Weldalio.Sdk.ModuleModel.Enums;
 using Weldalio.Sdk.Controls;
 using System.Linq.Expressions;
 using Weldalio.Sdk.StockWarn;

@@ -16,16 +16,11 @@ using Weldalio.Core.Common;
 using System.Collections.ObjectModel;
 using Weldalio.Table.BaseModel;
 using System.Windows.Threading;
-using Weldalio.Table.iWencai;
 using Weldalio.Sdk;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
-using Weldalio.Core.DataModel.Interface;
 using Weldalio.Table;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Attach;
-using Weldalio.Sdk.Utils;
-using Weldalio.Dll.Wrapper;
-using Weldalio.SmartStockPick;
 
 namespace Weldalio.Widgets
 {

@@ -8,10 +8,7 @@ using Weldalio.UI.Controls;
 using System.Net.Http;
 using Newtonsoft.Json;
 using Weldalio.Core.Interfaces;
-using Weldalio.Core.Layout;
-using Weldalio.Core.ModuleModel;
 using Weldalio.Core;
-using Weldalio.Core.Layout.IndustryConcept;
 namespace Weldalio.Widgets
 {
     /// <summary>

@@ -22,7 +22,6 @@ using Weldalio.Core.Common;
 using System.Text.RegularExpressions;
 using Weldalio.Sdk.ModuleModel;
 using System.Globalization;
-using Weldalio.Sdk.Standard;
 
 namespace Weldalio.Widgets
 {

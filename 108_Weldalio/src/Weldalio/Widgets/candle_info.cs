@@ -5,7 +5,6 @@ using System.Windows;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Widgets;
-using Weldalio.Sdk.Htp;
 using Weldalio.Sdk.Misc;
 
 namespace Weldalio.Widgets

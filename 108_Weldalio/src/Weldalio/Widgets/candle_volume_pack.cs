@@ -9,7 +9,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI;
-using Weldalio.Sdk.NewProtocol.DataCenter;
 using Weldalio.Core;
 
 namespace Weldalio.Widgets

@@ -4,15 +4,8 @@ using Microsoft.Expression.Drawing;
 using Microsoft.Expression.Shapes;
 using Microsoft.Win32;
 using Weldalio.Core;
-using Weldalio.DataVisualization.Common;
 using Weldalio.DataVisualization.Component;
-using Weldalio.DataVisualization.Controls;
-using Weldalio.DataVisualization.Enums;
-using Weldalio.DataVisualization.Indicators;
-using Weldalio.DataVisualization.Info;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.Script;
-using Weldalio.Controls;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
 

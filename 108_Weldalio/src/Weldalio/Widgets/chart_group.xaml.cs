@@ -11,19 +11,13 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk.ModuleModel;
 using ZLParams;
 using ZLParams.Datas.ArgsData;
-using Weldalio.UIToolKit;
 using System.IO.Compression;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Globalization;
-using Weldalio.Core.Globalization;
 using System.Windows.Controls.Primitives;
-using Weldalio.Sdk.Chart.Models;
 using ZLParams.Entity;
 using static Weldalio.Sdk.NewProtocol;
 using System.Net.Http;
-using Weldalio.UIToolKit.Dialogs;
 using Microsoft.Win32;
-using Weldalio.Sdk.Chart.View;
 using Weldalio.UI.Controls;
 namespace Weldalio.Widgets
 {

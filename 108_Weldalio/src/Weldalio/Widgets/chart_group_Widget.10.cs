@@ -6,13 +6,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
-using Weldalio.Sdk.Charting;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Sdk.ModuleModel;
 using i_control_index_grid = Weldalio.Sdk.i_control_index_grid;
 using Weldalio.Sdk;
-using Weldalio.Core.Widget;
 using Microsoft.Win32;
 using Weldalio.UI.Controls;
 

@@ -2,13 +2,10 @@ using Weldalio.UI;
 namespace Weldalio.Widgets
 {
 	using ICSharpCode.AvalonEdit;
-	using Weldalio.Scripting;
 	using Weldalio.Sdk;
 	using Weldalio.Sdk.Controls;
 	using Weldalio.Sdk.Misc;
 	using Weldalio.Sdk.ModuleModel;
-	using Weldalio.Sdk.NewProtocol;
-	using Weldalio.Sdk.NewProtocol.Server_Packets;
 	using Weldalio.Widgets;
 	using IronPython.Runtime.Types;
 	using Microsoft.Scripting.Hosting;

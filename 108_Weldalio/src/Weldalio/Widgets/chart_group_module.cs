@@ -4,10 +4,6 @@ namespace Weldalio.Widgets
 	using System.Windows.Controls;
 	using Weldalio.Sdk.ModuleModel;
 	using Weldalio.Sdk;
-	using Weldalio.Widgets.ChartWidgetFn;
-	using Weldalio.Widgets.Characting.Indicator;
 	using Weldalio.Core;
 	using Weldalio.DataVisualization;
-	using Weldalio.Windows.Controls;
-	using Weldalio.Widgets.ChartingSdkFn;
 }

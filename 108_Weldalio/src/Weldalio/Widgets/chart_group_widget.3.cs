@@ -15,10 +15,7 @@ using System.Threading.Tasks;
 
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Extensions;
 using Weldalio.Core;
-using Weldalio.Sdk.Types;
-using Weldalio.Core.OrderTypes;
 using Weldalio.Sdk.Controls;
 
 using Microsoft.Scripting;

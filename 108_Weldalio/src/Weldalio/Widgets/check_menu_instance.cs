@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using Weldalio.Sdk;
-using Weldalio.Sdk.SubscriptionModel;
 using System.Windows;
 using System.Windows.Threading;
 using Weldalio.Api.Quotes;

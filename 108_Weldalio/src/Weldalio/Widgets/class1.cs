@@ -1,5 +1,4 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.EventSource;
 using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.Widgets

@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Core.Common;
-using Weldalio.Core.Framework;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.Widgets;

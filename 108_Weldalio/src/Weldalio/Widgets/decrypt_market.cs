@@ -8,7 +8,6 @@ using System.Runtime.InteropServices;
 using Weldalio.Sdk;
 using Weldalio.Context.Misc;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.WebIntegration.CefBrowser;
 using System.Windows.Input;
 using System.Windows.Media;
 

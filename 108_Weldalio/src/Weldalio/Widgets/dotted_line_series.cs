@@ -3,7 +3,6 @@ namespace Weldalio.Widgets
     using System;
     using System.Windows;
     using System.Windows.Media;
-    using Weldalio.Sdk.NewProtocol;
     using Weldalio.UI;
     using Weldalio.UI.Controls;
 

@@ -18,7 +18,6 @@ using System.Xml;
 using Weldalio;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.DataVisualization.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;

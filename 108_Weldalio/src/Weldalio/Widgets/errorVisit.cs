@@ -10,7 +10,6 @@ using Weldalio.Core.Common;
 using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using Weldalio.Sdk;
-using Weldalio.Sdk.DataStructureService;
 using Weldalio.Context;
 using Weldalio.Context.Interface;
 
@@ -20,8 +19,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Apm;
 using System.Windows;
 using Weldalio.Core.DataModel;
-using Weldalio.Sdk.UIMenu;
-using Weldalio.Sdk.DynamicResources;
 
 namespace Weldalio.Widgets
 {

@@ -5,7 +5,6 @@ using Weldalio.Core.DataModel;
 using Weldalio.Sdk;
 using System.Collections.Generic;
 using Weldalio.Core.Protocols;
-using Weldalio.Sdk.conversion;
 
 namespace Weldalio.Widgets
 {

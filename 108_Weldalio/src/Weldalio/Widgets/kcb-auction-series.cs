@@ -5,7 +5,6 @@ namespace Weldalio.Widgets
     using System.Linq;
     using System.Windows;
     using System.Windows.Media;
-    using Weldalio.Sdk.NewProtocol;
     using Weldalio.UI;
 
     public class kcb_auction_series_data : ISeriesData

@@ -1,7 +1,5 @@
-using Weldalio.Analyzers;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.StockAPIForC;
 using Weldalio.UI;
 using System;
 using System.Collections.Generic;

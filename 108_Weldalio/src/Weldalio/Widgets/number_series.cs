@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
-using Weldalio.Analyzers;
 
 namespace Weldalio.Widgets
 {

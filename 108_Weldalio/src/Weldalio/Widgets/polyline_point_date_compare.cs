@@ -2,18 +2,12 @@ using System.Collections.Generic;
 using Weldalio.DataVisualization;
 using Weldalio.Sdk;
 using Weldalio.Core;
-using Weldalio.Sdk.Select;
-using Weldalio.Widgets.BTS;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows;
 using Weldalio.UI;
 using Weldalio.Widgets;
-using Weldalio.Widgets.ChartWidgetFn;
 using System.Windows.Threading;
 using System.Security.Cryptography;
-using Weldalio.Widgets.ChartingSdkFn.Design;
-using Weldalio.Widgets.ChartingSdkFn.UcControls.ImageQuote.Model.Add;
-using Weldalio.Remoting;
 
 namespace Weldalio.Widgets
 {

@@ -1,9 +1,7 @@
 using Weldalio.Core;
 using Weldalio.Core.Common;
-using Weldalio.Core.DataModel.Data;
 using Weldalio.EventAggragetor;
 using Weldalio.Sdk;
-using Weldalio.Sdk.ModuleActions;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;

@@ -23,7 +23,6 @@ using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Field = Weldalio.Core.Field;
-using Weldalio.Sdk.Biz.Block;
 
 namespace Weldalio.Widgets
 {

@@ -1,7 +1,6 @@
 using Weldalio.Sdk;
 using Weldalio.Context.Misc;
 using Weldalio.Core;
-using Weldalio.Security;
 using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;

@@ -4,7 +4,6 @@ using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Nano;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Business;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Core.Util;
 using Weldalio.Sdk;
 using System.Windows.Shapes;
 using System.Windows.Documents;
@@ -11,17 +10,14 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Sdk.Controls;
 using Weldalio.MarketData;
-using Weldalio.Core.Temporal;
 using System.Windows.Interactivity;
 using Weldalio.UI.Controls;
 using static Weldalio.Sdk.WeldalioBratenor;
 using System.Windows.Input;
-using Weldalio.Sdk.Temporal;
 using System.Linq.Expressions;
 using Weldalio.Nano;
 using Battlefield.Engine;
 using Weldalio.Widgets;
-using Weldalio.Sdk.SkinProject;
 using Weldalio.UI;
 
 namespace Battlefield.Standard.Widgets

@@ -15,16 +15,11 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System.Windows.Shapes;
 using System.Timers;
-using Weldalio.Sdk.Protocol;
-using Weldalio.Sdk.Adapter;
-using Weldalio.Sdk.Protocol.AtradeAPI;
 using Weldalio.Core.Protocols;
-using Weldalio.Sdk.Widgets;
 using Weldalio.Widgets;
 using Order = Weldalio.Sdk.Protocol.Order;
 using System.Threading.Tasks;
 using System.Windows.Threading;
-using Weldalio.Sdk.ExportImport;
 
 namespace Battlefield.Standard.Widgets
 {

@@ -4,7 +4,6 @@ using System.Xml.Linq;
 using Battlefield.Engine;
 using Battlefield.Engine.Controls;
 using Weldalio.Core;
-using Weldalio.Engine.Broker;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Xml.Linq;
 using Battlefield.Engine;
 using Weldalio.Core;
-using Weldalio.Engine.Broker;
 using Weldalio.UI.Controls;
 
 namespace Battlefield.Standard.Widgets

@@ -2,7 +2,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using Weldalio.Core;
-using Weldalio.Engine.Broker;
 using Weldalio.UI;
 
 namespace Battlefield.Standard.Widgets

@@ -1,19 +1,12 @@
 using Battlefield.Engine;
 using Weldalio.Core;
-using Weldalio.Core.Blocks;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Nano;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Standard;
-using Weldalio.Standard.coach;
-using Weldalio.Standard.Configures;
-using Weldalio.Standard.QA;
-using Weldalio.Standard.Util;
 using Weldalio.UI;
-using Weldalio.Sdk.BlockSelector;
 using Weldalio.UI.Controls;
 using System;
 using System.Collections.Concurrent;
@@ -32,7 +25,6 @@ using Battlefield.Standard.Widgets.SecurityGrid;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using System.Runtime.CompilerServices;
-using Weldalio.Sdk.BlockStock;
 
 namespace Battlefield.Standard.Widgets
 {

@@ -9,8 +9,6 @@ using Battlefield.Engine;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Data;
-using Weldalio.Sdk.Data.HistoryData;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;

@@ -12,12 +12,10 @@ using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Nano;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Compatible;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Extension;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
-using Weldalio.Utilities;
 
 namespace Battlefield.Standard.Widgets
 {

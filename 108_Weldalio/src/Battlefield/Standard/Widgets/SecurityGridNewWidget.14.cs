@@ -4,8 +4,6 @@ using Battlefield.Standard.DialogWindows;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Settings;
-using Weldalio.Core.Settings.ModuleModel;
 using Weldalio.Nano;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;

@@ -5,8 +5,6 @@ using System.Windows.Controls.Primitives;
 using System.Xml.Serialization;
 using Battlefield.Engine;
 using Weldalio.Core;
-using Weldalio.Core.Logging;
-using Weldalio.Engine.Broker;
 using Weldalio.Nano;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
@@ -14,8 +12,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Microsoft.Scripting.Runtime;
-using Weldalio.Sdk.StockPoolDataSource;
-using Weldalio.Sdk.HealthCheck;
 
 namespace Battlefield.Standard.Widgets
 {

@@ -21,7 +21,6 @@ using Weldalio.Widgets;
 using RelatedQuotationDefinition = Weldalio.Sdk.ModuleModel.RelatedQuotationDefinition;
 using Block = Weldalio.Core.Block;
 using Label = System.Windows.Controls.Label;
-using Weldalio.Widgets.built_in_control;
 
 namespace Battlefield.Standard.Widgets
 {

@@ -12,7 +12,6 @@ using System.Web;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Settings;
 using Weldalio.UI;
 
 using Weldalio.Sdk;

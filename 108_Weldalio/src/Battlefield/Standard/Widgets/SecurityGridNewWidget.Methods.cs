@@ -4,7 +4,6 @@ using Weldalio.Core;
 using Weldalio.Nano;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.HotPage;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets;

@@ -12,7 +12,6 @@ using Battlefield.Standard.Deliver;
 using Weldalio;
 using Weldalio.Nano;
 using Weldalio.Core;
-using Weldalio.Engine;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Widgets;
@@ -20,8 +19,6 @@ using Weldalio.Sdk.Controls;
 using KeyboardElf;
 using Microsoft.Scripting;
 using Battlefield.Engine;
-using Weldalio.Standard.Widgets;
-using Weldalio.Visualization.Controls.SpreadSheet;
 using Weldalio.Sdk.WebIntegration;
 using System.Threading;
 using System.Windows.Interop;
@@ -30,8 +27,6 @@ using Battlefield.Standard.Widgets;
 using Weldalio.UI;
 using IronPython.Modules;
 using System.Windows.Threading;
-using Weldalio.Standard.Widgets.Font;
-using Weldalio.Standard.Widgets.Converter;
 
 namespace Battlefield.Standard.Widgets
 {

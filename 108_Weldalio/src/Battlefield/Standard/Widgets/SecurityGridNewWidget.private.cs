@@ -10,7 +10,6 @@ using Weldalio.Core.Extension;
 using System.Windows.Media;
 using System.Windows.Input;
 using Weldalio.Sdk;
-using Weldalio.Sdk.NewProtocol;
 using System.Windows;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Controls.Primitives;

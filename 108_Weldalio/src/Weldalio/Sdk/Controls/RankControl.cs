@@ -1,5 +1,4 @@
 using Weldalio.Api.Quotes;
-using Weldalio.Api.Quotes.Push;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Extension;

@@ -1,23 +1,17 @@
 using Weldalio.Core;
-using Weldalio.Core.CodeToolkit;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Datas;
-using Weldalio.Sdk.NewProtocol.Services;
 using Weldalio.Table.BaseModel;
 using System.Collections.Generic;
 using System.Linq;
 using System;
 using System.Threading.Tasks;
-using Weldalio.Widgets.Business;
 using Weldalio.DataModel.Business;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
-using Weldalio.Core.Datas;
-using Weldalio.Core.Booster.Logging;
 using Weldalio.Sdk.Config;
-using Weldalio.Core.Interfaces.Interface.Repository;
 
 namespace Weldalio.Table.Bussiness
 {

@@ -1,10 +1,8 @@
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
-using Weldalio.Nano.Utilities;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.Widgets.args;
 using GalvoLin;
 using GalvoLin.Abstractions;
 using System;

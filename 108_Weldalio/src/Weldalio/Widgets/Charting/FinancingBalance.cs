@@ -13,7 +13,6 @@ using Weldalio.Widgets.SeriesPacks;
 using System;
 using GalvoLin.Interactions;
 using Weldalio.Context;
-using Weldalio.Sdk.ViewModel.Data;
 
 namespace Weldalio.Widgets.Charting
 {

@@ -13,7 +13,6 @@ using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using System.Collections.Generic;
 using System.Windows;
-using Weldalio.Sdk.ViewModel.Data;
 
 namespace Weldalio.Widgets.Charting
 {

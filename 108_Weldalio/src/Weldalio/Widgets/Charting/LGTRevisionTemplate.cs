@@ -1,8 +1,5 @@
 using DrawLineTempCommon;
 using Weldalio.Core.Interfaces;
-using Weldalio.Core.Logging;
-using Weldalio.Core.Reflection;
-using Weldalio.Core.Trade;
 using Weldalio.DataModel;
 using Weldalio.LayoutManager;
 using Weldalio.LayoutManager.Interface;

@@ -12,7 +12,6 @@ using GalvoLin.Abstractions;
 using GalvoLin.Charting;
 using Weldalio.Widgets.Templates;
 using Weldalio.Sdk;
-using Weldalio.Widgets.Core;
 
 namespace Weldalio.Widgets.Charting
 {

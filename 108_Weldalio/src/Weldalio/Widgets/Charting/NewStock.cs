@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Weldalio.Context;
 using Weldalio.Core;
-using Weldalio.DataVisualization.Charting;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.Widgets.Analysis.Piplines;
@@ -11,7 +10,6 @@ using GalvoLin;
 using GalvoLin.Abstractions;
 using GalvoLin.Charting;
 using Weldalio.Widgets.Templates;
-using Weldalio.Widgets.Core;
 
 namespace Weldalio.Widgets.Charting
 {

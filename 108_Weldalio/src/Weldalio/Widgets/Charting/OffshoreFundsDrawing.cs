@@ -20,7 +20,6 @@ using System.Windows.Controls;
 using System.Xml;
 using Weldalio.Widgets.Analysis.Piplines;
 using System.Windows.Media;
-using Weldalio.Data;
 
 namespace Weldalio.Widgets.Charting
 {

@@ -4,7 +4,6 @@ using GalvoLin.Abstractions;
 using GalvoLin.Charting;
 using System.Windows.Controls;
 using System.Windows;
-using Weldalio.Sdk.CustomControls;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets.Templates;
 

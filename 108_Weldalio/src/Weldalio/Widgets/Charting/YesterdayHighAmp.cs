@@ -1,5 +1,4 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.Quotation;
 using GalvoLin.Charting;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.Quotation.Fenbi;
 using GalvoLin;
 using GalvoLin.Charting;
 using GalvoLin.Converts;

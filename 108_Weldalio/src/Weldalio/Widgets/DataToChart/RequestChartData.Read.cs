@@ -1,13 +1,11 @@
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.MD;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Biz.Request;
 using Weldalio.Sdk.DataToChart;
-using Weldalio.Sdk.Parser.HangYeFenLei;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Table.BaseModel;
 using Newtonsoft.Json;

@@ -1,6 +1,5 @@
 using DataVisualization.Component;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Delegate;
 using Weldalio.Sdk.LineUp;
 using Weldalio.UI;
 using Weldalio.Util;

@@ -8,7 +8,6 @@ using Weldalio.Sdk.LineUp;
 using Weldalio.Sdk.ModuleModel;
 using System.Collections.ObjectModel;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Delegate;
 using System.Windows;
 using System.Linq;
 

@@ -11,7 +11,6 @@ using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
-using Weldalio.Sdk.GridDataModel;
 using Weldalio.Sdk.LineUp;
 using Weldalio.Util;
 

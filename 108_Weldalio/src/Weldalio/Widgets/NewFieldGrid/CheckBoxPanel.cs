@@ -1,4 +1,3 @@
-using Weldalio.Sdk.Helpers;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

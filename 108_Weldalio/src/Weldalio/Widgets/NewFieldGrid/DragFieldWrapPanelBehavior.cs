@@ -1,4 +1,3 @@
-using Weldalio.Sdk.Helpers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

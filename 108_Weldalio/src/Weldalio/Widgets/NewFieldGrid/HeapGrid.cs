@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Core.Common;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Extension.FieldValueExtension;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;

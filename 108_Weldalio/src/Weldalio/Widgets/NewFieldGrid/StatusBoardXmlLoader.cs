@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -2,7 +2,6 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Media;
 using Weldalio.Core;
-using Weldalio.Interface.PaintGridInterface;
 using Weldalio.UI;
 
 namespace Weldalio.Widgets.NewSecurityGrid

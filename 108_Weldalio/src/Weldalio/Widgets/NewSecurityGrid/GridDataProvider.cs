@@ -2,7 +2,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Windows;
 using Weldalio.Core;
-using Weldalio.Interface.PaintGridInterface;
 using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.Widgets.NewSecurityGrid

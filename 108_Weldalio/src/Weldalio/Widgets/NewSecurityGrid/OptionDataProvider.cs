@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows.Media;
 using Weldalio.Core;
-using Weldalio.Interface.PaintGridInterface;
 using Weldalio.UI;
 
 namespace Weldalio.Widgets.NewSecurityGrid

@@ -1,17 +1,13 @@
 using Weldalio.Api.Quotes;
-using Weldalio.Base.Widgets;
-using Weldalio.Common.Forms.UserFeedback;
 using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.Interface;
-using Weldalio.Interface.PaintGridInterface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.OptionStrategy;
 using Weldalio.Util;
-using Weldalio.Widgets.DataGridControl;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

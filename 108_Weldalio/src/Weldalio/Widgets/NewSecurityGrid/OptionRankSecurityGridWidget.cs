@@ -3,7 +3,6 @@ using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Interface;
-using Weldalio.Interface.PaintGridInterface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Util;

@@ -2,7 +2,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.CompositeControl.WatchAssist;
-using Weldalio.Interface.PaintGridInterface;
 
 namespace Weldalio.Widgets.NewSecurityGrid
 {

@@ -1,16 +1,11 @@
 using Weldalio.CompositeControl;
 using Weldalio.CompositeControl.OptionControl;
 using Weldalio.CompositeControl.WatchAssist;
-using Weldalio.CompositeControl.WatchAssist.Interface;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Protocols.Converters;
 using Weldalio.Interface;
-using Weldalio.Interface.PaintGridInterface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Cache;
-using Weldalio.Sdk.Configuration;
-using Weldalio.Sdk.Helpers;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Util;
 using System;

@@ -12,7 +12,6 @@ using Weldalio.Sdk.QuoteReplay;
 using Weldalio.Util;
 using Weldalio.CompositeControl;
 using Weldalio.CompositeControl.OptionControl;
-using Weldalio.Interface.PaintGridInterface;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.DiyArbitrage;
 using Generic = System.Collections.Generic;

@@ -1,10 +1,7 @@
 using Weldalio.Core;
-using Weldalio.Data;
 using Weldalio.DataModel.Business;
-using Weldalio.GalvoLin.Charting;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
-using Weldalio.Sdk.Request;
 using WeldalioCore;
 using WeldalioData;
 using GalvoLin;

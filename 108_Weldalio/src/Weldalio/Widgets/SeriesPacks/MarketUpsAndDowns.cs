@@ -1,6 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Data;
-using Weldalio.GalvoLin.Charting;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Util;

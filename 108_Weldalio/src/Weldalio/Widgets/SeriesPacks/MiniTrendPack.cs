@@ -6,7 +6,6 @@ namespace Weldalio.Widgets.SeriesPacks
     using Weldalio.Core.Protocols;
     using Weldalio.DataModel.Business;
     using Weldalio.Sdk;
-    using Weldalio.Widgets.UserControls;
     using GalvoLin;
     using GalvoLin.Abstractions;
     using GalvoLin.Charting;

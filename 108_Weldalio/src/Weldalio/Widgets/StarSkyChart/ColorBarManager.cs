@@ -1,4 +1,3 @@
-using Weldalio.Sdk.NewProtocol.Data.MessageModel.Level1.FieldStructure;
 using Weldalio.UI;
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using Weldalio.Sdk.Services;
 using Weldalio.UI;
 using System;
 using System.Windows;

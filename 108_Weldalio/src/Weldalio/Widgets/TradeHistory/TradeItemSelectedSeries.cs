@@ -1,5 +1,4 @@
 using Weldalio.DataVisualization.Interface;
-using Weldalio.Sdk.Services;
 using Weldalio.UI;
 using System;
 using System.Windows;

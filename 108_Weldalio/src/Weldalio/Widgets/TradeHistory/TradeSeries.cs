@@ -1,8 +1,6 @@
 using Weldalio.Core.Common;
-using Weldalio.Core.Exceptions;
 using Weldalio.Common;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.Sdk.Services;
 using Weldalio.UI;
 using System;
 using System.Collections.Generic;

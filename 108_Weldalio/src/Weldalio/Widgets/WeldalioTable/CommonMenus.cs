@@ -1,8 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Sdk;
-using Weldalio.Sdk.NewProtocol;
-using Weldalio.Sdk.Notifications;
 using Weldalio.Table;
 using Weldalio.UI.Attach;
 using PrefabComponent.Business;

@@ -2,8 +2,6 @@ using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
-using Weldalio.Sdk.Notifications;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;

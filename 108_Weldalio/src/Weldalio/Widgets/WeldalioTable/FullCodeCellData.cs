@@ -1,8 +1,6 @@
 using Weldalio.Context;
-using Weldalio.Context.Attributes;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Security_Model;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
@@ -22,8 +20,6 @@ using ThemeHelpers = Weldalio.Sdk.ThemeHelpers;
 using SecurityExtension = Weldalio.Core.SecurityExtension;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.Sdk.NewProtocol;
-using Weldalio.Sdk.StockNameQuery;
 using FieldExtension = Weldalio.Context.FieldExtension;
 using Weldalio.Table.BaseModel;
 

@@ -1,8 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.NewProtocol;
-using Weldalio.Sdk.ui_model.Controls;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI.Controls;
 using System;

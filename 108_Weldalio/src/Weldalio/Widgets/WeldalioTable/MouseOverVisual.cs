@@ -1,5 +1,4 @@
 using Weldalio.UI;
-using Weldalio.Widgets.DataVisualization.Interface;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;

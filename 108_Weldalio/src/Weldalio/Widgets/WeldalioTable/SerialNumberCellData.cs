@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Constants;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;

@@ -3,8 +3,6 @@ using Weldalio.Core.Extension;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Datas;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
-using Weldalio.Sdk.Notifications;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.Table;
 using Weldalio.UI.Attach;

@@ -4,7 +4,6 @@ using Weldalio.Table.BaseModel;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Context;
 using Weldalio.Table;
 
 namespace Weldalio.Widgets.WeldalioTable

@@ -4,7 +4,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using Weldalio.Context;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Components;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Entity;
 using Weldalio.Core.Extension;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;

@@ -5,7 +5,6 @@ using Weldalio.Api.Quotes.Protocols.Dto.Sort;
 using Weldalio.Api.Quotes.Protocols.Telsatix;
 using Weldalio.Context;
 using Weldalio.Core;
-using Weldalio.Core.HistoricalTransEstimate;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Model;

@@ -2,7 +2,6 @@ using Weldalio.Context;
 using System.Threading.Tasks;
 using Weldalio.Core.Protocols;
 using GalvoLin.Charting;
-using Weldalio.Consts;
 using System.Linq;
 
 namespace Weldalio.Widgets.Analysis.Piplines

@@ -3,7 +3,6 @@ using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Config;
-using Weldalio.Sdk.Protocols;
 using Weldalio.Table;
 using System.Collections.Generic;
 using System.Threading.Tasks;

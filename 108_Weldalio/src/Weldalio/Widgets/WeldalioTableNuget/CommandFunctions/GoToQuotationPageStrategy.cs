@@ -2,7 +2,6 @@ using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.DataModel.Business;
-using Weldalio.Sdk.Protocols;
 using Weldalio.Table;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using Weldalio.Context;
-using Weldalio.Sdk.Protocols;
 using Weldalio.Table;
 using System.Threading.Tasks;
 

@@ -1,11 +1,9 @@
 using Weldalio.Core;
 using Weldalio.Context;
-using Weldalio.DataVisualization.Enumerate;
 using Weldalio.Sdk;
 using Weldalio.Sdk.controls;
 using Weldalio.Sdk.Controls;
 using Weldalio.Table;
-using Weldalio.Table.InternalModule.ViewStrategy.Interface;
 using System.Windows;
 using System.Windows.Controls;
 using static Weldalio.Sdk.GridCellPopupConfig;

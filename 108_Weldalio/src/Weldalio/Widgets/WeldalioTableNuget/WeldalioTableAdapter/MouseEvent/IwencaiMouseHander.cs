@@ -1,10 +1,7 @@
 using Weldalio.Core;
-using Weldalio.DataVisualization.Builder;
-using Weldalio.DataVisualization.Enumerate;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Table;
-using Weldalio.Table.InternalModule.ViewStrategy.Interface;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -2,7 +2,6 @@ namespace Weldalio.Widgets.WeldalioTableNuget.WeldalioTableAdapter.MouseEvent
 {
     using Weldalio.Sdk.Controls;
     using Weldalio.Table;
-    using Weldalio.Table.InternalModule.ViewStrategy.Interface;
     using Weldalio.Widgets.WeldalioTable;
     using System.Windows;
     using System.Windows.Controls;

@@ -3,9 +3,7 @@ namespace Weldalio.Widgets.WeldalioTableNuget.WeldalioTableAdapter.MouseEvent
     using Weldalio.Context;
     using Weldalio.DataModel.Business;
     using Weldalio.Sdk.Misc;
-    using Weldalio.Sdk.Protocols;
     using Weldalio.Table;
-    using Weldalio.Table.InternalModule.ViewStrategy.Interface;
     using Weldalio.Widgets.WeldalioTable;
     using System.Windows;
     using System.Windows.Controls;
