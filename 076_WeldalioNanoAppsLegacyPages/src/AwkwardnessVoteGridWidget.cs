@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Sdk;
-using Weldalio.Sdk.FBDataProvider;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
