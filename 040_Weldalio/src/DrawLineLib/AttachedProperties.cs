@@ -1,3 +1,4 @@
+using ToolSet = Weldalio.Measurablity.ToolSet;
 using Weldalio.Util;
 using System;
 using System.Windows;

@@ -1,3 +1,4 @@
+using ToolSet = Weldalio.Measurablity.ToolSet;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineLib.ConfigModels;
 using Weldalio.DrawLineLib.Define;

@@ -1,3 +1,4 @@
+using ToolSet = Weldalio.Measurablity.ToolSet;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

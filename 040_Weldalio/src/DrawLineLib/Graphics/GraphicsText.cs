@@ -1,3 +1,4 @@
+using ToolSet = Weldalio.Measurablity.ToolSet;
 using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.UI;
 using Weldalio.Util;

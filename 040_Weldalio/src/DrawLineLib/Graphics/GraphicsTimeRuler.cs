@@ -16,7 +16,7 @@ namespace Weldalio.DrawLineLib.Graphics
         {
         }
 
-        public override int ID { get; } = (int)EnumLineType.TimeRuler;
+        public override int ID { get; } = (int)ConfigModels.ToolType.TimeRuler;
 
         public override string Name { get; } = "时间尺";
 

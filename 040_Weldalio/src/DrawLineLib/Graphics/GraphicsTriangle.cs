@@ -11,7 +11,7 @@ namespace Weldalio.DrawLineLib.Graphics
     {
         #region Constructors
 
-        public override int ID => (int)EnumLineType.Triangle;
+        public override int ID => (int)ConfigModels.ToolType.Triangle;
 
         public override string Name => "三角形";
 

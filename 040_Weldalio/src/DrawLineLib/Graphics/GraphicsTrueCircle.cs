@@ -17,7 +17,7 @@ namespace Weldalio.DrawLineLib.Graphics
         {
         }
 
-        public override int ID { get; } = (int)EnumLineType.TrueCircle;
+        public override int ID { get; } = (int)ConfigModels.ToolType.TrueCircle;
 
         public override string Name { get; } = "圆形";
 

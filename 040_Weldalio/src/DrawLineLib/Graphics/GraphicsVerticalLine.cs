@@ -9,7 +9,7 @@ namespace Weldalio.DrawLineLib.Graphics
     /// </summary>
     public class GraphicsVerticalLine : OnePointGraphicsBase
     {
-        public override int ID { get; } = (int)EnumLineType.VerticalLine;
+        public override int ID { get; } = (int)ConfigModels.ToolType.VerticalLine;
 
         public override string Name { get; } = "垂直线";
 

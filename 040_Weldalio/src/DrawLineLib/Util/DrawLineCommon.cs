@@ -1,3 +1,4 @@
+using ToolSet = Weldalio.Measurablity.ToolSet;
 using Weldalio.DrawLineLib.ConfigModels;
 using Weldalio.DrawLineLib.Graphics;
 using Weldalio.DrawLineLib.Interfaces;

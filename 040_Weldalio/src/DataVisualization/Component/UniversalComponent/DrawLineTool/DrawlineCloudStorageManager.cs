@@ -25,7 +25,7 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Xml;
 using PerformanceMonitorToolset = Weldalio.Measurablity.ToolSet;
-using ToolSet = Weldalio.Util.ToolSet;
+using ToolSet = Weldalio.Measurablity.ToolSet;
 
 #nullable enable
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool

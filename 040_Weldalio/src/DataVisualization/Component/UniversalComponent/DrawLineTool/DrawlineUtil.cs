@@ -1,3 +1,4 @@
+using ToolSet = Weldalio.Measurablity.ToolSet;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Measurablity;
 using Math = System.Math;

@@ -1,3 +1,4 @@
+using ToolSet = Weldalio.Measurablity.ToolSet;
 using System;
 using System.Collections.Generic;
 using System.IO;
