@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.UI;
+using Weldalio.Widgets.WeldalioTable;
 using Typeface = System.Windows.Media.Typeface;
 
 namespace Weldalio.Table;

@@ -1,4 +1,5 @@
 using System.Windows.Controls;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Table
 {

@@ -16,6 +16,7 @@ using static Weldalio.UI.Theme;
 using System.Runtime.CompilerServices;
 using System.Timers;
 using System.Windows.Threading;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Table;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Table
 {

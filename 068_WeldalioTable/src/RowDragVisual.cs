@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Table
 {

@@ -1,16 +1,13 @@
 using System.Collections.Concurrent;
+using System.Linq;
 using Weldalio.Core;
 using Weldalio.Widgets.WeldalioTable.InternalModule.Base;
 using System.Collections.Generic;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Table;
 
 
-internal class DisplayColumnData
-{
-    public FieldIdData FieldIdData = new();
-    public List<CellDataBase> ListCellDataBase = new();
-}
 
 /// <summary>
 /// TableControl界面处理类

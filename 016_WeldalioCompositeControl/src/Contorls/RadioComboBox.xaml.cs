@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Weldalio.Sdk;
+using Weldalio.Util;
 
 namespace Weldalio.CompositeControl.Contorls
 {

@@ -4,6 +4,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Weldalio.Core.Extension;
 using Weldalio.Sdk;
+using Weldalio.Util;
 
 namespace Weldalio.CompositeControl.OptionControl
 {

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Table.InternalModule
 {

@@ -2,6 +2,7 @@ using Weldalio.UI;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Table.ZenleTor.InternalModule.Visuals
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Weldalio.DataVisualization.Interface;
+using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 
@@ -12,84 +13,6 @@ using Weldalio.Sdk;
 
 namespace Weldalio.Widgets.WeldalioTable
 {
-    /// <summary>
-    /// Equality, hashing and ordering use only FieldID; two entries with the same ID but different
-    /// Field count as duplicates.
-    /// </summary>
-    public class FieldIdData : IComparable<FieldIdData>
-    {
-        public uint FieldID;
-        public Core.Field Field;
-
-        public int CompareTo(FieldIdData other)
-        {
-            return FieldID.CompareTo(other.FieldID);
-        }
-
-        public override bool Equals(object obj)
-        {
-            if (obj is not FieldIdData other)
-            {
-                return false;
-            }
-            return other.FieldID == this.FieldID;
-        }
-
-        public override int GetHashCode()
-        {
-            return FieldID.GetHashCode();
-        }
-    }
-
-    public class RowInfo
-    {
-        public int RowY;
-        public int RowHeight;
-    }
-
-    public class ColumnInfo
-    {
-        public double StartX;
-        public double Width;
-    }
-
-    /// <summary>
-    /// Per-redraw cache of column layout; ListColumnWidthInfo is indexed by display column index.
-    /// </summary>
-    public class TableColumnInfo
-    {
-        // 作为一个类提供一些在重绘时使用的缓存信息
-        public double VisbleColumnWidth; // 可视部分的column宽度
-        public double TotalColumnWidth;
-        public double OffsetColumn; // offset column的宽度
-        public int ForzenColumnCount; // 冻结的列数
-        public List<IDDtos> ListCurrentDisplayHeaderItems;
-        public List<ColumnInfo> ListColumnWidthInfo;
-    }
-
-    public class TableFunctionParameter
-    {
-        public Core.Block Block { set; get; }
-        public IReadOnlySet<Core.Security> SelectedSecurities { get; set; }
-        public Core.Field SortField { get; set; }
-        public Core.SortOrder SortOrder { get; set; }
-        public int RowBeginIndex { set; get; }
-        public int VisibleRowCount { get; set; }
-        public System.Windows.Controls.Panel ViewPanel { set; get; }
-        public Func<int, int, Core.SortOrder, Core.Field, Weldalio.Sdk.Datas.BlockSortType, System.Threading.Tasks.Task<ListSecuritiesAndTotalCount>> GetSecuritiesHandler { set; get; }
-
-        public IMenuFunctionHandler MenuFunctionHandler { set; get; }
-    }
-
-    public class TableBaseArgs
-    {
-        public Core.Field SortField { get; set; }
-        public Core.SortOrder SortOrder { get; set; }
-        public int RowBeginIndex;
-        public int ScreenRowCount;
-        public TableColumnInfo tableColumnInfo;
-    }
-
     public class ColumnVisual : DrawingVisual
     {
         public ColumnVisual(int columnIndex)
@@ -332,57 +255,6 @@ namespace Weldalio.Widgets.WeldalioTable
             if (showLine)
             {
                 dc.DrawLine(RowPen, new Point(0, listRowY[index].RowY), new Point(actualWidth, listRowY[index].RowY));
-            }
-
-            dc.Close();
-        }
-    }
-
-    public class GridLineVisual : DrawingVisual
-    {
-        public GridLineVisual()
-        {
-        }
-        /// <summary>
-        /// A theme change is detected in LinePen by comparing colours; replacing the pen instead of
-        /// mutating it keeps lines drawn earlier from mixing two colours.
-        /// </summary>
-        private Pen _linePen; // 标题线的颜色，如果需要动态修改_linePen的颜色，不要直接修改_linePen变量内部的颜色，重新赋值给_linePen，否则可能导致两条横线，一条横线用白色背景，一条用灰色背景的问题。
-
-        public Pen LinePen
-        {
-            get
-            {
-                if (_linePen is null || _linePen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.L1]) == false)
-                {
-                    _linePen = Theme.Pens.MakePen(BrushKeys.L1);
-                }
-                return _linePen;
-            }
-        }
-
-        public void DoPlot(double rowHeaderHeight, double ActualWidth, double ActualHeight, TableColumnInfo columnInfo, List<RowInfo> listRowInfo)
-        {
-            DrawingContext dc = RenderOpen();
-            // The +0.5 puts 1-pixel lines on pixel centres so they render sharp rather than
-            // blurred over two pixels.
-            dc.DrawLine(LinePen, new System.Windows.Point(0, (int)rowHeaderHeight + 0.5), new System.Windows.Point(ActualWidth, (int)rowHeaderHeight + 0.5));
-
-            double lastY = 0d;
-            // Row 0 starts under the header line, so horizontal lines begin at row 1; lastY ends
-            // at the top of the last row and bounds the vertical lines.
-            for (int i = 1; i < listRowInfo.Count; ++i)
-            {
-                lastY = listRowInfo[i].RowY + 0.5;
-                dc.DrawLine(LinePen, new System.Windows.Point(0, lastY), new System.Windows.Point(ActualWidth, lastY));
-            }
-
-            foreach (var columnInfo1 in columnInfo.ListColumnWidthInfo)
-            {
-                // 画竖线
-                if (columnInfo1.StartX + columnInfo1.Width < 0) continue;
-                if (columnInfo1.StartX + columnInfo1.Width > ActualWidth) break;
-                dc.DrawLine(LinePen, new System.Windows.Point(columnInfo1.StartX + columnInfo1.Width + 0.5, 0), new System.Windows.Point(columnInfo1.StartX + columnInfo1.Width + 0.5, lastY));
             }
 
             dc.Close();
