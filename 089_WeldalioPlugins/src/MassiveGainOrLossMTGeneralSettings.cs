@@ -23,7 +23,7 @@ namespace Weldalio.Plugins
                 if (pluginGroupID == value)
                     return;
                 pluginGroupID = value;
-                NotifyPropertyChanged(PropertyNames.PluginGroupID);
+                NotifyPropertyChanged(nameof(PluginGroupID));
             }
         }
 
@@ -39,7 +39,7 @@ namespace Weldalio.Plugins
                 if (channelID == value)
                     return;
                 channelID = value;
-                NotifyPropertyChanged(PropertyNames.ChannelID);
+                NotifyPropertyChanged(nameof(ChannelID));
             }
         }
 
@@ -56,7 +56,7 @@ namespace Weldalio.Plugins
                 if (timeRangeIndex == value)
                     return;
                 timeRangeIndex = value;
-                NotifyPropertyChanged(PropertyNames.TimeRangeIndex);
+                NotifyPropertyChanged(nameof(TimeRangeIndex));
             }
         }
 
@@ -69,7 +69,7 @@ namespace Weldalio.Plugins
                 if (isAutoAuction == value)
                     return;
                 isAutoAuction = value;
-                NotifyPropertyChanged(PropertyNames.IsAutoAuction);
+                NotifyPropertyChanged(nameof(IsAutoAuction));
             }
         }
     }
