@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 namespace Weldalio.Plugins {
-    class DelegateInfoViewModel : ViewModel {
+    class DelegateInfoViewModel : Weldalio.Sdk.Controls.ViewModel {
         public void Reset() {
             // Clearing both values under the same deferral sends the view straight back to the
             // title-only text.

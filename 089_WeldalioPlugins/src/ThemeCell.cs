@@ -4,6 +4,7 @@ using System.Windows.Media;
 using System.Collections.ObjectModel;
 using System.Xml.Serialization;
 using Weldalio.UI.Controls;
+using Weldalio.Context;
 
 namespace Weldalio.Plugins
 {

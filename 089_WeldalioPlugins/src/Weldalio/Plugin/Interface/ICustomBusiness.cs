@@ -7,7 +7,7 @@ namespace Weldalio.Plugin.Interface
 {
     /// <summary>
     /// A plug-in shown as a widget: its content, its context menu and the docking layout that
-    /// holds it (null while it is not docked).
+    /// holds it (null while it is not docked), and the saving of its settings.
     /// </summary>
     public interface ICustomBusiness
     {
@@ -22,5 +22,10 @@ namespace Weldalio.Plugin.Interface
         ILayoutContent DockingLayout { get; }
 
         bool IsVisible { get; }
+
+        /// <summary>
+        /// Writes the plug-in's settings to its settings file.
+        /// </summary>
+        void SaveSettings();
     }
 }
