@@ -91,7 +91,7 @@ namespace Weldalio.Core.Protocols
 						if (PackLayout.CompressionMethod == CompressMethodV2.Zlib)
 						{
 							int orgLength = BitConverter.ToInt32(PackLayout.FullPack.FullBytes, PackLayout.DataStart);
-							byte[] result = PackZipper.DecompressZipBytes(PackLayout.FullPack.FullBytes, PackLayout.DataStart + 4, PackLayout.DataLength - 4);
+							byte[] result = PackUnzipper.DecompressZipBytes(PackLayout.FullPack.FullBytes, PackLayout.DataStart + 4, PackLayout.DataLength - 4);
 							_DecompressedBytes = result;
 						}
 						else
@@ -101,7 +101,7 @@ namespace Weldalio.Core.Protocols
 								throw new NotImplementedException("Unknown compress method.");
 							}
 							int orgLength = BitConverter.ToInt32(PackLayout.FullPack.FullBytes, PackLayout.DataStart);
-							byte[] result = PackZipper.DecompressSnappyBytes(PackLayout.FullPack.FullBytes, PackLayout.DataStart + 4, PackLayout.DataLength - 4);
+							byte[] result = PackUnzipper.DecompressSnappyBytes(PackLayout.FullPack.FullBytes, PackLayout.DataStart + 4, PackLayout.DataLength - 4);
 							_DecompressedBytes = result;
 						}
 					}
@@ -353,7 +353,7 @@ namespace Weldalio.Core.Protocols
 		{
 			return DecompressedBytes;
 		}
-		public unsafe string AsString()
+		public override unsafe string AsString()
 		{
 			if (IsBad)
 			{
@@ -603,7 +603,7 @@ namespace Weldalio.Core.Protocols
 		}
 
 		private Dictionary<Security, List<QuoteField>> push_changed;
-		public Dictionary<Security, List<QuoteField>> AsPushChanged()
+		public override Dictionary<Security, List<QuoteField>> AsPushChanged()
 		{
 			lock (_async)
 			{
@@ -679,7 +679,7 @@ namespace Weldalio.Core.Protocols
 		}
 
 		#region Stock_Order
-		public List<StockOrderData> AsStockOrderDataList()
+		public override List<StockOrderData> AsStockOrderDataList()
 		{
 			List<StockOrderData> items = new List<StockOrderData>();
 			foreach (int offset in PackLayout.DataSegmentOffsets)
