@@ -12,6 +12,7 @@ namespace Weldalio.Tests.Core
     /// Derived quote fields worked out from the values merged into the DataPool. The calculators are
     /// internal and are made the way CalculatoersPlugin makes them before registering them.
     /// </summary>
+    [Collection("DataPool")]
     public class CalculatorTests
     {
         private static ICalculatorInterface Make(string name)

@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Weldalio.Tests.Quotes
 {
+    [Collection("DataPool")]
     public class DataPoolTests
     {
         [Fact]
