@@ -12,7 +12,6 @@ using Weldalio.Sdk.Controls;
 using Blocks = Weldalio.Core.Blocks;
 using Weldalio.Sdk.ui;
 using Weldalio.UI;
-using BeforeExitEventHandler = Weldalio.UI.Common_UI.BeforeExitEventHandler;
 using Weldalio.Communications;
 
 namespace Product.B2B

@@ -14,7 +14,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Newtonsoft.Json.Linq;
-using IMessageWindow = Weldalio.Sdk.WeldalioWindow;
+using IMessageWindow = Weldalio.UI.Controls.WeldalioWindow;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
 
