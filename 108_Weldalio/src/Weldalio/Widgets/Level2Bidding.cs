@@ -7,7 +7,6 @@ using IList = System.Collections.IList;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
 using System.Windows.Controls;
-using Weldalio.Sdk.MsgFilter;
 using Weldalio.UI;
 using System.Windows;
 using System.Threading.Tasks;
