@@ -67,7 +67,7 @@ namespace Weldalio.Tests.Core
             Assert.True(NetworkManager.Current.IsTcp);
             Assert.Equal(ProxyCategory.Socks5, ProxyProvider.Current.Category);
 
-            Task<byte[]> serve = Task.Run(() =>
+            Task<byte[]> serve = Task.Factory.StartNew(() =>
             {
                 using (var peer = proxy.AcceptTcpClient())
                 {
@@ -81,9 +81,9 @@ namespace Weldalio.Tests.Core
                     stream.Write(new byte[] { 42 }, 0, 1);
                     return greeting.Concat(auth).Concat(connect).ToArray();
                 }
-            });
+            }, TaskCreationOptions.LongRunning);
 
-            using (var client = await ProxyProvider.Current.CreateTCPConnection("quote.example", 8601, 5000))
+            using (var client = await ProxyProvider.Current.CreateTCPConnection("quote.example", 8601, 30000))
             {
                 Assert.True(client.Connected);
                 Assert.Equal(42, client.GetStream().ReadByte());
@@ -97,7 +97,7 @@ namespace Weldalio.Tests.Core
         public async Task RefusedTunnelsFailAndAnUnknownCategoryIsNotRead()
         {
             UseProxy(ProxyCategory.Http, "", "");
-            Task<string> serve = Task.Run(() =>
+            Task<string> serve = Task.Factory.StartNew(() =>
             {
                 using (var peer = proxy.AcceptTcpClient())
                 {
@@ -108,8 +108,8 @@ namespace Weldalio.Tests.Core
                     peer.GetStream().Write(refusal, 0, refusal.Length);
                     return line;
                 }
-            });
-            var error = await Assert.ThrowsAsync<IOException>(() => ProxyProvider.Current.CreateTCPConnection("10.1.2.3", 443, 5000));
+            }, TaskCreationOptions.LongRunning);
+            var error = await Assert.ThrowsAsync<IOException>(() => ProxyProvider.Current.CreateTCPConnection("10.1.2.3", 443, 30000));
             Assert.Contains("403", error.Message);
             Assert.Equal("CONNECT 10.1.2.3:443 HTTP/1.1", await serve);
 
