@@ -20,7 +20,7 @@ namespace Weldalio.Table
         public static ColumnAlignment GetAlignment(Weldalio.Core.Field field, ColumnAlignment alignment)
         {
             // Only Unknown is resolved here; any explicit setting is returned unchanged.
-            if (alignment == ColumnAlignment.Unknown)
+            if (alignment == ColumnAlignment.Auto)
             {
                 if (field.IsBelongsToWenCai())
                 {
