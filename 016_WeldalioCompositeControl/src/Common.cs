@@ -4,6 +4,7 @@ using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Util;
 using Jalsavan.Sdk;
+using Weldalio.Sdk;
 using System;
 using System.Collections.Concurrent;
 using System.Linq;

@@ -1,6 +1,7 @@
 using System.Windows.Media;
 using System.Windows.Controls;
 using Jalsavan.Sdk;
+using Weldalio.Sdk;
 
 namespace Weldalio.CompositeControl
 {

@@ -1,4 +1,5 @@
 using Jalsavan.Sdk;
+using Weldalio.Sdk;
 using Weldalio.UI;
 using System.Collections.Generic;
 using System.Windows.Controls;

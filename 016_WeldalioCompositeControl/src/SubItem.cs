@@ -1,4 +1,5 @@
 using Jalsavan.Sdk;
+using Weldalio.Sdk;
 using System.Windows.Controls;
 
 namespace Weldalio.CompositeControl

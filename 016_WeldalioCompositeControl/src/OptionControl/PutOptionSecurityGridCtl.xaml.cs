@@ -875,7 +875,7 @@ namespace Weldalio.CompositeControl.OptionControl
     /// <summary>
     /// 行情表头格式化
     /// </summary>
-    public class SecurityGridHeadModel : Jalsavan.Sdk.NotifyPropertyChanged
+    public class SecurityGridHeadModel : Weldalio.Sdk.NotifyPropertyChanged
     {
         private int _index = 0;
         public int Index

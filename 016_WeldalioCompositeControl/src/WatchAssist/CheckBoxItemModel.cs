@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Jalsavan.Sdk;
+using Weldalio.Sdk;
 
 namespace Weldalio.CompositeControl.WatchAssist;
 

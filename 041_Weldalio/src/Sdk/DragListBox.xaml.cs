@@ -308,7 +308,7 @@ namespace Weldalio.Sdk
         public const string VolumeStatistic = "VolumeStatistic";
     }
 
-    public class DragItemModel : Jalsavan.Sdk.NotifyPropertyChanged
+    public class DragItemModel : NotifyPropertyChanged
     {
         public string ID { get; set; }
 

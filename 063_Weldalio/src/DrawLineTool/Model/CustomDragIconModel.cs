@@ -1,5 +1,6 @@
 using System.Windows.Media;
 using Jalsavan.Sdk;
+using Weldalio.Sdk;
 
 namespace Weldalio.DrawLineTool.Model
 {

@@ -17,7 +17,7 @@ namespace Weldalio.Widgets
     /// <summary>
     /// 区间列表项
     /// </summary>
-    public class RangeItem : Jalsavan.Sdk.NotifyPropertyChanged
+    public class RangeItem : Weldalio.Sdk.NotifyPropertyChanged
     {
         private bool _isChecked;
         /// <summary>

@@ -1,4 +1,5 @@
 using Jalsavan.Sdk;
+using Weldalio.Sdk;
 using Weldalio.Interface;
 
 namespace Product.FuturePro.OptionPage;

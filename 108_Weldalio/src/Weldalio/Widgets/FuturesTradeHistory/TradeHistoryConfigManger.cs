@@ -1,4 +1,5 @@
 using Jalsavan.Sdk;
+using Weldalio.Sdk;
 using static Jalsavan.Sdk.AppService;
 using System;
 using System.Collections.Generic;
