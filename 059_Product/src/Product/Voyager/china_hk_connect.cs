@@ -4,6 +4,7 @@ namespace Product.Voyager
     using Weldalio.Sdk.Controls;
     using Weldalio.Sdk.Misc;
     using Weldalio.Sdk.ModuleModel;
+    using Weldalio.UI.Controls;
     using System.Collections.Generic;
     using System.Windows;
     using System.Windows.Controls;
