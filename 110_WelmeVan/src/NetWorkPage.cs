@@ -10,7 +10,6 @@ using Weldalio.Core;
 using Weldalio.Core.Data;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Protocols.Compression;
 using Weldalio.Core.Protocols.Slot;
 using Weldalio.DataModel.Business;
 using Weldalio.UI;
