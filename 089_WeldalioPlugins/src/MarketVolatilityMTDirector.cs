@@ -19,7 +19,7 @@ namespace Weldalio.Plugins
         /// </summary>
         public override string? FriendlyName => Environment["PluginName"];
 
-        public override WeldalioIconConst? DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.MarketVolatilityMT");
+        public override object DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.MarketVolatilityMT");
 
         /// <summary>
         /// 插件默认大小
