@@ -15,10 +15,7 @@ using System.Threading.Tasks;
 
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Extensions;
 using Weldalio.Core;
-using Weldalio.Sdk.Types;
-using Weldalio.Core.OrderTypes;
 using Weldalio.Sdk.Controls;
 
 using Microsoft.Scripting;
@@ -92,7 +89,7 @@ namespace Weldalio.Widgets
 					}					
 
 					if(kvp.Value.show_mark == Weldalio.Sdk.SeriesMark.path_up){
-						Path p = Weldalio.Sdk.Theme.MakePath("DrawingGroup.TitleBarUpArrowRise" , BrushKeys.DataRise);						
+						Path p = Weldalio.UI.Theme.MakePath("DrawingGroup.TitleBarUpArrowRise" , BrushKeys.DataRise);						
 							p.Height = 10;						
 							p.Width = 6;						
 						p.Margin = new Thickness(2,0,0,0);						
@@ -102,7 +99,7 @@ namespace Weldalio.Widgets
 						tb.TextTrimming = TextTrimming.None;
 					}
 					else if(kvp.Value.show_mark == Weldalio.Sdk.SeriesMark.path_down){
-								var p = Weldalio.Sdk.Theme.MakePath("DrawingGroup.TitleBarDownArrowGreen" , BrushKeys.DataFall);
+								var p = Weldalio.UI.Theme.MakePath("DrawingGroup.TitleBarDownArrowGreen" , BrushKeys.DataFall);
 						
 							p.Height = 10;
 						
