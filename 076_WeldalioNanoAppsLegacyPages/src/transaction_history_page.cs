@@ -8,6 +8,7 @@ using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Util;
 using Weldalio.UI.Controls;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -8,6 +8,7 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Newtonsoft.Json;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 namespace Weldalio.Widgets
 {
     public class ForwardLookingModule : ViewableModule

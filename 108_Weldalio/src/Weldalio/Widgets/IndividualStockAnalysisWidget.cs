@@ -23,6 +23,7 @@ using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using Weldalio;
 using System.Text.Json;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 namespace Weldalio.Widgets
 {
     /// <summary>

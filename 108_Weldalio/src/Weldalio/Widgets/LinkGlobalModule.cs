@@ -21,6 +21,7 @@ using System.Text.Json;
 using System.Net.NetworkInformation;
 using System.Windows.Input;
 using Weldalio.Sdk.Controls;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Widgets
 {

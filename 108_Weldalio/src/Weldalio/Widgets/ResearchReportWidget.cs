@@ -20,6 +20,7 @@ using static Weldalio.UI.Theme;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
 using System.Reflection;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Widgets
 {

@@ -26,6 +26,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Context;
 using System.Threading.Tasks;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Widgets
 {
