@@ -17,6 +17,7 @@ using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Newtonsoft.Json;
+using Weldalio.Api.Quotes.StockPoolData;
 
 namespace Weldalio.Widgets.B2B
 {

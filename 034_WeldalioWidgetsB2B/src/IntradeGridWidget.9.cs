@@ -20,6 +20,7 @@ using Weldalio.Core.Protocols;
 
 
 using Weldalio.Api.Quotes;
+using Weldalio.Api.Quotes.Linking;
 
 using StockField = Weldalio.Core.QuoteFields;
 using Newtonsoft.Json.Linq;

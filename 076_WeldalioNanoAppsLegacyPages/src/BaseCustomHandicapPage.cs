@@ -1,4 +1,5 @@
 using Weldalio.Api.Quotes;
+using Weldalio.Api.Quotes.Args;
 using Weldalio.Context;
 using Weldalio.Core.Common;
 using Weldalio.Core.DataModel;

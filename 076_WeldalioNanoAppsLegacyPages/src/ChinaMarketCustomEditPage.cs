@@ -1,3 +1,4 @@
+using Weldalio.Api.Basic;
 using Weldalio.Core;
 using Weldalio.Core.Data;
 using Weldalio.Core.DataModel;

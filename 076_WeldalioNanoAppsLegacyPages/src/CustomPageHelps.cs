@@ -1,4 +1,5 @@
 using Weldalio.Api.Quotes;
+using Weldalio.Api.Quotes.ViewModel;
 using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
 using Weldalio.LayoutManager;

@@ -10,6 +10,7 @@ using System.Windows.Media;
 using WrapPanel = System.Windows.Controls.WrapPanel;
 using System.IO;
 using System.Text.Json;
+using Weldalio.Api.QuoteBase.InfoDatas;
 using Weldalio.Sdk.Common;
 using Weldalio.Sdk.Util;
 using Weldalio.UI.Controls;

@@ -10,6 +10,7 @@ namespace Weldalio.NanoApps.LegacyPages
     using System.Windows;
     using Weldalio.Sdk;
     using Weldalio.UI;
+    using Weldalio.Api.Quotes.Common;
     using Weldalio.Api.Quotes;
     using Weldalio.Core.Protocols;
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Weldalio.Api.Quotes.Pub;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;

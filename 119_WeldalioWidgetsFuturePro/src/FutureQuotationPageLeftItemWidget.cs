@@ -10,6 +10,7 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Native;
 using Weldalio.Core.Protocols;
 using Weldalio.Api.Quotes;
 

@@ -9,11 +9,7 @@ using System.Text.Json;
 using Weldalio.Table;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Table.Definition;
-using Weldalio.Table.Extension;
-using Weldalio.Gen;
 using Weldalio.Core;
-using Weldalio.Table.DisplayObject;
 
 namespace Weldalio.Sdk.ModuleModel
 {

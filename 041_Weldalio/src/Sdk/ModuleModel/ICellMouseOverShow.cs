@@ -4,7 +4,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Context;
-using Weldalio.Strategy;
 using System;
 using System.Linq;
 using System.Timers;

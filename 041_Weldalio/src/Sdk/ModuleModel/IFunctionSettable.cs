@@ -1,4 +1,3 @@
-using Weldalio.Sdk.Miscellaneous;
 
 namespace Weldalio.Sdk.ModuleModel
 {

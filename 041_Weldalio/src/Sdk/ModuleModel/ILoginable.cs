@@ -1,5 +1,4 @@
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Dialogs;
 
 namespace Weldalio.Sdk.ModuleModel
 {

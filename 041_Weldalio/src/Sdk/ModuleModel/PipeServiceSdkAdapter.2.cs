@@ -12,22 +12,11 @@ using Weldalio.Core.Interfaces.Interface;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Reponse;
-using Weldalio.Core.Parser;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Util;
-using Weldalio.Indicator.Interface;
-using Weldalio.Indicator.Interface.SubscribeDispose;
-using Weldalio.Indicator.Manager.DrawLines;
-using Weldalio.Indicator.Model;
-using Weldalio.MarketData.Interface;
-using Weldalio.MarketData.Interface.Subscribe;
-using Weldalio.SimpleCharting.Config;
-using Weldalio.WpfApi.PublishUtil;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using PPCAggragetorEvent = Weldalio.PPC.InterfaceRequest.IPPCAggragetorEvent;
 using Weldalio.PPC;
-using Weldalio.Indicator.Interface.Interaction;
 
 namespace Weldalio.Sdk.ModuleModel
 {

@@ -15,6 +15,7 @@ using System.CodeDom;
 using Weldalio.DataModel.Business;
 using System.Dynamic;
 using Weldalio.Core.Interfaces.Interface.Reponse;
+using Weldalio.Core.Interfaces.Interface.Repository;
 using Weldalio.Sdk.Datas;
 using Weldalio.Util;
 using Weldalio.Widgets;

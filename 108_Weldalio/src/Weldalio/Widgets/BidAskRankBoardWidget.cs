@@ -1,6 +1,8 @@
 using CME.Core.Protocols;
 using DataModel;
 using Weldalio.Api.Quotes;
+using Weldalio.Api.UI;
+using Weldalio.Api.UI.Controls.Icons;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Extension;

@@ -1,4 +1,5 @@
 using Weldalio.Api.Quotes;
+using Weldalio.Api.Quotes.RealtimeReply;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces;

@@ -8,6 +8,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization;
 using Weldalio.DataVisualization.Interface;
+using Weldalio.Infrastructure.Context;
 using Weldalio.Plugin.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.Core.Common.GraphicManager;
 using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

@@ -22,6 +22,10 @@ using Weldalio.UI;
 
 
 using Weldalio.Api.Quotes;
+using Weldalio.Api.Personalization;
+using Weldalio.Api.Quotes.Model;
+using Weldalio.Api.Quotes.Helpers;
+using Weldalio.Api.Quotes.Schema;
 
 using Weldalio.DataVisualization;
 using Weldalio.DataVisualization.Component;

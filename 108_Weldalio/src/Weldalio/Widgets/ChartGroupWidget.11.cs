@@ -1,3 +1,5 @@
+using Weldalio.Api.Std;
+using Weldalio.Api.Ue;
 using Weldalio.Common;
 using Weldalio.Core;
 using Weldalio.Core.Common;

@@ -3,6 +3,8 @@ using Weldalio.Api.Quotes;
 using Weldalio.Common;
 using Weldalio.Core;
 using Weldalio.Core.Common;
+using Weldalio.Core.Common.Execute;
+using Weldalio.Core.Common.Tasking;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization.Interface;

@@ -9,6 +9,7 @@ using System.Windows.Input;
 using Weldalio.Core;
 using System.Windows.Threading;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Api.Quotes.Frame;
 using System.Xml.Linq;
 using Weldalio.Sdk;
 using System.Windows.Shapes;

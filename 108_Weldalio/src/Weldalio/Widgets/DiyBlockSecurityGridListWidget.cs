@@ -1,4 +1,5 @@
 using CefSharp;
+using Weldalio.BusinessModule;
 using Weldalio.CompositeControl;
 using Weldalio.CompositeControl.WebIntegration;
 using Weldalio.Core;

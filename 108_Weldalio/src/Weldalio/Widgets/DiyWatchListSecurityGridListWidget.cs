@@ -1,5 +1,6 @@
 using Flight.API.WatchList;
 
+using Weldalio.BusinessModule;
 using Weldalio.CompositeControl;
 using Weldalio.Core;
 using Weldalio.Interface;

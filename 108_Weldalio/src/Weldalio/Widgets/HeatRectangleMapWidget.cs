@@ -1,5 +1,6 @@
 using GalvoLin.Interactions;
 using Flight.Base;
+using Weldalio.BusinessModule;
 using Weldalio.CompositeControl;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;

@@ -1,3 +1,4 @@
+using Weldalio.Api.Quotes.DataAgent;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Extension;

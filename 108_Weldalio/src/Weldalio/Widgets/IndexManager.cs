@@ -12,6 +12,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets.Charting.IndexManager;
+using Weldalio.Api.Drawing;
 using System.Windows.Shapes;
 
 namespace Weldalio.Widgets

@@ -4,6 +4,7 @@ using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces.Interface;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.Core.Interfaces.Interface.Models;
+using Weldalio.Core.Interfaces.Model.Quotes;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization;

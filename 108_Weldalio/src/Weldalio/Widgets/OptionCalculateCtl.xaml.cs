@@ -1,5 +1,7 @@
 using Flight.Base;
 using Weldalio.Api.Quotes;
+using Weldalio.Api.Quotes.Base;
+using Weldalio.Api.Quotes.Response.Data;
 using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Core;
 using Weldalio.Core.Extension;

@@ -34,6 +34,7 @@ namespace Weldalio.Widgets
     using Weldalio.UI.Controls;
     using Weldalio.Util;
     using Jalsavan.Sdk;
+    using Weldalio.BusinessModule;
     using Weldalio.CompositeControl.OptionControl;
     using Weldalio.Interface;
     using Weldalio.Api.Quotes;

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Flight.Base;
 using Fenriren;
+using Weldalio.Api.Message;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;

@@ -16,6 +16,8 @@ using System.Threading;
 using Weldalio.Core.Protocols;
 using System.Collections;
 using Weldalio.Sdk.OptionStrategy;
+using Weldalio.Api.Quotes.Strategy;
+using Weldalio.BusinessModule;
 using Weldalio.Core.Extension;
 using Weldalio.Widgets.SeriesPacks;
 using static Jalsavan.Sdk.ThemeService;

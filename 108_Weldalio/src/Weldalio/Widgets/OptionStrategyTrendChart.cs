@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Flight.Base;
+using Weldalio.Api.QuoteProvider.Helpers;
 using Weldalio.Bratenor;
 using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Core;

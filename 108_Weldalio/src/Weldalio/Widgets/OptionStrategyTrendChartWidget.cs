@@ -14,6 +14,8 @@ using GalvoLin.Charting.Theming;
 
 using Weldalio.Core;
 using Weldalio.Core.Data;
+using Weldalio.BusinessModule;
+using Weldalio.BusinessModule.Apis;
 using Weldalio.CompositeControl;
 using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Interface;

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using GalvoLin;
 using Weldalio.Core;
 using Weldalio.Core.Data;
+using Weldalio.BusinessModule;
 using Weldalio.CompositeControl;
 using Weldalio.Interface;
 using Weldalio.Sdk;

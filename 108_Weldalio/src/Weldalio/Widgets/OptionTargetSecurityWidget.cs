@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Jalsavan.Sdk;
+using Weldalio.BusinessModule.FuturePro;
 using Flight.Base;
 using System.Linq.Expressions;
 using Weldalio.Interface;

@@ -1,4 +1,5 @@
 using Weldalio.Api.Quotes.Cache;
+using Weldalio.Api.Quotes.Request;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Extension;

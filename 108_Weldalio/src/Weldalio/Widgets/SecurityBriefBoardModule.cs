@@ -2,6 +2,7 @@ using System;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 using Weldalio.Context;
+using Weldalio.Api.Datalogic;
 using Weldalio.Sdk;
 using DataRepository;
 using System.Windows.Controls;

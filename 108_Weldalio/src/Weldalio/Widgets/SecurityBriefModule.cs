@@ -1,6 +1,7 @@
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Context;
 using Weldalio.Core;
+using Weldalio.Api.Datalogic;
 using Weldalio.Sdk;
 using DataRepository;
 using System.Windows;

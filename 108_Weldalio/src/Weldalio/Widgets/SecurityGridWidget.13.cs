@@ -32,6 +32,7 @@ using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.Util;
+using Weldalio.Core.Common.ConfigOption;
 using static Weldalio.Sdk.NewProtocol;
 
 namespace Weldalio.Widgets

@@ -2,6 +2,8 @@ using Weldalio.Context;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Core;
 using Weldalio.Core.Common;
+using Weldalio.Core.Common.JsonContracts;
+using Weldalio.Core.Common.MCP;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;

@@ -9,6 +9,7 @@ namespace Weldalio.Widgets
     using System.Windows.Input;
     using System.Windows.Media;
     using System.Windows.Threading;
+    using Weldalio.Api.hq;
     using Weldalio.Core;
     using Weldalio.Core.Protocols;
     using Weldalio.Sdk;

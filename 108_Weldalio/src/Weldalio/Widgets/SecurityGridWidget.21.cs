@@ -1,11 +1,15 @@
 using GlobalContextDemoForAdvUI;
+using Weldalio.Api.DataModel;
+using Weldalio.Api.DataModel.JavaScript;
 using Weldalio.Api.Quotes;
+using Weldalio.Api.ScriptModel;
 using Weldalio.Context;
 using Weldalio.Context.Interface;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Context.Tools;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
+using Weldalio.Core.Interfaces.Trade;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Resource.Cursors;

@@ -7,6 +7,7 @@ using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
+using Weldalio.Plugin.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ApmReport;
 using Weldalio.Sdk.Config;

@@ -12,6 +12,7 @@ using TextBlock = System.Windows.Controls.TextBlock;
 using VerticalAlignment = System.Windows.VerticalAlignment;
 using Weldalio.Core;
 using Weldalio.Core.Common;
+using Weldalio.Core.Common.Blocks;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces;
 using Weldalio.DataModel.Business;

@@ -21,6 +21,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using Weldalio.UI.Controls;
+using Weldalio.Core.Common.Data;
 using Weldalio.Util;
 using Weldalio.Core.DataModel;
 using Weldalio.Table;

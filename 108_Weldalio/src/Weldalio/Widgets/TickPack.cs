@@ -1,4 +1,5 @@
 using Weldalio.Api.Quotes.Cache;
+using Weldalio.Api.Quotes.Definitions.DataCenter.Reply;
 using Weldalio.Core;
 using Weldalio.Core.Common;
 using Weldalio.Core.DataModel;

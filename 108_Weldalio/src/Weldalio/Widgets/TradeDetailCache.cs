@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Core;
+using Weldalio.Core.Common.Utils;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;

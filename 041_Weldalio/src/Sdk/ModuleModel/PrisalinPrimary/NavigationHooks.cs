@@ -11,7 +11,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.PipeService;
 
 namespace Weldalio.Sdk.ModuleModel.PrisalinPrimary {
     /// Shell-agnostic navigation adaptor: visual truth + native commands only.

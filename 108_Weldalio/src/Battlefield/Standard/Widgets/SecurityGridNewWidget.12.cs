@@ -11,6 +11,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
+using Weldalio.Native;
 using Weldalio.Nano;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;

@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using Weldalio.DataModel.Business;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.Sdk.Config;
+using Weldalio.Core.Interfaces.Interface.Repository;
 
 namespace Weldalio.Table.Bussiness
 {

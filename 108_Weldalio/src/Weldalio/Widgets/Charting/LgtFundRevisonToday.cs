@@ -1,4 +1,5 @@
 using Weldalio.Context;
+using Weldalio.Core.Common.Utils;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Core;

@@ -2,6 +2,7 @@ using Flight.Base;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Interface;
+using Weldalio.Interface.Rpc;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
