@@ -4,6 +4,7 @@ using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces.Interface;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.Core.Interfaces.Interface.Models;
+using Weldalio.Core.Interfaces.Model.Quotes;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization;
@@ -33,6 +34,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Threading;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Widgets
 {
