@@ -66,7 +66,11 @@ namespace Weldalio.Sdk.ApmReport
 
             // The span is limited to bufferSize, so the encoder can never fill the byte kept for
             // the terminator.
-            int byteCount = WeldalioHelper.GbkEncoding.GetBytes(originalString, new Span<byte>(pb, bufferSize)); //转换编码
+            int byteCount;
+            fixed (char* chars = originalString)
+            {
+                byteCount = WeldalioHelper.GbkEncoding.GetBytes(chars, originalString.Length, pb, bufferSize); //转换编码
+            }
             *(pb + byteCount) = 0;  //手动添加0结尾符。
             // The memory comes from AllocHGlobal and has to be freed with FreeHGlobal by whoever
             // owns this handle.

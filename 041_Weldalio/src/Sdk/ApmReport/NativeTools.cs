@@ -43,7 +43,11 @@ namespace Weldalio.Sdk.ApmReport
             // constructor does not catch.
             IntPtr pNativeData = Marshal.AllocHGlobal((checked(maxBytesLength + 1)));
             byte* bytes = (byte*)(void*)pNativeData;
-            var actualLength = Encoding.UTF8.GetBytes(originalString.AsSpan(), new Span<byte>(bytes, maxBytesLength));
+            int actualLength;
+            fixed (char* chars = originalString)
+            {
+                actualLength = Encoding.UTF8.GetBytes(chars, originalString.Length, bytes, maxBytesLength);
+            }
             // The terminator goes after the bytes actually written, not at the end of the buffer.
             bytes[actualLength] = 0;
             return pNativeData;

@@ -274,7 +274,7 @@ internal static class PipeLocalDiagnostics
                 metadata = " product_version=" + productVersion + " module_build=" + build +
                     " module_assembly_version=" + version + " diagnostic_format=2";
             }
-            Emit(0, false, () => $"event=ipc_initialization_begin service={result.Generation} purpose={result.Purpose} pid={Environment.ProcessId} process_start_ms={ProcessStartAge()} process_start_source=program_start_observation{metadata}");
+            Emit(0, false, () => $"event=ipc_initialization_begin service={result.Generation} purpose={result.Purpose} pid={Process.GetCurrentProcess().Id} process_start_ms={ProcessStartAge()} process_start_source=program_start_observation{metadata}");
         });
         return result;
     }
@@ -290,7 +290,7 @@ internal static class PipeLocalDiagnostics
     private static string ProcessStartAge()
     {
         // Zero means the start timestamp has not been recorded yet.
-        var stamp = Interlocked.Read(in LoginIndicators.ProgramStartTimestamp);
+        var stamp = Interlocked.Read(ref LoginIndicators.ProgramStartTimestamp);
         return stamp == 0 ? "unknown" : Millis(Now - stamp).ToString(CultureInfo.InvariantCulture);
     }
 

@@ -1,0 +1,185 @@
+using System;
+using System.IO;
+using System.IO.Pipes;
+using System.Text;
+using System.Text.Json;
+using System.Threading;
+using System.Threading.Tasks;
+using Weldalio.Core.Protocols;
+
+namespace Weldalio.Sdk.ModuleModel
+{
+    /// <summary>
+    /// The process's local IPC endpoint: one named pipe (its name from the start-up settings) that a
+    /// companion process connects to. Every message is a frame: a 4-byte little-endian length, then
+    /// that many bytes of UTF-8 JSON, at most 1 MiB. Notifications go out as
+    /// <c>{"type":..., "name":..., "data":...}</c>; a client that goes away is replaced by the next one.
+    /// </summary>
+    public sealed class PipeServiceHost : IDisposable
+    {
+        public const int MaxFrameBytes = 1 * 1024 * 1024;
+
+        public static PipeServiceHost Instance { get; } = new PipeServiceHost();
+
+        /// <summary>
+        /// Raised by components that report to the companion when they are shown or hidden.
+        /// </summary>
+        public static Action<object, bool> OnComponentVisibilityChanged;
+
+        /// <summary>
+        /// Raised after a client connects or disconnects.
+        /// </summary>
+        public event Action OnConnectionChanged;
+
+        private readonly SemaphoreSlim _writeGate = new SemaphoreSlim(1, 1);
+        private NamedPipeServerStream _listening;
+        private NamedPipeServerStream _pipe;
+
+        public string PipeName { get; private set; } = "";
+
+        public bool IsStarted { get; private set; }
+
+        public bool IsConnected => _pipe?.IsConnected == true;
+
+        /// <summary>
+        /// Starts serving on <paramref name="pipeName"/> on a background thread of its own (waiting for
+        /// a client blocks); a second start, or an empty name, does nothing.
+        /// </summary>
+        public void Start(string pipeName)
+        {
+            if (IsStarted || string.IsNullOrEmpty(pipeName))
+            {
+                return;
+            }
+            PipeName = pipeName;
+            IsStarted = true;
+            new Thread(Serve) { IsBackground = true, Name = "PipeServiceHost" }.Start();
+        }
+
+        private void Serve()
+        {
+            while (IsStarted)
+            {
+                var pipe = new NamedPipeServerStream(PipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
+                _listening = pipe;
+                try
+                {
+                    pipe.WaitForConnection();
+                    _pipe = pipe;
+                    OnConnectionChanged?.Invoke();
+                    // Reads until the client closes the pipe or sends a frame that breaks the limit.
+                    while (ReadFrame(pipe) != null)
+                    {
+                    }
+                }
+                catch (Exception e)
+                {
+                    if (IsStarted)
+                    {
+                        Logger.Error($"PipeServiceHost {PipeName}: {e.Message}");
+                    }
+                }
+                finally
+                {
+                    bool wasConnected = ReferenceEquals(_pipe, pipe);
+                    _pipe = null;
+                    pipe.Dispose();
+                    if (wasConnected)
+                    {
+                        OnConnectionChanged?.Invoke();
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Sends a notification to the connected client. A string <paramref name="data"/> is taken as
+        /// JSON already serialized. Returns false when no client is connected or the write fails.
+        /// </summary>
+        public async Task<bool> SendMessageAsync(string type, string name, object data, CancellationToken ct = default)
+        {
+            var pipe = _pipe;
+            if (pipe == null || !pipe.IsConnected)
+            {
+                return false;
+            }
+            try
+            {
+                object payload = data is string json ? JsonDocument.Parse(json).RootElement : data;
+                await WriteFrameAsync(pipe, JsonSerializer.Serialize(new { type, name, data = payload }), ct);
+                return true;
+            }
+            catch (Exception e)
+            {
+                Logger.Error($"PipeServiceHost send {type}/{name}: {e.Message}");
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Writes one frame; writes from several threads do not interleave.
+        /// </summary>
+        public async Task WriteFrameAsync(PipeStream pipe, string json, CancellationToken ct = default)
+        {
+            byte[] body = Encoding.UTF8.GetBytes(json);
+            if (body.Length > MaxFrameBytes)
+            {
+                throw new InvalidDataException($"frame of {body.Length} bytes exceeds the {MaxFrameBytes}-byte limit");
+            }
+            byte[] frame = new byte[4 + body.Length];
+            BitConverter.GetBytes(body.Length).CopyTo(frame, 0);
+            body.CopyTo(frame, 4);
+            await _writeGate.WaitAsync(ct);
+            try
+            {
+                await pipe.WriteAsync(frame, 0, frame.Length, ct);
+                await pipe.FlushAsync(ct);
+            }
+            finally
+            {
+                _writeGate.Release();
+            }
+        }
+
+        /// <summary>
+        /// Reads one frame's JSON; null at the end of the stream or for a length out of range.
+        /// </summary>
+        public static string ReadFrame(Stream stream)
+        {
+            byte[] header = ReadExact(stream, 4);
+            if (header == null)
+            {
+                return null;
+            }
+            int length = BitConverter.ToInt32(header, 0);
+            if (length < 0 || length > MaxFrameBytes)
+            {
+                return null;
+            }
+            byte[] body = ReadExact(stream, length);
+            return body == null ? null : Encoding.UTF8.GetString(body);
+        }
+
+        private static byte[] ReadExact(Stream stream, int count)
+        {
+            byte[] buffer = new byte[count];
+            int read = 0;
+            while (read < count)
+            {
+                int n = stream.Read(buffer, read, count - read);
+                if (n == 0)
+                {
+                    return null;
+                }
+                read += n;
+            }
+            return buffer;
+        }
+
+        public void Dispose()
+        {
+            IsStarted = false;
+            _listening?.Dispose();
+        }
+    }
+}

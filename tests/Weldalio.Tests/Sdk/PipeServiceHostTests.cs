@@ -1,0 +1,50 @@
+using System;
+using System.IO;
+using System.IO.Pipes;
+using System.Text.Json;
+using System.Threading;
+using System.Threading.Tasks;
+using Weldalio.Sdk.ModuleModel;
+using Xunit;
+
+namespace Weldalio.Tests.Sdk
+{
+    // The pipe's socket work under Mono slows the timed socket tests that run beside it.
+    [CollectionDefinition("PipeServiceHost", DisableParallelization = true)]
+    public class PipeServiceHostCollection { }
+
+    [Collection("PipeServiceHost")]
+    public class PipeServiceHostTests
+    {
+        [Fact]
+        public async Task NotificationsReachTheConnectedClientAsLengthPrefixedJsonFrames()
+        {
+            var host = PipeServiceHost.Instance;
+            Assert.False(await host.SendMessageAsync("notify", "McpConfig", new { enabled = true }));
+
+            var connected = new TaskCompletionSource<bool>();
+            host.OnConnectionChanged += () => connected.TrySetResult(true);
+            host.Start("weldalio" + Guid.NewGuid().ToString("N"));
+
+            using var client = new NamedPipeClientStream(".", host.PipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+            client.Connect(5000);
+            Assert.Same(connected.Task, await Task.WhenAny(connected.Task, Task.Delay(5000)));
+
+            Assert.True(await host.SendMessageAsync("notify", "McpConfig", new { enabled = true, port = 8080 }));
+            Assert.True(await host.SendMessageAsync("notify", "RuntimeSnapshot", "{\"page\":\"quote\"}"));
+
+            using var first = JsonDocument.Parse(PipeServiceHost.ReadFrame(client));
+            Assert.Equal("notify", first.RootElement.GetProperty("type").GetString());
+            Assert.Equal("McpConfig", first.RootElement.GetProperty("name").GetString());
+            Assert.Equal(8080, first.RootElement.GetProperty("data").GetProperty("port").GetInt32());
+            using var second = JsonDocument.Parse(PipeServiceHost.ReadFrame(client));
+            Assert.Equal("quote", second.RootElement.GetProperty("data").GetProperty("page").GetString());
+
+            // A length over the 1 MiB limit, or a stream cut short, ends the reading.
+            var oversize = new MemoryStream(BitConverter.GetBytes(PipeServiceHost.MaxFrameBytes + 1));
+            Assert.Null(PipeServiceHost.ReadFrame(oversize));
+            Assert.Null(PipeServiceHost.ReadFrame(new MemoryStream(new byte[] { 5, 0, 0, 0, 1 })));
+            host.Dispose();
+        }
+    }
+}
