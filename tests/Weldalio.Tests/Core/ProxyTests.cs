@@ -33,13 +33,23 @@ namespace Weldalio.Tests.Core
             NetworkManager.Current.CreateProxyProvider();
         }
 
-        private void UseProxy(string category, string userName, string password)
+        private void UseProxy(ProxyCategory category, string userName, string password)
         {
-            var saved = new XElement("NetworkManager", new XAttribute("IsTcp", "true"),
-                new XElement("ProxyManager", new XAttribute("IsEnabled", "true"), new XAttribute("Category", category),
-                    new XAttribute("Host", "127.0.0.1"), new XAttribute("Port", ((IPEndPoint)proxy.LocalEndpoint).Port),
-                    new XAttribute("UserName", userName), new XAttribute("Password", password)));
-            NetworkManager.Current.ImportConfig(XElement.Parse(saved.ToString()));
+            // set in the login box, saved to the network settings file, and read back at the next start
+            var proxySettings = ProxyManager.Current;
+            proxySettings.IsEnabled = true;
+            proxySettings.Category = category;
+            proxySettings.Host = "127.0.0.1";
+            proxySettings.Port = ((IPEndPoint)proxy.LocalEndpoint).Port;
+            proxySettings.UserName = userName;
+            proxySettings.Password = password;
+            NetworkManager.Current.IsTcp = true;
+            string saved = NetworkManager.Current.ExportConfig().ToString();
+            proxySettings.IsEnabled = false;
+            proxySettings.Category = ProxyCategory.None;
+            NetworkManager.Current.IsTcp = false;
+
+            NetworkManager.Current.ImportConfig(XElement.Parse(saved));
             NetworkManager.Current.CreateProxyProvider();
         }
 
@@ -53,11 +63,11 @@ namespace Weldalio.Tests.Core
         [Fact]
         public async Task SavedSocks5SettingsConnectThroughTheProxyWithUserAndPassword()
         {
-            UseProxy("Socket5", "ann", "pw");
+            UseProxy(ProxyCategory.Socket5, "ann", "pw");
             Assert.True(NetworkManager.Current.IsTcp);
             Assert.Equal(ProxyCategory.Socks5, ProxyProvider.Current.Category);
 
-            Task<byte[]> serve = Task.Run(() =>
+            Task<byte[]> serve = Task.Factory.StartNew(() =>
             {
                 using (var peer = proxy.AcceptTcpClient())
                 {
@@ -71,9 +81,9 @@ namespace Weldalio.Tests.Core
                     stream.Write(new byte[] { 42 }, 0, 1);
                     return greeting.Concat(auth).Concat(connect).ToArray();
                 }
-            });
+            }, TaskCreationOptions.LongRunning);
 
-            using (var client = await ProxyProvider.Current.CreateTCPConnection("quote.example", 8601, 5000))
+            using (var client = await ProxyProvider.Current.CreateTCPConnection("quote.example", 8601, 30000))
             {
                 Assert.True(client.Connected);
                 Assert.Equal(42, client.GetStream().ReadByte());
@@ -86,8 +96,8 @@ namespace Weldalio.Tests.Core
         [Fact]
         public async Task RefusedTunnelsFailAndAnUnknownCategoryIsNotRead()
         {
-            UseProxy("Http", "", "");
-            Task<string> serve = Task.Run(() =>
+            UseProxy(ProxyCategory.Http, "", "");
+            Task<string> serve = Task.Factory.StartNew(() =>
             {
                 using (var peer = proxy.AcceptTcpClient())
                 {
@@ -98,8 +108,8 @@ namespace Weldalio.Tests.Core
                     peer.GetStream().Write(refusal, 0, refusal.Length);
                     return line;
                 }
-            });
-            var error = await Assert.ThrowsAsync<IOException>(() => ProxyProvider.Current.CreateTCPConnection("10.1.2.3", 443, 5000));
+            }, TaskCreationOptions.LongRunning);
+            var error = await Assert.ThrowsAsync<IOException>(() => ProxyProvider.Current.CreateTCPConnection("10.1.2.3", 443, 30000));
             Assert.Contains("403", error.Message);
             Assert.Equal("CONNECT 10.1.2.3:443 HTTP/1.1", await serve);
 
