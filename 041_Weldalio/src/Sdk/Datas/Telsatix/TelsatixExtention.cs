@@ -1,8 +1,5 @@
 using Weldalio.Core;
 using Weldalio.UGC.Service;
-using Weldalio.Core.Interfaces.Schemes;
-using Weldalio.Core.GlobalSettings;
-using Weldalio.Core.DataModel.SecurityDataQuery;
 
 namespace Weldalio.Sdk.Datas.Telsatix
 {

@@ -94,7 +94,7 @@ namespace Weldalio.Sdk.Datas.Telsatix
         /// is set after it.
         /// </summary>
         private TelsatixField(string name, string dataId, uint fieldId) :
-            base(fieldId, name, FieldDataType.Float)
+            base(fieldId, name, FieldDataType.Floating)
         {
             init_extra_data();
             DataId = dataId;

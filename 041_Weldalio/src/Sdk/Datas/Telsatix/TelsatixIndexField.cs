@@ -39,7 +39,7 @@ namespace Weldalio.Sdk.Datas.Telsatix
 
 
         private TelsatixIndexField(string name, string telsatixId,uint fieldId) :
-            base(fieldId, name, FieldDataType.Float)
+            base(fieldId, name, FieldDataType.Floating)
         {
             TelsatixId = telsatixId;
             Name = name;
