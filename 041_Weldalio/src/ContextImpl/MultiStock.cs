@@ -1,4 +1,5 @@
 using Weldalio.Context;
+using Weldalio.Context.Misc;
 using Weldalio.Core;
 using System.Collections.Generic;
 using System.Windows;
