@@ -57,11 +57,11 @@ namespace Weldalio.Core.Helpers
         /// Line-by-line state machine: 0 skips leading spaces, 1 collects a section name, 2 a key,
         /// 3 the value after the first '='.
         /// </summary>
-        internal static IniDictionary ParseIniFile(Stream stream, ParseIniFlag parse_ini_flag = ParseIniFlag.Original)
+        internal static IniDictionary ParseIniFile(Stream stream, ParseIniFlag parse_ini_flag = ParseIniFlag.Original, Encoding encoding = null)
         {
             string read_line;
             var ini_container = new IniDictionary();
-            using (var sr = new StreamReader(stream, GbkEncoding))
+            using (var sr = new StreamReader(stream, encoding ?? GbkEncoding))
             {
                 IniSection section = null;
                 // The current section carries over between lines; key lines before any section

@@ -32,5 +32,21 @@ namespace Weldalio.Tests.Quotes
             }
             Assert.Empty(StockNameData.ParseFromIniFile(path).ini_dictionary);
         }
+
+        [Fact]
+        public void EscapedValuesAreUnescapedOnlyWhenAskedAndUtf8FilesReadAsUtf8()
+        {
+            var path = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllBytes(path, System.Text.Encoding.UTF8.GetBytes("[页面]\nTip=a\\nb\\\\c\\x\n"));
+                Assert.Equal("a\nb\\c\\x", WeldalioHelper.ParseIniFile(path, WeldalioHelper.ParseIniFlag.EscapeIniString | WeldalioHelper.ParseIniFlag.UTF8)["页面"]["Tip"]);
+                Assert.Equal("a\\nb\\\\c\\x", WeldalioHelper.ParseIniFile(path, WeldalioHelper.ParseIniFlag.UTF8)["页面"]["Tip"]);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }

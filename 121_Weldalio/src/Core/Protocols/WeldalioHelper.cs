@@ -41,8 +41,9 @@ namespace Weldalio.Core.Protocols
             (long)(DateTime.SpecifyKind(time, DateTimeKind.Utc) - UnixEpoch).TotalSeconds;
 
         /// <summary>
-        /// The ways the callers name their INI reads. The files they read (settings, link and name
-        /// tables) are all plain GBK INI text, and each is parsed the same way.
+        /// The ways the callers name their INI reads. Files are GBK text unless UTF8 is given;
+        /// values are trimmed (TrimValue) in every read; EscapeIniString turns \\, \n, \r, \t and
+        /// \" in values into the characters they stand for.
         /// </summary>
         [Flags]
         public enum ParseIniFlag
@@ -55,15 +56,31 @@ namespace Weldalio.Core.Protocols
             ReadFromFile = 16,
             FileName_WithoutPath = 32,
             FileName_WithoutExtention = 64,
+            TrimValue = 128,
+            UTF8 = 256,
         }
 
         /// <summary>
-        /// Sections and key=value entries of an INI file, values trimmed (IniHelpers' reader); an
-        /// empty dictionary when the file is missing or cannot be read.
+        /// Sections and key=value entries of an INI file, read as the flag says (IniHelpers' reader);
+        /// an empty dictionary when the file is missing or cannot be read.
         /// </summary>
         public static IniDictionary ParseIniFile(string iniFilePath, ParseIniFlag flag = ParseIniFlag.None)
         {
-            return ToIniDictionary(Weldalio.Core.Helpers.IniHelpers.ParseIniFile(iniFilePath, Weldalio.Core.Helpers.ParseIniFlag.TrimSpace));
+            if (!System.IO.File.Exists(iniFilePath))
+            {
+                return new IniDictionary();
+            }
+            try
+            {
+                using (var stream = System.IO.File.OpenRead(iniFilePath))
+                {
+                    return ParseIni(stream, flag);
+                }
+            }
+            catch (Exception)
+            {
+                return new IniDictionary();
+            }
         }
 
         /// <summary>
@@ -73,24 +90,30 @@ namespace Weldalio.Core.Protocols
         {
             using (var stream = new System.IO.MemoryStream(GbkEncoding.GetBytes(iniText ?? string.Empty)))
             {
-                return ToIniDictionary(Weldalio.Core.Helpers.IniHelpers.ParseIniFile(stream, Weldalio.Core.Helpers.ParseIniFlag.TrimSpace));
+                return ParseIni(stream, ParseIniFlag.None);
             }
         }
 
-        private static IniDictionary ToIniDictionary(Weldalio.Core.Helpers.IniDictionary parsed)
+        private static IniDictionary ParseIni(System.IO.Stream stream, ParseIniFlag flag)
         {
+            var parsed = Weldalio.Core.Helpers.IniHelpers.ParseIniFile(stream, Weldalio.Core.Helpers.ParseIniFlag.TrimSpace,
+                (flag & ParseIniFlag.UTF8) != 0 ? Encoding.UTF8 : GbkEncoding);
             var result = new IniDictionary();
             foreach (var section in parsed)
             {
                 var copy = new IniSection();
                 foreach (var entry in section.Value)
                 {
-                    copy.Add(entry.Key, entry.Value);
+                    copy.Add(entry.Key, (flag & ParseIniFlag.EscapeIniString) != 0 ? UnescapeIniString(entry.Value) : entry.Value);
                 }
                 result.Add(section.Key, copy);
             }
             return result;
         }
+
+        private static string UnescapeIniString(string value) =>
+            System.Text.RegularExpressions.Regex.Replace(value, @"\\([\\nrt""])", match =>
+                match.Groups[1].Value == "n" ? "\n" : match.Groups[1].Value == "r" ? "\r" : match.Groups[1].Value == "t" ? "\t" : match.Groups[1].Value);
 
         /// <summary>
         /// The length of the zero-terminated string that starts at start (to the end of bytes
