@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Weldalio.Core;
+using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using static Weldalio.Core.Protocols.WeldalioHelper;
 

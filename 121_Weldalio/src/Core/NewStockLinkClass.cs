@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
+using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 
 namespace Weldalio.Core

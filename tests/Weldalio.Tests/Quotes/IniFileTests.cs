@@ -48,5 +48,26 @@ namespace Weldalio.Tests.Quotes
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void MarketDailyInfoReadsTheMarketAndEachListedSubMarket()
+        {
+            Weldalio.Core.Market market = Weldalio.Core.Market.Parse("UTDA"), board = Weldalio.Core.Market.Parse("UTDB");
+            Weldalio.Core.Data.DataModelConstants.MarketDictionary[market] = new Weldalio.Core.MarketInfo { OldID = 0x7200 };
+            Weldalio.Core.Data.DataModelConstants.MarketDictionary[board] = new Weldalio.Core.MarketInfo { OldID = 0x7201 };
+
+            var info = Weldalio.Core.MarketDailyInfo.LoadFromIniString("[Market]\nMarket0=29184\n[Market_29184]\nTimeMaa=77\nFullName=测试市场\nShortName=测\nStockType=29185;\n[Market_29184_29185]\nTypeName=主板\nVolumeUnit=100\nPriceDecimal=2\n");
+
+            Assert.Equal(market, info.Market);
+            Assert.Equal("77", info.CheckSum);
+            var sub = Assert.Single(info.SubMarketDailyInfos);
+            Assert.Equal(board, sub.Market);
+            Assert.Equal(100, sub.VolumnUnit);
+            Assert.Equal(2, sub.PriceDecimal);
+            // a sub-market without its section stops the reading; what was read stays
+            info = Weldalio.Core.MarketDailyInfo.LoadFromIniString("[Market]\nMarket0=29184\n[Market_29184]\nFullName=测试市场\nTimeMaa=1\nShortName=测\nStockType=29185\n");
+            Assert.Equal("测试市场", info.FullName);
+            Assert.Empty(info.SubMarketDailyInfos);
+        }
     }
 }
