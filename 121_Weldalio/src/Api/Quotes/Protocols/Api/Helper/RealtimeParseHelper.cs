@@ -1,3 +1,4 @@
+using System.Linq;
 using Weldalio.DataModel.Business;
 using Weldalio.Serialization;
 using System.Collections.Generic;
