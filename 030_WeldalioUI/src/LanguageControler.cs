@@ -101,10 +101,17 @@ namespace Weldalio.UI
         /// 1.0.1获取语言
         /// </summary>
         /// <remarks>1.0.1获取语言(使用 zh_cn/ en_us/ zh_tw)</remarks>
+        /// <param name="isNeedConvert">false keeps the text as given in every language</param>
+        /// <param name="fontBold">how the caller draws the text; the text itself is the same</param>
+        /// <param name="useJupName">names the text as a display name; the conversion is the same</param>
         /// <returns></returns>
-        public string GetCurrentLanguageText(string text, bool IsMustSimplifed = true)
+        public string GetCurrentLanguageText(string text, bool IsMustSimplifed = true, bool isNeedConvert = true, bool fontBold = false, bool useJupName = false)
         {
             string showtext = text;
+            if (!isNeedConvert)
+            {
+                return showtext;
+            }
             if (CurrentLanguageID == "zh_tw")
             {
                 showtext = SimplifiedToTraditional(text);

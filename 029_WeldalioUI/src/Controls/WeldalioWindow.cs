@@ -78,7 +78,8 @@ namespace Weldalio.UI.Controls
 
         /// <param name="is_need_resize_border">the window can be resized at its edges</param>
         /// <param name="need_aero">the window shows the blurred, translucent backdrop</param>
-        public WeldalioWindow(bool is_need_resize_border = false, bool need_aero = false)
+        /// <param name="needMinimizeButton">false hides the caption bar's minimize button</param>
+        public WeldalioWindow(bool is_need_resize_border = false, bool need_aero = false, bool needMinimizeButton = true)
         {
             WindowStyle = WindowStyle.None;
             BorderThickness = new Thickness(1);
@@ -103,6 +104,10 @@ namespace Weldalio.UI.Controls
             CaptionBar.Title.SetBinding(ContentControl.ContentProperty, new System.Windows.Data.Binding(nameof(Title)) { Source = this });
             DockPanel.SetDock(CaptionBar, Dock.Top);
             frame.Children.Add(CaptionBar);
+            if (!needMinimizeButton)
+            {
+                HideMInBtn();
+            }
             frame.Children.Add(Child);
             root.Children.Add(frame);
             root.Children.Add(layer);

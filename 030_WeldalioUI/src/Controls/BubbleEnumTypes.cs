@@ -29,6 +29,11 @@ namespace Weldalio.UI.Controls
         OnTimeout = 0x8,
 
         /// <summary>
+        /// 延时关闭气泡：同 OnTimeout
+        /// </summary>
+        Delay = OnTimeout,
+
+        /// <summary>
         /// 一直打开气泡
         /// </summary>
         KeepOpen = 0x10,
