@@ -1,9 +1,6 @@
 using Weldalio.Core;
-using Weldalio.Core.DataModel.QuoteManage;
-using Weldalio.Core.DataModel.QuoteManage.BidAsk;
-using Weldalio.Core.DataModel.QuoteManage.Communication;
-using Weldalio.Core.DataModel.QuoteManage.OrderQueues;
-using Weldalio.Core.DataModel.QuoteManage.QUnion;
+using Weldalio.Core.DataModel;
+using Weldalio.DataModel.Business;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;
@@ -68,7 +65,7 @@ namespace Weldalio.Sdk.XmlManager
         private static List<XmlNode> _tempBlockTreeNode = new List<XmlNode>();
         //所有的security节点
         private static List<XmlNode> _tempSecurityNode = new List<XmlNode>();
-        private static Dictionary<string, Weldalio.Util.IniDictionary> _dicList = new Dictionary<string, Weldalio.Util.IniDictionary>();
+        private static Dictionary<string, IniDictionary> _dicList = new Dictionary<string, IniDictionary>();
         /// <summary>
         /// 根据blockid转化成对应的secutyCode及新的（市场id+code）
         /// </summary>
@@ -343,7 +340,7 @@ namespace Weldalio.Sdk.XmlManager
             // returns null.
             if (block.IsBad && !string.IsNullOrEmpty(blockNameOrBlockId))//若是板块不好时 优先通过blockId查找
             {
-                if (requestType == RequestTypeEnum.RequestBlockId)
+                if (requestType == RequestTypeEnum.ByBlockId)
                 {
                     xmlNode = _tempBlockTreeNode.FirstOrDefault(q =>
                     //转换为int赋值时,用System.Convert会自动转换进制，xmlToInt用int.Parse后xmlToInt会变成10进制，需要用NumberStyles.HexNumber转换
@@ -357,7 +354,7 @@ namespace Weldalio.Sdk.XmlManager
             }
             else if (!block.IsBad && string.IsNullOrEmpty(blockNameOrBlockId))
             {
-                if (requestType == RequestTypeEnum.RequestBlockId)
+                if (requestType == RequestTypeEnum.ByBlockId)
                 {
                     xmlNode = _tempBlockTreeNode.FirstOrDefault(q =>
                     //转换为int赋值时,用System.Convert会自动转换进制，xmlToInt用int.Parse后xmlToInt会变成10进制，需要用NumberStyles.HexNumber转换
