@@ -1,3 +1,5 @@
+using Jalsavan.Sdk;
+
 namespace Weldalio.Sdk
 {
     /// <summary>

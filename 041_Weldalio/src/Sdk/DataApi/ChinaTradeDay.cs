@@ -1,5 +1,6 @@
 using Weldalio.Util;
 using Weldalio.Core;
+using Jalsavan.Sdk;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

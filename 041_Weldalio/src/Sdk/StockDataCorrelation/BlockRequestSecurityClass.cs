@@ -9,7 +9,7 @@ using Weldalio.Sdk.StockDataCorrelation.Enum;
 using Weldalio.Sdk.XmlManager;
 using Weldalio.Util;
 using Jalsavan.Sdk;
-using static Weldalio.Core.Blocks;
+using static Weldalio.DataModel.Business.Blocks;
 using Block = Weldalio.Core.Block;
 
 namespace Weldalio.Sdk.StockDataCorrelation

@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.Core.DataModel;
 using Weldalio.Core.Extension;
 using Weldalio.Sdk.XmlManager;
 using Weldalio.Util;
