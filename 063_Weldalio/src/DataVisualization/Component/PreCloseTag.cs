@@ -38,7 +38,7 @@ namespace Weldalio.DataVisualization.Component {
         /// <summary>
         /// 线的 Visual
         /// </summary>
-        private BusinessModule.StraightLineVisual lineVisual = new BusinessModule.StraightLineVisual();
+        private Weldalio.Common.StraightLineVisual lineVisual = new Weldalio.Common.StraightLineVisual();
 
         /// <summary>
         /// 昨收价

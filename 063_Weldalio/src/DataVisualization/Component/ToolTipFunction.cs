@@ -12,7 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
-using BusinessMsdPopupManager = Weldalio.BusinessModule.FuturePro.SmallWindowPopupManager;
+using BusinessMsdPopupManager = Weldalio.Common.FuturePro.SmallWindowPopupManager;
 using MiniTrendWindowPopupManager = Weldalio.CompositeControl.MiniTrendWindowPopupManager;
 
 namespace Weldalio.DataVisualization.Component
