@@ -41,6 +41,7 @@ namespace Weldalio.Sdk
                         // override; nothing can be added afterwards.
                         Initialize(containerBuilder);
                         _container = containerBuilder.Build();
+                        Jalsavan.Sdk.AppService.RegisterService<Weldalio.Interface.Rpc.IConsoleEventService>(new Weldalio.Interface.Rpc.ConsoleEventService());
                     }
                 }
             }
