@@ -66,10 +66,6 @@ namespace Weldalio.Core.Protocols
         /// </summary>
         public static IniDictionary ParseIniFile(string iniFilePath, ParseIniFlag flag = ParseIniFlag.None)
         {
-            if (!System.IO.File.Exists(iniFilePath))
-            {
-                return new IniDictionary();
-            }
             try
             {
                 using (var stream = System.IO.File.OpenRead(iniFilePath))
