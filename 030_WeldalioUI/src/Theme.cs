@@ -670,6 +670,11 @@ namespace Weldalio.UI
                 ResourceDictionary[colorkey] = TargetBrush.Color;
         }
 
+        public void ModifyColor(string ColorKey, Color TargetColor)
+        {
+            this.ResourceDictionary[ColorKey] = TargetColor;
+        }
+
         public SolidColorBrush GetSolidColorBrush(string brushkey)
         {
             if (string.IsNullOrEmpty(brushkey) || ResourceDictionary == null)

@@ -11,13 +11,24 @@ namespace WelmeVan
     /// </summary>
     partial class ToolItem
     {
-        public ToolItem(string brushKey)
+        public ToolItem(string brushKey) : this()
         {
             BrushKey = brushKey;
-            KeyValueBox = new TextBox { Text = brushKey, Width = 110, IsReadOnly = true, VerticalAlignment = VerticalAlignment.Center };
-            ColorBlock = new TextBlock { Width = 75, Margin = new Thickness(4) };
+            KeyValueBox.Text = brushKey;
             ColorBlock.SetBackgroundKey(brushKey);
-            BrushValueBox = new TextBox { Width = 110, Margin = new Thickness(0, 4, 4, 4), Text = $"{Theme.SolidColorBrushes[brushKey]}" };
+            BrushValueBox.Text = $"{Theme.SolidColorBrushes[brushKey]}";
+        }
+
+        /// <summary>
+        /// A row with no brush key: the colour calculator fills its boxes itself, and UpdateUI
+        /// leaves it alone.
+        /// </summary>
+        public ToolItem()
+        {
+            BrushKey = string.Empty;
+            KeyValueBox = new TextBox { Width = 110, IsReadOnly = true, VerticalAlignment = VerticalAlignment.Center };
+            ColorBlock = new TextBlock { Width = 75, Margin = new Thickness(4) };
+            BrushValueBox = new TextBox { Width = 110, Margin = new Thickness(0, 4, 4, 4) };
             var panel = new StackPanel { Orientation = Orientation.Horizontal };
             panel.Children.Add(KeyValueBox);
             panel.Children.Add(ColorBlock);

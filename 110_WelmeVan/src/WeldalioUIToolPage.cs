@@ -1,3 +1,4 @@
+using Weldalio.Common;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;

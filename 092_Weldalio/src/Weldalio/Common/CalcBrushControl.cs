@@ -11,6 +11,7 @@ using System.Windows.Threading;
 namespace Weldalio.Common
 {
     using Weldalio.UI.Controls;
+    using WelmeVan;
     /// <summary>
     /// Derives Level shades from one base colour by stepping HSB saturation and brightness around
     /// it, and can push the first four shades into the running colour scheme.
