@@ -106,8 +106,8 @@ namespace WelmeVan
         {
             // A new bubble is created on every click and no reference is kept, so repeated clicks
             // can show several bubbles at once.
-            var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.BottomCenter,
-                PositionType.TopCenter, true);
+            var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.Bottom,
+                PositionType.Center);
             bubbleWrapper.SetText(_longText);
             // AutoClose is used because this bubble has no close button.
             bubbleWrapper.CloseType = BubbleCloseType.AutoClose;
@@ -205,8 +205,8 @@ namespace WelmeVan
         /// </summary>
         private void ClickPopTitleContentBubbleWrapper(object sender, RoutedEventArgs e)
         {
-            var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.BottomCenter,
-                PositionType.TopCenter, true);
+            var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.Bottom,
+                PositionType.Center);
             bubbleWrapper.SetTitle("蜀道难");
             bubbleWrapper.SetText(_longText);
             // Manually closed bubbles show a close button, otherwise the user could not dismiss
@@ -221,8 +221,8 @@ namespace WelmeVan
         /// </summary>
         private void ClickPopTitleContentAndLinkBubbleWrapper(object sender, RoutedEventArgs e)
         {
-            var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.BottomCenter,
-                PositionType.TopCenter, true);
+            var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.Bottom,
+                PositionType.Center);
             bubbleWrapper.SetTitle("蜀道难");
             bubbleWrapper.SetText(_longText);
             bubbleWrapper.ShowCloseButton = true;
@@ -240,8 +240,8 @@ namespace WelmeVan
         /// </summary>
         private void ClickPopContentAndLinkBubbleWrapper(object sender, RoutedEventArgs e)
         {
-            var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.BottomCenter,
-                PositionType.TopCenter, true);
+            var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.Bottom,
+                PositionType.Center);
             bubbleWrapper.SetText(_longText);
             bubbleWrapper.CloseType = BubbleCloseType.AutoClose;
             var operationButton = bubbleWrapper.AddLinkButton("点击跳转") as WeldalioLinkButton;
@@ -255,8 +255,8 @@ namespace WelmeVan
         private void ClickPopTitleLinkBubbleWrapper(object sender, RoutedEventArgs e)
         {
             // This variant sets a title and link but no body text.
-            var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.BottomCenter,
-                PositionType.TopCenter, true);
+            var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.Bottom,
+                PositionType.Center);
             bubbleWrapper.SetTitle("蜀道难");
             bubbleWrapper.ShowCloseButton = true;
             bubbleWrapper.CloseType = BubbleCloseType.Manually;
@@ -270,8 +270,8 @@ namespace WelmeVan
         /// </summary>
         private void ClickPopTitleAndContentBubbleWrapper(object sender, RoutedEventArgs e)
         {
-            var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.BottomCenter,
-                PositionType.TopCenter, true);
+            var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.Bottom,
+                PositionType.Center);
             bubbleWrapper.SetTitle("蜀道难");
             bubbleWrapper.SetText(_longText);
             bubbleWrapper.ShowCloseButton = true;

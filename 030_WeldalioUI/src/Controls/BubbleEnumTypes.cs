@@ -34,6 +34,16 @@ namespace Weldalio.UI.Controls
         Delay = OnTimeout,
 
         /// <summary>
+        /// 自动关闭气泡：同 OnTimeout
+        /// </summary>
+        AutoClose = OnTimeout,
+
+        /// <summary>
+        /// 手动关闭气泡：同 OnClickCloseBtn
+        /// </summary>
+        Manually = OnClickCloseBtn,
+
+        /// <summary>
         /// 一直打开气泡
         /// </summary>
         KeepOpen = 0x10,
