@@ -1,3 +1,4 @@
+using Weldalio.Core;
 namespace Battlefield.Engine
 {
     using System;
@@ -43,6 +44,12 @@ namespace Battlefield.Engine
             param_element.SetAttributeValue("name", this.Name);
             param_element.SetAttributeValue("type", this.Type);
             return param_element;
+        }
+
+        public void FromXElement(XElement xe)
+        {
+            this.Name = xe.Attribute("name")?.Value;
+            this.Type = xe.Attribute("type")?.Value;
         }
     }
 

@@ -1,3 +1,4 @@
+using Weldalio.Core;
 namespace Battlefield.Engine
 {
     using System;

@@ -10,7 +10,6 @@ using System.Xml.Linq;
 using Weldalio.Core.Protocols;
 
 using Battlefield.Core;
-using Battlefield.View;
 
 namespace Battlefield.Engine
 {

@@ -1,7 +1,7 @@
+using Weldalio.Core;
 namespace Battlefield.Engine
 {
     using Battlefield.Core;
-    using Battlefield.View;
 
     using Weldalio.Core.Protocols;
 
