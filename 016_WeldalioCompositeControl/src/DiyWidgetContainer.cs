@@ -1078,7 +1078,7 @@ namespace Weldalio.CompositeControl
             }
             catch (Exception e)
             {
-                APMLogger.AddException(e, "HandleBegininvoke.DiyWidgetContainer", "Update Quotataion Error");
+                APMLogger.AddQuoteExceptionAndLocal(e, "HandleBegininvoke.DiyWidgetContainer", "Update Quotataion Error");
             }
         }
 

@@ -170,7 +170,7 @@ public class APMLogger
         }
     }
 
-    private static void AddException(string bussiness, string subname, Exception exception, string auxiliaryInfo = "")
+    public static void AddException(string bussiness, string subname, Exception exception, string auxiliaryInfo = "")
     {
         if (exception == null)
         {

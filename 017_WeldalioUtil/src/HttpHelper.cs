@@ -1,4 +1,4 @@
-using System;
+﻿using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -395,25 +395,41 @@ namespace Weldalio.Util
         /// <param name="url">URL（GET parameters are already appended）</param>
         /// <param name="timeout">Timeout in milliseconds (positive for seconds)</param>
         /// <returns>Byte array response or null(when error occurs)</returns>
-        public static async Task<byte[]> HttpByteArrayAsync(string url, int timeout = TIMEOUT)
+        public static Task<byte[]> HttpByteArrayAsync(string url, int timeout = TIMEOUT)
         {
-            try
+            return HttpByteArrayAsync(url, null, "application/x-www-form-urlencoded", timeout);
+        }
+
+        /// <summary>
+        /// HTTP request returning a byte array: GET when data is null, else POST of data; asked up to
+        /// tryCount times while it fails.
+        /// </summary>
+        /// <returns>Byte array response or null(when every try fails)</returns>
+        public static async Task<byte[]> HttpByteArrayAsync(string url, string data, string contentType, int timeout = TIMEOUT, int tryCount = 1)
+        {
+            for (int tried = 1; ; tried++)
             {
-                using (var response = await SendHttpClientRequestAsync(HttpMethod.Get, url, null, "application/x-www-form-urlencoded", timeout))
+                try
                 {
-                    response.EnsureSuccessStatusCode();
-                    return await response.Content.ReadAsByteArrayAsync();
+                    using (var response = await SendHttpClientRequestAsync(data == null ? HttpMethod.Get : HttpMethod.Post, url,
+                        data == null ? null : Encoding.UTF8.GetBytes(data), contentType, timeout))
+                    {
+                        response.EnsureSuccessStatusCode();
+                        return await response.Content.ReadAsByteArrayAsync();
+                    }
                 }
-            }
-            catch (HttpRequestException ex)
-            {
-                APMLogger.AddQuoteExceptionAndLocal(ex, "HttpByteArrayAsync.HttpHelper", $"HTTP GET (byte[]) Error, url: {url}");
-                return null;
-            }
-            catch (Exception ex)
-            {
-                APMLogger.AddQuoteExceptionAndLocal(ex, "HttpByteArrayAsync.HttpHelper", $"Unexpected error, url: {url}");
-                return null;
+                catch (HttpRequestException ex)
+                {
+                    APMLogger.AddQuoteExceptionAndLocal(ex, "HttpByteArrayAsync.HttpHelper", $"HTTP GET (byte[]) Error, url: {url}");
+                }
+                catch (Exception ex)
+                {
+                    APMLogger.AddQuoteExceptionAndLocal(ex, "HttpByteArrayAsync.HttpHelper", $"Unexpected error, url: {url}");
+                }
+                if (tried >= tryCount)
+                {
+                    return null;
+                }
             }
         }
 

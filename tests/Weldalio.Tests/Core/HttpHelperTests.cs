@@ -44,6 +44,32 @@ namespace Weldalio.Tests.Core
         }
 
         [Fact]
+        public async Task ByteArrayIsAskedAgainWhileTriesRemain()
+        {
+            string url = $"http://localhost:{FreePort()}/block/";
+            using (var listener = new HttpListener())
+            {
+                listener.Prefixes.Add(url);
+                listener.Start();
+                // the first two requests fail, the third answers
+                Task serve = Task.Run(async () =>
+                {
+                    for (int i = 0; i < 3; i++)
+                    {
+                        HttpListenerContext context = await listener.GetContextAsync();
+                        context.Response.StatusCode = i < 2 ? 500 : 200;
+                        context.Response.OutputStream.Write(new byte[] { 1, 2, 3 }, 0, i < 2 ? 0 : 3);
+                        context.Response.Close();
+                    }
+                });
+
+                Assert.Null(await HttpHelper.HttpByteArrayAsync(url, null, "application/x-www-form-urlencoded", 4000, 1));
+                Assert.Equal(new byte[] { 1, 2, 3 }, await HttpHelper.HttpByteArrayAsync(url, null, "application/x-www-form-urlencoded", 4000, 2));
+                await serve;
+            }
+        }
+
+        [Fact]
         public async Task TradingDaysComeFromTheServedCalendarOrFallBackToWeekdays()
         {
             string url = $"http://localhost:{FreePort()}/tradedate/";

@@ -132,7 +132,7 @@ namespace Weldalio.Sdk.XmlManager
             {
                 Blocks.Idea_stocks_list = conceptStockList;
             }
-            KeyElfCache.InitShortKeyCache();
+            KeyElfCache.init_index_short_key();
             await BlockRequestSecurityClass.InitTHSZSBlocks();
         }
         /// <summary>
@@ -272,7 +272,7 @@ namespace Weldalio.Sdk.XmlManager
             }
             catch (Exception ex)
             {
-                APMLogger.AddException(ex, "BuildBlockTree.BlockTreeXmlManager", "MakeBlockTreeNodeError");
+                APMLogger.AddQuoteExceptionAndLocal(ex, "BuildBlockTree.BlockTreeXmlManager", "MakeBlockTreeNodeError");
             }
         }
 
