@@ -150,6 +150,13 @@ namespace Weldalio.UI
         }
     }
 
+    public static class LanguageTextExtension
+    {
+        /// <summary>The text in the current language (callers write <c>"..".GetCurrentLanguageText()</c>).</summary>
+        public static string GetCurrentLanguageText(this string text, bool IsMustSimplifed = true, bool isNeedConvert = true)
+            => LanguageControler.Current.GetCurrentLanguageText(text, IsMustSimplifed, isNeedConvert);
+    }
+
     public class ThemeLanguageEventArgs : EventArgs
     {
         public string LanguageId { get; set; }

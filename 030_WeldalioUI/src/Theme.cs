@@ -423,6 +423,8 @@ namespace Weldalio.UI
 
         public static LanguageControler Languages => LanguageControler.Current;
 
+        public static string GetCurrentLanguageText(string text, bool IsMustSimplifed = true, bool isNeedConvert = true) => Languages.GetCurrentLanguageText(text, IsMustSimplifed, isNeedConvert);
+
         public static SourcePath Pathes => SourcePath.Current;
 
         #endregion

@@ -3,6 +3,7 @@ using Weldalio.Core.Extension;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
+using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;

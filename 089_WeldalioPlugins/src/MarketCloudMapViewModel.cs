@@ -11,6 +11,7 @@ using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.Plugins.ViewModel;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI;
 using static Weldalio.UI.Theme;
 
 namespace Weldalio.Plugins

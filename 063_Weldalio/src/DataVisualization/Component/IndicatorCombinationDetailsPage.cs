@@ -11,7 +11,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using static Weldalio.UI.Theme.Languages;
+using static Weldalio.UI.Theme;
 
 namespace Weldalio.DataVisualization.Component
 {

@@ -10,6 +10,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using Weldalio.Widgets.WatchAssist;
 using Newtonsoft.Json;
