@@ -1,4 +1,5 @@
 using Weldalio.Sdk;
+using Weldalio.Core;
 using System.Collections.Generic;
 
 namespace Module.StarsSkyPicture
