@@ -36,5 +36,19 @@ namespace Weldalio.Util
             dest.Add(source);
             return true;
         }
+
+        /// <summary>
+        /// True when key was not in dest and was added with value (the dictionary's own TryAdd,
+        /// which .NET Framework lacks).
+        /// </summary>
+        public static bool TryAdd<TKey, TValue>(this IDictionary<TKey, TValue> dest, TKey key, TValue value)
+        {
+            if (dest.ContainsKey(key))
+            {
+                return false;
+            }
+            dest.Add(key, value);
+            return true;
+        }
     }
 }

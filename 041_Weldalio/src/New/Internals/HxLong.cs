@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Runtime.InteropServices;
+using Weldalio.Core.Protocols;
 
 namespace Weldalio.New.Internals
 {
@@ -25,10 +26,10 @@ namespace Weldalio.New.Internals
 
             // Bits 0-26 hold the magnitude, bit 27 the sign, bits 28-30 index g_Multi, bit 31
             // chooses divide over multiply.
-            uint tmp = PackHelper.SubBitsToUInt32(this.bits, 0, 27);
-            uint sign = PackHelper.SubBitsToUInt32(this.bits, 27, 1);
-            uint exp = PackHelper.SubBitsToUInt32(this.bits, 28, 3);
-            uint over = PackHelper.SubBitsToUInt32(this.bits, 31, 1);
+            uint tmp = WeldalioHelper.SubBitsToUInt32(this.bits, 0, 27);
+            uint sign = WeldalioHelper.SubBitsToUInt32(this.bits, 27, 1);
+            uint exp = WeldalioHelper.SubBitsToUInt32(this.bits, 28, 3);
+            uint over = WeldalioHelper.SubBitsToUInt32(this.bits, 31, 1);
 
             double muti = g_Multi[exp];
             // For example magnitude 12345 with exp 2 gives 123.45 when bit 31 is set, 1234500 when
@@ -48,6 +49,34 @@ namespace Weldalio.New.Internals
             }
 
             return muti;
+        }
+
+        /// <summary>
+        /// The value as a reply of the given kind reads it: a push marks a bad value with
+        /// 0x80000000 (NaN) and a field without an update with 0xFFFFFFFF (double.MinValue); a
+        /// response marks a bad value with either (NaN); any other value is decoded.
+        /// </summary>
+        public double ToDouble(HxLongConversion conversion)
+        {
+            return Marked(this.value, conversion, out double mark) ? mark : ToDouble();
+        }
+
+        /// <summary>
+        /// Whether a raw wire value is one of the marks of <see cref="ToDouble(HxLongConversion)"/>, and the mark's value.
+        /// </summary>
+        public static bool Marked(uint raw, HxLongConversion conversion, out double mark)
+        {
+            mark = double.NaN;
+            if (conversion == HxLongConversion.AsPush)
+            {
+                if (raw == DoubleExtension.HxLongPushNoUpdate)
+                {
+                    mark = double.MinValue;
+                    return true;
+                }
+                return raw == DoubleExtension.HxLongPushBad;
+            }
+            return raw == DoubleExtension.HxLongBadResponse1 || raw == DoubleExtension.HxLongBadResponse2;
         }
 
         public override string ToString()

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Reflection;
 using System.Xml.Linq;
 

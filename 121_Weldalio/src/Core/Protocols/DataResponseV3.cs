@@ -4,6 +4,7 @@ using Weldalio.Core.Data;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
+using Weldalio.Core.Protocols.Base;
 using Weldalio.Gms.Wrapper;
 using System;
 using System.Collections.Generic;
@@ -196,7 +197,7 @@ namespace Weldalio.Core.Protocols
 
                 // If the method is not registered, info keeps its default value, and
                 // IsSubscription then reads false only when RequestTypeV3Info is a struct.
-                Weldalio.Core.Data.Constants.RequestTypeV3Dictionary.TryGetValue(new Weldalio.Core.Data.RequestTypeV3(method), out RequestTypeV3Info info);
+                Weldalio.Core.Data.Constants.RequestTypeV3Dictionary.TryGetValue(new RequestTypeV3(method), out RequestTypeV3Info info);
 
                 return info.IsSubscription;
             }
@@ -492,6 +493,21 @@ namespace Weldalio.Core.Protocols
             // Throws if ReceivedPack is not a BinaryPack only when the BinaryPackLayoutV3
             // constructor rejects null; the "as" cast yields null instead of throwing.
             this.PackLayout = new BinaryPackLayoutV3(prea.ReceivedPack as BinaryPack);
+        }
+
+        /// <summary>
+        /// The records merged into the DataPool (as a push for a push reply), with the fields each
+        /// security's records carried.
+        /// </summary>
+        public override Dictionary<Security, List<QuoteField>> AsPushChanged()
+        {
+            var changed = new Dictionary<Security, List<QuoteField>>();
+            foreach (var pair in this.AsSecurityDic())
+            {
+                DataPool.MergeDataTable(pair.Key, pair.Value, this.IsPushResponse);
+                changed[pair.Key] = pair.Value.Keys.OfType<QuoteField>().ToList();
+            }
+            return changed;
         }
 
         public Dictionary<string, string> GetResponseInfo()

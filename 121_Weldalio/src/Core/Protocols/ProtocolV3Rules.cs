@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Weldalio.New.Internals;
 using System.Linq;
 
 namespace Weldalio.Core.Protocols

@@ -31,7 +31,7 @@ namespace Weldalio.Core.Protocols
     public struct ResponseInfoV2
     {
         public int InstanceID;
-        public int BizRspType;
+        public uint BizRspType;
         public int FormatFlag;
         public int RecordCount;
         public int TotalRecordsLength;

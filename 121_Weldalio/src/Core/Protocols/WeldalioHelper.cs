@@ -155,6 +155,72 @@ namespace Weldalio.Core.Protocols
 
         public static string EncodeUrl(string value) => Uri.EscapeDataString(value ?? string.Empty);
 
+        /// <summary>
+        /// The count bits of bits that start at start, read as an unsigned number (the first bit lowest).
+        /// </summary>
+        public static uint SubBitsToUInt32(System.Collections.BitArray bits, int start, int count)
+        {
+            uint result = 0;
+            for (int i = 0; i < count; i++)
+            {
+                if (bits[start + i])
+                {
+                    result |= 1u << i;
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The rows of a reply table as field dictionaries: a column named "Field_&lt;id&gt;" is the
+        /// quote field of that id; other columns and empty cells are left out.
+        /// </summary>
+        public static List<Dictionary<Field, FieldValue>> DataSetToDictionaryList(this System.Data.DataTable table)
+        {
+            var result = new List<Dictionary<Field, FieldValue>>();
+            if (table == null)
+            {
+                return result;
+            }
+            var fields = new Dictionary<System.Data.DataColumn, Field>();
+            foreach (System.Data.DataColumn column in table.Columns)
+            {
+                if (column.ColumnName.StartsWith("Field_") && uint.TryParse(column.ColumnName.Substring(6), out uint id))
+                {
+                    fields[column] = Weldalio.Core.Data.DataModelConstants.GetQuoteField(id, TradeClass.Stock);
+                }
+            }
+            foreach (System.Data.DataRow row in table.Rows)
+            {
+                var values = new Dictionary<Field, FieldValue>();
+                foreach (var pair in fields)
+                {
+                    if (!row.IsNull(pair.Key))
+                    {
+                        values[pair.Value] = new FieldValue(row[pair.Key]);
+                    }
+                }
+                result.Add(values);
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The struct T laid over bytes from offset (its marshalled size must fit).
+        /// </summary>
+        public static T BytesToStruct<T>(this byte[] bytes, int offset) where T : struct
+        {
+            var handle = System.Runtime.InteropServices.GCHandle.Alloc(bytes, System.Runtime.InteropServices.GCHandleType.Pinned);
+            try
+            {
+                return System.Runtime.InteropServices.Marshal.PtrToStructure<T>(handle.AddrOfPinnedObject() + offset);
+            }
+            finally
+            {
+                handle.Free();
+            }
+        }
+
         public static byte[] CombineBytes(params byte[][] parts)
         {
             var result = new byte[parts.Sum(part => part?.Length ?? 0)];

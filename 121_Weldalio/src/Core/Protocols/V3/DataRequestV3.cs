@@ -93,7 +93,7 @@ namespace Weldalio.Core.Protocols.V3
             }
         }
 
-        public override BinaryPack ToBinaryPack()
+        public override IBinaryPack ToBinaryPack()
         {
 
             // A JSON payload switches to the extended body layout.
