@@ -19,6 +19,10 @@ namespace Weldalio.Core
     Position,
     Common,
     EQ,
+    /// <summary>Every trade class: the one that an unknown trade-class key maps to.</summary>
+    All,
+    /// <summary>The exchange's bond trade: its snapshot pushes are not merged into the pool.</summary>
+    BK,
     /// <summary>The exchange's regular trade: the pool that quotes are merged into, where the stock fields are read.</summary>
     ExchangeTrade = Stock,
   }

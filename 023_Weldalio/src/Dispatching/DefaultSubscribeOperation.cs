@@ -27,14 +27,14 @@ namespace Dispatching
         public ISubscribeDataBase ParseData(DataPushJob pushJob,
             ISubscribeDataBase prePaseData, DataResponse sourceData)
         {
-           var latestField = DataModelConstants.GetQuoteField(Weldalio.Core.QuoteFields.latest.FieldID, TradeClass.Pre);
-           var closeField = DataModelConstants.GetQuoteField(Weldalio.Core.QuoteFields.close.FieldID, TradeClass.Pre);
+           var latestField = DataModelConstants.GetQuoteField(Weldalio.Core.QuoteFields.latest.FieldID, TradeClass.PreMarket);
+           var closeField = DataModelConstants.GetQuoteField(Weldalio.Core.QuoteFields.close.FieldID, TradeClass.PreMarket);
 
 
             if (prePaseData is TrendSubScribeData trend)
             {
 
-                // Copies the latest price into close using the pre-market (TradeClass.Pre) fields.
+                // Copies the latest price into close using the pre-market (TradeClass.PreMarket) fields.
                 TrendSubscriptions.CopyFieldValue(trend, latestField, closeField);
             }
             return prePaseData;

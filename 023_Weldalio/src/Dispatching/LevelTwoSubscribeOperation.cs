@@ -25,10 +25,10 @@ namespace Dispatching
             // Only trend payloads are changed; other data is returned as is.
             if (prePaseData is TrendSubScribeData trend)
             {
-                var latestField = DataModelConstants.GetQuoteField(Weldalio.Core.QuoteFields.latest.FieldID, TradeClass.Post);
-                var closeField = DataModelConstants.GetQuoteField(Weldalio.Core.QuoteFields.close.FieldID, TradeClass.Post);
+                var latestField = DataModelConstants.GetQuoteField(Weldalio.Core.QuoteFields.latest.FieldID, TradeClass.PostMarket);
+                var closeField = DataModelConstants.GetQuoteField(Weldalio.Core.QuoteFields.close.FieldID, TradeClass.PostMarket);
 
-                // After-hours (TradeClass.Post) latest price is copied into close for subscribers.
+                // After-hours (TradeClass.PostMarket) latest price is copied into close for subscribers.
                 TrendSubscriptions.CopyFieldValue(trend, latestField, closeField);
             }
 
