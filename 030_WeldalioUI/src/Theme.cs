@@ -141,6 +141,22 @@ namespace Weldalio.UI
 
         internal static event ThemeColorChangedEventHandler NewThemeColorChanged;
 
+        /// <summary>
+        /// The colour change as the older callers listen for it (sender: <see cref="current"/>).
+        /// </summary>
+        public static event ThemeColorChangedEventHandler ThemeColorChanged
+        {
+            add => NewThemeColorChanged += value;
+            remove => NewThemeColorChanged -= value;
+        }
+
+        /// <summary>
+        /// The single instance, the source that theme listeners register on.
+        /// </summary>
+        public static Theme current => GetInstance();
+
+        public static string CurrentLanguageID => Languages.CurrentLanguageID;
+
         public static void ApplyColorScheme(ResourceDictionary rd, ThemeColorScheme color_scheme)
         {
             // Slot 0 must already exist, because the scheme always lives at index 1. With one
@@ -435,7 +451,7 @@ namespace Weldalio.UI
             return new Style(typeof(DataGridCell), (Application.Current.TryFindResource(typeof(DataGridCell)) as Style));
         }
 
-        internal static ActualType ResourceAs<ActualType>(string resource_key) where ActualType : class
+        public static ActualType ResourceAs<ActualType>(string resource_key) where ActualType : class
         {
             ActualType ret = default(ActualType);
 

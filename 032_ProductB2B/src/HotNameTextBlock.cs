@@ -24,7 +24,7 @@ namespace Product.B2B
 
         public HotNameTextBlock()
         {
-            ThemeLanguageEventManager.AddListener(OldTheme.current, this);
+            ThemeLanguageEventManager.AddListener(Theme.current, this);
         }
 
         public Security security

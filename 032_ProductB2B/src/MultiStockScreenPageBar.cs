@@ -255,7 +255,7 @@ namespace Product.B2B
         private void AddComboxItemTop(ComboBox IndexSetCombox, string str)
         {
 
-            var item = new ComboBoxItem { Content = str, FontSize = OldTheme.SmallestFontSize, VerticalContentAlignment = VerticalAlignment.Center };
+            var item = new ComboBoxItem { Content = str, FontSize = Theme.SmallestFontSize, VerticalContentAlignment = VerticalAlignment.Center };
             item.SetForegroundKey("TabItem.Static.Foreground");
             IndexSetCombox.Items.Add(item);
             // An entry named "指标" would be added but hidden; none of the current calls pass it.

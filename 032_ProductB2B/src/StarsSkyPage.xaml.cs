@@ -321,7 +321,7 @@ namespace Product.B2B
 								Grid.SetRow(grid_widget, m_col);
 								(grid_widget as IIndexSettable).index = i;
 								(grid_widget as IBlockSettable).block = new Block { id = queryDic[i].id, name = queryDic[i].name };
-								var brush = OldTheme.ResourceBrush(bar.PositionSameColColor.ElementAt(i).Value);
+								var brush = Theme.ResourceBrush(bar.PositionSameColColor.ElementAt(i).Value);
 								// Any slot without a usable brush falls back to the module colour,
 								// and that colour is written back.
 								if ((bar.PositionSameColColor == null) || (bar.PositionSameColColor.Count == 0) || (brush == null))

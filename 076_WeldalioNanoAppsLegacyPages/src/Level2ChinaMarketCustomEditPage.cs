@@ -128,7 +128,7 @@ namespace Weldalio.NanoApps.LegacyPages
             };
             // The help window is modeless (Show, not ShowDialog) and owned by the main window.
             // Each click opens another window, and each window holds its own browser.
-            WeldalioWindow weldalioWindow = new WeldalioWindow(hasMinBtn: false, hasMaxBtn: false)
+            WeldalioWindow weldalioWindow = new WeldalioWindow(needMinimizeButton: false, needMaximizeButton: false)
             {
                 Content = cef,
                 Width = 950, 

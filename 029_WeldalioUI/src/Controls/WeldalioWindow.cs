@@ -79,9 +79,25 @@ namespace Weldalio.UI.Controls
         /// <param name="is_need_resize_border">the window can be resized at its edges</param>
         /// <param name="need_aero">the window shows the blurred, translucent backdrop</param>
         /// <param name="needMinimizeButton">false hides the caption bar's minimize button</param>
-        public WeldalioWindow(bool is_need_resize_border = false, bool need_aero = false, bool needMinimizeButton = true)
+        /// <param name="needMaximizeButton">false hides the caption bar's maximize button</param>
+        /// <param name="title">the window's title, when given</param>
+        /// <param name="enableTransparent">the window draws with per-pixel transparency</param>
+        /// <param name="topmost">the window stays above other windows</param>
+        /// <param name="autoSizeToContent">the window takes the size of its content</param>
+        public WeldalioWindow(bool is_need_resize_border = false, bool need_aero = false, bool needMinimizeButton = true,
+            bool needMaximizeButton = true, string title = null, bool enableTransparent = false, bool topmost = false, bool autoSizeToContent = false)
         {
             WindowStyle = WindowStyle.None;
+            AllowsTransparency = enableTransparent;
+            Topmost = topmost;
+            if (autoSizeToContent)
+            {
+                SizeToContent = SizeToContent.WidthAndHeight;
+            }
+            if (title != null)
+            {
+                Title = title;
+            }
             BorderThickness = new Thickness(1);
             ResizeMode = is_need_resize_border ? ResizeMode.CanResize : ResizeMode.NoResize;
             WindowChrome.SetWindowChrome(this, new WindowChrome
@@ -107,6 +123,10 @@ namespace Weldalio.UI.Controls
             if (!needMinimizeButton)
             {
                 HideMInBtn();
+            }
+            if (!needMaximizeButton)
+            {
+                HideMaxBtn();
             }
             frame.Children.Add(Child);
             root.Children.Add(frame);

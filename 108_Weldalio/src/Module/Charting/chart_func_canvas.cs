@@ -71,7 +71,7 @@ namespace Module.Charting
             }
             kxyd_series_point p = ((sender as KXYDLabel).Tag as kxyd_series_point);
 
-            kxyd_window = new WeldalioWindow(isResizableWindow: true, showBlurEffect: false)
+            kxyd_window = new WeldalioWindow(is_need_resize_border: true, need_aero: false)
             {
                 Name = "资讯异动",
                 Width = 1147,

@@ -83,7 +83,7 @@ namespace Weldalio.Widgets
             lineSeries = new StraightLineSeriesVisual() { Name = "概念关注度", LinePen = QuickPens.DataRise };
             // The dashed market line and its label both use palette index 6, so line and legend
             // share a colour.
-            lineSeries2 = new StraightLineSeriesVisual() { Name = "A股平均关注度", LinePen = OldTheme.ResourceBrush(IndexedPalette.IndexToBrushKey(6)).CreateFrozenPen() };
+            lineSeries2 = new StraightLineSeriesVisual() { Name = "A股平均关注度", LinePen = Theme.ResourceBrush(IndexedPalette.IndexToBrushKey(6)).CreateFrozenPen() };
             current_label = new SeriesDataLabel("概念关注度", BrushKeys.DataRise);
             a_label = new SeriesDataLabel("A股平均关注度", IndexedPalette.IndexToBrushKey(6));
             // Values are already divided by 10000 in DoRequest, so the axis shows them with the 万
@@ -364,7 +364,7 @@ namespace Weldalio.Widgets
             {
                 // One pen is shared by both axes and the grid lines so they stay the same colour
                 // within a theme.
-                Pen pen = new Pen(OldTheme.ResourceAs<Brush>(BrushKeys.Inner), 1);
+                Pen pen = new Pen(Theme.ResourceAs<Brush>(BrushKeys.Inner), 1);
                 this.axisX.GridLinePen = pen;
                 this.axisX.AxisPen = pen;
                 this.axisY.AxisPen = pen;
@@ -409,8 +409,8 @@ namespace Weldalio.Widgets
     public class background_color_converter : IValueConverter
     {
 
-        public static Color m_color_ascend = OldTheme.ResourceColor("PalleteColor.Rise.Flash");
-        public static Color m_color_decend = OldTheme.ResourceColor("PalleteColor.Fall.Flash");
+        public static Color m_color_ascend = Theme.ResourceColor("PalleteColor.Rise.Flash");
+        public static Color m_color_decend = Theme.ResourceColor("PalleteColor.Fall.Flash");
         public static Color m_color_default = Colors.Transparent;
 
         /// <summary>

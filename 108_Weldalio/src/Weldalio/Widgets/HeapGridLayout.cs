@@ -198,7 +198,7 @@ namespace Weldalio.Widgets
 
         private void OnHandleConfig()
         {
-            configwindow = new WeldalioWindow(resize: true, topmost: false) { Width = 450, Height = 430, WindowStartupLocation = WindowStartupLocation.CenterScreen };
+            configwindow = new WeldalioWindow(is_need_resize_border: true, topmost: false) { Width = 450, Height = 430, WindowStartupLocation = WindowStartupLocation.CenterScreen };
             configwindow.SetTitleContentByKey("GridFieldView.KeyDataSettingTitle");
             KeyDataSettings keyDataSetting = new KeyDataSettings();
             (keyDataSetting as ISetFields).SetFields(_key);

@@ -131,7 +131,7 @@ namespace Weldalio.Widgets
                     Header = dc_header
                 };
 
-                Style cell_style = OldTheme.MakeCellStyleCopy();
+                Style cell_style = Theme.MakeCellStyleCopy();
                 Style tb_style = new Style(typeof(TextBlock));
                 //设置垂直方向居中
                 tb_style.Setters.Add(new Setter(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center));

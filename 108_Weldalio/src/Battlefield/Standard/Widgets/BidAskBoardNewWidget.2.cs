@@ -65,7 +65,7 @@ namespace Battlefield.Standard.Widgets {
 			LabelConfig right_label_cofig = new LabelConfig(Double.NaN, false, FieldValueColor.Bid, FieldValueFormat.FinalBold, FieldValueColor.Default,false);
 			
 			
-			right_label_cofig.fontsize = OldTheme.GetFontSize(FontKeys.Smaller);
+			right_label_cofig.fontsize = Theme.GetFontSize(FontKeys.Smaller);
 			right_label_cofig.FontSizeKey = FontKeys.Smaller;
 			mid_label_cofig.TextAlignment = TextAlignment.Right;
 			right_label_cofig.TextAlignment = TextAlignment.Right;
@@ -120,7 +120,7 @@ namespace Battlefield.Standard.Widgets {
 					
 					// This writes the same values already set before the loop, and the config
 					// object is shared by every row's change label.
-					right_label_cofig.fontsize = OldTheme.GetFontSize(FontKeys.Smaller);
+					right_label_cofig.fontsize = Theme.GetFontSize(FontKeys.Smaller);
 					right_label_cofig.FontSizeKey = FontKeys.Smaller;
 				}
 

@@ -54,7 +54,7 @@ namespace Battlefield.Standard.Widgets
             Label lbl_commission = new Label()
             {
                 Padding = new Thickness(4, 1, 0, 1),
-                FontSize = OldTheme.GetFontSize(FontKeys.Smallest),
+                FontSize = Theme.GetFontSize(FontKeys.Smallest),
                 VerticalContentAlignment = VerticalAlignment.Center,
             };
             lbl_commission.SetContentKey("BidAskBoard.CommissionRatio");

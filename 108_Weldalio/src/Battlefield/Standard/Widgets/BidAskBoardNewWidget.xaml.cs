@@ -56,7 +56,7 @@ namespace Battlefield.Standard.Widgets
         private Label bid_LeftImage = new Label { Visibility = Visibility.Collapsed };
         private ShowTipTextBlock lbl_First_Three_Tip = new ShowTipTextBlock { Padding = new Thickness(5, 0, 0, 0), Text = "--", HorizontalAlignment = HorizontalAlignment.Left };
         private ShowTipTextBlock Bidlbl_First_Tip = new ShowTipTextBlock { Padding = new Thickness(5, 0, 0, 0), Text = "--", HorizontalAlignment = HorizontalAlignment.Left };
-        private System.Windows.Media.FormattedText size = Helpers.MakeFormattedText(TestText, System.Windows.Media.Brushes.White, OldTheme.GetFontSize(FontKeys.Smaller));
+        private System.Windows.Media.FormattedText size = Helpers.MakeFormattedText(TestText, System.Windows.Media.Brushes.White, Theme.GetFontSize(FontKeys.Smaller));
         private Label lbl_second_Three_Tip = new Label { Content = "", HorizontalAlignment = HorizontalAlignment.Stretch, VerticalAlignment = VerticalAlignment.Center, Padding = ThickNessHelper.zero };
         private Label lbl_third_Three_Tip = new Label { Content = "", HorizontalAlignment = HorizontalAlignment.Stretch, VerticalAlignment = VerticalAlignment.Center, Padding = ThickNessHelper.zero };
         private Label lbl_Forth_Three_Tip = new Label { Content = "", HorizontalAlignment = HorizontalAlignment.Stretch, VerticalAlignment = VerticalAlignment.Center, Padding = ThickNessHelper.zero };

@@ -95,7 +95,7 @@ namespace Battlefield.Standard.Widgets
             }
 
             //列表的Cell样式(新主题)
-            var cell_style = OldTheme.MakeCellStyleCopy();
+            var cell_style = Theme.MakeCellStyleCopy();
 
             // The sort-order column is marked so the board knows it has one, and it is pinned so
             // it cannot be dragged.
@@ -296,7 +296,7 @@ namespace Battlefield.Standard.Widgets
                             // Traditional Chinese headers are converted from the simplified
                             // display names. The classification-mark column keeps its header as it
                             // is.
-                            if (OldTheme.CurrentLanguageID == "zh_tw")
+                            if (Theme.CurrentLanguageID == "zh_tw")
                             {
                                 if (field.GetFieldDisplayName().Contains("股票分类标记"))
                                 {
@@ -470,7 +470,7 @@ namespace Battlefield.Standard.Widgets
                         {
                             var re_color = new Style(typeof(TextBlock));
                             re_color.Setters.Add(new Setter(Control.BackgroundProperty, WeldalioTheme.background));
-                            var element_fore_color = new Setter(Control.ForegroundProperty, OldTheme.gray);
+                            var element_fore_color = new Setter(Control.ForegroundProperty, Theme.gray);
                             re_color.Setters.Add(element_fore_color);
                             data_grid.Columns[0].CellStyle = re_color;
                         }

@@ -84,7 +84,7 @@ namespace Battlefield.Standard.Widgets
             {
                 text = string.Empty;
             }
-            if (OldTheme.CurrentLanguageID == "zh_tw")
+            if (Theme.CurrentLanguageID == "zh_tw")
             {
                 text = Helpers.SC2TC(text);
             }

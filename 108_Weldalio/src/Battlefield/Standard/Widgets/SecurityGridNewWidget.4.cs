@@ -524,7 +524,7 @@ namespace Battlefield.Standard.Widgets
                     {
                         // Before the bar is measured its width is zero, so the theme thickness is
                         // used.
-                        return Weldalio.UI.OldTheme.ResourceLength("ScrollBarThickness");
+                        return Weldalio.UI.Theme.ResourceLength("ScrollBarThickness");
                     }
                     return scroll_bar.ActualWidth;
                 }

@@ -451,7 +451,7 @@ namespace Battlefield.Standard.Widgets
                         var skinname = string.Empty;
                         // Dark themes and an unset theme name map to one skin name and all other
                         // themes to the other, so the web page matches the client's colours.
-                        if (OldTheme.LastThemeName.Equals("远航深灰") || OldTheme.LastThemeName.Equals("怀旧经典") || OldTheme.LastThemeName.Length == 0)
+                        if (Theme.LastThemeName.Equals("远航深灰") || Theme.LastThemeName.Equals("怀旧经典") || Theme.LastThemeName.Length == 0)
                         {
                             skinname = "核新风格";
                         }
@@ -500,7 +500,7 @@ namespace Battlefield.Standard.Widgets
                     this.extrend_tip = new TextBlock() { Padding = new Thickness(3) ,TextWrapping= TextWrapping.Wrap};
                     this.extrend_tip.SetBackgroundKey(BrushKeys.Module);
                     this.extrend_tip.SetForegroundKey("PalleteBrush.Foreground.Static");
-                    this.extrend_cell_popup.Child = new Border() { Child = extrend_tip,BorderThickness=new Thickness(1), BorderBrush = OldTheme.ResourceBrush(BrushKeys.Notify) };
+                    this.extrend_cell_popup.Child = new Border() { Child = extrend_tip,BorderThickness=new Thickness(1), BorderBrush = Theme.ResourceBrush(BrushKeys.Notify) };
                     // The tooltip opens 500 ms after the pointer reaches the cell, if the window
                     // is active at that moment.
                     this.ExtrendPopupTimer.Interval = new System.TimeSpan(0, 0, 0, 0, 500);

@@ -142,13 +142,13 @@ namespace Battlefield.Standard.Widgets
         /// </summary>
         static SecurityGridNewWidget()
         {
-            Weldalio.UI.OldTheme.ThemeColorChanged += (sender, e) =>
+            Weldalio.UI.Theme.ThemeColorChanged += (sender, e) =>
             {
                 // The colours are read again from the theme resources on each change, so a rise or
                 // fall flash after a theme switch uses the new palette rather than the colours
                 // cached at startup.
-                background_color_converter.m_color_ascend = Weldalio.UI.OldTheme.ResourceColor("PalleteColor.Rise.Flash");
-                background_color_converter.m_color_decend = Weldalio.UI.OldTheme.ResourceColor("PalleteColor.Fall.Flash");
+                background_color_converter.m_color_ascend = Weldalio.UI.Theme.ResourceColor("PalleteColor.Rise.Flash");
+                background_color_converter.m_color_decend = Weldalio.UI.Theme.ResourceColor("PalleteColor.Fall.Flash");
             };
         }
         public RealtimeReplyData StockPoolData

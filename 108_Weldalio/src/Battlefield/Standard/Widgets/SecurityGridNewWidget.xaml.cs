@@ -132,7 +132,7 @@ namespace Battlefield.Standard.Widgets
                     data_grid.HorizontalScrollBarVisibility = ScrollBarVisibility.Hidden;
                     // The put table also makes its cells unfocusable. It uses a copy of the theme
                     // cell style so the shared style is not changed for other grids.
-                    var style = OldTheme.MakeCellStyleCopy();
+                    var style = Theme.MakeCellStyleCopy();
                     style.Setters.Add(new Setter(FocusableProperty, false));
                     data_grid.CellStyle = style;
 				}

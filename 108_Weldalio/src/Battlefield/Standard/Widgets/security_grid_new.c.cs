@@ -366,7 +366,7 @@ namespace Battlefield.Standard.Widgets
                 this.RevertColumnTimer.Stop();
             };
 
-            ThemeLanguageEventManager.AddListener(OldTheme.current, this);
+            ThemeLanguageEventManager.AddListener(Theme.current, this);
             this.cache.DataReplyed += CacheReply;
             this.cache.IwencaiDataReplyed += CacheIwencaiReply;
             this.cache.FieldsReplyed += CacheSecuritiesFieldsReply;

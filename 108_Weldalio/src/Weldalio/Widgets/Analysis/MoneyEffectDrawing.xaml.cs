@@ -374,7 +374,7 @@ namespace Weldalio.Widgets.Analysis
             // loaded.
             if (IsLoaded == false) return;
 
-            var axisPen = new Pen(OldTheme.ResourceAs<Brush>(BrushKeys.Inner), 1);
+            var axisPen = new Pen(Theme.ResourceAs<Brush>(BrushKeys.Inner), 1);
             axisX.GridLinePen = axisPen;
             axisX.AxisPen = axisPen;
             axisY.AxisPen = axisPen;

@@ -37,12 +37,12 @@ namespace Weldalio.Widgets.Analysis
         private StraightLineSeriesVisual lineSeries = new StraightLineSeriesVisual
         {
             Name = "沪股通",
-            LinePen = Factory.CreateFrozenPen(OldTheme.ResourceBrush(IndexedPalette.IndexToBrushKey(4)))
+            LinePen = Factory.CreateFrozenPen(Theme.ResourceBrush(IndexedPalette.IndexToBrushKey(4)))
         },
             lineSeries2 = new StraightLineSeriesVisual
             {
                 Name = "深股通",
-                LinePen = Factory.CreateFrozenPen(OldTheme.ResourceBrush(IndexedPalette.IndexToBrushKey(6)))
+                LinePen = Factory.CreateFrozenPen(Theme.ResourceBrush(IndexedPalette.IndexToBrushKey(6)))
             };//折线图上的2条折线
         private SeriesDataLabel hgt_label = new SeriesDataLabel(name: "沪股通", colorKey: IndexedPalette.IndexToBrushKey(4))
         { };
@@ -411,7 +411,7 @@ namespace Weldalio.Widgets.Analysis
                 return;
             }
 
-            Brush InnerBrush = OldTheme.ResourceAs<Brush>(BrushKeys.Inner);
+            Brush InnerBrush = Theme.ResourceAs<Brush>(BrushKeys.Inner);
             Pen InnerPen = new Pen(InnerBrush, 1);
             axisX.GridLinePen = InnerPen;
             axisX.AxisPen = InnerPen;

@@ -101,8 +101,8 @@ namespace Weldalio.Widgets.Analysis
             chart.AddAsixX(axisX);
 
             lineSeries = new StraightLineSeriesVisual { Name = "权重", LinePen = QuickPens.DataWhite };
-            lineSeries2 = new StraightLineSeriesVisual { Name = "中小盘", LinePen = Factory.CreateFrozenPen(OldTheme.ResourceBrush(IndexedPalette.IndexToBrushKey(4)), 1) };
-            lineSeries3 = new StraightLineSeriesVisual { Name = "上证指数", LinePen = Factory.CreateFrozenPen(OldTheme.ResourceBrush(IndexedPalette.IndexToBrushKey(6)), 1) };
+            lineSeries2 = new StraightLineSeriesVisual { Name = "中小盘", LinePen = Factory.CreateFrozenPen(Theme.ResourceBrush(IndexedPalette.IndexToBrushKey(4)), 1) };
+            lineSeries3 = new StraightLineSeriesVisual { Name = "上证指数", LinePen = Factory.CreateFrozenPen(Theme.ResourceBrush(IndexedPalette.IndexToBrushKey(6)), 1) };
 
             current_label = new SeriesDataLabel("权重", IndexedPalette.IndexToBrushKey(15));
             current_label2 = new SeriesDataLabel("中小盘", IndexedPalette.IndexToBrushKey(4)) { Margin = new Thickness(8, 0, 0, 0) };
@@ -416,7 +416,7 @@ namespace Weldalio.Widgets.Analysis
             if (!IsLoaded)
                 return;
 
-            var pen = new Pen(OldTheme.ResourceAs<Brush>(BrushKeys.Inner), 1);
+            var pen = new Pen(Theme.ResourceAs<Brush>(BrushKeys.Inner), 1);
 
             axisX.GridLinePen = pen;
             axisX.AxisPen = pen;

@@ -55,7 +55,7 @@ namespace Weldalio.Widgets.Analysis
         private StraightLineSeriesVisual lineSeries = new StraightLineSeriesVisual()
         {
             Name = "昨日炸板股",
-            LinePen = Factory.CreateFrozenPen(OldTheme.ResourceBrush(IndexedPalette.IndexToBrushKey(4)), 1),
+            LinePen = Factory.CreateFrozenPen(Theme.ResourceBrush(IndexedPalette.IndexToBrushKey(4)), 1),
         };
 
         private StraightLineSeriesVisual lineSeries2 = new StraightLineSeriesVisual()
@@ -430,7 +430,7 @@ namespace Weldalio.Widgets.Analysis
 			{
 				return;
 			}
-			var indexPen = new Pen(OldTheme.ResourceAs<Brush>(BrushKeys.Inner), 1);
+			var indexPen = new Pen(Theme.ResourceAs<Brush>(BrushKeys.Inner), 1);
 			axisX.GridLinePen = indexPen;
 			axisX.AxisPen = indexPen;
 			axisY.AxisPen =indexPen;
