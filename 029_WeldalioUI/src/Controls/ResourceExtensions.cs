@@ -12,6 +12,10 @@ namespace Weldalio.UI.Controls
     /// </summary>
     public static class TextBlockExtension
     {
+        /// <summary>Attached form of <see cref="SetForegroundKey"/>.</summary>
+        public static readonly DependencyProperty ForegroundKeyProperty = DependencyProperty.RegisterAttached("ForegroundKey", typeof(string), typeof(TextBlockExtension),
+            new PropertyMetadata(null, (d, e) => ((TextBlock)d).SetForegroundKey((string)e.NewValue)));
+
         /// <summary>
         /// A null or empty key falls back to FontKeys.Normal instead of binding to an empty key.
         /// </summary>
@@ -73,6 +77,10 @@ namespace Weldalio.UI.Controls
     /// </summary>
     public static class RunExtension
     {
+        /// <summary>Attached form of <see cref="SetForegroundKey"/>.</summary>
+        public static readonly DependencyProperty ForegroundKeyProperty = DependencyProperty.RegisterAttached("ForegroundKey", typeof(string), typeof(RunExtension),
+            new PropertyMetadata(null, (d, e) => ((Run)d).SetForegroundKey((string)e.NewValue)));
+
         public static void SetForegroundKey(this Run run, string foreground_key)
         {
             run.SetResourceReference(Run.ForegroundProperty, foreground_key);
@@ -164,6 +172,10 @@ namespace Weldalio.UI.Controls
     /// </summary>
     public static class BorderExtension
     {
+        /// <summary>Attached form of <see cref="SetBorderBrushKey"/>.</summary>
+        public static readonly DependencyProperty BorderBrushKeyProperty = DependencyProperty.RegisterAttached("BorderBrushKey", typeof(string), typeof(BorderExtension),
+            new PropertyMetadata(null, (d, e) => ((Border)d).SetBorderBrushKey((string)e.NewValue)));
+
         public static void SetBorderBrushKey(this Border border, string border_brush_key)
         {
             border.SetResourceReference(Border.BorderBrushProperty, border_brush_key);
