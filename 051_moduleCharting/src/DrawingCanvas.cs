@@ -126,7 +126,7 @@ namespace Module.Charting
             string config_file = AppDomain.CurrentDomain.BaseDirectory + "users\\" + username + "\\DrawLine_New\\" + "config.ini";
             // The theme colour is set first, so it stays in effect when the file is missing or has
             // no colour entry.
-            Brush defaultColor = Weldalio.Sdk.Theme.ResourceAs<Brush>("Brush.DrawLineModule");
+            Brush defaultColor = Weldalio.UI.Theme.ResourceAs<Brush>("Brush.DrawLineModule");
             DrawingCanvas_instance.get_instance()._clr = (Color)ColorConverter.ConvertFromString(defaultColor.ToString());
             if (!System.IO.File.Exists(config_file)) return;
             StringBuilder strb = new StringBuilder(30);

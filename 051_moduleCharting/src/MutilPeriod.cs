@@ -92,7 +92,7 @@ namespace Module.Charting
 
             this.BorderThickness = new Thickness(1);
             this.BorderBrush = Weldalio.Sdk.QuickBrushes.ModuleBorder;
-            Weldalio.Sdk.ThemeColorEventMananger.AddListener(Weldalio.Sdk.Theme.current, this);
+            Weldalio.Sdk.ThemeColorEventMananger.AddListener(Weldalio.UI.Theme.current, this);
 
             controls_helper.set_grid_column_row(this.gird, 2, 2);
 

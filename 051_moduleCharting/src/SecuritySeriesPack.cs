@@ -103,7 +103,7 @@ namespace Module.Charting
         public SecuritySeriesPack(ChartWidget parent_chart_navi)
         {
             bool is_first_visible_change = true;
-            ThemeColorEventMananger.AddListener(Weldalio.Sdk.Theme.current, this);
+            ThemeColorEventMananger.AddListener(Weldalio.UI.Theme.current, this);
             parent_chart_navi.IsVisibleChanged += delegate(object sender, DependencyPropertyChangedEventArgs e)
             {
                 // Reloads settings when the chart becomes visible. Listed packs are skipped, and

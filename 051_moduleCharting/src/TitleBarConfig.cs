@@ -44,7 +44,7 @@ namespace Module.Charting
             Content = dock_panel;
             // Registered through a weak event manager, so the theme does not keep this control
             // alive; ReceiveWeakEvent is the callback.
-            Weldalio.Sdk.ThemeColorEventMananger.AddListener(Weldalio.Sdk.Theme.current, this);
+            Weldalio.Sdk.ThemeColorEventMananger.AddListener(Weldalio.UI.Theme.current, this);
         }
 #region dealWeakEvent
         Dictionary<int, DockPanel> dic_index_to_overlap_panel;

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
+using Weldalio.UI;
 
 namespace Weldalio.Sdk
 {

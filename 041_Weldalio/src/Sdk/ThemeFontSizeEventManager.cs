@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
+using Weldalio.UI;
 
 namespace Weldalio.Sdk
 {
@@ -54,7 +55,7 @@ namespace Weldalio.Sdk
         /// <param name="source"></param>
         protected override void StartListening ( object source )
         {
-            Theme.FontSizeChanged += new Theme.FontSizeChangedEventHandler ( theme_changed );
+            Theme.Fonts.FontSizeChanged += theme_changed;
         }
         /// <summary>
         /// 停止监听
@@ -62,14 +63,14 @@ namespace Weldalio.Sdk
         /// <param name="source"></param>
         protected override void StopListening ( object source )
         {
-            Theme.FontSizeChanged -= new Theme.FontSizeChangedEventHandler ( theme_changed );
+            Theme.Fonts.FontSizeChanged -= theme_changed;
         }
         /// <summary>
         /// 收到字体改变消息
         /// </summary>
         /// <param name="o">字体大小</param>
         /// <param name="e"></param>
-        public void theme_changed ( double o, EventArgs e )
+        public void theme_changed ( double o )
         {
             ThemeFontSizeEventArgs p = new ThemeFontSizeEventArgs () { FontSize = o };
             DeliverEvent ( Theme.current, p );
@@ -144,12 +145,12 @@ namespace Weldalio.Sdk
         }
         protected override void StartListening ( object source )
         {
-            Theme.LanguageChanged += new Theme.LanguageChangedEventHandler ( language_changed );
+            Theme.Languages.LanguageChanged += language_changed;
         }
 
         protected override void StopListening ( object source )
         {
-            Theme.LanguageChanged -= new Theme.LanguageChangedEventHandler ( language_changed );
+            Theme.Languages.LanguageChanged -= language_changed;
         }
         /// <summary>
         /// The handler receives only the language id; it is wrapped in ThemeLanguageEventArgs and

@@ -12,9 +12,9 @@ namespace Weldalio.Sdk.ModuleModel
         {
             if (!(this is IWeekEventListenerNode || this is IWeekEventLanguage || this is IWeekEventFont || this is INewThemeColorChangedInterface))
                 return;
-            Weldalio.Sdk.ThemeColorEventMananger.AddListener(Weldalio.Sdk.Theme.current, this);
-            Weldalio.Sdk.ThemeLanguageEventManager.AddListener(Weldalio.Sdk.Theme.current, this);
-            Weldalio.Sdk.ThemeFontSizeEventMananger.AddListener(Weldalio.Sdk.Theme.current, this);
+            Weldalio.Sdk.ThemeColorEventMananger.AddListener(Weldalio.UI.Theme.current, this);
+            Weldalio.Sdk.ThemeLanguageEventManager.AddListener(Weldalio.UI.Theme.current, this);
+            Weldalio.Sdk.ThemeFontSizeEventMananger.AddListener(Weldalio.UI.Theme.current, this);
         }
 
         partial void DispatchThemeEvent(Type managerType, object sender, EventArgs e, ref bool handled)
