@@ -9,7 +9,7 @@ namespace Weldalio.UI.Controls
     /// <summary>
     /// SimpleSvgButton.xaml 的交互逻辑
     /// </summary>
-    public partial class SimpleSvgButton : UserControl, INewThemeColorChangedInterface
+    public partial class SimpleSvgButton : UserControl, INewThemeColorChangedInterface, ICheckable
     {
         #region public props
         private bool _isChecked

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.DrawLineLib.ConfigModels;
+using Weldalio.DrawLineLib.UIControl;
 using Weldalio.UI;
 
 namespace Weldalio.DrawLineLib

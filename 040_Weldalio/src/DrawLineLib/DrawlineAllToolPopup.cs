@@ -7,6 +7,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows;
 using System.Windows.Input;
 using Weldalio.DrawLineLib.ConfigModels;
+using Weldalio.DrawLineLib.UIControl;
 using Weldalio.DataVisualization.Interface;
 
 namespace Weldalio.DrawLineLib

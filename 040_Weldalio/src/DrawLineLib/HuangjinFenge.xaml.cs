@@ -1,4 +1,5 @@
 using System;
+using Weldalio.DataVisualization.Interface;
 using System.Linq;
 using Weldalio.Business;
 using Weldalio.DataModel.Business;

@@ -11,7 +11,7 @@ using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.Resource.Cursors;
 using Weldalio.UI.Controls;
 using Point = System.Windows.Point;
-using Rect = Weldalio.DataModel.Business.Rect;
+using Rect = System.Windows.Rect;
 
 namespace Weldalio.DrawLineLib;
 

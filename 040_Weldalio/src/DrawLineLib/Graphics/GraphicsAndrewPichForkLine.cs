@@ -1,5 +1,3 @@
-using Weldalio.DataVisualization.ChartCanvas.Geometry;
-using Weldalio.DataVisualization.ChartCanvas.ViewModel;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineLib.Graphics;
 using System;

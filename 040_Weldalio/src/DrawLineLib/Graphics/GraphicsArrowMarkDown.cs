@@ -1,5 +1,4 @@
 using ToolSet = Weldalio.Measurablity.ToolSet;
-using Weldalio.DataVisualization.ChartCanvas.Theme;
 using Weldalio.DrawLineLib.Interfaces;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;

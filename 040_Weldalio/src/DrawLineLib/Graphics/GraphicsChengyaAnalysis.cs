@@ -6,6 +6,7 @@ using Weldalio.DrawLineLib.Models;
 using Weldalio.UI;
 using Weldalio.Util;
 using System;
+using Weldalio.DataVisualization.Interface;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;

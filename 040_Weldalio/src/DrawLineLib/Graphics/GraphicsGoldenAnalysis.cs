@@ -11,6 +11,7 @@ using Weldalio.DrawLineLib.Graphics;
 using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.DrawLineLib.Models;
 using System;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.DataModel.Business;
 using Weldalio.Core;
 using Weldalio.UI;

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Weldalio.DrawLineLib.ConfigModels.Geomtries;
 using Weldalio.DrawLineLib.Graphics;
 using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.Util;
