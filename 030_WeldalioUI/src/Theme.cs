@@ -423,6 +423,8 @@ namespace Weldalio.UI
 
         public static LanguageControler Languages => LanguageControler.Current;
 
+        public static string GetCurrentLanguageText(string text, bool IsMustSimplifed = true, bool isNeedConvert = true) => Languages.GetCurrentLanguageText(text, IsMustSimplifed, isNeedConvert);
+
         public static SourcePath Pathes => SourcePath.Current;
 
         #endregion
@@ -668,6 +670,11 @@ namespace Weldalio.UI
             string colorkey = brushkey.Replace("Brush.", "Color.");
             if (ResourceDictionary.Contains(colorkey))
                 ResourceDictionary[colorkey] = TargetBrush.Color;
+        }
+
+        public void ModifyColor(string ColorKey, Color TargetColor)
+        {
+            this.ResourceDictionary[ColorKey] = TargetColor;
         }
 
         public SolidColorBrush GetSolidColorBrush(string brushkey)
