@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Windows.Markup;
 using System.Windows.Media;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.Core.Interface;
 using Weldalio.Core.Common;
 using Weldalio.UI;
 using System.Linq;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Media;
-using Weldalio.Core.Interface;
 using Weldalio.DataVisualization.Interface;
 
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.Core.Interface;
 using Weldalio.UI;
 
 namespace Weldalio.DataVisualization

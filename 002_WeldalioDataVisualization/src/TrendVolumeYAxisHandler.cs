@@ -1,5 +1,4 @@
 using System;
-using Weldalio.Core.Interface;
 using Weldalio.Core.Common;
 using Weldalio.DataVisualization.Interface;
 using System.Linq;

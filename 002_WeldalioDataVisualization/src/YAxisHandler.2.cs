@@ -27,6 +27,7 @@ namespace Weldalio.DataVisualization
         protected int interval { get; set; } = 30;
 
         protected List<LineParameter> YGridLineParameter = new List<LineParameter>();
+        protected LineParameter _gridLineParam = new LineParameter();
         protected List<YAxisParameter> YLineRatioList = new List<YAxisParameter>();
 
         /// <summary>
@@ -70,7 +71,7 @@ namespace Weldalio.DataVisualization
             _digit = digit;
 
             _digitNumber = 2;
-            if (digit.StartsWith('F'))
+            if (digit.StartsWith("F"))
             {
                 Int32.TryParse(digit.Substring(1), out _digitNumber);
             }

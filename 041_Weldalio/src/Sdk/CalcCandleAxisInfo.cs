@@ -6,7 +6,7 @@ namespace Weldalio.Sdk
     /// Picks a price-axis step for a range and splits the padded range into segment heights in
     /// user_layout, from the bottom segment to the top one.
     /// </summary>
-    public class CalcCandleAxisInfo
+    public class calc_candle_axis_info
     {
          public double m_maxprice;                // 最大值
          public double m_minprice;                // 最小值
@@ -22,7 +22,7 @@ namespace Weldalio.Sdk
         /// <summary>
         /// NaN in either bound leaves all fields at zero and user_layout empty.
         /// </summary>
-        public CalcCandleAxisInfo(double X0, double Xn)
+        public calc_candle_axis_info(double X0, double Xn)
         {
             SetAxisInfo(X0, Xn);
         }
