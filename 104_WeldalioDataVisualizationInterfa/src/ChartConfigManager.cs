@@ -78,7 +78,7 @@ namespace Weldalio.DataVisualization.Interface
                     LatestMarkedPriceStatus = true,
                     LatestMarkedPriceStyle = LastTagType.RightCornerMarker,
                     BrushKey = BrushKeys.Gray10,
-                    LineThickness = 1.0,
+                    LineThickness = 1,
                     Opacity = 1,
                     LineType = DrawLineType.SolidLine,
                 };
@@ -91,7 +91,7 @@ namespace Weldalio.DataVisualization.Interface
                 {
                     CloseingPriceStatus = false,
                     BrushKey = BrushKeys.Gold9,
-                    LineThickness = 1.0,
+                    LineThickness = 1,
                     Opacity = 1,
                     LineType = DrawLineType.SolidLine,
                 };
@@ -104,7 +104,7 @@ namespace Weldalio.DataVisualization.Interface
                 {
                     PriceRiseLimitStatus = true,
                     BrushKey = BrushKeys.Red5,
-                    LineThickness = 1.0,
+                    LineThickness = 1,
                     Opacity = 1,
                 };
             }
@@ -127,7 +127,7 @@ namespace Weldalio.DataVisualization.Interface
                 {
                     PriceDropLimitStatus = true,
                     BrushKey = BrushKeys.Green6,
-                    LineThickness = 1.0,
+                    LineThickness = 1,
                     Opacity = 1,
                 };
             }
@@ -139,7 +139,7 @@ namespace Weldalio.DataVisualization.Interface
                 {
                     CrosshairsStatus = true,
                     BrushKey = BrushKeys.Gray8,
-                    LineThickness = 1.0,
+                    LineThickness = 1,
                     Opacity = 1,
                     LineType = DrawLineType.DottedLine1,
                 };
@@ -172,7 +172,7 @@ namespace Weldalio.DataVisualization.Interface
                 {
                     TrendLineStatus = true,
                     BrushKey = BrushKeys.Blue7,
-                    LineThickness = 1.0,
+                    LineThickness = 1,
                     Opacity = 0.25,
                 };
             }
@@ -184,7 +184,7 @@ namespace Weldalio.DataVisualization.Interface
                 {
                     HanfingSingleLineStatus = true,
                     BrushKey = BrushKeys.Blue7,
-                    LineThickness = 1.0,
+                    LineThickness = 1,
                     Opacity = 1.0,
                     LineType = DrawLineType.DottedLine1,
                 };
@@ -197,7 +197,7 @@ namespace Weldalio.DataVisualization.Interface
                 {
                     CostLineStatus = true,
                     BrushKey = BrushKeys.Blue7,
-                    LineThickness = 1.0,
+                    LineThickness = 1,
                     Opacity = 1.0,
                     LineType = DrawLineType.DottedLine1,
                 };
@@ -210,7 +210,7 @@ namespace Weldalio.DataVisualization.Interface
                 {
                     ProfitAndStopStatus = true,
                     BrushKey = BrushKeys.Blue7,
-                    LineThickness = 1.0,
+                    LineThickness = 1,
                     Opacity = 1.0,
                     LineType = DrawLineType.DottedLine1,
                 };
@@ -223,7 +223,7 @@ namespace Weldalio.DataVisualization.Interface
                 {
                     ConditionSheetStatus = true,
                     BrushKey = BrushKeys.Blue7,
-                    LineThickness = 1.0,
+                    LineThickness = 1,
                     Opacity = 1.0,
                     LineType = DrawLineType.DottedLine1,
                 };
@@ -299,7 +299,7 @@ namespace Weldalio.DataVisualization.Interface
                         SourcePrice = KLineSourcePrice.ClosePrice.ToString(),
                         LinePen = BrushKeys.Blue6,
                         AreaFillColor = BrushKeys.Blue6,
-                        LineThickness = 1.0,
+                        LineThickness = 1,
                     },
                     BaseLineMap = new BaseLineMap()
                     {
@@ -311,15 +311,15 @@ namespace Weldalio.DataVisualization.Interface
                         BaselinePosition = 0.5,
                         BaselinePen = BrushKeys.Gray8,
                         BaselineStyle = DrawLineType.DottedLine1,
-                        TopLineThickness = 1.0,
-                        BottomLineThickness = 1.0,
+                        TopLineThickness = 1,
+                        BottomLineThickness = 1,
                     },
                     LinearMap = new LinearMap()
                     {
                         SourcePrice = KLineSourcePrice.ClosePrice.ToString(),
                         LinePen = BrushKeys.Blue6,
                         LinearType = LinearType.Normal.ToString(),
-                        LineThickness = 1.0,
+                        LineThickness = 1,
                     },
                 };
             }

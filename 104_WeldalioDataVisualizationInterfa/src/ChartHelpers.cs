@@ -242,7 +242,7 @@ namespace Weldalio.DataVisualization.Interface
             }
             return new Point(x, y);
         }
-        public static Point[] FixStraightLinePoints(Point p1, Point p2, double width)
+        public static Point[] FixStraightLinePoints(Point p1, Point p2, double width = 1)
         {
             // Exact equality is used, so a line that is off by a fraction of a pixel counts as
             // diagonal and is returned unsnapped.
