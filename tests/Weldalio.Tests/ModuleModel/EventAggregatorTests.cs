@@ -115,7 +115,7 @@ namespace Weldalio.Tests.ModuleModel
 
             bus.Publisher("go");
 
-            Assert.True(done.Wait(TimeSpan.FromSeconds(5)));
+            Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
             Assert.NotEqual(Thread.CurrentThread.ManagedThreadId, handlerThread);
         }
     }

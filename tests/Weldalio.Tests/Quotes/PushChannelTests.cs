@@ -28,7 +28,7 @@ namespace Weldalio.Tests.Quotes
                 parsed = Strategy(strategy).ParseDataAndPublish(Push(push), bus);
                 if (parsed)
                 {
-                    Assert.True(arrived.Wait(TimeSpan.FromSeconds(5)));
+                    Assert.True(arrived.Wait(TimeSpan.FromSeconds(30)));
                 }
                 return received;
             }

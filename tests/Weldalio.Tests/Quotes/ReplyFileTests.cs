@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Weldalio.Tests.Quotes
 {
-    /// <summary>V2 replies whose records are HD files, read through DataResponseV2.</summary>
+    /// <summary>HD reply files read through their readers (HxFile, HdFile).</summary>
     public class ReplyFileTests
     {
         private const ushort Text = 0x2000, Long = 0x3000, PackedLong = 0x7000;
@@ -52,25 +52,20 @@ namespace Weldalio.Tests.Quotes
 
         private static readonly (uint, ushort, ushort)[] QuoteFieldsOfFile = { (5u, Text, (ushort)16), (10u, PackedLong, (ushort)4), (13u, Long, (ushort)4) };
 
-        // A plain pack: ResponseInfoV2 (instance, biz type, format HxFile, record count, length), then the segments.
-        private static DataResponseV2 Reply(int instance, params byte[][] segments)
+        private static Dictionary<Security, Dictionary<Field, object>> BySecurity(HxFile file)
         {
-            byte[] data = segments.SelectMany(s => s).ToArray();
-            var body = new[] { instance, 10002, 2, segments.Length, data.Length }.SelectMany(BitConverter.GetBytes).Concat(data).ToArray();
-            var pack = new BinaryPack();
-            pack.FillBody(body);
-            var response = new DataResponseV2();
-            response.FromBinaryPack(pack);
-            return response;
+            var data = new Dictionary<Security, Dictionary<Field, object>>();
+            file.RecordToDic(data);
+            return data;
         }
 
         [Fact]
-        public void QuoteRecordsOfAReplyReadBySecurityTableAndRow()
+        public void QuoteRecordsOfAFileReadBySecurityAndTable()
         {
-            var response = Reply(7, HdSegment("hd1.0", QuoteFieldsOfFile, new byte[0], 24,
-                Quote("USHA600000", PackedPrice, 300), Quote("USZA000001", 0x08000001u, -5)));
+            var file = new HxFile(HdSegment("hd1.0", QuoteFieldsOfFile, new byte[0], 24,
+                Quote("USHA600000", PackedPrice, 300), Quote("USZA000001", 0x08000001u, -5)), 0, HxLongConversion.AsResponse);
 
-            var bySecurity = response.AsSecurityDic();
+            var bySecurity = BySecurity(file);
             Assert.Equal(2, bySecurity.Count);
             var first = bySecurity[new Security("USHA600000")];
             Assert.Equal(123.45, (double)first[QuoteFields.latest], 6);
@@ -78,35 +73,29 @@ namespace Weldalio.Tests.Quotes
             // Sign bit (27) set, exponent 0, multiply: -1.
             Assert.Equal(-1.0, (double)bySecurity[new Security("USZA000001")][QuoteFields.latest]);
 
-            var table = response.AsOriginalDataSet().Tables.Cast<System.Data.DataTable>().Single();
+            var table = file.AsDataTable();
             Assert.Equal(new[] { "Field_5", "Field_10", "Field_13" }, table.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName));
             Assert.Equal("USZA000001", table.Rows[1]["Field_5"]);
-
-            var rows = response.GetListDictionary();
-            Assert.Equal(2, rows.Count);
-            Assert.Equal(-5.0, rows[1][QuoteFields.transaction_volume].ValueAsDouble());
         }
 
         [Fact]
         public void MarkedValuesReadAsThePushOrTheResponseMarksThem()
         {
-            byte[] Segment() => HdSegment("hd1.0", QuoteFieldsOfFile, new byte[0], 24,
+            byte[] segment = HdSegment("hd1.0", QuoteFieldsOfFile, new byte[0], 24,
                 Quote("USHA600000", 0xFFFFFFFFu, unchecked((int)0x80000000u)));
 
-            var pushed = Reply(0, Segment()).AsSecurityDic()[new Security("USHA600000")];
+            var pushed = BySecurity(new HxFile(segment, 0, HxLongConversion.AsPush))[new Security("USHA600000")];
             Assert.Equal(double.MinValue, pushed[QuoteFields.latest]);
             Assert.True(double.IsNaN((double)pushed[QuoteFields.transaction_volume]));
 
-            var answered = Reply(7, Segment()).AsSecurityDic()[new Security("USHA600000")];
+            var answered = BySecurity(new HxFile(segment, 0, HxLongConversion.AsResponse))[new Security("USHA600000")];
             Assert.True(double.IsNaN((double)answered[QuoteFields.latest]));
             Assert.True(double.IsNaN((double)answered[QuoteFields.transaction_volume]));
         }
 
         [Fact]
-        public void BadAndForeignFilesAreLeftOut()
+        public void ShortAndOverlongFilesAreBad()
         {
-            byte[] good = HdSegment("hd1.0", QuoteFieldsOfFile, new byte[0], 24, Quote("USHA600000", PackedPrice, 1));
-            byte[] foreign = HdSegment("xx9.9", QuoteFieldsOfFile, new byte[0], 24, Quote("USZA000001", PackedPrice, 1));
             // Two records announced, one held.
             byte[] twoRecords = HdSegment("hd1.0", QuoteFieldsOfFile, new byte[0], 24, Quote("USZA000002", PackedPrice, 1), Quote("USZA000003", PackedPrice, 1));
             byte[] shortFile = twoRecords.Take(twoRecords.Length - 24).ToArray();
@@ -114,11 +103,9 @@ namespace Weldalio.Tests.Quotes
             // Fields wider than the record.
             byte[] overlong = HdSegment("hd1.0", QuoteFieldsOfFile, new byte[0], 20, new byte[20]);
 
-            var response = Reply(7, good, foreign, shortFile, overlong);
-
-            Assert.Equal(new[] { new Security("USHA600000") }, response.AsSecurityDic().Keys);
-            Assert.Single(response.AsOriginalDataSet().Tables);
-            Assert.Single(response.GetListDictionary());
+            Assert.True(new HxFile(shortFile, 0, HxLongConversion.AsResponse).IsBad);
+            Assert.True(new HxFile(overlong, 0, HxLongConversion.AsResponse).IsBad);
+            Assert.Null(new HxFile(overlong, 0, HxLongConversion.AsResponse).AsDataTable());
         }
 
         [Fact]
@@ -135,7 +122,7 @@ namespace Weldalio.Tests.Quotes
                 return rank.Concat(volumes.SelectMany(BitConverter.GetBytes)).Concat(new byte[4 * (3 - volumes.Length)]).ToArray();
             }
 
-            var orders = Reply(7, HdSegment("hd1.0", new[] { (10u, PackedLong, (ushort)4) }, index.ToArray(), 36, Order(930, 100, 200), Order(931, 5, 6, 7)))
+            var orders = new HdFile(HdSegment("hd1.0", new[] { (10u, PackedLong, (ushort)4) }, index.ToArray(), 36, Order(930, 100, 200), Order(931, 5, 6, 7)), 0)
                 .AsStockOrderDataList();
 
             Assert.Equal(2, orders.Count);

@@ -6,9 +6,6 @@ namespace Weldalio.Core.Protocols
 {
     static class ProtocolV2Rules
     {
-        /// <summary>The parameter that carries a request's instance id.</summary>
-        internal const string InstanceKey = "instance";
-
         /// <summary>
         /// Parses an "&amp;"-separated string into a parameter dictionary, filling in "zipversion"
         /// as "2" when absent or empty, and a fresh "instance" id when missing.
@@ -21,8 +18,8 @@ namespace Weldalio.Core.Protocols
             if (string.IsNullOrEmpty(version))
                 string_kvs["zipversion"] = "2";
 
-            if (!string_kvs.ContainsKey(InstanceKey))
-                string_kvs[InstanceKey] = InstanceIDProvider.GetNext().ToString();
+            if (!string_kvs.ContainsKey("instance"))
+                string_kvs["instance"] = InstanceIDProvider.GetNext().ToString();
 
             return string_kvs;
         }
@@ -34,8 +31,8 @@ namespace Weldalio.Core.Protocols
         /// </summary>
         internal static string ParameterDictionaryToString(IDictionary<string, string> parameter_directory)
         {
-            if (!parameter_directory.ContainsKey(InstanceKey))
-                parameter_directory[InstanceKey] = InstanceIDProvider.GetNext().ToString();
+            if (!parameter_directory.ContainsKey("instance"))
+                parameter_directory["instance"] = InstanceIDProvider.GetNext().ToString();
 
             var key = "id=" + parameter_directory["id"];
             var kvs = from kv in parameter_directory

@@ -8,20 +8,20 @@ namespace Weldalio.Core.Protocols
     public class DataRequestV2 : DataRequest
     {
         /// <summary>
-        /// Request in the new protocol, serialized with the '&amp;'-separated codec (121's ProtocolV2Rules).
+        /// Request in the new protocol, serialized with the '&amp;'-separated codec.
         /// </summary>
         public override string RequestString
         {
             get
             {
-                return ProtocolV2Rules.ParameterDictionaryToString(this.Parameters);
+                return RequestStringV2Codec.Serialize(this.Parameters);
             }
             set
             {
                 this.Parameters.Clear();
                 // Pairs are added with ICollection.Add, so a duplicate key throws instead of
                 // overwriting, which the V1 setter does.
-                var pair = ProtocolV2Rules.StringToParameterDictionary(value);
+                var pair = RequestStringV2Codec.Parse(value, StringTable.CachedString945());
                 foreach (var item in pair)
                 {
                     ((ICollection<KeyValuePair<string, string>>)this.Parameters).Add(item);
@@ -31,7 +31,7 @@ namespace Weldalio.Core.Protocols
 
         public override IBinaryPack ToBinaryPack()
         {
-            return ProtocolV2Rules.ParameterDictionaryToBinaryPack(Parameters);
+            return RequestStringV2Codec.ToBinaryPack(Parameters);
         }
         /// <summary>
         /// A new value is built on each read; it throws if Text276 is missing or not an unsigned
@@ -42,11 +42,11 @@ namespace Weldalio.Core.Protocols
         {
             get
             {
-                return Convert.ToInt32(this.Parameters[ProtocolV2Rules.InstanceKey]);
+                return Convert.ToInt32(this.Parameters[StringTable.GetString611()]);
             }
             set
             {
-                this.Parameters[ProtocolV2Rules.InstanceKey] = value.ToString();
+                this.Parameters[StringTable.GetString611()] = value.ToString();
             }
         }
     }
