@@ -23,6 +23,8 @@ namespace Weldalio.Core
     All,
     /// <summary>The exchange's bond trade: its snapshot pushes are not merged into the pool.</summary>
     BK,
+    /// <summary>The class that the JSON dispatchers register fields under when the reply names none.</summary>
+    SH_SELL_QUEUE,
     /// <summary>The exchange's regular trade: the pool that quotes are merged into, where the stock fields are read.</summary>
     ExchangeTrade = Stock,
   }

@@ -185,7 +185,7 @@ namespace App.Dispatchers
                     string keyValue = node.Name;
                     if (uint.TryParse(keyValue, out uint fieldIndex))
                     {
-                        var qfield = new QuoteField(fieldIndex, StringTable.Text64(), FieldDataType.STRING, TradeClass.Common);
+                        var qfield = new QuoteField(fieldIndex, StringTable.Text64(), FieldDataType.STRING, TradeClass.SH_SELL_QUEUE);
                         outputObject[qfield] = ToScalarValue(node.Value);
                     }
                 }
@@ -589,7 +589,7 @@ namespace App.Dispatchers
         /// Items that are not numeric map to QuoteFields.zero, so the result keeps the same order
         /// and count as the list. The Select is lazy, so every enumeration parses the items again.
         /// </summary>
-        public static IEnumerable<QuoteField> GetQuoteFields(this JsonElement element, TradeClass tradeClassDefined = TradeClass.Common)
+        public static IEnumerable<QuoteField> GetQuoteFields(this JsonElement element, TradeClass tradeClassDefined = TradeClass.SH_SELL_QUEUE)
         {
             var rc = element.GetProperty(GmsJsonDefine.DataFieldsNode).ToStringList();
             return rc.Select((integerString) =>
@@ -690,7 +690,7 @@ namespace App.Dispatchers
         /// Converts one object into quote fields. Ask and bid arrays are flattened, numeric names
         /// are looked up, and other names are ignored.
         /// </summary>
-        public static Dictionary<QuoteField, object> ToQuoteFieldValues(this JsonElement element, TradeClass tradeClassDefined = TradeClass.Common)
+        public static Dictionary<QuoteField, object> ToQuoteFieldValues(this JsonElement element, TradeClass tradeClassDefined = TradeClass.SH_SELL_QUEUE)
         {
             Dictionary<QuoteField, object> ret = new Dictionary<QuoteField, object>();
             if (element.ValueKind == JsonValueKind.Object)
