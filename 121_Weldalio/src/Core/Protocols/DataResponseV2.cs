@@ -8,8 +8,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 
 using Weldalio.Core.Common;
-using Weldalio.Util;
-using DataProtocolHandlers;
 
 #pragma warning disable CS1605
 
@@ -328,22 +326,22 @@ namespace Weldalio.Core.Protocols
 			int position = 4 + Marshal.SizeOf(head);
 			for (int i = 0; i < infoCount; i++)
 			{
-				if (position < 0 || position > bDecompressed.Length - Marshal.SizeOf<PacketHeader>())
+				if (position < 0 || position > bDecompressed.Length - Marshal.SizeOf<InfoItem>())
 				{
 					break;
 				}
 				InfoContent content = new InfoContent();
-				PacketHeader info = bDecompressed.BytesToStruct<PacketHeader>(position);
+				InfoItem info = bDecompressed.BytesToStruct<InfoItem>(position);
 				position += Marshal.SizeOf(info);
-				content.Name = WeldalioHelper.GbkEncoding.GetString(bDecompressed, position, info.Tag);
-				position += info.Tag;
-				content.Url = WeldalioHelper.GbkEncoding.GetString(bDecompressed, position, info.Count);
-				position += info.Count;
-				content.Extra = WeldalioHelper.GbkEncoding.GetString(bDecompressed, position, info.Index);
-				position += info.Index;
-				content.Appendix = WeldalioHelper.GbkEncoding.GetString(bDecompressed, position, info.Extra);
+				content.Name = WeldalioHelper.GbkEncoding.GetString(bDecompressed, position, info.NameLength);
+				position += info.NameLength;
+				content.Url = WeldalioHelper.GbkEncoding.GetString(bDecompressed, position, info.UrlLength);
+				position += info.UrlLength;
+				content.Extra = WeldalioHelper.GbkEncoding.GetString(bDecompressed, position, info.ExtraLength);
+				position += info.ExtraLength;
+				content.Appendix = WeldalioHelper.GbkEncoding.GetString(bDecompressed, position, info.AppendixLength);
 				contents.Add(content);
-				position += info.Extra;
+				position += info.AppendixLength;
 			}
 			return string.Empty;
 		}
