@@ -13,5 +13,6 @@ namespace Weldalio.Core
     Money,
     String,
     VALUE,
+    UnsignedFixedPoint2,
   }
 }

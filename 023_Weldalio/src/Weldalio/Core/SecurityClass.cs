@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using DataProtocolHandlers;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Core
 {

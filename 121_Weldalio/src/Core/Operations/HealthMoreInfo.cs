@@ -1,4 +1,3 @@
-using CSharpGMS.Business.Core.Define;
 using Weldalio.Core.DataModel;
 using Weldalio.Api.Quotes.Protocols.Events;
 using Weldalio.Core.Operations;

@@ -378,7 +378,7 @@ namespace Weldalio.Core.Protocols
             }
         }
 
-        public PackTimeStamps SendPackAsync(BinaryPack pack)
+        public PackTimeStamps SendPackAsync(IBinaryPack pack)
         {
             try
             {

@@ -99,6 +99,7 @@ namespace Weldalio.Core.Protocols
         internal event ResponsedEventHandler Pushed;
         internal event ResponsedEventHandler MarketInitialed;
         internal event ResponsedEventHandler KickUsers;
+        internal event ResponsedEventHandler Triggered;
         internal event LoginSuccessResult LoginSuccessed;
         internal event ConnectFailedResult ConnectFailed;
         internal event ElkAddLogEventHandler ElkMessaged;
@@ -1146,6 +1147,11 @@ namespace Weldalio.Core.Protocols
                 args.Params = CurrentServerGroup.ServiceTags.ToArray();
             }
             AppAbilityControler.ApplicationAbility?.NotifyAbility?.NotifyEventTriggeredAsync(args);
+        }
+
+        public void TriggerEvent(DataResponse pack)
+        {
+            Triggered?.Invoke(pack);
         }
 
         public void NotifyPush(DataResponse data_response)

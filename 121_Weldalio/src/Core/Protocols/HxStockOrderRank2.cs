@@ -1,4 +1,5 @@
 using System.Runtime.InteropServices;
+using Weldalio.New.Internals;
 
 namespace Weldalio.Core.Protocols
 {
@@ -11,8 +12,8 @@ namespace Weldalio.Core.Protocols
     public struct HxStockOrderRank2
     {
         public int m_lTime;
-        public uint m_hxPrice;
-        public uint m_hxCount;
+        public HxLong m_hxPrice;
+        public HxLong m_hxCount;
         public int m_nRecord;
         public int m_nTotal;
         public int m_nOrderLength;

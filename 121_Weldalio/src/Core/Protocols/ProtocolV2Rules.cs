@@ -11,15 +11,15 @@ namespace Weldalio.Core.Protocols
 
         /// <summary>
         /// Parses an "&amp;"-separated string into a parameter dictionary, filling in "zipversion"
-        /// as "2" when absent or empty, and a fresh "instance" id when missing.
+        /// as version ("2" unless given) when absent or empty, and a fresh "instance" id when missing.
         /// </summary>
-        internal static IDictionary<string, string> StringToParameterDictionary(string source_string)
+        internal static IDictionary<string, string> StringToParameterDictionary(string source_string, string default_version = "2")
         {
             var string_kvs = WeldalioHelper.ParseKeyValueString(source_string, true, new char[] { '&' });
             string version;
             string_kvs.TryGetValue("zipversion", out version);
             if (string.IsNullOrEmpty(version))
-                string_kvs["zipversion"] = "2";
+                string_kvs["zipversion"] = default_version;
 
             if (!string_kvs.ContainsKey(InstanceKey))
                 string_kvs[InstanceKey] = InstanceIDProvider.GetNext().ToString();

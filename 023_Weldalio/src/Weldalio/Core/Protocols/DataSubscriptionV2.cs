@@ -13,19 +13,19 @@ namespace Weldalio.Core.Protocols
         {
             get
             {
-                return RequestStringV2Codec.Serialize(ParameterDictionary);
+                return ProtocolV2Rules.ParameterDictionaryToString(ParameterDictionary);
             }
-            // Parses with "|" as the separator; the getter writes back through
-            // RequestStringV2Codec.Serialize.
+            // Parses with "|" as the default version; the getter writes back through
+            // ProtocolV2Rules.ParameterDictionaryToString.
             set
             {
-                ParameterDictionary = RequestStringV2Codec.Parse(value, "|");
+                ParameterDictionary = ProtocolV2Rules.StringToParameterDictionary(value, "|");
             }
         }
 
         public override IBinaryPack ToBinaryPack()
         {
-            BinaryPack pack = RequestStringV2Codec.ToBinaryPack(ParameterDictionary);
+            BinaryPack pack = ProtocolV2Rules.ParameterDictionaryToBinaryPack(ParameterDictionary);
             return pack;
         }
 
