@@ -13,19 +13,19 @@ namespace Weldalio.Core.Protocols
         {
             get
             {
-                return ProtocolV2Rules.ParameterDictionaryToString(ParameterDictionary);
+                return RequestStringV2Codec.Serialize(ParameterDictionary);
             }
-            // Parses with "|" as the default version; the getter writes back through
-            // ProtocolV2Rules.ParameterDictionaryToString.
+            // Parses with "|" as the separator; the getter writes back through
+            // RequestStringV2Codec.Serialize.
             set
             {
-                ParameterDictionary = ProtocolV2Rules.StringToParameterDictionary(value, "|");
+                ParameterDictionary = RequestStringV2Codec.Parse(value, "|");
             }
         }
 
         public override IBinaryPack ToBinaryPack()
         {
-            BinaryPack pack = ProtocolV2Rules.ParameterDictionaryToBinaryPack(ParameterDictionary);
+            BinaryPack pack = RequestStringV2Codec.ToBinaryPack(ParameterDictionary);
             return pack;
         }
 
