@@ -649,7 +649,7 @@ namespace Weldalio.DataVisualization
                                 //通过指示代码来转为颜色
                                 else if (color.StartsWith("#"))
                                 {
-                                    var brushKey = SolidColorBrushes.GetTempBrushKeyFromColorStr(color);
+                                    var brushKey = GetTempBrushKeyFromColorStr(color);
                                     var titleArgsLine =
                                         new MainTitleChartEventArgs(
                                             info + (double.IsNaN(timeCurr) ? "0.00" : timeCurr.ToString(demical)),

@@ -35,24 +35,24 @@ namespace Weldalio.UI
         }
 
         /// <summary>
-        /// Subscribes to the static Theme event only while listeners exist, ignoring the source
+        /// Subscribes to the static OldTheme event only while listeners exist, ignoring the source
         /// argument.
         /// </summary>
         protected override void StartListening(object source)
         {
-            Theme.ThemeColorChanged += theme_changed;
+            OldTheme.ThemeColorChanged += theme_changed;
         }
 
         protected override void StopListening(object source)
         {
-            Theme.ThemeColorChanged -= theme_changed;
+            OldTheme.ThemeColorChanged -= theme_changed;
         }
 
         internal void theme_changed(object o, EventArgs e)
         {
-            // Delivers with Theme.current as the sender, so only listeners registered with that
+            // Delivers with OldTheme.current as the sender, so only listeners registered with that
             // object as source receive it.
-            this.DeliverEvent(Theme.current, e);
+            this.DeliverEvent(OldTheme.current, e);
         }
     }
 }

@@ -119,7 +119,7 @@ namespace Weldalio.Sdk
             if (brushKey.StartsWith(NumberSignSymbol))
             {
                 if (IsValidColorString(brushKey))
-                    return Theme.SolidColorBrushes.GetTempBrushKeyFromColorStr(brushKey);
+                    return Theme.GetTempBrushKeyFromColorStr(brushKey);
                 else return BrushKeys.C1;
             }
             else if (brushKey.StartsWith(BrushKeyPointSymbol))
@@ -146,7 +146,7 @@ namespace Weldalio.Sdk
                     }
 
                     if (IsValidColorString(opTemp))
-                        return Theme.SolidColorBrushes.GetTempBrushKeyFromColorStr(opTemp);
+                        return Theme.GetTempBrushKeyFromColorStr(opTemp);
                     else return BrushKeys.C1;
                 }
             }
