@@ -3,12 +3,10 @@ using System.Linq;
 using System.Xml;
 
 using Weldalio.Core;
-using Weldalio.SDK;
 using Weldalio.Util;
 using System.IO;
 
 using Weldalio.Interface.FuturePro;
-using Weldalio.Interface.Configs;
 
 namespace Weldalio.Sdk
 {
@@ -404,7 +402,7 @@ namespace Weldalio.Sdk
         /// 获取某一个配置项目的 数据
         /// </summary>
         /// <returns></returns>
-        public Weldalio.Interface.FuturePro.SecurityInformation GetSecurityInformation(int index)
+        public SecurityInformation GetSecurityInformation(int index)
         {
             // The node name is XMLPosition.StockA with the index appended. A slot that does not
             // exist gives empty strings for all four fields.

@@ -4,10 +4,10 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.ComponentModel;
 using Weldalio.Sdk.MultiScreen;
-using Weldalio.Util.Logs;
 using System.Windows.Input;
 
 namespace Weldalio.Sdk
@@ -27,6 +27,8 @@ namespace Weldalio.Sdk
         #region "委托定义"
         public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
         public Action<HotkeyEnum, object, KeyEventArgs> KeyDownAction { get; set; }
+        private Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> _hotKeyGlobalHandleDic;
+        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get => _hotKeyGlobalHandleDic ??= Weldalio.CompositeControl.HotKeyActions.Route(() => PreviewKeyDownAction); set => _hotKeyGlobalHandleDic = value; }
         #endregion
 
         #region "属性"

@@ -41,7 +41,7 @@ namespace Weldalio.Sdk
 
         public int Index;
 
-        public Core.SortOrder Order = Core.SortOrder.DESCENDING;
+        public Core.SortOrder Order = Core.SortOrder.Descending;
 
         public Core.Field SortId = Core.QuoteFields.zero;
 

@@ -1,4 +1,4 @@
-namespace Product.Voyager
+namespace Weldalio.Sdk
 {
     /// <summary>
     /// 小窗口配置的XML节点名称
@@ -36,6 +36,11 @@ namespace Product.Voyager
         /// 上次保存设置时，是否选中Self股节点
         /// </summary>
         public static readonly string IsSeletionedSelf = "IsSelf";
+
+        /// <summary>
+        /// 上次保存设置时，是否选中期货节点
+        /// </summary>
+        public static readonly string IsSelectionedFutures = "IsFutures";
         //节点的内容
         public static readonly string Seletioned = "true";
         /// <summary>
@@ -133,6 +138,13 @@ namespace Product.Voyager
         /// Self股第三个节点
         /// </summary>
         public static readonly string Self_three = "S3";
+
+        /// <summary>
+        /// 期货节点名称与其下的两项
+        /// </summary>
+        public static readonly string ChinaFutures = "ChinaFutures";
+        public static readonly string ChinaFuturesOne = "F1";
+        public static readonly string ChinaFuturesTwo = "F2";
 
 
 

@@ -1,6 +1,6 @@
 using Weldalio.Core;
 
-namespace Product.Voyager
+namespace Weldalio.Sdk
 {
     /// <summary>
     /// 股票信息
