@@ -11,7 +11,7 @@ namespace Weldalio.Widgets.FuturePro
         public ExpressNewsModule() { }
         public override string WidgetKey
         {
-            get { return FutureWidgetKeys.ExpressNews; }
+            get { return WidgetKeys.ExpressNews; }
         }
 
         /// <summary>

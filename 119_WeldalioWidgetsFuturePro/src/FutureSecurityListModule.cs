@@ -17,7 +17,7 @@ namespace Weldalio.Widgets.FuturePro
         {
             get
             {
-                return FutureWidgetKeys.FutureSecurityList;
+                return WidgetKeys.FutureSecurityList;
             }
         }
         /// <summary>

@@ -7,7 +7,7 @@ namespace Weldalio.Widgets.FuturePro
     /// </summary>
     public class TurnoverStatisticModule : ViewableModule
     {
-        public override string WidgetKey => FutureWidgetKeys.TurnoverStatistic;
+        public override string WidgetKey => WidgetKeys.TurnoverStatistic;
 
         public override Widget CreateWidget()
         {

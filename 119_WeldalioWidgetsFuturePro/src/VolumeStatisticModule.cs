@@ -13,7 +13,7 @@ namespace Weldalio.Widgets.FuturePro
         /// <summary>
         /// 组件批次号
         /// </summary>
-        public override string WidgetKey => FutureWidgetKeys.VolumStatistic;
+        public override string WidgetKey => WidgetKeys.VolumStatistic;
         /// <summary>
         /// 创建组件
         /// </summary>
