@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Weldalio.New.Internals;
 using System.Linq;
 
 namespace Weldalio.Core.Protocols
