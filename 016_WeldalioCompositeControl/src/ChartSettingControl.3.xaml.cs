@@ -6,7 +6,7 @@ using System.Windows.Media;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk;
-using Drawing.Abstraction.Interface;
+using Weldalio.DataVisualization.Interface;
 
 namespace Weldalio.CompositeControl
 {

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Jalsavan.Sdk;
-using Drawing.Abstraction.Interface;
+using Weldalio.DataVisualization.Interface;
 using System.Windows.Input;
 using System.Threading.Tasks;
 using Weldalio.UI.Controls;

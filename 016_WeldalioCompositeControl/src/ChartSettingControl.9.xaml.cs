@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Drawing.Abstraction.Interface;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using UserControl = System.Windows.Controls.UserControl;
@@ -217,7 +217,7 @@ namespace Weldalio.CompositeControl
                                 cs.BrushKey = ChartConfigManager.ChartShowConfig.KLineParameter.BaseLineMap.BaselinePen;
                             }
                             else if (ChartConfigManager.ChartShowConfig.KLineTypeName ==
-                                     Drawing.Abstraction.Interface.KLineType.Normal.ToString())
+                                     Weldalio.DataVisualization.Interface.KLineType.Normal.ToString())
                             {
                                 if (ee == ((int)EunmKTypeElementBrush.BodyRiseBrush).ToString())
                                 {
@@ -245,7 +245,7 @@ namespace Weldalio.CompositeControl
                                 }
                             }
                             else if (ChartConfigManager.ChartShowConfig.KLineTypeName ==
-                                     Drawing.Abstraction.Interface.KLineType.Average.ToString())
+                                     Weldalio.DataVisualization.Interface.KLineType.Average.ToString())
                             {
                                 if (ee == ((int)EunmKTypeElementBrush.BodyRiseBrush).ToString())
                                 {
@@ -273,7 +273,7 @@ namespace Weldalio.CompositeControl
                                 }
                             }
                             else if (ChartConfigManager.ChartShowConfig.KLineTypeName ==
-                                     Drawing.Abstraction.Interface.KLineType.Solid.ToString())
+                                     Weldalio.DataVisualization.Interface.KLineType.Solid.ToString())
                             {
                                 if (ee == ((int)EunmKTypeElementBrush.BodyRiseBrush).ToString())
                                 {
@@ -301,7 +301,7 @@ namespace Weldalio.CompositeControl
                                 }
                             }
                             else if (ChartConfigManager.ChartShowConfig.KLineTypeName ==
-                                     Drawing.Abstraction.Interface.KLineType.Tower.ToString())
+                                     Weldalio.DataVisualization.Interface.KLineType.Tower.ToString())
                             {
                                 if (ee == ((int)EunmKTypeElementBrush.BodyRiseBrush).ToString())
                                 {
@@ -400,13 +400,13 @@ namespace Weldalio.CompositeControl
                             // depending on the current candle style. Only the Area and Ling styles
                             // are read here. Under any other style, the picker keeps its values.
                             if (ChartConfigManager.ChartShowConfig.KLineTypeName ==
-                                Drawing.Abstraction.Interface.KLineType.Area.ToString())
+                                Weldalio.DataVisualization.Interface.KLineType.Area.ToString())
                             {
                                 ct.BrushKey = ChartConfigManager.ChartShowConfig.KLineParameter.AreaMap.LinePen;
                                 ct.LineThickness = ChartConfigManager.ChartShowConfig.KLineParameter.AreaMap.LineThickness;
                             }
                             else if (ChartConfigManager.ChartShowConfig.KLineTypeName ==
-                                     Drawing.Abstraction.Interface.KLineType.Ling.ToString())
+                                     Weldalio.DataVisualization.Interface.KLineType.Ling.ToString())
                             {
                                 ct.BrushKey = ChartConfigManager.ChartShowConfig.KLineParameter.LinearMap.LinePen;
                                 ct.LineThickness = ChartConfigManager.ChartShowConfig.KLineParameter.LinearMap.LineThickness;

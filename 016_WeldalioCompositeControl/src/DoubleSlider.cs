@@ -1,4 +1,4 @@
-using Drawing.Abstraction.Interface;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;

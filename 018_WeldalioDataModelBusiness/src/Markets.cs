@@ -436,6 +436,12 @@ namespace Weldalio.DataModel.Business
         /// 港美指数
         /// </summary>
         public static readonly Market UZKM = Market.Parse("UZKM");
+        /// <summary>
+        /// 大商所、郑商所、广期所仿真合约（TradeDayAndTimeManager 对应到实际合约市场）
+        /// </summary>
+        public static readonly Market UDFM = Market.Parse("UDFM");
+        public static readonly Market UZFM = Market.Parse("UZFM");
+        public static readonly Market UGAM = Market.Parse("UGAM");
         #endregion
     }
 }

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using System.Windows;
 
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.Language;

@@ -308,7 +308,7 @@ namespace Weldalio.Sdk
             // the earlier type name is written back.
             if (string.IsNullOrEmpty(oldKLineTypeName))
             {
-                chartConfig.KLineTypeName = Drawing.Abstraction.Interface.KLineType.常规柱状线.ToString();
+                chartConfig.KLineTypeName = Weldalio.DataVisualization.Interface.KLineType.常规柱状线.ToString();
             }
             else
             {
@@ -352,14 +352,14 @@ namespace Weldalio.Sdk
                     },
                     AreaMap = new AreaMap()
                     {
-                        SourcePrice = Drawing.Abstraction.Interface.KLineSourcePrice.收盘价.ToString(),
+                        SourcePrice = Weldalio.DataVisualization.Interface.KLineSourcePrice.收盘价.ToString(),
                         LinePen = BrushKeys.Blue6,
                         AreaFillColor = BrushKeys.Blue6,
                         LineThickness = 1
                     },
                     BaseLineMap = new BaseLineMap
                     {
-                        SourcePrice = Drawing.Abstraction.Interface.KLineSourcePrice.收盘价.ToString(),
+                        SourcePrice = Weldalio.DataVisualization.Interface.KLineSourcePrice.收盘价.ToString(),
                         BaselineTopLinePen = BrushKeys.Green6,
                         BaselineBottomLinePen = BrushKeys.Red6,
                         BaselineTopFillColor = BrushKeys.Green6,
@@ -372,9 +372,9 @@ namespace Weldalio.Sdk
                     },
                     LinearMap = new LinearMap
                     {
-                        SourcePrice = Drawing.Abstraction.Interface.KLineSourcePrice.收盘价.ToString(),
+                        SourcePrice = Weldalio.DataVisualization.Interface.KLineSourcePrice.收盘价.ToString(),
                         LinePen = BrushKeys.Blue6,
-                        LinearType = Drawing.Abstraction.Interface.LinearType.实线.ToString(),
+                        LinearType = Weldalio.DataVisualization.Interface.LinearType.实线.ToString(),
                         LineThickness = 1,
                     },
                     TowerKLine = new TowerKLine()

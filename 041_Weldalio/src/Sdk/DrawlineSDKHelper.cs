@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 using System.IO;
 using Weldalio.Util;
-using Drawing.Abstraction.DrawLineToolInterface;
+using Weldalio.DataVisualization.Interface;
 using System.Windows;
 using System.Collections.Generic;
 

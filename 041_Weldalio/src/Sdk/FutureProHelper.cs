@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using System.Collections.Generic;
 using System.Linq;
 

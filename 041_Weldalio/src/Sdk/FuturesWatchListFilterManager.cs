@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Dynamic;
 
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Sdk
 {

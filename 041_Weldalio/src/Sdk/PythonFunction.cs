@@ -1,3 +1,4 @@
+using Weldalio.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -80,7 +81,7 @@ namespace Weldalio.Sdk
                 list_field_value = group_main_series_cache_dic.Values.ToList();
                 Dictionary<String, SortedDictionary<DateTime, line_with_base_info>> DicForMouseMove_temp = new Dictionary<string, SortedDictionary<DateTime, line_with_base_info>>();
                 SetDic(DicForMouseMove_temp);
-                Run(new Security((Market)"USZA", (Code)"300033"), 0, 100, true, Periods.day, "");
+                Run(new Security((Market)"USZA", new Code("300033")), 0, 100, true, Periods.day, "");
             }
             catch (Exception) { }
         }

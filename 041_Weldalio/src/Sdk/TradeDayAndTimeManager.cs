@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Core.Protocols;
 using Jalsavan.Sdk;
 using Newtonsoft.Json.Linq;

@@ -1,3 +1,4 @@
+using Weldalio.Core;
 namespace Weldalio.Sdk
 {
     /// <summary>
@@ -9,16 +10,16 @@ namespace Weldalio.Sdk
         /// Fixed index securities; get_releated_market_security returns these instances, so callers
         /// compare against them with == rather than by reference.
         /// </summary>
-        public static readonly Security sh_index = new Security(new Market("USHI"), new Code("1A0001"));
-        public static readonly Security hs300_index = new Security(new Market("USZI"), new Code("399300"));
-        public static readonly Security sz_index = new Security(new Market("USZI"), new Code("399001"));
-        public static readonly Security sz_small_market = new Security(new Market("USZI"), new Code("399005"));
-        public static readonly Security sz_cyb_market = new Security(new Market("USZI"), new Code("399006"));       
-        public static readonly Security usa_index = new Security(new Market("UFII"), new Code("DJI"));
-        public static readonly Security UsaIndexIXIC = new Security(new Market("UFII"), new Code("IXIC"));
-        public static readonly Security UsaIndexSpx = new Security(new Market("UFII"), new Code("SPX"));
-        public static readonly Security hongkong_index = new Security(new Market("UHKI"), new Code("HSI"));
-        public static readonly Security three_board_make_market_index = new Security(new Market("USTI"), new Code("899002"));
+        public static readonly Security sh_index = new Security(Market.Parse("USHI"), new Code("1A0001"));
+        public static readonly Security hs300_index = new Security(Market.Parse("USZI"), new Code("399300"));
+        public static readonly Security sz_index = new Security(Market.Parse("USZI"), new Code("399001"));
+        public static readonly Security sz_small_market = new Security(Market.Parse("USZI"), new Code("399005"));
+        public static readonly Security sz_cyb_market = new Security(Market.Parse("USZI"), new Code("399006"));       
+        public static readonly Security usa_index = new Security(Market.Parse("UFII"), new Code("DJI"));
+        public static readonly Security UsaIndexIXIC = new Security(Market.Parse("UFII"), new Code("IXIC"));
+        public static readonly Security UsaIndexSpx = new Security(Market.Parse("UFII"), new Code("SPX"));
+        public static readonly Security hongkong_index = new Security(Market.Parse("UHKI"), new Code("HSI"));
+        public static readonly Security three_board_make_market_index = new Security(Market.Parse("USTI"), new Code("899002"));
 
     }
 }

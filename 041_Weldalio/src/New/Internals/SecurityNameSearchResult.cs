@@ -1,3 +1,4 @@
+using Weldalio.Core;
 using System;
 using Weldalio.Sdk;
 
@@ -16,7 +17,7 @@ namespace Weldalio.New.Internals
 
         public bool is_full_match=false;
 
-        public Security security = new Security((Market)"", (Code)"");
+        public Security security = new Security((Market)"", new Code(""));
         public string name_pinyin = String.Empty;
         public string upper_name = String.Empty;
         public string upper_code = String.Empty;

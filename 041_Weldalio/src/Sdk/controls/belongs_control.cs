@@ -1,3 +1,4 @@
+using Weldalio.Core;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.Windows;
-using Drawing.Abstraction.Interface;
+using GalvoLin.Interface;
+using Weldalio.DataVisualization.Interface;
 
 namespace Weldalio.Common
 {
@@ -40,13 +41,13 @@ namespace Weldalio.Common
 				return;
 			}
 
-			Drawing.Abstraction.Interface.CandleLineDataSet current_series_data = CandleParameter.series_data;
+			Weldalio.DataVisualization.Interface.CandleLineDataSet current_series_data = CandleParameter.series_data;
 			// Each candle takes stickWidth plus stickInterval; for example width 6 and interval 2
 			// give 8, and a plot width of 803 allows (int)(803 / 8) = 100 candles.
 			double single_width = current_series_data.stickInterval + current_series_data.stickWidth; //小区间的长度
 			int count = (int)(CandleParameter.plot_area.Width / single_width);//区域宽度内能显示的总蜡烛数
 			int i = 0;
-			foreach (Drawing.Abstraction.Interface.CandlePoint point_data in current_series_data.points)
+			foreach (Weldalio.DataVisualization.Interface.CandlePoint point_data in current_series_data.points)
 			{
 				// Only the first count points are laid out; points past the visible width are
 				// dropped.
@@ -173,7 +174,7 @@ namespace Weldalio.Common
 		/// Turns one candle into shadow and body pieces and adds them to the rise or fall lists;
 		/// returns without adding anything when the candle has no x slot.
 		/// </summary>
-		private void CalculatePointToList(int i, Drawing.Abstraction.Interface.CandlePoint point_data, Drawing.Abstraction.Interface.CandleLineDataSet current_series_data, System.Windows.Rect plot_area)
+		private void CalculatePointToList(int i, Weldalio.DataVisualization.Interface.CandlePoint point_data, Weldalio.DataVisualization.Interface.CandleLineDataSet current_series_data, System.Windows.Rect plot_area)
 		{
 			System.Windows.Point topLeft = plot_area.TopLeft;
 			double width = plot_area.Width;
@@ -450,7 +451,7 @@ namespace Weldalio.Common
 		/// Same layout as CalculatePointToList for a flipped vertical axis; the band tests run in
 		/// the opposite direction, and percentage scaling is always off.
 		/// </summary>
-		private void CalculatePointToListWhenOverTurn(int i, Drawing.Abstraction.Interface.CandlePoint point_data, Drawing.Abstraction.Interface.CandleLineDataSet current_series_data, Rect plot_area)
+		private void CalculatePointToListWhenOverTurn(int i, Weldalio.DataVisualization.Interface.CandlePoint point_data, Weldalio.DataVisualization.Interface.CandleLineDataSet current_series_data, Rect plot_area)
 		{
 			System.Windows.Point topLeft = plot_area.TopLeft;
 			double width = plot_area.Width;

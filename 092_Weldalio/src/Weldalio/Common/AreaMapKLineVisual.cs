@@ -4,8 +4,8 @@ using Weldalio.Interface;
 using System.Drawing;
 using System.Windows;
 using System.Windows.Media;
-using Drawing.Abstraction;
-using Drawing.Abstraction.Interface;
+using GalvoLin.Interface;
+using Weldalio.DataVisualization.Interface;
 
 namespace Weldalio.Common
 {
@@ -43,7 +43,7 @@ namespace Weldalio.Common
 				return;
 			}
 
-			Drawing.Abstraction.Interface.CandleLineDataSet current_series_data = CandleParameter.series_data;
+			Weldalio.DataVisualization.Interface.CandleLineDataSet current_series_data = CandleParameter.series_data;
 			double single_width = current_series_data.stickInterval + current_series_data.stickWidth; //小区间的长度
 			int count = (int)(CandleParameter.plot_area.Width / single_width); //区域宽度内能显示的总蜡烛数
 			// When not even one candle fits in the width, nothing is drawn.
@@ -54,7 +54,7 @@ namespace Weldalio.Common
 			}
 
 			int i = 0;
-			foreach (Drawing.Abstraction.Interface.CandlePoint point_data in current_series_data.points)
+			foreach (Weldalio.DataVisualization.Interface.CandlePoint point_data in current_series_data.points)
 			{
 				// A candle with a NaN close is skipped, but i still advances, so the candles after
 				// it keep their own x slots and the line bridges the gap.
@@ -160,7 +160,7 @@ namespace Weldalio.Common
 		/// Adds one line point per candle, placed at the centre of its slot; the candle is skipped
 		/// when its slot is negative.
 		/// </summary>
-		private void CalculatePointToList(System.Windows.Media.DrawingContext dc, int i, Drawing.Abstraction.Interface.CandlePoint point_data, Drawing.Abstraction.Interface.CandleLineDataSet current_series_data, System.Windows.Rect plot_area)
+		private void CalculatePointToList(System.Windows.Media.DrawingContext dc, int i, Weldalio.DataVisualization.Interface.CandlePoint point_data, Weldalio.DataVisualization.Interface.CandleLineDataSet current_series_data, System.Windows.Rect plot_area)
 		{
 			System.Windows.Point topLeft = plot_area.TopLeft;
 			double width = plot_area.Width;

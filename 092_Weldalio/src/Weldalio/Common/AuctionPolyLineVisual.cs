@@ -5,7 +5,8 @@ using Weldalio.Util;
 using System.Collections.Generic;
 using System.Linq;
 using Jalsavan.Sdk;
-using GalvoLin.Abstraction.Interface;
+using GalvoLin.Interface;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Core;
 using Jalsavan.Sdk.NewProtocol;
 

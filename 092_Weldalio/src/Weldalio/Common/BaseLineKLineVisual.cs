@@ -1,6 +1,7 @@
 namespace Weldalio.Common
 {
-    using Drawing.Abstraction.Interface;
+    using GalvoLin.Interface;
+    using Weldalio.DataVisualization.Interface;
     using Weldalio.Interface;
     using System;
     using System.Collections.Generic;

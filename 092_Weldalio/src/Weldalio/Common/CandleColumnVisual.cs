@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using System.Windows.Media;
 using Weldalio.Interface;
-using GalvoLin.Abstraction.Interface;
+using GalvoLin.Interface;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.UI;
 
 namespace Weldalio.Common

@@ -1,6 +1,7 @@
 using System.Windows.Media;
 using Weldalio.Interface;
-using GalvoLin.Abstraction.Interface;
+using GalvoLin.Interface;
+using Weldalio.DataVisualization.Interface;
 
 namespace Weldalio.Common
 {

@@ -4,7 +4,8 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 
-using Drawing.Abstraction.Interface;
+using GalvoLin.Interface;
+using Weldalio.DataVisualization.Interface;
 
 namespace Weldalio.Common
 {

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 
-using Drawing.Abstraction.Interface;
+using GalvoLin.Interface;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Interface;
 using Weldalio.UI;
 

@@ -4,7 +4,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using Weldalio.Interface;
-using Drawing.Abstraction.Interface;
+using GalvoLin.Interface;
+using Weldalio.DataVisualization.Interface;
 
 namespace Weldalio.Common
 {

@@ -5,14 +5,15 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using Drawing.Abstraction.Interface;
+using GalvoLin.Interface;
+using Weldalio.DataVisualization.Interface;
 
 namespace Weldalio.Common
 {
     /// <summary>
     /// Draws free-form polygons from DataParameter, each as a filled path.
     /// </summary>
-    public class PolygonVisual : DrawingVisual, Weldalio.Interface.IPolygonVisual, Drawing.Abstraction.Interface.IPaintDrawingVisual
+    public class PolygonVisual : DrawingVisual, Weldalio.Interface.IPolygonVisual, Weldalio.DataVisualization.Interface.IPaintDrawingVisual
     {
 
         public DrawingVisual AsDrawingVisual()

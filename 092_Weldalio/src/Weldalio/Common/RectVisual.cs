@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using System.Windows.Media;
 using Weldalio.Interface;
-using Drawing.Abstraction.Interface;
+using GalvoLin.Interface;
+using Weldalio.DataVisualization.Interface;
 
 namespace Weldalio.Common
 {

@@ -5,7 +5,8 @@ using System.Xml;
 using Weldalio.UI;
 using System.Windows.Controls;
 using System.Windows;
-using GalvoLin.Abstraction.Interface;
+using GalvoLin.Interface;
+using Weldalio.DataVisualization.Interface;
 namespace Weldalio.Common
 {
     public class RightManager

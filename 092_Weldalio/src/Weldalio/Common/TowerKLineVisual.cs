@@ -1,5 +1,5 @@
-using Drawing.Abstraction.Implement;
-using Drawing.Abstraction.Interface;
+using GalvoLin.Interface;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Util;

@@ -1,4 +1,3 @@
-using Drawing.Abstraction.Implement;
 using Weldalio.UI;
 using System;
 using System.Windows;
@@ -11,7 +10,7 @@ namespace Weldalio.Common
     /// Draws a fixed-size watermark image, 262 by 40, centred in plotArea. It redraws nothing when
     /// Visible is false.
     /// </summary>
-    public class WaterMarkVisual : DrawingVisual, Drawing.Abstraction.Interface.IPaintDrawingVisual
+    public class WaterMarkVisual : DrawingVisual, GalvoLin.Interface.IPaintDrawingVisual
     {
         private string _imgBlackPath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "res\\WaterMark\\WaterMark_Black.png");
         private string _imgWhitePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "res\\WaterMark\\WaterMark_White.png");

@@ -2,6 +2,7 @@ using System;
 
  
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 namespace Weldalio.Common
 {
     public class releted_security_manager

@@ -1,5 +1,5 @@
 using System.Windows.Input;
-using Drawing.Abstraction.DrawLineToolInterface;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Bratenor;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;

@@ -1,4 +1,4 @@
-using Drawing.Abstraction.DrawLineToolInterface;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Util;
 using System;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using Drawing.Abstraction.DrawLineToolInterface;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;

@@ -1,4 +1,4 @@
-using Drawing.Abstraction.DrawLineToolInterface;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using System;
 using Jalsavan.Sdk;

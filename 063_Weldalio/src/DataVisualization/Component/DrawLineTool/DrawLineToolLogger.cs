@@ -1,4 +1,4 @@
-using Drawing.Abstraction.DrawLineToolInterface;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Util;
 
 namespace Weldalio.DataVisualization.Component.DrawLineTool

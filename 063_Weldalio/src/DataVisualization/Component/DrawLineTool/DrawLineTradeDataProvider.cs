@@ -1,4 +1,4 @@
-using Drawing.Abstraction.DrawLineToolInterface;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using System;

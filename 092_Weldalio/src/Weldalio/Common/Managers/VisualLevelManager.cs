@@ -1,4 +1,5 @@
-using Drawing.Abstraction.Interface;
+using GalvoLin.Interface;
+using Weldalio.DataVisualization.Interface;
 using System;
 using System.Collections.Generic;
 
