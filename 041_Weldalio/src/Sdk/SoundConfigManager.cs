@@ -78,7 +78,7 @@ namespace Weldalio.Sdk
                     return defaultConfig;
                 }
                 
-                var json = await File.ReadAllTextAsync(configPath).ConfigureAwait(false);
+                var json = await Task.Run(() => File.ReadAllText(configPath)).ConfigureAwait(false);
                 var config = JsonSerializer.Deserialize<SoundConfig>(json, GetJsonOptions());
                 
                 // Null JSON makes ValidateAndFixConfig throw. The catch below then returns the
@@ -112,7 +112,7 @@ namespace Weldalio.Sdk
                 }
                 
                 var json = JsonSerializer.Serialize(config, GetJsonOptions());
-                await File.WriteAllTextAsync(configPath, json).ConfigureAwait(false);
+                await Task.Run(() => File.WriteAllText(configPath, json)).ConfigureAwait(false);
 
                 _SoundConfig = config;
             }
