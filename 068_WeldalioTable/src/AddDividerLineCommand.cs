@@ -1,3 +1,4 @@
+using Weldalio.Widgets.WeldalioTable;
 using System.Windows;
 using System.Threading.Tasks;
 

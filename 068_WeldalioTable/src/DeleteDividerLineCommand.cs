@@ -1,3 +1,4 @@
+using Weldalio.Widgets.WeldalioTable;
 using System.Threading.Tasks;
 namespace Weldalio.Table;
 

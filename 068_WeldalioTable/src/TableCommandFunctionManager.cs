@@ -1,3 +1,4 @@
+using Weldalio.Widgets.WeldalioTable;
 using Weldalio.Context;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using Weldalio.UI;
-using Jalsavan.Sdk;
 using Weldalio.CompositeControl.WatchAssistParameterModel;
 using Weldalio.Interface;
 using Weldalio.Util;
