@@ -1,3 +1,5 @@
+using System.Linq;
+using Weldalio.Core;
 using Weldalio.Widgets.WeldalioTable;
 using System.Windows;
 using System.Threading.Tasks;

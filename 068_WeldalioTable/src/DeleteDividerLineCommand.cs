@@ -1,3 +1,5 @@
+using System.Linq;
+using Weldalio.Core;
 using Weldalio.Widgets.WeldalioTable;
 using System.Threading.Tasks;
 namespace Weldalio.Table;

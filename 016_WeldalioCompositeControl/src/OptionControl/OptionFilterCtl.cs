@@ -1,6 +1,7 @@
 using Jalsavan.Sdk;
 using Weldalio.CompositeControl.WatchAssist;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;

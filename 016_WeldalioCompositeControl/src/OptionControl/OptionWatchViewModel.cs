@@ -1,11 +1,13 @@
 using Weldalio.CompositeControl.WatchAssist;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Text.Json.Serialization;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Weldalio.CompositeControl.OptionControl
 {
