@@ -1,3 +1,6 @@
+using System.Linq;
+using Weldalio.Core;
+using Weldalio.Widgets.WeldalioTable;
 using System.Windows;
 using System.Threading.Tasks;
 
