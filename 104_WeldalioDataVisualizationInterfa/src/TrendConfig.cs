@@ -36,17 +36,18 @@ namespace Weldalio.DataVisualization.Interface
         /// </summary>
         public static bool DragFloatWindow
         {
-            // The bool maps onto the two-value enum: true means DragWindow and false StaticWindow.
-            get { return ChartConfig.Instance.ChartOperation.FloatWindowType == FloatWindowType.DragWindow; }
+            // The bool maps onto a two-value enum: true means Move and false means Cross, so any
+            // other FloatWindowType reads as false.
+            get { return ChartConfig.Instance.ChartOperation.FloatWindowType == FloatWindowType.Move; }
             set
             {
                 if(value)
                 {
-                    ChartConfig.Instance.ChartOperation.FloatWindowType = FloatWindowType.DragWindow;
+                    ChartConfig.Instance.ChartOperation.FloatWindowType = FloatWindowType.Move;
                 }
                 else
                 {
-                    ChartConfig.Instance.ChartOperation.FloatWindowType = FloatWindowType.StaticWindow;
+                    ChartConfig.Instance.ChartOperation.FloatWindowType = FloatWindowType.Cross;
                 }
             }
         }
