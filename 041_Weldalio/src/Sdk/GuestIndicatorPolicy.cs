@@ -12,8 +12,8 @@ namespace Weldalio.Sdk
         {
             // Only these two packs are ever restricted; any other key, including null, falls
             // through and returns true.
-            if (packKey == indictorskeys.Candle9ZhuanPack
-                || packKey == indictorskeys.CandleBbiPack)
+            if (packKey == IndicatorKeys.Candle9ZhuanPack
+                || packKey == IndicatorKeys.CandleBbiPack)
             {
                 // 同花顺版本禁用9转目标线和买卖点组合
                 if (Helpers.GetSpecialConfig(Functions.Disable_Guest_Use_Jalsavan_Candle_Target, true))

@@ -18,7 +18,7 @@ namespace Weldalio.Sdk
         /// </summary>
         private static bool IsCandleMainOrDeputyIndicator(string key, bool isMain)
         {
-            if (key.Equals(indictorskeys.CandlePack) || key.Equals(indictorskeys.CandleCFQSet))
+            if (key.Equals(IndicatorKeys.CandlePack) || key.Equals(IndicatorKeys.CandleCFQSet))
             {
                 return false;
             }
@@ -77,7 +77,7 @@ namespace Weldalio.Sdk
                 }
 
                 // Listed first so this key stays non-main whatever its prefix.
-                if (key == indictorskeys.CandleMyLanguagePack)
+                if (key == IndicatorKeys.CandleMyLanguagePack)
                 {
                     flag = false;
                 }

@@ -19,7 +19,7 @@ namespace Weldalio.Sdk
             IsShowAution = false;
             // A fresh list is built per instance, so changing one state's indicators never affects
             // another's; defaults show the trend-with-MA pack above the volume pack.
-            SelectedIndicators = new List<string> { indictorskeys.TrendAndMaPack, indictorskeys.VolumePack };
+            SelectedIndicators = new List<string> { IndicatorKeys.TrendAndMaPack, IndicatorKeys.VolumePack };
             RightGridVisibility = Visibility.Visible;
         }
 

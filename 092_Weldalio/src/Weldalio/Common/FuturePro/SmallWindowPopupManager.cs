@@ -71,11 +71,11 @@ namespace Weldalio.Common.FuturePro
         }
 
         private HashSet<string> defaultFuturesIndicator = new HashSet<string>() {
-            indictorskeys.CandlePack, indictorskeys.candle_volume_pack, indictorskeys.CandleMaPack,
-            indictorskeys.CandleMacdPack, indictorskeys.CandleKdjPack, indictorskeys.CandleBollPack, indictorskeys.CandleBbiPack,
-            indictorskeys.CandleDkxPack, indictorskeys.CandleRsiPack, indictorskeys.CandleBiasPack, indictorskeys.CandleExpmaPack,
-            indictorskeys.CandleWrPack, indictorskeys.CandleAsiPack, indictorskeys.CandleVrPack,
-            indictorskeys.CandleCciPack, indictorskeys.CandleEnePack, indictorskeys.CandleDmiPack
+            IndicatorKeys.CandlePack, IndicatorKeys.CandleVolumePack, IndicatorKeys.CandleMaPack,
+            IndicatorKeys.CandleMacdPack, IndicatorKeys.CandleKdjPack, IndicatorKeys.CandleBollPack, IndicatorKeys.CandleBbiPack,
+            IndicatorKeys.CandleDkxPack, IndicatorKeys.CandleRsiPack, IndicatorKeys.CandleBiasPack, IndicatorKeys.CandleExpmaPack,
+            IndicatorKeys.CandleWrPack, IndicatorKeys.CandleAsiPack, IndicatorKeys.CandleVrPack,
+            IndicatorKeys.CandleCciPack, IndicatorKeys.CandleEnePack, IndicatorKeys.CandleDmiPack
         };
 
         List<Widget> listAllWidget = new List<Widget>();
@@ -338,12 +338,12 @@ namespace Weldalio.Common.FuturePro
                 ((IRefactoryChartGroup)miniTrendChartGroup).IsShowIndicatorSetBtn = false;
 
                 ((IRefactoryChartGroup)miniTrendChartGroup).AllIndicatorKeys = new HashSet<string>() {
-                        indictorskeys.TrendAndMaPack, indictorskeys.VolumePack,indictorskeys.FutureQZXVolumePack, indictorskeys.MacdPack, indictorskeys.KdjPack,indictorskeys.RsiPack
+                        IndicatorKeys.TrendAndMaPack, IndicatorKeys.VolumePack,IndicatorKeys.FutureQZXVolumePack, IndicatorKeys.MacdPack, IndicatorKeys.KdjPack,IndicatorKeys.RsiPack
                 };
 
                 ((IRefactoryChartGroup)miniTrendChartGroup).is_have_cross_line = true;
                 ((IRefactoryChartGroup)miniTrendChartGroup).InitializeLayout();
-                ((IRefactoryChartGroup)miniTrendChartGroup).ShowIndicatorKeys = new HashSet<string>() { indictorskeys.VolumePack };
+                ((IRefactoryChartGroup)miniTrendChartGroup).ShowIndicatorKeys = new HashSet<string>() { IndicatorKeys.VolumePack };
                 ((IChartGroupForMultiChart)miniTrendChartGroup).TitleEmptyWidth = _periodCmbWidth;
                 ((IChartGroupForMultiChart)miniTrendChartGroup).ShowSimpleTrendTitle = true;
                 //跟随小窗口设置展示指标
@@ -371,7 +371,7 @@ namespace Weldalio.Common.FuturePro
                 ((IRefactoryChartGroup)miniFuturesCandleChartGroup).IsShowIndicatorSetBtn = false;
 
                 ((IRefactoryChartGroup)miniFuturesCandleChartGroup).AllIndicatorKeys = new HashSet<string>() {
-                        indictorskeys.CandlePack
+                        IndicatorKeys.CandlePack
                 };
 
 
@@ -486,7 +486,7 @@ namespace Weldalio.Common.FuturePro
 
                     foreach (var item in listIndicator)
                     {
-                        if (!string.IsNullOrEmpty(item)&&!item.Equals(indictorskeys.Candle9ZhuanPack))
+                        if (!string.IsNullOrEmpty(item)&&!item.Equals(IndicatorKeys.Candle9ZhuanPack))
                         {
                             set.Add(item);
                         }
