@@ -1,3 +1,4 @@
+using Weldalio.Sdk.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core;

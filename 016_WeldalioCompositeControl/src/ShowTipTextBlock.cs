@@ -1,8 +1,9 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.CompositeControl;
 
-namespace Weldalio.CompositeControl
+namespace Weldalio.Sdk.Controls
 {
     /// <summary>
     /// 新建显示文本类

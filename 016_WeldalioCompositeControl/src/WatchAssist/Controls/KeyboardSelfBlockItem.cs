@@ -1,3 +1,4 @@
+using Weldalio.Sdk.Controls;
 using Jalsavan.Sdk;
 using Weldalio.Core;
 using Weldalio.UI;
