@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Table;
+using SortArgs = Weldalio.Table.SortArgs;
 using Xunit;
 
 namespace Weldalio.Tests.Controls
