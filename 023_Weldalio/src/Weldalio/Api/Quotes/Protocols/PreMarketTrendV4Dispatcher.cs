@@ -24,7 +24,7 @@ namespace Weldalio.Api.Quotes.Protocols
             var result = new List<IResponseMessage>();
             foreach (var data in dataModelList)
             {
-                result.AddRange(await CommonParseHelper.QueryDataV4Async(dataCenter, ServiceTypeV4.HqBase, ProtocolV4TagsDefines.HqBase, data));
+                result.AddRange(await CommonParseHelper.QueryDataV4Async(dataCenter, ServiceTypeV4.BasicQuotes, ProtocolV4TagsDefines.HqBase, data));
             }
             return result;
         }

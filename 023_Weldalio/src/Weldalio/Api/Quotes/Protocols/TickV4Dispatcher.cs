@@ -23,7 +23,7 @@ namespace Weldalio.Api.Quotes.Protocols
     {
         public async Task<IResponseMessage> GetDataAsync(IDataCenter dataCenter, ITickQuoteParameter parameter)
         {
-            var messages = await CommonParseHelper.QueryDataV4Async(dataCenter, ServiceTypeV4.HqBase,
+            var messages = await CommonParseHelper.QueryDataV4Async(dataCenter, ServiceTypeV4.BasicQuotes,
             ProtocolV4TagsDefines.HqBase, parameter);
             // Only the first message is returned; an empty result gives null.
             return messages.FirstOrDefault();

@@ -57,7 +57,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Realtime
             foreach (var data in dataModelList)
             {
                 var serilizeData = data.ToSerializer();
-                result.Add(await dataCenter.RequestDataV4Async(ProtocolV4TagsDefines.HqBase,10, serilizeData));
+                result.Add(await dataCenter.RequestDataV4Async(ProtocolV4TagsDefines.HqBase, Weldalio.Core.Interfaces.ServiceTypeV4.BasicQuotes, serilizeData));
             }
             return result;
 

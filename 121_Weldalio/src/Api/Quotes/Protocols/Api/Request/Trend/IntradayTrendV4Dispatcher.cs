@@ -26,7 +26,7 @@ internal class IntradayTrendV4Dispatcher : ITrendRequestDispatcher
         {
             // Each model is queried on its own against the HqBase service and tag, and the results
             // are concatenated in model order.
-            result.AddRange(await CommonParseHelper.QueryDataV4Async(dataCenter, ServiceTypeV4.HqBase, ProtocolV4TagsDefines.HqBase, dataModel));
+            result.AddRange(await CommonParseHelper.QueryDataV4Async(dataCenter, ServiceTypeV4.BasicQuotes, ProtocolV4TagsDefines.HqBase, dataModel));
         }
         return result;
     }

@@ -29,7 +29,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.CodeStatus
         {
             {
                 string serilizeData = WeldalioSerialization.ToSerializer(dataModel);
-                return  await dataCenter.RequestDataV4Async(ProtocolV4TagsDefines.HqBase, 10, serilizeData);
+                return  await dataCenter.RequestDataV4Async(ProtocolV4TagsDefines.HqBase, Weldalio.Core.Interfaces.ServiceTypeV4.BasicQuotes, serilizeData);
             }
         }
 

@@ -34,7 +34,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Sort
             foreach (var data in dataModelList)
             {
                 string serilizeData = WeldalioSerialization.ToSerializer(data);
-                result.Add(await dataCenter.RequestDataV4Async(ProtocolV4TagsDefines.HqBase, 12, serilizeData));
+                result.Add(await dataCenter.RequestDataV4Async(ProtocolV4TagsDefines.HqBase, Weldalio.Core.Interfaces.ServiceTypeV4.Sort, serilizeData));
             }
             return result;
         }

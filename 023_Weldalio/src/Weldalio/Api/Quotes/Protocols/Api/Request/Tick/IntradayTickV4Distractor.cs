@@ -35,7 +35,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Tick
             foreach (var data in dataModelList)
             {
                 string serilizeData = WeldalioSerialization.ToSerializer(data);
-                result.Add(await dataCenter.RequestDataV4Async(ProtocolV4TagsDefines.HqBase, 10, serilizeData));
+                result.Add(await dataCenter.RequestDataV4Async(ProtocolV4TagsDefines.HqBase, Weldalio.Core.Interfaces.ServiceTypeV4.BasicQuotes, serilizeData));
             }
             return result;
         }

@@ -27,7 +27,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Trend
             // of the input list.
             foreach (var data in dataModelList)
             {
-                result.AddRange(await CommonParseHelper.QueryDataV4Async<ITrendQuotePamameters>(dataCenter, ServiceTypeV4.HqBase,
+                result.AddRange(await CommonParseHelper.QueryDataV4Async<ITrendQuotePamameters>(dataCenter, ServiceTypeV4.BasicQuotes,
                     ProtocolV4TagsDefines.HqBase, data));
             }
 

@@ -55,7 +55,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Trend
             foreach (var data in dataModelList)
             {
                 var serilizeData = data.ToSerializer();
-                result.Add(await dataCenter.RequestDataV4Async(ProtocolV4TagsDefines.HqBase,10, serilizeData));
+                result.Add(await dataCenter.RequestDataV4Async(ProtocolV4TagsDefines.HqBase, Weldalio.Core.Interfaces.ServiceTypeV4.BasicQuotes, serilizeData));
             }
             return result;
         }

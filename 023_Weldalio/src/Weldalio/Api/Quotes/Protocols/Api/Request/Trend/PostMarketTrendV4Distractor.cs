@@ -38,7 +38,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Trend
             {
                 // Each model is serialized on its own, so one request carries exactly one model.
                 string serilizeData = WeldalioSerialization.ToSerializer(data);
-                result.Add(await dataCenter.RequestDataV4Async(ProtocolV4TagsDefines.HqBase, 10, serilizeData));
+                result.Add(await dataCenter.RequestDataV4Async(ProtocolV4TagsDefines.HqBase, Weldalio.Core.Interfaces.ServiceTypeV4.BasicQuotes, serilizeData));
             }
             return result;
         }

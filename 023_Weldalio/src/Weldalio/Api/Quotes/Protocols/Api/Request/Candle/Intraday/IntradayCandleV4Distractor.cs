@@ -34,7 +34,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Candle.Intraday
 				string serilizeData = WeldalioSerialization.ToSerializer(data);
 				// The tag and the sub-command 10 together select the intraday candle call on the
 				// V4 channel.
-				IResponseMessage response = await dataCenter.RequestDataV4Async(ProtocolV4TagsDefines.HqBase, (ushort) 10, serilizeData);
+				IResponseMessage response = await dataCenter.RequestDataV4Async(ProtocolV4TagsDefines.HqBase, ServiceTypeV4.BasicQuotes, serilizeData);
 				result.Add(response);
 			}
 
