@@ -12,5 +12,15 @@ namespace Weldalio.Core
     /// The V4 protocol's name ("actual") for unadjusted prices, the same value as Exclude.
     /// </summary>
     Actual = Exclude,
+    /// <summary>
+    /// The names other callers give the same three states: unadjusted, forward- and backward-adjusted.
+    /// </summary>
+    None = Exclude,
+    NoRight = Exclude,
+    Front = Forward,
+    Pre = Forward,
+    BeforeRight = Forward,
+    Back = Backward,
+    AfterRight = Backward,
   }
 }

@@ -1,4 +1,5 @@
 using System;
+using Weldalio.Core;
 
 namespace Weldalio.Sdk
 {
