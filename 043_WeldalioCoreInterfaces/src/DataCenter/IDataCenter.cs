@@ -10,4 +10,15 @@ namespace Weldalio.Core.Interfaces.DataCenter
     {
         Task<IResponseMessage> RequestDataV4Async(string Key, ServiceTypeV4 requestId, string requestString);
     }
+
+    /// <summary>
+    /// The V4 request in the form the distractors call it, with the service type as its bare number.
+    /// </summary>
+    public static class DataCenterExtensions
+    {
+        public static Task<IResponseMessage> RequestDataV4Async(this IDataCenter dataCenter, string key, int requestId, string requestString)
+        {
+            return dataCenter.RequestDataV4Async(key, (ServiceTypeV4)requestId, requestString);
+        }
+    }
 }
