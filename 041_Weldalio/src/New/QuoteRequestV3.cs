@@ -1,4 +1,5 @@
 using System;
+using Weldalio.Core.Protocols;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
@@ -49,7 +50,7 @@ namespace Weldalio.New
                 CombineToFinnalString = string.Format("{0}\n{1}", BasicPart, ParseToDesPack);//加了BasicPart和分割的!
 
             byte[]
-                Packs = PackHelper.GbkEncoding.GetBytes(CombineToFinnalString);
+                Packs = WeldalioHelper.GbkEncoding.GetBytes(CombineToFinnalString);
 
             req_pack.FillBody(Packs);
             return req_pack;
@@ -112,7 +113,7 @@ namespace Weldalio.New
                             List<Dictionary<uint, string>> lst_dic_data = null;
                             string security_code = "600000";
                             // The code text starts one byte past NativeCode and is read as ASCII.
-                            security_code = PackHelper.GetStringFromBytePointer((byte*)(hqindex.NativeCode + 1),Encoding.ASCII);
+                            security_code = WeldalioHelper.GetStringFromBytePointer((byte*)(hqindex.NativeCode + 1),Encoding.ASCII);
                             // Tables that share a code append to the same list instead of
                             // replacing it.
                             if (!dic_data.TryGetValue(security_code, out lst_dic_data))
@@ -232,7 +233,7 @@ namespace Weldalio.New
 
         private int ResponseInfoLength {
             get {
-                return Weldalio.New.Internals.PackHelper.GetStringLength(this.pack.FullBytes, this.ResponseInfoStart);
+                return WeldalioHelper.GetStringLength(this.pack.FullBytes, this.ResponseInfoStart);
             }
         }
         /// <summary>
@@ -240,7 +241,7 @@ namespace Weldalio.New
         /// </summary>
         public Dictionary<string, string> ResponseInfo {
             get {
-                return Weldalio.New.Internals.PackHelper.ParseKeyValueString(Encoding.ASCII.GetString(this.pack.FullBytes, this.pack.HeadSize, this.ResponseInfoLength), true, new char[]{'\n'});
+                return WeldalioHelper.ParseKeyValueString(Encoding.ASCII.GetString(this.pack.FullBytes, this.pack.HeadSize, this.ResponseInfoLength), true, new char[]{'\n'});
             }
         }
 
@@ -400,8 +401,8 @@ namespace Weldalio.New
                 AuthResponseData auth_response_info = new AuthResponseData();               
                 // NUL separators become line breaks so that the parser, which splits on '\r' and
                 // '\n', sees one pair per line.
-                string json_str = PackHelper.GbkEncoding.GetString(e.RspPack.FullBytes, e.RspPack.BodyStartIndex, e.RspPack.BodySize).Replace("\0", "\r\n");
-                auth_response_info.data_map = PackHelper.ParseKeyValueString(json_str, true, new char[] { '\r', '\n' });
+                string json_str = WeldalioHelper.GbkEncoding.GetString(e.RspPack.FullBytes, e.RspPack.BodyStartIndex, e.RspPack.BodySize).Replace("\0", "\r\n");
+                auth_response_info.data_map = WeldalioHelper.ParseKeyValueString(json_str, true, new char[] { '\r', '\n' });
                 string auto_response = "auto_response:   ";
                 foreach (KeyValuePair<string,string>item in auth_response_info.data_map)
                 {

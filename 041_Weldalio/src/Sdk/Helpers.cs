@@ -167,6 +167,9 @@ namespace Weldalio.Sdk
             return IsLimitUpOrLimitDown(Math.Round(value, decimals), Math.Round(upperlim, decimals), Math.Round(lowerlim, decimals));
         }
 
+        /// <summary>The market part of a block tree's "market:code" entry: the old numeric market id.</summary>
+        public static string GetMarketId(Security security, short oldId) => oldId.ToString();
+
         #endregion
     }
 }

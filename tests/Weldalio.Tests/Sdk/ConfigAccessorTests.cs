@@ -80,5 +80,18 @@ namespace Weldalio.Tests.Sdk
             accessor.SetProperty((ChartShowModel s) => s.RiseAndFallMode, 0);
             Assert.Equal(2, riseChanges);
         }
+
+        [Fact]
+        public void NamedModelsOfOneTypeAreKeptApart()
+        {
+            var accessor = new ConfigAccessor(dir);
+            accessor.Set(new ChartShowModel { RiseAndFallMode = 4 }, "FutureWatchAssistSelfBlock");
+            accessor.Set(new ChartShowModel { RiseAndFallMode = 5 }, "OptionWatchAssistSelfBlock");
+
+            var next = new ConfigAccessor(dir);
+            Assert.Equal(4, next.Get<ChartShowModel>("FutureWatchAssistSelfBlock").RiseAndFallMode);
+            Assert.Equal(5, next.Get<ChartShowModel>("OptionWatchAssistSelfBlock").RiseAndFallMode);
+            Assert.Equal(1, next.Get<ChartShowModel>().RiseAndFallMode);
+        }
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using Weldalio.Core;
+using Weldalio.Core.Protocols;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -108,7 +110,7 @@ namespace Weldalio.New.Internals
 
         void AppendDataFromFile(string file_path)
         {
-            var file_data = PackHelper.ParseIniFile(file_path);
+            var file_data = WeldalioHelper.ParseIniFile(file_path);
 
             foreach (var section in file_data)
             {

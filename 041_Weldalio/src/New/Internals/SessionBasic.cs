@@ -1,4 +1,5 @@
 using System;
+using Weldalio.Core.Protocols;
 using System.Xml.Linq;
 using System.Linq;
 using Weldalio;
@@ -153,18 +154,18 @@ namespace Weldalio.New.Internals
         /// </summary>
         internal static byte[] MakeAuthPackBytes(AuthPassport passport)
         {
-            var part0 = PackHelper.GbkEncoding.GetBytes("A");
+            var part0 = WeldalioHelper.GbkEncoding.GetBytes("A");
 
-            var part1 = PackHelper.GbkEncoding.GetBytes("zh_CN.GBK");
+            var part1 = WeldalioHelper.GbkEncoding.GetBytes("zh_CN.GBK");
 
             // The cast to byte holds lengths up to 255. The high byte is written as 0x00 below.
             var part1_len = (byte)part1.Length;
 
-            var part_0_1 = PackHelper.CombineBytes(new byte[][] { part0, new byte[] { part1_len, 0x00 }, part1 });
+            var part_0_1 = WeldalioHelper.CombineBytes(new byte[][] { part0, new byte[] { part1_len, 0x00 }, part1 });
 
             var auth_pack64 = MakePassport64Value(passport);
 
-            var auth_pack_str = PackHelper.DictionaryToIniString(new Dictionary<string, string>
+            var auth_pack_str = WeldalioHelper.DictionaryToIniString(new Dictionary<string, string>
             {
                 {"Ask","login"},
                 {"C-Version","weldalio_4.0.0.0"},
@@ -174,17 +175,17 @@ namespace Weldalio.New.Internals
                 {"VerifyType",AuthPassport.VerifyType.Quote},
             },"\n");
 
-            var bytes_of_auth_pack_string = PackHelper.GbkEncoding.GetBytes(auth_pack_str);
+            var bytes_of_auth_pack_string = WeldalioHelper.GbkEncoding.GetBytes(auth_pack_str);
 
-            var mac_address = PackHelper.GetOnlineMacAddress();
-            var mac_64 = PackHelper.GarvitiaBase64Encode(PackHelper.GbkEncoding.GetBytes(mac_address));
+            var mac_address = WeldalioHelper.GetOnlineMacAddress();
+            var mac_64 = WeldalioHelper.GarvitiaBase64Encode(WeldalioHelper.GbkEncoding.GetBytes(mac_address));
 
-            var mac_pack = PackHelper.DictionaryToIniString(new Dictionary<string, string>
+            var mac_pack = WeldalioHelper.DictionaryToIniString(new Dictionary<string, string>
             {
                 {"Mac64",mac_64}
             },"\n");
 
-            var mac_pack_bytes = PackHelper.GbkEncoding.GetBytes(mac_pack);
+            var mac_pack_bytes = WeldalioHelper.GbkEncoding.GetBytes(mac_pack);
 
             // Counts only the two text parts, not the "A" and language prefix.
             var pack_len = (bytes_of_auth_pack_string.Length + mac_pack_bytes.Length);
@@ -198,8 +199,8 @@ namespace Weldalio.New.Internals
 
             var part3 = new byte[]{_part3_low,_part3_high};
 
-            var full_pack = PackHelper.CombineBytes(new byte[][] { part_0_1, part3, bytes_of_auth_pack_string, mac_pack_bytes });
-            var full_pack_str = PackHelper.GbkEncoding.GetString(full_pack);
+            var full_pack = WeldalioHelper.CombineBytes(new byte[][] { part_0_1, part3, bytes_of_auth_pack_string, mac_pack_bytes });
+            var full_pack_str = WeldalioHelper.GbkEncoding.GetString(full_pack);
 
             return full_pack;
         }
@@ -222,14 +223,14 @@ namespace Weldalio.New.Internals
             // ArgumentOutOfRangeException.
             passport_text = passport_text.Remove(passport_text.Length - 2, 2);
 
-            var passport_text_bytes = PackHelper.GbkEncoding.GetBytes(passport_text);
+            var passport_text_bytes = WeldalioHelper.GbkEncoding.GetBytes(passport_text);
 
-            var signature_bytes = PackHelper.EncodeSignature(PackHelper.GbkEncoding.GetBytes(passport.signature));
+            var signature_bytes = WeldalioHelper.EncodeSignature(WeldalioHelper.GbkEncoding.GetBytes(passport.signature));
 
             // E.g. 5-byte head + 100 text + 128 signature = 233. The trailing 0x00 added below is
             // not counted, and sizes above 32767 wrap when cast to Int16.
             var total_size_int32 = Marshal.SizeOf(typeof(ReqPackPassportHead)) + passport_text_bytes.Length + signature_bytes.Length;
-            var head_bytes = PackHelper.StructToBytes(new ReqPackPassportHead
+            var head_bytes = WeldalioHelper.StructToBytes(new ReqPackPassportHead
             {
 
                 TotalSize = (Int16)total_size_int32,
@@ -239,7 +240,7 @@ namespace Weldalio.New.Internals
             });
 
             // Order is head, signature, passport text, then a single zero byte.
-            return PackHelper.GarvitiaBase64Encode(PackHelper.CombineBytes(new byte[][] { head_bytes, signature_bytes, passport_text_bytes, new byte[] { 0x00 } }));
+            return WeldalioHelper.GarvitiaBase64Encode(WeldalioHelper.CombineBytes(new byte[][] { head_bytes, signature_bytes, passport_text_bytes, new byte[] { 0x00 } }));
 
 
         }

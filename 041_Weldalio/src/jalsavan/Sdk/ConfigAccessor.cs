@@ -9,7 +9,8 @@ namespace Jalsavan.Sdk
 {
     /// <summary>
     /// The user's configuration models, one instance per model type, each kept in
-    /// Directory\&lt;type name&gt;.json. Get loads a model on first use (a new model when the file is
+    /// Directory\&lt;type name&gt;.json (or under a name of its own, for a type kept more than once).
+    /// Get loads a model on first use (a new model when the file is
     /// missing or unreadable); Set and SetProperty save it at once. Subscribers of a property
     /// (named by a selector such as s => s.CrossFloat.CrossFloatStatus) are called after
     /// SetProperty changes it, and after Set replaces the model whose property they watch.
@@ -17,7 +18,7 @@ namespace Jalsavan.Sdk
     public class ConfigAccessor
     {
         private readonly object sync = new object();
-        private readonly Dictionary<Type, object> models = new Dictionary<Type, object>();
+        private readonly Dictionary<string, object> models = new Dictionary<string, object>();
         private readonly Dictionary<string, List<Action>> subscribers = new Dictionary<string, List<Action>>();
 
         public ConfigAccessor(string directory)
@@ -27,28 +28,32 @@ namespace Jalsavan.Sdk
 
         public string Directory { get; }
 
-        public T Get<T>() where T : class, new()
+        public T Get<T>() where T : class, new() => Get<T>(typeof(T).Name);
+
+        public T Get<T>(string name) where T : class, new()
         {
             lock (sync)
             {
-                if (models.TryGetValue(typeof(T), out var model))
+                if (models.TryGetValue(name, out var model))
                 {
                     return (T)model;
                 }
 
-                var loaded = Load<T>() ?? new T();
-                models[typeof(T)] = loaded;
+                var loaded = Load<T>(name) ?? new T();
+                models[name] = loaded;
                 return loaded;
             }
         }
 
-        public bool Set<T>(T model) where T : class, new()
+        public bool Set<T>(T model) where T : class, new() => Set(model, typeof(T).Name);
+
+        public bool Set<T>(T model, string name) where T : class, new()
         {
             bool saved;
             lock (sync)
             {
-                models[typeof(T)] = model;
-                saved = Save(model);
+                models[name] = model;
+                saved = Save(model, name);
             }
 
             Notify(typeof(T).FullName + ":");
@@ -78,7 +83,7 @@ namespace Jalsavan.Sdk
             lock (sync)
             {
                 Write(owner, members[members.Count - 1], value);
-                saved = Save(model);
+                saved = Save(model, typeof(T).Name);
             }
 
             Notify(Key(selector));
@@ -110,11 +115,11 @@ namespace Jalsavan.Sdk
             }
         }
 
-        private string FileOf(Type type) => System.IO.Path.Combine(Directory, type.Name + ".json");
+        private string FileOf(string name) => System.IO.Path.Combine(Directory, name + ".json");
 
-        private T Load<T>() where T : class
+        private T Load<T>(string name) where T : class
         {
-            var file = FileOf(typeof(T));
+            var file = FileOf(name);
             if (!File.Exists(file))
             {
                 return null;
@@ -131,9 +136,9 @@ namespace Jalsavan.Sdk
             }
         }
 
-        private bool Save(object model)
+        private bool Save(object model, string name)
         {
-            var file = FileOf(model.GetType());
+            var file = FileOf(name);
             try
             {
                 System.IO.Directory.CreateDirectory(Directory);
