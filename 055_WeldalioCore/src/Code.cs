@@ -14,8 +14,6 @@ namespace Weldalio.Core
         {
             this.code = code;
         }
-
-        public static implicit operator Code(string code) => new Code(code);
         public static bool IsNullOrBad(Code value)
         {
             // This uses the == operator, so any code whose string equals the empty string counts

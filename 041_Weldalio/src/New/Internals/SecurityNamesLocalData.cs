@@ -127,7 +127,7 @@ namespace Weldalio.New.Internals
                     // The value's first '|' field is the name. Split always returns at least one
                     // element, so vals[0] exists.
                     var vals = entry.Value.Split('|');
-                    sr.security = new Security((Market)"", (Code)entry.Key);
+                    sr.security = new Security((Market)"", new Code(entry.Key));
                     sr.upper_name = vals[0].ToUpper();
                     sr.name_pinyin = Pinyin.GetFirstLetters(vals[0]);
                     
