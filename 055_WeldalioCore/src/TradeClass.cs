@@ -27,5 +27,13 @@ namespace Weldalio.Core
     SH_SELL_QUEUE,
     /// <summary>The exchange's regular trade: the pool that quotes are merged into, where the stock fields are read.</summary>
     ExchangeTrade = Stock,
+    /// <summary>The names other callers give the same classes: the pre-market, intraday and post-market sessions, the stock class, none.</summary>
+    BeforeMarket = PreMarket,
+    AM = PreMarket,
+    Mintraday = Intraday,
+    AfterMarket = PostMarket,
+    PM = PostMarket,
+    stock = Stock,
+    NONE = None,
   }
 }

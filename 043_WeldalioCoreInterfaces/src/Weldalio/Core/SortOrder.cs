@@ -12,6 +12,43 @@ namespace Weldalio.Core
         /// <summary>
         /// 降序
         /// </summary>
-        Descending = 1
+        Descending = 1,
+        /// <summary>
+        /// The names other callers give the same two orders: ascending (smaller first) and descending (bigger first).
+        /// </summary>
+        Asc = Ascending,
+        ASC = Ascending,
+        ascending = Ascending,
+        ASCENDING = Ascending,
+        Ascend = Ascending,
+        ascend = Ascending,
+        ASCEND = Ascending,
+        Ascendent = Ascending,
+        Assending = Ascending,
+        Asec = Ascending,
+        AscendingOrder = Ascending,
+        Increase = Ascending,
+        Increasing = Ascending,
+        smaller_first = Ascending,
+        Desc = Descending,
+        DESC = Descending,
+        desc = Descending,
+        descending = Descending,
+        DESCENDING = Descending,
+        Descend = Descending,
+        DESCEND = Descending,
+        Descendent = Descending,
+        decending = Descending,
+        Desending = Descending,
+        DescendingOrder = Descending,
+        DESCENT = Descending,
+        kDescending = Descending,
+        sort_descending = Descending,
+        Decrease = Descending,
+        Decreasing = Descending,
+        DEC = Descending,
+        DE = Descending,
+        Down = Descending,
+        bigger_first = Descending,
     }
 }
