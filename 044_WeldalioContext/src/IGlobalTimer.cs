@@ -1,4 +1,5 @@
 using System;
+using ITimerCallBackSettable = Weldalio.Core.ITimerCallBackSettable;
 
 namespace Weldalio.Context
 {

@@ -5,6 +5,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.Context;
 using Weldalio.Sdk.Apm;
 using Newtonsoft.Json;
+using ITimerCallBackSettable = Weldalio.Core.ITimerCallBackSettable;
 
 namespace Weldalio.Sdk
 {

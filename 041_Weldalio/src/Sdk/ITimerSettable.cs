@@ -1,4 +1,5 @@
 using Weldalio.Context;
+using ITimerCallBackSettable = Weldalio.Core.ITimerCallBackSettable;
 
 namespace Weldalio.Sdk
 {

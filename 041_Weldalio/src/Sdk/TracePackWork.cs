@@ -1,3 +1,5 @@
+using ITimerCallBackSettable = Weldalio.Core.ITimerCallBackSettable;
+
 namespace Weldalio.Sdk
 {
     using Weldalio.Api.Quotes.Trace;

@@ -8,6 +8,7 @@ using System.Windows.Media;
 using Weldalio.Context;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
+using ITimerCallBackSettable = Weldalio.Core.ITimerCallBackSettable;
 
 
 namespace Weldalio.Widgets

@@ -28,7 +28,7 @@ using System.Windows.Media;
 
 namespace Weldalio.Widgets
 {
-    public class QuotationPageLeftItemWidget : Widget, Weldalio.Context.ISecuritySettable, Weldalio.UI.INewThemeColorChangedInterface, Weldalio.Sdk.ModuleModel.ILeftItemStyleSettable, Weldalio.Sdk.ModuleModel.ILeftListWidgetSecuritiesSettable, Weldalio.Context.ITimerCallBackSettable
+    public class QuotationPageLeftItemWidget : Widget, Weldalio.Context.ISecuritySettable, Weldalio.UI.INewThemeColorChangedInterface, Weldalio.Sdk.ModuleModel.ILeftItemStyleSettable, Weldalio.Sdk.ModuleModel.ILeftListWidgetSecuritiesSettable, Weldalio.Core.ITimerCallBackSettable
     {
         private readonly Dictionary<string, FieldValueFormat> iwencaidic = new Dictionary<string, FieldValueFormat>
         {

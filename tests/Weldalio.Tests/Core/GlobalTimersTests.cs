@@ -1,0 +1,37 @@
+using System.Threading;
+using Weldalio.Core;
+using Xunit;
+
+namespace Weldalio.Tests.Core
+{
+    /// <summary>
+    /// The program-wide timer that widgets and services register with (GlobalTimers.Instance.Registry(this, seconds)).
+    /// </summary>
+    public class GlobalTimersTests
+    {
+        private sealed class Callback : ITimerCallBackSettable
+        {
+            public readonly ManualResetEventSlim Fired = new ManualResetEventSlim();
+            public void TimerElapedCallBack() => Fired.Set();
+        }
+
+        [Fact]
+        public void A_registered_callback_fires_each_interval_and_a_paused_one_does_not()
+        {
+            var timers = new GlobalTimers();
+            var running = new Callback();
+            var paused = new Callback();
+            timers.Registry(running, 1);
+            timers.Registry(paused, 1);
+            timers.PauseTimer(paused);
+
+            Assert.True(running.Fired.Wait(5000));
+            Assert.False(paused.Fired.Wait(1500));
+
+            timers.ContinueTimer(paused);
+            Assert.True(paused.Fired.Wait(5000));
+            timers.UnRegistry(running);
+            timers.UnRegistry(paused);
+        }
+    }
+}
