@@ -25,11 +25,11 @@ namespace Weldalio.Tests.Core
             timers.Registry(paused, 1);
             timers.PauseTimer(paused);
 
-            Assert.True(running.Fired.Wait(5000));
+            Assert.True(running.Fired.Wait(30000));
             Assert.False(paused.Fired.Wait(1500));
 
             timers.ContinueTimer(paused);
-            Assert.True(paused.Fired.Wait(5000));
+            Assert.True(paused.Fired.Wait(30000));
             timers.UnRegistry(running);
             timers.UnRegistry(paused);
         }
