@@ -20,6 +20,7 @@ namespace Weldalio.Sdk
         public static readonly Security UsaIndexSpx = new Security(Market.Parse("UFII"), new Code("SPX"));
         public static readonly Security hongkong_index = new Security(Market.Parse("UHKI"), new Code("HSI"));
         public static readonly Security three_board_make_market_index = new Security(Market.Parse("USTI"), new Code("899002"));
+        public static readonly Security uk_market_index = new Security(Market.Parse("UFII"), new Code("FTSE"));
 
     }
 }

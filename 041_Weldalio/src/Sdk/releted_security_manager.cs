@@ -3,7 +3,7 @@ using System;
  
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
-namespace Weldalio.Common
+namespace Weldalio.Sdk
 {
     public class releted_security_manager
     {
