@@ -439,6 +439,11 @@ namespace Weldalio.Core.Interfaces
     {
         Login = 0,
         BasicQuotes = 10,
+        /// <summary>
+        /// The quotes base service: its value is read from the V4 requests that pass the bare number 10
+        /// with the same HqBase tag.
+        /// </summary>
+        HqBase = 10,
         Sort = 12,
         Indicator = 13,
         SnapshotSubscribe = 51,
