@@ -5,6 +5,7 @@ namespace Module.TorteLio
     using System.Windows.Documents;
     using System.Windows.Media;
     using Weldalio.Sdk.Controls;
+    using Weldalio.UI.Controls;
 
     /// <summary>
     /// Help hint explaining strategy boards, with an underlined link-style line below.

@@ -5,6 +5,7 @@ using System.Windows.Media;
 
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
 
 namespace Module.FiveHundredPrice
 {

@@ -4,6 +4,7 @@ using System.Windows.Media;
 
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
 using Weldalio.Sdk.ModuleModel;
 
 namespace Module.FiveHundredPrice
