@@ -11,6 +11,8 @@
   using Weldalio.Sdk;
   using Module.TorteLio;
   using Weldalio.Sdk.Controls;
+  using Weldalio.UI;
+  using Weldalio.UI.Controls;
 
   namespace Module.TorteLio
   {

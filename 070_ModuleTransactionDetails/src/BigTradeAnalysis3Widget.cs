@@ -1,3 +1,4 @@
+using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 

@@ -21,6 +21,7 @@ using System.Windows.Interop;
 using System.Windows.Threading;
 using Weldalio.Sdk.Misc;
 using Weldalio.Plugin.Interface;
+using Weldalio.Util;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
