@@ -223,11 +223,11 @@ namespace Weldalio.Core.Protocols
         {
             foreach (var row in Rows)
             {
-                if (!row.TryGetValue(QuoteFields.full_code, out object code) || Security.IsNullOrBad(Security.FromString(code.ToString())))
+                Security security = row.TryGetValue(QuoteFields.full_code, out object code) ? Security.FromString(code.ToString()) : null;
+                if (Security.IsNullOrBad(security))
                 {
                     continue;
                 }
-                Security security = Security.FromString(code.ToString());
                 if (!data.TryGetValue(security, out Dictionary<Field, object> values))
                 {
                     data[security] = values = new Dictionary<Field, object>();
