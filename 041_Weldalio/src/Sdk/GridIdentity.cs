@@ -1,0 +1,27 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// Which grid a header scheme belongs to: the board type, and for self-stock grids the
+    /// header group's unique id (other boards key their scheme by the board type's name).
+    /// </summary>
+    public class GridIdentity
+    {
+        public GridBoardTypes? BoardType { get; set; }
+
+        public string HeadGroupUniqueID { get; set; } = string.Empty;
+
+        public static GridIdentity CreateGridIdentity(GridBoardTypes type)
+        {
+            return CreateGridIdentity(type, string.Empty);
+        }
+
+        public static GridIdentity CreateGridIdentity(GridBoardTypes type, string id)
+        {
+            return new GridIdentity
+            {
+                BoardType = type,
+                HeadGroupUniqueID = id,
+            };
+        }
+    }
+}
