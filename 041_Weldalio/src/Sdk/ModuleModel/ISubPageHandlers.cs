@@ -1,6 +1,6 @@
 using System.Windows.Input;
 
-namespace Product.Voyager
+namespace Weldalio.Sdk.ModuleModel
 {
     /// <summary>
     /// Sub-pages implement this to receive keyboard commands routed from their host.
