@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Weldalio.Core;
 
 namespace Module.CapitalFlow
 {

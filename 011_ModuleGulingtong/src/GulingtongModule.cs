@@ -93,7 +93,7 @@ namespace Module.Gulingtong
 			};
 		}
 
-		public void show_glt(Weldalio.Sdk.Security security)
+		public void show_glt(Weldalio.Core.Security security)
 		{
 			if (Weldalio.Core.UserManagement.CurrentUser.is_guest())
 			{

@@ -207,6 +207,51 @@ namespace Weldalio.Core
             // A string value that is literally "--" also reports failure.
             return result != bad_String;
         }
+
+        /// <summary>
+        /// The value converted to T (the old SDK's form, which module code calls): a bad value or
+        /// a failed conversion gives NaN for double and "--"/null for string; other targets throw.
+        /// </summary>
+        public T ValueAs<T>()
+        {
+            if (value is T)
+                return (T)value;
+
+            Type target = typeof(T);
+            try
+            {
+                if (this.IsBad)
+                {
+                    if (target == typeof(double))
+                        return (T)(object)double.NaN;
+                    else if (target == typeof(string))
+                        return (T)(object)bad_String;
+                    else
+                        throw new InvalidCastException();
+                }
+                if ((value is string) && (target == typeof(double)))
+                {
+                    double db;
+                    if (!double.TryParse((string)value, out db))
+                        return (T)(object)double.NaN;
+                    return (T)(object)db;
+                }
+                if (target.IsGenericType && target.GetGenericTypeDefinition() == typeof(Nullable<>))
+                {
+                    target = Nullable.GetUnderlyingType(target);
+                }
+                return (T)Convert.ChangeType(value, target, System.Globalization.CultureInfo.InvariantCulture);
+            }
+            catch (Exception)
+            {
+                if (target == typeof(double))
+                    return (T)(object)double.NaN;
+                else if (target == typeof(string))
+                    return (T)(object)null;
+                else
+                    throw;
+            }
+        }
       
 
         //IEquatable

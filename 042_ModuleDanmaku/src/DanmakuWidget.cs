@@ -1,5 +1,6 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Core;
 
 namespace Module.Danmaku
 {

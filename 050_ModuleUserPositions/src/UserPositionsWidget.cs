@@ -7,6 +7,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using System.ComponentModel.Composition;
 using Weldalio.Sdk.WebIntegration;
+using Weldalio.Core;
 
 namespace Module.UserPositions
 {

@@ -5,7 +5,6 @@ using System.Windows;
 using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Core;
-using Module.MsgDialogModule;
 using System.Windows.Input;
 using System.Runtime.InteropServices;
 

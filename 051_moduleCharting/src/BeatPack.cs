@@ -28,15 +28,15 @@ namespace Module.Charting
         }
 
         readonly List<Field> pre_request_fields = new List<Field>{
-            QuoteField.transaction_count
+            QuoteFields.transaction_count
         };
 
         readonly List<Field> request_fields = new List<Field>{
-            QuoteField.transaction_count
+            QuoteFields.transaction_count
         };
 
         readonly List<Field> subscription_fields = new List<Field>{
-            QuoteField.transaction_count
+            QuoteFields.transaction_count
         };
 
         column_series volume_series = new column_series();
@@ -149,7 +149,7 @@ namespace Module.Charting
                             Dictionary<Field, FieldValue> reply_fields = cache;
                             try
                             {
-                                parent_canvas.axis_y.set_single_range(0, reply_fields[QuoteField.transaction_count].ValueAs<double>());
+                                parent_canvas.axis_y.set_single_range(0, reply_fields[QuoteFields.transaction_count].ValueAs<double>());
                             }
                             catch (Exception)
                             {
@@ -227,10 +227,10 @@ namespace Module.Charting
                         // column equals its whole count: counts 5, 8, 8 give columns 5, 3, 0.
                         foreach (TrendReplyDataItem item in reply_data.data)
                         {
-                            double volume = item.field_values[QuoteField.transaction_count].ValueAs<double>();
+                            double volume = item.field_values[QuoteFields.transaction_count].ValueAs<double>();
                             double diff = volume - last_volume;
                             last_volume = volume;
-                            double price = item.field_values[QuoteField.latest].ValueAs<double>();
+                            double price = item.field_values[QuoteFields.latest].ValueAs<double>();
                             // When the current count is a number but the difference came out NaN,
                             // the previous count was NaN. The column then falls back to the
                             // current count, since last_volume already holds it. Counts NaN, 7

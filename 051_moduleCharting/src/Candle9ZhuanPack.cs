@@ -27,7 +27,7 @@ namespace Module.Charting
         }
 
         private readonly List<Field> request_fields = new List<Field>() {                   
-                              QuoteField.close                                                          
+                              QuoteFields.close                                                          
                                                                     };
 
         number_line_series number_series = new number_line_series();//神奇九转
@@ -87,9 +87,9 @@ namespace Module.Charting
                 DateTime date_time = sorted_time[i];
                 if (dic.ContainsKey(date_time))
                 {
-                    double close_value = dic[date_time][QuoteField.close].ValueAs<double>();
-                    double high_value = dic[date_time][QuoteField.high].ValueAs<double>();
-                    double low_value = dic[date_time][QuoteField.low].ValueAs<double>();
+                    double close_value = dic[date_time][QuoteFields.close].ValueAs<double>();
+                    double high_value = dic[date_time][QuoteFields.high].ValueAs<double>();
+                    double low_value = dic[date_time][QuoteFields.low].ValueAs<double>();
                     // A missing high or low falls back to the close, so marks on such bars are
                     // placed at the close price.
                     high_value = (double.IsNaN(high_value)) ? close_value : high_value;

@@ -10,6 +10,7 @@ using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition;
 using Newtonsoft.Json.Linq;
 using System.Windows.Threading;
+using Weldalio.Core;
 
 
 namespace Module.Charting
@@ -21,10 +22,10 @@ namespace Module.Charting
     public class CandleAsiPack : CandleBasePack
     {
         private readonly List<Field> pre_request_fields = new List<Field>() { 
-            QuoteField.close,
-			QuoteField.high,
-            QuoteField.low,
-            QuoteField.open ,
+            QuoteFields.close,
+			QuoteFields.high,
+            QuoteFields.low,
+            QuoteFields.open ,
         };
 
         /// <summary>
@@ -32,12 +33,12 @@ namespace Module.Charting
         /// together.
         /// </summary>
         private readonly List<Field> request_fields = new List<Field>() { 
-            QuoteField.close,QuoteField.high,
-      QuoteField.low,QuoteField.open
+            QuoteFields.close,QuoteFields.high,
+      QuoteFields.low,QuoteFields.open
         };
 
         private readonly List<Field> subscription_fields = new List<Field>() {
-			QuoteField.latest
+			QuoteFields.latest
         };
 
         public override List<Field> get_need_request_data_ids()
@@ -134,10 +135,10 @@ namespace Module.Charting
                 DateTime key = sorted_time[i];
                 if (dic.ContainsKey(key))
                 {
-                    double close_price = dic[key][QuoteField.close].ValueAs<double>();
-                    double high_price = dic[key][QuoteField.high].ValueAs<double>();
-                    double low_price = dic[key][QuoteField.low].ValueAs<double>();
-                    double open_price = dic[key][QuoteField.open].ValueAs<double>();
+                    double close_price = dic[key][QuoteFields.close].ValueAs<double>();
+                    double high_price = dic[key][QuoteFields.high].ValueAs<double>();
+                    double low_price = dic[key][QuoteFields.low].ValueAs<double>();
+                    double open_price = dic[key][QuoteFields.open].ValueAs<double>();
 
                     // A missing low is replaced by close only when close itself is present. The
                     // other prices are passed on even if they are NaN.

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 
 using Weldalio.Sdk;
+using Weldalio.Core;
 
 
 namespace Module.Charting {

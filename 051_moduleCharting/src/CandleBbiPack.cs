@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -25,7 +26,7 @@ namespace Module.Charting
             get { return "牛熊线"; }
         }
 
-        private readonly List<Field> request_fields = new List<Field> { QuoteField.close };
+        private readonly List<Field> request_fields = new List<Field> { QuoteFields.close };
         polyline_series bbi_series = new polyline_series();
         polyline_series close_series = new polyline_series();
         SortedDictionary<DateTime, bbi_item_data> bbi_dic = new SortedDictionary<DateTime, bbi_item_data>();
@@ -99,7 +100,7 @@ namespace Module.Charting
                 DateTime time = sorted_time[i];
                 if (dic.ContainsKey(time))
                 {
-                    var close_value = dic[time][QuoteField.close].ValueAs<double>();
+                    var close_value = dic[time][QuoteFields.close].ValueAs<double>();
                     list_close_prices.Add(close_value);
                 }
             }

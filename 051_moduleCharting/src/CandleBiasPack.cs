@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
+using Weldalio.Core;
 namespace Module.Charting
 {
     /// <summary>
@@ -30,7 +31,7 @@ namespace Module.Charting
         }
         readonly List<Field> request_fields = new List<Field>()
         {
-            (Field) QuoteField.close
+            (Field) QuoteFields.close
         };
 
         private polyline_series BIAS1_series = new polyline_series();
@@ -107,7 +108,7 @@ namespace Module.Charting
                 var sort_time_key = sorted_time[i];
                 if (dic.ContainsKey(sort_time_key))
                 {
-                    var _close = dic[sort_time_key][(Field) QuoteField.close].ValueAs<double>();
+                    var _close = dic[sort_time_key][(Field) QuoteFields.close].ValueAs<double>();
                     listdata.Add(_close);
                 }
             }

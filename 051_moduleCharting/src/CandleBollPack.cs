@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -91,10 +92,10 @@ namespace Module.Charting
                 var time = sorted_time[i];
                 if (dic.ContainsKey(time))
                 {
-                    var high = dic[time][QuoteField.high].ValueAs<double>();
-                    var low = dic[time][QuoteField.low].ValueAs<double>();
-                    var open = dic[time][QuoteField.open].ValueAs<double>();
-                    var close = dic[time][QuoteField.close].ValueAs<double>();
+                    var high = dic[time][QuoteFields.high].ValueAs<double>();
+                    var low = dic[time][QuoteFields.low].ValueAs<double>();
+                    var open = dic[time][QuoteFields.open].ValueAs<double>();
+                    var close = dic[time][QuoteFields.close].ValueAs<double>();
                     // A missing high, low or open falls back to the close, so a bar with only a
                     // close still draws as a flat candle and still counts toward the axis range.
                     high = double.IsNaN(high) ? close : high;
@@ -510,7 +511,7 @@ namespace Module.Charting
         /// Only close, high, low and open are requested, which are exactly the fields read in
         /// ReCalculateDicData.
         /// </summary>
-        private readonly List<Field> request_fields = new List<Field> { QuoteField.close, QuoteField.high
-            , QuoteField.low, QuoteField.open};
+        private readonly List<Field> request_fields = new List<Field> { QuoteFields.close, QuoteFields.high
+            , QuoteFields.low, QuoteFields.open};
     }
 }

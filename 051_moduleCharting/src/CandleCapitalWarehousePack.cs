@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
+using Weldalio.Core;
 namespace Module.Charting
 {
 	/// <summary>
@@ -11,7 +12,7 @@ namespace Module.Charting
 	/// </summary>
 	public class CandleCapitalWarehousePack : CandleBasePack
 	{
-		readonly List<Weldalio.Sdk.Field> request_fields = new List<Weldalio.Sdk.Field>() { QuoteField.close };
+		readonly List<Weldalio.Sdk.Field> request_fields = new List<Weldalio.Sdk.Field>() { QuoteFields.close };
 
 		private column_series CapitalWarehouseSeries = new column_series()
 		{
@@ -100,7 +101,7 @@ namespace Module.Charting
 
 				if (dic.ContainsKey(time))
 				{
-					double value = dic[time][QuoteField.close].ValueAs<double>();
+					double value = dic[time][QuoteFields.close].ValueAs<double>();
 					closeData.Add(value);
 				}
 			}

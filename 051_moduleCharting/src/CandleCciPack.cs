@@ -8,6 +8,7 @@ using System.Windows.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -29,9 +30,9 @@ namespace Module.Charting
         /// Both lists hold close, high and low. ReCalculateDicData reads exactly these three fields
         /// from every candle it finds.
         /// </summary>
-        readonly List<Field> pre_request_fields = new List<Field>() { QuoteField.close, QuoteField.high, QuoteField.low };
-        readonly List<Field> request_fields = new List<Field>() { QuoteField.close, QuoteField.high, QuoteField.low };
-        readonly List<Field> subscription_fields = new List<Field>() { QuoteField.latest };
+        readonly List<Field> pre_request_fields = new List<Field>() { QuoteFields.close, QuoteFields.high, QuoteFields.low };
+        readonly List<Field> request_fields = new List<Field>() { QuoteFields.close, QuoteFields.high, QuoteFields.low };
+        readonly List<Field> subscription_fields = new List<Field>() { QuoteFields.latest };
         
         #endregion
 
@@ -121,9 +122,9 @@ namespace Module.Charting
                 // sorted_time.
                 if (dic.ContainsKey(time_ticks))
                 {
-                    double close = dic[time_ticks][QuoteField.close].ValueAs<double>();
-                    double high = dic[time_ticks][QuoteField.high].ValueAs<double>();
-                    double low = dic[time_ticks][QuoteField.low].ValueAs<double>();
+                    double close = dic[time_ticks][QuoteFields.close].ValueAs<double>();
+                    double high = dic[time_ticks][QuoteFields.high].ValueAs<double>();
+                    double low = dic[time_ticks][QuoteFields.low].ValueAs<double>();
                     list_close.Add(close);
                     list_high.Add(high);
                     list_low.Add(low);

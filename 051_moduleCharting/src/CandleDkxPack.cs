@@ -11,6 +11,7 @@ using System.ComponentModel.Composition;
 using Newtonsoft.Json.Linq;
 using System.Windows.Threading;
 using System.Drawing;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -25,7 +26,7 @@ namespace Module.Charting
         /// every bar.
         /// </summary>
         private readonly List<Field> request_fields = new List<Field>() { 
-            QuoteField.close
+            QuoteFields.close
         };
 
         public override List<Field> get_need_request_data_ids()
@@ -117,10 +118,10 @@ namespace Module.Charting
                 DateTime key = sorted_time[i];
                 if (dic.ContainsKey(key))
                 {
-                    double cur_close_price = dic[key][QuoteField.close].ValueAs<double>();
-                    double low_price = dic[key][QuoteField.low].ValueAs<double>();
-                    double open_price = dic[key][QuoteField.open].ValueAs<double>();
-                    double high_price = dic[key][QuoteField.high].ValueAs<double>();
+                    double cur_close_price = dic[key][QuoteFields.close].ValueAs<double>();
+                    double low_price = dic[key][QuoteFields.low].ValueAs<double>();
+                    double open_price = dic[key][QuoteFields.open].ValueAs<double>();
+                    double high_price = dic[key][QuoteFields.high].ValueAs<double>();
 
                     // A missing high, low or open falls back to close, so one NaN field does not
                     // make the whole weighted price NaN.

@@ -13,7 +13,7 @@ namespace Module.Charting
         /// These are the quote fields needed to build each candle. Close is always used, and the
         /// other three fall back to it.
         /// </summary>
-        private readonly List<Weldalio.Sdk.Field> request_fields = new List<Weldalio.Sdk.Field> { QuoteField.close, QuoteField.high, QuoteField.low, QuoteField.open };
+        private readonly List<Weldalio.Core.Field> request_fields = new List<Weldalio.Core.Field> { QuoteFields.close, QuoteFields.high, QuoteFields.low, QuoteFields.open };
         private polyline_series di1_series = new polyline_series();
         private polyline_series di2_series = new polyline_series();
         private polyline_series adx_series = new polyline_series();
@@ -135,10 +135,10 @@ namespace Module.Charting
                 DateTime time = sorted_time[i];
                 if (dic.ContainsKey(time))
                 {
-                    double high = dic[time][QuoteField.high].ValueAs<double>();
-                    double low = dic[time][QuoteField.low].ValueAs<double>();
-                    double open = dic[time][QuoteField.open].ValueAs<double>();
-                    double close = dic[time][QuoteField.close].ValueAs<double>();
+                    double high = dic[time][QuoteFields.high].ValueAs<double>();
+                    double low = dic[time][QuoteFields.low].ValueAs<double>();
+                    double open = dic[time][QuoteFields.open].ValueAs<double>();
+                    double close = dic[time][QuoteFields.close].ValueAs<double>();
                     // Missing high, low or open values fall back to the close. This stops a NaN
                     // from spreading into the true range and the directional sums.
                     high = double.IsNaN(high) ? close : high;

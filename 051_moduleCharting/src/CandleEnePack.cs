@@ -28,7 +28,7 @@ namespace Module.Charting
         }
 
         private readonly List<Field> request_fields = new List<Field>() {                  
-                              QuoteField.close                                            
+                              QuoteFields.close                                            
                                                                     };
 
         polyline_series mid_series = new polyline_series();
@@ -91,7 +91,7 @@ namespace Module.Charting
                 DateTime date_time = sorted_time[i];
                 if (dic.ContainsKey(date_time))
                 {
-                    double close_value = dic[date_time][QuoteField.close].ValueAs<double>();
+                    double close_value = dic[date_time][QuoteFields.close].ValueAs<double>();
                     list_close_data.Add(close_value);
                 }
             }

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Media;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Controls;
+using Weldalio.Core;
 namespace Module.Charting
 {
     /// <summary>
@@ -31,8 +32,8 @@ namespace Module.Charting
 
         readonly List<Field> request_fields = new List<Field>
         {
-            QuoteField.close, QuoteField.high,
-            QuoteField.low, QuoteField.open
+            QuoteFields.close, QuoteFields.high,
+            QuoteFields.low, QuoteFields.open
         };
 
         /// <summary>
@@ -104,10 +105,10 @@ namespace Module.Charting
                 DateTime item = sorted_time[i];
                 if (dic.ContainsKey(item))
                 {
-                    double close = dic[item][QuoteField.close].ValueAs<double>();	
-					double high = dic[item][QuoteField.high].ValueAs<double>();
-					double low = dic[item][QuoteField.low].ValueAs<double>();
-					double open = dic[item][QuoteField.open].ValueAs<double>();
+                    double close = dic[item][QuoteFields.close].ValueAs<double>();	
+					double high = dic[item][QuoteFields.high].ValueAs<double>();
+					double low = dic[item][QuoteFields.low].ValueAs<double>();
+					double open = dic[item][QuoteFields.open].ValueAs<double>();
 					
 					high = double.IsNaN(high) ? close : high;
 					low = double.IsNaN(low) ? close : low;

@@ -9,6 +9,7 @@ using System.Windows.Media;
 using System.Windows.Media.Effects;
 
 using Weldalio.Sdk;
+using Weldalio.Core;
 namespace Module.Charting
 {
     public class CandleFormulaPack : CandleBasePack, IWeakEventListener
@@ -69,9 +70,9 @@ namespace Module.Charting
          }
         public override string display_name { get { return _display_name; } set { _display_name = value; } }
       
-        readonly List<Field> request_fields = new List<Field> { QuoteField.close, 
-            QuoteField.rz_money, 
-            QuoteField.rq_money                        
+        readonly List<Field> request_fields = new List<Field> { QuoteFields.close, 
+            QuoteFields.rz_money, 
+            QuoteFields.rq_money                        
             };
         string _pack_name = "";
 

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -16,9 +17,9 @@ namespace Module.Charting
         /// Only the close is listed for the preliminary request. The full calculation also needs
         /// the high and low, which get_need_request_data_ids returns.
         /// </summary>
-        readonly List<Field> pre_request_fields = new List<Field> { QuoteField.close };
-        readonly List<Field> request_fields = new List<Field> { QuoteField.close, QuoteField.high, QuoteField.low };
-        readonly List<Field> subscription_fields = new List<Field> { QuoteField.latest };
+        readonly List<Field> pre_request_fields = new List<Field> { QuoteFields.close };
+        readonly List<Field> request_fields = new List<Field> { QuoteFields.close, QuoteFields.high, QuoteFields.low };
+        readonly List<Field> subscription_fields = new List<Field> { QuoteFields.latest };
         public override List<Field> get_need_request_data_ids()
         {
             return request_fields;
@@ -119,9 +120,9 @@ namespace Module.Charting
                 DateTime dt = sorted_time[i];
                 if (dic.ContainsKey(dt))
                 {
-                    double close = dic[dt][QuoteField.close].ValueAs<double>();
-                    double high = dic[dt][QuoteField.high].ValueAs<double>();
-                    double low = dic[dt][QuoteField.low].ValueAs<double>();
+                    double close = dic[dt][QuoteFields.close].ValueAs<double>();
+                    double high = dic[dt][QuoteFields.high].ValueAs<double>();
+                    double low = dic[dt][QuoteFields.low].ValueAs<double>();
                     // A bar with no high or low falls back to its close. It still enters the
                     // high/low window instead of passing NaN into the formula.
                     if (double.IsNaN(high))

@@ -14,6 +14,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Security.Policy;
 using Weldalio.Sdk.Quotes;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -402,11 +403,11 @@ namespace Module.Charting
                     {
                         return;
                     }
-                    first_data_time = candle_data.data[0][QuoteField.date_time].ValueAs<string>();
+                    first_data_time = candle_data.data[0][QuoteFields.date_time].ValueAs<string>();
                     foreach (var item in candle_data.data)
                     {
                         DateTime key_time = new DateTime();
-                        if (DateTime.TryParseExact(item[QuoteField.date_time].ValueAs<string>(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out key_time))
+                        if (DateTime.TryParseExact(item[QuoteFields.date_time].ValueAs<string>(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out key_time))
                         {
                             Dictionary<Field, FieldValue> value;
                             if (gather.main_serise.group_main_series_cache_dic.TryGetValue(key_time, out value))
@@ -414,7 +415,7 @@ namespace Module.Charting
 
                                 foreach (KeyValuePair<Field, FieldValue> pairs in item)
                                 {
-                                    if (pairs.Key.id != QuoteField.date_time.id)
+                                    if (pairs.Key.id != QuoteFields.date_time.id)
                                     {
                                         gather.main_serise.group_main_series_cache_dic[key_time][pairs.Key] = pairs.Value;
                                     }

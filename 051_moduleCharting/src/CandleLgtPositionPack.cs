@@ -9,6 +9,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Weldalio.Core;
 
 
 
@@ -463,19 +464,19 @@ namespace Module.Charting
                     // This merges quote fields into rows of the group cache that already exist.
                     // Dates missing from the cache are not added, and the date field itself is
                     // never overwritten.
-                    first_data_time = reply_data.data[0][QuoteField.date_time].ValueAs<string>();
+                    first_data_time = reply_data.data[0][QuoteFields.date_time].ValueAs<string>();
 
                     foreach (var value in reply_data.data)
                     {
                         DateTime date_time;
-                        if (DateTime.TryParseExact(value[QuoteField.date_time].ValueAs<string>(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out date_time))
+                        if (DateTime.TryParseExact(value[QuoteFields.date_time].ValueAs<string>(), "yyyyMMdd", CultureInfo.InvariantCulture, DateTimeStyles.None, out date_time))
                         {
                             Dictionary<Field, FieldValue> cache_value = null;
                             if (gather.main_serise.group_main_series_cache_dic.TryGetValue(date_time, out cache_value))
                             {
                                 foreach (KeyValuePair<Field, FieldValue> kvalue in value)
                                 {
-                                    if (kvalue.Key.id != QuoteField.date_time.id)
+                                    if (kvalue.Key.id != QuoteFields.date_time.id)
                                     {
                                         gather.main_serise.group_main_series_cache_dic[date_time][kvalue.Key] = kvalue.Value;
                                     }

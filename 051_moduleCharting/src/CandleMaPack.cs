@@ -8,6 +8,7 @@ using Weldalio.Sdk.Misc;
 using System.Windows.Controls;
 using System.ComponentModel.Composition.Hosting;
 using Weldalio.Sdk.Controls;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -37,8 +38,8 @@ namespace Module.Charting
         /// </summary>
         readonly List<Field> request_fields = new List<Field>
         {
-            QuoteField.close, QuoteField.high,
-            QuoteField.low, QuoteField.open
+            QuoteFields.close, QuoteFields.high,
+            QuoteFields.low, QuoteFields.open
         };
 
         SortedDictionary<DateTime,expma_item_data> kdj_dic = new SortedDictionary<DateTime,expma_item_data>();
@@ -108,10 +109,10 @@ namespace Module.Charting
                 DateTime item = sorted_time[i];
                 if (dic.ContainsKey(item))
                 {
-                    double close = dic[item][QuoteField.close].ValueAs<double>();
-                    double high = dic[item][QuoteField.high].ValueAs<double>();
-                    double low = dic[item][QuoteField.low].ValueAs<double>();
-                    double open = dic[item][QuoteField.open].ValueAs<double>();
+                    double close = dic[item][QuoteFields.close].ValueAs<double>();
+                    double high = dic[item][QuoteFields.high].ValueAs<double>();
+                    double low = dic[item][QuoteFields.low].ValueAs<double>();
+                    double open = dic[item][QuoteFields.open].ValueAs<double>();
 
                     // A missing high, low or open falls back to close, so a close-only bar becomes
                     // a flat candle.

@@ -5,6 +5,7 @@ using System.Linq;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using System.Windows;
+using Weldalio.Core;
 
 namespace Module.Charting
 {

@@ -4,8 +4,9 @@ using Weldalio.Sdk.Quotes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using QuoteField = Weldalio.Sdk.QuoteField;
+using QuoteField = Weldalio.Core.QuoteField;
 using System.Windows;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -23,7 +24,7 @@ namespace Module.Charting
         }
         public override string pack_name { get { return "主力"; } }
         public override string display_name { get { return "主力"; } }
-        private readonly List<Field> request_fields = new List<Field> { QuoteField.ZDMR, QuoteField.ZDMC, QuoteField.BDMR, QuoteField.BDMC, QuoteField.position};
+        private readonly List<Field> request_fields = new List<Field> { QuoteFields.ZDMR, QuoteFields.ZDMC, QuoteFields.BDMR, QuoteFields.BDMC, QuoteFields.position};
         private main_column_series candle_volume_series = new main_column_series();
         private polyline_series ave_series = new polyline_series();
         private Dictionary<DateTime, double> all_ZDMR = new Dictionary<DateTime, double>();
@@ -128,7 +129,7 @@ namespace Module.Charting
                             // A bar without a volume field, or one that cannot be read as a
                             // number, counts as 0 so the volume list stays in step with the other
                             // lists.
-                            var vol = dic[cur_time][QuoteField.transaction_volume].ValueAs<double>();
+                            var vol = dic[cur_time][QuoteFields.transaction_volume].ValueAs<double>();
                             vol_lst.Add(vol);
                         }
                         catch (Exception)
@@ -136,22 +137,22 @@ namespace Module.Charting
                             vol_lst.Add(0);
                         }
                         FieldValue fieldValue;
-                        if (dic[cur_time].TryGetValue(QuoteField.ZDMR, out fieldValue))
+                        if (dic[cur_time].TryGetValue(QuoteFields.ZDMR, out fieldValue))
                         {
                             var tmp = fieldValue.ValueAs<double>();
                             all_ZDMR[cur_time] = tmp;
                         }
-                        if (dic[cur_time].TryGetValue(QuoteField.ZDMC, out fieldValue))
+                        if (dic[cur_time].TryGetValue(QuoteFields.ZDMC, out fieldValue))
                         {
                             var tmp = fieldValue.ValueAs<double>();
                             all_ZDMC[cur_time] = tmp;
                         }
-                        if (dic[cur_time].TryGetValue(QuoteField.BDMR, out fieldValue))
+                        if (dic[cur_time].TryGetValue(QuoteFields.BDMR, out fieldValue))
                         {
                             var tmp = fieldValue.ValueAs<double>();
                             all_BDMR[cur_time] = tmp;
                         }
-                        if (dic[cur_time].TryGetValue(QuoteField.BDMC, out fieldValue))
+                        if (dic[cur_time].TryGetValue(QuoteFields.BDMC, out fieldValue))
                         {
                             var tmp = fieldValue.ValueAs<double>();
                             all_BDMC[cur_time] = tmp;
@@ -497,11 +498,11 @@ namespace Module.Charting
                     // The first reply row becomes the new lower bound; on the next update it is
                     // compared with the cached times to decide whether older data is still
                     // missing.
-                    first_data_time = reply.data[0][QuoteField.date_time].ValueAs<string>();
+                    first_data_time = reply.data[0][QuoteFields.date_time].ValueAs<string>();
                     foreach (var dictionary in reply.data)
                     {
                         DateTime copy;
-                        if (DateTime.TryParseExact(dictionary[QuoteField.date_time].ValueAs<string>(), "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out copy))
+                        if (DateTime.TryParseExact(dictionary[QuoteFields.date_time].ValueAs<string>(), "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out copy))
                         {
                             Dictionary<Field, FieldValue> tmp_time_dic = null;
                             // Reply rows are merged only into dates the main series already has;
@@ -511,7 +512,7 @@ namespace Module.Charting
                             {
                                 foreach (var item in dictionary)
                                 {
-                                    if (item.Key.id != QuoteField.date_time.id)
+                                    if (item.Key.id != QuoteFields.date_time.id)
                                     {
                                         find_gather.main_serise.group_main_series_cache_dic[copy][item.Key] = item.Value;
                                     }

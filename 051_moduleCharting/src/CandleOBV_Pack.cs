@@ -6,6 +6,7 @@ using System.Windows.Media;
 using Weldalio.Sdk;
 using Newtonsoft.Json;
 using System.Reflection;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -24,7 +25,7 @@ namespace Module.Charting
         /// Requested quote fields; ReCalculateDicData reads both from every bar it finds in the
         /// data dictionary.
         /// </summary>
-        private readonly List<Field> request_fields = new List<Field> { QuoteField.close, QuoteField.transaction_volume };
+        private readonly List<Field> request_fields = new List<Field> { QuoteFields.close, QuoteFields.transaction_volume };
 
         polyline_series obv_series = new polyline_series();
 
@@ -121,8 +122,8 @@ namespace Module.Charting
                 DateTime cur_time = sorted_time[i];
                 if (dic.ContainsKey(cur_time))
                 {
-                    double  cur_close = dic[cur_time][QuoteField.close].ValueAs<double>();
-                    double cur_volume = dic[cur_time][QuoteField.transaction_volume].ValueAs<double>();
+                    double  cur_close = dic[cur_time][QuoteFields.close].ValueAs<double>();
+                    double cur_volume = dic[cur_time][QuoteFields.transaction_volume].ValueAs<double>();
                     list_close.Add(cur_close);
                     list_volume.Add(cur_volume);
                 }

@@ -24,6 +24,7 @@ using System.Runtime.CompilerServices;
 using Weldalio.UI;
 using Newtonsoft.Json;
 using System.Collections;
+using Weldalio.Core;
 
 
 namespace Module.Charting
@@ -352,10 +353,10 @@ namespace Module.Charting
                     var cData = data as CandleReplyData;
                     if (cData.data.Count <= 0) return;
                     // The first row's date is kept as the end time for the next ExtraRequest.
-                    this.first_data_time = cData.data[0][QuoteField.date_time].ValueAs<string>();
+                    this.first_data_time = cData.data[0][QuoteFields.date_time].ValueAs<string>();
                     foreach (var dict in cData.data)
                     {
-                        if (DateTime.TryParseExact(dict[QuoteField.date_time].ValueAs<string>(),
+                        if (DateTime.TryParseExact(dict[QuoteFields.date_time].ValueAs<string>(),
                         "yyyyMMdd",
                         CultureInfo.InvariantCulture,
                         DateTimeStyles.None,
@@ -365,7 +366,7 @@ namespace Module.Charting
                             {
                                 foreach (var kk in dict)
                                 {
-                                    if (kk.Key.id != QuoteField.date_time.id)
+                                    if (kk.Key.id != QuoteFields.date_time.id)
                                     {
                                         GatherOfGroup.main_serise.group_main_series_cache_dic[dt][kk.Key] =
                                                         kk.Value;
@@ -394,24 +395,24 @@ namespace Module.Charting
         {
             List<Field> res = new List<Field>()
             {
-                QuoteField.prev_close,
-                QuoteField.transaction_volume,
-                QuoteField.transaction_amount,
-                QuoteField.turnover_rate,
-                QuoteField.high,
-                QuoteField.low,
-                QuoteField.open,
+                QuoteFields.prev_close,
+                QuoteFields.transaction_volume,
+                QuoteFields.transaction_amount,
+                QuoteFields.turnover_rate,
+                QuoteFields.high,
+                QuoteFields.low,
+                QuoteFields.open,
             };
             if (_security.market.IsFutureOrSpot)
             {
-                res.Add(QuoteField.pre_settlement);
-                res.Add(QuoteField.settlement_price);
-                res.Add(QuoteField.position);
-                res.Add(QuoteField.position_increase_daily);
-                res.Add(QuoteField.transaction_volume);
-                res.Add(QuoteField.transaction_amount);
+                res.Add(QuoteFields.pre_settlement);
+                res.Add(QuoteFields.settlement_price);
+                res.Add(QuoteFields.position);
+                res.Add(QuoteFields.position_increase_daily);
+                res.Add(QuoteFields.transaction_volume);
+                res.Add(QuoteFields.transaction_amount);
 
-                res.Remove(QuoteField.turnover_rate);
+                res.Remove(QuoteFields.turnover_rate);
             }
             // For a group's main series, the list becomes the union of its own fields and every
             // sub-chart's needs. The HashSet drops the fields the futures branch added twice.
@@ -440,14 +441,14 @@ namespace Module.Charting
                         {
                             HashSet<Field> baseRequest = new HashSet<Field>()
                             {
-                                QuoteField.close,
-                                    QuoteField.high,
-                                QuoteField.low,
-                                QuoteField.open,
-                                QuoteField.ZDMR,
-                                QuoteField.ZDMC,
-                                QuoteField.BDMR,
-                                QuoteField.BDMC,
+                                QuoteFields.close,
+                                    QuoteFields.high,
+                                QuoteFields.low,
+                                QuoteFields.open,
+                                QuoteFields.ZDMR,
+                                QuoteFields.ZDMC,
+                                QuoteFields.BDMR,
+                                QuoteFields.BDMC,
                             };
                             if (((IDoOtherRequestor)(serise as CandleFundBarginHuntingPack)).IsShow)
                             {
@@ -513,7 +514,7 @@ namespace Module.Charting
                 #region 请求代T昨结
                 var request_list = new List<QuoteField>
                 {
-                    QuoteField.DQLTG,
+                    QuoteFields.DQLTG,
                 };
 
                 var daiTongArgs = new CandleRequestArgs(security, Periods.candle_financial, end_time,
@@ -529,8 +530,8 @@ namespace Module.Charting
                 var ltgArguments = new CandleRequestArgs(security, Periods.candle_financial, end_time, count,
                     right_opt, new List<QuoteField>()
                     {
-                        QuoteField.DQLTG2,
-                        QuoteField.DQLTG3
+                        QuoteFields.DQLTG2,
+                        QuoteFields.DQLTG3
                     }, false);
 
                 LtgCandleRequestor = DataService.Current.Provider.SendRequest(ltgArguments);
@@ -541,10 +542,10 @@ namespace Module.Charting
             //去掉的内容，不请求
             List<Field> need_move_requestor = new List<Field>()
             {
-                QuoteField.ZDMR,
-                QuoteField.ZDMC,
-                QuoteField.BDMR,
-                QuoteField.BDMC
+                QuoteFields.ZDMR,
+                QuoteFields.ZDMC,
+                QuoteFields.BDMR,
+                QuoteFields.BDMC
             };
             // Runs before the request arguments are built because it rebuilds RequestList. Whether
             // ZDMR, ZDMC, BDMR and BDMC are fetched then depends on whether the
@@ -576,7 +577,7 @@ namespace Module.Charting
             for (int i = 0; i < cData.data.Count; i++)
             {
                 var dict = cData.data[i];
-                string to_config_time_str = dict[QuoteField.date_time].ValueAs<string>();
+                string to_config_time_str = dict[QuoteFields.date_time].ValueAs<string>();
                 DateTime data_time = is_plate_date ? calc_data_time(to_config_time_str) : get_data_time(to_config_time_str);
                 if (i == cData.data.Count - 1)
                 {
@@ -587,7 +588,7 @@ namespace Module.Charting
                     double LtgTmpValue = double.NaN;
                     if (DictionaryTimeToDQLTG.TryGetValue(data_time, out LtgTmpValue))
                     {
-                        double daita = dict[QuoteField.DQLTG].ValueAs<double>();
+                        double daita = dict[QuoteFields.DQLTG].ValueAs<double>();
                         if (daita > 0)  //防止后弹数据覆盖正确值
                         {
                             DictionaryTimeToDQLTG[data_time] = daita;
@@ -597,7 +598,7 @@ namespace Module.Charting
                     {
                         // A new date is stored whatever its value, even zero. A later positive
                         // reply for the same date then replaces it through the branch above.
-                        DictionaryTimeToDQLTG.Add(data_time, dict[QuoteField.DQLTG].ValueAs<double>());
+                        DictionaryTimeToDQLTG.Add(data_time, dict[QuoteFields.DQLTG].ValueAs<double>());
                     }
                 }
                 #endregion
@@ -617,11 +618,11 @@ namespace Module.Charting
             for (int i = 0; i < cData.data.Count; i++)
             {
                 var dict = cData.data[i];
-                string to_config_time_str = dict[QuoteField.date_time].ValueAs<string>();
+                string to_config_time_str = dict[QuoteFields.date_time].ValueAs<string>();
                 DateTime data_time = is_plate_date ? calc_data_time(to_config_time_str) : get_data_time(to_config_time_str);
                 L my_tmp_ltg = new L();
-                FieldValue ltg = dict[QuoteField.DQLTG3];
-                FieldValue update_date = dict[QuoteField.DQLTG2];
+                FieldValue ltg = dict[QuoteFields.DQLTG3];
+                FieldValue update_date = dict[QuoteFields.DQLTG2];
                 if (DictionaryTimeToL.TryGetValue(data_time, out my_tmp_ltg))
                 {
                     // An entry is only created or updated when DQLTG3 is usable and non-zero and
@@ -660,7 +661,7 @@ namespace Module.Charting
             }
             
             List<Field> list_need = new List<Field>()
-            { QuoteField.prev_close, QuoteField.high, QuoteField.low, QuoteField.open, QuoteField.close};
+            { QuoteFields.prev_close, QuoteFields.high, QuoteFields.low, QuoteFields.open, QuoteFields.close};
 
             var args = new CandleRequestArgs(se._se, candle_period, end_time, -start_time,
                                 right_opt, list_need, false);
@@ -921,7 +922,7 @@ namespace Module.Charting
                     {
                         if (candle_replied.period.IsMinute)
                         {
-                            var time = Helpers.from_garvitia_time((long)dict[QuoteField.date_time].ValueAs<long>());
+                            var time = Helpers.from_garvitia_time((long)dict[QuoteFields.date_time].ValueAs<long>());
                             if (_security.market.IsFutureOrSpot)
                             {
                                 // Only the last futures/spot minute row is snapped. It keeps its
@@ -973,7 +974,7 @@ namespace Module.Charting
                         }
                         else
                         {
-                            string to_config_time_str = dict[QuoteField.date_time].ValueAs<string>();
+                            string to_config_time_str = dict[QuoteFields.date_time].ValueAs<string>();
                             data_time = is_plate_date ? calc_data_time(to_config_time_str) : get_data_time(to_config_time_str);
                             if (i == features - 1)
                             {
@@ -992,10 +993,10 @@ namespace Module.Charting
                    
                     if (!double.IsNaN(pre_close))
                     {
-                        dict[QuoteField.prev_close] = new FieldValue(pre_close);
+                        dict[QuoteFields.prev_close] = new FieldValue(pre_close);
                     }
                     
-                    pre_close = dict[QuoteField.close].ValueAs<double>();
+                    pre_close = dict[QuoteFields.close].ValueAs<double>();
 
                     ContainDataTime = group_main_series_cache_dic.ContainsKey(data_time);
 
@@ -1186,7 +1187,7 @@ namespace Module.Charting
         private double get_pre_close(int index, CandleReplyData candle_replied)
         {
             if (index >= 0)
-                return candle_replied.data[index - 1 >= 0 ? index - 1 : 0][QuoteField.close].ValueAs<double>();
+                return candle_replied.data[index - 1 >= 0 ? index - 1 : 0][QuoteFields.close].ValueAs<double>();
             return 0;
         }
         /// <summary>
@@ -1233,7 +1234,7 @@ namespace Module.Charting
             for (int i = 0; i < list_time.Count; i++)
             {
                 Dictionary<Field, FieldValue> dic = group_main_series_cache_dic[list_time[i]];
-                double cur_close = get_value(dic, QuoteField.close);
+                double cur_close = get_value(dic, QuoteFields.close);
                 list.Add(cur_close);
             }
         }
@@ -1324,7 +1325,7 @@ namespace Module.Charting
                     if (group_main_series_cache_dic.ContainsKey(prev_close_time))
                     {
                         Dictionary<Field, FieldValue> cur_dic = group_main_series_cache_dic[prev_close_time];
-                        MainCandleSeriesData.pre_close = get_value(cur_dic, QuoteField.close);
+                        MainCandleSeriesData.pre_close = get_value(cur_dic, QuoteFields.close);
                     }
                 }
 
@@ -1344,10 +1345,10 @@ namespace Module.Charting
                 {
 
                     Dictionary<Field, FieldValue> cur_dic = group_main_series_cache_dic[cur_time];
-                    double high = get_value(cur_dic, QuoteField.high);
-                    double low = get_value(cur_dic, QuoteField.low);
-                    double open = get_value(cur_dic, QuoteField.open);
-                    double close = get_value(cur_dic, QuoteField.close);
+                    double high = get_value(cur_dic, QuoteFields.high);
+                    double low = get_value(cur_dic, QuoteFields.low);
+                    double open = get_value(cur_dic, QuoteFields.open);
+                    double close = get_value(cur_dic, QuoteFields.close);
                     // A bar with only a close draws as a flat line at the close instead of being
                     // dropped, so its column on the x axis stays filled.
                     high = double.IsNaN(high) ? close : high;
@@ -1896,7 +1897,7 @@ namespace Module.Charting
                 return null;
             }
             var args = new GenericSubscriptionArgs("candle_pack.sub", new List<Security> { _security },
-                new List<Field> { QuoteField.full_code, QuoteField.latest });
+                new List<Field> { QuoteFields.full_code, QuoteFields.latest });
             var subscriptor = DataService.Current.Provider.SendSubscription(args);
             return subscriptor;
         }
@@ -2027,7 +2028,7 @@ namespace Module.Charting
                     foreach (var single in group_main_series_cache_dic)
                     {
                         DateTime cur_dt = single.Key;
-                        if (single.Value.TryGetValue(QuoteField.close, out FieldValue v))
+                        if (single.Value.TryGetValue(QuoteFields.close, out FieldValue v))
                         {
                             dic_time_to_close_price[cur_dt] = v.ValueAs<double>();
                         }
@@ -2163,27 +2164,27 @@ namespace Module.Charting
                 {
                     DateTime cur_dt = cur_mouse_x_date_time;
                     Dictionary<Field, FieldValue> cur_data = group_main_series_cache_dic[cur_dt];
-                    FieldValue fv_pre_close = cur_data[QuoteField.prev_close];
+                    FieldValue fv_pre_close = cur_data[QuoteFields.prev_close];
                     double close_prev = fv_pre_close.ValueAs<double>();
                     // For futures and spot the reference price is the previous settlement when
                     // present and not NaN. Example: reference 10, close 10.5, high 10.8, low 9.9
                     // give rise 0.05 (+5.00%) and amplitude 0.09 (+9.00%).
-                    if (security.market.IsFutureOrSpot && cur_data.ContainsKey(QuoteField.pre_settlement))
+                    if (security.market.IsFutureOrSpot && cur_data.ContainsKey(QuoteFields.pre_settlement))
                     {
-                        fv_pre_close = cur_data[QuoteField.pre_settlement];
+                        fv_pre_close = cur_data[QuoteFields.pre_settlement];
                         double close_prev_settle = fv_pre_close.ValueAs<double>();
                         if (!double.IsNaN(close_prev_settle))
                         {
                             close_prev = close_prev_settle;
                         }
                     }
-                    FieldValue fv_high = cur_data[QuoteField.high];
+                    FieldValue fv_high = cur_data[QuoteFields.high];
                     double high = fv_high.ValueAs<double>();
-                    FieldValue fv_low = cur_data[QuoteField.low];
+                    FieldValue fv_low = cur_data[QuoteFields.low];
                     double low = fv_low.ValueAs<double>();
-                    FieldValue fv_open = cur_data[QuoteField.open];
+                    FieldValue fv_open = cur_data[QuoteFields.open];
                     double open = fv_open.ValueAs<double>();
-                    FieldValue fv_close = cur_data[QuoteField.close];
+                    FieldValue fv_close = cur_data[QuoteFields.close];
                     double close = fv_close.ValueAs<double>();
                     high = double.IsNaN(high) ? close : high;
                     low = double.IsNaN(low) ? close : low;
@@ -2191,9 +2192,9 @@ namespace Module.Charting
                     double rise = (close - close_prev) / close_prev;
                     double amplitude = (high - low) / close_prev;
 
-                    FieldValue fv_vol = cur_data[QuoteField.transaction_volume];
+                    FieldValue fv_vol = cur_data[QuoteFields.transaction_volume];
                     double volume = fv_vol.ValueAs<double>();
-                    FieldValue fv_amount = cur_data[QuoteField.transaction_amount];
+                    FieldValue fv_amount = cur_data[QuoteFields.transaction_amount];
                     double amount = fv_amount.ValueAs<double>();
                     double y = 0;
                     // A mouse_y of -1 or below means no cursor height, so the value row shows the
@@ -2240,7 +2241,7 @@ namespace Module.Charting
                         var pre_time = parent_canvas.axis_x.get_pre_trade_date(cur_dt);
                         if (group_main_series_cache_dic.ContainsKey(pre_time))
                         {
-                            fv_pre_close = group_main_series_cache_dic[pre_time][QuoteField.position];
+                            fv_pre_close = group_main_series_cache_dic[pre_time][QuoteFields.position];
                             position = fv_pre_close.ValueAs<double>();
                             if (double.IsNaN(position))
                             {
@@ -2266,7 +2267,7 @@ namespace Module.Charting
                             new KeyValuePair<string, summary_value> ("收盘", make_summary_value("open", close,
                                 close_prev)),
                             new KeyValuePair<string, summary_value> ("今结",
-                                make_summary_value("settlement", cur_data[QuoteField.settlement_price].ValueAs<double>(),0)),
+                                make_summary_value("settlement", cur_data[QuoteFields.settlement_price].ValueAs<double>(),0)),
                             new KeyValuePair<string, summary_value> ("涨幅", make_summary_value("rise_precent", rise,0)),
                             new KeyValuePair<string, summary_value> ("振幅", make_summary_value("amplitude", amplitude, 0)),
                             new KeyValuePair<string, summary_value> ("最高", make_summary_value("open",  high, close_prev)),
@@ -2274,10 +2275,10 @@ namespace Module.Charting
                                 close_prev)),
                             new KeyValuePair<string, summary_value> ("持仓",
                                 make_summary_value("position",
-                                    cur_data[QuoteField.position].ValueAs<double>(), 0)),
+                                    cur_data[QuoteFields.position].ValueAs<double>(), 0)),
                             new KeyValuePair<string, summary_value> ("日增仓",
                                 make_summary_value("position_increase_daily",
-                                    cur_data[QuoteField.position].ValueAs<double>() - position, 0)),
+                                    cur_data[QuoteFields.position].ValueAs<double>() - position, 0)),
                             new KeyValuePair<string, summary_value> ("总量",
                                 make_summary_value("transaction_volume", volume, 0)),
                             new KeyValuePair<string, summary_value> ("成交额",make_summary_value("transaction_amount",amount, 0))
@@ -2313,7 +2314,7 @@ namespace Module.Charting
                             new KeyValuePair<string, summary_value> ("收盘",
                                 make_summary_value("open", close,
                                     close_prev)),
-                            new KeyValuePair<string, summary_value> ("结算价", make_summary_value("settlement", cur_data[QuoteField.settlement_price].ValueAs<double>(),0)),
+                            new KeyValuePair<string, summary_value> ("结算价", make_summary_value("settlement", cur_data[QuoteFields.settlement_price].ValueAs<double>(),0)),
                             new KeyValuePair<string, summary_value> ("振幅",
                                 make_summary_value("amplitude", amplitude, 0)),
                             new KeyValuePair<string, summary_value> ("涨幅",
@@ -2321,7 +2322,7 @@ namespace Module.Charting
                             new KeyValuePair<string, summary_value> ("总手",
                                 make_summary_value("transaction_volume", volume, 0)),
                             new KeyValuePair<string, summary_value> ("持仓量",
-                                make_summary_value("position", cur_data[QuoteField.position].ValueAs<double>(), 0))
+                                make_summary_value("position", cur_data[QuoteFields.position].ValueAs<double>(), 0))
                         };
                     }
                     #endregion
@@ -2483,7 +2484,7 @@ namespace Module.Charting
                     #endregion
                     #endregion
 
-                    FieldValue fv_turnover_rate = cur_data[QuoteField.turnover_rate];
+                    FieldValue fv_turnover_rate = cur_data[QuoteFields.turnover_rate];
                     double turnover = fv_turnover_rate.ValueAs<double>();
                     var value_time1 = new summary_value(get_time_summary_value(cur_dt), "Brush.TextHighlight")
                     {
@@ -2974,7 +2975,7 @@ namespace Module.Charting
             for (int i = 0; i < replied.data.Count; i++)
             {
                 var dict = replied.data[i];
-                string to_config_time_str = dict[QuoteField.date_time].ValueAs<string>();
+                string to_config_time_str = dict[QuoteFields.date_time].ValueAs<string>();
                 DateTime data_time = is_plate_date ? calc_data_time(to_config_time_str) : get_data_time(to_config_time_str);
                 if (i == replied.data.Count - 1)
                 {
@@ -2984,11 +2985,11 @@ namespace Module.Charting
                 // Only a positive carried close replaces a row's prev_close.
                 if (pre_close > 0)
                 {
-                    dict[QuoteField.prev_close] = new FieldValue(pre_close);
+                    dict[QuoteFields.prev_close] = new FieldValue(pre_close);
                 }
-                if (dict.ContainsKey(QuoteField.close))
+                if (dict.ContainsKey(QuoteFields.close))
                 {
-                    pre_close = dict[QuoteField.close].ValueAs<double>();
+                    pre_close = dict[QuoteFields.close].ValueAs<double>();
                 }
                 // When several rows map to the same time, the first one is kept, except that the
                 // last row of the reply always wins.
@@ -3012,21 +3013,21 @@ namespace Module.Charting
                 if (group.TryGetValue(cur_time, out cur_dic))
                 {
                     double high = double.NaN, low = double.NaN, open = double.NaN, close = double.NaN;
-                    if (cur_dic.ContainsKey(QuoteField.high))
+                    if (cur_dic.ContainsKey(QuoteFields.high))
                     {
-                        high = cur_dic[QuoteField.high].ValueAs<double>();
+                        high = cur_dic[QuoteFields.high].ValueAs<double>();
                     }
-                    if (cur_dic.ContainsKey(QuoteField.low))
+                    if (cur_dic.ContainsKey(QuoteFields.low))
                     {
-                        low = cur_dic[QuoteField.low].ValueAs<double>();
+                        low = cur_dic[QuoteFields.low].ValueAs<double>();
                     }
-                    if (cur_dic.ContainsKey(QuoteField.open))
+                    if (cur_dic.ContainsKey(QuoteFields.open))
                     {
-                        open = cur_dic[QuoteField.open].ValueAs<double>();
+                        open = cur_dic[QuoteFields.open].ValueAs<double>();
                     }
-                    if (cur_dic.ContainsKey(QuoteField.close))
+                    if (cur_dic.ContainsKey(QuoteFields.close))
                     {
-                        close = cur_dic[QuoteField.close].ValueAs<double>();
+                        close = cur_dic[QuoteFields.close].ValueAs<double>();
                     }
                     high = double.IsNaN(high) ? close : high;
                     low = double.IsNaN(low) ? close : low;

@@ -6,6 +6,7 @@ using Weldalio.Sdk;
 
 using System.Windows;
 using System.Windows.Media;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -35,7 +36,7 @@ namespace Module.Charting
         }
 
 
-        private readonly List<Field> request_fields = new List<Field> { QuoteField.position };
+        private readonly List<Field> request_fields = new List<Field> { QuoteFields.position };
 
         polyline_series position_series = new polyline_series();
 
@@ -85,7 +86,7 @@ namespace Module.Charting
                         DateTime cur_time = sorted_time[i];
                         if (dic.ContainsKey(cur_time))
                         {
-                            double position_data = dic[cur_time][QuoteField.position].ValueAs<double>();
+                            double position_data = dic[cur_time][QuoteFields.position].ValueAs<double>();
                             position_item_data item_data = new position_item_data();
                             item_data.position = position_data;
                             position_dic[cur_time] = item_data;

@@ -4,6 +4,7 @@ using System.Linq;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using System.Windows.Media;
+using Weldalio.Core;
 
 namespace Module.Charting
 {	
@@ -99,7 +100,7 @@ namespace Module.Charting
 				DateTime sub_item = sorted_time[i];
 				if (dic.ContainsKey(sub_item))
 				{
-					var temp = dic[sub_item][QuoteField.close];
+					var temp = dic[sub_item][QuoteFields.close];
 					double high = temp.ValueAs<double>();
 					data.Add(high);
 				}
@@ -390,7 +391,7 @@ namespace Module.Charting
 		polyline_series rsi6_series = new polyline_series();
 		polyline_series rsi12_series = new polyline_series();
 		polyline_series rsi24_series = new polyline_series();
-		readonly List<Field> request_fields = new List<Field>() { QuoteField.close };
+		readonly List<Field> request_fields = new List<Field>() { QuoteFields.close };
 		/// <summary>
 		/// The check accepts exactly three periods, each within its inclusive bounds. Any other
 		/// count is rejected.

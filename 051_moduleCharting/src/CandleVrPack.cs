@@ -8,6 +8,7 @@ using System.Windows.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -28,9 +29,9 @@ namespace Module.Charting
         /// <summary>
         /// VR needs only the close and the transaction volume of each candle.
         /// </summary>
-        readonly List<Field> pre_request_fields = new List<Field>() { QuoteField.close, QuoteField.transaction_volume };
-        readonly List<Field> request_fields = new List<Field>() { QuoteField.close, QuoteField.transaction_volume };
-        readonly List<Field> subscription_fields = new List<Field>() { QuoteField.latest };
+        readonly List<Field> pre_request_fields = new List<Field>() { QuoteFields.close, QuoteFields.transaction_volume };
+        readonly List<Field> request_fields = new List<Field>() { QuoteFields.close, QuoteFields.transaction_volume };
+        readonly List<Field> subscription_fields = new List<Field>() { QuoteFields.latest };
         
         #endregion
 
@@ -110,8 +111,8 @@ namespace Module.Charting
                 // sorted_time.
                 if (dic.ContainsKey(time_ticks))
                 {
-                    double close = dic[time_ticks][QuoteField.close].ValueAs<double>();
-                    double tranv = dic[time_ticks][QuoteField.transaction_volume].ValueAs<double>();
+                    double close = dic[time_ticks][QuoteFields.close].ValueAs<double>();
+                    double tranv = dic[time_ticks][QuoteFields.transaction_volume].ValueAs<double>();
 
                     list_close.Add(close);
                     list_tranv.Add(tranv);

@@ -5,6 +5,7 @@ using System.Windows;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using System.Windows.Input;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -36,9 +37,9 @@ namespace Module.Charting
             }
         }
 
-        private readonly List<Field> pre_request_fields = new List<Field> { QuoteField.close, QuoteField.high, QuoteField.low };
-        private readonly List<Field> request_fields = new List<Field> { QuoteField.close, QuoteField.high, QuoteField.low };
-        private readonly List<Field> subscription_fields = new List<Field> { QuoteField.latest };
+        private readonly List<Field> pre_request_fields = new List<Field> { QuoteFields.close, QuoteFields.high, QuoteFields.low };
+        private readonly List<Field> request_fields = new List<Field> { QuoteFields.close, QuoteFields.high, QuoteFields.low };
+        private readonly List<Field> subscription_fields = new List<Field> { QuoteFields.latest };
 
         private polyline_series wr1_series = new polyline_series();
         private polyline_series wr2_series = new polyline_series();
@@ -123,9 +124,9 @@ namespace Module.Charting
                 // length and in time order.
                 if (dic.ContainsKey(date_time))
                 {
-                    double close = dic[date_time][QuoteField.close].ValueAs<double>();
-                    double high = dic[date_time][QuoteField.high].ValueAs<double>();
-                    double low = dic[date_time][QuoteField.low].ValueAs<double>();
+                    double close = dic[date_time][QuoteFields.close].ValueAs<double>();
+                    double high = dic[date_time][QuoteFields.high].ValueAs<double>();
+                    double low = dic[date_time][QuoteFields.low].ValueAs<double>();
                     list_close_row.Add(close);
                     list_high_row.Add(high);
                     list_low_row.Add(low);

@@ -6,6 +6,7 @@ using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using System.ComponentModel.Composition;
+using Weldalio.Core;
 
 namespace Module.Charting
 {

@@ -14,6 +14,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -211,13 +212,13 @@ namespace Module.Charting
                         this.column_sort_head_text = head_txt;
                         // A click on the already sorted column flips between descending and
                         // ascending; a click on another column starts at descending.
-                        if (sort_id == QuoteField.section_volume)
+                        if (sort_id == QuoteFields.section_volume)
                         {
                             sort_order = sort_order == "D" ? "A" : "D";
                         }
                         else
                         {
-                            sort_id = QuoteField.section_volume;
+                            sort_id = QuoteFields.section_volume;
                             sort_order = "D";
                         }
                         head_txt.Text = CJL + (sort_order == "D" ? "↓" : "↑");
@@ -254,13 +255,13 @@ namespace Module.Charting
                         a = a.Replace("↑", "");
                         column_sort_head_text.Text = a;
                         this.column_sort_head_text = head_txt;
-                        if (sort_id == QuoteField.section_rise_percentage)
+                        if (sort_id == QuoteFields.section_rise_percentage)
                         {
                             sort_order = sort_order == "D" ? "A" : "D";
                         }
                         else
                         {
-                            sort_id = QuoteField.section_rise_percentage;
+                            sort_id = QuoteFields.section_rise_percentage;
                             sort_order = "D";
                         }
                         head_txt.Text = ZDF + (sort_order == "D" ? "↓" : "↑");
@@ -271,7 +272,7 @@ namespace Module.Charting
                 {
                     header.Click += (sender2, e2) =>
                     {
-                        QuoteField id = QuoteField.contribution;
+                        QuoteField id = QuoteFields.contribution;
                         string a = column_sort_head_text.Text.Replace("↓", "");
                         a = a.Replace("↑", "");
                         column_sort_head_text.Text = a;
@@ -279,11 +280,11 @@ namespace Module.Charting
 
                         if (this.security.Equals(Weldalio.Sdk.releated_securites.sz_cyb_market))
                         {
-                            id = QuoteField.cyb_contribution;
+                            id = QuoteFields.cyb_contribution;
                         }
                         else if (this.security.Equals(Weldalio.Sdk.releated_securites.sz_small_market))
                         {
-                            id = QuoteField.zxb_contribution;
+                            id = QuoteFields.zxb_contribution;
                         }
 
                         // When the sort field matches the board-specific contribution field, the
@@ -352,14 +353,14 @@ namespace Module.Charting
             // The contribution field depends on the index: the two named Shenzhen boards use their
             // own contribution field, any other security uses the general one. The same choice is
             // made in the contribution header click, and the two must stay in step.
-            QuoteField id = QuoteField.contribution;
+            QuoteField id = QuoteFields.contribution;
             if (this.security.Equals(Weldalio.Sdk.releated_securites.sz_cyb_market))
             {
-                id = QuoteField.cyb_contribution;
+                id = QuoteFields.cyb_contribution;
             }
             else if (this.security.Equals(Weldalio.Sdk.releated_securites.sz_small_market))
             {
-                id = QuoteField.zxb_contribution;
+                id = QuoteFields.zxb_contribution;
             }
 
             // Earlier requests are cancelled first so that a late reply from a previous page or
@@ -382,7 +383,7 @@ namespace Module.Charting
                 8,
                 valid_begin,
                 valid_end,
-                new List<QuoteField> { id, QuoteField.section_rise_percentage, QuoteField.section_volume }));
+                new List<QuoteField> { id, QuoteFields.section_rise_percentage, QuoteFields.section_volume }));
             
             // The reply fills rows by index from zero; rows past the last item keep their old
             // text, because nothing here clears them.
@@ -395,11 +396,11 @@ namespace Module.Charting
                 // positions always line up with the entries of new_securities.
                 foreach (dynamic i in reply.data)
                 {
-                    if (i.ContainsKey(QuoteField.full_code))
+                    if (i.ContainsKey(QuoteFields.full_code))
                     {
-                        dynamic code = i[QuoteField.full_code].ValueAs<string>();
+                        dynamic code = i[QuoteFields.full_code].ValueAs<string>();
                         new_securities.Add(Security.FromString((string)code));
-                        double zz = i.ContainsKey(QuoteField.section_rise_percentage) ? i[QuoteField.section_rise_percentage].ValueAs<double>() : Double.NaN;
+                        double zz = i.ContainsKey(QuoteFields.section_rise_percentage) ? i[QuoteFields.section_rise_percentage].ValueAs<double>() : Double.NaN;
                         // Rows beyond the eight pre-created ones are dropped; the table is never
                         // grown, so a reply longer than the page stops filling here.
                         if (index >= data_table.Rows.Count)
@@ -421,7 +422,7 @@ namespace Module.Charting
                         // percent sign, e.g. 1.234 becomes "1.23%".
                         row_1[1] = new CellData(Double.IsNaN(zz) ? "--" : zz.ToString("F2") + "%", color);
 
-                        double vv = i.ContainsKey(QuoteField.section_volume) ? i[QuoteField.section_volume].ValueAs<double>() : Double.NaN;
+                        double vv = i.ContainsKey(QuoteFields.section_volume) ? i[QuoteFields.section_volume].ValueAs<double>() : Double.NaN;
                         // A missing volume shows as "--"; otherwise the value is formatted with a
                         // factor of 100 passed to the converter.
                         string vv_string = Double.IsNaN(vv) ? "--" : Weldalio.Sdk.ModuleModel.FieldTextConverter.get_volume(vv, 100);
@@ -449,7 +450,7 @@ namespace Module.Charting
                 if (this.securities.Count > 0)
                 {
                     this.name_requestor = DataService.Current.Provider.SendRequest(new Weldalio.Sdk.Quotes.RealtimeRequestArgs(new_securities, new List<Field>{
-                        QuoteField.security_name,
+                        QuoteFields.security_name,
                     }));
                     this.name_requestor.DoneUI((_, data) =>
                     {
@@ -462,7 +463,7 @@ namespace Module.Charting
                             if (index >= 0)
                             {
                                 var row = data_table.Rows[index];
-                                string name = d.Value.ContainsKey(QuoteField.security_name) ? d.Value[QuoteField.security_name].ValueAs<string>() : String.Empty;
+                                string name = d.Value.ContainsKey(QuoteFields.security_name) ? d.Value[QuoteFields.security_name].ValueAs<string>() : String.Empty;
                                 row[0] = name;
                             }
                         }

@@ -15,6 +15,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.Charting
 {

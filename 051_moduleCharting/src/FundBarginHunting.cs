@@ -9,6 +9,7 @@ using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Misc;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -374,7 +375,7 @@ namespace Module.Charting
         /// Large-order buy and sell fields are requested here. Outstanding shares are read from the
         /// data only if they are present.
         /// </summary>
-        private readonly List<Field> request_fields = new List<Field> { QuoteField.ZDMR, QuoteField.ZDMC, QuoteField.BDMR, QuoteField.BDMC };
+        private readonly List<Field> request_fields = new List<Field> { QuoteFields.ZDMR, QuoteFields.ZDMC, QuoteFields.BDMR, QuoteFields.BDMC };
         /// <summary>
         /// Returns null because this pack's fields are requested through request_fields instead.
         /// </summary>
@@ -459,22 +460,22 @@ namespace Module.Charting
                     var ttmp = sorted_time[i];
                     if (dic.ContainsKey(ttmp))
                     {
-                        double tmp = dic[ttmp][QuoteField.close].ValueAs<double>();
+                        double tmp = dic[ttmp][QuoteFields.close].ValueAs<double>();
                         close.Add(tmp);
 
-                        double tmp2 = dic[ttmp][QuoteField.open].ValueAs<double>();
+                        double tmp2 = dic[ttmp][QuoteFields.open].ValueAs<double>();
                         open.Add(tmp2);
 
-                        double tmp3 = dic[ttmp][QuoteField.high].ValueAs<double>();
+                        double tmp3 = dic[ttmp][QuoteFields.high].ValueAs<double>();
                         high.Add(tmp3);
 
-                        double tmp4 = dic[ttmp][QuoteField.low].ValueAs<double>();
+                        double tmp4 = dic[ttmp][QuoteFields.low].ValueAs<double>();
                         low.Add(tmp4);
 
                         // A missing money-flow field counts as 0, so the flow columns stay the
                         // same length as the price columns.
                         FieldValue zdmrValue;
-                        if (dic[ttmp].TryGetValue(QuoteField.ZDMR, out zdmrValue))
+                        if (dic[ttmp].TryGetValue(QuoteFields.ZDMR, out zdmrValue))
                         {
                             double value = zdmrValue.ValueAs<double>();
                             value = filterDoubleType(value);
@@ -485,7 +486,7 @@ namespace Module.Charting
                             zdmr.Add(0);
                         }
                         FieldValue bdmrValue;
-                        if (dic[ttmp].TryGetValue(QuoteField.BDMR, out bdmrValue))
+                        if (dic[ttmp].TryGetValue(QuoteFields.BDMR, out bdmrValue))
                         {
                             double value = bdmrValue.ValueAs<double>();
                             value = filterDoubleType(value);
@@ -496,7 +497,7 @@ namespace Module.Charting
                             bdmr.Add(0);
                         }
                         FieldValue zdmcValue;
-                        if (dic[ttmp].TryGetValue(QuoteField.ZDMC, out zdmcValue))
+                        if (dic[ttmp].TryGetValue(QuoteFields.ZDMC, out zdmcValue))
                         {
 
                             double value = zdmcValue.ValueAs<double>();
@@ -508,7 +509,7 @@ namespace Module.Charting
                             zdmc.Add(0);
                         }
                         FieldValue bdmcValue;
-                        if (dic[ttmp].TryGetValue(QuoteField.BDMC, out bdmcValue))
+                        if (dic[ttmp].TryGetValue(QuoteFields.BDMC, out bdmcValue))
                         {
                             double value = bdmcValue.ValueAs<double>();
                             value = filterDoubleType(value);
@@ -521,7 +522,7 @@ namespace Module.Charting
                         FieldValue outstanding_sharesValue;
                         // A missing outstanding-share value gives 0, and then GetDDJL divides by
                         // zero.
-                        if (dic[ttmp].TryGetValue(QuoteField.DQLTG, out outstanding_sharesValue))
+                        if (dic[ttmp].TryGetValue(QuoteFields.DQLTG, out outstanding_sharesValue))
                         {
                             double value = outstanding_sharesValue.ValueAs<double>();
                             value = filterDoubleType(value);

@@ -8,6 +8,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media.Animation;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
+using Weldalio.Core;
 
 namespace Module.Charting
 {

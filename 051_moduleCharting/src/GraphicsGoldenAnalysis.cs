@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Weldalio.Sdk;
 using System.Collections.Generic;
 using Weldalio.Sdk.Quotes;
+using Weldalio.Core;
 
 namespace Module.Charting {
     // Golden line (fibonacci) line object

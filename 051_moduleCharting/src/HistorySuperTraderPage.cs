@@ -49,18 +49,18 @@ namespace Module.Charting
 
         private List<Field> DefaultRealTimeFields = new List<Field>
         {
-            QuoteField.latest,
-            QuoteField.open ,
-            QuoteField.rise_amount ,
-            QuoteField.high ,
-            QuoteField.rise_percentage ,
-            QuoteField.low ,
-            QuoteField.amplitude ,
-            QuoteField.average_price ,
-            QuoteField.latest_transaction_volume ,
-            QuoteField.price_to_earning_ratio ,
-            QuoteField.transaction_volume ,
-            QuoteField.turnover_rate ,
+            QuoteFields.latest,
+            QuoteFields.open ,
+            QuoteFields.rise_amount ,
+            QuoteFields.high ,
+            QuoteFields.rise_percentage ,
+            QuoteFields.low ,
+            QuoteFields.amplitude ,
+            QuoteFields.average_price ,
+            QuoteFields.latest_transaction_volume ,
+            QuoteFields.price_to_earning_ratio ,
+            QuoteFields.transaction_volume ,
+            QuoteFields.turnover_rate ,
         };
 
         public Grid tape_grid = new Grid

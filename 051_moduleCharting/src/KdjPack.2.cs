@@ -12,6 +12,7 @@ using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Controls;
+using Weldalio.Core;
 namespace Module.Charting
 {
     class position_item_data
@@ -23,8 +24,8 @@ namespace Module.Charting
 
         private readonly List<Weldalio.Sdk.Field> pre_request_fields = new List<Weldalio.Sdk.Field>
             {
-                QuoteField.prev_close,
-                QuoteField.transaction_volume,
+                QuoteFields.prev_close,
+                QuoteFields.transaction_volume,
             };
         public override List<Field> get_pre_request_fields()
         {
@@ -32,7 +33,7 @@ namespace Module.Charting
         }
         private readonly List<Weldalio.Sdk.Field> request_fields = new List<Weldalio.Sdk.Field>
             {
-                QuoteField.average_price,
+                QuoteFields.average_price,
 
             };
         public override List<Field> get_request_fields()
@@ -41,7 +42,7 @@ namespace Module.Charting
         }
         private readonly List<Field> subscription_fields = new List<Field>
             {
-                 QuoteField.latest,
+                 QuoteFields.latest,
             };
 
         private string format_string = "F3";
@@ -211,15 +212,15 @@ namespace Module.Charting
                         // The indexer throws if prev_close, high or low is absent from a non-empty
                         // cache. A NaN prev_close only resets the y range, and the rest of the
                         // setup still runs.
-                        var prev_close = group_pre_values[QuoteField.prev_close].ValueAs<double>();
+                        var prev_close = group_pre_values[QuoteFields.prev_close].ValueAs<double>();
                         if (double.IsNaN(prev_close))
                         {
                             this.parent_canvas.axis_y.set_single_range(double.NaN, double.NaN);
                             this.parent_canvas.axes.replot();
                         }
 
-                        var high = group_pre_values[QuoteField.high].ValueAs<double>();
-                        var low = group_pre_values[QuoteField.low].ValueAs<double>();
+                        var high = group_pre_values[QuoteFields.high].ValueAs<double>();
+                        var low = group_pre_values[QuoteFields.low].ValueAs<double>();
                         parent_canvas.axis_x.show_last = true;
                         this.parent_canvas.axes.x_ratios = Misc.average_layout(4U);
                         if (this._security.market.IsOneOfForeign)
@@ -294,7 +295,7 @@ namespace Module.Charting
                     {
                         // The latest price of each point is the input to MACD. The points are
                         // taken in reply order, which becomes the time order of the arrays.
-                        var last_real_time = i.field_values[QuoteField.latest].ValueAs<double>();
+                        var last_real_time = i.field_values[QuoteFields.latest].ValueAs<double>();
 
                         diff_data.points.Add(new polyline_point(0, i.date_time));
                         dea_data.points.Add(new polyline_point(0, i.date_time));

@@ -7,6 +7,7 @@ using System.Windows;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -68,14 +69,14 @@ namespace Module.Charting
 
         SortedDictionary<DateTime, kdj_item_data> kdj_dic = new SortedDictionary<DateTime, kdj_item_data>();
         #region 初始化数据
-        readonly List<Field> pre_request_fields = new List<Field> { QuoteField.prev_close };
+        readonly List<Field> pre_request_fields = new List<Field> { QuoteFields.prev_close };
         readonly List<Field> request_fields = new List<Field> { };
         /// <summary>
         /// These are inclusive bounds per parameter: the calculation period is 1-100 and each
         /// smoothing period is 2-40.
         /// </summary>
         List<KeyValuePair<int, int>> list_min_max = new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(2, 40), new KeyValuePair<int, int>(2, 40) };
-        readonly List<Field> subscription_fields = new List<Field> { QuoteField.latest };
+        readonly List<Field> subscription_fields = new List<Field> { QuoteFields.latest };
         #endregion
 
 
@@ -146,7 +147,7 @@ namespace Module.Charting
                 {
                     // When the previous close is NaN, the y range is cleared so that the axes show
                     // no scale.
-                    if (double.IsNaN(dic_pre_cache[QuoteField.prev_close].ValueAs<double>()))
+                    if (double.IsNaN(dic_pre_cache[QuoteFields.prev_close].ValueAs<double>()))
                     {
                         parent_canvas.axis_y.set_single_range(double.NaN, double.NaN);
                         parent_canvas.axes.replot();

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -84,7 +85,7 @@ namespace Module.Charting
         /// True only for a Shanghai or Shenzhen A-share whose code begins with 'N'. A bad security
         /// or an empty code returns false before code[0] is read.
         /// </summary>
-        public static Boolean IsNewStock(String code, Weldalio.Sdk.Security security)
+        public static Boolean IsNewStock(String code, Weldalio.Core.Security security)
         {
             if (security.IsBad || String.IsNullOrEmpty(code))
             {

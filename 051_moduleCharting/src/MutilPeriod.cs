@@ -9,6 +9,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Internals;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Core;
 namespace Module.Charting
 {
     //组合多周期图

@@ -12,6 +12,7 @@ using Weldalio.Sdk.ModuleModel;
 using Point = System.Windows.Point;
 using Size = System.Windows.Size;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 
 namespace Module.Charting

@@ -6,6 +6,7 @@ using Weldalio.Sdk;
 using System.Windows.Media;
 using Weldalio.Sdk.Quotes;
 using System.Windows.Input;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -158,7 +159,7 @@ namespace Module.Charting
 
                 foreach (TrendReplyDataItem i in cache.data)
                 {
-                    double pos = i.field_values[QuoteField.position].ValueAs<double>();
+                    double pos = i.field_values[QuoteFields.position].ValueAs<double>();
                     // Points are first added with value 0 and filled in by the loop below, which
                     // keeps points and values at the same index.
                     line_data.points.Add(new polyline_point(0, i.date_time));

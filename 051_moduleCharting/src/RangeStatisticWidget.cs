@@ -114,7 +114,7 @@ namespace Module.Charting
                     long.TryParse(this.get_end_time_by_period(index_trend_data.start_timer, Periods.one_min), out start_timer);
                     long.TryParse(this.get_end_time_by_period(index_trend_data.end_timer, Periods.one_min), out end_timer);
                     // The sort flag is "D" when the index rose in the range and "A" otherwise.
-                    widget.set_param(index_trend_data.code, QuoteField.section_rise_percentage, index_trend_data.rise_amount > 0 ? "D" : "A", start_timer, end_timer);
+                    widget.set_param(index_trend_data.code, QuoteFields.section_rise_percentage, index_trend_data.rise_amount > 0 ? "D" : "A", start_timer, end_timer);
                     widget.do_request_security_and_fill_grid();
                     main_grid.Children.Add(widget);
                     Grid.SetRow(widget, 5);
@@ -189,8 +189,8 @@ namespace Module.Charting
                     // The first and last candle closes serve as the range's start and end market
                     // prices. Any conversion failure leaves them NaN, so the cell shows "--"
                     // instead of throwing.
-                    start_price = candle_data.data[0][QuoteField.close].ValueAs<double>();
-                    end_price = candle_data.data[candle_data.data.Count - 1][QuoteField.close].ValueAs<double>();
+                    start_price = candle_data.data[0][QuoteFields.close].ValueAs<double>();
+                    end_price = candle_data.data[candle_data.data.Count - 1][QuoteFields.close].ValueAs<double>();
                 }
                 catch 
                 { 
@@ -215,8 +215,8 @@ namespace Module.Charting
             {
                 try
                 {
-                    start_price = candle_data.data[0][QuoteField.close].ValueAs<double>();
-                    end_price = candle_data.data[candle_data.data.Count - 1][QuoteField.close].ValueAs<double>();
+                    start_price = candle_data.data[0][QuoteFields.close].ValueAs<double>();
+                    end_price = candle_data.data[candle_data.data.Count - 1][QuoteFields.close].ValueAs<double>();
                 }
                 catch
                 { 
@@ -271,7 +271,7 @@ namespace Module.Charting
             foreach(var kv in (real_data as RealtimeReplyData).data)
             {
                 FieldValue outstanding_shares;
-                if (kv.Value.TryGetValue(QuoteField.outstanding_shares, out outstanding_shares) && !outstanding_shares.IsBad && cache != null)
+                if (kv.Value.TryGetValue(QuoteFields.outstanding_shares, out outstanding_shares) && !outstanding_shares.IsBad && cache != null)
                 {
                     // Turnover is the range volume as a percentage of outstanding shares. For
                     // example, a volume of 2,000,000 against 100,000,000 outstanding shares gives
@@ -333,7 +333,7 @@ namespace Module.Charting
                 candle_industry_data_requestor = DataService.Current.Provider.SendRequest(args);
                 candle_industry_data_requestor.DoneUI(handle_candle_industry_data_requestor);
             }
-            RealtimeRequestArgs args1 = new RealtimeRequestArgs(stock_candle_data.code, new List<Field> { QuoteField.latest, QuoteField.outstanding_shares });
+            RealtimeRequestArgs args1 = new RealtimeRequestArgs(stock_candle_data.code, new List<Field> { QuoteFields.latest, QuoteFields.outstanding_shares });
             //clear 区间统计stats
             if (this.data_requestor != null)
             {
@@ -392,7 +392,7 @@ namespace Module.Charting
             {
                 is_hs_security = true;
             }
-            RealtimeRequestArgs args1 = new RealtimeRequestArgs(stock_trend_data.code, new List<Field> { QuoteField.latest, QuoteField.outstanding_shares });
+            RealtimeRequestArgs args1 = new RealtimeRequestArgs(stock_trend_data.code, new List<Field> { QuoteFields.latest, QuoteFields.outstanding_shares });
             //clear 区间统计stats
             if (this.data_requestor != null)
             {
@@ -413,7 +413,7 @@ namespace Module.Charting
                 foreach (var kv in (real_data as RealtimeReplyData).data)
                 {
                     FieldValue outstanding_shares;
-                    if (kv.Value.TryGetValue(QuoteField.outstanding_shares, out outstanding_shares) && !outstanding_shares.IsBad && cache != null)
+                    if (kv.Value.TryGetValue(QuoteFields.outstanding_shares, out outstanding_shares) && !outstanding_shares.IsBad && cache != null)
                     {
                         // This uses the same turnover formula as the candle handler. cache may
                         // already belong to a later selection if set_data ran again before this
@@ -453,7 +453,7 @@ namespace Module.Charting
             if (is_hs_security)
             {
                 this.fenshi_data_requestor = DataService.Current.Provider.SendRequest(
-                 new TrendRequestArgs(stock_trend_data.code.releated_market_security, "0", new Field[] { QuoteField.latest }));
+                 new TrendRequestArgs(stock_trend_data.code.releated_market_security, "0", new Field[] { QuoteFields.latest }));
                 this.fenshi_data_requestor.DoneUI((Requestor a, ReplyData trend_data) =>
                 {
                     DateTime start_date_time = stock_trend_data.start_timer;
@@ -466,13 +466,13 @@ namespace Module.Charting
                     {
                         if (item.date_time.Equals(start_date_time))
                         {
-                            if (item.field_values.ContainsKey(QuoteField.latest))
-                                a1_start_price = item.field_values[QuoteField.latest].ValueAs<double>();
+                            if (item.field_values.ContainsKey(QuoteFields.latest))
+                                a1_start_price = item.field_values[QuoteFields.latest].ValueAs<double>();
                         }
                         if (item.date_time.Equals(end_date_time))
                         {
-                            if (item.field_values.ContainsKey(QuoteField.latest))
-                                a1_end_price = item.field_values[QuoteField.latest].ValueAs<double>();
+                            if (item.field_values.ContainsKey(QuoteFields.latest))
+                                a1_end_price = item.field_values[QuoteFields.latest].ValueAs<double>();
                         }
                     }
                     double stock_related_market_rate = double.NaN;
@@ -502,7 +502,7 @@ namespace Module.Charting
                             // fenshi_industry_rate_data_requestor field stays null. A later
                             // set_data call cannot cancel this request.
                             Requestor fenshi_industry_rate_data_requestor = DataService.Current.Provider.SendRequest(
-                            new TrendRequestArgs(related_industry, "0", new Field[] { QuoteField.latest }));
+                            new TrendRequestArgs(related_industry, "0", new Field[] { QuoteFields.latest }));
                             fenshi_industry_rate_data_requestor.DoneUI((Requestor _2, ReplyData trend_data2) =>
                             {
                                 DateTime start_date_time = stock_trend_data.start_timer;
@@ -513,13 +513,13 @@ namespace Module.Charting
                                 {
                                     if (item.date_time.Equals(start_date_time))
                                     {
-                                        if (item.field_values.ContainsKey(QuoteField.latest))
-                                            a1_start_price = item.field_values[QuoteField.latest].ValueAs<double>();
+                                        if (item.field_values.ContainsKey(QuoteFields.latest))
+                                            a1_start_price = item.field_values[QuoteFields.latest].ValueAs<double>();
                                     }
                                     if (item.date_time.Equals(end_date_time))
                                     {
-                                        if (item.field_values.ContainsKey(QuoteField.latest))
-                                            a1_end_price = item.field_values[QuoteField.latest].ValueAs<double>();
+                                        if (item.field_values.ContainsKey(QuoteFields.latest))
+                                            a1_end_price = item.field_values[QuoteFields.latest].ValueAs<double>();
                                     }
                                 }
                                 double stock_industry_rate = double.NaN;
@@ -535,23 +535,23 @@ namespace Module.Charting
                         }
                     }
                 });
-                QuoteField id = QuoteField.contribution;
+                QuoteField id = QuoteFields.contribution;
                 Security request_code = stock_trend_data.code.releated_market_security;
                 // The contribution field depends on the related market. The default applies unless
                 // the market is the ChiNext or SME board.
                 if (request_code.Equals(releated_securites.sz_cyb_market))
                 {
-                    id = QuoteField.cyb_contribution;
+                    id = QuoteFields.cyb_contribution;
                 }
                 else if (request_code.Equals(releated_securites.sz_small_market))
                 {
-                    id = QuoteField.zxb_contribution;
+                    id = QuoteFields.zxb_contribution;
                 }
                 long start_timer, end_timer;
                 long.TryParse(this.get_end_time_by_period(stock_trend_data.start_timer, Periods.one_min), out start_timer);
                 long.TryParse(this.get_end_time_by_period(stock_trend_data.end_timer, Periods.one_min), out end_timer);
-                contribution_requestor = DataService.Current.Provider.SendRequest(new ContributionRequestArgs(stock_trend_data.code.releated_market_security, (int)(ushort)QuoteField.cyb_contribution.id, "A", 0, 0, start_timer, end_timer,
-                new List<QuoteField> { id, QuoteField.rise_percentage, QuoteField.security_name, QuoteField.transaction_volume, QuoteField.industry }));
+                contribution_requestor = DataService.Current.Provider.SendRequest(new ContributionRequestArgs(stock_trend_data.code.releated_market_security, (int)(ushort)QuoteFields.cyb_contribution.id, "A", 0, 0, start_timer, end_timer,
+                new List<QuoteField> { id, QuoteFields.rise_percentage, QuoteFields.security_name, QuoteFields.transaction_volume, QuoteFields.industry }));
                 contribution_requestor.DoneUI((Requestor req, ReplyData trend_data) =>
                 {
                     DateTime datetime = DateTime.Now;

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Weldalio.Sdk;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -19,7 +20,7 @@ namespace Module.Charting
         /// </summary>
         private readonly List<Field> pre_request_fields = new List<Field>()
         {
-            QuoteField.prev_close,
+            QuoteFields.prev_close,
         };
 
         public override List<int> get_default_param()
@@ -57,7 +58,7 @@ namespace Module.Charting
         /// </summary>
         private readonly List<Field> subscription_fields = new List<Field>()
         {
-            QuoteField.latest,
+            QuoteFields.latest,
         };
 
         public override List<KeyValuePair<int, int>> get_list_min_max()
@@ -175,7 +176,7 @@ namespace Module.Charting
                 {
                     // A NaN previous close clears the vertical range to NaN. The axis setup below
                     // still runs, so the layout is ready when valid data arrives.
-                    if (double.IsNaN(dic[QuoteField.prev_close].ValueAs<double>()))
+                    if (double.IsNaN(dic[QuoteFields.prev_close].ValueAs<double>()))
                     {
                         parent_canvas.axis_y.set_single_range(double.NaN, double.NaN);
                         parent_canvas.axes.replot();
@@ -234,7 +235,7 @@ namespace Module.Charting
                 List<double> cp_list = new List<double>();
                 foreach (var item in data.data)
                 {
-                    var cp = item.field_values[QuoteField.latest].ValueAs<double>();
+                    var cp = item.field_values[QuoteFields.latest].ValueAs<double>();
                     rsi1_series_data.points.Add(new polyline_point(0, item.date_time));
                     rsi2_series_data.points.Add(new polyline_point(0, item.date_time));
                     rsi3_series_data.points.Add(new polyline_point(0, item.date_time));

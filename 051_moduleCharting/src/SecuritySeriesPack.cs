@@ -18,6 +18,7 @@ using System.Runtime.InteropServices;
 using Weldalio.Sdk.Internals;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.Charting
 {

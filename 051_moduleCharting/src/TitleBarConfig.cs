@@ -545,20 +545,20 @@ namespace Module.Charting
     public static class TitleConfigStyle
     {
         public static List<FieldConfig> normal_trend = new List<FieldConfig> { 
-            new FieldConfig(QuoteField.security_name,"", "Brush.SecurityName",true),
-            new FieldConfig(QuoteField.full_code,"", "Brush.SecurityName",true),
-            new FieldConfig(QuoteField.latest,"最新","Brush.TrendLine",true), 
-            new FieldConfig(QuoteField.average_price,"均价","Data.ave_line",true)
+            new FieldConfig(QuoteFields.security_name,"", "Brush.SecurityName",true),
+            new FieldConfig(QuoteFields.full_code,"", "Brush.SecurityName",true),
+            new FieldConfig(QuoteFields.latest,"最新","Brush.TrendLine",true), 
+            new FieldConfig(QuoteFields.average_price,"均价","Data.ave_line",true)
             };
         /// <summary>
         /// The overlay entries come in groups of three (name, latest, rise_percentage) with a
         /// shared OverLap brush. ApplyOverLapData depends on this order.
         /// </summary>
         public static List<FieldConfig> main_trend = new List<FieldConfig> { 
-            new FieldConfig(QuoteField.security_name,"", "Brush.SecurityName",true),
-            new FieldConfig(QuoteField.full_code,"", "Brush.SecurityName",true),
-            new FieldConfig(QuoteField.latest,"最新", "Brush.TrendLine",true), 
-            new FieldConfig(QuoteField.average_price,"均价", "Data.ave_line",true), 
+            new FieldConfig(QuoteFields.security_name,"", "Brush.SecurityName",true),
+            new FieldConfig(QuoteFields.full_code,"", "Brush.SecurityName",true),
+            new FieldConfig(QuoteFields.latest,"最新", "Brush.TrendLine",true), 
+            new FieldConfig(QuoteFields.average_price,"均价", "Data.ave_line",true), 
            new FieldConfig("name0",string.Empty,"Brush.OverLap.1",true), 
             new FieldConfig("latest0",string.Empty,"Brush.OverLap.1",true), 
             new FieldConfig("rise_percentage0",string.Empty,"Brush.OverLap.1",true), 
@@ -571,17 +571,17 @@ namespace Module.Charting
         
         };
         public static List<FieldConfig> mulit_trend = new List<FieldConfig> { 
-            new FieldConfig(QuoteField.zero,"", "Brush.Text",true),
-            new FieldConfig(QuoteField.security_name,"", "Brush.SecurityName",true),
-            new FieldConfig(QuoteField.latest,"","",true), 
-            new FieldConfig(QuoteField.rise_percentage,"", "",true),
-            new FieldConfig(QuoteField.transaction_volume,"","",true)};
+            new FieldConfig(QuoteFields.zero,"", "Brush.Text",true),
+            new FieldConfig(QuoteFields.security_name,"", "Brush.SecurityName",true),
+            new FieldConfig(QuoteFields.latest,"","",true), 
+            new FieldConfig(QuoteFields.rise_percentage,"", "",true),
+            new FieldConfig(QuoteFields.transaction_volume,"","",true)};
         public static List<FieldConfig> mulit_canlde = new List<FieldConfig> { 
-            new FieldConfig(QuoteField.zero,"", "Brush.Text",true),
-            new FieldConfig(QuoteField.security_name,"", "Brush.SecurityName",true),
-            new FieldConfig(QuoteField.close,"","",true), 
-            new FieldConfig(QuoteField.rise_percentage,"", "",true),
-            new FieldConfig(QuoteField.transaction_volume,"","",true)};
+            new FieldConfig(QuoteFields.zero,"", "Brush.Text",true),
+            new FieldConfig(QuoteFields.security_name,"", "Brush.SecurityName",true),
+            new FieldConfig(QuoteFields.close,"","",true), 
+            new FieldConfig(QuoteFields.rise_percentage,"", "",true),
+            new FieldConfig(QuoteFields.transaction_volume,"","",true)};
         /// <summary>
         /// Blank configs: labels are sized by the no-index replies, which append text by position.
         /// </summary>

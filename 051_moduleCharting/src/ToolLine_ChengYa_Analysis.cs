@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
+using Weldalio.Core;
 
 namespace Module.Charting
 {

@@ -4,6 +4,7 @@ using System.Windows.Input;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
 using System.Collections.Generic;
+using Weldalio.Core;
 
 namespace Module.Charting
 {

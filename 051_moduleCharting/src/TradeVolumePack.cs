@@ -49,9 +49,9 @@ namespace Module.Charting
             }
         }
 
-        private readonly List<Field> pre_request_fields = new List<Field> { QuoteField.transaction_volume };
-        private readonly List<Field> request_fields = new List<Field> { QuoteField.transaction_volume };
-        private readonly List<Field> subscription_fields = new List<Field> { QuoteField.transaction_volume };
+        private readonly List<Field> pre_request_fields = new List<Field> { QuoteFields.transaction_volume };
+        private readonly List<Field> request_fields = new List<Field> { QuoteFields.transaction_volume };
+        private readonly List<Field> subscription_fields = new List<Field> { QuoteFields.transaction_volume };
         private column_series volume_series = new column_series();
         private column_series_data volume_series_data = new column_series_data();
 
@@ -119,7 +119,7 @@ namespace Module.Charting
                     var pre_replied_unique_data = pre_request;
                     // Indexing throws if the cached pre-reply lacks transaction_volume. Only a
                     // non-empty cache gets this far.
-                    parent_canvas.axis_y.set_single_range(0, pre_replied_unique_data[QuoteField.transaction_volume].ValueAs<double>());
+                    parent_canvas.axis_y.set_single_range(0, pre_replied_unique_data[QuoteFields.transaction_volume].ValueAs<double>());
                     cal_y_axis_count();
                     parent_canvas.axis_y.format_string = "F0";
                     if (!_security.IsBad)
@@ -185,8 +185,8 @@ namespace Module.Charting
                 {
                     // Each point's height is the latest per-minute volume, not the cumulative
                     // transaction_volume used for the pre-request range.
-                    double volume = pair.Item2[QuoteField.latest_transaction_volume].ValueAs<double>();
-                    double latest = pair.Item2[QuoteField.latest].ValueAs<double>();
+                    double volume = pair.Item2[QuoteFields.latest_transaction_volume].ValueAs<double>();
+                    double latest = pair.Item2[QuoteFields.latest].ValueAs<double>();
                     // NaN or negative volumes draw as zero-height columns, which keeps the y range
                     // starting at 0.
                     if (Double.IsNaN(volume) || volume < 0)

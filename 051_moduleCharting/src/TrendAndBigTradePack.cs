@@ -10,9 +10,9 @@ using System.Windows;
 namespace Module.Charting {
     public class TrendAndBigTradePack : TrendBasePack {
 
-        private readonly List<Field> pre_request_fields = new List<Field> { QuoteField.prev_close, QuoteField.transaction_volume };
-        private readonly List<Field> request_fields = new List<Field> { QuoteField.average_price };
-        private readonly List<Field> subscription_fields = new List<Field> { QuoteField.latest };
+        private readonly List<Field> pre_request_fields = new List<Field> { QuoteFields.prev_close, QuoteFields.transaction_volume };
+        private readonly List<Field> request_fields = new List<Field> { QuoteFields.average_price };
+        private readonly List<Field> subscription_fields = new List<Field> { QuoteFields.latest };
         private string format_string = "F3";
         /// <summary>
         /// The ranges are in the same order as get_default_param (12, 26, 9) and
@@ -140,15 +140,15 @@ namespace Module.Charting {
                 if (dictionary != null && dictionary.Count > 0) {
                     Dictionary<Field, FieldValue> new_field_values = dictionary;
 
-                    double prev_close = new_field_values[QuoteField.prev_close].ValueAs<double>();   // 取得昨日收盘价
+                    double prev_close = new_field_values[QuoteFields.prev_close].ValueAs<double>();   // 取得昨日收盘价
                     // A missing previous close clears the y range, but the method goes on to set
                     // up the axes.
                     if (double.IsNaN(prev_close)) {
                         parent_canvas.axis_y.set_single_range(double.NaN, double.NaN);
                         parent_canvas.axes.replot();
                     }
-                    double upper_limit = new_field_values[QuoteField.high].ValueAs<double>();
-                    double lower_limit = new_field_values[QuoteField.low].ValueAs<double>();
+                    double upper_limit = new_field_values[QuoteFields.high].ValueAs<double>();
+                    double lower_limit = new_field_values[QuoteFields.low].ValueAs<double>();
 
                     parent_canvas.axis_x.show_last = true;
                     parent_canvas.axes.x_ratios = Misc.average_layout(4);
@@ -205,7 +205,7 @@ namespace Module.Charting {
                     // 由主序列（分时或走势）的request回复数据初始化数据缓存池
                     List<double> price_list = new List<double>();
                     foreach (var item in cache_dic.data) {
-                        double price = item.field_values[QuoteField.latest].ValueAs<double>();
+                        double price = item.field_values[QuoteFields.latest].ValueAs<double>();
                         // The points start at 0 and are filled after the formula runs. They are in
                         // the same order as cache_dic.data, so index i matches out_*[i].
                         top_data.points.Add(new polyline_point(0, item.date_time));

@@ -12,32 +12,32 @@ namespace Module.Charting
     {
         public Requestor get_requestor(string mulity_trend_date)
         {
-            List<Field> field_array = new List<Field> { QuoteField.transaction_amount };
+            List<Field> field_array = new List<Field> { QuoteFields.transaction_amount };
             if (this._security.market.IsOneOf(new Market[] { Markets.ShanghaiIndex, Markets.ShenzhenIndex }))
             {
-                field_array.Add(QuoteField.lead_index);
+                field_array.Add(QuoteFields.lead_index);
             }
             if (this.need_hlz)
             {
                 if (this._security.market.IsOneOf(new Market[] { Markets.ShanghaiIndex, Markets.ShenzhenIndex }))
                 {
-                    field_array.Add(QuoteField.rise_trend);
+                    field_array.Add(QuoteFields.rise_trend);
                 }
             }
             if (this._security.market.IsOneofBonds)
             {
-                field_array.Add(QuoteField.index_futures_average);
+                field_array.Add(QuoteFields.index_futures_average);
             }
             if (this._security.market.IsFutureOrSpot)
             {
-                field_array.Add(QuoteField.position);
-                field_array.Add(QuoteField.position_increase);
-                field_array.Add(QuoteField.index_futures_average);
+                field_array.Add(QuoteFields.position);
+                field_array.Add(QuoteFields.position_increase);
+                field_array.Add(QuoteFields.index_futures_average);
             }
             if (this._security.market.IsSpot)
             {
-                field_array.Add(QuoteField.bid_count);
-                field_array.Add(QuoteField.ask_count);
+                field_array.Add(QuoteFields.bid_count);
+                field_array.Add(QuoteFields.ask_count);
             }
             HashSet<Field> set = new HashSet<Field>();
             // Outside a group, or when this pack is not the group's main series, the request is
@@ -87,13 +87,13 @@ namespace Module.Charting
             }
             // Previous close and previous settlement are always removed from the merged request,
             // even when another pack asked for them.
-            if (set.Contains(QuoteField.prev_close))
+            if (set.Contains(QuoteFields.prev_close))
             {
-                set.Remove(QuoteField.prev_close);
+                set.Remove(QuoteFields.prev_close);
             }
-            if (set.Contains(QuoteField.pre_settlement))
+            if (set.Contains(QuoteFields.pre_settlement))
             {
-                set.Remove(QuoteField.pre_settlement);
+                set.Remove(QuoteFields.pre_settlement);
             }
             TrendRequestArgs args1 = new TrendRequestArgs(this._security, mulity_trend_date, set);
             return DataService.Current.Provider.SendRequest(args1);
@@ -182,44 +182,44 @@ namespace Module.Charting
 
         public Requestor bid_request()
         {
-            AuctionRequestArgs request_args = new AuctionRequestArgs(this._security, new Field[] { QuoteField.latest, QuoteField.transaction_amount, QuoteField.bid_count_2, QuoteField.ask_count_2 });
+            AuctionRequestArgs request_args = new AuctionRequestArgs(this._security, new Field[] { QuoteFields.latest, QuoteFields.transaction_amount, QuoteFields.bid_count_2, QuoteFields.ask_count_2 });
             return DataService.Current.Provider.SendRequest(request_args);
         }
 
         public Subscriptor bid_subscribe()
         {
-            AuctionSubscriptionArgs subscription_args = new AuctionSubscriptionArgs("TrendAndMaPack.bid", this._security, new Field[] { QuoteField.latest, QuoteField.transaction_volume, QuoteField.transaction_amount, QuoteField.high, QuoteField.low, QuoteField.bid_count_2, QuoteField.ask_count_2, QuoteField.lead_index, QuoteField.date_time, QuoteField.latest_transaction_volume });
+            AuctionSubscriptionArgs subscription_args = new AuctionSubscriptionArgs("TrendAndMaPack.bid", this._security, new Field[] { QuoteFields.latest, QuoteFields.transaction_volume, QuoteFields.transaction_amount, QuoteFields.high, QuoteFields.low, QuoteFields.bid_count_2, QuoteFields.ask_count_2, QuoteFields.lead_index, QuoteFields.date_time, QuoteFields.latest_transaction_volume });
             return DataService.Current.Provider.SendSubscription(subscription_args);
         }
 
         public override Requestor request()
         {
-            List<Field> requestion_field_list = new List<Field> { QuoteField.transaction_amount };
+            List<Field> requestion_field_list = new List<Field> { QuoteFields.transaction_amount };
             if (this._security.market.IsOneOf(new Market[] { Markets.ShanghaiIndex, Markets.ShenzhenIndex }))
             {
-                requestion_field_list.Add(QuoteField.lead_index);
+                requestion_field_list.Add(QuoteFields.lead_index);
             }
             if (this.need_hlz)
             {
                 if (this._security.market.IsOneOf(new Market[] { Markets.ShanghaiIndex, Markets.ShenzhenIndex }))
                 {
-                    requestion_field_list.Add(QuoteField.rise_trend);
+                    requestion_field_list.Add(QuoteFields.rise_trend);
                 }
             }
             if (this._security.market.IsOneofBonds)
             {
-                requestion_field_list.Add(QuoteField.index_futures_average);
+                requestion_field_list.Add(QuoteFields.index_futures_average);
             }
             if (this._security.market.IsFutureOrSpot)
             {
-                requestion_field_list.Add(QuoteField.position);
-                requestion_field_list.Add(QuoteField.position_increase);
-                requestion_field_list.Add(QuoteField.index_futures_average);
+                requestion_field_list.Add(QuoteFields.position);
+                requestion_field_list.Add(QuoteFields.position_increase);
+                requestion_field_list.Add(QuoteFields.index_futures_average);
             }
             if (_security.market.IsSpot)
             {
-                requestion_field_list.Add(QuoteField.bid_count);
-                requestion_field_list.Add(QuoteField.ask_count);
+                requestion_field_list.Add(QuoteFields.bid_count);
+                requestion_field_list.Add(QuoteFields.ask_count);
             }
 
             // A history trend always sends the full field list, with no group merging and no
@@ -283,13 +283,13 @@ namespace Module.Charting
                 }
             }
 
-            if (set.Contains(QuoteField.prev_close))
+            if (set.Contains(QuoteFields.prev_close))
             {
-                set.Remove(QuoteField.prev_close);
+                set.Remove(QuoteFields.prev_close);
             }
-            if (set.Contains(QuoteField.pre_settlement))
+            if (set.Contains(QuoteFields.pre_settlement))
             {
-                set.Remove(QuoteField.pre_settlement);
+                set.Remove(QuoteFields.pre_settlement);
             }
             if ((this.mulity_day_trend_count > 1) && this.is_in_quotation_page)
             {
@@ -466,7 +466,7 @@ namespace Module.Charting
                 this.bid_max = double.MinValue;
                 foreach (AuctionReplyDataItem item in data.data)
                 {
-                    double d = item.field_values[QuoteField.latest].ValueAs<double>();
+                    double d = item.field_values[QuoteFields.latest].ValueAs<double>();
                     if (double.IsNaN(d))
                     {
                         // A missing auction price is drawn at the base value, so it adds no
@@ -582,23 +582,23 @@ namespace Module.Charting
                     summary_value p_volume = this.make_summary_value("transaction_volume", float_dic[point.date_time].transaction_volume / this._security.profile.volume_unit);
                     summary_value latest = new summary_value(x, p_rise_range_value.foreground_resource_key, SeriesMark.none, "", "", false);
                     TitleBarDataNotifyEventArgs eventArgs_5rzf = new TitleBarDataNotifyEventArgs();
-                    eventArgs_5rzf.FieldDataDic.Add(QuoteField.zero, new FieldValue("分时"));
-                    eventArgs_5rzf.FieldDataDic.Add(QuoteField.security_name, new FieldValue(new summary_value(null, selfStockBrushColorKey, SeriesMark.none, "", "", false)));
-                    eventArgs_5rzf.FieldDataDic.Add(QuoteField.latest, new FieldValue(latest));
-                    eventArgs_5rzf.FieldDataDic.Add(QuoteField.rise_percentage, new FieldValue(p_rise_range_value));
-                    eventArgs_5rzf.FieldDataDic.Add(QuoteField.transaction_volume, new FieldValue(p_volume));
+                    eventArgs_5rzf.FieldDataDic.Add(QuoteFields.zero, new FieldValue("分时"));
+                    eventArgs_5rzf.FieldDataDic.Add(QuoteFields.security_name, new FieldValue(new summary_value(null, selfStockBrushColorKey, SeriesMark.none, "", "", false)));
+                    eventArgs_5rzf.FieldDataDic.Add(QuoteFields.latest, new FieldValue(latest));
+                    eventArgs_5rzf.FieldDataDic.Add(QuoteFields.rise_percentage, new FieldValue(p_rise_range_value));
+                    eventArgs_5rzf.FieldDataDic.Add(QuoteFields.transaction_volume, new FieldValue(p_volume));
                     p_chart_Widget.FillTitleBarContent(null, GetType(), eventArgs_5rzf);
                 }
                 else
                 {
                     TitleBarDataNotifyEventArgs eventArgs = new TitleBarDataNotifyEventArgs();
-                    eventArgs.FieldDataDic.Add(QuoteField.full_code, new FieldValue(new summary_value(null, selfStockBrushColorKey, SeriesMark.none, "", "", false)));
-                    eventArgs.FieldDataDic.Add(QuoteField.security_name, new FieldValue(new summary_value(null, selfStockBrushColorKey, SeriesMark.none, "", "", false)));
-                    eventArgs.FieldDataDic.Add(QuoteField.latest, new FieldValue(x));
+                    eventArgs.FieldDataDic.Add(QuoteFields.full_code, new FieldValue(new summary_value(null, selfStockBrushColorKey, SeriesMark.none, "", "", false)));
+                    eventArgs.FieldDataDic.Add(QuoteFields.security_name, new FieldValue(new summary_value(null, selfStockBrushColorKey, SeriesMark.none, "", "", false)));
+                    eventArgs.FieldDataDic.Add(QuoteFields.latest, new FieldValue(x));
                     if (this._security.market.CanSupportLeadIndex)
                     {
                         summary_value value3 = new summary_value(str2, "", SeriesMark.none, "", "领先", false);
-                        eventArgs.FieldDataDic.Add(QuoteField.average_price, new FieldValue(value3));
+                        eventArgs.FieldDataDic.Add(QuoteFields.average_price, new FieldValue(value3));
                     }
                     else if (
                         (this._security.market.IsOneOf(new Market[] { Markets.UsaIndex }))
@@ -606,12 +606,12 @@ namespace Module.Charting
                         || (this._security.market.IsOneOf(new Market[] { Markets.JalsavanIndex }) || this._security.market.IsOneOfForeign))
                     {
                         summary_value value4 = new summary_value("", "", SeriesMark.none, "", "", false);
-                        eventArgs.FieldDataDic.Add(QuoteField.average_price, new FieldValue(value4));
+                        eventArgs.FieldDataDic.Add(QuoteFields.average_price, new FieldValue(value4));
                     }
                     else
                     {
                         summary_value value2 = new summary_value(str2, "", SeriesMark.none, "", "均价", false);
-                        eventArgs.FieldDataDic.Add(QuoteField.average_price, new FieldValue(value2));
+                        eventArgs.FieldDataDic.Add(QuoteFields.average_price, new FieldValue(value2));
                     }
                     p_chart_Widget.FillTitleBarContent(null, GetType(), eventArgs);
                 }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -67,7 +68,7 @@ namespace Module.Charting
 
             //初始化前收盘或者昨结。
             FieldValue value = null;
-            trend_replied_data.data_ex.TryGetValue((Field)QuoteField.prev_close, out value);
+            trend_replied_data.data_ex.TryGetValue((Field)QuoteFields.prev_close, out value);
             this.pre_close = value.ValueAs<double>();
             // Futures and spot measure change against the previous settlement when it is a
             // positive number.
@@ -101,7 +102,7 @@ namespace Module.Charting
 
             foreach (TrendReplyDataItem item in trend_replied_data.data)
             {
-                double lastest_value = item.field_values[(Field)QuoteField.latest].ValueAs<double>();
+                double lastest_value = item.field_values[(Field)QuoteFields.latest].ValueAs<double>();
                 if (double.IsNaN(lastest_value))
                 {
                     // A missing latest price is drawn at the base value, so the line stays flat
@@ -128,7 +129,7 @@ namespace Module.Charting
 
                 double volume = 0;
                 FieldValue value_volume;
-                item.field_values.TryGetValue((Field)QuoteField.transaction_volume, out value_volume);
+                item.field_values.TryGetValue((Field)QuoteFields.transaction_volume, out value_volume);
                 volume = value_volume.ValueAs<double>();
 
                 if (!double.IsNaN(volume))
@@ -138,7 +139,7 @@ namespace Module.Charting
 
                 double amount = 0;
                 FieldValue value2;
-                item.field_values.TryGetValue((Field)QuoteField.transaction_amount, out value2);
+                item.field_values.TryGetValue((Field)QuoteFields.transaction_amount, out value2);
                 amount = value2.ValueAs<double>();
 
                 if (!double.IsNaN(sum_transaction_amount))
@@ -155,7 +156,7 @@ namespace Module.Charting
                     {
                         /*生成涨家力道数据列表，顺便附加数据*/
                         FieldValue hlz_value_Лechnical;
-                        item.field_values.TryGetValue((Field)QuoteField.rise_trend, out hlz_value_Лechnical);
+                        item.field_values.TryGetValue((Field)QuoteFields.rise_trend, out hlz_value_Лechnical);
                         hlz_value = hlz_value_Лechnical.ValueAs<double>();
                         if (!double.IsNaN(hlz_value))
                         {
@@ -177,7 +178,7 @@ namespace Module.Charting
                     }
                     else if ((this.is_need_lead_line(this._security)))
                     {
-                        double lead_index = item.field_values[(Field)QuoteField.lead_index].ValueAs<double>();
+                        double lead_index = item.field_values[(Field)QuoteFields.lead_index].ValueAs<double>();
                         if (!double.IsNaN(lead_index))
                         {
                             // lead_index is a change in units of 1/10000 against the close. For
@@ -229,7 +230,7 @@ namespace Module.Charting
                     {
                         // A server-supplied average wins; otherwise the same weighting is built
                         // from cumulative volume.
-                        FieldValue value_m_current_avg_price = item.field_values[(Field)QuoteField.index_futures_average];
+                        FieldValue value_m_current_avg_price = item.field_values[(Field)QuoteFields.index_futures_average];
                         if (!double.IsNaN(value_m_current_avg_price.ValueAs<double>()))
                         {
                             m_current_avg_price = value_m_current_avg_price.ValueAs<double>();
@@ -292,7 +293,7 @@ namespace Module.Charting
                     }
                     else if (this._security.market.CanSupportLeadIndex)
                     {
-                        item.field_values.TryGetValue((Field)QuoteField.lead_index, out value3);
+                        item.field_values.TryGetValue((Field)QuoteFields.lead_index, out value3);
                         // Historical lead values use the axis base value as the reference rather
                         // than pre_close.
                         m_current_avg_price = ((value3.ValueAs<double>() / 10000) + 1) * parent_canvas.axis_y.base_value;//领先指标
@@ -326,7 +327,7 @@ namespace Module.Charting
                         // The same running sum is kept by volume here; a server average, when
                         // present, still wins.
                         sum_transaction_avgprice += (volume - pre_cumulative) * use_value;
-                        FieldValue value_m_current_avg_price = item.field_values[(Field)QuoteField.index_futures_average];
+                        FieldValue value_m_current_avg_price = item.field_values[(Field)QuoteFields.index_futures_average];
                         if (!double.IsNaN(value_m_current_avg_price.ValueAs<double>()))
                         {
                             m_current_avg_price = value_m_current_avg_price.ValueAs<double>();
@@ -358,7 +359,7 @@ namespace Module.Charting
                     }
                     else
                     {
-                        item.field_values.TryGetValue((Field)QuoteField.average_price, out value3);
+                        item.field_values.TryGetValue((Field)QuoteFields.average_price, out value3);
                         // Live data takes amount over volume directly; history prefers the
                         // supplied average price.
                         if (!this.is_history_trend)
@@ -461,23 +462,23 @@ namespace Module.Charting
 
                 if (this._security.market.IsFutureOrSpot)
                 {
-                    var position_value = item.field_values[(Field)QuoteField.position];
-                    cur_data.set_extra_data(QuoteField.position, position_value);
+                    var position_value = item.field_values[(Field)QuoteFields.position];
+                    cur_data.set_extra_data(QuoteFields.position, position_value);
                     var cur_position = position_value.ValueAs<double>();
                     // Position increase is the change from the previous point; the first point's
                     // increase equals its full position.
                     double cur_increase = (cur_position - sum_position);
                     sum_position = cur_position;
-                    cur_data.set_extra_data(QuoteField.position_increase, new FieldValue(cur_increase));
+                    cur_data.set_extra_data(QuoteFields.position_increase, new FieldValue(cur_increase));
                 }
                 if (this._security.market.IsSpot)
                 {
-                    FieldValue hlzz = item.field_values[(Field)QuoteField.bid_count];
-                    cur_data.set_extra_data(QuoteField.bid_count, hlzz);
+                    FieldValue hlzz = item.field_values[(Field)QuoteFields.bid_count];
+                    cur_data.set_extra_data(QuoteFields.bid_count, hlzz);
 
 
-                    var ssss = item.field_values[(Field)QuoteField.ask_count];
-                    cur_data.set_extra_data(QuoteField.ask_count, ssss);
+                    var ssss = item.field_values[(Field)QuoteFields.ask_count];
+                    cur_data.set_extra_data(QuoteFields.ask_count, ssss);
                 }
 
                 // Keyed by time, so a repeated timestamp replaces the earlier entry.
@@ -622,9 +623,9 @@ namespace Module.Charting
                 // For history the base value is always replaced: futures and spot take the
                 // settlement key, other markets the close key, even if only the other key was
                 // present.
-                if (replied_data.data_ex.ContainsKey((Field)QuoteField.prev_close) || replied_data.data_ex.ContainsKey((Field)QuoteField.pre_settlement))
+                if (replied_data.data_ex.ContainsKey((Field)QuoteFields.prev_close) || replied_data.data_ex.ContainsKey((Field)QuoteFields.pre_settlement))
                 {
-                    double _prev_close = replied_data.data_ex[(Field)(_security.market.IsFutureOrSpot ? QuoteField.pre_settlement : QuoteField.prev_close)].ValueAs<double>();
+                    double _prev_close = replied_data.data_ex[(Field)(_security.market.IsFutureOrSpot ? QuoteFields.pre_settlement : QuoteFields.prev_close)].ValueAs<double>();
                     parent_canvas.axis_y.base_value = _prev_close;
                     pre_settlement = _prev_close;
                 }
@@ -632,15 +633,15 @@ namespace Module.Charting
             // If neither base field came back but the axis already has a base value, it is written
             // back as the close (or the settlement for futures and spot) so that update_replied
             // finds a value under prev_close.
-            if (!replied_data.data_ex.ContainsKey((Field)QuoteField.prev_close) && !replied_data.data_ex.ContainsKey((Field)QuoteField.pre_settlement))
+            if (!replied_data.data_ex.ContainsKey((Field)QuoteFields.prev_close) && !replied_data.data_ex.ContainsKey((Field)QuoteFields.pre_settlement))
             {
                 if (!double.IsNaN(parent_canvas.axis_y.base_value))
                 {
                     //实时最后一行为接口更新，返影分时的字段为昨收盘且没值，
                     if (_security.market.IsFutureOrSpot)
-                        replied_data.data_ex[(Field)QuoteField.pre_settlement] = new FieldValue(parent_canvas.axis_y.base_value);
+                        replied_data.data_ex[(Field)QuoteFields.pre_settlement] = new FieldValue(parent_canvas.axis_y.base_value);
                     else
-                        replied_data.data_ex[(Field)QuoteField.prev_close] = new FieldValue(parent_canvas.axis_y.base_value);
+                        replied_data.data_ex[(Field)QuoteFields.prev_close] = new FieldValue(parent_canvas.axis_y.base_value);
                 }
             }
 
@@ -670,10 +671,10 @@ namespace Module.Charting
         {
             // The close and settlement come from this quote subscription; the trend subscription
             // removes them from its group fields.
-            List<Field> other_fields = new List<Field>() { (Field)QuoteField.prev_close };
+            List<Field> other_fields = new List<Field>() { (Field)QuoteFields.prev_close };
             if (_security.market.IsFutureOrSpot)
             {
-                other_fields.Add((Field)QuoteField.pre_settlement);
+                other_fields.Add((Field)QuoteFields.pre_settlement);
             }
             GenericSubscriptionArgs args =
                 new GenericSubscriptionArgs(
@@ -688,32 +689,32 @@ namespace Module.Charting
                 return null;
             // The field set depends on the market: lead and strength for the two indices, the
             // average and position for bonds and futures, bid and ask counts for spot.
-            List<Field> need_subscribe_field = new List<Field>() { (Field)QuoteField.latest, (Field)QuoteField.transaction_volume, (Field)QuoteField.transaction_amount, (Field)QuoteField.high, (Field)QuoteField.low };
+            List<Field> need_subscribe_field = new List<Field>() { (Field)QuoteFields.latest, (Field)QuoteFields.transaction_volume, (Field)QuoteFields.transaction_amount, (Field)QuoteFields.high, (Field)QuoteFields.low };
             if (this._security.market.IsOneOf(Markets.ShanghaiIndex, Markets.ShenzhenIndex))
             {
-                need_subscribe_field.Add((Field)QuoteField.lead_index);
+                need_subscribe_field.Add((Field)QuoteFields.lead_index);
             }
             if (need_hlz)
             {
                 if (this._security.market.IsOneOf(Markets.ShanghaiIndex, Markets.ShenzhenIndex))
                 {
-                    need_subscribe_field.Add((Field)QuoteField.rise_trend);
+                    need_subscribe_field.Add((Field)QuoteFields.rise_trend);
                 }
             }
             if (this._security.market.IsOneofBonds)
             {
-                need_subscribe_field.Add((Field)QuoteField.index_futures_average);
+                need_subscribe_field.Add((Field)QuoteFields.index_futures_average);
             }
             if (_security.market.IsFutureOrSpot || this._security.market.IsOneofBonds)
             {
-                need_subscribe_field.Add((Field)QuoteField.position);
-                need_subscribe_field.Add((Field)QuoteField.index_futures_average);
-                need_subscribe_field.Remove((Field)QuoteField.average_price);
+                need_subscribe_field.Add((Field)QuoteFields.position);
+                need_subscribe_field.Add((Field)QuoteFields.index_futures_average);
+                need_subscribe_field.Remove((Field)QuoteFields.average_price);
             }
             if (_security.market.IsSpot)
             {
-                need_subscribe_field.Add((Field)QuoteField.bid_count);
-                need_subscribe_field.Add((Field)QuoteField.ask_count);
+                need_subscribe_field.Add((Field)QuoteFields.bid_count);
+                need_subscribe_field.Add((Field)QuoteFields.ask_count);
             }
             HashSet<Field> group_fields = new HashSet<Field>();
             // The main series asks once for every field its group's trend packs need. Beat packs
@@ -749,8 +750,8 @@ namespace Module.Charting
                 }
 
                 // The base prices are taken out here, since they come from quotation_subscribe.
-                if (group_fields.Contains((Field)QuoteField.prev_close)) { group_fields.Remove((Field)QuoteField.prev_close); }
-                if (group_fields.Contains((Field)QuoteField.pre_settlement)) { group_fields.Remove((Field)QuoteField.pre_settlement); }
+                if (group_fields.Contains((Field)QuoteFields.prev_close)) { group_fields.Remove((Field)QuoteFields.prev_close); }
+                if (group_fields.Contains((Field)QuoteFields.pre_settlement)) { group_fields.Remove((Field)QuoteFields.pre_settlement); }
             }
             // A series that is not a group main subscribes with an empty field set.
             var args =
@@ -774,7 +775,7 @@ namespace Module.Charting
 
             // Only the first item's latest price becomes the bid point; NaN falls back to the base
             // value.
-            double bid_increase = bid_replied_data.data[0].field_values[(Field)QuoteField.latest].ValueAs<double>();
+            double bid_increase = bid_replied_data.data[0].field_values[(Field)QuoteFields.latest].ValueAs<double>();
 
             if (double.IsNaN(bid_increase))
             {
@@ -814,7 +815,7 @@ namespace Module.Charting
                 {
                     foreach (AuctionPushDataItem item in bid_replied.data)
                     {
-                        double latestvol = item.field_values[(Field)QuoteField.latest_transaction_volume].ValueAs<double>();
+                        double latestvol = item.field_values[(Field)QuoteFields.latest_transaction_volume].ValueAs<double>();
                         DateTime date_time = item.date_time;
                         // Only a group's main series caches bids for the combined redraw.
                         if (m_group_manager_id > 0 && this._is_main_serise_in_group)
@@ -847,7 +848,7 @@ namespace Module.Charting
         {
             double sum_transaction_volume = 0;//成交到手量总和(手)
             FieldValue value_volume;
-            field_values.TryGetValue((Field)QuoteField.transaction_volume, out value_volume);
+            field_values.TryGetValue((Field)QuoteFields.transaction_volume, out value_volume);
             sum_transaction_volume = value_volume.ValueAs<double>();
             if (float_dic.ContainsKey(now_time))
             {

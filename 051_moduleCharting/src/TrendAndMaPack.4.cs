@@ -12,6 +12,7 @@ using System.Windows;
 using System.Xml.Serialization;
 using System.ComponentModel.Composition;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -32,7 +33,7 @@ namespace Module.Charting
             TitleBarDataNotifyEventArgs args = new TitleBarDataNotifyEventArgs();
             if (p_chart_Widget.chart_style_type == ChartGroupType.DayTrend || p_chart_Widget.chart_style_type == ChartGroupType.DayTrendDouble || p_chart_Widget.chart_style_type == ChartGroupType.FiveDaysTrend)
             {
-                args.FieldDataDic.Add(QuoteField.latest,
+                args.FieldDataDic.Add(QuoteFields.latest,
                     new FieldValue(float_dic[date_key].lastest_price.ToString(format_str)));
 
                 // The average price is left out for UsaIndex, JalsavanIndex, the hs300 index and every
@@ -40,7 +41,7 @@ namespace Module.Charting
                 // when it is NaN.
                 if (!(_security.market.IsOneOf(Markets.UsaIndex, Markets.JalsavanIndex) || (_security.Equals(releated_securites.hs300_index))))
                     if (!_security.market.IsOneOfForeign)
-                        args.FieldDataDic.Add(QuoteField.average_price,
+                        args.FieldDataDic.Add(QuoteFields.average_price,
                             new FieldValue(double.IsNaN(float_dic[date_key].average_price) ? "--"
                                 : float_dic[date_key].average_price.ToString(format_str)));
             }
@@ -50,15 +51,15 @@ namespace Module.Charting
                 // Only the double DayAndWeek layout gets the "分时" label in the zero slot; the
                 // single layout starts with the latest price.
                 if (p_chart_Widget.chart_style_type != ChartGroupType.DayAndWeek)
-                    args.FieldDataDic.Add(QuoteField.zero, new FieldValue("分时"));
+                    args.FieldDataDic.Add(QuoteFields.zero, new FieldValue("分时"));
 
-                args.FieldDataDic.Add(QuoteField.latest,
+                args.FieldDataDic.Add(QuoteFields.latest,
                     new FieldValue(float_dic[date_key].lastest_price.ToString(format_str)));
-                args.FieldDataDic.Add(QuoteField.rise_percentage,
+                args.FieldDataDic.Add(QuoteFields.rise_percentage,
                     new FieldValue(make_summary_value("rise_precent", float_dic[date_key].rise_precent)));
                 // Volume is shown in the security's own volume unit, so the raw volume is divided
                 // by profile.volume_unit first.
-                args.FieldDataDic.Add(QuoteField.transaction_volume,
+                args.FieldDataDic.Add(QuoteFields.transaction_volume,
                     new FieldValue(make_summary_value("transaction_volume", float_dic[date_key].transaction_volume / _security.profile.volume_unit)));
             }
             ////此处控制了头部信息数据栏的数据信息
@@ -288,9 +289,9 @@ namespace Module.Charting
                                     new KeyValuePair<string, summary_value>("成交额",
                                         make_summary_value("transaction_amount", item.transaction_amount)),
                                      new KeyValuePair<string, summary_value>("持仓",
-                                        make_summary_value("position", item.get_extra_data(QuoteField.position).ValueAs<double>())),
+                                        make_summary_value("position", item.get_extra_data(QuoteFields.position).ValueAs<double>())),
                                      new KeyValuePair<string, summary_value>("现增仓",
-                                        make_summary_value("position_increase", item.get_extra_data(QuoteField.position_increase).ValueAs<double>())),
+                                        make_summary_value("position_increase", item.get_extra_data(QuoteFields.position_increase).ValueAs<double>())),
                                     };
                     }
                     #endregion
@@ -317,9 +318,9 @@ namespace Module.Charting
                                     new KeyValuePair<string, summary_value>("成交量",
                                         make_summary_value("transaction_volume", item.transaction_volume/_security.profile.volume_unit)),
                                      new KeyValuePair<string, summary_value>("委买",
-                                        make_summary_value("bid_price", item.get_extra_data(QuoteField.bid_count).ValueAs<double>())),
+                                        make_summary_value("bid_price", item.get_extra_data(QuoteFields.bid_count).ValueAs<double>())),
                                     new KeyValuePair<string, summary_value>("委卖",
-                                        make_summary_value("ask_price", item.get_extra_data(QuoteField.ask_count).ValueAs<double>())),
+                                        make_summary_value("ask_price", item.get_extra_data(QuoteFields.ask_count).ValueAs<double>())),
                                    };
                     }
                     #endregion

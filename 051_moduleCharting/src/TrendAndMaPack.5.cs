@@ -11,6 +11,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using System.Windows.Threading;
 using System.Windows.Media.Composition;
+using Weldalio.Core;
 using Quotes = Weldalio.Sdk.Quotes;
 namespace Module.Charting
 {
@@ -228,31 +229,31 @@ namespace Module.Charting
             var field_values = reply.data[o._se];
             double high = double.NaN;
             double low = double.NaN;
-            if (field_values.ContainsKey(QuoteField.high))
+            if (field_values.ContainsKey(QuoteFields.high))
             {
-                high = field_values[QuoteField.high].ValueAs<double>();
+                high = field_values[QuoteFields.high].ValueAs<double>();
                 if (!double.IsNaN(high))
                 {
                     highu = high;
                 }
             }
-            if (field_values.ContainsKey(QuoteField.low))
+            if (field_values.ContainsKey(QuoteFields.low))
             {
-                low = field_values[QuoteField.low].ValueAs<double>();
+                low = field_values[QuoteFields.low].ValueAs<double>();
                 if (!double.IsNaN(low))
                 {
                     lowu = low;
                 }
             }
             double pre = 0;
-            if (field_values.ContainsKey(QuoteField.prev_close))
+            if (field_values.ContainsKey(QuoteFields.prev_close))
             {
-                pre = field_values[QuoteField.prev_close].ValueAs<double>();
+                pre = field_values[QuoteFields.prev_close].ValueAs<double>();
             }
 
             List<DateTime> cur_overlap_code_date_list = new List<DateTime>();
             List<Field> field_list = new List<Field> { 
-                                QuoteField.latest
+                                QuoteFields.latest
                               };
             polyline_series_data cur_overlap_series_data = new polyline_series_data();
             var context = new Quotes.TrendRequestArgs(o._se, "0", field_list);
@@ -271,9 +272,9 @@ namespace Module.Charting
             }
             //开始订阅分时推送
             var cur_codes_field_list = new List<Field> {
-                                QuoteField.latest,
-                                QuoteField.high,
-                                QuoteField.low
+                                QuoteFields.latest,
+                                QuoteFields.high,
+                                QuoteFields.low
                               };
 
             var srg = new Quotes.TrendSubscriptionArgs("TrendAndMaPack", o._se, cur_codes_field_list);
@@ -300,7 +301,7 @@ namespace Module.Charting
                 if (data.data.Count == 0) return;
                 var one_data = data.data[0];
                 var field_values = one_data.field_values;
-                FieldValue fv = one_data.field_values[QuoteField.latest];
+                FieldValue fv = one_data.field_values[QuoteFields.latest];
                 double cur_Value = fv.ValueAs<double>();
                 //过滤无效数据
                 if (double.IsNaN(cur_Value) || cur_Value == 0)
@@ -408,7 +409,7 @@ namespace Module.Charting
                     if (point.date_time == time)
                     {
                         var float_point = point;
-                        fv = one_data.field_values[QuoteField.latest];
+                        fv = one_data.field_values[QuoteFields.latest];
                         float_point.value = fv.ValueAs<double>();
                         tmp_is_new = false;
                         break;
@@ -416,7 +417,7 @@ namespace Module.Charting
                 }
                 if (tmp_is_new)
                 {
-                    fv = one_data.field_values[QuoteField.latest];
+                    fv = one_data.field_values[QuoteFields.latest];
                     cur_overlap_series_data.points.Add(new polyline_point(fv.ValueAs<double>(), time));
                 }
 
@@ -477,7 +478,7 @@ namespace Module.Charting
             {
                 //取最新价
 
-                var field_value = item.field_values[QuoteField.latest];
+                var field_value = item.field_values[QuoteFields.latest];
                 double value = field_value.ValueAs<double>();
                 if (!double.IsNaN(value))
                 {

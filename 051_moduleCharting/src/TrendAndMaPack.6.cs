@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Weldalio.Core;
 
 namespace Module.Charting
 {   
@@ -18,7 +19,7 @@ namespace Module.Charting
         {
             // Asks for 9 daily candles, newest first (is_decrease), only so their date_time keys
             // can seed mulity_date_list. The candle prices themselves are not used here.
-            var candle_request2 = new CandleRequestArgs(_security, Periods.day, "0", 9, new RightArgs() { Status = RightStatus.NONE }, new List<Field> { QuoteField.date_time, QuoteField.open }, is_decrease: true);
+            var candle_request2 = new CandleRequestArgs(_security, Periods.day, "0", 9, new RightArgs() { Status = RightStatus.NONE }, new List<Field> { QuoteFields.date_time, QuoteFields.open }, is_decrease: true);
             pre_requestor = DataService.Current.Provider.SendRequest(candle_request2);
             if (pre_requestor == null)
                 return;
@@ -27,7 +28,7 @@ namespace Module.Charting
                 var reply2 = data as CandleReplyData;
                 for (int i = 0; i < reply2.data.Count; i++)
                 {
-                    string tmp_date = reply2.data[i][QuoteField.date_time].ValueAs<string>();
+                    string tmp_date = reply2.data[i][QuoteFields.date_time].ValueAs<string>();
                     // mulity_date_list is keyed by "yyyyMMdd" date, so repeated replies cannot add
                     // a date twice. Past days start with a base value of 0 until their trend reply
                     // supplies a prev_close.
@@ -82,7 +83,7 @@ namespace Module.Charting
                             //处理分组组合图之后的背景区分
                             FieldValue close = null;
                             //首个股票：用该走势数据的昨收盘价，做背景区分数据
-                            if (replied.data_ex.TryGetValue(QuoteField.prev_close, out close))
+                            if (replied.data_ex.TryGetValue(QuoteFields.prev_close, out close))
                             {
                                 pre_close = close.ValueAs<double>();
                                 parent_canvas.axis_y.base_value = pre_close;
@@ -193,7 +194,7 @@ namespace Module.Charting
 
             foreach (var temp_data in replied.data)
             {
-                double val = temp_data.field_values[QuoteField.latest].ValueAs<double>();
+                double val = temp_data.field_values[QuoteFields.latest].ValueAs<double>();
                 // NaN prices are left out of both the min/max range and the drawn points.
                 if (double.IsNaN(val)) continue;
 
@@ -205,9 +206,9 @@ namespace Module.Charting
 
             var _data_ex = replied.data_ex;
             var prev_close = 0.0;
-            if (_data_ex.ContainsKey(QuoteField.prev_close))
+            if (_data_ex.ContainsKey(QuoteFields.prev_close))
             {
-                prev_close = _data_ex[QuoteField.prev_close].ValueAs<double>();
+                prev_close = _data_ex[QuoteFields.prev_close].ValueAs<double>();
             }
 
             double base_value = prev_close;
@@ -265,7 +266,7 @@ namespace Module.Charting
             if (mulity_trend_over_lap_data_cache_dic == null) mulity_trend_over_lap_data_cache_dic = new Dictionary<Security, Dictionary<string, TrendReplyData>>();
             var date_list = get_list_date_by_count(mulity_day_trend_count);
             int reply_index = 0;
-            var fields = new List<Field> { QuoteField.latest };
+            var fields = new List<Field> { QuoteFields.latest };
            
             int Count = 0;
 
@@ -330,7 +331,7 @@ namespace Module.Charting
 
             foreach (var temp_data in replied.data)
             {
-                var _fv = temp_data.field_values[QuoteField.latest];
+                var _fv = temp_data.field_values[QuoteFields.latest];
                 double val = _fv.ValueAs<double>();
                 if (double.IsNaN(val)) continue;
 
@@ -350,9 +351,9 @@ namespace Module.Charting
             var _data_ex = replied.data_ex;          
             FieldValue _temp;
             double _prev_close = 0.0;
-            if (_data_ex.ContainsKey(QuoteField.prev_close))
+            if (_data_ex.ContainsKey(QuoteFields.prev_close))
             {
-                _temp = _data_ex[QuoteField.prev_close];
+                _temp = _data_ex[QuoteFields.prev_close];
                 _prev_close = _temp.ValueAs<double>();
             }
             else
@@ -487,7 +488,7 @@ namespace Module.Charting
             }
             else
             {
-                var fields = new List<Field> { QuoteField.latest };
+                var fields = new List<Field> { QuoteFields.latest };
                 var dayRequestArgs = new TrendRequestArgs(se._se, date,  fields);              
 
                 var requestor = DataService.Current.Provider.SendRequest(dayRequestArgs);
@@ -551,7 +552,7 @@ namespace Module.Charting
               
                 if (mulity_date_list.Count == 0)
                 {
-                    var candle_request = new CandleRequestArgs(_security, Periods.day, "0", 9, new RightArgs() { Status = RightStatus.NONE }, new List<Field> { QuoteField.date_time, QuoteField.open }, is_decrease: true);
+                    var candle_request = new CandleRequestArgs(_security, Periods.day, "0", 9, new RightArgs() { Status = RightStatus.NONE }, new List<Field> { QuoteFields.date_time, QuoteFields.open }, is_decrease: true);
                     Weldalio.Sdk.Requestor pre_requestor = DataService.Current.Provider.SendRequest(candle_request);
                     if (pre_requestor != null) pre_requestor.DoneUI((pre_req, data) =>
                     {
@@ -559,7 +560,7 @@ namespace Module.Charting
                        
                         for (int i = 0; i < reply.data.Count; i++)
                         {
-                            string tmp_date = reply.data[i][QuoteField.date_time].ValueAs<string>();
+                            string tmp_date = reply.data[i][QuoteFields.date_time].ValueAs<string>();
                             // The last candle date is seeded with pre_close instead of 0, unlike
                             // the earlier dates.
                             if (i == reply.data.Count - 1)
@@ -746,7 +747,7 @@ namespace Module.Charting
                     //处理分组组合图之后的背景区分
                     FieldValue close = null;
                     //首个股票：用该走势数据的昨收盘价，做背景区分数据
-                    if (reply.data_ex.TryGetValue(QuoteField.prev_close, out close))
+                    if (reply.data_ex.TryGetValue(QuoteFields.prev_close, out close))
                     {
                         pre_close = close.ValueAs<double>();
                         parent_canvas.axis_y.base_value = pre_close;

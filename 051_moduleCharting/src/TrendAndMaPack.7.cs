@@ -7,6 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -94,7 +95,7 @@ namespace Module.Charting
                         pre_amout = 0;
                     }
 
-                    double latest_value = item.field_values[QuoteField.latest].ValueAs<double>();
+                    double latest_value = item.field_values[QuoteFields.latest].ValueAs<double>();
                     if (double.IsNaN(latest_value))
                     {
                         latest_value = parent_canvas.axis_y.base_value;
@@ -118,14 +119,14 @@ namespace Module.Charting
                         mulity_base_value = latest_value;
                     }
                     double transaction_volume = 0;
-                    item.field_values.TryGetValue(QuoteField.transaction_volume, out FieldValue value1);
+                    item.field_values.TryGetValue(QuoteFields.transaction_volume, out FieldValue value1);
                     transaction_volume = value1.ValueAs<double>();
                     // The cumulative volume field is divided by the security's volume unit before
                     // it is added to the day total.
                     sum_transaction_volume += transaction_volume / transaction_volume_unit;
 
                     double transaction_amount = 0;
-                    item.field_values.TryGetValue(QuoteField.transaction_amount, out FieldValue value2);
+                    item.field_values.TryGetValue(QuoteFields.transaction_amount, out FieldValue value2);
                     transaction_amount = value2.ValueAs<double>();
                     sum_transaction_amount += transaction_amount;
 
@@ -135,7 +136,7 @@ namespace Module.Charting
                     {
                         if (this._security.market.IsOneOf(Markets.ShanghaiIndex, Markets.ShenzhenIndex))
                         {
-                            item.field_values.TryGetValue(QuoteField.rise_trend, out FieldValue val4);
+                            item.field_values.TryGetValue(QuoteFields.rise_trend, out FieldValue val4);
                             val_hlz = val4.ValueAs<double>();
                             if (!double.IsNaN(val_hlz))
                             {
@@ -157,7 +158,7 @@ namespace Module.Charting
                         }
                         else if (is_need_lead_line(this._security))
                         {
-                            double lead_index = item.field_values[QuoteField.lead_index].ValueAs<double>();
+                            double lead_index = item.field_values[QuoteFields.lead_index].ValueAs<double>();
                             if (!double.IsNaN(lead_index))
                             {
                                 // lead_index is scaled as a change in ten-thousandths on the base,
@@ -213,7 +214,7 @@ namespace Module.Charting
                         }
                         else if (this._security.market.IsOneOf(Markets.ShangHaiGold, Markets.IndexFuture, Markets.ShangHaiFutures, Markets.DaLianFutures, Markets.ZhengZhouFutures) || this._security.market.IsOneofBonds)
                         {
-                            FieldValue val3 = item.field_values[QuoteField.index_futures_average];
+                            FieldValue val3 = item.field_values[QuoteFields.index_futures_average];
                             if (!double.IsNaN(val3.ValueAs<double>()))
                             {
                                 avg_latest = val3.ValueAs<double>();
@@ -277,7 +278,7 @@ namespace Module.Charting
                         }
                         else if (this._security.market.CanSupportLeadIndex)
                         {
-                            item.field_values.TryGetValue(QuoteField.lead_index, out FieldValue lead_index);
+                            item.field_values.TryGetValue(QuoteFields.lead_index, out FieldValue lead_index);
                             double lead_index_value = lead_index.ValueAs<double>();
                             try
                             {
@@ -330,7 +331,7 @@ namespace Module.Charting
                             double val1 = this.parent_canvas.axis_y.base_value;
                             double weigh_value = latest_value > 0 ? latest_value : val1;
                             sum_weighted_price += (transaction_volume - pre_weight) * weigh_value;
-                            FieldValue val3 = item.field_values[QuoteField.index_futures_average];
+                            FieldValue val3 = item.field_values[QuoteFields.index_futures_average];
 
                             if (!double.IsNaN(val3.ValueAs<double>()))
                             {
@@ -370,7 +371,7 @@ namespace Module.Charting
                         }
                         else
                         {
-                            item.field_values.TryGetValue(QuoteField.average_price, out FieldValue val3);
+                            item.field_values.TryGetValue(QuoteFields.average_price, out FieldValue val3);
 
                             if (!this.is_history_trend)
                             {
@@ -386,7 +387,7 @@ namespace Module.Charting
                             else
                             {
                                 avg_latest = val3.ValueAs<double>();
-                                item.field_values.TryGetValue(QuoteField.latest, out FieldValue val2);
+                                item.field_values.TryGetValue(QuoteFields.latest, out FieldValue val2);
                                 if (val2.IsBad)
                                 {
                                     // When the latest price is missing, the average is pinned to
@@ -458,15 +459,15 @@ namespace Module.Charting
 
                     if (this._security.market.IsFutureOrSpot)
                     {
-                        FieldValue position = item.field_values[QuoteField.position];
-                        fitem.set_extra_data(QuoteField.position, position);
+                        FieldValue position = item.field_values[QuoteFields.position];
+                        fitem.set_extra_data(QuoteFields.position, position);
 
                         double current_position = position.ValueAs<double>();
                         // Open interest change is measured from the previous minute of the same
                         // day; the first minute of a day is measured from zero.
                         double current_position_increase = current_position - pre_open_now_volume;
                         pre_open_now_volume = current_position;
-                        fitem.set_extra_data(QuoteField.position_increase, new FieldValue(current_position_increase));
+                        fitem.set_extra_data(QuoteFields.position_increase, new FieldValue(current_position_increase));
                     }
 
                     // The same minute time overwrites its earlier entry instead of adding a second
@@ -696,22 +697,22 @@ namespace Module.Charting
             }
             // When the reply has neither previous close nor previous settlement, one is filled in
             // from the axis base so later steps always find a base.
-            if (!trend_reply.data_ex.ContainsKey(QuoteField.prev_close) && !trend_reply.data_ex.ContainsKey(QuoteField.pre_settlement) && !double.IsNaN(this.parent_canvas.axis_y.base_value))
+            if (!trend_reply.data_ex.ContainsKey(QuoteFields.prev_close) && !trend_reply.data_ex.ContainsKey(QuoteFields.pre_settlement) && !double.IsNaN(this.parent_canvas.axis_y.base_value))
             {
                 if (this._security.market.IsFutureOrSpot)
                 {
-                    trend_reply.data_ex[QuoteField.pre_settlement] = new FieldValue(this.parent_canvas.axis_y.base_value);
+                    trend_reply.data_ex[QuoteFields.pre_settlement] = new FieldValue(this.parent_canvas.axis_y.base_value);
                 }
                 else if (this._security.market.CanSupportLeadIndex)
                 {
-                    trend_reply.data_ex[QuoteField.prev_close] = new FieldValue(cansupportIndex_preclose);
+                    trend_reply.data_ex[QuoteFields.prev_close] = new FieldValue(cansupportIndex_preclose);
                 }
                 else
                 {
-                    trend_reply.data_ex[QuoteField.prev_close] = new FieldValue(this.parent_canvas.axis_y.base_value);
+                    trend_reply.data_ex[QuoteFields.prev_close] = new FieldValue(this.parent_canvas.axis_y.base_value);
                 }
             }
-            if (trend_reply.data_ex.TryGetValue(QuoteField.prev_close, out FieldValue pre_close_value))
+            if (trend_reply.data_ex.TryGetValue(QuoteFields.prev_close, out FieldValue pre_close_value))
             {
                 double pre_close = pre_close_value.ValueAs<double>();
                 if (trend_reply.data.Count > 0)
@@ -776,7 +777,7 @@ namespace Module.Charting
                 {
                     mulity_trend_data_cache_dic.Add(trend_reply.data[0].date_time.ToString("yyyyMMdd"), trend_reply);
                 }
-                if (trend_reply.data_ex.TryGetValue(QuoteField.full_code, out FieldValue code_value))
+                if (trend_reply.data_ex.TryGetValue(QuoteFields.full_code, out FieldValue code_value))
                 {
                     // A reply whose full code does not contain this security's code is dropped
                     // after it has already been stored in the date cache above.
@@ -794,7 +795,7 @@ namespace Module.Charting
                 {
                     seucrity_to_mulity_trend_dic[security].Add(trend_reply.data[0].date_time.ToString("yyyyMMdd"), trend_reply);
                 }
-                if (trend_reply.data_ex.TryGetValue(QuoteField.prev_close, out FieldValue pre_close_value))
+                if (trend_reply.data_ex.TryGetValue(QuoteFields.prev_close, out FieldValue pre_close_value))
                 {
                     this.pre_close = pre_close_value.ValueAs<double>();
                     this.parent_canvas.axis_y.base_value = pre_close;

@@ -164,8 +164,8 @@ namespace Module.Charting
                     TitleBarDataNotifyEventArgs handler_arg = new TitleBarDataNotifyEventArgs();
                     string brushKey = Helpers.GetSelfStockBrushColorKey(security);
 
-                    handler_arg.FieldDataDic.Add(QuoteField.security_name, new FieldValue(new summary_value(null, brushKey)));
-                    handler_arg.FieldDataDic.Add(QuoteField.full_code, new FieldValue(new summary_value(null, brushKey)));
+                    handler_arg.FieldDataDic.Add(QuoteFields.security_name, new FieldValue(new summary_value(null, brushKey)));
+                    handler_arg.FieldDataDic.Add(QuoteFields.full_code, new FieldValue(new summary_value(null, brushKey)));
                     p_chart_Widget.FillTitleBarContent(null,this.GetType(), handler_arg);
                 }
 
@@ -200,12 +200,12 @@ namespace Module.Charting
             {
                 List<Field> fs = new List<Field>
                 {
-                    QuoteField.date_time, 
-                    QuoteField.close, 
-                    QuoteField.transaction_volume, 
-                    QuoteField.transaction_amount, 
-                    QuoteField.high, 
-                    QuoteField.low
+                    QuoteFields.date_time, 
+                    QuoteFields.close, 
+                    QuoteFields.transaction_volume, 
+                    QuoteFields.transaction_amount, 
+                    QuoteFields.high, 
+                    QuoteFields.low
                 };
                 var req = new CandleRequestArgs(_security, Periods.day, _history_trend_date.ToString("yyyyMMdd"), 1, this.right_opt, fs);
 
@@ -216,7 +216,7 @@ namespace Module.Charting
                 // A HashSet is used so fields asked for by several packs in the group are
                 // requested only once.
                 HashSet<Field> fields = new HashSet<Field>();
-                foreach(var f in new Field[] { QuoteField.security_name,QuoteField.high,QuoteField.low,QuoteField.transaction_volume})
+                foreach(var f in new Field[] { QuoteFields.security_name,QuoteFields.high,QuoteFields.low,QuoteFields.transaction_volume})
                 {
                     fields.Add(f);
                 }
@@ -225,12 +225,12 @@ namespace Module.Charting
                 if (_security.market.IsFutureOrSpot)
                 {
 
-                    fields.Add(QuoteField.pre_settlement);
-                    fields.Add(QuoteField.prev_close);
+                    fields.Add(QuoteFields.pre_settlement);
+                    fields.Add(QuoteFields.prev_close);
                 }
                 else
                 {
-                    fields.Add(QuoteField.prev_close);
+                    fields.Add(QuoteFields.prev_close);
                 }
                 // The group's main series sends one realtime request with every other pack's
                 // fields, and later hands the shared reply on to them.
@@ -280,7 +280,7 @@ namespace Module.Charting
             // if no date matches, nothing more is requested.
             for (; i < pre_replied.data.Count; i++)
             {
-                var reply_date_time = pre_replied.data[i][QuoteField.date_time].ValueAs<string>();
+                var reply_date_time = pre_replied.data[i][QuoteFields.date_time].ValueAs<string>();
                 var current = _history_trend_date.ToString("yyyyMMdd");
                 if (reply_date_time == current)
                 {
@@ -394,7 +394,7 @@ namespace Module.Charting
                     FieldValue fv;
                     double value;
                     DateTime key;
-                    fv = reply.data[0].field_values[QuoteField.latest];
+                    fv = reply.data[0].field_values[QuoteFields.latest];
                     value = fv.ValueAs<double>();
                     // A NaN or zero latest price is dropped before it can widen the range or reach
                     // the cache.
@@ -540,8 +540,8 @@ namespace Module.Charting
                 p_chart_Widget = Helpers.get_nearest_parent_with_type<chart_group_Widget>(this.parent_chart_navi);
             }
             TitleBarDataNotifyEventArgs handler_arg = new TitleBarDataNotifyEventArgs();
-            handler_arg.FieldDataDic.Add(QuoteField.security_name, fields_data[QuoteField.security_name]);
-            handler_arg.FieldDataDic.Add(QuoteField.full_code, new FieldValue(_security.code.ToString()));
+            handler_arg.FieldDataDic.Add(QuoteFields.security_name, fields_data[QuoteFields.security_name]);
+            handler_arg.FieldDataDic.Add(QuoteFields.full_code, new FieldValue(_security.code.ToString()));
             p_chart_Widget.FillTitleBarContent(null, this.GetType(), handler_arg);
         }
 
@@ -560,10 +560,10 @@ namespace Module.Charting
                 trend_series_data.start_position = double.NaN;
                 // Futures and spot use the prior settlement as the base price and fall back to
                 // prev_close when it is NaN.
-                var pre_close = fields_data[_security.market.IsFutureOrSpot ? QuoteField.pre_settlement : QuoteField.prev_close].ValueAs<double>();
+                var pre_close = fields_data[_security.market.IsFutureOrSpot ? QuoteFields.pre_settlement : QuoteFields.prev_close].ValueAs<double>();
                 if (_security.market.IsFutureOrSpot && double.IsNaN(pre_close))
                 {
-                    pre_close = fields_data[QuoteField.prev_close].ValueAs<double>();
+                    pre_close = fields_data[QuoteFields.prev_close].ValueAs<double>();
                 }
                 if (_security.market.CanSupportLeadIndex)
                 {
@@ -596,9 +596,9 @@ namespace Module.Charting
                 trend_max = Double.MinValue;
                 ma_min = Double.MaxValue;
                 ma_max = Double.MinValue;
-                if (fields_data.ContainsKey(QuoteField.high))
+                if (fields_data.ContainsKey(QuoteFields.high))
                 {
-                    var ss = fields_data[QuoteField.high].ValueAs<double>();
+                    var ss = fields_data[QuoteFields.high].ValueAs<double>();
                     if (!Double.IsNaN(ss))
                     {
                         if (ss > trend_max)
@@ -607,9 +607,9 @@ namespace Module.Charting
                         }
                     }
                 }
-                if (fields_data.ContainsKey(QuoteField.low))
+                if (fields_data.ContainsKey(QuoteFields.low))
                 {
-                    var ss = fields_data[QuoteField.low].ValueAs<double>();
+                    var ss = fields_data[QuoteFields.low].ValueAs<double>();
                     if (!Double.IsNaN(ss))
                     {
                         if (ss < trend_min)
@@ -955,7 +955,7 @@ namespace Module.Charting
         public List<code_to_name> list_over_lap = new List<code_to_name>();
         public List<int> list_color_index = new List<int>();
         List<Requestor> list_last_requestor = new List<Requestor>();
-        Field[] over_lap_field_list = new Field[] { QuoteField.high, QuoteField.low, QuoteField.prev_close };
+        Field[] over_lap_field_list = new Field[] { QuoteFields.high, QuoteFields.low, QuoteFields.prev_close };
 
         #endregion
 

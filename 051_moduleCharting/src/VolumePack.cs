@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -58,9 +59,9 @@ namespace Module.Charting
         /// Pre-request and request both ask only for cumulative traded volume; bars are derived
         /// from it.
         /// </summary>
-        readonly List<Field> pre_request_fields = new List<Field> { QuoteField.transaction_volume };
-        readonly List<Field> request_fields = new List<Field> { QuoteField.transaction_volume };
-        readonly List<Field> subscription_fields = new List<Field> { QuoteField.transaction_volume };
+        readonly List<Field> pre_request_fields = new List<Field> { QuoteFields.transaction_volume };
+        readonly List<Field> request_fields = new List<Field> { QuoteFields.transaction_volume };
+        readonly List<Field> subscription_fields = new List<Field> { QuoteFields.transaction_volume };
 
         /// <summary>
         /// Cumulative volume of the previous minute, used to turn the running total into per-minute
@@ -150,7 +151,7 @@ namespace Module.Charting
             {
                 var quote = pre_replied;
                 // Throws if the cached quote lacks the volume field.
-                parent_canvas.axis_y.set_single_range(0, quote[QuoteField.transaction_volume].ValueAs<double>());
+                parent_canvas.axis_y.set_single_range(0, quote[QuoteFields.transaction_volume].ValueAs<double>());
                 cal_y_axis_count();
                 parent_canvas.axis_y.format_string = "F0";
                 if (!_security.IsBad)
@@ -255,10 +256,10 @@ namespace Module.Charting
                 // example totals 100, 250, 260 give bars 100, 150, 10.
                 foreach (var item in quote_data.data)
                 {
-                    double current_volume = item.field_values[QuoteField.transaction_volume].ValueAs<double>();
+                    double current_volume = item.field_values[QuoteFields.transaction_volume].ValueAs<double>();
                     double volume = current_volume - last_volume;
                     last_volume = current_volume;
-                    double latest = item.field_values[QuoteField.latest].ValueAs<double>();
+                    double latest = item.field_values[QuoteFields.latest].ValueAs<double>();
                     // If the previous total was NaN the difference is NaN; the bar then takes this
                     // minute's total instead.
                     if (!double.IsNaN(current_volume) && double.IsNaN(volume))
@@ -400,15 +401,15 @@ namespace Module.Charting
 
             foreach (var item in quote_data.data)
             {
-                double volume = item.field_values[QuoteField.latest_transaction_volume].ValueAs<double>();
-                double value_buy = item.field_values[QuoteField.bid_count_2].ValueAs<double>();
+                double volume = item.field_values[QuoteFields.latest_transaction_volume].ValueAs<double>();
+                double value_buy = item.field_values[QuoteFields.bid_count_2].ValueAs<double>();
                 // Missing bid or ask counts are drawn as zero instead of NaN so the bar still
                 // renders.
                 if (double.IsNaN(value_buy))
                 {
                     value_buy = 0;
                 }
-                double value_sell = item.field_values[QuoteField.ask_count_2].ValueAs<double>();
+                double value_sell = item.field_values[QuoteFields.ask_count_2].ValueAs<double>();
                 if (double.IsNaN(value_sell))
                 {
                     value_sell = 0;

@@ -5,6 +5,7 @@ using System.Windows;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -14,7 +15,7 @@ namespace Module.Charting
         /// prev_close is requested in advance. update_pre_request_reply_from_main_series reads it
         /// from the main series' cache.
         /// </summary>
-        readonly List<Field> pre_request_fields = new List<Field> { QuoteField.prev_close };//这个数据流用来请求指标数据的时候用
+        readonly List<Field> pre_request_fields = new List<Field> { QuoteFields.prev_close };//这个数据流用来请求指标数据的时候用
         public override List<Field> get_pre_request_fields() 
         { return pre_request_fields; }
         public override List<int> get_default_param()
@@ -90,7 +91,7 @@ namespace Module.Charting
         readonly List<Field> request_fields = new List<Field>();
         readonly List<Field> subscription_fields = new List<Field>
         {
-            Field.From(QuoteField.latest),
+            Field.From(QuoteFields.latest),
         };
         //昨日的volume值是用当前日期去主函数的序列里get，然后拿来又请求了一次数据得到的
         public override void update_pre_request_reply_from_main_series()
@@ -107,7 +108,7 @@ namespace Module.Charting
                 if (tmp != null && tmp.Count > 0)
                 {
                     // A NaN prev_close clears the y range before the rest of the layout is set.
-                    if (double.IsNaN(tmp[QuoteField.prev_close].ValueAs<double>()))
+                    if (double.IsNaN(tmp[QuoteFields.prev_close].ValueAs<double>()))
                     {
                         parent_canvas.axis_y.set_single_range(double.NaN, double.NaN);
                         parent_canvas.axes.replot();
@@ -122,7 +123,7 @@ namespace Module.Charting
                     // first bar is then passed to request_yestoday_data to fetch that day's trend.
                     var x_request_candle = new CandleRequestArgs(group_gather.main_serise.security, Periods.day,
                  "0", 1, new RightArgs { Status = RightStatus.None },
-                 new List<Field> { QuoteField.date_time, QuoteField.open }, true);
+                 new List<Field> { QuoteFields.date_time, QuoteFields.open }, true);
                     var x_candle_requestor = DataService.Current.Provider.SendRequest(x_request_candle);
                     if (x_candle_requestor != null)
                     {
@@ -133,7 +134,7 @@ namespace Module.Charting
                                 var reply_data = data as CandleReplyData;
                                 if (reply_data.data.Count > 0)
                                 {
-                                    var variable_time = reply_data.data[0][QuoteField.date_time].ValueAs<string>();
+                                    var variable_time = reply_data.data[0][QuoteFields.date_time].ValueAs<string>();
                                     request_yestoday_data(variable_time);
                                 }
                             }
@@ -155,7 +156,7 @@ namespace Module.Charting
                 {
                     return;
                 }
-                var request_args = new TrendRequestArgs(group_gather.main_serise.security, data_time, new List<Field> { QuoteField.transaction_volume });//只请求交易量
+                var request_args = new TrendRequestArgs(group_gather.main_serise.security, data_time, new List<Field> { QuoteFields.transaction_volume });//只请求交易量
                 var requestor = DataService.Current.Provider.SendRequest(request_args);//发出请求
 
                 if (requestor != null)
@@ -171,7 +172,7 @@ namespace Module.Charting
                             var real_data = ((TrendReplyData) data).data;
                             foreach (var item in real_data)
                             {
-                                var value = item.field_values[QuoteField.transaction_volume].ValueAs<double>();
+                                var value = item.field_values[QuoteFields.transaction_volume].ValueAs<double>();
                                 // Raw volume is divided by the security's volume_unit, the same
                                 // scaling used for today's points, so the two lines are
                                 // comparable.
@@ -253,7 +254,7 @@ namespace Module.Charting
                         {
                             if (target == item.date_time.Date)
                             {
-                                var raw_data = item.field_values[Field.From(QuoteField.transaction_volume)];
+                                var raw_data = item.field_values[Field.From(QuoteFields.transaction_volume)];
                                 var value = raw_data.ValueAs<double>();
                                 temp.points.Add(new polyline_point(value /_security.profile.volume_unit, item.date_time));
                                 today_result.Add(value /_security.profile.volume_unit);
@@ -265,7 +266,7 @@ namespace Module.Charting
                         }
                         else
                         {
-                            var raw_data = item.field_values[Field.From(QuoteField.transaction_volume)];
+                            var raw_data = item.field_values[Field.From(QuoteFields.transaction_volume)];
                             var value = raw_data.ValueAs<double>();
                             temp.points.Add(new polyline_point(value /_security.profile.volume_unit, item.date_time));
                             today_result.Add(value /_security.profile.volume_unit);

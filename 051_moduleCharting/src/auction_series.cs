@@ -3,7 +3,6 @@ using System.Globalization;
 using System.Windows.Media;
 using System.Windows;
 using Weldalio.Core;
-using Module.MsgDialogModule;
 using System;
 using System.Collections.Generic;
 using Common.WPF;

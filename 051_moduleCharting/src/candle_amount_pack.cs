@@ -4,6 +4,7 @@ using System.Linq;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
+using Weldalio.Core;
 using QuickBrushes = Weldalio.Sdk.QuickBrushes;
 namespace Module.Charting
 {
@@ -41,9 +42,9 @@ namespace Module.Charting
         /// </summary>
         readonly List<Field> request_fields = new List<Field>()
                                                          {
-                                                             QuoteField.close,
-                                                             QuoteField.open,
-                                                             QuoteField.transaction_amount
+                                                             QuoteFields.close,
+                                                             QuoteFields.open,
+                                                             QuoteFields.transaction_amount
                                                          };
         column_series candle_amount_series = new column_series();
         public List<polyline_series> mavol_series_list = new List<polyline_series>();
@@ -171,9 +172,9 @@ namespace Module.Charting
                     Dictionary<Field, FieldValue> fields = dic[time];
                     // The indexer throws KeyNotFoundException if a period lacks any of the three
                     // requested fields.
-                    double amount = fields[QuoteField.transaction_amount].ValueAs<double>();
-                    double open = fields[QuoteField.open].ValueAs<double>();
-                    double close = fields[QuoteField.close].ValueAs<double>();
+                    double amount = fields[QuoteFields.transaction_amount].ValueAs<double>();
+                    double open = fields[QuoteFields.open].ValueAs<double>();
+                    double close = fields[QuoteFields.close].ValueAs<double>();
                     kdj_item_data amount_data = new kdj_item_data() { k_value = amount, d_value = close, j_value = open };
                     kdj_dic[time] = amount_data;
                 }
@@ -313,7 +314,7 @@ namespace Module.Charting
             List<double> list_value = new List<double>();
             for (int i = 0; i < list_time.Count; i++)
             {
-                double value = dic[list_time[i]][QuoteField.transaction_amount].ValueAs<double>();
+                double value = dic[list_time[i]][QuoteFields.transaction_amount].ValueAs<double>();
                 list_value.Add(value);
             }
             var list_return = Weldalio.Sdk.Misc.formulas.moving_average(list_value, count);

@@ -3,6 +3,7 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Quotes;
 using System;
 using System.Collections.Generic;
+using Weldalio.Core;
 
 namespace Module.Charting
 {

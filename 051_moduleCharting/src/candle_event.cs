@@ -18,6 +18,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -113,13 +114,13 @@ namespace Module.Charting
 		#region Request
 		private readonly List<Field> _fields = new List<Field> {
                                                                       
-                                                                      QuoteField.date_time,QuoteField.QXSM
+                                                                      QuoteFields.date_time,QuoteFields.QXSM
                                                                       
                                                 };
 
 		private readonly List<Field> request_fields = new List<Field>
 		{
-			QuoteField.DQLTG
+			QuoteFields.DQLTG
 		};
 		#endregion
 
@@ -292,8 +293,8 @@ namespace Module.Charting
 				foreach (var row in reply.data)
 				{
 					FieldValue time = FieldValue.bad_value,value=FieldValue.bad_value;
-					row.TryGetValue(QuoteField.date_time, out time);
-					row.TryGetValue(QuoteField.QXSM,out value);
+					row.TryGetValue(QuoteFields.date_time, out time);
+					row.TryGetValue(QuoteFields.QXSM,out value);
 					// A row is used only when it has a date above zero and an ex-rights text; any
 					// row that fails to parse is skipped by the empty catch below.
 					if ((!time.Equals(FieldValue.bad_value)) && (time.ValueAs<int>() > 0) && (!value.Equals(FieldValue.bad_value)))
@@ -547,9 +548,9 @@ namespace Module.Charting
 				foreach (var row in reply.data)
 				{
 					FieldValue time = FieldValue.bad_value, lvalue = FieldValue.bad_value,ref_value=FieldValue.bad_value;
-					row.TryGetValue(QuoteField.date_time, out time);
-					row.TryGetValue(QuoteField.DQLTG2, out lvalue);
-					row.TryGetValue(QuoteField.DQLTG3, out ref_value);
+					row.TryGetValue(QuoteFields.date_time, out time);
+					row.TryGetValue(QuoteFields.DQLTG2, out lvalue);
+					row.TryGetValue(QuoteFields.DQLTG3, out ref_value);
 					// Unlike the ex-rights rows, a date of zero passes this check.
 					if ((!time.Equals(FieldValue.bad_value)) && (time.ValueAs<int>() >= 0)
 						&& (!lvalue.Equals(FieldValue.bad_value))&&(!ref_value.Equals(FieldValue.bad_value)))
@@ -1097,7 +1098,7 @@ namespace Module.Charting
 					return;
 				}
 
-				string code_name = reply.data[_security][QuoteField.security_name].ValueAs<string>();
+				string code_name = reply.data[_security][QuoteFields.security_name].ValueAs<string>();
 				_codename=code_name;
 				Dispatcher.BeginInvoke((Action)(()=>{
 						Q_tabcontrol.Tag=code_name+ "("+_security.code.ToString()+")";
@@ -1143,7 +1144,7 @@ namespace Module.Charting
 					    psgss_datatable.Rows.Clear();
 
 					var request_fileds = new List<Field> {
-						QuoteField.security_name,
+						QuoteFields.security_name,
 					};
 					var request = new RealtimeRequestArgs(new[] { _security }, request_fileds);
 					DataService.Current.Provider.SendRequest(request).RequestReplied(handle_quotation_code_name);

@@ -10,6 +10,7 @@ using System.Windows.Media;
 using Module.Charting;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -46,7 +47,7 @@ namespace Module.Charting
 
         private readonly List<Field> request_fields = new List<Field>()
         {
-            QuoteField.close,
+            QuoteFields.close,
         };
 
         private column_series candle_volume_series = new column_series();
@@ -154,9 +155,9 @@ namespace Module.Charting
                 {
                     Dictionary<Field, FieldValue> dic_field = dic[dt_select];
 
-                    double m_data = dic_field[QuoteField.transaction_volume].ValueAs<double>();
-                    double o_data = dic_field[QuoteField.open].ValueAs<double>();
-                    double c_data = dic_field[QuoteField.close].ValueAs<double>();
+                    double m_data = dic_field[QuoteFields.transaction_volume].ValueAs<double>();
+                    double o_data = dic_field[QuoteFields.open].ValueAs<double>();
+                    double c_data = dic_field[QuoteFields.close].ValueAs<double>();
 
                     // kdj_item_data is reused here as a plain holder. k_value is the volume,
                     // d_value is the close and j_value is the open. make_volume_unit and the
@@ -337,7 +338,7 @@ namespace Module.Charting
             {
                 // The indexer throws if any time in list_time has no quote entry or no volume
                 // field. Every time passed in must therefore be present in dic.
-                double m_data = dic[list_time[i]][QuoteField.transaction_volume].ValueAs<double>();
+                double m_data = dic[list_time[i]][QuoteFields.transaction_volume].ValueAs<double>();
                 list_double.Add(m_data);
             }
 

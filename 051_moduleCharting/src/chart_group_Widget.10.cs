@@ -246,7 +246,7 @@ namespace Module.Charting
         {
           var tempdate = cache_data.data[i];
           FieldValue value;
-          tempdate.field_values.TryGetValue(QuoteField.latest, out value);
+          tempdate.field_values.TryGetValue(QuoteFields.latest, out value);
           var priceforminmax = value.ValueAs<double>();
 
           if (!double.IsNaN(priceforminmax))
@@ -274,11 +274,11 @@ namespace Module.Charting
       // start/end prices unset while volume is still read here.
       Weldalio.Sdk.Quotes.TrendReplyDataItem endvalue = cache_data.data[endindex];
       FieldValue endvolume, endmomey;
-      endvalue.field_values.TryGetValue(QuoteField.transaction_volume, out endvolume);
+      endvalue.field_values.TryGetValue(QuoteFields.transaction_volume, out endvolume);
       var endvol = endvolume.ValueAs<double>();
       // Turnover is cumulative per intraday point, so the range totals are the end point's value
       // minus the value just before the start; from index 0 the end value alone is the total.
-      endvalue.field_values.TryGetValue(QuoteField.transaction_amount, out endmomey);
+      endvalue.field_values.TryGetValue(QuoteFields.transaction_amount, out endmomey);
       var endmon = endmomey.ValueAs<double>();
 
       // Example: cumulative volume 1200 at the point before the start and 5000 at the end gives a
@@ -293,9 +293,9 @@ namespace Module.Charting
       {
         Weldalio.Sdk.Quotes.TrendReplyDataItem startvalue = cache_data.data[Startindex - 1];
         FieldValue startvolume, startmomey;
-        startvalue.field_values.TryGetValue(QuoteField.transaction_volume, out startvolume);
+        startvalue.field_values.TryGetValue(QuoteFields.transaction_volume, out startvolume);
         var startvol = startvolume.ValueAs<double>();
-        startvalue.field_values.TryGetValue(QuoteField.transaction_amount, out startmomey);
+        startvalue.field_values.TryGetValue(QuoteFields.transaction_amount, out startmomey);
         var startmon = startmomey.ValueAs<double>();
         result.volume = endvol - startvol;
         result.money = endmon - startmon;
@@ -389,12 +389,12 @@ namespace Module.Charting
           if (cache_data.ContainsKey(date))
           {
             var tempdate = cache_data[date];
-            var high_value = tempdate[QuoteField.high].ValueAs<double>();
-            var low_value = tempdate[QuoteField.low].ValueAs<double>();
-            var open_value = tempdate[QuoteField.open].ValueAs<double>();
-            var close_value = tempdate[QuoteField.close].ValueAs<double>();
-            var volume_value = tempdate[QuoteField.transaction_volume].ValueAs<double>();
-            var money_value = tempdate[QuoteField.transaction_amount].ValueAs<double>();
+            var high_value = tempdate[QuoteFields.high].ValueAs<double>();
+            var low_value = tempdate[QuoteFields.low].ValueAs<double>();
+            var open_value = tempdate[QuoteFields.open].ValueAs<double>();
+            var close_value = tempdate[QuoteFields.close].ValueAs<double>();
+            var volume_value = tempdate[QuoteFields.transaction_volume].ValueAs<double>();
+            var money_value = tempdate[QuoteFields.transaction_amount].ValueAs<double>();
 
             if (!double.IsNaN(high_value) && !double.IsNaN(low_value))
             {
@@ -435,7 +435,7 @@ namespace Module.Charting
                 if (cache_data.ContainsKey(pre_date))
                 {
                   var prepric = cache_data[pre_date];
-                  result.start_price = prepric[QuoteField.close].ValueAs<double>();
+                  result.start_price = prepric[QuoteFields.close].ValueAs<double>();
                 }
                 else
                 {
@@ -510,12 +510,12 @@ namespace Module.Charting
           if (cache_data.ContainsKey(date))
           {
             var tempdate = cache_data[date];
-            var high_value = tempdate[QuoteField.high].ValueAs<double>();
-            var low_value = tempdate[QuoteField.low].ValueAs<double>();
-            var open_value = tempdate[QuoteField.open].ValueAs<double>();
-            var close_value = tempdate[QuoteField.close].ValueAs<double>();
-            var volume_value = tempdate[QuoteField.transaction_volume].ValueAs<double>();
-            var money_value = tempdate[QuoteField.transaction_amount].ValueAs<double>();
+            var high_value = tempdate[QuoteFields.high].ValueAs<double>();
+            var low_value = tempdate[QuoteFields.low].ValueAs<double>();
+            var open_value = tempdate[QuoteFields.open].ValueAs<double>();
+            var close_value = tempdate[QuoteFields.close].ValueAs<double>();
+            var volume_value = tempdate[QuoteFields.transaction_volume].ValueAs<double>();
+            var money_value = tempdate[QuoteFields.transaction_amount].ValueAs<double>();
 
             if (!double.IsNaN(high_value) && !double.IsNaN(low_value))
             {
@@ -556,7 +556,7 @@ namespace Module.Charting
                 if (cache_data.ContainsKey(pre_date))
                 {
                   var prepric = cache_data[pre_date];
-                  result.start_price = prepric[QuoteField.close].ValueAs<double>();
+                  result.start_price = prepric[QuoteFields.close].ValueAs<double>();
                 }
                 else
                 {

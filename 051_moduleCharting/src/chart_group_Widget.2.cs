@@ -13,6 +13,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Microsoft.Win32;
 using System.Runtime.CompilerServices;
+using Weldalio.Core;
 
 namespace Module.Charting
 {

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 namespace Module.Charting
 {
     public partial class chart_group_Widget : Widget, IChartGroup, ISecuritySettable, IChartGroupConfigurable,
@@ -31,8 +32,8 @@ namespace Module.Charting
             // The trend chart takes the colour through its title bar data. Only the colour key is
             // sent, and the value is null.
             TitleBarDataNotifyEventArgs e = new TitleBarDataNotifyEventArgs();
-            e.FieldDataDic.Add(QuoteField.security_name, new FieldValue( new summary_value(null,color_brush_key)));
-            e.FieldDataDic.Add(QuoteField.full_code, new FieldValue( new summary_value(null, color_brush_key)));
+            e.FieldDataDic.Add(QuoteFields.security_name, new FieldValue( new summary_value(null,color_brush_key)));
+            e.FieldDataDic.Add(QuoteFields.full_code, new FieldValue( new summary_value(null, color_brush_key)));
             // For every style except Trade_Trend_Candle, the visible trend chart's title is
             // updated. For Trade_Trend_Candle only the candle parts above are recoloured.
             if ((chart_style_type != ChartGroupType.Trade_Trend_Candle))

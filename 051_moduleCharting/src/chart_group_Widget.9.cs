@@ -794,18 +794,18 @@ namespace Module.Charting
 		public void request_code_name()
 		{
 			List<Weldalio.Sdk.Field> args_fields = new List<Weldalio.Sdk.Field> { 
-					(Field)QuoteField.full_code, (Field)QuoteField.prev_close, (Field)QuoteField.security_name,
-					(Field)QuoteField.latest,
+					(Field)QuoteFields.full_code, (Field)QuoteFields.prev_close, (Field)QuoteFields.security_name,
+					(Field)QuoteFields.latest,
 			};
 			// Limit prices and level-1 quotes are asked for only on the A-share intraday chart,
 			// where init_upperlim_btn uses them.
 			if (_security.market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiRisk) && chart_style_type == ChartGroupType.分时行情)
 			{
-				args_fields.Add((Field)QuoteField.upperlim);
-				args_fields.Add((Field)QuoteField.lowerlim);
-				args_fields.Add((Field)QuoteField.ask_count_1);
-				args_fields.Add((Field)QuoteField.ask_price_1);
-				args_fields.Add((Field)QuoteField.bid_price_1);
+				args_fields.Add((Field)QuoteFields.upperlim);
+				args_fields.Add((Field)QuoteFields.lowerlim);
+				args_fields.Add((Field)QuoteFields.ask_count_1);
+				args_fields.Add((Field)QuoteFields.ask_price_1);
+				args_fields.Add((Field)QuoteFields.bid_price_1);
 			}
 			// Any earlier request still in flight is cancelled, so a late reply for a previous
 			// security cannot overwrite the name.
@@ -828,7 +828,7 @@ namespace Module.Charting
 				// display keeps its old name.
 				try
 				{
-					var name = args_reply.data[_security][(Field)QuoteField.security_name].ValueAs<string>();
+					var name = args_reply.data[_security][(Field)QuoteFields.security_name].ValueAs<string>();
 					security_name = name;
 					if (_is_quotation_chart_group )
 					{

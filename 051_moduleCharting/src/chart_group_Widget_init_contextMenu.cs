@@ -7,6 +7,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using ICSharpCode.AvalonEdit.Utils;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 namespace Module.Charting
 {
 	public partial class chart_group_Widget 

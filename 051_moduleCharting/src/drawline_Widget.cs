@@ -21,6 +21,7 @@ using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Misc;
 using System.Windows.Input;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 
 namespace Module.Charting
@@ -2241,7 +2242,7 @@ namespace Module.Charting
                                     break;
                                 }
 
-                                return now_value[QuoteField.open].ValueAs<double>();
+                                return now_value[QuoteFields.open].ValueAs<double>();
                             }
                         }
                     }
@@ -2641,7 +2642,7 @@ namespace Module.Charting
                             {
                                 DateTime lasttime = tem_dic_alltime[tem_dic_alltime.Count - 1];
 
-                                lastest_price = (tem_dic[lasttime][QuoteField.close]).ValueAs<double>();
+                                lastest_price = (tem_dic[lasttime][QuoteFields.close]).ValueAs<double>();
                             }
                         }
                         return;

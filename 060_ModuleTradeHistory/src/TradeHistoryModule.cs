@@ -7,6 +7,7 @@ using System.Windows.Data;
 using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Core;
 
 
 namespace Module.TradeHistory

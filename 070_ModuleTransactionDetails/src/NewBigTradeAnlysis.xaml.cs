@@ -17,6 +17,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Xml;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis : UserControl, IWeakEventListener

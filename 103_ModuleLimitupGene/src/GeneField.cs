@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Weldalio.Sdk;
 
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Core;
 
 namespace Module.LimitupGene
 {

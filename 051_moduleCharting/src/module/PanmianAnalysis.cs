@@ -9,6 +9,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Module.Charting;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace module
 {

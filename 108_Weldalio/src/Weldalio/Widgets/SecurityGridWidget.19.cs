@@ -23,7 +23,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using static Weldalio.Sdk.FieldValue.CCBAStringEffect;
+using static Weldalio.Core.FieldValue.CCBAStringEffect;
 using static Weldalio.UI.Controls.BrisaLioDescriptionDialog;
 namespace Weldalio.Widgets
 {
