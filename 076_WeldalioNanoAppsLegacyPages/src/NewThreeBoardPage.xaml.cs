@@ -20,7 +20,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using WpfLumi.Hosting.Services;
-using WindowState = Weldalio.Sdk.ModuleModel.Internal.WindowState;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
