@@ -420,7 +420,7 @@ namespace Weldalio.Util
                 }
                 catch (HttpRequestException ex)
                 {
-                    APMLogger.AddQuoteExceptionAndLocal(ex, "HttpByteArrayAsync.HttpHelper", $"HTTP GET (byte[]) Error, url: {url}");
+                    APMLogger.AddQuoteExceptionAndLocal(ex, "HttpByteArrayAsync.HttpHelper", $"HTTP {(data == null ? "GET" : "POST")} (byte[]) Error, url: {url}");
                 }
                 catch (Exception ex)
                 {
