@@ -8,6 +8,7 @@ using System.IO;
 using System.Resources;
 using System.Xml;
 using Weldalio.Sdk;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
@@ -409,9 +410,9 @@ namespace Module.Charting
         }
 
 
-        public Weldalio.Sdk.RightArgs GetRight(string value)
+        public Weldalio.Core.RightArgs GetRight(string value)
         {
-            Weldalio.Sdk.RightArgs right = new Weldalio.Sdk.RightArgs();
+            Weldalio.Core.RightArgs right = new Weldalio.Core.RightArgs();
 
             if (value.Contains(","))
             {
@@ -455,7 +456,7 @@ namespace Module.Charting
             }
         }
 
-        public string SetRight(Weldalio.Sdk.RightArgs opt)
+        public string SetRight(Weldalio.Core.RightArgs opt)
         {
             string value = "{0},{1}";
             string state = string.Empty;

@@ -1,4 +1,5 @@
 using Weldalio.Sdk;
+using Weldalio.Core;
 using Weldalio.Sdk.Quotes;
 using ICSharpCode.AvalonEdit.Utils;
 using Module.Charting.Helper;

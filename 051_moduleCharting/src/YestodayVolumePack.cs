@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Weldalio.Sdk;
+using Weldalio.Core;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
 

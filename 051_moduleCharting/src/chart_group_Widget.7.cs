@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Windows.Controls;
 using Weldalio.Sdk;
+using Weldalio.Core;
 using Weldalio.Sdk.Controls;
 using System.Windows;
 using System.Windows.Input;

@@ -11,6 +11,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.ComponentModel.DataAnnotations;
 using Weldalio.Sdk;
+using Weldalio.Core;
 using System.Windows.Data;
 using System.Globalization;
 using Weldalio.Sdk.Controls;

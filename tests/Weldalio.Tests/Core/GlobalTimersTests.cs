@@ -1,4 +1,5 @@
 using System.Threading;
+using Weldalio.Context;
 using Weldalio.Core;
 using Xunit;
 
@@ -32,6 +33,20 @@ namespace Weldalio.Tests.Core
             Assert.True(paused.Fired.Wait(30000));
             timers.UnRegistry(running);
             timers.UnRegistry(paused);
+        }
+
+        [Fact]
+        public void An_action_registered_through_the_context_interface_fires_until_its_handle_is_unregistered()
+        {
+            IGlobalTimer timer = new GlobalTimers();
+            var fired = new ManualResetEventSlim();
+            var handle = timer.Registry(() => fired.Set(), 1);
+
+            Assert.True(fired.Wait(30000));
+            timer.UnRegistry(handle);
+            Thread.Sleep(200);
+            fired.Reset();
+            Assert.False(fired.Wait(2500));
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Timers;
+using Weldalio.Context;
 
 namespace Weldalio.Core
 {
@@ -20,7 +21,7 @@ namespace Weldalio.Core
     /// <summary>
     /// 【单例】的整个程序的计时器
     /// </summary>
-    public class GlobalTimers : ITimerSettable
+    public class GlobalTimers : ITimerSettable, IGlobalTimer
     {
 
         private static GlobalTimers _Instance;
@@ -99,7 +100,7 @@ namespace Weldalio.Core
         /// 注销定时事件
         /// </summary>
         /// <param name="obj"></param>
-        public void UnRegistry(ITimerCallBackSettable obj)
+        public Int32 UnRegistry(ITimerCallBackSettable obj)
         {
             // Entries are keyed by GetHashCode, so two objects with equal hash codes share one
             // slot.
@@ -112,6 +113,7 @@ namespace Weldalio.Core
             {
                 keyValuePairsCache.Remove(key);
             }
+            return key;
         }
 
         /// <summary>
@@ -131,6 +133,25 @@ namespace Weldalio.Core
             }
             return key;
 
+        }
+
+        /// <summary>
+        /// Registers a bare action; the handle returned is what UnRegistry, PauseTimer and ContinueTimer take.
+        /// </summary>
+        public ITimerCallBackSettable Registry(Action action, Double interval)
+        {
+            var handle = new ActionCallBack(action);
+            Registry(handle, interval);
+            return handle;
+        }
+
+        private class ActionCallBack : ITimerCallBackSettable
+        {
+            private readonly Action action;
+
+            public ActionCallBack(Action action) { this.action = action; }
+
+            public void TimerElapedCallBack() { action(); }
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace Weldalio.Core
         /// 注销定时事件
         /// </summary>
         /// <param name="obj"></param>
-        void UnRegistry(ITimerCallBackSettable obj);
+        Int32 UnRegistry(ITimerCallBackSettable obj);
 
         /// <summary>
         /// Moves an active registration to the paused set. It has no effect if the registration is

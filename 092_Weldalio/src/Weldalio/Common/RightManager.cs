@@ -6,6 +6,7 @@ using Weldalio.UI;
 using System.Windows.Controls;
 using System.Windows;
 using GalvoLin.Interface;
+using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
 namespace Weldalio.Common
 {
