@@ -230,5 +230,28 @@ namespace Weldalio.Tests.Core
             Assert.Equal(default(System.DayOfWeek), "friday".ToEnum<System.DayOfWeek>());
             Assert.Equal(default(System.DayOfWeek), "".ToEnum<System.DayOfWeek>());
         }
+
+        [Fact]
+        public void AnUpdateCopiesTheUserFolderTreeOverTheNewVersionAndChecksTheDownloadsMd5()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            try
+            {
+                Directory.CreateDirectory(Path.Combine(dir, "1.0", "users", "u1"));
+                File.WriteAllText(Path.Combine(dir, "1.0", "users", "u1", "config.xml"), "abc");
+                Directory.CreateDirectory(Path.Combine(dir, "2.0", "users", "u1"));
+                File.WriteAllText(Path.Combine(dir, "2.0", "users", "u1", "config.xml"), "old");
+
+                misc_helper.FileCopy(Path.Combine(dir, "1.0", "users"), Path.Combine(dir, "2.0", "users"));
+                misc_helper.FileCopy(Path.Combine(dir, "1.0", "users", "u1", "config.xml"), Path.Combine(dir, "3.0", "users.xml"));
+
+                Assert.Equal("abc", File.ReadAllText(Path.Combine(dir, "2.0", "users", "u1", "config.xml")));
+                Assert.Equal("900150983cd24fb0d6963f7d28e17f72", misc_helper.CalcMD5(Path.Combine(dir, "3.0", "users.xml")));
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
     }
 }
