@@ -107,7 +107,7 @@ namespace WelmeVan
             // A new bubble is created on every click and no reference is kept, so repeated clicks
             // can show several bubbles at once.
             var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.Bottom,
-                PositionType.Center);
+                PositionType.Center, true);
             bubbleWrapper.SetText(_longText);
             // AutoClose is used because this bubble has no close button.
             bubbleWrapper.CloseType = BubbleCloseType.AutoClose;
@@ -206,7 +206,7 @@ namespace WelmeVan
         private void ClickPopTitleContentBubbleWrapper(object sender, RoutedEventArgs e)
         {
             var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.Bottom,
-                PositionType.Center);
+                PositionType.Center, true);
             bubbleWrapper.SetTitle("蜀道难");
             bubbleWrapper.SetText(_longText);
             // Manually closed bubbles show a close button, otherwise the user could not dismiss
@@ -222,7 +222,7 @@ namespace WelmeVan
         private void ClickPopTitleContentAndLinkBubbleWrapper(object sender, RoutedEventArgs e)
         {
             var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.Bottom,
-                PositionType.Center);
+                PositionType.Center, true);
             bubbleWrapper.SetTitle("蜀道难");
             bubbleWrapper.SetText(_longText);
             bubbleWrapper.ShowCloseButton = true;
@@ -241,7 +241,7 @@ namespace WelmeVan
         private void ClickPopContentAndLinkBubbleWrapper(object sender, RoutedEventArgs e)
         {
             var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.Bottom,
-                PositionType.Center);
+                PositionType.Center, true);
             bubbleWrapper.SetText(_longText);
             bubbleWrapper.CloseType = BubbleCloseType.AutoClose;
             var operationButton = bubbleWrapper.AddLinkButton("点击跳转") as WeldalioLinkButton;
@@ -256,7 +256,7 @@ namespace WelmeVan
         {
             // This variant sets a title and link but no body text.
             var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.Bottom,
-                PositionType.Center);
+                PositionType.Center, true);
             bubbleWrapper.SetTitle("蜀道难");
             bubbleWrapper.ShowCloseButton = true;
             bubbleWrapper.CloseType = BubbleCloseType.Manually;
@@ -271,7 +271,7 @@ namespace WelmeVan
         private void ClickPopTitleAndContentBubbleWrapper(object sender, RoutedEventArgs e)
         {
             var bubbleWrapper = new BubbleWrapper(sender as Button, null, PositionType.Bottom,
-                PositionType.Center);
+                PositionType.Center, true);
             bubbleWrapper.SetTitle("蜀道难");
             bubbleWrapper.SetText(_longText);
             bubbleWrapper.ShowCloseButton = true;

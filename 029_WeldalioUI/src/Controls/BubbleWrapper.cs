@@ -27,6 +27,8 @@ namespace Weldalio.UI.Controls
         private int _bubbleIndex = -1;
         private PositionType _bubblePosition;
         private PositionType _alignType;
+        /// <summary>False keeps the bubble on the side and at the place asked (bubbles placed by exact offsets, as cell notes are).</summary>
+        private bool _adjustPosition;
         private ContentControl _bubbleContainer;
         private FrameworkElement _placementTargetElement;
         private Window _parentWindow;
@@ -44,7 +46,7 @@ namespace Weldalio.UI.Controls
         private bool _showCloseButton;
         public const double LinkButtonMargin = 8;
 
-        public BubbleWrapper(FrameworkElement placementTargetElement, ContentControl bubbleContainer = null, PositionType bubblePostion = PositionType.Bottom, PositionType alignType = PositionType.Center)
+        public BubbleWrapper(FrameworkElement placementTargetElement, ContentControl bubbleContainer = null, PositionType bubblePostion = PositionType.Bottom, PositionType alignType = PositionType.Center, bool adjustPosition = true)
         {
             // At most five bubbles are ever set up, and nothing in this class lowers the count.
             // Past that limit the container stays null, so Show, InternalShow, Close and
@@ -66,6 +68,7 @@ namespace Weldalio.UI.Controls
                 _placementTargetElement = placementTargetElement;
                 _bubblePosition = bubblePostion;
                 _alignType = alignType;
+                _adjustPosition = adjustPosition;
                 _parentWindow = placementTargetElement.get_nearest_parent_with_type<Window>();
                 Initialize();
                 // Assigning through the property, rather than the field, attaches the mouse-leave
@@ -511,11 +514,11 @@ namespace Weldalio.UI.Controls
             UpdatePositionCore(_bubblePosition, bubbleParent, out pt, out ptArrow, out arrowPos);
 
             //将弹窗位置调整到合理区域
-            Point alignOffset;
+            Point alignOffset = new Point();
 
             // The fit check and alignOffset are computed from the position of the preferred side.
             // If the side flips, only pt and ptArrow are recomputed for the new side.
-            var positionType = AdjustPosition(bubbleParent, pt, _bubblePosition, out alignOffset);
+            var positionType = _adjustPosition ? AdjustPosition(bubbleParent, pt, _bubblePosition, out alignOffset) : _bubblePosition;
 
             if (_bubblePosition != positionType)
             {
