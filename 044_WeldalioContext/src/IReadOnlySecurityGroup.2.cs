@@ -5,7 +5,7 @@ namespace Weldalio.Context
     /// <summary>
     /// symbol组的查询接口
     /// </summary>
-    public interface IReadOnlySecurityGroup
+    public partial interface IReadOnlySecurityGroup
     {
         public int Count { get; }
 

@@ -6,7 +6,7 @@ namespace Weldalio.Context
     /// <summary>
     /// 证券分组操作接口
     /// </summary>
-    public interface IReadOnlySecurityGroup
+    public partial interface IReadOnlySecurityGroup
     {
         /// <summary>
         /// 判断输入的证券是否存在于证券分组中，耗时操作（异步标准）

@@ -1,5 +1,6 @@
 #region
 
+using System.Linq;
 using System.Threading.Tasks;
 
 #endregion
@@ -31,6 +32,22 @@ namespace Weldalio.Context
         public Task<bool> ContainsAsync(Core.Security security)
         {
             return new Task<bool>(() => Contains(security));
+        }
+
+        public int Count => _getSecuritiesFunc?.Invoke()?.Count ?? 0;
+
+        /// <summary>
+        /// A user's own list stands alone: it has no parent group.
+        /// </summary>
+        public IReadOnlySecurityGroup Parent => null;
+
+        /// <summary>
+        /// Finds the listed security whose code reads as this number.
+        /// </summary>
+        public bool TryGetSecurity(uint code, out Core.Security security)
+        {
+            security = _getSecuritiesFunc?.Invoke()?.FirstOrDefault(item => SecurityGroupCode.Is(item, code));
+            return security != null;
         }
     }
 }

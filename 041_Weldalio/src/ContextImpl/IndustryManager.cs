@@ -31,6 +31,18 @@ namespace Weldalio.ContextImpl
         public bool Contains(Security security) { return false; }
 
         public Task<bool> ContainsAsync(Security security) { return Task.Run(() => false); }
+
+        /// <summary>
+        /// Like Contains, the node holds no securities of its own; its parent is the parent
+        /// industry.
+        /// </summary>
+        public int Count => 0;
+        public IReadOnlySecurityGroup? Parent => ParentIndustry;
+        public bool TryGetSecurity(uint code, out Security? security)
+        {
+            security = null;
+            return false;
+        }
         public Task<ISecuritySortResullt>? GetSortedSecurities(ISecuritySortArg sortArg, IEnumerable<Field>? fields = null)
         {
             return null;

@@ -88,6 +88,19 @@ namespace Weldalio.ContextImpl
         }
 
         public Block Block { get; private set; }
+
+        public int Count => GetSecurities().Count;
+
+        /// <summary>
+        /// A system block is a root group: it has no parent group.
+        /// </summary>
+        public IReadOnlySecurityGroup Parent => null;
+
+        public bool TryGetSecurity(uint code, out Security security)
+        {
+            security = System.Linq.Enumerable.FirstOrDefault(GetSecurities(), item => SecurityGroupCode.Is(item, code));
+            return security != null;
+        }
     }
 
 
