@@ -39,6 +39,11 @@ namespace Weldalio.UI.Controls
         AutoClose = OnTimeout,
 
         /// <summary>
+        /// The tip's usual close, MildTip's default: on timeout
+        /// </summary>
+        Normal = OnTimeout,
+
+        /// <summary>
         /// 手动关闭气泡：同 OnClickCloseBtn
         /// </summary>
         Manually = OnClickCloseBtn,
