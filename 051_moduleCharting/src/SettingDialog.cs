@@ -355,7 +355,7 @@ namespace Module.Charting
         /// the layout. The first and the BOLL checks dereference the window before its null checks,
         /// so a null window throws.
         /// </summary>
-        public void set_parent_window(Weldalio.Sdk.WeldalioWindow window)
+        public void set_parent_window(Weldalio.UI.Controls.WeldalioWindow window)
         {
             parent_window = window;
 

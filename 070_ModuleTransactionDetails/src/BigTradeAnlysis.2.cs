@@ -480,7 +480,7 @@ namespace Module.TransactionDetails
                     Weldalio.Sdk.HuaCodeManager.instance.CreateHuaCodeWithTitile(
                         guid, last_title, 1));
 
-                Weldalio.Sdk.WeldalioWindow win = new Weldalio.Sdk.WeldalioWindow(false, false)
+                Weldalio.UI.Controls.WeldalioWindow win = new Weldalio.UI.Controls.WeldalioWindow(false, false)
                 {
                     Height = 200,
                     Width = 345,
@@ -495,15 +495,15 @@ namespace Module.TransactionDetails
                 win.EnableEscapeQuit();
                 win.Loaded += (sender1, e1) =>
                 {
-                    (sender1 as Weldalio.Sdk.WeldalioWindow).SetTitleContent("花口令");
-                    Weldalio.Sdk.WeldalioWindow win1 = sender1 as Weldalio.Sdk.WeldalioWindow;
+                    (sender1 as Weldalio.UI.Controls.WeldalioWindow).SetTitleContent("花口令");
+                    Weldalio.UI.Controls.WeldalioWindow win1 = sender1 as Weldalio.UI.Controls.WeldalioWindow;
                     win1.MaximizeButton.Visibility = Visibility.Collapsed;
                     win1.MinimizeButton.Visibility = Visibility.Collapsed;
                     win1.ResizeMode = ResizeMode.NoResize;
                 };
                 win.Closing += (sender1, e1) =>
                 {
-                    Weldalio.Sdk.WeldalioWindow owner = (sender1 as Weldalio.Sdk.WeldalioWindow).Owner as Weldalio.Sdk.WeldalioWindow;
+                    Weldalio.UI.Controls.WeldalioWindow owner = (sender1 as Weldalio.UI.Controls.WeldalioWindow).Owner as Weldalio.UI.Controls.WeldalioWindow;
                     if (owner != null)
                         owner.Activate();
                 };
@@ -759,10 +759,10 @@ namespace Module.TransactionDetails
         void ShowHelpDialog()
         {
             var control = new Weldalio.Sdk.Controls.Level2BigTradeHelpers();
-            var module_window = new Weldalio.Sdk.WeldalioWindow(false, false)
+            var module_window = new Weldalio.UI.Controls.WeldalioWindow(false, false)
             {
                 Content = control,
-                Owner = Weldalio.Sdk.Helpers.get_nearest_parent_with_type<Weldalio.Sdk.WeldalioWindow>(this),
+                Owner = Weldalio.Sdk.Helpers.get_nearest_parent_with_type<Weldalio.UI.Controls.WeldalioWindow>(this),
                 Width = 353,
                 Height = 472,
                 WindowStartupLocation = WindowStartupLocation.CenterOwner

@@ -639,7 +639,7 @@ namespace Module.TransactionDetails
                 // The parent window is looked up once and cached; it must exist by the time the
                 // button is clicked.
                 if (parent_window == null)
-                    parent_window = Helpers.get_nearest_parent_with_type<Weldalio.Sdk.WeldalioWindow>(this);
+                    parent_window = Helpers.get_nearest_parent_with_type<Weldalio.UI.Controls.WeldalioWindow>(this);
                 parent_window.Width = 646;
                 Weldalio.Sdk.WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.Mouse, BratenorUserInput.Click, BratenorBurying.CashFlowButton, "隐藏分布", "超级资金");
             }
@@ -651,7 +651,7 @@ namespace Module.TransactionDetails
                 personal_center.instance.SetValue("layout_set/layout_btn_state/bigtrade_collapsed_button", "true", true);
                 lb_right_image.ToolTip = "隐藏分布图";
                 if (parent_window == null)
-                    parent_window = Helpers.get_nearest_parent_with_type<Weldalio.Sdk.WeldalioWindow>(this);
+                    parent_window = Helpers.get_nearest_parent_with_type<Weldalio.UI.Controls.WeldalioWindow>(this);
                 parent_window.Width = 847;
             }
         }

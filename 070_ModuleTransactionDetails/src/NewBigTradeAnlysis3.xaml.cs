@@ -691,7 +691,7 @@ namespace Module.TransactionDetails
 				panel_bottom_button.Children.Add(btn_makert);
 				btn_makert.Click += (sender, e) =>
 				{
-					Weldalio.Sdk.WeldalioWindow module_window = new Weldalio.Sdk.WeldalioWindow(true, true)
+					Weldalio.UI.Controls.WeldalioWindow module_window = new Weldalio.UI.Controls.WeldalioWindow(true, true)
 						{
 							Content = new UserControl1(),
 							Width = 807,

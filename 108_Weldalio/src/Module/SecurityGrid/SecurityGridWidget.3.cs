@@ -220,7 +220,7 @@ namespace Module.SecurityGrid {
             Widget widget = ModuleHost.GetViewableModule(InternalKeys.BlockStockAddSecurities).CreateWidget();
             (widget as IHeaderSet).ShowHeader();
             BlockStockPopup.Content = widget;
-            BlockStockPopup.Owner = (Window)Weldalio.Sdk.WeldalioWindow.GetParentWindow(this);
+            BlockStockPopup.Owner = (Window)Weldalio.UI.Controls.WeldalioWindow.GetParentWindow(this);
             BlockStockPopup.SizeToContent = SizeToContent.WidthAndHeight;
             BlockStockPopup.EnableEscapeQuit();
             BlockStockPopup.EnableDragging();

@@ -597,7 +597,7 @@ public partial class SecurityGridWidget : Widget
                         Field field = (cell.Column.Header as DataGridColumnHeader).Tag as Field;
 
                         if (window == null)
-                            window = Weldalio.Sdk.WeldalioWindow.GetParentWindow(this.data_grid);
+                            window = Weldalio.UI.Controls.WeldalioWindow.GetParentWindow(this.data_grid);
                         // When the window is not active and no popup is open, hover popups are not
                         // started.
                         if (!this.window.IsActive && !source_popup.IsOpen && !extrend_cell_popup.IsOpen)
@@ -729,7 +729,7 @@ public partial class SecurityGridWidget : Widget
                 if (!this.IsMouseOver)
                     return;
                 if (window == null)
-                    window = Weldalio.Sdk.WeldalioWindow.GetParentWindow(this.data_grid);
+                    window = Weldalio.UI.Controls.WeldalioWindow.GetParentWindow(this.data_grid);
 
                 if (window != null && !this.window.IsActive)
                     return;

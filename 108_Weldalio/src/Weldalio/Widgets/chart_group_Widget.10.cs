@@ -360,7 +360,7 @@ namespace Weldalio.Widgets
         private void init_popup_and_trend()
         {
 
-            _history_window = new Weldalio.Sdk.WeldalioWindow(false, false)
+            _history_window = new Weldalio.UI.Controls.WeldalioWindow(false, false)
             {
                 Title = "历史分时",
                 Width = 560,
