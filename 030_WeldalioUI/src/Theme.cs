@@ -118,6 +118,14 @@ namespace Weldalio.UI
 
         public static string LastThemeName { get; private set; }
 
+        /// <summary>
+        /// Names the theme (a start's skin argument) without loading it; LastThemeName reads it.
+        /// </summary>
+        public static void SetTheme(string themename)
+        {
+            LastThemeName = themename;
+        }
+
         #endregion Initialize Configration
 
         #region ThemeColorScheme
