@@ -1,3 +1,4 @@
+using Weldalio.DataModel.Business.Foundation;
 
 namespace Weldalio.Plugins
 {

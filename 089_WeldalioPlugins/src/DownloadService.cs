@@ -41,8 +41,8 @@ namespace Weldalio.Plugins
 
             try
             {
-                await using var src = await resp.Content.ReadAsStreamAsync(ct);
-                await using var fs = new FileStream(dest, FileMode.Create, FileAccess.Write, FileShare.None,
+                using var src = await resp.Content.ReadAsStreamAsync();
+                using var fs = new FileStream(dest, FileMode.Create, FileAccess.Write, FileShare.None,
                                                     bufferSize: 1 << 20, useAsync: true);
                 var buffer = new byte[1 << 20];
                 long received = 0, lastReceived = 0;
@@ -51,9 +51,9 @@ namespace Weldalio.Plugins
 
                 while (true)
                 {
-                    int read = await src.ReadAsync(buffer.AsMemory(), ct);
+                    int read = await src.ReadAsync(buffer, 0, buffer.Length, ct);
                     if (read <= 0) break;
-                    await fs.WriteAsync(buffer.AsMemory(0, read), ct);
+                    await fs.WriteAsync(buffer, 0, read, ct);
                     received += read;
 
                     var now = clock.Elapsed;
@@ -80,9 +80,9 @@ namespace Weldalio.Plugins
         public async Task<bool> VerifySha512Async(string file, string? expectedBase64, CancellationToken ct = default)
         {
             if (string.IsNullOrWhiteSpace(expectedBase64)) return true;
-            await using var fs = File.OpenRead(file);
+            using var fs = File.OpenRead(file);
             using var sha = SHA512.Create();
-            byte[] actual = await sha.ComputeHashAsync(fs, ct);
+            byte[] actual = await Task.Run(() => sha.ComputeHash(fs), ct);
             return string.Equals(Convert.ToBase64String(actual), expectedBase64, StringComparison.Ordinal);
         }
     }

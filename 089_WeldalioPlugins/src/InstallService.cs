@@ -46,10 +46,10 @@ namespace Weldalio.Plugins
             }
             if (ct.IsCancellationRequested)
             {
-                try { if (!proc.HasExited) proc.Kill(entireProcessTree: true); } catch { /* already ended */ }
+                try { if (!proc.HasExited) proc.Kill(); } catch { /* already ended */ }
                 ct.ThrowIfCancellationRequested();
             }
-            await proc.WaitForExitAsync(ct);
+            proc.WaitForExit();
             if (proc.ExitCode != 0)
                 throw new InvalidOperationException($"安装程序退出码 {proc.ExitCode}。");
             if (!File.Exists(Path.Combine(installDir, LauncherConfig.ExeName)))

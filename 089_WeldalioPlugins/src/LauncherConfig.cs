@@ -74,7 +74,7 @@ namespace Weldalio.Plugins
             catch { /* keep defaults */ }
         }
 
-        private static string EnsureTrailingSlash(string s) => s.EndsWith('/') ? s : s + "/";
+        private static string EnsureTrailingSlash(string s) => s.EndsWith("/") ? s : s + "/";
 
         private class FileConfig
         {

@@ -1,3 +1,4 @@
+using Weldalio.DataModel.Business.Foundation;
 using Weldalio.Plugin.Interface;
 
 namespace Weldalio.Plugins

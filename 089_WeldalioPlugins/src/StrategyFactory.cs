@@ -1,3 +1,4 @@
+using Weldalio.DataModel.Business.Foundation;
 using System;
 using System.Collections.Generic;
 

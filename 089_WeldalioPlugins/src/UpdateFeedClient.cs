@@ -18,7 +18,9 @@ namespace Weldalio.Plugins
         public async Task<UpdateManifest> FetchAsync(CancellationToken ct = default(CancellationToken))
         {
             string url = LauncherConfig.BuildFileUrl(LauncherConfig.ManifestFile);
-            string yaml = await _http.GetStringAsync(url, ct);
+            using var resp = await _http.GetAsync(url, ct);
+            resp.EnsureSuccessStatusCode();
+            string yaml = await resp.Content.ReadAsStringAsync();
             return Parse(yaml);
         }
 
