@@ -1,3 +1,4 @@
+using Weldalio.Plugin.Interface;
 using Weldalio.Plugins;
 
 namespace Product.B2B

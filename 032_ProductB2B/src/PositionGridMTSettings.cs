@@ -1,5 +1,6 @@
 namespace Product.B2B
 {
+    using Weldalio.Plugin.Interface;
     using Weldalio.Plugins;
 
     /// <summary>

@@ -1,3 +1,4 @@
+using Weldalio.Plugin.Interface;
 using Weldalio.Plugin.Settings;
 using Weldalio.Plugins;
 using System.ComponentModel.DataAnnotations;

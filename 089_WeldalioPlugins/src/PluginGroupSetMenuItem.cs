@@ -155,7 +155,7 @@ namespace Weldalio.Plugins
             MenuItemViewMode.GroupItems.Clear();
             // This skips the first declared PluginGroupIDs value and appends Disable, so Disable
             // is always listed last.
-            foreach (PluginGroupIDs item in Enum.GetValues(typeof(PluginGroupIDs)).Cast<PluginGroupIDs>().Skip(1).Append(PluginGroupIDs.Disable))
+            foreach (PluginGroupIDs item in Enum.GetValues(typeof(PluginGroupIDs)).Cast<PluginGroupIDs>().Distinct().Skip(1).Append(PluginGroupIDs.Disable))
             {
                 GroupItem group = new GroupItem() { ItemGroupID = item, ItemBrush = GetBrush(item) };
                 if (group.ItemGroupID == MenuItemViewMode.GroupID)
