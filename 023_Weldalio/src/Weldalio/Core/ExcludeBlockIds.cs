@@ -14,5 +14,10 @@ namespace Weldalio.Core
         BlockTwo = 2,
         BlockThree = 4,
         EFFD = 8,
+
+        // No block excluded, under the names other callers give it.
+        none = None,
+        NONE = None,
+        no = None,
     }
 }

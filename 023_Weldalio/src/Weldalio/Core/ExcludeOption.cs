@@ -10,5 +10,16 @@ namespace Weldalio.Core
         ByCodes = 1,
         ByBlockIds = 2,
         ByCodesAndBockIds = 3,
+
+        // The same options under the names other callers give them.
+        none = None,
+        NONE = None,
+        NoExcluded = None,
+        code = ByCodes,
+        CODE = ByCodes,
+        blockId = ByBlockIds,
+        BLOCK_ID = ByBlockIds,
+        codeAndBlockId = ByCodesAndBockIds,
+        BOTH = ByCodesAndBockIds,
     }
 }

@@ -148,7 +148,7 @@ namespace Weldalio.Core.Protocols
                     item.security = new Security("", values.Key);
                     item.SecurityName = split_value_strings[0];
                     item.upper_name = split_value_strings[0].ToUpper();
-                    item.name_pinyin = Weldalio.Util.Pinyin.GetFirstLetters(split_value_strings[0]);
+                    item.name_pinyin = Pinyin.GetFirstLetters(split_value_strings[0]);
 
                     full_data.Add(item);
                 }
