@@ -13,9 +13,9 @@ namespace Weldalio.CompositeControl.WatchAssistParameterModel
         /// <summary>Big trades: the hand count and the multiple of the average trade.</summary>
         public const double FuturesBigBuySellDefaultHand = 10;
         public const double FuturesBigBuySellDefaultMultiple = 5;
-        /// <summary>Options trade in larger lots: the least hand count the option panels accept.</summary>
-        public const double OptionBigBuySellDefaultHand = 50;
-        public const double OptionBigBuySellDefaultMultiple = 5;
+        /// <summary>No file gives the option defaults: they stay at the type's default.</summary>
+        public const double OptionBigBuySellDefaultHand = default;
+        public const double OptionBigBuySellDefaultMultiple = default;
 
         /// <summary>Range volume alerts: the average hand count and the change.</summary>
         public const double HandAverageVolumnDefaultVal = 6;
@@ -24,9 +24,9 @@ namespace Weldalio.CompositeControl.WatchAssistParameterModel
         public const double LeftChangeDefaultValue = -0.01;
         public const double RightChangeDefaultValue = 0.01;
 
-        /// <summary>The one-minute rise/fall threshold (a fraction; options start at their lower limit).</summary>
+        /// <summary>The one-minute rise/fall threshold (a fraction).</summary>
         public const double FuturesFallRiseLeftDefaultVal = 0.01;
-        public const double OptionFallRiseLeftDefaultVal = 0.1;
+        public const double OptionFallRiseLeftDefaultVal = default;
 
         /// <summary>Limit-board resting orders shrinking: by hands or by percent.</summary>
         public const double RestingOrderHandDecreaseDefaultVal = 100;
