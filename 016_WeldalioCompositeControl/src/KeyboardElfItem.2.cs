@@ -21,7 +21,7 @@ namespace Weldalio.CompositeControl
         /// <summary>
         /// Frozen once and shared by every row as the market text colour.
         /// </summary>
-        internal static Brush market_brush = Theme.SolidColorBrushes.CreateFrozenSolidColorBrush(Color.FromRgb(0, 150, 255));
+        internal static Brush market_brush = Factory.CreateFrozenSolidColorBrush(Color.FromRgb(0, 150, 255));
 
         ShowTipTextBlock name_text = new ShowTipTextBlock { Width = 90 };
         public TextBlock market_text = new TextBlock { Foreground = market_brush, Width = 45 };

@@ -72,6 +72,6 @@ namespace Weldalio.CompositeControl
         /// The brush is frozen so every row can share it. Static fields are initialized before any
         /// instance, so market_text can use it.
         /// </summary>
-        internal static System.Windows.Media.Brush market_brush = SolidColorBrushes.CreateFrozenSolidColorBrush(System.Windows.Media.Color.FromRgb(0, 150, 255));
+        internal static System.Windows.Media.Brush market_brush = Factory.CreateFrozenSolidColorBrush(System.Windows.Media.Color.FromRgb(0, 150, 255));
     }
 }

@@ -8,6 +8,10 @@ namespace Weldalio.Sdk.Controls
 		yes_or_no,
 		yes,
 		TipWidthImage,
-		FuturesExit
+		FuturesExit,
+		/// <summary>
+		/// The name other callers give the single OK button.
+		/// </summary>
+		OK = yes
 	}
 }
