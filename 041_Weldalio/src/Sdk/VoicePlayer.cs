@@ -106,7 +106,7 @@ namespace Weldalio.Sdk
                 _playbackCts = null;
                 // Requests still in the queue are discarded, but releases already counted on the
                 // signal remain. A restarted loop may therefore wake up and find nothing to play.
-                _playbackQueue.Clear(); // 清空播放队列
+                while (_playbackQueue.TryDequeue(out _)) { } // 清空播放队列
                 Logger.Info("语音服务已停止。", true);
             }
             catch (Exception)

@@ -95,7 +95,7 @@ namespace Weldalio.Sdk.BsHistory
 
         public async Task<bool> CompleteAsync(TimeSpan timeout)
         {
-            // Closing the writer ends ReadAllAsync once everything queued has been processed.
+            // Closing the writer ends the read loop once everything queued has been processed.
             _channel.Writer.TryComplete();
             // Do not tear down the logger until all previously queued entries
             // have reached disk or know they must be dropped.
@@ -123,7 +123,9 @@ namespace Weldalio.Sdk.BsHistory
 
         private async Task ProcessAsync()
         {
-            await foreach (var item in _channel.Reader.ReadAllAsync().ConfigureAwait(false))
+            // ReadAllAsync is not in the net48 build of the channels package: the same loop.
+            while (await _channel.Reader.WaitToReadAsync().ConfigureAwait(false))
+            while (_channel.Reader.TryRead(out var item))
             {
                 if (item.Barrier != null)
                 {

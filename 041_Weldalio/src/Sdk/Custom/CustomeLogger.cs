@@ -18,7 +18,7 @@ public class CustomeLogger : ILoggerHandler
         }
         else if (Logger.DebugLogLevel == 2) //Warning(2)
         {
-            Level = GmsLoggerLevel.Warning;
+            Level = GmsLoggerLevel.Warn;
         }
         else
         {

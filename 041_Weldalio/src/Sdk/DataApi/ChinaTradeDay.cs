@@ -103,6 +103,6 @@ namespace Weldalio.Sdk.DataApi
         }
 
         private static readonly Security shIndex = new Security("USHI", "1A0001");
-        private static readonly RightArgs RightOpt = new RightArgs { Status = RightStatus.none, IsVolumeExclude = false };
+        private static readonly RightArgs RightOpt = new RightArgs { Status = RightStatus.None, IsVolumeExclude = false };
     }
 }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
 using System.IO;
 using System;
+using Weldalio.Util;
 
 namespace Weldalio.Sdk.ScriptParser
 {

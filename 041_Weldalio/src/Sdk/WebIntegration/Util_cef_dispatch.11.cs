@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Weldalio.Sdk.WebIntegration
 {
-    internal class Util_cef_dispatch : base_cef_dispatch
+    internal partial class Util_cef_dispatch : base_cef_dispatch
     {
         public async void setCustomBlockQuery(dynamic dic = null) {
             try

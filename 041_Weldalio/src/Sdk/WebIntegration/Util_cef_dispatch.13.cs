@@ -14,7 +14,7 @@ using System.Windows;
 
 namespace Weldalio.Sdk.WebIntegration
 {
-    internal class Util_cef_dispatch : base_cef_dispatch
+    internal partial class Util_cef_dispatch : base_cef_dispatch
     {
         public void registerSuccess(dynamic dictionary = null)
         {

@@ -16,7 +16,7 @@ using System.Windows;
 
 namespace Weldalio.Sdk.WebIntegration
 {
-	internal class Util_cef_dispatch : base_cef_dispatch
+	internal partial class Util_cef_dispatch : base_cef_dispatch
 	{
 		private const string _schemeId = "schemeId";
 		private const string _fieldType = "fieldType";
