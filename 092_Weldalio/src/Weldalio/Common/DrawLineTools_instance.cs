@@ -10,10 +10,9 @@ namespace Weldalio.Common
     public class DrawLineTools_instance
     {
         /// <summary>
-        /// Created lazily by get_instance without a lock, so the shared instance is only guaranteed
-        /// if first use happens on one thread.
+        /// The shared instance that callers read (get_instance returns the same one).
         /// </summary>
-        private static DrawLineTools_instance instance;
+        public static DrawLineTools_instance instance = new DrawLineTools_instance();
         /// <summary>
         /// Null means "not yet read from settings"; the first get fills it. After that the cached
         /// value is used, so later edits made directly in personal_center are not seen.
