@@ -15,6 +15,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 using HotKeyExecute = System.Windows.Input.KeyEventHandler;
+using WeldalioWindowHotKeyControl = Weldalio.DataVisualization.Component.WeldalioWindowHotKeyControl;
 
 namespace Weldalio.DrawLineLib
 {

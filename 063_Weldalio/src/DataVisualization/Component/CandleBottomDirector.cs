@@ -1,6 +1,7 @@
 using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.UI;
+using Weldalio.UI.Controls;
 
 
 

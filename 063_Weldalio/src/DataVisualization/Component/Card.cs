@@ -11,6 +11,7 @@ using System.Windows.Shapes;
 using Weldalio.Sdk.Tip;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
+using Weldalio.Widgets;
 
 namespace Weldalio.DataVisualization.Component
 {

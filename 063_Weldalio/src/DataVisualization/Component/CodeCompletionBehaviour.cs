@@ -11,6 +11,7 @@ using Weldalio.UI;
 using ICSharpCode.AvalonEdit.Document;
 using ICSharpCode.AvalonEdit.Editing;
 using ICSharpCode.AvalonEdit.Rendering;
+using Weldalio.Sdk;
 
 namespace Weldalio.DataVisualization.Component
 {

@@ -12,6 +12,7 @@ using Weldalio.BusinessModule;
 using System.Threading.Tasks;
 using Weldalio.Util;
 using System.Windows;
+using Weldalio.Sdk.FuturePro;
 
 namespace Weldalio.DataVisualization.Component
 {

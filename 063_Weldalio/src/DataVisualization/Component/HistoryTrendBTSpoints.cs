@@ -12,6 +12,7 @@ using Weldalio.Sdk.Config;
 using Weldalio.Sdk.TradeProtocol;
 using Weldalio.UI;
 using Weldalio.Util;
+using Weldalio.Indicator;
 
 namespace Weldalio.DataVisualization.Component
 {

@@ -9,6 +9,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Tip;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Widgets;
 
 namespace Weldalio.DataVisualization.Component
 {

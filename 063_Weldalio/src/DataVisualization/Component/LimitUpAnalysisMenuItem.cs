@@ -5,6 +5,7 @@ using Weldalio.Sdk;
 using Weldalio.Core;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.DataVisualization.Interface;
+using Weldalio.DataModel.Business;
 namespace Weldalio.DataVisualization.Component
 {
     /// <summary>

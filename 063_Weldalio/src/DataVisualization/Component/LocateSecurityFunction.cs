@@ -6,6 +6,7 @@ using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk.ModuleModel;
 using Jalsavan.Sdk;
+using Weldalio.Sdk;
 
 namespace Weldalio.DataVisualization.Component
 {

@@ -20,6 +20,7 @@ using System.Windows.Threading;
 using System.Xml;
 using Weldalio.ContextImpl;
 using Weldalio.Sdk.Common;
+using Weldalio.Widgets;
 
 namespace Weldalio.DataVisualization.Component;
 

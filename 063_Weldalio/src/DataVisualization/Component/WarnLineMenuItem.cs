@@ -2,6 +2,7 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using System.Windows;
+using Weldalio.Common;
 
 namespace Weldalio.DataVisualization.Component
 {

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
+using Weldalio.Interface;
 
 namespace Weldalio.DataVisualization.Component {
     public class WeldalioWindowHotKeyControl : WeldalioWindow, IHotKeyboardGlobal {
