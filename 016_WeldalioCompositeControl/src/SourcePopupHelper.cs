@@ -24,9 +24,9 @@ namespace Weldalio.CompositeControl
         /// One popup is shared by every cell; it is created lazily by source_popup and never
         /// recreated.
         /// </summary>
-        static Weldalio.UI.Controls.WeldalioPopUp _source_popup;
+        static Weldalio.Sdk.Controls.WeldalioPopUp _source_popup;
         private static Timer DelayTimer;
-        public static Weldalio.UI.Controls.WeldalioPopUp source_popup
+        public static Weldalio.Sdk.Controls.WeldalioPopUp source_popup
         {
             get
             {
@@ -35,7 +35,7 @@ namespace Weldalio.CompositeControl
                     {
                         // StaysOpen is true, so the popup never closes on its own when focus
                         // moves; closing is done by HandleMouseMove and PopupHide.
-                        _source_popup = new Weldalio.UI.Controls.WeldalioPopUp(true);
+                        _source_popup = new Weldalio.Sdk.Controls.WeldalioPopUp(true);
                         _source_popup.StaysOpen = true;
                         _source_popup.Opened += HandleSourceOpend;
                         _source_popup.Closed += HandleSourceClosed;

@@ -12,10 +12,20 @@ namespace Weldalio.Sdk.Controls
     public class WeldalioPopUp : Popup
     {
         #region Construct
-        public WeldalioPopUp()
+        public WeldalioPopUp() : this(true)
         {
-            this.Closed += new EventHandler(this.HandleClosed);
-            this.Opened += new EventHandler(this.HandleOpend);
+        }
+
+        /// <summary>
+        /// With needAddToList false the popup stays off the tracker's list.
+        /// </summary>
+        public WeldalioPopUp(bool needAddToList)
+        {
+            if (needAddToList)
+            {
+                this.Closed += new EventHandler(this.HandleClosed);
+                this.Opened += new EventHandler(this.HandleOpend);
+            }
         }
         #endregion
        

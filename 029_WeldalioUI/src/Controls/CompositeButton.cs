@@ -65,6 +65,17 @@ namespace Weldalio.UI.Controls
             }
         }
     }
+    /// <summary>
+    /// The dialog's second button, beside OkButton: it reads "Common.DialogCancel" unless the
+    /// caller gives it other content.
+    /// </summary>
+    public class CancelButton : Button
+    {
+        public CancelButton()
+        {
+            ContentControlExtension.SetContentKey(this, "Common.DialogCancel");
+        }
+    }
     public class NoBorderButton : Button
     {
         /// <summary>

@@ -16,7 +16,7 @@ namespace Weldalio.Sdk
     /// Popup that can be kept above or below other top-level windows through the native window
     /// behind its content, and can follow its owner window as it moves or resizes.
     /// </summary>
-    public class TopMostPopup : WeldalioPopUp
+    public class TopMostPopup : Weldalio.Sdk.Controls.WeldalioPopUp
     {
         public bool IsPositionUpdate
         {
