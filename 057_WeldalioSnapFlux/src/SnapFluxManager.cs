@@ -11,6 +11,7 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.DataModel.Business;
+using Weldalio.SnapFlux.Services.Subscription;
 
 namespace Weldalio.SnapFlux
 {

@@ -4,6 +4,7 @@ using Weldalio.Core.Interfaces.Interface;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.DataModel.Business;
+using Weldalio.SnapFlux.Services.Subscription;
 using Microsoft.Extensions.Logging;
 
 namespace Weldalio.SnapFlux.Transcoding;

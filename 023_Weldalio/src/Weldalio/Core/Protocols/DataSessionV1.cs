@@ -14,6 +14,7 @@ using Weldalio.Core.Protocols.Base;
 using Weldalio.DataModel.Business;
 using Weldalio.MarketData.Registry;
 using Weldalio.SnapFlux;
+using Weldalio.SnapFlux.Services.Subscription;
 using Weldalio.SnapFlux.Transcoding;
 using Microsoft.Extensions.Logging;
 using Snapshots;
