@@ -31,7 +31,7 @@ namespace KlineRequests
             filtered = FieldSelector.ExtractSerializableFields(filtered, Language);
             // Depth fields are removed from the field list; asking for any of them is sent as the
             // need_order_book flag instead.
-            var needOrderBook = filtered.Where(n => !FieldSelector.DepthFieldIds().Contains(n.FieldID)).ToList();
+            var needOrderBook = filtered.Where(n => !FieldSelector.DepthFieldIds.Contains(n.FieldID)).ToList();
             // True only when at least one depth field was removed; e.g. 5 fields with 2 depth
             // fields leave 3 and set the flag.
             NeedOrderBook = filtered.Count != needOrderBook.Count;
@@ -127,7 +127,7 @@ namespace KlineRequests
             // Order matters: expansion must run before extraction, or base fields of calculated
             // fields would miss the serializer split.
             filtered = FieldSelector.ExtractSerializableFields(filtered, Language);
-            var needOrderBook = filtered.Where(n => !FieldSelector.DepthFieldIds().Contains(n.FieldID)).ToList();
+            var needOrderBook = filtered.Where(n => !FieldSelector.DepthFieldIds.Contains(n.FieldID)).ToList();
             // The order book flag is derived from the count difference, so it must be computed
             // before Fields is replaced.
             NeedOrderBook = filtered.Count != needOrderBook.Count;
@@ -199,7 +199,7 @@ namespace KlineRequests
             // No extend_fields split here, so every expanded non-depth field goes in the plain
             // field list.
             fields = FieldSelector.ExpandCalculatedBaseFields(fields);
-            var needOrderBook = fields.Where(n => !FieldSelector.DepthFieldIds().Contains(n.FieldID)).ToList();
+            var needOrderBook = fields.Where(n => !FieldSelector.DepthFieldIds.Contains(n.FieldID)).ToList();
             // This property carries the need_order_book flag despite its name; it is true when any
             // depth field was asked for.
             Language = fields.Count != needOrderBook.Count;
@@ -231,7 +231,7 @@ namespace KlineRequests
         public PostMarketLastSnapshotRequest(IReadOnlyCollection<Security> securities, IReadOnlyCollection<QuoteField> fields)
         {
             fields = FieldSelector.ExpandCalculatedBaseFields(fields);
-            var needOrderBook = fields.Where(n => !FieldSelector.DepthFieldIds().Contains(n.FieldID)).ToList();
+            var needOrderBook = fields.Where(n => !FieldSelector.DepthFieldIds.Contains(n.FieldID)).ToList();
             // This property carries the need_order_book flag; it is true when any depth field was
             // asked for.
             Language = fields.Count != needOrderBook.Count;
@@ -259,7 +259,7 @@ namespace KlineRequests
         public PostMarketMultiLastSnapshotRequest(IReadOnlyCollection<Security> securities, IReadOnlyCollection<QuoteField> fields)
         {
             fields = FieldSelector.ExpandCalculatedBaseFields(fields);
-            var needOrderBook = fields.Where(n => !FieldSelector.DepthFieldIds().Contains(n.FieldID)).ToList();
+            var needOrderBook = fields.Where(n => !FieldSelector.DepthFieldIds.Contains(n.FieldID)).ToList();
             // Set once here; the read-only property below exposes it as need_order_book.
             _needOrderBook = fields.Count != needOrderBook.Count;
 
@@ -289,7 +289,7 @@ namespace KlineRequests
         public PreMarketMultiLastSnapshotRequest(IReadOnlyCollection<Security> securities, IReadOnlyCollection<QuoteField> fields)
         {
             fields = FieldSelector.ExpandCalculatedBaseFields(fields);
-            var needOrderBook = fields.Where(n => !FieldSelector.DepthFieldIds().Contains(n.FieldID)).ToList();
+            var needOrderBook = fields.Where(n => !FieldSelector.DepthFieldIds.Contains(n.FieldID)).ToList();
             // This property carries the need_order_book flag; it is true when any depth field was
             // asked for.
             Language = fields.Count != needOrderBook.Count;

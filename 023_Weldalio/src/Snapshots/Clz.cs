@@ -48,7 +48,7 @@ internal static class PushJobExtensions
     {
         // A slot response reuses its cached map, so parsed data builds up across calls instead of
         // starting fresh.
-        var result = responseData is DataResponseSlot { } bridgeSlot ? bridgeSlot.SubscribeCache() : new SubscribeDataMap();
+        var result = responseData is DataResponseSlot { } bridgeSlot ? bridgeSlot.SubscribeCache : new SubscribeDataMap();
 
         foreach (var item in addedItems)
         {

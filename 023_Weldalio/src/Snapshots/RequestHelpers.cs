@@ -33,7 +33,7 @@ namespace Snapshots{
             stToRet.TradeStatus = JsonElementExtensions.GetStringProperty(data, ConfigStrings.Key16);
             // The trade time arrives as Unix epoch milliseconds and becomes a DateTime; for
             // example, 1000 gives one second past the epoch.
-            stToRet.TradeTime = DateTime.UnixEpoch.AddMilliseconds(JsonElementExtensions.GetLongProperty(data, ConfigStrings.Key17));
+            stToRet.TradeTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(JsonElementExtensions.GetLongProperty(data, ConfigStrings.Key17));
             return stToRet;
         }
 

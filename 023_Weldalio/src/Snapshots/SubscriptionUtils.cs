@@ -81,7 +81,7 @@ namespace Snapshots{
                     if (listField.Equals(QuoteFields.date_time))
                     {
                         var lTimestampValue = inner.GetInt64();
-                        var timeValue = DateTime.UnixEpoch.AddMilliseconds(lTimestampValue);
+                        var timeValue = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(lTimestampValue);
 
                         dicData[listField] = timeValue;
                         stToRet.TimeToDictionary[timeValue] = dicData;
@@ -213,7 +213,7 @@ namespace Snapshots{
                     var validFields = FieldSelector.ExpandCalculatedBaseFields(fields);
                     // A holder is marked as unsupported if any of its expanded fields is a depth
                     // field; all of its securities go in together.
-                    var tmpListQuoteFields = validFields.FirstOrDefault(x => FieldSelector.DepthFieldIds().Contains(x.FieldID));
+                    var tmpListQuoteFields = validFields.FirstOrDefault(x => FieldSelector.DepthFieldIds.Contains(x.FieldID));
 
                     if (tmpListQuoteFields != null)
                     {

@@ -52,7 +52,7 @@ namespace Snapshots {
                         // The cell holds Unix epoch milliseconds, e.g. 1000 gives 1970-01-01
                         // 00:00:01 UTC. Two rows with the same time leave only the later row in
                         // TimeToDictionary, while Data keeps both.
-                        var time = DateTime.UnixEpoch.AddMilliseconds(cell.GetUInt64());
+                        var time = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(cell.GetUInt64());
                         values[field]                  = time;
                         timeTable.TimeToDictionary[time] = values;
                     } else {

@@ -35,7 +35,7 @@ internal class FieldPeriod : ISerializer, IEquatable<FieldPeriod> {
 	public FieldPeriod(QuoteField field, Period period) {
 		this.Field = field;
 		this.Period = period;
-		global::Snapshots.FieldSelector.PeriodCache()[string.Format(StringTable.Text56(), field.FieldID, PeriodHelper.GetGlobalName(period))] = this;
+		global::Snapshots.FieldSelector.PeriodCache[string.Format(StringTable.Text56(), field.FieldID, PeriodHelper.GetGlobalName(period))] = this;
 	}
 
 	public override string ToString() {

@@ -156,11 +156,11 @@ namespace App.Dispatchers
             foreach (var ele in element.EnumerateArray())
             {
                 string nameField = ele.GetStringProperty(GmsJsonDefine.DataFieldNode) + StringTable.Text63() + ele.GetStringProperty(GmsJsonDefine.TimePeriod);
-                if (FieldSelector.PeriodCache().TryGetValue(nameField, out FieldPeriod castSection))
+                if (FieldSelector.PeriodCache.TryGetValue(nameField, out FieldPeriod castSection))
                 {
                    // Reverse lookup by value, so it costs a linear scan per item. If several
                    // fields share the same period entry, the first one wins.
-                   var qfield = FieldSelector.PeriodicChanges().FirstOrDefault((kvp) => kvp.Value.Equals(castSection));
+                   var qfield = FieldSelector.PeriodicChanges.FirstOrDefault((kvp) => kvp.Value.Equals(castSection));
                     if (qfield.Key != null)
                     {
                         outputObject[qfield.Key] = ele.GetDoubleProperty(GmsJsonDefine.ValueNode);
@@ -717,7 +717,7 @@ namespace App.Dispatchers
                             // date_time arrives as epoch milliseconds and is stored as a UTC
                             // DateTime, for example 86400000 gives 1970-01-02. GetUInt64 throws on
                             // a negative or fractional value.
-                            ret[qfield] = DateTime.UnixEpoch.AddMilliseconds(node.Value.GetUInt64());
+                            ret[qfield] = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(node.Value.GetUInt64());
                         }
                         else
                         {

@@ -45,7 +45,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Helper
             info.TradeStatus = jsonELement.GetStringValue(ResponseDefinition.TradeStatus);
             // TradeTime arrives as milliseconds since the Unix epoch; 1000 becomes 00:00:01 UTC on
             // 1970-01-01.
-            info.TradeTime   = DateTime.UnixEpoch.AddMilliseconds(jsonELement.GetInt64Value(ResponseDefinition.TradeTime));
+            info.TradeTime   = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(jsonELement.GetInt64Value(ResponseDefinition.TradeTime));
             return info;            
         }
 

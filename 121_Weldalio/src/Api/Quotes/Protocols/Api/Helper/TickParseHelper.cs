@@ -53,7 +53,7 @@ internal static class TickParseHelper
                 {
                     // Date-time cells are Unix milliseconds, converted to local time; for example
                     // 1000 becomes one second past the epoch, shifted by the local offset.
-                    var dt = DateTime.UnixEpoch.AddMilliseconds(cell.GetUInt64()).ToLocalTime();
+                    var dt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(cell.GetUInt64()).ToLocalTime();
                     dataRow[field] = dt;
                     // Rows with the same timestamp overwrite each other in this map, so only the
                     // last such row is reachable by time.
