@@ -1,5 +1,6 @@
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
+using Weldalio.Core.Protocols.Base;
 using Weldalio.Util;
 
 using System;
