@@ -6,6 +6,7 @@ using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
 using Weldalio.Api.Quotes.Protocols.GMS;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dto;
