@@ -8,7 +8,7 @@ namespace Weldalio.CompositeControl
         /// <summary>
         /// Kinds of block menu.
         /// </summary>
-        region,
+        Region,
         Industry,
         Idea
     }
