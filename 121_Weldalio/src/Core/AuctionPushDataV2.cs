@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Data;
 using Weldalio.Core.Data;
 using Weldalio.Core.Protocols;

@@ -1,3 +1,5 @@
+using Weldalio.Core;
+
 namespace Weldalio.Sdk.ModuleModel
 {
     /// <summary>
