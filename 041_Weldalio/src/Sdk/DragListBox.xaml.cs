@@ -102,7 +102,7 @@ namespace Weldalio.Sdk
         /// <param name="showItemKeys"></param>
         public void SaveSelectItemKeys(List<string> showItemKeys)
         {
-            var keysStr = string.Join(',', showItemKeys);
+            var keysStr = string.Join(",", showItemKeys);
             this.SetValue(ShowItemKeys, keysStr);
             // Clears the first-run flag so an empty selection is kept as the user's choice.
             this.isDefault = false;//默认标识失效
@@ -127,7 +127,7 @@ namespace Weldalio.Sdk
             {
                 // Relies on GetValue returning non-null when the flag is false. Empty entries are
                 // dropped, so an empty string gives an empty list.
-                res = keys.Split(',', StringSplitOptions.RemoveEmptyEntries).ToList();
+                res = keys.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
             }
 
             return res;
@@ -253,8 +253,8 @@ namespace Weldalio.Sdk
             // give None even when they also match a later futures test.
             LeftItemTabDisplayType tagType = LeftItemTabDisplayType.None;
             //指数不显示 sh888888链接
-            if (security.Market == Core.Markets.CommodityIndex
-                || security.Market == Core.Markets.ShangHaiGold || security.Code.ToString().Contains("8888"))
+            if (security.Market == Weldalio.DataModel.Business.Markets.CommodityIndex
+                || security.Market == Weldalio.DataModel.Business.Markets.ShangHaiGold || security.Code.ToString().Contains("8888"))
             {
                 tagType = LeftItemTabDisplayType.None;
             }

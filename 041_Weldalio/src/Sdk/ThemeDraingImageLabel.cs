@@ -3,6 +3,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Weldalio.UI.Controls;
 using Weldalio.UI;
 
 namespace Weldalio.Sdk

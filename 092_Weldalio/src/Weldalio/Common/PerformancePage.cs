@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
+using Weldalio.UI.Controls;
 
 namespace Weldalio.Common
 {
