@@ -8,6 +8,7 @@ using System.Xml;
 using Jalsavan.Sdk;
 using static Weldalio.Sdk.ChartConfigManager;
 using Weldalio.Core;
+using Weldalio.Context.Misc;
 
 namespace Weldalio.Common
 {

@@ -5,6 +5,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 using Weldalio.Interface;
+using Weldalio.Sdk.ModuleModel;
 using System;
 using System.Windows;
 using System.Windows.Controls;

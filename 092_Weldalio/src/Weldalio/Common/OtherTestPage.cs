@@ -1,4 +1,5 @@
 using Weldalio.Sdk;
+using Weldalio.Context.Misc;
 using Weldalio.UI;
 using Weldalio.Util;
 using System.Windows;

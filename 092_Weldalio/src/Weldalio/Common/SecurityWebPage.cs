@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.Interface;
+using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.Common
 {
