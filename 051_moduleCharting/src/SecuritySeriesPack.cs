@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Weldalio.Sdk;
+using Weldalio.Core;
 using Weldalio.Sdk.Controls;
 using System.Windows;
 using System.Windows.Controls;
@@ -18,6 +19,7 @@ using System.Runtime.InteropServices;
 using Weldalio.Sdk.Internals;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.Charting
 {
