@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.IO;
 using System.Xml;
-using Weldalio.Core;
 using Weldalio.UI;
 using System.Windows.Controls;
 using System.Windows;
