@@ -27,7 +27,7 @@ namespace Weldalio.Sdk
             // The cache key is only the text before the first underscore, so every id sharing that
             // prefix shares one SchemeDataDto and one file; "12_a" and "12_b" both map to "12". A
             // leading underscore gives an empty key and an empty, uncached result.
-            string uid = uniqueId.Split("_").FirstOrDefault();
+            string uid = uniqueId.Split('_').FirstOrDefault();
             if (string.IsNullOrEmpty(uid))
             {
                 Core.Protocols.Logger.Error($"GetUserScheme error! Invalid uniqueId", true);
@@ -55,7 +55,7 @@ namespace Weldalio.Sdk
         {
             // Unlike GetUserScheme, empty parts are dropped here, so "_12" resolves to folder "12"
             // while its cache lookup fails; an empty id throws instead of returning.
-            string[] parts = uniqueId.Split("_", System.StringSplitOptions.RemoveEmptyEntries);
+            string[] parts = uniqueId.Split(new[] { '_' }, System.StringSplitOptions.RemoveEmptyEntries);
             if (parts.Length < 1)
             {
                 throw new ArgumentException("invalid uniqueId");
