@@ -1,5 +1,6 @@
 using System;
 using System.Text.Json.Serialization;
+using Weldalio.Sdk.B2B;
 
 namespace Weldalio.Sdk;
 

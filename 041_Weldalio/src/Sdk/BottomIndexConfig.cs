@@ -7,6 +7,7 @@ using Weldalio.Util;
 using System.IO;
 
 using Weldalio.Interface.FuturePro;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Sdk
 {

@@ -11,6 +11,7 @@ using Weldalio.UI;
 using Weldalio.Util;
 using Jalsavan.Sdk;
 using Flight.API;
+using Weldalio.Context.Misc;
 
 namespace Weldalio.Sdk
 {

@@ -3,6 +3,7 @@ using Weldalio.Util;
 using Jalsavan.Sdk;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Weldalio.DataModel.Business;
 
 
 namespace Weldalio.Sdk

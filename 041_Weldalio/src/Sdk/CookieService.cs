@@ -1,5 +1,6 @@
 using Weldalio.Core.Interfaces;
 using System.Threading.Tasks;
+using Weldalio.Context;
 
 namespace Weldalio.Sdk
 {

@@ -7,6 +7,7 @@ using Weldalio.UI.StandardWindows;
 using Jalsavan.Sdk;
 using System.Text.RegularExpressions;
 using System.Windows.Media.Animation;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Sdk
 {

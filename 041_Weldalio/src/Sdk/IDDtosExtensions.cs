@@ -3,6 +3,7 @@ using Weldalio.Core;
 using Weldalio.Sdk.Datas.Telsatix;
 using System.Linq;
 using Weldalio.UGC.Service;
+using Weldalio.Table.BaseModel;
 
 namespace Weldalio.Sdk
 {

@@ -1,3 +1,4 @@
+using Weldalio.Context.Misc;
 namespace Weldalio.Sdk
 {
     public interface IHuaCodeInterface

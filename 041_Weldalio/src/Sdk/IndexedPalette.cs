@@ -9,6 +9,7 @@ using Weldalio.UI.Controls;
 using Weldalio.UI;
 using System.Windows.Shapes;
 using Weldalio.Util;
+using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.Sdk
 {

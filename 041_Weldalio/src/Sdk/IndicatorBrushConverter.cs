@@ -3,6 +3,7 @@ using System.Windows.Media;
 using System;
 using Weldalio.UI;
 using Weldalio.Util;
+using Weldalio.Sdk.Controls;
 
 namespace Weldalio.Sdk
 {

@@ -16,6 +16,7 @@ using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Publish;
 using publishMem.Dal;
+using Weldalio.Tool;
 
 namespace Weldalio.Sdk
 {

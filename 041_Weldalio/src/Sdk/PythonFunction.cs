@@ -12,6 +12,7 @@ using ChnCharInfo;
 using Weldalio.Sdk.Misc;
 using ChineseConverter;
 using System.Windows.Media;
+using Weldalio.DataVisualization;
 
 namespace Weldalio.Sdk
 {

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Interface;
+using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.Sdk;
 

@@ -9,6 +9,7 @@ using System.Windows.Interop;
 using Weldalio.UI.Theming;
 using System.Windows.Media.Effects;
 using System.Reflection;
+using Weldalio.Sdk.Controls;
 
 namespace Weldalio.Sdk
 {

@@ -15,6 +15,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UGC.Service;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Table.BaseModel;
 
 namespace Weldalio.Sdk
 {

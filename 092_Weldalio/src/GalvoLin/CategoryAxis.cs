@@ -4,6 +4,7 @@ using Weldalio.UI;
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using Weldalio.DataVisualization.Interface;
 
 namespace GalvoLin
 {

@@ -3,6 +3,7 @@ using System.Linq;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Sdk.Datas.Telsatix;
+using Weldalio.Core.Interfaces.DataAccess.Business;
 
 namespace Weldalio.Sdk.DataApi
 {

@@ -7,6 +7,7 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
+using Weldalio.Util;
 
 namespace Weldalio.Sdk.Tip
 {

@@ -1,4 +1,5 @@
 using Weldalio.UI;
+using Weldalio.UI.Controls;
 
 namespace Weldalio.Sdk.Controls
 {

@@ -7,6 +7,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Weldalio.Sdk;
 using Weldalio.UI;
+using Weldalio.UI.Controls;
 
 namespace Weldalio.Sdk.Controls
 {

@@ -3,6 +3,7 @@ using Weldalio.Sdk;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media;
+using Weldalio.Sdk.Controls;
 namespace Weldalio.Common
 {
     /// <summary>

@@ -1,6 +1,7 @@
 using Weldalio.Interface;
 using System;
 using System.Collections.Generic;
+using Weldalio.DataVisualization.Interface;
 
 namespace Weldalio.Common
 {
