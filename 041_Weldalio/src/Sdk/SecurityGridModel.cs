@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk.FuturePro;
 
 namespace Weldalio.Sdk;
 

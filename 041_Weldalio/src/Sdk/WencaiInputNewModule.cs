@@ -16,6 +16,7 @@ using Weldalio.UGC.Service;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Table.BaseModel;
+using Weldalio.Sdk.Controls;
 
 namespace Weldalio.Sdk
 {

@@ -5,6 +5,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Controls;
 using Weldalio.UI;
+using Weldalio.UI.Controls;
 
 namespace Weldalio.Sdk.Controls
 {
