@@ -12,6 +12,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using static Weldalio.DataModel.Business.Blocks;
 using Weldalio.Util;
+using Weldalio.Core.DataModel;
 using Logger = Weldalio.Core.Protocols.Logger;
 #endregion
 

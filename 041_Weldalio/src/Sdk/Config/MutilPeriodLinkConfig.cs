@@ -3,6 +3,7 @@ using Weldalio.Sdk.Apm;
 using Weldalio.UI.Theming;
 using System;
 using System.IO;
+using Weldalio.Core.DataModel;
 
 namespace Weldalio.Sdk.Config
 {
