@@ -15,6 +15,8 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UGC.Service;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Table.BaseModel;
+using Weldalio.Sdk.Controls;
 
 namespace Weldalio.Sdk
 {
