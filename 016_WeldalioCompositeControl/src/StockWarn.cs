@@ -4,6 +4,7 @@ using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
+using Weldalio.DataVisualization.Component;
 using GalvoLin.Abstraction;
 using Weldalio.Interface;
 using Weldalio.Sdk;

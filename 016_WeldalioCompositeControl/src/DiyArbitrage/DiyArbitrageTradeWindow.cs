@@ -1,5 +1,6 @@
 using Flight.Base;
 using Weldalio.Bratenor;
+using Weldalio.DataVisualization.Component;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System.Windows;

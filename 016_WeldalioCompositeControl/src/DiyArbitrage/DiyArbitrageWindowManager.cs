@@ -1,6 +1,7 @@
 using Flight.Base;
 using Weldalio.Bratenor;
 using Weldalio.Core;
+using Weldalio.DataVisualization.Component;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
