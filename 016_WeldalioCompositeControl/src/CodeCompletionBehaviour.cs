@@ -2,6 +2,7 @@ using CefSharp.Wpf.HwndHost;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.Util;
+using CompletionItemViewModel = Weldalio.DataVisualization.Component.CompletionItemViewModel;
 using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.CodeCompletion;
 using ICSharpCode.AvalonEdit.Document;

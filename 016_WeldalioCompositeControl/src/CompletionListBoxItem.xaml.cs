@@ -1,4 +1,5 @@
 using Weldalio.UI.Controls;
+using Weldalio.DataVisualization.Component;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -97,7 +97,7 @@ namespace Weldalio.CompositeControl.Contorls
                     // PART_ComboBox is found in the applied template on first access and cached.
                     // Before the template exists, FirstOrDefault yields null, and subscribing to
                     // SelectionChanged would then throw.
-                    _comboBox = VisualTreeHelperExtension.FindVisualChildren<ComboBox>(this).FirstOrDefault(c => c.Name == "PART_ComboBox");
+                    _comboBox = VisualTreeHelperExtension.find_visual_children<ComboBox>(this).FirstOrDefault(c => c.Name == "PART_ComboBox");
                     // The handler is attached only here, once, when the template part is first
                     // cached.
                     _comboBox.SelectionChanged += ComboBox_SelectionChanged;
