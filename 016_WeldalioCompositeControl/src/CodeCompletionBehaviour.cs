@@ -3,6 +3,8 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.Util;
 using CompletionItemViewModel = Weldalio.DataVisualization.Component.CompletionItemViewModel;
+using MouseHoverTooTipViewModel = Weldalio.DataVisualization.Component.MouseHoverTooTipViewModel;
+using MouseHoverToolTipControl = Weldalio.DataVisualization.Component.MouseHoverToolTipControl;
 using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.CodeCompletion;
 using ICSharpCode.AvalonEdit.Document;
