@@ -13,6 +13,7 @@ using Weldalio.UI;
 using Newtonsoft.Json;
 using System.IO.Compression;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.CompositeControl
 {

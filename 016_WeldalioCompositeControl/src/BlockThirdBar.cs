@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.CompositeControl
 {

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using IconLibViewModel = Weldalio.DataVisualization.Component.IconLibViewModel;
 
 namespace Weldalio.CompositeControl
 {

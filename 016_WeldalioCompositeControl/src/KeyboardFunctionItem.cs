@@ -11,6 +11,7 @@ using Weldalio.Core;
 using System.Threading;
 using System.Windows.Input;
 using Weldalio.Bratenor;
+using Weldalio.Sdk.Controls;
 
 namespace Weldalio.CompositeControl
 {

@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using Weldalio.Interface;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Sdk;
 
 namespace Weldalio.CompositeControl
 {

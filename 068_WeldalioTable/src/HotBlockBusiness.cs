@@ -11,6 +11,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Weldalio.Sdk.Controls;
+using Weldalio.Sdk;
 namespace Weldalio.Table
 {
     /// <summary>

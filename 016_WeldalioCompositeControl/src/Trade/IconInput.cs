@@ -4,6 +4,7 @@ using System.Windows.Media;
 using Weldalio.Interface;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Sdk;
 
 namespace Weldalio.CompositeControl.Trade
 {

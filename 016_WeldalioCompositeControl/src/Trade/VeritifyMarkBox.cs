@@ -6,6 +6,7 @@ using Weldalio.Interface;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System.Text.RegularExpressions;
+using Weldalio.Sdk;
 
 namespace Weldalio.CompositeControl.Trade
 {

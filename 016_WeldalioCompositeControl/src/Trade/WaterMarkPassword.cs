@@ -1,6 +1,7 @@
 using Weldalio.Interface;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.Sdk;
 
 namespace Weldalio.CompositeControl.Trade
 {

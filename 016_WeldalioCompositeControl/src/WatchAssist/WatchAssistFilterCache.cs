@@ -6,6 +6,7 @@ using Weldalio.Sdk.FuturePro;
 using Weldalio.Util;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.CompositeControl.WatchAssist
 {
