@@ -13,7 +13,7 @@ namespace Weldalio.Util
 {
     public class HttpHelper
     {
-        private const int TIMEOUT = 4000;
+        internal const int TIMEOUT = 4000;
         private static readonly ConcurrentDictionary<string, byte> _httpsFailedHosts;
 
         static HttpHelper()
@@ -24,10 +24,10 @@ namespace Weldalio.Util
         /// <summary>
         /// Unified HTTP request method using HttpClient best practices
         /// </summary>
-        private static async Task<HttpResponseMessage> SendHttpClientRequestAsync(
+        internal static async Task<HttpResponseMessage> SendHttpClientRequestAsync(
             HttpMethod method, string url, byte[] data = null, 
             string contentType = "application/x-www-form-urlencoded", int timeout = TIMEOUT, 
-            string cookie = null, Dictionary<string, string> headers = null)
+            string cookie = null, Dictionary<string, string> headers = null, HttpContent content = null)
         {
             var normalizedUrl = DnsManager.Instance.GetSDKOverrideURL(url);
 
@@ -51,6 +51,10 @@ namespace Weldalio.Util
                     {
                         request.Content = new ByteArrayContent(data);
                         request.Content.Headers.ContentType = System.Net.Http.Headers.MediaTypeHeaderValue.Parse(contentType);
+                    }
+                    else if (content != null)
+                    {
+                        request.Content = content;
                     }
                     
                     // Add cookies if provided
@@ -110,6 +114,8 @@ namespace Weldalio.Util
                 {
                     if (!requestOwnershipTransferred)
                     {
+                        // The caller's content is kept for the retry over HTTP.
+                        if (request != null && content != null) request.Content = null;
                         request?.Dispose();
                     }
                     stopWatch.Stop();
