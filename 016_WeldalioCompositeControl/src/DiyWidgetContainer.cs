@@ -3,7 +3,7 @@ using Flight.Base;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
-using GalvoLin.Abstraction;
+using GalvoLin.Abstractions;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

@@ -1,6 +1,6 @@
 using Weldalio.Core;
 using GalvoLin;
-using GalvoLin.Abstraction;
+using GalvoLin.Abstractions;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

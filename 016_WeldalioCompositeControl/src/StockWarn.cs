@@ -5,7 +5,7 @@ using Weldalio.Core.DataModel;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization.Component;
-using GalvoLin.Abstraction;
+using GalvoLin.Abstractions;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
