@@ -5,6 +5,7 @@ namespace Weldalio.DrawLineLib.Interfaces
     /// </summary>
     public interface IHttpService
     {
+        string ConvertUrl(string url);
         void OnRequest(string url);
         void OnRequestOK(string url, int elapsedMilliseconds);
         void OnRequestTimeout(string url, string code, string message);

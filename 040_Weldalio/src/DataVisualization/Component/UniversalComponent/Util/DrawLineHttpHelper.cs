@@ -59,7 +59,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.Util
             }
             catch (System.Exception e)
             {
-                Weldalio.Util.ToolSet.Current.Logger?.Error("DrawLineHttpHelper HttpGetByteArrayAsync " + e.Message);
+                ToolSet.Current.Logger?.Error("DrawLineHttpHelper HttpGetByteArrayAsync " + e.Message);
             }
             return null;
         }
@@ -152,7 +152,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.Util
             {
                 // A WebException is logged and turned into null instead of being rethrown to the
                 // caller.
-                Weldalio.Util.ToolSet.Current.Logger?.Error("CommonHttpRequestAsync add in httpsFailedHosts, url: " + url + " Error: " + e.Message);
+                ToolSet.Current.Logger?.Error("CommonHttpRequestAsync add in httpsFailedHosts, url: " + url + " Error: " + e.Message);
                 return null;
             }
         }
@@ -373,7 +373,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.Util
                 {
                     DrawLineControler.Current.HttpService.OnRequestError(url, "1002", e.Message);
                 }
-                Weldalio.Util.ToolSet.Current.Logger?.Error($"HttpClient Request:{e.Message}");
+                ToolSet.Current.Logger?.Error($"HttpClient Request:{e.Message}");
                 // Every failure is reported to HttpService and logged, and then rethrown.
                 throw;
             }
