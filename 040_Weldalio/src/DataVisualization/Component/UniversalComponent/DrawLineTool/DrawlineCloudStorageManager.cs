@@ -177,7 +177,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 DateTime acceptTime = DateTime.Now;
                 if (pushData.From != _deviceID && !pushData.OldSync && pushData.Lines != null && pushData.Lines.Count > 0)
                 {
-                    Weldalio.Util.ToolSet.Current.Logger?.Info("Accept drawline push，data = " + pushData.Market + " " + pushData.Code + ", Operation: " + OptionAction[pushData.Option - 1]);
+                    ToolSet.Current.Logger?.Info("Accept drawline push，data = " + pushData.Market + " " + pushData.Code + ", Operation: " + OptionAction[pushData.Option - 1]);
                     var metaKey = pushData.Market + "_" + pushData.Code;
                     var changeID = pushData.ChangeID;
                     // HandlePushData is async void and is not awaited. Its synchronous part runs
@@ -213,7 +213,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             }
             catch (Exception ex)
             {
-                Weldalio.Util.ToolSet.Current.Logger?.Info("AcceptServerPushData Error" + ex.Message);
+                ToolSet.Current.Logger?.Info("AcceptServerPushData Error" + ex.Message);
             }
         }
 
@@ -452,7 +452,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             }
             catch (Exception ex)
             {
-                Weldalio.Util.ToolSet.Current.Logger?.Error("Accept drawline push data error：" + ex.ToString());
+                ToolSet.Current.Logger?.Error("Accept drawline push data error：" + ex.ToString());
                 PerformanceMonitorToolset.Current?.PerformanceMonitor?.OnBusinessException(nameof(DrawlineCloudStorageManager), nameof(HandlePushData), "Accept drawline push data error", ex);
             }
         }
@@ -503,7 +503,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             }
             catch (Exception ex)
             {
-                Weldalio.Util.ToolSet.Current.Logger?.Error("Get drawline cloud id error:" + ex.ToString());
+                ToolSet.Current.Logger?.Error("Get drawline cloud id error:" + ex.ToString());
                 PerformanceMonitorToolset.Current?.PerformanceMonitor?.OnBusinessException(nameof(DrawlineCloudStorageManager), nameof(ReportSyncHandleTimeAsync), "Get drawline cloud id error", ex);
             }
         }
@@ -520,7 +520,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             }
             try
             {
-                Weldalio.Util.ToolSet.Current.Logger?.Info($"Get drawline cloud id, count = {count}!");
+                ToolSet.Current.Logger?.Info($"Get drawline cloud id, count = {count}!");
                 string queryString = string.Format("count={0}", count);
                 string responseResult = await DrawlineUtil.DrawlineHttpCommonRequestAsync(IDrawLineHttpHelper.HttpMethod.GET, "https://drawline.example/metadata/lines/v1/id?count={0}", "application/x-www-form-urlencoded", string.Empty, queryString);
                 JToken? data = DrawlineUtil.GetResponseJsonData(responseResult, "Get drawline cloud id success!", "Get drawline cloud id error");
@@ -536,7 +536,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             }
             catch (Exception ex)
             {
-                Weldalio.Util.ToolSet.Current.Logger?.Error("Get drawline cloud id error:" + ex.ToString());
+                ToolSet.Current.Logger?.Error("Get drawline cloud id error:" + ex.ToString());
                 PerformanceMonitorToolset.Current?.PerformanceMonitor?.OnBusinessException(nameof(DrawlineCloudStorageManager), nameof(HandlePushData), "Get drawline cloud id error", ex);
             }
             return new List<long>();
@@ -559,7 +559,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             }
             catch (Exception ex)
             {
-                Weldalio.Util.ToolSet.Current.Logger?.Error("JsonDeserializeObject : " + ex.Message);
+                ToolSet.Current.Logger?.Error("JsonDeserializeObject : " + ex.Message);
             }
             return default;
         }
@@ -578,7 +578,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             string key = market + "_" + code;
             try
             {
-                Weldalio.Util.ToolSet.Current.Logger?.Info($"Get drawline cloud meta data, market={market}, code = {code}!");
+                ToolSet.Current.Logger?.Info($"Get drawline cloud meta data, market={market}, code = {code}!");
                 string queryString = string.Format("market={0}&hq_code={1}&source=1", market, code);
                 string responseResult = await DrawlineUtil.DrawlineHttpCommonRequestAsync(IDrawLineHttpHelper.HttpMethod.GET, "https://drawline.example/metadata/lines/v1/metadata_horizontal?market={0}&hq_code={1}&source=1", "application/x-www-form-urlencoded", string.Empty, queryString).ConfigureAwait(false);
                 if (!string.IsNullOrEmpty(responseResult))
@@ -589,7 +589,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                         if (metaDataResult.Code == 0)
                         {
                             AllLinesMateDataDic[key] = metaDataResult.Data;
-                            Weldalio.Util.ToolSet.Current.Logger?.Info("Get drawline cloud meta data success!");
+                            ToolSet.Current.Logger?.Info("Get drawline cloud meta data success!");
                         }
                         else if (metaDataResult.Code == 10001)
                         {
@@ -598,7 +598,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                         }
                         else
                         {
-                            Weldalio.Util.ToolSet.Current.Logger?.Error($"Get drawline cloud meta data error! Code = {metaDataResult.Code}");
+                            ToolSet.Current.Logger?.Error($"Get drawline cloud meta data error! Code = {metaDataResult.Code}");
                         }
                     }
                 }
@@ -617,7 +617,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 {
                     AllLinesMateDataDic[key] = null!;
                 }
-                Weldalio.Util.ToolSet.Current.Logger?.Error("Get drawline cloud meta error:" + ex.ToString());
+                ToolSet.Current.Logger?.Error("Get drawline cloud meta error:" + ex.ToString());
                 PerformanceMonitorToolset.Current?.PerformanceMonitor?.OnBusinessException(nameof(DrawlineCloudStorageManager), nameof(DownloadDrawLineMetaData), "Get drawline cloud meta error", ex);
             }
         }

@@ -688,7 +688,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 {
                     data.XmlData = ele.OuterXml;
                     datas.Add(data);
-                    Weldalio.Util.ToolSet.Current.Logger?.Info($"画线分享{graphic.GetType()} {data.XmlData}");
+                    ToolSet.Current.Logger?.Info($"画线分享{graphic.GetType()} {data.XmlData}");
                 }
             }
             return datas;

@@ -467,12 +467,12 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 // The (int) cast throws if status_code is not numeric.
                 if (statusCode is not null && (int)statusCode == 0)
                 {
-                    Weldalio.Util.ToolSet.Current.Logger?.Info($"{successMSG}");
+                    ToolSet.Current.Logger?.Info($"{successMSG}");
                     return jsonObject[DATA];
                 }
                 else
                 {
-                    Weldalio.Util.ToolSet.Current.Logger?.Error($"{errorCodeMSG}，code={statusCode}");
+                    ToolSet.Current.Logger?.Error($"{errorCodeMSG}，code={statusCode}");
                 }
             }
 
@@ -488,7 +488,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             Newtonsoft.Json.Linq.JToken? jsonData = null;
             if (OperationType.New.Equals(type))
             {
-                Weldalio.Util.ToolSet.Current.Logger?.Info($"Upload new drawline, data={data}");
+                ToolSet.Current.Logger?.Info($"Upload new drawline, data={data}");
                 jsonData = GetResponseJsonData(await DrawlineHttpCommonRequestAsync(
                         IDrawLineHttpHelper.HttpMethod.POST,
                         "https://drawline.example/metadata/lines/v1/add_line",
@@ -499,7 +499,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             }
             else if (OperationType.Modify.Equals(type))
             {
-                Weldalio.Util.ToolSet.Current.Logger?.Info($"Upload modified drawline data ={data}!");
+                ToolSet.Current.Logger?.Info($"Upload modified drawline data ={data}!");
                 jsonData = GetResponseJsonData(await DrawlineHttpCommonRequestAsync(
                         IDrawLineHttpHelper.HttpMethod.PUT,
                         "https://drawline.example/metadata/lines/v1/update_line",
