@@ -125,7 +125,7 @@ namespace Weldalio.CompositeControl
             root.RowDefinitions.Add(row);
             // The hint is added before the box, so the box is drawn on top. With hit testing off,
             // clicks reach the box.
-            root.AddElement(tb_assist, row: 0, column: 0, rowspan: 1, columnspan: 1);
+            root.AddElement(tb_assist, row: 0, column: 0, row_span: 1, column_span: 1);
             tb_assist.IsEnabled = false;
             tb_assist.IsHitTestVisible = false;
             root.AddElement(tb_main, 0, 0);
@@ -161,8 +161,8 @@ namespace Weldalio.CompositeControl
         /// </summary>
         public void IntegrateInto()
         {
-            tb_main.BorderThickness = Sdk.ThickNessHelper.zero;
-            tb_assist.BorderThickness = Sdk.ThickNessHelper.zero;
+            tb_main.BorderThickness = ThickNessHelper.zero;
+            tb_assist.BorderThickness = ThickNessHelper.zero;
             tb_main.SetBackgroundKey(BrushKeys.Transparent);
             tb_main.SetBackgroundKey(BrushKeys.Transparent);
 

@@ -348,11 +348,11 @@ namespace Module.LiveShow
             // The sentiment badge starts collapsed and only becomes visible in the rated layout.
             NickAndTimePanel.Children.Add(iWenCaiRightBorder);
             iWenCaiRightBorder.Child = iWenCaiRightText;
-            LayoutGrid.AddElement(left_panel, row: 0, column: 0, rowspan: 1, columnspan: 5);
-            LayoutGrid.AddElement(NickAndTimePanel, row: 1, column: 0, rowspan: 1, columnspan: 1);
-            LayoutGrid.AddElement(TextContent, row: 1, column: 1, rowspan: 1, columnspan: 1);
-            LayoutGrid.AddElement(ImageLabel, row: 1, column: 2, rowspan: 1, columnspan: 1);
-            LayoutGrid.AddElement(iWenCaiSourcePanel, row: 1, column: 4, rowspan: 1, columnspan: 1);
+            LayoutGrid.AddElement(left_panel, row: 0, column: 0, row_span: 1, column_span: 5);
+            LayoutGrid.AddElement(NickAndTimePanel, row: 1, column: 0, row_span: 1, column_span: 1);
+            LayoutGrid.AddElement(TextContent, row: 1, column: 1, row_span: 1, column_span: 1);
+            LayoutGrid.AddElement(ImageLabel, row: 1, column: 2, row_span: 1, column_span: 1);
+            LayoutGrid.AddElement(iWenCaiSourcePanel, row: 1, column: 4, row_span: 1, column_span: 1);
 
             iWenCaiSourcePanel.Children.Add(iWenCaiSourceText);
             // Filler element so the source text, docked right, is pushed to the right edge.
