@@ -12,6 +12,7 @@ using System.Windows.Shapes;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
+using Weldalio.Core;
 
 namespace Module.CapitalFlow
 {

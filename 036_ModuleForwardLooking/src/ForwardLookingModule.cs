@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using Weldalio.Core;
 
 namespace Module.ForwardLooking
 {

@@ -14,6 +14,7 @@ using System.Windows.Media;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace module
 {

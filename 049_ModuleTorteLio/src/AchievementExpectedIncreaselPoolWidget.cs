@@ -12,6 +12,7 @@ using Newtonsoft.Json.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using Weldalio.Core;
 
 namespace Module.TorteLio
 {

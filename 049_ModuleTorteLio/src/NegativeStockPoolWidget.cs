@@ -11,6 +11,7 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
+using Weldalio.Core;
 
 namespace Module.TorteLio
 {

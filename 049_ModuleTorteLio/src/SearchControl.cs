@@ -12,6 +12,7 @@ using Weldalio.Sdk.Quotes;
 using Newtonsoft.Json.Linq;
 using System.Windows.Input;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 
 namespace Module.TorteLio

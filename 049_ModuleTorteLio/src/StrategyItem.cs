@@ -17,6 +17,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
 using Console = System.Console;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.TorteLio
 {

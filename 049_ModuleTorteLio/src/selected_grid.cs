@@ -14,6 +14,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.TorteLio
 {

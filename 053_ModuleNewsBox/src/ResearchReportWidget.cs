@@ -23,6 +23,7 @@ using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.NewsBox
 {

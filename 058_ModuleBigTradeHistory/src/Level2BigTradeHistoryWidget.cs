@@ -11,6 +11,7 @@ using Weldalio.Sdk.Controls;
 using System.Windows.Input;
 using System.Linq;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.BigTradeHistory
 {

@@ -14,6 +14,7 @@ using System.Windows.Threading;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Weldalio.Sdk.Controls;
+using Weldalio.Core;
 
 namespace Module.BigTradeHistory
 {

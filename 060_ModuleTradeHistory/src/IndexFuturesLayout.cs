@@ -16,6 +16,7 @@ namespace Module.TradeHistory
     using System.Windows.Input;
     using System.Windows.Media;
     using System.Windows.Media.Animation;
+    using Weldalio.Core;
 
 
     class IndexFuturesLayout : Widget, ISecuritySettable

@@ -29,6 +29,7 @@ using Weldalio.Sdk.ModuleModel;
 using System.ComponentModel.DataAnnotations;
 using System.Reflection;
 using System.Windows.Controls.Primitives;
+using Weldalio.Core;
 
 namespace Module.TransactionDetails
 {

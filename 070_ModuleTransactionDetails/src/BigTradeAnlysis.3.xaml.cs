@@ -19,6 +19,7 @@ using System.Timers;
 using System.Collections.Concurrent;
 using W = System.Windows;
 using System.Windows.Threading;
+using Weldalio.Core;
 
 namespace Module.TransactionDetails
 {

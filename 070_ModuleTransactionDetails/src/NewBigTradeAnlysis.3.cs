@@ -19,6 +19,7 @@ using Weldalio.Sdk.Misc;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Core;
 
 namespace Module.TransactionDetails
 {

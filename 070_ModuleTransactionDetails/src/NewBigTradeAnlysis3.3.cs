@@ -13,6 +13,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using Weldalio.Core;
 #endregion
 
 namespace Module.TransactionDetails

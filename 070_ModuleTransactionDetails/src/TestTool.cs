@@ -17,6 +17,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.Xml;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.TransactionDetails
 {

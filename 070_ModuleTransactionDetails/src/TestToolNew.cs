@@ -18,6 +18,7 @@ using System.Windows.Data;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.TransactionDetails
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
+using Weldalio.Core;
 
 namespace Module.TransactionDetails
 {

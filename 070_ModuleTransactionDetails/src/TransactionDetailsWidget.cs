@@ -13,6 +13,7 @@ using Weldalio.Sdk.Controls;
 using System.Windows.Data;
 using Weldalio.Sdk.Quotes;
 using System.Threading.Tasks;
+using Weldalio.Core;
 
 namespace Module.TransactionDetails {
     class TransactionDetailsWidget : Weldalio.Sdk.ModuleModel.Widget, ISecuritySettable, ITradeTimeSettable, ISetBigTradeDetails, IDateTimeConfigurable, ITradeInterface, IWeekEventListenerNode {

@@ -12,6 +12,7 @@ using Weldalio.Sdk.Quotes;
 using System.Timers;
 using System.Linq;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 
 namespace Module.BidAskBoard

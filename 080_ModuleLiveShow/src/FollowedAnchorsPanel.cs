@@ -11,6 +11,7 @@ namespace Module.LiveShow
     using System.Windows.Controls;
     using System.Windows.Input;
     using System.Windows.Media;
+    using Weldalio.Core;
 
     public class FollowedAnchorsPanel : UserControl
     {

@@ -12,6 +12,7 @@ using Weldalio.Sdk.Quotes;
 using Newtonsoft.Json.Linq;
 using System.Windows.Media.Effects;
 using Weldalio.Sdk.Misc;
+using Weldalio.Core;
 
 namespace Module.LiveShow
 {

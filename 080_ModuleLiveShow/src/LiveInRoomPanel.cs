@@ -10,6 +10,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Quotes;
 using System.IO;
+using Weldalio.Core;
 
 namespace Module.LiveShow
 {

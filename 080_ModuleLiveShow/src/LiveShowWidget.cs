@@ -10,6 +10,7 @@ using System.Windows.Media.Animation;
 using Weldalio.Sdk.Quotes;
 
 using System.Collections.Generic;
+using Weldalio.Core;
 
 
 namespace Module.LiveShow

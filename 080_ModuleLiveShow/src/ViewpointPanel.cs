@@ -17,6 +17,7 @@ using System.Windows.Controls.Primitives;
 
 using Newtonsoft.Json.Linq;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.LiveShow
 {

@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Documents;
 using System.Windows.Media.Effects;
+using Weldalio.Core;
 
 
 namespace Module.SomeInfos

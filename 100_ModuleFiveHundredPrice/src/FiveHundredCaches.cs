@@ -7,6 +7,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
+using Weldalio.Core;
 
 namespace Module.FiveHundredPrice
 {

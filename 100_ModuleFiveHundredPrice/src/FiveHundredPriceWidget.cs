@@ -14,6 +14,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 
 using Weldalio.Sdk.Quotes;
+using Weldalio.Core;
 
 //**********************************************模块化代码**********************************************/
 namespace Module.FiveHundredPrice

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.SecurityGrid
 {

@@ -18,6 +18,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
+using Weldalio.Core;
 namespace Module.SecurityGrid
 {
 	public partial class SecurityGridWidget : Widget, ISecuritiesSettable, IFieldsSettable, ISecurityCastable, IBlockSettable, ISecuritySettable, ISpecialTemp, ISecurityGridConfigurable, IMarketSupportable, IFunctionSettable, ILocalSecuritiesSettable, IFavoriteSchemeSettable, IBoardTypeSettable, IBelongsLocation, IConstituentStock, IGridConf, IMiniAppConfig, ISecondCastGroup, IIndexSettable, IScollToSpecifyIndex, IMainAndFollow, ISecuritySearchConfig, ISetStockPoolDataSettable, IShanghaiFuturesGettabe

@@ -18,6 +18,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Quotes;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 namespace Module.SecurityGrid
 {
 	/// <summary>

@@ -19,6 +19,7 @@ using System.Windows.Threading;
 using System.Linq;
 using System.Windows.Interactivity;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.SecurityGrid
 {

@@ -14,6 +14,7 @@ using Newtonsoft.Json;
 using Weldalio.Sdk.ModuleModel;
 using System.Data;
 using System.Reflection;
+using Weldalio.Core;
 
 namespace Module.SecurityGrid
 {

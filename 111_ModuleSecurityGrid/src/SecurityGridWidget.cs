@@ -22,6 +22,7 @@ using Module.EarningsEstimate;
 using System.Windows.Interactivity;
 using Module.Widgets;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 namespace Module.SecurityGrid
 {
     public partial class SecurityGridWidget : Widget, ISecuritiesSettable, IFieldsSettable, ISecurityCastable, IBlockSettable, ISecuritySettable, ISpecialTemp, ISecurityGridConfigurable, IMarketSupportable, IFunctionSettable, ILocalSecuritiesSettable, IFavoriteSchemeSettable, IBoardTypeSettable, IBelongsLocation, IConstituentStock, IGridConf, IMiniAppConfig, ISecondCastGroup, IIndexSettable, IScollToSpecifyIndex, IMainAndFollow,  ISecuritySearchConfig, ISetStockPoolDataSettable,IShanghaiFuturesGettabe

@@ -3,9 +3,11 @@ namespace Weldalio.Sdk
     /// <summary>
     /// Lifecycle of an outgoing request. Zero means no reply has arrived yet.
     /// </summary>
-    internal enum RequestState
+    public enum RequestState
     {
         NotReplied = 0,
+        // A new Requestor waits for its reply in this state, the one its handlers register in.
+        Responding = NotReplied,
         Handled = 1,
         Rejected = 2,
         Cancelled = 3,

@@ -15,6 +15,7 @@ using Weldalio.Sdk.WebIntegration;
 using System.Windows.Media;
 using System.Text.RegularExpressions;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 
 namespace Module.SecurityBriefBoard
