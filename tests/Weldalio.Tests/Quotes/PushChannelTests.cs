@@ -95,5 +95,38 @@ namespace Weldalio.Tests.Quotes
             // the whole envelope is needed: data alone is never enough
             Assert.False(Strategy("LivePushParserStrategy").ParseData("{}", out IParseData _));
         }
+
+        [Fact]
+        public void SelfStockChangesFromOtherDevicesNewerThanTheLocalVersionArePublished()
+        {
+            var channel = PersonalizedPushChannel.Instance;
+            channel.InitInfo.DeviceID = "this-pc";
+            channel.SelfStockVersion = 5;
+            string Change(long ver, string client) =>
+                "{\"key\":\"mobileweb_optdata_selfstock_modify_notify\",\"data\":{\"ver\":" + ver + ",\"time\":1,\"client_id\":\"" + client + "\"}}";
+
+            var info = PublishAndWait<SchemeModifiedNotifyInfo>("SelfStockParserStrategy", Change(6, "phone"), out bool parsed);
+            Assert.True(parsed);
+            Assert.Equal(6, info.Ver);
+
+            Assert.Null(PublishAndWait<SchemeModifiedNotifyInfo>("SelfStockParserStrategy", Change(5, "phone"), out parsed)); // stale
+            Assert.False(parsed);
+            Assert.Null(PublishAndWait<SchemeModifiedNotifyInfo>("SelfStockParserStrategy", Change(9, "this-pc"), out parsed)); // our own echo
+            Assert.False(parsed);
+        }
+
+        [Fact]
+        public void HeaderSchemeChangesAreDroppedOnlyWhenTheyComeFromThisDevice()
+        {
+            PersonalizedPushChannel.Instance.InitInfo.DeviceID = "this-pc";
+            string Change(string client) =>
+                "{\"key\":\"mobileweb_optdata_selfheader_modify_notify\",\"data\":{\"ver\":1,\"client_id\":\"" + client + "\"}}";
+
+            var info = PublishAndWait<SchemeModifiedNotifyInfo>("HeadSchemeParserStrategy", Change("phone"), out bool parsed);
+            Assert.True(parsed);
+            Assert.Equal("phone", info.ClientId);
+            Assert.Null(PublishAndWait<SchemeModifiedNotifyInfo>("HeadSchemeParserStrategy", Change("this-pc"), out parsed));
+            Assert.False(parsed);
+        }
     }
 }
