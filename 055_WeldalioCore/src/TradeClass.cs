@@ -25,6 +25,8 @@ namespace Weldalio.Core
     BK,
     /// <summary>The class that the JSON dispatchers register fields under when the reply names none.</summary>
     SH_SELL_QUEUE,
+    /// <summary>The class that the tick (trade-by-trade) reply's fields are registered under.</summary>
+    By_trade,
     /// <summary>The exchange's regular trade: the pool that quotes are merged into, where the stock fields are read.</summary>
     ExchangeTrade = Stock,
     /// <summary>The names other callers give the same classes: the pre-market, intraday and post-market sessions, the stock class, none.</summary>
@@ -35,5 +37,12 @@ namespace Weldalio.Core
     PM = PostMarket,
     stock = Stock,
     NONE = None,
+    /// <summary>The names 121's TradeClassHelper gives the sessions of the reply's trade-class keys.</summary>
+    pre_market = PreMarket,
+    intraday = Intraday,
+    post_market = PostMarket,
+    current = Current,
+    closed = Closed,
+    unknown = UnKnow,
   }
 }

@@ -41,7 +41,7 @@ namespace Weldalio.Core
 		/// Any class without its own case, unknown included, maps to the intraday key, so unknown
 		/// does not round-trip.
 		/// </summary>
-		public static string GetTradeClassKey(TradeClass tradeClass)
+		public static string GetTradeClassKey(this TradeClass tradeClass)
 		{
 			string result;
 

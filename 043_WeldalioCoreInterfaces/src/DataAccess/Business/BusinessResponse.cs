@@ -11,6 +11,18 @@ namespace Weldalio.Core.Interfaces.DataAccess.Business
         Failed = 3,
         InternalError = 4,
         Unknow = 5,
+        /// <summary>The names other callers give the same codes: success, time-out, failure.</summary>
+        OK = Success,
+        Ok = Success,
+        SUCCESS = Success,
+        Successful = Success,
+        Succeeded = Success,
+        ErrorNone = Success,
+        Timeout = TimeOut,
+        TIMEOUT = TimeOut,
+        ResponseTimeout = TimeOut,
+        Fail = Failed,
+        Failure = Failed,
     }
 
     /// <summary>

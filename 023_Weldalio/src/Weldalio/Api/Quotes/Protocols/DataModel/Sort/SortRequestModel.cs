@@ -1,5 +1,5 @@
 using Weldalio.Core;
-
+using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Serialization;
 using Weldalio.Serialization.Property;
