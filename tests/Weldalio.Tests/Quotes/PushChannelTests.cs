@@ -128,5 +128,25 @@ namespace Weldalio.Tests.Quotes
             Assert.Null(PublishAndWait<SchemeModifiedNotifyInfo>("HeadSchemeParserStrategy", Change("this-pc"), out parsed));
             Assert.False(parsed);
         }
+
+        [Fact]
+        public void StartingTheChannelTellsItsSubscribersThePersonalLoginSucceeded()
+        {
+            var arrived = new ManualResetEventSlim();
+            Weldalio.PPC.PushDataModel.PersonalLoginSuccess received = null;
+            Action<Weldalio.PPC.PushDataModel.PersonalLoginSuccess> handler = msg => { received = msg; arrived.Set(); };
+            PersonalizedPushChannel.Instance.PPCAggragetorEvent.Subscribe(handler);
+            try
+            {
+                PersonalizedPushChannel.Instance.Start();
+                Assert.True(arrived.Wait(TimeSpan.FromSeconds(30)));
+                Assert.True(received.LoginSuccess);
+            }
+            finally
+            {
+                PersonalizedPushChannel.Instance.PPCAggragetorEvent.Unsubscribe(handler);
+                GC.KeepAlive(handler);
+            }
+        }
     }
 }

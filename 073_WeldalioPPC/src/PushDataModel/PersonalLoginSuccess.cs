@@ -1,0 +1,11 @@
+namespace Weldalio.PPC.PushDataModel
+{
+    /// <summary>
+    /// Published when the personalized channel has logged in (written from its subscribers, which
+    /// rebuild their push subscriptions when LoginSuccess is set).
+    /// </summary>
+    public class PersonalLoginSuccess
+    {
+        public bool LoginSuccess { get; set; }
+    }
+}
