@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Interop;
+using Weldalio.UI.Theming;
 
 namespace Weldalio.Widgets
 {
@@ -21,6 +22,17 @@ namespace Weldalio.Widgets
         public CefHwndHost(IntPtr handle)
         {
             _childHandle = handle;
+        }
+
+        /// <summary>
+        /// Makes the hosted window a borderless child of the host and hands its handle to WPF.
+        /// </summary>
+        protected override System.Runtime.InteropServices.HandleRef BuildWindowCore(System.Runtime.InteropServices.HandleRef hwndParent)
+        {
+            int style = WinApi.GetWindowLong(_childHandle, GWL_STYLE);
+            WinApi.SetWindowLong(_childHandle, GWL_STYLE, (style | WS_CHILD) & ~WS_BORDER);
+            WinApi.SetParent(_childHandle, hwndParent.Handle);
+            return new System.Runtime.InteropServices.HandleRef(this, _childHandle);
         }
 
         /// <summary>

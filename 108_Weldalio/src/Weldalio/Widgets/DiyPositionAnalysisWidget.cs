@@ -10,7 +10,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Theming;
 using Weldalio.Util;
-using CefHwndHost = Weldalio.CompositeControl.WebIntegration.CefHwndHost;
+using CefHwndHost = Weldalio.Widgets.CefHwndHost;
 using Grid = System.Windows.Controls.Grid;
 using System.Collections.Generic;
 using Flight.API;
