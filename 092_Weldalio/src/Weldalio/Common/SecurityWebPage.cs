@@ -2,6 +2,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Interface;
 using Weldalio.Sdk.ModuleModel;
 
@@ -99,7 +100,7 @@ namespace Weldalio.Common
         /// </summary>
         public Security _security = Security.BadSecurity;
 
-        public Security security
+        public Security Security
         {
             get { return _security; }
             set
