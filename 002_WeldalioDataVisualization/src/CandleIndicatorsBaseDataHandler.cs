@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Newtonsoft.Json.Linq;
 using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
+using Weldalio.Sdk;
+using Weldalio.Util;
 
 namespace Weldalio.DataVisualization
 {
@@ -75,6 +78,51 @@ namespace Weldalio.DataVisualization
             double x = index * (candles.stickWidth + candles.stickInterval) + plotTopLeft.X + candles.leftDefaultMargin + (candles.stickWidth - 1) / 2;
             double y = plotAreaData.PlotAreaHeight * (1 - _candleDataHandler.GetYAxis().ConvertValueToRatio(candle.close)) + plotTopLeft.Y;
             return new Tuple<Point, DateTime>(new Point(x, y), candle.date_time);
+        }
+
+        /// <summary>
+        /// The data an indicator with no period parameters works on: the visible candles it is
+        /// plotted against and, in date order, the cached bars it is calculated on (the visible ones
+        /// and additionCount bars before them). False while no candle is shown.
+        /// </summary>
+        protected bool IsDataLegal(out SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData, out CandleLineDataSet plotData)
+        {
+            return IsDataLegal(additionCount, out calData, out plotData);
+        }
+
+        /// <summary>
+        /// As IsDataLegal, for an indicator whose parameters (periods) the parameter manager holds
+        /// for the pack key and the chart's K-line period: the history reaches back the longest of
+        /// them plus additionCount bars. False when the pack has no parameters.
+        /// </summary>
+        protected bool IsDataLegalWithParamsList(string packKey, out SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData,
+            out CandleLineDataSet plotData, out List<int> paramList)
+        {
+            paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(packKey, _candleDataHandler.KlinePeriod);
+            if (paramList == null || paramList.Count == 0)
+            {
+                calData = null;
+                plotData = null;
+                return false;
+            }
+            return IsDataLegal(paramList.Max() + additionCount, out calData, out plotData);
+        }
+
+        private bool IsDataLegal(int moreCount, out SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData, out CandleLineDataSet plotData)
+        {
+            calData = null;
+            plotData = _candleDataHandler.GetCandleSeriesData();
+            if (plotData == null || plotData.is_empty)
+            {
+                return false;
+            }
+            var cache = _candleDataHandler.GetPartialCacheData(moreCount);
+            if (cache == null || cache.Count == 0)
+            {
+                return false;
+            }
+            calData = new SortedDictionary<DateTime, Dictionary<Field, FieldValue>>(cache);
+            return true;
         }
 
         /// <summary>

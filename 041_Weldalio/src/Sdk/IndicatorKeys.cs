@@ -71,6 +71,11 @@ namespace Weldalio.Sdk
         public static readonly string CandleLgtMoneyPack = "CandleLgtMoneyPack";
         public static readonly string CandleFutureQZXPack = "CandleFutureQZXPack";
         public static readonly string CandleWuXianPuPack = "CandleWuXianPuPack";
+        /// <summary>
+        /// The same pack under the older key name that the default indicator lists and the
+        /// parameter table use: add_to_main_chart builds the five-line pack from "CandleWuXianPuPack".
+        /// </summary>
+        public static readonly string CandleWuXianPu = CandleWuXianPuPack;
         public static readonly string CandleBasisPack = "CandleBasisPack";
         public static readonly string CandleKDPack = "CandleKDPack";
         public static readonly string CandleMTMPack = "CandleMTMPack";

@@ -10,7 +10,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Weldalio.Common
+namespace Weldalio.Sdk
 {
     public class IndicatorParamterManager
     {
@@ -65,7 +65,7 @@ namespace Weldalio.Common
         private void InitTrendIndicatorParamter()
         {
             //趋势指标
-            DefualtParamterDic[indictorskeys.MacdPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.MacdPack] = new IndicatorSetParamter(
                 new List<string> { "短周期", "长周期", "移动平均周期" },
                 new List<int> { 12, 26, 9 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(5, 40), new KeyValuePair<int, int>(10, 200), new KeyValuePair<int, int>(2, 40) },
@@ -73,7 +73,7 @@ namespace Weldalio.Common
                 new List<string> { "15", "4" },
                 new List<string> { "DIFF", "DEA" }
                 );
-            DefualtParamterDic[indictorskeys.KdjPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.KdjPack] = new IndicatorSetParamter(
                 new List<string> { "计算周期", "移动平均周期", "移动平均周期" },
                 new List<int> { 9, 3, 3 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(2, 40), new KeyValuePair<int, int>(2, 40) },
@@ -82,7 +82,7 @@ namespace Weldalio.Common
                 new List<string> { "K", "D", "J" }
                 );
 
-            DefualtParamterDic[indictorskeys.RsiPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.RsiPack] = new IndicatorSetParamter(
                 new List<string> { "移动平均周期", "移动平均周期", "移动平均周期" },
                 new List<int> { 6, 12, 24 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(2, 200), new KeyValuePair<int, int>(2, 200), new KeyValuePair<int, int>(2, 200) },
@@ -92,7 +92,7 @@ namespace Weldalio.Common
                 );
             // The range list here is empty, so a loaded value list passes IsParamCorrect only when
             // it is itself empty. Otherwise the defaults are used.
-            DefualtParamterDic[indictorskeys.YestodayVolumePack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.YesterdayVolumePack] = new IndicatorSetParamter(
                 new List<string> { "今日总量", "明日总量" },
                 new List<int> { 9, 3, 3 },
                 new List<KeyValuePair<int, int>> { },
@@ -106,7 +106,7 @@ namespace Weldalio.Common
         private void InitCandleIndicatorParamter()
         {
             //K线指标
-            DefualtParamterDic[indictorskeys.CandleBiasPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleBiasPack] = new IndicatorSetParamter(
                new List<String> { "乖离率", "乖离率", "乖离率" },
                new List<Int32> { 6, 12, 24 },
                new List<KeyValuePair<Int32, Int32>> { new KeyValuePair<Int32, Int32>(1, 300), new KeyValuePair<Int32, Int32>(1, 300), new KeyValuePair<Int32, Int32>(1, 300) },
@@ -114,7 +114,7 @@ namespace Weldalio.Common
                 new List<string> { "4", "10", "0" },
                new List<String> { "BIAS1", "BIAS2", "BIAS3" }
                );
-            DefualtParamterDic[indictorskeys.CandleKdjPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleKdjPack] = new IndicatorSetParamter(
                 new List<string> { "计算周期", "移动平均周期", "移动平均周期" },
                 new List<int> { 9, 3, 3 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(2, 40), new KeyValuePair<int, int>(2, 40) },
@@ -122,7 +122,7 @@ namespace Weldalio.Common
                 new List<string> { "4", "10", "19" },
                 new List<string> { "K", "D", "J" }
                 );
-            DefualtParamterDic[indictorskeys.CandleMacdPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleMacdPack] = new IndicatorSetParamter(
                 new List<string> { "短周期", "长周期", "移动平均周期" },
                 new List<int> { 12, 26, 9 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(5, 40), new KeyValuePair<int, int>(10, 200), new KeyValuePair<int, int>(2, 40) },
@@ -130,7 +130,7 @@ namespace Weldalio.Common
                 new List<string> { "15", "4", "0" },
                 new List<string> { "DIFF", "DEA", "解读" }
                 );
-            DefualtParamterDic[indictorskeys.CandleRsiPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleRsiPack] = new IndicatorSetParamter(
                 new List<string> { "移动平均周期", "移动平均周期", "移动平均周期" },
                 new List<int> { 6, 12, 24 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(2, 200), new KeyValuePair<int, int>(2, 200), new KeyValuePair<int, int>(2, 200) },
@@ -138,7 +138,7 @@ namespace Weldalio.Common
                 new List<string> { "4", "6", "10" },
                 new List<string> { "RSI1", "RSI2", "RSI3" }
                 );
-            DefualtParamterDic[indictorskeys.candle_volume_pack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleVolumePack] = new IndicatorSetParamter(
                 new List<string> { "移动平均周期", "移动平均周期", "移动平均周期" },
                 new List<int> { 5, 10, 20 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 999), new KeyValuePair<int, int>(1, 999), new KeyValuePair<int, int>(1, 999) },
@@ -146,7 +146,7 @@ namespace Weldalio.Common
                 new List<string> { "4", "15", "10" },
                 new List<string> { "MA1", "MA2", "MA3" }
                 );
-            DefualtParamterDic[indictorskeys.CandleBollPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleBollPack] = new IndicatorSetParamter(
                 new List<string> { "计算周期", "股票参数特性", "移动平均周期", "移动平均周期" },
                 new List<int> { 20, 2, 5, 10 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(2, 120), new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(1, 999), new KeyValuePair<int, int>(1, 999) },
@@ -156,7 +156,7 @@ namespace Weldalio.Common
                 );
             // Every range starts at 0 so that the unused slots, whose default is 0, still pass
             // validation.
-            DefualtParamterDic[indictorskeys.CandleMaPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleMaPack] = new IndicatorSetParamter(
                 new List<string> { "移动平均周期", "移动平均周期", "移动平均周期", "移动平均周期", "移动平均周期", "移动平均周期", "移动平均周期", "移动平均周期" },
                 new List<int> { 5, 10, 20, 30, 60, 0, 0, 0 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(0, 999), new KeyValuePair<int, int>(0, 999), new KeyValuePair<int, int>(0, 999), new KeyValuePair<int, int>(0, 999), new KeyValuePair<int, int>(0, 999), new KeyValuePair<int, int>(0, 999), new KeyValuePair<int, int>(0, 999), new KeyValuePair<int, int>(0, 999) },
@@ -165,7 +165,7 @@ namespace Weldalio.Common
                 new List<string> { "MA1", "MA2", "MA3", "MA4", "MA5", "MA6", "MA7", "MA8" }
                 );
 
-            DefualtParamterDic[indictorskeys.CandleKDPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleKDPack] = new IndicatorSetParamter(
                 new List<string> { "计算周期", "移动平均周期", "移动平均周期" },
                 new List<int> { 9, 3, 3 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(2, 40), new KeyValuePair<int, int>(2, 40) },
@@ -173,7 +173,7 @@ namespace Weldalio.Common
                 new List<string> { "4", "10" },
                 new List<string> { "K", "D" }
                 );
-            DefualtParamterDic[indictorskeys.CandleMTMPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleMTMPack] = new IndicatorSetParamter(
                 new List<string> { "间隔天数", "移动平均周期" },
                 new List<int> { 6, 6 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(1, 100) },
@@ -181,7 +181,7 @@ namespace Weldalio.Common
                 new List<string> { "4", "10" },
                 new List<string> { "MTM", "MTMMA" }
                 );
-            DefualtParamterDic[indictorskeys.CandlePSYPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandlePSYPack] = new IndicatorSetParamter(
                 new List<string> { "天数", "移动平均周期" },
                 new List<int> { 12, 6 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(2, 100), new KeyValuePair<int, int>(2, 100) },
@@ -189,7 +189,7 @@ namespace Weldalio.Common
                 new List<string> { "4", "10" },
                 new List<string> { "PSY", "PSYMA" }
                 );
-            DefualtParamterDic[indictorskeys.CandleARBRPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleARBRPack] = new IndicatorSetParamter(
                new List<string> { "周期" },
                new List<int> { 26 },
                new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(2, 300) },
@@ -197,7 +197,7 @@ namespace Weldalio.Common
                new List<string> { "4", "10" },
                new List<string> { "AR", "BR" }
                );
-            DefualtParamterDic[indictorskeys.CandleROCPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleROCPack] = new IndicatorSetParamter(
                 new List<string> { "N天前", "移动平均周期" },
                 new List<int> { 24, 20 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(1, 100) },
@@ -205,7 +205,7 @@ namespace Weldalio.Common
                 new List<string> { "4", "10" },
                 new List<string> { "ROC", "ROCMA" }
                 );
-            DefualtParamterDic[indictorskeys.CandleADTMPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleADTMPack] = new IndicatorSetParamter(
                new List<string> { "N天前", "移动平均周期" },
                new List<int> { 23, 8 },
                new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(1, 100) },
@@ -213,7 +213,7 @@ namespace Weldalio.Common
                new List<string> { "4", "10" },
                new List<string> { "ADTM", "ADTMMA" }
                );
-            DefualtParamterDic[indictorskeys.CandleATRPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleATRPack] = new IndicatorSetParamter(
                new List<string> { "周期数" },
                new List<int> { 26 },
                new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 300) },
@@ -223,7 +223,7 @@ namespace Weldalio.Common
                );
             // The single default KeyValuePair is (0, 0), so validation needs exactly one value and
             // that value must be 0.
-            DefualtParamterDic[indictorskeys.CandleB3612Pack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleB3612Pack] = new IndicatorSetParamter(
                 new List<string> { },
                 new List<int> { 36, 12 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>() },
@@ -231,7 +231,7 @@ namespace Weldalio.Common
                 new List<string> { "4", "10" },
                 new List<string> { "B36", "B612" }
                 );
-            DefualtParamterDic[indictorskeys.CandleCRPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleCRPack] = new IndicatorSetParamter(
                new List<string> { "周期", "M1周期", "M2周期", "M3周期", "M4周期" },
                new List<int> { 26, 5, 10, 20, 40 },
                new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(5, 300), new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(1, 100) },
@@ -239,7 +239,7 @@ namespace Weldalio.Common
                new List<string> { "4", "10", "6", "5", "15" },
                new List<string> { "CR", "CRMA1", "CRMA2", "CRMA3", "CRMA4" }
                );
-            DefualtParamterDic[indictorskeys.CandleDBCDPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleDBCDPack] = new IndicatorSetParamter(
                new List<string> { "计算周期", "移动平均周期", "加权值" },
                new List<int> { 5, 16, 76 },
                new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(1, 100) },
@@ -247,7 +247,7 @@ namespace Weldalio.Common
                new List<string> { "4", "10", "13" },
                new List<string> { "DBCD", "MM" }
                );
-            DefualtParamterDic[indictorskeys.candle_amount_pack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleAmountPack] = new IndicatorSetParamter(
                 new List<string> { "移动平均周期", "移动平均周期", "移动平均周期" },
                 new List<int> { 5, 10, 20 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 999), new KeyValuePair<int, int>(1, 999), new KeyValuePair<int, int>(1, 999) },
@@ -255,7 +255,7 @@ namespace Weldalio.Common
                 new List<string> { "4", "15", "10" },
                 new List<string> { "MA1", "MA2", "MA3" }
                 );
-            DefualtParamterDic[indictorskeys.CandleBasisPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleBasisPack] = new IndicatorSetParamter(
                 new List<string> { "周期" },
                 new List<int> { 5 },
                 new List<KeyValuePair<int, int>> { },
@@ -263,7 +263,7 @@ namespace Weldalio.Common
                 new List<string> { "4", "15", "4", "10" },
                 new List<string> { "收盘价", "现折价" }
                 );
-            DefualtParamterDic[indictorskeys.CandleAsiPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleAsiPack] = new IndicatorSetParamter(
                 new List<string> { "移动平均周期", "移动平均周期" },
                 new List<int> { 26, 10 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(5, 300), new KeyValuePair<int, int>(1, 300) },
@@ -271,7 +271,7 @@ namespace Weldalio.Common
                 new List<string> { "4", "10" },
                 new List<string> { "ASI", "ASIT" }
                 );
-            DefualtParamterDic[indictorskeys.CandleWrPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleWrPack] = new IndicatorSetParamter(
                 new List<string> { "威廉指标1", "威廉指标2" },
                 new List<int> { 6, 10 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(2, 100), new KeyValuePair<int, int>(2, 100) },
@@ -279,7 +279,7 @@ namespace Weldalio.Common
                 new List<string> { "15", "4" },
                 new List<string> { "WR1", "WR2" }
                 );
-            DefualtParamterDic[indictorskeys.CandleDDIPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleDDIPack] = new IndicatorSetParamter(
                new List<string> { "计算周期", "移动平均周期", "移动平均周期", "加权值" },
                new List<int> { 13, 30, 10, 5 },
                new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(1, 100) },
@@ -287,7 +287,7 @@ namespace Weldalio.Common
                new List<string> { "4", "10" },
                new List<string> { "ADDI", "AD" }
                );
-            DefualtParamterDic[indictorskeys.CandleMIPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleMIPack] = new IndicatorSetParamter(
                new List<string> { "计算周期" },
                new List<Int32> { 12 },
                new List<KeyValuePair<Int32, Int32>> { new KeyValuePair<Int32, Int32>(1, 300) },
@@ -295,7 +295,7 @@ namespace Weldalio.Common
                new List<string> { "4", "10" },
                new List<string> { "A", "MI" }
                );
-            DefualtParamterDic[indictorskeys.CandleMICDPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleMICDPack] = new IndicatorSetParamter(
               new List<string> { "计算周期", "计算周期", "计算周期" },
               new List<int> { 3, 10, 20 },
               new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(1, 100) },
@@ -303,7 +303,7 @@ namespace Weldalio.Common
               new List<string> { "4", "10" },
               new List<string> { "DIF", "MICD" }
               );
-            DefualtParamterDic[indictorskeys.CandleQHLSRPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleQHLSRPack] = new IndicatorSetParamter(
               new List<string> { },
               new List<int> { 5, 10, },
               new List<KeyValuePair<int, int>> { },
@@ -311,7 +311,7 @@ namespace Weldalio.Common
               new List<string> { "4", "10" },
               new List<string> { "QHL5", "QHL10" }
               );
-            DefualtParamterDic[indictorskeys.CandleRCPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleRCPack] = new IndicatorSetParamter(
              new List<string> { "计算周期" },
              new List<int> { 50 },
              new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 100) },
@@ -319,7 +319,7 @@ namespace Weldalio.Common
              new List<string> { "7" },
              new List<string> { "ATR" }
              );
-            DefualtParamterDic[indictorskeys.CandleRCCDPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleRCCDPack] = new IndicatorSetParamter(
                new List<string> { "计算周期", "移动计算周期", "移动计算周期" },
                new List<int> { 59, 21, 28 },
                new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(1, 100), new KeyValuePair<int, int>(1, 100) },
@@ -327,7 +327,7 @@ namespace Weldalio.Common
                new List<string> { "4", "10" },
                new List<string> { "RCCD", "DIF" }
                );
-            DefualtParamterDic[indictorskeys.CandleSRDMPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleSRDMPack] = new IndicatorSetParamter(
                new List<string> { "计算周期" },
                new List<int> { 30 },
                new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 100) },
@@ -335,7 +335,7 @@ namespace Weldalio.Common
                new List<string> { "4", "10" },
                new List<string> { "SRDM", "ASRDM" }
                );
-            DefualtParamterDic[indictorskeys.CandleZDZBPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleZDZBPack] = new IndicatorSetParamter(
                new List<string> { "计算周期", "移动计算周期", "移动计算周期" },
                new List<int> { 125, 5, 20 },
                new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(5, 250), new KeyValuePair<int, int>(1, 20), new KeyValuePair<int, int>(5, 60) },
@@ -343,7 +343,7 @@ namespace Weldalio.Common
                new List<string> { "4", "10" },
                new List<string> { "B", "D" }
                );
-            DefualtParamterDic[indictorskeys.CandleShortLinePack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleShortLinePack] = new IndicatorSetParamter(
                 new List<string> { },
                 new List<int> { 1, 1 },
                 new List<KeyValuePair<int, int>> { },
@@ -351,7 +351,7 @@ namespace Weldalio.Common
                 new List<string> { "4", "10" },
                 new List<string> { "SHORT", "MA"}
                 );
-            DefualtParamterDic[indictorskeys.CandleLongLinePack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleLongLinePack] = new IndicatorSetParamter(
                 new List<string> { },
                 new List<int> { 1, 1 },
                 new List<KeyValuePair<int, int>> {  },
@@ -361,7 +361,7 @@ namespace Weldalio.Common
                 );
             // The lower and upper bounds have ranges that meet at 150, so a saved lower bound can
             // never be above a saved upper bound.
-            DefualtParamterDic[indictorskeys.CandleVrPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleVrPack] = new IndicatorSetParamter(
                 new List<string> { "计算周期", "下限", "上限" },
                 new List<int> { 26, 100, 200 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 300), new KeyValuePair<int, int>(1, 150), new KeyValuePair<int, int>(150, 300) },
@@ -369,7 +369,7 @@ namespace Weldalio.Common
                 new List<string> { "6" },
                 new List<string> { "VR" }
                 );
-            DefualtParamterDic[indictorskeys.CandleCciPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleCciPack] = new IndicatorSetParamter(
                 new List<string> { "计算周期" },
                 new List<int> { 14 },
                 new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 100) },
@@ -377,7 +377,7 @@ namespace Weldalio.Common
                 new List<string> { "9" },
                 new List<string> { "CCI" }
                 );
-            DefualtParamterDic[indictorskeys.CandleDmiPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleDmiPack] = new IndicatorSetParamter(
                new List<string> { "计算周期", "计算周期" },
                new List<int> { 14, 6 },
                new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 300), new KeyValuePair<int, int>(1, 300) },
@@ -385,7 +385,7 @@ namespace Weldalio.Common
                new List<string> { "7", "10", "5", "9" },
                new List<string> { "DI1", "DI2", "ADX", "ADXR" }
                );
-            DefualtParamterDic[indictorskeys.CandleExpmaPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleExpmaPack] = new IndicatorSetParamter(
                new List<string> { "移动平均周期", "移动平均周期", "移动平均周期", "移动平均周期", "移动平均周期", "移动平均周期", "移动平均周期", "移动平均周期" },
                new List<int> { 5, 10, 20, 60, 120, 250, 0, 0 },
                new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(0, 999), new KeyValuePair<int, int>(0, 999), new KeyValuePair<int, int>(0, 999), new KeyValuePair<int, int>(0, 999), new KeyValuePair<int, int>(0, 999), new KeyValuePair<int, int>(0, 999), new KeyValuePair<int, int>(0, 999), new KeyValuePair<int, int>(0, 999) },
@@ -393,7 +393,7 @@ namespace Weldalio.Common
                new List<string> { "15", "7", "13", "3", "6", "12", "1", "0" },
                new List<string> { "BBI", "收盘价", "MA3", "MA4", "MA5", "MA6", "MA7", "MA8" }
                );
-            DefualtParamterDic[indictorskeys.CandleBbiPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleBbiPack] = new IndicatorSetParamter(
                new List<string> { "移动平均周期", "移动平均周期", "移动平均周期", "移动平均周期" },
                new List<int> { 3, 6, 12, 24 },
                new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 300), new KeyValuePair<int, int>(1, 300), new KeyValuePair<int, int>(1, 300), new KeyValuePair<int, int>(1, 300) },
@@ -401,7 +401,7 @@ namespace Weldalio.Common
                new List<string> { "7", "17" },
                new List<string> { "BBI", "收盘价" }
                );
-            DefualtParamterDic[indictorskeys.CandleDkxPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleDkxPack] = new IndicatorSetParamter(
               new List<string> { "计算周期" },
               new List<Int32> { 10 },
               new List<KeyValuePair<Int32, Int32>> { new KeyValuePair<Int32, Int32>(2, 120) },
@@ -409,7 +409,7 @@ namespace Weldalio.Common
               new List<string> { "15", "4" },
               new List<string> { "DKX", "MADKX" }
               );
-            DefualtParamterDic[indictorskeys.CandleEnePack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleEnePack] = new IndicatorSetParamter(
                 new List<string> { "计算周期", "计算周期", "计算周期" },
                 new List<Int32> { 10, 11, 9 },
                 new List<KeyValuePair<Int32, Int32>> { new KeyValuePair<Int32, Int32>(2, 120), new KeyValuePair<Int32, Int32>(1, 100), new KeyValuePair<Int32, Int32>(1, 100) },
@@ -417,7 +417,7 @@ namespace Weldalio.Common
                 new List<string> { "6", "0", "5" },
                 new List<string> { "ENE", "UPPER", "LOWER" }
                 );
-            DefualtParamterDic[indictorskeys.CandleWuXianPu] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleWuXianPu] = new IndicatorSetParamter(
                   new List<string> { "计算周期", "股票参数特性", "移动平均周期", "移动平均周期" },
                   new List<Int32> { 5, 10, 20, 30, 60 },
                   new List<KeyValuePair<Int32, Int32>> { new KeyValuePair<Int32, Int32>(2, 120), new KeyValuePair<Int32, Int32>(1, 100), new KeyValuePair<Int32, Int32>(1, 999), new KeyValuePair<Int32, Int32>(1, 999) },
@@ -425,7 +425,7 @@ namespace Weldalio.Common
                   new List<string> { "15", "7", "13", "6", "3" },
                   new List<string> { "价值线", "乐观点", "相对乐观点", "相对悲观点", "悲观点" }
                   );
-            DefualtParamterDic[indictorskeys.CandleFutureQZXPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleFutureQZXPack] = new IndicatorSetParamter(
                     new List<string> { "移动平均周期", "移动平均周期", "移动平均周期" },
                     new List<Int32> { 5, 10, 20 },
                     new List<KeyValuePair<Int32, Int32>> { new KeyValuePair<Int32, Int32>(1, 999), new KeyValuePair<Int32, Int32>(1, 999), new KeyValuePair<Int32, Int32>(1, 999) },
@@ -433,7 +433,7 @@ namespace Weldalio.Common
                     new List<string> { "15", "7", "13" },
                     new List<string> { "MA1", "MA2", "MA3" }
                     );
-            DefualtParamterDic[indictorskeys.CandleTASVolumePack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleTASVolumePack] = new IndicatorSetParamter(
                new List<string> { "移动平均周期", "移动平均周期", "移动平均周期" },
                new List<int> { 5, 10, 20 },
                new List<KeyValuePair<int, int>> { new KeyValuePair<int, int>(1, 999), new KeyValuePair<int, int>(1, 999), new KeyValuePair<int, int>(1, 999) },
@@ -441,7 +441,7 @@ namespace Weldalio.Common
                new List<string> { "15", "7", "13" },
                new List<string> { "MA1", "MA2", "MA3" }
                );
-            DefualtParamterDic[indictorskeys.CandleOBV_Pack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleOBVPack] = new IndicatorSetParamter(
             new List<string> { "计算周期", "计算周期" },
             new List<Int32> { 14, 6 },
             new List<KeyValuePair<Int32, Int32>> { new KeyValuePair<Int32, Int32>(1, 300), new KeyValuePair<Int32, Int32>(1, 300) },
@@ -450,7 +450,7 @@ namespace Weldalio.Common
             new List<string> { "MA1", "MA2", "MA3" }
             );
 
-            DefualtParamterDic[indictorskeys.CandleLgtMoneyPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleLgtMoneyPack] = new IndicatorSetParamter(
                new List<string> { "计算周期", "计算周期" },
                new List<Int32> { 14, 6 },
                new List<KeyValuePair<Int32, Int32>> { new KeyValuePair<Int32, Int32>(1, 300), new KeyValuePair<Int32, Int32>(1, 300) },
@@ -458,7 +458,7 @@ namespace Weldalio.Common
                new List<string> { "7", "10", "5", "9" },
                new List<string> { "MA1", "MA2", "MA3" }
                );
-            DefualtParamterDic[indictorskeys.CandleLgtPositionPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.CandleLgtPositionPack] = new IndicatorSetParamter(
               new List<string> { "计算周期", "计算周期" },
               new List<Int32> { 14, 6 },
               new List<KeyValuePair<Int32, Int32>> { new KeyValuePair<Int32, Int32>(1, 300), new KeyValuePair<Int32, Int32>(1, 300) },
@@ -467,7 +467,7 @@ namespace Weldalio.Common
               new List<string> { "MA1", "MA2", "MA3" }
               );
 
-            DefualtParamterDic[indictorskeys.Candle9ZhuanPack] = new IndicatorSetParamter(
+            DefualtParamterDic[IndicatorKeys.Candle9ZhuanPack] = new IndicatorSetParamter(
               new List<string> { "计算周期", "计算周期" },
               new List<Int32> { 14, 6 },
               new List<KeyValuePair<Int32, Int32>> { new KeyValuePair<Int32, Int32>(1, 300), new KeyValuePair<Int32, Int32>(1, 300) },
@@ -739,7 +739,7 @@ namespace Weldalio.Common
             // For the MA pack, filename stays the shared NEW_X.ini even when path is the period
             // file. The selected group is then read from path, but parameters and line entries are
             // read from the shared file. Every other pack reads everything from path.
-            if (!packKey.Equals(indictorskeys.CandleMaPack))
+            if (!packKey.Equals(IndicatorKeys.CandleMaPack))
             {
                 filename = path;
             }
@@ -860,7 +860,7 @@ namespace Weldalio.Common
             // Reached when the file is missing or none of its line entries were usable.
             if (!isLoadedConfig)
             {
-                if (packKey.Equals(indictorskeys.CandleMaPack))
+                if (packKey.Equals(IndicatorKeys.CandleMaPack))
                 {
                     // For the MA pack, a default INI from the portable document folder is copied
                     // over the shared file and the load is run again, so the copied values are

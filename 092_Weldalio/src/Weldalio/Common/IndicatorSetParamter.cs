@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Media;
 using Weldalio.Sdk.Controls;
-namespace Weldalio.Common
+namespace Weldalio.Sdk
 {
     /// <summary>
     /// Holds per-period indicator parameters and line styles, plus the default parameter,
