@@ -76,6 +76,20 @@ namespace Weldalio.Sdk
         /// parameter table use: add_to_main_chart builds the five-line pack from "CandleWuXianPuPack".
         /// </summary>
         public static readonly string CandleWuXianPu = CandleWuXianPuPack;
+        /// <summary>
+        /// The older names of four keys above, which the chart groups and handlers still use.
+        /// </summary>
+        public static readonly string YestodayVolumePack = YesterdayVolumePack;
+        public static readonly string candle_volume_pack = CandleVolumePack;
+        public static readonly string candle_amount_pack = CandleAmountPack;
+        public static readonly string CandleOBV_Pack = CandleOBVPack;
+        /// <summary>
+        /// Keys of the main-force and level-2 capital packs, as the chart widget builds the packs
+        /// from them (the level-2 formula list names the last two as well).
+        /// </summary>
+        public static readonly string CandleMainPack = "CandleMainPack";
+        public static readonly string CandleCapitalWarehousePack = "CandleCapitalWarehousePack";
+        public static readonly string CandleFundBarginHuntingPack = "CandleFundBarginHuntingPack";
         public static readonly string CandleBasisPack = "CandleBasisPack";
         public static readonly string CandleKDPack = "CandleKDPack";
         public static readonly string CandleMTMPack = "CandleMTMPack";
