@@ -17,7 +17,7 @@ using System.Windows.Media;
 using Weldalio.Sdk.Controls;
 using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.Util;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Core.Protocols;
 
 namespace Weldalio.DataVisualization

@@ -7,7 +7,7 @@ using GalvoLin.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;

@@ -13,7 +13,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Config;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.TradeProtocol;
 using Weldalio.Util;
 using DataCenterExtension = Weldalio.Core.DataCenterExtension;

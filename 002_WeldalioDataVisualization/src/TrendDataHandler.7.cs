@@ -5,7 +5,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using System;
 using System.Collections.Generic;
 using System.Linq;

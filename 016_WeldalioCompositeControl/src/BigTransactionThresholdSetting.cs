@@ -348,7 +348,7 @@ namespace Weldalio.CompositeControl
                     return;
                 }
 
-                CandleReplyDataV2 replyDataV2 = new CandleReplyDataV2(await Jalsavan.Sdk.NewProtocol.DataCenter.RequestCandleV2(requestSecurity, Periods.day, 1, "0",
+                CandleReplyDataV2 replyDataV2 = new CandleReplyDataV2(await Weldalio.Sdk.NewProtocol.DataCenter.RequestCandleV2(requestSecurity, Periods.day, 1, "0",
                     new List<QuoteField>() {QuoteFields.transaction_count, QuoteFields.transaction_volume}, new RightArgs() {Status = RightStatus.UnModified}), Periods.day, null);
 
                 // Averages only when exactly two daily bars come back and uses the first; any

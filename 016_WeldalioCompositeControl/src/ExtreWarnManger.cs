@@ -51,7 +51,7 @@ namespace Weldalio.CompositeControl
         /// </summary>
         private string get_current_user_name()
         {
-            return Jalsavan.Sdk.NewProtocol.CurrentToken.Info.Account;
+            return Weldalio.Sdk.NewProtocol.CurrentToken.Info.Account;
         }
         /// <summary>
         /// 获取当前用户预警设置文件对象

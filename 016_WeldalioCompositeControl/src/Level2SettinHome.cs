@@ -6,7 +6,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
-using Jalsavan.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 
 namespace Weldalio.CompositeControl
 {

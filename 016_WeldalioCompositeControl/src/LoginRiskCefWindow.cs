@@ -61,7 +61,7 @@ public class LoginRiskCefWindow : WeldalioWindow
     private void NavigateToWeb()
     {
 
-        var message = CryptoUtil.Cryptography.UrlEncode(Jalsavan.Sdk.NewProtocol.CurrentToken.Info.ErrorMessage);
+        var message = CryptoUtil.Cryptography.UrlEncode(Weldalio.Sdk.NewProtocol.CurrentToken.Info.ErrorMessage);
         var deviceFingerprint = DeviceFingerprintManager.Instance.GetDeviceFingerprint();
 
         // A missing fingerprint sends empty values instead of failing.

@@ -4,7 +4,7 @@ using System.Windows.Media;
 using Weldalio.Core.DataModel;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
-using Jalsavan.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 
 namespace Weldalio.CompositeControl
 {

@@ -426,7 +426,7 @@ namespace Weldalio.CompositeControl
                 {
                     return;
                 }
-                var response = await Jalsavan.Sdk.NewProtocol.DataCenter.RequestRealtimeV2(data.seccurity, Warn.list_fields);
+                var response = await Weldalio.Sdk.NewProtocol.DataCenter.RequestRealtimeV2(data.seccurity, Warn.list_fields);
                 RealtimeReplyData reply_data = new RealtimeReplyData(response, Warn.list_fields);
                 response.Reset();
                 if (reply_data.data.Count == 0) return;

@@ -6,7 +6,7 @@ namespace Weldalio.CompositeControl
 
     using Weldalio.UI;
     using Weldalio.UI.Controls;
-    using Jalsavan.Sdk.NewProtocol;
+    using static Weldalio.Sdk.NewProtocol;
 
     /// <summary>
     /// Session names used as WarnPanel.ServerName and as keys for GetItemPanel.
@@ -60,7 +60,7 @@ namespace Weldalio.CompositeControl
             PanelList.Add(hevother);
             // When DataCenter.IsV2Overwritten is set, only the main server row is shown, but the
             // hidden rows stay in PanelList and still count in HasOfflined.
-            if (Jalsavan.Sdk.NewProtocol.DataCenter.IsV2Overwritten)
+            if (Weldalio.Sdk.NewProtocol.DataCenter.IsV2Overwritten)
             {
                 heuvice.Visibility = Visibility.Collapsed;
                 hevother.Visibility = Visibility.Collapsed;

@@ -11,7 +11,7 @@ using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Sdk;
 using Weldalio.Util;
-using NewProtocol = Jalsavan.Sdk.NewProtocol;
+using NewProtocol = Weldalio.Sdk.NewProtocol;
 using Weldalio.Core.Protocols;
 using Weldalio.Api.Quotes;
 using Weldalio.Core.DataModel;

@@ -5,7 +5,7 @@ using System.Windows;
 using Weldalio.UI.StandardWindows;
 using Weldalio.Sdk.FuturePro;
 using Weldalio.Sdk.ModuleModel;
-using Jalsavan.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Flight.API;
 using Weldalio.Sdk;
 using Flight.Base;

@@ -147,7 +147,7 @@ namespace Weldalio.CompositeControl
                 displayName = string.Format(headerFormat, belongs_conf.securityName, belongs_conf.security.Code.ToString());
                 if (string.IsNullOrEmpty(belongs_conf.securityName))   //传入的参数中没有股票名称，只有Security
                 {
-                    var quoteNameList = await Jalsavan.Sdk.NewProtocol.DataCenter.RequestRealtimeV2(belongs_conf.security, new List<QuoteField>() { QuoteFields.security_name });
+                    var quoteNameList = await Weldalio.Sdk.NewProtocol.DataCenter.RequestRealtimeV2(belongs_conf.security, new List<QuoteField>() { QuoteFields.security_name });
                     // The raw reply is reset once it has been copied into the reply wrapper.
                     var securityNameReply = new RealtimeReplyData(quoteNameList); quoteNameList.Reset();
                     if (securityNameReply.data == null || !securityNameReply.data.Any())        

@@ -1,6 +1,6 @@
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

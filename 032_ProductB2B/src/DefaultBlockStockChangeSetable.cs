@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Config;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 
 namespace Product.B2B
 {

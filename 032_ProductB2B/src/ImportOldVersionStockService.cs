@@ -2,7 +2,7 @@ using Weldalio.Core.Stocks;
 using Weldalio.TelnoRex.Appender;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;

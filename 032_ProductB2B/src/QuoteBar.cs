@@ -15,7 +15,7 @@ using Weldalio.Widgets;
 using Weldalio.Core.Filter;
 using Weldalio.Core.Prices;
 using Weldalio.Core.DataModel;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using System.Collections.Generic;
 using Weldalio.Api.Quotes.DataModel;
 

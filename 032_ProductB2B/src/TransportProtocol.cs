@@ -3,7 +3,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.DataList;
 using Weldalio.Sdk.Net;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Utils;
 using Weldalio.WindowsForm.Controller;
 using Weldalio.WindowsForm.Controller.DataListControl;

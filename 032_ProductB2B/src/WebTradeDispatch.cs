@@ -15,7 +15,7 @@ using System.Text.Json;
 using System.Windows;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.UI.Controls;
 using System.Windows.Input;
 

@@ -232,7 +232,7 @@ namespace Weldalio.CompositeControl.OptionControl
                 else
                 {
                     // Config files are kept per account under the application base directory.
-                    var account = Jalsavan.Sdk.NewProtocol.CurrentToken.Info.Account;
+                    var account = Weldalio.Sdk.NewProtocol.CurrentToken.Info.Account;
                     //为了兼容迁移旧配置文件
                     string oldConfFilePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, $"users/{account}/MultiScreen/{_ownerWindow?.OptionPageConfigInstance.ConfigDirectoryName}/MutilPeriod/");
                     string conFilePath = System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, $"users/{account}/MultiScreen/{_ownerWindow?.OptionPageConfigInstance.ConfigDirectoryName}/OptionPage/");

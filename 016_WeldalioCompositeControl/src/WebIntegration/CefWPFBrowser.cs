@@ -14,7 +14,7 @@ using System.Windows.Media;
 using Jalsavan.Sdk;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
-using Jalsavan.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Interface;

@@ -31,7 +31,7 @@ namespace Weldalio.CompositeControl.WebIntegration
             {
                 await Task.Factory.StartNew(new Action(async () =>
                 {
-                    Jalsavan.Sdk.NewProtocol.CurrentToken = await Weldalio.Core.AuthCenter.AuthAsync(Jalsavan.Sdk.NewProtocol.UserName, Jalsavan.Sdk.NewProtocol.Password);
+                    Weldalio.Sdk.NewProtocol.CurrentToken = await Weldalio.Core.AuthCenter.AuthAsync(Weldalio.Sdk.NewProtocol.UserName, Weldalio.Sdk.NewProtocol.Password);
                 }));
             }
             await callback.ExecuteAsync();

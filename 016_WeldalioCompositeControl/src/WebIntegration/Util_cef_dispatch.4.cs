@@ -12,27 +12,27 @@ namespace Weldalio.CompositeControl.WebIntegration
 	{
 		public void registerSuccess(dynamic dictionary = null)
 		{
-			Jalsavan.Sdk.NewProtocol.UserRecordHistory.DeleteGuestUser();
+			Weldalio.Sdk.NewProtocol.UserRecordHistory.DeleteGuestUser();
 
 			IJavascriptCallback callback = cefWebCenter.get_instance().GetCallbackProperty(dictionary, "success");
 			dynamic cefParams = cefWebCenter.get_instance().GetArrayProperty(dictionary, "cefparams");
-			Jalsavan.Sdk.NewProtocol.UserRecordHistory.SetActiveUser(new UserRecord(cefParams[0], Convert.ToBase64String(Encoding.ASCII.GetBytes(cefParams[1])), true, false, string.Empty, false));
+			Weldalio.Sdk.NewProtocol.UserRecordHistory.SetActiveUser(new UserRecord(cefParams[0], Convert.ToBase64String(Encoding.ASCII.GetBytes(cefParams[1])), true, false, string.Empty, false));
 
 			//写数据
-			Jalsavan.Sdk.NewProtocol.UserRecordHistory.Save(Jalsavan.Sdk.NewProtocol.UserHistoryMD5Path);
+			Weldalio.Sdk.NewProtocol.UserRecordHistory.Save(Weldalio.Sdk.NewProtocol.UserHistoryMD5Path);
 			callback?.ExecuteAsync();
 		}
 
 		public void restartClient(dynamic dictionary = null)
 		{
-			Jalsavan.Sdk.NewProtocol.UserRecordHistory.DeleteGuestUser();
+			Weldalio.Sdk.NewProtocol.UserRecordHistory.DeleteGuestUser();
 			BratenorControl.SendActionAnywhere(24869, PageNames.GlobalPage, Weldalio.Bratenor.BratenorKeyInput.NoneKey, Weldalio.Bratenor.BratenorMouseInput.LeftButtonDown, 0, null, new string[1] { "游客转正成功" });
 
 			IJavascriptCallback callback = cefWebCenter.get_instance().GetCallbackProperty(dictionary, "success");
 			dynamic cefParams = cefWebCenter.get_instance().GetArrayProperty(dictionary, "cefparams");
-			Jalsavan.Sdk.NewProtocol.UserRecordHistory.SetActiveUser(new UserRecord(cefParams[0], Convert.ToBase64String(Encoding.ASCII.GetBytes(cefParams[1])), true, false, string.Empty, false));
+			Weldalio.Sdk.NewProtocol.UserRecordHistory.SetActiveUser(new UserRecord(cefParams[0], Convert.ToBase64String(Encoding.ASCII.GetBytes(cefParams[1])), true, false, string.Empty, false));
 
-			Jalsavan.Sdk.NewProtocol.UserRecordHistory.Save(Jalsavan.Sdk.NewProtocol.UserHistoryMD5Path);
+			Weldalio.Sdk.NewProtocol.UserRecordHistory.Save(Weldalio.Sdk.NewProtocol.UserHistoryMD5Path);
 
 			Helpers.NotifyRestart(true);
 			callback?.ExecuteAsync();
@@ -43,8 +43,8 @@ namespace Weldalio.CompositeControl.WebIntegration
 		/// </summary>
 		public void restartClient(dynamic account, dynamic password_src)
 		{
-			Jalsavan.Sdk.NewProtocol.UserRecordHistory.DeleteGuestUser();
-			Jalsavan.Sdk.NewProtocol.UserRecordHistory.Save(Jalsavan.Sdk.NewProtocol.UserHistoryMD5Path);
+			Weldalio.Sdk.NewProtocol.UserRecordHistory.DeleteGuestUser();
+			Weldalio.Sdk.NewProtocol.UserRecordHistory.Save(Weldalio.Sdk.NewProtocol.UserHistoryMD5Path);
 			BratenorControl.SendActionAnywhere(24869, PageNames.GlobalPage, Weldalio.Bratenor.BratenorKeyInput.NoneKey, Weldalio.Bratenor.BratenorMouseInput.LeftButtonDown, 0, null, new string[1] { "游客转正成功" });
 			CefWindowHelper.OnWebControlCall("free_reg_success_and_login", account.ToString(), password_src.ToString());
 		}

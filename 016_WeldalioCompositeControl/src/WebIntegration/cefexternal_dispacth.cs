@@ -715,7 +715,7 @@ namespace Weldalio.CompositeControl.WebIntegration
 
         public void getUserPath(dynamic dic)
         {
-            var account = Jalsavan.Sdk.NewProtocol.CurrentToken.Info.Account;
+            var account = Weldalio.Sdk.NewProtocol.CurrentToken.Info.Account;
 
             var usrPath = AppDomain.CurrentDomain.BaseDirectory + "users" + "\\" + account;
 

@@ -9,7 +9,7 @@ using Weldalio.Core;
 using Weldalio.Net;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets;
 

@@ -1,6 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Product.B2B.Utilities;
 using System;
 using System.Text.Json.Serialization;

@@ -19,7 +19,7 @@ using Product.B2B.NormeVik.Page;
 using Product.B2B.NormeVik.JalsavanFund;
 using Product.B2B.NormeVik.IPX;
 using Product.B2B.NormeVik.BJMCG;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Trade;
 using WebExtensionExtentions.SelfStockExtention;
 using Weldalio.X;

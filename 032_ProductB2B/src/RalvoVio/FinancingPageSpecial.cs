@@ -1,5 +1,5 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Newtonsoft.Json.Linq;
 
 namespace Product.B2B.RalvoVio

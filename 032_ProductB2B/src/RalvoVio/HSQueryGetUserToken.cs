@@ -6,7 +6,7 @@ using System.Text;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Product.B2B;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 

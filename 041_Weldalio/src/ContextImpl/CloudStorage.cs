@@ -1,7 +1,7 @@
 using Weldalio.Context;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Internals;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using System;
 using System.Linq;
 using Weldalio.Util;

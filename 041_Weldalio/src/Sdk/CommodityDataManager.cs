@@ -9,7 +9,7 @@ using System.Globalization;
 using System.IO;
 using System.Threading.Tasks;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 namespace Weldalio.Sdk
 {
     public class SpotInfoResp

@@ -1,5 +1,5 @@
 using Weldalio.UGC.Service;
-using NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

@@ -170,6 +170,12 @@ namespace Weldalio.Sdk
         /// <summary>The market part of a block tree's "market:code" entry: the old numeric market id.</summary>
         public static string GetMarketId(Security security, short oldId) => oldId.ToString();
 
+        /// <summary>
+        /// The account of the signed-in user, which names the user's folder under users\; null
+        /// before a login.
+        /// </summary>
+        public static string GetCurUserName() => NewProtocol.CurrentToken?.Info?.Account;
+
         #endregion
     }
 }

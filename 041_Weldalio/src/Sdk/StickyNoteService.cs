@@ -2,7 +2,7 @@ namespace Weldalio.Sdk
 {
 	using Weldalio.Core;
 	using Weldalio.Sdk.Util;
-	using NewProtocol;
+	using static Weldalio.Sdk.NewProtocol;
 	using System;
 	using System.Collections.Generic;
 	using System.IO;

@@ -6,7 +6,7 @@ using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Extension;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
 using System;
 using System.Collections.Generic;

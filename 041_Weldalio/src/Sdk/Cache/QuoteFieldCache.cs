@@ -100,7 +100,7 @@ namespace Weldalio.Sdk.Cache
             {
                 // Requests only the asked field, while the reply is parsed for the security name
                 // field as well.
-                var responder = await Jalsavan.Sdk.NewProtocol.DataCenter
+                var responder = await Weldalio.Sdk.NewProtocol.DataCenter
                     .RequestRealtimeV2(securityList, new List<QuoteField>()
                     { field });
                 RealtimeReplyData data = new RealtimeReplyData(responder, new List<QuoteField>(){

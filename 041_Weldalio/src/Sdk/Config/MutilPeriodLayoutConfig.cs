@@ -3,7 +3,7 @@ using Weldalio.Core.Auth.V1;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Apm;
 using Weldalio.UI.Theming;
-using NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -31,9 +31,9 @@ namespace Weldalio.Sdk.OpsIndicators
                 GatewayClient.SetLogLevel(Weldalio.Util.Logs.LogManager.CurrentLoggerModel.LoggingLevel.MinimumLevel);
 
                 // 获取认证信息
-                _passport = Jalsavan.Sdk.NewProtocol.DataCenter.UserToken.AuthPassport.PassportValueString;
-                _userId = Jalsavan.Sdk.NewProtocol.DataCenter.UserToken.UserId;
-                _username = Jalsavan.Sdk.NewProtocol.DataCenter.UserToken.Info.InputUserName;
+                _passport = Weldalio.Sdk.NewProtocol.DataCenter.UserToken.AuthPassport.PassportValueString;
+                _userId = Weldalio.Sdk.NewProtocol.DataCenter.UserToken.UserId;
+                _username = Weldalio.Sdk.NewProtocol.DataCenter.UserToken.Info.InputUserName;
                 // The TaskCompletionSource must exist before Connect so an early connect callback
                 // has something to complete.
                 _connectTcs = new TaskCompletionSource<bool>();

@@ -3,7 +3,7 @@ using Weldalio.Core.Collections;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.ModuleModel.LumiPrimary;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.UI.Theming;
 using System;
 using System.Diagnostics;

@@ -82,7 +82,7 @@ namespace Weldalio.Sdk.WebIntegration {
         {
             try
             {
-                if (Jalsavan.Sdk.NewProtocol.DataCenter.IsLogined() && NeedResetCookie)
+                if (Weldalio.Sdk.NewProtocol.DataCenter.IsLogined() && NeedResetCookie)
                 {
                     NeedResetCookie = false;
                     SetCookie();
@@ -486,7 +486,7 @@ namespace Weldalio.Sdk.WebIntegration {
         {
             List<string> no_market_stock_list = new List<string>();
             no_market_stock_list.Add(str_code);
-            var rsp_v2 = await Jalsavan.Sdk.NewProtocol.DataCenter.RequestFuzzySecurityV2(no_market_stock_list);
+            var rsp_v2 = await Weldalio.Sdk.NewProtocol.DataCenter.RequestFuzzySecurityV2(no_market_stock_list);
             Weldalio.Core.SearchLikeSecurityReplyData reply_data = new Weldalio.Core.SearchLikeSecurityReplyData(rsp_v2);
             int ncount = reply_data.securities.Count;
             if (ncount > 0)

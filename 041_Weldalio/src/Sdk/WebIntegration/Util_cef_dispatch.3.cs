@@ -5,7 +5,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Util;
-using NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using System;
 using System.Collections.Generic;
 using System.Linq;

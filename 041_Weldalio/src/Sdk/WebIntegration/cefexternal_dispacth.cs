@@ -19,7 +19,7 @@ using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Theming;
 using NativeFile.IO;
-using NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 
 using Newtonsoft.Json;
 using NewProtocol.Model;

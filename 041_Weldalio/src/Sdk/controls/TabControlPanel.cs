@@ -17,7 +17,7 @@ using System.Windows.Media;
 using System.Text.Json;
 using Weldalio.Common;
 using Weldalio.Sdk.WebIntegration;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Weldalio.UI.Controls;

@@ -3,7 +3,7 @@ using Weldalio.ContextImpl;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Common;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Util;
 using WeldalioLauncher;
 using PushConsumer;

@@ -33,7 +33,7 @@ using Weldalio.Sdk.Debug;
 using Weldalio.Sdk.Internals;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Sylelia;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.Sdk.Trade;

@@ -2,7 +2,7 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ButlerService;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Newtonsoft.Json;

@@ -242,7 +242,7 @@ namespace Weldalio.DataVisualization.Component
                                 {
                                     sortField = sortArgs.sort_by.FieldID == Weldalio.CompositeControl.OptionControl.OptionCommon.OptionExpireLeftDays.FieldID ? QuoteFields.option_exercise_day : sortArgs.sort_by;
                                 }
-                                var protocol = Jalsavan.Sdk.NewProtocol.DataCenter;
+                                var protocol = Weldalio.Sdk.NewProtocol.DataCenter;
                                 var dmReply = await protocol.RequestMarketsSecurityListV2Async(SecurityGrid.LocalMarkets, sortArgs.begin, sortArgs.count, sortField, sortArgs.order).ConfigureAwait(false);
                                 lastSecurities = new MarketListReplyData(dmReply).securities;
 
@@ -295,7 +295,7 @@ namespace Weldalio.DataVisualization.Component
                 var reply = data as SortedCollectionReplyData;
                 if (SecurityGrid.GridBlock == Blocks.industry_type && _currentSecurity.Market.Equals(Markets.JalsavanIndex))
                 {
-                    var dmreply = await Jalsavan.Sdk.NewProtocol.DataCenter.RequestRealtimeV2(_currentSecurity, new List<QuoteField>()
+                    var dmreply = await Weldalio.Sdk.NewProtocol.DataCenter.RequestRealtimeV2(_currentSecurity, new List<QuoteField>()
                     {
                         QuoteFields.security_name
                     });

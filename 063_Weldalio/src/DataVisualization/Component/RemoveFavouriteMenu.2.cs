@@ -74,7 +74,7 @@ namespace Weldalio.DataVisualization.Component
             {
                 if (_selectedSecurities.Count > 0)
                 {
-                    Jalsavan.Sdk.NewProtocol.SelfStock.RemoveRange(_selectedSecurities);
+                    Weldalio.Sdk.NewProtocol.SelfStock.RemoveRange(_selectedSecurities);
                     NotifyHostEvent?.Invoke(PaintGridEventType.SetStarChange, null, new RequestSecuritiesArgs() { SelectedSecurity = _selectedSecurities.FirstOrDefault() });
                 }
                 Weldalio.Sdk.BratenorControl.SendActionInPage(25004, BratenorKeyInput.NoneKey, BratenorMouseInput.LeftButtonDown, new string[] { "删除自选股", "右键" });
@@ -109,7 +109,7 @@ namespace Weldalio.DataVisualization.Component
                 }
                 else
                 {
-                    var data = Jalsavan.Sdk.NewProtocol.SelfStock.Contains(selectedSecurities[0]);
+                    var data = Weldalio.Sdk.NewProtocol.SelfStock.Contains(selectedSecurities[0]);
                     if (data)
                         this.Visibility = Visibility.Visible;
                     else
@@ -125,7 +125,7 @@ namespace Weldalio.DataVisualization.Component
             {
                 foreach (var item in securities)
                 {
-                    var data = Jalsavan.Sdk.NewProtocol.SelfStock.Contains(item);
+                    var data = Weldalio.Sdk.NewProtocol.SelfStock.Contains(item);
                     if (!data)
                         return true;
                 }

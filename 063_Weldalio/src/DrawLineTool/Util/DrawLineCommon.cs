@@ -42,7 +42,7 @@ namespace Weldalio.DrawLineTool.Util
         public const int ArrowStartAndEnd = 3;
         public const int NoArrow = 4;
 
-        public static string UserName => Jalsavan.Sdk.NewProtocol.CurrentToken.Info.Account;
+        public static string UserName => Weldalio.Sdk.NewProtocol.CurrentToken.Info.Account;
 
         public static string DrawLineFolder
         {

@@ -8,7 +8,7 @@ using Jalsavan.Sdk;
 using GalvoLin.Interface;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Core;
-using Jalsavan.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 
 namespace Weldalio.Common
 {

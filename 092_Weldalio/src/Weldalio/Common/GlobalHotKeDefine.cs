@@ -76,7 +76,7 @@ namespace Weldalio.Common
             {
                 try
                 {
-                    string content = Jalsavan.Sdk.NewProtocol.DataCenter.GetSesstionState();
+                    string content = Weldalio.Sdk.NewProtocol.DataCenter.GetSesstionState();
 
                     var dir = Environment.GetEnvironmentVariable("TEMP");
                     string filePath = System.IO.Path.Combine(dir, string.Format("SessionState_{0}.txt", DateTime.Now.Ticks));
@@ -134,7 +134,7 @@ namespace Weldalio.Common
             // write error surfaces on the dispatcher.
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                var val = Jalsavan.Sdk.NewProtocol.DataCenter.UserToken.AuthPassport.PassportValueString;
+                var val = Weldalio.Sdk.NewProtocol.DataCenter.UserToken.AuthPassport.PassportValueString;
                 var dir = Environment.GetEnvironmentVariable("TEMP");
                 string filePath = System.IO.Path.Combine(dir, string.Format("PassPort_{0}.txt", DateTime.Now.Ticks));
                 System.IO.File.WriteAllText(filePath, val);

@@ -176,7 +176,7 @@ namespace Weldalio.Common
             bool useCfq = false;//是否有复权K线指标
             // The path depends on the logged-in account, so each account keeps its own indicator
             // list under the program's base directory.
-            string account = Jalsavan.Sdk.NewProtocol.CurrentToken.Info.Account;
+            string account = Weldalio.Sdk.NewProtocol.CurrentToken.Info.Account;
             string iniFile = AppDomain.CurrentDomain.BaseDirectory + "users\\" + account + "\\index_setting\\index_show_futures.ini";
             // A missing file is not an error: useIniIndicators stays false and the defaults below
             // are used.
@@ -256,7 +256,7 @@ namespace Weldalio.Common
                 {
                     // The level-2 right is read at call time here, unlike the fixed tables, which
                     // keep the value seen when the instance was built.
-                    if (Jalsavan.Sdk.NewProtocol.CurrentToken.AuthPassport.IsLevel2)
+                    if (Weldalio.Sdk.NewProtocol.CurrentToken.AuthPassport.IsLevel2)
                     {
                         result = GetDefualtChinaL2CandleIndicators(pageName);
                     }
@@ -420,7 +420,7 @@ namespace Weldalio.Common
         /// </summary>
         private void InitTrendIndicatorDic()
         {
-            var L2Auth = Jalsavan.Sdk.NewProtocol.CurrentToken.AuthPassport.IsLevel2;
+            var L2Auth = Weldalio.Sdk.NewProtocol.CurrentToken.AuthPassport.IsLevel2;
 
             // Clearing first lets the method run again without Add throwing on keys already
             // present.
@@ -613,7 +613,7 @@ namespace Weldalio.Common
         /// </summary>
         private void InitCandleIndicatorDic()
         {
-            var L2Auth = Jalsavan.Sdk.NewProtocol.CurrentToken.AuthPassport.IsLevel2;
+            var L2Auth = Weldalio.Sdk.NewProtocol.CurrentToken.AuthPassport.IsLevel2;
 
             // Clearing first lets the method run again without Add throwing on keys already
             // present.

@@ -131,7 +131,7 @@ namespace Weldalio.Common
             try
             {
                 var strBuilder = new StringBuilder(Jalsavan.Sdk.HttpManager.GetReplaceUrl(Jalsavan.Sdk.UrlType.GetLevel2ChangeUrl));
-                var cookieToken = Jalsavan.Sdk.NewProtocol.CurrentToken.Info.UserAvatarUrl;
+                var cookieToken = Weldalio.Sdk.NewProtocol.CurrentToken.Info.UserAvatarUrl;
                 strBuilder.Append("url=" + cookieToken);
                 strBuilder.Append("&sid=" + sid);
                 if (fromPanKou == true)
@@ -451,7 +451,7 @@ namespace Weldalio.Common
             // This first check runs without the lock, so calls made after the answer is known
             // return at once. The same check is repeated inside the lock because another caller
             // may have finished the request while this one waited.
-            if (!Jalsavan.Sdk.NewProtocol.CurrentToken.AuthPassport.IsIndexFutureLevel2 || HadActivated || _hadRequested)
+            if (!Weldalio.Sdk.NewProtocol.CurrentToken.AuthPassport.IsIndexFutureLevel2 || HadActivated || _hadRequested)
             {
                 return;
             }
@@ -470,7 +470,7 @@ namespace Weldalio.Common
                     {
                         cookie = await Weldalio.Sdk.CookieManager.ForceGetCookie();
                     }
-                    var getSource_message_url = "userid=" + Jalsavan.Sdk.NewProtocol.CurrentToken.UserId;
+                    var getSource_message_url = "userid=" + Weldalio.Sdk.NewProtocol.CurrentToken.UserId;
                     var result = await HttpHelper.HttpPostStringAsync("https://authapp.quotes.example/ext/crm/cloud-software/productInfo/push/v1/judge_level2_platform",
                                        getSource_message_url, "application/x-www-form-urlencoded", 4000, null, null, cookie);
                     if (!string.IsNullOrEmpty(result))
@@ -559,7 +559,7 @@ namespace Weldalio.Common
 
             // Guest accounts cannot buy. Confirming restarts the client so the user can log in
             // with a real account.
-            if (Jalsavan.Sdk.NewProtocol.CurrentToken.IsGuest)
+            if (Weldalio.Sdk.NewProtocol.CurrentToken.IsGuest)
             {
                 var result = ShowNotifiedWindow("当前为游客账号，是否切换登录后购买？", "Common.DialogOK", "Common.DialogCancel", true);
                 if (result == Sdk.NotifyBox.NotifyBoxResultType.Left)

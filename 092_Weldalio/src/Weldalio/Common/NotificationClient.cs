@@ -214,7 +214,7 @@ namespace Weldalio.Common
 
                 // Server time is read once, so all items in one push are compared against the same
                 // instant.
-                var ss = Jalsavan.Sdk.NewProtocol.DataCenter.ServerTimeV2;
+                var ss = Weldalio.Sdk.NewProtocol.DataCenter.ServerTimeV2;
 
                 var pushId = replyData.Pushid;
                 pushIds.Add(pushId);

@@ -293,7 +293,7 @@ namespace Weldalio.Common
            UserAppAccess userAppAccess = null;
 
             
-            if (Jalsavan.Sdk.NewProtocol.IsDebugMode)
+            if (Weldalio.Sdk.NewProtocol.IsDebugMode)
             {
                 userAppAccess = new UserAppAccess { AppAccessType = AppAccessType.IsAccessable};
             }

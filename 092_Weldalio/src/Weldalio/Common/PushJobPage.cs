@@ -331,7 +331,7 @@ namespace Weldalio.Common
         {
             try
             {
-                var rsp_v2 = await Jalsavan.Sdk.NewProtocol.DataCenter.RequestV2(package._SendMessage);
+                var rsp_v2 = await Weldalio.Sdk.NewProtocol.DataCenter.RequestV2(package._SendMessage);
                 if (rsp_v2 == null || rsp_v2.IsBad)
                 {
                     package._Result = ResultType.Fail;

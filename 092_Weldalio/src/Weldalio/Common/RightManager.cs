@@ -36,7 +36,7 @@ namespace Weldalio.Common
 
         private string get_current_user_name()
         {
-            return Jalsavan.Sdk.NewProtocol.CurrentToken.Info.Account;
+            return Weldalio.Sdk.NewProtocol.CurrentToken.Info.Account;
         }
 
         private XmlDocument get_user_config_doc()

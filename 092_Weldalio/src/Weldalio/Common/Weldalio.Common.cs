@@ -41,7 +41,7 @@ namespace Weldalio.Common
 
         public void StartDoSubcribe(SecurityPackage package)
         {
-            var push_job = Jalsavan.Sdk.NewProtocol.DataCenter.SubscribeDataV2Async(package._SendMessage);
+            var push_job = Weldalio.Sdk.NewProtocol.DataCenter.SubscribeDataV2Async(package._SendMessage);
             // Any earlier subscription is stopped before the new one is tracked, so at most one
             // job is live and an old job cannot overwrite the newer package.
             trend_push_job.Stop();
@@ -125,7 +125,7 @@ namespace Weldalio.Common
             }
             PushJobShas.Clear();
 
-            var sub_job = Jalsavan.Sdk.NewProtocol.DataCenter.SubscribeDataV2Async(package._SendMessage);
+            var sub_job = Weldalio.Sdk.NewProtocol.DataCenter.SubscribeDataV2Async(package._SendMessage);
 
 
 
@@ -759,8 +759,8 @@ namespace Weldalio.Common
         public NetworkStatusIcon()
         {
             this.InitSwitchServerTimer();
-            var v2_items = MakeDataServerGroupMenu("v2 默认服务", Jalsavan.Sdk.NewProtocol.DataCenter.ServerGroupsV2);
-            var v3_items = MakeDataServerGroupMenu("v3 默认服务", Jalsavan.Sdk.NewProtocol.DataCenter.ServerGroupsV3);
+            var v2_items = MakeDataServerGroupMenu("v2 默认服务", Weldalio.Sdk.NewProtocol.DataCenter.ServerGroupsV2);
+            var v3_items = MakeDataServerGroupMenu("v3 默认服务", Weldalio.Sdk.NewProtocol.DataCenter.ServerGroupsV3);
 
             var all_items = v2_items as IEnumerable<MenuItem>;
 
@@ -786,8 +786,8 @@ namespace Weldalio.Common
 
             // These are static events. Dispose must remove them, or the data center keeps this
             // control alive.
-            Jalsavan.Sdk.NewProtocol.DataCenter.Onlined += OnLined;
-            Jalsavan.Sdk.NewProtocol.DataCenter.Offlined += OnOffLined;
+            Weldalio.Sdk.NewProtocol.DataCenter.Onlined += OnLined;
+            Weldalio.Sdk.NewProtocol.DataCenter.Offlined += OnOffLined;
             this.Cursor = Cursors.Hand;
 
         }
@@ -822,7 +822,7 @@ namespace Weldalio.Common
             // found for the header above it.
             foreach (MenuItem item in networkMenu.Items)
             {
-                IDataSession session = Jalsavan.Sdk.NewProtocol.DataCenter.FindSessionByTags(item.Header as string);
+                IDataSession session = Weldalio.Sdk.NewProtocol.DataCenter.FindSessionByTags(item.Header as string);
                 if (session != null)
                 {
                     current_session = session;
@@ -935,7 +935,7 @@ namespace Weldalio.Common
                         // later.
                         SwitchServerTimer.Stop();
                         LogHelper.Quote.LogInfo($"手动切换站点");
-                        var r = await Jalsavan.Sdk.NewProtocol.DataCenter.ManuSwitchSession(tag_string, new IPEndPoint(ip_address, (int)server_group.Port));
+                        var r = await Weldalio.Sdk.NewProtocol.DataCenter.ManuSwitchSession(tag_string, new IPEndPoint(ip_address, (int)server_group.Port));
                         // Only this item is checked here. Other items are corrected the next time
                         // the menu opens.
                         if (r != null && r.IsSuccess) ip_item.IsChecked = true;
@@ -982,10 +982,10 @@ namespace Weldalio.Common
         }
         private void SwitchServerTimer_Tick(object sender, EventArgs e)
         {
-            LogHelper.Quote.LogInfo($"NewProtocol.DataCenter.IsOnline={Jalsavan.Sdk.NewProtocol.DataCenter.IsOnline}");
+            LogHelper.Quote.LogInfo($"NewProtocol.DataCenter.IsOnline={Weldalio.Sdk.NewProtocol.DataCenter.IsOnline}");
             // The timer is one-shot: each tick stops it and updates the icon once.
             this.SwitchServerTimer.Stop();
-            if (Jalsavan.Sdk.NewProtocol.DataCenter.IsOnline)
+            if (Weldalio.Sdk.NewProtocol.DataCenter.IsOnline)
             {
                 ShowOnline();
             }
@@ -997,8 +997,8 @@ namespace Weldalio.Common
 
         public void Dispose()
         {
-            Jalsavan.Sdk.NewProtocol.DataCenter.Onlined -= OnLined;
-            Jalsavan.Sdk.NewProtocol.DataCenter.Offlined -= OnOffLined;
+            Weldalio.Sdk.NewProtocol.DataCenter.Onlined -= OnLined;
+            Weldalio.Sdk.NewProtocol.DataCenter.Offlined -= OnOffLined;
         }
     }
 }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Weldalio.Sdk;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.Util;

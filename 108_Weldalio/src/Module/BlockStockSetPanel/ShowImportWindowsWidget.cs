@@ -20,7 +20,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Accounting;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Text;
 using Module.BlockStockSetPanel.Widgets.ShowImportWindows.Widget;
 using System.Windows.Threading;

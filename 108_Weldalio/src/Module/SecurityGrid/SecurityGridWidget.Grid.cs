@@ -14,7 +14,7 @@ using System.Data;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Module.SecurityGrid.Properties;
-using NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using System.Runtime.CompilerServices;
 
 namespace Module.SecurityGrid

@@ -4,7 +4,7 @@ using Weldalio.Core.Actions;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Widgets.CustomePanel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

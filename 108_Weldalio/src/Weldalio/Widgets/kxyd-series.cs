@@ -1,6 +1,6 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;

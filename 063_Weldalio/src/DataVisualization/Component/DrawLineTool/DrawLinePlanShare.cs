@@ -59,7 +59,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         public async Task<List<Security>> GetSelftStockList()
         {
             List<Security> selfSecurityList = new List<Security>();
-            var selfStocks = await Jalsavan.Sdk.NewProtocol.SelfStock.Query();
+            var selfStocks = await Weldalio.Sdk.NewProtocol.SelfStock.Query();
 
             // Futures self-stocks come first and the rest follow, each keeping the order the query
             // returned.
@@ -151,7 +151,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         {
             // Guests cannot share. The prompt only offers an account change, and the method
             // returns false whether or not the user accepts.
-            if (Jalsavan.Sdk.NewProtocol.CurrentToken.IsGuest)
+            if (Weldalio.Sdk.NewProtocol.CurrentToken.IsGuest)
             {
                 var dialogResult = DialogWindowShow.Show(GUESTTIP, "登录账户", "登录", "取消");
                 if (dialogResult == StandardDialogResult.Ok)

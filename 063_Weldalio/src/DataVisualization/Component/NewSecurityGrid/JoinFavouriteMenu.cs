@@ -2,7 +2,7 @@ using Weldalio.Bratenor;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;
-using Jalsavan.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

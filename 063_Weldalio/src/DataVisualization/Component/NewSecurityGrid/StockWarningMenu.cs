@@ -70,7 +70,7 @@ namespace Weldalio.DataVisualization.Component.NewSecurityGrid
 
                     // Live quotes are fetched before the dialog opens, so the dialog gets current
                     // values for the warning fields.
-                    var result = await Jalsavan.Sdk.NewProtocol.DataCenter.RequestRealtimeV2(this._selectedSecurity, WarnManager.list_fields.Select(item=>item));
+                    var result = await Weldalio.Sdk.NewProtocol.DataCenter.RequestRealtimeV2(this._selectedSecurity, WarnManager.list_fields.Select(item=>item));
                     var realtimeData = new RealtimeReplyData(result, WarnManager.list_fields);
                     // The reply is reset after RealtimeReplyData is built from it.
                     result.Reset();

@@ -464,7 +464,7 @@ namespace Weldalio.Common.FuturePro
         {
             HashSet<string> set = new HashSet<string>();
 
-            var accountInfo = Jalsavan.Sdk.NewProtocol.CurrentToken.Info.Account;
+            var accountInfo = Weldalio.Sdk.NewProtocol.CurrentToken.Info.Account;
 
             string path = AppDomain.CurrentDomain.BaseDirectory + "users\\" + accountInfo + "\\index_setting\\index_show_futures.ini";
 

@@ -3,7 +3,7 @@ using Weldalio.Core;
 using Weldalio.Sdk.FuturePro;
 using Weldalio.Util;
 using Jalsavan.Sdk;
-using static Jalsavan.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 
 namespace Weldalio.Widgets.FuturesWatchAssist;
 

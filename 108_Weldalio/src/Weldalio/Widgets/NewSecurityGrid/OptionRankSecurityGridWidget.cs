@@ -165,7 +165,7 @@ public class OptionRankSecurityGridWidget : SecurityPaintGridBaseWidget, IOption
             var filterList = new List<Security>();
             // The whole list is requested (start 0, count -1) because filtering happens
             // client-side, so the server cannot page it.
-            var result = await Jalsavan.Sdk.NewProtocol.DataCenter.RequestMarketsSecurityListV2Async(LocalMarkets, 0, -1, SortField, _dataProvider.SortOrderType).ConfigureAwait(false);
+            var result = await Weldalio.Sdk.NewProtocol.DataCenter.RequestMarketsSecurityListV2Async(LocalMarkets, 0, -1, SortField, _dataProvider.SortOrderType).ConfigureAwait(false);
             var repliedData = new MarketListReplyData(result);
             foreach (var security in repliedData.securities)
             {

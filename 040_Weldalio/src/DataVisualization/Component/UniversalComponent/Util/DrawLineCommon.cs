@@ -10,7 +10,7 @@ using Weldalio.DrawLineLib.Graphics;
 using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
-using Weldalio.Sdk.NewProtocol;
+using static Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
 using System.IO;
 using Weldalio.DrawLineLib.ConfigModels;
