@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml.Linq;
+using Weldalio.Core.Interfaces.Auth;
+using Weldalio.Sdk;
+using Weldalio.Sdk.StockWarn.Integration;
+using Xunit;
+
+namespace Weldalio.Tests.Sdk
+{
+    /// <summary>
+    /// The files kept per signed-in user (users\&lt;account&gt;\...): the account comes from the
+    /// login token in NewProtocol, which these tests set (one class, so they run one at a time).
+    /// </summary>
+    public class SignedInUserFilesTests : IDisposable
+    {
+        private sealed class Session : IAuthSession
+        {
+            public bool IsBad => false;
+            public string UserID { get; set; }
+            public string Account { get; set; }
+            public string Expires { get; set; }
+            public string ThirdSign { get; set; }
+            public string SessionID { get; set; }
+            public int ErrorCode { get; set; }
+            public string ErrorMessage { get; set; }
+            public string InputUserName { get; set; }
+            public string InputPassword { get; set; }
+            public XElement ExportConfig() => new XElement("session");
+        }
+
+        private sealed class Token : IAuthToken
+        {
+            public string BranchID { get; set; }
+            public IAuthPublicKey AuthPublicKey { get; set; }
+            public IAuthSession Info { get; set; }
+            public IAuthPassport AuthPassport { get; set; }
+            public string ProductValue { get; set; }
+            public string UserId => Info.UserID;
+            public void ClearAuthBytes() { }
+            public byte[] GetAuthPackBytes(IAuthToken user_token) => new byte[0];
+        }
+
+        private readonly List<string> accounts = new List<string>();
+
+        private string SignIn()
+        {
+            var account = "test" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            accounts.Add(account);
+            NewProtocol.CurrentToken = new Token { Info = new Session { Account = account } };
+            return account;
+        }
+
+        public void Dispose()
+        {
+            NewProtocol.CurrentToken = null;
+            var baseDir = AppDomain.CurrentDomain.BaseDirectory;
+            foreach (var account in accounts)
+            {
+                var dir = Path.Combine(baseDir, "users", account);
+                if (Directory.Exists(dir))
+                {
+                    Directory.Delete(dir, true);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheCurrentUserIsTheAccountOfTheLoginToken()
+        {
+            NewProtocol.CurrentToken = null;
+            Assert.Null(Helpers.GetCurUserName());
+
+            var account = SignIn();
+            Assert.Equal(account, Helpers.GetCurUserName());
+        }
+
+        [Fact]
+        public void WarnFilesGoToTheSignedInUsersFolders()
+        {
+            var account = SignIn();
+            var files = new DiskWarnFiles();
+            Assert.Equal("", files.ReadRules());
+
+            files.WriteRules("600000 > 10");
+            files.WriteRules("600000 > 11");
+            files.WriteReadStatus("[]");
+            var userDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", account);
+            Assert.Equal("600000 > 11" + Environment.NewLine, File.ReadAllText(Path.Combine(userDir, "StockWarn", "alertlist.txt")));
+            Assert.True(File.Exists(Path.Combine(userDir, "cloudwarnresultdatalist.json")));
+            Assert.False(File.Exists(Path.Combine(userDir, "StockWarn", "alertlist.txt.tmp")));
+
+            SignIn();
+            Assert.Equal("", files.ReadRules());
+            Assert.Equal("", files.ReadReadStatus());
+        }
+
+        [Fact]
+        public void WarnSettingsStartWithTheDefaultsAndChangeOnlyKnownKeys()
+        {
+            SignIn();
+            var settings = new XmlWarnSettings();
+            Assert.Equal("false", settings.Get("is_jihejingjia_warn"));
+            Assert.Equal("0", settings.Get("ComboTabItemDefaultIndex"));
+            Assert.Equal("", settings.Get("unknown"));
+
+            settings.Set("is_jihejingjia_warn", "true");
+            settings.Set("unknown", "1");
+            var reread = new XmlWarnSettings();
+            Assert.Equal("true", reread.Get("is_jihejingjia_warn"));
+            Assert.Equal("", reread.Get("unknown"));
+        }
+    }
+}
