@@ -13,30 +13,30 @@ namespace Module.Charting
     /// </summary>
     public class candle_data
     {
-        Dictionary<Weldalio.Sdk.Field, Weldalio.Sdk.FieldValue> _extra_data;
+        Dictionary<Weldalio.Core.Field, Weldalio.Core.FieldValue> _extra_data;
 
         /// <summary>
         /// The dictionary is created on first write, and a repeated key overwrites the earlier
         /// value. The method returns this so that calls can be chained.
         /// </summary>
-        public candle_data set_extra_data(Weldalio.Sdk.Field key, Weldalio.Sdk.FieldValue value)
+        public candle_data set_extra_data(Weldalio.Core.Field key, Weldalio.Core.FieldValue value)
         {
             if (this._extra_data == null)
             {
-                this._extra_data = new Dictionary<Weldalio.Sdk.Field, Weldalio.Sdk.FieldValue>();
+                this._extra_data = new Dictionary<Weldalio.Core.Field, Weldalio.Core.FieldValue>();
             }
             this._extra_data[key] = value;
             return this;
         }
 
-        public Weldalio.Sdk.FieldValue get_extra_data(Weldalio.Sdk.Field key)
+        public Weldalio.Core.FieldValue get_extra_data(Weldalio.Core.Field key)
         {
-            Weldalio.Sdk.FieldValue ret;
+            Weldalio.Core.FieldValue ret;
             // A missing map or key gives FieldValue.bad_value rather than throwing.
             if (this._extra_data == null ||
                 this._extra_data.TryGetValue(key, out ret) == false)
             {
-                return Weldalio.Sdk.FieldValue.bad_value;
+                return Weldalio.Core.FieldValue.bad_value;
             }
             return ret;
         }
