@@ -5,8 +5,8 @@ namespace Weldalio.Core
     /// <summary>
     /// The half of MonitorService that the native engine held. Stand-in: the engine's network
     /// monitor is not in the source, so its state (the monitor switch, the request/push filter and
-    /// the package counters) is kept here in managed memory; nothing in this build captures
-    /// packages, so the counters only change when the engine that feeds them is present.
+    /// the package counters) is kept here in managed memory. Nothing in this build captures
+    /// packages (the engine did), so the counters read zero.
     /// </summary>
     public partial class MonitorService
     {
