@@ -1,4 +1,3 @@
-using Weldalio.Api.Web.Logger;
 using Weldalio.UI.Controls;
 using Microsoft.Win32;
 using Newtonsoft.Json;
