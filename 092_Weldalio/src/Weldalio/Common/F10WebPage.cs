@@ -49,7 +49,7 @@ namespace Weldalio.Common
             }
         }
 
-        public Security security
+        public Security Security
         {
             get { return _security; }
             set
