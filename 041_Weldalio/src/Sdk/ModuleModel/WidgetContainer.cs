@@ -1,6 +1,8 @@
+using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 
 namespace Weldalio.Sdk.ModuleModel
 {
@@ -11,6 +13,22 @@ namespace Weldalio.Sdk.ModuleModel
     public class WidgetContainer : TabControl
     {
         private Visibility _header_defualt_visibility = Visibility.Collapsed;
+
+        /// <summary>
+        /// Controls shown at the right end of the tab strip, beside the headers.
+        /// </summary>
+        private readonly StackPanel right_header_panel = new StackPanel
+        {
+            Orientation = Orientation.Horizontal,
+            HorizontalAlignment = HorizontalAlignment.Right,
+            VerticalAlignment = VerticalAlignment.Top
+        };
+
+        private Label collapse_button;
+
+        private double expanded_height = double.NaN;
+
+        private int collapsed_index;
 
         public WidgetContainer(bool is_title_bar = false)
         {
@@ -149,6 +167,82 @@ namespace Weldalio.Sdk.ModuleModel
             var item = MakeTab(new TabItem(), content, header_key, header_key, HeaderDefualtVisibility);
             AddItem(item);
             return item;
+        }
+
+        /// <summary>
+        /// Puts a control at the right end of the tab strip; controls added later stand to the
+        /// right of earlier ones.
+        /// </summary>
+        public void AddRightControl(UIElement control)
+        {
+            right_header_panel.Children.Add(control);
+        }
+
+        /// <summary>
+        /// Whether the tab content shows; false while the container is collapsed to its strip.
+        /// </summary>
+        public bool IsCollapsed { get; private set; }
+
+        /// <summary>
+        /// Adds a button at the right of the tab strip that folds the container down to its strip
+        /// and opens it again at the height it had; collapsed_changed hears each change.
+        /// </summary>
+        public void AddCollapseBottomBehavor(Action<bool> collapsed_changed = null)
+        {
+            if (collapse_button != null)
+                return;
+            collapse_button = Weldalio.UI.Theme.MakeBoolStatusLabel("DrawingGroup.BottomPanel", "DrawingGroup.TopPanel");
+            collapse_button.Name = "Quotation_BottomButton";
+            collapse_button.MouseLeftButtonDown += (sender, e) =>
+            {
+                SetCollapsed(!IsCollapsed);
+                collapsed_changed?.Invoke(IsCollapsed);
+            };
+            AddRightControl(collapse_button);
+        }
+
+        /// <summary>
+        /// Folds the container to its tab strip (no tab selected) or opens it again on the tab and
+        /// at the height it had when it was folded.
+        /// </summary>
+        public void SetCollapsed(bool collapsed)
+        {
+            if (collapsed == IsCollapsed)
+                return;
+            IsCollapsed = collapsed;
+            if (collapsed)
+            {
+                collapsed_index = SelectedIndex;
+                expanded_height = Height;
+                SelectedIndex = -1;
+                Height = right_header_panel.ActualHeight > 0 ? right_header_panel.ActualHeight : CollapsedHeight;
+            }
+            else
+            {
+                Height = expanded_height;
+                SelectedIndex = collapsed_index < 0 ? 0 : collapsed_index;
+            }
+        }
+
+        /// <summary>
+        /// The height of the folded container before its strip has been measured.
+        /// </summary>
+        public double CollapsedHeight { get; set; } = 26;
+
+        /// <summary>
+        /// Places the right-hand controls in the row of the template's tab strip.
+        /// </summary>
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            if (right_header_panel.Parent is Panel old_parent)
+                old_parent.Children.Remove(right_header_panel);
+            if (GetTemplateChild("HeaderPanel") is TabPanel header && header.Parent is Grid grid)
+            {
+                Grid.SetRow(right_header_panel, Grid.GetRow(header));
+                Grid.SetColumn(right_header_panel, Grid.GetColumn(header));
+                grid.Children.Add(right_header_panel);
+            }
         }
 
         private TabItem MakeTab(TabItem item, object content, string header_key, string title, Visibility header_visibility)
