@@ -18,6 +18,12 @@ using Weldalio.Sdk.Interface;
 namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>
+    /// Told of a page switch with the content of the page left (null at the first show) and the
+    /// content of the page shown.
+    /// </summary>
+    public delegate void SwitchHandler(object from_content, object to_content);
+
+    /// <summary>
     /// Page host: keeps an ordered list of items in one grid, tracks the selected and previous
     /// index, and raises events on switch.
     /// </summary>

@@ -6,6 +6,11 @@ using System.Windows.Media.Animation;
 namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>
+    /// Told before a page switch hides the outgoing page and after it has shown the incoming one.
+    /// </summary>
+    public delegate void SwitchAnimationHandler();
+
+    /// <summary>
     /// Two-phase page switch: storyboard hides the outgoing element, then its Completed handler
     /// swaps visibility and runs storyboard2 to reveal the incoming one.
     /// </summary>

@@ -64,6 +64,9 @@ namespace Weldalio.DataVisualization.Interface
         MEb,
         MSignature,
         WeldalioTrendMenuItems_Level2,
+        呼吸光圈,
+        旋转放大,
+        时间图钉,
     }
 
     /// <summary>
@@ -86,5 +89,7 @@ namespace Weldalio.DataVisualization.Interface
         AddCandleIndicator,
         AddTrendIndicator,
         WeldalioTrendMenuTool_Level2,
+        画线指标面板,
+        常用工具栏,
     }
 }

@@ -184,6 +184,11 @@ namespace Weldalio.Sdk.ModuleModel
         public bool IsCollapsed { get; private set; }
 
         /// <summary>
+        /// The tab that was selected when the container was last folded.
+        /// </summary>
+        public int CollapsedIndex => collapsed_index;
+
+        /// <summary>
         /// Adds a button at the right of the tab strip that folds the container down to its strip
         /// and opens it again at the height it had; collapsed_changed hears each change.
         /// </summary>

@@ -1,0 +1,332 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using Weldalio.Core;
+using Weldalio.DataVisualization.Interface;
+using Weldalio.Sdk;
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk.Util;
+using Weldalio.UI.Controls;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+
+namespace Weldalio.NanoApps.LegacyPages
+{
+    /// <summary>
+    /// A tab page of the quotation page for one kind of market: the chart grid, the security
+    /// header and the tags under it, and a bottom tab container that folds down to its strip.
+    /// Each page lays these out itself from MakeRootLayouter and names, through the six chart type
+    /// properties, the parts and menus its charts carry. The page's security goes to every widget
+    /// of the page that is in the layout's link group.
+    /// </summary>
+    public class QuotationSubPage : Border
+    {
+        /// <summary>
+        /// The layout key of the page (a QuotationLayoutKeys value); the saved panel states and the
+        /// indicator sets are kept under it.
+        /// </summary>
+        public string page_name = string.Empty;
+
+        /// <summary>
+        /// The bottom tab to open again when the folded bottom container is opened.
+        /// </summary>
+        public int tab_index;
+
+        public FuturesLayout right_layouter;
+
+        public FuturesLayout bottom_layouter;
+
+        /// <summary>
+        /// The intraday and candle indicator packs the chart grid is made with.
+        /// </summary>
+        public HashSet<string> TrendIndicator;
+
+        public HashSet<string> CandleIndicator;
+
+        public Widget security_header;
+
+        public TransparentButton btn_lgt = new TransparentButton
+        {
+            Padding = new Thickness(7.0, -2.0, 7.0, 0.0),
+            Height = 22.0,
+            Content = "论股堂",
+            Name = "论股堂",
+            Visibility = Visibility.Visible,
+            BorderThickness = new Thickness(0.0, 1.0, 0.0, 0.0),
+            FontSize = 13.0,
+            VerticalAlignment = VerticalAlignment.Stretch
+        };
+
+        protected Security _security;
+
+        private Widget _chart_grid_module;
+
+        private WidgetContainer _bottom_container;
+
+        private const string BottomButtonKey = "quotation_page_bottom_button";
+
+        private const string RightButtonKey = "quotation_page_right_button";
+
+        public event EventMessageNotify EventMessageNotifyed;
+
+        /// <summary>
+        /// The security the page shows; setting it hands it to the page's widgets of the layout's
+        /// link group and shows the security's tip.
+        /// </summary>
+        public virtual Security security
+        {
+            get => _security;
+            set
+            {
+                _security = value;
+                foreach (var settable in LogicTreeHelpers.FindLogicWigetChildren<ISecuritySettable>(this))
+                {
+                    if (settable is IGroupable groupable && groupable.CastGroup != WidgetGroups.InLayout)
+                        continue;
+                    settable.Security = value;
+                }
+                _ = ShowSecurityTip();
+            }
+        }
+
+        public virtual TrendComponentTypes TrendComponentTypes { get; set; }
+
+        public virtual CandleComponentTypes CandleComponentTypes { get; set; }
+
+        public virtual TrendMenuItemsTypes TrendMenuItemsTypes { get; set; }
+
+        public virtual TrendMenuToolTypes TrendMenuToolTypes { get; set; }
+
+        public virtual CandleMenuItemsTypes CandleMenuItemsTypes { get; set; }
+
+        public virtual CandleMenuToolTypes CandleMenuToolTypes { get; set; }
+
+        /// <summary>
+        /// The chart grid of the page, made by CreateChartGridModule when first asked for.
+        /// </summary>
+        public Widget ChartGridModule
+        {
+            get => _chart_grid_module ?? (_chart_grid_module = CreateChartGridModule());
+            set => _chart_grid_module = value;
+        }
+
+        /// <summary>
+        /// The bottom tab container, made by CreateBottomContainer when first asked for.
+        /// </summary>
+        public WidgetContainer BottomContainer
+        {
+            get => _bottom_container ?? (_bottom_container = CreateBottomContainer());
+            set => _bottom_container = value;
+        }
+
+        /// <summary>
+        /// Shows the bottom container when asked and the chart shown allows panels around it;
+        /// hides it otherwise.
+        /// </summary>
+        public bool ShowBottomContainer
+        {
+            get => BottomContainer != null && BottomContainer.Visibility == Visibility.Visible;
+            set
+            {
+                if (BottomContainer == null)
+                    return;
+                var supported = !(ChartGridModule is IQuotationChartSet chart) || chart.IsArroundContainerSupport;
+                BottomContainer.Visibility = value && supported && BottomContainer.Items.Count > 0 ? Visibility.Visible : Visibility.Collapsed;
+            }
+        }
+
+        /// <summary>
+        /// The layouter the page divides into its cells.
+        /// </summary>
+        public FuturesLayout MakeRootLayouter()
+        {
+            btn_lgt.set_ui_text("Product.DiscussChurch");
+            return new FuturesLayout();
+        }
+
+        protected virtual Widget CreateChartGridModule()
+        {
+            return MakeChartContainer();
+        }
+
+        protected virtual WidgetContainer CreateBottomContainer()
+        {
+            return new WidgetContainer();
+        }
+
+        /// <summary>
+        /// Makes the chart grid with the page's indicator sets, in the layout's link group, and
+        /// makes it the page's chart grid.
+        /// </summary>
+        protected Widget MakeChartContainer()
+        {
+            var chart = ModuleHost.CreateWidget(WidgetKeys.ChartGrid);
+            if (chart != null)
+            {
+                chart.CastGroup = WidgetGroups.InLayout;
+                if (chart is IQuotationChartSet chart_set)
+                {
+                    chart_set.TrendIndicator = TrendIndicator;
+                    chart_set.CandleIndicator = CandleIndicator;
+                }
+            }
+            _chart_grid_module = chart;
+            return chart;
+        }
+
+        /// <summary>
+        /// The security header of the page, its fields chosen by the layout key.
+        /// </summary>
+        protected Widget MakeHeader(string key)
+        {
+            security_header = MakeLayoutWidget(WidgetKeys.SecurityHeader, key);
+            return security_header;
+        }
+
+        /// <summary>
+        /// The row of the security's tags that stands under the header.
+        /// </summary>
+        protected DockPanel Makeothertags(string key)
+        {
+            var panel = new DockPanel();
+            var tags = MakeLayoutWidget(WidgetKeys.HeaderTag, key);
+            if (tags != null)
+            {
+                DockPanel.SetDock(tags, Dock.Top);
+                panel.Children.Add(tags);
+            }
+            return panel;
+        }
+
+        private static Widget MakeLayoutWidget(string widget_key, string layout_key)
+        {
+            var widget = ModuleHost.CreateWidget(widget_key);
+            if (widget != null)
+            {
+                widget.CastGroup = WidgetGroups.InLayout;
+                (widget as ISetFields)?.SetFields(layout_key);
+            }
+            return widget;
+        }
+
+        /// <summary>
+        /// Gives the bottom container its fold button; the folded state is kept under the page's
+        /// key and applied again when the page is made.
+        /// </summary>
+        protected void AddCollapseBottomBehavor(WidgetContainer container)
+        {
+            container.AddCollapseBottomBehavor(collapsed =>
+            {
+                if (collapsed)
+                    tab_index = container.CollapsedIndex;
+                SaveButtonState(BottomButtonKey, collapsed);
+            });
+            if (IsButtonStateSaved(BottomButtonKey))
+                container.SetCollapsed(true);
+        }
+
+        /// <summary>
+        /// Opens the folded bottom container on the tab it showed; true when it had to be opened.
+        /// </summary>
+        public bool set_tag_height(WidgetContainer tabcontrol)
+        {
+            if (!tabcontrol.IsCollapsed)
+                return false;
+            tabcontrol.SetCollapsed(false);
+            tabcontrol.SelectedIndex = tab_index;
+            SaveButtonState(BottomButtonKey, false);
+            return true;
+        }
+
+        /// <summary>
+        /// Takes a security cast to the page: the chart steps through the list it was picked from,
+        /// and the bottom container shows again.
+        /// </summary>
+        protected void ChangePage(KeyboardElfResultCastArgs args)
+        {
+            if (args == null)
+                return;
+            if (args.securities != null && ChartGridModule is IQuotationChartSet chart)
+                chart.set_lastSecurities(args.securities, args.new_security);
+            ShowBottomContainer = true;
+        }
+
+        /// <summary>
+        /// A Loaded handler for the page's widgets that gives a widget the page's security once it
+        /// is loaded.
+        /// </summary>
+        protected void AddDefaultSecurity(object sender, RoutedEventArgs e)
+        {
+            if (sender is ISecuritySettable settable && !Security.IsNullOrBad(_security))
+                settable.Security = _security;
+        }
+
+        /// <summary>
+        /// Shows or hides the right column of the page.
+        /// </summary>
+        public virtual void SetRightLayouterVisible(bool visible, bool force = false)
+        {
+            if (right_layouter != null)
+                right_layouter.Visibility = visible ? Visibility.Visible : Visibility.Collapsed;
+        }
+
+        /// <summary>
+        /// The button that folds the right column away and brings it back; the state is kept under
+        /// the page's key.
+        /// </summary>
+        public virtual Label MakeControlButton_RightPanel()
+        {
+            var label = Weldalio.UI.Theme.MakeBoolStatusLabel("DrawingGroup.RightPanel", "DrawingGroup.LeftPanel");
+            label.Name = "ShowHideRight";
+            label.MouseLeftButtonDown += (sender, e) =>
+            {
+                var visible = right_layouter != null && right_layouter.Visibility != Visibility.Visible;
+                SetRightLayouterVisible(visible, true);
+                SaveButtonState(RightButtonKey, !visible);
+                NotifyRightButtonChanged();
+            };
+            return label;
+        }
+
+        /// <summary>
+        /// Hands the page's messages (the right column's button, ...) to the layout that holds it.
+        /// </summary>
+        public void SetEventMessageHandler(EventMessageNotify handler)
+        {
+            EventMessageNotifyed += handler;
+        }
+
+        public void NotifyRightButtonChanged()
+        {
+            EventMessageNotifyed?.Invoke(MessageType.RightLayoutButtonClick);
+        }
+
+        /// <summary>
+        /// The grid the chart's floating windows dock in.
+        /// </summary>
+        public virtual void SetFloatwindowDockgrid(Grid grid)
+        {
+            if (ChartGridModule is IQuotationChartSet chart)
+                chart.dock_grid = grid;
+        }
+
+        /// <summary>
+        /// Shows the tip a page gives for its security (a market's real-time rights, ...); the
+        /// plain page gives none.
+        /// </summary>
+        protected virtual Task ShowSecurityTip()
+        {
+            return Task.FromResult(0);
+        }
+
+        private bool IsButtonStateSaved(string button_key)
+        {
+            return personal_center.instance.GetLayoutValue(page_name, "collapsed_button").Contains(button_key);
+        }
+
+        private void SaveButtonState(string button_key, bool collapsed)
+        {
+            personal_center.instance.SetLayoutValue("layout_set/layout_btn_state/" + page_name + "/collapsed_button", button_key, collapsed ? "true" : "false");
+        }
+    }
+}
