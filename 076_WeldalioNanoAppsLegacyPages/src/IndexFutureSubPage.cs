@@ -7,8 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Common;
-using CandleComponentTypes = Weldalio.DataVisualization.Interface.CandleComponentTypes;
-using TrendComponentTypes = Weldalio.DataVisualization.Interface.TrendComponentTypes;
 using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
 using Weldalio.Core.Interfaces;

@@ -3,7 +3,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core;
-using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Util;
@@ -15,9 +14,8 @@ namespace Weldalio.NanoApps.LegacyPages
     /// <summary>
     /// A tab page of the quotation page for one kind of market: the chart grid, the security
     /// header and the tags under it, and a bottom tab container that folds down to its strip.
-    /// Each page lays these out itself from MakeRootLayouter and names, through the six chart type
-    /// properties, the parts and menus its charts carry. The page's security goes to every widget
-    /// of the page that is in the layout's link group.
+    /// Each page lays these out itself from MakeRootLayouter. The page's security goes to every
+    /// widget of the page that is in the layout's link group.
     /// </summary>
     public class QuotationSubPage : Border
     {
@@ -88,18 +86,6 @@ namespace Weldalio.NanoApps.LegacyPages
                 _ = ShowSecurityTip();
             }
         }
-
-        public virtual TrendComponentTypes TrendComponentTypes { get; set; }
-
-        public virtual CandleComponentTypes CandleComponentTypes { get; set; }
-
-        public virtual TrendMenuItemsTypes TrendMenuItemsTypes { get; set; }
-
-        public virtual TrendMenuToolTypes TrendMenuToolTypes { get; set; }
-
-        public virtual CandleMenuItemsTypes CandleMenuItemsTypes { get; set; }
-
-        public virtual CandleMenuToolTypes CandleMenuToolTypes { get; set; }
 
         /// <summary>
         /// The chart grid of the page, made by CreateChartGridModule when first asked for.

@@ -33,25 +33,6 @@ namespace Weldalio.DataVisualization.Interface
         Bonds_B2B_NorreTix,
         NewThreeBoard_B2B_NorreTix,
         REITs_B2B_NorreTix,
-        // The context menu items that the quotation sub-pages ask for.
-        Nothing,
-        Full,
-        Huoli,
-        Yijiu,
-        Weizheng,
-        TMLHeader,
-        SingleCode,
-        MainWindowDefault,
-        Export,
-        DrawTools,
-        DrawLine,
-        NewHands,
-        CommoditySpot,
-        CandleRadio,
-        CandleKType,
-        Things,
-        Style,
-        WeldalioCandleMenuItems_Level2,
     }
 
     /// <summary>
@@ -70,17 +51,5 @@ namespace Weldalio.DataVisualization.Interface
         Bonds,
         Mini,
         OtcFund,
-        // The tool bar entries that the quotation sub-pages ask for.
-        Nothing,
-        Normal,
-        Periods,
-        MA,
-        BOLL,
-        Plot,
-        Style,
-        AutoRefresh,
-        DrawTool,
-        CheckBoxTool,
-        WeldalioCandleMenuTool_Level2,
     }
 }
