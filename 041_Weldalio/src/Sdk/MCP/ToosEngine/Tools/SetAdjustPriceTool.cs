@@ -35,7 +35,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
         public override async Task<JObject> ExecuteAsync(JObject input, string toolId)
         {
             LoggerAi.Step($"setAdjustPrice 入口 [toolId: {toolId}]");
-            Logger.Debug($"[DEBUG] [SetAdjustPriceTool] 入口方法调用 - 参数:adjustType={input?["adjustType"]?.ToString()} [toolId: {toolId}]", bTrignMainThread: true);
+            Logger.Debug($"[DEBUG] [SetAdjustPriceTool] 入口方法调用 - 参数:adjustType={input?["adjustType"]?.ToString()} [toolId: {toolId}]", addLineFile: true);
 
             try
             {
@@ -61,7 +61,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 if (resultTuple.isSuccess)
                 {
                     LoggerAi.Info($"复权设置成功 [toolId: {toolId}, adjustType: {adjustType}]");
-                    Logger.Debug($"[DEBUG] [SetAdjustPriceTool] 执行完成 - success:true,adjustType={adjustType} [toolId: {toolId}]", bTrignMainThread: true);
+                    Logger.Debug($"[DEBUG] [SetAdjustPriceTool] 执行完成 - success:true,adjustType={adjustType} [toolId: {toolId}]", addLineFile: true);
 
                     return new JObject
                     {
@@ -77,7 +77,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
             catch (Exception ex)
             {
                 LoggerAi.Error($"setAdjustPrice 执行异常 [toolId: {toolId}]: {ex.Message}");
-                Logger.Debug($"[DEBUG] [SetAdjustPriceTool] 执行异常 - error:{ex.Message} [toolId: {toolId}]", bTrignMainThread: true);
+                Logger.Debug($"[DEBUG] [SetAdjustPriceTool] 执行异常 - error:{ex.Message} [toolId: {toolId}]", addLineFile: true);
                 return CreateErrorResponse($"设置复权失败: {ex.Message}");
             }
         }
