@@ -370,7 +370,7 @@ namespace Weldalio.DrawLineLib
             }
             else
             {
-                var loger = Util.ToolSet.Current.Logger;
+                var loger = ToolSet.Current.Logger;
                 loger?.Error("DrawlineConfigSetting:Please inject the AccountStorage interface!");
             }
         }

@@ -78,7 +78,7 @@ namespace Weldalio.DrawLineLib
         #region Methods
 
         /// <summary>
-        /// Reads the defaults from the settings file as BSON and replaces the shared instance. This
+        /// Reads the defaults from the settings file and replaces the shared instance. This
         /// is public and takes no lock, so it can be called again later to reload from disk. Once
         /// it has run, every reader gets the new object, and anything already holding the old
         /// instance keeps the old values.
@@ -92,9 +92,9 @@ namespace Weldalio.DrawLineLib
             // Set by ReadJsonFileData through the out parameter. Only false changes the flow
             // below.
             var readResult = false;
-            // The file is read with isBson: true, so it is expected in BSON form rather than JSON
-            // text.
-            _newDrawlineDefaultProperty = JsonHelper.ReadJsonFileData<NewDrawlineDefaultProperty>(DrawlineConfigSetting.DrawlineDefaultPropertyFilePath, out readResult, isBson: true);
+            // The file is read as the JSON text SaveNewLinePropertyFile writes; a failed read gives
+            // a fresh instance.
+            _newDrawlineDefaultProperty = JsonHelper.ReadJsonFileData<NewDrawlineDefaultProperty>(DrawlineConfigSetting.DrawlineDefaultPropertyFilePath, out readResult, createInstanceOnFail: true);
             // When the read reports failure, the list configs are initialised on the object that
             // came back, so that tools relying on them have entries.
             if (!readResult)

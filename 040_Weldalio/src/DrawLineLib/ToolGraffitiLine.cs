@@ -1,4 +1,3 @@
-using Weldalio.Api.Model;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineLib.ConfigModels;
 using Weldalio.DrawLineLib.Graphics;

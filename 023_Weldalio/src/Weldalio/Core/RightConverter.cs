@@ -6,12 +6,12 @@ namespace Weldalio.Core
     /// <summary>
     /// 股票首标为字母时对应各复权方式的协议
     /// </summary>
-    public class RightConverter
+    public static class RightConverter
     {
         /// <summary>
         /// 复权标记转协议字符串
         /// </summary>
-        public static string ToProtocolString(RightStatus rights)
+        public static string ToProtocolString(this RightStatus rights)
         {
             switch (rights)
             {

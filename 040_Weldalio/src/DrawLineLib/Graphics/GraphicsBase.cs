@@ -1691,7 +1691,7 @@ namespace Weldalio.DrawLineLib.Graphics
 			TextLocation = new Point(RectangleLocation.X + 8, RectangleLocation.Y + 5);
 		}
 
-		public void SetDefaultValue(List<LinePropertyConfig> linePropertyConfigs, MultiScaleLineBase multiScaleLine)
+		public void SetDefaultValue(List<LinePropertyConfig> linePropertyConfigs, MultiScaleLineBase multiScaleLine = null)
 		{
 			LineConfigs.Clear();
 
@@ -1763,7 +1763,7 @@ namespace Weldalio.DrawLineLib.Graphics
 		/// plot corners when the two lines leave through different edges. Lines whose scales differ
 		/// by less than 0.01 get no fill.
 		/// </summary>
-		public void DrawExtrendBackground(DrawingContext drawingContext, Point start, Point end, List<LinePropertyConfig> extrendLinePoints, bool useIndexBrush)
+		public void DrawExtrendBackground(DrawingContext drawingContext, Point start, Point end, List<LinePropertyConfig> extrendLinePoints, bool useIndexBrush = false)
 		{
 			var plotArea = ChartFunction.GetPlotArea();
 

@@ -1,3 +1,4 @@
+using Weldalio.DrawLineLib.ConfigModels;
 using System;
 using System.Windows;
 using System.Windows.Media;

@@ -473,7 +473,7 @@ namespace Weldalio.DrawLineLib.Graphics
 			return true;
 		}
 
-		public bool IsMultiHorizonLineContains(Point point, bool hasTwoLine)
+		public bool IsMultiHorizonLineContains(Point point, bool hasTwoLine = false)
 		{
 			Rect plotArea = ChartFunction.GetPlotArea();
 			if (IsOutRange(point, plotArea))

@@ -45,7 +45,7 @@ namespace Weldalio.DrawLineLib.Interfaces
         double GetYValueByMouseY(double mouseY);
         double GetMouseYbyYValue(double price);
         double GetMouseXByIndex(int index);
-        double GetMouseXByDatetime(DateTime dateTime);
+        double GetMouseXByDatetime(DateTime dateTime, bool drawUnvisble = false);
         DateTime GetDatetimeByMouseX(double pt_x);
         DateTime GetDatetimeByIndex(int index);
         DateTime GetDateTimeByIndex(int index);
