@@ -1,8 +1,9 @@
 using Weldalio.Core.DataModel;
 using System.Windows.Media;
 using Weldalio.Core;
+using Weldalio.CompositeControl;
 
-namespace Weldalio.CompositeControl
+namespace Weldalio.Sdk
 {
     /// <summary>
     /// 单元格数据

@@ -239,6 +239,12 @@ namespace Weldalio.Sdk
         //The Multiple Trend Memory
         public bool MultipleTrendMemory { get; set; } = true;
 
+        /// <summary>
+        /// Locating a candle time moves every visible chart (on) or only the current one (off); set by
+        /// the locate-candle dialog's check box, read by LinkageManager.
+        /// </summary>
+        public bool IsLocateAllCandleTime { get; set; }
+
         //The KLine ZoomIndex Memory
         public bool KLineZoomIndexMemory { get; set; } = true;
 

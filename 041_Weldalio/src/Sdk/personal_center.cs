@@ -65,10 +65,10 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// Stores the value and saves the file; false when the value was already stored. The
-        /// settings' upload to the user's cloud storage (isNeedUpload) goes through the cloud file
+        /// settings' upload to the user's cloud storage (Fresh) goes through the cloud file
         /// tasks of NewProtocol.FileCloud, which are not built yet: the value is kept locally.
         /// </summary>
-        public bool SetValue(string configuration, string value, bool isNeedUpload = true)
+        public bool SetValue(string configuration, string value, bool Fresh = true)
         {
             if (!Store(configuration, value))
             {

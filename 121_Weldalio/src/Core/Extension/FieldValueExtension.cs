@@ -50,6 +50,15 @@ namespace Weldalio.Core.Extension
         }
 
         /// <summary>
+        /// The number a text holds (the header settings' field IDs and counts, a version); text that
+        /// does not parse as an integer, and null, give 0, as ValueAsInt32 does for strings.
+        /// </summary>
+        public static int ValueAsInt32New(this string value)
+        {
+            return int.TryParse(value, out int result) ? result : 0;
+        }
+
+        /// <summary>
         /// Unlike IsNull, this also counts NaN doubles as bad.
         /// </summary>
         public static bool IsBad(this object value)

@@ -7,6 +7,7 @@ using Weldalio.Table;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Widgets.WeldalioTableNuget.CommandFunctions
 {

@@ -3,6 +3,7 @@ using Weldalio.Sdk;
 using Weldalio.Table;
 using System.Linq;
 using System.Threading.Tasks;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Widgets.WeldalioTableNuget.CommandFunctions
 {

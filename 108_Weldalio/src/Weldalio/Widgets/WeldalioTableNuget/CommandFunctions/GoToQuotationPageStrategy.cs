@@ -6,6 +6,7 @@ using Weldalio.Table;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Widgets.WeldalioTableNuget.CommandFunctions
 {

@@ -11,6 +11,7 @@ using Weldalio.Table;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Widgets.WeldalioTable;
 
 
 namespace Weldalio.Widgets.WeldalioTableNuget.CommandFunctions

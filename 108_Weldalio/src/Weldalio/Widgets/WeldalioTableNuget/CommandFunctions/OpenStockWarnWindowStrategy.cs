@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Widgets.WeldalioTableNuget.CommandFunctions
 {

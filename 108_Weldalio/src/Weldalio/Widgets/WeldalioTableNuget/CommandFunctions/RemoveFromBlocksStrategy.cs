@@ -2,6 +2,7 @@ using Weldalio.Context;
 using Weldalio.Table;
 using System.Linq;
 using System.Threading.Tasks;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Widgets.WeldalioTableNuget.CommandFunctions
 {

@@ -4,6 +4,7 @@ using Weldalio.Table;
 using Weldalio.UI.Controls;
 using System.Linq;
 using System.Threading.Tasks;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Widgets.WeldalioTableNuget.CommandFunctions
 {

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Table;
 using System.Linq;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Widgets.WeldalioTableNuget.CommandFunctions
 {

@@ -1,6 +1,7 @@
 using Weldalio.Context;
 using Weldalio.Table;
 using System.Threading.Tasks;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Widgets.WeldalioTableNuget.MenuFunctions
 {
