@@ -19,7 +19,7 @@ namespace Weldalio.CompositeControl.Contorls
 
         public static readonly DependencyProperty SelectTitleProperty = DependencyProperty.Register("SelectTitle", typeof(string), typeof(CustomHeaderDragCtl), new PropertyMetadata("正在展示"));
 
-        private static readonly Cursor _handCursor = Jalsavan.Sdk.CursorManager.Hand;
+        private static readonly Cursor _handCursor = Weldalio.Resource.Cursors.CursorManager.Hand;
         private static readonly Cursor _handgrabCursor = Weldalio.Resource.Cursors.CursorManager.HandGrab;
 
         private const int UPDATE_INTERVAL_MS = 16;
@@ -222,7 +222,7 @@ namespace Weldalio.CompositeControl.Contorls
                         // placeholder copy stays in the other list while the original stays too.
                         if (UnselectedItems.Count <= UnselectMinItemsCount)
                         {
-                            Weldalio.UI.MessageTipWindowShow.GlobalTipShow($"至少保留{UnselectMinItemsCount}个数据项！", "GeometryGroup.Warning", null, 3);
+                            MessageTipWindowShow.GlobalTipShow($"至少保留{UnselectMinItemsCount}个数据项！", "GeometryGroup.Warning", null, 3);
                         }
                         else
                         {
@@ -233,7 +233,7 @@ namespace Weldalio.CompositeControl.Contorls
                     {
                         if (SelectedItems.Count <= SelectMinItemsCount)
                         {
-                            Weldalio.UI.MessageTipWindowShow.GlobalTipShow($"至少保留{SelectMinItemsCount}个数据项！", "GeometryGroup.Warning", null, 3);
+                            MessageTipWindowShow.GlobalTipShow($"至少保留{SelectMinItemsCount}个数据项！", "GeometryGroup.Warning", null, 3);
                         }
                         else
                         {
@@ -281,7 +281,7 @@ namespace Weldalio.CompositeControl.Contorls
             // animation has already played by this point.
             if (UnselectedItems.Count <= UnselectMinItemsCount)
             {
-                Weldalio.UI.MessageTipWindowShow.GlobalTipShow($"至少保留{UnselectMinItemsCount}个数据项！", "GeometryGroup.Warning", null, 3);
+                MessageTipWindowShow.GlobalTipShow($"至少保留{UnselectMinItemsCount}个数据项！", "GeometryGroup.Warning", null, 3);
                 e.Handled = true;
                 return;
             }
@@ -339,7 +339,7 @@ namespace Weldalio.CompositeControl.Contorls
         {
             if (SelectedItems.Count <= SelectMinItemsCount)
             {
-                Weldalio.UI.MessageTipWindowShow.GlobalTipShow($"至少保留{SelectMinItemsCount}个数据项！", "GeometryGroup.Warning", null, 3);
+                MessageTipWindowShow.GlobalTipShow($"至少保留{SelectMinItemsCount}个数据项！", "GeometryGroup.Warning", null, 3);
                 e.Handled = true;
                 return;
             }
