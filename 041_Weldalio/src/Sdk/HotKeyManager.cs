@@ -11,6 +11,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Xml;
 using Weldalio.Interface;
+using Jalsavan.Sdk;
 
 namespace Weldalio.Sdk
 {

@@ -1,4 +1,5 @@
 using Weldalio.Sdk;
+using Jalsavan.Sdk;
 
 namespace Weldalio.Common
 {

@@ -1,0 +1,92 @@
+using System;
+using Weldalio.Core;
+using Weldalio.Interface;
+
+namespace Jalsavan.Sdk
+{
+    /// <summary>
+    /// The client's application-wide notices: a part that changes a shared state calls InvokeX,
+    /// and every part listening on X (settings panels, charts, grids, the drawing tools) reacts.
+    /// Each Invoke raises its event on the caller's thread; an event nobody listens on does nothing.
+    /// </summary>
+    public static class ConsoleEvents
+    {
+        /// <summary>The main code table has loaded.</summary>
+        public static event Action MainCodeLoaded;
+
+        /// <summary>The rise/fall colouring was switched.</summary>
+        public static event Action RiseTypeChanged;
+
+        /// <summary>The chart period settings were applied.</summary>
+        public static event Action ApplyPeriod;
+
+        /// <summary>A docked panel's context menu opened (true) or closed (false).</summary>
+        public static event Action<bool> ScalableDockContextMenuOpenStatus;
+
+        /// <summary>A layout window closed (its window id).</summary>
+        public static event Action<string> LayoutWindowClosed;
+
+        /// <summary>Another chart function (its name) was chosen: the ones in progress drop their state.</summary>
+        public static event Action<string> NotifyCancelChartFunctionState;
+
+        /// <summary>The business-line marks are to be cleared.</summary>
+        public static event Action ClearBusinessLineStatus;
+
+        /// <summary>The line-drawing share manager is to open for a market id, a code and a period.</summary>
+        public static event Action<string, string, string> OpenShareManagerWindowEvent;
+
+        /// <summary>The update check is to open.</summary>
+        public static event Action OpenCheckVersionUpdateEvent;
+
+        /// <summary>Drawn lines pushed by the cloud store (the pushed text).</summary>
+        public static event Action<string> DrawlineDataPushEvent;
+
+        /// <summary>A hotkey's binding changed: its explanation is to be shown anew.</summary>
+        public static event Action<HotkeyEnum> ChangeHotKeyExplain;
+
+        /// <summary>The community tab is to open (whether to show it, and for which security).</summary>
+        public static event Action<bool, Security> OpenCommunityTabEvent;
+
+        public static event Action ChangeFloatSetting;
+
+        public static event Action ApplySettings;
+
+        public static event Action ActivateIndexL2Event;
+
+        public static event Action ChangeAccout;
+
+        public static event Action ChangeColorUI;
+
+        public static event Action SmallWindowAwakeMainWindow;
+
+        public static void InvokeRiseTypeChanged() => RiseTypeChanged?.Invoke();
+
+        public static void InvokeApplyPeriod() => ApplyPeriod?.Invoke();
+
+        public static void InvokeScalableDockContextMenuOpenStatus(bool isOpen) => ScalableDockContextMenuOpenStatus?.Invoke(isOpen);
+
+        public static void InvokeCancelStateNotifyHost(string chartFunctionName) => NotifyCancelChartFunctionState?.Invoke(chartFunctionName);
+
+        public static void InvokeClearBusinessLineStatus() => ClearBusinessLineStatus?.Invoke();
+
+        public static void InvokeOpenShareManagerWindowEvent(string marketId, string stockCode, string period) => OpenShareManagerWindowEvent?.Invoke(marketId, stockCode, period);
+
+        public static void InvokeOpenCheckVersionUpdateEvent() => OpenCheckVersionUpdateEvent?.Invoke();
+
+        public static void InvokeChangeHotKeyExplain(HotkeyEnum hotkey) => ChangeHotKeyExplain?.Invoke(hotkey);
+
+        public static void InvokeOpenCommunityTabEvent(bool show, Security security) => OpenCommunityTabEvent?.Invoke(show, security);
+
+        public static void InvokeChangeFloatSetting() => ChangeFloatSetting?.Invoke();
+
+        public static void InvokeApplySettings() => ApplySettings?.Invoke();
+
+        public static void InvokeActivateIndexL2Event() => ActivateIndexL2Event?.Invoke();
+
+        public static void InvokeChangeAccout() => ChangeAccout?.Invoke();
+
+        public static void InvokeChangeColorUI() => ChangeColorUI?.Invoke();
+
+        public static void InvokeSmallWindowAwakeMainWindow() => SmallWindowAwakeMainWindow?.Invoke();
+    }
+}
