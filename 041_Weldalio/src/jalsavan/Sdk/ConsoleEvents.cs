@@ -1,6 +1,7 @@
 using System;
 using Weldalio.Core;
 using Weldalio.Interface;
+using Weldalio.Interface.Rpc;
 
 namespace Jalsavan.Sdk
 {
@@ -8,11 +9,19 @@ namespace Jalsavan.Sdk
     /// The client's application-wide notices: a part that changes a shared state calls InvokeX,
     /// and every part listening on X (settings panels, charts, grids, the drawing tools) reacts.
     /// Each Invoke raises its event on the caller's thread; an event nobody listens on does nothing.
+    /// The notices that the registered <see cref="IConsoleEventService"/> also carries (MainCodeLoaded,
+    /// ChangeColorUI) are that service's, so listeners reach them under either name.
     /// </summary>
     public static class ConsoleEvents
     {
+        private static IConsoleEventService Service => AppService.GetService<IConsoleEventService>();
+
         /// <summary>The main code table has loaded.</summary>
-        public static event Action MainCodeLoaded;
+        public static event Action MainCodeLoaded
+        {
+            add { Service.MainCodeLoaded += value; }
+            remove { Service.MainCodeLoaded -= value; }
+        }
 
         /// <summary>The rise/fall colouring was switched.</summary>
         public static event Action RiseTypeChanged;
@@ -55,8 +64,6 @@ namespace Jalsavan.Sdk
 
         public static event Action ChangeAccout;
 
-        public static event Action ChangeColorUI;
-
         public static event Action SmallWindowAwakeMainWindow;
 
         public static void InvokeRiseTypeChanged() => RiseTypeChanged?.Invoke();
@@ -85,7 +92,7 @@ namespace Jalsavan.Sdk
 
         public static void InvokeChangeAccout() => ChangeAccout?.Invoke();
 
-        public static void InvokeChangeColorUI() => ChangeColorUI?.Invoke();
+        public static void InvokeChangeColorUI() => Service.InvokeChangeColorUI();
 
         public static void InvokeSmallWindowAwakeMainWindow() => SmallWindowAwakeMainWindow?.Invoke();
     }
