@@ -49,7 +49,10 @@ namespace module
             {'n' , "--"},
         };
 
-        private Security _security = Security.bad_value;
+        private Security _security = Security.BadSecurity;
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
+
         public Security security
         {
             get

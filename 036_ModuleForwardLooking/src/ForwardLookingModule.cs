@@ -24,7 +24,7 @@ namespace Module.ForwardLooking
 
     public class ForwardLookingWidget : Widget, ISecuritySettable
     {
-        Security _security = Security.bad_value;
+        Security _security = Security.BadSecurity;
 
         private void do_request()
         {
@@ -59,6 +59,9 @@ namespace Module.ForwardLooking
         public ForwardLookingWidget(ViewableModule parent_module) : base(parent_module)
         {
         }
+
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
 
         public Security security
         {

@@ -6,7 +6,7 @@ namespace Module.Danmaku
 {
     public class DanmakuWidget : Weldalio.Sdk.ModuleModel.Widget, ISecuritySettable
     {
-        private Security _security = Security.bad_value;
+        private Security _security = Security.BadSecurity;
 
         public DanmakuWidget(ViewableModule parent_module) : base(parent_module) { }
 
@@ -21,6 +21,9 @@ namespace Module.Danmaku
         }
 
         #region ISecuritySettable Members
+
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
 
         public Security security
         {

@@ -37,6 +37,9 @@ namespace Module.BlockStockSetPanel
 
 
         #region 属性
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
+
         public Security security { get; set; }
         public string typeProducts { get; set; }
 

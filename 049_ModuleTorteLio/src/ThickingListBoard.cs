@@ -1,4 +1,5 @@
 using Weldalio.Sdk;
+using Weldalio.UI;
 using Weldalio.Sdk.Controls;
 using System;
 using System.Reflection;

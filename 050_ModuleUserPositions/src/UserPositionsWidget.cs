@@ -8,6 +8,7 @@ using Weldalio.Sdk.ModuleModel;
 using System.ComponentModel.Composition;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Core;
+using Weldalio.UI.Controls;
 
 namespace Module.UserPositions
 {

@@ -23,7 +23,7 @@ namespace Module.BigTradeHistory
 	{
 		Widget big_transaction_history = ModuleHost.GetViewableModule(InternalKeys.SingleBigTradeHistory).CreateWidget();
 		Widget trade_detail_nav = ModuleHost.GetViewableModule(InternalKeys.TradingDetails).CreateWidget();
-		Security _security = Security.bad_value;
+		Security _security = Security.BadSecurity;
 		Requestor _code_name_requestor;
 		TextBlock txt_last = new TextBlock() { VerticalAlignment = VerticalAlignment.Center, HorizontalAlignment = HorizontalAlignment.Right };
 		TextBlock txt_title = new TextBlock();
@@ -33,6 +33,9 @@ namespace Module.BigTradeHistory
 		GenericSubscriptor _subscriptor;
 		List<Field> _fields = new List<Field>() { QuoteField.full_code, QuoteField.security_name, QuoteField.latest, QuoteField.rise_percentage };
 
+		// The framework casts securities through ISecuritySettable.Security.
+		Security ISecuritySettable.Security { get => security; set => security = value; }
+
 		public Security security
 		{
 			get { return _security; }
@@ -41,8 +44,8 @@ namespace Module.BigTradeHistory
 				// Setting the same security again does nothing, so no request is re-sent.
 				if (value == _security) return;
 				_security = value;
-				(big_transaction_history as ISecuritySettable).security = value;
-				(trade_detail_nav as ISecuritySettable).security = value;
+				(big_transaction_history as ISecuritySettable).Security = value;
+				(trade_detail_nav as ISecuritySettable).Security = value;
 				// While hidden only the child widgets get the new security; the title bar is
 				// filled when StartDataFeed runs.
 				if (!IsVisible)

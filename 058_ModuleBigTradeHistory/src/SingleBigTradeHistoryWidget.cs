@@ -53,7 +53,7 @@ namespace Module.BigTradeHistory
         private string _price_format = String.Empty;
         private int _DownVolumeCount = 0;
         private int _UpVolumeCount = 0;
-        private Security _security = Security.bad_value;
+        private Security _security = Security.BadSecurity;
         private bool IsKeyOrPageUp = false;
         private List<Field> _fields = new List<Field>
         {

@@ -201,7 +201,7 @@ namespace Module.TradeHistory
     /// </summary>
     public class TradeHistoryWidget : Widget, IHeaderSet, ISecuritySettable, IWidgetModeSetable
     {
-        private Security _security = Security.bad_value;
+        private Security _security = Security.BadSecurity;
         public readonly WidgetLayoutSlider LayoutSlider = new WidgetLayoutSlider();
         public TradeHistoryWidget(ViewableModule parent_module)
             : base(parent_module)
@@ -218,6 +218,9 @@ namespace Module.TradeHistory
             return tmp;
         }
 
+
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
 
         public Security security
         {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
 
 namespace Module.BidAskRankBoard
 {

@@ -22,7 +22,7 @@ namespace Module.LiveShow
     public class LiveShowWidget : Widget, ISecuritySettable
     {
         #region Private Variables
-        public Security _security = Security.bad_value;
+        public Security _security = Security.BadSecurity;
         bool _ReturnFollowed = false;
         private Requestor _code_name_requestor;
         int _FollowedPanelSelectIndex = -1;
@@ -217,6 +217,9 @@ namespace Module.LiveShow
                 this.MainTab.Visibility = System.Windows.Visibility.Visible;
             }
         }
+
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
 
         public Security security
         {

@@ -18,6 +18,9 @@ namespace Module.SomeInfos
 {
     public class SomeInfosWidget : Widget, ISecuritySettable
     {
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
+
         public Security security
         {
             get { return _security; }//속성들을 되돌려줌
@@ -33,7 +36,7 @@ namespace Module.SomeInfos
         /// <summary>
         /// Starts as the bad value, so no request is sent until a real security is set.
         /// </summary>
-        private Security _security = Security.bad_value;
+        private Security _security = Security.BadSecurity;
 
         /// <summary>
         /// Only the security name is requested from the feed.

@@ -34,8 +34,11 @@ namespace Module.FiveHundredPrice
         Subscriptor OtherSubScribe;                                                     // 订阅均价
         private double preClose;                                                        // 昨收价
         FiveHundredCaches cache = new FiveHundredCaches();                              // 缓存五百档数据
-        Security _security = Security.bad_value;
+        Security _security = Security.BadSecurity;
         // 获取和设置合约
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
+
         public Security security
         {
             get { return _security; }

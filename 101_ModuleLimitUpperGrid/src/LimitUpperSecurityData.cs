@@ -1,3 +1,4 @@
+using Weldalio.Core;
 using Weldalio.Sdk;
 using Newtonsoft.Json;
 using System.ComponentModel;

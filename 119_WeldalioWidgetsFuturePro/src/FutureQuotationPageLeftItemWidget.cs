@@ -132,6 +132,9 @@ namespace Weldalio.Widgets.FuturePro
 
         private Security _security = Security.BadSecurity;
 
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
+
         public Security security
         {
             get { return _security; }

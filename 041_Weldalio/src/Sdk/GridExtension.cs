@@ -32,6 +32,14 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// The extension form the module grids call: ControlsHelper.set_grid_column_row.
+        /// </summary>
+        public static void set_grid_column_row(this Grid grid, int column_count, int row_count)
+        {
+            Controls.ControlsHelper.set_grid_column_row(grid, column_count, row_count);
+        }
+
+        /// <summary>
         /// Returns the new definition so the caller can adjust it further after it is added.
         /// </summary>
         public static RowDefinition AddRow(this Grid grid, GridLength height)

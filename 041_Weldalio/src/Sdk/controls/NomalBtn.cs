@@ -17,5 +17,14 @@ namespace Weldalio.Sdk.Controls
             this.SetResourceReference(BackgroundProperty, "BaseBrush.Background");
             this.Padding = new Thickness(2, 1, 2, 1);
         }
+
+        /// <summary>
+        /// As the UI's buttons take it: the content follows the language key when one is given.
+        /// </summary>
+        public NomalBtn(string content_key) : this()
+        {
+            if (!string.IsNullOrEmpty(content_key))
+                Weldalio.UI.Controls.ContentControlExtension.SetContentKey(this, content_key);
+        }
     }
 }
