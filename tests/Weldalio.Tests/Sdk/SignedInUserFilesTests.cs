@@ -4,6 +4,7 @@ using System.IO;
 using System.Xml.Linq;
 using Weldalio.Core.Interfaces.Auth;
 using Weldalio.Sdk;
+using Weldalio.Sdk.Config;
 using Weldalio.Sdk.StockWarn.Integration;
 using Xunit;
 
@@ -110,6 +111,27 @@ namespace Weldalio.Tests.Sdk
             var reread = new XmlWarnSettings();
             Assert.Equal("true", reread.Get("is_jihejingjia_warn"));
             Assert.Equal("", reread.Get("unknown"));
+        }
+
+        [Fact]
+        public void SystemSettingsAreReadFromAndSavedToTheUsersFolder()
+        {
+            var account = SignIn();
+            var dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", account, "personal_center");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "SystemConfig.json"), "{\"BaseSet\":{\"LoopPage\":true,\"BossKeyConfig\":{\"BossKeyValue\":\"CTRL + Q\"}}}");
+
+            Assert.True(SystemConfig.Instance.BaseSet.LoopPage);
+            Assert.Equal("CTRL + Q", SystemConfig.Instance.BaseSet.BossKeyConfig.BossKeyValue);
+            Assert.True(SystemConfig.Instance.BaseSet.IsShowTrendWindow);
+
+            SystemConfig.Instance.BaseSet.MinHide = true;
+            ConfigManager.ConfigSave();
+            var saved = Weldalio.Util.JsonHelper.ReadJsonFileData<SystemConfig>(Path.Combine(dir, "SystemConfig.json"), out bool read);
+            Assert.True(read);
+            Assert.True(saved.BaseSet.MinHide);
+            Assert.Equal("CTRL + Q", saved.BaseSet.BossKeyConfig.BossKeyValue);
+            Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", account, "ChartConfig", "ChartConfig.json")));
         }
     }
 }
