@@ -228,7 +228,7 @@ namespace Weldalio.DrawLineLib.Graphics
             {
                 if (IsShowTextMark.Value)
                 {
-                    var baseText = HelperFunctions.GetFormattedText($"base({_basePrice.ToString(format)})", brush, Fonts[FontKeys.Smallest]);
+                    var baseText = HelperFunctions.GetFormattedText($"base({_basePrice.ToString(format)})", brush, Theme.Fonts[FontKeys.Smallest]);
                     var baseTextPt = new Point(basePt.X + 2, basePt2.Y);
                     drawingContext.DrawText(baseText, baseTextPt);
                 }
@@ -265,7 +265,7 @@ namespace Weldalio.DrawLineLib.Graphics
                         {
                             // The label shows the scale with three decimals, then the price in the
                             // chart's digit format.
-                            var text = HelperFunctions.GetFormattedText($"{config.Scale:F3}({config.Price.ToString(format)})", brush, Fonts[FontKeys.Smallest]);
+                            var text = HelperFunctions.GetFormattedText($"{config.Scale:F3}({config.Price.ToString(format)})", brush, Theme.Fonts[FontKeys.Smallest]);
                             drawingContext.DrawText(text, textPt);
                         }
                     }

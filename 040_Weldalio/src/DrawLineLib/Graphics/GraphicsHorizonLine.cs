@@ -47,7 +47,7 @@ namespace Weldalio.DrawLineLib.Graphics
             var left = new Point(rect.Left, _lineStart.Y);
             var right = new Point(rect.Right, _lineStart.Y);
             var val = ChartFunction.GetYValueByMouseY(_lineStart.Y);
-            var text = HelperFunctions.GetFormattedText(val.ToString(ChartFunction.GetDigit()), brush, Fonts[FontKeys.Smallest]);
+            var text = HelperFunctions.GetFormattedText(val.ToString(ChartFunction.GetDigit()), brush, Theme.Fonts[FontKeys.Smallest]);
             var textPt = new Point(left.X + 10, _lineStart.Y - 20);
             //注意IsExtendLeftLine和IsExtendRightLine的Start和End代表的方向，切记从外往中心画，外侧左Left，外侧右Right
             if (IsExtendLeftLine && !IsExtendRightLine)

@@ -1,3 +1,4 @@
+using Weldalio.Core.Extension;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.DrawLineLib.Models;

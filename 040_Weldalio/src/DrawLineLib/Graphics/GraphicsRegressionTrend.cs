@@ -1,3 +1,4 @@
+using Weldalio.Core.Extension;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
 using Weldalio.Core.Data;
@@ -26,7 +27,7 @@ namespace Weldalio.DrawLineLib.Graphics
         {
             get
             {
-                return (int)GraphicsType.RegressionTrend;
+                return (int)ConfigModels.ToolType.RegressionTrend;
             }
         }
         public override string Name

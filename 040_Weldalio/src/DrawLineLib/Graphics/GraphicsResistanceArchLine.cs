@@ -31,7 +31,7 @@ namespace Weldalio.DrawLineLib.Graphics
         }
         private PathGeometry _pathGeometry = new PathGeometry();
         private List<LinePropertyConfig> _archLinePoints = new List<LinePropertyConfig>();
-        public override int ID { get; } = (int)GraphicsType.ResistanceArchLine;
+        public override int ID { get; } = (int)ConfigModels.ToolType.ResistanceArchLine;
 
         public override string Name { get; } = "圆弧形";
 

@@ -22,6 +22,7 @@ namespace Weldalio.DrawLineLib.Interfaces
     {
         #region 状态与画线集合
         DrawLineState CurrentState { get; set; }
+        ToolType CurrentToolType { get; set; }
         Canvas CurrentCanvas { get; }
         Grid ChartGrid { get; }
         List<GraphicsBase> GraphicsList { get; }

@@ -93,7 +93,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                     // A pointer tool clears the global chart function, and any other tool switches
                     // it to DrawLine. Every chart then receives the new tool, so they all stay in
                     // step.
-                    ChartFunctionManager.GetInstance().CurrentChartFuntion = _toolType == ToolType.Pointer? ChartFunctionManager.ChartFunctionName.Null : ChartFunctionManager.ChartFunctionName.DrawLine;
+                    ChartFunctionManager.GetInstance().CurrentChartFuntion = _toolType == ToolType.Pointer? ChartFunctionManager.ChartFunctionName.None : ChartFunctionManager.ChartFunctionName.Drawline;
                     DrawLineChartFunctions.ForEach(item => { item.CurrentToolType = _toolType; });
                 }
             }
