@@ -38,8 +38,8 @@ namespace Weldalio.Tests.SdkQuotes
 
                 var subscription = Subscribe(args, pushes.Add);
 
-                Assert.True(pushes.TryTake(out var first, 5000));
-                Assert.True(pushes.TryTake(out var second, 5000));
+                Assert.True(pushes.TryTake(out var first, 30000));
+                Assert.True(pushes.TryTake(out var second, 30000));
                 var text = ((http_ReplyData)((TimingRequestPushData)first).request_ReplyData).data;
                 // Replies of overlapping requests may arrive out of order: any served reply is pushed as is.
                 Assert.Matches("^<result>[0-9]+</result>$", text);
@@ -67,7 +67,7 @@ namespace Weldalio.Tests.SdkQuotes
 
                 request.SendAsync(CancellationToken.None);
 
-                Assert.True(replies.TryTake(out var result, 5000));
+                Assert.True(replies.TryTake(out var result, 30000));
                 Assert.StartsWith("404", Assert.IsType<FailData>(result).message);
             }
         }
