@@ -29,8 +29,18 @@ namespace Weldalio.Sdk
             return topmost;
         }
 
-        public static IEnumerable<T> FindVisualParents<T>(DependencyObject obj) where T : class
+        public static IEnumerable<T> FindVisualParents<T>(this DependencyObject obj) where T : class
             => VirtualTreeHelpers.FindVisualParents<T>(obj);
+
+        /// <summary>The logical ancestors of the type, nearest first, the element itself excluded.</summary>
+        public static IEnumerable<T> FindLogivalParents<T>(this DependencyObject obj) where T : class
+        {
+            for (var parent = obj == null ? null : LogicalTreeHelper.GetParent(obj); parent != null; parent = LogicalTreeHelper.GetParent(parent))
+            {
+                if (parent is T found)
+                    yield return found;
+            }
+        }
 
         /// <summary>The closest logical ancestor of the type (a menu item finds its ContextMenu); null when none.</summary>
         public static T get_nearest_logical_parent_with_type<T>(DependencyObject child) where T : class
