@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using Weldalio.Core;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DataVisualization.Interface;
@@ -86,7 +87,7 @@ namespace Weldalio.DrawLineLib.Interfaces
         DashStyle GetDashStyle(int dashLineType);
         void NotifyCrossLine();
         void NotifyScreenShot();
-        void ScreenShot(string saveDir, string fileName);
+        RenderTargetBitmap ScreenShot { get; set; }
         bool DeleteGraphics(bool recordOperte = true);
         void CopyDrawline();
         void HideDrawline();
