@@ -1,4 +1,3 @@
-using Weldalio.Api.Web.Logger;
 using Weldalio.UI.Controls;
 using Microsoft.Win32;
 using Newtonsoft.Json;
@@ -12,6 +11,7 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Xml;
 using Weldalio.Interface;
+using Jalsavan.Sdk;
 
 namespace Weldalio.Sdk
 {

@@ -1,0 +1,56 @@
+using Weldalio.Custom.Personal;
+using Weldalio.PPC.InterfaceRequest;
+using Weldalio.PPC.PushDataModel;
+
+namespace Weldalio.PPC
+{
+    /// <summary>
+    /// The personalized push channel, written from its callers (the first commit does not hold it).
+    /// One instance per process: it holds the event bus that push subscribers use, the client's
+    /// init info and self-stock version that the strategies filter by, and the parser that reads a
+    /// business key's pushed data.
+    /// </summary>
+    public class PersonalizedPushChannel
+    {
+        public static PersonalizedPushChannel Instance { get; } = new PersonalizedPushChannel();
+
+        private IDataParser _dataParser;
+
+        public IPPCAggragetorEvent PPCAggragetorEvent { get; } = new EventBusPersonalized();
+
+        public PPCInitInfo InitInfo { get; } = new PPCInitInfo();
+
+        /// <summary>
+        /// The local self-stock version: pushed self-stock changes at or below it are stale.
+        /// </summary>
+        public long SelfStockVersion { get; set; }
+
+        /// <summary>
+        /// Called on every login whose server tags carry the personalized channel: the channel is
+        /// logged in, and its subscribers (which rebuild their push subscriptions) are told so.
+        /// </summary>
+        public void Start()
+        {
+            PPCAggragetorEvent.Publish(new PersonalLoginSuccess { LoginSuccess = true });
+        }
+
+        /// <summary>
+        /// Parses the data of one business key with the strategy registered for it.
+        /// </summary>
+        public bool ParseData<T>(string key, string dataStr, out T result) where T : class
+        {
+            return (_dataParser ??= new DataParser()).ParseData(key, dataStr, out result);
+        }
+    }
+
+    /// <summary>
+    /// What the push strategies know of this client: its device id (pushes it sent itself are
+    /// dropped), its product type, and the user name once it is known.
+    /// </summary>
+    public class PPCInitInfo
+    {
+        public string DeviceID { get; set; }
+        public string ProType { get; set; }
+        public string UName { get; set; }
+    }
+}
