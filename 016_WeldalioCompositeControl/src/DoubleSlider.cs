@@ -2,6 +2,7 @@ using Weldalio.DataVisualization.Interface;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;
+using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
