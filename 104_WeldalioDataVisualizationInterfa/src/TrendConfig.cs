@@ -36,18 +36,18 @@ namespace Weldalio.DataVisualization.Interface
         /// </summary>
         public static bool DragFloatWindow
         {
-            // The bool maps onto a two-value enum: true means Move and false means Cross, so any
-            // other FloatWindowType reads as false.
-            get { return ChartConfig.Instance.ChartOperation.FloatWindowType == FloatWindowType.Move; }
+            // The bool maps onto the two-value enum: true means DragWindow (drag mode) and false
+            // means StaticWindow.
+            get { return ChartConfig.Instance.ChartOperation.FloatWindowType == FloatWindowType.DragWindow; }
             set
             {
                 if(value)
                 {
-                    ChartConfig.Instance.ChartOperation.FloatWindowType = FloatWindowType.Move;
+                    ChartConfig.Instance.ChartOperation.FloatWindowType = FloatWindowType.DragWindow;
                 }
                 else
                 {
-                    ChartConfig.Instance.ChartOperation.FloatWindowType = FloatWindowType.Cross;
+                    ChartConfig.Instance.ChartOperation.FloatWindowType = FloatWindowType.StaticWindow;
                 }
             }
         }
