@@ -14,6 +14,7 @@ namespace Weldalio.DataVisualization
     using System.Linq;
     using System.Windows;
     using System.Windows.Media;
+    using LimitState = Weldalio.Context.LimitState;
     public class CandleBollMelviNexDataHandler : CandleIndicatorsBaseDataHandler, ICandlePriceLimitsOperation
     {
         private Dictionary<DateTime, index_item_data> kdj_dic = new Dictionary<DateTime, index_item_data>();

@@ -589,7 +589,7 @@ namespace Weldalio.DataVisualization
         {
             try
             {
-                var xAxisCount = DataHandler.BaseXAxisHandler.GetXAxis().count;
+                var xAxisCount = DataHandler.BaseXAxisHandler.GetXAxis().get_count();
                 // 中部竞价区域宽度
                 var leftWidth = 0.0;
                 var auctionCloseWidth = 0.0;

@@ -245,7 +245,7 @@ namespace Weldalio.DataVisualization
             }
             else if (dateTime.Minute % 10 == 9)
             {
-                index = index == (axis_x.count - 1) ? index : index + 1;
+                index = index == (axis_x.get_count() - 1) ? index : index + 1;
             }
             return index;
         }
@@ -326,7 +326,7 @@ namespace Weldalio.DataVisualization
         #region DataPoint
         public override int GetIndexByMouseX(double MouseX)
         {
-            var tick_count = axis_x.count;
+            var tick_count = axis_x.get_count();
             // Proportional index from the distance past the left axis. A mouse exactly at the
             // right edge yields tick_count and is clamped to the last index.
             int index = (int)(((MouseX - PlotAreaData.LeftAxisWidth) * tick_count) / (PlotAreaData.PlotAreaWidth));

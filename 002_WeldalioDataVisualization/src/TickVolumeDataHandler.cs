@@ -121,7 +121,7 @@ namespace Weldalio.DataVisualization
 
             // Pixel x grows linearly with axis index: with width 600 and 101 scales, index 50
             // lands at 300 plus the left edge; one scale makes the divisor zero.
-            show_point.X = plotAreaData.PlotAreaWidth * index / (BaseXAxisHandler.GetXAxis().count - 1) + TopLeft.X;
+            show_point.X = plotAreaData.PlotAreaWidth * index / (BaseXAxisHandler.GetXAxis().get_count() - 1) + TopLeft.X;
             // Ratio is inverted because screen y grows downward; value1 is 0 here, the bar base.
             show_point.Y = plotAreaData.PlotAreaHeight * (1 - (BaseYAxisHandler.GetYAxis() as ContinousAxis<double>).ConvertValueToRatio(value1, double.NaN, false)) + TopLeft.Y;
 

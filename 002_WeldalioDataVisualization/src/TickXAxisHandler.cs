@@ -71,7 +71,7 @@ namespace Weldalio.DataVisualization
         #region DataPoint
         public override int GetIndexByMouseX(double MouseX)
         {
-            var tick_count = axis_x.count;
+            var tick_count = axis_x.get_count();
             // Same mouse-to-index mapping as the trend axis. Any out-of-range position gives -1,
             // and an empty axis gives -2.
             int index = (int)(((MouseX - PlotAreaData.LeftAxisWidth) * tick_count) / (PlotAreaData.PlotAreaWidth));

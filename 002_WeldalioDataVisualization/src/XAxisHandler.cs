@@ -165,7 +165,7 @@ namespace Weldalio.DataVisualization
         }
         public int getScalesCount()
         {
-            return this.axis_x.count;
+            return this.axis_x.get_count();
         }
         public void ClearAxis()
         {
@@ -240,7 +240,7 @@ namespace Weldalio.DataVisualization
 
         public int GetScalesCount()
         {
-            return axis_x.count;
+            return axis_x.get_count();
         }
 
         /// <summary>

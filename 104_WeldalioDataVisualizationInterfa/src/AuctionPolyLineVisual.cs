@@ -53,7 +53,7 @@ namespace Weldalio.DataVisualization.Interface
                         );
                     // Reciprocal of the gap count on the x axis, e.g. count 241 gives 1/240; it is
                     // passed along but not read.
-                    double allCountRatio = 1d / (item.axis_x.count - 1.0d);
+                    double allCountRatio = 1d / (item.axis_x.get_count() - 1.0d);
                     #region 绘制
                     PointCollection pointCollections = new PointCollection();
                     PolyLineSegment lineSegment = new PolyLineSegment { IsSmoothJoin = true };

@@ -8,6 +8,7 @@ using static Weldalio.UI.Theme;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using LimitState = Weldalio.Context.LimitState;
 
 namespace Weldalio.DataVisualization.Component
 {

@@ -200,7 +200,7 @@ namespace Weldalio.DataVisualization.Component
 
         public double GetMouseXByIndex(int index)
         {
-            int count = axis_x.count;
+            int count = axis_x.get_count();
             // An index equal to count passes this check and maps to one step past the right edge;
             // fewer than two scales give 0 so the divisor never reaches zero.
             if (index < 0 || index > count || count <= 1) return 0;
@@ -210,7 +210,7 @@ namespace Weldalio.DataVisualization.Component
         }
         public int GetIndexByMouseX(double mouseX)
         {
-            int count = axis_x.count;
+            int count = axis_x.get_count();
             // This divides by count rather than count - 1, so it is not the exact inverse of
             // GetMouseXByIndex; with 11 scales and width 500, x = 200 gives index 4.
             int index = (int)(mouseX * count / PlotAreaData.Width);

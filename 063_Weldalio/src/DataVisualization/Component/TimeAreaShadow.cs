@@ -314,8 +314,8 @@ namespace Weldalio.DataVisualization.Component {
 			if (lastDateIndex != -1)
 			{
 				int totalCount = IsCandle ?
-						DataProvider.candleDataCollection.GetXAxis().count :
-						DataProvider.trendDataCollection.GetXAxis().count;
+						DataProvider.candleDataCollection.GetXAxis().get_count() :
+						DataProvider.trendDataCollection.GetXAxis().get_count();
 				if (lastDateIndex + 1 <= totalCount - 1)
 				{
 					return !IsCandle ?
