@@ -1,0 +1,44 @@
+using System;
+using Weldalio.Core;
+using Weldalio.DataVisualization.Interface;
+using Xunit;
+
+namespace Weldalio.Tests.Charting
+{
+    /// <summary>
+    /// The time-share chart's x axis (DateTimeDiscreteAxis, as XAxisHandler fills it from the
+    /// trade sessions): one slot a minute, and a time between slots found at the earlier slot.
+    /// </summary>
+    public class TimeAxisTests
+    {
+        [Fact]
+        public void TradeSessionsGiveMinuteSlotsAndTimesFindTheirSlot()
+        {
+            var day = new DateTime(2026, 12, 11);
+            var axis = new DateTimeDiscreteAxis();
+            axis.SetTradeSessionCollection(new TradeTimeSpanCollection
+            {
+                new TradeTimeSpan(day.AddHours(9.5), day.AddHours(11.5)),
+                new TradeTimeSpan(day.AddHours(13), day.AddHours(15)),
+            });
+
+            // Both ends of each session are slots: 121 + 121.
+            Assert.Equal(242, axis.get_count());
+            Assert.Equal(day.AddHours(15), axis.get_last_DateTime());
+            Assert.Equal(121, axis.value_to_index(day.AddHours(13)));
+
+            // The lunch break is no slot; nearby lookup gives the session's last minute.
+            Assert.Equal(-1, axis.value_to_index(day.AddHours(12)));
+            Assert.Equal(120, axis.value_to_index(day.AddHours(12), true));
+            Assert.Equal(0, axis.value_to_index(day.AddHours(9), true));
+
+            // The first slot after a time, or at it when equal counts.
+            Assert.Equal(121, axis.GetFirstBigerTimeIndex(day.AddHours(12), false));
+            Assert.Equal(1, axis.GetFirstBigerTimeIndex(day.AddHours(9.5), false));
+            Assert.Equal(0, axis.GetFirstBigerTimeIndex(day.AddHours(9.5), true));
+            Assert.Equal(-1, axis.GetFirstBigerTimeIndex(day.AddHours(9), true));
+
+            Assert.Equal(new DateTime(), new DateTimeDiscreteAxis().get_last_DateTime());
+        }
+    }
+}
