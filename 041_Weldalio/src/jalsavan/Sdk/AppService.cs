@@ -26,5 +26,10 @@ namespace Jalsavan.Sdk
         {
             return services.TryGetValue(typeof(T), out var service) ? (T)service : null;
         }
+
+        /// <summary>The application-wide notices: <see cref="ConsoleEvents"/> under this name, the same events.</summary>
+        public abstract class ConsoleEvent : ConsoleEvents
+        {
+        }
     }
 }

@@ -11,8 +11,9 @@ namespace Jalsavan.Sdk
     /// Each Invoke raises its event on the caller's thread; an event nobody listens on does nothing.
     /// The notices that the registered <see cref="IConsoleEventService"/> also carries (MainCodeLoaded,
     /// ChangeColorUI) are that service's, so listeners reach them under either name.
+    /// AppService.ConsoleEvent is this hub under a third name (it adds no members of its own).
     /// </summary>
-    public static class ConsoleEvents
+    public abstract class ConsoleEvents
     {
         private static IConsoleEventService Service => AppService.GetService<IConsoleEventService>();
 
@@ -83,6 +84,9 @@ namespace Jalsavan.Sdk
         public static void InvokeChangeHotKeyExplain(HotkeyEnum hotkey) => ChangeHotKeyExplain?.Invoke(hotkey);
 
         public static void InvokeOpenCommunityTabEvent(bool show, Security security) => OpenCommunityTabEvent?.Invoke(show, security);
+
+        /// <summary>The same notice for the security a market and a code name.</summary>
+        public static void InvokeOpenCommunityTabEvent(bool show, string market, string code) => InvokeOpenCommunityTabEvent(show, new Security(market, code));
 
         public static void InvokeChangeFloatSetting() => ChangeFloatSetting?.Invoke();
 
