@@ -5,6 +5,7 @@ using Weldalio.Interface;
 using Weldalio.Util;
 using Jalsavan.Sdk;
 using Weldalio.Sdk;
+using Weldalio.Sdk.ModuleModel;
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
