@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Interface.Rpc;
@@ -23,6 +24,45 @@ namespace Jalsavan.Sdk
             add { Service.MainCodeLoaded += value; }
             remove { Service.MainCodeLoaded -= value; }
         }
+
+        /// <summary>The indicator square installed or removed an indicator (the registered service's notice).</summary>
+        public static event Action<string> IndicatorSquareInstallChangeEvent
+        {
+            add { Service.IndicatorSquareInstallChangeEvent += value; }
+            remove { Service.IndicatorSquareInstallChangeEvent -= value; }
+        }
+
+        /// <summary>A custom indicator was pushed (the registered service's notice).</summary>
+        public static event Action<string> IndicatorCustomPushEvent
+        {
+            add { Service.IndicatorCustomPushEvent += value; }
+            remove { Service.IndicatorCustomPushEvent -= value; }
+        }
+
+        /// <summary>Drawn lines pushed by the cloud store: DrawlineDataPushEvent under the newer manager's name.</summary>
+        public static event Action<string> DrawLinePushEvent
+        {
+            add { DrawlineDataPushEvent += value; }
+            remove { DrawlineDataPushEvent -= value; }
+        }
+
+        /// <summary>A warning line was added, moved or removed: the charts reload theirs.</summary>
+        public static event Action WarningLineChanged;
+
+        /// <summary>The warning lines are to be drawn anew.</summary>
+        public static event Action NotifyDrawWarnLine;
+
+        /// <summary>The stop-loss lines' lock was switched.</summary>
+        public static event Action SetStopLossLock;
+
+        /// <summary>An indicator's parameters were applied by hand: its users take them anew (the indicator id).</summary>
+        public static event Action<string> IndicatorParameterForceUpdateEvent;
+
+        /// <summary>A page's indicator panels are to be restored (the indicator ids and the page name).</summary>
+        public static event Action<HashSet<string>, string> RestoreIndicatorPanelHandler;
+
+        /// <summary>The small window is to open (the kind the caller passes).</summary>
+        public static event Action<int> OpenSmallWindow;
 
         /// <summary>The rise/fall colouring was switched.</summary>
         public static event Action RiseTypeChanged;
@@ -99,5 +139,15 @@ namespace Jalsavan.Sdk
         public static void InvokeChangeColorUI() => Service.InvokeChangeColorUI();
 
         public static void InvokeSmallWindowAwakeMainWindow() => SmallWindowAwakeMainWindow?.Invoke();
+
+        public static void InvokeWarningLineChanged() => WarningLineChanged?.Invoke();
+
+        public static void InvokeSetStopLossLock() => SetStopLossLock?.Invoke();
+
+        public static void InvokeIndicatorParameterForceUpdateEvent(string indicatorId) => IndicatorParameterForceUpdateEvent?.Invoke(indicatorId);
+
+        public static void InvokeRestoreIndicatorPanel(HashSet<string> indicatorIds, string pageName) => RestoreIndicatorPanelHandler?.Invoke(indicatorIds, pageName);
+
+        public static void InvokeOpenSmallWindow(int kind) => OpenSmallWindow?.Invoke(kind);
     }
 }
