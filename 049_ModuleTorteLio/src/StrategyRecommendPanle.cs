@@ -1,5 +1,6 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Windows;

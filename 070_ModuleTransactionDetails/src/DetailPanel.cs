@@ -1,5 +1,6 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
 
 namespace Module.TransactionDetails
 {
