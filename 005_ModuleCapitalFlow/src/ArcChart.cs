@@ -1,4 +1,5 @@
 using Weldalio.Sdk;
+using Weldalio.UI.Controls;
 using Weldalio.UI;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;

@@ -1,4 +1,5 @@
 using Weldalio.Sdk;
+using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;

@@ -96,14 +96,14 @@ namespace Module.UserPositions
                     // This widget is excluded so it does not set a security on itself.
                     if (group_accepter_control.CastGroup == CastGroup && group_accepter_control !=this)
                     {
-                        control.security = security;
+                        control.Security = security;
                     }
 
                     // This check covers only UserPositionsWidget controls in any listed group. It
                     // can assign again to a control the check above already set.
                     if (CastGroups != null && CastGroups.IndexOf(group_accepter_control.CastGroup) >= 0 && control is UserPositionsWidget)
                     {
-                        control.security = security;
+                        control.Security = security;
                     }
                 }
             }       

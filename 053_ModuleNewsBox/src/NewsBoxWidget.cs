@@ -1,5 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
+using Weldalio.UI.Controls;
 using Weldalio.UI;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
