@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;
 using Weldalio.Sdk;
+using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
 using System.Windows.Media.Effects;

@@ -18,6 +18,14 @@ namespace Weldalio.Sdk.ModuleModel
 
         partial void ListenToThemeEvents();
 
+        /// <summary>
+        /// The background follows the resource under this key (the subclasses call it bare).
+        /// </summary>
+        public void SetBackgroundKey(string background_key)
+        {
+            SetResourceReference(BackgroundProperty, background_key);
+        }
+
         partial void DispatchThemeEvent(Type managerType, object sender, EventArgs e, ref bool handled);
 
         public virtual bool ReceiveWeakEvent(Type managerType, object sender, EventArgs e)

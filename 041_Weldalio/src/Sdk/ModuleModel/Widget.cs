@@ -23,6 +23,14 @@ namespace Weldalio.Sdk.ModuleModel
         private WidgetLayout _default_layout;
         private bool _is_logic_seal_member;
 
+        /// <summary>
+        /// The background follows the resource under this key (the subclasses call it bare).
+        /// </summary>
+        public void SetBackgroundKey(string background_key)
+        {
+            SetResourceReference(BackgroundProperty, background_key);
+        }
+
         public Widget()
         {
             Loaded += OnWidgetLoaded;
