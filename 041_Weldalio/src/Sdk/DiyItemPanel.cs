@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Core;
 using System.Windows.Threading;
 using Weldalio.Sdk.Controls;
 using System.Windows.Input;

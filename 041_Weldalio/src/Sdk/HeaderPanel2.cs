@@ -1,4 +1,5 @@
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 namespace Weldalio.Sdk;
 
 using System.Collections.Generic;
