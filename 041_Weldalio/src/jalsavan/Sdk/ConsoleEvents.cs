@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Interface.Rpc;
@@ -11,8 +12,9 @@ namespace Jalsavan.Sdk
     /// Each Invoke raises its event on the caller's thread; an event nobody listens on does nothing.
     /// The notices that the registered <see cref="IConsoleEventService"/> also carries (MainCodeLoaded,
     /// ChangeColorUI) are that service's, so listeners reach them under either name.
+    /// AppService.ConsoleEvent is this hub under a third name (it adds no members of its own).
     /// </summary>
-    public static class ConsoleEvents
+    public abstract class ConsoleEvents
     {
         private static IConsoleEventService Service => AppService.GetService<IConsoleEventService>();
 
@@ -22,6 +24,45 @@ namespace Jalsavan.Sdk
             add { Service.MainCodeLoaded += value; }
             remove { Service.MainCodeLoaded -= value; }
         }
+
+        /// <summary>The indicator square installed or removed an indicator (the registered service's notice).</summary>
+        public static event Action<string> IndicatorSquareInstallChangeEvent
+        {
+            add { Service.IndicatorSquareInstallChangeEvent += value; }
+            remove { Service.IndicatorSquareInstallChangeEvent -= value; }
+        }
+
+        /// <summary>A custom indicator was pushed (the registered service's notice).</summary>
+        public static event Action<string> IndicatorCustomPushEvent
+        {
+            add { Service.IndicatorCustomPushEvent += value; }
+            remove { Service.IndicatorCustomPushEvent -= value; }
+        }
+
+        /// <summary>Drawn lines pushed by the cloud store: DrawlineDataPushEvent under the newer manager's name.</summary>
+        public static event Action<string> DrawLinePushEvent
+        {
+            add { DrawlineDataPushEvent += value; }
+            remove { DrawlineDataPushEvent -= value; }
+        }
+
+        /// <summary>A warning line was added, moved or removed: the charts reload theirs.</summary>
+        public static event Action WarningLineChanged;
+
+        /// <summary>The warning lines are to be drawn anew.</summary>
+        public static event Action NotifyDrawWarnLine;
+
+        /// <summary>The stop-loss lines' lock was switched.</summary>
+        public static event Action SetStopLossLock;
+
+        /// <summary>An indicator's parameters were applied by hand: its users take them anew (the indicator id).</summary>
+        public static event Action<string> IndicatorParameterForceUpdateEvent;
+
+        /// <summary>A page's indicator panels are to be restored (the indicator ids and the page name).</summary>
+        public static event Action<HashSet<string>, string> RestoreIndicatorPanelHandler;
+
+        /// <summary>The small window is to open (the kind the caller passes).</summary>
+        public static event Action<int> OpenSmallWindow;
 
         /// <summary>The rise/fall colouring was switched.</summary>
         public static event Action RiseTypeChanged;
@@ -84,6 +125,9 @@ namespace Jalsavan.Sdk
 
         public static void InvokeOpenCommunityTabEvent(bool show, Security security) => OpenCommunityTabEvent?.Invoke(show, security);
 
+        /// <summary>The same notice for the security a market and a code name.</summary>
+        public static void InvokeOpenCommunityTabEvent(bool show, string market, string code) => InvokeOpenCommunityTabEvent(show, new Security(market, code));
+
         public static void InvokeChangeFloatSetting() => ChangeFloatSetting?.Invoke();
 
         public static void InvokeApplySettings() => ApplySettings?.Invoke();
@@ -95,5 +139,15 @@ namespace Jalsavan.Sdk
         public static void InvokeChangeColorUI() => Service.InvokeChangeColorUI();
 
         public static void InvokeSmallWindowAwakeMainWindow() => SmallWindowAwakeMainWindow?.Invoke();
+
+        public static void InvokeWarningLineChanged() => WarningLineChanged?.Invoke();
+
+        public static void InvokeSetStopLossLock() => SetStopLossLock?.Invoke();
+
+        public static void InvokeIndicatorParameterForceUpdateEvent(string indicatorId) => IndicatorParameterForceUpdateEvent?.Invoke(indicatorId);
+
+        public static void InvokeRestoreIndicatorPanel(HashSet<string> indicatorIds, string pageName) => RestoreIndicatorPanelHandler?.Invoke(indicatorIds, pageName);
+
+        public static void InvokeOpenSmallWindow(int kind) => OpenSmallWindow?.Invoke(kind);
     }
 }
