@@ -15,6 +15,7 @@ namespace Weldalio.Tests.Sdk
     /// The user's hotkeys: a first load writes the defaults into the account's MyHotKey.xml; a saved
     /// key is written there, takes effect in the loaded list and is announced (ConsoleEvents).
     /// </summary>
+    [Collection("SignedInUser")]
     public class HotKeyManagerTests
     {
         public class Signed : DispatchProxy

@@ -14,6 +14,7 @@ namespace Weldalio.Tests.Sdk
     /// The files kept per signed-in user (users\&lt;account&gt;\...): the account comes from the
     /// login token in NewProtocol, which these tests set (one class, so they run one at a time).
     /// </summary>
+    [Collection("SignedInUser")]
     public class SignedInUserFilesTests : IDisposable
     {
         private sealed class Session : IAuthSession
