@@ -26,6 +26,15 @@ namespace Weldalio.Sdk.ModuleModel
             SetResourceReference(BackgroundProperty, background_key);
         }
 
+        /// <summary>
+        /// The control's single element (the subclasses set it under this name): its content.
+        /// </summary>
+        public UIElement Child
+        {
+            get => Content as UIElement;
+            set => Content = value;
+        }
+
         partial void DispatchThemeEvent(Type managerType, object sender, EventArgs e, ref bool handled);
 
         public virtual bool ReceiveWeakEvent(Type managerType, object sender, EventArgs e)

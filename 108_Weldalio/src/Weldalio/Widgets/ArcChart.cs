@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Sdk;
 using Microsoft.Expression.Shapes;
 using System.Windows.Media.Animation;
 

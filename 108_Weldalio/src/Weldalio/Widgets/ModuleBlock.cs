@@ -96,7 +96,7 @@ namespace Weldalio.Widgets
         /// Shared setup for the titled constructors; title is stored raw and shown through
         /// Languages.GetCurrentLanguageText.
         /// </summary>
-        private ModuleBlock(string title)
+        public ModuleBlock(string title)
         {
             dock_header = new DockPanel() { LastChildFill = false };
             tb_title = new Label() { Content = "", VerticalAlignment = VerticalAlignment.Center, VerticalContentAlignment = VerticalAlignment.Center };

@@ -1,5 +1,6 @@
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Sdk.Controls;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -5,6 +5,7 @@ using System.Windows.Media;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
+using Brushes = System.Windows.Media.Brushes;
 
 namespace Weldalio.Widgets
 {
