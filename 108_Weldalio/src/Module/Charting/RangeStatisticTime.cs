@@ -5,6 +5,8 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk;
 using Weldalio.Core;
+using Weldalio.UI;
+using Weldalio.UI.Controls;
 
 namespace Module.Charting
 {

@@ -1,5 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
+using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
 using System;

@@ -6,6 +6,7 @@ using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Interface;
 using Weldalio.Sdk;
+using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.CommodityIndex;
 using Weldalio.Sdk.FuturePro;
 using Weldalio.UI;
