@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
+using Weldalio.Core;
 
 namespace Weldalio.DataVisualization.Interface
 {
@@ -46,6 +49,10 @@ namespace Weldalio.DataVisualization.Interface
         /// Numeric format string. F2 means fixed-point with two decimals.
         /// </summary>
         public string MinMaxDecimal = "F2";
+        /// <summary>
+        /// Indicator fields per candle time, as the chart component caches them; the tower K-line draws from it.
+        /// </summary>
+        public SortedDictionary<DateTime, Dictionary<Field, FieldValue>> FieldValueCacheDic = new SortedDictionary<DateTime, Dictionary<Field, FieldValue>>();
 
         /// <summary>
         /// Empties the series data and drops pens and brushes. Colours, axes, plot area, flags and

@@ -10,6 +10,10 @@ namespace Weldalio.DataVisualization.Interface
     public class FormattedTextDataSet : SeriesDataSet
     {
         public List<FormattedTextPoint> points = new List<FormattedTextPoint>();
+        /// <summary>
+        /// Clip for the text; null draws unclipped.
+        /// </summary>
+        public Geometry ClipRectangle;
         public override void Clear()
         {
             points.Clear();

@@ -14,5 +14,9 @@ namespace Weldalio.DataVisualization.Interface
         public double radiusY;
         public Pen pen;
         public Brush brush;
+        /// <summary>
+        /// Draws with the corner radii when set; else a square rectangle.
+        /// </summary>
+        public bool UseDrawRoundedRectangle;
     }
 }

@@ -7,10 +7,10 @@ namespace Weldalio.Common
 {
 	public class AmericanKLineVisual : CandleVisual
 	{
-		private System.Collections.Generic.List<Weldalio.Interface.LinePoint> list_rise_line = new System.Collections.Generic.List<Weldalio.Interface.LinePoint>();
-		private System.Collections.Generic.List<Weldalio.Interface.LinePoint> list_rise_rectangle = new System.Collections.Generic.List<Weldalio.Interface.LinePoint>();
-		private System.Collections.Generic.List<Weldalio.Interface.LinePoint> list_fall_line = new System.Collections.Generic.List<Weldalio.Interface.LinePoint>();
-		private System.Collections.Generic.List<Weldalio.Interface.LinePoint> list_fall_rectangle = new System.Collections.Generic.List<Weldalio.Interface.LinePoint>();
+		private System.Collections.Generic.List<LinePoint> list_rise_line = new System.Collections.Generic.List<LinePoint>();
+		private System.Collections.Generic.List<LinePoint> list_rise_rectangle = new System.Collections.Generic.List<LinePoint>();
+		private System.Collections.Generic.List<LinePoint> list_fall_line = new System.Collections.Generic.List<LinePoint>();
+		private System.Collections.Generic.List<LinePoint> list_fall_rectangle = new System.Collections.Generic.List<LinePoint>();
 		private System.Windows.Media.StreamGeometry streamGeoRedLine = new System.Windows.Media.StreamGeometry();
 		private System.Windows.Media.StreamGeometry streamGeoRedRectangle = new System.Windows.Media.StreamGeometry();
 		private System.Windows.Media.StreamGeometry streamGeoGreenLine = new System.Windows.Media.StreamGeometry();
@@ -80,12 +80,12 @@ namespace Weldalio.Common
 				// red line
 				if (IsUseDrawLine)
 				{
-					foreach (Weldalio.Interface.LinePoint v in list_rise_line)
+					foreach (LinePoint v in list_rise_line)
 					{
 						dc.DrawLine(CandleParameter.rise_pen, v.Start, v.End);
 					}
 
-					foreach (Weldalio.Interface.LinePoint v in list_fall_line)
+					foreach (LinePoint v in list_fall_line)
 					{
 						dc.DrawLine(CandleParameter.fall_pen, v.Start, v.End);
 					}
@@ -94,7 +94,7 @@ namespace Weldalio.Common
 				{
 					using (var geoCtx = streamGeoRedLine.Open())
 					{
-						foreach (Weldalio.Interface.LinePoint v in list_rise_line)
+						foreach (LinePoint v in list_rise_line)
 						{
 							// Each segment is its own open, unfilled figure so no connecting line
 							// joins one stick to the next.
@@ -110,7 +110,7 @@ namespace Weldalio.Common
 
 					using (var geoCtx = streamGeoGreenLine.Open())
 					{
-						foreach (Weldalio.Interface.LinePoint v in list_fall_line)
+						foreach (LinePoint v in list_fall_line)
 						{
 							geoCtx.BeginFigure(v.Start, false, false);
 							geoCtx.LineTo(v.End, true, false);
@@ -126,7 +126,7 @@ namespace Weldalio.Common
 			{
 				using (var geoCtx = streamGeoRedRectangle.Open())
 				{
-					foreach (Weldalio.Interface.LinePoint v in list_rise_rectangle)
+					foreach (LinePoint v in list_rise_rectangle)
 					{
 						System.Windows.Point point = v.Start;
 						System.Windows.Point point2 = v.End;
@@ -145,7 +145,7 @@ namespace Weldalio.Common
 
 				using (var geoCtx = streamGeoGreenRectangle.Open())
 				{
-					foreach (Weldalio.Interface.LinePoint v in list_fall_rectangle)
+					foreach (LinePoint v in list_fall_rectangle)
 					{
 						System.Windows.Point point = v.Start;
 						System.Windows.Point point2 = v.End;
@@ -227,7 +227,7 @@ namespace Weldalio.Common
 			System.Windows.Point p = new System.Windows.Point(num3 + topLeft.X, num4 + topLeft.Y);
 			System.Windows.Point p2 = new System.Windows.Point(num5 + topLeft.X, num6 + topLeft.Y);
 			// The shadow runs from the high (point) down to the low (point2).
-			System.Windows.Point[] array = Weldalio.Interface.ChartHelpers.FixStraightLinePoints(p, p2, 1.0);
+			System.Windows.Point[] array = ChartHelpers.FixStraightLinePoints(p, p2, 1.0);
 			System.Windows.Point point = array[0];
 			System.Windows.Point point2 = array[1];
 			// A one-pixel stick has no body, only the shadow line.
@@ -235,7 +235,7 @@ namespace Weldalio.Common
 			{
 				if (flag)
 				{
-					list_rise_line.Add(new Weldalio.Interface.LinePoint
+					list_rise_line.Add(new LinePoint
 					{
 						Start = point,
 						End = point2
@@ -243,7 +243,7 @@ namespace Weldalio.Common
 				}
 				else
 				{
-					list_fall_line.Add(new Weldalio.Interface.LinePoint
+					list_fall_line.Add(new LinePoint
 					{
 						Start = point,
 						End = point2
@@ -259,7 +259,7 @@ namespace Weldalio.Common
 					// side.
 					if (!CandleParameter.auto_line_width && stickWidth > 5.0)
 					{
-						list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+						list_rise_rectangle.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point.Y),
 							End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point2.Y)
@@ -267,7 +267,7 @@ namespace Weldalio.Common
 					}
 					else
 					{
-						list_rise_line.Add(new Weldalio.Interface.LinePoint
+						list_rise_line.Add(new LinePoint
 						{
 							Start = point,
 							End = point2
@@ -276,7 +276,7 @@ namespace Weldalio.Common
 				}
 				else if (!CandleParameter.auto_line_width && stickWidth > 5.0)
 				{
-					list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+					list_fall_rectangle.Add(new LinePoint
 					{
 						Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point.Y),
 						End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point2.Y)
@@ -284,7 +284,7 @@ namespace Weldalio.Common
 				}
 				else
 				{
-					list_fall_line.Add(new Weldalio.Interface.LinePoint
+					list_fall_line.Add(new LinePoint
 					{
 						Start = point,
 						End = point2
@@ -308,10 +308,10 @@ namespace Weldalio.Common
 				System.Windows.Point p4 = new System.Windows.Point(num2 + topLeft.X + stickWidth, num7 + num8 + topLeft.Y);
 				// The body corners are snapped through the helpers; the right edge uses the x
 				// variant.
-				p3.X = Weldalio.Interface.ChartHelpers.fix_delta_value(p3.X);
-				p3.Y = Weldalio.Interface.ChartHelpers.fix_delta_value(p3.Y);
-				p4.X = Weldalio.Interface.ChartHelpers.fix_delta_x_value(p4.X);
-				p4.Y = Weldalio.Interface.ChartHelpers.fix_delta_value(p4.Y);
+				p3.X = ChartHelpers.fix_delta_value(p3.X);
+				p3.Y = ChartHelpers.fix_delta_value(p3.Y);
+				p4.X = ChartHelpers.fix_delta_x_value(p4.X);
+				p4.Y = ChartHelpers.fix_delta_value(p4.Y);
 				if (flag)
 				{
 					if (!CandleParameter.auto_line_width && stickWidth > 5.0)
@@ -322,12 +322,12 @@ namespace Weldalio.Common
 						// point.Y.
 						if (p3.Y - (stickWidth - 1.0) / 6.0 < point.Y)
 						{
-							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							list_rise_rectangle.Add(new LinePoint
 							{
 								Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, p3.Y - (stickWidth - 1.0) / 6.0),
 								End = new System.Windows.Point(p4.X, point.Y)
 							});
-							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							list_rise_rectangle.Add(new LinePoint
 							{
 								Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, point.Y),
 								End = new System.Windows.Point(p4.X, p3.Y + (stickWidth - 1.0) / 6.0)
@@ -335,7 +335,7 @@ namespace Weldalio.Common
 						}
 						else
 						{
-							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							list_rise_rectangle.Add(new LinePoint
 							{
 								Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p3.Y - (stickWidth - 1.0) / 6.0),
 								End = new System.Windows.Point(p4.X, p3.Y + (stickWidth - 1.0) / 6.0)
@@ -345,12 +345,12 @@ namespace Weldalio.Common
 						// shadow at point2.Y.
 						if (p4.Y + (stickWidth - 1.0) / 6.0 > point2.Y)
 						{
-							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							list_rise_rectangle.Add(new LinePoint
 							{
 								Start = new System.Windows.Point(p3.X, point2.Y),
 								End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, p4.Y + (stickWidth - 1.0) / 6.0)
 							});
-							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							list_rise_rectangle.Add(new LinePoint
 							{
 								Start = new System.Windows.Point(p3.X, p4.Y - (stickWidth - 1.0) / 6.0),
 								End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, point2.Y)
@@ -358,7 +358,7 @@ namespace Weldalio.Common
 						}
 						else
 						{
-							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							list_rise_rectangle.Add(new LinePoint
 							{
 								Start = new System.Windows.Point(p3.X, p4.Y - (stickWidth - 1.0) / 6.0),
 								End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p4.Y + (stickWidth - 1.0) / 6.0)
@@ -370,12 +370,12 @@ namespace Weldalio.Common
 						// In line mode the body shows only as two horizontal strokes, at the top
 						// and bottom edges, each running from one side of the body to the shadow's
 						// x.
-						list_rise_line.Add(new Weldalio.Interface.LinePoint
+						list_rise_line.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(p4.X, p3.Y),
 							End = new System.Windows.Point(point.X, p3.Y)
 						});
-						list_rise_line.Add(new Weldalio.Interface.LinePoint
+						list_rise_line.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(p3.X, p4.Y),
 							End = new System.Windows.Point(point.X, p4.Y)
@@ -388,12 +388,12 @@ namespace Weldalio.Common
 					// the other side of the shadow.
 					if (p3.Y - (stickWidth - 1.0) / 6.0 < point.Y)
 					{
-						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						list_fall_rectangle.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(p3.X, p3.Y - (stickWidth - 1.0) / 6.0),
 							End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point.Y)
 						});
-						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						list_fall_rectangle.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(p3.X, point.Y),
 							End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p3.Y + (stickWidth - 1.0) / 6.0)
@@ -401,7 +401,7 @@ namespace Weldalio.Common
 					}
 					else
 					{
-						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						list_fall_rectangle.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(p3.X, p3.Y - (stickWidth - 1.0) / 6.0),
 							End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p3.Y + (stickWidth - 1.0) / 6.0)
@@ -409,12 +409,12 @@ namespace Weldalio.Common
 					}
 					if (p4.Y + (stickWidth - 1.0) / 6.0 > point2.Y)
 					{
-						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						list_fall_rectangle.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point2.Y),
 							End = new System.Windows.Point(p4.X, p4.Y + (stickWidth - 1.0) / 6.0)
 						});
-						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						list_fall_rectangle.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p4.Y - (stickWidth - 1.0) / 6.0),
 							End = new System.Windows.Point(p4.X, point2.Y)
@@ -422,7 +422,7 @@ namespace Weldalio.Common
 					}
 					else
 					{
-						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						list_fall_rectangle.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p4.Y - (stickWidth - 1.0) / 6.0),
 							End = new System.Windows.Point(p4.X, p4.Y + (stickWidth - 1.0) / 6.0)
@@ -433,12 +433,12 @@ namespace Weldalio.Common
 				{
 					// Line-mode strokes for a falling body start at the body corners p3 and p4 and
 					// run to the shadow's x.
-					list_fall_line.Add(new Weldalio.Interface.LinePoint
+					list_fall_line.Add(new LinePoint
 					{
 						Start = p3,
 						End = new System.Windows.Point(point.X, p3.Y)
 					});
-					list_fall_line.Add(new Weldalio.Interface.LinePoint
+					list_fall_line.Add(new LinePoint
 					{
 						Start = p4,
 						End = new System.Windows.Point(point.X, p4.Y)
@@ -495,14 +495,14 @@ namespace Weldalio.Common
 			double num6 = height * (1.0 - CandleParameter.axis_y.ConvertValueToRatio(point_data.low, current_series_data.points[0].open, false));
 			System.Windows.Point p = new System.Windows.Point(num3 + topLeft.X, num4 + topLeft.Y);
 			System.Windows.Point p2 = new System.Windows.Point(num5 + topLeft.X, num6 + topLeft.Y);
-			System.Windows.Point[] array = Weldalio.Interface.ChartHelpers.FixStraightLinePoints(p, p2, 1.0);
+			System.Windows.Point[] array = ChartHelpers.FixStraightLinePoints(p, p2, 1.0);
 			System.Windows.Point point = array[0];
 			System.Windows.Point point2 = array[1];
 			if (stickWidth == 1.0)
 			{
 				if (flag)
 				{
-					list_rise_line.Add(new Weldalio.Interface.LinePoint
+					list_rise_line.Add(new LinePoint
 					{
 						Start = point,
 						End = point2
@@ -510,7 +510,7 @@ namespace Weldalio.Common
 				}
 				else
 				{
-					list_fall_line.Add(new Weldalio.Interface.LinePoint
+					list_fall_line.Add(new LinePoint
 					{
 						Start = point,
 						End = point2
@@ -523,7 +523,7 @@ namespace Weldalio.Common
 				{
 					if (!CandleParameter.auto_line_width && stickWidth > 5.0)
 					{
-						list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+						list_rise_rectangle.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point.Y),
 							End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point2.Y)
@@ -531,7 +531,7 @@ namespace Weldalio.Common
 					}
 					else
 					{
-						list_rise_line.Add(new Weldalio.Interface.LinePoint
+						list_rise_line.Add(new LinePoint
 						{
 							Start = point,
 							End = point2
@@ -540,7 +540,7 @@ namespace Weldalio.Common
 				}
 				else if (!CandleParameter.auto_line_width && stickWidth > 5.0)
 				{
-					list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+					list_fall_rectangle.Add(new LinePoint
 					{
 						Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point.Y),
 						End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point2.Y)
@@ -548,7 +548,7 @@ namespace Weldalio.Common
 				}
 				else
 				{
-					list_fall_line.Add(new Weldalio.Interface.LinePoint
+					list_fall_line.Add(new LinePoint
 					{
 						Start = point,
 						End = point2
@@ -568,10 +568,10 @@ namespace Weldalio.Common
 				}
 				System.Windows.Point p3 = new System.Windows.Point(num2 + topLeft.X, num7 + topLeft.Y);
 				System.Windows.Point p4 = new System.Windows.Point(num2 + topLeft.X + stickWidth, num7 + num8 + topLeft.Y);
-				p3.X = Weldalio.Interface.ChartHelpers.fix_delta_value(p3.X);
-				p3.Y = Weldalio.Interface.ChartHelpers.fix_delta_value(p3.Y);
-				p4.X = Weldalio.Interface.ChartHelpers.fix_delta_x_value(p4.X);
-				p4.Y = Weldalio.Interface.ChartHelpers.fix_delta_value(p4.Y);
+				p3.X = ChartHelpers.fix_delta_value(p3.X);
+				p3.Y = ChartHelpers.fix_delta_value(p3.Y);
+				p4.X = ChartHelpers.fix_delta_x_value(p4.X);
+				p4.Y = ChartHelpers.fix_delta_value(p4.Y);
 				if (flag)
 				{
 					if (!CandleParameter.auto_line_width && stickWidth > 5.0)
@@ -580,12 +580,12 @@ namespace Weldalio.Common
 						// tested with + against point.Y instead of -.
 						if (p3.Y + (stickWidth - 1.0) / 6.0 > point.Y)
 						{
-							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							list_rise_rectangle.Add(new LinePoint
 							{
 								Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, p3.Y + (stickWidth - 1.0) / 6.0),
 								End = new System.Windows.Point(p4.X, point.Y)
 							});
-							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							list_rise_rectangle.Add(new LinePoint
 							{
 								Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, point.Y),
 								End = new System.Windows.Point(p4.X, p3.Y - (stickWidth - 1.0) / 6.0)
@@ -593,7 +593,7 @@ namespace Weldalio.Common
 						}
 						else
 						{
-							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							list_rise_rectangle.Add(new LinePoint
 							{
 								Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p3.Y - (stickWidth - 1.0) / 6.0),
 								End = new System.Windows.Point(p4.X, p3.Y + (stickWidth - 1.0) / 6.0)
@@ -602,12 +602,12 @@ namespace Weldalio.Common
 						// The bottom band is likewise tested with - against point2.Y.
 						if (p4.Y - (stickWidth - 1.0) / 6.0 < point2.Y)
 						{
-							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							list_rise_rectangle.Add(new LinePoint
 							{
 								Start = new System.Windows.Point(p3.X, point2.Y),
 								End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, p4.Y - (stickWidth - 1.0) / 6.0)
 							});
-							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							list_rise_rectangle.Add(new LinePoint
 							{
 								Start = new System.Windows.Point(p3.X, p4.Y + (stickWidth - 1.0) / 6.0),
 								End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, point2.Y)
@@ -615,7 +615,7 @@ namespace Weldalio.Common
 						}
 						else
 						{
-							list_rise_rectangle.Add(new Weldalio.Interface.LinePoint
+							list_rise_rectangle.Add(new LinePoint
 							{
 								Start = new System.Windows.Point(p3.X, p4.Y - (stickWidth - 1.0) / 6.0),
 								End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p4.Y + (stickWidth - 1.0) / 6.0)
@@ -624,12 +624,12 @@ namespace Weldalio.Common
 					}
 					else
 					{
-						list_rise_line.Add(new Weldalio.Interface.LinePoint
+						list_rise_line.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(p4.X, p3.Y),
 							End = new System.Windows.Point(point.X, p3.Y)
 						});
-						list_rise_line.Add(new Weldalio.Interface.LinePoint
+						list_rise_line.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(p3.X, p4.Y),
 							End = new System.Windows.Point(point.X, p4.Y)
@@ -641,12 +641,12 @@ namespace Weldalio.Common
 					// Falling bodies on a flipped axis use the same reversed tests.
 					if (p3.Y + (stickWidth - 1.0) / 6.0 > point.Y)
 					{
-						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						list_fall_rectangle.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(p3.X, p3.Y + (stickWidth - 1.0) / 6.0),
 							End = new System.Windows.Point(point2.X + (stickWidth - 1.0) / 6.0, point.Y)
 						});
-						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						list_fall_rectangle.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(p3.X, point.Y),
 							End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p3.Y - (stickWidth - 1.0) / 6.0)
@@ -654,7 +654,7 @@ namespace Weldalio.Common
 					}
 					else
 					{
-						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						list_fall_rectangle.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(p3.X, p3.Y - (stickWidth - 1.0) / 6.0),
 							End = new System.Windows.Point(point2.X - (stickWidth - 1.0) / 6.0, p3.Y + (stickWidth - 1.0) / 6.0)
@@ -662,12 +662,12 @@ namespace Weldalio.Common
 					}
 					if (p4.Y - (stickWidth - 1.0) / 6.0 < point2.Y)
 					{
-						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						list_fall_rectangle.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(point.X - (stickWidth - 1.0) / 6.0, point2.Y),
 							End = new System.Windows.Point(p4.X, p4.Y - (stickWidth - 1.0) / 6.0)
 						});
-						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						list_fall_rectangle.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p4.Y + (stickWidth - 1.0) / 6.0),
 							End = new System.Windows.Point(p4.X, point2.Y)
@@ -675,7 +675,7 @@ namespace Weldalio.Common
 					}
 					else
 					{
-						list_fall_rectangle.Add(new Weldalio.Interface.LinePoint
+						list_fall_rectangle.Add(new LinePoint
 						{
 							Start = new System.Windows.Point(point.X + (stickWidth - 1.0) / 6.0, p4.Y - (stickWidth - 1.0) / 6.0),
 							End = new System.Windows.Point(p4.X, p4.Y + (stickWidth - 1.0) / 6.0)
@@ -684,12 +684,12 @@ namespace Weldalio.Common
 				}
 				else
 				{
-					list_fall_line.Add(new Weldalio.Interface.LinePoint
+					list_fall_line.Add(new LinePoint
 					{
 						Start = p3,
 						End = new System.Windows.Point(point.X, p3.Y)
 					});
-					list_fall_line.Add(new Weldalio.Interface.LinePoint
+					list_fall_line.Add(new LinePoint
 					{
 						Start = p4,
 						End = new System.Windows.Point(point.X, p4.Y)

@@ -69,7 +69,7 @@ namespace Weldalio.Common
             {
                 using (StreamGeometryContext sgc = streamGeoRedLine.Open())
                 {
-                    foreach (Weldalio.Interface.LinePoint item in this.list_rise_line)
+                    foreach (LinePoint item in this.list_rise_line)
                     {
                         // Each wick is its own unfilled, unstroked figure, so wicks stay separate
                         // segments.
@@ -83,7 +83,7 @@ namespace Weldalio.Common
 
                 using (StreamGeometryContext sgc = streamGeoGreenLine.Open())
                 {
-                    foreach (Weldalio.Interface.LinePoint item in this.list_fall_line)
+                    foreach (LinePoint item in this.list_fall_line)
                     {
                         sgc.BeginFigure(item.Start, false, false);
                         sgc.LineTo(item.End, true, false);
@@ -172,7 +172,7 @@ namespace Weldalio.Common
 
             if (is_rise)
             {
-                this.list_rise_line.Add(new Weldalio.Interface.LinePoint() { Start = pp1, End = pp2 });
+                this.list_rise_line.Add(new LinePoint() { Start = pp1, End = pp2 });
             }
             else
             {

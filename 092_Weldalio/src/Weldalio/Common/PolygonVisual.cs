@@ -13,7 +13,7 @@ namespace Weldalio.Common
     /// <summary>
     /// Draws free-form polygons from DataParameter, each as a filled path.
     /// </summary>
-    public class PolygonVisual : DrawingVisual, Weldalio.Interface.IPolygonVisual, Weldalio.DataVisualization.Interface.IPaintDrawingVisual
+    public class PolygonVisual : DrawingVisual, IPolygonVisual, IPaintDrawingVisual
     {
 
         public DrawingVisual AsDrawingVisual()
