@@ -45,8 +45,7 @@ namespace Weldalio.Sdk.ModuleModel
                 return true;
             if (related_obj != null || other.related_obj != null)
                 return related_obj != null && related_obj.Equals(other.related_obj);
-            return id == other.id && string.IsNullOrEmpty(itext) == string.IsNullOrEmpty(other.itext)
-                && (string.IsNullOrEmpty(itext) || itext == other.itext);
+            return id == other.id && (itext ?? string.Empty) == (other.itext ?? string.Empty);
         }
 
         public override int GetHashCode()
