@@ -16,21 +16,9 @@ namespace Weldalio.Tests.Controls
     /// The recent-securities table: the serial-number column keeps the recent list's order, any other
     /// column is sorted by the server and what the server leaves out follows.
     /// </summary>
+    [Collection("TableServiceProvider")]
     public class SortStrategyTests
     {
-        /// <summary>Answers the named interface methods; the strategies call no others.</summary>
-        private class Answering<T> : RealProxy
-        {
-            private readonly Dictionary<string, Func<object[], object>> _answers;
-            public Answering(Dictionary<string, Func<object[], object>> answers) : base(typeof(T)) => _answers = answers;
-            public T Object => (T)GetTransparentProxy();
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                return new ReturnMessage(_answers[call.MethodName](call.Args), null, 0, call.LogicalCallContext, call);
-            }
-        }
-
         private class Requests : IRequestService
         {
             public IRequestInterface RequestInterface { get; set; }
