@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Windows.Media.Animation;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;
+using Brushes = System.Windows.Media.Brushes;
 
 namespace Weldalio.CompositeControl
 {

@@ -13,6 +13,7 @@ using Weldalio.Interface;
 using Weldalio.Interface.Rpc;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Warn;
+using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
