@@ -8,8 +8,8 @@ using Xunit;
 namespace Weldalio.Tests.Controls
 {
     /// <summary>
-    /// The latest-price cell of the quotation table: it flashes a rise or fall background when the
-    /// price moves and stops when it holds.
+    /// Cells of the quotation table: the latest price flashes a rise or fall background when it
+    /// moves and stops when it holds; a two-field cell shows its linked field's value in brackets.
     /// </summary>
     [Collection("TableServiceProvider")]
     public class CellDataTests
@@ -63,6 +63,27 @@ namespace Weldalio.Tests.Controls
             cell.ResetCellData(QuoteFields.latest, Latest("--"), new IDDtos());
 
             Assert.Equal(("--", "fall_Brush"), (cell.ShowText, cell.Extra.ForegroundKey));
+        }
+
+        [Fact]
+        public void ATwoFieldCellShowsItsLinkedFieldAndNaNAsZero()
+        {
+            var server = new Answering<IRequestInterface>(new Dictionary<string, Func<object[], object>>
+            {
+                ["FindFieldByPrimaryKey"] = _ => new List<QuoteField> { QuoteFields.upperlim, QuoteFields.lowerlim },
+            });
+            var data = new Dictionary<Field, object> { [QuoteFields.latest] = "10.00", [QuoteFields.upperlim] = 11.5 };
+            var cell = new DoubleFieldCellData(Security, QuoteFields.latest, data, new IDDtos(), server.Object, new CellDataStyle { FontSize = 12 }, null);
+            Assert.Equal(("10.00", "11.5", QuoteFields.upperlim), (cell.ShowText, cell.Extra.ShowText, (QuoteField)cell.Extra.Field));
+
+            data[QuoteFields.upperlim] = double.NaN;
+            cell.ResetCellData(QuoteFields.latest, data, new IDDtos());
+            Assert.Equal("0", cell.Extra.ShowText);
+
+            // a value that is no number leaves the last one shown
+            data[QuoteFields.upperlim] = "--";
+            cell.ResetCellData(QuoteFields.latest, data, new IDDtos());
+            Assert.Equal("0", cell.Extra.ShowText);
         }
     }
 }
