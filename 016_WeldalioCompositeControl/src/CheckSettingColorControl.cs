@@ -8,6 +8,7 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
+using Weldalio.Sdk.Controls;
 
 namespace Weldalio.CompositeControl
 {

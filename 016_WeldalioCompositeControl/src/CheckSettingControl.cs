@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Weldalio.Interface;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Sdk.Controls;
 
 namespace Weldalio.CompositeControl
 {

@@ -10,6 +10,7 @@ using Weldalio.Interface;
 using Weldalio.Core;
 using Weldalio.UI.StandardWindows;
 using Weldalio.Sdk;
+using Weldalio.Sdk.Controls;
 
 namespace Weldalio.CompositeControl
 {

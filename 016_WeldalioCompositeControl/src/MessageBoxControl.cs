@@ -4,6 +4,7 @@ using System.Windows.Media;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
 using Weldalio.Sdk;
+using Weldalio.Sdk.Controls;
 
 
 namespace Weldalio.CompositeControl

@@ -8,7 +8,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Interface;
 using System.Windows.Markup;
 
-namespace Weldalio.CompositeControl
+namespace Weldalio.Sdk.Controls
 {
     public class controls_helper
     {
@@ -66,7 +66,10 @@ namespace Weldalio.CompositeControl
             }
         }
     }
+}
 
+namespace Weldalio.CompositeControl
+{
     /// <summary>
     /// Grid cell that hosts a futures mini trend widget and points it at the security carried in
     /// bound CellData.

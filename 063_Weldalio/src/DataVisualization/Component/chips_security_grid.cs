@@ -12,6 +12,7 @@ using Weldalio.Core;
 using Jalsavan.Sdk;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
+using Weldalio.Sdk.Controls;
 namespace Weldalio.DataVisualization.Component 
 {
     class chips_security_grid : UserControl 

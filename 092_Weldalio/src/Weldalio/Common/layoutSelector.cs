@@ -8,6 +8,7 @@ using Weldalio.UI.Controls;
 using Weldalio.CompositeControl;
 using Weldalio.Sdk;
 using Weldalio.Interface;
+using Weldalio.Sdk.Controls;
 
 namespace Weldalio.Common
 {
