@@ -1,4 +1,5 @@
 using System.Windows.Automation;
+using Weldalio.Sdk.Warn;
 
 namespace Weldalio.CompositeControl
 {

@@ -10,6 +10,10 @@ namespace Weldalio.CompositeControl
         None,
         Minimize,//最小化
         Maximize,
-        Close
+        Close,
+        /// <summary>
+        /// Not set yet: a FlightSystemButton starts so and takes its type once.
+        /// </summary>
+        Unknown
     }
 }

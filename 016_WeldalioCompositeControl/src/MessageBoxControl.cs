@@ -52,9 +52,9 @@ namespace Weldalio.CompositeControl
             DockPanel main = new DockPanel();
             this.Content = main;
             DockPanel message = new DockPanel();
-            Helpers.AddToDockPanel(main, message, Dock.Top);
+            main.AddChild(message, Dock.Top);
             Grid button = new Grid();
-            Helpers.AddToDockPanel(main, button, Dock.Bottom);
+            main.AddChild(button, Dock.Bottom);
             // One column and four rows: row 0 holds the message, rows 1 and 3 are 14-pixel
             // spacers, row 2 is the 30-pixel button strip.
             controls_helper.set_grid_column_row(button, 1, 4);
@@ -110,9 +110,9 @@ namespace Weldalio.CompositeControl
             DockPanel main = new DockPanel();
             this.Content = main;
             DockPanel message = new DockPanel();
-            Helpers.AddToDockPanel(main, message, Dock.Top);
+            main.AddChild(message, Dock.Top);
             Grid button = new Grid();
-            Helpers.AddToDockPanel(main, button, Dock.Bottom);
+            main.AddChild(button, Dock.Bottom);
             controls_helper.set_grid_column_row(button, 1, 4);
             button.RowDefinitions[1].Height = new GridLength(14);
             button.RowDefinitions[2].Height = new GridLength(30);
@@ -154,9 +154,9 @@ namespace Weldalio.CompositeControl
             DockPanel main = new DockPanel();
             this.Content = main;
             DockPanel message = new DockPanel();
-            Helpers.AddToDockPanel(main, message, Dock.Top);
+            main.AddChild(message, Dock.Top);
             Grid button = new Grid();
-            Helpers.AddToDockPanel(main, button, Dock.Bottom);
+            main.AddChild(button, Dock.Bottom);
             controls_helper.set_grid_column_row(button, 1, 4);
             button.RowDefinitions[1].Height = new GridLength(14);
             button.RowDefinitions[2].Height = new GridLength(30);
@@ -226,10 +226,10 @@ namespace Weldalio.CompositeControl
             DockPanel main = new DockPanel();
             this.Content = main;
             DockPanel message = new DockPanel();
-            Helpers.AddToDockPanel(main, message, Dock.Top);
+            main.AddChild(message, Dock.Top);
 
             Grid bodyGrid = new Grid();
-            Helpers.AddToDockPanel(main, bodyGrid, Dock.Bottom);
+            main.AddChild(bodyGrid, Dock.Bottom);
             // Same four-row frame as the other layouts, but the button row is 28 pixels instead of
             // 30.
             controls_helper.set_grid_column_row(bodyGrid, 1, 4);
