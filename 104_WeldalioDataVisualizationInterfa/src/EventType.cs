@@ -452,5 +452,9 @@ namespace Weldalio.DataVisualization.Interface
         TestMouseHotArea,
         ChartGrid,
         DateLink,
+        /// <summary>
+        /// An indicator title asks its host to delete its pack (IndicatorInfo.PackKey names it).
+        /// </summary>
+        PackDeleteRequest,
     }
 }

@@ -45,7 +45,17 @@ namespace Weldalio.Sdk
         /// 双
         /// </summary>
         [System.ComponentModel.Description("T")]
-        OpenClose
+        OpenClose,
+
+        // The stock marks that BuySellMark colours: buy and sell (also at the auction), their
+        // trial kinds, and day trade.
+        BuyIn,
+        SellOut,
+        BuyTrial,
+        SellTrial,
+        AuctionBuyIn,
+        AuctionSellOut,
+        DayTrade
     }
 
 }

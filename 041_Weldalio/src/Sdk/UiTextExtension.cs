@@ -30,6 +30,12 @@ namespace Weldalio.Sdk
             return set_key(control, HeaderedItemsControl.HeaderProperty, key);
         }
 
+        /// <summary>The same as set_header_text, under the name the menu items call.</summary>
+        public static bool SetHeaderText(this HeaderedItemsControl control, string key)
+        {
+            return set_header_text(control, key);
+        }
+
         public static bool set_text_tooltip(this FrameworkElement element, string key)
         {
             return set_key(element, FrameworkElement.ToolTipProperty, key);

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using Weldalio.Context;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Core;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.DataVisualization.Component
 {

@@ -10,6 +10,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Sdk.Controls;
 using Weldalio.Core;
+using Brushes = System.Windows.Media.Brushes;
 
 namespace Weldalio.DataVisualization.Component
 {

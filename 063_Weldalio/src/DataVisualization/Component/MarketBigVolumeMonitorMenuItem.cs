@@ -5,6 +5,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
 using System.Windows.Controls;
+using Weldalio.Sdk;
 
 namespace Weldalio.DataVisualization.Component
 {

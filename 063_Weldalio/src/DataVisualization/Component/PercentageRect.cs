@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using Weldalio.UI.Controls;
+using Weldalio.Sdk;
 
 namespace Weldalio.DataVisualization.Component
 {

@@ -79,6 +79,11 @@ namespace Weldalio.Sdk
     {
         public Double LineWidth { get; set; } = 1;
         public String ColorIndex { get; set; } = "0";
+        /// <summary>
+        /// The line colour's opacity, which the delegate settings edit with the colour (their lines
+        /// start at 1.0, fully opaque).
+        /// </summary>
+        public double Opacity { get; set; } = 1.0;
         public bool IsShow { get; set; } = true; 
         public String name { get; set; } 
         /// <summary>
