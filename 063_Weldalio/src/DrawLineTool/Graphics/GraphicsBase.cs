@@ -10,6 +10,7 @@ using Weldalio.DrawLineTool.Util;
 using Weldalio.Interface;
 using Weldalio.UI;
 using Weldalio.DrawLineTool.Model;
+using AnchorPointModel = Weldalio.DrawLineTool.Model.AnchorPointModel;
 using System.Windows.Input;
 using Weldalio.Util;
 using static Weldalio.UI.Theme;
