@@ -207,14 +207,4 @@ namespace Weldalio.Core {
             native_selfstock_service.op_MemberSelection()->sync_now();
         }
     }
-
-    /// <summary>
-    /// Both lists are created empty at construction, so consumers can iterate them without null
-    /// checks.
-    /// </summary>
-    public class SelfStockSecuritiesDataPack {
-        public System.Collections.Generic.List<string> AddSecurities = new System.Collections.Generic.List<string>();
-
-        public System.Collections.Generic.List<string> DelSecurities = new System.Collections.Generic.List<string>();
-    }
 }
