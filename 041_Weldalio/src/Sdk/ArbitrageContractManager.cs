@@ -8,7 +8,6 @@ using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
-using Weldalio.Language;
 using WelmeVan;
 using Weldalio.Sdk.FuturePro;
 using Weldalio.UI;

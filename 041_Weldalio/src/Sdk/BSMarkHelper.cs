@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Flight.Base;
-using Flight.Base.CounterHelper;
 using Weldalio.UI;
 using Weldalio.Core;
 using Weldalio.Util;

@@ -2,7 +2,6 @@ using System;
 using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Weldalio.Util;
-using Weldalio.Util.RX;
 
 namespace Weldalio.Sdk
 {

@@ -2,7 +2,6 @@ using System;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
-using Weldalio.Sdk.StockNameQuery;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;

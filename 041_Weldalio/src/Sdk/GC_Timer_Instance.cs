@@ -1,4 +1,3 @@
-using Weldalio.Net;
 using System;
 using System.Collections.Generic;
 using System.Linq;

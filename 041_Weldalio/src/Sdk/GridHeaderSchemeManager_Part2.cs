@@ -14,7 +14,6 @@ using System.Text.Json.Nodes;
 using System.IO;
 using Weldalio.Api.Quotes;
 using Weldalio.Sdk.ModuleModel;
-using Jalsavan.Sdk.Ugc;
 using Flight.Base;
 using System.Threading;
 

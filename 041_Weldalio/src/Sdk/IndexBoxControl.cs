@@ -1,8 +1,6 @@
 using Weldalio.Context;
 using Weldalio.ContextImpl;
 using Weldalio.Sdk.Common;
-using Weldalio.Sdk.License;
-using Weldalio.Sdk.Subscribe;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;
@@ -10,15 +8,9 @@ using System.Linq;
 
 using System.Windows;
 using System.Windows.Controls;
-using Weldalio.Client.Operation.MainBoard.AIPredict;
-using Weldalio.Client.MainBoard.StockPage.StockPool;
 using Weldalio.Core.DataModel.Enums;
-using Weldalio.Core.Enums.COMMON;
 using IronPython.Compiler.Ast;
-using Weldalio.SimpleCharting.HeatMap;
-using Weldalio.SimpleCharting.MouseEvent;
 using Weldalio.Indicator;
-using Weldalio.Sdk.Security;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 

@@ -4,10 +4,8 @@ using System.IO;
 using System.Linq;
 using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
-using Weldalio.Core.Extensions.DotNetCoreExtensions;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Apm;
-using Weldalio.Sdk.IndicatorUI;
 
 namespace Weldalio.Sdk
 {

@@ -1,7 +1,5 @@
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Util;
-using Weldalio.Util.Logs;
-using Weldalio.MqApi;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -8,14 +8,11 @@ using Weldalio.Context.Misc;
 using Weldalio.Core;
 using Weldalio.DataModel;
 using Weldalio.DataModel.Business;
-using TelnoRex;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Publish;
-using publishMem.Dal;
 using Weldalio.Tool;
 
 namespace Weldalio.Sdk

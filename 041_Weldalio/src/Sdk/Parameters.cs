@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 
-using Weldalio.Core.DataMangement;
 using Weldalio.Util;
-using Weldalio.Extension;
 
 namespace Weldalio.Sdk
 {

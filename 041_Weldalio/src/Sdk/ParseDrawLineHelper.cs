@@ -2,16 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Threading.Tasks;
-using Weldalio.Charting.Calbezo.Common;
-using Weldalio.Charting.Calbezo.Domains;
-using Weldalio.Client;
-using Weldalio.Client.Services;
-using Weldalio.Client.Services.Client;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces;
 using Weldalio.Indicator;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.Misc.Utils;
 using Newtonsoft.Json;
 
 namespace Weldalio.Sdk

@@ -3,7 +3,6 @@ using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using System;
 using System.Xml;
-using Weldalio.Sdk.Helpers;
 using System.Collections.Generic;
 using System.IO;
 using Weldalio.Sdk.Apm;

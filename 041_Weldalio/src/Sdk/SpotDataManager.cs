@@ -1,6 +1,5 @@
 using Flight.Base;
 using Weldalio.Core.Extension;
-using Weldalio.Core.Model;
 using Weldalio.Util;
 using System;
 using System.Collections.Concurrent;

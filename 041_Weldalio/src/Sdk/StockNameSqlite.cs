@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Units;
 using Weldalio.DataModel.Business;
 using Weldalio.MarketData.Models;
 using Weldalio.MarketData.Registry;

@@ -1,5 +1,3 @@
-using Weldalio.Core.DataMangement;
-using Weldalio.Extension;
 using Weldalio.Util;
 using Newtonsoft.Json;
 using System;

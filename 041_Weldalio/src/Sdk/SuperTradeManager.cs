@@ -12,9 +12,7 @@ using Weldalio.UI;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Context;
-using Weldalio.Data;
 using Weldalio.DataModel.Business;
-using Weldalio.Controls;
 
 namespace Weldalio.Sdk
 {

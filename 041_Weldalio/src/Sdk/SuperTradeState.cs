@@ -5,8 +5,6 @@ using System.Xml.Serialization;
 using Weldalio.Context.Misc;
 using Weldalio.Core;
 using Weldalio.UI;
-using Publish;
-using Publish.Dal;
 
 namespace Weldalio.Sdk
 {

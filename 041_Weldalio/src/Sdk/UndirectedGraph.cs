@@ -7,7 +7,6 @@ using Weldalio.Core;
 using Weldalio.Core.Data;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
-using Weldalio.LocalRepository;
 
 namespace Weldalio.Sdk
 {

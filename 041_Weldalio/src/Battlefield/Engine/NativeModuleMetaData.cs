@@ -4,16 +4,12 @@ using System.Linq;
 using System.Windows.Shapes;
 using System.Windows;
 using System.Windows.Controls;
-using Battlefield.Native;
 using System.Xml.Linq;
 using System.Runtime.InteropServices;
-using Battlefield.Native.Scheme;
 using System.Windows.Threading;
 using System.Windows.Interop;
 using System.Windows.Forms.Integration;
-using System.Windows.Forms.DataVisualization.Charting;
 using System.Windows.Forms;
-using Weldalio.Core.Math;
 using Weldalio.Core.Data;
 using System.Collections;
 

@@ -13,7 +13,6 @@ using Weldalio.Core.Helpers;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk.Util;
-using Weldalio.Sdk.WebIntegration.CefBrowser;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Newtonsoft.Json;

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.FuturePro;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Controls;
 using Jalsavan.Sdk;

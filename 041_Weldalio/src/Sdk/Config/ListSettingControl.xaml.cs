@@ -1,8 +1,6 @@
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.EventAggragetor;
-using Weldalio.Kernel;
-using Weldalio.Sdk.ChartControl;
 using Weldalio.Sdk.Config;
 using Weldalio.Sdk.Util;
 using Weldalio.UI.Controls;

@@ -1,13 +1,8 @@
 using Weldalio.Context;
-using Weldalio.EventAggregator;
-using Weldalio.MarketData.Command;
-using Weldalio.Sdk.DataServices;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.ModuleModel.LumiPrimary;
-using Weldalio.SimpleCharting;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using WeldalioContextHelper;
 using Microsoft.Scripting.Utils;
 using System.Windows;
 using System.Windows.Controls;

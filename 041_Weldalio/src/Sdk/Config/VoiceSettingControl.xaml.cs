@@ -1,6 +1,5 @@
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Speech;
 using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Helpers;
 using Weldalio.Sdk.Util;
-using Weldalio.UGC.Security.Interfaces;
 using System;
 using System.Net.Http;
 using System.Text;

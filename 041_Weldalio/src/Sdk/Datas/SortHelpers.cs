@@ -1,5 +1,4 @@
 using Weldalio.Api.Quotes.Protocols.DataModel.Telsatix;
-using Weldalio.Api.Quotes.Protocols.Telsatix;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
@@ -8,11 +7,8 @@ using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.DataAccess.Business;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.Core.Interfaces.Interface.Reponse;
-using Weldalio.Core.Interfaces.Interface.UGC;
 using Weldalio.Core.Interfaces.Model;
-using Weldalio.Core.Interfaces.Service;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Utils;
 using Weldalio.Table.BaseModel;
 using Weldalio.UGC.Service;
 using System;

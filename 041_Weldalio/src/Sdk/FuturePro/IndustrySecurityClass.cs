@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Entities;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Util;

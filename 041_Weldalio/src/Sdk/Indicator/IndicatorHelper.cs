@@ -1,7 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.ScriptFormula;
-using Weldalio.Quote.Extension;
-using Weldalio.Quote.ScriptFormula.Indicator;
 using System;
 using System.Collections.Generic;
 using System.Text.Json;

@@ -1,16 +1,11 @@
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.DataModelEnum;
-using Weldalio.Core.ScriptFormula;
-using Weldalio.Quote.ScriptFormula.Indicator;
 using System;
 using System.Collections.Concurrent;
 using System.Runtime.InteropServices;
 using System.Text;
 using Weldalio.Interface;
-using Weldalio.Core.DataModelEnum.Kline;
 using System.Text.Json.Nodes;
-using Weldalio.Quote.Indicator;
 using Weldalio.Util;
 
 namespace Weldalio.Sdk.Indicator

@@ -19,7 +19,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Net.Http;
 
-using Weldalio.Core.UserApp;
 using Weldalio.Core;
 using Weldalio.Util;
 using ZipFile = Ionic.Zip.ZipFile;

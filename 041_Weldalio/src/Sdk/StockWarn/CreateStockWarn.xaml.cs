@@ -10,8 +10,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Weldalio.Core;
-using Weldalio.Core.CodeList;
-using Weldalio.Core.Cookies;
 using Weldalio.Core.Extension;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk.Config;

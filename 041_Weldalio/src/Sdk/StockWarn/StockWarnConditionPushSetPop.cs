@@ -1,7 +1,5 @@
 using Domain.Shared.Enum;
-using Domain.Shared.ValueObject;
 using Weldalio.UGD.Application.Contracts.Dto.WarnPush;
-using Weldalio.UGD.Config;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;
@@ -11,9 +9,6 @@ using System.Windows.Automation;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Threading.Tasks;
-using Weldalio.UDC.API;
-using Weldalio.Api.Web;
-using Weldalio.UDC.Services.Cc;
 using System.Text.Json;
 
 namespace Weldalio.Sdk.StockWarn

@@ -1,4 +1,3 @@
-using Weldalio.Api.Quotes.Data;
 using Weldalio.Context.Misc;
 using Weldalio.DataModel.Business;
 using Weldalio.Core;

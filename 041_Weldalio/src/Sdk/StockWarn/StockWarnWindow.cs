@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using Weldalio.WinUI;
 using Weldalio.Sdk.Config;
 
 namespace Weldalio.Sdk.StockWarn

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UGD.Application.Contracts.Dto.WarnType;
-using Weldalio.WinUI;
 
 namespace Weldalio.Sdk.StockWarn
 {

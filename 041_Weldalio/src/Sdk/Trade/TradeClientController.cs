@@ -8,12 +8,8 @@ using Weldalio.Context;
 using Weldalio.Context.Misc;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Util;
-using Weldalio.Sdk.Util.Native;
-using Weldalio.Table.Management;
 using Weldalio.UI.Theming;
 using Weldalio.Util;
-using Weldalio.Util.Logging;
-using LMWindowManager;
 using Microsoft.Win32;
 
 namespace Weldalio.Sdk.Trade

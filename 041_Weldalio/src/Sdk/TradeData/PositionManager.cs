@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
-using Weldalio.LayoutManager.Models;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Collections;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.ModuleModel.LumiPrimary;

@@ -1,8 +1,6 @@
 using System;
 using Weldalio;
 using Weldalio.Core;
-using Weldalio.Sdk.Proto;
-using Weldalio.Sdk.Store;
 using Weldalio.Util;
 using Jalsavan;
 using Jalsavan.Sdk;

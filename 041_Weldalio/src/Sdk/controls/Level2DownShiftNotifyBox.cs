@@ -6,18 +6,11 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
-using Weldalio.Core.MarketProtocols;
-using Weldalio.Core.OM2.Protocols;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Operations.Defines;
-using Weldalio.Sdk.Operations.Interfaces;
-using Weldalio.Sdk.Operations.Manager;
-using Weldalio.Sdk.Overrides;
-using Weldalio.Sdk.Protocols.GatewayInterface.Message.Request;
-using Weldalio.Sdk.Protocols.GatewayInterface.Message.Response;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 

@@ -13,7 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Jalsavan.Sdk;
-using Jalsavan.Sdk.RequestProtocol.LayoutAndPlugin;
 
 namespace Weldalio.Common
 {

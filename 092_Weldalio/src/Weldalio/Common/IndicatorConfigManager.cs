@@ -9,18 +9,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using Weldalio.Async;
 using System.Windows.Threading;
 using Weldalio.Api.Quotes;
-using Weldalio.Layout.Quotations.Trade;
 using System.IO;
-using Weldalio.Restore;
-using Jalsavan.Api.Quote;
 using Weldalio.UI;
 using Serilog.Core;
 using Weldalio.Util;
-using Weldalio.Api.Bratenor;
-using Weldalio.Sdk.Api.Bratenor;
 using System.Security.Policy;
 using Newtonsoft.Json;
 

@@ -1,10 +1,8 @@
 #region
 
 using Weldalio.Api.Quotes;
-using Weldalio.Bratenor.UserInfo;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Config;
-using Weldalio.Sdk.ConformingAdaptions;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

@@ -14,18 +14,9 @@ using Weldalio.CompositeControl;
 using System.Windows.Input;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Bratenor;
-using Weldalio.Sdk.trade_datamodel;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Position;
-using Weldalio.Sdk.Menu;
-using Weldalio.Api.Quotes.Model;
-using Weldalio.CompositeControl.Position;
-using Weldalio.CompositeControl.Order;
 using System.Windows.Documents;
-using Weldalio.CompositeControl.trading;
 using Weldalio.Api.Quotes;
-using Weldalio.Sdk.Events;
-using SMessageModel;
 
 namespace Weldalio.Common
 {

@@ -11,24 +11,17 @@ using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.Api.Request;
 
 using Weldalio.DataModel.Business;
-using Weldalio.Indicator.AutoManagement;
 
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 
 using Weldalio.Table.BaseModel;
-using Weldalio.Table.Business.QuoteFieldRequest;
-using Weldalio.IwencaiTable.Model;
 
-using static Weldalio.Sdk.SchedulerTask;
 using static Weldalio.Core.Data.DataModelConstants;
-using static Weldalio.Api.Quotes.UGC.UGCHelpers;
 
 using Weldalio.Api.Quotes.Protocols.DataModel.Telsatix;
-using Weldalio.Api.Quotes.Protocols.Telsatix;
 using Weldalio.Api.Quotes.Cache;
-using Weldalio.Api.Web.WebRoot;
 using System.Net;
 
 namespace Weldalio.Sdk.Biz.Request

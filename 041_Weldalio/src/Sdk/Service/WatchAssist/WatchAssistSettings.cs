@@ -7,7 +7,6 @@ using System.Text;
 using System.Xml.Linq;
 using System.Xml.Serialization;
 using System.Threading.Tasks;
-using Weldalio.Control;
 using Weldalio.Core.Auth.V1;
 using Weldalio.Sdk.Config;
 using Weldalio.Core.Protocols;

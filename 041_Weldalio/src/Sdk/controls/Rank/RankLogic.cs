@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Core.Extension;
-using Weldalio.MarketValueDataService;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using System;

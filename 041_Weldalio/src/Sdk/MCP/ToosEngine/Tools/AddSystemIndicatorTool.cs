@@ -2,7 +2,6 @@ using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.ContextImpl;
 using Weldalio.Indicator;
-using Weldalio.Sdk.HttpSocketService;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Util;
 using Newtonsoft.Json.Linq;

@@ -10,7 +10,6 @@ using Weldalio.Table;
 using Weldalio.Context;
 using Weldalio.Util;
 using Weldalio.Sdk.Util;
-using Weldalio.Sdk.StockNameQuery;
 
 namespace Weldalio.Sdk.MCP.ToosEngine.Tools
 {

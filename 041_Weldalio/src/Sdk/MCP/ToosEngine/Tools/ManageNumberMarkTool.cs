@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Weldalio.Core;
-using Weldalio.Sdk.StockNameQuery;
 using Weldalio.Sdk.Util;
 using Weldalio.Util;
 using Newtonsoft.Json;

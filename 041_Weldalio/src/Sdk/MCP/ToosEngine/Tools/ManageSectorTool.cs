@@ -2,7 +2,6 @@ using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
-using Weldalio.Sdk.StockNameQuery;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;

@@ -1,8 +1,6 @@
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.EventAggragetor.Abstraction;
-using Weldalio.Sdk.Ai.Context;
-using Weldalio.EventAggragetor.Base.Implementations;
 using Weldalio.Sdk.Util;
 using Newtonsoft.Json.Linq;
 using System;

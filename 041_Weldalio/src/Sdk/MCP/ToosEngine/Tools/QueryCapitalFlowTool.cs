@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.DataModel.Business;
-using Weldalio.Sdk.US;
 using Weldalio.Sdk.Util;
 using Weldalio.Util;
 using Newtonsoft.Json.Linq;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.DataModel.Business;
-using Weldalio.DataModel.Databus.DataService.Business.PlateSector.Sector.ConceptDetail;
 using Weldalio.Sdk.Util;
 using Weldalio.Util;
 using Newtonsoft.Json.Linq;

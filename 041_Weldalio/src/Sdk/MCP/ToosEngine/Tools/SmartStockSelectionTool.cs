@@ -7,7 +7,6 @@ using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.ContextImpl;
 using Weldalio.Sdk;
-using Weldalio.Sdk.StockNameQuery;
 using Weldalio.Util;
 using Newtonsoft.Json.Linq;
 

@@ -7,7 +7,6 @@ using Weldalio.ContextImpl;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Util;
-using Weldalio.Sdk.StockNameQuery;
 using Weldalio.Sdk.Util;
 using Newtonsoft.Json.Linq;
 

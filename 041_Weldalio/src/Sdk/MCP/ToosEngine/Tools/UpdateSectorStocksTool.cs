@@ -1,6 +1,5 @@
 using Weldalio.Context;
 using Weldalio.Core;
-using Weldalio.Sdk.MCP.Tool;
 using Weldalio.Sdk.Util;
 using Weldalio.Util;
 using Newtonsoft.Json.Linq;

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Manager;
 using Weldalio.Sdk.StockWarn.Core.Model;
 using Weldalio.Sdk.StockWarn.UI.Views;
 using Weldalio.UI.Controls;

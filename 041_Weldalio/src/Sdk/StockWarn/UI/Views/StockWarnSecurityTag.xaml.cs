@@ -1,12 +1,9 @@
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
-using Weldalio.Core.DataOriginal;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Config;
-using Weldalio.Sdk.Helpers.Resources;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.ProtocolImpl;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;

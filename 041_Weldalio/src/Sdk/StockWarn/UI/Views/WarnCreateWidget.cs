@@ -11,7 +11,6 @@ using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.StockWarn.Core.Api;
 using Weldalio.Sdk.StockWarn.Core.Model;
 using Weldalio.Sdk.StockWarn.UI.Presentation;
 using Weldalio.Sdk.StockWarn.UI.Views;
