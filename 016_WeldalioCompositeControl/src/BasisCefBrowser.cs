@@ -5,6 +5,7 @@ using Weldalio.Core;
 using Weldalio.CompositeControl.WebIntegration;
 using Weldalio.Util;
 using Weldalio.UI;
+using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
 
 namespace Weldalio.CompositeControl;
 

@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Threading;
+using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
 
 
 namespace Weldalio.CompositeControl;

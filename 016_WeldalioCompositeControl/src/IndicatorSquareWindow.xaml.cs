@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
 
 namespace Weldalio.CompositeControl
 {

@@ -7,6 +7,7 @@ using Weldalio.UI.Controls;
 using Weldalio.Sdk;
 using Weldalio.Core;
 using Jalsavan.Sdk;
+using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
 
 namespace Weldalio.CompositeControl;
 /// <summary>

@@ -35,6 +35,7 @@ using Window = System.Windows.Window;
 using Weldalio.Sdk.IndicatorCloudModel;
 using IndicatorTypeEnum = Weldalio.Sdk.IndicatorCloudEnum.IndicatorTypeEnum;
 using ClassTypeEnum = Weldalio.Sdk.IndicatorCloudEnum.ClassTypeEnum;
+using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
 namespace Weldalio.CompositeControl
 {
     public partial class MyLanguageEditor : Border, IFuncEditor

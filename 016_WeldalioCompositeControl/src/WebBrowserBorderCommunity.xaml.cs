@@ -16,6 +16,7 @@ using Weldalio.Bratenor;
 
 using WeldalioIcon = Weldalio.UI.Controls.WeldalioIcon;
 using Weldalio.UI.Controls;
+using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
 
 
 namespace Weldalio.CompositeControl;

@@ -6,6 +6,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
 
 namespace Weldalio.CompositeControl.NewsWindow
 {

@@ -26,6 +26,7 @@ using Jalsavan.Sdk;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
 
 namespace Weldalio.CompositeControl.OptionControl
 {

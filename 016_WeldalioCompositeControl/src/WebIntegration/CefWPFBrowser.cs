@@ -25,6 +25,7 @@ using Weldalio.UI;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Weldalio.Core;
+using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
 
 namespace Weldalio.CompositeControl.WebIntegration
 {

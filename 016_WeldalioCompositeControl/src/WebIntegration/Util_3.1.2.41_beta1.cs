@@ -15,6 +15,7 @@ using System.Windows.Interop;
 using ICSharpCode.AvalonEdit;
 using Weldalio.Interface;
 using System.Threading.Tasks;
+using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
 namespace Weldalio.CompositeControl.WebIntegration
 {
     public partial class Util_cef_dispatch : base_cef_dispatch

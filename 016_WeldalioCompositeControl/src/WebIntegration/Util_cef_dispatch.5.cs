@@ -18,6 +18,7 @@ using Weldalio.Api.Quotes;
 
 namespace Weldalio.CompositeControl.WebIntegration;
 using Block = Weldalio.Core.Block;
+using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
 
 public partial class Util_cef_dispatch : base_cef_dispatch
 {

@@ -7,6 +7,7 @@ using Weldalio.UI.Theming;
 using Weldalio.UI.Controls;
 using System.Windows.Threading;
 using System.Runtime.CompilerServices;
+using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
 
 namespace Weldalio.CompositeControl.WebIntegration
 {
