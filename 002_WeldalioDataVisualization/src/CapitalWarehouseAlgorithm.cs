@@ -1,4 +1,5 @@
 using Weldalio.Util;
+using Weldalio.Widgets;
 using System;
 using System.Collections.Generic;
 using System.Linq;
