@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.DataVisualization.DataHandler.Candle;
 using Weldalio.DataVisualization.Interface;
+using Weldalio.Sdk;
 
 namespace Weldalio.DataVisualization
 {
