@@ -11,7 +11,7 @@ namespace Weldalio.CompositeControl
     /// <summary>
     /// Wraps one module view so its render pass can be logged for load timing.
     /// </summary>
-    public class ModuleGroupContentControl : ContentControl, Weldalio.Interface.IModuleGroup
+    public class ModuleGroupContentControl : ContentControl, Weldalio.Sdk.ModuleModel.IModuleGroup
     {
 
         public ModuleGroupContentControl(FrameworkElement child)

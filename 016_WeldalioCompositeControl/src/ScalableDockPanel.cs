@@ -7,7 +7,6 @@ using System;
 using System.Windows.Media;
 using Weldalio.UI.Controls;
 using System.Windows.Media.Animation;
-using Quote = Weldalio.Sdk.Quote;
 using System.Windows.Interop;
 using static Weldalio.UI.Theme;
 using Weldalio.Bratenor;

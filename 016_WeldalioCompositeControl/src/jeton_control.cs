@@ -95,7 +95,7 @@ namespace Weldalio.CompositeControl
                 {
                     vect_ltg[i] = val;
                 }
-                else if (market == Core.Markets.ShanghaiIndex || market == Core.Markets.ShenzhenIndex || market == Core.Markets.UZZI)
+                else if (market == Weldalio.DataModel.Business.Markets.ShanghaiIndex || market == Weldalio.DataModel.Business.Markets.ShenzhenIndex || market == Weldalio.DataModel.Business.Markets.UZZI)
                 {
                     vect_ltg[i] = Double.NaN;
                 }

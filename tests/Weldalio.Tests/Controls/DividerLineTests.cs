@@ -12,6 +12,7 @@ namespace Weldalio.Tests.Controls
     /// <summary>
     /// The table's divider lines: one file per block in the user's folder, one line per security.
     /// </summary>
+    [Collection("TableServiceProvider")]
     public class DividerLineTests
     {
         /// <summary>The context hands out only the user's folder (no cloud storage, no logger).</summary>

@@ -16,6 +16,7 @@ namespace Weldalio.Tests.Controls
     /// The recent-securities table: the serial-number column keeps the recent list's order, any other
     /// column is sorted by the server and what the server leaves out follows.
     /// </summary>
+    [Collection("TableServiceProvider")]
     public class SortStrategyTests
     {
         /// <summary>Answers the named interface methods; the strategies call no others.</summary>
@@ -28,6 +29,20 @@ namespace Weldalio.Tests.Controls
             {
                 var call = (IMethodCallMessage)msg;
                 return new ReturnMessage(_answers[call.MethodName](call.Args), null, 0, call.LogicalCallContext, call);
+            }
+        }
+
+        /// <summary>A context that hands out the given services by type (null for the others).</summary>
+        private class Services : RealProxy
+        {
+            private readonly Dictionary<Type, object> _services;
+            public Services(Dictionary<Type, object> services) : base(typeof(IWeldalioContext)) => _services = services;
+            public IWeldalioContext Object => (IWeldalioContext)GetTransparentProxy();
+            public override IMessage Invoke(IMessage msg)
+            {
+                var call = (IMethodCallMessage)msg;
+                _services.TryGetValue(((System.Reflection.MethodInfo)call.MethodBase).ReturnType, out object service);
+                return new ReturnMessage(service, null, 0, call.LogicalCallContext, call);
             }
         }
 
@@ -81,6 +96,38 @@ namespace Weldalio.Tests.Controls
             Assert.Equal((0, 0, SortOrder.Descending), (asked.Begin, asked.Count, asked.Order));
             Assert.Equal(Securities("600003", "600001", "600000"), result.ListSecurities);
             Assert.Equal(4, result.TotalCount);
+        }
+
+        [Fact]
+        public async Task TheMarkSortPutsNumberMarkedSecuritiesFirstLowestNumberFirst()
+        {
+            var marks = new Dictionary<Security, NumberMark>
+            {
+                [Security.FromString("USHA600002")] = new NumberMark(1),
+                [Security.FromString("USHA600003")] = new NumberMark(0),
+            };
+            var markManager = new Answering<IMarkManager>(new Dictionary<string, Func<object[], object>>
+            {
+                ["GetNumberMarkInfo"] = args => marks.TryGetValue((Security)args[0], out var mark) ? mark : null,
+                ["GetColorMarkInfo"] = _ => null,
+                ["get_ValidateColorMarks"] = _ => null,
+            });
+            var before = TableServiceProvider.Instance.WeldalioContext;
+            TableServiceProvider.Instance.WeldalioContext =
+                new Services(new Dictionary<Type, object> { [typeof(IMarkManager)] = markManager.Object }).Object;
+            try
+            {
+                var result = await new RecentStockSortStrategy().GetSecuritiesAsync(null,
+                    new SortArgs(0, 3, SortOrder.Descending, QuoteFields.NumberMarkSort), null, null, null, null);
+
+                // no request: the marked ones lead, the others keep the recent list's order
+                Assert.Equal(Securities("600003", "600002", "600000"), result.ListSecurities);
+                Assert.Equal(4, result.TotalCount);
+            }
+            finally
+            {
+                TableServiceProvider.Instance.WeldalioContext = before;
+            }
         }
     }
 }
