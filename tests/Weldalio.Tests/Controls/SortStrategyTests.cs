@@ -19,19 +19,6 @@ namespace Weldalio.Tests.Controls
     [Collection("TableServiceProvider")]
     public class SortStrategyTests
     {
-        /// <summary>Answers the named interface methods; the strategies call no others.</summary>
-        private class Answering<T> : RealProxy
-        {
-            private readonly Dictionary<string, Func<object[], object>> _answers;
-            public Answering(Dictionary<string, Func<object[], object>> answers) : base(typeof(T)) => _answers = answers;
-            public T Object => (T)GetTransparentProxy();
-            public override IMessage Invoke(IMessage msg)
-            {
-                var call = (IMethodCallMessage)msg;
-                return new ReturnMessage(_answers[call.MethodName](call.Args), null, 0, call.LogicalCallContext, call);
-            }
-        }
-
         /// <summary>A context that hands out the given services by type (null for the others).</summary>
         private class Services : RealProxy
         {
