@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.Bratenor;
-using Jalsavan.Sdk;
 using static Jalsavan.Sdk.AppService;
 using Weldalio.Sdk;
 using Flight.Base;

@@ -158,23 +158,23 @@ namespace Weldalio.DataVisualization.Component
         /// Refuses to overwrite an existing target. After a successful move the origin no longer
         /// exists, so the following delete has nothing to remove.
         /// </summary>
-        public static FileErrorType ReanameFile(string OriginFile, string TargetFile)
+        public static Widgets.ErrorType ReanameFile(string OriginFile, string TargetFile)
         {
             if (File.Exists(TargetFile))
             {
-                return FileErrorType.FileExists;
+                return Widgets.ErrorType.FileExists;
             }
 
             try
             {
                 File.Move(OriginFile, TargetFile);
                 File.Delete(OriginFile);
-                return FileErrorType.Normal;
+                return Widgets.ErrorType.Normal;
 
             }
             catch
             {
-                return FileErrorType.UnKown;
+                return Widgets.ErrorType.UnKown;
             }
         }
 
