@@ -296,7 +296,7 @@ namespace Weldalio.DataVisualization.Interface
             return (int)native;
         }
 
-        public static double fix_delta_value(double native)
+        public static double fix_delta_value(this double native)
         {
             // For example, 10.9 gives 10.5, the center of pixel 10.
             return (int)native + corrector;
