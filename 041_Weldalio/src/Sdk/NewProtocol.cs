@@ -17,5 +17,8 @@ namespace Weldalio.Sdk
 
         /// <summary>The token of the signed-in user; null until a login succeeds.</summary>
         public static IAuthToken CurrentToken { get; set; }
+
+        /// <summary>When on, each widget APM record is also written to the client log (off unless set).</summary>
+        public static bool IsOpenApmLog { get; set; }
     }
 }

@@ -17,6 +17,8 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
+using Weldalio.Sdk.Warn;
+using WarnType = Weldalio.Sdk.Warn.WarnCondType;
 
 namespace Weldalio.Sdk
 {
@@ -234,7 +236,7 @@ namespace Weldalio.Sdk
             string ret = string.Empty;
             // Price alerts append the currency unit. For example, value "10.5" gives the type text
             // + "10.5" + StrYuan. ZXGG has no value, and all other types append a percent sign.
-            if (warnType == WarnType.ETGZDF || warnType == WarnType.GJXD)//价格
+            if (warnType == WarnType.GJSZ || warnType == WarnType.GJXD)//价格
             {
                 ret = Warn.GetWarnTypeText(warnType) + value.ToString() + Warn.StrYuan;
             }
@@ -362,7 +364,7 @@ namespace Weldalio.Sdk
             // below cannot throw.
             if (!double.TryParse(value, out tempValue)) return;
 
-            if (warnType == WarnType.ETGZDF)//最新价格>=上线
+            if (warnType == WarnType.GJSZ)//最新价格>=上线
             {
                 if (outValue.IsBad() || double.IsNaN(price))
                 {

@@ -35,7 +35,7 @@ namespace Weldalio.Sdk.Apm
                 var apm = WidgetApmProcess.CreateStatisticInfo(info, ex, extroInfo);
                 if (apm != null)
                 {
-                    if (Weldalio.Core.NewProtocol.IsOpenApmLog)
+                    if (NewProtocol.IsOpenApmLog)
                     {
                         // Messages longer than 51 characters are cut to their first 50; a message
                         // of exactly 51 characters is kept whole.

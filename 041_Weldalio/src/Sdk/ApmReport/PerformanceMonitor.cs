@@ -220,6 +220,29 @@ namespace Weldalio.Sdk.ApmReport
             }
         }
 
+        /// <summary>
+        /// Starts the monitor program (hxperformance.exe under modules\performance) for this
+        /// product and keeps the process id it answers with.
+        /// </summary>
+        private static void InitHxPerformance()
+        {
+            var info = new PerformanceStartInfo
+            {
+                app_id = AppID,
+                productName = ProductName,
+                productVersion = AppHelpers.GetExeVersion(),
+                needStartPerformance = true,
+                performancePath = PerformanceModule,
+            };
+
+            var info_json = JsonSerializer.Serialize(info, s_defaultJsonSerializerOptions);
+
+            HxPerfMonApi.StartHxPerformance(info_json, out var outInfo);
+            ParseOutInfo(outInfo);
+
+            s_localLog.WriteLog("StartHxPerformance, 参数为：" + info_json + ", 返回：" + outInfo);
+        }
+
         private static void InitBaseMetricMonitorModule()
         {
             var info = new BaseMetricInfo
@@ -350,7 +373,7 @@ namespace Weldalio.Sdk.ApmReport
         /// Returns silently unless the native module is present and Initialize completed;
         /// exceptions from the native call are logged, not rethrown.
         /// </summary>
-        public static void PostLogToApm(string module, string logType, string business, string subname, string errorCode, string data, string extData)
+        public static void PostLogToApm(string module, string logType, string business, string subname, string errorCode, string data, string extData = "")
         {
             if (!HxPerfMonApi.IsAvailable || !s_started)
             {

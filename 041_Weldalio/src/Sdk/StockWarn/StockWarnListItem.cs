@@ -17,6 +17,8 @@ using Weldalio.UGD.Application.Contracts.Dto.WarnPush;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
+using Weldalio.Sdk.Warn;
+using WarnType = Weldalio.Sdk.Warn.WarnCondType;
 
 namespace Weldalio.Sdk.StockWarn
 {

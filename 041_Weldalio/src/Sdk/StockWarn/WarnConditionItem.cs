@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using WarnType = Weldalio.Sdk.Warn.WarnCondType;
 
 namespace Weldalio.Sdk.StockWarn {
     /// <summary>
@@ -101,7 +102,7 @@ namespace Weldalio.Sdk.StockWarn {
 
                     // Ids 1 to 4 pair with JGSM, GJXD, RZF and RDF so server-defined conditions
                     // get the same hint label.
-                    if ((this.localWarnType == WarnType.JGSM) || (this.localWarnType == WarnType.GJXD) || (this.localWarnType == WarnType.RZF) || (this.localWarnType == WarnType.RDF) || this.Data.Id == 1 || this.Data.Id == 2 || this.Data.Id == 3 || this.Data.Id == 4) {
+                    if ((this.localWarnType == WarnType.GJSZ) || (this.localWarnType == WarnType.GJXD) || (this.localWarnType == WarnType.RZF) || (this.localWarnType == WarnType.RDF) || this.Data.Id == 1 || this.Data.Id == 2 || this.Data.Id == 3 || this.Data.Id == 4) {
                         this.priceOrRisePencentLabel = MakePriceOrRisePencentLabel();
                         if (this.priceOrRisePencentLabel != null) {
                             this.AddChild(this.priceOrRisePencentLabel);
@@ -110,7 +111,7 @@ namespace Weldalio.Sdk.StockWarn {
 
                         // A clickable limit price label is only for the price up/down conditions,
                         // ids 1 and 2.
-                        if (this.localWarnType == WarnType.JGSM || this.localWarnType == WarnType.GJXD || this.Data.Id == 1 || this.Data.Id == 2) {
+                        if (this.localWarnType == WarnType.GJSZ || this.localWarnType == WarnType.GJXD || this.Data.Id == 1 || this.Data.Id == 2) {
                             this.limitPriceLabel = AddLimitPriceLabel(this.localWarnType, this.Data.Id);
                             if (this.limitPriceLabel != null) {
                                 this.AddChild(this.limitPriceLabel, Dock.Right);
@@ -264,7 +265,7 @@ namespace Weldalio.Sdk.StockWarn {
                 limitPriceLabel.Content = WarnController.Instance.GetLimitLabelValue(type, id);
             }
 
-            if ((type == WarnType.JGSM) || (id == 1)) {
+            if ((type == WarnType.GJSZ) || (id == 1)) {
                 limitPriceLabel.SetForegroundKey(BrushKeys.DataRise);
             }
             else if ((type == WarnType.GJXD) || (id == 2)) {
@@ -275,7 +276,7 @@ namespace Weldalio.Sdk.StockWarn {
             }
 
             limitPriceLabel.MouseEnter += (sender, e) => {
-                if ((type == WarnType.JGSM) || (id == 1)) {
+                if ((type == WarnType.GJSZ) || (id == 1)) {
                     limitPriceLabel.SetBorderBrushKey(BrushKeys.DataRise);
                 }
                 else if ((type == WarnType.GJXD) || (id == 2)) {

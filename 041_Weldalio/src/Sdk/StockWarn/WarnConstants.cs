@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.Windows;
 using Weldalio.Util;
 using Application = System.Windows.Application;
+using Weldalio.Sdk.Warn;
+using WarnType = Weldalio.Sdk.Warn.WarnCondType;
 
 namespace Weldalio.Sdk.StockWarn
 {

@@ -38,6 +38,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Weldalio.Sdk.Warn;
+using WarnType = Weldalio.Sdk.Warn.WarnCondType;
 
 namespace Weldalio.Sdk.StockWarn
 {

@@ -1,5 +1,3 @@
-using Weldalio.Channel.Interface.PersonalizedPush;
-using Weldalio.Channel.Interface.PersonalizedPush.Base;
 using Weldalio.Context.Misc;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
@@ -13,6 +11,8 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
+using Weldalio.Sdk.Warn;
+using WarnType = Weldalio.Sdk.Warn.WarnCondType;
 
 namespace Weldalio.Sdk.StockWarn {
     /// <summary>
@@ -164,7 +164,7 @@ namespace Weldalio.Sdk.StockWarn {
             }
 
             // Price at or above the threshold fires.
-            if (warnType == WarnType.JGSM) {
+            if (warnType == WarnType.GJSZ) {
                 if (lastPrice.IsBad() || double.IsNaN(price)) {
                     return;
                 }
@@ -233,7 +233,7 @@ namespace Weldalio.Sdk.StockWarn {
         /// </summary>
         public string GetComment() {
             string comment = string.Empty;
-            if (warnType == WarnType.JGSM || warnType == WarnType.GJXD) {
+            if (warnType == WarnType.GJSZ || warnType == WarnType.GJXD) {
                 comment = WarnConstants.GetWarnTypeResourceString(warnType) + value.ToString() + WarnConstants.StrYuan;
             }
             else if (warnType == WarnType.ZXGG) {

@@ -39,6 +39,10 @@ public enum WarnCondType
     ZeroError,    
     //@brief 非正常条件
     UnNormal,
+    /// No condition chosen (the stock warn views' empty state).
+    None,
+    /// Keep warning each time the condition holds (the continuous-watch mode's entry).
+    IsAlways,
 };
 
     /// <summary>

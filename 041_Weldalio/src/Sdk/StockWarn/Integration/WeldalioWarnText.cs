@@ -1,5 +1,6 @@
 using Weldalio.Sdk.StockWarn.Core.Abstractions;
 using Weldalio.Sdk.StockWarn.Core.Model;
+using WarnType = Weldalio.Sdk.Warn.WarnCondType;
 
 namespace Weldalio.Sdk.StockWarn.Integration
 {
@@ -18,7 +19,7 @@ namespace Weldalio.Sdk.StockWarn.Integration
 			var text = WarnConstants.GetWarnTypeResourceString(type);
 			// These two types get the value plus StrYuan, ZXGG gets no value at all, and every
 			// other type gets the value plus StrPresent.
-			if (type == WarnType.ZXGJ || type == WarnType.GJXD)
+			if (type == WarnType.GJSZ || type == WarnType.GJXD)
 				return text + value + WarnConstants.StrYuan;
 			if (type == WarnType.ZXGG)
 				return text;

@@ -9,6 +9,7 @@ using Weldalio.Sdk.StockQuote;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.Util;
 using Weldalio.Sdk.Util;
+using WarnType = Weldalio.Sdk.Warn.WarnCondType;
 
 namespace Weldalio.Sdk.MCP.ToosEngine.Tools
 {
