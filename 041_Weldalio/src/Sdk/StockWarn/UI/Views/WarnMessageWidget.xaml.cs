@@ -5,7 +5,6 @@ using Weldalio.Sdk.StockWarn.Core;
 using Weldalio.Sdk.StockWarn.Core.Model;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using SDKBase;
 using System;
 using System.Collections.Generic;
 using System.Linq;

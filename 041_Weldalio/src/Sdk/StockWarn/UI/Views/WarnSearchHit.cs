@@ -1,4 +1,3 @@
-using SDKBase;
 
 namespace Weldalio.Sdk.StockWarn.UI.Views;
 
