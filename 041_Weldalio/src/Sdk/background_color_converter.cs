@@ -9,7 +9,6 @@ using Weldalio.Core;
 using Weldalio.UI;
 using Weldalio.Sdk.Controls;
 using Weldalio.Core.Protocols;
-using Weldalio.Table.Models;
 using System.Windows.Media.Animation;
 using Weldalio.Sdk.LineUp;
 
