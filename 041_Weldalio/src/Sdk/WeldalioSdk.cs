@@ -141,7 +141,7 @@ public sealed class OverIndicatorConfig : ITrendOverIndicator
         {
             var subList = pathList.Take(i + 1).ToList();
             var nodeName = subList.Last();
-            var xpath = string.Join('/', subList);
+            var xpath = string.Join("/", subList);
             var node = _xmlDocument.SelectSingleNode(xpath);
             if (node == null)
             {
