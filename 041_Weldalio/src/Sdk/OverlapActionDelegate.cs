@@ -40,6 +40,13 @@ namespace Weldalio.Sdk
 
         //自选股
         SelfStock = 12,
+
+        // The kinds 063's overlay header tests (no file gives their numbers): the related market,
+        // block and index, and the trade form.
+        RelateMarket,
+        RelateBlock,
+        RelateIndex,
+        TradeForm,
     }
 
     // 重叠操作
