@@ -20,6 +20,7 @@ using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 
 namespace Weldalio.Plugins

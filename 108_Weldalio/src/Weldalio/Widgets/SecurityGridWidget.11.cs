@@ -33,6 +33,11 @@ using Weldalio.Core.Extension;
 
 using Weldalio.UI;
 using Weldalio.Context.Interface.MCP;
+using IFieldsSettable = Weldalio.Context.IFieldsSettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using IIndexSettable = Weldalio.Context.IIndexSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
 namespace Weldalio.Widgets
 {

@@ -30,6 +30,11 @@ using Weldalio.Core.Protocols;
 using Weldalio.Resource.Cursors;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk.StockWarn;
+using IFieldsSettable = Weldalio.Context.IFieldsSettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using IIndexSettable = Weldalio.Context.IIndexSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
 namespace Weldalio.Widgets
 {

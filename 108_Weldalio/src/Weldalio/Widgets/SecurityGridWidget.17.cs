@@ -15,6 +15,11 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Plugin;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
+using IFieldsSettable = Weldalio.Context.IFieldsSettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using IIndexSettable = Weldalio.Context.IIndexSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 namespace Weldalio.Widgets
 {
     /// <summary>

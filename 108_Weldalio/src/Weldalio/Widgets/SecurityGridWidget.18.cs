@@ -27,6 +27,9 @@ using System.Windows.Media;
 using static Weldalio.Widgets.SecurityGridWidget;
 using Weldalio.Resource.Cursors;
 using Weldalio.Context.Interface.MCP;
+using IFieldsSettable = Weldalio.Context.IFieldsSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
 namespace Weldalio.Widgets
 {
