@@ -21,6 +21,12 @@ namespace Weldalio.DataVisualization.Interface
 
 
 		public KLineSourcePrice SourcePrice { get; set; }
+		public bool IsUsePercentage { get; set; }
+		/// <summary>
+		/// Defaults to separate DrawLine calls for wicks.
+		/// </summary>
+		public bool IsUseDrawLine { get; set; } = true;
+		public bool IsOverTurn { get; set; }
 		public CandleParameter CandleParameter { get; set; } = new CandleParameter();
 
 		/// <summary>
