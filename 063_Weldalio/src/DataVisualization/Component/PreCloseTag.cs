@@ -38,7 +38,7 @@ namespace Weldalio.DataVisualization.Component {
         /// <summary>
         /// 线的 Visual
         /// </summary>
-        private Weldalio.Common.StraightLineVisual lineVisual = new Weldalio.Common.StraightLineVisual();
+        private StraightLineVisual lineVisual = new StraightLineVisual();
 
         /// <summary>
         /// 昨收价
