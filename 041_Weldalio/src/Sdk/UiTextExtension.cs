@@ -20,6 +20,18 @@ namespace Weldalio.Sdk
             return set_key(content_control, ContentControl.ContentProperty, key);
         }
 
+        /// <summary>The same as set_ui_text, under the name the stock warn and palette views call.</summary>
+        public static bool SetUIText(this TextBlock text_block, string key)
+        {
+            return set_ui_text(text_block, key);
+        }
+
+        /// <summary>The same as set_ui_text, under the name the stock warn and palette views call.</summary>
+        public static bool SetUIText(this ContentControl content_control, string key)
+        {
+            return set_ui_text(content_control, key);
+        }
+
         public static bool set_header_text(this HeaderedContentControl control, string key)
         {
             return set_key(control, HeaderedContentControl.HeaderProperty, key);
