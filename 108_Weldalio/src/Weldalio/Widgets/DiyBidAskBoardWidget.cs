@@ -19,6 +19,9 @@ namespace Weldalio.Widgets
     public class DiyBidAskBoardWidget : Widget, ISecuritySettable, IDiyMenuItemSettable, IBidAskStyleSettable, IDiyConfig
     {
         private List<DiyMenuItem> _menuItems = new List<Interface.DiyMenuItem>();
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
+
         public Security security
         {
             get => _security;
@@ -44,7 +47,7 @@ namespace Weldalio.Widgets
                         (widgetFuturesBidAskBoard as ISetFields).SetFields(QuotationLayoutKeys.IndexFuture);
                     }
 
-                    (widgetFuturesBidAskBoard as ISecuritySettable).security = value;
+                    (widgetFuturesBidAskBoard as ISecuritySettable).Security = value;
                     if (!gridMain.Children.Contains(widgetFuturesBidAskBoard))
                     {
                         gridMain.Children.Add(widgetFuturesBidAskBoard);
@@ -72,7 +75,7 @@ namespace Weldalio.Widgets
                         widgetBidAskBoard.CastGroup = WidgetGroups.InLayout;
                     }
 
-                    (widgetBidAskBoard as ISecuritySettable).security = value;
+                    (widgetBidAskBoard as ISecuritySettable).Security = value;
                     if (!gridMain.Children.Contains(widgetBidAskBoard))
                     {
                         gridMain.Children.Add(widgetBidAskBoard);

@@ -27,6 +27,9 @@ namespace Weldalio.Widgets
         /// first created, so a later SetConfig does not reach an existing one.
         /// </summary>
         private string _aiEventStatus = "1";
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
+
         public Security security
         {
             get => _security;
@@ -54,7 +57,7 @@ namespace Weldalio.Widgets
                         (widgetFuturesNews as IDiyConfig).SetConfig(_aiEventStatus);
 
                     }
-                    (widgetFuturesNews as ISecuritySettable).security = value;
+                    (widgetFuturesNews as ISecuritySettable).Security = value;
                     if (!gridMain.Children.Contains(widgetFuturesNews))
                     {
                         gridMain.Children.Add(widgetFuturesNews);
@@ -68,7 +71,7 @@ namespace Weldalio.Widgets
                     {
                         widgetNewsBox = ModuleHost.CreateWidget(WidgetKeys.NewsBox);
                     }
-                    (widgetNewsBox as ISecuritySettable).security = value;
+                    (widgetNewsBox as ISecuritySettable).Security = value;
                     if (!gridMain.Children.Contains(widgetNewsBox))
                     {
                         gridMain.Children.Add(widgetNewsBox);

@@ -23,6 +23,9 @@ namespace Weldalio.Widgets
     public class DiySecurityBriefBoardWidget : Widget, ISecuritySettable, IDiyMenuItemSettable, IDiyWidget
     {
         private Security _security;
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
+
         public Security security
         {
             get => _security;
@@ -39,7 +42,7 @@ namespace Weldalio.Widgets
                     // Inner widgets are created lazily and kept, so switching back and forth
                     // reuses the same instance.
                     widgetFuturePosition ??= ModuleHost.CreateWidget(WidgetKeys.FuturePosition);
-                    (widgetFuturePosition as ISecuritySettable).security = value;
+                    (widgetFuturePosition as ISecuritySettable).Security = value;
                     (widgetFuturePosition as IDiyWidget).IsDiyWidget = true;
                     (widgetFuturePosition as IHeaderSettable).HeaderVisiable = false;
                     SetTheWidgetVisibility(widgetFuturePosition);
@@ -47,7 +50,7 @@ namespace Weldalio.Widgets
                 else
                 {
                     widgetSecurityBriefBoard ??= ModuleHost.CreateWidget(WidgetKeys.SecurityBriefBoard);
-                    (widgetSecurityBriefBoard as ISecuritySettable).security = value;
+                    (widgetSecurityBriefBoard as ISecuritySettable).Security = value;
                     SetTheWidgetVisibility(widgetSecurityBriefBoard);
                 }
             }

@@ -20,6 +20,9 @@ namespace Weldalio.Widgets
         private Grid gridMain;
 
         private Security _security;
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
+
         public Security security
         {
             get { return _security; }
@@ -35,7 +38,7 @@ namespace Weldalio.Widgets
                     if (this.widgetFutureTradeHistory == null)
                         this.widgetFutureTradeHistory = ModuleHost.CreateWidget(WidgetKeys.FuturesTradeHistory, null);
 
-                    (this.widgetFutureTradeHistory as ISecuritySettable).security = value;
+                    (this.widgetFutureTradeHistory as ISecuritySettable).Security = value;
                     (this.widgetFutureTradeHistory as IDiyWidget).IsDiyWidget = true;
 
                     // Either child is flagged as a Diy widget before it is shown.
@@ -46,7 +49,7 @@ namespace Weldalio.Widgets
                     if (this.widgetTradeHistory == null)
                         this.widgetTradeHistory = ModuleHost.CreateWidget(WidgetKeys.TradingHistory, null);
 
-                    (this.widgetTradeHistory as ISecuritySettable).security = value;
+                    (this.widgetTradeHistory as ISecuritySettable).Security = value;
                     (this.widgetTradeHistory as IDiyWidget).IsDiyWidget = true;
 
                     this.SetTheWidgetVisibility(this.widgetTradeHistory);

@@ -83,6 +83,9 @@ namespace Weldalio.Widgets
         private double _rectangleHeightRatio = 1;
         private bool _isFirstLoaded = true;
         private const int CONTENTTOBORDER = 16;
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
+
         public Security security
         {
             get
