@@ -11,6 +11,7 @@ using System.Windows.Threading;
 using System.Timers;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
+using Weldalio.UI.Controls;
 
 namespace Module.MoneyMakingEffect
 {
@@ -174,6 +175,9 @@ namespace Module.MoneyMakingEffect
 
         }
         #endregion
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
+
         public Security security { get { return _security; } set { _security = value; } }
 
         /// <summary>
