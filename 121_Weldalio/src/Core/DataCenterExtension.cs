@@ -16,7 +16,7 @@ using System.Threading.Tasks;
 
 namespace Weldalio.Core
 {
-	public static class DataCenterExtension
+	public static partial class DataCenterExtension
 	{
 		/// <summary>
 		/// Upper bound on queued entries in each usage-statistics channel before a send is
