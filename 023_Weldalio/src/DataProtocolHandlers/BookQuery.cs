@@ -9,7 +9,7 @@ namespace DataProtocolHandlers
     /// Collects the fields of an order-book query and turns them into the ordered key/value
     /// parameter list the service receives.
     /// </summary>
-    internal class BookQuery
+    public class BookQuery
     {
         public const int NoLimit = 65535;
         public const int SlotCount = 4;
