@@ -1,5 +1,4 @@
 using Syleren.Identity.Client.Application.Contracts.Request;
-using Syleren.Identity.Client.Application.Contracts.Request.JWT;
 using System.Collections.Generic;
 using System.Security;
 using System.Text;
