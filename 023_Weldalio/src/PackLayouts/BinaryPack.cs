@@ -466,16 +466,16 @@ namespace PackLayouts
 
         internal DepthLevel GetLanguage()
         {
-            if (this.ParseKeyValues().ContainsKey(StringTable.CachedString1195))
+            if (this.ParseKeyValues().ContainsKey(StringTable.CachedString1195()))
             {
-                string strRet = this.ParseKeyValues()[StringTable.CachedString1195];
-                if (strRet == StringTable.CachedString1196)
+                string strRet = this.ParseKeyValues()[StringTable.CachedString1195()];
+                if (strRet == StringTable.CachedString1196())
                     return DepthLevel.LevelDeep;
             }
-            if(this.ParseKeyValues().ContainsKey(StringTable.CachedString1197))
+            if(this.ParseKeyValues().ContainsKey(StringTable.CachedString1197()))
             {
-                string str = this.ParseKeyValues()[StringTable.CachedString1197];
-                if (str == StringTable.CachedString1198)
+                string str = this.ParseKeyValues()[StringTable.CachedString1197()];
+                if (str == StringTable.CachedString1198())
                     return DepthLevel.LevelNormal;
             }
             return DepthLevel.LevelNone;
@@ -508,7 +508,7 @@ namespace PackLayouts
         
         internal RequestKind GetMarket()
         {
-            if(this.ParseKeyValues().TryGetValue(StringTable.CachedString1080, out string strClassValue))
+            if(this.ParseKeyValues().TryGetValue(StringTable.CachedString1080(), out string strClassValue))
             {
                 RequestKind requestKind = RequestKind.Any;
                 CodeNameExtensions.CodeMap.TryGetValue(strClassValue, out requestKind);

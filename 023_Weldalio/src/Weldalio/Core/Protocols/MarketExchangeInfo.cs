@@ -33,7 +33,7 @@ namespace Weldalio.Core.Protocols
         {
             var keyValues = WeldalioHelper.ParseKeyValueString(requestString, true, new char[] { '&' });
 
-            if(keyValues.TryGetValue(StringTable.Text276,out string strReqType))
+            if(keyValues.TryGetValue(StringTable.Text276(),out string strReqType))
             {
                 RequestTypeV2 reqType = new RequestTypeV2(Convert.ToUInt32(strReqType));
 
@@ -43,7 +43,7 @@ namespace Weldalio.Core.Protocols
                 {
                     if (info.ServerTag == StringTable.GetString714())
                     {
-                        keyValues.TryGetValue(StringTable.Text81, out string strMarket);
+                        keyValues.TryGetValue(StringTable.Text81(), out string strMarket);
 
                         var mkt = Market.Parse(strMarket);
 
@@ -63,7 +63,7 @@ namespace Weldalio.Core.Protocols
     {
         public bool IsLegalRequestString(string requestString)
         {
-            return requestString.StartsWith(StringTable.CachedString1199);
+            return requestString.StartsWith(StringTable.CachedString1199());
         }
 
         public DataRequest CreateRequest(string requestString)
