@@ -11,6 +11,7 @@ namespace Weldalio.Core.Interfaces
     {
         Normal = 0,
         Garvitia = 1,
+        URLSafe = 2,
     }
 
     /// <summary>

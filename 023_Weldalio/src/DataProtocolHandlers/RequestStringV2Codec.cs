@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using App.Text;
 using Weldalio.Core.Protocols;
+using Weldalio.New.Internals;
 
 namespace DataProtocolHandlers
 {
@@ -24,7 +25,7 @@ namespace DataProtocolHandlers
             }
             if (!pairs.ContainsKey(StringTable.GetString611()))
             {
-                int instanceId = InstanceIDProvider.GetNext();
+                int instanceId = (int)InstanceIDProvider.GetNext();
                 pairs[StringTable.GetString611()] = instanceId.ToString();
             }
             return pairs;
@@ -36,7 +37,7 @@ namespace DataProtocolHandlers
             // none.
             if (!parameters.ContainsKey(StringTable.GetString611()))
             {
-                int instanceId = InstanceIDProvider.GetNext();
+                int instanceId = (int)InstanceIDProvider.GetNext();
                 parameters[StringTable.GetString611()] = instanceId.ToString();
             }
             // The Text276 parameter must exist, or the indexer throws; it leads the output with

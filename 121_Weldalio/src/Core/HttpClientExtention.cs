@@ -1,4 +1,5 @@
 using Weldalio.Core.Common;
+using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.Proxy;
 using Syleren.Identity.Client.Application.Contracts.Request;
 using Syleren.Identity.Client.Application.Contracts.Response;

@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using Weldalio.Core.Common;
+using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.Data;
 using Weldalio.Core.Helpers;
 using Weldalio.Core.Interfaces;

@@ -552,5 +552,6 @@ namespace App.Text
         public static string MethodNameForSubType2() => CachedStrings[1349];
         public static string MethodNameForSubType9() => CachedStrings[1350];
         public static string MethodNameForSubType15() => CachedStrings[1351];
+        public static string DefaultMethodName() => CachedStrings[1352];
     }
 }

@@ -15,6 +15,7 @@ using Weldalio.Core;
 using Weldalio.Core.Auth.Protocal;
 using Weldalio.Core.Auth.V1;
 using Weldalio.Core.Common;
+using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Helpers;
 using Weldalio.Core.Operations;
@@ -212,7 +213,7 @@ namespace Weldalio.Core
         /// Must run before the first use of CurrentAuthService, because _apmService is read when
         /// the lazy service is created. An empty info.AppFlag leaves the previous AppFlag in place.
         /// </summary>
-        public static bool Initial(string AppName, AuthAppInfo info, ILoginPostLogToApmService apmService)
+        public static bool Initial(string AppName, AuthAppInfo info, ILoginPostLogToApmService apmService = null)
         {
             _apmService = apmService;
             ProductName = AppName;
@@ -627,8 +628,7 @@ namespace Weldalio.Core
                 var byteParam = WeldalioHelper.GbkEncoding.GetBytes(param);
 
                 using var response =
-                    await HttpClientExtention.PostAsync(HttpClient, VerifySmsRequestUrl,
-                        LocalizationStrings.AuthFormContextType, byteParam);
+                    await HttpClientExtention.PostAsync(HttpClient, new Uri(VerifySmsRequestUrl).Host, VerifySmsRequestUrl, byteParam);
                 return await response.Content.ReadAsStringAsync();
             }
             catch (Exception ex)

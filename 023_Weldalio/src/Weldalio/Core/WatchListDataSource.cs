@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using Weldalio.Core.Common.Extensions;
 using System.Xml;
 
 namespace Weldalio.Core

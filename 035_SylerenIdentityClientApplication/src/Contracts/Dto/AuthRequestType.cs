@@ -25,5 +25,14 @@ public enum AuthRequestType
     /// <summary>
     /// 直接密文登录
     /// </summary>
-    Pwd
+    Pwd,
+
+    // The sign-in modes that the program's login screens pass (AuthLoginTokenV1.LoginMode) and
+    // AuthCenter retries with; no file gives their numbers, so they take the next free ones.
+    Common,
+    General,
+    SmsVerificationCode,
+    TwoStepAuthentication,
+    Login,
+    AccountToken
 }

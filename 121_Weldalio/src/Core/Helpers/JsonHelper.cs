@@ -17,5 +17,7 @@ namespace Weldalio.Core.Helpers
 
         public static T NewDeserializeObjectByString<T>(string json) =>
             string.IsNullOrEmpty(json) ? default : JsonSerializer.Deserialize<T>(json, Options);
+
+        public static string SerializeObjectByModel(object model) => JsonSerializer.Serialize(model, Options);
     }
 }

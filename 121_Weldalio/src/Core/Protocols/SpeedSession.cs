@@ -205,7 +205,7 @@ namespace Weldalio.Core.Protocols
         /// <summary>
         /// Detaches handlers so that the client no longer calls back into this session.
         /// </summary>
-        void HandlePackClientDisconnected(BinaryPackClient pack)
+        void HandlePackClientDisconnected(IBinaryPackClient pack)
         {
             if( pack != null )
             {
@@ -221,6 +221,11 @@ namespace Weldalio.Core.Protocols
         }
 
         public void StopPushJob(DataPushJob data_push_job)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void TriggerEvent(DataResponse pack)
         {
             throw new NotSupportedException();
         }
@@ -264,6 +269,8 @@ namespace Weldalio.Core.Protocols
             Logger.Error("SpeedSession: please confirm whether the LogOff function should been implemented!");
         }
         public string TagString { get; }
+
+        public bool IsOnline => PackClient != null && PackClient.IsConnected;
 
         public IPEndPoint ConnectedEndPoint { get; }
 

@@ -10,7 +10,7 @@ namespace Weldalio.Core.Protocols
     /// Helpers of the quote protocol: the GBK text of binary packs, Unix time stamps (seconds,
     /// milliseconds, microseconds) and the key=value texts that requests and replies carry.
     /// </summary>
-    public static class WeldalioHelper
+    public static partial class WeldalioHelper
     {
         private static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 

@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Operations;
 using Weldalio.Core.Protocols;

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Text.Json;
+using Weldalio.Util;
 
 namespace Weldalio.Core.Auth.Protocal
 {
