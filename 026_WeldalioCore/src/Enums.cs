@@ -49,6 +49,10 @@ namespace Weldalio.Core
     public enum DataServerGroupPriority
     {
         Primary,
-        Secondary
+        Secondary,
+        // The same two priorities under the names other callers give them (the main station's
+        // group and the ordinary ones).
+        Main = Primary,
+        Ordinary = Secondary,
     }
 }

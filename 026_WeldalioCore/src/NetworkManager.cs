@@ -1,4 +1,9 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Threading.Tasks;
 using System.Xml.Linq;
+using Weldalio.Core.Protocols;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Proxy;
 
@@ -25,6 +30,25 @@ namespace Weldalio.Core
         public void CreateProxyProvider()
         {
             ProxyProvider.Current = new ProxyProvider(Proxy.IsEnabled, Proxy.Category, new Host(Proxy.Host, Proxy.Port), Proxy.UserName, Proxy.Password);
+        }
+
+        /// <summary>
+        /// When the main V2 server list is new (taken from the passport), times a speed-test login on
+        /// each address of the main quote groups and puts the fastest first, so that the sessions,
+        /// which take a group's addresses in turn, try it first. Addresses that did not answer go last.
+        /// </summary>
+        public async Task RefreshMainV2ServerList(bool isNeedRefresh, IEnumerable<DataServerGroup> groups)
+        {
+            if (!isNeedRefresh || groups == null)
+            {
+                return;
+            }
+            foreach (var group in groups.Where(g => g.IsMainHqServerGroup).ToList())
+            {
+                var addresses = await group.GetAddressList();
+                var results = await SpeedSession.SpeedAsync(addresses.Select(a => new IPEndPoint(a, group.Port)).ToList());
+                group.AddressList = results.Where(r => r != null).OrderBy(r => r.IntervalSpan).Select(r => r.EndPoint.Address).ToList();
+            }
         }
 
         public XElement ExportConfig()

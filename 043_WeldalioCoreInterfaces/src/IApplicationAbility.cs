@@ -11,6 +11,11 @@ namespace Weldalio.Core.Interfaces
     {
         Normal = 0,
         Garvitia = 1,
+        /// <summary>Base64 with '-' and '_' in place of '+' and '/', as the user records are saved.</summary>
+        URLSafe = 2,
+        // The standard .NET Base64 under the names other callers give it.
+        CommonDotNet = Normal,
+        Base64 = Normal,
     }
 
     /// <summary>
@@ -428,7 +433,17 @@ namespace Weldalio.Core.Interfaces
     {
         Success,                // 成功
         AuthExpired = 10,       // passport失效
-        AuthPassortUpdated = 11 // passport被刷新
+        AuthPassortUpdated = 11, // passport被刷新
+        // The same passport refresh under the names its senders and receivers use.
+        PassportChanged = AuthPassortUpdated,
+        PassportUpdated = AuthPassortUpdated,
+        PASSPORT_UPDATE = AuthPassortUpdated,
+        ClientVersionIsSupport = 12,
+        ConnectionFailed = 13,
+        DataSessionDispose = 14,
+        NODIFY_EVENT_FAVOURITE_TAB_CHANGED = 15,
+        Notify_Kickout = 16,
+        TCP_CONNCET_SUCCESS = 17,
     }
 
     /// <summary>

@@ -44,5 +44,9 @@ namespace Weldalio.Core
     current = Current,
     closed = Closed,
     unknown = UnKnow,
+    /// <summary>The names the reply parsers give the stock class when they look a quote field up by id.</summary>
+    QUOTE = Stock,
+    shares = Stock,
+    Shanghai = Stock,
   }
 }

@@ -20,7 +20,7 @@ namespace Snapshots
             {
                 // Market codes are joined with commas and duplicates are dropped; a market that
                 // fails conversion adds an empty entry.
-                string markets = string.Join(',', param.Markets.Select(x => ConvertToJyDm(x)).ToHashSet());
+                string markets = string.Join(",", param.Markets.Select(x => ConvertToJyDm(x)).ToHashSet());
 
                 dataResponse = await DataCenter.Current.RequestQuerySecuritiesWithMarketV2(param.Keyword, markets, Market.Any.GetGMSNOdr());
             }

@@ -44,6 +44,13 @@ namespace Weldalio.Core.Data
         }
 
         /// <summary>
+        /// The field of an id whatever its trade class: the first one handed out for the id, else the
+        /// stock class's.
+        /// </summary>
+        public static QuoteField GetQuoteField(uint id) =>
+            KnownQuoteFields.TryGetValue(id, out var field) ? field : GetQuoteField(id, TradeClass.Stock);
+
+        /// <summary>
         /// The data-api field for an index id, registered under the given field id the first time.
         /// </summary>
         public static DataApiField GetDataApiField(uint fieldId, string indexId)

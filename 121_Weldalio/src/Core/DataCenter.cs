@@ -5,6 +5,7 @@ using Weldalio.Api.Quotes.Protocols.Events;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.DataModel.Statistic;
 using Weldalio.Core.Interfaces;
+using Weldalio.Util;
 using Weldalio.Core.Interfaces.Auth;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dto;
@@ -713,7 +714,7 @@ namespace Weldalio.Core
         {
             Logger.Info($"servers_groups_v3为：{JsonConvert.SerializeObject(servers_groups_v3.ServiceTags)}");
             Logger.Info($"分发Group为：{JsonConvert.SerializeObject(SessionDispatcherV3.DataServerGroups.Select(p=>p.ServiceTags).ToList())}");
-            var groups = SessionDispatcherV3.DataServerGroups.Where(p => string.Join(',',p.ServiceTags) == string.Join(',',servers_groups_v3.ServiceTags))?.ToList();
+            var groups = SessionDispatcherV3.DataServerGroups.Where(p => string.Join(",",p.ServiceTags) == string.Join(",",servers_groups_v3.ServiceTags))?.ToList();
             if (groups != null && groups.Count !=0)
             {              
                 groups.ForEach(p =>

@@ -13,6 +13,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Core
 {
@@ -1193,7 +1194,7 @@ namespace Weldalio.Core
 				return new DataResponseV3();
 			}
 			businessSendTime = businessSendTime ?? DateTime.Now;
-			int newInstID = InstanceIDProvider.GetNext();
+			int newInstID = (int)Weldalio.New.Internals.InstanceIDProvider.GetNext();
 			string NewInstID = "instid=" + newInstID;
 			string NewMethod = "method=qurealorder";
 			string NewReType = "reqtype=4";
@@ -1226,7 +1227,7 @@ namespace Weldalio.Core
 				return new DataResponseV3();
 			}
 			DateTime nBusinessSendTime = DateTime.Now;
-			int newInstID = InstanceIDProvider.GetNext();
+			int newInstID = (int)Weldalio.New.Internals.InstanceIDProvider.GetNext();
 			string instID = "instid=" + newInstID.ToString();
 			string method = "method=calcprice";
 			string subtype = "subtype=calcprice";
@@ -1530,7 +1531,7 @@ namespace Weldalio.Core
 			DateTime sendTime = businessSendTime ?? DateTime.Now;
 			if (Logger.EnableRequestLog)
 			{
-				string method = Helpers.GetStackTraceModelName();
+				string method = Battlefield.Core.Helpers.GetStackTraceModelName();
 				Logger.Debug("\r\n request:" + method + "=>" + request_param_str + "\r\n", true);
 			}
 			return new HqStatisticTraceInfo
@@ -2931,7 +2932,7 @@ namespace Weldalio.Core
 			{
 				return new DataPushJob();
 			}
-			int newInstID = InstanceIDProvider.GetNext();
+			int newInstID = (int)Weldalio.New.Internals.InstanceIDProvider.GetNext();
 			string NewInstID = "instid=" + newInstID.ToString();
 			string NewMethod = "method=subfundcalc";
 			string NewMarket = "market=" + market.Info.OldID.ToString();
@@ -3096,7 +3097,7 @@ namespace Weldalio.Core
 			{
 				return new DataPushJob();
 			}
-			int newInstID = InstanceIDProvider.GetNext();
+			int newInstID = (int)Weldalio.New.Internals.InstanceIDProvider.GetNext();
 			string NewInstID = "instid=" + newInstID.ToString();
 			string NewMethod = "method=subrealorder";
 			string NewMarket = "market=" + market.Info.OldID.ToString();

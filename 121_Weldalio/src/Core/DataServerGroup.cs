@@ -25,6 +25,12 @@ namespace Weldalio.Core
 
         public string GroupName { get; set; }
 
+        /// <summary>
+        /// The name the network settings show for this group (DataCenter sets it on the groups
+        /// that carry no service tags).
+        /// </summary>
+        public string DisplayName { get; set; }
+
         public DataServerGroupPriority Priority { get; set; }
 
         public List<DataServerGroup> ChildrenGroups { get; } = new List<DataServerGroup>();

@@ -122,7 +122,7 @@ namespace Weldalio.Core
                         item1.time = item1.ctime;
                     }
 
-                    data.Add(item1);
+                    this.data.Add(item1);
                 }
 
             }

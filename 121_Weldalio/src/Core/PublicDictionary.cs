@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
 
 #endregion
 

@@ -87,7 +87,7 @@ namespace Weldalio.Core
             {
                 return new List<Security>();
             }
-            List<Code> codes = selfStockArray[0].Split('|', StringSplitOptions.RemoveEmptyEntries).Select(code_string => new Code(code_string)).ToList();
+            List<Code> codes = selfStockArray[0].Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries).Select(code_string => new Code(code_string)).ToList();
             bool release_old_summary = false;
 
             // With no market list, every code is resolved through the fuzzy search. This always

@@ -350,7 +350,7 @@ namespace Weldalio.Core
             foreach (var item_xe in root_element.XPathSelectElements("result/item"))
             {
                 var market = Market.Parse(item_xe.Element("market").Value);
-                var codelist = item_xe.Element("codelist").Value.Split(',', StringSplitOptions.RemoveEmptyEntries)
+                var codelist = item_xe.Element("codelist").Value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
                     .Select(code => new Security(market, code));
                 securities.AddRange(codelist);
             }

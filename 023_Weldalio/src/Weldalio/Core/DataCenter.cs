@@ -721,7 +721,7 @@ namespace Weldalio.Core
             Protocols.Logger.Info(StringTable.Text329() + Newtonsoft.Json.JsonConvert.SerializeObject(SessionsV1().GetServerGroups().Select(a => a.ServiceTags).ToList()), true);
             // Groups match when their tags, joined with ',', are equal. Every match is removed and
             // the new group is appended at the end.
-            var existed = SessionsV1().GetServerGroups().Where(a => string.Join(',', a.ServiceTags) == string.Join(',', servers_groups_v1.ServiceTags))?.ToList();
+            var existed = SessionsV1().GetServerGroups().Where(a => string.Join(",", a.ServiceTags) == string.Join(",", servers_groups_v1.ServiceTags))?.ToList();
             if (existed?.Count > 0)
             {
                 existed.ForEach(a =>
@@ -738,7 +738,7 @@ namespace Weldalio.Core
         {
             Protocols.Logger.Info(StringTable.Text328() + Newtonsoft.Json.JsonConvert.SerializeObject(servers_groups_v3.ServiceTags), true);
             Protocols.Logger.Info(StringTable.Text329() + Newtonsoft.Json.JsonConvert.SerializeObject(SessionsV3().GetServerGroups().Select(a => a.ServiceTags).ToList()), true);
-            var existed = SessionsV3().GetServerGroups().Where(a => string.Join(',', a.ServiceTags) == string.Join(',', servers_groups_v3.ServiceTags))?.ToList();
+            var existed = SessionsV3().GetServerGroups().Where(a => string.Join(",", a.ServiceTags) == string.Join(",", servers_groups_v3.ServiceTags))?.ToList();
             if (existed?.Count > 0)
             {
                 existed.ForEach(a =>

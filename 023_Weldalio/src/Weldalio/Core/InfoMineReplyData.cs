@@ -258,7 +258,7 @@ namespace Weldalio.Core
                 var market = Market.Parse(data.Element(StringTable.Text81()).Value);
                 // Codes are comma separated, empty entries are dropped, and each code is tied to
                 // the market of its group.
-                var sub_stocks = data.Element(StringTable.GetString444()).Value.Split(',', StringSplitOptions.RemoveEmptyEntries)
+                var sub_stocks = data.Element(StringTable.GetString444()).Value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
                     .Select(obj => Security.FromString(market, obj));
                 stocks.AddRange(sub_stocks);
             }

@@ -14,5 +14,7 @@ namespace Weldalio.Core.Protocols.Model
         V3,
         V1,
         Slot,
+        V4,
+        Common,
     }
 }

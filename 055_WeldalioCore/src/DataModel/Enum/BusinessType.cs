@@ -7,5 +7,6 @@ namespace Weldalio.Core.DataModel.Enum
   {
     DNS,
     ConServerInfo,
+    TCP_CONNECT,
   }
 }

@@ -8,5 +8,12 @@ namespace Weldalio.Core.DataModel.Enum
     TimeOut,
     BadResponse,
     SuccessResponse,
+    // The same kinds of pack under the names the sessions and the statistics service give them.
+    Bad = BadResponse,
+    Good = SuccessResponse,
+    TimeOutPack = TimeOut,
+    BadPack = BadResponse,
+    NormalPack = SuccessResponse,
+    BadPackRealPackType,
   }
 }

@@ -389,7 +389,8 @@ namespace Weldalio.Core.Protocols
                     timestamps.AfterSendDateTime = DateTime.Now;
                     return timestamps;
                 }
-                tcp_client.GetStream().WriteAsync(pack.FullBytes, 0, pack.FullBytes.Length);
+                var bytes = ((IGarvitiaBinaryPack)pack).FullBytes;
+                tcp_client.GetStream().WriteAsync(bytes, 0, bytes.Length);
                 timestamps.AfterSendDateTime = DateTime.Now;
                 return timestamps;
             }

@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 
 using Weldalio.Core.Common;
+using Weldalio.Util;
 
 #pragma warning disable CS1605
 

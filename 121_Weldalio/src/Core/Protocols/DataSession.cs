@@ -423,7 +423,7 @@ namespace Weldalio.Core.Protocols
                     {
                         if (CurrentServerGroup.ServiceTags.Length > 0)
                         {
-                            Logger.Info("Login ServiceTags：" + String.Join(',', CurrentServerGroup.ServiceTags), true);
+                            Logger.Info("Login ServiceTags：" + String.Join(",", CurrentServerGroup.ServiceTags), true);
                         }
                     }
                     
@@ -442,7 +442,7 @@ namespace Weldalio.Core.Protocols
                     {
                         if (CurrentServerGroup.ServiceTags.Length > 0)
                         {
-                            Logger.Info("Login ServiceTags Failed：" + String.Join(',', CurrentServerGroup.ServiceTags),true);
+                            Logger.Info("Login ServiceTags Failed：" + String.Join(",", CurrentServerGroup.ServiceTags),true);
                         }
                     }
                     
@@ -458,7 +458,7 @@ namespace Weldalio.Core.Protocols
                 // Returns null rather than CurrentLoginResult, so callers must treat null as
                 // failure, as LoginNextAsync does with its null check.
                 PackClient.ForceDisconnect();
-                Logger.Info("Login ServiceTags Failed：" + String.Join(',', CurrentServerGroup.ServiceTags)+" "+ex.Message,true);
+                Logger.Info("Login ServiceTags Failed：" + String.Join(",", CurrentServerGroup.ServiceTags)+" "+ex.Message,true);
                 return null;
             }
             finally
@@ -518,7 +518,7 @@ namespace Weldalio.Core.Protocols
         {
             //Do nothing.
         }
-        private void HandlePackClientDisconnected(BinaryPackClient pack)
+        private void HandlePackClientDisconnected(IBinaryPackClient pack)
         {
             if (pack != null)
             {
@@ -715,7 +715,7 @@ namespace Weldalio.Core.Protocols
 
         private bool IsNoResponseRequest(DataRequestT request)
         {
-            if (request is DataRequestV3 request_v3 && RequestTypeV3Dictionary.TryGetValue(new(request_v3.method_name), out var code_info))
+            if (request is DataRequestV3 request_v3 && Weldalio.Core.Data.Constants.RequestTypeV3Dictionary.TryGetValue(new(request_v3.method_name), out var code_info))
             {
                 return code_info.IsSubscription;
             }
@@ -864,7 +864,7 @@ namespace Weldalio.Core.Protocols
                     }
                     if (id_hashset.Count > 0)
                     {
-                        new_subscription.ParameterDictionary[counter.Key] = string.Join(',', id_hashset.ToArray());
+                        new_subscription.ParameterDictionary[counter.Key] = string.Join(",", id_hashset.ToArray());
                     }
                 }
                 if (typeof(DataSubscriptionT) == typeof(DataSubscriptionV2))

@@ -22,4 +22,17 @@ namespace Weldalio.Core.Protocols
         public string Extra { get; set; }
         public string Appendix { get; set; }
     }
+
+    /// <summary>
+    /// The head of one item of an information reply: the byte lengths of the GBK texts that follow
+    /// it, in the order name, link, extra text, appendix.
+    /// </summary>
+    [StructLayout(LayoutKind.Sequential, Pack = 1)]
+    public struct InfoItem
+    {
+        public ushort NameLength;
+        public ushort UrlLength;
+        public ushort ExtraLength;
+        public ushort AppendixLength;
+    }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace Weldalio.Core.Protocols
@@ -20,6 +21,21 @@ namespace Weldalio.Core.Protocols
             && ResultMap.TryGetValue("VerifyCode", out var verifyCode)
             && int.TryParse(verifyCode, out var code)
             && (code == 3 || code == 0);
+
+        /// <summary>
+        /// The server's clock at login: the "ServerTime" entry, in Unix seconds. No entry (or no map)
+        /// throws, and the callers then fall back to the local time.
+        /// </summary>
+        public DateTime ServerTime => WeldalioHelper.UnixTimeStampToDateTime(long.Parse(ResultMap["ServerTime"]));
+
+        /// <summary>
+        /// The channels the login opened for this user: the comma-separated "BratenorChannels" entry;
+        /// null when the login did not list any.
+        /// </summary>
+        public IList<string> BratenorChannels =>
+            ResultMap != null && ResultMap.TryGetValue("BratenorChannels", out var channels)
+                ? channels.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                : null;
 
         public override string ToString() =>
             ResultMap == null ? string.Empty : string.Join(";", ResultMap);

@@ -10,7 +10,7 @@ namespace Weldalio.Core.Protocols
     /// Helpers of the quote protocol: the GBK text of binary packs, Unix time stamps (seconds,
     /// milliseconds, microseconds) and the key=value texts that requests and replies carry.
     /// </summary>
-    public static class WeldalioHelper
+    public static partial class WeldalioHelper
     {
         private static readonly DateTime UnixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
@@ -28,7 +28,7 @@ namespace Weldalio.Core.Protocols
         /// <summary>
         /// Seconds since the epoch of a local (or unspecified) time.
         /// </summary>
-        public static long DateTimeToUnixTimeStamp(DateTime time) =>
+        public static long DateTimeToUnixTimeStamp(this DateTime time) =>
             (long)(time.ToUniversalTime() - UnixEpoch).TotalSeconds;
 
         public static long UtcDateTimeToUnixTimeStamp(DateTime utcTime) =>

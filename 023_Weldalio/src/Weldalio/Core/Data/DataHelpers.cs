@@ -8,7 +8,7 @@ namespace Weldalio.Core.Data
 {
     public static class DataHelpers
     {
-        public static XElement JsonToXElement(string json_string)
+        public static XElement JsonToXElement(this string json_string)
         {
             // The JSON is read as UTF-8 with maximum quotas so large payloads are not rejected;
             // invalid JSON throws from Load.

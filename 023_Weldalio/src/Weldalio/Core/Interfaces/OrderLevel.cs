@@ -69,7 +69,7 @@ namespace Weldalio.Core.Interfaces
                 {
                     // Entries that don't split into exactly two numeric parts are skipped without
                     // an error.
-                    var parts = strItem.Split("$");
+                    var parts = strItem.Split('$');
                     if (parts.Length == 2 && long.TryParse(parts[1], out var time) && long.TryParse(parts[0], out var sourceValue))
                     {
                         var tmpTime = WeldalioHelper.UnixTimeStampToDateTime(time);

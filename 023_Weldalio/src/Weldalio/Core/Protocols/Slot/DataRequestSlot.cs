@@ -33,7 +33,7 @@ namespace Weldalio.Core.Protocols.Slot
             {
                 Parameters.Clear();
                 _requestString = value;
-                InstanceID = InstanceIDProvider.GetNext();
+                InstanceID = (int)Weldalio.New.Internals.InstanceIDProvider.GetNext();
             }
         }
     }

@@ -17,5 +17,6 @@ namespace Weldalio.Api.Quotes.Protocols.Events
         UnKnown = 8,
         ProxyTimeOut = 9,
         AuthExpired = 10,
+        Failed = 11,
     }
 }

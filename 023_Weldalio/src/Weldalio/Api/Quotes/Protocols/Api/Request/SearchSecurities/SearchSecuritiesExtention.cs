@@ -21,7 +21,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.SearchSecurities
                 // Markets are reduced to two-letter flags and de-duplicated before joining, so
                 // markets sharing a flag are sent once; a market that fails MainMarketFlag adds an
                 // empty entry.
-                var marketParameters = string.Join(',', parameters.Markets.Select(x => MainMarketFlag(x)).ToHashSet());
+                var marketParameters = string.Join(",", parameters.Markets.Select(x => MainMarketFlag(x)).ToHashSet());
                 serverResponse = await DataCenter.Current.RequestQuerySecuritiesWithMarketV2(parameters.Keyword, marketParameters);
             }
             else

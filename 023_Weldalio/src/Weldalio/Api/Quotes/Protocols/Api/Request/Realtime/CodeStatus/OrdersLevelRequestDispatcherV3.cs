@@ -58,7 +58,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Realtime.CodeStatus
 
         private static string JoinKeyValuesV3(params string[] kvs)
         {
-            return string.Join('\n', kvs);
+            return string.Join("\n", kvs);
         }
         public bool IsEnable { get; set; } = true;
         public IOrdersLevelParser ParserOperation { get; set; } = new OrdersLevelParseOperationV3();
