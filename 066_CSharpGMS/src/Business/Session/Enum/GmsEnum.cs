@@ -49,7 +49,15 @@ namespace CSharpGMS.Business.Session.Enum {
         AuthExpired,
         OverMaxConnect,
         LocalNetworkError,
-        UnkonwError
+        UnkonwError,
+        // The quotes slot clients' names (023, 121): the next free numbers; the two spellings of
+        // the connect timeout are one value.
+        ClientVersionNotSupported,
+        ConnectTimeOut,
+        ConnectTimeout = ConnectTimeOut,
+        ConnectCanceled,
+        TryTSSTimeOut,
+        DnsParseFailed
     }
 
     /// <summary>
@@ -76,6 +84,10 @@ namespace CSharpGMS.Business.Session.Enum {
         Break,
         KickedOut,
         Logouted,
-        UnkonwError
+        UnkonwError,
+        // The quotes slot clients' names (023, 121) for the connect results: the core's Ready
+        // and ConnectFailed.
+        Success = Ready,
+        Failed = ConnectFailed
     }
 }
