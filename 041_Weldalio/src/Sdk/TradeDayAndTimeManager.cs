@@ -60,7 +60,7 @@ namespace Weldalio.Sdk
         /// Only two-character market codes are considered. A match at index 1 of the Shanghai
         /// futures market string clears every cache, so all instruments are fetched again.
         /// </summary>
-        private void DataService_MarketChanged(object sender, Jalsavan.Sdk.MarketChangedEventArgs e)
+        private void DataService_MarketChanged(object sender, MarketChangedEventArgs e)
         {
             if (e.market.Length != 2)
                 return;

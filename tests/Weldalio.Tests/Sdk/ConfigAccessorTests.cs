@@ -35,19 +35,19 @@ namespace Weldalio.Tests.Sdk
         [Fact]
         public void SavedModelsAreLoadedByTheNextSession()
         {
-            var first = new ConfigAccessor(dir);
+            var first = new UserConfigStore(dir);
             Assert.Equal(1, first.Get<ChartShowModel>().RiseAndFallMode);
             Assert.False(File.Exists(Path.Combine(dir, "ChartShowModel.json")));
 
             Assert.True(first.SetProperty((ChartShowModel s) => s.CrossFloat.CrossFloatStatus, true));
             Assert.True(first.SetProperty<ChartShowModel, List<string>>(s => s.MarketSortList, new List<string> { "USHA", "USZA" }));
 
-            var next = new ConfigAccessor(dir);
+            var next = new UserConfigStore(dir);
             Assert.True(next.GetProperty((ChartShowModel s) => s.CrossFloat.CrossFloatStatus));
             Assert.Equal(new[] { "USHA", "USZA" }, next.Get<ChartShowModel>().MarketSortList);
 
             Assert.True(next.Set(new ChartShowModel { RiseAndFallMode = 3 }));
-            Assert.Equal(3, new ConfigAccessor(dir).Get<ChartShowModel>().RiseAndFallMode);
+            Assert.Equal(3, new UserConfigStore(dir).Get<ChartShowModel>().RiseAndFallMode);
         }
 
         [Fact]
@@ -56,7 +56,7 @@ namespace Weldalio.Tests.Sdk
             Directory.CreateDirectory(dir);
             File.WriteAllText(Path.Combine(dir, "ChartShowModel.json"), "{ not json");
 
-            var accessor = new ConfigAccessor(dir);
+            var accessor = new UserConfigStore(dir);
             Assert.Equal(1, accessor.Get<ChartShowModel>().RiseAndFallMode);
             Assert.Throws<ArgumentException>(() => accessor.SetProperty((ChartShowModel s) => 2, 2));
         }
@@ -64,7 +64,7 @@ namespace Weldalio.Tests.Sdk
         [Fact]
         public void SubscribersHearTheirPropertyAndTheWholeModel()
         {
-            var accessor = new ConfigAccessor(dir);
+            var accessor = new UserConfigStore(dir);
             int riseChanges = 0, crossChanges = 0;
             Action onRise = () => riseChanges++;
             accessor.Subscribe((ChartShowModel s) => s.RiseAndFallMode, onRise);
@@ -84,11 +84,11 @@ namespace Weldalio.Tests.Sdk
         [Fact]
         public void NamedModelsOfOneTypeAreKeptApart()
         {
-            var accessor = new ConfigAccessor(dir);
+            var accessor = new UserConfigStore(dir);
             accessor.Set(new ChartShowModel { RiseAndFallMode = 4 }, "FutureWatchAssistSelfBlock");
             accessor.Set(new ChartShowModel { RiseAndFallMode = 5 }, "OptionWatchAssistSelfBlock");
 
-            var next = new ConfigAccessor(dir);
+            var next = new UserConfigStore(dir);
             Assert.Equal(4, next.Get<ChartShowModel>("FutureWatchAssistSelfBlock").RiseAndFallMode);
             Assert.Equal(5, next.Get<ChartShowModel>("OptionWatchAssistSelfBlock").RiseAndFallMode);
             Assert.Equal(1, next.Get<ChartShowModel>().RiseAndFallMode);

@@ -8,14 +8,15 @@ namespace Jalsavan.Sdk
     /// The application's services: the implementations the host registers under their interfaces
     /// (GetService returns null for an interface nothing registered), and the user's configuration
     /// models (ConfigAccessor), kept as JSON files under users\config beside the program unless the
-    /// host points it elsewhere.
+    /// host points it elsewhere. Its type is named UserConfigStore, so that a file importing both
+    /// Jalsavan.Sdk and this class statically sees one ConfigAccessor.
     /// </summary>
     public static class AppService
     {
         private static readonly ConcurrentDictionary<Type, object> services = new ConcurrentDictionary<Type, object>();
 
-        public static ConfigAccessor ConfigAccessor { get; set; } =
-            new ConfigAccessor(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", "config"));
+        public static UserConfigStore ConfigAccessor { get; set; } =
+            new UserConfigStore(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", "config"));
 
         public static void RegisterService<T>(T service) where T : class
         {

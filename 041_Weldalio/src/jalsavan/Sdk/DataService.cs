@@ -13,20 +13,7 @@ namespace Jalsavan.Sdk
 
         public static void RaiseMarketChangedEvent(string market)
         {
-            MarketChanged?.Invoke(null, new MarketChangedEventArgs(market));
+            MarketChanged?.Invoke(null, new Weldalio.Sdk.MarketChangedEventArgs(market));
         }
-    }
-
-    /// <summary>
-    /// The market (such as "SH" or "SZ") that was (re)initialised.
-    /// </summary>
-    public class MarketChangedEventArgs : EventArgs
-    {
-        public MarketChangedEventArgs(string market)
-        {
-            this.market = market;
-        }
-
-        public string market { get; }
     }
 }

@@ -15,13 +15,13 @@ namespace Jalsavan.Sdk
     /// (named by a selector such as s => s.CrossFloat.CrossFloatStatus) are called after
     /// SetProperty changes it, and after Set replaces the model whose property they watch.
     /// </summary>
-    public class ConfigAccessor
+    public class UserConfigStore
     {
         private readonly object sync = new object();
         private readonly Dictionary<string, object> models = new Dictionary<string, object>();
         private readonly Dictionary<string, List<Action>> subscribers = new Dictionary<string, List<Action>>();
 
-        public ConfigAccessor(string directory)
+        public UserConfigStore(string directory)
         {
             Directory = directory;
         }
