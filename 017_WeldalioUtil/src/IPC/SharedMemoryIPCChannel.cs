@@ -36,6 +36,9 @@ namespace Weldalio.Util.IPC
             new ConcurrentDictionary<int, ManualResetEventSlim>();
 
         private static object _lock = new object();
+        private static readonly int CurrentProcessId = System.Diagnostics.Process.GetCurrentProcess().Id;
+        /// <summary>The largest byte array the runtime makes (.NET's Array.MaxLength).</summary>
+        private const int ArrayMaxLength = 0x7FFFFFC7;
         static SharedMemoryIPCChannel()
         {
         }
@@ -168,7 +171,7 @@ namespace Weldalio.Util.IPC
 
         private static void Send(IPCDataRequest dataRequest, byte[] sendBuf)
         {
-            int srcPid = Environment.ProcessId;
+            int srcPid = CurrentProcessId;
             int dstPid = dataRequest.DstID;
             byte[] bodyArray = dataRequest.Content ?? Array.Empty<byte>();
             int contentLength = dataRequest.GetEffectiveContentLength();
@@ -236,7 +239,7 @@ namespace Weldalio.Util.IPC
                     if (msgContent != null)
                     {
                         // 处理响应
-                        if (msgContent.Header.DstPID == Environment.ProcessId)
+                        if (msgContent.Header.DstPID == CurrentProcessId)
                         {
                             LogHelper.Quote.LogDebug($"ipc receive RequestID:{msgContent.Header.RequestID} SrcID:{msgContent.Header.SrcPID}");
                             var dataResponse = new IPCDataResponse()
@@ -299,7 +302,7 @@ namespace Weldalio.Util.IPC
                 // gathered so far.
                 if (header.BodyLength < 0 || header.BodyLength > MTU - HEADER_SIZE ||
                     header.TotalFragments < 1 || header.FragmentIndex < 0 ||
-                    (long)packetIndex + header.BodyLength > Array.MaxLength)
+                    (long)packetIndex + header.BodyLength > ArrayMaxLength)
                 {
                     LogHelper.Quote.LogError("ipc pack header error");
                     break;
@@ -309,9 +312,9 @@ namespace Weldalio.Util.IPC
                 // force a huge allocation up front.
                 msgBodyBuf ??= new byte[header.BodyLength * Math.Min(header.TotalFragments, NODE_COUNT)];
                 // Grows to at least what is needed and at least double the current size, capped at
-                // Array.MaxLength. The long casts keep the arithmetic from overflowing int.
+                // ArrayMaxLength. The long casts keep the arithmetic from overflowing int.
                 if (packetIndex + header.BodyLength > msgBodyBuf.Length)//不够长度时要扩充，否则拷贝会越界异常。
-                    Array.Resize(ref msgBodyBuf, (int)Math.Min(Math.Max((long)packetIndex + header.BodyLength, (long)msgBodyBuf.Length * 2), Array.MaxLength));
+                    Array.Resize(ref msgBodyBuf, (int)Math.Min(Math.Max((long)packetIndex + header.BodyLength, (long)msgBodyBuf.Length * 2), ArrayMaxLength));
                 Buffer.BlockCopy(readBuf, HEADER_SIZE, msgBodyBuf, packetIndex, header.BodyLength);
                 packetIndex += header.BodyLength;
                 if (header.TotalFragments == header.FragmentIndex + 1)

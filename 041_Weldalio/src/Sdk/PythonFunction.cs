@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.Core.Data;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -72,10 +73,10 @@ namespace Weldalio.Sdk
                 _python_name = "MACD";
                 group_main_series_cache_dic = new SortedDictionary<DateTime, Dictionary<Field, FieldValue>>();
                 Dictionary<Field, FieldValue> temp = new Dictionary<Field, FieldValue>();
-                temp.Add(QuoteField.close, new FieldValue("33.33"));
-                temp.Add(QuoteField.high, new FieldValue("33.33"));
-                temp.Add(QuoteField.open, new FieldValue("33.33"));
-                temp.Add(QuoteField.low, new FieldValue("33.33"));
+                temp.Add(QuoteFields.close, new FieldValue("33.33"));
+                temp.Add(QuoteFields.high, new FieldValue("33.33"));
+                temp.Add(QuoteFields.open, new FieldValue("33.33"));
+                temp.Add(QuoteFields.low, new FieldValue("33.33"));
 
                 group_main_series_cache_dic.Add(System.DateTime.Today, temp);
                 list_time = group_main_series_cache_dic.Keys.ToList();
@@ -541,7 +542,7 @@ namespace Weldalio.Sdk
             {
                 double d_Value = double.NaN;
                 FieldValue fieldValue;
-                if (list_field_value[i].TryGetValue(QuoteField.FromID(data_id), out fieldValue))
+                if (list_field_value[i].TryGetValue(DataModelConstants.GetQuoteField(data_id, TradeClass.Stock), out fieldValue))
                 {
                     d_Value = fieldValue.ValueAs<Double>();
                 }
@@ -577,7 +578,7 @@ namespace Weldalio.Sdk
             var field_id = (uint)data_id;
             // This field comes from a separate per-date table. A date missing from it yields 0,
             // since TryGetValue leaves the default.
-            if (field_id == QuoteField.DQLTG.id)
+            if (field_id == QuoteFields.DQLTG.FieldID)
             {
                 var value = double.NaN;
                 var date = list_time[i];
@@ -588,7 +589,7 @@ namespace Weldalio.Sdk
             {
                 double d_Value = double.NaN;
                 FieldValue fieldValue;
-                if (list_field_value[i].TryGetValue(QuoteField.FromID(field_id), out fieldValue))
+                if (list_field_value[i].TryGetValue(DataModelConstants.GetQuoteField(field_id, TradeClass.Stock), out fieldValue))
                 {
                     d_Value = fieldValue.ValueAs<Double>();
                 }
