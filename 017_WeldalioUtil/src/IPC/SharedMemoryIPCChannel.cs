@@ -233,7 +233,8 @@ namespace Weldalio.Util.IPC
             byte[] readBufer = new byte[MTU];
             try
             {
-                while (true)
+                // Ends once ReleaseConnection has taken the buffer away.
+                while (_dicConsumer.TryGetValue(producerId, out var consumers) && consumers.ContainsKey(consumerId))
                 {
                     var msgContent = Read(producerId, consumerId, readBufer);
                     if (msgContent != null)
