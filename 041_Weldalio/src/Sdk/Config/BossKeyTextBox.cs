@@ -201,7 +201,7 @@ namespace Weldalio.Sdk.Config
 
         private void ChangeinputToEnglish()
         {
-            foreach (var item in System.Windows.Forms.InputLanguage.InstalledInputLanguages)
+            foreach (System.Windows.Forms.InputLanguage item in System.Windows.Forms.InputLanguage.InstalledInputLanguages)
             {
                 // Picks the first installed layout matching en-US or the named layout; if none is
                 // installed the input language stays unchanged.
