@@ -346,6 +346,16 @@ namespace Weldalio.DataModel.Business
         }
 
         /// <summary>
+        /// 国内期货: the domestic futures under the name the rise-and-fall rules give them.
+        /// </summary>
+        public static bool IsHomeFutures(this Market market) => market.IsDomesticFuture();
+
+        /// <summary>
+        /// 外盘: futures and spot markets other than the domestic futures.
+        /// </summary>
+        public static bool IsNotHomeFutures(this Market market) => market.IsFutureOrSpot() && !market.IsHomeFutures();
+
+        /// <summary>
         /// 判断是否为国内有二级报价的期货
         /// </summary>
         public static bool IsProOrderFuture(this Market market)

@@ -8,6 +8,11 @@ namespace CSharpGMS.Business.Session
     public partial class SessionClient
     {
         /// <summary>
+        /// True while the native session is ready (its last session event was a successful connect).
+        /// </summary>
+        public bool IsConnected => _gmsSessionState == GMSSessionState.Ready;
+
+        /// <summary>
         /// Native session callback; the message is an ANSI string, like the native log lines.
         /// </summary>
         private void OnSessionEventHandle(IntPtr hSession, int sessinEvent, int error, IntPtr msg)

@@ -185,7 +185,7 @@ namespace Weldalio.Core.Protocols.Slot.GMS
                     ConnectSignal.Release();
                     if (args.ErrorType == GmsConnectErrorType.ClientVersionNotSupported)
                     {
-                        Sesseion.NotifyEvent(new global::a.w
+                        Sesseion.NotifyEvent(new Weldalio.Api.Quotes.Protocols.Events.NotifyEventArgs
                         {
                             Code = NotifyEvents.ClientVersionIsSupport
                         });
@@ -244,7 +244,7 @@ namespace Weldalio.Core.Protocols.Slot.GMS
 
         private void HandlePushPack(ResponsePack pack)
         {
-            DataResponseSlot dataResponseSlot = new DataResponseSlot(isInform: true)
+            DataResponseSlot dataResponseSlot = new DataResponseSlot(isPushPack: true)
             {
                 ReceiveTime = DateTime.Now
             };
