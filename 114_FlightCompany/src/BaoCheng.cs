@@ -3,7 +3,7 @@
 using System.Collections.Generic;
 using Flight.Base;
 using Flight.Util;
-using va;
+using Flight.va;
 
 #endregion
 

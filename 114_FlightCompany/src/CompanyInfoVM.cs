@@ -1,6 +1,6 @@
 #region
 
-using va;
+using Flight.va;
 
 #endregion
 

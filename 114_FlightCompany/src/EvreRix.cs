@@ -2,7 +2,7 @@
 
 using System.Collections.Generic;
 using Flight.Base;
-using va;
+using Flight.va;
 
 #endregion
 

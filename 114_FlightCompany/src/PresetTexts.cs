@@ -1,0 +1,20 @@
+using System.Resources;
+using System.Runtime.CompilerServices;
+
+namespace Flight.Company
+{
+    /// <summary>
+    /// The preset firms' texts (names, IDs, broker and auth codes, server addresses), read by key
+    /// ("class.member") from the resource table PresetTexts.resx beside this file. The firms' text
+    /// classes were not shipped, so the table holds no entries and every key reads null.
+    /// </summary>
+    internal static class PresetTexts
+    {
+        private static readonly ResourceManager Manager = new ResourceManager("Flight.Company.PresetTexts", typeof(PresetTexts).Assembly);
+
+        internal static string Get(string table, [CallerMemberName] string key = null)
+        {
+            return Manager.GetString(table + "." + key);
+        }
+    }
+}
