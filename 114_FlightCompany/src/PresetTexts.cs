@@ -10,11 +10,11 @@ namespace Flight.Company
     /// </summary>
     internal static class PresetTexts
     {
-        private static readonly ResourceManager Manager = new ResourceManager("Flight.Company.PresetTexts", typeof(PresetTexts).Assembly);
+        private static readonly ResourceSet Texts = new ResourceSet(typeof(PresetTexts).Assembly.GetManifestResourceStream("Flight.Company.PresetTexts.resources"));
 
         internal static string Get(string table, [CallerMemberName] string key = null)
         {
-            return Manager.GetString(table + "." + key);
+            return Texts.GetString(table + "." + key);
         }
     }
 }

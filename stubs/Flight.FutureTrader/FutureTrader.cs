@@ -1,12 +1,15 @@
 // Plain stand-in for Flight.FutureTrader, the futures trading application (login window, trading
 // main window and toolbar) that 115_FlightFutureTraderInterface opens for the host program. The
 // application itself is not part of this code base; this stand-in keeps its windows' bookkeeping
-// so the interface can open, find and close them, and shows empty windows and controls.
+// so the interface can open, find and close them; its login window lists the broker presets and
+// their counters, and the other windows and controls are empty.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
 
 namespace Flight.FutureTrader
 {
@@ -64,7 +67,9 @@ namespace Flight.FutureTrader
 
     /// <summary>
     /// The trading login window (isRelogin: a second login of the same session, which the
-    /// stand-in does not tell apart).
+    /// stand-in does not tell apart). It lists the firms to log in with, the broker presets of
+    /// Flight.Company.CompanyCollection (built into the host's Weldalio assembly, which this
+    /// stand-in cannot reference, so it is found by name), and the counters of the chosen firm.
     /// </summary>
     public class LoginWindow : Window
     {
@@ -73,6 +78,19 @@ namespace Flight.FutureTrader
             Title = "期货交易登录";
             Width = 360;
             Height = 280;
+            var companies = new ComboBox { DisplayMemberPath = "CompanyName" };
+            var counters = new ComboBox { DisplayMemberPath = "CounterName" };
+            counters.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("SelectedItem.CounterList") { Source = companies });
+            Type collection = Type.GetType("Flight.Company.CompanyCollection, Weldalio");
+            if (collection != null)
+            {
+                Activator.CreateInstance(collection);
+                companies.ItemsSource = (IEnumerable)collection.GetProperty("Companies").GetValue(null);
+            }
+            var panel = new StackPanel { Margin = new Thickness(16) };
+            panel.Children.Add(companies);
+            panel.Children.Add(counters);
+            Content = panel;
             AppManager.GetInstance().Register(this);
         }
     }

@@ -1,0 +1,51 @@
+using System.Linq;
+using Flight.Base;
+using Flight.Company;
+using Xunit;
+
+namespace Weldalio.Tests.Trading
+{
+    public class CompanyCollectionTests
+    {
+        [Fact]
+        public void The_presets_list_each_firm_with_its_counters_and_server_lines_and_no_unshipped_texts()
+        {
+            new CompanyCollection();
+            var companies = CompanyCollection.Companies;
+
+            Assert.Equal(68, companies.Count);
+            Assert.IsType<BaoCheng>(companies[0]);
+            Assert.IsType<ZbrisaRen>(companies.Last());
+            foreach (var company in companies.Where(c => !(c is UnshippedCompany)))
+            {
+                Assert.NotEmpty(company.CounterList);
+                Assert.All(company.CounterList, counter => Assert.NotEmpty(counter.ApiInfos));
+            }
+            Assert.All(companies.OfType<UnshippedCompany>(), c => Assert.Empty(c.CounterList));
+            Assert.All(companies, c => Assert.Null(c.CompanyName));
+
+            var jinRui = companies.OfType<JinRui>().Single();
+            Assert.Equal(new[] { 8, 4, 2 }, jinRui.CounterList.Select(c => c.ApiInfos.Count));
+            Assert.All(jinRui.CounterList, c => Assert.Equal(CounterType.InDev, c.CounterType));
+        }
+
+        [Fact]
+        public void An_inner_user_gets_the_two_simulation_firms_first()
+        {
+            Weldalio.Util.InnerUser.Init("100000001", "", "");
+            try
+            {
+                new CompanyCollection();
+                var companies = CompanyCollection.Companies;
+                Assert.Equal(70, companies.Count);
+                Assert.IsType<SimNow>(companies[0]);
+                Assert.IsType<JSD_FangZhen>(companies[1]);
+                Assert.IsType<BaoCheng>(companies[2]);
+            }
+            finally
+            {
+                Weldalio.Util.InnerUser.Init("", "", "");
+            }
+        }
+    }
+}
