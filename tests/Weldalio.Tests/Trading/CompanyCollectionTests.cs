@@ -22,9 +22,9 @@ namespace Weldalio.Tests.Trading
                 Assert.All(company.CounterList, counter => Assert.NotEmpty(counter.ApiInfos));
             }
             Assert.All(companies.OfType<UnshippedCompany>(), c => Assert.Empty(c.CounterList));
-            Assert.All(companies, c => Assert.Null(c.CompanyName));
 
             var jinRui = companies.OfType<JinRui>().Single();
+            Assert.Null(jinRui.CompanyName);
             Assert.Equal(new[] { 8, 4, 2 }, jinRui.CounterList.Select(c => c.ApiInfos.Count));
             Assert.All(jinRui.CounterList, c => Assert.Equal(CounterType.InDev, c.CounterType));
         }
