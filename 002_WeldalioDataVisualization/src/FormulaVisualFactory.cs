@@ -369,26 +369,26 @@ namespace Weldalio.DataVisualization
             switch (type)
             {
                 case ArrowBuySellType.Buy:
-                    param.ArrowDirection = ArrowDirection.TOP;
+                    param.ArrowDirection = ArrowDirection.Up;
                     param.ArrowResource = "DrawingGroup.MainCapitalJinChang";
                     param.TriangleResource = "DrawingGroup.RightTriangle";
                     param.OffsetY = 4;                    
                     break;
                 case ArrowBuySellType.UpLine:
-                    param.ArrowDirection = ArrowDirection.TOP;
+                    param.ArrowDirection = ArrowDirection.Up;
                     param.ArrowResource = "DrawingGroup.UpLineArrow";
                     param.TriangleResource = "DrawingGroup.RightTriangle";
                     param.OffsetY = 10;                    
                     break;
                 case ArrowBuySellType.DownLine:
-                    param.ArrowDirection = ArrowDirection.BOTTOM;
+                    param.ArrowDirection = ArrowDirection.Down;
                     param.ArrowResource = "DrawingGroup.DownLineArrow";
                     param.TriangleResource = "DrawingGroup.RightTriangle";
                     param.OffsetY = -10;
                     break;
                 // Sell and any other value take this branch.
                 default:
-                    param.ArrowDirection = ArrowDirection.BOTTOM;
+                    param.ArrowDirection = ArrowDirection.Down;
                     param.ArrowResource = "DrawingGroup.MainCapitalQingCang";
                     param.TriangleResource = "DrawingGroup.LeftTriangle";
                     param.OffsetY = -4;

@@ -19,7 +19,14 @@ namespace Weldalio.Measurablity
     {
         action = 0,
         status = 1,
-        show = 2
+        show = 2,
+        // The draw-line library names these in its own case: Show and Click are show and action
+        // (a click is a user action); Empty and BI are named by no file, so they take the next
+        // free numbers.
+        Show = show,
+        Click = action,
+        Empty = 3,
+        BI = 4
     }
 
     public enum BratenorInputDevice
@@ -27,7 +34,12 @@ namespace Weldalio.Measurablity
         mouse = 0,
         keyborad = 1,
         touch_pad = 2,
-        none = 3
+        none = 3,
+        // The draw-line library's names for the same devices (MouseBtnL: the left mouse button).
+        Mouse = mouse,
+        MouseBtnL = mouse,
+        KeyBoard = keyborad,
+        Empty = none
     }
 
     /// <summary>
@@ -45,7 +57,13 @@ namespace Weldalio.Measurablity
         hover = 6,
         none = 7,
         up_roll = 8,
-        down_roll = 9
+        down_roll = 9,
+        // The draw-line library's names for the same inputs (Single, ButtonClick: a single click).
+        Click = click,
+        Single = click,
+        ButtonClick = click,
+        None = none,
+        Empty = none
     }
 
 }

@@ -29,6 +29,8 @@ namespace Weldalio.Core
     By_trade,
     /// <summary>The exchange's regular trade: the pool that quotes are merged into, where the stock fields are read.</summary>
     ExchangeTrade = Stock,
+    /// <summary>The spot (cash) market, as the draw-line regression reads its latest price: the stock class.</summary>
+    SpotsMarket = Stock,
     /// <summary>The names other callers give the same classes: the pre-market, intraday and post-market sessions, the stock class, none.</summary>
     BeforeMarket = PreMarket,
     AM = PreMarket,

@@ -27,6 +27,12 @@ namespace Weldalio.NanoApps.LegacyPages
         public event SwitchAnimationHandler AfterAnimation;
 
         private FrameworkElement AnimationContainer { get; set; }
+
+        public SwitchAnimation(AnimationType animationType, FrameworkElement animationContainer)
+        {
+            AnimationType = animationType;
+            AnimationContainer = animationContainer;
+        }
         private void Storyboard2_Completed(object sender, EventArgs e)
         {
             // Handlers are detached on completion and re-attached by Play, so a storyboard that

@@ -13,5 +13,31 @@ namespace Weldalio.DataVisualization.Interface
         /// 自定义页面切换总类型
         /// </summary>
         DiyPageGroup,
+        /// <summary>
+        /// The chart groups' and linkage managers' finer kinds, named by their callers; no file
+        /// gives their numbers, so they take the next free ones in the order the files name them.
+        /// </summary>
+        NoDIYAreaInDIYPage,
+        NoDIYAreaInMultiStock,
+        DIYGroup,
+        IndexChart,
+        IndexDataThemeChart,
+        DayPeriod,
+        MinutePeriod,
+        Diy,
+        Unknown,
+        TradingRoom,
+        Common,
+        MiniSimple,
+        DIY,
+        Candle,
+        WidgetChart,
+        ElementaryCombination,
+        WindowLogicGroup,
+        QuotationPage,
+        DiyPage,
+        IndexLayout,
+        MinuteLayout,
+        CandleChartGroup,
     }
 }

@@ -28,6 +28,7 @@ namespace Weldalio.UI.Attach
         /// <summary>
         /// 黄文字，叹号
         /// </summary>
-        Warn
+        Warn,
+        ToolTip // 画线提示（无图标：气泡按默认显示）
     }
 }

@@ -97,6 +97,7 @@ namespace Weldalio.UI.Controls
         /// <summary>
         /// 气泡在屏幕的中心
         /// </summary>
-        Center
+        Center,
+        BottomLeft // 画线提示的位置（气泡按默认放在遮罩中心）
     }
 }

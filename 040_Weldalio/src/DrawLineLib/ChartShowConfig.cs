@@ -45,6 +45,9 @@ namespace Weldalio.Sdk
         //The Cross Float parameter setting
         public CrossFloat CrossFloat { get; set; }
 
+        //The Chart Linkage parameter setting
+        public ChartLinkage ChartLinkage { get; set; }
+
         //The K Line Gap parameter setting
         public KLineGap KLineGap { get; set; }
 

@@ -12,5 +12,6 @@ namespace Weldalio.DrawLineLib
         DrawingThirdPoint,
         DrawingFourthPoint,
         OverAndSelected,
+        AutoShow, // 从全部画线工具弹窗选中工具后各图表的状态（无文件给出其值：取下一个）
     }
 }

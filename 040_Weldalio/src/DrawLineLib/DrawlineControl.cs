@@ -236,7 +236,7 @@ namespace Weldalio.DrawLineLib
             // and no tracking call.
             btn.IsChecked = !btn.IsChecked;
 
-            if (!Enum.TryParse(typeof(DrawlineOperation), (string)btn.Tag,
+            if (!Enum.TryParse<DrawlineOperation>((string)btn.Tag,
                 out var operation))
                 return;
             if (operation is DrawlineOperation)

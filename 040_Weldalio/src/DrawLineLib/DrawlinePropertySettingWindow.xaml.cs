@@ -13,6 +13,7 @@ using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.Core;
 using Weldalio.Business;
 using Weldalio.Util;
+using Weldalio.CompositeControl;
 
 namespace Weldalio.DrawLineLib
 {

@@ -69,7 +69,7 @@ namespace Weldalio.DrawLineLib
                     {
                         if (drawlineTipPopup?.IsVisible != true)
                         {
-                            drawlineTipPopup = new MildTip(CurChartFunction.CurrentCanvas) {DirectionType = DirectionType.Left,TipTypeKey = TipIconType.Wraning,CloseType = BubbleCloseType.Counter| BubbleCloseType.Clickself,Text = "双击完成画线" };
+                            drawlineTipPopup = new MildTip(CurChartFunction.CurrentCanvas) {DirectionType = DirectionType.Left,TipTypeKey = TipIconType.Warn,CloseType = BubbleCloseType.OnTimeout| BubbleCloseType.OnClick,Text = "双击完成画线" };
                             drawlineTipPopup.OpenTip();
                         }
                     }

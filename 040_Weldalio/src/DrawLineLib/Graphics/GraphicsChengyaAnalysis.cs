@@ -5,6 +5,7 @@ using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.DrawLineLib.Models;
 using Weldalio.UI;
 using Weldalio.Util;
+using Weldalio.Core;
 using System;
 using Weldalio.DataVisualization.Interface;
 using System.Windows;

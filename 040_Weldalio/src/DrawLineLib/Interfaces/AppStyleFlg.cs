@@ -5,9 +5,9 @@ namespace Weldalio.DrawLineLib.Interfaces
 	/// </summary>
 	public static class AppStyleFlg
 	{
-		public static string Weldalio = "weldalio";
+		public const string Weldalio = "weldalio";
 
-		public static string ZenleTor = "zenletor";
+		public const string ZenleTor = "zenletor";
 
 	}
 }

@@ -30,6 +30,9 @@ namespace Weldalio.DrawLineLib.Interfaces
         Security CurrentSecurity { get; set; }
         string IndicatorKey { get; set; }
         bool IsDeputyChart { get; }
+        double MaxPrice { get; }
+        double MinPrice { get; }
+        int Decimals { get; }
         bool MetaDataChanged { get; set; }
         bool IsContainerExist { get; }
         bool IsEnableFuquan { get; }

@@ -5,6 +5,8 @@ namespace Weldalio.DrawLineLib.Interfaces
     /// </summary>
     public interface IDrawlineControl
     {
+        bool IsEndDrawAction { get; set; }
+        void ReLoadLineBtnGroup(System.Collections.Generic.List<string> linesKey);
         void UnCheckZiZhuButton(string exceptBtnName = "");
     }
 }

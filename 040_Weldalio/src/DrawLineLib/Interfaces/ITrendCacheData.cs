@@ -10,6 +10,6 @@ namespace Weldalio.DrawLineLib.Interfaces
     public interface ITrendCacheData
     {
         int Totoal { get; }
-        Tuple<DateTime, Dictionary<QuoteField, object>> GetCacheValueData(int index);
+        (DateTime finalDateTime, Dictionary<QuoteField, object> values) GetCacheValueData(int index);
     }
 }

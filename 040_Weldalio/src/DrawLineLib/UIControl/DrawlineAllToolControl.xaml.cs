@@ -9,7 +9,7 @@ using System.Windows.Input;
 using Weldalio.DrawLineLib.Graphics;
 using Weldalio.DrawLineLib.Interfaces;
 using Weldalio.Util;
-using Weldalio.Util.Bratenor;
+using Weldalio.Measurablity;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineLib.ConfigModels;
 using Weldalio.UI;

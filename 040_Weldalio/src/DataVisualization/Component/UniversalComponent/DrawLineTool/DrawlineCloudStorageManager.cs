@@ -26,6 +26,9 @@ using System.Windows.Threading;
 using System.Xml;
 using PerformanceMonitorToolset = Weldalio.Measurablity.ToolSet;
 using ToolSet = Weldalio.Measurablity.ToolSet;
+using DrawLineCommon = Weldalio.DrawLineLib.Util.DrawLineCommon;
+using IndicatorKeyHelper = Weldalio.DataVisualization.Component.UniversalComponent.Util.IndicatorKeyHelper;
+using ToolType = Weldalio.DrawLineLib.ConfigModels.ToolType;
 
 #nullable enable
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
@@ -1064,7 +1067,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                 //记录前端操作
                 if (isNewLine && recordOperate && func != null)
                 {
-                    _ = func.AddDrawLineXmlToStack(item.CloudID, node.OuterXml);
+                    func.AddDrawLineXmlToStack(item.CloudID, node.OuterXml);
                     _ = newDrawLineOpration.Add(item.CloudID);
                 }
                 //记录需要在后台上传的画线数据
@@ -1098,11 +1101,11 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             // modifications made in the same save are not added as a separate undo step.
             if (newDrawLineOpration.Count > 0 && func != null)
             {
-                _ = func.AddDrawlineOperation(newDrawLineOpration, OperationType.New);
+                func.AddDrawlineOperation(newDrawLineOpration, OperationType.New);
             }
             else if (modifyDrawLineOpration.Count > 0 && func != null)
             {
-                _ = func.AddDrawlineOperation(modifyDrawLineOpration, OperationType.Modify);
+                func.AddDrawlineOperation(modifyDrawLineOpration, OperationType.Modify);
             }
             // The file is written even with no lines if it already exists, so deleting the last
             // line empties it. No file is created for a set that was empty to begin with.
@@ -2210,7 +2213,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
         /// <param name="updateOtherChartFunction"></param>
         /// <param name="largeData"></param>
         /// <param name="lastBatch"></param>
-        public void DeleteChartDrawlines(Dictionary<IDrawLineChartFunction, List<GraphicsBase>> removeGraphics, string securityKey, string securityCrossKey, bool updateOtherChartFunction, bool largeData, bool lastBatch)
+        public void DeleteChartDrawlines(Dictionary<IDrawLineChartFunction, List<GraphicsBase>> removeGraphics, string securityKey = "", string securityCrossKey = "", bool updateOtherChartFunction = false, bool largeData = false, bool lastBatch = false)
         {
             // All charts in removeGraphics are expected to share one security. The first chart
             // sets Market and Code. Charts for other securities are skipped, and their lines are

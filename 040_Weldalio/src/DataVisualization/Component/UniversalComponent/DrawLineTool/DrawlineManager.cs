@@ -20,6 +20,7 @@ using Weldalio.DataVisualization.Component.UniversalComponent.Util;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Util;
+using JsonHelper = Weldalio.Util.JsonHelper;
 
 namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 {
@@ -464,7 +465,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
                             // request, so no single request exceeds that size.
                             if (funPair.Value.Count > DrawlineRequestBatchSize)
                             {
-                                DrawLineActions.DeleteLines(funPair.Key, funPair.Value, market, code, period,updateClickedList: false);
+                                DrawLineActions.DeleteLines(funPair.Key, funPair.Value, market, code, period, updateOtherChartFunction: false);
                                 continue;
                             }
 
@@ -529,7 +530,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
         /// </summary>
         private static bool IsChildOfGrid(UIElement element, Grid pGrid)
         {
-            return element is not null && element.FindVisualChildren<Grid>()?.Contains(pGrid) == true; 
+            return element is not null && Weldalio.Widgets.UIExtension.FindVisualChildren<Grid>(element)?.Contains(pGrid) == true; 
         }
 
         //获取同板块（同一只股票）的品种列表
