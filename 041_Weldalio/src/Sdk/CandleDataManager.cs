@@ -1,5 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Interface;
+using Weldalio.DataVisualization.Interface;
 using System;
 using System.Collections.Generic;
 
@@ -55,7 +56,7 @@ namespace Weldalio.Sdk
                 var val = personal_center.instance.GetValue("lock_candle_zoom/config_index");
                 // Used when no value is stored or the stored text is not a valid integer; a bad
                 // stored value is silently ignored.
-                int index = ChartHelpers.DefaultZoomIndex;
+                int index = ChartHelpers.defaultZoomIndex;
 
                 if (!string.IsNullOrEmpty(val))
                 {
