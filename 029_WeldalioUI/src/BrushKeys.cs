@@ -41,6 +41,8 @@ namespace Weldalio.UI
 
         public static string F4 { get; } = "Brush.F4";
 
+        public static string F5 { get; } = "Brush.F5";
+
         public static string T1 { get; } = "Brush.T1";
 
         public static string T2 { get; } = "Brush.T2";

@@ -114,6 +114,22 @@ namespace Weldalio.UI
 
         public static List<ThemeColorScheme> ColorSchemes { get; private set; } = new List<ThemeColorScheme>();
 
+        /// <summary>
+        /// The themes this assembly holds: the one skeleton under Themes, whose colour schemes are
+        /// ColorSchemes.
+        /// </summary>
+        public static IEnumerable<Theme> GetThemesFromThisAssembly() => new[] { GetInstance() };
+
+        /// <summary>
+        /// The theme's name: its folder, as themes kept in folders of their own were named.
+        /// </summary>
+        public MuiString2 Name { get; } = new MuiString2 { Zh_Cn = "Themes" };
+
+        /// <summary>
+        /// The colour scheme a selector chose for this theme.
+        /// </summary>
+        public ThemeColorScheme CurrentColorScheme { get; set; }
+
         public ThemeSkeleton Skeleton { get; private set; }
 
         public static string LastThemeName { get; private set; }

@@ -37,7 +37,7 @@ namespace Weldalio.UI.Theming
                 menu.Items.Add(item);
                 foreach (var color_scheme in Theme.ColorSchemes)
                 {
-                    MenuItem sub_item = new MenuItem() { Header = color_scheme.UniqueName.Zh_Cn, Tag = color_scheme };
+                    MenuItem sub_item = new MenuItem() { Header = color_scheme.UniqueName, Tag = color_scheme };
                     // The handler captures this iteration's theme and color_scheme, because C# 5
                     // gives each foreach pass a fresh variable, so each item applies its own pair.
                     sub_item.Click += (sender, e) =>

@@ -29,50 +29,9 @@ namespace Weldalio.UI.Controls.Windows
                 new FrameworkPropertyMetadata(null));
 
         /// <summary>
-        /// Side length in DIPs for each preset; Adaptive maps to NaN, meaning the size comes from
-        /// the geometry bounds.
+        /// Side length in DIPs for each preset (IconSizePatterns.Sides).
         /// </summary>
-        public static Dictionary<IconSizePattern, double> SizePatternDictionary { get; } = new Dictionary<IconSizePattern, double>
-        {
-            {IconSizePattern.Tiny, 8},
-            {IconSizePattern.Mini,12},
-            {IconSizePattern.ControlMedium,14},
-            {IconSizePattern.Control,16},
-            {IconSizePattern.DialogPrompt,32},//info,warn,error
-            {IconSizePattern.Bigger,48},
-            {IconSizePattern.Big,60},
-            {IconSizePattern.LargeLogo,96},
-            { IconSizePattern.Temp1, 25},
-            { IconSizePattern.Temp2, 220},
-            {IconSizePattern.Adaptive, double.NaN},
-            {IconSizePattern.Size4, 4},
-            {IconSizePattern.Size12, 12},
-            {IconSizePattern.Size_12, 12},
-            {IconSizePattern.Height12, 12},
-            {IconSizePattern.Designated12, 12},
-            {IconSizePattern.Twelve, 12},
-            {IconSizePattern.Size14, 14},
-            {IconSizePattern.S14, 14},
-            {IconSizePattern.Size16, 16},
-            {IconSizePattern.Size16x, 16},
-            {IconSizePattern.S16, 16},
-            {IconSizePattern.Small_16, 16},
-            {IconSizePattern.S8X8, 8},
-            {IconSizePattern.Pt20, 20},
-            {IconSizePattern._20x20, 20},
-            {IconSizePattern.W20H20, 20},
-            {IconSizePattern.Size24, 24},
-            {IconSizePattern.SizeFix26x26, 26},
-            {IconSizePattern.Size32, 32},
-            {IconSizePattern.SP_32X32, 32},
-            {IconSizePattern.Small32X32, 32},
-            {IconSizePattern.W40H40, 40},
-            {IconSizePattern._48x48, 48},
-            {IconSizePattern.Fixed48, 48},
-            {IconSizePattern.SP_96X96, 96},
-            {IconSizePattern.Pattern2, double.NaN},
-            {IconSizePattern.OnlyDrawingVector, double.NaN}
-        };
+        public static Dictionary<IconSizePattern, double> SizePatternDictionary => IconSizePatterns.Sides;
 
         protected VisualCollection _visualCollection;
 

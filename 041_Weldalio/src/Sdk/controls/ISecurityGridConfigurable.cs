@@ -12,6 +12,6 @@ namespace Weldalio.Sdk.Controls
         /// </summary>
         bool IsHeadEditable { set; }
 
-        Table.BaseModel.IDDtos[] CurrentHeadList { get; }
+        ModuleModel.RelatedQuotationDefinition[] CurrentHeadList { get; }
     }
 }
