@@ -28,7 +28,7 @@ namespace Weldalio.Core.Protocols
         /// <summary>
         /// Seconds since the epoch of a local (or unspecified) time.
         /// </summary>
-        public static long DateTimeToUnixTimeStamp(DateTime time) =>
+        public static long DateTimeToUnixTimeStamp(this DateTime time) =>
             (long)(time.ToUniversalTime() - UnixEpoch).TotalSeconds;
 
         public static long UtcDateTimeToUnixTimeStamp(DateTime utcTime) =>
