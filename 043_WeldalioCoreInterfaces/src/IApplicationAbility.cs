@@ -451,5 +451,42 @@ namespace Weldalio.Core.Interfaces
         PushReceipt = 1001,
         StockWatchSubscribe = 307,
         OptionBlockSubscribe = 310,
+
+        // The members below are named by callers and given by no file. Where the same request is
+        // written in another copy with a held value or a number, that value is taken (Ruling 3);
+        // each group of names that copies use for one request shares one value; the others take
+        // the next free numbers.
+        CurveDataQueryService = HqBase,
+        StockWatch = StockWatchSubscribe,
+        OptionBlock = OptionBlockSubscribe,
+        Weldalio_DataServer = OptionBlockSubscribe,
+        PersonalSubscribe = PushMsgs,
+        PersonalPushReceipt = PushReceipt,
+        Realtime = 1002,
+        Quote = Realtime,
+        Weldalio_Quote = Realtime,
+        RealtimeDataProvisionDDE = Realtime,
+        SecuritiesTrend = Realtime,
+        GmsGateway = Realtime,
+        Trend = 1003,
+        DmsCompute = 1004,
+        TickQuote = 1005,
+        BaseDataQuery = TickQuote,
+        Candle = 1006,
+        QuoteRealtimePreMarket = 1007,
+        one_item_one_field = QuoteRealtimePreMarket,
+        SortQuote = 1008,
+        CandleV4 = 1009,
+        CandleIndicatorV4 = 1010,
+        CandleIndicator = 1011,
+        RtSh = 1012,
+        Code = 1013,
+        HQue = 1014,
+        HqQuotes = 1015,
+        HqSub = 1016,
+        DhsSubscribleData = 1017,
+        Market = 1018,
+        Caoke = 1019,
+        Ssea = 1020,
     }
 }

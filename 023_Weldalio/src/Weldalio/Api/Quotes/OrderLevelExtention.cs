@@ -17,7 +17,6 @@ using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Protocols;
 using IDataDispatcher = Weldalio.Core.Interfaces.Dispatcher.IDataDispatcher;
-using IReplyData = Weldalio.Core.Interfaces.Interface.Reponse.IReplyData;
 
 namespace Weldalio.Api.Quotes
 {

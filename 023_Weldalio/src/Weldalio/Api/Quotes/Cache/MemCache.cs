@@ -102,6 +102,19 @@ namespace Weldalio.Api.Quotes.Cache
             return SetCache(key, dicval, expireTime);
         }
 
+        /// <summary>
+        /// 设置多个Hash field 缓存
+        /// </summary>
+        public bool SetHashFieldsCache<Tkey, T>(string key, Dictionary<Tkey, T> fieldList, DateTime? expireTime = null)
+        {
+            var dicval = GetHashCache<Tkey, T>(key);
+            foreach (var field in fieldList)
+            {
+                dicval[field.Key] = field.Value;
+            }
+            return SetCache(key, dicval, expireTime);
+        }
+
 
         /// <summary>
         /// 获取Hash filed 缓存

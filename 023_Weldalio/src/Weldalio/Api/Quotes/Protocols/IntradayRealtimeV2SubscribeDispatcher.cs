@@ -20,6 +20,12 @@ namespace Weldalio.Api.Quotes.Protocols
     /// </summary>
     internal class IntradayRealtimeV2SubscribeDispatcher : IRealtimeSubscribeDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.SubscribeRealtime;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV2;
+
         public IList<DataPushJob> DoSubScribe(DataCenter dataCenter, IList<IRealtimeQuoteParameters> dataModelList)
         {
             var jobList = new List<DataPushJob>();

@@ -24,6 +24,14 @@ namespace Weldalio.Api.Quotes.Protocols
     /// </summary>
     internal partial class IntradyRealtimeV4Dispatcher : IRealtimeRequestDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.IntradayRealtime;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV4;
+
+        private IRealtimeParser _parserOperation;
+
         /// <summary>
         /// Resolved on first read and cached; later reads return the same parser instance.
         /// </summary>
@@ -71,6 +79,14 @@ namespace Weldalio.Api.Quotes.Protocols
 
     internal partial class IntradyRealtimeExtV4Dispatcher : IRealtimeRequestDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.IntradayRealtime;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketExt;
+
+        private IRealtimeParser _parserOperation;
+
         /// <summary>
         /// Shares the V4 realtime parser with the intraday dispatcher; only the field rules and
         /// request models differ.
@@ -122,6 +138,12 @@ namespace Weldalio.Api.Quotes.Protocols
     /// </summary>
     internal class IntradyRealtimeV2Dispatcher : IRealtimeRequestDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.IntradayRealtime;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV2;
+
         public IRealtimeParser ParserOperation
         {
             get

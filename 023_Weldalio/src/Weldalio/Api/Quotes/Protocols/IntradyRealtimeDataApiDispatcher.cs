@@ -20,6 +20,12 @@ namespace Weldalio.Api.Quotes.Protocols
 {
     internal partial class IntradyRealtimeDataApiDispatcher : IRealtimeRequestDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.IntradayRealtime;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.DataApi;
+
         public IRealtimeParser ParserOperation => RealtimeDataApiOperation;
 
         internal IDataAccessor DataAccessor => DataCenterService.Current.DataAccessor;

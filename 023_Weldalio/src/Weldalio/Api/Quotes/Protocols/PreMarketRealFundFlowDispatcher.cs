@@ -23,6 +23,14 @@ namespace Weldalio.Api.Quotes.Protocols
     internal partial class PreMarketRealFundFlowDispatcher :
         IRealtimeRequestDispatcher, IDataDispatcher, IRealtimeDivideParameters, IDivideParamters<IRealtimeQuoteParameters>
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.PreMarketRealtime;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.RealFundFlowPreMarket;
+
+        private IRealtimeParser _parserOperation;
+
         /// <summary>
         /// Resolved from the data centre service on first access and reused on later reads.
         /// </summary>

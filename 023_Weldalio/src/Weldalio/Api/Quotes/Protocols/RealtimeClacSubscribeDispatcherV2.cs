@@ -20,6 +20,12 @@ namespace Weldalio.Api.Quotes.Protocols
 {
     internal partial class RealtimeClacSubscribeDispatcherV2 : ISubscribeRealtimeCalcFieldsDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.SubscribeRealtime;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketCalcV2;
+
         /// <summary>
         /// Fields in this collection are treated as supported calculated fields when a request is
         /// split.

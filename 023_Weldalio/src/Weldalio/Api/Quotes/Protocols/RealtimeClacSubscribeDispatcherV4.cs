@@ -15,6 +15,12 @@ namespace Weldalio.Api.Quotes.Protocols
 {
     internal partial class RealtimeClacSubscribeDispatcherV4 : ISubscribeRealtimeCalcFieldsDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.SubscribeRealtime;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketCalc;
+
         /// <summary>
         /// Field set that decides which requested fields this dispatcher supports; callers may add
         /// to it concurrently.

@@ -19,6 +19,12 @@ namespace Weldalio.Api.Quotes.Protocols
     /// </summary>
     internal class RealtimeSubscribeDispatcherV4 : IRealtimeSubscribeDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.SubscribeRealtime;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV4;
+
         /// <summary>
         /// Entries not implementing ISubscribeV4 are skipped, so each returned job matches one V4
         /// request.

@@ -21,6 +21,14 @@ namespace Weldalio.Api.Quotes.Protocols
     /// </summary>
     class TickV4Dispatcher<TParameter> : ITickMarketRequestDispatcher where TParameter:class, new()
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; }
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV4;
+
+        public Weldalio.Core.Interfaces.Parser.ITickParser ParserOperation { get; set; } = new Weldalio.Api.Quotes.Protocols.Dto.Realtime.Intraday.TickV4ParserOperation();
+
         public async Task<IResponseMessage> GetDataAsync(IDataCenter dataCenter, ITickQuoteParameter parameter)
         {
             var messages = await CommonParseHelper.QueryDataV4Async(dataCenter, ServiceTypeV4.HqBase,

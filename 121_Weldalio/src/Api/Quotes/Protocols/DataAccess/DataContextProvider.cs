@@ -10,4 +10,6 @@ internal class DataContextProvider : IContextProvider
     /// AppFlag has a fixed default; Cookie stays null until set.
     /// </summary>
     public string AppFlag { get; set; } = "weldalio";
+
+    public System.DateTime ServerTime => Weldalio.Util.DateTimeService.ServerTime;
 }

@@ -15,6 +15,11 @@ class WeldalioHttpProvider : IHttpProvider
         return Globals.HttpGetStringAsync(url, head);
     }
 
+    public Task<string> HttpGetStringAsync(string url, string cookie, Dictionary<string, string> head = null)
+    {
+        return Globals.HttpGetStringAsync(url, cookie, 0d, head);
+    }
+
     public async Task<string> HttpPostStringAsync(string url, HttpContent http_content, string cookie, Dictionary<string, string> head = null)
     {
         // The reply is disposed when the method returns, so the body must be read before leaving.

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.DataAccess.DataFetch.DataProviders;
 
-using static Weldalio.Core.Protocols;
+using Weldalio.Core.Protocols;
 
 namespace Weldalio.Api.Quotes.Protocols.DataAccess;
 
@@ -43,4 +43,8 @@ internal class WeldalioDataPoolProvider : IDataPoolProvider
     /// <returns>字段</returns>
     public object GetValue(Security security, QuoteField field) =>
         DataPool.GetValue(security, field);
+
+    /// <summary>合并数据到快照</summary>
+    public void MergeDataTable<T>(Security security, Dictionary<T, object> data, bool isPush) where T : Field =>
+        DataPool.MergeDataTable(security, data, isPush);
 }

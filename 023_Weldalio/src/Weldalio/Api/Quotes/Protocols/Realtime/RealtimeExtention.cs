@@ -109,10 +109,10 @@ namespace Weldalio.Api.Quotes.Protocols.Realtime
         /// <summary>
         /// 获取指定交易时段的行情数据
         /// </summary>
-        private static async Task<RealtimeReplyData> SendRequestForRealtime(this DataCenter center, Guid apiId, IRealtimeQuoteParameters param)
+        private static async Task<global::Api.Quotes.OrdersLevel.RealtimeReplyData> SendRequestForRealtime(this DataCenter center, Guid apiId, IRealtimeQuoteParameters param)
         {
             // RequestModel keeps the param exactly as it was passed in.
-            var r = new RealtimeReplyData
+            var r = new global::Api.Quotes.OrdersLevel.RealtimeReplyData
             {
                 RequestModel = param
             };
@@ -237,7 +237,7 @@ namespace Weldalio.Api.Quotes.Protocols.Realtime
             {
                 // Calculated values are merged into DataPool before being returned, so later
                 // lookups for this security can read them from the pool.
-                DataPool.MergeDataTable(code, tmp);
+                DataPool.MergeDataTable(code, tmp, false);
             }
 
             return change ? tmp : null;

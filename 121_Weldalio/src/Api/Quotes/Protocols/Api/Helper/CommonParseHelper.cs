@@ -1,3 +1,4 @@
+using System.Linq;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -76,7 +77,7 @@ internal static class CommonParseHelper
                     var time = eachItem.GetInt64();
                     // Times arrive as Unix milliseconds in UTC, e.g. 1000 becomes 1970-01-01
                     // 00:00:01.
-                    var realTime = DateTime.UnixEpoch.AddMilliseconds(time);
+                    var realTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(time);
                     dicOneRowData[field] = realTime;
                     // Rows sharing a timestamp overwrite each other here; the later row wins the
                     // time lookup while both stay in Data.

@@ -251,7 +251,7 @@ internal static class RealtimeParseHelper
     /// fields, and it does not keep order. If there are no calculated fields, the same collection
     /// is returned unchanged.
     /// </summary>
-    internal static IReadOnlyCollection<QuoteField> FilterCalcIds(IReadOnlyCollection<QuoteField> sourceFields)
+    internal static IReadOnlyCollection<QuoteField> FilterCalcIds(this IReadOnlyCollection<QuoteField> sourceFields)
     {
         // This query is deferred, so it runs once for Any, once for Except and once in the loop.
         // The source must not change between those runs.

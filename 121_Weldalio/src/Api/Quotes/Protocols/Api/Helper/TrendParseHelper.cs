@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Quote;

@@ -5,7 +5,6 @@ using Weldalio.Core;
 using Weldalio.Core.Interfaces.DataAccess.DataProviders;
 using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
-using IntervalType = Weldalio.Core.Interfaces.Enums.IntervalType;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Candle
 {

@@ -18,6 +18,12 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Candle
     /// </summary>
     internal class IntradayCandleV2SubscribeDispatcher : ICandleSubscribeDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.SubscribeIntradayCandle;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV2;
+
         public List<DataPushJob> DoSubScribe(DataCenter dataCenter, IList<ICandleQuoteParameters> dataModelList)
         {
             var jobList = new List<DataPushJob>();

@@ -21,6 +21,12 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Candle
     /// </summary>
     internal class IntradayCandleV4SubscribeDispatcher : ICandleSubscribeDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.SubscribeIntradayCandle;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV4;
+
         public List<DataPushJob> DoSubScribe(DataCenter dataCenter, IList<ICandleQuoteParameters> dataModelList)
         {
             var jobList = new List<DataPushJob>();

@@ -4,7 +4,6 @@ using Weldalio.Api.Quotes.Protocols.Api.Rules;
 using Weldalio.Api.Quotes.Protocols.DataModel.Request.Tick.Intraday;
 using Weldalio.Api.Quotes.Protocols.DataModel.Request.Tick.PostMarket;
 using Weldalio.Api.Quotes.Protocols.DataModel.Tick;
-using GMSAPI_CSharp.v2.Realtime;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Distractor;
 using Weldalio.Core.Interfaces.Interface.Param;

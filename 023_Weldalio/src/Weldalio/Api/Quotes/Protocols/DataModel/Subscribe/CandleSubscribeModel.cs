@@ -26,9 +26,9 @@ namespace Weldalio.Api.Quotes.Protocols.DataModel.Subscribe
         /// Securities, fields, period and adjust type for a candle subscription, matching the JSON
         /// example above.
         /// </summary>
-        public IEnumerable<Security> Securities { get; set; }
+        public IReadOnlyCollection<Security> Securities { get; set; }
 
-        public IEnumerable<QuoteField> Fields { get; set; }
+        public IReadOnlyCollection<QuoteField> Fields { get; set; }
 
         public Period TimePeriod { get; set; }
 

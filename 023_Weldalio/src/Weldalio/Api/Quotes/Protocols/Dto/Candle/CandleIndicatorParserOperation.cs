@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using System.Text.Json;
-using ApiProtocol = Weldalio.ProtocolDefines.ApiProtocol;
 using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Interface.Reponse;

@@ -13,8 +13,6 @@ using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Core.Protocols.Slot;
 using Weldalio.Core.Protocols.Slot.GMS;
 using Weldalio.Core.Helpers;
-using AcntErr = Weldalio.ProtocolDefines.AccountApi.ErrorCode;
-using AccountApiProtocols = Weldalio.ProtocolDefines.AccountApi.ApiProtocols;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 
 namespace Weldalio.Api.Quotes.Protocols.Dto.Candle

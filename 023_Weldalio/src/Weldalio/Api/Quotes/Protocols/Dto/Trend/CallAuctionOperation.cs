@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.Text.Json;
 using Weldalio.Api.Quotes.Protocols.V2;
 using Weldalio.Core.Helpers;
-using ApiProtocol = Weldalio.ProtocolDefines.ApiProtocol;
 
 namespace Weldalio.Api.Quotes.Protocols.Dto.Trend
 {

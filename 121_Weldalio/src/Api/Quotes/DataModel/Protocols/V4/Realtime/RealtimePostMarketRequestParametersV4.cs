@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Core;

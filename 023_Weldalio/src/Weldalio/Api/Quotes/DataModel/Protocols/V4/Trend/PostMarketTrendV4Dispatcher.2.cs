@@ -20,6 +20,14 @@ namespace Weldalio.Api.Quotes.DataModel.Protocols.V4.Trend
     /// </summary>
     internal class PostMarketTrendV4Dispatcher : ITrendRequestDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.PostMarketTrend;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV4;
+
+        public Weldalio.Core.Interfaces.Parser.ITrendParser ParserOperation { get; set; } = new Weldalio.Api.Quotes.Protocols.Dto.Trend.TrendV4ParserOperation();
+
         public async Task<IList<IResponseMessage>> GetDataAsync(IDataCenter dataCenter, IList<ITrendQuotePamameters> dataModelList)
         {
             List<IResponseMessage> result = new List<IResponseMessage>();

@@ -16,6 +16,12 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Realtime
 {
     internal partial class RealtimeStatscalcDispatcher : IRealtimeRequestDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.IntradayRealtime;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.StatsCalc;
+
         public IRealtimeParser ParserOperation => _operation;
 
         /// <summary>

@@ -157,8 +157,8 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.SearchSecurities
             DisplayCode = displayCode;
         }
 
-        public Security Security { get; internal set; }
-        public string Name { get; internal set; }
-        public string DisplayCode { get; internal set; }
+        public Security Security { get; set; }
+        public string Name { get; set; }
+        public string DisplayCode { get; set; }
     }
 }

@@ -16,6 +16,14 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Tick
 {
     partial class TickDispatcherV2 : ITickMarketRequestDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.IntradayTick;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV2;
+
+        public Weldalio.Core.Interfaces.Parser.ITickParser ParserOperation { get; set; } = new TickV2Parser();
+
         /// <summary>
         /// Resolved from the service container on every access, not cached.
         /// </summary>

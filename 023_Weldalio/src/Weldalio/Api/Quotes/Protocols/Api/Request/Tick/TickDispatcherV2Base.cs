@@ -16,6 +16,16 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Tick
 {
     abstract partial class TickDispatcherV2Base : ITickMarketRequestDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; }
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV2;
+
+        public Weldalio.Core.Interfaces.Parser.ITickParser ParserOperation { get; set; } = new TickV2Parser();
+
+        protected abstract Task<DataResponseV2> DoRequest(DataCenter dataCenter, Security security, int endTime, int startOrOffset, System.Collections.Generic.List<QuoteField> fields);
+
         /// <summary>
         /// Same unit handling as TickDispatcherV2, but an end time of zero is passed on as 0 with
         /// no session-close default. The backend call is left to DoRequest.

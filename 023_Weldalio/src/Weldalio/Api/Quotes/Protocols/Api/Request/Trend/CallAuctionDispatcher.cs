@@ -18,6 +18,14 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Trend
 {
     internal partial class CallAuctionDispatcher : ICallAuctionRequestDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.CallAuctionData;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV2;
+
+        public Weldalio.Core.Interfaces.Parser.ICallAuctionParser ParserOperation { get; set; } = new Weldalio.Api.Quotes.Protocols.Dto.Trend.CallAuctionOperation();
+
         /// <summary>
         /// Builds one response message per parameter set, and only the first security of each set
         /// is requested.

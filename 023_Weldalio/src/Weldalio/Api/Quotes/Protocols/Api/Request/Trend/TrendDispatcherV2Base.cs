@@ -14,6 +14,16 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Trend
 {
     internal abstract partial class TrendDispatcherV2Base : ITrendRequestDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; }
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV2;
+
+        public Weldalio.Core.Interfaces.Parser.ITrendParser ParserOperation { get; set; } = new TrendV2ParserOperation();
+
+        protected abstract Task<Weldalio.Core.Protocols.DataResponseV2> DoRequest(DataCenter dataCenter, Security security, IReadOnlyCollection<QuoteField> fields, IBaseTimeRange timeRange);
+
         public IParamsTable<ITrendQuotePamameters> GetRequestModel(ITrendQuotePamameters dataModel)
         {
             var table = new DivideParamsTable<ITrendQuotePamameters>();

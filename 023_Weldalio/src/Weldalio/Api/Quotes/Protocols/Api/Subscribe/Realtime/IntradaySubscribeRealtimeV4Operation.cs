@@ -33,10 +33,10 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
         /// <param name="changedSubscription">此次改变量</param>
         /// <param name="serverSubscribe">Server端订阅信息,有可能为null</param>
         /// <returns></returns>
-        public DataSubscription ChangeSubscribeToServer(IDataSession dataSession, List<DataPushJob> pushJobs
+        public System.Threading.Tasks.Task<DataSubscription> ChangeSubscribeToServer(IDataSession dataSession, List<DataPushJob> pushJobs
             , DataSubscription changedSubscription, DataSubscription serverSubscribe)
         {
-            return RealtimeRules.ChangeSubscribeToServer(dataSession, this, pushJobs, changedSubscription, serverSubscribe);
+            return System.Threading.Tasks.Task.FromResult(RealtimeRules.ChangeSubscribeToServer(dataSession, this, pushJobs, changedSubscription, serverSubscribe));
         }
 
         /// <summary>

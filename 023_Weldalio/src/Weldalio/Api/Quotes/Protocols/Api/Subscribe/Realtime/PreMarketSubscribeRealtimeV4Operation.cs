@@ -23,9 +23,9 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
     /// </summary>
     class PreMarketSubscribeRealtimeV4Operation : ISubscribeOperation
     {
-        public DataSubscription ChangeSubscribeToServer(IDataSession dataSession, List<DataPushJob> pushJobs, DataSubscription changedSubscription, DataSubscription serverSubscribe)
+        public System.Threading.Tasks.Task<DataSubscription> ChangeSubscribeToServer(IDataSession dataSession, List<DataPushJob> pushJobs, DataSubscription changedSubscription, DataSubscription serverSubscribe)
         {
-            return RealtimeRules.ChangeSubscribeToServer(dataSession, this, pushJobs, changedSubscription, serverSubscribe);
+            return System.Threading.Tasks.Task.FromResult(RealtimeRules.ChangeSubscribeToServer(dataSession, this, pushJobs, changedSubscription, serverSubscribe));
         }
 
         /// <summary>

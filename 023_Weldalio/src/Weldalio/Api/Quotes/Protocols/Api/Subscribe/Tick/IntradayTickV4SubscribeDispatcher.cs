@@ -17,6 +17,12 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Tick
 {
     internal class IntradayTickV4SubscribeDispatcher : ITickSubscribeDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.SubscribeIntradayTick;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV4;
+
         /// <summary>
         /// One V4 job per ISubscribeV4 model; other models are skipped, so the job count can be
         /// lower than the model count.

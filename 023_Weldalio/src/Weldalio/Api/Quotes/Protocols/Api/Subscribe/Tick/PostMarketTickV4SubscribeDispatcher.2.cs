@@ -17,6 +17,12 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Tick
 {
     public class PostMarketTickV4SubscribeDispatcher : ITickSubscribeDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.SubscribePostMarketTick;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV4;
+
         /// <summary>
         /// One V4 job per ISubscribeV4 model; anything else gets no job, so results cannot be
         /// matched to inputs by index.

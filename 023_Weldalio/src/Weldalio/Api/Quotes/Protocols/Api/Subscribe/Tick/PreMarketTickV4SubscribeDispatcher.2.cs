@@ -17,6 +17,12 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Tick
 {
     public class PreMarketTickV4SubscribeDispatcher : ITickSubscribeDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.SubscribePreMarketTick;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV4;
+
         /// <summary>
         /// One V4 job per ISubscribeV4 model; other models are skipped, so the job list can be
         /// shorter than the input.

@@ -16,6 +16,18 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Tick
 {
     abstract partial class TickSubscribeDispatcherV2Base : ITickSubscribeDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; }
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV2;
+
+        protected bool NeedConvertMarket { get; set; }
+
+        protected abstract DataPushJob SubscribeTickImplement(DataCenter dataCenter, Security security, List<QuoteField> fields);
+
+        protected abstract bool IsValidTickByVolumeClass(object volClass);
+
         public IParamsTable<ITickQuoteParameter> GetRequestModel(ITickQuoteParameter dataModel)
         {
             var divdeTable = new DivideParamsTable<ITickQuoteParameter>();

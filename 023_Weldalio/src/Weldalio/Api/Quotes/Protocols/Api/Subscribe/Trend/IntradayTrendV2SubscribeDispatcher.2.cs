@@ -18,6 +18,12 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
     /// </summary>
     public class IntradayTrendV2SubscribeDispatcher : ITrendSubscribeDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.SubscribeIntradayTrend;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV2;
+
         public IList<DataPushJob> DoSubScribe(DataCenter dataCenter, IList<ITrendQuotePamameters> dataModelList)
         {
             var jobList = new List<DataPushJob>();

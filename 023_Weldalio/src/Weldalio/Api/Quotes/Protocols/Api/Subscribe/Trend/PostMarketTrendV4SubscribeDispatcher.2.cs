@@ -19,6 +19,12 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
     /// </summary>
     public class PostMarketTrendV4SubscribeDispatcher : ITrendSubscribeDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.SubscribePostMarketTrend;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV4;
+
         /// <summary>
         /// Sends one V4 subscription per request model. Models that are not ISubscribeV4 get no
         /// job, so the returned list can be shorter than the input and cannot be matched to it by

@@ -11,7 +11,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using static Weldalio.Api.Quotes.Protocols.Api.Define.DataClassDefinition;
-using static Weldalio.Api.Quotes.Protocols.Api.Subscribe._Helpers.SubscribeHelper;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
 {

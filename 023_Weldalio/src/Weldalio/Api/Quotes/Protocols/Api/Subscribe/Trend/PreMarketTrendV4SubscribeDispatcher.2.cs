@@ -18,6 +18,12 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
     /// </summary>
     public class PreMarketTrendV4SubscribeDispatcher : ITrendSubscribeDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.SubscribePreMarketTrend;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV4;
+
         /// <summary>
         /// One V4 job per ISubscribeV4 model; other models yield no job, so callers cannot pair
         /// jobs with inputs by position.

@@ -18,6 +18,14 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
     /// </summary>
     internal abstract partial class TrendSubscribeDispatcherV2Base : ITrendSubscribeDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; }
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV2;
+
+        protected bool NeedConvertMarket { get; set; }
+
         /// <summary>
         /// One push job per security per model. Fields are copied to a list once per model and
         /// shared by all its securities; whatever an override returns, null included, is added as

@@ -64,6 +64,8 @@ namespace Weldalio.Api.Quotes.Protocols.Dto.Realtime.Intraday
     {
         public IList<IResponseHeader> Headers { get; } = new List<IResponseHeader>();
 
+        public bool IsBad => Data == null;
+
         public ITrendMarketModel RequestModel { get; set; }
 
         public IList<Dictionary<Field, FieldValue>> Data { get; set; } = new List<Dictionary<Field, FieldValue>>();

@@ -17,6 +17,14 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Candle.Intraday
 {
     class CandleIndicatorV4Dispatcher : ICandleIndicatorRequestDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.IntradyCandleIndicator;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV4;
+
+        public Weldalio.Core.Interfaces.Parser.ICandleIndicatorParser ParserOperation { get; set; } = new Weldalio.Api.Quotes.Protocols.Dto.Candle.CandleIndicatorParserOperation();
+
         public async Task<IList<IResponseMessage>> GetDataAsync(IDataCenter dataCenter,
             IList<ICandleIndicatorQuoteParameters> dataModelList)
         {

@@ -20,6 +20,14 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Candle.Intraday
     /// </summary>
     internal class IntradayCandleV2Dispatcher : ICandleRequestDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.IntradayCandle;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV2;
+
+        public Weldalio.Core.Interfaces.Parser.ICandleParser ParserOperation { get; set; } = new CandleV2ParserOperation();
+
         public async Task<IList<IResponseMessage>> GetDataAsync(IDataCenter dataCenter, IList<ICandleQuoteParameters> dataModelList)
         {
             List<IResponseMessage> resultLst = new List<IResponseMessage>();

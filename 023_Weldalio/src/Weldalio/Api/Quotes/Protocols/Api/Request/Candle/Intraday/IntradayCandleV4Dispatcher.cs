@@ -19,6 +19,14 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Candle.Intraday
 {
     class IntradayCandleV4Dispatcher : ICandleRequestDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.IntradayCandle;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV4;
+
+        public Weldalio.Core.Interfaces.Parser.ICandleParser ParserOperation { get; set; } = new Weldalio.Api.Quotes.Protocols.Dto.Candle.CandleV4ParserOperation();
+
         public async Task<IList<IResponseMessage>> GetDataAsync(IDataCenter dataCenter,
             IList<ICandleQuoteParameters> dataModelList)
         {

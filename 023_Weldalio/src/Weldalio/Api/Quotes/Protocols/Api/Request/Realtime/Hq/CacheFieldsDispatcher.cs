@@ -20,6 +20,12 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Realtime.Hq
 {
     partial class CacheFieldsDispatcher : IRealtimeRequestDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.IntradayRealtime;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.CacheFields;
+
         public IRealtimeParser ParserOperation => _operation;
         public async Task<IList<IResponseMessage>> GetDataAsync(IDataCenter dataCenter,
             IList<IRealtimeQuoteParameters> dataModelList)

@@ -17,6 +17,14 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Realtime.Intraday
 {
     internal partial class PreMarketRealtimeV4Dispatcher : IRealtimeRequestDispatcher
     {
+        public bool IsEnable { get; set; } = true;
+
+        public System.Guid OwenerUId { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.PreMarketRealtime;
+
+        public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV4;
+
+        private IRealtimeParser _parserOperation;
+
         /// <summary>
         /// Resolved on first access and cached in the field. Later reads return the same instance.
         /// </summary>

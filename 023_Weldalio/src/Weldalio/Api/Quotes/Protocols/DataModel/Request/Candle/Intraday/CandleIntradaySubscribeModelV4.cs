@@ -19,12 +19,12 @@ namespace Weldalio.Api.Quotes.Protocols.DataModel.Request.Candle.Intraday
 		/// <summary>
 		/// 证券索引数组
 		/// </summary>
-		public IEnumerable<Security> Securities { get; set; }
+		public IReadOnlyCollection<Security> Securities { get; set; }
 
 		/// <summary>
 		/// 行情属性数组
 		/// </summary>
-		public IEnumerable<QuoteField> Fields { get; set; }
+		public IReadOnlyCollection<QuoteField> Fields { get; set; }
 
 		/// <summary>
 		/// 订阅共享的key
