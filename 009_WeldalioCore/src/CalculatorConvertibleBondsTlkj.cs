@@ -25,7 +25,7 @@ namespace Weldalio.Core
             try
             {
                 double calc_field_GZJG = DataPool.GetDoubleValue(security, Weldalio.Core.QuoteFields.GZJG);
-                double calc_field_latest = DataPool.GetDoubleValue(this.CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.latest);
+                double calc_field_latest = DataPool.GetDoubleValue(CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.latest);
                 double src_field_latest = DataPool.GetDoubleValue(security, Weldalio.Core.QuoteFields.latest);
                 if (double.IsNaN(src_field_latest) || double.IsNaN(calc_field_GZJG) || double.IsNaN(calc_field_latest))
                 {

@@ -21,7 +21,7 @@ namespace Weldalio.Core
         {
             try
             {
-                return DataPool.GetValue(this.CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.security_name);
+                return DataPool.GetValue(CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.security_name);
 
             }
             catch (Exception)

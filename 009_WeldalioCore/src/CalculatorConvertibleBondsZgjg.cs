@@ -21,7 +21,7 @@ namespace Weldalio.Core
         {
             try
             {
-                return DataPool.GetValue(this.CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.latest);
+                return DataPool.GetValue(CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.latest);
 
             }
             catch (Exception)

@@ -27,7 +27,7 @@ namespace Weldalio.Core
                 double src_field_latest = DataPool.GetDoubleValue(security, Weldalio.Core.QuoteFields.latest);
                 double calc_field_GZJG = DataPool.GetDoubleValue(security, Weldalio.Core.QuoteFields.GZJG);
 
-                double calc_field_latest = DataPool.GetDoubleValue(this.CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.latest);
+                double calc_field_latest = DataPool.GetDoubleValue(CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.latest);
 
                 // This is computed before the NaN check, but a NaN input still makes the result
                 // NaN, so the check below only short-circuits the return.

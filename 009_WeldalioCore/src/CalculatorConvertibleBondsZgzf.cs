@@ -20,7 +20,7 @@ namespace Weldalio.Core
         {
             try
             {
-                return DataPool.GetDoubleValue(this.CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.rise_percentage);
+                return DataPool.GetDoubleValue(CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.rise_percentage);
 
             }
             catch (Exception)

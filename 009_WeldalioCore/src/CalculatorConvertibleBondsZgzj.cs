@@ -24,7 +24,7 @@ namespace Weldalio.Core
             try
             {
                 double calc_GZJG = DataPool.GetDoubleValue(security, Weldalio.Core.QuoteFields.GZJG);
-                double convert_bonds_latest = DataPool.GetDoubleValue(this.CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.latest);
+                double convert_bonds_latest = DataPool.GetDoubleValue(CalculatorCenter.BondsQuery(security), Weldalio.Core.QuoteFields.latest);
 
                 // Only NaN is filtered here; a GZJG of zero passes through to the division.
                 if (double.IsNaN(convert_bonds_latest) || double.IsNaN(calc_GZJG))

@@ -14,7 +14,7 @@ namespace Weldalio.Core
 	/// and total_count (34056), and HSJG and BondResaleValue (0x7F8). Anything that matches fields
 	/// by id alone cannot tell these apart.
 	/// </summary>
-	public static class QuoteFields
+	public static partial class QuoteFields
 	{
 		/// <summary>
 		/// 判断字段是否可用于报价请求（非财务报表字段且非分隔符）

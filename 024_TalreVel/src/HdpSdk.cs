@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Concurrent;
+using System.Runtime.InteropServices;
+using System.Text;
 using TalreVel.Protocol;
 
 namespace TalreVel
@@ -26,6 +28,34 @@ namespace TalreVel
 
         /// 通道数量
         public static int ChannelCount { get { lock (_lock) { return _channelCount; } } }
+
+        /// <summary>
+        /// Initializes the native SDK once per process with the first caller's channel count, log
+        /// level and path (later calls keep them), then applies the proxy.
+        /// </summary>
+        public static void EnsureInitialized(int channelCount, HdpLogLevel logLevel, string logPath, HdpProxyConfig? proxy)
+        {
+            lock (_lock)
+            {
+                if (!_initialized)
+                {
+                    var path = Encoding.UTF8.GetBytes(logPath ?? string.Empty);
+                    var ptr = Marshal.AllocHGlobal(Math.Max(path.Length, 1));
+                    try
+                    {
+                        Marshal.Copy(path, 0, ptr, path.Length);
+                        int ret = HdpNative.InitSDK(channelCount, logLevel, ptr, path.Length,
+                            Marshal.GetFunctionPointerForDelegate(_logDelegate));
+                        if (ret != 0)
+                            throw new HdpException($"SDK 初始化失败: {ret}");
+                    }
+                    finally { Marshal.FreeHGlobal(ptr); }
+                    _initialized = true;
+                    _channelCount = channelCount;
+                }
+            }
+            SetProxy(proxy);
+        }
 
         /// 释放Native SDK资源（进程退出时调用）
         public static void Shutdown()

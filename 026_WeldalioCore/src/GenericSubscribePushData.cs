@@ -11,6 +11,7 @@ using System.Runtime.CompilerServices;
 using System.Security.Cryptography;
 using System.IO.Compression;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Core
 {
@@ -168,7 +169,7 @@ namespace Weldalio.Core
                                                 object value = DataPool.GetValue(security, QuoteFields.prev_close);
                                                 current[QuoteFields.prev_close] = value;
                                             }
-                                            if (security.Market.IsFutureOrSpot && !current.ContainsKey(QuoteFields.pre_settlement))
+                                            if (security.Market.IsFutureOrSpot() && !current.ContainsKey(QuoteFields.pre_settlement))
                                             {
                                                 object value2 = DataPool.GetValue(security, QuoteFields.pre_settlement);
                                                 current[QuoteFields.pre_settlement] = value2;

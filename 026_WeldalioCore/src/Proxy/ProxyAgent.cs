@@ -2,7 +2,6 @@ using System.Net.Http;
 using System.Net.Sockets;
 using System.Threading;
 
-using Weldalio.Core.Utility.Security;
 
 namespace Weldalio.Core.Proxy
 {

@@ -1,6 +1,5 @@
 using System.Net.Sockets;
 using System.Threading.Tasks;
-using Weldalio.Core.Logging;
 using Weldalio.Core.Protocols;
 
 namespace Weldalio.Core.Proxy

@@ -29,7 +29,8 @@ namespace Weldalio.Core.WeldalioLinq
             {
                 // An empty stack ends the walk; a non-empty stack with over 50 items collected
                 // falls to the next check.
-                if (!list.TryPop(out var s) && toReturn.Count <= 50)
+                var s = list.Count > 0 ? list.Pop() : null;
+                if (s == null && toReturn.Count <= 50)
                 {
                     return toReturn;
                 }
@@ -66,8 +67,8 @@ namespace Weldalio.Core.WeldalioLinq
                 }
                 else
                 {
-                    var temp = s.TakeLast(takeCount);
-                    var left = s.SkipLast(takeCount);
+                    var temp = s.Skip(s.Count() - takeCount);
+                    var left = s.Take(s.Count() - takeCount);
 
                     if (temp.Any())
                     {

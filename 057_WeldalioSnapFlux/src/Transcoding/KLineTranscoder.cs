@@ -5,6 +5,8 @@ using Weldalio.DataModel.Business;
 using Weldalio.MarketData.Registry;
 using Microsoft.Extensions.Logging;
 using Weldalio.MarketData.Models;
+using Weldalio.SnapFlux.Filters;
+using Weldalio.SnapFlux.Services.Time;
 
 namespace Weldalio.SnapFlux.Transcoding
 {

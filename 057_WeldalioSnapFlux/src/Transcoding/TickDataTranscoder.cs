@@ -5,6 +5,7 @@ using Weldalio.Core;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.DataModel.Business;
 using Microsoft.Extensions.Logging;
+using Weldalio.SnapFlux.Filters;
 
 namespace Weldalio.SnapFlux.Transcoding
 {

@@ -160,6 +160,9 @@ namespace Weldalio.Calculators
             RegisterCalculator(new CalculatorConvertibleBondsZgdm());
             RegisterCalculator(new CalculatorConvertibleBondsZgzt());
             RegisterCalculator(new CalculatorConvertibleBondsHszt());
+            RegisterCalculator(new CalculatorCanRedemption());
+            RegisterCalculator(new CalculatorCanSubscription());
+            RegisterCalculator(new CalculatorIOPVStatus());
         }
     }
 }

@@ -4,6 +4,8 @@ namespace App.Dispatchers
 {
     class HdpLoggerAdapter : IHdpLogger
     {
+        public void Trace(string content) => Logger.Debug(content);
+        public void Debug(string content) => Logger.Debug(content);
         public void Error(string content)
         {
             Logger.Error(content);
