@@ -2,21 +2,23 @@ using System;
 
 namespace Weldalio.Core.Proxy
 {
-    /// <summary>What went wrong in a proxied connection (the kinds the proxy code raises).</summary>
+    /// <summary>
+    /// What went wrong while a request was relayed through the proxy.
+    /// </summary>
     public enum ProxyExceptionType
     {
-        Unknow,
-        BadRequest,
         SocketError,
+        BadRequest,
+        Unknow,
     }
 
     /// <summary>
-    /// A failure of a proxied connection, with its kind; the message is what the local proxy
-    /// answers the client with.
+    /// A failure of the proxy: its kind, and a message that the local proxy sends back after the
+    /// request's HTTP version.
     /// </summary>
     public class ProxyException : Exception
     {
-        public ProxyException(ProxyExceptionType type, string message, Exception innerException = null)
+        public ProxyException(ProxyExceptionType type, string message, Exception innerException)
             : base(message, innerException)
         {
             Type = type;
