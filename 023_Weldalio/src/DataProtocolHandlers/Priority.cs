@@ -1,6 +1,6 @@
 namespace DataProtocolHandlers
 {
-    internal enum Priority
+    public enum Priority
     {
         Low = 0,
         Normal = 1,

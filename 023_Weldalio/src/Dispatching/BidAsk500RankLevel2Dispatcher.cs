@@ -96,7 +96,7 @@ namespace Dispatching
             var subScribeData = new SubscribeDataContainer();
 
             var dataList = response.AsListDictionary();
-            var finalHeader = response.GetFirstQuoteFields();
+            var finalHeader = response.GetExtraDic();
             Security nowSecurity = Security.BadSecurity;
             FieldValue fieldValue;
             if (finalHeader != null && finalHeader.TryGetValue(QuoteFields.full_code, out fieldValue))

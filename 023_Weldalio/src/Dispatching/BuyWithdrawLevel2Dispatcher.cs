@@ -105,7 +105,7 @@ namespace Dispatching
             {
                 // Keys are cast to QuoteField so the trade_time lookup below matches the field
                 // type.
-                var newDict = dict.ToDictionary(x => (QuoteField)x.Key, x => x.Value);
+                var newDict = dict.ToDictionary(x => (QuoteField)x.Key, x => x.Value.value);
                 object value;
                 // trade_time arrives as a Unix timestamp and is replaced in place with a DateTime.
                 // Rows without trade_time pass through unchanged.

@@ -66,7 +66,7 @@ namespace Dispatching
                 // dropped.
                 if (division.OtherSecurities.Any())
                 {
-                    table.UnRequstModels.Add(new TickQuoteRequest()
+                    table.UnRequstModels.Add(new App.Quotes.Realtime.TickQuoteRequest()
                     {
                         Securities = division.OtherSecurities,
                         Fields = dataModel.Fields

@@ -114,7 +114,7 @@ namespace Dispatching
                 #region 组合 由多个SNAP_QUOTE项记录组成
                 // V2 record keys are cast to QuoteField so the trade_time lookup and the result
                 // dictionary use the same key type as the V1 dispatchers.
-                var obj = data.ToDictionary(k => (Weldalio.Core.QuoteField)k.Key, v => v.Value);
+                var obj = data.ToDictionary(k => (Weldalio.Core.QuoteField)k.Key, v => v.Value.value);
                 if (obj.TryGetValue(Weldalio.Core.QuoteFields.trade_time, out object trade_time))
                     obj[Weldalio.Core.QuoteFields.trade_time] = Weldalio.Core.Protocols.WeldalioHelper.UnixTimeStampToDateTime(trade_time.ValueAsInt32());
                 #endregion

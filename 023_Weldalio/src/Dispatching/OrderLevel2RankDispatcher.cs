@@ -52,7 +52,7 @@ namespace Dispatching
         protected DataPushJob SubscribeLevel2Rank(DataCenter dataCenter, Security security, List<QuoteField> fields, OrderType orderType)
         {
             DataPushJob job;
-            Level2SubscribeId id = (orderType == OrderType.Buy ? Level2SubscribeId.OpenApiL2BuyOrderV2 : Level2SubscribeId.OpenApiL2SellOrderV2);
+            Level2SubscribeId id = (orderType == OrderType.Buy ? Level2SubscribeId.PACKET_ID_PUSH_LEV2_BUYORDER : Level2SubscribeId.PACKET_ID_PUSH_LEV2_SELLORDER);
             job = dataCenter.SubscribeLevel2RankV2((int)id, security);
             job.Pushed += delegate (DataPushJob sender, DataResponse pushedData)
             {
@@ -136,8 +136,8 @@ namespace Dispatching
                 var itemData = new OrderReplyItem()
                 {
                     Time = (uint)data.info.m_lTime,
-                    Price = data.info.m_hxPrice.GetValue(rounding),
-                    Count = data.info.m_hxCount.GetValue(rounding),
+                    Price = data.info.m_hxPrice.Apply(rounding),
+                    Count = data.info.m_hxCount.Apply(rounding),
                     Record = (uint)data.info.m_nRecord,
                     Total = (uint)data.info.m_nTotal,
                     Oldcode = data.code,

@@ -166,8 +166,8 @@ namespace Dispatching
                 var itemData = new OrderReplyItem()
                 {
                     Time = (uint)data.info.m_lTime,
-                    Price = data.info.m_hxPrice.GetValue(rounding),
-                    Count = data.info.m_hxCount.GetValue(rounding),
+                    Price = data.info.m_hxPrice.Apply(rounding),
+                    Count = data.info.m_hxCount.Apply(rounding),
                     Record = (uint)data.info.m_nRecord,
                     Total = (uint)data.info.m_nTotal,
                     Oldcode = data.code,

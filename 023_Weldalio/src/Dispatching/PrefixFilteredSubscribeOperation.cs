@@ -31,7 +31,7 @@ namespace Dispatching
 
             // Securities wanted by all push jobs; this full set, not the diff, becomes the stored
             // subscription.
-            var securities = SubscriptionUtils.CollectSecurities(pushJobs, true).Securities;
+            var securities = SubscriptionUtils.CollectSecurities(pushJobs, true).SupportedSecurities;
             // Diff against what the server already has, so unchanged securities are not re-sent.
             var targetSecurities = SubscriptionUtils.DiffSecurities(serverSubscribe, securities);
 
@@ -39,7 +39,7 @@ namespace Dispatching
 
             var subscribeItems = new QuoteSubscribeSerializer();
             // Securities to add are sent with ExtraKeyOne, removed ones below with ExtraKeyTwo.
-            foreach (var targetSecurity in targetSecurities.Securities())
+            foreach (var targetSecurity in targetSecurities.Securities)
             {
                 subscribeItems.SubSerializers.Add(SubscribeHelpers.BuildRequest(targetSecurity, ExtraLookupKeys.ExtraKeyOne, changedSubscription.Subscribe));
             }

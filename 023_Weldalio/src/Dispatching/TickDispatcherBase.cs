@@ -69,7 +69,7 @@ namespace Dispatching
 
             // A push whose first record lacks full_code yields an empty result, so no event is
             // raised.
-            if (!response.GetFirstQuoteFields().TryGetValue(QuoteFields.full_code, out var fullCodeValue))
+            if (!response.GetExtraDic().TryGetValue(QuoteFields.full_code, out var fullCodeValue))
                 return data;
 
             var fullCode = new Security(fullCodeValue.ValueAsString());

@@ -118,7 +118,7 @@ namespace Dispatching
             var result = new TickSubScribeData();
             var list = dataResponse.AsListDictionary();
             // 提前校验 防止大量的解析操作
-            if (!dataResponse.GetFirstQuoteFields().TryGetValue(QuoteFields.full_code, out var value2S))
+            if (!dataResponse.GetExtraDic().TryGetValue(QuoteFields.full_code, out var value2S))
             {
                 return result;
             }

@@ -73,7 +73,7 @@ namespace Dispatching
 			// The response is assumed non-null, so a push that is not a DataResponseV2 throws
 			// here.
 			var rows = response!.AsListDictionary();
-			if (!response.GetFirstQuoteFields().TryGetValue(QuoteFields.full_code, out FieldValue code))
+			if (!response.GetExtraDic().TryGetValue(QuoteFields.full_code, out FieldValue code))
 			{
 				return subscribeData;
 			}

@@ -27,7 +27,7 @@ namespace QuoteDispatchers
     {
         public bool IsEnable { get; set; } = true;
 
-        public ITickParser ParserOperation { get; set; } = new TickParser();
+        public ITickParser ParserOperation { get; set; } = new App.Dispatchers.TickParser();
 
         public Guid OwenerUId { get; set; } = ApiGuids.L2RequestSellWithdraw;
 

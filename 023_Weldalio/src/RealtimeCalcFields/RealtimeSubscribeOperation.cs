@@ -76,7 +76,7 @@ namespace RealtimeCalcFields
 
             var securities = new QuoteSubscribeSerializer();
 
-            var addSecs = new HashSet<Security>(toChangeSecurities.Securities());
+            var addSecs = new HashSet<Security>(toChangeSecurities.Securities);
             // The set stored for this session is the one sent at the last successful request, so
             // only securities that entered or left it since then are sent again.
             if (_concurrentSubSecurities.TryGetValue(dataSession.TagString, out var concurrentSecurities))

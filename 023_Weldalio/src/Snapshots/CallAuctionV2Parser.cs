@@ -72,7 +72,7 @@ namespace Snapshots
         private void ParseHX(DataResponseV2 dataResponse, ref ICallAuctionReplyData data)
         {
             var listDictionary = QuoteResponseExtensions.AsFieldDictionaries(dataResponse);
-            var dictDataFields = dataResponse.GetFirstQuoteFields();
+            var dictDataFields = dataResponse.GetExtraDic();
             if (dictDataFields.TryGetValue(QuoteFields.full_code, out var securityCode))
             {
                 if (data == null && securityCode.TryValueAsString(out var fullCode))

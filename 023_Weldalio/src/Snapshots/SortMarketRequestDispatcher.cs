@@ -58,7 +58,7 @@ namespace Snapshots
         /// </summary>
         private static ISortQuoteParmeters GetSortParmeters(ISortQuoteParmeters dataModel)
         {
-            ISortQuoteParmeters sortQuoteParmeters  = new SortQuoteRequest
+            ISortQuoteParmeters sortQuoteParmeters  = new App.Dispatchers.SortQuoteRequest
             {
                 Securities = dataModel.Securities,
                 LinkCode = dataModel.LinkCode,

@@ -24,7 +24,7 @@ namespace Snapshots
             {
                 DataResponseV2 v2 = request.GetInnerResponse() as DataResponseV2;
                 Security security = request.GetSecurity();
-                var ex = v2.GetFirstQuoteFields();
+                var ex = v2.GetExtraDic();
                 // Same fallback as the V1 parser, but the identity comes from the first record's
                 // quote fields rather than from a search of all records.
                 if (Security.IsNullOrBad(security) && !v2.IsBad && ex.TryGetValue(QuoteFields.full_code, out FieldValue value))
@@ -40,7 +40,7 @@ namespace Snapshots
                 {
                     // V2 keys are cast to QuoteField so that records share the dictionary shape
                     // used by V1 output.
-                    var unit = rsu.ToDictionary(k => (QuoteField)k.Key, v => v.Value);
+                    var unit = rsu.ToDictionary(k => (QuoteField)k.Key, v => v.Value.value);
                     // Same date_time conversion as V1: minute-time value, then Unix timestamp,
                     // then DateTime.
                     long count = GarvitiaMinuteTime.GarvitiaToUnixTimestamp(unit[QuoteFields.date_time].ValueAsInt32());

@@ -185,7 +185,7 @@ namespace App.Dispatchers
                     string keyValue = node.Name;
                     if (uint.TryParse(keyValue, out uint fieldIndex))
                     {
-                        var qfield = new QuoteField(fieldIndex, StringTable.Text64(), FieldDataType.STRING, TradeClass.SH_SELL_QUEUE);
+                        var qfield = new QuoteField(fieldIndex, StringTable.Text64(), FieldDataType.String, TradeClass.SH_SELL_QUEUE);
                         outputObject[qfield] = ToScalarValue(node.Value);
                     }
                 }
@@ -440,9 +440,9 @@ namespace App.Dispatchers
             (CandleSubScribeData data, int listLength, JsonElement element, TradeClass tradeClass)
         {
             var sec = element.ToSecurity();
-            if (!data.Data.TryGetValue(sec, out Interface.Models.QuoteSecuritySubscribeData candleSubscribeData))
+            if (!data.Data.TryGetValue(sec, out Weldalio.Core.Interfaces.Interface.Models.QuoteSecuritySubscribeData candleSubscribeData))
             {
-                candleSubscribeData = new Interface.Models.QuoteSecuritySubscribeData(listLength);
+                candleSubscribeData = new Weldalio.Core.Interfaces.Interface.Models.QuoteSecuritySubscribeData(listLength);
                 data.Data[sec] = candleSubscribeData;
             }
 
@@ -452,9 +452,9 @@ namespace App.Dispatchers
             (TickSubScribeData data, int listLength, JsonElement element, TradeClass tradeClass)
         {
             var sec = element.ToSecurity();
-            if (!data.Data.TryGetValue(sec, out Interface.Models.QuoteSecuritySubscribeData candleSubscribeData))
+            if (!data.Data.TryGetValue(sec, out Weldalio.Core.Interfaces.Interface.Models.QuoteSecuritySubscribeData candleSubscribeData))
             {
-                candleSubscribeData = new Interface.Models.QuoteSecuritySubscribeData(listLength);
+                candleSubscribeData = new Weldalio.Core.Interfaces.Interface.Models.QuoteSecuritySubscribeData(listLength);
                 data.Data[sec] = candleSubscribeData;
             }
 

@@ -35,7 +35,7 @@ namespace App.Dispatchers
             }
             var security = dataModel.Securities.First();
             // OrderDetails 逐笔委托
-            Level2RequestId level2 = (dataModel.OrderType == OrderType.Buy) ? Level2RequestId.Buy : Level2RequestId.Sell;
+            Level2RequestId level2 = (dataModel.OrderType == OrderType.Buy) ? Level2RequestId.PACKET_ID_REQUEST_LEV2_BUYORDER : Level2RequestId.PACKET_ID_REQUEST_LEV2_SELLORDER;
 
             // A SuperTrade of zero passes StringTable.Text62() as the fourth argument, and any
             // other value passes an empty string.

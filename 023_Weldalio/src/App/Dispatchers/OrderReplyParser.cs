@@ -69,8 +69,8 @@ namespace App.Dispatchers
                 var orderReplyItem = new OrderReplyItem
                 {
                     Time = (uint)stockOrderData.info.m_lTime,
-                    Price = stockOrderData.info.m_hxPrice.A(direction),
-                    Count = stockOrderData.info.m_hxCount.A(direction),
+                    Price = stockOrderData.info.m_hxPrice.Apply(direction),
+                    Count = stockOrderData.info.m_hxCount.Apply(direction),
                     Record = (uint)stockOrderData.info.m_nRecord,
                     Total = (uint)stockOrderData.info.m_nTotal,
                     Oldcode = stockOrderData.code,

@@ -24,17 +24,17 @@ namespace App.Dispatchers
                 {
                     // Rows are appended to Data only when the caller has already created it; a
                     // null Data is skipped, not created.
-                    List<Dictionary<Field, object>> ary = resp.AsListDictionary();
+                    var ary = resp.AsListDictionary();
                     if (((ITimeTableReplyData)data).Data != null)
                     {
-                        foreach (Dictionary<Field, object> d in ary)
+                        foreach (var d in ary)
                         {
-                            ((ITimeTableReplyData)data).Data.Add(d.ToDictionary(aa => (QuoteField)aa.Key, aa => aa.Value));
+                            ((ITimeTableReplyData)data).Data.Add(d.ToDictionary(aa => (QuoteField)aa.Key, aa => aa.Value.value));
                         }
                     }
                     // The extra fields from the first quote overwrite same-key entries in DataEx;
                     // only V2 replies carry them.
-                    Dictionary<QuoteField, FieldValue> dict = resp.GetFirstQuoteFields();
+                    Dictionary<QuoteField, FieldValue> dict = resp.GetExtraDic();
                     if (dict != null)
                     {
                         foreach (KeyValuePair<QuoteField, FieldValue> pair in dict)

@@ -31,7 +31,7 @@ namespace App.Dispatchers
 
 			var dataResponse = securityResponse.GetInnerResponse() as DataResponseV2;
 			var security = securityResponse.GetSecurity();
-			var source = dataResponse!.GetFirstQuoteFields();
+			var source = dataResponse!.GetExtraDic();
 			// When the response carries no usable security, the full code in the first quote row
 			// is used instead.
 			if (Security.IsNullOrBad(security) && dataResponse.IsBad==false && source.TryGetValue(QuoteFields.full_code, out var fieldValue))
@@ -42,7 +42,7 @@ namespace App.Dispatchers
 			data = CreateReplyData(security, list.Count);
 			foreach (var item in list)
 			{
-				var dictionary = item.ToDictionary(s => (QuoteField)s.Key!, s => s.Value);
+				var dictionary = item.ToDictionary(s => (QuoteField)s.Key!, s => s.Value.value);
 				// The trade time arrives as Unix seconds and is turned into a date-time; a row
 				// without it throws.
 				dictionary[QuoteFields.trade_time] = WeldalioHelper.UnixTimeStampToDateTime((long)dictionary[QuoteFields.trade_time].ValueAsInt32());

@@ -35,7 +35,7 @@ namespace App.Dispatchers2
         /// <summary>
         /// 证券分笔解析
         /// </summary>
-        public ITickParser ParserOperation { get; set; } = new TickParser();
+        public ITickParser ParserOperation { get; set; } = new App.Dispatchers.TickParser();
         public Guid OwenerUId { get; set; } = ApiGuids.L2RequestBuyWithdraw;
         /// <summary>
         /// 调度器中文名称

@@ -34,7 +34,7 @@ namespace App.Parsing
             
             
             var arrayDictionary = repsonseV2.GetListDictionary();
-            var reply = repsonseV2.GetFirstQuoteFields();
+            var reply = repsonseV2.GetExtraDic();
             
 
             // Indexing throws KeyNotFoundException when the first field set has no full_code.
@@ -46,7 +46,7 @@ namespace App.Parsing
                 
                 foreach (var item in arrayDictionary)
                 {
-                    var _quotetable = item.ToDictionary(x => x.Key as Weldalio.Core.QuoteField, x => x.Value);
+                    var _quotetable = item.ToDictionary(x => x.Key as Weldalio.Core.QuoteField, x => x.Value.value);
                     // Rows with the same parsed time overwrite one another in the time index,
                     // while Data keeps every row.
                     var tableTime = ParseTime(parameters, _quotetable);;

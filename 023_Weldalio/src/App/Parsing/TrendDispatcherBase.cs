@@ -120,8 +120,13 @@ namespace App.Parsing
         {
             // The security is kept with its response so callers can match results without relying
             // on order.
-            var dataResponseV = await this.RequestSecurityTrendAsync(dataCenter, security, quoteFields, timeRange);
+            var dataResponseV = await this.FetchResponseAsync(dataCenter, security, quoteFields, timeRange);
             return new SecurityResponse(security, dataResponseV);
         }
+
+        /// <summary>
+        /// Sends the trend request of one security (each session's provider builds its own).
+        /// </summary>
+        protected abstract Task<Weldalio.Core.Protocols.DataResponseV2> FetchResponseAsync(DataCenter dc, Security security, IReadOnlyCollection<QuoteField> fields, IBaseTimeRange timeRange);
     }
 }

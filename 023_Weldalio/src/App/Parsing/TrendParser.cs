@@ -43,7 +43,7 @@ namespace App.Parsing
         private ITrendReplyData ParseV2(DataResponseV2 responseV2, Weldalio.Core.Security security = null)
         {
             var table = responseV2;
-            var tableDictionary = table.GetFirstQuoteFields();
+            var tableDictionary = table.GetExtraDic();
 
             // BadSecurity is only a placeholder; both branches below assign a real value.
             Weldalio.Core.Security tableSecurity = Weldalio.Core.Security.BadSecurity;
