@@ -82,9 +82,9 @@ namespace Dispatching
                 return result;
             }
             var quoteSecuritySubscribeData = new QuoteSecuritySubscribeData(ms.Count);
-            foreach (Dictionary<Field, object> rsp in ms)
+            foreach (var rsp in ms)
             {
-                Dictionary<QuoteField, object> v2 = rsp.ToDictionary(h => (QuoteField)h.Key, h => h.Value);
+                Dictionary<QuoteField, object> v2 = rsp.ToDictionary(h => (QuoteField)h.Key, h => h.Value.value);
 
                 if (v2.TryGetValue(Weldalio.Core.QuoteFields.trade_time, out var time1))
                 {

@@ -86,7 +86,7 @@ namespace Dispatching
             var tickSecurityData = new QuoteSecuritySubscribeData(dic.Count);
             foreach (var kv in dic)
             {
-                var dictionary = kv.ToDictionary(k => (QuoteField)k.Key, v => v.Value);
+                var dictionary = kv.ToDictionary(k => (QuoteField)k.Key, v => v.Value.value);
                 if (dictionary.TryGetValue(QuoteFields.date_time, out var vdatetime))
                 {
                     // The int minute time becomes a UTC DateTime via Unix seconds.

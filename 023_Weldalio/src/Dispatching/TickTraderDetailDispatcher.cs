@@ -135,7 +135,7 @@ namespace Dispatching
             foreach (var v in list)
             {
                 // Keys are cast to QuoteField so the QuoteFields lookups below match.
-                var fields = v.ToDictionary(k => (QuoteField)k.Key, v => v.Value);
+                var fields = v.ToDictionary(k => (QuoteField)k.Key, v => v.Value.value);
 
                 if (fields.TryGetValue(QuoteFields.trade_time, out var value))
                 {

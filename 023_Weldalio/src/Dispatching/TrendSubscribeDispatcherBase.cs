@@ -96,7 +96,7 @@ namespace Dispatching
 			{
 				// Each row is copied into a new dictionary, so rewriting date_time leaves the
 				// response untouched.
-				var item = row.ToDictionary(kv => (QuoteField)kv.Key, kv => kv.Value);
+				var item = row.ToDictionary(kv => (QuoteField)kv.Key, kv => kv.Value.value);
 				if (item.TryGetValue(QuoteFields.date_time, out var time))
 				{
 					// The packed Int32 minute time is turned into Unix seconds, then into a UTC

@@ -177,7 +177,7 @@ namespace Snapshots{
             if (dataSession is DataSessionSlot eventHandlerInvoker)
             {
                 // The service type is sent as a ushort request ID in the extra parameters.
-                var requestInfo = new RequestInfo() { RequestString = request.ToSerializer(), RequestType = ProtocolType.ProtocolApi };
+                var requestInfo = new RequestInfo() { RequestString = request.ToSerializer(), RequestType = ProtocolType.V4 };
                 requestInfo.ExtraParams = new Dictionary<string, object>() {
                     { ProtocolDefine.RequestID, (ushort)serviceType }
                 };

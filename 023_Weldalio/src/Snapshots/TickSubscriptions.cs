@@ -132,7 +132,7 @@ namespace Snapshots {
                 }
             }
 
-            return new DataSubscriptionSlot { Subscribe = intradayQuoteParams };
+            return new DataSubscriptionSlot { Subscribe = (Weldalio.Api.Quotes.Protocols.Api.ISubscribe)intradayQuoteParams };
         }
 
         public static GmsSubscribeRequest BuildTickSubscribeRequest(Security security, string streamingMode, string tradeClass) {

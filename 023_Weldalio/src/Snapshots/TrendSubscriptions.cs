@@ -107,7 +107,7 @@ namespace Snapshots {
                 }
             }
 
-            return new DataSubscriptionSlot { Subscribe = trendQuoteParams };
+            return new DataSubscriptionSlot { Subscribe = (Weldalio.Api.Quotes.Protocols.Api.ISubscribe)trendQuoteParams };
         }
 
         public static GmsSubscribeRequest BuildTrendSubscribeRequest(Security security, string streamingMode, string tradeClass) {

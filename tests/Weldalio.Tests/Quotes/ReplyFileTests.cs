@@ -17,7 +17,7 @@ namespace Weldalio.Tests.Quotes
         private const uint PackedPrice = 12345u | (2u << 28) | (1u << 31);
 
         // One data segment: its length, then the HD file (flag, descriptors, index, records).
-        private static byte[] HdSegment(string version, (uint id, ushort type, ushort width)[] fields, byte[] index, int recordLength, params byte[][] records)
+        internal static byte[] HdSegment(string version, (uint id, ushort type, ushort width)[] fields, byte[] index, int recordLength, params byte[][] records)
         {
             var file = new MemoryStream();
             var w = new BinaryWriter(file);

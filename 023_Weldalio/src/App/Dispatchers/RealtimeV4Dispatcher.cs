@@ -44,13 +44,13 @@ namespace App.Dispatchers
             // discards responses already gathered.
             foreach (var dataModel in dataModelList)
             {
-                responseMessages.AddRange(await SubscriptionUtils.RequestV4Async(dataCenter, ServiceTypeV4.Realtime, StringTable.Text161(), dataModel));
+                responseMessages.AddRange(await Weldalio.Api.Quotes.Protocols.Api.Helper.CommonParseHelper.QueryDataV4Async(dataCenter, ServiceTypeV4.Realtime, StringTable.Text161(), dataModel));
             }
             return responseMessages;
         }
 
         public IParamsTable<IRealtimeQuoteParameters> GetRequestModel(IRealtimeQuoteParameters dataModel)
-        => QuoteParamsHelper.GetRealtimeParams(dataModel, SubscriptionUtils.SplitSecurities, FieldSelector.SplitByHqFinance, SplitDataModel);
+        => QuoteParamsHelper.GetRealtimeParams(dataModel, SubscriptionUtils.BuildMarketsParam, FieldSelector.SplitByHqFinance, SplitDataModel);
 
         private List<IRealtimeQuoteParameters> SplitDataModel(IReadOnlyCollection<Security> securities, IReadOnlyCollection<QuoteField> fields)
         {

@@ -47,13 +47,13 @@ namespace App.Dispatchers
             // list.
             foreach (var dataModel in dataModelList)
             {
-                responseMessages.AddRange(await SubscriptionUtils.RequestV4Async(dataCenter, ServiceTypeV4.Realtime, StringTable.Text161(), dataModel));
+                responseMessages.AddRange(await Weldalio.Api.Quotes.Protocols.Api.Helper.CommonParseHelper.QueryDataV4Async(dataCenter, ServiceTypeV4.Realtime, StringTable.Text161(), dataModel));
             }
             return responseMessages;
         }
 
         public IParamsTable<IRealtimeQuoteParameters> GetRequestModel(IRealtimeQuoteParameters dataModel)
-        => QuoteParamsHelper.GetRealtimeParams(dataModel, SubscriptionUtils.SplitSecurities, FieldSelector.SplitByPostMarketList, SplitDataModel);
+        => QuoteParamsHelper.GetRealtimeParams(dataModel, SubscriptionUtils.BuildMarketsParam, FieldSelector.SplitByPostMarketList, SplitDataModel);
 
         private List<IRealtimeQuoteParameters> SplitDataModel(IReadOnlyCollection<Security> securities, IReadOnlyCollection<QuoteField> fields)
         {

@@ -41,7 +41,7 @@ where T : class, new()
     public async Task<IResponseMessage?> GetDataAsync(IDataCenter dataCenter, ITickQuoteParameter? parameter)
     {
         // Only the first response is returned; an empty result gives null.
-        List<IResponseMessage>? result = await SubscriptionUtils.QueryAsync<ITickQuoteParameter>(dataCenter, ServiceTypeV4.Quote, StringTable.Text161(), parameter);
+        List<IResponseMessage>? result = await Weldalio.Api.Quotes.Protocols.Api.Helper.CommonParseHelper.QueryDataV4Async<ITickQuoteParameter>(dataCenter, ServiceTypeV4.Quote, StringTable.Text161(), parameter);
         var first = result.FirstOrDefault();
         return first; 
     } 

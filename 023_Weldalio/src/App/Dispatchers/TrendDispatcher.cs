@@ -44,7 +44,7 @@ namespace App.Dispatchers
             var result = new List<IResponseMessage>();
             foreach (var dataModel in dataModelList)
             {
-                var resultTmp = await SubscriptionUtils.QueryAsync<ITrendQuotePamameters>(dataCenter, ServiceTypeV4.Quote, StringTable.Text161(), dataModel);
+                var resultTmp = await Weldalio.Api.Quotes.Protocols.Api.Helper.CommonParseHelper.QueryDataV4Async<ITrendQuotePamameters>(dataCenter, ServiceTypeV4.Quote, StringTable.Text161(), dataModel);
 
 
                 result.AddRange(resultTmp);

@@ -38,7 +38,7 @@ namespace App.Dispatchers {
 			Core.Interfaces.DataCenter.IDataCenter dataCenter, IList<Core.Interfaces.Model.ITrendQuotePamameters> dataModelList) {
 			var resonseMessages = new List<Core.Interfaces.Dto.IResponseMessage>();
 			foreach (var dataModel in dataModelList) {
-				resonseMessages.AddRange(await SubscriptionUtils.RequestDataAsync(dataCenter, Core.Interfaces.ServiceTypeV4.Trend, StringTable.Text161(),
+				resonseMessages.AddRange(await Weldalio.Api.Quotes.Protocols.Api.Helper.CommonParseHelper.QueryDataV4Async(dataCenter, Core.Interfaces.ServiceTypeV4.Trend, StringTable.Text161(),
 					dataModel));
 			}
 

@@ -62,7 +62,7 @@ namespace App.Parsing
             {
                 // Requests are awaited one after another, so a failure in one stops the remaining
                 // ones from being sent.
-                var responses = await SubscriptionUtils.RequestDataAsync<ICandleQuoteParameters>(dataCenter, ServiceTypeV4.Candle, StringTable.Text161(), dataModel);
+                var responses = await Weldalio.Api.Quotes.Protocols.Api.Helper.CommonParseHelper.QueryDataV4Async<ICandleQuoteParameters>(dataCenter, ServiceTypeV4.Candle, StringTable.Text161(), dataModel);
                 responseMsgs.AddRange(responses);
             }
 

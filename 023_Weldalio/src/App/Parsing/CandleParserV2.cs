@@ -70,18 +70,18 @@ namespace App.Parsing
         /// Overwrites every field of the row except date_time, so the time key stays the same; rows
         /// with unknown times are ignored rather than appended.
         /// </summary>
-        private static void ProcessData(ICandleQuoteParameters parameters, ICandleReplyData reply, List<Dictionary<Weldalio.Core.Field, object>> dataRespond)
+        private static void ProcessData(ICandleQuoteParameters parameters, ICandleReplyData reply, List<Dictionary<Weldalio.Core.Field, FieldValue>> dataRespond)
         {
             foreach (var tableDatas in dataRespond)
             {
-                var tableTime = ParseTime(parameters, tableDatas);
+                var tableTime = ParseTime(parameters, tableDatas.ToDictionary(x => (QuoteField)x.Key, x => x.Value.value));
                 if (reply.TimeToDictionary.TryGetValue(tableTime, out var tableDic))
                 {
                     foreach (var tableData in tableDatas)
                     {
                         if (!(tableData.Key as QuoteField).Equals(QuoteFields.date_time))
                         {
-                            tableDic[tableData.Key as QuoteField] = tableData.Value;
+                            tableDic[tableData.Key as QuoteField] = tableData.Value.value;
                         }
                     }
                 }

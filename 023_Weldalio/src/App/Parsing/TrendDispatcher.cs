@@ -84,7 +84,7 @@ namespace App.Parsing
             {
                 // Each model may yield several response messages, and they are appended in the
                 // order the models arrive.
-                arrayResults.AddRange(await SubscriptionUtils.RequestByParametersAsync(dataCenter, ServiceTypeV4.SecuritiesTrend, StringTable.Text161(), dataModel));
+                arrayResults.AddRange(await Weldalio.Api.Quotes.Protocols.Api.Helper.CommonParseHelper.QueryDataV4Async(dataCenter, ServiceTypeV4.SecuritiesTrend, StringTable.Text161(), dataModel));
             }
 
             return arrayResults;

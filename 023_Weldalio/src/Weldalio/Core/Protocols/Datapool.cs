@@ -130,7 +130,7 @@ namespace Weldalio.Core.Protocols
         /// <param name="security"></param>
         /// <param name="isPush"></param>
         /// <param name="data"></param>
-        public static void MergeDataTable<T>(Security security, Dictionary<T, object> data, bool isPush) where T : Field
+        public static void MergeDataTable<T>(Security security, Dictionary<T, object> data, bool isPush = false) where T : Field
         {
             GetDataPool(TradeClass.ExchangeTrade)
                 ?.MergeDataTable<T>(security, data, isPush);
