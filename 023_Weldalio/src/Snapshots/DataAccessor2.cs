@@ -588,6 +588,25 @@ namespace Snapshots
         }
 
         /// <summary>
+        /// Financial data through the finance provider; a missing provider yields ClientInvalid
+        /// with no Value, as the other provider calls do.
+        /// </summary>
+        public async global::System.Threading.Tasks.Task<Weldalio.Core.Interfaces.DataAccess.Business.IResult<Weldalio.Core.Interfaces.DataAccess.Business.IFinanceDataResponse>> QueryFinanceDataAsync<T>(Weldalio.Core.Interfaces.DataAccess.Business.IFinanceDataParameters parameters) where T : Weldalio.Core.Interfaces.DataAccess.Business.IFinanceDataResponse
+        {
+            if (this.DataProviders.FinanceDataProvider == null)
+            {
+                return new global::Api.Quotes.OrdersLevel.BusinessResult<Weldalio.Core.Interfaces.DataAccess.Business.IFinanceDataResponse>
+                {
+                    InvokeCode = Weldalio.Core.Interfaces.DataAccess.Business.ResultCode.ClientInvalid
+                };
+            }
+            return new global::Api.Quotes.OrdersLevel.BusinessResult<Weldalio.Core.Interfaces.DataAccess.Business.IFinanceDataResponse>
+            {
+                Value = await this.DataProviders.FinanceDataProvider.QueryFinanceData<T>(parameters)
+            };
+        }
+
+        /// <summary>
         /// requestUrl and headerParams are passed through to the provider unchanged, nulls
         /// included. Any meaning of a null URL or null header set is up to the provider. A missing
         /// TelsatixDataProvider yields ClientInvalid with no Value.

@@ -83,6 +83,20 @@ namespace Snapshots
             return double.NaN;
         }
 
+        /// <summary>
+        /// The double of each asked QuoteField, as GetDoubleValue reads it; other fields are left out.
+        /// </summary>
+        public Dictionary<T, double> GetDoubleValues<T>(Security security, IReadOnlyCollection<T> fields) where T : Field
+        {
+            var values = new Dictionary<T, double>();
+            foreach (var field in fields)
+            {
+                if (field is QuoteField)
+                    values[field] = GetDoubleValue(security, field);
+            }
+            return values;
+        }
+
         public string GetStringValue(Security security, Field field)
         {
             if (!this.IsBad)

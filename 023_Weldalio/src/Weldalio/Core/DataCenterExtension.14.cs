@@ -149,7 +149,7 @@ namespace Weldalio.Core
             int t_dataSource,
             int a_begin,
             int a_count,
-            Weldalio.DataModel.Business.QuoteField a_field,
+            Weldalio.Core.QuoteField a_field,
             SortOrder a_order,
             string a_requester = null,
             DateTime? a_requestTime = null) {

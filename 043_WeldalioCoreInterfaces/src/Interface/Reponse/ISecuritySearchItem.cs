@@ -10,10 +10,10 @@ namespace Weldalio.Core.Interfaces.Interface.Reponse
     /// </summary>
     public interface ISecuritySearchItem
     {
-        Security Security { get; set; }
+        Security Security { get; }
 
-        string Name { get; set; }
+        string Name { get; }
 
-        string DisplayCode { get; set; }
+        string DisplayCode { get; }
     }
 }

@@ -565,6 +565,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api
    
             RegisterType<RealtimeSubscription, IRealtimeSubscribeParametersV4>();
             RegisterSingleInstance<RealtimeSubscribeOperation, ISubscribeRealtimeV4Operation>();
+            RegisterSingleInstance<SubscriptionPusher, SubscribeOperationV1>();
         }
         
         private void RegisterDispatcher()
