@@ -28,7 +28,6 @@ namespace Weldalio.Api.Quotes.Protocols.Candle {
         /// These are the built-in intraday candle request dispatchers.
         /// </summary>
         internal static List<IDataDispatcher> RequestDispatchers { get; } = new List<IDataDispatcher>() {
-            new CandleV1Dispatcher(),
             new CandleV2Dispatcher(),
             new CandleListDispatcher()
         };

@@ -57,8 +57,6 @@ namespace Weldalio.Api.Quotes.Protocols.Realtime
                 new RealtimeV4Dispatcher(),
                 new RealtimeDataApiDispatcher(),
                 new RealtimeIndustryDispatcher(),
-                new RealtimeQuoteV1Dispatcher(),
-                new RealtimeV1Dispatcher(),
                 new global::App.Parsing.RealtimeQuoteDispatcher(),
                 new RealtimeV2Dispatcher()
             };

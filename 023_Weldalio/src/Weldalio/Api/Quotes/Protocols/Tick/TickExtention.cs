@@ -56,7 +56,6 @@ namespace Weldalio.Api.Quotes.Protocols.Tick
         internal static List<IDataDispatcher> IntradayTickDispatchers { get; } = new List<IDataDispatcher>
         {
             new IntradayTickV4Dispatcher(),
-            new IntradayTickV1Dispatcher(),
             new global::LegacyTickDispatchers.IntradayTickDispatcher()
         };
 
