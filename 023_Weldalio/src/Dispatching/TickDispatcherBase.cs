@@ -69,7 +69,7 @@ namespace Dispatching
 
             // A push whose first record lacks full_code yields an empty result, so no event is
             // raised.
-            if (!response.GetFirstQuoteFields().TryGetValue(QuoteFields.full_code, out var fullCodeValue))
+            if (!response.GetExtraDic().TryGetValue(QuoteFields.full_code, out var fullCodeValue))
                 return data;
 
             var fullCode = new Security(fullCodeValue.ValueAsString());
@@ -86,7 +86,7 @@ namespace Dispatching
             var tickSecurityData = new QuoteSecuritySubscribeData(dic.Count);
             foreach (var kv in dic)
             {
-                var dictionary = kv.ToDictionary(k => (QuoteField)k.Key, v => v.Value);
+                var dictionary = kv.ToDictionary(k => (QuoteField)k.Key, v => v.Value.value);
                 if (dictionary.TryGetValue(QuoteFields.date_time, out var vdatetime))
                 {
                     // The int minute time becomes a UTC DateTime via Unix seconds.

@@ -118,7 +118,7 @@ namespace Dispatching
             var result = new TickSubScribeData();
             var list = dataResponse.AsListDictionary();
             // 提前校验 防止大量的解析操作
-            if (!dataResponse.GetFirstQuoteFields().TryGetValue(QuoteFields.full_code, out var value2S))
+            if (!dataResponse.GetExtraDic().TryGetValue(QuoteFields.full_code, out var value2S))
             {
                 return result;
             }
@@ -135,7 +135,7 @@ namespace Dispatching
             foreach (var v in list)
             {
                 // Keys are cast to QuoteField so the QuoteFields lookups below match.
-                var fields = v.ToDictionary(k => (QuoteField)k.Key, v => v.Value);
+                var fields = v.ToDictionary(k => (QuoteField)k.Key, v => v.Value.value);
 
                 if (fields.TryGetValue(QuoteFields.trade_time, out var value))
                 {
