@@ -126,18 +126,14 @@ namespace Weldalio.Core.Protocols
             ParseKeyValueString(text, true, attrDelimiter);
 
         /// <summary>
-        /// INI text: a [section] line when a section is given, then one key=value line an entry.
+        /// key=value entries, each followed by the separator (callers cut the last one off).
         /// </summary>
-        public static string DictionaryToIniString(IDictionary<string, string> values, string section = null)
+        public static string DictionaryToIniString(IDictionary<string, string> values, string separator)
         {
             var builder = new StringBuilder();
-            if (!string.IsNullOrEmpty(section))
-            {
-                builder.Append('[').Append(section).Append("]\n");
-            }
             foreach (var entry in values)
             {
-                builder.Append(entry.Key).Append('=').Append(entry.Value).Append('\n');
+                builder.Append(entry.Key).Append('=').Append(entry.Value).Append(separator);
             }
             return builder.ToString();
         }
