@@ -14,7 +14,7 @@ namespace Weldalio.Core
     /// servers go over a raw TCP connection, and whether the main quote servers take the green tunnel.
     /// Saved and read back as one XML element (the login box's network settings file).
     /// </summary>
-    public class NetworkManager : IConfigable
+    public partial class NetworkManager : IConfigable
     {
         public static NetworkManager Current { get; } = new NetworkManager();
 

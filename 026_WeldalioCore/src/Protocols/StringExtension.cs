@@ -6,7 +6,7 @@ namespace Weldalio.Core.Protocols
     /// <summary>
     /// String primitive extension
     /// </summary>
-    public static class StringExtension
+    public static partial class StringExtension
     {
         /// <summary>
         /// Whether a value indicates a no push update in a push response

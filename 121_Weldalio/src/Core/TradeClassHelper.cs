@@ -7,7 +7,7 @@ namespace Weldalio.Core
 		/// <summary>
 		/// Unrecognised or null keys map to TradeClass.unknown.
 		/// </summary>
-		public static TradeClass GetTradeClassFromKey(string tradeClassKey)
+		public static TradeClass GetTradeClassFromKey(this string tradeClassKey)
 		{
 
 			TradeClass result;

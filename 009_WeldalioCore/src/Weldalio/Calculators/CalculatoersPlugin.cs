@@ -163,6 +163,11 @@ namespace Weldalio.Calculators
             RegisterCalculator(new CalculatorCanRedemption());
             RegisterCalculator(new CalculatorCanSubscription());
             RegisterCalculator(new CalculatorIOPVStatus());
+            RegisterCalculator(new CalculatorRiseAmountByPreClose());
+            RegisterCalculator(new CalculatorRisePercentageByPreClose());
+            RegisterCalculator(new CalculatorFuturesRiseAmountByOpen());
+            RegisterCalculator(new CalculatorFuturesRisePercentageByOpen());
+            RegisterCalculator(new CalculatorPositionIncreaseDailyPre());
         }
     }
 }

@@ -125,14 +125,14 @@ namespace Weldalio.Bratenor
         }
         /// <summary>
         /// Flushes whatever BratenorData holds by passing an empty payload with the immediate flag set,
-        /// once through SendData and once through PushDatas.
+        /// once on the hardware push and once on the action push.
         /// </summary>
         public void PushAll()
         {
             if (BratenorData.IsBratenorEnabled)
             {
-                BratenorData.SendData("", true);
-                BratenorData.PushDatas("", true);
+                BratenorData.RaisePushHardwareBratenor("", true);
+                BratenorData.RaisePushBratenor("", true);
             }
         }
 
@@ -171,7 +171,7 @@ namespace Weldalio.Bratenor
         private void Send(string data, bool isImmediately = false)
         {
             if (BratenorData.IsBratenorEnabled)
-                BratenorData.PushDatas(data, isImmediately);
+                BratenorData.RaisePushBratenor(data, isImmediately);
         }
 
         /// <summary>
@@ -246,7 +246,7 @@ namespace Weldalio.Bratenor
         private void SendData(string strStatementSql, bool isImmediately)
         {
             if (BratenorData.IsBratenorEnabled)
-                BratenorData.SendData(strStatementSql, isImmediately);
+                BratenorData.RaisePushHardwareBratenor(strStatementSql, isImmediately);
         }
 
         /// <summary>

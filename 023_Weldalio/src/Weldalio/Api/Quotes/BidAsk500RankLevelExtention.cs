@@ -33,7 +33,6 @@ namespace Weldalio.Api.Quotes
         private static readonly List<IDataDispatcher> _dispatcherCacheList = new List<IDataDispatcher>
         {
             new BidAsk500RankDispatcher(),
-            new BidAsk500RankTickDispatcher(),
         };
 
         internal static List<IDataDispatcher> GetDispatchers() => _dispatcherCacheList;

@@ -27,8 +27,7 @@ namespace Weldalio.Api.Quotes
     {
         private static readonly List<IDataDispatcher> _dispatcherCacheList = new List<IDataDispatcher>
         {
-            new Level2BuyWithdrawDispatcher(),
-            new BuyWithdrawDispatcher()
+            new Level2BuyWithdrawDispatcher()
         };
 
         internal static List<IDataDispatcher> GetDispatchers() => _dispatcherCacheList;

@@ -41,11 +41,7 @@ namespace Weldalio.Api.Quotes
             data = new List<Dictionary<Field, object>>();
             if (rsp is DataResponseV2 datav2)
             {
-                ExtraData = datav2.GetFirstQuoteFields();
-            }
-            else if (rsp is DataResponseV1 datav)
-            {
-                ExtraDictionary = datav.BuildFieldDictionary();
+                ExtraData = datav2.GetExtraDic();
             }
             foreach (var p in rspSecData)
             {
@@ -61,11 +57,7 @@ namespace Weldalio.Api.Quotes
             data = new List<Dictionary<Field, object>>();
             if (rsp is DataResponseV2 datav2)
             {
-                ExtraData = datav2.GetFirstQuoteFields();
-            }
-            else if (rsp is DataResponseV1 datav)
-            {
-                ExtraDictionary = datav.BuildFieldDictionary();
+                ExtraData = datav2.GetExtraDic();
             }
             foreach (var p in rspSecData)
             {

@@ -28,12 +28,10 @@ namespace Weldalio.Api.Quotes
         /// Sliding-window limiter shared by every call in this process, since it is static; its
         /// name comes from a string table entry.
         /// </summary>
-        private static SlidingWindowLimiter sellWithdrawLimiter = new SlidingWindowLimiter(Client2.StringTable.Text16(), 30, 30);//滑动窗口限流器,每30毫秒允许30个请求
+        private static SlidingWindowLimiter sellWithdrawLimiter = new SlidingWindowLimiter(global::App.Text.StringTable.Text16(), 30, 30);//滑动窗口限流器,每30毫秒允许30个请求
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private static readonly List<IDataDispatcher> Dispatchers = new List<IDataDispatcher>()
         {
-            new Level2OrderDispatcher(),
-            new TickOrderDispatcher(),
         };
 
         internal static List<IDataDispatcher> GetDispatchers() => Dispatchers;

@@ -28,12 +28,11 @@ namespace Weldalio.Api.Quotes
         /// Separate static limiter from the order tick one, so the two request kinds are throttled
         /// independently.
         /// </summary>
-        private static SlidingWindowLimiter sellWithdrawLimiter = new SlidingWindowLimiter(Client2.StringTable.Text17(), 30, 30);//滑动窗口限流器,每30毫秒允许30个请求
+        private static SlidingWindowLimiter sellWithdrawLimiter = new SlidingWindowLimiter(global::App.Text.StringTable.Text17(), 30, 30);//滑动窗口限流器,每30毫秒允许30个请求
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private static readonly List<IDataDispatcher> Dispatchers = new List<IDataDispatcher>()
         {
             new SellWithdrawDispatcher2(),
-            new SellWithdrawDispatcher(),
         };
 
         internal static List<IDataDispatcher> GetDispatchers() => Dispatchers;

@@ -34,15 +34,14 @@ namespace Weldalio.Api.Quotes
         private static readonly SlidingWindowLimiter _limiter = new SlidingWindowLimiter(nameof(TickDetailExtention), 30, 30);
 
         /// <summary>
-        /// Both tick dispatchers are registered once, before any member of this class is first
-        /// used.
+        /// The tick dispatcher is registered once, before any member of this class is first used
+        /// (the V1 trade dispatcher is not: the built DataCenter has no V1 sessions).
         /// </summary>
         static TickDetailExtention()
         {
             //注册L2分笔任务拆单 实现
-            IDataDispatcher itickdispatcher = new TickTradeDispatcher();
             IDataDispatcher itickdispatcher2 = new TickTransactionDispatcher();
-            _dispatchers = new List<IDataDispatcher> { itickdispatcher, itickdispatcher2 };
+            _dispatchers = new List<IDataDispatcher> { itickdispatcher2 };
         }
 
         /// <summary>The dispatchers.</summary>

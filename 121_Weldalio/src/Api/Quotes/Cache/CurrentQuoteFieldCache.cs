@@ -44,7 +44,7 @@ public class CurrentQuoteFieldCache
             {
                 var dic = new Dictionary<Security, FieldValue>();
                 var responses = await dataCenter.RequestMarketSecurityListV2(market, 0, MaxStockCount,
-                    field: field, SortOrder.Descend);
+                    field, SortOrder.Descend);
 
                 responses?.AsListDictionary()?.ForEach(p =>
                 {

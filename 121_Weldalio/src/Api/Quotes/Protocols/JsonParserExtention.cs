@@ -208,7 +208,7 @@ namespace Weldalio.Api.Quotes.Protocols
                     {
                         // Builds a fresh Common-class decimal field with an empty name for every
                         // key instead of using the shared field table.
-                        var askBidKey = new QuoteField(fieldNumberKey, "", FieldDataType.Decimal, TradeClass.Common);
+                        var askBidKey = new QuoteField(fieldNumberKey, "", FieldDataType.Floating, TradeClass.Common);
                         result[askBidKey] = field.Value.GetObject();
                     }
                 }
@@ -354,10 +354,10 @@ namespace Weldalio.Api.Quotes.Protocols
                         if (!pushDatas.TryGetValue(sharedKey, out ISubscribeDataBase? result))
                         {
                             order.ShareKeys.Add(sharedKey);
-                            result = pushDatas[sharedKey] = new OptionPushData();
+                            result = pushDatas[sharedKey] = new global::Snapshots.OptionPushPayload();
                         }
 
-                        var subScribeData = (result as OptionPushData)!;
+                        var subScribeData = (result as global::Snapshots.OptionPushPayload)!;
                         var data = dataClassElement.ParseSubscribeOptionBlockData();
                         subScribeData.IndexInfos.Add(data);
                     }
@@ -401,7 +401,7 @@ namespace Weldalio.Api.Quotes.Protocols
                         {
                             // Exchange bond snapshots are skipped here and never reach the pool or
                             // the result map.
-                            if (tradeClassEnumType != TradeClass.Bond_Exchange)
+                            if (tradeClassEnumType != TradeClass.BK)
                             {
                                 // All snapshots share one key ending in TradeClassDefinition.All,
                                 // whatever trade class the element carries, so mixed trade classes
@@ -742,7 +742,7 @@ namespace Weldalio.Api.Quotes.Protocols
                         if (fieldNumberKey == QuoteFields.date_time.FieldID)
                         {
                             var dateTimeKey = DataModelConstants.GetQuoteField(fieldNumberKey, tradeClass);
-                            result[dateTimeKey] = DateTime.UnixEpoch.AddMilliseconds(valueElement.Value.GetUInt64());
+                            result[dateTimeKey] = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddMilliseconds(valueElement.Value.GetUInt64());
                         }
                         else
                         {

@@ -72,7 +72,7 @@ namespace Weldalio.Api.Quotes.Protocols
              {
                  // Zero or one security uses the single-code intraday model; more than one uses
                  // the multi-code model.
-                 return securrities.Count <= 1 ? new RealtimeIntradayRequestParametersV4(securrities, fields) as IRealtimeQuoteParameters : new RealtimeIntradayMultiCodesRequestParametersV4(securrities, fields);
+                 return new List<IRealtimeQuoteParameters> { securrities.Count <= 1 ? new RealtimeIntradayRequestParametersV4(securrities, fields) as IRealtimeQuoteParameters : new RealtimeIntradayMultiCodesRequestParametersV4(securrities, fields) };
              });
         }
     }
@@ -126,7 +126,7 @@ namespace Weldalio.Api.Quotes.Protocols
             {
                 // Same split as the intraday case written the other way round: more than one
                 // security takes the multi-code extended model, otherwise the single-code one.
-                return securrities.Count > 1 ? new RealtimeExtMultiRequestParametersV4(securrities, fields) as IRealtimeQuoteParameters : new RealtimeExtRequestParametersV4(securrities, fields);
+                return new List<IRealtimeQuoteParameters> { securrities.Count > 1 ? new RealtimeExtMultiRequestParametersV4(securrities, fields) as IRealtimeQuoteParameters : new RealtimeExtRequestParametersV4(securrities, fields) };
             });
         }
     }

@@ -26,7 +26,7 @@ namespace Weldalio.Api.Quotes.Protocols
 
         public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.DataApi;
 
-        public IRealtimeParser ParserOperation => RealtimeDataApiOperation;
+        public IRealtimeParser ParserOperation => DataCenterService.Current.Resolve<Weldalio.Api.Quotes.Protocols.Api.Request.Realtime.Hq.IRealtimeDataApiParserOperation>();
 
         internal IDataAccessor DataAccessor => DataCenterService.Current.DataAccessor;
 

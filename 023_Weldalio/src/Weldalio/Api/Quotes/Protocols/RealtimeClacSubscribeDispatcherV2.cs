@@ -30,7 +30,13 @@ namespace Weldalio.Api.Quotes.Protocols
         /// Fields in this collection are treated as supported calculated fields when a request is
         /// split.
         /// </summary>
-        public IProducerConsumerCollection<QuoteField> CalcFields { get; }
+        public IProducerConsumerCollection<QuoteField> CalcFields { get; } = new ConcurrentBag<QuoteField>();
+
+        /// <summary>
+        /// Timer interval in milliseconds of the calc subscribe operation, shared by every instance;
+        /// 5000 until a RequestInterval is set (the default of the app's realtime calc dispatcher).
+        /// </summary>
+        internal static int IntervalSpan { get; private set; } = 5000;
 
         /// <summary>
         /// Backing value in milliseconds, never below 1000 once assigned through the setter.

@@ -27,6 +27,16 @@ namespace Weldalio.Api.Quotes.Protocols
         /// </summary>
         public IProducerConsumerCollection<Weldalio.Core.QuoteField> CalcFields => _calcFields;
 
+        private readonly IProducerConsumerCollection<Weldalio.Core.QuoteField> _calcFields = new ConcurrentBag<Weldalio.Core.QuoteField>();
+
+        private int _requestInterval = 3000;
+
+        /// <summary>
+        /// Timer interval in milliseconds of the calc subscribe operations, shared by every instance;
+        /// 5000 until a RequestInterval is set (the defaults of the app's realtime calc dispatcher).
+        /// </summary>
+        internal static int IntervalSpan { get; private set; } = 5000;
+
         public int RequestInterval
         {
             get => _requestInterval;

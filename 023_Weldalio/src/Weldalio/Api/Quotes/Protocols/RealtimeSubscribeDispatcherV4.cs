@@ -11,6 +11,7 @@ using Weldalio.Core.Interfaces.Interface.Param;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Realtime;
 using Weldalio.Gms.Protocolton.Channel;
+using Weldalio.Api.Quotes.Protocols.Api;
 #endregion using directives
 namespace Weldalio.Api.Quotes.Protocols
 {

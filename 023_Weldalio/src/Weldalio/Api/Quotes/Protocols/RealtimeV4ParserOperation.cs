@@ -7,6 +7,7 @@ using Weldalio.Core.Interfaces.Reponse;
 using Weldalio.Core.Interfaces.Response;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Slot;
+using Weldalio.Core.Protocols.Slot.GMS;
 using Snapshots;
 
 namespace Weldalio.Api.Quotes.Protocols

@@ -27,7 +27,7 @@ namespace Weldalio.Api.Quotes.Protocols
 
         public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.MarketV4;
 
-        public Weldalio.Core.Interfaces.Parser.ITickParser ParserOperation { get; set; } = new Weldalio.Api.Quotes.Protocols.Dto.Realtime.Intraday.TickV4ParserOperation();
+        public Weldalio.Core.Interfaces.Parser.ITickParser ParserOperation { get; set; } = new Weldalio.Api.Quotes.Protocols.Dto.Tick.TickV4ParserOperation();
 
         public async Task<IResponseMessage> GetDataAsync(IDataCenter dataCenter, ITickQuoteParameter parameter)
         {

@@ -57,11 +57,11 @@ namespace Weldalio.Api.Quotes.Verification
             byte[] spki;
             using (var rsa = cert.GetRSAPublicKey())
             {
-                if (rsa != null) { spki = rsa.ExportSubjectPublicKeyInfo(); return Sha256Hex(spki); }
+                if (rsa != null) { spki = SubjectPublicKeyInfo(cert); return Sha256Hex(spki); }
             }
             using (var ec = cert.GetECDsaPublicKey())
             {
-                if (ec != null) { spki = ec.ExportSubjectPublicKeyInfo(); return Sha256Hex(spki); }
+                if (ec != null) { spki = SubjectPublicKeyInfo(cert); return Sha256Hex(spki); }
             }
             throw new CryptographicException(StringTable.Text24());
         }
@@ -70,7 +70,31 @@ namespace Weldalio.Api.Quotes.Verification
         {
             using var sha = SHA256.Create();
             // Gives uppercase hex with no separators, 64 characters for SHA-256.
-            return System.Convert.ToHexString(sha.ComputeHash(data));
+            return System.BitConverter.ToString(sha.ComputeHash(data)).Replace("-", string.Empty);
+        }
+
+        /// <summary>
+        /// The DER SubjectPublicKeyInfo of the certificate's key (net48 has no
+        /// ExportSubjectPublicKeyInfo): the algorithm identifier (key OID and its parameters), then
+        /// the key as a BIT STRING with no unused bits.
+        /// </summary>
+        private static byte[] SubjectPublicKeyInfo(X509Certificate2 cert)
+        {
+            var key = cert.PublicKey;
+            var algorithm = Der(0x30, CryptoConfig.EncodeOID(key.Oid.Value).Concat(key.EncodedParameters.RawData).ToArray());
+            var bits = Der(0x03, new byte[] { 0 }.Concat(key.EncodedKeyValue.RawData).ToArray());
+            return Der(0x30, algorithm.Concat(bits).ToArray());
+        }
+
+        /// <summary>A DER element: tag, definite length (short or long form), content.</summary>
+        private static byte[] Der(byte tag, byte[] content)
+        {
+            var length = new System.Collections.Generic.List<byte>();
+            for (int n = content.Length; n > 0; n >>= 8) length.Insert(0, (byte)n);
+            var head = content.Length < 0x80
+                ? new[] { tag, (byte)content.Length }
+                : new[] { tag, (byte)(0x80 | length.Count) }.Concat(length).ToArray();
+            return head.Concat(content).ToArray();
         }
 
         private static partial class NativeTrust

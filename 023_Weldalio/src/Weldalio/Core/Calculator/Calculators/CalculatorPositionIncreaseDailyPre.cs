@@ -10,7 +10,7 @@ namespace Weldalio.Core.Calculator.Calculators
         /// <summary>
         /// Output field comes first, followed by the two input fields it is derived from.
         /// </summary>
-        public CalculatorPositionIncreaseDailyPre() : base(QuoteFields.position_increase_daily_percent, QuoteFields.position, QuoteFields.pre_posistion) { }
+        public CalculatorPositionIncreaseDailyPre() : base(QuoteFields.position_increase_daily_percent, new QuoteField[] { QuoteFields.position, QuoteFields.pre_posistion }) { }
 
         /// <summary>
         /// 持仓增幅(日)-PRE

@@ -56,7 +56,7 @@ namespace Weldalio.Core.Protocols.Base
                     proxyType = HdpProxyType.Socket5;
                     break;
                 default:
-                    throw new SwitchExpressionException(Weldalio.Core.Proxy.ProxyProvider.Current.Category);
+                    throw new ArgumentOutOfRangeException(nameof(ProxyCategory), Weldalio.Core.Proxy.ProxyProvider.Current.Category, null);
             }
 
             // A proxy is attached only when enabled and the category is not None; otherwise the

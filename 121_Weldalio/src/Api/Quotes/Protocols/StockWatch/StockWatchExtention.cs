@@ -40,7 +40,7 @@ namespace Weldalio.Api.Quotes.Protocols.StockWatch
 
             foreach (var protocolNode in _apiInfo.ProtocolList)
             {
-                if (!DataCenterService.IsServerExist(dataCenter, protocolNode.Service, protocolNode.Tag))
+                if (!DataCenterService.IsServiceOnline(dataCenter, protocolNode.Service, protocolNode.Tag))
                     continue;
 
                 var distrator = DataCenterService.Current.GetDispatcher<IStockWatchSubscribeDispatcher>(uId, protocolNode.Convertor);

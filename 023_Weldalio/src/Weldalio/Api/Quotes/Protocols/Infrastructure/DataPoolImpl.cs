@@ -176,7 +176,7 @@ namespace Weldalio.Api.Quotes.Protocols.Infrastructure
         /// Creates the market store and the code section on first use, then writes each field over
         /// the previous value.
         /// </summary>
-        public void MergeDataTable<T>(Security security, IDictionary<T, object> data, bool isPush) where T : Field
+        public void MergeDataTable<T>(Security security, IDictionary<T, object> data, bool isPush = false) where T : Field
         {
             lock (lockObj)
             {

@@ -31,7 +31,7 @@ internal static class OrdersLevelExtention
         // answers, and then the loop stops.
         foreach (var protocol in info.ProtocolList)
         {
-            if (DataCenterService.IsServerExist(dataCenter, protocol.Service, protocol.Tag))
+            if (DataCenterService.IsServiceOnline(dataCenter, protocol.Service, protocol.Tag))
             {
                 if (DataCenterService.Current.GetDispatcher<IOrdersLevelRequestDispatcher>(uId, protocol.Convertor) is
                     { } distrator)

@@ -89,7 +89,6 @@ namespace Weldalio.Api.Quotes.Protocols.Realtime
                 new RealtimeSubscribeV4Dispatcher(),
                 new RealtimeSubscribeV2Dispatcher(),
                 new RealtimeSubscribeDispatcher(),
-                new RealtimeQuoteDispatcherV1(),
                 new RealtimeQuoteDispatcherV2()
             };
         }
@@ -224,7 +223,7 @@ namespace Weldalio.Api.Quotes.Protocols.Realtime
             var change = false;
             foreach (var field in param.Fields)
             {
-                if (field.IsCalclatorId())
+                if (CalculatorCenter.IsCalclatorId(field))
                 {
                     tmp[field] = CalculatorCenter.Calc(field, code);
                     change = true;

@@ -22,8 +22,7 @@ namespace Weldalio.Api.Quotes.Protocols.Tick
         /// </summary>
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private static readonly List<IDataDispatcher> dispatchers = new List<IDataDispatcher>{
-             new BuyWithdrawLevel2Dispatcher(),
-             new BuyWithdrawTickDispatcher()
+             new BuyWithdrawLevel2Dispatcher()
         };
 
         internal static List<IDataDispatcher> GetDispatchers() => dispatchers;

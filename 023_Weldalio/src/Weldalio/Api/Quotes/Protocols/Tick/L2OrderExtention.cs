@@ -22,7 +22,6 @@ namespace Weldalio.Api.Quotes.Protocols.Tick
         /// </summary>
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private static readonly List<IDataDispatcher> dispatchers = new List<IDataDispatcher>{
-             new OrderTradeHistoryDispatcher(),
              new OrderLevel2RankDispatcher()
         };
 

@@ -21,8 +21,7 @@ namespace Weldalio.Api.Quotes.Protocols.Tick
         /// </summary>
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private static readonly List<IDataDispatcher> dispatchers = new List<IDataDispatcher>{
-             new Level2TickOrderDispatcher(),
-             new TradeHistoryTickDispatcher()
+             new Level2TickOrderDispatcher()
         };
 
         internal static List<IDataDispatcher> GetDispatchers() => dispatchers;

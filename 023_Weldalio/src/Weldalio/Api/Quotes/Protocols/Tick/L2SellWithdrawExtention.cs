@@ -22,8 +22,7 @@ namespace Weldalio.Api.Quotes.Protocols.Tick
         /// </summary>
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private static readonly List<IDataDispatcher> dispatchers = new List<IDataDispatcher>{
-             new Level2SellSubscribeDispatcher(),
-             new TickSubscribeDispatcher()
+             new Level2SellSubscribeDispatcher()
         };
 
         internal static List<IDataDispatcher> GetDispatchers() => dispatchers;

@@ -21,8 +21,7 @@ namespace Weldalio.Api.Quotes.Protocols.Tick
         /// </summary>
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private static readonly List<IDataDispatcher> dispatchers = new List<IDataDispatcher>{
-         new TickTraderDetailDispatcher(),
-         new TickTradeHistoryDispatcher()
+         new TickTraderDetailDispatcher()
          };
 
         internal static List<IDataDispatcher> GetDispatchers() => dispatchers;

@@ -34,23 +34,16 @@ namespace Weldalio.Api.Quotes.Protocols.Tick
         /// </summary>
         internal static List<IDataDispatcher> TickDispatchers { get; } = new List<IDataDispatcher>
         {
-            new DataApiQuoteDispatcher(),
-            new global::Snapshots.IntradayTickDispatcher(),
-            new IntradayTradeHistoryV2()
+            new DataApiQuoteDispatcher()
         };
 
         internal static List<IDataDispatcher> QuoteDispatchers { get; } = new List<IDataDispatcher>
         {
-            new PreMarketTickSource(),
-            new PreMarketTradeHistoryV1(),
-            new PreMarketTickRequestV2()
         };
 
         internal static List<IDataDispatcher> RealtimeTickDispatchers { get; } = new List<IDataDispatcher>
         {
-            new PostMarketTickSubscriber(),
-            new PostMarketTradeHistoryV1(),
-            new PostMarketTickRequestV2()
+            new PostMarketTickSubscriber()
         };
 
         internal static List<IDataDispatcher> IntradayTickDispatchers { get; } = new List<IDataDispatcher>
@@ -82,7 +75,7 @@ namespace Weldalio.Api.Quotes.Protocols.Tick
             var apiInfo = DataCenterService.Current.GetApiInfo(resoucrceCode);
             // Wrapped in a list because converters accept a batch of parameters, even though these
             // APIs send exactly one.
-            IList<ITickQuoteParameter> paramsList = new List<ITickQuoteParameter>
+            var paramsList = new List<ITickQuoteParameter>
                 {param};
             // Every protocol in the list is queried in order. The loop does not stop after the
             // first one that returns data.
@@ -221,8 +214,7 @@ namespace Weldalio.Api.Quotes.Protocols.Tick
     {
         internal static List<IDataDispatcher> BidAsk500RankDispatchers { get; } = new List<IDataDispatcher>
         {
-            new BidAsk500RankLevel2Dispatcher(),
-            new BidAsk500RankTickDispatcher()
+            new BidAsk500RankLevel2Dispatcher()
         };
 
         /// <summary>

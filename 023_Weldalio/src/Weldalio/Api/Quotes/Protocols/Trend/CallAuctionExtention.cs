@@ -4,6 +4,7 @@ using Weldalio.Core.Helpers;
 using Weldalio.Core.Interfaces.DataAccess.Business;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dispatcher;
+using Weldalio.Core.Interfaces.Interface.Dispatcher;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Protocols;
@@ -48,7 +49,7 @@ namespace Weldalio.Api.Quotes.Protocols.Trend
             {
                 // Routes without a live server, or without a dispatcher, are skipped so that one
                 // missing route does not fail the request.
-                if (!DataCenterService.IsServerExist(dataCenter, protocol.Service, protocol.Tag))
+                if (!DataCenterService.IsServiceOnline(dataCenter, protocol.Service, protocol.Tag))
                 {
                     continue;
                 }

@@ -25,7 +25,6 @@ namespace Weldalio.Api.Quotes.Protocols.Trend
     {
         private static readonly List<IDataDispatcher> _marketTrend = new()
         {
-            new global::App.Parsing.IntradayTrendDispatcher(),
             new IntradayTrendProvider(),
             new global::App.Parsing.TrendDispatcher()
         };
@@ -103,7 +102,7 @@ namespace Weldalio.Api.Quotes.Protocols.Trend
                 var requestParameters = dispatcher.GetRequestParameters(parame);
                 foreach (var g in requestParameters)
                 {
-                    var replyPackageTask = dispatcher.GetDataAsync(dataCenter, g);
+                    var replyPackageTask = dispatcher.GetDataAsync(dataCenter, new List<ITrendQuotePamameters> { g });
                     var respons = await replyPackageTask;
 
                     var replyMessages = respons;
@@ -111,9 +110,9 @@ namespace Weldalio.Api.Quotes.Protocols.Trend
                     {
                         replyMessage.ForEach((c) =>
                         {
-                            // Parse assigns its out value on every call, so earlier results are
-                            // replaced, not merged.
-                            dispatcher.ParserOperation.Parse(c, out replyData);
+                            // The parsers replace the reply on every parsed message, so earlier
+                            // results are replaced, not merged.
+                            dispatcher.ParserOperation.Parse(c, ref replyData);
                         });
                     }
                 }
@@ -197,7 +196,6 @@ namespace Weldalio.Api.Quotes.Protocols.Trend
         private static readonly List<IDataDispatcher> _intradayTrendV4 = new()
         {
             new IntradayTrendV4SubscribeDispatcher(),
-            new TrendSubscribeDispatcher(),
             new IntradayTrendJobDispatcher()
         };
         internal static List<IDataDispatcher> _preMarketTrendV4Subscribe = new()
@@ -209,7 +207,6 @@ namespace Weldalio.Api.Quotes.Protocols.Trend
         internal static List<IDataDispatcher> _postMarketTrendV4 = new()
         {
             new PostMarketTrendV4SubscribeDispatcher(),
-            new PostMarketTrendV1SubscribeDispatcher(),
             new PostMarketTrendV2JobDispatcher()
         };
 

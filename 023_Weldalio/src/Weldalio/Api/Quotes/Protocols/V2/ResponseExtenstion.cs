@@ -1,3 +1,4 @@
+using System.Linq;
 using Weldalio.Api.Quotes.Protocols.V2;
 using Weldalio.Core.Interfaces.Response;
 using Weldalio.Core.Protocols;
@@ -21,7 +22,8 @@ namespace Weldalio.Api.Quotes.Protocols.V2
 
             if (data != null)
             {
-                return data.AsListDictionary();
+                // The rows hold FieldValues; callers read the plain values.
+                return data.AsListDictionary().Select(row => row.ToDictionary(kv => kv.Key, kv => kv.Value.value)).ToList();
             }
 
             return null;

@@ -220,7 +220,7 @@ internal static class CommonParseHelper
             var requestInfo = new RequestInfo
             {
                 RequestString = protocol.ToSerializer(),
-                RequestType = ProtocolType.HQCENTER_V4,
+                RequestType = ProtocolType.V4,
                 ExtraParams = new Dictionary<string, object>
                  {
                     {ProtocolDefine.RequestID, (ushort)serverType}

@@ -155,7 +155,7 @@ internal static class TickParseHelper
 
         return new DataSubscriptionSlot()
         {
-            Subscribe = serverDataSubscription
+            Subscribe = (ISubscribe)serverDataSubscription
         };
     }
 

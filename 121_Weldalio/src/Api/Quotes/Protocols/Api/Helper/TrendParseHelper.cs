@@ -35,7 +35,7 @@ internal static class TrendParseHelper
     {
         var result = new DivideParamsTable<ITrendQuotePamameters>();
 
-        var communicateSecurities = dataModel.Securities.GetRequestSecuritiesV4Rules();
+        var communicateSecurities = CommonParseHelper.GetRequestSecuritiesV4Rules(dataModel.Securities);
 
         // When nothing is supported, the original model is passed on untouched as unrequested.
         if (communicateSecurities.SupportedSecurities.Any())
@@ -49,7 +49,7 @@ internal static class TrendParseHelper
                 });
             }
 
-            var serverGropus = communicateSecurities.SupportedSecurities.GroupBy(s => s.Market.GetTagKey(kProtocolV4TagsDefines.HqSubscribe));
+            var serverGropus = communicateSecurities.SupportedSecurities.GroupBy(s => CommonParseHelper.GetTagKey(s.Market, kProtocolV4TagsDefines.HqSubscribe));
             foreach (var item in serverGropus)
             {
                 // A TParameter that does not implement ITrendQuotePamameters adds nothing, so the
@@ -58,9 +58,10 @@ internal static class TrendParseHelper
                 {
                     dataCenterSubscription.Securities = item.ToList();
                     dataCenterSubscription.Fields = dataModel.Fields;
-                    if (dataCenterSubscription is ISubscribeV4 subscribeV4)
+                    if (dataCenterSubscription is ISubscribeV4)
                     {
-                        subscribeV4.ServerTag = item.Key;
+                        // ISubscribeV4 shows the tag read-only; the V4 trend parameter types set it.
+                        typeof(TParameter).GetProperty(nameof(ISubscribeV4.ServerTag))?.SetValue(dataCenterSubscription, item.Key);
                     }
 
                     result.RequstModels.Add(dataCenterSubscription);
@@ -173,7 +174,7 @@ internal static class TrendParseHelper
 
         return new DataSubscriptionSlot()
         {
-            Subscribe = serverDataSubscription
+            Subscribe = (ISubscribe)serverDataSubscription
         };
     }
     #region Tool

@@ -34,7 +34,7 @@ namespace Weldalio.Api.Quotes.Protocols.Dto.Realtime
                 using var sv = JsonHelper.Parse(gmsBinaryPack.SourcePack.Body);
                 if (sv == null || !sv.IsResponseOK())
                 {
-                    ResponseHelpser.PrintResponseError(gmsBinaryPack);
+                    ResponseHelpser.PrintPackErrorMessage(gmsBinaryPack);
                     return;
                 }
 
@@ -43,7 +43,7 @@ namespace Weldalio.Api.Quotes.Protocols.Dto.Realtime
                 if (sv.RootElement.TryGetProperty(ResponseDefinition.Data, out System.Text.Json.JsonElement element)
                     && element.ValueKind != System.Text.Json.JsonValueKind.Null)
                 {
-                    RealtimeRules.ParseRealtimeData( DataPool.GetDataPool(TradeClassDefinition.PostMarket), element, data);
+                    RealtimeRules.ParseRealtimeData( DataPool.GetDataPool(TradeClass.PostMarket), element, data);
                 }
                 else
                 {

@@ -9,6 +9,7 @@ using Weldalio.Core.Interfaces.Dto;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Parser;
 using Weldalio.Core.Interfaces.Response;
+using Weldalio.Core.Common.Extensions;
 
 namespace Weldalio.Api.Quotes.Protocols.Dto.Telsatix
 {

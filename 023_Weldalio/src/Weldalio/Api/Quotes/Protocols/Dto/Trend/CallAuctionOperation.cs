@@ -34,7 +34,7 @@ namespace Weldalio.Api.Quotes.Protocols.Dto.Trend
                     // A timeout still yields reply data, with a bad security and a timeout code,
                     // so callers can tell it apart from no reply.
                     data = CreateReplyData(Security.BadSecurity);
-                    data.ErrorCode = BussinessResponseCode.TimeoutResponse;
+                    data.ErrorCode = BussinessResponseCode.ResponseTimeout;
                 }
                 else if (dataResponse.IsHxFile)
                 {

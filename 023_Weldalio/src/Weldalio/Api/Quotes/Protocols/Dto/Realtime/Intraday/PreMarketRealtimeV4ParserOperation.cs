@@ -38,7 +38,7 @@ namespace Weldalio.Api.Quotes.Protocols.Dto.Realtime.Intraday
                 using var sv = JsonHelper.Parse(gmsBinaryPack.SourcePack.Body);
                 if (sv == null || !sv.IsResponseOK())
                 {
-                    ResponseHelpser.PrintResponseError(gmsBinaryPack);
+                    ResponseHelpser.PrintPackErrorMessage(gmsBinaryPack);
                     return;
                 }
 
@@ -47,7 +47,7 @@ namespace Weldalio.Api.Quotes.Protocols.Dto.Realtime.Intraday
                 if (sv.RootElement.TryGetProperty(ResponseDefinition.Data, out System.Text.Json.JsonElement element)
                     && element.ValueKind != System.Text.Json.JsonValueKind.Null)
                 {
-                    RealtimeRules.ParseRealtimeData(DataPool.GetDataPool(TradeClassDefinition.PreMarket), element, data);
+                    RealtimeRules.ParseRealtimeData(DataPool.GetDataPool(TradeClass.PreMarket), element, data);
                 }
                 else
                 {

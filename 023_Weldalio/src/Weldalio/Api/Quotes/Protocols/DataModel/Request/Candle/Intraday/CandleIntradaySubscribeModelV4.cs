@@ -4,6 +4,7 @@ using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Api.Subscribe;
 using Weldalio.Api.Quotes.Protocols.Api.Subscribe.Candle;
 using Weldalio.Core;
+using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Serialization;
 using Weldalio.Gms.Protocolton.Channel;
@@ -29,7 +30,7 @@ namespace Weldalio.Api.Quotes.Protocols.DataModel.Request.Candle.Intraday
 		/// <summary>
 		/// 订阅共享的key
 		/// </summary>
-		public string SharedKey => DataClassDefinition.Candle + ":" + PeriodHelper.GetGlobalName(TimePeriod) + ":" + TradeClass + ":" + AdjustTtype;
+		public string SharedKey => DataClassDefinition.KLine + ":" + PeriodHelper.GetGlobalName(TimePeriod) + ":" + TradeClass + ":" + AdjustTtype;
 
 		/// <summary>
 		/// 目前仅支持分时
@@ -44,7 +45,7 @@ namespace Weldalio.Api.Quotes.Protocols.DataModel.Request.Candle.Intraday
 		/// <summary>
 		/// 服务类型
 		/// </summary>
-		public int ServiceType => (int)ProcolPackagePort.QuoteApi;
+		public int ServiceType => (int)ServiceTypeV4.HqBase;
 
 		/// <summary>
 		/// 订阅的操作

@@ -5,6 +5,7 @@ using Weldalio.Api.Quotes.Protocols.Api.Subscribe;
 using Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend;
 
 using Weldalio.Core;
+using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Serialization;
 using Weldalio.Gms.Protocolton.Channel;
@@ -44,7 +45,7 @@ namespace Weldalio.Api.Quotes.Protocols.DataModel.Request.Trend.Intraday
 		/// <summary>
 		/// 服务类型
 		/// </summary>
-		public int ServiceType => (int)ProcolPackagePort.QuoteApi;
+		public int ServiceType => (int)ServiceTypeV4.HqBase;
 
 		/// <summary>
 		/// 订阅的操作

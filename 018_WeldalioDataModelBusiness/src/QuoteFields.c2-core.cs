@@ -1,0 +1,24 @@
+using Weldalio.Core.Data;
+
+namespace Weldalio.Core
+{
+	/// <summary>
+	/// The fields that 023's calculators compute and no file gives: the rise against the previous
+	/// close or the open (as the grid header schemes switch them) and the position increase (PRE).
+	/// Like QuoteFields.2.cs, each takes the next free id of the client-defined range (DESIGN.md
+	/// Ruling 3), in the order below.
+	/// </summary>
+	public static partial class QuoteFields
+	{
+		/// <summary>涨跌额(相对昨收)</summary>
+		public static QuoteField rise_amount_byPreClose { get; } = DataModelConstants.GetQuoteField(8000110, TradeClass.Stock);
+		/// <summary>涨跌幅(相对昨收)</summary>
+		public static QuoteField rise_percentage_byPreClose { get; } = DataModelConstants.GetQuoteField(8000111, TradeClass.Stock);
+		/// <summary>涨跌额(相对开盘)</summary>
+		public static QuoteField rise_amount_byOpen { get; } = DataModelConstants.GetQuoteField(8000112, TradeClass.Stock);
+		/// <summary>涨跌幅(相对开盘)</summary>
+		public static QuoteField rise_percentage_byOpen { get; } = DataModelConstants.GetQuoteField(8000113, TradeClass.Stock);
+		/// <summary>持仓增幅(日)-PRE</summary>
+		public static QuoteField position_increase_daily_percent { get; } = DataModelConstants.GetQuoteField(8000114, TradeClass.Stock);
+	}
+}
