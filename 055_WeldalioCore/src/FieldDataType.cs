@@ -14,5 +14,7 @@ namespace Weldalio.Core
     String,
     VALUE,
     UnsignedFixedPoint2,
+    /// <summary>A time value (the sort reply's time columns; the next free number).</summary>
+    DateTime = 9,
   }
 }

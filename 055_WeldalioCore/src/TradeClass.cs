@@ -50,5 +50,7 @@ namespace Weldalio.Core
     QUOTE = Stock,
     shares = Stock,
     Shanghai = Stock,
+    /// <summary>The pre- and post-market sessions together, the class the US extended-hours tick requests are made for (no file gives its number: a free one).</summary>
+    PrePostMarkets = 19,
   }
 }

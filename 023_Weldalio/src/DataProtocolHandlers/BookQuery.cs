@@ -78,19 +78,19 @@ namespace DataProtocolHandlers
         {
             var res = new List<string>();
 
-            string callid = DataCenterExtension.JoinPair(Constants.RequestCallIDDataCenter, string.Format(StringTable.GetString689(), this.channel, this.timestamp, this.deadline));
+            string callid = DataCenterExtension.MakeKeyValue(Constants.RequestCallIDDataCenter, string.Format(StringTable.GetString689(), this.channel, this.timestamp, this.deadline));
             res.Add(callid);
 
             // Min depth is sent only when negative, so zero and positive values are omitted.
             if (this.minDepth < 0)
             {
-                string minDepthParam = DataCenterExtension.JoinPair(StringTable.GetString706(), string.Format(StringTable.GetString653(), this.minDepth));
+                string minDepthParam = DataCenterExtension.MakeKeyValue(StringTable.GetString706(), string.Format(StringTable.GetString653(), this.minDepth));
                 res.Add(minDepthParam);
             }
 
             if (this.maxDepth > 0)
             {
-                string maxDepthParam = DataCenterExtension.JoinPair(StringTable.GetString707(), string.Format(StringTable.GetString653(), this.maxDepth));
+                string maxDepthParam = DataCenterExtension.MakeKeyValue(StringTable.GetString707(), string.Format(StringTable.GetString653(), this.maxDepth));
                 res.Add(maxDepthParam);
             }
 
@@ -98,8 +98,8 @@ namespace DataProtocolHandlers
             // defaults suppress both.
             if (this.lower > 0 && this.upper > 0)
             {
-                string lowerParam = DataCenterExtension.JoinPair(StringTable.GetString708(), string.Format(StringTable.GetString653(), this.lower));
-                string upperParam = DataCenterExtension.JoinPair(StringTable.GetString709(), string.Format(StringTable.GetString653(), this.upper));
+                string lowerParam = DataCenterExtension.MakeKeyValue(StringTable.GetString708(), string.Format(StringTable.GetString653(), this.lower));
+                string upperParam = DataCenterExtension.MakeKeyValue(StringTable.GetString709(), string.Format(StringTable.GetString653(), this.upper));
                 res.Add(lowerParam);
                 res.Add(upperParam);
             }
@@ -108,12 +108,12 @@ namespace DataProtocolHandlers
             // key only alongside it and only when not NoLimit.
             if (!string.IsNullOrEmpty(this.currency))
             {
-                string watchListName = DataCenterExtension.JoinPair(Constants.RequestWatchListNameDataCenter, this.currency);
+                string watchListName = DataCenterExtension.MakeKeyValue(Constants.RequestWatchListNameDataCenter, this.currency);
                 res.Add(watchListName);
 
                 if (this.pageSize != NoLimit)
                 {
-                    string watchListId = DataCenterExtension.JoinPair(Constants.RequestWatchListIdDataCenter, string.Format(StringTable.GetString653(), this.pageSize));
+                    string watchListId = DataCenterExtension.MakeKeyValue(Constants.RequestWatchListIdDataCenter, string.Format(StringTable.GetString653(), this.pageSize));
                     res.Add(watchListId);
                 }
             }
@@ -122,8 +122,8 @@ namespace DataProtocolHandlers
             // account sent as an empty value.
             if (this.offset != 0 || !string.IsNullOrEmpty(this.account))
             {
-                string accountParam = DataCenterExtension.JoinPair(StringTable.Text182(), this.account ?? "");
-                string offsetParam = DataCenterExtension.JoinPair(StringTable.GetString710(), string.Format(StringTable.GetString653(), this.offset));
+                string accountParam = DataCenterExtension.MakeKeyValue(StringTable.Text182(), this.account ?? "");
+                string offsetParam = DataCenterExtension.MakeKeyValue(StringTable.GetString710(), string.Format(StringTable.GetString653(), this.offset));
                 res.Add(accountParam);
                 res.Add(offsetParam);
             }
@@ -131,17 +131,17 @@ namespace DataProtocolHandlers
             if (this.includeAll)
             {
                 // Only reached when includeAll is true, so the value sent is always 1.
-                string includeAllParam = DataCenterExtension.JoinPair(StringTable.GetString711(), string.Format(StringTable.GetString653(), this.includeAll ? 1 : 0));
+                string includeAllParam = DataCenterExtension.MakeKeyValue(StringTable.GetString711(), string.Format(StringTable.GetString653(), this.includeAll ? 1 : 0));
                 res.Add(includeAllParam);
             }
 
             // The symbol is always sent, even when set to null or empty.
-            string symbolParam = DataCenterExtension.JoinPair(StringTable.GetString712(), this.symbol);
+            string symbolParam = DataCenterExtension.MakeKeyValue(StringTable.GetString712(), this.symbol);
             res.Add(symbolParam);
 
             if (!string.IsNullOrEmpty(this.exchange))
             {
-                res.Add(DataCenterExtension.JoinPair(StringTable.GetString713(), this.exchange));
+                res.Add(DataCenterExtension.MakeKeyValue(StringTable.GetString713(), this.exchange));
             }
 
             // Same slot encoding as the quote query: SlotCount "bid:ask" pairs separated by
@@ -154,7 +154,7 @@ namespace DataProtocolHandlers
                 pidcollect2 += string.Format("{0}:{1}", (int)BidLevels[i], (int)AskLevels[i]);
             }
 
-            string pidCollection = DataCenterExtension.JoinPair(Constants.RequestPidCollectionDataCenter, pidcollect2 ?? "");
+            string pidCollection = DataCenterExtension.MakeKeyValue(Constants.RequestPidCollectionDataCenter, pidcollect2 ?? "");
             res.Add(pidCollection);
 
             return res;

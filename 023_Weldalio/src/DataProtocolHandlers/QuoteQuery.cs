@@ -98,16 +98,16 @@ namespace DataProtocolHandlers
             var res = new List<string>();
             // The call id packs depth, start time and end time into one value, so all three travel
             // even when zero.
-            string callid = DataCenterExtension.JoinPair(Constants.RequestCallIDDataCenter, string.Format(StringTable.GetString689(), this.callid, this.instid, this.lastseq));
+            string callid = DataCenterExtension.MakeKeyValue(Constants.RequestCallIDDataCenter, string.Format(StringTable.GetString689(), this.callid, this.instid, this.lastseq));
             res.Add(callid);
 
-            string sortType = DataCenterExtension.JoinPair(Constants.RequestSortOrderTypeDataCenter, this.sort_type.ToString() ?? "");
+            string sortType = DataCenterExtension.MakeKeyValue(Constants.RequestSortOrderTypeDataCenter, this.sort_type.ToString() ?? "");
             res.Add(sortType);
 
             // A total of zero means no security number id, and the parameter is left out.
             if (snid != 0)
             {
-                string securityNumId = DataCenterExtension.JoinPair(Constants.RequestSecurityNumIdDataCenter, string.Format(StringTable.GetString653(), snid));
+                string securityNumId = DataCenterExtension.MakeKeyValue(Constants.RequestSecurityNumIdDataCenter, string.Format(StringTable.GetString653(), snid));
                 res.Add(securityNumId);
             }
 
@@ -115,58 +115,58 @@ namespace DataProtocolHandlers
             // value.
             if (fidarray != null && fidarray.Any())
             {
-                string fields = DataCenterExtension.JoinPair(Constants.RequestFieldsDataCenter, string.Join(Constants.Spliter, fidarray) ?? "");
+                string fields = DataCenterExtension.MakeKeyValue(Constants.RequestFieldsDataCenter, string.Join(Constants.Spliter, fidarray) ?? "");
                 res.Add(fields);
             }
 
             if (snids != null && snids.Any())
             {
-                string securitys = DataCenterExtension.JoinPair(Constants.RequestSecuritysDataCenter, string.Join(Constants.Spliter, snids) ?? "");
+                string securitys = DataCenterExtension.MakeKeyValue(Constants.RequestSecuritysDataCenter, string.Join(Constants.Spliter, snids) ?? "");
                 res.Add(securitys);
             }
 
             // Sort order is sent as a single letter: "a" for ascending, anything else "d".
-            string sortOrder = DataCenterExtension.JoinPair(Constants.RequestSortOrderDataCenter, this.sort_order == SortOrder.Ascending ? "a" : "d");
+            string sortOrder = DataCenterExtension.MakeKeyValue(Constants.RequestSortOrderDataCenter, this.sort_order == SortOrder.Ascending ? "a" : "d");
             res.Add(sortOrder);
 
-            string numberInBacth = DataCenterExtension.JoinPair(Constants.RequestNumberInBatchDataCenter, string.Format(StringTable.GetString653(), top_number));
+            string numberInBacth = DataCenterExtension.MakeKeyValue(Constants.RequestNumberInBatchDataCenter, string.Format(StringTable.GetString653(), top_number));
             res.Add(numberInBacth);
 
             // The limit defaults to -1 and is always sent, so the default goes out as a negative
             // number.
-            string numberAfterSort = DataCenterExtension.JoinPair(Constants.RequestNumberAfterSortDataCenter, string.Format(StringTable.GetString653(), max_num));
+            string numberAfterSort = DataCenterExtension.MakeKeyValue(Constants.RequestNumberAfterSortDataCenter, string.Format(StringTable.GetString653(), max_num));
             res.Add(numberAfterSort);
 
             // Min volume is sent only for Select sorting with a nonzero handle and a nonzero min
             // volume; all three must hold.
             if (OrderSortType.Select == this.sort_type && this.watchlist_id != 0 && this.start_pos != 0)
             {
-                string sstart_pos = DataCenterExtension.JoinPair(Constants.RequestNumberStartPos, start_pos.ToString());
+                string sstart_pos = DataCenterExtension.MakeKeyValue(Constants.RequestNumberStartPos, start_pos.ToString());
                 res.Add(sstart_pos);
             }
 
             if (!string.IsNullOrEmpty(this.sort_field))
             {
-                string sortField = DataCenterExtension.JoinPair(Constants.RequestSortFieldDataCenter, this.sort_field);
+                string sortField = DataCenterExtension.MakeKeyValue(Constants.RequestSortFieldDataCenter, this.sort_field);
                 res.Add(sortField);
             }
 
             if (watchsubinst != 0)
             {
-                string watchsubinstStr = DataCenterExtension.JoinPair(Constants.RequestWatchlistSubscriberInstanceDataCenter, watchsubinst.ToString());
+                string watchsubinstStr = DataCenterExtension.MakeKeyValue(Constants.RequestWatchlistSubscriberInstanceDataCenter, watchsubinst.ToString());
                 res.Add(watchsubinstStr);
             }
 
             if (!string.IsNullOrEmpty(this.watchlist))
             {
-                string watchListName = DataCenterExtension.JoinPair(Constants.RequestWatchListNameDataCenter, this.watchlist);
+                string watchListName = DataCenterExtension.MakeKeyValue(Constants.RequestWatchListNameDataCenter, this.watchlist);
                 res.Add(watchListName);
 
                 // The watchlist id is nested under the tag: it is never sent without a nonempty
                 // tag, and not when the handle is NoLimit.
                 if (this.watchlist_id != NoLimit)
                 {
-                    string watchListId = DataCenterExtension.JoinPair(Constants.RequestWatchListIdDataCenter, string.Format(StringTable.GetString653(), this.watchlist_id));
+                    string watchListId = DataCenterExtension.MakeKeyValue(Constants.RequestWatchListIdDataCenter, string.Format(StringTable.GetString653(), this.watchlist_id));
                     res.Add(watchListId);
                 }
             }
@@ -183,7 +183,7 @@ namespace DataProtocolHandlers
                 collectPidType += string.Format("{0}:{1}", (int)BidLevels[i], (int)AskLevels[i]);
             }
 
-            string pidCollection = DataCenterExtension.JoinPair(Constants.RequestPidCollectionDataCenter, collectPidType ?? "");
+            string pidCollection = DataCenterExtension.MakeKeyValue(Constants.RequestPidCollectionDataCenter, collectPidType ?? "");
             res.Add(pidCollection);
 
             return res;

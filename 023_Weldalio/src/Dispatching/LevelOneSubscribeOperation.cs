@@ -28,8 +28,8 @@ namespace Dispatching
             // Only trend payloads are changed; any other data type passes through untouched.
             if (prePaseData is TrendSubScribeData trend)
             {
-                var latestField = DataModelConstants.GetQuoteField(Weldalio.Core.QuoteFields.latest.FieldID, TradeClass.S);
-                var closeField = DataModelConstants.GetQuoteField(Weldalio.Core.QuoteFields.close.FieldID, TradeClass.S);
+                var latestField = DataModelConstants.GetQuoteField(Weldalio.Core.QuoteFields.latest.FieldID, TradeClass.Stock);
+                var closeField = DataModelConstants.GetQuoteField(Weldalio.Core.QuoteFields.close.FieldID, TradeClass.Stock);
 
                 // Copies the latest price into the close field so that subscribers reading close
                 // see the current price.

@@ -51,9 +51,9 @@ namespace Dispatching
         #endregion
         public IParamsTable<Weldalio.Core.Interfaces.Model.IRealtimeQuoteParameters> GetRequestModel(Weldalio.Core.Interfaces.Model.IRealtimeQuoteParameters dataModel)
         {
-            // Securities are collected and calculated fields expanded to their base fields before
-            // the lambda splits the request.
-            return QuoteParamsHelper.GetRealtimeParams(dataModel, SubscriptionUtils.CollectSecurities, FieldSelector.ExpandCalculatedBaseFields, (secs, fields) =>
+            // Securities and fields are split into the ones the V4 subscription serves before the
+            // lambda builds the requests.
+            return QuoteParamsHelper.GetRealtimeParams(dataModel, SubscriptionUtils.BuildMarketsParam, FieldSelector.SplitByHqFinance, (secs, fields) =>
             {
                 List<IRealtimeQuoteParameters> ret = new List<IRealtimeQuoteParameters>();
                 // Securities whose markets resolve to the same shared key end up in one V4

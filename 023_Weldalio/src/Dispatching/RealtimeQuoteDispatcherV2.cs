@@ -11,6 +11,7 @@ using Weldalio.Core.Protocols;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Weldalio.Util;
 
 namespace Dispatching
 {

@@ -13,6 +13,7 @@ using Weldalio.Api.Quotes.Protocols.Api.Request.SellWithdraw;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Snapshots;
+using Define = Weldalio.Api.Quotes.Protocols.Api.Define;
 
 namespace QuoteDispatchers
 {
@@ -50,28 +51,13 @@ namespace QuoteDispatchers
             var beginTimeString = string.Format(StringTable.CachedString1134(), beginTime);
             var marketString = string.Format(StringTable.GetString437(), security.Market);
             var codeString = string.Format(StringTable.GetString793(), security.Code);
-            var fieldsString = DataCenterExtension.A(StringTable.GetString439(), fieldIDs.Select(o => o.FieldID.ToString()), StringTable.Text345());
+            var fieldsString = DataCenterExtension.MakeKeyValues(StringTable.GetString439(), fieldIDs.Select(o => o.FieldID.ToString()));
 
             // Segment order is code, market, security code, end time, begin time, fields; the
             // post-market request relies on the same order.
-            var sendData = DataCenterExtension.JoinAll(new[] { transactionCode, marketString, codeString, endTimeString, beginTimeString, fieldsString });
-            var sendExpression = DataCenterExtension.A(sendData, StringTable.Text64(), null, StringTable.Text64());
+            var sendData = DataCenterExtension.JoinKeyValuesV2(new[] { transactionCode, marketString, codeString, endTimeString, beginTimeString, fieldsString });
+            var sendExpression = DataCenterExtension.AddRequestLog(sendData, StringTable.Text64(), null, StringTable.Text64());
             return await dataCenter.RequestDataV2Async(sendData, sendExpression);
-        }
-    }
-
-    class PostMarketTradeHistoryV1 : BaseTickDispatcher
-    {
-        internal PostMarketTradeHistoryV1()
-        {
-            OwenerUId = Define.ApiGuids.PostMarketTick;
-        }
-
-        protected async override Task<DataResponseV1> RequestTradeHistoryV1(DataCenter dataCenter, Security security, IEnumerable<QuoteField> fieldIDs, long beginTime, long endTime, int userDefined)
-        {
-            // AfterAuction is what separates this from the pre-market version; userDefined is
-            // passed on as its decimal text.
-            return await dataCenter.RequestTradeHistoryV1(security, fieldIDs.ToList(), beginTime, endTime, userDefined.ToString(), PeriodV1.AfterAuction);
         }
     }
 
@@ -102,26 +88,11 @@ namespace QuoteDispatchers
             var beginTimeString = string.Format(StringTable.CachedString1134(), beginTime);
             var marketString = string.Format(StringTable.GetString437(), security.Market);
             var codeString = string.Format(StringTable.GetString793(), security.Code);
-            var fieldsString = DataCenterExtension.A(StringTable.GetString439(), fieldIDs.Select(o => o.FieldID.ToString()), StringTable.Text345());
+            var fieldsString = DataCenterExtension.MakeKeyValues(StringTable.GetString439(), fieldIDs.Select(o => o.FieldID.ToString()));
 
-            var sendData = DataCenterExtension.JoinAll(new[] { transactionCode, marketString, codeString, endTimeString, beginTimeString, fieldsString });
-            var sendExpression = DataCenterExtension.A(sendData, StringTable.Text64(), null, StringTable.Text64());
+            var sendData = DataCenterExtension.JoinKeyValuesV2(new[] { transactionCode, marketString, codeString, endTimeString, beginTimeString, fieldsString });
+            var sendExpression = DataCenterExtension.AddRequestLog(sendData, StringTable.Text64(), null, StringTable.Text64());
             return await dataCenter.RequestDataV2Async(sendData, sendExpression);
-        }
-    }
-
-    class PreMarketTradeHistoryV1 : BaseTickDispatcher
-    {
-        internal PreMarketTradeHistoryV1()
-        {
-            OwenerUId = Define.ApiGuids.PreMarketTick;
-        }
-
-        protected async override Task<DataResponseV1> RequestTradeHistoryV1(DataCenter dataCenter, Security security, IEnumerable<QuoteField> fieldIDs, long beginTime, long endTime, int userDefined)
-        {
-            // PreAuction is what separates this from the post-market version, which is otherwise
-            // the same call.
-            return await dataCenter.RequestTradeHistoryV1(security, fieldIDs.ToList(), beginTime, endTime, userDefined.ToString(), PeriodV1.PreAuction);
         }
     }
 
@@ -135,63 +106,6 @@ namespace QuoteDispatchers
         protected async override Task<DataResponseV2> RequestTradeHistoryV2(DataCenter dataCenter, Security security, int beginTime, int endTime, List<QuoteField> fieldIDs)
         {
             return await dataCenter.RequestTradeHistoryV2(security, beginTime, endTime, fieldIDs, null, false, null, StringTable.Text64(), null);
-        }
-    }
-
-    class SellWithdrawDispatcher : ISellWithdrawRequestDispatcher
-    {
-        public bool IsEnable { get; set; } = true;
-        public Weldalio.Core.Interfaces.Parser.ITickParser ParserOperation { get; set; } = new TickReplyParser();
-        public Guid OwenerUId { get; set; } = Define.ApiGuids.L2RequestSellWithdraw;
-        public string Name { get; set; } = UiStrings.Text04;
-
-        public async Task<Weldalio.Core.Interfaces.Dto.IResponseMessage> GetDataAsync(Weldalio.Core.Interfaces.DataCenter.IDataCenter dataCenter, Weldalio.Core.Interfaces.Model.ITickQuoteParameter parameter)
-        {
-            // A null dataCenter falls back to DataCenter.Current; a non-null IDataCenter that is
-            // not a DataCenter makes the cast throw InvalidCastException.
-            var actualDataCenter = (DataCenter)dataCenter ?? DataCenter.Current;
-
-            var responseMessage = new ResponseMessage();
-            // With null or empty securities the reply is an empty message and no request is sent.
-            if (parameter.Securities == null || !parameter.Securities.Any())
-            {
-                return responseMessage;
-            }
-
-            // Only the first security is requested; any further securities in the parameter are
-            // ignored.
-            var security = parameter.Securities.First();
-            // Null fields become an empty list, so the request still goes out with no fields.
-            var fieldIDs = parameter.Fields?.ToList() ?? new();
-            // Without a time range the trade date falls back to this default string, and begin and
-            // end times below become 0.
-            var tradeDate = parameter.TimeRange?.TradeDate.ToString() ?? StringTable.Text62();
-            var dataResponse = await actualDataCenter.RequestTradeHistoryV1(
-               security,
-               fieldIDs,
-               parameter.TimeRange?.BeginTime ?? 0L,
-               parameter.TimeRange?.EndTime ?? 0L,
-               tradeDate,
-               7171);
-
-            // The reply always holds exactly one response, paired with the security that was
-            // requested.
-            var response = new SecurityResponse(security, dataResponse);
-            responseMessage.Body.DataResponses.Add(response);
-
-            return responseMessage;
-        }
-
-        public Weldalio.Core.Interfaces.Interface.Param.IParamsTable<Weldalio.Core.Interfaces.Model.ITickQuoteParameter> GetRequestModel(Weldalio.Core.Interfaces.Model.ITickQuoteParameter parameter)
-        {
-            var result = new ParamsTable<Weldalio.Core.Interfaces.Model.ITickQuoteParameter>();
-            // The whole parameter goes to exactly one list, requested or not requested, and is
-            // never split by security.
-            if (DataCenter.IsHqSupportV1Dispather(parameter.Securities))
-                result.RequstModels.Add(parameter);
-            else
-                result.UnRequstModels.Add(parameter);
-            return result;
         }
     }
 }

@@ -198,7 +198,7 @@ namespace RealtimeCalcFields
                 var indexIds = response.Value.Data.Indexes?.Select(_ => _.IndexId).ToList();
                 var metas = response.Value.Data.Data;
                 foreach (var meta in metas) {
-                    var codes = meta.Code.Split(StringTable.Text44(), StringSplitOptions.None);
+                    var codes = meta.Code.Split(new[] { StringTable.Text44() }, StringSplitOptions.None);
                     // Codes that do not split into exactly two parts are skipped, and their values
                     // are lost.
                     if (codes.Length == 2) {

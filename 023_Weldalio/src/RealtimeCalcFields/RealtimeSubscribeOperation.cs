@@ -116,7 +116,7 @@ namespace RealtimeCalcFields
 
             if (securities.SubSerializers.Any())
             {
-                var serviceType = (ServiceTypeV4)HtpServices.Subscribe;
+                var serviceType = ServiceTypeV4.SnapshotSubscribe;
                 var slot = await SubscriptionUtils.RequestSlotAsync(dataSession, securities, StringTable.Text162(), serviceType);
                 if (slot == null || slot.IsBad)
                 {

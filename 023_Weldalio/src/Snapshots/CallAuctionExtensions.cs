@@ -25,7 +25,6 @@ namespace Snapshots
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private static readonly List<IDataDispatcher> dispatchers = new List<IDataDispatcher>
         {
-            new CallAuctionRequestDispatcher(),
             new CallAuctionDispatcher()
         };
 

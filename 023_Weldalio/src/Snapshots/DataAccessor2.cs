@@ -338,19 +338,19 @@ namespace Snapshots
 
         public async System.Threading.Tasks.Task<Weldalio.Core.Interfaces.Interface.Reponse.ITrendReplyData> RequestIntradayTrendDataAsync(Weldalio.Core.Interfaces.Model.ITrendQuotePamameters parameters)
         {
-            Weldalio.Core.Interfaces.Interface.Reponse.ITrendReplyData trendResultData = await global::Weldalio.Api.Quotes.Protocols.Trend.TrendExtention.A(global::Weldalio.Core.DataCenter.Current, parameters);
+            Weldalio.Core.Interfaces.Interface.Reponse.ITrendReplyData trendResultData = await global::Weldalio.Api.Quotes.Protocols.Trend.TrendExtention.GetIntradayTrendAsync(global::Weldalio.Core.DataCenter.Current, parameters);
             return trendResultData;
         }
 
         public async System.Threading.Tasks.Task<Weldalio.Core.Interfaces.Interface.Reponse.ITrendReplyData> RequestPreMarketTrendDataAsync(Weldalio.Core.Interfaces.Model.ITrendQuotePamameters parameters)
         {
-            Weldalio.Core.Interfaces.Interface.Reponse.ITrendReplyData trendResultData = await global::Weldalio.Api.Quotes.Protocols.Trend.TrendExtention.a(global::Weldalio.Core.DataCenter.Current, parameters);
+            Weldalio.Core.Interfaces.Interface.Reponse.ITrendReplyData trendResultData = await global::Weldalio.Api.Quotes.Protocols.Trend.TrendExtention.GetPreMarketTrendAsync(global::Weldalio.Core.DataCenter.Current, parameters);
             return trendResultData;
         }
 
         public async global::System.Threading.Tasks.Task<Weldalio.Core.Interfaces.Interface.Reponse.ITrendReplyData> RequestPostMarketTrendDataAsync(Weldalio.Core.Interfaces.Model.ITrendQuotePamameters parameters)
         {
-            Weldalio.Core.Interfaces.Interface.Reponse.ITrendReplyData trendResultData = await global::Weldalio.Api.Quotes.Protocols.Trend.TrendExtention.B(global::Weldalio.Core.DataCenter.Current, parameters);
+            Weldalio.Core.Interfaces.Interface.Reponse.ITrendReplyData trendResultData = await global::Weldalio.Api.Quotes.Protocols.Trend.TrendExtention.GetPostMarketTrendAsync(global::Weldalio.Core.DataCenter.Current, parameters);
             return trendResultData;
         }
 
@@ -362,17 +362,17 @@ namespace Snapshots
 
         public global::Weldalio.Core.Interfaces.Interface.IPushWrapper<Weldalio.Core.Interfaces.Interface.Models.IQuoteSubscribeData> SubscribeIntradayTrend(Weldalio.Core.Interfaces.Model.ITrendQuotePamameters parameters)
         {
-            return global::Weldalio.Api.Quotes.Protocols.Trend.TrendExtention.b(global::Weldalio.Core.DataCenter.Current, parameters);
+            return global::Weldalio.Api.Quotes.Protocols.Trend.TrendExtention.SubscribeIntradayTrend(global::Weldalio.Core.DataCenter.Current, parameters);
         }
 
         public global::Weldalio.Core.Interfaces.Interface.IPushWrapper<Weldalio.Core.Interfaces.Interface.Models.IQuoteSubscribeData> SubscribePreMarketTrend(Weldalio.Core.Interfaces.Model.ITrendQuotePamameters parameters)
         {
-            return global::Weldalio.Api.Quotes.Protocols.Trend.TrendExtention.C(global::Weldalio.Core.DataCenter.Current, parameters);
+            return global::Weldalio.Api.Quotes.Protocols.Trend.TrendExtention.SubscribePreMarketTrend(global::Weldalio.Core.DataCenter.Current, parameters);
         }
 
         public global::Weldalio.Core.Interfaces.Interface.IPushWrapper<Weldalio.Core.Interfaces.Interface.Models.IQuoteSubscribeData> SubscribePostMarketTrend(Weldalio.Core.Interfaces.Model.ITrendQuotePamameters parameters)
         {
-            return global::Weldalio.Api.Quotes.Protocols.Trend.TrendExtention.c(global::Weldalio.Core.DataCenter.Current, parameters);
+            return global::Weldalio.Api.Quotes.Protocols.Trend.TrendExtention.SubscribePostMarketTrend(global::Weldalio.Core.DataCenter.Current, parameters);
         }
 
         /// <summary>
@@ -460,7 +460,7 @@ namespace Snapshots
 
         public global::Weldalio.Core.Interfaces.Interface.IPushWrapper<Weldalio.Core.Interfaces.Models.IOptionPushData> SubscribeOptionBlock(Weldalio.Core.Interfaces.Models.IOptionBlockParameters parameters)
         {
-            return global::Weldalio.Api.Quotes.Protocols.OptionBlock.OptionBlockExtention.A(global::Weldalio.Core.DataCenter.Current, parameters);
+            return global::Weldalio.Api.Quotes.Protocols.OptionBlock.OptionBlockExtention.SubscribeOptionBlock(global::Weldalio.Core.DataCenter.Current, parameters);
         }
 
         /// <summary>

@@ -94,7 +94,7 @@ namespace Snapshots
                 }
 
             }
-            return new DataSubscriptionSlot() { Subscribe = querySubscribe };
+            return new DataSubscriptionSlot() { Subscribe = (Weldalio.Api.Quotes.Protocols.Api.ISubscribe)querySubscribe };
         }
 
         public static GmsSubscribeRequest CreateParentMarketSubscription(Market market, string method)

@@ -22,11 +22,11 @@ namespace Snapshots
                 // fails conversion adds an empty entry.
                 string markets = string.Join(",", param.Markets.Select(x => ConvertToJyDm(x)).ToHashSet());
 
-                dataResponse = await DataCenter.Current.RequestQuerySecuritiesWithMarketV2(param.Keyword, markets, Market.Any.GetGMSNOdr());
+                dataResponse = await DataCenter.Current.RequestQuerySecuritiesWithMarketV2(param.Keyword, markets);
             }
             else
             {
-                dataResponse = await DataCenter.Current.RequestQuerySecuritiesV2(param.Keyword, Market.Any.GetGMSNOdr());
+                dataResponse = await DataCenter.Current.RequestQuerySecuritiesV2(param.Keyword);
             }
 
             // A null response is neither bad nor timed out, so it falls through to the OTHER error
@@ -64,7 +64,7 @@ namespace Snapshots
                 }
                 // Fields are pipe-separated in the order code, name, market, optional display
                 // code. Empty fields are removed, so an empty field shifts the later ones down.
-                var values = item.Split('|', StringSplitOptions.RemoveEmptyEntries);
+                var values = item.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
                 // Lines with fewer than three fields cannot give a code, name and market and are
                 // skipped.
                 if (values.Length < 3)

@@ -31,7 +31,7 @@ namespace Snapshots
                     dataRecord.securities.Add(security);
                     if (uint.TryParse(t.ToString(), out var fieldId))
                     {
-                        var quoteField = new QuoteField(fieldId, StringTable.Text64(), FieldDataType.DateTime, TradeClass.Present);
+                        var quoteField = new QuoteField(fieldId, StringTable.Text64(), FieldDataType.DateTime, TradeClass.Current);
                         if (!dataRecord.Data.TryGetValue(item2, out var securityData))
                         {
                             securityData = new SecurityDataDic(count);
@@ -63,7 +63,7 @@ namespace Snapshots
                     if (item.TryGetProperty(ConfigStrings.Key12, out var fieldElement)
                         && item.TryGetProperty(ConfigStrings.Key11, out var securities))
                     {
-                        var fields = JsonElementExtensions.GetQuoteFields(fieldElement, TradeClass.Present).ToList();
+                        var fields = JsonElementExtensions.GetQuoteFields(fieldElement, TradeClass.Current).ToList();
                         var currentTradeClassKey = JsonElementExtensions.GetStringProperty(fieldElement, ConfigStrings.Key24);
                         // Capacity comes from the outer array length, not the number of
                         // securities.

@@ -15,19 +15,19 @@ namespace Snapshots
         /// </summary>
         public static List<SubscriptionContext> BuildSubscriptionContexts(this IReadOnlyList<DataPushJob> jobs, Weldalio.Core.Security security)
         {
-            List<SubscriptionContext> subscriptions = new List<SubscriptionContext> { new SubscriptionContext(DataType.Realtime) };
+            List<SubscriptionContext> subscriptions = new List<SubscriptionContext> { new SubscriptionContext(DataType.RealTime) };
 
             foreach (var job in jobs)
             {
                 Weldalio.Core.Interfaces.Model.ITrendQuotePamameters trendQuotePamameters = job.Subscription.Subscribe as Weldalio.Core.Interfaces.Model.ITrendQuotePamameters;
                 if (trendQuotePamameters != null && trendQuotePamameters.Securities.Contains(security))
                 {
-                    var ctx = subscriptions.FirstOrDefault(t => t.DataType == DataType.Trend);
+                    var ctx = subscriptions.FirstOrDefault(t => t.DataType == DataType.TimeSeries);
                     if (ctx == null)
                     {
                         // The first matching job's field array is taken as is, and is replaced,
                         // not changed in place, when later jobs add fields.
-                        ctx = new SubscriptionContext(DataType.Trend) { Fields = trendQuotePamameters.Fields };
+                        ctx = new SubscriptionContext(DataType.TimeSeries) { Fields = trendQuotePamameters.Fields };
                         subscriptions.Add(ctx);
                     }
                     else
@@ -44,10 +44,10 @@ namespace Snapshots
                 Weldalio.Core.Interfaces.Model.ITickQuoteParameter tickQuoteParameter = job.Subscription.Subscribe as Weldalio.Core.Interfaces.Model.ITickQuoteParameter;
                 if (tickQuoteParameter != null && tickQuoteParameter.Securities.Contains(security))
                 {
-                    var ctx = subscriptions.FirstOrDefault(t => t.DataType == DataType.Tick);
+                    var ctx = subscriptions.FirstOrDefault(t => t.DataType == DataType.TickData);
                     if (ctx == null)
                     {
-                        ctx = new SubscriptionContext(DataType.Tick) { Fields = tickQuoteParameter.Fields };
+                        ctx = new SubscriptionContext(DataType.TickData) { Fields = tickQuoteParameter.Fields };
                         subscriptions.Add(ctx);
                     }
                     else
@@ -68,21 +68,21 @@ namespace Snapshots
         /// </summary>
         public static void Transcode(this IReadOnlyList<DataPushJob> jobs, Weldalio.SnapFlux.Transcoding.TranscodeContext context)
         {
-            if (context.DataType == DataType.Realtime)
+            if (context.DataType == DataType.RealTime)
             {
                 PushRealtimeDataToClient(jobs, context);
             }
-            else if (context.DataType == DataType.Tick)
+            else if (context.DataType == DataType.TickData)
             {
                 PushTickDataToClient(jobs, context);
             }
-            else if (context.DataType == DataType.Trend)
+            else if (context.DataType == DataType.TimeSeries)
             {
                 PushTrendDataToClient(jobs, context);
             }
             else
             {
-                Weldalio.Core.Protocols.Logger.Error(string.Format("推送的数据类型为未知:{0}", context.DataType), writeEvevtLog: true);
+                Weldalio.Core.Protocols.Logger.Error(string.Format("推送的数据类型为未知:{0}", context.DataType), true);
             }
         }
 

@@ -22,6 +22,7 @@ using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Core.DataModel.Statistic;
 using Weldalio.Serialization;
+using Weldalio.Core.Common.Extensions;
 
 namespace Snapshots
 {

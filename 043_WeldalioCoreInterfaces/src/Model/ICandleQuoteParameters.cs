@@ -10,5 +10,6 @@ namespace Weldalio.Core.Interfaces.Model
     public interface ICandleQuoteParameters : ISerializer, ISecuritiesHolder, IFieldsHolder, ITimeRangeHolder, IPeriodHolder
     {
         RightStatus AdjustTtype { get; set; }
+        bool IsExcludeAdjustVolume { get; set; }
     }
 }

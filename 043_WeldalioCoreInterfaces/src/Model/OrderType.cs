@@ -6,6 +6,8 @@ namespace Weldalio.Core.Interfaces.Model
     public enum OrderType
     {
         Buy = 0,
-        Sell = 1
+        Sell = 1,
+        /// <summary>No order type asked for (the next free number).</summary>
+        NoTypeOrder = 2
     }
 }

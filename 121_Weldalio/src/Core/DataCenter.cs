@@ -538,6 +538,26 @@ namespace Weldalio.Core
             return SessionDispatcherV2.DispatchSubscriptionAsync(CreateRequestInfo(request_string, null, ProtocolType.V2));
         }
 
+        /// <summary>
+        /// Subscribes a V2 push given as a subscribe model (its operation decides what the server is
+        /// sent) on a V2 session of the model's server tag.
+        /// </summary>
+        public DataPushJob SubscribeDataV2Async(ISubscribeV2 subscribeData)
+        {
+            var requestInfo = new RequestInfo
+            {
+                Subscribe = subscribeData,
+                RequestType = ProtocolType.V2,
+                ExtraParams = new Dictionary<string, object>
+                {
+                    { ProtocolDefine.RequestID, subscribeData.ServiceType }
+                },
+                Key = subscribeData.ServerTag
+            };
+
+            return SessionDispatcherV2.DispatchSubscriptionAsync(requestInfo);
+        }
+
         public DataPushJob SubscribeDataV4Async(ISubscribeV4 subscribeData)
         {
             var requestInfo = new RequestInfo

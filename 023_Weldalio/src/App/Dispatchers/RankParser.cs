@@ -14,7 +14,8 @@ namespace App.Dispatchers
     {
         /// <summary>
         /// Only a SecurityResponse is read; any other response, or a bad inner response, leaves
-        /// data untouched.
+        /// data untouched. (V1 replies do not arrive: 121's DataCenter, the one built, has no V1
+        /// sessions.)
         /// </summary>
         public void Parse(IResponse response, IRankReplyData data)
         {
@@ -40,19 +41,6 @@ namespace App.Dispatchers
                         foreach (KeyValuePair<QuoteField, FieldValue> pair in dict)
                         {
                             ((ITimeTableReplyData)data).DataEx[pair.Key] = pair.Value;
-                        }
-                    }
-                }
-                else if (mr.GetInnerResponse() is DataResponseV1 resp2 && !resp2.IsBad)
-                {
-                    // V1 rows are already keyed by QuoteField, so they are copied without a key
-                    // cast.
-                    List<Dictionary<QuoteField, object>> ary = resp2.AsListDictionary();
-                    if (((ITimeTableReplyData)data).Data != null)
-                    {
-                        foreach (Dictionary<QuoteField, object> d in ary)
-                        {
-                            ((ITimeTableReplyData)data).Data.Add(d.ToDictionary(aa => aa.Key, aa => aa.Value));
                         }
                     }
                 }

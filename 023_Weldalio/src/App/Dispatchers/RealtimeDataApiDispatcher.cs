@@ -50,7 +50,7 @@ namespace App.Dispatchers
             responses.Add(responseCtx);
             // Passes the service's source id as a gateway header on the query.
             var gatewayHeaders = new System.Collections.Generic.Dictionary<string, string>() { { App.Text.StringTable.GetString745(), Weldalio.Api.Quotes.Protocols.Api.DataCenterService.Current.SourceId } };
-            var request = (Weldalio.Core.Interfaces.DataAccess.Business.ISpecificCodeSelectors)this.DataAccessor.ParameterFactory.Builders.CreateSpecificCodeSelectors()
+            var request = (Weldalio.Core.Interfaces.DataAccess.Business.SpecificCodeSelectors)this.DataAccessor.ParameterFactory.Builders.CreateSpecificCodeSelectors()
                 .IncludeCodes(securities).Build();
             var Indexes = ids.Select(GetSpecificIndexes).ToList();
             // No paging, sorting or filtering is applied, so all matching rows come back in one

@@ -44,10 +44,10 @@ namespace App.Dispatchers2
             var market_codeRequest = string.Format(StringTable.GetString793(), security.Code);
             // Field IDs are joined into one request segment, so the order of the fields collection
             // carries over into the request.
-            var fieldRequest = DataCenterExtension.JoinValues(StringTable.GetString439(), fields.Select(f => f.FieldID.ToString()), StringTable.Text345());
+            var fieldRequest = DataCenterExtension.MakeKeyValues(StringTable.GetString439(), fields.Select(f => f.FieldID.ToString()));
             // Segment order matters: the layer key, market, code, trade date and fields are joined
             // in this sequence to form the request.
-            var requestArray = DataCenterExtension.JoinAll(new string[]
+            var requestArray = DataCenterExtension.JoinKeyValuesV2(new string[]
             {
                 layer1Key,
                 market_issueCodeRequest,
@@ -57,7 +57,7 @@ namespace App.Dispatchers2
             });
             // The descriptors are derived from the joined request, so they must be rebuilt
             // whenever the request segments change.
-            var desArray = DataCenterExtension.BuildDescriptors(requestArray,
+            var desArray = DataCenterExtension.AddRequestLog(requestArray,
                                                                 StringTable.Text64(),
                                                                 default(DateTime?),
                                                                 StringTable.Text64());

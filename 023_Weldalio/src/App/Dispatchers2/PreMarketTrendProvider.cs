@@ -49,8 +49,8 @@ namespace App.Dispatchers2
             string TradeDateRequest = string.Concat(StringTable.CachedString1135(), tradeDate);
             var market_issueCodeRequest = string.Format(StringTable.GetString437(), security.Market);
             var market_codeRequest = string.Format(StringTable.GetString793(), security.Code);
-            var fieldRequest = DataCenterExtension.JoinValues(StringTable.GetString439(), fields.Select(f => f.FieldID.ToString()), StringTable.Text345());
-            var requestArray = DataCenterExtension.JoinAll(new string[]
+            var fieldRequest = DataCenterExtension.MakeKeyValues(StringTable.GetString439(), fields.Select(f => f.FieldID.ToString()));
+            var requestArray = DataCenterExtension.JoinKeyValuesV2(new string[]
             {
                 layer1Key,
                 market_issueCodeRequest,
@@ -60,7 +60,7 @@ namespace App.Dispatchers2
             });
             // The descriptors are built from the same request array that is sent, so the two stay
             // matched one to one.
-            var desArray = DataCenterExtension.BuildDescriptors(requestArray,
+            var desArray = DataCenterExtension.AddRequestLog(requestArray,
                                                                 StringTable.Text64(),
                                                                 default(DateTime?),
                                                                 StringTable.Text64());

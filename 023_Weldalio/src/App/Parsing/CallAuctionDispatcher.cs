@@ -166,7 +166,7 @@ namespace App.Parsing
 
             // Field IDs are joined into one list, so an empty field collection still produces the
             // key with an empty value.
-            var fields = DataCenterExtension.JoinPair(
+            var fields = DataCenterExtension.MakeKeyValue(
                 StringTable.GetString439(),
                 string.Join(StringTable.Text345(), quoteFields.Select(field => field.FieldID.ToString())));
 
@@ -175,7 +175,7 @@ namespace App.Parsing
             // the index request layout.
             if (!string.IsNullOrEmpty(optionalFields))
             {
-                body = DataCenterExtension.JoinAll(new string[]
+                body = DataCenterExtension.JoinKeyValuesV2(new string[]
                 {
                     apiName,
                     marketName,
@@ -184,7 +184,7 @@ namespace App.Parsing
             }
             else
             {
-                body = DataCenterExtension.JoinAll(new string[]
+                body = DataCenterExtension.JoinKeyValuesV2(new string[]
                 {
                     apiName,
                     marketName,

@@ -42,9 +42,9 @@ namespace App.Parsing
 
             foreach (var requestModel in dataModelList)
             {
-                // Requests run one at a time in order, each with the maximum timeout. The cast
+                // Requests run one at a time in order, to the quotes base service. The cast
                 // throws InvalidCastException if the parameters do not implement ISerializer.
-                result.Add(await dataCenter.RequestDataV4Async(TimeSpanSet.TimeoutMax, ServiceTypeV4.CandleIndicator, ((ISerializer)requestModel).ToSerializer()));
+                result.Add(await dataCenter.RequestDataV4Async(Weldalio.Gms.Protocolton.Channel.ProtocolV4TagsDefines.HqBase, ServiceTypeV4.CandleIndicator, ((ISerializer)requestModel).ToSerializer()));
             }
 
             return result;

@@ -57,7 +57,7 @@ namespace App.Parsing
             // All securities go out in one V4 code-service request rather than one request per
             // security as in CodeStatusRequestDispatcher. How many messages come back depends on
             // RequestV4.
-            return await Weldalio.Api.Quotes.Protocols.Api.Helper.CommonParseHelper.QueryDataV4Async(dataCenter, Weldalio.Core.Interfaces.ServiceTypeV4.Code, StringTable.Text161(), new CodeServicerItem() { Securities = dataModel.Securities });
+            return await Weldalio.Api.Quotes.Protocols.Api.Helper.CommonParseHelper.QueryDataV4Async(dataCenter, Weldalio.Core.Interfaces.ServiceTypeV4.Code, StringTable.Text161(), new TickCodeInfoParameters() { Securities = dataModel.Securities });
         }
     }
 }

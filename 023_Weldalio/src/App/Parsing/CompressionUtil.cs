@@ -42,7 +42,7 @@ namespace App.Parsing
 
             // Ziped compression; pair it with a matching decompression, since DecompressBytes
             // always uses Rared.
-            return Compressor.Run(new CP(CA.CompressData, CT.Ziped, Flow));
+            return Compressor.Run(new CP(CA.Compress, CT.Zlib, Flow));
         }
 
         /// <summary>
@@ -56,7 +56,7 @@ namespace App.Parsing
         {
             CheckThrowCompressException();
             var Flow = new CF { SourceBytes = SourceBytes, StartIndex = StartIndex, Count = Count };
-            return Compressor.Run(new CP(CA.CompressData, CT.Rared, Flow));
+            return Compressor.Run(new CP(CA.Compress, CT.Snappy, Flow));
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace App.Parsing
             CheckThrowCompressException();
             var Flow = new CF { SourceBytes = SourceBytes };
             // Always Rared, whatever type the source was compressed with.
-            return Compressor.Run(new CP(CA.Decompress, CT.Rared, Flow));
+            return Compressor.Run(new CP(CA.Decompress, CT.Snappy, Flow));
         }
 
         /// <summary>

@@ -60,8 +60,8 @@ namespace App.Parsing
             var fromIndex = StringTable.Text64();
             // Both the mode piece and its value depend on OrderLevelsType. Levels sends
             // OrderLevels, while any other type sends price.
-            var byPriceOrLevel = dataModelList.OrderLevelsType == OrderLevelsType.Levels ? StringTable.GetString796() : StringTable.GetString795();
-            var priceOrLevel = dataModelList.OrderLevelsType == OrderLevelsType.Levels ? StringTable.GetString798() + dataModelList.OrderLevels : string.Format(StringTable.GetString797(), dataModelList.price);
+            var byPriceOrLevel = dataModelList.OrderLevelsType == OrderLevelsType.OrderByLevel ? StringTable.GetString796() : StringTable.GetString795();
+            var priceOrLevel = dataModelList.OrderLevelsType == OrderLevelsType.OrderByLevel ? StringTable.GetString798() + dataModelList.OrderLevels : string.Format(StringTable.GetString797(), dataModelList.price);
             var returnFloating = dataModelList.AllOrders ? StringTable.GetString799() : StringTable.Text64();
             // When AllOrders is set, the start piece keeps its default. Otherwise
             // MinOrdersPerLevel is formatted with the template that matches the levels-or-price
@@ -72,7 +72,7 @@ namespace App.Parsing
             }
             else
             {
-                fromIndex = dataModelList.OrderLevelsType == OrderLevelsType.Levels ? string.Format(StringTable.GetString801(), dataModelList.MinOrdersPerLevel) : string.Format(StringTable.GetString800(), dataModelList.MinOrdersPerLevel);
+                fromIndex = dataModelList.OrderLevelsType == OrderLevelsType.OrderByLevel ? string.Format(StringTable.GetString801(), dataModelList.MinOrdersPerLevel) : string.Format(StringTable.GetString800(), dataModelList.MinOrdersPerLevel);
             }
             var tradeDate = StringTable.GetString802();
             var minAmount = StringTable.GetString803();

@@ -55,7 +55,7 @@ namespace App.Parsing
             foreach (var dataModel in dataModelList)
             {
                 //针对具体的请求，调用数据获取接口
-                dataResponseMessageList.AddRange(await SubscriptionUtils.RequestStatscalcRealtimeUntilNoEmptyDataV3(dataCenter, ServiceTypeV4.one_item_one_field, StringTable.Text161(), dataModel));
+                dataResponseMessageList.AddRange(await Weldalio.Api.Quotes.Protocols.Api.Helper.CommonParseHelper.QueryDataV4Async(dataCenter, ServiceTypeV4.one_item_one_field, StringTable.Text161(), dataModel));
             }
 
             return dataResponseMessageList;

@@ -90,9 +90,7 @@ namespace App.Parsing
                     // IDataCenter, and the call then throws.
                     var responses = await (dataCenter as DataCenter).RequestRealtimeV2(
                         requestModel.Securities,
-                        requestModel.Fields,
-                        adjustTime: Weldalio.MarketData.Utils.TimeRangeSliceUtils.SliceDateTime.Value,
-                        begintime: Weldalio.MarketData.Utils.TimeRangeSliceUtils.SliceDateTime.Value
+                        requestModel.Fields
                         );
                     response.AddResponses(responses);
                 }

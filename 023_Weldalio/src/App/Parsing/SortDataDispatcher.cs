@@ -146,14 +146,14 @@ namespace App.Parsing
 
             // Fields in NczjFields need an extra sort pair, inserted after the order part and
             // before the exclusion parts.
-            if (DataCenterExtension.NczjFields.IndexOf(para.SortField) >= 0)
+            if (DataCenterExtension.realtime_year_period_field.IndexOf(para.SortField) >= 0)
             {
-                var resultSortTS = DataCenterExtension.JoinPair(StringTable.GetString702(), StringTable.GetString792());
-                request = DataCenterExtension.JoinAll(new string[] { function, blockId, sortParam, resultSort, resultSize, resultField, resultOrder, resultSortTS, resultEx, resCode, resBlock });
+                var resultSortTS = DataCenterExtension.MakeKeyValue(StringTable.GetString702(), StringTable.GetString792());
+                request = DataCenterExtension.JoinKeyValuesV2(new string[] { function, blockId, sortParam, resultSort, resultSize, resultField, resultOrder, resultSortTS, resultEx, resCode, resBlock });
             }
             else
             {
-                request = DataCenterExtension.JoinAll(new string[] { function, blockId, sortParam, resultSort, resultSize, resultField, resultOrder, resultEx, resCode, resBlock });
+                request = DataCenterExtension.JoinKeyValuesV2(new string[] { function, blockId, sortParam, resultSort, resultSize, resultField, resultOrder, resultEx, resCode, resBlock });
             }
 
             return await dataCenter.RequestDataV2Async(request, null);

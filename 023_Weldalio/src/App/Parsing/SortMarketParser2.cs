@@ -83,7 +83,7 @@ namespace App.Parsing
                     // total_count is the full ranking size, not the page size, so it can exceed
                     // securities.Count.
                     data.Total = (uint)quoteField[QuoteFields.total_count].ValueAsInt32();
-                    var tradeclass = TradeClass.Shares.GetTradeClassKey();
+                    var tradeclass = TradeClass.shares.GetTradeClassKey();
                     var securityDataDic = new SecurityDataDic(data.securities.Count);
                     // All rows are stored under the Shares trade class key, whatever their market.
                     data.Data = new System.Collections.Generic.Dictionary<string, SecurityDataDic>

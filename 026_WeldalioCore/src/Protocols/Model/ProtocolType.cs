@@ -16,5 +16,7 @@ namespace Weldalio.Core.Protocols.Model
         Slot,
         V4,
         Common,
+        /// <summary>A slot request whose session keeps its own protocol (no file gives its number: a free one).</summary>
+        Default = 8,
     }
 }

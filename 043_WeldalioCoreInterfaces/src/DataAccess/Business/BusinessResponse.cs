@@ -11,6 +11,8 @@ namespace Weldalio.Core.Interfaces.DataAccess.Business
         Failed = 3,
         InternalError = 4,
         Unknow = 5,
+        /// <summary>The name 023's call-auction parser gives ResponseSourceFormatError (its other version's name).</summary>
+        FormatError = ResponseSourceFormatError,
         /// <summary>The names other callers give the same codes: success, time-out, failure.</summary>
         OK = Success,
         Ok = Success,
@@ -23,6 +25,12 @@ namespace Weldalio.Core.Interfaces.DataAccess.Business
         ResponseTimeout = TimeOut,
         Fail = Failed,
         Failure = Failed,
+        /// <summary>Codes the reply parsers set that no file gives a number for: the next free numbers.</summary>
+        APIFailedNoResult = 6,
+        ResponseSourceFormatError = 7,
+        DATAEXCEPTION = 8,
+        OTHER = 9,
+        Errors = 10,
     }
 
     /// <summary>

@@ -7,7 +7,7 @@ using Weldalio.Core.Protocols;
 
 namespace Weldalio.Core.Data
 {
-    public static class Constants
+    public static partial class Constants
     {
         /// <summary>
         /// This loads lazily on first access without a lock, so two threads may both build the

@@ -14,7 +14,7 @@ using System.Text;
 
 namespace Weldalio.Core.Protocols
 {
-    public class DataResponseV3 : DataResponse
+    public partial class DataResponseV3 : DataResponse
     {
         private byte[] _DecompressedBytes;
         public object requestInfo;

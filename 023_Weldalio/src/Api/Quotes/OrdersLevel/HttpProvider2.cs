@@ -6,6 +6,7 @@ using Weldalio.Core;
 using System.Collections.Generic;
 using System.Net;
 using System.Linq;
+using Weldalio.Util;
 
 namespace Api.Quotes.OrdersLevel;
 

@@ -52,7 +52,7 @@ namespace Api.Quotes.OrdersLevel
 				case LogLevel.Information:
 					return CoreLogLevel.Info;
 				case LogLevel.Warning:
-					return CoreLogLevel.Warn;
+					return CoreLogLevel.Warning;
 				case LogLevel.Error:
 					return CoreLogLevel.Error;
 				// Critical has no core equivalent and is logged as Error; Trace and None fall to

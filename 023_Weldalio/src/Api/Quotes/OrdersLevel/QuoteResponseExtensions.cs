@@ -9,8 +9,9 @@ using Weldalio.Core.Protocols;
 namespace Api.Quotes.OrdersLevel
 {
     /// <summary>
-    /// Turns V1 and V2 response types into common shapes. Any other IResponse gives null or false,
-    /// so callers must handle null.
+    /// Turns V2 responses into common shapes. Any other IResponse gives null or false, so callers
+    /// must handle null. (V1 replies do not arrive: 121's DataCenter, the one built, has no V1
+    /// sessions.)
     /// </summary>
     internal static class QuoteResponseExtensions
     {
@@ -18,15 +19,8 @@ namespace Api.Quotes.OrdersLevel
         {
             if (pResponse is DataResponseV2 responseV2)
             {
-                return responseV2.AsListDictionary();
-            }
-            else if (pResponse is DataResponseV1 responseV1)
-            {
-                var lists = responseV1.AsListDictionary();
-                // V1 rows use a different key type; each key is cast to Field so both versions
-                // return the same list type.
-                var tList = lists.Select(m => m.ToDictionary(g => (Field) g.Key, g => g.Value)).ToList();
-                return tList;
+                // The rows hold FieldValues; their values are returned.
+                return responseV2.AsListDictionary().Select(m => m.ToDictionary(g => g.Key, g => (object)g.Value.value)).ToList();
             }
             else
             {
@@ -54,7 +48,7 @@ namespace Api.Quotes.OrdersLevel
         {
             if (pResponse is DataResponseV2 responseV2)
             {
-                return responseV2.GetFirstQuoteFields();
+                return responseV2.GetExtraDic();
             }
             else
             {

@@ -42,6 +42,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.Api.Quotes.Protocols.Dto.Realtime.Intraday;
 using Weldalio.Api.Quotes.DataModel.Protocols.V2.Realtime;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Realtime;
+using Weldalio.Api.Quotes.Protocols.OptionBlock;
 
 namespace Weldalio.Api.Quotes.Protocols.Api
 {
@@ -549,7 +550,6 @@ namespace Weldalio.Api.Quotes.Protocols.Api
             RegisterInstance<IDataAccessor, IDataAccessor>(_indicatorProviderDataAccessorProxy.Create(new DataAccessor2(dataParameterFactory, dataProviderSet)));
 
             RegisterSingleInstance<RealtimeV2Parser, IRealtimeV2ParseOperation>();
-            RegisterSingleInstance<RealtimeV1Parser, IRealtimeV1ParseOperation>();
             RegisterSingleInstance<IndicatorParserOperation, IIndicatorParserOperation>();
             RegisterSingleInstance<RealtimeV4ParserOperation, IRealtimeV4ParserOperation>();
 

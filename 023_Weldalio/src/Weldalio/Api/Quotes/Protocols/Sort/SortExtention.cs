@@ -106,7 +106,6 @@ namespace Weldalio.Api.Quotes.Protocols.Sort
             new SortMarketDispatcher3(),
             new SortMarketDispatcher2(),
             new SortMarketRequestDispatcher(),
-            new SortMarketDispatcher(),
             new SortDataDispatcher()
         };
 

@@ -13,7 +13,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request {
     /// Keeps the request times within one second against a calls-per-second limit and a cap on the
     /// queue size.
     /// </summary>
-    public class SlidingWindowLimiter {
+    public partial class SlidingWindowLimiter {
         private readonly int limit;
         private readonly int queueLimit;
         private readonly string _name;

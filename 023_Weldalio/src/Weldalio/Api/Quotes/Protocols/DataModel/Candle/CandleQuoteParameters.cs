@@ -43,6 +43,7 @@ namespace Weldalio.Api.Quotes.Protocols.DataModel.Candle
 
 
         public RightStatus AdjustTtype { get; set; }
+        public bool IsExcludeAdjustVolume { get; set; }
         public IBaseTimeRange TimeRange { get; set; }
     }
 }

@@ -36,4 +36,5 @@ internal abstract class BaseCandleRequestQuoteParametersV4 : ICandleQuoteParamet
 
     [ProtocoAdjustTtypeV4("adjust_type", "req", true)]
     public RightStatus AdjustTtype { get; set; }
+    public bool IsExcludeAdjustVolume { get; set; }
 }

@@ -41,5 +41,6 @@ internal class CandleIntradaySubscribeParametersV4 : ICandleQuoteParameters, ISu
     public Period TimePeriod { get; set; }
 
     public RightStatus AdjustTtype { get; set; }
+    public bool IsExcludeAdjustVolume { get; set; }
     public IBaseTimeRange TimeRange { get; set; }
 }
