@@ -550,6 +550,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api
             RegisterInstance<IDataAccessor, IDataAccessor>(_indicatorProviderDataAccessorProxy.Create(new DataAccessor2(dataParameterFactory, dataProviderSet)));
 
             RegisterSingleInstance<RealtimeV2Parser, IRealtimeV2ParseOperation>();
+            RegisterSingleInstance<RealtimeV1Parser, IRealtimeV1ParseOperation>();
             RegisterSingleInstance<IndicatorParserOperation, IIndicatorParserOperation>();
             RegisterSingleInstance<RealtimeV4ParserOperation, IRealtimeV4ParserOperation>();
 
