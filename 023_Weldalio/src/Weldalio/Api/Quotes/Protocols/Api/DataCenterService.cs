@@ -42,6 +42,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.Api.Quotes.Protocols.Dto.Realtime.Intraday;
 using Weldalio.Api.Quotes.DataModel.Protocols.V2.Realtime;
 using Weldalio.Api.Quotes.DataModel.Protocols.V4.Realtime;
+using Weldalio.Api.Quotes.Protocols.OptionBlock;
 
 namespace Weldalio.Api.Quotes.Protocols.Api
 {
