@@ -14,5 +14,7 @@ namespace Weldalio.Core
     String,
     VALUE,
     UnsignedFixedPoint2,
+    /// <summary>The name the sort replies give floating-point values.</summary>
+    Double = Floating,
   }
 }

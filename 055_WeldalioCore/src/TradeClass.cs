@@ -27,10 +27,14 @@ namespace Weldalio.Core
     SH_SELL_QUEUE,
     /// <summary>The class that the tick (trade-by-trade) reply's fields are registered under.</summary>
     By_trade,
+    /// <summary>The session the V2 tick dispatcher requests as trade history rather than as a US pre/post-market range (no file gives its number: the next free one).</summary>
+    QMT = 18,
     /// <summary>The exchange's regular trade: the pool that quotes are merged into, where the stock fields are read.</summary>
     ExchangeTrade = Stock,
     /// <summary>The spot (cash) market, as the draw-line regression reads its latest price: the stock class.</summary>
     SpotsMarket = Stock,
+    /// <summary>The spot class that the sort replies' fields are tagged with: the spot market's class.</summary>
+    Spot = SpotsMarket,
     /// <summary>The names other callers give the same classes: the pre-market, intraday and post-market sessions, the stock class, none.</summary>
     BeforeMarket = PreMarket,
     AM = PreMarket,

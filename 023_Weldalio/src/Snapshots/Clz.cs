@@ -9,7 +9,7 @@ namespace Snapshots;
 /// <summary>
 /// The map is keyed by shared subscription key, so jobs with the same key share one parsed entry.
 /// </summary>
-internal class SubscribeDataMap : Dictionary<string, ISubscribeDataBase>
+internal class SubscribeDataMap : Weldalio.Api.Quotes.Protocols.Api.Helper.SubscribeDataBaseDic
 {
 
 }

@@ -7,8 +7,7 @@ namespace Weldalio.Core.Interfaces.Model
     /// <summary>
     /// Stock watch (unusual moves) subscription for markets.
     /// </summary>
-    public interface IStockWatchMarketSubscribeModel : ISerializer
+    public interface IStockWatchMarketSubscribeModel : ISerializer, IMarketsHolder
     {
-        IEnumerable<Market> Markets { get; set; }
     }
 }

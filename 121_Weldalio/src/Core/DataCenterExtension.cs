@@ -1526,7 +1526,7 @@ namespace Weldalio.Core
 		/// traceId gets a new GUID. LogTime is set only when the caller supplied a send time, while
 		/// BusinessSendTime falls back to now.
 		/// </summary>
-		private static HqStatisticTraceInfo AddRequestLog(string request_param_str, string pageId, DateTime? businessSendTime, string traceId = "")
+		internal static HqStatisticTraceInfo AddRequestLog(string request_param_str, string pageId, DateTime? businessSendTime, string traceId = "")
 		{
 			DateTime sendTime = businessSendTime ?? DateTime.Now;
 			if (Logger.EnableRequestLog)
@@ -3139,7 +3139,7 @@ namespace Weldalio.Core
 		/// V2 requests are '&amp;'-joined key=value pairs. Null or empty entries still produce
 		/// separators.
 		/// </summary>
-		private static string JoinKeyValuesV2(params string[] kvs)
+		internal static string JoinKeyValuesV2(params string[] kvs)
 		{
 			return string.Join("&", kvs);
 		}
@@ -3157,7 +3157,7 @@ namespace Weldalio.Core
 			return string.Join(",", values);
 		}
 
-		private static string MakeKeyValue(string key, string value)
+		internal static string MakeKeyValue(string key, string value)
 		{
 			return key + "=" + value;
 		}
@@ -3165,7 +3165,7 @@ namespace Weldalio.Core
 		/// <summary>
 		/// Values are comma-joined. An empty sequence gives "key=".
 		/// </summary>
-		private static string MakeKeyValues(string key, IEnumerable<string> values)
+		internal static string MakeKeyValues(string key, IEnumerable<string> values)
 		{
 			return key + "=" + string.Join(",", values);
 		}
@@ -3198,7 +3198,7 @@ namespace Weldalio.Core
 			QuoteFields.CDR_YJL
 		};
 
-		private static readonly List<QuoteField> realtime_year_period_field = new List<QuoteField>
+		internal static readonly List<QuoteField> realtime_year_period_field = new List<QuoteField>
 		{
 			QuoteFields.NCZJ
 		};

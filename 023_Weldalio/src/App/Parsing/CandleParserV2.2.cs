@@ -14,7 +14,7 @@ namespace App.Parsing
         /// The time a candle row stands for: its date_time, a Unix time stamp in seconds (as the
         /// trade times of the tick replies), in local time. A row without it throws.
         /// </summary>
-        private static DateTime ParseTime(ICandleQuoteParameters parameters, IDictionary<QuoteField, object> row) =>
+        internal static DateTime ParseTime(ICandleQuoteParameters parameters, IDictionary<QuoteField, object> row) =>
             WeldalioHelper.UnixTimeStampToDateTime(row[QuoteFields.date_time].ValueAsInt32());
     }
 }

@@ -16,5 +16,9 @@ namespace Weldalio.Core.Protocols.Model
         Slot,
         V4,
         Common,
+        /// <summary>The personal stock-message subscription sent on a slot session (a trace label).</summary>
+        Personalmessage,
+        /// <summary>The V4 quote subscription sent on a slot session (a trace label).</summary>
+        SubscribeWeldalioQuoteV1,
     }
 }

@@ -11,6 +11,12 @@ namespace Weldalio.Core.Interfaces.DataAccess.Business
         Failed = 3,
         InternalError = 4,
         Unknow = 5,
+        /// <summary>The request's arguments were refused before it was sent (next free numbers after the reply parsers' 6-10).</summary>
+        InvalidArgument = 11,
+        /// <summary>The server answered with nothing.</summary>
+        EmptyServerResponse = 12,
+        /// <summary>The call threw while it was invoked.</summary>
+        InvokedException = 13,
         /// <summary>The names other callers give the same codes: success, time-out, failure.</summary>
         OK = Success,
         Ok = Success,
@@ -23,6 +29,7 @@ namespace Weldalio.Core.Interfaces.DataAccess.Business
         ResponseTimeout = TimeOut,
         Fail = Failed,
         Failure = Failed,
+        UnknowError = Unknow,
     }
 
     /// <summary>

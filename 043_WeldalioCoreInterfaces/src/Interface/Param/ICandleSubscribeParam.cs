@@ -13,11 +13,11 @@ namespace Weldalio.Core.Interfaces.Interface.Param
         /// <summary>
         /// 需要请求的参数
         /// </summary>
-        IList<ICandleQuoteParameters> RequstModels { get; set; }
+        IList<ICandleMarketSubscribeModel> RequstModels { get; set; }
 
         /// <summary>
         /// Parameters left out of the request.
         /// </summary>
-        IList<ICandleQuoteParameters> UnRequstModels { get; set; }
+        IList<ICandleMarketSubscribeModel> UnRequstModels { get; set; }
     }
 }

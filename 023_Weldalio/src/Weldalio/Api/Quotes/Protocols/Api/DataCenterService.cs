@@ -422,7 +422,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api
                 {
                     // A V4 service counts as online when any online slot's current server group
                     // lists the tag. A null ServiceTags list counts as not listed.
-                    var checkResult = serverDataCenter.SlotSessions().SlotMap().Any(item =>
+                    var checkResult = serverDataCenter.SessionDispatcherSlots.SessionDictionary.Any(item =>
                     {
                         return item.Value.IsOnline && item.Value.CurrentServerGroup.ServiceTags?.Contains(serviceTag) == true;
                     });
@@ -431,38 +431,13 @@ namespace Weldalio.Api.Quotes.Protocols.Api
                         return true;
                     }
                 }
-                else if (protocolType == ProtocolDefine.Version1)
-                {
-                    // For V1 only the Market tag is checked. Any other tag returns false even when
-                    // sessions are online.
-                    if (serviceTag == ProtocolDefine.Market)
-                    {
-                        var checkResult = serverDataCenter.SessionsV1().SessionList().Any(item =>
-                        {
-                            return item.Value.IsOnline && item.Value.CurrentServerGroup.SupportedMarkets.Any();
-                        });
-                        if (checkResult)
-                        {
-                            return true;
-                        }
-                        //行情端服务
-                        var checkMarketService = serverDataCenter.SessionsV1().SessionList().Any(item =>
-                        {
-                            // A session with an empty TagString is taken as the quote-side service
-                            // and accepted as a fallback for the market tag.
-                            return item.Value.IsOnline && string.IsNullOrEmpty(item.Value.TagString);
-                        });
-                        if (checkMarketService)
-                        {
-                            return true;
-                        }
-                    }
-                }
+                // protocolType == ProtocolDefine.Version1: 121's DataCenter, the one built, holds no V1
+                // sessions, so a V1 service is never online.
                 else if (protocolType == ProtocolDefine.Version2)
                 {
                     if (serviceTag == ProtocolDefine.Market)
                     {
-                        var checkResult = serverDataCenter.SessionsV2().SessionList().Any(item =>
+                        var checkResult = serverDataCenter.SessionDispatcherV2.SessionDictionary.Any(item =>
                         {
                             return item.Value.IsOnline && item.Value.CurrentServerGroup.SupportedMarkets.Any();
                         });
@@ -471,7 +446,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api
                             return true;
                         }
                         //行情端服务
-                        var checkMarketService = serverDataCenter.SessionsV2().SessionList().Any(item =>
+                        var checkMarketService = serverDataCenter.SessionDispatcherV2.SessionDictionary.Any(item =>
                         {
                             return item.Value.IsOnline && string.IsNullOrEmpty(item.Value.TagString);
                         });
@@ -484,12 +459,12 @@ namespace Weldalio.Api.Quotes.Protocols.Api
                     {
                         //学习中心特殊处理,V2服务端仅有一个业务服务，协议分发不区分服务
                         //校验
-                        if (serverDataCenter.SessionsV2().SessionList().TryGetValue(serviceTag, out var session) && session.IsOnline)
+                        if (serverDataCenter.SessionDispatcherV2.SessionDictionary.TryGetValue(serviceTag, out var session) && session.IsOnline)
                         {
                             return true;
                         }
                         //行情端服务
-                        var checkMarketService = serverDataCenter.SessionsV2().SessionList().Any(item =>
+                        var checkMarketService = serverDataCenter.SessionDispatcherV2.SessionDictionary.Any(item =>
                         {
                             return item.Value.IsOnline && string.IsNullOrEmpty(item.Value.TagString);
                         });
@@ -501,9 +476,9 @@ namespace Weldalio.Api.Quotes.Protocols.Api
                 }
                 else if (protocolType == ProtocolDefine.Version3)
                 {
-                    // A V3 service is online only when a data session exists for the tag and
-                    // reports online; there is no untagged fallback.
-                    var serverDataSession = serverDataCenter.SessionsV3().GetDataSession(serviceTag);
+                    // A V3 service is online when the data session found for the tag (the exact tag,
+                    // a combined tag list holding it, else the main station) reports online.
+                    var serverDataSession = serverDataCenter.SessionDispatcherV3.GetSessionFromTag(serviceTag);
                     if (serverDataSession != null && serverDataSession.IsOnline)
                     {
                         return true;
@@ -548,8 +523,9 @@ namespace Weldalio.Api.Quotes.Protocols.Api
             // DataParameterFactory instance is also registered on its own.
             RegisterInstance<IDataAccessor, IDataAccessor>(_indicatorProviderDataAccessorProxy.Create(new DataAccessor2(dataParameterFactory, dataProviderSet)));
 
-            RegisterSingleInstance<RealtimeV2Parser, IRealtimeV2ParseOperation>();
-            RegisterSingleInstance<RealtimeV1Parser, IRealtimeV1ParseOperation>();
+            // RealtimeV2ParserOperation is CodeStatus' RealtimeV2Parser under the name of the built
+            // copy; the V1 parser is not registered: 121's DataCenter has no V1 sessions.
+            RegisterSingleInstance<RealtimeV2ParserOperation, IRealtimeV2ParseOperation>();
             RegisterSingleInstance<IndicatorParserOperation, IIndicatorParserOperation>();
             RegisterSingleInstance<RealtimeV4ParserOperation, IRealtimeV4ParserOperation>();
 
@@ -560,7 +536,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api
             RegisterSingleInstance<RealtimeCalcFieldsSubscriber, IRealtimeCalcFieldsSubscribeV2Operation>();
             RegisterSingleInstance<TrendPushSubscription, ICalcFieldsParserOperation>();
             RegisterSingleInstance<RealtimeDataApiOperation, IRealtimeDataApiParserOperation>();
-            RegisterSingleInstance<RealtimeCalculator, IRealtimeCalculator>();
+            RegisterSingleInstance<Request.Realtime.RealtimeCalculator, IRealtimeCalculator>();
             //API V4 订阅集合
    
             RegisterType<RealtimeSubscription, IRealtimeSubscribeParametersV4>();
@@ -580,25 +556,25 @@ namespace Weldalio.Api.Quotes.Protocols.Api
                 // takes the post-market list; the two realtime entries depend on this pairing.
                 _dispatcherMap[ApiGuids.PostMarkeRealtimet] = new DispatcherDictionary(RealtimeExtention.GetPreMarketDispatchers());
 
-                _dispatcherMap[ApiGuids.IntradayCandle] = new DispatcherDictionary(CandleExtention.RequestDispatchers());
-                _dispatcherMap[ApiGuids.IntradyCandleIndicator] = new DispatcherDictionary(CandleExtention.IndicatorDispatchers());
+                _dispatcherMap[ApiGuids.IntradayCandle] = new DispatcherDictionary(CandleExtention.RequestDispatchers);
+                _dispatcherMap[ApiGuids.IntradyCandleIndicator] = new DispatcherDictionary(CandleExtention.IndicatorDispatchers);
 
-                _dispatcherMap[ApiGuids.IntradayTrend] = new DispatcherDictionary(TrendExtention.IntradayTrendDispatcher());
-                _dispatcherMap[ApiGuids.PreMarketTrend] = new DispatcherDictionary(TrendExtention.PreMarketTrendDispatcher());
-                _dispatcherMap[ApiGuids.PostMarketTrend] = new DispatcherDictionary(TrendExtention.PostMarketTrendDispatcher());
+                _dispatcherMap[ApiGuids.IntradayTrend] = new DispatcherDictionary(TrendExtention.GetMarketTrendDispatchers());
+                _dispatcherMap[ApiGuids.PreMarketTrend] = new DispatcherDictionary(TrendExtention.GetPreMarketTrendDispatchers());
+                _dispatcherMap[ApiGuids.PostMarketTrend] = new DispatcherDictionary(TrendExtention.GetPostMarketTrendDispatchers());
 
                 _dispatcherMap[ApiGuids.CallAuctionData] = new DispatcherDictionary(CallAuctionExtensions.GetDispatchers());
-                _dispatcherMap[ApiGuids.IntradayTick] = new DispatcherDictionary(OrderExtention.TickDispatchers());
+                _dispatcherMap[ApiGuids.IntradayTick] = new DispatcherDictionary(OrderExtention.TickDispatchers);
                 _dispatcherMap[ApiGuids.L2RequestOrder] = new DispatcherDictionary(OrderLevelExtention.GetDispatchers());
                 _dispatcherMap[ApiGuids.L2RequestTick] = new DispatcherDictionary(TickDetailExtention.GetDispatchers());
                 _dispatcherMap[ApiGuids.L2RequestOrderTick] = new DispatcherDictionary(OrderTickLevelExtention.GetDispatchers());
                 _dispatcherMap[ApiGuids.L2RequestBuyWithdraw] = new DispatcherDictionary(BuyWithdrawLevelExtention.GetDispatchers());
                 _dispatcherMap[ApiGuids.L2RequestSellWithdraw] = new DispatcherDictionary(SellWithdrawLevelExtention.GetDispatchers());
                 _dispatcherMap[ApiGuids.L2RequestBidAsk500Rank] = new DispatcherDictionary(BidAsk500RankLevelExtention.GetDispatchers());
-                _dispatcherMap[ApiGuids.PreMarketTick] = new DispatcherDictionary(OrderExtention.QuoteDispatchers());
-                _dispatcherMap[ApiGuids.PostMarketTick] = new DispatcherDictionary(OrderExtention.RealtimeTickDispatchers());
+                _dispatcherMap[ApiGuids.PreMarketTick] = new DispatcherDictionary(OrderExtention.QuoteDispatchers);
+                _dispatcherMap[ApiGuids.PostMarketTick] = new DispatcherDictionary(OrderExtention.RealtimeTickDispatchers);
 
-                _dispatcherMap[ApiGuids.CodeStatus] = new DispatcherDictionary(Weldalio.Api.Quotes.Protocols.CodeStatus.CodeStatusExtention.GetDispatchers());
+                _dispatcherMap[ApiGuids.CodeStatus] = new DispatcherDictionary(Weldalio.Api.Quotes.Protocols.CodeStatus.CodeStatusExtention.GetDispatchers);
                 _dispatcherMap[ApiGuids.Sort] = new DispatcherDictionary(SortExtention.GetDispatchers());
                 _dispatcherMap[ApiGuids.Telsatix] = new DispatcherDictionary(TelsatixExtention.GetDispatchers());
 
@@ -606,24 +582,24 @@ namespace Weldalio.Api.Quotes.Protocols.Api
                 #endregion
 
                 #region 订阅版字典
-                _dispatcherMap[ApiGuids.SubscribeCodeStatus] = new DispatcherDictionary(CodeStatusExtention.GetSubscribeDispatchers());
+                _dispatcherMap[ApiGuids.SubscribeCodeStatus] = new DispatcherDictionary(CodeStatusExtention.GetSubscribeDispatchers);
                 _dispatcherMap[ApiGuids.SubscribeRealtime] = new DispatcherDictionary(RealtimeExtention.GetSubscribeDispatchers());
-                _dispatcherMap[ApiGuids.SubscribeIntradayTick] = new DispatcherDictionary(OrderExtention.IntradayTickDispatchers());
-                _dispatcherMap[ApiGuids.SubscribePostMarketTick] = new DispatcherDictionary(OrderExtention.PostMarketTickDispatchers());
-                _dispatcherMap[ApiGuids.SubscribePreMarketTick] = new DispatcherDictionary(OrderExtention.PreMarketTickDispatchers());
+                _dispatcherMap[ApiGuids.SubscribeIntradayTick] = new DispatcherDictionary(OrderExtention.IntradayTickDispatchers);
+                _dispatcherMap[ApiGuids.SubscribePostMarketTick] = new DispatcherDictionary(OrderExtention.PostMarketTickDispatchers);
+                _dispatcherMap[ApiGuids.SubscribePreMarketTick] = new DispatcherDictionary(OrderExtention.PreMarketTickDispatchers);
                 _dispatcherMap[ApiGuids.SubscribeL2Tick] = new DispatcherDictionary(L2TickExtention.GetDispatchers());
                 _dispatcherMap[ApiGuids.SubscribeL2Order] = new DispatcherDictionary(L2OrderExtention.GetDispatchers());
                 _dispatcherMap[ApiGuids.SubscribeL2OrderTick] = new DispatcherDictionary(L2OrderTickExtention.GetDispatchers());
                 _dispatcherMap[ApiGuids.SubscribeL2BuyWithdraw] = new DispatcherDictionary(L2BuyWithdrawExtention.GetDispatchers());
                 _dispatcherMap[ApiGuids.SubscribeL2SellWithdraw] = new DispatcherDictionary(L2SellWithdrawExtention.GetDispatchers());
-                _dispatcherMap[ApiGuids.SubscribeL2BidAsk500Rank] = new DispatcherDictionary(L2BidAsk500RankExtention.BidAsk500RankDispatchers());
-                _dispatcherMap[ApiGuids.SubscribeIntradayTrend] = new DispatcherDictionary(TrendExtention.SubscribeIntradayTrendDispatcher());
-                _dispatcherMap[ApiGuids.SubscribePostMarketTrend] = new DispatcherDictionary(TrendExtention.PostMarketTrendSubscribeDispatcher);
-                _dispatcherMap[ApiGuids.SubscribePreMarketTrend] = new DispatcherDictionary(TrendExtention.PreMarketTrendSubscribeDispatcher);
-                _dispatcherMap[ApiGuids.SubscribeStockWatch] = new DispatcherDictionary(StockWatchExtention.StockWatchSubscribeDispatcher());
-                _dispatcherMap[ApiGuids.SubscribeIntradayCandle] = new DispatcherDictionary(CandleExtention.SubscribeDispatchers());
+                _dispatcherMap[ApiGuids.SubscribeL2BidAsk500Rank] = new DispatcherDictionary(L2BidAsk500RankExtention.BidAsk500RankDispatchers);
+                _dispatcherMap[ApiGuids.SubscribeIntradayTrend] = new DispatcherDictionary(TrendExtention.GetIntradayTrendSubscribeDispatchers());
+                _dispatcherMap[ApiGuids.SubscribePostMarketTrend] = new DispatcherDictionary(TrendExtention._postMarketTrendV4);
+                _dispatcherMap[ApiGuids.SubscribePreMarketTrend] = new DispatcherDictionary(TrendExtention._preMarketTrendV4Subscribe);
+                _dispatcherMap[ApiGuids.SubscribeStockWatch] = new DispatcherDictionary(StockWatchExtention.StockWatchSubscribeDispatchers);
+                _dispatcherMap[ApiGuids.SubscribeIntradayCandle] = new DispatcherDictionary(CandleExtention.SubscribeDispatchers);
                 _dispatcherMap[ApiGuids.SubscribeOptionBlock] = new DispatcherDictionary(OptionBlockExtention.OptionBlockDispatcher());
-                _dispatcherMap[ApiGuids.OrdersLevel] = new DispatcherDictionary(OrdersLevelExtensions.GetDispatchers());
+                _dispatcherMap[ApiGuids.OrdersLevel] = new DispatcherDictionary(OrdersLevelExtensions.GetDispatchers);
                 #endregion
             }
             catch (Exception ex)

@@ -16,11 +16,11 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Candle
         /// <summary>
         /// Models sent as requests; starts empty, so callers can add without a null check.
         /// </summary>
-        public IList<ICandleQuoteParameters> RequstModels { get; set; } = new List<ICandleQuoteParameters>();
+        public IList<ICandleMarketSubscribeModel> RequstModels { get; set; } = new List<ICandleMarketSubscribeModel>();
 
         /// <summary>
         /// Models left unrequested, kept for other handling; also starts empty.
         /// </summary>
-        public IList<ICandleQuoteParameters> UnRequstModels { get; set; } = new List<ICandleQuoteParameters>();
+        public IList<ICandleMarketSubscribeModel> UnRequstModels { get; set; } = new List<ICandleMarketSubscribeModel>();
     }
 }

@@ -38,9 +38,9 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Helper
         {
             SubscribeDataBaseDic scribeDataDic;
             var rs = response as DataResponseSlot;
-            // A slot response reuses and fills its own ParseData dictionary; any other response
-            // starts a fresh one.
-            scribeDataDic = rs != null ? rs.ParseData : new SubscribeDataBaseDic();
+            // A slot response reuses and fills its own parsed-data cache (SubscribeCache); any
+            // other response starts a fresh one.
+            scribeDataDic = rs != null ? rs.SubscribeCache : new SubscribeDataBaseDic();
 
             foreach (var item in source)
             {

@@ -117,7 +117,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Helper
                             Core.TradeClass tTradeClass = Core.TradeClassHelper.GetTradeClassFromKey(tradeClass);
                             DataPool
                                 .GetDataPool(tTradeClass)
-                                .MergeDataTable(securityObj, marketData);
+                                .MergeDataTable(securityObj, marketData, false);
 
                         }
                     }

@@ -122,7 +122,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Realtime
 
         public string Name { get; set; } = DistractorDefine.MarketV4;
 
-        public IMarketRealtimeParser ParserOperation { get; set; } = new RealtimeV4ParserOperation();
+        public IMarketRealtimeParser ParserOperation { get; set; } = new Dto.Realtime.Intraday.RealtimeV4ParserOperation();
 
         public Guid OwenerUId { get; set; } = ApiUidDefine.IntradayRealtime;
     }
@@ -190,7 +190,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Realtime
 
         public string Name { get; set; } = DistractorDefine.MarketExt;
 
-        public IMarketRealtimeParser ParserOperation { get; set; } = new RealtimeV4ParserOperation();
+        public IMarketRealtimeParser ParserOperation { get; set; } = new Dto.Realtime.Intraday.RealtimeV4ParserOperation();
 
         /// <summary>
         /// Has the same owner id as the plain intraday handler, so both serve the same realtime API

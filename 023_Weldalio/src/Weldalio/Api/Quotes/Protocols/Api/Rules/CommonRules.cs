@@ -3,6 +3,7 @@ using Weldalio.Api.Quotes.Protocols.Api.Realtime;
 using Weldalio.Api.Quotes.Protocols.DataModel;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Base;
 using Weldalio.Core.Protocols.Model;

@@ -100,12 +100,12 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Rules
 
             if(model is ISecuritiesHolder securityHolder)
             {
-                securityHolder.Securities = Securities;
+                securityHolder.Securities = Securities.ToList();
             }
 
             if (model is IFieldsHolder fieldsHolder)
             {
-                fieldsHolder.Fields = fields;
+                fieldsHolder.Fields = fields.ToList();
 
                 // Asking for ask_price_1 turns NeedOrderBook on; this only ever sets it to true
                 // and never clears a value set elsewhere.
@@ -139,7 +139,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Rules
 
                 // The pool is merged before calculated fields are added, so the pool never
                 // receives them.
-                impl.MergeDataTable(item.Key, item.Value as Dictionary<Field, object>);
+                impl.MergeDataTable(item.Key, item.Value, false);
 
                 //添加数据函数计算投资（如果需要的话） eg: Gia,Gic,gvalue等等
                 foreach (var field in (data.RequestModel as IFieldsHolder).Fields)
@@ -157,7 +157,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Rules
 
             // The reply data is merged last, so it includes both the full_code rewrite and the
             // calculated fields.
-            data.Merge(dicGmsData);
+            data.Merge(dicGmsData.ToDictionary(kv => kv.Key, kv => (IDictionary<Field, object>)kv.Value.ToDictionary(f => (Field)f.Key, f => f.Value)));
         }
         /// <summary>
         /// 在修改订阅时，与服务器端已有订阅比较，向服务器发送新增及取消的订阅。

@@ -13,7 +13,7 @@ namespace Weldalio.Api.Quotes.Protocols.DataModel.PersonalMessage
     /// A personal-message subscription target that the subscribe layer keys and dispatches by
     /// ObjKey.
     /// </summary>
-    public class PersonalStockMessage : ISecuritiesHolder, ISubscribeV4
+    public class PersonalStockMessage : ISecuritiesHolder, ISerializer, ISubscribeV4
     {
         /// <summary>
         /// Server tag starts from the string table and can be replaced through ServerTag.

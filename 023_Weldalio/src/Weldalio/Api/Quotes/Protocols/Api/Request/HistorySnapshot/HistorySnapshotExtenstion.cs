@@ -151,7 +151,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.HistorySnapshot
 
             // On an invocation failure the business response is marked InvokedException and no
             // data is parsed.
-            if (telsatixResponse.InvokeCode != ResultInvokeCode.Successful)
+            if (telsatixResponse.InvokeCode != ResultCode.OK)
             {
                 response.ErrorCode = BussinessResponseCode.InvokedException;
                 return null;

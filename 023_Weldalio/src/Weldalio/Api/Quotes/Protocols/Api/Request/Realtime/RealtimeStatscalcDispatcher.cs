@@ -25,6 +25,13 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Realtime
         public IRealtimeParser ParserOperation => _operation;
 
         /// <summary>
+        /// Reads the V3 statistics replies into the realtime reply.
+        /// </summary>
+        private readonly IRealtimeParser _operation = new Hq.RealtimeStatsCalcOperation();
+
+        private static readonly List<QuoteField> SurportedFields;
+
+        /// <summary>
         /// Runs once per process. GetRequestFields checks every requested field against this list,
         /// so a field must be listed here before it can be queried.
         /// </summary>

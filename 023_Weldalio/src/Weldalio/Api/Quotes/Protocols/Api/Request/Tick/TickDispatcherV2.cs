@@ -25,6 +25,11 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Tick
         public Weldalio.Core.Interfaces.Parser.ITickParser ParserOperation { get; set; } = new TickV2Parser();
 
         /// <summary>
+        /// The session whose ticks are requested; its close ends a request without an end time.
+        /// </summary>
+        public TradeClass TradeClass { get; set; } = TradeClass.Intraday;
+
+        /// <summary>
         /// Resolved from the service container on every access, not cached.
         /// </summary>
         ITradeTimeProvider _tradeTimeProvider => DataCenterService.Current.Resolve<ITradeTimeProvider>();

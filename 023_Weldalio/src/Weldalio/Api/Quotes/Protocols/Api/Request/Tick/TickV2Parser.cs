@@ -7,6 +7,7 @@ using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Parser;
 using Weldalio.Core.Interfaces.Response;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Api.Quotes.Protocols.Api.Request.Tick
 {
@@ -28,7 +29,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Tick
                 // from a good reply; otherwise the null or bad security is kept.
                 if (Security.IsNullOrBad(actualSecurity))
                 {
-                    if (!innerRsp.IsBad && extraDic.TryGetValue(DataModel.Business.QuoteFields.full_code, out var value))
+                    if (!innerRsp.IsBad && extraDic.TryGetValue(QuoteFields.full_code, out var value))
                     {
                         actualSecurity = new Security((string)value.value);
                     }
@@ -40,17 +41,17 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Tick
                 data = CreateReplyData(actualSecurity, tickItems.Count);
                 foreach (var item in tickItems)
                 {
-                    var newItem = item.ToDictionary(p => (QuoteField)p.Key, p => p.Value);
+                    var newItem = item.ToDictionary(p => (QuoteField)p.Key, p => p.Value.value);
                     //解析时间
-                    var time = GarvitiaMinuteTime.TryToUnixTimeStampInt64(newItem[DataModel.Business.QuoteFields.date_time].ValueAsInt32());
-                    newItem[DataModel.Business.QuoteFields.date_time] = time.ToDateTime();
+                    var time = GarvitiaMinuteTime.GarvitiaToUnixTimestamp(newItem[QuoteFields.date_time].ValueAsInt32());
+                    newItem[QuoteFields.date_time] = WeldalioHelper.UnixTimeStampToDateTime(time);
 
                     data.Data.Add(newItem);
                 }
 
                 // Records which security the rows belong to, even when that is the fallback from
                 // full_code.
-                data.DataEx[DataModel.Business.QuoteFields.full_code] = actualSecurity;
+                data.DataEx[QuoteFields.full_code] = actualSecurity;
             }
         }
     }

@@ -27,6 +27,15 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Trend
         public Weldalio.Core.Interfaces.Parser.ICallAuctionParser ParserOperation { get; set; } = new Weldalio.Api.Quotes.Protocols.Dto.Trend.CallAuctionOperation();
 
         /// <summary>
+        /// The auction periods of the request (the values App.Parsing.CallAuctionDispatcher, the
+        /// other copy of this request, sends in the same branches): the closing auction, the opening
+        /// auction of Hong Kong or history requests, and the opening auction otherwise.
+        /// </summary>
+        private const int periodClosingBidding = 0x1d00;
+        private const int periodPreBidHKorHistory = 0x1800;
+        private const int periodPreBidding = 0x1c08;
+
+        /// <summary>
         /// Builds one response message per parameter set, and only the first security of each set
         /// is requested.
         /// </summary>
@@ -128,7 +137,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Trend
                                 id_kv, market_kv, code_kv, start_kv, end_kv ,period_kv, fields_kv
                     });
             }
-            var response = await dataCenter.RequestDataV2Async(RequestStr);
+            var response = await dataCenter.RequestDataV2Async(RequestStr, DataCenterExtension.AddRequestLog(RequestStr, string.Empty, null));
             return response;
 
         }

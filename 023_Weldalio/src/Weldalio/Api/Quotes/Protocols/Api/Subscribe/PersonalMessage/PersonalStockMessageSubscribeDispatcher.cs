@@ -185,7 +185,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.PersonalMessage
         public bool IsFilter(ISubscribe subscribe, DataPushKey key)
         {
 
-            var weldalioKeyParts = key.SubShareKey[0].Split(':', StringSplitOptions.None);
+            var weldalioKeyParts = key.SubShareKey[0].Split(new[] { ':' }, StringSplitOptions.None);
             if (weldalioKeyParts.Length < 2)
             {
                 Logger.Info("please contact the developer!check the protocol", true);

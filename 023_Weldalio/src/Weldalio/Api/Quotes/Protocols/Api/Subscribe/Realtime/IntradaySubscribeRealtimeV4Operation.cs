@@ -5,6 +5,7 @@ using Weldalio.Api.Quotes.Protocols.DataModel.Realtime.Intraday;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Api.Quotes.Protocols.Dto;
 using Weldalio.Core;
+using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Slot;
 using Weldalio.Core.Protocols.Slot.GMS;
@@ -43,7 +44,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
         /// Fills only computed fields that are absent. Values already in the data, whether pushed
         /// or computed earlier, are never overwritten.
         /// </summary>
-        private void CalcData(Security security, Dictionary<Field, object> securityData, List<QuoteField> fields)
+        private void CalcData(Security security, IDictionary<QuoteField, object> securityData, List<QuoteField> fields)
         {
             //计算部分
             foreach (var field in fields)
@@ -154,7 +155,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
                                 // go into the returned dictionary only.
                                 var secutityData = rowData.ParseSubscribeSanpshotData();
                                 //是订阅的快照功能.订阅的快照中并不使用CodeHolder
-                                DataPool.GetDataPool(dataClass).MergeDataTable(security, secutityData, false);
+                                DataPool.GetDataPool(TradeClassHelper.GetTradeClassFromKey(tradeClass)).MergeDataTable(security, secutityData, false);
                                 //计算部分
                                 if (pushJob.Subscription.Subscribe is IFieldsHolder fieldHolder && fieldHolder.Fields != null)
                                 {

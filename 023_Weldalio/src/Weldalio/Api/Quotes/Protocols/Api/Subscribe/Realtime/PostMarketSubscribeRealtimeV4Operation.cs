@@ -41,7 +41,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
         /// Fills only calculated fields the push did not already carry, so server values always win
         /// over locally computed ones.
         /// </summary>
-        private void CalcData(Security security, System.Collections.Generic.Dictionary<Field, object> securityData, List<QuoteField> fields)
+        private void CalcData(Security security, IDictionary<QuoteField, object> securityData, List<QuoteField> fields)
         {
             foreach (var f in fields)
                 if (!securityData.ContainsKey(f) && CalculatorCenter.IsCalclatorId(f))
@@ -125,7 +125,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
                             var securityData = dataItem.ParseSubscribeSanpshotData();
                             // The snapshot is merged into the shared pool before calculating, so
                             // calculators reading the pool see this push's values.
-                            DataPool.GetDataPool(dataClass).MergeDataTable(security, securityData, false);
+                            DataPool.GetDataPool(TradeClassHelper.GetTradeClassFromKey(tradeClass)).MergeDataTable(security, securityData, false);
                             if (pushJob.Subscription.Subscribe is IFieldsHolder fieldsHolder && fieldsHolder.Fields != null)
                             {
                                 CalcData(security, securityData, fieldsHolder.Fields.ToList());

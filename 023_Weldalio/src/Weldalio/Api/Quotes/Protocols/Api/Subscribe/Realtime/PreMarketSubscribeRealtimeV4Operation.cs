@@ -32,7 +32,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
         /// Server values always win; only fields missing from the push that have a calculator are
         /// filled in.
         /// </summary>
-        private void CalcData(Security security, System.Collections.Generic.Dictionary<Field, object> securityData, List<QuoteField> fields)
+        private void CalcData(Security security, IDictionary<QuoteField, object> securityData, List<QuoteField> fields)
         {
             foreach (var f in fields)
                 if (!securityData.ContainsKey(f) && CalculatorCenter.IsCalclatorId(f))
@@ -115,7 +115,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
                             var securityData = dataItem.ParseSubscribeSanpshotData();
                             // Merging comes before calculation so calculators reading the pool use
                             // this push's data.
-                            DataPool.GetDataPool(dataClass).MergeDataTable(security, securityData, false);
+                            DataPool.GetDataPool(TradeClassHelper.GetTradeClassFromKey(tradeClass)).MergeDataTable(security, securityData, false);
                             if (pushJob.Subscription.Subscribe is IFieldsHolder fieldsHolder && fieldsHolder.Fields != null)
                             {
                                 CalcData(security, securityData, fieldsHolder.Fields.ToList());

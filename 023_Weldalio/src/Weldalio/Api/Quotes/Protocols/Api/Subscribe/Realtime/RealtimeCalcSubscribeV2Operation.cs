@@ -166,7 +166,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
         if (!mergedFields.Any<QuoteField>())
           return (IRealtimeReplyData) null;
       }
-      return await DataCenter.Current.RequestRealtimeDataAsync(ParamFactory.Realtime.Create(mergedCodes, mergedFields));
+      return await DataCenter.Current.GetGroupedRealtimeAsync(ParamFactory.Realtime.Create(mergedCodes, mergedFields));
     }
 
     private async Task<IDictionary<Security, IDictionary<QuoteField, object>>> RequestRealtimeDataAsync(
@@ -182,7 +182,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
       // Returns null instead of making an empty request when every field is a DataApiField.
       if (!quoteFields.Any<QuoteField>())
         return (IDictionary<Security, IDictionary<QuoteField, object>>) null;
-      IRealtimeReplyData replyData = await DataCenter.Current.RequestRealtimeDataAsync(ParamFactory.Realtime.Create(securities, (IReadOnlyCollection<QuoteField>) quoteFields));
+      IRealtimeReplyData replyData = await DataCenter.Current.GetGroupedRealtimeAsync(ParamFactory.Realtime.Create(securities, (IReadOnlyCollection<QuoteField>) quoteFields));
       return replyData != null && replyData.Data != null && replyData.Data.Count > 0 ? replyData.Data : (IDictionary<Security, IDictionary<QuoteField, object>>) null;
     }
 
@@ -222,7 +222,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
         {
           // Codes are expected as "a:b" and split into the two Security parts. Codes that do not
           // split into exactly two parts are skipped.
-          string[] strArray = responseSpecificMataData.Code.Split(":");
+          string[] strArray = responseSpecificMataData.Code.Split(':');
           if (strArray.Length == 2)
           {
             Security key = new Security(strArray[0], strArray[1]);

@@ -71,7 +71,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Realtime
           }));
           // The request is the full cross product. For example, {A}x{f1} plus {B}x{f2} fetches A
           // and B with both f1 and f2.
-          IRealtimeReplyData result = await DataCenter.Current.RequestRealtimeDataAsync(ParamFactory.Realtime.Create((IReadOnlyCollection<Core.Security>) securities, (IReadOnlyCollection<QuoteField>) fields));
+          IRealtimeReplyData result = await DataCenter.Current.GetGroupedRealtimeAsync(ParamFactory.Realtime.Create((IReadOnlyCollection<Core.Security>) securities, (IReadOnlyCollection<QuoteField>) fields));
           if (result != null && result.Data != null && result.Data.Count > 0)
           {
             RealtimeSubscribeData realtimeSubscribeData = new RealtimeSubscribeData();

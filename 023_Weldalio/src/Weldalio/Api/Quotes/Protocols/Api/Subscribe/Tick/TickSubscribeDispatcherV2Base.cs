@@ -84,13 +84,13 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Tick
 
             foreach (var item in items)
             {
-                var map = item.ToDictionary(p => (QuoteField)p.Key, p => p.Value);
+                var map = item.ToDictionary(p => (QuoteField)p.Key, p => p.Value.value);
                 //很重要
                 if (map.TryGetValue(QuoteFields.date_time, out var dateTOffsetObj))
                 {
                     // date_time arrives as an Int32 minute-time value. It is turned into Unix
                     // seconds, then replaced with the DateTime of that UTC offset.
-                    var timeStamp = GarvitiaMinuteTime.TryToUnixTimeStampInt64(dateTOffsetObj.ValueAsInt32());
+                    var timeStamp = GarvitiaMinuteTime.GarvitiaToUnixTimestamp(dateTOffsetObj.ValueAsInt32());
                     map[QuoteFields.date_time] = DateTimeOffset.FromUnixTimeSeconds(timeStamp).DateTime;
                 }
 

@@ -2,6 +2,7 @@ using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.DataModel.Subscribe;
 using Weldalio.Api.Quotes.Protocols.Factory;
 using Weldalio.Core;
+using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Protocols;
 using Weldalio.Serialization;
@@ -96,7 +97,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
                 // The time range runs from offset 1 up to the latest point.
                 IBaseTimeRange timeRange = ParamFactory.Builders.CreateTimeRange().FromOffSet(1).ToLatest().Build();
 
-                var result = await DataAccessor.RequestPostMarketTrendDataAsync(ParamFactory.Trend.Create(security, fields, timeRange));
+                var result = await DataCenterService.Current.DataAccessor.RequestPostMarketTrendDataAsync(ParamFactory.Trend.Create(security, fields, timeRange));
                 // Empty or missing results raise no event, so subscribers keep their previous
                 // data.
                 if (result != null && result.Data != null && result.Data.Count > 0)

@@ -94,13 +94,13 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Subscribe.Trend
             var itemsData = new QuoteSecuritySubscribeData(sequence.Count); // 预先指定容量；
             foreach (var seed in sequence)
             {
-                var seedNew = seed.ToDictionary(p => (QuoteField)p.Key, p => p.Value);
+                var seedNew = seed.ToDictionary(p => (QuoteField)p.Key, p => p.Value.value);
 
                 // date_time arrives as an integer minute stamp and is replaced with a DateTime via
                 // Unix seconds. Rows without it keep their fields unchanged.
                 if (seedNew.TryGetValue(QuoteFields.date_time, out object dateTimeValue)) // 优化点1：【采用yyyyMMddHHmm->PosixTime】
                 {
-                    var time = GarvitiaMinuteTime.TryToUnixTimeStampInt64(dateTimeValue.ValueAsInt32());
+                    var time = GarvitiaMinuteTime.GarvitiaToUnixTimestamp(dateTimeValue.ValueAsInt32());
                     seedNew[QuoteFields.date_time] = System.DateTimeOffset.FromUnixTimeSeconds(time).DateTime;
                 }
 

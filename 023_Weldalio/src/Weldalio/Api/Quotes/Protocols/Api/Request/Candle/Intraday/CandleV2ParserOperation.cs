@@ -34,9 +34,9 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Candle.Intraday
 
                     foreach (var pair in aimData)
                     {
-                        var dicObject = pair.ToDictionary(kv => kv.Key as QuoteField, kv => kv.Value);
+                        var dicObject = pair.ToDictionary(kv => kv.Key as QuoteField, kv => kv.Value.value);
 
-                        var date_time = ParseToDateTime(parameters, dicObject);
+                        var date_time = App.Parsing.CandleParserV2.ParseTime(parameters, dicObject);
                         data.Data.Add(dicObject);
                         data.TimeToDictionary[date_time] = dicObject;
                     }
@@ -59,11 +59,11 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Candle.Intraday
         /// <param name="parameters"></param>
         /// <param name="data"></param>
         /// <param name="parsedData"></param>
-        private static void AppendData(ICandleQuoteParameters parameters, ICandleReplyData data, List<Dictionary<Field, object>> parsedData)
+        private static void AppendData(ICandleQuoteParameters parameters, ICandleReplyData data, List<Dictionary<Field, FieldValue>> parsedData)
         {
             foreach (var dictionary in parsedData)
             {
-                var dateTime = ParseToDateTime(parameters, dictionary);
+                var dateTime = App.Parsing.CandleParserV2.ParseTime(parameters, dictionary.ToDictionary(kv => (QuoteField)kv.Key, kv => kv.Value.value));
                 // 覆盖数据
                 if (data.TimeToDictionary.TryGetValue(dateTime, out var overWriteDicQuote))
                 {
@@ -73,7 +73,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Candle.Intraday
 
                         if (aimKey.Equals(QuoteFields.date_time)) continue;
 
-                        overWriteDicQuote[aimKey] = kv.Value;
+                        overWriteDicQuote[aimKey] = kv.Value.value;
                     }
                 }
             }

@@ -90,7 +90,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Candle.Intraday
                 else if (period.IsMinute)
                 {
                     var time = WeldalioHelper.UnixTimeStampToDateTime(value);
-                    return GarvitiaMinuteTime.ToGarvitiaTime(time).ToString();
+                    return GarvitiaMinuteTime.EncodeGarvitiaTime(time).ToString();
                 }
             }
             return value.ToString();

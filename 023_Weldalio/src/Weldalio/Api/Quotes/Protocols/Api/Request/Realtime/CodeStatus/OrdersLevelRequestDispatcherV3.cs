@@ -30,9 +30,9 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Realtime.CodeStatus
             var codeKeyValue = $"code={dataModelList.Security.Code}";
             var orderNumb = $"orderside={dataModelList.OrderSide}";
             var minOrdersPerLevel = "";
-            var methodKeyValue = dataModelList.OrderLevelsType == OrderLevelsType.OrderLevels ? "method=orders-by-levels" : "method=orders-by-price";
+            var methodKeyValue = dataModelList.OrderLevelsType == OrderLevelsType.OrderByLevel ? "method=orders-by-levels" : "method=orders-by-price";
             // Depth-by-levels sends orderlevels; depth-by-price sends the price instead.
-            var typeKeyValue = dataModelList.OrderLevelsType == OrderLevelsType.OrderLevels ? $"orderlevels={dataModelList.OrderLevels}" : $"price={dataModelList.price}";
+            var typeKeyValue = dataModelList.OrderLevelsType == OrderLevelsType.OrderByLevel ? $"orderlevels={dataModelList.OrderLevels}" : $"price={dataModelList.price}";
             var allOrders = dataModelList.AllOrders ? $"all_orders=1" : "";
             // When all orders are requested, no minimum-orders key is sent. Otherwise the key name
             // depends on the method: min_orders_per_level for levels, min_orders for price.
@@ -41,7 +41,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Realtime.CodeStatus
                 minOrdersPerLevel = "";
             }
             else
-                minOrdersPerLevel = dataModelList.OrderLevelsType == OrderLevelsType.OrderLevels ? $"min_orders_per_level={dataModelList.MinOrdersPerLevel}" : $"min_orders={dataModelList.MinOrdersPerLevel}";
+                minOrdersPerLevel = dataModelList.OrderLevelsType == OrderLevelsType.OrderByLevel ? $"min_orders_per_level={dataModelList.MinOrdersPerLevel}" : $"min_orders={dataModelList.MinOrdersPerLevel}";
             var rettype = "rettype=json";
             var rettime = "rettime=1";
             var version = "version=2";
@@ -50,7 +50,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Realtime.CodeStatus
             var requestStr = JoinKeyValuesV3(methodKeyValue, marketKeyValue, codeKeyValue, orderNumb, typeKeyValue
                 , allOrders
                 , rettype, rettime, version, allOrders, minOrdersPerLevel);
-            responses.Add(await (dataCenter as DataCenter).RequestDataV3Async(requestStr));
+            responses.Add(await (dataCenter as DataCenter).RequestDataV3Async(requestStr, DataCenterExtension.AddRequestLog(requestStr, string.Empty, null)));
             result.Add(message);
             message.AddResponses(responses);
             return result;

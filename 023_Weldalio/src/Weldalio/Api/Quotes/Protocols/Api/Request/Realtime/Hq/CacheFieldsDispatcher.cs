@@ -27,6 +27,14 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Realtime.Hq
         public string Name { get; set; } = Weldalio.Api.Quotes.Protocols.Api.Define.DispatcherDefine.CacheFields;
 
         public IRealtimeParser ParserOperation => _operation;
+
+        /// <summary>
+        /// Merges the cached values and hands any other reply to the V2 realtime parser.
+        /// </summary>
+        private readonly IRealtimeParser _operation = new CacheParserOperation();
+
+        private static readonly List<QuoteField> SupportedFields;
+
         public async Task<IList<IResponseMessage>> GetDataAsync(IDataCenter dataCenter,
             IList<IRealtimeQuoteParameters> dataModelList)
         {

@@ -29,7 +29,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Realtime.Hq
                 {
                     // A row code must split into exactly two parts, used as the two Security
                     // constructor arguments; rows in any other shape are dropped.
-                    var codes = rowData.Code.Split(StringTable.Text44(), StringSplitOptions.None);
+                    var codes = rowData.Code.Split(new[] { StringTable.Text44() }, StringSplitOptions.None);
                     if (codes.Length == 2)
                     {
                         var security = new Security(codes[0], codes[1]);
@@ -65,7 +65,7 @@ namespace App.Parsing
         /// Any response that is not a RealtimeQuoteResponse is passed on to the next parser in the
         /// chain.
         /// </summary>
-        private IRealtimeParser _nextParser = new CodeStatus.RealtimeV2Parser();
+        private IRealtimeParser _nextParser = new Weldalio.Api.Quotes.Protocols.Dto.Realtime.Intraday.RealtimeV2ParserOperation();
         public void Parse(IResponse response, IRealtimeReplyData result)
         {
             if (response is RealtimeQuoteResponse rsp)

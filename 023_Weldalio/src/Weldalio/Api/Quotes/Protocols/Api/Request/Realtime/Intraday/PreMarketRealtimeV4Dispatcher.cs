@@ -2,6 +2,7 @@ using Weldalio.Api.Quotes.DataModel.Protocols.V4.Realtime;
 using Weldalio.Api.Quotes.Protocols.Api.Helper;
 using Weldalio.Api.Quotes.Protocols.Common;
 using Weldalio.Core;
+using Weldalio.Core.Interfaces;
 using Weldalio.Core.Interfaces.DataCenter;
 using Weldalio.Core.Interfaces.Dispatcher;
 using Weldalio.Core.Interfaces.Dto;

@@ -65,7 +65,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Realtime.Sort
                 {
                     // Codes are expected as "market:code"; anything else, including extra colons,
                     // drops the row.
-                    var securitys = responsedata.Code.Split(":");
+                    var securitys = responsedata.Code.Split(':');
                     if (securitys.Length != 2)
                         continue;
 

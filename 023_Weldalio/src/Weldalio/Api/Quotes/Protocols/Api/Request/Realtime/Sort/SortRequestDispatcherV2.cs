@@ -145,7 +145,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Realtime.Sort
                 requestStr = DataCenterExtension.JoinKeyValuesV2(new string[] { id_kv, blockid_kv, reqflag_kv, sortbegin_kv, sortcount_kv, sortid_kv, sortorder_kv, exclude_option_kv, exclude_codes_kv, exclude_block_ids_kv });
             }
             
-            return await data_center.RequestDataV2Async(requestStr);
+            return await data_center.RequestDataV2Async(requestStr, DataCenterExtension.AddRequestLog(requestStr, string.Empty, null));
         }
 
         #endregion

@@ -45,7 +45,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Trend.PostMarket
             // The key order matches the pre-market request: id, market, code, date, datatype.
             var request_string = DataCenterExtension.JoinKeyValuesV2(id_kv, market_kv, code_kv, date_kv, datatype_kv);
 
-            HqStatisticTraceInfo traceInfo = DataCenterExtension.AddRequestLog(request_string);
+            HqStatisticTraceInfo traceInfo = DataCenterExtension.AddRequestLog(request_string, string.Empty, null);
 
             var response = await data_center.RequestDataV2Async(request_string, traceInfo);
             return response;

@@ -48,7 +48,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request.Trend.PreMarket
             var request_string = Weldalio.Core.DataCenterExtension.JoinKeyValuesV2(id_kv, market_kv, code_kv, date_kv, datatype_kv);
 
             // The trace info is created before sending and passed along with the request.
-            HqStatisticTraceInfo traceInfo = Weldalio.Core.DataCenterExtension.AddRequestLog(request_string);
+            HqStatisticTraceInfo traceInfo = Weldalio.Core.DataCenterExtension.AddRequestLog(request_string, string.Empty, null);
 
             var response = await data_center.RequestDataV2Async(request_string, traceInfo);
             return response;
