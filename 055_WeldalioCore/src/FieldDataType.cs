@@ -16,5 +16,7 @@ namespace Weldalio.Core
     UnsignedFixedPoint2,
     /// <summary>A time value (the sort reply's time columns; the next free number).</summary>
     DateTime = 9,
+    /// <summary>The name the sort replies give floating-point values.</summary>
+    Double = Floating,
   }
 }

@@ -16,6 +16,10 @@ namespace Weldalio.Core.Protocols.Model
         Slot,
         V4,
         Common,
+        /// <summary>The personal stock-message subscription sent on a slot session (a trace label).</summary>
+        Personalmessage,
+        /// <summary>The V4 quote subscription sent on a slot session (a trace label).</summary>
+        SubscribeWeldalioQuoteV1,
         /// <summary>A slot request whose session keeps its own protocol (no file gives its number: a free one).</summary>
         Default = 8,
     }

@@ -13,6 +13,12 @@ namespace Weldalio.Core.Interfaces.DataAccess.Business
         Unknow = 5,
         /// <summary>The name 023's call-auction parser gives ResponseSourceFormatError (its other version's name).</summary>
         FormatError = ResponseSourceFormatError,
+        /// <summary>The request's arguments were refused before it was sent (next free numbers after the reply parsers' 6-10).</summary>
+        InvalidArgument = 11,
+        /// <summary>The server answered with nothing.</summary>
+        EmptyServerResponse = 12,
+        /// <summary>The call threw while it was invoked.</summary>
+        InvokedException = 13,
         /// <summary>The names other callers give the same codes: success, time-out, failure.</summary>
         OK = Success,
         Ok = Success,
@@ -31,6 +37,7 @@ namespace Weldalio.Core.Interfaces.DataAccess.Business
         DATAEXCEPTION = 8,
         OTHER = 9,
         Errors = 10,
+        UnknowError = Unknow,
     }
 
     /// <summary>
