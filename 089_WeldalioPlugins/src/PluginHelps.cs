@@ -389,7 +389,7 @@ namespace Weldalio.Plugins
                 var transform = Application.Current.MainWindow.PointToScreen(new Point(0, 0));
                 // PointToScreen returns physical pixels. Dividing by dpi_scale converts to the
                 // device-independent units used by ActualWidth and ActualHeight.
-                var dpi_scale = Sdk.Misc.OS.dpi_scale;
+                var dpi_scale = Util.OS.dpi_scale;
                 //这里需要注意dpi变换
                 var position = new Point(transform.X / dpi_scale, transform.Y / dpi_scale);
                 layoutContent.FloatingLeft = position.X + Application.Current.MainWindow.ActualWidth / 2 - pluginDirectorCommon.DefaultSize.Width / 2;

@@ -113,6 +113,7 @@ namespace Weldalio.Sdk
         TrendPalyback,
         NewHistoryTrend,
         MyLanguageIndex,
+        TrendColor,
     }
 
     public enum ChartPostions

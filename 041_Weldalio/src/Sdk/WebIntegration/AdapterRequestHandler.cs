@@ -14,6 +14,7 @@ using CefSharp;
 using CefSharp.DevTools;
 using CefSharp.DevTools.Page;
 using CefSharp.Handler;
+using IRequest = CefSharp.IRequest;
 
 namespace Weldalio.Sdk.WebIntegration
 {

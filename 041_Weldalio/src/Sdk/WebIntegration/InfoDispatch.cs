@@ -27,7 +27,7 @@ namespace Weldalio.Sdk.WebIntegration
             // receiving side can tell the two cases apart.
             var bi = m_CefWinformBrowser.WebBrowserStatus.HasFlag(WebBrowserStatus.NewInfoDialog) ? 1 : 0;
 
-            CallSuccess(typeof(cefWebCenter), dic, bi);
+            cefWebCenter.CallSuccess(dic, bi);
         }
     }
 }

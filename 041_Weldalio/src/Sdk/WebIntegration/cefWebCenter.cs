@@ -9,6 +9,7 @@ using CefSharp.WinForms;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
+using SessionContent = Weldalio.CompositeControl.WebIntegration.SessionContent;
 
 namespace Weldalio.Sdk.WebIntegration
 {
@@ -27,6 +28,8 @@ namespace Weldalio.Sdk.WebIntegration
                 _cefWebCenter = new cefWebCenter();
             return _cefWebCenter;
         }
+
+        public static readonly cefWebCenter instance = get_instance();
 
 
         /// <summary>

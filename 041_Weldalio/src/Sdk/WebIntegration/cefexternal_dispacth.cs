@@ -38,6 +38,7 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Windows;
 using System.Windows.Interop;
+using SessionContent = Weldalio.CompositeControl.WebIntegration.SessionContent;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
