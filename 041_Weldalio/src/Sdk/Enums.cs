@@ -130,6 +130,7 @@ namespace Weldalio.Sdk
     {
         Small,
         Big,
+        Large = Big,
     }
 
     internal enum ClounState

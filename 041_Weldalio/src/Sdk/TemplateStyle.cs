@@ -8,5 +8,7 @@ namespace Weldalio.Sdk
         Default = 0,
         NoneTitle = 1,
         EnalbeBlurry = 2,
+        NoTitle = NoneTitle,
+        Blurry = EnalbeBlurry,
     }
 }

@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Weldalio.DataVisualization.Interface;
+using AxisPosition = GalvoLin.Abstractions.AxisPosition;
 
 namespace GalvoLin
 {
@@ -39,7 +40,7 @@ namespace GalvoLin
 
 			if (rightVisualData.Data == null || rightVisualData.Data.Count == 0)
 				return;
-			else if (!CalculateDrawingParams(End - Start, Start, ratios, ref isInterregional, ref splitValues, out List<double> sortedSplitRatios, out var valueRatios, out var valueRatioCoordinates, out var sortedSplitPoints))
+			if (!CalculateDrawingParams(End - Start, Start, ratios, ref isInterregional, ref splitValues, out List<double> sortedSplitRatios, out var valueRatios, out var valueRatioCoordinates, out var sortedSplitPoints))
 				return;
 
 			ValueRatioCoordinates = valueRatioCoordinates;

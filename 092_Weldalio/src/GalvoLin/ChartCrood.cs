@@ -5,7 +5,7 @@ namespace GalvoLin
 	public struct ChartCrood
 	{
 		public IVariable X { get; set; }
-		public Weldalio.Sdk.Value<double> Y { get; set; }
+		public Value<double> Y { get; set; }
 		public Point Point { get; set; }
 
 		/// <summary>
@@ -13,13 +13,13 @@ namespace GalvoLin
 		/// </summary>
 		public bool IsBad => X == null || Y.IsBad;
 
-		public ChartCrood(IVariable x, Weldalio.Sdk.Value<double> y)
+		public ChartCrood(IVariable x, Value<double> y)
 		{
 			this.X = x;
 			this.Y = y;
 			this.Point = new Point();
 		}
-		public ChartCrood(IVariable x, Weldalio.Sdk.Value<double> y, Point point)
+		public ChartCrood(IVariable x, Value<double> y, Point point)
 		{
 			this.X = x;
 			this.Y = y;

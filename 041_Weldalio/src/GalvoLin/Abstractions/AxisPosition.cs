@@ -9,6 +9,7 @@ namespace GalvoLin.Abstractions
     {
         Left = 1,
         Buttom = 2,
+        Bottom = Buttom,
         Right = 4,
         Top = 8
     }

@@ -7,6 +7,7 @@ namespace GalvoLin.Interactions
 	public enum ToolTipBehavior
 	{
 		LeftEliminate,
-		RightEliminate
+		RightEliminate,
+		None
 	}
 }

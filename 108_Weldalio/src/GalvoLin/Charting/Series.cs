@@ -1,5 +1,6 @@
 using Weldalio.Sdk;
 using Weldalio.Util;
+using Weldalio.Table;
 using GalvoLin.Abstractions;
 using System;
 using System.Collections.Generic;

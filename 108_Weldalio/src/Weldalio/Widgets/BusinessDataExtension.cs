@@ -13,7 +13,7 @@ namespace Weldalio.Widgets
 {
     public static class BusinessDataExtension
     {
-        public async static Task<double> RequestPreClose(Security sec)
+        public async static Task<double> RequestPreClose(this Security sec)
         {
             // Futures, spot and options use the previous settlement price; everything else uses
             // the previous close.
@@ -61,7 +61,7 @@ namespace Weldalio.Widgets
         /// Converts from the security's market time zone to local time, with no daylight saving on
         /// the local side.
         /// </summary>
-        public static ConvertTimeArg GetTimeConvertArg(Security security)
+        public static ConvertTimeArg GetTimeConvertArg(this Security security)
         {
             return new ConvertTimeArg
             {

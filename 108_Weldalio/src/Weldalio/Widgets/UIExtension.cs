@@ -27,7 +27,7 @@ namespace Weldalio.Widgets
         /// Read-only, borderless, wrapping description box; starts collapsed, so a caller must make
         /// it visible.
         /// </summary>
-        public static UIElement CreateIndexDesc(string txt)
+        public static UIElement CreateIndexDesc(this string txt)
         {
             var desc = new TextBox
             {

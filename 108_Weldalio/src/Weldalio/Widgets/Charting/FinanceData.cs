@@ -21,7 +21,7 @@ using System.Windows.Controls;
 
 namespace Weldalio.Widgets.Charting
 {
-    public class FinanceData : ChartPack, ISecuritySettable
+    public class FinanceData : ChartPack, Context.ISecuritySettable
     {
         /// <summary>
         /// Maps each statement name to the fields offered in the field drop-down. The chart's Name

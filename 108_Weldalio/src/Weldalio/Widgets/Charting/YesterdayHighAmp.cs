@@ -8,9 +8,7 @@ using Weldalio.Widgets.Analysis.Piplines;
 using Weldalio.Core;
 using GalvoLin;
 using Weldalio.UI;
-using GalvoLin.Converts;
 using Weldalio.Widgets.Analysis;
-using IntervalUnit = GalvoLin.IntervalUnit;
 
 namespace Weldalio.Widgets.Charting
 {

@@ -1,7 +1,6 @@
 using Weldalio.Sdk;
 using GalvoLin;
 using GalvoLin.Charting;
-using GalvoLin.Converts;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.UI;
@@ -10,7 +9,6 @@ using Weldalio.Widgets.SeriesPacks;
 using Weldalio.Widgets.Templates;
 using System;
 using System.Collections.Generic;
-using IntervalUnit = GalvoLin.IntervalUnit;
 
 namespace Weldalio.Widgets.Charting
 {

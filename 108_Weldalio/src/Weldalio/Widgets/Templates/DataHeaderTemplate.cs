@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text.Json.Serialization;
 using System.Windows;
 using System.Windows.Controls;
-using WeldalioPlatform;
 using System.Windows.Controls.Primitives;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.DataModel.Business;

@@ -29,6 +29,12 @@ namespace Weldalio.Widgets.Templates
         Border border;
         TextBlock output;
         
+        public DefaultChartTemplate(ChartPack chart)
+            : base(chart)
+        {
+            Chart.Components.SeriesChanged += Components_SeriesChangedHandler;
+        }
+
 		public String Description { get; set; }
         public DataHeaderTemplate HeaderTemplate { get; set; }
 

@@ -66,7 +66,7 @@ namespace Weldalio.Widgets.Analysis.Piplines
                     {
                         // dVar and dValue carry over between series; one without a formattable
                         // last value keeps the previous series' values.
-                        Tools.TryGetAxisLastFormattableValue(current, ref dVar, ref dValue);
+                        GalvoLin.Tools.TryGetAxisLastFormattableValue(current, ref dVar, ref dValue);
                         // Keyed by series name, so a later series with the same name replaces the
                         // earlier one.
                         data[series.Name] = new SeriesData

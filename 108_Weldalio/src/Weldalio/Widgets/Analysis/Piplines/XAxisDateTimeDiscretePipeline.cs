@@ -150,7 +150,7 @@ namespace Weldalio.Widgets.Analysis.Piplines
                     axis.Ratios = ratios;
                 }), axisX, axes.Select(it => it.ToFormatVisualData()).ToList(),
                 exceptTimes.Select(it => new ValueSection(it.Item1.ToFormatVisualData(), it.Item2.ToFormatVisualData())).ToList(),
-                Tools.GetAverageRatiosWithZero(axes.Count - 1));
+                GalvoLin.Tools.GetAverageRatiosWithZero(axes.Count - 1));
             }
             // Runs for every context, whether or not it is a request response.
             await next(context);

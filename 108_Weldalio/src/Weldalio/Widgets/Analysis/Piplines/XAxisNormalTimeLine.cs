@@ -80,7 +80,7 @@ namespace Weldalio.Widgets.Analysis.Piplines
                         dateTimeAxis,
                         splitTimes.Select(it=>it.ToFormatVisualData()).ToList(),
                         sections.Select(it=>new ValueSection(it[0].ToFormatVisualData(),it[1].ToFormatVisualData())).ToList(),
-                        Tools.GetAverageRatiosWithZero(splitTimes.Count-1)
+                        GalvoLin.Tools.GetAverageRatiosWithZero(splitTimes.Count-1)
                     });
             }
             await next(context);

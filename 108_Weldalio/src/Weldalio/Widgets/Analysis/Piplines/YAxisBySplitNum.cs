@@ -2,6 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows.Threading;
+using GalvoLin;
 using GalvoLin.Charting;
 using Range = GalvoLin.Range;
 
