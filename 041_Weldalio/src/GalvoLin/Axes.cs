@@ -44,12 +44,12 @@ namespace GalvoLin
         {
             if (!Tools.TryTransformVisualData(VisualData, out ContinuousAxisContextData data) || data.IsEmpty)
             {
-                SplitValues = null;
                 SetSplitPoints(null);
                 return;
             }
-            SplitValues = data.GetSplitValues();
-            SetSplitPoints(SplitValues.ConvertAll(data.GetRatio));
+            var splitValues = data.GetSplitValues();
+            data.Items[ContextDataItem.SplitValues] = splitValues;
+            SetSplitPoints(splitValues.ConvertAll(data.GetRatio));
         }
 
         public override void PlotToDc(DrawingContext dc)
@@ -144,7 +144,7 @@ namespace GalvoLin
                     out var sortedSplitRatios, out var valueRatios, out var valueRatioCoordinates, out var sortedSplitPoints))
                 return;
             FollowData = true;
-            SplitValues = splitValues;
+            data.Items[ContextDataItem.SplitValues] = splitValues;
             ValueRatios = valueRatios;
             ValueRatioCoordinates = valueRatioCoordinates;
             SortedSplitRatios = sortedSplitRatios;
@@ -227,7 +227,7 @@ namespace GalvoLin
                     out var sortedSplitRatios, out var valueRatios, out var valueRatioCoordinates, out var sortedSplitPoints))
                 return;
             FollowData = true;
-            SplitValues = splitValues;
+            data.Items[ContextDataItem.SplitValues] = splitValues;
             ValueRatios = valueRatios;
             ValueRatioCoordinates = valueRatioCoordinates;
             SortedSplitRatios = sortedSplitRatios;

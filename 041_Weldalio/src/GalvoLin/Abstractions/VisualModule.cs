@@ -269,7 +269,8 @@ namespace GalvoLin.Abstractions
         public GridLength ShowValueMargin { get; set; } = new GridLength(4);
 
         /// <summary>
-        /// Values whose grid lines and labels are drawn, and where they stand on the axis.
+        /// The values to draw grid lines and labels at; unless set, the axis picks them from its
+        /// data (into its VisualData's SplitValues item, with their places below).
         /// </summary>
         public List<IVariable> SplitValues { get; set; }
 
@@ -302,12 +303,13 @@ namespace GalvoLin.Abstractions
 
         public override void PlotToDc(DrawingContext dc)
         {
-            if (SortedSplitPoints == null || SplitValues == null)
+            if (SortedSplitPoints == null || VisualData == null
+                || !(VisualData.Items.TryGetValue(ContextDataItem.SplitValues, out var item) && item is List<IVariable> splitValues))
             {
                 return;
             }
             var pen = GridLinePen;
-            for (int i = 0; i < SortedSplitPoints.Count && i < SplitValues.Count; i++)
+            for (int i = 0; i < SortedSplitPoints.Count && i < splitValues.Count; i++)
             {
                 var p = SortedSplitPoints[i];
                 bool edge = i == 0 || i == SortedSplitPoints.Count - 1;
@@ -322,7 +324,7 @@ namespace GalvoLin.Abstractions
                 {
                     continue;
                 }
-                var text = Weldalio.Sdk.Helpers.MakeFormattedText(SplitDisplayScheme?.GetTextFull(SplitValues[i]) ?? string.Empty,
+                var text = Weldalio.Sdk.Helpers.MakeFormattedText(SplitDisplayScheme?.GetTextFull(splitValues[i]) ?? string.Empty,
                     Theme.Brushes[SplitForeColor], SplitFontSize);
                 var margin = Tools.GetActualLength(ShowValueMargin, IsHorizontal ? PlotArea.Height : PlotArea.Width);
                 Point at;
