@@ -131,6 +131,7 @@ namespace Weldalio.Sdk
     {
         Small,
         Big,
+        Large = Big,
     }
 
     internal enum ClounState
