@@ -22,9 +22,21 @@ namespace Weldalio.Tests.Watchdog
             HandlerType.GetField("SendMessageTimerInterval", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, 1);
             var handler = Activator.CreateInstance(HandlerType, true);
             HandlerType.GetMethod("StartWork").Invoke(handler, new object[] { process, 0 });
-            Thread.Sleep(1600);
             return handler;
         }
+
+        // The handler's timer ticks on the thread pool: wait (at most 10 s) for the state to settle.
+        static bool Eventually(Func<bool> condition)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(10))
+            {
+                Thread.Sleep(50);
+            }
+            return condition();
+        }
+
+        static T Field<T>(object handler, string name) => (T)HandlerType.GetField(name, Private).GetValue(handler);
 
         [Fact]
         public void A_hung_process_is_reported_once_and_an_exited_one_ends_the_watch()
@@ -32,8 +44,8 @@ namespace Weldalio.Tests.Watchdog
             using (var hung = Process.Start(new ProcessStartInfo("sleep", "10") { UseShellExecute = false }))
             {
                 var handler = Watch(hung);
-                Assert.True((bool)HandlerType.GetField("HasSend", Private).GetValue(handler));
-                Assert.True(((Timer)HandlerType.GetField("SendMessageTimer", Private).GetValue(handler)).Enabled);
+                Assert.True(Eventually(() => Field<bool>(handler, "HasSend")));
+                Assert.True(Field<Timer>(handler, "SendMessageTimer").Enabled);
                 hung.Kill();
             }
 
@@ -41,8 +53,8 @@ namespace Weldalio.Tests.Watchdog
             {
                 exited.WaitForExit();
                 var handler = Watch(exited);
-                Assert.False((bool)HandlerType.GetField("HasSend", Private).GetValue(handler));
-                Assert.False(((Timer)HandlerType.GetField("SendMessageTimer", Private).GetValue(handler)).Enabled);
+                Assert.True(Eventually(() => !Field<Timer>(handler, "SendMessageTimer").Enabled));
+                Assert.False(Field<bool>(handler, "HasSend"));
             }
         }
     }
