@@ -174,8 +174,27 @@ namespace Weldalio.UI.Controls
 
         private IntPtr HookProc(IntPtr hwnd, int msg, IntPtr wParam, IntPtr lParam, ref bool handled)
         {
+            if (msg == Weldalio.Sdk.CopyData.WM_COPYDATA && (func_handle != null || FuncHandle != null))
+            {
+                // wParam is the sending window; the record is read before the sender frees it.
+                var data = Weldalio.Sdk.CopyData.Read(lParam);
+                func_handle?.Invoke(wParam.ToInt32(), (int)data.dwData, data);
+                FuncHandle?.Invoke(wParam.ToInt32(), (int)data.dwData, data);
+                handled = true;
+                return IntPtr.Zero;
+            }
             return CustomWindowProc?.Invoke(this, hwnd, msg, wParam, lParam, ref handled) ?? IntPtr.Zero;
         }
+
+        /// <summary>
+        /// The one handler of the WM_COPYDATA messages that this window receives (a sign-in box sets it).
+        /// </summary>
+        public Weldalio.Sdk.handle_copydata_function func_handle;
+
+        /// <summary>
+        /// Raised for each WM_COPYDATA message that this window receives.
+        /// </summary>
+        public event Weldalio.Sdk.handle_copydata_function FuncHandle;
 
         public WindowCaptionBar CaptionBar { get; }
 

@@ -29,6 +29,26 @@ namespace Weldalio.UI.Attach
         /// 黄文字，叹号
         /// </summary>
         Warn,
-        ToolTip // 画线提示（无图标：气泡按默认显示）
+        ToolTip, // 画线提示（无图标：气泡按默认显示）
+
+        /// <summary>
+        /// 大号警告图标
+        /// </summary>
+        BigWarning,
+
+        /// <summary>
+        /// 普通提示图标
+        /// </summary>
+        CommonTip,
+
+        /// <summary>
+        /// 展示中（处理中）的提示
+        /// </summary>
+        DisPlay,
+
+        /// <summary>
+        /// 发送失败（错误）图标
+        /// </summary>
+        SMSErrors
     }
 }

@@ -49,6 +49,16 @@ namespace Weldalio.UI.Controls
         Manually = OnClickCloseBtn,
 
         /// <summary>
+        /// 关闭按钮关闭气泡：同 OnClickCloseBtn
+        /// </summary>
+        CloseButton = OnClickCloseBtn,
+
+        /// <summary>
+        /// 手动关闭气泡：同 OnClickCloseBtn
+        /// </summary>
+        Manual = OnClickCloseBtn,
+
+        /// <summary>
         /// 一直打开气泡
         /// </summary>
         KeepOpen = 0x10,

@@ -108,7 +108,9 @@ namespace Weldalio.UI.Controls
                     case TipIconType.Success: IconGeometryKey = "DrawingGroup.SuccessTip"; break;
                     case TipIconType.Failure: IconGeometryKey = "DrawingGroup.FailureTip"; break;
                     case TipIconType.Normal: IconGeometryKey = "DrawingGroup.NormalTip"; break;
-                    case TipIconType.Warn: IconGeometryKey = "DrawingGroup.WarningTip"; break;
+                    case TipIconType.Warn: case TipIconType.BigWarning: IconGeometryKey = "DrawingGroup.WarningTip"; break;
+                    case TipIconType.CommonTip: IconGeometryKey = "DrawingGroup.NormalTip"; break;
+                    case TipIconType.SMSErrors: IconGeometryKey = "DrawingGroup.FailureTip"; break;
                     default: IconGeometryKey = null; break;
                 }
             }

@@ -12,6 +12,7 @@ namespace BrisaLio
         [STAThread]
         public static void Main(string[] args)
         {
+            AppDomain.CurrentDomain.AssemblyResolve += OnResolveAssembly;
             var appDomain = @"Products\Product.Voyager.dll";
             var appType = "Product.Voyager.VoyagerApplication";
             var methodName = "RunInstance";

@@ -35,7 +35,17 @@ namespace Weldalio.Sdk.ModuleModel
         private NamedPipeServerStream _listening;
         private NamedPipeServerStream _pipe;
 
+        /// <summary>
+        /// Raised after a client connects (the main widget resends its full context then).
+        /// </summary>
+        public static Action OnClientConnected;
+
         public string PipeName { get; private set; } = "";
+
+        /// <summary>
+        /// Whether the companion's panel (the claw) is shown in the main window.
+        /// </summary>
+        public bool ClawVisible { get; set; }
 
         public bool IsStarted { get; private set; }
 
@@ -67,6 +77,7 @@ namespace Weldalio.Sdk.ModuleModel
                     pipe.WaitForConnection();
                     _pipe = pipe;
                     OnConnectionChanged?.Invoke();
+                    OnClientConnected?.Invoke();
                     // Reads until the client closes the pipe or sends a frame that breaks the limit.
                     while (ReadFrame(pipe) != null)
                     {
@@ -114,6 +125,15 @@ namespace Weldalio.Sdk.ModuleModel
                 Logger.Error($"PipeServiceHost send {type}/{name}: {e.Message}");
                 return false;
             }
+        }
+
+        /// <summary>
+        /// Sends a command to the companion: a notification named by the command, with its arguments
+        /// as data (none: null).
+        /// </summary>
+        public Task<bool> SendCommandAsync(string type, string command, object data = null)
+        {
+            return SendMessageAsync(type, command, data);
         }
 
         /// <summary>

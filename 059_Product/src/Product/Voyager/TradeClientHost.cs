@@ -112,7 +112,7 @@ namespace Product.Voyager
 
         protected override HandleRef BuildWindowCore(HandleRef hwndParent)
         {
-            dpi_X = Weldalio.Sdk.Misc.OS.dpi_scale;
+            dpi_X = Weldalio.Util.OS.dpi_scale;
             Application.Current.MainWindow.Closing += OnMainWindowClosing;
             //去除由DllImport引入的DLL窗口的标囿
             int wndStyle = WinApi.GetWindowLong(active_window, GWL_STYLE);

@@ -103,10 +103,11 @@ using Weldalio.Sdk.IPC;
 using HuaCode;
 using Weldalio.Screenshot;
 using Weldalio.Screenshot.Interop;
+using static Weldalio.Sdk.CopyData;
 
 namespace Product.Voyager
 {
-    public partial class VoyagerMainWidget : ProductWidget, IGlobalHandleKeyDown, INewThemeColorChangedInterface, IGloabalTipInterface
+    public partial class VoyagerMainWidget : ProductWidget, IGlobalHandleKeyDown, INewThemeColorChangedInterface, Weldalio.Sdk.IGloabalTipInterface
     {
 
         #region Constructor and Initialization

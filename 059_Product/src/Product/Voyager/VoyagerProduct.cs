@@ -22,12 +22,15 @@ namespace Product.Voyager
 
         public Window CreateMainWindow()
         {
-            return new WeldalioWindow(true)
+            var window = new WeldalioWindow(true)
             {
                 Title = DisplayName,
                 Content = MainWidget,
                 WindowStartupLocation = WindowStartupLocation.CenterScreen,
             };
+            // The trading client and the helper programs send their WM_COPYDATA messages to the main window.
+            window.FuncHandle += _main_widget.RaiseCopyData;
+            return window;
         }
     }
 }

@@ -135,7 +135,7 @@ namespace Weldalio.Context
         {
             if (OpenLeftBarFunction("LeftSideBar.Claw"))
             {
-                ClawOperation(ClawEventArgs.ClawActionType.attach, childHwnd, "Chat");
+                ClawOperation(ClawEventArgs.ClawActionType.Embed, childHwnd, "Chat");
                 return true;
             }
 
@@ -145,7 +145,7 @@ namespace Weldalio.Context
         public bool CloseClawClient()
         {
             // Close is sent with a zero handle, since only the window name picks the target.
-            ClawOperation(ClawEventArgs.ClawActionType.close, IntPtr.Zero, "Chat");
+            ClawOperation(ClawEventArgs.ClawActionType.Close, IntPtr.Zero, "Chat");
             return true;
         }
 

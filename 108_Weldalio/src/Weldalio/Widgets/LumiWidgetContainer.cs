@@ -31,8 +31,8 @@ public partial class LumiWidgetContainer : Border
     {
         return eventAggregator.GetEvent<EventAggragetor.Abstraction.PubSubEvent<TPayload>>().Subscribe(action, threadOption);
     }
-    private nint _childHwnd = nint.Zero;
-    private nint _containerHwnd = nint.Zero;
+    private nint _childHwnd = IntPtr.Zero;
+    private nint _containerHwnd = IntPtr.Zero;
     /// <summary>
     /// Shows a placeholder until a child window is embedded; the native container is created on the
     /// first Embed, not here.
@@ -79,7 +79,7 @@ public partial class LumiWidgetContainer : Border
     /// </summary>
     public void Embed(nint childHwnd)
     {
-        if (_containerHwnd == nint.Zero)
+        if (_containerHwnd == IntPtr.Zero)
             _containerHwnd = CreateContainerHwnd();
         if(_childHwnd == childHwnd)
             return; // 已经这个子窗口已呈现
@@ -123,7 +123,7 @@ public partial class LumiWidgetContainer : Border
             AggregatorInstance.EventAggregator.Unsubscribe((Action<ClawContainerEvent>)OnClawContainerEventHandler);
         }
         // With nothing embedded, only the subscription changes.
-        if (_childHwnd == nint.Zero) return;
+        if (_childHwnd == IntPtr.Zero) return;
 
         if ((bool)e.NewValue)
         {
@@ -145,7 +145,7 @@ public partial class LumiWidgetContainer : Border
     /// </summary>
     private void UpdateContainerBounds()
     {
-        if (_containerHwnd == nint.Zero)
+        if (_containerHwnd == IntPtr.Zero)
             return;
         var source = PresentationSource.FromVisual(this);
         // Not connected to a presentation source yet; PointToScreen would throw.
@@ -181,7 +181,7 @@ public partial class LumiWidgetContainer : Border
     /// </summary>
     private void SyncChildSize()
     {
-        if (_childHwnd == nint.Zero || _containerHwnd == nint.Zero) return;
+        if (_childHwnd == IntPtr.Zero || _containerHwnd == IntPtr.Zero) return;
         NativeMethods.GetClientRect(_containerHwnd, out var rc);
         int w = rc.Right - rc.Left, h = rc.Bottom - rc.Top;
         if (w > 0 && h > 0)

@@ -1,3 +1,5 @@
+using System;
+
 namespace Product.Voyager.Trade.Legacy
 {
     /// <summary>

@@ -335,7 +335,7 @@ namespace Product.Voyager.Trade.TradeProtocol
         /// cur_index passes the end, a single realtime request for the whole list builds and sends
         /// the XML.
         /// </summary>
-        async internal static System.Threading.Tasks.Task request_data_next(List<Security> list_security, int cur_index, IEnumerable<QuoteField> extra_fields, VoyagerMainWidget.SomeData3 user_data, VoyagerMainWidget.SomeData3 request_params, string period, bool is_push)
+        async internal static System.Threading.Tasks.Task request_data_next(List<Security> list_security, int cur_index, IEnumerable<QuoteField> extra_fields, VoyagerMainWidget.FieldRequestData user_data, VoyagerMainWidget.FieldRequestData request_params, string period, bool is_push)
         {
             if (cur_index >= (int)list_security.Count)
             {

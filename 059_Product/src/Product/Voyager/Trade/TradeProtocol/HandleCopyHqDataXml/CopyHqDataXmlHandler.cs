@@ -901,7 +901,7 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
                 arrEx.Add(
                     QuoteFields.security_name);
                 //返回的结果字段
-                var usrdata = new VoyagerMainWidget.SomeData3
+                var usrdata = new VoyagerMainWidget.FieldRequestData
                 {
                     fields = arrEx,
                     xml_doc = replyDoc,
@@ -969,7 +969,7 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 		}
 	}
 
-	private async Task handle_hq_xml_from_xiadan(VoyagerMainWidget.SomeData3 user_data, SearchLikeSecurityReplyData reply_data)
+	private async Task handle_hq_xml_from_xiadan(VoyagerMainWidget.FieldRequestData user_data, SearchLikeSecurityReplyData reply_data)
 	{
 		var securities = reply_data.securities;
 		// The security "1A0001" on market "USHI" is always appended to the requested list. This

@@ -1,0 +1,22 @@
+using System;
+
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// Whether this machine can run Lumi, the client's companion program (the side bar and the
+    /// screenshot analysis open it).
+    /// </summary>
+    public static class LumiSystemSupport
+    {
+        /// <summary>
+        /// The installer's rule for Lumi (096 AddonConfigService): 64-bit Windows 10 1809 (build 17763)
+        /// or later, Windows Server 2019 or later alike.
+        /// </summary>
+        public static bool IsLumiSupportedForCurrentMachine()
+        {
+            var version = Environment.OSVersion;
+            return version.Platform == PlatformID.Win32NT && Environment.Is64BitOperatingSystem
+                && version.Version.Major >= 10 && version.Version.Build >= 17763;
+        }
+    }
+}

@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using System.Xml.Linq;
+
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// The running product's id and name. The product's application sets its id, then <see cref="Init"/>
+    /// reads Product.xml beside the program (the file that the installer ships:
+    /// <c>&lt;Weldalio&gt;&lt;Product&gt;&lt;ProductId/&gt;&lt;ProductName/&gt;...</c>).
+    /// </summary>
+    public class ProductInfo
+    {
+        public static ProductInfo Current { get; } = new ProductInfo();
+
+        public string ProductId { get; set; } = string.Empty;
+
+        public string ProductName { get; set; } = string.Empty;
+
+        /// <summary>
+        /// Takes the id and the name that the file gives (a value the file lacks stays as it was;
+        /// a missing or unreadable file changes nothing), then runs <paramref name="loaded"/>, which
+        /// may read them.
+        /// </summary>
+        public void Init(string path, Action loaded)
+        {
+            try
+            {
+                if (File.Exists(path))
+                {
+                    var product = XElement.Load(path).Element("Product");
+                    ProductId = product?.Element("ProductId")?.Value ?? ProductId;
+                    ProductName = product?.Element("ProductName")?.Value ?? ProductName;
+                }
+            }
+            catch (Exception e)
+            {
+                Weldalio.Core.Protocols.Logger.Error("ProductInfo.Init " + path + ": " + e.Message);
+            }
+            loaded?.Invoke();
+        }
+
+        /// <summary>
+        /// The B2B editions' ids all begin with "WeldalioB2B" (the consumer product is "WeldalioB2C").
+        /// </summary>
+        public bool IsB2BProduct()
+        {
+            return ProductId.StartsWith("WeldalioB2B", StringComparison.Ordinal);
+        }
+    }
+}
