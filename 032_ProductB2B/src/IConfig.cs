@@ -1,6 +1,7 @@
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
+using PageNames = Weldalio.Context.Misc.PageNames;
 using Product.B2B;
 using System;
 using System.Windows;

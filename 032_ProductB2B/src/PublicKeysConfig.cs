@@ -1,5 +1,6 @@
 using System.Windows;
 using Weldalio.Core.Protocols;
+using Weldalio.Sdk;
 
 namespace Product.B2B
 {

@@ -1,4 +1,4 @@
-using Weldalio.NanoApps.LegacyPages.TabNames;
+using TabNames = Weldalio.NanoApps.LegacyPages.TabNames;
 using Weldalio.Sdk;
 
 namespace Product.B2B.JalbeRio

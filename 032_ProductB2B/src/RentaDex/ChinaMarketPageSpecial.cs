@@ -1,5 +1,5 @@
 using Weldalio.NanoApps.LegacyPages;
-using Weldalio.NanoApps.LegacyPages.TabNames;
+using TabNames = Weldalio.NanoApps.LegacyPages.TabNames;
 using Weldalio.NanoApps.NewPage;
 using Weldalio.NanoApps.New.Page;
 using Weldalio.Sdk;

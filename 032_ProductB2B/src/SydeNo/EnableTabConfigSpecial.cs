@@ -1,5 +1,4 @@
 using Weldalio.NanoApps.LegacyPages;
-using Weldalio.NanoApps.LegacyPages.TabNames;
 
 namespace Product.B2B.SydeNo
 {

@@ -1,6 +1,3 @@
-using Weldalio.NanoApps.B2BBase.Pages;
-using Weldalio.NanoApps.LegacyPages.Interfaces;
-using Weldalio.NanoApps.LegacyPages.TabNames;
 using Weldalio.Sdk;
 
 namespace Product.B2B.ZalvoVel;

@@ -1,4 +1,3 @@
-using Weldalio.NanoApps.B2BBase.Pages;
 
 namespace Product.B2B.ZalvoVel;
 

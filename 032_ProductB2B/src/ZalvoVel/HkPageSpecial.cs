@@ -1,4 +1,3 @@
-using Weldalio.NanoApps.B2BBase.Pages;
 using System.Collections.Generic;
 using TabNames = Weldalio.NanoApps.LegacyPages.TabNames;
 

@@ -1,5 +1,3 @@
-using Weldalio.NanoApps.B2BBase;
-using Weldalio.NanoApps.B2BBase.Pages;
 
 namespace Product.B2B.ZalvoVel;
 

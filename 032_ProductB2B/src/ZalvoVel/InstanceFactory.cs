@@ -1,8 +1,4 @@
-using Weldalio.NanoApps.B2BBase;
-using Weldalio.NanoApps.B2BBase.B2BCenturyPages;
-using Weldalio.NanoApps.B2BBase.Pages;
-using Weldalio.NanoApps.B2BBase.RsaPublicKeys;
-using Weldalio.NanoApps.B2BBase.TitleBar;
+using Weldalio.Context.Misc;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 
@@ -19,7 +15,7 @@ internal class InstanceFactory : B2BInstanceFactory
         return new HkPageSpecial();
     }
 
-    public override Weldalio.Core.IConfig CreateSpecialConfigInstance()
+    public override IConfig CreateSpecialConfigInstance()
     {
         return new SpecialConfig();
     }

@@ -1,4 +1,3 @@
-using Weldalio.NanoApps.B2BBase.B2BCenturyPages;
 
 namespace Product.B2B.ZalvoVel;
 

@@ -1,4 +1,3 @@
-using Weldalio.NanoApps.B2BBase;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 

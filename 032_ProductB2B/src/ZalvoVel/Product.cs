@@ -1,5 +1,3 @@
-using Weldalio.NanoApps.B2BBase;
-using Weldalio.NanoApps.LegacyPages.TabNames;
 using Weldalio.Sdk.ModuleModel;
 
 namespace Product.B2B.ZalvoVel

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.NanoApps.B2BBase.RsaPublicKeys;
 using Weldalio.Sdk;
 
 namespace Product.B2B.ZalvoVel;

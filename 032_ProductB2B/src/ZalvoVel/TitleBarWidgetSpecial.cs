@@ -1,7 +1,5 @@
+using Weldalio.Context.Misc;
 using Weldalio.Core;
-using Weldalio.NanoApps.B2BBase.TitleBar;
-using Weldalio.NanoApps.Core;
-using Weldalio.NanoApps.LegacyPages.TabNames;
 using Weldalio.Sdk;
 using System.Collections.Generic;
 

@@ -1,5 +1,3 @@
-using Weldalio.NanoApps.Core;
-using Weldalio.NanoApps.B2BBase;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using Weldalio.Sdk;
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI.Controls;
+
+namespace Product.B2B
+{
+    /// <summary>
+    /// The product of a B2B edition, which the edition's ApplicationSpecial runs. The edition hands
+    /// it its instance factory; from it the product makes the edition's settings (Config, TabConfig,
+    /// PublicKeys, which the product's code reads through these statics), its login box, title bar
+    /// and shell. The application starts on the login window; once the user has signed in, the main
+    /// window (title bar over the shell) replaces it on the edition's default page.
+    /// </summary>
+    public abstract class B2BProduct : ViewableModule, IProduct
+    {
+        private MainWidget _main_widget;
+        private TitleBarWidget _title_bar;
+
+        public static B2BInstanceFactory InstanceFactory { get; private set; }
+
+        public static IConfig Config { get; private set; }
+
+        public static EnableTabConfig TabConfig { get; private set; }
+
+        public static PublicKeysConfig PublicKeys { get; private set; }
+
+        public static OperationInfoHelper OperationInfoHelper { get; } = new OperationInfoHelper();
+
+        protected B2BProduct(B2BInstanceFactory instance_factory)
+        {
+            InstanceFactory = instance_factory;
+            Config = instance_factory.CreateSpecialConfigInstance();
+            Config.Initialize();
+            Helpers.SpecialConfigMap = Config.SpecialConfigMap;
+            TabConfig = instance_factory.CreateEnableTabConfigInstance();
+            PublicKeys = instance_factory.CreateRsaPublicKeyConfigInstance();
+        }
+
+        public abstract string DisplayName { get; }
+
+        public override string WidgetKey => GetType().FullName;
+
+        public ProductWidget MainWidget => _main_widget ?? (_main_widget = InstanceFactory.CreateMainWidgetInstance(this));
+
+        public TitleBarWidget TitleBar => _title_bar ?? (_title_bar = InstanceFactory.CreateTitleBarWidgetInstance(this));
+
+        /// <summary>
+        /// The login window while the user signs in; other windows of the sign-in take it as owner.
+        /// </summary>
+        public Window LoginWindow { get; private set; }
+
+        public override Widget CreateWidget() => MainWidget;
+
+        /// <summary>
+        /// Whether the program was installed today (its file was written today).
+        /// </summary>
+        public static bool IsTodayInstall()
+        {
+            var program = (Assembly.GetEntryAssembly() ?? Assembly.GetExecutingAssembly()).Location;
+            return File.Exists(program) && File.GetCreationTime(program).Date == DateTime.Today;
+        }
+
+        /// <summary>
+        /// The login window, which the application starts on.
+        /// </summary>
+        public Window CreateMainWindow()
+        {
+            var login_box = InstanceFactory.CreateLoginBoxInstance();
+            login_box.LoginSuccess += (sender, e) => ShowMainWindow();
+            LoginWindow = new WeldalioWindow()
+            {
+                Title = DisplayName,
+                Content = login_box,
+                SizeToContent = SizeToContent.WidthAndHeight,
+                WindowStartupLocation = WindowStartupLocation.CenterScreen,
+            };
+            return LoginWindow;
+        }
+
+        private void ShowMainWindow()
+        {
+            var shell = new DockPanel();
+            DockPanel.SetDock(TitleBar, Dock.Top);
+            shell.Children.Add(TitleBar);
+            shell.Children.Add(MainWidget);
+            var main_window = new WeldalioWindow(true)
+            {
+                Title = DisplayName,
+                Content = shell,
+                WindowState = WindowState.Maximized,
+            };
+            Application.Current.MainWindow = main_window;
+            main_window.Show();
+            LoginWindow.Close();
+            LoginWindow = null;
+            MainWidget.GotoPage(Config.DefaultPage);
+        }
+    }
+}

@@ -1,0 +1,172 @@
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Media;
+using Weldalio.Context.Misc;
+using Weldalio.Core;
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI;
+
+namespace Product.B2B
+{
+    /// <summary>
+    /// The title bar of a B2B edition: a tab for each page the edition enables, which shows that
+    /// page in the shell, and the personal menu (about, help, risk notice and the edition's own
+    /// entries, built by init_menu).
+    /// </summary>
+    public class TitleBarWidget : Widget
+    {
+        private readonly StackPanel _page_tabs = new StackPanel() { Orientation = Orientation.Horizontal };
+
+        /// <summary>
+        /// The pages offered in the title bar, in order; a page left out is not offered.
+        /// </summary>
+        protected virtual string[] EnablePages { get; } =
+        {
+            PageNames.FavouritesPage,
+            PageNames.QuotationPage,
+            PageNames.ChineseMarketPage,
+            PageNames.HkPage,
+            PageNames.GlobalMarketPage,
+            PageNames.ExpandPage,
+            PageNames.InfoPage,
+            PageNames.TradePage
+        };
+
+        /// <summary>
+        /// Page keys the expand page leaves out.
+        /// </summary>
+        protected virtual List<string> ExpandPageRemoveKey { get; set; } = new List<string>();
+
+        /// <summary>
+        /// Securities recommended in the personal menu: choosing one shows it on the quotation page;
+        /// an item without a code is a caption.
+        /// </summary>
+        protected virtual List<CodeListItem> RecomandItems { get; set; } = new List<CodeListItem>();
+
+        /// <summary>
+        /// The risk notice the personal menu opens; none by default.
+        /// </summary>
+        protected virtual string ZongHeUserAgreeUrl => null;
+
+        /// <summary>
+        /// The user manual the personal menu opens; none by default.
+        /// </summary>
+        protected virtual string HelpManualUrl => null;
+
+        /// <summary>
+        /// The resource key of the logo drawing the about box shows.
+        /// </summary>
+        protected string DrawingAboutKey { get; set; }
+
+        protected readonly ContextMenu m_personal_context_menu = new ContextMenu();
+
+        protected MenuItem item_about;
+
+        public TitleBarWidget(ViewableModule parent_module)
+            : base(parent_module)
+        {
+            var menu_button = new Button() { Content = "≡", Width = 32 };
+            menu_button.Click += (sender, e) =>
+            {
+                if (m_personal_context_menu.Items.Count == 0)
+                    init_menu();
+                m_personal_context_menu.PlacementTarget = menu_button;
+                m_personal_context_menu.Placement = PlacementMode.Bottom;
+                m_personal_context_menu.IsOpen = true;
+            };
+            foreach (var page in EnablePages)
+                _page_tabs.Children.Add(MakePageTab(page));
+            var bar = new DockPanel();
+            DockPanel.SetDock(menu_button, Dock.Right);
+            bar.Children.Add(menu_button);
+            bar.Children.Add(_page_tabs);
+            Child = bar;
+        }
+
+        /// <summary>
+        /// The pages the expand page offers: those given, less the ones this edition removes.
+        /// </summary>
+        public IEnumerable<string> ExpandPageKeys(IEnumerable<string> keys) => keys.Where(key => !ExpandPageRemoveKey.Contains(key));
+
+        private ToggleButton MakePageTab(string page_name)
+        {
+            var tab = new ToggleButton() { Content = page_name.GetCurrentLanguageText(), Tag = page_name, Margin = new Thickness(2, 0, 2, 0) };
+            tab.Click += (sender, e) => ModuleHost.Product.MainWidget.GotoPage(page_name);
+            ModuleHost.Product.MainWidget.PageChanged += (sender, e) => tab.IsChecked = (e as PageChangedEventArgs)?.PageName == page_name;
+            return tab;
+        }
+
+        /// <summary>
+        /// Builds the personal menu: the recommended securities, help, the risk notice and about.
+        /// Editions add their entries around item_about after calling the base.
+        /// </summary>
+        protected virtual void init_menu()
+        {
+            foreach (var item in RecomandItems)
+            {
+                var entry = new MenuItem() { Header = item.name, IsEnabled = !string.IsNullOrEmpty(item.code) };
+                entry.Click += (sender, e) =>
+                {
+                    ModuleHost.Product.MainWidget.GotoPage(PageNames.QuotationPage);
+                    cast_security(new Security(item.market_str, item.code));
+                };
+                m_personal_context_menu.Items.Add(entry);
+            }
+            if (!string.IsNullOrEmpty(HelpManualUrl))
+                AddLinkMenu("Setting.Help", "DrawingGroup.Help.New", HelpManualUrl, null);
+            if (!string.IsNullOrEmpty(ZongHeUserAgreeUrl))
+                AddLinkMenu("Setting.RiskNotice", "Geometry.Data", ZongHeUserAgreeUrl, null);
+            item_about = MakeMenu("Setting.About", "DrawingGroup.About");
+            item_about.Click += (sender, e) =>
+            {
+                var about = B2BProduct.InstanceFactory.CreateAboutBoxInstance(DrawingAboutKey);
+                about.Owner = Window.GetWindow(this);
+                about.ShowDialog();
+            };
+            m_personal_context_menu.Items.Add(item_about);
+        }
+
+        /// <summary>
+        /// A menu item whose header is the text of a language key beside the icon of a resource
+        /// key.
+        /// </summary>
+        protected MenuItem MakeMenu(string header_key, string icon_key)
+        {
+            return new MenuItem() { Header = MakeUserMenuItem(header_key, icon_key, 0), Focusable = false, Height = 30 };
+        }
+
+        /// <summary>
+        /// The header of a menu item: the icon of a resource key, then the text of a language key,
+        /// indented by the given margin.
+        /// </summary>
+        protected FrameworkElement MakeUserMenuItem(string header_key, string icon_key, double indent)
+        {
+            var icon = new Image() { Width = 16, Height = 16, Margin = new Thickness(indent, 0, 6, 0) };
+            if (TryFindResource(icon_key) is Drawing drawing)
+                icon.Source = new DrawingImage(drawing);
+            var text = new TextBlock() { VerticalAlignment = VerticalAlignment.Center };
+            text.SetResourceReference(TextBlock.TextProperty, header_key);
+            var header = new StackPanel() { Orientation = Orientation.Horizontal };
+            header.Children.Add(icon);
+            header.Children.Add(text);
+            return header;
+        }
+
+        /// <summary>
+        /// Adds a menu item that opens an address in the browser, before the given item (at the
+        /// end when it is not in the menu).
+        /// </summary>
+        protected MenuItem AddLinkMenu(string header_key, string icon_key, string url, MenuItem before)
+        {
+            var item = MakeMenu(header_key, icon_key);
+            item.Click += (sender, e) => Process.Start(url);
+            var index = before == null ? -1 : m_personal_context_menu.Items.IndexOf(before);
+            m_personal_context_menu.Items.Insert(index < 0 ? m_personal_context_menu.Items.Count : index, item);
+            return item;
+        }
+    }
+}
