@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Xml;
 using Weldalio.Sdk.MultiScreen;
 using Weldalio.Interface;
+using Weldalio.DataVisualization.Interface;
 
 namespace Weldalio.Sdk
 {

@@ -1,3 +1,4 @@
+using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Interface.FuturePro;
 using Weldalio.Sdk.ModuleModel;
