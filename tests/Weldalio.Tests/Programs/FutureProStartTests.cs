@@ -4,6 +4,7 @@ using System.Reflection;
 using Product.FuturePro;
 using Weldalio.Core.Interfaces.Auth;
 using Weldalio.Sdk;
+using Weldalio.Sdk.FuturePro;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.MultiScreen;
 using Weldalio.Tests.Sdk;
@@ -13,8 +14,8 @@ namespace Weldalio.Tests.Programs
 {
     /// <summary>
     /// The FuturePro start without its windows: the product that FutureProApplication names, found
-    /// in the product assembly, and the primary window's layout config, read from the signed-in
-    /// user's current scheme.
+    /// in the product assembly, the primary window's layout config, read from the signed-in user's
+    /// current scheme, and the small window's settings, kept per user.
     /// </summary>
     [Collection("SignedInUser")]
     public class FutureProStartTests
@@ -33,10 +34,8 @@ namespace Weldalio.Tests.Programs
         public void ThePrimaryWindowsChartLayoutIsRead()
         {
             IAuthToken before = NewProtocol.CurrentToken;
-            var token = DispatchProxy.Create<IAuthToken, HotKeyManagerTests.Signed>();
             var account = "futurepro" + Guid.NewGuid().ToString("N");
-            ((HotKeyManagerTests.Signed)(object)token).Account = account;
-            NewProtocol.CurrentToken = token;
+            SignIn(account);
             try
             {
                 // The primary window's chart layout: the defaults written on first use (a page the
@@ -62,6 +61,55 @@ namespace Weldalio.Tests.Programs
                 if (Directory.Exists(folder))
                     Directory.Delete(folder, true);
             }
+        }
+
+        [Fact]
+        public void SmallWindowSettingsAreKeptPerUser()
+        {
+            IAuthToken before = NewProtocol.CurrentToken;
+            var first = "smallwindow" + Guid.NewGuid().ToString("N");
+            var second = "smallwindow" + Guid.NewGuid().ToString("N");
+            try
+            {
+                SignIn(null);
+                SmallWindowConfig.Instance.SetValue(ConfigureKeys.Speed, "3");
+                Assert.Equal("3", SmallWindowConfig.Instance.GetValue(ConfigureKeys.Speed));
+
+                SignIn(first);
+                Assert.Equal("true", SmallWindowConfig.Instance.GetValue(ConfigureKeys.Scolling, "true"));
+                Assert.Equal("", SmallWindowConfig.Instance.GetValue(ConfigureKeys.Speed));
+                SmallWindowConfig.Instance.SetValue(ConfigureKeys.Scolling, bool.FalseString);
+                SmallWindowConfig.Instance.SetValue(ConfigureKeys.Opacity, "0.8");
+
+                SignIn(second);
+                Assert.Equal("", SmallWindowConfig.Instance.GetValue(ConfigureKeys.Opacity));
+
+                SignIn(first);
+                Assert.Equal(bool.FalseString, SmallWindowConfig.Instance.GetValue(ConfigureKeys.Scolling, "true"));
+                Assert.Equal("0.8", SmallWindowConfig.Instance.GetValue(ConfigureKeys.Opacity));
+            }
+            finally
+            {
+                NewProtocol.CurrentToken = before;
+                foreach (var account in new[] { first, second })
+                {
+                    var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", account);
+                    if (Directory.Exists(folder))
+                        Directory.Delete(folder, true);
+                }
+            }
+        }
+
+        private static void SignIn(string account)
+        {
+            if (account == null)
+            {
+                NewProtocol.CurrentToken = null;
+                return;
+            }
+            var token = DispatchProxy.Create<IAuthToken, HotKeyManagerTests.Signed>();
+            ((HotKeyManagerTests.Signed)(object)token).Account = account;
+            NewProtocol.CurrentToken = token;
         }
     }
 }
