@@ -1,4 +1,5 @@
 using System.Windows;
+using System.Windows.Controls;
 using Weldalio.Context.Misc;
 using Weldalio.Core;
 using Weldalio.Sdk;
@@ -8,7 +9,8 @@ namespace Product.FuturePro
 {
     /// <summary>
     /// The shell of a FuturePro layout window: its pages are the widgets of the modules, each made
-    /// for this window by its widget key and named by it, in a page layout of its own.
+    /// for this window by its widget key and named by it, in a page layout of its own. Its child is a
+    /// grid holding the pages, where the pages lay their one-time hints over the window.
     /// </summary>
     public class FutureProMainWidget : ProductWidget
     {
@@ -20,7 +22,7 @@ namespace Product.FuturePro
         public FutureProMainWidget(FutureProProduct product)
             : base(product)
         {
-            Child = LayoutTab;
+            Child = new Grid { Children = { LayoutTab } };
         }
 
         public override FrameworkElement FindWidgetLayoutByName(string name)

@@ -65,6 +65,11 @@ namespace Weldalio.Context.Misc
         public static readonly string OptionPage = "OptionPage";
 
         /// <summary>
+        /// 期货自定义
+        /// </summary>
+        public static readonly string FuturesDiyPage = "FuturesDiyPage";
+
+        /// <summary>
         /// 债券
         /// </summary>
         public static readonly string BondsPage = "BondsPage";

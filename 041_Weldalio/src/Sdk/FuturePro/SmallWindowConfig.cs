@@ -1,15 +1,12 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using Newtonsoft.Json;
-using Weldalio.Util;
 
 namespace Weldalio.Sdk.FuturePro
 {
     /// <summary>
-    /// The futures small window's settings (ConfigureKeys), as text by key, kept for the signed-in
-    /// user in users\&lt;account&gt;\SmallWindowConfig.json and read again when the user changes;
-    /// before sign-in they are kept in memory only.
+    /// The futures small window's settings (ConfigureKeys), as text by key, kept like the user's
+    /// other settings, for the signed-in user in users\&lt;account&gt;\SmallWindowConfig.json and read
+    /// again when the user changes; before sign-in they are not saved.
     /// </summary>
     public sealed class SmallWindowConfig
     {
@@ -17,7 +14,7 @@ namespace Weldalio.Sdk.FuturePro
 
         private readonly object _lock = new object();
         private string _account;
-        private Dictionary<string, string> _values;
+        private personal_center _store;
 
         private SmallWindowConfig()
         {
@@ -28,53 +25,29 @@ namespace Weldalio.Sdk.FuturePro
         /// </summary>
         public string GetValue(string key, string defaultValue = "")
         {
-            lock (_lock)
-                return Values().TryGetValue(key, out var value) ? value : defaultValue;
+            var value = Store().GetValue(key);
+            return value == personal_center.bad_value ? defaultValue : value;
         }
 
         public void SetValue(string key, string value)
         {
+            Store().SetValue(key, value);
+        }
+
+        private personal_center Store()
+        {
             lock (_lock)
             {
-                var values = Values();
-                values[key] = value;
-                var path = FilePath(_account);
-                if (path == null)
-                    return;
-                try
+                var account = Helpers.GetCurUserName();
+                if (_store == null || account != _account)
                 {
-                    Directory.CreateDirectory(Path.GetDirectoryName(path));
-                    File.WriteAllText(path, JsonConvert.SerializeObject(values));
+                    _account = account;
+                    _store = new personal_center(string.IsNullOrEmpty(account)
+                        ? null
+                        : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", account, "SmallWindowConfig.json"));
                 }
-                catch (Exception ex)
-                {
-                    APMLogger.AddQuoteExceptionAndLocal(ex, "SmallWindowConfig.SetValue", ex.ToString());
-                }
+                return _store;
             }
         }
-
-        private Dictionary<string, string> Values()
-        {
-            var account = Helpers.GetCurUserName();
-            if (_values != null && account == _account)
-                return _values;
-            _account = account;
-            _values = null;
-            var path = FilePath(account);
-            try
-            {
-                if (path != null && File.Exists(path))
-                    _values = JsonConvert.DeserializeObject<Dictionary<string, string>>(File.ReadAllText(path));
-            }
-            catch (Exception ex)
-            {
-                APMLogger.AddQuoteExceptionAndLocal(ex, "SmallWindowConfig.Load", ex.ToString());
-            }
-            return _values ?? (_values = new Dictionary<string, string>());
-        }
-
-        private static string FilePath(string account) => string.IsNullOrEmpty(account)
-            ? null
-            : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", account, "SmallWindowConfig.json");
     }
 }
