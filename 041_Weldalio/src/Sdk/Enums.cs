@@ -113,6 +113,7 @@ namespace Weldalio.Sdk
         TrendPalyback,
         NewHistoryTrend,
         MyLanguageIndex,
+        TrendColor,
     }
 
     public enum ChartPostions
@@ -130,6 +131,7 @@ namespace Weldalio.Sdk
     {
         Small,
         Big,
+        Large = Big,
     }
 
     internal enum ClounState
