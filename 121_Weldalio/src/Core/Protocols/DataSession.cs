@@ -715,7 +715,7 @@ namespace Weldalio.Core.Protocols
 
         private bool IsNoResponseRequest(DataRequestT request)
         {
-            if (request is DataRequestV3 request_v3 && Weldalio.Core.Data.Constants.RequestTypeV3Dictionary.TryGetValue(new(request_v3.method_name), out var code_info))
+            if (request is V3.DataRequestV3 request_v3 && Weldalio.Core.Data.Constants.RequestTypeV3Dictionary.TryGetValue(new(request_v3.method_name), out var code_info))
             {
                 return code_info.IsSubscription;
             }
