@@ -118,7 +118,7 @@ namespace Weldalio.Sdk
         /// <summary>Registers the saved boss key on the window, when it is on and valid.</summary>
         public void RegisterBossKey(IntPtr hwnd)
         {
-            var config = SystemConfig.Instance.BaseSet.BossKeyConfig;
+            var config = Weldalio.Sdk.Config.SystemConfig.Instance.BaseSet.BossKeyConfig;
             if (config.BossKeyEnable && TryParse(config.BossKeyValue, out var modifiers, out var key))
             {
                 BossKey.Current.Register(hwnd, modifiers, key);
