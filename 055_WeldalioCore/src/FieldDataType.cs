@@ -18,5 +18,7 @@ namespace Weldalio.Core
     DateTime = 9,
     /// <summary>The name the sort replies give floating-point values.</summary>
     Double = Floating,
+    /// <summary>The type a field requested by bare id is given (as DataModelConstants gives it).</summary>
+    unknown = UserDefined,
   }
 }

@@ -22,5 +22,8 @@ namespace Weldalio.Core
     BeforeRight = Forward,
     Back = Backward,
     AfterRight = Backward,
+    no_right = Exclude,
+    forward_right = Forward,
+    back_right = Backward,
   }
 }

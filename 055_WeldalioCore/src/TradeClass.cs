@@ -50,6 +50,8 @@ namespace Weldalio.Core
     current = Current,
     closed = Closed,
     unknown = UnKnow,
+    /// <summary>The open (intraday) session, under the name the trade-SDK K-line worker gives it.</summary>
+    open = Intraday,
     /// <summary>The names the reply parsers give the stock class when they look a quote field up by id.</summary>
     QUOTE = Stock,
     shares = Stock,

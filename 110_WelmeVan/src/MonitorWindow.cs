@@ -1,6 +1,7 @@
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.Common;
 
 namespace WelmeVan
 {

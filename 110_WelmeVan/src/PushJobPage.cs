@@ -444,7 +444,7 @@ namespace WelmeVan
 
                     case AnalysisType.TrendData:
                         var timeArg = SecurityPackage.GetBJTimeConvertArg(); // 北京时间(非交易所时间, 所有本地配置时间都认为是北京时间)
-                        var TrendReplyData = new Core.TrendReplyData(rsp_v2, timeArg);
+                        var TrendReplyData = new Weldalio.Core.TrendReplyData(rsp_v2, timeArg);
                         count = TrendReplyData.data.Count;
                         break;
 

@@ -538,7 +538,7 @@ namespace Weldalio.Core.Protocols
         /// 分笔转板块
         /// </summary>
         /// <returns></returns>
-        public Dictionary<string, List<Dictionary<uint, string>>> AsSecurityDicForBigTrade(int limit)
+        public Dictionary<string, List<Dictionary<uint, string>>> AsSecurityDicForBigTrade(int limit = 0)
         {
             // The limit is scaled by 10000 before it is handed to RecordToSecurityAndDic; for
             // example, 50 becomes 500000. Large inputs overflow int without a check.

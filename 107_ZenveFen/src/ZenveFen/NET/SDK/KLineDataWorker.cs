@@ -59,7 +59,7 @@ namespace ZenveFen.NET.SDK
             var period = _defaultPeriods.FirstOrDefault(item => item.GetRealId() == kLineRequest.Period);
             if (period == null)
             {
-                period = new Period((uint)kLineRequest.Period, string.Empty);
+                period = new Period(kLineRequest.Period, string.Empty);
             }
 
             var getCount = kLineRequest.KlineCount;
