@@ -114,6 +114,7 @@ namespace Weldalio.Sdk
         NewHistoryTrend,
         MyLanguageIndex,
         TrendColor,
+        MoneyMakingEffect,
     }
 
     public enum ChartPostions

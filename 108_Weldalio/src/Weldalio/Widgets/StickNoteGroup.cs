@@ -16,6 +16,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.Sdk.Util;
 using Weldalio.Core.Extension;
 using Weldalio.Sdk.ContentSecurity;
+using GridExtension = Weldalio.UI.Controls.GridExtension;
 
 namespace Weldalio.Widgets
 {

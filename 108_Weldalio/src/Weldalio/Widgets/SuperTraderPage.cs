@@ -17,6 +17,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
+using RecursiveLayouter = Weldalio.Sdk.RecursiveLayouter;
 
 namespace Weldalio.Widgets
 {

@@ -36,12 +36,12 @@ namespace Weldalio.Widgets
         public override bool isLogicSealMember { get => true; set { } }
         public weldalio_function weldalio_func
         {
-            // The getter always returns 0. Only the enable_recommend_clock value has any effect,
+            // The getter always returns 0. Only the AddStockRecommendClock value has any effect,
             // and once set it is never cleared.
             get => 0;
             set
             {
-                if(value == weldalio_function.enable_recommend_clock)
+                if(value == weldalio_function.AddStockRecommendClock)
                 {
                     EnableRecommendClock = true;
                 }

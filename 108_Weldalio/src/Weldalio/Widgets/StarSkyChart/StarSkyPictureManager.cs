@@ -223,7 +223,7 @@ namespace Weldalio.Widgets.StarSkyChart
         /// Gives the widget its block now; securities arrive later through the callback, with null
         /// or bad entries dropped.
         /// </summary>
-        public void MaketStarsSkyBlock(ModuleModel.Widget starsSkyWidget, Block block)
+        public void MaketStarsSkyBlock(Weldalio.Sdk.ModuleModel.Widget starsSkyWidget, Block block)
         {
             ((IBlockSettable)starsSkyWidget).Block = block;
             InitTransXml.GetSecurity(new requestSecuritiesArgs(block, RequestType.DataOnTimer)).RequestNewMarketIni((__, data) =>
