@@ -142,7 +142,7 @@ namespace Weldalio.Widgets.ChartCore
                         {
                             // SMART DATE LABELING: Apply smart date formats for better UX
                             string labelText;
-                            if (Options.XAxis.UseSmartDateLabels && Options.XAxis.DataType == DataType.DateTime)
+                            if (Options.XAxis.UseSmartDateLabels && Options.XAxis.DataType == XAxisDataType.DateTime)
                             {
                                 // Smart date formatting for kline charts
                                 var timestamp = DateTimeOffset.FromUnixTimeMilliseconds((long)Data.XValues[discreteIndex]);

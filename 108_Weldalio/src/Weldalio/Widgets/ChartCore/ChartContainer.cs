@@ -1058,7 +1058,7 @@ public class ChartContainer : UserControl, INewThemeColorChangedInterface, IDisp
         }
 
         // Stepping stops at the first and last points instead of wrapping.
-        int newIndex = Math.Clamp(currentIndex + direction, 0, data.XValues.Count - 1);
+        int newIndex = Math.Max(0, Math.Min(data.XValues.Count - 1, currentIndex + direction));
 
 
         _manualCrosshairIndex = newIndex;

@@ -64,7 +64,7 @@ namespace Weldalio.Widgets.ChartCore
                     // bounds, so a pixel past the last visible point maps to an index that exists.
                     int min = (int)Math.Ceiling(Context.XRange.Min);
                     int max = (int)Math.Floor(Context.XRange.Max);
-                    int clamped = Math.Clamp(index.Value, min, max);
+                    int clamped = Math.Max(min, Math.Min(max, index.Value));
                     
                     if (clamped < 0) clamped = 0;
                     if (clamped >= data.XValues.Count) clamped = data.XValues.Count - 1;

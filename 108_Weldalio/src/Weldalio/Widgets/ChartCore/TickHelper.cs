@@ -43,7 +43,7 @@ internal static class TickHelper
         }
 
         // 智能日期格式化 - 仅在智能模式下
-        if (options.XAxis.UseSmartDateLabels && options.XAxis.DataType == ChartDataType.DateTime &&
+        if (options.XAxis.UseSmartDateLabels && options.XAxis.DataType == XAxisDataType.DateTime &&
             data.XValues.Count > 1)
         {
             foreach (var idx in GetSmartDateIndices(context, data, options))
@@ -52,7 +52,7 @@ internal static class TickHelper
         }
 
         // 如果是时间轴，使用智能计算的时间刻度
-        if (options.XAxis.DataType == ChartDataType.DateTime && data.XValues.Count > 1)
+        if (options.XAxis.DataType == XAxisDataType.DateTime && data.XValues.Count > 1)
         {
             // 根据图表宽度和时间范围智能计算刻度
             var timeRange = data.XValues[(int)Math.Max(0, Math.Floor(context.XRange.Min))]; // 开始时间
@@ -322,7 +322,7 @@ internal static class TickHelper
         }
 
         // 如果是时间轴，使用智能时间刻度
-        if (options.XAxis.DataType == ChartDataType.DateTime)
+        if (options.XAxis.DataType == XAxisDataType.DateTime)
         {
             var timeTicks = CalculateNiceTimeTicks(context.XRange.Min, context.XRange.Max, context.ChartArea.Width);
             foreach (var tick in timeTicks) yield return tick;

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using Weldalio.Sdk;
 using Jalsavan.Sdk;
+using Weldalio.Resource.Cursors;
 
 namespace Weldalio.Widgets.ChartCore
 {

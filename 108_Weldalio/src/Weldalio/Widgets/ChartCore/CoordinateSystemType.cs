@@ -1,0 +1,8 @@
+namespace Weldalio.Widgets.ChartCore
+{
+    public enum CoordinateSystemType
+    {
+        Continuous,
+        Category
+    }
+}

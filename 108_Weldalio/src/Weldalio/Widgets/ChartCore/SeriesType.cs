@@ -1,0 +1,9 @@
+namespace Weldalio.Widgets.ChartCore
+{
+    public enum SeriesType
+    {
+        Line,
+        Area,
+        Bar
+    }
+}

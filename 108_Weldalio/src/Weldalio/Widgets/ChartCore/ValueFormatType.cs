@@ -1,0 +1,10 @@
+namespace Weldalio.Widgets.ChartCore
+{
+    public enum ValueFormatType
+    {
+        Number,
+        Percentage,
+        ChineseWan,
+        Smart
+    }
+}

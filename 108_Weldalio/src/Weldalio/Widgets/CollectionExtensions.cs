@@ -1,0 +1,13 @@
+namespace System.Collections.Generic
+{
+    /// <summary>
+    /// The dictionary look-up with a fallback that .NET Framework lacks.
+    /// </summary>
+    internal static class CollectionExtensions
+    {
+        public static TValue GetValueOrDefault<TKey, TValue>(this IReadOnlyDictionary<TKey, TValue> dictionary, TKey key, TValue defaultValue = default)
+        {
+            return dictionary.TryGetValue(key, out var value) ? value : defaultValue;
+        }
+    }
+}
