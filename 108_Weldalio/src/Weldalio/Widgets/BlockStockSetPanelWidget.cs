@@ -21,6 +21,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
 
 namespace Weldalio.Widgets
 {

@@ -6,6 +6,7 @@ using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
+using Modules.CheckVersion;
 using System;
 using System.Net;
 using System.Windows;
