@@ -10,6 +10,6 @@ namespace Weldalio.Widgets
     {
         public override string WidgetKey => WidgetKeys.BlockStockAddSecurities;
 
-        public override Widget CreateWidget() => new BlockStockSetPanelWidget();
+        public override Widget CreateWidget() => new BlockStockSetPanelWidget(this);
     }
 }

@@ -22,6 +22,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using IBlockSettable = Weldalio.Context.IBlockSettable;
+using KeyExtension = Weldalio.Sdk.KeyExtension;
 
 namespace Weldalio.Widgets
 {
