@@ -1,4 +1,5 @@
 using Weldalio.Core.Interfaces.DataAccess.Business;
+using Weldalio.Plugins;
 
 namespace Weldalio.Provider.HeatMap;
 /// <summary>

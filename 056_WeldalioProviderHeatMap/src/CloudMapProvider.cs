@@ -1,6 +1,7 @@
 using Weldalio.Core.Interfaces.DataAccess.Business;
 using Weldalio.Core.Interfaces.DataAccess.DataProviders;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
+using Weldalio.Plugins;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;

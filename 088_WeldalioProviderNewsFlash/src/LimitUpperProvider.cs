@@ -62,7 +62,7 @@ namespace Weldalio.Provider.NewsFlash
                 }
 
                 // Values are comma-joined and not escaped, e.g. {"a","b"} gives "filter=a,b".
-                return url + "filter=" + string.Join(',', parameters.Filter);
+                return url + "filter=" + string.Join(",", parameters.Filter);
             }
 
             return url;

@@ -13,6 +13,7 @@ namespace Weldalio.Provider.NewsFlash
                 // Replaces any provider already registered; with a null accessor nothing is
                 // registered.
                 accessor.DataProviders.QueryLimitUpperProvider = new LimitUpperProvider(accessor);
+                accessor.DataProviders.QueryNewsProvider = new NewFlashProverder(accessor);
             }
         }
     }

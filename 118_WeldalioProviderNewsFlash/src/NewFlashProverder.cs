@@ -42,14 +42,14 @@ namespace Weldalio.Provider.NewsFlash
             // to deserialize is a parsing error.
             if (string.IsNullOrEmpty(response))
             {
-                result.ErrorCode = IBussinessResponseCode.CommunicationError;
+                result.ErrorCode = BussinessResponseCode.CommunicationError;
                 result.ErrorMsg = "QueryNewsFlash:can not get the response";
                 return result;
             }
             NewsFlashInfo newsFlashInfo = _dataAccessor?.ToolsProviders?.JsonProvider?.Deserialize<NewsFlashInfo>(response);
             if (newsFlashInfo == null)
             {
-                result.ErrorCode = IBussinessResponseCode.ParsingError;
+                result.ErrorCode = BussinessResponseCode.ParsingError;
                 result.ErrorMsg = "QueryNewsFlash:can not convert to the NewsFlash";
                 return result;
             }

@@ -38,6 +38,16 @@ namespace Weldalio.Core.Interfaces.DataAccess.Business
         OTHER = 9,
         Errors = 10,
         UnknowError = Unknow,
+        /// <summary>Codes the data providers set (next free numbers): the service answered with an error status,
+        /// a request or reply could not be (de)serialized, no reply came, a reply could not be read, an empty body.</summary>
+        ParseError = 14,
+        SerializeError = 15,
+        NetWorkError = 16,
+        ClientParseMessageError = 17,
+        HttpContentIsNullError = 18,
+        /// <summary>The names the older news-flash provider gives the last two.</summary>
+        ParsingError = ClientParseMessageError,
+        CommunicationError = HttpContentIsNullError,
     }
 
     /// <summary>

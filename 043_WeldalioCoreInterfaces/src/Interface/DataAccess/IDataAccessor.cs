@@ -285,7 +285,7 @@ namespace Weldalio.Core.Interfaces.Interface.DataAccess
         [BusinessService("HotDiagram")]
         Task<IResult<IQueryHotDiagramResponse>> QueryPlateHotDiagramAsync(IQueryHotDiagramParameters parameters);
 
-        [BusinessService("LimitUpper")]
+        [BusinessService("NewsFlash")]
         Task<IResult<IQueryLimitUpperResponse>> QueryLimitUpperInfoAsync(IQueryLimitUpperParameters parameters);
 
         /// <summary>
