@@ -106,57 +106,57 @@ namespace Weldalio.NanoApps.LegacyPages
             }
         }
 
-        public override DataVisualization.Interface.TrendComponentTypes TrendComponentTypes
+        public override TrendComponentTypes TrendComponentTypes
         {
             get
             {
                 // The getter always returns this fixed set and ignores what the setter stored;
                 // assignments only reach the base class.
-                return DataVisualization.Interface.TrendComponentTypes.Title | DataVisualization.Interface.TrendComponentTypes.Indicater | DataVisualization.Interface.TrendComponentTypes.LeftButton;
+                return TrendComponentTypes.Title | TrendComponentTypes.Indicater | TrendComponentTypes.LeftButton;
             }
             set
             {
                 base.TrendComponentTypes = value;
             }
         }
-        public override DataVisualization.Interface.CandleComponentTypes CandleComponentTypes
+        public override CandleComponentTypes CandleComponentTypes
         {
             get
             {
-                return DataVisualization.Interface.CandleComponentTypes.Title | DataVisualization.Interface.CandleComponentTypes.RightButton;
+                return CandleComponentTypes.Title | CandleComponentTypes.RightButton;
             }
             set
             {
                 base.CandleComponentTypes = value;
             }
         }
-        public override DataVisualization.Interface.CandleMenuToolTypes CandleMenuToolTypes
+        public override CandleMenuToolTypes CandleMenuToolTypes
         {
             get
             {
-                return DataVisualization.Interface.CandleMenuToolTypes.Plot| DataVisualization.Interface.CandleMenuToolTypes.Style;
+                return CandleMenuToolTypes.Plot| CandleMenuToolTypes.Style;
             }
             set
             {
                 base.CandleMenuToolTypes = value;
             }
         }
-        public override DataVisualization.Interface.CandleMenuItemsTypes CandleMenuItemsTypes
+        public override CandleMenuItemsTypes CandleMenuItemsTypes
         {
             get
             {
-                return DataVisualization.Interface.CandleMenuItemsTypes.Things | DataVisualization.Interface.CandleMenuItemsTypes.Style;
+                return CandleMenuItemsTypes.Things | CandleMenuItemsTypes.Style;
             }
             set
             {
                 base.CandleMenuItemsTypes = value;
             }
         }
-        public override DataVisualization.Interface.TrendMenuToolTypes TrendMenuToolTypes
+        public override TrendMenuToolTypes TrendMenuToolTypes
         {
             get
             {
-                return DataVisualization.Interface.TrendMenuToolTypes.Plot | DataVisualization.Interface.TrendMenuToolTypes.Style;
+                return TrendMenuToolTypes.Plot | TrendMenuToolTypes.Style;
             }
             set
             {

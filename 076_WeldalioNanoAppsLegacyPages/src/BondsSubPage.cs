@@ -161,21 +161,21 @@ namespace Weldalio.NanoApps.LegacyPages
         public override TrendComponentTypes TrendComponentTypes
         {
             set { base.TrendComponentTypes = value; }
-            get { return Weldalio.DataVisualization.Interface.TrendComponentTypes.TimeShare
-                    | Weldalio.DataVisualization.Interface.TrendComponentTypes.Histogram
-                    | Weldalio.DataVisualization.Interface.TrendComponentTypes.EightPrice; }
+            get { return TrendComponentTypes.TimeShare
+                    | TrendComponentTypes.Histogram
+                    | TrendComponentTypes.EightPrice; }
         }
         public override CandleComponentTypes CandleComponentTypes
         {
-            get { return Weldalio.DataVisualization.Interface.CandleComponentTypes.Candle
-                  | Weldalio.DataVisualization.Interface.CandleComponentTypes.Histogram
-                  | Weldalio.DataVisualization.Interface.CandleComponentTypes.EightPrice; }
+            get { return CandleComponentTypes.Candle
+                  | CandleComponentTypes.Histogram
+                  | CandleComponentTypes.EightPrice; }
             set { base.CandleComponentTypes = value; }
         }
 
         public override CandleMenuToolTypes CandleMenuToolTypes
         {
-            get { return Weldalio.DataVisualization.Interface.CandleMenuToolTypes.Periods | Weldalio.DataVisualization.Interface.CandleMenuToolTypes.MA | Weldalio.DataVisualization.Interface.CandleMenuToolTypes.BOLL; }
+            get { return CandleMenuToolTypes.Periods | CandleMenuToolTypes.MA | CandleMenuToolTypes.BOLL; }
             set
             {
                 base.CandleMenuToolTypes = value;
@@ -184,12 +184,12 @@ namespace Weldalio.NanoApps.LegacyPages
 
         public override CandleMenuItemsTypes CandleMenuItemsTypes
         {
-            get { return Weldalio.DataVisualization.Interface.CandleMenuItemsTypes.MainWindowDefault | Weldalio.DataVisualization.Interface.CandleMenuItemsTypes.Export; }
+            get { return CandleMenuItemsTypes.MainWindowDefault | CandleMenuItemsTypes.Export; }
             set { base.CandleMenuItemsTypes = value; }
         }
         public override TrendMenuItemsTypes TrendMenuItemsTypes
         {
-            get { return Weldalio.DataVisualization.Interface.TrendMenuItemsTypes.TrendChartDefault | Weldalio.DataVisualization.Interface.TrendMenuItemsTypes.Export; }
+            get { return TrendMenuItemsTypes.TrendChartDefault | TrendMenuItemsTypes.Export; }
             set
             {
                 base.TrendMenuItemsTypes = value;
@@ -197,7 +197,7 @@ namespace Weldalio.NanoApps.LegacyPages
         }
         public override TrendMenuToolTypes TrendMenuToolTypes
         {
-            get { return Weldalio.DataVisualization.Interface.TrendMenuToolTypes.Periods; }
+            get { return TrendMenuToolTypes.Periods; }
             set
             {
                 base.TrendMenuToolTypes = value;

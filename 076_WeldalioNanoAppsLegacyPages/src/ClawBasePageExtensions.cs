@@ -14,13 +14,17 @@ namespace Weldalio.NanoApps.LegacyPages
         string ClawPageName { get; set; }
         SetableDragControl MainTab { get; set; }
         string ClawEntryPrefix { get; set; }
+    }
 
+    public static class ClawBasePageExtensions
+    {
         /// <summary>
         /// Routes a window event for this page: select an existing tab, drop a closed one, or embed
         /// the handle in a new tab.
         /// </summary>
-        void OnLumiDebugWindowEvent(LumiDebugWindowEvent e)
+        public static void OnLumiDebugWindowEvent(this IClawBasePage page, LumiDebugWindowEvent e)
         {
+            var (ClawPageName, MainTab, ClawEntryPrefix) = (page.ClawPageName, page.MainTab, page.ClawEntryPrefix);
             if (e.PageName != ClawPageName)
                 return;
 
@@ -36,7 +40,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 // tab can be picked up again later.
                 if (!MainTab.IsVisible)
                     MainTab.LastSelect = entry;
-                this.SelectDragItemByLumi(entry);
+                page.SelectDragItemByLumi(entry);
                 return;
             }
 
@@ -56,13 +60,13 @@ namespace Weldalio.NanoApps.LegacyPages
                 {
                     // If an embed succeeded but no matching tab can be selected or loaded,
                     // needCreate forces a new tab and skips the second search below.
-                    if (string.Equals(entry, dragItem.QuoteName) || this.SelectDragItemByLumi(entry))
+                    if (string.Equals(entry, dragItem.QuoteName) || page.SelectDragItemByLumi(entry))
                         return;
                     needCreate = true;
                 }
             }
 
-            if (!needCreate && this.SelectDragItemByLumi(entry))
+            if (!needCreate && page.SelectDragItemByLumi(entry))
             {
                 return;
             }
@@ -104,10 +108,7 @@ namespace Weldalio.NanoApps.LegacyPages
             // out.
             MainTab.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new Action(() => MainTab.SaveSerializedData()));
         }
-    }
 
-    public static class ClawBasePageExtensions
-    {
         public static void Init(this IClawBasePage clawBasePage)
         {
             clawBasePage.ClawEntryPrefix = WeldalioContextHelper.WeldalioContext.GetInterface<IClawEntry>().ClawEntryPrefix;

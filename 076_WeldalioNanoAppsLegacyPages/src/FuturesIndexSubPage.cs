@@ -79,14 +79,14 @@ namespace Weldalio.NanoApps.LegacyPages
             return widgetContainer;
         }
 
-        public override Weldalio.DataVisualization.Interface.TrendComponentTypes TrendComponentTypes
+        public override TrendComponentTypes TrendComponentTypes
         {
             get
             {
                 // The getter always returns this fixed set, so a value passed to the setter
                 // reaches the base class but never changes what this page reports.
-                return Weldalio.DataVisualization.Interface.TrendComponentTypes.TimeChart | Weldalio.DataVisualization.Interface.TrendComponentTypes.PriceChart |
-                  Weldalio.DataVisualization.Interface.TrendComponentTypes.VolumeChart;
+                return TrendComponentTypes.TimeChart | TrendComponentTypes.PriceChart |
+                  TrendComponentTypes.VolumeChart;
             }
 
             set
@@ -94,13 +94,13 @@ namespace Weldalio.NanoApps.LegacyPages
                 base.TrendComponentTypes = value;
             }
         }
-        public override Weldalio.DataVisualization.Interface.CandleComponentTypes CandleComponentTypes
+        public override CandleComponentTypes CandleComponentTypes
         {
             get
             {
                 // Candle charts are fixed to price and volume in the same way.
-                return Weldalio.DataVisualization.Interface.CandleComponentTypes.PriceChart |
-                     Weldalio.DataVisualization.Interface.CandleComponentTypes.VolumeChart;
+                return CandleComponentTypes.PriceChart |
+                     CandleComponentTypes.VolumeChart;
             }
             set
             {

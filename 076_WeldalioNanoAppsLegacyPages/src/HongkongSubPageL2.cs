@@ -209,11 +209,11 @@ namespace Weldalio.NanoApps.LegacyPages
             return MakeChartContainer();
         }
 
-        public override Weldalio.DataVisualization.Interface.TrendComponentTypes TrendComponentTypes
+        public override TrendComponentTypes TrendComponentTypes
         {
             get
             {
-                return Weldalio.DataVisualization.Interface.TrendComponentTypes.HasAveragePrice | Weldalio.DataVisualization.Interface.TrendComponentTypes.HasTransactionVolume;
+                return TrendComponentTypes.HasAveragePrice | TrendComponentTypes.HasTransactionVolume;
             }
             set
             {
@@ -221,11 +221,11 @@ namespace Weldalio.NanoApps.LegacyPages
             }
         }
 
-        public override Weldalio.DataVisualization.Interface.CandleComponentTypes CandleComponentTypes
+        public override CandleComponentTypes CandleComponentTypes
         {
             get
             {
-                return Weldalio.DataVisualization.Interface.CandleComponentTypes.HasVolume | Weldalio.DataVisualization.Interface.CandleComponentTypes.HasPeriods;
+                return CandleComponentTypes.HasVolume | CandleComponentTypes.HasPeriods;
             }
             set
             {
@@ -233,11 +233,11 @@ namespace Weldalio.NanoApps.LegacyPages
             }
         }
 
-        public override Weldalio.DataVisualization.Interface.CandleMenuItemsTypes CandleMenuItemsTypes
+        public override CandleMenuItemsTypes CandleMenuItemsTypes
         {
             get
             {
-                return Weldalio.DataVisualization.Interface.CandleMenuItemsTypes.NewHands | Weldalio.DataVisualization.Interface.CandleMenuItemsTypes.DrawLine;
+                return CandleMenuItemsTypes.NewHands | CandleMenuItemsTypes.DrawLine;
             }
             set
             {
@@ -245,11 +245,11 @@ namespace Weldalio.NanoApps.LegacyPages
             }
         }
 
-        public override Weldalio.DataVisualization.Interface.TrendMenuItemsTypes TrendMenuItemsTypes
+        public override TrendMenuItemsTypes TrendMenuItemsTypes
         {
             get
             {
-                return Weldalio.DataVisualization.Interface.TrendMenuItemsTypes.NewHands | Weldalio.DataVisualization.Interface.TrendMenuItemsTypes.VolumeStatistics;
+                return TrendMenuItemsTypes.NewHands | TrendMenuItemsTypes.VolumeStatistics;
             }
             set
             {

@@ -88,6 +88,21 @@ namespace Weldalio.NanoApps.LegacyPages
         }
 
         /// <summary>
+        /// The chart parts and menus the page's intraday and candle charts show (each page names its own).
+        /// </summary>
+        public virtual TrendComponentTypes TrendComponentTypes { get; set; }
+
+        public virtual CandleComponentTypes CandleComponentTypes { get; set; }
+
+        public virtual TrendMenuItemsTypes TrendMenuItemsTypes { get; set; }
+
+        public virtual TrendMenuToolTypes TrendMenuToolTypes { get; set; }
+
+        public virtual CandleMenuItemsTypes CandleMenuItemsTypes { get; set; }
+
+        public virtual CandleMenuToolTypes CandleMenuToolTypes { get; set; }
+
+        /// <summary>
         /// The chart grid of the page, made by CreateChartGridModule when first asked for.
         /// </summary>
         public Widget ChartGridModule

@@ -292,6 +292,8 @@ namespace Weldalio.Widgets.FuturePro
         }
 
 
+        Security ISecuritySettable.Security { get => security; set => security = value; }
+
         public Security security
         {
             get => _security;

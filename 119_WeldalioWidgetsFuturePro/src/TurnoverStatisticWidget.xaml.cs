@@ -144,6 +144,7 @@ namespace Weldalio.Widgets.FuturePro
         #endregion
 
         #region ISecuritySettable Member
+        Security ISecuritySettable.Security { get => security; set => security = value; }
 
         public Security security
         {
