@@ -119,7 +119,7 @@ namespace Weldalio.CompositeControl
                 Content = obj,
                 Margin = new Thickness(5, 3, 5, 3),
                 Padding = new Thickness(0, 0, 0, 0),
-                Tag = new BarCommandInfo(name, command, Core.Blocks.bad)
+                Tag = new BarCommandInfo(name, command, Blocks.bad)
             };
 
             btn.Checked += new RoutedEventHandler(HandleCommand);

@@ -12,6 +12,7 @@ using Ellipse = System.Windows.Shapes.Ellipse;
 using MessageBox = System.Windows.MessageBox;
 using System.Windows.Threading;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets.B2B
 {

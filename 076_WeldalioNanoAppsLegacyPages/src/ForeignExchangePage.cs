@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using Weldalio.CompositeControl;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk;

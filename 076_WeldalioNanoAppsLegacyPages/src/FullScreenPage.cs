@@ -18,6 +18,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Effects;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

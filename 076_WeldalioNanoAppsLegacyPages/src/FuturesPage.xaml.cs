@@ -24,6 +24,7 @@ using static Weldalio.DataVisualization.Component.Draw_Element_Window;
 using static Weldalio.Sdk.Helpers;
 using Weldalio.Sdk.Controls;
 using Weldalio.Core.Protocols;
+using Weldalio.CompositeControl;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

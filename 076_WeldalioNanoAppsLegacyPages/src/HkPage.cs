@@ -1,3 +1,4 @@
+using Weldalio.CompositeControl;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Common;

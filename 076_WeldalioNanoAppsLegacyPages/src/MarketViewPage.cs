@@ -8,6 +8,7 @@ using Weldalio.UI.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

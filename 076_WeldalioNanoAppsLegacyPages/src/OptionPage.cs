@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.Concurrent;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.CompositeControl;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
@@ -26,6 +27,7 @@ using Weldalio.Api.Quotes;
 using Weldalio.Core.Protocols;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Jalsavan.Sdk;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

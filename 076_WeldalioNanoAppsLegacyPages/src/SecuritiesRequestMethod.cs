@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

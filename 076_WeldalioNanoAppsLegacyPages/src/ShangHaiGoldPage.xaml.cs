@@ -1,3 +1,4 @@
+using Weldalio.CompositeControl;
 using Weldalio.UI.Controls;
 using System;
 using System.Collections.Generic;

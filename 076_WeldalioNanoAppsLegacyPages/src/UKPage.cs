@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
+using Weldalio.CompositeControl;
 using Weldalio.Context;
 using Weldalio.DataVisualization.Component;
 using Weldalio.EventAggragetor.Abstraction;

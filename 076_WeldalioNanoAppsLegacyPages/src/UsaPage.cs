@@ -27,6 +27,7 @@ using Weldalio.DataVisualization.Interface;
 using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.Table;
 using Weldalio.Util;
+using Weldalio.CompositeControl;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -13,6 +13,7 @@ using Weldalio.Core;
 using Weldalio.Table;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.CompositeControl;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

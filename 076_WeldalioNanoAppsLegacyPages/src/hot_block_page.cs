@@ -15,6 +15,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk;
 using Weldalio.Core.Interfaces;
+using Weldalio.DataModel.Business;
 using Block = Weldalio.Core.Block;
 
 namespace Weldalio.NanoApps.LegacyPages
