@@ -217,6 +217,10 @@ namespace Weldalio.UI.Theming
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
         public static extern bool WritePrivateProfileString(string lpAppName, string lpKeyName, string lpString, string lpFileName);
 
+        // The same write with the section, key and value already encoded (GBK) by the caller.
+        [DllImport("kernel32.dll", EntryPoint = "WritePrivateProfileStringA")]
+        public static extern bool WritePrivateProfileString(byte[] lpAppName, byte[] lpKeyName, byte[] lpString, string lpFileName);
+
         [DllImport("kernel32.dll", CharSet = CharSet.Unicode)]
         public static extern bool WritePrivateProfileSection(string lpAppName, string lpString, string lpFileName);
 

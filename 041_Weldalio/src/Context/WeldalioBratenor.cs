@@ -34,7 +34,7 @@ namespace Weldalio.Context
         public void SendAction(int id, string page, BratenorInputDevice op_type, BratenorUserInput input_type, BratenorBurying burying_type, params string[] action_name)
         {
             // A null or empty page is reported under the global page name, never as an empty page.
-            string page_name = (string.IsNullOrEmpty(page) ? Sdk.PageNames.GlobalPage : page);
+            string page_name = (string.IsNullOrEmpty(page) ? Misc.PageNames.GlobalPage : page);
             Sdk.BratenorInputDevice input_device = TranslateBratenorInputDevice(op_type);
             Sdk.BratenorUserInput bratenorUserInput = TranslateUserInput(input_type);
             Sdk.BratenorBurying bratenorBurying = TranslateBratenorBurying(burying_type);
@@ -77,14 +77,14 @@ namespace Weldalio.Context
             return mouseInput switch
             {
                 BratenorUserInput.click => Sdk.BratenorUserInput.click,
-                BratenorUserInput.doubleClick => Sdk.BratenorUserInput.d_click,
-                BratenorUserInput.clickRoll => Sdk.BratenorUserInput.c_roll,
-                BratenorUserInput.doubleRoll => Sdk.BratenorUserInput.down_roll,
-                BratenorUserInput.rollRight => Sdk.BratenorUserInput.roll_right,
+                BratenorUserInput.d_click => Sdk.BratenorUserInput.d_click,
+                BratenorUserInput.c_roll => Sdk.BratenorUserInput.c_roll,
+                BratenorUserInput.down_roll => Sdk.BratenorUserInput.down_roll,
+                BratenorUserInput.roll_right => Sdk.BratenorUserInput.roll_right,
                 BratenorUserInput.extra => Sdk.BratenorUserInput.extra,
                 BratenorUserInput.hover => Sdk.BratenorUserInput.hover,
                 BratenorUserInput.none => Sdk.BratenorUserInput.none,
-                BratenorUserInput.upRoll => Sdk.BratenorUserInput.up_roll,
+                BratenorUserInput.up_roll => Sdk.BratenorUserInput.up_roll,
                 BratenorUserInput.roll => Sdk.BratenorUserInput.down_roll,
                 _ => Sdk.BratenorUserInput.click,
             };
@@ -96,10 +96,10 @@ namespace Weldalio.Context
         {
             return inputDevice switch
             {
-                BratenorInputDevice.mouse => Sdk.BratenorInputDevice.mouse,
-                BratenorInputDevice.keyBoard => Sdk.BratenorInputDevice.keyborad,
-                BratenorInputDevice.touchPay => Sdk.BratenorInputDevice.touch_pad,
-                BratenorInputDevice.none => Sdk.BratenorInputDevice.none,
+                BratenorInputDevice.Mouse => Sdk.BratenorInputDevice.mouse,
+                BratenorInputDevice.KeyBorad => Sdk.BratenorInputDevice.keyborad,
+                BratenorInputDevice.TouchPad => Sdk.BratenorInputDevice.touch_pad,
+                BratenorInputDevice.None => Sdk.BratenorInputDevice.none,
                 _ => Sdk.BratenorInputDevice.none,
             };
         }
@@ -110,9 +110,9 @@ namespace Weldalio.Context
         {
             return buring switch
             {
-                BratenorBurying.action => Sdk.BratenorBurying.action,
-                BratenorBurying.status => Sdk.BratenorBurying.status,
-                BratenorBurying.show => Sdk.BratenorBurying.show,
+                BratenorBurying.Action => Sdk.BratenorBurying.action,
+                BratenorBurying.Status => Sdk.BratenorBurying.status,
+                BratenorBurying.Show => Sdk.BratenorBurying.show,
                 _ => Sdk.BratenorBurying.action,
             };
         }

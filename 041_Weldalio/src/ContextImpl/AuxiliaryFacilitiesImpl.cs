@@ -1,10 +1,9 @@
 using Weldalio.Context;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
-using Weldalio.Sdk.Bratenor;
+using WeldalioBratenor = Weldalio.Context.WeldalioBratenor;
 using Weldalio.Sdk.ContentSecurity;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.UGC.NewService.Model;
 using Weldalio.Util;
 
 namespace Weldalio.ContextImpl

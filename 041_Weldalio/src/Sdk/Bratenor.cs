@@ -15,6 +15,8 @@ using Weldalio.Core.Auth.V1;
 using Weldalio.Sdk.Internals;
 using Weldalio.Context;
 using Weldalio.Measurablity;
+using Weldalio.Bratenor;
+using Weldalio.Context.Misc;
 using Weldalio.UGC.Service;
 using System.Timers;
 
@@ -78,7 +80,7 @@ namespace Weldalio.Sdk
         /// builder is replaced with a new one; otherwise the text is appended to what the builder
         /// already holds.
         /// </summary>
-        internal static StringBuilder GetStringStartEndTrim(StringBuilder str, IEnumerator iterator, int length, string split_char, bool filterActionName = true)
+        internal static StringBuilder GetStringStartEndTrim(this StringBuilder str, IEnumerator iterator, int length, string split_char, bool filterActionName = true)
         {
             if (str == null)
             {

@@ -711,7 +711,7 @@ namespace Weldalio.Sdk
         /// </summary>
         /// <param name="index"> 当前层数 0为一级路径，1为二级路径，以此类推</param>
         /// <returns></returns>
-        public static string GetCurPath(int index)
+        public static string GetCurPath(int index = 0)
         {
             // Only indices past the last level are mapped to string.Empty, so callers must pass a
             // non-negative index.
@@ -900,7 +900,7 @@ namespace Weldalio.Sdk
         /// <param name="moduleKey">模块唯一标识</param>
         /// <param name="cur">深度值</param>
         /// <returns></returns>
-        public static string get_module_path(string moduleKey, int cur)
+        public static string get_module_path(string moduleKey, int cur = 0)
         {
             List<string> moduleList;
             // Returns string.Empty both for an unknown module and for a depth beyond the stored
@@ -1421,7 +1421,7 @@ namespace Weldalio.Sdk
         internal static IEnumerator<string> GetSystemResolutionInfo()
         {
             yield return string.Format("DPI_{0}_Resolution_{1}",
-                OS.get_dpi_scale(), AppHelpers.GetCurrentResolution("_"));
+                Weldalio.Util.OS.dpi_scale, AppHelpers.GetCurrentResolution("_"));
         }
 
         /// <summary>

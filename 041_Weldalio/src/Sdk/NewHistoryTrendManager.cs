@@ -306,7 +306,7 @@ namespace Weldalio.Sdk
                 // For example, dpi 1.5 and screen point (0, 12) give (0, 8), so top = 0 and left =
                 // 8.
                 var pt = Application.Current.MainWindow.PointToScreen(new Point(0, 0));
-                var dpi = OS.get_dpi_scale();
+                var dpi = OS.dpi_scale;
                 var realpt = new Point(pt.X / dpi, pt.Y / dpi);
                 top = realpt.Y - 8;
                 left = realpt.X + 8;

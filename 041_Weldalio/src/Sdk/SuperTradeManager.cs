@@ -318,7 +318,7 @@ namespace Weldalio.Sdk
             if (window.Owner.WindowState == WindowState.Maximized)
             {
                 var point = Application.Current.MainWindow.PointToScreen(new Point(0, 0));
-                var scale = OS.get_dpi_scale();
+                var scale = OS.dpi_scale;
                 var newpoint = new Point(point.X / scale, point.Y / scale);
                 top = newpoint.Y - 8;
                 left = newpoint.X + 8;

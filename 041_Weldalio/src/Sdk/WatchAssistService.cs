@@ -1,11 +1,9 @@
 using Weldalio.Api.Quotes;
 using Weldalio.Api.Quotes.Cache;
 using Weldalio.Core;
-using Weldalio.Core.Constants;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
-using Weldalio.DataModel.Constants;
 using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Config;

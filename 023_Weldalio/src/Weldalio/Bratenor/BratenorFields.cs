@@ -1,7 +1,7 @@
 namespace Weldalio.Bratenor
 {
     /// <summary>
-    /// Catalog of field numbers: 1 to 12, 14 to 19, and 9999 for Mark. Number 13 is not assigned.
+    /// Catalog of field numbers: 1 to 20, and 9999 for Mark.
     /// </summary>
     public static class BratenorFields
     {
@@ -176,6 +176,11 @@ namespace Weldalio.Bratenor
         public static BratenorField Security_Code = new BratenorField(14);    // 证券代码
 
         public static BratenorField Security_Market = new BratenorField(15);   //证券市场，取值：sse/sse_virtual/szse/szse_virtual
+
+        // The input device and the input kind of the older record rule (BratenorData): 13, the
+        // unassigned number, and 20, the next free one.
+        public static BratenorField Op_Type = new BratenorField(13);
+        public static BratenorField Input_Type = new BratenorField(20);
 
         private static readonly BratenorField extra01 = new BratenorField(16);     // 补充字段1
 

@@ -55,7 +55,7 @@ namespace Weldalio.Sdk.Tip
                 SizeToContent = SizeToContent.WidthAndHeight,   //宽高和内容适应
                 Owner = Application.Current.MainWindow
             };
-            var dpiScale = OS.get_dpi_scale();               //获取DPI缩放      
+            var dpiScale = OS.dpi_scale;               //获取DPI缩放      
             _weldalioWindow.HideCaptionBar();
             _weldalioWindow.SetBackgroundKey(BrushKeys.Transparent);
             _weldalioWindow.SetBorderBrushKey(BrushKeys.Transparent);

@@ -375,7 +375,7 @@ namespace Weldalio.Sdk.Util
 				ulr, SystemInfosHelper.GetWindowsVersionName(),
 				SystemInfosHelper.GetWholeWindowsVersion(),
 				XiaDanHelper.GetXiaDanVersion(),
-				Misc.OS.get_dpi_scale(),
+				Weldalio.Util.OS.dpi_scale,
 				GetCurrentResolution());
 			return envInfo;
 		}

@@ -62,7 +62,7 @@ namespace Weldalio.Sdk.WebIntegration
         {
             move_timer.Interval = new TimeSpan(50);
             move_timer.Tick += Move_timer_Tick;
-            screen_dpi = OS.get_dpi_scale();
+            screen_dpi = OS.dpi_scale;
         }
 
         private IJavascriptCallback _windowDestroyCallback;
@@ -751,8 +751,8 @@ namespace Weldalio.Sdk.WebIntegration
                                     var screen = System.Windows.Forms.Screen.FromPoint(System.Windows.Forms.Cursor.Position); // 鼠标所在的屏幕信息
                                     int screenLeft = screen.WorkingArea.X;
                                     int screenTop = screen.WorkingArea.Y;
-                                    parent.Left = (screenLeft / OS.get_dpi_scale()) + (screen.WorkingArea.Width / OS.get_dpi_scale() - parent.Width) / 2;
-                                    parent.Top = (screenTop / OS.get_dpi_scale()) + (screen.WorkingArea.Height / OS.get_dpi_scale() - parent.Height) / 2;
+                                    parent.Left = (screenLeft / OS.dpi_scale) + (screen.WorkingArea.Width / OS.dpi_scale - parent.Width) / 2;
+                                    parent.Top = (screenTop / OS.dpi_scale) + (screen.WorkingArea.Height / OS.dpi_scale - parent.Height) / 2;
                                 }
                             }
                         }

@@ -34,7 +34,7 @@ namespace Weldalio.Sdk.WebIntegration
             move_timer.Tick += Move_timer_Tick;
             // Scale is read once. Cursor positions are physical pixels and Left/Top are DIPs, so
             // at scale 1.5 a 30-pixel move shifts the window 20.
-            screen_dpi = OS.get_dpi_scale();
+            screen_dpi = OS.dpi_scale;
         }
 
         #endregion

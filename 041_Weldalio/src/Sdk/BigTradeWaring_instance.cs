@@ -1,0 +1,20 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// The big-trade warning switches the chart menus toggle and the analytics read: whether big
+    /// trades are pushed and whether unusual big trades are shown. Both start off.
+    /// </summary>
+    public class BigTradeWaring_instance
+    {
+        public static readonly BigTradeWaring_instance instance = new BigTradeWaring_instance();
+
+        public static BigTradeWaring_instance get_instance()
+        {
+            return instance;
+        }
+
+        public bool IsOpenBigTradePush { get; set; }
+
+        public bool IsOpenUnusualBigTrade { get; set; }
+    }
+}
