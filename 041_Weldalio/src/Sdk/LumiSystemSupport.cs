@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Weldalio.Sdk
 {
@@ -18,5 +19,15 @@ namespace Weldalio.Sdk
             return version.Platform == PlatformID.Win32NT && Environment.Is64BitOperatingSystem
                 && version.Version.Major >= 10 && version.Version.Build >= 17763;
         }
+
+        /// <summary>
+        /// Whether this launch runs with Lumi: the machine supports it and the launcher started
+        /// this instance for Lumi (its --lumi-primary argument, which a restart does not pass on).
+        /// Read once per launch.
+        /// </summary>
+        public static bool IsLumiEnabledAtStartup() => enabledAtStartup.Value;
+
+        private static readonly Lazy<bool> enabledAtStartup = new Lazy<bool>(() =>
+            IsLumiSupportedForCurrentMachine() && Environment.GetCommandLineArgs().Contains("--lumi-primary"));
     }
 }

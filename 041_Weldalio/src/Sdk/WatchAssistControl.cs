@@ -77,8 +77,8 @@ namespace Weldalio.Sdk
             }
         }
 
-        private object _value;
-        public object Value
+        private dynamic _value;
+        public dynamic Value
         {
             get => _value;
             set
@@ -88,8 +88,8 @@ namespace Weldalio.Sdk
             }
         }
 
-        private object _minValue;
-        public object MinValue
+        private dynamic _minValue;
+        public dynamic MinValue
         {
             get => _minValue;
             set
@@ -99,8 +99,8 @@ namespace Weldalio.Sdk
             }
         }
 
-        private object _maxValue;
-        public object MaxValue
+        private dynamic _maxValue;
+        public dynamic MaxValue
         {
             get => _maxValue;
             set
@@ -113,8 +113,8 @@ namespace Weldalio.Sdk
         /// <summary>
         /// Starts at 1 so a field whose XML lacks StepNumber still steps by one.
         /// </summary>
-        private object _StepNumber = 1;
-        public object StepNumber
+        private dynamic _StepNumber = 1;
+        public dynamic StepNumber
         {
             get => _StepNumber;
             set

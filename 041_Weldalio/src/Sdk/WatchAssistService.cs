@@ -179,20 +179,20 @@ namespace Weldalio.Sdk
                 // are marked as index items for FilterItems.
                 if (_configManager.IsOptionsOpen(IndexOption))
                 {
-                    var indexJob = NewProtocol.DataCenter.SubscribeShortTermEventsV3(Markets.JalsavanIndex);
+                    var indexJob = NewProtocol.DataCenter.SubscribeShortTermEventsV3(Markets.JalsavanIndex, "add");
                     indexJob.Pushed += OnIndexDataPushed;
                     _pushJobs.Add(indexJob);
                 }
   
-                var shJob = NewProtocol.DataCenter.SubscribeShortTermEventsV3(Markets.ShanghaiIndex);
+                var shJob = NewProtocol.DataCenter.SubscribeShortTermEventsV3(Markets.ShanghaiIndex, "add");
                 shJob.Pushed += OnDataPushed;
                 _pushJobs.Add(shJob);
 
-                var szJob = NewProtocol.DataCenter.SubscribeShortTermEventsV3(Markets.ShenzhenIndex);
+                var szJob = NewProtocol.DataCenter.SubscribeShortTermEventsV3(Markets.ShenzhenIndex, "add");
                 szJob.Pushed += OnDataPushed;
                 _pushJobs.Add(szJob);
 
-                var newThreeBoardJob = NewProtocol.DataCenter.SubscribeShortTermEventsV3(Markets.NewThreeBoardIndex);
+                var newThreeBoardJob = NewProtocol.DataCenter.SubscribeShortTermEventsV3(Markets.NewThreeBoardIndex, "add");
                 newThreeBoardJob.Pushed += OnDataPushed;
                 _pushJobs.Add(newThreeBoardJob);
 
@@ -349,7 +349,7 @@ namespace Weldalio.Sdk
                     // The list replies are not used here; the request is made only to fill the
                     // quote cache with names for each market, and one failing market is logged
                     // without stopping the others.
-                    var listResponse = await NewProtocol.DataCenter.RequestMarketSecurityListV2(market, 0, 9999, QuoteFields.security_name);
+                    var listResponse = await NewProtocol.DataCenter.RequestMarketSecurityListV2(market, 0, 9999, QuoteFields.security_name, SortOrder.Ascending);
                     var reply = new RealtimeReplyData(listResponse);
                     if (reply.data == null)
                     {

@@ -55,11 +55,11 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
-        /// Held as object so the value can carry whatever type GetValue returns for "int" on
+        /// Held as dynamic so the value can carry whatever type GetValue returns for "int" on
         /// import.
         /// </summary>
-        private object _width;
-        public object Width
+        private dynamic _width;
+        public dynamic Width
         {
             get
             {
@@ -72,8 +72,8 @@ namespace Weldalio.Sdk
             }
         }
 
-        private object _height;
-        public object Height
+        private dynamic _height;
+        public dynamic Height
         {
             get
             {
@@ -103,8 +103,8 @@ namespace Weldalio.Sdk
         /// The start, end, min, max and tick values are typed according to ValueType, so change
         /// ValueType together with them.
         /// </summary>
-        private object _startValue;
-        public object StartValue
+        private dynamic _startValue;
+        public dynamic StartValue
         {
             get
             {
@@ -116,8 +116,8 @@ namespace Weldalio.Sdk
                 IsUpdated = true;
             }
         }
-        private object _endValue;
-        public object EndValue
+        private dynamic _endValue;
+        public dynamic EndValue
         {
             get
             {
@@ -130,8 +130,8 @@ namespace Weldalio.Sdk
             }
         }
         
-        private object _minValue;
-        public object MinValue
+        private dynamic _minValue;
+        public dynamic MinValue
         {
             get
             {
@@ -143,8 +143,8 @@ namespace Weldalio.Sdk
                 IsUpdated = true;
             }
         }
-        private object _maxValue;
-        public object MaxValue
+        private dynamic _maxValue;
+        public dynamic MaxValue
         {
             get
             {
@@ -171,8 +171,8 @@ namespace Weldalio.Sdk
         }
 
 
-        private object _tick;
-        public object Tick
+        private dynamic _tick;
+        public dynamic Tick
         {
             get
             {

@@ -143,7 +143,7 @@ namespace Weldalio.Sdk
         /// When falg is false, the user file is ignored and only the template is read. IsLoaded is
         /// set before the work is done, and it stays true even if loading fails.
         /// </summary>
-        public async Task Load(bool falg)
+        public async Task Load(bool falg = true)
         {
             IsLoaded = true;
             await Task.Run(() =>

@@ -250,7 +250,7 @@ namespace Weldalio.Sdk.Util
 		{
 			LoginManager.instance.SetAutoValue(autoLogin);
 
-			var myPid = Environment.ProcessId;
+			var myPid = Process.GetCurrentProcess().Id;
 			// The launcher is spawned only when the application really exits, passing our pid so
 			// it can wait for this process to end.
 			Application.Current.Exit += (_, _) => StartLauncher(launcher, myPid);
@@ -278,15 +278,17 @@ namespace Weldalio.Sdk.Util
 					UseShellExecute = false,
 					WorkingDirectory = Path.GetDirectoryName(launcher)
 				};
-				psi.ArgumentList.Add("--hl-wait-pid=" + pid);
+				var arguments = new System.Collections.Generic.List<string> { "--hl-wait-pid=" + pid };
 				var args = Environment.GetCommandLineArgs();
 				for (var i = 1; i < args.Length; i++)
 				{
 					// --lumi-primary is not passed on, so the restarted instance does not inherit
 					// that mode from this launch.
 					if (args[i] == "--lumi-primary") continue;
-					psi.ArgumentList.Add(args[i]);
+					arguments.Add(args[i]);
 				}
+				// net48 has no ArgumentList: each argument is quoted into the command line.
+				psi.Arguments = string.Join(" ", arguments.ConvertAll(a => "\"" + a.Replace("\"", "\\\"") + "\""));
 				// Clears this variable for the child so an earlier failure state is not carried
 				// into the restart.
 				psi.Environment.Remove("WELDALIO_LAUNCHER_LUMI_FAILED");
@@ -331,9 +333,9 @@ namespace Weldalio.Sdk.Util
 		{
 			string ulr = "";
 			IDataSession session = null;
-			if (DataCenter.IsV2Overwritten)
+			if (NewProtocol.DataCenter.IsV2Overwritten)
 			{
-				session = DataCenter.FindSessionByTags("v2 默认服务");
+				session = NewProtocol.DataCenter.FindSessionByTags("v2 默认服务");
 				if (session != null && session.ConnectedEndPoint != null)
 				{
 					string ip = "--", port = "--";
@@ -346,10 +348,10 @@ namespace Weldalio.Sdk.Util
 			}
 			else
 			{
-				foreach (var group in DataCenter.ServerGroupsV2)
+				foreach (var group in NewProtocol.DataCenter.ServerGroupsV2)
 				{
 					var tags = String.Join(",", group.ServiceTags);
-					session = DataCenter.FindSessionByTags(tags);
+					session = NewProtocol.DataCenter.FindSessionByTags(tags);
 					string ip = "--", port = "--";
 					if (session != null && session.ConnectedEndPoint != null)
 					{
@@ -358,10 +360,10 @@ namespace Weldalio.Sdk.Util
 					}
 					ulr += "[" + tags + "-" + ip + ":" + port + "]";
 				}
-				foreach (var group in DataCenter.ServerGroupsV3)
+				foreach (var group in NewProtocol.DataCenter.ServerGroupsV3)
 				{
 					var tags = String.Join(",", group.ServiceTags);
-					session = DataCenter.FindSessionByTags(tags);
+					session = NewProtocol.DataCenter.FindSessionByTags(tags);
 					string ip = "--", port = "--";
 					if (session != null && session.ConnectedEndPoint != null)
 					{

@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using Weldalio.Core.Protocols;
 using System.Runtime.CompilerServices;
+using Weldalio.Sdk.ModuleModel.PrisalinPrimary;
 
 namespace Weldalio.Sdk.ModuleModel.LumiPrimary;
 

@@ -3,6 +3,7 @@ using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
+using Weldalio.Sdk.ModuleModel.PrisalinPrimary;
 namespace Weldalio.Sdk.ModuleModel.LumiPrimary
 {
 /// <summary>

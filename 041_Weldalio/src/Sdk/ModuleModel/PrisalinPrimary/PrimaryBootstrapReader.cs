@@ -119,7 +119,7 @@ namespace Weldalio.Sdk.ModuleModel.PrisalinPrimary {
                     || !Guid.TryParseExact(bootstrap.SessionId, "D", out _)
                     || bootstrap.ClientPid <= 0 || bootstrap.Secret.Length != 64 || bootstrap.Secret.Any(c => !Uri.IsHexDigit(c))
                     || bootstrap.ClientPath.Length > 1024
-                    || !Path.IsPathFullyQualified(bootstrap.ClientPath) || bootstrap.ClientPath.StartsWith(@"\\", StringComparison.Ordinal)
+                    || !(bootstrap.ClientPath.Length >= 3 && bootstrap.ClientPath[1] == ':' && (bootstrap.ClientPath[2] == '\\' || bootstrap.ClientPath[2] == '/')) || bootstrap.ClientPath.StartsWith(@"\\", StringComparison.Ordinal)
                     || bootstrap.ClientCreationFileTime.Length > 19
                     || !long.TryParse(bootstrap.ClientCreationFileTime, NumberStyles.None, CultureInfo.InvariantCulture, out var fileTime) || fileTime <= 0) {
                     throw new InvalidDataException("Invalid bootstrap values");

@@ -1,0 +1,50 @@
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using Weldalio.Core;
+using Weldalio.DataModel.Business;
+
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// Whether a security belongs to one of the boards the quotes server keeps as blocks (科创板,
+    /// 创业板, ST, ...). Each block's securities are asked for once, on its first check, and kept:
+    /// until the reply has come, a security counts as outside the block.
+    /// </summary>
+    public class SecurityToBlock
+    {
+        public static readonly SecurityToBlock instance = new SecurityToBlock();
+
+        private readonly ConcurrentDictionary<int, HashSet<Security>> members = new ConcurrentDictionary<int, HashSet<Security>>();
+
+        public bool IsKCBSecurity(Security security) => IsInBlock(Blocks.KCB, security);
+
+        public bool IsCYBSecurity(Security security) => IsInBlock(Blocks.cyb, security);
+
+        public bool IsInBlock(Block block, Security security)
+        {
+            if (security == null || block == null)
+            {
+                return false;
+            }
+            var securities = members.GetOrAdd(block.id, id =>
+            {
+                Load(block);
+                return null;
+            });
+            return securities != null && securities.Contains(security);
+        }
+
+        /// <summary>Takes a block's securities as they arrived from the quotes server.</summary>
+        public void SetBlockSecurities(Block block, IEnumerable<Security> securities)
+        {
+            members[block.id] = new HashSet<Security>(securities);
+        }
+
+        private void Load(Block block)
+        {
+            new RequestSecuritiy(block).RequestNewMarketIni((request, reply) =>
+                SetBlockSecurities(block, (reply as MarketSecurities)?.securities ?? Enumerable.Empty<Security>()));
+        }
+    }
+}
