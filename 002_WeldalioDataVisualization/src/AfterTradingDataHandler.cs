@@ -1,3 +1,4 @@
+using TradeHistoryReplyData = Weldalio.Core.TradeHistoryReplyData;
 using System.Collections.Generic;
 using GalvoLin;
 using GalvoLin.Interface;

@@ -1,3 +1,4 @@
+using TradeHistoryReplyData = Weldalio.Core.TradeHistoryReplyData;
 using Google.Protobuf;
 using Weldalio.Context.Misc;
 using System;
@@ -206,6 +207,11 @@ namespace Weldalio.DataVisualization
             return new TrendReplyData(rawDataTmp, dataExTmp);
         }
 
+
+        /// <summary>
+        /// Visuals are cached while several days are shown, as the tick chart caches its wide zooms.
+        /// </summary>
+        public bool IsUseCacheMode => _multipleTrendCount > 1;
 
         public TradeHistoryReplyData GetAfterTradingCache()
         {

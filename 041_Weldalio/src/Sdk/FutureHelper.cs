@@ -327,7 +327,7 @@ namespace Weldalio.Sdk
             return code;
         }
 
-        public static bool IsAuctionSupportedBySecurity(Security security)
+        public static bool IsAuctionSupportedBySecurity(this Security security)
         {
             if (Security.IsNullOrBad(security))
             {

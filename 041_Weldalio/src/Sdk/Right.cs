@@ -3,23 +3,6 @@ using Weldalio.Core;
 
 namespace Weldalio.Sdk
 {
-    public class RightArgs
-    {
-        //! 复权状态
-        public RightStatus Status
-        {
-            get;
-            set;
-        }
-
-        //! 除权是否复权
-        public bool IsVolumeExclude
-        {
-            get;
-            set;
-        }
-    }
-	
 	/// <summary>
 	/// Maps adjustment settings to protocol flags. An unadjusted price or volume yields an empty
 	/// flag rather than a letter.
