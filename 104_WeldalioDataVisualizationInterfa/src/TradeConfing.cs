@@ -1,4 +1,5 @@
 using System.Windows.Media;
+using Weldalio.Sdk;
 using Weldalio.Sdk.Config;
 using static Weldalio.UI.Theme;
 
