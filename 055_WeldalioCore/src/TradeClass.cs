@@ -56,5 +56,7 @@ namespace Weldalio.Core
     Shanghai = Stock,
     /// <summary>The pre- and post-market sessions together, the class the US extended-hours tick requests are made for (no file gives its number: a free one).</summary>
     PrePostMarkets = 19,
+    /// <summary>The class the quote tables create their header columns' fields under (no file gives its number: the next free one).</summary>
+    Future = 20,
   }
 }

@@ -17,6 +17,8 @@ namespace Weldalio.Table.BaseModel
         telsatix,
         telsatix_index,
         intrade,
+        /// <summary>A data-API column (its code in DataAPIData; the next free number).</summary>
+        DataAPI,
     }
 
     public enum ColumnAlignment
@@ -263,6 +265,8 @@ namespace Weldalio.Table.BaseModel
 
         [JsonIgnore]
         public IntradeData IntradeData { get; set; }
+
+        public DataAPIData DataAPIData { get; set; }
 
         /// <summary>
         /// Not serialized. JSON width goes through Width.

@@ -24,7 +24,7 @@ namespace Weldalio.Table
                 Field sortField = TableFieldHelper.GetRealField(sortArgs.Field);
                 // The service cannot sort these columns for related securities, so the whole
                 // related set is fetched by full code first and then sorted as an explicit list.
-                if (sortField is Weldalio.Core.IwencaiField || sortField is BaseModel.TelsatixField || sortField.Equals(QuoteFields.industry))
+                if (sortField is Weldalio.Core.IwencaiField || sortField is Weldalio.Sdk.Datas.Telsatix.TelsatixField || sortField.Equals(QuoteFields.industry))
                 {
                     var sortReply = await requestService.RequestInterface.RequestRelatedSecurities(
                            security, 0, 0,

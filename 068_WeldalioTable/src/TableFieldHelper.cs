@@ -2,6 +2,9 @@ using Weldalio.Core;
 using Weldalio.Core.Data;
 using Weldalio.DataModel.Business;
 using Weldalio.Table.BaseModel;
+using Weldalio.Sdk;
+using Weldalio.Sdk.Datas.Telsatix;
+using IwencaiIdManager = Weldalio.Core.IwencaiIdManager;
 using System.Collections.Generic;
 
 namespace Weldalio.Table;
@@ -39,7 +42,7 @@ public static class TableFieldHelper
         // Converted fields are cached in RelatedObj, so later calls return the same instance.
         switch (item.Type)
         {
-            case IDDtosTypes.QuoteField:
+            case IDDtosTypes.hq:
                 {
                     // Quote fields are always created as Double futures fields, whatever the
                     // header holds.
@@ -48,9 +51,9 @@ public static class TableFieldHelper
                         FieldDataType.Double,
                         TradeClass.Future);
                 }
-            case IDDtosTypes.DataApiField:
+            case IDDtosTypes.DataAPI:
                 return ParseToDataApiField(item);
-            case IDDtosTypes.WenCaiField:
+            case IDDtosTypes.iwc:
                 {
                     if (item.RelatedObj != null)
                     {
@@ -68,12 +71,12 @@ public static class TableFieldHelper
                     return wcField;
                 }
             // A TelsaTix item with null TelsaTixData falls through to the default branch.
-            case IDDtosTypes.TelsaTixField when item.TelsaTixData != null:
+            case IDDtosTypes.telsatix when item.TelsaTixData != null:
                 {
                     if (item.RelatedObj != null)
                     {
-                        if (item.RelatedObj is Table.BaseModel.TelsatixField)
-                            return item.RelatedObj as Table.BaseModel.TelsatixField;
+                        if (item.RelatedObj is TelsatixField)
+                            return item.RelatedObj as TelsatixField;
                     }
 
                     var telsatixField = item.TelsaTixData.ToTelsatixField((uint)item.RealID);

@@ -4,6 +4,7 @@ using System.Text;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Table.BaseModel;
+using Weldalio.Sdk.Datas.Telsatix;
 using Weldalio.UI;
 
 namespace Weldalio.Table

@@ -6,6 +6,7 @@ using Weldalio.Core;
 using Weldalio.UI;
 using System.Windows;
 using Weldalio.Table.BaseModel;
+using Weldalio.Sdk.Datas.Telsatix;
 using Weldalio.Table.Core.Rendering.Cell;
 using Weldalio.DataModel.Business;
 
