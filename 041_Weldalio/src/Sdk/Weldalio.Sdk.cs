@@ -407,7 +407,7 @@ namespace Weldalio.Sdk.ModuleModel
 	/// <summary>
 	/// Chooses how a displayed field is colored. It is either a fixed color or a rule comparing the
 	/// value with the previous close, the previous settlement, zero or the rise percentage. The
-	/// values run from 0 to 29 without gaps.
+	/// values run from 0 to 59 without gaps.
 	/// </summary>
 	public enum FieldValueColor
 	{
@@ -477,6 +477,42 @@ namespace Weldalio.Sdk.ModuleModel
 		rise_fall_by_text = 28,/*按涨跌幅的 B2B 折价的颜色 */
 
 		white_text = 29,  //白文本
+
+		/// <summary>
+		/// The names the newer colour converter (FieldColorKeyCoverter, ColorConvert), the label configs and
+		/// the head schemes it parses by name use; no file gives their numbers, so each takes the next free
+		/// one (Ruling 3).
+		/// </summary>
+		Default = 30,
+		None = 31,
+		Normal = 32,
+		Header = 33,
+		StockCode = 34,
+		SelfStock = 35,
+		RiseFall = 36,
+		Raise = 37,
+		Fall = 38,
+		Notify = 39,
+		Macro = 40,
+		RISE = 41,
+		DECREASE = 42,
+		EmptyColor = 43,
+		C1 = 44,
+		C2 = 45,
+		C3 = 46,
+		C8 = 47,
+		L2 = 48,
+		DataFieldValue = 49,
+		ChangeState = 50,
+		CompareBaseValue = 51,
+		DCompareBaseValue = 52,
+		ContractPriceChangeType = 53,
+		HKContractPriceChangeType = 54,
+		GearingRatioChange = 55,
+		OpenCloseFlag = 56,
+		PanelLHB = 57,
+		PriceAgainstPreSettlement = 58,
+		PriceFormat = 59,
 	}
 	
 	/// <summary>

@@ -78,7 +78,7 @@ namespace Weldalio.Sdk.ModuleModel
                 // Enum.Parse is case-sensitive and throws on null, empty or unknown names, so any
                 // such format stays Default. A numeric string parses even if it matches no defined
                 // member.
-                format = System.Enum.Parse<FieldValueColor>(colorFormat);
+                format = (FieldValueColor)System.Enum.Parse(typeof(FieldValueColor), colorFormat);
             }
             catch (Exception e)
             {
@@ -155,7 +155,7 @@ namespace Weldalio.Sdk.ModuleModel
             {
                 // If the name is not an alias, it must match an enum member name exactly, e.g.
                 // "Macro".
-                return FieldColorKeyCoverter.get_single_brush(System.Enum.Parse<FieldValueColor>(colorName));
+                return FieldColorKeyCoverter.get_single_brush((FieldValueColor)System.Enum.Parse(typeof(FieldValueColor), colorName));
             }
             catch (Exception e)
             {
