@@ -5,6 +5,7 @@ using Weldalio.Table.BaseModel;
 using Weldalio.DataModel.Business;
 using static Weldalio.UI.Theme;
 using Weldalio.Core;
+using Weldalio.Sdk.Datas.Telsatix;
 
 namespace Weldalio.Table
 {
