@@ -59,6 +59,8 @@ namespace Weldalio.UI
 
         public static string C4 { get; } = "Brush.C4";
 
+        public static string C5 { get; } = "Brush.C5";
+
         public static string L1 { get; } = "Brush.L1";
 
         public static string L2 { get; } = "Brush.L2";
