@@ -19,6 +19,7 @@ using Weldalio.Interface;
 
 namespace Weldalio.CompositeControl
 {
+    using Weldalio.UI.Controls;
     /// <summary>
     /// 联想框控件
     /// </summary>

@@ -13,7 +13,11 @@ namespace Weldalio.UI.Controls
     public enum TagType
     {
         Default,
-        Period
+        Period,
+        /// <summary>A tag shown as a tab (the period panel's period tags; the next free number).</summary>
+        Tab,
+        /// <summary>A tag of a group of which one is chosen at a time (the quotation bar's tags; the next free number).</summary>
+        RadioTab,
     }
 
     /// <summary>
