@@ -18,6 +18,12 @@ namespace Weldalio.UI.Controls
         Tab,
         /// <summary>A tag of a group of which one is chosen at a time (the quotation bar's tags; the next free number).</summary>
         RadioTab,
+        /// <summary>A chart's title tag (the chart grid's period title; the next free number).</summary>
+        ChartTitleTag,
+        /// <summary>A tag that lights up under the mouse (the chart group's period buttons; the next free number).</summary>
+        Hover,
+        /// <summary>The plain tag, one whose kind nobody set: the chart grid compares its unset tags with it.</summary>
+        Normal = Default,
     }
 
     /// <summary>
