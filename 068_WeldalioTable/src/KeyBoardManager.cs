@@ -62,7 +62,7 @@ namespace Weldalio.Table
 						string control = shortkey.Control;
 						string key = shortkey.Key;
 						string action = shortkey.Action;
-						string[] controlKeys = control.Split("+");
+						string[] controlKeys = control.Split('+');
 						int numModFunct = 0;
 						foreach (string strFunc in controlKeys)
 						{

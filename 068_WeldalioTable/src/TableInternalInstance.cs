@@ -26,8 +26,8 @@ namespace Weldalio.Table
         }
         public IHeadSchemeInterface HeadSchemeService { get; set; }
         public IStockWarnInterface StockWarnService { get; set; }
-        public global::Table.Interface.IColorKeyConvert ColorKeyConvert { get; set; }
-        public global::Table.Interface.ITextConvert TextConvert { get; set; }
+        public IColorKeyConvert ColorKeyConvert { get; set; }
+        public ITextConvert TextConvert { get; set; }
         public ICommonMenuInterface CommonMenuService { get; set; }
         public ISelfStockInterface SelfStockService { get; set; }
         public IRequestService RequestService { get; set; }
@@ -35,7 +35,7 @@ namespace Weldalio.Table
         /// Overwrites every service it takes, so omitted optional ones are reset to null.
         /// RequestService is not set here and must be assigned separately.
         /// </summary>
-        public void InitConvert(global::Table.Interface.IColorKeyConvert colorKeyConvert, global::Table.Interface.ITextConvert textConvert,
+        public void InitConvert(IColorKeyConvert colorKeyConvert, ITextConvert textConvert,
             IHeadSchemeInterface headSchemeService, ISelfStockInterface selfStockService,
             IStockWarnInterface stockWarnService = null, ICommonMenuInterface commonMenuInterface = null,
             ITableBussinessFunction tableBussinessFunction = null)
@@ -51,13 +51,13 @@ namespace Weldalio.Table
 
         public ITableBussinessFunction TableBussinessFunction { get; set; }
 
-        public delegate void CastSecurityChangedDelegate(Security security, bool IsCustomBusiness, IReadOnlySet<Security> SelectedSecurities);
+        public delegate void CastSecurityChangedDelegate(Security security, bool IsCustomBusiness, IReadOnlyCollection<Security> SelectedSecurities);
         public event CastSecurityChangedDelegate CastSecurityChanged;
 
         /// <summary>
         /// With no subscribers this is a no-op.
         /// </summary>
-        public void OnCastSecurity(Security security, bool IsCustomBusiness, IReadOnlySet<Security> SelectedSecurities)
+        public void OnCastSecurity(Security security, bool IsCustomBusiness, IReadOnlyCollection<Security> SelectedSecurities)
         {
             CastSecurityChanged?.Invoke(security, IsCustomBusiness, SelectedSecurities);
         }

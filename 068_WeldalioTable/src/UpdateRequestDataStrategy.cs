@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Interface.Reponse;
-using Weldalio.Core.Interfaces.Interface.Tables;
+
 using Weldalio.Table.BaseModel;
 
 namespace Weldalio.Table;

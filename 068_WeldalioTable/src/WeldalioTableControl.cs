@@ -129,7 +129,7 @@ namespace Weldalio.Table
             }
         }
 
-        public IReadOnlySet<Security> SelectedSecurities => TableView.SelectedSecurities;
+        public IReadOnlyCollection<Security> SelectedSecurities => TableView.SelectedSecurities;
 
         public void SetDefaultSelectedItem()
         { //设置默认被选中的Item
