@@ -1891,18 +1891,6 @@ namespace Weldalio.Widgets
 
     }
     internal delegate void FRequestTransInfoCallback();
-    /// <summary>
-    /// The action decides how the first visible row is adjusted after a reply or push is stored.
-    /// </summary>
-    public enum KeyAction
-    {
-        None=0,
-        PageUp = 1,
-        KeyUp = 2,
-        KeyDown = 3,
-        Subscribe = 4,
-        Filter = 5
-    }
     public enum BigMode
     {
         Common = 0,     //普通状态

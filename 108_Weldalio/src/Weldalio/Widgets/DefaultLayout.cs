@@ -33,6 +33,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using TradeHistoryReplyData = Weldalio.Context.Misc.TradeHistoryReplyData;
+using TradeHistroyDataItem = Weldalio.Context.Misc.TradeHistroyDataItem;
 
 namespace Weldalio.Widgets
 {

@@ -31,10 +31,13 @@ namespace Weldalio.Widgets
 
                 _security = value;
 
-                (this.widgetSecurityHeader as ISecuritySettable).security = value;
-                (this.widgetBidAskBoard as ISecuritySettable).security = value;
+                (this.widgetSecurityHeader as ISecuritySettable).Security = value;
+                (this.widgetBidAskBoard as ISecuritySettable).Security = value;
             }
         }
+
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
 
         public DiySecurityHeaderWidget()
         {

@@ -11,6 +11,7 @@ using Weldalio.Sdk.Common;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Util;
 using Weldalio.Widgets.NewFieldGrid;
+using BoxPanelShowViewBase = Weldalio.Widgets.NewFieldGrid.BoxPanelShowViewBase;
 
 namespace Weldalio.Widgets
 {

@@ -6,6 +6,8 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets.NewFieldGrid;
+using BoxPanelShowViewBase = Weldalio.Widgets.NewFieldGrid.BoxPanelShowViewBase;
+using IHasCheckedSettable = Weldalio.Widgets.NewFieldGrid.IHasCheckedSettable;
 
 namespace Weldalio.Widgets
 {

@@ -10,6 +10,8 @@ using System.Windows.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Tip;
+using IFiledBoardPosionChanged = Weldalio.Widgets.NewFieldGrid.IFiledBoardPosionChanged;
+using ActionType = Weldalio.Widgets.NewFieldGrid.ActionType;
 
 namespace Weldalio.Widgets
 {

@@ -1,0 +1,15 @@
+namespace Weldalio.Widgets
+{
+    /// <summary>
+    /// The action decides how the first visible row is adjusted after a reply or push is stored.
+    /// </summary>
+    public enum KeyAction
+    {
+        None=0,
+        PageUp = 1,
+        KeyUp = 2,
+        KeyDown = 3,
+        Subscribe = 4,
+        Filter = 5
+    }
+}
