@@ -27,7 +27,7 @@ namespace Weldalio.UI
             return brush;
         }
 
-        public static Pen CreateFrozenPen(Brush brush, double thickness, DashStyle dashStyle = null)
+        public static Pen CreateFrozenPen(Brush brush, double thickness = 1, DashStyle dashStyle = null)
         {
             Pen pen = new Pen(brush, thickness);
             if (dashStyle != null)

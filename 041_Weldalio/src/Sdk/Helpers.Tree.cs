@@ -69,7 +69,7 @@ namespace Weldalio.Sdk
         public static T get_first_visual_child<T>(DependencyObject root) where T : class
             => VirtualTreeHelpers.GetFirstVisualChild<T>(root);
 
-        public static T GetFirstVisualChild<T>(DependencyObject root) where T : class
+        public static T GetFirstVisualChild<T>(this DependencyObject root) where T : class
             => VirtualTreeHelpers.GetFirstVisualChild<T>(root);
 
         public static IEnumerable<T> find_logic_children<T>(DependencyObject root) where T : class

@@ -20,5 +20,8 @@ namespace Weldalio.Sdk
 
         /// <summary>When on, each widget APM record is also written to the client log (off unless set).</summary>
         public static bool IsOpenApmLog { get; set; }
+
+        /// <summary>When on, callers use their built-in sample data instead of the network (off unless set).</summary>
+        public static bool IsDebugMode { get; set; }
     }
 }

@@ -24,6 +24,12 @@ namespace Weldalio.Sdk.ModuleModel
         public virtual string WidgetImgKey => null;
 
         /// <summary>
+        /// The size the module's widget asks for when laid out on its own; empty (0 x 0) unless the
+        /// module sets one.
+        /// </summary>
+        public virtual Size DefaultSize { get; set; }
+
+        /// <summary>
         /// Builds a new widget of this module; modules that provide a service object instead
         /// (CreateObject) give none.
         /// </summary>

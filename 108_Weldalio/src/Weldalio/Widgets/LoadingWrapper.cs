@@ -30,7 +30,7 @@ namespace Weldalio.Widgets
             dp = new DockPanel() { LastChildFill = false ,VerticalAlignment = VerticalAlignment.Center};
             dp.Visibility = Visibility.Collapsed;
 
-            loading = new PlungerLoading(arcThickness: 6, size: 40, maxStep: 2, interval: 5) {Visibility = Visibility.Collapsed};
+            loading = new PlungerLoading(width: 6, longLength: 40, corewidth: 2, interval: 5) {Visibility = Visibility.Collapsed};
             
 
             noResult = new TextBlock() { Text= noResultContent};
