@@ -14,7 +14,7 @@ namespace Weldalio.Core
         /// <summary>
         /// The number of decimals a price of this security shows: its market's precision.
         /// </summary>
-        public static uint GetCodeDecimal(Security _security)
+        public static uint GetCodeDecimal(this Security _security)
         {
             return _security.Market.Info.DecimalDigits;
         }

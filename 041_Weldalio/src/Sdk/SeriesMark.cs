@@ -8,6 +8,8 @@ namespace Weldalio.Sdk
         /// <summary>
         /// Whether a series is marked as rising, falling or fixed.
         /// </summary>
-        None, Rise, Fall, Fixed
+        None, Rise, Fall, Fixed,
+        // The names the title bars and packs test a mark by.
+        up = Rise, down = Fall
     }
 }

@@ -81,6 +81,12 @@ namespace Weldalio.Sdk.ModuleModel
         public List<WidgetGroup> CastGroups { get; set; }
 
         /// <summary>
+        /// Where the widget is shown, set by the page that places it ("1" the stock side bar, "2" the
+        /// overall ranking); the widget reads it to tell its usage actions apart.
+        /// </summary>
+        public string flag { get; set; }
+
+        /// <summary>
         /// A widget shown inside another widget; it takes its parent's background instead of
         /// painting its own.
         /// </summary>

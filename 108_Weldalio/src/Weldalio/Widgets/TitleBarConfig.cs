@@ -394,7 +394,7 @@ namespace Weldalio.Widgets
                         Content = "x",
                         Background = System.Windows.Media.Brushes.Transparent,
                         Focusable = false,
-                        FontSize = Fonts.Smallest,
+                        FontSize = Theme.Fonts.Smallest,
                         BorderThickness = ThickNessHelper.zero,
                         VerticalAlignment = VerticalAlignment.Center,
                         VerticalContentAlignment = VerticalAlignment.Center,

@@ -11,6 +11,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Table;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;

@@ -1,3 +1,4 @@
+using GalvoLin.Interface;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.UI;

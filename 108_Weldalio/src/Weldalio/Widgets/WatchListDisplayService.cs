@@ -1,6 +1,7 @@
 using Flight.API;
 using Weldalio.Util;
 using Weldalio.Interface;
+using Weldalio.Sdk.FuturePro;
 
 namespace Weldalio.Widgets
 {

@@ -9,6 +9,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Threading;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using IQuoteFieldsSettable = Weldalio.Context.IQuoteFieldsSettable;
 
 namespace Weldalio.Widgets
 {

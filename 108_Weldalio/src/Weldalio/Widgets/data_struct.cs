@@ -30,7 +30,7 @@ namespace Weldalio.Widgets {
             return values;
         }
         public static data_struct FromHuaCodeString(string value){
-            var arr = value.Split(',',System.StringSplitOptions.None);
+            var arr = value.Split(new[] { ',' }, System.StringSplitOptions.None);
             double price, vol, volclass_dou;
             double time=0;
             // Each record needs at least four fields: price, volume, volume class and time; any

@@ -17,6 +17,9 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Xml;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using RightArgs = Weldalio.Core.RightArgs;
 
 namespace Weldalio.Widgets
 {

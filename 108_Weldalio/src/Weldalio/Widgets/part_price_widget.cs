@@ -19,6 +19,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.DataModel.Business;
 using Weldalio.UI.Controls;
 using QuoteReply = Weldalio.Core.RealtimeReplyData;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Widgets
 {

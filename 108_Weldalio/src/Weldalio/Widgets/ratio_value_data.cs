@@ -18,6 +18,7 @@ namespace Weldalio.Widgets
         public Brush m_brush;
         public Brush m_backgroud_brush;
         public double m_total_transaction;
+        public double m_maxWidth;
 
         public ratio_value_data(string value, double ratio, double max_transaction, Brush brush,double total_transaction)
         {

@@ -62,7 +62,7 @@ namespace Weldalio.Widgets
             // A transparent (not null) background makes the whole label hit-testable, so clicks
             // between the icon's strokes still open the menu.
             set_button.Background = Brushes.Transparent;
-            set_button.BorderThickness = Sdk.ThickNessHelper.zero;
+            set_button.BorderThickness = ThickNessHelper.zero;
             set_button.Margin = new Thickness(0, 0, 5, 0);
             this.Focusable = false;
             this.set_button.Content = new WeldalioIcon("DrawingGroup.Settings");
