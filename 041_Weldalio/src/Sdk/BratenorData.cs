@@ -1512,7 +1512,7 @@ namespace Weldalio.Sdk
 
         internal static IEnumerator<string> GetThemeMode()
         {
-            var mode = SystemConfig.Instance.BaseSet.RaiseFallMode;
+            var mode = Weldalio.Sdk.Config.SystemConfig.Instance.BaseSet.RaiseFallMode;
             // Any value other than the two named modes, including an empty one, is reported as the
             // third colour scheme.
             if (mode == "ColorRedRiseGreenFallMode")
