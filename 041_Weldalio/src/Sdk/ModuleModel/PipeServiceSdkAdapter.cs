@@ -58,7 +58,7 @@ namespace Weldalio.Sdk.ModuleModel
             var validation = await StockValidationHelper.ValidateAndSearchAsync(
                 security.Code.ToString(),
                 security.Market.ToString(),
-                pageSize: 5);
+                maxResults: 5);
             if (!validation.IsValid)
             {
                 throw new ArgumentException(validation.ErrorMessage);
