@@ -184,5 +184,30 @@ namespace Weldalio.Sdk
         /// TickAF中的持仓量面板
         /// </summary>
         public static readonly string TickPositionPack = "TickPositionPack";
+
+        // Keys whose value no file gives: each is its own name, as its siblings' are.
+        public static readonly string BbiPack = "BbiPack";
+        public static readonly string BigMoneyPack = "BigMoneyPack";
+        public static readonly string BollfsPack = "BollfsPack";
+        public static readonly string CandleAuctionDealPack = "CandleAuctionDealPack";
+        public static readonly string CandleAuctionYdRatioPack = "CandleAuctionYdRatioPack";
+        public static readonly string CandleBollMelviNexPack = "CandleBollMelviNexPack";
+        public static readonly string CandleMagicWavePack = "CandleMagicWavePack";
+        public static readonly string CandleMainCapitalPack = "CandleMainCapitalPack";
+        public static readonly string CandleSCQXPack = "CandleSCQXPack";
+        public static readonly string ImmediateVolumeRatioPack = "ImmediateVolumeRatioPack";
+        public static readonly string SaleStrengthPack = "SaleStrengthPack";
+        public static readonly string TradeTrendAndMaPack = "TradeTrendAndMaPack";
+        public static readonly string TradeVolumePack = "TradeVolumePack";
+        public static readonly string TrendAiTopBottom = "TrendAiTopBottom";
+        public static readonly string TrendBigMoneyPack = "TrendBigMoneyPack";
+        public static readonly string USABeforeAndAfterTrendPack = "USABeforeAndAfterTrendPack";
+        public static readonly string USABeforeAndAfterVolumPack = "USABeforeAndAfterVolumPack";
+        public static readonly string VolumeRatioPack = "VolumeRatioPack";
+        public static readonly string fenshi9zhuan = "fenshi9zhuan";
+        public static readonly string AfterVolumePack = "AfterVolumePack";
+        public static readonly string CandleCommodityPack = "CandleCommodityPack";
+        public static readonly string SuperTradeVolume = "SuperTradeVolume";
+        public static readonly string TrendDelegatePack = "TrendDelegatePack";
     }
 }

@@ -43,6 +43,8 @@ namespace Weldalio.Sdk
             }
         }
 
+        public static IndicatorParamterManager GetInstance() => Instance;
+
         /// <summary>
         /// 默认的参数集
         /// </summary>

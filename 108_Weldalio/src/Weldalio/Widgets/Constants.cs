@@ -9,5 +9,6 @@ namespace Weldalio.Widgets
         /// update it.
         /// </summary>
         public static double LabelFontSize = Theme.Fonts.Smaller;
+        public const int local_time_zone = -28800;
     }
 }
