@@ -1,0 +1,13 @@
+namespace Weldalio.Widgets
+{
+    /// <summary>
+    /// Where the recommendation result grid takes its securities from.
+    /// </summary>
+    public enum SecurityGridWenCaiType
+    {
+        None,
+        iWencai,
+        StockPool,
+        MultitrayStockPool
+    }
+}
