@@ -99,7 +99,7 @@ namespace Module.CapitalFlow
         public Arc arc_middle_out;
         public Arc arc_small_out;
         #endregion
-        Security _security = Security.bad_value;
+        Security _security = Security.BadSecurity;
         /// <summary>
         /// Changing the security resets the panel. Non-index markets show both bars and pie. An
         /// index shows only the bars when its code contains "883900", and otherwise shows neither
@@ -107,6 +107,7 @@ namespace Module.CapitalFlow
         /// request nothing. A request is sent only when the widget is visible and, inside a
         /// TabItem, only when that tab is selected.
         /// </summary>
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security { get { return _security; } set { if (_security == value) return; _security = value; if (!_security.market.IsOneOf(Markets.JalsavanIndex)) { is_bar_show = true; is_pie_show = true; } else { if (_security.code.ToString().Contains("883900")) { is_bar_show = true; is_pie_show = false; } else { is_bar_show = false; is_pie_show = false; this.Height = 88; arc_chart.Height = 88; } } if (!_security.market.IsOneOf(Markets.ShanghaiStockA, Markets.ShanghaiStockB, Markets.ShenzhenStockA, Markets.ShenzhenStockB, Markets.ShanghaiRisk, Markets.JalsavanIndex, Markets.QuitArrange)) { Visibility = System.Windows.Visibility.Collapsed; return; } else { Visibility = System.Windows.Visibility.Visible; if (!IsVisible) return; if (Parent is TabItem) if (!(Parent as TabItem).IsSelected) return; _lastedData = new CapitalFlowData(); do_sum_is_zero(_lastedData); do_all_request(); } } }
 
         List<Field> _fields = new List<Field>() { QuoteField.BIGBUYMONEY1, QuoteField.BIGSELLMONEY1, QuoteField.BIGBUYMONEY2, QuoteField.BIGSELLMONEY2, QuoteField.BIGBUYMONEY3, QuoteField.BIGSELLMONEY3, QuoteField.BIGBUYMONEY4, QuoteField.BIGSELLMONEY4 };

@@ -84,7 +84,7 @@ namespace Module.WatchAssist
         private List<item_data> FavourteDataList = new List<item_data>();
         private List<item_data> SingleDataList = new List<item_data>();
 
-        private Security _current_security = Security.bad_value;
+        private Security _current_security = Security.BadSecurity;
         /// <summary>
         /// Setting the security rebuilds SingleDataList and jumps to the newest rows. The
         /// new-events tip is hidden because the view is now at the tail.
@@ -203,7 +203,7 @@ namespace Module.WatchAssist
 
         private Border Tipborder = new Border { CornerRadius = new CornerRadius(3), HorizontalAlignment = System.Windows.HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Bottom, Visibility = System.Windows.Visibility.Collapsed };
 
-        private Security _security = Security.bad_value;
+        private Security _security = Security.BadSecurity;
         public List<double> list_width = new List<double> { 60, 54, 66, 60 };
 
         /// <summary>

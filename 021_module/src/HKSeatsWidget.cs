@@ -15,7 +15,7 @@ namespace module {
         
         public GenericSubscriptor brief_subscriptor;
         public Grid rootPanel=new Grid();
-        private Security _security=Security.bad_value;
+        private Security _security=Security.BadSecurity;
 
         #region "UI control Big Variable"
         public  ListBox LeftBox=new ListBox();

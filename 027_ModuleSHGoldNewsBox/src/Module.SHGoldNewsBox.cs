@@ -48,9 +48,9 @@ namespace Module.SHGoldNewsBox
         const string StrUrl = "链接";
 
         /// <summary>
-        /// Stays bad_value until a security is set; the feed URL does not depend on it.
+        /// Stays BadSecurity until a security is set; the feed URL does not depend on it.
         /// </summary>
-        Weldalio.Sdk.Security _security = Weldalio.Sdk.Security.bad_value;
+        Weldalio.Core.Security _security = Weldalio.Core.Security.BadSecurity;
 
         System.Timers.Timer _timer;
 
@@ -59,7 +59,8 @@ namespace Module.SHGoldNewsBox
 
         string RequestUrl;
         
-        public Weldalio.Sdk.Security security
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
+        public Weldalio.Core.Security security
         {
             get
             {

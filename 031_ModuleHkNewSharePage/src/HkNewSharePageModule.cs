@@ -14,6 +14,7 @@ using System.Windows.Media;
 using Weldalio.Sdk.Misc;
 using Newtonsoft.Json.Linq;
 using System.Windows.Media.Imaging;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.HkNewSharePage
 {
@@ -53,11 +54,12 @@ namespace Module.HkNewSharePage
         public Widget UnlistedWidget;
         List<Security> List1 = new List<Security>();
         List<Security> List2 = new List<Security>();
-        Security _security = Security.bad_value;
+        Security _security = Security.BadSecurity;
         Grid MainGrid = new Grid();
         private Requestor requestor1;
         private Requestor requestor2;
 
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get { return _security; }
@@ -66,7 +68,7 @@ namespace Module.HkNewSharePage
                 // Switching only happens for a valid security that differs from the current one
                 // and while the panel is visible. Otherwise the value is dropped and _security
                 // keeps its old value.
-                if (!value.IsBad && !value.Equals(_security) && this.IsVisible)
+                if (Security.IsGood(value) && !value.Equals(_security) && this.IsVisible)
                 {
                     // The info area is chosen by which list holds the security. One in neither
                     // list is still stored, but the info area is left as it was.

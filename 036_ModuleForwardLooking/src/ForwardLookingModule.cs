@@ -74,7 +74,7 @@ namespace Module.ForwardLooking
                 // Equal or bad securities are ignored, so the last valid one is kept.
                 if (_security == value) return;
 
-                if (value.IsBad) return;
+                if (Security.IsNullOrBad(value)) return;
 
                 _security = value;
             }

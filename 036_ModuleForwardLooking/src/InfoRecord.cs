@@ -361,7 +361,7 @@ namespace Module.ForwardLooking
 
                 var code_list_item = code_list_reply_data.data[0];
                 var security = new Security(new Market(code_list_item.market), new Code(code_list_item.code));
-                if (security.IsBad)
+                if (Security.IsNullOrBad(security))
                 {
                     return;
                 }

@@ -287,6 +287,7 @@ namespace module
 
         #region ISecuritySettable 成员
 
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get { 

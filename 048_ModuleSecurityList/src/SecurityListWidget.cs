@@ -915,7 +915,7 @@ namespace Module.SecurityList
                 if (this._brief_list_box.SelectedIndex != 0 && this._brief_list_box.SelectedIndex > 0)
                 {
                     if(_block == Blocks.my_favourite) {
-                        page_security = Security.bad_value;
+                        page_security = Security.BadSecurity;
                     }
 
                     this._brief_list_box.SelectedIndex--;
@@ -924,7 +924,7 @@ namespace Module.SecurityList
                 else if (this._brief_list_box.SelectedIndex == 0)
                 {
                     set__scrollbar_value(Math.Max(0, this.base_info.visible_begin - 1));
-                    this.page_security = Security.bad_value;
+                    this.page_security = Security.BadSecurity;
                     this.request_securities(selected_mode.first);
                     e.Handled = true;
                 }
@@ -935,7 +935,7 @@ namespace Module.SecurityList
                 if (this._brief_list_box.SelectedIndex < this._brief_list_box.Items.Count - 1)
                 {
                     if(_block == Blocks.my_favourite) {
-                        page_security = Security.bad_value;
+                        page_security = Security.BadSecurity;
                     }
 
                     // Down will not pass the last real security, even if empty rows follow it.
@@ -956,7 +956,7 @@ namespace Module.SecurityList
                         return;
                     }
                     set__scrollbar_value(this.base_info.visible_begin + 1);
-                    this.page_security = Security.bad_value;
+                    this.page_security = Security.BadSecurity;
                     this.request_securities(selected_mode.last);
                     e.Handled = true;
                 }
@@ -1021,7 +1021,7 @@ namespace Module.SecurityList
                 {
                     // Rows past the end of the list are collapsed instead of removed, so the row
                     // count always matches the fitted page size.
-                    Security security = val >= 0 && val < _list.Count ? _list[val] : Security.bad_value;
+                    Security security = val >= 0 && val < _list.Count ? _list[val] : Security.BadSecurity;
                     ((item as ListBoxItem).Content as ISecuritySettable).security = security;
                     (item as ListBoxItem).Visibility = Visibility.Visible;
                     // The row holding page_security is kept selected as the window scrolls. If it

@@ -13,6 +13,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Weldalio.Core;
+using Weldalio.UI.Controls;
 
 namespace Module.TorteLio
 {

@@ -12,6 +12,7 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Weldalio.Core;
+using Weldalio.UI.Controls;
 
 namespace Module.TorteLio
 {

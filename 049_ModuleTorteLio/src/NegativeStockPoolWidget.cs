@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Weldalio.Core;
+using Weldalio.UI.Controls;
 
 namespace Module.TorteLio
 {

@@ -13,6 +13,7 @@ using Newtonsoft.Json.Linq;
 using System.Windows.Input;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using Weldalio.Bratenor;
 
 
 namespace Module.TorteLio

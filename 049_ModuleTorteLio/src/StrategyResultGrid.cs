@@ -190,7 +190,7 @@ namespace Module.TorteLio
             return title_panel;
         }
 
-        DockPanel create_selected_grid(Weldalio.Sdk.Block id)
+        DockPanel create_selected_grid(Weldalio.Core.Block id)
         {
             DockPanel result_wraper = new DockPanel();
 

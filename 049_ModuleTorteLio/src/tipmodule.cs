@@ -13,6 +13,7 @@
   using Weldalio.Sdk.Controls;
   using Weldalio.UI;
   using Weldalio.UI.Controls;
+  using Weldalio.Bratenor;
 
   namespace Module.TorteLio
   {

@@ -19,7 +19,7 @@ namespace Module.NewsBox
     public partial class NewsBoxWidget : Widget, ISecuritySettable, IInfoTypeSettable //资讯组件
     {
         readonly List<news_list_container> _containers = new List<news_list_container>();
-        Security _security = Security.bad_value;
+        Security _security = Security.BadSecurity;
         readonly Grid container_grid = new Grid();
 
         DispatcherTimer request_timer = new DispatcherTimer();  //启动定时刷新
@@ -124,6 +124,7 @@ namespace Module.NewsBox
             new info_config_item( InfoTypes.HsMarketInfo_Ss, "经济数据" ),
         };
 
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get { return _security; }
@@ -232,7 +233,7 @@ namespace Module.NewsBox
                 // rebuilding the market columns.
                 is_hk_new_boxs = true;
                 // Bad security is passed because these lists are not tied to a security.
-                update_news(Security.bad_value);
+                update_news(Security.BadSecurity);
             }
 
         }
@@ -260,7 +261,7 @@ namespace Module.NewsBox
                 // add_order_data_to_news, so a reload is enough.
                 if (is_hk_new_boxs)
                 {
-                    update_news(Security.bad_value);
+                    update_news(Security.BadSecurity);
                     return;
                 }
                 resize_new_box();
@@ -279,7 +280,7 @@ namespace Module.NewsBox
                 {
                     if (is_hk_new_boxs)
                     {
-                        update_news(Security.bad_value);
+                        update_news(Security.BadSecurity);
                         return ;
                     }
                     info_config_item[] column_configs = null;

@@ -45,7 +45,7 @@ namespace Module.NewsBox
 
         WebControl _browser_control = null;
 
-        Security _security = Security.bad_value;
+        Security _security = Security.BadSecurity;
 
         ScrollBar scrollbar;
 
@@ -87,6 +87,7 @@ namespace Module.NewsBox
         }
 
         #region ISecuritySettable Members
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             set

@@ -111,8 +111,9 @@ namespace Module.BigTradeHistory {
 			}
 		}
 		private string _price_format=string.Empty;
-		private Weldalio.Sdk.Security _security = Security.bad_value;
-		public Weldalio.Sdk.Security security{
+		private Weldalio.Core.Security _security = Security.BadSecurity;
+		Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
+		public Weldalio.Core.Security security{
 			get{return _security;}
 			set{
 				if(value == _security) return;

@@ -380,6 +380,7 @@ namespace Module.BigTradeHistory
             return layout;
         }
 
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get

@@ -50,7 +50,7 @@ namespace Module.TradeHistory
         int RequestCount = 0;
         int OldSelectIndex = 0;
         string TestStr = "国国国国";
-        Security _security = Security.bad_value;
+        Security _security = Security.BadSecurity;
 
         int PreBidCount = 0;
         int PreBidCountUp = 0;

@@ -56,7 +56,7 @@ namespace Module.TradeHistory
 
         private Requestor _history_requestor;
         private Requestor _pre_close_requestor;
-        private Security _security = Security.bad_value;
+        private Security _security = Security.BadSecurity;
 
         //保存未经过转置的数据
         private List<KeyValuePair<System.DateTime, row_item_data>> BigDataList = new List<KeyValuePair<DateTime, row_item_data>>();
@@ -373,6 +373,7 @@ namespace Module.TradeHistory
 
         #region ISecuritySettable Members
 
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get { return _security; }

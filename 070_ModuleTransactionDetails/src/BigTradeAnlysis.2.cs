@@ -30,6 +30,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Reflection;
 using System.Windows.Controls.Primitives;
 using Weldalio.Core;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.TransactionDetails
 {

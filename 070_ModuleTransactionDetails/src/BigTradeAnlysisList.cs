@@ -17,6 +17,7 @@ using System.Globalization;
 using Weldalio.Sdk.Controls;
 using System.ComponentModel;
 using Weldalio.UI.Controls;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.TransactionDetails
 {

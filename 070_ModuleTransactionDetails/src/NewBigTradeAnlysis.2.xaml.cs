@@ -18,6 +18,7 @@ using System.Collections;
 using Microsoft.Win32;
 using Weldalio.Core;
 using System.Windows.Threading;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.TransactionDetails
 {

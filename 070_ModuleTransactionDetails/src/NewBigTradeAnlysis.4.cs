@@ -24,6 +24,7 @@ using Weldalio.Sdk.Misc;
 using Weldalio.New;
 using Module.TransactionDetails;
 using Weldalio.UI.Controls;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.TransactionDetails
 {

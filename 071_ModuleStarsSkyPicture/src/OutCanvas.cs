@@ -11,6 +11,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Weldalio.UI.Controls;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.StarsSkyPicture
 {

@@ -45,7 +45,7 @@ namespace Module.PartPrice
     public class PartPriceWidget : Widget, ISecuritySettable
     {
         private Requestor _requestor;
-        private Security _security = Security.bad_value;
+        private Security _security = Security.BadSecurity;
         private Timer _timer = new Timer();
 
 
@@ -83,6 +83,7 @@ namespace Module.PartPrice
             _timer.Elapsed += _timer_elapsed;
         }
 
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get

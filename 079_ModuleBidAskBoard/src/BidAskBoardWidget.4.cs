@@ -212,6 +212,7 @@ namespace Module.BidAskBoard
 
         #region data feed
 
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get { return _security; }

@@ -107,7 +107,7 @@ namespace Module.BidAskBoard
         private ScrollViewer scroll_viewer = new ScrollViewer();
         private ScrollViewer bidscroll_viewer = new ScrollViewer();
         private List<Label> list_lab = new List<Label>();
-        private Security _security = Security.bad_value;
+        private Security _security = Security.BadSecurity;
         /// <summary>
         /// The number of levels shown per side defaults to five.
         /// </summary>

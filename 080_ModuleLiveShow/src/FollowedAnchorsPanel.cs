@@ -12,6 +12,7 @@ namespace Module.LiveShow
     using System.Windows.Input;
     using System.Windows.Media;
     using Weldalio.Core;
+    using ReplyData = Weldalio.Sdk.ReplyData;
 
     public class FollowedAnchorsPanel : UserControl
     {

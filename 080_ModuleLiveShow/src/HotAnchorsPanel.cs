@@ -13,6 +13,7 @@ using Newtonsoft.Json.Linq;
 using System.Windows.Media.Effects;
 using Weldalio.Sdk.Misc;
 using Weldalio.Core;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.LiveShow
 {

@@ -30,6 +30,7 @@ using ScrollBar = System.Windows.Controls.Primitives.ScrollBar;
 using UserControl = System.Windows.Controls.UserControl;
 using VerticalAlignment = System.Windows.VerticalAlignment;
 using Weldalio.UI.Controls;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.LiveShow
 {

@@ -11,6 +11,7 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Quotes;
 using System.IO;
 using Weldalio.Core;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.LiveShow
 {

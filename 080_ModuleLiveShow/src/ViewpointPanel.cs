@@ -18,6 +18,7 @@ using System.Windows.Controls.Primitives;
 using Newtonsoft.Json.Linq;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.LiveShow
 {

@@ -157,7 +157,7 @@ namespace Module.HkWidthHs {
 		Requestor HRequestor = null;
 		Requestor SZRequestor = null;
 		GenericSubscriptor Hsubscriptor = null;
-		Security _security = Security.bad_value;
+		Security _security = Security.BadSecurity;
 		TopMostPopup trend_popup = null;
 		ISecuritySettable PopupChart=null;
 		/// <summary>

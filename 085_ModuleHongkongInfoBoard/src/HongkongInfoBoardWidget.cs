@@ -7,6 +7,8 @@ using System.Windows.Controls;
 using System.Xml;
 using Weldalio.Sdk.Quotes;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
+using Weldalio.DataModel.Business;
 
 namespace Module.HongkongInfoBoard
 {

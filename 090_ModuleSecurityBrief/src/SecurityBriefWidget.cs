@@ -66,7 +66,7 @@ namespace Module.SecurityBrief {
 	    }
 	    GridSplitter splitter = new GridSplitter();
     
-		public Security _security = Security.bad_value;
+		public Security _security = Security.BadSecurity;
 
         public SecurityBriefWidget(ViewableModule parent_module)
             : base(parent_module)

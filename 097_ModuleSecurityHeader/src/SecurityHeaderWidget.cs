@@ -291,7 +291,7 @@ namespace Module.SecurityHeader
             return true;
         }
 
-        private Security _security = Security.bad_value;
+        private Security _security = Security.BadSecurity;
         public Security security
         {
             get

@@ -8,6 +8,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Core;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.FiveHundredPrice
 {

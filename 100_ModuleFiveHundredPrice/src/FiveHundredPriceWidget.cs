@@ -15,6 +15,7 @@ using System.Windows.Data;
 
 using Weldalio.Sdk.Quotes;
 using Weldalio.Core;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 //**********************************************模块化代码**********************************************/
 namespace Module.FiveHundredPrice

@@ -236,7 +236,7 @@ namespace Module.LimitupGene
         /// Starts at the bad value so that the first valid security assigned always differs from
         /// the current one and triggers a request.
         /// </summary>
-        private Security _security = Security.bad_value;
+        private Security _security = Security.BadSecurity;
         private bool _isShowGene = true;
 
         private string[] weekdays = new string[7] { "星期天", "星期一", "星期二", "星期三", "星期四", "星期五", "星期六" };

@@ -93,7 +93,7 @@ namespace Module.PriceVolumeDistribution
         /// </summary>
         private double _lastest_price;
         // 商品
-        Security _security = Security.bad_value;
+        Security _security = Security.BadSecurity;
         // 是否是第一次加载
         bool _is_first_init = true;
         // 自动刷新价格

@@ -393,10 +393,10 @@ namespace Module.SecurityGrid
                 int index = this.AssociatedObject.Items.IndexOf(dropTarget);
                 if (index >= 0)
                 {
-                    Security drop_seucrity = index < parent_module.securities.Count ? (parent_module.securities as List<Security>)[index] : Security.bad_value;
+                    Security drop_seucrity = index < parent_module.securities.Count ? (parent_module.securities as List<Security>)[index] : Security.BadSecurity;
                     // The security before the drop target is needed because dropping just below
                     // the source's own predecessor leaves the order unchanged.
-                    Security before_drop_seucrity = index - 1 >= 0 && index - 1 < parent_module.securities.Count ? (parent_module.securities as List<Security>)[index - 1] : Security.bad_value;
+                    Security before_drop_seucrity = index - 1 >= 0 && index - 1 < parent_module.securities.Count ? (parent_module.securities as List<Security>)[index - 1] : Security.BadSecurity;
 
                   
                     // Dropping onto itself is not a change.

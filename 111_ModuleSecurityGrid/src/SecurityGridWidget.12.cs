@@ -56,7 +56,7 @@ namespace Module.SecurityGrid
                     List<AnimatableBell> bells = cell.find_visual_children<AnimatableBell>().ToList();
                     if (bells.Count > 0)
                     {
-                        bells.First().security = Security.bad_value;
+                        bells.First().security = Security.BadSecurity;
                     }
                 }
 

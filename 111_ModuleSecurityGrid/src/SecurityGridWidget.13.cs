@@ -84,13 +84,13 @@ namespace Module.SecurityGrid
                     if (_securities != null)
                         _securities.Clear();
                     data_grid.SelectedIndex = 0;
-                    followcode = Security.bad_value;
+                    followcode = Security.BadSecurity;
                     set_scrollbar_value(0);
                 }
 
                 if (!_block.Equals(value))
                 {
-                    followcode = Security.bad_value;
+                    followcode = Security.BadSecurity;
                 }
 
                 _block = value;
@@ -244,7 +244,7 @@ namespace Module.SecurityGrid
                 {
                     this.data_grid.LostFocus += (sender, e) =>
                     {
-                        this.followcode = Weldalio.Sdk.Security.bad_value;
+                        this.followcode = Weldalio.Sdk.Security.BadSecurity;
                         this.data_grid.UnselectAll();
                     };
                 }

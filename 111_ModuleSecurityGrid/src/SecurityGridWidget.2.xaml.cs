@@ -47,7 +47,7 @@ namespace Module.SecurityGrid
 
                 // Clears the follow code so a later visibility change does not cast the old
                 // security again.
-                followcode = Security.bad_value;
+                followcode = Security.BadSecurity;
 
                 // The scroll position is recorded before the early returns, so it is kept even
                 // when no request is sent.

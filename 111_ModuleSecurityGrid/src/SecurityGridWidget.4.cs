@@ -418,7 +418,7 @@ namespace Module.SecurityGrid
             if (MainAndFollow != null && weldalio_func == (weldalio_function)MultipleSurveyConfigView2.FunctionEnum.filter_strategy)
             {
                 //从行情跳转时是从后台传过来的sortinfo设置当前主动品种，如果主动品种没有设置，使用品种列表的第一个品种max流程会为状态栏设置第一只品种导致品种配置发生改变
-                this.followcode = Security.bad_value;
+                this.followcode = Security.BadSecurity;
                 //单品种跳转时，改变表头排序方式，会自动调用scrollChanged 无需调用下面的start request方法
                 manager.scroll_value = value;
                 visible_begin = value;

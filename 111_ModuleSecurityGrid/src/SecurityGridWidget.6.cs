@@ -241,9 +241,9 @@ namespace Module.SecurityGrid
                 // The row index is mapped straight onto _securities, so the grid rows must stay in
                 // the same order as that list.
                 int rowid = (data_grid_cell).get_nearest_parent_with_type<DataGridRow>().GetIndex();
-                // An index past the end of the list gives Security.bad_value, and the popup is
+                // An index past the end of the list gives Security.BadSecurity, and the popup is
                 // then not shown.
-                Security showing = ((rowid >= _securities.Count) ? Security.bad_value : (_securities as List<Security>)[rowid]);
+                Security showing = ((rowid >= _securities.Count) ? Security.BadSecurity : (_securities as List<Security>)[rowid]);
                 if (!showing.IsBad)
                 {
                     // The chart widget and its timer are built once on the first hover and reused
@@ -345,7 +345,7 @@ namespace Module.SecurityGrid
                     (column_field as IwencaiField).tracesource_flag)
                 {
                     int rowid = (data_grid_cell).get_nearest_parent_with_type<DataGridRow>().GetIndex();
-                    Security showing = ((rowid < _securities.Count) ? (_securities as List<Security>)[rowid] : Security.bad_value);
+                    Security showing = ((rowid < _securities.Count) ? (_securities as List<Security>)[rowid] : Security.BadSecurity);
                     if (!showing.IsBad)
                     {
                         Market mar = showing.market;

@@ -60,7 +60,7 @@ namespace Module.SecurityGrid
 				}
 			}
 			// The followed code is cleared before the list scrolls.
-			followcode = Security.bad_value;
+			followcode = Security.BadSecurity;
 			if (key == Key.Up)
 			{
 				set_scrollbar_value(Math.Max(0, visible_begin - 1));
@@ -283,7 +283,7 @@ namespace Module.SecurityGrid
 					}
 					set_scrollbar_value(Math.Max(0, visible_begin - 1));
 				}
-				followcode = Security.bad_value;
+				followcode = Security.BadSecurity;
 				e.Handled = true;
 				if (e.IsRepeat && visible_begin > 0)
 				{
@@ -378,7 +378,7 @@ namespace Module.SecurityGrid
 					}
 					set_scrollbar_value(visible_begin + 1);
 				}
-				followcode = Security.bad_value;
+				followcode = Security.BadSecurity;
 				e.Handled = true;
 				if (e.IsRepeat)
 				{
@@ -654,7 +654,7 @@ namespace Module.SecurityGrid
 					AnimatableBell first_visual_child = Helpers.get_first_visual_child<AnimatableBell>(cell);
 					if (first_visual_child != null)
 					{
-						first_visual_child.security = Security.bad_value;
+						first_visual_child.security = Security.BadSecurity;
 					}
 				}
 				DataRow dataRow = data_table.Rows[i];

@@ -86,7 +86,7 @@ namespace Module.LimitupGene.GridEx
                     string nname = string.Empty;
                     if (value != null)
                     {
-                     nname = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(Security.bad_value, s , value.ToString(),item2.ColumnAttribute.Format, tmp);
+                     nname = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(Security.BadSecurity, s , value.ToString(),item2.ColumnAttribute.Format, tmp);
                     }
                     else
                     {
@@ -105,7 +105,7 @@ namespace Module.LimitupGene.GridEx
                     txt.HorizontalAlignment = item2.ColumnAttribute.HorizontalAlignment;
                     txt.SetFontSizeKey(item2.GridAttribute.FontSize);
                     b.Child = txt;
-                   string colorKey = FieldColorKeyCoverter.Convert(Security.bad_value, s, tmp, item2.ColumnAttribute.Color);
+                   string colorKey = FieldColorKeyCoverter.Convert(Security.BadSecurity, s, tmp, item2.ColumnAttribute.Color);
                     txt.SetForegroundKey(colorKey);
                     RowGrid.AddElement(b, col, 0);
                     col++;

@@ -874,7 +874,7 @@ namespace Module.SecurityBriefBoard
                             url = string.Format(urlFormat, "http://basic.finance.example", this.current_security.code);
                             WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.Unknown, BratenorUserInput.Unknown, BratenorBurying.Unknown,
                                 new[] { "财报下载", "财务", "盘口" });
-                            if (this.current_security != Security.bad_value)
+                            if (this.current_security != Security.BadSecurity)
                             {
                                 on_show_web_dialog(date + kind);
                             }

@@ -230,6 +230,7 @@ namespace Module.PriceVolumeDistribution
             column.CellTemplate = dtm;
             e.Column = column;
         }
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get

@@ -19,6 +19,7 @@ using System.Collections;
 using System.Windows.Input;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
+using ReplyData = Weldalio.Sdk.ReplyData;
 namespace Module.SecurityGrid
 {
     public partial class SecurityGridWidget

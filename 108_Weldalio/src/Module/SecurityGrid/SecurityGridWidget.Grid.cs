@@ -16,6 +16,7 @@ using Weldalio.Sdk.ModuleModel;
 using Module.SecurityGrid.Properties;
 using static Weldalio.Sdk.NewProtocol;
 using System.Runtime.CompilerServices;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.SecurityGrid
 {

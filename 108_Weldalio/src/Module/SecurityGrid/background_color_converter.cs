@@ -8,6 +8,7 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Weldalio.UI;
+using Weldalio.UI.Controls;
 
 namespace Module.SecurityGrid
 {

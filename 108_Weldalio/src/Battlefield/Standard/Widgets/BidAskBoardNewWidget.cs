@@ -12,7 +12,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.MarketData;
 using System.Windows.Interactivity;
 using Weldalio.UI.Controls;
-using static Weldalio.Sdk.WeldalioBratenor;
+using static Weldalio.Bratenor.WeldalioBratenor;
 using System.Windows.Input;
 using System.Linq.Expressions;
 using Weldalio.Nano;
