@@ -12,7 +12,7 @@ using System.Windows.Controls;
 
 namespace Weldalio.Sdk
 {
-    public class IndicatorParamterManager
+    public class IndicatorParamterManager : Weldalio.Util.Singleton<IndicatorParamterManager>
     {
         /// <summary>
         /// Guards only the first creation of the singleton; the dictionaries it holds are read and
@@ -35,7 +35,7 @@ namespace Weldalio.Sdk
                     {
                         if (_manager == null)
                         {
-                            _manager = new IndicatorParamterManager();
+                            _manager = GetInstance();
                         }
                     }
                 }
