@@ -25,5 +25,6 @@ namespace Weldalio.Core
     no_right = Exclude,
     forward_right = Forward,
     back_right = Backward,
+    backward = Backward,
   }
 }

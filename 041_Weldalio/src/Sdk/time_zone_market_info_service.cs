@@ -122,7 +122,7 @@ namespace Weldalio.Sdk
             {
                 return string.Empty;
             }
-            var replies = await NewProtocol.DataCenter.RequestCandleV2(code, Periods.day, 2, tradeDate, new List<QuoteField> { QuoteFields.close }, null);
+            var replies = await NewProtocol.DataCenter.RequestCandleV2(code, Periods.day, 2, tradeDate, new List<QuoteField> { QuoteFields.close }, new RightArgs());
             var candles = new CandleReplyDataV2(replies, Periods.day);
             return candles.data?.Select(it => it[QuoteFields.date_time].ToString()).Where(it => string.CompareOrdinal(it, tradeDate) < 0).LastOrDefault() ?? string.Empty;
         }
