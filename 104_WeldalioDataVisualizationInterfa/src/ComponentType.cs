@@ -69,5 +69,9 @@ namespace Weldalio.DataVisualization.Interface
         TrendOrderLine,
         TrendOrderLineBidMenuItem,
         TrendOrderLineAskMenuItem,
+        // Named by 063's chart components and held by no file: the next free values.
+        ShowVolumeChart,
+        ShowOrHideAverageLine,
+        NEW_STOCK_ISSUE_PRICE,
     }
 }

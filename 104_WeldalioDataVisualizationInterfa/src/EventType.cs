@@ -456,5 +456,13 @@ namespace Weldalio.DataVisualization.Interface
         /// An indicator title asks its host to delete its pack (IndicatorInfo.PackKey names it).
         /// </summary>
         PackDeleteRequest,
+        // Named by 063's chart components and held by no file: the next free values.
+        OPEN_MALINECOLORSETTING,
+        AVERAGELINE_SHOW_OR_HIDE,
+        YAxisValueTypeChanged,
+        RequestForDraw,
+        ChartStructChanged,
+        HorizontalScrollChanged,
+        RequestForChangeSecurity,
     }
 }

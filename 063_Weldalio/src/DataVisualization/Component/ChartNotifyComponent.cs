@@ -12,6 +12,11 @@ namespace Weldalio.DataVisualization.Component
     /// </summary>
     public class ChartNotifyComponent : IChartFunction
     {
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
+
         public ComponentType componentType => ComponentType.ChartNotify;
 
         public event ChartNotifyHostEventHandler NotifyHostEvent;

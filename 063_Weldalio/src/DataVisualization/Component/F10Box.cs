@@ -21,6 +21,11 @@ namespace Weldalio.DataVisualization.Component
     /// </summary>
     public class F10Box : IChartFunction
     {
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
+
         private F10BoxControl box = new F10BoxControl () { Visibility = System.Windows.Visibility.Collapsed };
         private CourierBoxControl _courierBoxControl = null;
         public F10Box ()

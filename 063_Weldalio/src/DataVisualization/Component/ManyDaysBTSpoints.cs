@@ -15,6 +15,11 @@ namespace Weldalio.DataVisualization.Component
 {
     public class ManyDaysBTSpoints : Canvas, IChartFunction
     {
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
+
         private readonly object _sync = new();
 
         private int Horizont { get; set; } = 20;

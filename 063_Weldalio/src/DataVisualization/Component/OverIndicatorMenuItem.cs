@@ -19,6 +19,11 @@ namespace Weldalio.DataVisualization.Component
     /// </summary>
     public class OverIndicatorMenuItem : MenuItem, IMenuItem,IChartFunction, ITrendOverIndicatorFunction
     {
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
+
         public Core.Security security { get; set; } = Core.Security.BadSecurity;
         public IGetContainer Containers { get; set; }
         public IOuterDataProvider DataProvider { get; set; }

@@ -17,6 +17,11 @@ namespace Weldalio.DataVisualization.Component
     /// </summary>
     public class ReplayingWaterMarkVisual : IChartFunction
     {
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
+
         #region Parameters
         private string _imgBlackPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "res\\WaterMark\\ReplayingWaterMark_Black.png");
         private string _imgWhitePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "res\\WaterMark\\ReplayingWaterMark_White.png");

@@ -23,6 +23,11 @@ namespace Weldalio.DataVisualization.Component
 {
     public class TradeConditionLine : IChartFunction
     {
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
+
         private const int margin = 6;
         private const int leftRightPadding_one = 7;
         private const int topBottomPadding_one = 1;

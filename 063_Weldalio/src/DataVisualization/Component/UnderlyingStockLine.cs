@@ -26,6 +26,11 @@ namespace Weldalio.DataVisualization.Component
 {
     public class UnderlyingStockLine : IChartFunction
     {
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
+
         private bool _isInit;
         public ComponentType componentType => ComponentType.UnderlyingStockLine;
         public IOuterDataProvider DataProvider { get; set; }

@@ -16,6 +16,11 @@ namespace Weldalio.DataVisualization.Component
 {
     public class OverIndicatorManage : IChartFunction, ITrendOverIndicatorFunction
     {
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
+
         #region 参数，常量
         public List<EventType> NeededEvents { get; set; } = new List<EventType>() {
             EventType.RightStatusChanged,
