@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Input;
 
 using Weldalio.Sdk;
+using ReplyData = Weldalio.Sdk.ReplyData;
 using Weldalio.Core;
 
 

@@ -6,6 +6,7 @@ using System.Collections.Generic;
 
 
 using Weldalio.Sdk;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 using System.Globalization;
 using System.Linq;

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Globalization;
 using System.ComponentModel.Composition;
 using Weldalio.Sdk;
+using ReplyData = Weldalio.Sdk.ReplyData;
 using Weldalio.Sdk.Quotes;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,5 +1,6 @@
 #pragma warning disable 1591
 using Weldalio.Sdk;
+using ReplyData = Weldalio.Sdk.ReplyData;
 using Weldalio.Sdk.Quotes;
 using System;
 using System.Collections.Generic;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Windows;
 
 using Weldalio.Sdk;
+using ReplyData = Weldalio.Sdk.ReplyData;
 using Weldalio.Core;
 using Weldalio.Sdk.Quotes;
 

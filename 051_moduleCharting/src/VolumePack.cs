@@ -1,4 +1,5 @@
 using Weldalio.Sdk;
+using ReplyData = Weldalio.Sdk.ReplyData;
 using Weldalio.Sdk.Quotes;
 using System;
 using System.Collections.Generic;

@@ -13,6 +13,7 @@ using System.Windows.Input;
 using System.Xml;
 using System.Data;
 using Weldalio.Sdk;
+using ReplyData = Weldalio.Sdk.ReplyData;
 using Weldalio.Core;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.ModuleModel;
