@@ -22,6 +22,7 @@ using System.IO;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.Plugins
 {

@@ -19,6 +19,7 @@ namespace CefSharp
     public interface IResourceHandler { }
     public interface IResponseFilter { }
     public interface IPopupFeatures { }
+    public interface IWindowInfo { }
     public interface ISslInfo { }
     public interface ISelectClientCertificateCallback { }
     public interface IAuthCallback { }

@@ -24,6 +24,8 @@ namespace Weldalio.CompositeControl.WebIntegration
         /// <summary>
         /// Creates the instance on the first call and returns the same one after that.
         /// </summary>
+        public static readonly cefWebCenter instance = get_instance();
+
         public static cefWebCenter get_instance()
         {
             if (_cefWebCenter == null)
