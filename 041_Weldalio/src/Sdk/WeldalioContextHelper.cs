@@ -40,7 +40,7 @@ namespace Weldalio.Sdk
             {
                 // Resolvers hand back the shared singleton each time rather than a new instance.
                 interfaceFactory.AddInterfaceResolver<IUserInfo>(() => Singleton<UserInfo>.GetInstance());
-                interfaceFactory.AddInterfaceResolver<ICookieManager>(() => Singleton<CookieManager>.GetInstance());
+                interfaceFactory.AddInterfaceResolver<ICookieManager>(() => Singleton<ContextImpl.CookieManager>.GetInstance());
                 interfaceFactory.AddInterfaceResolver<IRightCenter>(() => Singleton<RightCenter>.GetInstance());
             }
         }

@@ -38,6 +38,9 @@ namespace Weldalio.Tests.Services
 
         public ConcurrentQueue<Received> Requests { get; } = new ConcurrentQueue<Received>();
 
+        /// <summary>Headers added to every response (such as Set-Cookie).</summary>
+        public NameValueCollection ResponseHeaders { get; } = new NameValueCollection();
+
         public Received Last
         {
             get
@@ -84,6 +87,7 @@ namespace Weldalio.Tests.Services
                 }
                 var bytes = Encoding.UTF8.GetBytes(text ?? string.Empty);
                 context.Response.StatusCode = status;
+                context.Response.Headers.Add(ResponseHeaders);
                 context.Response.ContentType = "application/json; charset=utf-8";
                 context.Response.ContentLength64 = bytes.Length;
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
