@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 
-namespace Weldalio.CompositeControl
+namespace Weldalio.Sdk
 {
     /// <summary>
     /// Holds the price series and triggers the cost-distribution recalculation; the CM formula's
@@ -104,6 +104,9 @@ namespace Weldalio.CompositeControl
         }
         public event EventHandler nofify_changed;
 
+        /// <summary>Raised when a recalculation finds no bars, so the chips drawn so far are cleared.</summary>
+        public event EventHandler notifyClearData;
+
         public void notify_data_changed()
         {
             if (nofify_changed != null)
@@ -124,7 +127,11 @@ namespace Weldalio.CompositeControl
             {
                 Close = _data_dictionary[time][Weldalio.Core.QuoteFields.close].ValueAsDouble();
             }
-            if (vect_close_price == null || vect_close_price.Length == 0) return false;
+            if (vect_close_price == null || vect_close_price.Length == 0)
+            {
+                notifyClearData?.Invoke(null, null);
+                return false;
+            }
             Weldalio.Sdk.Misc.formulas.CM(market, time, vect_date_time, vect_close_price, vect_high, vect_low, vect_open, vect_volumn,
                 vect_ltg, vect_money);
             // Raises nofify_changed, not JetonDataChanged, which fires only through invoke.

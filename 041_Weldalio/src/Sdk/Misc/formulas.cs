@@ -12,7 +12,7 @@ namespace Weldalio.Sdk.Misc
     /// EMA(X,N) = prev + 2/(N+1)*(X-prev), SMA(X,N,M) = (M*X + (N-M)*prev)/N, both seeded with the
     /// first value.
     /// </summary>
-    public static class formulas
+    public static partial class formulas
     {
         #region building blocks
 

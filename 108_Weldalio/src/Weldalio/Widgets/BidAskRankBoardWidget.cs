@@ -29,6 +29,8 @@ using System.Windows.Media;
 using static Weldalio.Sdk.WeldalioBratenor;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+
 namespace Weldalio.Widgets
 {
     public class BidAskRankBoardWidget : Widget, ISecuritySettable, ISetFields, ITradeInterface, IBidAskDateReplyed, ITrendBTSDateReplyed

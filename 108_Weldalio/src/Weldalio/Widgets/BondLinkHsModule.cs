@@ -22,6 +22,8 @@ using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using Weldalio.Table.BaseModel;
 
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+
 namespace Weldalio.Widgets
 {
     public class BondLinkHsModule : ViewableModule

@@ -12,6 +12,8 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.Sdk.Util;
 
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+
 namespace Weldalio.Widgets
 {
     /// <summary>

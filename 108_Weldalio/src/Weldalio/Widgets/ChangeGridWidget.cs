@@ -1,5 +1,4 @@
 using Weldalio.Api.Quotes;
-using Weldalio.Api.Quotes.RealtimeReply;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces;

@@ -8,7 +8,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.Infrastructure.Context;
 using Weldalio.Plugin.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
@@ -24,6 +23,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+
 namespace Weldalio.Widgets
 {
     /// <summary>

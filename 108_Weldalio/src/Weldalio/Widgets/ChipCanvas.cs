@@ -54,7 +54,7 @@ namespace Weldalio.Widgets
                 // series shows a close button, a click inside its rect raises CloseBtnClick.
                 if (_series.doc_rect.Contains(position))
                 {
-                    WeldalioWindow existing_window = WindowsControlCenter.instance.GetWindow("筹码帮助");
+                    WeldalioWindow existing_window = WindowsControlCenter.Instance.GetWindow("筹码帮助");
                     // The window is looked up by the title assigned below, so at most one visible
                     // help window exists. Both strings must stay identical.
                     if (existing_window != null && existing_window.IsVisible)
@@ -62,7 +62,7 @@ namespace Weldalio.Widgets
                         return;
                     }
                     WeldalioWindow instruction_window = new WeldalioWindow(false, false);
-                    System.Windows.Extensions.EnableEscapeQuit(instruction_window);
+                    instruction_window.EnableEscapeQuit();
                     DockPanel dock_panel = new DockPanel();
                     ScrollViewer scroll_viewer = new ScrollViewer();
                     TextBlock tip_text = new TextBlock
@@ -94,7 +94,7 @@ namespace Weldalio.Widgets
                     link_text.MouseDown += delegate(object sender2, MouseButtonEventArgs e2)
                     {
                         WeldalioWindow web_window = new WeldalioWindow(true, false);
-                        System.Windows.Extensions.EnableEscapeQuit(web_window);
+                        web_window.EnableEscapeQuit();
                         WebControl browser_control = new WebControl((ViewableModule)null);
                         web_window.Content = browser_control;
                         browser_control.Loaded += delegate

@@ -7,6 +7,8 @@ using System.Windows.Media;
 using Weldalio.UI;
 using Weldalio.Core;
 using Weldalio.Sdk;
+using Weldalio.Common;
+using static Weldalio.Sdk.Misc.formulas;
 
 namespace Weldalio.Widgets
 {
@@ -124,7 +126,7 @@ namespace Weldalio.Widgets
                 var price = s.m_fPrice;
 
                 double point_y;
-                if (ChangeAxisType.change_axis_type == AxisYType.log.ToString())
+                if (ChangeAxisType.change_axis_type == AxisYType.Logarithm.ToString())
                 {
                     // Prices outside the visible range are not drawn, but their volume still
                     // counts toward the running share and the cost prices.
@@ -139,7 +141,7 @@ namespace Weldalio.Widgets
                     // example, with an open of 10 and a price of 11 the fraction is 0.1.
                     point_y = (int)(useActualHeight * (1 - (Math.Log10(price) - _min) / (_max - _min)));
                 }
-                else if (ChangeAxisType.change_axis_type == AxisYType.percent.ToString())
+                else if (ChangeAxisType.change_axis_type == AxisYType.Percent.ToString())
                 {
                     if (!Double.IsNaN(parent_canvas.percent_first_open))
                     {

@@ -3,6 +3,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Misc;
+using Weldalio.DataModel.Business;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;
@@ -99,6 +100,8 @@ namespace Weldalio.Widgets
                 chip_grid.security = value;
             }
         }
+
+        Security ISecuritySettable.Security { get => security; set => security = value; }
 
         public void HandleThemeColorChanged()
         {

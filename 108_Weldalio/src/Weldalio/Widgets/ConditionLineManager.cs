@@ -10,7 +10,6 @@ using Weldalio.Sdk;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Api.Quotes;
-using TelnoRex;
 using Weldalio.Core.DataModel;
 using Weldalio.Widgets;
 using System.Windows.Input;

@@ -17,6 +17,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
+using ReplyData = Weldalio.Sdk.ReplyData;
+
 namespace Weldalio.Widgets
 {
     /// <summary>

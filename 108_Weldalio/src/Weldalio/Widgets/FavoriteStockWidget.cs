@@ -29,6 +29,8 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Xaml;
 
+using ReplyData = Weldalio.Sdk.ReplyData;
+
 namespace Weldalio.Widgets
 {
     public class FavoriteStockWidget : Widget, IBlockStockChangeSetable, IBlockStockManageOpen, ICustomBusinessCast, IMcpCapabilityProvider

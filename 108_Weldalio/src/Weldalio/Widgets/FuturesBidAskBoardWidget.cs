@@ -1,5 +1,4 @@
 using Weldalio.Api.Quotes;
-using Weldalio.Api.WCF;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Extension;

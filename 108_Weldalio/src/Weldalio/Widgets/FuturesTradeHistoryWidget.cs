@@ -30,7 +30,6 @@ using RowDefinition = System.Windows.Controls.RowDefinition;
 using Style = System.Windows.Style;
 using System.Windows.Media.Animation;
 using System.Windows.Media;
-using Weldalio.Plugin.Interface.Elf;
 
 namespace Weldalio.Widgets
 {

@@ -19,6 +19,8 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+
 namespace Weldalio.Widgets
 {
     /// <summary>

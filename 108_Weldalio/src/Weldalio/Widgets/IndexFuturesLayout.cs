@@ -1,4 +1,3 @@
-using Weldalio.Api.Quotes.DataAgent;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
@@ -21,6 +20,8 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
+
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Widgets
 {

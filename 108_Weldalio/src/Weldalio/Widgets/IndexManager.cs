@@ -12,7 +12,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets.Charting.IndexManager;
-using Weldalio.Api.Drawing;
 using System.Windows.Shapes;
 
 namespace Weldalio.Widgets

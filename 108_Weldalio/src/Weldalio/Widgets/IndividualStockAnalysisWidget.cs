@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Text;
 using System.Threading.Tasks;
-using Weldalio.Api.Quotes.Protocol.Abstract;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;

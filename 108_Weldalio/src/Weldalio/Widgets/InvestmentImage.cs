@@ -1,5 +1,3 @@
-using Weldalio.Api.Common.IO;
-using Weldalio.Api.Common.Parsing;
 using Weldalio.Core.Common;
 using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.Protocols;

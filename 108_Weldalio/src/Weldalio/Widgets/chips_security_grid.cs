@@ -2,6 +2,7 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
+using Weldalio.DataModel.Business;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;

@@ -1,5 +1,4 @@
 using Weldalio.Context;
-using Weldalio.Core.Common.Utils;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Core;
