@@ -1,7 +1,3 @@
-using Weldalio.Api.Interface.HqEvent;
-using Weldalio.Api.Interface.NotificationCenterService.Model;
-using Weldalio.Api.Interface.NotificationCenterService.Model.NoticeData.MarketAlert;
-using Weldalio.Api.Notification.Model;
 using Weldalio.Context;
 using Weldalio.Context.Misc;
 using Weldalio.Core;
