@@ -14,6 +14,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Weldalio.Core;
 using Weldalio.UI.Controls;
+using Weldalio.DataModel.Business;
 
 namespace Module.TorteLio
 {
@@ -73,7 +74,7 @@ namespace Module.TorteLio
             // widget created for SecurityGrid implements that interface, and a widget that does
             // not would throw a NullReferenceException here.
             PoolWidget = ModuleHost.GetViewableModule(InternalKeys.SecurityGrid).CreateWidget();
-            (PoolWidget as IBlockSettable).block = Weldalio.Sdk.Blocks.AchievementStock_pool;
+            (PoolWidget as IBlockSettable).block = Blocks.AchievementStock_pool;
             (PoolWidget as IFunctionSettable).weldalio_func = weldalio_function.HF_AchievementProfitUpList;
             (PoolWidget as IFunctionSettable).weldalio_func = weldalio_function.HF_AchievementProfitInfo;
             (PoolWidget as IBoardTypeSettable).SetBoardType(board_type.THIRD_PARTY);

@@ -13,6 +13,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using Weldalio.Core;
 using Weldalio.UI.Controls;
+using Weldalio.DataModel.Business;
 
 namespace Module.TorteLio
 {

@@ -13,7 +13,6 @@ using Newtonsoft.Json.Linq;
 using System.Windows.Input;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
-using Weldalio.Bratenor;
 
 
 namespace Module.TorteLio

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
-using Weldalio.Bratenor;
 
 namespace Module.TorteLio
 {

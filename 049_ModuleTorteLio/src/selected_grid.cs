@@ -16,6 +16,7 @@ using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
+using Weldalio.UI;
 
 namespace Module.TorteLio
 {

@@ -13,7 +13,6 @@
   using Weldalio.Sdk.Controls;
   using Weldalio.UI;
   using Weldalio.UI.Controls;
-  using Weldalio.Bratenor;
 
   namespace Module.TorteLio
   {
