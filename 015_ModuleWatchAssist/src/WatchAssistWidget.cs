@@ -13,6 +13,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.WatchAssist
 {
@@ -89,6 +90,7 @@ namespace Module.WatchAssist
         /// Setting the security rebuilds SingleDataList and jumps to the newest rows. The
         /// new-events tip is hidden because the view is now at the tail.
         /// </summary>
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get

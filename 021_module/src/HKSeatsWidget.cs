@@ -7,6 +7,7 @@ using System.Windows.Threading;
 using Weldalio.Sdk.Quotes;
 using System.Linq;
 using System.Collections.ObjectModel;
+using Weldalio.Core;
 using QuoteField = Weldalio.Sdk.QuoteField;
 using SecurityField = Weldalio.Sdk.SecurityField;
 
@@ -277,6 +278,7 @@ namespace module {
         public override Weldalio.Sdk.ModuleModel.WidgetLayout CreateDefaultLayout() {
             return new Weldalio.Sdk.ModuleModel.WidgetLayout { Content=rootPanel};
         }
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Weldalio.Sdk.Security security {
             get {
                 return _security;

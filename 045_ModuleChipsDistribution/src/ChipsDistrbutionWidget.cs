@@ -7,6 +7,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Controls;
+using Weldalio.Core;
 
 namespace Module.ChipsDistribution
 {
@@ -49,6 +50,7 @@ namespace Module.ChipsDistribution
             set { }
         }
 
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get

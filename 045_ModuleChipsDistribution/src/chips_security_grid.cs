@@ -6,6 +6,7 @@ using Weldalio.Sdk.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Weldalio.Core;
 
 namespace Module.ChipsDistribution
 {

@@ -120,6 +120,7 @@ namespace Module.TradeHistory
             };
         }
 
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get { return _security; }

@@ -9,6 +9,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Cache;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using Weldalio.Core;
 
 namespace Module.TradeHistory
 {

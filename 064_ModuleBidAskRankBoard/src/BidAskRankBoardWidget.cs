@@ -52,6 +52,7 @@ namespace Module.BidAskRankBoard
         Subscriptor RankSubscriptor;
         Subscriptor GenericSubscriptor;
 
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get { return _security; }

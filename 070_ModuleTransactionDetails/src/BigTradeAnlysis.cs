@@ -10,6 +10,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.TransactionDetails
 {

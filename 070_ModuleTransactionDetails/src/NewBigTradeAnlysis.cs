@@ -17,6 +17,7 @@ namespace Module.TransactionDetails
     using System.Windows.Documents;
     using System.Windows.Shapes;
     using System.Windows.Threading;
+    using Weldalio.Core;
 
     public partial class NewBigTradeAnlysis : UserControl, IWeakEventListener
     {

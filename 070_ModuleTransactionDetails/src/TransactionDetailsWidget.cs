@@ -104,6 +104,7 @@ namespace Module.TransactionDetails {
         /// <summary>
         /// 跟随证券变化
         /// </summary>
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security {
             // Setting the same security again is ignored. A new security resets the selected time,
             // so the latest trades are shown. Data loads only while the widget is visible.

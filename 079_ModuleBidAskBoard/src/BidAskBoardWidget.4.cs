@@ -9,6 +9,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Cache;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Core;
 
 
 namespace Module.BidAskBoard

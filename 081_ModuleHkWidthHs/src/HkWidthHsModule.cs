@@ -2,7 +2,6 @@ using System.ComponentModel.Composition;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
-using ChinaSecurityProtocol;
 using Weldalio.Sdk.Quotes;
 
 namespace Module.HkWidthHs {

@@ -11,8 +11,8 @@ using System.Windows.Input;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
-using ChinaSecurityProtocol;
 using Weldalio.Sdk.Quotes;
+using Weldalio.Core;
 
 namespace Module.HkWidthHs {
 	public class AHPREMIUM {
@@ -113,6 +113,7 @@ namespace Module.HkWidthHs {
 	/// </summary>
 	public class HkWidthHsWidget : Widget , ISecuritySettable {
 
+		Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
 		public Security security {
 			get { return _security; }
 			set {

@@ -19,6 +19,7 @@ namespace Module.SecurityBrief {
 	/// </summary>
 	public class SecurityBriefWidget : Widget, ISecuritySettable, IFieldLayoutsSettable, ICommitRequest, i_get_navi_height, ITradeInterface, IShowStopBrandSettable, IStateBarData{
 		public FieldGrid _field_grid = new FieldGrid();
+		Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
 		public Security security {
 			get {
 				return _security;

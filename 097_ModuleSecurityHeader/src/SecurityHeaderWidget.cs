@@ -292,6 +292,7 @@ namespace Module.SecurityHeader
         }
 
         private Security _security = Security.BadSecurity;
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get

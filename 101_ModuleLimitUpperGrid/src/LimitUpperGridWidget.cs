@@ -938,6 +938,7 @@ namespace Module.LimitUpperGrid
         /// Setting the security builds the context menu once (init_context_menu returns early
         /// afterwards) and starts a request at once, without waiting for the timer.
         /// </summary>
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get

@@ -22,6 +22,7 @@ using System.Resources;
 using Module.LimitupGene;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Weldalio.Core;
 
 
 using EventHandler = Weldalio.Sdk.EventHandler;
@@ -270,6 +271,7 @@ namespace Module.LimitupGene
             feedbackPanel.Visibility = Visibility.Collapsed;
         }
 
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get { return _security; }

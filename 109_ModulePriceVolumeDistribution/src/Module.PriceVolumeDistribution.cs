@@ -18,6 +18,7 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Debugging;
 using System.Timers;
 using System.Windows.Markup;
+using Weldalio.Core;
 
 namespace Module.PriceVolumeDistribution
 {

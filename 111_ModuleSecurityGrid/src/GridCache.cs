@@ -9,6 +9,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using System.Text.RegularExpressions;
+using Weldalio.Core;
 
 namespace Module.SecurityGrid
 {

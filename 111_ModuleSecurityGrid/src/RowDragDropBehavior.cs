@@ -12,6 +12,7 @@ using System.Windows.Threading;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using System.Windows.Interop;
+using Weldalio.Core;
 
 namespace Module.SecurityGrid
 {

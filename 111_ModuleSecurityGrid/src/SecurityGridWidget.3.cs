@@ -21,6 +21,7 @@ using System.Windows.Controls.Primitives;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.SecurityGrid
 {

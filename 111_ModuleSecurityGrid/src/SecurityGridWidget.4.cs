@@ -15,6 +15,7 @@ using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Data;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.SecurityGrid
 {

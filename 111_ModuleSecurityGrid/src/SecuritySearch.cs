@@ -15,6 +15,7 @@ using System.Reflection;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Request;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Core;
 namespace Module.SecurityGrid {
     class SecuritySearch: UserControl
     {

@@ -16,6 +16,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 
 

@@ -2,6 +2,7 @@ using System;
 using Weldalio.Sdk;
 
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Core;
 
 namespace Module.SecurityBriefBoard
 {
@@ -11,6 +12,7 @@ namespace Module.SecurityBriefBoard
     /// </summary>
     public class SecurityBriefBoardWidget : Widget, ISecuritySettable, i_mode_settable, i_reload_settable
     {
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get

@@ -106,6 +106,7 @@ namespace Module.SecurityBelongs{
 			get{return _isConnected;}
 			set{_isConnected=value;}
 		}
+		Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
 		public Security security {
 			get {
 				return _security;
