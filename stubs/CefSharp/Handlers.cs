@@ -22,7 +22,10 @@ namespace CefSharp
     public interface IWindowInfo { }
     public interface ISslInfo { }
     public interface ISelectClientCertificateCallback { }
-    public interface IAuthCallback { }
+    public interface IAuthCallback
+    {
+        void Continue(string username, string password);
+    }
     public interface IBrowserSettings { }
 
     public interface INavigationEntryVisitor : IDisposable

@@ -186,7 +186,7 @@ namespace Weldalio.CompositeControl.WebIntegration
 
                 System.Windows.Forms.Application.ApplicationExit += Application_ApplicationExit;
 
-                Jalsavan.Sdk.CookieManager.CookieUpdated += CookieManager_CookieUpdated;
+                Weldalio.Sdk.CookieManager.CookieUpdated += CookieManager_CookieUpdated;
             }
             catch (System.Exception ex)
             {
@@ -680,7 +680,7 @@ namespace Weldalio.CompositeControl.WebIntegration
         {
             try
             {
-                string cookies = await Jalsavan.Sdk.CookieManager.ForceGetCookie();
+                string cookies = await Weldalio.Sdk.CookieManager.ForceGetCookie();
                 if (string.IsNullOrEmpty(cookies))
                 {
                     return;

@@ -9,6 +9,7 @@ using Weldalio.Core;
 using Weldalio.Util;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk;
+using Weldalio.Core.Auth.V1;
 using System.Net.Http;
 using System.Windows.Threading;
 using Weldalio.Api.Quotes;

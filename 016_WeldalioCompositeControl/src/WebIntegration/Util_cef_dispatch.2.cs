@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using CefSharp;
 using Jalsavan.Sdk;
+using Weldalio.Sdk;
 using System.Dynamic;
 
 namespace Weldalio.CompositeControl.WebIntegration

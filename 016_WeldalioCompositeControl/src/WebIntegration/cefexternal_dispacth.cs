@@ -69,7 +69,7 @@ namespace Weldalio.CompositeControl.WebIntegration
             {
                 var tempDir = System.IO.Path.GetFullPath(Environment.GetEnvironmentVariable("TEMP"));
                 var saveimagePath = System.IO.Path.GetFullPath(System.IO.Path.Combine(tempDir, urlName));
-                var tempPrefix = System.IO.Path.TrimEndingDirectorySeparator(tempDir) + System.IO.Path.DirectorySeparatorChar;
+                var tempPrefix = tempDir.TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar;
                 if (!saveimagePath.StartsWith(tempPrefix, StringComparison.OrdinalIgnoreCase))
                 {
                     return;

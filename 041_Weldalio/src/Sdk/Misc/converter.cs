@@ -25,7 +25,7 @@ namespace Weldalio.Sdk.Misc
         }
 
         /// <summary>The timestamp of a local time (a UTC time is taken as it is).</summary>
-        public static long to_timestamp(DateTime time)
+        public static long to_timestamp(this DateTime time)
         {
             return (long)(time.ToUniversalTime() - Epoch).TotalSeconds;
         }
