@@ -5,7 +5,7 @@ using Weldalio.Table.BaseModel;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;
-using FieldValueFormat = Weldalio.Table.BaseModel.FieldValueFormat;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 
 namespace Weldalio.ContextImpl
 {
@@ -44,7 +44,7 @@ namespace Weldalio.ContextImpl
                 {
                     // Enum.Parse is case-sensitive here and also accepts numeric strings, so "3"
                     // maps to the enum member with that value.
-                    FieldValueFormat format = Enum.Parse<FieldValueFormat>(cell_format);
+                    FieldValueFormat format = (FieldValueFormat)Enum.Parse(typeof(FieldValueFormat), cell_format);
                     return Sdk.ModuleModel.FieldTextConverter.Convert(security, id, field_value, format, fields_data);
                 }
                 catch (Exception)
@@ -83,11 +83,11 @@ namespace Weldalio.ContextImpl
 
         public string PreciseToText(Security security, Core.Field id, double field_value, int field_decimal = -1, bool withPlus = false)
         {
-            Weldalio.Table.BaseModel.FieldValueFormat format = withPlus ? FieldValueFormat.PreciseWithPlusSign : FieldValueFormat.Precise;
+            FieldValueFormat format = withPlus ? FieldValueFormat.PreciseWithPlusSign : FieldValueFormat.Precise;
             var content = Sdk.ModuleModel.FieldTextConverter.Convert(security, id, field_value, format, null);
             // Fields in the percent list get a trailing "%" only if the converter did not already
             // add one, so the sign never doubles.
-            if (Sdk.ModuleModel.FieldTextConverter.ListPercentField.Contains(id) && !content.EndsWith('%'))
+            if (Sdk.ModuleModel.FieldTextConverter.ListPercentField.Contains(id) && !content.EndsWith("%"))
             {
                 return content + "%";
             }

@@ -516,7 +516,7 @@ namespace Weldalio.Sdk.ModuleModel
 	}
 	
 	/// <summary>
-	/// Chooses how a displayed field's value is turned into text. The values run from 0 to 53
+	/// Chooses how a displayed field's value is turned into text. The values run from 0 to 117
 	/// without gaps. Several members name the same precision but stay separate values, so each can
 	/// be handled on its own. For example, market_precise, etfPrecise, ggdx_precise,
 	/// market_precise_with_arrow and brand_precise all state three decimals.
@@ -634,5 +634,72 @@ namespace Weldalio.Sdk.ModuleModel
 		timestamp_to_normaltime = 52, //timestamp _to_normaltime
 		
 		DefineText = 53,  //自定义文本
+		
+		// The formats that FieldTextConverter and LabelConfig name and no file lists: the next free
+		// values, in name order.
+		Automation = 54,
+		DefinedText = 55,
+		HH_MM = 56,
+		Hundred_million_Format = 57,
+		Int32 = 58,
+		MoneyText = 59,
+		Normal = 60,
+		PercentPrecise = 61,
+		Precise = 62,
+		PreciseWithPlusSign = 63,
+		Price = 64,
+		Price1_DefaultSechemeByField = 65,
+		QFWAddH = 66,
+		QFWCNYA = 67,
+		QFWCONTRACT = 68,
+		QFWCustomLimitPercent = 69,
+		QFWCustomLimitup = 70,
+		QFWDaparts = 71,
+		QFWdate = 72,
+		QFWDAY = 73,
+		QFWGTColumn = 74,
+		QFWHand = 75,
+		QFWHBB = 76,
+		QFWHBL = 77,
+		QFWHkHgtIsNanhuiStock = 78,
+		QFWHMBZ = 79,
+		QFWIncrFund = 80,
+		QFWmg_status = 81,
+		QFWMultiples = 82,
+		QFWPct = 83,
+		QFWPctPoint = 84,
+		QFWPE = 85,
+		QFWPer = 86,
+		QFWPriceType = 87,
+		QFWQFWPct = 88,
+		QFWQSH = 89,
+		QFWRange = 90,
+		QFWRiseLimitState = 91,
+		QFWRiseLimitType = 92,
+		QFWRises = 93,
+		QFWRiseUpLimit = 94,
+		QFWSF = 95,
+		QFWSimpleRaisePercent = 96,
+		QFWSimpleRaisePercentwithpercent = 97,
+		QFWSInt = 98,
+		QFWStock = 99,
+		QFWTradeTime = 100,
+		QFWUpDown = 101,
+		QFWVol = 102,
+		QFWXSG = 103,
+		QFWYe = 104,
+		QFWYoy = 105,
+		QFWZAF = 106,
+		QFWzdcj_yc = 107,
+		QFWZJL = 108,
+		SimplePercent = 109,
+		String = 110,
+		text_status = 111,
+		Time = 112,
+		VolumeText = 113,
+		WAN = 114,
+		ZC003_DefineText = 115,
+		ZYIndex = 116,
+		ZYSub5 = 117,
 	}
 }

@@ -1,5 +1,6 @@
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
+using Weldalio.UI.Controls;
 using System;
 using System.Windows;
 using System.Windows.Controls;
