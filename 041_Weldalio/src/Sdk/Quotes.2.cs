@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Core.Protocols;
 
 namespace Weldalio.Sdk

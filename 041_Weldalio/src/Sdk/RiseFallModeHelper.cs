@@ -1,5 +1,6 @@
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Core.Extension;
 using System;
 using System.Collections.Generic;

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk.StockWarn.Core.Abstractions;
 using Weldalio.Sdk.StockWarn.Storage;
 
