@@ -1796,7 +1796,7 @@ namespace Weldalio.DataVisualization
                 var yAxis = _isMainIndicator ? _candleDataHandler.GetYAxis() : _yAxisHandler.GetYAxis();
                 // plotX is the center of the last data bar. Lines are clipped to it instead of to
                 // the plot's right edge.
-                var dataRightIndex = _candleDataHandler.GetIndexByDatetime(_candleDataHandler.GetXAxis().last_DateTime);
+                var dataRightIndex = _candleDataHandler.GetIndexByDatetime(_candleDataHandler.GetXAxis().get_last_DateTime());
                 var plotX = dataRightIndex * (stickWidth + stickInterval)
                     + leftDefaultMargin + plotArea.Left + 0.5 * stickWidth;
                 var interval = stickHorizontalOffset1 * (stickWidth + stickInterval);
@@ -2057,7 +2057,7 @@ namespace Weldalio.DataVisualization
                 var stickInterval = _candleDataHandler.GetCandleSeriesData().stickInterval;
                 var leftDefaultMargin = _candleDataHandler.GetCandleSeriesData().leftDefaultMargin;
                 var yAxis = _isMainIndicator ? _candleDataHandler.GetYAxis() : _yAxisHandler.GetYAxis();
-                var dataRightIndex = _candleDataHandler.GetIndexByDatetime(_candleDataHandler.GetXAxis().last_DateTime);
+                var dataRightIndex = _candleDataHandler.GetIndexByDatetime(_candleDataHandler.GetXAxis().get_last_DateTime());
                 // 画线起始点， 最右边K线的中间
                 var plotX = dataRightIndex * (stickWidth + stickInterval)
                     + leftDefaultMargin + plotArea.Left + 0.5 * stickWidth;

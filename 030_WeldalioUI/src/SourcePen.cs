@@ -58,7 +58,7 @@ namespace Weldalio.UI
             return GetCachePen(brushkey);
         }
 
-        public Pen CreateFrozenPen(Brush brush, double thickness, DashStyle dashStyle = null)
+        public Pen CreateFrozenPen(Brush brush, double thickness = 1, DashStyle dashStyle = null)
         {
             var p = new Pen(brush, thickness);
             if (dashStyle != null)

@@ -322,12 +322,12 @@ namespace Weldalio.DataVisualization.Interface
         public Boolean? IsRise { get; set; }//0平，1涨，-1跌
         public Thickness CurThickness { get; set; }
 
-        public MainTitleArgs(string titleMsg, string titleBrushKey, Boolean? isRise, Thickness curThickness)
+        public MainTitleArgs(string titleMsg, string titleBrushKey, Boolean? isRise = null, Thickness thickness = default)
         {
             TitleMsg = titleMsg;
             TitleBrushKey = titleBrushKey;
             IsRise = isRise;
-            CurThickness = curThickness;
+            CurThickness = thickness;
         }
     }
 

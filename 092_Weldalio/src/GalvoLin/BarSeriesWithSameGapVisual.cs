@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Media;
 using GalvoLin.Abstractions;
 using Weldalio.Sdk;
+using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 
 namespace GalvoLin

@@ -40,7 +40,7 @@ namespace Weldalio.Common
         internal static IEnumerator<string> GetKLineTypeStatus()
         {
             string value = "普通K线类型";
-            switch (ChartShowConfig.KLineTypeName)
+            switch (ChartConfigManager.ChartShowConfig.KLineTypeName)
             {
                 case "AverageKLine":
                     value = "平均K线图";
@@ -69,7 +69,7 @@ namespace Weldalio.Common
         internal static IEnumerator<string> GetCountDownConfig()
         {
             string value = "";
-            if (ChartShowConfig.CountDown.CountDownStatus)
+            if (ChartConfigManager.ChartShowConfig.CountDown.CountDownStatus)
             {
                 value = "K线倒计时已经开启";
             }

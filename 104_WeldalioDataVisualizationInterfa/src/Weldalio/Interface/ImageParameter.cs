@@ -1,5 +1,5 @@
 using System.Windows;
-using System.Windows.Media.Imaging;
+using System.Windows.Media;
 
 namespace Weldalio.Interface
 {
@@ -10,7 +10,7 @@ namespace Weldalio.Interface
     {
         public Rect ImageRect { get; set; }
 
-        public BitmapImage ImageSource { get; set; }
+        public ImageSource ImageSource { get; set; }
     }
 
 }
