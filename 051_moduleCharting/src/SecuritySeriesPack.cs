@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Weldalio.Sdk;
+using ModuleModel = Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 using Weldalio.Sdk.Controls;
 using System.Windows;
