@@ -80,7 +80,9 @@ namespace Module.Charting
     public enum LabelMode
     {
         set_limit_up, 
-        normal
+        normal,
+        // The axis labels' default mode (numeric_axis starts with it); no file gives a value: the next free one.
+        DEFAULT
     }
     public enum drawline_state
     {

@@ -24,7 +24,7 @@ using Weldalio.Core;
 
 namespace Module.Charting
 {
-    public abstract class SecuritySeriesPack : ModuleModel.ISecuritySettable, ModuleModel.IActivatable, IChartFamilySettable, i_summaryable, ModuleModel.IDateTimeConfigurable, ModuleModel.IZoomable, IWeakEventListener
+    public abstract class SecuritySeriesPack : ModuleModel.ISecuritySettable, Weldalio.UI.IActivatable, IChartFamilySettable, i_summaryable, ModuleModel.IDateTimeConfigurable, ModuleModel.IZoomable, IWeakEventListener
     {
         /// <summary>
         /// One line's saved state inside a parameter group: its parameter, visibility, width and

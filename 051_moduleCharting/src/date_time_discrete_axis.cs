@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Weldalio.Sdk;
+using Weldalio.Core;
 using System.Windows;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Media;

@@ -10,6 +10,6 @@ namespace Weldalio.Sdk
         /// </summary>
         None, Rise, Fall, Fixed,
         // The names the title bars and packs test a mark by.
-        up = Rise, down = Fall
+        up = Rise, down = Fall, rise = Rise, fall = Fall, flat = Fixed, noset = None
     }
 }
