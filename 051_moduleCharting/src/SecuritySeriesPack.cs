@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using Weldalio.Sdk;
+using ModuleModel = Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 using Weldalio.Sdk.Controls;
 using System.Windows;
@@ -23,7 +24,7 @@ using Weldalio.Core;
 
 namespace Module.Charting
 {
-    public abstract class SecuritySeriesPack : ModuleModel.ISecuritySettable, ModuleModel.IActivatable, IChartFamilySettable, i_summaryable, ModuleModel.IDateTimeConfigurable, ModuleModel.IZoomable, IWeakEventListener
+    public abstract class SecuritySeriesPack : ModuleModel.ISecuritySettable, Weldalio.UI.IActivatable, IChartFamilySettable, i_summaryable, ModuleModel.IDateTimeConfigurable, ModuleModel.IZoomable, IWeakEventListener
     {
         /// <summary>
         /// One line's saved state inside a parameter group: its parameter, visibility, width and
