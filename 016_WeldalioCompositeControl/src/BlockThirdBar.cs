@@ -110,7 +110,7 @@ namespace Weldalio.CompositeControl
         }
 
         /// <summary>
-        /// Popup tags carry Core.Blocks.bad as their block and start unchecked.
+        /// Popup tags carry Blocks.bad as their block and start unchecked.
         /// </summary>
         public WeldalioTag AddPopupButton(BlockBarCommand command, string name, object obj)
         {

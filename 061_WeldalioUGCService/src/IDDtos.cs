@@ -62,6 +62,7 @@ namespace Weldalio.Table.BaseModel
         rise_fall_by_text,
         white_text,
         rise_fall_by_rise_percent,
+        COMMON,
     }
 
     public enum FieldValueFormat

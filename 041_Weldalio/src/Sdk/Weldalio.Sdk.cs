@@ -407,7 +407,7 @@ namespace Weldalio.Sdk.ModuleModel
 	/// <summary>
 	/// Chooses how a displayed field is colored. It is either a fixed color or a rule comparing the
 	/// value with the previous close, the previous settlement, zero or the rise percentage. The
-	/// values run from 0 to 59 without gaps.
+	/// values run from 0 to 60 without gaps.
 	/// </summary>
 	public enum FieldValueColor
 	{
@@ -513,6 +513,7 @@ namespace Weldalio.Sdk.ModuleModel
 		PanelLHB = 57,
 		PriceAgainstPreSettlement = 58,
 		PriceFormat = 59,
+		Color = 60,
 	}
 	
 	/// <summary>

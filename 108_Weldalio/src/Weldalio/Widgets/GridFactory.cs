@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Data;
+using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.Widgets
 {
