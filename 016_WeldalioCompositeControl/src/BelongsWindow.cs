@@ -1,4 +1,4 @@
-namespace Weldalio.CompositeControl
+namespace Weldalio.Sdk.Controls
 {
     public static class BelongsWindow
     {

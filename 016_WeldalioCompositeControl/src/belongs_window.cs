@@ -10,7 +10,7 @@ using System.Threading.Tasks;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI; using Weldalio.UI.Controls; using Weldalio.Interface;
 
-namespace Weldalio.CompositeControl
+namespace Weldalio.Sdk.Controls
 {
     /// <summary>
     /// Keeps one settings window per instance around a single security-belongs widget; the widget
@@ -41,7 +41,7 @@ namespace Weldalio.CompositeControl
                             // the config asks for exposure; otherwise the previous content stays.
                             if (bcon.IsConnected || bcon.IsExposed)
                             {
-                                ctrl.security = CurrentConfig.security;
+                                ctrl.Security = CurrentConfig.security;
                                 bcon.securityName = CurrentConfig.securityName;
                                 await setHeader(CurrentConfig);
                             }
@@ -55,7 +55,7 @@ namespace Weldalio.CompositeControl
         /// Reuses the window until it closes, then builds a fresh one on the next call; the owner
         /// is only assigned on Loaded.
         /// </summary>
-        public WeldalioWindow getWindow(LayoutWindow ownerWindow)
+        public WeldalioWindow getWindow(LayoutWindow ownerWindow = null)
         {
             _ownerWindow = ownerWindow;
             if (sb_window == null)
@@ -124,7 +124,7 @@ namespace Weldalio.CompositeControl
                         bcon.IsExposed = belongs_conf.IsExposed;
                         if (bcon.IsConnected || bcon.IsExposed)
                         {
-                            ctrl.security = belongs_conf.security;
+                            ctrl.Security = belongs_conf.security;
                             bcon.securityName = belongs_conf.securityName;
                             await setHeader(belongs_conf);
                         }
