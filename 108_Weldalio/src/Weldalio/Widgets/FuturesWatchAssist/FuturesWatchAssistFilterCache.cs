@@ -1,3 +1,7 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
 using System.Text.Json.Nodes;
 using Weldalio.Core;
 using Weldalio.Sdk.FuturePro;
