@@ -13,6 +13,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.WatchAssist
 {
@@ -84,11 +85,12 @@ namespace Module.WatchAssist
         private List<item_data> FavourteDataList = new List<item_data>();
         private List<item_data> SingleDataList = new List<item_data>();
 
-        private Security _current_security = Security.bad_value;
+        private Security _current_security = Security.BadSecurity;
         /// <summary>
         /// Setting the security rebuilds SingleDataList and jumps to the newest rows. The
         /// new-events tip is hidden because the view is now at the tail.
         /// </summary>
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get
@@ -203,7 +205,7 @@ namespace Module.WatchAssist
 
         private Border Tipborder = new Border { CornerRadius = new CornerRadius(3), HorizontalAlignment = System.Windows.HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Bottom, Visibility = System.Windows.Visibility.Collapsed };
 
-        private Security _security = Security.bad_value;
+        private Security _security = Security.BadSecurity;
         public List<double> list_width = new List<double> { 60, 54, 66, 60 };
 
         /// <summary>

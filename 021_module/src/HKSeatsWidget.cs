@@ -7,6 +7,7 @@ using System.Windows.Threading;
 using Weldalio.Sdk.Quotes;
 using System.Linq;
 using System.Collections.ObjectModel;
+using Weldalio.Core;
 using QuoteField = Weldalio.Sdk.QuoteField;
 using SecurityField = Weldalio.Sdk.SecurityField;
 
@@ -15,7 +16,7 @@ namespace module {
         
         public GenericSubscriptor brief_subscriptor;
         public Grid rootPanel=new Grid();
-        private Security _security=Security.bad_value;
+        private Security _security=Security.BadSecurity;
 
         #region "UI control Big Variable"
         public  ListBox LeftBox=new ListBox();
@@ -277,6 +278,7 @@ namespace module {
         public override Weldalio.Sdk.ModuleModel.WidgetLayout CreateDefaultLayout() {
             return new Weldalio.Sdk.ModuleModel.WidgetLayout { Content=rootPanel};
         }
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Weldalio.Sdk.Security security {
             get {
                 return _security;

@@ -12,6 +12,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Weldalio.Core;
+using Weldalio.UI.Controls;
+using Weldalio.DataModel.Business;
 
 namespace Module.TorteLio
 {

@@ -9,6 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Module.TorteLio
 {
@@ -190,7 +191,7 @@ namespace Module.TorteLio
             return title_panel;
         }
 
-        DockPanel create_selected_grid(Weldalio.Sdk.Block id)
+        DockPanel create_selected_grid(Weldalio.Core.Block id)
         {
             DockPanel result_wraper = new DockPanel();
 

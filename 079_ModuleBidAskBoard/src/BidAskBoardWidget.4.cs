@@ -9,6 +9,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Cache;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Core;
 
 
 namespace Module.BidAskBoard
@@ -212,6 +213,7 @@ namespace Module.BidAskBoard
 
         #region data feed
 
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get { return _security; }
