@@ -9,6 +9,10 @@ namespace Weldalio.Core
     Forward,
     Backward,
     /// <summary>
+    /// No adjustment chosen yet (a chart's starting state).
+    /// </summary>
+    Inactive,
+    /// <summary>
     /// The V4 protocol's name ("actual") for unadjusted prices, the same value as Exclude.
     /// </summary>
     Actual = Exclude,

@@ -3,7 +3,7 @@ namespace Weldalio.Sdk.FuturePro
 {
 
 	/// <summary>
-	/// Description attributes hold display text; the values are 0, 1 and 2 in declaration order.
+	/// Description attributes hold display text; the values are 0 to 3 in declaration order.
 	/// </summary>
 	public enum WatchListType
 	{
@@ -12,6 +12,7 @@ namespace Weldalio.Sdk.FuturePro
 		[Description("汇盈自选")]
 		StockWatchList,
 		[Description("全部自选")]
-		BothWatchList
+		BothWatchList,
+		Custom
 	}
 }
