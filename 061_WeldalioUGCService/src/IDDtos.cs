@@ -27,6 +27,8 @@ namespace Weldalio.Table.BaseModel
         Left = 1,
         Right = 2,
         Center = 3,
+        // The names the 108 table's header and helper test an alignment by (none: not set).
+        none = Auto, RIGHT = Right, CENTER = Center,
     }
 
     public enum FieldValueColor

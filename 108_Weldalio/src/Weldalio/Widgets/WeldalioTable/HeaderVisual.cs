@@ -1,6 +1,7 @@
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Table.BaseModel;
+using Weldalio.Table;
 using Weldalio.UI;
 using System;
 using System.Collections.Generic;

@@ -4,6 +4,7 @@ using Weldalio.Table.BaseModel;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk.Controls;
+using Weldalio.Sdk.Datas.Telsatix;
 using Weldalio.Table;
 
 namespace Weldalio.Widgets.WeldalioTable
