@@ -27,7 +27,7 @@ namespace Weldalio.Context
 
         public SelfBlockManager()
         {
-            _blockStock.RegistorBlockSecurities((ReplyData e) =>
+            _blockStock.RegistorBlockSecurities((Sdk.ReplyData e) =>
             {
                 var data = e as BlockSecuritiesChangedReplyData;
 
@@ -48,7 +48,7 @@ namespace Weldalio.Context
                     }
                 }
             });
-            _blockStock.RegistorBlockList((ReplyData e) =>
+            _blockStock.RegistorBlockList((Sdk.ReplyData e) =>
             {
                 // Raised before the type check, so listeners hear about every list change,
                 // including replies that carry no add/delete detail.

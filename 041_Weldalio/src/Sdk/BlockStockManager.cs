@@ -125,6 +125,14 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// 插入自然语言（问财）板块，位置同 InsertBlock
+        /// </summary>
+        public void InsertIwencaiBlock(string name, int id, string Xn, int index = 0)
+        {
+            Service?.InsertIwencaiBlock(name, id, Xn, index);
+        }
+
+        /// <summary>
         /// False when there was no such block.
         /// </summary>
         public bool RemoveBlock(int id)
@@ -190,9 +198,9 @@ namespace Weldalio.Sdk
             return block != null && IsInBlock(block.id, security);
         }
 
-        public void AddSecurityToBlock(int id, List<Security> securities)
+        public void AddSecurityToBlock(int id, IEnumerable<Security> securities)
         {
-            Service?.AddSecuritiesToBlock(id, securities);
+            Service?.AddSecuritiesToBlock(id, securities?.ToList());
         }
 
         public void DelSecurityToBlock(int id, List<Security> securities)
@@ -205,9 +213,9 @@ namespace Weldalio.Sdk
             DelSecurityToBlock(id, securities);
         }
 
-        public void UpdateSecuriesToBlock(int id, List<Security> securities)
+        public void UpdateSecuriesToBlock(int id, IEnumerable<Security> securities)
         {
-            Service?.UpdateSecuriesToBlock(id, securities);
+            Service?.UpdateSecuriesToBlock(id, securities?.ToList());
         }
 
         public void ChangeSecuritiesToTop(int id, List<Security> securities)
