@@ -1,6 +1,8 @@
 using Weldalio.Context;
 using Weldalio.Context.Misc;
 using Weldalio.Core;
+using Weldalio.Sdk;
+using NotifyIncomeArgs = Weldalio.Context.Misc.NotifyIncomeArgs;
 using Weldalio.DataModel.Business;
 using Weldalio.UI.Controls;
 using System;
