@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using Weldalio.Sdk;
 using ModuleModel = Weldalio.Sdk.ModuleModel;
+using ReplyData = Weldalio.Sdk.ReplyData;
 using Weldalio.Core;
 using Weldalio.Sdk.Controls;
 using System.Windows;

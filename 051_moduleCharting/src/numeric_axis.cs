@@ -6,6 +6,7 @@ namespace Module.Charting
     using System.Collections.Generic;
     using System.Linq;
     using Weldalio.Sdk;
+    using Weldalio.UI;
 
     public class numeric_axis : continous_axis<double>, System.Windows.IWeakEventListener
     {
