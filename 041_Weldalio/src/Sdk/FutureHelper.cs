@@ -267,9 +267,9 @@ namespace Weldalio.Sdk
                 if (!string.IsNullOrWhiteSpace(kvp.Value))
                 {
                     List<Security> tempSecurityList = new List<Security>();
-                    foreach (var codeMarket in kvp.Value.Split(',' ,StringSplitOptions.RemoveEmptyEntries))
+                    foreach (var codeMarket in kvp.Value.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
                     {
-                        string[] tempKv = codeMarket.Split(':', StringSplitOptions.RemoveEmptyEntries);
+                        string[] tempKv = codeMarket.Split(new[] { ':' }, StringSplitOptions.RemoveEmptyEntries);
                         if (tempKv.Length == 2 && OptionMarketDic.ContainsKey(market))
                         {
                             tempSecurityList.Add(new Security(OptionMarketDic[market], tempKv[1]));

@@ -111,7 +111,7 @@ namespace Weldalio.Sdk
                     foreach (var item in _optionDic[kv.Key])
                     {
                         var op = item.Value.Find(x => x.Equals(opSecurity));
-                        if (!op.IsBad)
+                        if (!Security.IsNullOrBad(op))
                         {
                             security = item.Key;
                         }

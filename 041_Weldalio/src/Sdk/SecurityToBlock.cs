@@ -21,6 +21,8 @@ namespace Weldalio.Sdk
 
         public bool IsCYBSecurity(Security security) => IsInBlock(Blocks.cyb, security);
 
+        public bool IsREITs(Security security) => IsInBlock(Blocks.reits_hs, security);
+
         public bool IsInBlock(Block block, Security security)
         {
             if (security == null || block == null)

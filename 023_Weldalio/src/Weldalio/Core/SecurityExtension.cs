@@ -8,7 +8,7 @@ namespace Weldalio.Core
     /// code: the Shanghai composite and the Shenzhen component index (the auction requests' own
     /// comment names these two; the securities are the SDK's sh_index and sz_index).
     /// </summary>
-    public static class SecurityExtension
+    public static partial class SecurityExtension
     {
         private static readonly List<Security> SecurityIndexList = new List<Security>
         {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
+using Weldalio.DataModel.Business;
 using Jalsavan.Sdk;
 
 namespace Weldalio.Sdk.FuturePro

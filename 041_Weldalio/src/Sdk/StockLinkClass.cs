@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Weldalio.Context.Misc;
+using Weldalio.Core;
+using Weldalio.Core.DataModel;
+using Weldalio.Core.Protocols;
+
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// The link table (underlying to options, A to H shares, ...): each section of the program's
+    /// StockLink.ini, read once and kept as its key/value pairs in file order, until RequestStockLink
+    /// reads it again.
+    /// </summary>
+    public class StockLinkClass : IStockLink
+    {
+        public static readonly StockLinkClass instance = new StockLinkClass();
+
+        private readonly string stockLinkPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"users\internal\StockLink.ini");
+
+        private IniDictionary sections;
+
+        public static StockLinkClass get_instance() => instance;
+
+        public static StockLinkClass GetInstance() => instance;
+
+        /// <summary>A section's pairs; empty when the file or the section is missing.</summary>
+        public List<KeyValuePair<string, string>> GetStockLink(string section_name)
+        {
+            var all = sections;
+            if (all == null || all.Count == 0)
+            {
+                sections = all = WeldalioHelper.ParseIniFile(stockLinkPath, WeldalioHelper.ParseIniFlag.TrimValue);
+            }
+            return all.TryGetValue(section_name, out var section) ? section.ToList() : new List<KeyValuePair<string, string>>();
+        }
+
+        public Task<List<KeyValuePair<string, string>>> GetStockLinkAsync(string section_name)
+        {
+            return Task.Run(() => GetStockLink(section_name));
+        }
+
+        /// <summary>Drops the table read so far and reads the file again.</summary>
+        public Task RequestStockLink()
+        {
+            sections = null;
+            return Task.Run(() => GetStockLink(string.Empty));
+        }
+    }
+}
