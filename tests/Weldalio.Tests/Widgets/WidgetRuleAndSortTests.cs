@@ -1,7 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
+using Weldalio.Table.BaseModel;
 using Weldalio.Widgets;
+using Weldalio.Widgets.WeldalioTable;
 using Xunit;
 
 namespace Weldalio.Tests.Widgets
@@ -9,7 +12,8 @@ namespace Weldalio.Tests.Widgets
     /// <summary>
     /// The table sort by a calculated field (SpecialCalcFieldcomparer, as the convertible-bond sort
     /// and the common table business sort with it) and the choice rules of the investment image
-    /// (RuleHandler over MetuxRule and GroupRule).
+    /// (RuleHandler over MetuxRule and GroupRule), and the table header's column alignment rule
+    /// (TableHelper.GetAlignment).
     /// </summary>
     public class WidgetRuleAndSortTests
     {
@@ -51,6 +55,15 @@ namespace Weldalio.Tests.Widgets
             }, false, Sorted);
             Assert.Equal(0, comparer.Compare(A, B));
             Assert.Equal(0, comparer.Compare(A, C));
+        }
+
+        [Fact]
+        public void An_unset_alignment_puts_text_columns_left_and_numbers_right_and_a_set_one_stays()
+        {
+            Assert.Equal(ColumnAlignment.Left, TableHelper.GetAlignment(QuoteFields.security_name, ColumnAlignment.none));
+            Assert.Equal(ColumnAlignment.Left, TableHelper.GetAlignment(QuoteFields.full_code, ColumnAlignment.none));
+            Assert.Equal(ColumnAlignment.Right, TableHelper.GetAlignment(QuoteFields.latest, ColumnAlignment.none));
+            Assert.Equal(ColumnAlignment.Center, TableHelper.GetAlignment(QuoteFields.security_name, ColumnAlignment.Center));
         }
 
         [Fact]
