@@ -15,6 +15,8 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
+using Weldalio.UI;
 
 namespace Module.TorteLio
 {

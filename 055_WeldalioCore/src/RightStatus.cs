@@ -29,5 +29,6 @@ namespace Weldalio.Core
     no_right = Exclude,
     forward_right = Forward,
     back_right = Backward,
+    backward = Backward,
   }
 }

@@ -50,7 +50,7 @@ namespace Module.TradeHistory
         int RequestCount = 0;
         int OldSelectIndex = 0;
         string TestStr = "国国国国";
-        Security _security = Security.bad_value;
+        Security _security = Security.BadSecurity;
 
         int PreBidCount = 0;
         int PreBidCountUp = 0;
@@ -120,6 +120,7 @@ namespace Module.TradeHistory
             };
         }
 
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get { return _security; }

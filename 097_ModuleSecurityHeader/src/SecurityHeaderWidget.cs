@@ -291,7 +291,8 @@ namespace Module.SecurityHeader
             return true;
         }
 
-        private Security _security = Security.bad_value;
+        private Security _security = Security.BadSecurity;
+        Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get

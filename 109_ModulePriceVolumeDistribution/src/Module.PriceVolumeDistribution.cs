@@ -18,6 +18,7 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Debugging;
 using System.Timers;
 using System.Windows.Markup;
+using Weldalio.Core;
 
 namespace Module.PriceVolumeDistribution
 {
@@ -93,7 +94,7 @@ namespace Module.PriceVolumeDistribution
         /// </summary>
         private double _lastest_price;
         // 商品
-        Security _security = Security.bad_value;
+        Security _security = Security.BadSecurity;
         // 是否是第一次加载
         bool _is_first_init = true;
         // 自动刷新价格

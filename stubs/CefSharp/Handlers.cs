@@ -19,9 +19,13 @@ namespace CefSharp
     public interface IResourceHandler { }
     public interface IResponseFilter { }
     public interface IPopupFeatures { }
+    public interface IWindowInfo { }
     public interface ISslInfo { }
     public interface ISelectClientCertificateCallback { }
-    public interface IAuthCallback { }
+    public interface IAuthCallback
+    {
+        void Continue(string username, string password);
+    }
     public interface IBrowserSettings { }
 
     public interface INavigationEntryVisitor : IDisposable
