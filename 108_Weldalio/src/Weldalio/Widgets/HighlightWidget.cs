@@ -14,6 +14,7 @@ using Weldalio.Context;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Apm;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.Widgets
 {
