@@ -11,6 +11,8 @@ using System.Windows.Media.Imaging;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 
+using Weldalio.Context.Misc;
+
 namespace Weldalio.Widgets
 {
     using Weldalio.UI.Controls;

@@ -22,6 +22,12 @@ using System.Net.NetworkInformation;
 using System.Windows.Input;
 using Weldalio.Sdk.Controls;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using Weldalio.Context.Misc;
+using static Weldalio.Table.PushJobsExtension;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
 
 namespace Weldalio.Widgets
 {
