@@ -41,7 +41,7 @@ namespace Weldalio.Sdk {
         foreach (Requestor requestor in GetCancelRequestor())
           {
               // 取消非空闲的Requestor.
-              if (requestor._state != Requestor.RequestorState.Idle)
+              if (requestor._state != RequestState.NotReplied)
             {
               requestor.Cancel();
               RemoveRequestor(requestor);
@@ -84,7 +84,7 @@ namespace Weldalio.Sdk {
                   // 取消非空闲的Requestor.
                   foreach (Requestor requestor_in_loop in this.GetCancelRequestor())
                   {
-                      if (requestor_in_loop._state != Requestor.RequestorState.Idle)
+                      if (requestor_in_loop._state != RequestState.NotReplied)
                       {
                           requestor_in_loop.Cancel();
                           RemoveRequestor(requestor_in_loop);
