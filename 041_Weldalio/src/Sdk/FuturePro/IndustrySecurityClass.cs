@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Jalsavan.Sdk;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Sdk.FuturePro
 {

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Jalsavan.Sdk;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Sdk.FuturePro
 {
