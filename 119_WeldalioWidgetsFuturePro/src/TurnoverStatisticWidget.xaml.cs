@@ -7,6 +7,8 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
+using Weldalio.Table;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
