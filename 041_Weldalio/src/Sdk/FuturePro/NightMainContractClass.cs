@@ -4,6 +4,7 @@ using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.DataModel.Business;
 using Jalsavan.Sdk;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Sdk.FuturePro
 {
