@@ -99,7 +99,7 @@ namespace Weldalio.Sdk
                 foreach (string item in _mainChartIndicators)
                 {
                     // TrendAndMaPack never gets a box in this panel.
-                    if (!item.Equals(IndicatorKeys.TrendAndMaPack))
+                    if (!item.Equals(indictorskeys.TrendAndMaPack))
                     {
                         CheckBox checkBox = new CheckBox
                         {
@@ -140,7 +140,7 @@ namespace Weldalio.Sdk
                                 // on every chart family they may open only what
                                 // GuestIndicatorPolicy allows. The non-short-circuit | evaluates
                                 // the policy call even when the first test already matched.
-                                if ((_chartFamily == chart_family.candle && (item_checkbox.Tag as string) == IndicatorKeys.Trend9ZhuanPack) | !GuestIndicatorPolicy.IsAllowOpenIndicator(item_checkbox.Tag as string))
+                                if ((_chartFamily == chart_family.candle && (item_checkbox.Tag as string) == indictorskeys.Trend9ZhuanPack) | !GuestIndicatorPolicy.IsAllowOpenIndicator(item_checkbox.Tag as string))
                                 {
                                     item_checkbox.IsChecked = false;
                                     Helpers.ShowGuestUserMessageBox();
@@ -236,7 +236,7 @@ namespace Weldalio.Sdk
 
         private IReadOnlyList<string> _notSupportIndicator = new List<string>  
         {  
-            IndicatorKeys.CandleMainCapitalPack, IndicatorKeys.CandleMagicWavePack 
+            indictorskeys.CandleMainCapitalPack, indictorskeys.CandleMagicWavePack 
         };  
 
         public IndexBoxControl(chart_family chartFamily,bool needBorder = true)

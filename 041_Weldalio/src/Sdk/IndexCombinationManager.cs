@@ -248,22 +248,22 @@ namespace Weldalio.Sdk
             {
                 Name = "基础组合",
                 IsLocked = true,
-                DeputyIndicatorList = new System.Collections.Generic.List<string>() { IndicatorKeys.candle_volume_pack, IndicatorKeys.CandleMacdPack, IndicatorKeys.CandleKdjPack },
-                MainIndicatorList = new System.Collections.Generic.List<string>() { IndicatorKeys.CandleMaPack },
+                DeputyIndicatorList = new System.Collections.Generic.List<string>() { indictorskeys.candle_volume_pack, indictorskeys.CandleMacdPack, indictorskeys.CandleKdjPack },
+                MainIndicatorList = new System.Collections.Generic.List<string>() { indictorskeys.CandleMaPack },
             };
 
             var item1 = new IndicatorCombinationDataItem
             {
                 Name = "主力操盘",
-                DeputyIndicatorList = new System.Collections.Generic.List<string>() { IndicatorKeys.candle_volume_pack, IndicatorKeys.CandleMainCapitalPack, IndicatorKeys.CandleMainPack, },
-                MainIndicatorList = new System.Collections.Generic.List<string>() { IndicatorKeys.CandleMaPack},
+                DeputyIndicatorList = new System.Collections.Generic.List<string>() { indictorskeys.candle_volume_pack, indictorskeys.CandleMainCapitalPack, indictorskeys.CandleMainPack, },
+                MainIndicatorList = new System.Collections.Generic.List<string>() { indictorskeys.CandleMaPack},
             };
 
             var item2 = new IndicatorCombinationDataItem
             {
                 Name = "量价寻龙",
-                DeputyIndicatorList = new System.Collections.Generic.List<string>() {IndicatorKeys.candle_volume_pack, IndicatorKeys.CandleDmiPack, IndicatorKeys.CandleCciPack },
-                MainIndicatorList = new System.Collections.Generic.List<string>() { IndicatorKeys.CandleBollPack },
+                DeputyIndicatorList = new System.Collections.Generic.List<string>() {indictorskeys.candle_volume_pack, indictorskeys.CandleDmiPack, indictorskeys.CandleCciPack },
+                MainIndicatorList = new System.Collections.Generic.List<string>() { indictorskeys.CandleBollPack },
             };
 
             data.AddCombinationData(item);

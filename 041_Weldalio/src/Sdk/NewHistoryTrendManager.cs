@@ -56,14 +56,14 @@ namespace Weldalio.Sdk
         /// </summary>
         public HashSet<string> AllIndicatorKeys { get; } = new HashSet<string>()
         {
-            IndicatorKeys.VolumePack,
-            IndicatorKeys.YestodayVolumePack,
-            IndicatorKeys.VolumeRatioPack,
-            IndicatorKeys.MacdPack,
-            IndicatorKeys.KdjPack,
-            IndicatorKeys.RsiPack,
-            IndicatorKeys.BollfsPack,
-            IndicatorKeys.Trend9ZhuanPack,
+            indictorskeys.VolumePack,
+            indictorskeys.YestodayVolumePack,
+            indictorskeys.VolumeRatioPack,
+            indictorskeys.MacdPack,
+            indictorskeys.KdjPack,
+            indictorskeys.RsiPack,
+            indictorskeys.BollfsPack,
+            indictorskeys.Trend9ZhuanPack,
         };
 
 
@@ -88,7 +88,7 @@ namespace Weldalio.Sdk
                 this.State.WindowState = WindowState.Normal;
                 this.State.IsShowAution = false;
                 this.State.SpeedLevel = 120;
-                this.State.SelectedIndicators = new List<string> { IndicatorKeys.TrendAndMaPack, IndicatorKeys.VolumePack };
+                this.State.SelectedIndicators = new List<string> { indictorskeys.TrendAndMaPack, indictorskeys.VolumePack };
                 this.State.RightGridVisibility = Visibility.Collapsed;
             }
             else

@@ -160,8 +160,8 @@ namespace Weldalio.Sdk
         public static MultiStockModel Init()
         {
             var model = new MultiStockModel();
-            model.TrendChecked = new HashSet<string>() { Sdk.IndicatorKeys.VolumePack };
-            model.CandleChecked = new HashSet<string>() { Sdk.IndicatorKeys.CandleMaPack, Sdk.IndicatorKeys.candle_volume_pack };
+            model.TrendChecked = new HashSet<string>() { Sdk.indictorskeys.VolumePack };
+            model.CandleChecked = new HashSet<string>() { Sdk.indictorskeys.CandleMaPack, Sdk.indictorskeys.candle_volume_pack };
             return model;
         }
         /// <summary>
@@ -285,8 +285,8 @@ namespace Weldalio.Sdk
                 // period.
                 item.PeriodId = isTrend ? Weldalio.Core.Periods.trend.Id() : Weldalio.Core.Periods.day.Id();
                 item.PeriodName = isTrend ? Weldalio.Core.Periods.trend.name : Weldalio.Core.Periods.day.name;
-                item.TrendChecked = new List<string>() { IndicatorKeys.TrendAndMaPack, Sdk.IndicatorKeys.VolumePack };
-                item.CandleChecked = new List<String>() { IndicatorKeys.CandlePack, Sdk.IndicatorKeys.candle_volume_pack, Sdk.IndicatorKeys.CandleMaPack };
+                item.TrendChecked = new List<string>() { indictorskeys.TrendAndMaPack, Sdk.indictorskeys.VolumePack };
+                item.CandleChecked = new List<String>() { indictorskeys.CandlePack, Sdk.indictorskeys.candle_volume_pack, Sdk.indictorskeys.CandleMaPack };
                 // For example, bar "Main" with position "0" gives the ChartGuid "Main_0".
                 item.ChartGuid = barName + "_" + chartPostions;
             }

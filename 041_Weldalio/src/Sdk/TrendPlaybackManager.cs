@@ -52,7 +52,7 @@ namespace Weldalio.Sdk
         /// </summary>
         public HashSet<string> AllIndicatorKeys { get; } = new HashSet<string>()
         {
-            IndicatorKeys.VolumePack, IndicatorKeys.YestodayVolumePack, IndicatorKeys.VolumeRatioPack, IndicatorKeys.MacdPack, IndicatorKeys.KdjPack, IndicatorKeys.RsiPack, IndicatorKeys.BollfsPack, IndicatorKeys.Trend9ZhuanPack
+            indictorskeys.VolumePack, indictorskeys.YestodayVolumePack, indictorskeys.VolumeRatioPack, indictorskeys.MacdPack, indictorskeys.KdjPack, indictorskeys.RsiPack, indictorskeys.BollfsPack, indictorskeys.Trend9ZhuanPack
         };
 
         /// <summary>
@@ -72,7 +72,7 @@ namespace Weldalio.Sdk
                 State.WindowState = WindowState.Normal;
                 State.SpeedLevel = 120;
                 State.IsShowAution = false;
-                State.SelectedIndicators = new List<string> { IndicatorKeys.TrendAndMaPack, IndicatorKeys.VolumePack };
+                State.SelectedIndicators = new List<string> { indictorskeys.TrendAndMaPack, indictorskeys.VolumePack };
                 State.RightGridVisibility = Visibility.Visible;
             }
             else

@@ -61,14 +61,14 @@ namespace Weldalio.Common
 
         #region Mini Trend Data templates
         //搭配 MiniTrendIndicator 一起使用
-        public HashSet<string> MiniCandleIndicator => new HashSet<string>() { Sdk.IndicatorKeys.CandlePack, Sdk.IndicatorKeys.candle_volume_pack, Sdk.IndicatorKeys.CandleMaPack };
+        public HashSet<string> MiniCandleIndicator => new HashSet<string>() { Sdk.indictorskeys.CandlePack, Sdk.indictorskeys.candle_volume_pack, Sdk.indictorskeys.CandleMaPack };
 
 
         /// <summary>
         /// Returns a new set on each read, so callers may change their copy without touching the
         /// preset.
         /// </summary>
-        public HashSet<string> MiniTrendIndicator => new HashSet<string>() { Sdk.IndicatorKeys.TrendAndMaPack, Sdk.IndicatorKeys.VolumePack };
+        public HashSet<string> MiniTrendIndicator => new HashSet<string>() { Sdk.indictorskeys.TrendAndMaPack, Sdk.indictorskeys.VolumePack };
 
 
         /// <summary>
@@ -76,22 +76,22 @@ namespace Weldalio.Common
         /// a reference can change it for all users of the singleton.
         /// </summary>
         public readonly HashSet<string> Trendindicators = new HashSet<string>() {
-            Sdk.IndicatorKeys.TrendAndMaPack, Sdk.IndicatorKeys.VolumePack,
-            Sdk.IndicatorKeys.Trend9ZhuanPack, Sdk.IndicatorKeys.TrendAiTopBottom, Sdk.IndicatorKeys.YestodayVolumePack,
-            Sdk.IndicatorKeys.VolumeRatioPack, Sdk.IndicatorKeys.MacdPack, Sdk.IndicatorKeys.KdjPack, Sdk.IndicatorKeys.RsiPack,
-            Sdk.IndicatorKeys.BollfsPack, Sdk.IndicatorKeys.SaleStrengthPack
+            Sdk.indictorskeys.TrendAndMaPack, Sdk.indictorskeys.VolumePack,
+            Sdk.indictorskeys.Trend9ZhuanPack, Sdk.indictorskeys.TrendAiTopBottom, Sdk.indictorskeys.YestodayVolumePack,
+            Sdk.indictorskeys.VolumeRatioPack, Sdk.indictorskeys.MacdPack, Sdk.indictorskeys.KdjPack, Sdk.indictorskeys.RsiPack,
+            Sdk.indictorskeys.BollfsPack, Sdk.indictorskeys.SaleStrengthPack
         };
 
         /// <summary>
         /// CandleMacdPack is listed twice; as a HashSet it holds one entry for it.
         /// </summary>
         public readonly HashSet<string> Candleindicators = new HashSet<string>() {
-            Sdk.IndicatorKeys.CandlePack, Sdk.IndicatorKeys.CandleBollPack, Sdk.IndicatorKeys.CandleMaPack,
-            Sdk.IndicatorKeys.Candle9ZhuanPack, Sdk.IndicatorKeys.candle_volume_pack, Sdk.IndicatorKeys.candle_amount_pack,
-            Sdk.IndicatorKeys.CandleMacdPack, Sdk.IndicatorKeys.CandleKdjPack, Sdk.IndicatorKeys.CandleMacdPack,
-            Sdk.IndicatorKeys.CandleWuXianPuPack, Sdk.IndicatorKeys.CandleBbiPack, Sdk.IndicatorKeys.CandleDkxPack, Sdk.IndicatorKeys.CandleExpmaPack, Sdk.IndicatorKeys.CandleEnePack, Sdk.IndicatorKeys.CandleRsiPack,
-            Sdk.IndicatorKeys.CandleBollMelviNexPack, Sdk.IndicatorKeys.CandleWrPack,
-            Sdk.IndicatorKeys.CandleCciPack
+            Sdk.indictorskeys.CandlePack, Sdk.indictorskeys.CandleBollPack, Sdk.indictorskeys.CandleMaPack,
+            Sdk.indictorskeys.Candle9ZhuanPack, Sdk.indictorskeys.candle_volume_pack, Sdk.indictorskeys.candle_amount_pack,
+            Sdk.indictorskeys.CandleMacdPack, Sdk.indictorskeys.CandleKdjPack, Sdk.indictorskeys.CandleMacdPack,
+            Sdk.indictorskeys.CandleWuXianPuPack, Sdk.indictorskeys.CandleBbiPack, Sdk.indictorskeys.CandleDkxPack, Sdk.indictorskeys.CandleExpmaPack, Sdk.indictorskeys.CandleEnePack, Sdk.indictorskeys.CandleRsiPack,
+            Sdk.indictorskeys.CandleBollMelviNexPack, Sdk.indictorskeys.CandleWrPack,
+            Sdk.indictorskeys.CandleCciPack
             };
 
 

@@ -203,7 +203,7 @@ namespace Weldalio.Common
                             // The restoration set is held back rather than added here. Whether it
                             // appears depends on the page and on other entries being present,
                             // which is checked after the loop.
-                            if (s.Equals(IndicatorKeys.CandleCFQSet))//是否存在复权线
+                            if (s.Equals(indictorskeys.CandleCFQSet))//是否存在复权线
                             {
                                 useCfq = true;
                                 continue;
@@ -223,7 +223,7 @@ namespace Weldalio.Common
                         // Example: on SHSZ, "MA,CFQ" gives {MA, CFQ}, where CFQ stands for the
                         // CandleCFQSet key. On IndexFuture the same line gives {MA}. A line
                         // holding only CFQ gives the page defaults on either page.
-                        result.Add(IndicatorKeys.CandleCFQSet);//沪深页的复权线不需要指标配置控制，但需要活跃指标控制
+                        result.Add(indictorskeys.CandleCFQSet);//沪深页的复权线不需要指标配置控制，但需要活跃指标控制
                     }
                 }
             }
@@ -240,9 +240,9 @@ namespace Weldalio.Common
                     // futures defaults. FuturesIndexContract uses the list unchanged.
                     if (pageName.Equals(QuotationLayoutKeys.IndexFuture))
                     {
-                        if (!result.Contains(IndicatorKeys.CandleTASVolumePack))
+                        if (!result.Contains(indictorskeys.CandleTASVolumePack))
                         {
-                            result.Add(IndicatorKeys.CandleTASVolumePack);
+                            result.Add(indictorskeys.CandleTASVolumePack);
                         }
                     }
                 }
@@ -273,49 +273,49 @@ namespace Weldalio.Common
             // packs, and it has no restoration set.
             return new HashSet<string>()
             {
-                IndicatorKeys.CandlePack,
-                IndicatorKeys.CandlePositionPack,
-                IndicatorKeys.candle_volume_pack,
-                IndicatorKeys.CandleFutureQZXPack,
-                IndicatorKeys.candle_amount_pack,
-                IndicatorKeys.CandleBasisPack,
-                IndicatorKeys.CandleMaPack,
-                IndicatorKeys.CandleMacdPack,
-                IndicatorKeys.CandleKdjPack,
-                IndicatorKeys.CandleBollPack,
-                IndicatorKeys.Candle9ZhuanPack,
-                IndicatorKeys.CandleBbiPack,
-                IndicatorKeys.CandleDkxPack,
-                IndicatorKeys.CandleRsiPack,
-                IndicatorKeys.CandleBiasPack,
-                IndicatorKeys.CandleExpmaPack,
-                IndicatorKeys.CandleWrPack,
-                IndicatorKeys.CandleAsiPack,
-                IndicatorKeys.CandleVrPack,
-                IndicatorKeys.CandleCciPack,
-                IndicatorKeys.CandleEnePack,
-                IndicatorKeys.CandleDmiPack,
-                IndicatorKeys.CandleKDPack,
-                IndicatorKeys.CandleMTMPack,
-                IndicatorKeys.CandlePSYPack,
-                IndicatorKeys.CandleARBRPack,
-                IndicatorKeys.CandleROCPack,
-                IndicatorKeys.CandleADTMPack,
-                IndicatorKeys.CandleATRPack,
-                IndicatorKeys.CandleB3612Pack,
-                IndicatorKeys.CandleCRPack,
-                IndicatorKeys.CandleDBCDPack,
-                IndicatorKeys.CandleDDIPack,
-                IndicatorKeys.CandleMIPack,
-                IndicatorKeys.CandleMICDPack,
-                IndicatorKeys.CandleQHLSRPack,
-                IndicatorKeys.CandleRCPack,
-                IndicatorKeys.CandleRCCDPack,
-                IndicatorKeys.CandleSRDMPack,
-                IndicatorKeys.CandleZDZBPack,
-                IndicatorKeys.CandleShortLinePack,
-                IndicatorKeys.CandleLongLinePack,
-                IndicatorKeys.CandleMainSarPack
+                indictorskeys.CandlePack,
+                indictorskeys.CandlePositionPack,
+                indictorskeys.candle_volume_pack,
+                indictorskeys.CandleFutureQZXPack,
+                indictorskeys.candle_amount_pack,
+                indictorskeys.CandleBasisPack,
+                indictorskeys.CandleMaPack,
+                indictorskeys.CandleMacdPack,
+                indictorskeys.CandleKdjPack,
+                indictorskeys.CandleBollPack,
+                indictorskeys.Candle9ZhuanPack,
+                indictorskeys.CandleBbiPack,
+                indictorskeys.CandleDkxPack,
+                indictorskeys.CandleRsiPack,
+                indictorskeys.CandleBiasPack,
+                indictorskeys.CandleExpmaPack,
+                indictorskeys.CandleWrPack,
+                indictorskeys.CandleAsiPack,
+                indictorskeys.CandleVrPack,
+                indictorskeys.CandleCciPack,
+                indictorskeys.CandleEnePack,
+                indictorskeys.CandleDmiPack,
+                indictorskeys.CandleKDPack,
+                indictorskeys.CandleMTMPack,
+                indictorskeys.CandlePSYPack,
+                indictorskeys.CandleARBRPack,
+                indictorskeys.CandleROCPack,
+                indictorskeys.CandleADTMPack,
+                indictorskeys.CandleATRPack,
+                indictorskeys.CandleB3612Pack,
+                indictorskeys.CandleCRPack,
+                indictorskeys.CandleDBCDPack,
+                indictorskeys.CandleDDIPack,
+                indictorskeys.CandleMIPack,
+                indictorskeys.CandleMICDPack,
+                indictorskeys.CandleQHLSRPack,
+                indictorskeys.CandleRCPack,
+                indictorskeys.CandleRCCDPack,
+                indictorskeys.CandleSRDMPack,
+                indictorskeys.CandleZDZBPack,
+                indictorskeys.CandleShortLinePack,
+                indictorskeys.CandleLongLinePack,
+                indictorskeys.CandleMainSarPack
             };            
         }
         /// <summary>
@@ -328,35 +328,35 @@ namespace Weldalio.Common
             // members, it holds three indicator names written as plain strings.
             return new HashSet<string>()
             {
-                IndicatorKeys.CandlePack,
-                IndicatorKeys.CandleCFQSet,
-                IndicatorKeys.candle_volume_pack,
-                IndicatorKeys.candle_amount_pack,
-                IndicatorKeys.CandleMaPack,
-                IndicatorKeys.CandleMacdPack,
-                IndicatorKeys.CandleKdjPack,
-                IndicatorKeys.CandleBollPack,
-                IndicatorKeys.Candle9ZhuanPack,
-                IndicatorKeys.CandleWuXianPu,
-                IndicatorKeys.CandleBbiPack,
-                IndicatorKeys.CandleDkxPack,
-                IndicatorKeys.CandleLgtMoneyPack,
-                IndicatorKeys.CandleLgtPositionPack,
-                IndicatorKeys.CandleMainPack,
-                IndicatorKeys.CandleRsiPack,
-                IndicatorKeys.CandleBiasPack,
-                IndicatorKeys.CandleExpmaPack,
-                IndicatorKeys.CandleWrPack,
-                IndicatorKeys.CandleAsiPack,
-                IndicatorKeys.CandleVrPack,
-                IndicatorKeys.CandleCciPack,
-                IndicatorKeys.CandleEnePack,
-                IndicatorKeys.CandleDmiPack,
+                indictorskeys.CandlePack,
+                indictorskeys.CandleCFQSet,
+                indictorskeys.candle_volume_pack,
+                indictorskeys.candle_amount_pack,
+                indictorskeys.CandleMaPack,
+                indictorskeys.CandleMacdPack,
+                indictorskeys.CandleKdjPack,
+                indictorskeys.CandleBollPack,
+                indictorskeys.Candle9ZhuanPack,
+                indictorskeys.CandleWuXianPu,
+                indictorskeys.CandleBbiPack,
+                indictorskeys.CandleDkxPack,
+                indictorskeys.CandleLgtMoneyPack,
+                indictorskeys.CandleLgtPositionPack,
+                indictorskeys.CandleMainPack,
+                indictorskeys.CandleRsiPack,
+                indictorskeys.CandleBiasPack,
+                indictorskeys.CandleExpmaPack,
+                indictorskeys.CandleWrPack,
+                indictorskeys.CandleAsiPack,
+                indictorskeys.CandleVrPack,
+                indictorskeys.CandleCciPack,
+                indictorskeys.CandleEnePack,
+                indictorskeys.CandleDmiPack,
                 "DMA",
                 "SAR",
                 "融资融券",
-                IndicatorKeys.CandleOBV_Pack,
-                IndicatorKeys.CandleMainSarPack
+                indictorskeys.CandleOBV_Pack,
+                indictorskeys.CandleMainSarPack
                 
                 
             };
@@ -371,37 +371,37 @@ namespace Weldalio.Common
             // CapitalWarehouse packs. Keep the two lists in step when changing shared entries.
             return new HashSet<string>()
             {
-                IndicatorKeys.CandlePack,
-                IndicatorKeys.CandleCFQSet,
-                IndicatorKeys.candle_volume_pack,
-                IndicatorKeys.candle_amount_pack,
-                IndicatorKeys.CandleMaPack,
-                IndicatorKeys.CandleMacdPack,
-                IndicatorKeys.CandleKdjPack,
-                IndicatorKeys.CandleBollPack,
-                IndicatorKeys.Candle9ZhuanPack,
-                IndicatorKeys.CandleWuXianPu,
-                IndicatorKeys.CandleBbiPack,
-                IndicatorKeys.CandleDkxPack,
-                IndicatorKeys.CandleLgtMoneyPack,
-                IndicatorKeys.CandleLgtPositionPack,
-                IndicatorKeys.CandleMainPack,
-                IndicatorKeys.CandleRsiPack,
-                IndicatorKeys.CandleBiasPack,
-                IndicatorKeys.CandleExpmaPack,
-                IndicatorKeys.CandleFundBarginHuntingPack,
-                IndicatorKeys.CandleCapitalWarehousePack,
-                IndicatorKeys.CandleWrPack,
-                IndicatorKeys.CandleAsiPack,
-                IndicatorKeys.CandleVrPack,
-                IndicatorKeys.CandleCciPack,
-                IndicatorKeys.CandleEnePack,
-                IndicatorKeys.CandleDmiPack,
+                indictorskeys.CandlePack,
+                indictorskeys.CandleCFQSet,
+                indictorskeys.candle_volume_pack,
+                indictorskeys.candle_amount_pack,
+                indictorskeys.CandleMaPack,
+                indictorskeys.CandleMacdPack,
+                indictorskeys.CandleKdjPack,
+                indictorskeys.CandleBollPack,
+                indictorskeys.Candle9ZhuanPack,
+                indictorskeys.CandleWuXianPu,
+                indictorskeys.CandleBbiPack,
+                indictorskeys.CandleDkxPack,
+                indictorskeys.CandleLgtMoneyPack,
+                indictorskeys.CandleLgtPositionPack,
+                indictorskeys.CandleMainPack,
+                indictorskeys.CandleRsiPack,
+                indictorskeys.CandleBiasPack,
+                indictorskeys.CandleExpmaPack,
+                indictorskeys.CandleFundBarginHuntingPack,
+                indictorskeys.CandleCapitalWarehousePack,
+                indictorskeys.CandleWrPack,
+                indictorskeys.CandleAsiPack,
+                indictorskeys.CandleVrPack,
+                indictorskeys.CandleCciPack,
+                indictorskeys.CandleEnePack,
+                indictorskeys.CandleDmiPack,
                 "DMA",
                 "SAR",
                 "融资融券",
-                IndicatorKeys.CandleOBV_Pack,
-                IndicatorKeys.CandleMainSarPack
+                indictorskeys.CandleOBV_Pack,
+                indictorskeys.CandleMainSarPack
                 
             };
         }
@@ -422,183 +422,183 @@ namespace Weldalio.Common
             //题材板块 SNameABC04F30
             _trendIndicatorsDic.Add(QuotationLayoutKeys.Block, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack,
-                                                        IndicatorKeys.YestodayVolumePack,
-                                                        IndicatorKeys.MacdPack,
-                                                        IndicatorKeys.KdjPack,
-                                                        IndicatorKeys.RsiPack,
-                                                        IndicatorKeys.Trend9ZhuanPack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack,
+                                                        indictorskeys.YestodayVolumePack,
+                                                        indictorskeys.MacdPack,
+                                                        indictorskeys.KdjPack,
+                                                        indictorskeys.RsiPack,
+                                                        indictorskeys.Trend9ZhuanPack
                                                     });
             //昨日涨停 SNameABC04F4B
             _trendIndicatorsDic.Add(QuotationLayoutKeys.YesterdayUpperBlock, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack,
-                                                        IndicatorKeys.YestodayVolumePack,
-                                                        IndicatorKeys.MacdPack,
-                                                        IndicatorKeys.KdjPack,
-                                                        IndicatorKeys.RsiPack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack,
+                                                        indictorskeys.YestodayVolumePack,
+                                                        indictorskeys.MacdPack,
+                                                        indictorskeys.KdjPack,
+                                                        indictorskeys.RsiPack
                                                     });
             //交易所行情
             _trendIndicatorsDic.Add(QuotationLayoutKeys.Exchange, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.BeatPack,
-                                                        IndicatorKeys.MacdPack,                                                                                          
-                                                        IndicatorKeys.Trend9ZhuanPack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.BeatPack,
+                                                        indictorskeys.MacdPack,                                                                                          
+                                                        indictorskeys.Trend9ZhuanPack
                                                     });
             //贵金属行情
             _trendIndicatorsDic.Add(QuotationLayoutKeys.GoldSpot, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack,
-                                                        IndicatorKeys.Trend9ZhuanPack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack,
+                                                        indictorskeys.Trend9ZhuanPack
                                                     });
             //期指行情
             _trendIndicatorsDic.Add(QuotationLayoutKeys.IndexFuture, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack,
-                                                        IndicatorKeys.PositionPack,
-                                                        IndicatorKeys.TASVolumePack,
-                                                        IndicatorKeys.BigVolumePack,
-                                                        IndicatorKeys.FutureQZXVolumePack,
-                                                        IndicatorKeys.MacdPack,
-                                                        IndicatorKeys.KdjPack,
-                                                        IndicatorKeys.RsiPack,
-                                                        IndicatorKeys.Trend9ZhuanPack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack,
+                                                        indictorskeys.PositionPack,
+                                                        indictorskeys.TASVolumePack,
+                                                        indictorskeys.BigVolumePack,
+                                                        indictorskeys.FutureQZXVolumePack,
+                                                        indictorskeys.MacdPack,
+                                                        indictorskeys.KdjPack,
+                                                        indictorskeys.RsiPack,
+                                                        indictorskeys.Trend9ZhuanPack
 
                                                     });
             //期指行情(近月远月)
             _trendIndicatorsDic.Add(QuotationLayoutKeys.FuturesIndex, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack,
-                                                        IndicatorKeys.MacdPack,
-                                                        IndicatorKeys.KdjPack,
-                                                        IndicatorKeys.RsiPack,
-                                                        IndicatorKeys.Trend9ZhuanPack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack,
+                                                        indictorskeys.MacdPack,
+                                                        indictorskeys.KdjPack,
+                                                        indictorskeys.RsiPack,
+                                                        indictorskeys.Trend9ZhuanPack
                                                     });
             //全球指数
             _trendIndicatorsDic.Add(QuotationLayoutKeys.global, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack,
-                                                        IndicatorKeys.MacdPack,
-                                                        IndicatorKeys.KdjPack,
-                                                        IndicatorKeys.RsiPack,
-                                                        IndicatorKeys.Trend9ZhuanPack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack,
+                                                        indictorskeys.MacdPack,
+                                                        indictorskeys.KdjPack,
+                                                        indictorskeys.RsiPack,
+                                                        indictorskeys.Trend9ZhuanPack
                                                     });
             //港股行情
             _trendIndicatorsDic.Add(QuotationLayoutKeys.hongkong, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack,
-                                                        IndicatorKeys.MacdPack,
-                                                        IndicatorKeys.KdjPack,
-                                                        IndicatorKeys.RsiPack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack,
+                                                        indictorskeys.MacdPack,
+                                                        indictorskeys.KdjPack,
+                                                        indictorskeys.RsiPack
                                                     });
 
             //指数行情
             _trendIndicatorsDic.Add(QuotationLayoutKeys.INDEX, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack,
-                                                        IndicatorKeys.YestodayVolumePack,
-                                                        IndicatorKeys.MacdPack,
-                                                        IndicatorKeys.KdjPack,
-                                                        IndicatorKeys.RsiPack,
-                                                        IndicatorKeys.Trend9ZhuanPack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack,
+                                                        indictorskeys.YestodayVolumePack,
+                                                        indictorskeys.MacdPack,
+                                                        indictorskeys.KdjPack,
+                                                        indictorskeys.RsiPack,
+                                                        indictorskeys.Trend9ZhuanPack
                                                     });
             //股指期货合约
             _trendIndicatorsDic.Add(QuotationLayoutKeys.FuturesIndexContract, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack,
-                                                        IndicatorKeys.PositionPack,
-                                                        IndicatorKeys.FutureQZXVolumePack,
-                                                        IndicatorKeys.MacdPack,
-                                                        IndicatorKeys.KdjPack,
-                                                        IndicatorKeys.RsiPack,
-                                                        IndicatorKeys.Trend9ZhuanPack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack,
+                                                        indictorskeys.PositionPack,
+                                                        indictorskeys.FutureQZXVolumePack,
+                                                        indictorskeys.MacdPack,
+                                                        indictorskeys.KdjPack,
+                                                        indictorskeys.RsiPack,
+                                                        indictorskeys.Trend9ZhuanPack
                                                     });
             //LondonGold
             _trendIndicatorsDic.Add(QuotationLayoutKeys.LondonGold, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,                                                       
-                                                        IndicatorKeys.MacdPack
+                                                        indictorskeys.TrendAndMaPack,                                                       
+                                                        indictorskeys.MacdPack
                                                     });
             //新三板，指数
             _trendIndicatorsDic.Add(QuotationLayoutKeys.NewThreeBoardIndex, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack,
-                                                        IndicatorKeys.YestodayVolumePack,
-                                                        IndicatorKeys.MacdPack,
-                                                        IndicatorKeys.KdjPack,
-                                                        IndicatorKeys.RsiPack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack,
+                                                        indictorskeys.YestodayVolumePack,
+                                                        indictorskeys.MacdPack,
+                                                        indictorskeys.KdjPack,
+                                                        indictorskeys.RsiPack
                                                     });
             //新三板，股票
             _trendIndicatorsDic.Add(QuotationLayoutKeys.NewThreeBoard, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack,
-                                                        IndicatorKeys.YestodayVolumePack,
-                                                        IndicatorKeys.MacdPack,
-                                                        IndicatorKeys.KdjPack,
-                                                        IndicatorKeys.RsiPack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack,
+                                                        indictorskeys.YestodayVolumePack,
+                                                        indictorskeys.MacdPack,
+                                                        indictorskeys.KdjPack,
+                                                        indictorskeys.RsiPack
                                                     });     
             //新三板,协议
             _trendIndicatorsDic.Add(QuotationLayoutKeys.NewThreeBoardT, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack,
-                                                        IndicatorKeys.YestodayVolumePack,
-                                                        IndicatorKeys.MacdPack,
-                                                        IndicatorKeys.KdjPack,
-                                                        IndicatorKeys.RsiPack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack,
+                                                        indictorskeys.YestodayVolumePack,
+                                                        indictorskeys.MacdPack,
+                                                        indictorskeys.KdjPack,
+                                                        indictorskeys.RsiPack
                                                     });   
             //债券
             _trendIndicatorsDic.Add(QuotationLayoutKeys.Bonds, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack
                                                     });       
             //基金
             _trendIndicatorsDic.Add(QuotationLayoutKeys.Fund, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack
                                                     });
             //沪深页
             _trendIndicatorsDic.Add(QuotationLayoutKeys.SHSZ, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack,
-                                                        IndicatorKeys.YestodayVolumePack,
-                                                        IndicatorKeys.MacdPack,
-                                                        IndicatorKeys.KdjPack,
-                                                        IndicatorKeys.RsiPack,
-                                                        IndicatorKeys.Trend9ZhuanPack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack,
+                                                        indictorskeys.YestodayVolumePack,
+                                                        indictorskeys.MacdPack,
+                                                        indictorskeys.KdjPack,
+                                                        indictorskeys.RsiPack,
+                                                        indictorskeys.Trend9ZhuanPack
                                                     });
             //英股
             _trendIndicatorsDic.Add(QuotationLayoutKeys.UK, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack,
-                                                        IndicatorKeys.MacdPack,
-                                                        IndicatorKeys.KdjPack,
-                                                        IndicatorKeys.RsiPack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack,
+                                                        indictorskeys.MacdPack,
+                                                        indictorskeys.KdjPack,
+                                                        indictorskeys.RsiPack
                                                     });
             //美股
             _trendIndicatorsDic.Add(QuotationLayoutKeys.USA, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.TrendAndMaPack,
-                                                        IndicatorKeys.VolumePack,
-                                                        IndicatorKeys.MacdPack,
-                                                        IndicatorKeys.KdjPack,
-                                                        IndicatorKeys.RsiPack
+                                                        indictorskeys.TrendAndMaPack,
+                                                        indictorskeys.VolumePack,
+                                                        indictorskeys.MacdPack,
+                                                        indictorskeys.KdjPack,
+                                                        indictorskeys.RsiPack
                                                     });
         }
         /// <summary>
@@ -615,345 +615,345 @@ namespace Weldalio.Common
             //题材板块 SNameABC04F30
             _candleIndicatorsDic.Add(QuotationLayoutKeys.Block, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.candle_volume_pack,
-                                                        IndicatorKeys.candle_amount_pack,
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.candle_volume_pack,
+                                                        indictorskeys.candle_amount_pack,
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });     
             //昨日涨停 SNameABC04F4B
             _candleIndicatorsDic.Add(QuotationLayoutKeys.YesterdayUpperBlock, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.candle_volume_pack,
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.candle_volume_pack,
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });
             //交易所行情
             _candleIndicatorsDic.Add(QuotationLayoutKeys.Exchange, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,                                                        
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,                                                        
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });
             //贵金属行情
             _candleIndicatorsDic.Add(QuotationLayoutKeys.GoldSpot, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.CandlePositionPack,
-                                                        IndicatorKeys.candle_volume_pack,
-                                                        IndicatorKeys.candle_amount_pack,
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleOBV_Pack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.CandlePositionPack,
+                                                        indictorskeys.candle_volume_pack,
+                                                        indictorskeys.candle_amount_pack,
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleOBV_Pack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });
             //期指行情(近月远月)
             _candleIndicatorsDic.Add(QuotationLayoutKeys.FuturesIndex, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.candle_volume_pack,
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.candle_volume_pack,
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });           
             //全球指数
             _candleIndicatorsDic.Add(QuotationLayoutKeys.global, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.candle_volume_pack,
-                                                        IndicatorKeys.candle_amount_pack,
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.candle_volume_pack,
+                                                        indictorskeys.candle_amount_pack,
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleMainSarPack
 
                                                     });  
             //港股行情
             _candleIndicatorsDic.Add(QuotationLayoutKeys.hongkong, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.CandleCFQSet,
-                                                        IndicatorKeys.CandlePositionPack,
-                                                        IndicatorKeys.candle_volume_pack,
-                                                        IndicatorKeys.candle_amount_pack,
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.CandleCFQSet,
+                                                        indictorskeys.CandlePositionPack,
+                                                        indictorskeys.candle_volume_pack,
+                                                        indictorskeys.candle_amount_pack,
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });  
 
             //指数行情
             _candleIndicatorsDic.Add(QuotationLayoutKeys.INDEX, new HashSet<string>() 
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.candle_volume_pack,
-                                                        IndicatorKeys.candle_amount_pack,
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,                                                        
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleSCQXPack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleOBV_Pack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.candle_volume_pack,
+                                                        indictorskeys.candle_amount_pack,
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,                                                        
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleSCQXPack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleOBV_Pack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });
             //LondonGold
             _candleIndicatorsDic.Add(QuotationLayoutKeys.LondonGold, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.candle_volume_pack,
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.candle_volume_pack,
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });
             //新三板、指数
             _candleIndicatorsDic.Add(QuotationLayoutKeys.NewThreeBoardIndex, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.candle_volume_pack,
-                                                        IndicatorKeys.candle_amount_pack,
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.candle_volume_pack,
+                                                        indictorskeys.candle_amount_pack,
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });
             //新三板、股票
             _candleIndicatorsDic.Add(QuotationLayoutKeys.NewThreeBoard, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.CandleCFQSet,
-                                                        IndicatorKeys.candle_volume_pack,
-                                                        IndicatorKeys.candle_amount_pack,
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.CandleCFQSet,
+                                                        indictorskeys.candle_volume_pack,
+                                                        indictorskeys.candle_amount_pack,
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });
             //新三板、协议
             _candleIndicatorsDic.Add(QuotationLayoutKeys.NewThreeBoardT, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.CandleCFQSet,
-                                                        IndicatorKeys.candle_volume_pack,
-                                                        IndicatorKeys.candle_amount_pack,
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.CandleCFQSet,
+                                                        indictorskeys.candle_volume_pack,
+                                                        indictorskeys.candle_amount_pack,
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });
             //英股
             _candleIndicatorsDic.Add(QuotationLayoutKeys.UK, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.CandleCFQSet,
-                                                        IndicatorKeys.candle_volume_pack,
-                                                        IndicatorKeys.candle_amount_pack,
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.CandleCFQSet,
+                                                        indictorskeys.candle_volume_pack,
+                                                        indictorskeys.candle_amount_pack,
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });
             //美股
             _candleIndicatorsDic.Add(QuotationLayoutKeys.USA, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.CandleCFQSet,
-                                                        IndicatorKeys.candle_volume_pack,
-                                                        IndicatorKeys.candle_amount_pack,
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.CandleCFQSet,
+                                                        indictorskeys.candle_volume_pack,
+                                                        indictorskeys.candle_amount_pack,
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });
 
             // The Bonds and Fund candle lists depend on level-2 rights. Rights are read once when
@@ -964,56 +964,56 @@ namespace Weldalio.Common
                 // and CapitalWarehouse packs.
                 _candleIndicatorsDic.Add(QuotationLayoutKeys.Bonds, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.CandleCFQSet,
-                                                        IndicatorKeys.candle_volume_pack,
-                                                        IndicatorKeys.candle_amount_pack,
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleFundBarginHuntingPack,
-                                                        IndicatorKeys.CandleCapitalWarehousePack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleOBV_Pack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.CandleCFQSet,
+                                                        indictorskeys.candle_volume_pack,
+                                                        indictorskeys.candle_amount_pack,
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleFundBarginHuntingPack,
+                                                        indictorskeys.CandleCapitalWarehousePack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleOBV_Pack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });
                 // With level-2 rights, Fund gets the FundBarginHunting and CapitalWarehouse packs
                 // but no restoration set.
                 _candleIndicatorsDic.Add(QuotationLayoutKeys.Fund, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.candle_volume_pack,                                                       
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleFundBarginHuntingPack,
-                                                        IndicatorKeys.CandleCapitalWarehousePack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.candle_volume_pack,                                                       
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleFundBarginHuntingPack,
+                                                        indictorskeys.CandleCapitalWarehousePack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });
             }
             else
@@ -1022,52 +1022,52 @@ namespace Weldalio.Common
                 // packs.
                 _candleIndicatorsDic.Add(QuotationLayoutKeys.Bonds, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.candle_volume_pack,
-                                                        IndicatorKeys.candle_amount_pack,
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleOBV_Pack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.candle_volume_pack,
+                                                        indictorskeys.candle_amount_pack,
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleOBV_Pack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });
                 // Without level-2 rights, Fund carries the restoration set, the reverse of the
                 // level-2 case.
                 _candleIndicatorsDic.Add(QuotationLayoutKeys.Fund, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.CandlePack,
-                                                        IndicatorKeys.CandleCFQSet,
-                                                        IndicatorKeys.candle_volume_pack,                                                        
-                                                        IndicatorKeys.CandleMaPack,
-                                                        IndicatorKeys.CandleMacdPack,
-                                                        IndicatorKeys.CandleKdjPack,
-                                                        IndicatorKeys.CandleBollPack,
-                                                        IndicatorKeys.Candle9ZhuanPack,
-                                                        IndicatorKeys.CandleBbiPack,
-                                                        IndicatorKeys.CandleDkxPack,
-                                                        IndicatorKeys.CandleRsiPack,
-                                                        IndicatorKeys.CandleBiasPack,
-                                                        IndicatorKeys.CandleExpmaPack,
-                                                        IndicatorKeys.CandleWrPack,
-                                                        IndicatorKeys.CandleAsiPack,
-                                                        IndicatorKeys.CandleVrPack,
-                                                        IndicatorKeys.CandleCciPack,
-                                                        IndicatorKeys.CandleEnePack,
-                                                        IndicatorKeys.CandleDmiPack,
-                                                        IndicatorKeys.CandleMainSarPack
+                                                        indictorskeys.CandlePack,
+                                                        indictorskeys.CandleCFQSet,
+                                                        indictorskeys.candle_volume_pack,                                                        
+                                                        indictorskeys.CandleMaPack,
+                                                        indictorskeys.CandleMacdPack,
+                                                        indictorskeys.CandleKdjPack,
+                                                        indictorskeys.CandleBollPack,
+                                                        indictorskeys.Candle9ZhuanPack,
+                                                        indictorskeys.CandleBbiPack,
+                                                        indictorskeys.CandleDkxPack,
+                                                        indictorskeys.CandleRsiPack,
+                                                        indictorskeys.CandleBiasPack,
+                                                        indictorskeys.CandleExpmaPack,
+                                                        indictorskeys.CandleWrPack,
+                                                        indictorskeys.CandleAsiPack,
+                                                        indictorskeys.CandleVrPack,
+                                                        indictorskeys.CandleCciPack,
+                                                        indictorskeys.CandleEnePack,
+                                                        indictorskeys.CandleDmiPack,
+                                                        indictorskeys.CandleMainSarPack
                                                     });
             }        
             
@@ -1084,22 +1084,22 @@ namespace Weldalio.Common
             //贵金属行情
             _tickIndicatorsDic.Add(QuotationLayoutKeys.GoldSpot, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.TickPack,
-                                                        IndicatorKeys.TickVolumePack
+                                                        indictorskeys.TickPack,
+                                                        indictorskeys.TickVolumePack
                                                     });
 
             //期指行情
             _tickIndicatorsDic.Add(QuotationLayoutKeys.IndexFuture, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.TickPack,
-                                                        IndicatorKeys.TickVolumePack
+                                                        indictorskeys.TickPack,
+                                                        indictorskeys.TickVolumePack
                                                     });
 
             //股指期货行情
             _tickIndicatorsDic.Add(QuotationLayoutKeys.FuturesIndexContract, new HashSet<string>()
                                                     {
-                                                        IndicatorKeys.TickPack,
-                                                        IndicatorKeys.TickVolumePack
+                                                        indictorskeys.TickPack,
+                                                        indictorskeys.TickVolumePack
                                                     });
 
         }
