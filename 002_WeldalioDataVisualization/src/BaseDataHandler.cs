@@ -270,7 +270,7 @@ namespace Weldalio.DataVisualization
             {
                 return false;
             }
-            string[] sessionDetials = session.Split(',', StringSplitOptions.RemoveEmptyEntries);
+            string[] sessionDetials = session.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             // The first comma-separated entry is read as the auction start in yyyyMMddHHmm form.
             // Fewer than four entries means the session is not used.
             if (sessionDetials.Length >= 4)

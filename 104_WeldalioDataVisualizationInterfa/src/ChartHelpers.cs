@@ -78,6 +78,9 @@ namespace Weldalio.DataVisualization.Interface
         public static readonly double CompareOffset = 1E-5;//降低浮点数比较精度
         public const double Trillion = 1E+12;
         public readonly static double TenThousand = 10000;
+        public readonly static double Thousand = 1000;
+        public readonly static double Hundred = 100;
+        public readonly static double Ten = 10;
         public readonly static double Billion = 1E+8;
         public static readonly double AuctionAreaOfPlotAreaMin = 4;
         public static readonly double AuctionAreaOfPlotAreaMax = 16;

@@ -9,6 +9,7 @@ using System.Windows;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
 using System.Threading.Tasks;
+using Weldalio.Sdk.StockNameQuery;
 
 namespace Weldalio.Sdk
 {

@@ -23,7 +23,7 @@ namespace Weldalio.Context.Misc
 
         public string GetStockNameByType(Security security, StockNameType type)
         {
-            return SdkStockNameCache.instance.GetStockNameByType(security, type);
+            return SdkStockNameCache.instance.GetStockNameByType(security, (Weldalio.Sdk.StockNameType)type);
         }
 
         public string QuickGetSecurityExchangeCode(Security security)
