@@ -90,6 +90,12 @@ namespace Weldalio.Plugins
             (widget as IDataAnalysisConfigurable).Resize(1, 1);
         }
 
+        /// <summary>The chart this plug-in shows (its director chooses it).</summary>
+        public void SetAnalysis(DataAnalysis analysis)
+        {
+            (widget as IDataAnalysisConfigurable).DataAnalysisTypes = new[] { analysis };
+        }
+
         /// <summary>
         /// async void: callers do not wait, so the setter returns before ChartPack data is cleared
         /// and the security applied; exceptions here are not seen by the caller.

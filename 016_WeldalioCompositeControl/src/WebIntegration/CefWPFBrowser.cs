@@ -29,7 +29,7 @@ using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
 
 namespace Weldalio.CompositeControl.WebIntegration
 {
-    public partial class CefWPFBrowser : UserControl, INewThemeColorChangedInterface
+    public partial class CefWPFBrowser : UserControl, INewThemeColorChangedInterface, IBrowserNavigationHost
     {
         private Border _tipBorder;
 

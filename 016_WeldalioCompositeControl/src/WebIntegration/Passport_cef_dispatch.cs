@@ -198,7 +198,7 @@ namespace Weldalio.CompositeControl.WebIntegration
         public async void selfStocksEx(object e = null)
         {
             var list = (AppService.GetService<ISelfStockFun>()).SelfSecuities.Where(it => it.Market.Info != null);
-            string json = JsonParser.Instanse.Serialize(list.Select(it => new g<string, short, string>(it.Code.ToString(), it.Market.Info.OldID, it.Code.ToString())));
+            string json = JsonParser.Instanse.Serialize(list.Select(it => new ZenveFen.NET.SDK.SelfStockExMode { Code = it.Code.ToString(), Market = it.Market.Info.OldID, ShowCode = it.Code.ToString() }));
             IJavascriptCallback successCallback = cefWebCenter.instance.GetCallbackProperty(e, "success");
             if (null != successCallback && !successCallback.IsDisposed)
             {

@@ -5,9 +5,9 @@ using CefSharp;
 namespace Weldalio.CompositeControl.WebIntegration {
 	internal class RequestHandler  : IRequestHandler {
 		
-		private CefWPFBrowser parent_moudle;
+		private IBrowserNavigationHost parent_moudle;
 
-		public RequestHandler(CefWPFBrowser parent_control) {
+		public RequestHandler(IBrowserNavigationHost parent_control) {
 			this.parent_moudle = parent_control;
 		}
 		

@@ -44,6 +44,15 @@ namespace Weldalio.Sdk
         CelebrityEarning,
         HSTurnover60,
         FinanceData,
-        MarginNet
+        MarginNet,
+
+        // The dockable (MT) plug-ins' names for the charts above: 089's directors name them, and
+        // 108's DataAnalysisFactory makes each chart of its value.
+        Balance = FinancingBalance,
+        NetMT = FinancingNet,
+        MarginMT = MarginNet,
+        SellingShortMT = SellingShort,
+        LgtMoneyMT = LgtMoney,
+        LgtCumulativeMT = LgtCumulative,
     }
 }

@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Weldalio.Sdk.ModuleModel.LumiPrimary;
+using Weldalio.Sdk.ModuleModel.PrisalinPrimary;
 using Weldalio.UI;
 
 namespace Weldalio.Sdk.WebIntegration {

@@ -22,10 +22,14 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Forms.Integration;
 using System.Windows.Media;
+using DownloadHandler = Weldalio.CompositeControl.WebIntegration.DownloadHandler;
+using KeyBoardHander = Weldalio.CompositeControl.WebIntegration.KeyBoardHander;
+using LifeSpanHandler = Weldalio.CompositeControl.WebIntegration.LifeSpanHandler;
+using RequestHandler = Weldalio.CompositeControl.WebIntegration.RequestHandler;
 
 namespace Weldalio.Sdk.WebIntegration
 {
-    public class CefWinformBrowser : UserControl, INewThemeColorChangedInterface,ITimerCallBackSettable
+    public class CefWinformBrowser : UserControl, INewThemeColorChangedInterface,ITimerCallBackSettable, Weldalio.CompositeControl.WebIntegration.IBrowserNavigationHost
     {
         #region Information
 

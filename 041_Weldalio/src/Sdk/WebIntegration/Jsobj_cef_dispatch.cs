@@ -16,7 +16,6 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using static Weldalio.Sdk.ModuleModel.weldalio_base_widget;
 
 namespace Weldalio.Sdk.WebIntegration
 {

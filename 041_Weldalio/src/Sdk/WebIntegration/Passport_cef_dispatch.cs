@@ -200,7 +200,7 @@ namespace Weldalio.Sdk.WebIntegration
         }
         async public void selfStocksEx(dynamic e=null)
         {
-            var result = JsonSerializer.Serialize(NewProtocol.SelfStock.SelfSecuities.Where(it=>it.Market.Info!=null).Select(it => new ei<string, short, string>(it.Code.ToString(), it.Market.Info.OldID, it.Code.ToString())));
+            var result = JsonSerializer.Serialize(NewProtocol.SelfStock.SelfSecuities.Where(it=>it.Market.Info!=null).Select(it => new ZenveFen.NET.SDK.SelfStockExMode { Code = it.Code.ToString(), Market = it.Market.Info.OldID, ShowCode = it.Code.ToString() }));
             cefWebCenter.CallSuccess(e, result);
         }
 

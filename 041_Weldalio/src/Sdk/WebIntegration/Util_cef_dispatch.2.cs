@@ -410,6 +410,13 @@ namespace Weldalio.Sdk.WebIntegration
             }}
         };
 
+        /// <summary>A code-list entry with its market parsed, as the filters above test it.</summary>
+        private class CodeListItemWrapper
+        {
+            public CodeListItem Item { get; set; }
+            public Market Market { get; set; }
+        }
+
         private ConcurrentDictionary<StrategySubscribeInfo, Guid> _mapStrategySubscribeInfoToGuid = new ConcurrentDictionary<StrategySubscribeInfo, Guid>();
 
         /// <summary>

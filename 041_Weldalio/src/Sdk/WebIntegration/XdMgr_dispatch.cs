@@ -2,7 +2,6 @@
 
 using CefSharp;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Protocols.JSRPC;
 using Weldalio.UI.Theming;
 using System;
 using System.Collections.Concurrent;

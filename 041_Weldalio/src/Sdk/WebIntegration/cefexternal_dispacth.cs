@@ -1,29 +1,16 @@
 using CefSharp;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Protocols.Model.common.ai.stock;
-using Weldalio.Core.Protocols.Store.Data.FundPick;
-using Weldalio.Core.Protocols.Store.Data.StockIndex;
-using Weldalio.Core.Protocols.Store.StockAbnormal;
-using Weldalio.Core.Store;
 using Weldalio.Indicator;
-using Weldalio.MarketData.Chart;
-using Weldalio.MarketData.Market;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Classes;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Util;
-using Weldalio.Sdk.Views;
-using VeldaFen.Protocols;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Theming;
-using NativeFile.IO;
 using static Weldalio.Sdk.NewProtocol;
 
 using Newtonsoft.Json;
-using NewProtocol.Model;
-using NewProtocol.QuoteServer;
 using Syleren.Identity.Client;
 
 using System;

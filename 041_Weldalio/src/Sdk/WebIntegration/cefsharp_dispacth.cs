@@ -7,11 +7,8 @@ using Weldalio.Context.Interface;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Sdk.CMEBusiness;
-using Weldalio.Sdk.Script;
 using Weldalio.Sdk.Util;
-using Weldalio.Sdk.AccountCenter.AccountCenterService;
 using Weldalio.Sdk.Misc;
-using Weldalio.Protocol;
 using Weldalio.UI.Controls;
 
 namespace Weldalio.Sdk.WebIntegration
