@@ -30,3 +30,10 @@ public sealed class QueryAllFormulaContent
     [JsonPropertyName("items")]
     public IReadOnlyList<FormulaSummary> Items { get; set; } = new List<FormulaSummary>();
 }
+
+/// <summary>The formula-source operations (FormulaSourceGatewayBusiness).</summary>
+public enum FormulaOperationType
+{
+    QueryAll,
+    QueryOne,
+}

@@ -3,6 +3,8 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using Weldalio.Context;
 using Weldalio.Core;
+using Weldalio.Context.Misc;
+using Weldalio.DataModel.Business;
 using System.Windows;
 
 namespace Weldalio.Sdk

@@ -5,7 +5,7 @@ namespace Weldalio.Sdk
     /// <summary>
     /// Data carries the request payload inbound and the current page entries in the Query reply.
     /// </summary>
-    public class PageModel
+    public class PageModel : IGatewayData
     {
         [JsonPropertyName("operation_page_type")]
         public OperationPageType? PageType { get; set; }

@@ -37,7 +37,7 @@ namespace Weldalio.Sdk
         /// Path is fixed when the instance is constructed, so it keeps pointing at the user who was
         /// current then.
         /// </summary>
-        readonly string XmlPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", Helpers.Helpers.GetCurUserName(), "SpecialAttentionSecuritiesConfig.xml");
+        readonly string XmlPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", Helpers.GetCurUserName(), "SpecialAttentionSecuritiesConfig.xml");
         private XmlDocument _localDocument;
         private XmlDocument LocalDocument
         {

@@ -361,7 +361,7 @@ namespace Weldalio.Sdk
     }
 
     #region model
-    public class WeldalioConfigurationMode
+    public class WeldalioConfigurationMode : IGatewayData
     {
         /// <summary>
         /// Nullable so that a request without config_type can be told apart from one that sets the

@@ -303,7 +303,7 @@ namespace Weldalio.Sdk
     /// Data is an untyped payload. Each handler re-reads it as its own type through
     /// model.DeserializeTo.
     /// </summary>
-    public class WeldalioResourceModel
+    public class WeldalioResourceModel : IGatewayData
     {
         [JsonPropertyName("operation_resource_type")]
         public OperationResouceType? ResourceoOperationType { get; set; }
