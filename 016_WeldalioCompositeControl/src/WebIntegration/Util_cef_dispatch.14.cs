@@ -17,11 +17,6 @@ namespace Weldalio.CompositeControl.WebIntegration
             public string query { get; set; }
         }
 
-        private class CodeListItemWrapper
-        {
-            public CodeListItem Item { get; set; }
-            public Market Market { get; set; }
-        }
         
         /// <summary>
         /// 关闭普通策略运行窗口

@@ -10,6 +10,8 @@ namespace Weldalio.CompositeControl.WebIntegration
 {
     public partial class Util_cef_dispatch : base_cef_dispatch
     {
+        private DrwaLineShareSuccessPopup _drwaLineShareSuccessPopup;
+
         public async void getInnerVersion(Object o = null)
         {
             // The version is cached after the first non-empty read; a second read is tried once if

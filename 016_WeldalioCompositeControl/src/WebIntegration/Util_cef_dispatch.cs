@@ -14,14 +14,12 @@ using CefSharp.Wpf;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using Weldalio.UI.Controls;
-using Weldalio.CompositeControl.DrawLineTool;
 using Jalsavan.Sdk;
 
 namespace Weldalio.CompositeControl.WebIntegration
 {
     public partial class Util_cef_dispatch : base_cef_dispatch
     {
-        private DrwaLineShareSuccessPopup _drwaLineShareSuccessPopup;
         private WeldalioWindow _weldalioWindow;
         #region 板块库操作 teach 板块版本管理 开始
         private void WeldalioWindow_Closing(object sender, CancelEventArgs e)
@@ -121,6 +119,12 @@ namespace Weldalio.CompositeControl.WebIntegration
             }
         }
         #endregion
+
+        private class CodeListItemWrapper
+        {
+            public CodeListItem Item { get; set; }
+            public Market Market { get; set; }
+        }
 
         private Dictionary<Market, string> JianXie = new Dictionary<Market, string>
         {

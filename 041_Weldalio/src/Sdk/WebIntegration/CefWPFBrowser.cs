@@ -5,9 +5,13 @@ using System.Threading.Tasks;
 using CefSharp;
 using Weldalio.Core;
 using Weldalio.Sdk.ModuleModel;
+using DownloadHandler = Weldalio.CompositeControl.WebIntegration.DownloadHandler;
+using KeyBoardHander = Weldalio.CompositeControl.WebIntegration.KeyBoardHander;
+using LifeSpanHandler = Weldalio.CompositeControl.WebIntegration.LifeSpanHandler;
+using RequestHandler = Weldalio.CompositeControl.WebIntegration.RequestHandler;
 
 namespace Weldalio.Sdk.WebIntegration {
-    public class CefWPFBrowser : System.Windows.Controls.UserControl, Weldalio.UI.INewThemeColorChangedInterface
+    public class CefWPFBrowser : System.Windows.Controls.UserControl, Weldalio.UI.INewThemeColorChangedInterface, Weldalio.CompositeControl.WebIntegration.IBrowserNavigationHost
     {
         private const int OPT_REG_SUCC = 1;
         private const int OPT_MON_SUCC = 2;
