@@ -26,6 +26,7 @@ using DownloadHandler = Weldalio.CompositeControl.WebIntegration.DownloadHandler
 using KeyBoardHander = Weldalio.CompositeControl.WebIntegration.KeyBoardHander;
 using LifeSpanHandler = Weldalio.CompositeControl.WebIntegration.LifeSpanHandler;
 using RequestHandler = Weldalio.CompositeControl.WebIntegration.RequestHandler;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Sdk.WebIntegration
 {

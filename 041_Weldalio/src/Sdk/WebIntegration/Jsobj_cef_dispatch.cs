@@ -16,6 +16,7 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Sdk.WebIntegration
 {

@@ -34,6 +34,8 @@ using Window = System.Windows.Window;
 using Color = System.Windows.Media.Color;
 using Image = System.Windows.Controls.Image;
 using Brushes = System.Windows.Media.Brushes;
+using OS = Weldalio.Util.OS;
+using Weldalio.Core.Common.Extensions;
 
 namespace Weldalio.Sdk.WebIntegration
 {

@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Threading;
+using OS = Weldalio.Util.OS;
 
 namespace Weldalio.Sdk.WebIntegration
 {
