@@ -24,7 +24,7 @@ namespace Weldalio.Context
             // A filtered view over the same favourites, holding only securities from the New Three
             // Board markets.
             NewTreeBoardSelfStockGroup = new UserDefinedSecurityGroup(GetNewThreeBoardSecurities);
-            NewProtocol.SelfStockChanged += SelfStock_SelfStockChanged;
+            NewProtocol.SelfStock.SelfStockChanged += SelfStock_SelfStockChanged;
         }
 
         #region IUserDefinedBlock

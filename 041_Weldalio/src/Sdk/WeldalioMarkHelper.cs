@@ -128,7 +128,7 @@ namespace Weldalio.Sdk
         {
             // Returns null, and opens nothing, for a bad security or one already shown in a
             // tracked window.
-            if (Security.IsNullOrBad(security) || Helpers.ShowedWeldalioWindows.Any(q => q.TryGetTarget(out var elm) && (Security)elm.Tag == security))
+            if (Security.IsNullOrBad(security) || Helpers.ShowedWeldalioWindows.Any(q => (Security)q.Tag == security))
             {
                 return null;
             }
@@ -157,7 +157,7 @@ namespace Weldalio.Sdk
         {
             // Each entry's Tag is cast to Security; a tracked element whose Tag is of another type
             // makes this cast throw.
-            if (Security.IsNullOrBad(security) || Helpers.ShowedWeldalioWindows.Any(q => q.TryGetTarget(out var elm) && (Security)elm.Tag == security))
+            if (Security.IsNullOrBad(security) || Helpers.ShowedWeldalioWindows.Any(q => (Security)q.Tag == security))
             {
                 return null;
             }
@@ -178,8 +178,8 @@ namespace Weldalio.Sdk
             var stickyNote = ModuleHost.CreateWidget(WidgetKeys.StickyNotes);
             (stickyNote as FrameworkElement).Tag = security;
 
-            // Registered weakly so the duplicate check in both show methods sees this note.
-            Helpers.ShowedWeldalioWindows.Add(new WeakReference<FrameworkElement>(stickyNote));
+            // Registered so the duplicate check in both show methods sees this note.
+            Helpers.ShowedWeldalioWindows.Add(stickyNote);
 
             noteWindow.Loaded += (sender, e) =>
             {
@@ -228,8 +228,8 @@ namespace Weldalio.Sdk
                     }
                 }
 
-                // Drops dead weak references and the entry for this note's content.
-                Helpers.ShowedWeldalioWindows.RemoveAll(wr => !wr.TryGetTarget(out var elm) || elm == noteWindow.Content);
+                // Drops the entry for this note's content.
+                Helpers.ShowedWeldalioWindows.RemoveAll(w => w == noteWindow.Content);
             };
             noteWindow.Closing += closingHandler;
 

@@ -1,5 +1,6 @@
 using CefSharp;
 using Weldalio.Bratenor;
+using Weldalio.Common;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Interface;
@@ -24,20 +25,16 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using Color = System.Windows.Media.Color;
-namespace Weldalio.Common
+namespace Weldalio.Sdk
 {
 	/// <summary>
-	/// Static helpers for the market-data client's shared dialogs, period lists, single-instance
-	/// check and reflection copy.
+	/// The SDK's helpers for the shared dialogs, the single-instance check and reflection copy (the
+	/// period lists and the shown note windows stand in 041's Helpers.Common.cs).
 	/// </summary>
-	public class CommonHelpers
+	public static partial class Helpers
 	{
 		[Localizable(false)]
 		private const string new_register = "new_register";
-
-		public static List<Widget> ShowedWeldalioWindows = new List<Widget>();
-
-		private static readonly string bad_value = "bad_value";
 
 		public static WeldalioWindow ShowFeedbackWindow(Window ownerWindow)
 		{
@@ -208,170 +205,6 @@ namespace Weldalio.Common
 				}
 			}
 			return string.Empty;
-		}
-
-		/// <summary>
-		/// The setting is a comma list of "id|name" entries; for example "1|1分,5|5分" gives two
-		/// periods, and entries without '|' or with a non-integer id are skipped.
-		/// </summary>
-		public static List<Period> GetShowPeriods(bool is_with_day)
-		{
-			string value = personal_center.instance.GetValue("periods/show_period");
-			if (value == bad_value || string.IsNullOrEmpty(value))
-			{
-				// The default list is returned directly when no day is wanted, so callers share
-				// and can change DefaultPeriods.periods.
-				List<Period> list = DefaultPeriods.periods;
-				if (is_with_day)
-				{
-					list = (from period in list
-					where !period.IsBad
-					select period).ToList();
-					list.Add(Periods.day);
-				}
-				return list;
-			}
-			List<Period> list2 = new List<Period>();
-			// A stored value containing "日线" yields an empty list, with no default fallback and no
-			// day period added.
-			if (value.IndexOf("日线") >= 0)
-			{
-				return list2;
-			}
-			string[] array = value.Split(',');
-			foreach (string text in array)
-			{
-				string[] array2 = text.Split('|');
-				if (array2.Length < 2)
-				{
-					continue;
-				}
-				int result = 0;
-				if (int.TryParse(array2[0], out result))
-				{
-					list2.Add(new Period(result, array2[1]));
-				}
-			}
-			// When nothing parses, the defaults are copied and the day period is not appended even
-			// if requested.
-			if (list2.Count <= 0)
-			{
-				foreach (Period period2 in DefaultPeriods.periods)
-				{
-					list2.Add(new Period(period2.Id(), period2.name));
-				}
-				return list2;
-			}
-			if (is_with_day)
-			{
-				list2.Add(Periods.day);
-			}
-			return list2;
-		}
-
-		public static bool is_contans_period(string code)
-		{
-			// Compares by period name, not id, against the full list including the day period.
-			List<Period> allPeiods = GetAllPeiods(isWithDay: true);
-			foreach (Period item in allPeiods)
-			{
-				if (item.name == code)
-				{
-					return true;
-				}
-			}
-			return false;
-		}
-
-		/// <summary>
-		/// Same "id|name" format as GetShowPeriods, but it also upgrades a stored list that lacks
-		/// newer periods.
-		/// </summary>
-		public static List<Period> GetAllPeiods(bool isWithDay, bool isWithSecond = true)
-		{
-			string value = personal_center.instance.GetValue("periods/all_period");
-			if (value == bad_value || string.IsNullOrEmpty(value))
-			{
-				List<Period> list2 = DefaultPeriods.all_periods;
-				if (isWithDay)
-				{
-					list2 = (from period in list2
-					where !period.IsBad
-					select period).ToList();
-					list2.Add(Periods.day);
-				}
-				// When the day period is not wanted, the removals below act on the shared
-				// DefaultPeriods.all_periods list itself.
-				if (!isWithSecond)
-				{
-					list2.Remove(Periods.five_sec);
-					list2.Remove(Periods.ten_sec);
-					list2.Remove(Periods.fifteen_sec);
-					list2.Remove(Periods.thirty_sec);
-				}
-				return list2;
-			}
-			// Each check looks for "id|name," with a trailing comma, so an entry that is last in
-			// the string is not found and gets added again.
-			string text = $"{Periods.three_min.Id()}|{Periods.three_min.name},";
-			if (!value.Contains(text))
-			{
-				value = value + "," + text;
-				personal_center.instance.SetValue("periods/all_period", value, show_in_subscriber_center: true);
-			}
-			string text2 = $"{Periods.tick.Id()}|{Periods.tick.name},";
-			if (!value.Contains(text2))
-			{
-				value = text2 + "," + value;
-				personal_center.instance.SetValue("periods/all_period", value, show_in_subscriber_center: false);
-			}
-			string text3 = $"{Periods.five_sec.Id()}|{Periods.five_sec.name},";
-			if (!value.Contains(text3))
-			{
-				// Prepends the four second periods; the doubled commas leave empty entries that
-				// the parser skips.
-				value = text3 + "," + $"{Periods.ten_sec.Id()}|{Periods.ten_sec.name}," + "," + $"{Periods.fifteen_sec.Id()}|{Periods.fifteen_sec.name}," + "," + $"{Periods.thirty_sec.Id()}|{Periods.thirty_sec.name}," + "," + value;
-				personal_center.instance.SetValue("periods/all_period", value, show_in_subscriber_center: false);
-			}
-			List<Period> list = new List<Period>();
-			string[] array = value.Split(',');
-			foreach (string text4 in array)
-			{
-				string[] array2 = text4.Split('|');
-				if (array2.Length < 2)
-				{
-					continue;
-				}
-				int result = 0;
-				if (int.TryParse(array2[0], out result))
-				{
-					list.Add(new Period(result, array2[1]));
-				}
-			}
-			// The fallback uses the short default list, not all_periods, and skips the day and
-			// second filters.
-			if (list.Count <= 0)
-			{
-				foreach (Period period in DefaultPeriods.periods)
-				{
-					list.Add(new Period(period.Id(), period.name));
-				}
-				return list;
-			}
-			if (isWithDay)
-			{
-				list.Add(Periods.day);
-			}
-			if (!isWithSecond)
-			{
-				// Removal relies on Period equality with the freshly parsed instances; if that is
-				// reference equality, these calls remove nothing.
-				list.Remove(Periods.five_sec);
-				list.Remove(Periods.ten_sec);
-				list.Remove(Periods.fifteen_sec);
-				list.Remove(Periods.thirty_sec);
-			}
-			return list;
 		}
 
 		public static Image SetResImage(string image_path)

@@ -1,0 +1,28 @@
+using System.Linq;
+using Weldalio.Core;
+using Weldalio.Sdk;
+using Xunit;
+
+namespace Weldalio.Tests.Sdk
+{
+    /// <summary>The user's period lists read from the personal settings.</summary>
+    public class PeriodListTests
+    {
+        [Fact]
+        public void StoredListsAreParsedAndUpgraded()
+        {
+            personal_center.instance.SetValue("periods/all_period", "15|a,16|b,x|skipped,17");
+            var all = Helpers.GetAllPeiods(isWithDay: true, isWithSecond: false);
+            // The three-minute, tick and second periods are added to an older list and saved; the
+            // seconds are then left out as asked, the day period last.
+            Assert.Equal(new[] { -2, 15, 16, 20, 5 }, all.Select(p => p.Id()).ToArray());
+            Assert.Contains("21|", personal_center.instance.GetValue("periods/all_period"));
+            Assert.True(Helpers.is_contans_period("a"));
+
+            personal_center.instance.SetValue("periods/show_period", "15|a,16|b");
+            Assert.Equal(new[] { 15, 16, 5 }, Helpers.GetShowPeriods(true).Select(p => p.Id()).ToArray());
+            personal_center.instance.SetValue("periods/show_period", "5|日线");
+            Assert.Empty(Helpers.GetShowPeriods(true));
+        }
+    }
+}
