@@ -13,6 +13,11 @@ namespace Weldalio.UI.Controls
         /// <summary>
         /// 交易元素风格
         /// </summary>
-        LineTopTabItem
+        LineTopTabItem,
+
+        /// <summary>
+        /// 左侧选项卡（next free value, BlockStockRestore's tabs）
+        /// </summary>
+        Left
     }
 }

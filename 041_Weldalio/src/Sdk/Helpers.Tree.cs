@@ -53,7 +53,7 @@ namespace Weldalio.Sdk
             return null;
         }
 
-        public static T GetNearestLogicalParentWithType<T>(DependencyObject child) where T : class
+        public static T GetNearestLogicalParentWithType<T>(this DependencyObject child) where T : class
             => get_nearest_logical_parent_with_type<T>(child);
 
         public static IEnumerable<T> find_visual_children<T>(DependencyObject root) where T : class

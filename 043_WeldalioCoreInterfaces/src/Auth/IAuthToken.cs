@@ -18,6 +18,11 @@ namespace Weldalio.Core.Interfaces.Auth
         string UserId { get; }
 
         /// <summary>
+        /// Whether the signed-in account is a guest (AuthTokenV1 holds the rule).
+        /// </summary>
+        bool IsGuest { get; }
+
+        /// <summary>
         /// Clears cached auth bytes so the next packet is built again.
         /// </summary>
         void ClearAuthBytes();

@@ -102,6 +102,11 @@ namespace Weldalio.Context.Misc
         /// • ⚠️ 注意：该功能暂不支持热更新，修改后需重启客户端生效。
         /// • 数值来源于 bit_value 配置表。
         /// </summary>
-        Notification_Center
+        Notification_Center,
+
+        /// <summary>
+        /// The helper bar switch that BlockStrategyBarContainer reads (next free value).
+        /// </summary>
+        EASTMONEYHELPERBAR
     }
 }

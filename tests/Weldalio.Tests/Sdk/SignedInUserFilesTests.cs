@@ -40,6 +40,7 @@ namespace Weldalio.Tests.Sdk
             public IAuthPassport AuthPassport { get; set; }
             public string ProductValue { get; set; }
             public string UserId => Info.UserID;
+            public bool IsGuest => false;
             public void ClearAuthBytes() { }
             public byte[] GetAuthPackBytes(IAuthToken user_token) => new byte[0];
         }

@@ -29,6 +29,7 @@ using Weldalio.Api.Quotes;
 using Weldalio.Context;
 using Newtonsoft.Json.Linq;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
 
 namespace Weldalio.Widgets
 {

@@ -175,7 +175,7 @@ namespace Weldalio.Widgets
     {
       var result = new Dictionary<int, double>();
       // 当前登录用户ID
-      var userid = CurrentToken.Info.UserID;
+      var userid = NewProtocol.CurrentToken.Info.UserID;
       
       var ret_json = await RequestPecentageDataAsync(userid, blockIds);
 
@@ -190,7 +190,7 @@ namespace Weldalio.Widgets
         {
           // "userid_12" splits into two parts and gives block 12; a bare userid key gives -1; any
           // other key shape is skipped.
-          var keys = data.Key.Split("_");
+          var keys = data.Key.Split('_');
           if (keys.Length == 0)
             continue;
 
@@ -293,7 +293,7 @@ namespace Weldalio.Widgets
       // An empty constituent list counts as success, because an empty table is valid here.
       if (itemlist == null || itemlist.Count == 0) return true; // 不直接invalid，炒股大赛没有可能是空表
 
-      var userid = CurrentToken.Info.UserID;
+      var userid = NewProtocol.CurrentToken.Info.UserID;
       var indexid = GetIndexid(block);
       var stockMap = new Dictionary<string, List<string>>();
 
@@ -352,7 +352,7 @@ namespace Weldalio.Widgets
     /// <returns></returns>
     public static async Task<bool> RequestGarvitiaPercentage(this IConstituentStock stock, Block block, int tempid = 0)
     {
-      var userid = CurrentToken.Info.UserID;
+      var userid = NewProtocol.CurrentToken.Info.UserID;
       var indexid = GetIndexid(block);
 
       var str_reply = await Globals.HttpGetStringAsync(string.Format(QueryUrl, userid, indexid, "1,6,10", tempid), false);

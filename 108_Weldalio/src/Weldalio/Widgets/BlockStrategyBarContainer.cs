@@ -5,6 +5,7 @@ using Weldalio.Sdk;
 using Weldalio.UI.Controls;
 using Weldalio.Context;
 using Weldalio.Context.Misc;
+using Functions = Weldalio.Context.Misc.Functions;
 
 namespace Weldalio.Widgets
 {

@@ -9,5 +9,16 @@ namespace System.Collections.Generic
         {
             return dictionary.TryGetValue(key, out var value) ? value : defaultValue;
         }
+
+        /// <summary>
+        /// Empties the bag, as .NET Framework's ConcurrentBag has no Clear.
+        /// </summary>
+        public static void Clear<T>(this System.Collections.Concurrent.ConcurrentBag<T> bag)
+        {
+            while (bag.TryTake(out _))
+            {
+                continue;
+            }
+        }
     }
 }

@@ -55,7 +55,7 @@ public class LumiWidgetContainerManager : Singleton<LumiWidgetContainerManager>
             {
                 action = "widget",
                 artifactId = artifactId,
-                hwnd = container.ChildHwnd.ToInt64()
+                hwnd = (long)container.ChildHwnd
             });
             container.Detach();
         }

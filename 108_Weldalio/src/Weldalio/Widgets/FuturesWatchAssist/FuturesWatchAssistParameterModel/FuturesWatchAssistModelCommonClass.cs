@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using NumberTextBoxSpin = Weldalio.CompositeControl.NumberTextBoxSpin;
 
 namespace Weldalio.Widgets.FuturesWatchAssist.FuturesWatchAssistParameterModel
 {
