@@ -1,4 +1,5 @@
 using Weldalio.Sdk;
+using Weldalio.Context.Misc;
 using ICSharpCode.AvalonEdit.Highlighting;
 using System;
 using System.IO;

@@ -5,6 +5,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using QuickBrushes = Weldalio.Sdk.QuickBrushes;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -870,7 +871,7 @@ namespace Weldalio.Widgets
             };
 
 
-                DataResponseV3 data_response0 = await NewProtocol.DataCenter.RequestRealtimeV2(list_Code_Security, all_fields);
+                var data_response0 = await NewProtocol.DataCenter.RequestRealtimeV2(list_Code_Security, all_fields);
 
                 var reply = new RealtimeReplyData(data_response0, all_fields);
 

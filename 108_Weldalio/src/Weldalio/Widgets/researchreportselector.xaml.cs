@@ -13,6 +13,7 @@ using Weldalio.Api.Quotes.Cache;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
 using System.Xml.Serialization;
 using System.Threading.Tasks;
 using System.Threading;

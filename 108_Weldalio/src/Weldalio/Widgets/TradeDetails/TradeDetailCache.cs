@@ -7,6 +7,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
+using Weldalio.Context.Misc;
 
 namespace Weldalio.Widgets.TradeDetails
 {
