@@ -560,7 +560,7 @@ namespace Weldalio.DataVisualization
             try
             {
                 var result = false;
-                var timeEncode = GetTotalMinutes(DataCenter.ServerTimeV2, ref result);
+                var timeEncode = GetTotalMinutes(NewProtocol.DataCenter.ServerTimeV2, ref result);
 
                 // A true result from GetTotalMinutes means no estimate is produced for this server
                 // time.
@@ -570,7 +570,7 @@ namespace Weldalio.DataVisualization
                 var kLineData = _candleDataHandler.GetPartialCacheData(0);
                 // An estimate applies only when the newest cached candle belongs to the current
                 // server date. Otherwise the session has no live daily candle.
-                if (kLineData.Last().Key.Date != DataCenter.ServerTimeV2.Date)
+                if (kLineData.Last().Key.Date != NewProtocol.DataCenter.ServerTimeV2.Date)
                 {
                     return double.NaN;
                 }

@@ -100,7 +100,7 @@ namespace Weldalio.DataVisualization
             foreach (KeyValuePair<DateTime, Dictionary<Core.Field, FieldValue>> item in dictionaryData)
             {
                 // Throws if a cached bar lacks a close field; every cached bar must have one.
-                double close = item.Value[DataModel.Business.QuoteFields.close].ValueAsDouble();
+                double close = item.Value[Weldalio.Core.QuoteFields.close].ValueAsDouble();
                 closeValues.Add(close);
             }
             double[] value1List = new double[closeValues.Count];

@@ -126,6 +126,34 @@ namespace Weldalio.DataVisualization
         }
 
         /// <summary>
+        /// The virtual volume and amount estimates' model: the share of a day's trade done by
+        /// minute t is the cubic Params1 t^3 - Params2 t^2 + Params3 t + ParamConst, and today's
+        /// extrapolated trade weighs _C at minute _M (the minute both estimates switch weights at).
+        /// No file gives the fitted numbers, so the share is the time passed (t / 241) and _C is that
+        /// share at _M, which makes both weights t / 241 too.
+        /// </summary>
+        protected const double _M = 31;
+        protected const double _C = _M / 241;
+        protected const double Params1 = 0, Params2 = 0, Params3 = 1.0 / 241, ParamConst = 0;
+
+        /// <summary>
+        /// The minute of the 241-minute trading day (9:30 to 11:30 and 13:00 to 15:00, 9:30 being
+        /// minute 1) that the time falls in, as the virtual volume and amount estimates count it;
+        /// the lunch break stays at minute 121. A time before 9:30 or after 15:00 is over the range.
+        /// </summary>
+        protected int GetTotalMinutes(DateTime time, ref bool isTimeOverRange)
+        {
+            var minute = (int)time.TimeOfDay.TotalMinutes;
+            const int open = 9 * 60 + 30, noon = 11 * 60 + 30, afternoon = 13 * 60, close = 15 * 60;
+            isTimeOverRange = minute < open || minute > close;
+            if (minute <= noon)
+            {
+                return minute - open + 1;
+            }
+            return minute < afternoon ? noon - open + 1 : noon - open + 1 + minute - afternoon;
+        }
+
+        /// <summary>
         /// The indicator's values as JSON for export; indicators without an export give an empty
         /// array.
         /// </summary>

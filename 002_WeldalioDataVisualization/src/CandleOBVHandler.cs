@@ -226,7 +226,7 @@ namespace Weldalio.DataVisualization
                 value = data_item.value1 > preInfo.value1;
             }
 
-            double defaultThickness = ChartHelpers.DefaultZeroThickness;
+            var defaultThickness = ChartHelpers.DefaultZeroThickness;
             MainTitleArgs titleArgs = new MainTitleArgs($"OBV:{data_item.value1.ToString("F2")}", BrushKeys.Yellow6, value, defaultThickness);
             titleArgsList.Add(titleArgs);
 

@@ -62,8 +62,8 @@ namespace Weldalio.DataVisualization
             {
                 // Bars without a close are skipped, which would shift later indices against
                 // calData.Keys; the positions assume every bar has a close.
-                if (item.Value.ContainsKey(DataModel.Business.QuoteFields.close))
-                    closeList.Add(item.Value[DataModel.Business.QuoteFields.close].ValueAsDouble());
+                if (item.Value.ContainsKey(Weldalio.Core.QuoteFields.close))
+                    closeList.Add(item.Value[Weldalio.Core.QuoteFields.close].ValueAsDouble());
             }
             double[] PsyData = new double[closeList.Count];
             double[] PsyMaData = new double[closeList.Count];

@@ -602,14 +602,14 @@ namespace Weldalio.DataVisualization
             try
             {
                 var isTimeOverRange = true;
-                var total = GetTotalMinutes(DataCenter.ServerTimeV2, ref isTimeOverRange);
+                var total = GetTotalMinutes(NewProtocol.DataCenter.ServerTimeV2, ref isTimeOverRange);
                 if (isTimeOverRange)
                 {
                     return double.NaN;
                 }
                 var stocks = _candleDataHandler.GetPartialCacheData();
 
-                if (stocks.Last().Key.Date != DataCenter.ServerTimeV2.Date)
+                if (stocks.Last().Key.Date != NewProtocol.DataCenter.ServerTimeV2.Date)
                 {
                     return double.NaN;
                 }
@@ -715,8 +715,8 @@ namespace Weldalio.DataVisualization
                     var open = value[QuoteFields.open].ValueAsDouble();
                     var volume = value[QuoteFields.transaction_volume].ValueAsDouble();
                     var isRise = ChartHelpers.IsRise(index, close, open, candleData, stocks);
-                    var isUpperlimitFall = isRise && (limitDpic.Key == LimitState.UpperFall || limitDpic.Key == LimitState.Upperlimit);
-                    var isLowerlimitFall = !isRise && (limitDpic.Key == LimitState.LowerFall || limitDpic.Key == LimitState.Lowerlimit);
+                    var isUpperlimitFall = isRise && (limitDpic.Key == Weldalio.Context.LimitState.UpperFall || limitDpic.Key == Weldalio.Context.LimitState.Upperlimit);
+                    var isLowerlimitFall = !isRise && (limitDpic.Key == Weldalio.Context.LimitState.LowerFall || limitDpic.Key == Weldalio.Context.LimitState.Lowerlimit);
                     // Upper-limit states on a rising bar and lower-limit states on a falling bar
                     // are not overlaid here. Only the opposite combinations get a highlight bar.
                     if (isUpperlimitFall || isLowerlimitFall)

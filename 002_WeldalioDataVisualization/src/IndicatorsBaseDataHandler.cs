@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Windows;
 using Weldalio.Core;
@@ -54,6 +55,50 @@ namespace Weldalio.DataVisualization
             // the range, for example to percentages.
             minValueConvert = minValue;
             MaxValueConvert = maxValue;
+        }
+
+        protected string MakeUnit(double money)
+        {
+            // Scaling uses the absolute value and the sign is added back last, e.g. -123456789
+            // gives "-1.23亿".
+            double abs = Math.Abs(money);
+            string unit = "";
+            // NaN gives an empty string, not a number.
+            if (double.IsNaN(abs))
+            {
+                unit = string.Empty;
+            }
+            else if (abs >= 1e12)
+            {
+                unit = (abs / 1e12).ToString("F2") + "万亿";
+            }
+            else if (abs >= 1e8 && abs < 1e12)
+            {
+                unit = (abs / 1e8).ToString("F2") + "亿";
+            }
+            else if (abs >= 10000 && abs < 1e8)
+            {
+                unit = (abs / 10000).ToString("F2") + "万";
+            }
+            else
+            {
+                unit = abs.ToString("F2");
+            }
+            if (money < 0)
+            {
+                unit = "-" + unit;
+            }
+            return unit;
+        }
+
+        /// <summary>
+        /// A volume with the unit its size takes, as MakeUnit gives amounts: 万 from 10000, 亿 from
+        /// 1e8, else the whole number.
+        /// </summary>
+        protected string MakeVolumeUnit(double volume)
+        {
+            double abs = Math.Abs(volume);
+            return abs < 10000 ? (double.IsNaN(abs) ? string.Empty : volume.ToString("F0")) : MakeUnit(volume);
         }
     }
 }

@@ -1,7 +1,6 @@
 using Weldalio.Api.Quotes.Cache;
 using Weldalio.Api.Quotes.Protocols.Factory;
-using Weldalio.Api.Quotes.Protocols.Reply;
-using Weldalio.Api.Quotes.Protocols.Reply.Param;
+using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Context.Interface;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;

@@ -162,40 +162,6 @@ namespace Weldalio.DataVisualization
             }
             return new Tuple<System.Windows.Point, DateTime>(new System.Windows.Point(pointX, pointY), item.DateTime);
         }
-        protected string MakeUnit(double money)
-        {
-            // Scaling uses the absolute value and the sign is added back last, e.g. -123456789
-            // gives "-1.23亿".
-            double abs = Math.Abs(money);
-            string unit = "";
-            // NaN gives an empty string, not a number.
-            if (double.IsNaN(abs))
-            {
-                unit = string.Empty;
-            }
-            else if (abs >= 1e12)
-            {
-                unit = (abs / 1e12).ToString("F2") + "万亿";
-            }
-            else if (abs >= 1e8 && abs < 1e12)
-            {
-                unit = (abs / 1e8).ToString("F2") + "亿";
-            }
-            else if (abs >= 10000 && abs < 1e8)
-            {
-                unit = (abs / 10000).ToString("F2") + "万";
-            }
-            else
-            {
-                unit = abs.ToString("F2");
-            }
-            if (money < 0)
-            {
-                unit = "-" + unit;
-            }
-            return unit;
-        }
-
         #region 委托量比，委差，委买委卖手数差用到
         internal bool IsAuctionShow()
         {

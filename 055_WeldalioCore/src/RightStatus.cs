@@ -30,5 +30,6 @@ namespace Weldalio.Core
     forward_right = Forward,
     back_right = Backward,
     backward = Backward,
+    不复权 = Exclude,
   }
 }
