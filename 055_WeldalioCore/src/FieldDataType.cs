@@ -20,5 +20,9 @@ namespace Weldalio.Core
     Double = Floating,
     /// <summary>The type a field requested by bare id is given (as DataModelConstants gives it).</summary>
     unknown = UserDefined,
+    /// <summary>Whole numbers shown in 万/亿 units, 32-bit ones and prices (FieldTextConverter's cases; the next free numbers).</summary>
+    Int64 = 10,
+    Int32 = 11,
+    Price = 12,
   }
 }

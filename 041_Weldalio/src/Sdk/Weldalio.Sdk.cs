@@ -702,5 +702,7 @@ namespace Weldalio.Sdk.ModuleModel
 		ZC003_DefineText = 115,
 		ZYIndex = 116,
 		ZYSub5 = 117,
+		// FuturesChain's price cells (the next free value).
+		DoNotShowLargerNumber = 118,
 	}
 }

@@ -17,5 +17,9 @@ namespace Weldalio.Sdk
         hlz = 8,
         trade = 9,
         zdjs = 10,
+        // The old engine's time axis (051) and the watch tools name these three; the next free ids.
+        normal_stock = 11,
+        hg_nd = 12,
+        SH_Index = 13,
     }
 }
