@@ -407,7 +407,7 @@ namespace Weldalio.Sdk.ModuleModel
 	/// <summary>
 	/// Chooses how a displayed field is colored. It is either a fixed color or a rule comparing the
 	/// value with the previous close, the previous settlement, zero or the rise percentage. The
-	/// values run from 0 to 60 without gaps.
+	/// values run from 0 to 61 without gaps.
 	/// </summary>
 	public enum FieldValueColor
 	{
@@ -514,10 +514,12 @@ namespace Weldalio.Sdk.ModuleModel
 		PriceAgainstPreSettlement = 58,
 		PriceFormat = 59,
 		Color = 60,
+		/// <summary>A rise-limit cell (FieldTextConverter shows "limitup" there in its own colour): the next free value.</summary>
+		RISE_UP_LIMIT = 61,
 	}
 	
 	/// <summary>
-	/// Chooses how a displayed field's value is turned into text. The values run from 0 to 117
+	/// Chooses how a displayed field's value is turned into text. The values run from 0 to 118
 	/// without gaps. Several members name the same precision but stay separate values, so each can
 	/// be handled on its own. For example, market_precise, etfPrecise, ggdx_precise,
 	/// market_precise_with_arrow and brand_precise all state three decimals.
@@ -702,5 +704,7 @@ namespace Weldalio.Sdk.ModuleModel
 		ZC003_DefineText = 115,
 		ZYIndex = 116,
 		ZYSub5 = 117,
+		/// <summary>The plain value (the stock-warn tag labels' default format): the next free value.</summary>
+		Value = 118,
 	}
 }

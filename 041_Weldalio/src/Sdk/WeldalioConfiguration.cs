@@ -6,6 +6,8 @@ using System.Text.Json.Serialization;
 using System.Threading.Tasks;
 using System.Windows;
 using Weldalio.Context;
+using Weldalio.Context.Misc;
+using Weldalio.DataModel.Business;
 using Weldalio.Core;
 using Weldalio.EventAggragetor;
 using Weldalio.Sdk.Config;
@@ -84,7 +86,7 @@ namespace Weldalio.Sdk
         {
             // Each period is sent as an id and a name. A client can pass the same pair back to
             // GoToPeriod.
-            var allPeriod = Helpers.GetAllPeiods().Select(p => new PeriodInfo()
+            var allPeriod = Helpers.GetAllPeiods(true).Select(p => new PeriodInfo()
             {
                 Id = p.Id(),
                 Name = p.name
@@ -351,9 +353,10 @@ namespace Weldalio.Sdk
                 item.Note.MarketCode = key;
                 // A stock repeated in one batch rejects the whole batch instead of letting the
                 // later entry win.
-                if (!updates.TryAdd(key, item.Note)) {
+                if (updates.ContainsKey(key)) {
                     throw new ArgumentException("批次中存在重复股票：" + key , nameof(items));
                 }
+                updates.Add(key, item.Note);
             }
             return updates;
         }

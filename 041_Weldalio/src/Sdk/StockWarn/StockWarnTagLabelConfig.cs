@@ -3,6 +3,9 @@ using Weldalio.DataModel.Business;
 using Weldalio.Indicator;
 using Weldalio.Table.BaseModel;
 using System.Windows;
+using Weldalio.UI.Controls;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 
 namespace Weldalio.Sdk.StockWarn {
     /// <summary>
