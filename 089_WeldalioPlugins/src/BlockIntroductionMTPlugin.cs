@@ -313,11 +313,11 @@ namespace Weldalio.Plugins
             // stock.
             if (chartWidget == null)
             {
-                chartWidget = ICellMouseOverShow.TipChart();
+                chartWidget = CellMouseOverShowExtensions.TipChart();
             }
             if (chartTipPopup == null)
             {
-                chartTipPopup = ICellMouseOverShow.MakeChartTipPopup(chartWidget);
+                chartTipPopup = CellMouseOverShowExtensions.MakeChartTipPopup(chartWidget);
             }
             UIElement uiele = sender as UIElement;
             if (uiele != null)

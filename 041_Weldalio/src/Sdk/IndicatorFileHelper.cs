@@ -5,7 +5,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Xml;
 using Weldalio.Core;
-using Weldalio.Core.Base;
 using Weldalio.Sdk.Apm;
 using Weldalio.Util;
 

@@ -15,7 +15,8 @@ namespace Weldalio.Sdk.ModuleModel
 {
     /// <summary>
     /// Hover behaviour for a grid name cell: over the marker it shows the sticky note, elsewhere it
-    /// shows a delayed live trend chart.
+    /// shows a delayed live trend chart. The state is the implementer's; the behaviour is in
+    /// CellMouseOverShowExtensions (net48 runs no default interface methods).
     /// </summary>
     public interface ICellMouseOverShow
     {
@@ -28,8 +29,14 @@ namespace Weldalio.Sdk.ModuleModel
         WeldalioPopUp chartTipPopup { get; set; }
 
         Widget chartWidget { get; set; }
+    }
 
-        public void Show(FrameworkElement TargetUIElement, MouseEventArgs e)
+    /// <summary>
+    /// The hover behaviour of an ICellMouseOverShow, on its own state.
+    /// </summary>
+    public static class CellMouseOverShowExtensions
+    {
+        public static void Show(this ICellMouseOverShow provider, FrameworkElement TargetUIElement, MouseEventArgs e)
         {
             // Position is taken relative to the cell so it can be compared with the marker
             // rectangle in the same coordinates.
@@ -43,10 +50,10 @@ namespace Weldalio.Sdk.ModuleModel
                     // One pixel of slack on every side, e.g. a 10x10 marker at (5,5) gives a hit
                     // area of 12x12 at (4,4).
                     var expanded = new Rect(markerRect.X - 1, markerRect.Y - 1, markerRect.Width + 2, markerRect.Height + 2);
-                    NoteBubble = new BubbleWrapper(TargetUIElement, null, PositionType.Top, PositionType.Right, false) { CloseType = BubbleCloseType.OutOver };
+                    provider.NoteBubble = new BubbleWrapper(TargetUIElement, null, PositionType.Top, PositionType.Right, false) { CloseType = BubbleCloseType.OutOver };
                     //调整位置
-                    NoteBubble.XOffset = markerRect.X - 21 + markerRect.Width / 2;
-                    NoteBubble.YOffset -= markerRect.Y;
+                    provider.NoteBubble.XOffset = markerRect.X - 21 + markerRect.Width / 2;
+                    provider.NoteBubble.YOffset -= markerRect.Y;
 
                     // A zero-width marker means no note, so the hover test is skipped.
                     if ((cell._series as SecurityNameSeries).MarkerRect.Width > 0 && expanded.Contains(mouse))
@@ -56,40 +63,40 @@ namespace Weldalio.Sdk.ModuleModel
                         // timestamp; the chart is closed so both tips never show together.
                         if (presisteStickyNote?.StickyNotes.LastOrDefault()?.TimeStamp != null)
                         {
-                            NoteBubble.ShowNote(cell.CellNameDataText.Lbl_StickyNote, cell.CellNameDataText.value);
-                            if (chartTipPopup != null)
+                            provider.NoteBubble.ShowNote(cell.CellNameDataText.Lbl_StickyNote, cell.CellNameDataText.value);
+                            if (provider.chartTipPopup != null)
                             {
-                                SetChartPopupOpen(false);
+                                provider.SetChartPopupOpen(false);
                             }
                         }
                     }
                     else
                     {
-                        if (ShowCurrentTrend)
+                        if (provider.ShowCurrentTrend)
                         {
                             //如果是title区域，要先关掉备注弹出窗口
-                            NoteBubble.Close();
+                            provider.NoteBubble.Close();
                             if (!SystemConfig.Instance.BaseSet.IsShowTrendWindow)
                             {//用户选择不显示即时走势图的话，直接不继续
-                                SetChartPopupOpen(false);
+                                provider.SetChartPopupOpen(false);
                                 return;
                             }
 
                             // The popup is built once and then reused; only the security changes
                             // on later hovers.
-                            if (chartTipPopup == null)
+                            if (provider.chartTipPopup == null)
                             {
-                                (ChartWidget as ISecuritySettable).Security = cell.CellNameDataText.security;
-                                chartTipPopup = MakeChartTipPopup(ChartWidget);
+                                (provider.ChartWidget() as ISecuritySettable).Security = cell.CellNameDataText.security;
+                                provider.chartTipPopup = MakeChartTipPopup(provider.ChartWidget());
                             }
                             else
                             {
-                                (ChartWidget as ISecuritySettable).Security = cell.CellNameDataText.security;
+                                (provider.ChartWidget() as ISecuritySettable).Security = cell.CellNameDataText.security;
                             }
-                            chartTipPopup.PlacementTarget = TargetUIElement as UIElement;
+                            provider.chartTipPopup.PlacementTarget = TargetUIElement as UIElement;
                             // Places the chart just below the row, overlapping it by 4 pixels.
-                            chartTipPopup.VerticalOffset = cell.ActualHeight - 4;
-                            SetChartPopupOpen(true);
+                            provider.chartTipPopup.VerticalOffset = cell.ActualHeight - 4;
+                            provider.SetChartPopupOpen(true);
                         }
                     }
                 }
@@ -103,47 +110,47 @@ namespace Weldalio.Sdk.ModuleModel
         }
 
 
-        public void Hide(UIElement TargetUIElement, MouseEventArgs e)
+        public static void Hide(this ICellMouseOverShow provider, UIElement TargetUIElement, MouseEventArgs e)
         {
-            if (NoteBubble != null)
+            if (provider.NoteBubble != null)
             {
-                NoteBubble.Close();
+                provider.NoteBubble.Close();
             }
 
-            if (chartTipPopup != null)
+            if (provider.chartTipPopup != null)
             {
-                SetChartPopupOpen(false);
+                provider.SetChartPopupOpen(false);
             }
         }
         /// <summary>
         /// 设置图表弹窗是否可见
         /// </summary>
         /// <param name="isOpen">是否显示图表弹窗</param>
-        public void SetChartPopupOpen(bool isOpen)
+        public static void SetChartPopupOpen(this ICellMouseOverShow provider, bool isOpen)
         {
             // Opening is deferred 100 ms by a one-shot timer; moving away before then stops it, so
             // a quick pass over cells never flashes the chart.
             if (isOpen)
             {
-                if (MouseOverTimer == null)
+                if (provider.MouseOverTimer == null)
                 {
-                    MouseOverTimer = new System.Timers.Timer { Interval = 100 };
-                    MouseOverTimer.Elapsed += new ElapsedEventHandler(ChartPopupOpenEventHandler);
-                    MouseOverTimer.AutoReset = false;
+                    provider.MouseOverTimer = new System.Timers.Timer { Interval = 100 };
+                    provider.MouseOverTimer.Elapsed += (source, e) => provider.ChartPopupOpenEventHandler(source, e);
+                    provider.MouseOverTimer.AutoReset = false;
                 }
                 //新打开一个图表弹窗，打开之前先重新触发计时
-                MouseOverTimer.Start();
+                provider.MouseOverTimer.Start();
             }
 
             else
             {//关闭弹窗，重置弹窗定时器，打开弹窗定时器也随之终止内存中，不再继续走到时更新弹窗状态
                 // Stopping the timer first keeps a pending tick from reopening the popup after it
                 // was closed.
-                if (MouseOverTimer != null)
-                    MouseOverTimer.Stop();
-                if (chartTipPopup != null)
+                if (provider.MouseOverTimer != null)
+                    provider.MouseOverTimer.Stop();
+                if (provider.chartTipPopup != null)
                 {
-                    chartTipPopup.IsOpen = false;
+                    provider.chartTipPopup.IsOpen = false;
                 }
             }
         }
@@ -182,14 +189,14 @@ namespace Weldalio.Sdk.ModuleModel
         /// <summary>
         /// Elapsed runs on a thread-pool thread, so IsOpen has to be set through the UI dispatcher.
         /// </summary>
-        public void ChartPopupOpenEventHandler(object source, System.Timers.ElapsedEventArgs e)
+        public static void ChartPopupOpenEventHandler(this ICellMouseOverShow provider, object source, System.Timers.ElapsedEventArgs e)
         {
-            MouseOverTimer.Stop();
-            if (chartTipPopup != null)
+            provider.MouseOverTimer.Stop();
+            if (provider.chartTipPopup != null)
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
-                    chartTipPopup.IsOpen = true;
+                    provider.chartTipPopup.IsOpen = true;
                 });
             }
         }
@@ -197,16 +204,13 @@ namespace Weldalio.Sdk.ModuleModel
         /// <summary>
         /// Created lazily and cached in chartWidget so every popup shares the same chart instance.
         /// </summary>
-        public Widget ChartWidget
+        public static Widget ChartWidget(this ICellMouseOverShow provider)
         {
-            get
+            if (provider.chartWidget == null)
             {
-                if (chartWidget == null)
-                {
-                    chartWidget = TipChart();
-                }
-                return chartWidget;
+                provider.chartWidget = TipChart();
             }
+            return provider.chartWidget;
         }
     }
 }

@@ -5,7 +5,7 @@ using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Weldalio.Common
+namespace Weldalio.Sdk.ModuleModel
 {
     public static class TabItemHelp
     {

@@ -162,7 +162,7 @@ namespace Weldalio.Widgets
             get
             {
                 if (chartWidget == null)
-                    chartWidget = ICellMouseOverShow.TipChart();
+                    chartWidget = CellMouseOverShowExtensions.TipChart();
                 return chartWidget;
             }
         }
