@@ -33,8 +33,8 @@ namespace Weldalio.DataVisualization
         List<MainTitleArgs> titleArgsList = new List<MainTitleArgs>();
         public CandleATRHandler(ICandleInnerDataProvider candleDataHandler) : base(candleDataHandler)
         {
-            visualList.Add((Drawing.Interface.IPaintDrawingVisual)_trPolylinePlotter);
-            visualList.Add((Drawing.Interface.IPaintDrawingVisual)_atrPolylinePlotter);
+            visualList.Add((GalvoLin.Interface.IPaintDrawingVisual)_trPolylinePlotter);
+            visualList.Add((GalvoLin.Interface.IPaintDrawingVisual)_atrPolylinePlotter);
             _candleDataHandler = candleDataHandler;
         }
         
@@ -150,8 +150,8 @@ namespace Weldalio.DataVisualization
         }
         public override void InitVisual(IGetContainer chart)
         {
-            chart.AdjustVisuals((Drawing.Interface.IPaintDrawingVisual)_trPolylinePlotter, VisualType.MainVisual);
-            chart.AdjustVisuals((Drawing.Interface.IPaintDrawingVisual)_atrPolylinePlotter, VisualType.MainVisual);
+            chart.AdjustVisuals((GalvoLin.Interface.IPaintDrawingVisual)_trPolylinePlotter, VisualType.MainVisual);
+            chart.AdjustVisuals((GalvoLin.Interface.IPaintDrawingVisual)_atrPolylinePlotter, VisualType.MainVisual);
         }
         public override void InitVisualParameter()
         {

@@ -679,8 +679,8 @@ namespace Weldalio.DataVisualization
                     // A first-sealed state is drawn only when its direction matches the candle
                     // colour. An uncover state is drawn only when it opposes the candle colour.
                     // Other combinations are skipped.
-                    if ((isRise && (item.Key == LimitState.UpLimitFirstSealed || item.Key == LimitState.DownUnCover)) ||
-                        (!isRise && (item.Key == LimitState.DownLimitFirstSealed || item.Key == LimitState.UpUnCover)))
+                    if ((isRise && (item.Key == Weldalio.Context.LimitState.UpLimitFirstSealed || item.Key == Weldalio.Context.LimitState.DownUnCover)) ||
+                        (!isRise && (item.Key == Weldalio.Context.LimitState.DownLimitFirstSealed || item.Key == Weldalio.Context.LimitState.UpUnCover)))
                     {
                         continue;
                     }
