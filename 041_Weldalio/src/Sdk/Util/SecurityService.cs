@@ -1,0 +1,39 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Weldalio.Core;
+using Weldalio.Util;
+
+namespace Weldalio.Sdk.Util
+{
+    /// <summary>
+    /// A security from a market id and a code, as the MCP tools take them. A market id of "-1" (or
+    /// none) says that the market is not known: it is taken from the first hit of the stock search
+    /// (the IStockSearchProvider that searchStock uses) whose code is the code asked for; with no
+    /// such hit, or no search service, the result is Security.BadSecurity.
+    /// </summary>
+    public class SecurityService : Singleton<SecurityService>
+    {
+        public const string AnyMarket = "-1";
+
+        public async Task<Security> GetSecurityAsync(string market, string code)
+        {
+            code = code?.Trim();
+            if (string.IsNullOrEmpty(code))
+            {
+                return Security.BadSecurity;
+            }
+            if (!string.IsNullOrEmpty(market) && market != AnyMarket)
+            {
+                return new Security(market, code);
+            }
+            if (!McpBridge.TryResolve<IStockSearchProvider>(out var provider))
+            {
+                return Security.BadSecurity;
+            }
+            var found = await provider.SearchAsync(code);
+            var hit = found?.FirstOrDefault(it => it != null && !string.IsNullOrEmpty(it.Market) && string.Equals(it.Code, code, StringComparison.OrdinalIgnoreCase));
+            return hit == null ? Security.BadSecurity : new Security(hit.Market, hit.Code);
+        }
+    }
+}

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using Weldalio.Core;
+using Weldalio.Sdk;
+using Weldalio.Sdk.Util;
+using Xunit;
+
+namespace Weldalio.Tests.Sdk
+{
+    /// <summary>A tool's code turned into a security, its market given or found by the stock search.</summary>
+    public class SecurityServiceTests
+    {
+        // The same hits as StockValidationTests' search, which registers in the same place.
+        private sealed class Search : IStockSearchProvider
+        {
+            public Task<IEnumerable<StockSearchResult>> SearchAsync(string keyword)
+            {
+                var all = new[]
+                {
+                    new StockSearchResult { Code = "600000", Market = "USHA", Name = "Bank" },
+                    new StockSearchResult { Code = "600000", Market = "USHI", Name = "Index" },
+                    new StockSearchResult { Code = "600001", Market = "USHA", Name = "Other" },
+                };
+                return Task.FromResult(all.Where(it => it.Code.StartsWith(keyword)));
+            }
+        }
+
+        [Fact]
+        public async Task MarketIsGivenOrTakenFromTheFirstHitOfTheCode()
+        {
+            McpBridge.RegisterLocalService<IStockSearchProvider>(new Search());
+            var service = SecurityService.GetInstance();
+
+            Assert.Equal(new Security("USHA", "600000"), await service.GetSecurityAsync("-1", "600000"));
+            Assert.Equal(new Security("USHI", "600001"), await service.GetSecurityAsync("USHI", "600001"));
+            Assert.True(Security.IsNullOrBad(await service.GetSecurityAsync("-1", "6000")));
+            Assert.True(Security.IsNullOrBad(await service.GetSecurityAsync("-1", " ")));
+        }
+    }
+}
