@@ -1,7 +1,7 @@
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// Market session phase. UnKnow is last, so when the phase cannot be worked out callers should
+    /// Market session phase. UnKnow is not 0, so when the phase cannot be worked out callers should
     /// fall back to it rather than to 0, which is PreMarket.
     /// </summary>
     public enum TradeStatus
@@ -12,5 +12,7 @@ namespace Weldalio.Sdk
         PostMarket = 3,
         ClosedMarket = 4,
         UnKnow = 5,
+        /// <summary>The call-auction phase (StockTradeStatusInfo.IsCallAuction): the next free value.</summary>
+        PhaseCall = 6,
     }
 }
