@@ -8,7 +8,6 @@ using System.Windows.Media.Animation;
 using Jalsavan.Sdk;
 using Weldalio.UI;
 using Weldalio.Core;
-using Jalsavan.S.S.Interface;
 using Weldalio.Interface;
 using Weldalio.Api.Quotes;
 

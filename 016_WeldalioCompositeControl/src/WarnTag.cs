@@ -1,4 +1,3 @@
-using Jalsavan.S.S.Interface.Data;
 using Weldalio.Core;
 namespace Weldalio.CompositeControl
 {
