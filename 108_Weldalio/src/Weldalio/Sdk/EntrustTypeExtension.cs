@@ -25,9 +25,9 @@ namespace Weldalio.Sdk
             switch (type)
             {
                 case EntrustType.Buy:
-                    return BrushKeys.Red6;
+                    return Weldalio.UI.BrushKeys.Red6;
                 default:
-                    return BrushKeys.Green6;
+                    return Weldalio.UI.BrushKeys.Green6;
             }
         }
 

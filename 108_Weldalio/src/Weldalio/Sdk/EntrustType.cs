@@ -1,0 +1,13 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// The side of a level-2 order queue a board shows: the buy side, the sell side, or the
+    /// delegated orders (EntrustTypeExtension gives each its label, colour and request type).
+    /// </summary>
+    public enum EntrustType
+    {
+        Buy,
+        Sell,
+        Delegate
+    }
+}
