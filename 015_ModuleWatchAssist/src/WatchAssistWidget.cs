@@ -14,6 +14,7 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.WatchAssist
 {

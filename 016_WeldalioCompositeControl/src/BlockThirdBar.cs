@@ -56,7 +56,7 @@ namespace Weldalio.CompositeControl
                         var cmd = item.Tag as BarCommandInfo;
                         if (cmd != null)
                         {
-                            BratenorControl.SetCurPath(2, cmd.name, true);
+                            BratenorData.SetCurPath(2, cmd.name, true);
                         }
                     }
                 }
@@ -64,7 +64,7 @@ namespace Weldalio.CompositeControl
         }
 
         /// <summary>
-        /// text_key must exist in BratenorControl.PathNodes, otherwise the indexer throws before the
+        /// text_key must exist in BratenorData.PathNodes, otherwise the indexer throws before the
         /// tag is created.
         /// </summary>
         public void AddButtonMapping(string text_key, BlockBarCommand command, Block block, bool isCheck = false)
@@ -75,7 +75,7 @@ namespace Weldalio.CompositeControl
                 Margin = new Thickness(5, 3, 5, 3),
                 Padding = new Thickness(7, 0, 7, 0),
                 IsChecked = isCheck,
-                Tag = new BarCommandInfo(BratenorControl.PathNodes[text_key].DisplayName, command, block)
+                Tag = new BarCommandInfo(BratenorData.PathNodes[text_key].DisplayName, command, block)
             };
             btn.Checked += new RoutedEventHandler(HandleCommand);
             ListTags.Add(btn);
@@ -155,7 +155,7 @@ namespace Weldalio.CompositeControl
             // reports it later.
             if (btn.IsVisible && e != null)
             {
-                BratenorControl.SetCurPath(2, opt.name, true);
+                BratenorData.SetCurPath(2, opt.name, true);
             }
         }
 
@@ -186,6 +186,22 @@ namespace Weldalio.CompositeControl
                     break;
                 }
             }
+        }
+
+        /// <summary>
+        /// The key of the checked tag, as the navigation hooks read the third level (null when no keyed tag
+        /// is checked).
+        /// </summary>
+        public string SelectedNavigationKey =>
+            ListTags.FirstOrDefault(tag => tag.IsChecked == true && !string.IsNullOrEmpty(tag.ContentKey))?.ContentKey;
+
+        /// <summary>
+        /// Checks the tag of this key; false when the bar holds no such tag.
+        /// </summary>
+        public bool SelectNavigationKey(string key)
+        {
+            SetTargetWeldalioThirdTag(key);
+            return SelectedNavigationKey == key;
         }
     }
 

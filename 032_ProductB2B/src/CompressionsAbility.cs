@@ -8,8 +8,8 @@ namespace Product.B2B
     {
         private readonly Dictionary<CompressType, ICompressor> _compressors = new Dictionary<CompressType, ICompressor>
         {
-            { CompressType.zlib, new ApplicationZlibAbility() },
-            { CompressType.snappy, new ApplicationSnappyAbility() },
+            { CompressType.Zlib, new ApplicationZlibAbility() },
+            { CompressType.Snappy, new ApplicationSnappyAbility() },
         };
 
         public byte[] Run(CompressParam param)

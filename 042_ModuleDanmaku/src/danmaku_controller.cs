@@ -14,6 +14,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Xml;
+using Weldalio.UI.Controls;
 
 namespace Module.Danmaku
 {

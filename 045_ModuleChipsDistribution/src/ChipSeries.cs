@@ -5,6 +5,10 @@ using Weldalio.Sdk;
 using System.Windows.Media;
 using System.Windows;
 using Weldalio.Sdk.Controls;
+using Weldalio.Sdk.Misc;
+using static Weldalio.Sdk.Misc.formulas;
+using Weldalio.UI;
+using ChangeAxisType = Weldalio.Common.ChangeAxisType;
 
 namespace Module.ChipsDistribution
 {

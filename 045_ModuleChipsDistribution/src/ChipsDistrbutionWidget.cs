@@ -8,6 +8,9 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Controls;
 using Weldalio.Core;
+using static Weldalio.Sdk.Misc.formulas;
+using Weldalio.DataModel.Business;
+using Weldalio.UI.Controls;
 
 namespace Module.ChipsDistribution
 {
@@ -18,7 +21,7 @@ namespace Module.ChipsDistribution
         /// <summary>
         /// Placeholder security until the host assigns one through the security setter.
         /// </summary>
-        public Security _security = new Security(Markets.ShanghaiStockA, (Code)"600000");
+        public Security _security = new Security(Markets.ShanghaiStockA, new Code("600000"));
         private bool need_reupdate = true;
         public jeton_control data_control = new jeton_control();
         public ChipCanvas main_canvas = new ChipCanvas() { Background = Brushes.Tomato };
@@ -136,8 +139,8 @@ namespace Module.ChipsDistribution
             // Recalculate only after a stop, so repeated starts do not reload the data.
             if (need_reupdate)
             {
-                data_control.get_data_from_main_series_data(security.market);
-                data_control.re_calc_jeton(data_control.timer, _security.market);
+                data_control.get_data_from_main_series_data(security.Market);
+                data_control.re_calc_jeton(data_control.timer, _security.Market);
                 need_reupdate = false;
             }
         }

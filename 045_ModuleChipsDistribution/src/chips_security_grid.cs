@@ -7,6 +7,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Weldalio.Core;
+using Weldalio.Sdk.Misc;
+using static Weldalio.Sdk.Misc.formulas;
+using Weldalio.DataModel.Business;
+using Weldalio.UI.Controls;
 
 namespace Module.ChipsDistribution
 {
@@ -29,7 +33,7 @@ namespace Module.ChipsDistribution
         public chips_security_grid()
         {
             main_grid = new Grid();
-            _security = new Security(Markets.ShanghaiStockA, (Code)"600000");
+            _security = new Security(Markets.ShanghaiStockA, new Code("600000"));
             Border brd = new Border()
             {
                 Child = main_grid,
@@ -95,7 +99,7 @@ namespace Module.ChipsDistribution
         {
             int decimal_places = 2;
             // Index markets use whole numbers in the winner ratio.
-            if (security.market == Markets.ShanghaiIndex || security.market == Markets.ShenzhenIndex)
+            if (security.Market == Markets.ShanghaiIndex || security.Market == Markets.ShenzhenIndex)
                 decimal_places = 0;
             CCloudDataList main_series_data = formulas._cloud_data_list;
 

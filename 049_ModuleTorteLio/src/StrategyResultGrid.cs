@@ -10,6 +10,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.TorteLio
 {

@@ -12,6 +12,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
 namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>

@@ -16,6 +16,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.CompositeControl;
 using RecursiveLayouter = Weldalio.Sdk.RecursiveLayouter;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.NanoApps.LegacyPages;
 

@@ -27,6 +27,8 @@ using static System.Windows.Forms.AxHost;
 using System.Windows.Interop;
 using static Weldalio.NanoApps.Qx6.Util.TableColumnConfig;
 using Weldalio.Widgets;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using Block = Weldalio.Core.Block;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

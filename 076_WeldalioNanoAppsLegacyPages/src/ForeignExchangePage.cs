@@ -14,6 +14,7 @@ using Weldalio.Util;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

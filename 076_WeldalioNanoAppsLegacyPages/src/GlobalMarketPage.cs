@@ -18,6 +18,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Core.Interfaces;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

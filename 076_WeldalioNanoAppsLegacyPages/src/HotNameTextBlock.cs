@@ -14,6 +14,7 @@ using Weldalio.UI;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

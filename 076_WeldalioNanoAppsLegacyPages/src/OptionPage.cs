@@ -82,7 +82,7 @@ namespace Weldalio.NanoApps.LegacyPages
 
         private OptionKind _selectOption;
 
-        private Security _selectSecurity = new Security();
+        private Security _selectSecurity = Security.BadSecurity;
         private object _selectLock = new object();
 
         //etf:标的等类型为“深交所ETF”缓存

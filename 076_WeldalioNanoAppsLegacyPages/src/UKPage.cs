@@ -15,6 +15,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.Core;
 using System.Windows;
 using Weldalio.Table;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

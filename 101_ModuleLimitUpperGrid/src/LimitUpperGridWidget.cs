@@ -24,6 +24,7 @@ using Newtonsoft.Json;
 using System.Collections.ObjectModel;
 using Weldalio.Sdk.Quotes;
 using Weldalio.UI.Controls;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.LimitUpperGrid
 {

@@ -26,6 +26,7 @@ using Weldalio.Core;
 
 
 using EventHandler = Weldalio.Sdk.EventHandler;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.LimitupGene
 {

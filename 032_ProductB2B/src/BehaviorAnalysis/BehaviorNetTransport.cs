@@ -40,7 +40,7 @@ namespace Product.B2B.BehaviorAnalysis
                 Encoder = JavaScriptEncoder.Create(UnicodeRanges.All),
             };
             var jsonContent = new StringBuilder();
-            jsonContent.AppendJoin(",", eventBehaviors.Select(e => JsonSerializer.Serialize<object>(e, options)));
+            jsonContent.Append(string.Join(",", eventBehaviors.Select(e => JsonSerializer.Serialize<object>(e, options))));
             // The content is a JSON array of the serialized items, for example two events give
             // "[{...},{...}]" before base64 encoding.
             var c = EncodingOrEncryptionUtility.ToBase64String($"[{jsonContent}]");

@@ -17,6 +17,9 @@ namespace Weldalio.Sdk
 
         public string ProductName { get; set; } = string.Empty;
 
+        /// <summary>The product's limit on the self-stock list, as the file writes it (empty where it gives none).</summary>
+        public string SelfStockMaxCount { get; set; } = string.Empty;
+
         /// <summary>
         /// Takes the id and the name that the file gives (a value the file lacks stays as it was;
         /// a missing or unreadable file changes nothing), then runs <paramref name="loaded"/>, which
@@ -31,6 +34,7 @@ namespace Weldalio.Sdk
                     var product = XElement.Load(path).Element("Product");
                     ProductId = product?.Element("ProductId")?.Value ?? ProductId;
                     ProductName = product?.Element("ProductName")?.Value ?? ProductName;
+                    SelfStockMaxCount = product?.Element("SelfStockMaxCount")?.Value ?? SelfStockMaxCount;
                 }
             }
             catch (Exception e)

@@ -11,6 +11,7 @@ namespace Product.Voyager
     using System.Windows.Media;
     using System.Windows.Shapes;
     using Weldalio.Sdk.Controls;
+    using Weldalio.UI.Controls;
 
     public class nested_tag_contents_map
     {

@@ -2,6 +2,7 @@ namespace Product.Voyager
 {
     using Weldalio.Sdk;
     using Weldalio.Sdk.Controls;
+    using Weldalio.UI.Controls;
     using Weldalio.Sdk.ModuleModel;
     using System.Reflection;
     using System.Windows;

@@ -17,7 +17,7 @@ using Weldalio.UI.Controls;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System.Diagnostics;
-using Weldalio.LayoutManager.widget;
+using Weldalio.Context.Misc;
 namespace Product.Voyager
 {
     public static class LayoutAnalyzer

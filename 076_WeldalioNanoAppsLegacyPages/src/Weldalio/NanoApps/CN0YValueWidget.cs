@@ -17,6 +17,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 // ReSharper disable AsyncConverter.AsyncAwaitMayBeElidedHighlighting
 
 namespace Weldalio.NanoApps

@@ -11,6 +11,8 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Controls;
+using Weldalio.Sdk.ModuleModel.LumiPrimary;
+using Weldalio.CompositeControl;
 
 namespace Weldalio.Sdk.ModuleModel.PrisalinPrimary {
     /// Shell-agnostic navigation adaptor: visual truth + native commands only.

@@ -1,5 +1,6 @@
 using System.Windows.Controls;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
 
 namespace Product.Voyager.BaseControl
 {

@@ -1,4 +1,5 @@
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
 
