@@ -560,7 +560,7 @@ namespace Weldalio.DataVisualization
             try
             {
                 var result = false;
-                var timeEncode = GetTotalMinutes(DataCenter.ServerTimeV2, ref result);
+                var timeEncode = GetTotalMinutes(NewProtocol.DataCenter.ServerTimeV2, ref result);
 
                 // A true result from GetTotalMinutes means no estimate is produced for this server
                 // time.
@@ -570,7 +570,7 @@ namespace Weldalio.DataVisualization
                 var kLineData = _candleDataHandler.GetPartialCacheData(0);
                 // An estimate applies only when the newest cached candle belongs to the current
                 // server date. Otherwise the session has no live daily candle.
-                if (kLineData.Last().Key.Date != DataCenter.ServerTimeV2.Date)
+                if (kLineData.Last().Key.Date != NewProtocol.DataCenter.ServerTimeV2.Date)
                 {
                     return double.NaN;
                 }
@@ -679,8 +679,8 @@ namespace Weldalio.DataVisualization
                     // A first-sealed state is drawn only when its direction matches the candle
                     // colour. An uncover state is drawn only when it opposes the candle colour.
                     // Other combinations are skipped.
-                    if ((isRise && (item.Key == LimitState.UpLimitFirstSealed || item.Key == LimitState.DownUnCover)) ||
-                        (!isRise && (item.Key == LimitState.DownLimitFirstSealed || item.Key == LimitState.UpUnCover)))
+                    if ((isRise && (item.Key == Weldalio.Context.LimitState.UpLimitFirstSealed || item.Key == Weldalio.Context.LimitState.DownUnCover)) ||
+                        (!isRise && (item.Key == Weldalio.Context.LimitState.DownLimitFirstSealed || item.Key == Weldalio.Context.LimitState.UpUnCover)))
                     {
                         continue;
                     }
