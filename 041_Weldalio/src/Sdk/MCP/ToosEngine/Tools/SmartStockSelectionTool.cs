@@ -1,4 +1,5 @@
 using System;
+using Weldalio.Sdk.StockNameQuery;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
