@@ -39,6 +39,15 @@ namespace Weldalio.Sdk
 			return GetSelfStockBrushColorKeyNoCheck(security);
 		}
 
+		/// <summary>The title of a note window, with the security's code for {0} (Ruling 3: the code alone).</summary>
+		public static string StickyNotesTitle { get; } = "{0}";
+
+		/// <summary>
+		/// Asks before a window with unsaved work closes: true to save, false not to, null when the
+		/// dialog is closed; the save prompt of IndexCombinationNotify.
+		/// </summary>
+		public static bool? TipIsClose(string msg) => IndexCombinationNotify.ShowSaveMsg(msg);
+
 		public static string GetSelfStockBrushColorKeyNoCheck(Security security)
 		{
 			return NewProtocol.SelfStock.Contains(security) ? BrushKeys.SelfSecurityName : BrushKeys.SecurityName;

@@ -183,7 +183,7 @@ namespace Weldalio.Sdk
 
             noteWindow.Loaded += (sender, e) =>
             {
-                (stickyNote as ISecuritySettable).Security = security;
+                (stickyNote as Weldalio.Sdk.ModuleModel.ISecuritySettable).Security = security;
                 noteWindow.SetTitleContent(string.Format(Helpers.StickyNotesTitle, string.Empty));
             };
             CancelEventHandler closingHandler = null;
