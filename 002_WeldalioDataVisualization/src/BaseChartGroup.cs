@@ -22,6 +22,7 @@ using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.DataVisualization
 {
