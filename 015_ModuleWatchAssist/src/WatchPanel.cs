@@ -5,6 +5,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Input;
+using Theme = Weldalio.UI.Theme;
+using Weldalio.UI.Controls;
 
 namespace Module.WatchAssist
 {

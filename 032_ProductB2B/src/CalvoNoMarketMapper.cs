@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 
 namespace Product.B2B
 {

@@ -1,5 +1,6 @@
 using System.Threading.Tasks;
 using Weldalio.Sdk;
+using Weldalio.Context;
 
 namespace Product.B2B
 {

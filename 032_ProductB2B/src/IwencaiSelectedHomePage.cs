@@ -6,6 +6,7 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using CefSharp.WinForms;
+using Weldalio.DataModel.Business;
 
 namespace Product.B2B
 {

@@ -12,6 +12,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Tip;
+using Weldalio.Util;
 
 namespace Product.B2B {
     /// <summary>

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Windows.Data;
 using Weldalio.Core;
 using System.Windows;
+using Weldalio.DataModel.Business;
 
 namespace Product.B2B
 {

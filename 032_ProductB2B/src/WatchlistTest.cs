@@ -7,6 +7,7 @@ using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
 using Protocol = Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
 
 namespace Product.B2B
 {

@@ -4,6 +4,7 @@ using System.Windows.Interactivity;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.DataModel.Business;
 
 namespace Product.B2B
 {

@@ -10,6 +10,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using Weldalio.UI.Controls;
+using CodeListItem = Weldalio.Core.CodeListItem;
 
 namespace Module.BlockStockSetPanel
 {

@@ -17,6 +17,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Misc;
+using Module.BigTradeHistory;
 
 namespace Module.TradeHistory
 {

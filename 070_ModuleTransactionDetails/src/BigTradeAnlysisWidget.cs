@@ -3,6 +3,7 @@ using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows;
+using HuaCodeHead = Weldalio.Context.Misc.HuaCodeHead;
 
 namespace Module.TransactionDetails
 {

@@ -4,6 +4,7 @@ using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Module.BigTradeHistory;
 
 namespace Module.TransactionDetails
 {

@@ -18,6 +18,7 @@ using System.Windows.Shapes;
 using System.Xml;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using HuaCodeHead = Weldalio.Context.Misc.HuaCodeHead;
 namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis : UserControl, IWeakEventListener

@@ -17,6 +17,7 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Quotes;
 using Module.TransactionDetails.Tools;
 using Weldalio.UI.Controls;
+using CodeListItem = Weldalio.Core.CodeListItem;
 
 #endregion
 

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
+using Module.BigTradeHistory;
 
 namespace Module.TransactionDetails
 {

@@ -5,6 +5,8 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using Theme = Weldalio.UI.Theme;
+using Weldalio.UI.Controls;
 
 namespace Module.TransactionDetails
 {

@@ -8,6 +8,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Weldalio.UI.Controls;
+using Weldalio.Context.Misc;
+using Weldalio.CompositeControl;
 
 namespace Module.DiscoveryWidget
 {

@@ -14,6 +14,8 @@ using Weldalio.Sdk.ModuleModel;
 using System.Windows.Input;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI.Controls;
+using Weldalio.Context.Misc;
+using Theme = Weldalio.UI.Theme;
 namespace Module.DiscoveryWidget
 {
     class SingleUpWebWidget : UserControl

@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
+using layoutSelector = Weldalio.Common.layoutSelector;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -13,6 +13,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using IBlockSettable = Weldalio.Context.IBlockSettable;
+using TabItemHelp = Weldalio.Common.TabItemHelp;
 namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>

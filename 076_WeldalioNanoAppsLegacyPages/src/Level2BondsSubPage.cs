@@ -12,6 +12,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using DrawLineTools_instance = Weldalio.Common.DrawLineTools_instance;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

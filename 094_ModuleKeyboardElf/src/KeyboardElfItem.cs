@@ -4,6 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
+using CodeListItem = Weldalio.Core.CodeListItem;
+using Weldalio.UI.Controls;
 
 #endregion
 

@@ -16,6 +16,7 @@ using System.Windows.Data;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Core;
 using ReplyData = Weldalio.Sdk.ReplyData;
+using Weldalio.UI.Controls;
 
 //**********************************************模块化代码**********************************************/
 namespace Module.FiveHundredPrice

@@ -3,6 +3,7 @@ using System;
 using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
+using Theme = Weldalio.UI.Theme;
 
 namespace Module.SecurityGrid
 {

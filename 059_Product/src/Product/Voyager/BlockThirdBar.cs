@@ -5,6 +5,7 @@ using System.Windows.Media.Animation;
 using System.Windows.Media;
 using System.Collections.Generic;
 using Weldalio.Sdk.Controls;
+using Weldalio.Core;
 
 namespace Product.Voyager
 {

@@ -8,6 +8,7 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using System.Runtime.CompilerServices;
 using static Weldalio.Sdk.ModuleModel.WidgetLayout;
+using Weldalio.Core;
 
 namespace Product.Voyager
 {

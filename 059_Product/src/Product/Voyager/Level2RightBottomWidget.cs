@@ -14,6 +14,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Resources;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 
 namespace Product.Voyager
 {

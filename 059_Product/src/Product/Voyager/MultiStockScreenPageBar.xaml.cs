@@ -9,6 +9,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 namespace Product.Voyager
 {
     /// <summary>

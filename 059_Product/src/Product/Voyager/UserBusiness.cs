@@ -1,4 +1,5 @@
 using Weldalio.Context;
+using Weldalio.Core.StockAlert;
 
 namespace Product.Voyager
 {

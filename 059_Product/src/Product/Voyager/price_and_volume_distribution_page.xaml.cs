@@ -2,6 +2,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.Core;
 
 namespace Product.Voyager
 {

@@ -6,6 +6,7 @@ using System.Windows.Interop;
 using System.Windows.Input;
 using System.Windows;
 using System.Windows.Automation.Peers;
+using Weldalio.Core;
 namespace Product.Voyager
 { 
     /// <summary>

@@ -18,6 +18,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using PageNames = Weldalio.Context.Misc.PageNames;
 // ReSharper disable AsyncConverter.AsyncAwaitMayBeElidedHighlighting
 
 namespace Weldalio.NanoApps

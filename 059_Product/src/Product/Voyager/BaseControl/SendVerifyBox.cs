@@ -6,6 +6,7 @@ using System;
 using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.CompositeControl;
 
 namespace Product.Voyager.BaseControl
 {

@@ -4,6 +4,7 @@ using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using Weldalio.CompositeControl;
 
 
 namespace Product.Voyager.BaseControl
