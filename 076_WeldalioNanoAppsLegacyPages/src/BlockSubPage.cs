@@ -13,7 +13,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using IBlockSettable = Weldalio.Context.IBlockSettable;
-using TabItemHelp = Weldalio.Common.TabItemHelp;
 namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>

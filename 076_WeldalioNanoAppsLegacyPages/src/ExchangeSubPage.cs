@@ -10,7 +10,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using TabItemHelp = Weldalio.Common.TabItemHelp;
 
 
 namespace Weldalio.NanoApps.LegacyPages

@@ -16,7 +16,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using TabItemHelp = Weldalio.Common.TabItemHelp;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

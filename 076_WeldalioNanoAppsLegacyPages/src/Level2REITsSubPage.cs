@@ -20,7 +20,6 @@ using Weldalio.UI.Controls;
 using Weldalio.Table;
 using Weldalio.DataModel.Business;
 using Weldalio.Core.Auth.V1;
-using TabItemHelp = Weldalio.Common.TabItemHelp;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

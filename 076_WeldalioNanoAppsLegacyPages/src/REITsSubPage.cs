@@ -22,7 +22,6 @@ using Weldalio.Sdk.StockWarn;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.EventAggragetor;
 using Weldalio.Sdk.Misc;
-using TabItemHelp = Weldalio.Common.TabItemHelp;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

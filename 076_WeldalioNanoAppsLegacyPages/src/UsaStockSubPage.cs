@@ -19,7 +19,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core.Common;
-using TabItemHelp = Weldalio.Common.TabItemHelp;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
