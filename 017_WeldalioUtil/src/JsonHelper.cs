@@ -22,6 +22,25 @@ namespace Weldalio.Util
         }
 
         /// <summary>
+        /// As above; with logError false, text that does not parse gives default(T) without a log line.
+        /// </summary>
+        public static T DeserializeObjectByString<T>(string json, bool logError)
+        {
+            if (logError || string.IsNullOrWhiteSpace(json))
+            {
+                return DeserializeObjectByString<T>(json);
+            }
+            try
+            {
+                return System.Text.Json.JsonSerializer.Deserialize<T>(json);
+            }
+            catch (Exception ex) when (ex is System.Text.Json.JsonException || ex is NotSupportedException)
+            {
+                return default(T);
+            }
+        }
+
+        /// <summary>
         /// Fills obj and returns true; on failure obj is left as it was, and the widget, business
         /// and message given name the failure in the log.
         /// </summary>

@@ -188,8 +188,8 @@ namespace Weldalio.Context
 
 
         /// <summary>
-        /// Thin adapter over the SDK's OperationWeb for login, token and quit-window calls. Every
-        /// member forwards to Weldalio.Sdk.OperationWeb.GetInstance().
+        /// Thin adapter over the operation server client (092's OperationWeb) for login, token and quit-window calls. Every
+        /// member forwards to Weldalio.Common.OperationWeb.GetInstance().
         /// </summary>
         class OperationWeb : Singleton<OperationWeb>, IOperationWeb
         {
@@ -197,29 +197,29 @@ namespace Weldalio.Context
             /// Computed on every read, so it reflects the SDK's current user group rather than a
             /// value captured once.
             /// </summary>
-            public string CurrentUserGroup { get => Weldalio.Sdk.OperationWeb.GetInstance().GetCurrentUserGroup(); }
+            public string CurrentUserGroup { get => Weldalio.Common.OperationWeb.GetInstance().GetCurrentUserGroup(); }
             /// <summary>
             /// Returns the SDK task unchanged. The caller awaits it and sees any exception it
             /// raises.
             /// </summary>
             public Task GetTokenWithNoTokens()
             {
-                return Weldalio.Sdk.OperationWeb.GetInstance().GetTokenWithNoTokens();
+                return Weldalio.Common.OperationWeb.GetInstance().GetTokenWithNoTokens();
             }
             public void TelnoRexin()
             {
-                Weldalio.Sdk.OperationWeb.GetInstance().TelnoRexin();
+                Weldalio.Common.OperationWeb.GetInstance().TelnoRexin();
             }
             public void JudgeToken()
             {
-                Weldalio.Sdk.OperationWeb.GetInstance().JudgeToken();
+                Weldalio.Common.OperationWeb.GetInstance().JudgeToken();
             }
             /// <summary>
             /// Creates a WPF Window, so call it on the UI thread.
             /// </summary>
             public System.Windows.Window MakeQuitWindow(string title, string leftTitle, string imgFullPath)
             {
-                return Weldalio.Sdk.OperationWeb.GetInstance().MakeQuitWindow(title, leftTitle, imgFullPath);
+                return Weldalio.Common.OperationWeb.GetInstance().MakeQuitWindow(title, leftTitle, imgFullPath);
             }
         }
 

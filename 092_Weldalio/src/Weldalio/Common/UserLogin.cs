@@ -1,6 +1,7 @@
 using Weldalio.Core.Auth.V1;
 using Weldalio.Util;
 using Jalsavan.Sdk;
+using Weldalio.Sdk;
 using Newtonsoft.Json;
 using System;
 using System.IO.Compression;
@@ -20,7 +21,7 @@ namespace Weldalio.Common
         }
     }
 
-    public class OperationWeb : Singleton<OperationWeb>
+    public partial class OperationWeb : Singleton<OperationWeb>
     {
         private const string auth_format = "{0} {1}";
 
@@ -76,7 +77,7 @@ namespace Weldalio.Common
             }
         }
 
-        public string MapToJson(AuthPassportV1 passport)
+        public string MapToJson(Weldalio.Core.Interfaces.Auth.IAuthPassport passport)
         {
             return JsonHelper.SerializeObjectByModel(passport.PassportValueDictionary);
         }
