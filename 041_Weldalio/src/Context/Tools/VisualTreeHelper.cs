@@ -116,8 +116,8 @@ namespace Weldalio.Context.Tools
         /// <param name="list"></param>
         public void FindChildControl<T>(DependencyObject dependencyObject, ref List<T> list) where T : DependencyObject
         {
-            // list is passed by ref and is filled in by the helper.
-            Weldalio.Sdk.Util.VirtualTreeHelpers.FindChildControl(dependencyObject, ref list);
+            // list is passed by ref and is filled in by the SDK helper (020 builds the older VirtualTreeHelpers without it).
+            Weldalio.Sdk.Helpers.FindChildControl(dependencyObject, ref list);
         }
     }
 }
