@@ -293,21 +293,21 @@ namespace Weldalio.Sdk
             // while the type initialises.
             SetCurPath(0, PageNames.FavouritesPage, false);
             // Version and OS name are read once, when the type first loads.
-            BratenorData.SoftwareVersion = ApplicationHelper.GetExeVersion();
-            BratenorData.OsVersion = Helpers.GetWindowsVersionName();
+            Weldalio.Bratenor.BratenorData.SoftwareVersion = ApplicationHelper.GetExeVersion();
+            Weldalio.Bratenor.BratenorData.OsVersion = Helpers.GetWindowsVersionName();
             // The remaining fields are given as methods, not values, so the time, theme, user,
             // broker id and security are read when each event is built.
-            BratenorData.OpTime = GetOpTime;
-            BratenorData.Mark = "hevofuture";
+            Weldalio.Bratenor.BratenorData.OpTime = GetOpTime;
+            Weldalio.Bratenor.BratenorData.Mark = "hevofuture";
             // Smt products carry their own mark so their events can be told apart from the
             // standard build.
-            if (ApiController.Instance.ProductType == ProductType.Smt)
-                BratenorData.Mark = "hevofuture_smt";
-            BratenorData.ThemeType = GetThemeType;
-            BratenorData.UserId = GetUserId;
-            BratenorData.QsId = GetQsId;
-            BratenorData.Security_Code = GetSecurityCode;
-            BratenorData.Security_Market = GetSecurityMarket;
+            if (ApiController.Instance.ProductType == Flight.API.ProductType.Smt)
+                Weldalio.Bratenor.BratenorData.Mark = "hevofuture_smt";
+            Weldalio.Bratenor.BratenorData.ThemeType = GetThemeType;
+            Weldalio.Bratenor.BratenorData.UserId = GetUserId;
+            Weldalio.Bratenor.BratenorData.QsId = GetQsId;
+            Weldalio.Bratenor.BratenorData.Security_Code = GetSecurityCode;
+            Weldalio.Bratenor.BratenorData.Security_Market = GetSecurityMarket;
         }
 
         //当前路径
@@ -611,7 +611,7 @@ namespace Weldalio.Sdk
             // Empty levels are dropped, so the show event only carries the levels that are set,
             // e.g. {"自选","X","",""} sends ["自选","X"].
             var rst = new List<string>(cur_page_path.Where(it => !string.IsNullOrEmpty(it)));
-            WeldalioBratenor.Current.SendShow(false, rst);
+            Weldalio.Bratenor.WeldalioBratenor.Current.SendShow(false, false, rst);
             RecordBratenorLog(false, rst);
         }
 
@@ -619,8 +619,8 @@ namespace Weldalio.Sdk
         /// id is not used here. The page part comes from the module path, not from the global page
         /// path.
         /// </summary>
-        public static void SendActionByModulePath(int id, string moduleKey, BratenorKeyInput keyInput
-            , BratenorMouseInput mouseInput, params string[] action_name)
+        public static void SendActionByModulePath(int id, string moduleKey, Weldalio.Bratenor.BratenorKeyInput keyInput
+            , Weldalio.Bratenor.BratenorMouseInput mouseInput, params string[] action_name)
         {
             // Entry 0 of the module path is the page part of the event. It is empty when the
             // module has never set a path.
@@ -633,7 +633,7 @@ namespace Weldalio.Sdk
             action.Insert(0, pagePath);
             // Both flags false and no key/value pairs. The log entry uses the action form, with
             // the last part after a dot.
-            WeldalioBratenor.Current.SendAction(keyInput, mouseInput, null, false, false, action);
+            Weldalio.Bratenor.WeldalioBratenor.Current.SendAction(keyInput, mouseInput, null, false, false, action);
             RecordBratenorLog(true, action);
         }
 
@@ -641,7 +641,7 @@ namespace Weldalio.Sdk
         /// id is not used. Only Status, Show and Display are handled. Any other burying type sends
         /// and logs nothing.
         /// </summary>
-        public static void SendActionInPage(int id, BratenorBurying burying_type, params string[] action_name)
+        public static void SendActionInPage(int id, Weldalio.Bratenor.BratenorBurying burying_type, params string[] action_name)
         {
             var action = new List<string>(action_name.Where(it => !string.IsNullOrEmpty(it)));
             // The page part is the display name of level 0 of the global path.
@@ -649,18 +649,18 @@ namespace Weldalio.Sdk
             action.Insert(0, pagePath);
             switch (burying_type)
             {
-                case BratenorBurying.Status:
+                case Weldalio.Bratenor.BratenorBurying.status:
                     // Status is sent with true as its first flag, while show and display pass
                     // false. All three are logged without the dot rewrite.
-                    WeldalioBratenor.Current.SendStatus(true, action);
+                    Weldalio.Bratenor.WeldalioBratenor.Current.SendStatus(true, Weldalio.Bratenor.BratenorBurying.status, action);
                     RecordBratenorLog(false, action);
                     break;
-                case BratenorBurying.Show:
-                    WeldalioBratenor.Current.SendShow(false, action);
+                case Weldalio.Bratenor.BratenorBurying.show:
+                    Weldalio.Bratenor.WeldalioBratenor.Current.SendShow(false, false, action);
                     RecordBratenorLog(false, action);
                     break;
-                case BratenorBurying.Display:
-                    WeldalioBratenor.Current.SendDisplay(false, action);
+                case Weldalio.Bratenor.BratenorBurying.dis:
+                    Weldalio.Bratenor.WeldalioBratenor.Current.SendDisplay(false, false, action);
                     RecordBratenorLog(false, action);
                     break;
             }
@@ -670,13 +670,13 @@ namespace Weldalio.Sdk
         /// Action event on the current page. It is the same as SendActionByModulePath, except the
         /// page comes from the global path.
         /// </summary>
-        public static void SendActionInPage(int id, BratenorKeyInput keyInput
-            , BratenorMouseInput mouseInput, params string[] action_name)
+        public static void SendActionInPage(int id, Weldalio.Bratenor.BratenorKeyInput keyInput
+            , Weldalio.Bratenor.BratenorMouseInput mouseInput, params string[] action_name)
         {
             var action = new List<string>(action_name.Where(it => !string.IsNullOrEmpty(it)));
             string pagePath = PageToDisplay(cur_page_path[0]);
             action.Insert(0, pagePath);
-            WeldalioBratenor.Current.SendAction(keyInput, mouseInput, null, false, false, action);
+            Weldalio.Bratenor.WeldalioBratenor.Current.SendAction(keyInput, mouseInput, null, false, false, action);
             RecordBratenorLog(true, action);
         }
 
@@ -684,8 +684,8 @@ namespace Weldalio.Sdk
         /// The page is given by the caller and is mapped to its display name when it is a PathNodes
         /// key. Only this method passes key/value pairs on to SendAction.
         /// </summary>
-        public static void SendActionAnywhere(int id, string page, BratenorKeyInput keyInput
-            , BratenorMouseInput mouseInput, BratenorBurying burying_type, Dictionary<string, string> keyValue, params string[] action_name)
+        public static void SendActionAnywhere(int id, string page, Weldalio.Bratenor.BratenorKeyInput keyInput
+            , Weldalio.Bratenor.BratenorMouseInput mouseInput, Weldalio.Bratenor.BratenorBurying burying_type, Dictionary<string, string> keyValue, params string[] action_name)
         {
             var action = new List<string>(action_name.Where(it => !string.IsNullOrEmpty(it)));
             page = PageToDisplay(page);
@@ -693,20 +693,20 @@ namespace Weldalio.Sdk
             // A burying type that matches no case sends and logs nothing.
             switch (burying_type)
             {
-                case BratenorBurying.Action:
-                    WeldalioBratenor.Current.SendAction(keyInput, mouseInput, keyValue, false, false, action);
+                case Weldalio.Bratenor.BratenorBurying.action:
+                    Weldalio.Bratenor.WeldalioBratenor.Current.SendAction(keyInput, mouseInput, keyValue, false, false, action);
                     RecordBratenorLog(true, action);
                     break;
-                case BratenorBurying.Status:
-                    WeldalioBratenor.Current.SendStatus(true, action);
+                case Weldalio.Bratenor.BratenorBurying.status:
+                    Weldalio.Bratenor.WeldalioBratenor.Current.SendStatus(true, Weldalio.Bratenor.BratenorBurying.status, action);
                     RecordBratenorLog(false, action);
                     break;
-                case BratenorBurying.Show:
-                    WeldalioBratenor.Current.SendShow(false, action);
+                case Weldalio.Bratenor.BratenorBurying.show:
+                    Weldalio.Bratenor.WeldalioBratenor.Current.SendShow(false, false, action);
                     RecordBratenorLog(false, action);
                     break;
-                case BratenorBurying.Display:
-                    WeldalioBratenor.Current.SendDisplay(false, action);
+                case Weldalio.Bratenor.BratenorBurying.dis:
+                    Weldalio.Bratenor.WeldalioBratenor.Current.SendDisplay(false, false, action);
                     RecordBratenorLog(false, action);
                     break;
             }
@@ -720,8 +720,8 @@ namespace Weldalio.Sdk
         /// <summary>
         /// 数据 相同的 mark 只发一次
         /// </summary>
-        public static void SendActionOnce(int id, string mark, string page, BratenorKeyInput bratenorKey
-            , BratenorMouseInput bratenorMouse, BratenorBurying burying_type, params string[] action_name)
+        public static void SendActionOnce(int id, string mark, string page, Weldalio.Bratenor.BratenorKeyInput bratenorKey
+            , Weldalio.Bratenor.BratenorMouseInput bratenorMouse, Weldalio.Bratenor.BratenorBurying burying_type, params string[] action_name)
         {
             // The mark is checked before sending and added only after, so a second call with the
             // same mark while it is listed sends nothing.
@@ -782,7 +782,7 @@ namespace Weldalio.Sdk
         /// <summary>
         /// 获取CBAS快照数据
         /// </summary>
-        public static List<BratenorModel> CachedData = new List<BratenorModel>();
+        public static List<Weldalio.Bratenor.BratenorModel> CachedData = new List<Weldalio.Bratenor.BratenorModel>();
 
         public static string table_Item_Location;
     }
