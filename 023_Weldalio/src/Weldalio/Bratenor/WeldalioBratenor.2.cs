@@ -9,7 +9,11 @@ namespace Weldalio.Bratenor
         action,
         status,
         show,
-        dis
+        dis,
+        /// <summary>
+        /// No event: BratenorControl's switches send nothing for it, so BuryingType never sees it.
+        /// </summary>
+        None
     }
 
     public enum BratenorUserInput

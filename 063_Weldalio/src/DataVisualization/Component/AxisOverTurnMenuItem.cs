@@ -7,6 +7,8 @@ using static Jalsavan.Sdk.AppService;
 using Weldalio.Sdk;
 using Flight.Base;
 using Weldalio.Interface;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
 
 namespace Weldalio.DataVisualization.Component
 {

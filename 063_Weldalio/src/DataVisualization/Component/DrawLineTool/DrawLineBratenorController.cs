@@ -3,6 +3,10 @@ using Weldalio.DataVisualization.Interface;
 using Weldalio.Bratenor;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
+using Weldalio.Context.Misc;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
 
 namespace Weldalio.DataVisualization.Component.DrawLineTool
 {
@@ -21,7 +25,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
         public void SendShowHandler(IBratenorController.ActionPage actionPage, string[] action)
         {
-            BratenorControl.SendActionInPage(DrawLinePageId, BratenorBurying.Show, action);
+            BratenorControl.SendActionInPage(DrawLinePageId, BratenorBurying.show, action);
         }
 
         public void SendStatusHandler(IBratenorController.ActionPage actionPage, params string[] action)
@@ -32,7 +36,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                 PageNames.GlobalPage,
                 BratenorKeyInput.NoneKey,
                 BratenorMouseInput.NoneMouse,
-                BratenorBurying.Status, null, action);
+                BratenorBurying.status, null, action);
         }
     }
 }
