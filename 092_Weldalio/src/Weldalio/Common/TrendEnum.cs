@@ -87,7 +87,10 @@ namespace Weldalio.Common
         /// <summary>
         ///  分时-reist
         /// </summary>
-        REITs_B2B_NorreTix              //reits-分时图 B2B定制版
+        REITs_B2B_NorreTix,              //reits-分时图 B2B定制版
+        None,                           //无走势图组件
+        MiniTrendWithoutTool,           //Mini版走势图
+        MiniTrendWithoutFloatWindow,    //Mini版走势图(去除浮窗)
     }
 
     /// <summary>
@@ -149,6 +152,8 @@ namespace Weldalio.Common
         /// 三日图-债券 B2B定制 菜单
         /// </summary>
         Bonds_B2B_NorreTix, //三日图，菜单项 -债券 B2B定制 菜单
+        None, //无菜单项
+        MiniTrend, //Mini版走势图 右键菜单项
        
     }
 
@@ -172,5 +177,6 @@ namespace Weldalio.Common
         Mini,   //迷你走势图
         REITs, //五日图，工具条 -REITs
         SHSZ_B2B, //五日图，工具条 -沪深B2B
+        None, //无工具条
     } // end enum
 }
