@@ -50,5 +50,7 @@ namespace Weldalio.DataVisualization.Interface
         HongKong_B2B_NorreTix,
         NewThreeBoard_B2B_NorreTix,
         REITs_B2B_NorreTix,
+        MiniCandleWithoutTool,
+        MiniCandleWithoutFloatWindow,
     }
 }

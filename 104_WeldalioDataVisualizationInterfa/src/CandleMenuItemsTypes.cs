@@ -33,6 +33,7 @@ namespace Weldalio.DataVisualization.Interface
         Bonds_B2B_NorreTix,
         NewThreeBoard_B2B_NorreTix,
         REITs_B2B_NorreTix,
+        MiniCandle,
     }
 
     /// <summary>
