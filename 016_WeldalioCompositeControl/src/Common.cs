@@ -1,6 +1,7 @@
 using Flight.Base;
 using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Interface;
 using Weldalio.Util;
 using Jalsavan.Sdk;

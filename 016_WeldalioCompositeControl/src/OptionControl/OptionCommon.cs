@@ -1,5 +1,6 @@
 using Flight.Base;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;

@@ -2489,6 +2489,31 @@ namespace Weldalio.Core
 			return await data_center.RequestDataV2Async(request, staticInfo);
 		}
 
+		/// <summary>
+		/// The market list request of RequestMarketSecurityListV2 over several markets, named comma-joined in one
+		/// "market" key as RequestWencaiStocksV2 does.
+		/// </summary>
+		public static async Task<DataResponseV2> RequestMarketsSecurityListV2Async(this DataCenter data_center, IEnumerable<Market> markets, int sort_begin, int sort_count, Field sort_field, SortOrder sort_order, string pageId = "", DateTime? businessSendTime = null)
+		{
+			businessSendTime = businessSendTime ?? DateTime.Now;
+			var kvs = new List<string>
+			{
+				"id=6",
+				DataCenterExtension.MakeKeyValue("market", string.Join<Market>(",", markets)),
+				$"sortbegin={sort_begin}",
+				$"sortcount={sort_count}",
+				$"sortid={sort_field.FieldID}",
+				"sortorder=" + ((sort_order == SortOrder.DESC) ? "D" : "A")
+			};
+			if (DataCenterExtension.realtime_year_period_field.IndexOf(sort_field as QuoteField) >= 0)
+			{
+				kvs.Add(DataCenterExtension.MakeKeyValue("FuncPeriod", "28673"));
+			}
+			string request = DataCenterExtension.JoinKeyValuesV2(kvs.ToArray());
+			HqStatisticTraceInfo staticInfo = DataCenterExtension.AddRequestLog(request, pageId, businessSendTime, "");
+			return await data_center.RequestDataV2Async(request, staticInfo);
+		}
+
 		public static async Task<DataResponseV2> RequestQuerySecuritiesV2(this DataCenter data_center, string query_key, string pageId = "", DateTime? businessSendTime = null)
 		{
 			businessSendTime = businessSendTime ?? DateTime.Now;

@@ -69,6 +69,9 @@ namespace Jalsavan.Sdk
         public static Task<DataResponseV2> RequestMarketSecurityListV2(Market market, int begin, int count, Field sortField, SortOrder sortOrder)
             => Center.RequestMarketSecurityListV2(market, begin, count, sortField, sortOrder);
 
+        public static Task<DataResponseV2> RequestMarketsSecurityListV2Async(IEnumerable<Market> markets, int begin, int count, Field sortField, SortOrder sortOrder)
+            => Center.RequestMarketsSecurityListV2Async(markets, begin, count, sortField, sortOrder);
+
         public static Task<DataResponseV2> RequestTodayTimeInfoV2(Security security)
             => Center.RequestTodayTimeInfoV2(security);
 

@@ -14,6 +14,10 @@ namespace Weldalio.Core
         /// </summary>
         Descending = 1,
         /// <summary>
+        /// No order asked for (the next free number; requests send it as ascending)
+        /// </summary>
+        None = 2,
+        /// <summary>
         /// The names other callers give the same two orders: ascending (smaller first) and descending (bigger first).
         /// </summary>
         Asc = Ascending,
