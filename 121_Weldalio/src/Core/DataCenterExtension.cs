@@ -2450,48 +2450,12 @@ namespace Weldalio.Core
 			{
 				return new DataResponseV2();
 			}
-			businessSendTime = businessSendTime ?? DateTime.Now;
-			string Newrid = "id=6";
-			string Newmarket = "market=" + market.ToString();
-			string Newsortbegin = $"sortbegin={sort_begin}";
-			string Newsortcount = $"sortcount={sort_count}";
-			string Newsortid = $"sortid={sort_field.FieldID}";
-			string Newsortorder = "sortorder=" + ((sort_order == SortOrder.DESC) ? "D" : "A");
-			string request = string.Empty;
-			// A sort field that is not a QuoteField becomes null and simply fails the lookup.
-			if (DataCenterExtension.realtime_year_period_field.IndexOf(sort_field as QuoteField) >= 0)
-			{
-				string Comonick = DataCenterExtension.MakeKeyValue("FuncPeriod", "28673");
-				request = DataCenterExtension.JoinKeyValuesV2(new string[]
-				{
-					Newrid,
-					Newmarket,
-					Newsortbegin,
-					Newsortcount,
-					Newsortid,
-					Newsortorder,
-					Comonick
-				});
-			}
-			else
-			{
-				request = DataCenterExtension.JoinKeyValuesV2(new string[]
-				{
-					Newrid,
-					Newmarket,
-					Newsortbegin,
-					Newsortcount,
-					Newsortid,
-					Newsortorder
-				});
-			}
-			HqStatisticTraceInfo staticInfo = DataCenterExtension.AddRequestLog(request, pageId, businessSendTime, "");
-			return await data_center.RequestDataV2Async(request, staticInfo);
+			return await data_center.RequestMarketsSecurityListV2Async(new[] { market }, sort_begin, sort_count, sort_field, sort_order, pageId, businessSendTime);
 		}
 
 		/// <summary>
-		/// The market list request of RequestMarketSecurityListV2 over several markets, named comma-joined in one
-		/// "market" key as RequestWencaiStocksV2 does.
+		/// The market list request (id 6) over one or more markets, named comma-joined in one "market" key as
+		/// RequestWencaiStocksV2 does; RequestMarketSecurityListV2 sends it for one market.
 		/// </summary>
 		public static async Task<DataResponseV2> RequestMarketsSecurityListV2Async(this DataCenter data_center, IEnumerable<Market> markets, int sort_begin, int sort_count, Field sort_field, SortOrder sort_order, string pageId = "", DateTime? businessSendTime = null)
 		{
@@ -2499,12 +2463,13 @@ namespace Weldalio.Core
 			var kvs = new List<string>
 			{
 				"id=6",
-				DataCenterExtension.MakeKeyValue("market", string.Join<Market>(",", markets)),
+				DataCenterExtension.MakeKeyValues("market", markets.Select(market => market.ToString())),
 				$"sortbegin={sort_begin}",
 				$"sortcount={sort_count}",
 				$"sortid={sort_field.FieldID}",
 				"sortorder=" + ((sort_order == SortOrder.DESC) ? "D" : "A")
 			};
+			// A sort field that is not a QuoteField becomes null and simply fails the lookup.
 			if (DataCenterExtension.realtime_year_period_field.IndexOf(sort_field as QuoteField) >= 0)
 			{
 				kvs.Add(DataCenterExtension.MakeKeyValue("FuncPeriod", "28673"));
