@@ -30,6 +30,8 @@ namespace Weldalio.Core
     forward_right = Forward,
     back_right = Backward,
     backward = Backward,
+    forward = Forward,
+    original = Exclude,
     不复权 = Exclude,
   }
 }

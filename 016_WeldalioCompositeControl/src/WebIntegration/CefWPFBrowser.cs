@@ -26,6 +26,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using Weldalio.Core;
 using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.CompositeControl.WebIntegration
 {
@@ -154,7 +155,7 @@ namespace Weldalio.CompositeControl.WebIntegration
             try
             {
                 SetCookie();
-                if (DataCenter.IsLogined())
+                if (NewProtocol.DataCenter.IsLogined())
                 {
                     NeedResetCookie = false;
                 }
@@ -198,7 +199,7 @@ namespace Weldalio.CompositeControl.WebIntegration
         {
             try
             {
-                if (DataCenter.IsLogined())
+                if (NewProtocol.DataCenter.IsLogined())
                 {
                     if (NeedResetCookie)
                     {

@@ -26,6 +26,7 @@ using Pen = System.Drawing.Pen;
 using Size = System.Windows.Size;
 using Stream = System.IO.Stream;
 using Image = System.Windows.Controls.Image;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.CompositeControl.WebIntegration
 {

@@ -80,7 +80,7 @@ namespace Weldalio.CompositeControl.WebIntegration
             var cefparams = cefWebCenter.instance.getProperty<int>(dic, "cefparams");
             try
             {
-                if (cefparams == 6 && NewProtocol.CurrentToken.AuthPassport.IsUSARealtimeVip)
+                if (cefparams == 6 && NewProtocol.CurrentToken.AuthPassport.IsUSARealtimeVip())
                 {
                     Application.Current.Dispatcher.BeginInvoke(() =>
                     {

@@ -17,6 +17,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using Window = System.Windows.Window;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using LoginData = Weldalio.Sdk.Util.LoginHelpers;
 using Jalsavan.Sdk;
 
 namespace Weldalio.CompositeControl.WebIntegration
@@ -128,7 +130,7 @@ namespace Weldalio.CompositeControl.WebIntegration
                 // there.
                 if ((int)cefWebCenter.instance.getProperty<int>(dic, "id") == 8180)
                 {
-                    LayoutWindowManager.GetProductWidget().GotoPage(Jalsavan.Sdk.PageNames.UsaPage, null);
+                    LayoutWindowManager.GetProductWidget().GotoPage(PageNames.UsaPage, null);
                 }
             }));
             return;
@@ -526,13 +528,13 @@ namespace Weldalio.CompositeControl.WebIntegration
             {
                 var args = new KeyboardElfResultCastArgs()
                 {
-                    BlockID = Weldalio.Core.Blocks.local_securities,
+                    BlockID = Weldalio.DataModel.Business.Blocks.local_securities,
                     ListSecurity = securities,
                     NewSecurity = security,
                     FromType = WhereFromType.hx_cef,
                     TotalCount = securities.Count
                 };
-                LayoutWindowManager.GetProductWidget().GotoPage(Jalsavan.Sdk.PageNames.QuotationPage, null);
+                LayoutWindowManager.GetProductWidget().GotoPage(PageNames.QuotationPage, null);
                 ConsoleCommands.keyboard_elf_result_cast.ExecuteCommand(args, LayoutWindowManager.PrimaryWindow);
             }
         }
@@ -659,13 +661,13 @@ namespace Weldalio.CompositeControl.WebIntegration
                     // others open under "策略板块" by their xn text.
                     if (string.IsNullOrEmpty(xn))
                     {
-                        LayoutWindowManager.GetProductWidget().GotoPage(Jalsavan.Sdk.PageNames.FavouritesPage, null);
-                        ConsoleCommands.active_sub_page_tabitem.ExecuteCommand(new sub_page_path_args("自选板块", block.name, Jalsavan.Sdk.PageNames.FavouritesPage) { extra_agrs = args, from_type = from_type }, LayoutWindowManager.PrimaryWindow);
+                        LayoutWindowManager.GetProductWidget().GotoPage(PageNames.FavouritesPage, null);
+                        ConsoleCommands.active_sub_page_tabitem.ExecuteCommand(new sub_page_path_args("自选板块", block.name, PageNames.FavouritesPage) { extra_agrs = args, from_type = from_type }, LayoutWindowManager.PrimaryWindow);
                     }
                     else
                     {
-                        LayoutWindowManager.GetProductWidget().GotoPage(Jalsavan.Sdk.PageNames.FavouritesPage, null);
-                        ConsoleCommands.active_sub_page_tabitem.ExecuteCommand(new sub_page_path_args("策略板块", xn, Jalsavan.Sdk.PageNames.FavouritesPage) { extra_agrs = args, from_type = from_type }, LayoutWindowManager.PrimaryWindow);
+                        LayoutWindowManager.GetProductWidget().GotoPage(PageNames.FavouritesPage, null);
+                        ConsoleCommands.active_sub_page_tabitem.ExecuteCommand(new sub_page_path_args("策略板块", xn, PageNames.FavouritesPage) { extra_agrs = args, from_type = from_type }, LayoutWindowManager.PrimaryWindow);
                     }
                 }), args);
 
@@ -713,7 +715,7 @@ namespace Weldalio.CompositeControl.WebIntegration
                         {
                             NewSecurity = secu,
                         };
-                        LayoutWindowManager.GetProductWidget().GotoPage(Jalsavan.Sdk.PageNames.QuotationPage, null);
+                        LayoutWindowManager.GetProductWidget().GotoPage(PageNames.QuotationPage, null);
                         ConsoleCommands.keyboard_elf_result_cast.ExecuteCommand(args, LayoutWindowManager.PrimaryWindow);
                         ConsoleCommands.F10_url_change_cast.ExecuteCommand(url_path, LayoutWindowManager.PrimaryWindow);
 
@@ -727,7 +729,7 @@ namespace Weldalio.CompositeControl.WebIntegration
                             ExtraParams = new Dictionary<string, dynamic> { { "-6", null } },
                         };
 
-                        LayoutWindowManager.GetProductWidget().GotoPage(Jalsavan.Sdk.PageNames.QuotationPage, null);
+                        LayoutWindowManager.GetProductWidget().GotoPage(PageNames.QuotationPage, null);
                         ConsoleCommands.keyboard_elf_result_cast.ExecuteCommand(args, LayoutWindowManager.PrimaryWindow);
                         break;
                     }
@@ -739,7 +741,7 @@ namespace Weldalio.CompositeControl.WebIntegration
                             ExtraParams = new Dictionary<string, dynamic> { { "65", null } },
                         };
 
-                        LayoutWindowManager.GetProductWidget().GotoPage(Jalsavan.Sdk.PageNames.QuotationPage, null);
+                        LayoutWindowManager.GetProductWidget().GotoPage(PageNames.QuotationPage, null);
                         ConsoleCommands.keyboard_elf_result_cast.ExecuteCommand(args, LayoutWindowManager.PrimaryWindow);
                         break;
                     }

@@ -8,15 +8,6 @@ namespace Weldalio.CompositeControl.WebIntegration
 {
     public partial class Util_cef_dispatch:base_cef_dispatch
     {
-        private class CustomBlock
-        {
-            public int id { get; set; }
-            public int isSelect { get; set; }
-            public string name { get; set; }
-            public int num { get; set; }
-            public string query { get; set; }
-        }
-
         
         /// <summary>
         /// 关闭普通策略运行窗口

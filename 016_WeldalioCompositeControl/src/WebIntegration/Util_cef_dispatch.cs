@@ -15,11 +15,22 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using Weldalio.UI.Controls;
 using Jalsavan.Sdk;
+using Weldalio.Sdk;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.CompositeControl.WebIntegration
 {
     public partial class Util_cef_dispatch : base_cef_dispatch
     {
+        private class CustomBlock
+        {
+            public int id { get; set; }
+            public int isSelect { get; set; }
+            public string name { get; set; }
+            public int num { get; set; }
+            public string query { get; set; }
+        }
+
         private WeldalioWindow _weldalioWindow;
         #region 板块库操作 teach 板块版本管理 开始
         private void WeldalioWindow_Closing(object sender, CancelEventArgs e)

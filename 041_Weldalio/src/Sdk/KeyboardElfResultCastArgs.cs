@@ -43,5 +43,18 @@ namespace Weldalio.Sdk
         /// The widget that cast the security.
         /// </summary>
         public object source;
+
+        // The same fields under the names the newer callers give them.
+        public Weldalio.Core.Security NewSecurity { get => new_security; set => new_security = value; }
+
+        public List<Weldalio.Core.Security> ListSecurity { get => securities; set => securities = value; }
+
+        public Weldalio.Core.Block BlockID { get => block; set => block = value; }
+
+        public where_from_type FromType { get => from_type; set => from_type = value; }
+
+        public int TotalCount { get => total_count; set => total_count = value; }
+
+        public Dictionary<string, object> ExtraParams { get => extra_params; set => extra_params = value; }
     }
 }

@@ -157,6 +157,9 @@ namespace Weldalio.Core
             }
         }
 
+        /// <summary>Whether a quotes (V2) session is connected and its login succeeded.</summary>
+        public bool IsLogined() => SessionDispatcherV2.SessionDictionary.Values.Any(s => s.IsOnline && s.CurrentLoginResult.IsSuccess);
+
         public IList<DataServerGroup> ServerGroupsV2 => SessionDispatcherV2.DataServerGroups;
 
         public IList<DataServerGroup> ServerGroupsV3 => SessionDispatcherV3.DataServerGroups;

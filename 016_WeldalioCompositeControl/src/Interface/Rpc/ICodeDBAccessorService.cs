@@ -1,0 +1,11 @@
+namespace Weldalio.Interface.Rpc
+{
+    /// <summary>
+    /// The local code database the host registers with AppService: a code's entry, or null when
+    /// the database does not hold it.
+    /// </summary>
+    public interface ICodeDBAccessorService
+    {
+        CodeModel GetCodeModel(string code);
+    }
+}
