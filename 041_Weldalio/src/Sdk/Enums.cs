@@ -83,6 +83,10 @@ namespace Weldalio.Sdk
         keyborad,
         touch_pad,
         none,
+        // The same devices under the names other callers use.
+        Mouse = mouse,
+        Keyboard = keyborad,
+        None = none,
     }
 
     public enum BratenorUserInput
@@ -97,6 +101,9 @@ namespace Weldalio.Sdk
         none,
         up_roll,
         down_roll,
+        // The same inputs under the names other callers use.
+        None = none,
+        DoubleClick = d_click,
     }
 
     public enum ChartGroupBarTypes

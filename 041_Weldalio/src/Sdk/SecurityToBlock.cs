@@ -23,6 +23,11 @@ namespace Weldalio.Sdk
 
         public bool IsREITs(Security security) => IsInBlock(Blocks.reits_hs, security);
 
+        public bool IsBeiJingA(Security security) => IsInBlock(Blocks.BeiJingA, security);
+
+        /// <summary>A Hong Kong security of the CNY-traded block (人民币 counter).</summary>
+        public bool IsHKCNYSecurity(Security security) => security != null && security.Market.IsOneOfHongkong() && IsInBlock(Blocks.RMB, security);
+
         public bool IsInBlock(Block block, Security security)
         {
             if (security == null || block == null)

@@ -1,5 +1,6 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.Tip;
+using PageNames = Weldalio.Context.Misc.PageNames;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
@@ -29,7 +30,7 @@ namespace Weldalio.Widgets.Charting.IndexManager
         Image image;
         Image imageIcon;
         public event SetUpHappended setUpHappended;
-        public event Card.HandleCardCheck Chekced;
+        public event HandleCardCheck Chekced;
         public IndexCard Cardinfo;
 
 
