@@ -187,6 +187,15 @@ namespace Weldalio.DataModel.Business
         }
 
         /// <summary>
+        /// 是否交易所标准套利合约（大商所、郑商所、广期所）: the three markets that the watch-list
+        /// filter groups as arbitrage and whose contracts TradeDayAndTimeManager maps to their exchange.
+        /// </summary>
+        public static bool IsArbitrageMarket(this Market market)
+        {
+            return market.IsOneOf(Markets.UDFM, Markets.UZFM, Markets.UGAM);
+        }
+
+        /// <summary>
         /// Decides by ParentMarket being USOI or UZOI, not by the market's own code.
         /// </summary>
         public static bool IsFinancialOption(this Market market)

@@ -31,5 +31,9 @@ namespace Weldalio.Core
     back_right = Backward,
     backward = Backward,
     不复权 = Exclude,
+    NOFUFUQUAN = Exclude,
+    NotRight = Exclude,
+    FORWARD = Forward,
+    BACKWARD = Backward,
   }
 }

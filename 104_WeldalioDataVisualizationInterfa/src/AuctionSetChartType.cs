@@ -6,6 +6,10 @@ namespace Weldalio.DataVisualization.Interface
     public enum AuctionSetChartType
     {
         Normal,
-        TrendPlayBack
+        TrendPlayBack,
+        /// <summary>
+        /// The older name of a normal trend chart (063's auction menu always sets the trend chart).
+        /// </summary>
+        AuctionSetChartTypeTrend = Normal,
     }
 }

@@ -12,6 +12,11 @@ namespace Weldalio.DataVisualization.Interface
         MainVisual,
         TitleInfoVisual,
         DrawLineVisual,
+        // Named by 063's chart components and held by no file: the next free values (a canvas adds
+        // them and files them in no replot list).
+        ImageVisual,
+        AuxiiaryTextVisual,
+        RELATE_YAXIS,
     }
 
     /// <summary>

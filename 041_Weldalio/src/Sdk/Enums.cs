@@ -115,6 +115,8 @@ namespace Weldalio.Sdk
         MyLanguageIndex,
         TrendColor,
         MoneyMakingEffect,
+        // Named by 063's time-area shadow (a spread chart's bar) and held by no file: next free.
+        Spread,
     }
 
     public enum ChartPostions
@@ -157,6 +159,8 @@ namespace Weldalio.Sdk
         OperateConditionOrder,
         ConditionSetButtonStatus,
         SmallWindowRequestPosition,
+        // Named by 063's place-order menu and held by no file: next free.
+        trading_command,
     }
 
     public enum ConvertMethod
@@ -208,6 +212,8 @@ namespace Weldalio.Sdk
         RegitEvent,
         CancelEvent,
         SendMessage,
+        // Named by 063's place-order menu and held by no file: next free.
+        shell,
     }
 
     /// <summary>

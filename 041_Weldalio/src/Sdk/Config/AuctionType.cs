@@ -22,6 +22,12 @@ namespace Weldalio.Sdk.Config
         /// <summary>
         /// 无竞价时间段
         /// </summary>
-        None = -1
+        None = -1,
+        /// <summary>
+        /// The names 063's auction menu gives the three modes.
+        /// </summary>
+        auto = Auto,
+        enable = Visable,
+        disable = Hidden,
     }
 }

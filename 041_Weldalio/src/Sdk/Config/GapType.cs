@@ -14,5 +14,14 @@ namespace Weldalio.Sdk.Config
         Gap3 = 3,
         Gap4 = 4,
         Gap5 = 5,
+        /// <summary>
+        /// The names 063's gap menu gives the same levels (None hides the gaps).
+        /// </summary>
+        None = Gap0,
+        One = Gap1,
+        Two = Gap2,
+        Three = Gap3,
+        Four = Gap4,
+        Five = Gap5,
     }
 }

@@ -1,6 +1,7 @@
 using System.Threading.Tasks;
 using Flight.Base;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Jalsavan.Sdk;

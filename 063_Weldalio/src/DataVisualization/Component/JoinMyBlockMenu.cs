@@ -13,6 +13,8 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 using Jalsavan.Sdk;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -159,7 +161,7 @@ namespace Weldalio.DataVisualization.Component
             }
         }
 
-        private void OnBlockListChanged(ReplyData data)
+        private void OnBlockListChanged(Weldalio.Sdk.ReplyData data)
         {
             ReCreateBlockItems();
         }

@@ -1,7 +1,5 @@
 using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.DataVisualization.Interface.OuterDataProvider;
-using Weldalio.DataVisualization.Interface.OuterDataProvider.OuterTrendIndexDataProvider;
 using GalvoLin.Interface;
 using System;
 using System.Collections.Generic;
@@ -427,6 +425,10 @@ namespace Weldalio.DataVisualization.Component
         }
 
         public IOuterDataProvider DataProvider { get; set; }
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
 
         public IGetContainer Containers { get; set; }
 

@@ -422,7 +422,7 @@ namespace Weldalio.DataVisualization.Component
             scrollView.MaxHeight = max_show_heigh;
             scrollView.HorizontalScrollBarVisibility = ScrollBarVisibility.Hidden;
             scrollView.VerticalScrollBarVisibility = ScrollBarVisibility.Hidden;
-            scrollView.Background = Brushes.Transparent;
+            scrollView.Background = System.Windows.Media.Brushes.Transparent;
             iContainer.GetFloatElementMask().AsCanvas().Children.Add(scrollView);
             scrollViewerList.Add(scrollView);
 
