@@ -33,5 +33,9 @@ namespace Weldalio.Core
     forward = Forward,
     original = Exclude,
     不复权 = Exclude,
+    NOFUFUQUAN = Exclude,
+    NotRight = Exclude,
+    FORWARD = Forward,
+    BACKWARD = Backward,
   }
 }

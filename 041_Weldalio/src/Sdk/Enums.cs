@@ -122,6 +122,8 @@ namespace Weldalio.Sdk
         MyLanguageIndex,
         TrendColor,
         MoneyMakingEffect,
+        // Named by 063's time-area shadow (a spread chart's bar) and held by no file: next free.
+        Spread,
     }
 
     public enum ChartPostions
@@ -164,6 +166,8 @@ namespace Weldalio.Sdk
         OperateConditionOrder,
         ConditionSetButtonStatus,
         SmallWindowRequestPosition,
+        // Named by 063's place-order menu and held by no file: next free.
+        trading_command,
     }
 
     public enum ConvertMethod
@@ -215,6 +219,8 @@ namespace Weldalio.Sdk
         RegitEvent,
         CancelEvent,
         SendMessage,
+        // Named by 063's place-order menu and held by no file: next free.
+        shell,
     }
 
     /// <summary>
