@@ -18,6 +18,7 @@ using System.Windows.Controls.Primitives;
 using System.Linq.Expressions;
 using Flight.Sdk;
 using Weldalio.Sdk;
+using PageNames = Weldalio.Context.Misc.PageNames;
 using Weldalio.Bratenor;
 
 namespace Weldalio.CompositeControl

@@ -1,4 +1,6 @@
 using Weldalio.Bratenor;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

@@ -415,7 +415,7 @@ namespace Weldalio.CompositeControl
                 viewTip.Children.Add(viewTip2);
                 // StaysOpen keeps the popup up across outside clicks. Closing it relies on the
                 // handlers below or on cbxKline becoming hidden.
-                _tipSettingPop = new GuidePopup()
+                _tipSettingPop = new TopMostPopup()
                 {
                     Topmost = false,
                     StaysOpen = true,

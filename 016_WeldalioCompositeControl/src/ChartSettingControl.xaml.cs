@@ -35,7 +35,7 @@ namespace Weldalio.CompositeControl
         private const string coordinateSettingType = "5";
         private const string drawlineSettingType = "6";
         CheckBox cbLTimeAverage;
-        private GuidePopup _tipSettingPop;
+        private TopMostPopup _tipSettingPop;
 
         public ChartSettingControl()
         {

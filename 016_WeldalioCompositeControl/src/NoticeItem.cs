@@ -31,7 +31,7 @@ namespace Weldalio.CompositeControl
     {       
         #region member
         private Grid main_grid = new Grid();
-        private Label lab_uint = new Label { Content = "", Padding = Weldalio.Sdk.ThickNessHelper.zero, VerticalContentAlignment = VerticalAlignment.Center };
+        private Label lab_uint = new Label { Content = "", Padding = ThickNessHelper.zero, VerticalContentAlignment = VerticalAlignment.Center };
         public CheckBox checkbox = new CheckBox
         {
             Focusable = false,
@@ -58,7 +58,7 @@ namespace Weldalio.CompositeControl
         /// Tag starts as true, so Finish works until a LostFocus check rejects the input. The label
         /// sits in main_grid above the row, and its left margin is set when editing starts.
         /// </summary>
-        public Label tip_lab = new Label { Padding = Weldalio.Sdk.ThickNessHelper.zero, Content = "", Tag = true, Background = Brushes.White, Visibility = Visibility.Collapsed, VerticalContentAlignment = VerticalAlignment.Center };
+        public Label tip_lab = new Label { Padding = ThickNessHelper.zero, Content = "", Tag = true, Background = Brushes.White, Visibility = Visibility.Collapsed, VerticalContentAlignment = VerticalAlignment.Center };
         private TextBox tex_value;
         #endregion
         /// <summary>
@@ -70,7 +70,7 @@ namespace Weldalio.CompositeControl
             this.Focusable = true;
             this.data = warndata;
             DockPanel checkbox_item_panel = new DockPanel { LastChildFill = true };
-            this.Padding = Weldalio.Sdk.ThickNessHelper.zero;
+            this.Padding = ThickNessHelper.zero;
             this.Height = 26;
             
             // tip_lab is added to the same grid cell as the row panel. The raised ZIndex keeps it
@@ -89,8 +89,8 @@ namespace Weldalio.CompositeControl
             check_content_block.Text = data.seccurity.Code +data.CodeName;
             checkbox.Content = check_content_block;
             check_content_block.MouseDown += (sender, e) => { e.Handled = true; };// 不传递checkbox的单击事件
-            lab_comment = new Label { Padding = Weldalio.Sdk.ThickNessHelper.zero, VerticalContentAlignment = VerticalAlignment.Center };
-            lab_vaule = new Label { Content = data.value, Padding = Weldalio.Sdk.ThickNessHelper.zero, VerticalContentAlignment = VerticalAlignment.Center };
+            lab_comment = new Label { Padding = ThickNessHelper.zero, VerticalContentAlignment = VerticalAlignment.Center };
+            lab_vaule = new Label { Content = data.value, Padding = ThickNessHelper.zero, VerticalContentAlignment = VerticalAlignment.Center };
             // Price-type alerts (ZDJ, GJXD) get a numeric spin box limited to the stock's
             // decimals. All other types get a plain box that takes percent-style input.
             if (warndata.warn_type == WarnType.ZDJ || warndata.warn_type == WarnType.GJXD)
@@ -683,7 +683,7 @@ namespace Weldalio.CompositeControl
         public TextBoxHotKeyControl MakeTextBox(double width)
         {
             // Starts collapsed; only Modify shows it. Input is capped at 7 characters.
-            var txt_value = new TextBoxHotKeyControl { Width= width, BorderThickness = new Thickness(1), TextAlignment = TextAlignment.Center, Visibility = Visibility.Collapsed, Padding = Weldalio.Sdk.ThickNessHelper.zero, Margin = new Thickness(2, 0, 2, 0), MaxLength = 7 };
+            var txt_value = new TextBoxHotKeyControl { Width= width, BorderThickness = new Thickness(1), TextAlignment = TextAlignment.Center, Visibility = Visibility.Collapsed, Padding = ThickNessHelper.zero, Margin = new Thickness(2, 0, 2, 0), MaxLength = 7 };
             // The input method is turned off so only direct key input reaches PreviewTextInput.
             InputMethod.SetIsInputMethodEnabled(txt_value, false);
             txt_value.PreviewKeyDownAction +=Texbox_PreviewKeyDownAction;

@@ -2,6 +2,7 @@ using Weldalio.Core;
 using GalvoLin;
 using GalvoLin.Abstractions;
 using Weldalio.Sdk;
+using PageNames = Weldalio.Context.Misc.PageNames;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;

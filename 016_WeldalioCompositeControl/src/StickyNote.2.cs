@@ -793,7 +793,7 @@ namespace Weldalio.CompositeControl
             note_box.TextWrapping = TextWrapping.Wrap;
             note_box.SetBackgroundKey(UI.BrushKeys.F1);
             note_box.SetForegroundKey(UI.BrushKeys.Gray8);
-            note_box.BorderThickness = Weldalio.Sdk.ThickNessHelper.zero;
+            note_box.BorderThickness = ThickNessHelper.zero;
             note_box.Padding = new Thickness(8.0, 4.0, 8.0, 8.0);
 
             DockPanel dock_panel = new DockPanel();

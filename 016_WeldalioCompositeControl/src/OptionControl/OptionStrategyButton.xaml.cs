@@ -1,4 +1,6 @@
 using Weldalio.Bratenor;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;

@@ -116,7 +116,7 @@ namespace Weldalio.Sdk
         #region 资源与文本
 
         /// <summary>The application's string resource of the key; empty when there is none.</summary>
-        public static string TryFindAppStringResource(string key)
+        public static string TryFindAppStringResource(this string key)
             => Application.Current?.TryFindResource(key) as string ?? string.Empty;
 
         /// <summary>The text in the script of the current language.</summary>
