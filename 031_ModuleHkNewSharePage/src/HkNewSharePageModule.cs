@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;

@@ -121,7 +121,7 @@ namespace Module.TorteLio
             
             // The grid starts on the local-securities block; set_securities later fills it with
             // the result list.
-            DockPanel resultsContainer = create_selected_grid(Weldalio.Sdk.Blocks.local_securities);
+            DockPanel resultsContainer = create_selected_grid(Weldalio.DataModel.Business.Blocks.local_securities);
         
             GridBorder.Child = resultsContainer;
             resultPanel.Children.Add(GridBorder);

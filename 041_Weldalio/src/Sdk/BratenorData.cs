@@ -411,7 +411,8 @@ namespace Weldalio.Sdk
         {
             {BratenorBurying.action, "act" },
             {BratenorBurying.status, "sta" },
-            { BratenorBurying.show, "show" }
+            { BratenorBurying.show, "show" },
+            { BratenorBurying.None, string.Empty }
         };
 
         /// <summary>

@@ -75,6 +75,10 @@ namespace Weldalio.Sdk
         action,
         status,
         show,
+        // No burying type (sent as an empty type), then the names other callers give the action.
+        None = 3,
+        Click = action,
+        DoingNow = action,
     }
 
     public enum BratenorInputDevice
@@ -104,6 +108,7 @@ namespace Weldalio.Sdk
         // The same inputs under the names other callers use.
         None = none,
         DoubleClick = d_click,
+        Single = click,
     }
 
     public enum ChartGroupBarTypes

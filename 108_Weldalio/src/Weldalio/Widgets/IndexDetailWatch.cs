@@ -12,6 +12,7 @@ using Path = System.IO.Path;
 using UserControl = System.Windows.Controls.UserControl;
 using System.Windows.Input;
 using Weldalio.Sdk;
+using PageNames = Weldalio.Context.Misc.PageNames;
 using Weldalio.Sdk.Tip;
 using Weldalio.Core.Protocols;
 using Weldalio.Widgets.Charting.IndexManager;

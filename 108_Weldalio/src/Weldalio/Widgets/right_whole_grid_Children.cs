@@ -1,5 +1,6 @@
 using Weldalio.Core.DataModel;
 using Weldalio.Sdk;
+using PageNames = Weldalio.Context.Misc.PageNames;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets.Charting.IndexManager;

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Text.Json.Nodes;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk.FuturePro;
 using Weldalio.Util;
 using Jalsavan.Sdk;

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Controls.Primitives;
 using Weldalio.UI.Controls;
+using Weldalio.Sdk;
 
 namespace Weldalio.Widgets.NewFieldGrid {
     /// <summary>

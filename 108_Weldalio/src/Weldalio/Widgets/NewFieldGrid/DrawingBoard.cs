@@ -4,6 +4,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.Common;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.DataModel.Business;
 using Weldalio.UI;
 using System;
 using System.Collections.Generic;

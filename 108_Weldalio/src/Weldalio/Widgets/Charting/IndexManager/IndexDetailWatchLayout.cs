@@ -1,4 +1,5 @@
 using Weldalio.Sdk;
+using PageNames = Weldalio.Context.Misc.PageNames;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;
