@@ -17,6 +17,7 @@ namespace Weldalio.DataVisualization.Interface
         ImageVisual,
         AuxiiaryTextVisual,
         RELATE_YAXIS,
+        KLineTargetVisual,
     }
 
     /// <summary>

@@ -61,7 +61,7 @@ namespace Weldalio.DataVisualization.Component
         /// <summary>
         /// 折线绘制工具
         /// </summary>
-        private Weldalio.Interface.IPolyLineVisual _polyLinevisual;
+        private Weldalio.DataVisualization.Interface.IPolyLineVisual _polyLinevisual;
 
         /// <summary>
         /// 矩形绘制工具
@@ -76,7 +76,7 @@ namespace Weldalio.DataVisualization.Component
         /// <summary>
         /// 文本绘制工具
         /// </summary>
-        private Weldalio.Interface.IFormattedTextVisual _textVisual;
+        private Weldalio.DataVisualization.Interface.IFormattedTextVisual _textVisual;
 
         /// <summary>
         /// 矩形参数
@@ -162,7 +162,7 @@ namespace Weldalio.DataVisualization.Component
         /// <summary>
         ///  当前拖动状态
         /// </summary>
-        private Weldalio.Interface.CandleTimeBeltDragStatus _dragStatus;
+        private CandleTimeBeltDragStatus _dragStatus;
 
         /// <summary>
         /// 拖动开始前鼠标的位置

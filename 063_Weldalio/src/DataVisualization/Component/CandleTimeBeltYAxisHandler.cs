@@ -29,7 +29,7 @@ namespace Weldalio.DataVisualization.Component
         /// </summary>
         public bool SetYSingleRange(double low, double high)
         {
-            bool bSuccess = axis_y.SetSingleRange(low, high);
+            bool bSuccess = axis_y.set_single_range(low, high);
             return bSuccess;
         }
         #endregion       

@@ -43,9 +43,9 @@ namespace Weldalio.DataVisualization.Component
         {
             // Only LoadHistroyTrend is handled, and only when intraday data exists;
             // PushHistroyTrendState is raised by this class rather than consumed.
-            if (EventType.LoadHistroyTrend == type && this.DataProvider != null && this.DataProvider.TrendDataCollection != null)
+            if (EventType.LoadHistroyTrend == type && this.DataProvider != null && this.DataProvider.trendDataCollection != null)
             {
-                List<TrendReplyDataItem> cacheData = this.DataProvider.TrendDataCollection.GetCachedTrendRepliedData();
+                List<TrendReplyDataItem> cacheData = this.DataProvider.trendDataCollection.GetCachedTrendRepliedData();
                 // A null cache counts as empty, so the label handler receives true.
                 if (cacheData == null || cacheData.Count == 0)
                 {

@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;

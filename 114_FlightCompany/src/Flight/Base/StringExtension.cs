@@ -12,6 +12,14 @@ namespace Flight.Base
             return double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var result) ? result : defaultValue;
         }
 
+        /// <summary>
+        /// Whether the text reads as a number, in the same form as ToDouble; the number is given out.
+        /// </summary>
+        public static bool ValidAsDouble(this string value, out double result)
+        {
+            return double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
+        }
+
         public static int ToInt(this string value, int defaultValue = 0)
         {
             return int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out var result) ? result : defaultValue;
