@@ -146,8 +146,8 @@ namespace Weldalio.CompositeControl
 				TextBlockExtension.SetForegroundKey(tipMessage, BrushKeys.DataUnchanged);
 				tipTitle.Text = title;
 				tipMessage.Text = message;
-				GridExtension.AddColumns(_gridMain, new GridLength(50.0, GridUnitType.Pixel), new GridLength(1.0, GridUnitType.Star), new GridLength(20.0, GridUnitType.Pixel));
-				GridExtension.AddRows(_gridMain, new GridLength(30.0, GridUnitType.Pixel), new GridLength(1.0, GridUnitType.Star));
+				Weldalio.Sdk.GridExtension.AddColumns(_gridMain, new GridLength(50.0, GridUnitType.Pixel), new GridLength(1.0, GridUnitType.Star), new GridLength(20.0, GridUnitType.Pixel));
+				Weldalio.Sdk.GridExtension.AddRows(_gridMain, new GridLength(30.0, GridUnitType.Pixel), new GridLength(1.0, GridUnitType.Star));
 				GridExtension.AddChildFLight(_gridMain, weldalioIcon2, 0, 0, 1, 2);
 				DockPanel dockPanel = new DockPanel
 				{

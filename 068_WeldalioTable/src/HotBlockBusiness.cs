@@ -110,7 +110,7 @@ namespace Weldalio.Table
 
         private void OnTableWidgetLoaded(object sender, RoutedEventArgs e)
         {
-            WeldalioTableControl weldalioTable1 = sender as WeldalioTableControl;
+            QuotationTableControl weldalioTable1 = sender as QuotationTableControl;
             if (weldalioTable1 != null)
             {
                 // Unsubscribes itself, so the window hook is added once for each load.

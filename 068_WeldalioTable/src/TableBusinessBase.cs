@@ -370,14 +370,14 @@ namespace Weldalio.Table
         public IMenuFactory _IMenuFactory;
 
         /// <summary>
-        /// Returns an empty menu when sender is not a WeldalioTableControl. A click whose CursorTop
+        /// Returns an empty menu when sender is not a QuotationTableControl. A click whose CursorTop
         /// is within RowHeaderHeight counts as a header click; it returns null when there are no
         /// HeaderSwitchMenus or HeaderSupportsSetting is false. Both factories are created once and
         /// reused, and the parameter is rebuilt on every call.
         /// </summary>
         public virtual ContextMenu GerContextMenu(object sender, ContextMenuEventArgs e, int rowBeginIndex, Block storeBlock)
         {
-            var weldalioTableView = (sender as WeldalioTableControl)?.TableView;
+            var weldalioTableView = (sender as QuotationTableControl)?.TableView;
             if (weldalioTableView == null)
                 return new ContextMenu();
             var parameter = new TableFunctionParameter();
@@ -407,8 +407,8 @@ namespace Weldalio.Table
                     this.HeaderMenuFactory = new MenuFactory(this.HeaderSwitchMenus);
                 }
                 ((IHeaderSwitchMenusInterface)this.HeaderSwitchMenus).GridIdentity = this.GridIdentity;
-                ((IHeaderSwitchMenusInterface)this.HeaderSwitchMenus).MenuTarget = sender as WeldalioTableControl;
-                ((IHeaderSwitchMenusInterface)this.HeaderSwitchMenus).ReloadedTypeFunc = (sender as WeldalioTableControl).ReloadedType;
+                ((IHeaderSwitchMenusInterface)this.HeaderSwitchMenus).MenuTarget = sender as QuotationTableControl;
+                ((IHeaderSwitchMenusInterface)this.HeaderSwitchMenus).ReloadedTypeFunc = (sender as QuotationTableControl).ReloadedType;
                 this.HeaderSwitchMenus.TableFunctionParameter = parameter;
                 return this.HeaderMenuFactory.GetContextMenu();
             }
@@ -421,7 +421,7 @@ namespace Weldalio.Table
             }
 
             // With no IMenuFactory set, the menu is built without a function parameter.
-            if (sender is WeldalioTableControl && _IMenuFactory != null)
+            if (sender is QuotationTableControl && _IMenuFactory != null)
             {
                 _IMenuFactory.SetFunctionParameter(parameter);
             }

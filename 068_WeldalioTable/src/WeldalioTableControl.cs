@@ -22,7 +22,7 @@ using Weldalio.Table.BaseModel;
 
 namespace Weldalio.Table
 {
-    public class WeldalioTableControl : UserControl, ITablePropertyInterface, ITableStyleInterface, IWeldalioTableInjection, IWeldalioTableInterface, IAllTableInterface, IMenuFunctionHandler, IPluginCustomBusinessCast, Weldalio.Sdk.ModuleModel.IFrozenColumnCountSettable, IWeekEventLanguage, IDisposable, Weldalio.Sdk.ModuleModel.ISecuritySettable
+    public class QuotationTableControl : UserControl, ITablePropertyInterface, ITableStyleInterface, IWeldalioTableInjection, IWeldalioTableInterface, IAllTableInterface, IMenuFunctionHandler, IPluginCustomBusinessCast, Weldalio.Sdk.ModuleModel.IFrozenColumnCountSettable, IWeekEventLanguage, IDisposable, Weldalio.Sdk.ModuleModel.ISecuritySettable
     {        
         /// <summary>
         /// 是否已经完成初始化
@@ -33,7 +33,7 @@ namespace Weldalio.Table
         /// 冻结列个数
         /// </summary>
         public int FrozenColumnCount;
-        private Weldalio.Widgets.WeldalioTable.RowRulesType _rowRules = Weldalio.Widgets.WeldalioTable.RowRulesType.Normal;
+        private RowRulesType _rowRules = RowRulesType.Normal;
 
         public delegate void SecuritiesChangedDelegate(ICollection<Security> securities, int totalCount);
         public event SecuritiesChangedDelegate SecuritiesChanged;
@@ -170,7 +170,7 @@ namespace Weldalio.Table
             }
         }
        
-        public Weldalio.Widgets.WeldalioTable.RowRulesType RowRules
+        public RowRulesType RowRules
         {
             get => _rowRules;
             set
@@ -1327,11 +1327,11 @@ namespace Weldalio.Table
             return Bussiness.GridIdentity;
         }
 
-        ~WeldalioTableControl()
+        ~QuotationTableControl()
         {
             // Removal uses a new WeakReference instance, so it only finds an entry if the list
             // compares by target.
-            TableInternalInstance.Instance.SelfStockService.WeakReferencesListTable.Remove(new WeakReference<WeldalioTableControl>(this));
+            TableInternalInstance.Instance.SelfStockService.WeakReferencesListTable.Remove(new WeakReference<QuotationTableControl>(this));
         }
 
         public bool EnableBindSelfStockChangedHandle
@@ -1345,11 +1345,11 @@ namespace Weldalio.Table
 
                     if (_EnableBindSelfStockChangedHandle)
                     {
-                        TableInternalInstance.Instance.SelfStockService.WeakReferencesListTable.Add(new WeakReference<WeldalioTableControl>(this));
+                        TableInternalInstance.Instance.SelfStockService.WeakReferencesListTable.Add(new WeakReference<QuotationTableControl>(this));
                     }
                     else
                     {
-                        TableInternalInstance.Instance.SelfStockService.WeakReferencesListTable.Remove(new WeakReference<WeldalioTableControl>(this));
+                        TableInternalInstance.Instance.SelfStockService.WeakReferencesListTable.Remove(new WeakReference<QuotationTableControl>(this));
                     }
                 }
             }

@@ -670,7 +670,7 @@ namespace Weldalio.Widgets.WeldalioTable
 
         private Weldalio.Widgets.WeldalioTable.InternalModule.ViewCalculator.SelectColumnInfo GetCurSelectColumn(double pointX)
         {
-            var selectInfo = new SelectColumnInfo();
+            var selectInfo = new Weldalio.Widgets.WeldalioTable.InternalModule.ViewCalculator.SelectColumnInfo();
             // Before column layout is computed, an empty column info is returned, with no area and
             // no IDDtos.
             if (this._curScreenColumnInfo == null)
