@@ -1675,6 +1675,12 @@ namespace Weldalio.Widgets.WeldalioTable
             }));
         }
 
+        /// <summary>
+        /// The pushed columns drawn at once: this view keeps no redraw schedule, so it is the same
+        /// draw as <see cref="DrawPushColumnDataByField"/>.
+        /// </summary>
+        public void DrawPushColumnDataByFieldImmediately() => DrawPushColumnDataByField();
+
         public void DrawWarnColumnDataByField()
         {
             this.Dispatcher.Invoke(new Action(() =>

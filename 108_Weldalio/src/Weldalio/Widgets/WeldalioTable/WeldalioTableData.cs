@@ -8,6 +8,7 @@ using Weldalio.Sdk.StockWarn;
 using Weldalio.Sdk.Apm;
 using System;
 using Weldalio.DataModel.Business;
+using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using System.Threading;
 
