@@ -670,7 +670,7 @@ namespace Weldalio.Widgets.WeldalioTable
 
         private Weldalio.Widgets.WeldalioTable.InternalModule.ViewCalculator.SelectColumnInfo GetCurSelectColumn(double pointX)
         {
-            var selectInfo = new SelectColumnInfo();
+            var selectInfo = new Weldalio.Widgets.WeldalioTable.InternalModule.ViewCalculator.SelectColumnInfo();
             // Before column layout is computed, an empty column info is returned, with no area and
             // no IDDtos.
             if (this._curScreenColumnInfo == null)
@@ -1674,6 +1674,12 @@ namespace Weldalio.Widgets.WeldalioTable
                 }
             }));
         }
+
+        /// <summary>
+        /// The pushed columns drawn at once: this view keeps no redraw schedule, so it is the same
+        /// draw as <see cref="DrawPushColumnDataByField"/>.
+        /// </summary>
+        public void DrawPushColumnDataByFieldImmediately() => DrawPushColumnDataByField();
 
         public void DrawWarnColumnDataByField()
         {
