@@ -1,5 +1,4 @@
 using CefSharp;
-using Weldalio.Api.Web;
 using Weldalio.Core;
 using Weldalio.Core.Command;
 using Weldalio.Core.DataModel;
