@@ -1,3 +1,4 @@
+using MiniAppDelegate = Weldalio.Sdk.MiniAppDelegate;
 using System;
 using System.Collections;
 using System.Collections.Generic;

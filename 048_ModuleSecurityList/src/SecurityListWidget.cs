@@ -1,3 +1,5 @@
+using Blocks = Weldalio.DataModel.Business.Blocks;
+using Block = Weldalio.Core.Block;
 using System;
 using System.Linq;
 using System.Collections.Generic;

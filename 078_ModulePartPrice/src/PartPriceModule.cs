@@ -1,3 +1,4 @@
+using Theme = Weldalio.UI.Theme;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;

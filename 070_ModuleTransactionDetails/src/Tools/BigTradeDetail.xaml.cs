@@ -1,3 +1,4 @@
+using Weldalio.UI.Controls;
 using Weldalio.Sdk;
 using System;
 using System.Collections.Generic;

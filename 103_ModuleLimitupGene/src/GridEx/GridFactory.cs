@@ -1,3 +1,4 @@
+using Weldalio.UI.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;

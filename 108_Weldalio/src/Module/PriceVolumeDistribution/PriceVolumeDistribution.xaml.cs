@@ -73,7 +73,7 @@ namespace Module.PriceVolumeDistribution
             _timer.Interval = 8 * 1000;
             _timer.Elapsed += _timer_elapsed;
         }
-        Weldalio.Sdk.Controls.WeldalioIcon QuitImage = new Weldalio.Sdk.Controls.WeldalioIcon("DrawingGroup.Quit");
+        Weldalio.UI.Controls.WeldalioIcon QuitImage = new Weldalio.UI.Controls.WeldalioIcon("DrawingGroup.Quit");
         void _timer_elapsed(object sender, ElapsedEventArgs e)
         {
             request_lastest_price();

@@ -1,3 +1,4 @@
+using WatchListType = Weldalio.Sdk.FuturePro.WatchListType;
 using CefSharp;
 using Weldalio.BusinessModule;
 using Weldalio.CompositeControl;

@@ -1,3 +1,4 @@
+using NotifyMessageCode = Weldalio.Widgets.B2B.NotifyMessageCode;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
 using Weldalio.Core.Extension;

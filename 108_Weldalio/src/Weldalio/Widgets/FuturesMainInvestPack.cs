@@ -1,3 +1,4 @@
+using IDatetimeSettable = Weldalio.Widgets.SeriesPacks.IDatetimeSettable;
 using System;
 using System.Collections.Generic;
 using System.Threading;

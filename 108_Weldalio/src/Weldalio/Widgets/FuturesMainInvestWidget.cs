@@ -1,3 +1,4 @@
+using IDataAnalysisConfigurable = Weldalio.Sdk.IDataAnalysisConfigurable;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Interface;

@@ -1,3 +1,5 @@
+using FutureWatchAssistKey = Weldalio.CompositeControl.WatchAssist.WatchAssistKey;
+using NewProtocol = Weldalio.Sdk.NewProtocol;
 using Weldalio.Util;
 using Weldalio.Widgets.FuturesWatchAssist;
 using Weldalio.Widgets.FuturesWatchAssist.FuturesWatchAssistParameterModel;

@@ -1,3 +1,4 @@
+using GlobalTimers = Weldalio.Core.GlobalTimers;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,3 +1,4 @@
+using RefreshByMoney = Weldalio.Common.RefreshByMoney;
 using System;
 using System.Collections.Generic;
 using System.Text;

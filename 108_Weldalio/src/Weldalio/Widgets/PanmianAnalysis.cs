@@ -1,3 +1,4 @@
+using panmian_type = module.panmian_type;
 using System;
 using System.Windows.Controls;
 using Weldalio.UI;

@@ -1,3 +1,4 @@
+using Module.TorteLio;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Abstractions;
 using Weldalio.UI;

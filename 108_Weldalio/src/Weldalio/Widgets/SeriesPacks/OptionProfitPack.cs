@@ -1,3 +1,4 @@
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using System;
 using System.Collections.Generic;
 using System.Threading;
@@ -22,6 +23,7 @@ namespace Weldalio.Widgets.SeriesPacks
     public class OptionProfitPack : SeriesPackBase, ISeriesRequestable, ISecuritySettable
     {
         public Security security { get; set; }
+        Security ISecuritySettable.Security { get => security; set => security = value; }
 
         public override SeriesReplyData BadReplyData
         {

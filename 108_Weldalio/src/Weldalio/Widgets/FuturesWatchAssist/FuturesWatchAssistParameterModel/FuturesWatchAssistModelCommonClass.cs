@@ -1,3 +1,4 @@
+using FutureWatchAssistKey = Weldalio.CompositeControl.WatchAssist.WatchAssistKey;
 using Weldalio.CompositeControl;
 using Weldalio.Sdk;
 using Weldalio.UI;

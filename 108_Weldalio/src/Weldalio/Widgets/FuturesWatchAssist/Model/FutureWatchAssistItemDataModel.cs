@@ -1,3 +1,4 @@
+using FutureWatchAssistKey = Weldalio.CompositeControl.WatchAssist.WatchAssistKey;
 using System;
 using Weldalio.Core;
 
