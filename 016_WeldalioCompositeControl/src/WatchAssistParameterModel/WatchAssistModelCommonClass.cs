@@ -614,7 +614,7 @@ namespace Weldalio.CompositeControl.WatchAssistParameterModel
                 if (!double.TryParse(textbox.Text, out var num) || num <= 0)
                 {
                     // The hint is anchored below the offending box.
-                    Sdk.TippBox.Show(null, "仅允许输入正整数", textbox, PlacementMode.Bottom, 2);
+                    Sdk.Tip.TippBox.Show(null, "仅允许输入正整数", textbox, PlacementMode.Bottom, 2);
                     // The reset value is the fixed text "5" for every box this handler is attached
                     // to, whether it holds a hand count or a multiple.
                     textbox.Text = "5";

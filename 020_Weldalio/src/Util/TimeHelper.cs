@@ -2,7 +2,7 @@ using System;
 
 namespace Weldalio.Util
 {
-    public class TimeHelper
+    public partial class TimeHelper
     {
         /// <summary>
         /// Bits 0-5 give the minute, 6-10 the hour, 11-15 the day, 16-19 the month and 20-27 the

@@ -22,7 +22,7 @@ namespace Weldalio.Sdk
     /// program's visible windows (BossCome) or shows them again (BossLeave), so popups and
     /// setting windows can close or restore themselves along.
     /// </summary>
-    public class BossKey
+    public class BossKey : IBossKey
     {
         const int WM_HOTKEY = 0x0312;
         /// <summary>The system hotkey's id: the program registers no other.</summary>
@@ -40,6 +40,13 @@ namespace Weldalio.Sdk
         public event EventHandler<BossKeyComeArgs> BossCome;
 
         public event EventHandler<BossKeyLeaveArgs> BossLeave;
+
+        /// <summary>The same presses for the context's listeners (IBossKey), raised beside BossCome and BossLeave.</summary>
+        Action contextBossCome, contextBossLeave;
+
+        event Action IBossKey.BossCome { add => contextBossCome += value; remove => contextBossCome -= value; }
+
+        event Action IBossKey.BossLeave { add => contextBossLeave += value; remove => contextBossLeave -= value; }
 
         internal bool Register(IntPtr hwnd, WinApi.KeyModifiers modifiers, uint key)
         {
@@ -77,6 +84,7 @@ namespace Weldalio.Sdk
             {
                 IsBossCome = true;
                 BossCome?.Invoke(this, new BossKeyComeArgs());
+                contextBossCome?.Invoke();
                 hidden.AddRange(Application.Current.Windows.Cast<Window>().Where(w => w.IsVisible));
                 hidden.ForEach(w => w.Hide());
             }
@@ -86,6 +94,7 @@ namespace Weldalio.Sdk
                 hidden.ForEach(w => w.Show());
                 hidden.Clear();
                 BossLeave?.Invoke(this, new BossKeyLeaveArgs());
+                contextBossLeave?.Invoke();
             }
         }
     }

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Weldalio.Core;
+using Weldalio.Sdk.Tip;
 using Weldalio.UI.StandardWindows;
 using Jalsavan.Sdk;
 using System.Text.RegularExpressions;

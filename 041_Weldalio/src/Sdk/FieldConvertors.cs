@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using Weldalio.DataModel.Business;
 using Weldalio.Core.DataModel;
 using Weldalio.Table;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
 
 namespace Weldalio.Sdk
 {

@@ -1,5 +1,6 @@
 using System;
 using Weldalio.Core;
+using Weldalio.Sdk.Tip;
 using Weldalio.UI.StandardWindows;
 using System.Windows.Controls;
 using System.Windows.Media;

@@ -11,7 +11,7 @@ namespace Weldalio.Sdk
     /// 创业板, ST, ...). Each block's securities are asked for once, on its first check, and kept:
     /// until the reply has come, a security counts as outside the block.
     /// </summary>
-    public class SecurityToBlock
+    public class SecurityToBlock : Weldalio.Context.Misc.ISecurityToBlock
     {
         public static readonly SecurityToBlock instance = new SecurityToBlock();
 
@@ -22,6 +22,8 @@ namespace Weldalio.Sdk
         public bool IsCYBSecurity(Security security) => IsInBlock(Blocks.cyb, security);
 
         public bool IsREITs(Security security) => IsInBlock(Blocks.reits_hs, security);
+
+        public bool IsSecurity(Security sec, Block block) => IsInBlock(block, sec);
 
         public bool IsInBlock(Block block, Security security)
         {

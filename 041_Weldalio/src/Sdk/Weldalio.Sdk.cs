@@ -407,7 +407,7 @@ namespace Weldalio.Sdk.ModuleModel
 	/// <summary>
 	/// Chooses how a displayed field is colored. It is either a fixed color or a rule comparing the
 	/// value with the previous close, the previous settlement, zero or the rise percentage. The
-	/// values run from 0 to 61 without gaps.
+	/// values run from 0 to 72 without gaps.
 	/// </summary>
 	public enum FieldValueColor
 	{
@@ -516,10 +516,22 @@ namespace Weldalio.Sdk.ModuleModel
 		Color = 60,
 		/// <summary>A rise-limit cell (FieldTextConverter shows "limitup" there in its own colour): the next free value.</summary>
 		RISE_UP_LIMIT = 61,
+		// The colour rules of the SDK's field tables (FieldConvertors.ColorMap): the next free values, in name order.
+		AutoStockColor = 62,
+		ColorBlack = 63,
+		ColorGreen = 64,
+		ColorRed = 65,
+		ColorWhite = 66,
+		PosColor2 = 67,
+		PrevClose = 68,
+		RedRed = 69,
+		SelfRiseValue = 70,
+		SelfRiseValueK1Blue = 71,
+		ZGJGColor = 72,
 	}
 	
 	/// <summary>
-	/// Chooses how a displayed field's value is turned into text. The values run from 0 to 118
+	/// Chooses how a displayed field's value is turned into text. The values run from 0 to 138
 	/// without gaps. Several members name the same precision but stay separate values, so each can
 	/// be handled on its own. For example, market_precise, etfPrecise, ggdx_precise,
 	/// market_precise_with_arrow and brand_precise all state three decimals.
@@ -708,5 +720,25 @@ namespace Weldalio.Sdk.ModuleModel
 		Value = 118,
 		// FuturesChain's price cells (the next free value).
 		DoNotShowLargerNumber = 119,
+		// The formats of the SDK's field tables (FieldConvertors.TextMap): the next free values, in name order.
+		ChangeStockRatio = 120,
+		ColorStockUnit = 121,
+		ColorVolume = 122,
+		CommissionAmount = 123,
+		Date = 124,
+		First10 = 125,
+		FuturesCommissionAmount = 126,
+		MoneyFlow = 127,
+		NetAmount = 128,
+		PERatio = 129,
+		PerShareValue = 130,
+		PercentRatio = 131,
+		PercentValue = 132,
+		Position = 133,
+		Ratio = 134,
+		RatioValue = 135,
+		StockUnit = 136,
+		UpLimitType = 137,
+		Volume = 138,
 	}
 }

@@ -122,6 +122,15 @@ namespace Weldalio.Sdk
             return SetValue(configuration, string.Join(",", items));
         }
 
+        /// <summary>
+        /// The stored key of a sub-chart's display name (成交量 is volume, ...), the names the layout
+        /// keys hold: ChartDeputyConfig's map.
+        /// </summary>
+        public string resetvalue(string value)
+        {
+            return new ChartDeputyConfig().resetvalue(value);
+        }
+
         private Dictionary<string, string> Values
         {
             get

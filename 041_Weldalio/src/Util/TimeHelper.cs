@@ -6,8 +6,25 @@ namespace Weldalio.Util
     /// <summary>
     /// 时间相关操作类
     /// </summary>
-    public static class TimeHelper
+    public partial class TimeHelper
     {
+        /// <summary>
+        /// The work one tick of the seconds ticker may take: 3 (the value its name gives).
+        /// </summary>
+        public const double TIMER_INTERVAL_THREE = 3;
+
+        /// <summary>The quotes' packed minute time of a date (FromGarvitiaTime's inverse; seconds are dropped).</summary>
+        public static long ToGarvitiaTime(DateTime date_time)
+        {
+            return Weldalio.Core.Protocols.GarvitiaMinuteTime.EncodeGarvitiaTime(date_time);
+        }
+
+        /// <summary>A packed minute time as the number yyyyMMddHHmmssfff (20180723113400000).</summary>
+        public static long FromGarvitiaTimeWithLong(long lTime)
+        {
+            return long.Parse(FromGarvitiaTime(lTime).ToString("yyyyMMddHHmmssfff"));
+        }
+
         /// <summary>
         /// 在universal timezone下，获取最近的交易时间点.
         /// </summary>

@@ -19,14 +19,14 @@ namespace Weldalio.Context.Misc
 
         public ListScrollType ListScrollType
         {
-            get => sdkBaseSet.ListScrollType;
-            set => sdkBaseSet.ListScrollType = value;
+            get => (ListScrollType)sdkBaseSet.ListScrollType;
+            set => sdkBaseSet.ListScrollType = (Sdk.ListScrollType)value;
         }
 
         public AddStockDirectionType AddStockDirectionType
         {
-            get => sdkBaseSet.AddStockDirectionType;
-            set => sdkBaseSet.AddStockDirectionType = value;
+            get => (AddStockDirectionType)sdkBaseSet.AddStockDirectionType;
+            set => sdkBaseSet.AddStockDirectionType = (Sdk.AddStockDirectionType)value;
         }
 
         public bool LoopPage

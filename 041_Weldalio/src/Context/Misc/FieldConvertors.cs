@@ -1,5 +1,5 @@
 using Weldalio.Core;
-using Weldalio.Table.BaseModel;
+using Weldalio.Sdk.ModuleModel;
 
 using System;
 

@@ -8,7 +8,6 @@ using Weldalio.Sdk;
 using Weldalio.Table.BaseModel;
 using Weldalio.Util;
 using SdkBlockStockManager = Weldalio.Sdk.BlockStockManager;
-using SdkSelfStock = Weldalio.Sdk.NewProtocol.SelfStock;
 using SdkHelpers = Weldalio.Sdk.Helpers;
 
 namespace Weldalio.Context.Misc
@@ -34,7 +33,7 @@ namespace Weldalio.Context.Misc
         /// <summary>
         /// Read on every access, so the value follows the toolkit rather than being cached here.
         /// </summary>
-        public int MaxCountOfSecurityInBlock => SdkSelfStock.GetMaxCount;
+        public int MaxCountOfSecurityInBlock => Weldalio.Sdk.NewProtocol.SelfStock.GetMaxCount;
 
 
         public void AddBlock(string name, int id)
@@ -173,7 +172,7 @@ namespace Weldalio.Context.Misc
         /// Replies of any other type are ignored. Toolkit actions map one to one, and an
         /// unrecognised action is reported as Update.
         /// </summary>
-        private void BlockListChangedHandler(ReplyData data)
+        private void BlockListChangedHandler(Weldalio.Sdk.ReplyData data)
         {
             var replyData = data as BlockListChangedReplyData;
             if (replyData != null)
@@ -224,7 +223,7 @@ namespace Weldalio.Context.Misc
         /// Added and removed securities are copied into new lists, so handlers cannot alter the
         /// toolkit's reply collections.
         /// </summary>
-        private void BlockSecuritiesChangedHandler(ReplyData data)
+        private void BlockSecuritiesChangedHandler(Weldalio.Sdk.ReplyData data)
         {
             var replyData = data as BlockSecuritiesChangedReplyData;
             if(replyData != null)

@@ -1,6 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Util;
-using SdkTimeHelper = Weldalio.Sdk.Util.TimeHelper;
+using SdkTimeHelper = Weldalio.Util.TimeHelper;
 
 namespace Weldalio.Context.Misc
 {

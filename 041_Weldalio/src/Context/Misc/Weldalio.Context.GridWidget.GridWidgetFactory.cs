@@ -23,7 +23,7 @@ namespace Weldalio.Context.Misc
             ((IFunctionSettable)widget).weldalio_func = weldalio_function.add_security_grid_head_setting_func;
             widget.CastGroup = WidgetGroups.InLayout;
             ((IBoardTypeSettable)widget).SetBoardType(GridIdentity.CreateGridIdentity(GridBoardTypes.hsag_type, string.Empty));
-            ((IBoardTypeSettable)widget).SetDefaultFields((QuoteFields)QuoteFields.rise_percentage, SortOrder.Desc);
+            ((IBoardTypeSettable)widget).SetDefaultFields((QuoteField)QuoteFields.rise_percentage, SortOrder.Desc);
             ((IFunctionSettable)widget).weldalio_func = weldalio_function.datagrid_first_focus_func;
             return widget;
         }

@@ -21,9 +21,48 @@ using System.Threading.Tasks;
 
 namespace Weldalio.Sdk.Datas
 {
+    /// <summary>
+    /// Reads a field of a data row only when it holds a usable value: present, not null, and for
+    /// numbers not NaN (the quotes' empty value); for text, not empty and not "--", the text the
+    /// tables show for no data.
+    /// </summary>
     public static class LegalJudge
     {
         static string _badString = "--";
+
+        public static bool GetLegalDouble<TKey, TValue>(IDictionary<TKey, TValue> dictionaryData, TKey field, out double legalDoubleNumber)
+        {
+            legalDoubleNumber = double.NaN;
+            if (dictionaryData == null || field == null || !dictionaryData.TryGetValue(field, out var value))
+            {
+                return false;
+            }
+            try
+            {
+                return ((object)value).TryValueAsDouble(out legalDoubleNumber);
+            }
+            catch (Exception)
+            {
+                legalDoubleNumber = double.NaN;
+                return false;
+            }
+        }
+
+        public static bool GetLegalString<TKey, TValue>(IDictionary<TKey, TValue> dictionaryData, TKey field, out string legalStringstr)
+        {
+            legalStringstr = _badString;
+            if (dictionaryData == null || field == null || !dictionaryData.TryGetValue(field, out var value) || ((object)value).IsBad())
+            {
+                return false;
+            }
+            var text = value.ToString();
+            if (string.IsNullOrEmpty(text) || text == _badString)
+            {
+                return false;
+            }
+            legalStringstr = text;
+            return true;
+        }
     }
 
     /// <summary>

@@ -23,6 +23,8 @@ using static Weldalio.Core.Data.DataModelConstants;
 using Weldalio.Api.Quotes.Protocols.DataModel.Telsatix;
 using Weldalio.Api.Quotes.Cache;
 using System.Net;
+using Weldalio.Api.Quotes.Protocols.Telsatix;
+using Weldalio.Sdk.Datas.Telsatix;
 
 namespace Weldalio.Sdk.Biz.Request
 {
@@ -96,7 +98,7 @@ namespace Weldalio.Sdk.Biz.Request
                 return null;
 
             // Every field is mapped as a stock-class quote field, whatever the security type.
-            var quoteFields = fields.Select(field => GetQuoteField(field.FieldID, TradeClass.股票)).ToList();
+            var quoteFields = fields.Select(field => GetQuoteField(field.FieldID, TradeClass.Stock)).ToList();
 
             var innerResult = await NewProtocol.DataCenter.RequestRealTimeV2WithCache(Codes, quoteFields);
             RealtimeReplyDataWithCache result = new RealtimeReplyDataWithCache(innerResult, quoteFields);
@@ -181,7 +183,7 @@ namespace Weldalio.Sdk.Biz.Request
             Dictionary<string, Field> dic = fields.ToDictionary(f => (f as TelsatixField).DataId, f => f);
             // Weldalio.Web获取cookies
             var domain = DataCenterService.Current.GetBusinessUrl(ApiBusinessType.Web);
-            CookieContainer cookieContainer = MakeCookieContainer(await GetCookies(), domain);
+            CookieContainer cookieContainer = UGCHelpers.MakeCookieContainer(await UGCHelpers.GetCookies(), domain);
 
             var model = new TelsatixRequestModel()
             {

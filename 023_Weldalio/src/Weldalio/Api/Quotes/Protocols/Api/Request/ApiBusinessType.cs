@@ -17,6 +17,7 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request
     /// </summary>
     public enum ApiBusinessType
     {
-        Telsatix = 0
+        Telsatix = 0,
+        Web = 1,
     }
 }
