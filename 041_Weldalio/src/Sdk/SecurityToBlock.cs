@@ -11,7 +11,7 @@ namespace Weldalio.Sdk
     /// 创业板, ST, ...). Each block's securities are asked for once, on its first check, and kept:
     /// until the reply has come, a security counts as outside the block.
     /// </summary>
-    public class SecurityToBlock
+    public class SecurityToBlock : Weldalio.Context.Misc.ISecurityToBlock
     {
         public static readonly SecurityToBlock instance = new SecurityToBlock();
 
@@ -27,6 +27,8 @@ namespace Weldalio.Sdk
 
         /// <summary>A Hong Kong security of the CNY-traded block (人民币 counter).</summary>
         public bool IsHKCNYSecurity(Security security) => security != null && security.Market.IsOneOfHongkong() && IsInBlock(Blocks.RMB, security);
+
+        public bool IsSecurity(Security sec, Block block) => IsInBlock(block, sec);
 
         public bool IsInBlock(Block block, Security security)
         {

@@ -1,7 +1,7 @@
 using Weldalio.Util;
 using System.Windows;
 using System.Windows.Controls.Primitives;
-using static Weldalio.Sdk.Tip.TippBox;
+using static Weldalio.Sdk.TippBox;
 
 namespace Weldalio.Context.Misc
 {
@@ -16,17 +16,17 @@ namespace Weldalio.Context.Misc
         /// </summary>
         public void Show(string messageKey, string text, UIElement uie, PlacementMode mode, double verticalOffset, double horizontalOffset, int timespan = 1)
         {
-            Sdk.Tip.TippBox.Show(messageKey, text, uie, mode, verticalOffset, horizontalOffset, timespan);
+            Sdk.TippBox.Show(messageKey, text, uie, mode, verticalOffset, horizontalOffset, timespan);
         }
 
         public void Show(string messageKey, string text, UIElement uie, PlacementMode mode, int timespan = 1)
         {
-            Sdk.Tip.TippBox.Show(messageKey, text, uie, mode, timespan);
+            Sdk.TippBox.Show(messageKey, text, uie, mode, timespan);
         }
 
         public void Show(string messageKey, UIElement uie, PlacementMode mode, int timespan = 1)
         {
-            Sdk.Tip.TippBox.Show(messageKey, uie, mode, timespan);
+            Sdk.TippBox.Show(messageKey, uie, mode, timespan);
         }
     }
 }
