@@ -88,5 +88,13 @@ namespace Weldalio.Widgets
         public abstract void plot_to_dc(System.Windows.Media.DrawingContext dc, System.Windows.Rect relative_rect,
             axis_position position, List<double> ratios);
         public abstract string on_label_convert(scale_type scale);
+
+        /// <summary>
+        /// A discrete value reads as its label.
+        /// </summary>
+        public virtual string value_to_text(scale_type value, bool is_only_show_price = false)
+        {
+            return on_label_convert(value);
+        }
     }
 }
