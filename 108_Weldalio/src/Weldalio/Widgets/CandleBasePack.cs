@@ -199,6 +199,60 @@ namespace Weldalio.Widgets
                 main.request_more_ave_data();
         }
 
+        /// <summary>Value-axis sections of about 30 pixels, an even count, at least 1.</summary>
+        public uint get_y_ratios()
+        {
+            uint sections = (uint)Math.Floor(parent_canvas.plot_area.Height / 2 / 30) * 2;
+            return Math.Max(1u, sections);
+        }
+
+        /// <summary>
+        /// Places the first visible candle when it is unset or too near the end to fill the view:
+        /// around the zoom's chosen candle while the cross line shows it (more history is asked
+        /// for first, and true returned, while fewer than additional_request_count candles lie
+        /// left of it and the left end is not reached), else so that the last candle is in view.
+        /// </summary>
+        public bool reset_start_index(List<DateTime> sorted_time)
+        {
+            candle_info info = cand_info;
+            int count = visible_count();
+            if (info.m_plot_start_index >= 0 && sorted_time.Count - info.m_plot_start_index >= count)
+                return false;
+            bool cross_line = parent_canvas.mask != null && parent_canvas.mask.is_show_cross_line;
+            if (info.m_zoom_in_out_sel_date.Year > 1000)
+            {
+                int chosen = sorted_time.BinarySearch(info.m_zoom_in_out_sel_date);
+                if (chosen > 0 && cross_line && Math.Abs(chosen - sorted_time.Count) >= count / 2)
+                {
+                    int start = chosen - count / 2;
+                    if (start >= additional_request_count || info.m_is_data_to_left_end)
+                    {
+                        info.m_plot_start_index = Math.Max(0, start);
+                        return false;
+                    }
+                    request_more_ave_data();
+                    return true;
+                }
+            }
+            scroll_to_end(sorted_time);
+            return false;
+        }
+
+        /// <summary>The first visible candle such that the last one is in view.</summary>
+        public void scroll_to_end(List<DateTime> sorted_time)
+        {
+            cand_info.m_plot_start_index = Math.Max(0, sorted_time.Count - visible_count() + 1);
+        }
+
+        /// <summary>The end time a candle request names: the packed time for minute periods, else yyyyMMdd.</summary>
+        public string get_end_time_by_period(DateTime date_time, Period candle_period)
+        {
+            if (candle_period == Periods.one_min || candle_period == Periods.five_min || candle_period == Periods.fifteen_min
+                || candle_period == Periods.thirty_min || candle_period == Periods.sixty_min)
+                return Sdk.Helpers.to_garvitia_time(date_time).ToString();
+            return date_time.ToString("yyyyMMdd");
+        }
+
         /// <summary>Whether the last cached candle is in view.</summary>
         public bool is_last_point_can_see()
         {
@@ -293,6 +347,11 @@ namespace Weldalio.Widgets
 
         /// <summary>The candle under the mouse: its slot from the plot area's left margin, held to the shown candles.</summary>
         public override DateTime get_date_time(double mouse_x)
+        {
+            return ConvertMouseXToDateTime(mouse_x);
+        }
+
+        public virtual DateTime ConvertMouseXToDateTime(double mouse_x)
         {
             return parent_canvas.axis_x.index_to_value(candle_index_at(mouse_x));
         }
