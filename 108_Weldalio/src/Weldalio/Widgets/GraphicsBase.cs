@@ -115,6 +115,31 @@ namespace Weldalio.Widgets
             return new Rect(point.X - size / 2, point.Y - size / 2, size, size);
         }
 
+        /// <summary>Called when the mouse is released after drawing: the drawing is drawn again as it now stands.</summary>
+        public virtual void Normalize()
+        {
+            RefreshDrawing();
+        }
+
+        /// <summary>
+        /// The guide while a line is being placed on a candle chart: a dotted line in the
+        /// drawing's colour from the point to the candle price it snaps to; none when is_clear, or
+        /// when no candle price is near.
+        /// </summary>
+        public void DrawDashedLine(Point point, bool is_clear)
+        {
+            using (DrawingContext dc = RenderOpen())
+            {
+                if (is_clear)
+                    return;
+                Point snapped = drawline_instance.get_instance().get_cur_mouse_cixi_point(point, true);
+                if (snapped.X < 0)
+                    return;
+                var pen = new Pen(new SolidColorBrush(graphicsObjectColor), 2.0) { DashStyle = DashStyles.Dot };
+                dc.DrawLine(pen, point, snapped);
+            }
+        }
+
         public abstract bool Contains(Point point, bool show_tip = false);
         public abstract PropertiesGraphicsBase CreateSerializedObject();
         public abstract int HandleCount { get; }
