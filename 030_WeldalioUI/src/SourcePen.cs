@@ -17,6 +17,9 @@ namespace Weldalio.UI
         {
         }
 
+        /// <summary>The pen a theme resource key names.</summary>
+        public Pen this[string penkey] => Theme.ResourceAs<Pen>(penkey);
+
         /// <summary>
         /// Each call builds a new frozen pen; a missing brush key yields a transparent brush rather
         /// than null.

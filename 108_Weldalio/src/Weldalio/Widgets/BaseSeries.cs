@@ -107,6 +107,13 @@ namespace Weldalio.Widgets
             return series_point;
         }
 
+        /// <summary>A point relative to the STAR-market after-hours area moved onto the canvas.</summary>
+        public Point to_KCB_jihe_area_point(Point series_point)
+        {
+            series_point.Offset(_parent_canvas.KCB_jihe_area.Left, _parent_canvas.KCB_jihe_area.Top);
+            return series_point;
+        }
+
         /// <summary>Height on the canvas of a value on the left value axis; 0 for a value the axis cannot place.</summary>
         private double value_to_canvas_y(double value)
         {
@@ -120,6 +127,14 @@ namespace Weldalio.Widgets
         {
             Rect plot = parent_canvas.plot_area;
             double x = plot.Width * parent_canvas.axis_x.value_to_ratio(date, -1) + plot.Left;
+            return new Point(x, value_to_canvas_y(value));
+        }
+
+        /// <summary>A tick on the canvas: its time's place on the time axis on a whole pixel's centre, as the tick line is drawn.</summary>
+        public Point point_to_tick_crosee_line_drawing_point(int index, double value, DateTime date)
+        {
+            Rect plot = parent_canvas.plot_area;
+            double x = Misc.fix_position_value(plot.Width * parent_canvas.axis_x.value_to_ratio(date, -1)) + plot.Left + 0.5;
             return new Point(x, value_to_canvas_y(value));
         }
 
@@ -187,6 +202,12 @@ namespace Weldalio.Widgets
 
         /// <summary>The trade (tick) chart's cross line; answers as the trend's.</summary>
         public int move_trade_series_crosee_line_with_offset(int offset, List<date_to_value_point> points, double stick_width, double stick_inner, bool is_mouse_over, DateTime date_time)
+        {
+            return move_time_series_cross_line(offset, points, is_mouse_over, date_time);
+        }
+
+        /// <summary>The tick chart's cross line; answers as the trend's.</summary>
+        public int move_tick_series_crosee_line_with_offset(int offset, List<date_to_value_point> points, bool is_mouse_over, DateTime date_time)
         {
             return move_time_series_cross_line(offset, points, is_mouse_over, date_time);
         }

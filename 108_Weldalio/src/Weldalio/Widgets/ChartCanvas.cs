@@ -29,6 +29,8 @@ namespace Weldalio.Widgets
         public double plot_margin_y = default_plot_margin_y;
         /// <summary>Gap between the plot area's left edge and the first candle.</summary>
         public double default_margin_x = 3.0;
+        /// <summary>How much further right the tick chart's last point and grid line stand (0: none).</summary>
+        public double xTickRightOffsete { get; set; }
 
         public date_time_discrete_axis axis_x { get; set; } = new date_time_discrete_axis();
         public numeric_axis axis_y { get; set; } = new numeric_axis();

@@ -34,5 +34,8 @@ namespace Weldalio.Widgets
         /// 动态图
         /// </summary>
         normal = 5,
+
+        /// <summary>No info bar (chart_grid_mask's name; the next free value).</summary>
+        none = 6,
     }
 }

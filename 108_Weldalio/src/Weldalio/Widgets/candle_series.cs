@@ -10,6 +10,7 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.Core.Protocols;
 using System.Diagnostics;
+using CandlePlotStruct = Weldalio.Widgets.BasicSeries.CandlePlotStruct;
 
 namespace Weldalio.Widgets
 {

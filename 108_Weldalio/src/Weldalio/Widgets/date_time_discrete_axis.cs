@@ -1707,7 +1707,7 @@ namespace Weldalio.Widgets
             // BinarySearch needs scales sorted ascending by time. Every builder here appends in
             // time order, but set_scales takes its list as given, so an unsorted list makes
             // lookups miss or land on the wrong index.
-            int where = scales.BinarySearch(value, new Misc.formulas.date_compare());
+            int where = scales.BinarySearch(value, new Sdk.Misc.formulas.date_compare());
             if (where >= 0)
             {
                 if (family == chart_family.section)
@@ -1732,7 +1732,7 @@ namespace Weldalio.Widgets
 
         public int value_to_index(DateTime value)
         {
-            int where = scales.BinarySearch(value, new Misc.formulas.date_compare());
+            int where = scales.BinarySearch(value, new Sdk.Misc.formulas.date_compare());
             if (where >= 0)
             {
                 return where;
@@ -1743,7 +1743,7 @@ namespace Weldalio.Widgets
         }
         public int value_to_index1(DateTime value)
         {
-            int where = scales.BinarySearch(value, new Misc.formulas.date_compare());
+            int where = scales.BinarySearch(value, new Sdk.Misc.formulas.date_compare());
             if (where >= 0)
             {
                 return where;
@@ -1753,7 +1753,7 @@ namespace Weldalio.Widgets
             var right = scales.Where(item => item.Ticks >= value.Ticks).ToList();
             if (right.Count > 0)
             {
-                int right_where = scales.BinarySearch(right.First(), new Misc.formulas.date_compare());
+                int right_where = scales.BinarySearch(right.First(), new Sdk.Misc.formulas.date_compare());
                 if (right_where > 0)
                     return right_where;
             }
