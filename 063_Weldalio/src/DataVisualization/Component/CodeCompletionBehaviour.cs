@@ -33,7 +33,7 @@ namespace Weldalio.DataVisualization.Component
         /// Static like the dictionary. InitCompletionCache replaces it wholesale, so hover lookups
         /// use the list loaded last.
         /// </summary>
-        private static List<FuncModel> _funcModels = new List<FuncModel>();
+        private static List<Weldalio.Sdk.FuncModel> _funcModels = new List<Weldalio.Sdk.FuncModel>();
         #region Public Methods        
 
         protected override void OnAttached()

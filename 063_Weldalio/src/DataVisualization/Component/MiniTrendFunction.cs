@@ -123,7 +123,7 @@ namespace Weldalio.DataVisualization.Component
             if (_miniTrendPool.Count > 0)
             {
                 var miniTrend = _miniTrendPool.Dequeue();
-                ((ISecuritySettable)miniTrend).security = null; // 清空安全标示符
+                ((ISecuritySettable)miniTrend).Security = null; // 清空安全标示符
                 return miniTrend;
             }
 
@@ -208,7 +208,7 @@ namespace Weldalio.DataVisualization.Component
                 var top = headerHeight + DataProvider.RowHeight * displayedRowIndex++;
 
                 container.Children.Add(miniTrend);
-                ((ISecuritySettable)miniTrend).security = security;
+                ((ISecuritySettable)miniTrend).Security = security;
                 container.Margin = new Thickness(columnValueArea.Left, top, 0, 0);
                 Containers.GetParentGrid().Children.Add(container);
 

@@ -80,6 +80,12 @@ namespace Weldalio.Common
             }
         }
 
+        /// <summary>
+        /// Whether drawn warning lines are hidden on the charts (the chart menu toggles it, drawing a new
+        /// warning line shows them again). Kept for the session only: no settings key is given for it.
+        /// </summary>
+        public bool HideWarningLine { get; set; }
+
         public bool LockStopLine
         {
             get

@@ -46,6 +46,11 @@ namespace Weldalio.Sdk
         public static IndicatorParamterManager GetInstance() => Instance;
 
         /// <summary>
+        /// Whether the indicator-overlay usage event has been sent this session (the title panels send it once).
+        /// </summary>
+        public bool HasSendMainIndicatorBratenor { get; set; }
+
+        /// <summary>
         /// 默认的参数集
         /// </summary>
         Dictionary<string, IndicatorSetParamter> DefualtParamterDic = new Dictionary<string, IndicatorSetParamter>();
