@@ -5,9 +5,12 @@ using System.Threading.Tasks;
 using System.Windows;
 using Weldalio.Bratenor;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Jalsavan.Sdk;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
 
 namespace Weldalio.DataVisualization.Component
 {

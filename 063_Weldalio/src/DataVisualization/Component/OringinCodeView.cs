@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Media;
 
 using Weldalio.Sdk;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 using ICSharpCode.AvalonEdit;
 
