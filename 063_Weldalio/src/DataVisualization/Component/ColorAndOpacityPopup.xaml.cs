@@ -3,6 +3,7 @@ using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Media;
 using Weldalio.Sdk.Misc;
+using Weldalio.Util;
 
 namespace Weldalio.DataVisualization.Component
 {

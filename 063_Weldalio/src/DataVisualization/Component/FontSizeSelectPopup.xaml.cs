@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using Weldalio.Sdk.Misc;
+using Weldalio.Util;
 
 namespace Weldalio.DataVisualization.Component
 {
