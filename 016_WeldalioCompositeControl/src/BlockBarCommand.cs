@@ -168,6 +168,11 @@ namespace Weldalio.CompositeControl
         /// <summary>
         /// 套利
         /// </summary>
-        Arbitrage
+        Arbitrage,
+        // The commands the B2B shell's pages (076 FuturesPage, HkPage) give their buttons (Ruling 3: the next free numbers).
+        Link,
+        Open,
+        ChangeLocalSecurities,
+        Weldalio_bh,
     }
 }

@@ -1,9 +1,7 @@
-using WeldalioNext.B2B.Common;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Auth;
-using WeldalioNext.B2B.Core;
 using System;
 using System.Collections.Generic;
 using static Weldalio.UI.Theme;
@@ -229,7 +227,7 @@ namespace Product.B2B
             // whatever Level2LoginType says.
             if (LoginType != LoginTypes.FormalEnv && LoginType != LoginTypes.SimulatedEnv) return false;
 
-            if (Level2LoginType == L2LoginTypes.AutoLogin) return true;
+            if (Level2LoginType == L2LoginTypes.LoginByAuto) return true;
 
             return false;
         }

@@ -6,6 +6,8 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 using Weldalio.Widgets;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -23,6 +23,10 @@ using static Weldalio.Sdk.Helpers;
 using Weldalio.Sdk.Controls;
 using Weldalio.Core.Protocols;
 using Weldalio.CompositeControl;
+using BlockBarCommand = Weldalio.CompositeControl.BlockBarCommand;
+using ExtraDataType = Weldalio.CompositeControl.ExtraDataType;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
@@ -57,21 +61,21 @@ namespace Weldalio.NanoApps.LegacyPages
         protected static Widget create_security_grid_by_collection_id(GridBoardTypes type, QuoteField field, SortOrder order)
         {
             var _widget = ModuleHost.CreateWidget(WidgetKeys.SecurityGrid);
-            (_widget as IFunctionSettable).weldalio_func = (int)weldalio_function.dr_mouse_click_by_cx;
+            (_widget as IFunctionSettable).weldalio_func = weldalio_function.dr_mouse_click_by_cx;
             if (type == GridBoardTypes.china_futures || type == GridBoardTypes.foreign_future_abroad || type == GridBoardTypes.general_abroad_foreign_future)
             {
-                (_widget as IFunctionSettable).weldalio_func = (int)weldalio_function.HK_USA_future_double_click;
+                (_widget as IFunctionSettable).weldalio_func = weldalio_function.HK_USA_future_double_click;
             }
             if (type == GridBoardTypes.general_abroad_foreign_future)
             {
-                (_widget as IFunctionSettable).weldalio_func = (int)weldalio_function.ClearStatusWithLeaveblock;
+                (_widget as IFunctionSettable).weldalio_func = weldalio_function.ClearStatusWithLeaveblock;
             }
             _widget.CastGroup = WidgetGroups.InLayout;
 
             (_widget as IBoardTypeSettable).SetBoardType(GridIdentity.CreateGridIdentity(type));
             (_widget as IBoardTypeSettable).SetDefaultFields(field, order);
 
-            (_widget as IFunctionSettable).weldalio_func = (int)weldalio_function.future_header_click_by_cx;
+            (_widget as IFunctionSettable).weldalio_func = weldalio_function.future_header_click_by_cx;
             return _widget;
         }
 
@@ -149,19 +153,19 @@ namespace Weldalio.NanoApps.LegacyPages
             if (id == Blocks.shang_futures)
             {
                 //第一个widget 添加额外的过滤函数
-                (_widget as IFunctionSettable).weldalio_func = (int)weldalio_function.future_header_click_by_cx;
-                (_widget as IFunctionSettable).weldalio_func = (int)weldalio_function.FilterByHotContractIds;
+                (_widget as IFunctionSettable).weldalio_func = weldalio_function.future_header_click_by_cx;
+                (_widget as IFunctionSettable).weldalio_func = weldalio_function.FilterByHotContractIds;
                 sh_widget = _widget;
             }
             else
             {
-                (_widget as IFunctionSettable).weldalio_func = (int)weldalio_function.AddFunctionLongShortDisplay;
+                (_widget as IFunctionSettable).weldalio_func = weldalio_function.AddFunctionLongShortDisplay;
             }
-            (_widget as IFunctionSettable).weldalio_func = (int)weldalio_function.HideLocaledbox;
-            (_widget as IFunctionSettable).weldalio_func = (int)weldalio_function.Setblinkabled;
+            (_widget as IFunctionSettable).weldalio_func = weldalio_function.HideLocaledbox;
+            (_widget as IFunctionSettable).weldalio_func = weldalio_function.Setblinkabled;
             if (header.Equals(GridBoardTypes.general_zheng_shang_future))
             {
-                (_widget as IFunctionSettable).weldalio_func = (int)weldalio_function.HK_USA_future_double_click;
+                (_widget as IFunctionSettable).weldalio_func = weldalio_function.HK_USA_future_double_click;
             }
 
             (_widget as IBoardTypeSettable).SetBoardType(GridIdentity.CreateGridIdentity(header));
@@ -668,7 +672,7 @@ namespace Weldalio.NanoApps.LegacyPages
         private Widget create_localdata_securitygrid(bool isMainContract)
         {
             Widget _widget = ModuleHost.CreateWidget(WidgetKeys.SecurityGrid);
-            (_widget as IFunctionSettable).weldalio_func = (int)weldalio_function.dr_future_main_contract;
+            (_widget as IFunctionSettable).weldalio_func = weldalio_function.dr_future_main_contract;
             _widget.CastGroup = WidgetGroups.InLayout;
             (_widget as IBlockSettable).Block = Blocks.local_securities;
             if (isMainContract)

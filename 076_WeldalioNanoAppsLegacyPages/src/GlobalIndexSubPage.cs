@@ -90,7 +90,7 @@ namespace Weldalio.NanoApps.LegacyPages
             // left below it.
             futures_layout.DivideToChilds(Dock.Top, new GridLength(272), new GridLength(100, GridUnitType.Star));
 
-            var chart_number = Helpers.MakeChartNumber02(ChartGroupBarTypes.GLOBALINDEX);
+            var chart_number = Helpers.MakeChartNumber02(ChartGroupBarTypes.GlobalIndex);
             (chart_number as IPeriodSettable).module_period = Periods.day;
             futures_layout.ChildCell_0.SetContent(chart_number);
 

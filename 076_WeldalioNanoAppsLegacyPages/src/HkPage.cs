@@ -22,6 +22,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using TabItem = System.Windows.Controls.TabItem;
+using BlockBarCommand = Weldalio.CompositeControl.BlockBarCommand;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
 
 namespace Weldalio.NanoApps.LegacyPages;
 

@@ -28,6 +28,11 @@ using Weldalio.Core.Protocols;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Jalsavan.Sdk;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
@@ -111,7 +116,7 @@ namespace Weldalio.NanoApps.LegacyPages
         private List<DataPushJob> _pushJobs = new List<DataPushJob>();
         private List<QuoteField> _subScribeFields = new List<QuoteField>()
         {
-            QuoteFields.time,
+            QuoteFields.date_time,
             QuoteFields.latest,
         };
         private List<double> _currentCodeExeList = new List<double>();
@@ -243,7 +248,7 @@ namespace Weldalio.NanoApps.LegacyPages
             // and user changes are recorded as user actions here.
             if (cmbExchange.SelectedIndex >= 0) //加载完成后 记录交易所切换 以确保算入用户行为
             {
-                WeldalioBratenor.Current.SendActionInPage(25059, BratenorInputDevice.Unknown, BratenorUserInput.Click, BratenorBurying.BuryingClick, "切换市场", "期权");
+                WeldalioBratenor.Current.SendActionInPage(25059, BratenorInputDevice.none, BratenorUserInput.click, BratenorBurying.action, "切换市场", "期权");
             }
             // While this flag is set, cmbKind_SelectionChanged returns early. Clearing and
             // refilling the kind box in InitKind therefore does not load data for a half-built
@@ -252,7 +257,7 @@ namespace Weldalio.NanoApps.LegacyPages
             // Every exchange shown in the box comes from the keys of _marketKindDic, so this
             // lookup matches one of them.
             var selectMarket = _marketKindDic[cmb.SelectedValue.ToString()];
-            _optionKinds = _allOptionKinds.FindAll(x => x.MarketCode.Equals(selectMarket.ToString()));
+            _optionKinds = _allOptionKinds.FindAll(x => x.market_code.Equals(selectMarket.ToString()));
             if (_optionKinds == null)
             {
                 _optionKinds = new List<OptionKind>();
@@ -276,17 +281,17 @@ namespace Weldalio.NanoApps.LegacyPages
                 return;
             }
             ClearData();
-            var option = this._optionKinds.Find(x => combo.SelectedValue.ToString().Equals(x.DisplayName));
+            var option = this._optionKinds.Find(x => combo.SelectedValue.ToString().Equals(x.display_name));
             if (option == null)
             {
                 return;
             }
             _selectOption = option;
-            if (_selectOption.IsFutures == "1") //期货
+            if (_selectOption.is_futures == "1") //期货
             {
                 if (
-                    !string.IsNullOrWhiteSpace(_selectOption.FuturesCode)
-                    && !string.IsNullOrWhiteSpace(_selectOption.MarketCode))//期货标的
+                    !string.IsNullOrWhiteSpace(_selectOption.futures_code)
+                    && !string.IsNullOrWhiteSpace(_selectOption.market_code))//期货标的
                 {
                     if (cmbExchange.SelectedValue == null || string.IsNullOrWhiteSpace(cmbExchange.SelectedValue.ToString()))
                     {
@@ -301,7 +306,7 @@ namespace Weldalio.NanoApps.LegacyPages
                         // "rb2410" becomes "rb". The product code must equal FuturesCode. Codes
                         // shorter than five characters are not contract codes here and are
                         // skipped.
-                        if (item.Key.Length >= 5 && Regex.Replace(item.Key, @"[0-9]", "").Equals(_selectOption.FuturesCode))
+                        if (item.Key.Length >= 5 && Regex.Replace(item.Key, @"[0-9]", "").Equals(_selectOption.futures_code))
                         {
                             securityList.Add(new Security(marketKind, item.Key));
                         }
@@ -312,10 +317,10 @@ namespace Weldalio.NanoApps.LegacyPages
                     (gridSecurity as ILocalSecuritiesSettable).local_securities = sortedSecurityList.ToList();
                 }
                 else if (//新期权
-                    !string.IsNullOrWhiteSpace(_selectOption.LinkName)
-                    && !string.IsNullOrWhiteSpace(_selectOption.MarketCode))
+                    !string.IsNullOrWhiteSpace(_selectOption.link_name)
+                    && !string.IsNullOrWhiteSpace(_selectOption.market_code))
                 {
-                    MarketListReplyData marketListReplyData = new MarketListReplyData(await DataCenterExtension.RequestMarketSecurityListV2(NewProtocol.DataCenter, _selectOption.MarketCode, 0, 0, QuoteFields.full_code));
+                    MarketListReplyData marketListReplyData = new MarketListReplyData(await DataCenterExtension.RequestMarketSecurityListV2(NewProtocol.DataCenter, _selectOption.market_code, 0, 0, QuoteFields.full_code));
                     if (marketListReplyData.securities != null)
                     {
                         var data = new RealtimeReplyDataWithCache(await DataCenterExtension.RequestRealTimeV2WithCache(NewProtocol.DataCenter, marketListReplyData.securities, new List<QuoteField>() { QuoteFields.security_name })).Data.Where(
@@ -324,7 +329,7 @@ namespace Weldalio.NanoApps.LegacyPages
                                 // A contract belongs to the product when the first two characters
                                 // of its name equal LinkName. Entries without a non-blank name are
                                 // dropped first.
-                                return se.Value.ContainsKey(QuoteFields.security_name) && !string.IsNullOrWhiteSpace(se.Value[QuoteFields.security_name].ToString()) && se.Value[QuoteFields.security_name].ToString().Substring(0, 2).Equals(_selectOption.LinkName);
+                                return se.Value.ContainsKey(QuoteFields.security_name) && !string.IsNullOrWhiteSpace(se.Value[QuoteFields.security_name].ToString()) && se.Value[QuoteFields.security_name].ToString().Substring(0, 2).Equals(_selectOption.link_name);
                             }
                         ).ToList();
                         // Continuous, main-continuous and index series share the product prefix
@@ -354,18 +359,18 @@ namespace Weldalio.NanoApps.LegacyPages
             }
             else //现货
             {
-                if (string.IsNullOrWhiteSpace(this._selectOption.LinkCode) || string.IsNullOrWhiteSpace(_selectOption.MarketCode))
+                if (string.IsNullOrWhiteSpace(this._selectOption.link_code) || string.IsNullOrWhiteSpace(_selectOption.market_code))
                 {
                     return;
                 }
                 // LinkCode holds comma-separated underlying codes. Empty entries are dropped, and
                 // codes that form a bad security are skipped.
-                string[] codeArray = _selectOption.LinkCode.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+                string[] codeArray = _selectOption.link_code.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 List<Security> securityList = new List<Security>();
 
                 for(int i=0;i<codeArray.Length;i++)
                 {
-                    Security security = new Security(_selectOption.MarketCode, codeArray[i]);
+                    Security security = new Security(_selectOption.market_code, codeArray[i]);
                     if (!Security.IsNullOrBad(security))
                     {
                         securityList.Add(security);
@@ -381,7 +386,7 @@ namespace Weldalio.NanoApps.LegacyPages
             //选择期权门类、期权标的时记录
             if (cmbKind.SelectedIndex >= 0)
             {
-                WeldalioBratenor.Current.SendActionInPage(25070, BratenorInputDevice.Unknown, BratenorUserInput.Click, BratenorBurying.BuryingClick, "切换品种", "期权");
+                WeldalioBratenor.Current.SendActionInPage(25070, BratenorInputDevice.none, BratenorUserInput.click, BratenorBurying.action, "切换品种", "期权");
             }
         }
 
@@ -433,13 +438,13 @@ namespace Weldalio.NanoApps.LegacyPages
                 return;
             }
             //ETF类的处理（缓存）
-            if (this._selectOption.IsFutures != "1" && this._etfCallSecurityDic.ContainsKey(selectSecurity) && _etfPutSecurityDic.ContainsKey(selectSecurity))
+            if (this._selectOption.is_futures != "1" && this._etfCallSecurityDic.ContainsKey(selectSecurity) && _etfPutSecurityDic.ContainsKey(selectSecurity))
             {
                 InitcmdExpireData(selectSecurity);
                 FillGridData(selectSecurity);
                 return;
             }
-            else if(this._selectOption.IsFutures == "1" && this._callSecurityDic.ContainsKey(selectSecurity) && _putSecurityDic.ContainsKey(selectSecurity))
+            else if(this._selectOption.is_futures == "1" && this._callSecurityDic.ContainsKey(selectSecurity) && _putSecurityDic.ContainsKey(selectSecurity))
             {
                 FillGridData(selectSecurity);
                 return;
@@ -729,9 +734,9 @@ namespace Weldalio.NanoApps.LegacyPages
             this.cmbKind.Items.Clear();
             foreach (var option in this._optionKinds)
             {
-                if (!string.IsNullOrWhiteSpace(option.DisplayName))
+                if (!string.IsNullOrWhiteSpace(option.display_name))
                 {
-                    this.cmbKind.Items.Add(option.DisplayName);
+                    this.cmbKind.Items.Add(option.display_name);
                 }
             }
             // Leave nothing selected. The caller then picks index 0, which causes a change event
@@ -783,7 +788,7 @@ namespace Weldalio.NanoApps.LegacyPages
             {
                 return;
             }
-            if (this._selectOption.IsFutures != "1")
+            if (this._selectOption.is_futures != "1")
             {
                 if (this._etfExpireDayDic.ContainsKey(selectSecurity))
                 {
@@ -860,7 +865,7 @@ namespace Weldalio.NanoApps.LegacyPages
                             return;
                         }
                         //期权特有字段的缺失，可判断是否为标的期权  
-                        if (this._selectOption.IsFutures != "1")
+                        if (this._selectOption.is_futures != "1")
                         {
                             // A contract missing its expiry field makes the whole method return,
                             // so nothing is cached for this underlying in that case. Index options
@@ -898,7 +903,7 @@ namespace Weldalio.NanoApps.LegacyPages
                                 putList.Add(security);
                                 putExePriceDic.TryAdd(security, exerprice);
                             }
-                            if (this._selectOption.IsFutures != "1")
+                            if (this._selectOption.is_futures != "1")
                             {
                                 string expireday = security.Market.Equals(Markets.IndexOption) ? tmpdata[QuoteFields.option_exercise_day].ValueAsString() : tmpdata[QuoteFields.option_expire_day].ValueAsString();
                                 DateTime dt = DateTime.Today;
@@ -923,10 +928,10 @@ namespace Weldalio.NanoApps.LegacyPages
                                     // The kind is looked up by the display name currently shown in
                                     // the kind box, so that box must still hold the kind this
                                     // underlying was loaded for.
-                                    OptionKind kind = this._allOptionKinds.Find(p => p.DisplayName == this.cmbKind.SelectedItem.ToString());
+                                    OptionKind kind = this._allOptionKinds.Find(p => p.display_name == this.cmbKind.SelectedItem.ToString());
                                     if (expireday.Length >= 6)
                                     {
-                                        string optionName = kind != null ? kind.LinkName : "IO";
+                                        string optionName = kind != null ? kind.link_name : "IO";
                                         // Index option labels are the kind's LinkName plus yyMM,
                                         // e.g. "IO2412 (30天）". "IO" is used when the selected kind
                                         // is not found.
@@ -1023,7 +1028,7 @@ namespace Weldalio.NanoApps.LegacyPages
             {
                 return;
             }
-            if (this._selectOption.IsFutures != "1")
+            if (this._selectOption.is_futures != "1")
             {
                 if (this.cmbExpire.SelectedItem == null)
                 {

@@ -10,6 +10,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.ModuleModel.LumiPrimary;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
@@ -182,7 +183,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 Weldalio.Sdk.WeldalioContextHelper.WeldalioContext.GetInterface<IClawEntry>().AdjustItemPage(item.DataModel, oldCategory, _directorySelector.SelectedCategory);
                 Weldalio.Sdk.WeldalioContextHelper.WeldalioContext.GetInterface<IClawEntry>().GoToPage(_directorySelector.SelectedCategory, item.DataModel.Name);
                 Weldalio.Sdk.WeldalioBratenor.Current.SendActionNew(
-                    bratenorIndexAt: 29808, bratenorId: Weldalio.Sdk.WeldalioBratenor.NoneKey, eventId: Weldalio.Sdk.WeldalioBratenor.LeftButtonDown, "导航", _directorySelector.SelectedName??"");
+                    29808, Weldalio.Sdk.WeldalioBratenor.NoneKey, Weldalio.Sdk.WeldalioBratenor.LeftButtonDown, "导航", _directorySelector.SelectedName??"");
             }
         }
 
@@ -555,7 +556,7 @@ namespace Weldalio.NanoApps.LegacyPages
 
             if (_controlName == "DiscoveryPage")
                 Weldalio.Sdk.WeldalioBratenor.Current.SendActionNew(
-                    bratenorIndexAt: 29806, bratenorId: Weldalio.Sdk.WeldalioBratenor.NoneKey, eventId: Weldalio.Sdk.WeldalioBratenor.LeftButtonDown, "删除", item.FullName??"");
+                    29806, Weldalio.Sdk.WeldalioBratenor.NoneKey, Weldalio.Sdk.WeldalioBratenor.LeftButtonDown, "删除", item.FullName??"");
             SaveSerializedData();
         }
 
@@ -568,7 +569,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 // The edited header is copied into the data model so the new name is saved.
                 item.FullName = item.Header.ToString();
                 Weldalio.Sdk.WeldalioBratenor.Current.SendActionNew(
-                    bratenorIndexAt: 29848, bratenorId: Weldalio.Sdk.WeldalioBratenor.NoneKey, eventId: Weldalio.Sdk.WeldalioBratenor.LeftButtonDown, "重命名", item.FullName??"");
+                    29848, Weldalio.Sdk.WeldalioBratenor.NoneKey, Weldalio.Sdk.WeldalioBratenor.LeftButtonDown, "重命名", item.FullName??"");
                 SaveSerializedData();
             }
         }

@@ -24,6 +24,22 @@ public class SaveableDragTabItem : DragTabItem
         set => DataModel.FullName = value;
     }
 
+    /// <summary>A tab that holds an embedded (Lumi) window's container rather than a page of this program.</summary>
+    public bool IsLumiItem { get; set; }
+
+    /// <summary>A Lumi tab shown as a preview, which a reload keeps apart from the saved tabs.</summary>
+    public bool IsLumiPreview { get; set; }
+
+    /// <summary>A leading tab that a reload of the saved tabs keeps in place and an insertion does not move.</summary>
+    public bool IsFixed { get; set; }
+
+    /// <summary>A tab whose menu offers removal only: it cannot be reset.</summary>
+    public bool IsOnlyRemove
+    {
+        get => !ResetEnable;
+        set => ResetEnable = !value;
+    }
+
     public SaveableDragTabItem()
     {
         // Height is pinned at 23 so every tab in the strip has the same height.

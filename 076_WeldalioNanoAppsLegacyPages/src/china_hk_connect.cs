@@ -14,6 +14,8 @@ using Weldalio.Table;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.CompositeControl;
+using BlockBarCommand = Weldalio.CompositeControl.BlockBarCommand;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -54,5 +54,12 @@ namespace Weldalio.Sdk
         SellingShortMT = SellingShort,
         LgtMoneyMT = LgtMoney,
         LgtCumulativeMT = LgtCumulative,
+
+        // The Stock Connect page's charts (076 china_hk_connect): each side's inflow and its
+        // running total, the southbound and northbound money charts under the page's names.
+        RiseInSouthBound = SouthLgtMoney,
+        YieldInSouthBound = SouthLgtCumulative,
+        RiseInNorthBound = NorthLgtMoney,
+        YieldInNorthBound = NorthLgtCumulative,
     }
 }

@@ -115,6 +115,21 @@ namespace Weldalio.Sdk
         MyLanguageIndex,
         TrendColor,
         MoneyMakingEffect,
+        // The bars the legacy pages (076) ask for (Ruling 3: the next free numbers).
+        ChinaIndex,
+        Small,
+        Mini,
+        MinuteK,
+        NewThreeBoard,
+        NumberAlwaysVisibleOnly,
+        Realtime,
+        RureFallholidChartRadios,
+        TopBar,
+        Usa,
+        UsaIndustry,
+        main_chart,
+        risk,
+        wave,
     }
 
     public enum ChartPostions
@@ -126,6 +141,9 @@ namespace Weldalio.Sdk
         Number04,
         Number05,
         Number06,
+        // The places the legacy pages name (Ruling 3: the next free numbers).
+        Down,
+        TopRight,
     }
 
     public enum ChartSize
@@ -407,6 +425,23 @@ namespace Weldalio.Sdk
         block_rise,
         auction_monitor,
         block_rotation_history,
+        // The lists the B2B shell's pages (076 FuturesPage, HkPage, china_hk_connect) show (Ruling 3: the next free numbers).
+        general_zheng_shang_future,
+        general_jinrong_future,
+        foreign_future,
+        foreign_futures_v2,
+        china_futures,
+        general_abroad_foreign_future,
+        foreign_future_abroad,
+        hongkong_etf,
+        hongkong_index,
+        hongkong_all,
+        HK_Futures_Contract,
+        TBShufangtongRank,
+        HKRank,
+        hkfund,
+        HGT_SGT_Trans_Rank,
+        HGT_Trans_Vol_Top10,
     }
 
     public enum HandlingThread

@@ -35,5 +35,7 @@ namespace Weldalio.Sdk
         IsFromMultiStock = 24,
         IsFromKeyBoardF10 = 25,
         CandleBlockConceptIndex = 26,
+        // A block opened from the keyboard elf's list (076 FuturesPage; Ruling 3: the next free number).
+        keyboardelf_OpenBlock = 27,
     }
 }

@@ -41,5 +41,9 @@ namespace Weldalio.Core
         guzhuan_news = 14366, // 股转系统盘面资讯
         guzhuan_news2 = 14367, // 股转自选资讯 new 不限盘面
         commodityindex = 14368,
+        // Hong Kong board, discovery and market news (076 HkPage); no file gives their ids, so they take the next free ids of the Hong Kong range after hk_pan_info (Ruling 3).
+        HK_Plate_Info = 32772,
+        HK_Find_Info = 32773,
+        HK_Market_Info = 32774,
     }
 }

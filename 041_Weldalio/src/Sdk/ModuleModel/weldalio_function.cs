@@ -73,6 +73,24 @@ namespace Weldalio.Sdk.ModuleModel
         SupportSortSettting,
         NotifyBeginEdit,
         NotifyEndEdit,
-        ReSelectSecurity
+        ReSelectSecurity,
+        // The functions the B2B shell's pages (076 FuturesPage, HkPage, OptionPage) give their lists (Ruling 3: the next free numbers).
+        dr_mouse_click_by_cx,
+        HK_USA_future_double_click,
+        ClearStatusWithLeaveblock,
+        future_header_click_by_cx,
+        FilterByHotContractIds,
+        AddFunctionLongShortDisplay,
+        HideLocaledbox,
+        Setblinkabled,
+        dr_future_main_contract,
+        Quote,
+        SecurityGrid,
+        F0_EH2_FUNC_DEFINE_F_I_0,
+        F1_EH2_FUNC_DEFINE_F_I_0,
+        F10_EH2_FUNC_DEFINE_F_I_0,
+        F15_EH2_FUNC_DEFINE_F_I_0,
+        F16_EH2_FUNC_DEFINE_F_I_0,
+        F17_EH2_FUNC_DEFINE_F_I_0,
     }
 }
