@@ -57,5 +57,7 @@ namespace Weldalio.Sdk
         FromMOREDATA = 45,
         FromLocal = 46,
         CyeRankingView = 47,
+        // A block opened from the keyboard elf's list (076 FuturesPage; Ruling 3: the next free number).
+        keyboardelf_OpenBlock = 48,
     }
 }
