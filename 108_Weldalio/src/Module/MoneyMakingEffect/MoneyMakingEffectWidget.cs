@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.Core.Extension;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Newtonsoft.Json;
@@ -338,7 +339,7 @@ namespace Module.MoneyMakingEffect
             if (market.Length == 2)
             {
                 // Throws if no security has been set yet.
-                if (!_security.IsBad)
+                if (!Security.IsNullOrBad(_security))
                 {
                     var _mk = _security.Market;
                     if (_mk.ToString().IndexOf(market) == 1)
@@ -355,7 +356,7 @@ namespace Module.MoneyMakingEffect
         /// </summary>
         public override void StartDataFeed()
         {
-            if (_security.IsBad) { return; }
+            if (Security.IsNullOrBad(_security)) { return; }
             try
             {
                 StopDataFeed();//先结束
@@ -396,7 +397,7 @@ namespace Module.MoneyMakingEffect
                 #region 
                 foreach (var quote in reply.data)
                 {
-                    if (!quote.Key.IsBad)
+                    if (!Security.IsNullOrBad(quote.Key))
                     {
                         // A bad field value or a failed conversion is skipped, so a total may
                         // include only one of the two indexes.
@@ -404,7 +405,7 @@ namespace Module.MoneyMakingEffect
                         {
                             if (q.Key.FieldID == QuoteFields.rise_limit_count.FieldID)
                             {
-                                if (!q.Value.IsBad)
+                                if (!q.Value.IsBad())
                                 {
                                     try
                                     {
@@ -419,7 +420,7 @@ namespace Module.MoneyMakingEffect
                             }
                             else if (q.Key.FieldID == QuoteFields.fall_limit_count.FieldID)
                             {
-                                if (!q.Value.IsBad)
+                                if (!q.Value.IsBad())
                                 {
                                     try
                                     {
@@ -453,7 +454,7 @@ namespace Module.MoneyMakingEffect
         /// </summary>
         private async void do_request()
         {
-            if (_security.IsBad) { return; }
+            if (Security.IsNullOrBad(_security)) { return; }
             string path = String.Empty;
             path = "http://hqstats.example/app.php?appname=ztbx";
 

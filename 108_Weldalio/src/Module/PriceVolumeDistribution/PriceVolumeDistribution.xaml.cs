@@ -1,3 +1,9 @@
+using Weldalio.Core.Extension;
+using OS = Weldalio.Util.OS;
+using DataGridExtension = Weldalio.UI.Controls.DataGridExtension;
+using TextBlockExtension = Weldalio.UI.Controls.TextBlockExtension;
+using ThickNessHelper = Weldalio.UI.Controls.ThickNessHelper;
+using QuickBrushes = Weldalio.UI.QuickBrushes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -462,7 +468,7 @@ namespace Module.PriceVolumeDistribution
             img_quit.MouseLeftButtonDown += (sender, e) =>
                 {
                     // The back icon sends an F2 key event instead of closing the widget itself.
-                    OS.SendKeyboardEvent((byte)Weldalio.Sdk.Misc.Keys.F2, 0, 0, 0);
+                    OS.SendKeyboardEvent((byte)System.Windows.Forms.Keys.F2, 0, 0, 0);
                 };
             dp_left.Children.Add(img_quit);
             dp_left.Children.Add(txt_title);
@@ -533,7 +539,7 @@ namespace Module.PriceVolumeDistribution
 
         public override void MarketChanged(string market)
         {
-            if (market.Length == 2 && _security.IsBad == false)
+            if (market.Length == 2 && Security.IsGood(_security))
             {
                 // The two-character code must first occur at index 1 of the market's text; a match
                 // only at index 0 or later does not restart the feed.

@@ -1,3 +1,4 @@
+using static Weldalio.DataModel.Business.MarketTypeExtension;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+using static Weldalio.Sdk.GridExtension;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Flight.Base;

@@ -1,3 +1,4 @@
+using static Weldalio.DataModel.Business.MarketTypeExtension;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;

@@ -1,3 +1,4 @@
+using static Weldalio.Sdk.GridExtension;
 using System;
 using System.Collections.Generic;
 using System.Linq;

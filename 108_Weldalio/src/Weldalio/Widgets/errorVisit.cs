@@ -1,3 +1,4 @@
+using static Weldalio.Sdk.Datas.Telsatix.TelsatixExtention;
 using System;
 using System.Collections.Generic;
 using System.Linq;
