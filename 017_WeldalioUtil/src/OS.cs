@@ -12,5 +12,9 @@ namespace Weldalio.Util
         private static readonly Lazy<double> scale = new Lazy<double>(WeldalioOSHelpers.GetDpiScale);
 
         public static double dpi_scale => scale.Value;
+
+        /// <summary>Sends a key event to the focused window (user32's keybd_event).</summary>
+        public static void SendKeyboardEvent(byte virtualKey, byte scanCode, uint flags, uint extraInfo)
+            => Weldalio.UI.Theming.WinApi.keybd_event(virtualKey, scanCode, flags, extraInfo);
     }
 }

@@ -1,3 +1,4 @@
+using full_security_data = Module.StarsSkyPicture.full_security_data;
 using System;
 using System.Linq;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using WaringType = Module.LiveShow.WaringType;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+using InteractionRecordMode = Module.LiveShow.InteractionRecordMode;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;

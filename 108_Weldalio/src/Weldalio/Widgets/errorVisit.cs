@@ -61,10 +61,10 @@ namespace Weldalio.Widgets
                 // column is dropped along with its cell values.
                 Columns.Clear();
                 _fields = value;
-                foreach (var field in value)
+                foreach (var @field in value)
                 {
 
-                    add_field_column(field);
+                    add_field_column(@field);
                 }
             }
         }

@@ -1,3 +1,4 @@
+using OrderLevelItem = Weldalio.Core.Interfaces.OrderLevelItem;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
