@@ -1,5 +1,7 @@
 namespace Weldalio.DataVisualization
 {
+    using TradeHistoryReplyData = Weldalio.Core.TradeHistoryReplyData;
+    using TradeHistroyDataItem = Weldalio.Core.TradeHistroyDataItem;
     using Weldalio.Context.Misc;
     using Weldalio.Core;
     using Weldalio.Core.Protocols;

@@ -27,6 +27,7 @@ using Weldalio.Util;
 using Newtonsoft.Json;
 using Formatting = Newtonsoft.Json.Formatting;
 using Common = Weldalio.Sdk.Common;
+using ApiResponse = Weldalio.Indicator.ApiResponse;
 using System.Threading;
 using System.Windows.Threading;
 using System.Windows.Media.Effects;

@@ -143,14 +143,7 @@ namespace Weldalio.DataVisualization
         /// </summary>
         protected int GetTotalMinutes(DateTime time, ref bool isTimeOverRange)
         {
-            var minute = (int)time.TimeOfDay.TotalMinutes;
-            const int open = 9 * 60 + 30, noon = 11 * 60 + 30, afternoon = 13 * 60, close = 15 * 60;
-            isTimeOverRange = minute < open || minute > close;
-            if (minute <= noon)
-            {
-                return minute - open + 1;
-            }
-            return minute < afternoon ? noon - open + 1 : noon - open + 1 + minute - afternoon;
+            return Weldalio.Sdk.Misc.OS.TradeMinute(time, ref isTimeOverRange);
         }
 
         /// <summary>

@@ -315,7 +315,7 @@ namespace Weldalio.DataVisualization
         public bool IsTradeDay(int i)
         {
             var c = list_time[i];
-            var today = ServerTimeV2.Date;
+            var today = NewProtocol.DataCenter.ServerTimeV2.Date;
             if (c == today)
                 return true;
             else
@@ -715,7 +715,7 @@ namespace Weldalio.DataVisualization
             if (id > 0)
             {
                 double temp = double.NaN;
-                FieldValue field_value = null;
+                FieldValue field_value = default;
                 // list_field_value[i] throws when i is outside the loaded bars; only the later
                 // lookups check i against their list length.
                 if(list_field_value[i].TryGetValue(new QuoteField(id), out field_value))
@@ -777,7 +777,7 @@ namespace Weldalio.DataVisualization
             if (id > 0)
             {
                 double temp = double.NaN;
-                FieldValue field_value = null;
+                FieldValue field_value = default;
                 if (list_field_value[i].TryGetValue(new QuoteField(id), out field_value))
                 {
                     temp = field_value.ValueAsDouble();

@@ -1,3 +1,4 @@
+using TradeHistoryReplyData = Weldalio.Core.TradeHistoryReplyData;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using Weldalio.Core;
+using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Protocols;
 using Weldalio.Context.Misc;

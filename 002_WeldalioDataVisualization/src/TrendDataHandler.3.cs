@@ -558,7 +558,7 @@ namespace Weldalio.DataVisualization
                 timeConvertArgs = Helpers.GetTimeConvertArg(reqSecurity, _isShowExchangeTime, reqSecurity);
                 // Hong Kong trend times are converted with a zero time-zone offset.
                 timeConvertArgs.TimeZone = 0;
-                var timeRange = DataAccessor.ParameterFactory.Builders.CreateTimeRange().FromOffSet().ToLatest().Build();
+                var timeRange = DataAccessor.ParameterFactory.Builders.CreateTimeRange().FromOffSet(0).ToLatest().Build();
                 var parameters = DataAccessor.ParameterFactory.Trend.Create(reqSecurity, requestFields, timeRange);
                 
                 var hk = await DataAccessor.RequestIntradayTrendDataAsync(parameters)

@@ -828,7 +828,7 @@ namespace Weldalio.DataVisualization
             // With a single trend the grid base line is always the reference, even when a separate
             // hlz base value is set.
             _hlzRefBaseValue = _multipleTrendCount == 1 ? this.GridBaseLineValue : _hlzRefBaseValue;
-            CalYAxisRangeData resetYAxisData = GetYAxisRange(security, true, _hlzRefBaseValue, _trendMaxValue, _trendMinValue);
+            YSingleRange resetYAxisData = GetYAxisRange(security, true, _hlzRefBaseValue, _trendMaxValue, _trendMinValue);
             foreach (var kvp in hlzData)
             {
                 // max_hlz_value only ever takes non-zero values, because zero risetrend values are

@@ -459,7 +459,7 @@ namespace Weldalio.DataVisualization
         }
         private string GetFirstDate()
         {
-            var result = base.BaseXAxisHandler.GetScales();
+            var result = this.BaseXAxisHandler.GetScales();
             if (result.Count <= 0)
             {
                 return "";

@@ -24,5 +24,7 @@ namespace Weldalio.Core
     Int64 = 10,
     Int32 = 11,
     Price = 12,
+    /// <summary>UTF-8 text (the Python formulas' request fields; the next free number).</summary>
+    String_UTF8 = 13,
   }
 }

@@ -6,6 +6,12 @@ namespace Weldalio.Core
     public static class FieldExtensions
     {
         /// <summary>
+        /// The quote field as the Field key of a field-value table (the candle handlers read their
+        /// cached bars so).
+        /// </summary>
+        public static Field AsField(this QuoteField field) => field;
+
+        /// <summary>
         /// 问财
         /// </summary>
         private static readonly uint WenCaiMin = 0x02010000;

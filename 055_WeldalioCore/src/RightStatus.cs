@@ -13,6 +13,15 @@ namespace Weldalio.Core
     /// </summary>
     Inactive,
     /// <summary>
+    /// Adjustment modes that the candle handlers ask the server for and no file gives a code or
+    /// number for (Ruling 3: the next free numbers): the financial-data requests' Immortal and
+    /// EntireBackward, the TAS volume pane's RightDefault, the old engine's Forbidden.
+    /// </summary>
+    Immortal,
+    EntireBackward,
+    RightDefault,
+    Forbidden,
+    /// <summary>
     /// The V4 protocol's name ("actual") for unadjusted prices, the same value as Exclude.
     /// </summary>
     Actual = Exclude,

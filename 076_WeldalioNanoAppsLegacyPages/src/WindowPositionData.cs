@@ -11,6 +11,7 @@ using System.Windows;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 using Weldalio.Sdk.Misc;
+using OS = Weldalio.Sdk.Misc.OS;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -309,7 +309,7 @@ namespace Weldalio.DataVisualization.Interface
             // Returns the pixel center one pixel to the left. For example, 10.9 gives 9.5.
             return ChartHelpers.fix_delta_value(native) - 1;
         }
-        public static bool IsPlotAreaValid(IPlotArea plotArea)
+        public static bool IsPlotAreaValid(this IPlotArea plotArea)
         {
             if (plotArea == null || !plotArea.IsValid())
             {

@@ -23,7 +23,7 @@ namespace Weldalio.DataVisualization.Interface
 
         string IndicatorGroupName { get; set; }
 
-        HashSet<string> AllIndicatorKeys { get; }
+        HashSet<string> AllIndicatorKeys { set; }
 
         HashSet<string> ShowIndicatorKeys { get; set; }
 

@@ -1,3 +1,4 @@
+using TradeHistoryReplyData = Weldalio.Core.TradeHistoryReplyData;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;

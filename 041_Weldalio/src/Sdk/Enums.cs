@@ -83,6 +83,8 @@ namespace Weldalio.Sdk
         keyborad,
         touch_pad,
         none,
+        // The chart handlers' name for a mouse click (038's enum names the same device MouseBtnL).
+        MouseClick = mouse,
     }
 
     public enum BratenorUserInput
@@ -97,6 +99,7 @@ namespace Weldalio.Sdk
         none,
         up_roll,
         down_roll,
+        None = none,
     }
 
     public enum ChartGroupBarTypes

@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using Weldalio.Core.Protocols;
 using System;
 using System.Data;
+using System.Linq;
+using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Data;
 
 namespace Weldalio.Core
@@ -36,6 +38,30 @@ namespace Weldalio.Core
         {
             this.data = data;
             this.data_ex = data_ex;
+        }
+
+        /// <summary>
+        /// Merges already decoded replies (the quotes API's trend replies): rows are appended in
+        /// order, their times moved by convertTimeArg, and later replies overwrite earlier data_ex keys.
+        /// </summary>
+        public TrendReplyData(ITrendReplyData[] replyDatas, ConvertTimeArg convertTimeArg = null)
+        {
+            data = new List<TrendReplyDataItem>();
+            data_ex = new Dictionary<Field, FieldValue>();
+            foreach (ITrendReplyData replyData in replyDatas)
+            {
+                if (replyData.IsBad)
+                    continue;
+                foreach (var time in replyData.TimeToDictionary)
+                {
+                    convertTimeArg.Time = time.Key;
+                    DateTime time2 = WeldalioHelper.DateTimeToOtherDateTime(convertTimeArg);
+                    time.Value[QuoteFields.date_time] = time2;
+                    data.Add(new TrendReplyDataItem(time2, time.Value.ToDictionary(item => item.Key, item => new FieldValue(item.Value))));
+                }
+                foreach (var dataEx in replyData.DataEx)
+                    data_ex[dataEx.Key] = new FieldValue(dataEx.Value);
+            }
         }
         public TrendReplyData(IEnumerable<DataResponseV2> rsp_v2s, ConvertTimeArg convertTimeArg = null)
         {

@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Weldalio.Util;
+using OS = Weldalio.Sdk.Misc.OS;
 
 namespace Weldalio.Sdk.Tip
 {

@@ -50,7 +50,7 @@ namespace Weldalio.Core.Protocols
         /// <summary>
         /// A pushed time stamp (arg.TimeStamp, in the zone arg.TimeZone) as the time in arg's target zone.
         /// </summary>
-        public static DateTime PushTimeStampToDateTime(ConvertTimeArg arg) => TimeConvertHelper.UnixTimeStampToOtherDateTime(arg);
+        public static DateTime PushTimeStampToDateTime(this ConvertTimeArg arg) => TimeConvertHelper.UnixTimeStampToOtherDateTime(arg);
 
         public static DateTime TimeToOtherDateTime(ConvertTimeArg arg) => TimeConvertHelper.TimeToOtherDateTime(arg);
 

@@ -19,7 +19,7 @@ namespace Weldalio.Core.Protocols
         /// <summary>
         /// Seconds since the epoch, as local time.
         /// </summary>
-        public static DateTime UnixTimeStampToDateTime(long seconds) => UnixEpoch.AddSeconds(seconds).ToLocalTime();
+        public static DateTime UnixTimeStampToDateTime(this long seconds) => UnixEpoch.AddSeconds(seconds).ToLocalTime();
 
         public static DateTime UnixMilliTimeStampToDateTime(long milliseconds) => UnixEpoch.AddMilliseconds(milliseconds).ToLocalTime();
 

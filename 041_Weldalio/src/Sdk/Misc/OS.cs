@@ -1,0 +1,47 @@
+using System;
+
+namespace Weldalio.Sdk.Misc
+{
+    /// <summary>
+    /// Facts of the running session that charts and formulas read without an instance: the
+    /// display scaling (as Weldalio.Util.OS gives it) and how far the trading day has gone, in
+    /// minutes of the 241-minute A-share day (9:30 to 11:30 and 13:00 to 15:00, 9:30 being minute
+    /// 1), at the quote server's time. A day's volume is estimated from the part traded as
+    /// volume * 241 / minutes.
+    /// </summary>
+    public static class OS
+    {
+        public static double dpi_scale => Weldalio.Util.OS.dpi_scale;
+
+        /// <summary>
+        /// 0 before the open, 241 from the close on; the lunch break stays at minute 121.
+        /// </summary>
+        public static int minutes
+        {
+            get
+            {
+                bool overRange = false;
+                var minute = TradeMinute(NewProtocol.DataCenter.ServerTimeV2, ref overRange);
+                return Math.Max(0, Math.Min(TradeDayMinutes, minute));
+            }
+        }
+
+        private const int TradeDayMinutes = 241;
+
+        /// <summary>
+        /// The minute of the trading day that the time falls in (unclamped); a time before 9:30 or
+        /// after 15:00 is over the range.
+        /// </summary>
+        internal static int TradeMinute(DateTime time, ref bool isTimeOverRange)
+        {
+            var minute = (int)time.TimeOfDay.TotalMinutes;
+            const int open = 9 * 60 + 30, noon = 11 * 60 + 30, afternoon = 13 * 60, close = 15 * 60;
+            isTimeOverRange = minute < open || minute > close;
+            if (minute <= noon)
+            {
+                return minute - open + 1;
+            }
+            return minute < afternoon ? noon - open + 1 : noon - open + 1 + minute - afternoon;
+        }
+    }
+}
