@@ -91,6 +91,8 @@ namespace Weldalio.Sdk
         Mouse = mouse,
         Keyboard = keyborad,
         None = none,
+        // The chart handlers' name for a mouse click (038's enum names the same device MouseBtnL).
+        MouseClick = mouse,
     }
 
     public enum BratenorUserInput
