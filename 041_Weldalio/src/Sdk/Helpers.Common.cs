@@ -127,6 +127,15 @@ namespace Weldalio.Sdk
 		}
 
 		/// <summary>
+		/// The periods from the shortest bar to the longest (seconds, minutes, days, weeks, months,
+		/// seasons, years, each by its count): the order of their encoded ids. A new list.
+		/// </summary>
+		public static List<Period> sort_list_period(List<Period> list_period)
+		{
+			return (list_period ?? new List<Period>()).OrderBy(period => period.GetRealId()).ToList();
+		}
+
+		/// <summary>
 		/// Same "id|name" format as GetShowPeriods, but it also upgrades a stored list that lacks
 		/// newer periods.
 		/// </summary>

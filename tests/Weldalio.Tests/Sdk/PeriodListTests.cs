@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Weldalio.Tests.Sdk
 {
-    /// <summary>The user's period lists read from the personal settings.</summary>
+    /// <summary>The user's period lists read from the personal settings, their order, and the block search by initials.</summary>
     public class PeriodListTests
     {
         [Fact]
@@ -23,6 +23,23 @@ namespace Weldalio.Tests.Sdk
             Assert.Equal(new[] { 15, 16, 5 }, Helpers.GetShowPeriods(true).Select(p => p.Id()).ToArray());
             personal_center.instance.SetValue("periods/show_period", "5|日线");
             Assert.Empty(Helpers.GetShowPeriods(true));
+        }
+
+        [Fact]
+        public void PeriodsAreSortedFromTheShortestBar()
+        {
+            var list = new[] { Periods.day, Periods.sixty_min, Periods.five_sec, Periods.one_min, Periods.week, Periods.three_min };
+            Assert.Equal(new[] { Periods.five_sec, Periods.one_min, Periods.three_min, Periods.sixty_min, Periods.day, Periods.week },
+                Helpers.sort_list_period(list.ToList()));
+        }
+
+        [Fact]
+        public void BlockNamesMatchTheirTypedInitials()
+        {
+            Assert.True(Helpers.SearchBlockNameByPinyin("yh", "银行"));
+            Assert.True(Helpers.SearchBlockNameByPinyin("YH", "5G银行"));
+            Assert.False(Helpers.SearchBlockNameByPinyin("HY", "银行"));
+            Assert.False(Helpers.SearchBlockNameByPinyin(string.Empty, "银行"));
         }
     }
 }

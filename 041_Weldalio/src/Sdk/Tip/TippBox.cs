@@ -18,9 +18,12 @@ namespace Weldalio.Sdk.Tip
         readonly Popup popup = new Popup { AllowsTransparency = true, Placement = PlacementMode.Center };
         readonly DispatcherTimer timer = new DispatcherTimer();
 
+        /// <summary>The tip's text, for callers that restyle it.</summary>
+        public readonly TextBlock m_tip_text_block;
+
         public TippBox(string messageKey, UIElement placementTarget, string text = "")
         {
-            var block = new TextBlock
+            var block = m_tip_text_block = new TextBlock
             {
                 Text = MessageText(messageKey, text),
                 Padding = new Thickness(13, 2, 13, 2),
@@ -83,13 +86,14 @@ namespace Weldalio.Sdk.Tip
             Show(messageKey, text, uie, mode, verticalOffset, horizontalOffset);
         }
 
-        public static void Show(string messageKey, string text, UIElement uie, PlacementMode mode, double verticalOffset, double horizontalOffset, int timespan = 1)
+        public static TippBox Show(string messageKey, string text, UIElement uie, PlacementMode mode, double verticalOffset, double horizontalOffset, int timespan = 1)
         {
             var tip = new TippBox(messageKey, uie, text);
             tip.popup.Placement = mode;
             tip.popup.VerticalOffset = verticalOffset;
             tip.popup.HorizontalOffset = horizontalOffset;
             tip.Show(timespan);
+            return tip;
         }
     }
 }
