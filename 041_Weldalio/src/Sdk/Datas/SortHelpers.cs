@@ -1,4 +1,7 @@
 using Weldalio.Api.Quotes.Protocols.DataModel.Telsatix;
+using Weldalio.Api.Quotes.Protocols.Api;
+using Weldalio.Api.Quotes.Protocols.Telsatix;
+using Weldalio.Sdk.Datas.Telsatix;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
@@ -117,7 +120,7 @@ namespace Weldalio.Sdk.Datas
                     // The flags enum is formatted with "f" so combined block ids come out as a
                     // comma-separated list, which is then split and trimmed into separate block
                     // entries.
-                    string[] codes = args.excludeBlockIds.ToString("f").Split(",", StringSplitOptions.TrimEntries);
+                    string[] codes = args.excludeBlockIds.ToString("f").Split(',').Select(code => code.Trim()).ToArray();
                     blockExclude.Blocks.AddRange(codes);
                     excludeInfo = blockExclude;
                     break;
@@ -129,7 +132,7 @@ namespace Weldalio.Sdk.Datas
                         RangeType =
                         $"{TelsatixRangeType.Code},{TelsatixRangeType.Block}",
                     };
-                    string[] array = args.excludeBlockIds.ToString("f").Split(",", StringSplitOptions.TrimEntries);
+                    string[] array = args.excludeBlockIds.ToString("f").Split(',').Select(code => code.Trim()).ToArray();
                     codeAndblockExclude.Blocks.AddRange(array);
                     codeAndblockExclude.Codes = args.ExcludeSecurities;
                     excludeInfo = codeAndblockExclude;
@@ -190,7 +193,7 @@ namespace Weldalio.Sdk.Datas
                 }
 
 
-                var domain = DataCenterService.Current.GetBusinessUrl(Weldalio.Api.Quotes.Protocols.Api.Request.ApiBusinessType.TelsaTix);
+                var domain = DataCenterService.Current.GetBusinessUrl(Weldalio.Api.Quotes.Protocols.Api.Request.ApiBusinessType.Telsatix);
                 // The Telsatix request is sent with the user's cookies scoped to the Telsatix business
                 // domain.
                 CookieContainer cookie = UGCHelpers.MakeCookieContainer(await UGCHelpers.GetCookies(), domain);
@@ -271,7 +274,7 @@ namespace Weldalio.Sdk.Datas
             // Sorts the securities of a whole market, using the same field-based routing as above.
             if (field is TelsatixField telsatix)
             {
-                var domain = DataCenterService.Current.GetBusinessUrl(Weldalio.Api.Quotes.Protocols.Api.Request.ApiBusinessType.TelsaTix);
+                var domain = DataCenterService.Current.GetBusinessUrl(Weldalio.Api.Quotes.Protocols.Api.Request.ApiBusinessType.Telsatix);
                 CookieContainer cookie = UGCHelpers.MakeCookieContainer(await UGCHelpers.GetCookies(), domain);
 
                 ITelsatixReplyData response = await NewProtocol.DataCenter.RequestTelsatixDataWithCookie(new TelsatixRequestModel
@@ -326,7 +329,7 @@ namespace Weldalio.Sdk.Datas
             // Sorts the securities in a block, applying the exclude options from sort_args.
             if (field is TelsatixField telsatix)
             {
-                var domain = DataCenterService.Current.GetBusinessUrl(Weldalio.Api.Quotes.Protocols.Api.Request.ApiBusinessType.TelsaTix);
+                var domain = DataCenterService.Current.GetBusinessUrl(Weldalio.Api.Quotes.Protocols.Api.Request.ApiBusinessType.Telsatix);
                 CookieContainer cookie = UGCHelpers.MakeCookieContainer(await UGCHelpers.GetCookies(), domain);
 
                 var exclude = GetExcludeInfo(sort_args);
@@ -391,7 +394,7 @@ namespace Weldalio.Sdk.Datas
             var field = sort_args.Field;
             if (field is TelsatixField telsatix)
             {
-                var domain = DataCenterService.Current.GetBusinessUrl(Weldalio.Api.Quotes.Protocols.Api.Request.ApiBusinessType.TelsaTix);
+                var domain = DataCenterService.Current.GetBusinessUrl(Weldalio.Api.Quotes.Protocols.Api.Request.ApiBusinessType.Telsatix);
                 CookieContainer cookie = UGCHelpers.MakeCookieContainer(await UGCHelpers.GetCookies(), domain);
 
                 var exclude = GetExcludeInfo(sort_args);

@@ -7,6 +7,8 @@ namespace Weldalio.Core.Interfaces.DataAccess.Business
     {
         Success = 0,
         TimeOut = 1,
+        /// <summary>The sort replies' name for TimeOut.</summary>
+        OutTimeError = TimeOut,
         Forbidden = 2,
         Failed = 3,
         InternalError = 4,

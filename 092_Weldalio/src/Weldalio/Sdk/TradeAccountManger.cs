@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Xml;
 using System.Xml.Linq;
@@ -8,7 +9,7 @@ using Weldalio.Util;
 using Jalsavan.Sdk;
 namespace Weldalio.Sdk
 {
-    public class TradeAccountManger
+    public class TradeAccountManger : Weldalio.Context.Misc.ITradeDataManager
     {
         protected static TradeAccountManger _magger;
         /// <summary>
@@ -33,8 +34,41 @@ namespace Weldalio.Sdk
         public event AccountInfosChangedHandler AccountInfosChanged;
         public delegate void AccountInfosChangedHandler(List<global::AccountInfo> listinfos);
         private List<global::AccountInfo> AccountList = new List<global::AccountInfo>();
-        private TradeAccountManger()
+        protected TradeAccountManger()
         {
+        }
+
+        /// <summary>
+        /// Whether a trading client (Xiadan) that announced its window is logged in; a product may
+        /// read its own trading accounts instead.
+        /// </summary>
+        public virtual bool IsTradeAccountLogin => XiaDanHelper.list_hWndLogin.Any(login => login.ExeName == XiaDanHelper.xidanName && login.is_login);
+
+        // The context's view (ITradeDataManager) of the same accounts, in its own AccountInfo class.
+        Weldalio.Context.Misc.ITradeDataManager.AccountInfosChangedHandler contextAccountsChanged, contextAccountsLoaded;
+
+        event Weldalio.Context.Misc.ITradeDataManager.AccountInfosChangedHandler Weldalio.Context.Misc.ITradeDataManager.AccountInfosChanged
+        {
+            add => contextAccountsChanged += value;
+            remove => contextAccountsChanged -= value;
+        }
+
+        /// <summary>Raised each time the account list has been read from the file.</summary>
+        event Weldalio.Context.Misc.ITradeDataManager.AccountInfosChangedHandler Weldalio.Context.Misc.ITradeDataManager.AccountLoaded
+        {
+            add => contextAccountsLoaded += value;
+            remove => contextAccountsLoaded -= value;
+        }
+
+        List<Weldalio.Context.Misc.AccountInfo> Weldalio.Context.Misc.ITradeDataManager.AccountList => ToContextAccounts(AccountList);
+
+        static List<Weldalio.Context.Misc.AccountInfo> ToContextAccounts(List<global::AccountInfo> accounts)
+        {
+            return accounts.Select(a => new Weldalio.Context.Misc.AccountInfo
+            {
+                Account = a.account, Accounttype = a.accounttype, Cursel = a.cursel, Drawsel = a.drawsel, Lastsel = a.lastsel, Pwd = a.pwd,
+                Qsid = a.qsid, Qsname = a.qsname, Rzrqtype = a.rzrqtype, Status = a.status, Usekey = a.usekey, Username = a.username, Yybrid = a.yybrid,
+            }).ToList();
         }
         /// <summary>
         /// Searches only the list already loaded, so it returns false until GetTradeAccountList has
@@ -54,6 +88,13 @@ namespace Weldalio.Sdk
             return false;
         }
         public List<global::AccountInfo> GetTradeAccountList()
+        {
+            var accounts = ReadTradeAccountList();
+            contextAccountsLoaded?.Invoke(ToContextAccounts(accounts));
+            return accounts;
+        }
+
+        List<global::AccountInfo> ReadTradeAccountList()
         {
             // Returns the same list each time, so earlier callers see it cleared and refilled.
             AccountList.Clear();
@@ -106,7 +147,9 @@ namespace Weldalio.Sdk
                 xmlDocument.LoadXml(xmldata);
                 xmlDocument.Save(accountMenupath);
                 // Listeners get the list reloaded from the file just written.
-                this.AccountInfosChanged?.Invoke(GetTradeAccountList());
+                var accounts = GetTradeAccountList();
+                this.AccountInfosChanged?.Invoke(accounts);
+                contextAccountsChanged?.Invoke(ToContextAccounts(accounts));
             }
             catch (Exception ex)
             {
