@@ -4,6 +4,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using Weldalio.Sdk.Misc;
 using Weldalio.Util;
+using OS = Weldalio.Sdk.Misc.OS;
 
 namespace Weldalio.DataVisualization.Component
 {
