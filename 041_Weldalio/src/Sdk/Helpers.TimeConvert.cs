@@ -19,5 +19,17 @@ namespace Weldalio.Sdk
                 IsDayLightConvert = showExchangeTime && service.get_time_daylights(targetSecurity)
             };
         }
+
+        /// <summary>A time as the packed minute the quote protocol uses (minute, hour, day, month, years since 1900).</summary>
+        public static long to_garvitia_time(this System.DateTime time)
+        {
+            return Weldalio.Core.Protocols.GarvitiaMinuteTime.EncodeGarvitiaTime(time);
+        }
+
+        /// <summary>A packed protocol minute read back as a time.</summary>
+        public static System.DateTime from_garvitia_time(long packed)
+        {
+            return Weldalio.Core.Protocols.GarvitiaMinuteTime.GarvitiaTimeToUnixDateTime((int)packed);
+        }
     }
 }

@@ -7,7 +7,8 @@ namespace Weldalio.Tests.Widgets
 {
     /// <summary>
     /// The section layouts that part 108's chart axes and grid lines are cut by (Misc), their
-    /// pixel snapping, and the candle zoom lock that the quotation page keeps between charts.
+    /// pixel snapping, the candle zoom lock that the quotation page keeps between charts, and the packed
+    /// times drawn lines are saved with.
     /// </summary>
     public class ChartLayoutTests
     {
@@ -30,6 +31,16 @@ namespace Weldalio.Tests.Widgets
             Assert.Equal(0, Misc.fix_delta_yvalue(1.4));
             Assert.Equal(new Point(3.5, 7.5), Misc.fix_new_point(new Point(3.9, 7.2)));
             Assert.Equal(new Point(3.9, 7.5), Misc.fix_y_point(new Point(3.9, 7.2)));
+        }
+
+        [Fact]
+        public void SavedLineTimesArePackedProtocolMinutesAboveTheBarCountRange()
+        {
+            var time = new System.DateTime(2021, 3, 2, 9, 35, 0);
+            long packed = Weldalio.Sdk.Helpers.to_garvitia_time(time);
+            // a saved line's point is an absolute time above 100000000, a count of bars below it
+            Assert.True(packed > 100000000);
+            Assert.Equal(time, Weldalio.Sdk.Helpers.from_garvitia_time(packed));
         }
 
         [Fact]
