@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using Weldalio.Sdk.Extensions;
+using Weldalio.Util;
 using WinF = System.Windows.Forms;
 using Weldalio.Sdk;
 using System.Drawing;
