@@ -1,4 +1,3 @@
-using OrderLevelItem = Weldalio.Core.Interfaces.OrderLevelItem;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
