@@ -51,7 +51,7 @@ namespace Weldalio.Sdk
 
         private GuestUserPushBox()
         {
-            var close = new WeldalioPrimaryButton { Content = "我知道了", Width = 120, Margin = new Thickness(0, 10, 0, 30), HorizontalAlignment = HorizontalAlignment.Center };
+            var close = new WeldalioPrimaryButton { ContentKey = "Common.GotIt", Width = 120, Margin = new Thickness(0, 10, 0, 30), HorizontalAlignment = HorizontalAlignment.Center };
             close.Click += (sender, e) =>
             {
                 var window = Window.GetWindow(this);
