@@ -28,7 +28,7 @@ namespace Weldalio.CompositeControl
         /// Exposed as Level2SettingBox.BuyL2Button, so callers can attach their own click handling
         /// in addition to the purchase page opened below.
         /// </summary>
-        public RedOkButton button = new RedOkButton()
+        public OkBuyButton button = new OkBuyButton()
         {
             Content = "购买",
             Height = 28,

@@ -6,6 +6,7 @@ namespace Weldalio.CompositeControl
 
     using Weldalio.UI;
     using Weldalio.UI.Controls;
+    using Weldalio.Sdk.Controls;
     using static Weldalio.Sdk.NewProtocol;
 
     /// <summary>
