@@ -69,6 +69,19 @@ public class APMBussinessLog
 
 
     /// <summary>
+    /// 客户端升级失败: the update address asked and the error, under the caller's business.
+    /// </summary>
+    public static void ClientUpdateFailed(string bussiness, string address, string errorMsg)
+    {
+        var data = new JsonObject
+        {
+            { "Address", address },
+            { "ErrorMsg", errorMsg }
+        };
+        APMImport.AddApmLog("pc-bussiness", "apm_error", bussiness, "", "", data.ToJsonString());
+    }
+
+    /// <summary>
     /// 区块相关信息
     /// </summary>
     public static void BlockFaild(string bussiness, string subName, string method, Core.Block block,string dataServer = "")
