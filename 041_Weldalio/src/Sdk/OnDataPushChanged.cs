@@ -7,5 +7,5 @@ namespace Weldalio.Sdk
     /// <summary>
     /// Pushed trade history data for a security.
     /// </summary>
-    public delegate void OnDataPushChanged(Security code, TradeHistoryReplyData data);
+    public delegate void OnDataPushChanged(Security code, Weldalio.Core.TradeHistoryReplyData data);
 }

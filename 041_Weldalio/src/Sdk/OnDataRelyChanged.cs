@@ -7,5 +7,5 @@ namespace Weldalio.Sdk
     /// <summary>
     /// Reply of trade history data for a security on the given date.
     /// </summary>
-    public delegate void OnDataRelyChanged(Security code, string Date, TradeHistoryReplyData data);
+    public delegate void OnDataRelyChanged(Security code, string Date, Weldalio.Core.TradeHistoryReplyData data);
 }
