@@ -20,7 +20,7 @@ using System.Windows.Media.Animation;
 
 namespace Weldalio.Sdk.Controls
 {
-    public class FieldGrid : UserControl, ISecuritySettable, Weldalio.UI.INewThemeColorChangedInterface
+    public class FieldGrid : UserControl, Weldalio.Context.ISecuritySettable, Weldalio.UI.INewThemeColorChangedInterface
     {
 		public Grid ActualGrid { get; set; }
         public bool IsPriceChangeFlash = false;
