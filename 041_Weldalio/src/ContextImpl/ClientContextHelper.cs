@@ -8,6 +8,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Internals;
 using Weldalio.Sdk.Config;
 using Weldalio.Sdk.Sylelia;
+using LauncherManager = Weldalio.Sdk.Sylelia.LauncherManager;
 using CefSharp;
 using Newtonsoft.Json;
 using Weldalio.Core.Extension;

@@ -53,6 +53,21 @@ namespace Weldalio.Sdk.Sylelia
             }
         }
 
+        /// <summary>
+        /// Tells the updater that started this process (launcher=1) that the program is up: sets
+        /// the named event it waits on, named after the updater (LAUNCHER_NAME); nothing when the
+        /// event is not there.
+        /// </summary>
+        private static void SetLauncherEvent()
+        {
+            const uint EVENT_MODIFY_STATE = 0x0002;
+            IntPtr handle = CommonHelpers.OpenEvent(EVENT_MODIFY_STATE, false, LAUNCHER_NAME);
+            if (handle != IntPtr.Zero)
+            {
+                SetEvent(handle);
+            }
+        }
+
         public static void UpdateUserInfo(string userid)
         {
             if (string.IsNullOrEmpty(userid))
