@@ -53,20 +53,6 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
-        /// Tells the updater that started this process (launcher=1) that the program is up: sets
-        /// the named event it waits on (created when it is not there yet), named after the
-        /// updater (LAUNCHER_NAME).
-        /// </summary>
-        private static void SetLauncherEvent()
-        {
-            IntPtr handle = CreateEvent(IntPtr.Zero, true, false, LAUNCHER_NAME);
-            if (handle != IntPtr.Zero)
-            {
-                SetEvent(handle);
-            }
-        }
-
-        /// <summary>
         /// 将原来抓到的userid写入到users.ini
         /// </summary>
         /// <param name="userid"></param>
