@@ -14,6 +14,8 @@ using Weldalio.UI;
 using Weldalio.UI.StandardWindows;
 using Weldalio.Util;
 using Jalsavan.Sdk;
+using Weldalio.DataModel.Business;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.CompositeControl.WebIntegration
 {

@@ -15,6 +15,7 @@ using System.Windows.Threading;
 using System.Collections.Generic;
 using System.Text.Json;
 using Weldalio.Api.Quotes;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.CompositeControl.WebIntegration;
 using Block = Weldalio.Core.Block;

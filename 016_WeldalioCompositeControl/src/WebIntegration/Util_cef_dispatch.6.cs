@@ -76,7 +76,7 @@ namespace Weldalio.CompositeControl.WebIntegration
 
                     int blockIndex = 0;
                     var items = Weldalio.Sdk.BlockStockManager.current.GetBlockList();
-                    foreach (Jalsavan.Sdk.BlockStockSubItem item in items)
+                    foreach (Weldalio.Sdk.BlockStockSubItem item in items)
                     {
                         // Only MaxCount slots exist in the menu, so blocks past that count are not
                         // shown.
@@ -156,10 +156,10 @@ namespace Weldalio.CompositeControl.WebIntegration
                 {
                     // Tag is set before each visible slot is shown, so a clicked item carries the
                     // block it names.
-                    var subItem = (sender as System.Windows.Controls.MenuItem).Tag as Jalsavan.Sdk.BlockStockSubItem;
+                    var subItem = (sender as System.Windows.Controls.MenuItem).Tag as Weldalio.Sdk.BlockStockSubItem;
                     Weldalio.Sdk.BlockStockManager.current.AddSecurityToBlock(subItem.id, list_sec);
                     Weldalio.Sdk.BlockStockManager.current.NotifyUpdate();
-                    Jalsavan.Sdk.BratenorControl.SendActionInPage(24865, Bratenor.BratenorKeyInput.NoneKey, Bratenor.BratenorMouseInput.LeftButtonDown, "加入板块股", "右键");
+                    Weldalio.Sdk.BratenorControl.SendActionInPage(24865, Bratenor.BratenorKeyInput.NoneKey, Bratenor.BratenorMouseInput.LeftButtonDown, "加入板块股", "右键");
                 };
             }
 
@@ -197,7 +197,7 @@ namespace Weldalio.CompositeControl.WebIntegration
                             Weldalio.Sdk.BlockStockManager.current.NotifyUpdate();
                         }
 
-                        Jalsavan.Sdk.BratenorControl.SendActionInPage(24845, Bratenor.BratenorKeyInput.NoneKey, Bratenor.BratenorMouseInput.LeftButtonDown, "新建板块", "右键");
+                        Weldalio.Sdk.BratenorControl.SendActionInPage(24845, Bratenor.BratenorKeyInput.NoneKey, Bratenor.BratenorMouseInput.LeftButtonDown, "新建板块", "右键");
                     }
                 }
             };
