@@ -73,7 +73,7 @@ public class BasisCefBrowser : CefWPFBrowser
         }
 
         // The Info URL template takes the code as {0} and the mapped theme as {1}.
-        var url = string.Format(HttpManager.GetReplaceUrl(UrlType.Info), code, theme);
+        var url = string.Format(HttpManager.GetReplaceUrl(UrlType.BaseBasisUrl), code, theme);
 
         // Malformed results are dropped silently rather than loaded.
         if (!Uri.IsWellFormedUriString(url, UriKind.Absolute))

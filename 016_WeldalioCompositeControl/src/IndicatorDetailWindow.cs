@@ -85,7 +85,7 @@ public class IndicatorDetailWindow : WeldalioWindow, INewThemeColorChangedInterf
         {
             // The URL template takes the indicator id, theme and type as placeholders {0}, {1} and
             // {2}.
-            var indicatorDetailUrl = string.Format(HttpManager.GetReplaceUrl(UrlType.INDICATOR_DETAIL), indicatorId, themeName, type);
+            var indicatorDetailUrl = string.Format(HttpManager.GetReplaceUrl(UrlType.IndicatorDetail), indicatorId, themeName, type);
 
             if (string.IsNullOrEmpty(indicatorDetailUrl))
             {

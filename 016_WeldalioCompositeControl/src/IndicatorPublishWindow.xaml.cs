@@ -99,7 +99,7 @@ namespace Weldalio.CompositeControl
             // work.
             Dispatcher.InvokeAsync(() =>
             {
-                var url = String.Format(HttpManager.GetReplaceUrl(UrlType.PublishIndicatortToSquare), indicatorId, type, themeName);
+                var url = String.Format(HttpManager.GetReplaceUrl(UrlType.IndicatorPublishToSquareUrl), indicatorId, type, themeName);
                 _indicatorSquareCefBrowser.nagevite(url);
             }, System.Windows.Threading.DispatcherPriority.ApplicationIdle);
         }

@@ -75,7 +75,7 @@ namespace Weldalio.CompositeControl
             // Runs at ApplicationIdle so navigation happens after the first layout of the window.
             Dispatcher.InvokeAsync(() =>
             {
-                var url = string.Format(HttpManager.GetReplaceUrl(UrlType.IndicatorSquare), themeName);
+                var url = string.Format(HttpManager.GetReplaceUrl(UrlType.IndicatorSquareUrl), themeName);
                 _indicatorSquareCefBrowser.nagevite(url);
             }, System.Windows.Threading.DispatcherPriority.ApplicationIdle);
         }
