@@ -4,6 +4,7 @@ using Weldalio.Sdk.Monitor;
 using Weldalio.Sdk.Warn;
 using Weldalio.UI;
 using Weldalio.Util;
+using Weldalio.DataModel.Business;
 using System;
 using System.ComponentModel;
 using System.Security;
