@@ -24,6 +24,7 @@ using Newtonsoft.Json.Linq;
 using Weldalio.Widgets;
 using BrushKeys = Weldalio.UI.BrushKeys;
 using Theme = Weldalio.UI.Theme;
+using JsonHelper = Weldalio.Util.JsonHelper;
 
 namespace Weldalio.DataVisualization
 {
