@@ -22,6 +22,8 @@ using GalvoLin;
 
 using Weldalio.Sdk.DataApi;
 using Weldalio.Sdk;
+using Weldalio.Core.Interfaces.DataAccess.Business;
+using LimitState = Weldalio.Context.LimitState;
 
 namespace Weldalio.DataVisualization;
 

@@ -120,7 +120,7 @@ namespace Weldalio.DataVisualization
         /// <param name="sec">股票</param>
         /// <param name="trendReplyDataItems">分时返回的PUSH数据</param>
         /// <returns></returns>
-        private TrendCalculateData CalculateOverlapRepliedData(Security sec, List<TrendReplyDataItem> trendReplyDataItems, PolyLineDataSet overlapTrendSeriesData)
+        private TrendCalculateData CalculateOverlapRepliedData(Security sec, List<TrendReplyDataItem> trendReplyDataItems, PolyLineDataSet overlapTrendSeriesData = null)
         {
             var trendCalculateData = new TrendCalculateData();
 

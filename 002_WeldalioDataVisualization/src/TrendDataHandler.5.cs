@@ -120,7 +120,7 @@ namespace Weldalio.DataVisualization
 
                 // The local pre_close read from data_ex is passed here, not this.pre_close, so the
                 // settlement override above does not reach this calculation.
-                var trendResult = CalculateAveragePrice(security, data, pre_close, trend_series_data, ma_series_data, false);
+                var trendResult = CalculateAveragePrice(security, data, pre_close.ValueAsDouble(), trend_series_data, ma_series_data, false);
                 HlzSeriesLineParameterList = trendResult.HlzLineParameters;
                 // The auction range is included only for a single-day view with non-empty opening
                 // auction data that is being shown; otherwise _auctionMin and _auctionMax from an

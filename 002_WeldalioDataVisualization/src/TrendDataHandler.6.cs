@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.Core.Extension;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;

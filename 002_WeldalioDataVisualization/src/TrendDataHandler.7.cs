@@ -380,7 +380,7 @@ namespace Weldalio.DataVisualization
         /// </summary>
         public bool IsInAuctionDuration(int startOffset = 3)
         {
-            DateTime forceDateTime = DataCenter.ServerTimeV2;
+            DateTime forceDateTime = NewProtocol.DataCenter.ServerTimeV2;
             return !this.IsOutOfAuctionRange(forceDateTime, startOffset);
         }
 

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 
 using Weldalio.Core.Common;
 using Weldalio.Core;
+using Weldalio.Core.Extension;
 using Weldalio.Util;
 using Weldalio.Sdk;
 using Weldalio.Common;

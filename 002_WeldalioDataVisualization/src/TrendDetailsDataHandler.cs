@@ -144,9 +144,9 @@ public class TrendDetailsDataHandler : TrendDataHandler
       (QuoteField) QuoteFields.high,
       (QuoteField) QuoteFields.low
     };
-    if (requestSecurity.Market.IsOneOf<Market>((Market) Markets.ShanghaiIndex, (Market) Markets.ShenzhenIndex))
+    if (requestSecurity.Market.IsOneOf((Market) Markets.ShanghaiIndex, (Market) Markets.ShenzhenIndex))
       requestFields1.Add((QuoteField) QuoteFields.lead_index);
-    if (this._needHlz && requestSecurity.Market.IsOneOf<Market>((Market) Markets.ShanghaiIndex, (Market) Markets.ShenzhenIndex))
+    if (this._needHlz && requestSecurity.Market.IsOneOf((Market) Markets.ShanghaiIndex, (Market) Markets.ShenzhenIndex))
       requestFields1.Add((QuoteField) QuoteFields.rise_trend);
     if (requestSecurity.Market.IsOneofBonds())
       requestFields1.Add((QuoteField) QuoteFields.index_futures_average);
