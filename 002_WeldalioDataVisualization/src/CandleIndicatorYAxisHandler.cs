@@ -10,6 +10,7 @@ using Flight.Base;
 using System.Windows.Media;
 using Jalsavan.Sdk;
 using Weldalio.Util;
+using ChartShowConfig = Weldalio.Sdk.ChartShowConfig;
 
 namespace Weldalio.DataVisualization
 {
