@@ -32,7 +32,7 @@ namespace Weldalio.DataVisualization
         {
             // Clamping to the layout limit keeps an out-of-range or premium index from starting
             // out selected; any index above the limit falls back to the limit itself.
-            selectIndex = Math.Clamp(selectIndex, 0, MutilPeriodLayoutConfig.GetLayoutLimit());
+            selectIndex = Math.Max(0, Math.Min(selectIndex, MutilPeriodLayoutConfig.GetLayoutLimit()));
 
             Border content = new Border
             {

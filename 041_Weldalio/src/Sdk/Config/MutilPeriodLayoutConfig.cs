@@ -159,7 +159,7 @@ namespace Weldalio.Sdk.Config
             }
             // Every result is forced into 1..3, e.g. -1 or 0 becomes 1 and 7 becomes 3, so callers
             // can build MutilPeriod{option}.ini from it.
-            option = Math.Clamp(option, 1, 3);
+            option = Math.Max(1, Math.Min(option, 3));
             return option;
         }
 
