@@ -6,6 +6,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
 using System.Windows;
 using System.Windows.Media;
+using ComboxButton = Weldalio.UI.Controls.DropDownButton;
 
 namespace Module.SecurityRank
 {

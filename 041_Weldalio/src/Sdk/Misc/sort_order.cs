@@ -1,3 +1,6 @@
+// The SDK's name of the core sort order (Weldalio.Core.SortOrder), which its callers hand on to the data center.
+global using sort_order = Weldalio.Core.SortOrder;
+
 namespace Weldalio.Sdk.Misc
 {
     public sealed class sort_order_converter

@@ -34,6 +34,10 @@ namespace Weldalio.Core
         Increase = Ascending,
         Increasing = Ascending,
         smaller_first = Ascending,
+        asc = Ascending,
+        as_ = Ascending,
+        asce = Ascending,
+        ascen = Ascending,
         Desc = Descending,
         DESC = Descending,
         desc = Descending,
@@ -54,5 +58,11 @@ namespace Weldalio.Core
         DE = Descending,
         Down = Descending,
         bigger_first = Descending,
+        descent_order = Descending,
+        ds = Descending,
+        descen = Descending,
+        descend = Descending,
+        down = Descending,
+        none = None,
     }
 }

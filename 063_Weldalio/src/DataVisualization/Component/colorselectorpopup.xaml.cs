@@ -9,6 +9,7 @@ using System.Drawing;
 using Weldalio.UI;
 using Weldalio.Sdk.Misc;
 using Point = System.Windows.Point;
+using OS = Weldalio.Util.OS;
 
 namespace Weldalio.DataVisualization.Component
 {

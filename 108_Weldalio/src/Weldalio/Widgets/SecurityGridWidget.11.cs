@@ -43,26 +43,6 @@ namespace Weldalio.Widgets
 {
     public partial class SecurityGridWidget : Widget, ISecuritiesSettable, IFieldsSettable, ISecurityCastable, IBlockSettable, ISecuritySettable, ISpecialTemp, ISecurityGridConfigurable, IMarketSupportable, IFunctionSettable, ILocalSecuritiesSettable, IFavoriteSchemeSettable, IBoardTypeSettable, IBoardTypeSettable2, IBelongsLocation, IConstituentStock, IGridConf, IMiniAppConfig, ISecondCastGroup, IIndexSettable, IScollToSpecifyIndex, IMainAndFollow, ISetStockPoolDataSettable, IShanghaiFuturesGettabe, IWeekEventLanguage, IChangeCodeNotify, ILocalDataSettable, INotSupportSortFieldsSettable, ISecuritiesChangedable, IGotoMainWindow, IFrozenColumnCountSettable, IResetColumnSettable, ISecurityGridConfig, ISetSecurityGridUI, ISecurityGridVScrollPositionChanged, IInjectMenus, ISmallWindowConfig, ILocalSecuritiesCallBackAble, INewThemeColorChangedInterface, IOverlapFunction, IStoreBlockSettable, ITimerCallBackSettable, ICellShowProvider, ICustomBusinessCast, IMcpGetDataInterface, ISealedContainerInterface, IClawContext
     {
-        public int visible_begin = 0;
-        protected bool is_has_index = false;
-        private DataGridColumnHeader sort_column_header = null;
-        private GridCache cache = new GridCache();
-
-        public IDDtos[] head_list = new IDDtos[1];
-        // Use only to manage distinguishing futures data.
-        private bool is_second_futures_stock_link = false; 
-        protected Dictionary<int, DataGridColumn> _column_index = new Dictionary<int, DataGridColumn>();
-        protected Dictionary<Field, IDDtos> m_conrol_columns_defs = new Dictionary<Field, IDDtos>();
-        private SortOrder sort_order_type = SortOrder.Decreasing;
-        public Field sort_field { get; set; }
-        
-        public security_table data_table = new security_table();
-        public ICollection<Security> Securities { get; set; }
-        public ICollection<Field> Fields { get; set; }
-        public Security Security { get; set; }
-        public Block Block { get; set; }
-        public Block _block;
-        public Core.Security _security;
         public weldalio_function weldalio_func { get; set; }
         async public Task<bool> SecuritiesSortByFieldV3(List<Security> securities, int visible_row_count)
         {

@@ -62,18 +62,7 @@ namespace Weldalio.Widgets
         private ScrollBar hScrollBar = null;
         protected bool baseIsFuturesSmallWindowMiniSimple;
 
-        /// <summary>
-        /// A flags enum, so WatchList and LocalStrategy can both be set at once (value 3). None (0)
-        /// means neither is set.
-        /// </summary>
-        [Flags]
-        private enum SelfStockShowType
-        {
-            None = 0,
-            WatchList = 1,
-            LocalStrategy = 2
-        }
-        private SelfStockShowType _currentSelfStockShowType = SelfStockShowType.None;
+        private SelfStockShowType _currentSelfStockShowType = SelfStockShowType.Default;
         private WeldalioIconButton _cefChartBtn = null;
         private bool _IsEnableColumnVisual = false;
         /// <summary>
@@ -265,15 +254,12 @@ namespace Weldalio.Widgets
         /// Column heads, held in parallel with _fields_array, so the two arrays are expected to
         /// keep the same order and length.
         /// </summary>
-        public IDDtos[] head_list;        //代表表格列头,对应数据,数据源写死了的改成动态获取的
+        public IDDtos[] head_list = new IDDtos[1];        //代表表格列头,对应数据,数据源写死了的改成动态获取的
         #region 访问控制、权限
         protected Field[] _fields_array;  //代表表格列数据,数据源写死了的改成动态获取的
         #endregion
         public bool is_need_request_after_repeat_keydown = false;
-        private bool _EnableBindSelfStockChangedHandle = false;
-        private bool _EnableBindBlockStockChangedHandle = false;
         public QuoteField defaultFiled;
-        private Block _sotreBlock;
         private bool is_industry_in_quotion_page = false;
         private bool is_support_head_setting = false;//是否支持列表列头的设置
         private bool is_auto_set_head_list = false;//双击时是否锁定模式用到
