@@ -19,16 +19,6 @@ namespace Battlefield.Standard.Widgets
         IFieldsSettable, ISecurityCastable, IBlockSettable, INewSecuritySettable, ISpecialTemp, ISecurityGridConfigurable, IMarketSupportable, IFunctionSettable, ILocalSecuritiesSettable, IFavoriteSchemeSettable, IBoardTypeSettable, IBoardTypeSettable2, IBelongsLocation, IConstituentStock, IGridConf, IMiniAppConfig, ISecondCastGroup, IIndexSettable, IScollToSpecifyIndex, IMainAndFollow, ISecuritySearchConfig, ISetStockPoolDataSettable, IShanghaiFuturesGettabe, IChangeCodeNotify, ILocalDataSettable, INotSupportSortFieldsSettable, IMarketChanged, IWeakEventListener, IPythonGroupEventHandleAble
     {
         /// <summary>
-        /// Display mode of the list. Private, so only this widget chooses among these three values.
-        /// </summary>
-        private enum SelfStockShowType
-        {
-            Default,
-            Futures,
-            UnFutures
-        }
-
-        /// <summary>
         /// The second parameter is named Code but receives a Security object, not a code string.
         /// </summary>
         public delegate void ChangeSecurityHandler(NewWidgetGroup group, Security Code);

@@ -97,9 +97,9 @@ namespace Battlefield.Standard.Widgets
         private System.Collections.Generic.List<System.Windows.Controls.CheckBox> list_radio;
         #region 私有变量
         /// <summary>
-        /// Starts as Normal, which shows the external security group and no search or edit state.
+        /// Starts as All: the whole favourites list, unfiltered.
         /// </summary>
-        private SelfStockShowType _currentSelfStockShowType = SelfStockShowType.Normal;
+        private SelfStockShowType _currentSelfStockShowType = SelfStockShowType.All;
         public Weldalio.Core.Security _followcode;
         /// <summary>
         /// 保存行情自选股初始数据
@@ -512,17 +512,5 @@ namespace Battlefield.Standard.Widgets
             }
         }
 
-
-        /// <summary>
-        /// Tracks whether the self-stock list is showing its normal contents or is in one of the
-        /// find and edit states. Several is the state used when more than one security is involved.
-        /// </summary>
-        private enum SelfStockShowType
-        {
-            Normal, //外部证券组
-            FindToExist, //查询时, 编辑查找结果
-            ExistToFind, //查询状态, 编辑已存在证券组
-            Several
-        }
     }
 }
