@@ -265,10 +265,13 @@ namespace Weldalio.Widgets
         public event GridVScrollChanged VScrollChanged;
         public event Action<object, Security> CustomBusinessSecurityChanged;
         public bool IsCustomBusiness { get; set; }
-        public void set_position(int value)
+        public int position
         {
-            set_scrollbar_value(value, false);
-            request_securites();
+            set
+            {
+                set_scrollbar_value(value, false);
+                request_securites();
+            }
         }
 
         public void DisableResizeColumns()
