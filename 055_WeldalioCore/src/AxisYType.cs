@@ -13,5 +13,20 @@ namespace Weldalio.Core
     MoneyEffect,
     CustomIndex,
     PercentOnly,
+    // The chart engine of 108's Weldalio.Widgets names these scales; the next free values.
+    DeltaRateWithBase,
+    IndexPoint,
+    LogScalePercent,
+    PercentageWithBase,
+    PercentageWithLargeLabel,
+    PercentageWithoutLabel,
+    RateOfRise,
+    Ratio,
+    Same,
+    absolute,
+    diff_percent,
+    log_single_axis,
+    single_axis,
+    stock,
   }
 }

@@ -21,5 +21,21 @@ namespace Weldalio.Sdk
         normal_stock = 11,
         hg_nd = 12,
         SH_Index = 13,
+        // The chart engine of 108's Weldalio.Widgets (its series, axes, packs and mask) names these; the next free ids.
+        N6 = 14,
+        PHASE = 15,
+        Stock = 16,
+        cfHorizontalBar = 17,
+        cfKxyd = 18,
+        data = 19,
+        data_board_chart = 20,
+        follow_minute = 21,
+        minute = 22,
+        normal = 23,
+        ohlc = 24,
+        outer = 25,
+        pen_series = 26,
+        radar_chart = 27,
+        section = 28,
     }
 }

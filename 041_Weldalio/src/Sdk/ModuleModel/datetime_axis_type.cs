@@ -16,6 +16,17 @@ namespace Weldalio.Sdk.ModuleModel
 		Option,
 		CommodityIndex,
 		IndexFuture,
-		UsaIndex
+		UsaIndex,
+		// The chart engine of 108's Weldalio.Widgets names these axis types; the next free values.
+		days,
+		future_real_day,
+		future_real_year_day,
+		minutes15,
+		minutes5,
+		no_trade_times,
+		twelve_hours,
+		week,
+		weeks,
+		year
 	}
 }

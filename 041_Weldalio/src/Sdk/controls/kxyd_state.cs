@@ -7,6 +7,11 @@ namespace Weldalio.Sdk.Controls
 	{
 		default_type,
 		normal,
-		hide
+		hide,
+		// The chart engine of 108's Weldalio.Widgets names these states; the next free values.
+		kxyd_pre,
+		kxyd_end,
+		Point,
+		None
 	}
 }

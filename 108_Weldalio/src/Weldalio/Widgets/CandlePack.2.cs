@@ -641,17 +641,17 @@ namespace Weldalio.Widgets
 				parent_canvas.axis_ya.format_string = "F" + collection_profile.GetCodeDecimal(_security);
 				parent_canvas.axis_x.family = family;
 			}
-			if (ChangeAxisType.change_axis_type == AxisYType.Type_Percent.ToString())
+			if (ChangeAxisType.change_axis_type == AxisYType.Percent.ToString())
 			{
-				change_axis_y_type(AxisYType.Type_Percent, MainCandleSeriesData, CurPacksSecurity, false);
+				change_axis_y_type(AxisYType.Percent, MainCandleSeriesData, CurPacksSecurity, false);
 			}
-			else if (ChangeAxisType.change_axis_type == AxisYType.Type_Log.ToString())
+			else if (ChangeAxisType.change_axis_type == AxisYType.Logarithm.ToString())
 			{
-				change_axis_y_type(AxisYType.Type_Log, MainCandleSeriesData, CurPacksSecurity, false);
+				change_axis_y_type(AxisYType.Logarithm, MainCandleSeriesData, CurPacksSecurity, false);
 			}
 			else
 			{
-				change_axis_y_type(AxisYType.Type_Normal, MainCandleSeriesData, CurPacksSecurity, false);
+				change_axis_y_type(AxisYType.Default, MainCandleSeriesData, CurPacksSecurity, false);
 			}
 			
 			// On a full rebuild, or when there are no overlaps, the series are assigned here.

@@ -14,7 +14,6 @@ using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 using System.Windows.Resources;
 using System.Windows.Shapes;
-using static Weldalio.Widgets.ReportTool.DrawTable2;
 using BitmapImage = System.Windows.Media.Imaging.BitmapImage;
 using Brush = System.Windows.Media.Brush;
 using Brushes = System.Windows.Media.Brushes;

@@ -180,7 +180,7 @@ namespace Weldalio.Widgets
                         // 10^x.
                         cur_value = parent_canvas.axis_y.ratio_to_value(temp_ratio);
                     }
-                    else if (parent_canvas.axis_y.show_type == AxisYType.percent && parent_canvas.axis_y._base_value_for_percent_y > 0)
+                    else if (parent_canvas.axis_y.show_type == AxisYType.Percent && parent_canvas.axis_y._base_value_for_percent_y > 0)
                     {
                         //百分比
                         double temp_ratio = parent_canvas.axis_y.value_to_ratio(close, parent_canvas.axis_y._base_value_for_percent_y);
@@ -236,7 +236,7 @@ namespace Weldalio.Widgets
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>( "时间",v1)
                          };
                     //数值          
-                    m1.Add(new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值", make_summary_value(parent_canvas.axis_y.show_type == AxisYType.percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)));
+                    m1.Add(new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值", make_summary_value(parent_canvas.axis_y.show_type == AxisYType.Percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)));
 
                     //开盘
                     m1.Add(new KeyValuePair<string, Weldalio.Sdk.summary_value>("开盘", make_summary_value("open", open, open_close)));
@@ -275,7 +275,7 @@ namespace Weldalio.Widgets
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>( "时间",v1)
                          };
                     //数值
-                    m1.Add(new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值", make_summary_value(parent_canvas.axis_y.show_type == AxisYType.percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)));
+                    m1.Add(new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值", make_summary_value(parent_canvas.axis_y.show_type == AxisYType.Percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)));
 
                     //开盘
                     m1.Add(new KeyValuePair<string, Weldalio.Sdk.summary_value>("开盘", make_summary_value("open", open, open_close)));
@@ -311,7 +311,7 @@ namespace Weldalio.Widgets
                     return new List<KeyValuePair<string, Weldalio.Sdk.summary_value>>()
                          {
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>( "时间",v1),
-                             new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值", make_summary_value(parent_canvas.axis_y.show_type == AxisYType.percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)),//数值
+                             new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值", make_summary_value(parent_canvas.axis_y.show_type == AxisYType.Percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)),//数值
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("开盘", make_summary_value( "open",open, open_close)),
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("收盘", make_summary_value("open",close, open_close)),
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("最高", make_summary_value( "open",high, open_close)),
@@ -332,7 +332,7 @@ namespace Weldalio.Widgets
                     return new List<KeyValuePair<string, Weldalio.Sdk.summary_value>>()
                         {
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>( "时间",v1),
-                             new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值", make_summary_value(parent_canvas.axis_y.show_type == AxisYType.percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)),//数值
+                             new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值", make_summary_value(parent_canvas.axis_y.show_type == AxisYType.Percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)),//数值
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("开盘", make_summary_value( "open",open, open_close)),
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("收盘", make_summary_value("open",close, open_close)),
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("最高", make_summary_value( "open",high, open_close)),
@@ -351,7 +351,7 @@ namespace Weldalio.Widgets
                     return new List<KeyValuePair<string, Weldalio.Sdk.summary_value>>()
                         {
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>( "时间",v1),
-                             new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值",  make_summary_value(parent_canvas.axis_y.show_type == AxisYType.percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)),//数值
+                             new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值",  make_summary_value(parent_canvas.axis_y.show_type == AxisYType.Percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)),//数值
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("开盘", make_summary_value( "open",open, open_close)),
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("收盘", make_summary_value("open",close, open_close)),
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("最高", make_summary_value( "open",high, open_close)),
@@ -372,7 +372,7 @@ namespace Weldalio.Widgets
                     return new List<KeyValuePair<string, Weldalio.Sdk.summary_value>>()
                         {
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>( "时间",v1),
-                             new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值", make_summary_value(parent_canvas.axis_y.show_type == AxisYType.percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)),//数值
+                             new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值", make_summary_value(parent_canvas.axis_y.show_type == AxisYType.Percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)),//数值
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("开盘", make_summary_value( "open",open, open_close)),
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("收盘", make_summary_value("open",close, open_close)),
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("最高", make_summary_value( "open",high, open_close)),
@@ -394,7 +394,7 @@ namespace Weldalio.Widgets
                     return new List<KeyValuePair<string, Weldalio.Sdk.summary_value>>()
                         {
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>( "时间",v1),
-                           new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值", make_summary_value(parent_canvas.axis_y.show_type == AxisYType.percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)),//数值
+                           new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值", make_summary_value(parent_canvas.axis_y.show_type == AxisYType.Percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)),//数值
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("开盘", make_summary_value( "open",open, open_close)),
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("收盘", make_summary_value("open",close, open_close)),
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("最高", make_summary_value( "open",high, open_close)),
@@ -417,7 +417,7 @@ namespace Weldalio.Widgets
                     return new List<KeyValuePair<string, Weldalio.Sdk.summary_value>>()
                         {
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>( "时间",v1),
-                           new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值", make_summary_value(parent_canvas.axis_y.show_type == AxisYType.percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)),//数值
+                           new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值", make_summary_value(parent_canvas.axis_y.show_type == AxisYType.Percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)),//数值
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("开盘", make_summary_value( "open",open, open_close)),
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("收盘", make_summary_value("open",close, open_close)),
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("最高", make_summary_value( "open",high, open_close)),
@@ -442,7 +442,7 @@ namespace Weldalio.Widgets
                     return new List<KeyValuePair<string, Weldalio.Sdk.summary_value>>()
                         {
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>( "时间",v1),
-                           new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值", make_summary_value(parent_canvas.axis_y.show_type == AxisYType.percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)),//数值
+                           new KeyValuePair<string, Weldalio.Sdk.summary_value>("数值", make_summary_value(parent_canvas.axis_y.show_type == AxisYType.Percent ? "rise_precent" : "open", parent_canvas.axis_y.show_type == AxisYType.log_single_axis ? Math.Pow(10, cur_value) : cur_value, open_close)),//数值
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("开盘", make_summary_value( "open",open, open_close)),
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("收盘", make_summary_value("open",close, open_close)),
                              new KeyValuePair<string, Weldalio.Sdk.summary_value>("最高", make_summary_value( "open",high, open_close)),

@@ -514,7 +514,7 @@ namespace Weldalio.Widgets
                     low = Math.Min(canvasinfo.m_minprice, low);
                     high = Math.Max(canvasinfo.m_maxprice, high);
                 }
-                else if (ChangeAxisType.change_axis_type == AxisYType.Normal.ToString() || (ChangeAxisType.change_axis_type == "default_type"))
+                else if (ChangeAxisType.change_axis_type == AxisYType.Default.ToString() || (ChangeAxisType.change_axis_type == "default_type"))
                 {
                     low = Math.Min(canvasinfo.m_minprice, low);
                     high = Math.Max(canvasinfo.m_maxprice, high);
@@ -583,7 +583,7 @@ namespace Weldalio.Widgets
                     parent_canvas.axis_y.set_single_range(log_min, log_max);
                     parent_canvas.axis_ya.set_single_range(log_min, log_max);
                 }
-                else if (ChangeAxisType.change_axis_type == AxisYType.Normal.ToString() || (ChangeAxisType.change_axis_type == "default_type"))
+                else if (ChangeAxisType.change_axis_type == AxisYType.Default.ToString() || (ChangeAxisType.change_axis_type == "default_type"))
                 {
         
                         parent_canvas.axis_y.show_type = _security.Market.Info.DefaultAxisYType;
@@ -799,8 +799,8 @@ namespace Weldalio.Widgets
 
         public void ToDefaultAxis()
         {
-            ChangeAxisType.change_axis_type = AxisYType.Normal.ToString();
-            personal_center.instance.SetValue(@"function_set/axis_type/change_axis_type", AxisYType.Normal.ToString());
+            ChangeAxisType.change_axis_type = AxisYType.Default.ToString();
+            personal_center.instance.SetValue(@"function_set/axis_type/change_axis_type", AxisYType.Default.ToString());
         }
 
         /// <summary>

@@ -144,7 +144,7 @@ namespace Weldalio.Widgets
                     }
                 }
 
-                if (type == AxisYType.percent)
+                if (type == AxisYType.Percent)
                 {
                     // The percent base is the first point's open even if it is NaN. An empty
                     // points list throws, and the catch below restores the plain price range.
@@ -172,7 +172,7 @@ namespace Weldalio.Widgets
                     // data is looked up again.
                     if (temp_cur_pack_min < 0)
                     {
-                        this.change_axis_y_type(AxisYType.original, null, CurPacksSecurity, is_from_set_ya);
+                        this.change_axis_y_type(AxisYType.Default, null, CurPacksSecurity, is_from_set_ya);
                         return;
                     }
                     // These start from the combined pack range converted to percent, and
@@ -192,7 +192,7 @@ namespace Weldalio.Widgets
                         this._jeton_control.percent_first_open = first_open;
                     }
                 }
-                else if (type == AxisYType.original)
+                else if (type == AxisYType.Default)
                 {
                     this.parent_canvas.axis_y.set_single_range(this.pack_and_cur_pack_min, this.pack_and_cur_pack_max);
                     this.parent_canvas.axis_ya.set_single_range(this.pack_and_cur_pack_min, this.pack_and_cur_pack_max);
@@ -200,7 +200,7 @@ namespace Weldalio.Widgets
                     // changes, since show_type was already set above.
                     type = this._security.Market.Info.DefaultAxisYType;
                 }
-                else if (type == AxisYType.log)
+                else if (type == AxisYType.Logarithm)
                 {
                     // Log10 needs strictly positive values. A low or high at or below zero, or an
                     // indicator pane value at or below zero, drops back to the plain scale. A pack
@@ -211,7 +211,7 @@ namespace Weldalio.Widgets
                         || (cur_show_pack != null && (!double.IsNaN(cur_show_pack.max)) && (cur_show_pack.max != -1) && (cur_show_pack.max) <= 0) // Lite-12061: 当前是技术指标副框，切换对数坐标时，如果副框值小于0报错
                         || (cur_show_pack != null && (!double.IsNaN(cur_show_pack.min)) && (cur_show_pack.min != -1) && (cur_show_pack.min) <= 0)) // Lite-12022: 如果行情页是幅图，对主指标设置对数坐标，入参为0，报错，暂加提示
                     {
-                        this.change_axis_y_type(AxisYType.original, null, CurPacksSecurity, is_from_set_ya);
+                        this.change_axis_y_type(AxisYType.Default, null, CurPacksSecurity, is_from_set_ya);
                         return;
                     }
                     // NaN extremes become 0 here, and Log10(0) gives negative infinity.
@@ -377,14 +377,14 @@ namespace Weldalio.Widgets
                         open = p.open;
                         break;
                     }
-                    if (this.parent_canvas.axis_y.show_type == AxisYType.percent)
+                    if (this.parent_canvas.axis_y.show_type == AxisYType.Percent)
                     {
                         double converted_min = (this.pack_and_cur_pack_min - open) / open;
                         double converted_max = (this.pack_and_cur_pack_max - open) / open;
                         original_axis_min = converted_min;
                         original_axis_max = converted_max;
                     }
-                    else if (this.parent_canvas.axis_y.show_type == AxisYType.log)
+                    else if (this.parent_canvas.axis_y.show_type == AxisYType.Logarithm)
                     {
                         // The log conversion is skipped when the min is negative, so the axis
                         // keeps the plain values in that case.

@@ -21,7 +21,6 @@ namespace Weldalio.Widgets {
 	using Weldalio.Sdk.ModuleModel;
 	using System.Diagnostics;
 	using Debug = System.Diagnostics.Debug;
-	using EnumData = Weldalio.Core.EnumData;
 	using System.Windows.Controls;
 	using ToolTip = System.Windows.Controls.ToolTip;
 	using AutoUpdater;
@@ -79,7 +78,7 @@ namespace Weldalio.Widgets {
 		#region series
 
 		public candle_series MainCandleSeries = new candle_series();
-		private discrete_series InfoMineSeries = new discrete_series(chart_family.candlestick);
+		private discrete_series InfoMineSeries = new discrete_series(chart_family.candle);
 		internal kxyd_series KXYDSeries = new kxyd_series();
 		public latestPrice_series LatestPriceSeries = new latestPrice_series();
 

@@ -1,5 +1,4 @@
-using Weldalio.Api.Std;
-using Weldalio.Api.Ue;
+using Weldalio.CompositeControl;
 using Weldalio.Common;
 using Weldalio.Core;
 using Weldalio.Core.Common;

@@ -1,3 +1,4 @@
+using Weldalio.CompositeControl;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -372,7 +373,7 @@ namespace Weldalio.Widgets
                 {
                     list_tags.Add(btn.Tag.ToString());
                 }
-                if (btn.is_system_button)
+                if (btn.IsSystemButton)
                 {
                     // In this overload only system buttons pass remove_all = true. Every
                     // non-system removal therefore resizes the toggle panel on its own.
@@ -491,7 +492,7 @@ namespace Weldalio.Widgets
                     // must equal is_system. Only the first match is removed.
                     if (toggle.Name == key || toggle.Tag.ToString() == key || toggle.Name == Display_name)
                     {
-                        if ((is_system && toggle.is_system_button) || (!is_system && !toggle.is_system_button))
+                        if ((is_system && toggle.IsSystemButton) || (!is_system && !toggle.IsSystemButton))
                         {
                             toggles_to_remove.Add(toggle);
                             break;
@@ -578,7 +579,7 @@ namespace Weldalio.Widgets
                 {
                     list_tags.Add(btn.Tag.ToString());
                 }
-                if (btn.is_system_button)
+                if (btn.IsSystemButton)
                 {
                     RemoveIndicatorKeys((string)btn.Name, true, true, save_to_xml);
                 }

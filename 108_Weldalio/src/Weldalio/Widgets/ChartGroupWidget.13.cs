@@ -116,7 +116,7 @@ namespace Weldalio.Widgets
                 // applied, so that no candles from the old period are left behind.
                 Weldalio.Sdk.LocalCacheData.instance.candleQueue.ClearCacheData(_security);
 
-                this.is_show_rise_type = family == chart_family.kline && _module_period == Periods.day && Helpers.GetSpecialConfig(Functions.ShowHSZAndXTSign, false) && Security.Market.IsChinaFutures();
+                this.is_show_rise_type = family == chart_family.candle && _module_period == Periods.day && Helpers.GetSpecialConfig(Functions.ShowHSZAndXTSign, false) && Security.Market.IsChinaFutures();
 
                 bool IsSecond = value.IsSecond;
                 if (IsSecond)

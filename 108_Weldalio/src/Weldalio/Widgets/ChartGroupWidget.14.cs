@@ -64,12 +64,12 @@ namespace Weldalio.Widgets
                         {
                             foreach (UIElement element in toggle_panel.Children)
                             {
-                                if (element is Weldalio.UI.Controls.IconToggleButton && (element as Weldalio.UI.Controls.IconToggleButton).Visibility == Visibility.Visible)
+                                if (element is Weldalio.CompositeControl.IconToggleButton && (element as Weldalio.CompositeControl.IconToggleButton).Visibility == Visibility.Visible)
                                 {
-                                    string content = (element as Weldalio.UI.Controls.IconToggleButton).Content.ToString();
+                                    string content = (element as Weldalio.CompositeControl.IconToggleButton).Content.ToString();
                                     if (content == "MA" || content == "均线")
                                     {
-                                        (element as Weldalio.UI.Controls.IconToggleButton).IsChecked = true;
+                                        (element as Weldalio.CompositeControl.IconToggleButton).IsChecked = true;
                                     }
                                 }
                             }
@@ -121,9 +121,9 @@ namespace Weldalio.Widgets
             {
                 foreach (UIElement element in toggle_panel.Children)
                 {
-                    if (element is Weldalio.UI.Controls.IconToggleButton && (element as Weldalio.UI.Controls.IconToggleButton).Visibility == Visibility.Visible)
+                    if (element is Weldalio.CompositeControl.IconToggleButton && (element as Weldalio.CompositeControl.IconToggleButton).Visibility == Visibility.Visible)
                     {
-                        string temp_content = (element as Weldalio.UI.Controls.IconToggleButton).Content.ToString();
+                        string temp_content = (element as Weldalio.CompositeControl.IconToggleButton).Content.ToString();
                         string true_content = temp_content;
                         true_content = TurnBtnContent(temp_content);
                         if (temp_list[k].Equals(true_content))
@@ -153,9 +153,9 @@ namespace Weldalio.Widgets
             // layout. Without it, buttons checked before the restore would stay on.
             foreach (UIElement element in toggle_panel.Children)
             {
-                if (element is Weldalio.UI.Controls.IconToggleButton && (element as Weldalio.UI.Controls.IconToggleButton).Visibility == Visibility.Visible)
+                if (element is Weldalio.CompositeControl.IconToggleButton && (element as Weldalio.CompositeControl.IconToggleButton).Visibility == Visibility.Visible)
                 {
-                    string temp_content = (element as Weldalio.UI.Controls.IconToggleButton).Content.ToString();
+                    string temp_content = (element as Weldalio.CompositeControl.IconToggleButton).Content.ToString();
                     string true_content = temp_content;
                     true_content = TurnBtnContent(temp_content);
                     bool is_can_break = false;
@@ -287,7 +287,7 @@ namespace Weldalio.Widgets
                 if (_candle_navi == null)
                     return;
                 _currentViceIndicator = value;
-                foreach (Weldalio.UI.Controls.IconToggleButton item in list_all_not_main_toggle_btn)
+                foreach (Weldalio.CompositeControl.IconToggleButton item in list_all_not_main_toggle_btn)
                 {
                     item.IsChecked = false;
                     if (value == item.Content.ToString())

@@ -515,7 +515,7 @@ namespace Weldalio.Widgets
                     // In percent axis mode, the value text is a change percentage. The price is
                     // rebuilt from the first open; for example, first open 10 and "5%" give 10.5.
                     // A failed parse leaves 0, which yields the first open.
-                    if (ChangeAxisType.change_axis_type == AxisYType.percent.ToString())
+                    if (ChangeAxisType.change_axis_type == AxisYType.Percent.ToString())
                     {
                         double zhang_die;
                         double.TryParse(this.dic_get_value(dic, "数值").string_value.Replace('%', ' '), out zhang_die);

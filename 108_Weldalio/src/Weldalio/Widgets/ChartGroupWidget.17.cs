@@ -19,7 +19,6 @@ using Weldalio.DataVisualization;
 using Weldalio.Api.Quotes;
 using Weldalio.UI.Controls;
 using Newtonsoft.Json;
-using User.Center.Service.Model;
 using System.Windows.Interop;
 
 namespace Weldalio.Widgets

@@ -433,12 +433,12 @@ namespace Weldalio.Widgets
             {
                 if (child != null)
                 {
-                    Weldalio.UI.Controls.IconToggleButton button = child as Weldalio.UI.Controls.IconToggleButton;
+                    Weldalio.CompositeControl.IconToggleButton button = child as Weldalio.CompositeControl.IconToggleButton;
                     if (button != null)
                     {
                         if (button != null)
                         {
-                            if (!button.is_system_button)
+                            if (!button.IsSystemButton)
                             {
                                 // Non-system buttons whose manual Python indicator no longer
                                 // exists are unchecked and collapsed. Buttons whose indicator

@@ -1,3 +1,4 @@
+using Weldalio.CompositeControl;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -78,7 +79,7 @@ namespace Weldalio.Widgets
                 if (e.ClickCount >= 2 && chart_style_type != ChartGroupType.多股同列)
                 {
 
-                    if (family == chart_family.k_line && is_quotation_chart_group)
+                    if (family == chart_family.candle && is_quotation_chart_group)
                     {
                         this.on_candle_double_click(chart_navi, e);
                         return;
@@ -676,7 +677,7 @@ namespace Weldalio.Widgets
 
                 if (m_len >= 6)
                 {
-                    btn._tb_content.TextTrimming = TextTrimming.WordEllipsis;
+                    btn.TextBlockContent.TextTrimming = TextTrimming.WordEllipsis;
                     btn.ToolTip = display_name;
                 }
             }
@@ -687,7 +688,7 @@ namespace Weldalio.Widgets
 
                 if (m_len >= 6)
                 {
-                    btn._tb_content.TextTrimming = TextTrimming.WordEllipsis;
+                    btn.TextBlockContent.TextTrimming = TextTrimming.WordEllipsis;
                     btn.ToolTip = display_name;
                 }
             }

@@ -159,11 +159,11 @@ namespace Weldalio.Widgets
 				// alone.
 				foreach (var item in toggle_panel.Children)
 				{
-					if (item is Weldalio.UI.Controls.IconToggleButton)
+					if (item is Weldalio.CompositeControl.IconToggleButton)
 					{
-						if ((item as Weldalio.UI.Controls.IconToggleButton).Name == "持仓量" || (item as Weldalio.UI.Controls.IconToggleButton).Name == "position")
+						if ((item as Weldalio.CompositeControl.IconToggleButton).Name == "持仓量" || (item as Weldalio.CompositeControl.IconToggleButton).Name == "position")
 						{
-							var toggle_button = (Weldalio.UI.Controls.IconToggleButton)item;
+							var toggle_button = (Weldalio.CompositeControl.IconToggleButton)item;
 							bool bshow = _security.Market.IsFutureOrSpot() || _security.Market.IsOption();
 
 							toggle_button.Visibility = bshow ? Visibility.Visible : Visibility.Collapsed;
@@ -248,11 +248,11 @@ namespace Weldalio.Widgets
 
 				foreach (var item in toggle_panel.Children)
 				{
-					if (item is Weldalio.UI.Controls.IconToggleButton)
+					if (item is Weldalio.CompositeControl.IconToggleButton)
 					{
-						if ((item as Weldalio.UI.Controls.IconToggleButton).Name == "成交量")
+						if ((item as Weldalio.CompositeControl.IconToggleButton).Name == "成交量")
 						{
-							(item as Weldalio.UI.Controls.IconToggleButton).Visibility = Visibility.Collapsed;
+							(item as Weldalio.CompositeControl.IconToggleButton).Visibility = Visibility.Collapsed;
 						}
 					}
 				}
@@ -349,19 +349,19 @@ namespace Weldalio.Widgets
 		/// A button matches when its Name equals the pack's display_name or its pack_name. The
 		/// first match wins, and null means no button exists for the pack.
 		/// </summary>
-		private Weldalio.UI.Controls.IconToggleButton get_togglebutton(ChartWidget chart_navi)
+		private Weldalio.CompositeControl.IconToggleButton get_togglebutton(ChartWidget chart_navi)
 		{
 			foreach (var item in toggle_panel.Children)
 			{
-				if (item is Weldalio.UI.Controls.IconToggleButton)
+				if (item is Weldalio.CompositeControl.IconToggleButton)
 				{
-					if ((item as Weldalio.UI.Controls.IconToggleButton).Name == chart_navi.series_pack.display_name || (item as Weldalio.UI.Controls.IconToggleButton).Name == chart_navi.series_pack.pack_name)
+					if ((item as Weldalio.CompositeControl.IconToggleButton).Name == chart_navi.series_pack.display_name || (item as Weldalio.CompositeControl.IconToggleButton).Name == chart_navi.series_pack.pack_name)
 					{
-						return (Weldalio.UI.Controls.IconToggleButton)item;
+						return (Weldalio.CompositeControl.IconToggleButton)item;
 					}
-					else if ((item as Weldalio.UI.Controls.IconToggleButton).Name == "WR" && chart_navi.series_pack.display_name == "W&R")
+					else if ((item as Weldalio.CompositeControl.IconToggleButton).Name == "WR" && chart_navi.series_pack.display_name == "W&R")
 					{
-						return (Weldalio.UI.Controls.IconToggleButton)item;
+						return (Weldalio.CompositeControl.IconToggleButton)item;
 					}
 				}
 			}

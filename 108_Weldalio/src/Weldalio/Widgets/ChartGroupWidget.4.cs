@@ -640,11 +640,11 @@ namespace Weldalio.Widgets
                 axis_y_price.IsChecked = true;
                 axis_y_percent.IsChecked = false;
                 axis_y_log.IsChecked = false;
-                ChangeAxisType.change_axis_type = AxisYType.Normal.ToString();
+                ChangeAxisType.change_axis_type = AxisYType.Default.ToString();
                 // The trailing true is passed with the persisted setting, so the chosen axis type
                 // is restored for later sessions.
-                personal_center.instance.SetValue("function_set/axis_type/change_axis_type", AxisYType.Normal.ToString(), true);
-                this.set_ya(AxisYType.Normal);
+                personal_center.instance.SetValue("function_set/axis_type/change_axis_type", AxisYType.Default.ToString(), true);
+                this.set_ya(AxisYType.Default);
                 // Drawn lines are reloaded after the axis changes so they are re-placed against
                 // the new price scale.
                 ConsoleCommands.app_reload_drawline_command.command.Execute(null, System.Windows.Application.Current.MainWindow);

@@ -3,8 +3,6 @@ using Weldalio.Api.Quotes;
 using Weldalio.Common;
 using Weldalio.Core;
 using Weldalio.Core.Common;
-using Weldalio.Core.Common.Execute;
-using Weldalio.Core.Common.Tasking;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization.Interface;
@@ -34,7 +32,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Markup;
-using static Weldalio.DataVisualization.Manager.WeldalioHistoryAxisManager;
 using Brushes = System.Windows.Media.Brushes;
 using ContextMenu = System.Windows.Controls.ContextMenu;
 using DataObject = System.Windows.DataObject;
@@ -44,7 +41,6 @@ using DragDropEffects = System.Windows.DragDropEffects;
 using MouseEventArgs = System.Windows.Input.MouseEventArgs;
 using UserControl = System.Windows.Controls.UserControl;
 using FontFamily = System.Windows.Media.FontFamily;
-using UDFSharp;
 using Newtonsoft.Json.Linq;
 
 namespace Weldalio.Widgets

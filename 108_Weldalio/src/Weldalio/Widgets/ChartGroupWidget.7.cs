@@ -1,3 +1,4 @@
+using Weldalio.CompositeControl;
 using CefSharp;
 using Weldalio.Common;
 using Weldalio.Core;

@@ -1,3 +1,4 @@
+using Weldalio.CompositeControl;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Threading;
@@ -94,7 +95,7 @@ namespace Weldalio.Widgets
 
                         // The tip only shows for a user action (hover or menu click), so a
                         // programmatic check past the cap is undone without a message.
-                        if (toggle_button.IsMouseOver || toggle_button.is_menu_button_clicked)
+                        if (toggle_button.IsMouseOver || toggle_button.IsMenuButtonClicked)
                         {
                             TippBox.Show("Common.TipBox.ReachMaxIndexNum", this, PlacementMode.Center, 1);
                         }
@@ -351,7 +352,7 @@ namespace Weldalio.Widgets
         public IconToggleButton AddFuncChart(string key, ChartWidget chart_navi, GroupGather gather, bool is_system, bool visible = true, bool need_tag = true, bool need_set_button = true)
         {
             IconToggleButton button = add_main_chart(key, chart_navi, WidgetGroups.InLayout, gather, visible, need_tag, need_set_button);
-            button.is_system_button = is_system;
+            button.IsSystemButton = is_system;
             return button;
         }
 

@@ -1,3 +1,4 @@
+using Weldalio.CompositeControl;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Interface;
@@ -298,7 +299,7 @@ namespace Weldalio.Widgets
 
                     // The limit tip only appears for a user action (hover or menu). Programmatic
                     // checks fail silently.
-                    if (toggle_button.IsMouseOver || toggle_button.is_menu_button_clicked)
+                    if (toggle_button.IsMouseOver || toggle_button.IsMenuButtonClicked)
                     {
                         TippBox.Show("Common.TipBox.MainReachMaxIndexNum", this, PlacementMode.Center, times: 1);
                     }
@@ -429,7 +430,7 @@ namespace Weldalio.Widgets
             SetToggleButtonWidth(toggle_button, series_pack.display_name);
             toggle_button.Name = series_pack.display_name;
             toggle_button.Tag = pack_name;
-            toggle_button.is_system_button = false;
+            toggle_button.IsSystemButton = false;
 
 
             list_all_main_toggle_btn.Add(toggle_button);
@@ -502,11 +503,11 @@ namespace Weldalio.Widgets
                     toggle_button.IsChecked = false;
                     is_setting_btn_state = false;
 
-                    if (toggle_button.IsMouseOver || toggle_button.is_menu_button_clicked)
+                    if (toggle_button.IsMouseOver || toggle_button.IsMenuButtonClicked)
                     {
                         // The menu flag is consumed here so a later programmatic check does not
                         // show the tip.
-                        toggle_button.is_menu_button_clicked = false;
+                        toggle_button.IsMenuButtonClicked = false;
                         TippBox.Show("Common.TipBox.MainReachMaxIndexNum", this, PlacementMode.Center, times: 1);
                     }
 

@@ -1,3 +1,4 @@
+using Weldalio.CompositeControl;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +14,6 @@ using System.Windows.Automation;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Core.Common;
-using Weldalio.Core.Common.Protocol;
 using System.Collections.Concurrent;
 using Weldalio.Api.Quotes;
 using Weldalio.Core.Protocols;
@@ -23,16 +23,11 @@ using System.Windows.Input.Manipulations;
 using Weldalio.DataVisualization;
 using System.Windows.Threading;
 using Weldalio.Sdk.Tip;
-using Weldalio.Api.Quotes.TickByTick;
-using Weldalio.Api.Quotes.TickByTick.Functions;
 using Weldalio.Common;
-using Collections = Weldalio.DataVisualization.Collections;
 using System.Xml.Serialization;
 using Newtonsoft.Json;
 #if NETFRAMEWORK || DEBUG && !NETCOREAPP3_1
 #endif
-using NetFriend.Widgets.DDE;
-using StockBlockInfo = Weldalio.Widgets.Quotes.MarketHotAnalyzation.StockBlockInfo;
 
 namespace Weldalio.Widgets {
     public partial class ChartGroupWidget : Widget, IChartGroup, ISecuritySettable, IChartGroupConfigurable, IChartFamilySettable, IRelativeSecurityType, IPeriodSettable, i_zoominable, i_can_selecteable, IStatisticConfigurable, i_set_dock_grid, i_jeton_control_setable, IChangeTrendCanldeSettable, IFunctionSettable, IDoubleClick, i_indictorKeys_settable, ITradeInterface, IHistroyCharting, IDateTimeConfigurable, IBTSDateReplyed, ICancelDrawWarnLine, INewThemeColorChangedInterface, ISmallWindowConfig, ISmallWindowIndicatorConfig, IUSATradingStateSettable, ITempChartGroupForMultiPeriod {

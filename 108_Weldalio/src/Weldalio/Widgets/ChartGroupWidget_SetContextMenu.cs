@@ -92,7 +92,7 @@ namespace Weldalio.Widgets
                 StockBlockMenu.SetResourceReference(HeaderedItemsControl.HeaderProperty, "Charting.AddToBlock");
             }
             // Only K-line charts get a separator between the block menu and the items that follow.
-            if (family == chart_family.kline)
+            if (family == chart_family.candle)
             {
                 ContextMenu.Items.Add(new Separator());
             }
@@ -116,7 +116,7 @@ namespace Weldalio.Widgets
                 // The moving-average show and hide items are shared fields, and their Click
                 // handlers are attached here. The handlers add up if this method runs more than
                 // once on the same items.
-                if (family == chart_family.kline && !_security.IsOtcFund())
+                if (family == chart_family.candle && !_security.IsOtcFund())
                 {
                     AddMenuItemToContextMenu(averige_item, false, false, false);
                     averige_item.Click += delegate (Object sender, RoutedEventArgs e)
@@ -139,7 +139,7 @@ namespace Weldalio.Widgets
                 // to the menu only under the condition below.
                 item_average_setting = new MenuItem();
                 item_average_setting.SetResourceReference(HeaderedItemsControl.HeaderProperty, "Charting.MaLineSettings");
-                if (family == chart_family.kline && is_quotation_chart_group && !_security.IsOtcFund())
+                if (family == chart_family.candle && is_quotation_chart_group && !_security.IsOtcFund())
                 {
                     ContextMenu.Items.Add(item_average_setting);
                     item_average_setting.Click += delegate (Object sender, RoutedEventArgs e)
@@ -178,7 +178,7 @@ namespace Weldalio.Widgets
                         bool  show_position_line=false;
                         WeldalioBratenor.Current.SendActionExactPage(24893, PageNames.QuotationPage, BratenorInputDevice.Click, new BratenorUserInput(), new BratenorBurying(),
                             "持仓成本线", "右键");
-                        if (family == chart_family.kline)
+                        if (family == chart_family.candle)
                         {
                             // K-line and trend charts keep separate position-line settings. Any
                             // stored value other than "true", including an empty or missing one,
@@ -227,7 +227,7 @@ namespace Weldalio.Widgets
 
                 item_kxyd = new MenuItem();
                 item_kxyd.SetResourceReference(HeaderedItemsControl.HeaderProperty, "Charting.KLineAbnormalFluctuation");
-                if (family == chart_family.kline && is_quotation_chart_group && !_security.IsOtcFund())
+                if (family == chart_family.candle && is_quotation_chart_group && !_security.IsOtcFund())
                 {
                     ContextMenu.Items.Add(item_kxyd);
                     item_kxyd.Click += delegate (Object sender, RoutedEventArgs e)
@@ -260,7 +260,7 @@ namespace Weldalio.Widgets
                     AddMenuItemToContextMenu(spliter_2, false, false, false);
                 }
 
-                if (family == chart_family.kline)
+                if (family == chart_family.candle)
                 {
                     AddChangeAxisToMenu();
 
@@ -720,7 +720,7 @@ namespace Weldalio.Widgets
                     add_chu_quan_item(item_chu_quan_item);
                 }
 
-                if (family == chart_family.kline && RuntimeMonitor.Current.IsCompanyUsers())
+                if (family == chart_family.candle && RuntimeMonitor.Current.IsCompanyUsers())
                 {
                     // The AddPack item is created and wired, but it is never added to any menu.
                     MenuItem item_add = new MenuItem();

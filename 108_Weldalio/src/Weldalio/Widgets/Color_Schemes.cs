@@ -41,6 +41,11 @@ namespace Weldalio.Widgets
         /// <summary>
         /// BUG ID=35269, 期权 柱状体颜色取消
         /// </summary>
-        COLORSTICK_Wide = 1007
+        COLORSTICK_Wide = 1007,
+
+        /// <summary>
+        /// The scheme the engine's callers name as default; the next free value.
+        /// </summary>
+        DEFAULT = 1008
     }
 }

@@ -12,5 +12,10 @@ namespace Weldalio.Widgets {
         /// The other display mode beside set_limit_up.
         /// </summary>
         normal       = 1,
+
+        /// <summary>
+        /// The chart engine's third mode (its callers name it); the next free value.
+        /// </summary>
+        auto = 2,
     }
 }

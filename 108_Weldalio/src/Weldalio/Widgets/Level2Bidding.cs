@@ -395,7 +395,7 @@ namespace Weldalio.Widgets
                         d.VolClass = cls;
                         // 这里是ms time格式，时间戳精度为每毫秒，同ShowDetailWindow
                         long t = long.Parse(tick.GetProperty("Time").ToString());
-                        d.Time = Misc.converter.to_datetime(t);
+                        d.Time = Sdk.Misc.converter.to_datetime(t);
                         d.Price = double.Parse(tick.GetProperty("Price").ToString());
                         // Sell-class ticks are counted as active volume and money, and Buy-class
                         // ticks as passive. Ticks of any other class still count toward the total

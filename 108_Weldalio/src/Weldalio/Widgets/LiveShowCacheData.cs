@@ -630,7 +630,7 @@ namespace Weldalio.Widgets
             long number = 0;
             if (long.TryParse(time, out number))
             {
-                return Misc.converter.to_datetime(number);
+                return Sdk.Misc.converter.to_datetime(number);
             }
             else
             {

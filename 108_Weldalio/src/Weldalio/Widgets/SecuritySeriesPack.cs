@@ -2454,7 +2454,7 @@ namespace Weldalio.Widgets
                     return;
                 }
 
-                if (family == chart_family.k_line || family == chart_family.tick)
+                if (family == chart_family.candle || family == chart_family.tick)
                 {
                     if (!_security.Equals(value))
                     {
@@ -2466,7 +2466,7 @@ namespace Weldalio.Widgets
 
                 if (!parent_canvas.IsVisible && parent_canvas.ActualWidth <= 0)
                 {
-                    if (Logger.EnableDebugLog && family == chart_family.k_line)
+                    if (Logger.EnableDebugLog && family == chart_family.candle)
                     {
                         Logger.Info("不可见,不请求K线 111");
                     }
@@ -2475,7 +2475,7 @@ namespace Weldalio.Widgets
 
                 hasRequested = false;
 
-                if (family == chart_family.k_line)
+                if (family == chart_family.candle)
                 {
                     if (parent_canvas.ActualWidth <= 0)
                     {
@@ -2904,7 +2904,7 @@ namespace Weldalio.Widgets
 
             try
             {
-                if (family != chart_family.k_line)
+                if (family != chart_family.candle)
                 {
                     return;
                 }

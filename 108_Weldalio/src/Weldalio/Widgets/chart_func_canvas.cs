@@ -122,7 +122,7 @@ namespace Weldalio.Widgets
                         // continues past it.
                         if (!pre.IsVisible)
                             continue;
-                        pre.change_state(kxyd_state.Pre, time);
+                        pre.change_state(kxyd_state.kxyd_pre, time);
                     }
                 }
             }
@@ -136,7 +136,7 @@ namespace Weldalio.Widgets
                     {
                         if (!pre.IsVisible)
                             continue;
-                        pre.change_state(kxyd_state.Pre, time);
+                        pre.change_state(kxyd_state.kxyd_pre, time);
                     }
                 }
             }
@@ -244,7 +244,7 @@ namespace Weldalio.Widgets
                         // only when the pool is too small.
                         if (i >= labels.Count)
                         {
-                            kxlabel = CreateKXYDLabel(isPre ? kxyd_state.Pre : kxyd_state.Point);
+                            kxlabel = CreateKXYDLabel(isPre ? kxyd_state.kxyd_pre : kxyd_state.Point);
                             Children.Add(kxlabel);
                             labels.Add(kxlabel);
                         }
@@ -315,15 +315,15 @@ namespace Weldalio.Widgets
                 // their labels.
                 if (p == label.Tag)
                 {
-                    label.change_state(x == 300 ? kxyd_state.Point : kxyd_state.Pre, x);
+                    label.change_state(x == 300 ? kxyd_state.Point : kxyd_state.kxyd_pre, x);
                 }
                 else if (p == PreLabel.Tag)
                 {
-                    PreLabel.change_state(x == 300 ? kxyd_state.Point : kxyd_state.Pre, x);
+                    PreLabel.change_state(x == 300 ? kxyd_state.Point : kxyd_state.kxyd_pre, x);
                 }
                 else if (FistLabel != null && p == FistLabel.Tag)
                 {
-                    FistLabel.change_state(x == 300 ? kxyd_state.Point : kxyd_state.Pre, x);
+                    FistLabel.change_state(x == 300 ? kxyd_state.Point : kxyd_state.kxyd_pre, x);
                 }
                 x -= 100;
             }

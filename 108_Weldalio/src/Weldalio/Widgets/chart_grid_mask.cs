@@ -122,7 +122,7 @@ namespace Weldalio.Widgets
             set
             {
                 _main_grid_plot_canvas = value;
-                if (_main_grid_plot_canvas.axis_x.family == chart_family.kline)
+                if (_main_grid_plot_canvas.axis_x.family == chart_family.candle)
                 {
                     // For a kline axis the right-hand label uses the plot margin plus 2 pixels,
                     // which matches the 2-pixel inset used when slider_ya is placed.
@@ -264,7 +264,7 @@ namespace Weldalio.Widgets
         {
             get
             {
-                if (_main_grid_plot_canvas.axis_x.family == chart_family.timeline)
+                if (_main_grid_plot_canvas.axis_x.family == chart_family.trend)
                 {
                     return cross_line_y.X1;
                 }
@@ -305,7 +305,7 @@ namespace Weldalio.Widgets
                 cross_line_x.X2 = ActualWidth;
                 cross_line_x.Y2 = y;
 
-                if (_main_grid_plot_canvas.axis_x.family == chart_family.kline)
+                if (_main_grid_plot_canvas.axis_x.family == chart_family.candle)
                 {
                     Canvas.SetLeft(slider_x, cross_line_y.X1 - (k_slider_width / 2));
                 }
@@ -366,7 +366,7 @@ namespace Weldalio.Widgets
         {
             // x offset depends on the family: none for timeline, +0.5 for normal and data, -0.5
             // for kline and the rest; mouse_x_value undoes it.
-            if (family == chart_family.timeline)
+            if (family == chart_family.trend)
             {
                 mouse_x = Misc.fix_position_value(mouse_x);
             }
@@ -419,7 +419,7 @@ namespace Weldalio.Widgets
                 cross_line_y.X2 = mouse_x;
                 cross_line_y.Y2 = cross_line_height;
 
-                if (_main_grid_plot_canvas.axis_x.family == chart_family.kline)
+                if (_main_grid_plot_canvas.axis_x.family == chart_family.candle)
                 {
                     Canvas.SetLeft(slider_x, cross_line_y.X1 - k_slider_width / 2);
                 }
@@ -529,7 +529,7 @@ namespace Weldalio.Widgets
                 }
 
                 report_data report_data1 = null;
-                if (main_grid_plot_canvas.axis_x.family == chart_family.kline)
+                if (main_grid_plot_canvas.axis_x.family == chart_family.candle)
                 {
                     //index 需要重新处理 之前是根据鼠标坐标处理出整数下标 现在如果存在下标就用下标
                     int x_index = index == -1 ? get_cur_mouse_x_index(mouse_end) : index;
@@ -548,7 +548,7 @@ namespace Weldalio.Widgets
                 this.slider_x.Visibility = Visibility.Visible;
                 this.slider_y.Visibility = Visibility.Visible;
                 this.slider_ya.Visibility = Visibility.Visible;
-                if (main_grid_plot_canvas.axis_x.family == chart_family.kline)
+                if (main_grid_plot_canvas.axis_x.family == chart_family.candle)
                 {
                     Canvas.SetLeft(slider_x, mouse_end - k_slider_width / 2);
                 }
@@ -563,7 +563,7 @@ namespace Weldalio.Widgets
                     Canvas.SetLeft(slider_x1, mouse_start - (slider_width / 2));
                     Canvas.SetTop(slider_x1, main_grid_plot_canvas.plot_area.Bottom);
                     report_data report_data2 = null;
-                    if (main_grid_plot_canvas.axis_x.family == chart_family.kline)
+                    if (main_grid_plot_canvas.axis_x.family == chart_family.candle)
                     {
                         report_data2 = request_report_data_with_index(get_cur_mouse_x_index(mouse_start), 0d);
                     }
@@ -1021,7 +1021,7 @@ namespace Weldalio.Widgets
             double interval = 0;
             foreach (BaseSeries series in _main_grid_plot_canvas.serieses)
             {
-                if (_main_grid_plot_canvas.axis_x.family == chart_family.kline
+                if (_main_grid_plot_canvas.axis_x.family == chart_family.candle
                     && series.series_data != null
                     && series.series_data.stick_width > 0
                     && series.series_data.stick_interval >= 0)
@@ -1100,7 +1100,7 @@ namespace Weldalio.Widgets
         public int get_cur_mouse_x_index(double mouse_x)
         {
             int index = 0;
-            if (_main_grid_plot_canvas.axis_x.family == chart_family.kline)
+            if (_main_grid_plot_canvas.axis_x.family == chart_family.candle)
             {
                 double width = _main_grid_plot_canvas.axis_x.stick_width;
                 double interval = _main_grid_plot_canvas.axis_x.stick_interval;
@@ -1183,7 +1183,7 @@ namespace Weldalio.Widgets
             Point result;
             try
             {
-                if (_main_grid_plot_canvas.axis_x.family != chart_family.kline)
+                if (_main_grid_plot_canvas.axis_x.family != chart_family.candle)
                 {
                     result = new Point(-1, -1);
                 }
@@ -1512,7 +1512,7 @@ namespace Weldalio.Widgets
                 date_time = date_time + " " + week;
             }
             else if (_main_grid_plot_canvas.axis_x.family == chart_family.data
-                || _main_grid_plot_canvas.axis_x.family == chart_family.timeline)
+                || _main_grid_plot_canvas.axis_x.family == chart_family.trend)
             {
                 date_time = date_key.ToString("HH:mm:ss");
             }

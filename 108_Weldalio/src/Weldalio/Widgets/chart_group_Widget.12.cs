@@ -657,7 +657,7 @@ namespace Weldalio.Widgets
 			xd.AppendChild(root);
 			System.Xml.XmlElement node = xd.CreateElement("msg_node");
 			var format = "http://t.10jqka.com.cn/group/theory/stock/?code={0}&time={1}&ts=1&size=780*640";
-			var subGltUrl = String.Format(format, security.Code.ToString(), Misc.converter.to_timestamp(DateTime.Now));
+			var subGltUrl = String.Format(format, security.Code.ToString(), Sdk.Misc.converter.to_timestamp(DateTime.Now));
 			node.SetAttribute("val", subGltUrl);
 			root.AppendChild(node);
 			String msg = xd.InnerXml;

@@ -2069,7 +2069,7 @@ namespace Weldalio.Widgets
 
             if (!chart_canvas.axis_y.is_in_range(price))
             {
-                if (chart_canvas.axis_y.show_type == AxisYType.LOGARITHMIC)
+                if (chart_canvas.axis_y.show_type == AxisYType.Logarithm)
                 {
                     // On a logarithmic axis, max and min are used directly as log10 values, so the
                     // price is converted to log10 before the same linear formula.
@@ -3272,7 +3272,7 @@ namespace Weldalio.Widgets
             }
 
             bool isMorning = true;
-            if ((drawline_instance.get_instance().get_cur_main_chart_widget() as IChartFamilySettable).family == chart_family.STOCK)
+            if ((drawline_instance.get_instance().get_cur_main_chart_widget() as IChartFamilySettable).family == chart_family.Stock)
             {
                 // For stock charts the flag is true only between 11:30 and 15:00 of the current
                 // day, and the popup then sits at the left of the plot. At other times it is

@@ -126,11 +126,11 @@ namespace Weldalio.Widgets
             // list_need_thick is reset on every plot, and CaculateGridLines fills it only for
             // candlestick charts. Other families therefore never get thick vertical lines from it.
             list_need_thick = new List<double> { };
-            if (family == chart_family.cfCandlestick)
+            if (family == chart_family.candle)
             {
                 x_ratios = parent_canvas.axis_x.CaculateGridLines(parent_canvas.plot_area, ref list_need_thick);
             }
-            if (family == chart_family.cfHorizontalBar || family == chart_family.cfKxyd || family == chart_family.cfKLine)
+            if (family == chart_family.cfHorizontalBar || family == chart_family.cfKxyd || family == chart_family.candle)
             {
                 x_ratios = Misc.average_layout(1);
             }
@@ -196,7 +196,7 @@ namespace Weldalio.Widgets
             // KLine charts take the right offset from the canvas tick offset. Other charts
             // recompute it only after set_axis_count has given a positive count; otherwise the
             // last value set is kept.
-            if (family == chart_family.cfKLine)
+            if (family == chart_family.candle)
             {
                 x_right_offset_value = parent_canvas.xTickRightOffsete;
             }
@@ -266,7 +266,7 @@ namespace Weldalio.Widgets
                     double y_r = _height;
                     Point start_point1 = new Point(x, y);
                     Point end_point1 = new Point(width, y_r);
-                    if (family == chart_family.cfCandlestick && !IsMiniApp)
+                    if (family == chart_family.candle && !IsMiniApp)
                     {
                         if (list_need_thick.Contains(gridline_percent))
                         {

@@ -180,15 +180,15 @@ namespace Weldalio.Widgets
 
 
                     Int64 publish_date = Convert.ToInt64(rstr1.publish_date);
-                    var dt = Misc.converter.to_datetime(publish_date);
+                    var dt = Sdk.Misc.converter.to_datetime(publish_date);
                     // Only reports published on or after the picked date are processed.
                     if (!(dt < datePicker.SelectedDate))
                     {
-                        dt = Misc.converter.to_datetime(publish_date);
+                        dt = Sdk.Misc.converter.to_datetime(publish_date);
                         var date = dt.ToString("yyyy-MM-dd");
 
 
-                        dt = Misc.converter.to_datetime(publish_date);
+                        dt = Sdk.Misc.converter.to_datetime(publish_date);
                         var date1 = dt.ToString("yyyyMMdd");
                         string news_id = rstr1.news_id.ToString();
 
@@ -399,7 +399,7 @@ namespace Weldalio.Widgets
                     int QZXCJL = fieldValue.ValueAsInt32();
                     fieldValue = item.field_values[QuoteFields.QZXCCBHL];
                     int QZXCCBHL = fieldValue.ValueAsInt32();
-                    DateTime time = Misc.converter.to_datetime((long)transactionTime);
+                    DateTime time = Sdk.Misc.converter.to_datetime((long)transactionTime);
 
 
                     // The first trade seen for an ID records its time and starts that time's
