@@ -11,7 +11,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using Microsoft.Scripting.Utils;
-using Public;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Common;
 using Weldalio.Core;

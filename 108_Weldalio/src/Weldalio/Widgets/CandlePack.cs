@@ -16,14 +16,12 @@ namespace Weldalio.Widgets {
 	using Weldalio.Api.Quotes;
 
 	using size = System.UInt64;
-	using IA;
 	using System.Windows.Media.Effects;
 	using Weldalio.Sdk.ModuleModel;
 	using System.Diagnostics;
 	using Debug = System.Diagnostics.Debug;
 	using System.Windows.Controls;
 	using ToolTip = System.Windows.Controls.ToolTip;
-	using AutoUpdater;
 
 	///<summary>
 	///K线主视图（包括K线、坐标系、技术指标和数据显示）

@@ -21,7 +21,7 @@ using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Extension;
-using static Weldalio.DataVisualization.Component.chart_grid_mask;
+using static Weldalio.Widgets.chart_grid_mask;
 using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.Widgets
