@@ -62,9 +62,9 @@ namespace Weldalio.Widgets
             set
             {
                 _family = value;
-                // A base_stand family is a newly opened chart group, so it gets a fresh group id
+                // A trend family is a newly opened chart group, so it gets a fresh group id
                 // and the toolbar is adjusted.
-                if (this._family == chart_family.base_stand)//表示这是一个新开的表格，这个时候需要调整工具栏按钮
+                if (this._family == chart_family.trend)//表示这是一个新开的表格，这个时候需要调整工具栏按钮
                 {
                     this.group_id = ChartGroupManager.get_instance().get_new_group_id();
                     if (_chart_style_type == ChartGroupType.trend_ma_danmu)
@@ -74,7 +74,7 @@ namespace Weldalio.Widgets
                     }
 
                 }
-                else if (this._family == chart_family.trade_k_day)
+                else if (this._family == chart_family.candle)
                 {
                     group_id = ChartGroupManager.get_instance().get_new_group_id();//取得一个表格组的数字
                     toggle_panel.list_toggle_btn = list_toggle;//修改当前的表格族为交易支持功能表格族
@@ -130,7 +130,7 @@ namespace Weldalio.Widgets
                 {
                     group_id = ChartGroupManager.get_instance().get_new_group_id();//取得一个表格组的数字
                 }
-                else if (this._family == chart_family.today_money_effect)
+                else if (this._family == chart_family.money_effect)
                 {
                     //表示这是一个新开的表单图表族
                     _trend_navi = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
@@ -138,12 +138,12 @@ namespace Weldalio.Widgets
                     // The special families below each build a single trend chart sharing
                     // grid_mask, with its title bar and top panel hidden and summary reporting
                     // off, then register it as the main canvas of the mask.
-                    _trend_navi.set_series_pack("money_effect_pack", chart_family.base_stand, false, -1, BasicChartType.index);
+                    _trend_navi.set_series_pack("money_effect_pack", chart_family.trend, false, -1, BasicChartType.index);
                     _trend_navi.core_chart.top_bar.Visibility = Visibility.Collapsed;
                     _trend_navi.core_chart.top_panel.Visibility = Visibility.Collapsed;
                     // Always true inside this branch, so the crossline type is always set to
                     // money_effect here.
-                    if (this._family == chart_family.today_money_effect)
+                    if (this._family == chart_family.money_effect)
                     {
                         grid_mask.crossline_type = cross_line_type.money_effect;
 
@@ -163,12 +163,12 @@ namespace Weldalio.Widgets
                     // drawn against the chart just added.
                     grid_mask.main_grid_plot_canvas = _trend_navi.core_chart.canvas;
                 }
-                else if (this._family == chart_family.sed_market_strength)
+                else if (this._family == chart_family.big_trade)
                 {
                     //表示这是一个新开的表单图表族
                     _trend_navi = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
                     _trend_navi.set_mask(grid_mask);
-                    _trend_navi.set_series_pack("BigTradePack", chart_family.base_stand, false, -1, BasicChartType.index);
+                    _trend_navi.set_series_pack("BigTradePack", chart_family.trend, false, -1, BasicChartType.index);
                     _trend_navi.core_chart.top_bar.Visibility = Visibility.Collapsed;
                     _trend_navi.core_chart.top_panel.Visibility = Visibility.Collapsed;
                     grid_mask.Visibility = Visibility.Visible;
@@ -185,12 +185,12 @@ namespace Weldalio.Widgets
                     add_main_chart("TrendAndMaPack", _trend_navi, WidgetGroups.Number04, null, true, false, false);
                     grid_mask.main_grid_plot_canvas = _trend_navi.core_chart.canvas;
                 }
-                else if (this._family == chart_family.sed_offshore_funds)
+                else if (this._family == chart_family.offshore_funds)
                 {
                     //表示这是一个新开的表单图表族
                     _trend_navi = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
                     _trend_navi.set_mask(grid_mask);
-                    _trend_navi.set_series_pack("offshore_funds_pack", chart_family.base_stand, false, -1, BasicChartType.index);
+                    _trend_navi.set_series_pack("offshore_funds_pack", chart_family.trend, false, -1, BasicChartType.index);
                     _trend_navi.core_chart.top_bar.Visibility = Visibility.Collapsed;
                     _trend_navi.core_chart.top_panel.Visibility = Visibility.Collapsed;
                     this.grid_mask.crossline_type = cross_line_type.offshore_funds;
@@ -206,12 +206,12 @@ namespace Weldalio.Widgets
                     grid_mask.main_grid_plot_canvas = _trend_navi.core_chart.canvas;
 
                 }
-                else if (this._family == chart_family.intelligence_EV)
+                else if (this._family == chart_family.strength)
                 {
                     //表示这是一个新开的表单图表族
                     _trend_navi = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
                     _trend_navi.set_mask(grid_mask);
-                    // Unlike the three branches above, which pass base_stand, this series pack
+                    // Unlike the three branches above, which pass trend, this series pack
                     // receives the current family.
                     _trend_navi.set_series_pack("StrengthPack", _family, false, -1, BasicChartType.index);
                     _trend_navi.core_chart.top_bar.Visibility = Visibility.Collapsed;
@@ -225,7 +225,7 @@ namespace Weldalio.Widgets
                     grid_mask.main_grid_plot_canvas = _trend_navi.core_chart.canvas;
 
                 }
-                else if (this._family == chart_family.general_fund_flow)
+                else if (this._family == chart_family.invest)
                 {
                     //表示这是一个新开的表单图表族
                     _trend_navi = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
@@ -243,7 +243,7 @@ namespace Weldalio.Widgets
                     grid_mask.main_grid_plot_canvas = _trend_navi.core_chart.canvas;
 
                 }
-                else if (this._family == chart_family.rise_and_fall_speed)
+                else if (this._family == chart_family.zdjs)
                 {
                     //表示这是一个新开的表单图表族
                     _trend_navi = ModuleHost.CreateWidget(WidgetKeys.Charting) as ChartWidget;
@@ -448,13 +448,13 @@ namespace Weldalio.Widgets
             });
 
             // Position and resting order requests are wired only when the special config is on,
-            // the page or style qualifies, and this is a base_stand group outside the futures
+            // the page or style qualifies, and this is a trend group outside the futures
             // small window.
             if (Helpers.GetSpecialConfig(Functions.showcurrentandfuturesIndexesandposition, false))
             {
                 if (page_name == QuotationLayoutKeys.IndexFuture || chart_style_type == ChartGroupType.trend_ma_multi_period || chart_style_type == ChartGroupType.big_f10)
                 {
-                    if (!IsFuturesSmallWindow && family == chart_family.base_stand)
+                    if (!IsFuturesSmallWindow && family == chart_family.trend)
                     {
                         // Requests run both when the price axis range changes and when the chart
                         // is resized, since either moves where the levels are drawn.

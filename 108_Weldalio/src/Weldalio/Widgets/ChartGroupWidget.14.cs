@@ -23,7 +23,7 @@ namespace Weldalio.Widgets
             set
             {
                 _is_quotation_chart_group = value;
-                if (value && family == Weldalio.Sdk.chart_family.Trend)
+                if (value && family == Weldalio.Sdk.chart_family.trend)
                 {
                     _trend_navi.core_chart.add_button.Visibility = System.Windows.Visibility.Visible;
                     _trend_navi.core_chart.reduce_button.Visibility = System.Windows.Visibility.Visible;
@@ -31,7 +31,7 @@ namespace Weldalio.Widgets
                     _trend_navi.core_chart.set_button.Visibility = System.Windows.Visibility.Visible;
                     add_mulity_trend = (_trend_navi.series_pack as TrendAndMaPack).add_mulity_trend;
                 }
-                if(family == Weldalio.Sdk.chart_family.Tick)
+                if(family == Weldalio.Sdk.chart_family.tick)
                 {
                     if (value)
                     {
@@ -40,7 +40,7 @@ namespace Weldalio.Widgets
                         _tick_navi.core_chart.refresh_button.Visibility = System.Windows.Visibility.Visible;
                     }
                 }
-                else if (family == Weldalio.Sdk.chart_family.Candle)
+                else if (family == Weldalio.Sdk.chart_family.candle)
                 {
                     if (value)
                     {
@@ -101,11 +101,11 @@ namespace Weldalio.Widgets
             // is_first_init stays true for the whole pass, so handlers reached through IsChecked
             // changes can tell that a layout restore is running.
             is_first_init = true;
-            if (family == Weldalio.Sdk.chart_family.Trend)
+            if (family == Weldalio.Sdk.chart_family.trend)
             {
                 btn_content = Weldalio.Sdk.personal_center.instance.GetLayoutValue(page_name, "trend_index");
             }
-            else if (family == Weldalio.Sdk.chart_family.Tick)
+            else if (family == Weldalio.Sdk.chart_family.tick)
             {
                 btn_content = Weldalio.Sdk.personal_center.instance.GetLayoutValue(page_name, "tick_index");
             }
@@ -134,7 +134,7 @@ namespace Weldalio.Widgets
                             }
                             catch
                             { }
-                            if (family == Weldalio.Sdk.chart_family.Candle)
+                            if (family == Weldalio.Sdk.chart_family.candle)
                             {
                                 // Only these names count as main-chart overlays. They are compared
                                 // after TurnBtnContent, but the label shown on the button is what
@@ -172,7 +172,7 @@ namespace Weldalio.Widgets
                     }
                 }
             }
-            if (family == Weldalio.Sdk.chart_family.Candle)
+            if (family == Weldalio.Sdk.chart_family.candle)
             {
                 bool is_has_corresponding_serise = false;
                 SecuritySeriesPack temp_pack = null;
@@ -613,7 +613,7 @@ namespace Weldalio.Widgets
             menu_is_show_cross_line = true;
             can_location = true;
             if (_candle_navi.IsVisible && !grid_mask.main_grid_plot_canvas.axis_x.is_empty() && _candle_navi.series_pack is CandlePack &&
-                (_candle_navi.series_pack as CandlePack).family == Weldalio.Sdk.chart_family.Candle && is_quotation_chart_group && module_period == Weldalio.Core.Periods.day)//如果当前有数据且是日线，则直接执行如下
+                (_candle_navi.series_pack as CandlePack).family == Weldalio.Sdk.chart_family.candle && is_quotation_chart_group && module_period == Weldalio.Core.Periods.day)//如果当前有数据且是日线，则直接执行如下
             {
                 move_cross_to_datetime(value, value, Weldalio.Core.Periods.day, true);
                 can_location = false;
@@ -778,7 +778,7 @@ namespace Weldalio.Widgets
                         {
                             List<KeyValuePair<string, Weldalio.Sdk.summary_value>> list_summary = new List<KeyValuePair<string, Sdk.summary_value>>(); ;
                             //child的周期是日期线向下找最近的
-                            if (child.series_pack.family == Weldalio.Sdk.chart_family.Candle)
+                            if (child.series_pack.family == Weldalio.Sdk.chart_family.candle)
                             {
                                 list_summary = child.summary_from_position(end);
                             }
@@ -899,7 +899,7 @@ namespace Weldalio.Widgets
             }
             if ((page_name == Weldalio.Core.QuotationLayoutKeys.IndexFuture || chart_style_type == Weldalio.Sdk.ChartGroupType.FuturesCandle || chart_style_type == Weldalio.Sdk.ChartGroupType.PersonalizedCandle) && !IsFuturesSmallWindow)
             {
-                if (family == Weldalio.Sdk.chart_family.Trend || family == Weldalio.Sdk.chart_family.Candle)
+                if (family == Weldalio.Sdk.chart_family.trend || family == Weldalio.Sdk.chart_family.candle)
                 {
                     Weldalio.Core.Security security;
                     if (!Weldalio.Core.Security.IsNullOrBad(Security) && !Weldalio.Sdk.FutureHelper.IsForbidQuamevikOrder(Security, out security))

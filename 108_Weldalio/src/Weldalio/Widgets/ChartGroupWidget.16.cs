@@ -415,7 +415,7 @@ namespace Weldalio.Widgets
 
         public base_statistic_data get_start_statistic_data(DateTime start, DateTime end, ref Rect rect)
         {
-            if (this.family == chart_family.CANDLE)
+            if (this.family == chart_family.candle)
             {
 
                 candle_info name = candle_instance.get_instance().get_candle_info(group_id);
@@ -566,7 +566,7 @@ namespace Weldalio.Widgets
         /// </summary>
         public void drag_chart_group(int offset)
         {
-            if (this.family == chart_family.CANDLE)
+            if (this.family == chart_family.candle)
             {
                 if (_candle_navi != null)
                 {
@@ -611,7 +611,7 @@ namespace Weldalio.Widgets
             {
                 return;
             }
-            if (this.family == chart_family.TREND)
+            if (this.family == chart_family.trend)
             {
                 // A trend chart asked for any non-trend period hands the switch to the owner
                 // instead of changing itself.
@@ -619,7 +619,7 @@ namespace Weldalio.Widgets
                 _change_trend_candle(this, period);
                 //候动态选择了时间线，这里向模块发出周期切换通知
             }
-            else if (this.family == chart_family.CANDLE)
+            else if (this.family == chart_family.candle)
             {
                 // Trend and tick cannot be shown by a candle chart, so they also go through the
                 // family switch. Other periods just change module_period.
@@ -693,7 +693,7 @@ namespace Weldalio.Widgets
                     {
                         if (!IsFuturesSmallWindow)
                         {
-                            if (this.family == chart_family.TREND || this.family == chart_family.CANDLE)
+                            if (this.family == chart_family.trend || this.family == chart_family.candle)
                             {
                                 var aa = new FutureHelperCommandArg();
                                 // For each event type, Add subscribes the handler and Get asks for
@@ -832,7 +832,7 @@ namespace Weldalio.Widgets
             {
                 return;
             }
-            if (this.family == chart_family.TREND)
+            if (this.family == chart_family.trend)
             {
 
                 // History and normal trend both refresh through update_replied. Multi-day trend
@@ -885,7 +885,7 @@ namespace Weldalio.Widgets
                 return;
             }
             // Only trend charts restart their data feed on a history reply.
-            if (this.family == chart_family.TREND)
+            if (this.family == chart_family.trend)
             {
                 this.RestartDataFeed();
             }

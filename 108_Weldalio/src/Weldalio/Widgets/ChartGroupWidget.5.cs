@@ -15,12 +15,12 @@ namespace Weldalio.Widgets
     {
         /// <summary>
         /// Adds the submenu choosing whether price change percentage is computed against the prior
-        /// settlement or the prior close. It is created only for chart_family.k; for other families
+        /// settlement or the prior close. It is created only for chart_family.candle; for other families
         /// the passed item is never attached.
         /// </summary>
         private void CreateShowRiseMenu(MenuItem item_show_risetype)
         {
-            if (family == chart_family.k)
+            if (family == chart_family.candle)
             {
                 item_show_risetype.Header = "涨跌幅计算方式";
                 AddMenuItemToContextMenu(item_show_risetype, false, false, false);
@@ -82,7 +82,7 @@ namespace Weldalio.Widgets
         private void CreateShowCapMenu(MenuItem item_show_cap)
         {
             // Added only for daily-style charts, and never for securities where IsOtcFund is true.
-            if (family == chart_family.k && !_security.IsOtcFund())
+            if (family == chart_family.candle && !_security.IsOtcFund())
             {
                 item_show_cap.set_header_text("Charting.ShowCap");
                 AddMenuItemToContextMenu(item_show_cap, false, false, false);

@@ -188,7 +188,7 @@ namespace Weldalio.Widgets
         {
             // Applies only to non-intraday charts; the data is refreshed before the axis type
             // changes so the new scale is computed from current series data.
-            if ((family != chart_family.trend_chart) && _candle_navi != null)
+            if ((family != chart_family.trend) && _candle_navi != null)
             {
                 SecuritySeriesPack pack = _candle_navi.series_pack;
                 if (pack is CandlePack)
@@ -202,7 +202,7 @@ namespace Weldalio.Widgets
 
         public void add_over_lap(Security security, string name, bool reload = false)
         {
-            if (family == chart_family.trend_chart)
+            if (family == chart_family.trend)
             {
                 if (_trend_navi != null)
                 {
@@ -237,7 +237,7 @@ namespace Weldalio.Widgets
                     }
                 }
             }
-            else if (family == chart_family.k_line_chart)
+            else if (family == chart_family.candle)
             {
                 if (_candle_navi != null)
                 {
@@ -277,7 +277,7 @@ namespace Weldalio.Widgets
 
             // The submenu is attached to the context menu only for candlestick charts; for other
             // families the items still get handlers but are never shown.
-            if (family == chart_family.k_line_chart)
+            if (family == chart_family.candle)
             {
                 ContextMenu.Items.Add(item_chu_quan_item);
                 item_chu_quan_item.Items.Add(item_qian_chu_quan);

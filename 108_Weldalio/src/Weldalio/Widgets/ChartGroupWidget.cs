@@ -100,7 +100,7 @@ namespace Weldalio.Widgets
                                 return;
                             }
                         }
-                        else if (family == Sdk.chart_family.k)
+                        else if (family == Sdk.chart_family.candle)
                         {
                             double x_ratio = (point_iter.X - iter_chart.core_chart.canvas.jihe_area.Width - iter_chart.core_chart.canvas.axis_y_area.Width) / (double)iter_chart.core_chart.canvas.plot_area.Width;
                             DateTime eachPoint = iter_chart.core_chart.canvas.axis_x.ratio_to_value(x_ratio);

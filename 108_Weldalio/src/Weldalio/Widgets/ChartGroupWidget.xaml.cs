@@ -279,7 +279,7 @@ namespace Weldalio.Widgets {
 
         #region 自动事件
         private void SwitchMainCandleIndicator(List<IconToggleButton> list, bool isPositive = true) {
-            if (!(_family == chart_family.chart_family_candle || _family == chart_family.chart_family_tick))
+            if (!(_family == chart_family.candle || _family == chart_family.tick))
                 return;
             if (list == null || !list.Any())
                 return;
@@ -305,7 +305,7 @@ namespace Weldalio.Widgets {
         /// 副图指标切换，非期转现品种跳过期转现
         /// </summary>
         private void SwitchSubCandleIndicator(List<IconToggleButton> list, bool isPositive = true) {
-            if (!(_family == chart_family.chart_family_candle || _family == chart_family.chart_family_tick))
+            if (!(_family == chart_family.candle || _family == chart_family.tick))
                 return;
             if (list == null || !list.Any())
                 return;
@@ -341,7 +341,7 @@ namespace Weldalio.Widgets {
        #region 控制条 叠加按钮 右键菜单事件
         void OnOverLap() {
 			//K线不支持F9
-			if (_family == chart_family.chart_family_kline) return;
+			if (_family == chart_family.candle) return;
             if (DrawLineTools_instance.instance.m_overlap_window is not null && DrawLineTools_instance.instance.m_overlap_window.IsVisible) {
                 DrawLineTools_instance.instance.m_overlap_window.Hide();
             }
@@ -356,7 +356,7 @@ namespace Weldalio.Widgets {
             o_window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             o_window.EnableDragging();
             WeldalioBratenor.Current.SendActionExactPage(24992, PageNames.QuotationPage, BratenorInputDevice.mouse_or_keyboard, BratenorUserInput.setting, BratenorBurying.none, "叠加品种", "右键");
-            if (family == chart_family.chart_family_tick) {
+            if (family == chart_family.tick) {
                 if (module_period.IsOverDay) {
                     DrawLineTools_instance.instance.m_overlap_control._is_trend = false;
                     DrawLineTools_instance.instance.m_overlap_control.cur_security = _security;
@@ -365,7 +365,7 @@ namespace Weldalio.Widgets {
                     TippBox.Show("Common.TipBox.DontSupportDayDown", this, PlacementMode.Center, 1);
                     return;
                 }
-            } else if (family == chart_family.chart_family_candle) {
+            } else if (family == chart_family.candle) {
                 DrawLineTools_instance.instance.m_overlap_control._is_trend = true;
                 DrawLineTools_instance.instance.m_overlap_control.cur_security = _security;
                 o_window.Content = DrawLineTools_instance.instance.m_overlap_control;
@@ -377,7 +377,7 @@ namespace Weldalio.Widgets {
 
         void DrawWarnLine() {
             //K线不支持画线
-            if (_family == chart_family.chart_family_kline) return;
+            if (_family == chart_family.candle) return;
             DrawingCanvas_instance.get_instance()._drawline_state = drawline_state.none;
             var warnLineToolType = ToolType.WarningLine;
             drawline_instance.get_instance().set_tool_type(warnLineToolType);
@@ -508,7 +508,7 @@ namespace Weldalio.Widgets {
                         }
                         if (!string.IsNullOrEmpty(grid_mask.slider_x.Text)) {
                             var time = DateTime.MinValue;
-                            if (family == chart_family.chart_family_kline) {
+                            if (family == chart_family.candle) {
                                 var date = (DateTime)grid_mask.slider_x.Tag;
                                 return date.ToString("yyyyMMdd HH:mm:ss fff");
                             } else if (DateStringFormat(grid_mask.slider_x.Text, ref time)) {
