@@ -16,15 +16,12 @@ namespace Weldalio.Widgets {
 	using Weldalio.Api.Quotes;
 
 	using size = System.UInt64;
-	using IA;
 	using System.Windows.Media.Effects;
 	using Weldalio.Sdk.ModuleModel;
 	using System.Diagnostics;
 	using Debug = System.Diagnostics.Debug;
-	using EnumData = Weldalio.Core.EnumData;
 	using System.Windows.Controls;
 	using ToolTip = System.Windows.Controls.ToolTip;
-	using AutoUpdater;
 
 	///<summary>
 	///K线主视图（包括K线、坐标系、技术指标和数据显示）
@@ -79,7 +76,7 @@ namespace Weldalio.Widgets {
 		#region series
 
 		public candle_series MainCandleSeries = new candle_series();
-		private discrete_series InfoMineSeries = new discrete_series(chart_family.candlestick);
+		private discrete_series InfoMineSeries = new discrete_series(chart_family.candle);
 		internal kxyd_series KXYDSeries = new kxyd_series();
 		public latestPrice_series LatestPriceSeries = new latestPrice_series();
 

@@ -21,7 +21,7 @@ using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Extension;
-using static Weldalio.DataVisualization.Component.chart_grid_mask;
+using static Weldalio.Widgets.chart_grid_mask;
 using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.Widgets
@@ -116,7 +116,7 @@ namespace Weldalio.Widgets
                 // applied, so that no candles from the old period are left behind.
                 Weldalio.Sdk.LocalCacheData.instance.candleQueue.ClearCacheData(_security);
 
-                this.is_show_rise_type = family == chart_family.kline && _module_period == Periods.day && Helpers.GetSpecialConfig(Functions.ShowHSZAndXTSign, false) && Security.Market.IsChinaFutures();
+                this.is_show_rise_type = family == chart_family.candle && _module_period == Periods.day && Helpers.GetSpecialConfig(Functions.ShowHSZAndXTSign, false) && Security.Market.IsChinaFutures();
 
                 bool IsSecond = value.IsSecond;
                 if (IsSecond)

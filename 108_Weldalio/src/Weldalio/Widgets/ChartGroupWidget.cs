@@ -9,7 +9,6 @@ using System.Windows.Input;
 using Weldalio.Core;
 using System.Windows.Threading;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Api.Quotes.Frame;
 using System.Xml.Linq;
 using Weldalio.Sdk;
 using System.Windows.Shapes;
@@ -22,17 +21,11 @@ using Border = System.Windows.Controls.Border;
 using Cursors = System.Windows.Input.Cursors;
 using Grid = System.Windows.Controls.Grid;
 using Image = System.Windows.Controls.Image;
-using Paint = Weldalio.DataVisualization.Interface.Paint;
 using Panel = System.Windows.Controls.Panel;
 using RadioButton = System.Windows.Controls.RadioButton;
 using Rectangle = System.Windows.Shapes.Rectangle;
 using Size = System.Windows.Size;
 using UserControl = System.Windows.Controls.UserControl;
-using LinearAxis = Weldalio.DataVisualization.Interface.LinearAxis;
-using Brushes = Weldalio.DataVisualization.Interface.Brushes;
-using ButtonBase = Weldalio.UI.Controls.ButtonBase;
-using Path = Weldalio.DataVisualization.Interface.Path;
-using WeldalioBrushes = Weldalio.UI.Brushes;
 using Weldalio.Core.Data;
 using System.Diagnostics;
 using Debug = System.Diagnostics.Debug;
@@ -107,7 +100,7 @@ namespace Weldalio.Widgets
                                 return;
                             }
                         }
-                        else if (family == Sdk.chart_family.k)
+                        else if (family == Sdk.chart_family.candle)
                         {
                             double x_ratio = (point_iter.X - iter_chart.core_chart.canvas.jihe_area.Width - iter_chart.core_chart.canvas.axis_y_area.Width) / (double)iter_chart.core_chart.canvas.plot_area.Width;
                             DateTime eachPoint = iter_chart.core_chart.canvas.axis_x.ratio_to_value(x_ratio);
