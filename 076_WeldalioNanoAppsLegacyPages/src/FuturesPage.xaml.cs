@@ -50,7 +50,7 @@ namespace Weldalio.NanoApps.LegacyPages
         List<BlockThirdBar> ListBars = new List<BlockThirdBar>();
         Dictionary<string, List<Security>> _dicCategoryToListSecurities= new Dictionary<string, List<Security>>();
         List<Security> CacheList;
-        Dictionary<Block, StackPanel> block_dock_dic = new Dictionary<Block, StackPanel>();
+        Dictionary<Block, WrapPanel> block_dock_dic = new Dictionary<Block, WrapPanel>();
         GridLength right_column_length;
         /// <summary>
         /// Builds a futures quote grid for one board type. The weldalio_func values are applied in
@@ -135,7 +135,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 {
                     string log = _selectedDragTab?.Header == null ? "" : $"期货 Tab 切换：{_selectedDragTab.Header} -> {saveableTabItem.Header}";
                     _selectedDragTab = saveableTabItem;
-                    WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(log);
+                    WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(log, this);
                 }
             }
         }
@@ -357,7 +357,7 @@ namespace Weldalio.NanoApps.LegacyPages
             Bar.TargetTabItem = dragTabItem;
             // Dictionary.Add throws on a duplicate block. This is reached only once per tab
             // because the tab content is cached by Tag in CreateTabItemContent.
-            block_dock_dic.Add(Blocks.shang_futures, Bar.MainPanle);
+            block_dock_dic.Add(Blocks.shang_futures, Bar.MainPanel);
             // Registers the handler that rebuilds the product buttons after each grid data
             // arrival. Tabs without this call keep only their mapped link buttons.
             regist_after_grid_data_callback_handler(grid, Bar);
@@ -378,7 +378,7 @@ namespace Weldalio.NanoApps.LegacyPages
 
             //后续需要绑定事件的话。。先保留把BlockThree给了TabItem吧 
             Bar.TargetTabItem = dragTabItem;
-            block_dock_dic.Add(Blocks.da_shang_futures, Bar.MainPanle);
+            block_dock_dic.Add(Blocks.da_shang_futures, Bar.MainPanel);
             regist_after_grid_data_callback_handler(grid, Bar);
             Bar.SetTargetWeldalioThirdTag("Product.DaShangFutures");
             ListBars.Add(Bar);
@@ -397,7 +397,7 @@ namespace Weldalio.NanoApps.LegacyPages
 
             //后续需要绑定事件的话。。先保留把BlockThree给了TabItem吧 
             Bar.TargetTabItem = dragTabItem;
-            block_dock_dic.Add(Blocks.zheng_shang_futures, Bar.MainPanle);
+            block_dock_dic.Add(Blocks.zheng_shang_futures, Bar.MainPanel);
             regist_after_grid_data_callback_handler(grid, Bar);
             Bar.SetTargetWeldalioThirdTag("Product.ZhengShangFutures");
             ListBars.Add(Bar);
@@ -530,7 +530,7 @@ namespace Weldalio.NanoApps.LegacyPages
         {
             // Reset first; only the claw entry branch turns it back on.
             dragTabItem.IsLumiItem = false;
-            var content = _moduleGroupsManager.FirstOrDefault(item =>
+            FrameworkElement content = _moduleGroupsManager.FirstOrDefault(item =>
             {
                 var tag = item.Tag as string;
                 return tag != null && string.Equals(dockingName, tag);
@@ -710,13 +710,13 @@ namespace Weldalio.NanoApps.LegacyPages
                         //获取主力合约信息的部分
                         var mainkindInfo = MainContractClass.Getinstance().GetMainIndustryInfo();
                         //Request Data
-                        var replyShanghai = new MarketListReplyData(await NewProtocol.DataCenter.RequestMarketSecurityListV2(Markets.ShangHaiFutures));
+                        var replyShanghai = new MarketListReplyData(await NewProtocol.DataCenter.RequestMarketSecurityListV2(Markets.ShangHaiFutures, 0, 0, (Field)QuoteFields.security_name, SortOrder.Ascend));
 
-                        var replyDaLian = new MarketListReplyData(await NewProtocol.DataCenter.RequestMarketSecurityListV2(Markets.DaLianFutures));
+                        var replyDaLian = new MarketListReplyData(await NewProtocol.DataCenter.RequestMarketSecurityListV2(Markets.DaLianFutures, 0, 0, (Field)QuoteFields.security_name, SortOrder.Ascend));
 
-                        var replyZhengZhou = new MarketListReplyData(await NewProtocol.DataCenter.RequestMarketSecurityListV2(Markets.ZhengZhouFutures));
+                        var replyZhengZhou = new MarketListReplyData(await NewProtocol.DataCenter.RequestMarketSecurityListV2(Markets.ZhengZhouFutures, 0, 0, (Field)QuoteFields.security_name, SortOrder.Ascend));
 
-                        var replyGuangZhou = new MarketListReplyData(await NewProtocol.DataCenter.RequestMarketSecurityListV2(Markets.GuangZhouFutures));
+                        var replyGuangZhou = new MarketListReplyData(await NewProtocol.DataCenter.RequestMarketSecurityListV2(Markets.GuangZhouFutures, 0, 0, (Field)QuoteFields.security_name, SortOrder.Ascend));
 
                         var args = new SortArgs(0, 0, SortOrder.ascend, QuoteFields.full_code);
 
@@ -760,9 +760,9 @@ namespace Weldalio.NanoApps.LegacyPages
                             }
                         }
                     //最后构建按钮
-                    if (HyflBar.MainPanle.Children.Count == 0)
+                    if (HyflBar.MainPanel.Children.Count == 0)
                     {
-                        AddMainPanelButton(HyflBar.MainPanle, HyflBar, mainkindInfo);
+                        AddMainPanelButton(HyflBar.MainPanel, HyflBar, mainkindInfo);
                     }
                 }
                 // The grid list is filled here only on first show. After that, the industry
@@ -793,7 +793,7 @@ namespace Weldalio.NanoApps.LegacyPages
         /// Adds one ChangeLocalSecurities button per industry name and checks the first. With an
         /// empty list, nothing is checked and _lastClickIndustryName keeps its value.
         /// </summary>
-        private void AddMainPanelButton(StackPanel dockPanel,BlockThirdBar thirdBar, List<string> MainkindInfo)
+        private void AddMainPanelButton(WrapPanel dockPanel,BlockThirdBar thirdBar, List<string> MainkindInfo)
         {
             
             var childcount= 0;
@@ -969,7 +969,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 }
                 // The buttons go to the first visible bar, which requires at least one bar in
                 // ListBars to be visible.
-                var dockPanel = ListBars.Find(panel => (panel.IsVisible == true)).MainPanle;
+                var dockPanel = ListBars.Find(panel => (panel.IsVisible == true)).MainPanel;
                 pre_nameList.TryGetValue(current_block, out List<KeyValuePair<string, Security>> pre_name);
                 if (pre_name == null)
                 {

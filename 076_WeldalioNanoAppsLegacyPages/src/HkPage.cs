@@ -90,7 +90,7 @@ public class HkPage : UserControl, IClawBasePage
         // types.
         if (chart2 is IRelativeSecurityType chart2Ss)
         {
-            chart2Ss.RelatedType = SecurityRelatedType.SameStock;
+            chart2Ss.releted_type = security_releted_type.hongkong;
         }
 
         var title = this.create_compare_title();

@@ -164,7 +164,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 {
                     var info = this._selectedDragTab?.Header == null ? "" : $"期权 Tab 切换：{this._selectedDragTab.Header} -> {selectedTabItem.Header}";
                     this._selectedDragTab = selectedTabItem;
-                    WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(info);
+                    WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(info, this);
                 }
             }
         }
@@ -320,7 +320,7 @@ namespace Weldalio.NanoApps.LegacyPages
                     !string.IsNullOrWhiteSpace(_selectOption.link_name)
                     && !string.IsNullOrWhiteSpace(_selectOption.market_code))
                 {
-                    MarketListReplyData marketListReplyData = new MarketListReplyData(await DataCenterExtension.RequestMarketSecurityListV2(NewProtocol.DataCenter, _selectOption.market_code, 0, 0, QuoteFields.full_code));
+                    MarketListReplyData marketListReplyData = new MarketListReplyData(await DataCenterExtension.RequestMarketSecurityListV2(NewProtocol.DataCenter, _selectOption.market_code, 0, 0, QuoteFields.full_code, SortOrder.Ascend));
                     if (marketListReplyData.securities != null)
                     {
                         var data = new RealtimeReplyDataWithCache(await DataCenterExtension.RequestRealTimeV2WithCache(NewProtocol.DataCenter, marketListReplyData.securities, new List<QuoteField>() { QuoteFields.security_name })).Data.Where(

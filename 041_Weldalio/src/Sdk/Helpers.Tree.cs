@@ -75,7 +75,7 @@ namespace Weldalio.Sdk
         public static IEnumerable<T> find_logic_children<T>(DependencyObject root) where T : class
             => WindowsControlCenter.find_logic_children<T>(root);
 
-        public static IEnumerable<T> FindLogicChildren<T>(DependencyObject root) where T : class
+        public static IEnumerable<T> FindLogicChildren<T>(this DependencyObject root) where T : class
             => LogicTreeHelpers.FindLogicChildren<T>(root);
 
         /// <summary>Logical descendants of the type, not looking inside DataGrids.</summary>

@@ -116,7 +116,7 @@ namespace Weldalio.Sdk.ModuleModel
         /// <summary>
         /// Shows only this widget, under one tab.
         /// </summary>
-        public TabItem SetSingleWidget(UIElement widget, string header_key, string title, Visibility header_visibility = Visibility.Collapsed)
+        public TabItem SetSingleWidget(UIElement widget, string header_key = "", string title = "", Visibility header_visibility = Visibility.Collapsed)
         {
             Items.Clear();
             var item = MakeTab(new TabItem(), widget, header_key, title, header_visibility);
