@@ -11,7 +11,13 @@ public enum LogLevel
 	Warning,
 	Info,
 	Prompt,
-	Debug
+	Debug,
+	// The levels Voyager's loggers (059 LoggerAbility, Context/Logger) write under, the names the log line shows (Ruling 3: the next free numbers).
+	ERROR,
+	WARNING,
+	DEBUG,
+	INFO,
+	TRACE,
 }
 public static class TelnoRex
 {

@@ -1,6 +1,5 @@
 using Weldalio;
 using Weldalio.Core.Auth.V1;
-using Weldalio.TelnoRex;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
 using System.IO;

@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Core.Interfaces;
-using Weldalio.TelnoRex;
 using Weldalio.LayoutManager;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets;

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using Weldalio.TelnoRex;
 using Weldalio.Common;
 using Weldalio.Widgets;
 using System.Windows;

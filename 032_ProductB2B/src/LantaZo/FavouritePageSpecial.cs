@@ -1,4 +1,3 @@
-using Weldalio.TelnoRex;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Databases;
 using Weldalio.Sdk.Translate.ViewModel;

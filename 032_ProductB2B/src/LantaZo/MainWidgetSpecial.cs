@@ -1,5 +1,4 @@
 using Weldalio.Common;
-using Weldalio.TelnoRex;
 using Weldalio.LayoutManager;
 using Weldalio.Sdk.Event;
 using Weldalio.Sdk.ModuleModel;

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Weldalio.TelnoRex;
 using Weldalio.Sdk.Trace;
 using Weldalio.Core;
 using Weldalio.Sdk;

@@ -1,7 +1,6 @@
 using System.Text;
 using System.Text.Unicode;
 using System.Runtime.InteropServices;
-using Weldalio.TelnoRex;
 
 namespace Product.Voyager.Abiliity
 {

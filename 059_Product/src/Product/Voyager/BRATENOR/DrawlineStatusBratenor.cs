@@ -1,6 +1,5 @@
 using Weldalio.DrawLineLib;
 using Weldalio.DrawLineLib.ConfigModels;
-using Weldalio.TelnoRex;
 using System.Collections.Generic;
 
 namespace Product.Voyager.BRATENOR
