@@ -1,4 +1,3 @@
-using Weldalio.Sdk.Core.Business;
 using System.Windows;
 
 namespace Product.B2B

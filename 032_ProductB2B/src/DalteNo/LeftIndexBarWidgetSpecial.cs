@@ -1,9 +1,5 @@
-using Weldalio.NanoApps.Legacy;
 using Weldalio.NanoApps.LegacyPages;
 using static Weldalio.NanoApps.LegacyPages.ControlKeys;
-using WeldalioNext.B2B.Modules.WgtMarket.Controls;
-using Weldalio.UnifiedStockInfo;
-using UnifiedStockInfo;
 
 namespace Product.B2B.DalteNo;
 

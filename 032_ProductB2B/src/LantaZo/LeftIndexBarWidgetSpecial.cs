@@ -1,6 +1,5 @@
 using Weldalio.Sdk;
 using Weldalio.NanoApps.LegacyPages;
-using Weldalio.Sdk.Ext;
 
 namespace Product.B2B.LantaZo;
 

@@ -1,5 +1,4 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.Ext;
 using Weldalio.NanoApps.LegacyPages;
 
 namespace Product.B2B.LorroZa

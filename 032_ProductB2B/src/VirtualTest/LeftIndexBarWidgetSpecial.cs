@@ -1,7 +1,5 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.Ext;
 using Weldalio.NanoApps.LegacyPages;
-using Weldalio.Sdk.Ext;
 
 namespace Product.B2B.VirtualTest
 {
