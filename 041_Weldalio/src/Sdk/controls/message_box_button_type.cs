@@ -12,6 +12,10 @@ namespace Weldalio.Sdk.Controls
 		/// <summary>
 		/// The name other callers give the single OK button.
 		/// </summary>
-		OK = yes
+		OK = yes,
+		/// <summary>
+		/// A tip closed by its one button (032's Iwencai consent tip; Ruling 3: the next free number).
+		/// </summary>
+		colse = FuturesExit + 1,
 	}
 }
