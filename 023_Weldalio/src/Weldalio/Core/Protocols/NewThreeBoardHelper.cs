@@ -22,5 +22,23 @@ namespace Weldalio.Core.Protocols
             var type = (NewThreeBoardType)zqjb[0];
             return Enum.IsDefined(typeof(NewThreeBoardType), type) ? type : NewThreeBoardType.Unknow;
         }
+
+        /// <summary>
+        /// The level's name, shown for the ZQJB field; a level GetType does not know keeps the
+        /// caller's text.
+        /// </summary>
+        public static string GetZQJBText(Security security, string zqjb, string defaultText)
+        {
+            switch (GetType(security, zqjb))
+            {
+                case NewThreeBoardType.ListedCompany: return "挂牌公司";
+                case NewThreeBoardType.LiangWangQuit: return "两网及退市公司";
+                case NewThreeBoardType.Options: return "期权";
+                case NewThreeBoardType.NumberLimit200: return "股东超200人公司";
+                case NewThreeBoardType.IssuingTransaction: return "发行业务";
+                case NewThreeBoardType.Other: return "其他";
+                default: return defaultText;
+            }
+        }
     }
 }

@@ -1,0 +1,29 @@
+using Weldalio.Core;
+using Weldalio.DataModel.Business;
+
+namespace Weldalio.Sdk
+{
+    public static partial class Helpers
+    {
+        /// <summary>
+        /// Whether the stop brand marks the security as suspended (its callers show 停牌 or
+        /// 临时停牌 and stop treating it as trading when this is true). Ruling 4, from the codes
+        /// the header widgets decode: on Shanghai a first letter 'P'; on Shenzhen a first letter
+        /// 'H' (临时停牌); elsewhere, Shenzhen included, a second character '1'. Shanghai uses
+        /// the second character for phases ("C1", "T1"), so it is not read there.
+        /// </summary>
+        public static bool IsSecurityTrading(Security security, string stop_brand)
+        {
+            if (security == null || string.IsNullOrEmpty(stop_brand))
+            {
+                return false;
+            }
+            if (security.Market.ParentMarket == Markets.ShanghaiIndex)
+            {
+                return stop_brand[0] == 'P';
+            }
+            return new ProductStatusHelper(security, stop_brand).IsTemporayStop()
+                || (stop_brand.Length >= 2 && stop_brand[1] == '1');
+        }
+    }
+}

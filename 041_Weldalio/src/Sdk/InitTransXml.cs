@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Weldalio.Core;
+using Weldalio.DataModel.Business;
+using Weldalio.Sdk.IniManager;
+using Weldalio.Sdk.StockDataCorrelation;
+using Weldalio.Util;
+
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// The block-tree lookups by numeric block id, read from the block_tree.xml that
+    /// BlockTreeXmlManager writes (its user copy, else the install copy). BlockTreeXmlManager holds
+    /// the same lookups by hex id text but stays out of the build until MarketIniManager is written;
+    /// when it comes in, these should call it (GetBlockAreaByBlockId(id.ToString("X")), ...).
+    /// </summary>
+    public static class InitTransXml
+    {
+        private static readonly string UserTreePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users\\internal\\block_tree.xml");
+        private static readonly string InboxTreePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data\\public\\block_tree.xml");
+        private static XmlDocument _tree;
+
+        /// <summary>The loaded tree; a missing or unreadable file is tried again on the next call.</summary>
+        private static XmlNode Root
+        {
+            get
+            {
+                if (_tree?.DocumentElement == null)
+                {
+                    var doc = new XmlDocument();
+                    try
+                    {
+                        doc.Load(File.Exists(UserTreePath) ? UserTreePath : InboxTreePath);
+                    }
+                    catch (Exception ex)
+                    {
+                        LogHelper.Quote.LogError(ex.ToString());
+                    }
+                    _tree = doc;
+                }
+                return _tree.DocumentElement;
+            }
+        }
+
+        private static IEnumerable<XmlNode> Nodes(XmlNode node, string name)
+        {
+            if (node == null) yield break;
+            if (node.LocalName.ToUpper().Contains(name.ToUpper())) yield return node;
+            foreach (XmlNode child in node.ChildNodes)
+                foreach (var found in Nodes(child, name)) yield return found;
+        }
+
+        private static Block ToBlock(XmlNode node)
+        {
+            return new Block(int.Parse(node.Attributes[StaticString.BlockId].InnerText, NumberStyles.HexNumber), node.Attributes[StaticString.DisplayName].InnerText);
+        }
+
+        /// <summary>
+        /// The sectors under the tree node of this id (the node itself included): the nodes that hold
+        /// securities or nothing; grouping nodes are skipped. Empty when the id or the tree is missing.
+        /// </summary>
+        public static List<Block> GetBlockAreaByBlockId(int blockType)
+        {
+            try
+            {
+                var root = Nodes(Root, BlockIniFile.block_tree).FirstOrDefault(q => ToBlock(q).id == blockType);
+                return Nodes(root, BlockIniFile.block_tree)
+                    .Where(q => q.ChildNodes.Count == 0 || q.ChildNodes[0].LocalName == BlockIniFile.securityNode)
+                    .Select(ToBlock).ToList();
+            }
+            catch (Exception)
+            {
+                return new List<Block>();
+            }
+        }
+
+        /// <summary>
+        /// Every block whose SecurityCode node lists the security as "market:code" (the old numeric
+        /// market id when it has one).
+        /// </summary>
+        public static List<Block> GetAllBlockBySecurityCode(Security security)
+        {
+            try
+            {
+                string code = (security.Market.Info.OldID != 0 ? Helpers.GetMarketId(security, security.Market.Info.OldID) : security.Market.ToString()) + ":" + security.Code;
+                return Nodes(Root, BlockIniFile.securityNode)
+                    .Where(q => q.Attributes[StaticString.SecuritieCodes].InnerText.Contains(code)
+                        && q.ParentNode != null && q.ParentNode.LocalName.Contains(BlockIniFile.block_tree))
+                    .Select(q => ToBlock(q.ParentNode)).ToList();
+            }
+            catch (Exception)
+            {
+                return new List<Block>();
+            }
+        }
+
+        /// <summary>The tree's display name of the block, "" when the tree lacks it.</summary>
+        public static string GetBlockNameByBlockId(Block block)
+        {
+            try
+            {
+                return Nodes(Root, BlockIniFile.block_tree).FirstOrDefault(q => ToBlock(q).id == block.id)?.Attributes[StaticString.DisplayName].InnerText ?? "";
+            }
+            catch (Exception)
+            {
+                return "";
+            }
+        }
+    }
+}
