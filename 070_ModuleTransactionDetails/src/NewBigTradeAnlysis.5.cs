@@ -28,7 +28,7 @@ namespace Module.TransactionDetails
         /// <summary>
         /// Sorts by trade value, price × volume, from largest to smallest.
         /// </summary>
-        public class double_max_to_min_comparer : IComparer<data_struct>
+        public partial class double_max_to_min_comparer : IComparer<data_struct>
         {
 
             public virtual int Compare(data_struct x, data_struct y)

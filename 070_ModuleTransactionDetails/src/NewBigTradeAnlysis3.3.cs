@@ -20,42 +20,6 @@ namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis3 : UserControl, IWeakEventListener
     {
-        struct data_struct
-        {
-            public data_struct(double p, double v, int c, double t)
-            {
-                price = p;
-                vol = v;
-                volclass = c;
-                time = t;
-            }
-
-            public double price;
-            public double vol;
-            public double volclass;
-            public double time;
-        }
-
-        struct per_trade_data_struct
-        {
-            public per_trade_data_struct(double m, double p, double v, int c, double t, List<data_struct> list_m)
-            {
-                money = m;
-                price = p;
-                vol = v;
-                volclass = c;
-                time = t;
-                list_money = list_m;
-            }
-
-            public double money;
-            public double price;
-            public double vol;
-            public double volclass;
-            public double time;
-            public List<data_struct> list_money;
-        }
-
         /// <summary>
         /// Groups a security's tick trades into orders and sums them. Entries whose keys differ by
         /// exactly 1 count as one order. For keys 5, 6, 7, 9 the orders are {5,6,7} and {9}. The

@@ -16,7 +16,6 @@ using Image = System.Windows.Controls.Image;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using VerticalAlignment = System.Windows.VerticalAlignment;
 using Label = System.Windows.Controls.Label;
-using MessageBox = Weldalio.Sdk.MessageBox;
 using TextBox = System.Windows.Controls.TextBox;
 using UserControl = System.Windows.Controls.UserControl;
 using Rectangle = System.Windows.Shapes.Rectangle;

@@ -17,7 +17,6 @@ using System.Reflection.Emit;
 using System.ComponentModel.DataAnnotations;
 using System.Security.Principal;
 using Module.TransactionDetails;
-using Viewer.MessageBox;
 using Weldalio.UI.Controls;
 
 

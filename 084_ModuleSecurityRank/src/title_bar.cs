@@ -4,6 +4,7 @@ using Weldalio.Sdk;
 using Weldalio;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Media;
 

@@ -1,9 +1,9 @@
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Types;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
@@ -32,6 +32,9 @@ namespace Weldalio.Sdk
     /// </summary>
     public class DanmakuView : UserControl, ISecuritySettable
     {
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
+
         private const int min_offset = 5;
         private const int handle_hide = -1;
         private const int handle_running = 0;

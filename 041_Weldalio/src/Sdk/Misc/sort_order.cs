@@ -1,3 +1,6 @@
+// sort_order is the old SDK's name of Weldalio.Core's SortOrder (the same orders; its callers use its other member names).
+global using sort_order = Weldalio.Core.SortOrder;
+
 namespace Weldalio.Sdk.Misc
 {
     public sealed class sort_order_converter

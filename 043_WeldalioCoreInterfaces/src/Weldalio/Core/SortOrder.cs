@@ -34,6 +34,10 @@ namespace Weldalio.Core
         Increase = Ascending,
         Increasing = Ascending,
         smaller_first = Ascending,
+        asc = Ascending,
+        asce = Ascending,
+        ascen = Ascending,
+        as_ = Ascending,
         Desc = Descending,
         DESC = Descending,
         desc = Descending,
@@ -54,5 +58,11 @@ namespace Weldalio.Core
         DE = Descending,
         Down = Descending,
         bigger_first = Descending,
+        descend = Descending,
+        descen = Descending,
+        descent_order = Descending,
+        ds = Descending,
+        down = Descending,
+        none = None,
     }
 }

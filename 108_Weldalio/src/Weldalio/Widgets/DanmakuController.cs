@@ -32,6 +32,8 @@ using static Weldalio.UI.Theme;
 using Weldalio.Widgets.Danmaku.BarrageRules;
 using static Weldalio.Sdk.Helpers;
 using static Weldalio.Sdk.NewProtocol;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.Widgets {
 	/// <summary>
@@ -161,7 +163,7 @@ namespace Weldalio.Widgets {
 					m_mouse_leave_timer.Start();
 				}
 			};
-			panel_pop.SetBackgroundKey(BrushKeys.F2.MakeOpacityBrushKey(OpacityKeys.Opacity7));
+			panel_pop.SetBackgroundKey(Weldalio.UI.Theme.SolidColorBrushes.MakeOpacityBrushKey(BrushKeys.F2, OpacityKeys.Opacity7));
 			var controls = panel_pop.Children;
 			TextBlock text_color = new TextBlock {
 				Text = "文字颜色:",

@@ -28,6 +28,7 @@ using Weldalio.Core.Protocols;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Weldalio.Core.Extension;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets {
     public class danmaku_controller : WidgetController {
@@ -447,7 +448,7 @@ namespace Weldalio.Widgets {
         /// </summary>
         private async void ReloadTemplateItems() {
             panel_template.Children.Clear();
-            var security = ((m_navi as ISecuritySettable).security as Security);
+            var security = ((m_navi as ISecuritySettable).Security as Security);
             // Index markets use the index phrase list and never request a quote.
             if (security.Market == Markets.ShanghaiIndex
                 || security.Market == Markets.ShenzhenIndex
@@ -765,7 +766,7 @@ namespace Weldalio.Widgets {
             if (send_words.Length > 200) {
                 send_words = send_words.Substring(0, 200);
             }
-            var security = ((m_navi as ISecuritySettable).security as Security);
+            var security = ((m_navi as ISecuritySettable).Security as Security);
 
             if (security.Market == Markets.ShanghaiStockA
                 || security.Market == Markets.ShenzhenStockA
@@ -847,7 +848,7 @@ namespace Weldalio.Widgets {
             }
 
             string str_header_cookie = str_cookie;
-            var security = ((m_navi as ISecuritySettable).security as Security);
+            var security = ((m_navi as ISecuritySettable).Security as Security);
             string color = personal_center.instance.GetValue("danmaku/text_color");
             // A missing or unknown stored colour is sent as "0".
             if (string.IsNullOrEmpty(color) || (color != "0" && color != "1" && color != "2" && color != "3")) {
