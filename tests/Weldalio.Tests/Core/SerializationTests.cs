@@ -12,6 +12,7 @@ using Xunit;
 
 namespace Weldalio.Tests.Core
 {
+    [Collection("RealMarkets")]
     public class SerializationTests
     {
         [Protocol("V4")]

@@ -7,10 +7,33 @@ using Xunit;
 namespace Weldalio.Tests.Sdk
 {
     /// <summary>The stop-brand rule behind the quote cells' 停牌/临时停牌 label (FieldTextConverter).</summary>
+    [Collection("RealMarkets")]
     public class SuspensionRuleTests
     {
         [Fact]
         public void StopBrandIsReadByExchange()
+        {
+            var markets = new[] { Markets.ShanghaiIndex, Markets.ShanghaiStockA, Markets.ShenzhenIndex, Markets.ShenzhenStockA };
+            var saved = new System.Collections.Generic.Dictionary<Market, MarketInfo>();
+            foreach (var m in markets)
+            {
+                if (DataModelConstants.MarketDictionary.TryGetValue(m, out var info)) saved[m] = info;
+            }
+            try
+            {
+                Check();
+            }
+            finally
+            {
+                foreach (var m in markets)
+                {
+                    if (saved.TryGetValue(m, out var info)) DataModelConstants.MarketDictionary[m] = info;
+                    else DataModelConstants.MarketDictionary.TryRemove(m, out _);
+                }
+            }
+        }
+
+        private static void Check()
         {
             DataModelConstants.MarketDictionary[Markets.ShanghaiIndex] = new MarketInfo { OldID = 0x10 };
             DataModelConstants.MarketDictionary[Markets.ShanghaiStockA] = new MarketInfo { OldID = 0x11 };
