@@ -349,27 +349,7 @@ namespace Weldalio.Sdk.WebIntegration
 
         public string getJalsavanTheme(object dic = null)
         {
-            var theme_str = "";
-            // Both ThemeClassic and ThemeDarkBlue map to "black". Any unknown theme name falls
-            // back to "white".
-            switch (Theme.LastThemeName)
-            {
-                case "ThemeDark":
-                    theme_str = "gray";
-                    break;
-                case "ThemeLight":
-                    theme_str = "white";
-                    break;
-                case "ThemeClassic":
-                    theme_str = "black";
-                    break;
-                case "ThemeDarkBlue":
-                    theme_str = "black";
-                    break;
-                default:
-                    theme_str = "white";
-                    break;
-            }
+            var theme_str = ThemeHelpers.GetWebTheme();
             theme_str = "{\"platform\": \"weldalio\", \"theme\": \"" + theme_str + "\"}";
             CallSuccess(typeof(cefWebCenter), dic, theme_str);
             // The same JSON is sent to the page and returned to the caller.

@@ -497,25 +497,7 @@ namespace Weldalio.Sdk.WebIntegration
         public void HandleThemeColorChanged()
         {
             lastTheme = Weldalio.UI.Theme.LastThemeName;
-            string str;
-            switch (Weldalio.UI.Theme.LastThemeName)
-            {
-                case "ThemeDark":
-                    str = "gray";
-                    break;
-                case "ThemeDarkBlue":
-                    str = "black";
-                    break;
-                case "ThemeLight":
-                    str = "white";
-                    break;
-                case "ThemeClassic":
-                    str = "black";
-                    break;
-                default:
-                    str = "white";
-                    break;
-            }
+            string str = ThemeHelpers.GetWebTheme();
             themeChangeCallBack?.ExecuteAsync($"{{\"platform\": \"weldalio\", \"theme\": \"{str}\"}}");
         }
 
