@@ -7,7 +7,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Media;
-using ComboxButton = Weldalio.UI.Controls.DropDownButton;
 
 namespace Module.SecurityRank
 {
