@@ -43,9 +43,10 @@ namespace Weldalio.UI.Controls
             text_block.SetResourceReference(TextBlock.BackgroundProperty, background_key);
         }
 
-        public static void SetForegroundKey(this TextBlock text_block, string foreground_key)
+        public static TextBlock SetForegroundKey(this TextBlock text_block, string foreground_key)
         {
             text_block.SetResourceReference(TextBlock.ForegroundProperty, foreground_key);
+            return text_block;
         }
     }    
 
@@ -119,9 +120,10 @@ namespace Weldalio.UI.Controls
             content_control.SetResourceReference(ContentControl.ContentProperty, content_key);
         }
 
-        public static void SetForegroundKey(this ContentControl content_control, string foreground_key)
+        public static ContentControl SetForegroundKey(this ContentControl content_control, string foreground_key)
         {
             content_control.SetResourceReference(ContentControl.ForegroundProperty, foreground_key);
+            return content_control;
         }
 
         public static void SetBackgroundKey(this ContentControl content_control,
@@ -176,14 +178,16 @@ namespace Weldalio.UI.Controls
         public static readonly DependencyProperty BorderBrushKeyProperty = DependencyProperty.RegisterAttached("BorderBrushKey", typeof(string), typeof(BorderExtension),
             new PropertyMetadata(null, (d, e) => ((Border)d).SetBorderBrushKey((string)e.NewValue)));
 
-        public static void SetBorderBrushKey(this Border border, string border_brush_key)
+        public static Border SetBorderBrushKey(this Border border, string border_brush_key)
         {
             border.SetResourceReference(Border.BorderBrushProperty, border_brush_key);
+            return border;
         }
 
-        public static void SetBackgroundKey(this Border border, string background_key)
+        public static Border SetBackgroundKey(this Border border, string background_key)
         {
             border.SetResourceReference(Border.BackgroundProperty, background_key);
+            return border;
         }
     }
 
@@ -272,10 +276,11 @@ namespace Weldalio.UI.Controls
     /// </summary>
     public static class GridSplitterExtension
     {
-        public static void SetBackgroundKey(this GridSplitter grid_splitter,
+        public static GridSplitter SetBackgroundKey(this GridSplitter grid_splitter,
                                             string background_key)
         {
             grid_splitter.SetResourceReference(GridSplitter.BackgroundProperty, background_key);
+            return grid_splitter;
         }
     }
 

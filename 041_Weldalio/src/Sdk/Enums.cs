@@ -146,6 +146,8 @@ namespace Weldalio.Sdk
         main_chart,
         risk,
         wave,
+        // The popup chart of 108's futures-chain boxes (PlotRectangle): next free.
+        ClosingPriceOnly,
     }
 
     public enum ChartPostions

@@ -1023,7 +1023,7 @@ namespace Weldalio.Widgets
             }
         }
 
-        public void on_kxyd_info_replied(ReplyData data)
+        public void on_kxyd_info_replied(Weldalio.Core.ReplyData data)
         {
             List<InfoReplyDataItem> infoDatas = (data as InfoReplyData).data;
             int size = infoDatas.Count;

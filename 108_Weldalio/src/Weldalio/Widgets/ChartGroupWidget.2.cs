@@ -24,7 +24,6 @@ using Rectangle = System.Drawing.Rectangle;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Interface;
 using System.Windows.Controls.Primitives;
-using Weldalio.Sdk.Indicator;
 using System.Windows.Threading;
 using Weldalio.Sdk.Service;
 using static Weldalio.UI.Theme;
