@@ -3,6 +3,8 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Sdk;
+using Jalsavan.Sdk;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
 using System;
 using System.Windows.Media;
 using Weldalio.UI.Controls;

@@ -13,7 +13,9 @@ namespace Weldalio.Bratenor
         /// <summary>
         /// No event: BratenorControl's switches send nothing for it, so BuryingType never sees it.
         /// </summary>
-        None
+        None,
+        // The name the SDK enum gives action (ScalableDockPanel's menu logging).
+        Click = action
     }
 
     public enum BratenorUserInput
