@@ -13,10 +13,18 @@ namespace Weldalio.Sdk
     /// The column schemes of the quote lists, per board type (GridBoardTypes by name): the system's
     /// columns, read from config\head_scheme.json beside the program, and the user's schemes with
     /// the one in use (SchemeDataDto), read from users\config\head_scheme.json. The favourites list
-    /// (selfstock_type) shows the user's scheme in use, else the system's columns.
+    /// (selfstock_type) shows the user's scheme in use, else the system's columns. Its user schemes
+    /// (GetUserComm) are the self-stock schemes, each a header group of its own id. A block's columns
+    /// stand under "block_" + its id: the block's own scheme, its default columns ("default") and the
+    /// scheme the block uses (UsedID), Ruling 4.
     /// </summary>
-    public sealed class list_head_scheme_manager
+    public sealed class list_head_scheme_manager : IHeaderSchemeManager
     {
+        /// <summary>Column ids the page's header editor cannot show (no file lists one: empty, Ruling 4).</summary>
+        public static List<uint> UnSurportIds { get; } = new List<uint>();
+
+        private readonly string userPath;
+
         public static list_head_scheme_manager instance { get; } = new list_head_scheme_manager(
             Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", "config", "head_scheme.json"),
             Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config", "head_scheme.json"));
@@ -26,6 +34,7 @@ namespace Weldalio.Sdk
 
         public list_head_scheme_manager(string userPath, string systemPath)
         {
+            this.userPath = userPath;
             userSchemes = new Lazy<Dictionary<string, SchemeDataDto>>(() => Read<Dictionary<string, SchemeDataDto>>(userPath));
             systemDefs = new Lazy<Dictionary<string, List<IDDtos>>>(() => Read<Dictionary<string, List<IDDtos>>>(systemPath));
         }
@@ -49,6 +58,179 @@ namespace Weldalio.Sdk
                 }
             }
             return GetItemsSystemDefs(type) ?? new List<IDDtos>();
+        }
+
+        /// <summary>The system's columns of a board type, copied; empty when the system file has none.</summary>
+        public List<IDDtos> GetSystemItemsDefs(GridBoardTypes type)
+        {
+            return (GetItemsSystemDefs(type) ?? new List<IDDtos>()).Select(it => it.Copy()).ToList();
+        }
+
+        /// <summary>The user's self-stock schemes (created empty on first use).</summary>
+        public SchemeDataDto GetUserComm()
+        {
+            return Board(GridBoardTypes.selfstock_type.ToString());
+        }
+
+        /// <summary>True for the self-stock board's name and for the id of one of its schemes.</summary>
+        public bool IsSelfStockBoardType(string type)
+        {
+            if (string.IsNullOrEmpty(type))
+            {
+                return false;
+            }
+            return type == GridBoardTypes.selfstock_type.ToString() || GetUserComm().Schemes.Any(it => it.ID == type);
+        }
+
+        /// <summary>The user's scheme of that id, on any board; null when none has it.</summary>
+        public SchemeDto GetSchemeById(string schemeId)
+        {
+            return Boards().SelectMany(it => it.Schemes).FirstOrDefault(it => it.ID == schemeId);
+        }
+
+        public bool IsContains(string boardTypeName)
+        {
+            return GetSchemeById(boardTypeName) != null;
+        }
+
+        /// <summary>
+        /// The columns of the user's scheme of that id (a board's name or a header group's id),
+        /// copied; else the system's columns of the board of that name; else none.
+        /// </summary>
+        public List<IDDtos> GetItemsDefs(string boardTypeName)
+        {
+            var defs = GetSchemeById(boardTypeName)?.IDDtos;
+            if (defs == null && Enum.TryParse(boardTypeName, out GridBoardTypes type))
+            {
+                defs = GetItemsSystemDefs(type);
+            }
+            return (defs ?? new List<IDDtos>()).Select(it => it.Copy()).ToList();
+        }
+
+        /// <summary>
+        /// A self-stock grid's columns are its header group's, another board's those of its name;
+        /// with none there, the default board's system columns.
+        /// </summary>
+        public List<IDDtos> GetItemsDefs(GridIdentity gridIdentity)
+        {
+            var key = gridIdentity.BoardType == GridBoardTypes.selfstock_type ? gridIdentity.HeadGroupUniqueID : gridIdentity.BoardType.ToString();
+            var defs = GetItemsDefs(key);
+            return defs.Any() ? defs : GetSystemItemsDefs(GridBoardTypes.default_type);
+        }
+
+        /// <summary>The columns of list un_selecttype (what may be added) that the board does not show yet.</summary>
+        public List<IDDtos> GetItemsDefs(GridBoardTypes type, GridBoardTypes un_selecttype)
+        {
+            var shown = GetItemsDefs(type.ToString());
+            return GetSystemItemsDefs(un_selecttype).Where(it => !shown.Any(s => s.ID == it.ID && s.Type == it.Type)).ToList();
+        }
+
+        /// <summary>Adds the scheme to the board's schemes, or replaces the one of its id, and saves.</summary>
+        public bool AddOrUpdateScheme(SchemeDto models, GridBoardTypes boardTypeKey)
+        {
+            var schemes = Board(boardTypeKey.ToString()).Schemes;
+            var index = schemes.FindIndex(it => it.ID == models.ID);
+            if (index < 0)
+            {
+                schemes.Add(models);
+            }
+            else
+            {
+                schemes[index] = models;
+            }
+            save();
+            return true;
+        }
+
+        /// <summary>Removes the schemes of that id from every board; saves and answers true when one was there.</summary>
+        public bool RemoveScheme(string schemeId)
+        {
+            var removed = Boards().Sum(it => it.Schemes.RemoveAll(s => s.ID == schemeId));
+            if (removed > 0)
+            {
+                save();
+            }
+            return removed > 0;
+        }
+
+        /// <summary>The block's columns: those of the scheme it uses, else its own; null when it has none.</summary>
+        public List<IDDtos> GetBlockItems(int blockId)
+        {
+            var block = Board(BlockKey(blockId));
+            var used = string.IsNullOrEmpty(block.UsedID) ? null : GetSchemeById(block.UsedID);
+            return (used ?? block.Schemes.FirstOrDefault(it => it.ID == BlockKey(blockId)))?.IDDtos?.Select(it => it.Copy()).ToList();
+        }
+
+        /// <summary>The block's default columns (as its strategy set them); null when it has none.</summary>
+        public List<IDDtos> GetDefaultBlockItems(int blockId)
+        {
+            return Board(BlockKey(blockId)).Schemes.FirstOrDefault(it => it.ID == DefaultKey)?.IDDtos?.Select(it => it.Copy()).ToList();
+        }
+
+        /// <summary>Sets the block's own columns; the block no longer uses another scheme.</summary>
+        public void SetBlockItems(int blockId, List<IDDtos> defs)
+        {
+            Board(BlockKey(blockId)).UsedID = null;
+            SetBlockScheme(blockId, BlockKey(blockId), defs);
+        }
+
+        public void SetDefaultBlockItems(int blockId, List<IDDtos> defs)
+        {
+            SetBlockScheme(blockId, DefaultKey, defs);
+        }
+
+        /// <summary>
+        /// The block uses the scheme of that id from now on. Only the local setting is kept: the
+        /// cloud copy of the header groups (UpCloud) is not written in this client.
+        /// </summary>
+        public void SetBlockSchemeId(int blockId, string schemeId, bool UpCloud = true)
+        {
+            Board(BlockKey(blockId)).UsedID = schemeId;
+            save();
+        }
+
+        /// <summary>Writes the user's schemes back to their file.</summary>
+        public void save()
+        {
+            try
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(userPath));
+                File.WriteAllText(userPath, JsonConvert.SerializeObject(userSchemes.Value, Formatting.Indented));
+            }
+            catch (Exception e)
+            {
+                LogHelper.Quote.LogError("list_head_scheme_manager: " + userPath + " is not written: " + e.Message);
+            }
+        }
+
+        private const string DefaultKey = "default";
+
+        private static string BlockKey(int blockId) => "block_" + blockId;
+
+        /// <summary>The boards' schemes, the blocks' own columns left out.</summary>
+        private IEnumerable<SchemeDataDto> Boards()
+        {
+            return userSchemes.Value.Where(it => !it.Key.StartsWith("block_") && it.Value?.Schemes != null).Select(it => it.Value).ToList();
+        }
+
+        private SchemeDataDto Board(string key)
+        {
+            if (!userSchemes.Value.TryGetValue(key, out var data) || data == null)
+            {
+                data = new SchemeDataDto();
+                userSchemes.Value[key] = data;
+            }
+            data.Schemes ??= new List<SchemeDto>();
+            return data;
+        }
+
+        private void SetBlockScheme(int blockId, string id, List<IDDtos> defs)
+        {
+            var columns = defs.Where(it => it != null).Select(it => { var copy = it.Copy(); copy.RelatedObj = null; return copy; }).ToList();
+            var schemes = Board(BlockKey(blockId)).Schemes;
+            schemes.RemoveAll(it => it.ID == id);
+            schemes.Add(SchemeDto.CreateNewSchemeDto(id, id, "-1", "user", columns));
+            save();
         }
 
         private static T Read<T>(string path) where T : new()

@@ -358,7 +358,6 @@ namespace Weldalio.Sdk.WebIntegration
                 await success.ExecuteAsync(true);
         }
 
-        private Dictionary<string, UnSupportHeadCache> _unSupportHeadCache = new();
         private Dictionary<string, string> _mappingSchemeId = new();
 
         /// <summary>
@@ -415,6 +414,41 @@ namespace Weldalio.Sdk.WebIntegration
         {
             public CodeListItem Item { get; set; }
             public Market Market { get; set; }
+        }
+
+        private class StrategySubscribeInfo
+        {
+            public Security security { get; set; }
+
+            public int period { get; set; }
+
+            public string scriptId { get; set; }
+
+            /// <summary>
+            /// Two keys match when security, period and scriptId all agree. A null security matches
+            /// only another null one.
+            /// </summary>
+            public override bool Equals(object obj)
+            {
+                if (!(obj is StrategySubscribeInfo other))
+                {
+                    return false;
+                }
+                if (security != null && other.security != null)
+                {
+                    return this.security.Equals(other.security) && period == other.period && scriptId == other.scriptId;
+                }
+                return security == other.security && period == other.period && scriptId == other.scriptId;
+            }
+
+            /// <summary>
+            /// Must agree with Equals so the key can be found in the subscription map. This relies
+            /// on Security hashing consistently with its own Equals.
+            /// </summary>
+            public override int GetHashCode()
+            {
+                return HashCode.Combine(this.security, this.period,this.scriptId);
+            }
         }
 
         private ConcurrentDictionary<StrategySubscribeInfo, Guid> _mapStrategySubscribeInfoToGuid = new ConcurrentDictionary<StrategySubscribeInfo, Guid>();

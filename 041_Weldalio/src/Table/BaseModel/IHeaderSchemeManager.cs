@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace Weldalio.Table.BaseModel
 {
     /// <summary>
-    /// Column-scheme manager for list boards; the three default-bodied members below forward to the
-    /// shared list_head_scheme_manager instance rather than to the implementing object.
+    /// Column-scheme manager for list boards; its three shared members (HeaderSchemeManagerExtensions)
+    /// forward to the shared list_head_scheme_manager instance rather than to the implementing object.
     /// </summary>
     public interface IHeaderSchemeManager
     {
@@ -23,25 +23,25 @@ namespace Weldalio.Table.BaseModel
         /// stay local.
         /// </summary>
         void SetBlockSchemeId(int blockId, string schemeId, bool UpCloud = true);
-#pragma warning disable CA1822 // Mark members as static
-        /// <summary>
-        /// Default interface method: it uses no instance state, which is why the static-member
-        /// warning is suppressed here and on the two below.
-        /// </summary>
-        public bool IsSelfStockBoardType(string type)
-#pragma warning restore CA1822 // Mark members as static
+    }
+
+    /// <summary>
+    /// The interface's members with a body (net48 has no default interface members): they use no
+    /// state of the manager they are called on.
+    /// </summary>
+    public static class HeaderSchemeManagerExtensions
+    {
+        public static bool IsSelfStockBoardType(this IHeaderSchemeManager manager, string type)
         {
             return Sdk.list_head_scheme_manager.instance.IsSelfStockBoardType(type);
         }
-#pragma warning disable CA1822 // Mark members as static
-        public List<IDDtos> GetBlockItems(int blockId)
-#pragma warning restore CA1822 // Mark members as static
+
+        public static List<IDDtos> GetBlockItems(this IHeaderSchemeManager manager, int blockId)
         {
             return Sdk.list_head_scheme_manager.instance.GetBlockItems(blockId);
         }
-#pragma warning disable CA1822 // Mark members as static
-        public List<IDDtos> GetDefaultBlockItems(int blockId)
-#pragma warning restore CA1822 // Mark members as static
+
+        public static List<IDDtos> GetDefaultBlockItems(this IHeaderSchemeManager manager, int blockId)
         {
             return Sdk.list_head_scheme_manager.instance.GetDefaultBlockItems(blockId);
         }
