@@ -13,7 +13,7 @@ namespace Weldalio.Context
         /// Single entry point for the shared helper services. Every service is registered here with
         /// one factory, and the properties below read them back from that factory.
         /// </summary>
-        class MiscHelperImpl : Singleton<MiscHelperImpl>, IMiscHelper
+        partial class MiscHelperImpl : Singleton<MiscHelperImpl>, IMiscHelper
         {
             /// <summary>
             /// Call this once at startup, before any property below is read. If interfaceFactory is
@@ -33,25 +33,18 @@ namespace Weldalio.Context
                 // of Singleton<T>. The resolver returns whatever that member holds at the moment
                 // it is invoked.
                 interfaceFactory?.AddInterfaceResolver<IWeldalioFunctionManager>(() => { return Weldalio.Sdk.WeldalioFunctionManager.instance; });
-                interfaceFactory?.AddInterfaceResolver<ISelfBlockManager>(() => { return Singleton<SelfBlockManager>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<ISelfStockManager>(() => { return Singleton<SelfStockManager>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IMessageDialog>(() => { return Singleton<MessageDialog>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IWencaiHttpQuery>(() => { return WenCaiHttpQuery.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IRealTimeDataRequester>(() => { return Singleton<RealTimeDataRequester>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<ILgtManager>(() => { return Singleton<LgtManager>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<ISecurityHelper>(() => { return Singleton<SecurityHelper>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<ITipHelper>(() => { return Singleton<TipHelper>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<ISelfStockHelper>(() => { return Singleton<SelfStockHelper>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IExplorerHelper>(() => { return Singleton<ExplorerHelper>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IMainMarketDomain>(() => { return Singleton<MainMarketDomain>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<IBlockStockHelper>(() => { return Singleton<BlockStockHelper>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IStockLink>(() => { return Weldalio.Sdk.StockLinkClass.get_instance(); });
-                interfaceFactory?.AddInterfaceResolver<ISystemInfoHelper>(() => { return Singleton<SystemInfoHelper>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<IWindowHelper>(() => { return Singleton<WindowHelper>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<ILanguageManager>(() => { return Singleton<LanguageManager>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IThemeManager>(() => { return Singleton<ThemeManager>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IStockNameCache>(() => { return Singleton<StockNameCache>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<IAdRequester>(() => { return Singleton<AdRequester>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IOperationWeb>(() => { return Singleton<OperationWeb>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IUnitHelper>(() => { return Singleton<UnitHelper>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<ILegalJudge>(() => { return Singleton<LegalJudge>.GetInstance(); });
@@ -61,31 +54,14 @@ namespace Weldalio.Context
                 interfaceFactory?.AddInterfaceResolver<ISecurityToBlock>(() => { return Weldalio.Sdk.SecurityToBlock.instance; });
                 interfaceFactory?.AddInterfaceResolver<IRelatedSecurityManager>(() => { return Singleton<RelatedSecurityManager>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<INotificationSetManger>(() => { return Weldalio.Sdk.NotificationSetManger.Current; });
-                interfaceFactory?.AddInterfaceResolver<INotificationManager>(() => { return Weldalio.Sdk.NotificationManager.Current; });
-                interfaceFactory?.AddInterfaceResolver<INotificationClient>(() => { return Weldalio.Sdk.NotificationClient.Current; });
-                interfaceFactory?.AddInterfaceResolver<INotificationTypeManager>(() => { return Weldalio.Sdk.NotificationTypeManager.Instance; });
-                interfaceFactory?.AddInterfaceResolver<IInitTransXml>(() => { return Singleton<InitTransXml>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<ISecurityExtension>(() => { return Singleton<SecurityExtension>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<IAiTopBottom>(() => { return Singleton<AiTopBottom>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<IMagicWave>(() => { return Singleton<MagicWave>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<IMainCapital>(() => { return Singleton<MainCapital>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<IWebAppManager>(() => { return Weldalio.Sdk.WebAppManager.instance; });
-                interfaceFactory?.AddInterfaceResolver<IWebAppsData>(() => { return Singleton<Weldalio.Sdk.WebAppsData>.GetInstance(); });
                 // MiscInputHelper is registered under IInputHelper, so the type registered here
                 // does not match the interface name.
                 interfaceFactory?.AddInterfaceResolver<IInputHelper>(() => { return MiscInputHelper.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<IHelpers>(() => { return Singleton<Helpers>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<IStockNameRequestManager>(() => { return Weldalio.Sdk.StockNameRequestManager.instance; });
                 interfaceFactory?.AddInterfaceResolver<ITimeZoneMarketInfoService>(() => { return Weldalio.Sdk.time_zone_market_info_service.instance; });
-                interfaceFactory?.AddInterfaceResolver<IHuaCodeManager>(() => { return Weldalio.Sdk.HuaCodeManager.instance; });
                 interfaceFactory?.AddInterfaceResolver<ITimeHelper>(() => { return Singleton<TimeHelper>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<IIpcHelper>(() => { return Singleton<IpcHelper>.GetInstance(); });
                 // The trade services are resolved like the rest, so a trade component created
                 // lazily is not built until something asks for it.
-                interfaceFactory?.AddInterfaceResolver<ITradeClientController>(() => { return TradeClientControllerImpl.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<ITrendDetailsDataCache>(() => { return Weldalio.Sdk.TrendDetailsDataCache.instance; });
                 interfaceFactory?.AddInterfaceResolver<ITradeDataManager>(() => { return TradeAccountManger.instance; });
-                interfaceFactory?.AddInterfaceResolver<ITradeProtocolFactory>(() => { return Singleton<Weldalio.Sdk.TradeProtocol.TradeProtocolFactory>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IRegisterHotKey>(() => { return Weldalio.Sdk.RegisterHotKey.Current; });
                 interfaceFactory?.AddInterfaceResolver<IBossKey>(() => { return Weldalio.Sdk.BossKey.Current; });
                 interfaceFactory?.AddInterfaceResolver<IFormulas>(() => { return Singleton<Formulas>.GetInstance(); });
@@ -99,7 +75,9 @@ namespace Weldalio.Context
                 interfaceFactory?.AddInterfaceResolver<IGridWidgetFactory>(() => { return Singleton<GridWidgetFactory>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IBlockStockFunc>(() => { return Singleton<BlockStockFunc>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IBelongBlock>(() => { return Singleton<BelongBlock>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<IStockWarnManager>(() => { return Singleton<StockWarnManager>.GetInstance(); });
+
+                // The services whose classes are not built yet register in miscHelperImpl.Pending.cs.
+                RegisterPendingInterfaces(interfaceFactory);
 
                 // This class registers itself as a ready-made instance rather than as a resolver,
                 // so the factory hands back this exact object for IMiscHelper.
@@ -110,6 +88,8 @@ namespace Weldalio.Context
             /// Null until RegisterInterface runs. It can only be set through RegisterInterface.
             /// </summary>
             public IInterfaceFactory InterfaceFactory { get; private set; }
+
+            partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory);
             /// <summary>
             /// Each property looks its service up through the factory on every read rather than
             /// caching it. Before registration, or with a null factory, it returns null, so callers

@@ -7,8 +7,10 @@ namespace Weldalio.ContextImpl
     /// <summary>
     /// 功能接口对象工厂
     /// </summary>
-    class AppBusinessImpl : Singleton<AppBusinessImpl>, IAppBusiness
+    partial class AppBusinessImpl : Singleton<AppBusinessImpl>, IAppBusiness
     {
+        partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory);
+
         /// <summary>
         /// Must run before any property below is read: each property reads InterfaceFactory, which
         /// stays null until this call.
@@ -19,10 +21,7 @@ namespace Weldalio.ContextImpl
 
             // Each resolver is a delegate, so a singleton is only created when its interface is
             // first requested.
-            interfaceFactory.AddInterfaceResolver<IMarketTimeManager>(() => Singleton<MarketTimeManager>.GetInstance());
-            interfaceFactory.AddInterfaceResolver<IBlockManager>(() => Singleton<BlockManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IConceptManager>(() => Singleton<ConceptManager>.GetInstance());
-            interfaceFactory.AddInterfaceResolver<IIndustryManager>(() => Singleton<IndustryManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IRegionIndexManager>(() => Singleton<RegionIndexManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IJalsavanIndexManager>(() => Singleton<JalsavanIndexManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IWindDirectionManager>(() => Singleton<WindDirectionManager>.GetInstance());
@@ -31,13 +30,12 @@ namespace Weldalio.ContextImpl
             interfaceFactory.AddInterfaceResolver<IRecentFocusSecurities>(() => RecentFocusSecurities.GetInstance());
             interfaceFactory.AddInterfaceResolver<IRelatedSecurityManager>(() => Singleton<RelatedSecurityManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IStockQuery>(() => Singleton<StockQuery>.GetInstance());
-            interfaceFactory.AddInterfaceResolver<ILimitStateManager>(() => Singleton<LimitStateManager>.GetInstance());
-            interfaceFactory.AddInterfaceResolver<ISecurityBelongTo>(() => Singleton<SecurityBelongTo>.GetInstance());           
             interfaceFactory.AddInterfaceResolver<IMultiStock>(() => Singleton<MultiStock>.GetInstance());
-            interfaceFactory.AddInterfaceResolver<IStockStatusQueryService>(() => StockQueryService.GetInstance());
             interfaceFactory.AddInterfaceResolver<IClawManager>(() => Singleton<ClawManager>.GetInstance());
-            interfaceFactory.AddInterfaceResolver<IClientContextManager>(() => Singleton<ClientContextManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IRecentSecurityTracker>(() => RecentSecurityTracker.GetInstance());
+            // The services whose classes are not built yet register in AppBusinessImpl.Pending.cs.
+            RegisterPendingInterfaces(interfaceFactory);
+
             // Registered last as a ready instance, so callers can get IAppBusiness after the other
             // resolvers have been added.
             interfaceFactory.AddInterfaceInstance<IAppBusiness>(this);

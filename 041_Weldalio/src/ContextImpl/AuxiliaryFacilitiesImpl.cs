@@ -12,8 +12,10 @@ namespace Weldalio.ContextImpl
     /// Registers shared support services with the interface factory and exposes them as properties
     /// resolved through that factory.
     /// </summary>
-    class AuxiliaryFacilitiesImpl : Singleton<AuxiliaryFacilitiesImpl>, IAuxiliaryFacilities
+    partial class AuxiliaryFacilitiesImpl : Singleton<AuxiliaryFacilitiesImpl>, IAuxiliaryFacilities
     {
+        partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory);
+
         internal void RegisterInterfaces(IInterfaceFactory interfaceFactory)
         {
             // Must be set before any property getter runs, because the getters resolve through it.
@@ -21,16 +23,15 @@ namespace Weldalio.ContextImpl
 
             // The display scheme services are registered first, through their own manager.
             Singleton<DisplaySchemeManagerImpl>.GetInstance().RegisterInterfaces(interfaceFactory);
-            interfaceFactory.AddInterfaceResolver<IGlobalTimer>(() => GlobalTimers.Instance);
+            interfaceFactory.AddInterfaceResolver<IGlobalTimer>(() => Core.GlobalTimers.Instance);
             interfaceFactory.AddInterfaceResolver<IApmCenter>(() => Singleton<ApmCenter>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IWeldalioBratenor>(() => Singleton<WeldalioBratenor>.GetInstance());
-            interfaceFactory.AddInterfaceResolver<IContentSecurityChecker>(() => Singleton<ContentSecurityChecker>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IServiceStatusCenter>(() => Singleton<ServiceStatusCenter>.GetInstance());
-            interfaceFactory.AddInterfaceResolver<ICloudStorage>(() => Singleton<CloudStorage>.GetInstance());
-            if (interfaceFactory != null)
-                interfaceFactory.AddInterfaceResolver<ITraceIDControl>(() => Sdk.TraceIDControl.Instance);
             if (interfaceFactory != null)
                 interfaceFactory.AddInterfaceResolver<IWeldalioHttp>(() => Util.Singleton<WeldalioHttp>.GetInstance());
+            // The services whose classes are not built yet register in AuxiliaryFacilitiesImpl.Pending.cs.
+            RegisterPendingInterfaces(interfaceFactory);
+
             // Registered last, so every resolver above is present once this facade can be
             // obtained.
             interfaceFactory.AddInterfaceInstance<IAuxiliaryFacilities>(this);

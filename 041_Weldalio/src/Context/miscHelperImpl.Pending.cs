@@ -1,0 +1,45 @@
+using Weldalio.Sdk;
+using Weldalio.Sdk.Trade;
+using Weldalio.Sdk.TradeProtocol;
+using Weldalio.Util;
+
+namespace Weldalio.Context
+{
+    namespace Misc
+    {
+        // The registrations of miscHelperImpl.cs whose service classes are not built yet (see the
+        // README, issue 27): this file stays out of the build until they are; each line moves back
+        // as its class comes in.
+        partial class MiscHelperImpl
+        {
+            partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory)
+            {
+                interfaceFactory?.AddInterfaceResolver<ISelfBlockManager>(() => { return Singleton<SelfBlockManager>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<ISelfStockManager>(() => { return Singleton<SelfStockManager>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<ILgtManager>(() => { return Singleton<LgtManager>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IBlockStockHelper>(() => { return Singleton<BlockStockHelper>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<ISystemInfoHelper>(() => { return Singleton<SystemInfoHelper>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IWindowHelper>(() => { return Singleton<WindowHelper>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IAdRequester>(() => { return Singleton<AdRequester>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<INotificationManager>(() => { return Weldalio.Sdk.NotificationManager.Current; });
+                interfaceFactory?.AddInterfaceResolver<INotificationClient>(() => { return Weldalio.Sdk.NotificationClient.Current; });
+                interfaceFactory?.AddInterfaceResolver<INotificationTypeManager>(() => { return Weldalio.Sdk.NotificationTypeManager.Instance; });
+                interfaceFactory?.AddInterfaceResolver<IInitTransXml>(() => { return Singleton<InitTransXml>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<ISecurityExtension>(() => { return Singleton<SecurityExtension>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IAiTopBottom>(() => { return Singleton<AiTopBottom>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IMagicWave>(() => { return Singleton<MagicWave>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IMainCapital>(() => { return Singleton<MainCapital>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IWebAppManager>(() => { return Weldalio.Sdk.WebAppManager.instance; });
+                interfaceFactory?.AddInterfaceResolver<IWebAppsData>(() => { return Singleton<Weldalio.Sdk.WebAppsData>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IHelpers>(() => { return Singleton<Helpers>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IStockNameRequestManager>(() => { return Weldalio.Sdk.StockNameRequestManager.instance; });
+                interfaceFactory?.AddInterfaceResolver<IHuaCodeManager>(() => { return Weldalio.Sdk.HuaCodeManager.instance; });
+                interfaceFactory?.AddInterfaceResolver<IIpcHelper>(() => { return Singleton<IpcHelper>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<ITradeClientController>(() => { return TradeClientControllerImpl.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<ITrendDetailsDataCache>(() => { return Weldalio.Sdk.TrendDetailsDataCache.instance; });
+                interfaceFactory?.AddInterfaceResolver<ITradeProtocolFactory>(() => { return Singleton<Weldalio.Sdk.TradeProtocol.TradeProtocolFactory>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IStockWarnManager>(() => { return Singleton<StockWarnManager>.GetInstance(); });
+            }
+        }
+    }
+}

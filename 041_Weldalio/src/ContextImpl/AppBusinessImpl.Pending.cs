@@ -1,0 +1,22 @@
+using Weldalio.Context;
+using Weldalio.Sdk;
+using Weldalio.Util;
+
+namespace Weldalio.ContextImpl
+{
+    // The registrations of AppBusinessImpl.cs whose service classes are not built yet (see the README, issue 27):
+    // this file stays out of the build until they are; each line moves back as its class comes in.
+    partial class AppBusinessImpl
+    {
+        partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory)
+        {
+            interfaceFactory.AddInterfaceResolver<IMarketTimeManager>(() => Singleton<MarketTimeManager>.GetInstance());
+            interfaceFactory.AddInterfaceResolver<IBlockManager>(() => Singleton<BlockManager>.GetInstance());
+            interfaceFactory.AddInterfaceResolver<IIndustryManager>(() => Singleton<IndustryManager>.GetInstance());
+            interfaceFactory.AddInterfaceResolver<ILimitStateManager>(() => Singleton<LimitStateManager>.GetInstance());
+            interfaceFactory.AddInterfaceResolver<ISecurityBelongTo>(() => Singleton<SecurityBelongTo>.GetInstance());           
+            interfaceFactory.AddInterfaceResolver<IStockStatusQueryService>(() => StockQueryService.GetInstance());
+            interfaceFactory.AddInterfaceResolver<IClientContextManager>(() => Singleton<ClientContextManager>.GetInstance());
+        }
+    }
+}
