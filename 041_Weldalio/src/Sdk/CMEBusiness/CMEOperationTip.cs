@@ -72,7 +72,7 @@ namespace Weldalio.Sdk.CMEBusiness
         /// </summary>
         public static void StockPageOperationTip(FrameworkElement target, Weldalio.Core.Security security, string source, string operationKey, string tipKey,
                                                         string tipText, string bratenorStr, string bratenorAction, string configStr,
-                                                        TipIconType tipIconType = TipIconType.None)
+                                                        TipIconType tipIconType = TipIconType.NoIcon)
         {
             HideTip();
             var stockOperationTip = new MildTip(target)
