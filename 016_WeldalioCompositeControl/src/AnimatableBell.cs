@@ -1,4 +1,3 @@
-using PageNames = Weldalio.Context.Misc.PageNames;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -26,5 +26,9 @@ namespace Weldalio.Core
     Price = 12,
     /// <summary>UTF-8 text (the Python formulas' request fields; the next free number).</summary>
     String_UTF8 = 13,
+    /// <summary>The name the Telsatix field types give 64-bit whole numbers (FieldTypeConvert).</summary>
+    Long = Int64,
+    /// <summary>A 32-bit decimal value (068's cell factory's change column): a floating one.</summary>
+    Decimal32Bits = Floating,
   }
 }

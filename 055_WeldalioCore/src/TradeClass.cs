@@ -60,5 +60,7 @@ namespace Weldalio.Core
     PrePostMarkets = 19,
     /// <summary>The class the quote tables create their header columns' fields under (no file gives its number: the next free one).</summary>
     Future = 20,
+    /// <summary>The class the quote tables' real-time columns are made under (068's cell factory): the stock class, as the quote fields are.</summary>
+    RealTime = Stock,
   }
 }

@@ -65,6 +65,8 @@ namespace Weldalio.Table.BaseModel
         white_text,
         rise_fall_by_rise_percent,
         COMMON,
+        /// <summary>The name the Wencai cells give the colour by the value's sign against zero.</summary>
+        ZeroColor = rise_fall_by_zero,
     }
 
     public enum FieldValueFormat
@@ -129,6 +131,8 @@ namespace Weldalio.Table.BaseModel
         number_yi,                  //数值亿为单位 <id:4505,tt:3997,tp:11023>
         DateTimeToDateStr,
         ratio_to_percentage_with_plus,  //比率转百分比,<=0期间,带+
+        /// <summary>The name the Wencai cells give the percentage format.</summary>
+        Percentage = percentage,
     }
 
     public enum SchemePreviewStates

@@ -32,7 +32,7 @@ namespace Weldalio.Table
 
             // TelsatixField cells are built here as WencaiCellData, so TelsaTixCellData is not created
             // by this factory.
-            if (field is IwencaiField || field is BaseModel.TelsatixField)
+            if (field is IwencaiField || field is Weldalio.Sdk.Datas.Telsatix.TelsatixField)
             {
                 return new WencaiCellData(security, field, fieldsData, def, cellDataStyle, cellDataHandler);
             }

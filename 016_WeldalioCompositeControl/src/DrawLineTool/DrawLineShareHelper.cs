@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using Jalsavan.Sdk;
 using static Jalsavan.Sdk.AppService;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.CompositeControl.DrawLineTool
 {

@@ -740,5 +740,8 @@ namespace Weldalio.Sdk.ModuleModel
 		StockUnit = 136,
 		UpLimitType = 137,
 		Volume = 138,
+		// The Telsatix field types' formats (FieldTypeConvert): the value as sent, and a number.
+		Original = 139,
+		Number = 140,
 	}
 }

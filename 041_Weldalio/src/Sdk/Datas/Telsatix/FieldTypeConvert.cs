@@ -1,6 +1,7 @@
 using System;
 using Weldalio.Core;
 using Weldalio.UGC.Service;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 
 namespace Weldalio.Sdk.Datas.Telsatix
 {

@@ -15,6 +15,8 @@ using Weldalio.Widgets.WeldalioTable.InternalModule.Base;
 using Weldalio.DataModel.Business;
 using Weldalio.Table.ZenleTor.InternalModule.Visuals;
 using Weldalio.UI.Controls;
+using Weldalio.Sdk.Datas.Telsatix;
+using HitTestResult = Weldalio.Table.HitTestResult;
 
 namespace Weldalio.Widgets.WeldalioTable
 {
@@ -593,7 +595,7 @@ namespace Weldalio.Widgets.WeldalioTable
                     var security = SelectedSecurities.First();
                     if (!Security.IsNullOrBad(security))
                     {
-                        cell.MouseDownTest(this._mouseDownPoint, security, this);
+                        cell.MouseDownTest(this._mouseDownPoint, security);
                     }
                     e.Handled = true;
                 }
@@ -1017,9 +1019,9 @@ namespace Weldalio.Widgets.WeldalioTable
             {
                 if (item is FullCodeCellData)
                 {
-                    (item as FullCodeCellData).SetDepencyObject(this);
-                    var isInEditing = false;
-                    if ((item as FullCodeCellData).HitTest(point, ref isInEditing))
+                    // A badge of the code cell ("陆"/"融") is under the pointer.
+                    var isInEditing = (item as FullCodeCellData).HitTest(point) is HitTestResult.InCellDetail1 or HitTestResult.InCellDetail2;
+                    if (isInEditing)
                     {
                         long fieldId = columnInfo.IDDtos.RealID;
                         DrawTableColumnData((uint)fieldId, true);
@@ -1040,18 +1042,15 @@ namespace Weldalio.Widgets.WeldalioTable
                 }
                 else if (item is JLRCellData)
                 {
-                    (item as JLRCellData).SetDepencyObject(this);
                     (item as JLRCellData).HitTest(point);
                 }
                 else if (item is WencaiCellData)
                 {
-                    (item as WencaiCellData).SetDepencyObject(this);
                     (item as WencaiCellData).HitTest(point);
                 }
                 else if (item is SecurityNameCellData)
                 {
-                    (item as SecurityNameCellData).SetDepencyObject(this);
-                    if ((item as SecurityNameCellData).HitTest(point))
+                    if ((item as SecurityNameCellData).HitTest(point) != HitTestResult.None)
                     {
                         _timerPopup.Stop();
                         _timerPopup.Start();
@@ -1121,8 +1120,7 @@ namespace Weldalio.Widgets.WeldalioTable
             {
                 if (item.Value is FullCodeCellData)
                 {
-                    var isInEdit = false;
-                    (item.Value as FullCodeCellData).HitTest(p, ref isInEdit);
+                    var isInEdit = (item.Value as FullCodeCellData).HitTest(p) is HitTestResult.InCellDetail1 or HitTestResult.InCellDetail2;
                     if (!isInEdit)
                     {
                         var fieldID = item.Key;

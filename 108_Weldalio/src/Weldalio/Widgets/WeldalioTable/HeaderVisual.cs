@@ -24,7 +24,7 @@ namespace Weldalio.Widgets.WeldalioTable
         /// 绘制单元格头
         /// </summary>
         /// <returns>序号列的宽度</returns>
-        public double DoPlot(double actualWidth, TableColumnInfo columnInfo, double rowHeaderHeight, Core.Field sortField, string symbol)
+        public double DoPlot(double actualWidth, TableColumnInfo columnInfo, double rowHeaderHeight, Core.Field sortField, string symbol, string frozenBackgroundKey = null)
         {
             //一级一级getter很费点时间，先着拉出来用
             double loginTextActualWidth = 0;
@@ -98,7 +98,8 @@ namespace Weldalio.Widgets.WeldalioTable
                     {
                         break;
                     }
-                    dc.DrawRectangle(Theme.Brushes[BrushKeys.F2], null, new Rect(totalListColumns[columnIndex].StartX + 1, 0, type.WeldalioWidth - 1, (int)(rowHeaderHeight + 0.5)));
+                    // Frozen headers take the frozen columns' background where the table sets one.
+                    dc.DrawRectangle(Theme.Brushes[string.IsNullOrEmpty(frozenBackgroundKey) ? BrushKeys.F2 : frozenBackgroundKey], null, new Rect(totalListColumns[columnIndex].StartX + 1, 0, type.WeldalioWidth - 1, (int)(rowHeaderHeight + 0.5)));
                     // The ID 0 column gets a background but no text, and its width is what the
                     // method returns.
                     if (type.ID == 0)//序号类型故意这么写的

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.Table;
 
 namespace Weldalio.Widgets.WeldalioTable
 {

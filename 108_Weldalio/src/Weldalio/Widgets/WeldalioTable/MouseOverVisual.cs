@@ -15,7 +15,7 @@ namespace Weldalio.Widgets.WeldalioTable
         }
         private int _lastPlotIndex = -1;
         private System.DateTime _lastPlotTime;
-        public void DoPlot(int mouseOverIndex, double actualWidth, double actualHeight, List<RowInfo> listRowY)
+        public void DoPlot(int mouseOverIndex, double actualWidth, double actualHeight, List<RowInfo> listRowY, double offsetX = 0)
         {
             // Redrawing the same row is skipped for 0.3 seconds after the last draw. A different
             // row, or a negative index, always redraws at once.
@@ -35,11 +35,11 @@ namespace Weldalio.Widgets.WeldalioTable
             _lastPlotTime = System.DateTime.Now;
 
             DrawingContext mouseOverDC = RenderOpen();
-            mouseOverDC.PushClip(new RectangleGeometry(new Rect(0, 0, actualWidth, actualHeight)));
+            mouseOverDC.PushClip(new RectangleGeometry(new Rect(offsetX, 0, actualWidth, actualHeight)));
             // An index out of range draws nothing, which clears the previous hover row.
             if (mouseOverIndex >= 0 && mouseOverIndex < listRowY.Count)
             {
-                mouseOverDC.DrawRectangle(Theme.Brushes[BrushKeys.T1], null, new Rect(0, listRowY[mouseOverIndex].RowY, actualWidth, listRowY[mouseOverIndex].RowHeight));
+                mouseOverDC.DrawRectangle(Theme.Brushes[BrushKeys.T1], null, new Rect(offsetX, listRowY[mouseOverIndex].RowY, actualWidth, listRowY[mouseOverIndex].RowHeight));
             }
             mouseOverDC.Pop();
             mouseOverDC.Close();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Weldalio.Widgets.WeldalioTable.InternalModule.Base
 {
@@ -17,5 +18,11 @@ namespace Weldalio.Widgets.WeldalioTable.InternalModule.Base
         public int RowHeight { get; set; }
 
         public bool IsVisible { get; set; }
+
+        /// <summary>
+        /// Rows to highlight, by the table area they stand in (the area key): the rows' absolute
+        /// numbers in the table's list, which the view turns into screen rows.
+        /// </summary>
+        public Dictionary<string, List<int>> HighLightAear { get; set; } = new Dictionary<string, List<int>>();
     }
 }
