@@ -7,6 +7,7 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.DataModel.Business;
 using System.Text.Json;
+using static Weldalio.Table.PushJobsExtension;
 
 namespace Weldalio.Widgets
 {
@@ -338,7 +339,7 @@ namespace Weldalio.Widgets
             #region 慢速 拿一次根据Datetime倒序根据最新时间排列的数据
             // Pages older orders from LastTopTime. That value is still -1 before any data has
             // arrived.
-            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OredrV2(security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: false, NoReply: "9999", lastTopTime: LastTopTime.ToString());
+            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OredrV2(security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: false, "9999", LastTopTime.ToString());
             // Returns -1 on a bad response so callers can tell a failure from an empty page, which
             // returns 0.
             if (j.IsBad) return -1;
@@ -443,7 +444,7 @@ namespace Weldalio.Widgets
         {
             // With isCheckNew the request is not for all data. lastTopTime "0" asks from the
             // newest data.
-            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OredrV2(security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: !isCheckNew, NoReply: "9999", lastTopTime: "0");
+            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OredrV2(security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: !isCheckNew, "9999", "0");
             // A reply whose code no longer matches the current security belongs to an earlier
             // selection and is dropped.
             if (j.Request != null && j.Request.Parameters.ContainsKey("code") && security.Code.ToString() != j.Request.Parameters["code"]) return;
@@ -473,7 +474,7 @@ namespace Weldalio.Widgets
         private async Task DelBuyRequestAsync(bool isRequestAll)
         {
             // 221 is used for buy-side cancellations and 222 for sell-side ones.
-            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OneByeOneV2(221, security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: isRequestAll, "9999", lastTopTime: "0");
+            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OneByeOneV2(221, security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: isRequestAll, "9999", "0");
             if (j.Request != null && j.Request.Parameters.ContainsKey("code") && security.Code.ToString() != j.Request.Parameters["code"]) return;
 
             Level2OrderData reply = new Level2OrderData(j);
@@ -497,7 +498,7 @@ namespace Weldalio.Widgets
         #region 卖单撤单
         private async Task DelSellRequestAsync(bool isRequestAll)
         {
-            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OneByeOneV2(222, security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: isRequestAll, "9999", lastTopTime: "0");
+            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OneByeOneV2(222, security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: isRequestAll, "9999", "0");
             if (j.Request != null && j.Request.Parameters.ContainsKey("code") && security.Code.ToString() != j.Request.Parameters["code"]) return;
 
             Level2OrderData reply = new Level2OrderData(j);
@@ -536,16 +537,16 @@ namespace Weldalio.Widgets
         {
             //买方 撤单
             int oldCount = _cheDanData.Count;
-            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OneByeOneV2(221, security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: false, NoReply: "9999"
-                , lastTopTime: LastTopTimeCD.ToString());
+            DataResponseV2 j = await NewProtocol.DataCenter.RequestLevel2OneByeOneV2(221, security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: false, "9999"
+                , LastTopTimeCD.ToString());
             // Unlike the order path, a reply without a request object stops paging and returns 0.
             if (j.Request == null || (j.Request.Parameters.ContainsKey("code") && security.Code.ToString() != j.Request.Parameters["code"])) return 0;
 
             Level2OrderData reply = new Level2OrderData(j);
             OnCancelOrderCacheReply(reply, IsFromButtonClick, isMore: true, isBuy: true);
             //卖方 撤单
-            j = await NewProtocol.DataCenter.RequestLevel2OneByeOneV2(222, security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: false, NoReply: "9999"
-                , lastTopTime: LastTopTimeCD.ToString());
+            j = await NewProtocol.DataCenter.RequestLevel2OneByeOneV2(222, security, new List<QuoteField>() { Weldalio.Core.QuoteFields.latest }, isRequestAll: false, "9999"
+                , LastTopTimeCD.ToString());
             if (j.Request == null || (j.Request.Parameters.ContainsKey("code") && security.Code.ToString() != j.Request.Parameters["code"])) return 0;
 
             reply = new Level2OrderData(j);
@@ -561,7 +562,7 @@ namespace Weldalio.Widgets
         /// Merges order rows into all three order stores under _weiTuoSync. Push events are raised
         /// only after the lock is released.
         /// </summary>
-        public void InitAllData(List<Dictionary<Field, object>> data, bool isPush, bool isRequestMore)
+        public void InitAllData(List<Dictionary<Field, FieldValue>> data, bool isPush, bool isRequestMore)
         {
             try
             {
@@ -569,19 +570,19 @@ namespace Weldalio.Widgets
                 int allCount = 0;
                 lock (_weiTuoSync)
                 {
-                    foreach (Dictionary<Field, object> item in data)
+                    foreach (Dictionary<Field, FieldValue> item in data)
                     {
                         // The date_time field is used as the order number for deduplication.
-                        long orderNumb = new Core.FieldValue(item[Weldalio.Core.QuoteFields.date_time]).ValueAsInt64();
+                        long orderNumb = item[Weldalio.Core.QuoteFields.date_time].ValueAsInt64();
                         if (isRequestMore && setOrderNumbs.Contains(orderNumb)) continue;
 
-                        int volclass = new Weldalio.Core.FieldValue(item[Weldalio.Core.QuoteFields.volclass]).ValueAsInt32();
-                        double pri = new Weldalio.Core.FieldValue(item[Weldalio.Core.QuoteFields.latest]).ValueAsDouble();
-                        int vol = new Weldalio.Core.FieldValue(item[Weldalio.Core.QuoteFields.transaction_volume]).ValueAsInt32();
+                        int volclass = item[Weldalio.Core.QuoteFields.volclass].ValueAsInt32();
+                        double pri = item[Weldalio.Core.QuoteFields.latest].ValueAsDouble();
+                        int vol = item[Weldalio.Core.QuoteFields.transaction_volume].ValueAsInt32();
                         // This is integer division into lots. For example, 1250 shares with 100
                         // per unit gives 12 lots, and the remainder is dropped.
                         int volUnit = vol / (int)security.Market.Info.ShareCountPerUnit;
-                        long dateTime = new Weldalio.Core.FieldValue(item[Weldalio.Core.QuoteFields.trade_time]).ValueAsInt64();
+                        long dateTime = item[Weldalio.Core.QuoteFields.trade_time].ValueAsInt64();
                         // Only request replies move LastTopTime back to an older trade_time. A
                         // push either leaves it unchanged or, if it is still -1, sets it to 0.
                         if (LastTopTime == -1 || dateTime < LastTopTime)
@@ -745,7 +746,7 @@ namespace Weldalio.Widgets
         /// <summary>
         /// Merges cancellation rows. isBuy decides the side, because these rows carry no volclass.
         /// </summary>
-        public void InitData(List<Dictionary<Field, object>> data,bool isPush,bool isRequestMore,bool isBuy)
+        public void InitData(List<Dictionary<Field, FieldValue>> data,bool isPush,bool isRequestMore,bool isBuy)
         {
             try
             {
@@ -753,23 +754,23 @@ namespace Weldalio.Widgets
                 int allCount = 0;
                 lock (_cheDanSync)
                 {
-                    foreach (Dictionary<Field, object> item in data)
+                    foreach (Dictionary<Field, FieldValue> item in data)
                     {
                         // Rows without date_time skip deduplication and are always added.
-                        if(item.TryGetValue(QuoteFields.date_time, out object orderNumbTemp))
+                        if(item.TryGetValue(QuoteFields.date_time, out FieldValue orderNumbTemp))
                         {
-                            long orderNumb = new Core.FieldValue(orderNumbTemp).ValueAsInt64();
+                            long orderNumb = orderNumbTemp.ValueAsInt64();
                             if (isRequestMore && setOrderNumbsCD.Contains(orderNumb)) continue;
                             setOrderNumbsCD.Add(orderNumb);
                         }
 
                         // For cancellations, the price comes from buy_in and the paging time comes
                         // from REQUESTTime, not trade_time.
-                        double pri = new Weldalio.Core.FieldValue(item[Weldalio.Core.QuoteFields.buy_in]).ValueAsDouble();
-                        long cheDanTime = new Weldalio.Core.FieldValue(item[Weldalio.Core.QuoteFields.REQUESTTime]).ValueAsInt64();
-                        int vol = new Weldalio.Core.FieldValue(item[Weldalio.Core.QuoteFields.transaction_volume]).ValueAsInt32();
+                        double pri = item[Weldalio.Core.QuoteFields.buy_in].ValueAsDouble();
+                        long cheDanTime = item[Weldalio.Core.QuoteFields.REQUESTTime].ValueAsInt64();
+                        int vol = item[Weldalio.Core.QuoteFields.transaction_volume].ValueAsInt32();
                         int volUnit = vol / (int)security.Market.Info.ShareCountPerUnit;
-                        long dateTime = new Weldalio.Core.FieldValue(item[Weldalio.Core.QuoteFields.trade_time]).ValueAsInt64();
+                        long dateTime = item[Weldalio.Core.QuoteFields.trade_time].ValueAsInt64();
 
                         // Same rule as LastTopTime, but keyed on cancellation time.
                         if (LastTopTimeCD == -1 || cheDanTime < LastTopTimeCD)

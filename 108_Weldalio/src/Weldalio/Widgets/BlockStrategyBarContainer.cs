@@ -6,6 +6,9 @@ using Weldalio.UI.Controls;
 using Weldalio.Context;
 using Weldalio.Context.Misc;
 using Functions = Weldalio.Context.Misc.Functions;
+using BratenorKeyInput = Weldalio.Context.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Context.BratenorMouseInput;
+using BratenorUserInput = Weldalio.Context.BratenorUserInput;
 
 namespace Weldalio.Widgets
 {

@@ -703,12 +703,4 @@ namespace Weldalio.Widgets
             return Convert.ToInt32(volume / (index * 1.0));
         }
     }
-
-    public class DetailStruct
-    {
-        public DateTime Time;
-        public double Price;
-        public int Volume;
-        public int VolClass;
-    }
 }
