@@ -2572,7 +2572,7 @@ namespace Weldalio.DataVisualization
             }
 
             if (btn is WeldalioTextToggleButton textBtn)
-                textBtn.Size = WidgetSize.Medium;
+                textBtn.Size = WidgetSize.Normal;
 
             btn.Content = new TextBlock
             {

@@ -524,7 +524,7 @@ public abstract class CandleAuctionIndicatorHandlerBase<TResponse> : CandleIndic
 
     private bool IsSupportedSecurity()
     {
-        return _candleDataHandler.curSecurity.IsGood() &&
+        return Security.IsGood(_candleDataHandler.curSecurity) &&
                ((ICandleOuterDataProvider)_candleDataHandler).KlinePeriod == Periods.day &&
                _candleDataHandler.curSecurity.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.USTM);
     }

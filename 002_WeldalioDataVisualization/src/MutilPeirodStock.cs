@@ -26,6 +26,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.DataVisualization
 {
@@ -58,7 +59,7 @@ namespace Weldalio.DataVisualization
             gird = new Grid();
             listAllWidget = new List<Widget>();
 
-            TabItem = new WeldalioTag() { Margin = new Thickness(2, 2, 2, 2), Padding = new Thickness(7, 0, 3, 0), Size = WidgetSize.Medium };
+            TabItem = new WeldalioTag() { Margin = new Thickness(2, 2, 2, 2), Padding = new Thickness(7, 0, 3, 0), Size = WidgetSize.Normal };
             TabItem.Content = MultiPeriodSplitButton;
 
             this.SetBackgroundKey(BrushKeys.F1);

@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Interface;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
@@ -22,6 +23,8 @@ namespace Weldalio.DataVisualization
             Child = CreateDefaultLayout();
         }
 
+        Security ISecuritySettable.Security { get => security; set => security = value; }
+
         public Security security
         {
             get => _security;
@@ -42,8 +45,8 @@ namespace Weldalio.DataVisualization
                     // Neither futures board is made visible here, so they stay as Hidden as they
                     // were created.
                     bidAskWidget.Visibility = System.Windows.Visibility.Hidden;
-                    (_futuresBidAskBoardWidget as ISecuritySettable).security = value;
-                    (_futuresOneBidAskBoardWidget as ISecuritySettable).security = value;
+                    (_futuresBidAskBoardWidget as ISecuritySettable).Security = value;
+                    (_futuresOneBidAskBoardWidget as ISecuritySettable).Security = value;
                 }
                 else
                 {
@@ -51,10 +54,10 @@ namespace Weldalio.DataVisualization
                     // This keeps only one board showing.
                     _futuresOneBidAskBoardWidget.Visibility = System.Windows.Visibility.Hidden;
                     _futuresBidAskBoardWidget.Visibility = System.Windows.Visibility.Hidden;
-                    (bidAskWidget as ISecuritySettable).security = value;
+                    (bidAskWidget as ISecuritySettable).Security = value;
                     bidAskWidget.Visibility = System.Windows.Visibility.Visible;
                 }
-                (TransactionWidget as ISecuritySettable).security = value;
+                (TransactionWidget as ISecuritySettable).Security = value;
             }
         }
 

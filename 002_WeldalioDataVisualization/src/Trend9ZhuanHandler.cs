@@ -26,7 +26,7 @@ namespace Weldalio.DataVisualization
         public Trend9ZhuanHandler(ITrendInnerDataProvider trendDataHandler) : base(trendDataHandler)
         {
             // Drawn on the grid Z layer.
-            textVisual.AsDrawingVisual().SetZIndex(TrendCandleZIndexValue.GRID);
+            CanvasLayered.SetZIndex(textVisual.AsDrawingVisual(), TrendCandleZIndexValue.GRID);
             this.visualList.Add(textVisual);
         }
 

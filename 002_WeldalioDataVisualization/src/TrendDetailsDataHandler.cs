@@ -21,6 +21,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using CommonHelpers = Weldalio.Util.CommonHelpers;
 
 #nullable disable
 namespace Weldalio.DataVisualization;
@@ -175,7 +176,7 @@ public class TrendDetailsDataHandler : TrendDataHandler
     // point added below sorts last because it is keyed after TradeTime.
     list = list.Distinct<TrendReplyDataItem>().OrderBy<TrendReplyDataItem, DateTime>((Func<TrendReplyDataItem, DateTime>) (f => f.date_time)).ToList<TrendReplyDataItem>();
     List<QuoteField> requestFields = this.GetRequestFields(this.security).ToList<QuoteField>();
-    Dictionary<Field, FieldValue> dataItem = TrendDetailsDataCache.instance.GetDataItem(this.security, this.TradeTime, (IEnumerable<QuoteField>) requestFields);
+    Dictionary<Field, FieldValue> dataItem = TrendDetailsDataCache.instance.GetDataItem(this.security, this.TradeTime, requestFields);
     if (dataItem != null && list.Any<TrendReplyDataItem>())
     {
       DateTime tradeTime = this.TradeTime;
@@ -288,7 +289,7 @@ public class TrendDetailsDataHandler : TrendDataHandler
     else
     {
       List<DateTime> list = this.TempTrendReplyData.data.Select<TrendReplyDataItem, DateTime>((Func<TrendReplyDataItem, DateTime>) (it => it.date_time)).ToList<DateTime>();
-      this.BaseXAxisHandler.SetTradeSessionCollection((IEnumerable<DateTime>) list);
+      this.BaseXAxisHandler.SetTradeSessionCollection(list);
       trendDiscreteXaxisData.ListDateTime.Clear();
       trendDiscreteXaxisData.ListDateTime = list;
     }
@@ -470,7 +471,7 @@ public class TrendDetailsDataHandler : TrendDataHandler
       lock (this._lock)
         list = this.TempTrendReplyData.data.Where<TrendReplyDataItem>((Func<TrendReplyDataItem, bool>) (it => DateTime.Compare(it.date_time, this.DisplayTime) <= 0)).ToList<TrendReplyDataItem>();
       List<QuoteField> requestFields = this.GetRequestFields(security).ToList<QuoteField>();
-      Dictionary<Field, FieldValue> dataItem = TrendDetailsDataCache.instance.GetDataItem(security, this.TradeTime, (IEnumerable<QuoteField>) requestFields);
+      Dictionary<Field, FieldValue> dataItem = TrendDetailsDataCache.instance.GetDataItem(security, this.TradeTime, requestFields);
       if (dataItem != null)
       {
         DateTime tradeTime = this.TradeTime;

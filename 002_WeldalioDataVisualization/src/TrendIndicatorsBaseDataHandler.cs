@@ -173,7 +173,10 @@ namespace Weldalio.DataVisualization
             return FutureHelper.IsSupportShowCloseAuction(_trendDataHandler.security);
         }
 
-        internal string MakeFormatData(double value, string format)
+        /// <summary>
+        /// The value in the format given, two decimals when none is (as the candle RSI titles show).
+        /// </summary>
+        internal string MakeFormatData(double value, string format = "F2")
         {
             if (!double.IsNaN(value))
             {

@@ -123,7 +123,7 @@ namespace Weldalio.DataVisualization
                 Dictionary<Field, object> infoDic = info;
                 if (infoDic.TryGetValue(QuoteFields.date_time, out var t))
                 {
-                    DateTime dateTime = (t as FieldValue)?.ValueAsInt64().UnixTimeStampToDateTime() ?? t.ValueAsInt64().UnixTimeStampToDateTime();
+                    DateTime dateTime = (t as FieldValue?)?.ValueAsInt64().UnixTimeStampToDateTime() ?? t.ValueAsInt64().UnixTimeStampToDateTime();
                     // SGJJYVolume
                     var qzxcjlT = BaseDataHandler.TryGetValueFromDictionary(infoDic, new List<QuoteField>{
                             QuoteFields.QZXCJL,

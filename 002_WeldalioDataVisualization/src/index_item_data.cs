@@ -1,13 +1,18 @@
 
 namespace Weldalio.DataVisualization
 {
-    // 指标一个周期的数据：各条指标线在该时刻的值（最多五条线），处理器按时间存取
-    public class index_item_data
-    {
-        public double value1;
-        public double value2;
-        public double value3;
-        public double value4;
-        public double value5;
-    }
+	/// <summary>
+	/// Holds up to eight values per time point; KDJ uses value1 to value3 as K, D and J; MACD
+	/// stores MACD, DIFF and DEA there.
+	/// </summary>
+	public class index_item_data {
+		public double value1;
+		public double value2;
+		public double value3;
+		public double value4;
+		public double value5;
+		public double value6;
+		public double value7;
+		public double value8;
+	}
 }

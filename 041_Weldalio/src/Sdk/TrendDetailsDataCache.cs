@@ -92,7 +92,7 @@ namespace Weldalio.Sdk
                 // is shifted as it stands, whatever its Kind.
                 if (obj is DateTimeOffset dateDTO)
                 {
-                    var keyValues = item.ToDictionary(p => p.Key, p => new FieldValue(p.Value));
+                    var keyValues = item.ToDictionary(p => (Field)p.Key, p => new FieldValue(p.Value));
                     historyItem.Add(new TradeHistroyDataItem
                     {
                         date_time = dateDTO.UtcDateTime.AddSeconds(OffSetTimeZone),
@@ -101,7 +101,7 @@ namespace Weldalio.Sdk
                 }
                 else if (obj is DateTime dateDT)
                 {
-                    var keyValues = item.ToDictionary(p => p.Key, p => new FieldValue(p.Value));
+                    var keyValues = item.ToDictionary(p => (Field)p.Key, p => new FieldValue(p.Value));
                     historyItem.Add(new TradeHistroyDataItem
                     {
                         date_time = dateDT.AddSeconds(OffSetTimeZone),
@@ -401,19 +401,19 @@ namespace Weldalio.Sdk
                             var JLR_AllYear = monthday;
                             if (JLR_AllYear == 331)
                             {
-                                dict[QuoteFields.PRETYPE] = new FieldValue(FieldDataType.INTEGER, 1);
+                                dict[QuoteFields.PRETYPE] = new FieldValue(FieldDataType.Integer, 1);
                             }
                             else if (JLR_AllYear == 630)
                             {
-                                dict[QuoteFields.PRETYPE] = new FieldValue(FieldDataType.INTEGER, 2);
+                                dict[QuoteFields.PRETYPE] = new FieldValue(FieldDataType.Integer, 2);
                             }
                             else if (JLR_AllYear == 930)
                             {
-                                dict[QuoteFields.PRETYPE] = new FieldValue(FieldDataType.INTEGER, 3);
+                                dict[QuoteFields.PRETYPE] = new FieldValue(FieldDataType.Integer, 3);
                             }
                             else if (JLR_AllYear == 1231)
                             {
-                                dict[QuoteFields.PRETYPE] = new FieldValue(FieldDataType.INTEGER, 4);
+                                dict[QuoteFields.PRETYPE] = new FieldValue(FieldDataType.Integer, 4);
                             }
                         }
                     }
@@ -563,7 +563,7 @@ namespace Weldalio.Sdk
             {
                 if (SubDataPushJobs.TryGetValue(code, out List<DataPushJob> jobs) && jobs != null)
                 {
-                    PushJobsExtension.Stop(jobs);
+                    Weldalio.Table.PushJobsExtension.Stop(jobs);
                     jobs.Clear();
                     SubDataPushJobs.Remove(code);
                 }
@@ -576,7 +576,7 @@ namespace Weldalio.Sdk
             {
                 foreach (var jobs in SubDataPushJobs.Values)
                 {
-                    PushJobsExtension.Stop(jobs);
+                    Weldalio.Table.PushJobsExtension.Stop(jobs);
                     jobs.Clear();
                 }
                 SubDataPushJobs.Clear();
@@ -729,16 +729,16 @@ namespace Weldalio.Sdk
                 latestValue.TryValueAsDouble(out var latest);
                 // Every item is stamped with the day's prev_close and open. These are NaN when the
                 // extra data did not arrive.
-                dataItem.values[QuoteFields.prev_close] = new FieldValue(FieldDataType.DOUBLE, preClose);
-                dataItem.values[QuoteFields.open] = new FieldValue(FieldDataType.DOUBLE, open);
+                dataItem.values[QuoteFields.prev_close] = new FieldValue(FieldDataType.Double, preClose);
+                dataItem.values[QuoteFields.open] = new FieldValue(FieldDataType.Double, open);
                 if (!double.IsNaN(latest)
                     && !double.IsNaN(preClose)
                     && preClose > 0)
                 {
-                    values[QuoteFields.rise_amount] = new FieldValue(FieldDataType.DOUBLE, latest - preClose);
+                    values[QuoteFields.rise_amount] = new FieldValue(FieldDataType.Double, latest - preClose);
                     // For example, latest 10.5 against preClose 10 gives a rise of 0.5 and 5
                     // percent. Both are skipped when preClose is NaN or not positive.
-                    values[QuoteFields.rise_percentage] = new FieldValue(FieldDataType.DOUBLE, (latest - preClose) / preClose * 100);
+                    values[QuoteFields.rise_percentage] = new FieldValue(FieldDataType.Double, (latest - preClose) / preClose * 100);
                 }
                 if (values.TryGetValue(QuoteFields.buy_in, out FieldValue v))
                 {
@@ -782,21 +782,21 @@ namespace Weldalio.Sdk
                     {
                         // Amplitude is the range over prev close. For example, high 11 and low 9
                         // with preClose 10 gives 20 percent.
-                        values[QuoteFields.amplitude] = new FieldValue(FieldDataType.DOUBLE, (highest - lowest) / preClose * 100);
+                        values[QuoteFields.amplitude] = new FieldValue(FieldDataType.Double, (highest - lowest) / preClose * 100);
                     }
                     calcItem.Highest = highest;
                     calcItem.Lowest = lowest;
-                    values[QuoteFields.high] = new FieldValue(FieldDataType.DOUBLE, highest);
-                    values[QuoteFields.low] = new FieldValue(FieldDataType.DOUBLE, lowest);
-                    values[QuoteFields.average_price] = new FieldValue(FieldDataType.DOUBLE, averageValue);
+                    values[QuoteFields.high] = new FieldValue(FieldDataType.Double, highest);
+                    values[QuoteFields.low] = new FieldValue(FieldDataType.Double, lowest);
+                    values[QuoteFields.average_price] = new FieldValue(FieldDataType.Double, averageValue);
                 }
                 else
                 {
                     // Without volume and amount, the average price falls back to the latest price.
                     // High and low carry forward unchanged.
                     values[QuoteFields.average_price] = latestValue;
-                    values[QuoteFields.high] = new FieldValue(FieldDataType.DOUBLE, calcItem.Highest);
-                    values[QuoteFields.low] = new FieldValue(FieldDataType.DOUBLE, calcItem.Lowest);
+                    values[QuoteFields.high] = new FieldValue(FieldDataType.Double, calcItem.Highest);
+                    values[QuoteFields.low] = new FieldValue(FieldDataType.Double, calcItem.Lowest);
                 }
                 if (values.TryGetValue(QuoteFields.all_buy_count, out FieldValue all_buy_count_FieldValue)
                     && !all_buy_count_FieldValue.IsBad
@@ -807,12 +807,12 @@ namespace Weldalio.Sdk
                     all_sell_count_FieldValue.TryValueAsDouble(out var all_sell_count);
                     var difference = all_buy_count - all_sell_count;
                     var sum = all_buy_count + all_sell_count;
-                    values[QuoteFields.Level2commission_difference] = new FieldValue(FieldDataType.DOUBLE, difference);
+                    values[QuoteFields.Level2commission_difference] = new FieldValue(FieldDataType.Double, difference);
                     if (sum > 0)
                     {
                         // For example, buy 300 and sell 100 give a difference of 200 and a ratio
                         // of 200 / 400 * 100 = 50. The ratio is left unset when the sum is zero.
-                        values[QuoteFields.Level2commission_ratio] = new FieldValue(FieldDataType.DOUBLE, difference / sum * 100);
+                        values[QuoteFields.Level2commission_ratio] = new FieldValue(FieldDataType.Double, difference / sum * 100);
                     }
                 }
                 // Missing, bad and NaN levels count as zero, so the difference is always written.
@@ -843,10 +843,10 @@ namespace Weldalio.Sdk
                 }
                 var difference2 = buyValue - salesValue;
                 var sum2 = buyValue + salesValue;
-                values[QuoteFields.commission_difference] = new FieldValue(FieldDataType.DOUBLE, difference2);
+                values[QuoteFields.commission_difference] = new FieldValue(FieldDataType.Double, difference2);
                 if (sum2 > 0)
                 {
-                    values[QuoteFields.commission_ratio] = new FieldValue(FieldDataType.DOUBLE, difference2 / sum2 * 100);
+                    values[QuoteFields.commission_ratio] = new FieldValue(FieldDataType.Double, difference2 / sum2 * 100);
                 }
                 if (values.TryGetValue(QuoteFields.out_volume, out FieldValue out_volumeValue)
                     && !out_volumeValue.IsBad
@@ -857,7 +857,7 @@ namespace Weldalio.Sdk
                     transaction_volumeValue2.TryValueAsDouble(out var transaction_volume);
                     // Inner volume is whatever part of the total volume is not outer volume.
                     var in_volumeValue = transaction_volume - out_volume;
-                    values[QuoteFields.in_volume] = new FieldValue(FieldDataType.DOUBLE, in_volumeValue);
+                    values[QuoteFields.in_volume] = new FieldValue(FieldDataType.Double, in_volumeValue);
                 }
                 var findkey = GetFindKey(calcItem.Code, calcItem.Date);
                 // Turnover and price/earnings are only computed, or marked bad, when the key has
@@ -874,7 +874,7 @@ namespace Weldalio.Sdk
                         outstanding_sharesFieldValue.TryValueAsDouble(out var outstanding_shares);
                         // For example, volume 5,000,000 over 1,000,000,000 shares gives a turnover
                         // of 0.5 percent.
-                        values[QuoteFields.turnover_rate] = new FieldValue(FieldDataType.DOUBLE, transaction_volume / outstanding_shares * 100);
+                        values[QuoteFields.turnover_rate] = new FieldValue(FieldDataType.Double, transaction_volume / outstanding_shares * 100);
                     }
                     else
                     {
@@ -892,7 +892,7 @@ namespace Weldalio.Sdk
                             // Profit per share is scaled by 4 / PRETYPE to a full-year figure. For
                             // example, JLR 200, ZGB 100 and PRETYPE 2 give 4 per share, so latest
                             // 20 yields 5.
-                            values[QuoteFields.price_to_earning_ratio] = new FieldValue(FieldDataType.DOUBLE, latest / (JLR / ZGB * 4 / PRETYPE));
+                            values[QuoteFields.price_to_earning_ratio] = new FieldValue(FieldDataType.Double, latest / (JLR / ZGB * 4 / PRETYPE));
                         }
                         else
                         {

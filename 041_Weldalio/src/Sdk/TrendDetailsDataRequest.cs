@@ -3,10 +3,10 @@ using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Context.Misc;
-using Weldalio.VersionWeb;
 using System.Collections.Generic;
 using Weldalio.DataModel.Business;
 using Weldalio.Core.Auth.V1;
+using TradeHistoryReplyData = Weldalio.Context.Misc.TradeHistoryReplyData;
 
 namespace Weldalio.Sdk
 {

@@ -18,7 +18,7 @@ namespace Weldalio.Sdk.TradeProtocol
         /// </summary>
         public INotifyPageChanged PageChange => PageChangeNotifyService.GetInstance();
 
-        public INotifyLadingTrading LadingTrading => LadingTradingNotifyService.GetInstance();
+        public Weldalio.Context.Misc.INotifyLadingTrading LadingTrading => LadingTradingNotifyService.GetInstance();
         public ISendTrendDataRequestInterface ShowTrendDate => ShowTrendDateNotify.GetInstance();
         #endregion
     }

@@ -6,7 +6,8 @@ using System.Text.Json.Serialization;
 namespace Weldalio.Core.Interfaces.DataAccess.Business
 {
     /// <summary>
-    /// Value series of one code ("market:code") in an interval query reply, one per requested index.
+    /// Value series of one code ("market:code") in an interval query reply, one per requested index
+    /// (Values, the name its readers use).
     /// </summary>
     public class ResponseIntervalMataData
     {
@@ -14,6 +15,6 @@ namespace Weldalio.Core.Interfaces.DataAccess.Business
         public string Code { get; set; }
 
         [JsonPropertyName("data")]
-        public List<IntervalMataValueData> Data { get; set; }
+        public List<IntervalMataValueData> Values { get; set; }
     }
 }

@@ -421,7 +421,7 @@ namespace Weldalio.DataVisualization.Component
                                 sameList.Add(priceKey);
                             }
 
-                            item.Direction = (i < level) ? OrderDirection.Buy : OrderDirection.Sell;
+                            item.Direction = (i < level) ? OrderDirection.Bid : OrderDirection.Ask;
                             if (i >= level)
                             {
                                 sellData[priceKey] = (PriceDelegate) item.Clone();
@@ -443,7 +443,7 @@ namespace Weldalio.DataVisualization.Component
                     levelDelegateStatistics.Data[field] = new PriceDelegate()
                     {
                         BiggerThan = -1,
-                        Direction = (i < level) ? OrderDirection.Buy : OrderDirection.Sell,
+                        Direction = (i < level) ? OrderDirection.Bid : OrderDirection.Ask,
                         Field = field
                     };
                 }
@@ -566,11 +566,11 @@ namespace Weldalio.DataVisualization.Component
                 var maxValue = currentData.Data.Values.Max(it => it.TotalAmountV2);
                 var buyData = currentData.Data
                     .Where(it => it.Value.Price != 0 && it.Value.TotalAmountV2 != 0 &&
-                                 it.Value.Direction == OrderDirection.Buy)
+                                 it.Value.Direction == OrderDirection.Bid)
                     .ToDictionary(it => it.Value.PriceFormatted, it => (PriceDelegate) it.Value.Clone());
                 var sellData = currentData.Data
                     .Where(it => it.Value.Price != 0 && it.Value.TotalAmountV2 != 0 &&
-                                 it.Value.Direction == OrderDirection.Sell)
+                                 it.Value.Direction == OrderDirection.Ask)
                     .ToDictionary(it => it.Value.PriceFormatted, it => (PriceDelegate) it.Value.Clone());
                 var data = new FullDelegateStatistics()
                 {
@@ -795,7 +795,7 @@ namespace Weldalio.DataVisualization.Component
             // Bars scale against the largest volume, and are at least two pixels; with max 1000
             // and width 200 a volume of 250 draws 50 pixels.
             var length = Math.Max(amount / maxAmount * _drawingArea.Width, 2);
-            var pen = direction == OrderDirection.Buy ? buyInfo.pen : sellInfo.pen;
+            var pen = direction == OrderDirection.Bid ? buyInfo.pen : sellInfo.pen;
             var start = new Point(_drawingArea.Right - length, mouseY);
             var end = new Point(_drawingArea.Right, mouseY);
             return new LineParameter(pen, start, end, false);
@@ -859,7 +859,7 @@ namespace Weldalio.DataVisualization.Component
                                     amount,
                                 },
                                 PriceFormatted = priceKey,
-                                Direction = OrderDirection.Buy,
+                                Direction = OrderDirection.Bid,
                                 TotalAmountV2 = amount,
                                 BiggerThanV2 = 0,
                             };
@@ -901,7 +901,7 @@ namespace Weldalio.DataVisualization.Component
                                     amount,
                                 },
                                 PriceFormatted = priceKey,
-                                Direction = OrderDirection.Sell,
+                                Direction = OrderDirection.Ask,
                                 TotalAmountV2 = amount,
                                 BiggerThanV2 = 0,
                             };
@@ -1014,7 +1014,7 @@ namespace Weldalio.DataVisualization.Component
                         {
                             if (!_cacheData.BuyData.TryGetValue(priceKey, out itemDelegate))
                             {
-                                itemDelegate = new PriceDelegate() {PriceFormatted = priceKey, Direction = OrderDirection.Buy};
+                                itemDelegate = new PriceDelegate() {PriceFormatted = priceKey, Direction = OrderDirection.Bid};
                                 _cacheData.BuyData[priceKey] = itemDelegate;
                             }
 
@@ -1030,7 +1030,7 @@ namespace Weldalio.DataVisualization.Component
                         {
                             if (!_cacheData.SellData.TryGetValue(priceKey, out itemDelegate))
                             {
-                                itemDelegate = new PriceDelegate() {PriceFormatted = priceKey, Direction = OrderDirection.Sell};
+                                itemDelegate = new PriceDelegate() {PriceFormatted = priceKey, Direction = OrderDirection.Ask};
                                 _cacheData.SellData[priceKey] = itemDelegate;
                             }
 

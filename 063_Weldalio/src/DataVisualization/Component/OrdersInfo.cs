@@ -68,12 +68,12 @@ namespace Weldalio.DataVisualization.Component
             tbTotalValue.Text = GetValue (model.Total);
 
             switch (model.OrderDirection) {
-                case OrderDirection.Buy:
+                case OrderDirection.Bid:
                     tbOrderDirection.Text = "委买价";
                     rtBigThanDisplay.SetBrushKey (_config.BrushInfo.BigBuy.ColorIndex);
                     rtTotalDisplay.SetBrushKey (_config.BrushInfo.MainBuy.ColorIndex);
                     break;
-                case OrderDirection.Sell:
+                case OrderDirection.Ask:
                     tbOrderDirection.Text = "委卖价";
                     rtBigThanDisplay.SetBrushKey (_config.BrushInfo.BigSell.ColorIndex);
                     rtTotalDisplay.SetBrushKey (_config.BrushInfo.MainSell.ColorIndex);
@@ -204,9 +204,9 @@ namespace Weldalio.DataVisualization.Component
         public string ValueBrushKey {
             get {
                 switch (OrderDirection) {
-                    case OrderDirection.Buy:
+                    case OrderDirection.Bid:
                         return BrushKeys.DataFall;
-                    case OrderDirection.Sell:
+                    case OrderDirection.Ask:
                         return BrushKeys.DataRise;
                     default:
                         return string.Empty;

@@ -5,6 +5,7 @@ using Weldalio.Core;
 using Weldalio.Util;
 using Weldalio.Context.Misc;
 using Weldalio.Sdk.TradeProtocol;
+using Weldalio.Sdk.TradeProtocol.Protocols;
 using System.Windows;
 using Weldalio.Sdk.Util;
 using System.Collections.Generic;
@@ -161,9 +162,9 @@ namespace Weldalio.Sdk.TradeProtocol.Notify
             }
 
             CopyDataXmlDumpHelper.DumpXmlText(
-                folderName: "TrendBtsRequestDump",
-                senderLabel: tag ?? "trend_request",
-                xmlData: xmlData);
+                dumpFolderName: "TrendBtsRequestDump",
+                tag: tag ?? "trend_request",
+                xmlText: xmlData);
         }
 
         /// <summary>

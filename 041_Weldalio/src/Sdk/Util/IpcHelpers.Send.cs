@@ -1,0 +1,62 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Text;
+
+namespace Weldalio.Sdk.Util
+{
+    /// <summary>
+    /// The blocking send behind SendCopyDataAsync: one WM_COPYDATA record of type 12 (the quote side's
+    /// XML, CPYDATA_HQ_DATA_XML of the trading window's type codes) whose data is an IpcXmlHead and the
+    /// XML text in GB2312, as the XML's declaration names it. The head's 8-byte flag is given by no
+    /// file and stays zero; its style carries the encode flag, as its comment asks.
+    /// </summary>
+    public partial class IpcHelpers
+    {
+        private const int CopyDataHqDataXml = 12;
+
+        [DllImport("user32.dll", CharSet = CharSet.Auto)]
+        private static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, IntPtr lParam);
+
+        [StructLayout(LayoutKind.Sequential)]
+        private struct CopyDataStruct
+        {
+            public IntPtr dwData;
+            public int cbData;
+            public IntPtr lpData;
+        }
+
+        /// <summary>
+        /// Sends the first <paramref name="length"/> characters of <paramref name="xml"/> to
+        /// <paramref name="targetWnd"/>; does nothing when either window is missing.
+        /// </summary>
+        public static unsafe void SendCopyXmlData(IntPtr srcWnd, IntPtr targetWnd, string xml, int length, bool isEncode = true)
+        {
+            if (targetWnd == IntPtr.Zero || targetWnd == new IntPtr(-1) || string.IsNullOrEmpty(xml))
+            {
+                return;
+            }
+            byte[] body = Encoding.GetEncoding("GB2312").GetBytes(xml.Substring(0, Math.Max(0, Math.Min(length, xml.Length))));
+            int headSize = sizeof(IpcXmlHead);
+            var head = new IpcXmlHead
+            {
+                m_ulHeadSize = (uint)headSize,
+                m_ulPacketLen = (uint)(headSize + body.Length),
+                m_dwStyle = isEncode ? 1u : 0u,
+            };
+            IntPtr data = Marshal.AllocHGlobal(headSize + body.Length);
+            IntPtr record = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CopyDataStruct)));
+            try
+            {
+                Marshal.StructureToPtr(head, data, false);
+                Marshal.Copy(body, 0, data + headSize, body.Length);
+                Marshal.StructureToPtr(new CopyDataStruct { dwData = new IntPtr(CopyDataHqDataXml), cbData = headSize + body.Length, lpData = data }, record, false);
+                SendMessage(targetWnd, CopyData.WM_COPYDATA, srcWnd, record);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(record);
+                Marshal.FreeHGlobal(data);
+            }
+        }
+    }
+}
