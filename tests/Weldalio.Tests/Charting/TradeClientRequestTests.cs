@@ -1,0 +1,50 @@
+using System.Linq;
+using System.Text.Json;
+using Weldalio.Core;
+using Weldalio.Sdk;
+using Weldalio.Sdk.DataApi;
+using Weldalio.Sdk.TradeProtocol.Protocols;
+using Xunit;
+
+namespace Weldalio.Tests.Charting
+{
+    /// <summary>
+    /// The multi-day trend asks the trade client for a day's buy/sell points with the account the
+    /// charts show; the auction panes read the interval-data reply's values per code.
+    /// </summary>
+    public class TradeClientRequestTests
+    {
+        [Fact]
+        public void TrendPointsRequestCarriesCommandSecurityDayAndAccount()
+        {
+            var security = Security.FromString("USHA600000");
+            TradePointManager.instance.CANDLEQSID = "88";
+            TradePointManager.instance.CANDLEZJZH = "123456";
+
+            var request = ProtocolData.Instance.CreateNotifyTrendProtocol(security, "20240105", "get_mulday_bst").DocumentElement;
+
+            Assert.Equal("request", request.Name);
+            Assert.Equal("get_mulday_bst", request.SelectSingleNode("cmd").InnerText);
+            Assert.Equal(security.Market.ParentOldId.ToString(), request.SelectSingleNode("param/market").InnerText);
+            Assert.Equal("600000", request.SelectSingleNode("param/stockcode").InnerText);
+            Assert.Equal("20240105", request.SelectSingleNode("param/date").InnerText);
+            Assert.Equal("123456", request.SelectSingleNode("param/zjzh").InnerText);
+            Assert.Equal("88", request.SelectSingleNode("param/qsid").InnerText);
+        }
+
+        [Fact]
+        public void IntervalReplyGivesEachCodesValues()
+        {
+            const string reply = "{\"status_code\":0,\"status_msg\":\"\",\"data\":{\"time_range\":[\"20240105-20240105\"]," +
+                "\"indexes\":[{\"index_id\":\"auction_volume\",\"value_type\":\"double\"}]," +
+                "\"data\":[{\"code\":\"17:600000\",\"data\":[{\"idx\":0,\"values\":[12.5,null]}]}]}}";
+
+            var model = JsonSerializer.Deserialize<ResponseIntervalModel>(reply);
+
+            Assert.Equal((int)EnumServiceApiStatusCode.EnumSuccess, model.StatusCode);
+            var values = model.Data.Data.Single(it => it.Code == "17:600000").Values.Single().Values;
+            Assert.Equal(12.5, values[0]);
+            Assert.Null(values[1]);
+        }
+    }
+}
