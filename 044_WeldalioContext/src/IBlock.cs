@@ -11,6 +11,9 @@ namespace Weldalio.Context
         Concept = 1,
         Region = 2,
         Industry = 3,
+        StrategyBlock = 4,
+        UserDefined = 5,
+        SystemDefined = 6,
     }
 
     /// <summary>

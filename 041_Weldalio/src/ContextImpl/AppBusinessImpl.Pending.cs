@@ -12,9 +12,7 @@ namespace Weldalio.ContextImpl
         {
             interfaceFactory.AddInterfaceResolver<IMarketTimeManager>(() => Singleton<MarketTimeManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IBlockManager>(() => Singleton<BlockManager>.GetInstance());
-            interfaceFactory.AddInterfaceResolver<IIndustryManager>(() => Singleton<IndustryManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<ILimitStateManager>(() => Singleton<LimitStateManager>.GetInstance());
-            interfaceFactory.AddInterfaceResolver<ISecurityBelongTo>(() => Singleton<SecurityBelongTo>.GetInstance());           
             interfaceFactory.AddInterfaceResolver<IStockStatusQueryService>(() => StockQueryService.GetInstance());
             interfaceFactory.AddInterfaceResolver<IClientContextManager>(() => Singleton<ClientContextManager>.GetInstance());
         }

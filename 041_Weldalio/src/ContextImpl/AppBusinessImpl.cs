@@ -22,6 +22,7 @@ namespace Weldalio.ContextImpl
             // Each resolver is a delegate, so a singleton is only created when its interface is
             // first requested.
             interfaceFactory.AddInterfaceResolver<IConceptManager>(() => Singleton<ConceptManager>.GetInstance());
+            interfaceFactory.AddInterfaceResolver<IIndustryManager>(() => Singleton<IndustryManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IRegionIndexManager>(() => Singleton<RegionIndexManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IJalsavanIndexManager>(() => Singleton<JalsavanIndexManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IWindDirectionManager>(() => Singleton<WindDirectionManager>.GetInstance());
@@ -30,6 +31,7 @@ namespace Weldalio.ContextImpl
             interfaceFactory.AddInterfaceResolver<IRecentFocusSecurities>(() => RecentFocusSecurities.GetInstance());
             interfaceFactory.AddInterfaceResolver<IRelatedSecurityManager>(() => Singleton<RelatedSecurityManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IStockQuery>(() => Singleton<StockQuery>.GetInstance());
+            interfaceFactory.AddInterfaceResolver<ISecurityBelongTo>(() => Singleton<SecurityBelongTo>.GetInstance());           
             interfaceFactory.AddInterfaceResolver<IMultiStock>(() => Singleton<MultiStock>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IClawManager>(() => Singleton<ClawManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IRecentSecurityTracker>(() => RecentSecurityTracker.GetInstance());

@@ -16,8 +16,6 @@ namespace Weldalio.ContextImpl
         {
             interfaceFactory.AddInterfaceResolver<IContentSecurityChecker>(() => Singleton<ContentSecurityChecker>.GetInstance());
             interfaceFactory.AddInterfaceResolver<ICloudStorage>(() => Singleton<CloudStorage>.GetInstance());
-            if (interfaceFactory != null)
-                interfaceFactory.AddInterfaceResolver<ITraceIDControl>(() => Sdk.TraceIDControl.Instance);
         }
     }
 }

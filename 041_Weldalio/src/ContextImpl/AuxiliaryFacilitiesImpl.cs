@@ -28,6 +28,8 @@ namespace Weldalio.ContextImpl
             interfaceFactory.AddInterfaceResolver<IWeldalioBratenor>(() => Singleton<WeldalioBratenor>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IServiceStatusCenter>(() => Singleton<ServiceStatusCenter>.GetInstance());
             if (interfaceFactory != null)
+                interfaceFactory.AddInterfaceResolver<ITraceIDControl>(() => Sdk.TraceIDControl.Instance);
+            if (interfaceFactory != null)
                 interfaceFactory.AddInterfaceResolver<IWeldalioHttp>(() => Util.Singleton<WeldalioHttp>.GetInstance());
             // The services whose classes are not built yet register in AuxiliaryFacilitiesImpl.Pending.cs.
             RegisterPendingInterfaces(interfaceFactory);

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Weldalio.Core.Interfaces.DataAccess.Business;
 
 namespace Weldalio.Sdk.DataApi
 {

@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using Weldalio.Core.Interfaces.DataAccess.Business;
 
 namespace Weldalio.Sdk.DataApi
 {

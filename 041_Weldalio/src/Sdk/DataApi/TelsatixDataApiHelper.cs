@@ -2,6 +2,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Weldalio.Core.Interfaces.DataAccess.Business;
 namespace Weldalio.Sdk.DataApi
 {
     /// <summary>

@@ -9,7 +9,7 @@ using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces.DataAccess.Business;
 using Weldalio.Core.Protocols;
 using Weldalio.Util;
-using WeldalioContextHelper = Weldalio.Context.WeldalioContextHelper;
+using WeldalioContextHelper = Weldalio.Sdk.WeldalioContextHelper;
 
 namespace Weldalio.Sdk.ModuleModel;
 

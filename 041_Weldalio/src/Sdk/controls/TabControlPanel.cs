@@ -21,6 +21,7 @@ using System.Windows.Input;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
 using Weldalio.Sdk.Plugin;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 
 namespace Weldalio.Sdk.Controls

@@ -15,6 +15,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Sdk.StockWarn.UI.Views
 {

@@ -10,6 +10,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Brushes = System.Windows.Media.Brushes;
 using EventManager = System.Windows.EventManager;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Sdk.StockWarn.UI.Views;
 
