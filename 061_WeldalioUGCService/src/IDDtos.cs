@@ -140,6 +140,15 @@ namespace Weldalio.Table.BaseModel
         ReName = 4,
         Switch = 5,                     //切换数据方案
         ChangedOrder = 6,               //修改列顺序
+
+        // The names newer callers give the same states: settled (None, Enabled), not yet added to
+        // the cloud (未保存), and the short forms of Remove, ReName and ChangedOrder.
+        None = Default,
+        Enabled = Default,
+        未保存 = Add,
+        Delete = Remove,
+        Rename = ReName,
+        ChangeOrder = ChangedOrder,
     }
 
     public static class HeadDefines

@@ -189,6 +189,18 @@ namespace Weldalio.Sdk
             save();
         }
 
+        /// <summary>
+        /// Puts the row-number column ("排序", id 0) first in a scheme's columns unless one of that
+        /// name is there, as a scheme added to the favourites keeps it locally.
+        /// </summary>
+        public static void EnsureSortColumn(List<IDDtos> list, string schemeId)
+        {
+            if (!list.Any(it => it.FieldName == "排序"))
+            {
+                list.Insert(0, new IDDtos("排序", 0, FieldValueColor.white, FieldValueFormat.text, 50));
+            }
+        }
+
         /// <summary>Writes the user's schemes back to their file.</summary>
         public void save()
         {

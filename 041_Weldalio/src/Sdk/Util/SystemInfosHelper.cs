@@ -10,6 +10,23 @@ namespace Weldalio.Sdk.Util
     /// </summary>
     public static class SystemInfosHelper
     {
+        /// <summary>The Windows versions in Weldalio.Core.Win's order, as the browser tests them.</summary>
+        public enum WinVersion
+        {
+            WindowsXp,
+            Windowsvista,
+            Windows7,
+            Windows8,
+            Windows8_1,
+            Windows10,
+            WindowsNext,
+        }
+
+        public static WinVersion GetWindowsVersion()
+        {
+            return (WinVersion)Weldalio.Core.Win.Helpers.GetWindowsVersion();
+        }
+
         public static string GetWindowsVersionName()
         {
             return Weldalio.Core.Win.Helpers.GetWindowsVersionName();

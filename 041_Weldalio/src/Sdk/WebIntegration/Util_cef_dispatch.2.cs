@@ -1,3 +1,4 @@
+using CefSharp;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -11,6 +12,7 @@ using Weldalio.EventAggragetor;
 using Weldalio.Indicator;
 using Weldalio.Sdk.Apm;
 using Weldalio.Table.BaseModel;
+using AppEntry = Weldalio.Sdk.ApplicationCore;
 
 namespace Weldalio.Sdk.WebIntegration
 {
@@ -64,7 +66,7 @@ namespace Weldalio.Sdk.WebIntegration
 
                 // Only System and None types can be filtered out; other types pass even when their
                 // id is 0.
-                if (idDtose.Type is IDDtosTypes.SystemType or IDDtosTypes.None)
+                if (idDtose.Type is IDDtosTypes.hq or IDDtosTypes.unknow)
                 {
                     if (view_id == 0 || list_head_scheme_manager.UnSurportIds.Contains((uint) view_id))
                     {
@@ -82,7 +84,7 @@ namespace Weldalio.Sdk.WebIntegration
                 _fieldInfo[_name] = idDtose.FieldName;
                 _fieldInfo[_width] = idDtose.WeldalioWidth;
                 _fieldInfo[_fieldType] = idDtose.Type.ToString();
-                if (idDtose.Type == IDDtosTypes.IwencaiType)
+                if (idDtose.Type == IDDtosTypes.iwc)
                 {
                     _fieldInfo[_indexName] = idDtose.IWenCaiData.IndexShowName;
                     _fieldInfo[_displayName] = idDtose.IWenCaiData.ShowName;
@@ -91,7 +93,7 @@ namespace Weldalio.Sdk.WebIntegration
                     _fieldInfo[_chunk] = idDtose.IWenCaiData.Chunk;
                 }
 
-                if (idDtose.Type == IDDtosTypes.UGCType)
+                if (idDtose.Type == IDDtosTypes.telsatix)
                 {
                     _fieldInfo[_indexName] = idDtose.TelsaTixData.IndexName;
                     _fieldInfo[_showName] = idDtose.TelsaTixData.ShowName;
@@ -101,7 +103,7 @@ namespace Weldalio.Sdk.WebIntegration
                     _fieldInfo[_width] = idDtose.WeldalioWidth;
                 }
 
-                if (idDtose.Type == IDDtosTypes.DataApi)
+                if (idDtose.Type == IDDtosTypes.DataAPI)
                 {
                     FillDataApiWebInfo(_fieldInfo, idDtose, view_id.ToString());
                 }
@@ -155,7 +157,7 @@ namespace Weldalio.Sdk.WebIntegration
             {
                 var _fieldInfo = new WebFieldInfo();
                 var viewIndex = idDtose.ID;
-                if (idDtose.Type is IDDtosTypes.SystemType or IDDtosTypes.None)
+                if (idDtose.Type is IDDtosTypes.hq or IDDtosTypes.unknow)
                 {
                     // Unlike the default list, a system header with an empty FieldName is filtered
                     // here too.
@@ -167,7 +169,7 @@ namespace Weldalio.Sdk.WebIntegration
                     }
                 }
 
-                if (idDtose.Type == IDDtosTypes.IwencaiType)
+                if (idDtose.Type == IDDtosTypes.iwc)
                 {
                     _fieldInfo[_indexName] = idDtose.IWenCaiData.IndexShowName;
                     _fieldInfo[_displayName] = idDtose.IWenCaiData.ShowName;
@@ -176,9 +178,9 @@ namespace Weldalio.Sdk.WebIntegration
                     _fieldInfo[_chunk] = idDtose.IWenCaiData.Chunk;
                     _fieldInfo[_width] = idDtose.WeldalioWidth;
                     _fieldInfo[_id] = viewIndex.ToString();
-                    _fieldInfo[_fieldType] = IDDtosTypes.IwencaiType.ToString();
+                    _fieldInfo[_fieldType] = IDDtosTypes.iwc.ToString();
                 }
-                else if (idDtose.Type == IDDtosTypes.UGCType)
+                else if (idDtose.Type == IDDtosTypes.telsatix)
                 {
                     _fieldInfo[_indexName] = idDtose.TelsaTixData.IndexName;
                     _fieldInfo[_showName] = idDtose.TelsaTixData.ShowName;
@@ -186,10 +188,10 @@ namespace Weldalio.Sdk.WebIntegration
                     _fieldInfo[_timestamp] = string.Empty;
                     _fieldInfo[_dataId] = idDtose.TelsaTixData.DataId;
                     _fieldInfo[_width] = idDtose.WeldalioWidth;
-                    _fieldInfo[_fieldType] = IDDtosTypes.UGCType.ToString();
+                    _fieldInfo[_fieldType] = IDDtosTypes.telsatix.ToString();
                     _fieldInfo[_id] = viewIndex.ToString();
                 }
-                else if (idDtose.Type == IDDtosTypes.DataApi)
+                else if (idDtose.Type == IDDtosTypes.DataAPI)
                 {
                     FillDataApiWebInfo(_fieldInfo, idDtose, viewIndex.ToString());
                 }
@@ -200,7 +202,7 @@ namespace Weldalio.Sdk.WebIntegration
                     _fieldInfo[_id] = idDtose.ID.ToString();
                     _fieldInfo[_name] = idDtose.FieldName;
                     _fieldInfo[_width] = idDtose.WeldalioWidth;
-                    _fieldInfo[_fieldType] = IDDtosTypes.SystemType.ToString();
+                    _fieldInfo[_fieldType] = IDDtosTypes.hq.ToString();
                 }
                 
                 fieldInfos.Add(_fieldInfo);
@@ -450,6 +452,8 @@ namespace Weldalio.Sdk.WebIntegration
                 return HashCode.Combine(this.security, this.period,this.scriptId);
             }
         }
+
+        public static Dictionary<string, IJavascriptCallback> DicCefCallback = new Dictionary<string, IJavascriptCallback>();
 
         private ConcurrentDictionary<StrategySubscribeInfo, Guid> _mapStrategySubscribeInfoToGuid = new ConcurrentDictionary<StrategySubscribeInfo, Guid>();
 

@@ -58,8 +58,6 @@ namespace Weldalio.Sdk.WebIntegration
             public string market { get; set; }
         }
 
-        public static Dictionary<string, IJavascriptCallback> DicCefCallback = new Dictionary<string, IJavascriptCallback>();
-
         public void UnsubscribeStrategyBackTestData(dynamic dic = null)
         {
             try

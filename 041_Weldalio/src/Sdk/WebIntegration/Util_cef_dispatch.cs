@@ -3,6 +3,7 @@ using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
+using Weldalio.Sdk.Datas.Telsatix;
 using Weldalio.Sdk.Misc;
 using Weldalio.Table.BaseModel;
 using Weldalio.UGC.Service;
@@ -65,7 +66,7 @@ namespace Weldalio.Sdk.WebIntegration
 			webInfo[_displayName] = item.FieldName;
 			webInfo[_indexName] = item.FieldName;
 			webInfo[_width] = item.WeldalioWidth;
-			webInfo[_fieldType] = IDDtosTypes.SCI.ToString();
+			webInfo[_fieldType] = IDDtosTypes.hq.ToString();
 
 			webInfo[DataAPIPropertyNames.data_api_code] = item.DataAPIData?.DataAPICode ?? string.Empty;
 			webInfo[DataAPIPropertyNames.related_index_code] = item.DataAPIData?.DataAPIAttribute?.RelatedIndexCode ?? string.Empty;
@@ -192,7 +193,7 @@ namespace Weldalio.Sdk.WebIntegration
 				type = IDDtosTypes.DataAPI.ToString();
 			}
 
-			if (type == IDDtosTypes.SCI.ToString())
+			if (type == IDDtosTypes.hq.ToString())
 			{
 				// A non-numeric id leaves dto.ID at its default, and the existing-column lookup
 				// then matches on that value.
@@ -215,9 +216,9 @@ namespace Weldalio.Sdk.WebIntegration
 				dto.WeldalioWidth = (int)dir[_width] == 0 ? 90 : (int)dir[_width];
 				// Width keeps the raw value, even 0, while WeldalioWidth falls back to 90.
 				dto.Width = (double)(int)dir[_width];
-				dto.Type = IDDtosTypes.SCI;
+				dto.Type = IDDtosTypes.hq;
 			}
-			else if (type == IDDtosTypes.SupportedWenCai.ToString())
+			else if (type == IDDtosTypes.iwc.ToString())
 			{
 				var idStr = dir[_id].ToString();
 				var id = -1;
@@ -234,8 +235,8 @@ namespace Weldalio.Sdk.WebIntegration
 				if (id != -1)
 				{
 					dto.ID = id;
-					dto.Type = IDDtosTypes.SupportedWenCai;
-					var tmp = dtos?.FirstOrDefault(d => d.ID == id && d.Type == IDDtosTypes.SupportedWenCai);
+					dto.Type = IDDtosTypes.iwc;
+					var tmp = dtos?.FirstOrDefault(d => d.ID == id && d.Type == IDDtosTypes.iwc);
 
 					// For an existing WenCai column, a copy of its data is taken, so the shared
 					// instance is not changed; only the display name, when sent, overrides it.
@@ -314,7 +315,7 @@ namespace Weldalio.Sdk.WebIntegration
 					}
 				}
 			}
-			else if (type == IDDtosTypes.SupportedTelsaTix.ToString())
+			else if (type == IDDtosTypes.telsatix.ToString())
 			{
 				var paramDataId = dir[_dataId].ToString();
 				// A TelsaTix column whose id does not parse as an int is new: it gets a fresh id, and
@@ -432,7 +433,7 @@ namespace Weldalio.Sdk.WebIntegration
 				{
 					// The lookup can return null, and no null check follows before the Type
 					// assignment after this branch.
-					dto = dtos?.FirstOrDefault(d => d.ID == telsatixId && d.Type == IDDtosTypes.SupportedTelsaTix);
+					dto = dtos?.FirstOrDefault(d => d.ID == telsatixId && d.Type == IDDtosTypes.telsatix);
 
 					// 通过callback接口的方式获取表头
 					// targetDetail未展示的数据，在web上动态修改时，callback接口传回的displayName是修改后的
@@ -456,7 +457,7 @@ namespace Weldalio.Sdk.WebIntegration
 					}
 				}
 
-				dto.Type = IDDtosTypes.SupportedTelsaTix;
+				dto.Type = IDDtosTypes.telsatix;
 			}
 			else if (type == IDDtosTypes.DataAPI.ToString())
 			{
