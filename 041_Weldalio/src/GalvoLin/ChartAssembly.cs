@@ -152,6 +152,24 @@ namespace GalvoLin
         public ChartAssembly ChartAssembly => Assembly as ChartAssembly;
 
         /// <summary>
+        /// What the chart draws from: its assembly of series and axes (a RectDrawingCanvas takes it).
+        /// </summary>
+        public VisualAssembly DataSource => ChartAssembly;
+
+        public void AddAsixX(AxisVisual axis) => ChartAssembly.AddAxisX(axis);
+
+        public void AddAsixY(AxisVisual axis) => ChartAssembly.AddAxisY(axis);
+
+        public void AddSeries(SeriesVisual series) => ChartAssembly.AddSeries(series);
+
+        /// <summary>
+        /// Each series' point under the mouse, as the interaction canvas over this chart finds them.
+        /// </summary>
+        public event IntersectChangedHandler IntersectChanged;
+
+        internal void OnIntersectChanged(Dictionary<string, SeriesData> data) => IntersectChanged?.Invoke(data);
+
+        /// <summary>
         /// The room left around the plot area for the axes' labels.
         /// </summary>
         public PaddingOffset Offsets { get; set; } = new PaddingOffset(50, 10, 20, 20);
@@ -279,11 +297,18 @@ namespace GalvoLin
     /// </summary>
     public class InteractionCanvas : Canvas, IIntersectable, ChartInteractionConfiguarable
     {
-        private readonly ChartVisual _visual;
+        private ChartVisual _visual;
 
-        public InteractionCanvas(ChartVisual visual)
+        public InteractionCanvas(ChartVisual visual) : this()
         {
             _visual = visual;
+        }
+
+        /// <summary>
+        /// An interaction canvas whose chart is given later (Visual), as a RectDrawingCanvasContainer does.
+        /// </summary>
+        protected InteractionCanvas()
+        {
             Background = Brushes.Transparent;
             Cross.X.SetResourceReference(Shape.StrokeProperty, BrushKeys.L1);
             Cross.Y.SetResourceReference(Shape.StrokeProperty, BrushKeys.L1);
@@ -295,6 +320,13 @@ namespace GalvoLin
         }
 
         public event IntersectChangedHandler IntersectChanged;
+
+        /// <summary>The chart this canvas follows the mouse over.</summary>
+        public ChartVisual Visual
+        {
+            get => _visual;
+            set => _visual = value;
+        }
 
         public bool TryDataInBounds { get; set; } = true;
 
@@ -334,6 +366,8 @@ namespace GalvoLin
         public Dictionary<string, SeriesData> Intersect(Point? mouse)
         {
             var result = new Dictionary<string, SeriesData>();
+            if (_visual == null)
+                return result;
             var area = _visual.PlotArea;
             Point? at = mouse.HasValue && (!TryDataInBounds || area.Contains(mouse.Value)) ? mouse : null;
             if (at.HasValue)
@@ -356,6 +390,7 @@ namespace GalvoLin
             Cross.MoveTo(at.HasValue && result.Count > 0 ? at : null, area);
             ShowTip(at, result);
             IntersectChanged?.Invoke(result);
+            _visual.OnIntersectChanged(result);
             return result;
         }
 

@@ -6,13 +6,6 @@ namespace GalvoLin
 {
     public class StraightLineSeriesVisual : LineSeriesVisual
     {
-        public override Func<IVariable, Brush> Color
-        {
-            // Without its own color function, every point falls back to the pen's brush.
-            get { return base.Color ?? ((Func<IVariable, Brush>) (data => LinePen.Brush)); }
-            set { base.Color = value; }
-        }
-
         public override void PlotToDc(DrawingContext dc)
         {
             var crood = Croods;
