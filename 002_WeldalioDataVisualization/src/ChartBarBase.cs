@@ -13,6 +13,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using BratenorHelper = Weldalio.Sdk.BratenorData;
+using chart_family = Weldalio.Sdk.chart_family;
 
 namespace Weldalio.DataVisualization
 {
