@@ -10,10 +10,8 @@ namespace Weldalio.ContextImpl
     {
         partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory)
         {
-            interfaceFactory.AddInterfaceResolver<IMarketTimeManager>(() => Singleton<MarketTimeManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IBlockManager>(() => Singleton<BlockManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<ILimitStateManager>(() => Singleton<LimitStateManager>.GetInstance());
-            interfaceFactory.AddInterfaceResolver<IStockStatusQueryService>(() => StockQueryService.GetInstance());
             interfaceFactory.AddInterfaceResolver<IClientContextManager>(() => Singleton<ClientContextManager>.GetInstance());
         }
     }

@@ -21,6 +21,7 @@ namespace Weldalio.ContextImpl
 
             // Each resolver is a delegate, so a singleton is only created when its interface is
             // first requested.
+            interfaceFactory.AddInterfaceResolver<IMarketTimeManager>(() => Singleton<MarketTimeManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IConceptManager>(() => Singleton<ConceptManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IIndustryManager>(() => Singleton<IndustryManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IRegionIndexManager>(() => Singleton<RegionIndexManager>.GetInstance());
@@ -33,6 +34,7 @@ namespace Weldalio.ContextImpl
             interfaceFactory.AddInterfaceResolver<IStockQuery>(() => Singleton<StockQuery>.GetInstance());
             interfaceFactory.AddInterfaceResolver<ISecurityBelongTo>(() => Singleton<SecurityBelongTo>.GetInstance());           
             interfaceFactory.AddInterfaceResolver<IMultiStock>(() => Singleton<MultiStock>.GetInstance());
+            interfaceFactory.AddInterfaceResolver<IStockStatusQueryService>(() => StockQueryService.GetInstance());
             interfaceFactory.AddInterfaceResolver<IClawManager>(() => Singleton<ClawManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IRecentSecurityTracker>(() => RecentSecurityTracker.GetInstance());
             // The services whose classes are not built yet register in AppBusinessImpl.Pending.cs.

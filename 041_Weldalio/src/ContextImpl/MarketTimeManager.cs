@@ -51,7 +51,7 @@ namespace Weldalio.ContextImpl
             {
                 var request = await NewProtocol.DataCenter.RequestCandleV2(
                     security,
-                    (uint)Weldalio.Core.Periods.day,
+                    (uint)Weldalio.Core.Periods.day.Id(),
                     count,
                     end_time,
                     new List<Weldalio.Core.QuoteField>() { QuoteFields.close },

@@ -1,5 +1,7 @@
 using Weldalio.Core;
 using System;
+using System.Linq;
+using System.Threading.Tasks;
 
 namespace Weldalio.Util
 {
@@ -23,6 +25,37 @@ namespace Weldalio.Util
         public static long FromGarvitiaTimeWithLong(long lTime)
         {
             return long.Parse(FromGarvitiaTime(lTime).ToString("yyyyMMddHHmmssfff"));
+        }
+
+        /// <summary>
+        /// Whether a time falls in one of the security's trade spans of the day (bounds included).
+        /// False for a MinValue or MaxValue time, a bad security, or a session that cannot be
+        /// fetched; a fetched session is kept by time_zone_market_info_service for later calls.
+        /// </summary>
+        public static async Task<bool> GetIsInTradeTime(DateTime date, Security security)
+        {
+            if (date == DateTime.MinValue || date == DateTime.MaxValue || Security.IsNullOrBad(security))
+            {
+                return false;
+            }
+            var service = Weldalio.Sdk.time_zone_market_info_service.instance;
+            string session = service.GetSession(security);
+            if (string.IsNullOrEmpty(session))
+            {
+                var result = await Weldalio.Sdk.NewProtocol.DataCenter.RequestTodayTimeInfoV2(security);
+                if (result.IsBad)
+                {
+                    return false;
+                }
+                service.SaveData(security, result.AsString());
+                session = service.GetSession(security);
+                if (string.IsNullOrEmpty(session))
+                {
+                    return false;
+                }
+            }
+            var convertArg = Weldalio.Sdk.Helpers.GetTimeConvertArg(security, false, security);
+            return TradeTimeSpanCollectionHelper.GetTradeTime(security.Market, session, convertArg).Any(span => span.start <= date && span.stop >= date);
         }
 
         /// <summary>
