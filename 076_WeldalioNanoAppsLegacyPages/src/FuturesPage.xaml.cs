@@ -497,7 +497,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 {
                     if (personal_center.instance.GetBoolValue("CME/CME_TRIAL_TABLE"))
                     {
-                        CMEBusiness.CMEOperationTip.ShowFreeTrialTip(JwjysWidget);
+                        Weldalio.Sdk.CMEBusiness.CMEOperationTip.ShowFreeTrialTip(JwjysWidget);
                     }
 
                 }

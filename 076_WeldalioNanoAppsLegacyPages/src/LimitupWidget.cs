@@ -9,6 +9,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.Context;
 using System.Threading.Tasks;
 using System;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -1,4 +1,6 @@
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
 using Weldalio.Context;
 using Weldalio.UI.Controls;
 
@@ -47,6 +49,7 @@ public class SaveableDragTabItem : DragTabItem
         MinHeight = 23d;
         MaxHeight = 23d;
         DataModel = new DragTabItemDataModel();
+        AddRemoveAndAdjustMenu();
     }
 
     public SaveableDragTabItem(DragTabItemDataModel dataModel)
@@ -55,5 +58,24 @@ public class SaveableDragTabItem : DragTabItem
         MinHeight = 23d;
         MaxHeight = 23d;
         DataModel = dataModel;
+        AddRemoveAndAdjustMenu();
+    }
+
+    /// <summary>
+    /// The menu entries that take the tab off the strip and move its page to another section; the
+    /// tab control (DragTabControl.RemoveItemCommand / AdjustItemCommand) raises OnRemoveItem and
+    /// OnAdjustItem for them.
+    /// </summary>
+    private void AddRemoveAndAdjustMenu()
+    {
+        AddMenuItemDown(MenuEntry("移除", "Parent.RemoveItemCommand"), MenuEntry("调整至", "Parent.AdjustItemCommand"));
+    }
+
+    private MenuItem MenuEntry(string text, string commandPath)
+    {
+        var item = new MenuItem { Padding = new Thickness(2), Header = Weldalio.UI.Theme.Languages.GetCurrentLanguageText(text, true) };
+        item.SetBinding(MenuItem.CommandProperty, new Binding(commandPath) { Source = this });
+        item.CommandParameter = this;
+        return item;
     }
 }

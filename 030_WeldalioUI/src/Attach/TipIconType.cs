@@ -11,6 +11,11 @@ namespace Weldalio.UI.Attach
         NoIcon,
 
         /// <summary>
+        /// 无图标 (the name the CME tips give it)
+        /// </summary>
+        None = NoIcon,
+
+        /// <summary>
         /// 小筹图标
         /// </summary>
         Success,
@@ -49,6 +54,11 @@ namespace Weldalio.UI.Attach
         /// <summary>
         /// 发送失败（错误）图标
         /// </summary>
-        SMSErrors
+        SMSErrors,
+
+        /// <summary>
+        /// 热门 (the CME free-trial tip; Ruling 3: the next free number, shown without an icon of its own)
+        /// </summary>
+        Hot
     }
 }

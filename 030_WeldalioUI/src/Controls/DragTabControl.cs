@@ -12,7 +12,8 @@ namespace Weldalio.UI.Controls
     /// <summary>
     /// A tab control whose tabs (DragTabItem) are dragged into a new order along a DragTabPanel,
     /// with an add button and content slots left and right of the tabs. A tab's menu renames it
-    /// (RenamePageDialog), deletes it or resets it; each is told through the On...Item events,
+    /// (RenamePageDialog), deletes it or resets it (a tab that offers them also removes it from the
+    /// strip or moves its page to another section); each is told through the On...Item events,
     /// and so is a move. The panel's Sort (item indexes in display order) follows the items.
     /// </summary>
     public class DragTabControl : TabControl
@@ -46,12 +47,24 @@ namespace Weldalio.UI.Controls
                 OnDeleteItem?.Invoke(item);
             });
             ResetItemCommand = ItemCommand(item => OnResetItem?.Invoke(item));
+            RemoveItemCommand = ItemCommand(item =>
+            {
+                RemoveItem(item);
+                OnRemoveItem?.Invoke(item);
+            });
+            AdjustItemCommand = ItemCommand(item => OnAdjustItem?.Invoke(item));
         }
 
         public event Action<TabItem> OnDeleteItem;
         public event Action<TabItem> OnRenameItem;
         public event Action<TabItem> OnItemMoved;
         public event Action<TabItem> OnResetItem;
+
+        /// <summary>A tab taken off the strip; unlike a deleted one its page stays, to be shown again.</summary>
+        public event Action<TabItem> OnRemoveItem;
+
+        /// <summary>A tab whose page is to be moved to another section.</summary>
+        public event Action<TabItem> OnAdjustItem;
 
         public ICommand AddItemCommand { get; }
 
@@ -60,6 +73,10 @@ namespace Weldalio.UI.Controls
         public ICommand DeleteItemCommand { get; }
 
         public ICommand ResetItemCommand { get; }
+
+        public ICommand RemoveItemCommand { get; }
+
+        public ICommand AdjustItemCommand { get; }
 
         /// <summary>
         /// The panel the tabs stand in (template part HeaderPanel).

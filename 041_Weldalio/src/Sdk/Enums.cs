@@ -462,6 +462,15 @@ namespace Weldalio.Sdk
         hkfund,
         HGT_SGT_Trans_Rank,
         HGT_Trans_Vol_Top10,
+        // The lists the pages, plug-ins and B2B grids of 076, 089, 032, 034 name (Ruling 3: the next free numbers; Undefined is no list).
+        A1stcolumn_hold, A2ndcolumn_hold, AISimilaryStockGrid, A_INTERIOR_DATA_COLUMN, Attention,
+        BOARD_TYPE_AGUP, ConvertibleQuote, Custom, CustomizedGrid, FavouriteCommodity, FavouriteForeign,
+        GIT_JINRONG_FUTURES_GLOBAL, HKTranStockRank, HongKongWarrantSpread, HotPageBoard,
+        HotQuotesManager_Table_HK_JALSAVAN_Secondary, HotQuotesManager_Table_HK_JALSAVAN_Stock,
+        Intrade_Position, KEHUXXIADAN, MyFavourite, NewThreeBoardUSTD, Quote, ReviewLimitUp, SectorsBlock,
+        SecurityBoard, ShLightCard, StockAssist, USStockETF, Undefined, UsaETF, UsaStocks, YHDDRank, block,
+        intradeCanRepealGrid1, intradeDealGrid1, intradeFavorite, intrade_deal, intrade_favorite,
+        intrade_position, issuing_transaction, newThreeBoardB, three_new_board,
     }
 
     public enum HandlingThread

@@ -38,7 +38,16 @@ namespace Weldalio.Sdk
         /// </summary>
         public static ChartPointsTag GetChartGuid(ChartPostions position, bool isTrend)
         {
-            return XmlManagerPage.Instance.UserConfig.GetPageCoding(ModuleHost.CurrentPageName, position.ToString(), isTrend);
+            return GetChartGuid(ModuleHost.CurrentPageName, position.ToString(), isTrend);
+        }
+
+        /// <summary>
+        /// The same for the chart kept under a key of the named page (a place, or a floating
+        /// plug-in's instance guid).
+        /// </summary>
+        public static ChartPointsTag GetChartGuid(string pageName, string key, bool isTrend)
+        {
+            return XmlManagerPage.Instance.UserConfig.GetPageCoding(pageName, key, isTrend);
         }
     }
 }

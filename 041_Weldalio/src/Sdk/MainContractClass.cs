@@ -2,9 +2,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.DataModel.Business;
+using Weldalio.Util;
 
 namespace Weldalio.Sdk
 {
@@ -20,6 +22,10 @@ namespace Weldalio.Sdk
         private List<Security> mainContracts;
 
         private Task<List<Security>> loading;
+
+        private Dictionary<string, List<string>> industryVarieties = new Dictionary<string, List<string>>();
+
+        private List<string> industries = new List<string>();
 
         public static MainContractClass Getinstance() => instance;
 
@@ -64,6 +70,50 @@ namespace Weldalio.Sdk
         public string GetQuoteVarietyCode(string code)
         {
             return Regex.Replace(code ?? string.Empty, "[0-9]", string.Empty);
+        }
+
+        /// <summary>
+        /// The futures industries and the varieties of each (industry name to variety codes), from the
+        /// quote-tab config (UrlType.IndustryUrl: {"code":0,"msg":...,"data":{industry:[variety,...],...}},
+        /// the futures gateway's envelope). Asked for until a reply has come, then kept.
+        /// </summary>
+        public async Task<Dictionary<string, List<string>>> GetMainIndustryToVarietyAsync()
+        {
+            if (industries.Count == 0)
+            {
+                string text = await HttpHelper.HttpGetStringAsync(HttpManager.GetReplaceUrl(UrlType.IndustryUrl));
+                ReadIndustries(text);
+            }
+            return industryVarieties;
+        }
+
+        /// <summary>The industry names in the reply's order; empty until GetMainIndustryToVarietyAsync has had a reply.</summary>
+        public List<string> GetMainIndustryInfo()
+        {
+            return industries;
+        }
+
+        internal void ReadIndustries(string text)
+        {
+            if (string.IsNullOrEmpty(text))
+            {
+                return;
+            }
+            try
+            {
+                JObject reply = JObject.Parse(text);
+                if (reply["code"]?.ToString() != "0" || !(reply["data"] is JObject data))
+                {
+                    LogHelper.Quote.LogError($"Request futures industries error, code: {reply["code"]}, msg: {reply["msg"]}");
+                    return;
+                }
+                industryVarieties = data.ToObject<Dictionary<string, List<string>>>();
+                industries = data.Properties().Select(x => x.Name).ToList();
+            }
+            catch (Newtonsoft.Json.JsonException ex)
+            {
+                LogHelper.Quote.LogError($"Request futures industries: unreadable reply: {ex.Message}");
+            }
         }
 
         private List<Security> KeptContracts()

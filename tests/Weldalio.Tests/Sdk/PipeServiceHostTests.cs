@@ -5,6 +5,7 @@ using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk.ModuleModel.LumiPrimary;
 using Xunit;
 
 namespace Weldalio.Tests.Sdk
@@ -45,6 +46,47 @@ namespace Weldalio.Tests.Sdk
             Assert.Null(PipeServiceHost.ReadFrame(oversize));
             Assert.Null(PipeServiceHost.ReadFrame(new MemoryStream(new byte[] { 5, 0, 0, 0, 1 })));
             host.Dispose();
+        }
+
+        [Fact]
+        public async Task APageVisitIsCommittedOnTheNavigationStateTheShellLastGave()
+        {
+            var host = PipeServiceHost.Instance;
+            var connected = new TaskCompletionSource<bool>();
+            host.OnConnectionChanged += () => connected.TrySetResult(true);
+            host.Start("weldalio" + Guid.NewGuid().ToString("N"));
+            using var client = new NamedPipeClientStream(".", host.PipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+            client.Connect(5000);
+            await Task.WhenAny(connected.Task, Task.Delay(5000));
+            try
+            {
+                var visit = new NativeTarget { PrimaryPageId = "QuotationPage", SecondaryPageId = "HkPage" };
+                if (host.NavigationState == null)
+                {
+                    Assert.False(await host.CommitNavigationTargetAsync(visit, "visit", null));
+                }
+
+                // other frames and broken ones leave the state alone
+                await host.WriteFrameAsync(client, "not json");
+                await host.WriteFrameAsync(client, "{\"type\":\"notify\",\"name\":\"McpConfig\",\"data\":{\"generation\":\"x\"}}");
+                await host.WriteFrameAsync(client, "{\"type\":\"notify\",\"name\":\"NavigationState\",\"data\":{\"generation\":\"g7\",\"revision\":3}}");
+                for (int i = 0; i < 100 && host.NavigationState?.Generation != "g7"; i++)
+                    await Task.Delay(50);
+                Assert.Equal(3, host.NavigationState.Revision);
+
+                Assert.True(await host.CommitNavigationTargetAsync(visit, "visit", "r1"));
+                using var sent = JsonDocument.Parse(PipeServiceHost.ReadFrame(client));
+                Assert.Equal("NavigationSnapshot", sent.RootElement.GetProperty("name").GetString());
+                var data = sent.RootElement.GetProperty("data");
+                Assert.Equal("g7", data.GetProperty("generation").GetString());
+                Assert.Equal(3, data.GetProperty("revision").GetInt32());
+                Assert.Equal("visit", data.GetProperty("cause").GetString());
+                Assert.Equal("HkPage", data.GetProperty("target").GetProperty("secondaryPageId").GetString());
+            }
+            finally
+            {
+                host.Dispose();
+            }
         }
     }
 }

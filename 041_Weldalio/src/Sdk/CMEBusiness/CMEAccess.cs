@@ -16,6 +16,7 @@ using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Newtonsoft.Json;
+using JsonHelper = Weldalio.Util.JsonHelper;
 
 namespace Weldalio.Sdk.CMEBusiness
 {

@@ -6,6 +6,7 @@ using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using Weldalio.Core.Protocols;
+using Weldalio.Sdk.ModuleModel.LumiPrimary;
 
 namespace Weldalio.Sdk.ModuleModel
 {
@@ -52,6 +53,12 @@ namespace Weldalio.Sdk.ModuleModel
         public bool IsConnected => _pipe?.IsConnected == true;
 
         /// <summary>
+        /// The managing shell's navigation state (generation, revision), as its last NavigationState
+        /// notification gave it; null until one has come.
+        /// </summary>
+        public NavigationState NavigationState { get; private set; }
+
+        /// <summary>
         /// Starts serving on <paramref name="pipeName"/> on a background thread of its own (waiting for
         /// a client blocks); a second start, or an empty name, does nothing.
         /// </summary>
@@ -79,8 +86,10 @@ namespace Weldalio.Sdk.ModuleModel
                     OnConnectionChanged?.Invoke();
                     OnClientConnected?.Invoke();
                     // Reads until the client closes the pipe or sends a frame that breaks the limit.
-                    while (ReadFrame(pipe) != null)
+                    string frame;
+                    while ((frame = ReadFrame(pipe)) != null)
                     {
+                        Receive(frame);
                     }
                 }
                 catch (Exception e)
@@ -134,6 +143,47 @@ namespace Weldalio.Sdk.ModuleModel
         public Task<bool> SendCommandAsync(string type, string command, object data = null)
         {
             return SendMessageAsync(type, command, data);
+        }
+
+        /// <summary>
+        /// Tells the shell the page now shown (cause "visit", or "replay" after a restore) on the
+        /// navigation state it last gave, as a NavigationSnapshot notification; false without a state,
+        /// without a client or when the write fails.
+        /// </summary>
+        public Task<bool> CommitNavigationTargetAsync(NativeTarget target, string cause, string requestId)
+        {
+            var state = NavigationState;
+            if (state == null)
+            {
+                return Task.FromResult(false);
+            }
+            var snapshot = new NativeSnapshot { Generation = state.Generation, Revision = state.Revision, Cause = cause, RequestId = requestId, Target = target };
+            return SendMessageAsync("notify", "NavigationSnapshot", snapshot);
+        }
+
+        /// <summary>
+        /// A frame from the client, in the notifications' form {"type", "name", "data"}: a
+        /// NavigationState one (Ruling 4: the name of the state it carries) replaces the kept state;
+        /// others, and frames that are no such JSON, change nothing.
+        /// </summary>
+        internal void Receive(string frame)
+        {
+            try
+            {
+                using (var document = JsonDocument.Parse(frame))
+                {
+                    var root = document.RootElement;
+                    if (root.ValueKind == JsonValueKind.Object && root.TryGetProperty("name", out var name) && name.ValueKind == JsonValueKind.String
+                        && name.GetString() == nameof(NavigationState) && root.TryGetProperty("data", out var data) && data.ValueKind == JsonValueKind.Object)
+                    {
+                        NavigationState = JsonSerializer.Deserialize<NavigationState>(data.GetRawText());
+                    }
+                }
+            }
+            catch (JsonException e)
+            {
+                Logger.Error($"PipeServiceHost {PipeName}: unreadable frame: {e.Message}");
+            }
         }
 
         /// <summary>

@@ -48,6 +48,9 @@ public sealed class PrimaryModeRuntime : IDisposable
     /// ordinary.
     /// </summary>
     public static bool IsLumiChild => hasInitialized && requestedRole == PrimaryStartupRole.LumiChild;
+
+    /// <summary>Started as a child of the Prisalin shell, which manages its navigation.</summary>
+    public static bool IsPrisalinChild => hasInitialized && requestedRole == PrimaryStartupRole.PrisalinChild;
     private static bool hasInitialized;
     /// <summary>
     /// Before Initialize any caller may start; after it, only a Lumi child that owns the instance
