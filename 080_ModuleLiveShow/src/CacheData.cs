@@ -590,13 +590,13 @@ namespace Module.LiveShow
                 return;
             }
 
-            Weldalio.Sdk.Quotes.CodeListItem item;
-            item = (Weldalio.Sdk.Quotes.CodeListItem)reply.data[0];
+            Weldalio.Core.CodeListItem item;
+            item = reply.data[0];
             // The label can hold a code or a stock name. A code match uses the label text itself,
             // while a name match uses the code from the reply.
             if (item.code == lab.Text)
             {
-                string str = item.market.ToString();
+                string str = item.market_str;
                 Weldalio.Sdk.KeyboardElfResultCastArgs args1 = new Weldalio.Sdk.KeyboardElfResultCastArgs();
                 Security stk;
                 stk = new Security((Market)str, (Code)lab.Text);
@@ -609,7 +609,7 @@ namespace Module.LiveShow
             }
             else if (item.name == lab.Text)
             {
-                string str = item.market.ToString();
+                string str = item.market_str;
                 Weldalio.Sdk.KeyboardElfResultCastArgs args1 = new Weldalio.Sdk.KeyboardElfResultCastArgs();
                 Security stk;
                 stk = new Security((Market)str, (Code)item.code);

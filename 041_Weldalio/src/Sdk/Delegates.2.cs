@@ -95,5 +95,9 @@ namespace Weldalio.Sdk
         public static open_summary_rank_window open_summary_rank_window;
         public static change_color_ui change_color_ui;
         public static set_source_pop_window_rect SetSourcePopWindowRect;
+        /// <summary>An anchor followed or unfollowed (its fid, "true"/"false"); "-100" asks for a refresh.</summary>
+        public static Action<string, string> refresh_hot_followed;
+        /// <summary>Follows the anchor of the card shown last.</summary>
+        public static Action followed_anchor;
     }
 }

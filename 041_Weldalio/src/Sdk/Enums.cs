@@ -93,6 +93,7 @@ namespace Weldalio.Sdk
         None = none,
         // The chart handlers' name for a mouse click (038's enum names the same device MouseBtnL).
         MouseClick = mouse,
+        button = mouse,
     }
 
     public enum BratenorUserInput
@@ -111,6 +112,7 @@ namespace Weldalio.Sdk
         None = none,
         DoubleClick = d_click,
         Single = click,
+        single = click,
     }
 
     public enum ChartGroupBarTypes

@@ -19,6 +19,8 @@ using System.Text.Json;
 
 
 
+using AnchorCardMode = Module.LiveShow.AnchorCardMode;
+
 namespace Weldalio.Widgets
 {
     /// <summary>

@@ -7,7 +7,6 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System.Text.Json;
-using static Weldalio.Widgets.LiveShowSvrInterface;
 using Weldalio.Core;
 using System.Windows.Media.Animation;
 

@@ -3,10 +3,11 @@ using Weldalio.UI.Controls;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using static Weldalio.Widgets.LiveShowSvrInterface;
 using Weldalio.Core;
 using System.Text.Json;
 using Weldalio.Sdk;
+
+using WaringType = Module.LiveShow.WaringType;
 
 namespace Weldalio.Widgets
 {

@@ -12,6 +12,8 @@ using System.Windows.Media;
 using Weldalio.Sdk.Apm;
 
 
+using WaringType = Module.LiveShow.WaringType;
+
 namespace Weldalio.Widgets
 {
     /// <summary>

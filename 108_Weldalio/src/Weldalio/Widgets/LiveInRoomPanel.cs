@@ -6,6 +6,8 @@ using System.Windows.Input;
 using Weldalio.Core;
 using Weldalio.UI.Controls;
 
+using AnchorCardMode = Module.LiveShow.AnchorCardMode;
+
 namespace Weldalio.Widgets
 {
     /// <summary>

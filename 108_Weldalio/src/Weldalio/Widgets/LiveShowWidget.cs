@@ -10,6 +10,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 
+using SubTabItem = Module.LiveShow.LiveShowTabItem;
+
 namespace Weldalio.Widgets
 {
     /// <summary>
