@@ -108,7 +108,7 @@ namespace Module.CapitalFlow
         /// TabItem, only when that tab is selected.
         /// </summary>
         Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
-        public Security security { get { return _security; } set { if (_security == value) return; _security = value; if (!_security.market.IsOneOf(Markets.JalsavanIndex)) { is_bar_show = true; is_pie_show = true; } else { if (_security.code.ToString().Contains("883900")) { is_bar_show = true; is_pie_show = false; } else { is_bar_show = false; is_pie_show = false; this.Height = 88; arc_chart.Height = 88; } } if (!_security.market.IsOneOf(Markets.ShanghaiStockA, Markets.ShanghaiStockB, Markets.ShenzhenStockA, Markets.ShenzhenStockB, Markets.ShanghaiRisk, Markets.JalsavanIndex, Markets.QuitArrange)) { Visibility = System.Windows.Visibility.Collapsed; return; } else { Visibility = System.Windows.Visibility.Visible; if (!IsVisible) return; if (Parent is TabItem) if (!(Parent as TabItem).IsSelected) return; _lastedData = new CapitalFlowData(); do_sum_is_zero(_lastedData); do_all_request(); } } }
+        public Security security { get { return _security; } set { if (_security == value) return; _security = value; if (!_security.Market.IsOneOf(Markets.JalsavanIndex)) { is_bar_show = true; is_pie_show = true; } else { if (_security.Code.ToString().Contains("883900")) { is_bar_show = true; is_pie_show = false; } else { is_bar_show = false; is_pie_show = false; this.Height = 88; arc_chart.Height = 88; } } if (!_security.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShanghaiStockB, Markets.ShenzhenStockA, Markets.ShenzhenStockB, Markets.ShanghaiRisk, Markets.JalsavanIndex, Markets.QuitArrange)) { Visibility = System.Windows.Visibility.Collapsed; return; } else { Visibility = System.Windows.Visibility.Visible; if (!IsVisible) return; if (Parent is TabItem) if (!(Parent as TabItem).IsSelected) return; _lastedData = new CapitalFlowData(); do_sum_is_zero(_lastedData); do_all_request(); } } }
 
         List<Field> _fields = new List<Field>() { QuoteField.BIGBUYMONEY1, QuoteField.BIGSELLMONEY1, QuoteField.BIGBUYMONEY2, QuoteField.BIGSELLMONEY2, QuoteField.BIGBUYMONEY3, QuoteField.BIGSELLMONEY3, QuoteField.BIGBUYMONEY4, QuoteField.BIGSELLMONEY4 };
         List<Field> _l2fields = new List<Field>() { QuoteField.BIGBUY1, QuoteField.BIGSELL1, QuoteField.BIGBUY2, QuoteField.BIGSELL2, QuoteField.BIGBUY3, QuoteField.BIGSELL3, QuoteField.BIGBUY4, QuoteField.BIGSELL4, QuoteField.P_BIGBUY1, QuoteField.P_BIGSELL1, QuoteField.P_BIGBUY2, QuoteField.P_BIGSELL2, QuoteField.P_BIGBUY3, QuoteField.P_BIGSELL3, QuoteField.transaction_volume, QuoteField.transaction_amount };
@@ -118,7 +118,7 @@ namespace Module.CapitalFlow
             // Any earlier request is cancelled before the guard, so switching to a bad security
             // also stops the old reply.
             if (_realtime_requestor != null) _realtime_requestor.Cancel();
-            if (security.IsBad) return;
+            if (Security.IsNullOrBad(security)) return;
 
             RealtimeRequestArgs realtime_request_args = new RealtimeRequestArgs(new Security[] { _security },
                 is_level2 ? _l2fields : _fields);
@@ -1003,7 +1003,7 @@ namespace Module.CapitalFlow
         public override void StartDataFeed()
         {
             // A request is sent only when a security with both a code and a market is set.
-            if (_security.code != "" && _security.market != "")
+            if (_security.Code != "" && _security.Market != "")
                 do_all_request();
         }
 
@@ -1152,8 +1152,8 @@ namespace Module.CapitalFlow
         public override void MarketChanged(string market)
         {
             if (market.Length == 2)
-                if (!_security.IsBad)
-                    if (_security.market.ToString().IndexOf(market) == 1)
+                if (Security.IsGood(_security))
+                    if (_security.Market.ToString().IndexOf(market) == 1)
                         RestartDataFeed();
         }
 

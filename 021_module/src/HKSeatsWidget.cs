@@ -8,7 +8,7 @@ using Weldalio.Sdk.Quotes;
 using System.Linq;
 using System.Collections.ObjectModel;
 using Weldalio.Core;
-using QuoteField = Weldalio.Sdk.QuoteField;
+using QuoteField = Weldalio.Core.QuoteField;
 using SecurityField = Weldalio.Sdk.SecurityField;
 
 namespace module {

@@ -208,6 +208,15 @@ namespace module
             }
         }
 
+        /// <summary>
+        /// The note window's save: this older note group saves without a check, so a save is
+        /// always taken.
+        /// </summary>
+        System.Threading.Tasks.Task<bool> ICloseWindow.SaveNote(object sender) {
+            SaveNote(sender);
+            return System.Threading.Tasks.Task.FromResult(true);
+        }
+
         public void SaveNote(object sender) {
             // IsSave makes saving a one-time action for each instance. A second confirm, or a
             // cancel after a confirm, will not write again or raise the refresh again.

@@ -292,6 +292,8 @@ namespace Module.SecurityList
             get { return _security; }
         }
 
+        Security ISecurityCastable.Security => security;
+
         Security ILinkSecuritySettable.link_security
         {
             get { return link_security; }

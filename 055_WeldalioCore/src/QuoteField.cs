@@ -13,7 +13,7 @@ namespace Weldalio.Core
 	/// Quote field identified by FieldID together with FieldTradeClass, so the same id under two
 	/// trade classes counts as two fields.
 	/// </summary>
-	public class QuoteField : Field
+	public partial class QuoteField : Field
     {
         private readonly FieldDataType _dataType;
         private readonly UInt32 id;

@@ -48,9 +48,9 @@ namespace Module.TransactionDetails
                 // on, so rows without one are skipped entirely.
                 foreach(var d in real_data.data)
                 {
-                    string str_date_time = d[(Field)Weldalio.Sdk.QuoteField.date_time].ValueAs<string>();
+                    string str_date_time = d[(Field)Weldalio.Core.QuoteField.date_time].ValueAs<string>();
                     var dict = d;
-                    if (dict.ContainsKey((Field)Weldalio.Sdk.QuoteField.close))
+                    if (dict.ContainsKey((Field)Weldalio.Core.QuoteField.close))
                     {
                         string str_sel_date = picker.SelectedDate.Value.ToString("yyyyMMdd");
                         if (str_date_time == str_sel_date)
@@ -71,7 +71,7 @@ namespace Module.TransactionDetails
                             }
                             else
                             {
-                                _prev_close_price = dict[(Field)Weldalio.Sdk.QuoteField.close].ValueAs<double>();
+                                _prev_close_price = dict[(Field)Weldalio.Core.QuoteField.close].ValueAs<double>();
                                 _uplimit_price = _prev_close_price;
                             }
                             var trade_detail_req = new Weldalio.Sdk.Quotes.transaction_detail_RequestArgs(_security,
@@ -86,7 +86,7 @@ namespace Module.TransactionDetails
                         {
                             // Keeps the close of the latest non-matching row seen so far, so on a
                             // match it holds the close of the row just before the selected day.
-                            pre_close_price = dict[(Field)Weldalio.Sdk.QuoteField.close].ValueAs<double>();
+                            pre_close_price = dict[(Field)Weldalio.Core.QuoteField.close].ValueAs<double>();
                         }
                     }
                 }

@@ -77,7 +77,7 @@ namespace Module.BidAskBoard
 
             // Sell-side summary board showing average sell price and total sell count;
             // bid_security is its counterpart for the buy side further down.
-            var widget = create_board_Widget(new List<Weldalio.Sdk.Field>() { Weldalio.Sdk.QuoteField.avg_sell_price, Weldalio.Sdk.QuoteField.all_sell_count });
+            var widget = create_board_Widget(new List<Weldalio.Core.Field>() { Weldalio.Core.QuoteField.avg_sell_price, Weldalio.Core.QuoteField.all_sell_count });
             ask_security = widget as ISecuritySettable;
 
             main_panel.Children.Add(widget);
@@ -812,7 +812,7 @@ namespace Module.BidAskBoard
 
             // Buy-side summary board showing average buy price and total buy count. It is added
             // last so it sits at the bottom of the widget.
-            var widget1 = create_board_Widget(new List<Weldalio.Sdk.Field>() { Weldalio.Sdk.QuoteField.avg_buy_price, Weldalio.Sdk.QuoteField.all_buy_count });
+            var widget1 = create_board_Widget(new List<Weldalio.Core.Field>() { Weldalio.Core.QuoteField.avg_buy_price, Weldalio.Core.QuoteField.all_buy_count });
             bid_security = widget1 as ISecuritySettable;
 
             main_panel.Children.Add(widget1);

@@ -28,7 +28,7 @@ namespace Module.SomeInfos
             {
                 // Repeating the current security sends no new request, and a bad value is ignored,
                 // keeping the last good name on screen.
-                if (_security == value || value.IsBad) return;//같으면 그대로 유지.
+                if (_security == value || Security.IsNullOrBad(value)) return;//같으면 그대로 유지.
                 _security = value;
                 DoRequest();
             }
@@ -84,7 +84,7 @@ namespace Module.SomeInfos
         private void DoRequest() 
         {
             // Also reached from StartDataFeed, which can run before any security has been set.
-            if (security.IsBad) return;
+            if (Security.IsNullOrBad(security)) return;
             // Cancels the running request first, so at most one requestor is alive and switching
             // securities never leaves two feeds writing to the label.
             StopDataFeed();

@@ -1508,7 +1508,7 @@ namespace Module.LimitUpperGrid
                 var reply_temp = DataYesToday as Weldalio.Sdk.Quotes.SearchLikeSecurityReplyData;
 
                 //注册请求
-                var reqprice_args = new Weldalio.Sdk.Quotes.RealtimeRequestArgs(reply_temp.securities, new List<Weldalio.Sdk.QuoteField> { Weldalio.Sdk.QuoteField.rise_percentage, Weldalio.Sdk.QuoteField.latest })
+                var reqprice_args = new Weldalio.Sdk.Quotes.RealtimeRequestArgs(reply_temp.securities, new List<Weldalio.Core.QuoteField> { Weldalio.Core.QuoteField.rise_percentage, Weldalio.Core.QuoteField.latest })
                 {
                     // The realtime request carries the statistics data and the search reply, so
                     // the price handler can join quotes back to rows without instance state.
@@ -1518,7 +1518,7 @@ namespace Module.LimitUpperGrid
                 reqprice.DoneUI(Handle_YestodayLimitUpper_yestoday_securities_complation_real_time);
 
                 //注册订阅
-                var args_sub = new Weldalio.Sdk.Quotes.GenericSubscriptionArgs("LimitUpperGridModule.do_sub_subscribe", reply_temp.securities, new List<Weldalio.Sdk.QuoteField> { Weldalio.Sdk.QuoteField.rise_percentage, Weldalio.Sdk.QuoteField.latest })
+                var args_sub = new Weldalio.Sdk.Quotes.GenericSubscriptionArgs("LimitUpperGridModule.do_sub_subscribe", reply_temp.securities, new List<Weldalio.Core.QuoteField> { Weldalio.Core.QuoteField.rise_percentage, Weldalio.Core.QuoteField.latest })
                 {
                     user_data = new Tuple<LimitUpperSecurity, Weldalio.Sdk.Quotes.SearchLikeSecurityReplyData>(tuple_temp, reply_temp)
                 };
@@ -1657,7 +1657,7 @@ namespace Module.LimitUpperGrid
 
 
             //注册订阅
-            var args_sub = new Weldalio.Sdk.Quotes.GenericSubscriptionArgs("LimitUpperGridModule.do_sub_subscribe", reply_temp.securities, new List<Weldalio.Sdk.QuoteField> { Weldalio.Sdk.QuoteField.rise_percentage, Weldalio.Sdk.QuoteField.latest })
+            var args_sub = new Weldalio.Sdk.Quotes.GenericSubscriptionArgs("LimitUpperGridModule.do_sub_subscribe", reply_temp.securities, new List<Weldalio.Core.QuoteField> { Weldalio.Core.QuoteField.rise_percentage, Weldalio.Core.QuoteField.latest })
             {
                 // This RealtimeRequestArgs only carries data for the push handler and is never
                 // sent.

@@ -478,7 +478,7 @@ namespace Module.SecurityGrid
 				}
 				else
 				{
-					field = Weldalio.Sdk.QuoteField.FromID((uint)relate.id, relate.name);
+					field = Weldalio.Core.QuoteField.FromID((uint)relate.id, relate.name);
 				}
 
 				//之前保存过的禁用列

@@ -1,15 +1,14 @@
-namespace Weldalio.Sdk
+namespace Weldalio.Core
 {
-  using Enum;
   using System.Collections.Generic;
 
   
   /// <summary>
-  /// Field descriptor keyed by a numeric quote identifier. Instances are built only through FromID,
-  /// because every constructor is private. The display name is fixed at construction, and the data
-  /// type is always DataType.UserDefined.
+  /// The old SDK's catalog of quote fields by numeric identifier, part of the core QuoteField. Its
+  /// fields are built through FromID, whose constructors are private; the display name is fixed at
+  /// construction, and the data type is always FieldDataType.UserDefined.
   /// </summary>
-  public class QuoteField : Field
+  public partial class QuoteField
   {
     /// <summary>
     /// Takes the display name from id_name_map. An identifier the map lacks gets the "&lt;字段&gt;"
@@ -43,15 +42,15 @@ namespace Weldalio.Sdk
     /// therefore reach the base class with the same DataType.
     /// </summary>
     QuoteField(uint id, string value)
-      : this(id, new System.Tuple<string, DataType>(value, DataType.UserDefined))
+      : this(id, new System.Tuple<string, FieldDataType>(value, FieldDataType.UserDefined))
     { }
 
     /// <summary>
-    /// Single funnel into the base constructor. Item1 is the display name and Item2 is the data
+    /// Single funnel into the public constructor. Item1 is the display name and Item2 is the data
     /// type.
     /// </summary>
-    QuoteField(uint id, System.Tuple<string, DataType> property)
-      : base(id, property.Item1, property.Item2)
+    QuoteField(uint id, System.Tuple<string, FieldDataType> property)
+      : this(id, property.Item1, property.Item2)
     { }
 
     /// <summary>
@@ -59,7 +58,7 @@ namespace Weldalio.Sdk
     /// every catalog field below. It therefore depends on id_name_map being initialized before any
     /// of them, which C# guarantees only because the map's initializer appears earlier in the file.
     /// </summary>
-    static System.Tuple<string, DataType> PropertyOfID(uint id)
+    static System.Tuple<string, FieldDataType> PropertyOfID(uint id)
     {
       string name;
       // TryGetValue sets name to null when the key is absent. The null test below therefore marks
@@ -70,7 +69,7 @@ namespace Weldalio.Sdk
       // 2299 and 3837076, among others.
       if (name == null)
         name = "<字段>";
-      return new System.Tuple<string, DataType>(name, DataType.UserDefined);
+      return new System.Tuple<string, FieldDataType>(name, FieldDataType.UserDefined);
     }
 
     /// <summary>

@@ -92,5 +92,11 @@ namespace Weldalio.Sdk.ModuleModel
         F15_EH2_FUNC_DEFINE_F_I_0,
         F16_EH2_FUNC_DEFINE_F_I_0,
         F17_EH2_FUNC_DEFINE_F_I_0,
+        // The functions the modules' pools and lists give their grids (031, 049, 111; Ruling 3: the next free numbers).
+        F10,
+        open,
+        HF_AchievementProfitUpList,
+        FAVOURITE_CHECKBOX,
+        F10_zuixin_jiaoyi,
     }
 }
