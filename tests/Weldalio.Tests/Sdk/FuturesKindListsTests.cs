@@ -31,7 +31,7 @@ namespace Weldalio.Tests.Sdk
             {
                 var kinds = OptionKindClass.Getinstance();
                 await kinds.ReInitOptionKind();
-                Assert.Empty(await kinds.GetOptionKindList());
+                Assert.Empty(kinds.OptionKinds);
 
                 var list = await kinds.GetOptionKindList();
                 Assert.Equal(new[] { "50ETF", "豆粕" }, list.Select(k => k.display_name));

@@ -24,7 +24,7 @@ namespace Weldalio.Tests.Sdk
             Assert.False(await host.SendMessageAsync("notify", "McpConfig", new { enabled = true }));
 
             var connected = new TaskCompletionSource<bool>();
-            host.OnConnectionChanged += () => connected.TrySetResult(true);
+            host.OnConnectionChanged += () => { if (host.IsConnected) connected.TrySetResult(true); };
             host.Start("weldalio" + Guid.NewGuid().ToString("N"));
 
             using var client = new NamedPipeClientStream(".", host.PipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
@@ -53,7 +53,7 @@ namespace Weldalio.Tests.Sdk
         {
             var host = PipeServiceHost.Instance;
             var connected = new TaskCompletionSource<bool>();
-            host.OnConnectionChanged += () => connected.TrySetResult(true);
+            host.OnConnectionChanged += () => { if (host.IsConnected) connected.TrySetResult(true); };
             host.Start("weldalio" + Guid.NewGuid().ToString("N"));
             using var client = new NamedPipeClientStream(".", host.PipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
             client.Connect(5000);
