@@ -35,7 +35,7 @@ namespace Weldalio.Sdk
                     {
                         if (_manager == null)
                         {
-                            _manager = GetInstance();
+                            _manager = Weldalio.Util.Singleton<IndicatorParamterManager>.GetInstance();
                         }
                     }
                 }

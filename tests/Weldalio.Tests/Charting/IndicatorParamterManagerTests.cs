@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using Weldalio.Sdk;
+using Weldalio.Util;
+using Xunit;
+
+namespace Weldalio.Tests.Charting
+{
+    public class IndicatorParamterManagerTests
+    {
+        [Fact]
+        public void EveryNameReachesTheOneManager()
+        {
+            // Instance once called GetInstance, which called Instance back (a stack overflow on first use).
+            var manager = IndicatorParamterManager.Instance;
+            Assert.Same(manager, IndicatorParamterManager.GetInstance());
+            Assert.Same(manager, Singleton<IndicatorParamterManager>.GetInstance());
+        }
+
+        [Fact]
+        public void ParametersAreCheckedAgainstTheIndicatorsRanges()
+        {
+            var manager = IndicatorParamterManager.GetInstance();
+            Assert.Equal(new List<int> { 12, 26, 9 }, manager.GetDefaultParam(IndicatorKeys.MacdPack));
+            Assert.True(manager.IsParamCorrect(IndicatorKeys.MacdPack, new List<int> { 12, 26, 9 }));
+            Assert.False(manager.IsParamCorrect(IndicatorKeys.MacdPack, new List<int> { 12, 26 }));
+            Assert.False(manager.IsParamCorrect(IndicatorKeys.MacdPack, new List<int> { 4, 26, 9 }));
+            Assert.False(manager.IsParamCorrect("no such pack", new List<int> { 1 }));
+        }
+    }
+}
