@@ -27,7 +27,7 @@ namespace Weldalio.DataVisualization
     {
         #region 字段与构造函数
         private OnDataRelyChanged _OnMultiDataRelyChanged;
-        private readonly SuperTradeDatahandler _DataHandler = new SuperTradeDatahandler();
+        private readonly TrendDataHandler _DataHandler = new TrendDataHandler();
         private Security _security = Security.BadSecurity;
         private IPlotArea plotArea;
         private readonly PolyLineVisual _trendPolylinePlotter = new PolyLineVisual { IsDrawSkipLine = false }; //价

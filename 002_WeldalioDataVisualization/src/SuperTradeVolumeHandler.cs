@@ -433,12 +433,12 @@ namespace Weldalio.DataVisualization
 
         /// <summary>
         /// Returns a vertical segment from the zero baseline to the volume, mirrored when isAsk.
-        /// Requires the provider to be a SuperTradeDatahandler, otherwise it throws.
+        /// Requires the provider to be a TrendDataHandler, otherwise it throws.
         /// </summary>
         private Point[] GetAuctionPoint(DateTime date, double volumeCount, bool isAsk, double offsetY, double p1YAsk, double p1Y)
         {
             //集合竞价
-            var p1X = (_trendDataHandler as SuperTradeDatahandler).GetXAxis().DateTimeToPointX(date);
+            var p1X = (_trendDataHandler as TrendDataHandler).GetXAxis().DateTimeToPointX(date);
             //成交量始点，从0点开始
             var point1 = new Point(p1X, isAsk ? p1YAsk : p1Y);
             var point2 = new Point()

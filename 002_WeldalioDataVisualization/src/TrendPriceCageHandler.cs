@@ -315,6 +315,14 @@ namespace Weldalio.DataVisualization
             dwnLinePlotter.listParameter.Clear();
         }
 
+        /// <summary>
+        /// The cursor steps along the upper band, whose points share the trend's times.
+        /// </summary>
+        public override Tuple<Point, DateTime> GetMoveNextPoint(int offest, DateTime date)
+        {
+            return GetMoveNextPointSeriesData(this.uprSeries, offest, date);
+        }
+
         public override List<MainTitleArgs> GetTitleInfoDataSet(DateTime date)
         {
             return new List<MainTitleArgs>();
@@ -371,8 +379,8 @@ namespace Weldalio.DataVisualization
             // otherwise stack duplicate line parameters.
             uprLinePlotter.listParameter.Clear();
             dwnLinePlotter.listParameter.Clear();
-            CreatePolyLineParameter(PriceCagePenType.Up, uprSeries, uprLinePlotter.listParameter);
-            CreatePolyLineParameter(PriceCagePenType.Down, dwnSeries, dwnLinePlotter.listParameter);
+            CreatePolyLineParameter(PriceCagePenType.UpperPen, uprSeries, uprLinePlotter.listParameter);
+            CreatePolyLineParameter(PriceCagePenType.LowerPen, dwnSeries, dwnLinePlotter.listParameter);
         }
 
         /// <summary>
@@ -425,11 +433,11 @@ namespace Weldalio.DataVisualization
         private void CreatePolyLineParameter(PriceCagePenType priceCagePenType, PolyLineDataSet series_data, List<PolylineParameter> visualParamList)
         {
             var polylineParameter = new PolylineParameter();
-            if (priceCagePenType == PriceCagePenType.Up)
+            if (priceCagePenType == PriceCagePenType.UpperPen)
             {
                 polylineParameter.series_pen = TradeConfing.PriceCageUpperPen;
             }
-            else if (priceCagePenType == PriceCagePenType.Down)
+            else if (priceCagePenType == PriceCagePenType.LowerPen)
             {
                 polylineParameter.series_pen = TradeConfing.PriceCageLowerPen;
             }

@@ -173,7 +173,7 @@ namespace Weldalio.DataVisualization.ChartGroup
         /// </summary>
         private void HandleZoomAution(BoolArgs boolArgs)
         {
-            (trendPack.DataHandler as SuperTradeDatahandler).IsShrink = boolArgs.IsTrue;         
+            (trendPack.DataHandler as TrendDataHandler).IsShrink = boolArgs.IsTrue;         
             trendPack.SetXAxisSessionData(Security);
             trendPack.SetAutionSatatus();
             // 数据计算
