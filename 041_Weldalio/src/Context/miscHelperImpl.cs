@@ -42,6 +42,7 @@ namespace Weldalio.Context
                 interfaceFactory?.AddInterfaceResolver<IExplorerHelper>(() => { return Singleton<ExplorerHelper>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IMainMarketDomain>(() => { return Singleton<MainMarketDomain>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IStockLink>(() => { return Weldalio.Sdk.StockLinkClass.get_instance(); });
+                interfaceFactory?.AddInterfaceResolver<ISystemInfoHelper>(() => { return Singleton<SystemInfoHelper>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<ILanguageManager>(() => { return Singleton<LanguageManager>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IThemeManager>(() => { return Singleton<ThemeManager>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IStockNameCache>(() => { return Singleton<StockNameCache>.GetInstance(); });

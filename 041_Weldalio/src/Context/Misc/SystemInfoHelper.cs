@@ -41,6 +41,6 @@ namespace Weldalio.Context.Misc
         /// <summary>
         /// DPI scale is read from the OS helper at each access, so it follows display changes.
         /// </summary>
-        public double DpiScale => OS.dpi_scale;
+        public double DpiScale => Sdk.Misc.OS.dpi_scale;
     }
 }
