@@ -19,6 +19,8 @@ namespace Weldalio.Table.BaseModel
         intrade,
         /// <summary>A data-API column (its code in DataAPIData; the next free number).</summary>
         DataAPI,
+        /// <summary>The row-number column a favourites' scheme leads with (the next free number).</summary>
+        排序,
     }
 
     public enum ColumnAlignment

@@ -523,7 +523,7 @@ namespace Weldalio.Sdk
                 // running it again does not insert a second one.
                 if (!schemeDto.IDDtos.Any(it => it.FieldName == "排序"))
                 {
-                    schemeDto.IDDtos.Insert(0, new IDDtos("排序", 0, FieldValueColor.White, FieldValueFormat.General, 50));
+                    schemeDto.IDDtos.Insert(0, new IDDtos("排序", 0, FieldValueColor.white, FieldValueFormat.text, 50));
                 }
                 list_head_scheme_manager.instance.AddScheme(schemeDto, GridBoardTypes.selfstock_type);
                 return res;

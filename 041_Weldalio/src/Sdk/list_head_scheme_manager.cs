@@ -174,6 +174,15 @@ namespace Weldalio.Sdk
             SetBlockScheme(blockId, BlockKey(blockId), defs);
         }
 
+        /// <summary>Forgets the block's columns, its defaults and the scheme it used.</summary>
+        public void RemoveBlockItems(int blockId)
+        {
+            if (userSchemes.Value.Remove(BlockKey(blockId)))
+            {
+                save();
+            }
+        }
+
         public void SetDefaultBlockItems(int blockId, List<IDDtos> defs)
         {
             SetBlockScheme(blockId, DefaultKey, defs);
@@ -186,6 +195,130 @@ namespace Weldalio.Sdk
         public void SetBlockSchemeId(int blockId, string schemeId, bool UpCloud = true)
         {
             Board(BlockKey(blockId)).UsedID = schemeId;
+            save();
+        }
+
+        /// <summary>The id of the favourites' scheme in use.</summary>
+        public string favorite_type => GetUserComm().UsedID;
+
+        /// <summary>The favourites' schemes by id and name.</summary>
+        public Dictionary<string, string> favorite_schemes => GetUserComm().Schemes.GroupBy(it => it.ID).ToDictionary(it => it.Key, it => it.First().Name);
+
+        /// <summary>The version of the favourites' schemes the cloud last confirmed.</summary>
+        public long GetLocalFavVersion()
+        {
+            return GetUserComm().Version;
+        }
+
+        public void SetLocalFavouriteVersion(long version)
+        {
+            GetUserComm().Version = version;
+            save();
+        }
+
+        /// <summary>
+        /// Makes the scheme the favourites' one in use; true when that changed. Telling the cloud
+        /// (flag) is the caller's part, through NewProtocol.GroupHeader.
+        /// </summary>
+        public bool SetInUsed(string schemeId, bool flag = false)
+        {
+            var comm = GetUserComm();
+            if (comm.UsedID == schemeId)
+            {
+                return false;
+            }
+            comm.UsedID = schemeId;
+            save();
+            return true;
+        }
+
+        /// <summary>Adds the scheme to the board's schemes (or replaces the one of its id) and saves.</summary>
+        public bool AddScheme(SchemeDto scheme, GridBoardTypes boardType)
+        {
+            return AddOrUpdateScheme(scheme, boardType);
+        }
+
+        /// <summary>Replaces the user's scheme of the same id, on whichever board holds it; false when none does.</summary>
+        public bool UpdateScheme(SchemeDto scheme)
+        {
+            foreach (var board in Boards())
+            {
+                var index = board.Schemes.FindIndex(it => it.ID == scheme.ID);
+                if (index >= 0)
+                {
+                    board.Schemes[index] = scheme;
+                    save();
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        public bool ReNameScheme(string schemeId, string newName)
+        {
+            var scheme = GetSchemeById(schemeId);
+            if (scheme == null)
+            {
+                return false;
+            }
+            scheme.Name = newName;
+            save();
+            return true;
+        }
+
+        /// <summary>Moves the favourites' scheme to that place in their order (clamped to the list).</summary>
+        public bool ChangedOrder(string schemeId, int newOrder)
+        {
+            var schemes = GetUserComm().Schemes;
+            var scheme = schemes.FirstOrDefault(it => it.ID == schemeId);
+            if (scheme == null)
+            {
+                return false;
+            }
+            schemes.Remove(scheme);
+            schemes.Insert(Math.Max(0, Math.Min(newOrder, schemes.Count)), scheme);
+            save();
+            return true;
+        }
+
+        /// <summary>
+        /// A scheme got its cloud id: the scheme, the favourites' scheme in use and the blocks that
+        /// use it follow the new id.
+        /// </summary>
+        public void ModifiedSchemeId(string oldId, string newId)
+        {
+            foreach (var scheme in Boards().SelectMany(it => it.Schemes).Where(it => it.ID == oldId))
+            {
+                scheme.ID = newId;
+            }
+            foreach (var data in userSchemes.Value.Values.Where(it => it != null && it.UsedID == oldId))
+            {
+                data.UsedID = newId;
+            }
+            save();
+        }
+
+        /// <summary>Writes the favourites' schemes as they now stand back to the user's file.</summary>
+        public void ReStoreFavCaches()
+        {
+            save();
+        }
+
+        /// <summary>
+        /// The cloud's copy of the favourites' schemes replaces the local one (version, schemes,
+        /// scheme in use); schemes still waiting to be added to the cloud stay.
+        /// </summary>
+        public void MergeCloundVersion(SchemeDataDto cloud)
+        {
+            if (cloud == null)
+            {
+                return;
+            }
+            var comm = GetUserComm();
+            var pending = comm.Schemes.Where(it => it.SchemePreviewState == SchemePreviewStates.Add && !(cloud.Schemes?.Any(c => c.ID == it.ID) ?? false)).ToList();
+            comm.Version = cloud.Version;
+            comm.UsedID = cloud.UsedID;
+            comm.Schemes = (cloud.Schemes ?? new List<SchemeDto>()).Concat(pending).ToList();
             save();
         }
 

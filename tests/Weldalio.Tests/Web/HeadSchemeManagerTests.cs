@@ -68,5 +68,33 @@ namespace Weldalio.Tests.Web
             reloaded.SetBlockItems(7, new[] { Column(2, "涨幅") }.ToList());
             Assert.Equal(new[] { 2 }, reloaded.GetBlockItems(7).Select(it => it.ID));
         }
+
+        [Fact]
+        public void CloudCopyReplacesTheFavouritesButKeepsSchemesNotYetAddedAndNewIdsFollowEverywhere()
+        {
+            var manager = NewManager();
+            var local = SchemeDto.CreateNewSchemeDto("local1", "mine", "-1", "user", new[] { Column(1, "最新") }.ToList());
+            local.SchemePreviewState = SchemePreviewStates.Add;
+            manager.AddScheme(local, GridBoardTypes.selfstock_type);
+            manager.AddScheme(SchemeDto.CreateNewSchemeDto("old", "old", "-1", "user", new[] { Column(2, "涨幅") }.ToList()), GridBoardTypes.selfstock_type);
+            Assert.True(manager.SetInUsed("local1", true));
+            Assert.False(manager.SetInUsed("local1", true));
+            manager.SetBlockSchemeId(9, "local1", false);
+
+            manager.MergeCloundVersion(new Weldalio.UGC.Service.SchemeDataDto
+            {
+                Version = 5,
+                UsedID = "c1",
+                Schemes = { SchemeDto.CreateNewSchemeDto("c1", "cloud", "-1", "user", new[] { Column(3, "换手") }.ToList()) },
+            });
+            Assert.Equal(new[] { "c1", "local1" }, manager.GetUserComm().Schemes.Select(it => it.ID));
+            Assert.Equal((5L, "c1"), (manager.GetLocalFavVersion(), manager.favorite_type));
+
+            manager.ModifiedSchemeId("local1", "s9");
+            Assert.True(manager.ChangedOrder("s9", 0));
+            var reloaded = NewManager();
+            Assert.Equal(new[] { "s9", "c1" }, reloaded.GetUserComm().Schemes.Select(it => it.ID));
+            Assert.Equal(new[] { 1 }, reloaded.GetBlockItems(9).Select(it => it.ID));
+        }
     }
 }

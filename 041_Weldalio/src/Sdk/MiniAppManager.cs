@@ -1,0 +1,31 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// The mini apps' settings (such as "window_set": "only" or "always", whether a jump from a
+    /// mini-app window brings the main window up). They stand among the user's personal settings
+    /// under "mini_app/" + key (Ruling 4); a key never written reads as personal_center.bad_value.
+    /// </summary>
+    public class MiniAppManager
+    {
+        public static readonly MiniAppManager instance = new MiniAppManager(personal_center.instance);
+
+        private const string Prefix = "mini_app/";
+
+        private readonly personal_center settings;
+
+        public MiniAppManager(personal_center settings)
+        {
+            this.settings = settings;
+        }
+
+        public string get_key_value(string key)
+        {
+            return settings.GetValue(Prefix + key);
+        }
+
+        public bool write_key_value(string key, string value)
+        {
+            return settings.SetValue(Prefix + key, value);
+        }
+    }
+}
