@@ -10,21 +10,10 @@ namespace Weldalio.Sdk.Util
     /// </summary>
     public static class SystemInfosHelper
     {
-        /// <summary>The Windows versions in Weldalio.Core.Win's order, as the browser tests them.</summary>
-        public enum WinVersion
-        {
-            WindowsXp,
-            Windowsvista,
-            Windows7,
-            Windows8,
-            Windows8_1,
-            Windows10,
-            WindowsNext,
-        }
-
+        /// <summary>The running Windows (as Helpers.GetWindowsVersion gives it).</summary>
         public static WinVersion GetWindowsVersion()
         {
-            return (WinVersion)Weldalio.Core.Win.Helpers.GetWindowsVersion();
+            return Helpers.GetWindowsVersion();
         }
 
         public static string GetWindowsVersionName()

@@ -327,7 +327,7 @@ namespace Weldalio.Sdk.WebIntegration
             {
                 CefEventLog.EndInitBrowser();
                 WebBrowserLoadUrl(url);
-                if (SystemInfosHelper.GetWindowsVersion() == SystemInfosHelper.WinVersion.Windows7 && this.ActualHeight > CefConst.CefMinHeight)
+                if (SystemInfosHelper.GetWindowsVersion() == WinVersion.Windows7 && this.ActualHeight > CefConst.CefMinHeight)
                 {
                     Dispatcher.BeginInvoke(new Action(() =>
                     {
