@@ -15,7 +15,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
-using Weldalio.Api.User.v2;
 using System.Threading.Tasks;
 using Mvp;
 using Weldalio.Plugin.Interface;

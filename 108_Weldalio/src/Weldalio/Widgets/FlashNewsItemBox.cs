@@ -7,7 +7,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using Weldalio.Api.NewProtocol.Dics;
 using Weldalio.Sdk;
 using Weldalio.Core;
 using System.Windows.Input;

@@ -3,6 +3,7 @@ using Weldalio.Api.Quotes;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UGC.Service;

@@ -184,7 +184,7 @@ namespace Weldalio.Widgets
             var securityCode = this._security.Code.ToString().ToUpperInvariant();
             if (_security != null)
             {
-                if (Weldalio.Core.MarketTypeExtension.IsOption(_security.Market))
+                if (Weldalio.DataModel.Business.MarketTypeExtension.IsOption(_security.Market))
                 {
                     _chainBase = null;
                     _canvasData = null;
@@ -306,7 +306,7 @@ namespace Weldalio.Widgets
                     UpdateCanvasAsync();
                 }
 
-                if (Weldalio.Core.MarketTypeExtension.IsOption(_security.Market))
+                if (Weldalio.DataModel.Business.MarketTypeExtension.IsOption(_security.Market))
                 {
                     _gridSecurities = null;
                 }

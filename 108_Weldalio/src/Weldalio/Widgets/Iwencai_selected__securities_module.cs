@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Immutable;
 using System.Runtime.CompilerServices;
 using System.Windows;
-using Window = Weldalio.Sdk.Components.Controls.Window;
 using HOP.SDK.Localization;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;

@@ -17,7 +17,6 @@ using Weldalio.Sdk.ModuleModel;
 using HOP.SDK.Localization;
 using HOP.SDK.ThirdPartyIntegration;
 using Newtonsoft.Json;
-using Window = Weldalio.Sdk.Components.Controls.Window;
 
 namespace Weldalio.Widgets
 {

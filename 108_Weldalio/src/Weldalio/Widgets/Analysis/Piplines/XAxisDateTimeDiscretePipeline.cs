@@ -7,6 +7,7 @@ using GalvoLin;
 using GalvoLin.Abstractions;
 using GalvoLin.Charting;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Widgets.SeriesPacks;
 using Jalsavan.Sdk;
 using static GalvoLin.DataExtension;
