@@ -65,6 +65,8 @@ namespace Weldalio.Table.BaseModel
         white_text,
         rise_fall_by_rise_percent,
         COMMON,
+        /// <summary>The name the Wencai cells give the colour by the value's sign against zero.</summary>
+        ZeroColor = rise_fall_by_zero,
     }
 
     public enum FieldValueFormat
@@ -129,6 +131,8 @@ namespace Weldalio.Table.BaseModel
         number_yi,                  //数值亿为单位 <id:4505,tt:3997,tp:11023>
         DateTimeToDateStr,
         ratio_to_percentage_with_plus,  //比率转百分比,<=0期间,带+
+        /// <summary>The name the Wencai cells give the percentage format.</summary>
+        Percentage = percentage,
     }
 
     public enum SchemePreviewStates
@@ -140,6 +144,15 @@ namespace Weldalio.Table.BaseModel
         ReName = 4,
         Switch = 5,                     //切换数据方案
         ChangedOrder = 6,               //修改列顺序
+
+        // The names newer callers give the same states: settled (None, Enabled), not yet added to
+        // the cloud (未保存), and the short forms of Remove, ReName and ChangedOrder.
+        None = Default,
+        Enabled = Default,
+        未保存 = Add,
+        Delete = Remove,
+        Rename = ReName,
+        ChangeOrder = ChangedOrder,
     }
 
     public static class HeadDefines
