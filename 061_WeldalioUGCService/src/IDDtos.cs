@@ -19,6 +19,8 @@ namespace Weldalio.Table.BaseModel
         intrade,
         /// <summary>A data-API column (its code in DataAPIData; the next free number).</summary>
         DataAPI,
+        /// <summary>The row-number column a favourites' scheme leads with (the next free number).</summary>
+        排序,
     }
 
     public enum ColumnAlignment
@@ -144,6 +146,15 @@ namespace Weldalio.Table.BaseModel
         ReName = 4,
         Switch = 5,                     //切换数据方案
         ChangedOrder = 6,               //修改列顺序
+
+        // The names newer callers give the same states: settled (None, Enabled), not yet added to
+        // the cloud (未保存), and the short forms of Remove, ReName and ChangedOrder.
+        None = Default,
+        Enabled = Default,
+        未保存 = Add,
+        Delete = Remove,
+        Rename = ReName,
+        ChangeOrder = ChangedOrder,
     }
 
     public static class HeadDefines
