@@ -10,8 +10,6 @@ using System.Windows;
 using Weldalio.EventAggragetor;
 using Google.Protobuf;
 using Weldalio.Api.Quotes;
-using Weldalio.Api.Web;
-using Weldalio.Api.Web.Analysises;
 using Weldalio.Core.DataModel;
 using System.Linq.Expressions;
 
@@ -19,7 +17,6 @@ using Weldalio.Core.Extension;
 
 using System.Xml.Linq;
 using Weldalio.Core.Interfaces;
-using Weldalio.Core.Extensions;
 
 
  
@@ -647,11 +644,11 @@ namespace Weldalio.Sdk.Cache
             // The Level2 permission of the current token picks the field set, which fixes this
             // table's columns and the shared index map.
             var bHasLevel2Permission = NewProtocol.CurrentToken.AuthPassport.IsLevel2();
-            var fields = RequestIds.defulatfields;
-            var extraFields = RequestIds.ExtraDefaultFields;
+            var fields = TrendDetailsRequestIds.DefaultFields;
+            var extraFields = TrendDetailsRequestIds.ExtraDefaultFields;
             if (bHasLevel2Permission)
             {
-                fields = RequestIds.Level2fields;
+                fields = TrendDetailsRequestIds.Level2DefaultFields;
             }
 
 
@@ -789,10 +786,10 @@ namespace Weldalio.Sdk.Cache
 
 
                 var bHasLevel2Permission = NewProtocol.CurrentToken.AuthPassport.IsLevel2();
-                var ids = RequestIds.defulatfields;
+                var ids = TrendDetailsRequestIds.DefaultFields;
                 if (bHasLevel2Permission)
                 {
-                    ids = RequestIds.Level2fields;
+                    ids = TrendDetailsRequestIds.Level2DefaultFields;
                 }
 
 
@@ -1390,7 +1387,7 @@ namespace Weldalio.Sdk.Cache
 
                                         extraDatas[QuoteFields.JLR].TryValueAsDouble(out jlr);
                                         extraDatas[QuoteFields.ZGB].TryValueAsDouble(out zgb);
-                                        extraDatas[QuoteFields.PRETYPE].TryValueAsInt32(ref pretype);
+                                        extraDatas[QuoteFields.PRETYPE].TryValueAsInt32(out pretype);
 
                                         int colIndex = DataColumnIndexs[(int)QuoteFields.latest.FieldID];
                                         object vv = row[colIndex];
@@ -1693,10 +1690,10 @@ namespace Weldalio.Sdk.Cache
 
 
                 var bHasLevel2Permission = NewProtocol.CurrentToken.AuthPassport.IsLevel2();
-                var ids = RequestIds.defulatfields;
+                var ids = TrendDetailsRequestIds.DefaultFields;
                 if (bHasLevel2Permission)
                 {
-                    ids = RequestIds.Level2fields;
+                    ids = TrendDetailsRequestIds.Level2DefaultFields;
                 }
 
               
