@@ -8,6 +8,7 @@ using Weldalio.Plugins;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.ModuleModel.LumiPrimary;
+using Weldalio.Sdk.ModuleModel.PrisalinPrimary;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using PageNames = Weldalio.Context.Misc.PageNames;

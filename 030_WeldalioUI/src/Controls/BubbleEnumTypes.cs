@@ -34,6 +34,13 @@ namespace Weldalio.UI.Controls
         Delay = OnTimeout,
 
         /// <summary>
+        /// 定时关闭气泡 (the CME tips' names): Clock 同 OnTimeout, ClickClose 同 OnClick, SideMouseLeave 同 OnLeaveTarget
+        /// </summary>
+        Clock = OnTimeout,
+        ClickClose = OnClick,
+        SideMouseLeave = OnLeaveTarget,
+
+        /// <summary>
         /// 自动关闭气泡：同 OnTimeout
         /// </summary>
         AutoClose = OnTimeout,

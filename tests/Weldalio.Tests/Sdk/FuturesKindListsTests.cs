@@ -31,8 +31,9 @@ namespace Weldalio.Tests.Sdk
             {
                 var kinds = OptionKindClass.Getinstance();
                 await kinds.ReInitOptionKind();
-                Assert.Empty(await kinds.GetOptionKindList());
+                Assert.Empty(kinds.OptionKinds);
 
+                // the refused ask is not kept: the next call asks again
                 var list = await kinds.GetOptionKindList();
                 Assert.Equal(new[] { "50ETF", "豆粕" }, list.Select(k => k.display_name));
                 Assert.Equal("510050", list[0].link_code);
