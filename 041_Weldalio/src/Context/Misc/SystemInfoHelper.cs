@@ -25,7 +25,7 @@ namespace Weldalio.Context.Misc
 
         public string TimeZoneInfo => SystemInfosHelper.GetTimeZoneInfo();
 
-        public ISystemInfoHelper.WinVersion WindowsVersion => SystemInfosHelper.GetWindowsVersion();
+        public ISystemInfoHelper.WinVersion WindowsVersion => (ISystemInfoHelper.WinVersion)(int)SystemInfosHelper.GetWindowsVersion();
 
         public string WindowsVersionName => SystemInfosHelper.GetWindowsVersionName();
 
@@ -41,6 +41,6 @@ namespace Weldalio.Context.Misc
         /// <summary>
         /// DPI scale is read from the OS helper at each access, so it follows display changes.
         /// </summary>
-        public double DpiScale => OS.dpi_scale;
+        public double DpiScale => Sdk.Misc.OS.dpi_scale;
     }
 }
