@@ -1,11 +1,5 @@
-using about;
-using as_light_chart;
-using candle_light_chart;
-using data_provider;
 using Weldalio;
 using Weldalio.Sdk;
-using line_light_chart;
-using serializeData;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,9 +7,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Xml.Serialization;
-using xtick_setter;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
   /// <summary>
   /// Stored form of a horizontal line: one time and price point that CreateGraphics turns back into

@@ -4,13 +4,17 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 
-namespace Module.Charting {
+namespace Weldalio.Widgets {
 	/// <summary>
 	/// Display-only holding-cost line: a horizontal line across the plot area at lineStart.Y. It
 	/// has no handles and cannot be moved.
 	/// </summary>
 	public class GraphicsPositionLine : GraphicsBase {
 		protected Point lineStart;
+		/// <summary>New candles pushed the chart left: the anchor moves with them (the line spans the plot area, so only its label's anchor changes).</summary>
+		public override void MoveLineWhenPush(double offset) {
+			lineStart.X -= offset;
+		}
 		public double d_start = 0;
 		/// <summary>
 		/// _ratio holds the quantity shown in the label, and _price the cost.

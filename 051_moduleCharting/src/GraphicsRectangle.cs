@@ -4,7 +4,7 @@ using System.Windows.Media;
 using System.Windows;
 using System.Xml.Serialization;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// Outline rectangle; its edges and Rectangle come from GraphicsRectangleBase.

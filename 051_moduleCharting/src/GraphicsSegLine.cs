@@ -4,7 +4,7 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// 直线
@@ -15,6 +15,13 @@ namespace Module.Charting
         protected Point lineStart;
         /// <summary>线段结束位置</summary>
         protected Point lineEnd;
+
+        /// <summary>New candles pushed the chart left: both ends move with them (the 108 generation's GraphicsBase asks it).</summary>
+        public override void MoveLineWhenPush(double offset)
+        {
+            lineStart.X -= offset;
+            lineEnd.X -= offset;
+        }
 
         /// <summary>基本函数</summary>
         public GraphicsSegLine(Point start, Point end, double lineWidth, Color objectColor,int fuquan_state,int version,bool auto_resize = false)

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Media;
 using System.Windows;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// 框选矩形

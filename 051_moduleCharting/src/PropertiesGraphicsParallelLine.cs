@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// Stored form of a parallel channel: three anchors as time and price, rebuilt on the chart

@@ -5,7 +5,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
   internal class Tool5LangLine : ToolObject
   {

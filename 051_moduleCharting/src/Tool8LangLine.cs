@@ -5,7 +5,7 @@ using System.Windows.Input;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// Tool for a Graphics8LangLine: a click starts the object with a 1-pixel diagonal second

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Input;
 using Weldalio.Sdk.Quotes;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// Arrow-line tool: a click starts a new arrow whose second point is then dragged into place.

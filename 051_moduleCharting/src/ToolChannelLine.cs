@@ -1,9 +1,8 @@
 using System;
 using System.Windows.Input;
 using System.Windows;
-using quoteSystem;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
   //通道线
   internal class ToolChannelLine:ToolObject

@@ -2,7 +2,7 @@ using System;
 using System.Windows.Input;
 using System.Windows;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
   //椭圆
   internal class ToolEllipse : ToolRectangleBase

@@ -5,7 +5,7 @@ using System.Windows.Input;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// Eraser tool: a left click deletes the topmost drawing under the pointer, a right click

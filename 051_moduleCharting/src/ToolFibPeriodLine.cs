@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Input;
 using Weldalio.Sdk.Quotes;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// Fibonacci period tool: one click starts the drawing and the next click ends it.

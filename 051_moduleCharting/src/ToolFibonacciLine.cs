@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Input;
 using Weldalio.Sdk.Quotes;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// Fibonacci tool: one click starts the drawing, the next click while it is being added ends

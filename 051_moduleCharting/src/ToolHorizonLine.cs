@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Input;
 using Weldalio.Sdk.Quotes;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// Horizontal-line tool: a single point places the whole line, and the drawing state is not set

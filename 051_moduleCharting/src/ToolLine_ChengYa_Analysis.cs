@@ -6,7 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using Weldalio.Core;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// Support and resistance tool: it is not placed by mouse. It asks the quote service for the

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     class ToolSegLine : ToolObject
     {

@@ -5,7 +5,7 @@ using System.Windows.Input;
 using Weldalio.Sdk.Quotes;
 
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// Speed-resistance tool: a click starts the object, and its second point is then dragged into

@@ -3,9 +3,7 @@ using System.Xml.Serialization;
 using System.Windows.Media;
 using Weldalio.Widgets;
 using System.Windows;
-using static Weldalio.Widgets.Graphics3DLIne;
 using System.Windows.Input;
-using static Weldalio.Widgets.GraphicsLineSegment;
 using Weldalio.UI;
 
 namespace Weldalio.Widgets

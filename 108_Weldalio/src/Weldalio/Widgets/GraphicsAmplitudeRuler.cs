@@ -4,7 +4,6 @@ using System.Windows.Media;
 using Weldalio.Widgets;
 using System.Windows;
 using Weldalio.UI;
-using static Weldalio.Widgets.GraphicsLineSegment;
 using System.Windows.Input;
 using static Weldalio.UI.Theme;
 

@@ -3,7 +3,6 @@ using System.Xml.Serialization;
 using System.Windows.Media;
 using Weldalio.Widgets;
 using System.Windows;
-using static Weldalio.Widgets.GraphicsLineSegment;
 using Weldalio.UI;
 using System.Windows.Input;
 
