@@ -25,7 +25,7 @@ namespace Weldalio.Context.Misc
 
         public string TimeZoneInfo => SystemInfosHelper.GetTimeZoneInfo();
 
-        public ISystemInfoHelper.WinVersion WindowsVersion => SystemInfosHelper.GetWindowsVersion();
+        public ISystemInfoHelper.WinVersion WindowsVersion => (ISystemInfoHelper.WinVersion)SystemInfosHelper.GetWindowsVersion();
 
         public string WindowsVersionName => SystemInfosHelper.GetWindowsVersionName();
 

@@ -67,12 +67,6 @@ namespace Weldalio.Sdk.Util
 
         public static string MulGetHardwareInfo(HardwareEnum hardType, string keyName = "") => WMIinfo.MulGetHardwareInfo(hardType, keyName);
 
-        /// <summary>The running Windows (Weldalio.Core.Win.Helpers' reading, whose members come in the same order).</summary>
-        public static ISystemInfoHelper.WinVersion GetWindowsVersion()
-        {
-            return (ISystemInfoHelper.WinVersion)(int)Weldalio.Core.Win.Helpers.GetWindowsVersion();
-        }
-
         // The servers' public key, as the danmaku client holds it (not shipped: the encryption
         // fails and the id stays empty).
         private const string ImeiPublicKey = "-----BEGIN PUBLIC KEY-----\r\n<RSA_PUBLIC_KEY_PLACEHOLDER>\r\n-----END PUBLIC KEY-----";
