@@ -1,3 +1,4 @@
+using Weldalio.Sdk.DataApi;
 using Weldalio.Core.Interfaces.DataAccess.Business;
 using Weldalio.Core.Interfaces.DataAccess.DataProviders;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
