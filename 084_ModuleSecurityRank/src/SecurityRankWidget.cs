@@ -1,3 +1,4 @@
+using Weldalio.Context.Misc;
 using System;
 using System.Collections.Generic;
 using System.Linq;

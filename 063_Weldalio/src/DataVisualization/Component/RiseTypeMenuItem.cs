@@ -1,3 +1,4 @@
+using Weldalio.Context.Misc;
 using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;

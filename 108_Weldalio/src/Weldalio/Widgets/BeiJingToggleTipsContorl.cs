@@ -1,3 +1,4 @@
+using Weldalio.Context.Misc;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
 using System;

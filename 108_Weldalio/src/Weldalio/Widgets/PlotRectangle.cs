@@ -1,3 +1,4 @@
+using Weldalio.Context.Misc;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
 using Weldalio.Core.Common;

@@ -1,3 +1,4 @@
+using Weldalio.Context.Misc;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
 using System;
