@@ -1,3 +1,4 @@
+using Weldalio.CompositeControl;
 using Weldalio.Sdk;
 
 namespace Weldalio.Common
