@@ -35,8 +35,6 @@ namespace Weldalio.Context
                 interfaceFactory?.AddInterfaceResolver<IHuaCodeManager>(() => { return Weldalio.Sdk.HuaCodeManager.instance; });
                 interfaceFactory?.AddInterfaceResolver<IIpcHelper>(() => { return Singleton<IpcHelper>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<ITradeClientController>(() => { return TradeClientControllerImpl.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<ITrendDetailsDataCache>(() => { return Weldalio.Sdk.TrendDetailsDataCache.instance; });
-                interfaceFactory?.AddInterfaceResolver<ITradeProtocolFactory>(() => { return Singleton<Weldalio.Sdk.TradeProtocol.TradeProtocolFactory>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IStockWarnManager>(() => { return Singleton<StockWarnManager>.GetInstance(); });
             }
         }

@@ -62,7 +62,9 @@ namespace Weldalio.Context
                 interfaceFactory?.AddInterfaceResolver<ITimeHelper>(() => { return Singleton<TimeHelper>.GetInstance(); });
                 // The trade services are resolved like the rest, so a trade component created
                 // lazily is not built until something asks for it.
+                interfaceFactory?.AddInterfaceResolver<ITrendDetailsDataCache>(() => { return Weldalio.Sdk.TrendDetailsDataCache.instance; });
                 interfaceFactory?.AddInterfaceResolver<ITradeDataManager>(() => { return TradeAccountManger.instance; });
+                interfaceFactory?.AddInterfaceResolver<ITradeProtocolFactory>(() => { return Singleton<Weldalio.Sdk.TradeProtocol.TradeProtocolFactory>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IRegisterHotKey>(() => { return Weldalio.Sdk.RegisterHotKey.Current; });
                 interfaceFactory?.AddInterfaceResolver<IBossKey>(() => { return Weldalio.Sdk.BossKey.Current; });
                 interfaceFactory?.AddInterfaceResolver<IFormulas>(() => { return Singleton<Formulas>.GetInstance(); });
