@@ -1,10 +1,8 @@
 using Weldalio.Core;
-using Weldalio.Core.Business;
 using Weldalio.NanoApps;
 using Weldalio.Plugins;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Snappy;
 using Weldalio.Widgets;
 using System;
 using System.Windows;

@@ -2,13 +2,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Weldalio.Core;
-using Weldalio.Core.Business;
 using Weldalio.Core.Protocols;
-using Weldalio.Snappy;
 using Weldalio.Sdk;
 using Weldalio.Widgets;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Security;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.NanoApps.LegacyPages;
 

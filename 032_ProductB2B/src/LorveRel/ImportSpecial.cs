@@ -1,4 +1,3 @@
-using Weldalio.Core.Utility;
 
 namespace Product.B2B.LorveRel
 {

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Utility;
 namespace Product.B2B.LorveRel
 {
     public class Product : B2BProduct

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.IO;
 
 namespace Product.B2B.ZalvoVel
 {

@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using System.Xml.Serialization;
+using Newtonsoft.Json;
+using Weldalio.Core.Operations;
+using Weldalio.Sdk.SelfBlock;
+using Weldalio.Util;
+
+namespace Product.B2B
+{
+    /// <summary>
+    /// The product's file, text and machine helpers that 032's files reach through
+    /// <see cref="Instance"/>; an edition may derive its own (ZalvoVel's <c>UtilitySpecial</c>).
+    /// </summary>
+    public class Utility
+    {
+        public static Utility Instance { get; set; } = new Utility();
+
+        /// <summary>A file the product ships beside the program (<c>ProductRes/...</c>).</summary>
+        public virtual string GetPath(string relativePath)
+        {
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, relativePath);
+        }
+
+        /// <summary>Writes the value as XML, making the file's folder when it is missing.</summary>
+        public void SerializeWithXML(Type type, object value, string filePath)
+        {
+            var folder = Path.GetDirectoryName(filePath);
+            if (!string.IsNullOrEmpty(folder))
+            {
+                Directory.CreateDirectory(folder);
+            }
+            using (var stream = File.Create(filePath))
+            {
+                new XmlSerializer(type).Serialize(stream, value);
+            }
+        }
+
+        /// <summary>The value an XML file holds; null when there is no file.</summary>
+        public object DeserializeWithXML(Type type, string filePath)
+        {
+            if (!File.Exists(filePath))
+            {
+                return null;
+            }
+            using (var stream = File.OpenRead(filePath))
+            {
+                return new XmlSerializer(type).Deserialize(stream);
+            }
+        }
+
+        public void SerializeJsonFile<T>(T value, string filePath)
+        {
+            var folder = Path.GetDirectoryName(filePath);
+            if (!string.IsNullOrEmpty(folder))
+            {
+                Directory.CreateDirectory(folder);
+            }
+            File.WriteAllText(filePath, JsonConvert.SerializeObject(value));
+        }
+
+        /// <summary>The value a JSON file holds; the type's default when there is no file.</summary>
+        public async Task<T> DeserializeJsonFileAsync<T>(string filePath)
+        {
+            if (!File.Exists(filePath))
+            {
+                return default(T);
+            }
+            using (var reader = new StreamReader(filePath))
+            {
+                return JsonConvert.DeserializeObject<T>(await reader.ReadToEndAsync());
+            }
+        }
+
+        public string MakeQueryString(IDictionary<string, string> kvs)
+        {
+            return EncodingHelper.MakeQueryString(kvs);
+        }
+
+        /// <summary>The first network adapter's address, its byte pairs joined by <paramref name="separator"/>.</summary>
+        public string GetMacAddress(string separator)
+        {
+            return HardWareHelper.GetMacAddress()?.Replace("-", separator);
+        }
+
+        public string CalculateMD5(string text)
+        {
+            return HealthReport.CaculateMD5(text);
+        }
+
+        /// <summary>The bytes as lower-case hex digits, two a byte.</summary>
+        public string ConvertHexToString(byte[] bytes)
+        {
+            return BitConverter.ToString(bytes).Replace("-", string.Empty).ToLowerInvariant();
+        }
+    }
+}
