@@ -59,6 +59,11 @@ namespace Weldalio.UI.Attach
         /// <summary>
         /// 热门 (the CME free-trial tip; Ruling 3: the next free number, shown without an icon of its own)
         /// </summary>
-        Hot
+        Hot,
+
+        /// <summary>
+        /// 深色实心圆警告图标 (Ruling 3: the next free number, drawn as the warning tip)
+        /// </summary>
+        WarnDarkCircleFilled
     }
 }

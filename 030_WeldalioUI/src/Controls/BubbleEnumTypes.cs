@@ -115,6 +115,11 @@ namespace Weldalio.UI.Controls
         /// 气泡在屏幕的中心
         /// </summary>
         Center,
-        BottomLeft // 画线提示的位置（气泡按默认放在遮罩中心）
+        BottomLeft, // 画线提示的位置（气泡按默认放在遮罩中心）
+
+        /// <summary>
+        /// 气泡在遮罩的上方，靠右对齐
+        /// </summary>
+        TopRight
     }
 }

@@ -108,7 +108,7 @@ namespace Weldalio.UI.Controls
                     case TipIconType.Success: IconGeometryKey = "DrawingGroup.SuccessTip"; break;
                     case TipIconType.Failure: IconGeometryKey = "DrawingGroup.FailureTip"; break;
                     case TipIconType.Normal: IconGeometryKey = "DrawingGroup.NormalTip"; break;
-                    case TipIconType.Warn: case TipIconType.BigWarning: IconGeometryKey = "DrawingGroup.WarningTip"; break;
+                    case TipIconType.Warn: case TipIconType.BigWarning: case TipIconType.WarnDarkCircleFilled: IconGeometryKey = "DrawingGroup.WarningTip"; break;
                     case TipIconType.CommonTip: IconGeometryKey = "DrawingGroup.NormalTip"; break;
                     case TipIconType.SMSErrors: IconGeometryKey = "DrawingGroup.FailureTip"; break;
                     default: IconGeometryKey = null; break;
@@ -271,7 +271,7 @@ namespace Weldalio.UI.Controls
 
         /// <summary>
         /// The top-left corner of a tip of the given size on the given side of the target:
-        /// outside it for Top/Bottom/Left/Right, inside its top or bottom edge for
+        /// outside it for Top/Bottom/Left/Right (TopRight: above it, flush with its right edge), inside its top or bottom edge for
         /// InnerTop/InnerBottom, over its middle for Center.
         /// </summary>
         private static Point PlaceBeside(Rect target, Size tip, DirectionType direction)
@@ -281,6 +281,7 @@ namespace Weldalio.UI.Controls
             switch (direction)
             {
                 case DirectionType.Top: return new Point(centreX, target.Top - tip.Height - GapToTarget);
+                case DirectionType.TopRight: return new Point(target.Right - tip.Width, target.Top - tip.Height - GapToTarget);
                 case DirectionType.Bottom: return new Point(centreX, target.Bottom + GapToTarget);
                 case DirectionType.Left: return new Point(target.Left - tip.Width - GapToTarget, centreY);
                 case DirectionType.Right: return new Point(target.Right + GapToTarget, centreY);

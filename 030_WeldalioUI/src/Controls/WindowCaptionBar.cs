@@ -97,6 +97,16 @@ namespace Weldalio.UI.Controls
             SetContentByKey(title_key);
         }
 
+        /// <summary>
+        /// A caption bar that shows the element (a back button, say) in the logo's place, where it
+        /// stays clickable inside the window chrome.
+        /// </summary>
+        public WindowCaptionBar(UIElement leading_element) : this()
+        {
+            logo_image_box.Child = leading_element;
+            System.Windows.Shell.WindowChrome.SetIsHitTestVisibleInChrome(leading_element, true);
+        }
+
         private static Label MakeLabel()
         {
             return new Label

@@ -45,6 +45,20 @@ namespace Weldalio.Sdk
             return systemDefs.Value.TryGetValue(type.ToString(), out var defs) ? defs : null;
         }
 
+        /// <summary>
+        /// The column id behind an id a page sent back: a system column's own id, else the id of the
+        /// system column whose base id (RealID) it is, else the id as sent.
+        /// </summary>
+        public int GetId(int id)
+        {
+            var all = systemDefs.Value.Values.Where(defs => defs != null).SelectMany(defs => defs).ToList();
+            if (all.Any(it => it.ID == id))
+            {
+                return id;
+            }
+            return all.FirstOrDefault(it => it.RealID == id)?.ID ?? id;
+        }
+
         /// <summary>The columns the favourites list shows.</summary>
         public List<IDDtos> GetFavouriteUsedDefs()
         {

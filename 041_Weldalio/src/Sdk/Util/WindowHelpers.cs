@@ -31,7 +31,7 @@ namespace Weldalio.Sdk.Util
         /// </summary>
         /// <param name="childDependencyObject"></param>
         /// <param name="state"></param>
-        internal static void SetParentWindowState(DependencyObject childDependencyObject, WindowState state)
+        internal static void SetParentWindowState(this DependencyObject childDependencyObject, WindowState state)
         {
             WeldalioWindow parentWindow = WeldalioWindow.GetParentWindow(childDependencyObject);
             // Changing the state of a window that is not shown is skipped.
@@ -46,7 +46,7 @@ namespace Weldalio.Sdk.Util
         /// 关闭当前窗口
         /// </summary>
         /// <param name="childDependencyObject"></param>
-        internal static void CloseCurrentWindow(DependencyObject childDependencyObject)
+        internal static void CloseCurrentWindow(this DependencyObject childDependencyObject)
         {
             WeldalioWindow parentWindow = WeldalioWindow.GetParentWindow(childDependencyObject);
             if (parentWindow != null && parentWindow.IsVisible)

@@ -24,7 +24,6 @@ namespace Weldalio.Sdk.WebIntegration
 {
     internal partial class Util_cef_dispatch : base_cef_dispatch
     {
-        public override String name { get { return "Util"; } }
 
         /// <summary>
         /// 解析接口入参，控制ui显示

@@ -462,12 +462,6 @@ namespace Weldalio.Sdk.WebIntegration
         /// </summary>
         private List<Period> _supportedPeriods = new() { Periods.day, Periods.one_min, Periods.week, Periods.month, Periods.year };
 
-        public Util_cef_dispatch(CefWinformBrowser webbrowser)
-            : base(webbrowser)
-        {
-
-        }
-
         /// <summary>
         /// Focus must run on the UI thread. Invoke blocks the caller until it has run.
         /// </summary>

@@ -53,6 +53,12 @@ namespace Weldalio.Sdk.WebIntegration
 
 		public override string name => "Util";
 
+		public Util_cef_dispatch(CefWinformBrowser webbrowser)
+			: base(webbrowser)
+		{
+
+		}
+
 		/// <summary>
 		/// Writes a DataAPI column into the page's field format. It is tagged SCI and uses one
 		/// field name for every name key; missing DataAPI attributes become empty strings, or 0 for

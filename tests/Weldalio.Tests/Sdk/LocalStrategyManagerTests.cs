@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Linq;
+using Weldalio.Core;
+using Weldalio.Sdk;
+using Xunit;
+
+namespace Weldalio.Tests.Sdk
+{
+    /// <summary>The user's strategy blocks: edited, ordered and read back from the user's file.</summary>
+    public class LocalStrategyManagerTests : IDisposable
+    {
+        private readonly string file = Path.Combine(Path.GetTempPath(), "w7d-strategy-" + Guid.NewGuid() + ".json");
+
+        public void Dispose()
+        {
+            File.Delete(file);
+        }
+
+        private static Security S(string code) => new Security("USHA" + code);
+
+        [Fact]
+        public void A_block_is_edited_saved_and_read_back()
+        {
+            var manager = new LocalStrategyManager(() => file);
+            var group = manager.AddNewGroup();
+            manager.RenameGroup(group.GroupId, "mine");
+            manager.AddNewBlock(group.GroupId, "breakouts", new[] { S("600000"), S("600001"), S("600000") });
+            var blockId = manager.GetGroupBlocks(group.GroupId).Single().BlockId;
+
+            Assert.True(manager.AddSecurityToBlock(blockId, new[] { S("600002"), S("600001") }));
+            Assert.False(manager.AddSecurityToBlock(blockId, new[] { S("600002") }));
+            manager.CurrentBlockId = blockId;
+            manager.MoveSecurityBefore(S("600000"), S("600002"));
+            manager.MoveSecurityToEnd(new[] { S("600000") });
+            Assert.True(manager.RemoveSecuritiesFromBlock(blockId, new[] { S("600001") }));
+
+            var again = new LocalStrategyManager(() => file);
+            Assert.Equal("mine", again.GetGroup(group.GroupId).Name);
+            Assert.Equal(new[] { "USHA600002", "USHA600000" }, again.GetSecurities(blockId).Select(s => s.ToString()));
+            Assert.True(again.IsInBlock(blockId, S("600000")));
+            Assert.Same(again.GetParentGroup(blockId), again.GetGroup(group.GroupId));
+        }
+
+        [Fact]
+        public void Next_block_and_drags_follow_the_list_order()
+        {
+            var manager = new LocalStrategyManager(() => file);
+            var first = manager.AddNewGroup();
+            var second = manager.AddNewGroup(1);
+            manager.AddNewBlock(first.GroupId, "a");
+            manager.AddNewBlock(first.GroupId, "b");
+            var a = manager.GetGroupBlocks(first.GroupId).First().BlockId;
+            var b = manager.GetGroupBlocks(first.GroupId).Last().BlockId;
+
+            Assert.Equal(a, manager.GetNextBlock());
+            Assert.Equal(b, manager.GetNextBlock(a));
+            Assert.Equal(a, manager.GetNextBlock(b));
+
+            manager.DragBlockToIndex(second.GroupId, b, 0);
+            manager.DragGroupToIndex(second.GroupId, 0);
+            Assert.Equal(new[] { second.GroupId, first.GroupId }, manager.GetAllGroups().Select(g => g.GroupId));
+            Assert.Equal(second.GroupId, manager.GetParentGroup(b).GroupId);
+            Assert.Equal(1, manager.GetGroupIndex(first.GroupId));
+
+            manager.AddNewBlock(Guid.NewGuid(), "nowhere");
+            Assert.Equal(2, manager.GetAllGroups().Sum(g => g.Blocks.Count));
+        }
+    }
+}
