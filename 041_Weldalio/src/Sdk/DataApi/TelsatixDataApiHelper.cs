@@ -70,7 +70,7 @@ namespace Weldalio.Sdk.DataApi
                 ResponseSpecificModel response = null;
                 // Null means no usable reply; an empty ResponseSpecificData means the server
                 // answered with a nonzero status. Callers can tell the two apart.
-                if (Util.JsonHelper.DeserializeObject(resData, out response))
+                if (Weldalio.Util.JsonHelper.DeserializeObject(resData, ref response))
                 {
                     if (response?.StatusCode == 0)
                     {
@@ -104,7 +104,7 @@ namespace Weldalio.Sdk.DataApi
                 ResponseIntervalModel response = null;
                 // The same contract as the specific-data call: null for no reply or a parse
                 // failure, an empty object for a server error status.
-                if (Util.JsonHelper.DeserializeObject(resData, out response))
+                if (Weldalio.Util.JsonHelper.DeserializeObject(resData, ref response))
                 {
                     if (response?.StatusCode == 0)
                     {

@@ -1,13 +1,13 @@
 using System.Text.Json.Serialization;
 using Weldalio.Core.Interfaces.DataAccess.Business;
 
-namespace Weldalio.Provider.TelsatixCommon
+namespace Weldalio.Sdk.DataApi
 {
     /// <summary>
     /// Envelope of the specific-data reply: Data is read when StatusCode is 0, else StatusMsg tells
     /// why (the service's status_code/status_msg/data envelope, as the heat-map reply has it).
     /// </summary>
-    internal class ResponseSpecificModel
+    public class ResponseSpecificModel
     {
         [JsonPropertyName("status_code")]
         public int StatusCode { get; set; }
