@@ -50,8 +50,8 @@ namespace Weldalio.Widgets
 
             // A visible candle canvas means candlestick mode. Otherwise the intraday chart is
             // used, which sets a different slot width and first-time parsing.
-            bool state = Module.Charting.drawline_instance.get_instance().get_cur_page_candle_DrawingCanvas().IsVisible;
-            int group_id = Module.Charting.drawline_instance.get_instance()._Widget.candle_group_id;
+            bool state = drawline_instance.get_instance().get_cur_page_candle_DrawingCanvas().IsVisible;
+            int group_id = drawline_instance.get_instance()._Widget.candle_group_id;
             candle_info info = candle_instance.get_instance().get_candle_info(group_id);
             double per_candle_width = -1;
             if (state)
@@ -62,7 +62,7 @@ namespace Weldalio.Widgets
             {
                 // Intraday slot width is the axis width split evenly. For example, a 960 px axis
                 // gives 4 px per slot.
-                per_candle_width = Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x_area.Width / 240.0;
+                per_candle_width = drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x_area.Width / 240.0;
             }
             DateTime startTime = DateTime.MinValue;
             int xIndex = -1;
@@ -82,12 +82,12 @@ namespace Weldalio.Widgets
                         curTime = Helpers.from_garvitia_time(tmp.time);
                     }
                     startTime = curTime;
-                    double x = Module.Charting.drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
-                    xIndex = Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.value_to_index(curTime);
+                    double x = drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
+                    xIndex = drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.value_to_index(curTime);
                     // The start anchor's factor is applied to both prices, so the two ends scale
                     // together.
                     fq_right = get_right_value(curTime, tmp.open_price, step_time_index);
-                    double y = Module.Charting.drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * fq_right);
+                    double y = drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * fq_right);
                     AnchorStart = new Point(x, y);
                 }
                 else if (step_time_index == 1)
@@ -107,8 +107,8 @@ namespace Weldalio.Widgets
                     // When the offset overruns the axis scales, the end is placed by pixels. For
                     // example, start X 200, slot 4 px and offset 25 give 300.
                     if (tmp.time <= 100000000
-                        && (xIndex >= 0 && xIndex + tmp.time > Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count
-                        || tmp.time > Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count))
+                        && (xIndex >= 0 && xIndex + tmp.time > drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count
+                        || tmp.time > drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count))
                     {
                         x2 = AnchorStart.X + per_candle_width * tmp.time;
                     }
@@ -119,9 +119,9 @@ namespace Weldalio.Widgets
                     }
                     else
                     {
-                        x2 = Module.Charting.drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
+                        x2 = drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
                     }
-                    double y2 = Module.Charting.drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * fq_right);
+                    double y2 = drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * fq_right);
                     AnchorEnd = new Point(x2, y2);
                 }
                 step_time_index++;

@@ -52,8 +52,8 @@ namespace Weldalio.Widgets
 
             // A visible candle canvas means candlestick mode. Otherwise the intraday chart is
             // used, which changes the slot width and how the first time is parsed.
-            bool state = Module.Charting.drawline_instance.get_instance().get_cur_page_candle_DrawingCanvas().IsVisible;
-            int group_id = Module.Charting.drawline_instance.get_instance()._Widget.candle_group_id;
+            bool state = drawline_instance.get_instance().get_cur_page_candle_DrawingCanvas().IsVisible;
+            int group_id = drawline_instance.get_instance()._Widget.candle_group_id;
             candle_info info = candle_instance.get_instance().get_candle_info(group_id);
             double per_candle_width = -1;
             if (state)
@@ -64,7 +64,7 @@ namespace Weldalio.Widgets
             {
                 // The intraday axis is split evenly. For example, a 480 px axis gives 2 px per
                 // slot.
-                per_candle_width = Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x_area.Width / 240.0;
+                per_candle_width = drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x_area.Width / 240.0;
             }
             DateTime startTime = DateTime.MinValue;
             int xIndex = -1;
@@ -84,12 +84,12 @@ namespace Weldalio.Widgets
                         curTime = Helpers.from_garvitia_time(tmp.time);
                     }
                     startTime = curTime;
-                    double x = Module.Charting.drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
-                    xIndex = Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.value_to_index(curTime);
+                    double x = drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
+                    xIndex = drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.value_to_index(curTime);
                     // This factor from the first anchor scales all three prices, so the channel
                     // keeps its proportions.
                     fq_right = get_right_value(curTime, tmp.open_price, step_time_index);
-                    double y = Module.Charting.drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * fq_right);
+                    double y = drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * fq_right);
                     AnchorStart = new Point(x, y);
                 }
                 else if (step_time_index == 1)
@@ -109,8 +109,8 @@ namespace Weldalio.Widgets
                     // Offsets beyond the axis scales are extrapolated from the first X. For
                     // example, X 100, slot 8 px and offset 5 give 140.
                     if (tmp.time <= 100000000
-                        && (xIndex >= 0 && xIndex + tmp.time > Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count
-                        || tmp.time > Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count))
+                        && (xIndex >= 0 && xIndex + tmp.time > drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count
+                        || tmp.time > drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count))
                     {
                         x2 = AnchorStart.X + per_candle_width * tmp.time;
                     }
@@ -122,9 +122,9 @@ namespace Weldalio.Widgets
                     }
                     else
                     {
-                        x2 = Module.Charting.drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
+                        x2 = drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
                     }
-                    double y2 = Module.Charting.drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * fq_right);
+                    double y2 = drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * fq_right);
                     AnchorEnd = new Point(x2, y2);
                 }
                 else if (step_time_index == 2)
@@ -142,8 +142,8 @@ namespace Weldalio.Widgets
                     }
 
                     if (tmp.time <= 100000000
-                        && (xIndex >= 0 && xIndex + tmp.time > Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count
-                        || tmp.time > Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count))
+                        && (xIndex >= 0 && xIndex + tmp.time > drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count
+                        || tmp.time > drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count))
                     {
                         // The third anchor's offset is counted from the first anchor's X, not the
                         // second's. For example, X 100, slot 8 px and offset 12 give 196.
@@ -156,9 +156,9 @@ namespace Weldalio.Widgets
                     }
                     else
                     {
-                        x2 = Module.Charting.drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
+                        x2 = drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
                     }
-                    double y2 = Module.Charting.drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * fq_right);
+                    double y2 = drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * fq_right);
                     AnchorThird = new Point(x2, y2);
                 }
                 step_time_index++;

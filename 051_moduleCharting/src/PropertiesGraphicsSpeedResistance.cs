@@ -51,8 +51,8 @@ namespace Weldalio.Widgets
 
             // A visible candle canvas means candlestick mode. Otherwise the intraday chart is
             // used, which alters the slot width and how the first time is parsed.
-            bool state = Module.Charting.drawline_instance.get_instance().get_cur_page_candle_DrawingCanvas().IsVisible;
-            int group_id = Module.Charting.drawline_instance.get_instance()._Widget.candle_group_id;
+            bool state = drawline_instance.get_instance().get_cur_page_candle_DrawingCanvas().IsVisible;
+            int group_id = drawline_instance.get_instance()._Widget.candle_group_id;
             candle_info info = candle_instance.get_instance().get_candle_info(group_id);
             double per_candle_width = -1;
             if (state)
@@ -63,7 +63,7 @@ namespace Weldalio.Widgets
             {
                 // Intraday slot width is the axis width split evenly. For example, a 480 px axis
                 // gives 2 px per slot.
-                per_candle_width = Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x_area.Width / 240.0;
+                per_candle_width = drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x_area.Width / 240.0;
             }
             DateTime startTime = DateTime.MinValue;
             int xIndex = -1;
@@ -83,10 +83,10 @@ namespace Weldalio.Widgets
                         curTime = Helpers.from_garvitia_time(tmp.time);
                     }
                     startTime = curTime;
-                    double x = Module.Charting.drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
-                    xIndex = Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.value_to_index(curTime);
+                    double x = drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
+                    xIndex = drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.value_to_index(curTime);
                     fq_right = get_right_value(curTime, tmp.open_price, step_time_index);
-                    double y = Module.Charting.drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * fq_right);
+                    double y = drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * fq_right);
                     AnchorStart = new Point(x, y);
                 }
                 else if (step_time_index == 1)
@@ -106,8 +106,8 @@ namespace Weldalio.Widgets
                     // Offsets beyond the axis scales are extrapolated from the start X. For
                     // example, start X 100, slot 8 px and offset 5 give 140.
                     if (tmp.time <= 100000000
-                        && (xIndex >= 0 && xIndex + tmp.time > Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count
-                        || tmp.time > Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count))
+                        && (xIndex >= 0 && xIndex + tmp.time > drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count
+                        || tmp.time > drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count))
                     {
                         x2 = AnchorStart.X + per_candle_width * tmp.time;
                     }
@@ -118,11 +118,11 @@ namespace Weldalio.Widgets
                     }
                     else
                     {
-                        x2 = Module.Charting.drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
+                        x2 = drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
                     }
                     // The end price uses a factor computed at the end anchor's own time, not
                     // fq_right from the start.
-                    double y2 = Module.Charting.drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * get_right_value(curTime, tmp.open_price, step_time_index));
+                    double y2 = drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * get_right_value(curTime, tmp.open_price, step_time_index));
                     AnchorEnd = new Point(x2, y2);
                 }
                 step_time_index++;

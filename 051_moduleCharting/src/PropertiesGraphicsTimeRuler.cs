@@ -50,8 +50,8 @@ namespace Weldalio.Widgets
 
             // The candle canvas being visible selects candlestick mode. Otherwise the intraday
             // chart is used, with its own slot width and first-time parsing.
-            bool state = Module.Charting.drawline_instance.get_instance().get_cur_page_candle_DrawingCanvas().IsVisible;
-            int group_id = Module.Charting.drawline_instance.get_instance()._Widget.candle_group_id;
+            bool state = drawline_instance.get_instance().get_cur_page_candle_DrawingCanvas().IsVisible;
+            int group_id = drawline_instance.get_instance()._Widget.candle_group_id;
             candle_info info = candle_instance.get_instance().get_candle_info(group_id);
             double per_candle_width = -1;
             if (state)
@@ -62,7 +62,7 @@ namespace Weldalio.Widgets
             {
                 // Intraday slots divide the axis evenly. For example, a 960 px axis gives 4 px per
                 // slot.
-                per_candle_width = Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x_area.Width / 240.0;
+                per_candle_width = drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x_area.Width / 240.0;
             }
             DateTime startTime = DateTime.MinValue;
             int xIndex = -1;
@@ -82,10 +82,10 @@ namespace Weldalio.Widgets
                         curTime = Helpers.from_garvitia_time(tmp.time);
                     }
                     startTime = curTime;
-                    double x = Module.Charting.drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
-                    xIndex = Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.value_to_index(curTime);
+                    double x = drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
+                    xIndex = drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.value_to_index(curTime);
                     fq_right = get_right_value(curTime, tmp.open_price, step_time_index);
-                    double y = Module.Charting.drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * fq_right);
+                    double y = drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * fq_right);
                     AnchorStart = new Point(x, y);
                 }
                 else if (step_time_index == 1)
@@ -105,8 +105,8 @@ namespace Weldalio.Widgets
                     // When the offset passes the axis scales, the end is extrapolated from the
                     // start X. For example, start X 100, slot 8 px and offset 5 give 140.
                     if (tmp.time <= 100000000
-                        && (xIndex >= 0 && xIndex + tmp.time > Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count
-                        || tmp.time > Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count))
+                        && (xIndex >= 0 && xIndex + tmp.time > drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count
+                        || tmp.time > drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x.get_scales().Count))
                     {
                         x2 = AnchorStart.X + per_candle_width * tmp.time;
                     }
@@ -117,11 +117,11 @@ namespace Weldalio.Widgets
                     }
                     else
                     {
-                        x2 = Module.Charting.drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
+                        x2 = drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
                     }
                     // This factor is taken at the end anchor's time, so the end price may be
                     // scaled differently from the start price.
-                    double y2 = Module.Charting.drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * get_right_value(curTime, tmp.open_price, step_time_index));
+                    double y2 = drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * get_right_value(curTime, tmp.open_price, step_time_index));
                     AnchorEnd = new Point(x2, y2);
                 }
                 step_time_index++;

@@ -47,8 +47,8 @@ namespace Weldalio.Widgets
 
             // A visible candle canvas means candlestick mode, which decides how the stored time is
             // parsed below.
-            bool state = Module.Charting.drawline_instance.get_instance().get_cur_page_candle_DrawingCanvas().IsVisible;
-            int group_id = Module.Charting.drawline_instance.get_instance()._Widget.candle_group_id;
+            bool state = drawline_instance.get_instance().get_cur_page_candle_DrawingCanvas().IsVisible;
+            int group_id = drawline_instance.get_instance()._Widget.candle_group_id;
             candle_info info = candle_instance.get_instance().get_candle_info(group_id);
             double per_candle_width = -1;
             if (state)
@@ -57,7 +57,7 @@ namespace Weldalio.Widgets
             }
             else
             {
-                per_candle_width = Module.Charting.drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x_area.Width / 240.0;
+                per_candle_width = drawline_instance.get_instance().get_cur_main_chart().canvas.axis_x_area.Width / 240.0;
             }
             foreach (struct_time_price tmp in list_time_with_price)
             {
@@ -72,9 +72,9 @@ namespace Weldalio.Widgets
                     {
                         curTime = Helpers.from_garvitia_time(tmp.time);
                     }
-                    double x = Module.Charting.drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
+                    double x = drawline_instance.get_instance()._Widget.get_point_x_from_datetime(curTime);
                     // The price factor is computed for this anchor's own time.
-                    double y = Module.Charting.drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * get_right_value(curTime, tmp.open_price, step_time_index));
+                    double y = drawline_instance.get_instance()._Widget.get_point_y_from_price(tmp.price * get_right_value(curTime, tmp.open_price, step_time_index));
                     AnchorStart = new Point(x, y);
                 }
                 step_time_index++;

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using Weldalio.Sdk;
 
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// 集合竞价量数据列表

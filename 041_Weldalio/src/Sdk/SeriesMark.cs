@@ -10,6 +10,10 @@ namespace Weldalio.Sdk
         /// </summary>
         None, Rise, Fall, Fixed,
         // The names the title bars and packs test a mark by.
-        up = Rise, down = Fall, rise = Rise, fall = Fall, flat = Fixed, noset = None
+        up = Rise, down = Fall, rise = Rise, fall = Fall, flat = Fixed, noset = None,
+        NONE = None, none = None, Up = Rise, Down = Fall, Equal = Fixed,
+        // The chart engine's own marks (108 Weldalio.Widgets series and title bars): next free numbers (README, issue 26 w7a).
+        normal = 4, tick_base = 5, tick_raise = 6, tick_down = 7, bid = 8, offer = 9, avg_up = 10, avg_down = 11,
+        up_0 = 12, down_0 = 13, upArrow = 14, downArrow = 15, DataPoint = 16, BullishLineFilled = 17, BearishLineFilled = 18
     }
 }

@@ -8,7 +8,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 using Weldalio.UI;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     internal class HistorySuperTraderPage : WidgetLayout, ITradeCollection
     {
@@ -90,7 +90,7 @@ namespace Module.Charting
             // The date settings go to each series pack directly, because the chart group holds
             // them per chart. _HistoryTime and is_latest_date must be set through ChangeDate
             // before the layout is built to take effect here.
-            foreach (ChartWidget widget in (security_trend_chart as chart_group_Widget).chart_grid.Children)
+            foreach (ChartWidget widget in (security_trend_chart as ChartGroupWidget).chart_grid.Children)
             {
                 if (widget.series_pack is TradeTrendAndMaPack || widget.series_pack is TradeVolumePack)
                 {
@@ -138,7 +138,7 @@ namespace Module.Charting
             if (security_trend_chart != null)
             {
                 (security_trend_chart as IDateTimeConfigurable).history_trend_date = _HistoryTime;
-                foreach (ChartWidget widget in (security_trend_chart as chart_group_Widget).chart_grid.Children)
+                foreach (ChartWidget widget in (security_trend_chart as ChartGroupWidget).chart_grid.Children)
                 {
                     // Only the trend and volume packs are date-aware; other packs in the grid keep
                     // their own settings.

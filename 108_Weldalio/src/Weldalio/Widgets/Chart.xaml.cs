@@ -1,3 +1,4 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
 using System;
 using System.Collections.Generic;
 using System.Linq;

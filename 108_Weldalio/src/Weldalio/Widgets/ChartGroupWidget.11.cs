@@ -1,3 +1,5 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
+using Weldalio.DataModel.Business;
 using Weldalio.CompositeControl;
 using Weldalio.Common;
 using Weldalio.Core;

@@ -1,3 +1,4 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
 using Weldalio.CompositeControl;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using Weldalio.DataModel.Business;
 using Weldalio.Api.Quotes.Cache;
 using Weldalio.DataVisualization;
 using Weldalio.DataVisualization.Component;

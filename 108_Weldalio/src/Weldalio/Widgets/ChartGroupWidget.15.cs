@@ -1,3 +1,4 @@
+using Weldalio.DataModel.Business;
 using Microsoft.Xaml.Behaviors;
 using System;
 using System.Collections.Generic;

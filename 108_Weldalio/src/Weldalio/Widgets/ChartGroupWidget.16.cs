@@ -1,3 +1,5 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
+using Weldalio.DataModel.Business;
 using Weldalio.Core;
 using Weldalio.UI;
 using System;

@@ -1,3 +1,4 @@
+using Weldalio.DataModel.Business;
 using Weldalio.CompositeControl;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using Weldalio.DataModel.Business;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

@@ -1,3 +1,5 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
+using Weldalio.DataModel.Business;
 using CefSharp;
 using Weldalio.Api.Quotes;
 using Weldalio.Common;

@@ -1,3 +1,4 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
 using Weldalio.CompositeControl;
 using Weldalio.Core;
 using Weldalio.Sdk;

@@ -1,3 +1,5 @@
+using Weldalio.DataModel.Business;
+using ReplyData = Weldalio.Core.ReplyData;
 using CefSharp;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
@@ -29,6 +31,8 @@ namespace Weldalio.Widgets
     /// </summary>
     public sealed class TradeTrendAndMaPack : TradeTrendBasePack, IFunctionSettable
     {
+        public bool IsNeedCollectData { get; set; }
+
         /// <summary>
         /// Hover details keyed by each point's exact timestamp. Lookups by hover position must land
         /// on one of these keys, or no summary is shown.

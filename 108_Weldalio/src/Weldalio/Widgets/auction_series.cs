@@ -236,7 +236,7 @@ namespace Weldalio.Widgets
             }
         }
 
-        public override void plot(Weldalio.DataVisualization.ISeriesData series_data)
+        public override void plot(ISeriesData series_data)
         {
             // A hidden canvas keeps whatever it drew last.
             if (parent_canvas.IsVisible == false)
