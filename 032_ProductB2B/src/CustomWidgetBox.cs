@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using Weldalio.Core;
-using Weldalio.Core.Utils;
 using Weldalio.LayoutManager;
 using Weldalio.LayoutManager.Layout;
 using Weldalio.NanoApps.LegacyPages;

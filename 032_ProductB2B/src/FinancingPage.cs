@@ -1,4 +1,3 @@
-using Weldalio.Core.Utils;
 using Weldalio.Sdk.WebIntegration;
 
 

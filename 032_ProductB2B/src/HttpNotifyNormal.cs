@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net;
 using System.Threading.Tasks;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Utils;
 using System.Net.Http;
 
 namespace Product.B2B

@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Plugin.Interface;
-using Weldalio.Plugin.PluginAttributes;
 using Weldalio.Plugin.Settings;
 using Weldalio.Plugins;
 using Weldalio.Sdk;

@@ -7,8 +7,6 @@ namespace Product.B2B
     using Weldalio.Plugins;
     using Weldalio.Sdk;
     using Weldalio.Sdk.ModuleModel;
-    using Product.Controller;
-    using Weldalio.TelnoRex;
     using Core = Weldalio.Core;
 
     /// <summary>

@@ -5,7 +5,6 @@ namespace Product.B2B
     using Weldalio.Plugins;
     using Weldalio.Sdk;
     using Weldalio.Sdk.ModuleModel;
-    using Product.Controller;
     using Core = Weldalio.Core;
 
     /// <summary>

@@ -3,7 +3,6 @@ namespace Product.B2B
     using Weldalio.Plugin.Interface;
     using Weldalio.Plugins;
     using Weldalio.UI.Controls;
-    using Product.Controller;
 
 
     /// <summary>

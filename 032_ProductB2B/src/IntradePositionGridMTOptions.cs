@@ -1,5 +1,3 @@
-using Weldalio.Core.Settings;
-using Weldalio.TelnoRex;
 using Weldalio.Plugin.Settings;
 
 namespace Product.B2B

@@ -9,9 +9,7 @@ namespace Product.B2B
     using Weldalio.Plugins;
     using Weldalio.Sdk;
     using Weldalio.Sdk.ModuleModel;
-    using Product.Controller;
     using System.Collections.Generic;
-    using Weldalio.TelnoRex;
     using Core = Weldalio.Core;
 
     /// <summary>

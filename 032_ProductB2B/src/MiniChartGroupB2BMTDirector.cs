@@ -3,7 +3,6 @@ namespace Product.B2B
     using Weldalio.Plugins;
     using Weldalio.Plugin.Interface;
     using Weldalio.UI.Controls;
-    using Product.Controller;
 
     /// <summary>
     /// Director for the mini chart group. Its plugin id matches the non-B2B mini chart.
@@ -17,7 +16,7 @@ namespace Product.B2B
 
         public override string FriendlyName => Environment["PluginName"];
 
-        public override WeldalioIconConst DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.FenXiTuModule");
+        public override object DisplayIcon => PluginHelps.CreatePluginDisplayIcon("DrawingGroup.FenXiTuModule");
 
         public override PluginSize DefaultSize => new PluginSize(400, 229);
 

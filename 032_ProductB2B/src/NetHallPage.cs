@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
 using System.Windows.Interop;
-using Weldalio.Core.Utils;
 using Weldalio.Sdk.WebIntegration;
 
 namespace Product.B2B

@@ -1,6 +1,5 @@
 namespace Product.B2B
 {
-    using Product.Controller;
     using Weldalio.Plugin.Interface;
     using Weldalio.Plugins;
     using System.Windows;

@@ -1,6 +1,7 @@
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugin.Settings;
 using Weldalio.Sdk;

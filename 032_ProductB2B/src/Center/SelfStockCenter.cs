@@ -3,7 +3,6 @@ using System;
 using System.Threading.Tasks;
 using System.Threading;
 using System.Collections.Generic;
-using Weldalio.Sdk.ViewModels;
 using Weldalio.Sdk;
 using System.Reflection;
 using System.Runtime.CompilerServices;

@@ -5,7 +5,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Common;
-using Weldalio.Sdk.ViewModels;
 
 namespace Product.B2B.GaltaLia
 {

@@ -1,6 +1,5 @@
 using Weldalio.Sdk;
 using Weldalio.Common;
-using Weldalio.Sdk.ViewModels;
 
 namespace Product.B2B.GaltaLia
 {
