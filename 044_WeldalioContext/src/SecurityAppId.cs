@@ -34,6 +34,10 @@ namespace Weldalio.Context
 				DiscoverApplicationName = 338,
 
 				[Description("顶部右上角搜索框")]
-				SearchBox = 382
+				SearchBox = 382,
+
+				// The checker's names for the same two apps (it sends them as TextBasedLineDraw and SearchBox).
+				TextCellLineDraw = TextBasedLineDraw,
+				SearchAds = SearchBox
 		}
 }

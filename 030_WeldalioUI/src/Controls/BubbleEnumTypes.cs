@@ -39,6 +39,7 @@ namespace Weldalio.UI.Controls
         Clock = OnTimeout,
         ClickClose = OnClick,
         SideMouseLeave = OnLeaveTarget,
+        Mouse = OnLeaveTarget,
 
         /// <summary>
         /// 自动关闭气泡：同 OnTimeout

@@ -18,6 +18,11 @@ namespace Weldalio.UI.Controls
         /// <summary>
         /// 左侧选项卡（next free value, BlockStockRestore's tabs）
         /// </summary>
-        Left
+        Left,
+
+        /// <summary>
+        /// 首页风格选项卡（next free value, the stock warn window's condition tabs）
+        /// </summary>
+        StockHomeTab
     }
 }

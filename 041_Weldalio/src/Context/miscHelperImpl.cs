@@ -78,6 +78,7 @@ namespace Weldalio.Context
                 interfaceFactory?.AddInterfaceResolver<IGridWidgetFactory>(() => { return Singleton<GridWidgetFactory>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IBlockStockFunc>(() => { return Singleton<BlockStockFunc>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IBelongBlock>(() => { return Singleton<BelongBlock>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IIpcHelper>(() => { return Singleton<IpcHelper>.GetInstance(); });
 
                 // The services whose classes are not built yet register in miscHelperImpl.Pending.cs.
                 RegisterPendingInterfaces(interfaceFactory);

@@ -14,7 +14,6 @@ namespace Weldalio.ContextImpl
     {
         partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory)
         {
-            interfaceFactory.AddInterfaceResolver<IContentSecurityChecker>(() => Singleton<ContentSecurityChecker>.GetInstance());
             interfaceFactory.AddInterfaceResolver<ICloudStorage>(() => Singleton<CloudStorage>.GetInstance());
         }
     }

@@ -31,6 +31,7 @@ namespace Weldalio.ContextImpl
                 interfaceFactory.AddInterfaceResolver<ITraceIDControl>(() => Sdk.TraceIDControl.Instance);
             if (interfaceFactory != null)
                 interfaceFactory.AddInterfaceResolver<IWeldalioHttp>(() => Util.Singleton<WeldalioHttp>.GetInstance());
+            interfaceFactory.AddInterfaceResolver<IContentSecurityChecker>(() => Singleton<ContentSecurityChecker>.GetInstance());
             // The services whose classes are not built yet register in AuxiliaryFacilitiesImpl.Pending.cs.
             RegisterPendingInterfaces(interfaceFactory);
 

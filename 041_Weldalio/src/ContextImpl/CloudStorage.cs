@@ -14,7 +14,7 @@ namespace Weldalio.ContextImpl
     /// </summary>
     class CloudStorage : Singleton<CloudStorage>, ICloudStorage
     {
-        public void AddTask(CloudFileTask task)
+        public void AddTask(Context.CloudFileTask task)
         {
             CoundFileTask coundFileTask = new CoundFileTask(task.Version)
             {

@@ -13,8 +13,6 @@ namespace Weldalio.ContextImpl
     {
         partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory)
         {
-            interfaceFactory.AddInterfaceResolver<IColorKeyConverter>(() => Singleton<Sdk.ModuleModel.ColorConvert>.GetInstance());
-            interfaceFactory.AddInterfaceResolver<IFieldTextConverter>(() => Singleton<FieldTextConverter>.GetInstance());
         }
     }
 }

@@ -20,6 +20,8 @@ namespace Weldalio.ContextImpl
             InterfaceFactory = interfaceFactory;
             interfaceFactory.AddInterfaceResolver<INumberConverter>(() => Singleton<NumberConverter>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IAxisScaleAdapter>(() => Singleton<AxisScaleAdapter>.GetInstance());
+            interfaceFactory.AddInterfaceResolver<IFieldTextConverter>(() => Singleton<FieldTextConverter>.GetInstance());
+            interfaceFactory.AddInterfaceResolver<IColorKeyConverter>(() => Singleton<Sdk.ModuleModel.ColorConvert>.GetInstance());
 
             // The services whose classes are not built yet register in DisplaySchemeManagerImpl.Pending.cs.
             RegisterPendingInterfaces(interfaceFactory);

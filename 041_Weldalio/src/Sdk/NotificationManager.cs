@@ -37,6 +37,11 @@ namespace Weldalio.Sdk
         {
             NotifyIncomeSecond?.Invoke(sender, args);
         }
+        // The context's notices carry its own NotifyIncomeArgs; they are raised as the SDK's.
+        void INotificationManager.RaiseIncomeFirstEvent(object sender, Context.Misc.NotifyIncomeArgs args) =>
+            RaiseIncomeFirstEvent(sender, new NotifyIncomeArgs { data = args?.data as NotifyData, IsPopu = args?.IsPopu ?? false });
+        void INotificationManager.RaiseIncomeSecondEvent(object sender, Context.Misc.NotifyIncomeArgs args) =>
+            RaiseIncomeSecondEvent(sender, new NotifyIncomeArgs { data = args?.data as NotifyData, IsPopu = args?.IsPopu ?? false });
         protected string FilePath = string.Empty;
         protected string directory = string.Empty;
         protected XmlDocument XmlDoc;
@@ -55,6 +60,23 @@ namespace Weldalio.Sdk
                 {
                     _ListDataList = value;
                 } }
+        }
+
+        // The context's groups hold the same notices as its own INotifyData lists; a set replaces the groups.
+        List<Context.Misc.GroupNotifyData> INotificationManager.ListDataList
+        {
+            get => ListDataList.Select(g => new Context.Misc.GroupNotifyData
+            {
+                GropuType = g.GropuType,
+                DataList = g.DataList?.Cast<INotifyData>().ToList(),
+                LastestTime = g.LastestTime,
+            }).ToList();
+            set => ListDataList = value?.Select(g => new GroupNotifyData
+            {
+                GropuType = g.GropuType,
+                DataList = g.DataList?.OfType<NotifyData>().ToList(),
+                LastestTime = g.LastestTime,
+            }).ToList();
         }
 
         #region Ctor

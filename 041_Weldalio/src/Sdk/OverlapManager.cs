@@ -831,24 +831,14 @@ namespace Weldalio.Sdk
         /// <summary>
         /// 玩法是主图为A股或者港股
         /// </summary>
-        public bool IsHSJStockA(Security security)
-        {
-            if(Security.IsNullOrBad(security))
-            {
-                return false;
-            }
+        public bool IsHSJStockA(Security security) => SeurityExtension.IsHSJStockA(security);
             return security.Market.IsOneOfShanghaiShenzhenStockA() || security.Market.IsOneOf(Markets.USTM); // STM美股
         }
 
         /// <summary>
         /// 玩法是主图为指数类
         /// </summary>
-        public bool IsMaketIndex(Security security)
-        {
-            if(Security.IsNullOrBad(security))
-            {
-                return false;
-            }
+        public bool IsMaketIndex(Security security) => SeurityExtension.IsMaketIndex(security);
             return security.Market.IsOneOf(
                         Markets.HongkongIndex,    // 恒生指数
                         Markets.ShanghaiIndex,    // 上证指数

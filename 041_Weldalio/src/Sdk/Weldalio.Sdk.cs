@@ -1,4 +1,4 @@
-using System.Runtime.CompilerServices;
+﻿using System.Runtime.CompilerServices;
 namespace Weldalio.Sdk
 {
 	/// <summary>
@@ -528,6 +528,13 @@ namespace Weldalio.Sdk.ModuleModel
 		SelfRiseValue = 70,
 		SelfRiseValueK1Blue = 71,
 		ZGJGColor = 72,
+		// Named by the stock warn views; next free values in name order.
+		Black = 73,
+		Blue = 74,
+		NormalNoRaise = 75,
+		Quote = 76,
+		RaiseRed = 77,
+		Rise = 78,
 	}
 	
 	/// <summary>
@@ -743,5 +750,13 @@ namespace Weldalio.Sdk.ModuleModel
 		// The Telsatix field types' formats (FieldTypeConvert): the value as sent, and a number.
 		Original = 139,
 		Number = 140,
+		// Named by the stock warn views; next free values in name order.
+		BlackNormal = 141,
+		CtrlGDotP = 142,
+		Decimal2 = 143,
+		HighAll = 144,
+		None = 145,
+		Percentage = 146,
+		StringContext = 147,
 	}
 }

@@ -23,7 +23,52 @@ namespace Weldalio.Context.Misc
         /// <summary>
         /// No bell icon.
         /// </summary>
-        None
+        None,
+        /// <summary>
+        /// The bell flashes: a triggered alert not read yet.
+        /// </summary>
+        Warning,
+        /// <summary>
+        /// The bell shows enabled: the security has an open alert.
+        /// </summary>
+        Normal,
+        /// <summary>
+        /// The bell shows disabled.
+        /// </summary>
+        Disabled,
+        /// <summary>
+        /// The bell is hidden.
+        /// </summary>
+        Gone,
+        /// <summary>
+        /// The controller's bell for an unread triggered alert (the flashing bell).
+        /// </summary>
+        RED_BELL = Warning,
+        /// <summary>
+        /// The controller's bell for an open alert.
+        /// </summary>
+        GOLD_BELL = Normal,
+        /// <summary>
+        /// The controller's bell for a security without local alerts.
+        /// </summary>
+        GRAY_BELL = Disabled,
+        /// <summary>
+        /// The controller's no-bell state.
+        /// </summary>
+        NO_ALAR = Gone,
+        // Named by the stock warn views and the notices; next free values in name order.
+        Has_Img,
+        Normal_Img,
+        Old,
+        StockWarn,
+        Temporary_Img,
+        Today,
+        TopRed,
+        TopYellow,
+        Undefine,
+        WarnData,
+        WarnIcon,
+        sf,
     }
 
     /// <summary>

@@ -114,7 +114,7 @@ namespace Weldalio.Sdk.Config
             var textBoxList = new List<WeldalioNumericUpDownTextBox>();
             // Every WeldalioNumericUpDownTextBox inside _settingPanle is bound here, not only the
             // four named ones.
-            VirtualTreeHelpers.FindChildControl(_settingPanle, ref textBoxList);
+            Helpers.FindChildControl(_settingPanle, ref textBoxList);
             foreach (var textBox in textBoxList)
             {
                 textBox.TextChanged -= NumericUpDownUnits_TextChanged;
@@ -155,7 +155,7 @@ namespace Weldalio.Sdk.Config
         private void InitRadioButton()
         {
             var button_lis = new List<RadioButton>();
-            VirtualTreeHelpers.FindChildControl(_settingPanle, ref button_lis);
+            Helpers.FindChildControl(_settingPanle, ref button_lis);
             foreach (var button in button_lis)
             {
                 // Detaching first keeps repeated Init calls from stacking handlers, and setting
@@ -193,7 +193,7 @@ namespace Weldalio.Sdk.Config
         private void InitCheckBox()
         {
             var lis = new List<CheckBox>();
-            VirtualTreeHelpers.FindChildControl(_settingPanle, ref lis);
+            Helpers.FindChildControl(_settingPanle, ref lis);
             foreach (var checkBox in lis)
             {
                 checkBox.Click -= CheckBox_Click;
@@ -282,7 +282,7 @@ namespace Weldalio.Sdk.Config
         private void InitColorButton()
         {
             var lis = new List<ColorOnlyButton>();
-            VirtualTreeHelpers.FindChildControl(_settingPanle, ref lis);
+            Helpers.FindChildControl(_settingPanle, ref lis);
             foreach (var button in lis)
             {
                 button.BrushKeyChangedEvent -= SelectColorControl_BrushKeyChanged;

@@ -8,6 +8,8 @@ using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
 using System.Threading.Tasks;
+using JsonHelper = Weldalio.Util.JsonHelper;
+using TimeHelper = Weldalio.Util.TimeHelper;
 
 namespace Weldalio.Sdk.ContentSecurity
 {

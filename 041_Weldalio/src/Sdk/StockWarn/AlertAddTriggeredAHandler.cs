@@ -1,3 +1,4 @@
+using Weldalio.Context.Misc;
 using Weldalio.Core;
 namespace Weldalio.Sdk.StockWarn
 {

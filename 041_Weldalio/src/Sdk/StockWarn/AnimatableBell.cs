@@ -1,3 +1,4 @@
+using Weldalio.CompositeControl;
 using Weldalio.Context.Misc;
 using Weldalio.Core;
 using Weldalio.UI;

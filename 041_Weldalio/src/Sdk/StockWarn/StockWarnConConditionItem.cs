@@ -5,7 +5,7 @@ namespace Weldalio.Sdk.StockWarn
     /// <summary>
     /// Panel for one alert condition over the given list data.
     /// </summary>
-    public class StockWarnConConditionItem : DockPanel
+    internal class StockWarnConConditionItem : DockPanel
     {
         private readonly StockWarnListData Data;
 

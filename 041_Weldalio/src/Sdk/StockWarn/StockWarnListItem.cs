@@ -9,8 +9,6 @@ using System.Windows.Threading;
 using Weldalio.Context.Misc;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
-using Weldalio.Sdk.Api;
-using Weldalio.Sdk.DataBases;
 using Weldalio.Table.BaseModel;
 using Weldalio.UGD.Application.Contracts.Dto.StockWarnSetting;
 using Weldalio.UGD.Application.Contracts.Dto.WarnPush;
@@ -18,7 +16,13 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio.Sdk.Warn;
+using ImageType = Weldalio.Context.Misc.ImageType;
 using WarnType = Weldalio.Sdk.Warn.WarnCondType;
+using StockWarnSecurityTag = Weldalio.Sdk.StockWarn.UI.Views.StockWarnSecurityTag;
+using StockWarnSplitLine = Weldalio.Sdk.StockWarn.UI.StockWarnSplitLine;
+using StockWarnIconLabel = Weldalio.Sdk.StockWarn.UI.StockWarnIconLabel;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 
 namespace Weldalio.Sdk.StockWarn
 {
@@ -193,7 +197,7 @@ namespace Weldalio.Sdk.StockWarn
                     // The trigger text gets whatever width the condition and separator leave. For
                     // example, if the prefix measures 300, the limit is 140. A prefix wider than
                     // 440 gives 0, never a negative width.
-                    double width = Weldalio.UI.Theme.Fonts.MakeFormattedText(warnConditionText.Text + " |", Brushes.White, Weldalio.UI.Theme.Fonts.Normal).Width;
+                    double width = Weldalio.UI.Theme.Fonts.MakeFormattedText(warnConditionText.Text + " |", System.Windows.Media.Brushes.White, Weldalio.UI.Theme.Fonts.Normal).Width;
                     warnTriggerModeText.MaxWidth = maxWidth - width > 0 ? maxWidth - width : 0;
                     ToolTip = text;
                 }
@@ -222,7 +226,7 @@ namespace Weldalio.Sdk.StockWarn
                     this.AddChild(new StockWarnSplitLine(), Dock.Left);
                     this.AddChild(warnTriggerModeText, Dock.Left);
                     warnTriggerModeText.TextTrimming = TextTrimming.CharacterEllipsis;
-                    double width = Weldalio.UI.Theme.Fonts.MakeFormattedText(warnConditionText.Text + " |", Brushes.White, Weldalio.UI.Theme.Fonts.Normal).Width;
+                    double width = Weldalio.UI.Theme.Fonts.MakeFormattedText(warnConditionText.Text + " |", System.Windows.Media.Brushes.White, Weldalio.UI.Theme.Fonts.Normal).Width;
                     warnTriggerModeText.MaxWidth = maxWidth - width > 0 ? maxWidth - width : 0;
                     ToolTip = text1;
                 }
@@ -237,7 +241,7 @@ namespace Weldalio.Sdk.StockWarn
                     warnFrequencyText.TextTrimming = TextTrimming.CharacterEllipsis;
                     // Same budget as above, but the prefix also includes the trigger text. For
                     // example, a prefix of 400 leaves 40 for the frequency.
-                    var width = Weldalio.UI.Theme.Fonts.MakeFormattedText(warnConditionText.Text + " | " + warnTriggerModeText.Text + " |", Brushes.White, Weldalio.UI.Theme.Fonts.Normal).Width;
+                    var width = Weldalio.UI.Theme.Fonts.MakeFormattedText(warnConditionText.Text + " | " + warnTriggerModeText.Text + " |", System.Windows.Media.Brushes.White, Weldalio.UI.Theme.Fonts.Normal).Width;
                     warnFrequencyText.MaxWidth = maxWidth - width > 0 ? maxWidth - width : 0;
                     ToolTip = text1;
                 }
@@ -308,7 +312,7 @@ namespace Weldalio.Sdk.StockWarn
         /// </summary>
         bool IsTextTrimmed(string text, int maxWidth)
         {//文本超出预警框
-            var width = Weldalio.UI.Theme.Fonts.MakeFormattedText(text, Brushes.White, Weldalio.UI.Theme.Fonts.Normal).Width;
+            var width = Weldalio.UI.Theme.Fonts.MakeFormattedText(text, System.Windows.Media.Brushes.White, Weldalio.UI.Theme.Fonts.Normal).Width;
             if (width > maxWidth)
                 return true;
             return false;
@@ -342,7 +346,7 @@ namespace Weldalio.Sdk.StockWarn
     {
         public List<StockWarnListData> StockWarnSingleDataList { get; set; }
 
-        public Core.Security Security { get; set; }
+        public Weldalio.Core.Security Security { get; set; }
         public string Name { get; set; }
         public List<string> NameFirstSpellList { get; set; }
         public StockWarnDataDto DataDto { get; set; } = new StockWarnDataDto();
@@ -417,7 +421,7 @@ namespace Weldalio.Sdk.StockWarn
 
         internal StockWarnSecurityTag StockWarnSecurityListItemHeaderLab { get; private set; }
 
-        private DockPanel MakeHeaderPanel(Core.Security sec)
+        private DockPanel MakeHeaderPanel(Weldalio.Core.Security sec)
         {
             var panel = new DockPanel { LastChildFill = false };
 
@@ -471,7 +475,7 @@ namespace Weldalio.Sdk.StockWarn
     /// </summary>
     internal class StockWarnListData
     {
-        public Core.Security Security { get; internal set; }
+        public Weldalio.Core.Security Security { get; internal set; }
         public int CondId { get; internal set; }  //1涨/2跌/3涨幅/4跌幅/5价格》X/6价格《X/7价格》前收X%/8价格《前收X%
         public string IndexText { get; internal set; }           //预警触发条件
 

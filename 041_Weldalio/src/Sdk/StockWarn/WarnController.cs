@@ -1,6 +1,5 @@
 using Domain.Shared.Const;
 using Weldalio.Api.Quotes;
-using Weldalio.Api.Web;
 using Weldalio.Context.Misc;
 using Weldalio.Core;
 using Weldalio.Core.Common;
@@ -25,6 +24,7 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Input;
 using Weldalio.Sdk.Warn;
+using ImageType = Weldalio.Context.Misc.ImageType;
 using WarnType = Weldalio.Sdk.Warn.WarnCondType;
 
 namespace Weldalio.Sdk.StockWarn

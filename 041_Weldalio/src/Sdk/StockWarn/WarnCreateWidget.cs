@@ -3,24 +3,14 @@ using CefSharp.DevTools.Console;
 using CefSharp.DevTools.Page;
 using CefSharp.Wpf;
 using CefSharp.Wpf.Experimental;
-using Google.Protobuf.WellKnownTypes;
-using Weldalio.Business.DataModel.Security;
-using Weldalio.Context.Constants;
 using Weldalio.Context.Misc;
-using Weldalio.Context.ViewModel;
 using Weldalio.Core;
-using Weldalio.Core.Collections;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
-using Weldalio.DataModel.Business.Common;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Dialog;
-using Weldalio.Sdk.Frame;
-using Weldalio.Sdk.Helpers;
 using Weldalio.Table;
 using Weldalio.Table.BaseModel;
-using Weldalio.UGD.Application.Contracts.Dto.Common;
 using Weldalio.UGD.Application.Contracts.Dto.StockWarnSetting;
 using Weldalio.UGD.Application.Contracts.Dto.WarnPush;
 using Weldalio.UGD.Application.Contracts.Dto.WarnType;
@@ -29,7 +19,6 @@ using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;
-using Weldalio.Util.VirtulAccount;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,6 +28,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Weldalio.Sdk.Warn;
+using ImageType = Weldalio.Context.Misc.ImageType;
 using WarnType = Weldalio.Sdk.Warn.WarnCondType;
 
 namespace Weldalio.Sdk.StockWarn
@@ -112,7 +102,7 @@ namespace Weldalio.Sdk.StockWarn
         private readonly Label noResultLabel;
         private readonly TopMostPopup topSearchPopup;
         private readonly ListBox optionListBox;
-        private Core.Security security;
+        private Weldalio.Core.Security security;
         private string codeName;
 
         private readonly Dictionary<WarnType, CheckBox> addWarnCheckBox = new Dictionary<WarnType, CheckBox>();
@@ -220,12 +210,12 @@ namespace Weldalio.Sdk.StockWarn
         /// Ignores null or bad securities and repeats. A change is pushed to the controller and the
         /// header tag, then the cloud switch is updated and the widget refreshed.
         /// </summary>
-        public Core.Security Security
+        public Weldalio.Core.Security Security
         {
             get => security;
             set
             {
-                if (Core.Security.IsNullOrBad(value))
+                if (Weldalio.Core.Security.IsNullOrBad(value))
                     return;
                 if (security.Equals(value))
                     return;
@@ -267,7 +257,7 @@ namespace Weldalio.Sdk.StockWarn
             Id = id;
         }
 
-        private void WarnController_CurSecurityChanged(Core.Security security)
+        private void WarnController_CurSecurityChanged(Weldalio.Core.Security security)
         {
             Security = security;
             Id = string.Empty;
@@ -288,7 +278,7 @@ namespace Weldalio.Sdk.StockWarn
                     // the Security setter refreshes by itself. The explicit refresh then runs once
                     // more in either case.
                     if (!Security.Equals(WarnController.Instance.CurSecurity)
-                        && !Core.Security.IsNullOrBad(WarnController.Instance.CurSecurity))
+                        && !Weldalio.Core.Security.IsNullOrBad(WarnController.Instance.CurSecurity))
                     {
                         Security = WarnController.Instance.CurSecurity;
                     }
@@ -978,7 +968,7 @@ namespace Weldalio.Sdk.StockWarn
                 WarnConstants.ShowWarnPopWindow("暂不支持修改为多个条件,请检查后重试");
                 return;
             }
-            if (indexList.Count > 0 && Core.Security.IsGood(this.Security))
+            if (indexList.Count > 0 && Weldalio.Core.Security.IsGood(this.Security))
             {
                 // Cleared before the call, so AddOrUpdate always receives null here.
                 this.editingCloudStockWarnSettingDto = null;
@@ -1026,7 +1016,7 @@ namespace Weldalio.Sdk.StockWarn
                     WarnController.Instance.WarnTriggered(new AlertEventArgs(Security, ImageType.sf));
                 }
             }
-            else if (noChangeCount > 0 || Core.Security.IsNullOrBad(this.Security))
+            else if (noChangeCount > 0 || Weldalio.Core.Security.IsNullOrBad(this.Security))
             {
                 WarnConstants.ShowWarnPopWindow("请检查预警设置后重试");
             }
@@ -1051,7 +1041,7 @@ namespace Weldalio.Sdk.StockWarn
                     //弹窗打点
                     WeldalioBratenor.Current.SendActionNew(25182, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, "股票预警", "新建预警.云确定");
                 }
-                else if (Core.Security.IsNullOrBad(Security) || this.addWarnCheckBox.Values.All(p => p.IsChecked == false))
+                else if (Weldalio.Core.Security.IsNullOrBad(Security) || this.addWarnCheckBox.Values.All(p => p.IsChecked == false))
                 {
                     WarnConstants.ShowWarnPopWindow("请检查预警设置后重试");
                 }
@@ -1326,7 +1316,7 @@ namespace Weldalio.Sdk.StockWarn
         private async Task QueryAndFillOptions(string query_key)
         {
 
-            Core.CodeListReplyData response = new Core.CodeListReplyData(await NewProtocol.DataCenter.RequestQuerySecuritiesV2(Languages.GetSimplifiedStr(query_key), ""));
+            Weldalio.Core.CodeListReplyData response = new Weldalio.Core.CodeListReplyData(await NewProtocol.DataCenter.RequestQuerySecuritiesV2(Languages.GetSimplifiedStr(query_key), ""));
             this.FillOptionsFromCodeListItems(response);
         }
 
@@ -1334,7 +1324,7 @@ namespace Weldalio.Sdk.StockWarn
         /// Shows the no-result label instead of the list when the reply is empty. The first row is
         /// highlighted because Enter in the search box picks item 0.
         /// </summary>
-        private void FillOptionsFromCodeListItems(Core.CodeListReplyData reply)
+        private void FillOptionsFromCodeListItems(Weldalio.Core.CodeListReplyData reply)
         {
             this.optionListBox.Items.Clear();
             this.topSearchPopup.Child = reply.data.Count == 0 ? noResultLabel : this.optionListBox;
@@ -1361,7 +1351,7 @@ namespace Weldalio.Sdk.StockWarn
         internal void OnResultItemClick(WarnKeyboardElfItem optionItem)
         {
             this.topSearchPopup.IsOpen = false;
-            var selectedSecurity = new Core.Security(optionItem.CodeItem.market_str, optionItem.CodeItem.code);
+            var selectedSecurity = new Weldalio.Core.Security(optionItem.CodeItem.market_str, optionItem.CodeItem.code);
             this.Security = selectedSecurity;
         }
 
@@ -1371,12 +1361,12 @@ namespace Weldalio.Sdk.StockWarn
         /// The pool is cleared before the request, so a reply without this security leaves it empty
         /// instead of holding stale data.
         /// </summary>
-        private async Task DoRequest(Core.Security sec)
+        private async Task DoRequest(Weldalio.Core.Security sec)
         {
             WarnController.Instance.SecurityDataPool.Clear();
 
             var contentResp = new Core.RealtimeReplyDataWithCache(await NewProtocol.DataCenter
-                .RequestRealTimeV2WithCache(new List<Core.Security> { sec }, WarnConstants.WarnRequestFields, ""),
+                .RequestRealTimeV2WithCache(new List<Weldalio.Core.Security> { sec }, WarnConstants.WarnRequestFields, ""),
                 WarnConstants.WarnRequestFields);
 
             if (contentResp.Data.Count == 0 || !contentResp.Data.ContainsKey(sec))
@@ -1392,7 +1382,7 @@ namespace Weldalio.Sdk.StockWarn
         /// differs from the last one applied. Price limit labels and default values are reloaded,
         /// and all checks are cleared.
         /// </summary>
-        private void RefreshLocalWarnCondition(Core.Security sec)
+        private void RefreshLocalWarnCondition(Weldalio.Core.Security sec)
         {
             uint decimalPlace = Core.collection_profile.GetCodeDecimal(sec);
             foreach (var key in this.localWarnCondTextBox.Keys)

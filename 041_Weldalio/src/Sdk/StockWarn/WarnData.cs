@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media;
 using Weldalio.Sdk.Warn;
+using ImageType = Weldalio.Context.Misc.ImageType;
 using WarnType = Weldalio.Sdk.Warn.WarnCondType;
 
 namespace Weldalio.Sdk.StockWarn {
@@ -264,9 +265,9 @@ namespace Weldalio.Sdk.StockWarn {
             // The notification center is skipped when the special config equals "hevofuture"; the
             // B2B callback below always fires.
             if (Helpers.GetSpecialConfig(Functions.Notification_Center, "") != "hevofuture") {
-                NotificationManager.NotifyIncomeFirst?.Invoke(resultdata, new NotifyIncomeArgs() { data = new weldalio.NotifyExtend.NotifyData(NotificationTypes.StockWarn, "", resultdata.StockName + " " + resultdata.Comment, ""), IsPopu = true });
+                NotificationManager.NotifyIncomeFirst?.Invoke(resultdata, new NotifyIncomeArgs() { data = new NotifyData(NotificationTypes.StockWarn, "", resultdata.StockName + " " + resultdata.Comment, ""), IsPopu = true });
             }
-            B2BHelps.B2BNotifyRceive?.Invoke(resultdata, new NotifyIncomeArgs() { data = new weldalio.NotifyExtend.NotifyData(NotificationTypes.StockWarn, "", resultdata.StockName + " " + resultdata.Comment, ""), IsPopu = true }); //增加对b2b账户的支持
+            B2BHelps.B2BNotifyRceive?.Invoke(resultdata, new NotifyIncomeArgs() { data = new NotifyData(NotificationTypes.StockWarn, "", resultdata.StockName + " " + resultdata.Comment, ""), IsPopu = true }); //增加对b2b账户的支持
             WarnController.Instance.ResultCount++;
 
             // Without bit 8 the alert is one-shot: it closes and the quote feed is refetched and

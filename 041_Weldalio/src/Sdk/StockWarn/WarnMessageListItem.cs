@@ -59,7 +59,7 @@ namespace Weldalio.Sdk.StockWarn
         /// <param name="text">控件文本</param>
         private bool IsTextTrimmed(string text)
         {
-            var rate = Fonts.MakeFormattedText(text, Brushes.White, Fonts.Normal);
+            var rate = Weldalio.UI.Theme.Fonts.MakeFormattedText(text, System.Windows.Media.Brushes.White, Weldalio.UI.Theme.Fonts.Normal);
             return rate.Width > warnConditionText.Width;
         }
 

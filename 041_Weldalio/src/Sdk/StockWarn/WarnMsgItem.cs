@@ -1,3 +1,4 @@
+using ImageType = Weldalio.Context.Misc.ImageType;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System;

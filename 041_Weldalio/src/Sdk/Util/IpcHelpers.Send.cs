@@ -25,6 +25,37 @@ namespace Weldalio.Sdk.Util
             public IntPtr lpData;
         }
 
+        private const int CopyDataHqData = 0;
+
+        /// <summary>
+        /// Sends a plain text reply (key=value lines, as the trading window's code request is
+        /// answered) as one WM_COPYDATA record of type 0 (CPYDATA_HQ_DATA, the quote side's data):
+        /// the text in GB2312 with a closing zero byte, as a C string; nothing when either window
+        /// is missing.
+        /// </summary>
+        public static void SendCopyStrData(IntPtr srcWnd, IntPtr targetWnd, string sendStr)
+        {
+            if (targetWnd == IntPtr.Zero || targetWnd == new IntPtr(-1) || sendStr == null)
+            {
+                return;
+            }
+            byte[] text = Encoding.GetEncoding("GB2312").GetBytes(sendStr);
+            IntPtr data = Marshal.AllocHGlobal(text.Length + 1);
+            IntPtr record = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CopyDataStruct)));
+            try
+            {
+                Marshal.Copy(text, 0, data, text.Length);
+                Marshal.WriteByte(data, text.Length, 0);
+                Marshal.StructureToPtr(new CopyDataStruct { dwData = new IntPtr(CopyDataHqData), cbData = text.Length + 1, lpData = data }, record, false);
+                SendMessage(targetWnd, CopyData.WM_COPYDATA, srcWnd, record);
+            }
+            finally
+            {
+                Marshal.FreeHGlobal(record);
+                Marshal.FreeHGlobal(data);
+            }
+        }
+
         /// <summary>
         /// Sends the first <paramref name="length"/> characters of <paramref name="xml"/> to
         /// <paramref name="targetWnd"/>; does nothing when either window is missing.

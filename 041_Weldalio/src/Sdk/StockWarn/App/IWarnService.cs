@@ -64,27 +64,6 @@ namespace Weldalio.Sdk.StockWarn.App
         Disabled,
     }
 
-    /// <summary>The rules of one security.</summary>
-    public sealed class WarnRuleGroup
-    {
-        public Security Security { get; set; }
-        public string Name { get; set; }
-        public IReadOnlyList<WarnRule> Rules { get; set; } = new List<WarnRule>();
-    }
-
-    public sealed class WarnRulesChangedEventArgs : EventArgs
-    {
-        public IReadOnlyList<WarnRuleGroup> Snapshot { get; set; }
-        public int EnabledCount { get; set; }
-        public int DisabledCount { get; set; }
-    }
-
-    public sealed class WarnTriggeredEventArgs : EventArgs
-    {
-        public WarnTriggeredEventArgs(WarnEvent e) => Event = e;
-        public WarnEvent Event { get; }
-    }
-
     /// <summary>The bell: its state for a security, and the shared flash phase.</summary>
     public interface IBellService
     {

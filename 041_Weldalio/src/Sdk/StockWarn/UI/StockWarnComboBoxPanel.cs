@@ -17,7 +17,7 @@ namespace Weldalio.Sdk.StockWarn.UI
         /// reference to read the selection. Items are appended, so a combo that already has items
         /// grows.
         /// </summary>
-        internal StockWarnComboBoxPanel(List<string> comboBoxItems,ComboBox comboBox,string textName,int defaultSelectedIndex)
+        internal StockWarnComboBoxPanel(List<string> comboBoxItems,ComboBox comboBox,string textName = "",int defaultSelectedIndex = 0)
         {
             TextBlock TextBlockBegin = new TextBlock()
             {

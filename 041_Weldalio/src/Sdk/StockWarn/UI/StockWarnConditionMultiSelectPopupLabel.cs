@@ -59,6 +59,48 @@ namespace Weldalio.Sdk.StockWarn.UI
 
         #endregion
 
+        /// <summary>
+        /// 一个选项一个复选框(选项文本即其Id); the label shows the checked ones and opens the popup on a
+        /// click; the popup closes when the pointer presses outside it.
+        /// </summary>
+        public StockWarnConditionMultiSelectPopupLabel(IEnumerable<string> options)
+        {
+            this.alreadySetIndexValueList = new List<string>();
+            this.CheckBoxList = new List<StockWarnCheckBox>();
+            this.indexValueLabel = new TextBlock { VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(6, 0, 0, 0), TextTrimming = TextTrimming.CharacterEllipsis };
+            this.showDrop = new Label { Content = "\u25BE", VerticalAlignment = VerticalAlignment.Center };
+            this.hideDrop = new Label { Content = "\u25B4", VerticalAlignment = VerticalAlignment.Center, Visibility = Visibility.Collapsed };
+
+            var list = new StackPanel { Margin = new Thickness(6) };
+            foreach (var option in options ?? Enumerable.Empty<string>())
+            {
+                var box = new StockWarnCheckBox { Content = option, Tag = option, Margin = new Thickness(0, 2, 0, 2) };
+                this.CheckBoxList.Add(box);
+                list.Children.Add(box);
+            }
+            var listBorder = new Border { Child = list, BorderThickness = new Thickness(1) };
+            listBorder.SetResourceReference(Border.BackgroundProperty, "Brush.F2");
+            listBorder.SetResourceReference(Border.BorderBrushProperty, "Brush.L2");
+            this.popup = new Popup { Child = listBorder, PlacementTarget = this, Placement = PlacementMode.Bottom, StaysOpen = false, AllowsTransparency = true };
+            this.popup.Opened += PopupOpened;
+            this.popup.Closed += PopupClosed;
+
+            var dock = new DockPanel { LastChildFill = true };
+            DockPanel.SetDock(this.showDrop, Dock.Right);
+            DockPanel.SetDock(this.hideDrop, Dock.Right);
+            dock.Children.Add(this.showDrop);
+            dock.Children.Add(this.hideDrop);
+            dock.Children.Add(this.indexValueLabel);
+            this.Content = new Border { Child = dock, BorderThickness = new Thickness(1), Background = System.Windows.Media.Brushes.Transparent };
+            this.BorderThickness = new Thickness(1);
+            this.SetBorderBrushKey("Brush.L2");
+
+            this.MouseEnter += MultiSelectPopupLabelMouseEnter;
+            this.MouseLeave += MultiSelectPopupLabelMouseLeave;
+            this.MouseLeftButtonDown += indexPopShowforMouseLeftButtonDown;
+            UpdateIndexValueLabelText();
+        }
+
         #region 事件
 
         public delegate void MultiSelectPopupClosedHandler();

@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.StockWarn.Core.Model;
 using Weldalio.Sdk.StockWarn.UI.Views;
 using Weldalio.UI.Controls;
@@ -149,7 +150,7 @@ public class StockWarnMessageSecurityListItem : ContentControl
         headerPanel.SetBackgroundKey("Brush.F2");
 
         // 证券标签
-        HeaderTag = new StockWarnSecurityTag(security: sec, tagConfigs: HeaderConfigs)
+        HeaderTag = new StockWarnSecurityTag(security: sec, stockWarnTagLabelConfigs: HeaderConfigs)
                     {
                         Margin = new Thickness(0, 4, 0, 0),
                         SecurityCode = sec.Code.ToString(),

@@ -1,5 +1,6 @@
 using Weldalio.UGC.Service;
 using Weldalio.Core;
+using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.StockWarn.App;
 using Weldalio.UI.Controls;
 using System.Collections.Generic;

@@ -1,5 +1,7 @@
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
+using Weldalio.Table;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Config;
@@ -167,7 +169,7 @@ namespace Weldalio.Sdk.StockWarn.UI.Views
             // wider than 57.
             if (textBlock.Text.Length <= 4)
                 return;
-            var formattedText = Fonts.MakeFormattedText(textBlock.Text, Brushes.White, Fonts.Normal);
+            var formattedText = Weldalio.UI.Theme.Fonts.MakeFormattedText(textBlock.Text, System.Windows.Media.Brushes.White, Weldalio.UI.Theme.Fonts.Normal);
             if (formattedText.Width > 57)
             {
                 textBlock.ToolTip = textBlock.Text;

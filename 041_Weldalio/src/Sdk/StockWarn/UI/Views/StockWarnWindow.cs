@@ -30,7 +30,7 @@ namespace Weldalio.Sdk.StockWarn.UI.Views
             ResizeMode = ResizeMode.NoResize; ShowInTaskbar = false;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
             Owner = Application.Current?.MainWindow;
-            System.Windows.Extensions.EnableEscapeQuit(this);
+            EnableEscapeQuit();
             HideMaxAndMinBtn();
 
             _tabs.Items.Add(Tab("StockWarn.Create", _create));

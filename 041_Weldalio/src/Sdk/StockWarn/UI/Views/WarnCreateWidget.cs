@@ -8,6 +8,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Core;
+using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Controls;

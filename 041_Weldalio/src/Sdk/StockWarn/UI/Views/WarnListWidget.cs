@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.Sdk.Util;
 using Weldalio.Sdk.StockWarn.App;
 using Weldalio.Sdk.StockWarn.Core.Model;
 using Weldalio.Sdk.StockWarn.UI.Presentation;
@@ -214,7 +215,7 @@ namespace Weldalio.Sdk.StockWarn.UI.Views
                     bool groupMatched = WarnSearch.GroupMatches(val,
                         group.Security.Code.ToString(),
                         group.Name,
-                        PingYinHelper.GetTotalPingYin(group.Name, ConvertMethod.First));
+                        PingYinHelpers.GetTotalPingYin(group.Name, ConvertMethod.First));
                     if (groupMatched)
                     {
                         allGroups.Add(group);

@@ -1,5 +1,6 @@
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
+using Weldalio.Sdk.Util;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.StockWarn.Core;
 using Weldalio.Sdk.StockWarn.Core.Model;
@@ -290,7 +291,7 @@ namespace Weldalio.Sdk.StockWarn.UI.Views
             foreach (var g in groups)
             {
                 // A match on code, name or the name's pinyin initials keeps the whole group.
-                if (WarnSearch.GroupMatches(val, g.Security.Code.ToString(), g.Name, PingYinHelper.GetTotalPingYin(g.Name, ConvertMethod.First)))
+                if (WarnSearch.GroupMatches(val, g.Security.Code.ToString(), g.Name, PingYinHelpers.GetTotalPingYin(g.Name, ConvertMethod.First)))
                 {
                     result.Add(g);
                     continue;
