@@ -1,17 +1,12 @@
-using Weldalio.Api.Quotes.DataStructure;
 using Weldalio.CompositeControl;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.DataModel.Core;
 using Weldalio.Core.Proxy;
-using Weldalio.MqApi;
 using Weldalio.Sdk;
 using Weldalio.Sdk.WebIntegration;
-using Weldalio.Ui;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
-using MinimalViewModel;
 using Serilog;
 using Jalsavan.Sdk;
 using System;
