@@ -12,7 +12,7 @@ namespace Weldalio.Table;
 /// <summary>
 /// TableControl界面处理类
 /// </summary>
-internal class TableMediator : IMediator
+public class TableMediator : IMediator
 {
     /// <summary>
     /// 数据总行数

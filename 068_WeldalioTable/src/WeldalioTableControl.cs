@@ -22,7 +22,7 @@ using Weldalio.Table.BaseModel;
 
 namespace Weldalio.Table
 {
-    public class QuotationTableControl : UserControl, ITablePropertyInterface, ITableStyleInterface, IWeldalioTableInjection, IWeldalioTableInterface, IAllTableInterface, IMenuFunctionHandler, IPluginCustomBusinessCast, Weldalio.Sdk.ModuleModel.IFrozenColumnCountSettable, IWeekEventLanguage, IDisposable, Weldalio.Sdk.ModuleModel.ISecuritySettable
+    public class QuotationTableControl : UserControl, ITablePropertyInterface, ITableStyleInterface, IWeldalioTableInjection, IWeldalioTableInterface, IAllTableInterface, IMenuFunctionHandler, Weldalio.Sdk.Plugin.ICustomBusinessCast, Weldalio.Sdk.ModuleModel.IFrozenColumnCountSettable, IWeekEventLanguage, IDisposable, Weldalio.Sdk.ModuleModel.ISecuritySettable
     {        
         /// <summary>
         /// 是否已经完成初始化

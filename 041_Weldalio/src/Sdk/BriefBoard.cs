@@ -17,6 +17,19 @@ namespace Weldalio.Sdk
         /// </summary>
         L2HKP1 = 2,
         L2HKP2 = 3,
-        UnlistedStock = 5
+        UnlistedStock = 5,
+        // The modes the brief boards, order books and pages name (Ruling 3: the next free numbers).
+        差异化 = 6,
+        单行 = 7,
+        完整 = 8,
+        标准 = 9,
+        详细 = 10,
+        增强版 = 11,
+        三值三列 = 12,
+        brief_board_halt = 13,
+        offline8 = 14,
+        trade = 15,
+        bid_ask_board = 16,
+        bidask_board = 17
     }
 }

@@ -79,6 +79,8 @@ namespace Weldalio.Sdk
         None = 3,
         Click = action,
         DoingNow = action,
+        // The header menus' name for the plain action of a click (Ruling 3).
+        Default = action,
     }
 
     public enum BratenorInputDevice
@@ -111,6 +113,8 @@ namespace Weldalio.Sdk
         // The same inputs under the names other callers use.
         None = none,
         DoubleClick = d_click,
+        // The header menus' name for a (left) click.
+        LeftClick = click,
         Single = click,
         single = click,
     }
@@ -475,6 +479,8 @@ namespace Weldalio.Sdk
         SecurityBoard, ShLightCard, StockAssist, USStockETF, Undefined, UsaETF, UsaStocks, YHDDRank, block,
         intradeCanRepealGrid1, intradeDealGrid1, intradeFavorite, intrade_deal, intrade_favorite,
         intrade_position, issuing_transaction, newThreeBoardB, three_new_board,
+        // The header-switch menu's boards (108 HeaderSwitchMenus; Ruling 3: the next free numbers).
+        industry_debt_model, concept_debt_model, industry_list_model,
     }
 
     public enum HandlingThread

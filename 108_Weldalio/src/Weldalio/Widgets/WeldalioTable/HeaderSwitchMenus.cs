@@ -19,12 +19,32 @@ namespace Weldalio.Widgets.WeldalioTable
         {
             _enableSwitchHeader = enableSwitchHeader;
         }
-        public GridIdentity GridIdentity { get; set; }
-        public Widget MenuTarget { get; set; }
+        public TableGridIdentity GridIdentity { get; set; }
+        public UserControl MenuTarget { get; set; }
         /// <summary>
         /// 表格模式种类被改变时，此回调被调用
         /// </summary>
-        public Action<GridIdentity, IDDtos[], string> ReloadedTypeFunc { get; set; }
+        public Action<TableGridIdentity, IDDtos[], string> ReloadedTypeFunc { get; set; }
+
+        private GridBoardTypes BoardType => (GridBoardTypes)GridIdentity.BoardType;
+
+        /// <summary>
+        /// The header menus build their own items; this is the menu configuration of their base.
+        /// </summary>
+        public override string GetConfigPath()
+        {
+            return "Weldalio.Widgets.WeldalioTable.Bussiness.CommonMenuConfig.xml";
+        }
+
+        /// <summary>
+        /// Opens the header scheme editor of the table through the command registered under
+        /// CommandDefines.ShowSchemeWindow, handing it the table's identity, the control it belongs
+        /// to and the block shown.
+        /// </summary>
+        public void ShowSchemeWindow(TableGridIdentity gridIdentity, FrameworkElement target, Core.Block block = null)
+        {
+            _ = TableCommandFunctionManager.InvokeFunction(CommandDefines.ShowSchemeWindow, TableFunctionParameter, gridIdentity, target, block ?? TableFunctionParameter?.Block);
+        }
 
         public override ContextMenu CreateContextMenu()
         {
@@ -34,7 +54,7 @@ namespace Weldalio.Widgets.WeldalioTable
             {
                 // Debt and industry-list boards use the synchronised-favourite header label; every
                 // other board uses the switch label. Both list the same schemes.
-                var switchSchemeItem = ((GridIdentity.BoardType == GridBoardTypes.industry_debt_model || GridIdentity.BoardType == GridBoardTypes.concept_debt_model || GridIdentity.BoardType == GridBoardTypes.industry_list_model) ?
+                var switchSchemeItem = ((BoardType == GridBoardTypes.industry_debt_model || BoardType == GridBoardTypes.concept_debt_model || BoardType == GridBoardTypes.industry_list_model) ?
                                        GetMenuItem("SecurityGrid.SynCronousFavoriteHeader") : GetMenuItem("SecurityGrid.SwitchHeader"));
                 contextMenu.Items.Add(switchSchemeItem);
                 foreach (var s in list_head_scheme_manager.instance.favorite_schemes)
@@ -75,7 +95,7 @@ namespace Weldalio.Widgets.WeldalioTable
                 }
                 var itemdef = def.ToArray();
 
-                if (GridIdentity.BoardType == GridBoardTypes.industry_list_model)
+                if (BoardType == GridBoardTypes.industry_list_model)
                 {
                     var block = this.TableFunctionParameter.Block;
                     if (block != null && !block.IsBad)
@@ -99,12 +119,12 @@ namespace Weldalio.Widgets.WeldalioTable
                     // Other boards save the chosen layout as the board's own scheme, using the
                     // board name for both first arguments.
                     var par = SchemeDto.CreateNewSchemeDto(
-                        GridIdentity.BoardType.Value.ToString(),
-                        GridIdentity.BoardType.Value.ToString(),
+                        BoardType.ToString(),
+                        BoardType.ToString(),
                         string.Empty,
                         string.Empty,
                         itemdef.ToList());
-                    list_head_scheme_manager.instance.AddOrUpdateScheme(par, GridIdentity.BoardType.Value);
+                    list_head_scheme_manager.instance.AddOrUpdateScheme(par, BoardType);
                     ReloadedTypeFunc?.Invoke(GridIdentity, itemdef, "reset");
                 }
             }
