@@ -113,6 +113,7 @@ namespace Weldalio.Sdk
         DoubleClick = d_click,
         Single = click,
         single = click,
+        button = click,
     }
 
     public enum ChartGroupBarTypes
@@ -150,6 +151,8 @@ namespace Weldalio.Sdk
         wave,
         // The popup chart of 108's futures-chain boxes (PlotRectangle): next free.
         ClosingPriceOnly,
+        // The popup chart of 108's global-link list (LinkGlobalModule): next free.
+        ChartGroupBar01,
     }
 
     public enum ChartPostions

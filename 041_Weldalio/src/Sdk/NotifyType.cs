@@ -18,6 +18,11 @@ namespace Weldalio.Sdk
         /// <summary>
         /// BossKey
         /// </summary>
-        BossKey
+        BossKey,
+
+        /// <summary>
+        /// A yes/no question: the normal box, whose two buttons the caller labels
+        /// </summary>
+        YesNo = Normal
     }
 }

@@ -20,6 +20,7 @@ using System.Text.Json;
 
 
 using AnchorCardMode = Module.LiveShow.AnchorCardMode;
+using NotifyType = Weldalio.Sdk.NotifyType;
 
 namespace Weldalio.Widgets
 {

@@ -283,7 +283,7 @@ namespace Weldalio.Widgets
                     CommintMessageLogic(sender, e);
                 }              
                 //截获粘贴
-                if (e.IsKeyPack(Key.V, ModifierKeys.Control))
+                if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.V, ModifierKeys.Control))
                 {
                      if (System.Windows.Clipboard.GetImage() != null)
                     {

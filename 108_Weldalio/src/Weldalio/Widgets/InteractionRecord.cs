@@ -13,6 +13,7 @@ using Weldalio.Sdk.Apm;
 
 
 using WaringType = Module.LiveShow.WaringType;
+using NotifyType = Weldalio.Sdk.NotifyType;
 
 namespace Weldalio.Widgets
 {

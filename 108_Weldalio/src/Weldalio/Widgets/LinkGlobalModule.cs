@@ -28,6 +28,7 @@ using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
 using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
 using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using Helpers = Weldalio.Sdk.Helpers;
 
 namespace Weldalio.Widgets
 {

@@ -18,6 +18,7 @@ using Weldalio.Core;
 using Weldalio.Core.Operations;
 using Weldalio.Sdk.ModuleModel;
 using System.Text.Json;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 
 

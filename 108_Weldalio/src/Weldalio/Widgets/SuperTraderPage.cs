@@ -18,6 +18,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using RecursiveLayouter = Weldalio.Sdk.RecursiveLayouter;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Widgets
 {

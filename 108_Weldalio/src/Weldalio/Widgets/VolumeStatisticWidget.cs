@@ -25,6 +25,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using Helpers = Weldalio.Sdk.Helpers;
 
 
 namespace Weldalio.Widgets 

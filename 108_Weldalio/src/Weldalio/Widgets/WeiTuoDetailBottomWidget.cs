@@ -23,6 +23,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
+using WeldalioScrollBarManger = Weldalio.CompositeControl.WeldalioScrollBarManger;
 namespace Weldalio.Widgets
 {
     /// <summary>

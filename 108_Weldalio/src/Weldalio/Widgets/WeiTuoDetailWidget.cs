@@ -17,6 +17,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
+using WeldalioScrollBarManger = Weldalio.CompositeControl.WeldalioScrollBarManger;
 
 namespace Weldalio.Widgets
 {
@@ -131,9 +132,9 @@ namespace Weldalio.Widgets
         private double SigWidth = 240;
         private double RowHeight = 25;
         private int ViewCount = 0;
-        private readonly Weldalio.Sdk.Misc.WeldalioScrollBarManger WTManger = new Weldalio.Sdk.Misc.WeldalioScrollBarManger();
+        private readonly WeldalioScrollBarManger WTManger = new WeldalioScrollBarManger();
         private ScrollBar WTScBar = new ScrollBar();
-        private readonly Weldalio.Sdk.Misc.WeldalioScrollBarManger CDManger = new Weldalio.Sdk.Misc.WeldalioScrollBarManger();
+        private readonly WeldalioScrollBarManger CDManger = new WeldalioScrollBarManger();
         private ScrollBar CDScBar = new ScrollBar();
         private BidCaches caches = new BidCaches();
         private DockPanel MainDoc = new DockPanel() { Margin = new Thickness(0, 0, 0, 10) };

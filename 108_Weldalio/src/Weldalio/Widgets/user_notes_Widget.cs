@@ -22,11 +22,11 @@ namespace Weldalio.Widgets
         private stick_note_group _stick_note_group = new stick_note_group();
         #endregion
         /// <summary>
-        /// The setter hides the base member and forwards each assignment to the notes panel, so the
-        /// shown notes follow the selected security. Setting the field directly skips that
+        /// ISecuritySettable's security: the setter forwards each assignment to the notes panel, so
+        /// the shown notes follow the selected security. Setting the field directly skips that
         /// forwarding.
         /// </summary>
-        public new Core.Security security { get { return _security; } set { _security = value; _stick_note_group.security = value; } }
+        public Core.Security Security { get { return _security; } set { _security = value; _stick_note_group.security = value; } }
         public override bool isLogicSealMember { get { return false; } set { } }
         public UserControl CreateDefaultLayout()
         {

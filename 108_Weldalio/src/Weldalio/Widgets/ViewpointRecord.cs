@@ -9,12 +9,13 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Windows.Input;
 using Weldalio.UI.Controls;
+using ViewpointRecordMode = Module.LiveShow.ViewpointRecordMode;
 
 /// <summary>
 /// 盘观记发言记录
 /// </summary>
 
-namespace Module.LiveShow
+namespace Weldalio.Widgets
 {
     public class ViewpointRecord : UserControl
     {
@@ -176,7 +177,7 @@ namespace Module.LiveShow
             iWenCaiSourcePanel.Visibility = Visibility.Visible;
 
             var time_img=new Label{Width=14,Height=15,Margin=new Thickness(0,1,0,0)};
-            time_img.Content = new Weldalio.Sdk.Controls.WeldalioIcon("DrawingGroup.Time");
+            time_img.Content = new WeldalioIcon("DrawingGroup.Time");
             DockPanel.SetDock(time_img, Dock.Top);
             DockPanel.SetDock(LineBorder, Dock.Top);
             left_panel.Children.Add(time_img);
@@ -313,7 +314,7 @@ namespace Module.LiveShow
                 // Single-author rows show a clock icon in place of the avatar, above the same
                 // vertical line.
                 var time_img = new Label { Width = 14, Height = 15, Margin = new Thickness(0, 1, 0, 0) };
-                time_img.Content = new Weldalio.Sdk.Controls.WeldalioIcon("DrawingGroup.Time");
+                time_img.Content = new WeldalioIcon("DrawingGroup.Time");
                 DockPanel.SetDock(time_img, Dock.Top);
                 DockPanel.SetDock(LineBorder, Dock.Top);
                 left_panel.Children.Add(time_img);
