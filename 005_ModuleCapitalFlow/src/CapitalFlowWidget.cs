@@ -8,6 +8,7 @@ using Microsoft.Expression.Media;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using System.Windows.Shapes;
 using System.Collections.Generic;
 using System.Linq;

@@ -3,6 +3,7 @@ using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using module;
 using System;
 using System.Collections.Generic;

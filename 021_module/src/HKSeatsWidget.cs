@@ -5,6 +5,7 @@ using Weldalio.Sdk;
 using System.Collections.Generic;
 using System.Windows.Threading;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using System.Linq;
 using System.Collections.ObjectModel;
 using Weldalio.Core;

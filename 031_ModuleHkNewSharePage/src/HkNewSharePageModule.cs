@@ -11,6 +11,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using System.Windows.Media;
 using Weldalio.Sdk.Misc;
 using Newtonsoft.Json.Linq;

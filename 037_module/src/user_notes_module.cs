@@ -13,6 +13,7 @@ using System.Windows;
 using System.Windows.Media;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
 

@@ -19,6 +19,7 @@ using System.Windows.Documents;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Internals;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.UI.Controls;
 
 namespace Module.SecurityList

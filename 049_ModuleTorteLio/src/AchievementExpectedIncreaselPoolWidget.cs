@@ -7,6 +7,7 @@ using Weldalio.Sdk.ModuleModel;
 using System.Windows.Threading;
 using System.Windows.Controls;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Windows;

@@ -48,5 +48,4 @@ namespace Weldalio.Context
         internal static IDataAccessor DataAccessor => _weldalioContext?.DataAccessor;
     }
 
-    internal delegate List<Core.Security> GetSecuritiesFunc();
 }

@@ -15,6 +15,7 @@ namespace Module.BigTradeHistory {
 	using Weldalio.Sdk.ModuleModel;
 	using Weldalio.Sdk.Misc;
 	using Weldalio.Sdk.Quotes;
+	using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 	using Weldalio.Core;
 	
 	public class BigTradeHistoryWidget:Widget, ISecuritySettable{

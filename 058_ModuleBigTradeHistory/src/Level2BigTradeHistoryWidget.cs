@@ -2,6 +2,7 @@ using System;
 using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows;

@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Input;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Threading;

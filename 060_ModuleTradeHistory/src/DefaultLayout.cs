@@ -16,6 +16,7 @@ using Weldalio.Sdk.Cache;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Sdk.Misc;
 using Module.BigTradeHistory;
 

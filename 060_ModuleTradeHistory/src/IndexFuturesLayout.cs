@@ -3,6 +3,7 @@ namespace Module.TradeHistory
     using Weldalio.Sdk;
     using Weldalio.Sdk.Controls;
     using Weldalio.Sdk.Quotes;
+    using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
     using Weldalio.Sdk.ModuleModel;
     using System;
     using System.Collections.Generic;

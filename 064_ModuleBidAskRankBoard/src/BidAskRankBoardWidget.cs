@@ -3,6 +3,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,7 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;

@@ -12,6 +12,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Core;
 using Newtonsoft.Json.Linq;
 using Weldalio.Sdk.ModuleModel;
@@ -597,14 +598,14 @@ namespace Module.TransactionDetails
         }
         #endregion AdInit
         #region ButtonClick
-        private Weldalio.Sdk.Controls.WeldalioIcon InitRightImage(ImageType imageType)
+        private Weldalio.UI.Controls.WeldalioIcon InitRightImage(ImageType imageType)
         {
             switch (imageType)
             {
                 case ImageType.Right:
-                    return new Weldalio.Sdk.Controls.WeldalioIcon("DrawingGroup.BigTradeRight") { Height = 12, Width = 7 };
+                    return new Weldalio.UI.Controls.WeldalioIcon("DrawingGroup.BigTradeRight") { Height = 12, Width = 7 };
                 case ImageType.Left:
-                    return new Weldalio.Sdk.Controls.WeldalioIcon("DrawingGroup.BigTradeLeft") { Height = 12, Width = 7 };
+                    return new Weldalio.UI.Controls.WeldalioIcon("DrawingGroup.BigTradeLeft") { Height = 12, Width = 7 };
                 default:
                     return null;
             }
@@ -731,7 +732,7 @@ namespace Module.TransactionDetails
 
         private void hk(object sender, RoutedEventArgs e)
         {
-            Weldalio.Sdk.Controls.WeldalioIcon image;
+            Weldalio.UI.Controls.WeldalioIcon image;
             // Collapsing the pane also narrows the host window from 847 to 646. The state is saved
             // as a string so the layout comes back the same next time.
             if (br_expand.IsVisible)

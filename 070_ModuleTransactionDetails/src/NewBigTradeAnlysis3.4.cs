@@ -502,18 +502,18 @@ namespace Module.TransactionDetails
         #endregion
 
         #region 收缩按钮
-        private Weldalio.Sdk.Controls.WeldalioIcon InitRightImage(ImageType imageType)
+        private Weldalio.UI.Controls.WeldalioIcon InitRightImage(ImageType imageType)
         {
             switch (imageType)
             {
                 case ImageType.Right:
-                    return new Weldalio.Sdk.Controls.WeldalioIcon("DrawingGroup.BigTradeRight")
+                    return new Weldalio.UI.Controls.WeldalioIcon("DrawingGroup.BigTradeRight")
                     {
                         Height = 12,
                         Width = 7,
                     };
                 case ImageType.Left:
-                    return new Weldalio.Sdk.Controls.WeldalioIcon("DrawingGroup.BigTradeLeft")
+                    return new Weldalio.UI.Controls.WeldalioIcon("DrawingGroup.BigTradeLeft")
                     {
                         Height = 12,
                         Width = 7,
@@ -628,7 +628,7 @@ namespace Module.TransactionDetails
         {
             if (br_expand.IsVisible == true)
             {
-                Weldalio.Sdk.Controls.WeldalioIcon _icon = InitRightImage(ImageType.Right);
+                Weldalio.UI.Controls.WeldalioIcon _icon = InitRightImage(ImageType.Right);
                 lb_right_image.Content = _icon;
                 br_expand.Visibility = Visibility.Collapsed;
                 // The collapsed state is saved so the layout persists; the window width is fixed
@@ -644,7 +644,7 @@ namespace Module.TransactionDetails
             }
             else
             {
-                Weldalio.Sdk.Controls.WeldalioIcon _icon = InitRightImage(ImageType.Left);
+                Weldalio.UI.Controls.WeldalioIcon _icon = InitRightImage(ImageType.Left);
                 lb_right_image.Content = _icon;
                 br_expand.Visibility = Visibility.Visible;
                 personal_center.instance.SetValue("layout_set/layout_btn_state/bigtrade_collapsed_button", "true", true);

@@ -83,7 +83,7 @@ namespace Module.TransactionDetails
 			m_tip_timer = new DispatcherTimer();
 
 			Function = "WeldalioSuperTrade";
-			about = new Weldalio.Sdk.Controls.WeldalioIcon("DrawingGroup.About");
+			about = new Weldalio.UI.Controls.WeldalioIcon("DrawingGroup.About");
 			menu_button = new Button() { BorderThickness = new Thickness(0), Background = Brushes.Transparent, Content = "备注▼", Width = 142, FontSize = 14 };
 			dic_index_to_price_volume = new SortedList<double, data_struct>();
 			// -1 means no trade has been received yet for the current request.

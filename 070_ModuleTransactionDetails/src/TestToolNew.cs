@@ -16,6 +16,7 @@ using System.Windows.Threading;
 using Weldalio.Sdk;
 using System.Windows.Data;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using Weldalio.Core;

@@ -12,6 +12,7 @@ using System.Windows.Input;
 using Weldalio.Sdk.Controls;
 using System.Windows.Data;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using System.Threading.Tasks;
 using Weldalio.Core;
 

@@ -17,6 +17,7 @@ using System.Windows.Threading;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Sdk.Controls;
 using Weldalio.Core;
 

@@ -9,6 +9,7 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using System.Timers;
 using System.Linq;
 using Weldalio.UI.Controls;

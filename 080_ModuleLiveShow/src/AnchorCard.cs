@@ -428,7 +428,7 @@ namespace Module.LiveShow
             NotifyBox box = new NotifyBox() { Mode = NotifyType.Normal, MessageContent = { Text = "请等待播主验证，通过后即可发言提问交流." }, MessageTitle = { Content = "申请已发送！" } };
             box.LeftButton.Visibility = Visibility.Collapsed;
             box.RightButton.Content = "完成";
-            box.ImageLabel.Content = new Weldalio.Sdk.Controls.WeldalioIcon("DrawingGroup.Success");
+            box.ImageLabel.Content = new Weldalio.UI.Controls.WeldalioIcon("DrawingGroup.Success");
             WeldalioWindow window = box.MakeNotifyWindow(box, 310, 170, WindowStartupLocation.CenterScreen, Window.GetWindow(this), "申请关注");
             if (window.ShowDialog().Value)
             {

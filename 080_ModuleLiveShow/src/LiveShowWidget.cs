@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Media.Animation;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 
 using System.Collections.Generic;
 using Weldalio.Core;

@@ -176,7 +176,7 @@ namespace Module.LiveShow
             iWenCaiSourcePanel.Visibility = Visibility.Visible;
 
             var time_img=new Label{Width=14,Height=15,Margin=new Thickness(0,1,0,0)};
-            time_img.Content = new Weldalio.Sdk.Controls.WeldalioIcon("DrawingGroup.Time");
+            time_img.Content = new Weldalio.UI.Controls.WeldalioIcon("DrawingGroup.Time");
             DockPanel.SetDock(time_img, Dock.Top);
             DockPanel.SetDock(LineBorder, Dock.Top);
             left_panel.Children.Add(time_img);
@@ -313,7 +313,7 @@ namespace Module.LiveShow
                 // Single-author rows show a clock icon in place of the avatar, above the same
                 // vertical line.
                 var time_img = new Label { Width = 14, Height = 15, Margin = new Thickness(0, 1, 0, 0) };
-                time_img.Content = new Weldalio.Sdk.Controls.WeldalioIcon("DrawingGroup.Time");
+                time_img.Content = new Weldalio.UI.Controls.WeldalioIcon("DrawingGroup.Time");
                 DockPanel.SetDock(time_img, Dock.Top);
                 DockPanel.SetDock(LineBorder, Dock.Top);
                 left_panel.Children.Add(time_img);

@@ -14,6 +14,7 @@ using System.Data;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Core;
 namespace Module.SecurityRank
 {

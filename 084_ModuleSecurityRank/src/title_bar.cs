@@ -54,7 +54,7 @@ namespace Module.SecurityRank
             set_button.Margin = new Thickness(0, 0, 5, 0); // 向左移动
             // Keeps clicks on the bar from pulling keyboard focus away from the ranking content.
             this.Focusable = false;// 禁止该面板获得焦点
-            set_button.Content = new Weldalio.Sdk.Controls.WeldalioIcon("DrawingGroup.Settings");
+            set_button.Content = new Weldalio.UI.Controls.WeldalioIcon("DrawingGroup.Settings");
             init_set_menu();
 
         }

@@ -6,6 +6,8 @@ using Weldalio.Core;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using ReplyData = Weldalio.Sdk.ReplyData;
 using System.Windows;
 using System.Windows.Controls;
 using System.Timers;

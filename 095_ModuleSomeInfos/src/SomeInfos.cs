@@ -3,6 +3,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using System;
 using System.Collections.Generic;
 using System.Windows;

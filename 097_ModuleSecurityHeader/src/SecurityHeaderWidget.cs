@@ -9,6 +9,7 @@ namespace Module.SecurityHeader
     using Weldalio.Sdk.Misc;
     using Weldalio.Sdk.ModuleModel;
     using Weldalio.Sdk.Quotes;
+    using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -23,6 +23,7 @@ using Weldalio.Core;
 using Newtonsoft.Json;
 using System.Collections.ObjectModel;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.UI.Controls;
 using ReplyData = Weldalio.Sdk.ReplyData;
 

@@ -11,6 +11,7 @@ using Weldalio.Sdk.Windows;
 using Weldalio.Sdk.Extensions;
 using System;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Data;

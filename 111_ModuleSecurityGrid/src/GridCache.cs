@@ -8,6 +8,7 @@ using System.Windows.Threading;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using System.Text.RegularExpressions;
 using Weldalio.Core;
 

@@ -16,6 +16,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Weldalio.Core;

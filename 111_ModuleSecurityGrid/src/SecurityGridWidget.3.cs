@@ -7,6 +7,7 @@ using logger=Weldalio.Sdk.logger;
 using native=Weldalio.Sdk.native;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using System.Windows.Media;
 using Weldalio.Sdk.Controls;
 using System.Windows.Threading;

@@ -8,6 +8,7 @@ using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using System.Windows;
 using System.Reflection;
 using System.Windows.Input;

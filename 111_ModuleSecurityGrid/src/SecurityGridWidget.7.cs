@@ -9,6 +9,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Quotes;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Sdk.Internals;
 using Newtonsoft.Json;
 using Weldalio.Sdk.ModuleModel;

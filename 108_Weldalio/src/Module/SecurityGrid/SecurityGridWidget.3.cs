@@ -293,7 +293,7 @@ namespace Module.SecurityGrid {
             dock_panel.Children.Add(restore_head_text);
 
 
-            sort_setting = new Weldalio.Sdk.Controls.WeldalioIcon("DrawingGroup.Settings") { Height = 16 };
+            sort_setting = new Weldalio.UI.Controls.WeldalioIcon("DrawingGroup.Settings") { Height = 16 };
             restore_combo = new Label() { Content =  sort_setting, BorderThickness = ThickNessHelper.zero, Background = Brushes.Transparent,  Margin = new Thickness(-3, 0, 5, 0) , Padding = new Thickness(5, 0, 0, 0)};
             dock_panel.Children.Add(restore_combo);
             DockPanel.SetDock(restore_combo, Dock.Left);

@@ -1,0 +1,128 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using Weldalio.Core;
+using Weldalio.Core.Protocols;
+
+namespace Weldalio.Sdk.Quotes
+{
+    /// <summary>
+    /// Asks the quote server for the realtime values of some fields of some securities; the reply
+    /// is a RealtimeReplyData. user_data travels with the request for the reply's handler.
+    /// </summary>
+    public class RealtimeRequestArgs : RequestArgs
+    {
+        public RealtimeRequestArgs(IEnumerable<Security> securities, IEnumerable<Field> fields)
+        {
+            this.securities = securities?.ToList() ?? new List<Security>();
+            this.fields = fields?.ToList() ?? new List<Field>();
+        }
+
+        public RealtimeRequestArgs(Security security, IEnumerable<Field> fields)
+            : this(new[] { security }, fields)
+        {
+        }
+
+        public RealtimeRequestArgs(Security security, params Field[] fields)
+            : this(new[] { security }, fields)
+        {
+        }
+
+        public List<Security> securities { get; }
+
+        public List<Field> fields { get; }
+
+        public object user_data { get; set; }
+
+        public override bool IsBad
+        {
+            get { return securities.Count == 0 || fields.Count == 0 || securities.Any(Security.IsNullOrBad); }
+        }
+
+        internal override BaseRequest MakeRequest(InternalReplyHandler reply_handler, InternalFailHandler fail_handler)
+        {
+            return new RealtimeRequest(this, reply_handler, fail_handler);
+        }
+    }
+
+    /// <summary>
+    /// The values a RealtimeRequestArgs request got: one row per security asked, each holding every
+    /// field asked (a field the server did not give is a bad value, and is listed in
+    /// notReplyedFields).
+    /// </summary>
+    public class RealtimeReplyData : ReplyData
+    {
+        public RealtimeReplyData(Weldalio.Core.RealtimeReplyData reply)
+        {
+            foreach (var row in reply.data)
+            {
+                data[row.Key] = row.Value.ToDictionary(it => it.Key, it => it.Value == null ? FieldValue.bad_value : new FieldValue(it.Value));
+            }
+            notReplyedFields = reply.notReplyedFields;
+        }
+
+        public RealtimeReplyData(Dictionary<Security, Dictionary<Field, FieldValue>> data)
+        {
+            this.data = data;
+            notReplyedFields = new List<Field>();
+        }
+
+        public Dictionary<Security, Dictionary<Field, FieldValue>> data { get; } = new Dictionary<Security, Dictionary<Field, FieldValue>>();
+
+        public List<Field> notReplyedFields { get; }
+    }
+
+    /// <summary>
+    /// The realtime request of a RealtimeRequestArgs through the running DataCenter. Only quote
+    /// fields go to the server; a request that throws is the failure.
+    /// </summary>
+    internal class RealtimeRequest : BaseRequest
+    {
+        private readonly RealtimeRequestArgs _args;
+        private CancellationTokenSource _cancel;
+
+        public RealtimeRequest(RealtimeRequestArgs args, InternalReplyHandler reply_handler, InternalFailHandler fail_handler)
+            : base(reply_handler, fail_handler)
+        {
+            _args = args;
+        }
+
+        protected override void DetachHandler()
+        {
+            ReplyHandler = null;
+            FailHandler = null;
+        }
+
+        public override async void SendAsync(CancellationToken cancel_token)
+        {
+            _cancel = CancellationTokenSource.CreateLinkedTokenSource(cancel_token);
+            var token = _cancel.Token;
+            var fields = _args.fields.OfType<QuoteField>().ToList();
+            IEnumerable<DataResponseV2> responses;
+            try
+            {
+                responses = await NewProtocol.DataCenter.RequestRealtimeV2(_args.securities, fields);
+            }
+            catch (Exception ex)
+            {
+                if (!token.IsCancellationRequested)
+                {
+                    FailHandler?.Invoke(new FailData(ex.Message));
+                }
+                return;
+            }
+            if (token.IsCancellationRequested)
+            {
+                return;
+            }
+            ReplyHandler?.Invoke(new RealtimeReplyData(new Weldalio.Core.RealtimeReplyData(responses, _args.securities, fields)));
+        }
+
+        public override void Cancel()
+        {
+            DetachHandler();
+            _cancel?.Cancel();
+        }
+    }
+}
