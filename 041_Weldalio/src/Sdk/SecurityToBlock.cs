@@ -21,6 +21,12 @@ namespace Weldalio.Sdk
 
         public bool IsCYBSecurity(Security security) => IsInBlock(Blocks.cyb, security);
 
+        /// <summary>创业板 or 科创板: the boards whose after-hours trading the charts ask for.</summary>
+        public bool IsCYB_KCB(Security security) => IsCYBSecurity(security) || IsKCBSecurity(security);
+
+        /// <summary>The Shanghai/Shenzhen convertible-bond board (可转债).</summary>
+        public bool IsKZZSecurity(Security security) => IsInBlock(Blocks.kezhuan_bonds, security);
+
         public bool IsREITs(Security security) => IsInBlock(Blocks.reits_hs, security);
 
         public bool IsBeiJingA(Security security) => IsInBlock(Blocks.BeiJingA, security);

@@ -45,7 +45,7 @@ namespace Weldalio.DataVisualization.Component
             // PushHistroyTrendState is raised by this class rather than consumed.
             if (EventType.LoadHistroyTrend == type && this.DataProvider != null && this.DataProvider.trendDataCollection != null)
             {
-                List<TrendReplyDataItem> cacheData = this.DataProvider.trendDataCollection.GetCachedTrendRepliedData();
+                List<TrendReplyDataItem> cacheData = this.DataProvider.trendDataCollection.GetCachedTrendRepliedData()?.data;
                 // A null cache counts as empty, so the label handler receives true.
                 if (cacheData == null || cacheData.Count == 0)
                 {

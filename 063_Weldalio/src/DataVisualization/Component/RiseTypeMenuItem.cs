@@ -1,5 +1,6 @@
 using Weldalio.Context.Misc;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using System;

@@ -102,7 +102,7 @@ namespace Weldalio.DataVisualization.Component
                 case EventType.TrendMarkHidden:
                     // With several days shown, the existing marks are simply removed, consistent
                     // with the multi-day guard in LoadBSMark.
-                    if (DataProvider.TrendDataCollection.GetGlobalMultipleTrendCount() > 1)
+                    if (DataProvider.trendDataCollection.GetGlobalMultipleTrendCount() > 1)
                     {
                         ClearMark();
                     }
@@ -159,7 +159,7 @@ namespace Weldalio.DataVisualization.Component
         {
             if (!DataProvider.IsTrend) return;
             // Marks are not shown while several days of intraday data are displayed.
-            if (DataProvider.TrendDataCollection.GetGlobalMultipleTrendCount() > 1) return;//多日分时量时，不显示分时买卖盈亏(按需求修改)
+            if (DataProvider.trendDataCollection.GetGlobalMultipleTrendCount() > 1) return;//多日分时量时，不显示分时买卖盈亏(按需求修改)
             if (SecurityHelper.IsNeedFilterSecurity(_security)) return;
             if (AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount()==null)
                 return;
@@ -262,10 +262,10 @@ namespace Weldalio.DataVisualization.Component
         private bool TryGetMarkPointCoordinate(BSMarkModel bsMark, out MarkPositionArg arg)
         {
             arg = new MarkPositionArg();
-            if (bsMark == null || DataProvider?.TrendDataCollection == null)
+            if (bsMark == null || DataProvider?.trendDataCollection == null)
                 return false;
-            var index = DataProvider.TrendDataCollection.GetIndexByDatetime(bsMark.RoundTime);
-            var count = DataProvider.TrendDataCollection.GetXAxisCount();
+            var index = DataProvider.trendDataCollection.GetIndexByDatetime(bsMark.RoundTime);
+            var count = DataProvider.trendDataCollection.GetXAxisCount();
             if (index < 0)
             {
                 return false;
@@ -274,8 +274,8 @@ namespace Weldalio.DataVisualization.Component
             {
                 if (index >= count)
                     index = count - 1;
-                var x = DataProvider.TrendDataCollection.GetMouseXByIndex(index);
-                if (!DataProvider.TrendDataCollection.GetMouseYbyYValue(bsMark.Price, out double y))
+                var x = DataProvider.trendDataCollection.GetMouseXByIndex(index);
+                if (!DataProvider.trendDataCollection.GetMouseYbyYValue(bsMark.Price, out double y))
                     return false;
                 arg.XPosition = x;
                 arg.LineYPosition = y;                

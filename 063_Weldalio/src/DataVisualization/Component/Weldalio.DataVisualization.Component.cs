@@ -11,6 +11,7 @@ using GalvoLin.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using Weldalio.Util;
+using CommonHelpers = Weldalio.Sdk.CommonHelpers;
 
 namespace Weldalio.DataVisualization.Component
 {

@@ -87,6 +87,10 @@ namespace Weldalio.Sdk
         public bool IsShow { get; set; } = true; 
         public String name { get; set; } 
         /// <summary>
+        /// The line's name under the form the later settings read it ("MID", "UPPER", ...).
+        /// </summary>
+        public String DisplayName => name;
+        /// <summary>
         /// 线条颜色
         /// </summary>
         public Pen pen => GetPen();
