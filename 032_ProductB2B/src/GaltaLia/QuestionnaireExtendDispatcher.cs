@@ -6,7 +6,6 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using CefSharp.Callback;
 using Weldalio.Core.Protocols;
-using Weldalio.Sdk.Extensions;
 using System.Windows;
 
 namespace Product.B2B.GaltaLia

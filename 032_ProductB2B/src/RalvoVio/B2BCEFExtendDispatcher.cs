@@ -3,7 +3,6 @@ using CefSharp.WinForms;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
-using Weldalio.Sdk.ViewModels;
 using Weldalio.Sdk.WebIntegration;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,6 +1,5 @@
 using CefSharp;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Net;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;
 using System;

@@ -1,13 +1,9 @@
 using CefSharp;
-using Weldalio.Control;
 using Weldalio.NanoApps.LegacyPages;
-using Weldalio.NanoApps.LegacyPages.QuantLab.Models;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
-using Weldalio.Serializer;
 using Weldalio.UI;
-using Product.B2B.WebIntegration.Interface;
 using MessageBox = System.Windows.MessageBox;
 
 namespace Product.B2B.VirtualTest

@@ -51,6 +51,29 @@ namespace Weldalio.Sdk
             StartXiadan(MakeXiadanCmd(new[] { parameter }, switches, extra));
         }
 
+        /// <summary>Brings the order window up, or starts the client with no command line.</summary>
+        public void DoShowXiadan()
+        {
+            call_xia_dan(string.Empty, string.Empty, string.Empty);
+        }
+
+        /// <summary>Brings the order window up, or starts the client with the command line made by <see cref="MakeXiadanCmd"/>.</summary>
+        public void call_xia_dan2(string command)
+        {
+            call_xia_dan(string.Empty, command, string.Empty);
+        }
+
+        /// <summary>Starts the order client ahead of use when none runs; a running one is left as it is.</summary>
+        public void call_preLoad_xia_dan(string parameter, string command, string extra)
+        {
+            var handle = trader_instance.get_instance().handle_xiadan;
+            if (handle > 0 && WinApi.IsWindow((IntPtr)handle))
+            {
+                return;
+            }
+            StartXiadan(MakeXiadanCmd(new[] { parameter }, command, extra));
+        }
+
         /// <summary>Starts the order client; false (and a log line) when it is not installed or does not start.</summary>
         private static bool StartXiadan(string arguments)
         {

@@ -2,21 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using CefSharp;
-using Weldalio.Base;
 using Weldalio.Context;
 using Weldalio.ContextImpl;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
-using Weldalio.Sdk.Stock;
 using Weldalio.UI.Theming;
 using Weldalio.Util;
-using Weldalio.Util.MessageBox;
 using System.IO;
 using Weldalio.Core.DataModel;
-using Weldalio.AddOn.StockChart;
 using System.Linq;
 using Weldalio.Sdk.Util;
-using Weldalio.AddOn.NewProtocol;
 
 namespace Weldalio.Sdk.WebIntegration
 {

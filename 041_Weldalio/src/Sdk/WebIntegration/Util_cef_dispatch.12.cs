@@ -8,7 +8,6 @@ using Weldalio.Core;
 using CefSharp;
 using CefSharp.Wpf;
 using Weldalio.Core.Interfaces;
-using Weldalio.Core.UnifiedHttpProtocol;
 using static Weldalio.Core.DataCenterExtension;
 
 namespace Weldalio.Sdk.WebIntegration

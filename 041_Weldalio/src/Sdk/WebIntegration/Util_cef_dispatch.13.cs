@@ -1,11 +1,7 @@
 using CefSharp;
 using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
-using Weldalio.Rest;
-using Weldalio.Rest.Requests;
 using Weldalio.Sdk.Util;
-using Weldalio.TradingContext;
-using Weldalio.TradingContext.Manipulation;
 using System;
 using System.Security.Cryptography;
 using System.Text;

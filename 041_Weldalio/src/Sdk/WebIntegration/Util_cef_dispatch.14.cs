@@ -1,14 +1,10 @@
 using CefSharp;
-using WeldalioCore;
 using Weldalio.Core.Auth.V1;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel.LumiPrimary;
-using Weldalio.Sdk.Store;
 using Weldalio.Sdk.Util;
-using Weldalio.Sdk.Windows;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using HXSyleren.Share.Utility;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

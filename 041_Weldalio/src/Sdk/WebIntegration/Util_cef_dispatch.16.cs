@@ -1,6 +1,5 @@
 using CefSharp;
 using Weldalio.Core;
-using WeldalioServiceAgent;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,11 +1,8 @@
 using CefSharp;
-using ChatAIDialog;
 using Weldalio.Sdk.MCP.ToosEngine;
 using Weldalio.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using PrefabComponent.Components.AigcCreateIndicatorDialog;
-using PrefabComponent.Controls;
 using PrefabComponent.UI;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ using CefSharp;
 using Weldalio.Context.Interface;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Util;
 using Weldalio.Indicator;
 
 namespace Weldalio.Sdk.WebIntegration

@@ -1,14 +1,7 @@
 using CefSharp;
 using Weldalio.Core;
-using Weldalio.Core.Command;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.DataModel.Transaction;
-using Weldalio.Core.Event;
-using Weldalio.Core.Serialize;
 using Weldalio.Indicator;
-using Weldalio.Indicator.Plugin;
-using Weldalio.Indicator.PluginIndicator;
-using Weldalio.Indicator.ScriptIndicator.ScriptMarketData;
 using Weldalio.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

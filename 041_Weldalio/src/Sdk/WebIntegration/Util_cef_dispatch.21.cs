@@ -1,16 +1,12 @@
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
-using Spirit.ChartJS;
 using CefSharp;
-using WeldalioClient.Service;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Windows;
-using BaseModel;
-using Weldalio.SdkOuter.BuySellWndNotify;
 using System.Security.Cryptography;
 using System.Collections.Concurrent;
 using Weldalio.Indicator;

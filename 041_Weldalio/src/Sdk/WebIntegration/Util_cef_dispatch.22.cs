@@ -2,7 +2,6 @@ using CefSharp;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Indicator;
-using Weldalio.Indicator.bean;
 using System;
 using System.Collections.Concurrent;
 using System.Dynamic;

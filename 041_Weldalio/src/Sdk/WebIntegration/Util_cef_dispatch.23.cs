@@ -1,9 +1,7 @@
 using Weldalio;
 using Weldalio.Core;
-using Weldalio.SimpleCharting;
 using Weldalio.Table;
 using Weldalio.Util;
-using Weldalio.WebSqlite;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Syleren.Identity.Client;
@@ -17,10 +15,7 @@ using Newtonsoft.Json;
 using Weldalio.Core.Interfaces;
 using Weldalio.Context.Interface;
 using Weldalio.MarketData;
-using Weldalio.Util.Enums;
 using System.Net.NetworkInformation;
-using DrawLineTemporaryThreadManager;
-using Weldalio.WebIntegration;
 
 namespace Weldalio.Sdk.WebIntegration
 {

@@ -11,7 +11,6 @@ using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces;
 using Weldalio.EventAggragetor;
-using Weldalio.SimpleCharting.ViewModel;
 using Weldalio.Table;
 using Weldalio.Util;
 using Newtonsoft.Json;

@@ -8,6 +8,7 @@ using Weldalio.Core.Protocols;
 using System.Net.Http;
 using Weldalio.UI.Controls;
 using Weldalio.Core.DataModel;
+using Weldalio.Widgets;
 using System;
 using Weldalio.LayoutManager;
 using Weldalio.Context;

@@ -83,7 +83,7 @@ namespace Weldalio.Common
             {
                 if (cn.Content is DockPanel dockPanel)
                 {
-                    if (dockPanel.FindVisualChildren<Label>().FirstOrDefault()?.Content is string str)
+                    if (Helpers.FindVisualChildren<Label>(dockPanel).FirstOrDefault()?.Content is string str)
                     {
                         name = str;
                     }
