@@ -66,11 +66,6 @@ namespace Weldalio.Sdk
         public static string Border { get; } = "Brush.Border";
 
         /// <summary>
-        /// The accent colour's border (the palette key 029's QuickBrushes.AccentBorder reads)
-        /// </summary>
-        public static string AccentBorder { get; } = "PalleteBrush.Accent.Border";
-
-        /// <summary>
         /// 模块
         /// </summary>
         public static string Module { get; } = "Brush.Module";
