@@ -46,5 +46,13 @@ namespace Weldalio.Core
     NotRight = Exclude,
     FORWARD = Forward,
     BACKWARD = Backward,
+    NONE = Exclude,
+    none = Exclude,
+    kNoRight = Exclude,
+    PRE = Forward,
+    kDirect = Forward,
+    front_adjusted = Forward,
+    BACK = Backward,
+    kInverse = Backward,
   }
 }

@@ -691,12 +691,6 @@ namespace Weldalio.Widgets {
 			}
 		}
 
-		public class code_to_name {
-			public Security security { set; get; }
-			public Security code { set; get; }
-			public string Name { set; get; }
-		}
-
 		/// <summary>
 		/// 叠加指标
 		/// </summary>
@@ -945,12 +939,6 @@ namespace Weldalio.Widgets {
 				return kxyd_color_type.other;
 			}
 			return kxyd_color_type.other;
-		}
-
-		private void OnLeftButtonDown(ChartWidget ChartNavi, MouseButtonEventArgs e) {
-			// A left click locks both ends of the coordinate range so the axis stops rescaling.
-			CurrentCoordinateSystem.LockCoordSystemFrom_Max = true;
-			CurrentCoordinateSystem.LockCoordSystemTo_Min = true;
 		}
 
 		/// <summary>

@@ -1,3 +1,4 @@
+using Brushes = System.Windows.Media.Brushes;
 using PageNames = Weldalio.Context.Misc.PageNames;
 using System;
 using System.Collections.Generic;
@@ -345,7 +346,7 @@ namespace Weldalio.Widgets
                 Width = 64,
                 Visibility = Visibility.Collapsed,
                 ToolTip = "空格键快速调用",
-                FontSize = Fonts.Smaller
+                FontSize = Theme.Fonts.Smaller
             };
 
             // The leading space in each tag text is part of the displayed label. LimitLowTag is
@@ -443,7 +444,7 @@ namespace Weldalio.Widgets
                 Content = "成交量",
                 Focusable = false,
                 IsTabStop = false,
-                FontSize = Fonts.Smaller
+                FontSize = Theme.Fonts.Smaller
             });
             // The second volume option is listed but disabled. SelectedIndex 0 keeps plain volume
             // selected.
@@ -453,10 +454,10 @@ namespace Weldalio.Widgets
                 Focusable = false,
                 IsTabStop = false,
                 IsEnabled = false,
-                FontSize = Fonts.Smaller
+                FontSize = Theme.Fonts.Smaller
             });
             volume_combo.SetForegroundKey(BrushKeys.C2);
-            volume_combo.FontSize = Fonts.Smaller;
+            volume_combo.FontSize = Theme.Fonts.Smaller;
             volume_combo.SelectedIndex = 0;
             DockPanel.SetDock(volume_combo, Dock.Left);
             top_panel.Children.Add(volume_combo);
@@ -587,7 +588,7 @@ namespace Weldalio.Widgets
             ComboBoxItem p_item = new ComboBoxItem()
             {
                 Content = str,
-                FontSize = Fonts.Smaller,
+                FontSize = Theme.Fonts.Smaller,
                 VerticalContentAlignment = VerticalAlignment.Center
             };
             p_item.SetForegroundKey(BrushKeys.C2);

@@ -1,3 +1,4 @@
+using Brushes = System.Windows.Media.Brushes;
 using System;
 using System.Xml.Serialization;
 using System.Windows.Media;

@@ -1,3 +1,5 @@
+using ReplyData = Weldalio.Core.ReplyData;
+using btntype = Module.Charting.btntype;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,3 +1,4 @@
+using btntype = Module.Charting.btntype;
 using System;
 using System.Collections.Generic;
 
