@@ -17,6 +17,8 @@ namespace Jalsavan.Sdk
 
         private Task<List<OptionKind>> loading;
 
+        private bool refused;
+
         public static OptionKindClass Getinstance() => instance;
 
         /// <summary>The kept varieties; empty until a request has succeeded.</summary>
@@ -25,7 +27,11 @@ namespace Jalsavan.Sdk
         /// <summary>The varieties; the first call (or the first after a failed one) asks for them.</summary>
         public Task<List<OptionKind>> GetOptionKindList()
         {
-            return loading ?? (loading = Request());
+            if (loading == null || (refused && loading.IsCompleted))
+            {
+                loading = Request();
+            }
+            return loading;
         }
 
         /// <summary>Asks for the varieties again (the pages do so when the trading day changes).</summary>
@@ -39,9 +45,9 @@ namespace Jalsavan.Sdk
         {
             string text = await HttpHelper.HttpGetStringAsync(HttpManager.GetReplaceUrl(UrlType.OptionKindInfoUrl));
             List<OptionKind> kinds = Parse(text);
-            if (kinds == null)
+            refused = kinds == null;
+            if (refused)
             {
-                loading = null;
                 return OptionKinds;
             }
             OptionKinds = kinds;
