@@ -7,6 +7,7 @@ using System.Windows.Media;
 using Weldalio.UI.Controls;
 
 using Weldalio.Core;
+using ImageType = Module.BidAskBoard.ImageType;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Widgets.BidAskBoard;

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Battlefield.Engine;
 using Weldalio.Core;
+using ImageType = Module.BidAskBoard.ImageType;
 using Weldalio.Core.Extension;
 using Weldalio.Nano;
 using Weldalio.Sdk;
