@@ -27,6 +27,14 @@ namespace Weldalio.Sdk.WebIntegration
         NewsBox = 18,
         Blazer = 19,
         Questionnaire = 20,
-        EscReceipt = 21
+        EscReceipt = 21,
+        // The kinds the B2B editions name (Ruling 3: the next free numbers, in the order of their callers).
+        HxTransaction = 22,
+        HttpResourceRequestHandler = 23,
+        HandleBeforeDownload = 24,
+        LifeSpanHandle = 25,
+        WebTradeInterface = 26,
+        Questionnaire_extend = 27,
+        DispatchEtfZone = 28
     }
 }
