@@ -992,6 +992,14 @@ namespace Weldalio.Table
             StartRequestAsync();
         }
 
+        /// <summary>
+        /// The request named by one set of flags, as the table commands give it.
+        /// </summary>
+        public Task StartRequestAsync(TableRequestInfos requestInfos)
+        {
+            return StartRequestAsync(requestInfos.RequestSecurities, requestInfos.RequestData, requestInfos.ClearDataPool);
+        }
+
         public async Task StartRequestAsync(bool requestSecurities = true, bool requestData = true, bool clearDataPool = true, bool reLayout = true, bool drawFrozenColumn = true)
         {
             if (!IsVisible || ActualWidth == 0 || ActualHeight == 0)

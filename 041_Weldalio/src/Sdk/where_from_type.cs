@@ -59,5 +59,10 @@ namespace Weldalio.Sdk
         CyeRankingView = 47,
         // A block opened from the keyboard elf's list (076 FuturesPage; Ruling 3: the next free number).
         keyboardelf_OpenBlock = 48,
+        // The quote tables' sources: the info page after a double-click, the quick index, the grid collection
+        // (108 TableBussinessFunction, GoToQuotationPageStrategy, TableStaticFunction; Ruling 3: the next free numbers).
+        quotation_info = 49,
+        quotation_from_quick_index = 50,
+        GRID_COLLECTION = 51,
     }
 }

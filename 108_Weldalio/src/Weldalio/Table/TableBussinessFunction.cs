@@ -9,6 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Table
 {

@@ -13,6 +13,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Sdk.Config;
+using Weldalio.Context.Misc;
 
 namespace Weldalio.Table
 {
