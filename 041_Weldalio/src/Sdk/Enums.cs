@@ -117,6 +117,7 @@ namespace Weldalio.Sdk
         LeftClick = click,
         Single = click,
         single = click,
+        button = click,
     }
 
     public enum ChartGroupBarTypes
@@ -154,6 +155,8 @@ namespace Weldalio.Sdk
         wave,
         // The popup chart of 108's futures-chain boxes (PlotRectangle): next free.
         ClosingPriceOnly,
+        // The popup chart of 108's global-link list (LinkGlobalModule): next free.
+        ChartGroupBar01,
     }
 
     public enum ChartPostions
