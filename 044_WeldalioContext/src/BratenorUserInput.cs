@@ -15,5 +15,7 @@ namespace Weldalio.Context
         none = 7,
         up_roll = 8,
         down_roll = 9,
+        // The strategy bar's name for a click (as the Sdk's and the measurability enums name it).
+        Click = click,
     }
 }

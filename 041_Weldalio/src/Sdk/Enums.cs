@@ -94,6 +94,8 @@ namespace Weldalio.Sdk
         // The chart handlers' name for a mouse click (038's enum names the same device MouseBtnL).
         MouseClick = mouse,
         button = mouse,
+        // A device the caller does not know (the trade-detail cache's 'Unknown').
+        Unknown = none,
     }
 
     public enum BratenorUserInput
@@ -114,6 +116,7 @@ namespace Weldalio.Sdk
         Single = click,
         single = click,
         button = click,
+        Click = click,
     }
 
     public enum ChartGroupBarTypes
