@@ -2,6 +2,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using CodeListReplyData = Weldalio.Sdk.Quotes.CodeListReplyData;
 using Weldalio.Sdk.WebIntegration;
 using System;
 using System.Collections.Generic;

@@ -247,7 +247,7 @@ namespace Module.TorteLio
                     { //帮助页按钮
                         help_popup.IsOpen = false;
                         BratenorData.add_cur_to_module_op("goto_page", BratenorInputDevice.mouse, BratenorUserInput.click);
-                        ModuleModel.ModuleHost.Current.Product.MainWidget.GotoPage(PageNames.IwencaiPage);
+                        Weldalio.Sdk.ModuleModel.ModuleHost.Current.Product.MainWidget.GotoPage(PageNames.IwencaiPage);
                         ConsoleCommands.active_sub_page_tabitem.command.Execute(new sub_page_path_args("i问财", "", PageNames.IwencaiPage), System.Windows.Application.Current.MainWindow);
                     };
                     ht.MouseLeave += OnHelpMouseLeave;

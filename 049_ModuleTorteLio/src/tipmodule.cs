@@ -145,7 +145,7 @@ using PageNames = Weldalio.Context.Misc.PageNames;
 
                 // Navigates to the page first, then activates its sub tab, so the tab command runs
                 // after the page is active.
-                ModuleModel.ModuleHost.Current.Product.MainWidget.GotoPage(PageNames.IwencaiPage);
+                Weldalio.Sdk.ModuleModel.ModuleHost.Current.Product.MainWidget.GotoPage(PageNames.IwencaiPage);
                 ConsoleCommands.active_sub_page_tabitem.Execute(new sub_page_path_args("问财资讯", "", PageNames.IwencaiPage), Application.Current.MainWindow);
             };
             Label label_end = new Label { Content = new TextBlock { Text = "。" } };

@@ -325,10 +325,10 @@ namespace Module.TransactionDetails
                                 // the 8 characters after it (11 is the length of that marker). Any
                                 // parse failure is swallowed, and is_first_init stays true so the
                                 // next show retries.
-                                var request_args = new Quotes.http_RequestArgs("http://tradeday.example/api/tradeday/get/");
+                                var request_args = new Weldalio.Sdk.Quotes.http_RequestArgs("http://tradeday.example/api/tradeday/get/");
                                 DataService.Current.Provider.SendRequest(request_args).DoneUI((s,e) =>
                                 {
-                                    var reply = (e as Quotes.http_ReplyData);
+                                    var reply = (e as Weldalio.Sdk.Quotes.http_ReplyData);
                                     GC_Timer_Instance.GetInstance().AddNewRequest(s);
                                     try
                                     {
@@ -341,10 +341,10 @@ namespace Module.TransactionDetails
                                             {
                                                 var first_day = System.DateTime.ParseExact(date_str, "yyyyMMdd", CultureInfo.CurrentCulture);
                                                 picker.SelectedDate = first_day;
-                                                var realtime_args = new Quotes.RealtimeRequestArgs(new List<Security>() { _security }, list_fields);
+                                                var realtime_args = new Weldalio.Sdk.Quotes.RealtimeRequestArgs(new List<Security>() { _security }, list_fields);
                                                 DataService.Current.Provider.SendRequest(realtime_args).DoneUI((_1, data) =>
                                                 {
-                                                    var replay = (data as Quotes.RealtimeReplyData);
+                                                    var replay = (data as Weldalio.Sdk.Quotes.RealtimeReplyData);
                                                     InitAddDialogData(replay, _security);
                                                     GC_Timer_Instance.GetInstance().AddNewRequest(_1);
                                                 });
@@ -361,10 +361,10 @@ namespace Module.TransactionDetails
                             }
                             else
                             {
-                                    var request_args = new Quotes.RealtimeRequestArgs(new List<Security>() { _security }, list_fields);
+                                    var request_args = new Weldalio.Sdk.Quotes.RealtimeRequestArgs(new List<Security>() { _security }, list_fields);
                                         DataService.Current.Provider.SendRequest(request_args).DoneUI((_1, data) =>
                                             {
-                                            var replay = (data as Quotes.RealtimeReplyData);
+                                            var replay = (data as Weldalio.Sdk.Quotes.RealtimeReplyData);
                                             InitAddDialogData(replay, _security);
                                             GC_Timer_Instance.GetInstance().AddNewRequest(_1);
                                             });
@@ -468,7 +468,7 @@ namespace Module.TransactionDetails
                 start_time = new System.DateTime(date.Year, date.Month, date.Day, 9, 25, 0);
                 var fileds = new HashSet<Field>() { QuoteField.prev_close };
                 var day = picker.SelectedDate.Value.ToString("yyyyMMdd");
-                var req = new Quotes.CandleRequestArgs(security, Periods.day, day
+                var req = new Weldalio.Sdk.Quotes.CandleRequestArgs(security, Periods.day, day
                 , 2, new RightArgs { Status = RightStatus.Forward }, fileds, false);
                 DataService.Current.Provider.SendRequest(req).DoneUI(handle_preclose_data);              
             });
@@ -480,8 +480,8 @@ namespace Module.TransactionDetails
         /// </summary>
         void handle_preclose_data(Requestor pre_req, ReplyData data)
         {
-            var req_args = pre_req.request_args as Quotes.CandleRequestArgs;
-            var reply = data as Quotes.CandleReplyData;
+            var req_args = pre_req.request_args as Weldalio.Sdk.Quotes.CandleRequestArgs;
+            var reply = data as Weldalio.Sdk.Quotes.CandleReplyData;
           
             if (reply.data.Count > 0)
             {
@@ -520,7 +520,7 @@ namespace Module.TransactionDetails
 
                             // The tick request is only sent after the limit prices are known,
                             // because the merge step tags trades by comparing against them.
-                            var request_args = new Quotes.transaction_detail_RequestArgs(_security, 0, 1, request_fileds);
+                            var request_args = new Weldalio.Sdk.Quotes.transaction_detail_RequestArgs(_security, 0, 1, request_fileds);
                             DataService.Current.Provider.SendRequest(request_args).RequestReplied(new RequestRepliedEventHandler(OnHandleReply));
                         }
                         else
@@ -566,10 +566,10 @@ namespace Module.TransactionDetails
             {
                 tb_security.Text = value.ToString();
                 _security = value;
-                var request_args = new Quotes.RealtimeRequestArgs(new List<Security>() { _security }, list_fields);
+                var request_args = new Weldalio.Sdk.Quotes.RealtimeRequestArgs(new List<Security>() { _security }, list_fields);
                 DataService.Current.Provider.SendRequest(request_args).DoneUI((_1, data) =>
                     {
-                        var replay = (data as Quotes.RealtimeReplyData);
+                        var replay = (data as Weldalio.Sdk.Quotes.RealtimeReplyData);
                         InitAddDialogData(replay, _security);
                         GC_Timer_Instance.GetInstance().AddNewRequest(_1);
                     });
@@ -730,7 +730,7 @@ namespace Module.TransactionDetails
 
         public void OnHandleReply(Requestor requestor, ReplyData data)
         {         
-            var reply = (data as Quotes.transaction_detail_ReplyData);
+            var reply = (data as Weldalio.Sdk.Quotes.transaction_detail_ReplyData);
             // A reply for a different security than the current one is treated as empty, which
             // re-enables the inputs and shows the no-data message.
             if (reply.code != _security)
@@ -832,12 +832,12 @@ namespace Module.TransactionDetails
                 // list_sub so that recalculation, a threshold edit or unload can cancel it.
                 if (picker.SelectedDate.Value == System.DateTime.Today)
                 {
-                    var subscript_args = new Quotes.TraderDetailSubscriptionArgs("BigTradeAnlysisList.subscribe", _security, request_fileds);
+                    var subscript_args = new Weldalio.Sdk.Quotes.TraderDetailSubscriptionArgs("BigTradeAnlysisList.subscribe", _security, request_fileds);
                     Subscriptor subcribe = DataService.Current.Provider.SendSubscription(subscript_args);
                     list_sub.Add(subcribe);
                     subcribe.SetPushHandlerByUiThread(new subscribe_push_handler((sender, data) =>
                     {
-                        var tmp = (data as Quotes.TraderDetailPushdata);
+                        var tmp = (data as Weldalio.Sdk.Quotes.TraderDetailPushdata);
 
                                  if (tmp.code != _security)                                        
                                         return;
@@ -1464,10 +1464,10 @@ namespace Module.TransactionDetails
 
         private void query_and_fill_options(string query_key)
         {
-            DataService.Current.Provider.SendRequest(new Quotes.CodeListRequestArgs(query_key, "")).DoneUI((requestor, data) =>
+            DataService.Current.Provider.SendRequest(new Weldalio.Sdk.Quotes.CodeListRequestArgs(query_key, "")).DoneUI((requestor, data) =>
             {
                 GC_Timer_Instance.GetInstance().AddNewRequest(requestor);
-                fill_options_from_code_list_items(data as Quotes.CodeListReplyData, query_key);
+                fill_options_from_code_list_items(data as Weldalio.Sdk.Quotes.CodeListReplyData, query_key);
             }).FailUI((requestor, data) =>
             {
                 GC_Timer_Instance.GetInstance().AddNewRequest(requestor);
@@ -1488,7 +1488,7 @@ namespace Module.TransactionDetails
             btn_cal.RaiseEvent(click_args);
         }
 
-        private void fill_options_from_code_list_items(Quotes.CodeListReplyData reply, string query_key)
+        private void fill_options_from_code_list_items(Weldalio.Sdk.Quotes.CodeListReplyData reply, string query_key)
         {
             option_listbox.Items.Clear();
             if (reply.data.Count == 0)
@@ -1515,10 +1515,10 @@ namespace Module.TransactionDetails
         {
             pop_up.IsOpen = false;
             var sec = new Security(option_item.code_item.market, option_item.code_item.code);
-            var request_args = new Quotes.RealtimeRequestArgs(new List<Security>() { sec }, list_fields);
+            var request_args = new Weldalio.Sdk.Quotes.RealtimeRequestArgs(new List<Security>() { sec }, list_fields);
             DataService.Current.Provider.SendRequest(request_args).DoneUI((requestor, data) =>
             {
-                var replay = (data as Quotes.RealtimeReplyData);
+                var replay = (data as Weldalio.Sdk.Quotes.RealtimeReplyData);
                 InitAddDialogData(replay, sec);
                 GC_Timer_Instance.GetInstance().AddNewRequest(requestor);
             });
@@ -1528,7 +1528,7 @@ namespace Module.TransactionDetails
         /// Fills the box with code and name, stores the security, and starts a calculation
         /// immediately. A reply without the security does nothing.
         /// </summary>
-        private void InitAddDialogData(Quotes.RealtimeReplyData replay, Security sec)
+        private void InitAddDialogData(Weldalio.Sdk.Quotes.RealtimeReplyData replay, Security sec)
         {
             if (replay.data.ContainsKey(sec))
             {

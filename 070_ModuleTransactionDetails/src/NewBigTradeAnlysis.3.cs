@@ -11,6 +11,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
+using CodeListReplyData = Weldalio.Sdk.Quotes.CodeListReplyData;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Sdk.Controls;
 using Module.TransactionDetails.Util;

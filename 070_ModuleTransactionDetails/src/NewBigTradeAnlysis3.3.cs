@@ -13,6 +13,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using CodeListReplyData = Weldalio.Sdk.Quotes.CodeListReplyData;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Core;
 #endregion

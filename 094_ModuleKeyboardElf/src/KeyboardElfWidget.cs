@@ -14,6 +14,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
+using CodeListReplyData = Weldalio.Sdk.Quotes.CodeListReplyData;
 using Newtonsoft.Json;
 using Clipboard = System.Windows.Clipboard;
 using Weldalio.UI.Controls;

@@ -10,6 +10,7 @@ namespace Module.SecurityHeader
     using Weldalio.Sdk.ModuleModel;
     using Weldalio.Sdk.Quotes;
     using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+    using ReplyData = Weldalio.Sdk.ReplyData;
     using System;
     using System.Collections.Generic;
     using System.Linq;

@@ -113,6 +113,7 @@ namespace Weldalio.Sdk
         DoubleClick = d_click,
         Single = click,
         single = click,
+        mouse_left = click,
     }
 
     public enum ChartGroupBarTypes

@@ -76,6 +76,7 @@ namespace Weldalio.Core
         }
 
         public string market_str { get; private set; }
+        public string market => market_str;
         public string code { get; private set; }
         public string name { get; private set; }
         public string market_display { get; private set; }

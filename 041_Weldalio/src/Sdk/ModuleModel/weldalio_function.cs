@@ -98,5 +98,8 @@ namespace Weldalio.Sdk.ModuleModel
         HF_AchievementProfitUpList,
         FAVOURITE_CHECKBOX,
         F10_zuixin_jiaoyi,
+        HF_AchievementProfitInfo,
+        hot_keys,
+        ADD_DEL_FROM_NEW_BLOCK,
     }
 }
