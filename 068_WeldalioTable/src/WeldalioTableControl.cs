@@ -22,7 +22,7 @@ using Weldalio.Table.BaseModel;
 
 namespace Weldalio.Table
 {
-    public class QuotationTableControl : UserControl, ITablePropertyInterface, ITableStyleInterface, IWeldalioTableInjection, IWeldalioTableInterface, IAllTableInterface, IMenuFunctionHandler, IPluginCustomBusinessCast, Weldalio.Sdk.ModuleModel.IFrozenColumnCountSettable, IWeekEventLanguage, IDisposable, Weldalio.Sdk.ModuleModel.ISecuritySettable
+    public class QuotationTableControl : UserControl, ITablePropertyInterface, ITableStyleInterface, IWeldalioTableInjection, IWeldalioTableInterface, IAllTableInterface, IMenuFunctionHandler, Weldalio.Sdk.Plugin.ICustomBusinessCast, Weldalio.Sdk.ModuleModel.IFrozenColumnCountSettable, IWeekEventLanguage, IDisposable, Weldalio.Sdk.ModuleModel.ISecuritySettable
     {        
         /// <summary>
         /// 是否已经完成初始化
@@ -990,6 +990,14 @@ namespace Weldalio.Table
                 return;
             }
             StartRequestAsync();
+        }
+
+        /// <summary>
+        /// The request named by one set of flags, as the table commands give it.
+        /// </summary>
+        public Task StartRequestAsync(TableRequestInfos requestInfos)
+        {
+            return StartRequestAsync(requestInfos.RequestSecurities, requestInfos.RequestData, requestInfos.ClearDataPool);
         }
 
         public async Task StartRequestAsync(bool requestSecurities = true, bool requestData = true, bool clearDataPool = true, bool reLayout = true, bool drawFrozenColumn = true)

@@ -79,6 +79,8 @@ namespace Weldalio.Sdk
         None = 3,
         Click = action,
         DoingNow = action,
+        // The header menus' name for the plain action of a click (Ruling 3).
+        Default = action,
     }
 
     public enum BratenorInputDevice
@@ -94,6 +96,8 @@ namespace Weldalio.Sdk
         // The chart handlers' name for a mouse click (038's enum names the same device MouseBtnL).
         MouseClick = mouse,
         button = mouse,
+        // A device the caller does not know (the trade-detail cache's 'Unknown').
+        Unknown = none,
     }
 
     public enum BratenorUserInput
@@ -111,9 +115,13 @@ namespace Weldalio.Sdk
         // The same inputs under the names other callers use.
         None = none,
         DoubleClick = d_click,
+        // The header menus' name for a (left) click.
+        LeftClick = click,
         Single = click,
         single = click,
         mouse_left = click,
+        button = click,
+        Click = click,
     }
 
     public enum ChartGroupBarTypes
@@ -151,6 +159,8 @@ namespace Weldalio.Sdk
         wave,
         // The popup chart of 108's futures-chain boxes (PlotRectangle): next free.
         ClosingPriceOnly,
+        // The popup chart of 108's global-link list (LinkGlobalModule): next free.
+        ChartGroupBar01,
     }
 
     public enum ChartPostions
@@ -476,6 +486,8 @@ namespace Weldalio.Sdk
         SecurityBoard, ShLightCard, StockAssist, USStockETF, Undefined, UsaETF, UsaStocks, YHDDRank, block,
         intradeCanRepealGrid1, intradeDealGrid1, intradeFavorite, intrade_deal, intrade_favorite,
         intrade_position, issuing_transaction, newThreeBoardB, three_new_board,
+        // The header-switch menu's boards (108 HeaderSwitchMenus; Ruling 3: the next free numbers).
+        industry_debt_model, concept_debt_model, industry_list_model,
     }
 
     public enum HandlingThread
