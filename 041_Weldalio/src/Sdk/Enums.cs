@@ -119,6 +119,7 @@ namespace Weldalio.Sdk
         LeftClick = click,
         Single = click,
         single = click,
+        mouse_left = click,
         button = click,
         Click = click,
     }
