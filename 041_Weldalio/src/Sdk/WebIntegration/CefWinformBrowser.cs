@@ -596,6 +596,12 @@ namespace Weldalio.Sdk.WebIntegration
         }
 
 
+        /// <summary>Shows the page (through <see cref="Url"/>), under the name the WPF browser gives it.</summary>
+        public void nagevite(string url)
+        {
+            Url = url;
+        }
+
         public void Navigate(string urlNavigate)
         {
             url = urlNavigate;

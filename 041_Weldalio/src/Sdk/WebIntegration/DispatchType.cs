@@ -35,6 +35,10 @@ namespace Weldalio.Sdk.WebIntegration
         LifeSpanHandle = 25,
         WebTradeInterface = 26,
         Questionnaire_extend = 27,
-        DispatchEtfZone = 28
+        DispatchEtfZone = 28,
+        // The tick kinds 092's web_windows_show names (Ruling 3: the next free numbers).
+        CefWinformBrowserTick = 29,
+        BrowserControlTick = 30,
+        SetTickFrequency = 31
     }
 }
