@@ -16,5 +16,14 @@ namespace Weldalio.UI.Controls
             window.MaxWidth = SystemParameters.WorkArea.Width;
             window.MaxHeight = SystemParameters.WorkArea.Height;
         }
+
+        /// <summary>
+        /// The static form 041's NewsWindowClass calls: lets Escape close the window, as
+        /// WeldalioWindow.EnableEscapeQuit does.
+        /// </summary>
+        public static void EnableEscapeQuit(WeldalioWindow window)
+        {
+            window.EnableEscapeQuit();
+        }
     }
 }

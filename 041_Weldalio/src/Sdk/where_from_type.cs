@@ -64,5 +64,8 @@ namespace Weldalio.Sdk
         quotation_info = 49,
         quotation_from_quick_index = 50,
         GRID_COLLECTION = 51,
+        // Opened from the keyboard elf (041 DrawLineShareHelper, 108 chart_group_Widget, 059, 111; Ruling 3:
+        // the next free number).
+        keyboard_elf = 52,
     }
 }

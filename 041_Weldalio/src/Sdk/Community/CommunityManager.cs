@@ -1,3 +1,4 @@
+using CefSharp;
 using Weldalio.Core;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Controls;

@@ -6,6 +6,7 @@ using Weldalio.Sdk.Community;
 using Weldalio.Sdk.FuturePro;
 using Weldalio.UI.Controls;
 using Jalsavan.Sdk;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Sdk.DrawLineTool
 {

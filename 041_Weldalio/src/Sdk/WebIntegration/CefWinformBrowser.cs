@@ -102,6 +102,12 @@ namespace Weldalio.Sdk.WebIntegration
         public List<base_cef_dispatch> CefDispatchList = new List<base_cef_dispatch>();
         private CefEventLog CefEventLog = new CefEventLog();
         public bool isHideWindow = false;
+        /// <summary>
+        /// Set by pages whose colours come from the page itself (community post and details, 041
+        /// CommunityManager/CommunityNavigate): a theme change reloads the page, as CefWPFBrowser's
+        /// field of the same name does.
+        /// </summary>
+        public bool isNeedThemeColorChangedReload = false;
         public bool EnableHttps { get; set; } = true;
         private string _injectUrl = string.Empty;
         private JSInjectType _jsInjectStatus;
@@ -840,6 +846,10 @@ namespace Weldalio.Sdk.WebIntegration
             if (webBrowser.RequestHandler is AdapterRequestHandler)
             {
                 WebBrowserLoadUrl(loadUrl);
+            }
+            else if (isNeedThemeColorChangedReload)
+            {
+                Reload();
             }
         }
 

@@ -5,6 +5,8 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.DrawLineLib;
 using Weldalio.Sdk;
+using Weldalio.Common;
+using Weldalio.Table;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

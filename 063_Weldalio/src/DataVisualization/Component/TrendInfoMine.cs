@@ -4,6 +4,7 @@ using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
+using Weldalio.Common;
 using Weldalio.UI;
 using System;
 using System.Collections.Generic;

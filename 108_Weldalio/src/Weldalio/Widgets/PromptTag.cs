@@ -2,6 +2,8 @@ using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
+using Weldalio.Common;
+using Weldalio.Table;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using System;
