@@ -23,6 +23,16 @@ namespace Weldalio.Sdk
         /// <summary>
         /// A yes/no question: the normal box, whose two buttons the caller labels
         /// </summary>
-        YesNo = Normal
+        YesNo = Normal,
+
+        /// <summary>
+        /// A warning: the normal box, with the caller's image and text
+        /// </summary>
+        Warning = Normal,
+
+        /// <summary>
+        /// A message under its title: the normal box
+        /// </summary>
+        Content = Normal
     }
 }

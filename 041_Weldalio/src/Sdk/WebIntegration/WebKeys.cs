@@ -10,6 +10,7 @@ namespace Weldalio.Sdk
         CircleArticle,
         BindPhone,
         BandingPhone,
-        AccountState
+        AccountState,
+        Common
     }
 }
