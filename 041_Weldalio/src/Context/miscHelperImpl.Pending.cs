@@ -14,7 +14,6 @@ namespace Weldalio.Context
         {
             partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory)
             {
-                interfaceFactory?.AddInterfaceResolver<ISelfBlockManager>(() => { return Singleton<SelfBlockManager>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<ISelfStockManager>(() => { return Singleton<SelfStockManager>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<ILgtManager>(() => { return Singleton<LgtManager>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IBlockStockHelper>(() => { return Singleton<BlockStockHelper>.GetInstance(); });

@@ -33,6 +33,7 @@ namespace Weldalio.Context
                 // of Singleton<T>. The resolver returns whatever that member holds at the moment
                 // it is invoked.
                 interfaceFactory?.AddInterfaceResolver<IWeldalioFunctionManager>(() => { return Weldalio.Sdk.WeldalioFunctionManager.instance; });
+                interfaceFactory?.AddInterfaceResolver<ISelfBlockManager>(() => { return Singleton<SelfBlockManager>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IMessageDialog>(() => { return Singleton<MessageDialog>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IWencaiHttpQuery>(() => { return WenCaiHttpQuery.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IRealTimeDataRequester>(() => { return Singleton<RealTimeDataRequester>.GetInstance(); });
