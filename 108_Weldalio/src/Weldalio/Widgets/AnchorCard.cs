@@ -502,7 +502,7 @@ namespace Weldalio.Widgets
         /// </summary>
         private void ShowApplyBox()
         {
-            NotifyBox NotifyBox = new NotifyBox() { Mode = NotifyType.Warning };
+            NotifyBox NotifyBox = new NotifyBox() { Mode = NotifyType.WithTextBox };
 
             NotifyBox.RightButton.Content = "下一步";
 
