@@ -40,20 +40,11 @@ namespace Weldalio.Sdk.Util
                 return;
             }
             byte[] text = Encoding.GetEncoding("GB2312").GetBytes(sendStr);
-            IntPtr data = Marshal.AllocHGlobal(text.Length + 1);
-            IntPtr record = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CopyDataStruct)));
-            try
+            SendCopyRecord(srcWnd, targetWnd, CopyDataHqData, text.Length + 1, data =>
             {
                 Marshal.Copy(text, 0, data, text.Length);
                 Marshal.WriteByte(data, text.Length, 0);
-                Marshal.StructureToPtr(new CopyDataStruct { dwData = new IntPtr(CopyDataHqData), cbData = text.Length + 1, lpData = data }, record, false);
-                SendMessage(targetWnd, CopyData.WM_COPYDATA, srcWnd, record);
-            }
-            finally
-            {
-                Marshal.FreeHGlobal(record);
-                Marshal.FreeHGlobal(data);
-            }
+            });
         }
 
         /// <summary>
@@ -74,13 +65,22 @@ namespace Weldalio.Sdk.Util
                 m_ulPacketLen = (uint)(headSize + body.Length),
                 m_dwStyle = isEncode ? 1u : 0u,
             };
-            IntPtr data = Marshal.AllocHGlobal(headSize + body.Length);
-            IntPtr record = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CopyDataStruct)));
-            try
+            SendCopyRecord(srcWnd, targetWnd, CopyDataHqDataXml, headSize + body.Length, data =>
             {
                 Marshal.StructureToPtr(head, data, false);
                 Marshal.Copy(body, 0, data + headSize, body.Length);
-                Marshal.StructureToPtr(new CopyDataStruct { dwData = new IntPtr(CopyDataHqDataXml), cbData = headSize + body.Length, lpData = data }, record, false);
+            });
+        }
+
+        /// <summary>One WM_COPYDATA record of the given type whose <paramref name="size"/> bytes <paramref name="fill"/> writes.</summary>
+        private static void SendCopyRecord(IntPtr srcWnd, IntPtr targetWnd, int type, int size, Action<IntPtr> fill)
+        {
+            IntPtr data = Marshal.AllocHGlobal(size);
+            IntPtr record = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CopyDataStruct)));
+            try
+            {
+                fill(data);
+                Marshal.StructureToPtr(new CopyDataStruct { dwData = new IntPtr(type), cbData = size, lpData = data }, record, false);
                 SendMessage(targetWnd, CopyData.WM_COPYDATA, srcWnd, record);
             }
             finally
