@@ -416,14 +416,14 @@ namespace Module.Charting
 
             if (value.Contains(","))
             {
-                right.Status = Weldalio.Sdk.RightStatus.None;
+                right.Status = Weldalio.Core.RightStatus.None;
                 string[] vals = value.Split(',');
                 if(vals[0] == "1") {
-                    right.Status = Weldalio.Sdk.RightStatus.Fuquan;
+                    right.Status = Weldalio.Core.RightStatus.Forward;
                 }
                 if (vals[0] == "2")
                 {
-                    right.Status = Weldalio.Sdk.RightStatus.Houquan;
+                    right.Status = Weldalio.Core.RightStatus.Backward;
                 }
                 if (!String.IsNullOrEmpty(vals[1]))
                 {
@@ -442,14 +442,14 @@ namespace Module.Charting
             else
             {
 
-                right.Status = Weldalio.Sdk.RightStatus.None;
+                right.Status = Weldalio.Core.RightStatus.None;
                 if (value == "1")
                 {
-                    right.Status = Weldalio.Sdk.RightStatus.Fuquan;
+                    right.Status = Weldalio.Core.RightStatus.Forward;
                 }
                 if (value == "2")
                 {
-                    right.Status = Weldalio.Sdk.RightStatus.Houquan;
+                    right.Status = Weldalio.Core.RightStatus.Backward;
                 }
 
                 return right;
@@ -463,14 +463,14 @@ namespace Module.Charting
 
             switch (opt.Status)
             {
-                case Weldalio.Sdk.RightStatus.None:
+                case Weldalio.Core.RightStatus.None:
                     state = "0";
                     break;
-                case Weldalio.Sdk.RightStatus.Fuquan:
+                case Weldalio.Core.RightStatus.Forward:
                     state = "1";
 
                     break;
-                case Weldalio.Sdk.RightStatus.Houquan:
+                case Weldalio.Core.RightStatus.Backward:
                     state = "2";
  
                     break;

@@ -15,7 +15,7 @@ using Weldalio.UI.Controls;
 using Weldalio.Core;
 
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// 九转图，满足几个条件的九转图，前面加一个箭头。

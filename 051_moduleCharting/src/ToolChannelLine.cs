@@ -14,7 +14,7 @@ namespace Weldalio.Widgets
     {
       try
       {
-        System.IO.MemoryStream stream = new System.IO.MemoryStream(Resource.Line);
+        System.IO.MemoryStream stream = new System.IO.MemoryStream(Module.Charting.Resource.Line);
         ToolCursor = new Cursor(stream);
       }
       catch (Exception) { }

@@ -14,7 +14,7 @@ namespace Weldalio.Widgets
     {
       try
       {
-        System.IO.MemoryStream stream = new System.IO.MemoryStream(Resource.Ellipse);
+        System.IO.MemoryStream stream = new System.IO.MemoryStream(Module.Charting.Resource.Ellipse);
         ToolCursor = new Cursor(stream);
       }
       catch (Exception) { }

@@ -20,9 +20,9 @@ namespace Weldalio.Widgets
             // stays null, so the tool still works without its custom cursor.
             try
             {
-                MemoryStream curTool = new MemoryStream(Resource.eraser_cur);
+                MemoryStream curTool = new MemoryStream(Module.Charting.Resource.eraser_cur);
                 ToolCursor = new Cursor(curTool);
-                MemoryStream curTool1 = new MemoryStream(Resource.eraser_hit);
+                MemoryStream curTool1 = new MemoryStream(Module.Charting.Resource.eraser_hit);
                 eraser_hit_Cursor = new Cursor(curTool1);
             }
             catch (Exception)

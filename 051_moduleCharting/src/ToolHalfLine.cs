@@ -15,7 +15,7 @@ namespace Weldalio.Widgets
         {
             try
             {
-                MemoryStream curTool = new MemoryStream(Resource.Line);
+                MemoryStream curTool = new MemoryStream(Module.Charting.Resource.Line);
                 ToolCursor = new Cursor(curTool);
             }
             catch (Exception)

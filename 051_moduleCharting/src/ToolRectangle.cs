@@ -14,7 +14,7 @@ namespace Weldalio.Widgets
         {
             try
             {
-                System.IO.MemoryStream stream = new System.IO.MemoryStream(Resource.Rectangle);
+                System.IO.MemoryStream stream = new System.IO.MemoryStream(Module.Charting.Resource.Rectangle);
                 this.ToolCursor = new Cursor(stream);
             }
             catch (Exception) { }

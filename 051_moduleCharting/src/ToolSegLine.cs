@@ -12,7 +12,7 @@ namespace Weldalio.Widgets
             // stays unset.
             try
             {
-                System.IO.MemoryStream stream = new System.IO.MemoryStream(Resource.Line);
+                System.IO.MemoryStream stream = new System.IO.MemoryStream(Module.Charting.Resource.Line);
                 this.ToolCursor = new Cursor(stream);
             }
             catch (Exception) { }

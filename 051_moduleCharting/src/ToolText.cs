@@ -25,7 +25,7 @@ namespace Weldalio.Widgets
             {
                 // A cursor that fails to load is ignored, so the tool keeps whatever cursor it had
                 // rather than failing to construct.
-                System.IO.MemoryStream stream = new System.IO.MemoryStream(Resource.Text);
+                System.IO.MemoryStream stream = new System.IO.MemoryStream(Module.Charting.Resource.Text);
                 this.ToolCursor = new System.Windows.Input.Cursor(stream);
             }
             catch (Exception)

@@ -81,6 +81,15 @@ namespace Weldalio.Sdk
         DoingNow = action,
         // The header menus' name for the plain action of a click (Ruling 3).
         Default = action,
+        // The chart group's names for the action of a click (Ruling 3), and for no type.
+        Yes = action,
+        Chart = action,
+        Active = action,
+        Actively = action,
+        Common = action,
+        CID_COM_BURYING_CLICK = action,
+        UnKnown = None,
+        none = None,
     }
 
     public enum BratenorInputDevice
@@ -98,6 +107,17 @@ namespace Weldalio.Sdk
         button = mouse,
         // A device the caller does not know (the trade-detail cache's 'Unknown').
         Unknown = none,
+        // The chart group's names (Ruling 3): a mouse click, no device, keyboard or mouse (next free).
+        Click = mouse,
+        IT_Click = mouse,
+        left_click = mouse,
+        LeftMouseBtn = mouse,
+        BTN = mouse,
+        CID_COM_INPUT = mouse,
+        Nonsense = none,
+        UnKnown = none,
+        KeyboardMouse = 4,
+        mouse_or_keyboard = KeyboardMouse,
     }
 
     public enum BratenorUserInput
@@ -122,6 +142,17 @@ namespace Weldalio.Sdk
         mouse_left = click,
         button = click,
         Click = click,
+        // The chart group's names (Ruling 3): a click, no input, a right click (next free).
+        Mouse = click,
+        Left = click,
+        UT_Common = click,
+        ToolButtonClick = click,
+        ReadMoreDetail = click,
+        CID_COM_INPUT_SET = click,
+        setting = click,
+        Nonsense = none,
+        Invalid = none,
+        Right = 10,
     }
 
     public enum ChartGroupBarTypes

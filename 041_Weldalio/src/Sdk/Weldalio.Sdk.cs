@@ -535,6 +535,10 @@ namespace Weldalio.Sdk.ModuleModel
 		Quote = 76,
 		RaiseRed = 77,
 		Rise = 78,
+		// Named by HistorySuperTraderPage's status board; next free values in name order.
+		NeutralAxisLabel = 79,
+		Positive_Negative_neutral = 80,
+		Volume = 81,
 	}
 	
 	/// <summary>
@@ -758,5 +762,11 @@ namespace Weldalio.Sdk.ModuleModel
 		None = 145,
 		Percentage = 146,
 		StringContext = 147,
+		// The older label configs' names (HistorySuperTraderPage's status board): two and three decimals are
+		// precise and precise_3; no decimals and the count in hundred-million lots are the next free values.
+		d2 = precise,
+		d3 = precise_3,
+		d0 = 148,
+		yi_shou = 149,
 	}
 }

@@ -159,6 +159,40 @@ namespace Weldalio.Sdk.ModuleModel
             ForceSetWidth = forceSetWidth;
         }
         /// <summary>
+        /// The older form that the chart pages and the boards name: dx wide and dy high, shown with the field's
+        /// name or not, aligned in its cell (the text follows the horizontal alignment), its font size by key
+        /// (the normal size for an empty key).
+        /// </summary>
+        public LabelConfig(double dx, double dy, bool show_field_name, FieldValueColor color, FieldValueFormat format, HorizontalAlignment h_align, VerticalAlignment v_align, string font_size_key)
+            : this(dx, show_field_name, color, format)
+        {
+            this.dy = dy;
+            this.h_align = h_align;
+            this.v_align = v_align;
+            TextAlignment = h_align == HorizontalAlignment.Right ? TextAlignment.Right : h_align == HorizontalAlignment.Center ? TextAlignment.Center : TextAlignment.Left;
+            if (!string.IsNullOrEmpty(font_size_key))
+            {
+                FontSizeKey = font_size_key;
+                fontsize = Theme.Fonts[FontSizeKey];
+            }
+        }
+
+        /// <summary>
+        /// The older form's names: the width, the height (NaN: the label sizes itself), the alignments.
+        /// </summary>
+        public double dx
+        {
+            get => Width;
+            set => Width = value;
+        }
+
+        public double dy { get; set; } = double.NaN;
+
+        public HorizontalAlignment h_align { get; set; }
+
+        public VerticalAlignment v_align { get; set; }
+
+        /// <summary>
         /// Always returns true, so every weak event delivered here is reported as handled and
         /// changes no state.
         /// </summary>

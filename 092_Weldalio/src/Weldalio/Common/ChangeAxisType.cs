@@ -24,5 +24,11 @@ namespace Weldalio.Common
                 _change_axis_type = value;
             }
         }
+
+        /// <summary>
+        /// "true" while the trend chart's value axis is scaled to the limit-up/limit-down prices (the chart
+        /// group's menu item sets and reads it); "false" until the user turns it on (Ruling 3).
+        /// </summary>
+        public static string limit_up { get; set; } = "false";
     }
 }

@@ -176,6 +176,16 @@ namespace Weldalio.Common
         MonitorWindow monitor_window;
         public static RuntimeMonitor Current { get; } = new RuntimeMonitor();
 
+        /// <summary>
+        /// The company's own (inner) users, who get the chart's timing and the test items.
+        /// </summary>
+        public bool IsCompanyUsers() => InnerUser.IsInner();
+
+        /// <summary>
+        /// The users who see the debugging figures and tools: the same inner users (Ruling 4).
+        /// </summary>
+        public bool IsSuperUsers() => InnerUser.IsInner();
+
         public void PowerOn(LayoutWindow window)
         {
             if (window != null)

@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Sdk;
+using ChangeAxisType = Weldalio.Common.ChangeAxisType;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Controls;

@@ -5,6 +5,7 @@ namespace Weldalio.Widgets
     using Weldalio.Core.DataModel;
     using Weldalio.Core.Protocols;
     using Weldalio.Sdk;
+    using ChangeAxisType = Weldalio.Common.ChangeAxisType;
     using Weldalio.Sdk.Controls;
     using Weldalio.UI;
     using Weldalio.UI.Controls;

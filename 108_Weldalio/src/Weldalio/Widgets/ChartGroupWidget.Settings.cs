@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.CompositeControl;
 
 namespace Weldalio.Widgets
 {

@@ -14,7 +14,7 @@ namespace Weldalio.Widgets
 		{
 			try
 			{
-				MemoryStream memoryStream = new(Resource.Line);
+				MemoryStream memoryStream = new(Module.Charting.Resource.Line);
                 ToolCursor = new Cursor(memoryStream);
 			}
 			catch (Exception)

@@ -12,7 +12,7 @@ namespace Weldalio.Widgets {
 
         public ToolTimeRuler() {
             try {
-               System.IO.MemoryStream ms = new System.IO.MemoryStream(Resource.Line);
+               System.IO.MemoryStream ms = new System.IO.MemoryStream(Module.Charting.Resource.Line);
                 ToolCursor = new Cursor(ms);
             }
             catch (System.Exception ex) {
