@@ -13,6 +13,8 @@ using Point = System.Windows.Point;
 using Size = System.Windows.Size;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 
 namespace Weldalio.Widgets
@@ -191,7 +193,7 @@ namespace Weldalio.Widgets
                 // Opens the settings of the first visible candle chart in the current group. Its
                 // current sub-pack is cast to Candle9ZhuanPack, and that pack's name is sent with
                 // the action report.
-                foreach (ChartWidget child in (drawline_instance.get_instance().get_cur_main_chart_widget() as chart_group_Widget).chart_grid.Children)
+                foreach (ChartWidget child in (drawline_instance.get_instance().get_cur_main_chart_widget() as ChartGroupWidget).chart_grid.Children)
                 {
                     if (child.IsVisible && child.series_pack is CandlePack)
                     {

@@ -90,6 +90,7 @@ namespace Weldalio.Sdk
         CID_COM_BURYING_CLICK = action,
         UnKnown = None,
         none = None,
+        button = action,
     }
 
     public enum BratenorInputDevice
@@ -152,6 +153,7 @@ namespace Weldalio.Sdk
         setting = click,
         Nonsense = none,
         Invalid = none,
+        unknown = none,
         Right = 10,
     }
 

@@ -40,5 +40,29 @@ namespace Weldalio.Sdk
         /// The grid the chart's floating windows dock in.
         /// </summary>
         Grid dock_grid { set; }
+
+        /// <summary>
+        /// The chart group shown now (the drawing code reads its main chart).
+        /// </summary>
+        object cur_main_chart_widget { get; }
+
+        /// <summary>
+        /// The drawing canvas of the chart shown, of the candle chart and of the intraday chart.
+        /// </summary>
+        object DrawingCanvas { get; }
+
+        object candle_DrawingCanvas { get; }
+
+        object trend_DrawingCanvas { get; }
+
+        /// <summary>
+        /// The range-statistic window of the chart shown.
+        /// </summary>
+        object cur_statistic { get; }
+
+        /// <summary>
+        /// Shows the candle chart's range statistic again from its stored start and end.
+        /// </summary>
+        void load_statistic_in_Candle();
     }
 }

@@ -37,5 +37,22 @@ namespace Weldalio.Sdk
         pen_series = 26,
         radar_chart = 27,
         section = 28,
+        // The chart group (ChartGroupWidget), its packs and HistorySuperTraderPage name these; the next free ids.
+        Main = 29,
+        business_pie = 30,
+        f_analysis_chart = 31,
+        fx = 32,
+        hlz_bar = 33,
+        info_mine_bar = 34,
+        k_v = 35,
+        petri_sutra = 36,
+        quotation = 37,
+        quote_view = 38,
+        scalping = 39,
+        strength_rationg = 40,
+        tick_by_tick = 41,
+        time_series = 42,
+        track_analy = 43,
+        transaction_trends = 44,
     }
 }

@@ -80,7 +80,7 @@ namespace Weldalio.Widgets
 				(this._candle_navi.series_pack as CandlePack).unlock_Candle_zoom();
 				this._candle_navi.core_chart.lock_zoom_button.Content = new WeldalioIcon("DrawingGroup.lock_zoom_button_unlock");
 				this._candle_navi.core_chart.lock_zoom_button.ToolTip = "锁定当前K线的缩放级别";
-				foreach (IZoomable zoomable in this.find_visual_children<IZoomable>())
+				foreach (IZoomable zoomable in Helpers.find_visual_children<IZoomable>(this))
 				{
 					zoomable.zoom_reset();
 				}
@@ -171,7 +171,7 @@ namespace Weldalio.Widgets
 							{
 								// Only visible charts restart their feeds; hidden sub-charts keep
 								// their data until shown.
-								foreach (ChartWidget chartWidget in this.chart_grid.find_visual_children<ChartWidget>().Where(delegate(ChartWidget item)
+								foreach (ChartWidget chartWidget in Helpers.find_visual_children<ChartWidget>(this.chart_grid).Where(delegate(ChartWidget item)
 								{
 									return item.IsVisible;
 								}))
@@ -217,7 +217,7 @@ namespace Weldalio.Widgets
 					{
 						// Quotation charts start with no rights option; CandleCFQSet later assigns
 						// one to all charts.
-						foreach (ChartWidget chartWidget2 in this.chart_grid.find_visual_children<ChartWidget>())
+						foreach (ChartWidget chartWidget2 in Helpers.find_visual_children<ChartWidget>(this.chart_grid))
 						{
 							chartWidget2.series_pack.right_opt = null;
 						}

@@ -95,7 +95,7 @@ namespace Weldalio.Widgets
                 // updated, and the setter returns before any cache clearing or data reload.
                 if (value == Periods.trend)
                 {
-                    foreach (var cw in this.chart_grid.find_visual_children<ChartWidget>())
+                    foreach (var cw in Helpers.find_visual_children<ChartWidget>(this.chart_grid))
                     {//更新所有头部的周期选择框,解决走势下无法选中五分钟
                         if (cw.core_chart.cb_period_menu != null)
                             set_sel_period_by_peiod(cw.core_chart.cb_period_menu, Periods.trend);
@@ -104,7 +104,7 @@ namespace Weldalio.Widgets
                 }
                 else if (value == Periods.tick)
                 {
-                    foreach (var cw in this.chart_grid.find_visual_children<ChartWidget>())
+                    foreach (var cw in Helpers.find_visual_children<ChartWidget>(this.chart_grid))
                     {
                         if (cw.core_chart.cb_period_menu != null)
                             set_sel_period_by_peiod(cw.core_chart.cb_period_menu, Periods.tick);
@@ -129,7 +129,7 @@ namespace Weldalio.Widgets
                     RecoverSetSecondLabel();
                 }
 
-                foreach (var cw in this.chart_grid.find_visual_children<ChartWidget>())
+                foreach (var cw in Helpers.find_visual_children<ChartWidget>(this.chart_grid))
                 {
                     cw.series_pack.candle_period = _module_period;
                     cw.core_chart.canvas.axis_x._period = _module_period;

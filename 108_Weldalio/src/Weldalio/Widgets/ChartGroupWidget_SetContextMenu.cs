@@ -11,6 +11,7 @@ using Weldalio.Widgets;
 using Microsoft.Scripting;
 using Microsoft.Xaml.Behaviors;
 using System;
+using DrawLineTools_instance = Weldalio.Common.DrawLineTools_instance;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;

@@ -114,9 +114,9 @@ namespace Weldalio.Widgets
 
         public void MoveCostPosLine(double mouseY, bool longPosition)
         {
-            // Assumes main_chart is a Chart; otherwise mainChart is null and the plot_area access
+            // Assumes get_main_chart is a Chart; otherwise mainChart is null and the plot_area access
             // below throws.
-            var mainChart = _linkChartGroup.main_chart as Chart;
+            var mainChart = _linkChartGroup.get_main_chart as Chart;
 
             if (longPosition)
             {
@@ -150,7 +150,7 @@ namespace Weldalio.Widgets
 
         public void AddRestingLine(double mouseY)
         {
-            var mainChart = _linkChartGroup.main_chart as Chart;
+            var mainChart = _linkChartGroup.get_main_chart as Chart;
 
             var line = MakeRestingLine();
             // Added to Children before its coordinates are set; the Line's bindings update the
@@ -175,7 +175,7 @@ namespace Weldalio.Widgets
 
         public void AddStopLine(double mouseY)
         {
-            var mainChart = _linkChartGroup.main_chart as Chart;
+            var mainChart = _linkChartGroup.get_main_chart as Chart;
 
             var line = MakeRestingLine();
             Children.Add(line);

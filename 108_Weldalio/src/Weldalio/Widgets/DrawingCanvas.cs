@@ -1141,7 +1141,7 @@ namespace Weldalio.Widgets
 
             // When warning lines are hidden, no line is added; the tip only signals that such
             // alerts exist.
-            if (Weldalio.Sdk.DrawLineTools_instance.instance.HideWarningLine)
+            if (Weldalio.Common.DrawLineTools_instance.instance.HideWarningLine)
             {
 
                 if (cur_chart != null)

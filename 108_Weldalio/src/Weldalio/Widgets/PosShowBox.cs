@@ -102,7 +102,7 @@ namespace Weldalio.Widgets
 
         public void InitPosition(FuturePosition position, ChartGroupWidget chartGroup)
         {
-            _linkChart = chartGroup.main_chart as Chart;
+            _linkChart = chartGroup.get_main_chart as Chart;
 
             // Collapsed instead of Hidden so the tag takes no space in the horizontal panel when
             // not simulated trading.
@@ -134,7 +134,7 @@ namespace Weldalio.Widgets
 
         public void InitResting(FutureRestingOrder resting, ChartGroupWidget chartGroup)
         {
-            _linkChart = chartGroup.main_chart as Chart;
+            _linkChart = chartGroup.get_main_chart as Chart;
 
             labelMoNi.Visibility = resting.IsMoNi ? Visibility.Visible : Visibility.Collapsed;
 
@@ -155,7 +155,7 @@ namespace Weldalio.Widgets
 
         public void InitStop(FutureStopOrder stop, ChartGroupWidget chartGroup)
         {
-            _linkChart = chartGroup.main_chart as Chart;
+            _linkChart = chartGroup.get_main_chart as Chart;
 
             labelMoNi.Visibility = stop.IsMoNi ? Visibility.Visible : Visibility.Collapsed;
 

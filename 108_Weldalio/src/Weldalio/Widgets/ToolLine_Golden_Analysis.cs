@@ -6,7 +6,9 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Core;
+using Weldalio.Sdk;
 using Weldalio.Sdk.Tip;
+using Weldalio.DataModel.Business;
 
 // 说明: 本项目是 GraphicsObject 中的其他工具部分的 ToolObject 的子类。
 namespace Weldalio.Widgets
@@ -117,7 +119,7 @@ namespace Weldalio.Widgets
 
                 GraphicsGoldenAnalysis goldenLine = new GraphicsGoldenAnalysis(
                     base_down_point, base_up_point, _0809_point, _618_point, _500_point, _382_point, _191_point,
-                    drawingCanvas.LineWidth, DrawingCanvas_instance.get_instance().ObjectColor);
+                    drawingCanvas.LineWidth, DrawingCanvas_instance.get_instance().ObjectColor, 0, 1, true, true);
                 // The prices are kept next to the screen points so the lines can be placed again
                 // from price when the scale changes.
                 double _0809_base_value = (d_sub * 0.809) + base_down_d;

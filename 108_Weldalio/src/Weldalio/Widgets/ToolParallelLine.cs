@@ -110,7 +110,7 @@ namespace Weldalio.Widgets
 				new Point(point.X + 1, point.Y),
 				new Point(point.X + 1, point.Y), 
 				drawingCanvas.LineWidth, 
-				DrawingCanvas_instance.get_instance().ObjectColor));
+				DrawingCanvas_instance.get_instance().ObjectColor, 0, 1, true));
 		}
 	}
 }

@@ -41,7 +41,7 @@ namespace Weldalio.Widgets
 
 			this.AddNewObject(drawingCanvas, new GraphicsPeriodLine(point, new Point(point.X + 1, point.Y + 1), 
 				drawingCanvas.LineWidth, 
-				DrawingCanvas_instance.get_instance().ObjectColor));
+				DrawingCanvas_instance.get_instance().ObjectColor, 0, 1, true));
 		
 		}
 	}

@@ -45,7 +45,7 @@ namespace Weldalio.Widgets {
             }
             // Adding a line turns warning lines back on, so the new line shows even if they were
             // hidden.
-            Sdk.DrawLineTools_instance.instance.HideWarningLine = false;
+            Common.DrawLineTools_instance.instance.HideWarningLine = false;
             var real_width = drawline_instance.get_instance()._Widget.get_real_width();
             // Clamp to the drawn width so the line never starts past the last plotted data.
             if (point.X > real_width) {

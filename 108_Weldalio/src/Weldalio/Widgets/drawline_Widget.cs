@@ -989,7 +989,7 @@ namespace Weldalio.Widgets
                         }
                         else
                         {
-                            Weldalio.Sdk.Tip.TippBox.Show("Common.TipBox.Helpful3ZiZhu", drawline_instance.get_instance().get_cur_main_chart().canvas);
+                            Weldalio.Sdk.TippBox.Show("Common.TipBox.Helpful3ZiZhu", drawline_instance.get_instance().get_cur_main_chart().canvas);
                         }
                     }
                     else
@@ -1002,7 +1002,7 @@ namespace Weldalio.Widgets
                         }
                         else
                         {
-                            Weldalio.Sdk.Tip.TippBox.Show("Common.TipBox.Max8ZiZhu", drawline_instance.get_instance().get_cur_main_chart().canvas);
+                            Weldalio.Sdk.TippBox.Show("Common.TipBox.Max8ZiZhu", drawline_instance.get_instance().get_cur_main_chart().canvas);
                         }
                     }
                 };
@@ -1739,14 +1739,14 @@ namespace Weldalio.Widgets
                     }
                     else if (value == -1)
                     {
-                        Weldalio.Sdk.Tip.TippBox.Show("Common.TipBox.DayLineAutoDraw", drawline_instance.get_instance().get_cur_main_chart().canvas);
+                        Weldalio.Sdk.TippBox.Show("Common.TipBox.DayLineAutoDraw", drawline_instance.get_instance().get_cur_main_chart().canvas);
                     }
                 }
                 else
                 {
                     if (value == -1)
                     {
-                        Weldalio.Sdk.Tip.TippBox.Show("Common.TipBox.DayLineAutoDraw", drawline_instance.get_instance().get_cur_main_chart().canvas);
+                        Weldalio.Sdk.TippBox.Show("Common.TipBox.DayLineAutoDraw", drawline_instance.get_instance().get_cur_main_chart().canvas);
                     }
                 }
             }
@@ -2470,7 +2470,7 @@ namespace Weldalio.Widgets
                             module_window.Close();
                             module_window = null;
                         }
-                        Weldalio.Sdk.Tip.TippBox.Show("Common.TipBox.ThanksForSuggestion", drawline_instance.get_instance().get_cur_main_chart().canvas);
+                        Weldalio.Sdk.TippBox.Show("Common.TipBox.ThanksForSuggestion", drawline_instance.get_instance().get_cur_main_chart().canvas);
                     }
                     catch { }
                 });

@@ -1,4 +1,5 @@
 using System;
+using DrawLineTools_instance = Weldalio.Common.DrawLineTools_instance;
 using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
@@ -241,7 +242,7 @@ namespace Weldalio.Widgets
             return m.GetTrendCurMouseX(x, true);
         }
 
-        public Point get_cur_mouse_cixi_point(Point pt,bool limit_distance)
+        public Point get_cur_mouse_cixi_point(Point pt,bool limit_distance = true)
         {
             chart_grid_mask m = get_cur_main_chart().canvas.mask;
             DrawingCanvas candle_DrawingCanvas = get_cur_page_candle_DrawingCanvas();

@@ -1,0 +1,70 @@
+using System.Windows;
+using System.Windows.Input;
+
+namespace Weldalio.Widgets
+{
+    /// <summary>
+    /// The members of the chart group's grid that its partials, packs and masks call and that no shipped
+    /// partial of this class declares (the older chart_group_Widget's are the guide): the
+    /// test whether a point is off the charts, the cross line at the mouse, the float window update, the
+    /// trend axis shared with the other charts.
+    /// </summary>
+    public partial class ChartGroupWidget
+    {
+        /// <summary>
+        /// Whether a point of the grid mask is off the charts: left of the grid, over the value-axis
+        /// margin at the right, over the 24 high mask bar at the top, or below the grid.
+        /// </summary>
+        public bool is_out_chart_grid(Point point)
+        {
+            return point.X < 0 || point.X > chart_grid.ActualWidth - ChartCanvas.default_plot_margin_x
+                || point.Y < 24 || point.Y > chart_grid.ActualHeight;
+        }
+
+        /// <summary>
+        /// Whether the mouse is off the charts.
+        /// </summary>
+        public bool is_out_chart_grid()
+        {
+            return is_out_chart_grid(Mouse.GetPosition(grid_mask));
+        }
+
+        /// <summary>
+        /// Moves the cross line and the slider to the mouse.
+        /// </summary>
+        public void update_cross_and_slider()
+        {
+            replied_update_slider(Mouse.GetPosition(grid_mask));
+        }
+
+        /// <summary>
+        /// The float window follows the mouse; its figures are those under the cross line while the
+        /// cross line is on and a chart reports them.
+        /// </summary>
+        private void mouse_move_update(Point position, Point cross_line_position)
+        {
+            if (menu_is_show_cross_line && chart_which_has_summary_reporter != null)
+            {
+                UpdateUiInfo(position, cross_line_position);
+            }
+            FloatWindowLocationUpdate(position, cross_line_position);
+        }
+
+        /// <summary>
+        /// The trend chart's days shown and auction area, given to every visible chart's time axis, so the
+        /// other charts show the trend's time under the mouse.
+        /// </summary>
+        public void update_other_chart_axis(bool is_mulity_trend, int mulity_count, bool has_jihe)
+        {
+            foreach (ChartWidget chart in chart_grid.Children)
+            {
+                if (chart.IsVisible)
+                {
+                    chart.series_pack.parent_canvas.axis_x.is_mulity_trend = is_mulity_trend;
+                    chart.series_pack.parent_canvas.axis_x.mulity_count = mulity_count;
+                    chart.series_pack.parent_canvas.has_jihe = has_jihe;
+                }
+            }
+        }
+    }
+}
