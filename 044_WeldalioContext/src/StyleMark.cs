@@ -17,6 +17,11 @@ namespace Weldalio.Context
     /// </summary>
     public class NumberMark
     {
+        /// <summary>
+        /// No number mark: -1, as the mark resources read it (Ruling 3).
+        /// </summary>
+        public static readonly NumberMark InvalidMark = new NumberMark(-1);
+
         public NumberMark(int value)
         {
             this.Value = value;

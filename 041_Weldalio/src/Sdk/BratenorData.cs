@@ -937,6 +937,15 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// 添加To模块对应的操作，调用方未给出输入设备和输入类型
+        /// </summary>
+        /// <param name="moduleKey">模块唯一标识</param>
+        public static void add_cur_to_module_op(string moduleKey)
+        {
+            add_cur_to_module_op(moduleKey, BratenorInputDevice.none, BratenorUserInput.none);
+        }
+
+        /// <summary>
         /// 清除指定模块的操作类型
         /// </summary>
         /// <param name="moduleKey">模块唯一标识</param>

@@ -1,10 +1,47 @@
+using System;
+using System.Windows;
+using Weldalio.Context;
 using Weldalio.Core;
-using Weldalio.Model;
+using Weldalio.UI.Controls;
+using PrefabComponent.Business;
 
 namespace Weldalio.Sdk
 {
     public class MarkHelper
     {
+        /// <summary>
+        /// The mark component's resources, set by SetMarkConfig.
+        /// </summary>
+        public static IMarkResourceProvider ResourceProvider { get; private set; }
+
+        /// <summary>
+        /// The mark management window's configuration (JSON), set by SetMarkConfig.
+        /// </summary>
+        public static string ManagementWindowConfig { get; private set; }
+
+        /// <summary>
+        /// Makes the window that shows the mark management content, set by SetMarkConfig.
+        /// </summary>
+        public static Func<FrameworkElement, WeldalioWindow> GetManagementWindow { get; private set; }
+
+        /// <summary>
+        /// Reports a mark action by its name, set by SetMarkConfig.
+        /// </summary>
+        public static Action<string> SendMarkAction { get; private set; }
+
+        /// <summary>
+        /// Hands the mark component what the hosting program gives it: its resources, the
+        /// management window's configuration, the maker of that window and the action report.
+        /// </summary>
+        public static void SetMarkConfig(IMarkResourceProvider resourceProvider, string managementWindowConfig,
+            Func<FrameworkElement, WeldalioWindow> getManagementWindow, Action<string> sendMarkAction)
+        {
+            ResourceProvider = resourceProvider;
+            ManagementWindowConfig = managementWindowConfig;
+            GetManagementWindow = getManagementWindow;
+            SendMarkAction = sendMarkAction;
+        }
+
         /// <summary>
         /// 可见性
         /// </summary>

@@ -67,5 +67,7 @@ namespace Weldalio.Sdk
         // Opened from the keyboard elf (041 DrawLineShareHelper, 108 chart_group_Widget, 059, 111; Ruling 3:
         // the next free number).
         keyboard_elf = 52,
+        // Opened from the forward-looking news calendar (108 InfoRecord; Ruling 3: the next free number).
+        fin_news = 53,
     }
 }
