@@ -10,7 +10,7 @@ using System.Windows.Media.Effects;
 
 using Weldalio.Sdk;
 using Weldalio.Core;
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     public class CandleFormulaPack : CandleBasePack, IWeakEventListener
     {
@@ -37,7 +37,7 @@ namespace Module.Charting
             {
                 if (parent_canvas.IsVisible == true)
                 {
-                    UpdateSeriseFromMainSeries(true);
+                    UpdateSeriseFromMainSeries(Security, true);
                 }
               
             };          
@@ -51,7 +51,7 @@ namespace Module.Charting
         /// </summary>
         bool IWeakEventListener.ReceiveWeakEvent(Type managerType, object source, EventArgs e)
         {
-            UpdateSeriseFromMainSeries(false, true);
+            UpdateSeriseFromMainSeries(Security, false, true);
             return true;
         }
 
@@ -70,7 +70,7 @@ namespace Module.Charting
          }
         public override string display_name { get { return _display_name; } set { _display_name = value; } }
       
-        readonly List<Field> request_fields = new List<Field> { QuoteFields.close, 
+        readonly List<QuoteField> request_fields = new List<QuoteField> { QuoteFields.close, 
             QuoteFields.rz_money, 
             QuoteFields.rq_money                        
             };
@@ -116,7 +116,7 @@ namespace Module.Charting
             kdj_dic.Clear();
         }
 
-        public override List<Field> get_need_request_data_ids()
+        public override List<QuoteField> get_need_request_data_ids()
         {
             return request_fields;
         }
@@ -431,7 +431,7 @@ namespace Module.Charting
         /// 1000 to the last. Any other value uses index 0. Only the first entry of List_Line_info
         /// is used, because the loop always breaks after one pass.
         /// </summary>
-        public Point get_move_next_point(int offest, DateTime date_time, ref double y_value)
+        public virtual Point get_move_next_point(int offest, DateTime date_time, ref double y_value)
         {
             Point ret = new Point();
             if (FormulaDic.Any())
@@ -617,7 +617,7 @@ namespace Module.Charting
         /// <param name="select_before_date">上一个日期</param>
         /// <param name="select_time">当前日期</param>
         /// <param name="is_empty_title">是否从显示第一列转到显示最新一天，置空数据</param>
-        public void UpdateFormulaTitle(DateTime select_before_date, DateTime select_time, bool is_empty_title = false)
+        public virtual void UpdateFormulaTitle(DateTime select_before_date, DateTime select_time, bool is_empty_title = false)
         {
             // An empty title clears this pack's title bar by sending an empty list.
             if (is_empty_title)

@@ -8,9 +8,10 @@ using Weldalio.Sdk.Misc;
 using System.Windows.Controls;
 using System.ComponentModel.Composition.Hosting;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI;
 using Weldalio.Core;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// Indicator pack that draws up to eight simple moving-average lines over closing prices, one
@@ -18,7 +19,7 @@ namespace Module.Charting
     /// </summary>
     public class CandleMaPack:CandleBasePack
     {
-        public override List<Field> get_need_request_data_ids()
+        public override List<QuoteField> get_need_request_data_ids()
         {
             return request_fields;
         }
@@ -36,7 +37,7 @@ namespace Module.Charting
         /// Open, high and low are requested only to build the candle_point kept with each bar; the
         /// averages use close alone.
         /// </summary>
-        readonly List<Field> request_fields = new List<Field>
+        readonly List<QuoteField> request_fields = new List<QuoteField>
         {
             QuoteFields.close, QuoteFields.high,
             QuoteFields.low, QuoteFields.open
@@ -266,7 +267,7 @@ namespace Module.Charting
         /// Hands each line its computed points; a period of 0 or less clears the line so nothing is
         /// drawn.
         /// </summary>
-        public override void plot_series_data()
+        public override void plot_series_data(Security CurPacksSecurity)
         {
             for (int i = 0; i < list_param.Count; ++i)
             {
@@ -286,12 +287,12 @@ namespace Module.Charting
         /// </summary>
         public override void UpdateTitleData(DateTime select_before_date, DateTime select_time)
         {
-            uint point_count = security.profile.price_decimal;
+            uint point_count = Security.GetCodeDecimal();
             // Values are shown with as many decimals as the security's price precision, e.g. 2
             // decimals gives "F2".
             string formate = "F" + point_count.ToString();
             
-            var temp = Weldalio.Sdk.Helpers.get_nearest_parent_with_type<chart_group_Widget>(parent_chart_navi);
+            var temp = parent_chart_Widget;
             if (kdj_dic.Any())
             {
                 try
@@ -349,7 +350,7 @@ namespace Module.Charting
         /// </summary>
         public override List<KeyValuePair<string, summary_value>> summary_from_position(DateTime date_time,DateTime before_time)
 		{
-			uint point_count = security.profile.price_decimal;
+			uint point_count = Security.GetCodeDecimal();
 			string formate = "F" + point_count.ToString();
 
             if (kdj_dic.ContainsKey(date_time) && kdj_dic.ContainsKey(before_time))

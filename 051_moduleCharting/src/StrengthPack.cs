@@ -4,10 +4,11 @@ using System.Windows;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     public class StrengthPack : SecuritySeriesPack, System.Windows.IWeakEventListener
     {
@@ -113,7 +114,7 @@ namespace Module.Charting
         /// 保留接口函数 列幅图使用
         /// </summary>
         /// <returns></returns>
-        public override Requestor pre_request()
+        public Requestor pre_request()
         {
             return null;
         }
@@ -301,7 +302,7 @@ namespace Module.Charting
 
                     string str_today_date = DateTime.Today.ToString("yyyyMMdd");
                     // The x axis covers the 09:30–11:30 and 13:00–15:00 sessions on today's date.
-                    TradeTimeSpanCollection timespans = TradeTimeSpanCollection.FromFieldStrings(new string[] {
+                    Weldalio.Core.TradeTimeSpanCollection timespans = Weldalio.Core.TradeTimeSpanCollectionHelper.FromFieldStrings(new string[] {
                 str_today_date + "0930", str_today_date + "1130", str_today_date + "1300", str_today_date + "1500" });
                     parent_canvas.axis_x.set_trading_session_collection(timespans);
                     parent_canvas.grid_lines.set_axis_count(parent_canvas.axis_x.get_count());
@@ -339,12 +340,12 @@ namespace Module.Charting
         {
         }
 
-        public override Requestor request()
+        public Requestor request()
         {
             return null;
         }
 
-        public override void on_replied(ReplyData replied)
+        public void on_replied(ReplyData replied)
         {
         }
 
@@ -365,12 +366,12 @@ namespace Module.Charting
             return "-1|-1|-1";
         }
 
-        public override Weldalio.Sdk.Subscriptor subscribe()
+        public Weldalio.Sdk.Subscriptor subscribe()
         {
             return null;
         }
 
-        public override void on_pushed(PushData replied)
+        public void on_pushed(PushData replied)
         {
         }
 
@@ -384,7 +385,7 @@ namespace Module.Charting
             return null;
         }
 
-        public override void on_pre_replied(ReplyData pre_replied)
+        public void on_pre_replied(ReplyData pre_replied)
         {
         }
     }

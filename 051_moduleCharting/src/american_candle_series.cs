@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Media;
 using Weldalio.Sdk;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// 美线类

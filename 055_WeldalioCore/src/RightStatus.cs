@@ -54,5 +54,6 @@ namespace Weldalio.Core
     front_adjusted = Forward,
     BACK = Backward,
     kInverse = Backward,
+    before_slipt_share = Exclude,
   }
 }

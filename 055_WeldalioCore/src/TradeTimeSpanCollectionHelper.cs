@@ -14,7 +14,7 @@ namespace Weldalio.Core
         /// <summary>
         /// Start/stop pairs in yyyyMMddHHmm form, such as ("201707050930", "201707051130").
         /// </summary>
-        public static TradeTimeSpanCollection FromFieldStrings(string[] field_strings)
+        public static TradeTimeSpanCollection FromFieldStrings(params string[] field_strings)
         {
             var collection = new TradeTimeSpanCollection();
             for (int i = 0; i + 1 < field_strings.Length; i += 2)

@@ -14,6 +14,14 @@ namespace Weldalio.Sdk
         NONE = None, none = None, Up = Rise, Down = Fall, Equal = Fixed,
         // The chart engine's own marks (108 Weldalio.Widgets series and title bars): next free numbers (README, issue 26 w7a).
         normal = 4, tick_base = 5, tick_raise = 6, tick_down = 7, bid = 8, offer = 9, avg_up = 10, avg_down = 11,
-        up_0 = 12, down_0 = 13, upArrow = 14, downArrow = 15, DataPoint = 16, BullishLineFilled = 17, BearishLineFilled = 18
+        up_0 = 12, down_0 = 13, upArrow = 14, downArrow = 15, DataPoint = 16, BullishLineFilled = 17, BearishLineFilled = 18,
+        // The packs' other names for these marks (README, issue 26 w8b): a rise, a fall, no change, no mark.
+        UP = Rise, Raise = Rise, Increase = Rise, UpColor = Rise, positive = Rise,
+        DOWN = Fall, Drop = Fall, Decrease = Fall, DownColor = Fall, negative = Fall,
+        // The formula pack marks a rising line bad and a falling one good.
+        bad = Rise, good = Fall,
+        EQUAL = Fixed, average = Fixed, Mark_Balance = Fixed,
+        Empty = None, Zero = None, invase = None, InitialMark = None, INVALID = None, StopColor = None,
+        UpArrow = upArrow, DownArrow = downArrow, UP_ARROW_INDICATOR = upArrow,
     }
 }

@@ -85,6 +85,12 @@ namespace Weldalio.Widgets
             }
         }
 
+        /// <summary>Drops the series' data without drawing: the packs clear their points and draw on the next update.</summary>
+        public void OnlyClearSeries_data()
+        {
+            _series_data = null;
+        }
+
         /// <summary>Draws the series again, when it stands on a visible canvas.</summary>
         public void replot()
         {

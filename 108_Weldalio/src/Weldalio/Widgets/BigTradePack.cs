@@ -8,6 +8,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 
+using ReplyData = Weldalio.Core.ReplyData;
+
 namespace Weldalio.Widgets
 {
     /// <summary>

@@ -10,6 +10,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 
+using static Weldalio.Table.PushJobsExtension;
+
 namespace Weldalio.Widgets
 {
 

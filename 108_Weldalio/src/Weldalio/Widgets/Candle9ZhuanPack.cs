@@ -68,7 +68,7 @@ public class Candle9ZhuanPack : CandleBasePack
 		// 清图
 		NineControl nc = null;
         if (this.family == chart_family.single_chart) {
-            ModuleModel.Widget wid = drawline_instance.get_instance().get_cur_main_chart_widget();
+            Sdk.ModuleModel.Widget wid = drawline_instance.get_instance().get_cur_main_chart_widget();
             if (wid != null) {
                 // The cast assumes the main widget is a ChartGroupWidget. Any other type yields
                 // null here and throws on .chart_grid.
@@ -126,9 +126,9 @@ public class Candle9ZhuanPack : CandleBasePack
         int[] kdj_up = new int[close_data.Count];
         // Both formulas fill arrays sized to the close count. Only entries above zero are read as
         // a signal.
-        formulas.get___up(close_datas, kdj_up, false);
+        formulas.get_9zhuan_rise_data(close_datas, kdj_up, false);
         int[] kdj_down = new int[close_data.Count];
-        formulas.get___down(close_datas, kdj_down, false);
+        formulas.get_9zhuan_fall_data(close_datas, kdj_down, false);
 
         kdj_dic.Clear();
         for (int i = 0; i < close_data.Count; i++)
@@ -224,7 +224,7 @@ public class Candle9ZhuanPack : CandleBasePack
     {
 
         List<summary_value> list_datas = new List<summary_value>();
-        list_datas.Add(new summary_value("神奇九转", BrushKeys.Gray8, SeriesMark.StopColor, "", "", replace:true));
+        list_datas.Add(new summary_value("神奇九转", BrushKeys.Gray8, SeriesMark.StopColor, "", "", show_in_title:true));
 
         parent_chart_Widget.FillTitleBarContent(list_datas, this.GetType());
 
@@ -234,7 +234,7 @@ public class Candle9ZhuanPack : CandleBasePack
     {
         return new List<KeyValuePair<string, summary_value>>()
         {
-            new KeyValuePair<string, summary_value>("神奇九转", new summary_value("", BrushKeys.Gray8, SeriesMark.StopColor, "", "", replace:true))
+            new KeyValuePair<string, summary_value>("神奇九转", new summary_value("", BrushKeys.Gray8, SeriesMark.StopColor, "", "", show_in_title:true))
         };
     }
 

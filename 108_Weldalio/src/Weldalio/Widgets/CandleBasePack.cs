@@ -34,6 +34,32 @@ namespace Weldalio.Widgets
         {
         }
 
+        /// <summary>
+        /// A pane whose value axes need another width than the canvas' default (the packs that
+        /// show units on both axes give 60); 0 keeps the default.
+        /// </summary>
+        protected CandleBasePack(ChartWidget parent_chart_navi, int value_axis_width) : this(parent_chart_navi)
+        {
+            if (value_axis_width > 0)
+                parent_canvas.plot_margin_x = value_axis_width;
+        }
+
+        /// <summary>Whether a latest-candle push redraws this pane: only while it is shown (a hidden pane draws when shown again).</summary>
+        protected bool IsPackCanUpdate()
+        {
+            return parent_canvas != null && parent_canvas.IsVisible;
+        }
+
+        /// <summary>A line's title mark: up when its value rose from the previous candle's, down when it fell, none otherwise.</summary>
+        public SeriesMark GetSeriesMark(double value, double before_value)
+        {
+            if (value > before_value)
+                return SeriesMark.Rise;
+            if (value < before_value)
+                return SeriesMark.Fall;
+            return SeriesMark.None;
+        }
+
         public override string display_name { get => "K线基础类"; set { } }
         public override string pack_name { get => "K线基础类"; set { } }
 
@@ -128,7 +154,7 @@ namespace Weldalio.Widgets
             calculated_times = calculated_times ?? new List<DateTime>(sorted_time);
         }
 
-        public override void UpdateSeriseFromMainSeries(Security CurPacksSecurity, bool is_lastest_update, bool is_need_re_cal = false)
+        public override void UpdateSeriseFromMainSeries(Security CurPacksSecurity, bool is_lastest_update = false, bool is_need_re_cal = false)
         {
             if (last_sel_period == null || last_sel_period.Key != candle_period.Key)
             {

@@ -241,16 +241,16 @@ public class CandleBbiPack : CandleBasePack
                     data_dot_color = SeriesMark.DownColor;
                 }
                 List<summary_value> list_datas = new List<summary_value>();
-                list_datas.Add(new summary_value("牛熊线", BrushKeys.Gray8, SeriesMark.StopColor, "", "", replace:true));
+                list_datas.Add(new summary_value("牛熊线", BrushKeys.Gray8, SeriesMark.StopColor, "", "", show_in_title:true));
                 if (list_series[0].is_show)
                 {
                     // NaN is shown as "0.00". Real values are formatted to two decimals, for
                     // example 12.345 shows as "12.35".
-                    list_datas.Add(new summary_value("BBI " + (double.IsNaN(bbi_value) ? "0.00" : bbi_value.ToString("F2")), "boll.lower", data_dot_color, bbi_series.series_pen.Brush.ToString(), "", replace:false));
+                    list_datas.Add(new summary_value("BBI " + (double.IsNaN(bbi_value) ? "0.00" : bbi_value.ToString("F2")), "boll.lower", data_dot_color, bbi_series.series_pen.Brush.ToString(), "", show_in_title:false));
                 }
                 if (list_series[1].is_show)
                 {
-                    list_datas.Add(new summary_value("收盘价 " + (double.IsNaN(close_value) ? "0.00" : close_value.ToString("F2")), "boll.mid", data_dot_color, close_series.series_pen.Brush.ToString(), "", replace:false));
+                    list_datas.Add(new summary_value("收盘价 " + (double.IsNaN(close_value) ? "0.00" : close_value.ToString("F2")), "boll.mid", data_dot_color, close_series.series_pen.Brush.ToString(), "", show_in_title:false));
                 }
                 parent_chart_Widget.FillTitleBarContent(list_datas, this.GetType(), null);
             }
@@ -288,14 +288,14 @@ public class CandleBbiPack : CandleBasePack
             {
                 close_mark = SeriesMark.DownColor;
             }
-            result.Add(new KeyValuePair<string, summary_value>("牛熊线", new summary_value("", BrushKeys.Gray8, SeriesMark.StopColor, "", "", replace:true)));
+            result.Add(new KeyValuePair<string, summary_value>("牛熊线", new summary_value("", BrushKeys.Gray8, SeriesMark.StopColor, "", "", show_in_title:true)));
             if (list_series[0].is_show)
             {
-                result.Add(new KeyValuePair<string, summary_value>("BBI ", new summary_value(double.IsNaN(bbi_dic[date_time].bbi_value) ? "0.00" : bbi_dic[date_time].bbi_value.ToString("F2"), "boll.lower", cur_mark, bbi_series.series_pen.Brush.ToString(), "", replace:true)));
+                result.Add(new KeyValuePair<string, summary_value>("BBI ", new summary_value(double.IsNaN(bbi_dic[date_time].bbi_value) ? "0.00" : bbi_dic[date_time].bbi_value.ToString("F2"), "boll.lower", cur_mark, bbi_series.series_pen.Brush.ToString(), "", show_in_title:true)));
             }
             if (list_series[1].is_show)
             {
-                result.Add(new KeyValuePair<string, summary_value>("收盘价 ", new summary_value(double.IsNaN(bbi_dic[date_time].close_value) ? "0.00" : bbi_dic[date_time].close_value.ToString("F2"), "boll.mid", close_mark, close_series.series_pen.Brush.ToString(), "", replace:true)));
+                result.Add(new KeyValuePair<string, summary_value>("收盘价 ", new summary_value(double.IsNaN(bbi_dic[date_time].close_value) ? "0.00" : bbi_dic[date_time].close_value.ToString("F2"), "boll.mid", close_mark, close_series.series_pen.Brush.ToString(), "", show_in_title:true)));
             }
             return result;
         }

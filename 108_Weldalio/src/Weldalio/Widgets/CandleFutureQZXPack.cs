@@ -11,6 +11,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
+using Weldalio.DataModel.Business;
+
 namespace Weldalio.Widgets
 {
     public class CandleFutureQZXPack : CandleBasePack

@@ -468,7 +468,7 @@ namespace Weldalio.Widgets
 			int count = index > 0 ? index : this.visible_count(true) + 50;
 			if (count >= 10000) count = 9999;
 			// 处理数据
-			var rsp2_v2 = await DataCenterExtension.RequestCandleV2(Sdk.NewProtocol!.DataCenter, _security, Periods.candle_financial, count, first_data_time, request_fields, right_opt);
+			var rsp2_v2 = await DataCenterExtension.RequestCandleV2(Sdk.NewProtocol.DataCenter, _security, Periods.candle_financial, count, first_data_time, request_fields, right_opt);
 			// The reply is parsed on a worker thread, and the await then continues on the calling
 			// context, so the merge and redraw that follow run where the request began.
 			var vertical_center_reply_data = await Task.Run(() =>

@@ -15,6 +15,8 @@ using System.Text.Json;
 using System.IO;
 using System.Collections.Concurrent;
 
+using static Weldalio.Table.PushJobsExtension;
+
 namespace Weldalio.Widgets
 {
     public sealed partial class CandlePack : CandleBasePack

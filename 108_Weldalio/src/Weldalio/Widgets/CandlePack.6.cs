@@ -1,3 +1,5 @@
+using static Weldalio.Table.PushJobsExtension;
+
 namespace Weldalio.Widgets
 {
     using Weldalio.Core;

@@ -1,3 +1,5 @@
+using Weldalio.DataModel.Business;
+
 namespace Weldalio.Widgets {
 	using Weldalio.Core;
 	using Weldalio.Core.Protocols;

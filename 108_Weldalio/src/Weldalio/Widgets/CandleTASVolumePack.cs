@@ -9,6 +9,8 @@ using Weldalio.Sdk.Misc;
 using System.Windows.Controls;
 using System.Windows;
 
+using Weldalio.DataModel.Business;
+
 namespace Weldalio.Widgets
 {
 	/// <summary>
@@ -188,7 +190,7 @@ namespace Weldalio.Widgets
 			}
 
 			int count = this.visible_count(true);
-			DateTime local_time = DataCenter.ServerTimeV2.Date;
+			DateTime local_time = Sdk.NewProtocol.DataCenter.ServerTimeV2.Date;
 			bool is_today = false;
 			// This check always sees an empty list, since the points are added only in the loop
 			// below, so is_today stays false and the volume estimate further down is never taken.

@@ -11,6 +11,8 @@ using Weldalio.Core.Protocols;
 using Weldalio.Core.DataModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using static Weldalio.Table.PushJobsExtension;
+
 namespace Weldalio.Widgets
 {
     public sealed class CandleZDJSPack : CandleBasePack

@@ -11,6 +11,8 @@ using System.Windows.Controls;
 
 using System.Threading.Tasks;
 
+using ReplyData = Weldalio.Core.ReplyData;
+
 namespace Weldalio.Widgets
 {
     public class InvestPack : SecuritySeriesPack

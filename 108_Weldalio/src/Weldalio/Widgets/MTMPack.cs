@@ -96,7 +96,7 @@ namespace Weldalio.Widgets
             {
                 if (IsNeedReSize && parent_canvas.IsVisible)
                 {
-                    UpdateSeriseFromMainSeries(Security, IsNeedReCalc: false);
+                    UpdateSeriseFromMainSeries(Security, is_need_re_cal: false);
                 }
             };
         }

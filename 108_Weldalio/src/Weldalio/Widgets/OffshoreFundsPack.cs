@@ -18,6 +18,8 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.UI;
 
+using ReplyData = Weldalio.Core.ReplyData;
+
 namespace Weldalio.Widgets
 {
     /// <summary>

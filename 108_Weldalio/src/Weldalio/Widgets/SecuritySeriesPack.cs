@@ -2802,7 +2802,7 @@ namespace Weldalio.Widgets
         /// <summary>
         /// 从主serise取得cache，然后update_all_serieses
         /// </summary>
-        public virtual void UpdateSeriseFromMainSeries(Security CurPacksSecurity, bool is_lastest_update, bool is_need_re_cal = false)
+        public virtual void UpdateSeriseFromMainSeries(Security CurPacksSecurity, bool is_lastest_update = false, bool is_need_re_cal = false)
         {
         }
 

@@ -1,5 +1,4 @@
 using Weldalio.Api.Quotes.Cache;
-using Weldalio.Api.Quotes.Definitions.DataCenter.Reply;
 using Weldalio.Core;
 using Weldalio.Core.Common;
 using Weldalio.Core.DataModel;
@@ -13,6 +12,10 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
+
+using static Weldalio.Table.PushJobsExtension;
+
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets
 {
@@ -908,7 +911,7 @@ namespace Weldalio.Widgets
                 // title bar is filled on the dispatcher once that lookup finishes.
                 Application.Current.Dispatcher.BeginInvoke(new Action(async () =>
                 {
-                    string code = await StockNameCache.instance.AsyncGetOptionCodeByKey(_security);
+                    string code = await Sdk.StockNameQuery.StockNameCache.instance.AsyncGetOptionCodeByKey(_security);
                     args.FieldDataDic.Add(QuoteFields.security_name, new FieldValue(_security_name));
                     args.FieldDataDic.Add(QuoteFields.full_code, new FieldValue(code));
                     args.FieldDataDic.Add(QuoteFields.latest, new FieldValue("--"));

@@ -22,6 +22,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 
+using static Weldalio.Table.PushJobsExtension;
+
 namespace Weldalio.Widgets
 {
     /// <summary>

@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Service;
-using Mainui;
 using System;
 using System.Collections.Generic;
 

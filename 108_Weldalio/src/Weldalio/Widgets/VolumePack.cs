@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk;
-using Mainui;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -12,6 +11,8 @@ using System.Linq;
 using System.Windows;
 using static Weldalio.Widgets.CandlePack;
 using static Weldalio.Widgets.Misc;
+
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets
 {

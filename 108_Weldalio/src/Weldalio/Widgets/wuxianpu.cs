@@ -24,6 +24,9 @@ namespace Weldalio.Widgets
     /// </summary>
     public class ploy_wuxianpu_line_series : polyline_series
     {
+        /// <summary>Set by the five-line-spectrum pack on its five lines.</summary>
+        public bool is_wuxianpu;
+
         public ploy_wuxianpu_line_series()
         {
         }
