@@ -10,6 +10,8 @@ using System.Windows.Media.Effects;
 
 using Weldalio.Sdk;
 using Weldalio.Core;
+using Weldalio.UI;
+using Weldalio.DataModel.Business;
 namespace Weldalio.Widgets
 {
     public class CandleFormulaPack : CandleBasePack, IWeakEventListener
@@ -127,7 +129,7 @@ namespace Weldalio.Widgets
         public override void ClearReDraw()
         {
             basic_series.ClearReDraw();
-            if (security.market.IsOneOfForeign) { price_demical = "F5"; } else { price_demical = "F3"; }
+            if (Security.Market.IsOneOfForeign()) { price_demical = "F5"; } else { price_demical = "F3"; }
             parent_canvas.axis_ya.format_string = price_demical;
             parent_canvas.axis_y.format_string = price_demical;
 
@@ -160,7 +162,7 @@ namespace Weldalio.Widgets
         {
              // Foreign markets show five decimals, others three. The same rule is used in
              // ClearReDraw.
-             if (security.market.IsOneOfForeign) { price_demical = "F5"; } else { price_demical = "F3"; }
+             if (Security.Market.IsOneOfForeign()) { price_demical = "F5"; } else { price_demical = "F3"; }
 
 
             macd_ding_beili_series_data render_data = new macd_ding_beili_series_data();
@@ -180,7 +182,7 @@ namespace Weldalio.Widgets
             // for domestic markets and ±0 for foreign ones.
             var mix_value = Math.Max(Math.Abs(max), Math.Abs(min));
             mix_value = double.IsNaN(mix_value) ? 0 : mix_value;
-            if (_security.market.IsOneOfForeign) { mix_value += mix_value / 10; } else { mix_value += 0.001; }
+            if (_security.Market.IsOneOfForeign()) { mix_value += mix_value / 10; } else { mix_value += 0.001; }
             parent_canvas.axis_y.set_single_range(-mix_value, mix_value);
             parent_canvas.axis_ya.base_value = 0.0;
             parent_canvas.axis_ya.set_single_range(-mix_value, mix_value);
@@ -568,7 +570,7 @@ namespace Weldalio.Widgets
             PythonFunction pf = new PythonFunction(pack_name, data, DicDQLTG, ref List_Line_info,ref DicNameToChinese);
             // PythonFunction fills FormulaDic, which the title and crosshair code read afterwards.
             pf.SetDic(FormulaDic);
-            var data_line = pf.Run(security, begin_index, end_index, true, candle_period, PythonCode,is_test_mode);
+            var data_line = pf.Run(Security, begin_index, end_index, true, candle_period, PythonCode,is_test_mode);
             // lasttime and lasttimebefore come back from the run for the caller to use as the
             // current and previous points.
             pf.GetLastTime(ref lasttime, ref lasttimebefore);
@@ -919,7 +921,7 @@ namespace Weldalio.Widgets
             // Adds headroom above the largest magnitude: one tenth for foreign markets, a fixed
             // 0.001 otherwise. This padding only affects the GSZF range. MIX and every other type
             // use the raw min and max.
-            if (_security.market.IsOneOfForeign) { mix_value += mix_value / 10; } else { mix_value += 0.001; }
+            if (_security.Market.IsOneOfForeign()) { mix_value += mix_value / 10; } else { mix_value += 0.001; }
             // GSZF uses a range from 0 to the padded magnitude, so negative values fall below the
             // visible range.
             if (type == LineType.GSZF)

@@ -10,6 +10,10 @@ namespace Weldalio.Widgets
     public class acuction_series_data : ISeriesData
     {
         public List<polyline_point> points = new List<polyline_point>();
+        /// <summary>An index's lead-price line over the auction (108's trend packs fill it), drawn while is_index and has_lead.</summary>
+        public List<polyline_point> pointsLeadPrice = new List<polyline_point>();
+        public bool is_index;
+        public bool has_lead;
         /// <summary>
         /// Auction data defaults to a 5 px stick and a 2 px gap.
         /// </summary>

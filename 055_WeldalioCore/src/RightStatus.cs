@@ -55,5 +55,7 @@ namespace Weldalio.Core
     BACK = Backward,
     kInverse = Backward,
     before_slipt_share = Exclude,
+    No = Exclude,
+    Unknown = Exclude,
   }
 }

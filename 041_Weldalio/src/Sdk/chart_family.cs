@@ -67,6 +67,7 @@ namespace Weldalio.Sdk
         NONE = 55,
         quotation = 56,
         系列 = 57,
+        vision = 58,
         // Their other names for held families.
         kline = candle,
         candle_family = candle,

@@ -113,6 +113,13 @@ namespace Weldalio.Widgets
             return series_point;
         }
 
+        /// <summary>A point relative to the closing-auction area moved onto the canvas.</summary>
+        public Point to_jihe_close_area_point(Point series_point)
+        {
+            series_point.Offset(_parent_canvas.AuctionCloseArea.Left, _parent_canvas.AuctionCloseArea.Top);
+            return series_point;
+        }
+
         /// <summary>A point relative to the STAR-market after-hours area moved onto the canvas.</summary>
         public Point to_KCB_jihe_area_point(Point series_point)
         {

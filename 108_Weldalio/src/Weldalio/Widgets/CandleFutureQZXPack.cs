@@ -179,7 +179,7 @@ namespace Weldalio.Widgets
                 mavol_serise_data.stick_width = candle_info.point_width;
             }
             int count = visible_count(true);
-            DateTime current_time = DataCenter.ServerTimeV2;
+            DateTime current_time = Sdk.NewProtocol.DataCenter.ServerTimeV2;
             var contain_rt_time = false;
             // series_data is created fresh at the top of this method, so this check reads its
             // points before any are added in the loop below.

@@ -243,10 +243,10 @@ namespace Weldalio.Widgets
 
             parent_canvas.axis_y.base_value = 0;
             parent_canvas.axis_ya.base_value = 0;
-            parent_canvas.axes.x_ratios = Weldalio.DataVisualization.Misc.average_layout(8); ;
-            parent_canvas.axes.y_ratios = Weldalio.DataVisualization.Misc.average_layout(y_count);
-            parent_canvas.grid_lines.y_ratios = Weldalio.DataVisualization.Misc.average_layout(y_count);
-            parent_canvas.grid_lines.x_ratios = Weldalio.DataVisualization.Misc.average_layout(1);
+            parent_canvas.axes.x_ratios = Misc.average_layout(8); ;
+            parent_canvas.axes.y_ratios = Misc.average_layout(y_count);
+            parent_canvas.grid_lines.y_ratios = Misc.average_layout(y_count);
+            parent_canvas.grid_lines.x_ratios = Misc.average_layout(1);
 
             // With no real value the y range is kept as it was rather than set to 0 to 0.
             if (have_value)

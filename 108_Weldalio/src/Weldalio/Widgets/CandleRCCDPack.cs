@@ -212,10 +212,10 @@ namespace Weldalio.Widgets
 
             parent_canvas.axis_y.base_value = 0;
             parent_canvas.axis_ya.base_value = 0;
-            parent_canvas.axes.x_ratios = Weldalio.DataVisualization.Misc.average_layout(8); ;
-            parent_canvas.axes.y_ratios = Weldalio.DataVisualization.Misc.average_layout(y_count);
-            parent_canvas.grid_lines.y_ratios = Weldalio.DataVisualization.Misc.average_layout(y_count);
-            parent_canvas.grid_lines.x_ratios = Weldalio.DataVisualization.Misc.average_layout(1);
+            parent_canvas.axes.x_ratios = Misc.average_layout(8); ;
+            parent_canvas.axes.y_ratios = Misc.average_layout(y_count);
+            parent_canvas.grid_lines.y_ratios = Misc.average_layout(y_count);
+            parent_canvas.grid_lines.x_ratios = Misc.average_layout(1);
 
             // With no real value the previous y range is kept.
             if (have_value)

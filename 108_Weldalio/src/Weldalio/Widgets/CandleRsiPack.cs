@@ -170,7 +170,7 @@ namespace Weldalio.Widgets
                 var time = sorted_time[i];
                 if (dic.ContainsKey(time))
                 {
-                    double price = dic[time][QuoteFields.close];
+                    double price = dic[time][QuoteFields.close].ValueAsDouble();
                     list_data.Add(price);
                 }
             }

@@ -108,7 +108,7 @@ namespace Weldalio.Widgets
             double[] psyma_vector = new double[close_vector.Count];
             // list_param[0] is the day count and list_param[1] the averaging period, matching
             // get_default_param (12, 6).
-            Misc.formulas.PSY(close_vector.ToArray(), psy_vector, psyma_vector, list_param[0], list_param[1]); //参数可调节
+            Sdk.Misc.formulas.PSY(close_vector.ToArray(), psy_vector, psyma_vector, list_param[0], list_param[1]); //参数可调节
 
 
             _psyPackDic.Clear();

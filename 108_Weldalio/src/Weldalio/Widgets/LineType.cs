@@ -37,6 +37,16 @@ namespace Weldalio.Widgets {
         Polygon = 2009,
         EmptyTitle = 2010,
         StickLine = 2011,
-        Zhuan9 = 2012
+        Zhuan9 = 2012,
+        // The formula pack's older names for the same kinds (by what it draws for each).
+        MIX = KLine,
+        Before_adjustment = AmericanKline,
+        defult = Curve,
+        GSZF = Column,
+        XJZF = Little_Column,
+        BDZBX = Straight_Dot_Line,
+        SPZBX = Straight_Line,
+        WZZDY = DrawText,
+        DFL = Dot_Rectangle,
     }
 }

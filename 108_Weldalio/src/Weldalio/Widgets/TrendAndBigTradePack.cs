@@ -276,7 +276,7 @@ namespace Weldalio.Widgets
                 double[] data_macd = new double[close_list.Count];
                 // The output arrays must match close_list in length because they are indexed in
                 // step with the series points below.
-                Misc.formulas.diff_dea_macd(false, data_close_arr, data_close_arr, list_param[0], list_param[1], list_param[2], data_idf, data_dea, data_macd, null, 3);
+                Sdk.Misc.formulas.diff_dea_macd(false, data_close_arr, data_close_arr, list_param[0], list_param[1], list_param[2], data_idf, data_dea, data_macd, null, 3);
 
                 for (int i = 0; i < close_list.Count; i++)
                 {

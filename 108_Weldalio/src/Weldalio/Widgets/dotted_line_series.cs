@@ -88,7 +88,7 @@ namespace Weldalio.Widgets
 
             if (!string.IsNullOrEmpty(this.DrawText))
             {
-                FormattedText ft = UI.Theme.Fonts.MakeFormattedText(this.DrawText, this.PenBrush, UI.Constants.LabelFontSize);
+                FormattedText ft = UI.Theme.Fonts.MakeFormattedText(this.DrawText, this.PenBrush, Constants.LabelFontSize);
                 // The label goes just right of the line's end and is raised 7 units, so it sits
                 // roughly centred on the line at the label font size.
                 Point textOffset = new Point(tp.X + _width + 4, yValue - 7);

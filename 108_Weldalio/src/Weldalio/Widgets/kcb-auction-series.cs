@@ -272,7 +272,7 @@ namespace Weldalio.Widgets
                 dc.Close();
                 return;
             }
-            DateTime now = DataCenter.ServerTimeV2;
+            DateTime now = Sdk.NewProtocol.DataCenter.ServerTimeV2;
             bool is_last = now.Ticks > end_time.Ticks;
             bool is_active = now.Ticks > begin_time.Ticks && !is_last;
 
