@@ -27,12 +27,12 @@ namespace Weldalio.Widgets
             List<Field> todoItems = new List<Field>();
             todoItems.Add(IwencaiField.from_ui_text("支撑位"));
             todoItems.Add(IwencaiField.from_ui_text("压力位"));
-            RealtimeRequestArgs reqArgs = new RealtimeRequestArgs(drawline_instance.get_instance()._Widget.security, todoItems);
+            RealtimeRequestArgs reqArgs = new RealtimeRequestArgs(drawline_instance.get_instance()._Widget.Security, todoItems);
             Requestor req = DataService.Current.Provider.SendRequest(reqArgs);
             req.DoneUI((req1, data) =>
             {
 
-                var reply = data as RealtimeReplyData;
+                var reply = data as Weldalio.Sdk.Quotes.RealtimeReplyData;
                 // The finished request is handed to GC_Timer_Instance as soon as the reply
                 // arrives.
                 Weldalio.Sdk.GC_Timer_Instance.GetInstance().AddNewRequest(req1);
@@ -49,7 +49,7 @@ namespace Weldalio.Widgets
                 try
                 {
 
-                    var target = reply.data[drawline_instance.get_instance()._Widget.security];
+                    var target = reply.data[drawline_instance.get_instance()._Widget.Security];
                     Rect chartPaintArea = drawline_instance.get_instance().get_cur_main_chart().canvas.plot_area;
                     double ratio = 0;
                     double lowerPrice = 0.0;
@@ -160,10 +160,10 @@ namespace Weldalio.Widgets
                 return;
             }
 
-            Security sec = drawline_instance.get_instance()._Widget.security;
+            Security sec = drawline_instance.get_instance()._Widget.Security;
 
-            bool isAStock = sec.market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiRisk);
-            bool isIndex = sec.market.IsOneOf(Markets.ShanghaiIndex, Markets.ShenzhenIndex, Markets.JalsavanIndex);
+            bool isAStock = sec.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiRisk);
+            bool isIndex = sec.Market.IsOneOf(Markets.ShanghaiIndex, Markets.ShenzhenIndex, Markets.JalsavanIndex);
 
             // Index markets are allowed at any adjustment status, while A-share markets need
             // forward adjustment. Every other market is refused.

@@ -28,5 +28,12 @@ namespace Weldalio.Core
     log_single_axis,
     single_axis,
     stock,
+    // The chart group's names: the same scales (percent, arithmetic, logarithmic, limit-up), and the
+    // offshore-funds chart's own scale at the next free value.
+    Percentage = Percent,
+    ArithMetic = Default,
+    LOG = Logarithm,
+    LIMIT_UP = LimitUp,
+    ForOffShoreFunds = 22,
   }
 }

@@ -201,6 +201,33 @@ namespace Weldalio.Core
             return ToString().GetHashCode();
         }
 
+        /// <summary>
+        /// The index a stock is compared with (the older Sdk copy's get_releated_market_security): the
+        /// Shanghai index for Shanghai A shares; for Shenzhen A shares the small-board index (codes 002...),
+        /// the ChiNext index (300...) or the Shenzhen index; BadSecurity for other markets.
+        /// </summary>
+        public Security GetReleatedMarketSecurity()
+        {
+            if (Market.Equals(Weldalio.DataModel.Business.Markets.ShanghaiStockA))
+            {
+                return Weldalio.Sdk.releated_securites.sh_index;
+            }
+            if (Market.Equals(Weldalio.DataModel.Business.Markets.ShenzhenStockA))
+            {
+                string code = Code.ToString();
+                if (code.StartsWith("002"))
+                {
+                    return Weldalio.Sdk.releated_securites.sz_small_market;
+                }
+                if (code.StartsWith("300"))
+                {
+                    return Weldalio.Sdk.releated_securites.sz_cyb_market;
+                }
+                return Weldalio.Sdk.releated_securites.sz_index;
+            }
+            return BadSecurity;
+        }
+
         #region properties
 
         public Market Market

@@ -247,7 +247,7 @@ namespace Weldalio.UI.Controls
         /// <summary>
         /// Keeps the element clickable where it lies inside the window chrome's caption area.
         /// </summary>
-        public void SetCanHitInTitle(IInputElement element) => WindowChrome.SetIsHitTestVisibleInChrome(element, true);
+        public static void SetCanHitInTitle(IInputElement element) => WindowChrome.SetIsHitTestVisibleInChrome(element, true);
 
         public void ExchangeState()
         {

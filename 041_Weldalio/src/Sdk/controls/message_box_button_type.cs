@@ -17,5 +17,7 @@ namespace Weldalio.Sdk.Controls
 		/// A tip closed by its one button (032's Iwencai consent tip; Ruling 3: the next free number).
 		/// </summary>
 		colse = FuturesExit + 1,
+		// The drawing widget's name for the yes/no pair.
+		YesNo = yes_or_no,
 	}
 }

@@ -61,6 +61,7 @@ namespace Weldalio.Widgets
         {
             core_chart.canvas.ClipToBounds = true;
             core_chart._BasicChartType = type;
+            group_id = group_manager_id;
             Type pack_type = find_pack_type(series_pack_name);
             if (pack_type != null)
             {
@@ -77,6 +78,11 @@ namespace Weldalio.Widgets
             if (series_pack != null)
                 series_pack.family = family;
         }
+
+        /// <summary>
+        /// The chart group manager's id of the group this chart is in (-1: none), as set_series_pack was given.
+        /// </summary>
+        public int group_id { get; private set; } = -1;
 
         public void set_mask(chart_grid_mask chart_Grid_Mask)
         {

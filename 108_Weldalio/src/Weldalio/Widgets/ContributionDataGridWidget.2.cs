@@ -1,4 +1,5 @@
 using System;
+using PageNames = Weldalio.Context.Misc.PageNames;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

@@ -265,7 +265,7 @@ namespace Weldalio.Widgets
                 return;
             Security code = Security.FromString(vec[0]);
             var industry_code = Security.FromString(vec[2]);
-            var rsp2_v2 = await DataCenter.RequestCandleV2(
+            var rsp2_v2 = await NewProtocol.DataCenter.RequestCandleV2(
 				industry_code, data.period, count,
                 get_end_time_by_period(data.end_timer, data.period), new List<QuoteField>() { QuoteFields.close }, data.right_opt);
             var trend_data2 = await Task.Run(() => new CandleReplyDataV2(rsp2_v2, data.period));
@@ -292,14 +292,14 @@ namespace Weldalio.Widgets
                                 count = -count;
                 // The request uses the same negated count and end time as the industry request, so
                 // the two comparisons cover the same candle window.
-                var rsp2_v2 = await DataCenter.RequestCandleV2(
+                var rsp2_v2 = await NewProtocol.DataCenter.RequestCandleV2(
 				    data.code.GetReleatedMarketSecurity(), data.period, count,
                     get_end_time_by_period(data.end_timer, data.period), new List<QuoteField>() { QuoteFields.close }, data.right_opt);
                 var trend_data2 = await Task.Run(() => new CandleReplyDataV2(rsp2_v2, data.period));
                 handle_candle_data_requestor(trend_data2);
 
                 // Industry lookup runs only after the market comparison has been added.
-                var rsp_v2_dustry = await DataCenter.RequestIndustryNameV2(new[] { data.code });
+                var rsp_v2_dustry = await NewProtocol.DataCenter.RequestIndustryNameV2(new[] { data.code });
                 var industry_info = rsp_v2_dustry.AsString();
                 handle_candle_industry_data_requestor(data, industry_info);
             }
@@ -321,7 +321,7 @@ namespace Weldalio.Widgets
             main_grid.Width = 288;
             main_grid.Height = 180;
             main_grid.Margin = new Thickness(3);
-            var decimal_count = Security.IsNullOrBad(data.code) ? 2 : collection_profile.GetCodeDecimal(data.code);
+            int decimal_count = Security.IsNullOrBad(data.code) ? 2 : (int)collection_profile.GetCodeDecimal(data.code);
             var decimal_format = "F" + decimal_count;
             var share_count_per_unit = Security.IsNullOrBad(data.code) ? 100 : data.code.Market.Info.ShareCountPerUnit;
             // Eight rows. Row 4 is the comparison row, and rows 5 to 7 hold volume, amount,
@@ -355,7 +355,7 @@ namespace Weldalio.Widgets
         async Task DoStockTrendOutstandingSharesData(Security code, bool is_has_security)
         {
             RealtimeReplyData rev = new RealtimeReplyData(
-				await DataCenter.RequestRealtimeV2(
+				await NewProtocol.DataCenter.RequestRealtimeV2(
 					code, new List<QuoteField>() { QuoteFields.latest, QuoteFields.outstanding_shares}));
             
 			int mark = 0;
@@ -411,7 +411,7 @@ namespace Weldalio.Widgets
                 // Requests the related market's intraday trend. The comparison uses points whose
                 // time equals the range start and end exactly. If no point matches, the value
                 // stays NaN and shows "--".
-                var rsp_v2 = await DataCenter.RequestTrendV2(
+                var rsp_v2 = await NewProtocol.DataCenter.RequestTrendV2(
 					data.code.GetReleatedMarketSecurity(), "0", new QuoteField[] { QuoteFields.latest });
                 var trend_data = await Task.Run(() => new TrendReplyData(rsp_v2));
 
@@ -444,7 +444,7 @@ namespace Weldalio.Widgets
                 main_grid.Children.Add(CreatePanel("大盘对比:", double.IsNaN(ratio) ? "--" : (ratio.ToString("F2") + "%"), BrushKeys.DataFieldValue, 4, 0));
 
                 
-                var rsp_v2_dustry = await DataCenter.RequestIndustryNameV2(new[] { data.code });
+                var rsp_v2_dustry = await NewProtocol.DataCenter.RequestIndustryNameV2(new[] { data.code });
                 var industy_info = rsp_v2_dustry.AsString();
 
                 // Same reply format as the candle path: the industry code sits in field 2 after
@@ -461,7 +461,7 @@ namespace Weldalio.Widgets
                     }
                     else
                     {
-                        var rsp_v2_dustry_my = await DataCenter.RequestTrendV2(industry_code, "0", new QuoteField[] { QuoteFields.latest });
+                        var rsp_v2_dustry_my = await NewProtocol.DataCenter.RequestTrendV2(industry_code, "0", new QuoteField[] { QuoteFields.latest });
                         var trend_data_my = await Task.Run(() => new TrendReplyData(rsp_v2_dustry_my));
 
                         DateTime start_my = data.start_timer, end_my = data.end_timer;
@@ -509,7 +509,7 @@ namespace Weldalio.Widgets
                 }
                 // The request asks for the selected contribution field plus name, change, volume
                 // and industry for each constituent.
-                var rsp_v2_client = await DataCenter.RequestContributionV2(data.code.GetReleatedMarketSecurity(), (int)(ushort)QuoteFields.cyb_contribution.FieldID, "A", 0, 0, end_timer_long, start_timer_long,  new QuoteField[]
+                var rsp_v2_client = await NewProtocol.DataCenter.RequestContributionV2(data.code.GetReleatedMarketSecurity(), (int)(ushort)QuoteFields.cyb_contribution.FieldID, "A", 0, 0, end_timer_long, start_timer_long,  new QuoteField[]
                 {
                     contribution_field,
                     QuoteFields.rise_percentage,
@@ -563,7 +563,7 @@ namespace Weldalio.Widgets
             {
                 bar.title_label.Content = data.name + "  " + data.code.Code.ToString() + "  现货分时区间统计";
             }
-            var decimal_count = Security.IsNullOrBad(data.code) ? 2 : collection_profile.GetCodeDecimal(data.code);
+            int decimal_count = Security.IsNullOrBad(data.code) ? 2 : (int)collection_profile.GetCodeDecimal(data.code);
             var decimal_format = "F" + decimal_count;
             var share_count_per_unit = Security.IsNullOrBad(data.code) ? 100 : data.code.Market.Info.ShareCountPerUnit;
             main_grid.Children.Add(CreatePanel("起始价:", double.IsNaN(data.start_price) ? "--" : (data.start_price).ToString(decimal_format), BrushKeys.C2, 0, 0));

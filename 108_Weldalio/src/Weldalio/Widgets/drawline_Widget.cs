@@ -459,7 +459,7 @@ namespace Weldalio.Widgets
                         var top_right_button = new System.Windows.Controls.Button
                         {
                             Background = System.Windows.Media.Brushes.Transparent,
-                            BorderThickness = Weldalio.Sdk.ThickNessHelper.zero,
+                            BorderThickness = ThickNessHelper.zero,
                             Content = ss,
                             Width = 13,
                             Height = 13,
@@ -2177,7 +2177,7 @@ namespace Weldalio.Widgets
             {
                 drawline_instance.get_instance()._is_add_drawline = false;
                 drawline_instance.get_instance()._is_delete_line = false;
-                var notify_box = new NotifyBox() { Mode = NotifyType.Warning };
+                var notify_box = new NotifyBox() { Mode = Weldalio.Sdk.NotifyType.Warning };
                 notify_box.MessageContent.Text = "权限不足，画线保存失败！";
                 notify_box.MessageTitle.Visibility = Visibility.Collapsed;
                 notify_box.RightButton.Visibility = Visibility.Collapsed;
@@ -2503,6 +2503,14 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
+        /// Tells the user why an automatic drawing could not be made, in a tip over the current main chart.
+        /// </summary>
+        public void show_error_tip(string text)
+        {
+            Weldalio.Sdk.TippBox.Show(null, text, drawline_instance.get_instance().get_cur_main_chart().canvas);
+        }
+
+        /// <summary>
         /// Shows a one-time popup pointing at the analysis group. It closes on the acknowledge
         /// click or, since StaysOpen is false, on any click outside it.
         /// </summary>
@@ -2595,7 +2603,7 @@ namespace Weldalio.Widgets
                         var candle_info = candle_instance.get_instance().get_candle_info(candle_group_id);
                         candle_info.m_plot_start_index = -1;
                         candle_info.m_zoom_in_out_sel_date = new DateTime(1, 1, 1);
-                        candle_pack.zoom_out(false);
+                        candle_pack.zoom_out(false, string.Empty);
                         break;
                     }
                 }
@@ -2727,7 +2735,7 @@ namespace Weldalio.Widgets
                     {
                         text_yali_border.BorderThickness = new Thickness(2);
                         text_yali_border.BorderBrush = System.Windows.Media.Brushes.Yellow;
-                        text_zhicheng_border.BorderThickness = Weldalio.Sdk.ThickNessHelper.zero;
+                        text_zhicheng_border.BorderThickness = ThickNessHelper.zero;
 
                         change_shuoming_text("撑压分析压力", list_price, show_btn_reset);
 
@@ -2749,7 +2757,7 @@ namespace Weldalio.Widgets
                     {
                         text_zhicheng_border.BorderThickness = new Thickness(2);
                         text_zhicheng_border.BorderBrush = System.Windows.Media.Brushes.Yellow;
-                        text_yali_border.BorderThickness = Weldalio.Sdk.ThickNessHelper.zero;
+                        text_yali_border.BorderThickness = ThickNessHelper.zero;
                         change_shuoming_text("撑压分析支撑", list_price, show_btn_reset);
 
                         foreach (var item in drawline_instance.get_instance().get_cur_page_DrawingCanvas().GraphicsList)
@@ -2769,13 +2777,13 @@ namespace Weldalio.Widgets
                     {
                         text_zhicheng_border.BorderThickness = new Thickness(2);
                         text_zhicheng_border.BorderBrush = System.Windows.Media.Brushes.Yellow;
-                        text_yali_border.BorderThickness = Weldalio.Sdk.ThickNessHelper.zero;
+                        text_yali_border.BorderThickness = ThickNessHelper.zero;
                     }
                     else
                     {
                         text_yali_border.BorderThickness = new Thickness(2);
                         text_yali_border.BorderBrush = System.Windows.Media.Brushes.Yellow;
-                        text_zhicheng_border.BorderThickness = Weldalio.Sdk.ThickNessHelper.zero;
+                        text_zhicheng_border.BorderThickness = ThickNessHelper.zero;
                     }
                     change_shuoming_text(type, list_price, show_btn_reset);
                 }
@@ -2847,7 +2855,7 @@ namespace Weldalio.Widgets
                             {
                                 if (other_border != (sender as Border))
                                 {
-                                    other_border.BorderThickness = Weldalio.Sdk.ThickNessHelper.zero;
+                                    other_border.BorderThickness = ThickNessHelper.zero;
                                 }
                             }
                             foreach (var item in drawline_instance.get_instance().get_cur_page_DrawingCanvas().GraphicsList)
