@@ -1,5 +1,6 @@
 using Weldalio;
 using Weldalio.Sdk;
+using Weldalio.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;

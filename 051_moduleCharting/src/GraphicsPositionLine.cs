@@ -103,7 +103,7 @@ namespace Weldalio.Widgets {
 					Brush br = new SolidColorBrush(Colors.Orange);
 					Pen pen = new Pen(br, 1);
 					drawingContext.DrawRectangle(br, pen, myRect);
-					FormattedText ft = Misc.make_formatted_text("成本:" + _price.ToString("F2") + "  数量: " + _ratio, Brushes.Black, Constants.LabelFontSize);
+					FormattedText ft = Weldalio.Sdk.Misc.OS.make_formatted_text("成本:" + _price.ToString("F2") + "  数量: " + _ratio, Brushes.Black, Constants.LabelFontSize);
 					Point point = new Point(canvas.Left + 7, lineStart.Y - 8);
 					drawingContext.DrawText(ft, point);
 				} else {
@@ -113,7 +113,7 @@ namespace Weldalio.Widgets {
 					Brush br = new SolidColorBrush(Colors.Orange);
 					Pen pen = new Pen(br, 1);
 					drawingContext.DrawRectangle(br, pen, myRect);
-					FormattedText ft = Misc.make_formatted_text("成本:" + _price.ToString("F2") + "  数量: " + _ratio, Brushes.Black, Constants.LabelFontSize);
+					FormattedText ft = Weldalio.Sdk.Misc.OS.make_formatted_text("成本:" + _price.ToString("F2") + "  数量: " + _ratio, Brushes.Black, Constants.LabelFontSize);
 					Point point = new Point(canvas.Right - 150, lineStart.Y - 8);
 					drawingContext.DrawText(ft, point);
 				}

@@ -241,6 +241,10 @@ namespace Weldalio.Sdk
         SmallWindowRequestPosition,
         // Named by 063's place-order menu and held by no file: next free.
         trading_command,
+        // Named by the chart group's futures position lines and order menu; next free.
+        Card,
+        CancelSub,
+        UserSelectChange,
     }
 
     public enum ConvertMethod
@@ -267,6 +271,10 @@ namespace Weldalio.Sdk
         ConditionLineSet,
         ConditionEraser,
         ConditionStatusCancel,
+        // The chart group's subscriptions to the futures helper (positions, resting orders, stop lines); next free.
+        Position,
+        Resting,
+        UpSD,
     }
 
     /// <summary>
@@ -294,6 +302,12 @@ namespace Weldalio.Sdk
         SendMessage,
         // Named by 063's place-order menu and held by no file: next free.
         shell,
+        // Named by the chart group (subscribe to an event, ask for its state, refresh the cost and resting
+        // lines, order from the chart); next free.
+        Add,
+        Get,
+        RefreshCostRest,
+        OrderOrSelectToCDJF,
     }
 
     /// <summary>

@@ -69,5 +69,7 @@ namespace Weldalio.Sdk
         keyboard_elf = 52,
         // Opened from the forward-looking news calendar (108 InfoRecord; Ruling 3: the next free number).
         fin_news = 53,
+        // The chart group's cross line found no candle under the mouse (Ruling 3: the next free number).
+        kline_area_cross_not_find = 54,
     }
 }

@@ -35,6 +35,15 @@ namespace Weldalio.Sdk.FuturePro
         DrawWarnLine,
         DrawConditionLine,
         ConditionOrder,
-        StopLossOpen
+        StopLossOpen,
+        // The chart group's shortcuts (indicator panes, overlay, the measure warning); next free.
+        ShowTopKIndicator,
+        HideTopKIndicator,
+        SwitchTopKIndicator,
+        ShowSubKIndicator,
+        HideSubKIndicator,
+        SwitchSubKIndicator,
+        Overlap,
+        ShowMeasureWarn,
     }
 }

@@ -43,5 +43,17 @@ namespace Weldalio.Sdk.Misc
             }
             return minute < afternoon ? noon - open + 1 : noon - open + 1 + minute - afternoon;
         }
+
+        /// <summary>
+        /// A chart label's text, in the theme's font (normal style) at the given size and brush, as the
+        /// charts draw and measure it.
+        /// </summary>
+        public static System.Windows.Media.FormattedText make_formatted_text(string text, System.Windows.Media.Brush brush, double size)
+        {
+            var typeface = new System.Windows.Media.Typeface(Weldalio.UI.Theme.DefaultFontFamily, System.Windows.FontStyles.Normal,
+                System.Windows.FontWeights.Normal, System.Windows.FontStretches.Normal);
+            return new System.Windows.Media.FormattedText(text, System.Globalization.CultureInfo.CurrentCulture,
+                System.Windows.FlowDirection.LeftToRight, typeface, size, brush);
+        }
     }
 }

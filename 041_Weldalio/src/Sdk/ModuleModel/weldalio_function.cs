@@ -101,5 +101,14 @@ namespace Weldalio.Sdk.ModuleModel
         HF_AchievementProfitInfo,
         hot_keys,
         ADD_DEL_FROM_NEW_BLOCK,
+        // Named by the chart group and HistorySuperTraderPage; next free.
+        Nothing,
+        chart_no_legend,
+        chart_period_1_day,
+        exit_left_line,
+        exit_left_line_vertical,
+        price_ratio,
+        trend,
+        trend_for_trade,
     }
 }

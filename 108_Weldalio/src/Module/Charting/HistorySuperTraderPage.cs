@@ -58,7 +58,7 @@ namespace Weldalio.Widgets
 
             // Premium users get the compact layout with the deeper order book; everyone else gets
             // the layout that includes the quote summary panel.
-            if (NewProtocol.CurrentToken.Passport.IsLevel2)
+            if (Weldalio.Core.Auth.V1.AuthTokenExtension.IsLevel2(NewProtocol.CurrentToken.AuthPassport))
             {
                 MakeLevel2Layout();
             }
@@ -69,7 +69,7 @@ namespace Weldalio.Widgets
 
             // Re-sends a security set before loading, since the widgets did not exist when
             // ChangeSecurity first ran.
-            if (!_security.IsBad)
+            if (!Security.IsNullOrBad(_security))
             {
                 ChangeSecurity(_security);
             }
@@ -155,16 +155,16 @@ namespace Weldalio.Widgets
         {
             var QuotationBoard = ModuleHost.GetViewableModule(InternalKeys.SecurityBrief).CreateWidget();
             (QuotationBoard as ITradeInterface).IsDataFromSuperTradeCache = true;
-            security_field_and_layouts sfl = new security_field_and_layouts
+            SecurityFieldAndLayouts sfl = new SecurityFieldAndLayouts
             {
-                fields = DefaultRealTimeFields,
+                Fields = DefaultRealTimeFields,
             };
-            sfl.label_layout.column_count = 2;
-            sfl.label_layout.row_count = 11;
+            sfl.LabelLayout.column_count = 2;
+            sfl.LabelLayout.row_count = 11;
 
             // The entries pair by position with DefaultRealTimeFields; reordering either list
             // gives fields the wrong color and format.
-            sfl.label_layout.label_configs = new List<LabelConfig>
+            sfl.LabelLayout.label_configs = new List<LabelConfig>
             { 
 	            new LabelConfig(0,             20,   true, FieldValueColor.Positive_Negative_neutral, FieldValueFormat.d2, HorizontalAlignment.Right, VerticalAlignment.Top, ""),
 	            new LabelConfig(0,             20,   true , FieldValueColor.Positive_Negative_neutral, FieldValueFormat.d2, HorizontalAlignment.Right, VerticalAlignment.Top,""),
@@ -187,11 +187,11 @@ namespace Weldalio.Widgets
             // matching LabelConfig throws here.
             foreach (var field in DefaultRealTimeFields)
             {
-                var v = OS.make_formatted_text((field as QuoteField).DisplayName, QuickBrushes.DataAxisLabel, size);
+                var v = OS.make_formatted_text((field as QuoteField).DisplayName, Weldalio.UI.QuickBrushes.DataAxisLabel, size);
                 // Right-aligns each value column to 120 units: a label 48 wide gets dx = 72, so
                 // every row ends at the same x whatever the field name's length.
                 var dx = 120 - v.Width;
-                sfl.label_layout.label_configs[i].dx = dx;
+                sfl.LabelLayout.label_configs[i].dx = dx;
                 i++;
             }
 
@@ -288,7 +288,7 @@ namespace Weldalio.Widgets
 
         RecursiveLayouter MakeRootLayouter()
         {
-            return new RecursiveLayouter { IsEditMode = false };
+            return new RecursiveLayouter();
         }
 
         public override bool change_page_show_tab(KeyboardElfResultCastArgs args)
@@ -297,7 +297,7 @@ namespace Weldalio.Widgets
 
             // An unusable security is ignored but still reported as handled, so the page keeps its
             // current security.
-            if (code.IsBad)
+            if (Security.IsNullOrBad(code))
             {
                 return true;
             }
@@ -314,7 +314,7 @@ namespace Weldalio.Widgets
             // InitPage applies once the widgets exist.
             foreach (var child in Helpers.find_logic_children<ISecuritySettable>(this))
             {
-                child.security = code;
+                child.Security = code;
             }
 
             _security = code;

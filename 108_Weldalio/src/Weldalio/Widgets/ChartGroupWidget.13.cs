@@ -503,7 +503,7 @@ namespace Weldalio.Widgets
                 }
                 else
                 {
-                    if (NewProtocol.CurrentToken.AuthPassport.IsLevel2)
+                    if (Weldalio.Core.Auth.V1.AuthTokenExtension.IsLevel2(NewProtocol.CurrentToken.AuthPassport))
                     {
                         _history_window.Width = 1060;
                         // The level-2 view is 1060 wide and up to 800 tall, limited to the owner

@@ -802,14 +802,14 @@ namespace Weldalio.Widgets
             int hover_index = mask.main_grid_plot_canvas.axis_x.get_next_date_big_than_this(time, is_can_equal);
             if (hover_index != -1)
             {
-                return mask.get_cur_mouse_x_by_index(hover_index);
+                return mask.get_cur_mouse_x_by_index(hover_index, false);
             }
             else
             {
                 int pre_day_index = mask.main_grid_plot_canvas.axis_x.get_pre_trade_date_index(time);
                 if (pre_day_index != -1)
                 {
-                    return mask.get_cur_mouse_x_by_index(pre_day_index);
+                    return mask.get_cur_mouse_x_by_index(pre_day_index, false);
                 }
             }
             return -1;
@@ -828,7 +828,7 @@ namespace Weldalio.Widgets
                 int count = mask.main_grid_plot_canvas.axis_x.get_count();
                 if (hover_index + 1 <= count - 1)
                 {
-                    return mask.get_cur_mouse_x_by_index(hover_index + 1);
+                    return mask.get_cur_mouse_x_by_index(hover_index + 1, false);
                 }
             }
             return -1;
@@ -842,7 +842,7 @@ namespace Weldalio.Widgets
             int hover_index = mask.main_grid_plot_canvas.axis_x.get_same_date_end(time);
             if (hover_index != -1)
             {
-                return mask.get_cur_mouse_x_by_index(hover_index);
+                return mask.get_cur_mouse_x_by_index(hover_index, false);
             }
             return -1;
         }//find_relative_mouse_x_over_day_end

@@ -261,7 +261,7 @@ namespace Weldalio.Widgets
             {
                 if (series_pack_name == "Candle9ZhuanPack" || series_pack_name == "CandleBbiPack")
                 {
-                    if (Helpers.GetSpecialConfig(Functions.user_guest, true) && CurrentToken.IsGuest)
+                    if (Helpers.GetSpecialConfig(Functions.user_guest, true) && NewProtocol.CurrentToken.IsGuest)
                     {
                         Helpers.ShowGuestUserMessageBox(new List<string>()
                     {
@@ -467,7 +467,7 @@ namespace Weldalio.Widgets
                 // Both spellings of the nine-turn key are gated for guests.
                 if (pack_name == "神奇九转" || pack_name == "Candle9ZhuanPack")
                 {
-                    if (Helpers.GetSpecialConfig(Functions.user_guest, true) && CurrentToken.IsGuest)
+                    if (Helpers.GetSpecialConfig(Functions.user_guest, true) && NewProtocol.CurrentToken.IsGuest)
                     {
                         Helpers.ShowGuestUserMessageBox(new List<string>()
                     {
@@ -653,7 +653,7 @@ namespace Weldalio.Widgets
 
                 // Guests cannot enable this at all. The button is reverted and the prompt shown,
                 // and this reset runs the Unchecked handler.
-                if (Helpers.GetSpecialConfig(Functions.user_guest, true) && CurrentToken.IsGuest)
+                if (Helpers.GetSpecialConfig(Functions.user_guest, true) && NewProtocol.CurrentToken.IsGuest)
                 {
                     toggle_button.IsChecked = false;
                     Helpers.ShowGuestUserMessageBox(new List<string>()

@@ -6,7 +6,7 @@ namespace Weldalio.Widgets
     /// <summary>
     /// The members of the chart group's grid that its partials, packs and masks call and that no shipped
     /// partial of this class declares (the older chart_group_Widget's are the guide): the
-    /// test whether a point is off the charts, the cross line at the mouse, the float window update, the
+    /// tests whether a point or the mouse is off the charts, the cross line at the mouse, the float window update, the
     /// trend axis shared with the other charts.
     /// </summary>
     public partial class ChartGroupWidget
@@ -27,6 +27,28 @@ namespace Weldalio.Widgets
         public bool is_out_chart_grid()
         {
             return is_out_chart_grid(Mouse.GetPosition(grid_mask));
+        }
+
+        /// <summary>
+        /// Whether the mouse is off the chart grid (the 24 high mask bar at the top counts as off); when it
+        /// is, a fixed float window is hidden and, if asked, the cross line.
+        /// </summary>
+        bool is_out_of_chart_grid(bool is_hide_cross = true)
+        {
+            Point point = Mouse.GetPosition(chart_grid);
+            if (point.X < 0 || point.X > chart_grid.ActualWidth || point.Y < 24 || point.Y > chart_grid.ActualHeight)
+            {
+                if (!is_can_move_float)
+                {
+                    summary_box.Visibility = Visibility.Hidden;
+                }
+                if (is_hide_cross)
+                {
+                    grid_mask.hide_all();
+                }
+                return true;
+            }
+            return false;
         }
 
         /// <summary>

@@ -30,6 +30,12 @@ namespace Weldalio.Widgets
         public int version = 1;
         public List<struct_time_price> list_time_with_price = new List<struct_time_price>();
 
+        /// <summary>
+        /// Whether the user changed an automatic line (support/pressure, golden section) after it was drawn;
+        /// saved with it and given back to the rebuilt drawing.
+        /// </summary>
+        public bool _is_uesr_change_drawline;
+
         public abstract GraphicsBase CreateGraphics();
 
         private static drawline_instance drawlines => drawline_instance.get_instance();

@@ -24,11 +24,16 @@ namespace Weldalio.Widgets
         /// <summary>The sections the axis spans, in order (a stock day: morning and afternoon).</summary>
         public IList<axis_range<scale_type>> ranges = new List<axis_range<scale_type>>();
 
+        /// <summary>Raised after set_single_range gives the axis its span (the chart group places its position
+        /// lines again, the drawing canvas its warning lines).</summary>
+        public event Action RangeChanged;
+
         /// <summary>One section from begin to end in place of any others.</summary>
         public void set_single_range(scale_type begin, scale_type end)
         {
             ranges.Clear();
             ranges.Add(new axis_range<scale_type>(begin, end));
+            RangeChanged?.Invoke();
         }
     }
 }

@@ -110,7 +110,9 @@ namespace Weldalio.Widgets
 	public enum drawline_state {
 		none,
 		add_drawline,
-		add_drawling_third_point
+		add_drawling_third_point,
+		// The drawing canvas's name for no drawing under way.
+		off_drawline = none
 	}
 
 	public enum graphic_behavior {

@@ -1,4 +1,5 @@
 using System;
+using DrawLineTools_instance = Weldalio.Common.DrawLineTools_instance;
 using System.IO;
 using System.Reflection;
 using System.Windows;
