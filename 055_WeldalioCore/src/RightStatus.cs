@@ -57,5 +57,10 @@ namespace Weldalio.Core
     before_slipt_share = Exclude,
     No = Exclude,
     Unknown = Exclude,
+    // The drawing tools' names: unadjusted, and forward-adjusted (FuQuan, the saved code 1 as the RightManagers
+    // read it; Opened, the adjustment turned on).
+    Normal = Exclude,
+    FuQuan = Forward,
+    Opened = Forward,
   }
 }

@@ -522,6 +522,8 @@ namespace Weldalio.Sdk
         XIADAN_PANZI,
         KForecastWidget,
         多显示证券名称,
-        Index_License_Signal_Border
+        Index_License_Signal_Border,
+        // The chart group's futures position and resting-order lines (its special-config switch); next free.
+        FuturePositionAndRestInfo_show
     }
 }

@@ -81,6 +81,7 @@ namespace Weldalio.Sdk
         tick_by_tick = 68,
         track_analy = 69,
         transaction_trends = 70,
+        f10 = 71,
         // Their other names for held families.
         kline = candle,
         candle_family = candle,

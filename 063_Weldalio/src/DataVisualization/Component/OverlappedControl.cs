@@ -846,7 +846,7 @@ namespace Weldalio.DataVisualization.Component
         //进入界面，载入K线或者趋势的叠加证券, 思路：在对应的Section中添加数据 
         private void load_cur_security_over_lap()
         {
-            _overlappedSecList.Clear();
+            this._overlappedSecList.Clear();
             tb_tip.Visibility = Visibility.Visible;
             // The field list is cleared before this check, so an invalid security still leaves the
             // sections with no added marks.
@@ -1434,7 +1434,7 @@ namespace Weldalio.DataVisualization.Component
                 // in the panel starts a search.
                 if ((e.ImeProcessedKey >= Key.A && e.ImeProcessedKey <= Key.Z)
                     || (e.ImeProcessedKey >= Key.D0 && e.ImeProcessedKey <= Key.D9)
-                    || (e.ImeProcessedKey.IsNumPad())
+                    || (Weldalio.UI.Controls.KeyExtension.IsNumPad(e.ImeProcessedKey))
                     || (e.ImeProcessedKey == Key.Back) || (e.ImeProcessedKey == Key.Return) || (e.ImeProcessedKey == Key.Delete))
 
                 {

@@ -1,3 +1,4 @@
+using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
@@ -148,8 +149,11 @@ namespace Weldalio.Common
         }
 
         /// <summary>
-        /// The window the chart group shows its overlay-securities list in.
+        /// The overlay-securities list of the charts (made by the first chart that overlays) and the window
+        /// the chart group shows it in.
         /// </summary>
+        public OverlappedControl m_overlap_control { get; set; }
+
         public WeldalioWindow m_overlap_window { get; set; }
 
         private DispatcherTimer _acution_timer;

@@ -86,7 +86,7 @@ namespace Weldalio.Widgets
                     {
                         // Rights changes are forwarded to the adjustment state handler for the
                         // lifetime of this widget.
-                        Weldalio.Common.RightManager.instance.notifyrightchanged += (sender, e) =>
+                        Weldalio.Sdk.RightManager.instance.notifyrightchanged += (sender, e) =>
                         {
                             change_chu_quan_state_ex(e);
                         };

@@ -815,7 +815,7 @@ namespace Weldalio.Widgets
             {
                 if (visual is GraphicsBase)
                 {
-                    (visual as GraphicsBase).MoveCurrentDrawLine(offset);
+                    (visual as GraphicsBase).MoveLineWhenPush(offset);
                     (visual as GraphicsBase).RefreshDrawing();//needed
                 }
             }

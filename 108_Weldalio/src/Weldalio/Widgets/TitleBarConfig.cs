@@ -9,6 +9,7 @@ using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
+using OverlappedControl = Weldalio.DataVisualization.Component.OverlappedControl;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
@@ -430,7 +431,7 @@ namespace Weldalio.Widgets
                                     // security seen, then asked to drop the compared one.
                                     DrawLineTools_instance.instance.m_overlap_control = new OverlappedControl(true, cur_sec);
                                 }
-                                DrawLineTools_instance.instance.m_overlap_control.remove_one_security(cur_sec, ss);
+                                OverlappedControl.remove_one_security(cur_sec, ss);
                             }
                         };
 
