@@ -56,6 +56,7 @@ namespace Weldalio.Context
                 interfaceFactory?.AddInterfaceResolver<ISecurityToBlock>(() => { return Weldalio.Sdk.SecurityToBlock.instance; });
                 interfaceFactory?.AddInterfaceResolver<IRelatedSecurityManager>(() => { return Singleton<RelatedSecurityManager>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<INotificationSetManger>(() => { return Weldalio.Sdk.NotificationSetManger.Current; });
+                interfaceFactory?.AddInterfaceResolver<INotificationTypeManager>(() => { return Weldalio.Sdk.NotificationTypeManager.Instance; });
                 // MiscInputHelper is registered under IInputHelper, so the type registered here
                 // does not match the interface name.
                 interfaceFactory?.AddInterfaceResolver<IInputHelper>(() => { return MiscInputHelper.GetInstance(); });

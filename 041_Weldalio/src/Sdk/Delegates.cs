@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Weldalio.Common;
 
 namespace Weldalio.Sdk
 {

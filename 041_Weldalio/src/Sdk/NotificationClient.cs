@@ -6,7 +6,6 @@ using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.Util;
-using WeldalioUtils;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

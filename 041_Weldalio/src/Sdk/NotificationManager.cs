@@ -11,6 +11,7 @@ using Weldalio.Util;
 using Weldalio.Context.Misc;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Apm;
+using NotificationPopu = Weldalio.Common.NotificationPopu;
 
 namespace Weldalio.Sdk
 {
@@ -60,23 +61,6 @@ namespace Weldalio.Sdk
                 {
                     _ListDataList = value;
                 } }
-        }
-
-        // The context's groups hold the same notices as its own INotifyData lists; a set replaces the groups.
-        List<Context.Misc.GroupNotifyData> INotificationManager.ListDataList
-        {
-            get => ListDataList.Select(g => new Context.Misc.GroupNotifyData
-            {
-                GropuType = g.GropuType,
-                DataList = g.DataList?.Cast<INotifyData>().ToList(),
-                LastestTime = g.LastestTime,
-            }).ToList();
-            set => ListDataList = value?.Select(g => new GroupNotifyData
-            {
-                GropuType = g.GropuType,
-                DataList = g.DataList?.OfType<NotifyData>().ToList(),
-                LastestTime = g.LastestTime,
-            }).ToList();
         }
 
         #region Ctor
@@ -554,7 +538,7 @@ namespace Weldalio.Sdk
         public void ShowNotificationPopu(INotifyData data)
         {
             NotificationPopu popu = new NotificationPopu();
-            popu.StartPopu(data, false);
+            popu.StartPopu(data as NotifyData ?? new NotifyData(data), false);
         }
 
         #region Field and Static Methods

@@ -1215,8 +1215,10 @@ namespace Weldalio.Sdk.Logs
             {
                 return string.Empty;
             }
-            var text = pattern.Trim().Replace("__USERNAME__", curUser)
-                .Replace("__INSTALLROOT__", GetInstallRootDirectory(), StringComparison.OrdinalIgnoreCase);
+            var installRoot = GetInstallRootDirectory();
+            // net48's string.Replace has no comparison argument: the case-blind replace is a regex one.
+            var text = System.Text.RegularExpressions.Regex.Replace(pattern.Trim().Replace("__USERNAME__", curUser),
+                "__INSTALLROOT__", _ => installRoot, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
             while (text.StartsWith("...", StringComparison.Ordinal)) { text = text.Substring(3); }
             return text.TrimEnd('\\', '/');
         }

@@ -6,6 +6,8 @@ namespace Weldalio.Common
         /// Values are implicit, so Ad is 0 and Quit is 1.
         /// </summary>
         Ad,
-        Quit
+        Quit,
+        // Named by AdRequester (the operation slot's click) and held by no file: next free.
+        Live
     }
 }

@@ -17,6 +17,10 @@ using Weldalio.Bratenor;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Documents;
 using Weldalio.Api.Quotes;
+using Weldalio.Context.Misc;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
 
 namespace Weldalio.Common
 {

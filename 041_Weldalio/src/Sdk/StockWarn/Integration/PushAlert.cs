@@ -1,6 +1,7 @@
 using System;
 using Weldalio.Sdk.StockWarn.Core.Abstractions;
 using Weldalio.Sdk.StockWarn.Core.Model;
+using NotificationTypes = Weldalio.Context.Misc.NotificationTypes;
 
 namespace Weldalio.Sdk.StockWarn.Integration
 {
