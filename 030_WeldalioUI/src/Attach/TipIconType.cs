@@ -64,6 +64,11 @@ namespace Weldalio.UI.Attach
         /// <summary>
         /// 深色实心圆警告图标 (Ruling 3: the next free number, drawn as the warning tip)
         /// </summary>
-        WarnDarkCircleFilled
+        WarnDarkCircleFilled,
+
+        /// <summary>
+        /// 普通提示 under the stock warn tips' name
+        /// </summary>
+        Info = CommonTip,
     }
 }

@@ -121,6 +121,8 @@ namespace Weldalio.UI.Controls
         /// <summary>
         /// 气泡在遮罩的上方，靠右对齐
         /// </summary>
-        TopRight
+        TopRight,
+        // The stock warn tips' name for the bubble above its target.
+        TopCenter = Top,
     }
 }

@@ -8,6 +8,12 @@ namespace Weldalio.UI.Controls
         Local,
         Normal,
         Menu,
-        SubMenuItem
+        SubMenuItem,
+        // The older stock warn create widget's names: its local page, a cloud category page, the
+        // combo header that opens the other categories (a menu) and their hidden pages.
+        localTab = Local,
+        cloudTab = Normal,
+        multTabTab = Menu,
+        multComboTabItemTab = SubMenuItem,
     }
 }

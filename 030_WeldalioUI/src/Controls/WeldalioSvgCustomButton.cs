@@ -20,6 +20,13 @@ namespace Weldalio.UI.Controls
             }
         }
 
+        /// <summary>图标拉伸, as WeldalioSvgRadioButton's (the stock-warn bell sets it).</summary>
+        public System.Windows.Media.Stretch IconStretch
+        {
+            get => (System.Windows.Media.Stretch)GetValue(WeldalioIconElement.StretchProperty);
+            set => SetValue(WeldalioIconElement.StretchProperty, value);
+        }
+
         public WidgetType SvgWidgetType
         {
             set => SetValue(WeldalioInfoElement.WidgetTypeProperty, value);

@@ -535,6 +535,11 @@ namespace Weldalio.Sdk.ModuleModel
 		Quote = 76,
 		RaiseRed = 77,
 		Rise = 78,
+		// Named by the older stock warn views (WarnCreateWidget, the message list); next free, name order.
+		Change = 79,
+		Grey = 80,
+		Percentage = 81,
+		Price = 82,
 	}
 	
 	/// <summary>
@@ -758,5 +763,9 @@ namespace Weldalio.Sdk.ModuleModel
 		None = 145,
 		Percentage = 146,
 		StringContext = 147,
+		// Named by the older stock warn views (WarnCreateWidget, the message list); next free, name order.
+		Default = 148,
+		OptionalStock = 149,
+		Standard = 150,
 	}
 }

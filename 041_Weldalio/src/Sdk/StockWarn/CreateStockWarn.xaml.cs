@@ -16,6 +16,8 @@ using Weldalio.Sdk.Config;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Table;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Sdk.StockWarn
 {
@@ -319,7 +321,7 @@ namespace Weldalio.Sdk.StockWarn
                         HorizontalAlignment = HorizontalAlignment.Center
                     };
 
-                    textBlock.SetFontSizeKey(UI.FontKeys.Normal);
+                    textBlock.SetFontSizeKey(Weldalio.UI.FontKeys.Normal);
 
                     if(item.Field.Equals(QuoteFields.security_name))
                     {

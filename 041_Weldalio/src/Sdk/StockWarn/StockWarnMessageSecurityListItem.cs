@@ -8,6 +8,10 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using Weldalio.Sdk.StockWarn.UI;
+using Weldalio.Sdk.StockWarn.UI.Views;
 
 namespace Weldalio.Sdk.StockWarn
 {

@@ -12,6 +12,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using WarnType = Weldalio.Sdk.Warn.WarnCondType;
+using StockWarnConditionMultiSelectPopupLabel = Weldalio.Sdk.StockWarn.UI.StockWarnConditionMultiSelectPopupLabel;
 
 namespace Weldalio.Sdk.StockWarn {
     /// <summary>
@@ -21,6 +22,32 @@ namespace Weldalio.Sdk.StockWarn {
     internal class WarnConditionItem : DockPanel {
 
         public bool IsNeedGetDefaultValue = false;
+
+        /// <summary>
+        /// One condition row: its check box, then the input its kind asks for. The inputs and the
+        /// limit label are handed to <paramref name="dictionaryAdd"/> as they are made (with the
+        /// local warn type for the local rows).
+        /// </summary>
+        public WarnConditionItem(WarnCondDto data, ConditionItemDictionaryAddHandler dictionaryAdd, WarnType localWarnType = WarnType.None) {
+            this.Data = data;
+            this.ConditionId = data.Id;
+            this.localWarnType = localWarnType;
+            if (dictionaryAdd != null) {
+                this.DictionaryAdd += dictionaryAdd;
+            }
+            this.CheckBox = new CheckBox {
+                VerticalContentAlignment = VerticalAlignment.Center,
+                Width = 135,
+                HorizontalAlignment = HorizontalAlignment.Left,
+            };
+            this.CheckBox.SetFontSizeKey(FontKeys.Normal);
+            this.LastChildFill = false;
+            this.Height = 24.0;
+            this.Margin = new Thickness(0.0, 4.0, 0.0, 4.0);
+            this.VerticalAlignment = VerticalAlignment.Center;
+            this.DataSet();
+            this.IsVisibleChanged += StockWarnConditionItem_IsVisibleChanged;
+        }
 
         private readonly WarnType localWarnType;
         private int ConditionId { get; set; }

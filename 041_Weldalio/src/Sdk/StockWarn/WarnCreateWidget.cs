@@ -30,6 +30,10 @@ using System.Windows.Media;
 using Weldalio.Sdk.Warn;
 using ImageType = Weldalio.Context.Misc.ImageType;
 using WarnType = Weldalio.Sdk.Warn.WarnCondType;
+using Weldalio.Sdk.StockWarn.UI;
+using Weldalio.Sdk.StockWarn.UI.Views;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 
 namespace Weldalio.Sdk.StockWarn
 {
@@ -415,7 +419,7 @@ namespace Weldalio.Sdk.StockWarn
                 IsAutoRequest = true
             };
 
-            cloudTip = new StockWarnIconLabel("DrawingGroup.About", isTop: false)
+            cloudTip = new StockWarnIconLabel("DrawingGroup.About", false)
             {
                 Margin = new Thickness(0, 0, 4, 0),
                 VerticalAlignment = VerticalAlignment.Center,
@@ -695,7 +699,7 @@ namespace Weldalio.Sdk.StockWarn
         /// </summary>
         private void TabItemDataSet()
         {
-            uint decimalPlace = Core.collection_profile.GetCodeDecimal(this.Security);
+            uint decimalPlace = Weldalio.Core.collection_profile.GetCodeDecimal(this.Security);
             foreach (var key in cloudConditionTextBlockMap.Keys)
             {
                 // Keys 1 and 2 are treated as price conditions whose input precision follows the
@@ -1330,7 +1334,7 @@ namespace Weldalio.Sdk.StockWarn
             this.topSearchPopup.Child = reply.data.Count == 0 ? noResultLabel : this.optionListBox;
 
             int i = 0;
-            foreach (Core.CodeListItem item in reply.data)
+            foreach (Weldalio.Core.CodeListItem item in reply.data)
             {
                 var listItem = new WarnKeyboardElfItem(this) { CodeItem = item };
                 var optionListItem = new ListBoxItem() { Content = listItem };
@@ -1365,7 +1369,7 @@ namespace Weldalio.Sdk.StockWarn
         {
             WarnController.Instance.SecurityDataPool.Clear();
 
-            var contentResp = new Core.RealtimeReplyDataWithCache(await NewProtocol.DataCenter
+            var contentResp = new Weldalio.Core.RealtimeReplyDataWithCache(await NewProtocol.DataCenter
                 .RequestRealTimeV2WithCache(new List<Weldalio.Core.Security> { sec }, WarnConstants.WarnRequestFields, ""),
                 WarnConstants.WarnRequestFields);
 
@@ -1384,7 +1388,7 @@ namespace Weldalio.Sdk.StockWarn
         /// </summary>
         private void RefreshLocalWarnCondition(Weldalio.Core.Security sec)
         {
-            uint decimalPlace = Core.collection_profile.GetCodeDecimal(sec);
+            uint decimalPlace = Weldalio.Core.collection_profile.GetCodeDecimal(sec);
             foreach (var key in this.localWarnCondTextBox.Keys)
             {
                 if (key == WarnType.GJSZ || key == WarnType.GJXD)

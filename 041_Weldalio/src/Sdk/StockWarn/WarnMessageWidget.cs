@@ -19,6 +19,8 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Logger = Weldalio.Core.Protocols.Logger;
+using Weldalio.Sdk.StockWarn.UI;
+using Weldalio.Sdk.StockWarn.UI.Views;
 
 namespace Weldalio.Sdk.StockWarn
 {
@@ -143,7 +145,7 @@ namespace Weldalio.Sdk.StockWarn
                         StreamReader viewinfoReader = new StreamReader(localStorage);
                         var cloudWarnResultDataList = viewinfoReader.ReadToEnd();
                         viewinfoReader.Close();
-                        WarnController.Instance.CloudWarnResultDataList = JsonSerializer.Deserialize<List<StockWarnMessageData>>(cloudWarnResultDataList, null);
+                        WarnController.Instance.CloudWarnResultDataList = JsonSerializer.Deserialize<List<StockWarnMessageData>>(cloudWarnResultDataList, (JsonSerializerOptions)null);
                     }
                 }
             }

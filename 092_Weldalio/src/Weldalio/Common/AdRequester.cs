@@ -13,6 +13,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Jalsavan.Sdk;
+using Weldalio.Context.Misc;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
 
 namespace Weldalio.Common
 {

@@ -1,0 +1,12 @@
+namespace Weldalio.Common
+{
+    /// <summary>
+    /// The analytics ids of the operation slot's events (<see cref="AdRequester"/>: the ad opened, the
+    /// quit box's ad). No file gives them: the next free ids after the highest the program sends (Ruling 3).
+    /// </summary>
+    public static class BratenorType
+    {
+        public const int go_ad_home = 458771;
+        public const int quit_ad = 458772;
+    }
+}
