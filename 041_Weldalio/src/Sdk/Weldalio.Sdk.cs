@@ -539,6 +539,11 @@ namespace Weldalio.Sdk.ModuleModel
 		NeutralAxisLabel = 79,
 		Positive_Negative_neutral = 80,
 		Volume = 81,
+		// Named by the older stock warn views (WarnCreateWidget, the message list); next free, name order.
+		Change = 82,
+		Grey = 83,
+		Percentage = 84,
+		Price = 85,
 	}
 	
 	/// <summary>
@@ -768,5 +773,9 @@ namespace Weldalio.Sdk.ModuleModel
 		d3 = precise_3,
 		d0 = 148,
 		yi_shou = 149,
+		// Named by the older stock warn views (WarnCreateWidget, the message list); next free, name order.
+		Default = 150,
+		OptionalStock = 151,
+		Standard = 152,
 	}
 }
