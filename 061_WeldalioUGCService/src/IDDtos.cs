@@ -133,6 +133,7 @@ namespace Weldalio.Table.BaseModel
         number_yi,                  //数值亿为单位 <id:4505,tt:3997,tp:11023>
         DateTimeToDateStr,
         ratio_to_percentage_with_plus,  //比率转百分比,<=0期间,带+
+        ENumTipsStopBkType, // rise/latest columns that also show the stop mark (stop_brand)
         /// <summary>The name the Wencai cells give the percentage format.</summary>
         Percentage = percentage,
     }

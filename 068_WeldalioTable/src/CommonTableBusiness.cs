@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.Widgets.WeldalioTable;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;

@@ -35,5 +35,10 @@ namespace Weldalio.Table
         /// The header group id of the favourites tables.
         /// </summary>
         string GetFavoriteType();
+
+        /// <summary>
+        /// Field ids that the tables do not show.
+        /// </summary>
+        List<uint> UnSurportIds { get; }
     }
 }

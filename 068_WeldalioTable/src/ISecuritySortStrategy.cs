@@ -36,10 +36,33 @@ namespace Weldalio.Table
     }
 
     /// <summary>
-    /// The quote requests of one table.
+    /// The quote requests of one table: the request id that drops superseded answers, the pool of
+    /// values the cells are made from, and the push subscription of the shown securities.
     /// </summary>
     public interface IRequestService
     {
         IRequestInterface RequestInterface { get; }
+
+        int CurRequestId { get; set; }
+
+        List<Security> Securities { get; set; }
+
+        List<Field> ListUnSupprotPushField { get; set; }
+
+        Dictionary<Security, Dictionary<Field, object>> GetDataPool();
+
+        void SetEventHandler(System.Action<WeldalioTableEventArgs> eventChanged);
+
+        void AddDataToDataPool(RealtimeReplyData replyData);
+
+        Task RequestDataAsync(List<Security> securities, HashSet<Field> requestFields, Block block, int requestId);
+
+        Task GetWebDataNoSort(IEnumerable<Security> securities, HashSet<Field> listFields, Field sortField);
+
+        Task<List<Security>> GetWebDataBySort(IEnumerable<Security> securities, HashSet<Field> listFields, Weldalio.Core.SortArgs sortArgs, int visibleRowCount, int visibleBegin);
+
+        void DoSubSubscribe(HashSet<Field> requestFields);
+
+        void PushStop();
     }
 }

@@ -18,6 +18,6 @@ namespace Weldalio.Table
 
         void AddReplotColumnByField(Field field);
 
-        void UpdatePartData(Dictionary<Security, IDictionary<Field, object>> data, List<Field> listFields, HeadSchemeManager headSchemeManager);
+        void UpdatePartData(Dictionary<Security, Dictionary<Field, object>> data, List<Field> listFields, HeadSchemeManager headSchemeManager);
     }
 }

@@ -47,7 +47,7 @@ namespace Weldalio.Table
         /// Returns one page of securities and the total count. Any exception is logged and an empty
         /// or partly filled result is returned instead of being thrown.
         /// </summary>
-        public async Task<ListSecuritiesAndTotalCount> GetSecuritiesAsync(QuoteServiceBase bussiness,List<Security> listSecurities,Block block, ISecuritySortArg sortArgs, IRequestService requestService)
+        public async Task<ListSecuritiesAndTotalCount> GetSecuritiesAsync(TableBusinessBase bussiness,List<Security> listSecurities,Block block, ISecuritySortArg sortArgs, IRequestService requestService)
         {
             ListSecuritiesAndTotalCount securities = new ListSecuritiesAndTotalCount();
             try

@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.Widgets.WeldalioTable;
 using Weldalio.DataModel.Business;
 
 namespace Weldalio.Table;
@@ -6,7 +7,7 @@ namespace Weldalio.Table;
 /// <summary>
 /// Quote service for the favourites board, sorted descending on the zero field by default.
 /// </summary>
-public class NewThreeQuoteService : QuoteServiceBase
+public class NewThreeQuoteService : TableBusinessBase
 {
     public NewThreeQuoteService(string boardTypeName, int boardTypeID, bool enableHeaderMenu = true, bool enableHeaderSwitch = false)
     {

@@ -20,38 +20,38 @@ namespace Weldalio.Table
             }
 
             Field field = TableFieldHelper.GetFieldFromIDDtos(args.Args1 as Weldalio.Table.BaseModel.IDDtos);
-            if (!weldalioTable.QuoteService.IsCanClickHeader(field) || weldalioTable.NotSupportSortFields.Contains(field))
+            if (!weldalioTable.Bussiness.IsCanClickHeader(field) || weldalioTable.NotSupportSortFields.Contains(field))
             {
                 return true;
             }
 
             // Fields of this kind can only be sorted in the my_favourite block.
-            if (field.IsBelongsToTelsaTix() && weldalioTable.QuoteService.Block != Weldalio.DataModel.Business.Blocks.my_favourite)
+            if (field.IsBelongsToTelsaTix() && weldalioTable.Bussiness.Block != Weldalio.DataModel.Business.Blocks.my_favourite)
             {
                 return true;
             }
 
             string content = "";
             // 设置排序字段和排序方式
-            if (weldalioTable.QuoteService.SortField.Equals(field))
+            if (weldalioTable.Bussiness.SortField.Equals(field))
             {
-                weldalioTable.QuoteService.SortOrder =
-                    weldalioTable.QuoteService.SortOrder == SortOrder.Desc? SortOrder.Asc: SortOrder.Desc;
+                weldalioTable.Bussiness.SortOrder =
+                    weldalioTable.Bussiness.SortOrder == SortOrder.Desc? SortOrder.Asc: SortOrder.Desc;
 
-                content = string.Format("调整排序列{0}方向为{1}", field.FieldUniqueID, weldalioTable.QuoteService.SortOrder);
+                content = string.Format("调整排序列{0}方向为{1}", field.FieldUniqueID, weldalioTable.Bussiness.SortOrder);
             }
             else
             {
-                weldalioTable.QuoteService.SortField = field;
-                weldalioTable.QuoteService.SortOrder = SortOrder.Desc;
-                content = string.Format("切换到新的排序列{0} {1}", field.FieldUniqueID, weldalioTable.QuoteService.SortOrder);
+                weldalioTable.Bussiness.SortField = field;
+                weldalioTable.Bussiness.SortOrder = SortOrder.Desc;
+                content = string.Format("切换到新的排序列{0} {1}", field.FieldUniqueID, weldalioTable.Bussiness.SortOrder);
             }
 
             // A new quote is needed only when already at the top, because scrolling to 0 from
             // elsewhere is expected to request data itself.
             bool performDataQuote = (weldalioTable.RowBeginIndex == 0);
             // 重置滚动条的位置
-            if (weldalioTable.QuoteService.IsCanResetFirstWhenClickHeader())
+            if (weldalioTable.Bussiness.IsCanResetFirstWhenClickHeader())
             {
                 weldalioTable.IsResetSelectOnDataReturn = true;
                 weldalioTable.SetVScrollbarValue(0);
@@ -62,7 +62,7 @@ namespace Weldalio.Table
                 performDataQuote = true;
             }
 
-            weldalioTable.QuoteService.HandleDragRowAble();
+            weldalioTable.Bussiness.HandleDragRowAble();
 
             TableServiceProvider.Instance.WeldalioContext?.GetInterface<IClientContextManager>()?.OnUserActionPush(content, weldalioTable);
             // The return value is the inverse of whether a data quote should be performed.

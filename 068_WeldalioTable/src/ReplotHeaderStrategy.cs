@@ -10,7 +10,7 @@ internal class ReplotHeaderStrategy : IWeldalioTableEventStrategy
     {
         TableColumnInfo tableColumnInfo = new TableColumnInfo();
         tableColumnInfo = ((ITableViewInterface)weldalioTable.TableView).CalTableRowAndColumnInfo(weldalioTable.FrozenColumnCount);
-        TableBaseArgs tableargs = new TableBaseArgs() { SortOrder = weldalioTable.QuoteService.SortOrder, SortField = weldalioTable.QuoteService.SortField };
+        TableBaseArgs tableargs = new TableBaseArgs() { SortOrder = weldalioTable.Bussiness.SortOrder, SortField = weldalioTable.Bussiness.SortField };
         tableargs.tableColumnInfo = tableColumnInfo;
         ((ITableViewInterface)weldalioTable.TableView).DrawTableLayout(tableargs, false, true);
         return true;

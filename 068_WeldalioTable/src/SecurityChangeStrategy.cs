@@ -26,7 +26,7 @@ internal class SecurityChangeStrategy : IWeldalioTableEventStrategy
                     weldalioTable.VScrollBar.Visibility = Visibility.Collapsed;
                     weldalioTable.UpdateLayout();
                 }
-                var tableargs = new TableBaseArgs() { SortOrder = weldalioTable.QuoteService.SortOrder, SortField = weldalioTable.QuoteService.SortField, RowBeginIndex = weldalioTable.RowBeginIndex };
+                var tableargs = new TableBaseArgs() { SortOrder = weldalioTable.Bussiness.SortOrder, SortField = weldalioTable.Bussiness.SortField, RowBeginIndex = weldalioTable.RowBeginIndex };
 
                 weldalioTable.RecalculateLayout(tableargs);
 
@@ -41,9 +41,9 @@ internal class SecurityChangeStrategy : IWeldalioTableEventStrategy
             //设置上下按键类型为page类型
             weldalioTable.VScrollBar.LargeChange = weldalioTable.GetPageScrollStep(weldalioTable.TableView.CompleteRowCount);
 
-            if (weldalioTable.QuoteService != null)
+            if (weldalioTable.Bussiness != null)
             {
-                weldalioTable.QuoteService.VisibleRowCount = securities.Count;
+                weldalioTable.Bussiness.VisibleRowCount = securities.Count;
             }
 
             // An empty list starts the timer so that polling still happens.

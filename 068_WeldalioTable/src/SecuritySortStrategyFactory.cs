@@ -21,7 +21,7 @@ namespace Weldalio.Table
         #endregion
 
         #region 方法
-        public static ISecuritySortStrategy CreateStrategy(Block block, Field sortField, QuoteServiceBase business)
+        public static ISecuritySortStrategy CreateStrategy(Block block, Field sortField, TableBusinessBase business)
         {
             HashSet<Field> notNeedRequestFields = new HashSet<Field>()
             {

@@ -1,12 +1,13 @@
 using System.Windows.Controls;
 using Weldalio.Core;
+using Weldalio.Widgets.WeldalioTable;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 
 namespace Weldalio.Table
 {
-    public class StocksQuoteService : QuoteServiceBase
+    public class StocksQuoteService : TableBusinessBase
     {
         public StocksQuoteService(TableGridIdentity headerSchemeIdentity, Field sortField, SortOrder sortOrder, string contextMenuConfig = "", bool enableHeaderMenu = true,IHeadSchemeInterface headScheme=null)
         {

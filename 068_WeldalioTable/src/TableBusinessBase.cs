@@ -1,6 +1,7 @@
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Table.BaseModel;
+using Weldalio.Sdk.Datas.Telsatix;
 using Weldalio.Widgets.WeldalioTable;
 using Weldalio.Widgets.WeldalioTable.InternalModule.Base;
 using System;
@@ -83,6 +84,18 @@ namespace Weldalio.Table
 
         public TableGridIdentity GridIdentity { get; set; }
 
+        private IHeadSchemeInterface _headSchemeService;
+
+        /// <summary>
+        /// The header schemes this table's columns come from: the tables' shared service unless
+        /// this table is given its own.
+        /// </summary>
+        public IHeadSchemeInterface HeadSchemeService
+        {
+            get => _headSchemeService ?? TableInternalInstance.Instance.HeadSchemeService;
+            set => _headSchemeService = value;
+        }
+
 
         public Security Security { get; set; } = Security.BadSecurity;
         public virtual bool IsCanClickHeader(Field field)
@@ -129,10 +142,7 @@ namespace Weldalio.Table
             // every other block ignores them.
             if (Block == Blocks.sh_sz_a)
             {
-                sortArgs.excludeOption = this.ExcludeOption;
-                sortArgs.excludeCodes = this.ExcludeCodes;
-                sortArgs.excludeBlockIds = this.ExcludeBlockIds;
-                sortArgs.ExcludeSecurities = this.ExcludeSecurities;
+                sortArgs.ExcludeCodes = this.ExcludeSecurities;
             }
 
             var listSecuritiesAndTotalCount = new ListSecuritiesAndTotalCount();
@@ -281,18 +291,22 @@ namespace Weldalio.Table
         /// <param name="boardTypes">板块类型</param>
         /// <param name="id">标题ID</param>
         /// <param name="IsGetSystem">true表示获取系统默认的标题，false表示获取当前保存的标题</param>
-        public void SetGridIdentity(string boardTypeName, int boardTypes, string id, bool IsGetSystem = false)
+        public void SetGridIdentity(string boardTypeName, int boardTypes, string id = null, bool IsGetSystem = false)
         {
-            var gridIdentity = TableGridIdentity.CreateGridIdentity(boardTypeName, boardTypes, id);
+            SetGridIdentity(TableGridIdentity.CreateGridIdentity(boardTypeName, boardTypes, id), IsGetSystem);
+        }
+
+        public void SetGridIdentity(TableGridIdentity gridIdentity, bool IsGetSystem = false)
+        {
             List<IDDtos> listItemsInfo;
             if (IsGetSystem)
             {
                 // IsGetSystem picks the system default layout instead of the saved one.
-                listItemsInfo = TableInternalInstance.Instance.HeadSchemeService.GetItemsSystemDefs(gridIdentity);
+                listItemsInfo = HeadSchemeService.GetItemsSystemDefs(gridIdentity);
             }
             else
             {
-                listItemsInfo = TableInternalInstance.Instance.HeadSchemeService.GetItemsDefs(gridIdentity);
+                listItemsInfo = HeadSchemeService.GetItemsDefs(gridIdentity);
             }
             // When the service returns null, GridIdentity and ListAllHeaderItems keep their
             // previous values.
@@ -317,7 +331,7 @@ namespace Weldalio.Table
             List<IDDtos> listHeaderInfo = new List<IDDtos>();
             foreach (IDDtos idDtos in defs)
             {
-                if (TableInternalInstance.Instance.HeadSchemeService.UnSurportIds.IndexOf((uint)idDtos.ID) >= 0 )
+                if (HeadSchemeService.UnSurportIds.IndexOf((uint)idDtos.ID) >= 0 )
                 {
                     continue;
                 }

@@ -27,6 +27,11 @@ namespace Weldalio.Table
         public ICommonMenuInterface CommonMenuService { get; private set; }
 
         /// <summary>
+        /// The quote server requests of the tables.
+        /// </summary>
+        public IRequestInterface RequestService { get; set; }
+
+        /// <summary>
         /// Whether favourites can be pinned to the top of their table.
         /// </summary>
         public bool SelfStockPinEnabled { get; set; }

@@ -42,8 +42,8 @@ internal class UpdateRequestDataStrategy : IWeldalioTableEventStrategy
                         // The sorted pool is cleared and re-stamped only when a quote or
                         // quote-finance field is involved, so the sort uses the server-side update
                         // time.
-                        weldalioTable.QuoteService.SortedPool.Clear();
-                        weldalioTable.QuoteService.SortedPool.SetUpdateTime();
+                        weldalioTable.Bussiness.SortedPool.Clear();
+                        weldalioTable.Bussiness.SortedPool.SetUpdateTime();
                     }
                 }
             }
@@ -58,7 +58,7 @@ internal class UpdateRequestDataStrategy : IWeldalioTableEventStrategy
                 // its field and its header item were updated.
                 var listUpdateField = UpdateTelsatixField(srcFields, telsatixDataInfo, weldalioTable.DictionaryFieldToIddtos);
                 bool isTimeStampChange = false;
-                List<IDDtos> loopHeader = weldalioTable.QuoteService.ListAllHeaderItems;// 需要重绘表头，带IWC的字段，后端每次更新的时间戳是客户端重新接受到请求再拷贝出来的，表头的时间戳无法刷新，如果数据下载再更新表头的时间戳
+                List<IDDtos> loopHeader = weldalioTable.Bussiness.ListAllHeaderItems;// 需要重绘表头，带IWC的字段，后端每次更新的时间戳是客户端重新接受到请求再拷贝出来的，表头的时间戳无法刷新，如果数据下载再更新表头的时间戳
                 // Every header item with a matching ID is renamed, not just the first, so
                 // duplicate IDs all receive the new name.
                 foreach (var field in listUpdateField)
@@ -81,7 +81,7 @@ internal class UpdateRequestDataStrategy : IWeldalioTableEventStrategy
                 {
                     TableColumnInfo tableColumnInfo = new TableColumnInfo();
                     tableColumnInfo = ((ITableViewInterface)weldalioTable.TableView).CalTableRowAndColumnInfo(weldalioTable.FrozenColumnCount);
-                    TableBaseArgs tableargs = new TableBaseArgs() { SortOrder = weldalioTable.QuoteService.SortOrder, SortField = weldalioTable.QuoteService.SortField };
+                    TableBaseArgs tableargs = new TableBaseArgs() { SortOrder = weldalioTable.Bussiness.SortOrder, SortField = weldalioTable.Bussiness.SortField };
                     tableargs.tableColumnInfo = tableColumnInfo;
                     ((ITableViewInterface)weldalioTable.TableView).DrawTableLayout(tableargs, false, true);
                 }

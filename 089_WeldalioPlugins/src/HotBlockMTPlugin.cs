@@ -310,12 +310,12 @@ namespace Weldalio.Plugins
         {
             PluginSecurityArgs args = new PluginSecurityArgs(this, PluginSecurityArgs.ConditionCallBack);
             args.CastSecurity = security;
-            // Senders that are not a QuoteServiceBase skip both branches and cast the plain args
+            // Senders that are not a TableBusinessBase skip both branches and cast the plain args
             // built above.
-            if (sender is QuoteServiceBase)
+            if (sender is TableBusinessBase)
             {
                 // Only the block list's quote service goes down this path; any other
-                // QuoteServiceBase sender is treated as the constituent list and is cast with the
+                // TableBusinessBase sender is treated as the constituent list and is cast with the
                 // sub-group condition.
                 if (sender == block_list.QuoteService)
                 {

@@ -17,4 +17,14 @@ namespace Weldalio.Tests.Controls
             return new ReturnMessage(_answers[call.MethodName](call.Args), null, 0, call.LogicalCallContext, call);
         }
     }
+
+    /// <summary>A table's requests that hand out only the given quote server requests.</summary>
+    internal static class Requests
+    {
+        public static Weldalio.Table.IRequestService Of(Weldalio.Table.IRequestInterface requestInterface) =>
+            new Answering<Weldalio.Table.IRequestService>(new Dictionary<string, Func<object[], object>>
+            {
+                ["get_RequestInterface"] = _ => requestInterface,
+            }).Object;
+    }
 }

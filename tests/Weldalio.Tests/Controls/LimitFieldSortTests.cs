@@ -24,10 +24,6 @@ namespace Weldalio.Tests.Controls
         private static ISecuritySortStrategy Strategy() => (ISecuritySortStrategy)Activator.CreateInstance(
             typeof(ISecuritySortStrategy).Assembly.GetType("Weldalio.Table.LimitFieldSortStrategy"), true);
 
-        private class Requests : IRequestService
-        {
-            public IRequestInterface RequestInterface { get; set; }
-        }
 
         private class Server
         {
@@ -37,9 +33,7 @@ namespace Weldalio.Tests.Controls
             public Func<List<string>, (IDictionary<Security, Dictionary<Field, object>>, int)> Rank;
             public Func<ISecuritySortArg, TableSortedResult> SortBlock;
 
-            public IRequestService Service => new Requests
-            {
-                RequestInterface = new Answering<IRequestInterface>(new Dictionary<string, Func<object[], object>>
+            public IRequestService Service => Requests.Of(new Answering<IRequestInterface>(new Dictionary<string, Func<object[], object>>
                 {
                     ["get_DicBlockIdToCacheSecurities"] = _ => Cache,
                     ["RequestStatssortRealtimeV3"] = args =>
@@ -53,8 +47,7 @@ namespace Weldalio.Tests.Controls
                         BlockSorts.Add((ISecuritySortArg)args[1]);
                         return Task.FromResult(SortBlock((ISecuritySortArg)args[1]));
                     },
-                }).Object
-            };
+                }).Object);
         }
 
         private static (IDictionary<Security, Dictionary<Field, object>>, int) Ranked(int total, params string[] codes) =>

@@ -33,10 +33,6 @@ namespace Weldalio.Tests.Controls
             }
         }
 
-        private class Requests : IRequestService
-        {
-            public IRequestInterface RequestInterface { get; set; }
-        }
 
         private static List<Security> Securities(params string[] codes) =>
             codes.Select(code => Security.FromString("USHA" + code)).ToList();
@@ -77,7 +73,7 @@ namespace Weldalio.Tests.Controls
 
             var result = await new RecentStockSortStrategy().GetSecuritiesAsync(null,
                 new SortArgs(0, 3, SortOrder.Descending, QuoteFields.latest), null, null, null,
-                new Requests { RequestInterface = server.Object });
+                Requests.Of(server.Object));
 
             // the whole list is asked for, and the page is cut here
             Assert.Equal((0, 0, SortOrder.Descending), (asked.Begin, asked.Count, asked.Order));

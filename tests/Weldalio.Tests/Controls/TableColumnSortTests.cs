@@ -25,24 +25,17 @@ namespace Weldalio.Tests.Controls
         private static ISecuritySortStrategy Strategy(string name) => (ISecuritySortStrategy)Activator.CreateInstance(
             typeof(ISecuritySortStrategy).Assembly.GetType("Weldalio.Table." + name), true);
 
-        private class Requests : IRequestService
-        {
-            public IRequestInterface RequestInterface { get; set; }
-        }
 
         /// <summary>Sorts blocks as the given function says and keeps each request's arguments.</summary>
         private static IRequestService BlockSorter(List<ISecuritySortArg> asked, Func<ISecuritySortArg, TableSortedResult> sort) =>
-            new Requests
-            {
-                RequestInterface = new Answering<IRequestInterface>(new Dictionary<string, Func<object[], object>>
+            Requests.Of(new Answering<IRequestInterface>(new Dictionary<string, Func<object[], object>>
                 {
                     ["BlockSortedAsync"] = args =>
                     {
                         asked.Add((ISecuritySortArg)args[1]);
                         return Task.FromResult(sort((ISecuritySortArg)args[1]));
                     },
-                }).Object
-            };
+                }).Object);
 
         [Fact]
         public void HeaderColumnsBecomeTheFieldsOfTheirKind()
@@ -115,17 +108,14 @@ namespace Weldalio.Tests.Controls
                 ["get_securities"] = _ => page,
                 ["get_Total"] = _ => 12u,
             }).Object;
-            var requests = new Requests
-            {
-                RequestInterface = new Answering<IRequestInterface>(new Dictionary<string, Func<object[], object>>
+            var requests = Requests.Of(new Answering<IRequestInterface>(new Dictionary<string, Func<object[], object>>
                 {
                     ["RequestMarketSecurityListAsync"] = args =>
                     {
                         marketPages.Add(((Market)args[0], (int)args[1], (int)args[2]));
                         return Task.FromResult(reply);
                     },
-                }).Object
-            };
+                }).Object);
 
             var result = await Strategy("SecurityByMarketSortStrategy").GetSecuritiesAsync(Blocks.da_shang_futures,
                 new SortArgs(0, 2, SortOrder.Descending, QuoteFields.latest), null, null, null, requests);

@@ -64,5 +64,7 @@ namespace Weldalio.Core
         descend = Descending,
         down = Descending,
         none = None,
+        no = None,
+        A2DESC = Descending,
     }
 }

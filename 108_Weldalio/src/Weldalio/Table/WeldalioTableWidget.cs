@@ -120,7 +120,7 @@ namespace Weldalio.Table
             TableControl.StopDataFeed();
         }
 
-        public void SetBussiness(QuoteServiceBase business)
+        public void SetBussiness(TableBusinessBase business)
         {
             TableControl.ConfigureQuoteService(business);
         }

@@ -26,6 +26,9 @@ using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Biz.Request;
 using Weldalio.Table.BaseModel;
 using Weldalio.Util;
+using Weldalio.Table;
+using Weldalio.Sdk.Datas.Telsatix;
+using SortArgs = Weldalio.Core.SortArgs;
 
 namespace Weldalio.Widgets
 {
@@ -61,6 +64,16 @@ namespace Weldalio.Widgets
 
         public int CurRequestId { set; get; }
         public List<Security> Securities { set; get; } = new List<Security>();
+
+        /// <summary>
+        /// Fields the table shows but does not subscribe to pushes for.
+        /// </summary>
+        public List<Field> ListUnSupprotPushField { set; get; } = new List<Field>();
+
+        /// <summary>
+        /// The tables' quote server requests, as the table services hold them.
+        /// </summary>
+        public IRequestInterface RequestInterface => TableServiceProvider.Instance.RequestService;
         List<DataPushJob> PushJobs = new List<DataPushJob>();
         List<QuoteField> SubScribeFields = new List<QuoteField>();
 
@@ -1082,7 +1095,7 @@ namespace Weldalio.Widgets
             var quote_fields = new List<QuoteField>();
             foreach (var field in listFields)
             {
-                if (field is QuoteField)
+                if (field is QuoteField && !ListUnSupprotPushField.Contains(field))
                 {
                     quote_fields.Add((field as QuoteField));
                 }

@@ -212,7 +212,7 @@ namespace Weldalio.Sdk.Biz.Request
             {
                 Logger.Error($"RequestPlatWebTableData:ConvertData Error");
                 Apm.StatisticApmCenter.Instance.GenerateWidgetApmInfo(
-                    new Apm.WidgetStatisticInfo(nameof(RequestPlatWebTableData), nameof(ConvertData)), ex);
+                    new Apm.WidgetStatisticInfo(nameof(RequestPlatWebTableData), nameof(ConvertData), ex.Message), ex);
                 return MakeFailedData(Codes, fieldList);
             }
             return dataDict;

@@ -67,13 +67,14 @@ namespace Weldalio.Widgets.WeldalioTable
     public class TableFunctionParameter
     {
         public Core.Block Block { set; get; }
+        public Core.Block StoreBlock { set; get; }
         public IReadOnlyCollection<Core.Security> SelectedSecurities { get; set; }
         public Core.Field SortField { get; set; }
         public Core.SortOrder SortOrder { get; set; }
         public int RowBeginIndex { set; get; }
         public int VisibleRowCount { get; set; }
         public System.Windows.Controls.Panel ViewPanel { set; get; }
-        public Func<int, int, Core.SortOrder, Core.Field, Weldalio.Sdk.Datas.BlockSortType, System.Threading.Tasks.Task<ListSecuritiesAndTotalCount>> GetSecuritiesHandler { set; get; }
+        public Func<int, int, Core.SortOrder, Core.Field, System.Collections.Generic.HashSet<Core.Field>, System.Threading.Tasks.Task<ListSecuritiesAndTotalCount>> GetSecuritiesHandler { set; get; }
 
         public IMenuFunctionHandler MenuFunctionHandler { set; get; }
     }

@@ -11,6 +11,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using System.Threading;
+using SortArgs = Weldalio.Core.SortArgs;
 
 namespace Weldalio.Widgets.WeldalioTable
 {
@@ -29,6 +30,8 @@ namespace Weldalio.Widgets.WeldalioTable
         public int TotalDataRowCount { get; set; }
 
         public List<DisplayColumnData> CurrentPageDataColumns { get; set; } = new List<DisplayColumnData>();
+
+        public Dictionary<string, List<DisplayColumnData>> OtherAreaColumnDatas => _tableMediator.OtherAreaColumnDatas;
         private System.Threading.SemaphoreSlim _semaphoreInitDataDictionary = new System.Threading.SemaphoreSlim(1, 1);
         private Dictionary<FieldIdData, Dictionary<Core.Security, CellDataBase>> _dataDictionary = new Dictionary<FieldIdData, Dictionary<Core.Security, CellDataBase>>();
         private IMediator _tableMediator { get; set; }
@@ -196,7 +199,7 @@ namespace Weldalio.Widgets.WeldalioTable
             TableBusinessBase bussiness, HashSet<Core.Field> requestFields)
         {
             var listSecuritiesAndTotalCount =
-                await bussiness.GetSecurities(baseArgs.RowBeginIndex, baseArgs.ScreenRowCount, baseArgs.SortOrder, baseArgs.SortField, BlockSortType.All);
+                await bussiness.GetSecurities(baseArgs.RowBeginIndex, baseArgs.ScreenRowCount, baseArgs.SortOrder, baseArgs.SortField, requestFields);
             // 非本地查询，进行数据请求
             if (listSecuritiesAndTotalCount.SortByWebData)
             {
@@ -497,9 +500,4 @@ namespace Weldalio.Widgets.WeldalioTable
 
     }
 
-    public class DisplayColumnData
-    {
-        public FieldIdData FieldIdData = new FieldIdData();
-        public List<CellDataBase> ListCellDataBase = new List<CellDataBase>();
-    }
 }

@@ -19,5 +19,6 @@ namespace Weldalio.Api.Quotes.Protocols.Api.Request
     {
         Telsatix = 0,
         Web = 1,
+        Business = Telsatix, telsatix = Telsatix, // the Telsatix business under its callers' other names
     }
 }
