@@ -13,6 +13,9 @@ namespace Weldalio.UI.Controls
         /// <summary>
         /// 删除证券时相关动作
         /// </summary>
-        Delete
+        Delete,
+
+        // The quote bar items' name for the same action (041 QuoteBarItem).
+        Remove = Delete
     }
 }
