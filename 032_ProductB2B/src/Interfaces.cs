@@ -139,11 +139,6 @@ namespace Product.B2B
         void StartRequest();
     }
 
-    public interface IPassportWebConfig
-    {
-        string WebURL { get; set; }
-    }
-
     /// <summary>
     /// Product queue. GetProducts defaults to returning everything with no filter, oldest first;
     /// the semaphore is exposed so callers can coordinate access.

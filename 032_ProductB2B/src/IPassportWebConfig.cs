@@ -1,0 +1,7 @@
+namespace Product.B2B
+{
+    public interface IPassportWebConfig
+    {
+        string WebURL { get; set; }
+    }
+}
