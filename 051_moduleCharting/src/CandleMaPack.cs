@@ -59,7 +59,7 @@ namespace Weldalio.Widgets
 		/// Builds exactly eight polyline series, so every loop that indexes list_series by line
 		/// position assumes a count of eight.
 		/// </summary>
-		public CandleMaPack(ChartWidget chart_navi,bool is_main_series_in_group = false,int group_manager_id = -1,bool is_in_quotation = false):base(chart_navi)
+		public CandleMaPack(ChartWidget chart_navi,bool is_main_series_in_group = false,int main_chart_group_manager = -1,bool param_is_in_quotation = false):base(chart_navi)
         {
             parent_chart_navi = chart_navi;
             
@@ -82,7 +82,7 @@ namespace Weldalio.Widgets
             list_param = new List<int>(){5,10,20,30,60,0,0,0};
             list_check = new List<int>(){1,1,1,1,1,0,0,0};
 
-			m_group_manager_id = group_manager_id;
+			m_group_manager_id = main_chart_group_manager;
             _is_main_serise_in_group = is_main_series_in_group;
 		}
 		public override void ClearDataCache()

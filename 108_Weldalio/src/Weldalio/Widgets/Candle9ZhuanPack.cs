@@ -42,7 +42,7 @@ public class Candle9ZhuanPack : CandleBasePack
         public double high = 0;
     }
 
-    public Candle9ZhuanPack(ChartWidget chart_navi, bool is_main_series_in_group = false, int group_manager_id = -1) : base(chart_navi)
+    public Candle9ZhuanPack(ChartWidget chart_navi, bool is_main_series_in_group = false, int main_chart_group_manager = -1) : base(chart_navi)
     {
         parent_chart_navi = chart_navi;
         number_series.name = "神奇九转";
@@ -50,7 +50,7 @@ public class Candle9ZhuanPack : CandleBasePack
         parent_canvas.axis_x.family = chart_family.single_chart;
         parent_canvas.grid_lines.family = chart_family.single_chart;
         number_series.family = chart_family.single_chart;
-        this.m_group_manager_id = group_manager_id;
+        this.m_group_manager_id = main_chart_group_manager;
         this._is_main_serise_in_group = is_main_series_in_group;
         this.list_check = new List<int>()
         {

@@ -55,7 +55,7 @@ public class CandleBbiPack : CandleBasePack
         public double close_value;
     }
 
-    public CandleBbiPack(ChartWidget chart_navi, bool is_main_series_in_group = false, int group_manager_id = -1) : base(chart_navi)
+    public CandleBbiPack(ChartWidget chart_navi, bool is_main_series_in_group = false, int main_chart_group_manager = -1) : base(chart_navi)
     {
         parent_chart_navi = chart_navi;
         bbi_series.name = "BBI";
@@ -67,7 +67,7 @@ public class CandleBbiPack : CandleBasePack
         parent_canvas.grid_lines.family = chart_family.single_chart;
         bbi_series.family = chart_family.single_chart;
         close_series.family = chart_family.single_chart;
-        this.m_group_manager_id = group_manager_id;
+        this.m_group_manager_id = main_chart_group_manager;
         this._is_main_serise_in_group = is_main_series_in_group;
         // Show flags match list_series order, BBI first, then close. So the close line starts
         // unchecked.

@@ -50,7 +50,7 @@ namespace Weldalio.Widgets
         /// UpdateTitleData and summary_from_position read pens and visibility by index 0 to 4, so
         /// this order must not change.
         /// </summary>
-        public CandleBollPack(ChartWidget chart_navi, bool is_main_series_in_group = false, int group_manager_id = -1) : base(chart_navi, 0)
+        public CandleBollPack(ChartWidget chart_navi, bool is_main_series_in_group = false, int main_chart_group_manager = -1) : base(chart_navi, 0)
         {
             parent_chart_navi = chart_navi;
 
@@ -76,7 +76,7 @@ namespace Weldalio.Widgets
             lower_series.family = chart_family.hline;
             ma1_series.family = chart_family.hline;
             ma2_series.family = chart_family.hline;
-            m_group_manager_id = group_manager_id;
+            m_group_manager_id = main_chart_group_manager;
             _is_main_serise_in_group = is_main_series_in_group;
             // Visibility flags follow the list_series order, so the bands start shown and both
             // moving averages start hidden.

@@ -47,7 +47,7 @@ namespace Weldalio.Widgets
     new List<KeyValuePair<int, int>>() { new KeyValuePair<int, int>(2, 120) };
 
 
-        public CandleDkxPack(ChartWidget chart_navi, bool is_main_series_in_group = false, int group_manager_id = -1)
+        public CandleDkxPack(ChartWidget chart_navi, bool is_main_series_in_group = false, int main_chart_group_manager = -1)
             : base(chart_navi)
         {
             parent_chart_navi = chart_navi;
@@ -59,7 +59,7 @@ namespace Weldalio.Widgets
             parent_canvas.axis_x.family = chart_family.kline;
             dkx_series.family = chart_family.kline;
             madkx_series.family = chart_family.kline;
-            m_group_manager_id = group_manager_id;
+            m_group_manager_id = main_chart_group_manager;
             _is_main_serise_in_group = is_main_series_in_group;
             // One show flag per plotted series, DKX then MADKX, both on by default.
             list_check = new List<int>() { 1, 1 };

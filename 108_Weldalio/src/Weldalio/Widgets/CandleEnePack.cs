@@ -51,7 +51,7 @@ namespace Weldalio.Widgets
     new List<KeyValuePair<int, int>>() {  new KeyValuePair<int, int>(2, 120),new KeyValuePair<int,int>(1,100),new KeyValuePair<int, int>(1,100) };
 
 
-        public CandleEnePack(ChartWidget chart_navi, bool is_main_series_in_group = false, int group_manager_id = -1)
+        public CandleEnePack(ChartWidget chart_navi, bool is_main_series_in_group = false, int main_chart_group_manager = -1)
             : base(chart_navi)
         {
             parent_chart_navi = chart_navi;
@@ -66,7 +66,7 @@ namespace Weldalio.Widgets
             mid_series.family = chart_family.kline;
             upper_series.family = chart_family.kline;
             lower_series.family = chart_family.kline;
-            m_group_manager_id = group_manager_id;
+            m_group_manager_id = main_chart_group_manager;
             _is_main_serise_in_group = is_main_series_in_group;
             // Five flags while only three series are added. Indices 3 and 4 have no series to
             // match here.

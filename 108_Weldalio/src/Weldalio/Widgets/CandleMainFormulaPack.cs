@@ -32,7 +32,7 @@ namespace Weldalio.Widgets
         public double open_price = double.NaN;//真实的开盘价，主要是为了主图更新的时候，不拉框
         //有时候快速切换周期的时候，需要不用重新计算，直接绘制
         public List<SeriesListPoint>? Cache_Caled_Data = null;
-        public CandleMainFormulaPack(ChartWidget? chart_navi, string packname, string displayname, bool is_system, bool is_mainpack, bool is_main_series_in_group = false, int group_manager_id = -1) : base(chart_navi, packname, displayname, is_system, is_mainpack, is_main_series_in_group, group_manager_id)
+        public CandleMainFormulaPack(ChartWidget? chart_navi, string packname, string displayname, bool is_system, bool is_mainpack, bool is_main_series_in_group = false, int main_chart_group_manager = -1) : base(chart_navi, packname, displayname, is_system, is_mainpack, is_main_series_in_group, main_chart_group_manager)
         {
             // Every instance of this pack is marked as the main series.
             this.is_main_series = true;

@@ -83,7 +83,7 @@ namespace Weldalio.Widgets
         };
 
         private candle_series_data series_data = new candle_series_data();
-        public CandleExpmaPack(ChartWidget chart_navi, bool is_main_series_in_group = false, int group_manager_id = -1)
+        public CandleExpmaPack(ChartWidget chart_navi, bool is_main_series_in_group = false, int main_chart_group_manager = -1)
             : base(chart_navi, 0)
         {
             parent_chart_navi = chart_navi;
@@ -111,7 +111,7 @@ namespace Weldalio.Widgets
             // drawn.
             list_param = new List<int> { 5, 10, 20, 60, 120, 250, 0, 0 };
             list_check = new List<int> { 1, 1, 1, 1, 0, 0, 0, 0 };
-            m_group_manager_id = group_manager_id;
+            m_group_manager_id = main_chart_group_manager;
             _is_main_serise_in_group = is_main_series_in_group;
 
         }

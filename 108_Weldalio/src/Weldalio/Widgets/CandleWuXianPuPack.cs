@@ -17,7 +17,7 @@ namespace Weldalio.Widgets
     public class CandleWuXianPuPack : CandleBasePack
     {
 
-        public CandleWuXianPuPack(ChartWidget chart_navi, bool is_main_series_in_group = false, int group_manager_id = (-1)) : base(chart_navi,0)
+        public CandleWuXianPuPack(ChartWidget chart_navi, bool is_main_series_in_group = false, int main_chart_group_manager = (-1)) : base(chart_navi,0)
         {
             this.parent_chart_navi = chart_navi;
             y1.name = "价值线";
@@ -41,7 +41,7 @@ namespace Weldalio.Widgets
             y4.family = chart_family.SubChart;
             y5.family = chart_family.SubChart;
 
-            this.m_group_manager_id = group_manager_id;
+            this.m_group_manager_id = main_chart_group_manager;
             this._is_main_serise_in_group = is_main_series_in_group;
 
             // One flag per series in list_series order.
