@@ -119,6 +119,22 @@ namespace Weldalio.Sdk.StockWarn {
 
         public string Mode { get; set; }
 
+        /// <summary>
+        /// Re-prices the warn in place (the chart's warn line after a drag): its security, name, type
+        /// and threshold, with the template, comment and mode text that follow from them.
+        /// </summary>
+        public void UpdateWarnData(Security seccurity, string codename, WarnType warn_type, string number) {
+            Security = seccurity;
+            CodeName = codename;
+            warnType = warn_type;
+            value = number;
+            Time = DateTime.Now;
+            BuildTime = Weldalio.Sdk.Misc.converter.to_timestamp(Time).ToString();
+            templates = WarnConstants.WarnTypeJsonMap[warnType];
+            comment = GetComment();
+            Mode = WarnController.TransferWarnModeString(WarnMode, WarnStatus == WarnStatus.Open);
+        }
+
         public int WarnMode { get; set; }
 
         internal WarnStatus WarnStatus { get; set; } = WarnStatus.Close;

@@ -10,6 +10,14 @@ using Weldalio.Core;
 using Weldalio.Core.Extension;
 using System.Threading.Tasks;
 using Weldalio.Api.Quotes.Cache;
+using Weldalio.Sdk.StockWarn;
+// The line's warn is the stock-warn controller's (WarnController): its condition types, states and
+// bell notices.
+using WarnData = Weldalio.Sdk.StockWarn.WarnData;
+using WarnType = Weldalio.Sdk.Warn.WarnCondType;
+using WarnStatus = Weldalio.Sdk.Warn.WarnStatus;
+using AlertEventArgs = Weldalio.Sdk.StockWarn.AlertEventArgs;
+using ImageType = Weldalio.Context.Misc.ImageType;
 
 namespace Weldalio.Widgets
 {
@@ -37,7 +45,7 @@ namespace Weldalio.Widgets
         {
         }
         private string codename = "";
-        public GraphicsWarnLine(Point start, double lineWidth, Color objectColor, int fuquan_state, int version, WarnType warnType = WarnType.Up)
+        public GraphicsWarnLine(Point start, double lineWidth, Color objectColor, int fuquan_state, int version, WarnType warnType = WarnType.GJSZ)
         {
             start.X = drawline_instance.get_instance().make_point_fix_line(start.X);
             lineStart = start;
@@ -173,7 +181,7 @@ namespace Weldalio.Widgets
             // Without an alert there is nothing to drag, so only the default cursor is shown.
             if (_warnData == null)
                 return ret;
-            if (DrawLineTools_instance.instance.LockWarningLine || _warnData.warnStatus == WarnStatus.Delete)
+            if (DrawLineTools_instance.instance.LockWarningLine || _warnData.WarnStatus == WarnStatus.Deleted)
             {
                 return ret;
             }
@@ -227,7 +235,7 @@ namespace Weldalio.Widgets
             }
             // Throws when _warnData is null, for example while AddWaring is still waiting for the
             // quote.
-            if (this._warnData.warnStatus == WarnStatus.Delete)
+            if (this._warnData.WarnStatus == WarnStatus.Deleted)
             {
                 return;
             }
@@ -282,18 +290,16 @@ namespace Weldalio.Widgets
             double warnPrice = GetWarnPrice();
             // A price above the latest quote becomes an Up alert; equal or below becomes Down. For
             // example, latest 10 and line 11 gives Up.
-            WarnType warnType = latest < warnPrice ? WarnType.Up : WarnType.Down;
-            WarnData warnData = new WarnData(curSeccurity, this.codename,warnType, warnPrice.ToString(), Warn.LastWarnModeMap);
-            // New alerts go to the front of both the data list and the list box, keeping the two
-            // in the same order.
-            LocalWarnData.Instance.AddWarnDataList.Insert(0, warnData);//获取预警线数据存入集合中
-            Warn.WDYJ_listbox.Items.Insert(0, new NoticeItem(StockWarn.GetInstance.WDYJ_checkbox, warnData));
-            Warn.AddSeccurityListItem(curSeccurity);
-            Warn.IsMode = true;
-            NewStockWarnController.Instance.ResultTriggered?.Invoke(this, new AlertEventArgs(curSeccurity));
+            WarnType warnType = latest < warnPrice ? WarnType.GJSZ : WarnType.GJXD;
+            WarnData warnData = new WarnData(curSeccurity, this.codename,warnType, warnPrice.ToString(), WarnController.Instance.LastWarnMode);
+            // New alerts go to the front of the list, as the create widget adds them.
+            WarnController.Instance.AddWarnDataList.Insert(0, warnData);//获取预警线数据存入集合中
+            WarnController.Instance.AddSeccurityListItem(curSeccurity);
+            await WarnController.Instance.DataRefresh();
+            WarnController.Instance.WarnTriggered?.Invoke(new AlertEventArgs(curSeccurity, ImageType.sf));
             // The alert is saved to JSON before _warnData is assigned, so the line has no alert
             // until the save call returns.
-            Warn.UpdateWarnDataListToJson();
+            WarnController.Instance.SerializeWarnDataJson();
             _warnData = warnData;
             drawline_instance.get_instance()._Widget.showWarnTip(true, this._warnData, false, 0);
         }
@@ -317,12 +323,12 @@ namespace Weldalio.Widgets
             {
                 return;
             }
-            WarnType warnType = latest < warnPrice ? WarnType.Up : WarnType.Down;
-            // Any save resets the status to Normal, which also clears a Delete status.
-            _warnData.warnStatus = WarnStatus.Normal;
-            _warnData.UpdateWarnData(_warnData.security, _warnData.CodeName, warnType, warnPrice.ToString());
-            Warn.UpdateWarnDataListToJson();
-            StockWarn.GetInstance.StartDataFeed();
+            WarnType warnType = latest < warnPrice ? WarnType.GJSZ : WarnType.GJXD;
+            // Any save opens the warn again, which also clears a Deleted status.
+            _warnData.WarnStatus = WarnStatus.Open;
+            _warnData.UpdateWarnData(_warnData.Security, _warnData.CodeName, warnType, warnPrice.ToString());
+            WarnController.Instance.SerializeWarnDataJson();
+            await WarnController.Instance.ReStartDataFeed();
             if(!isMoved)
             {
                 // 更新拖拽预警线位置
@@ -339,13 +345,13 @@ namespace Weldalio.Widgets
         {
             // Returns without removing anything when the shared add list is empty, even if this
             // line has an alert.
-            if (LocalWarnData.Instance.AddWarnDataList.Count <= 0)
+            if (WarnController.Instance.AddWarnDataList.Count <= 0)
             {
                 return;
             }
-            _warnData.Remove();
+            WarnController.Instance.RemoveLocalWarn(_warnData);
             drawline_instance.get_instance()._Widget.DelWarnPop(_warnData);
-            Warn.UpdateWarnDataListToJson();
+            WarnController.Instance.SerializeWarnDataJson();
         }
         // 获取实时行情
         private async Task<double> GetLastPrice()
