@@ -80,7 +80,7 @@ namespace Weldalio.Sdk
 			(sender as CefWinformBrowser).nagevite(url);
 		}
 
-		public static WeldalioWindow ShowBlockStockAddSecuritesWindow(string titleKey, WeldalioWindow ParentWindow, IBlockStockChangeSetable iSet, Block block)
+		public static WeldalioWindow ShowBlockStockAddSecuritesWindow(string titleKey, Window ParentWindow, IBlockStockChangeSetable iSet, Block block)
 		{
 			// Only one add-securities window per title key stays open; an earlier one is closed
 			// before the new one is built.

@@ -31,9 +31,11 @@ namespace Weldalio.Sdk
         /// Built once, when the instance is created, from the token's account at that moment.
         /// </summary>
         private string accountMenupath = Path.Combine(Path.GetDirectoryName(Assembly.GetEntryAssembly().Location), "users", NewProtocol.CurrentToken.Info.Account, "config", "accountMenu.xml");
+        /// <summary>The account menu file (the trade client reads whether one is kept).</summary>
+        public string AccountMenupath => accountMenupath;
         public event AccountInfosChangedHandler AccountInfosChanged;
         public delegate void AccountInfosChangedHandler(List<global::AccountInfo> listinfos);
-        private List<global::AccountInfo> AccountList = new List<global::AccountInfo>();
+        public List<global::AccountInfo> AccountList { get; private set; } = new List<global::AccountInfo>();
         protected TradeAccountManger()
         {
         }
