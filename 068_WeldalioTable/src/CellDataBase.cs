@@ -147,6 +147,16 @@ namespace Weldalio.Table
     public class CellDataStyle
     {
         public double FontSize { get; set; }
+
+        /// <summary>
+        /// Whether name cells show the alert bell of a watched security (they do unless the table turns it off).
+        /// </summary>
+        public bool ShowBell { get; set; } = true;
+
+        /// <summary>
+        /// Whether cells show the securities' number marks.
+        /// </summary>
+        public bool ShowMark { get; set; } = true;
     }
 
     /// <summary>

@@ -19,5 +19,7 @@ namespace Weldalio.Table
         Dictionary<string, List<DisplayColumnData>> OtherAreaColumnDatas { get; set; }
 
         List<Security> GetListSecurities(string areaKey = "");
+
+        void SetListSecurities(List<Security> listSecurities);
     }
 }

@@ -50,6 +50,11 @@ namespace Weldalio.Table
         Task<TableSortedResult> BlockSortedAsync(int blockId, ISecuritySortArg sort_args);
 
         /// <summary>
+        /// The securities of a block given by its name or id.
+        /// </summary>
+        Task<IEnumerable<Security>> GetSecurityByBlockId(Block block, string BlockNameOrBlockId);
+
+        /// <summary>
         /// The securities linked to a security (its convertible bond's stock, for example).
         /// </summary>
         IEnumerable<Security> QueryStockLinkCode(Security security);

@@ -37,7 +37,7 @@ namespace Weldalio.Table
                     typedefine = ConvertFields[typedefine];
                 }
 
-                seclist.Sort(new SpecialCalcFieldcomparer(fieldAndValuesMap, sortArgs.Order == SortOrder.Descending, typedefine, requestService));
+                seclist.Sort(new Weldalio.Widgets.SpecialCalcFieldcomparer(fieldAndValuesMap.ToDictionary(it => it.Key, it => it.Value.ToDictionary(v => (Field)v.Key, v => v.Value)), sortArgs.Order == SortOrder.Descending, typedefine));
                 // The length is clamped at 0 and to what remains, so a start past the end yields
                 // an empty page. For example, 10 bonds with begin 8 and count 5 take 2.
                 securities.ListSecurities = SecuritySortRange.ListSecuritiesGetRange(seclist, sortArgs.Begin, Math.Max(0, Math.Min(seclist.Count - (sortArgs.Begin), sortArgs.Count)));

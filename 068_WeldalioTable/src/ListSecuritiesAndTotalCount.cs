@@ -13,5 +13,10 @@ namespace Weldalio.Table
         public List<Weldalio.Core.Security> ListSecurities { get; set; } = new List<Weldalio.Core.Security>();
         public Dictionary<string,List<Weldalio.Core.Security>> LinkedAreaSecurities { get; set; } = new Dictionary<string, List<Weldalio.Core.Security>>();
         public List<CustomModelBase> CustomModels { get; set; }
+
+        /// <summary>
+        /// The page still has to be sorted by the web columns' values.
+        /// </summary>
+        public bool SortByWebData { get; set; }
     }
 }

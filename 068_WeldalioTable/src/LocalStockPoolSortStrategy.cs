@@ -67,8 +67,8 @@ namespace Weldalio.Table
                     return securities;
                 }
                 // 前端处理
-                var stockDic = bussiness.StockPoolData;
-                IDictionary<Security, IDictionary<Field, object>> NoEffectiveSecurity = null;
+                var stockDic = bussiness.StockPoolData?.data;
+                Dictionary<Security, Dictionary<Field, object>> NoEffectiveSecurity = null;
                 if (sortArgs.Field.IsBelongsToLocal() && stockDic != null)
                 {
                     // 处理空值

@@ -1,3 +1,5 @@
+using Weldalio.Widgets.WeldalioTable;
+
 namespace Weldalio.Table;
 
 /// <summary>

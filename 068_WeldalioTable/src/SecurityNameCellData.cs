@@ -25,13 +25,34 @@ namespace Weldalio.Table
             { ImageType.DisAble, "DrawingGroup.AlertDisAble" },
         };
 
-        public ImageType BellType { get; private set; } = ImageType.None;
+        private ImageType _bellType = ImageType.None;
+
+        private readonly bool _showBell = true;
+
+        /// <summary>
+        /// The alert bell's state; a new state changes the bell drawn beside the name.
+        /// </summary>
+        public ImageType BellType
+        {
+            get => _bellType;
+            set
+            {
+                _bellType = value;
+                ImageKey.Clear();
+                if (BellKeys.TryGetValue(value, out var bellKey))
+                {
+                    ImageKey.Add(bellKey);
+                }
+                ResetMetaData();
+            }
+        }
 
         public SecurityNameCellData(Security security, Field field, IDictionary<Field, object> fieldsData, IDDtos def, CellDataStyle cellDataStyle, ICellDataHandler cellDataHandler)
         {
             CellDataHandler = cellDataHandler;
             Security = security;
             FontSize = cellDataStyle.FontSize;
+            _showBell = cellDataStyle.ShowBell;
             Field = field;
             ResetCellData(field, fieldsData, def);
         }
@@ -67,12 +88,7 @@ namespace Weldalio.Table
                     : BrushKeys.SecurityName;
             }
             var warnService = TableServiceProvider.Instance.StockWarnService;
-            BellType = warnService != null && warnService.Contains(Security) ? warnService.GetBellType(Security) : ImageType.None;
-            ImageKey.Clear();
-            if (BellKeys.TryGetValue(BellType, out var bellKey))
-            {
-                ImageKey.Add(bellKey);
-            }
+            BellType = _showBell && warnService != null && warnService.Contains(Security) ? warnService.GetBellType(Security) : ImageType.None;
         }
 
         /// <summary>

@@ -37,6 +37,11 @@ namespace Weldalio.Table
         public event PropertyChangedEventHandler PropertyChanged;
 
         public int TableFunction { get;set; }
+
+        /// <summary>
+        /// The table's historical mode; none unless the table is given one.
+        /// </summary>
+        public HistoricalDataProvider HistoricalDataProvider { get; set; }
         public RowRulesType RowsHighType { get; set; }
 
 

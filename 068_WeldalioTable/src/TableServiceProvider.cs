@@ -8,7 +8,7 @@ namespace Weldalio.Table
     /// and the converters and managers it registers once, through InitConvert, when the table
     /// infrastructure is set up (subscribers of InfrastructureInitializing do that).
     /// </summary>
-    public class TableServiceProvider
+    public partial class TableServiceProvider
     {
         public static TableServiceProvider Instance { get; } = new TableServiceProvider();
 

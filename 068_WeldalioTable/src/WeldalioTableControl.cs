@@ -22,7 +22,7 @@ using Weldalio.Table.BaseModel;
 
 namespace Weldalio.Table
 {
-    public class QuotationTableControl : UserControl, ITablePropertyInterface, ITableStyleInterface, IWeldalioTableInjection, IWeldalioTableInterface, IAllTableInterface, IMenuFunctionHandler, Weldalio.Sdk.Plugin.ICustomBusinessCast, Weldalio.Sdk.ModuleModel.IFrozenColumnCountSettable, IWeekEventLanguage, IDisposable, Weldalio.Sdk.ModuleModel.ISecuritySettable
+    public class QuotationTableControl : UserControl, ITablePropertyInterface, ITableStyleInterface, IWeldalioTableInjection, IWeldalioTableInterface, IAllTableInterface, IMenuFunctionHandler, Weldalio.Sdk.Plugin.ICustomBusinessCast, Weldalio.Sdk.ModuleModel.IFrozenColumnCountSettable, IWeekEventLanguage, IDisposable, Weldalio.Sdk.ModuleModel.ISecuritySettable, ICellDataHandler
     {        
         /// <summary>
         /// 是否已经完成初始化
@@ -240,6 +240,46 @@ namespace Weldalio.Table
                 _gridNormalMenu = menu;
                 ContextMenu = _gridNormalMenu;
             };
+        }
+
+        public QuotationTableControl() : this(false, TimeSpan.Zero)
+        {
+        }
+
+        /// <summary>
+        /// Builds the table: its list (mediator), data, view and scroll bars, the handlers of its
+        /// events, timers, menu and shortcuts. With optimizedRendering the pushed columns are redrawn
+        /// every renderInterval instead of every 200 ms.
+        /// </summary>
+        public QuotationTableControl(bool optimizedRendering, TimeSpan renderInterval)
+        {
+            TableMediator = new TableMediator();
+            HeadSchemeManager = new HeadSchemeManager();
+            TableData = new WeldalioTableData(TableMediator) { CellDataHandler = this };
+            TableView = new WeldalioTableView(TableMediator);
+            HScrollBar = new InternalModule.WeldalioTableHScrollBar();
+            VScrollBar = new ScrollBar { Orientation = Orientation.Vertical };
+            _timerPush = new Timer();
+            _timerWarn = new Timer();
+            _dictionaryStrategies = new Dictionary<WeldalioTableEventMessageType, IWeldalioTableEventStrategy>
+            {
+                { WeldalioTableEventMessageType.SelectChanged, new SelectChangedStrategy() },
+                { WeldalioTableEventMessageType.DoubleClick, new DoubleClickStrategy() },
+                { WeldalioTableEventMessageType.ClickHeader, new ClickHeaderStrategy() },
+                { WeldalioTableEventMessageType.ReplotHeader, new ReplotHeaderStrategy() },
+                { WeldalioTableEventMessageType.OnDataReturn, new DataReturnStrategy() },
+                { WeldalioTableEventMessageType.CleanColumnData, new CleanColumnDataStrategy() },
+                { WeldalioTableEventMessageType.UpdateSelfAllData, new ReplotSecurityColumnStrategy() },
+            };
+            CreateDeaultLayout();
+            InitContextMenu();
+            InitTimer();
+            if (optimizedRendering)
+            {
+                _timerPush.Interval = renderInterval.TotalMilliseconds;
+            }
+            InitKeyBoardManager();
+            BindingEvent();
         }
 
         private void CreateDeaultLayout()
@@ -853,7 +893,7 @@ namespace Weldalio.Table
             {
                 short visibleRowCount = (short)VScrollBar.ViewportSize;
                 if (TotalDataRowCount > 0)
-                    value = Math.Clamp(value, 0, TotalDataRowCount - visibleRowCount < 0 ? 0 : TotalDataRowCount - visibleRowCount);
+                    value = Math.Max(0, Math.Min(value, TotalDataRowCount - visibleRowCount < 0 ? 0 : TotalDataRowCount - visibleRowCount));
                 RowBeginIndex = value;
                 VScrollBar.Value = value;
             });
@@ -1077,7 +1117,7 @@ namespace Weldalio.Table
             baseArgs.ScreenRowCount = TotalRowCount;
             baseArgs.tableColumnInfo = column_infos;
 
-            TableView.DrawTableLayout(baseArgs);
+            TableView.DrawTableLayout(baseArgs, true, true);
 
             HScrollBar.SetScrollbarMaxMin(column_infos.TotalColumnWidth - column_infos.VisbleColumnWidth, 0,
                 column_infos.VisbleColumnWidth, ref this.IsMouseWheeling, column_infos);
@@ -1144,13 +1184,13 @@ namespace Weldalio.Table
                     SetCustomModels();
                     if (EmptyData)
                     {
-                        TableData.EmptyData(RowBeginIndex, TotalRowCount, TableView);
+                        TableData.EmptyData(RowBeginIndex, TotalRowCount, TableView.ListCurrentDisplayHeaderItems);
                         cleanEmptyColumn = true;
                     }
                     else
                     {
                         TableData.GetDataFromDataPoolAsync(TotalRowCount, RowBeginIndex,
-                        TableView, false);
+                        TableView.ListCurrentDisplayHeaderItems, false);
                     }
 
                     //-------------开始绘制------------    绘制单元格的数据
@@ -1339,7 +1379,7 @@ namespace Weldalio.Table
         {
             // Removal uses a new WeakReference instance, so it only finds an entry if the list
             // compares by target.
-            TableInternalInstance.Instance.SelfStockService.WeakReferencesListTable.Remove(new WeakReference<QuotationTableControl>(this));
+            TableServiceProvider.Instance.WeakReferencesListTable.Remove(new WeakReference<QuotationTableControl>(this));
         }
 
         public bool EnableBindSelfStockChangedHandle
@@ -1353,11 +1393,11 @@ namespace Weldalio.Table
 
                     if (_EnableBindSelfStockChangedHandle)
                     {
-                        TableInternalInstance.Instance.SelfStockService.WeakReferencesListTable.Add(new WeakReference<QuotationTableControl>(this));
+                        TableServiceProvider.Instance.WeakReferencesListTable.Add(new WeakReference<QuotationTableControl>(this));
                     }
                     else
                     {
-                        TableInternalInstance.Instance.SelfStockService.WeakReferencesListTable.Remove(new WeakReference<QuotationTableControl>(this));
+                        TableServiceProvider.Instance.WeakReferencesListTable.Remove(new WeakReference<QuotationTableControl>(this));
                     }
                 }
             }
@@ -1494,7 +1534,7 @@ namespace Weldalio.Table
             if (locationByBlock)
             {
                 var result = await TableData.RequestService.RequestInterface.BlockSortedAsync(block.id,
-               new SortArgs(0, 0, Bussiness.SortOrder, Bussiness.SortField, ExcludeOption.NoExcluded, null, 0));
+               new SortArgs(0, 0, Bussiness.SortOrder, Bussiness.SortField));
 
                 await HandleDealLocation(newSecurity, block, result.Securities);
             }
@@ -1509,7 +1549,7 @@ namespace Weldalio.Table
                     }
                     else
                     {
-                        var result = await TableData.RequestService.RequestInterface.SecuriteisSortedAsync(TableMediator.ListSecurities, new SortArgs(0, 0, Bussiness.SortOrder, Bussiness.SortField, ExcludeOption.NoExcluded, null, 0), false);
+                        var result = await TableData.RequestService.RequestInterface.SecuriteisSortedAsync(TableMediator.ListSecurities, new SortArgs(0, 0, Bussiness.SortOrder, Bussiness.SortField), false);
                         if (result != null)
                         {
                             await LocateBySercurities(result.Securities, newSecurity, block, true);
@@ -1521,25 +1561,30 @@ namespace Weldalio.Table
                     var market = GetBlockMarket(block);
                     if (market == null)
                         return;
-                    var replyData = new MarketListReplyData(await TableData.RequestService.RequestInterface.
-                                RequestMarketSecurityListV2Async(market, 0, 0, Bussiness.SortField, Bussiness.SortOrder));
+                    var marketList = await TableData.RequestService.RequestInterface.
+                                RequestMarketSecurityListAsync(market, 0, 0, Bussiness.SortField, Bussiness.SortOrder);
+                    var securities = marketList?.securities?.ToList() ?? new List<Security>();
                     if (block == Blocks.ShanghaiEngery && !NotSupportSortFields.Contains(QuoteFields.unusual_type))
                     {
-                        replyData = new MarketListReplyData(
-                                        (await TableData.RequestService.RequestInterface
-                                        .RequestRealtimeV2(replyData.securities, new List<QuoteField> { QuoteFields.unusual_type })).FirstOrDefault(),
-                                        block.GetExchangeIdByBlock(), 0, 1024);
+                        // The block's own exchange: the securities whose unusual_type names it, at most 1024.
+                        var exchange = block.GetExchangeIdByBlock();
+                        var unusual = await TableData.RequestService.RequestInterface
+                                        .RequestQuoteFieldData(securities, new List<QuoteField> { QuoteFields.unusual_type });
+                        securities = securities.Where(it => unusual?.Data != null && unusual.Data.TryGetValue(it, out var values)
+                                        && values.TryGetValue(QuoteFields.unusual_type, out var value)
+                                        && string.Equals(value?.ToString(), exchange, StringComparison.OrdinalIgnoreCase)).Take(1024).ToList();
                     }
-                    await LocateBySercurities(replyData.securities, newSecurity, block, false);
+                    await LocateBySercurities(securities, newSecurity, block, false);
                 }
                 else
                 {
-                    List<int> ids = TableData.RequestService.RequestInterface.GetBlockListID();
+                    // The blocks whose securities the requests already hold.
+                    List<int> ids = TableData.RequestService.RequestInterface.DicBlockIdToCacheSecurities.Keys.Select(it => it.id).ToList();
                     foreach (var id in ids)
                     {
                         if (id == Bussiness.Block.id)
                         {
-                            var securities = TableData.RequestService.RequestInterface.GetBlockSecurities(Bussiness.Block.id);
+                            var securities = TableData.RequestService.RequestInterface.DicBlockIdToCacheSecurities[Bussiness.Block];
 
                             if (Bussiness.SortField.FieldID == QuoteFields.zero.FieldID)
                             {
@@ -1547,7 +1592,7 @@ namespace Weldalio.Table
                             }
                             else
                             {
-                                var seoucriteisSortedResult = await TableData.RequestService.RequestInterface.SecuriteisSortedAsync(TableMediator.ListSecurities, new SortArgs(0, 0, Bussiness.SortOrder, Bussiness.SortField, ExcludeOption.NoExcluded, null, 0), false);
+                                var seoucriteisSortedResult = await TableData.RequestService.RequestInterface.SecuriteisSortedAsync(TableMediator.ListSecurities, new SortArgs(0, 0, Bussiness.SortOrder, Bussiness.SortField), false);
                                 await HandleDealLocation(newSecurity, block, seoucriteisSortedResult.Securities);
                             }
                             return;

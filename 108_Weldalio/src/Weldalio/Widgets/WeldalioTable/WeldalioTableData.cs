@@ -32,6 +32,21 @@ namespace Weldalio.Widgets.WeldalioTable
         public List<DisplayColumnData> CurrentPageDataColumns { get; set; } = new List<DisplayColumnData>();
 
         public Dictionary<string, List<DisplayColumnData>> OtherAreaColumnDatas => _tableMediator.OtherAreaColumnDatas;
+
+        /// <summary>
+        /// The look the table gives its cells (font size).
+        /// </summary>
+        public CellDataStyle CellDataStyle { get; } = new CellDataStyle();
+
+        /// <summary>
+        /// The table that owns the cells, handed to each one.
+        /// </summary>
+        public ICellDataHandler CellDataHandler { get; set; }
+
+        /// <summary>
+        /// The serial-number column of a list the user orders (favourites, self blocks).
+        /// </summary>
+        public bool ShowSerialNumberAdd { get; set; }
         private System.Threading.SemaphoreSlim _semaphoreInitDataDictionary = new System.Threading.SemaphoreSlim(1, 1);
         private Dictionary<FieldIdData, Dictionary<Core.Security, CellDataBase>> _dataDictionary = new Dictionary<FieldIdData, Dictionary<Core.Security, CellDataBase>>();
         private IMediator _tableMediator { get; set; }
@@ -278,7 +293,7 @@ namespace Weldalio.Widgets.WeldalioTable
                             }
                             //这个特殊处理真丑陋
                             stockFieldData[QuoteFields.zero] = requestRowIndex; //存到缓存里，修改绘制时的逻辑
-                            var cellData = CellDataFactory.CreateSingleCellData(stockData, curField, stockFieldData, rowHeader, RequestService);
+                            var cellData = WeldalioTableCellDataFactory.CreateSingleCellData(stockData, curField, stockFieldData, rowHeader, RequestService.RequestInterface, CellDataStyle, CellDataHandler);
                             dicByField[stockData] = cellData;
                         }
                     }
@@ -317,7 +332,7 @@ namespace Weldalio.Widgets.WeldalioTable
                                         var serialNumberFieldData = new Dictionary<Weldalio.Core.Field, object>();
                                         serialNumberFieldData.Add(QuoteFields.zero, i + rowBeginIndex);
 
-                                        newSerialNumberColumn.ListCellDataBase.Add(new SerialNumberCellData(Weldalio.Core.Security.BadSecurity, QuoteFields.zero, serialNumberFieldData, serialNumberHeader));
+                                        newSerialNumberColumn.ListCellDataBase.Add(new SerialNumberCellData(Weldalio.Core.Security.BadSecurity, QuoteFields.zero, serialNumberFieldData, serialNumberHeader, CellDataStyle, CellDataHandler));
                                     }
                                     newDisplayDataList.Add(newSerialNumberColumn);
                                 }
@@ -410,7 +425,7 @@ namespace Weldalio.Widgets.WeldalioTable
                         {
                             if (originalDict.TryGetValue(stockData, out var newFieldValues))
                             {
-                                column.ListCellDataBase.Add(CellDataFactory.CreateSingleCellData(stockData, fieldIdData.Field, newFieldValues, header, RequestService));
+                                column.ListCellDataBase.Add(WeldalioTableCellDataFactory.CreateSingleCellData(stockData, fieldIdData.Field, newFieldValues, header, RequestService.RequestInterface, CellDataStyle, CellDataHandler));
                             }
                         }
                     }
@@ -441,7 +456,7 @@ namespace Weldalio.Widgets.WeldalioTable
             // change colour keep the measured width.
             if (oldText != oldItem.ShowText)//只能改颜色的不改new bussiness
             {
-                oldItem.TextWidthCache = -1;
+                oldItem.ResetMetaData();
             }
         }
         #endregion
@@ -479,7 +494,7 @@ namespace Weldalio.Widgets.WeldalioTable
                 // current page take effect.
                 if (_dataDictionary.TryGetValue(fieldIdData, out var dicSecurityCellData) && dicSecurityCellData.TryGetValue(e.Security,out var cellData) && cellData is SecurityNameCellData securityNameCellData)
                 {
-                    securityNameCellData.BellType = e.Type;
+                    securityNameCellData.BellType = (Weldalio.Table.ImageType)e.Type;
                     // This sets a flag for the caller to poll. It does not trigger a redraw by
                     // itself.
                     NeedUpdateBell = true;

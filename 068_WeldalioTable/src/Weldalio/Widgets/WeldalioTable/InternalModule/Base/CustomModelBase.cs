@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Weldalio.Widgets.WeldalioTable.InternalModule.Base
 {
@@ -24,5 +25,15 @@ namespace Weldalio.Widgets.WeldalioTable.InternalModule.Base
         /// numbers in the table's list, which the view turns into screen rows.
         /// </summary>
         public Dictionary<string, List<int>> HighLightAear { get; set; } = new Dictionary<string, List<int>>();
+
+        /// <summary>
+        /// A copy of this row for another table (same Id, control and data), with its own highlight lists.
+        /// </summary>
+        public CustomModelBase Colone()
+        {
+            var copy = (CustomModelBase)MemberwiseClone();
+            copy.HighLightAear = HighLightAear.ToDictionary(it => it.Key, it => it.Value.ToList());
+            return copy;
+        }
     }
 }
