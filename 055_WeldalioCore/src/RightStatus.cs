@@ -54,5 +54,8 @@ namespace Weldalio.Core
     front_adjusted = Forward,
     BACK = Backward,
     kInverse = Backward,
+    before_slipt_share = Exclude,
+    No = Exclude,
+    Unknown = Exclude,
   }
 }
