@@ -1,5 +1,6 @@
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
+using Weldalio.Util;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;

@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.Core.Protocols;
 
 namespace Product.B2B
 {

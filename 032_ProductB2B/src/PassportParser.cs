@@ -619,4 +619,94 @@ namespace Product.B2B
 
         public string ServerTag { get; set; }
     }
+
+    /// <summary>
+    /// The configuration that the signed-in user's passport carries: the servers and web pages
+    /// named for this user. <see cref="ParseRspContent"/> reads a passport (JSON, each entry under
+    /// the name of its property here) and makes its configuration the current one; until a
+    /// passport is read every entry is null, so the pages and services keep their own defaults.
+    /// </summary>
+    public class PassportParser
+    {
+        private static readonly JsonSerializerOptions _options = new JsonSerializerOptions { PropertyNameCaseInsensitive = true };
+
+        public static PassportParser Current { get; private set; } = new PassportParser();
+
+        public List<HttpDomainServer> HttpDomainServer { get; set; }
+
+        public Dictionary<string, string> HttpClientServer { get; set; }
+
+        public Middleserver MiddleServer { get; set; }
+
+        public Cbasserver BratenorServer { get; set; }
+
+        public CheckVersion CheckVersion { get; set; }
+
+        public Financialmarket FinancialMarket { get; set; }
+
+        public CustomerService CustomerService { get; set; }
+
+        public NetHall NetHall { get; set; }
+
+        public PassportWebConfig Business { get; set; }
+
+        public PassportWebConfig EtfZone { get; set; }
+
+        public Iwenguserver IWenGuServer { get; set; }
+
+        public SubscribeLevel2 SubscribeLevel2 { get; set; }
+
+        /// <summary>
+        /// Reads the passport that the sign-in's reply carries and hands it on as it came. A reply
+        /// with no passport or one that is no configuration leaves the current configuration.
+        /// </summary>
+        public static string ParseRspContent(string content)
+        {
+            if (string.IsNullOrWhiteSpace(content))
+            {
+                return content;
+            }
+
+            try
+            {
+                Current = JsonSerializer.Deserialize<PassportParser>(content, _options) ?? Current;
+            }
+            catch (JsonException ex)
+            {
+                Logger.Warning("passport configuration not read: " + ex.Message);
+            }
+
+            return content;
+        }
+    }
+
+    /// <summary>
+    /// The middle server of the passport: its address and the paths of its services (each
+    /// appended to the address; null where the passport gives none, so the caller's default path
+    /// is used).
+    /// </summary>
+    public class Middleserver
+    {
+        public string URL { get; set; }
+
+        public string ApplicationID { get; set; }
+
+        public string ConfigurationCenterUrl { get; set; }
+
+        public string FeedBackUrl { get; set; }
+
+        public string AnnouncementRequestUrl { get; set; }
+
+        public string AnnouncementLinkUrl { get; set; }
+
+        public string OperationPositionUrl { get; set; }
+    }
+
+    /// <summary>
+    /// A web page of the shell whose address the passport gives.
+    /// </summary>
+    public class PassportWebConfig : IPassportWebConfig
+    {
+        public string WebURL { get; set; }
+    }
 }

@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.Sdk;
 
 namespace Product.B2B.VirtualTest
 {

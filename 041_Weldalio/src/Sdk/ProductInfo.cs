@@ -20,6 +20,9 @@ namespace Weldalio.Sdk
         /// <summary>The product's limit on the self-stock list, as the file writes it (empty where it gives none).</summary>
         public string SelfStockMaxCount { get; set; } = string.Empty;
 
+        /// <summary>The address of the update check (the version server that the sign-in's passport names).</summary>
+        public string CheckUrl { get; set; } = string.Empty;
+
         /// <summary>
         /// Takes the id and the name that the file gives (a value the file lacks stays as it was;
         /// a missing or unreadable file changes nothing), then runs <paramref name="loaded"/>, which

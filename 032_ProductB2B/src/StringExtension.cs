@@ -1,9 +1,9 @@
 namespace Product.B2B
 {
     /// <summary>
-    /// The emptiness tests the product's code calls on a string as if they were its own members.
+    /// The emptiness tests the product's code calls on a string as if they were its own members (or by the class name).
     /// </summary>
-    internal static class StringExtensions
+    internal static class StringExtension
     {
         public static bool IsNullOrEmpty(this string value) => string.IsNullOrEmpty(value);
 
