@@ -10,7 +10,9 @@ using System.Windows.Media.Effects;
 
 using Weldalio.Sdk;
 using Weldalio.Core;
-namespace Module.Charting
+using Weldalio.UI;
+using Weldalio.DataModel.Business;
+namespace Weldalio.Widgets
 {
     public class CandleFormulaPack : CandleBasePack, IWeakEventListener
     {
@@ -37,7 +39,7 @@ namespace Module.Charting
             {
                 if (parent_canvas.IsVisible == true)
                 {
-                    UpdateSeriseFromMainSeries(true);
+                    UpdateSeriseFromMainSeries(Security, true);
                 }
               
             };          
@@ -51,7 +53,7 @@ namespace Module.Charting
         /// </summary>
         bool IWeakEventListener.ReceiveWeakEvent(Type managerType, object source, EventArgs e)
         {
-            UpdateSeriseFromMainSeries(false, true);
+            UpdateSeriseFromMainSeries(Security, false, true);
             return true;
         }
 
@@ -70,7 +72,7 @@ namespace Module.Charting
          }
         public override string display_name { get { return _display_name; } set { _display_name = value; } }
       
-        readonly List<Field> request_fields = new List<Field> { QuoteFields.close, 
+        readonly List<QuoteField> request_fields = new List<QuoteField> { QuoteFields.close, 
             QuoteFields.rz_money, 
             QuoteFields.rq_money                        
             };
@@ -116,7 +118,7 @@ namespace Module.Charting
             kdj_dic.Clear();
         }
 
-        public override List<Field> get_need_request_data_ids()
+        public override List<QuoteField> get_need_request_data_ids()
         {
             return request_fields;
         }
@@ -127,7 +129,7 @@ namespace Module.Charting
         public override void ClearReDraw()
         {
             basic_series.ClearReDraw();
-            if (security.market.IsOneOfForeign) { price_demical = "F5"; } else { price_demical = "F3"; }
+            if (Security.Market.IsOneOfForeign()) { price_demical = "F5"; } else { price_demical = "F3"; }
             parent_canvas.axis_ya.format_string = price_demical;
             parent_canvas.axis_y.format_string = price_demical;
 
@@ -160,7 +162,7 @@ namespace Module.Charting
         {
              // Foreign markets show five decimals, others three. The same rule is used in
              // ClearReDraw.
-             if (security.market.IsOneOfForeign) { price_demical = "F5"; } else { price_demical = "F3"; }
+             if (Security.Market.IsOneOfForeign()) { price_demical = "F5"; } else { price_demical = "F3"; }
 
 
             macd_ding_beili_series_data render_data = new macd_ding_beili_series_data();
@@ -180,7 +182,7 @@ namespace Module.Charting
             // for domestic markets and ±0 for foreign ones.
             var mix_value = Math.Max(Math.Abs(max), Math.Abs(min));
             mix_value = double.IsNaN(mix_value) ? 0 : mix_value;
-            if (_security.market.IsOneOfForeign) { mix_value += mix_value / 10; } else { mix_value += 0.001; }
+            if (_security.Market.IsOneOfForeign()) { mix_value += mix_value / 10; } else { mix_value += 0.001; }
             parent_canvas.axis_y.set_single_range(-mix_value, mix_value);
             parent_canvas.axis_ya.base_value = 0.0;
             parent_canvas.axis_ya.set_single_range(-mix_value, mix_value);
@@ -431,7 +433,7 @@ namespace Module.Charting
         /// 1000 to the last. Any other value uses index 0. Only the first entry of List_Line_info
         /// is used, because the loop always breaks after one pass.
         /// </summary>
-        public Point get_move_next_point(int offest, DateTime date_time, ref double y_value)
+        public virtual Point get_move_next_point(int offest, DateTime date_time, ref double y_value)
         {
             Point ret = new Point();
             if (FormulaDic.Any())
@@ -568,7 +570,7 @@ namespace Module.Charting
             PythonFunction pf = new PythonFunction(pack_name, data, DicDQLTG, ref List_Line_info,ref DicNameToChinese);
             // PythonFunction fills FormulaDic, which the title and crosshair code read afterwards.
             pf.SetDic(FormulaDic);
-            var data_line = pf.Run(security, begin_index, end_index, true, candle_period, PythonCode,is_test_mode);
+            var data_line = pf.Run(Security, begin_index, end_index, true, candle_period, PythonCode,is_test_mode);
             // lasttime and lasttimebefore come back from the run for the caller to use as the
             // current and previous points.
             pf.GetLastTime(ref lasttime, ref lasttimebefore);
@@ -617,7 +619,7 @@ namespace Module.Charting
         /// <param name="select_before_date">上一个日期</param>
         /// <param name="select_time">当前日期</param>
         /// <param name="is_empty_title">是否从显示第一列转到显示最新一天，置空数据</param>
-        public void UpdateFormulaTitle(DateTime select_before_date, DateTime select_time, bool is_empty_title = false)
+        public virtual void UpdateFormulaTitle(DateTime select_before_date, DateTime select_time, bool is_empty_title = false)
         {
             // An empty title clears this pack's title bar by sending an empty list.
             if (is_empty_title)
@@ -919,7 +921,7 @@ namespace Module.Charting
             // Adds headroom above the largest magnitude: one tenth for foreign markets, a fixed
             // 0.001 otherwise. This padding only affects the GSZF range. MIX and every other type
             // use the raw min and max.
-            if (_security.market.IsOneOfForeign) { mix_value += mix_value / 10; } else { mix_value += 0.001; }
+            if (_security.Market.IsOneOfForeign()) { mix_value += mix_value / 10; } else { mix_value += 0.001; }
             // GSZF uses a range from 0 to the padded magnitude, so negative values fall below the
             // visible range.
             if (type == LineType.GSZF)
