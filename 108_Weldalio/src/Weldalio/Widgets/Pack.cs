@@ -6,6 +6,8 @@ using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 
+using RuntimeMonitor = Weldalio.Common.RuntimeMonitor;
+
 namespace Weldalio.Widgets
 {
     /// <summary>

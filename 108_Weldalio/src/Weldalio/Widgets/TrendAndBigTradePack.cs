@@ -50,11 +50,11 @@ namespace Weldalio.Widgets
         public TrendAndBigTradePack(ChartWidget chart_navi, bool is_main_series_in_group = false, int group_manager_id = -1) : base(chart_navi)
         {
             parent_chart_navi = chart_navi;
-            _ = parent_canvas.add_series(dea_series, true);
-            _ = parent_canvas.add_series(diff_series, false);
-            _ = parent_canvas.add_series(macd_series, false);
+            parent_canvas.add_series(dea_series, true);
+            parent_canvas.add_series(diff_series, false);
+            parent_canvas.add_series(macd_series, false);
 
-            _ = parent_canvas.add_series(bid_series, false);
+            parent_canvas.add_series(bid_series, false);
 
             diff_series.name = "DIFF";
             dea_series.name = "DEA";
@@ -185,7 +185,7 @@ namespace Weldalio.Widgets
                 if (double.IsNaN(prev_close))
                 {
                     parent_canvas.axis_y.set_single_range(double.NaN, double.NaN);
-                    _ = parent_canvas.axes.replot();
+                    parent_canvas.axes.replot();
                 }
                 double highest = fd[QuoteFields.high].ValueAsDouble();
                 double lowest = fd[QuoteFields.low].ValueAsDouble();

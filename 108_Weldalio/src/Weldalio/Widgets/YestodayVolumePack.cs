@@ -9,6 +9,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 
+using RuntimeMonitor = Weldalio.Common.RuntimeMonitor;
+
 namespace Weldalio.Widgets
 {
     public class YestodayVolumePack : TrendBasePack

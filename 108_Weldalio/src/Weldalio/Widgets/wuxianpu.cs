@@ -7,6 +7,8 @@ using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.UI;
 
+using RuntimeMonitor = Weldalio.Common.RuntimeMonitor;
+
 namespace Weldalio.Widgets
 {
     /// <summary>
