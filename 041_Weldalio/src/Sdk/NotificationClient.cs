@@ -73,7 +73,7 @@ namespace Weldalio.Sdk
         /// <summary>
         /// 后期通过修改这个值，满足后面的推送功能需求
         /// </summary>
-        public static string Appid { get; set; } = Helpers.GetSpecialConfig(Functions.Notification_Center) == "hevofuture" ? "43" : "33";
+        public static string Appid { get; set; } = Helpers.GetSpecialConfig(Functions.Notification_Center, "") == "hevofuture" ? "43" : "33";
 
         /// <summary>
         /// 根据后台服务类型编号来返回前台类型
@@ -82,7 +82,7 @@ namespace Weldalio.Sdk
         public Dictionary<string, int> VoyagerTypesToWeldalio = new Dictionary<string, int>
         {
             {"1",WeldalioPush},
-            {"2",StockWarn },
+            {"2",NotificationTypes.StockWarn },
             {"3",RealtimeAnalysis},//个性化
             {"4",TradeChance},
             {"5",SelfStockInfo},
@@ -185,7 +185,7 @@ namespace Weldalio.Sdk
                         // Only appid 33 is handled without the hevofuture config and only appid 43
                         // with it, matching the Appid default. Messages for the other appid fall
                         // through to continue and are neither shown nor acknowledged.
-                        if (appid == "33" && Helpers.GetSpecialConfig(Functions.Notification_Center) != "hevofuture")
+                        if (appid == "33" && Helpers.GetSpecialConfig(Functions.Notification_Center, "") != "hevofuture")
                         {
                             string comefrom = (msg["comefrom"]).ToString();//消息来源 自 新闻推送
                             string id = (msg["id"]).ToString();
@@ -220,7 +220,7 @@ namespace Weldalio.Sdk
                                     DateTime effectTime = new DateTime();
                                     if (long.TryParse(effectivetime, out effecttime))
                                     {
-                                        effectTime = converter.to_datetime(long.Parse(effectivetime));
+                                        effectTime = Misc.converter.to_datetime(long.Parse(effectivetime));
                                     }
                                     if (servertime >= effectTime)
                                     {
@@ -235,7 +235,7 @@ namespace Weldalio.Sdk
                                         // Warn, trade-chance and watchlist types come through
                                         // their own aid branches, so they are dropped here even
                                         // when the type code maps to them.
-                                        if (type1 != None && (!type1.Equals(StockWarn) && !type1.Equals(TradeChance) && !type1.Equals(SelfStockInfo)))
+                                        if (type1 != None && (!type1.Equals(NotificationTypes.StockWarn) && !type1.Equals(TradeChance) && !type1.Equals(SelfStockInfo)))
                                         {
                                             // Only a HuaCode that may pop up goes to the HuaCode
                                             // handler. An expired one is stored in the message
@@ -285,7 +285,7 @@ namespace Weldalio.Sdk
                                     long stime = 0;
                                     if (long.TryParse(time, out stime))
                                     {
-                                        time1 = converter.to_datetime(long.Parse(time)).ToString(NotifyData.TimeFormatProvider);
+                                        time1 = Misc.converter.to_datetime(long.Parse(time)).ToString(NotifyData.TimeFormatProvider);
                                     }
                                     var nofidata = new NotifyData(TradeChance, title, mesage, url, time1, id);
                                     _tag.Dispatcher.BeginInvoke(new Action(() =>
@@ -308,12 +308,12 @@ namespace Weldalio.Sdk
                                     DateTime effectTime = new DateTime();
                                     if (long.TryParse(time, out time_long))
                                     {
-                                        time1 = converter.to_datetime(long.Parse(time));
+                                        time1 = Misc.converter.to_datetime(long.Parse(time));
                                     }
 
                                     if (long.TryParse(effectivetime, out time_long))
                                     {
-                                        effectTime = converter.to_datetime(long.Parse(effectivetime));
+                                        effectTime = Misc.converter.to_datetime(long.Parse(effectivetime));
                                     }
                                     // Both conditions must hold to suppress the popup. Day is only
                                     // the day of the month, so with time on the 31st and the
@@ -419,12 +419,12 @@ namespace Weldalio.Sdk
                                     DateTime time1 = new DateTime();
                                     if (long.TryParse(time, out time_long))
                                     {
-                                        time1 = converter.to_datetime(long.Parse(time));
+                                        time1 = Misc.converter.to_datetime(long.Parse(time));
                                     }
                                     DateTime effectTime = new DateTime();
                                     if (long.TryParse(effectivetime, out time_long))
                                     {
-                                        effectTime = converter.to_datetime(long.Parse(effectivetime));
+                                        effectTime = Misc.converter.to_datetime(long.Parse(effectivetime));
                                     }
                                     if (servertime >= effectTime)
                                     {
@@ -444,7 +444,7 @@ namespace Weldalio.Sdk
                             }
                             else if (aid == "3001")//问题反馈后台回复
                              {
-                                string specialInfo = AppHelpers.GetFeedbackSpecialInfo() + $"Version={Core.Protocols.WeldalioHelper.GetExeVersion()}";
+                                string specialInfo = Util.AppHelpers.GetFeedbackSpecialInfo() + $"Version={Core.Protocols.WeldalioHelper.GetExeVersion()}";
                                 // The reply handler runs once per response without being awaited,
                                 // so several may run at once. The lock lets only one feedback log
                                 // task run at a time.
@@ -454,7 +454,7 @@ namespace Weldalio.Sdk
                                 }
                             }
                         }
-                        else if (appid == "43"&& Helpers.GetSpecialConfig(Functions.Notification_Center)=="hevofuture")
+                        else if (appid == "43"&& Helpers.GetSpecialConfig(Functions.Notification_Center, "")=="hevofuture")
                         {
                             string comefrom = (msg["comefrom"]).ToString();//消息来源 自 新闻推送
                             string id = (msg["id"]).ToString();
@@ -481,7 +481,7 @@ namespace Weldalio.Sdk
                                     DateTime effectTime = new DateTime();
                                     if (long.TryParse(effectivetime, out effecttime))
                                     {
-                                        effectTime = converter.to_datetime(long.Parse(effectivetime));
+                                        effectTime = Misc.converter.to_datetime(long.Parse(effectivetime));
                                     }
                                     if (servertime >= effectTime)
                                     {
@@ -500,7 +500,7 @@ namespace Weldalio.Sdk
                                     }
                                     var type1 = GetType(type);
                                     {
-                                        if (type1 != None && (!type1.Equals(StockWarn) && !type1.Equals(TradeChance) && !type1.Equals(SelfStockInfo)))
+                                        if (type1 != None && (!type1.Equals(NotificationTypes.StockWarn) && !type1.Equals(TradeChance) && !type1.Equals(SelfStockInfo)))
                                         {
                                             if (type1.Equals(NotificationTypes.HuaCode) && ispopu)
                                             {

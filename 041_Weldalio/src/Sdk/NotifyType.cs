@@ -33,6 +33,11 @@ namespace Weldalio.Sdk
         /// <summary>
         /// A message under its title: the normal box
         /// </summary>
-        Content = Normal
+        Content = Normal,
+
+        /// <summary>
+        /// A notice with one button: the normal box, whose other button the caller hides
+        /// </summary>
+        Ok = Normal
     }
 }

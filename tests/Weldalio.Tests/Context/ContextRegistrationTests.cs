@@ -43,6 +43,7 @@ namespace Weldalio.Tests.Context
             Assert.False(misc.LegalJudge.GetLegalString(fields, "name", out _));
             Assert.True(misc.LegalJudge.GetLegalString(fields, "code", out string code));
             Assert.Equal("600000", code);
+            Assert.Contains(NotificationTypes.StockWarn, misc.NotificationTypeManager.KeyList);
             Assert.Same(factory.GetInterface<IAppBusiness>(), factory.GetInterface<IAppBusiness>());
             Assert.NotNull(factory.GetInterface<IUserBusiness>());
         }

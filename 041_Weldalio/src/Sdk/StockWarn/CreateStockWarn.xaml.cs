@@ -27,7 +27,7 @@ namespace Weldalio.Sdk.StockWarn
         /// The passed ComboBox is filled with one item per string and docked after the label;
         /// defaultSelectedIndex must be within the item list or -1 for no selection.
         /// </summary>
-        internal StockWarnComboBoxPanel(List<string> comboxitems, ComboBox combobox, string textname, int defaultSelectedIndex)
+        internal StockWarnComboBoxPanel(List<string> comboxitems, ComboBox combobox, string textname, int defaultSelectedIndex = 0)
         {
             var textBlock = new TextBlock() 
             { 

@@ -23,8 +23,6 @@ using StockWarnSplitLine = Weldalio.Sdk.StockWarn.UI.StockWarnSplitLine;
 using StockWarnIconLabel = Weldalio.Sdk.StockWarn.UI.StockWarnIconLabel;
 using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
 using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
-using Weldalio.Sdk.StockWarn.UI;
-using Weldalio.Sdk.StockWarn.UI.Views;
 
 namespace Weldalio.Sdk.StockWarn
 {

@@ -10,8 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
 using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
-using Weldalio.Sdk.StockWarn.UI;
-using Weldalio.Sdk.StockWarn.UI.Views;
 
 namespace Weldalio.Sdk.StockWarn
 {

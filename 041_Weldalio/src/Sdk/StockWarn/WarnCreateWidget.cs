@@ -30,8 +30,7 @@ using System.Windows.Media;
 using Weldalio.Sdk.Warn;
 using ImageType = Weldalio.Context.Misc.ImageType;
 using WarnType = Weldalio.Sdk.Warn.WarnCondType;
-using Weldalio.Sdk.StockWarn.UI;
-using Weldalio.Sdk.StockWarn.UI.Views;
+using StockWarnConditionMultiSelectPopupLabel = Weldalio.Sdk.StockWarn.UI.StockWarnConditionMultiSelectPopupLabel;
 using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
 using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 

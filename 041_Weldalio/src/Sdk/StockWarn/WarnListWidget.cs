@@ -11,8 +11,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using static Weldalio.UI.Theme;
 using System.Windows.Threading;
-using Weldalio.Sdk.StockWarn.UI;
-using Weldalio.Sdk.StockWarn.UI.Views;
 
 namespace Weldalio.Sdk.StockWarn;
 

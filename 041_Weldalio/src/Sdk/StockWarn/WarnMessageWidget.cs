@@ -19,8 +19,6 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Logger = Weldalio.Core.Protocols.Logger;
-using Weldalio.Sdk.StockWarn.UI;
-using Weldalio.Sdk.StockWarn.UI.Views;
 
 namespace Weldalio.Sdk.StockWarn
 {
