@@ -85,6 +85,12 @@ namespace Weldalio.Widgets
             }
         }
 
+        /// <summary>Drops the series' data without drawing: the packs clear their points and draw on the next update.</summary>
+        public void OnlyClearSeries_data()
+        {
+            _series_data = null;
+        }
+
         /// <summary>Draws the series again, when it stands on a visible canvas.</summary>
         public void replot()
         {
@@ -104,6 +110,13 @@ namespace Weldalio.Widgets
         public Point to_jihe_area_point(Point series_point)
         {
             series_point.Offset(_parent_canvas.jihe_area.Left, _parent_canvas.jihe_area.Top);
+            return series_point;
+        }
+
+        /// <summary>A point relative to the closing-auction area moved onto the canvas.</summary>
+        public Point to_jihe_close_area_point(Point series_point)
+        {
+            series_point.Offset(_parent_canvas.AuctionCloseArea.Left, _parent_canvas.AuctionCloseArea.Top);
             return series_point;
         }
 
