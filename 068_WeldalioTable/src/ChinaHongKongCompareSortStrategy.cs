@@ -11,7 +11,7 @@ namespace Weldalio.Table
     /// </summary>
     class ChinaHongKongCompareSortStrategy : ISecuritySortStrategy
     {
-        public async Task<ListSecuritiesAndTotalCount> GetSecuritiesAsync(Block block, ISecuritySortArg sortArgs, Security security, QuoteServiceBase bussiness, HashSet<Field> requestFields, IRequestService requestService)
+        public async Task<ListSecuritiesAndTotalCount> GetSecuritiesAsync(Block block, ISecuritySortArg sortArgs, Security security, TableBusinessBase bussiness, HashSet<Field> requestFields, IRequestService requestService)
         {
             return new ListSecuritiesAndTotalCount();
         }

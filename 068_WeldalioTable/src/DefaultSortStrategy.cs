@@ -11,7 +11,7 @@ namespace Weldalio.Table
     class DefaultSortStrategy : ISecuritySortStrategy
     {
         public async Task<ListSecuritiesAndTotalCount> GetSecuritiesAsync(Block block, ISecuritySortArg sortArgs, Security security,
-            QuoteServiceBase bussiness, HashSet<Field> requestFields, IRequestService requestService)
+            TableBusinessBase bussiness, HashSet<Field> requestFields, IRequestService requestService)
         {
             var securities = new ListSecuritiesAndTotalCount();
             Field sortField = TableFieldHelper.GetRealField(sortArgs.Field);

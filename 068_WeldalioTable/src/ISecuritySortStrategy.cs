@@ -13,7 +13,7 @@ namespace Weldalio.Table
     public interface ISecuritySortStrategy
     {
         Task<ListSecuritiesAndTotalCount> GetSecuritiesAsync(Block block, ISecuritySortArg sortArgs, Security security,
-            QuoteServiceBase bussiness, HashSet<Field> requestFields, IRequestService requestService);
+            TableBusinessBase bussiness, HashSet<Field> requestFields, IRequestService requestService);
     }
 
     /// <summary>

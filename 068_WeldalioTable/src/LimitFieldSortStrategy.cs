@@ -21,7 +21,7 @@ namespace Weldalio.Table
             QuoteFields.ZZZTTIME,
         };
 
-        public async Task<ListSecuritiesAndTotalCount> GetSecuritiesAsync(Block block, ISecuritySortArg sortArgs, Security security, QuoteServiceBase bussiness, HashSet<Field> requestFields, IRequestService requestService)
+        public async Task<ListSecuritiesAndTotalCount> GetSecuritiesAsync(Block block, ISecuritySortArg sortArgs, Security security, TableBusinessBase bussiness, HashSet<Field> requestFields, IRequestService requestService)
         {
             var securities = new ListSecuritiesAndTotalCount();
             List<Security> list = new List<Security>();

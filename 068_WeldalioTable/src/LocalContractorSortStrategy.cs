@@ -18,7 +18,7 @@ namespace Weldalio.Table
         public List<Security> ListLocalSecurities { get; set; } = new List<Security>();
 
         public async Task<ListSecuritiesAndTotalCount> GetSecuritiesAsync(Block block, ISecuritySortArg sortArgs, Security security,
-            QuoteServiceBase bussiness, HashSet<Field> requestFields, IRequestService requestService)
+            TableBusinessBase bussiness, HashSet<Field> requestFields, IRequestService requestService)
         {
             var securities = new ListSecuritiesAndTotalCount();
             var list = ListLocalSecurities ?? new List<Security>();

@@ -7,7 +7,7 @@ namespace Weldalio.Table
 {
     internal class LocalSecuritySortStrategy : ISecuritySortStrategy
     {
-        public async Task<ListSecuritiesAndTotalCount> GetSecuritiesAsync(Block block, ISecuritySortArg sortArgs, Security security, QuoteServiceBase bussiness, System.Collections.Generic.HashSet<Field> requestFields, IRequestService requestService)
+        public async Task<ListSecuritiesAndTotalCount> GetSecuritiesAsync(Block block, ISecuritySortArg sortArgs, Security security, TableBusinessBase bussiness, System.Collections.Generic.HashSet<Field> requestFields, IRequestService requestService)
         {
             var securities = new ListSecuritiesAndTotalCount();
             try

@@ -8,7 +8,7 @@ namespace Weldalio.Table
     public class RecentStockSortStrategy : ISecuritySortStrategy
     {
         public async Task<ListSecuritiesAndTotalCount> GetSecuritiesAsync(Block block, ISecuritySortArg sortArgs, Security security,
-                  QuoteServiceBase bussiness, HashSet<Field> requestFields, IRequestService requestService)
+                  TableBusinessBase bussiness, HashSet<Field> requestFields, IRequestService requestService)
         {
             var strategy = new LocalContractorSortStrategy();
             var securities = TableServiceProvider.Instance.SelfStockService.GetRecentSecurities();

@@ -18,7 +18,7 @@ namespace Weldalio.Table
 
         #region 数据请求
         public async Task<ListSecuritiesAndTotalCount>
-            GetSecuritiesAsync(Block block, ISecuritySortArg sortArgs, Security security, QuoteServiceBase bussiness, HashSet<Field> requestFields, IRequestService requestService)
+            GetSecuritiesAsync(Block block, ISecuritySortArg sortArgs, Security security, TableBusinessBase bussiness, HashSet<Field> requestFields, IRequestService requestService)
         {
             ListSecuritiesAndTotalCount securities = new ListSecuritiesAndTotalCount();
             try

@@ -71,7 +71,7 @@ public class TableMediator : IMediator
     }
     
     
-    public QuoteServiceBase QuoteService { get; set; }
+    public TableBusinessBase QuoteService { get; set; }
     public HashSet<Security> UnShowSecurites { get; private set; }= new HashSet<Security>(); 
     public HashSet<Field> FrozenFields { get; } = new HashSet<Field>();
 

@@ -19,7 +19,7 @@ namespace Weldalio.Table
         #endregion
 
         public async Task<ListSecuritiesAndTotalCount> GetSecuritiesAsync(Block block, ISecuritySortArg sortArgs, Security security,
-             QuoteServiceBase bussiness, HashSet<Field> requestFields, IRequestService requestService)
+             TableBusinessBase bussiness, HashSet<Field> requestFields, IRequestService requestService)
         {
             //获取所有可转债证券
             ListSecuritiesAndTotalCount securities = new ListSecuritiesAndTotalCount();

@@ -66,15 +66,20 @@ namespace Weldalio.Widgets.WeldalioTable
         }
 
         /// <summary>
-        /// This subscribes to the warning singleton. Dispose does not unsubscribe, so the singleton
-        /// keeps this instance reachable.
+        /// This subscribes to the tables' alert service. Dispose does not unsubscribe, so the
+        /// service keeps this instance reachable.
         /// </summary>
         public WeldalioTableData(IMediator mediator)
         {
             _tableMediator = mediator;
             TableDataRequestEvent += OnTableDataEventChanged;
-            WarnController.Instance.WarnTriggered += Do_ResultTriggered;
-            WarnController.Instance.AlertFlashingTriggered += Do_AlertFlashingTriggered;
+            // The tables' alert service relays the alert controller's triggered and flashing
+            // alerts (the context's IStockWarnManager) as one state change.
+            var warnService = TableServiceProvider.Instance.StockWarnService;
+            if (warnService != null)
+            {
+                warnService.WarnStateChanged += (security, type) => Do_ResultTriggered(new AlertEventArgs(security, (Weldalio.Context.Misc.ImageType)type));
+            }
         }
         private void OnTableDataEventChanged(WeldalioTableEventArgs args)
         {
