@@ -221,7 +221,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 {
                     _serializer.Serialize(_tempConfigPath);
                 }
-                File.Move(_tempConfigPath, ConfigPath, true);
+                if (File.Exists(ConfigPath)) File.Replace(_tempConfigPath, ConfigPath, null); else File.Move(_tempConfigPath, ConfigPath);
                 return true;
             }
             catch (Exception ex)
