@@ -1,3 +1,5 @@
+using Weldalio.Sdk;
+
 namespace Product.B2B.NormeVik
 {
     /// <summary>
