@@ -47,7 +47,7 @@ namespace Weldalio.Table
         /// Returns one page of securities and the total count. Any exception is logged and an empty
         /// or partly filled result is returned instead of being thrown.
         /// </summary>
-        public async Task<ListSecuritiesAndTotalCount> GetSecuritiesAsync(QuoteServiceBase bussiness,List<Security> listSecurities,Block block, ISecuritySortArg sortArgs, IRequestService requestService)
+        public async Task<ListSecuritiesAndTotalCount> GetSecuritiesAsync(TableBusinessBase bussiness,List<Security> listSecurities,Block block, ISecuritySortArg sortArgs, IRequestService requestService)
         {
             ListSecuritiesAndTotalCount securities = new ListSecuritiesAndTotalCount();
             try
@@ -67,8 +67,8 @@ namespace Weldalio.Table
                     return securities;
                 }
                 // 前端处理
-                var stockDic = bussiness.StockPoolData;
-                IDictionary<Security, IDictionary<Field, object>> NoEffectiveSecurity = null;
+                var stockDic = bussiness.StockPoolData?.data;
+                Dictionary<Security, Dictionary<Field, object>> NoEffectiveSecurity = null;
                 if (sortArgs.Field.IsBelongsToLocal() && stockDic != null)
                 {
                     // 处理空值

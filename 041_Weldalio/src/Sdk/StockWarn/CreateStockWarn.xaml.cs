@@ -16,6 +16,8 @@ using Weldalio.Sdk.Config;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Table;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Sdk.StockWarn
 {
@@ -25,7 +27,7 @@ namespace Weldalio.Sdk.StockWarn
         /// The passed ComboBox is filled with one item per string and docked after the label;
         /// defaultSelectedIndex must be within the item list or -1 for no selection.
         /// </summary>
-        internal StockWarnComboBoxPanel(List<string> comboxitems, ComboBox combobox, string textname, int defaultSelectedIndex)
+        internal StockWarnComboBoxPanel(List<string> comboxitems, ComboBox combobox, string textname, int defaultSelectedIndex = 0)
         {
             var textBlock = new TextBlock() 
             { 
@@ -319,7 +321,7 @@ namespace Weldalio.Sdk.StockWarn
                         HorizontalAlignment = HorizontalAlignment.Center
                     };
 
-                    textBlock.SetFontSizeKey(UI.FontKeys.Normal);
+                    textBlock.SetFontSizeKey(Weldalio.UI.FontKeys.Normal);
 
                     if(item.Field.Equals(QuoteFields.security_name))
                     {

@@ -11,6 +11,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using System.Threading;
+using SortArgs = Weldalio.Core.SortArgs;
 
 namespace Weldalio.Widgets.WeldalioTable
 {
@@ -29,6 +30,23 @@ namespace Weldalio.Widgets.WeldalioTable
         public int TotalDataRowCount { get; set; }
 
         public List<DisplayColumnData> CurrentPageDataColumns { get; set; } = new List<DisplayColumnData>();
+
+        public Dictionary<string, List<DisplayColumnData>> OtherAreaColumnDatas => _tableMediator.OtherAreaColumnDatas;
+
+        /// <summary>
+        /// The look the table gives its cells (font size).
+        /// </summary>
+        public CellDataStyle CellDataStyle { get; } = new CellDataStyle();
+
+        /// <summary>
+        /// The table that owns the cells, handed to each one.
+        /// </summary>
+        public ICellDataHandler CellDataHandler { get; set; }
+
+        /// <summary>
+        /// The serial-number column of a list the user orders (favourites, self blocks).
+        /// </summary>
+        public bool ShowSerialNumberAdd { get; set; }
         private System.Threading.SemaphoreSlim _semaphoreInitDataDictionary = new System.Threading.SemaphoreSlim(1, 1);
         private Dictionary<FieldIdData, Dictionary<Core.Security, CellDataBase>> _dataDictionary = new Dictionary<FieldIdData, Dictionary<Core.Security, CellDataBase>>();
         private IMediator _tableMediator { get; set; }
@@ -48,15 +66,20 @@ namespace Weldalio.Widgets.WeldalioTable
         }
 
         /// <summary>
-        /// This subscribes to the warning singleton. Dispose does not unsubscribe, so the singleton
-        /// keeps this instance reachable.
+        /// This subscribes to the tables' alert service. Dispose does not unsubscribe, so the
+        /// service keeps this instance reachable.
         /// </summary>
         public WeldalioTableData(IMediator mediator)
         {
             _tableMediator = mediator;
             TableDataRequestEvent += OnTableDataEventChanged;
-            WarnController.Instance.WarnTriggered += Do_ResultTriggered;
-            WarnController.Instance.AlertFlashingTriggered += Do_AlertFlashingTriggered;
+            // The tables' alert service relays the alert controller's triggered and flashing
+            // alerts (the context's IStockWarnManager) as one state change.
+            var warnService = TableServiceProvider.Instance.StockWarnService;
+            if (warnService != null)
+            {
+                warnService.WarnStateChanged += (security, type) => Do_ResultTriggered(new AlertEventArgs(security, (Weldalio.Context.Misc.ImageType)type));
+            }
         }
         private void OnTableDataEventChanged(WeldalioTableEventArgs args)
         {
@@ -196,7 +219,7 @@ namespace Weldalio.Widgets.WeldalioTable
             TableBusinessBase bussiness, HashSet<Core.Field> requestFields)
         {
             var listSecuritiesAndTotalCount =
-                await bussiness.GetSecurities(baseArgs.RowBeginIndex, baseArgs.ScreenRowCount, baseArgs.SortOrder, baseArgs.SortField, BlockSortType.All);
+                await bussiness.GetSecurities(baseArgs.RowBeginIndex, baseArgs.ScreenRowCount, baseArgs.SortOrder, baseArgs.SortField, requestFields);
             // 非本地查询，进行数据请求
             if (listSecuritiesAndTotalCount.SortByWebData)
             {
@@ -275,7 +298,7 @@ namespace Weldalio.Widgets.WeldalioTable
                             }
                             //这个特殊处理真丑陋
                             stockFieldData[QuoteFields.zero] = requestRowIndex; //存到缓存里，修改绘制时的逻辑
-                            var cellData = CellDataFactory.CreateSingleCellData(stockData, curField, stockFieldData, rowHeader, RequestService);
+                            var cellData = WeldalioTableCellDataFactory.CreateSingleCellData(stockData, curField, stockFieldData, rowHeader, RequestService.RequestInterface, CellDataStyle, CellDataHandler);
                             dicByField[stockData] = cellData;
                         }
                     }
@@ -314,7 +337,7 @@ namespace Weldalio.Widgets.WeldalioTable
                                         var serialNumberFieldData = new Dictionary<Weldalio.Core.Field, object>();
                                         serialNumberFieldData.Add(QuoteFields.zero, i + rowBeginIndex);
 
-                                        newSerialNumberColumn.ListCellDataBase.Add(new SerialNumberCellData(Weldalio.Core.Security.BadSecurity, QuoteFields.zero, serialNumberFieldData, serialNumberHeader));
+                                        newSerialNumberColumn.ListCellDataBase.Add(new SerialNumberCellData(Weldalio.Core.Security.BadSecurity, QuoteFields.zero, serialNumberFieldData, serialNumberHeader, CellDataStyle, CellDataHandler));
                                     }
                                     newDisplayDataList.Add(newSerialNumberColumn);
                                 }
@@ -407,7 +430,7 @@ namespace Weldalio.Widgets.WeldalioTable
                         {
                             if (originalDict.TryGetValue(stockData, out var newFieldValues))
                             {
-                                column.ListCellDataBase.Add(CellDataFactory.CreateSingleCellData(stockData, fieldIdData.Field, newFieldValues, header, RequestService));
+                                column.ListCellDataBase.Add(WeldalioTableCellDataFactory.CreateSingleCellData(stockData, fieldIdData.Field, newFieldValues, header, RequestService.RequestInterface, CellDataStyle, CellDataHandler));
                             }
                         }
                     }
@@ -438,7 +461,7 @@ namespace Weldalio.Widgets.WeldalioTable
             // change colour keep the measured width.
             if (oldText != oldItem.ShowText)//只能改颜色的不改new bussiness
             {
-                oldItem.TextWidthCache = -1;
+                oldItem.ResetMetaData();
             }
         }
         #endregion
@@ -476,7 +499,7 @@ namespace Weldalio.Widgets.WeldalioTable
                 // current page take effect.
                 if (_dataDictionary.TryGetValue(fieldIdData, out var dicSecurityCellData) && dicSecurityCellData.TryGetValue(e.Security,out var cellData) && cellData is SecurityNameCellData securityNameCellData)
                 {
-                    securityNameCellData.BellType = e.Type;
+                    securityNameCellData.BellType = (Weldalio.Table.ImageType)e.Type;
                     // This sets a flag for the caller to poll. It does not trigger a redraw by
                     // itself.
                     NeedUpdateBell = true;
@@ -497,9 +520,4 @@ namespace Weldalio.Widgets.WeldalioTable
 
     }
 
-    public class DisplayColumnData
-    {
-        public FieldIdData FieldIdData = new FieldIdData();
-        public List<CellDataBase> ListCellDataBase = new List<CellDataBase>();
-    }
 }
