@@ -83,6 +83,16 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// Appends count columns of the default width (equal star shares), as the chart settings'
+        /// colour grid asks for its two columns.
+        /// </summary>
+        public static void AddColumns(this Grid grid, int count)
+        {
+            for (int i = 0; i < count; i++)
+                grid.ColumnDefinitions.Add(new ColumnDefinition());
+        }
+
+        /// <summary>
         /// Column and row are zero-based indexes; spans default to one cell.
         /// </summary>
         public static void AddElement(this Grid grid, UIElement element, int column, int row, int column_span = 1, int row_span = 1)

@@ -33,6 +33,11 @@ namespace Weldalio.Sdk
         /// <summary>
         /// A message under its title: the normal box
         /// </summary>
-        Content = Normal
+        Content = Normal,
+
+        /// <summary>
+        /// A question (the chart settings' delete confirmation): the normal box, as YesNo
+        /// </summary>
+        Question = Normal
     }
 }

@@ -23,6 +23,7 @@ namespace Weldalio.Widgets
     using Weldalio.UI;
     using Weldalio.UI.Controls;
     using Weldalio.UI.Theming;
+    using NotifyType = Weldalio.Sdk.NotifyType;
 
     public abstract class SecuritySeriesPack : ISecuritySettable, IActivatable, IChartFamilySettable, i_summaryable, IDateTimeConfigurable, IZoomable
     {
