@@ -38,6 +38,11 @@ namespace Weldalio.Sdk
         /// <summary>
         /// A question (the chart settings' delete confirmation): the normal box, as YesNo
         /// </summary>
-        Question = Normal
+        Question = Normal,
+
+        /// <summary>
+        /// A notice with one button: the normal box, whose other button the caller hides
+        /// </summary>
+        Ok = Normal
     }
 }
