@@ -10,6 +10,7 @@ using System.Windows.Input;
 using Weldalio.Sdk;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
 using Jalsavan.Sdk;
 
 namespace Weldalio.Common
@@ -302,7 +303,7 @@ namespace Weldalio.Common
             // nothing is cached and the indexer below throws KeyNotFoundException.
             if (!stock_future_securites.ContainsKey(market))
             {
-                var result = await StockDataCorrelation.BlockRequestSecurityClass.GetListSecuritiesByMarket(new List<Market>() { market });
+                var result = await Sdk.StockDataCorrelation.BlockRequestSecurityClass.GetListSecuritiesByMarket(new List<Market>() { market });
                 var pr = result.FirstOrDefault((it) => it.Key.Equals(market));
                 if (!pr.Equals(default(KeyValuePair<String, Security>)))
                 {

@@ -603,7 +603,7 @@ namespace Weldalio.Widgets
                 Label lb = new Label()
                 {
                     HorizontalAlignment = HorizontalAlignment.Center,
-                    VerticalAlignment = VerticalAlignment.Center
+                    VerticalAlignment = System.Windows.VerticalAlignment.Center
                 };
 
                 #region
