@@ -1,13 +1,15 @@
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
+using Weldalio.Sdk;
 
 namespace Weldalio.Widgets
 {
     /// <summary>
     /// The members of the chart group's grid that its partials, packs and masks call and that no shipped
     /// partial of this class declares (the older chart_group_Widget's are the guide): the
-    /// tests whether a point or the mouse is off the charts, the cross line at the mouse, the float window update, the
-    /// trend axis shared with the other charts.
+    /// tests whether a point or the mouse is off the charts, the cross line at the mouse, the float window updates, the
+    /// trend axis shared with the other charts, the candle chart's title bar.
     /// </summary>
     public partial class ChartGroupWidget
     {
@@ -70,6 +72,46 @@ namespace Weldalio.Widgets
                 UpdateUiInfo(position, cross_line_position);
             }
             FloatWindowLocationUpdate(position, cross_line_position);
+        }
+
+        /// <summary>
+        /// After new data, the float window's figures again at the cross line (the mask's x) for the given
+        /// point, while the cross line is on and a chart reports them.
+        /// </summary>
+        private void replied_updatefloat(Point position)
+        {
+            if (!menu_is_show_cross_line || chart_which_has_summary_reporter == null)
+            {
+                return;
+            }
+            UpdateUiInfo(position, new Point(grid_mask.mouse_x_value, position.Y));
+        }
+
+        /// <summary>
+        /// The candle chart's title bar, docked in this order: the period name (not in the right_likeGT style),
+        /// the security name, the indicator box when asked, the moving-average panel, the overlay grid (three
+        /// Auto columns).
+        /// </summary>
+        private void set_candle_pack_title_bar(ChartWidget candle_navi, bool show_index_set_combox)
+        {
+            candle_navi.core_chart.top_bar.Content = title_dock_panel;
+            if (_chart_style_type != ChartGroupType.right_likeGT)
+            {
+                title_dock_panel.Children.Add(r_k_name_lab);
+            }
+            title_dock_panel.Children.Add(security_name_lab);
+            if (show_index_set_combox)
+            {
+                IndexSetCombox = MakeCombox();
+                title_dock_panel.Children.Add(IndexSetCombox);
+            }
+            title_dock_panel.Children.Add(title_ma_panel);
+            title_dock_panel.Children.Add(title_dock_over_lap);
+            DockPanel.SetDock(title_dock_over_lap, Dock.Left);
+            for (int i = 0; i < 3; i++)
+            {
+                title_dock_over_lap.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            }
         }
 
         /// <summary>
