@@ -20,6 +20,8 @@ namespace Weldalio.Core
     Double = Floating,
     /// <summary>The type a field requested by bare id is given (as DataModelConstants gives it).</summary>
     unknown = UserDefined,
+    /// <summary>The beat pane's name for a text value (its empty opening-price placeholder).</summary>
+    STRING_MATCH = String,
     /// <summary>Whole numbers shown in 万/亿 units, 32-bit ones and prices (FieldTextConverter's cases; the next free numbers).</summary>
     Int64 = 10,
     Int32 = 11,

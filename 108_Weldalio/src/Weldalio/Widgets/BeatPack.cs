@@ -158,7 +158,7 @@ namespace Weldalio.Widgets
                     parent_canvas.axis_x.show_last = false;
                     // Wider panes get 12 x divisions and narrower ones 6, so the labels do not
                     // crowd together.
-                    if (ActualWidth > 400)
+                    if (parent_canvas.ActualWidth > 400)
                     {
                         parent_canvas.axes.x_ratios = Misc.average_layout(12);
                         parent_canvas.grid_lines.x_ratios = Misc.average_layout(12);

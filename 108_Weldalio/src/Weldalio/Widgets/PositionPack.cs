@@ -7,6 +7,8 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.UI;
 
+using Weldalio.DataModel.Business;
+
 namespace Weldalio.Widgets
 {
     /// <summary>
