@@ -8,6 +8,7 @@ using Weldalio.Sdk.Util;
 using Weldalio.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Weldalio.Sdk.StockNameQuery;
 
 namespace Weldalio.Sdk.MCP.ToosEngine.Tools
 {

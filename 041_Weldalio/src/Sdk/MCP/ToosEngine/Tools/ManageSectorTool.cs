@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Weldalio.Sdk.StockNameQuery;
 
 namespace Weldalio.Sdk.MCP.ToosEngine.Tools
 {

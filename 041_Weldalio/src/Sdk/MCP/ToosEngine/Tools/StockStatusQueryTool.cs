@@ -9,6 +9,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.Util;
 using Weldalio.Sdk.Util;
 using Newtonsoft.Json.Linq;
+using Weldalio.Sdk.StockNameQuery;
 
 namespace Weldalio.Sdk.MCP.ToosEngine.Tools
 {
