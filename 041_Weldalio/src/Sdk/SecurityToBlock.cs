@@ -31,6 +31,9 @@ namespace Weldalio.Sdk
 
         public bool IsBeiJingA(Security security) => IsInBlock(Blocks.BeiJingA, security);
 
+        /// <summary>A Beijing exchange stock whose code was switched (the 北交所存量切换 block).</summary>
+        public bool IsBeiJingToggle(Security security) => IsInBlock(Blocks.BeiJingToggle, security);
+
         /// <summary>A Hong Kong security of the CNY-traded block (人民币 counter).</summary>
         public bool IsHKCNYSecurity(Security security) => security != null && security.Market.IsOneOfHongkong() && IsInBlock(Blocks.RMB, security);
 

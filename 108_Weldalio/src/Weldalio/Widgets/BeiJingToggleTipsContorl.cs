@@ -10,6 +10,7 @@ using Weldalio.Sdk.ModuleModel;
 using System.Windows.Controls;
 using Weldalio.Sdk;
 using System.Windows.Media;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets
 {
@@ -98,7 +99,7 @@ namespace Weldalio.Widgets
                 var linkinfo = StockLinkClass.instance.GetStockLink("Stock_144_GZ_BJ").FirstOrDefault(it => it.Key == sec.Code.ToString()).Value;
                 if (!string.IsNullOrEmpty(linkinfo))
                 {
-                    var infos = linkinfo.Split(":");
+                    var infos = linkinfo.Split(':');
                     // Any entry that does not split into exactly two parts is ignored.
                     if (infos.Count() == 2)
                     {

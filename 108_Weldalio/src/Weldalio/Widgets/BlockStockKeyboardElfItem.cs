@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.Sdk;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using System.Windows;
@@ -56,7 +57,7 @@ namespace Weldalio.Widgets
             MarketTextBlock.SetForegroundKey(BrushKeys.C4);
             format_panel.Children.Add(MarketTextBlock);
             tipText.SetFontSizeKey(FontKeys.Smaller);
-            tipText.Padding = Weldalio.Sdk.ThickNessHelper.zero;
+            tipText.Padding = ThickNessHelper.zero;
             tipText.MinHeight = 14.0d;
 
             Content = format_panel;

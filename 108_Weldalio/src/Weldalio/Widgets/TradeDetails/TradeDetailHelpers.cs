@@ -5,6 +5,7 @@ using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using System;
 using System.Threading.Tasks;
+using TimeHelper = Weldalio.Util.TimeHelper;
 
 namespace Weldalio.Widgets.TradeDetails
 {
