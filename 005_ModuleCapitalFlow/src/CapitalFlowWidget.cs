@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 
 namespace Module.CapitalFlow
 {

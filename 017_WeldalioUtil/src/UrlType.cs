@@ -194,5 +194,6 @@ namespace Weldalio.Util
         IndicatorSquareModel,
         StrategyBacktestingSquareDetail,
         DomainWhiteList,
+        GlobalsettingBindTelephoneUrl,
     }
 }

@@ -174,7 +174,7 @@ namespace module
         private void do_request(Security security)
         {
             // A bad security gets no request, but a subscription is still made afterwards.
-            if (security.IsBad)
+            if (Security.IsNullOrBad(security))
                 return;
             var arg = new RealtimeRequestArgs(security, new Field[] { QuoteField.m_nflag });
             DataService.Current.Provider.SendRequest(arg).DoneUI

@@ -16,6 +16,8 @@ namespace Module.BigTradeHistory {
 	using Weldalio.Sdk.Misc;
 	using Weldalio.Sdk.Quotes;
 	using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+	using TradeHistoryReplyData = Weldalio.Sdk.Quotes.TradeHistoryReplyData;
+	using Theme = Weldalio.UI.Theme;
 	using Weldalio.Core;
 	
 	public class BigTradeHistoryWidget:Widget, ISecuritySettable{

@@ -9,6 +9,8 @@ using System.Windows.Input;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using TradeHistoryReplyData = Weldalio.Sdk.Quotes.TradeHistoryReplyData;
+using Theme = Weldalio.UI.Theme;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Threading;

@@ -17,6 +17,8 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using TradeHistoryReplyData = Weldalio.Sdk.Quotes.TradeHistoryReplyData;
+using Theme = Weldalio.UI.Theme;
 using Weldalio.Sdk.Misc;
 using Module.BigTradeHistory;
 

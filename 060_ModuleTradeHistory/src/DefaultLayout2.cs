@@ -10,6 +10,7 @@ using Weldalio.Sdk.Cache;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Core;
+using TradeHistoryReplyData = Weldalio.Sdk.Quotes.TradeHistoryReplyData;
 
 namespace Module.TradeHistory
 {
@@ -59,10 +60,10 @@ namespace Module.TradeHistory
                     // adds live trades for the current day.
                     Task.Factory.StartNew(() =>
                     {
-                        SuperTradeCache.instance.RequestDetailTrade(_security, TradeFields, _CurTime.ToString("yyyyMMdd"), OnCacheRequestReplyData);
+                        SuperTradeCache.instance.RequestDetailTrade(_security, Weldalio.Core.Protocols.WeldalioHelper.ConverListFiled(TradeFields), _CurTime.ToString("yyyyMMdd"), (code, date, data) => OnCacheRequestReplyData(code, date, new TradeHistoryReplyData(data)));
                     });
 
-                    SubScribeId = SuperTradeCache.instance.SubScribeDetailTrade(_security, TradeFields, OnCachePushData);
+                    SubScribeId = SuperTradeCache.instance.SubScribeDetailTrade(_security, Weldalio.Core.Protocols.WeldalioHelper.ConverListFiled(TradeFields), (code, data) => OnCachePushData(code, new TransactionHistoryPushData(data)));
                 }
                 else
                 {

@@ -4,6 +4,9 @@ namespace Module.TradeHistory
     using Weldalio.Sdk.Controls;
     using Weldalio.Sdk.Quotes;
     using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+    using TradeHistoryReplyData = Weldalio.Sdk.Quotes.TradeHistoryReplyData;
+    using Theme = Weldalio.UI.Theme;
+    using Weldalio.UI.Controls;
     using Weldalio.Sdk.ModuleModel;
     using System;
     using System.Collections.Generic;
@@ -349,7 +352,7 @@ namespace Module.TradeHistory
                 var args = new TradeHistoryRequestArgs(_security, BigDataList[FirstIndex].Key, _data_grid.Items.Count + 2, TradeFields);
                 RequestCount = _data_grid.Items.Count + 2;
                 _history_requestor = DataService.Current.Provider.SendRequest(args);
-                _history_requestor.RequestReplied += (_, data) => DoHistoryData(data as TradeHistoryReplyData, KeyAction.KeyUp);
+                _history_requestor.RequestReplied((_, data) => DoHistoryData(data as TradeHistoryReplyData, KeyAction.KeyUp));
                                
             }
             else
@@ -484,7 +487,7 @@ namespace Module.TradeHistory
             // coloured against it from the start. Futures and spot use the previous settlement;
             // other markets, or a NaN settlement, fall back to the previous close. If both are
             // NaN, the old value stays.
-            _pre_close_requestor.RequestReplied += (_, data) =>
+            _pre_close_requestor.RequestReplied((_, data) =>
             {
                 var data1 = data as RealtimeReplyData;
                 
@@ -506,7 +509,7 @@ namespace Module.TradeHistory
                 }
                 request_transaction_history_data();
                 
-            };
+            });
         }
 
 
@@ -522,7 +525,7 @@ namespace Module.TradeHistory
                 _history_requestor.Cancel();
 
             _history_requestor = DataService.Current.Provider.SendRequest(args);
-            _history_requestor.RequestReplied += (_, data) => DoHistoryData(data as TradeHistoryReplyData,KeyAction.None); ;
+            _history_requestor.RequestReplied((_, data) => DoHistoryData(data as TradeHistoryReplyData,KeyAction.None));
 
 
             var subs_args = new TransactionHistorySubscriptionArgs("index_futures_page.subscribe", _security, TradeFields);

@@ -4,6 +4,7 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using ReplyData = Weldalio.Sdk.ReplyData;
 using System;
 using System.Collections.Generic;
 using System.Linq;

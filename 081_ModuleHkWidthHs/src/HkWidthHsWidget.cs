@@ -13,6 +13,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using ReplyData = Weldalio.Sdk.ReplyData;
 using Weldalio.Core;
 
 namespace Module.HkWidthHs {

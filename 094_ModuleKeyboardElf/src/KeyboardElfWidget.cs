@@ -74,7 +74,7 @@ namespace Module.KeyboardElf {
                           if (e.Key == Key.ImeProcessed) {
                             if (e.ImeProcessedKey >= Key.A && e.ImeProcessedKey <= Key.Z ||
                                 (e.ImeProcessedKey >= Key.D0 && e.ImeProcessedKey <= Key.D9 ||
-                                 e.ImeProcessedKey.IsNumPad() || e.ImeProcessedKey == Key.Back ||
+                                 Weldalio.UI.Controls.KeyExtension.IsNumPad(e.ImeProcessedKey) || e.ImeProcessedKey == Key.Back ||
                                  e.ImeProcessedKey == Key.Return || e.ImeProcessedKey == Key.Delete)) {
                               inputbox.Focus();
                             }

@@ -1,5 +1,6 @@
 using CefSharp;
 using Weldalio.Sdk;
+using Weldalio.Sdk.Community;
 using Weldalio.UI.StandardWindows;
 using Weldalio.Util;
 using System;

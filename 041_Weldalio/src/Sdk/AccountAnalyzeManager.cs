@@ -9,7 +9,7 @@ namespace Weldalio.Sdk
     {
         private static AccountAnalyzeManager _instance;
         public Action ShowAuthWindow;
-        public Action ReStartCalculate;
+        public Action<string, string> ReStartCalculate;
         public Func<Task<string>> GetUserInfo;
         public Action<string, bool> ShowTradeDetailWindow;
         public Action ExitAccountAnalyze;

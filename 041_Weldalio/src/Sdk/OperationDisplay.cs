@@ -7,6 +7,7 @@ using System.Windows.Input;
 using Weldalio.Core;
 using System.Windows.Media;
 using Weldalio.UI.Controls;
+using Weldalio.Common;
 
 
 namespace Weldalio.Sdk

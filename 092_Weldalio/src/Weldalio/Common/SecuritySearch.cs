@@ -180,7 +180,7 @@ namespace Weldalio.Common
                         // digits and editing keys are checked there.
                         if ((e.ImeProcessedKey >= Key.A && e.ImeProcessedKey <= Key.Z)
                                 || (e.ImeProcessedKey >= Key.D0 && e.ImeProcessedKey <= Key.D9)
-                                || e.ImeProcessedKey.IsNumPad()
+                                || Weldalio.UI.Controls.KeyExtension.IsNumPad(e.ImeProcessedKey)
                                 || e.ImeProcessedKey == Key.Back
                                 || e.ImeProcessedKey == Key.Return
                                 || e.ImeProcessedKey == Key.Delete)

@@ -21,6 +21,9 @@ namespace Weldalio.Core.Protocols
     {
         private static readonly DateTime ServerEpoch = new DateTime(1970, 1, 1, 8, 0, 0, DateTimeKind.Utc);
 
+        /// <summary>The quote fields of a field list (the ones a quote request or subscription takes), in order.</summary>
+        public static List<QuoteField> ConverListFiled(this IEnumerable<Field> fields) => fields.OfType<QuoteField>().ToList();
+
         /// <summary>
         /// A server time stamp (seconds) as the time in the zone timeZone (seconds west of UTC, as
         /// ConvertTimeArg counts) with or without daylight saving.
