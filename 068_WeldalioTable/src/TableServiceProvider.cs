@@ -8,7 +8,7 @@ namespace Weldalio.Table
     /// and the converters and managers it registers once, through InitConvert, when the table
     /// infrastructure is set up (subscribers of InfrastructureInitializing do that).
     /// </summary>
-    public class TableServiceProvider
+    public partial class TableServiceProvider
     {
         public static TableServiceProvider Instance { get; } = new TableServiceProvider();
 
@@ -25,6 +25,11 @@ namespace Weldalio.Table
         public IStockWarnInterface StockWarnService { get; private set; }
 
         public ICommonMenuInterface CommonMenuService { get; private set; }
+
+        /// <summary>
+        /// The quote server requests of the tables.
+        /// </summary>
+        public IRequestInterface RequestService { get; set; }
 
         /// <summary>
         /// Whether favourites can be pinned to the top of their table.

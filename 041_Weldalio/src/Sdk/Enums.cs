@@ -81,6 +81,16 @@ namespace Weldalio.Sdk
         DoingNow = action,
         // The header menus' name for the plain action of a click (Ruling 3).
         Default = action,
+        // The chart group's names for the action of a click (Ruling 3), and for no type.
+        Yes = action,
+        Chart = action,
+        Active = action,
+        Actively = action,
+        Common = action,
+        CID_COM_BURYING_CLICK = action,
+        UnKnown = None,
+        none = None,
+        button = action,
     }
 
     public enum BratenorInputDevice
@@ -98,6 +108,17 @@ namespace Weldalio.Sdk
         button = mouse,
         // A device the caller does not know (the trade-detail cache's 'Unknown').
         Unknown = none,
+        // The chart group's names (Ruling 3): a mouse click, no device, keyboard or mouse (next free).
+        Click = mouse,
+        IT_Click = mouse,
+        left_click = mouse,
+        LeftMouseBtn = mouse,
+        BTN = mouse,
+        CID_COM_INPUT = mouse,
+        Nonsense = none,
+        UnKnown = none,
+        KeyboardMouse = 4,
+        mouse_or_keyboard = KeyboardMouse,
     }
 
     public enum BratenorUserInput
@@ -122,6 +143,18 @@ namespace Weldalio.Sdk
         mouse_left = click,
         button = click,
         Click = click,
+        // The chart group's names (Ruling 3): a click, no input, a right click (next free).
+        Mouse = click,
+        Left = click,
+        UT_Common = click,
+        ToolButtonClick = click,
+        ReadMoreDetail = click,
+        CID_COM_INPUT_SET = click,
+        setting = click,
+        Nonsense = none,
+        Invalid = none,
+        unknown = none,
+        Right = 10,
     }
 
     public enum ChartGroupBarTypes
@@ -208,6 +241,10 @@ namespace Weldalio.Sdk
         SmallWindowRequestPosition,
         // Named by 063's place-order menu and held by no file: next free.
         trading_command,
+        // Named by the chart group's futures position lines and order menu; next free.
+        Card,
+        CancelSub,
+        UserSelectChange,
     }
 
     public enum ConvertMethod
@@ -234,6 +271,10 @@ namespace Weldalio.Sdk
         ConditionLineSet,
         ConditionEraser,
         ConditionStatusCancel,
+        // The chart group's subscriptions to the futures helper (positions, resting orders, stop lines); next free.
+        Position,
+        Resting,
+        UpSD,
     }
 
     /// <summary>
@@ -261,6 +302,12 @@ namespace Weldalio.Sdk
         SendMessage,
         // Named by 063's place-order menu and held by no file: next free.
         shell,
+        // Named by the chart group (subscribe to an event, ask for its state, refresh the cost and resting
+        // lines, order from the chart); next free.
+        Add,
+        Get,
+        RefreshCostRest,
+        OrderOrSelectToCDJF,
     }
 
     /// <summary>

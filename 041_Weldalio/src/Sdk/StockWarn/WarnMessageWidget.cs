@@ -143,7 +143,7 @@ namespace Weldalio.Sdk.StockWarn
                         StreamReader viewinfoReader = new StreamReader(localStorage);
                         var cloudWarnResultDataList = viewinfoReader.ReadToEnd();
                         viewinfoReader.Close();
-                        WarnController.Instance.CloudWarnResultDataList = JsonSerializer.Deserialize<List<StockWarnMessageData>>(cloudWarnResultDataList, null);
+                        WarnController.Instance.CloudWarnResultDataList = JsonSerializer.Deserialize<List<StockWarnMessageData>>(cloudWarnResultDataList, (JsonSerializerOptions)null);
                     }
                 }
             }

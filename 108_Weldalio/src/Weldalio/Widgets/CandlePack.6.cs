@@ -1,3 +1,5 @@
+using static Weldalio.Table.PushJobsExtension;
+
 namespace Weldalio.Widgets
 {
     using Weldalio.Core;
@@ -5,6 +7,7 @@ namespace Weldalio.Widgets
     using Weldalio.Core.DataModel;
     using Weldalio.Core.Protocols;
     using Weldalio.Sdk;
+    using ChangeAxisType = Weldalio.Common.ChangeAxisType;
     using Weldalio.Sdk.Controls;
     using Weldalio.UI;
     using Weldalio.UI.Controls;

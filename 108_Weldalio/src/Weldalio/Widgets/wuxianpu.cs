@@ -7,6 +7,8 @@ using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.UI;
 
+using RuntimeMonitor = Weldalio.Common.RuntimeMonitor;
+
 namespace Weldalio.Widgets
 {
     /// <summary>
@@ -24,6 +26,9 @@ namespace Weldalio.Widgets
     /// </summary>
     public class ploy_wuxianpu_line_series : polyline_series
     {
+        /// <summary>Set by the five-line-spectrum pack on its five lines.</summary>
+        public bool is_wuxianpu;
+
         public ploy_wuxianpu_line_series()
         {
         }
