@@ -97,7 +97,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 try
                 {
                     // 通过依赖注入容器获取服务
-                    if (!McpBridge.TryResolve<Weldalio.Core.Services.IMcpChartIndicator>(out var chartService))
+                    if (!McpBridge.TryResolve<Weldalio.Sdk.IMcpChartIndicator>(out var chartService))
                     {
                         LoggerAi.Error($"IMcpChartIndicator 服务不可用 [toolId: {toolId}]");
                         SetResultOnce((false, null, false, "图表指标服务不可用"));

@@ -64,7 +64,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 try
                 {
                     // 通过依赖注入容器获取服务
-                    if (!McpBridge.TryResolve<Weldalio.Core.Services.IMcpComponent>(out var componentService))
+                    if (!McpBridge.TryResolve<Weldalio.Sdk.IMcpComponent>(out var componentService))
                     {
                         LoggerAi.Error($"IMcpComponent 服务不可用 [toolId: {toolId}]");
                         SetResultOnce((false, null, "组件服务不可用"));

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.DataApi;
+using Weldalio.Core.Interfaces.DataAccess.Business;
 using Newtonsoft.Json.Linq;
 
 namespace Weldalio.Sdk.MCP.ToosEngine.Tools
