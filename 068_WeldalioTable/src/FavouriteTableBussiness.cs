@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
+using Weldalio.Widgets.WeldalioTable;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;

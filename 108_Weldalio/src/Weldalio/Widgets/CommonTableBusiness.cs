@@ -5,6 +5,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Datas;
 using Weldalio.Widgets.WeldalioTable;
+using Weldalio.Table;
 using System;
 using System.Collections.Generic;
 using System.Linq;
