@@ -6,6 +6,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Datas;
 using Weldalio.Widgets.WeldalioTable;
 using Weldalio.Table;
+using SortArgs = Weldalio.Core.SortArgs;
 using System;
 using System.Collections.Generic;
 using System.Linq;
