@@ -22,6 +22,7 @@ using System.Windows.Threading;
 using Weldalio.Sdk.Misc;
 using Weldalio.Plugin.Interface;
 using Weldalio.Util;
+using OS = Weldalio.Util.OS;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -19,6 +19,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using MsLogicalTreeHelper = System.Windows.LogicalTreeHelper;
 using Weldalio.Common;
+using RecursiveLayouter = Weldalio.Common.RecursiveLayouter;
 using Weldalio.Table.BaseModel;
 
 namespace Weldalio.NanoApps.LegacyPages

@@ -8,6 +8,7 @@ using Weldalio.Context;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Table;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.DataVisualization.Interface;

@@ -17,6 +17,9 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using ITimerCallBackSettable = Weldalio.Core.ITimerCallBackSettable;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using Weldalio.Table;
+using SortArgs = Weldalio.Core.SortArgs;
 
 namespace Weldalio.Plugins
 {

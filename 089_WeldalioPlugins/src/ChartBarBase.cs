@@ -1,5 +1,6 @@
 using Weldalio.Common;
 using Weldalio.Core;
+using Weldalio.DataVisualization;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

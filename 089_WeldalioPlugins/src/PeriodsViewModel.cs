@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.DataVisualization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;

@@ -1,5 +1,4 @@
 using Weldalio.Plugin.Interface;
-using Weldalio.Plugin.Settings;
 
 namespace Weldalio.Plugins
 {
@@ -57,17 +56,5 @@ namespace Weldalio.Plugins
         {
             return new SummaryRankMTPlugin(director);
         }
-    }
-
-    public class SummaryRankMTSecureSettings
-    {
-    }
-
-    public class SummaryRankMTOptions : PluginSettingsObject<SummaryRankMTGeneralSettings, SummaryRankMTSecureSettings>
-    {
-        public SummaryRankMTOptions(PluginSettings serializedSettings) : base(serializedSettings) { }
-
-        public SummaryRankMTOptions(SummaryRankMTGeneralSettings generalSettings, SummaryRankMTSecureSettings secureSettings)
-            : base(generalSettings, secureSettings) { }
     }
 }

@@ -21,6 +21,9 @@ using Weldalio.Context.Interface.MCP;
 using Newtonsoft.Json.Linq;
 
 using Weldalio.Plugin.Settings;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using IQuoteFieldsSettable = Weldalio.Context.IQuoteFieldsSettable;
+using PageNames = Weldalio.Context.Misc.PageNames;
 namespace Weldalio.Plugins
 {
     public class SummaryRankMTPlugin : MTPluginBase<SummaryRankMTOptions, SummaryRankMTGeneralSettings,

@@ -24,12 +24,12 @@ using Weldalio.Context.Interface.MCP;
 using Weldalio.UI;
 using System.Windows.Media;
 using Weldalio.Sdk;
-using ColorConverter = Weldalio.Table.BaseModel.ColorConverter;
 using Color = System.Windows.Media.Color;
 using System.Collections.Concurrent;
 using Weldalio.Plugin.Interface;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Input;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Plugins
 {

@@ -19,6 +19,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using PageNames = Weldalio.Context.Misc.PageNames;
+using Weldalio.Table;
 // ReSharper disable AsyncConverter.AsyncAwaitMayBeElidedHighlighting
 
 namespace Weldalio.NanoApps

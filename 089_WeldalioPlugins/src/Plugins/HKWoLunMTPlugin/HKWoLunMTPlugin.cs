@@ -60,7 +60,7 @@ namespace Weldalio.Plugins.Plugins.HKWoLunMTPlugin
                     HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled,
                     Margin = new Thickness(1, 0, 0, 1)
                 };
-                var browser = new CefWinformBrowser(DispatchType.Quotation)
+                var browser = new CefWinformBrowser(DispatchType.Quote)
                 {
                     Url = "http://client.quotes.example/html/hkus-homepage/html/index.html#/ganggu"
                 };

@@ -20,5 +20,16 @@ namespace System.Collections.Generic
                 continue;
             }
         }
+
+        /// <summary>
+        /// Empties the queue, as .NET Framework's ConcurrentQueue has no Clear.
+        /// </summary>
+        public static void Clear<T>(this System.Collections.Concurrent.ConcurrentQueue<T> queue)
+        {
+            while (queue.TryDequeue(out _))
+            {
+                continue;
+            }
+        }
     }
 }

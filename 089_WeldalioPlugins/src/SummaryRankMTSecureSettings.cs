@@ -1,0 +1,6 @@
+namespace Weldalio.Plugins
+{
+    public class SummaryRankMTSecureSettings
+    {
+    }
+}
