@@ -8,6 +8,8 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 
 namespace Weldalio.Sdk.StockWarn
 {

@@ -1,4 +1,5 @@
 using System;
+using DrawLineTools_instance = Weldalio.Common.DrawLineTools_instance;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -8,6 +9,7 @@ using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
+using OverlappedControl = Weldalio.DataVisualization.Component.OverlappedControl;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
@@ -429,7 +431,7 @@ namespace Weldalio.Widgets
                                     // security seen, then asked to drop the compared one.
                                     DrawLineTools_instance.instance.m_overlap_control = new OverlappedControl(true, cur_sec);
                                 }
-                                DrawLineTools_instance.instance.m_overlap_control.remove_one_security(cur_sec, ss);
+                                OverlappedControl.remove_one_security(cur_sec, ss);
                             }
                         };
 
