@@ -54,5 +54,13 @@ namespace Weldalio.Core
     front_adjusted = Forward,
     BACK = Backward,
     kInverse = Backward,
+    before_slipt_share = Exclude,
+    No = Exclude,
+    Unknown = Exclude,
+    // The drawing tools' names: unadjusted, and forward-adjusted (FuQuan, the saved code 1 as the RightManagers
+    // read it; Opened, the adjustment turned on).
+    Normal = Exclude,
+    FuQuan = Forward,
+    Opened = Forward,
   }
 }

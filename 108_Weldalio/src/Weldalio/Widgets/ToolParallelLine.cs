@@ -14,7 +14,7 @@ namespace Weldalio.Widgets
 		{
 			try
 			{
-				MemoryStream memoryStream = new(Resource.Line);
+				MemoryStream memoryStream = new(Module.Charting.Resource.Line);
                 ToolCursor = new Cursor(memoryStream);
 			}
 			catch (Exception)
@@ -110,7 +110,7 @@ namespace Weldalio.Widgets
 				new Point(point.X + 1, point.Y),
 				new Point(point.X + 1, point.Y), 
 				drawingCanvas.LineWidth, 
-				DrawingCanvas_instance.get_instance().ObjectColor));
+				DrawingCanvas_instance.get_instance().ObjectColor, 0, 1, true));
 		}
 	}
 }
