@@ -7,6 +7,7 @@ namespace Module.TradeHistory
     using TradeHistoryReplyData = Weldalio.Sdk.Quotes.TradeHistoryReplyData;
     using Theme = Weldalio.UI.Theme;
     using Weldalio.UI.Controls;
+    using Weldalio.DataModel.Business;
     using Weldalio.Sdk.ModuleModel;
     using System;
     using System.Collections.Generic;
@@ -406,7 +407,7 @@ namespace Module.TradeHistory
             // the space.
             if (_data_grid.Columns.Count > 5)
             {
-                if (_security.market == Markets.ForeignFutures)
+                if (_security.Market == Markets.ForeignFutures)
                 {
                     _data_grid.Columns[0].Width = _column_configs[0].width + 30;
                     _data_grid.Columns[1].Width = _column_configs[1].width + 35;
@@ -423,7 +424,7 @@ namespace Module.TradeHistory
 
 
                 }
-                else if (_security.market.IsOneOf(Markets.ShangHaiFutures,
+                else if (_security.Market.IsOneOf(Markets.ShangHaiFutures,
                                                   Markets.DaLianFutures,
                                                   Markets.ZhengZhouFutures))
                 {
@@ -441,7 +442,7 @@ namespace Module.TradeHistory
                     _data_grid.Columns[4].Visibility = Visibility.Visible;
                     _data_grid.Columns[5].Visibility = Visibility.Hidden;
                 }
-                else if (_security.market == Markets.PreciousMetal)
+                else if (_security.Market == Markets.PreciousMetal)
                 {
                     
                     _data_grid.Columns[0].Width =_column_configs[0].width + 75;
@@ -477,7 +478,7 @@ namespace Module.TradeHistory
         public void RequestAllStart()
         {
             StopDataFeed();
-            if (security.IsBad || RowCount <= 0)
+            if (Security.IsNullOrBad(security) || RowCount <= 0)
                 return;
             
             //********************pre_close
@@ -496,7 +497,7 @@ namespace Module.TradeHistory
                 
                 double prev_close = data1.data[_security][QuoteField.prev_close].ValueAs<double>();
                 double prev_settlement = data1.data[_security][QuoteField.pre_settlement].ValueAs<double>();
-                if (_security.market.IsFutureOrSpot && !double.IsNaN(prev_settlement) )
+                if (_security.Market.IsFutureOrSpot() && !double.IsNaN(prev_settlement) )
                 {
                     _pre_settlement = prev_settlement;
                 }
@@ -698,7 +699,7 @@ namespace Module.TradeHistory
             // shown.
             if (double.IsNaN(item.latest_transaction_volume))
             {
-                if (security.market.IsNotOneOf(Markets.PreciousMetal))
+                if (security.Market.IsNotOneOf(Markets.PreciousMetal))
                 {
                     return false;
                 }
@@ -853,7 +854,7 @@ namespace Module.TradeHistory
 
                 
                 dr[DEAL_TIME] = new RowValue("", time, null, new Thickness(0), null);
-                dr[PRICE] = new item_data_value(chengjiao.ToString("F" + _security.profile.price_decimal), abc);
+                dr[PRICE] = new item_data_value(chengjiao.ToString("F" + _security.GetCodeDecimal()), abc);
                 dr[COUNT] = new RowValue(xianliang.ToString("F0"), "", getmark(bids), new Thickness(0),  direction_color);
                 dr[OPEN] = new item_data_value(open.ToString("F0"), "Brush.Macro");
                 dr[PING] = new item_data_value(close.ToString("F0"), "Brush.Macro");
@@ -930,9 +931,9 @@ namespace Module.TradeHistory
             // two-character codes are considered.
             if (market.Length == 2)
             {
-                if (!security.IsBad)
+                if (!Security.IsNullOrBad(security))
                 {
-                    if (security.market.ToString().IndexOf(market) == 1)
+                    if (security.Market.ToString().IndexOf(market) == 1)
                     {
                         RestartDataFeed();
                     }

@@ -283,11 +283,11 @@ namespace Module.TradeHistory
             Security sec = (LayoutSlider.SelectedItem as WidgetLayout).current_security; ;
             // Only two-character market codes are considered, and a bad security never triggers a
             // restart.
-            if (market.Length == 2 && !sec.IsBad)
+            if (market.Length == 2 && !Security.IsNullOrBad(sec))
             {
                 // Matches only when the code starts at the second character of the security's
                 // market text; a match at index 0 or later than 1 is ignored.
-                if (sec.market.ToString().IndexOf(market) == 1)
+                if (sec.Market.ToString().IndexOf(market) == 1)
                 {
                     this.RestartDataFeed();
                 }

@@ -66,6 +66,37 @@ namespace Weldalio.Sdk.Community
             }
         }
 
+        /// <summary>
+        /// Shows a page of the community: a window type of "post" (any case) shows it in the post
+        /// window, any other in the detail window as its first tab. Each window is made on first use.
+        /// </summary>
+        public void ShowCommunityWindow(string title, string url, string windowType)
+        {
+            if (string.Equals(windowType, "post", System.StringComparison.OrdinalIgnoreCase))
+            {
+                if (PostWindow == null)
+                {
+                    InitPostWindow();
+                }
+                PostBrowser.nagevite(url);
+                if (!string.IsNullOrEmpty(title))
+                {
+                    PostWindow.SetTitleContent(title);
+                    PostWindow.Title = title;
+                }
+                PostWindow.Show();
+                PostWindow.Activate();
+                return;
+            }
+            if (CommunityWindow == null)
+            {
+                InitCommunityWindow();
+            }
+            CommunityDetailsNavigate.Tablist.Insert(0, new TabContentModel { Url = url, Title = title });
+            CommunityWindow.Show();
+            CommunityWindow.Activate();
+        }
+
         public void InitPostWindow()
         {
             PostWindow = new WeldalioWindow(false, false);
