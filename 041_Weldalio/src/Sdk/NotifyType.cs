@@ -36,6 +36,11 @@ namespace Weldalio.Sdk
         Content = Normal,
 
         /// <summary>
+        /// A question (the chart settings' delete confirmation): the normal box, as YesNo
+        /// </summary>
+        Question = Normal,
+
+        /// <summary>
         /// A notice with one button: the normal box, whose other button the caller hides
         /// </summary>
         Ok = Normal
