@@ -17,9 +17,6 @@ using System.Xml.Serialization;
 
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
-using Weldalio.NanoApps.Managers;
-using Weldalio.NanoApps.SampleModules.Controls;
-using Weldalio.NanoApps.SampleModules.Core;
 using Weldalio.Sdk;
 using Weldalio.UI.Theming;
 using Product.B2B.Center;

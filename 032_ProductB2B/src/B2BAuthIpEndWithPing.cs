@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Coder;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using System.Net;

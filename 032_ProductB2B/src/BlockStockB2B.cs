@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Sdk;
 using Weldalio.Core;
-using Weldalio.Common.Protocol.DataStructure.Users;
 
 namespace Product.B2B
 {

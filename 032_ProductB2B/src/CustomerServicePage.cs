@@ -4,7 +4,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using System.Windows.Interop;
 using Weldalio.Sdk.WebIntegration;
-using Weldalio.Sdk.Internet;
 using System.Net.Http;
 using Newtonsoft.Json.Linq;
 

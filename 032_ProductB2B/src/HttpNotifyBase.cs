@@ -1,9 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json.Serialization;
-using Weldalio.Client;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Utils;
 using Weldalio.Sdk;
 
 namespace Product.B2B

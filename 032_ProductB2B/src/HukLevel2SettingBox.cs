@@ -6,7 +6,6 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Weldalio.Sdk.Components;
 using Weldalio.Sdk.WebIntegration;
 
 namespace Product.B2B

@@ -1,5 +1,3 @@
-using Weldalio.Core.Stocks;
-using Weldalio.TelnoRex.Appender;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using static Weldalio.Sdk.NewProtocol;

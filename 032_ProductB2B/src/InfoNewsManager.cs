@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using Weldalio.Core;
 using System.Threading.Tasks;
-using Weldalio.Core.Net;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Proto;
 using Weldalio.Sdk;
 
 namespace Product.B2B

@@ -1,7 +1,5 @@
 namespace Product.B2B
 {
-    using Weldalio.Core.Settings;
-    using Weldalio.TelnoRex;
     using Weldalio.Plugin.Settings;
 
     /// <summary>

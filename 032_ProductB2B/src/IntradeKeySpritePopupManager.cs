@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.CoreUI;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using System.Windows;

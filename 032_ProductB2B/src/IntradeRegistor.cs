@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Weldalio.Common;
 using Weldalio.Core;
 using System.Windows;
-using WeldalioNext.B2B.Modules.Util;
 
 namespace Product.B2B
 {

@@ -1,4 +1,3 @@
-using Weldalio.Core.Plugin;
 using Weldalio.Plugin.Interface;
 using Weldalio.Sdk;
 using System.Collections.Generic;

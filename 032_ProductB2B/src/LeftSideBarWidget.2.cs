@@ -1,6 +1,5 @@
 using Weldalio.Util;
 using Weldalio.Core;
-using Weldalio.Core.Interfaces.Securities;
 using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.LayoutManager;
 using Weldalio.LayoutManager.Layout;
@@ -22,11 +21,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using Weldalio.Sdk.Privilege;
 using Weldalio.Core.DataModel;
-using Weldalio.Sdk.Practitioner;
-using Weldalio.Sdk.Protocol;
-using Weldalio.Sdk.Update;
 using System.IO;
 
 namespace Product.B2B

@@ -1,7 +1,6 @@
 using Weldalio;
 using Weldalio.Api.Quotes;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Components;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
 using System;

@@ -1,11 +1,7 @@
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using Weldalio.Sdk.UserApp;
-using Weldalio.Sdk.Configuration;
 using Product.B2B;
-using Weldalio.Config;
-using Weldalio.Sdk.UI;
 using Weldalio.Core; namespace Product.B2B.TorbeVel
 {
     /// <summary>

@@ -1,4 +1,3 @@
-using Product.B2B.Pages;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -10,7 +9,6 @@ using Weldalio.UI;
 using System.Windows.Interactivity;
 using Weldalio.Core;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Core.TimeSale.NativeBroker;
 
 namespace Product.B2B
 {

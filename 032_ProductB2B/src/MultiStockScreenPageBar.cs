@@ -1,4 +1,3 @@
-using Product.B2B.Pages;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,7 +12,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.Core;
 using System.Windows.Interactivity;
-using Product.B2B.Pages.Workspaces;
 using System.Windows.Media;
 
 namespace Product.B2B

@@ -1,4 +1,3 @@
-using WeldalioNext.B2B.Modules.File;
 using System.Collections.Generic;
 
 namespace Product.B2B

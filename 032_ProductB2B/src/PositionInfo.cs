@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Entities;
 using Weldalio.Sdk;
 using System.Text.Json.Serialization;
 

@@ -1,5 +1,3 @@
-using Weldalio.Core.Internal;
-using Weldalio.Core.Localization;
 using Weldalio.Sdk;
 using System;
 using System.Collections.Generic;

@@ -12,8 +12,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 using Weldalio.Widgets;
-using Weldalio.Core.Filter;
-using Weldalio.Core.Prices;
 using Weldalio.Core.DataModel;
 using static Weldalio.Sdk.NewProtocol;
 using System.Collections.Generic;

@@ -7,12 +7,8 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Media;
 using Weldalio.Core;
-using Weldalio.Core.Exceptions;
-using Weldalio.Framework;
-using Weldalio.Token;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Product.Staff.Exclusive;
 
 namespace Product.B2B
 {

@@ -1,14 +1,4 @@
-using Weldalio.B2B.Api;
-using Weldalio.B2B.Api.Quote;
-using Weldalio.B2B.Closeout;
-using Weldalio.B2B.Controls;
-using Weldalio.B2B.Properties;
 using Weldalio.Core;
-using Weldalio.Core.Logging;
-using Weldalio.Core.Quotes;
-using Weldalio.Core.Quotes.Initial;
-using Weldalio.ZenveFenClients.pre;
-using Weldalio.Sdk.Platform;
 using Syleren.Identity.Client.UserInterface;
 using System;
 using System.Collections.Generic;
@@ -29,28 +19,15 @@ using rr = Weldalio.Core.Language;
 using som = Weldalio.B2B.Api.Quote.Stockopedia;
 using MessageBox = Weldalio.UI.Controls.WeldalioMessageBox;
 using B2BMainApp = WeldalioNext.B2B.Modules;
-using Weldalio.B2B.Api.DataConnector;
-using Weldalio.B2B.TradeLogic;
 using Weldalio.UI.Controls;
 using Weldalio.Core.Common;
-using Weldalio.Core.Rt.RealtimeObject;
 using Syleren.Identity.Client;
-using Weldalio.ClientCore.Identity;
 using System.Collections.Concurrent;
-using Weldalio.Core.LogSystem;
-using Weldalio.B2B.QuotBar;
-using Weldalio.B2B.Forms.IntelligentAlarm;
-using Weldalio.B2B.TransactionAPI.Base;
 using _Timer = System.Timers.Timer;
 using Weldalio.Core.Interfaces;
 using WinForms = System.Windows.Forms;
 using System.Windows.Media.Animation;
-using Weldalio.Core.Financial.Universal;
 using Label_2 = System.Windows.Controls.Label;
-using Weldalio.B2B.TradeLogic.Authorization.Authenticate;
-using Weldalio.Core.Financial;
-using Weldalio.B2B.TradeLogic.Core.UaaLevel2;
-using Weldalio.B2B.Api.Quote.Stockopedia.Structure;
 
 namespace Product.B2B
 {

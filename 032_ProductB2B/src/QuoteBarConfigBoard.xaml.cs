@@ -12,7 +12,6 @@ namespace Product.B2B
     using System.Windows.Threading;
     using System.Xml.XPath;
     using Weldalio.Core;
-    using Weldalio.Sdk.Common.Interface;
     using Weldalio.UI;
     using Weldalio.UI.Controls;
 

@@ -10,7 +10,6 @@ using System.Windows.Markup;
 using System.Xml;
 using System.Xml.Serialization;
 using Weldalio.Core;
-using Weldalio.Core.Protocols.WeldalioProtocol;
 using Weldalio.Core.DataModel;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.Environment;
 using Weldalio.Sdk;
 using System;
 using System.Collections.Generic;

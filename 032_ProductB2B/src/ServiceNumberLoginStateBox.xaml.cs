@@ -1,4 +1,3 @@
-using Weldalio.Core.Stocks.Enums;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using static Weldalio.Sdk.NewProtocol;

@@ -1,14 +1,9 @@
 using System.Collections.Generic;
 using Weldalio.Common;
 using Weldalio.UI.Theming;
-using Product.B2B.Features.StrategyPanel;
-using WeldalioNext.B2B.Modules.Util;
 using System.Net.Http;
-using Product.B2B.Features.OrderManager.DataModels;
 using Weldalio.Core;
 using System.Xml;
-using Weldalio.Quotes;
-using Product.B2B.Features.PowerOrder;
 
 namespace Product.B2B
 {

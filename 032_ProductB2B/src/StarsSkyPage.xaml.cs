@@ -10,9 +10,7 @@ using Weldalio.UI.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
 using Blocks = Weldalio.Core.Blocks;
-using Weldalio.Sdk.ui;
 using Weldalio.UI;
-using Weldalio.Communications;
 
 namespace Product.B2B
 {

@@ -1,5 +1,4 @@
 using Weldalio.UI.Controls;
-using WeldalioNext.B2B.Common;
 
 namespace Product.B2B
 {

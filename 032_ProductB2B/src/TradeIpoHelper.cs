@@ -4,9 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text.Json.Serialization;
 using Weldalio.B2B;
-using Weldalio.B2B.B2BService;
 using Weldalio.Core;
-using Weldalio.Core.Net;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 

@@ -1,15 +1,7 @@
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
-using Weldalio.Sdk.DataList;
-using Weldalio.Sdk.Net;
 using static Weldalio.Sdk.NewProtocol;
-using Weldalio.Sdk.Utils;
-using Weldalio.WindowsForm.Controller;
-using Weldalio.WindowsForm.Controller.DataListControl;
-using Weldalio.WindowsForm.Controller.Load;
-using Weldalio.WindowsForm.Controller.V2Controler;
-using Product.B2B.B2BProduct;
 using System;
 using System.Collections.Generic;
 using System.Text;

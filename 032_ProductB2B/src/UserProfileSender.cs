@@ -1,4 +1,3 @@
-using Weldalio.Common.Core;
 using Product.B2B.BehaviorAnalysis;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;

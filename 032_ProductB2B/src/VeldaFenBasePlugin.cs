@@ -1,6 +1,5 @@
 namespace Product.B2B
 {
-    using Weldalio.Api.Trade;
     using Weldalio.Common;
     using Weldalio.Core;
     using Weldalio.Plugin.Interface;
@@ -8,7 +7,6 @@ namespace Product.B2B
     using Weldalio.Plugins;
     using Weldalio.Sdk;
     using Weldalio.UI.Controls;
-    using Product.Controller;
     using System;
     using System.Windows;
     using System.Windows.Controls;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
-using WeldalioNext.B2B.Modules.LocalWatchList;
 using static Weldalio.Sdk.NewProtocol;
 
 namespace Product.B2B

@@ -1,6 +1,5 @@
 using B2BProduct.B2BWatchListService;
 using Weldalio.Core;
-using Weldalio.TelnoRex;
 using Weldalio.Sdk;
 using System;
 using System.Linq;
@@ -8,9 +7,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using B2BComm.Tests.IntergrationTests.WatchListTest;
-using Weldalio.Core.LogRecords;
-using Weldalio.Core.Utility;
-using Weldalio.GUI;
 using Block = Weldalio.Core.Block;
 using UserInfoChangedEventArgs = Weldalio.Core.UserInfoChangedEventArgs;
 

@@ -8,7 +8,6 @@ using Weldalio.Sdk;
 using Weldalio.Core.DataModel;
 using System.Collections.ObjectModel;
 using Stopwatch = System.Diagnostics.Stopwatch;
-using Weldalio.Core.Extensions;
 using System.Windows.Input;
 
 namespace Product.B2B

@@ -4,9 +4,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using WeldalioNext.B2B.Common;
 using Product.B2B;
-using Weldalio.B2B.B2BBizUI.TradeEntry.Common;
 using Weldalio.Sdk.Auth;
 
 namespace Product.B2B

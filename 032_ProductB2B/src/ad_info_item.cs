@@ -2,7 +2,6 @@ using Weldalio;
 using Weldalio.UI;
 using Weldalio.Sdk;
 using Weldalio.Core;
-using Weldalio.Core.Prices;
 using Weldalio.Core.DataModel;
 
 namespace Product.B2B

@@ -1,6 +1,5 @@
 using System.Windows.Controls;
 using Weldalio.Core;
-using Weldalio.Core.Blocks;
 using Weldalio.Core.Interfaces;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

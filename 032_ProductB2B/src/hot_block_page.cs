@@ -1,7 +1,5 @@
-using Weldalio.Cef;
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Console;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

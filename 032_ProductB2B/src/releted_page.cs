@@ -6,7 +6,6 @@ using Weldalio.UI.Controls;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Weldalio.Cef;
 using Weldalio.Sdk.Util;
 
 namespace Product.B2B

@@ -1,7 +1,5 @@
 using Weldalio.B2B;
-using Weldalio.B2B.B2BService;
 using Weldalio.Core;
-using Weldalio.Core.Net;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using System;

@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
-using Weldalio.NanoApps.Events;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using Weldalio.Sdk.Extensions;
 using Weldalio.UI;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using Weldalio.Api.Common;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;

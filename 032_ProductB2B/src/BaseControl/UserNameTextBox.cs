@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio;
 using Weldalio.Core;
-using Weldalio.Net;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using static Weldalio.Sdk.NewProtocol;

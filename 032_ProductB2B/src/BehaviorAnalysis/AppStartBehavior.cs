@@ -1,6 +1,5 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
-using WeldalioNext.B2B.Common;
 using System.Text.Json.Serialization;
 
 namespace Product.B2B.BehaviorAnalysis

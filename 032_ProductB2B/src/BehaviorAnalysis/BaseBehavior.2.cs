@@ -3,7 +3,6 @@ using System.Text;
 using System.Text.Json.Serialization;
 using Product.B2B.BehaviorAnalysis;
 using static Product.B2B.BehaviorAnalysis.BehaviorPropertyNames;
-using WeldalioNext.B2B.Modules.Common;
 using Weldalio.Sdk;
 namespace Product.B2B.BehaviorAnalysis
 {

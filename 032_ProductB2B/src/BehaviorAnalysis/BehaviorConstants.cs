@@ -1,5 +1,3 @@
-using WeldalioNext.B2B.Common;
-using WeldalioNext.User;
 using Weldalio.Sdk;
 using System.Collections.Generic;
 using System.IO;

@@ -1,8 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
-using WeldalioNext.B2B.Common;
-using Product.B2B.Utilities;
 using System;
 using System.Collections.Generic;
 using System.IO;

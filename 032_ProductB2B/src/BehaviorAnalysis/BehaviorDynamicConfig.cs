@@ -1,5 +1,4 @@
 using Weldalio.Core.Protocols;
-using Product.B2B.Utilities;
 using System;
 using System.IO;
 using System.Net.Http;

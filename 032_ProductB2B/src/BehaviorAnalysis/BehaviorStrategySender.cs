@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using System.Collections.Generic;
 using Weldalio.Sdk;
 
-using WeldalioNext.B2B.Common;
 
 namespace Product.B2B.BehaviorAnalysis
 {

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.DataModel.System;
 using Weldalio.Sdk;
 using System.Text.Json.Serialization;
 

@@ -1,6 +1,5 @@
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using WeldalioNext.B2B.Modules.Common;
 using Weldalio.Sdk;
 using Product.B2B.BehaviorAnalysis;
 using static Product.B2B.BehaviorAnalysis.BehaviorPropertyNames;

@@ -1,6 +1,5 @@
 using Weldalio.Common;
 using Weldalio.Core;
-using Weldalio.Core.DataInterface;
 using Weldalio.NanoApps;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

@@ -1,4 +1,3 @@
-using Weldalio.Core.Rule;
 
 namespace Product.B2B.Defines
 {

@@ -1,4 +1,3 @@
-using Weldalio.NanoApps.GradeAdmissionAssessment;
 using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

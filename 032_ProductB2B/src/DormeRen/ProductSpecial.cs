@@ -1,22 +1,14 @@
 using Weldalio.NanoApps;
-using Weldalio.NanoApps.FavouritesGroup;
 using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Sdk;
-using Weldalio.Sdk.HPanels;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.MultiGroup;
 using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using Weldalio.Sdk.Trade;
 using System.Windows;
-using Weldalio.Sdk.AppFile;
-using Weldalio.Sdk.PopUpSearchWindow;
-using Weldalio.TelnoRex;
 using ZenveFen.NET.SDK;
-using Weldalio.Sdk.OpenAPI;
 using Weldalio.Api.Quotes;
-using Weldalio.Quotes;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Product.B2B.DormeRen

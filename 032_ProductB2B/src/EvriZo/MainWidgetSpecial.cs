@@ -1,9 +1,7 @@
 namespace Product.B2B.EvriZo
 {
     using Weldalio.Core;
-    using Weldalio.Core.Framework;
     using Weldalio.Sdk.ModuleModel;
-    using Weldalio.Sdk.NanoApps;
 
     internal class MainWidgetSpecial : MainWidget
     {

@@ -4,7 +4,6 @@ namespace Product.B2B.EvriZo
 
     using Weldalio.Core;
     using Weldalio.Sdk;
-    using Weldalio.Sdk.BidAskBoard;
 
     /// <summary>
     /// Broker settings for the watchlist, default securities, resource swaps and feature switches.

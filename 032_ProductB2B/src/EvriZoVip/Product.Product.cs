@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Forms;
-using Weldalio.Common.Configuration;
 
 namespace Product.B2B.EvriZoVip
 {

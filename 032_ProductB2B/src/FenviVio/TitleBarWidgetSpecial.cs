@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Adapters;
 using Weldalio.Sdk.ModuleModel;
 
 namespace Product.B2B.FenviVio

@@ -2,7 +2,6 @@ using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Fund;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 

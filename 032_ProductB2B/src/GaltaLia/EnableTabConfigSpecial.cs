@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.NanoApps.LegacyPages;
-using Weldalio.NanoApps.LegacyPages.Quote;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using static Weldalio.UI.Theme;

@@ -2,8 +2,6 @@ using Weldalio;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.NanoApps.LegacyPages;
-using Weldalio.NanoApps.LegacyPages.Quote.Columns;
-using Weldalio.NanoApps.LegacyPages.Quote;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using static Weldalio.UI.Theme;

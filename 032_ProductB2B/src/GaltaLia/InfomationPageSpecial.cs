@@ -1,11 +1,9 @@
 using Weldalio;
-using Weldalio.Common.LayoutStructure;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Plugins;
 using Weldalio.Sdk;
-using Weldalio.Sdk.LayoutManager;
 using static Weldalio.UI.Theme;
 using System.Windows;
 using System.Windows.Automation;

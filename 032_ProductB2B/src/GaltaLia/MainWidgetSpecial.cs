@@ -3,12 +3,9 @@ using Weldalio.Common;
 using Weldalio.Widgets;
 using System.Windows;
 
-using Weldalio.UGC.Service.Framework.UnifiedControl;
 
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.ViewModels;
-using Weldalio.Common.Widgets;
 using Weldalio.Api;
 
 namespace Product.B2B.GaltaLia

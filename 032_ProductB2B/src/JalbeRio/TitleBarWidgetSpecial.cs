@@ -1,4 +1,3 @@
-using Weldalio.NanoApps.B2BBase.TitleBar;
 using Weldalio.Sdk;
 using System.Collections.Generic;
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using Weldalio.NanoApps;
 using System.Windows.Controls;
-using Product.B2B.ModuleModel;
 using Newtonsoft.Json;
 using Product.B2B;
 using Product.B2B.BaseControl;

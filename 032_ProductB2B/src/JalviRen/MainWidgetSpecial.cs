@@ -1,4 +1,3 @@
-using Weldalio.Plugin.Interface.Quotation;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 

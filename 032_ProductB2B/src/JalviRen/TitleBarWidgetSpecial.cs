@@ -3,8 +3,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows;
 using System.Windows.Controls;
-using Weldalio.Core.Sdk;
-using Weldalio.NanoApps.LegacyPages.MarketBlockNavigation.Pages;
 using System.Collections.Generic;
 
 namespace Product.B2B.JalviRen

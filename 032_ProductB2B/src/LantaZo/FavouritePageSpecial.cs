@@ -1,6 +1,4 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.Databases;
-using Weldalio.Sdk.Translate.ViewModel;
 
 namespace Product.B2B.LantaZo
 {

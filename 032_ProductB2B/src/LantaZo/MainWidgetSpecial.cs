@@ -1,6 +1,5 @@
 using Weldalio.Common;
 using Weldalio.LayoutManager;
-using Weldalio.Sdk.Event;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows;
 

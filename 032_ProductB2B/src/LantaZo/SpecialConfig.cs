@@ -2,9 +2,6 @@ using System.Collections.Generic;
 using Weldalio.Sdk.Trace;
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Event;
-using Weldalio.CorePro.DataModel.BidAskBoard;
-using Weldalio.CorePro.DataModel.FundFlow;
 
 namespace Product.B2B.LantaZo
 {

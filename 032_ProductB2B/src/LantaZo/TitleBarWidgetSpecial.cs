@@ -4,16 +4,11 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using System.Collections.Generic;
 using System.Windows;
-using Weldalio.Sdk.Event;
 using Weldalio.UI.Controls;
-using Weldalio.Sdk.Database;
-using Weldalio.Sdk.Session.Connector;
 using System;
 using Product.B2B.NormeVik;
-using Product.B2B.Notice;
 using System.Windows.Controls;
 using System.Runtime.CompilerServices;
-using Weldalio.TelnoRex;
 
 namespace Product.B2B.LantaZo
 {

@@ -1,4 +1,3 @@
-using Weldalio.CorePro.Command.TradeCommandConfiguration;
 
 namespace Product.B2B.LantaZo
 {

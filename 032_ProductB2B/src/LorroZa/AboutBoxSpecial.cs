@@ -1,5 +1,4 @@
 using Weldalio.Core.Protocols;
-using Weldalio.Sdk.Core.Theme;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using System;

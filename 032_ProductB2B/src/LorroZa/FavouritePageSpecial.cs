@@ -1,5 +1,4 @@
 using Weldalio.NanoApps.LegacyPages;
-using Weldalio.Sdk.Widgets.ToolBars;
 
 namespace Product.B2B.LorroZa
 {

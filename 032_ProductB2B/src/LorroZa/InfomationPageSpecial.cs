@@ -1,8 +1,6 @@
 using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.SeekPage.Presenter;
-using Weldalio.Sdk.Widgets;
 using Weldalio.UI.Controls;
 using static Weldalio.NanoApps.LegacyPages.InformationPage;
 

@@ -1,7 +1,6 @@
 using Weldalio.Common;
 using Weldalio.Core;
 using Weldalio.NanoApps.LegacyPages;
-using Product.B2BMainResource;
 
 namespace Product.B2B.LorveRel
 {

@@ -1,13 +1,8 @@
-using Weldalio.LoginModel;
 using System.Collections.Generic;
-using Weldalio.N.EasyControl.UserControls;
-using Weldalio.Sdk.LoginPage;
 using System.Resources;
-using Weldalio.Common.GlobalVariable;
 using System.Windows;
 using System.Windows.Controls;
 using Product.B2B.BaseControl;
-using Product.B2BMainResource;
 
 namespace Product.B2B.LorveRelLogin
 {

@@ -1,10 +1,7 @@
 using Weldalio.NanoApps.LegacyPages;
 using TabNames = Weldalio.NanoApps.LegacyPages.TabNames;
-using Weldalio.NanoApps.NewPage;
 using Weldalio.Sdk;
 using System.Windows;
-using WeldalioNext.Sdk.AppRouting;
-using Weldalio.NanoApps.New.Page;
 
 namespace Product.B2B.MelleTor
 {

@@ -2,7 +2,6 @@ using CefSharp;
 using Weldalio.Core;
 using Weldalio.Sdk.WebIntegration;
 using Product.B2B.NormeVik;
-using Product.B2B.NormeVik.DBB.UI;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -10,20 +9,10 @@ using System.Windows;
 using Weldalio.Sdk;
 using System.Text.Json;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Localized;
-using Weldalio.Sdk.Platform.WebProxy;
 using Weldalio.Sdk.SelfStockExtention;
-using Weldalio.Sdk.WebIntegration.Protocol;
-using Product.B2B.NormeVik.MarginTradeAgreement;
-using Product.B2B.NormeVik.Page;
-using Product.B2B.NormeVik.JalsavanFund;
-using Product.B2B.NormeVik.IPX;
-using Product.B2B.NormeVik.BJMCG;
 using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Trade;
 using WebExtensionExtentions.SelfStockExtention;
-using Weldalio.X;
-using WeldalioNext.B2B.Modules;
 using System.Text.Json.Serialization;
 
 namespace Product.B2B.NormeVik

@@ -1,6 +1,4 @@
-using Weldalio.CoreNext.Asset.Service;
 using Weldalio.NanoApps.LegacyPages;
-using Weldalio.NanoApps.LegacyPages.TabNames;
 
 namespace Product.B2B.RalriVik
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Product.B2B.SpecialConfig;
 using Weldalio.NanoApps.LegacyPages;
 
 namespace Product.B2B.RalvoVio

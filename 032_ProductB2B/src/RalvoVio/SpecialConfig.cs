@@ -1,4 +1,3 @@
-using Product.B2B.SpecialConfig;
 
 namespace Product.B2B.RalvoVio
 {

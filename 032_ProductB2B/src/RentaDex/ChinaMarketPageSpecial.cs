@@ -1,11 +1,8 @@
 using Weldalio.NanoApps.LegacyPages;
 using TabNames = Weldalio.NanoApps.LegacyPages.TabNames;
-using Weldalio.NanoApps.NewPage;
-using Weldalio.NanoApps.New.Page;
 using Weldalio.Sdk;
 using System.Windows;
 using System.Windows.Controls;
-using WeldalioNext.Sdk.AppRouting;
 
 namespace Product.B2B.RentaDex
 {

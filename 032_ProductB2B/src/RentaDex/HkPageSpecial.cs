@@ -7,7 +7,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.HKIntroduction;
 
 namespace Product.B2B.RentaDex
 {

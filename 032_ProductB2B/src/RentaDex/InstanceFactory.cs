@@ -1,16 +1,10 @@
-using Product.B2B.RentaDexPersonCenter;
 using Product.B2B.RentaDexLogin;
-using Weldalio.Core.Chart;
-using Weldalio.NanoApps.ExternalIntegration.ChartAccessor;
 using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Sdk;
-using Weldalio.Sdk.ExpandBusiness.CMS.Collections;
-using Weldalio.Sdk.Module.Csr;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using Weldalio.NanoApps.NewPage;
 
 namespace Product.B2B.RentaDex
 {

@@ -1,5 +1,3 @@
-using Weldalio.NanoApps.TagPages.Iwencai;
-using Weldalio.NanoApps.TagPages.Iwencai.Page;
 using System.Net.Http;
 using System.Windows;
 

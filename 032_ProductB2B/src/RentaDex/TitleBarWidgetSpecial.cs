@@ -7,13 +7,7 @@ using Weldalio.UI.Controls;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.SearchEngine;
-using Weldalio.NanoApps.NewPage;
-using Weldalio.Sdk.ExpandBusiness.TitleBar;
-using Weldalio.Sdk.ExpandBusiness.TitleBar.InfomationNotice;
 using ZenveFen.ZenveFenCommunicationSDK.Busniess.StrategyFavourite;
-using Weldalio.Sdk.NoticeAndQuality.abstraction;
-using Weldalio.Sdk.ExpandBusiness.BusinessDetect.abstraction;
 
 namespace Product.B2B.RentaDex
 {

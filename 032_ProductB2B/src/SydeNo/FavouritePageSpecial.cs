@@ -1,4 +1,3 @@
-using Weldalio.B2B.Service;
 
 namespace Product.B2B.SydeNo
 {

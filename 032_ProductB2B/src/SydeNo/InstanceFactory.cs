@@ -1,5 +1,3 @@
-using Product.B2B.SydeNoLogin;
-using Weldalio.B2B.Event;
 using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Sdk.ModuleModel;
 

@@ -1,4 +1,3 @@
-using Weldalio.B2B.Event;
 
 namespace Product.B2B.SydeNo
 {

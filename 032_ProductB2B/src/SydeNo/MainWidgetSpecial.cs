@@ -1,8 +1,6 @@
 using Weldalio.Common;
-using Weldalio.N.EasyControl.UserControls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.ModuleModel.Page;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,6 +1,4 @@
 using Weldalio.Common;
-using Product.B2BMain.Infrastructure;
-using Product.Resource;
 using System.Net.NetworkInformation;
 
 namespace Product.B2B.SydeNo

@@ -4,7 +4,6 @@ using Weldalio.B2B;
 using System.Collections.Generic;
 using Weldalio.Common;
 using System.Windows.Controls;
-using Product.B2BMainResource;
 
 namespace Product.B2B.SydeNo
 {

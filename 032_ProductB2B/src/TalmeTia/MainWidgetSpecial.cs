@@ -1,8 +1,5 @@
-using Product.B2B.FundFlowDetail;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Container;
-using Product.B2B.QuoteCenter;
 namespace Product.B2B.TalmeTia
 {
     /// <summary>

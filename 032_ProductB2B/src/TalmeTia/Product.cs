@@ -1,6 +1,5 @@
 using Weldalio.Sdk;
 using Weldalio.Core.Protocols;
-using Weldalio.WeldalioPlugIn;
 
 namespace Product.B2B.TalmeTia
 {

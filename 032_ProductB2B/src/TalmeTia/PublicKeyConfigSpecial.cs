@@ -1,4 +1,3 @@
-using Product.B2B.TalmeTiaUtils;
 
 namespace Product.B2B.TalmeTia
 {

@@ -1,5 +1,4 @@
 using Autofac.Features.Variance;
-using Weldalio.Core.CommLib.Trade;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 

@@ -1,14 +1,8 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Net;
-using Weldalio.Sdk.Net.Http;
-using Weldalio.Sdk.NoviceGuide;
-using Weldalio.Sdk.UI;
-using Weldalio.Sdk.UserApp;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;
-using Product.B2B.TorbeVelUIModule;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Threading;

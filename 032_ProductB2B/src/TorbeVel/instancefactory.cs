@@ -1,4 +1,3 @@
-using Product.B2B.TorbeVelLogin;
 
 namespace Product.B2B.TorbeVel
 {

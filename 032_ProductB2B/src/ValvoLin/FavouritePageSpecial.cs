@@ -1,4 +1,3 @@
-using Weldalio.NanoApps.LegacyPages.Favourite;
 
 namespace Product.B2B.ValvoLin
 {

@@ -1,4 +1,3 @@
-using Weldalio.NanoApps.LegacyPages.Favourite;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 

@@ -1,12 +1,6 @@
-using Weldalio.CommonInfo;
 using Weldalio.Core.Protocols;
-using Weldalio.NanoApps.NewPage;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Enumerate;
-using Weldalio.Sdk.ExpandBusiness.TitleBar;
-using Weldalio.Sdk.ExpandBusiness.TitleBar.InfomationNotice;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.SearchEngine;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Controls;
 using System;

@@ -4,7 +4,6 @@ namespace Product.B2B.ZalmeVo
 	using System.Collections.Generic;
 	using System.Windows;
 	using System.Windows.Controls;
-	using Weldalio.Api.Quotes.Protobuf;
 	using Weldalio.Core.Protocols;
 	using Weldalio.Sdk;
 	using Weldalio.Sdk.ModuleModel;

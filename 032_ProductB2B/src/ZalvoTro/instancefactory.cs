@@ -1,4 +1,3 @@
-using Product.B2B.ZalvoTroLogin;
 
 namespace Product.B2B.ZalvoTro
 {

@@ -14,8 +14,6 @@ namespace Product.Voyager
     using Weldalio.Sdk.ModuleModel;
     using Product.Voyager;
     using Newtonsoft.Json.Linq;
-    using Weldalio.Sdk.Paging.Controls;
-    using Weldalio.Sdk.Paging;
     using Weldalio.Sdk.Quotes;
 
     public partial class AiSimilarityPage : WidgetLayout, ISecuritySettable, IGroupable

@@ -1,5 +1,4 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.Dispatcher;
 using System.Windows.Controls;
 
 using System.Windows.Threading;

@@ -8,7 +8,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk;
 using System.Data;
 using Weldalio.Sdk.Controls;
-using Weldalio.Unclassified;
 using Weldalio.Sdk.Quotes;
 using F = Weldalio.Sdk.QuickBrushes;
 using System.Windows;

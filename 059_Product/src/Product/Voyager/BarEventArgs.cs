@@ -1,5 +1,4 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.SystemEvents;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Product.Voyager.Common;
 
 namespace Product.Voyager
 {

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.SystemEvents;
 using Weldalio.UI.Controls;
 namespace Product.Voyager
 {

@@ -5,9 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.SystemEvents;
 
-using Weldalio.Sdk.Command;
 using System.Windows.Media;
 namespace Product.Voyager
 {

@@ -8,9 +8,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Functional;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Module.FixedModules;
 using Weldalio.Sdk.Quotes;
 
 namespace Product.Voyager

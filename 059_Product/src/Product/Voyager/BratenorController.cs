@@ -1,7 +1,5 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.Bratenor;
 using Weldalio.Sdk.Common;
-using Weldalio.Sdk.ModuleModel.Layout;
 using System.Windows;
 using Product.Voyager.BRATENOR;
 using Weldalio.Tool;

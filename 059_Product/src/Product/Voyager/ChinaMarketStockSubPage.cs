@@ -4,14 +4,11 @@ using System.Linq;
 using System.Windows;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Jumpers;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Misc;
 using System.Windows.Controls;
 using Weldalio.Sdk.Quotes;
 using System.Windows.Input;
-using Weldalio.Sdk.PlayStatus;
-using Weldalio.Sdk.playback_event;
 using Weldalio.UI.Controls;
 
 namespace Product.Voyager

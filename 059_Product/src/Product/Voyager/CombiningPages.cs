@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Automation;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.BlockStrategyFilter;
 using Weldalio.Core;
 using System.Windows.Shapes;
 using Weldalio.UI.Controls;

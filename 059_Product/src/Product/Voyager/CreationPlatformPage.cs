@@ -1,11 +1,9 @@
 using CefSharp;
-using Weldalio.Diy.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Newtonsoft.Json;
-using Product.Sunny.Modules.Tabs;
 using System.Windows;
 using System.Windows.Automation;
 using System.Windows.Controls;

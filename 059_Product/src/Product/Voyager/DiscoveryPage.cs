@@ -1,7 +1,5 @@
 using CefSharp;
-using Weldalio.Diy.Controls;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Component;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;

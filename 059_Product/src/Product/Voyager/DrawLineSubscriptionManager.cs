@@ -6,7 +6,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using Weldalio.Sdk;
-using Weldalio.DrawLineLib.Model;
 using Weldalio.DrawLineLib.Util;
 using Newtonsoft.Json.Linq;
 

@@ -10,8 +10,6 @@ using System.Linq;
 using Weldalio.Sdk.Controls;
 using F = Weldalio.Sdk.QuickBrushes;
 using xy = Weldalio.ProfileSourceString;
-using Product.Desktop;
-using Weldalio.Unclassified;
 
 namespace Product.Voyager
 {

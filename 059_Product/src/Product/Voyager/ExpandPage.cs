@@ -1,4 +1,3 @@
-using Weldalio.Diy.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;

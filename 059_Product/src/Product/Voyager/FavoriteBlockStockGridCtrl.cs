@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Command;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 using System.Windows.Media.Animation;

@@ -1,4 +1,3 @@
-using Product.Voyager.Common;
 
 namespace Product.Voyager
 {

@@ -6,7 +6,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using Weldalio.Layout.Order;
 
 namespace Product.Voyager
 {

@@ -9,7 +9,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Contents;
 using Product.Voyager;
 
 namespace Product.Voyager

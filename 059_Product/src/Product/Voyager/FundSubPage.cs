@@ -4,11 +4,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Weldalio.Sdk;
-using Weldalio.Sdk.ConfigManager;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Functional;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Module.FixedModules;
 using Weldalio.Sdk.Quotes;
 
 namespace Product.Voyager

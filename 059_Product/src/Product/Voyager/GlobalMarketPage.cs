@@ -7,9 +7,7 @@ using System.Windows.Input;
 using Weldalio.Core;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Layout;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Wml;
  
  namespace Product.Voyager
 {

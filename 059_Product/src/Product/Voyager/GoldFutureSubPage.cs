@@ -5,7 +5,6 @@ using System.Windows.Input;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
-using Product.Voyager.CommonModules;
 
 namespace Product.Voyager
 {

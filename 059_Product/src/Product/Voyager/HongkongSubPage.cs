@@ -10,7 +10,6 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.AutomationTest;
 using Weldalio.UI.Controls;
 
 namespace Product.Voyager

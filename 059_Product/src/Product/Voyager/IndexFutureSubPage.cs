@@ -8,7 +8,6 @@ using Weldalio.Sdk.ModuleModel;
 using System.Windows.Input;
 using System.Windows.Automation;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.AutomationTest;
 
 namespace Product.Voyager
 {

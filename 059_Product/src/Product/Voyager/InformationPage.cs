@@ -4,8 +4,6 @@ namespace Product.Voyager
     using System.Windows.Controls;
     using System.Windows.Media.Effects;
     using Weldalio.Sdk;
-    using Weldalio.Sdk.Paging.Controls;
-    using Weldalio.Sdk.Paging;
     using Weldalio.Sdk.Controls;
     using Product.Voyager;
     using Weldalio.Sdk.ModuleModel;

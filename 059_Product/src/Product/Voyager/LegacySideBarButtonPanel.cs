@@ -6,7 +6,6 @@ using System.Windows.Media;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Util.Extension;
 using EventAggregatorExtension = Weldalio.Sdk.IEventAggregatorExtension;
 using WindowsMediaStretch = System.Windows.Media.Stretch;
 using System.Windows.Controls;

@@ -10,7 +10,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Plugin;
 using Weldalio.Sdk.Util;
 using Weldalio.NanoApps.LegacyPages;
-using Weldalio.NanoApps.Models.CustomPlugins;
 using Weldalio.Sdk;
 using System.Text;
 using Weldalio.Sdk.Service;

@@ -9,7 +9,6 @@ namespace Product.Voyager
     using MethodDecorator.Fody.OrderingPrecedence;
     using System.Linq;
     using Autofac;
-    using Weldalio.NanoApps.Maintain;
     using System.Net.Http;
     using Weldalio.Util;
     using Weldalio.Core.DataModel;

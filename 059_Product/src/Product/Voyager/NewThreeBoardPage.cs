@@ -7,7 +7,6 @@ using Product.Voyager;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Contents;
 using Weldalio.Sdk.Quotes;
 
 namespace Product.Voyager

@@ -1,14 +1,11 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.ChartModel;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Logger;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using WeldalioWinUI.Chart;
 using MQP.CPMap;
-using Product.News;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.Theming;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 

@@ -17,7 +17,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
-using Weldalio.Core.Temp;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Plugin;
 using Weldalio.Sdk.ModuleModel;
@@ -27,9 +26,6 @@ using Weldalio.Sdk.WebIntegration;
 
 using Dsp.DspManager;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Managers;
-using Weldalio.Core.Protocol.Proto_Markets;
-using Weldalio.Sdk.Extra;
 using Microsoft.Win32;
 
 namespace Product.Voyager {

@@ -6,7 +6,6 @@ namespace Product.Voyager
     using Weldalio.Sdk.Controls;
     using Weldalio.Sdk.ModuleModel;
     using Weldalio.Sdk.Quotes;
-    using Weldalio.Sdk.TradeWorker;
     using System;
     using System.Collections.Generic;
     using System.Windows;

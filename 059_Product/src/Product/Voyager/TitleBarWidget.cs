@@ -39,7 +39,6 @@ using Weldalio.Sdk.StockWarn;
 using Weldalio.Sdk.Trade;
 using Weldalio.Sdk.Util;
 using Weldalio.Sdk.WebIntegration;
-using Weldalio.Sdk.Widgets;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Theming;

@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Input;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Misc;
-using Weldalio.Sdk.Forex;
 
 namespace Product.Voyager {
     //! 全球市场

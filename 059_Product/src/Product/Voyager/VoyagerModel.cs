@@ -1,12 +1,10 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.ButlerService;
 using Weldalio.Sdk.ModuleModel;
 using static Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Newtonsoft.Json;
-using Product.Voyager.Update;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

@@ -9,10 +9,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Media;
-using Weldalio.Sdk.Pulgins14;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.Quotes.Kline;
-using Weldalio.SkinProvider;
 
 namespace Product.Voyager
 {

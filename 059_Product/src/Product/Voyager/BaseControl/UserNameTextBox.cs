@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Weldalio.Core.FileManager;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;

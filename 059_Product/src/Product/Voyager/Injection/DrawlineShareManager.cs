@@ -1,7 +1,5 @@
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
-using Weldalio.DataVisualization.Interface.Wrapper;
 using Weldalio.DrawLineLib.ConfigModels;
-using Weldalio.Indicator.Chart;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Tip;

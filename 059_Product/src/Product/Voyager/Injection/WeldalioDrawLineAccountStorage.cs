@@ -1,4 +1,3 @@
-using Weldalio.Core.Platform;
 using Weldalio.UGC;
 using Weldalio.Sdk;
 using System;

@@ -1,4 +1,3 @@
-using Weldalio.Context.Tools.PlatformInfo;
 using Weldalio.Core.Operations;
 using Product.Voyager.Trade.TradeProtocol.TradeInterfaces;
 using System.IO;

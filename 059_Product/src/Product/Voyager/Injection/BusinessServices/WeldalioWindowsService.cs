@@ -1,6 +1,3 @@
-using Weldalio.CefSharp.Wpf;
-using Weldalio.DataModel.Business.Constants;
-using Weldalio.DataModel.Business.Helpers;
 using Weldalio.Notification;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;

@@ -1,16 +1,8 @@
 using Weldalio.Context;
-using Weldalio.Context.Tools.ThreadingProtocol;
 using Weldalio.Core;
-using Weldalio.Core.DataModel.Trade;
 using Weldalio.Core.Operations;
 using TelnoRex;
 using Weldalio.Sdk;
-using Weldalio.SessionList;
-using Product.Voyager.HttpServer;
-using Product.Voyager.Operation;
-using Product.Voyager.Trade.TradeHandler.OrderHandle;
-using Product.Voyager.Trade.TradeProtocol.Protocol69;
-using Product.Voyager.Utility;
 using System.Threading.Channels;
 
 namespace Product.Voyager.Trade.Legacy

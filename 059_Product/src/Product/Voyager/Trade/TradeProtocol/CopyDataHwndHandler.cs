@@ -6,7 +6,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Util;
 using Weldalio.Util;
-using Weldalio.Util.Serialization;
 using Newtonsoft.Json.Linq;
 using Product.Voyager.Trade.Legacy;
 

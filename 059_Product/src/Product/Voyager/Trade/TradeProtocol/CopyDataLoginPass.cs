@@ -12,7 +12,6 @@ using Weldalio.Sdk.Util;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Theming;
 using Weldalio.Util;
-using Weldalio.Util.Serialization;
 using Newtonsoft.Json.Linq;
 using Product.Voyager.Trade.Legacy;
 

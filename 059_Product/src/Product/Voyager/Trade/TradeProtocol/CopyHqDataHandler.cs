@@ -12,7 +12,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.TradeData;
 using Weldalio.Sdk.Util;
 using Weldalio.Util;
-using Weldalio.Util.Serialization;
 using Product.Voyager.Trade.Legacy;
 
 namespace Product.Voyager.Trade.TradeProtocol

@@ -1,4 +1,3 @@
-using Weldalio.Api.Quotes.Dto.Api.Response.Sort;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using Weldalio.Api.Quotes.Protocols.Api.Request.Sort;
 using Weldalio.Core;

@@ -1,6 +1,5 @@
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
-using Product.Voyager.Utils;
 namespace Product.Voyager.Trade.TradeProtocol.HandleCopyHqDataXml
 {
     /// <summary>

@@ -13,7 +13,6 @@ using System.Xml;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
-using Weldalio.Core.TelnoRex;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;

@@ -1,9 +1,6 @@
 using Weldalio.Core;
-using Weldalio.NanoApps.LayoutObject.Widgets;
 using Weldalio.NanoApps.LegacyPages;
-using Weldalio.NanoApps.LayoutObject.WidgetInvokeProtocol.Implements;
 using Weldalio.Widgets;
-using Weldalio.NanoApps.EventManager;
 
 namespace Product.Voyager.Trade.TradeProtocol.TradeInterfaces
 {
