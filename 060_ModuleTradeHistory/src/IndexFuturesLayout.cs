@@ -4,6 +4,10 @@ namespace Module.TradeHistory
     using Weldalio.Sdk.Controls;
     using Weldalio.Sdk.Quotes;
     using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+    using TradeHistoryReplyData = Weldalio.Sdk.Quotes.TradeHistoryReplyData;
+    using Theme = Weldalio.UI.Theme;
+    using Weldalio.UI.Controls;
+    using Weldalio.DataModel.Business;
     using Weldalio.Sdk.ModuleModel;
     using System;
     using System.Collections.Generic;
@@ -349,7 +353,7 @@ namespace Module.TradeHistory
                 var args = new TradeHistoryRequestArgs(_security, BigDataList[FirstIndex].Key, _data_grid.Items.Count + 2, TradeFields);
                 RequestCount = _data_grid.Items.Count + 2;
                 _history_requestor = DataService.Current.Provider.SendRequest(args);
-                _history_requestor.RequestReplied += (_, data) => DoHistoryData(data as TradeHistoryReplyData, KeyAction.KeyUp);
+                _history_requestor.RequestReplied((_, data) => DoHistoryData(data as TradeHistoryReplyData, KeyAction.KeyUp));
                                
             }
             else
@@ -403,7 +407,7 @@ namespace Module.TradeHistory
             // the space.
             if (_data_grid.Columns.Count > 5)
             {
-                if (_security.market == Markets.ForeignFutures)
+                if (_security.Market == Markets.ForeignFutures)
                 {
                     _data_grid.Columns[0].Width = _column_configs[0].width + 30;
                     _data_grid.Columns[1].Width = _column_configs[1].width + 35;
@@ -420,7 +424,7 @@ namespace Module.TradeHistory
 
 
                 }
-                else if (_security.market.IsOneOf(Markets.ShangHaiFutures,
+                else if (_security.Market.IsOneOf(Markets.ShangHaiFutures,
                                                   Markets.DaLianFutures,
                                                   Markets.ZhengZhouFutures))
                 {
@@ -438,7 +442,7 @@ namespace Module.TradeHistory
                     _data_grid.Columns[4].Visibility = Visibility.Visible;
                     _data_grid.Columns[5].Visibility = Visibility.Hidden;
                 }
-                else if (_security.market == Markets.PreciousMetal)
+                else if (_security.Market == Markets.PreciousMetal)
                 {
                     
                     _data_grid.Columns[0].Width =_column_configs[0].width + 75;
@@ -474,7 +478,7 @@ namespace Module.TradeHistory
         public void RequestAllStart()
         {
             StopDataFeed();
-            if (security.IsBad || RowCount <= 0)
+            if (Security.IsNullOrBad(security) || RowCount <= 0)
                 return;
             
             //********************pre_close
@@ -484,7 +488,7 @@ namespace Module.TradeHistory
             // coloured against it from the start. Futures and spot use the previous settlement;
             // other markets, or a NaN settlement, fall back to the previous close. If both are
             // NaN, the old value stays.
-            _pre_close_requestor.RequestReplied += (_, data) =>
+            _pre_close_requestor.RequestReplied((_, data) =>
             {
                 var data1 = data as RealtimeReplyData;
                 
@@ -493,7 +497,7 @@ namespace Module.TradeHistory
                 
                 double prev_close = data1.data[_security][QuoteField.prev_close].ValueAs<double>();
                 double prev_settlement = data1.data[_security][QuoteField.pre_settlement].ValueAs<double>();
-                if (_security.market.IsFutureOrSpot && !double.IsNaN(prev_settlement) )
+                if (_security.Market.IsFutureOrSpot() && !double.IsNaN(prev_settlement) )
                 {
                     _pre_settlement = prev_settlement;
                 }
@@ -506,7 +510,7 @@ namespace Module.TradeHistory
                 }
                 request_transaction_history_data();
                 
-            };
+            });
         }
 
 
@@ -522,7 +526,7 @@ namespace Module.TradeHistory
                 _history_requestor.Cancel();
 
             _history_requestor = DataService.Current.Provider.SendRequest(args);
-            _history_requestor.RequestReplied += (_, data) => DoHistoryData(data as TradeHistoryReplyData,KeyAction.None); ;
+            _history_requestor.RequestReplied((_, data) => DoHistoryData(data as TradeHistoryReplyData,KeyAction.None));
 
 
             var subs_args = new TransactionHistorySubscriptionArgs("index_futures_page.subscribe", _security, TradeFields);
@@ -695,7 +699,7 @@ namespace Module.TradeHistory
             // shown.
             if (double.IsNaN(item.latest_transaction_volume))
             {
-                if (security.market.IsNotOneOf(Markets.PreciousMetal))
+                if (security.Market.IsNotOneOf(Markets.PreciousMetal))
                 {
                     return false;
                 }
@@ -850,7 +854,7 @@ namespace Module.TradeHistory
 
                 
                 dr[DEAL_TIME] = new RowValue("", time, null, new Thickness(0), null);
-                dr[PRICE] = new item_data_value(chengjiao.ToString("F" + _security.profile.price_decimal), abc);
+                dr[PRICE] = new item_data_value(chengjiao.ToString("F" + _security.GetCodeDecimal()), abc);
                 dr[COUNT] = new RowValue(xianliang.ToString("F0"), "", getmark(bids), new Thickness(0),  direction_color);
                 dr[OPEN] = new item_data_value(open.ToString("F0"), "Brush.Macro");
                 dr[PING] = new item_data_value(close.ToString("F0"), "Brush.Macro");
@@ -927,9 +931,9 @@ namespace Module.TradeHistory
             // two-character codes are considered.
             if (market.Length == 2)
             {
-                if (!security.IsBad)
+                if (!Security.IsNullOrBad(security))
                 {
-                    if (security.market.ToString().IndexOf(market) == 1)
+                    if (security.Market.ToString().IndexOf(market) == 1)
                     {
                         RestartDataFeed();
                     }
