@@ -4,6 +4,7 @@ using Weldalio.Context;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
+using Weldalio.Context.Misc;
 
 namespace Product.B2B
 {

@@ -16,6 +16,7 @@ using Weldalio.Core.DataModel;
 using static Weldalio.Sdk.NewProtocol;
 using System.Collections.Generic;
 using Weldalio.Api.Quotes.DataModel;
+using Weldalio.Context.Misc;
 
 namespace Product.B2B
 {

@@ -5,6 +5,7 @@ using Weldalio.UI;
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.DataModel.Business;
 namespace Product.B2B
 {
     /// <summary>

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Context.Misc;
 
 
 namespace Product.B2B.DorvaNo

@@ -4,6 +4,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using System.Collections.Generic;
 using System.Windows;
+using Weldalio.Context.Misc;
 
 namespace Product.B2B.EvreRix
 {

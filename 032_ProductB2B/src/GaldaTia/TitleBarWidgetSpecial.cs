@@ -2,6 +2,7 @@ using System.Windows;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using System.Collections.Generic;
+using Weldalio.Context.Misc;
 
 
 namespace Product.B2B.GaldaTia

@@ -1,3 +1,4 @@
+using Weldalio.Context.Misc;
 namespace Product.B2B.LorroZa
 {
 	using System.Collections.Generic;

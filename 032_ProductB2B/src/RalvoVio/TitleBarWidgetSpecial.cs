@@ -4,6 +4,7 @@ using Weldalio.Sdk.ModuleModel;
 using Product.B2B.BaseControl;
 using Product.B2B.RalvoVio;
 using System.Collections.Generic;
+using Weldalio.Context.Misc;
 
 namespace Product.B2B.RalvoVio
 {

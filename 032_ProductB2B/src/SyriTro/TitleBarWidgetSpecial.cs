@@ -3,6 +3,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using System.Collections.Generic;
 using System.Windows;
+using Weldalio.Context.Misc;
 
 namespace Product.B2B.SyriTro
 {

@@ -1,6 +1,7 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using System.Collections.Generic;
+using Weldalio.Context.Misc;
 
 namespace Product.B2B.TalmeTia
 {

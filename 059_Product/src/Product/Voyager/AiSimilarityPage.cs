@@ -1,3 +1,4 @@
+using Weldalio.Core;
 namespace Product.Voyager
 {
     using System;

@@ -13,6 +13,7 @@ using F = Weldalio.Sdk.QuickBrushes;
 using System.Windows;
 using System.Windows.Input;
 using Weldalio.Sdk.Misc;
+using Weldalio.Core;
 
 namespace Product.Voyager
 {

@@ -2,6 +2,7 @@ using Weldalio.Sdk;
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using Weldalio.Core;
 namespace Product.Voyager
 {
     public class BarEventArgs : EventArgs

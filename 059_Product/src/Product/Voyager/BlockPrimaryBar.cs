@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 namespace Product.Voyager
 {
     class BlockPrimaryBar : UserControl

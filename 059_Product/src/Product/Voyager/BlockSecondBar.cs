@@ -7,6 +7,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 
 using System.Windows.Media;
+using Weldalio.Core;
 namespace Product.Voyager
 {
     class BlockSecondBar : UserControl

@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Input;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Misc;
+using Weldalio.Core;
 
 namespace Product.Voyager {
     //! 全球市场

@@ -15,6 +15,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
+using Weldalio.Context.Misc;
 using Wd = Weldalio.Sdk.ModuleModel;
 
 namespace Product.Voyager

@@ -3,6 +3,7 @@ using Weldalio.Sdk.ModuleModel;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 
 namespace Product.Voyager
 {

@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 namespace Product.Voyager
 {
     using Weldalio.Sdk;
