@@ -5,6 +5,8 @@ using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Datas;
 using Weldalio.Widgets.WeldalioTable;
+using Weldalio.Table;
+using SortArgs = Weldalio.Core.SortArgs;
 using System;
 using System.Collections.Generic;
 using System.Linq;
