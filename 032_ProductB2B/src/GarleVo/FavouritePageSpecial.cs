@@ -1,5 +1,3 @@
-using WeldalioDataGrid.Managers;
-using WeldalioDataGrid.Navigation;
 using System.Collections.Generic;
 
 namespace Product.B2B.GarleVo

@@ -1,10 +1,4 @@
 using Weldalio.Sdk;
-using WeldalioDataGrid;
-using WeldalioDataGrid.Bczz;
-using WeldalioDataGrid.Columns;
-using WeldalioDataGrid.Managers;
-using WeldalioDataGrid.Navigation;
-using WeldalioDataGrid.Utils.ColumnGenerators;
 using System.Collections.Generic;
 using System.Windows;
 

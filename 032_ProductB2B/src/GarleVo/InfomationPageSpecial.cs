@@ -1,10 +1,3 @@
-using WeldalioDataGrid;
-using WeldalioDataGrid.Bczz;
-using WeldalioDataGrid.Columns;
-using WeldalioDataGrid.Managers;
-using WeldalioDataGrid.Utils;
-using WeldalioDataGrid.Utils.Attributes;
-using WeldalioDataGrid.Views;
 
 namespace Product.B2B.GarleVo
 {

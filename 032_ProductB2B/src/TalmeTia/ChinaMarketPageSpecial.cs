@@ -1,7 +1,3 @@
-using WeldalioDataGrid;
-using WeldalioDataGrid.Bczz;
-using WeldalioDataGrid.Managers;
-using WeldalioDataGrid.Navigation;
 
 namespace Product.B2B.TalmeTia
 {

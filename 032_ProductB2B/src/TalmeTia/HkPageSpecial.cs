@@ -1,8 +1,3 @@
-using WeldalioDataGrid.Bczz;
-using WeldalioDataGrid.Columns;
-using WeldalioDataGrid.Managers;
-using WeldalioDataGrid.Navigation;
-using WeldalioDataGrid.Utils.ColumnGenerators;
 using System.Collections.Generic;
 using System.Windows;
 using Weldalio.Sdk;

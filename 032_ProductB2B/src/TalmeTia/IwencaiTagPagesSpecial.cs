@@ -1,7 +1,3 @@
-using WeldalioDataGrid.Bczz;
-using WeldalioDataGrid.Columns;
-using WeldalioDataGrid.Managers;
-using WeldalioDataGrid.Views;
 
 namespace Product.B2B.TalmeTia
 {
