@@ -16,9 +16,11 @@ namespace Weldalio.Widgets
 {
     public class CandleFormulaPack : CandleBasePack, IWeakEventListener
     {
-	 public CandleFormulaPack(ChartWidget chart_navi, string packname, string displayname, bool is_main_series_in_group = false, int group_manager_id = -1)
+	 public CandleFormulaPack(ChartWidget chart_navi, string packname, string displayname, bool is_system, bool is_mainpack, bool is_main_series_in_group = false, int group_manager_id = -1)
             : base(chart_navi)
         {
+            this.is_system = is_system;
+            this.is_mainpack = is_mainpack;
             // A weak listener, so the theme does not keep this pack alive.
             ThemeColorEventMananger.AddListener(Theme.current, this);
             this.parent_chart_navi = chart_navi;
@@ -104,12 +106,30 @@ namespace Weldalio.Widgets
 
         public Dictionary<string, SortedDictionary<DateTime, line_with_base_info>> FormulaDic = new Dictionary<string, SortedDictionary<DateTime, line_with_base_info>>();  //公式的计算数据(指标名字+每条线时间+数值)
 
-        public string PythonCode = "";
+        public string _python_code = "";
+
+        /// <summary>The editor's text, run in place of the pack's file when set (the formula editor's test and apply).</summary>
+        public string EditorPythonCode = "";
+
+        /// <summary>False until LoadPythonCode took the code; clearing it makes the next restart load it again.</summary>
+        public bool is_loaded_python = false;
+
+        public bool is_test_mode = false;
+
+        /// <summary>Set by the main chart's formula pack (CandleMainFormulaPack).</summary>
+        public bool is_main_series = false;
+
+        /// <summary>The title shown while the pack has no data (empty: no title).</summary>
+        public string empty_title_text = "";
+
+        /// <summary>Whether the script is a system one (under modules) or the user's, and a main-chart one (under Main).</summary>
+        public bool is_system;
+        public bool is_mainpack;
 
         public bool is_has_data = false;
 
         public List<SeriesListPoint> last_list_line;    //这个变量记录最新一次公式计算的结果
-        List<int> ListParam = new List<int>();    //记录这次公式计算所用到的参数列表
+        protected List<int> ListParam = new List<int>();    //记录这次公式计算所用到的参数列表
         /// <summary>
         /// 清空自己的数据
         /// </summary>
@@ -558,24 +578,28 @@ namespace Weldalio.Widgets
         /// <summary>
         /// 处理公式导出的数据
         /// </summary>
-        public List<SeriesListPoint> CalculateDataByFormula(SortedDictionary<DateTime, Dictionary<Field, FieldValue>> data,
-            Dictionary<DateTime, double> DicDQLTG, int begin_index, int end_index,ref DateTime lasttime,ref DateTime lasttimebefore, bool is_test_mode = false)
+        public async System.Threading.Tasks.Task<ClassCalculateData> CalculateDataByFormulaAsync(SortedDictionary<DateTime, Dictionary<Field, FieldValue>> data,
+            int begin_index, int end_index, string python_code, bool is_test_mode = false)
         {
+            ClassCalculateData calculated = new ClassCalculateData();
             FormulaDic.Clear();
             is_has_data = false;
             ya_max = double.NaN;
             List<SeriesListPoint> list_line = new List<SeriesListPoint>();
             List_Line_info = new Dictionary<string, LineInfo>();
             DicNameToChinese.Clear();
-            PythonFunction pf = new PythonFunction(pack_name, data, DicDQLTG, ref List_Line_info,ref DicNameToChinese);
+            PythonFunction pf = new PythonFunction(pack_name, data, new Dictionary<string, SortedDictionary<DateTime, formula_item_data>>(), ref List_Line_info,ref DicNameToChinese);
             // PythonFunction fills FormulaDic, which the title and crosshair code read afterwards.
             pf.SetDic(FormulaDic);
-            var data_line = pf.Run(Security, begin_index, end_index, true, candle_period, PythonCode,is_test_mode);
+            RetClass ret = await pf.RunAsync(Security, begin_index, end_index, true, candle_period, python_code, 0, is_test_mode);
+            is_run_finish = ret.is_run_finish;
             // lasttime and lasttimebefore come back from the run for the caller to use as the
             // current and previous points.
-            pf.GetLastTime(ref lasttime, ref lasttimebefore);
+            pf.GetLastTime();
+            calculated.lasttime = pf.lasttime;
+            calculated.lasttimebefore = pf.lasttime_before;
             ListParam = pf.GetParam();
-            foreach (var value in data_line)
+            foreach (var value in ret.dicListPoint)
             {
                 var line = value.Value;
                 var name = value.Key;
@@ -583,19 +607,73 @@ namespace Weldalio.Widgets
                 // List_Line_info.
                 if (line.IsShow == true )
                 {
-                    // Lines with the ishelp scheme take their color from their LineInfo palette
+                    // Lines with the Palette scheme take their color from their LineInfo palette
                     // index. An unknown name passes an empty index.
-                    if ((ColorType)line.schemes == ColorType.ishelp )
+                    if (line.schemes == Color_Schemes.Palette)
                     {
-                        line.color = Weldalio.Sdk.Controls.IndexedPalette.IndexToColor(GerLineColor(name, List_Line_info));
+                        line.color = Weldalio.Sdk.Controls.IndexedPalette.IndexToBrush(GerLineColor(name, List_Line_info)).Color;
                     }
                     list_line.Add(line);
                 }
                
             }
 
+            calculated.caled_data = list_line;
+            return calculated;
+        }
 
-            return list_line;
+        /// <summary>False while the last run was still going when its wait ended (the formula editor clears it before a test).</summary>
+        public bool is_run_finish = true;
+
+        /// <summary>
+        /// Takes the code the pack runs: the editor's text when set, else the pack's script file (a
+        /// candle one, under modules for a system pack or the user's folder, in Main for a main-chart
+        /// pack), read as GB2312 as 002's formula handler reads it.
+        /// </summary>
+        public void LoadPythonCode()
+        {
+            if (!string.IsNullOrEmpty(EditorPythonCode))
+            {
+                _python_code = EditorPythonCode;
+            }
+            else
+            {
+                string path = IndicatorFileHelper.GetFormulaIndicatorPath(pack_name, true, is_system, is_mainpack, false, false, false);
+                _python_code = System.IO.File.Exists(path) ? System.IO.File.ReadAllText(path, System.Text.Encoding.GetEncoding("GB2312")) : "";
+            }
+            is_loaded_python = true;
+        }
+
+        /// <summary>Runs the formula again over the main pack's candles, taking the code again when is_loaded_python was cleared.</summary>
+        public void RestartCandlePack()
+        {
+            if (!is_loaded_python)
+                LoadPythonCode();
+            UpdateSeriseFromMainSeries(Security, false, true);
+        }
+
+        /// <summary>
+        /// Runs the formula over the visible candles of the main pack, draws its lines and sets the
+        /// title: the emptied one when the run gave no data; while the cross line is shown over the
+        /// chart the title follows the mouse and is left alone.
+        /// </summary>
+        public override async void plot_series_data(Security CurPacksSecurity)
+        {
+            SortedDictionary<DateTime, Dictionary<Field, FieldValue>> dic = group_main_pack?.group_main_series_cache_dic;
+            if (dic == null || dic.Count == 0)
+                return;
+            if (!is_loaded_python)
+                LoadPythonCode();
+            candle_info info = candle_instance.get_instance().get_candle_info(m_group_manager_id);
+            basic_series.stick_interval = info.interval_width;
+            basic_series.stick_width = info.point_width;
+            int end_index = Math.Min(dic.Count - 1, info.m_plot_start_index + visible_count());
+            ClassCalculateData calculated = await CalculateDataByFormulaAsync(dic, info.m_plot_start_index, end_index, _python_code, is_test_mode);
+            DrawPack(calculated.caled_data);
+            if (!is_has_data)
+                UpdateFormulaTitle(calculated.lasttimebefore, calculated.lasttime, true);
+            else if (!parent_chart_Widget.IsMouseOver || !parent_chart_Widget.menu_is_show_cross_line)
+                UpdateFormulaTitle(calculated.lasttimebefore, calculated.lasttime, false);
         }
         /// <summary>
         /// 得到画出线的颜色
@@ -1189,7 +1267,7 @@ namespace Weldalio.Widgets
                     is_has_data = true;
                 }
             }
-            basic_series.plot_Kline(render_data);
+            basic_series.plot_Kline(render_data, false, color);
         }
          
         void DrawAmericanKLine(List<SeriesPointItem> listPoint, Color color)
@@ -1242,10 +1320,10 @@ namespace Weldalio.Widgets
             {
                 var temp_list = item.ListData;
                 var temp_list2 = item.ListOtherData;
-                // Two-value columns are built only when the scheme is not COLORSTOCK and extra
+                // Two-value columns are built only when the scheme is not COLORSTICK and extra
                 // data exists. In that case ListOtherData needs at least two entries, or the
                 // indexer throws.
-                if (schemes == Color_Schemes.COLORSTOCK || temp_list2.Count == 0)
+                if (schemes == Color_Schemes.COLORSTICK || temp_list2.Count == 0)
                 {
                     // Columns always start at 0.0, so negative values draw downward from the zero
                     // line.

@@ -267,38 +267,38 @@ namespace Weldalio.Widgets
 
             python_scope.SetVariable("from_open", new Func<double>(FromOpen));
 
-            python_scope.SetVariable("MA", new Func<IronPython.Runtime.List, long, int, double>(MA));
-            python_scope.SetVariable("移动平均", new Func<IronPython.Runtime.List,  long, int, double>(MA));
+            python_scope.SetVariable("MA", new Func<IronPython.Runtime.PythonList, long, int, double>(MA));
+            python_scope.SetVariable("移动平均", new Func<IronPython.Runtime.PythonList,  long, int, double>(MA));
 
-            python_scope.SetVariable("SLOPE", new Func<IronPython.Runtime.List, long, int, double>(SLOPE));
-            python_scope.SetVariable("线性回归斜率", new Func<IronPython.Runtime.List, long, int, double>(SLOPE));
+            python_scope.SetVariable("SLOPE", new Func<IronPython.Runtime.PythonList, long, int, double>(SLOPE));
+            python_scope.SetVariable("线性回归斜率", new Func<IronPython.Runtime.PythonList, long, int, double>(SLOPE));
 
-            python_scope.SetVariable("STD", new Func<IronPython.Runtime.List, long, int, double>(STD));
-            python_scope.SetVariable("标准差", new Func<IronPython.Runtime.List, long, int, double>(STD));
+            python_scope.SetVariable("STD", new Func<IronPython.Runtime.PythonList, long, int, double>(STD));
+            python_scope.SetVariable("标准差", new Func<IronPython.Runtime.PythonList, long, int, double>(STD));
             
-            python_scope.SetVariable("EMA", new Func<IronPython.Runtime.List, long, int, double>(EMA));
-            python_scope.SetVariable("指数移动平均", new Func<IronPython.Runtime.List, long, int, double>(EMA));
+            python_scope.SetVariable("EMA", new Func<IronPython.Runtime.PythonList, long, int, double>(EMA));
+            python_scope.SetVariable("指数移动平均", new Func<IronPython.Runtime.PythonList, long, int, double>(EMA));
 
-            python_scope.SetVariable("LLV", new Func<IronPython.Runtime.List, int, int, double>(LLV));
-            python_scope.SetVariable("最小值", new Func<IronPython.Runtime.List, int, int, double>(LLV));
+            python_scope.SetVariable("LLV", new Func<IronPython.Runtime.PythonList, int, int, double>(LLV));
+            python_scope.SetVariable("最小值", new Func<IronPython.Runtime.PythonList, int, int, double>(LLV));
 
-            python_scope.SetVariable("HHV", new Func<IronPython.Runtime.List, int, int, double>(HHV));
-            python_scope.SetVariable("最大值", new Func<IronPython.Runtime.List, int, int, double>(HHV));
+            python_scope.SetVariable("HHV", new Func<IronPython.Runtime.PythonList, int, int, double>(HHV));
+            python_scope.SetVariable("最大值", new Func<IronPython.Runtime.PythonList, int, int, double>(HHV));
 
-            python_scope.SetVariable("SMA", new Func<IronPython.Runtime.List, int, int, int, double>(SMA));
-            python_scope.SetVariable("简单移动平均", new Func<IronPython.Runtime.List, int, int, int, double>(SMA));
+            python_scope.SetVariable("SMA", new Func<IronPython.Runtime.PythonList, int, int, int, double>(SMA));
+            python_scope.SetVariable("简单移动平均", new Func<IronPython.Runtime.PythonList, int, int, int, double>(SMA));
 
             python_scope.SetVariable("Ceil", new Func<double, double>(Ceil));
 
             python_scope.SetVariable("REF", new Func<string, int,int, double>(REF));
             python_scope.SetVariable("引用", new Func<string,int, int, double>(REF));
 
-            python_scope.SetVariable("BARSLAST", new Func<IronPython.Runtime.List, int,  int>(BARSLAST));
+            python_scope.SetVariable("BARSLAST", new Func<IronPython.Runtime.PythonList, int,  int>(BARSLAST));
 
-            python_scope.SetVariable("CROSS", new Func<IronPython.Runtime.List, IronPython.Runtime.List,  IronPython.Runtime.List>(Cross));
-            python_scope.SetVariable("SUM", new Func<IronPython.Runtime.List, int, IronPython.Runtime.List>(SUM));
+            python_scope.SetVariable("CROSS", new Func<IronPython.Runtime.PythonList, IronPython.Runtime.PythonList,  IronPython.Runtime.PythonList>(Cross));
+            python_scope.SetVariable("SUM", new Func<IronPython.Runtime.PythonList, int, IronPython.Runtime.PythonList>(SUM));
 
-            python_scope.SetVariable("SAR", new Func<IronPython.Runtime.List, IronPython.Runtime.List, IronPython.Runtime.List, int, int, int, double, int, double>(SAR));
+            python_scope.SetVariable("SAR", new Func<IronPython.Runtime.PythonList, IronPython.Runtime.PythonList, IronPython.Runtime.PythonList, int, int, int, double, int, double>(SAR));
             python_scope.SetVariable("GetSarType", new Func<int, int, int, int, int>(GetSarType));
 
 
@@ -309,8 +309,8 @@ namespace Weldalio.Widgets
             python_scope.SetVariable("draw_text2", new Action<double, int, string, string>(DrawText));
             python_scope.SetVariable("text2", new Action<double, int, string, string>(DrawText));
             python_scope.SetVariable("写文字2", new Action<double, int, string, string>(DrawText));
-            python_scope.SetVariable("ZIG", new Action<IronPython.Runtime.List,double,int>(ZIG));
-            python_scope.SetVariable("之字转向", new Action<IronPython.Runtime.List, double, int>(ZIG));
+            python_scope.SetVariable("ZIG", new Action<IronPython.Runtime.PythonList,double,int>(ZIG));
+            python_scope.SetVariable("之字转向", new Action<IronPython.Runtime.PythonList, double, int>(ZIG));
             
             python_scope.SetVariable("require_data", new Action<string, string>(require_data));
             python_scope.SetVariable("请求数据", new Action<string, string>(require_data));
@@ -352,7 +352,7 @@ namespace Weldalio.Widgets
         /// the latest true value, for example 0 when bar i-1 is true. It returns -1 when no true
         /// value is found.
         /// </summary>
-        public int BARSLAST(IronPython.Runtime.List ary, int i)
+        public int BARSLAST(IronPython.Runtime.PythonList ary, int i)
         {
             int n = 0;
             i = i - 1;
@@ -1535,7 +1535,7 @@ namespace Weldalio.Widgets
         /// The window holds count bars ending at i and is cut short at bar 0. With count 3 and i 1,
         /// only bars 0 and 1 are compared.
         /// </summary>
-        public double LLV(IronPython.Runtime.List ary, int count, int i)
+        public double LLV(IronPython.Runtime.PythonList ary, int count, int i)
         {
             double min = Convert.ToDouble(ary[i]);
 
@@ -1551,7 +1551,7 @@ namespace Weldalio.Widgets
             }
             return min;
         }
-        public double HHV(IronPython.Runtime.List ary, int count, int i)
+        public double HHV(IronPython.Runtime.PythonList ary, int count, int i)
         {
             double max = Convert.ToDouble(ary[i]);
 
@@ -1578,9 +1578,9 @@ namespace Weldalio.Widgets
         /// never compared, so a cross between bars 0 and 1 is not reported. Equal values do not
         /// count as a cross.
         /// </summary>
-        public IronPython.Runtime.List Cross(IronPython.Runtime.List lyst1, IronPython.Runtime.List lyst2)
+        public IronPython.Runtime.PythonList Cross(IronPython.Runtime.PythonList lyst1, IronPython.Runtime.PythonList lyst2)
         {
-            IronPython.Runtime.List ret_list = new IronPython.Runtime.List();
+            IronPython.Runtime.PythonList ret_list = new IronPython.Runtime.PythonList();
 
             for (int i = 0; i < lyst1.Count; i++)
             {
@@ -1600,9 +1600,9 @@ namespace Weldalio.Widgets
             return ret_list;
         }
 
-        public IronPython.Runtime.List Cross(IronPython.Runtime.List lyst1, double lyst2)
+        public IronPython.Runtime.PythonList Cross(IronPython.Runtime.PythonList lyst1, double lyst2)
         {
-            IronPython.Runtime.List ret_list = new IronPython.Runtime.List();
+            IronPython.Runtime.PythonList ret_list = new IronPython.Runtime.PythonList();
 
             for (int i = 0; i < lyst1.Count; i++)
             {
@@ -1627,9 +1627,9 @@ namespace Weldalio.Widgets
         /// With the number first, the test is reversed: a move from above the number to below it is
         /// reported.
         /// </summary>
-        public IronPython.Runtime.List Cross(double lyst2, IronPython.Runtime.List lyst1)
+        public IronPython.Runtime.PythonList Cross(double lyst2, IronPython.Runtime.PythonList lyst1)
         {
-            IronPython.Runtime.List ret_list = new IronPython.Runtime.List();
+            IronPython.Runtime.PythonList ret_list = new IronPython.Runtime.PythonList();
 
             for (int i = 0; i < lyst1.Count; i++)
             {
@@ -1654,9 +1654,9 @@ namespace Weldalio.Widgets
         /// This is a rolling sum that uses a shorter window at the start. With param 3, [1,2,3,4]
         /// gives [1,3,6,9].
         /// </summary>
-        public IronPython.Runtime.List SUM(IronPython.Runtime.List lyst1, int param)
+        public IronPython.Runtime.PythonList SUM(IronPython.Runtime.PythonList lyst1, int param)
         {
-            IronPython.Runtime.List ret_list = new IronPython.Runtime.List();
+            IronPython.Runtime.PythonList ret_list = new IronPython.Runtime.PythonList();
             for (int i = 0; i < lyst1.Count; i++)
             {
                 double total = 0;
@@ -1674,7 +1674,7 @@ namespace Weldalio.Widgets
             }
             return ret_list;
         }
-        public double SMA(IronPython.Runtime.List list, int N, int M , int i)
+        public double SMA(IronPython.Runtime.PythonList list, int N, int M , int i)
         {
 
             //N 当前数值占比
@@ -1763,7 +1763,7 @@ namespace Weldalio.Widgets
     
         EMA(N) = EMA(REF(E,1),N)+2/(N+1)*(C-EMA(REF(E,1),N))
         */
-        public double EMA(IronPython.Runtime.List value_list, long param  ,int i)
+        public double EMA(IronPython.Runtime.PythonList value_list, long param  ,int i)
         {
             // A NaN value at bar i returns 0 rather than NaN, and nothing is cached for that bar.
             if (Double.IsNaN(Convert.ToDouble(value_list[i])))
@@ -1868,7 +1868,7 @@ namespace Weldalio.Widgets
             Default
         }
         //list_high和list_low应该是存储list中全部数据的最高值和最低值的两个列表
-        public double SAR(IronPython.Runtime.List list, IronPython.Runtime.List list_high, IronPython.Runtime.List list_low, int N, int S, int M, double pPreReturn, int i)
+        public double SAR(IronPython.Runtime.PythonList list, IronPython.Runtime.PythonList list_high, IronPython.Runtime.PythonList list_low, int N, int S, int M, double pPreReturn, int i)
         {
             /*N  为计算周期
              * S  为加速因子，如1，3等
@@ -2032,7 +2032,7 @@ namespace Weldalio.Widgets
 
         }
 
-        private double MA(IronPython.Runtime.List value_price, long ma_param, int i)
+        private double MA(IronPython.Runtime.PythonList value_price, long ma_param, int i)
         {
             // The result is NaN until a full window exists. MA of 3 first has a value at i=2, the
             // average of bars 0 to 2.
@@ -2065,7 +2065,7 @@ namespace Weldalio.Widgets
         }
       
         //海龟－SLOPE
-        private double SLOPE(IronPython.Runtime.List value_price, long ma_param, int i)
+        private double SLOPE(IronPython.Runtime.PythonList value_price, long ma_param, int i)
         {
             // SLOPE needs more bars than the list MA does. Here i must be at least ma_param.
             if (i < ma_param)
@@ -2109,7 +2109,7 @@ namespace Weldalio.Widgets
         }
 
         //海龟－STD／标准差
-        private double STD(IronPython.Runtime.List value_price, long ma_param, int i)
+        private double STD(IronPython.Runtime.PythonList value_price, long ma_param, int i)
         {
             // The window needs ma_param bars. The divisor is ma_param-1, which gives the sample
             // deviation.
@@ -2152,7 +2152,7 @@ namespace Weldalio.Widgets
 
             return Math.Sqrt(total_price / (ma_param - 1));
         }
-        public void ZIG(IronPython.Runtime.List valueList, double percent, int colorIndex)
+        public void ZIG(IronPython.Runtime.PythonList valueList, double percent, int colorIndex)
         {
             // After 65536 ZIG calls on one object, further calls draw nothing.
             if (ZIG_index > 65535)
@@ -2180,7 +2180,7 @@ namespace Weldalio.Widgets
         }
         //min_chunk 最小的串联数据，一旦数据超出这个域值-价格百分比，就当形成了波段  
         //取较低点
-        public List<int> zighelper1(IronPython.Runtime.List list, double percent)
+        public List<int> zighelper1(IronPython.Runtime.PythonList list, double percent)
         {
             // Index 0 is always the first turning point.
             List<int> index_list = new List<int> { 0 };
@@ -2301,7 +2301,7 @@ namespace Weldalio.Widgets
         }
 
         //插值计算
-        public List<double> zighelper2(List<int> InflectionPoint, IronPython.Runtime.List valueList)
+        public List<double> zighelper2(List<int> InflectionPoint, IronPython.Runtime.PythonList valueList)
         {
             List<double> newzig = new List<double>();
             // Each pair adds only the bars from the first point up to, but not including, the
