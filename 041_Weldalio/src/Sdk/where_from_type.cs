@@ -69,6 +69,8 @@ namespace Weldalio.Sdk
         keyboard_elf = 52,
         // Opened from the forward-looking news calendar (108 InfoRecord; Ruling 3: the next free number).
         fin_news = 53,
+        // The order-detail tools' jump to a security's quote page (108 weituotools; Ruling 3: the next free number).
+        auto_chect_turnover_rate_for_security = 54,
         // The chart group's cross line found no candle under the mouse (Ruling 3: the next free number).
         kline_area_cross_not_find = 54,
     }

@@ -12,7 +12,7 @@ namespace Weldalio.Sdk.Misc
         private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
         /// <summary>The timestamp as the machine's local time.</summary>
-        public static DateTime to_datetime(long timestamp)
+        public static DateTime to_datetime(this long timestamp)
         {
             return Epoch.AddSeconds(timestamp).ToLocalTime();
         }

@@ -17,6 +17,7 @@ using System.Timers;
 using Microsoft.Win32;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk.Misc;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Widgets
 {    
