@@ -2,10 +2,10 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
-using Weldalio.NanoApps.Events;
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.DataModel.Business;
 namespace Product.B2B
 {
     /// <summary>

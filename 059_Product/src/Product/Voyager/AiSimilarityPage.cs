@@ -1,3 +1,4 @@
+using Weldalio.Core;
 namespace Product.Voyager
 {
     using System;
@@ -14,8 +15,6 @@ namespace Product.Voyager
     using Weldalio.Sdk.ModuleModel;
     using Product.Voyager;
     using Newtonsoft.Json.Linq;
-    using Weldalio.Sdk.Paging.Controls;
-    using Weldalio.Sdk.Paging;
     using Weldalio.Sdk.Quotes;
 
     public partial class AiSimilarityPage : WidgetLayout, ISecuritySettable, IGroupable

@@ -8,12 +8,12 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk;
 using System.Data;
 using Weldalio.Sdk.Controls;
-using Weldalio.Unclassified;
 using Weldalio.Sdk.Quotes;
 using F = Weldalio.Sdk.QuickBrushes;
 using System.Windows;
 using System.Windows.Input;
 using Weldalio.Sdk.Misc;
+using Weldalio.Core;
 
 namespace Product.Voyager
 {

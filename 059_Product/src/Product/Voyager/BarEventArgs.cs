@@ -1,8 +1,8 @@
 using Weldalio.Sdk;
-using Weldalio.Sdk.SystemEvents;
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using Weldalio.Core;
 namespace Product.Voyager
 {
     public class BarEventArgs : EventArgs

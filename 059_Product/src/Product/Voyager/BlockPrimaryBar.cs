@@ -6,8 +6,8 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.SystemEvents;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
 namespace Product.Voyager
 {
     class BlockPrimaryBar : UserControl

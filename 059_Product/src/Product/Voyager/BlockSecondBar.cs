@@ -5,10 +5,9 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.SystemEvents;
 
-using Weldalio.Sdk.Command;
 using System.Windows.Media;
+using Weldalio.Core;
 namespace Product.Voyager
 {
     class BlockSecondBar : UserControl

@@ -1,12 +1,10 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.ButlerService;
 using Weldalio.Sdk.ModuleModel;
 using static Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Newtonsoft.Json;
-using Product.Voyager.Update;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -17,6 +15,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Input;
+using Weldalio.Context.Misc;
 using Wd = Weldalio.Sdk.ModuleModel;
 
 namespace Product.Voyager
