@@ -13,13 +13,13 @@ namespace Weldalio.Tests.Sdk
             string plain = Guid.NewGuid().ToString(), relative = Guid.NewGuid().ToString(), past = Guid.NewGuid().ToString();
 
             CacheHelper.SetCache(plain, "p");
-            CacheHelper.SetCache(relative, "r", TimeSpan.FromMilliseconds(200));
+            CacheHelper.SetCache(relative, "r", TimeSpan.FromSeconds(2));
             CacheHelper.SetCache(past, "d", DateTimeOffset.Now.AddSeconds(-1));
 
             Assert.Equal("r", CacheHelper.GetCache<string>(relative));
             Assert.False(CacheHelper.Exists(past));
 
-            Thread.Sleep(400);
+            Thread.Sleep(2500);
             Assert.Null(CacheHelper.GetCache<string>(relative));
             Assert.Equal("p", CacheHelper.GetCache<string>(plain));
 

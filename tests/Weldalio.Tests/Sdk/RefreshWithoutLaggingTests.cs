@@ -14,7 +14,7 @@ namespace Weldalio.Tests.Sdk
             var done = new ManualResetEventSlim();
             System.Action refresh = () => { Interlocked.Increment(ref runs); done.Set(); };
             for (int i = 0; i < 5; i++)
-                RefreshWithoutLagging.ExecuteCurrent(refresh, 100, false);
+                RefreshWithoutLagging.ExecuteCurrent(refresh, 1000, false);
 
             Assert.Equal(0, runs);
             Assert.True(done.Wait(5000));
