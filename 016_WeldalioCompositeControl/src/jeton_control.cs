@@ -138,5 +138,23 @@ namespace Weldalio.Sdk
             notify_data_changed();
             return true;
         }
+
+        /// <summary>
+        /// The chart group's form: the chips for the security's market. The flag tells whether only the
+        /// panel's size changed (true) or the cursor's day did (false); the chips are computed the same way.
+        /// </summary>
+        public bool re_calc_jeton(DateTime time, Weldalio.Core.Security security, bool is_resized)
+        {
+            return re_calc_jeton(time, security.Market);
+        }
+
+        /// <summary>
+        /// The chart group's form when only the cursor's close changed (false) or the chips were
+        /// recalculated (true): either way the listeners redraw.
+        /// </summary>
+        public void notify_data_changed(bool is_recalculated)
+        {
+            notify_data_changed();
+        }
     }
 }

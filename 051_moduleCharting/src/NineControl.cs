@@ -201,7 +201,7 @@ namespace Weldalio.Widgets
 
                         Candle9ZhuanPack jiuzhuanPack = pack.cur_show_pack as Candle9ZhuanPack;
 
-                        WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.mouse, BratenorUserInput.unknown, BratenorBurying.button, "设置", jiuzhuanPack.pack_name, "指标");
+                        WeldalioBratenor.Current.SendActionInPage(24974, BratenorInputDevice.mouse, BratenorUserInput.unknown, BratenorBurying.button, "设置", jiuzhuanPack.pack_name, "指标");
                         pack.cur_show_pack.show_setting_dialog();
                         return;
                     }

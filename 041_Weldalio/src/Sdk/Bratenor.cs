@@ -107,7 +107,7 @@ namespace Weldalio.Sdk
     /// <summary>
     /// CBAS相关接口入口
     /// </summary>
-    public class WeldalioBratenor
+    public partial class WeldalioBratenor
     {
         /// <summary>
         /// 后台获取值

@@ -29,5 +29,7 @@ namespace Weldalio.Sdk
         RedGreenPositive, mulity_trend, CandleChart, xyaxis_title_padding_4,
         // The chart group's quick-analysis and same-column multi-stock groups; next free.
         快速分析, 多股同列,
+        // The single-contract futures trend and candle groups (108 ChartGroupWidget's position requests); next free.
+        futures_single_trend, futures_single_candle,
     }
 }

@@ -27,6 +27,9 @@ namespace Weldalio.Sdk
         /// <summary>The Shanghai/Shenzhen convertible-bond board (可转债).</summary>
         public bool IsKZZSecurity(Security security) => IsInBlock(Blocks.kezhuan_bonds, security);
 
+        /// <summary>A depositary receipt (the CDR board).</summary>
+        public bool IsCdrSecurity(Security security) => IsInBlock(Blocks.cdr_all, security);
+
         public bool IsREITs(Security security) => IsInBlock(Blocks.reits_hs, security);
 
         public bool IsBeiJingA(Security security) => IsInBlock(Blocks.BeiJingA, security);

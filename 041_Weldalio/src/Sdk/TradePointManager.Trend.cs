@@ -22,6 +22,11 @@ namespace Weldalio.Sdk
         public static readonly TradePointManager instance = new TradePointManager();
 
         /// <summary>
+        /// Whether the charts show the buy/sell points (the chart menu's toggle turns it on and off).
+        /// </summary>
+        public bool IsTradeEnable { get; set; }
+
+        /// <summary>
         /// The days of the multi-day trend whose order lines are asked for, oldest first.
         /// </summary>
         public List<string> _multipleDateList = new List<string>();

@@ -398,8 +398,8 @@ namespace Weldalio.Widgets
                         return;
                     // Values are rounded to 2 places before comparing, so changes too small to
                     // display show no arrow.
-                    double date_time_value = bbi_dic[now_date_time].Round(2);
-                    double before_value = bbi_dic[before_date_time].Round(2);
+                    double date_time_value = Math.Round(bbi_dic[now_date_time], 2);
+                    double before_value = Math.Round(bbi_dic[before_date_time], 2);
                     SeriesMark series_mark = SeriesMark.none;
                     if (date_time_value > before_value)
                     {
@@ -423,8 +423,8 @@ namespace Weldalio.Widgets
                     DateTime before_date_time = data_list[now_index];
                     if (!bbi_dic.ContainsKey(now_date_time) || !bbi_dic.ContainsKey(before_date_time))
                         return;
-                    double date_time_value = bbi_dic[now_date_time].Round(2);
-                    double before_value = bbi_dic[before_date_time].Round(2);
+                    double date_time_value = Math.Round(bbi_dic[now_date_time], 2);
+                    double before_value = Math.Round(bbi_dic[before_date_time], 2);
                     SeriesMark series_mark = SeriesMark.none;
                     if (date_time_value > before_value)
                     {

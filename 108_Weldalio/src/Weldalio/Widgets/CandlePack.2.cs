@@ -15,6 +15,7 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Trade;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets
 {
@@ -74,7 +75,7 @@ namespace Weldalio.Widgets
             // then go into that shared instance and are stored back at the end.
             if (candle_period == Periods.day)
             {
-                var returnDic = Sdk.LocalCacheData.instance.candleQueue.GetCacheData(CurPacksSecurity);
+                var returnDic = Weldalio.DataVisualization.LocalCadleCache.instance.candleQueue.GetCacheData(CurPacksSecurity);
                 if (returnDic != null)
                 {
                     group_main_series_cache_dic = returnDic;
@@ -202,7 +203,7 @@ namespace Weldalio.Widgets
 
 				if (candle_period == Periods.day)
 				{
-                    Sdk.LocalCacheData.instance.candleQueue.SetCacheData(CurPacksSecurity, group_main_series_cache_dic);
+                    Weldalio.DataVisualization.LocalCadleCache.instance.candleQueue.SetCacheData(CurPacksSecurity, group_main_series_cache_dic);
 				}
 
 				// The count can drop when the shared daily cache replaced a larger dictionary, and

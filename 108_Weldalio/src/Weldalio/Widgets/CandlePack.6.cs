@@ -215,7 +215,7 @@ namespace Weldalio.Widgets
                 }
             }
             //清空CandleQueue缓存
-            LocalCacheData.instance.candleQueue.ClearCacheData();
+            Weldalio.DataVisualization.LocalCadleCache.instance.candleQueue.ClearCacheData();
             // Pushes are stopped before the new request, so no stale updates arrive during the
             // reload. Push restarts only after the request completes.
             var push_job = push_jobs;

@@ -133,7 +133,7 @@ namespace Weldalio.Widgets
             SortedDictionary<DateTime, Dictionary<Field, FieldValue>> dicFromCache2 = null;
             if (candle_period == Periods.day)
             {
-                dicFromCache2 = LocalCacheData.instance.candleQueue.GetCacheData(_security, request_count, endtime);
+                dicFromCache2 = Weldalio.DataVisualization.LocalCadleCache.instance.candleQueue.GetCacheData(_security, request_count, endtime);
             }
             int in_count = request_count;
             // The server is used when the cache has nothing or when the request is for the latest
@@ -201,7 +201,7 @@ namespace Weldalio.Widgets
                         info.m_is_data_to_left_end = true;
                         if (candle_period == Periods.day)
                         {
-                            LocalCacheData.instance.candleQueue.SetIsToLeftEnd(_security, true);
+                            Weldalio.DataVisualization.LocalCadleCache.instance.candleQueue.SetIsToLeftEnd(_security, true);
                         }
                     }
                     else
@@ -231,7 +231,7 @@ namespace Weldalio.Widgets
                 // The cache path takes the cached series as it is and restores the cached left-end
                 // flag.
                 this.group_main_series_cache_dic = dicFromCache2;
-                info.m_is_data_to_left_end = LocalCacheData.instance.candleQueue.IsToLeftEnd(_security);
+                info.m_is_data_to_left_end = Weldalio.DataVisualization.LocalCadleCache.instance.candleQueue.IsToLeftEnd(_security);
             }
             var sec = _security;
             ChartGroupWidget chartGroupWidget = parent_chart_navi.get_nearest_parent_with_type<ChartGroupWidget>();

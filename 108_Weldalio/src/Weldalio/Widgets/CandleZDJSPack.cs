@@ -12,6 +12,7 @@ using Weldalio.Core.DataModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.Table.PushJobsExtension;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets
 {

@@ -108,7 +108,7 @@ namespace Weldalio.Widgets
 			{
 				// The shared local candle queue is emptied before the pack cache so the restarted
 				// feed cannot refill from stale queued candles.
-				LocalCacheData.instance.candleQueue.Clear();
+				Weldalio.DataVisualization.LocalCadleCache.instance.candleQueue.Clear();
 				(this._candle_navi.series_pack as CandlePack).ClearCandleCache();
 				base.RestartDataFeed();
 				WeldalioBratenor.Current.SendActionOnce(24964, "clear_data_button_small", PageNames.QuotationPage, BratenorInputDevice.BTN, BratenorUserInput.Invalid, default(BratenorBurying), new string[]

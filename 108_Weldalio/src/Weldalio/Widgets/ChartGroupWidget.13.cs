@@ -115,7 +115,7 @@ namespace Weldalio.Widgets
                 _module_period = value;
                 // The cached candles for this security are cleared before the new period is
                 // applied, so that no candles from the old period are left behind.
-                Weldalio.Sdk.LocalCacheData.instance.candleQueue.ClearCacheData(_security);
+                Weldalio.DataVisualization.LocalCadleCache.instance.candleQueue.ClearCacheData(_security);
 
                 this.is_show_rise_type = family == chart_family.candle && _module_period == Periods.day && Helpers.GetSpecialConfig(Functions.ShowHSZAndXTSign, false) && Security.Market.IsChinaFutures();
 

@@ -689,8 +689,8 @@ namespace Weldalio.Widgets
                 {
                     if (
                         this.page_name == Weldalio.Core.QuotationLayoutKeys.IndexFuture
-                        || this.chart_style_type == ChartGroupTypes.futures_single_trend
-                        || this.chart_style_type == ChartGroupTypes.futures_single_candle
+                        || this.chart_style_type == ChartGroupType.futures_single_trend
+                        || this.chart_style_type == ChartGroupType.futures_single_candle
                         )
                     {
                         if (!IsFuturesSmallWindow)

@@ -112,7 +112,7 @@ namespace Weldalio.Widgets
                                 MenuItemsDictionay[ChartingConstString.QuamevikOrder].Items.Clear();
                             }
                         }
-                        SetMenuItemVisibility(ChartingConstString.QuamevikOrder, _security.IsForbidQuamevikOrder() ? Visibility.Collapsed : Visibility.Visible);
+                        SetMenuItemVisibility(ChartingConstString.QuamevikOrder, Jalsavan.Sdk.SecurityHelper.IsForbidQuamevikOrder(_security) ? Visibility.Collapsed : Visibility.Visible);
                     }
 
                     // Exactly one of the add and remove watchlist entries is shown, chosen by

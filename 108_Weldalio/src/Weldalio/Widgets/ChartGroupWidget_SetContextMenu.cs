@@ -698,7 +698,7 @@ namespace Weldalio.Widgets
                                     menuItem.IsChecked = !DrawLineTools_instance.instance.HideWarningLine;
                                     menuItem.IsEnabled = true;
                                     Security curSecurity = drawline_instance.get_instance().get_cur_security();
-                                    if (LocalWarnData.Instance.AddWarnDataList.Find(d => d.security.Equals(curSecurity)) == null)
+                                    if (Weldalio.Sdk.StockWarn.WarnController.Instance.AddWarnDataList.Find(d => d.Security.Equals(curSecurity)) == null)
                                     {
                                         menuItem.IsEnabled = false;
                                     }

@@ -16,6 +16,13 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk;
 
+// The warn is the stock-warn controller's (WarnController): its condition types, states and
+// bell notices, as GraphicsWarnLine names them.
+using WarnData = Weldalio.Sdk.StockWarn.WarnData;
+using WarnType = Weldalio.Sdk.Warn.WarnCondType;
+using WarnStatus = Weldalio.Sdk.Warn.WarnStatus;
+using AlertEventArgs = Weldalio.Sdk.StockWarn.AlertEventArgs;
+
 namespace Weldalio.Widgets
 {
 	/// <summary>
@@ -1121,15 +1128,15 @@ namespace Weldalio.Widgets
             //获取符合条件的数据
             Security cur_security = drawline_instance.get_instance().get_cur_security();
             if (Security.IsNullOrBad(cur_security)) { return; }
-            foreach (WarnData warnData in LocalWarnData.Instance.AddWarnDataList)
+            foreach (WarnData warnData in Weldalio.Sdk.StockWarn.WarnController.Instance.AddWarnDataList)
             {
-                if (warnData.security.Equals(cur_security))
+                if (warnData.Security.Equals(cur_security))
                 {
-                    if (warnData.warnType == WarnType.PriceUp || warnData.warnType == WarnType.PriceDown)
+                    if (warnData.warnType == WarnType.GJSZ || warnData.warnType == WarnType.GJXD)
                     {
                         // Only PriceUp and PriceDown alerts for the current security are shown.
                         // Enabled alerts are shown only while they are currently warning.
-                        if (warnData.warnStatus != WarnStatus.Enabled || Warn.GetIsWarning(warnData))
+                        if (warnData.WarnStatus != WarnStatus.Open || Warn.GetIsWarning(warnData))
                         {
                             lstWarnData.Add(warnData);
                         }
@@ -1175,21 +1182,21 @@ namespace Weldalio.Widgets
             }
             Security cur_security = drawline_instance.get_instance().get_cur_security();
             if (Security.IsNullOrBad(cur_security)) { return; }
-            if (!cur_security.Equals(e.security)) { return; }
+            if (!cur_security.Equals(e.Security)) { return; }
             // PriceWarn results are ignored here.
             if (e.type == ImageType.PriceWarn) { return; }
 
             //开始判断价格警戒线类型警示信息
 
             //删除已结束的价格警戒线
-            foreach (WarnData warnData in LocalWarnData.Instance.AddWarnDataList)
+            foreach (WarnData warnData in Weldalio.Sdk.StockWarn.WarnController.Instance.AddWarnDataList)
             {
-                if (warnData.security.Equals(cur_security))
+                if (warnData.Security.Equals(cur_security))
                 {
-                    if (warnData.warnType == WarnType.PriceUp || warnData.warnType == WarnType.PriceDown)
+                    if (warnData.warnType == WarnType.GJSZ || warnData.warnType == WarnType.GJXD)
                     {
                         // An enabled alert that is no longer warning loses its line and its popup.
-                        if (warnData.warnStatus == WarnStatus.Enabled && !Warn.GetIsWarning(warnData))
+                        if (warnData.WarnStatus == WarnStatus.Open && !Warn.GetIsWarning(warnData))
                         {
                             GraphicsWarnLine closeWarnLine = null;
                             foreach (Visual visual in this.graphicsList)

@@ -51,7 +51,7 @@ namespace Weldalio.Widgets {
             if (point.X > real_width) {
                 point.X = real_width;
             }
-            var line = new GraphicsWarnLine(point, 1, DrawingCanvas_instance.get_instance().ObjectColor,0,1,Sdk.WarnType.kNormal);
+            var line = new GraphicsWarnLine(point, 1, DrawingCanvas_instance.get_instance().ObjectColor,0,1);
             AddNewObject(drawingCanvas, line, true);            
         }
     }

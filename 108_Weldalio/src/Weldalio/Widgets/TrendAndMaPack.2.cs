@@ -13,6 +13,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets
 {

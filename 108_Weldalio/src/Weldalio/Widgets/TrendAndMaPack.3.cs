@@ -16,6 +16,7 @@ using System.Linq;
 using System.Web;
 using System.Windows;
 using System.Windows.Input;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Core;
 using Weldalio.Sdk;
+using Weldalio.Sdk.ModuleModel;
 using System.Windows.Controls;
 using Weldalio.UI;
 using System.Windows.Input;
@@ -10,12 +11,12 @@ using System.Windows;
 using Weldalio.Sdk.Misc;
 using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization;
-using Talsavio.WeldalioStockLib.Widgets.CommonFunc;
 using Weldalio.Api.Quotes;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Weldalio.DataVisualization.Interface;
 using Notification.Wpf;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets
 {

@@ -3,6 +3,7 @@ using Weldalio.Core.DataModel;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
+using ReplyData = Weldalio.Core.ReplyData;
 using Weldalio.UI;
 using Weldalio.UI.Theming;
 using Weldalio.Widgets;
@@ -18,6 +19,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using Weldalio.Sdk.ModuleModel;
 using System.Threading;
+using Weldalio.DataModel.Business;
 namespace Weldalio.Widgets
 {
     public sealed partial class TrendAndMaPack : TrendBasePack, IFunctionSettable

@@ -9,6 +9,7 @@ using System;
 using System.Threading.Tasks;
 using System.Linq;
 using System.Collections.Concurrent;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets
 {

@@ -1,5 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
+using ReplyData = Weldalio.Core.ReplyData;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,6 +8,7 @@ using System.Threading.Tasks;
 using Weldalio.UI;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.ViewModel;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets
 {

@@ -4,11 +4,54 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using Weldalio.Core;
 using Weldalio.Sdk;
+using Weldalio.Core.Protocols;
 
 namespace Weldalio.Widgets
 {
     public sealed partial class TrendAndMaPack
     {
+        /// <summary>
+        /// An overlaid security's range over the trend: the overlay axis' max and min, and the day's high,
+        /// low and previous close (NaN until known); 051's TrendAndMaPack.7 is the guide.
+        /// </summary>
+        private class lap_info
+        {
+            public double lap_max = double.NaN;
+            public double lap_min = double.NaN;
+            public double high = double.NaN;
+            public double low = double.NaN;
+            public double pre = double.NaN;
+        }
+
+        /// <summary>Handles one push of an overlaid security on the UI thread (TrendAndMaPack.8).</summary>
+        partial void data_received_cb_extend1(DataPushJob push_job, DataResponse data1, bool is_auction);
+
+        /// <summary>
+        /// An overlay push handed from the push thread to the UI thread: gyg runs the pack's handling of
+        /// it there, with whether it came in the auction.
+        /// </summary>
+        private class hello_s
+        {
+            public DataPushJob push_job;
+            public TrendAndMaPack gyf;
+            public DataResponse data1;
+            public bool is_auction;
+
+            public void gyg()
+            {
+                gyf.data_received_cb_extend1(push_job, data1, is_auction);
+            }
+        }
+
+        /// <summary>What an overlay's trend reply and its pushes are handled with: the security, the chart's times, its range and its line's data.</summary>
+        private class SomeData4
+        {
+            public code_to_name ctn;
+            public List<System.DateTime> date_times;
+            public lap_info linfo;
+            public polyline_series_data series_data;
+        }
+
         /// <summary>An overlaid security's line on the trend chart, with the base value its percentages start from.</summary>
         public class linse_series_to_security
         {

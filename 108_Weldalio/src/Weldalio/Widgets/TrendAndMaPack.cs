@@ -131,11 +131,6 @@ namespace Weldalio.Widgets
 
         #region notify
         private ChartGroupWidget _p_chart_Widget = null;
-        public ChartGroupWidget p_chart_Widget
-        {
-            get { return _p_chart_Widget; }
-            set { _p_chart_Widget = value; }
-        }
         #endregion
 
         private List<DataPushJob> overlap_push_job = new List<DataPushJob>();

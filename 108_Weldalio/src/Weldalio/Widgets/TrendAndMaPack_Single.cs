@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets
 {

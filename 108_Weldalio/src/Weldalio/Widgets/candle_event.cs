@@ -24,6 +24,7 @@ using Weldalio.Core.Common;
 using System.Text.RegularExpressions;
 using Weldalio.Sdk.ModuleModel;
 using System.Globalization;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets
 {
@@ -614,7 +615,7 @@ namespace Weldalio.Widgets
                 {
                     if (data_line.Value != null)
                     {
-                        l_list.Add(new l_item_data(data_line.Key, data_line.Value.l_changed, data_line.Value.last_time));
+                        l_list.Add(new l_item_data(data_line.Key, (long)data_line.Value.l_changed, data_line.Value.last_time));
                     }
                 }
 
@@ -694,7 +695,7 @@ namespace Weldalio.Widgets
             lab.PreviewMouseLeftButtonDown += (sender, e) =>
             {
                 var param = bang_URL + _security.Code.ToString() + "/date/" + bang_time.ToString("yyyyMMdd") + "/nohead";
-                Sdk.web_windows_show.candel_bang_zhang_instance.show_bang_zhang_window(this, param, 943, 600);
+                Weldalio.Common.web_windows_show.candel_bang_zhang_instance.show_bang_zhang_window(this, param, 943, 600);
             };
 
             if (candle_period == Periods.day)
@@ -725,7 +726,7 @@ namespace Weldalio.Widgets
             lab.PreviewMouseLeftButtonDown += (sender, e) =>
             {
                 var param = zhang_URL + "code=" + _security.Code.ToString() + "&op=2";
-                Sdk.web_windows_show.candel_bang_zhang_instance.show_bang_zhang_window(this, param, 565, 510);
+                Weldalio.Common.web_windows_show.candel_bang_zhang_instance.show_bang_zhang_window(this, param, 565, 510);
                 e.Handled = true;
             };
 
@@ -764,7 +765,7 @@ namespace Weldalio.Widgets
                 // nothing.
                 if (cai_datagrid.Parent == null)
                 {
-                    new Sdk.web_windows_show().show_cai_window(this, cai_datagrid, 355, 255);
+                    new Weldalio.Common.web_windows_show().show_cai_window(this, cai_datagrid, 355, 255);
                 }
                 e.Handled = true;
             };
@@ -1165,7 +1166,7 @@ namespace Weldalio.Widgets
 
             // Other markets, or a hidden control, clear the markers but still record the security,
             // so returning to a supported one counts as a switch.
-            if (!(currentsecurity.Market.IsOneOf(Weldalio.Core.Markets.ShanghaiStockA, Weldalio.Core.Markets.ShenzhenStockA, Weldalio.Core.Markets.ShanghaiRisk, Weldalio.Core.Markets.ShanghaiFund, Weldalio.Core.Markets.ShenzhenFund)) || !IsVisible)
+            if (!(currentsecurity.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiRisk, Markets.ShanghaiFund, Markets.ShenzhenFund)) || !IsVisible)
             {
                 main_canva.Children.Clear();
                 _security = currentsecurity;

@@ -26,6 +26,13 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Theming;
 
+// The warn is the stock-warn controller's (WarnController): its condition types, states and
+// bell notices, as GraphicsWarnLine names them.
+using WarnData = Weldalio.Sdk.StockWarn.WarnData;
+using WarnType = Weldalio.Sdk.Warn.WarnCondType;
+using WarnStatus = Weldalio.Sdk.Warn.WarnStatus;
+using AlertEventArgs = Weldalio.Sdk.StockWarn.AlertEventArgs;
+
 namespace Weldalio.Widgets
 {
     /// <summary>
@@ -3331,7 +3338,7 @@ namespace Weldalio.Widgets
         /// </summary>
         void BeforeShowWarnMenu(WarnData warnData)
         {
-            market_price_decimal = (int)collection_profile.GetCodeDecimal(warnData.security);
+            market_price_decimal = (int)collection_profile.GetCodeDecimal(warnData.Security);
             _selectWarnData = warnData;
         }
 
@@ -3524,7 +3531,7 @@ namespace Weldalio.Widgets
                     return;
                 }
 
-                int decNum = (int)collection_profile.GetCodeDecimal(_selectWarnData.security);
+                int decNum = (int)collection_profile.GetCodeDecimal(_selectWarnData.Security);
                 var fullInput = textBox!.Text.Insert(textBox.SelectionStart, e.Text);
                 var indexOf = fullInput.IndexOf('.');
                 if (indexOf >= 0 && fullInput.Length - indexOf - 1 > decNum)
@@ -3588,7 +3595,7 @@ namespace Weldalio.Widgets
                     if (line._warnData == warnData && warnData.value != warnPrice.ToString())
                     {
                         warnData.value = warnPrice.ToString();
-                        warnData.warnStatus = 0;
+                        warnData.WarnStatus = WarnStatus.Open;
                         line.UpdateWarnMessage(false);
                     }
                 }

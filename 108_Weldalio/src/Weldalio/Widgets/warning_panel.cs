@@ -11,6 +11,13 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 
+// The warn is the stock-warn controller's (WarnController): its condition types, states and
+// bell notices, as GraphicsWarnLine names them.
+using WarnData = Weldalio.Sdk.StockWarn.WarnData;
+using WarnType = Weldalio.Sdk.Warn.WarnCondType;
+using WarnStatus = Weldalio.Sdk.Warn.WarnStatus;
+using AlertEventArgs = Weldalio.Sdk.StockWarn.AlertEventArgs;
+
 namespace Weldalio.Widgets
 {
     /// <summary>
@@ -184,8 +191,8 @@ namespace Weldalio.Widgets
             }
 
             string tagStr = string.Empty;
-            if (warnData.warnType == WarnType.XiaJiang &&
-                warnData.warnStatus == WarnStatus.Waiting &&
+            if (warnData.warnType == WarnType.GJXD &&
+                warnData.WarnStatus == WarnStatus.Open &&
                 showWhole &&
                 !isMove)
             {
@@ -193,8 +200,8 @@ namespace Weldalio.Widgets
                 tagStr = "  价格下跌到";
             }
 
-            else if (warnData.warnType == WarnType.ShangSheng &&
-                     warnData.warnStatus == WarnStatus.Waiting &&
+            else if (warnData.warnType == WarnType.GJSZ &&
+                     warnData.WarnStatus == WarnStatus.Open &&
                      showWhole &&
                      !isMove)
             {
