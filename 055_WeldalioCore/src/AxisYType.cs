@@ -35,5 +35,11 @@ namespace Weldalio.Core
     LOG = Logarithm,
     LIMIT_UP = LimitUp,
     ForOffShoreFunds = 22,
+    // The trend packs' names for the same scales (rise percent, ordinary, limit-up), and the trend
+    // axis' kept "singular point" scale at the next free value.
+    RisePercent = Percent,
+    普通 = Default,
+    涨跌停 = LimitUp,
+    奇点 = 23,
   }
 }

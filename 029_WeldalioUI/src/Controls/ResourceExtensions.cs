@@ -33,9 +33,10 @@ namespace Weldalio.UI.Controls
         }
         
         /// <summary>Set Text using Resource Key</summary>
-        public static void SetTextKey(this TextBlock text_block, string resource_key)
+        public static TextBlock SetTextKey(this TextBlock text_block, string resource_key)
         {
             text_block.SetResourceReference(TextBlock.TextProperty, resource_key);
+            return text_block;
         }
 
         public static void SetBackgroundKey(this TextBlock text_block, string background_key)

@@ -89,5 +89,6 @@ namespace Weldalio.Sdk
         stock = Stock,
         Trade = trade,
         INVEST = invest,
+        Normal = normal,
     }
 }

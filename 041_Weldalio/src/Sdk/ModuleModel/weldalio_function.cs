@@ -110,5 +110,7 @@ namespace Weldalio.Sdk.ModuleModel
         price_ratio,
         trend,
         trend_for_trade,
+        // The trade trend pack's function (TradeTrendAndMaPack.weldalio_func); next free.
+        株时间设置,
     }
 }

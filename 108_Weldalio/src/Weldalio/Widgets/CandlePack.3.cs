@@ -130,7 +130,7 @@ namespace Weldalio.Widgets
                 {
                     return;
                 }
-                ChartGroupWidget cgw = parent_chart_navi.get_nearest_parent_with_type<ChartGroupWidget>();
+                ChartGroupWidget cgw = Helpers.get_nearest_parent_with_type<ChartGroupWidget>(parent_chart_navi);
                 // cgw is read here before the null check below, so a missing group widget can
                 // throw on this line.
                 if (IsInQuotationPage || cgw.chart_style_type == ChartGroupType.market_deep)
@@ -572,7 +572,8 @@ namespace Weldalio.Widgets
             return true;
         }
 
-        public async Task DoCandleRequest(bool IsStartDataFeed)
+        // With no argument (a reload after the pushes were stopped) the feed restarts once the reply is in.
+        public async Task DoCandleRequest(bool IsStartDataFeed = true)
         {
             await this.DoCandleRequest("0", 0, IsStartDataFeed);
         }

@@ -152,7 +152,7 @@ namespace Weldalio.Widgets
                         }
                         if (inforMine.to_find_url(dt, ref url))
                         {
-                            Sdk.web_windows_show.trend_informine_instance.show_window(cn, url, 900, 620);
+                            Weldalio.Common.web_windows_show.trend_informine_instance.show_window(cn, url, 900, 620);
                         }
                         InfoMineSeries.is_mouse_left_button_down = true;
                     }
@@ -162,7 +162,7 @@ namespace Weldalio.Widgets
                     {
                         if (inforMine.to_find_url(dt, ref url))
                         {
-                            Sdk.web_windows_show.trend_informine_instance.show_window(cn, url, 900, 620);
+                            Weldalio.Common.web_windows_show.trend_informine_instance.show_window(cn, url, 900, 620);
                         }
                     }
 

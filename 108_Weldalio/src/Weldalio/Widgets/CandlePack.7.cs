@@ -111,7 +111,7 @@ namespace Weldalio.Widgets
         /// group, then recomputes the range. Percent and log fall back to the plain scale when the
         /// data cannot be shown that way, and any exception restores the plain pack range.
         /// </summary>
-        public void change_axis_y_type(AxisYType type, candle_series_data main_series_data, Security CurPacksSecurity, bool is_from_set_ya)
+        public void change_axis_y_type(AxisYType type, candle_series_data main_series_data, Security CurPacksSecurity, bool is_from_set_ya = false)
         {
             // These hold the range before the change. When the ranges are empty they stay 0, so
             // any new range counts as changed.

@@ -234,7 +234,7 @@ namespace Weldalio.Widgets
                 info.m_is_data_to_left_end = Weldalio.DataVisualization.LocalCadleCache.instance.candleQueue.IsToLeftEnd(_security);
             }
             var sec = _security;
-            ChartGroupWidget chartGroupWidget = parent_chart_navi.get_nearest_parent_with_type<ChartGroupWidget>();
+            ChartGroupWidget chartGroupWidget = Helpers.get_nearest_parent_with_type<ChartGroupWidget>(parent_chart_navi);
             // Front (older-data) requests are merged by HandleFrontRequestReplied, so on_replied
             // runs only for full loads.
             if (!IsHandleFrontRequest)
@@ -287,7 +287,7 @@ namespace Weldalio.Widgets
             if (!is_push)
             {
                 this.list_over_lap_candle.Clear();
-                ChartGroupWidget chartGroupWidget = parent_chart_navi.get_nearest_parent_with_type<ChartGroupWidget>();
+                ChartGroupWidget chartGroupWidget = Helpers.get_nearest_parent_with_type<ChartGroupWidget>(parent_chart_navi);
                 if (chartGroupWidget != null)
                     chartGroupWidget.title_dock_over_lap.Children.Clear();
                 load_current_security_over_lap();

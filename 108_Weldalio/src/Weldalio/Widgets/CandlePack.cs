@@ -69,6 +69,9 @@ namespace Weldalio.Widgets {
 		public bool Ishunting = false;
 
 		private jeton_control _jeton_control;
+		// Times are converted for the exchange's clock when set, else shown in local time (as the sibling
+		// BigVolumePack; no file sets it).
+		private bool _showExchangeTime;
 		public double pre_close;
 		public ChartGroupType parent_chart_style_type;
 		private DateTime FirstDrawLineTime;
@@ -963,7 +966,7 @@ namespace Weldalio.Widgets {
 			CurrentCoordinateSystem.analog = new RangeIndex(Math.Max(0, m_total_count - CurrentCoordinateSystem.view), Math.Max(0, m_total_count - 1));
 
 			// cross等的XY坐标将在 update_series_data 中赋值
-			update_series_data();
+			update_series_data(false, Security);
 		}
 	}
 }

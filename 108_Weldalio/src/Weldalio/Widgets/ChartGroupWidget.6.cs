@@ -410,7 +410,7 @@ namespace Weldalio.Widgets
             // counted but never added.
             if (Weldalio.Core.Security.IsNullOrBad(Security)) return;
 
-            SelfStockExtention.SelfStockHelper.AddSecurity(Security);
+            Weldalio.Sdk.SelfStockExtention.SelfStockHelper.AddSecurity(Security);
         }
 
         private void RemoveFromFavouriteMenuClick(object obj, EventArgs e)
@@ -694,7 +694,7 @@ namespace Weldalio.Widgets
         /// clears it. The display flag is only re-evaluated when the user setting is "auto"; under
         /// any other setting only IsKCBTrading changes.
         /// </summary>
-        public void UpdateActionStateByStopBrand(char sign, bool is_from_timer)
+        public void UpdateActionStateByStopBrand(char sign, bool is_from_timer = false)
         {
             if (sign == 'A' || sign == 'H')
             {

@@ -8,7 +8,7 @@ using ChuQuanOpt = Weldalio.Core.RightArgs;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The chart group's keyboard, wheel and auction-area members that its partials call and no shipped
+    /// The chart group's keyboard, wheel, auction-area and visibility members that its partials call and no shipped
     /// partial declares, written from those callers with the older chart_group_Widget as the guide: the
     /// zoom buttons raise Up/Down key presses (ChartGroupWidget.10/.11), the group's wheel handler and the
     /// floating box's key handler forward here, and a new security shows or hides the auction area.
@@ -120,6 +120,16 @@ namespace Weldalio.Widgets
             move_cross_to_datetime(target, target, _module_period, true);
             candle_date_time = target;
             return true;
+        }
+
+        /// <summary>
+        /// Hooked by addChufuquanHandle: whenever the group is shown again its adjustment follows the saved
+        /// one (reset_chufuquan), which another group may have changed meanwhile.
+        /// </summary>
+        private void chs(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            if (IsVisible)
+                reset_chufuquan();
         }
 
         /// <summary>

@@ -30,11 +30,11 @@ namespace Weldalio.Widgets
 
         public jeton_control get_jeton_control
         {
-            get { return (_candle_navi?.series_pack as CandlePack)?._jeton_control; }
+            get { return (_candle_navi?.series_pack as CandlePack)?.jeton_control; }
             set
             {
                 if (_candle_navi?.series_pack is CandlePack candle_pack)
-                    candle_pack._jeton_control = value;
+                    candle_pack.jeton_control = value;
             }
         }
 

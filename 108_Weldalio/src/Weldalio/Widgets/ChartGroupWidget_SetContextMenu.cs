@@ -743,7 +743,7 @@ namespace Weldalio.Widgets
                 {
                     if (ContextMenu != null)
                     {
-                        if (SelfStock.Contains(Security))
+                        if (NewProtocol.SelfStock.Contains(Security))
                         {
                             this.AddToFavoriteMenu.Visibility = Visibility.Collapsed;
                             this.RemoveFromFavouriteMenu.Visibility = Visibility.Visible;

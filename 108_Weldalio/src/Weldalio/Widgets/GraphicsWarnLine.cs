@@ -18,6 +18,7 @@ using WarnType = Weldalio.Sdk.Warn.WarnCondType;
 using WarnStatus = Weldalio.Sdk.Warn.WarnStatus;
 using AlertEventArgs = Weldalio.Sdk.StockWarn.AlertEventArgs;
 using ImageType = Weldalio.Context.Misc.ImageType;
+using DrawLineTools_instance = Weldalio.Common.DrawLineTools_instance;
 
 namespace Weldalio.Widgets
 {

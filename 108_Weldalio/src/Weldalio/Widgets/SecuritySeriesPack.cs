@@ -194,7 +194,7 @@ namespace Weldalio.Widgets
         #region 设置指标属性
 
 
-        public virtual void load_param(bool is_first_load, bool IsFromSettingDialog = false, bool is_label_check = false)
+        public virtual void load_param(bool is_first_load = false, bool IsFromSettingDialog = false, bool is_label_check = false)
         {
 
             string account_path = NewProtocol.CurrentToken.Info.Account;

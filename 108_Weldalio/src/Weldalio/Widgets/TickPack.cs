@@ -1020,7 +1020,7 @@ namespace Weldalio.Widgets
         /// <summary>
         /// 刷新显示
         /// </summary>
-        public void OnButtonCheck(bool bChecked)
+        public void OnButtonCheck(bool bChecked = true)
         {
             // This always redraws as a full load for the current security.
             update_series_data(false, _security);

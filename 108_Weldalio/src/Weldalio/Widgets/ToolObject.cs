@@ -342,7 +342,7 @@ namespace Weldalio.Widgets
 				point.Y = rect.Bottom;
 			}
 
-			DateTime dest = drawline_instance.get_instance()._Widget.get_x_time_from_point(point.X);
+			DateTime dest = drawline_instance.get_instance()._Widget.get_x_time_from_point(point.X, false);
 			// Year 1 is DateTime's default, treated here as no candle under the point, so X is
 			// moved to the real data width.
 			if (dest.Year == 1)

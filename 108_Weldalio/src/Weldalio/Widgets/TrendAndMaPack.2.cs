@@ -592,7 +592,7 @@ namespace Weldalio.Widgets
             }
             parent_canvas.axis_x.show_last = true;
 
-            if (Core.MarketTypeExtension.IsOneOfForeign(_security.Market))
+            if (MarketTypeExtension.IsOneOfForeign(_security.Market))
             {
                 // Foreign markets do not show the last x-axis label.
                 parent_canvas.axis_x.show_last = false;

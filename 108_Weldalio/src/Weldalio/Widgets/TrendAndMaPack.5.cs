@@ -4,6 +4,8 @@ using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using ReplyData = Weldalio.Core.ReplyData;
+using static Weldalio.Table.PushJobsExtension;
+using web_windows_show = Weldalio.Common.web_windows_show;
 using Weldalio.UI;
 using Weldalio.UI.Theming;
 using Weldalio.Widgets;

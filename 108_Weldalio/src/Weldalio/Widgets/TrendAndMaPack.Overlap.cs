@@ -81,7 +81,7 @@ namespace Weldalio.Widgets
             public Security _se;
             public string _name;
             public polyline_series data;
-            public Subscriptor sub;
+            public Weldalio.Core.Protocols.DataPushJob sub;
             public Label slabel;
             public double base_value;
             public Dictionary<string, double> over_mulity_date_basevalue = new Dictionary<string, double>();

@@ -97,7 +97,7 @@ namespace Weldalio.Widgets
         /// Pre-request data is refreshed before the main request data, so derived packs may rely on
         /// it when handling the latest reply.
         /// </summary>
-        public override void UpdateSeriseFromMainSeries(Security CurPacksSecurity, bool is_lastest_update, bool is_need_re_cal = false)
+        public override void UpdateSeriseFromMainSeries(Security CurPacksSecurity, bool is_lastest_update = false, bool is_need_re_cal = false)
         {
             update_pre_request_reply_from_main_series(is_lastest_update, is_need_re_cal);
             update_request_reply_from_main_series(is_lastest_update, is_need_re_cal);

@@ -12,6 +12,8 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.Core.Extension;
+using Weldalio.DataModel.Business;
+using static Weldalio.Table.PushJobsExtension;
 
 namespace Weldalio.Widgets
 {
@@ -152,6 +154,8 @@ namespace Weldalio.Widgets
                 _usa_tranding_state = value;
             }
         }
+        /// <summary>The interface's name for the same state (IUSATradingStateSettable).</summary>
+        public USATradingState UsaTradingState { get => usa_trading_state; set => usa_trading_state = value; }
         /// <summary>
         /// 重写停止方法
         /// </summary>

@@ -136,7 +136,7 @@ namespace Weldalio.Widgets
                     // In the after-hours state, the second-to-last point of today's regular trend
                     // gives the starting cumulative volume. Without it, the first after-hours bar
                     // would hold the whole day's volume.
-                    if ((value.main_serise as IUSATradingStateSettable).usa_trading_state == USATradingState.EAft)
+                    if ((value.main_serise as IUSATradingStateSettable).UsaTradingState == USATradingState.EAft)
                     {
                         var results = await DataCenterExtension.RequestTrendV2(Weldalio.Sdk.NewProtocol.DataCenter, ProtcolType.Spot, _security,
                             "0", //返回0日，即今日的分时

@@ -54,7 +54,7 @@ namespace Weldalio.Widgets
             kxyd_series_point point = (sender as KXYDLabel).Tag as kxyd_series_point;
             kxyd_window = new WeldalioWindow(true, false){ Name = "资讯异动", Width = 1147, Height = 666 };
             WeldalioBratenor.Current.SendActionAnywhere(25011, PageNames.GlobalPage, BratenorInputDevice.Mouse, BratenorUserInput.Click, BratenorBurying.Actively, new string[] { "k线资讯异动.open", "K线图" });
-            System.Windows.Extensions.EnableEscapeQuit(kxyd_window);
+            Weldalio.UI.Controls.WeldalioWindowExtension.EnableEscapeQuit(kxyd_window);
             kxyd_window.Title = "资讯异动";
             ChooseWeb web = new ChooseWeb(point, k_times, data);
             web.code = _security;

@@ -47,7 +47,7 @@ namespace Weldalio.Widgets
         /// The items that sort last are the ones thinned out first. A zero pre makes the ratio
         /// infinite or NaN, and a NaN ratio compares as equal.
         /// </summary>
-        class KxydSeriesPointCompare : IComparer<kxyd_series_point>
+        internal class KxydSeriesPointCompare : IComparer<kxyd_series_point>
         {
             public int Compare(kxyd_series_point x, kxyd_series_point y)
             {
