@@ -7,7 +7,6 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
 using Weldalio.Core.Common;
-using Weldalio.Api.Common;
 using Weldalio.UI;
 
 namespace Weldalio.Widgets

@@ -15,7 +15,6 @@ using System.Net.Http;
 using System.Security.Policy;
 using System.Windows.Media.Animation;
 using Microsoft.Expression.Drawing;
-using static Weldalio.DataVisualization.PackZT;
 
 namespace Weldalio.Widgets
 {

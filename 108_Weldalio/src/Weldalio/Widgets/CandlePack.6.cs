@@ -198,6 +198,7 @@ namespace Weldalio.Widgets
                 DictionaryTimeToDQLTG.Clear();
 
             kxyd_cache.Clear();
+            kxyd_color_cache.Clear();
             info_mine_cache_dic.Clear();
             parent_canvas.axis_x.clear();
             if (_is_main_serise_in_group)
@@ -758,12 +759,11 @@ namespace Weldalio.Widgets
                                 Weldalio.Sdk.Controls.IndexedPalette.ReleaseBrushKey(se.color_index);
                                 int index = list_color_index.IndexOf(se.color_index);
                                 list_color_index.Remove(se.color_index);
-                                if (index >= 0 && index < list_over_lap_candle.Count && se._Security == list_over_lap_candle[index]._Security)
+                                if (index >= 0 && index < list_over_lap_candle.Count && se._se == list_over_lap_candle[index]._Security)
                                 {
                                     if (parent_canvas != null)
                                     {
-                                        list_over_lap_candle[index].panel = null;
-                                        parent_canvas.series.Remove(list_over_lap_candle[index]);
+                                        parent_canvas.remove_series(list_over_lap_candle[index]);
                                     }
                                     // The slot is nulled rather than removed so other overlays
                                     // keep their indexes. Replot therefore skips nulls.

@@ -80,7 +80,7 @@ namespace Weldalio.Widgets
             if (!string.IsNullOrEmpty(session))
             {
                 var arg = Helpers.GetTimeConvertArg(_security, _showExchangeTime, _security);
-                Security.Market.ChangeTradeTime(session, arg);
+                TradeTimeSpanCollectionHelper.ChangeTradeTime(Security.Market, session, arg);
             }
 
             candle_info info = candle_instance.get_instance().get_candle_info(this.m_group_manager_id);

@@ -830,7 +830,12 @@ namespace Weldalio.Widgets {
 		/// <summary>
 		/// 存放信息元素，需要区分的颜色
 		/// </summary>
-		class kxyd_time_info {
+		// The news-colour cache of get_kxyd_color_and_cache (another generation than the news cache
+		// kxyd_cache, which holds the top-level kxyd_time_info that CandlePack.3 and the chart mask read):
+		// its own class and field, so both compile.
+		ConcurrentDictionary<System.DateTime, kxyd_color_info> kxyd_color_cache = new ConcurrentDictionary<System.DateTime, kxyd_color_info>();
+
+		class kxyd_color_info {
 			public int total_count = 0;
 			public string dict_key { set; get; }
 			public HashSet<kxyd_color_type> color_type { set; get; }
@@ -848,10 +853,10 @@ namespace Weldalio.Widgets {
 		/// <param name="dic_ret"></param>
 		/// <returns></returns>
 		internal kxyd_color_type get_kxyd_color_and_cache(System.DateTime flag_key, Dictionary<Weldalio.Core.Field, Weldalio.Core.FieldValue> dic_ret) {
-			kxyd_time_info value;
+			kxyd_color_info value;
 			// A cached date with counted colour types returns the cached colour; several types
 			// give other. Any other case rebuilds the entry.
-			if (kxyd_cache.TryGetValue(flag_key, out value)) {
+			if (kxyd_color_cache.TryGetValue(flag_key, out value)) {
 				if (value.total_count != 0 && value.color_type.Count > 0) {
 					if (value.color_type.Count > 1) {
 						return kxyd_color_type.other;
@@ -859,7 +864,7 @@ namespace Weldalio.Widgets {
 					return value.color_type.First();
 				}
 			} else {
-				value = new kxyd_time_info();
+				value = new kxyd_color_info();
 			}
 			Dictionary<Weldalio.Core.FieldValue, FieldValue> dic_dictionary = new Dictionary<FieldValue, FieldValue>();
 			if (dic_ret.TryGetValue(QuoteFields.GGXX, out FieldValue fieldvalues)) {
@@ -929,7 +934,7 @@ namespace Weldalio.Widgets {
 			value.dict_key = flag_key.ToString("yyyyMMdd");
 			value.total_count = dic_dictionary.Count;
 			value.color_type = new HashSet<kxyd_color_type>();
-			kxyd_cache[flag_key] = value;
+			kxyd_color_cache[flag_key] = value;
 			if (dic_dictionary.Count() > 0) {
 				string first = dic_dictionary.First().Key.value;
 				// IndexOf must be greater than 0 because each key begins with an id followed by

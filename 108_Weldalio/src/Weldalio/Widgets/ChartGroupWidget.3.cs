@@ -13,6 +13,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using System.Windows.Media;
+using RuntimeMonitor = Weldalio.Common.RuntimeMonitor;
 
 namespace Weldalio.Widgets
 {

@@ -17,6 +17,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using RuntimeMonitor = Weldalio.Common.RuntimeMonitor;
 
 namespace Weldalio.Widgets
 {
