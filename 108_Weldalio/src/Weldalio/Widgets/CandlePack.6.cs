@@ -152,7 +152,7 @@ namespace Weldalio.Widgets
                         }
                         if (inforMine.to_find_url(dt, ref url))
                         {
-                            Sdk.web_windows_show.trend_informine_instance.show_window(cn, url, 900, 620);
+                            Weldalio.Common.web_windows_show.trend_informine_instance.show_window(cn, url, 900, 620);
                         }
                         InfoMineSeries.is_mouse_left_button_down = true;
                     }
@@ -162,7 +162,7 @@ namespace Weldalio.Widgets
                     {
                         if (inforMine.to_find_url(dt, ref url))
                         {
-                            Sdk.web_windows_show.trend_informine_instance.show_window(cn, url, 900, 620);
+                            Weldalio.Common.web_windows_show.trend_informine_instance.show_window(cn, url, 900, 620);
                         }
                     }
 
@@ -198,6 +198,7 @@ namespace Weldalio.Widgets
                 DictionaryTimeToDQLTG.Clear();
 
             kxyd_cache.Clear();
+            kxyd_color_cache.Clear();
             info_mine_cache_dic.Clear();
             parent_canvas.axis_x.clear();
             if (_is_main_serise_in_group)
@@ -215,7 +216,7 @@ namespace Weldalio.Widgets
                 }
             }
             //清空CandleQueue缓存
-            LocalCacheData.instance.candleQueue.ClearCacheData();
+            Weldalio.DataVisualization.LocalCadleCache.instance.candleQueue.ClearCacheData();
             // Pushes are stopped before the new request, so no stale updates arrive during the
             // reload. Push restarts only after the request completes.
             var push_job = push_jobs;
@@ -758,12 +759,11 @@ namespace Weldalio.Widgets
                                 Weldalio.Sdk.Controls.IndexedPalette.ReleaseBrushKey(se.color_index);
                                 int index = list_color_index.IndexOf(se.color_index);
                                 list_color_index.Remove(se.color_index);
-                                if (index >= 0 && index < list_over_lap_candle.Count && se._Security == list_over_lap_candle[index]._Security)
+                                if (index >= 0 && index < list_over_lap_candle.Count && se._se == list_over_lap_candle[index]._Security)
                                 {
                                     if (parent_canvas != null)
                                     {
-                                        list_over_lap_candle[index].panel = null;
-                                        parent_canvas.series.Remove(list_over_lap_candle[index]);
+                                        parent_canvas.remove_series(list_over_lap_candle[index]);
                                     }
                                     // The slot is nulled rather than removed so other overlays
                                     // keep their indexes. Replot therefore skips nulls.

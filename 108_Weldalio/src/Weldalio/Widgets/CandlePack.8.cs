@@ -80,7 +80,7 @@ namespace Weldalio.Widgets
             if (!string.IsNullOrEmpty(session))
             {
                 var arg = Helpers.GetTimeConvertArg(_security, _showExchangeTime, _security);
-                Security.Market.ChangeTradeTime(session, arg);
+                TradeTimeSpanCollectionHelper.ChangeTradeTime(Security.Market, session, arg);
             }
 
             candle_info info = candle_instance.get_instance().get_candle_info(this.m_group_manager_id);
@@ -133,7 +133,7 @@ namespace Weldalio.Widgets
             SortedDictionary<DateTime, Dictionary<Field, FieldValue>> dicFromCache2 = null;
             if (candle_period == Periods.day)
             {
-                dicFromCache2 = LocalCacheData.instance.candleQueue.GetCacheData(_security, request_count, endtime);
+                dicFromCache2 = Weldalio.DataVisualization.LocalCadleCache.instance.candleQueue.GetCacheData(_security, request_count, endtime);
             }
             int in_count = request_count;
             // The server is used when the cache has nothing or when the request is for the latest
@@ -201,7 +201,7 @@ namespace Weldalio.Widgets
                         info.m_is_data_to_left_end = true;
                         if (candle_period == Periods.day)
                         {
-                            LocalCacheData.instance.candleQueue.SetIsToLeftEnd(_security, true);
+                            Weldalio.DataVisualization.LocalCadleCache.instance.candleQueue.SetIsToLeftEnd(_security, true);
                         }
                     }
                     else
@@ -231,10 +231,10 @@ namespace Weldalio.Widgets
                 // The cache path takes the cached series as it is and restores the cached left-end
                 // flag.
                 this.group_main_series_cache_dic = dicFromCache2;
-                info.m_is_data_to_left_end = LocalCacheData.instance.candleQueue.IsToLeftEnd(_security);
+                info.m_is_data_to_left_end = Weldalio.DataVisualization.LocalCadleCache.instance.candleQueue.IsToLeftEnd(_security);
             }
             var sec = _security;
-            ChartGroupWidget chartGroupWidget = parent_chart_navi.get_nearest_parent_with_type<ChartGroupWidget>();
+            ChartGroupWidget chartGroupWidget = Helpers.get_nearest_parent_with_type<ChartGroupWidget>(parent_chart_navi);
             // Front (older-data) requests are merged by HandleFrontRequestReplied, so on_replied
             // runs only for full loads.
             if (!IsHandleFrontRequest)
@@ -287,7 +287,7 @@ namespace Weldalio.Widgets
             if (!is_push)
             {
                 this.list_over_lap_candle.Clear();
-                ChartGroupWidget chartGroupWidget = parent_chart_navi.get_nearest_parent_with_type<ChartGroupWidget>();
+                ChartGroupWidget chartGroupWidget = Helpers.get_nearest_parent_with_type<ChartGroupWidget>(parent_chart_navi);
                 if (chartGroupWidget != null)
                     chartGroupWidget.title_dock_over_lap.Children.Clear();
                 load_current_security_over_lap();

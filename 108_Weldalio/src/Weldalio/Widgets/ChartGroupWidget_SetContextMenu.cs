@@ -17,6 +17,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using RuntimeMonitor = Weldalio.Common.RuntimeMonitor;
 
 namespace Weldalio.Widgets
 {
@@ -698,7 +699,7 @@ namespace Weldalio.Widgets
                                     menuItem.IsChecked = !DrawLineTools_instance.instance.HideWarningLine;
                                     menuItem.IsEnabled = true;
                                     Security curSecurity = drawline_instance.get_instance().get_cur_security();
-                                    if (LocalWarnData.Instance.AddWarnDataList.Find(d => d.security.Equals(curSecurity)) == null)
+                                    if (Weldalio.Sdk.StockWarn.WarnController.Instance.AddWarnDataList.Find(d => d.Security.Equals(curSecurity)) == null)
                                     {
                                         menuItem.IsEnabled = false;
                                     }
@@ -743,7 +744,7 @@ namespace Weldalio.Widgets
                 {
                     if (ContextMenu != null)
                     {
-                        if (SelfStock.Contains(Security))
+                        if (NewProtocol.SelfStock.Contains(Security))
                         {
                             this.AddToFavoriteMenu.Visibility = Visibility.Collapsed;
                             this.RemoveFromFavouriteMenu.Visibility = Visibility.Visible;

@@ -3,6 +3,9 @@ using Weldalio.Core.DataModel;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
+using ReplyData = Weldalio.Core.ReplyData;
+using static Weldalio.Table.PushJobsExtension;
+using web_windows_show = Weldalio.Common.web_windows_show;
 using Weldalio.UI;
 using Weldalio.UI.Theming;
 using Weldalio.Widgets;
@@ -18,6 +21,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using Weldalio.Sdk.ModuleModel;
 using System.Threading;
+using Weldalio.DataModel.Business;
 namespace Weldalio.Widgets
 {
     public sealed partial class TrendAndMaPack : TrendBasePack, IFunctionSettable
