@@ -390,7 +390,7 @@ namespace Weldalio.DataVisualization
         private void SetTitleNoData()
         {
             _titleArgsList.Add(new MainTitleArgs("个股趋势：--", BrushKeys.Cyan6));
-            _titleArgsList.Add(new MainTitleArgs("个股信号：--", BrushKeys.C2, paramThickness: ChartHelpers.DefaultParamThickness));
+            _titleArgsList.Add(new MainTitleArgs("个股信号：--", BrushKeys.C2, thickness: ChartHelpers.DefaultParamThickness));
         }
         private void SetTitleWithData(MagicWaveDataInDay magicWaveData)
         {
@@ -398,7 +398,7 @@ namespace Weldalio.DataVisualization
             _titleArgsList.Add(new MainTitleArgs("个股趋势：" + trend, colorKey));
 
             GetStockSignal(magicWaveData, out string type, out colorKey);
-            _titleArgsList.Add(new MainTitleArgs("个股信号：" + type, colorKey, paramThickness: ChartHelpers.DefaultParamThickness));
+            _titleArgsList.Add(new MainTitleArgs("个股信号：" + type, colorKey, thickness: ChartHelpers.DefaultParamThickness));
         }
 
         private void GetStockTrend(MagicWaveDataInDay magicWaveDataInDay, out string trend, out string colorKey) 

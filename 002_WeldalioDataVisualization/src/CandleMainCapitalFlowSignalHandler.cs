@@ -19,6 +19,7 @@ using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.Util;
 using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Core.Protocols;
+using IndexedPalette = Weldalio.Sdk.Controls.IndexedPalette;
 
 namespace Weldalio.DataVisualization
 {

@@ -23,6 +23,7 @@ namespace Weldalio.DataVisualization
         /// Setting the security also pushes it to the handler and rebuilds the number format, e.g.
         /// 2 decimals gives "F2".
         /// </summary>
+        private Security _se = Security.BadSecurity;
         public override Security security
         {
             get => _se;
@@ -98,7 +99,7 @@ namespace Weldalio.DataVisualization
                 return;
             }
 
-            tickDataHandler.CacheTickSeriesData(reply, _se);
+            tickDataHandler.CacheTickSeriesData(reply, _se, true);
         }
 
         /// <summary>

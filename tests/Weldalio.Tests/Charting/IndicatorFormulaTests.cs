@@ -138,5 +138,24 @@ namespace Weldalio.Tests.Charting
             formulas.get_9zhuan_sel_rise_data(rising.Take(12).Concat(new double[] { 1, 1, 1 }).ToArray(), selected);
             Assert.All(selected, c => Assert.Equal(0, c));
         }
+
+        [Fact]
+        public void DbcdSmoothsTheBiasChangeAndMmAveragesFiveOfIt()
+        {
+            // the DBCD pane's lines (CandleDBCDHandler) over given closes, with n=2, m=1, t=2
+            double[] close = { 10, 12, 11, 13, 15, 14, 16, 15 };
+            double[] dbcd = new double[8], mm = new double[8];
+            Assert.True(formulas.DBCD(close, dbcd, mm, 2, 1, 2));
+
+            // no bias before the first average, no change before the second bias
+            Assert.True(double.IsNaN(dbcd[0]) && double.IsNaN(dbcd[1]));
+            // the first change starts the smoothing: (11-11.5)/11.5 - (12-11)/11
+            Assert.Equal(-0.5 / 11.5 - 1 / 11.0, dbcd[2], 9);
+            Assert.Equal((1 / 12.0 + 0.5 / 11.5 + dbcd[2]) / 2, dbcd[3], 9);
+            Assert.Equal(-0.03839471556900645, dbcd[7], 9);
+            Assert.Equal(dbcd.Skip(3).Average(), mm[7], 9);
+
+            Assert.False(formulas.DBCD(new double[0], new double[0], new double[0], 2, 1, 2));
+        }
     }
 }

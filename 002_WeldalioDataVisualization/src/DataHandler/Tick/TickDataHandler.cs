@@ -15,6 +15,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core.Data;
+using Weldalio.Sdk.StockNameQuery;
+using Weldalio.Util;
 
 namespace Weldalio.DataVisualization.DataHandler.Tick
 {
@@ -788,6 +790,29 @@ namespace Weldalio.DataVisualization.DataHandler.Tick
         }
 
         public Tuple<string, string> ConvertYSliderFormmat(Point point)
+        {
+            return null;
+        }
+
+        // The outer provider's members, as the later tick handler (002's TickDataHandler.cs) has
+        // them: the x axis, the crosshair snapped to a tick, the slider's time of day, the visual
+        // cache for the wide zooms. This handler keeps no component field data.
+        public IXAxisHandler XAxisDataHandler => BaseXAxisHandler;
+
+        public bool IsUseCacheMode => tickStatus > TickStatus.Tick1Day;
+
+        public double AddCrossLineToCenter(double MouseX)
+        {
+            int index = BaseXAxisHandler.GetIndexByMouseX(MouseX);
+            return plotAreaData.PlotAreaWidth * index / (BaseXAxisHandler.GetScalesCount() - 1) + plotAreaData.LeftAxisWidth;
+        }
+
+        public string ConvertXSliderFormmat(DateTime date)
+        {
+            return date.ToString("HH:mm:ss");
+        }
+
+        public Dictionary<QuoteField, object> GetComponentExtFieldData()
         {
             return null;
         }

@@ -629,7 +629,7 @@ namespace Weldalio.DataVisualization.DataHandler.Trend
                 descriptionWindow.CaptionBar.Title.Margin = new Thickness(5, 0, 0, 0);
             };
 
-            Extensions.EnableEscapeQuit(descriptionWindow);
+            descriptionWindow.EnableEscapeQuit();
             // The dialog is modal, so this call blocks until the window closes, either through
             // Cancel or the Escape key.
             descriptionWindow.ShowDialog();
