@@ -1,4 +1,5 @@
-using TradeHistoryReplyData = Weldalio.Core.TradeHistoryReplyData;
+using TradeHistoryReplyData = Weldalio.Context.Misc.TradeHistoryReplyData;
+using TradeHistroyDataItem = Weldalio.Context.Misc.TradeHistroyDataItem;
 using System.Collections.Generic;
 using GalvoLin;
 using GalvoLin.Interface;
@@ -494,9 +495,13 @@ namespace Weldalio.DataVisualization
             return null;
         }
 
-        public TradeHistoryReplyData GetAfterTradingCache()
+        public Weldalio.Core.TradeHistoryReplyData GetAfterTradingCache()
         {
-            return KcbReplyData;
+            // The reply is kept as the context's type (TrendDetailsDataCache.FromDataResponseV2, the
+            // pack's pushes); the trend provider hands it on in the core's form.
+            return KcbReplyData == null ? null : new Weldalio.Core.TradeHistoryReplyData(KcbReplyData.data
+                .Select(item => new Weldalio.Core.TradeHistroyDataItem { date_time = item.date_time, values = item.values }).ToList())
+            { Code = KcbReplyData.Code };
         }
 
         public void AutoFlushTrendLine()

@@ -9,7 +9,7 @@ using Weldalio.DrawLineTool.Model;
 using Weldalio.DrawLineTool.Util;
 using Weldalio.Interface;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Helpers;
+using static Weldalio.Sdk.Helpers;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Util;
 using System;

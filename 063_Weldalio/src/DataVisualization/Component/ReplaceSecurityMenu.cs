@@ -2,6 +2,7 @@ using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Internals;
+using Weldalio.DataModel.Business;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;

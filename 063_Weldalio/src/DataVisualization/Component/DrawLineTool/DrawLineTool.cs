@@ -4,7 +4,7 @@ using System.Windows;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Core;
 using Weldalio.Sdk;
-using Weldalio.Sdk.ChartConfigManager;
+using static Weldalio.Sdk.ChartConfigManager;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
