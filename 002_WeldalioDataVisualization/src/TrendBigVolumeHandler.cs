@@ -237,7 +237,7 @@ namespace Weldalio.DataVisualization
                 //  涨跌方向应该只看大单成交量
                 codition = point.Value > prePoint.Value;
             }
-            MainTitleArgs args = new MainTitleArgs(string.Format("总量：{0}", point.Value), sColorr, condition: codition,
+            MainTitleArgs args = new MainTitleArgs(string.Format("总量：{0}", point.Value), sColorr, isRise: codition,
                 thickness: ChartHelpers.DefaultParamThickness);
             titleArgsList.Add(args);
             return titleArgsList;
