@@ -157,5 +157,22 @@ namespace Weldalio.Tests.Charting
 
             Assert.False(formulas.DBCD(new double[0], new double[0], new double[0], 2, 1, 2));
         }
+
+        [Fact]
+        public void ShortLineWeighsTheCloseInItsRangeByVolumeOverThreeBars()
+        {
+            // the SHORT pane's lines (CandleShortLineHandler): a bar closing at its middle adds 0,
+            // one with no range adds nothing, and the first two bars have no three-bar window
+            double[] high = { 10, 11, 12, 10, 10 }, low = { 8, 9, 12, 9, 10 }, close = { 9.5, 9, 12, 10, 10 };
+            double[] volume = { 100, 200, 50, 100, 0 };
+            double[] shortLine = new double[5], ma = new double[5];
+            Assert.True(formulas.ShortLine(close, high, low, volume, shortLine, ma));
+
+            Assert.True(double.IsNaN(shortLine[0]) && double.IsNaN(shortLine[1]));
+            Assert.Equal((50 - 200 + 0) / 350.0 * 100, shortLine[2], 9);
+            Assert.Equal((-200 + 0 + 100) / 350.0 * 100, shortLine[3], 9);
+            Assert.Equal((0 + 100 + 0) / 150.0 * 100, shortLine[4], 9);
+            Assert.Equal((shortLine[2] + shortLine[3] + shortLine[4]) / 3, ma[4], 9);
+        }
     }
 }
