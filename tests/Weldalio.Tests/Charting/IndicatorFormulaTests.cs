@@ -138,5 +138,41 @@ namespace Weldalio.Tests.Charting
             formulas.get_9zhuan_sel_rise_data(rising.Take(12).Concat(new double[] { 1, 1, 1 }).ToArray(), selected);
             Assert.All(selected, c => Assert.Equal(0, c));
         }
+
+        [Fact]
+        public void DbcdSmoothsTheBiasChangeAndMmAveragesFiveOfIt()
+        {
+            // the DBCD pane's lines (CandleDBCDHandler) over given closes, with n=2, m=1, t=2
+            double[] close = { 10, 12, 11, 13, 15, 14, 16, 15 };
+            double[] dbcd = new double[8], mm = new double[8];
+            Assert.True(formulas.DBCD(close, dbcd, mm, 2, 1, 2));
+
+            // no bias before the first average, no change before the second bias
+            Assert.True(double.IsNaN(dbcd[0]) && double.IsNaN(dbcd[1]));
+            // the first change starts the smoothing: (11-11.5)/11.5 - (12-11)/11
+            Assert.Equal(-0.5 / 11.5 - 1 / 11.0, dbcd[2], 9);
+            Assert.Equal((1 / 12.0 + 0.5 / 11.5 + dbcd[2]) / 2, dbcd[3], 9);
+            Assert.Equal(-0.03839471556900645, dbcd[7], 9);
+            Assert.Equal(dbcd.Skip(3).Average(), mm[7], 9);
+
+            Assert.False(formulas.DBCD(new double[0], new double[0], new double[0], 2, 1, 2));
+        }
+
+        [Fact]
+        public void ShortLineWeighsTheCloseInItsRangeByVolumeOverThreeBars()
+        {
+            // the SHORT pane's lines (CandleShortLineHandler): a bar closing at its middle adds 0,
+            // one with no range adds nothing, and the first two bars have no three-bar window
+            double[] high = { 10, 11, 12, 10, 10 }, low = { 8, 9, 12, 9, 10 }, close = { 9.5, 9, 12, 10, 10 };
+            double[] volume = { 100, 200, 50, 100, 0 };
+            double[] shortLine = new double[5], ma = new double[5];
+            Assert.True(formulas.ShortLine(close, high, low, volume, shortLine, ma));
+
+            Assert.True(double.IsNaN(shortLine[0]) && double.IsNaN(shortLine[1]));
+            Assert.Equal((50 - 200 + 0) / 350.0 * 100, shortLine[2], 9);
+            Assert.Equal((-200 + 0 + 100) / 350.0 * 100, shortLine[3], 9);
+            Assert.Equal((0 + 100 + 0) / 150.0 * 100, shortLine[4], 9);
+            Assert.Equal((shortLine[2] + shortLine[3] + shortLine[4]) / 3, ma[4], 9);
+        }
     }
 }
