@@ -15,6 +15,7 @@ using System.Windows.Media;
 using System.Xml.Linq;
 using Weldalio.Api.Quotes;
 using Weldalio.Bratenor;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
 
 namespace Weldalio.CompositeControl
 {

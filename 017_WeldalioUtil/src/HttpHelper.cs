@@ -401,6 +401,16 @@ namespace Weldalio.Util
         /// <param name="url">URL（GET parameters are already appended）</param>
         /// <param name="timeout">Timeout in milliseconds (positive for seconds)</param>
         /// <returns>Byte array response or null(when error occurs)</returns>
+        /// <summary>
+        /// An address as a browser takes it: trimmed, and with http:// before one that names no
+        /// scheme (a notice's link may come without it).
+        /// </summary>
+        public static string FormatUrl(string url)
+        {
+            url = (url ?? string.Empty).Trim();
+            return url.Length == 0 || url.Contains("://") ? url : "http://" + url;
+        }
+
         public static Task<byte[]> HttpByteArrayAsync(string url, int timeout = TIMEOUT)
         {
             return HttpByteArrayAsync(url, null, "application/x-www-form-urlencoded", timeout);

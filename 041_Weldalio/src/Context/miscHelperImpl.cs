@@ -57,6 +57,10 @@ namespace Weldalio.Context
                 interfaceFactory?.AddInterfaceResolver<IRelatedSecurityManager>(() => { return Singleton<RelatedSecurityManager>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<INotificationSetManger>(() => { return Weldalio.Sdk.NotificationSetManger.Current; });
                 interfaceFactory?.AddInterfaceResolver<INotificationTypeManager>(() => { return Weldalio.Sdk.NotificationTypeManager.Instance; });
+                interfaceFactory?.AddInterfaceResolver<IHuaCodeManager>(() => { return Weldalio.Sdk.HuaCodeManager.instance; });
+                interfaceFactory?.AddInterfaceResolver<INotificationManager>(() => { return Weldalio.Sdk.NotificationManager.Current; });
+                interfaceFactory?.AddInterfaceResolver<INotificationClient>(() => { return Weldalio.Sdk.NotificationClient.Current; });
+                interfaceFactory?.AddInterfaceResolver<IStockWarnManager>(() => { return Singleton<StockWarnManager>.GetInstance(); });
                 // MiscInputHelper is registered under IInputHelper, so the type registered here
                 // does not match the interface name.
                 interfaceFactory?.AddInterfaceResolver<IInputHelper>(() => { return MiscInputHelper.GetInstance(); });

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Xml.Linq;
 
 namespace Weldalio.Sdk
@@ -38,6 +40,8 @@ namespace Weldalio.Sdk
                     ProductId = product?.Element("ProductId")?.Value ?? ProductId;
                     ProductName = product?.Element("ProductName")?.Value ?? ProductName;
                     SelfStockMaxCount = product?.Element("SelfStockMaxCount")?.Value ?? SelfStockMaxCount;
+                    var components = product?.Element("ComponentItems");
+                    if (components != null) Components = components.Elements("Component").Select(it => it.Value.Trim()).Where(it => it.Length > 0).ToList();
                 }
             }
             catch (Exception e)
@@ -45,6 +49,17 @@ namespace Weldalio.Sdk
                 Weldalio.Core.Protocols.Logger.Error("ProductInfo.Init " + path + ": " + e.Message);
             }
             loaded?.Invoke();
+        }
+
+        /// <summary>The product's installed components (Product/ComponentItems/Component, as the updater reads them).</summary>
+        public List<string> Components { get; private set; } = new List<string>();
+
+        /// <summary>
+        /// The components as the update check sends them: their names joined by commas (Ruling 3).
+        /// </summary>
+        public string GetComponent()
+        {
+            return string.Join(",", Components);
         }
 
         /// <summary>

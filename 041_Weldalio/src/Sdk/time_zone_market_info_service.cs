@@ -80,6 +80,16 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// Each security whose times are kept, with its time zone (the debug dump of the time axis).
+        /// </summary>
+        public Dictionary<Security, int> GetAllSessionData()
+        {
+            List<Security> codes;
+            lock (_data) codes = _data.Keys.ToList();
+            return codes.ToDictionary(code => code, get_time_zone);
+        }
+
+        /// <summary>
         /// The sessions as comma-separated yyyyMMddHHmm start/stop times, from the reply's packed
         /// minutes (minute 6 bits, hour 5, day 5, month 4, years since 1900 8).
         /// </summary>

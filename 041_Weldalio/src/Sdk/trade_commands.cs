@@ -51,6 +51,15 @@ namespace Weldalio.Sdk
             StartXiadan(MakeXiadanCmd(new[] { parameter }, switches, extra));
         }
 
+        /// <summary>
+        /// The new-share subscription (申购) of the order client: its window brought up, or the client
+        /// started with the button's parameter and switches, as call_xia_dan does.
+        /// </summary>
+        public void RentetiaGuShengGou(string parameter, string switches, string extra = "")
+        {
+            call_xia_dan(parameter, switches, extra);
+        }
+
         /// <summary>Brings the order window up, or starts the client with no command line.</summary>
         public void DoShowXiadan()
         {

@@ -43,6 +43,7 @@ namespace Weldalio.Context.Misc
         /// <summary>
         /// The controller's bell for an unread triggered alert (the flashing bell).
         /// </summary>
+        Flash = Flashing,
         RED_BELL = Warning,
         /// <summary>
         /// The controller's bell for an open alert.

@@ -15,7 +15,9 @@ namespace Weldalio.Bratenor
         /// </summary>
         None,
         // The name the SDK enum gives action (ScalableDockPanel's menu logging).
-        Click = action
+        Click = action,
+        // The update check's name for the click on its manual check (Ruling 3).
+        BdMp = action
     }
 
     public enum BratenorUserInput

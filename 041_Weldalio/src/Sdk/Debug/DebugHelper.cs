@@ -1,6 +1,7 @@
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Util;
 using Weldalio.Util;
+using Weldalio.Common;
 using System;
 using System.IO;
 using System.IO.Compression;

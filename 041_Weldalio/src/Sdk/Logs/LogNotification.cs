@@ -21,6 +21,7 @@ using System.Net.Http;
 
 using Weldalio.Core;
 using Weldalio.Util;
+using Weldalio.Common;
 using ZipFile = Ionic.Zip.ZipFile;
 
 namespace Weldalio.Sdk.Logs

@@ -25,7 +25,7 @@ namespace Weldalio.Common
             {
                 try
                 {
-                    var allData = TimeZoneMarketInfoService.instance.GetAllSessionData();
+                    var allData = Weldalio.Sdk.time_zone_market_info_service.instance.GetAllSessionData();
 
                     string content = string.Empty;
 

@@ -135,8 +135,8 @@ namespace Weldalio.Common
         private void BtnClear_Click(object sender, RoutedEventArgs e)
         {
             _urlControls?.ForEach(o => o.Clear());
-            Jalsavan.Sdk.HttpManager.HttpReplaceConfig = new List<ReplaceConfig>();
-            Jalsavan.Sdk.HttpManager.SaveDefalutConfigFile();
+            HttpManager.HttpReplaceConfig = new List<ReplaceConfig>();
+            HttpManager.SaveDefalutConfigFile();
             this.RefreshControl();
         }
 
@@ -183,8 +183,8 @@ namespace Weldalio.Common
                     repeatConfigs.Add(o.RepeatConfig);
                 }
             });
-            Jalsavan.Sdk.HttpManager.HttpReplaceConfig = repeatConfigs;
-            Jalsavan.Sdk.HttpManager.SaveDefalutConfigFile();
+            HttpManager.HttpReplaceConfig = repeatConfigs;
+            HttpManager.SaveDefalutConfigFile();
             // Rebuilding moves newly saved or removed entries into the right section.
             this.RefreshControl();
         }

@@ -5,6 +5,7 @@ using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Sdk.Controls;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -20,6 +21,7 @@ using System.Windows.Data;
 using System.IO;
 using System.Windows.Media.Media3D;
 using System.Text;
+using BratenorData = Weldalio.Bratenor.BratenorData;
 
 namespace Weldalio.Common
 {

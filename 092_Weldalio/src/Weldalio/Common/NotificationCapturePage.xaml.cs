@@ -1,6 +1,7 @@
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
+using GroupNotifyData = Weldalio.Context.Misc.GroupNotifyData;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -301,7 +302,7 @@ namespace Weldalio.Common
             // sequence as the live ones.
             foreach (GroupNotifyData group in NotificationManager.Current.ListDataList)
             {
-                List<NotifyData> list = group.DataList;
+                var list = group.DataList;
                 // section null
                 if (list == null || !list.Any())
                 {

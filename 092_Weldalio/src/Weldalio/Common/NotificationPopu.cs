@@ -8,6 +8,7 @@ using System.IO.Compression;
 using System.Windows.Threading;
 using System.Windows.Media.Imaging;
 using Weldalio.Sdk;
+using Weldalio.Util;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.CompositeControl;
@@ -21,6 +22,7 @@ using Weldalio.Context.Misc;
 using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
 using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
 using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
+using NotifyUiArgs = Weldalio.Sdk.NotifyUiArgs;
 
 namespace Weldalio.Common
 {
@@ -426,10 +428,9 @@ namespace Weldalio.Common
             if (cefWinform != null)
                 return;
             WeldalioWindow web_window;
-            if (is_product)
-                web_window = WeldalioWindow.OpenProdcuctWindow(url, ownerWindow);
-            else
-                web_window = new WeldalioWindow(true);
+            // The page's browser is the window's content, as InstanceWindow builds its web windows;
+            // a product page also reaches the client's script objects.
+            web_window = new WeldalioWindow(true) { Content = is_product ? new CefWinformBrowser(DispatchType.WeldalioCef, DispatchType.Util, DispatchType.CefExternal, DispatchType.external) : new CefWinformBrowser() };
             web_window.EnableEscapeQuit();
             cefWinform?.CefDisposed();
             cefWinform = null;
@@ -438,7 +439,6 @@ namespace Weldalio.Common
             if (!is_product)
             {
                 url = HttpHelper.FormatUrl(url);
-                web_window.WebBrowser = url;
             }
 
             // The window is the smaller of the owner minus 120 px and a share of the work area.
@@ -457,13 +457,13 @@ namespace Weldalio.Common
                 {
                     try
                     {
-                        if (web_window.WebBrowser is CefWinformBrowser g)
+                        if (web_window.Content is CefWinformBrowser g)
                         {
-                            g.Address = url;
+                            g.Url = url;
                             // Page titles arrive from the browser and are marshalled back to the
                             // UI thread. They are applied only while the window is still loaded
                             // and the title is non-empty, shortened by GetLimitedTitle.
-                            g.TitleChanged += (sender, e) =>
+                            g.WebBrowserTitleChanged += (sender, e) =>
                             {
                                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                                 {

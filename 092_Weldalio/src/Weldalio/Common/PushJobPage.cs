@@ -358,7 +358,7 @@ namespace Weldalio.Common
                         rspRows = 1;
                         break;
                     case AnalysisType.TrendData:
-                        var timeConvert = JalsavanSdkHelper.GetTimeConvertArg(Security.BadSecurity, false, Security.BadSecurity);
+                        var timeConvert = Weldalio.Sdk.Helpers.GetTimeConvertArg(Security.BadSecurity, false, Security.BadSecurity);
                         rspRows = (new TrendReplyData(rsp, timeConvert)).data.Count;
                         break;
                     case AnalysisType.JObject:

@@ -6,6 +6,7 @@ using Weldalio.Util;
 using Weldalio.Util.Logs;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Table;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -61,7 +62,7 @@ namespace Weldalio.Common
         private void on_pushed(DataPushJob push_job, DataResponse replied)
         {
             this._Package._Response = replied;
-            var convert_args = JalsavanSdkHelper.GetTimeConvertArg(Security.BadSecurity, false, Security.BadSecurity);
+            var convert_args = Weldalio.Sdk.Helpers.GetTimeConvertArg(Security.BadSecurity, false, Security.BadSecurity);
             TrendPushDataV2 data = new TrendPushDataV2(replied as DataResponseV2, convert_args);
             // Pushes can arrive off the UI thread. Invoke blocks the pushing thread until the
             // result is set and the handler has run on the dispatcher.
@@ -236,7 +237,7 @@ namespace Weldalio.Common
 
         private void WelmeVanHotKeyHandle(HotkeyEnum hotkeyEnum, object sender, KeyEventArgs e)
         {
-            if (e.IsKeyPack(Key.Home, ModifierKeys.Alt, ModifierKeys.Control))
+            if (Weldalio.UI.Controls.KeyEventArgsExtension.IsKeyPack(e, Key.Home, ModifierKeys.Alt, ModifierKeys.Control))
             {
                 bool log_enable = LogManager.CurrentLoggerModel.Enable;
                 // The monitor opens only for inner users or when logging is enabled. Otherwise the

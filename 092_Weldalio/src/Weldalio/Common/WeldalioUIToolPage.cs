@@ -101,7 +101,7 @@ namespace Weldalio.Common
             Label tag = new Label
             {
                 Name = "衍生主题",
-                BorderThickness = Sdk.ThickNessHelper.zero,
+                BorderThickness = ThickNessHelper.zero,
                 Content = new WeldalioIcon("DrawingGroup.Theme"),
                 Focusable = false,
                 Width = 30,
@@ -489,7 +489,7 @@ namespace Weldalio.Common
             {
                 if (_OriginalBrush == null)
                 {
-                    SolidColorBrush sc = ResourcesManager.Current.ColorSchemes.First(cs => cs.UniqueName.Zh_Cn == ResourcesManager.Current.ThemeName).ResourceDictionary[BrushKey] as SolidColorBrush;
+                    SolidColorBrush sc = Weldalio.UI.Theme.ColorSchemes.First(cs => cs.UniqueName == ResourcesManager.Current.ThemeName).ResourceDictionary[BrushKey] as SolidColorBrush;
                     _OriginalBrush = sc?.Clone();
                    
                 }
@@ -588,7 +588,7 @@ namespace Weldalio.Common
                 // Shows the live brush in the value box.
                 if (sc != null)
                     BrushValueBox.Text = string.Format("{0}", sc);
-                ThemeColorScheme target = ResourcesManager.Current.ColorSchemes.First(cs => cs.UniqueName.Zh_Cn == ResourcesManager.Current.ThemeName);
+                ThemeColorScheme target = Weldalio.UI.Theme.ColorSchemes.First(cs => cs.UniqueName == ResourcesManager.Current.ThemeName);
                 if (target != null)
                 {
                     SolidColorBrush ScInResourceDic = target.ResourceDictionary[BrushKey] as SolidColorBrush;

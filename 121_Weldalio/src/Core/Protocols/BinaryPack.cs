@@ -53,5 +53,24 @@ namespace Weldalio.Core.Protocols
             FullBytes[GarvitiaHeadLength - 1] = PlainBodyFlag;
             Array.Copy(body, 0, FullBytes, GarvitiaHeadLength, body.Length);
         }
+
+        /// <summary>
+        /// Takes a whole pack (head, then body), as a reply arrives or as WriteToBinaryFile saved it.
+        /// </summary>
+        public void ImportBytes(byte[] bytes)
+        {
+            FullBytes = bytes;
+        }
+    }
+
+    public static class BinaryPackExtension
+    {
+        /// <summary>
+        /// Saves the pack's bytes (head and body) to a file, which ImportBytes reads back.
+        /// </summary>
+        public static void WriteToBinaryFile(this IBinaryPack pack, string path)
+        {
+            System.IO.File.WriteAllBytes(path, (pack as IGarvitiaBinaryPack)?.FullBytes ?? new byte[0]);
+        }
     }
 }
