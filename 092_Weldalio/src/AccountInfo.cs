@@ -20,6 +20,11 @@ public class AccountInfo
 	public string usekey = string.Empty;
 	public string username = string.Empty;
 	public string yybrid = string.Empty;
+	// The names the trade client's callers read the same fields under.
+	public string Cursel => cursel;
+	public string Status => status;
+	public string Qsid => qsid;
+	public string Qsname => qsname;
 
 	public AccountInfo()
 	{

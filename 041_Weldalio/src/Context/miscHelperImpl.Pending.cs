@@ -14,7 +14,6 @@ namespace Weldalio.Context
         {
             partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory)
             {
-                interfaceFactory?.AddInterfaceResolver<ISelfStockManager>(() => { return Singleton<SelfStockManager>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<ILgtManager>(() => { return Singleton<LgtManager>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IBlockStockHelper>(() => { return Singleton<BlockStockHelper>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IWindowHelper>(() => { return Singleton<WindowHelper>.GetInstance(); });
@@ -28,7 +27,6 @@ namespace Weldalio.Context
                 interfaceFactory?.AddInterfaceResolver<IWebAppsData>(() => { return Singleton<Weldalio.Sdk.WebAppsData>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IHelpers>(() => { return Singleton<Helpers>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IStockNameRequestManager>(() => { return Weldalio.Sdk.StockNameRequestManager.instance; });
-                interfaceFactory?.AddInterfaceResolver<ITradeClientController>(() => { return TradeClientControllerImpl.GetInstance(); });
             }
         }
     }

@@ -61,6 +61,8 @@ namespace Weldalio.Context
                 interfaceFactory?.AddInterfaceResolver<INotificationManager>(() => { return Weldalio.Sdk.NotificationManager.Current; });
                 interfaceFactory?.AddInterfaceResolver<INotificationClient>(() => { return Weldalio.Sdk.NotificationClient.Current; });
                 interfaceFactory?.AddInterfaceResolver<IStockWarnManager>(() => { return Singleton<StockWarnManager>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<ITradeClientController>(() => { return TradeClientControllerImpl.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<ISelfStockManager>(() => { return Singleton<SelfStockManager>.GetInstance(); });
                 // MiscInputHelper is registered under IInputHelper, so the type registered here
                 // does not match the interface name.
                 interfaceFactory?.AddInterfaceResolver<IInputHelper>(() => { return MiscInputHelper.GetInstance(); });

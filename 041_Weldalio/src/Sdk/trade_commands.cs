@@ -60,6 +60,15 @@ namespace Weldalio.Sdk
             call_xia_dan(parameter, switches, extra);
         }
 
+        /// <summary>
+        /// The add-account flow: accounts are added in the order client, so its window is brought up,
+        /// or the client started (no file gives a switch of its own for it: Ruling 4).
+        /// </summary>
+        public void AddAccount()
+        {
+            DoShowXiadan();
+        }
+
         /// <summary>Brings the order window up, or starts the client with no command line.</summary>
         public void DoShowXiadan()
         {

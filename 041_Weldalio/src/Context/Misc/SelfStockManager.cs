@@ -15,11 +15,11 @@ namespace Weldalio.Context.Misc
         {
             get
             {
-                return SdkSelfStockManager.get_instance().sort_type;
+                return (SelfStockSortType)SdkSelfStockManager.get_instance().sort_type;
             }
             set
             {
-                SdkSelfStockManager.get_instance().sort_type = value;
+                SdkSelfStockManager.get_instance().sort_type = (Weldalio.Sdk.SelfStockSortType)value;
             }
         }
 

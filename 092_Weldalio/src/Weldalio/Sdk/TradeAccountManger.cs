@@ -89,6 +89,15 @@ namespace Weldalio.Sdk
             }
             return false;
         }
+        /// <summary>
+        /// The account selected in the trade client: the last loaded one whose cursel is "1" (the
+        /// value the trade hot key and title bar look for), null when none is.
+        /// </summary>
+        public global::AccountInfo GetCurrentSelectedAccount()
+        {
+            return AccountList.LastOrDefault(item => item.cursel == "1");
+        }
+
         public List<global::AccountInfo> GetTradeAccountList()
         {
             var accounts = ReadTradeAccountList();

@@ -1,0 +1,29 @@
+using System.Collections.Generic;
+using Weldalio.Context.Misc;
+using Weldalio.Sdk;
+using Xunit;
+
+namespace Weldalio.Tests.Sdk
+{
+    /// <summary>A share code from the message center reaches the page of its function.</summary>
+    public class HuaCodeTests
+    {
+        [Fact]
+        public void GoodCodesReachTheListenersOnceUnlessForcedAndBadOnesAreDropped()
+        {
+            const string code = "<HuaCode Version=\"1\" User=\"ab12\" Function=\"BlockShare\" Product=\"p\" Compress=\"None\" Encode=\"None\"><Block/></HuaCode>";
+            var heard = new List<(string function, string user, string data)>();
+            IHuaCodeManager manager = HuaCodeManager.instance;
+            manager.HuaCodeReceived += (head, data) => heard.Add((head.Fuction, head.GetSecuryName(), data));
+
+            manager.HandleHuaCode(code, true);
+            manager.HandleHuaCode(code, false);
+            manager.HandleHuaCode("<HuaCode Version=\"-1\"/>", true);
+            manager.HandleHuaCode("not a code", true);
+            manager.HandleHuaCode(code, true, true);
+
+            Assert.Equal(2, heard.Count);
+            Assert.Equal(("BlockShare", "a******2", code), heard[0]);
+        }
+    }
+}
