@@ -81,5 +81,8 @@ namespace Weldalio.Context.Misc
         /// 系统展示代码的方式
         /// </summary>
         ShowCode = 115,
+
+        // The context's name for the short name (证券简称) its callers ask for: the table's security name (Ruling 3).
+        Abbreviation = SecurityName,
     }
 }
