@@ -195,5 +195,7 @@ namespace Weldalio.Util
         StrategyBacktestingSquareDetail,
         DomainWhiteList,
         GlobalsettingBindTelephoneUrl,
+        // The feedback window's share address (092 CommonHelpers); no file gives the address, so it has no entry in ReplaceUrls.
+        sys_feedback_ys_share,
     }
 }

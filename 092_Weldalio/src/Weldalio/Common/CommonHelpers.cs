@@ -11,6 +11,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Theming;
 using Weldalio.Util;
+using Weldalio.DataModel.Business;
 using Jalsavan.Sdk;
 using System;
 using System.Collections;
@@ -84,7 +85,7 @@ namespace Weldalio.Sdk
 		{
 			// Only one add-securities window per title key stays open; an earlier one is closed
 			// before the new one is built.
-			Window window = WindowsControlCenter.instance.GetWindow(titleKey);
+			Window window = WindowsControlCenter.Instance.GetWindow(titleKey);
 			if (window != null)
 			{
 				window.Close();
@@ -104,7 +105,7 @@ namespace Weldalio.Sdk
 			weldalioWindow.SizeToContent = SizeToContent.WidthAndHeight;
 			weldalioWindow.EnableEscapeQuit();
 			weldalioWindow.EnableDragging();
-			weldalioWindow.SetShowInTaskbar(isShow: false);
+			weldalioWindow.SetShowInTaskbar(false);
 			weldalioWindow.HideCaptionBar();
 			(widget as IBlockStockSetable).BlockManager = iSet;
 			(widget as IBlockSettable).block = block;
@@ -216,30 +217,35 @@ namespace Weldalio.Sdk
 			};
 		}
 
-		public static Block ShowRenameBlockWindow(WeldalioWindow parentWindow, Block block)
+		/// <summary>
+		/// The new-block dialog: the name suggested (or the one given) and checked as the user types;
+		/// the block made on OK, Blocks.bad when closed otherwise. The caller adds it to the list.
+		/// </summary>
+		public static Block ShowCreateNewBlockWindow(Window parentWindow, string blockName = null)
+		{
+			var ctrl = string.IsNullOrEmpty(blockName) ? new CreateNewBlockCtrl() : new CreateNewBlockCtrl(blockName);
+			ctrl.ReNameWindow.Owner = parentWindow;
+			return ctrl.ReNameWindow.ShowDialog() == Weldalio.UI.StandardWindows.StandardDialogResult.Yes ? ctrl.Block : Blocks.bad;
+		}
+
+		/// <summary>The tip that no more blocks can be made (the block list is at its limit).</summary>
+		public static void ShowMaxBlockTip(Window parentWindow)
+		{
+			NotifyBox box = new NotifyBox { Mode = NotifyType.Ok };
+			box.MessageContent.Text = "板块池板块数量已经到达上限";
+			box.LeftButton.Visibility = Visibility.Collapsed;
+			box.MakeNotifyWindow(box, 322, 170, WindowStartupLocation.CenterOwner, parentWindow, "提示").ShowDialog();
+		}
+
+		/// <summary>
+		/// The rename dialog of a block (RenameBlockCtrl saves the new name on OK): the renamed block,
+		/// Blocks.bad when closed otherwise.
+		/// </summary>
+		public static Block ShowRenameBlockWindow(Window parentWindow, Block block)
 		{
 			RenameBlockCtrl renameBlockCtrl = new RenameBlockCtrl(block);
-			renameBlockCtrl.MessageTitle.Visibility = Visibility.Collapsed;
-			renameBlockCtrl.RightButton.SetContentKey("Common.DialogCancel");
-			WeldalioIcon content = new WeldalioIcon("DrawingGroup.About")
-			{
-				SizePattern = IconSizePattern._20x20
-			};
-			renameBlockCtrl.ImageLabel.Content = content;
-			renameBlockCtrl.ImageLabel.Visibility = Visibility.Visible;
-			renameBlockCtrl.ImageLabel.VerticalContentAlignment = VerticalAlignment.Center;
-			renameBlockCtrl.ImageLabel.HorizontalContentAlignment = HorizontalAlignment.Left;
-			WeldalioWindow weldalioWindow = renameBlockCtrl.MakeNotifyWindow(renameBlockCtrl, 325.0, 180.0, WindowStartupLocation.CenterOwner, Application.Current.MainWindow, "添加板块");
-			weldalioWindow.Owner = parentWindow;
-			// Only an explicit true dialog result returns the renamed block; cancel or close
-			// returns Blocks.bad.
-			bool? dialogResult = weldalioWindow.ShowDialog();
-			bool? flag = dialogResult;
-			if (flag.HasValue && flag.Value)
-			{
-				return renameBlockCtrl.ReNameBlock;
-			}
-			return Blocks.bad;
+			renameBlockCtrl.ReNameWindow.Owner = parentWindow;
+			return renameBlockCtrl.ReNameWindow.ShowDialog() == Weldalio.UI.StandardWindows.StandardDialogResult.Yes ? renameBlockCtrl.Block : Blocks.bad;
 		}
 
 		/// <summary>
