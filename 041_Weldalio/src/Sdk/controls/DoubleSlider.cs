@@ -257,7 +257,7 @@ namespace Weldalio.Sdk.Controls
                     dx -= 6;
                     // Handle Left values run along the track. Taking half the 12-wide handle off
                     // the mouse X puts the handle's centre under the pointer.
-                    dx = Math.Clamp(dx, 0, can.ActualWidth - 6);
+                    dx = Math.Max(0, Math.Min(dx, can.ActualWidth - 6));
                     double dx_end = (double)btn_right.GetValue(Canvas.LeftProperty);
                     // Keeps the left handle at least one unit before the right handle and never
                     // past right_value_max_dx.
@@ -325,7 +325,7 @@ namespace Weldalio.Sdk.Controls
                 {
                     double dx = e.GetPosition(can).X;
                     dx -= 6;
-                    dx = Math.Clamp(dx, 0, can.ActualWidth - 6);
+                    dx = Math.Max(0, Math.Min(dx, can.ActualWidth - 6));
                     double dx_end = (double)btn_left.GetValue(Canvas.LeftProperty);
                     // The cap at right_value_max_dx is applied last, so it wins over the one-unit
                     // gap from the left handle.

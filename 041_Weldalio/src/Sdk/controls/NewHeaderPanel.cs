@@ -58,7 +58,7 @@ namespace Weldalio.Sdk.Controls
 
             DockPanel.SetDock(_detailImgLable, Dock.Left);
             DockPanel.SetDock(_headerNameBlock, Dock.Left);
-            var headerPanel = new DockPanel { LastChildFill = false, Background = Brushes.Wheat };
+            var headerPanel = new DockPanel { LastChildFill = false, Background = System.Windows.Media.Brushes.Wheat };
 
             headerPanel.Children.Add(_detailImgLable);
             headerPanel.Children.Add(_headerNameBlock);

@@ -20,6 +20,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
 using Weldalio.Sdk.Plugin;
 using PageNames = Weldalio.Context.Misc.PageNames;
 

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using Weldalio.Bratenor;
 using Weldalio.Sdk;
+using Helpers = Weldalio.Sdk.Helpers;
 using System.Xml;
 using Jalsavan.Sdk;
 using static Weldalio.Sdk.ChartConfigManager;

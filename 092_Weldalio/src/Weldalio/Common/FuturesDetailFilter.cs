@@ -2,6 +2,7 @@ using Weldalio.Bratenor;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using System;

@@ -8,6 +8,9 @@ namespace Weldalio.Api.Quotes
             SettlementPrice,
             ClosingPrice,
             OpenPrice,            
+            // The rise-and-fall helper's modes (next free, Ruling 3).
+            NormalModel,
+            OpenDiffAll,
         }
     }
 }
