@@ -51,6 +51,24 @@ namespace Weldalio.Sdk
             StartXiadan(MakeXiadanCmd(new[] { parameter }, switches, extra));
         }
 
+        /// <summary>
+        /// The new-share subscription (申购) of the order client: its window brought up, or the client
+        /// started with the button's parameter and switches, as call_xia_dan does.
+        /// </summary>
+        public void RentetiaGuShengGou(string parameter, string switches, string extra = "")
+        {
+            call_xia_dan(parameter, switches, extra);
+        }
+
+        /// <summary>
+        /// The add-account flow: accounts are added in the order client, so its window is brought up,
+        /// or the client started (no file gives a switch of its own for it: Ruling 4).
+        /// </summary>
+        public void AddAccount()
+        {
+            DoShowXiadan();
+        }
+
         /// <summary>Brings the order window up, or starts the client with no command line.</summary>
         public void DoShowXiadan()
         {
