@@ -1,6 +1,7 @@
 using CefSharp;
 using Weldalio.Sdk;
 using Weldalio.Sdk.WebIntegration;
+using Weldalio.Sdk.B2B;
 using System;
 using System.Windows;
 

@@ -3,10 +3,14 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
+using System.Windows;
+using System.Windows.Media;
 using Newtonsoft.Json;
 using Weldalio.Core.Operations;
 using Weldalio.Sdk.SelfBlock;
 using Weldalio.Util;
+using Weldalio.Sdk.WebIntegration;
+using Weldalio.UI.Controls;
 
 namespace Product.B2B
 {
@@ -17,6 +21,31 @@ namespace Product.B2B
     public class Utility
     {
         public static Utility Instance { get; set; } = new Utility();
+
+        /// <summary>Opens an address in the system's browser.</summary>
+        public void StartWebProcess(string url)
+        {
+            Weldalio.Sdk.ExplorerHelper.OpenHttp(url);
+        }
+
+        /// <summary>
+        /// Shows a page (an address or a file the product ships) in a window of its own, on a web
+        /// browser with the given page dispatchers; closing the window lets go of the browser.
+        /// </summary>
+        public void ShowNormalCefPopupWindow(string url, DispatchType[] dispatchs, double width = 950, double height = 700)
+        {
+            var browser = new CefWinformBrowser(dispatchs) { Url = url, Background = Brushes.White };
+            var window = new WeldalioWindow(is_need_resize_border: true)
+            {
+                Content = browser,
+                Width = width,
+                Height = height,
+                WindowStartupLocation = WindowStartupLocation.CenterScreen
+            };
+            window.EnableEscapeQuit();
+            window.Closed += (s, e) => browser.CefDisposed();
+            window.Show();
+        }
 
         /// <summary>A file the product ships beside the program (<c>ProductRes/...</c>).</summary>
         public virtual string GetPath(string relativePath)

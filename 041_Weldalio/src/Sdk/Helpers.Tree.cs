@@ -82,6 +82,10 @@ namespace Weldalio.Sdk
         public static IEnumerable<T> find_logic_Wiget__children<T>(DependencyObject root) where T : class
             => LogicTreeHelpers.FindLogicWigetChildren<T>(root);
 
+        /// <summary>The extension form of <see cref="find_logic_Wiget__children{T}"/>.</summary>
+        public static IEnumerable<T> FindLogicWigetChildren<T>(this DependencyObject root) where T : class
+            => LogicTreeHelpers.FindLogicWigetChildren<T>(root);
+
         /// <summary>Adds every visual descendant of the type to the list, depth first.</summary>
         public static void FindChildControl<T>(this DependencyObject parent, ref List<T> list) where T : DependencyObject
             => list.AddRange(VirtualTreeHelpers.FindVisualChildren<T>(parent));

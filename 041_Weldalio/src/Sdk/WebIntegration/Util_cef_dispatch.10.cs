@@ -84,7 +84,7 @@ namespace Weldalio.Sdk.WebIntegration
             // Only the page's own section is read here, with no "Default" fallback. An absent key
             // gives an empty list.
             List<string> indicatorIds = ini_file.GetPrivateProfileString(oIni, pageName, "Candle", string.Empty)
-                .Split(',', StringSplitOptions.RemoveEmptyEntries).ToList();
+                .Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
             foreach (var chartGroup in VirtualTreeHelpers.FindVisualChildren<IChartGroupDataInterface>(mainWindow))
             {
                 chartGroup.ReloadIndicators(indicatorIds, pageName);
@@ -175,18 +175,18 @@ namespace Weldalio.Sdk.WebIntegration
                 IPineScript pineScript = Singleton<PineScriptManagerImpl>.GetInstance().GetScriptByID(id);
                 if (pineScript == null)
                 {
-                    cefWebCenter.CallError(typeof(cefWebCenter), dic, "script not exist");
+                    cefWebCenter.CallError(dic, "script not exist");
                     return;
                 }
                 // Only the SHSZ default candle indicators are checked, and the answer is sent as
                 // the string "true" or "false".
                 var exist = IndicatorConfigManager.Instance.GetCandleIndicators(QuotationLayoutKeys.SHSZ);
                 bool bo = ContainsId(exist, id);
-                cefWebCenter.CallSuccess(typeof(cefWebCenter), dic, bo?"true":"false");
+                cefWebCenter.CallSuccess(dic, bo?"true":"false");
             }
             else
             {
-                cefWebCenter.CallError(typeof(cefWebCenter), dic, "scriptId is empty");
+                cefWebCenter.CallError(dic, "scriptId is empty");
             }
 
         }
@@ -236,7 +236,7 @@ namespace Weldalio.Sdk.WebIntegration
                     ConsoleCommands.OpenQuotePageRightPageCommand.command.Execute(args, Application.Current.MainWindow);
                 }));
             // Success is reported at once, before the queued close has happened.
-            cefWebCenter.CallSuccess(typeof(cefWebCenter), dic, "");
+            cefWebCenter.CallSuccess(dic, "");
         }
 
         public async void getCustomBlockQuery(dynamic dic = null)
@@ -256,7 +256,7 @@ namespace Weldalio.Sdk.WebIntegration
             }
             catch (Exception e)
             {
-                cefWebCenter.CallError(typeof(cefWebCenter), dic, e.Message);
+                cefWebCenter.CallError(dic, e.Message);
             }
         }
     }

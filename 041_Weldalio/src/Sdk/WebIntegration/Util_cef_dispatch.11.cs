@@ -39,7 +39,7 @@ namespace Weldalio.Sdk.WebIntegration
             }
             catch (Exception e) {
                 //调用方没有传参
-                CallError(typeof(cefWebCenter), dic, e.Message);
+                cefWebCenter.CallError(dic, e.Message);
             }
         }
     }

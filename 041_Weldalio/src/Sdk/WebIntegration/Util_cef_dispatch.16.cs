@@ -170,7 +170,7 @@ namespace Weldalio.Sdk.WebIntegration
             }
             catch (Exception e)
             {
-                CallError(typeof(cefWebCenter), dic, e.Message);
+                cefWebCenter.CallError(dic, e.Message);
             }
         }
 
@@ -232,7 +232,7 @@ namespace Weldalio.Sdk.WebIntegration
             }
             catch (Exception e)
             {
-                CallError(typeof(cefWebCenter), dic, e.Message);
+                cefWebCenter.CallError(dic, e.Message);
             }
         }
         #endregion

@@ -142,7 +142,7 @@ namespace Weldalio.Sdk.WebIntegration
             {
                 // Any failure, including a bad market string, goes back to the page through
                 // CallError with the original arguments.
-                CallError(typeof(cefWebCenter), dic, e.Message);
+                cefWebCenter.CallError(dic, e.Message);
             }
         }
         void InitSockBlockItems(List<Security> list_sec)
@@ -254,7 +254,7 @@ namespace Weldalio.Sdk.WebIntegration
             }
             catch (Exception e)
             {
-                CallError(typeof(cefWebCenter), dic, e.Message);
+                cefWebCenter.CallError(dic, e.Message);
             }
         }
 
@@ -298,7 +298,7 @@ namespace Weldalio.Sdk.WebIntegration
         {
             try
             {
-                CallSuccess(typeof(cefWebCenter), dic, "{\"requestSource\":\"" + RequestSource + "\"}");
+                cefWebCenter.CallSuccess(dic, "{\"requestSource\":\"" + RequestSource + "\"}");
             }
             catch (Exception e)
             {
@@ -314,7 +314,7 @@ namespace Weldalio.Sdk.WebIntegration
                 // The cast throws if user_data is not a string. The error is only logged and the
                 // page gets no callback.
                 var sec = (string)m_CefWinformBrowser.user_data;
-                CallSuccess(typeof(cefWebCenter), dic, sec);
+                cefWebCenter.CallSuccess(dic, sec);
             }
             catch (Exception e)
             {
@@ -350,7 +350,7 @@ namespace Weldalio.Sdk.WebIntegration
         {
             var theme_str = ThemeHelpers.GetWebTheme();
             theme_str = "{\"platform\": \"weldalio\", \"theme\": \"" + theme_str + "\"}";
-            CallSuccess(typeof(cefWebCenter), dic, theme_str);
+            cefWebCenter.CallSuccess(dic, theme_str);
             // The same JSON is sent to the page and returned to the caller.
             return theme_str;
         }

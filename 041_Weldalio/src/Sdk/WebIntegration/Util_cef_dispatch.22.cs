@@ -33,7 +33,7 @@ namespace Weldalio.Sdk.WebIntegration
                 {
                     // Validation always needs a security, so a fixed stock is used when the
                     // current one is missing or bad.
-                    _Security = Core.Security.FromString(Market.USHA, "600000");
+                    _Security = Core.Security.FromString(Markets.USHA, "600000");
                 }
 
                 // When IndictorEngine is null, awaiting the null task throws, and the catch logs
@@ -41,7 +41,7 @@ namespace Weldalio.Sdk.WebIntegration
                 ValidateScriptResponse result = await WeldalioContextHelper.IndictorEngine?.ValidateScript(_Security, scriptCode);
                 var response = JsonSerializer.Serialize(result);
                 Weldalio.Core.Protocols.Logger.Info(response);
-                CallSuccess(typeof(cefWebCenter), dic, response);
+                cefWebCenter.CallSuccess(dic, response);
             }
             catch (Exception ex)
             {

@@ -12,6 +12,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Security = Weldalio.Core.Security;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Sdk.WebIntegration
 {
@@ -56,10 +57,10 @@ namespace Weldalio.Sdk.WebIntegration
                 List<Security> tableSecurities = new List<Security>();
                 if (!string.IsNullOrEmpty(codesList))
                 {
-                    string[] securities = codesList.Split(",");
+                    string[] securities = codesList.Split(',');
                     foreach (var sec in securities)
                     {
-                        string[] it = sec.Split(":");
+                        string[] it = sec.Split(':');
                         if (it.Length != 2)
                         {
                             Logger.Error("setTableCodeFromWeb股票数据解析有误");
@@ -85,7 +86,7 @@ namespace Weldalio.Sdk.WebIntegration
                 {
                     // A value without exactly two colon parts leaves stock as BadSecurity, and
                     // that is still pushed to the grouped widgets.
-                    string[] arr = codeAndMarket.Split(":");
+                    string[] arr = codeAndMarket.Split(':');
                     if (arr.Length == 2)
                     {
                         stock = new Security(arr[0], arr[1]);
@@ -113,7 +114,7 @@ namespace Weldalio.Sdk.WebIntegration
                         }
                     }
                 });
-                var callback = cefWebCenter.instance.getCallbackProperty<IJavascriptCallback>(dic, "success");
+                var callback = cefWebCenter.instance.getCallbackProperty(dic, "success");
                 if (callback != null && callback.IsDisposed == false)
                 {
                     await callback.ExecuteAsync(true);
@@ -123,32 +124,32 @@ namespace Weldalio.Sdk.WebIntegration
             {
                 // On any failure the success callback is not invoked. Widgets updated before the
                 // failure keep their new values.
-                cefWebCenter.instance.CallError(typeof(cefWebCenter), dic, ex.Message);
+                cefWebCenter.CallError(dic, ex.Message);
             }
         }
         public async void getCustomBlockList(dynamic dic = null)
         {
             try
             {
-                var callback = cefWebCenter.instance.getCallbackProperty<IJavascriptCallback>(dic, "success");
+                var callback = cefWebCenter.instance.getCallbackProperty(dic, "success");
                 if (callback != null && callback.IsDisposed == false)
                 {
                     // isSelect is 1 when xn is non-empty, otherwise 0. num is the block's security
                     // count.
-                    string res = System.Text.Json.JsonSerializer.Serialize<IEnumerable<CustomBlock>>(BlockStock.Getblocklist().Select(it => new CustomBlock { id = it.id, isSelect = string.IsNullOrEmpty(it.xn) ? 0 : 1, name = it.name, num = it.securities.Count, query = it.xn }), null);
+                    string res = System.Text.Json.JsonSerializer.Serialize<IEnumerable<CustomBlock>>(BlockStock.Getblocklist().Select(it => new CustomBlock { id = it.id, isSelect = string.IsNullOrEmpty(it.xn) ? 0 : 1, name = it.name, num = it.securities.Count, query = it.xn }), (System.Text.Json.JsonSerializerOptions)null);
                     await callback.ExecuteAsync(res);
                 }
             }
             catch (Exception ex)
             {
-                cefWebCenter.instance.CallError(typeof(cefWebCenter), dic, ex.Message);
+                cefWebCenter.CallError(dic, ex.Message);
             }
         }
         public async void getHxProduct(dynamic dic = null)
         {
             try
             {
-                var callback = cefWebCenter.instance.getCallbackProperty<IJavascriptCallback>(dic, "success");
+                var callback = cefWebCenter.instance.getCallbackProperty(dic, "success");
                 if (callback != null && callback.IsDisposed == false)
                 {
                     await callback.ExecuteAsync("8");
@@ -156,14 +157,14 @@ namespace Weldalio.Sdk.WebIntegration
             }
             catch (Exception ex)
             {
-                cefWebCenter.instance.CallError(typeof(cefWebCenter), dic, ex.Message);
+                cefWebCenter.CallError(dic, ex.Message);
             }
         }
         public async void getConnectInfo(dynamic dic = null)
         {
             try
             {
-                var callback = cefWebCenter.instance.getCallbackProperty<IJavascriptCallback>(dic, "success");
+                var callback = cefWebCenter.instance.getCallbackProperty(dic, "success");
                 if (callback != null && callback.IsDisposed == false)
                 {
                     await callback.ExecuteAsync(AppHelpers.GetFeedbackSpecialInfo());
@@ -171,7 +172,7 @@ namespace Weldalio.Sdk.WebIntegration
             }
             catch (Exception ex)
             {
-                cefWebCenter.instance.CallError(typeof(cefWebCenter), dic, ex.Message);
+                cefWebCenter.CallError(dic, ex.Message);
             }
         }
     }

@@ -63,7 +63,7 @@ namespace Weldalio.Sdk.WebIntegration
                     Weldalio.Context.IPineScript script = Singleton<PineScriptManagerImpl>.GetInstance().GetScriptByID(scriptId);
                     if (script == null)
                     {
-                        cefWebCenter.instance.CallError(typeof(cefWebCenter), dic, "script not exist");
+                        cefWebCenter.CallError(dic, "script not exist");
                     }
                     else
                     {
@@ -79,12 +79,12 @@ namespace Weldalio.Sdk.WebIntegration
                             ["ScriptSource"] = script.ScriptSourceCode,
                             ["ShowCode"] = (script.Type.ToLower() != "Pattern".ToLower()).ToString()
                         });
-                        cefWebCenter.instance.CallSuccess(typeof(cefWebCenter), dic, scriptInfo);
+                        cefWebCenter.CallSuccess(dic, scriptInfo);
                     }
                 }
                 else
                 {
-                    cefWebCenter.instance.CallError(typeof(cefWebCenter), dic, "scriptId is empty");
+                    cefWebCenter.CallError(dic, "scriptId is empty");
                 }
             }));
         }
@@ -100,11 +100,11 @@ namespace Weldalio.Sdk.WebIntegration
                 var script = Singleton<PineScriptManagerImpl>.GetInstance().CreateScript(new PineScriptParam());
                 if (script != null)
                 {
-                    cefWebCenter.instance.CallSuccess(typeof(cefWebCenter), dic, script.ID);
+                    cefWebCenter.CallSuccess(dic, script.ID);
                 }
                 else
                 {
-                    cefWebCenter.instance.CallError(typeof(cefWebCenter), dic, "");
+                    cefWebCenter.CallError(dic, "");
                 }
             }));
         }

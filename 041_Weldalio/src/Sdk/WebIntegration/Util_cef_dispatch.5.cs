@@ -46,7 +46,7 @@ namespace Weldalio.Sdk.WebIntegration
 
                if ((string.IsNullOrEmpty(id) || string.IsNullOrEmpty(name)) || string.IsNullOrEmpty(type))
                {
-                   CallError(typeof(cefWebCenter), dic, "param error");
+                   cefWebCenter.CallError(dic, "param error");
                }
                else
                {
@@ -62,7 +62,7 @@ namespace Weldalio.Sdk.WebIntegration
 
                    if (Singleton<PineScriptManagerImpl>.GetInstance().UpdateScript(id, param))
                    {
-                       CallSuccess(typeof(cefWebCenter), dic, "success");
+                       cefWebCenter.CallSuccess(dic, "success");
                        // Only a real rename touches the chart config; a new name, or the same
                        // name, leaves the indicator list alone.
                        if (!string.IsNullOrEmpty(oSrcName) && oSrcName != name)
@@ -73,7 +73,7 @@ namespace Weldalio.Sdk.WebIntegration
                    }
                    else
                    {
-                       CallError(typeof(cefWebCenter), dic, "not exist");
+                       cefWebCenter.CallError(dic, "not exist");
                    }
                }
 

@@ -23,13 +23,13 @@ namespace Weldalio.Sdk.WebIntegration
                     IPineScript script = Singleton<PineScriptManagerImpl>.GetInstance().GetScriptByID(scriptId);//根据id拿摸版
                     if (script == null)
                     {
-                        CallError(typeof(cefWebCenter), dic, "script not exist");
+                        cefWebCenter.CallError(dic, "script not exist");
                         return;
                     }
-                    CallSuccess(typeof(cefWebCenter), dic, "success");
+                    cefWebCenter.CallSuccess(dic, "success");
                     return;
                 }
-                CallError(typeof(cefWebCenter), dic, "scriptId is empty");
+                cefWebCenter.CallError(dic, "scriptId is empty");
             }));
         }
 
@@ -42,7 +42,7 @@ namespace Weldalio.Sdk.WebIntegration
                 // With no chart in the window, the page gets an error instead of an empty range.
                 if (results == null|| results.Count()==0)
                 {
-                    CallError(typeof(cefWebCenter), dic, "cannot get KLine");
+                    cefWebCenter.CallError(dic, "cannot get KLine");
                     return;
                 }
                 // Only the first chart found in this window is reported, even when several are
@@ -55,7 +55,7 @@ namespace Weldalio.Sdk.WebIntegration
                 var start = range.StartTime.HasValue ? new DateTimeOffset(range.StartTime.Value).ToUnixTimeSeconds() : (long?)null;
                 var end = range.EndTime.HasValue? new DateTimeOffset(range.EndTime.Value).ToUnixTimeSeconds():(long?)null;
 
-                CallSuccess(typeof(cefWebCenter), dic, new { dataCount=dataCount, start_time=start, end_time= end });
+                cefWebCenter.CallSuccess(dic, new { dataCount=dataCount, start_time=start, end_time= end });
             });
         }
 

@@ -9,7 +9,6 @@ using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Syleren.Identity.Client;
-using static Weldalio.Sdk.Common.ChartHelpers;
 
 namespace Weldalio.Sdk.WebIntegration
 {
@@ -33,7 +32,7 @@ namespace Weldalio.Sdk.WebIntegration
             // A missing key and an empty string are rejected the same way.
             if (string.IsNullOrEmpty(startStr) || string.IsNullOrEmpty(endStr))
             {
-                cefWebCenter.get_instance().CallError(typeof(cefWebCenter), dic, "param error: startTime or endTime is missing");
+                cefWebCenter.CallError(dic, "param error: startTime or endTime is missing");
                 return;
             }
 
@@ -43,7 +42,7 @@ namespace Weldalio.Sdk.WebIntegration
             // Both values must be whole numbers of seconds. Input like "1633068900.5" fails here.
             if (!long.TryParse(startStr, out startTimestamp) || !long.TryParse(endStr, out endTimestamp))
             {
-                cefWebCenter.get_instance().CallError(typeof(cefWebCenter), dic, "param error: invalid timestamp format");
+                cefWebCenter.CallError(dic, "param error: invalid timestamp format");
                 return;
             }
             try
@@ -62,7 +61,7 @@ namespace Weldalio.Sdk.WebIntegration
                         ?.FirstOrDefault();
                     if (window == null)
                     {
-                        cefWebCenter.get_instance().CallError(typeof(cefWebCenter), dic, "chart group not found");
+                        cefWebCenter.CallError(dic, "chart group not found");
                         // This leaves only the lambda. Invoke then returns, and no success is
                         // reported.
                         return;
@@ -73,12 +72,12 @@ namespace Weldalio.Sdk.WebIntegration
                     DateTime end = UnixTimeStampToDateTime(endTimestamp);
                     window.SetKlineRange(start, end);
 
-                    cefWebCenter.get_instance().CallSuccess(typeof(cefWebCenter), dic, "success");
+                    cefWebCenter.CallSuccess(dic, "success");
                 });
             }
             catch (Exception e)
             {
-                cefWebCenter.get_instance().CallError(typeof(cefWebCenter), dic, "internal error: " + e.Message);
+                cefWebCenter.CallError(dic, "internal error: " + e.Message);
             }
         }
         static DateTime UnixTimeStampToDateTime(long unixTimeStamp)

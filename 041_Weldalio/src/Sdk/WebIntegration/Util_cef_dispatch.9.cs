@@ -117,11 +117,11 @@ namespace Weldalio.Sdk.WebIntegration
                 // empty JSON array "[]".
                 return System.Text.Json.JsonSerializer.Serialize(strategiesList);
             }
-            string unifiedDesc = WeldalioHelper.ParseIniFile(strSettingPath, WeldalioHelper.ParseIniFlag.Unified);
+            var unifiedDesc = WeldalioHelper.ParseIniFile(strSettingPath, WeldalioHelper.ParseIniFlag.Unified);
             // Reads the comma-separated list for the SHSZ key of the "Candle" section. Empty
             // entries are dropped, so "A,,B" yields two items.
             List<string> list = ini_file.GetPrivateProfileString(unifiedDesc, QuotationLayoutKeys.SHSZ, "Candle", string.Empty)
-            .Split(',', StringSplitOptions.RemoveEmptyEntries).ToList();
+            .Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).ToList();
             foreach (var item in list)
             {
                 // Only entries with the StrategyMain_ prefix count as strategies. For example,

@@ -450,6 +450,21 @@ namespace GalvoLin.Charting
         }
 
         /// <summary>
+        /// Empties the chart (before it follows another security): each pack drops its cached
+        /// reply and takes its empty one, and the chart redraws.
+        /// </summary>
+        public async Task ClearData()
+        {
+            var aggrate = new AggrateReplyData { Success = true };
+            foreach (var pack in _packs.ToList())
+            {
+                pack.ClearCache();
+                aggrate.TotalData[pack] = pack.BadReplyData;
+            }
+            await ApplyAsync(new ChartContext(aggrate, this, CancellationToken.None, true, Dispatcher.Thread.ManagedThreadId));
+        }
+
+        /// <summary>
         /// Redraws the chart from its series' current data.
         /// </summary>
         public void Replot() => DrawingCanvas.Replot();
