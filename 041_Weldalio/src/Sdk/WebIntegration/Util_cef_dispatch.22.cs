@@ -1,6 +1,7 @@
 using CefSharp;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
+using Weldalio.DataModel.Business;
 using Weldalio.Indicator;
 using System;
 using System.Collections.Concurrent;

@@ -2,6 +2,7 @@ using CefSharp;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Datas.Telsatix;
 using Weldalio.Sdk.Misc;
@@ -9,6 +10,7 @@ using Weldalio.Table.BaseModel;
 using Weldalio.UGC.Service;
 using Weldalio.UI;
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -659,6 +661,104 @@ namespace Weldalio.Sdk.WebIntegration
 			}
 		}
 
-	}
+        /// <summary>
+        /// Each entry wraps an existing predicate and ORs in one market test. Chaining keys
+        /// therefore widens the match: applying "1" then "2" to a predicate accepts its items plus
+        /// Shanghai/Shenzhen A shares plus B shares.
+        /// </summary>
+        private Dictionary<string, Func<Func<CodeListItemWrapper, bool>, Func<CodeListItemWrapper, bool>>> filterFuncs = new()
+        {
+            {"0",(func)=> {
+                return (it) =>
+                {
+                    return func(it) || it.Market.CanSupportLeadIndex();
+                };
+            }},
+            {"1",(func)=> {
+                return (it) =>
+                {
+                    return func(it) || it.Market.IsOneOfShanghaiShenzhenStockA();
+                };
+            }},
+            {"2",(func)=> {
+                return (it) =>
+                {
+                    return func(it) || it.Market.IsOneOfStockB();
+                };
+            }},
+            {"3",(func)=> {
+                return (it) =>
+                {
+                    return func(it) || it.Market.IsOneofBonds();
+                };
+            }},
+            {"4",(func)=> {
+                return (it) =>
+                {
+                    return func(it) || it.Market.IsOneOfFund();
+                };
+            }}
+        };
 
+        /// <summary>A code-list entry with its market parsed, as the filters above test it.</summary>
+        private class CodeListItemWrapper
+        {
+            public CodeListItem Item { get; set; }
+            public Market Market { get; set; }
+        }
+
+        private class StrategySubscribeInfo
+        {
+            public Security security { get; set; }
+
+            public int period { get; set; }
+
+            public string scriptId { get; set; }
+
+            /// <summary>
+            /// Two keys match when security, period and scriptId all agree. A null security matches
+            /// only another null one.
+            /// </summary>
+            public override bool Equals(object obj)
+            {
+                if (!(obj is StrategySubscribeInfo other))
+                {
+                    return false;
+                }
+                if (security != null && other.security != null)
+                {
+                    return this.security.Equals(other.security) && period == other.period && scriptId == other.scriptId;
+                }
+                return security == other.security && period == other.period && scriptId == other.scriptId;
+            }
+
+            /// <summary>
+            /// Must agree with Equals so the key can be found in the subscription map. This relies
+            /// on Security hashing consistently with its own Equals.
+            /// </summary>
+            public override int GetHashCode()
+            {
+                return HashCode.Combine(this.security, this.period,this.scriptId);
+            }
+        }
+
+        public static Dictionary<string, IJavascriptCallback> DicCefCallback = new Dictionary<string, IJavascriptCallback>();
+
+        private ConcurrentDictionary<StrategySubscribeInfo, Guid> _mapStrategySubscribeInfoToGuid = new ConcurrentDictionary<StrategySubscribeInfo, Guid>();
+
+        /// <summary>
+        /// Maps each listed market to a two-letter prefix. Markets not listed have no entry, so an
+        /// indexer lookup on them throws.
+        /// </summary>
+        private Dictionary<Market, string> JianXie = new()
+        {
+            {Markets.ShanghaiStockA, "SH"},{Markets.ShanghaiStockB, "SH"},{Markets.ShanghaiFund, "SH"},{Markets.ShanghaiRisk, "SH"},{Markets.ShanghaiIndex, "SH"},{Markets.ShanghaiBond, "SH"},
+            {Markets.ShenzhenStockA, "SZ"},{Markets.ShenzhenStockB, "SZ"},{Markets.ShenzhenIndex, "SZ"},{Markets.ShenzhenFund, "SZ"},{Markets.ShenzhenBond, "SZ"},{Markets.JalsavanIndex, "RF"},
+        };
+
+        /// <summary>
+        /// Only these periods are listed; other periods are absent from this list.
+        /// </summary>
+        private List<Period> _supportedPeriods = new() { Periods.day, Periods.one_min, Periods.week, Periods.month, Periods.year };
+	}
 }
