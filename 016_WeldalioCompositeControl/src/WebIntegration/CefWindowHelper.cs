@@ -23,5 +23,11 @@ namespace Weldalio.CompositeControl.WebIntegration
             }
             return window;
         }
+
+        /// <summary>The "no more blocks" tip over a page's window (<see cref="Weldalio.Sdk.Helpers.ShowMaxBlockTip"/>).</summary>
+        public static void ShowMaxBlockTip(System.Windows.Window parentWindow) => Weldalio.Sdk.Helpers.ShowMaxBlockTip(parentWindow);
+
+        /// <summary>The new-block dialog over a page's window (<see cref="Weldalio.Sdk.Helpers.ShowCreateNewBlockWindow"/>).</summary>
+        public static Weldalio.Core.Block ShowCreateNewBlockWindow(System.Windows.Window parentWindow) => Weldalio.Sdk.Helpers.ShowCreateNewBlockWindow(parentWindow);
     }
 }
