@@ -11,6 +11,7 @@ namespace Weldalio.Sdk
         BindPhone,
         BandingPhone,
         AccountState,
+        Lgt,
         Common
     }
 }

@@ -1,0 +1,30 @@
+using Weldalio.Sdk.WebIntegration;
+
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// The community (LGT) window that pages open: one window, which a later ask loads with the new
+    /// address while it is open.
+    /// </summary>
+    public class LGTInstance
+    {
+        private static readonly LGTInstance instance = new LGTInstance();
+
+        public static LGTInstance get_instance()
+        {
+            return instance;
+        }
+
+        /// <summary>Shows the community page at the address (no address, no window).</summary>
+        public void ShowLgtWindow(string url)
+        {
+            var window = WebWindowControl.OpenWebWindow(WebKeys.Lgt, url);
+            if (window == null)
+            {
+                return;
+            }
+            window.Show();
+            window.Activate();
+        }
+    }
+}
