@@ -14,7 +14,6 @@ namespace Weldalio.ContextImpl
     /// </summary>
     partial class AuxiliaryFacilitiesImpl : Singleton<AuxiliaryFacilitiesImpl>, IAuxiliaryFacilities
     {
-        partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory);
 
         internal void RegisterInterfaces(IInterfaceFactory interfaceFactory)
         {
@@ -32,8 +31,7 @@ namespace Weldalio.ContextImpl
             if (interfaceFactory != null)
                 interfaceFactory.AddInterfaceResolver<IWeldalioHttp>(() => Util.Singleton<WeldalioHttp>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IContentSecurityChecker>(() => Singleton<ContentSecurityChecker>.GetInstance());
-            // The services whose classes are not built yet register in AuxiliaryFacilitiesImpl.Pending.cs.
-            RegisterPendingInterfaces(interfaceFactory);
+            interfaceFactory.AddInterfaceResolver<ICloudStorage>(() => Singleton<CloudStorage>.GetInstance());
 
             // Registered last, so every resolver above is present once this facade can be
             // obtained.

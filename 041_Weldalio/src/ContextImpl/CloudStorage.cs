@@ -16,35 +16,36 @@ namespace Weldalio.ContextImpl
     {
         public void AddTask(Context.CloudFileTask task)
         {
-            CoundFileTask coundFileTask = new CoundFileTask(task.Version)
+            Sdk.CloudFileTask sdkTask = new Sdk.CloudFileTask(task.Version)
             {
-                StorePaht = task.StorePath,
-                files = task.Files.Select(file =>
+                StorePath = task.StorePath,
+                CloudFiles = task.Files.Select(file =>
                 {
                     return new Sdk.CloudFile()
                     {
-                        file_name = file.FileName,
-                        file_content = file.FileContent,
+                        FileName = file.FileName,
+                        FileContent = file.FileContent,
                     };
                 }).ToList(),
-                isUpload = task.IsUpload,
-                result_handler = (files, isConflict, isUpload, version) =>
+                IsUpload = task.IsUpload,
+                ResultHandler = (files, isConflict, isUpload, version, storePath) =>
                 {
-                    var interfaceFiles  = files.Select(file =>
+                    // A failed download reports no files (null), which the task's handler is given as is.
+                    var interfaceFiles  = files?.Select(file =>
                     {
                         return new Context.CloudFile()
                         {
-                            FileName = file.file_name,
-                            FileContent = file.file_content,
+                            FileName = file.FileName,
+                            FileContent = file.FileContent,
                         };
                     }).ToList();
                     task.ResultHandler?.Invoke(interfaceFiles, isConflict, isUpload, version);
                 }
             };
 
-            // Queued on FileCloud; completion is reported only through result_handler, not through
-            // this method's return.
-            FileCloud.AddTask(coundFileTask);
+            // Queued on the SDK's cloud store; completion is reported only through ResultHandler,
+            // not through this method's return.
+            FileCloudStorage.GetInstance().AddTask(sdkTask);
         }
 
         /// <summary>

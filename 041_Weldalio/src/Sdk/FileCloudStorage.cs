@@ -204,7 +204,7 @@ namespace Weldalio.Sdk
             }
             catch (Exception e)
             {
-                Util.LogHelper.Quote.LogError("上传文件到云端出错：" + e.ToString());
+                Weldalio.Util.LogHelper.Quote.LogError("上传文件到云端出错：" + e.ToString());
             }
         }
 

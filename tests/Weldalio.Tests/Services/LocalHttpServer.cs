@@ -36,6 +36,9 @@ namespace Weldalio.Tests.Services
         /// <summary>Status code and body (sent as UTF-8) for a request.</summary>
         public Func<Received, (int Status, string Body)> Reply { get; set; } = r => (200, "{}");
 
+        /// <summary>When set, the response body's bytes (for binary answers); Reply still gives the status.</summary>
+        public Func<Received, byte[]> BinaryBody { get; set; }
+
         public ConcurrentQueue<Received> Requests { get; } = new ConcurrentQueue<Received>();
 
         /// <summary>Headers added to every response (such as Set-Cookie).</summary>
@@ -66,6 +69,7 @@ namespace Weldalio.Tests.Services
                 }
                 int status;
                 string text;
+                byte[] raw = null;
                 try
                 {
                     var body = new MemoryStream();
@@ -80,12 +84,13 @@ namespace Weldalio.Tests.Services
                     };
                     Requests.Enqueue(received);
                     (status, text) = Reply(received);
+                    raw = BinaryBody?.Invoke(received);
                 }
                 catch (Exception ex)
                 {
                     (status, text) = (599, ex.ToString());
                 }
-                var bytes = Encoding.UTF8.GetBytes(text ?? string.Empty);
+                var bytes = raw ?? Encoding.UTF8.GetBytes(text ?? string.Empty);
                 context.Response.StatusCode = status;
                 context.Response.Headers.Add(ResponseHeaders);
                 context.Response.ContentType = "application/json; charset=utf-8";

@@ -1,0 +1,21 @@
+using System;
+
+namespace Weldalio.Api.Web.IxleNix
+{
+    /// <summary>
+    /// The text form in which the cloud store keeps binary file content and encoded store paths.
+    /// No file of the project gives its alphabet: it is plain Base64 (README, issue 28).
+    /// </summary>
+    public static class GarvitiaCloud
+    {
+        public static string GarviTiaBase64Encode(byte[] bytes)
+        {
+            return Convert.ToBase64String(bytes ?? new byte[0]);
+        }
+
+        public static byte[] GarviTiaBase64Decode(string text)
+        {
+            return Convert.FromBase64String(text ?? string.Empty);
+        }
+    }
+}
