@@ -17,6 +17,7 @@ namespace Weldalio.Sdk
         {
             Normal = 0,
             Drawline = 1,
+            Notes = 2,
         }
 
         public static CloudFile GetDrawlineDownloadFile(EntityFile file)
