@@ -36,6 +36,12 @@ namespace Weldalio.Core
         /// Both 0 and -100 mark an unusable block; BadBlock has id 0, so it reports IsBad.
         /// </summary>
         public bool IsBad => id == -100 || id == 0;
+
+        /// <summary>
+        /// True for the block-stock ids, 35..42 and 232..324 inclusive (every entry of the system
+        /// block list, 35..42 and 232..264, plus spare room up to 324), as the SDK's older Block gives it.
+        /// </summary>
+        public bool isBlockStockId => (id >= 35 && id <= 42) || (id >= 232 && id <= 324);
         public static Block BadBlock => s_BadBlock;
         /// <summary>
         /// Compares id and name, unlike Equals which looks only at id. Throws if other is null, and

@@ -207,7 +207,7 @@ public partial class Util_cef_dispatch : base_cef_dispatch
         {
             var block = BlockStockManager.current.GetDefaultBlock(i);
 
-            if (block.isBlockStockId() && block.id >= 232 && !IsHasBlock(block))
+            if (block.isBlockStockId && block.id >= 232 && !IsHasBlock(block))
             {
                 new_Block = block;
                 break;
@@ -252,7 +252,7 @@ public partial class Util_cef_dispatch : base_cef_dispatch
         {
             var block = BlockStockManager.current.GetDefaultBlock(i);
 
-            if (block.isBlockStockId() && block.id >= 232 && !IsHasBlock(block))
+            if (block.isBlockStockId && block.id >= 232 && !IsHasBlock(block))
             {
                 new_Block = block;
                 break;
