@@ -1,6 +1,6 @@
 using CefSharp;
 using Flight.Sdk;
-using Weldalio.CompositeControl.DrawLineTool;
+using Weldalio.Sdk.DrawLineTool;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;
