@@ -1,6 +1,6 @@
 using CefSharp;
 using CefSharp.Wpf;
-using Weldalio.CompositeControl.DrawLineTool;
+using Weldalio.Sdk.DrawLineTool;
 using Weldalio.Sdk;
 using Weldalio.Util;
 using System;
