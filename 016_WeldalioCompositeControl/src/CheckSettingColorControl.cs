@@ -64,7 +64,7 @@ namespace Weldalio.CompositeControl
             Geometry p=Application.Current.Resources["Checkmark"] as Geometry;
             
             Path p1 = new Path() { Data = p, Height = 14, Width = 14, Fill = Brushes.White };
-            var l = controls_helper.CreateQuickLabel(p1, 0, Sdk.ThickNessHelper.zero, HorizontalAlignment.Center);
+            var l = controls_helper.CreateQuickLabel(p1, 0, ThickNessHelper.zero, HorizontalAlignment.Center);
             
             p1.Visibility = Visibility.Collapsed;
             p1.Margin =new Thickness(1, 1, 0, 0);
@@ -76,7 +76,7 @@ namespace Weldalio.CompositeControl
             l.Content = p1;
             b1.Width = 15;
             b1.Height = 15;
-            l.Padding = Sdk.ThickNessHelper.zero;
+            l.Padding = ThickNessHelper.zero;
             l.SetBackgroundKey(brush_res_key);
             l.Tag = item;
             b1.Margin = new Thickness(3);

@@ -64,7 +64,7 @@ namespace Weldalio.CompositeControl
                 {
                     Tag = item
                 };
-            Label Text_lebel = controls_helper.CreateResourceLabel("SecurityGrid.CancelMark", 0, Sdk.ThickNessHelper.zero, HorizontalAlignment.Left);
+            Label Text_lebel = controls_helper.CreateResourceLabel("SecurityGrid.CancelMark", 0, ThickNessHelper.zero, HorizontalAlignment.Left);
             Text_lebel.MouseEnter += Text_lebel_MouseEnter;
             Text_lebel.MouseLeave += Text_lebel_MouseLeave;
     
@@ -92,7 +92,7 @@ namespace Weldalio.CompositeControl
             {
                 Tag = item
             };
-            Label Text_lebel = controls_helper.CreateResourceLabel("SecurityGrid.MarkText", 0, Sdk.ThickNessHelper.zero, HorizontalAlignment.Left);
+            Label Text_lebel = controls_helper.CreateResourceLabel("SecurityGrid.MarkText", 0, ThickNessHelper.zero, HorizontalAlignment.Left);
             Text_lebel.MouseEnter  += Text_lebel_MouseEnter;
             Text_lebel.MouseLeave += Text_lebel_MouseLeave;
 

@@ -115,7 +115,7 @@ namespace Weldalio.CompositeControl
             {
                 BtPath.Margin = new Thickness(0, -1, 0, 0);
             }
-            Label label = controls_helper.CreateQuickLabel(BtPath, 0, Sdk.ThickNessHelper.zero, System.Windows.HorizontalAlignment.Center);
+            Label label = controls_helper.CreateQuickLabel(BtPath, 0, ThickNessHelper.zero, System.Windows.HorizontalAlignment.Center);
             label.SetFontSizeKey(FontKeys.Smaller);
             label.Tag = item;
             

@@ -15,6 +15,6 @@ namespace Weldalio.Table
         /// <summary>
         /// The same request with its flags given as one set (the newer commands' form).
         /// </summary>
-        Task StartRequestAsync(TableRequestInfos requestInfos);
+        Task StartRequestAsync(TableRequestInfos requestInfos, bool reLayout = true, bool drawFrozenColumn = true);
     }
 }

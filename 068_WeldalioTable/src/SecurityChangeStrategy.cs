@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using Weldalio.Core;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Table;
 

@@ -87,6 +87,11 @@ namespace Weldalio.Table
 
         public int VisibleRowCount { get; set; }
 
+        /// <summary>
+        /// The last page <see cref="GetSecurities"/> sorted.
+        /// </summary>
+        public SortedSecurityPool SortedPool { get; } = new SortedSecurityPool();
+
         public TableGridIdentity GridIdentity { get; set; }
 
         private IHeadSchemeInterface _headSchemeService;
@@ -174,6 +179,7 @@ namespace Weldalio.Table
             }
             // Runs for every branch, with the total the chosen strategy reported.
             UpdateBlockCount(listSecuritiesAndTotalCount.TotalCount);
+            SortedPool.Set(listSecuritiesAndTotalCount.ListSecurities, listSecuritiesAndTotalCount.TotalCount);
             return listSecuritiesAndTotalCount;
         }
 

@@ -4,6 +4,7 @@ using Weldalio.Core;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 
 using Weldalio.Table.BaseModel;
+using Weldalio.Widgets.WeldalioTable;
 
 namespace Weldalio.Table;
 
@@ -15,7 +16,7 @@ internal class UpdateRequestDataStrategy : IWeldalioTableEventStrategy
 {
     public bool HandleEvent(WeldalioTableEventArgs args, QuotationTableControl weldalioTable)
     {
-        Dictionary<Security, IDictionary<Weldalio.Core.Field, object>> data = args.Args1 as Dictionary<Security, IDictionary<Weldalio.Core.Field, object>>;
+        Dictionary<Security, Dictionary<Weldalio.Core.Field, object>> data = args.Args1 as Dictionary<Security, Dictionary<Weldalio.Core.Field, object>>;
         // Set only for UpdateRequestData messages that carry a field list; it makes the pushed
         // columns redraw immediately instead of on the normal schedule.
         bool isRequestCancle = false;
@@ -114,12 +115,12 @@ internal class UpdateRequestDataStrategy : IWeldalioTableEventStrategy
         // A null listField throws here; callers must pass a list.
         foreach (var field in listField)
         {
-            if (field is Weldalio.Table.BaseModel.TelsatixField)
+            if (field is Weldalio.Sdk.Datas.Telsatix.TelsatixField)
             {
-                var telsatixField = field as Weldalio.Table.BaseModel.TelsatixField;
+                var telsatixField = field as Weldalio.Sdk.Datas.Telsatix.TelsatixField;
                 if (metaDataInfos.TryGetValue(telsatixField.DataId, out var telsatixMetaData))
                 {
-                    var wcMetaData = telsatixMetaData.GetWencaiMetaDataInfo();
+                    var wcMetaData = telsatixMetaData.GetWencaiMetaDataInfo(null);
                     // A field without this metadata keeps its previous type, unit and stamp.
                     if (wcMetaData == null) continue;
                     // Only fields with the lowest option bit set show a timestamp in their name;

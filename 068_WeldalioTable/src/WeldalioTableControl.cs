@@ -155,6 +155,16 @@ namespace Weldalio.Table
 
         private int TotalDataRowCount => TableData.TotalDataRowCount;//数据总个数，比如BK1012有36个概念
 
+        /// <summary>
+        /// The last row the list can begin at: the rows beyond one screen, never below 0.
+        /// </summary>
+        public int GetMaxRowBeginIndex() => Math.Max(0, TotalDataRowCount - TotalRowCount);
+
+        /// <summary>
+        /// One page of the vertical scroll bar: the rows shown whole, at least one.
+        /// </summary>
+        public int GetPageScrollStep(int completeRowCount) => Math.Max(1, completeRowCount);
+
         public Security Security
         {
             get => Bussiness.Security;
@@ -270,6 +280,10 @@ namespace Weldalio.Table
                 { WeldalioTableEventMessageType.OnDataReturn, new DataReturnStrategy() },
                 { WeldalioTableEventMessageType.CleanColumnData, new CleanColumnDataStrategy() },
                 { WeldalioTableEventMessageType.UpdateSelfAllData, new ReplotSecurityColumnStrategy() },
+                { WeldalioTableEventMessageType.UpdateRequestData, new UpdateRequestDataStrategy() },
+                { WeldalioTableEventMessageType.UpdatePushData, new UpdateRequestDataStrategy() },
+                { WeldalioTableEventMessageType.SecurityChange, new SecurityChangeStrategy() },
+                { WeldalioTableEventMessageType.ReSizeColumnWidth, new ReSizeColumnWidthStrategy() },
             };
             CreateDeaultLayout();
             InitContextMenu();
@@ -1033,11 +1047,12 @@ namespace Weldalio.Table
         }
 
         /// <summary>
-        /// The request named by one set of flags, as the table commands give it.
+        /// The request named by one set of flags, as the table commands give it; the layout flags
+        /// are the five-flag form's.
         /// </summary>
-        public Task StartRequestAsync(TableRequestInfos requestInfos)
+        public Task StartRequestAsync(TableRequestInfos requestInfos, bool reLayout = true, bool drawFrozenColumn = true)
         {
-            return StartRequestAsync(requestInfos.RequestSecurities, requestInfos.RequestData, requestInfos.ClearDataPool);
+            return StartRequestAsync(requestInfos.RequestSecurities, requestInfos.RequestData, requestInfos.ClearDataPool, reLayout, drawFrozenColumn);
         }
 
         public async Task StartRequestAsync(bool requestSecurities = true, bool requestData = true, bool clearDataPool = true, bool reLayout = true, bool drawFrozenColumn = true)

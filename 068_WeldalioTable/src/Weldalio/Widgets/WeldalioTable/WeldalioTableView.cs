@@ -238,6 +238,11 @@ namespace Weldalio.Widgets.WeldalioTable
         }
         public int RowCount { get; set; }
 
+        /// <summary>
+        /// The rows laid out whole above the view's bottom edge.
+        /// </summary>
+        public int CompleteRowCount => _listRowInfo.Count(row => row.RowY + row.RowHeight <= ActualHeight);
+
         public string FrozenbackgroundKey { get; set; }
 
         bool _isMouseDown = false;
