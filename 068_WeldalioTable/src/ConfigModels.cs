@@ -5,7 +5,7 @@ namespace Weldalio.Table
     /// Interaction switches for the table; every flag defaults to off except IsShowTrendWindow, so
     /// a new instance enables no scrolling tricks, dragging or header clicks.
     /// </summary>
-    internal class InteractionConfigModel
+    public class InteractionConfigModel
     {
         /// <summary>
         /// 滚动到底部是否碰撞整个页面
@@ -44,7 +44,7 @@ namespace Weldalio.Table
     /// <summary>
     /// Visual settings; a header and partial rows show by default.
     /// </summary>
-    internal class StyleConfigModel
+    public class StyleConfigModel
     {
         /// <summary>
         /// 是否存在表头
@@ -56,11 +56,9 @@ namespace Weldalio.Table
         public bool ShowPartialRow { get; set; } = true;
 
         /// <summary>
-        /// 0:表示不进行任何操作
-        /// 1:表示进行斑马线分割
-        /// 2:表示仅在行下方添加横线
+        /// How the rows are laid out (see <see cref="RowRulesType"/>).
         /// </summary>
-        public int RowRules { get; set; } = 0;
+        public RowRulesType RowRules { get; set; } = RowRulesType.Normal;
         /// <summary>
         /// Defaults to 0, which is not a usable font size, so a value must be set before it is
         /// applied.
@@ -74,6 +72,23 @@ namespace Weldalio.Table
         public int FrozenColumnCount { get; set; } = 0;
         public bool ShowGridLines { get; set; } = false;
         public bool IsCompact { get; set; } = false;
+
+        /// <summary>
+        /// Whether a click on a header sorts by its column (every style but Default does).
+        /// </summary>
+        public SortHeaderStyle SortHeaderStyle { get; set; } = SortHeaderStyle.Default;
+
+        /// <summary>
+        /// The table's outer border, 1 as the control draws it.
+        /// </summary>
+        public double BorderThickness { get; set; } = 1;
+
+        /// <summary>
+        /// The rows' background key; null keeps the view's own.
+        /// </summary>
+        public string BackgroundBrushKey { get; set; }
+
+        public string HeaderBackgroundBrushKey { get; set; }
     }
 
     internal class TableConfigModel

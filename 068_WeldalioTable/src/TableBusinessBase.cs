@@ -390,6 +390,14 @@ namespace Weldalio.Table
       
         public HeaderSwitchMenus HeaderSwitchMenus { get; set; }
 
+        /// <summary>
+        /// The header menu also lists the favourite schemes to switch to.
+        /// </summary>
+        public void EnableHeaderSwitch()
+        {
+            HeaderSwitchMenus = new HeaderSwitchMenus(true);
+        }
+
         private MenuFactory HeaderMenuFactory;
         private MenuFactory ContextMenuFactory;
         public IMenuFactory _IMenuFactory;

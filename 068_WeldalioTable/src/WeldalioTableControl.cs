@@ -22,7 +22,7 @@ using Weldalio.Table.BaseModel;
 
 namespace Weldalio.Table
 {
-    public class QuotationTableControl : UserControl, ITablePropertyInterface, ITableStyleInterface, IWeldalioTableInjection, IWeldalioTableInterface, IAllTableInterface, IMenuFunctionHandler, Weldalio.Sdk.Plugin.ICustomBusinessCast, Weldalio.Sdk.ModuleModel.IFrozenColumnCountSettable, IWeekEventLanguage, IDisposable, Weldalio.Sdk.ModuleModel.ISecuritySettable, ICellDataHandler
+    public partial class QuotationTableControl : UserControl, ITablePropertyInterface, ITableStyleInterface, IWeldalioTableInjection, IWeldalioTableInterface, IAllTableInterface, IMenuFunctionHandler, Weldalio.Sdk.Plugin.ICustomBusinessCast, Weldalio.Sdk.ModuleModel.IFrozenColumnCountSettable, IWeekEventLanguage, IDisposable, Weldalio.Sdk.ModuleModel.ISecuritySettable, ICellDataHandler
     {        
         /// <summary>
         /// 是否已经完成初始化
@@ -32,7 +32,7 @@ namespace Weldalio.Table
         /// <summary>
         /// 冻结列个数
         /// </summary>
-        public int FrozenColumnCount;
+        public int FrozenColumnCount { get; set; }
         private RowRulesType _rowRules = RowRulesType.Normal;
 
         public delegate void SecuritiesChangedDelegate(ICollection<Security> securities, int totalCount);
@@ -294,6 +294,7 @@ namespace Weldalio.Table
             }
             InitKeyBoardManager();
             BindingEvent();
+            DataContextChanged += OnDataContextChanged;
         }
 
         private void CreateDeaultLayout()
@@ -1456,6 +1457,7 @@ namespace Weldalio.Table
                     {
                         CustomBusinessSecurityChanged?.Invoke(this, security);
                     }
+                    _viewModel?.OnFocusSecurityChanged(this, security);
                     TableInternalInstance.Instance.OnCastSecurity(security,this.IsCustomBusiness, SelectedSecurities);
                 });
             }
