@@ -88,6 +88,13 @@ namespace Weldalio.Table
         public int VisibleRowCount { get; set; }
 
         /// <summary>
+        /// The table running this business focused (selected) another security.
+        /// </summary>
+        public event Action<object, Security> FocusSecurityChanged;
+
+        internal void OnFocusSecurityChanged(object sender, Security security) => FocusSecurityChanged?.Invoke(sender, security);
+
+        /// <summary>
         /// The last page <see cref="GetSecurities"/> sorted.
         /// </summary>
         public SortedSecurityPool SortedPool { get; } = new SortedSecurityPool();
@@ -142,10 +149,18 @@ namespace Weldalio.Table
         /// which wins over the factory strategy. visibleBegin and visibleRowCount describe the
         /// requested page.
         /// </summary>
-        public virtual async Task<ListSecuritiesAndTotalCount> GetSecurities
+        public virtual Task<ListSecuritiesAndTotalCount> GetSecurities
             (int visibleBegin, int visibleRowCount, SortOrder sortOrderType, Field sortField, HashSet<Field> requestFields)
         {
-            var requestService = TableInternalInstance.Instance.RequestService;
+            return GetSecurities(visibleBegin, visibleRowCount, sortOrderType, sortField, requestFields, TableInternalInstance.Instance.RequestService);
+        }
+
+        /// <summary>
+        /// The same through the given request service (the newer businesses override this form).
+        /// </summary>
+        public virtual async Task<ListSecuritiesAndTotalCount> GetSecurities
+            (int visibleBegin, int visibleRowCount, SortOrder sortOrderType, Field sortField, HashSet<Field> requestFields, IRequestService requestService)
+        {
 
             var sortArgs = new SortArgs(visibleBegin, visibleRowCount, sortOrderType, sortField);
             // Exclusion filters set through SetSortFilter are applied only for the sh_sz_a block;

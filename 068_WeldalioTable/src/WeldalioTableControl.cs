@@ -1458,6 +1458,7 @@ namespace Weldalio.Table
                         CustomBusinessSecurityChanged?.Invoke(this, security);
                     }
                     _viewModel?.OnFocusSecurityChanged(this, security);
+                    Bussiness?.OnFocusSecurityChanged(this, security);
                     TableInternalInstance.Instance.OnCastSecurity(security,this.IsCustomBusiness, SelectedSecurities);
                 });
             }

@@ -15,7 +15,6 @@ using System.CodeDom;
 using Weldalio.DataModel.Business;
 using System.Dynamic;
 using Weldalio.Core.Interfaces.Interface.Reponse;
-using Weldalio.Core.Interfaces.Interface.Repository;
 using Weldalio.Sdk.Datas;
 using Weldalio.Util;
 using Weldalio.Widgets;
@@ -37,7 +36,7 @@ namespace Weldalio.Table
         {
             TableControl = WeldalioTableControlFactory.CreateQuotationTableControl();
             TableControl.IsCanClickHeader = true;
-            TableControl.BorderThickness = 0;
+            TableControl.BorderThickness = new Thickness(0);
             if (TableControl.DataContext is QuotationTableViewModel tableViewModel)
             {
                 tableViewModel.StyleProperties.BorderThickness = 0;

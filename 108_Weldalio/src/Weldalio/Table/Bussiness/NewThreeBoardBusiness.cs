@@ -12,7 +12,6 @@ using System.Threading.Tasks;
 using Weldalio.DataModel.Business;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.Sdk.Config;
-using Weldalio.Core.Interfaces.Interface.Repository;
 
 namespace Weldalio.Table.Bussiness
 {
@@ -93,9 +92,9 @@ namespace Weldalio.Table.Bussiness
             }
             else if (list.Any() && !SortField.Equals(QuoteFields.zero))
             {
-                SortArgs param = new SortArgs(0, list.Count, SortOrder, SortField);
+                var param = new Weldalio.Core.SortArgs(0, list.Count, SortOrder, SortField);
                 var sorted = await SortHelper.SecuriteisSortedAsync(list, param, true);
-                if (sorted != null && sorted.ErrorCode == SortedError.Success)
+                if (sorted != null && sorted.ErrorCode == SortedError.OK)
                 {
                     listSecuritiesAndTotalCount.ListSecurities = sorted.Securities.ToList();
                     listSecuritiesAndTotalCount.TotalCount = sorted.Securities.Count;
