@@ -49,9 +49,8 @@ namespace Weldalio.Table
 
         void IQuotationTableHost.ApplyInteraction(QuotationTableViewModel viewModel)
         {
+            // The scroll settings are read from the model as the table scrolls (ScrollWholePage, ScrollLoop).
             var interaction = viewModel.InteractionProperties;
-            ScrollWholePage = interaction.ScrollWholePage;
-            ScrollLoop = interaction.ScrollLoop;
             IsDefaultGetFocus = interaction.IsDefaultGetFocus;
             IsCanClickHeader = interaction.IsCanClickHeader || viewModel.StyleProperties.SortHeaderStyle != SortHeaderStyle.Default;
             // The favourites' block turns row and column dragging on by itself; the model only adds them.

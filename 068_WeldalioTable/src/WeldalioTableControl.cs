@@ -99,6 +99,7 @@ namespace Weldalio.Table
                 if (Bussiness.Block != value)
                     ResetTable();
                 Bussiness.Block = value;
+                RefreshDividerLines();
                 // The limit-state columns are made unsortable for every block except these two;
                 // the list is appended each time the block is set.
                 if (value != Blocks.industry_type && value != Blocks.MarketView_ZTGG)
@@ -220,10 +221,20 @@ namespace Weldalio.Table
 
 
         /// <summary>是否滚动整页</summary>
-        public bool ScrollWholePage { get; set; }
+        public bool ScrollWholePage
+        {
+            get => _viewModel?.InteractionProperties.ScrollWholePage ?? _scrollWholePage;
+            set { _scrollWholePage = value; if (_viewModel != null) _viewModel.InteractionProperties.ScrollWholePage = value; }
+        }
+        private bool _scrollWholePage;
 
         /// <summary>滚动是否循环</summary>
-        public bool ScrollLoop { get; set; }
+        public bool ScrollLoop
+        {
+            get => _viewModel?.InteractionProperties.ScrollLoop ?? _scrollLoop;
+            set { _scrollLoop = value; if (_viewModel != null) _viewModel.InteractionProperties.ScrollLoop = value; }
+        }
+        private bool _scrollLoop;
 
 
         private void InitContextMenu()
@@ -295,6 +306,7 @@ namespace Weldalio.Table
             InitKeyBoardManager();
             BindingEvent();
             DataContextChanged += OnDataContextChanged;
+            InitDividerLines();
         }
 
         private void CreateDeaultLayout()

@@ -106,6 +106,8 @@ namespace Weldalio.Widgets.WeldalioTable
 
         #region Visuals
         GridLineVisual _gridLineVisual = new GridLineVisual();
+        DividerLineVisual _dividerLineVisual = new DividerLineVisual();
+        private IReadOnlyList<DividerLineItem> _dividerLines;
         HeaderVisual _headerVisual = new HeaderVisual();
         AreaHighLightVisual _areahighLightVisual = new AreaHighLightVisual();
         HighLightVisual _highLightVisual = new HighLightVisual();
@@ -319,6 +321,7 @@ namespace Weldalio.Widgets.WeldalioTable
             _ViscualCollection.Add(_mouseOverVisual);
             _ViscualCollection.Add(_highLightVisual);
             _ViscualCollection.Add(_gridLineVisual);
+            _ViscualCollection.Add(_dividerLineVisual);
             _ViscualCollection.Add(_headerVisual);
 
             _ViscualCollection.Add(_dragVisual);
@@ -1307,6 +1310,21 @@ namespace Weldalio.Widgets.WeldalioTable
                 }
             }
             _gridLineVisual.DoPlot(RowHeaderHeight, ActualWidth, ActualHeight, _curScreenColumnInfo, _listRowInfo, FrozenbackgroundKey);
+            DrawDividerLines();
+        }
+
+        /// <summary>
+        /// The block's divider lines, each drawn above the row of its security while that row is shown.
+        /// </summary>
+        public void SetDividerLines(IReadOnlyList<DividerLineItem> items)
+        {
+            _dividerLines = items;
+            DrawDividerLines();
+        }
+
+        private void DrawDividerLines()
+        {
+            _dividerLineVisual.DoPlot(_dividerLines, ActualWidth, _listRowInfo, _tableMediator.GetListSecurities());
         }
 
         public static int CalcRowOffset(ref double rowHeight, double rowActiveHeight, double dataGridContentLines)
