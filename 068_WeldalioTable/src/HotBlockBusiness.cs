@@ -1,5 +1,6 @@
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
+using Weldalio.Widgets.WeldalioTable;
 using Weldalio.Widgets.WeldalioTable.InternalModule;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
