@@ -217,7 +217,7 @@ namespace Weldalio.CompositeControl
         private void CloseWindow()
         {
             // Assumes the control is hosted inside a Window.
-            this.FindVisualParent<Window>().Close();
+            Helpers.FindVisualParent<Window>(this).Close();
         }
 
     }

@@ -15,15 +15,35 @@ namespace Weldalio.CompositeControl
         /// <summary>
         /// 小时
         /// </summary>
-        public string Hour { get { return timeSpanPicker.Hour; } }
+        public int Hour
+        {
+            get { return timeSpanPicker.TimeSpan.Hours; }
+            set { var t = timeSpanPicker.TimeSpan; timeSpanPicker.TimeSpan = new TimeSpan(value, t.Minutes, t.Seconds); }
+        }
         /// <summary>
         /// 分钟
         /// </summary>
-        public string Minute { get { return timeSpanPicker.Minute; } }
+        public int Minute
+        {
+            get { return timeSpanPicker.TimeSpan.Minutes; }
+            set { var t = timeSpanPicker.TimeSpan; timeSpanPicker.TimeSpan = new TimeSpan(t.Hours, value, t.Seconds); }
+        }
         /// <summary>
         /// 秒
         /// </summary>
-        public string Second { get { return timeSpanPicker.Second; } }
+        public int Second
+        {
+            get { return timeSpanPicker.TimeSpan.Seconds; }
+            set { var t = timeSpanPicker.TimeSpan; timeSpanPicker.TimeSpan = new TimeSpan(t.Hours, t.Minutes, value); }
+        }
+
+        /// <summary>
+        /// Shows the default time, 00:00:00, in place of the current time it starts with.
+        /// </summary>
+        public void SetDefultText()
+        {
+            timeSpanPicker.TimeSpan = TimeSpan.Zero;
+        }
 
         private TimeSpanPicker timeSpanPicker = new TimeSpanPicker();
         /// <summary>
