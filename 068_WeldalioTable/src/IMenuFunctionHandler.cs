@@ -10,6 +10,9 @@ namespace Weldalio.Table
     {
         void SetDefaultSelectedItem();
 
+        /// <summary>The business the table runs.</summary>
+        TableBusinessBase QuoteService { get; }
+
         Task StartRequestAsync(bool requestSecurities = true, bool requestData = true, bool clearDataPool = true, bool reLayout = true, bool drawFrozenColumn = true);
 
         /// <summary>

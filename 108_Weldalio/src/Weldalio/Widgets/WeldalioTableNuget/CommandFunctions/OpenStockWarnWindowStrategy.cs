@@ -16,7 +16,7 @@ namespace Weldalio.Widgets.WeldalioTableNuget.CommandFunctions
         {
             if (parameters.SelectedSecurities.Count > 0)
             {
-                TableServiceProvider.Instance.StockWarnService?.OpenStockWarnWindow(parameters.SelectedSecurities.First());
+                TableServiceProvider.Instance.StockWarnService?.OpenStockWarnWindow(parameters.SelectedSecurities.First(), true);
             }
             return Task.CompletedTask;
         }
