@@ -61,7 +61,9 @@ namespace Weldalio.Table
 
         private void ApplyStyle(StyleConfigModel style)
         {
-            if (Bussiness != null)
+            // Normal is the rule the control starts with and leaves to the business (whose custom rows
+            // turn Rolling on); another rule is the caller's choice.
+            if (Bussiness != null && style.RowRules != RowRulesType.Normal)
             {
                 RowRules = style.RowRules;
             }
@@ -118,11 +120,13 @@ namespace Weldalio.Table
                 Bussiness.SetGridIdentity(configuration.HeaderSchemeIdentity);
                 SetBussiness(Bussiness);
             }
-            if (all || propertyName == nameof(TableConfigurationProperties.SortField))
+            // A business keeps its own sort (a made one was given the model's); a later change of the
+            // model's sort is applied.
+            if (propertyName == nameof(TableConfigurationProperties.SortField))
             {
                 Bussiness.SortField = configuration.SortField;
             }
-            if (all || propertyName == nameof(TableConfigurationProperties.SortOrder))
+            if (propertyName == nameof(TableConfigurationProperties.SortOrder))
             {
                 Bussiness.SortOrder = configuration.SortOrder;
             }
