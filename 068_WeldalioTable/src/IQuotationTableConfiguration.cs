@@ -9,6 +9,12 @@ namespace Weldalio.Table
 
         /// <summary>Runs the table on this business (its columns, sort and menus).</summary>
         void ConfigureQuoteService(TableBusinessBase quoteService);
+
+        /// <summary>Shows the header scheme of this board (the system's with <paramref name="IsGetSystem"/>).</summary>
+        void ReloadedType(TableGridIdentity type, bool IsGetSystem = false);
+
+        /// <summary>Leaves these securities and the securities of these blocks out of the list.</summary>
+        void FilterSpecialStocks(System.Collections.Generic.IEnumerable<Weldalio.Core.Security> excludeSecurities, System.Collections.Generic.IEnumerable<Weldalio.Core.Block> excludeBlocks);
     }
 
     /// <summary>

@@ -22,6 +22,18 @@ namespace Weldalio.Table
             SetBussiness(quoteService);
         }
 
+        /// <summary>
+        /// Leaves these securities and the securities of these blocks out of the list (the whole
+        /// market's list: the business applies them to the Shanghai and Shenzhen A shares) and
+        /// requests it again from the top.
+        /// </summary>
+        public void FilterSpecialStocks(IEnumerable<Security> excludeSecurities, IEnumerable<Block> excludeBlocks)
+        {
+            Bussiness.SetSortFilter(excludeSecurities, excludeBlocks);
+            ResetTable();
+            StartRequestAsync();
+        }
+
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             _viewModel?.Attach(null);

@@ -136,6 +136,7 @@ namespace Weldalio.Table
 
         protected List<Security> ExcludeSecurities { get; set; }
         protected ExcludeBlockIds ExcludeBlockIds { get; set; }
+        protected List<Block> ExcludeBlocks { get; set; }
         #endregion
 
         public virtual List<CustomModelBase> GetCustomModels()
@@ -168,6 +169,7 @@ namespace Weldalio.Table
             if (Block == Blocks.sh_sz_a)
             {
                 sortArgs.ExcludeCodes = this.ExcludeSecurities;
+                sortArgs.ExcludeBlock = this.ExcludeBlocks;
             }
 
             var listSecuritiesAndTotalCount = new ListSecuritiesAndTotalCount();
@@ -286,6 +288,16 @@ namespace Weldalio.Table
         /// A null excludeSecurities leaves both ExcludeCodes and ExcludeSecurities null. Both are
         /// snapshots taken now, so later changes to the passed sequence are not seen.
         /// </summary>
+        /// <summary>
+        /// The newer filter: these securities and the securities of these blocks are left out.
+        /// </summary>
+        public void SetSortFilter(IEnumerable<Security> excludeSecurities, IEnumerable<Block> excludeBlocks)
+        {
+            this.ExcludeCodes = excludeSecurities?.Select(item => item.Code.ToString()).ToList();
+            this.ExcludeSecurities = excludeSecurities?.ToList();
+            this.ExcludeBlocks = excludeBlocks?.ToList();
+        }
+
         public void SetSortFilter(ExcludeOption excludeOption, IEnumerable<Security> excludeSecurities, ExcludeBlockIds excludeBlockIds)
         {
             this.ExcludeOption = excludeOption;
