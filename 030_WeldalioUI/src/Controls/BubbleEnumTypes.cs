@@ -74,7 +74,21 @@ namespace Weldalio.UI.Controls
         /// <summary>
         /// 当气泡容器隐藏时关闭气泡（柜台风格专用）
         /// </summary>
-        OnTargetUICollapsed = 0x40
+        OnTargetUICollapsed = 0x40,
+
+        /// <summary>
+        /// Other names the tips' callers give these kinds.
+        /// </summary>
+        Always = KeepOpen,
+        Click = OnClick,
+        MouseDown = OnClick,
+        Leave = OnLeaveTarget,
+        MouseLeave = OnLeaveTarget,
+        OutTargetControl = OnLeaveTarget,
+        Timeout = OnTimeout,
+        TimeOut = OnTimeout,
+        TimerTimeout = OnTimeout,
+        OnlyCloseByClose = OnClickCloseBtn,
     }
 
     /// <summary>
