@@ -1,5 +1,6 @@
 using Weldalio.Core.DataModel;
 using Weldalio.Sdk;
+using Weldalio.DataVisualization.Component;
 using Weldalio.UI.Controls;
 using System;
 using System.Collections.ObjectModel;

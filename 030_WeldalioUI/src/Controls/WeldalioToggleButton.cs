@@ -19,4 +19,17 @@ namespace Weldalio.UI.Controls
             this.StyleKey = "Weldalio.TextButtonStyle";
         }
     }
+
+    /// <summary>
+    /// The library's plain toggle button (the function list's folder toggles, which the list tells
+    /// from a click on their row by this type); its style is the one the pages name
+    /// "WeldalioToggleButton".
+    /// </summary>
+    public class WeldalioToggleButton : WeldalioCustomToggleButton
+    {
+        public WeldalioToggleButton()
+        {
+            this.StyleKey = "WeldalioToggleButton";
+        }
+    }
 }

@@ -133,6 +133,20 @@ namespace Weldalio.DataVisualization.Component
             }
         }
 
+        /// <summary>
+        /// The folder is marked as new to the user (016's function list clears it once the trade
+        /// functions' folder is opened).
+        /// </summary>
+        public bool IsShowNewSymbol
+        {
+            get { return this._isShowNewSymbol; }
+            set
+            {
+                OnPropertyChanged(value, ref this._isShowNewSymbol);
+            }
+        }
+        private bool _isShowNewSymbol;
+
         #region PropertyChanged
         public event PropertyChangedEventHandler PropertyChanged;
         /// <summary>
