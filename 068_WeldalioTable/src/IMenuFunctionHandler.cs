@@ -10,11 +10,14 @@ namespace Weldalio.Table
     {
         void SetDefaultSelectedItem();
 
+        /// <summary>The business the table runs.</summary>
+        TableBusinessBase QuoteService { get; }
+
         Task StartRequestAsync(bool requestSecurities = true, bool requestData = true, bool clearDataPool = true, bool reLayout = true, bool drawFrozenColumn = true);
 
         /// <summary>
         /// The same request with its flags given as one set (the newer commands' form).
         /// </summary>
-        Task StartRequestAsync(TableRequestInfos requestInfos);
+        Task StartRequestAsync(TableRequestInfos requestInfos, bool reLayout = true, bool drawFrozenColumn = true);
     }
 }

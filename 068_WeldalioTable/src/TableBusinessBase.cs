@@ -87,6 +87,18 @@ namespace Weldalio.Table
 
         public int VisibleRowCount { get; set; }
 
+        /// <summary>
+        /// The table running this business focused (selected) another security.
+        /// </summary>
+        public event Action<object, Security> FocusSecurityChanged;
+
+        internal void OnFocusSecurityChanged(object sender, Security security) => FocusSecurityChanged?.Invoke(sender, security);
+
+        /// <summary>
+        /// The last page <see cref="GetSecurities"/> sorted.
+        /// </summary>
+        public SortedSecurityPool SortedPool { get; } = new SortedSecurityPool();
+
         public TableGridIdentity GridIdentity { get; set; }
 
         private IHeadSchemeInterface _headSchemeService;
@@ -124,6 +136,7 @@ namespace Weldalio.Table
 
         protected List<Security> ExcludeSecurities { get; set; }
         protected ExcludeBlockIds ExcludeBlockIds { get; set; }
+        protected List<Block> ExcludeBlocks { get; set; }
         #endregion
 
         public virtual List<CustomModelBase> GetCustomModels()
@@ -137,10 +150,18 @@ namespace Weldalio.Table
         /// which wins over the factory strategy. visibleBegin and visibleRowCount describe the
         /// requested page.
         /// </summary>
-        public virtual async Task<ListSecuritiesAndTotalCount> GetSecurities
+        public virtual Task<ListSecuritiesAndTotalCount> GetSecurities
             (int visibleBegin, int visibleRowCount, SortOrder sortOrderType, Field sortField, HashSet<Field> requestFields)
         {
-            var requestService = TableInternalInstance.Instance.RequestService;
+            return GetSecurities(visibleBegin, visibleRowCount, sortOrderType, sortField, requestFields, TableInternalInstance.Instance.RequestService);
+        }
+
+        /// <summary>
+        /// The same through the given request service (the newer businesses override this form).
+        /// </summary>
+        public virtual async Task<ListSecuritiesAndTotalCount> GetSecurities
+            (int visibleBegin, int visibleRowCount, SortOrder sortOrderType, Field sortField, HashSet<Field> requestFields, IRequestService requestService)
+        {
 
             var sortArgs = new SortArgs(visibleBegin, visibleRowCount, sortOrderType, sortField);
             // Exclusion filters set through SetSortFilter are applied only for the sh_sz_a block;
@@ -148,6 +169,7 @@ namespace Weldalio.Table
             if (Block == Blocks.sh_sz_a)
             {
                 sortArgs.ExcludeCodes = this.ExcludeSecurities;
+                sortArgs.ExcludeBlock = this.ExcludeBlocks;
             }
 
             var listSecuritiesAndTotalCount = new ListSecuritiesAndTotalCount();
@@ -174,6 +196,7 @@ namespace Weldalio.Table
             }
             // Runs for every branch, with the total the chosen strategy reported.
             UpdateBlockCount(listSecuritiesAndTotalCount.TotalCount);
+            SortedPool.Set(listSecuritiesAndTotalCount.ListSecurities, listSecuritiesAndTotalCount.TotalCount);
             return listSecuritiesAndTotalCount;
         }
 
@@ -265,6 +288,16 @@ namespace Weldalio.Table
         /// A null excludeSecurities leaves both ExcludeCodes and ExcludeSecurities null. Both are
         /// snapshots taken now, so later changes to the passed sequence are not seen.
         /// </summary>
+        /// <summary>
+        /// The newer filter: these securities and the securities of these blocks are left out.
+        /// </summary>
+        public void SetSortFilter(IEnumerable<Security> excludeSecurities, IEnumerable<Block> excludeBlocks)
+        {
+            this.ExcludeCodes = excludeSecurities?.Select(item => item.Code.ToString()).ToList();
+            this.ExcludeSecurities = excludeSecurities?.ToList();
+            this.ExcludeBlocks = excludeBlocks?.ToList();
+        }
+
         public void SetSortFilter(ExcludeOption excludeOption, IEnumerable<Security> excludeSecurities, ExcludeBlockIds excludeBlockIds)
         {
             this.ExcludeOption = excludeOption;
@@ -383,6 +416,14 @@ namespace Weldalio.Table
 
       
         public HeaderSwitchMenus HeaderSwitchMenus { get; set; }
+
+        /// <summary>
+        /// The header menu also lists the favourite schemes to switch to.
+        /// </summary>
+        public void EnableHeaderSwitch()
+        {
+            HeaderSwitchMenus = new HeaderSwitchMenus(true);
+        }
 
         private MenuFactory HeaderMenuFactory;
         private MenuFactory ContextMenuFactory;

@@ -22,7 +22,7 @@ using Weldalio.Table.BaseModel;
 
 namespace Weldalio.Table
 {
-    public class QuotationTableControl : UserControl, ITablePropertyInterface, ITableStyleInterface, IWeldalioTableInjection, IWeldalioTableInterface, IAllTableInterface, IMenuFunctionHandler, Weldalio.Sdk.Plugin.ICustomBusinessCast, Weldalio.Sdk.ModuleModel.IFrozenColumnCountSettable, IWeekEventLanguage, IDisposable, Weldalio.Sdk.ModuleModel.ISecuritySettable, ICellDataHandler
+    public partial class QuotationTableControl : UserControl, ITablePropertyInterface, ITableStyleInterface, IWeldalioTableInjection, IWeldalioTableInterface, IAllTableInterface, IMenuFunctionHandler, Weldalio.Sdk.Plugin.ICustomBusinessCast, Weldalio.Sdk.ModuleModel.IFrozenColumnCountSettable, IWeekEventLanguage, IDisposable, Weldalio.Sdk.ModuleModel.ISecuritySettable, ICellDataHandler
     {        
         /// <summary>
         /// 是否已经完成初始化
@@ -32,7 +32,7 @@ namespace Weldalio.Table
         /// <summary>
         /// 冻结列个数
         /// </summary>
-        public int FrozenColumnCount;
+        public int FrozenColumnCount { get; set; }
         private RowRulesType _rowRules = RowRulesType.Normal;
 
         public delegate void SecuritiesChangedDelegate(ICollection<Security> securities, int totalCount);
@@ -99,6 +99,7 @@ namespace Weldalio.Table
                 if (Bussiness.Block != value)
                     ResetTable();
                 Bussiness.Block = value;
+                RefreshDividerLines();
                 // The limit-state columns are made unsortable for every block except these two;
                 // the list is appended each time the block is set.
                 if (value != Blocks.industry_type && value != Blocks.MarketView_ZTGG)
@@ -155,6 +156,16 @@ namespace Weldalio.Table
 
         private int TotalDataRowCount => TableData.TotalDataRowCount;//数据总个数，比如BK1012有36个概念
 
+        /// <summary>
+        /// The last row the list can begin at: the rows beyond one screen, never below 0.
+        /// </summary>
+        public int GetMaxRowBeginIndex() => Math.Max(0, TotalDataRowCount - TotalRowCount);
+
+        /// <summary>
+        /// One page of the vertical scroll bar: the rows shown whole, at least one.
+        /// </summary>
+        public int GetPageScrollStep(int completeRowCount) => Math.Max(1, completeRowCount);
+
         public Security Security
         {
             get => Bussiness.Security;
@@ -210,10 +221,20 @@ namespace Weldalio.Table
 
 
         /// <summary>是否滚动整页</summary>
-        public bool ScrollWholePage { get; set; }
+        public bool ScrollWholePage
+        {
+            get => _viewModel?.InteractionProperties.ScrollWholePage ?? _scrollWholePage;
+            set { _scrollWholePage = value; if (_viewModel != null) _viewModel.InteractionProperties.ScrollWholePage = value; }
+        }
+        private bool _scrollWholePage;
 
         /// <summary>滚动是否循环</summary>
-        public bool ScrollLoop { get; set; }
+        public bool ScrollLoop
+        {
+            get => _viewModel?.InteractionProperties.ScrollLoop ?? _scrollLoop;
+            set { _scrollLoop = value; if (_viewModel != null) _viewModel.InteractionProperties.ScrollLoop = value; }
+        }
+        private bool _scrollLoop;
 
 
         private void InitContextMenu()
@@ -270,6 +291,10 @@ namespace Weldalio.Table
                 { WeldalioTableEventMessageType.OnDataReturn, new DataReturnStrategy() },
                 { WeldalioTableEventMessageType.CleanColumnData, new CleanColumnDataStrategy() },
                 { WeldalioTableEventMessageType.UpdateSelfAllData, new ReplotSecurityColumnStrategy() },
+                { WeldalioTableEventMessageType.UpdateRequestData, new UpdateRequestDataStrategy() },
+                { WeldalioTableEventMessageType.UpdatePushData, new UpdateRequestDataStrategy() },
+                { WeldalioTableEventMessageType.SecurityChange, new SecurityChangeStrategy() },
+                { WeldalioTableEventMessageType.ReSizeColumnWidth, new ReSizeColumnWidthStrategy() },
             };
             CreateDeaultLayout();
             InitContextMenu();
@@ -280,6 +305,8 @@ namespace Weldalio.Table
             }
             InitKeyBoardManager();
             BindingEvent();
+            DataContextChanged += OnDataContextChanged;
+            InitDividerLines();
         }
 
         private void CreateDeaultLayout()
@@ -1033,11 +1060,12 @@ namespace Weldalio.Table
         }
 
         /// <summary>
-        /// The request named by one set of flags, as the table commands give it.
+        /// The request named by one set of flags, as the table commands give it; the layout flags
+        /// are the five-flag form's.
         /// </summary>
-        public Task StartRequestAsync(TableRequestInfos requestInfos)
+        public Task StartRequestAsync(TableRequestInfos requestInfos, bool reLayout = true, bool drawFrozenColumn = true)
         {
-            return StartRequestAsync(requestInfos.RequestSecurities, requestInfos.RequestData, requestInfos.ClearDataPool);
+            return StartRequestAsync(requestInfos.RequestSecurities, requestInfos.RequestData, requestInfos.ClearDataPool, reLayout, drawFrozenColumn);
         }
 
         public async Task StartRequestAsync(bool requestSecurities = true, bool requestData = true, bool clearDataPool = true, bool reLayout = true, bool drawFrozenColumn = true)
@@ -1441,6 +1469,8 @@ namespace Weldalio.Table
                     {
                         CustomBusinessSecurityChanged?.Invoke(this, security);
                     }
+                    _viewModel?.OnFocusSecurityChanged(this, security);
+                    Bussiness?.OnFocusSecurityChanged(this, security);
                     TableInternalInstance.Instance.OnCastSecurity(security,this.IsCustomBusiness, SelectedSecurities);
                 });
             }

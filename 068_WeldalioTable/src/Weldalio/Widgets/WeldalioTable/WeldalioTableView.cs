@@ -106,6 +106,8 @@ namespace Weldalio.Widgets.WeldalioTable
 
         #region Visuals
         GridLineVisual _gridLineVisual = new GridLineVisual();
+        DividerLineVisual _dividerLineVisual = new DividerLineVisual();
+        private IReadOnlyList<DividerLineItem> _dividerLines;
         HeaderVisual _headerVisual = new HeaderVisual();
         AreaHighLightVisual _areahighLightVisual = new AreaHighLightVisual();
         HighLightVisual _highLightVisual = new HighLightVisual();
@@ -238,6 +240,11 @@ namespace Weldalio.Widgets.WeldalioTable
         }
         public int RowCount { get; set; }
 
+        /// <summary>
+        /// The rows laid out whole above the view's bottom edge.
+        /// </summary>
+        public int CompleteRowCount => _listRowInfo.Count(row => row.RowY + row.RowHeight <= ActualHeight);
+
         public string FrozenbackgroundKey { get; set; }
 
         bool _isMouseDown = false;
@@ -314,6 +321,7 @@ namespace Weldalio.Widgets.WeldalioTable
             _ViscualCollection.Add(_mouseOverVisual);
             _ViscualCollection.Add(_highLightVisual);
             _ViscualCollection.Add(_gridLineVisual);
+            _ViscualCollection.Add(_dividerLineVisual);
             _ViscualCollection.Add(_headerVisual);
 
             _ViscualCollection.Add(_dragVisual);
@@ -1302,6 +1310,21 @@ namespace Weldalio.Widgets.WeldalioTable
                 }
             }
             _gridLineVisual.DoPlot(RowHeaderHeight, ActualWidth, ActualHeight, _curScreenColumnInfo, _listRowInfo, FrozenbackgroundKey);
+            DrawDividerLines();
+        }
+
+        /// <summary>
+        /// The block's divider lines, each drawn above the row of its security while that row is shown.
+        /// </summary>
+        public void SetDividerLines(IReadOnlyList<DividerLineItem> items)
+        {
+            _dividerLines = items;
+            DrawDividerLines();
+        }
+
+        private void DrawDividerLines()
+        {
+            _dividerLineVisual.DoPlot(_dividerLines, ActualWidth, _listRowInfo, _tableMediator.GetListSecurities());
         }
 
         public static int CalcRowOffset(ref double rowHeight, double rowActiveHeight, double dataGridContentLines)
