@@ -67,7 +67,7 @@ namespace Product.B2B
         protected override string MainTabTargetTab => B2BProduct.TabConfig.HkPageMainTabTargetTab;
         #endregion
 
-        protected override china_hk_connect MakeChinaHKConnect()
+        protected override Weldalio.NanoApps.LegacyPages.china_hk_connect MakeChinaHKConnect()
         {
             return new china_hk_connect();
         }

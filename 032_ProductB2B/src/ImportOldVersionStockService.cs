@@ -9,7 +9,6 @@ using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using B2BProduct;
 using Weldalio.Core.Interfaces;
 
 namespace Product.B2B

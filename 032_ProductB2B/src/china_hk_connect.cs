@@ -4,6 +4,7 @@ using Weldalio.Core.Interfaces;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
+using Weldalio.CompositeControl;
 
 namespace Product.B2B
 {

@@ -16,10 +16,11 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
+using WeldalioDirectory = Weldalio.Sdk.Util.WeldalioDirectory;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
-    public class CustomPageManager
+    public partial class CustomPageManager
     {
         #region 单例
 
@@ -206,9 +207,8 @@ namespace Weldalio.NanoApps.LegacyPages
                 try
                 {
                     xmlLayoutSerializer.Serialize(path);
-                    // Move with overwrite replaces an existing template; the overwrite overload
-                    // needs .NET Core 3.0 or later.
-                    System.IO.File.Move(path, tempTemplatePath, true);
+                    // The written layout replaces an existing template (net48 has no overwriting Move).
+                    if (System.IO.File.Exists(tempTemplatePath)) System.IO.File.Replace(path, tempTemplatePath, null); else System.IO.File.Move(path, tempTemplatePath);
                     return true;
                 }
                 catch (Exception e)

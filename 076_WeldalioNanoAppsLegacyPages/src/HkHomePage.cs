@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.DataVisualization.Interface;
+using Weldalio.LayoutManager.Layout;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
@@ -21,8 +22,14 @@ namespace Weldalio.NanoApps.LegacyPages
             ConfigurationPath = System.IO.Path.Combine(CustomPageManager.SystemCustomPagePath, @"HKHomePage");
             dockingManager = new(moduleGroupKey);
             dockingManager.SystemConfigPath = CustomPageManager.GetTemplatePath(moduleGroupKey, ConfigurationPath);
-            dockingManager.Init();
+            dockingManager.Init(EmptyLayout, null);
             Content = dockingManager;
+        }
+
+        /// <summary>The page's layout is its template alone: without one the page is empty.</summary>
+        private static LayoutPanel EmptyLayout()
+        {
+            return new LayoutPanel();
         }
 
         public void CloseAllElement()
@@ -32,7 +39,7 @@ namespace Weldalio.NanoApps.LegacyPages
 
         public void LoadDefault()
         {
-            dockingManager.LoadeDefaultLayouter();
+            dockingManager.LoadeDefaultLayouter(EmptyLayout);
         }
     }
 }

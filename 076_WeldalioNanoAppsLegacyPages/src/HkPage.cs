@@ -246,7 +246,7 @@ public class HkPage : UserControl, IClawBasePage
                     string logString = this._selectedDragTab?.Header == null
                         ? "" : $"港股 Tab 切换：{this._selectedDragTab.Header} -> {currentDragTab.Header}";
                     this._selectedDragTab = currentDragTab;
-                    WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(logString);
+                    WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(logString, this);
                 }
             }
 

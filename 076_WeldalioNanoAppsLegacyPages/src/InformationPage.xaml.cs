@@ -19,6 +19,11 @@ using Weldalio.Sdk.WebIntegration;
 using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.Context.Interface.MCP;
 using Microsoft.Scripting.Utils;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
@@ -61,7 +66,7 @@ namespace Weldalio.NanoApps.LegacyPages
             }
 
             var tabName = selectedItem.Header.ToString();
-            _tabAndEnterTimeMap[tabName] = DataCenter.ServerTimeV2;
+            _tabAndEnterTimeMap[tabName] = NewProtocol.DataCenter.ServerTimeV2;
         }
 
         private void AddActionInPage()
@@ -79,7 +84,7 @@ namespace Weldalio.NanoApps.LegacyPages
             // The duration is taken from server time rather than local time. A tab entered at
             // 10:00:00 and left at 10:01:30.5 is logged as "90.50" seconds (F2 gives two
             // decimals).
-            var totalSeconds = (DataCenter.ServerTimeV2 - previousTab.Value).TotalSeconds;
+            var totalSeconds = (NewProtocol.DataCenter.ServerTimeV2 - previousTab.Value).TotalSeconds;
             WeldalioBratenor.Current.SendActionInPage(
                 24853,
                 default(BratenorInputDevice),
@@ -233,7 +238,7 @@ namespace Weldalio.NanoApps.LegacyPages
             sub_page_path_args args = e.Parameter as sub_page_path_args;
             // The command goes to every page, so this page reacts only to requests aimed at the
             // information page. It selects the first tab whose header text equals primary_key.
-            if (PageNames.InfoPage != args.target_type)
+            if (PageNames.InfoPage != args.page_name)
                 return;
             foreach (TabItem item1 in MainTab.Items)
             {
@@ -294,7 +299,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 // The parent lookup is done once and then cached. If no module group is found, the
                 // field stays null and the search is repeated on the next access.
                 if (_parentModuleGroupObject == null){
-                    _parentModuleGroupObject = this.get_nearest_parent_with_type<IModuleGroup>() as DependencyObject;
+                    _parentModuleGroupObject = Helpers.get_nearest_parent_with_type<IModuleGroup>(this) as DependencyObject;
                 }
                 return _parentModuleGroupObject;
             }

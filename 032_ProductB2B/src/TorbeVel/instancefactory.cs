@@ -29,7 +29,7 @@ namespace Product.B2B.TorbeVel
         {
             return new MainWidgetSpecial(module);
         }
-        public override Weldalio.Sdk.ModuleModel.TitleBarWidget CreateTitleBarWidgetInstance(Weldalio.Sdk.ModuleModel.ViewableModule module)
+        public override TitleBarWidget CreateTitleBarWidgetInstance(Weldalio.Sdk.ModuleModel.ViewableModule module)
         {
             return new TitleBarWidgetSpecial(module);
         }

@@ -165,6 +165,6 @@ namespace Product.B2B.ZalvoTro
                 cefWinform.Navigate(url);
             }
         }
-        private WebIntegration.CefWinformBrowser cefWinform = null;
+        private Weldalio.Sdk.WebIntegration.CefWinformBrowser cefWinform = null;
     }
 }

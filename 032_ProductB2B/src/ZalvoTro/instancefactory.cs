@@ -27,7 +27,7 @@ namespace Product.B2B.ZalvoTro
         {
             return new MainWidgetSpecial(module);
         }
-        public override Weldalio.Sdk.ModuleModel.TitleBarWidget CreateTitleBarWidgetInstance(Weldalio.Sdk.ModuleModel.ViewableModule module)
+        public override TitleBarWidget CreateTitleBarWidgetInstance(Weldalio.Sdk.ModuleModel.ViewableModule module)
         {
             return new TitleBarWidgetSpecial(module);
         }
