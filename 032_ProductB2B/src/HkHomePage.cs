@@ -18,9 +18,10 @@ namespace Product.B2B
         {
         }
         /// <summary>
-        /// Left empty so the business-client overview shows no ad label in its bar.
+        /// Left empty so the business-client overview shows no ad label in its bar. (The overview it
+        /// now derives from, laid out from its docking template, has no ad label bar: nothing calls it.)
         /// </summary>
-        protected override void MakeAdLabel(DockPanel bar)
+        protected virtual void MakeAdLabel(DockPanel bar)
         {
         }
     }

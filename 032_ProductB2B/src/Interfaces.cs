@@ -110,11 +110,6 @@ namespace Product.B2B
         Field GetCalcField();
     }
 
-    public interface IIntradeDataSession
-    {
-        void StopPushJob(IntradeDataPushJob data_push_job);
-    }
-
     public interface IL2RightsItem
     {
         string LeftDays { get; set; }

@@ -33,7 +33,7 @@ namespace Weldalio.NanoApps.LegacyPages
     /// <summary>
     /// 期货页面【V18500新增： 增加外盘/商品/境外商品期货三个分类】
     /// </summary>
-    public class FuturesPage : UserControl, IModuleGroup, IMcpCapabilityProvider, IClawBasePage
+    public partial class FuturesPage : UserControl, IModuleGroup, IMcpCapabilityProvider, IClawBasePage
     {
         public string ClawPageName { get; set; }
 

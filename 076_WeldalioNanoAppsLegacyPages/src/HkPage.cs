@@ -27,7 +27,7 @@ using IBlockSettable = Weldalio.Context.IBlockSettable;
 
 namespace Weldalio.NanoApps.LegacyPages;
 
-public class HkPage : UserControl, IClawBasePage
+public partial class HkPage : UserControl, IClawBasePage
 {
     private DragTabItem _selectedDragTab;
     public string ClawPageName { get; set; }
@@ -129,7 +129,12 @@ public class HkPage : UserControl, IClawBasePage
         // Each branch builds content only when nothing is cached. The home branch, however, adds
         // its reset handler on every call, so calling it repeatedly for the same tab stacks
         // handlers.
-        if (dockingName == TabNames.HkPage.HkHome)
+        if (!SubPageKeyContainer.Contains(dockingName) && !dockingName.StartsWith(ClawEntryPrefix))
+        {
+            // A tab whose key the page does not offer gets the empty element below.
+            tabContent = null;
+        }
+        else if (dockingName == TabNames.HkPage.HkHome)
         {
             tabContent ??= MakeHkHomeItemContent(dragTabItem);
             dragTabItem.ResetHandle += (_, _) =>
@@ -477,19 +482,48 @@ public class HkPage : UserControl, IClawBasePage
 
     private ModuleGroupContentControl MakeHkHomeItemContent(TabItem tabItem)
     {
+        HkHomeItem = tabItem;
+        MakeHkHomeItemContent();
+        var content = tabItem.Content as ModuleGroupContentControl;
+        this._moduleGroupsManager.Add(content);
+        return content;
+    }
+
+    /// <summary>The home tab being made, whose content <see cref="MakeHkHomeItemContent()"/> sets.</summary>
+    protected TabItem HkHomeItem { get; private set; }
+
+    /// <summary>The home tab's content: the Hong Kong overview, which an edition's page may replace.</summary>
+    protected virtual void MakeHkHomeItemContent()
+    {
         #region 港股全景
 
-        var content = new ModuleGroupContentControl(new HkHomePage())
+        HkHomeItem.Content = new ModuleGroupContentControl(new HkHomePage())
         {
             Name = "港股全景"
         };
-        tabItem.Content = content;
         Weldalio.Core.Protocols.Logger.PerformanceOutput("港股全景开始加载");
-        this._moduleGroupsManager.Add(content);
-        return content;
 
         #endregion
     }
+
+    /// <summary>
+    /// The keys of the tabs the page makes content for (<see cref="InitSubPageKeyConfig"/>): every
+    /// tab it can make, unless an edition's page names fewer.
+    /// </summary>
+    protected List<string> SubPageKeyContainer { get; } = new();
+
+    protected virtual void InitSubPageKeyConfig()
+    {
+        SubPageKeyContainer.AddRange(new[]
+        {
+            TabNames.HkPage.HkHome, TabNames.HkPage.HKIndex, TabNames.HkPage.AllHK, HongKongSecondAndThirdPageKeys.HongKongBlocks,
+            TabNames.HkPage.SsHk, TabNames.HkPage.ChinaHkComparision, TabNames.HkPage.HongKongFutures, TabNames.HkPage.HKInfo,
+            HongKongSecondAndThirdPageKeys.WoLunNiuXiong, HongKongSecondAndThirdPageKeys.HongKongETF,
+        });
+    }
+
+    /// <summary>The tab the page opens on; none keeps the tab strip's own (its last) choice.</summary>
+    protected virtual string MainTabTargetTab => null;
 
     private Widget create_security_grid_by_collection_id(Block id)
     {

@@ -27,7 +27,7 @@ using BratenorBurying = Weldalio.Sdk.BratenorBurying;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
-    public class InformationPage : WidgetLayout, IMcpCapabilityProvider, IClawContext, IClawBasePage
+    public partial class InformationPage : WidgetLayout, IMcpCapabilityProvider, IClawContext, IClawBasePage
     {
         private CefWinformBrowser _normevikCefWinform = null;
         private DragTabItem _selectedDragTab;
@@ -179,6 +179,10 @@ namespace Weldalio.NanoApps.LegacyPages
                 this.AddActionInPage();
                 this.UpdateTimeDic();
             }
+            else if (IsInformationTabKey(dockingName))
+            {
+                frameworkElement = GetTabbedBrowserWidget();
+            }
             else if (dockingName.StartsWith(ClawEntryPrefix))
             {
                 dragTabItem.ResetEnable = false;
@@ -190,6 +194,28 @@ namespace Weldalio.NanoApps.LegacyPages
 
             dragTabItem.Content = frameworkElement;
             return frameworkElement;
+        }
+
+        /// <summary>
+        /// Whether the key is one of the information page's tab names (<see cref="TabNames.InformationPage"/>),
+        /// whose tabs show the page's tabbed browser.
+        /// </summary>
+        private static bool IsInformationTabKey(string key)
+        {
+            return typeof(TabNames.InformationPage).GetFields().Any(field => Equals(field.GetValue(null), key));
+        }
+
+        /// <summary>
+        /// The content of an information tab: a tabbed browser of the page's web pages, each under its
+        /// caption. An edition's page gives its own pages.
+        /// </summary>
+        protected virtual Widget GetTabbedBrowserWidget()
+        {
+            Widget tabbedBrowser = ModuleHost.CreateWidget(WidgetKeys.TabbedWebBrowser);
+            tabbedBrowser.CastGroup = WidgetGroups.InLayout;
+            (tabbedBrowser as IUrlsSettable).urls = _defaultSelectedTabItems
+                .Select(item => new Tuple<TextMapping, string>(new TextMapping(item.Key, item.Key), item.Value)).ToList();
+            return tabbedBrowser;
         }
 
         private CefWinformBrowser ToUrlChrome(string url)

@@ -28,6 +28,7 @@ using Weldalio.Core.Protocols;
 using System.Linq;
 using System.Text.RegularExpressions;
 using Jalsavan.Sdk;
+using PageNames = Weldalio.Context.Misc.PageNames;
 using IBlockSettable = Weldalio.Context.IBlockSettable;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 using BratenorBurying = Weldalio.Sdk.BratenorBurying;
@@ -129,8 +130,18 @@ namespace Weldalio.NanoApps.LegacyPages
         public SetableDragControl MainTab { get; set; }
         public string ClawEntryPrefix { get; set; } = "OptionPage";
         #endregion
+        /// <summary>
+        /// The page is the claw-entry tab strip of its page name, whose tabs make their content when
+        /// first chosen (its view, which no file held).
+        /// </summary>
         public OptionPage()
         {
+            _moduleGroupsManager = new List<FrameworkElement>();
+            ClawPageName = PageNames.OptionPage;
+            MainTab = new SetableDragControl(ClawPageName);
+            MainTab.SelectionChanged += OnSelectionChanged;
+            Content = MainTab;
+            InitLayout();
         }
 
         private DragTabItem _selectedDragTab;

@@ -5,7 +5,7 @@ namespace Product.B2B.EvriZo
     using Weldalio.NanoApps.LegacyPages;
     using Weldalio.Sdk;
 
-    public class HkPageSpecial : HkPage
+    public class HkPageSpecial : B2B.HkPage
     {
         /// <summary>
         /// Only these Hong Kong pages are enabled; the last entry comes from a second/third-level

@@ -2,7 +2,7 @@ namespace Product.B2B.EvriZo
 {
     using Weldalio.NanoApps.LegacyPages;
 
-    internal class InfomationPageSpecial : InformationPage
+    internal class InfomationPageSpecial : B2B.InformationPage
     {
         /// <summary>
         /// Only these three news tabs are shown, each given as tab key, display title and page

@@ -66,7 +66,7 @@ namespace Product.B2B.FenviVio
 	{
 	}
 
-    public class HkPageSpecial : HkPage
+    public class HkPageSpecial : B2B.HkPage
     {
         protected override List<string> EnabledPages { get; set; } = new List<string>()
         {
@@ -84,7 +84,7 @@ namespace Product.B2B.FenviVio
 	/// Information page whose tabs each pair a tab key, a display title and the page URL loaded for
 	/// it.
 	/// </summary>
-	internal class InfomationPageSpecial : InformationPage
+	internal class InfomationPageSpecial : B2B.InformationPage
 	{
 		protected override InfomationPageTabItemData[] AllTabItems { get; } =
 		{
@@ -101,7 +101,7 @@ namespace Product.B2B.FenviVio
 	/// </summary>
 	internal class InstanceFactory : B2BInstanceFactory
 	{
-		public override HkPage CreateHkPageInstance()
+		public override B2B.HkPage CreateHkPageInstance()
 		{
 			return new HkPageSpecial();
 		}
@@ -140,7 +140,7 @@ namespace Product.B2B.FenviVio
 		/// The Name is set here to the shared page name so the page matches its InfoPage entry in
 		/// the title bar.
 		/// </summary>
-		public override InformationPage CreateInformationPageInstance()
+		public override B2B.InformationPage CreateInformationPageInstance()
 		{
 			return new InfomationPageSpecial()
 			{

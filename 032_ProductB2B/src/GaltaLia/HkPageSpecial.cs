@@ -18,7 +18,7 @@ namespace Product.B2B.GaltaLia
     /// </summary>
     class HkPageSpecial : HkPage
     {
-        protected override china_hk_connect MakeChinaHKConnect()
+        protected override Weldalio.NanoApps.LegacyPages.china_hk_connect MakeChinaHKConnect()
         {
             return new ChinaHkConnectSpecial();
         }

@@ -7,7 +7,7 @@ using Weldalio.Sdk;
 /// <summary>
 /// Restricts the Hong Kong page to the listed tabs.
 /// </summary>
-public class HkPageSpecial : HkPage {
+public class HkPageSpecial : B2B.HkPage {
     /// <summary>
     /// Mixes TabNames keys with a HongKongSecondAndThirdPageKeys key, so both kinds of key must be
     /// accepted as page identifiers.

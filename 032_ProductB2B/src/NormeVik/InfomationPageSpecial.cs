@@ -5,7 +5,7 @@ using Weldalio.NanoApps.LegacyPages;
 /// <summary>
 /// Replaces the information page tabs with three web tabs.
 /// </summary>
-internal class InfomationPageSpecial : InformationPage {
+internal class InfomationPageSpecial : B2B.InformationPage {
     /// <summary>
     /// Each entry holds a tab key, the visible Chinese caption and the page URL, in that order.
     /// </summary>

@@ -8,7 +8,7 @@ internal class HkPageSpecial : HkPage
     /// <summary>
     /// Uses the same connect tab setup as the domestic market page.
     /// </summary>
-    protected override china_hk_connect MakeChinaHKConnect()
+    protected override Weldalio.NanoApps.LegacyPages.china_hk_connect MakeChinaHKConnect()
     {
         return new ChinaHkConnectSpecial();
     }

@@ -85,7 +85,7 @@ namespace Product.B2B.ZalmeVo
     /// <summary>
     /// Hong Kong page for this edition; only the tabs in EnabledPages are shown.
     /// </summary>
-    public class HkPageSpecial : HkPage
+    public class HkPageSpecial : B2B.HkPage
     {
         protected override List<string> EnabledPages { get; set; } = new List<string>()
         {
@@ -103,7 +103,7 @@ namespace Product.B2B.ZalmeVo
 	/// Information page whose tabs each pair a tab key, a display title and the page URL loaded for
 	/// it.
 	/// </summary>
-	internal class InfomationPageSpecial : InformationPage
+	internal class InfomationPageSpecial : B2B.InformationPage
 	{
 		protected override InfomationPageTabItemData[] AllTabItems { get; } =
 		{
@@ -120,7 +120,7 @@ namespace Product.B2B.ZalmeVo
 	/// </summary>
 	internal class InstanceFactory : B2BInstanceFactory
 	{
-		public override HkPage CreateHkPageInstance()
+		public override B2B.HkPage CreateHkPageInstance()
 		{
 			return new HkPageSpecial();
 		}
@@ -164,7 +164,7 @@ namespace Product.B2B.ZalmeVo
 		/// The Name is set here to the shared page name so the page matches its InfoPage entry in
 		/// the title bar.
 		/// </summary>
-		public override InformationPage CreateInformationPageInstance()
+		public override B2B.InformationPage CreateInformationPageInstance()
 		{
 			return new InfomationPageSpecial()
 			{
