@@ -94,7 +94,7 @@ namespace Weldalio.NanoApps.LegacyPages
         {
             await RequestSecurityNiuXiongPercent(code);
         }
-        void NiuXiongThirdBarClick(object sender, Weldalio.Sdk.Controls.BarEventArgs e)
+        void NiuXiongThirdBarClick(object sender, Weldalio.CompositeControl.BarEventArgs e)
         {
             // Only the first checked tag decides the content; the break stops the loop there. A
             // checked tag with an unknown key throws, so any new tab key needs its own branch
