@@ -207,7 +207,7 @@ namespace Weldalio.NanoApps.LegacyPages
                         }
                         if (child is ToggleButton toggleButton)
                         {
-                            var paths = toggleButton.FindVisualChildren<Path>();
+                            var paths = Weldalio.Sdk.Helpers.FindVisualChildren<Path>(toggleButton);
                             if (paths.Any())
                             {
                                 paths.FirstOrDefault().SetResourceReference(Path.FillProperty, BrushKeys.C2);
@@ -231,7 +231,7 @@ namespace Weldalio.NanoApps.LegacyPages
                     }
                     if (child is ToggleButton toggleButton)
                     {
-                        var paths = toggleButton.FindVisualChildren<Path>();
+                        var paths = Weldalio.Sdk.Helpers.FindVisualChildren<Path>(toggleButton);
                         if (paths.Any())
                         {
                             paths.FirstOrDefault().SetResourceReference(Path.FillProperty, BrushKeys.C1);

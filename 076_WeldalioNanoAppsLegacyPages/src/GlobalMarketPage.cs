@@ -54,7 +54,7 @@ namespace Weldalio.NanoApps.LegacyPages
             if (IsVisible)
             {
                 ClawBasePageExtensions.IniBratenorInfo(this);
-                WeldalioBratenor.Current.BRATENORSendNavigation(MainTab.SelectedItem, isshow: true);
+                WeldalioBratenor.Current.BRATENORSendNavigation(MainTab.SelectedItem, isPush: true);
             }
 
             // Content is built lazily on first selection. Tabs that already have content are left
@@ -310,7 +310,7 @@ namespace Weldalio.NanoApps.LegacyPages
             if ((bool)e.NewValue)
             {
                 ClawBasePageExtensions.IniBratenorInfo(this);
-                WeldalioBratenor.Current.BRATENORSendNavigation(MainTab.SelectedItem, isshow: true);
+                WeldalioBratenor.Current.BRATENORSendNavigation(MainTab.SelectedItem, isPush: true);
             }
         }
 

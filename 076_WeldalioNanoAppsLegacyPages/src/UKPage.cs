@@ -83,7 +83,7 @@ namespace Weldalio.NanoApps.LegacyPages
                         ? ""
                         : $"英股 Tab 切换：{_selectedDragTab.Header} -> {drag1.Header}";
                     _selectedDragTab = drag1;
-                    WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(bratenor1);
+                    WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(bratenor1, this);
                 }
             }
         }

@@ -243,7 +243,7 @@ namespace Weldalio.Widgets.FuturePro
                     timeRequestTotal.Stop();
                     timeRequestTotal.IsEnabled = false;
 
-                    WeldalioBratenor.Current.SendActionInPage(24856, BratenorInputDevice.Unspecified, BratenorUserInput.Unspecified, BratenorBurying.FuturePro_ExpressNews, new string[] { "7*24快讯" });
+                    WeldalioBratenor.Current.SendActionInPage(24856, BratenorInputDevice.none, BratenorUserInput.none, BratenorBurying.FuturePro_ExpressNews, new string[] { "7*24快讯" });
                 }
                 else
                 {
