@@ -75,7 +75,11 @@ namespace Weldalio.NanoApps.LegacyPages
         /// </summary>
         private Widget gridExercisePrice;
 
-        private Dictionary<string, Market> _marketKindDic = new Dictionary<string, Market>();
+        /// <summary>
+        /// The exchanges the page offers, by their shown name, and the market asked for each; an
+        /// edition's page names its own.
+        /// </summary>
+        protected virtual Dictionary<string, Market> _marketKindDic { get; } = new Dictionary<string, Market>();
 
         /// <summary>
         /// 作为查询所有缓存用
