@@ -20,6 +20,8 @@ using Weldalio.Context.Interface.MCP;
 using Weldalio.Core.Interfaces;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+
 namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>
@@ -75,7 +77,7 @@ namespace Weldalio.NanoApps.LegacyPages
                         ? $""
                         : $"环球 Tab 切换：{_selectedDragTab.Header} -> {newTab.Header}";
                     _selectedDragTab = newTab;
-                    WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(action);
+                    WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(action, this);
                 }
             }
         }

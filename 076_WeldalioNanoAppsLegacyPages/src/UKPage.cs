@@ -17,6 +17,8 @@ using System.Windows;
 using Weldalio.Table;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+
 namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>
