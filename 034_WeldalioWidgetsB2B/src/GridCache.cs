@@ -12,6 +12,7 @@ using Weldalio.Core.Common;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
