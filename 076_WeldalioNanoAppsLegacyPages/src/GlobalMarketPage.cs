@@ -20,6 +20,8 @@ using Weldalio.Context.Interface.MCP;
 using Weldalio.Core.Interfaces;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+
 namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>
@@ -54,7 +56,7 @@ namespace Weldalio.NanoApps.LegacyPages
             if (IsVisible)
             {
                 ClawBasePageExtensions.IniBratenorInfo(this);
-                WeldalioBratenor.Current.BRATENORSendNavigation(MainTab.SelectedItem, isshow: true);
+                WeldalioBratenor.Current.BRATENORSendNavigation(MainTab.SelectedItem, isPush: true);
             }
 
             // Content is built lazily on first selection. Tabs that already have content are left
@@ -75,7 +77,7 @@ namespace Weldalio.NanoApps.LegacyPages
                         ? $""
                         : $"环球 Tab 切换：{_selectedDragTab.Header} -> {newTab.Header}";
                     _selectedDragTab = newTab;
-                    WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(action);
+                    WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(action, this);
                 }
             }
         }
@@ -310,7 +312,7 @@ namespace Weldalio.NanoApps.LegacyPages
             if ((bool)e.NewValue)
             {
                 ClawBasePageExtensions.IniBratenorInfo(this);
-                WeldalioBratenor.Current.BRATENORSendNavigation(MainTab.SelectedItem, isshow: true);
+                WeldalioBratenor.Current.BRATENORSendNavigation(MainTab.SelectedItem, isPush: true);
             }
         }
 

@@ -19,10 +19,15 @@ using Weldalio.Sdk.WebIntegration;
 using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.Context.Interface.MCP;
 using Microsoft.Scripting.Utils;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
-    public class InformationPage : WidgetLayout, IMcpCapabilityProvider, IClawContext, IClawBasePage
+    public partial class InformationPage : WidgetLayout, IMcpCapabilityProvider, IClawContext, IClawBasePage
     {
         private CefWinformBrowser _normevikCefWinform = null;
         private DragTabItem _selectedDragTab;
@@ -61,7 +66,7 @@ namespace Weldalio.NanoApps.LegacyPages
             }
 
             var tabName = selectedItem.Header.ToString();
-            _tabAndEnterTimeMap[tabName] = DataCenter.ServerTimeV2;
+            _tabAndEnterTimeMap[tabName] = NewProtocol.DataCenter.ServerTimeV2;
         }
 
         private void AddActionInPage()
@@ -79,7 +84,7 @@ namespace Weldalio.NanoApps.LegacyPages
             // The duration is taken from server time rather than local time. A tab entered at
             // 10:00:00 and left at 10:01:30.5 is logged as "90.50" seconds (F2 gives two
             // decimals).
-            var totalSeconds = (DataCenter.ServerTimeV2 - previousTab.Value).TotalSeconds;
+            var totalSeconds = (NewProtocol.DataCenter.ServerTimeV2 - previousTab.Value).TotalSeconds;
             WeldalioBratenor.Current.SendActionInPage(
                 24853,
                 default(BratenorInputDevice),
@@ -174,6 +179,10 @@ namespace Weldalio.NanoApps.LegacyPages
                 this.AddActionInPage();
                 this.UpdateTimeDic();
             }
+            else if (IsInformationTabKey(dockingName))
+            {
+                frameworkElement = GetTabbedBrowserWidget();
+            }
             else if (dockingName.StartsWith(ClawEntryPrefix))
             {
                 dragTabItem.ResetEnable = false;
@@ -185,6 +194,28 @@ namespace Weldalio.NanoApps.LegacyPages
 
             dragTabItem.Content = frameworkElement;
             return frameworkElement;
+        }
+
+        /// <summary>
+        /// Whether the key is one of the information page's tab names (<see cref="TabNames.InformationPage"/>),
+        /// whose tabs show the page's tabbed browser.
+        /// </summary>
+        private static bool IsInformationTabKey(string key)
+        {
+            return typeof(TabNames.InformationPage).GetFields().Any(field => Equals(field.GetValue(null), key));
+        }
+
+        /// <summary>
+        /// The content of an information tab: a tabbed browser of the page's web pages, each under its
+        /// caption. An edition's page gives its own pages.
+        /// </summary>
+        protected virtual Widget GetTabbedBrowserWidget()
+        {
+            Widget tabbedBrowser = ModuleHost.CreateWidget(WidgetKeys.TabbedWebBrowser);
+            tabbedBrowser.CastGroup = WidgetGroups.InLayout;
+            (tabbedBrowser as IUrlsSettable).urls = _defaultSelectedTabItems
+                .Select(item => new Tuple<TextMapping, string>(new TextMapping(item.Key, item.Key), item.Value)).ToList();
+            return tabbedBrowser;
         }
 
         private CefWinformBrowser ToUrlChrome(string url)
@@ -233,7 +264,7 @@ namespace Weldalio.NanoApps.LegacyPages
             sub_page_path_args args = e.Parameter as sub_page_path_args;
             // The command goes to every page, so this page reacts only to requests aimed at the
             // information page. It selects the first tab whose header text equals primary_key.
-            if (PageNames.InfoPage != args.target_type)
+            if (PageNames.InfoPage != args.page_name)
                 return;
             foreach (TabItem item1 in MainTab.Items)
             {
@@ -294,7 +325,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 // The parent lookup is done once and then cached. If no module group is found, the
                 // field stays null and the search is repeated on the next access.
                 if (_parentModuleGroupObject == null){
-                    _parentModuleGroupObject = this.get_nearest_parent_with_type<IModuleGroup>() as DependencyObject;
+                    _parentModuleGroupObject = Helpers.get_nearest_parent_with_type<IModuleGroup>(this) as DependencyObject;
                 }
                 return _parentModuleGroupObject;
             }

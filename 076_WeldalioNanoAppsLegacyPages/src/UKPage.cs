@@ -17,6 +17,8 @@ using System.Windows;
 using Weldalio.Table;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+
 namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>
@@ -83,7 +85,7 @@ namespace Weldalio.NanoApps.LegacyPages
                         ? ""
                         : $"英股 Tab 切换：{_selectedDragTab.Header} -> {drag1.Header}";
                     _selectedDragTab = drag1;
-                    WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(bratenor1);
+                    WeldalioContextHelper.WeldalioContext.GetInterface<IClientContextManager>().OnUserActionPush(bratenor1, this);
                 }
             }
         }
