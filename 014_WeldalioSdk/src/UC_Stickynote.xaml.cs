@@ -8,7 +8,7 @@ namespace Weldalio.Sdk
     /// <summary>
     /// Only collapses itself on delete, so the note is hidden but not removed from its parent.
     /// </summary>
-    public class Stickynote : UserControl
+    public partial class Stickynote : UserControl
     {
         public Label delete_button;
 

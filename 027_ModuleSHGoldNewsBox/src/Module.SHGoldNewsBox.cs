@@ -157,7 +157,7 @@ namespace Module.SHGoldNewsBox
                 Binding b = new Binding(e.PropertyName);
                 Column.Binding = b;
                 var header = new DataGridColumnHeader() { Content = e.PropertyName };
-                header.SetValue(HorizontalContentAlignmentProperty, HorizontalAlignment.Left);
+                header.SetValue(Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Left);
                 header.SetValue(BorderThicknessProperty, new Thickness(0));
                 Column.Header = header;
 
@@ -360,7 +360,7 @@ namespace Module.SHGoldNewsBox
         private void on_show_web_dialog(string url)
         {
             var web_window = new WeldalioWindow(true, false);
-            System.Windows.Extensions.EnableEscapeQuit(web_window);
+            web_window.EnableEscapeQuit();
 
             // Only one browser window exists at a time: later selections reuse its control, and
             // closing the window clears the field so the next selection builds a new one.

@@ -107,7 +107,7 @@ namespace Module.HkNewSharePage
             SecondaryWidget = ModuleHost.GetViewableModule(InternalKeys.SecurityGrid).CreateWidget();
             (SecondaryWidget as IBlockSettable).block = Blocks.SecondaryStockPool;
             (SecondaryWidget as IFunctionSettable).weldalio_func = weldalio_function.F10;
-            (SecondaryWidget as IBoardTypeSettable).SetBoardType((Weldalio.Sdk.board_type)90);
+            (SecondaryWidget as IBoardTypeSettable).SetBoardType(GridIdentity.CreateGridIdentity(GridBoardTypes.cw_can_add_hk));
             (SecondaryWidget as IBoardTypeSettable).SetDefaultFields(QuoteField.turnover_rate, sort_order.descending);
             SecondaryWidget.CastGroup = WidgetGroups.InLayout;
             SecondaryWidget.Name = "次新股";
@@ -126,7 +126,7 @@ namespace Module.HkNewSharePage
             UnlistedWidget = ModuleHost.GetViewableModule(InternalKeys.SecurityGrid).CreateWidget();
             (UnlistedWidget as IBlockSettable).block = Blocks.UnlistedStockPool;
             (UnlistedWidget as IFunctionSettable).weldalio_func = weldalio_function.F10;
-            (UnlistedWidget as IBoardTypeSettable).SetBoardType((Weldalio.Sdk.board_type)91);
+            (UnlistedWidget as IBoardTypeSettable).SetBoardType(GridIdentity.CreateGridIdentity(GridBoardTypes.special_can_add_hk));
             (UnlistedWidget as IBoardTypeSettable).SetDefaultFields(QuoteField.SGR, sort_order.ascending);
             UnlistedWidget.CastGroup = WidgetGroups.InLayout;
             UnlistedWidget.Name = "新股发行";

@@ -12,6 +12,8 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Module.ForwardLooking
 {
@@ -361,7 +363,7 @@ namespace Module.ForwardLooking
                 }
 
                 var code_list_item = code_list_reply_data.data[0];
-                var security = new Security(new Market(code_list_item.market), new Code(code_list_item.code));
+                var security = new Security(code_list_item.market, new Code(code_list_item.code));
                 if (Security.IsNullOrBad(security))
                 {
                     return;

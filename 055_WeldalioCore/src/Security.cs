@@ -242,7 +242,7 @@ namespace Weldalio.Core
             private set { _code = value; }
         }
 
-	    private bool IsBad
+	    public bool IsBad
 	    {
             get { return Weldalio.Core.Market.IsNullOrBad(Market) || Code.IsNullOrBad(Code); }
 	    }

@@ -77,7 +77,7 @@ namespace Modules.CheckVersion
 
             OsName = misc_helper.GetSystemName();
             
-            AppVersion = Weldalio.Sdk.Misc.application.version;
+            AppVersion = Weldalio.Sdk.Misc.application.get_version();
             
             DirectoryInfo dir = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory); 
             RootDir = dir.Parent.Parent.FullName;
@@ -231,7 +231,7 @@ namespace Modules.CheckVersion
         private void ReStart_Click(object sender, EventArgs e) {
             
             //ReStart
-            Helpers.ReStart(RootDir);
+            Weldalio.Sdk.Util.AppHelpers.ReStart(RootDir);
         }
         
         private void Update_Click(object sender, EventArgs e)

@@ -13,7 +13,7 @@ namespace Module.StarsSkyPicture
     /// A drawing layer that redraws itself whenever its data is assigned and whenever it is asked
     /// to report.
     /// </summary>
-    public abstract class visual : DrawingVisual, IVisual
+    public abstract class visual : DrawingVisual, Weldalio.Widgets.IVisual
     {
         private visual_data _visualData;
         public bool is_mouse_move;

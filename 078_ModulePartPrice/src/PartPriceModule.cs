@@ -17,6 +17,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Media;
 using Weldalio.Core;
+using Weldalio.UI.Controls;
 
 namespace Module.PartPrice
 {

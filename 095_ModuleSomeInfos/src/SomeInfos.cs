@@ -13,6 +13,7 @@ using System.Windows.Media;
 using System.Windows.Documents;
 using System.Windows.Media.Effects;
 using Weldalio.Core;
+using Weldalio.UI.Controls;
 
 
 namespace Module.SomeInfos

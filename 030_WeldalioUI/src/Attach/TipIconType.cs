@@ -70,5 +70,10 @@ namespace Weldalio.UI.Attach
         /// 普通提示 under the stock warn tips' name
         /// </summary>
         Info = CommonTip,
+
+        /// <summary>
+        /// 禁止 (a text refused by the content check): the red X
+        /// </summary>
+        Forbidden = Failure,
     }
 }

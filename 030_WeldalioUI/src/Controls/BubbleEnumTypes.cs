@@ -52,6 +52,11 @@ namespace Weldalio.UI.Controls
         Normal = OnTimeout,
 
         /// <summary>
+        /// The same default under the side-bar menu's and overlay tips' name: on timeout
+        /// </summary>
+        Default = OnTimeout,
+
+        /// <summary>
         /// 手动关闭气泡：同 OnClickCloseBtn
         /// </summary>
         Manually = OnClickCloseBtn,

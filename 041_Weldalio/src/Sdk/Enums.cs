@@ -89,6 +89,7 @@ namespace Weldalio.Sdk
         Common = action,
         CID_COM_BURYING_CLICK = action,
         UnKnown = None,
+        Unknown = None,
         none = None,
         button = action,
     }
@@ -108,6 +109,7 @@ namespace Weldalio.Sdk
         button = mouse,
         // A device the caller does not know (the trade-detail cache's 'Unknown').
         Unknown = none,
+        Others = none,
         // The chart group's names (Ruling 3): a mouse click, no device, keyboard or mouse (next free).
         Click = mouse,
         IT_Click = mouse,
@@ -141,6 +143,7 @@ namespace Weldalio.Sdk
         Single = click,
         single = click,
         mouse_left = click,
+        mouse = click,
         button = click,
         Click = click,
         // The chart group's names (Ruling 3): a click, no input, a right click (next free).
@@ -154,6 +157,7 @@ namespace Weldalio.Sdk
         Nonsense = none,
         Invalid = none,
         unknown = none,
+        Unknown = none,
         Right = 10,
     }
 

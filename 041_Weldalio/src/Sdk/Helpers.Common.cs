@@ -30,7 +30,7 @@ namespace Weldalio.Sdk
 		/// A security in the self-stock list is named in the self-stock colour, any other in the
 		/// plain name colour; a null or bad security takes the plain one.
 		/// </summary>
-		public static string GetSelfStockBrushColorKey(Security security)
+		public static string GetSelfStockBrushColorKey(this Security security)
 		{
 			if (Security.IsNullOrBad(security))
 			{

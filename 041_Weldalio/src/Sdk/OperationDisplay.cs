@@ -44,7 +44,7 @@ namespace Weldalio.Sdk
             // A bad security is ignored, so the builder keeps the last valid one it was given.
             set
             {
-                if (value.IsBad)
+                if (Security.IsNullOrBad(value))
                     return;
 
                 this.superTrans.security = value;

@@ -27,5 +27,23 @@ namespace Weldalio.Sdk
             tip.OpenTip();
             return tip;
         }
+
+        /// <summary>
+        /// The same tip with its text read from the application's string resource of that key.
+        /// </summary>
+        public static MildTip ShowDefaultTip(this FrameworkElement targetUI, DirectionType direction, TipIconType tipIconType, string textKey,
+            (double x, double y)? offset = null, BubbleCloseType closeType = BubbleCloseType.OnTimeout)
+        {
+            var tip = new MildTip(targetUI)
+            {
+                DirectionType = direction,
+                TipTypeKey = tipIconType,
+                CloseType = closeType,
+                Offset = offset ?? (0d, 0d),
+            };
+            tip.SetTextKey(textKey);
+            tip.OpenTip();
+            return tip;
+        }
     }
 }

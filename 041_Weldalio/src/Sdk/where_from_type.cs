@@ -73,5 +73,7 @@ namespace Weldalio.Sdk
         auto_chect_turnover_rate_for_security = 54,
         // The chart group's cross line found no candle under the mouse (Ruling 3: the next free number).
         kline_area_cross_not_find = 54,
+        // Opened from another page's list (036's news calendar; Ruling 3: the next free number).
+        other_page = 55,
     }
 }

@@ -26,6 +26,11 @@ namespace Weldalio.Sdk.ContentSecurity
         [Description("股市便签&文字标记")]
         StickyNoteTextMarker = 334,
 
+        /// <summary>
+        /// The stock notes' own name for the same scene (108's note group).
+        /// </summary>
+        笔记 = StickyNoteTextMarker,
+
         [Description("自定义tab名称")]
         CustomTabName = 335,
 

@@ -55,5 +55,11 @@ namespace Weldalio.Sdk.Misc
             return new System.Windows.Media.FormattedText(text, System.Globalization.CultureInfo.CurrentCulture,
                 System.Windows.FlowDirection.LeftToRight, typeface, size, brush);
         }
+
+        /// <summary>Presses a key for the program as the keyboard would (Win32 keybd_event).</summary>
+        public static void SendKeyboardEvent(byte key, byte scan, int flags, int extra_info)
+        {
+            Weldalio.UI.Theming.WinApi.keybd_event(key, scan, (uint)flags, (uint)extra_info);
+        }
     }
 }

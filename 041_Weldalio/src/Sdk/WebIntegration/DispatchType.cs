@@ -39,6 +39,9 @@ namespace Weldalio.Sdk.WebIntegration
         // The tick kinds 092's web_windows_show names (Ruling 3: the next free numbers).
         CefWinformBrowserTick = 29,
         BrowserControlTick = 30,
-        SetTickFrequency = 31
+        SetTickFrequency = 31,
+        // The kinds 108's tabbed browser hands its browser (Ruling 3: the next free numbers).
+        Default_security = 32,
+        Out_indicator = 33
     }
 }

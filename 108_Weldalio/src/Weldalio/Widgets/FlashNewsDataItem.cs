@@ -56,7 +56,7 @@ namespace Weldalio.Widgets
             // getter never throws.
             get
             {
-                DateTime datetiem = ServerTimeV2.Date;
+                DateTime datetiem = NewProtocol.DataCenter.ServerTimeV2.Date;
                 if (!string.IsNullOrWhiteSpace(Ctime))
                 {
                     try

@@ -220,7 +220,7 @@ namespace Weldalio.Widgets
             var date = data.Date;
             // Today's items show time as "HH:mm", older ones as "MM-dd", e.g. 09:35 today but
             // 03-14 for an earlier day.
-            TimeLabel.Text = (date.Date.CompareTo(ServerTimeV2.Date) == 0) ? date.ToString("HH:mm") : date.ToString("MM-dd");
+            TimeLabel.Text = (date.Date.CompareTo(Weldalio.Sdk.NewProtocol.DataCenter.ServerTimeV2.Date) == 0) ? date.ToString("HH:mm") : date.ToString("MM-dd");
             TitleLabel.Text = Languages.GetCurrentLanguageText(data.Title);
             DigestLabel.Text = Languages.GetCurrentLanguageText(data.Digest);
             if (data.ColorMark)

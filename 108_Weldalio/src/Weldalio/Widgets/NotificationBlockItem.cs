@@ -134,7 +134,7 @@ namespace Weldalio.Widgets
                 {
                     // Compares against server time, not the local clock, so "today" follows the
                     // server date.
-                    if (data.Time.Date.CompareTo(ServerTimeV2.Date) == 0)
+                    if (data.Time.Date.CompareTo(Weldalio.Sdk.NewProtocol.DataCenter.ServerTimeV2.Date) == 0)
                     {
                         this.TimeBlock.Text = data.Time.ToString("HH:mm");
                     }

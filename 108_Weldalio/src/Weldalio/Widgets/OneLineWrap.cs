@@ -1,4 +1,3 @@
-using Garnonex.YL.Common;
 using Microsoft.Scripting.Utils;
 using System;
 using System.Collections.Generic;
@@ -8,7 +7,6 @@ using System.Windows.Controls;
 using Application = System.Windows.Application;
 using UserControl = System.Windows.Controls.UserControl;
 using System.Runtime.CompilerServices;
-using Garnonex.YL.Log;
 using Weldalio.Sdk;
 using System.Windows.Media;
 using Weldalio.UI;

@@ -16,6 +16,8 @@ using System.Windows.Input;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.DataModel.Business;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
 
 namespace Weldalio.Widgets
 {

@@ -17,6 +17,7 @@ using Weldalio.Sdk.Util;
 using Weldalio.Core.Extension;
 using Weldalio.Sdk.ContentSecurity;
 using GridExtension = Weldalio.UI.Controls.GridExtension;
+using SecurityAppId = Weldalio.Sdk.ContentSecurity.SecurityAppId;
 
 namespace Weldalio.Widgets
 {

@@ -8,6 +8,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Controls;
+using static Weldalio.Sdk.NewProtocol;
 
 namespace Weldalio.Widgets
 {

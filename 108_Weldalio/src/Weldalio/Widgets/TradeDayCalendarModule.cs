@@ -248,7 +248,7 @@ namespace Weldalio.Widgets
                         WidgetName = "TradeDayCalendarWidget",
                         Business = "Request",
                         Message = "时间选择请求异常"
-                    }, exception: ex);
+                    }, ex);
                 Logger.Info($"LimitUpAnalyse-{nameof(TradeDayCalendarWidget)}-{"Request"}-{ex}", true);
             }
             return result;

@@ -2,6 +2,7 @@
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk.Extension;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
