@@ -43,7 +43,7 @@ namespace Weldalio.Widgets
             if (args != null)
             {
                 // Window placement is not saved or restored, and it centres on its owner.
-                var openwindow = new WeldalioWindow(autoSaveAndRestore:false) { Height = 400, Width = 670, Title = Languages.GetCurrentLanguageText("数据导出"), WindowStartupLocation = WindowStartupLocation.CenterOwner };
+                var openwindow = new WeldalioWindow() { Height = 400, Width = 670, Title = Languages.GetCurrentLanguageText("数据导出"), WindowStartupLocation = WindowStartupLocation.CenterOwner };
                 openwindow.EnableEscapeQuit();
                 openwindow.SetBackgroundKey(BrushKeys.F1);
                 openwindow.HideMaxAndMinBtn();

@@ -264,7 +264,7 @@ namespace Weldalio.Widgets
                         Business = nameof(RefreshGrid),
                         Message = "涨停强度解析异常",
                     }, e);
-                    Logger.Info($"{"LimitUpAnalyse-LimitUpStrength-"}{nameof(RefreshGrid)}-{e}", manualReport: true);
+                    Logger.Info($"{"LimitUpAnalyse-LimitUpStrength-"}{nameof(RefreshGrid)}-{e}", true);
                 }
             }
         }

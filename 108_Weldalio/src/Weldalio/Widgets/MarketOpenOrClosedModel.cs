@@ -1,5 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
+using static Weldalio.Sdk.time_zone_market_info_service;
 
 namespace Weldalio.Widgets
 {

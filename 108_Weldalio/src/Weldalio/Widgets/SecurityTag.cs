@@ -18,6 +18,8 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.DataModel.Business;
 using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using static Weldalio.Table.PushJobsExtension;
 
 namespace Weldalio.Widgets
 {

@@ -12,6 +12,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
 
 namespace Weldalio.Widgets
 {

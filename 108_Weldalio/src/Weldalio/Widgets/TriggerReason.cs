@@ -32,7 +32,7 @@ namespace Weldalio.Widgets
         {
             var panel = new DockPanel { LastChildFill = false };
             viewer.Content = panel;
-            this.SetDefaultFontConfig(viewer);
+            viewer.SetDefaultFontConfig();
             Child = viewer;
             viewer.SetFontSizeKey(FontKeys.Smaller);
             panel.AddChild(tb_message, Dock.Top);
