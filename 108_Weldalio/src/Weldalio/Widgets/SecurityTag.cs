@@ -16,6 +16,10 @@ using System.Windows.Input;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.DataModel.Business;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using static Weldalio.Table.PushJobsExtension;
 
 namespace Weldalio.Widgets
 {
