@@ -5,15 +5,9 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Common;
 using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Util;
-using WeldalioLauncher;
-using PushConsumer;
 using System;
 using Weldalio.Sdk.GMS.Auth;
 using CSharpGMS;
-using CSharpGMS.Base.pro;
-using CSharpGMS.Base.util;
-using CSharpGMS.GmsSdk;
-using CSharpGMS.GmsSdk.control;
 
 namespace Product.Voyager
 {
@@ -29,7 +23,7 @@ namespace Product.Voyager
             {
                 var gmsAuthHandler = new CustomeAuth();
                 GmsSharp.Instance.UpdateAuthInfo(gmsAuthHandler);
-                Logger.Info($"update the gms passport", debug: true);
+                Logger.Debug($"update the gms passport");
 
                 // After the auth update, cookies are refreshed before listeners hear the passport
                 // changed.
@@ -46,7 +40,7 @@ namespace Product.Voyager
             // Debug 用途，记录日志
             else
             {
-                Logger.Info($"NotifyEventTriggeredAsync:receive the code event:{args.Code}", debug:true);
+                Logger.Debug($"NotifyEventTriggeredAsync:receive the code event:{args.Code}");
             }
         }
     }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 namespace Product.Voyager
 {
     public class BarEventArgs : EventArgs

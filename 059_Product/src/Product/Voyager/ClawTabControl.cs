@@ -12,7 +12,6 @@ using Weldalio.Util;
 using Weldalio.UI;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using PrefabComponent.Util.Event;
 using Weldalio.Context;
 using Weldalio.Plugin.Interface;
 

@@ -1,5 +1,6 @@
 using Weldalio.Core.Operations;
 using Product.Voyager.Trade.TradeProtocol.TradeInterfaces;
+using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -7,6 +8,7 @@ using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
+using System.Threading.Tasks;
 
 namespace Product.Voyager.MicrosoftOperation
 {
