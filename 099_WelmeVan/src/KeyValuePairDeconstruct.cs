@@ -4,7 +4,7 @@ namespace System.Collections.Generic
     /// Lets foreach deconstruct dictionary entries on .NET Framework, whose KeyValuePair lacks
     /// Deconstruct.
     /// </summary>
-    internal static class KeyValuePairDeconstruct
+    public static class KeyValuePairDeconstruct
     {
         public static void Deconstruct<TKey, TValue>(this KeyValuePair<TKey, TValue> pair, out TKey key, out TValue value)
         {

@@ -8,7 +8,7 @@ namespace Product.Voyager
     /// <summary>
     /// Forwards APM reports to the SDK without changing them.
     /// </summary>
-    class PerformanceMonitor : IPerformanceMonitor
+    class PerformanceMonitor : IPerformanceMonitor, Weldalio.Measurablity.IPerformanceMonitor
     {
         public void OnBusinessException(string widgetName, string business, string message, Exception ex)
         {

@@ -34,6 +34,7 @@ using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
 using Logger = Weldalio.Core.Protocols.Logger;
+using ApmReport = Weldalio.Sdk.ApmReport;
 
 namespace Product.Voyager
 {

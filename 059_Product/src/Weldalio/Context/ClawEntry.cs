@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Xml.Serialization;
+using Weldalio.Context.Misc;
 using Weldalio.Context.Tools;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
@@ -249,6 +250,15 @@ internal class ClawEntry : Singleton<ClawEntry>, IClawEntry, IWeldalioInterface
         });
     }
 
+    /// <summary>
+    /// A preview (opened from fromPage) is saved: it leaves the previews and opens on toPage.
+    /// </summary>
+    public void SaveLumiItem(string artifactId, string fromPage, string toPage, nint intPtr, string title)
+    {
+        RemovePreviewClaw(artifactId);
+        SaveLumi(toPage, artifactId, title, intPtr);
+    }
+
     private void SaveLumi(string pageName, string artifactId, string title, IntPtr intPtr)
     {
         if (_defaultPageKey.ContainsKey(pageName))
@@ -371,7 +381,7 @@ internal class ClawEntry : Singleton<ClawEntry>, IClawEntry, IWeldalioInterface
                 });
                 // A page that is gone from the new list also loses its cached tab collection, so
                 // Save no longer writes it.
-                _currentEntryCollection.Remove(oldItem.UniqueId, out _);
+                _currentEntryCollection.TryRemove(oldItem.UniqueId, out _);
             }
             else if (oldItem.IsVisible && !newItem.IsVisible)
             {
@@ -703,7 +713,7 @@ internal class ClawEntry : Singleton<ClawEntry>, IClawEntry, IWeldalioInterface
         }
         catch (Exception e)
         {
-            Logger.Error("保存用户自定义页面配置异常" + e.Message, true);
+            Weldalio.Core.Protocols.Logger.Error("保存用户自定义页面配置异常" + e.Message, true);
             StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo()
             {
                 WidgetName = "SaveableDragTabControl",

@@ -12,6 +12,8 @@ using Weldalio.Sdk.ApmReport;
 
 namespace Product.Voyager.InitOperation
 {
+    using PerformanceMonitor = Weldalio.Sdk.ApmReport.PerformanceMonitor;
+
     /// <summary>
     /// 统一注入类
     /// </summary>
