@@ -13,6 +13,8 @@ namespace Weldalio.Sdk
     {
         public TextBlock title ;
         public TransparentButton DropDownButton;
+        // The panel whose background the top tags colour: the button itself.
+        public StackPanel stackpenl => this;
 
         public Split_Button(string text, string text_key = "")
         {

@@ -6,6 +6,7 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
 namespace Product.Voyager
