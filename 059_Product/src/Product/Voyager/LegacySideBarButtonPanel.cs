@@ -68,13 +68,16 @@ namespace Product.Voyager
                 Margin = new Thickness(0, 4, 0, 0),
                 HorizontalAlignment = HorizontalAlignment.Center,
                 TextAlignment = TextAlignment.Center,
-            }.set_ui_text(featureKey).SetForegroundKey(BrushKeys.C2);
+            };
+            text.set_ui_text(featureKey);
+            text.SetForegroundKey(BrushKeys.C2);
 
             var stackPanel = new StackPanel
             {
                 Orientation = Orientation.Vertical,
                 HorizontalAlignment = HorizontalAlignment.Center,
-            }.SetBackgroundKey(BrushKeys.Transparent);
+            };
+            stackPanel.SetBackgroundKey(BrushKeys.Transparent);
             stackPanel.Children.Add(icon);
             stackPanel.Children.Add(text);
             // Clicking the selected button sends a close request; clicking any other button sends
