@@ -41,5 +41,12 @@ namespace Weldalio.Core
     普通 = Default,
     涨跌停 = LimitUp,
     奇点 = 23,
+    // The older trend partials' names (w9i): the log, ordinary and limit-up scales; the USA trend's
+    // whole-number value scale and the land-connect money pane's volume scale at the next free values.
+    Log = Logarithm,
+    Standard = Default,
+    Percentage4 = LimitUp,
+    Value = 24,
+    Axis_Y_Type_Dfcf_Volume = 25,
   }
 }

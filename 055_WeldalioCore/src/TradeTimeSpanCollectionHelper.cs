@@ -25,6 +25,20 @@ namespace Weldalio.Core
         }
 
         /// <summary>
+        /// Start/stop pairs as above, each time moved from the argument's time zone to its target zone
+        /// (the overlay trend's sessions, shown in exchange or local time).
+        /// </summary>
+        public static TradeTimeSpanCollection FromFieldStrings(string[] field_strings, ConvertTimeArg arg)
+        {
+            var collection = new TradeTimeSpanCollection();
+            for (int i = 0; i + 1 < field_strings.Length; i += 2)
+            {
+                collection.Add(new TradeTimeSpan(Convert(Parse(field_strings[i]), arg), Convert(Parse(field_strings[i + 1]), arg)));
+            }
+            return collection;
+        }
+
+        /// <summary>
         /// The sessions of a session string, each time moved from the argument's time zone to its
         /// target zone.
         /// </summary>

@@ -23,5 +23,7 @@ namespace Weldalio.Sdk
         EQUAL = Fixed, average = Fixed, Mark_Balance = Fixed,
         Empty = None, Zero = None, invase = None, InitialMark = None, INVALID = None, StopColor = None,
         UpArrow = upArrow, DownArrow = downArrow, UP_ARROW_INDICATOR = upArrow,
+        // More packs' names (w9i): no direction, no mark; the USA trend's percent-shown average at the next free number.
+        NEUTRAL = Fixed, Mark_None = None, Percent = 19,
     }
 }

@@ -82,6 +82,9 @@ namespace Weldalio.Sdk
         track_analy = 69,
         transaction_trends = 70,
         f10 = 71,
+        // The land-connect money pane's volume family and the ADTM pane's family (w9i): the next free ids.
+        family_system_volume = 72,
+        a = 73,
         // Their other names for held families.
         kline = candle,
         candle_family = candle,

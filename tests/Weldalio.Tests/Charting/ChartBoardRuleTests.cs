@@ -35,5 +35,17 @@ namespace Weldalio.Tests.Charting
             Assert.True(blocks.IsCdrSecurity(cdr));
             Assert.False(blocks.IsCdrSecurity(main));
         }
+
+        [Fact]
+        public void NewShareIsAnAShareNamedWithNOnItsListingDay()
+        {
+            var sh = new Security(Markets.ShanghaiStockA, "603000");
+            var hk = new Security(Markets.HongkongStock, "00700");
+            Assert.True(Weldalio.Widgets.Misc.IsNewStock("N新股", sh));
+            Assert.False(Weldalio.Widgets.Misc.IsNewStock("新股", sh));
+            Assert.False(Weldalio.Widgets.Misc.IsNewStock("", sh));
+            Assert.False(Weldalio.Widgets.Misc.IsNewStock("N新股", hk));
+            Assert.False(Weldalio.Widgets.Misc.IsNewStock("N新股", null));
+        }
     }
 }

@@ -2,17 +2,17 @@ using Weldalio;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
-using Module.Help;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
-using Module.Framework.Windows.Data;
 using System;
+using Weldalio.DataModel.Business;
+using static Weldalio.Table.PushJobsExtension;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     public sealed partial class TrendAndMaPack : TrendBasePack, IFunctionSettable
     {
@@ -130,7 +130,7 @@ namespace Module.Charting
                 // Only the previous close, plus pre_settlement for futures or spot, is pushed here
                 // to keep the reference prices current.
                 List<QuoteField> quotation_fields = new List<QuoteField> { QuoteFields.prev_close };
-                if (this._security.Market.IsFutureOrSpot)
+                if (this._security.Market.IsFutureOrSpot())
                     quotation_fields.Add(QuoteFields.pre_settlement);
 
                 // This subscription is given an empty name, unlike "trend_push" and "bid_push".
@@ -187,7 +187,7 @@ namespace Module.Charting
                     request_fields.Add(QuoteFields.rise_trend);
                 }
             }
-            if (_security.Market.IsOneofBonds)
+            if (_security.Market.IsOneofBonds())
             {
                 request_fields.Add(QuoteFields.index_futures_average);// 三方实时行情服务器暂时不支持该品种,调用此方法 会 200 BAD
             }
@@ -200,13 +200,13 @@ namespace Module.Charting
                 }
             }
 
-            if (this._security.Market.IsFutureOrSpot)
+            if (this._security.Market.IsFutureOrSpot())
             {
                 request_fields.Add(QuoteFields.position);
                 request_fields.Add(QuoteFields.position_increase);
                 request_fields.Add(QuoteFields.index_futures_average);
             }
-            if (_security.Market.IsSpot)
+            if (_security.Market.IsSpot())
             {
                 request_fields.Add(QuoteFields.bid_count);
                 request_fields.Add(QuoteFields.ask_count);
@@ -230,7 +230,7 @@ namespace Module.Charting
                         {
                             // BeatPack fields are merged only for foreign markets; for other
                             // markets that pack is skipped.
-                            if (series is BeatPack && !_security.Market.IsOneOfForeign)
+                            if (series is BeatPack && !_security.Market.IsOneOfForeign())
                                 continue;
                             var field_list = (series as TrendBasePack).get_pre_request_fields();
                             if(field_list != null)
@@ -275,7 +275,7 @@ namespace Module.Charting
             parent_canvas.plot_axes();
             //清除缓存 清除曲线
             ClearDataCache();
-            on_update_replied(false);
+            on_update_replied(_security, false);
 
             load_all_over_lap(true);
         }
@@ -389,7 +389,7 @@ namespace Module.Charting
 
                 {
                     List<QuoteField> quotation_fields = new List<QuoteField> { QuoteFields.prev_close };
-                    if (this._security.Market.IsFutureOrSpot)
+                    if (this._security.Market.IsFutureOrSpot())
                         quotation_fields.Add(QuoteFields.pre_settlement);
 
                     var quotation_job = DataCenterExtension.SubscribeTrendV2(NewProtocol.DataCenter, "", _security, quotation_fields);
@@ -446,19 +446,19 @@ namespace Module.Charting
                     request_fields.Add(QuoteFields.rise_trend);
                 }
             }
-            if (_security.Market.IsOneofBonds)
+            if (_security.Market.IsOneofBonds())
             {
                 request_fields.Add(QuoteFields.index_futures_average);// 三方实时行情服务器暂时不支持该品种,调用此方法 会 200 BAD
             }
 
 
-            if (this._security.Market.IsFutureOrSpot)
+            if (this._security.Market.IsFutureOrSpot())
             {
                 request_fields.Add(QuoteFields.position);
                 request_fields.Add(QuoteFields.position_increase);
                 request_fields.Add(QuoteFields.index_futures_average);
             }
-            if (_security.Market.IsSpot)
+            if (_security.Market.IsSpot())
             {
                 request_fields.Add(QuoteFields.bid_count);
                 request_fields.Add(QuoteFields.ask_count);
@@ -478,7 +478,7 @@ namespace Module.Charting
                     {
                         if (series is TrendBasePack)//忽略涨跌排名
                         {
-                            if (series is BeatPack && !_security.Market.IsOneOfForeign)
+                            if (series is BeatPack && !_security.Market.IsOneOfForeign())
                                 continue;
                             var field_list = (series as TrendBasePack).get_pre_request_fields();
                             if (field_list != null)
@@ -510,7 +510,7 @@ namespace Module.Charting
                 QuoteFields.security_name,QuoteFields.high, QuoteFields.low, QuoteFields.transaction_volume
             };
 
-            if (this._security.Market.IsFutureOrSpot)
+            if (this._security.Market.IsFutureOrSpot())
             {
                 all_request_field_set.Add(QuoteFields.pre_settlement);
                 all_request_field_set.Add(QuoteFields.prev_close);
@@ -558,7 +558,7 @@ namespace Module.Charting
             // security is not reused.
             group_trend_data_cache_dic = null;
             group_bid_data_cache_dic = null;
-            if (this._security.IsBad)
+            if (Security.IsNullOrBad(this._security))
             {
                 return;
             }
@@ -568,9 +568,9 @@ namespace Module.Charting
             {
                 var list_field = new List<QuoteField> { QuoteFields.date_time, QuoteFields.close, QuoteFields.transaction_volume, QuoteFields.transaction_amount, QuoteFields.high, QuoteFields.low };
                 //不需要最新价 之前的走势是从已有数据搞到最新价的 或者从走势数据库 弄走势出来
-                var reply = new CandleReplyDataV2(await DataCenterExtension.RequestCandleV2(NewProtocol.DataCenter, this._security, Periods.day, 1, this._history_trend_date.ToString("yyyyMMdd"), list_field, right_opt), Periods.day);
+                var candle_reply = new CandleReplyDataV2(await DataCenterExtension.RequestCandleV2(NewProtocol.DataCenter, this._security, Periods.day, 1, this._history_trend_date.ToString("yyyyMMdd"), list_field, right_opt), Periods.day);
 
-                on_pre_replied(reply);
+                on_pre_replied(candle_reply);
                 return;
             }
             HashSet<QuoteField> all_request_field_set = new HashSet<QuoteField>()
@@ -578,7 +578,7 @@ namespace Module.Charting
                QuoteFields.security_name,QuoteFields.high, QuoteFields.low, QuoteFields.transaction_volume
             };
 
-            if (this._security.Market.IsFutureOrSpot)
+            if (this._security.Market.IsFutureOrSpot())
             {
                 all_request_field_set.Add(QuoteFields.pre_settlement);
                 all_request_field_set.Add(QuoteFields.prev_close);

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -127,6 +129,21 @@ namespace Weldalio.Widgets
                     chart.series_pack.parent_canvas.axis_x.is_mulity_trend = is_mulity_trend;
                     chart.series_pack.parent_canvas.axis_x.mulity_count = mulity_count;
                     chart.series_pack.parent_canvas.has_jihe = has_jihe;
+                }
+            }
+        }
+
+        /// <summary>
+        /// A multi-day futures trend's session starts (each day's first time and its trading day), given
+        /// to every visible chart's time axis, so the other charts label their days as the trend does.
+        /// </summary>
+        public void update_other_chart_axis_mulity_future(SortedDictionary<DateTime, DateTime> future_first_index)
+        {
+            foreach (ChartWidget chart in chart_grid.Children)
+            {
+                if (chart.IsVisible)
+                {
+                    chart.series_pack.parent_canvas.axis_x.FutureFirstIndex = future_first_index;
                 }
             }
         }

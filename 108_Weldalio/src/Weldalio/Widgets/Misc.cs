@@ -31,6 +31,19 @@ namespace Weldalio.Widgets
             return average_layout((int)segment_count);
         }
 
+        /// <summary>
+        /// A new share on its listing day: a Shanghai or Shenzhen A-share whose name begins with 'N'
+        /// (051's older Misc.IsNewStock). A bad security or an empty name is not one.
+        /// </summary>
+        public static bool IsNewStock(string name, Weldalio.Core.Security security)
+        {
+            if (Weldalio.Core.Security.IsNullOrBad(security) || string.IsNullOrEmpty(name))
+                return false;
+            if (!security.Market.IsOneOf(Weldalio.DataModel.Business.Markets.ShanghaiStockA, Weldalio.DataModel.Business.Markets.ShenzhenStockA))
+                return false;
+            return name[0] == 'N';
+        }
+
         /// <summary>A leading 0, then each weight over their sum: [1, 3] gives [0, .25, .75].</summary>
         public static List<double> convert_to_actual_layout_ex(List<double> user_layout)
         {

@@ -985,7 +985,7 @@ namespace Weldalio.Widgets
 
             }
 
-            var dialog = new WeldalioWindow(useModule: false)
+            var dialog = new WeldalioWindow()
             {
                 ResizeMode = ResizeMode.NoResize,
                 WindowStartupLocation = WindowStartupLocation.CenterScreen,
@@ -1993,7 +1993,7 @@ namespace Weldalio.Widgets
 
             }
 
-            var dialog = new WeldalioWindow(useModule: false)
+            var dialog = new WeldalioWindow()
             {
                 ResizeMode = ResizeMode.NoResize,
                 WindowStartupLocation = WindowStartupLocation.CenterScreen,
@@ -2192,7 +2192,7 @@ namespace Weldalio.Widgets
             // have been removed.
             var ret = CloseConfirmWindowState.CLOSE;
 
-            var question_window = new WeldalioWindow(useModule: false)
+            var question_window = new WeldalioWindow()
             {
                 MinWidth = 370,
                 MinHeight = 170,

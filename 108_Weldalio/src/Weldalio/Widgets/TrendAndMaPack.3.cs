@@ -207,7 +207,7 @@ namespace Weldalio.Widgets
 
                     // The offset of -28800 seconds is passed on to to_datetime with the raw push
                     // timestamp.
-                    DateTime dtime = reply.data[0].values[QuoteFields.date_time].ValueAsInt64().to_datetime(-28800, false);
+                    DateTime dtime = converter.to_datetime(reply.data[0].values[QuoteFields.date_time].ValueAsInt64(), -28800, false);
                     // Seconds are truncated so the range check compares whole minutes against the
                     // series window.
                     DateTime Minutetime = new DateTime(dtime.Year, dtime.Month, dtime.Day, dtime.Hour, dtime.Minute, 0);

@@ -468,8 +468,8 @@ namespace Weldalio.Widgets
 
                 // Both arrays are the same length as the points and are filled index-aligned with
                 // them.
-                formulas.get___nd9a8d4e7b296de4781c23e0b(source, nu, is_able_2: true);
-                formulas.get___nffbf2a06ae29e309486a2b69(source, nx, is_able_2: true);
+                formulas.get_9zhuan_rise_data(source, nu, is_trend: true);
+                formulas.get_9zhuan_fall_data(source, nx, is_trend: true);
 
                 var iindex = 0;
                 this.number_data.points.Clear();

@@ -987,7 +987,7 @@ namespace Weldalio.Widgets
         /// </summary>
         public double overlap_value_to_ratio(DateTime value, List<DateTime> scales)
         {
-            int idx = scales.BinarySearch(value, new date_compare());
+            int idx = scales.BinarySearch(value, new Weldalio.DataVisualization.Interface.date_compare());
             if (idx >= 0)
             {
                 return idx / (double)scales.Count;

@@ -8,6 +8,7 @@ using Weldalio.Core.DataModel;
 using System.Collections.Generic;
 using Weldalio.Core.Protocols;
 using System.Linq;
+using linse_info = Weldalio.Widgets.TrendAndMaPack.lap_info;
 
 namespace Weldalio.Widgets
 {

@@ -12,9 +12,9 @@ namespace Weldalio.Widgets
     {
         /// <summary>
         /// An overlaid security's range over the trend: the overlay axis' max and min, and the day's high,
-        /// low and previous close (NaN until known); 051's TrendAndMaPack.7 is the guide.
+        /// low and previous close (NaN until known); 051's TrendAndMaPack.7 is the guide. (.8 names it linse_info)
         /// </summary>
-        private class lap_info
+        internal class lap_info
         {
             public double lap_max = double.NaN;
             public double lap_min = double.NaN;

@@ -114,6 +114,8 @@ namespace Weldalio.Widgets
         public List<DateTime> over_lap_time_axis;
         /// <summary>The overlaid security's own time axis.</summary>
         public date_time_discrete_axis time_axis = null;
+        /// <summary>The series is an overlaid security's line (the trend pack adds it, and drops what is left of such lines on reload).</summary>
+        public bool is_overlap;
 
         public Point polyline_point_to_drawing_point(polyline_point ppt, Point offset_point, double width, double height, double PlotAreaTop, double PlotAreaBottom)
         {
