@@ -42,9 +42,6 @@ namespace Weldalio.Sdk
 
         public bool IsSecurity(Security sec, Block block) => IsInBlock(block, sec);
 
-        /// <summary>A depositary receipt (the CDR block, Shanghai and Shenzhen).</summary>
-        public bool IsCdrSecurity(Security security) => IsInBlock(Blocks.cdr_all, security);
-
         /// <summary>The Shenzhen SME board (中小板).</summary>
         public bool IsZXBSecurity(Security security) => IsInBlock(Blocks.zxb, security);
 

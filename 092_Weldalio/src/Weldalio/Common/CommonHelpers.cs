@@ -221,7 +221,7 @@ namespace Weldalio.Sdk
 		/// The new-block dialog: the name suggested (or the one given) and checked as the user types;
 		/// the block made on OK, Blocks.bad when closed otherwise. The caller adds it to the list.
 		/// </summary>
-		public static Block ShowCreateNewBlockWindow(Window parentWindow, string blockName = null)
+		public static Block ShowCreateNewBlockWindow(this Window parentWindow, string blockName = null)
 		{
 			var ctrl = string.IsNullOrEmpty(blockName) ? new CreateNewBlockCtrl() : new CreateNewBlockCtrl(blockName);
 			ctrl.ReNameWindow.Owner = parentWindow;
@@ -229,7 +229,7 @@ namespace Weldalio.Sdk
 		}
 
 		/// <summary>The tip that no more blocks can be made (the block list is at its limit).</summary>
-		public static void ShowMaxBlockTip(Window parentWindow)
+		public static void ShowMaxBlockTip(this Window parentWindow)
 		{
 			NotifyBox box = new NotifyBox { Mode = NotifyType.Ok };
 			box.MessageContent.Text = "板块池板块数量已经到达上限";
