@@ -16,6 +16,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
+using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;
 
