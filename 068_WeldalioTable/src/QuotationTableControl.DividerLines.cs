@@ -31,8 +31,9 @@ namespace Weldalio.Table
 
         public void RefreshDividerLines()
         {
+            // The lines live in the user's folder, which the tables' context gives; without it there are none.
             var shownBlock = Bussiness?.Block;
-            var items = shownBlock == null
+            var items = shownBlock == null || TableServiceProvider.Instance.WeldalioContext == null
                 ? new System.Collections.Generic.List<DividerLineItem>()
                 : DividerLineRepository.Load(shownBlock.id.ToString()).Select(line => new DividerLineItem
                 {
