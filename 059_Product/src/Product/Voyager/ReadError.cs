@@ -7,6 +7,8 @@ namespace Product.Voyager
     {
         Success,
         FileNotFound,
-        ParseError
+        ParseError,
+        // The subscription manager's name for a read that succeeded.
+        OK = Success
     }
 }
