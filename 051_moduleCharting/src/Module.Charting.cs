@@ -186,6 +186,30 @@ namespace Module.Charting
             }
         }
     
+        internal static byte[] hand 
+        {
+            get 
+            {
+                return ((byte[])(ResourceManager.GetObject("hand", resourceCulture)));
+            }
+        }
+    
+        internal static byte[] handgrab 
+        {
+            get 
+            {
+                return ((byte[])(ResourceManager.GetObject("handgrab", resourceCulture)));
+            }
+        }
+    
+        internal static byte[] pen 
+        {
+            get 
+            {
+                return ((byte[])(ResourceManager.GetObject("pen", resourceCulture)));
+            }
+        }
+    
         internal static byte[] Line 
         {
             get 

@@ -31,7 +31,9 @@ namespace Weldalio.Core.Protocols
             }
         }
 
-        public static void Info(string content, bool outputToUi = false) => LogHelper.Quote.LogInfo(content);
+        /// <summary>An information line; with preciseTime it leads with the time to the millisecond (the chart group's timing lines).</summary>
+        public static void Info(string content, bool outputToUi = false, bool preciseTime = false) =>
+            LogHelper.Quote.LogInfo(preciseTime ? $"[{System.DateTime.Now:HH:mm:ss.fff}] {content}" : content);
 
         public static void Ok(string content, bool force = false) => LogHelper.Quote.LogInfo(content);
 

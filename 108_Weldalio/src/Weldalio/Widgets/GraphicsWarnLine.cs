@@ -190,11 +190,11 @@ namespace Weldalio.Widgets
             // resource stream.
             if (type == 0)//悬停
             {
-                ret = new Cursor(new System.IO.MemoryStream(Resource.hand));
+                ret = new Cursor(new System.IO.MemoryStream(Module.Charting.Resource.hand));
             }
             else if(type == 1)
             {
-                ret = new Cursor(new System.IO.MemoryStream(Resource.handgrab));
+                ret = new Cursor(new System.IO.MemoryStream(Module.Charting.Resource.handgrab));
             }
             return ret;
         }

@@ -14,7 +14,7 @@ namespace Weldalio.Widgets {
 
         public ToolWarnLine() {
             try {
-               System.IO.MemoryStream ms = new System.IO.MemoryStream(Resource.pen);
+               System.IO.MemoryStream ms = new System.IO.MemoryStream(Module.Charting.Resource.pen);
                 ToolCursor = new Cursor(ms);
             }
             catch (System.Exception ex) {
