@@ -11,7 +11,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Misc;
 using Weldalio.Core;
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
     /// <summary>
     /// Turns closes, highs, lows and large-order money flow into the 0–100 risk coefficient and the
@@ -281,7 +281,7 @@ namespace Module.Charting
             list_series.Add(dotline_80);
             list_series.Add(dotline_20);
             list_series.Add(z_series);
-            fundBarginHunting_series.series_pen = Theme.SpecifiedResourceAs<Pen>(ChartModule.ChartResource, "Pen.Exclaimation");
+            fundBarginHunting_series.series_pen = Weldalio.UI.Theme.SpecifiedResourceAs<Pen>(ChartModule.ChartSharedResources, "Pen.Exclaimation");
 
             dotline_80.PenBrush = QuickBrushes.DataFall;
             dotline_20.PenBrush = QuickBrushes.DataRise;
@@ -302,7 +302,7 @@ namespace Module.Charting
             parent_canvas.SizeChanged += (s, e) =>
             {
                 if (parent_canvas.IsVisible)
-                    UpdateSeriseFromMainSeries(true);
+                    UpdateSeriseFromMainSeries(Security, true);
             };
 
             // Showing or hiding this pane changes which fields the candle packs ask for. Each of
@@ -312,7 +312,7 @@ namespace Module.Charting
                 if (chart_navi.IsVisible)
                 {
                     IsShow = true;
-                    foreach (var o in Helpers.get_nearest_parent_with_type<chart_group_Widget>(parent_chart_navi).chart_grid.Children)
+                    foreach (var o in Helpers.get_nearest_parent_with_type<ChartGroupWidget>(parent_chart_navi).chart_grid.Children)
                     {
                         var candle_pack = (o as ChartWidget).series_pack as CandlePack;
                         if (candle_pack != null)
@@ -323,7 +323,7 @@ namespace Module.Charting
                 else
                 {
                     IsShow = false;
-                    foreach (var o in Helpers.get_nearest_parent_with_type<chart_group_Widget>(parent_chart_navi).chart_grid.Children)
+                    foreach (var o in Helpers.get_nearest_parent_with_type<ChartGroupWidget>(parent_chart_navi).chart_grid.Children)
                     {
                         var candle_pack = (o as ChartWidget).series_pack as CandlePack;
                         if (candle_pack != null)
@@ -340,7 +340,7 @@ namespace Module.Charting
         /// </summary>
         public void ReDrawingHuntingPack()
         {
-            foreach (var o in Helpers.get_nearest_parent_with_type<chart_group_Widget>(parent_chart_navi).chart_grid.Children)
+            foreach (var o in Helpers.get_nearest_parent_with_type<ChartGroupWidget>(parent_chart_navi).chart_grid.Children)
             {
                 if ((o as ChartWidget).series_pack is CandlePack)
                     DoOtherRequestorEvent?.Invoke(request_fields, (list, dic, date) =>
@@ -379,7 +379,7 @@ namespace Module.Charting
         /// <summary>
         /// Returns null because this pack's fields are requested through request_fields instead.
         /// </summary>
-        public override List<Field> get_need_request_data_ids()
+        public override List<QuoteField> get_need_request_data_ids()
         {
             return null;
         }
@@ -780,7 +780,7 @@ namespace Module.Charting
         public override void UpdateTitleData(DateTime select_before_date, DateTime select_time)
         {
 
-            var cwidget = Helpers.get_nearest_parent_with_type<chart_group_Widget>(parent_chart_navi);
+            var cwidget = Helpers.get_nearest_parent_with_type<ChartGroupWidget>(parent_chart_navi);
 
             if (kdj_dic.Any())
             {

@@ -25,5 +25,7 @@ namespace Weldalio.Sdk
         UpArrow = upArrow, DownArrow = downArrow, UP_ARROW_INDICATOR = upArrow,
         // More packs' names (w9i): no direction, no mark; the USA trend's percent-shown average at the next free number.
         NEUTRAL = Fixed, Mark_None = None, Percent = 19,
+        // The bargain-hunting pane names its marks by colour: red rising, green falling, black unchanged.
+        red = Rise, green = Fall, black = Fixed,
     }
 }

@@ -85,6 +85,8 @@ namespace Weldalio.Sdk
         // The land-connect money pane's volume family and the ADTM pane's family (w9i): the next free ids.
         family_system_volume = 72,
         a = 73,
+        // The money bargain-hunting pane (051's CandleFundBarginHuntingPack, w9i): the next free id.
+        Family_ZiJinChaoDi = 74,
         // Their other names for held families.
         kline = candle,
         candle_family = candle,

@@ -355,7 +355,7 @@ namespace Weldalio.Widgets
                         // 480-300+130=310, under the cap of 1500.
                         int reqCount = visibleCount1 - cacheCount + _additional_request_count;
                         if (reqCount > _maxVisibleCount - cacheCount) reqCount = _maxVisibleCount - cacheCount;
-                        (this as TickPack).DoTickRequest(stamp, reqCount, false, extra_handle: true);
+                        (this as TickPack).DoTickRequest(stamp, reqCount, false, zoomOut: true);
                     }
 
                     return;
@@ -375,7 +375,7 @@ namespace Weldalio.Widgets
                     int reqCount = visibleCount1 / 2 - new_index + _additional_request_count;
                     if (reqCount > _maxVisibleCount - cacheCount) reqCount = _maxVisibleCount - cacheCount;
                     if (reqCount > 0)
-                        (this as TickPack).DoTickRequest(stamp, reqCount, false, extra_handle: true);
+                        (this as TickPack).DoTickRequest(stamp, reqCount, false, zoomOut: true);
                     else
                         update_series_data(false, Security);
                 }

@@ -116,6 +116,11 @@ namespace Weldalio.Widgets
         public date_time_discrete_axis time_axis = null;
         /// <summary>The series is an overlaid security's line (the trend pack adds it, and drops what is left of such lines on reload).</summary>
         public bool is_overlap;
+        /// <summary>
+        /// The buy/sell point icons on the line by minute (the trend pack adds them to the chart's extra
+        /// canvas); each is placed at its point when the line is drawn, as candle_series places its own.
+        /// </summary>
+        public Dictionary<DateTime, FrameworkElement> ExtraTips = new Dictionary<DateTime, FrameworkElement>();
 
         public Point polyline_point_to_drawing_point(polyline_point ppt, Point offset_point, double width, double height, double PlotAreaTop, double PlotAreaBottom)
         {
@@ -209,6 +214,12 @@ namespace Weldalio.Widgets
                             continue;
                         }
                         Point at = place(point);
+                        // an up icon stands under its point, a down icon 16 px above it, both centred
+                        if (ExtraTips.Count > 0 && ExtraTips.TryGetValue(point.date_time, out FrameworkElement tip) && tip is ChartSeriesIcon icon)
+                        {
+                            System.Windows.Controls.Canvas.SetLeft(icon, at.X - 8);
+                            System.Windows.Controls.Canvas.SetTop(icon, icon.IsUp ? at.Y : at.Y - 16);
+                        }
                         bool gap = !same_days && last != null && over_lap_time_axis != null && over_lap_time_axis.Contains(last.date_time);
                         if (last == null || gap)
                         {
