@@ -172,5 +172,50 @@ namespace Weldalio.Widgets
             }
             return false;
         }
+        /// <summary>
+        /// The index auction's reply (JSON: an "Auction" or "CloseAuction" array of markettime, newprice,
+        /// volume, leadprice, as 023's CallAuctionOperation reads it) as an auction table whose columns
+        /// are named Field_{id} like the server's tables: time, latest, latest volume, lead index. A reply
+        /// without either array, or one that does not parse, gives null.
+        /// </summary>
+        private static System.Data.DataTable ConvertJsonResponseToDataTable(string response)
+        {
+            var columns = new (QuoteField field, string name)[]
+            {
+                (QuoteFields.date_time, "markettime"), (QuoteFields.latest, "newprice"),
+                (QuoteFields.latest_transaction_volume, "volume"), (QuoteFields.lead_index, "leadprice"),
+            };
+            try
+            {
+                using (var doc = System.Text.Json.JsonDocument.Parse(response))
+                {
+                    if (!doc.RootElement.TryGetProperty("Auction", out System.Text.Json.JsonElement auction)
+                        && !doc.RootElement.TryGetProperty("CloseAuction", out auction))
+                    {
+                        return null;
+                    }
+                    var table = new System.Data.DataTable();
+                    foreach (var column in columns)
+                    {
+                        table.Columns.Add($"Field_{column.field.FieldID}", typeof(double));
+                    }
+                    foreach (System.Text.Json.JsonElement item in auction.EnumerateArray())
+                    {
+                        var row = table.NewRow();
+                        foreach (var column in columns)
+                        {
+                            row[$"Field_{column.field.FieldID}"] = item.TryGetProperty(column.name, out var value)
+                                && double.TryParse(value.ToString(), NumberStyles.Float, CultureInfo.InvariantCulture, out double number) ? number : double.NaN;
+                        }
+                        table.Rows.Add(row);
+                    }
+                    return table;
+                }
+            }
+            catch (System.Text.Json.JsonException)
+            {
+                return null;
+            }
+        }
     }
 }
