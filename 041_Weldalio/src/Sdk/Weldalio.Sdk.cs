@@ -544,6 +544,8 @@ namespace Weldalio.Sdk.ModuleModel
 		Grey = 83,
 		Percentage = 84,
 		Price = 85,
+		// Named by BottomPanel's index labels; next free.
+		QuoteDynamic = 86,
 	}
 	
 	/// <summary>
@@ -777,5 +779,8 @@ namespace Weldalio.Sdk.ModuleModel
 		Default = 150,
 		OptionalStock = 151,
 		Standard = 152,
+		// Named by BottomPanel's index labels; next free, name order.
+		Float1 = 153,
+		Float_Percent = 154,
 	}
 }

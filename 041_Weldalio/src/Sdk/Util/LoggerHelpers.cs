@@ -38,7 +38,7 @@ namespace Weldalio.Sdk.Util
                         // multiplication is done in int, it overflows once maxSize exceeds 2047.
                         if (item.Length > (1048576 * maxSize))
                         {
-                            WeldalioFileHelper.Delete(item.FullName);
+                            Weldalio.Util.WeldalioFileHelper.Delete(item.FullName);
                         }
                     }
                 }

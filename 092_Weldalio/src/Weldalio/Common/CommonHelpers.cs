@@ -37,7 +37,7 @@ namespace Weldalio.Sdk
 		[Localizable(false)]
 		private const string new_register = "new_register";
 
-		public static WeldalioWindow ShowFeedbackWindow(Window ownerWindow)
+		public static WeldalioWindow ShowFeedbackWindow(Window ownerWindow = null)
 		{
 			// A new window is built on every call, so IsVisible is always false here and the setup
 			// branch always runs.
