@@ -14,6 +14,9 @@ namespace Weldalio.Sdk
             get;
             set;
         }
+        /// <summary>The kind of tool call (a ToolCallType name), as the tools set it.</summary>
+        public string EventType { get; set; }
+
         public AIToolCallEvent(object sender, PropertyChangingEventArgs args)
         {
             Sender = sender;

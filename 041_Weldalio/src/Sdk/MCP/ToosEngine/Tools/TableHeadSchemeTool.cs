@@ -111,7 +111,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 }
                 // The current favorite type is returned as a string under
                 // currentSelfstockSchemeId, so callers can compare it with the listed ids.
-                var current = list_head_scheme_manager.instance.get_favorite_type();
+                var current = list_head_scheme_manager.instance.favorite_type;
                 return CreateSuccessResponse(new JObject
                 {
                     ["currentSelfstockSchemeId"] = current.ToString(),
