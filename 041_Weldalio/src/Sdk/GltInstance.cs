@@ -58,7 +58,7 @@ namespace Weldalio.Sdk
                         {
                             // A missing "msgcode" entry leaves the value empty, and the launch is
                             // skipped.
-                            str2 = NewProtocol.CurrentToken.Passport.PassportValueDictionary["msgcode"];
+                            str2 = NewProtocol.CurrentToken.AuthPassport.PassportValueDictionary["msgcode"];
                         }
                         catch (Exception)
                         {

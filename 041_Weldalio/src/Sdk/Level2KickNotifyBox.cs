@@ -81,7 +81,7 @@ namespace Weldalio.Sdk
                 win.DialogResult = true;
             }
             // Triggers the restart after the dialog result is set.
-            Helpers.NotifyRestart(false);
+            Weldalio.Sdk.Util.AppHelpers.NotifyRestart(false);
         }
 
         public WeldalioWindow MakeNotifyWindow(object Content, double width, double height, WindowStartupLocation lacation, Window owner, string MessageStr)

@@ -12,6 +12,7 @@ using Newtonsoft.Json.Linq;
 using Weldalio.Interface;
 using System.Linq.Expressions;
 using Jalsavan.Sdk;
+using Weldalio.DataModel.Business;
 
 
 namespace Weldalio.Common
