@@ -1,3 +1,4 @@
+using Weldalio.Core.DataModel.Enum;
 using System;
 using System.Collections.Generic;
 using System.IO;

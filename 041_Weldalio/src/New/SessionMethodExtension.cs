@@ -1,3 +1,4 @@
+using Weldalio.Core.Protocols;
 using System.Collections.Generic;
 using System.Linq;
 

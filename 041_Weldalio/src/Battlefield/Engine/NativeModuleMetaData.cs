@@ -1,3 +1,4 @@
+using Weldalio.UI.Theming;
 using System;
 using System.Collections.Generic;
 using System.Linq;

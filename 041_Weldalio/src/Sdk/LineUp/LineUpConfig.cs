@@ -1,3 +1,4 @@
+using Weldalio.Context.Tools;
 using Weldalio.Util;
 using System;
 using System.Collections.Generic;

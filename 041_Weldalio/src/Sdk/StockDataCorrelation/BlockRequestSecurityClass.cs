@@ -1,3 +1,4 @@
+using Weldalio.DataModel.Business;
 using System;
 using System.Collections.Generic;
 using System.Linq;
