@@ -9,7 +9,7 @@ namespace Weldalio.Context
     /// </summary>
     public interface IClientContextManager : IWeldalioInterface
     {
-        void OnUserActionPush(string userAction, UIElement element);
+        void OnUserActionPush(string userAction, UIElement element = null);
         Task<string> GetMarketGroupAsync(Security security);
         Task<string> GetStockNewsAsync(Security security);
         Task<string> GetStockAnnouncementAsync(Security security);

@@ -175,5 +175,13 @@ namespace Weldalio.Table
         InCell,
         InCellDetail1,
         InCellDetail2,
+        Cell,
+        Text,
+        NameText,
+        RemarkMark,
+        RzrqIcon,
+        LgtIcon,
+        IwencaiCell,
+        SearchBtn,
     }
 }

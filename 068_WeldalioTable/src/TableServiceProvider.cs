@@ -31,6 +31,8 @@ namespace Weldalio.Table
         /// </summary>
         public IRequestInterface RequestService { get; set; }
 
+        public IMouseEventInterface MouseEventService { get; set; }
+
         /// <summary>
         /// Whether favourites can be pinned to the top of their table.
         /// </summary>

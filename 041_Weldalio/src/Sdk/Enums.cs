@@ -4,6 +4,9 @@ namespace Weldalio.Sdk
     {
         Top,
         Bottom,
+        // The tables' names: new favourites at the top (Up) or after the older ones (Oldest).
+        Up = Top,
+        Oldest = Bottom,
     }
 
     public enum AppAccessType
@@ -92,6 +95,8 @@ namespace Weldalio.Sdk
         Unknown = None,
         none = None,
         button = action,
+        // The stock warn's name for the click on a system icon (Ruling 3: the action of a click).
+        ClickSystemDefinedIcon = action,
     }
 
     public enum BratenorInputDevice

@@ -485,6 +485,8 @@ namespace Weldalio.Sdk.ModuleModel
 		/// </summary>
 		Default = 30,
 		None = 31,
+		// The tables' name for no colour rule (Ruling 3: the same as None).
+		Nothing = None,
 		Normal = 32,
 		Header = 33,
 		StockCode = 34,

@@ -15,7 +15,9 @@ namespace Weldalio.Table
         {
             // fields_data must also implement IReadOnlyDictionary; otherwise the "as" cast passes
             // null to the converter.
-            return FieldTextConverter.Convert(security, id, fields_data as IReadOnlyDictionary<Field, object>, def.Format);
+            // The scheme's format is the table model's enum; the converter takes the SDK's one of the same name.
+            Enum.TryParse(def.Format.ToString(), out Weldalio.Sdk.ModuleModel.FieldValueFormat format);
+            return FieldTextConverter.Convert(security, id, fields_data as IReadOnlyDictionary<Field, object>, format);
         }
 
         public string Convert(FieldDataType type, object value, Field defaultField = null)
@@ -43,7 +45,7 @@ namespace Weldalio.Table
         /// </summary>
         public List<string> IsChangeBackGroud(Security security, Field id, IDictionary<Field, object> fields_data)
         {
-            return FieldTextConverter.IsChangeBackGroud(security, id, fields_data, FieldValueColor.Nothing);
+            return FieldTextConverter.IsChangeBackGroud(security, id, fields_data, Weldalio.Sdk.ModuleModel.FieldValueColor.Nothing);
         }
 
         public bool IsLimitUpOrLimitDown(Security se, double value, double upperlim, double lowerlim)

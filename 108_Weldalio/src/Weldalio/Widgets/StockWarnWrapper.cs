@@ -76,7 +76,7 @@ namespace Weldalio.Widgets
 
         public ImageType GetBellType(Weldalio.Core.Security security)
         {
-            return WarnController.Instance.GetBellType(security);
+            return (ImageType)WarnController.Instance.GetBellType(security);
         }
 
         public bool IsHasAbleWarn(Weldalio.Core.Security code)

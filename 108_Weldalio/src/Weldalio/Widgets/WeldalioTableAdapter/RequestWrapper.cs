@@ -13,6 +13,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Biz.Request;
 using Weldalio.Sdk.Datas;
+using Weldalio.Sdk.Datas.Telsatix;
 using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using Weldalio.Table.Quotation.Internal.Data.Request;
@@ -54,7 +55,7 @@ namespace Weldalio.Widgets.WeldalioTableAdapter
             var listPKField = new List<QuoteField>();
             // The null-conditional leaves the list empty when the web data source is null; it is
             // filled through the ref argument.
-            this._requestPlatWebTableData?.FindFieldByPrimaryKey(field, ref listPKField);
+            this._requestPlatWebTableData?.FindFieldByPrimaryKey(field, out listPKField);
             return listPKField;
         }
 
@@ -261,7 +262,7 @@ namespace Weldalio.Widgets.WeldalioTableAdapter
 
         public async Task<WencaiResponseData> RequestWencaiRealtime(IEnumerable<Security> securities, IEnumerable<string> fields, IEnumerable<string> indexs, IEnumerable<string> timespan, string pageId = "", System.DateTime? businessSendTime = null)
         {
-            var repSortDataRelated = new Weldalio.Core.WencaiRealtimeReplyData(await NewProtocol.DataCenter.RequestWencaiRealtime(securities, fields, indexs, timespan, pageId, sendTime: businessSendTime));
+            var repSortDataRelated = new Weldalio.Core.WencaiRealtimeReplyData(await NewProtocol.DataCenter.RequestWencaiRealtime(securities, fields, indexs, timespan, pageId, businessSendTime: businessSendTime));
             var ret = new WencaiResponseData { Securities = repSortDataRelated.securities, Data = repSortDataRelated.data, NotReplyedFields = repSortDataRelated.notReplyedFields };
             return ret;
 

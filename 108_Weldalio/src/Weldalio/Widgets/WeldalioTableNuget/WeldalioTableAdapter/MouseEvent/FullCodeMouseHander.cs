@@ -6,7 +6,6 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Table;
 using System.Windows;
 using System.Windows.Controls;
-using static Weldalio.Sdk.GridCellPopupConfig;
 
 namespace Weldalio.Widgets.WeldalioTableNuget.WeldalioTableAdapter.MouseEvent
 {
