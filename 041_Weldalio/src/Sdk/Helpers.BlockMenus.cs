@@ -15,8 +15,14 @@ namespace Weldalio.Sdk
     /// </summary>
     public static partial class Helpers
     {
-        /// <summary>Each block submenu's way to read the selected securities when an item is clicked.</summary>
-        private static readonly ConditionalWeakTable<MenuItem, Func<List<Security>>> BlockMenuSecurities = new ConditionalWeakTable<MenuItem, Func<List<Security>>>();
+        /// <summary>
+        /// Each block submenu's way to read the selected securities when an item is clicked (a class
+        /// of its own, so Helpers' fields name no WPF type).
+        /// </summary>
+        private static class BlockMenuReaders
+        {
+            internal static readonly ConditionalWeakTable<MenuItem, Func<List<Security>>> Table = new ConditionalWeakTable<MenuItem, Func<List<Security>>>();
+        }
 
         /// <summary>
         /// Adds an item for each user block (up to the list's maximum) to the submenu; the securities
@@ -24,8 +30,8 @@ namespace Weldalio.Sdk
         /// </summary>
         public static void CreateBlockMenuItems(MenuItem menuItem, Func<List<Security>> getSecurities)
         {
-            BlockMenuSecurities.Remove(menuItem);
-            BlockMenuSecurities.Add(menuItem, getSecurities);
+            BlockMenuReaders.Table.Remove(menuItem);
+            BlockMenuReaders.Table.Add(menuItem, getSecurities);
             foreach (var block in BlockStockManager.current.GetBlockList().Take(BlockStockManager.current.MaxCount))
             {
                 MenuItem item = new MenuItem { Header = block.name, Tag = block };
@@ -76,7 +82,7 @@ namespace Weldalio.Sdk
         {
             for (var parent = item?.Parent as MenuItem; parent != null; parent = parent.Parent as MenuItem)
             {
-                if (BlockMenuSecurities.TryGetValue(parent, out var getSecurities))
+                if (BlockMenuReaders.Table.TryGetValue(parent, out var getSecurities))
                     return getSecurities?.Invoke() ?? new List<Security>();
             }
             return new List<Security>();
