@@ -454,6 +454,8 @@ namespace Weldalio.Table
             // Menu actions can re-query through this object, which uses its current block and
             // filters.
             parameter.GetSecuritiesHandler = this.GetSecurities;
+            parameter.RequestService = TableInternalInstance.Instance.RequestService;
+            parameter.LinkSecurity = (sender as QuotationTableControl)?.Security;
             parameter.MenuFunctionHandler = sender as IMenuFunctionHandler;
             parameter.ViewPanel = weldalioTableView;
             if (e.CursorTop <= weldalioTableView.RowHeaderHeight)

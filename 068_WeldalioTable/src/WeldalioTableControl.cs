@@ -728,6 +728,8 @@ namespace Weldalio.Table
                     RowBeginIndex = RowBeginIndex,
                     VisibleRowCount = visibleRowCount,
                     GetSecuritiesHandler = Bussiness.GetSecurities,
+                    RequestService = TableData.RequestService,
+                    LinkSecurity = Security,
                     MenuFunctionHandler = this,
                 };
                 KeysFactory.HandleKeyDown(e, parm);//点击快捷键刷新
@@ -1515,6 +1517,8 @@ namespace Weldalio.Table
                     RowBeginIndex = RowBeginIndex,
                     VisibleRowCount = Bussiness.VisibleRowCount,
                     GetSecuritiesHandler = Bussiness.GetSecurities,
+                    RequestService = TableData.RequestService,
+                    LinkSecurity = Security,
                 };
                 TableInternalInstance.Instance.TableBussinessFunction.GoToQuotationPage(parm);
             }    

@@ -509,6 +509,8 @@ namespace Weldalio.UI.Controls
             RaiseSecurityCaches,
             icon_stocklist_seletedchanged,
             icon_stocklist_last,
+            // The tables' name for the last securities' change (Ruling 3: the same event).
+            LastChange = LastSecuritesChanged,
         }
 
         public void WeldalioRaiseEvent(RaseEventType type, EventArgs args)

@@ -74,7 +74,13 @@ namespace Weldalio.Widgets.WeldalioTable
         public int RowBeginIndex { set; get; }
         public int VisibleRowCount { get; set; }
         public System.Windows.Controls.Panel ViewPanel { set; get; }
-        public Func<int, int, Core.SortOrder, Core.Field, System.Collections.Generic.HashSet<Core.Field>, System.Threading.Tasks.Task<ListSecuritiesAndTotalCount>> GetSecuritiesHandler { set; get; }
+        public Func<int, int, Core.SortOrder, Core.Field, System.Collections.Generic.HashSet<Core.Field>, IRequestService, System.Threading.Tasks.Task<ListSecuritiesAndTotalCount>> GetSecuritiesHandler { set; get; }
+
+        /// <summary>The table's request service, which GetSecuritiesHandler requests through.</summary>
+        public IRequestService RequestService { get; set; }
+
+        /// <summary>The security the table is linked to (a related-securities table's own security).</summary>
+        public Core.Security LinkSecurity { get; set; }
 
         public IMenuFunctionHandler MenuFunctionHandler { set; get; }
     }

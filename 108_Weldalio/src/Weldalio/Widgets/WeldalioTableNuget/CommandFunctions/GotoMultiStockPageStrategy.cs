@@ -50,7 +50,7 @@ namespace Weldalio.Widgets.WeldalioTableNuget.CommandFunctions
                         if (Equals(parameters.Block, DataModel.Business.Blocks.industry_type))
                         {
                             parameters.Block = new Core.Block(DataModel.Business.Blocks.industry_type.id,
-                                Core.Protocols.DataPool.GetValue(parameters.LinkSecurity, DataModel.Business.QuoteFields.security_name)
+                                Core.Protocols.DataPool.GetValue(parameters.LinkSecurity, Core.QuoteFields.security_name)
                                 ?.ToString() ?? DataModel.Business.Blocks.industry_type.name);
                         }
 
