@@ -544,6 +544,8 @@ namespace Weldalio.Sdk
         intrade_position, issuing_transaction, newThreeBoardB, three_new_board,
         // The header-switch menu's boards (108 HeaderSwitchMenus; Ruling 3: the next free numbers).
         industry_debt_model, concept_debt_model, industry_list_model,
+        // The header schemes' name for the favourites' board (Ruling 3: the same board).
+        self_stock = selfstock_type,
     }
 
     public enum HandlingThread

@@ -9,5 +9,9 @@ namespace Weldalio.Sdk
         DefaultSort = 0,
         NumberCheckSort = 1,
         ColorCheckSort = 2,
+        // The favourites table's names: the default sort, and the list's own order (Ruling 3: the
+        // next free number; no mark sort applies to it).
+        default_sort = DefaultSort,
+        self_sort = 3,
     }
 }

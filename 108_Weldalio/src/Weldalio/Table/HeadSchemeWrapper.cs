@@ -40,7 +40,7 @@ namespace Weldalio.Table
         }
         public List<IDDtos> GetItemsDefsByName(string name)
         {
-            return list_head_scheme_manager.instance.GetItemsDefsByName(name);
+            return list_head_scheme_manager.instance.GetItemsDefs(name);
         }
 
         public SchemeDto GetSchemeById(string id)
@@ -93,7 +93,7 @@ namespace Weldalio.Table
             bool ret = list_head_scheme_manager.instance.SetInUsed(type, flag);
             if (ret && flag)
             {
-                GroupHeader.SetInUsedId(type);
+                NewProtocol.GroupHeader.SetInUsedId(type);
             }
             return ret;
         }
@@ -121,7 +121,7 @@ namespace Weldalio.Table
                             // Read before AddScheme runs, so the comparison uses the ID the
                             // default scheme had before the copy.
                             var isNeedReset = oldID == schemeToUpdate.ID;
-                            await GroupHeader.AddScheme(schemeToUpdate);
+                            await NewProtocol.GroupHeader.AddScheme(schemeToUpdate);
                             schemeToUpdate.IsDefault = false;
                             currentGridBoardType.HeadGroupUniqueID = schemeToUpdate.ID;
                             // Only if the favorite pointed at this scheme is the in-use mark moved
@@ -140,7 +140,7 @@ namespace Weldalio.Table
                             // ToList copies the column list, so later changes to the caller's list
                             // do not reach the stored scheme.
                             schemeToUpdate.IDDtos = listIDDtos.ToList();
-                            await GroupHeader.UpdateHeaderGroup(schemeToUpdate).ConfigureAwait(false);
+                            await NewProtocol.GroupHeader.UpdateHeaderGroup(schemeToUpdate).ConfigureAwait(false);
 
                             list_head_scheme_manager.instance.save();
                         });

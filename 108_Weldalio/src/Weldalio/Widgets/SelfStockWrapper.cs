@@ -22,7 +22,7 @@ namespace Weldalio.Widgets
         {
             // The handler is never removed, so each instance stays subscribed to the static event
             // for the life of the process.
-            SelfStock.SelfStockChanged += OnSelfStockChangeds;
+            NewProtocol.SelfStock.SelfStockChanged += OnSelfStockChangeds;
         }
 
         private void OnSelfStockChangeds(object sender, SelfStockChangedEventArgs args)
@@ -109,7 +109,7 @@ namespace Weldalio.Widgets
             // The caller's addToBegin is always overwritten by the system setting, so the argument
             // has no effect.
             addToBegin = SystemConfig.Instance.BaseSet.AddStockDirectionType == AddStockDirectionType.Top;
-            SelfStock.AddRange(securities, addToBegin);
+            NewProtocol.SelfStock.AddRange(securities, addToBegin);
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace Weldalio.Widgets
         /// <returns></returns>
         public bool IsSelfStock(Security security)
         {
-            return SelfStock.Contains(security);
+            return NewProtocol.SelfStock.Contains(security);
         }
 
         /// <summary>
@@ -130,7 +130,7 @@ namespace Weldalio.Widgets
         {
             // True once the count reaches the limit, not only after passing it, so it can be used
             // to refuse an add that would exceed the maximum.
-            return SelfStock.CurrentSecuities.Count >= SelfStock.GetMaxCount;
+            return NewProtocol.SelfStock.CurrentSecuities.Count >= NewProtocol.SelfStock.GetMaxCount;
         }
 
         /// <summary>
@@ -160,7 +160,7 @@ namespace Weldalio.Widgets
             // neither branch is left unchanged.
             if (block.Equals(Weldalio.DataModel.Business.Blocks.my_favourite))
             {
-                SelfStock.MoveSecuritiesToEnd(to_be_moved_securities);
+                NewProtocol.SelfStock.MoveSecuritiesToEnd(to_be_moved_securities);
             }
             else if (block.IsSelfBlockOrStrategyBlock())
             {
@@ -179,7 +179,7 @@ namespace Weldalio.Widgets
         {
             if (block.Equals(Weldalio.DataModel.Business.Blocks.my_favourite))
             {
-                SelfStock.MoveSecuritiesToBegin(to_be_moved_securities);
+                NewProtocol.SelfStock.MoveSecuritiesToBegin(to_be_moved_securities);
             }
             else if (block.IsSelfBlockOrStrategyBlock())
             {
@@ -202,7 +202,7 @@ namespace Weldalio.Widgets
             {
                 // targetSecurity is the one being moved and beforeThisSecurity is the anchor it is
                 // placed after, despite the parameter name.
-                SelfStock.MoveSecuritiesAfter(beforeThisSecurity, new[] { targetSecurity });
+                NewProtocol.SelfStock.MoveSecuritiesAfter(beforeThisSecurity, new[] { targetSecurity });
             }
             else if (block.Equals(Weldalio.DataModel.Business.Blocks.LocalStrategy))
             {
@@ -213,7 +213,7 @@ namespace Weldalio.Widgets
                 // Any other block is reordered, saved to disk and then announced, so listeners
                 // that reload see the saved order.
                 BlockStockManager.current.MoveSecurityAfter(block.id, beforeThisSecurity, targetSecurity);
-                BlockStock.SaveDoc();
+                NewProtocol.BlockStock.SaveDoc();
                 BlockStockManager.current.NotifyUpdate();
             }
         }
@@ -226,7 +226,7 @@ namespace Weldalio.Widgets
         {
             if (block.Equals(Weldalio.DataModel.Business.Blocks.my_favourite))
             {
-                SelfStock.MoveSecuritiesBefore(beforeThisSecurity, new[] { targetSecurity });
+                NewProtocol.SelfStock.MoveSecuritiesBefore(beforeThisSecurity, new[] { targetSecurity });
             }
             else if (block.Equals(Weldalio.DataModel.Business.Blocks.LocalStrategy))
             {
@@ -235,7 +235,7 @@ namespace Weldalio.Widgets
             else
             {
                 BlockStockManager.current.MoveSecurityBefore(block.id, beforeThisSecurity, targetSecurity);
-                BlockStock.SaveDoc();
+                NewProtocol.BlockStock.SaveDoc();
                 BlockStockManager.current.NotifyUpdate();
             }
         }
@@ -246,7 +246,7 @@ namespace Weldalio.Widgets
         /// <param name="list"></param>
         public void RemoveRange(IEnumerable<Security> list)
         {
-            SelfStock.RemoveRange(list);
+            NewProtocol.SelfStock.RemoveRange(list);
         }
 
         /// <summary>
