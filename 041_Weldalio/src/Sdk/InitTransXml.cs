@@ -110,5 +110,57 @@ namespace Weldalio.Sdk
                 return "";
             }
         }
+
+        /// <summary>
+        /// The securities the tree lists under the block: the "market:code" entries of its security
+        /// nodes (the market as its old id; entries of another form are skipped). Empty when the
+        /// block or the tree is missing.
+        /// </summary>
+        public static List<Security> GetSecuritiesByBlockId(Block block)
+        {
+            try
+            {
+                var node = Nodes(Root, BlockIniFile.block_tree).FirstOrDefault(q => ToBlock(q).id == block.id);
+                return Nodes(node, BlockIniFile.securityNode)
+                    .SelectMany(q => q.Attributes[StaticString.SecuritieCodes].InnerText.Split(','))
+                    .Select(ParseSecurity).Where(it => it != null).Distinct().ToList();
+            }
+            catch (Exception)
+            {
+                return new List<Security>();
+            }
+        }
+
+        /// <summary>
+        /// The securities of a block given by its id (a decimal number) or by its display name; a
+        /// given good block is used as it is.
+        /// </summary>
+        public static System.Threading.Tasks.Task<IEnumerable<Security>> GetSecurity(Block block, string blockNameOrBlockId)
+        {
+            if (block != null && !block.IsBad)
+                return System.Threading.Tasks.Task.FromResult<IEnumerable<Security>>(GetSecuritiesByBlockId(block));
+            List<Security> securities;
+            if (int.TryParse(blockNameOrBlockId, out int id))
+            {
+                securities = GetSecuritiesByBlockId(new Block(id, ""));
+            }
+            else
+            {
+                var node = Nodes(Root, BlockIniFile.block_tree).FirstOrDefault(q => q.Attributes[StaticString.DisplayName]?.InnerText == blockNameOrBlockId);
+                securities = node == null ? new List<Security>() : GetSecuritiesByBlockId(ToBlock(node));
+            }
+            return System.Threading.Tasks.Task.FromResult<IEnumerable<Security>>(securities);
+        }
+
+        private static Security ParseSecurity(string entry)
+        {
+            var pair = entry.Split(':');
+            if (pair.Length != 2 || pair[0].Contains("(") || !int.TryParse(pair[0], out int marketId))
+                return null;
+            // Market ids may be written as signed bytes: -1 is 255.
+            if (marketId < 0) marketId += 256;
+            var market = Market.ParseFromOldID((short)marketId);
+            return Market.IsNullOrBad(market) ? null : new Security(market, new Code(pair[1]));
+        }
     }
 }
