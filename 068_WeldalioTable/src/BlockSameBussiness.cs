@@ -7,6 +7,7 @@ using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Widgets.WeldalioTable;
 using Weldalio.Widgets.WeldalioTable.InternalModule;
 
 namespace Weldalio.Table

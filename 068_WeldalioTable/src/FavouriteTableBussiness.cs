@@ -227,7 +227,7 @@ namespace Weldalio.Table
             this.SortField = QuoteFields.zero;
             TableInternalInstance.Instance.SelfStockService.IsDefaultSort = false;
             _restoreHead.Visibility = Visibility.Visible;
-            this.MenuFunctionHandler?.StartRequestAsync(clear: true, stock: true);
+            this.MenuFunctionHandler?.StartRequestAsync(requestSecurities: true, clearDataPool: true);
             HandleDragRowAble();
         }
 

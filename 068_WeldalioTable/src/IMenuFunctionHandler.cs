@@ -13,6 +13,9 @@ namespace Weldalio.Table
         /// <summary>The business the table runs.</summary>
         TableBusinessBase QuoteService { get; }
 
+        /// <summary>Whether rows can be dragged to reorder them (the favourites in their own order).</summary>
+        bool EnableDragRow { set; }
+
         Task StartRequestAsync(bool requestSecurities = true, bool requestData = true, bool clearDataPool = true, bool reLayout = true, bool drawFrozenColumn = true);
 
         /// <summary>

@@ -25,6 +25,9 @@ namespace Weldalio.Table
 
         bool IsSelfStockOverMax();
 
+        /// <summary>Whether the favourites show in their default order (else in the user's own order).</summary>
+        bool IsDefaultSort { get; set; }
+
         int GetNumberCheck(Security security);
 
         void MoveSecuritiesToEnd(Block block, IEnumerable<Security> to_be_moved_securities);
