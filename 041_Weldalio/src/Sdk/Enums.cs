@@ -4,6 +4,9 @@ namespace Weldalio.Sdk
     {
         Top,
         Bottom,
+        // The tables' names: new favourites at the top (Up) or after the older ones (Oldest).
+        Up = Top,
+        Oldest = Bottom,
     }
 
     public enum AppAccessType
@@ -92,6 +95,8 @@ namespace Weldalio.Sdk
         Unknown = None,
         none = None,
         button = action,
+        // The stock warn's name for the click on a system icon (Ruling 3: the action of a click).
+        ClickSystemDefinedIcon = action,
     }
 
     public enum BratenorInputDevice
@@ -539,6 +544,8 @@ namespace Weldalio.Sdk
         intrade_position, issuing_transaction, newThreeBoardB, three_new_board,
         // The header-switch menu's boards (108 HeaderSwitchMenus; Ruling 3: the next free numbers).
         industry_debt_model, concept_debt_model, industry_list_model,
+        // The header schemes' name for the favourites' board (Ruling 3: the same board).
+        self_stock = selfstock_type,
     }
 
     public enum HandlingThread
