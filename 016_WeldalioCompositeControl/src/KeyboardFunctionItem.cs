@@ -11,6 +11,10 @@ using Weldalio.Core;
 using System.Threading;
 using System.Windows.Input;
 using Weldalio.Bratenor;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
+using Weldalio.Context.Misc;
 using Weldalio.Sdk.Controls;
 
 namespace Weldalio.CompositeControl

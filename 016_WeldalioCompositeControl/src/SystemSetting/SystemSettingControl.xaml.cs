@@ -1,4 +1,7 @@
 using Weldalio.Bratenor;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.FuturePro;
@@ -150,7 +153,7 @@ namespace Weldalio.CompositeControl.SystemSetting
 
         private void InitControlChecked()
         {
-            List<CheckBox> checkBoxs = Helpers.FindLogicChildren<CheckBox>(this);
+            List<CheckBox> checkBoxs = Helpers.FindLogicChildren<CheckBox>(this).ToList();
             foreach (CheckBox checkbox in checkBoxs)
             {
                 if (checkbox.Tag != null)
@@ -161,7 +164,7 @@ namespace Weldalio.CompositeControl.SystemSetting
                     checkbox.IsChecked = personal_center.instance.GetValue(checkbox.Tag.ToString()) == "true";
                 }
             }
-            List<RadioButton> radioButtons = Helpers.FindLogicChildren<RadioButton>(this);
+            List<RadioButton> radioButtons = Helpers.FindLogicChildren<RadioButton>(this).ToList();
             foreach (RadioButton radio in radioButtons)
             {
                 if (radio.Tag != null)

@@ -249,6 +249,8 @@ namespace Weldalio.Sdk
         Card,
         CancelSub,
         UserSelectChange,
+        // Named by 016's system settings (the trade lock switched); next free.
+        TradeLock,
     }
 
     public enum ConvertMethod
@@ -312,6 +314,8 @@ namespace Weldalio.Sdk
         Get,
         RefreshCostRest,
         OrderOrSelectToCDJF,
+        // Named by 016's system settings (the trade lock changes what the fund panels allow); next free.
+        FundChanged,
     }
 
     /// <summary>

@@ -11,5 +11,15 @@ namespace Weldalio.Sdk
         Wheel = 0,
         [Description("Ctrl+鼠标滚轮")]
         CtrlWheel = 1,
+        [Description("缩放")]
+        Zoom = 2,
+        [Description("滚动")]
+        Scroll = 3,
+        [Description("向上")]
+        向上 = 4,
+        [Description("向下")]
+        向下 = 5,
+        [Description("转页")]
+        转页 = 6,
     }
 }

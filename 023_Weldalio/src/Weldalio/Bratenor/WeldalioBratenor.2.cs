@@ -17,7 +17,11 @@ namespace Weldalio.Bratenor
         // The name the SDK enum gives action (ScalableDockPanel's menu logging).
         Click = action,
         // The update check's name for the click on its manual check (Ruling 3).
-        BdMp = action
+        BdMp = action,
+        // The system settings' name for the page view of a tab (a show), and the keyboard
+        // assistant's for its add-to-favourites click (an action) (Ruling 3).
+        PAGE = show,
+        Async = action
     }
 
     public enum BratenorUserInput

@@ -10,5 +10,7 @@ namespace Weldalio.Sdk.Controls
         F10type = 1,
 
         FaXian = 2,
+
+        Security = 3,
     }
 }

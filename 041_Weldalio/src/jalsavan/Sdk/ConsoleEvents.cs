@@ -61,6 +61,13 @@ namespace Jalsavan.Sdk
         /// <summary>A page's indicator panels are to be restored (the indicator ids and the page name).</summary>
         public static event Action<HashSet<string>, string> RestoreIndicatorPanelHandler;
 
+        /// <summary>Hands a command to the futures helper: the future-helper console command, run on the main
+        /// window, as the chart groups send theirs.</summary>
+        public static void InvokeFutureHelper(Weldalio.Sdk.FutureHelperCommandArg arg)
+        {
+            Weldalio.Sdk.ConsoleCommands.future_helper_command.command.Execute(arg, System.Windows.Application.Current?.MainWindow);
+        }
+
         /// <summary>The small window is to open (the kind the caller passes).</summary>
         public static event Action<int> OpenSmallWindow;
 
