@@ -36,6 +36,9 @@ namespace Weldalio.CompositeControl
             }
         }
 
+        /// <summary>The item is the flexible group (<see cref="Weldalio.Interface.DiyGroup.FlexibleGroup"/>).</summary>
+        public bool IsFlexibleGroup { get; set; }
+
         bool isChecked;
         public bool IsChecked
         {

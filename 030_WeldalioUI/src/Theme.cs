@@ -459,6 +459,9 @@ namespace Weldalio.UI
 
         public static SourceDrawing Drawings => SourceDrawing.Current;
 
+        /// <summary>The drawing images by key: <see cref="Drawings"/> under the name the newer callers use.</summary>
+        public static SourceDrawing DrawingImages => SourceDrawing.Current;
+
         public static SourceStoryboard Storyboards => SourceStoryboard.Current;
 
         public static LanguageControler Languages => LanguageControler.Current;
