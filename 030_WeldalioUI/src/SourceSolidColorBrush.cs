@@ -165,6 +165,12 @@ namespace Weldalio.UI
         {
             Theme.NewThemeColorChanged += Theme_ThemeColorChanged;
         }
+
+        /// <summary>A frozen brush of this colour: <see cref="Factory.CreateFrozenSolidColorBrush"/>, as callers reach it through the brushes.</summary>
+        public SolidColorBrush CreateFrozenSolidColorBrush(Color color)
+        {
+            return Factory.CreateFrozenSolidColorBrush(color);
+        }
     }
 
     sealed class OpacityBrush

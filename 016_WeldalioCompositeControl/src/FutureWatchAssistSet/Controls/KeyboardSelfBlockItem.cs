@@ -45,7 +45,7 @@ namespace Weldalio.CompositeControl.FutureWatchAssistSet.Controls
                         var qlItem = item as QueryResultListBoxItem;
                         if (qlItem.ItemName == _nameText.Text)
                         {
-                            if ((qlItem.CurrentValue as Jalsavan.Sdk.BlockStockSubItem).id.ToString().Equals(value.code))
+                            if ((qlItem.CurrentValue as BlockStockSubItem).id.ToString().Equals(value.code))
                             {
                                 IsFinded = true;
                                 break;
