@@ -70,6 +70,8 @@ namespace Weldalio.CompositeControl
             {
                 DelayTimer.Stop();
             }
+            _tipDelayTimer?.Stop();
+            if (HoldingTip != null) HoldingTip.IsOpen = false;
 
             source_popup.IsOpen = false;
             LogHelper.Quote.LogInfo($"隐藏溯源");
@@ -239,14 +241,16 @@ namespace Weldalio.CompositeControl
                         // Popup size is set from the measured page, and only on the UI thread.
                         _source_popup.Width = size.Width;
                         _source_popup.Height = size.Height;
+                        pop_browser_control.Width = size.Width;
+                        pop_browser_control.Height = size.Height;
                     });
                 });
             }
         }
 
-        public bool PopupIsVisible()
+        public static bool PopupIsVisible()
         {
-            if (_source_popup != null && _source_popup.IsVisible)
+            if (_source_popup != null && _source_popup.IsVisible || pop_browser_control != null && pop_browser_control.IsVisible)
             {
                 return true;
             }

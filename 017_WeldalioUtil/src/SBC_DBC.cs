@@ -50,7 +50,7 @@ namespace Weldalio.Util
         /// <summary>
         /// 全角转半角
         /// </summary>
-        public static string ToDBC(string input)
+        public static string ToDBC(this string input)
         {
             if (string.IsNullOrEmpty(input))
             {

@@ -102,6 +102,15 @@ namespace Weldalio.Table
             return hit != null ? HitTestResult.InCell : HitTestResult.None;
         }
 
+        /// <summary>The whole cell as last laid out (empty before the first render).</summary>
+        public Rect FullRect => _cellMetaData?.RenderResult?.DirtyRect ?? Rect.Empty;
+
+        /// <summary>The drawn name text's part of the cell, where the chart tip is asked for.</summary>
+        public Rect TextRect => _cellMetaData?.RenderResult?.GetSubRenders()?.FirstOrDefault(it => it?.CellRenderName == CellRenderers.Text)?.DirtyRect ?? Rect.Empty;
+
+        /// <summary>The sticky-note marker's part: this cell draws the bell and no note marker, so it is empty.</summary>
+        public Rect MarkerRect => Rect.Empty;
+
         /// <summary>
         /// A press on the bell opens the alert window for the selected security; true when it did.
         /// </summary>

@@ -236,6 +236,14 @@ namespace Weldalio.Table
         }
         private bool _scrollLoop;
 
+        /// <summary>悬浮时是否显示分时图 (the trend tip over a name; the setting of the same name)</summary>
+        public bool IsShowTrendWindow
+        {
+            get => _viewModel?.InteractionProperties.IsShowTrendWindow ?? _isShowTrendWindow;
+            set { _isShowTrendWindow = value; if (_viewModel != null) _viewModel.InteractionProperties.IsShowTrendWindow = value; }
+        }
+        private bool _isShowTrendWindow = true;
+
 
         private void InitContextMenu()
         {

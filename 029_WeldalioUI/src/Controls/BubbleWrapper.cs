@@ -264,6 +264,9 @@ namespace Weldalio.UI.Controls
         /// <summary>Horizontal shift of the bubble from its computed place.</summary>
         public double XOffset { get; set; }
 
+        /// <summary>Vertical shift of the bubble from its computed place.</summary>
+        public double YOffset { get; set; }
+
         public event EventHandler Showed;
 
         public bool IsShowed { get; private set; }
@@ -528,7 +531,7 @@ namespace Weldalio.UI.Controls
             // The bubble is moved by alignOffset to stay inside its parent, and the arrow is moved
             // by the opposite amount so it still points at the target. For example, if the bubble
             // is shifted 20 to the right, the arrow offset drops by 20.
-            _bubbleContainer.Margin = new Thickness(pt.X + alignOffset.X + XOffset, pt.Y + alignOffset.Y, 0, 0);
+            _bubbleContainer.Margin = new Thickness(pt.X + alignOffset.X + XOffset, pt.Y + alignOffset.Y + YOffset, 0, 0);
             ptArrow.X -= alignOffset.X;
             ptArrow.Y -= alignOffset.Y;
             AddArrow(_outterPanel, arrowPos, ptArrow);

@@ -94,6 +94,8 @@ namespace Weldalio.UI.Controls
         TimeOut = OnTimeout,
         TimerTimeout = OnTimeout,
         OnlyCloseByClose = OnClickCloseBtn,
+        // The note bubble of the table's name cell: closes when its container hides or the mouse leaves.
+        InvisibleCloseParentMouseLeaveAndMoveCursorOut = OnTargetUICollapsed | OnLeaveTarget,
     }
 
     /// <summary>

@@ -203,6 +203,8 @@ namespace Weldalio.Sdk
         ClosingPriceOnly,
         // The popup chart of 108's global-link list (LinkGlobalModule): next free.
         ChartGroupBar01,
+        // The chart of the quote table's chart tip (108 TipService): next free.
+        NumberGrid5,
     }
 
     public enum ChartPostions

@@ -1,4 +1,6 @@
+using System.Linq;
 using System.Windows;
+using Weldalio.Context;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 
@@ -44,6 +46,20 @@ namespace Weldalio.Sdk
             tip.SetTextKey(textKey);
             tip.OpenTip();
             return tip;
+        }
+
+        /// <summary>
+        /// Shows a security's sticky notes in a bubble (the name cells' note marker, the mini bar's mark): titled with
+        /// the note's own title where it shows one, else the security's name; each note as its time stamp over its
+        /// text, oldest first. A missing note shows nothing.
+        /// </summary>
+        public static void ShowNote(this BubbleWrapper bubble, SecurityStickyNote note, string securityName)
+        {
+            if (bubble == null || note == null)
+                return;
+            bubble.SetTitle(note.TitleVisible && !string.IsNullOrEmpty(note.Title) ? note.Title : securityName);
+            bubble.SetText(string.Join("\n", note.StickyNotes.Select(it => string.IsNullOrEmpty(it.TimeStamp) ? it.Content : it.TimeStamp + "\n" + it.Content)));
+            bubble.Show();
         }
     }
 }

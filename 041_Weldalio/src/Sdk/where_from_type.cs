@@ -75,5 +75,7 @@ namespace Weldalio.Sdk
         kline_area_cross_not_find = 54,
         // Opened from another page's list (036's news calendar; Ruling 3: the next free number).
         other_page = 55,
+        // A security picked in a table header's search box (108 SecuritySearch; Ruling 3: the next free number).
+        gs = 56,
     }
 }

@@ -73,14 +73,14 @@ namespace Weldalio.Sdk.controls
 
         /// <summary>
         /// The widget must implement IDataAnalysisConfigurable, and its charts must implement
-        /// IChartConfiguarable, or the casts throw.
+        /// ITemplateConfiguarable, or the casts throw.
         /// </summary>
         static BlurryUserControl MakeBlurryPopup(Widget chartgrid, params DataAnalysis[] dataAnalysis)
         {
             ((IDataAnalysisConfigurable)chartgrid).DataAnalysisTypes = dataAnalysis;
             foreach (var ch in ((IDataAnalysisConfigurable)chartgrid).Charts)
             {
-                ((IChartConfiguarable)ch).TemplateStyle = TemplateStyle.Default;
+                ((ITemplateConfiguarable)ch).TemplateStyle = TemplateStyle.Default;
             }
             ((IDataAnalysisConfigurable)chartgrid).CellMargin = new GridLength(4);
             // With two series the charts sit in a 1×2 layout, presumably one row and two columns;

@@ -21,7 +21,7 @@ namespace Weldalio.Widgets
     internal class SearchHeaderHandler : IMouseEventHandler
     {
         private SecuritySearch _serchControl;
-        private Weldalio.Sdk.Controls.TopMostPopup _searchPopup;
+        private Weldalio.Sdk.TopMostPopup _searchPopup;
         private Window _targetWindow;
         /// <summary>
         /// Closed width of the popup; it animates between this and SecuritySearch.expand_width.
@@ -37,7 +37,7 @@ namespace Weldalio.Widgets
             Languages.LanguageChanged += OnLanguageChanged;
         }
 
-        private void OnLanguageChanged(LanguageType lang_id)
+        private void OnLanguageChanged(string lang_id)
         {
             _serchControl?.LanguageChangedEvent();
         }
@@ -47,7 +47,7 @@ namespace Weldalio.Widgets
         /// Creates the popup on first access. Other members use _searchPopup and _serchControl
         /// directly, so they rely on this property having been read first, as ShowCellTip does.
         /// </summary>
-        internal Weldalio.Sdk.Controls.TopMostPopup SearchPopup
+        internal Weldalio.Sdk.TopMostPopup SearchPopup
         {
             get
             {

@@ -19,6 +19,8 @@ using System.Windows.Input;
 
 namespace Weldalio.Widgets
 {
+    // The Sdk key tests (IsLetter, IsNumber...) before the UI controls' copies of them.
+    using Weldalio.Sdk;
     class SecuritySearch : UserControl, IBlock
     {
         Border border_search;

@@ -1,3 +1,4 @@
+using Weldalio.CompositeControl;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -19,7 +20,7 @@ namespace Weldalio.Widgets.WeldalioTable
         /// <summary>
         /// 显示tip
         /// </summary>
-        public static GlobalToolTip ShowTip(FrameworkElement DepencyObject, FrameworkElement uiContent, double horizontalOffset, double verticalOffset, bool delayShow)
+        public static GlobalToolTip ShowTip(FrameworkElement DepencyObject, FrameworkElement uiContent, double horizontalOffset, double verticalOffset, bool delayShow = false)
         {
             // Returns null when no ancestor provides a global tip, so callers must handle a null
             // result.
@@ -77,7 +78,7 @@ namespace Weldalio.Widgets.WeldalioTable
         /// <summary>
         /// 隐藏Tip
         /// </summary>
-        public static void HideTip(FrameworkElement DepencyObject, bool delayShow)
+        public static void HideTip(FrameworkElement DepencyObject, bool delayShow = false)
         {
             if (DepencyObject == null) return;
             // The delayed hide goes through SourcePopupHelper and returns early, so GlobalTip

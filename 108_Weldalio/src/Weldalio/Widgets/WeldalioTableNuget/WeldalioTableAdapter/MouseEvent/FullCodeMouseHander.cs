@@ -4,6 +4,8 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.controls;
 using Weldalio.Sdk.Controls;
 using Weldalio.Table;
+using Weldalio.UI;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,3 +1,4 @@
+using Weldalio.CompositeControl;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
@@ -60,7 +61,7 @@ namespace Weldalio.Widgets.WeldalioTableNuget.WeldalioTableAdapter.MouseEvent
                 SourcePopupHelper.hover_field = iwencaiField.index_name;
                 timeSpan = iwencaiField.timestamp;
             }
-            else if (field is Weldalio.Table.BaseModel.TelsatixField telsatixField)
+            else if (field is Weldalio.Sdk.Datas.Telsatix.TelsatixField telsatixField)
             {
                 SourcePopupHelper.hover_field = telsatixField.IndexName;
                 timeSpan = telsatixField.Timestamp;

@@ -1,5 +1,6 @@
 namespace Weldalio.Widgets.WeldalioTableNuget.WeldalioTableAdapter.MouseEvent
 {
+    using Weldalio.CompositeControl;
     using Weldalio.Sdk.Controls;
     using Weldalio.Table;
     using Weldalio.Widgets.WeldalioTable;

@@ -21,7 +21,7 @@ namespace Weldalio.Widgets.WeldalioTableNuget.WeldalioTableAdapter.MouseEvent
         public void CloseTip()
         {
             TipService.HideBubble();
-            TipService.HideTip(_denpendencyObject,isIgnoreMove: false);
+            TipService.HideTip(_denpendencyObject,false);
             TipService.SetChartPopupOpen(false);
         }
 
@@ -71,7 +71,7 @@ namespace Weldalio.Widgets.WeldalioTableNuget.WeldalioTableAdapter.MouseEvent
                 }
                 else
                 {
-                    TipService.HideTip(view, isIgnoreMove: false);
+                    TipService.HideTip(view, false);
                     return;
                 }
 
@@ -84,7 +84,7 @@ namespace Weldalio.Widgets.WeldalioTableNuget.WeldalioTableAdapter.MouseEvent
             }
             else
             {
-                TipService.HideTip(view,isIgnoreMove: false);
+                TipService.HideTip(view,false);
             }            
         }
 
