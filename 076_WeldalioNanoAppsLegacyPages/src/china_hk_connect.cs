@@ -13,6 +13,7 @@ using Weldalio.Core;
 using Weldalio.Table;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using WeldalioTableHelper = Weldalio.Widgets.WeldalioTableHelper;
 using Weldalio.CompositeControl;
 using BlockBarCommand = Weldalio.CompositeControl.BlockBarCommand;
 using IBlockSettable = Weldalio.Context.IBlockSettable;

@@ -24,7 +24,7 @@ namespace Weldalio.Plugins
         {
             get
             {
-                return Plugins.PluginHelps.CreatePluginDisplayIcon("DrawingGroup.StockNoteModule");
+                return PluginHelps.CreatePluginDisplayIcon("DrawingGroup.StockNoteModule");
             }
         }
 
@@ -57,7 +57,7 @@ namespace Weldalio.Plugins
 
         public override string CopyrightText
         {
-            get { return Plugins.PluginHelps.CopyrightText; }
+            get { return PluginHelps.CopyrightText; }
         }
 
         public override IPluginBusiness CreatePlugin(PluginDirectorBase director)
