@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Sdk;
 using System.Collections.Generic;
