@@ -329,7 +329,7 @@ namespace Weldalio.NanoApps.LegacyPages
 
         protected static Widget create_security_grid_by_collection_id(GridBoardTypes type, QuoteField field, SortOrder order)
         {
-            var widget = WeldalioTableHelper.CreateTableWidget(type, field, order, load_bus_image: true, is_startup_board: false, add_temp_func: true, is_simple_element_name: false);
+            var widget = WeldalioTableHelper.CreateTableWidget(type, field, order, true, false, true, false);
 
             //港股通从港默认是沪港通
             if ((int)type == (int)GridBoardTypes.TBShufangtongRank || (int)type == (int)GridBoardTypes.HGT_Trans_Vol_Top10)
