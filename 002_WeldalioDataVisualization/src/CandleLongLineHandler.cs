@@ -62,12 +62,19 @@ namespace Weldalio.DataVisualization
         /// <summary>
         /// 存储需要绘制的信息头数据
         /// </summary>
-        private readonly MainTitleArgs titleArgs = new MainTitleArgs("LONG长线", BrushKeys.Gray8, null, ChartHelpers.DefaultThickness);
+        private readonly MainTitleArgs titleArgs;
+
+        /// <summary>The pane's title, its line's name and settings key, and its formula (CandleShortLineHandler gives the short line's).</summary>
+        protected virtual string TitleText => "LONG长线";
+        protected virtual string LineName => "LONG";
+        protected virtual string PackKey => IndicatorKeys.CandleLongLinePack;
+        protected virtual void CalcLine(double[] close, double[] high, double[] low, double[] volume, double[] line, double[] ma) => formulas.LongLine(close, high, low, volume, line, ma);
         #endregion
 
         #region 构造
         public CandleLongLineHandler(ICandleInnerDataProvider candleDataHandler) : base(candleDataHandler)
         {
+            titleArgs = new MainTitleArgs(TitleText, BrushKeys.Gray8, null, ChartHelpers.DefaultThickness);
             visualList.Add(_longPolylinePlotter);
             visualList.Add(_maPolylinePlotter);
             visualList.Add(_longColumnVisualPlotter);
@@ -124,7 +131,7 @@ namespace Weldalio.DataVisualization
             // values out of step.
             double[] long_line = new double[high.Count];
             double[] ma_line = new double[high.Count];
-            formulas.LongLine(close.ToArray(), high.ToArray(), low.ToArray(), volume.ToArray(), long_line, ma_line);
+            CalcLine(close.ToArray(), high.ToArray(), low.ToArray(), volume.ToArray(), long_line, ma_line);
 
             DataDic.Clear();
             var orderKeys = calData.Keys.ToList();
@@ -235,7 +242,7 @@ namespace Weldalio.DataVisualization
         private void CreatePolyLineParameter(int index, PolyLineDataSet series_data, List<PolylineParameter> visualParamList)
         {
             PolylineParameter parameter = new PolylineParameter { isCandle = true };
-            var list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleLongLinePack, _candleDataHandler.KlinePeriod);
+            var list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(PackKey, _candleDataHandler.KlinePeriod);
             // A hidden line adds no parameter, so its plotter draws nothing; index 0 is the long
             // line and index 1 its average.
             if (!list[index].IsShow) return;
@@ -278,11 +285,11 @@ namespace Weldalio.DataVisualization
             titleArgsList.Clear();
             // The indicator name always leads, followed by one readout per visible line.
             titleArgsList.Add(titleArgs);
-            var list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleLongLinePack, _candleDataHandler.KlinePeriod);
+            var list = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(PackKey, _candleDataHandler.KlinePeriod);
             if (list[0].IsShow)
             {
                 bool? rise = (item != null && itemB != null && item.value1 != itemB.value1) ? (item.value1 > itemB.value1) : (bool?)null;
-                MainTitleArgs param = new MainTitleArgs("LONG:" + value1, list[0].ColorIndex, rise, ChartHelpers.DefaultParamThickness);
+                MainTitleArgs param = new MainTitleArgs(LineName + ":" + value1, list[0].ColorIndex, rise, ChartHelpers.DefaultParamThickness);
                 titleArgsList.Add(param);
             }
             if (list[1].IsShow)

@@ -29,6 +29,11 @@ namespace Weldalio.DataVisualization
         /// </summary>
         Dictionary<DateTime, index_item_data> DataDic = new Dictionary<DateTime, index_item_data>();
 
+        /// <summary>The settings key, the two lines' names and their formula (CandleDBCDHandler gives DBCD's).</summary>
+        protected virtual string PackKey => IndicatorKeys.CandleMICDPack;
+        protected virtual string[] LineNames => new[] { "DIF", "MICD" };
+        protected virtual void CalcLines(double[] close, double[] dif, double[] dem, int n, int m, int t) => formulas.MICD(close, dif, dem, n, m, t);
+
         public CandleMICDHandler(ICandleInnerDataProvider candleDataHandler) : base(candleDataHandler)
         {
             visualList.Add(_difPolylinePlotter);
@@ -51,7 +56,7 @@ namespace Weldalio.DataVisualization
             _difSeriesData.Points.Clear();
             _micdSeriesData.Points.Clear();
 
-            if (!IsDataLegalWithParamsList(IndicatorKeys.CandleMICDPack, out var calData
+            if (!IsDataLegalWithParamsList(PackKey, out var calData
                 , out var plotData, out var paramList) || calData is null || plotData is null)
                 return;
             // plotData.points is the visible candle window; calData holds the wider history the
@@ -76,7 +81,7 @@ namespace Weldalio.DataVisualization
             double[] dem = new double[close.Length];
             // paramList must hold at least three entries; dif and dem come back aligned with close
             // by index.
-            formulas.MICD(close, dif, dem, paramList[0], paramList[1], paramList[2]);
+            CalcLines(close, dif, dem, paramList[0], paramList[1], paramList[2]);
             DataDic.Clear();
             List<DateTime> c_keys = calData.Keys.ToList();
             int start = 0;
@@ -153,7 +158,7 @@ namespace Weldalio.DataVisualization
             lineParam.isCandle = true;
             // The settings depend on the candle period, so they are read on every call rather than
             // cached.
-            var lineList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleMICDPack, _candleDataHandler.KlinePeriod);
+            var lineList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(PackKey, _candleDataHandler.KlinePeriod);
             if (!lineList[index].IsShow)
             {
                 return;
@@ -193,13 +198,13 @@ namespace Weldalio.DataVisualization
                 str_DIF_RESULT = item.value1.ToString("F3");
                 str_MICD_RESULT = item.value2.ToString("F3");
             }
-            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(IndicatorKeys.CandleMICDPack, _candleDataHandler.KlinePeriod);
+            var paramList = Singleton<IndicatorParamterManager>.GetInstance().GetParamList(PackKey, _candleDataHandler.KlinePeriod);
             // The returned list is this shared field, so it is overwritten by the next call.
             titleArgsList.Clear();
             MainTitleArgs title_param = new MainTitleArgs(
                 $"({paramList[0]},{paramList[1]},{paramList[2]})", BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness);
             titleArgsList.Add(title_param);
-            var lineList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleMICDPack, _candleDataHandler.KlinePeriod);
+            var lineList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(PackKey, _candleDataHandler.KlinePeriod);
             if (lineList[0].IsShow)
             {
                 bool? isUp = null;
@@ -208,7 +213,7 @@ namespace Weldalio.DataVisualization
                 {
                     isUp = item.value1 > secondItem.value1;
                 }
-                MainTitleArgs title_DIF = new MainTitleArgs($"DIF:{str_DIF_RESULT}", lineList[0].ColorIndex, isUp, ChartHelpers.DefaultParamThickness);
+                MainTitleArgs title_DIF = new MainTitleArgs($"{LineNames[0]}:{str_DIF_RESULT}", lineList[0].ColorIndex, isUp, ChartHelpers.DefaultParamThickness);
                 titleArgsList.Add(title_DIF);
             }
 
@@ -220,7 +225,7 @@ namespace Weldalio.DataVisualization
                 {
                     isUp = item.value2 > secondItem.value2;
                 }
-                MainTitleArgs title_MICD = new MainTitleArgs($"MICD:{str_MICD_RESULT}", lineList[1].ColorIndex, isUp, ChartHelpers.DefaultParamThickness);
+                MainTitleArgs title_MICD = new MainTitleArgs($"{LineNames[1]}:{str_MICD_RESULT}", lineList[1].ColorIndex, isUp, ChartHelpers.DefaultParamThickness);
                 titleArgsList.Add(title_MICD);
             }
 
