@@ -86,6 +86,26 @@ namespace Weldalio.CompositeControl
 
 
         /// <summary>
+        /// A keyed tag (its text from BratenorData.PathNodes, as AddButtonMapping) placed in the given panel; it
+        /// joins ListTags, so SetTargetWeldalioThirdTag(namekey) reaches it.
+        /// </summary>
+        public WeldalioTag AddButtonWithNameKey(Panel panel, string name_key, BlockBarCommand command, Block block, bool isCheck = false)
+        {
+            WeldalioTag btn = new WeldalioTag
+            {
+                ContentKey = name_key,
+                Margin = new Thickness(5, 3, 5, 3),
+                Padding = new Thickness(7, 0, 7, 0),
+                IsChecked = isCheck,
+                Tag = new BarCommandInfo(BratenorData.PathNodes[name_key].DisplayName, command, block)
+            };
+            btn.Checked += new RoutedEventHandler(HandleCommand);
+            ListTags.Add(btn);
+            panel.Children.Add(btn);
+            return btn;
+        }
+
+        /// <summary>
         /// Unlike the other add methods, the tag goes into the given panel and is not added to
         /// ListTags, so index and key selection cannot reach it.
         /// </summary>

@@ -14,6 +14,10 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using BlockBarCommand = Weldalio.CompositeControl.BlockBarCommand;
+using BlockThirdBar = Weldalio.CompositeControl.BlockThirdBar;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using ModuleGroupContentControl = Weldalio.CompositeControl.ModuleGroupContentControl;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
@@ -60,9 +64,9 @@ namespace Weldalio.NanoApps.LegacyPages
             三级液晶图标.RadioChanged += NiuXiongThirdBarClick;
             // The final true argument, together with SetTargetWeldalioThirdTag, makes the filter
             // tab the initial selection.
-            三级液晶图标.AddButtonWithNameKey(woLunTabHeadersContainer, HongKongSecondAndThirdPageKeys.WoLunNiuXiongShaiXuan, BlockBarCommand.None, Blocks.local_securities, true);
-            三级液晶图标.AddButtonWithNameKey(woLunTabHeadersContainer, HongKongSecondAndThirdPageKeys.LunZhengDaShiFenXi, BlockBarCommand.None, Blocks.local_securities);
-            三级液晶图标.AddButtonWithNameKey(woLunTabHeadersContainer, HongKongSecondAndThirdPageKeys.NiuXiongJieHuoFenBu, BlockBarCommand.None, Blocks.local_securities);
+            三级液晶图标.AddButtonWithNameKey(woLunTabHeadersContainer, HongKongSecondAndThirdPageKeys.WoLunNiuXiongShaiXuan, BlockBarCommand.Default, Blocks.local_securities, true);
+            三级液晶图标.AddButtonWithNameKey(woLunTabHeadersContainer, HongKongSecondAndThirdPageKeys.LunZhengDaShiFenXi, BlockBarCommand.Default, Blocks.local_securities);
+            三级液晶图标.AddButtonWithNameKey(woLunTabHeadersContainer, HongKongSecondAndThirdPageKeys.NiuXiongJieHuoFenBu, BlockBarCommand.Default, Blocks.local_securities);
             三级液晶图标.SetTargetWeldalioThirdTag(HongKongSecondAndThirdPageKeys.WoLunNiuXiongShaiXuan);
             return dock;
         }
@@ -171,16 +175,16 @@ namespace Weldalio.NanoApps.LegacyPages
             var layout = new RecursiveLayouter();
             // The left pair, the web page above the grid, gets two star units. The right pair of
             // charts takes the remaining space, subject to the 500 px minimum set below.
-            var childs = layout.DivideToChilds(colAxis: new GridLength(2, GridUnitType.Star), rowAxis: new GridLength(1, GridUnitType.Star));
+            var childs = layout.DivideToChilds(Dock.Left, new GridLength(2, GridUnitType.Star), new GridLength(1, GridUnitType.Star));
 
             var childLeft = childs[0];
             var childRight = childs[1];
 
-            var childLeftHalfs = childLeft.DivideToChildsAverage();
+            var childLeftHalfs = childLeft.DivideToChildsAverage(Dock.Top);
             var childLeftTop = childLeftHalfs[0];
             var childLeftBottom = childLeftHalfs[1];
 
-            var childRightHalfs = childRight.DivideToChildsAverage();
+            var childRightHalfs = childRight.DivideToChildsAverage(Dock.Top);
             var chilsRightTop = childRightHalfs[0];
             var childRightBottom = childRightHalfs[1];
 
@@ -469,7 +473,7 @@ namespace Weldalio.NanoApps.LegacyPages
             // The left part takes the star-sized space and the right part gets a fixed 500 px. The
             // right part is then split into a 100 px strip for the ratio bars on top and two
             // charts side by side below.
-            var childs = layout.DivideToChilds(colAxis: new GridLength(100, GridUnitType.Star), rowAxis: new GridLength(500));
+            var childs = layout.DivideToChilds(Dock.Left, new GridLength(100, GridUnitType.Star), new GridLength(500));
 
             var childLeft = childs[0];
             var childRight = childs[1];
@@ -478,7 +482,7 @@ namespace Weldalio.NanoApps.LegacyPages
             var childRightTop = childRightTopBottom[0];
             var childRightBottom = childRightTopBottom[1];
 
-            var childRightBottomHalfs = childRightBottom.DivideToChildsAverage();
+            var childRightBottomHalfs = childRightBottom.DivideToChildsAverage(Dock.Left);
             var childRightBottomLeft = childRightBottomHalfs[0];
             var childRightBottomRight = childRightBottomHalfs[1];
             // This targets the same column index as in MakeJieHuoFenBuLayout. Here it is the

@@ -78,6 +78,9 @@ namespace Weldalio.Sdk.ModuleModel
         dr_mouse_click_by_cx,
         HK_USA_future_double_click,
         ClearStatusWithLeaveblock,
+        // The functions 076's HKWoLunPage gives its warrant grid (Ruling 3: the next free numbers).
+        grid,
+        security_list,
         future_header_click_by_cx,
         FilterByHotContractIds,
         AddFunctionLongShortDisplay,

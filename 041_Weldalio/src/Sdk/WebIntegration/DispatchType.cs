@@ -42,6 +42,8 @@ namespace Weldalio.Sdk.WebIntegration
         SetTickFrequency = 31,
         // The kinds 108's tabbed browser hands its browser (Ruling 3: the next free numbers).
         Default_security = 32,
-        Out_indicator = 33
+        Out_indicator = 33,
+        // The kind 076's HKWoLunPage gives its web pages (Ruling 3: the next free number).
+        JSDispatch = 34
     }
 }
