@@ -174,5 +174,7 @@ namespace Weldalio.CompositeControl
         Open,
         ChangeLocalSecurities,
         Weldalio_bh,
+        // The command 089's HotBlockMTPlugin gives its block buttons (Ruling 3: the next free number).
+        ChangeBlock,
     }
 }

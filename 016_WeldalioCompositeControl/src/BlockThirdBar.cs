@@ -86,6 +86,18 @@ namespace Weldalio.CompositeControl
 
 
         /// <summary>
+        /// Takes every tag off the bar (and off the panel it was placed in), so a new set can be added.
+        /// </summary>
+        public void Clear()
+        {
+            foreach (WeldalioTag tag in ListTags)
+            {
+                (tag.Parent as Panel)?.Children.Remove(tag);
+            }
+            ListTags.Clear();
+        }
+
+        /// <summary>
         /// A keyed tag (its text from BratenorData.PathNodes, as AddButtonMapping) placed in the given panel; it
         /// joins ListTags, so SetTargetWeldalioThirdTag(namekey) reaches it.
         /// </summary>

@@ -542,7 +542,7 @@ public partial class HkPage : UserControl, IClawBasePage
 
     private static Widget create_security_grid_by_collection_id(GridBoardTypes type, QuoteField field, SortOrder order)
     {
-        return WeldalioTableHelper.CreateTableWidget(type, field, order, true, false);
+        return WeldalioTableHelper.CreateTableWidget(type, field, order, true, false, true, false);
     }
 
     // 一个子页面的第一个Bar上若要显示更多信息，比如港美股小窗，可在这里扩展

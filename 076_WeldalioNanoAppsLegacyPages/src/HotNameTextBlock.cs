@@ -7,6 +7,7 @@ using Weldalio.Core.DataModel;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;

@@ -20,6 +20,11 @@ using Weldalio.Util;
 using PrefabComponent.UI;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
+using BarEventArgs = Weldalio.CompositeControl.BarEventArgs;
+using BlockBarCommand = Weldalio.CompositeControl.BlockBarCommand;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.Plugins
 {
@@ -39,7 +44,7 @@ namespace Weldalio.Plugins
         public HotNameTextBlock CenterNameText { get; set; }
 
         public PluginSubTitleBar StockSubBar { get; set; } = new PluginSubTitleBar();
-        public Weldalio.Sdk.Controls.BlockThirdBar HotBlockBar { get; private set; } = new Weldalio.Sdk.Controls.BlockThirdBar();
+        public Weldalio.CompositeControl.BlockThirdBar HotBlockBar { get; private set; } = new Weldalio.CompositeControl.BlockThirdBar();
 
         // 该变量代表 右侧热度板块的 count 数量( 只 字段)
         private TextBlock _centerCountText = new Weldalio.Sdk.Controls.HotCountText() { Text = "", VerticalAlignment = System.Windows.VerticalAlignment.Center, };
@@ -249,7 +254,7 @@ namespace Weldalio.Plugins
 
 
             var centerPanel = new DockPanel();
-            centerPanel.SetResourceReference(FontSizeProperty, FontKeys.Smaller);
+            centerPanel.SetResourceReference(TextBlock.FontSizeProperty, FontKeys.Smaller);
             centerPanel.Children.Add(CenterNameText);
             centerPanel.Children.Add(text);
             centerPanel.Children.Add(_centerCountText);

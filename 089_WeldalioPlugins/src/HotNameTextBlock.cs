@@ -12,6 +12,8 @@ using Weldalio.DataModel.Business;
 using Weldalio.Core.Extension;
 using Weldalio.UI;
 using System.Collections.Generic;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using ISecuritySettable = Weldalio.Context.ISecuritySettable;
 
 namespace Weldalio.Plugins
 {

@@ -15,6 +15,14 @@ namespace Weldalio.Sdk
             return CreateGridIdentity(type, string.Empty);
         }
 
+        /// <summary>
+        /// The same pair (board type by name and number, and the id) as the newer table's identity.
+        /// </summary>
+        public static Weldalio.Table.TableGridIdentity CreateTableGridIdentity(GridBoardTypes type, string id)
+        {
+            return Weldalio.Table.TableGridIdentity.CreateGridIdentity(type.ToString(), (int)type, id);
+        }
+
         public static GridIdentity CreateGridIdentity(GridBoardTypes type, string id)
         {
             return new GridIdentity
