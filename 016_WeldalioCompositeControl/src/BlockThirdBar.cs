@@ -69,17 +69,7 @@ namespace Weldalio.CompositeControl
         /// </summary>
         public void AddButtonMapping(string text_key, BlockBarCommand command, Block block, bool isCheck = false)
         {
-            WeldalioTag btn = new WeldalioTag
-            {
-                ContentKey = text_key,
-                Margin = new Thickness(5, 3, 5, 3),
-                Padding = new Thickness(7, 0, 7, 0),
-                IsChecked = isCheck,
-                Tag = new BarCommandInfo(BratenorData.PathNodes[text_key].DisplayName, command, block)
-            };
-            btn.Checked += new RoutedEventHandler(HandleCommand);
-            ListTags.Add(btn);
-            _wrapMain.Children.Add(btn);
+            AddButtonWithNameKey(_wrapMain, text_key, command, block, isCheck);
         }
 
 
@@ -98,8 +88,8 @@ namespace Weldalio.CompositeControl
         }
 
         /// <summary>
-        /// A keyed tag (its text from BratenorData.PathNodes, as AddButtonMapping) placed in the given panel; it
-        /// joins ListTags, so SetTargetWeldalioThirdTag(namekey) reaches it.
+        /// A keyed tag (its text from BratenorData.PathNodes) placed in the given panel (AddButtonMapping's: the
+        /// bar's own); it joins ListTags, so SetTargetWeldalioThirdTag(namekey) reaches it.
         /// </summary>
         public WeldalioTag AddButtonWithNameKey(Panel panel, string name_key, BlockBarCommand command, Block block, bool isCheck = false)
         {
