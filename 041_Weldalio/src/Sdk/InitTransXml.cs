@@ -98,6 +98,25 @@ namespace Weldalio.Sdk
             }
         }
 
+        /// <summary>
+        /// The blocks directly under the tree node whose id is blockId (its text as the tree writes
+        /// it): a block's subdivision. Empty when the id or the tree is missing.
+        /// </summary>
+        public static List<Block> GetSubdivideBlocks(string blockId)
+        {
+            try
+            {
+                var node = Nodes(Root, BlockIniFile.block_tree).FirstOrDefault(q => string.Equals(q.Attributes[StaticString.BlockId]?.InnerText, blockId, StringComparison.OrdinalIgnoreCase));
+                return node == null ? new List<Block>() : node.ChildNodes.Cast<XmlNode>()
+                    .Where(q => q.LocalName.ToUpper().Contains(BlockIniFile.block_tree.ToUpper()))
+                    .Select(ToBlock).ToList();
+            }
+            catch (Exception)
+            {
+                return new List<Block>();
+            }
+        }
+
         /// <summary>The tree's display name of the block, "" when the tree lacks it.</summary>
         public static string GetBlockNameByBlockId(Block block)
         {

@@ -13,6 +13,7 @@ using System.Windows;
 using System.Windows.Controls;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using IBlockSettable = Weldalio.Context.IBlockSettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.Widgets
 {
