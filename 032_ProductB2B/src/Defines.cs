@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Input;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
+using Weldalio.Util;
 
 namespace Product.B2B
 {

@@ -11,6 +11,7 @@ using Weldalio.Widgets;
 using Weldalio.Plugins;
 using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Core.Interfaces;
+using Weldalio.CompositeControl;
 
 namespace Product.B2B
 {    

@@ -1,6 +1,7 @@
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
+using Weldalio.DataModel.Business;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -10,6 +10,7 @@ using System.Windows;
 using ZenveFen.NET.SDK;
 using Weldalio.Api.Quotes;
 using System.Diagnostics.CodeAnalysis;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Product.B2B.DormeRen
 {

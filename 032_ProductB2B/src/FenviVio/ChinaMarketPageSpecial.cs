@@ -7,6 +7,7 @@ namespace Product.B2B.FenviVio
 	using Weldalio.Sdk;
 	using Weldalio.Sdk.ModuleModel;
 	using Weldalio.UI.Controls;
+	using PageNames = Weldalio.Context.Misc.PageNames;
 
 	/// <summary>
 	/// Market page for this edition, which opens on the market view tab and limits the second-level
@@ -144,7 +145,7 @@ namespace Product.B2B.FenviVio
 		{
 			return new InfomationPageSpecial()
 			{
-				Name = Weldalio.Sdk.PageNames.InfoPage,
+				Name = Weldalio.Context.Misc.PageNames.InfoPage,
 			};
 		}
 
@@ -152,7 +153,7 @@ namespace Product.B2B.FenviVio
 		{
 			return new IwencaiTagPagesSpecial()
 			{
-				Name = Weldalio.Sdk.PageNames.IwencaiPage,
+				Name = Weldalio.Context.Misc.PageNames.IwencaiPage,
 			};
 		}
 

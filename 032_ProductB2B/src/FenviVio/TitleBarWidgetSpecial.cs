@@ -12,6 +12,7 @@ using System.Windows.Media;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.ModuleModel;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Product.B2B.FenviVio
 {

@@ -1,6 +1,7 @@
 using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Product.B2B.GaldaTia
 {

@@ -1,6 +1,7 @@
 using Weldalio.Core.Interfaces;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Product.B2B.JalbeRio
 {

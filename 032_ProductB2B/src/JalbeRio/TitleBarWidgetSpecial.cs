@@ -1,5 +1,6 @@
 using Weldalio.Sdk;
 using System.Collections.Generic;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Product.B2B.JalbeRio;
 

@@ -4,6 +4,7 @@ using Weldalio.Sdk.ModuleModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Generic;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Product.B2B.JalviRen
 {

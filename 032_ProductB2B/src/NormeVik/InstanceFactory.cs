@@ -1,3 +1,4 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
 namespace Product.B2B.NormeVik;
 
 /// <summary>
@@ -21,9 +22,9 @@ internal class InstanceFactory : B2BInstanceFactory {
     /// <summary>
     /// Name is assigned here, so the page registers under PageNames.InfoPage.
     /// </summary>
-    public override InformationPage CreateInformationPageInstance() => new InfomationPageSpecial() { Name = Weldalio.Sdk.PageNames.InfoPage };
+    public override InformationPage CreateInformationPageInstance() => new InfomationPageSpecial() { Name = Weldalio.Context.Misc.PageNames.InfoPage };
 
-    public override IwencaiTagPages CreateIwencaiTagPagesInstance() => new IwencaiTagPagesSpecial() { Name = Weldalio.Sdk.PageNames.IwencaiPage };
+    public override IwencaiTagPages CreateIwencaiTagPagesInstance() => new IwencaiTagPagesSpecial() { Name = Weldalio.Context.Misc.PageNames.IwencaiPage };
 
     public override ChinaMarketPage CreateChineseMarketPageInstance() => new ChinaMarketPageSpecial();
 

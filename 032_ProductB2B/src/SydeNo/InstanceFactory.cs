@@ -1,5 +1,6 @@
 using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Sdk.ModuleModel;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Product.B2B.SydeNo
 {
@@ -47,12 +48,12 @@ namespace Product.B2B.SydeNo
         public override InformationPage CreateInformationPageInstance()
         {
             // Name has to be set here because the page is looked up by its PageNames key.
-            return new InfomationPageSpecial() { Name = Weldalio.Sdk.PageNames.InfoPage };
+            return new InfomationPageSpecial() { Name = Weldalio.Context.Misc.PageNames.InfoPage };
         }
         public override IwencaiTagPages CreateIwencaiTagPagesInstance()
         {
             // Name has to be set here because the page is looked up by its PageNames key.
-            return new IwencaiTagPagesSpecial() { Name = Weldalio.Sdk.PageNames.IwencaiPage };
+            return new IwencaiTagPagesSpecial() { Name = Weldalio.Context.Misc.PageNames.IwencaiPage };
         }
         public override ChinaMarketPage CreateChineseMarketPageInstance()
         {

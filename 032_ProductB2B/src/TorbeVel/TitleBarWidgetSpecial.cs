@@ -6,6 +6,7 @@ using Weldalio.UI;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Threading;
+using PageNames = Weldalio.Context.Misc.PageNames;
 namespace Product.B2B.TorbeVel
 {
     /// <summary>

@@ -1,3 +1,4 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Product.B2B.TorbeVel
 {
@@ -44,7 +45,7 @@ namespace Product.B2B.TorbeVel
         {
             return new InfomationPageSpecial()
             {
-                Name = Weldalio.Sdk.PageNames.InfoPage,
+                Name = Weldalio.Context.Misc.PageNames.InfoPage,
             };
         }
         /// <summary>
@@ -54,7 +55,7 @@ namespace Product.B2B.TorbeVel
         {
             return new IwencaiTagPagesSpecial()
             {
-                Name = Weldalio.Sdk.PageNames.IwencaiPage,
+                Name = Weldalio.Context.Misc.PageNames.IwencaiPage,
             };
         }
         public override ChinaMarketPage CreateChineseMarketPageInstance()

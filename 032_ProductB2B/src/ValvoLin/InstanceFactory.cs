@@ -1,5 +1,6 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Product.B2B.ValvoLin
 {

@@ -7,6 +7,7 @@ namespace Product.B2B.ZalmeVo
 	using Weldalio.Sdk;
 	using Weldalio.Sdk.ModuleModel;
 	using Weldalio.UI.Controls;
+	using PageNames = Weldalio.Context.Misc.PageNames;
 
 	/// <summary>
 	/// Market page for this edition, which opens on the market view tab and limits the second-level

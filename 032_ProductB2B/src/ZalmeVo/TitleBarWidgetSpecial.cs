@@ -9,6 +9,7 @@ namespace Product.B2B.ZalmeVo
 	using Weldalio.Sdk.ModuleModel;
 	using Weldalio.Sdk.WebIntegration;
 	using Weldalio.UI.Controls;
+	using PageNames = Weldalio.Context.Misc.PageNames;
 
 	/// <summary>
 	/// Title bar for this edition, which adds two menu entries that open web notices in one shared

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Product.B2B.ZalvoTro
 {

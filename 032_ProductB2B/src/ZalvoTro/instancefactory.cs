@@ -1,3 +1,4 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Product.B2B.ZalvoTro
 {
@@ -42,14 +43,14 @@ namespace Product.B2B.ZalvoTro
         {
             return new InfomationPageSpecial()
             {
-                Name = Weldalio.Sdk.PageNames.InfoPage,
+                Name = Weldalio.Context.Misc.PageNames.InfoPage,
             };
         }
         public override IwencaiTagPages CreateIwencaiTagPagesInstance()
         {
             return new IwencaiTagPagesSpecial()
             {
-                Name = Weldalio.Sdk.PageNames.IwencaiPage,
+                Name = Weldalio.Context.Misc.PageNames.IwencaiPage,
             };
         }
         public override ChinaMarketPage CreateChineseMarketPageInstance()

@@ -7,7 +7,7 @@ namespace Weldalio.Sdk;
 /// <summary>
 /// 盘口五档菜单配置
 /// </summary>
-public static class BidAskBoardMenuConfig
+public static partial class BidAskBoardMenuConfig
 {
     /// <summary>
     /// Menu items per page type, in display order. SetConfig can replace any entry at runtime;
@@ -109,74 +109,5 @@ public static class BidAskBoardMenuConfig
         // no arguments clears it.
         UnsupportMenuTypes.Clear();
         UnsupportMenuTypes.AddRange(menuTypes);
-    }
-
-    /// <summary>
-    /// 根据证券类型，获取其对应的盘口五档页面类型
-    /// </summary>
-    public static BidAskBoardPageType GetPageType(Weldalio.Core.Security security)
-    {
-        // The checks run in order and the first match wins, so option and Beijing bond checks take
-        // priority over the market-group checks below.
-        if (Weldalio.Core.Security.IsNullOrBad(security))
-        {
-            return BidAskBoardPageType.Collapsed;
-        }
-
-        // 期权
-        if (security.Market.IsOption())
-        {
-            // Options get a board only if the trade side supports options and the market is a
-            // financial option; otherwise the board is hidden.
-            if (!trade_commands.instance.IsSupportOption || !security.Market.IsFinancialOption())
-            {
-                return BidAskBoardPageType.Collapsed;
-            }
-
-            return BidAskBoardPageType.Option;
-        }
-
-        // 北交所债券
-        if (SecurityToBlock.instance.IsBeiJingBonds(security))
-        {
-            return BidAskBoardPageType.BJBonds;
-        }
-
-        // 沪深港通
-        if (security.Market.IsOneOf(
-              Weldalio.Core.Markets.USKM,
-              Weldalio.Core.Markets.USKG,
-              Weldalio.Core.Markets.UZKM,
-              Weldalio.Core.Markets.USKT,
-              Weldalio.Core.Markets.UZKT)
-        )
-        {
-            return BidAskBoardPageType.Hsgt;
-        }
-
-        // B股
-        if (security.Market.IsOneOfStockB())
-        {
-            // B shares are hidden when the trade side does not support the B market.
-            if (!trade_commands.instance.IsSupportMarketB)
-            {
-                return BidAskBoardPageType.Collapsed;
-            }
-
-            return BidAskBoardPageType.StockB;
-        }
-
-        // 沪深A股以及基金等，新三板，北交所，港股
-        if (security.Market.IsOneOfShanghaiShenzhenStockA()
-            || security.Market.IsOneOfFund()
-            || security.Market.IsOneofBonds()
-            || security.Market.IsOneOfNewThreeOrBeiJing()
-            || (security.Market.IsOneOfHongkong() && security.Market != Weldalio.Core.Markets.HongkongIndex))
-        {
-            return BidAskBoardPageType.Other;
-        }
-
-        // Any market not matched above shows no board.
-        return BidAskBoardPageType.Collapsed;
     }
 }

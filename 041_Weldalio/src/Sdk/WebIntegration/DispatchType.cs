@@ -44,6 +44,8 @@ namespace Weldalio.Sdk.WebIntegration
         Default_security = 32,
         Out_indicator = 33,
         // The kind 076's HKWoLunPage gives its web pages (Ruling 3: the next free number).
-        JSDispatch = 34
+        JSDispatch = 34,
+        AddStockexchange = 35,
+        EnableIwencaiStockSelection = 36
     }
 }
