@@ -196,6 +196,14 @@ namespace Weldalio.DataModel.Business
         }
 
         /// <summary>
+        /// 是否自定义套利组合（用户自建的价差合约）
+        /// </summary>
+        public static bool IsDiyArbitrageMarket(this Market market)
+        {
+            return market == Markets.DiyArbitrage;
+        }
+
+        /// <summary>
         /// Decides by ParentMarket being USOI or UZOI, not by the market's own code.
         /// </summary>
         public static bool IsFinancialOption(this Market market)

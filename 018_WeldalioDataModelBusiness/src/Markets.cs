@@ -442,6 +442,10 @@ namespace Weldalio.DataModel.Business
         public static readonly Market UDFM = Market.Parse("UDFM");
         public static readonly Market UZFM = Market.Parse("UZFM");
         public static readonly Market UGAM = Market.Parse("UGAM");
+        /// <summary>
+        /// 自定义套利组合（用户自建的价差合约，Jalsavan.Sdk.DiyArbitrage 管理）
+        /// </summary>
+        public static readonly Market DiyArbitrage = Market.Parse("UDIY");
         #endregion
     }
 }

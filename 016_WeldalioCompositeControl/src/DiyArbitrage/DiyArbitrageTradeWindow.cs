@@ -3,11 +3,13 @@ using Weldalio.Bratenor;
 using Weldalio.DataVisualization.Component;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Interface;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.DiyArbitrage;
+using BratenorControl = Weldalio.Sdk.BratenorControl;
 
 namespace Weldalio.CompositeControl.DiyArbitrage
 {

@@ -13,6 +13,7 @@ using System.Windows;
 using System.Windows.Input;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.DiyArbitrage;
+using StandardWindows = Weldalio.UI.StandardWindows;
 
 namespace Weldalio.CompositeControl.DiyArbitrage
 {
@@ -59,7 +60,7 @@ namespace Weldalio.CompositeControl.DiyArbitrage
             // the assignment throws.
             if (security != null)
             {
-                (contentUI as ISecuritySettable).security = security;
+                (contentUI as ISecuritySettable).Security = security;
             }
             _winArbirtageTrade = new DiyArbitrageTradeWindow
             {

@@ -21,7 +21,9 @@ namespace Weldalio.Bratenor
         // The system settings' name for the page view of a tab (a show), and the keyboard
         // assistant's for its add-to-favourites click (an action) (Ruling 3).
         PAGE = show,
-        Async = action
+        Async = action,
+        // The name of a control's event (a click, or a setting's box reported as ticked) (Ruling 3).
+        Control = action
     }
 
     public enum BratenorUserInput

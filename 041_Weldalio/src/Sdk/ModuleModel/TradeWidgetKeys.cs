@@ -31,5 +31,12 @@ namespace Weldalio.Sdk.ModuleModel
         /// 鼠标下单组件
         /// </summary>
         public static string MouseOrder { get; } = "MouseOrder";
+
+        /// <summary>
+        /// 自定义套利交易、策略管理、套利交易设置
+        /// </summary>
+        public static string DiyArbitrageTrade { get; } = "DiyArbitrageTrade";
+        public static string StrategyManagement { get; } = "StrategyManagement";
+        public static string DiyArbitrageTradeSetting { get; } = "DiyArbitrageTradeSetting";
     }
 }

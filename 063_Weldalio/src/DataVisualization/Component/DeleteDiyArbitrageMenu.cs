@@ -5,6 +5,7 @@ using Weldalio.Core;
 using Weldalio.UI;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.DiyArbitrage;
+using BratenorControl = Weldalio.Sdk.BratenorControl;
 
 namespace Weldalio.DataVisualization.Component
 {

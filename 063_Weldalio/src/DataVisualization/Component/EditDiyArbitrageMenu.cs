@@ -7,6 +7,8 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.DiyArbitrage;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
 
 namespace Weldalio.DataVisualization.Component
 {

@@ -11,11 +11,13 @@ namespace Weldalio.DataVisualization.Component {
         /// <summary>
         /// Holds one handler per hotkey; assigning an existing key replaces its handler.
         /// </summary>
-        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get; set; }= new Dictionary<HotkeyEnum, System.Action<object, KeyEventArgs>>();
+        public Dictionary<HotkeyEnum, Action<object, KeyEventArgs>> HotKeyGlobalHandleDic { get; set; }
+        public Action<HotkeyEnum, object, KeyEventArgs> PreviewKeyDownAction { get; set; }
 
         public WeldalioWindowHotKeyControl(bool is_need_resize_border = false, bool need_aero = false)
             : base(false, false)
         {
+            HotKeyGlobalHandleDic = Weldalio.CompositeControl.HotKeyActions.Route(() => PreviewKeyDownAction);
             // Looks up the style keyed by the base window type, so this subclass gets the standard
             // window style and follows it when resources change.
             this.SetResourceReference(WeldalioWindow.StyleProperty, typeof(WeldalioWindow));
