@@ -20,7 +20,7 @@ namespace Weldalio.Sdk
             // ahead.
             if (!File.Exists(InitTransXml.BlockTreeXmlFilePath) && !File.Exists(InitTransXml.InboxBlockTreeXmlFilePath))
             {
-                Weldalio.Core.Protocols.Logger.Error("[" + InitTransXml.BlockTreeXmlFilePath + "]和[" + InitTransXml.InboxBlockTreeXmlFilePath + "]文件不存在,刷新板块缓存失败", contactCustomerService: true);
+                Weldalio.Core.Protocols.Logger.Error("[" + InitTransXml.BlockTreeXmlFilePath + "]和[" + InitTransXml.InboxBlockTreeXmlFilePath + "]文件不存在,刷新板块缓存失败", true);
                 return;
             }
             // Classification marks refresh first; a failure there does not stop the ST refresh.
@@ -36,7 +36,7 @@ namespace Weldalio.Sdk
             // with an empty dictionary.
             if (sz_T.Count == 0 && sT_Blocks.Count == 0)
             {
-                Weldalio.Core.Protocols.Logger.Error("退市整理和ST代码获取失败", contactCustomerService: true);
+                Weldalio.Core.Protocols.Logger.Error("退市整理和ST代码获取失败", true);
                 return;
             }
             CacheHelper.SetCache(Blocks.sz_t, Populate(sz_T));
@@ -51,7 +51,7 @@ namespace Weldalio.Sdk
             // entries stay as they were.
             if (MarginTradingShort.Count == 0 || HK.Count == 0 || MarginTradingYielding.Count == 0)
             {
-                Weldalio.Core.Protocols.Logger.Error("融资融券和陆股通代码获取失败", contactCustomerService: true);
+                Weldalio.Core.Protocols.Logger.Error("融资融券和陆股通代码获取失败", true);
                 return;
             }
             CacheHelper.SetCache(Blocks.lgt, Populate(HK));

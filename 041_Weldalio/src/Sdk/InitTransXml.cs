@@ -22,6 +22,12 @@ namespace Weldalio.Sdk
     {
         private static readonly string UserTreePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users\\internal\\block_tree.xml");
         private static readonly string InboxTreePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data\\public\\block_tree.xml");
+
+        /// <summary>The user's copy of the tree (BlockTreeXmlManager writes it).</summary>
+        public static string BlockTreeXmlFilePath => UserTreePath;
+
+        /// <summary>The install copy of the tree.</summary>
+        public static string InboxBlockTreeXmlFilePath => InboxTreePath;
         private static XmlDocument _tree;
 
         /// <summary>The loaded tree; a missing or unreadable file is tried again on the next call.</summary>

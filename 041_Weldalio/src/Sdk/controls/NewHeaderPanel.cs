@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;

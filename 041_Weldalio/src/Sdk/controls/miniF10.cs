@@ -11,6 +11,7 @@ namespace Weldalio.Sdk.Controls
     /// </summary>
     public class miniF10 : DockPanel, ISecuritySettable
     {
+        Security ISecuritySettable.Security { get => security; set => security = value; }
         /// <summary>
         /// Backing store for the security property; the constructor never reads it, so setting it
         /// changes nothing on screen.
