@@ -60,7 +60,7 @@ namespace Weldalio.Core
 
 	public class SortedCollectionReplyData : ReplyData
 	{
-		public List<Security> securities { get; private set; }
+		public List<Security> securities { get; set; }
 		public int total { get; set; }
 
 		

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using Jalsavan.Sdk;
 using Weldalio.Core;
+using Weldalio.Sdk;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Common
 {

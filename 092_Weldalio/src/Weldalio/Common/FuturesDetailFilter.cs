@@ -97,7 +97,7 @@ namespace Weldalio.Common
 
             if (null != security)
             {
-                (_widget as ISecuritySettable).security = security;
+                (_widget as ISecuritySettable).Security = security;
             }
 
             if (startDate != DateTime.MinValue && endDate != DateTime.MinValue)
