@@ -98,6 +98,11 @@ namespace Weldalio.UI
             RaiseLanguageChanged(lang_id);
         }
         /// <summary>
+        /// Sets the language by its type: the id is the member's name.
+        /// </summary>
+        public void SetLanguage(LanguageType language) => SetLanguage(language.ToString());
+
+        /// <summary>
         /// 1.0.1获取语言
         /// </summary>
         /// <remarks>1.0.1获取语言(使用 zh_cn/ en_us/ zh_tw)</remarks>

@@ -16,7 +16,7 @@ namespace Weldalio.UI
     /// Singleton that builds the application's merged resource dictionaries in a fixed slot order:
     /// slot 1 holds the colour scheme and slot 2 the skeleton.
     /// </summary>
-    public class Theme
+    public partial class Theme
     {
         #region Initialize Configration
 

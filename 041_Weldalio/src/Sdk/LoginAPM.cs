@@ -1,4 +1,3 @@
-using Weldalio.Framework;
 using System;
 using System.Collections.Generic;
 using System.Text.Json;

@@ -11,7 +11,7 @@ namespace Weldalio.Sdk
     /// 创业板, ST, ...). Each block's securities are asked for once, on its first check, and kept:
     /// until the reply has come, a security counts as outside the block.
     /// </summary>
-    public class SecurityToBlock : Weldalio.Context.Misc.ISecurityToBlock
+    public partial class SecurityToBlock : Weldalio.Context.Misc.ISecurityToBlock
     {
         public static readonly SecurityToBlock instance = new SecurityToBlock();
 

@@ -50,5 +50,18 @@ namespace Weldalio.Sdk
         compare_sh_hk = 38,
         sh_stocks_through_page = 39,
         index_futures = 40,
+        // The title bar's answers to the application command (059 TitleBarWidget.HandleCommandRespond; Ruling 3:
+        // the next free numbers).
+        CheckUpdate = 41,
+        ShowAbout = 42,
+        TelnoRex = 43,
+        LogQuery = 44,
+        TopiclyNews = 45,
+        ServerQuery = 46,
+        // The context's commands send these (059 SupportCommand, SystemSettingCommand, FunctionCommand): the
+        // title bar's about box, its settings window (what LogQuery opens) and its notification centre.
+        cmd_about = ShowAbout,
+        cmd_settings = LogQuery,
+        cmd_msg_review = ServerQuery,
     }
 }

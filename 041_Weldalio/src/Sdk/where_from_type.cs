@@ -77,5 +77,9 @@ namespace Weldalio.Sdk
         other_page = 55,
         // A security picked in a table header's search box (108 SecuritySearch; Ruling 3: the next free number).
         gs = 56,
+        // A page opened through the context's page command, and a jump from the title bar's stock detail
+        // (059 PageCommand, TitleBarWidget; Ruling 3: the next free numbers).
+        other = 57,
+        product_adapter = 58,
     }
 }

@@ -62,6 +62,35 @@ namespace Weldalio.Core
         public static DataCenter Current { get; } = new DataCenter();
         public static IDataAccessor DataAccessor => Weldalio.Api.Quotes.Protocols.Api.DataCenterService.Current.DataAccessor;
         const int HeatBeatTimeLimitSeconds = 30;
+
+        private static int _initMarketDataService = 0;
+        /// <summary>
+        /// Loads the market table from its file beside the program into the market-data registry, at most
+        /// once per process (a missing file or a failed load is not retried). 023's copy of this class
+        /// holds it.
+        /// </summary>
+        public void InitMarketDataService()
+        {
+            if (Interlocked.Exchange(ref _initMarketDataService, 1) == 1)
+            {
+                return;
+            }
+
+            try
+            {
+                var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, App.Text.StringTable.Text313());
+                if (!File.Exists(path))
+                {
+                    return;
+                }
+
+                Weldalio.MarketData.Registry.MarketDataService.Instance.InitializeFromString(File.ReadAllText(path));
+            }
+            catch (Exception e)
+            {
+                Protocols.Logger.Error(App.Text.StringTable.Text314() + e.Message, true);
+            }
+        }
         private DateTime HeatBeatTime { get; set; } = DateTime.Now;
 
         /// <summary>

@@ -5,7 +5,8 @@ namespace Weldalio.Core.Interfaces.Ability.Block
     public enum BlockType
     {
         Market = 0,//市场代码
-        Concept = 1//概念代码
+        Concept = 1,//概念代码
+        Theme = 2,
     }
 
     /// <summary>
