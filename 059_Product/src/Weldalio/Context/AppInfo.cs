@@ -74,7 +74,7 @@ namespace Weldalio.Context
             }
         }
 
-        private void OnLanguageChanged(LanguageType lang_id)
+        private void OnLanguageChanged(string lang_id)
         {
             _currentCultureChanged?.Invoke(CurrentCulture);
         }

@@ -1,6 +1,7 @@
 using Weldalio.Context;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Sylelia;
+using Weldalio.CompositeControl;
 using Weldalio.Util;
 
 namespace Weldalio.Context
