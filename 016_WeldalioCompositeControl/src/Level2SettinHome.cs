@@ -6,6 +6,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
+using Weldalio.Core.Auth.V1;
 using static Weldalio.Sdk.NewProtocol;
 
 namespace Weldalio.CompositeControl
@@ -30,7 +31,7 @@ namespace Weldalio.CompositeControl
             }
 
             string iconFile = imagePath + "/UserIcon.gif";
-            string iconUrl = CurrentToken.Info.UserAvatarUrl;
+            string iconUrl = CurrentToken.Info.GetUserAvatarUrl();
 
             Image userImage = null;
             try

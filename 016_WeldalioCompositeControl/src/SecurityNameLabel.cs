@@ -2,6 +2,7 @@ using Weldalio.Core;
 using GalvoLin;
 using GalvoLin.Abstractions;
 using Weldalio.Sdk;
+using Weldalio.Sdk.StockWarn;
 using PageNames = Weldalio.Context.Misc.PageNames;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
@@ -177,7 +178,7 @@ namespace Weldalio.CompositeControl
                 _security = value;
                 // The bell always gets the same security as the label, so alerts follow the row's
                 // security.
-                bell.security = _security;
+                bell.Security = _security;
             }
         }
         

@@ -2,6 +2,7 @@ using Flight.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
+using InnerUser = Flight.Util.InnerUser;
 using System;
 using System.IO;
 using System.Linq;
@@ -172,8 +173,8 @@ namespace Weldalio.CompositeControl
 
 		private void InitMain()
 		{
-			GridExtension.AddRows(gridMain, new GridLength(1.0, GridUnitType.Star));
-			GridExtension.AddColumns(gridMain, new GridLength(1.0, GridUnitType.Star), new GridLength(1.0, GridUnitType.Star));
+			Weldalio.Sdk.GridExtension.AddRows(gridMain, new GridLength(1.0, GridUnitType.Star));
+			Weldalio.Sdk.GridExtension.AddColumns(gridMain, new GridLength(1.0, GridUnitType.Star), new GridLength(1.0, GridUnitType.Star));
 			Grid grid = new Grid
 			{
 				VerticalAlignment = VerticalAlignment.Stretch,
@@ -206,7 +207,7 @@ namespace Weldalio.CompositeControl
 			{
 				// The 40-unit button row is appended only for an unsigned user, so the text takes
 				// the whole window otherwise.
-				GridExtension.AddRow(gridMain, new GridLength(40.0));
+				Weldalio.Sdk.GridExtension.AddRow(gridMain, new GridLength(40.0));
 				GridExtension.AddChildFLight(gridMain, grid, 0, 1, 2, 1);
 			}
 		}
