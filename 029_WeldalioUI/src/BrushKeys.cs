@@ -782,6 +782,10 @@ namespace Weldalio.UI
         /// </summary>
         public static string TextHighlight { get; } = "Brush.TextHighlight";
         /// <summary>
+        /// 强调色边框: the accent colour (the theme's highlight), as the futures news bar names it
+        /// </summary>
+        public static string AccentBorder { get; } = "Brush.TextHighlight";
+        /// <summary>
         /// 高光
         /// </summary>
         public static string HighLight { get; } = "Brush.HighLight";
