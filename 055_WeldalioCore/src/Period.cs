@@ -86,6 +86,29 @@ namespace Weldalio.Core
         }
 
         /// <summary>
+        /// The number a user types for the period in the keyboard elf ("31" one minute ... "39"
+        /// season, as 041's older Weldalio.Sdk.Period gives it); empty for custom periods, year
+        /// and the others.
+        /// </summary>
+        public string NubmerKey
+        {
+            get
+            {
+                if (IsCustom) return string.Empty;
+                if (Equals(Periods.one_min)) return "31";
+                if (Equals(Periods.five_min)) return "32";
+                if (Equals(Periods.fifteen_min)) return "33";
+                if (Equals(Periods.thirty_min)) return "34";
+                if (Equals(Periods.sixty_min)) return "35";
+                if (Equals(Periods.season)) return "39";
+                if (Equals(Periods.month)) return "38";
+                if (Equals(Periods.week)) return "37";
+                if (Equals(Periods.day)) return "36";
+                return string.Empty;
+            }
+        }
+
+        /// <summary>
         /// A short key such as "M15", "DAY" or, for a custom id, "D5" and "Y2".
         /// </summary>
         public string Key

@@ -347,7 +347,7 @@ namespace Weldalio.UI.Controls
                 HorizontalAlignment = HorizontalAlignment.Left,
                 VerticalAlignment = VerticalAlignment.Center,
             };
-            _titleBlock.SetFontSizeKey(FontKeys.Normal);
+            _titleBlock.SetFontSizeKey(_titleFontSize);
             _titleBlock.SetForegroundKey(BrushKeys.C1);
             _titlePanel.Children.Add(_titleBlock);
 
@@ -852,6 +852,21 @@ namespace Weldalio.UI.Controls
         }
 
         public Button CloseButton => _btnClose;
+
+        private string _titleFontSize = FontKeys.Normal;
+
+        /// <summary>
+        /// The font size key of the title (FontKeys.Normal unless a caller sets another).
+        /// </summary>
+        public string TitleFontSize
+        {
+            get { return _titleFontSize; }
+            set
+            {
+                _titleFontSize = value;
+                _titleBlock?.SetFontSizeKey(value);
+            }
+        }
 
         public bool ShowCloseButton
         {

@@ -1,4 +1,5 @@
 using Weldalio.Sdk;
+using Weldalio.UI;
 using Microsoft.Xaml.Behaviors;
 using System;
 using System.Windows;

@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 using Weldalio.Sdk;
 using Weldalio.Context.Misc;
 using Weldalio.Sdk.ModuleModel;
+using NotifyUiArgs = Weldalio.Sdk.NotifyUiArgs;
 using System.Windows.Input;
 using System.Windows.Media;
 

@@ -522,7 +522,7 @@ namespace Weldalio.Widgets.NewElfKeyBoard
 
         List<QuoteField> req_fields = new List<QuoteField>()
         {
-           DataModel.Business.QuoteFields.security_name
+           QuoteFields.security_name
         };
         /// <summary>
         /// InitPool runs from the base constructor, before derived-class constructor bodies, so it
@@ -634,7 +634,7 @@ namespace Weldalio.Widgets.NewElfKeyBoard
                 object name = "--";
                 // Securities without a name field, or with a null name, are left out of the
                 // result.
-                if (it.Value.TryGetValue(DataModel.Business.QuoteFields.security_name, out name) && name != null)
+                if (it.Value.TryGetValue(QuoteFields.security_name, out name) && name != null)
                 {
                     PoolResultCache?.Add(new CodeListItem(it.Key.Market.ToString(), it.Key.Code.ToString(), name.ToString(), it.Key.Code.ToString()) { SpecialTag = special });
                 }
@@ -647,7 +647,7 @@ namespace Weldalio.Widgets.NewElfKeyBoard
             List<QuoteField> list22 = new List<QuoteField>()
             {
 
-               DataModel.Business.QuoteFields.security_name
+               QuoteFields.security_name
             };
             var reply = new RealtimeReplyData((await Sdk.NewProtocol.DataCenter.RequestRealtimeV2(security, list22)).FirstOrDefault(), security, list22);
             return reply;
