@@ -40,11 +40,13 @@ namespace Product.B2B
         }
 
         /// <summary>
-        /// Composes the exported modules and registers the products of this assembly.
+        /// Composes the exported modules, registers the products of this assembly and the plug-in
+        /// directors (as Voyager's LoadAssemblysInterface does).
         /// </summary>
         private static void StartModuleHost()
         {
             ModuleHost.InjectProct(ModuleHost.GetTypesByInterfaceFromFile<IProduct>(Assembly.GetExecutingAssembly()));
+            Weldalio.Plugins.PluginHelps.RegistPluguins(WeldalioContextHelper.WeldalioContext);
             ModuleHost.start();
         }
     }

@@ -36,7 +36,7 @@ namespace Weldalio.Plugins
         {
             // The general settings type also fills the secure-settings slot;
             // BalanceDataAnalysisMTSecureSettings is not used here.
-            var DataAnalysisMTPlugin = new DataAnalysisMTPlugin<BalanceDataAnalysisMTOptions, BalanceDataAnalysisMTGeneralSettings, BalanceDataAnalysisMTGeneralSettings>(director);
+            var DataAnalysisMTPlugin = new Weldalio.Plugins.DataAnalysisMTPlugin<BalanceDataAnalysisMTOptions, BalanceDataAnalysisMTGeneralSettings, BalanceDataAnalysisMTGeneralSettings>(director);
             // The generic analysis plugin shows the margin-balance chart only after SetAnalysis
             // selects it; without the call it has no analysis set.
             DataAnalysisMTPlugin.SetAnalysis(DataAnalysis.Balance);
