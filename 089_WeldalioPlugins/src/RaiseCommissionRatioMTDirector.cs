@@ -69,7 +69,7 @@ namespace Weldalio.Plugins
                 Director = director,
                 SortField = QuoteFields.commission_ratio,
                 SortOrder = SortOrder.Descending,
-                SpecialColumn = new RankDataColumn(nameof(SecurityRankItemDataValue.CommissionRatio), typeof(SecurityRankItemDataValue))
+                SpecialColumn = new RankDataColumn("CommissionRatio", typeof(SecurityRankItemDataValue))
                 {
                     Name = "委比",
                     Field = QuoteFields.commission_ratio,
@@ -88,7 +88,7 @@ namespace Weldalio.Plugins
                 PluginGuid = pluginGuid,
                 SortField = QuoteFields.commission_ratio,
                 SortOrder = SortOrder.Descending,
-                SpecialColumn = new RankDataColumn(nameof(SecurityRankItemDataValue.CommissionRatio), typeof(SecurityRankItemDataValue))
+                SpecialColumn = new RankDataColumn("CommissionRatio", typeof(SecurityRankItemDataValue))
                 {
                     Name = "委比",
                     Field = QuoteFields.commission_ratio,

@@ -68,7 +68,7 @@ namespace Weldalio.Plugins
                 Director = director,
                 SortField = QuoteFields.rise_percentage,
                 SortOrder = SortOrder.Descending,
-                SpecialColumn = new RankDataColumn(nameof(SecurityRankItemDataValue.SecurityRise), typeof(SecurityRankItemDataValue))
+                SpecialColumn = new RankDataColumn("SecurityRise", typeof(SecurityRankItemDataValue))
                 {
                     Name = "涨幅%",
                     Field = QuoteFields.rise_percentage,
@@ -87,7 +87,7 @@ namespace Weldalio.Plugins
                 PluginGuid = pluginGuid,
                 SortField = QuoteFields.rise_percentage,
                 SortOrder = SortOrder.Descending,
-                SpecialColumn = new RankDataColumn(nameof(SecurityRankItemDataValue.SecurityRise), typeof(SecurityRankItemDataValue))
+                SpecialColumn = new RankDataColumn("SecurityRise", typeof(SecurityRankItemDataValue))
                 {
                     Name = "涨幅%",
                     Field = QuoteFields.rise_percentage,
