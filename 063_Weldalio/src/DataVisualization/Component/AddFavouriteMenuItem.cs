@@ -3,6 +3,7 @@ using System.Windows.Controls;
 using Weldalio.Core;
 
 using Weldalio.Sdk;
+using Weldalio.Sdk.SelfStockExtention;
 using Weldalio.DataVisualization.Interface;
 
 
@@ -53,7 +54,7 @@ namespace Weldalio.DataVisualization.Component
         {
             this.period = period;
             this.security = security;
-            Visibility = (SelfStock.Contains(security)) ?
+            Visibility = (NewProtocol.SelfStock.Contains(security)) ?
                           Visibility.Collapsed : Visibility.Visible;
             return;
         }
