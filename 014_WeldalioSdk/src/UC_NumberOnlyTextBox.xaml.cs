@@ -23,27 +23,7 @@ namespace Weldalio.Sdk
             this.SetResourceReference(StyleProperty, typeof(TextBox));
             this.ToolTip = "设置范围:"+_min.ToString()+"-"+_max.ToString();
 
-            this.LostFocus += (sender, e) =>
-            {
-                // Any non-numeric text, including empty text, falls back to _min when focus
-                // leaves.
-                int count = 1;
-                if (int.TryParse(Text, out count))
-                {
-                    if (count> _max)
-                    {
-                        Text = _max.ToString();
-                    }
-                    if (count < _min)
-                    {
-                        Text = _min.ToString();
-                    }
-                }
-                else
-                {
-                    Text = _min.ToString();
-                }
-            };
+            this.LostFocus += (sender, e) => CheckParam();
 
             this.PreviewKeyDown += (sender, e) =>
             {
@@ -65,6 +45,30 @@ namespace Weldalio.Sdk
             this.TextChanged += TextChangedEventHandler;
             // Turning off the input method keeps composed text from bypassing the digit filter.
             System.Windows.Input.InputMethod.SetIsInputMethodEnabled(this, false);
+        }
+        /// <summary>
+        /// Applies the range when focus leaves, and when a dialog checks its boxes before reading them.
+        /// </summary>
+        public void CheckParam()
+        {
+            // Any non-numeric text, including empty text, falls back to _min when focus
+            // leaves.
+            int count = 1;
+            if (int.TryParse(Text, out count))
+            {
+                if (count> _max)
+                {
+                    Text = _max.ToString();
+                }
+                if (count < _min)
+                {
+                    Text = _min.ToString();
+                }
+            }
+            else
+            {
+                Text = _min.ToString();
+            }
         }
         /// <summary>
         /// Clamps on every change. Writing Text raises TextChanged again, but the clamped value is

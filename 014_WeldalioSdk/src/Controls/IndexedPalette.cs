@@ -156,14 +156,23 @@ namespace Weldalio.Sdk.Controls
             Content = MainDoc;
         }
 
-        private void InitColor<T>() where T : Shape, new()
+        /// <summary>
+        /// The 12-colour trend palette (TrendBrushKeys); the key argument is not read. The handler's
+        /// sender is the clicked shape, whose Fill is the chosen brush.
+        /// </summary>
+        public IndexedPalette(RoutedEventHandler hander, string key) : this(hander)
+        {
+            InitColor<Ellipse>(true);
+        }
+
+        private void InitColor<T>(bool trend = false) where T : Shape, new()
         {
             wrap_panel.Children.Clear();
             EllipseList.Clear();
             // Each cell is 30 wide plus a 2 margin on each side, so 34; a width of 136 fits four
             // per row, giving five rows for twenty colours.
-            int start_index = 0, count = 20;
-            wrap_panel.Width = 136;
+            int start_index = 0, count = trend ? 12 : 20;
+            wrap_panel.Width = trend ? 102 : 136;
             for (int i = start_index; i < start_index + count; i++)
             {
                 Border out_circle = new Border()
@@ -206,7 +215,7 @@ namespace Weldalio.Sdk.Controls
                     else
                     {
                         SelectedBrushIndex = brush_index;
-                        SelectedBrushIndexChaged?.Invoke(TargetLable, new RoutedEventArgs());
+                        SelectedBrushIndexChaged?.Invoke(trend ? sender : TargetLable, new RoutedEventArgs());
                     }
                 };
 
@@ -227,7 +236,7 @@ namespace Weldalio.Sdk.Controls
                     MakeUnFocus(brush_index);
                 };
 
-                color_circle.SetResourceReference(Shape.FillProperty, IndexToBrushKey(i));
+                color_circle.SetResourceReference(Shape.FillProperty, trend ? TrendBrushKeys[i] : IndexToBrushKey(i));
                 color_circle.SetResourceReference(Shape.StrokeProperty, BrushKeys.Transparent);
                 wrap_panel.Children.Add(out_circle);
                 EllipseList.Add(color_circle);

@@ -249,6 +249,17 @@ namespace Weldalio.UI.Controls
         }
 
         /// <summary>
+        /// Gives the grid this many more columns and rows (default definitions), for children placed by AddChild.
+        /// </summary>
+        public static void AddColumnsRows(this Grid grid, int columns, int rows)
+        {
+            for (int i = 0; i < columns; i++)
+                grid.ColumnDefinitions.Add(new ColumnDefinition());
+            for (int i = 0; i < rows; i++)
+                grid.RowDefinitions.Add(new RowDefinition());
+        }
+
+        /// <summary>
         /// The name the trading controls add their grid children by; the same as AddChild.
         /// </summary>
         public static void AddChildFLight(this Grid grid, UIElement element, int column, int row, int column_span = 1, int row_span = 1)

@@ -1,14 +1,31 @@
 using System;
+using System.Collections.Generic;
 
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// One buy/sell point of the user's trades that the trade client reports and the charts mark.
-    /// Only the time that the trend requests check is held here; the point's other fields come with
-    /// the files that read them (the chart marks, the history repair), which are still out.
+    /// One buy/sell point of the user's trades that the trade client reports and the charts mark:
+    /// its time, its fills as the chart's icon and tip read them, and the orders behind it.
     /// </summary>
     public class TradePoint
     {
         public DateTime time;
+
+        /// <summary>The tip's heading.</summary>
+        public string Title;
+
+        /// <summary>1 for a buy, 2 for a sell (the trade client's operate code).</summary>
+        public int m_lOperate;
+
+        /// <summary>The filled amount (0 for an order that did not fill) and its price.</summary>
+        public long m_lAmount;
+
+        public double m_dPrice;
+
+        /// <summary>The orders of this point, one row each in its tip.</summary>
+        public List<TradePointDetail> details = new List<TradePointDetail>();
+
+        /// <summary>The icon the intraday chart draws for this point.</summary>
+        public TradePointDrawingInfo drawingInfo;
     }
 }

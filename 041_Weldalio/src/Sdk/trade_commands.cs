@@ -75,6 +75,12 @@ namespace Weldalio.Sdk
             call_xia_dan(string.Empty, string.Empty, string.Empty);
         }
 
+        /// <summary>
+        /// The buy/sell-point login (the chart's "登录交易"): the order client is brought up, or started, for the
+        /// user to log in; the security's points are drawn once trading is logged in.
+        /// </summary>
+        public void DoBSTShowXiadan(Weldalio.Core.Security security) => DoShowXiadan();
+
         /// <summary>Brings the order window up, or starts the client with the command line made by <see cref="MakeXiadanCmd"/>.</summary>
         public void call_xia_dan2(string command)
         {

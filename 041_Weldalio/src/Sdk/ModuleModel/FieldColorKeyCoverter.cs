@@ -455,7 +455,9 @@ namespace Weldalio.Sdk.ModuleModel
             //正常的着色
             Normal = 1,
             //不是系统着色
-            NotSystemSet = 2
+            NotSystemSet = 2,
+            //实时行情的着色（统计表的证券行），不读用户的列表着色
+            RealTime = 3
         }
     }
 }

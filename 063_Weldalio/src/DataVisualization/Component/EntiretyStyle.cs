@@ -32,11 +32,11 @@ namespace Weldalio.DataVisualization.Component
     }
 
     /// <summary>
-    /// Per-cell format and colour rules.
+    /// Per-cell format and colour rules, in the SDK converters' terms (FieldTextConverter, FieldColorKeyCoverter read them).
     /// </summary>
     public class CellDataStyle
     {
-        public FieldValueFormat FieldValueFormat { get; set; }
-        public FieldValueColor FieldValueColor { get; set; }
+        public Weldalio.Sdk.ModuleModel.FieldValueFormat FieldValueFormat { get; set; }
+        public Weldalio.Sdk.ModuleModel.FieldValueColor FieldValueColor { get; set; }
     }
 }

@@ -756,7 +756,6 @@ namespace Weldalio.Widgets
                         {
                             if (se.color_index >= 0 && se.color_index < 3)
                             {
-                                Weldalio.Sdk.Controls.IndexedPalette.ReleaseBrushKey(se.color_index);
                                 int index = list_color_index.IndexOf(se.color_index);
                                 list_color_index.Remove(se.color_index);
                                 if (index >= 0 && index < list_over_lap_candle.Count && se._se == list_over_lap_candle[index]._Security)

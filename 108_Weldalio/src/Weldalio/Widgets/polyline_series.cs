@@ -122,6 +122,12 @@ namespace Weldalio.Widgets
         /// </summary>
         public Dictionary<DateTime, FrameworkElement> ExtraTips = new Dictionary<DateTime, FrameworkElement>();
 
+        /// <summary>
+        /// The area under the line is filled down to the plot's bottom (the series colour fading
+        /// out), as 104's PolyLineVisual does for its IsCanDrawPath; an overlaid line is never filled.
+        /// </summary>
+        public bool IsCanDrawPath { get; set; }
+
         public Point polyline_point_to_drawing_point(polyline_point ppt, Point offset_point, double width, double height, double PlotAreaTop, double PlotAreaBottom)
         {
             double x = width * parent_canvas.axis_x.value_to_ratio(ppt.date_time) + offset_point.X;
@@ -199,6 +205,7 @@ namespace Weldalio.Widgets
 
             using (DrawingContext dc = RenderOpen())
             {
+                var drawn = new List<Point>();
                 var geometry = new StreamGeometry();
                 using (StreamGeometryContext line = geometry.Open())
                 {
@@ -214,6 +221,7 @@ namespace Weldalio.Widgets
                             continue;
                         }
                         Point at = place(point);
+                        drawn.Add(at);
                         // an up icon stands under its point, a down icon 16 px above it, both centred
                         if (ExtraTips.Count > 0 && ExtraTips.TryGetValue(point.date_time, out FrameworkElement tip) && tip is ChartSeriesIcon icon)
                         {
@@ -238,6 +246,20 @@ namespace Weldalio.Widgets
                     }
                 }
                 geometry.Freeze();
+                if (IsCanDrawPath && !over_lap && drawn.Count > 1)
+                {
+                    var area = new StreamGeometry();
+                    using (StreamGeometryContext ctx = area.Open())
+                    {
+                        ctx.BeginFigure(new Point(drawn[0].X, plot.Bottom), true, true);
+                        ctx.PolyLineTo(drawn, false, false);
+                        ctx.LineTo(new Point(drawn[drawn.Count - 1].X, plot.Bottom), false, false);
+                    }
+                    area.Freeze();
+                    var fill = new LinearGradientBrush(series_pen.Brush.OfStrength(OpacityKeys.Opacity1).Color,
+                        series_pen.Brush.OfStrength(OpacityKeys.Opacity0).Color, 90);
+                    dc.DrawGeometry(fill, null, area);
+                }
                 dc.DrawGeometry(null, series_pen, geometry);
             }
         }
