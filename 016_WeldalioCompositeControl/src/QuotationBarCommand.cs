@@ -13,6 +13,16 @@ namespace Weldalio.CompositeControl
         F10,
         LeftButtonClick,
         RightButtonClick,
-        Empty
+        Empty,
+        // The chart grid's tab commands (ChartGridWidget): the pressed trend and candle buttons, the diagnosis
+        // and more-periods tabs, and the period tabs by their period names.
+        TrendPressed,
+        CandlePressed,
+        Diagnostic,
+        MorePeriod,
+        multiple_period,
+        trend,
+        tick,
+        day
     }
 }

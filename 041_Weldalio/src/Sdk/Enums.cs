@@ -97,6 +97,9 @@ namespace Weldalio.Sdk
         button = action,
         // The stock warn's name for the click on a system icon (Ruling 3: the action of a click).
         ClickSystemDefinedIcon = action,
+        // The chart grid's names for the plain action of a menu choice (Ruling 3).
+        SYSMENU = action,
+        Normal = action
     }
 
     public enum BratenorInputDevice
@@ -126,6 +129,9 @@ namespace Weldalio.Sdk
         UnKnown = none,
         KeyboardMouse = 4,
         mouse_or_keyboard = KeyboardMouse,
+        // The chart grid's names for its right-click (system) menu and its tab clicks: the mouse (Ruling 3).
+        SYSMENU = mouse,
+        Input = mouse,
     }
 
     public enum BratenorUserInput
@@ -164,6 +170,8 @@ namespace Weldalio.Sdk
         unknown = none,
         Unknown = none,
         Right = 10,
+        // The chart grid's name for a choice in its right-click (system) menu: a click (Ruling 3).
+        SYSMENU = click,
     }
 
     public enum ChartGroupBarTypes

@@ -64,5 +64,10 @@ namespace Weldalio.Sdk
         /// Shows the candle chart's range statistic again from its stored start and end.
         /// </summary>
         void load_statistic_in_Candle();
+
+        /// <summary>
+        /// Shows or hides the moving-average lines of the chart shown (the quotation page's toggle).
+        /// </summary>
+        void change_ma_show();
     }
 }

@@ -115,5 +115,8 @@ namespace Weldalio.Sdk.ModuleModel
         trend_for_trade,
         // The trade trend pack's function (TradeTrendAndMaPack.weldalio_func); next free.
         株时间设置,
+        // The chart grid's trend group in the quotation page and in the waterfall view (ChartGridWidget); next free.
+        quotes,
+        waterfall,
     }
 }

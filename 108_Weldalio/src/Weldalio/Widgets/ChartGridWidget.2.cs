@@ -1,5 +1,6 @@
 using Weldalio.Core;
-using Weldalio.Core.Common.GraphicManager;
+using DrawLineTools_instance = Weldalio.Common.DrawLineTools_instance;
+using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

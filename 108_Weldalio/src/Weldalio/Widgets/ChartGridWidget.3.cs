@@ -4,7 +4,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Xml.Serialization;
 using Weldalio.Core;
+using DrawLineTools_instance = Weldalio.Common.DrawLineTools_instance;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
+using QuotationBar = Weldalio.CompositeControl.QuotationBar;
+using QuotationBarCommand = Weldalio.CompositeControl.QuotationBarCommand;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
@@ -43,8 +47,8 @@ namespace Weldalio.Widgets
                 // the previous security does not carry over.
                 candle_instance.get_instance().lock_candle_zoom_info.is_key_raised = false;  
                 //设置画线工具的证券对象
-                if (Sdk.DrawLineTools_instance.instance.draw_line_Widget != null)
-                    (Sdk.DrawLineTools_instance.instance.draw_line_Widget as Weldalio.Sdk.ModuleModel.ISecuritySettable).Security = value;
+                if (DrawLineTools_instance.instance.draw_line_Widget != null)
+                    (DrawLineTools_instance.instance.draw_line_Widget as Weldalio.Sdk.ModuleModel.ISecuritySettable).Security = value;
                 
                 // With a single trend chart and no tab controls in the chart tab bar, the trend
                 // chart is not reached by the tab switching and must receive the security
@@ -66,7 +70,7 @@ namespace Weldalio.Widgets
                 ClearStock_B(_security);
                 ClearHongKongStock(_security);
                 ClearUKStock(_security);
-                Sdk.DrawLineTools_instance.instance.m_overlap_control.cur_security = value;
+                DrawLineTools_instance.instance.m_overlap_control.cur_security = value;
 
                 // The auction state is refreshed only when the user setting show_action is "auto".
                 if (personal_center.instance.GetValue("function_set/information/show_action") == "auto")
@@ -448,14 +452,14 @@ namespace Weldalio.Widgets
                 // Line and cut drawing tools are armed only when this widget is visible and on the
                 // candle tab; in any other state the tool is reset to none, so a stale tool is not
                 // left active.
-                if (Sdk.DrawLineTools_instance.instance.draw_line_Widget == null) return  true;
+                if (DrawLineTools_instance.instance.draw_line_Widget == null) return  true;
 
-                if (this.IsVisible && Sdk.DrawLineTools_instance.instance.draw_line_Widget != null && tab.GetSelItemCommandName() == QuotationBarCommand.Candle)
+                if (this.IsVisible && DrawLineTools_instance.instance.draw_line_Widget != null && tab.GetSelItemCommandName() == QuotationBarCommand.Candle)
                 {
-                    (Sdk.DrawLineTools_instance.instance.draw_line_Widget as IDrawlingConfigurable).add_drawline = DrawLine.DrawLineType.line;
+                    (DrawLineTools_instance.instance.draw_line_Widget as IDrawlingConfigurable).add_drawline = DrawLine.DrawLineType.line;
                 }
                 else
-                    (Sdk.DrawLineTools_instance.instance.draw_line_Widget as IDrawlingConfigurable).add_drawline = DrawLine.DrawLineType.none;
+                    (DrawLineTools_instance.instance.draw_line_Widget as IDrawlingConfigurable).add_drawline = DrawLine.DrawLineType.none;
             }
             else if (code == "71"
                     || code == "HJFX"
@@ -463,13 +467,13 @@ namespace Weldalio.Widgets
                     || code == "HJFGX"
                     )
             {
-                if (Sdk.DrawLineTools_instance.instance.draw_line_Widget == null) return true;
-                if (this.IsVisible && Sdk.DrawLineTools_instance.instance.draw_line_Widget != null && tab.GetSelItemCommandName() == QuotationBarCommand.Candle)
+                if (DrawLineTools_instance.instance.draw_line_Widget == null) return true;
+                if (this.IsVisible && DrawLineTools_instance.instance.draw_line_Widget != null && tab.GetSelItemCommandName() == QuotationBarCommand.Candle)
                 {
-                    (Sdk.DrawLineTools_instance.instance.draw_line_Widget as IDrawlingConfigurable).add_drawline = DrawLine.DrawLineType.cut;
+                    (DrawLineTools_instance.instance.draw_line_Widget as IDrawlingConfigurable).add_drawline = DrawLine.DrawLineType.cut;
                 }
                 else
-                    (Sdk.DrawLineTools_instance.instance.draw_line_Widget as IDrawlingConfigurable).add_drawline = DrawLine.DrawLineType.none;
+                    (DrawLineTools_instance.instance.draw_line_Widget as IDrawlingConfigurable).add_drawline = DrawLine.DrawLineType.none;
             }
             else if (code == "F10")
             {

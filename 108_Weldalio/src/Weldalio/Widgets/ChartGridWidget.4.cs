@@ -1,5 +1,7 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
+using QuotationBar = Weldalio.CompositeControl.QuotationBar;
+using QuotationBarCommand = Weldalio.CompositeControl.QuotationBarCommand;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;

@@ -19,9 +19,13 @@ using Weldalio.UI.Controls;
 using Weldalio.DataModel;
 using Weldalio.Common;
 using Weldalio.Sdk;
+using QuotationBar = Weldalio.CompositeControl.QuotationBar;
+using QuotationBarCommand = Weldalio.CompositeControl.QuotationBarCommand;
 using Weldalio.Sdk.ModuleModel;
 using static Weldalio.Sdk.ConsoleCommands;
 using Weldalio.Core;
+using DrawLineTools_instance = Weldalio.Common.DrawLineTools_instance;
+using Weldalio.DataModel.Business;
 using Weldalio.Widgets;
 namespace Weldalio.Widgets
 {

@@ -7,6 +7,8 @@ using System.Windows.Controls;
 using Weldalio.Sdk;
 
 using Weldalio.Core;
+using DrawLineTools_instance = Weldalio.Common.DrawLineTools_instance;
+using Weldalio.DataModel.Business;
 
 using Weldalio.Core.Data;
 using Weldalio.Core.DataModel;
@@ -22,10 +24,6 @@ using Weldalio.UI;
 
 
 using Weldalio.Api.Quotes;
-using Weldalio.Api.Personalization;
-using Weldalio.Api.Quotes.Model;
-using Weldalio.Api.Quotes.Helpers;
-using Weldalio.Api.Quotes.Schema;
 
 using Weldalio.DataVisualization;
 using Weldalio.DataVisualization.Component;
@@ -35,7 +33,6 @@ using System.Windows.Media.Animation;
 using System.Web;
 using System.Text.Json;
 
-using Res = Weldalio.Sdk.ChartingResource;
 
 using static Weldalio.Sdk.UiTextExtension;
 
@@ -317,13 +314,13 @@ namespace Weldalio.Widgets {
                     // Usage is logged only when the trend chart is visible. Toggling from the
                     // candle view changes the state without logging.
                     if (trend_list[0].IsVisible) {
-                        Weldalio.Sdk.WeldalioBratenor.Current.SendActionAnywhere(25136, Weldalio.Sdk.PageNames.QuotationPage, Weldalio.Sdk.BratenorInputDevice.SYSMENU, Weldalio.Sdk.BratenorUserInput.SYSMENU, Weldalio.Sdk.BratenorBurying.SYSMENU, "个股.open_大单异动_工具"); // BRATENOR
+                        Weldalio.Sdk.WeldalioBratenor.Current.SendActionAnywhere(25136, Weldalio.Context.Misc.PageNames.QuotationPage, Weldalio.Sdk.BratenorInputDevice.SYSMENU, Weldalio.Sdk.BratenorUserInput.SYSMENU, Weldalio.Sdk.BratenorBurying.SYSMENU, "个股.open_大单异动_工具"); // BRATENOR
                     }
                 } else {
                     BigTradeWaring_instance.instance.IsOpenUnusualBigTrade = false;
                     personal_center.instance.SetValue("function_set/information/show_trend_bigtrade_push", "false", true);
                     if (trend_list[0].IsVisible) {
-                        Weldalio.Sdk.WeldalioBratenor.Current.SendActionAnywhere(25137, Weldalio.Sdk.PageNames.QuotationPage, Weldalio.Sdk.BratenorInputDevice.SYSMENU, Weldalio.Sdk.BratenorUserInput.SYSMENU, Weldalio.Sdk.BratenorBurying.SYSMENU, "个股.close_大单异动_工具"); // BRATENOR
+                        Weldalio.Sdk.WeldalioBratenor.Current.SendActionAnywhere(25137, Weldalio.Context.Misc.PageNames.QuotationPage, Weldalio.Sdk.BratenorInputDevice.SYSMENU, Weldalio.Sdk.BratenorUserInput.SYSMENU, Weldalio.Sdk.BratenorBurying.SYSMENU, "个股.close_大单异动_工具"); // BRATENOR
                     }
                 }
             };
@@ -351,15 +348,15 @@ namespace Weldalio.Widgets {
                         BigTradeWaring_instance.instance.big_trade_waring = ModuleModel.ModuleHost.CreateWidget(WidgetKeys.BigTradeWarining);
                         (BigTradeWaring_instance.instance.big_trade_waring as IBigTradeWaringSub).IsFirstDoSub = true;
                         BigTradeWaring_instance.instance.IsOpenBigTradePush = true;
-                        Weldalio.Sdk.WeldalioBratenor.Current.SendActionAnywhere(25139, Weldalio.Sdk.PageNames.QuotationPage, Weldalio.Sdk.BratenorInputDevice.SYSMENU, Weldalio.Sdk.BratenorUserInput.SYSMENU, Weldalio.Sdk.BratenorBurying.SYSMENU, "个股.open_全市场大单推送_工具"); // BRATENOR
+                        Weldalio.Sdk.WeldalioBratenor.Current.SendActionAnywhere(25139, Weldalio.Context.Misc.PageNames.QuotationPage, Weldalio.Sdk.BratenorInputDevice.SYSMENU, Weldalio.Sdk.BratenorUserInput.SYSMENU, Weldalio.Sdk.BratenorBurying.SYSMENU, "个股.open_全市场大单推送_工具"); // BRATENOR
                     } else if (!BigTradeWaring_instance.instance.IsOpenBigTradePush) {
                         (BigTradeWaring_instance.instance.big_trade_waring as IBigTradeWaringSub).IsFirstDoSub = false;
                         BigTradeWaring_instance.instance.IsOpenBigTradePush = true;
-                        Weldalio.Sdk.WeldalioBratenor.Current.SendActionAnywhere(25139, Weldalio.Sdk.PageNames.QuotationPage, Weldalio.Sdk.BratenorInputDevice.SYSMENU, Weldalio.Sdk.BratenorUserInput.SYSMENU, Weldalio.Sdk.BratenorBurying.SYSMENU, "个股.open_全市场大单推送_工具"); // BRATENOR
+                        Weldalio.Sdk.WeldalioBratenor.Current.SendActionAnywhere(25139, Weldalio.Context.Misc.PageNames.QuotationPage, Weldalio.Sdk.BratenorInputDevice.SYSMENU, Weldalio.Sdk.BratenorUserInput.SYSMENU, Weldalio.Sdk.BratenorBurying.SYSMENU, "个股.open_全市场大单推送_工具"); // BRATENOR
                     } else {
                         (BigTradeWaring_instance.instance.big_trade_waring as IBigTradeWaringSub).IsCancel = true;
                         BigTradeWaring_instance.instance.IsOpenBigTradePush = false;
-                        Weldalio.Sdk.WeldalioBratenor.Current.SendActionAnywhere(25140, Weldalio.Sdk.PageNames.QuotationPage, Weldalio.Sdk.BratenorInputDevice.SYSMENU, Weldalio.Sdk.BratenorUserInput.SYSMENU, Weldalio.Sdk.BratenorBurying.SYSMENU, "个股.close_全市场大单推送_工具"); // BRATENOR
+                        Weldalio.Sdk.WeldalioBratenor.Current.SendActionAnywhere(25140, Weldalio.Context.Misc.PageNames.QuotationPage, Weldalio.Sdk.BratenorInputDevice.SYSMENU, Weldalio.Sdk.BratenorUserInput.SYSMENU, Weldalio.Sdk.BratenorBurying.SYSMENU, "个股.close_全市场大单推送_工具"); // BRATENOR
                     }
                 };
 
