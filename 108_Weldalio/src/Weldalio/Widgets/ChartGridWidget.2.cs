@@ -418,7 +418,7 @@ namespace Weldalio.Widgets
             }
             trend_statistic.set_data(data);
             candleDrawingCanvas.add_statistic_graphi(this.selected_rect);
-            (trend_list[0] as IStatisticConfigurable).statistic += this.selected_rect;
+            (trend_list[0] as IStatisticConfigurable).add_statistic(this.selected_rect);
             // Mouse capture is released so the canvas stops tracking the drag that produced this
             // range.
             if (candleDrawingCanvas.IsMouseCaptured)
@@ -470,7 +470,7 @@ namespace Weldalio.Widgets
             drawline_instance.get_instance().start_time = data.start_timer;
             drawline_instance.get_instance().end_time = data.end_timer;
             candleDrawingCanvas.add_statistic_graphi(this.selected_rect);
-            (candle_list[0] as IStatisticConfigurable).statistic += this.selected_rect;
+            (candle_list[0] as IStatisticConfigurable).add_statistic(this.selected_rect);
             if (candleDrawingCanvas.IsMouseCaptured)
             {
                 candleDrawingCanvas.ReleaseMouseCapture();
@@ -508,7 +508,7 @@ namespace Weldalio.Widgets
             drawline_instance.get_instance().end_time = data.end_timer;
 
             candleDrawingCanvas.add_statistic_graphi(this.selected_rect);
-            (candle_list[0] as IStatisticConfigurable).statistic += this.selected_rect;
+            (candle_list[0] as IStatisticConfigurable).add_statistic(this.selected_rect);
             if (candleDrawingCanvas.IsMouseCaptured)
             {
                 candleDrawingCanvas.ReleaseMouseCapture();

@@ -21,6 +21,7 @@ using Weldalio.Common;
 using Weldalio.Sdk;
 using QuotationBar = Weldalio.CompositeControl.QuotationBar;
 using QuotationBarCommand = Weldalio.CompositeControl.QuotationBarCommand;
+using QuotationBarEventArgs = Weldalio.CompositeControl.QuotationBarEventArgs;
 using Weldalio.Sdk.ModuleModel;
 using static Weldalio.Sdk.ConsoleCommands;
 using Weldalio.Core;
@@ -234,14 +235,14 @@ namespace Weldalio.Widgets
                 demo.Content = window1;
                 demo.Owner = WeldalioWindow.GetParentWindow(this);
                 demo.SizeToContent = SizeToContent.WidthAndHeight;
-                System.Windows.Extensions.EnableEscapeQuit(demo);
+                demo.EnableEscapeQuit();
                 demo.EnableDragging();
                 demo.ShowInTaskbar = false;
                 demo.HideMaxAndMinBtn();
                 demo.Loaded += (sender1,e1)=>
                 {
                     WeldalioWindow window = sender1 as WeldalioWindow;
-                    window.CaptionBar.BorderThickness = Weldalio.Sdk.ThickNessHelper.zero;
+                    window.CaptionBar.BorderThickness = ThickNessHelper.zero;
                     window.ResizeMode = System.Windows.ResizeMode.NoResize;
                     window.SetTitleContent("自定义周期");
                 };

@@ -271,9 +271,9 @@ namespace Weldalio.Widgets {
             // The new value is taken from the trend chart alone and written to both charts, so
             // after one click they always agree even if they differed before.
             item_fckd.Click += (sender, e) => {
-                bool drap = (trend_list[0] as ModuleModel.i_set_dock_grid).is_can_move_float;
-                (trend_list[0] as ModuleModel.i_set_dock_grid).is_can_move_float = !drap;
-                (candle_list[0] as ModuleModel.i_set_dock_grid).is_can_move_float = !drap;
+                bool drap = (trend_list[0] as Sdk.ModuleModel.i_set_dock_grid).is_can_move_float;
+                (trend_list[0] as Sdk.ModuleModel.i_set_dock_grid).is_can_move_float = !drap;
+                (candle_list[0] as Sdk.ModuleModel.i_set_dock_grid).is_can_move_float = !drap;
                 personal_center.instance.SetValue("function_set/float_window/allow_drop", (!drap).ToString().ToLower(), true);
                 // drap holds the value before the toggle, so "关" is logged when dragging was on
                 // and is now being switched off.
@@ -345,7 +345,7 @@ namespace Weldalio.Widgets {
                     // subscription. With a widget that is open, it is cancelled, and the widget is
                     // kept for reuse.
                     if (BigTradeWaring_instance.instance.big_trade_waring == null) {
-                        BigTradeWaring_instance.instance.big_trade_waring = ModuleModel.ModuleHost.CreateWidget(WidgetKeys.BigTradeWarining);
+                        BigTradeWaring_instance.instance.big_trade_waring = Sdk.ModuleModel.ModuleHost.CreateWidget(WidgetKeys.BigTradeWarining);
                         (BigTradeWaring_instance.instance.big_trade_waring as IBigTradeWaringSub).IsFirstDoSub = true;
                         BigTradeWaring_instance.instance.IsOpenBigTradePush = true;
                         Weldalio.Sdk.WeldalioBratenor.Current.SendActionAnywhere(25139, Weldalio.Context.Misc.PageNames.QuotationPage, Weldalio.Sdk.BratenorInputDevice.SYSMENU, Weldalio.Sdk.BratenorUserInput.SYSMENU, Weldalio.Sdk.BratenorBurying.SYSMENU, "个股.open_全市场大单推送_工具"); // BRATENOR
@@ -547,7 +547,7 @@ namespace Weldalio.Widgets {
                 WeldalioBratenor.Current.SendActionInPage(24884, BratenorInputDevice.SYSMENU, BratenorUserInput.SYSMENU, BratenorBurying.SYSMENU, "超级盘口");
                 // Navigation goes through the main widget with the current security passed as
                 // keyboard-result arguments, as if it had been picked from the keyboard.
-                ModuleHost.Product.MainWidget.GotoPage(PageNames.SuperTradePage, args);
+                ModuleHost.Product.MainWidget.GotoPage(Weldalio.Context.Misc.PageNames.SuperTradePage, args);
             };
 
             MenuItem item_zhpm = new MenuItem();
@@ -705,14 +705,14 @@ namespace Weldalio.Widgets {
                                 if (trend_list[0].IsVisible) {
                                     // The check mark reflects whichever chart is visible. The
                                     // Click handler keeps the two charts in sync.
-                                    var tmp = (trend_list[0] as ModuleModel.i_set_dock_grid).is_can_move_float;
+                                    var tmp = (trend_list[0] as Sdk.ModuleModel.i_set_dock_grid).is_can_move_float;
                                     if (tmp) {
                                         mi.IsChecked = true;
                                     } else {
                                         mi.IsChecked = false;
                                     }
                                 } else {
-                                    var tmp = (candle_list[0] as ModuleModel.i_set_dock_grid).is_can_move_float;
+                                    var tmp = (candle_list[0] as Sdk.ModuleModel.i_set_dock_grid).is_can_move_float;
                                     if (tmp) {
                                         mi.IsChecked = true;
                                     } else {
