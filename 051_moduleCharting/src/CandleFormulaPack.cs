@@ -937,7 +937,7 @@ namespace Weldalio.Widgets
         /// of 250000 gives 10000, so a value of 35000 is shown as 3.5 followed by the ten-thousand
         /// suffix.
         /// </summary>
-        private double get_unit()
+        protected double get_unit()
         {
             int m_unit = 1;//乘以数量级别
 
@@ -1143,61 +1143,102 @@ namespace Weldalio.Widgets
                     }
                 }
 
-                // Third pass: each line is drawn by its type between OpenRender and CloseRender. A
-                // type with no branch here is silently not drawn.
-                foreach (var series in list_line)
-                {
-                    if (series.type == LineType.MIX)
-                    {
-                        DrawKLine(series.ListData, series.color);
-                        continue;
-                    }
-                    else if (series.type == LineType.Before_adjustment)
-                    {
-                        DrawAmericanKLine(series.ListData, series.color);
-                        continue;
-                    }
-                    else if (series.type == LineType.defult)
-                    {
-                        DrawCurve(series);
-                        continue;
-                    }
-                    else if (series.type == LineType.GSZF)
-                    {
-                        DrawColumn(series.ListData, series.schemes, series.color);
-                        continue;
-                    }
-                    else if (series.type == LineType.XJZF)  //新加的技术线类型-----柱形线
-                    {
-                        DrawColumn(series.ListData, series.schemes, series.color,true);
-                        continue;
-                    }
-                    else if (series.type == LineType.BDZBX)  //新加的技术线类型-----水平点线画横线
-                    {
-                        DrawStraightDotLine(series);
-                        continue;
-                    }
-                    else if (series.type == LineType.SPZBX)  //新加的技术线类型-----水平连线
-                    {
-                        DrawStraightLine(series);
-                        continue;
-                    }
-                    else if (series.type == LineType.WZZDY)  //新加的技术线类型-----在图上输出字符串(只显示最后有数据的那一天的)
-                    {
-                        DrawText(series);
-                        continue;
-                    }
-                    else if (series.type == LineType.DFL)  //新加的技术线类型-----画矩形
-                    {
-                        DrawDotRectangle(series);
-                        continue;
-                    }
-                }
+                DrawLines(list_line);
                 basic_series.CloseRender();
             }
             catch (Exception) { }
 
         }
+        /// <summary>
+        /// The main-chart form: the lines are laid over the candle chart's own axes, the x axis holding
+        /// the given scales and every line without an axis of its own spanning the candle range (high,
+        /// low), so the candles keep their axes.
+        /// </summary>
+        public void DrawPack(List<SeriesListPoint> list_line, List<DateTime> scales, double high, double low)
+        {
+            if (list_line == null)
+            {
+                return;
+            }
+            try
+            {
+                last_list_line = list_line;
+                if (parent_canvas.axis_x.is_empty())
+                {
+                    foreach (DateTime time in scales)
+                    {
+                        parent_canvas.axis_x.add(time);
+                    }
+                }
+                foreach (var seires in list_line)
+                {
+                    if (double.IsNaN(seires.ya_high))
+                    {
+                        seires.high = high;
+                        seires.low = low;
+                    }
+                }
+                basic_series.OpenRender();
+                DrawLines(list_line);
+                basic_series.CloseRender();
+            }
+            catch (Exception) { }
+        }
+
+        void DrawLines(List<SeriesListPoint> list_line)
+        {
+            // Third pass: each line is drawn by its type between OpenRender and CloseRender. A
+            // type with no branch here is silently not drawn.
+            foreach (var series in list_line)
+            {
+                if (series.type == LineType.MIX)
+                {
+                    DrawKLine(series.ListData, series.color);
+                    continue;
+                }
+                else if (series.type == LineType.Before_adjustment)
+                {
+                    DrawAmericanKLine(series.ListData, series.color);
+                    continue;
+                }
+                else if (series.type == LineType.defult)
+                {
+                    DrawCurve(series);
+                    continue;
+                }
+                else if (series.type == LineType.GSZF)
+                {
+                    DrawColumn(series.ListData, series.schemes, series.color);
+                    continue;
+                }
+                else if (series.type == LineType.XJZF)  //新加的技术线类型-----柱形线
+                {
+                    DrawColumn(series.ListData, series.schemes, series.color,true);
+                    continue;
+                }
+                else if (series.type == LineType.BDZBX)  //新加的技术线类型-----水平点线画横线
+                {
+                    DrawStraightDotLine(series);
+                    continue;
+                }
+                else if (series.type == LineType.SPZBX)  //新加的技术线类型-----水平连线
+                {
+                    DrawStraightLine(series);
+                    continue;
+                }
+                else if (series.type == LineType.WZZDY)  //新加的技术线类型-----在图上输出字符串(只显示最后有数据的那一天的)
+                {
+                    DrawText(series);
+                    continue;
+                }
+                else if (series.type == LineType.DFL)  //新加的技术线类型-----画矩形
+                {
+                    DrawDotRectangle(series);
+                    continue;
+                }
+            }
+        }
+
         /// <summary>
         /// 绘制水平点线
         /// </summary>

@@ -45,5 +45,6 @@ namespace Weldalio.Core
         HK_Plate_Info = 32772,
         HK_Find_Info = 32773,
         HK_Market_Info = 32774,
+        QTSJ_GPGGK = 32775, // 个股公告: the K-line notices (no file gives the id: the next free one)
     }
 }

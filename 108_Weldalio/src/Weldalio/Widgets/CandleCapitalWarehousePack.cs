@@ -298,16 +298,16 @@ namespace Weldalio.Widgets
         public override void UpdateTitleData(DateTime select_before_date, DateTime select_time)
         {
             // A chart that is not a tab sub-chart has no parent, so the title bar is filled on the
-            // chart itself instead of on its ChartGroupWidget.
+            // group the chart group gave the pack.
             ChartGroupWidget n = null;
             // 非tab子图的chart_navi没有parent
-            if (chart_navi().Parent != null)
+            if (parent_chart_navi.Parent != null)
             {
                 n = Helpers.get_nearest_parent_with_type<ChartGroupWidget>(parent_chart_navi);
             }
             else
             {
-                n = chart_navi();
+                n = parent_chart_Widget;
             }
 
             if (!kdj_dic.Any())

@@ -131,6 +131,17 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
+        /// Draws the cached result again on the chart's current range (after a theme change).
+        /// </summary>
+        public void Replot()
+        {
+            if (Cache_Caled_Data != null && parent_canvas.axis_y.ranges.Count > 0)
+            {
+                DrawMainPack(parent_canvas.axis_y.ranges[0].max, parent_canvas.axis_y.ranges[0].min);
+            }
+        }
+
+        /// <summary>
         /// Forwards ready-made title rows to the chart. If there is no parent chart, it does
         /// nothing.
         /// </summary>
@@ -241,7 +252,7 @@ namespace Weldalio.Widgets
                                     // Values are scaled by the unit for their type. For example,
                                     // 1,234,500 with a unit of 10000 is shown as 123.45 followed
                                     // by 万.
-                                    double unit = base.get_unit(item.Type);
+                                    double unit = base.get_unit();
                                     if (unit == 10000.0)
                                     {
                                         unit_str = "万";
@@ -451,7 +462,7 @@ namespace Weldalio.Widgets
                                     }
 
                                     string unit_str = "";
-                                    double unit = base.get_unit(item.Type);
+                                    double unit = base.get_unit();
                                     if (unit == 10000.0)
                                     {
                                         unit_str = "万";
@@ -690,7 +701,7 @@ namespace Weldalio.Widgets
                                         temp_percent = "%";
                                     }
                                     string unit_str = "";
-                                    double unit = base.get_unit(item.Type);
+                                    double unit = base.get_unit();
                                     if (unit == 10000.0)
                                     {
                                         unit_str = "万";

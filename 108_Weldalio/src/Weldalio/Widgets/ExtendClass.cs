@@ -195,6 +195,8 @@ namespace Weldalio.Widgets
         /// </summary>
         public double low = double.NaN;
         public double high = double.NaN;
+        /// <summary>The top of the line's own (right) axis; NaN for a line on the shared axis.</summary>
+        public double ya_high = double.NaN;
     }
 
 

@@ -72,7 +72,7 @@ namespace Weldalio.Widgets
             parent_canvas.SizeChanged += (sender, e) =>
             {
                 if (IsNeedReSize && parent_canvas.IsVisible)
-                    UpdateSeriseFromMainSeries(Security, is_need_plot: false);
+                    UpdateSeriseFromMainSeries(Security, false);
             };
         }
 

@@ -150,7 +150,7 @@ namespace Weldalio.Widgets
             _is_main_serise_in_group = is_main_series_in_group;
 
             bid_series.grid_lines_y_ratios = (uint)3;
-            bid_series.type = (TrendBasePack.families.avg_by_axis | TrendBasePack.families.range_by_axis);
+            bid_series.type = 2;
 
             bool is_size_init = false;
             // On becoming visible the panel takes back the chart's security and, once a size has
@@ -210,7 +210,7 @@ namespace Weldalio.Widgets
             double base_value = group_trend_pre_request_cache_dic[QuoteFields.prev_close].ValueAsDouble();
             if (double.IsNaN(base_value))
             {
-                (this.parent_canvas.axis_y as auto_precision_axis).set_single_range(double.NaN, double.NaN);
+                this.parent_canvas.axis_y.set_single_range(double.NaN, double.NaN);
                 parent_canvas.axes.replot();
             }
 
@@ -414,7 +414,7 @@ namespace Weldalio.Widgets
             {
                 max_value = 100;
             }
-            (this.rsi6_series.parent_canvas.axis_y as auto_precision_axis).set_single_range(min_value, max_value);
+            this.rsi6_series.parent_canvas.axis_y.set_single_range(min_value, max_value);
 
             parent_canvas.BeginEditMode();
             try

@@ -138,9 +138,9 @@ namespace Weldalio.Widgets
                     // would hold the whole day's volume.
                     if ((value.main_serise as IUSATradingStateSettable).UsaTradingState == USATradingState.EAft)
                     {
-                        var results = await DataCenterExtension.RequestTrendV2(Weldalio.Sdk.NewProtocol.DataCenter, ProtcolType.Spot, _security,
+                        var results = await DataCenterExtension.RequestTrendV2(Weldalio.Sdk.NewProtocol.DataCenter, _security,
                             "0", //返回0日，即今日的分时
-                            new HashSet<QuoteField>() { QuoteFields.transaction_volume }, true);
+                            new HashSet<QuoteField>() { QuoteFields.transaction_volume });
 
                         var timeConvert = Helpers.GetTimeConvertArg(_security, false, _security);
                         var trend_trend = new TrendReplyData(results, timeConvert);
