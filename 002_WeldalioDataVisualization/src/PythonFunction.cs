@@ -36,7 +36,7 @@ namespace Weldalio.DataVisualization
     /// styling and TA helpers to the script and collects their output in DicNameToOutPutValue for
     /// the chart.
     /// </summary>
-    public class PythonFunction
+    public class PythonFunction : PythonClass.IPythonFunction
     {
         /// <summary>
         /// Sections of a formula file that ReadPythonParam switches between on the "#Param",

@@ -7,13 +7,13 @@ namespace Weldalio.DataVisualization.PythonClass
         /// entry.
         /// </summary>
         private int color_index;
-        private PythonFunction parent_function;
+        private IPythonFunction parent_function;
         /// <summary>
         /// Palette indices handed out in turn to curves drawn without an explicit colour.
         /// </summary>
         private int[] color_array = new int[] { 7, 15, 13, 3, 6, 12, 1, 0 };
 
-        public Draw(PythonFunction parent)
+        public Draw(IPythonFunction parent)
         {
             parent_function = parent;
         }

@@ -5,9 +5,9 @@ namespace Weldalio.DataVisualization.PythonClass
     /// </summary>
     public class Fill
     {
-        private PythonFunction parent_function;
+        private IPythonFunction parent_function;
 
-        public Fill(PythonFunction parent)
+        public Fill(IPythonFunction parent)
         {
             parent_function = parent;
         }

@@ -2,9 +2,9 @@ namespace Weldalio.DataVisualization.PythonClass
 {
     public class Set
     {
-        private PythonFunction parent_function;
+        private IPythonFunction parent_function;
 
-        public Set(PythonFunction parent)
+        public Set(IPythonFunction parent)
         {
             parent_function = parent;
         }

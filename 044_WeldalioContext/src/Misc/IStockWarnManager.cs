@@ -70,6 +70,8 @@ namespace Weldalio.Context.Misc
         WarnData,
         WarnIcon,
         sf,
+        // Named by the chart's alert lines (a price-alert result, which they leave alone): the next free value.
+        PriceWarn,
     }
 
     /// <summary>

@@ -622,7 +622,7 @@ namespace Weldalio.Widgets
 						}
 					}
 
-					else if (seriesPack is CandleMainPack || seriesPack is CandleSCQXPack)
+					else if (seriesPack is CandleMainPack || seriesPack.pack_name == "SCQX")
 					{
 						if (seriesPack.GetType() == series_type)
 						{

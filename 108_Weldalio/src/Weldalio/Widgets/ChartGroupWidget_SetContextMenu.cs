@@ -657,7 +657,7 @@ namespace Weldalio.Widgets
                     // run synchronously.
                     item_warn.Click += async delegate (Object sender, RoutedEventArgs e)
                     {
-                        NewStockWarnController.Instance.AddWarnDialog(Security);
+                        new Weldalio.Sdk.StockWarn.StockWarnWindow() { Security = Security, SelectedIndex = 0 }.Show();
                         WeldalioBratenor.Current.SendActionExactPage(24915, PageNames.QuotationPage, BratenorInputDevice.Click, new BratenorUserInput(), new BratenorBurying(),
                             "股市预警", "右键");
                     };

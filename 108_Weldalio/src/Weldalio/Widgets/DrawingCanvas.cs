@@ -323,7 +323,7 @@ namespace Weldalio.Widgets
             if(Helpers.GetSpecialConfig(Weldalio.Sdk.Functions.EnablePriceWarn, false))
             {
                 drawline_instance.get_instance().get_cur_main_chart().canvas.axis_y.RangeChanged += LoadWarnLine;
-                NewStockWarnController.Instance.ResultTriggered += HandleCloseWarnLine;
+                Weldalio.Sdk.StockWarn.WarnController.Instance.WarnTriggered += HandleCloseWarnLine;
                 IsVisibleChanged += (sender,e) =>
                 {
                     if(!this.IsVisible)
@@ -1136,7 +1136,7 @@ namespace Weldalio.Widgets
                     {
                         // Only PriceUp and PriceDown alerts for the current security are shown.
                         // Enabled alerts are shown only while they are currently warning.
-                        if (warnData.WarnStatus != WarnStatus.Open || Warn.GetIsWarning(warnData))
+                        if (warnData.WarnStatus != WarnStatus.Open || GetIsWarning(warnData))
                         {
                             lstWarnData.Add(warnData);
                         }
@@ -1173,7 +1173,18 @@ namespace Weldalio.Widgets
             }
         }
 
-        private void HandleCloseWarnLine(object sender, AlertEventArgs e)
+        /// <summary>
+        /// An alert counts as warning while an unread result of the warn controller matches it on
+        /// code, market, result type and comment.
+        /// </summary>
+        private static bool GetIsWarning(WarnData warnData)
+        {
+            return Weldalio.Sdk.StockWarn.WarnController.Instance.WarnResultDataList.Any(result => result.IsBold
+                && result.StockCode == warnData.Security.Code.ToString() && result.Stockmarket == warnData.Security.Market.ToString()
+                && result.ResultType == Weldalio.Sdk.StockWarn.WarnConstants.WarnResultMap[warnData.warnType] && result.Comment == warnData.comment);
+        }
+
+        private void HandleCloseWarnLine(AlertEventArgs e)
         {
             if (this.IsVisible == false) { return; }
             if (!Helpers.GetSpecialConfig(Weldalio.Sdk.Functions.EnablePriceWarn, false))
@@ -1184,7 +1195,7 @@ namespace Weldalio.Widgets
             if (Security.IsNullOrBad(cur_security)) { return; }
             if (!cur_security.Equals(e.Security)) { return; }
             // PriceWarn results are ignored here.
-            if (e.type == ImageType.PriceWarn) { return; }
+            if (e.Type == Weldalio.Context.Misc.ImageType.PriceWarn) { return; }
 
             //开始判断价格警戒线类型警示信息
 
@@ -1196,7 +1207,7 @@ namespace Weldalio.Widgets
                     if (warnData.warnType == WarnType.GJSZ || warnData.warnType == WarnType.GJXD)
                     {
                         // An enabled alert that is no longer warning loses its line and its popup.
-                        if (warnData.WarnStatus == WarnStatus.Open && !Warn.GetIsWarning(warnData))
+                        if (warnData.WarnStatus == WarnStatus.Open && !GetIsWarning(warnData))
                         {
                             GraphicsWarnLine closeWarnLine = null;
                             foreach (Visual visual in this.graphicsList)

@@ -5,11 +5,13 @@ using System.Text.RegularExpressions;
 using CefSharp.WinForms;
 using System.IO;
 using System.Linq;
+using PythonClass = Weldalio.DataVisualization.PythonClass;
+using Draw = Weldalio.DataVisualization.PythonClass.Draw;
 
 namespace Weldalio.Widgets
 {
     //py函数类
-    public class PythonFunction
+    public class PythonFunction : PythonClass.IPythonFunction
     {
         string _python_name = "";
 
@@ -320,7 +322,7 @@ namespace Weldalio.Widgets
 
         public bool IsIndex()
         {
-            if (CurSecurity.Market.IsOneOf(new Weldalio.Core.Market[] { Weldalio.Core.Markets.ShanghaiIndex, Weldalio.Core.Markets.ShenzhenIndex }))
+            if (CurSecurity.Market.IsOneOf(new Weldalio.Core.Market[] { Weldalio.DataModel.Business.Markets.ShanghaiIndex, Weldalio.DataModel.Business.Markets.ShenzhenIndex }))
             {
                 return true;
             }

@@ -3392,7 +3392,7 @@ namespace Weldalio.Widgets
             editNoticeMenu.Header = "预警方式设置";
             editNoticeMenu.Click += (sender, e) =>
             {
-                Sdk.StockWarn.GetInstance.SetNoticeStyleDialog(System.Windows.Application.Current.MainWindow, _selectWarnData);
+                new Weldalio.Sdk.StockWarn.StockWarnWindow() { Security = _selectWarnData.Security, SelectedIndex = 0 }.Show();
                 var tempList = drawline_instance.get_instance().get_cur_page_DrawingCanvas().GraphicsList;
                 foreach (var item in tempList)
                 {
