@@ -16,7 +16,7 @@ namespace Weldalio.Sdk
     /// queued in <see cref="trader_instance.m_list_xiadan_queue"/>, which the window's arrival
     /// ("Inside_Msg" entries) and its login (the others) hand on.
     /// </summary>
-    public class trade_commands
+    public partial class trade_commands
     {
         public static trade_commands instance { get; } = new trade_commands();
 

@@ -1,0 +1,45 @@
+using System;
+using Weldalio.UI.Theming;
+
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// The trading-account menu's commands to the order client (016's <c>TradeAccountMenu</c>: an
+    /// account's order management and simulated trading).
+    /// </summary>
+    public partial class trade_commands
+    {
+        /// <summary>
+        /// An account's order management: the menu's command with the account's XML goes to the
+        /// order window. With no order window the client is started and the command waits in the
+        /// queue that its login hands on.
+        /// </summary>
+        public void WeiTuoMenu(string cmd, string accountXml)
+        {
+            SendToXiadan(cmd, accountXml);
+        }
+
+        /// <summary>
+        /// Simulated trading (模拟炒股): asked of the order client with the command under the name the
+        /// menu calls it by (no file gives another), brought up or started as <see cref="WeiTuoMenu"/> does.
+        /// </summary>
+        public void monichaogu()
+        {
+            SendToXiadan(nameof(monichaogu), string.Empty);
+        }
+
+        /// <summary>
+        /// Sends a command to the order window as the pages' fast calls do (shown, alerts closed);
+        /// starts the client first when it is not running.
+        /// </summary>
+        private void SendToXiadan(string cmd, string xml)
+        {
+            var handle = trader_instance.get_instance().handle_xiadan;
+            if (handle <= 0 || !WinApi.IsWindow((IntPtr)handle))
+            {
+                DoShowXiadan();
+            }
+            FastCallXiadanSingle(cmd, string.Empty, xml, false, true, true, false, handle, "0");
+        }
+    }
+}

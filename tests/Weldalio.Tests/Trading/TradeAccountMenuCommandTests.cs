@@ -1,0 +1,30 @@
+using Weldalio.Sdk;
+using Xunit;
+
+namespace Weldalio.Tests.Trading
+{
+    /// <summary>
+    /// The trading-account menu's entries (an account's order management, simulated trading) reach the
+    /// order client through trade_commands; with no order window they wait for its login.
+    /// </summary>
+    [Collection("trader_instance")]
+    public class TradeAccountMenuCommandTests
+    {
+        [Fact]
+        public void An_accounts_order_menu_and_simulated_trading_wait_for_a_missing_order_window()
+        {
+            var queue = trader_instance.get_instance().m_list_xiadan_queue;
+            while (queue.TryDequeue(out _)) { }
+            trader_instance.get_instance().handle_xiadan = 0;
+
+            trade_commands.instance.WeiTuoMenu("weituo_menu", "<account id=\"1\"/>");
+            trade_commands.instance.monichaogu();
+
+            var queued = queue.ToArray();
+            while (queue.TryDequeue(out _)) { }
+            Assert.Equal(2, queued.Length);
+            Assert.Equal(("weituo_menu", "", "<account id=\"1\"/>"), (queued[0].str_cmd, queued[0].str_StockCode, queued[0].str_XMLData));
+            Assert.Equal("monichaogu", queued[1].str_cmd);
+        }
+    }
+}
