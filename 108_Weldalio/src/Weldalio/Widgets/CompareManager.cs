@@ -18,8 +18,6 @@ using Weldalio.UI.Controls;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Util;
-using static Weldalio.Sdk.SecurityGrid;
-using static Weldalio.Sdk.WeldalioContext;
 using static Weldalio.Sdk.Helpers;
 using Weldalio.Core.Common;
 using Weldalio.Core.Interfaces;

@@ -210,7 +210,7 @@ namespace Weldalio.Widgets
             var sss = new WeldalioSecondaryBorderButton() { Margin = new Thickness(8, 0, 8, 0), ContentKey = "SecurityGrid.MultiStockPage.Couple", Size = WidgetSize.Small1, };
             // The layout picker is created up front but only shown inside a popup on the first
             // click.
-            layout = new layoutSelector(true, 4);
+            layout = new Weldalio.Common.layoutSelector(true, 4);
             sss.Click += CombBtn_Click;
             dock_header.AddChild(sss, Dock.Left);
 
@@ -287,7 +287,7 @@ namespace Weldalio.Widgets
             }
             // The picker is reset from CompareManager's current Rows and Columns on every open, so
             // it reflects changes made elsewhere. layoutInfo takes rows first, then columns.
-            layout.layout = new Weldalio.Sdk.layoutInfo(CompareManager.Instance.Rows, CompareManager.Instance.Columns);
+            layout.layout = new Weldalio.Common.layoutInfo(CompareManager.Instance.Rows, CompareManager.Instance.Columns);
             GridSelector.IsOpen = true;
         }
 
@@ -315,7 +315,7 @@ namespace Weldalio.Widgets
 
         private WeldalioSecondaryBorderButton IndexBtn;
 
-        layoutSelector layout;
+        Weldalio.Common.layoutSelector layout;
 
         readonly HashSet<string> trendIndicators = new HashSet<string>() { "均线","场景","支撑压力","布林","主力成本",
             "日K盘口异动", "指数", "3D盘面异动", "行情异动", "个股信号", "AI幻象", "事件照明", "趋势线段","节气", "未来线","方程对","逆时钟","艾略特波浪"};
