@@ -39,13 +39,15 @@ namespace Weldalio.DataVisualization.Interface
 
         bool is_have_cross_line { get; }
 
-        bool menu_is_show_cross_line { get; }
+        bool menu_is_show_cross_line { get; set; }
 
         void InitializeLayout();
 
         void InitFloatMask();
 
         void ShowChart(string packKey, string packName, bool isMain);
+
+        bool OnAddtionalEventSolution<T>(T Param);
 
         void RemoveChart(string packKey, string packName, bool isMain);
 

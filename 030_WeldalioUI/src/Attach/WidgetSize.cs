@@ -33,6 +33,11 @@ namespace Weldalio.UI.Attach
         /// <summary>
         /// 大模式，不带标准布局的边距
         /// </summary>
-        LargeNP
+        LargeNP,
+
+        /// <summary>
+        /// The multi-stock comparison bar's buttons (108 StockCompareBar): next free (Ruling 3).
+        /// </summary>
+        Small1
     }
 }

@@ -213,6 +213,8 @@ namespace Weldalio.Sdk
         ChartGroupBar01,
         // The chart of the quote table's chart tip (108 TipService): next free.
         NumberGrid5,
+        // The chart of each cell of 108's multi-stock comparison (ChartCoupleView): next free.
+        DEAL,
     }
 
     public enum ChartPostions

@@ -129,7 +129,7 @@ namespace Weldalio.Sdk
                                 // Unticking here raises Unchecked, which reports a deselection for
                                 // an item that was never reported as selected.
                                 item_checkbox.IsChecked = false;
-                                Tip.TippBox.Show("Common.TipBox.ReachMaxIndexNum", this);
+                                TippBox.Show("Common.TipBox.ReachMaxIndexNum", this);
 
                                 return;
                             }
@@ -211,7 +211,7 @@ namespace Weldalio.Sdk
                         if (sender is CheckBox item_checkbox && total_checkedcount > IndicatorParamterManager.GetInstance().DeputyIndicatorsLimit)
                         {
                             item_checkbox.IsChecked = false;
-                            Tip.TippBox.Show("Common.TipBox.ReachMaxIndexNum", this);
+                            TippBox.Show("Common.TipBox.ReachMaxIndexNum", this);
                             return;
                         }
                         OnSelectionChanged?.Invoke(true, item, GetIndicatorName(item), false);

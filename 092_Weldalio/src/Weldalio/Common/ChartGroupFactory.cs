@@ -6,10 +6,10 @@ namespace Weldalio.Common
 {
     /// <summary>
     /// Holds indicator presets and builds component lists and context menus for chart groups; the
-    /// component and menu getters read the embedded page configuration through
-    /// FuncComponentConfigManager.
+    /// component and menu getters (ChartGroupFactory.Components.cs) read the embedded page
+    /// configuration through FuncComponentConfigManager.
     /// </summary>
-    public class ChartGroupFactory
+    public partial class ChartGroupFactory
     {
         /// <summary>
         /// Created eagerly when the type is first used, so every caller of GetIntance shares the
@@ -93,65 +93,6 @@ namespace Weldalio.Common
             Sdk.indictorskeys.CandleBollMelviNexPack, Sdk.indictorskeys.CandleWrPack,
             Sdk.indictorskeys.CandleCciPack
             };
-
-
-        /// <summary>
-        /// Mini版走势图功能组件
-        /// </summary>
-        public List<IChartFunction> MiniTrendComponents
-        {
-            // Each read builds a new component list from the configuration instead of returning a
-            // cached one.
-            get { return FuncComponentConfigManager.Instance.GetTrendComponents(TrendComponentTypes.MiniTrendWithoutTool); }
-        }
-
-
-        /// <summary>
-        /// Mini版K线图功能组件
-        /// </summary>
-        public List<IChartFunction> MiniCandleComponents
-        {
-            get { return FuncComponentConfigManager.Instance.GetCandleComponents(CandleComponentTypes.MiniCandleWithoutTool); }
-        }
-
-        /// <summary>
-        /// Mini版走势图功能组件(去除浮窗)
-        /// </summary>
-        public List<IChartFunction> MiniTrendComponentsWithoutFloatWindow
-        {
-            get { return FuncComponentConfigManager.Instance.GetTrendComponents(TrendComponentTypes.MiniTrendWithoutFloatWindow); }
-        }
-
-
-        /// <summary>
-        /// Mini版K线图 功能组件(去除浮窗)
-        /// </summary>
-        public List<IChartFunction> MiniCandleComponentsWithoutFloatWindow
-        {
-            get { return FuncComponentConfigManager.Instance.GetCandleComponents(CandleComponentTypes.MiniCandleWithoutFloatWindow); }
-        }
-
-        /// <summary>
-        /// Mini版 走势图 右键菜单项
-        /// </summary>
-        /// <returns></returns>
-        public List<Control> MiniTrendMunuItems(List<IChartFunction> list)
-        {
-            return FuncComponentConfigManager.Instance.GetTrendMenuItems(TrendMenuItemsTypes.MiniTrend, list);
-        }
-
-
-        /// <summary>
-        /// Mini版 K线图 右键菜单项
-        /// </summary>
-        /// <returns></returns>
-        public List<Control> MiniCandleMunuItems(List<IChartFunction> list)
-        {
-            return FuncComponentConfigManager.Instance.GetCandleMenuItems(CandleMenuItemsTypes.MiniCandle, list);
-        }
-
-
-
 
         #endregion
     }

@@ -2,9 +2,7 @@ using System.Collections.Generic;
 
 using Weldalio.DataVisualization.Interface;
 using Weldalio.DataVisualization.Component;
-using Weldalio.DataVisualization.Component.UniversalComponent.DrawlineTool;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
-using Weldalio.DataVisualization.Component.TrendComponent.TrendAiTopBottom;
 using Weldalio.Sdk;
 using Weldalio.Util;
 using Weldalio.Core.Auth.V1;

@@ -12,7 +12,7 @@ using System.Windows.Controls;
 
 namespace Weldalio.Sdk
 {
-    public class IndicatorParamterManager : Weldalio.Util.Singleton<IndicatorParamterManager>
+    public partial class IndicatorParamterManager : Weldalio.Util.Singleton<IndicatorParamterManager>
     {
         /// <summary>
         /// Guards only the first creation of the singleton; the dictionaries it holds are read and

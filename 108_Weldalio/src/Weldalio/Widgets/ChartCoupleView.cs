@@ -271,11 +271,11 @@ namespace Weldalio.Widgets
                     {
                         if (!value.Contains(key))
                         {
-                            ChartGroup.Child.As<IChartGroupGetable>().CurrentChartGroup.RemoveChart(key, key);
+                            ChartGroup.Child.As<IChartGroupGetable>().CurrentChartGroup.RemoveChart(key, key, false);
                         }
                         else
                         {
-                            ChartGroup.Child.As<IChartGroupGetable>().CurrentChartGroup.ShowChart(key, key);
+                            ChartGroup.Child.As<IChartGroupGetable>().CurrentChartGroup.ShowChart(key, key, false);
                         }
                     }
                 }
@@ -304,7 +304,7 @@ namespace Weldalio.Widgets
                         }
                         else
                         {
-                            ChartGroup.Child.As<IChartGroupGetable>().CurrentChartGroup.RemoveChart(key, key);
+                            ChartGroup.Child.As<IChartGroupGetable>().CurrentChartGroup.RemoveChart(key, key, false);
                         }
                     }
                     else
@@ -315,7 +315,7 @@ namespace Weldalio.Widgets
                         }
                         else
                         {
-                            ChartGroup.Child.As<IChartGroupGetable>().CurrentChartGroup.ShowChart(key, key);
+                            ChartGroup.Child.As<IChartGroupGetable>().CurrentChartGroup.ShowChart(key, key, false);
                         }
                     }
                 }

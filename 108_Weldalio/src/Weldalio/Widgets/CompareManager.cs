@@ -12,6 +12,7 @@ using Newtonsoft.Json;
 using System.Windows.Input;
 using System.Windows.Interop;
 using Weldalio.Context;
+using Weldalio.Context.Misc;
 using Weldalio.DataModel.Business;
 using System.Linq.Expressions;
 using Weldalio.UI.Controls;
@@ -242,7 +243,7 @@ namespace Weldalio.Widgets
                 {
                     Instance.PopupButtonContent = "SecurityGrid.MultiStockPage.FullScreen";
                     Instance.PopupButtonTag = "down";
-                    WindowStockCompareWidget = new StockCompareWidget("window");
+                    WindowStockCompareWidget = new StockCompareWidget("window", MainChartStockCompareWidget?.ParentModule);
                     window = MakeWindow();
 
                     // Text typed in the pop-out is forwarded to its owner window so that keyboard
@@ -265,7 +266,7 @@ namespace Weldalio.Widgets
             }
             else
             {
-                WeldalioWindowExtension.HideLayer(window);
+                window?.HideLayer();
                 window?.Hide();
 
                 ModuleHost.Product.MainWidget.GotoPage(PageNames.MultiStockPage);
@@ -317,7 +318,7 @@ namespace Weldalio.Widgets
         {
 
             TipsWindow.Closing += TipsWindow_Closing;
-            TipsWindow.EscCloseWindowEvent = OnEscOrQuitHandler;
+            TipsWindow.EscCloseWindowEvent += OnEscOrQuitHandler;
             TipsWindow.CloseButton.PreviewMouseLeftButtonDown += CloseButton_PreviewMouseLeftButtonDown;
             TipsWindow.Loaded -= TipsWindow_Loaded;
         }

@@ -18,6 +18,7 @@ using Weldalio.Util;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 using IBlockSettable = Weldalio.Context.IBlockSettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
@@ -144,7 +145,7 @@ namespace Weldalio.Widgets
         public void OnKeyDownHappend(KeyEventArgs e)
         {
             int temp = -1;
-            if (e.IsKeyPack(Key.D4, ModifierKeys.Control) || e.IsKeyPack(Key.NumPad4, ModifierKeys.Control))
+            if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.D4, ModifierKeys.Control) || Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.NumPad4, ModifierKeys.Control))
             {
                 // 如果已经是这个模式就return
                 if (_Row == 2 && _Column == 2)
@@ -154,7 +155,7 @@ namespace Weldalio.Widgets
 
                 SetColumnAndRow(2, 2);
             }
-            else if (e.IsKeyPack(Key.D9, ModifierKeys.Control) || e.IsKeyPack(Key.NumPad9, ModifierKeys.Control))
+            else if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.D9, ModifierKeys.Control) || Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.NumPad9, ModifierKeys.Control))
             {
                 if (_Row == 3 && _Column == 3)
                 {
@@ -163,7 +164,7 @@ namespace Weldalio.Widgets
 
                 SetColumnAndRow(3, 3);
             }
-            else if (e.IsKeyPack(Key.D6, ModifierKeys.Control) || e.IsKeyPack(Key.NumPad6, ModifierKeys.Control))
+            else if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.D6, ModifierKeys.Control) || Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.NumPad6, ModifierKeys.Control))
             {
 
                 if (_Row == 4 && _Column == 4)
