@@ -114,7 +114,7 @@ namespace Weldalio.Widgets
                         Weldalio.Sdk.ModuleModel.Widget PRewidget = drawline_instance.get_instance().get_cur_main_chart_widget();
                         if (PRewidget != null)
                         {
-                            ChartGridWidget chartGroup = (PRewidget as ChartGroupWidget).chart_grid;
+                            Grid chartGroup = (PRewidget as ChartGroupWidget).chart_grid;
                             {
                                 foreach (ChartWidget chart in chartGroup.Children)
                                 {
