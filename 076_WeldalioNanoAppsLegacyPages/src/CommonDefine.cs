@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using Domain.Shared.Const;
 
 namespace Weldalio.NanoApps.LegacyPages
@@ -5,11 +7,21 @@ namespace Weldalio.NanoApps.LegacyPages
     /// <summary>
     /// The addresses of the information page's web tabs (ask-search, the news combination, breaking
     /// news, flash news, research reports): settings, read from the "InformationPage" section of
-    /// workspace/appsettings.json (ConfigurationManager); empty until that is loaded.
+    /// workspace/appsettings.json beside the program (ConfigurationManager, loaded here when nothing
+    /// loaded it yet); empty where the file lacks them.
     /// </summary>
     public static class CommonDefine
     {
-        private static string Setting(string key) => ConfigurationManager.Instance.Configuration?["InformationPage:" + key] ?? string.Empty;
+        private static string Setting(string key)
+        {
+            var manager = ConfigurationManager.Instance;
+            var path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "workspace", "appsettings.json");
+            if (manager.Configuration == null && File.Exists(path))
+            {
+                manager.Init(null, false, path);
+            }
+            return manager.Configuration?["InformationPage:" + key] ?? string.Empty;
+        }
 
         public static string raw_url_to_jump_iwencai_api => Setting("Iwencai");
 
