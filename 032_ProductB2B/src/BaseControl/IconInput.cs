@@ -1,6 +1,7 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
+using Weldalio.CompositeControl;
 using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;

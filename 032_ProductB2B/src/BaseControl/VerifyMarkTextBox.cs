@@ -4,7 +4,7 @@ namespace Product.B2B.BaseControl
     /// The plain-text input of VerifyControl, drawn with no border or background so the outer
     /// control's border shows through.
     /// </summary>
-    public class VerifyMarkTextBox : Weldalio.Sdk.Controls.WaterMarkTextBox
+    public class VerifyMarkTextBox : Weldalio.CompositeControl.WaterMarkTextBox
     {
         public VerifyMarkTextBox() : base("Product.LoginBox.Password")
         {
