@@ -95,7 +95,7 @@ namespace Product.B2B
                 {
                     // Uses the cryptographic generator so the layout cannot be predicted from a
                     // seed; the order changes on every construction.
-                    seed = RandomNumberGenerator.GetInt32(RandomTable.Count);
+                    using (var generator = RandomNumberGenerator.Create()) { var bytes = new byte[4]; generator.GetBytes(bytes); seed = (int)(BitConverter.ToUInt32(bytes, 0) % (uint)RandomTable.Count); }
                 }
                 while (!string.IsNullOrEmpty(outputList[seed])); //若该位置已有值，则重新生成位置
                 outputList[seed] = RandomTable[i];
