@@ -1,4 +1,4 @@
-using Weldalio.NanoApps.LegacyPages.TabNames;
+using static Weldalio.NanoApps.LegacyPages.TabNames;
 
 namespace Product.B2B.JalbeRio
 {

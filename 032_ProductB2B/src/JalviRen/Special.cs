@@ -1,5 +1,5 @@
 using Autofac;
-using Weldalio.NanoApps.LegacyPages.TabNames;
+using static Weldalio.NanoApps.LegacyPages.TabNames;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 

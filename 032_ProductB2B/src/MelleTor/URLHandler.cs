@@ -1,5 +1,5 @@
 using Weldalio.NanoApps.LegacyPages;
-using Weldalio.NanoApps.LegacyPages.TabNames;
+using static Weldalio.NanoApps.LegacyPages.TabNames;
 using System.Collections.Generic;
 
 namespace Product.B2B.MelleTor

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Weldalio.NanoApps.LegacyPages;
-using Weldalio.NanoApps.LegacyPages.TabNames;
+using static Weldalio.NanoApps.LegacyPages.TabNames;
 
 namespace Product.B2B.QuameNo
 {
