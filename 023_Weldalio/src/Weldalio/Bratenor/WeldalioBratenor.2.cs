@@ -23,7 +23,9 @@ namespace Weldalio.Bratenor
         PAGE = show,
         Async = action,
         // The name of a control's event (a click, or a setting's box reported as ticked) (Ruling 3).
-        Control = action
+        Control = action,
+        // The settings report's name for each setting sent with its current value (a status) (Ruling 3).
+        AttachParams = status
     }
 
     public enum BratenorUserInput

@@ -9,6 +9,10 @@ using System.Xml;
 using Jalsavan.Sdk;
 using static Weldalio.Sdk.ChartConfigManager;
 using Weldalio.Core;
+using Weldalio.Core.Auth.V1;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
 using Weldalio.Context.Misc;
 
 namespace Weldalio.Common
@@ -223,7 +227,7 @@ namespace Weldalio.Common
         {
             // Read once before the loop and used to prefix order-book status values for Level-2
             // users.
-            bool is_Level2 = NewProtocol.CurrentToken.AuthPassport.IsLevel2;
+            bool is_Level2 = NewProtocol.CurrentToken.AuthPassport.IsLevel2();
             foreach (var value in Get_Page_Status_Func)
             {
                 // Each func is called afresh, so the values are re-read at every push.

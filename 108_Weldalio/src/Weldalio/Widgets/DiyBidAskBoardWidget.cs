@@ -5,11 +5,13 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core;
+using Weldalio.Core.Auth.V1;
 using Weldalio.Interface;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Jalsavan.Sdk;
+using Weldalio.Sdk;
 
 namespace Weldalio.Widgets
 {
@@ -64,7 +66,7 @@ namespace Weldalio.Widgets
                         widgetBidAskBoard = ModuleHost.CreateWidget(Sdk.ModuleModel.WidgetKeys.BidAskBoard, null);
                         // Level-2 users get the level-2 field layout; the choice is fixed when the
                         // board is first created.
-                        if (NewProtocol.CurrentToken.AuthPassport.IsLevel2)
+                        if (NewProtocol.CurrentToken.AuthPassport.IsLevel2())
                         {
                             (widgetBidAskBoard as ISetFields).SetFields("level2");
                         }
