@@ -15,6 +15,9 @@ using Weldalio.Bratenor;
 using Weldalio.Sdk;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.DiyArbitrage;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -126,7 +129,7 @@ namespace Weldalio.DataVisualization.Component
                     var blockStockChangeSetable = Containers.GetPaintPanel().GetNearestParentWithType<IBlockStockChangeSetable>();
                     // The add-stock window is given the nearest parent that can change the block's
                     // stocks, and the grid's block.
-                    CommonHelpers.ShowBlockStockAddSecuritesWindow("Common.AddStock", WeldalioWindow.GetParentWindow(Containers.GetPaintPanel()), blockStockChangeSetable, SecurityGrid.GridBlock);
+                    Helpers.ShowBlockStockAddSecuritesWindow("Common.AddStock", WeldalioWindow.GetParentWindow(Containers.GetPaintPanel()), blockStockChangeSetable, SecurityGrid.GridBlock);
                     BratenorControl.SendActionAnywhere(24894, PageNames.FavouritesPage, BratenorKeyInput.NoneKey, BratenorMouseInput.LeftButtonDown, 0, null, "添加股票", "齿轮设置");
                 }
             }
