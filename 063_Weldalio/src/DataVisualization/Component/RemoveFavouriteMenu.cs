@@ -7,6 +7,10 @@ namespace Weldalio.DataVisualization.Component
     using Weldalio.Core;
     using Weldalio.Interface;
     using Jalsavan.Sdk;
+    using Weldalio.Sdk;
+    using Weldalio.DataModel.Business;
+    using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+    using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
 
     /// <summary>
     /// 从自选股删除菜单
