@@ -19,6 +19,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Util;
 using Weldalio.Sdk.WebIntegration;
 using Newtonsoft.Json;
+using Weldalio.Context.Misc;
 
 namespace Product.Voyager
 {

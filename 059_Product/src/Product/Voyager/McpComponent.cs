@@ -449,7 +449,7 @@ namespace Product.Voyager
                             Directory.CreateDirectory(directory);
                         }
 
-                        await File.WriteAllTextAsync(filePath, content);
+                        await Task.Run(() => File.WriteAllText(filePath, content));
                         LoggerAi.Info($"ImportComponentConfigAsync 配置文件已写入: {filePath}");
                         successCount++;
                     }

@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Input;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Misc;
+using Weldalio.Sdk.Controls;
 using Weldalio.Core;
 
 namespace Product.Voyager {

@@ -19,7 +19,7 @@ namespace Product.Voyager.BaseControl
     /// </summary>
     public class UserNameTextBox : IconInput
     {
-        public Weldalio.Sdk.Controls.WaterMarkTextBox TextBox
+        public Weldalio.CompositeControl.WaterMarkTextBox TextBox
         {
             get { return _textBox; }
         }
@@ -42,7 +42,7 @@ namespace Product.Voyager.BaseControl
         /// <summary>
         /// The placeholder text is replaced by "账号" in the constructor.
         /// </summary>
-        private readonly Weldalio.Sdk.Controls.WaterMarkTextBox _textBox = new("Product.LoginBox.Password")
+        private readonly Weldalio.CompositeControl.WaterMarkTextBox _textBox = new("Product.LoginBox.Password")
         { MaxLength = 24 };
 
         public UserNameTextBox()
