@@ -43,6 +43,16 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Theming;
 using ModuleModel = Weldalio.Sdk.ModuleModel;
+using Weldalio.Common;
+using Weldalio.CompositeControl;
+using Weldalio.UI.Controls.Windows;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using Functions = Weldalio.Sdk.Functions;
+using Logger = Weldalio.Core.Protocols.Logger;
+using NotifyType = Weldalio.Sdk.NotifyType;
+using ThreadOption = Weldalio.EventAggragetor.Abstraction.ThreadOption;
 
 namespace Product.Voyager
 {
