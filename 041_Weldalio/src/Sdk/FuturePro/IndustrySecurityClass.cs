@@ -143,7 +143,7 @@ namespace Weldalio.Sdk.FuturePro
             {
                 // The request times out after 4000 ms; an empty reply skips parsing and keeps the
                 // current dictionary.
-                resStr = await HttpHelper.HttpGetStringAsync(HttpManager.GetReplaceUrl(UrlType.Commodity), "application/x-www-form-urlencoded", 4000, null, null, null, null, 1);
+                resStr = await HttpHelper.HttpGetStringAsync(HttpManager.GetReplaceUrl(UrlType.UrlCommodityIndexVariety), "application/x-www-form-urlencoded", 4000, null, null, null);
             }
             if (!string.IsNullOrEmpty(resStr))
             {
