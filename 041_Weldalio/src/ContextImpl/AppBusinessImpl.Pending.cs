@@ -10,7 +10,6 @@ namespace Weldalio.ContextImpl
     {
         partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory)
         {
-            interfaceFactory.AddInterfaceResolver<IBlockManager>(() => Singleton<BlockManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<ILimitStateManager>(() => Singleton<LimitStateManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IClientContextManager>(() => Singleton<ClientContextManager>.GetInstance());
         }

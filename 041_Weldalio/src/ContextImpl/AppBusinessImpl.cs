@@ -22,6 +22,7 @@ namespace Weldalio.ContextImpl
             // Each resolver is a delegate, so a singleton is only created when its interface is
             // first requested.
             interfaceFactory.AddInterfaceResolver<IMarketTimeManager>(() => Singleton<MarketTimeManager>.GetInstance());
+            interfaceFactory.AddInterfaceResolver<IBlockManager>(() => Singleton<BlockManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IConceptManager>(() => Singleton<ConceptManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IIndustryManager>(() => Singleton<IndustryManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IRegionIndexManager>(() => Singleton<RegionIndexManager>.GetInstance());

@@ -1,4 +1,5 @@
 using System.Linq;
+using Weldalio.ContextImpl;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
@@ -40,6 +41,20 @@ namespace Weldalio.Tests.Sdk
             Assert.Equal(new[] { "600000", "601318" }, entries[a.Market].Select(entry => entry.RegexString).ToArray());
             Assert.All(entries[c.Market], entry => Assert.Equal(SecurityToBlock.WildCardsType.Security, entry.WildCards));
             Assert.Empty(blocks.GetBlockRegexs(null));
+        }
+
+        [Fact]
+        public void ASystemBlockListsTheSecuritiesOfItsBlock()
+        {
+            var a = new Security("USHA600036");
+            var c = new Security("USZA000002");
+            SecurityToBlock.instance.SetBlockSecurities(Blocks.hk_cyb, new[] { a, c });
+
+            var group = new SystemBlockSecurityGroup(Blocks.hk_cyb, null);
+
+            Assert.Equal(new[] { a, c }, group.GetSecurities());
+            Assert.True(group.Contains(c));
+            Assert.False(group.Contains(new Security("USHA600000")));
         }
     }
 }
