@@ -1805,8 +1805,8 @@ namespace Product.Voyager
                     {
                         return;
                     }
-                    // Ids are upper-cased to match LanguageType names.
-                    Theme.Languages.SetLanguage((LanguageType)Enum.Parse(typeof(LanguageType), language_id.ToUpper()));
+                    // Ids are matched to LanguageType names ignoring case.
+                    Theme.Languages.SetLanguage((LanguageType)Enum.Parse(typeof(LanguageType), language_id.ToUpper(), true));
                     if (language_id == "zh_cn" || language_id == "zh_tw")
                     {
                         LanguageManager.Current.WriteValue(LanguageConfigKeys.LanguageId, language_id);
