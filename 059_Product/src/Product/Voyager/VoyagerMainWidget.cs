@@ -72,7 +72,6 @@ using Weldalio.ContextImpl;
 using Weldalio.Sdk.ContentSecurity;
 using Weldalio.Sdk.controls;
 using Weldalio.Api.Quotes.Cache;
-using HuaCode;
 using Weldalio.Screenshot;
 using Weldalio.Screenshot.Interop;
 using static Weldalio.Sdk.CopyData;
@@ -513,7 +512,7 @@ namespace Product.Voyager
 
         }
         #region Init Weldalio review
-        private void Languages_LanguageChanged(LanguageType lang_id)
+        private void Languages_LanguageChanged(string lang_id)
         {
             LayoutCenterFactory.Instance.GetSingletonCenter<IStyleCenter>().UpdateFontsFromKey();
             InitWeldalioCoreLanguage(lang_id.ToString().ToLower());
