@@ -43,6 +43,16 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Theming;
 using ModuleModel = Weldalio.Sdk.ModuleModel;
+using Weldalio.Common;
+using Weldalio.CompositeControl;
+using Weldalio.UI.Controls.Windows;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using Functions = Weldalio.Sdk.Functions;
+using Logger = Weldalio.Core.Protocols.Logger;
+using NotifyType = Weldalio.Sdk.NotifyType;
+using ThreadOption = Weldalio.EventAggragetor.Abstraction.ThreadOption;
 
 namespace Product.Voyager
 {
@@ -1795,8 +1805,8 @@ namespace Product.Voyager
                     {
                         return;
                     }
-                    // Ids are upper-cased to match LanguageType names.
-                    Theme.Languages.SetLanguage((LanguageType)Enum.Parse(typeof(LanguageType), language_id.ToUpper()));
+                    // Ids are matched to LanguageType names ignoring case.
+                    Theme.Languages.SetLanguage((LanguageType)Enum.Parse(typeof(LanguageType), language_id.ToUpper(), true));
                     if (language_id == "zh_cn" || language_id == "zh_tw")
                     {
                         LanguageManager.Current.WriteValue(LanguageConfigKeys.LanguageId, language_id);
