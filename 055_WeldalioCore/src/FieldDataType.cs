@@ -32,5 +32,7 @@ namespace Weldalio.Core
     Long = Int64,
     /// <summary>A 32-bit decimal value (068's cell factory's change column): a floating one.</summary>
     Decimal32Bits = Floating,
+    /// <summary>The upper-case name 108's results pool gives text fields: the text type.</summary>
+    STRING = String,
   }
 }

@@ -62,5 +62,7 @@ namespace Weldalio.Core
     Future = 20,
     /// <summary>The class the quote tables' real-time columns are made under (068's cell factory): the stock class, as the quote fields are.</summary>
     RealTime = Stock,
+    /// <summary>The class of the pools' own columns that no quote server gives (108's results pool, its forecast column; no file gives its number: the next free one).</summary>
+    Other = 21,
   }
 }

@@ -550,6 +550,8 @@ namespace Weldalio.Sdk
         intrade_position, issuing_transaction, newThreeBoardB, three_new_board,
         // The header-switch menu's boards (108 HeaderSwitchMenus; Ruling 3: the next free numbers).
         industry_debt_model, concept_debt_model, industry_list_model,
+        // The annual-report earnings pool's board (108 AchievementExpectedIncreaselPoolWidget; Ruling 3: the next free number).
+        AnnualReportEarnings,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,
     }

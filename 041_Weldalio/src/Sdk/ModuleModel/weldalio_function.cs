@@ -115,5 +115,7 @@ namespace Weldalio.Sdk.ModuleModel
         trend_for_trade,
         // The trade trend pack's function (TradeTrendAndMaPack.weldalio_func); next free.
         株时间设置,
+        // The results pool's grid function (108 AchievementExpectedIncreaselPoolWidget); next free.
+        Level1,
     }
 }

@@ -24,6 +24,7 @@ using Weldalio.Util;
 using Weldalio;
 using System.Text.Json;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 namespace Weldalio.Widgets
 {
     /// <summary>
@@ -62,7 +63,7 @@ namespace Weldalio.Widgets
         {
             get
             {
-                return WeldalioContext.CookieManager;
+                return WeldalioContextHelper.WeldalioContext.CookieManager;
             }
         }
         /// <summary>
