@@ -48,7 +48,7 @@ namespace Module.TorteLio
             tb2.SetBackgroundKey("Brush.SecurityName");
             tb2.MouseDown += (sender, e) =>
             {
-                Helpers.show_feedback_window();
+                Helpers.ShowFeedbackWindow();
             };
             tb2.Text = "反馈一下吧";
             tb2.SetForegroundKey("Brush.ImageBlue");
