@@ -118,5 +118,7 @@ namespace Weldalio.Sdk.ModuleModel
         // The chart grid's trend group in the quotation page and in the waterfall view (ChartGridWidget); next free.
         quotes,
         waterfall,
+        // The results pool's grid function (108 AchievementExpectedIncreaselPoolWidget); next free.
+        Level1,
     }
 }
