@@ -10,6 +10,7 @@ using ZenveFen.NET.SDK;
 using Google.Protobuf;
 using Base;
 using CefApi;
+using PageNames = Weldalio.Context.Misc.PageNames;
 using Weldalio.Core.Auth.V1;
 using System.Text.Json;
 using System.Windows;
@@ -100,9 +101,9 @@ namespace Product.B2B
         {
             var item = new PremissionData
             {
-                CN = CurrentToken.AuthPassport.IsLevel2() ? PremissionType.valid : PremissionType.invalid,
-                HK = CurrentToken.AuthPassport.IsHongkongLevel2() ? PremissionType.valid : PremissionType.invalid,
-                US = CurrentToken.AuthPassport.IsUSARealtimeVip() ? PremissionType.valid : PremissionType.invalid,
+                CN = CurrentToken.AuthPassport.IsLevel2() ? CefApi.PremissionType.valid : CefApi.PremissionType.invalid,
+                HK = CurrentToken.AuthPassport.IsHongkongLevel2() ? CefApi.PremissionType.valid : CefApi.PremissionType.invalid,
+                US = CurrentToken.AuthPassport.IsUSARealtimeVip() ? CefApi.PremissionType.valid : CefApi.PremissionType.invalid,
             };
 
             // The serialized object maps each market to valid or invalid depending on the user's
@@ -225,8 +226,8 @@ namespace Product.B2B
                 TransferData data = BlazerJsonModeBase<TransferData>.DeserializeArrayFromJson(requestJson)[0];
 
                 // 如果是券商修改密码，则关闭当前窗口
-                if (Enum.TryParse(typeof(TransferDataType), data.Key, true, out object result)
-                    && (TransferDataType)result == TransferDataType.qs_repwd
+                if (Enum.TryParse(data.Key, true, out TransferDataType result)
+                    && result == TransferDataType.qs_repwd
                     && m_CefWinformBrowser.Parent is WeldalioWindow weldalioWindow)
                 {
                     weldalioWindow.Close();
@@ -264,7 +265,7 @@ namespace Product.B2B
                 return;
             }
 
-            Security sec = new Security(param["Market"].ToString(), param["Code"].ToString());
+            Weldalio.Core.Security sec = new Weldalio.Core.Security(param["Market"].ToString(), param["Code"].ToString());
             var result = new KeyboardElfResultCastArgs
             {
                 new_security = sec,
