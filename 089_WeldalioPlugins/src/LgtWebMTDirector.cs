@@ -1,4 +1,5 @@
 using Weldalio.Plugin.Interface;
+using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
 
@@ -52,7 +53,7 @@ namespace Weldalio.Plugins
             {
                 security = Security.FromString("USHI1A0001");
             }
-            return MainUrl.Replace("{code}", security.Code);
+            return MainUrl.Replace("{code}", security.Code.ToString());
         }
     }
 }

@@ -18,7 +18,6 @@ using Microsoft.Win32;
 using System.IO;
 using Path = System.IO.Path;
 using System.Xml.XPath;
-using Env = Weldalio.Core.EnvironmentBase;
  
 namespace Weldalio.Plugins
 {
