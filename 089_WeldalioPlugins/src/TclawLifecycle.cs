@@ -212,7 +212,8 @@ namespace Weldalio.Plugins
                 {
                     FileName = "cmd.exe",
                     // 用 /d 跳过 AutoRun，/s /c 保留批处理自身的引号规则
-                    ArgumentList = { "/d", "/s", "/c", batPath, "weldalio" },
+                    // net48 has no ArgumentList: the same line it builds (an argument with a space quoted).
+                    Arguments = "/d /s /c " + (batPath.IndexOf(' ') >= 0 ? "\"" + batPath + "\"" : batPath) + " weldalio",
                     UseShellExecute = false,
                     CreateNoWindow = true
                 }))

@@ -127,6 +127,13 @@ namespace Weldalio.Sdk.WebIntegration
 
         //是否设置宽高，只设置一次
         public bool isSetWebSize = false;
+        /// <summary>
+        /// The form XAML creates (089's TClawDownload names one): a browser with no dispatchers.
+        /// </summary>
+        public CefWinformBrowser() : this(new DispatchType[0])
+        {
+        }
+
         public CefWinformBrowser(params DispatchType[] list)
         {
             CreateCefWinformBrowser(true, null);
