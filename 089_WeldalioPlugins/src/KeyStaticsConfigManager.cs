@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
+using Weldalio.Core.Helpers;
 using Weldalio.Core;
 using Weldalio.Plugin.Interface;
 using Weldalio.UGC.Service;
