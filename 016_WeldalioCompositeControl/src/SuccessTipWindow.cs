@@ -178,7 +178,7 @@ namespace Weldalio.CompositeControl
 				TextBlockExtension.SetForegroundKey(accountTextBlock, BrushKeys.C1);
 				// The blue simulated-trade tag is shown only when CompanyCollection.IsMoNi is true
 				// for the account's company.
-				if (account != null && Flight.Base.CompanyCollection.IsMoNi(account.CompanyID))
+				if (account != null && Flight.Company.CompanyCollection.IsMoNi(account.CompanyID))
 				{
 					_simulatedTrade.Foreground = new SolidColorBrush((Color)ColorConverter.ConvertFromString("#27C2EF"));
 					Border element = new Border

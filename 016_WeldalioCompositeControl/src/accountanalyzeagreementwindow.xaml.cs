@@ -9,6 +9,7 @@ using static Weldalio.Sdk.NewProtocol;
 using Flight.API;
 using Weldalio.Sdk;
 using Flight.Base;
+using Flight.Company;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 

@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using Flight.Base;
+using Flight.Company;
 using System.Text.Json.Nodes;
 
 namespace Weldalio.Util;

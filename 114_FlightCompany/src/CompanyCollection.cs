@@ -6,7 +6,7 @@ namespace Flight.Company
     /// <summary>
     /// 交易商列表
     /// </summary>
-    public class CompanyCollection
+    public partial class CompanyCollection
     {
         /// <summary>
         /// Shared by every instance. It is null until the first CompanyCollection is constructed,

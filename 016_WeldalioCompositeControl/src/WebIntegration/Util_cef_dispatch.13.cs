@@ -12,6 +12,7 @@ using System.Linq;
 using Weldalio.Util;
 using System.IO;
 using Flight.Base;
+using Flight.Company;
 
 namespace Weldalio.CompositeControl.WebIntegration
 {

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Flight.Base;
+using Flight.Company;
 using Weldalio.UI;
 using Weldalio.Core;
 using Weldalio.Util;

@@ -1,5 +1,6 @@
 using Flight.API;
 using Flight.Base;
+using Flight.Company;
 using Weldalio.Interface;
 using Weldalio.Util;
 using System;

@@ -47,5 +47,27 @@ namespace Weldalio.Tests.Trading
                 Weldalio.Util.InnerUser.Init("", "", "");
             }
         }
+
+        [Fact]
+        public void An_account_finds_its_firm_and_counter_by_id_and_only_a_simulated_firm_is_moni()
+        {
+            new CompanyCollection();
+            var companies = CompanyCollection.Companies;
+            companies.OfType<MoNi>().Single().CompanyID = "moni";
+            companies.OfType<BaoCheng>().Single().CompanyID = "baocheng";
+
+            var simulated = new BrokerAccount { CompanyID = "moni", CounterID = 1, AccountID = "1" };
+            var real = new BrokerAccount { CompanyID = "baocheng", CounterID = 2, AccountID = "2" };
+            Assert.True(CompanyCollection.IsMoNi(simulated));
+            Assert.True(CompanyCollection.IsMoNi("moni"));
+            Assert.False(CompanyCollection.IsMoNi(real));
+            Assert.Equal(2, CompanyCollection.GetCounter(real).CounterID);
+            Assert.IsType<BaoCheng>(CompanyCollection.GetCompany(real));
+
+            var unknown = new BrokerAccount { CompanyID = "none", CounterID = 1 };
+            Assert.Null(CompanyCollection.GetCounter(unknown));
+            Assert.False(CompanyCollection.IsMoNi(unknown));
+            Assert.Null(CompanyCollection.GetCounter(new BrokerAccount { CompanyID = "baocheng", CounterID = 99 }));
+        }
     }
 }
