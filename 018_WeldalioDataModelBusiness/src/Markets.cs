@@ -320,6 +320,18 @@ namespace Weldalio.DataModel.Business
         /// </summary>
         public static readonly Market ZZOption = Market.Parse("UCFL");
         /// <summary>
+        /// 郑州系列期权
+        /// </summary>
+        public static readonly Market ZZSOption = Market.Parse("UCFA");
+        /// <summary>
+        /// 大连系列期权
+        /// </summary>
+        public static readonly Market DLSOption = Market.Parse("UCFB");
+        /// <summary>
+        /// 期权策略组合（本地组合的虚拟市场）
+        /// </summary>
+        public static readonly Market OptionStrategy = Market.Parse("OptionStrategy_XuNi");
+        /// <summary>
         /// 上证ETF期权
         /// </summary>
         public static readonly Market SHOption = Market.Parse("UCFX");

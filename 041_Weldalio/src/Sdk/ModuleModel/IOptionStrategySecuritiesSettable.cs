@@ -9,7 +9,7 @@ namespace Weldalio.Sdk.ModuleModel
     /// </summary>
     public interface IOptionStrategySecuritiesSettable
     {
-        void ChangeOptionStrategy(OptionStrategy strategy);
+        void ChangeOptionStrategy(Weldalio.Interface.OptionStrategy strategy);
 
         void ChangeSelectedModelList(List<OptionStrategySelectModel> selectModelList);
 

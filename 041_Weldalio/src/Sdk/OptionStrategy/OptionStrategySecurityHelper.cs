@@ -1,5 +1,6 @@
 using Weldalio.Core;
-using Weldalio.Core.DataModelEnum;
+using Weldalio.Core.DataModel.Enum;
+using Weldalio.DataModel.Business;
 using Weldalio.Interface;
 using System;
 using System.Collections.Generic;

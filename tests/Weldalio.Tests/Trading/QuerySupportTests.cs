@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using Flight.Base;
+using Jalsavan.Sdk;
+using Weldalio.Core;
+using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
+using Xunit;
+
+namespace Weldalio.Tests.Trading
+{
+    [Collection("DataPool")]
+    public class QuerySupportTests
+    {
+        [Fact]
+        public void A_quoted_contract_converts_to_its_trading_symbol_and_back()
+        {
+            var future = new Security(Markets.DaLianFutures, "m2409");
+            DataPool.MergeDataTable(future, new Dictionary<QuoteField, object> { [QuoteFields.security_name] = "豆粕2409" });
+
+            var contract = QuerySupport.ConvertSecurityToContractInfo(future, ProductClass.NormalFuture);
+            Assert.Equal(Exchange_F.DCE, contract.Exchange);
+            Assert.Equal("m2409", contract.Symbol);
+            Assert.Equal("豆粕2409", contract.ContractName);
+            Assert.Equal(ProductClass.Futures, contract.ProductClass);
+
+            Assert.Equal(future, QuerySupport.ConvertSymbolToSecurity("m2409"));
+            Assert.Equal(future, QuerySupport.ConvertSymbolToSecurity("DCE.m2409"));
+            Assert.False(Security.IsGood(QuerySupport.ConvertSymbolToSecurity("SHFE.m2409")));
+            Assert.False(Security.IsGood(QuerySupport.ConvertSymbolToSecurity("zz9999")));
+            Assert.Null(QuerySupport.ConvertSecurityToContractInfo(Security.BadSecurity, ProductClass.Option));
+
+            var option = new Security(Markets.DLOption, "90004321");
+            DataPool.MergeDataTable(option, new Dictionary<QuoteField, object> { [QuoteFields.security_name] = "m2409-C-3100" });
+            Assert.Equal("m2409-C-3100", QuerySupport.GetExchangeCode(option));
+            Assert.Equal("m", QuerySupport.GetTypeByOptionSymbol(QuerySupport.GetExchangeCode(option)));
+            Assert.Equal(option, QuerySupport.ConvertSymbolToSecurity("m2409-C-3100"));
+        }
+    }
+}
