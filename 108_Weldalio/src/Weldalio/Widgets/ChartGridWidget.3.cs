@@ -37,11 +37,11 @@ namespace Weldalio.Widgets
                 /*非期货单只显示分时
                  * ||
                  * 期货单只显示K线与分时*/
-                bool temp = Security.IsNullOrBad(this._security) || (!Security.IsNullOrBad(this._security) && !Core.MarketTypeExtension.IsChinaFutures(this._security.Market));
+                bool temp = Security.IsNullOrBad(this._security) || (!Security.IsNullOrBad(this._security) && !Weldalio.DataModel.Business.MarketTypeExtension.IsChinaFutures(this._security.Market));
                 this.ChangedTickToTrend(temp);
                 // Same rule for the second-period view: it stays only when the market has
                 // second-period China futures.
-                temp = Security.IsNullOrBad(this._security) || (!Security.IsNullOrBad(this._security) && !Core.MarketTypeExtension.IsHasSecondPeriodChinaFutures(this._security.Market));
+                temp = Security.IsNullOrBad(this._security) || (!Security.IsNullOrBad(this._security) && !Weldalio.DataModel.Business.MarketTypeExtension.IsHasSecondPeriodChinaFutures(this._security.Market));
                 this.ChangedSecondToTrend(temp);
                 // Clears the raised-key flag of the shared candle zoom lock, so zoom state from
                 // the previous security does not carry over.

@@ -2,6 +2,7 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using QuotationBar = Weldalio.CompositeControl.QuotationBar;
 using QuotationBarCommand = Weldalio.CompositeControl.QuotationBarCommand;
+using QuotationBarCommandInfo = Weldalio.CompositeControl.QuotationBarCommandInfo;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;

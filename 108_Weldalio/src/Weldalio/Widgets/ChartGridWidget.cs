@@ -22,6 +22,7 @@ using Weldalio.Sdk;
 using QuotationBar = Weldalio.CompositeControl.QuotationBar;
 using QuotationBarCommand = Weldalio.CompositeControl.QuotationBarCommand;
 using QuotationBarEventArgs = Weldalio.CompositeControl.QuotationBarEventArgs;
+using QuotationBarCommandInfo = Weldalio.CompositeControl.QuotationBarCommandInfo;
 using Weldalio.Sdk.ModuleModel;
 using static Weldalio.Sdk.ConsoleCommands;
 using Weldalio.Core;
@@ -665,16 +666,16 @@ namespace Weldalio.Widgets
             };
             quotation_period_change_command.command_binding.Executed += (sender, e) => {
                 Period period = (Weldalio.Core.Period)e.Parameter;
-                this.change_period_and_button(period);
+                this.change_period_and_button(period, null);
                 this.Focus();
             };
 
             future_quotes_command.command_binding.Executed += (sender, e) =>
             {
-                FuturePro.ShortCutType shortcut;
+                Weldalio.Sdk.FuturePro.ShortCutType shortcut;
                 // Only a visible panel reacts to the draw-line shortcut, so hidden panels ignore
                 // it.
-                if (this.IsVisible && Enum.TryParse<FuturePro.ShortCutType>(e.Parameter.ToString(), out shortcut) && shortcut == FuturePro.ShortCutType.DRAWLINE)
+                if (this.IsVisible && Enum.TryParse<Weldalio.Sdk.FuturePro.ShortCutType>(e.Parameter.ToString(), out shortcut) && shortcut == Weldalio.Sdk.FuturePro.ShortCutType.DRAWLINE)
                 {
                     draw_line_click();
                 }
@@ -709,7 +710,7 @@ namespace Weldalio.Widgets
             tool_button.set_ui_text("Charting.Tool");
             // Hides every chart-title tab whose period is not in the configured set of shown
             // periods.
-            var show_periods = Helpers.GetShowPeriods();
+            var show_periods = Helpers.GetShowPeriods(false);
             foreach (var potion in this.security_chart_tab_bar.list_tab_control)
             {
                 if (potion.TagType == Weldalio.UI.Controls.TagType.ChartTitleTag)
