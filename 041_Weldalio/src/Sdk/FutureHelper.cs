@@ -411,7 +411,7 @@ namespace Weldalio.Sdk
             return true;
         }
 
-        public static bool IsSupportTrendReplay(Security security)
+        public static bool IsSupportTrendReplay(this Security security)
         {
             if (Security.IsNullOrBad(security))
             {

@@ -15,6 +15,8 @@ using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio.Tool;
 
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+
 namespace Weldalio.Sdk
 {
     /// <summary>

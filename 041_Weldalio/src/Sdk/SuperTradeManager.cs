@@ -14,6 +14,8 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Context;
 using Weldalio.DataModel.Business;
 
+using OS = Weldalio.Sdk.Misc.OS;
+
 namespace Weldalio.Sdk
 {
     /// <summary>

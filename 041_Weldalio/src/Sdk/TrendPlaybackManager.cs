@@ -11,6 +11,8 @@ using Weldalio.UI;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+
 namespace Weldalio.Sdk
 {
     /// <summary>
