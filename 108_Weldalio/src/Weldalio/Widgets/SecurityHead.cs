@@ -27,15 +27,6 @@ namespace Weldalio.Widgets
 
     public delegate void OnCheckChanged(int id);
 
-    /// <summary>
-    /// Order of the full-speed tick rows. It picks the edge row for the tip offset and the sell or
-    /// buy labels. The member name "discending" is used as it is spelled.
-    /// </summary>
-    public enum Index_sorting
-    {
-        ascending,
-        discending,
-    }
 
     public enum BlockStockBarItemType
     {
