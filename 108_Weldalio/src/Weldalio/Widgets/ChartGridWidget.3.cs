@@ -683,7 +683,7 @@ namespace Weldalio.Widgets
         {
             if (candle_list[0] is IChangeTrendCanldeSettable)
             {
-                (candle_list[0] as IChangeTrendCanldeSettable).datetime_axis_unloaded_location(datetime);
+                (candle_list[0] as ChartGroupWidget).datetime_axis_unloaded_location(datetime);
             }
         }
 

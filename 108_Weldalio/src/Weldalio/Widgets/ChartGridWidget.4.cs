@@ -839,12 +839,12 @@ namespace Weldalio.Widgets
             // datetime axis is positioned at the given time.
             if (is_move_cross)
             {
-                var next_time = (candle_list[0] as IChangeTrendCanldeSettable).get_candle_next_datetime(datetime, is_page_up_or_down);
-                (candle_list[0] as IChangeTrendCanldeSettable).datetime_axis_unloaded_location(next_time);
+                var next_time = (candle_list[0] as ChartGroupWidget).get_candle_next_datetime(datetime, is_page_up_or_down);
+                (candle_list[0] as ChartGroupWidget).datetime_axis_unloaded_location(next_time);
             }
             else
             {
-                (candle_list[0] as IChangeTrendCanldeSettable).datetime_axis_unloaded_location(datetime);
+                (candle_list[0] as ChartGroupWidget).datetime_axis_unloaded_location(datetime);
             }
         }
 

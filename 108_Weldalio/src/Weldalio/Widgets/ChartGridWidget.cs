@@ -675,7 +675,7 @@ namespace Weldalio.Widgets
                 Weldalio.Sdk.FuturePro.ShortCutType shortcut;
                 // Only a visible panel reacts to the draw-line shortcut, so hidden panels ignore
                 // it.
-                if (this.IsVisible && Enum.TryParse<Weldalio.Sdk.FuturePro.ShortCutType>(e.Parameter.ToString(), out shortcut) && shortcut == Weldalio.Sdk.FuturePro.ShortCutType.DRAWLINE)
+                if (this.IsVisible && Enum.TryParse<Weldalio.Sdk.FuturePro.ShortCutType>(e.Parameter.ToString(), out shortcut) && shortcut == Weldalio.Sdk.FuturePro.ShortCutType.DrawLine)
                 {
                     draw_line_click();
                 }
