@@ -26,6 +26,5 @@ namespace Weldalio.Tests.Charting
             Assert.Equal("--", amount.Key);
             Assert.Equal(BrushKeys.DataUnchanged, amount.Value);
         }
-
     }
 }
