@@ -1,13 +1,15 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Core;
+using Weldalio.Core.Protocols;
 
 namespace Weldalio.Sdk
 {
     /// <summary>
     /// The requester of a block's securities that its callers hand a ReqRequestEventHandler
     /// (RequestNewMarketIni): it asks the quotes server for the block's content and answers with
-    /// MarketSecurities, the securities the reply holds (none when it is bad).
+    /// MarketSecurities, the securities the reply holds (none when it is bad or the request fails).
     /// </summary>
     public class RequestSecuritiy
     {
@@ -20,8 +22,19 @@ namespace Weldalio.Sdk
 
         public async void RequestNewMarketIni(ReqRequestEventHandler done)
         {
-            var response = await DataCenter.Current.RequestBlockContentV2((uint)block.id);
-            var securities = response == null || response.IsBad ? new List<Security>() : response.AsSecurityDic().Keys.ToList();
+            var securities = new List<Security>();
+            try
+            {
+                var response = await DataCenter.Current.RequestBlockContentV2((uint)block.id);
+                if (response != null && !response.IsBad)
+                {
+                    securities = response.AsSecurityDic().Keys.ToList();
+                }
+            }
+            catch (Exception e)
+            {
+                Logger.Error("RequestNewMarketIni: " + e.Message);
+            }
             done?.Invoke(this, new MarketSecurities { securities = securities });
         }
     }
