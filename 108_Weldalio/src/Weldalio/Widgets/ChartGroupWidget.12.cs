@@ -559,9 +559,9 @@ namespace Weldalio.Widgets
         //融资融券是function get，会去重复调用该函数，为防止其闪烁，不能用此函数 2017-11-21，非常耗性能
         public void ReStoreDefaultIndicators(HashSet<string> candleindicator, string page_name, bool save_to_xml)
         {
-            // The new indicator set is pushed to the nearest parent ChartGridWidget before the
-            // charts are rebuilt.
-            ChartGridWidget parentGrid = Weldalio.Sdk.Helpers.get_nearest_parent_with_type<ChartGridWidget>(this._candle_navi); //保存改变到grid中
+            // The new indicator set is pushed to the nearest parent chart set (the ChartGridWidget,
+            // through its IQuotationChartSet) before the charts are rebuilt.
+            IQuotationChartSet parentGrid = Weldalio.Sdk.Helpers.get_nearest_parent_with_type<IQuotationChartSet>(this._candle_navi); //保存改变到grid中
             if (parentGrid != null)
             {
                 parentGrid.CandleIndicator = candleindicator;
