@@ -31,8 +31,9 @@ namespace Weldalio.Core.Protocols
             }
         }
 
-        /// <summary>An information line; with preciseTime it leads with the time to the millisecond (the chart group's timing lines).</summary>
-        public static void Info(string content, bool outputToUi = false, bool preciseTime = false) =>
+        /// <summary>An information line; with preciseTime it leads with the time to the millisecond (the chart group's timing lines).
+        /// manualReport marks a line the user's log report carries (the limit-up market choice's read and save failures): it is written the same way.</summary>
+        public static void Info(string content, bool outputToUi = false, bool preciseTime = false, bool manualReport = false) =>
             LogHelper.Quote.LogInfo(preciseTime ? $"[{System.DateTime.Now:HH:mm:ss.fff}] {content}" : content);
 
         public static void Ok(string content, bool force = false) => LogHelper.Quote.LogInfo(content);

@@ -46,7 +46,7 @@ namespace Weldalio.Widgets
         /// </summary>
         public void SetBtnCheckStateByFile()
         {
-            string account = CurrentToken.Info.Account;
+            string account = NewProtocol.CurrentToken.Info.Account;
             string dir = AppDomain.CurrentDomain.BaseDirectory + @"users\" + account + @"\" + "LimitUpAnalyse";
             string iniFileName = dir + @"\" + "LimitUpAnalyseMarketSelect.ini";
             try
@@ -102,7 +102,7 @@ namespace Weldalio.Widgets
         /// </summary>
         public void SaveBtnCheckState()
         {
-            string account = CurrentToken.Info.Account;
+            string account = NewProtocol.CurrentToken.Info.Account;
             string dir = AppDomain.CurrentDomain.BaseDirectory + @"users\" + account + @"\" + "LimitUpAnalyse";
             string iniFileName = dir + @"\" + "LimitUpAnalyseMarketSelect.ini";
             try
