@@ -67,7 +67,7 @@ namespace Weldalio.Plugins {
                 return;
             // The feed restarts only when the code occurs at index 1 of the index security's
             // market text; index 0 or no match is ignored.
-            if (Weldalio.Core.releated_securites.sh_index.Market.ToString().IndexOf(market) == 1) {
+            if (Weldalio.Sdk.releated_securites.sh_index.Market.ToString().IndexOf(market) == 1) {
                 RestartDataFeed();
             }
         }
