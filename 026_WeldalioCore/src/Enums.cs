@@ -41,6 +41,14 @@ namespace Weldalio.Core
         地域 = 2,
         行业 = 3,
         其他 = 4,
+        /// <summary>An exchange's own block (the block-name reply's type code 0; no file gives its number: the next free one).</summary>
+        StockExchange = 5,
+        /// <summary>The same categories under the names 108's belongs widget gives them.</summary>
+        MyFavourite = 自选股,
+        CustomBlock = 自定义,
+        idea = 概念,
+        region = 地域,
+        industry = 行业,
     }
 
     /// <summary>

@@ -77,5 +77,7 @@ namespace Weldalio.Sdk
         other_page = 55,
         // A security picked in a table header's search box (108 SecuritySearch; Ruling 3: the next free number).
         gs = 56,
+        // A block picked in the security's belongs list (108 SecurityBelongsWidget; Ruling 3: the next free number).
+        SAB = 57,
     }
 }

@@ -27,6 +27,9 @@ using System.Windows.Media;
 using Weldalio.Context;
 using System.Threading.Tasks;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ReplyData = Weldalio.Core.ReplyData;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 
 namespace Weldalio.Widgets
 {
