@@ -81,5 +81,7 @@ namespace Weldalio.Sdk
         // (059 PageCommand, TitleBarWidget; Ruling 3: the next free numbers).
         other = 57,
         product_adapter = 58,
+        // A block picked in the security's belongs list (108 SecurityBelongsWidget; Ruling 3: the next free number).
+        SAB = 59,
     }
 }
