@@ -166,5 +166,14 @@ namespace Weldalio.CompositeControl
                 _IsUnSave = value;
             }
         }
+
+        /// <summary>
+        /// The element that takes the keyboard focus each time this tab is checked (a formula
+        /// editor tab focuses its text editor).
+        /// </summary>
+        public void SetFocusItem(UIElement item)
+        {
+            Checked += (sender, e) => item.Focus();
+        }
     }
 }

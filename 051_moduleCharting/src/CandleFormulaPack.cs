@@ -625,6 +625,28 @@ namespace Weldalio.Widgets
         /// <summary>False while the last run was still going when its wait ended (the formula editor clears it before a test).</summary>
         public bool is_run_finish = true;
 
+        /// <summary>The formula editor whose test or apply ran the code last: it gets the run's table, or its error.</summary>
+        public FuncEditor CurFuncEditor;
+
+        /// <summary>The run's values for the editor's test pane: a row per time, a column per line (a line's first value).</summary>
+        private System.Data.DataTable TestTable()
+        {
+            var table = new System.Data.DataTable();
+            table.Columns.Add("时间", typeof(DateTime));
+            foreach (string name in FormulaDic.Keys)
+                table.Columns.Add(name, typeof(double));
+            foreach (DateTime time in FormulaDic.Values.SelectMany(line => line.Keys).Distinct().OrderBy(t => t))
+            {
+                System.Data.DataRow row = table.NewRow();
+                row["时间"] = time;
+                foreach (var line in FormulaDic)
+                    if (line.Value.TryGetValue(time, out line_with_base_info value) && value.ListData.Count > 0)
+                        row[line.Key] = value.ListData[0];
+                table.Rows.Add(row);
+            }
+            return table;
+        }
+
         /// <summary>
         /// Takes the code the pack runs: the editor's text when set, else the pack's script file (a
         /// candle one, under modules for a system pack or the user's folder, in Main for a main-chart
@@ -668,7 +690,23 @@ namespace Weldalio.Widgets
             basic_series.stick_interval = info.interval_width;
             basic_series.stick_width = info.point_width;
             int end_index = Math.Min(dic.Count - 1, info.m_plot_start_index + visible_count());
-            ClassCalculateData calculated = await CalculateDataByFormulaAsync(dic, info.m_plot_start_index, end_index, _python_code, is_test_mode);
+            ClassCalculateData calculated;
+            try
+            {
+                calculated = await CalculateDataByFormulaAsync(dic, info.m_plot_start_index, end_index, _python_code, is_test_mode);
+            }
+            catch (Exception ex) when (CurFuncEditor != null)
+            {
+                // A run the formula editor started shows its error there.
+                CurFuncEditor.HandleErrorMessage(ex.Message);
+                return;
+            }
+            // The editor's test table is filled once per button press (002's formula handler's rule).
+            if (CurFuncEditor != null && CurFuncEditor.is_btn_click)
+            {
+                CurFuncEditor.is_btn_click = false;
+                CurFuncEditor.UpdateTestState(TestTable());
+            }
             DrawPack(calculated.caled_data);
             if (!is_has_data)
                 UpdateFormulaTitle(calculated.lasttimebefore, calculated.lasttime, true);

@@ -132,6 +132,8 @@ namespace Weldalio.Sdk
         // The chart grid's names for its right-click (system) menu and its tab clicks: the mouse (Ruling 3).
         SYSMENU = mouse,
         Input = mouse,
+        // The indicator manager's name for a device it does not name (as Others) (Ruling 3).
+        Other = none,
     }
 
     public enum BratenorUserInput
@@ -172,6 +174,8 @@ namespace Weldalio.Sdk
         Right = 10,
         // The chart grid's name for a choice in its right-click (system) menu: a click (Ruling 3).
         SYSMENU = click,
+        // The indicator manager's name for a click on its own buttons (Ruling 3).
+        GUI = click,
     }
 
     public enum ChartGroupBarTypes

@@ -43,6 +43,10 @@ namespace Weldalio.Sdk
         /// <summary>
         /// A notice with one button: the normal box, whose other button the caller hides
         /// </summary>
-        Ok = Normal
+        Ok = Normal,
+
+        WithButton = Normal,
+
+        OkCancel = Normal
     }
 }

@@ -9,9 +9,9 @@ namespace Weldalio.Sdk
         public bool IsMainPack;
 
         /// <summary>
-        /// isfromindexamrket defaults to false; IsTxt is not set here and stays false.
+        /// The flags default to false (the indicator manager names a pack by its name alone); IsTxt is not set here and stays false.
         /// </summary>
-        public PackInfo(string name, bool ismain, bool isdiy, bool is_python, bool isfromindexamrket = false)
+        public PackInfo(string name, bool ismain = false, bool isdiy = false, bool is_python = false, bool isfromindexamrket = false)
         {
             PackName = name;
                 IsMainPack = ismain;

@@ -1,3 +1,8 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
+using NotifyType = Weldalio.Sdk.NotifyType;
+using TagButton = Weldalio.CompositeControl.TagButton;
+using Weldalio.DataModel.Business;
+using Weldalio.Core.Auth.V1;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -45,7 +50,7 @@ namespace Weldalio.Widgets
 
         Canvas tip_canvas = new Canvas();
 
-        WeldalioIcon CanNotSee = new WeldalioIcon(Icons.CanNotSee) { SizePattern = IconSizePattern.SP_96X96, Foreground = Factory.CreateFrozenSolidColorBrush(Color.FromRgb(150, 144, 130)) };
+        WeldalioIcon CanNotSee = new WeldalioIcon("DrawingGroup.CanNotSee") { SizePattern = IconSizePattern.SP_96X96, Foreground = Factory.CreateFrozenSolidColorBrush(Color.FromRgb(150, 144, 130)) };
         TextBlock tb_cannotsee = new TextBlock();
         ChartGroupWidget parent_widget = null;
 
@@ -604,7 +609,7 @@ namespace Weldalio.Widgets
             if (!IsUsers)
             {
                 // Level2 users get two more sub-chart indicators in the list.
-                if (NewProtocol.CurrentToken.AuthPassport.IsLevel2)
+                if (NewProtocol.CurrentToken.AuthPassport.IsLevel2())
                 {
                     zhu_keys = new List<string> {
                         indictorskeys.CandleMaPack,
@@ -1215,7 +1220,7 @@ namespace Weldalio.Widgets
 
             // Market packs are matched by show name against the user's config file. Such packs
             // open read-only and are never saved.
-            HashSet<String> indexmarketOwn = IndexFileTools.MarketIndexCollection(System.IO.Path.Combine(IndexFileTools.BaseDir, "users", Helpers.GetCurUserName(), "UserIndexConfig.xml"));
+            List<String> indexmarketOwn = IndexFileTools.MarketIndexCollection(System.IO.Path.Combine(IndexFileTools.BaseDir, "users", Helpers.GetCurUserName(), "UserIndexConfig.xml"));
             if (indexmarketOwn.Contains(expandItem._show_name))
                 expandItem.IsFromIndexMarket = true;
             ICSharpCode.AvalonEdit.TextEditor new_editor = new ICSharpCode.AvalonEdit.TextEditor();
@@ -2145,7 +2150,7 @@ namespace Weldalio.Widgets
 
             notifybox.LeftButton.SetContentKey(left);
             notifybox.RightButton.SetContentKey(right);
-            var icon = new WeldalioIcon(Icons.About) { SizePattern = IconSizePattern.SP_32X32 };
+            var icon = new WeldalioIcon("DrawingGroup.About") { SizePattern = IconSizePattern.SP_32X32 };
             notifybox.ImageLabel.Content = icon;
             notifybox.ImageLabel.Visibility = Visibility.Visible;
             notifybox.ImageLabel.VerticalContentAlignment = VerticalAlignment.Center;

@@ -1,3 +1,8 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
+using NotifyType = Weldalio.Sdk.NotifyType;
+using TagButton = Weldalio.CompositeControl.TagButton;
+using Weldalio.DataModel.Business;
+using Weldalio.Core.Auth.V1;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,11 +21,6 @@ using System.Windows.Shapes;
 
 namespace Weldalio.Widgets
 {
-    /// <summary>
-    /// The signature of install and uninstall notifications raised from the card grid. isrecovery
-    /// marks an install that restores an indicator.
-    /// </summary>
-    public delegate void SetUpHappended(SetStruct intallType, Weldalio.Widgets.Charting.IndexManager.Card card, bool isrecovery = false);
     public partial class IndexManager : UserControl
     {
         ChartGroupWidget parent_widget;
@@ -129,7 +129,6 @@ namespace Weldalio.Widgets
             this.list_zhutu_name = list_zhutu_name;
             this._currentSecurity = sec;
             parent_window = parwindow;
-            var manager = IndexManagerInstance.instance;
             parent_widget = parent;
             _page_name = page_name;
             DockPanel _dkp_root = new DockPanel();
@@ -261,7 +260,7 @@ namespace Weldalio.Widgets
             // Level2 rights change which sub-chart packs are offered: the Level2 list adds the
             // fund and capital packs. China futures replaces the sub list in both cases with the
             // futures set plus _futuresSystemIndicators.
-            bool result_data = NewProtocol.CurrentToken.AuthPassport.IsLevel2;
+            bool result_data = NewProtocol.CurrentToken.AuthPassport.IsLevel2();
             if (result_data)
             {
                 //level2权限的主图指标
@@ -709,7 +708,7 @@ namespace Weldalio.Widgets
             UnSelected_expander.Width = 780;
             // Level2 changes the default sub-chart set that "restore" applies for securities. The
             // futures defaults are the same either way.
-            bool result_data = NewProtocol.CurrentToken.AuthPassport.IsLevel2;
+            bool result_data = NewProtocol.CurrentToken.AuthPassport.IsLevel2();
             List<string> candleindicator = null;
             List<string> candleindicator_melvinex = null;
 
