@@ -40,6 +40,8 @@ namespace Weldalio.UI.Controls
         ClickClose = OnClick,
         SideMouseLeave = OnLeaveTarget,
         Mouse = OnLeaveTarget,
+        /// <summary>The grid name cell's note bubble: closes when the mouse goes out over the cell (同 OnLeaveTarget)</summary>
+        OutOver = OnLeaveTarget,
 
         /// <summary>
         /// 自动关闭气泡：同 OnTimeout

@@ -33,6 +33,16 @@ namespace Weldalio.Sdk.ModuleModel
         /// Defaults to true, so cells show the current trend unless a caller turns it off.
         /// </summary>
         public bool ShowCurrentTrend { get; set; } = true;
+
+        public void Show(FrameworkElement TargetUIElement, System.Windows.Input.MouseEventArgs e)
+        {
+            CellMouseOverShowExtensions.Show(this, TargetUIElement, e);
+        }
+
+        public void Hide(UIElement TargetUIElement, System.Windows.Input.MouseEventArgs e)
+        {
+            CellMouseOverShowExtensions.Hide(this, TargetUIElement, e);
+        }
         #endregion
     }
 

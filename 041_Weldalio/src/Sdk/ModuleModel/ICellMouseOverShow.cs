@@ -29,6 +29,12 @@ namespace Weldalio.Sdk.ModuleModel
         WeldalioPopUp chartTipPopup { get; set; }
 
         Widget chartWidget { get; set; }
+
+        /// <summary>The mouse moves over a cell (CellMouseOverShowExtensions.Show unless the implementer draws its own).</summary>
+        void Show(FrameworkElement TargetUIElement, MouseEventArgs e);
+
+        /// <summary>The mouse leaves a cell.</summary>
+        void Hide(UIElement TargetUIElement, MouseEventArgs e);
     }
 
     /// <summary>
@@ -58,12 +64,12 @@ namespace Weldalio.Sdk.ModuleModel
                     // A zero-width marker means no note, so the hover test is skipped.
                     if ((cell._series as SecurityNameSeries).MarkerRect.Width > 0 && expanded.Contains(mouse))
                     {
-                        var presisteStickyNote = cell.CellNameDataText.Lbl_StickyNote;
+                        var presisteStickyNote = cell.StickyNote;
                         // The note bubble opens only when the last sticky note carries a
                         // timestamp; the chart is closed so both tips never show together.
                         if (presisteStickyNote?.StickyNotes.LastOrDefault()?.TimeStamp != null)
                         {
-                            provider.NoteBubble.ShowNote(cell.CellNameDataText.Lbl_StickyNote, cell.CellNameDataText.value);
+                            provider.NoteBubble.ShowNote(presisteStickyNote, cell.CellNameDataText.value);
                             if (provider.chartTipPopup != null)
                             {
                                 provider.SetChartPopupOpen(false);

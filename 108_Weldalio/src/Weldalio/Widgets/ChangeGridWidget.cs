@@ -586,10 +586,10 @@ namespace Weldalio.Widgets
                     //鼠标悬浮在便签区域且状态图标宽度大于0
                     if (ns.MarkerRect.Width > 0 && rcNewMarker.Contains(pos))
                     {
-                        if (target.CellNameDataText.Lbl_StickyNote?.StickyNotes.LastOrDefault()?.TimeStamp is null)
+                        if (target.StickyNote?.StickyNotes.LastOrDefault()?.TimeStamp is null)
                             return;
 
-                        TipControlExtension.ShowNote(NoteBubble, target.CellNameDataText.Lbl_StickyNote, target.CellNameDataText.value);
+                        TipControlExtension.ShowNote(NoteBubble, target.StickyNote, target.CellNameDataText.value);
 
                         if (chartTipPopup != null)
                             SetChartPopupOpen(false);

@@ -9,6 +9,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
 using Weldalio.Core;
+using Weldalio.CompositeControl;
 using Weldalio.Context;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
