@@ -42,6 +42,9 @@ namespace Weldalio.Sdk
 
         public StickyNoteItem Lbl_StickyNote = null;
 
+        /// <summary>The column's visual (histogram, heat map) that the code cell draws beside the text.</summary>
+        public Weldalio.Sdk.LineUp.IVisualData VisualData { get; set; }
+
         /// <summary>
         /// Only text and colour key are set; field, background, extra and the sticky note stay
         /// unset until assigned.

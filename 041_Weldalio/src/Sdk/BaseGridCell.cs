@@ -7,21 +7,20 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// A data-grid cell drawn by one visual (its series) instead of a tree of controls. The grids
-    /// set the font-size key per column (GridCellFontSizeKeyProperty); a change of key, or of the
-    /// cell's size, draws the series again.
+    /// set the font-size key per column (GridCellFontSizeKeyProperty); a change of key is handed to
+    /// the series and draws it again.
     /// </summary>
     public abstract class BaseGridCell : Panel
     {
         public static readonly DependencyProperty GridCellFontSizeKeyProperty = DependencyProperty.Register("GridCellFontSizeKey", typeof(string), typeof(BaseGridCell), new FrameworkPropertyMetadata(FontKeys.Normal, OnGridCellFontSizeKeyChanged));
 
         /// <summary>The visual the cell draws into.</summary>
-        public DrawingVisual _series;
+        public BaseSeries _series;
 
         protected BaseGridCell()
         {
             // A non-null background makes the whole cell hit-testable for the mouse.
             Background = Brushes.Transparent;
-            SizeChanged += (sender, e) => Replot();
         }
 
         public string GridCellFontSizeKey
@@ -45,7 +44,11 @@ namespace Weldalio.Sdk
 
         private static void OnGridCellFontSizeKeyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
         {
-            (obj as BaseGridCell)?.Replot();
+            if (obj is BaseGridCell cell && cell._series != null)
+            {
+                cell._series.FontKey = (string)e.NewValue ?? FontKeys.Normal;
+                cell.Replot();
+            }
         }
     }
 }

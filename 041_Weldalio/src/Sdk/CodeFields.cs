@@ -1,14 +1,10 @@
 using GalvoLin;
 using Weldalio.Api;
-using Weldalio.Api.Server;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
-using Weldalio.Sdk.Admin;
-using Weldalio.Sdk.CommonManager;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.controls;
-using Weldalio.Sdk.HNKZControls;
 using Weldalio.Sdk.LineUp;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
@@ -402,6 +398,8 @@ namespace Weldalio.Sdk
                 (chart as ISecuritySettable).Security = security;
             }
         }
+
+        protected override void Replot() => OnSizeChanged(this, EventArgs.Empty);
 
         private void OnSizeChanged(object obj, EventArgs e)
         {

@@ -14,7 +14,7 @@ namespace Weldalio.Sdk
     /// the note marker's place in cell coordinates so that hover can hit it; it is empty when no
     /// marker is drawn.
     /// </summary>
-    public class SecurityNameSeries : DrawingVisual
+    public class SecurityNameSeries : BaseSeries
     {
         public double LeftPadding = 8;
         public Rect MarkerRect = new Rect(0, 0, 0, 0);
@@ -29,7 +29,7 @@ namespace Weldalio.Sdk
         /// In the main-contract list only the name is drawn: the number marks and notes belong
         /// to securities that the user marks, not to the contracts a futures list rolls over.
         /// </summary>
-        public void Plot(CellData data, SecurityStickyNote note, Rect rect, string fontKey, bool isFromMainContractorList)
+        public void Plot(CellData data, SecurityStickyNote note, Rect rect, bool isFromMainContractorList)
         {
             MarkerRect = new Rect(0, 0, 0, 0);
             using (DrawingContext dc = RenderOpen())
@@ -58,7 +58,7 @@ namespace Weldalio.Sdk
                 {
                     return;
                 }
-                FormattedText text = Theme.Fonts.MakeFormattedText(data.value, Theme.Brushes[data.foreground_key], Theme.Fonts[fontKey ?? FontKeys.Normal]);
+                FormattedText text = Theme.Fonts.MakeFormattedText(data.value, Theme.Brushes[data.foreground_key], Theme.Fonts[FontKey]);
                 text.Trimming = TextTrimming.CharacterEllipsis;
                 text.MaxTextWidth = maxTextWidth;
                 text.MaxTextHeight = text.Height;
@@ -86,6 +86,7 @@ namespace Weldalio.Sdk
             SetValue(TextOptions.TextRenderingModeProperty, TextRenderingMode.Aliased);
             AddVisualChild(_series);
             AddLogicalChild(_series);
+            SizeChanged += (sender, e) => Replot();
             MouseMove += (sender, e) => ShowProvider()?.Show(this, e);
             MouseLeave += (sender, e) => ShowProvider()?.Hide(this, e);
         }
@@ -119,7 +120,7 @@ namespace Weldalio.Sdk
 
         protected override void Replot()
         {
-            (_series as SecurityNameSeries).Plot(CellNameDataText, StickyNote, new Rect(0, 0, ActualWidth, ActualHeight), GridCellFontSizeKey, IsFromMainContractorList);
+            (_series as SecurityNameSeries).Plot(CellNameDataText, StickyNote, new Rect(0, 0, ActualWidth, ActualHeight), IsFromMainContractorList);
         }
 
         private static void OnCellDataChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)

@@ -23,6 +23,11 @@ namespace Weldalio.Sdk.LineUp
         /// <summary>
         /// 右上角数字柱状图展示数据
         /// </summary>
-        DigitalHistogram = 3
+        DigitalHistogram = 3,
+
+        /// <summary>
+        /// 不展示图形 (the code cell's and GridCellVisual's "no visual"; next free number)
+        /// </summary>
+        None = 4
     }
 }
