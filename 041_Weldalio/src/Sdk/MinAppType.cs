@@ -17,5 +17,14 @@ namespace Weldalio.Sdk
         DaPanUnsualTab,
         IWenCaiWebTab,
         None,
+        /// <summary>
+        /// The mini apps shown on their own page of the mini-app board (MiniAppBoard): the AI
+        /// assistant, the mini assistant, the chart memo, customer service and the chat robot.
+        /// </summary>
+        AIME,
+        Ams,
+        ChartMemo,
+        CustomerService,
+        ChatRobot,
     }
 }
