@@ -8,7 +8,7 @@ namespace Weldalio.Sdk
     /// <summary>
     /// The mini-app board, the content of the mini-app window: one page per app type, each a web
     /// page, made on the type's first show and brought forward after. A page opens the address it
-    /// is given, else the one kept in the mini-app settings under the type's name (AddressOf); the
+    /// is given, else the one kept in the mini-app settings under the type's name (MiniAppManager.AddressOf); the
     /// data the caller hands on is kept as the page's user data for its scripts.
     /// </summary>
     public class MiniAppBoard : UserControl
@@ -32,27 +32,13 @@ namespace Weldalio.Sdk
             }
             var browser = (CefWinformBrowser)page.Content;
             browser.user_data = data;
-            var address = AddressOf(type, url, MiniAppManager.instance);
+            var address = MiniAppManager.instance.AddressOf(type, url);
             if (address != null && (!addresses.TryGetValue(type, out var shown) || shown != address))
             {
                 addresses[type] = address;
                 browser.Url = address;
             }
             tabs.SelectedItem = page;
-        }
-
-        /// <summary>
-        /// The address an app opens: the one given, else the mini-app setting under the type's name;
-        /// null when neither is set.
-        /// </summary>
-        public static string AddressOf(MinAppType type, string url, MiniAppManager settings)
-        {
-            if (!string.IsNullOrEmpty(url))
-            {
-                return url;
-            }
-            var kept = settings.get_key_value(type.ToString());
-            return string.IsNullOrEmpty(kept) || kept == personal_center.bad_value ? null : kept;
         }
     }
 }

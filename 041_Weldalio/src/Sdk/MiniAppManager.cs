@@ -27,5 +27,19 @@ namespace Weldalio.Sdk
         {
             return settings.SetValue(Prefix + key, value);
         }
+
+        /// <summary>
+        /// The address a mini app opens: the one given, else the one kept under the app type's name
+        /// (Ruling 4); null when neither is set.
+        /// </summary>
+        public string AddressOf(MinAppType type, string url)
+        {
+            if (!string.IsNullOrEmpty(url))
+            {
+                return url;
+            }
+            var kept = get_key_value(type.ToString());
+            return string.IsNullOrEmpty(kept) || kept == personal_center.bad_value ? null : kept;
+        }
     }
 }

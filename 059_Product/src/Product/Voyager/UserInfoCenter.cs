@@ -11,7 +11,7 @@ using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Auth;
 using Weldalio.Sdk.Controls;
-using static Weldalio.Sdk.Controls.Level2SettinHome;
+using static Weldalio.CompositeControl.Level2SettinHome;
 using static Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

@@ -1,15 +1,9 @@
-using Weldalio.Business.BusinessServices.Services;
 using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
 using Weldalio.Core.Common;
-using Weldalio.Core.Services.GMS;
-using Weldalio.Core.Services.QuoteCenter;
 using Weldalio.Sdk;
 using Weldalio.Sdk.AiTopBottom;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Controls.Actions;
-using Weldalio.Sdk.MagicWave;
-using Weldalio.Sdk.OftenMistakes;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
@@ -23,7 +17,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Product.Voyager.RedeemCode;
 
 namespace Product.Voyager
 {
