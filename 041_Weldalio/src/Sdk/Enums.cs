@@ -99,7 +99,9 @@ namespace Weldalio.Sdk
         ClickSystemDefinedIcon = action,
         // The chart grid's names for the plain action of a menu choice (Ruling 3).
         SYSMENU = action,
-        Normal = action
+        Normal = action,
+        // The user centre's name for the click on one of its elements (Ruling 3: the action of a click).
+        ElementClick = action,
     }
 
     public enum BratenorInputDevice
@@ -132,6 +134,8 @@ namespace Weldalio.Sdk
         // The chart grid's names for its right-click (system) menu and its tab clicks: the mouse (Ruling 3).
         SYSMENU = mouse,
         Input = mouse,
+        // The user centre's name for its buttons: the mouse (Ruling 3).
+        ClickButton = mouse,
     }
 
     public enum BratenorUserInput
@@ -172,6 +176,9 @@ namespace Weldalio.Sdk
         Right = 10,
         // The chart grid's name for a choice in its right-click (system) menu: a click (Ruling 3).
         SYSMENU = click,
+        // The user centre's names (Ruling 3): a left button press is a click; no input.
+        LButtonDown = click,
+        NoneInput = none,
     }
 
     public enum ChartGroupBarTypes
