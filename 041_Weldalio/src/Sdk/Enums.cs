@@ -99,7 +99,9 @@ namespace Weldalio.Sdk
         ClickSystemDefinedIcon = action,
         // The chart grid's names for the plain action of a menu choice (Ruling 3).
         SYSMENU = action,
-        Normal = action
+        Normal = action,
+        // The user centre's name for the click on one of its elements (Ruling 3: the action of a click).
+        ElementClick = action,
     }
 
     public enum BratenorInputDevice
@@ -134,6 +136,8 @@ namespace Weldalio.Sdk
         Input = mouse,
         // The indicator manager's name for a device it does not name (as Others) (Ruling 3).
         Other = none,
+        // The user centre's name for its buttons: the mouse (Ruling 3).
+        ClickButton = mouse,
     }
 
     public enum BratenorUserInput
@@ -176,6 +180,9 @@ namespace Weldalio.Sdk
         SYSMENU = click,
         // The indicator manager's name for a click on its own buttons (Ruling 3).
         GUI = click,
+        // The user centre's names (Ruling 3): a left button press is a click; no input.
+        LButtonDown = click,
+        NoneInput = none,
     }
 
     public enum ChartGroupBarTypes
