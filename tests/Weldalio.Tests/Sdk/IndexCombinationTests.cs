@@ -31,15 +31,17 @@ namespace Weldalio.Tests.Sdk
 
                 var mine = new IndicatorCombinationDataItem { Name = "我的", MainIndicatorList = new List<string> { "CandleMaPack" } };
                 manager.SavePageIndexCombination("SHSZ", mine);
-                for (int i = 0; i < 100 && !File.Exists(manager.LocalPath); i++)
+                // The save runs in the background (after the seeding's own save): wait until the file holds it.
+                IndexCombinationPageData read = null;
+                for (int i = 0; i < 500 && read?.Combinations.FirstOrDefault()?.Name != "我的"; i++)
                 {
                     Thread.Sleep(20);
-                }
-                lock (IndexCombinationManager._sync)
-                {
+                    lock (IndexCombinationManager._sync)
+                    {
+                        read = File.Exists(manager.LocalPath) ? new IndexCombinationManager().CombinationData.GetPageData("SHSZ") : null;
+                    }
                 }
 
-                var read = new IndexCombinationManager().CombinationData.GetPageData("SHSZ");
                 Assert.Equal(new[] { "我的", "基础组合", "主力操盘", "量价寻龙" }, read.Combinations.Select(c => c.Name));
                 Assert.Equal(mine.ID, read.Combinations[0].ID);
                 Assert.Null(new IndexCombinationManager().CombinationData.GetPageData("KLINE"));
