@@ -25,6 +25,8 @@ public class AccountInfo
 	public string Status => status;
 	public string Qsid => qsid;
 	public string Qsname => qsname;
+	public string Username => username;
+	public string Rzrqtype => rzrqtype;
 
 	public AccountInfo()
 	{

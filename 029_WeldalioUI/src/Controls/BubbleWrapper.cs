@@ -186,8 +186,12 @@ namespace Weldalio.UI.Controls
             Close();
         }
 
+        /// <summary>Raised when the bubble closes on its timeout.</summary>
+        public event EventHandler EventTimeout;
+
         private void OnTimeout(object sender, EventArgs e)
         {
+            EventTimeout?.Invoke(this, e);
             Close();
         }
 

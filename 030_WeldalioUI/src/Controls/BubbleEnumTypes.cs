@@ -84,6 +84,11 @@ namespace Weldalio.UI.Controls
         OnTargetUICollapsed = 0x40,
 
         /// <summary>
+        /// The title bar's open-account bubble: closed by its owner when the trade (open-account) menu is clicked (Ruling 3: the free flag 0x20)
+        /// </summary>
+        OpenAccountMenuClicked = 0x20,
+
+        /// <summary>
         /// Other names the tips' callers give these kinds.
         /// </summary>
         Always = KeepOpen,

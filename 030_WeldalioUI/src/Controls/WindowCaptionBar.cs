@@ -20,7 +20,7 @@ namespace Weldalio.UI.Controls
         /// <summary>
         /// logo图像源
         /// </summary>
-        internal System.Windows.Controls.Image logo_image;
+        public System.Windows.Controls.Image logo_image;
 
         /// <summary>
         /// 允许移动

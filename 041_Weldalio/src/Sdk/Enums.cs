@@ -138,6 +138,8 @@ namespace Weldalio.Sdk
         Other = none,
         // The user centre's name for its buttons: the mouse (Ruling 3).
         ClickButton = mouse,
+        // The title bar's device for actions the program starts itself (Ruling 3: next free number).
+        CONSOLE = 5,
     }
 
     public enum BratenorUserInput
@@ -173,6 +175,8 @@ namespace Weldalio.Sdk
         setting = click,
         Nonsense = none,
         Invalid = none,
+        // The title bar's name for no input (Ruling 3).
+        NONE = none,
         unknown = none,
         Unknown = none,
         Right = 10,

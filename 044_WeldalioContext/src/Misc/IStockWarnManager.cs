@@ -46,6 +46,10 @@ namespace Weldalio.Context.Misc
         Flash = Flashing,
         RED_BELL = Warning,
         /// <summary>
+        /// The title bar's bell for an alert just received: the flashing bell (Ruling 3).
+        /// </summary>
+        AlertGet = Warning,
+        /// <summary>
         /// The controller's bell for an open alert.
         /// </summary>
         GOLD_BELL = Normal,

@@ -1063,7 +1063,7 @@ namespace Product.Voyager
             {
                 // Every tag whose Tag matches the layout name is checked. Radio grouping unchecks
                 // the others.
-                foreach (PageTag item in tag_dock_panel.FindVisualChildren<PageTag>())
+                foreach (PageTag item in VirtualTreeHelpers.FindVisualChildren<PageTag>(tag_dock_panel))
                 {
                     string tag_val = item.Tag as string;
                     if (tag_val != null && tag_val == layout_name)
@@ -1137,7 +1137,7 @@ namespace Product.Voyager
 
         UserControl MakePerformanceTag()
         {
-            PerformanceMonitor monitor = new PerformanceMonitor();
+            Weldalio.Common.PerformanceMonitor monitor = new Weldalio.Common.PerformanceMonitor();
             IconTagsPanel.AddChild(monitor, Dock.Right);
             return monitor;
         }
@@ -1328,13 +1328,13 @@ namespace Product.Voyager
             foreach (ThemeColorScheme color_scheme in Theme.ColorSchemes)
             {
                 MenuItem menu2 = new MenuItem();
-                menu2.Tag = color_scheme.UniqueName.Zh_Cn;
+                menu2.Tag = color_scheme.UniqueName;
                 MenuItem menu_item = menu2;
-                menu_item.SetResourceReference(MenuItem.HeaderProperty, color_scheme.UniqueName.Zh_Cn);
+                menu_item.SetResourceReference(MenuItem.HeaderProperty, color_scheme.UniqueName);
                 menu_item.Click += (sender, e) =>
                 {
                     // Re-selecting the active theme does nothing, which avoids a full restyle.
-                    if (Theme.LastThemeName == color_scheme.UniqueName.Zh_Cn)
+                    if (Theme.LastThemeName == color_scheme.UniqueName)
                     {
                         return;
                     }
@@ -1342,8 +1342,8 @@ namespace Product.Voyager
                     {
                         // A clone is styled so the raise/fall color mode is not applied to the
                         // shared scheme.
-                        var clone = Theme.CloneColorScheme(color_scheme.UniqueName.Zh_Cn);
-                        ThemeManager.Current.SetValue(ThemeConfigKeys.ThemeName, color_scheme.UniqueName.Zh_Cn);
+                        var clone = Theme.CloneColorScheme(color_scheme.UniqueName);
+                        ThemeManager.Current.SetValue(ThemeConfigKeys.ThemeName, color_scheme.UniqueName);
                         var color_mode = SystemConfig.Instance.BaseSet.RaiseFallMode;//配色方案
                         clone.SetColorMode(color_mode);
                         Theme.ApplyColorScheme(Application.Current.Resources, clone);
@@ -1569,7 +1569,7 @@ namespace Product.Voyager
                 NotificationWindow.MaxWidth = 650;
                 NotificationWindow.Title = "消息中心";
                 NotificationWindow.EnableEscapeQuit();
-                if (SystemInfosHelper.GetWindowsVersion() == SystemInfosHelper.WinVersion.Win7)
+                if (SystemInfosHelper.GetWindowsVersion() == Weldalio.Sdk.WinVersion.Windows7)
                 {
                     try
                     {
