@@ -7,7 +7,7 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// What a block covers, in markets and entries: the futures boards that stand for a whole market (the
-    /// table the quote tables use to jump to a security, 068's and 108's), and for every other block the
+    /// quote table's block-to-market map), and for every other block the
     /// securities that the quotes server gave for it (see <see cref="IsInBlock"/>).
     /// </summary>
     public partial class SecurityToBlock
@@ -27,19 +27,8 @@ namespace Weldalio.Sdk
             public string RegexString;
         }
 
-        private static readonly Dictionary<Block, Market> MarketBlocks = new Dictionary<Block, Market>
-        {
-            { Blocks.shang_futures, Markets.ShangHaiFutures },
-            { Blocks.da_shang_futures, Markets.DaLianFutures },
-            { Blocks.zheng_shang_futures, Markets.ZhengZhouFutures },
-            { Blocks.ShanghaiEngery, Markets.ShangHaiFutures },
-            { Blocks.HongKongFutures, Markets.HongKongFutures },
-            { Blocks.HongKongFuturesIndex, Markets.HongKongFuturesIndex },
-            { Blocks.HongKongFuturesInterestRate, Markets.HongKongFuturesInterestRate },
-            { Blocks.HongKongFuturesStock, Markets.HongKongFuturesStock },
-            { Blocks.HongKongFuturesOtherMarket, Markets.HongKongFuturesOtherMarket },
-            { Blocks.GuangZhouFutures, Markets.GuangZhouFutures },
-        };
+        /// <summary>The futures boards that stand for a whole market: the quote table's own map (068).</summary>
+        private static Dictionary<Block, Market> MarketBlocks => Weldalio.Table.TableFieldHelper.BlockMarketMap;
 
         /// <summary>A block that stands for a whole market.</summary>
         public bool IsMarketBlock(Block block) => block != null && MarketBlocks.ContainsKey(block);
@@ -82,14 +71,14 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>The securities of the block that have arrived; the first call asks the server for them.</summary>
-        private IEnumerable<Security> GetKnownSecurities(Block block)
+        private ICollection<Security> GetKnownSecurities(Block block)
         {
             var securities = members.GetOrAdd(block.id, id =>
             {
                 Load(block);
                 return null;
             });
-            return (IEnumerable<Security>)securities ?? Enumerable.Empty<Security>();
+            return (ICollection<Security>)securities ?? new Security[0];
         }
     }
 }

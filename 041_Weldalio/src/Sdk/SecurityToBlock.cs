@@ -51,12 +51,7 @@ namespace Weldalio.Sdk
             {
                 return false;
             }
-            var securities = members.GetOrAdd(block.id, id =>
-            {
-                Load(block);
-                return null;
-            });
-            return securities != null && securities.Contains(security);
+            return GetKnownSecurities(block).Contains(security);
         }
 
         /// <summary>Takes a block's securities as they arrived from the quotes server.</summary>
