@@ -25,7 +25,6 @@ namespace Weldalio.Sdk
 
         private sealed class Switch
         {
-            public int Id;
             public string Name;
             public bool IsOpen;
             public int Version;
@@ -71,7 +70,6 @@ namespace Weldalio.Sdk
                     if (id == null) continue;
                     _switches[id.Value] = new Switch
                     {
-                        Id = id.Value,
                         Name = item.Value<string>("name"),
                         IsOpen = item.Value<bool?>("isOpen") ?? false,
                         Version = item.Value<int?>("version") ?? -1,
