@@ -197,5 +197,7 @@ namespace Weldalio.Util
         GlobalsettingBindTelephoneUrl,
         // The feedback window's share address (092 CommonHelpers); no file gives the address, so it has no entry in ReplaceUrls.
         sys_feedback_ys_share,
+        // The F10 page's futures address (092 F10WebPage); no file gives the address, so it has no entry in ReplaceUrls.
+        FutureIndex,
     }
 }

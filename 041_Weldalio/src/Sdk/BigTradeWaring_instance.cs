@@ -16,5 +16,8 @@ namespace Weldalio.Sdk
         public bool IsOpenBigTradePush { get; set; }
 
         public bool IsOpenUnusualBigTrade { get; set; }
+
+        /// <summary>The full-market big-trade push widget the chart grid's tools menu makes once and reuses.</summary>
+        public Weldalio.Sdk.ModuleModel.Widget big_trade_waring { get; set; }
     }
 }

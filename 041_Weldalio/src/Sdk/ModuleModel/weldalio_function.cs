@@ -120,5 +120,7 @@ namespace Weldalio.Sdk.ModuleModel
         waterfall,
         // The results pool's grid function (108 AchievementExpectedIncreaselPoolWidget); next free.
         Level1,
+        // The multi-period page's trend charts (MutilPeirodStock); next free.
+        multi_trend_chart,
     }
 }

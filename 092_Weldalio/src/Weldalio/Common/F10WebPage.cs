@@ -14,6 +14,7 @@ using Jalsavan.Sdk;
 using System.Net.Http;
 using System.IO;
 using Weldalio.Sdk;
+using Weldalio.DataModel.Business;
 using System.Windows.Controls.Primitives;
 
 namespace Weldalio.Common
@@ -39,7 +40,7 @@ namespace Weldalio.Common
             {
                 if (_cefWinform == null)
                 {
-                    _cefWinform = new CefWinformBrowser(DispatchType.Cefsharp)
+                    _cefWinform = new CefWinformBrowser(DispatchType.CefExternal)
                     {
                         Background = Theme.Brushes[BrushKeys.Gray1],
                         Url = url
@@ -76,7 +77,7 @@ namespace Weldalio.Common
             {
                 // Created lazily on first use. The FrameLoadEnd handler is attached only on this
                 // path, so the JavaScript that hides the page's search box runs only here.
-                _cefWinform = new CefWinformBrowser(DispatchType.Cefsharp, DispatchType.MyProcess)       
+                _cefWinform = new CefWinformBrowser(DispatchType.CefExternal)       
                 {
                     Background = Theme.Brushes[BrushKeys.Gray1],
                     Url = url

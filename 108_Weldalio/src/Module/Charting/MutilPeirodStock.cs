@@ -21,11 +21,18 @@ using MouseButtonEventArgs = System.Windows.Input.MouseButtonEventArgs;
 using System.Timers;
 using Weldalio.Core;
 using Weldalio.Sdk.Internals;
+using Weldalio.UI;
+using Weldalio.UI.Controls;
+using System.Linq;
+using Split_Button = Weldalio.CompositeControl.Split_Button;
+using QuickBrushes = Weldalio.UI.QuickBrushes;
+using layoutSelector = Weldalio.Common.layoutSelector;
+using layoutInfo = Weldalio.Common.layoutInfo;
 
 
-namespace Module.Charting
+namespace Weldalio.Widgets
 {
-    public class MutilPeirodStock : WeakEventUserControl, IWeekEventListenerNode, IThemeColorChangedInterface
+    public partial class MutilPeirodStock : WeakEventUserControl, IWeekEventListenerNode, IThemeColorChangedInterface
     {
 
         public WeldalioTopTag tab_item = new WeldalioTopTag() { VerticalAlignment = VerticalAlignment.Stretch };
@@ -110,7 +117,7 @@ namespace Module.Charting
                 timer.Stop();
             };
 
-            this.Combox.BtnToggle.PreviewMouseLeftButtonDown += (o, e2) =>
+            this.Combox.DropDownButton.PreviewMouseLeftButtonDown += (o, e2) =>
             {
               if (layout == null)
               {
@@ -140,7 +147,7 @@ namespace Module.Charting
                           gird.RowDefinitions[1].Height = new GridLength(0);
                           gird.ColumnDefinitions[0].Width = new GridLength(50, GridUnitType.Star);
                           gird.ColumnDefinitions[1].Width = new GridLength(50, GridUnitType.Star);
-                          WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.Keyboard, BratenorUserInput.Default, BratenorBurying.Default, "2", "多周期图");
+                          WeldalioBratenor.Current.SendActionInPage(28911, BratenorInputDevice.Keyboard, BratenorUserInput.click, BratenorBurying.Default, "2", "多周期图");
                       }
                       else if (item1 == 1 && item2 == 2)//3
                       {
@@ -148,7 +155,7 @@ namespace Module.Charting
                           gird.RowDefinitions[0].Height = new GridLength(50, GridUnitType.Star);
                           gird.RowDefinitions[1].Height = new GridLength(50, GridUnitType.Star);
                           gird.ColumnDefinitions[1].Width = new GridLength(0);
-                          WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.Keyboard, BratenorUserInput.Default, BratenorBurying.Default, "2", "多周期图");
+                          WeldalioBratenor.Current.SendActionInPage(28911, BratenorInputDevice.Keyboard, BratenorUserInput.click, BratenorBurying.Default, "2", "多周期图");
                       }
                       else//4
                       {
@@ -157,7 +164,7 @@ namespace Module.Charting
                           gird.ColumnDefinitions[0].Width = new GridLength(50, GridUnitType.Star);
                           gird.ColumnDefinitions[1].Width = new GridLength(50, GridUnitType.Star);
                           ini_file.WritePrivateProfileString("Config", "MutilCount", "4", path);
-                          WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.Keyboard, BratenorUserInput.Default, BratenorBurying.Default, "4", "多周期图");
+                          WeldalioBratenor.Current.SendActionInPage(28911, BratenorInputDevice.Keyboard, BratenorUserInput.click, BratenorBurying.Default, "4", "多周期图");
                       }
 
                       try
@@ -174,7 +181,7 @@ namespace Module.Charting
                   popup.Child = layout;
                   popup.VerticalOffset += 2;
                   popup.HorizontalOffset += -55;
-                  popup.PlacementTarget = Combox.BtnToggle;
+                  popup.PlacementTarget = Combox.DropDownButton;
                   popup.Placement = PlacementMode.Bottom;
               }
                 // The current layout is recovered from the grid sizes rather than from a stored
@@ -214,7 +221,7 @@ namespace Module.Charting
                     if (sp != null)
                     {
                         if (!sp.is_selected)
-                            WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.Keyboard, BratenorUserInput.Default, BratenorBurying.Default, "多周期图");
+                            WeldalioBratenor.Current.SendActionInPage(25201, BratenorInputDevice.Keyboard, BratenorUserInput.click, BratenorBurying.Default, "多周期图");
 
                     }
                 }
@@ -268,8 +275,8 @@ namespace Module.Charting
                                        ChartGroupType.xyaxis_title_padding_4;
                                 if (k == 0)//画趋势图
                                 {
-                                    (ww as IChartFamilySettable).family=chart_family.trend_chart_family;
-                                    (ww as i_indictorKeys_settable).indicatorKeys = new HashSet<string>()
+                                    (ww as IChartFamilySettable).family=chart_family.trend;
+                                    (ww as i_indictorKeys_settable).indicatorKeys = this._trendIndicator ?? new HashSet<string>()
                                     {
                                         
                                         indictorskeys.TrendAndMaPack,
@@ -293,15 +300,15 @@ namespace Module.Charting
                                 }
                                 else
                                 {
-                                    (ww as IChartFamilySettable).family = chart_family.candle_chart_family;
+                                    (ww as IChartFamilySettable).family = chart_family.candle;
 
                                     
                                     // A candle indicator set on the parent is shared by reference
                                     // with every candle pane. Otherwise each pane gets its own
                                     // default set.
-                                    if (this._parent_widget.CandleIndicator != null)
+                                    if (this._candleindicator != null)
                                     {
-                                        (ww as i_indictorKeys_settable).indicatorKeys = this._parent_widget.CandleIndicator;
+                                        (ww as i_indictorKeys_settable).indicatorKeys = this._candleindicator;
 
 
                                     }
@@ -351,17 +358,17 @@ namespace Module.Charting
                                 (ww as IChartGroupConfigurable).menu_is_show_info_mine_bar = false;
 
 
-                                (ww as IChangeTrendCanldeSettable).Change_Trend_Candle =
+                                (ww as ChartGroupWidget).Change_Trend_Candle =
                                     delegate_change_trend_candle_event;
-                                (ww as IChangeTrendCanldeSettable).event_move_cross =
+                                (ww as ChartGroupWidget).event_move_cross =
                                          delegate_move_cross_event;
-                                (ww as IChangeTrendCanldeSettable).event_show_hide_cross =
+                                (ww as ChartGroupWidget).event_show_hide_cross =
                                          delegate_show_hide_cross_event;
 
                                
-                                if (this._parent_widget != null)
+                                if (!Security.IsNullOrBad(this._security))
                                 {
-                                    (ww as ISecuritySettable).security = this._parent_widget.security;
+                                    (ww as ISecuritySettable).Security = this._security;
                                 }
                              
                        
@@ -480,7 +487,7 @@ namespace Module.Charting
 
                     string section = "MutilPeriod_"+ index.ToString();
 
-                    if ((v as IChartFamilySettable).family == chart_family.trend_chart_family)
+                    if ((v as IChartFamilySettable).family == chart_family.trend)
                     {
                         
                         ini_file.WritePrivateProfileString(section, "TrendSelectIndex", (v as IChartGroupConfigurable).select_index_name, path);
@@ -499,7 +506,7 @@ namespace Module.Charting
 
 
                     }
-                    else if ((v as IChartFamilySettable).family == chart_family.candle_chart_family)
+                    else if ((v as IChartFamilySettable).family == chart_family.candle)
                     {
                         // The period's ToString text is written here. load matches it against
                         // v.name.ToString() in perod_list, so both must render the same text for a
@@ -591,7 +598,7 @@ namespace Module.Charting
 
                 string[] keys = null, vals = null;
 
-                ini_file.GetAllKeyValues("MutilPeriod_0", out keys, out vals, path);
+                if (ini_file.GetPrivateProfileIniDictionary(path).TryGetValue("MutilPeriod_0", out var saved_section)) { keys = saved_section.Keys.ToArray(); vals = saved_section.Values.ToArray(); }
 
 
 
@@ -619,7 +626,7 @@ namespace Module.Charting
 
                     string section = "MutilPeriod_" + index.ToString();
 
-                    if ((w as IChartFamilySettable).family == chart_family.trend_chart_family)
+                    if ((w as IChartFamilySettable).family == chart_family.trend)
                     {
                        
                         var sb111 = new StringBuilder(1024);
@@ -651,7 +658,7 @@ namespace Module.Charting
                             w.Visibility = Visibility.Hidden;
                         }
                     }
-                    else if ((w as IChartFamilySettable).family == chart_family.candle_chart_family)
+                    else if ((w as IChartFamilySettable).family == chart_family.candle)
                     {
                        
                         var sb1 = new StringBuilder(1024);
@@ -815,13 +822,13 @@ namespace Module.Charting
                     {
                         //只有鼠标滑过的图表操作事件是正常发出的
                         if (start_datetime.Year == 1)		//所有图表为空数据
-                            (v as IChangeTrendCanldeSettable).move_to_datetime(start_datetime, end_datetime, mouse_over_pack_period, false);
+                            (v as ChartGroupWidget).move_to_datetime(start_datetime, end_datetime, mouse_over_pack_period, false);
                         else
-                            (v as IChangeTrendCanldeSettable).move_to_datetime(new DateTime(2, 2, 1), new DateTime(2, 2, 1), mouse_over_pack_period, false);		//强制其变为全部显示
+                            (v as ChartGroupWidget).move_to_datetime(new DateTime(2, 2, 1), new DateTime(2, 2, 1), mouse_over_pack_period, false);		//强制其变为全部显示
                     }
                     else
                     {
-                        (v as IChangeTrendCanldeSettable).move_to_datetime(start_datetime, end_datetime, mouse_over_pack_period, false);
+                        (v as ChartGroupWidget).move_to_datetime(start_datetime, end_datetime, mouse_over_pack_period, false);
                     }
                 }
             }

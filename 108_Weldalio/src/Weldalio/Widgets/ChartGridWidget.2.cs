@@ -3,6 +3,7 @@ using DrawLineTools_instance = Weldalio.Common.DrawLineTools_instance;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk;
+using FuturesDetailFilter = Weldalio.Common.FuturesDetailFilter;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
@@ -268,7 +269,7 @@ namespace Weldalio.Widgets
                     // A line drawing has just finished: it is saved to XML for the current
                     // security and period only if a line was actually added. The tool buttons are
                     // then reset.
-                    if (DrawingCanvas_instance.get_instance()._drawline_state == PropView.line_state.DOWN)
+                    if (DrawingCanvas_instance.get_instance()._drawline_state == drawline_state.add_drawline)
                     {
                         if (drawline_instance.get_instance()._is_add_drawline == true)
                         {

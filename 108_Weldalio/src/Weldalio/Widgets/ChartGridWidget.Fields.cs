@@ -54,8 +54,11 @@ namespace Weldalio.Widgets
         };
         readonly Popup PeriodDropDownPopup = new Popup();
 
+        // the multi-period page (its tab sits among the bar's tabs)
+        MutilPeirodStock m_mutil_period_page;
+
         // the tool buttons
-        readonly Label _drawline_button = new Label()
+        readonly DrawLineButton _drawline_button = new DrawLineButton()
         {
             BorderThickness = new Thickness(0),
             Background = Brushes.Transparent,

@@ -34,9 +34,15 @@ namespace Weldalio.Widgets
             return (get_cur_main_chart_widget() as ISecuritySettable)?.Security ?? Security;
         }
 
-        /// <summary>The tab bar is laid out again, so its tab names follow the new language.</summary>
+        /// <summary>The tab bar is laid out again, so its tab names follow the new language (when next shown, if hidden).</summary>
         public bool LanguageChangedEvent(Type managerType, object sender, EventArgs e)
         {
+            if (!IsVisible)
+            {
+                language_changed_while_hidden = true;
+                return true;
+            }
+            bNeedResetTablist = true;
             Dispatcher.Invoke((Action)(() => update_security_tab_by_list_box(false, is_show_period_combobox(false), true)));
             return true;
         }

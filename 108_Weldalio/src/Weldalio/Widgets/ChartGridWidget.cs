@@ -67,7 +67,7 @@ namespace Weldalio.Widgets
             };
            
 
-            m_mutil_period_page = new MutilPeirodStock();            
+            m_mutil_period_page = new MutilPeirodStock(this);            
             trend_chart_group.chart_style_type = ChartGroupType.trend;
             trend_chart_group.family = chart_family.trend;
 
@@ -232,7 +232,7 @@ namespace Weldalio.Widgets
                 demo.Title = "自定义周期";
                 demo.WindowStartupLocation = WindowStartupLocation.CenterOwner;
                 demo.ResizeMode = ResizeMode.NoResize;
-                Weldalio.Sdk.Controls.CustomPeriodSetCtrol window1 = new Weldalio.Sdk.Controls.CustomPeriodSetCtrol();
+                Weldalio.CompositeControl.CustomPeriodSetCtrol window1 = new Weldalio.CompositeControl.CustomPeriodSetCtrol();
                 demo.Content = window1;
                 demo.Owner = WeldalioWindow.GetParentWindow(this);
                 demo.SizeToContent = SizeToContent.WidthAndHeight;
@@ -461,7 +461,7 @@ namespace Weldalio.Widgets
                     trend_chart_group.menu_is_show_cross_line = false;
                     security_chart_tab_bar.change_show_wigdet(trend_chart_group_widget);
 
-                    DrawLineTools_instance.instance.m_overlap_control.is_trend = true;
+                    DrawLineTools_instance.instance.m_overlap_control._is_trend = true;
                     Weldalio.Sdk.WeldalioBratenor.Current.SendActionInPage(25012, Weldalio.Sdk.BratenorInputDevice.Input, Weldalio.Sdk.BratenorUserInput.Click, Weldalio.Sdk.BratenorBurying.Normal, new string[] { "分时", "周期" });
                 }
                 else if (quotation_bar_args.type == QuotationBarCommand.tick)
@@ -534,7 +534,7 @@ namespace Weldalio.Widgets
                         }
                         security_chart_tab_bar.change_show_wigdet(CandleChartGroup);
                         candle_chart_group.menu_is_show_cross_line = false;
-                        DrawLineTools_instance.instance.m_overlap_control.is_trend = false;
+                        DrawLineTools_instance.instance.m_overlap_control._is_trend = false;
                         Weldalio.Sdk.WeldalioBratenor.Current.SendActionInPage(25018, Weldalio.Sdk.BratenorInputDevice.Input, Weldalio.Sdk.BratenorUserInput.Click, Weldalio.Sdk.BratenorBurying.Normal, new string[] { quotation_bar_args.period.name, "周期" });
                     }
                 }

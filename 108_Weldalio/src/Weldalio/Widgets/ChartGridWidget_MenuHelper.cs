@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Weldalio.Sdk;
+using Weldalio.Core.Auth.V1;
 
 using Weldalio.Core;
 using DrawLineTools_instance = Weldalio.Common.DrawLineTools_instance;
@@ -38,6 +39,9 @@ using static Weldalio.Sdk.UiTextExtension;
 
 namespace Weldalio.Widgets {
     public partial class ChartGridWidget : Widget, ISecuritySettable, IQuotationEvent, i_jeton_control_setable, IQuotationChartSet, ISecuritiesSettable, IWeekEventLanguage, INewThemeColorChangedInterface, IChangeCodeNotify, IGetFocusedSecurity {
+        /// <summary>The company users' test windows (研报筛选, 超级资金, 热门股票), in ChartGridWidget_MenuHelper.InternalTests.cs.</summary>
+        partial void AddInternalTestWindows(ContextMenu display_menu);
+
         private ContextMenu MakeToolsMenu() {
             ContextMenu display_menu = new ContextMenu();
             // A newly created ContextMenu starts with no items, so this clear never removes
@@ -294,7 +298,7 @@ namespace Weldalio.Widgets {
             };
 
             //大单异动
-            bool isLevel2 = NewProtocol.CurrentToken.AuthPassport.IsLevel2;
+            bool isLevel2 = NewProtocol.CurrentToken.AuthPassport.IsLevel2();
 
             // The big-trade item appears for Level-2 users, or for anyone while operation switch
             // 1730 is not open. Its Click handler is wired either way.
@@ -421,94 +425,7 @@ namespace Weldalio.Widgets {
                     module_window.Width = 410;
                     module_window.Show();
                 }; 
-                MenuItem item_all_jihe4 = new() {
-                    Header = "研报筛选（测试）"
-                };
-                display_menu.Items.Add(item_all_jihe4);
-                 
-                item_all_jihe4.Click += (sender, e) => {
-                    var module_window = new WeldalioWindow(true, false);
-                    var w = new ResearchReportSelector();
-                    module_window.Topmost = true;
-                    module_window.Content =w;
-                    module_window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                    module_window.Focus();
-                    module_window.Width = 510;
-                    module_window.Show();
-                };
-                MenuItem item_all_jihe3 = new() {
-                    Header ="超级资金（测试）"
-                };
-                display_menu.Items.Add(item_all_jihe3);
-                item_all_jihe3.Click += (sender, e) => { 
-                    var superBigMoney =new BigTradeAnlysis3();
-                    // The window captures _security at the moment of the click. It does not follow
-                    // later security changes in this chart.
-                    superBigMoney.security = _security;
-                    var module_window = new WeldalioWindow(true, false);
-                    //构造新的窗口
-                    module_window.ResizeMode = ResizeMode.NoResize;
-                    // superBigMoney keeps a reference to its hosting window through parent_window.
-                    superBigMoney.parent_window = module_window;
-                    module_window.Content = superBigMoney;
-                    module_window.Width = 847;
-
-                    module_window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                    module_window.Focus();
-                    module_window.Height = 530;
-                    // The width starts at 847 when the collapsed-button setting is "true", and at
-                    // 567 otherwise.
-                    if (personal_center.instance.GetValue("layout_set/layout_btn_state/bigtrade_collapsed_button") != "true") {                               
-                        module_window.Width = 567;
-                    }
-                    //保证窗口不会太小       
-                    module_window.SizeChanged += (s1, e1) => {
-                        if(e1.NewSize.Width < 600) {
-                            module_window.Width= 600;
-                        }
-                        if(e1.NewSize.Height < 560) {
-                            module_window.Height = 560;
-                        }
-                    };
-                    module_window.Owner = Application.Current.MainWindow;
-                    module_window.EnableEscapeQuit();
-                    module_window.HideMaxBtn();
-                    module_window.Loaded += (sender1, e1) => {
-                        module_window.SetTitleContentByKey(Helpers.GetSpecialResourceKey("Common.SuperTrans"));
-                        module_window.CaptionBar.Title.Margin = new Thickness(5, 0, 0, 0);
-                    };
-                    module_window.Unloaded += (s1, e1) => {
-                        module_window.Content = null;
-                    };
-                    module_window.Show(); 
-                };
-
-                //热门股票
-                MenuItem item_all_hotGu = new() {
-                    Header = "热门股票"
-                };
-
-                // Hot-stocks item is created with its click wiring but is not added to the menu in
-                // this method.
-                item_all_hotGu.Click += (sender, e) => { 
-                    var superBigMoney =new HotStocks();
-                    var module_window = new WeldalioWindow(true, true);
-                    //构造新的窗口
-                    module_window.Content = superBigMoney;
-                    module_window.Width = 807;
-                    module_window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-                    module_window.Focus();
-                    module_window.Height = 540;
-
-                    module_window.Owner = Application.Current.MainWindow;
-                    module_window.EnableEscapeQuit();
-                    module_window.Loaded += (sender1, e1) => {
-                    };
-                    module_window.Unloaded += (s1, e1) => {
-                        module_window.Content = null;
-                    };
-                    module_window.Show(); 
-                };
+                AddInternalTestWindows(display_menu);
             }
 
             // MakeShowCapMenu adds its items through the ref parameter, so their position depends
@@ -719,7 +636,7 @@ namespace Weldalio.Widgets {
                                         mi.IsChecked = false;
                                     }
                                 }
-                            } else if (mi.Header.ToString() == TryFindResourceForLogicCoupling("Charting.SimplifyF10")) {
+                            } else if (mi.Header.ToString() == Helpers.TryFindAppStringResource("Charting.SimplifyF10")) {
                                 if (trend_list[0].IsVisible && _security.Market.IsOneOfShanghaiShenzhenStockA()) {
                                     var tmp = (trend_list[0] as IChartGroupConfigurable).is_show_simple_F10;
                                     if (tmp) {

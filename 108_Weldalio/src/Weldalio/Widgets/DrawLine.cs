@@ -33,7 +33,7 @@ namespace Weldalio.Widgets
     /// the poly lines fan one box out to two (or two into one) through a shared bend halfway
     /// between them. The point lists are worked out on the boxes' rectangles, then drawn as paths.
     /// </summary>
-    public static class DrawLine
+    public static partial class DrawLine
     {
         /// <summary>Length of an arrow head along the line, and half its width.</summary>
         public const double ArrowLength = 6, ArrowHalfWidth = 3;
