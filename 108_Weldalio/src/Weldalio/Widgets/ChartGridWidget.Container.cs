@@ -40,8 +40,13 @@ namespace Weldalio.Widgets
         public ChartGridWidget(ViewableModule parent_module)
             : base(parent_module)
         {
+            // the page the grid's layout goes in (set_column_row puts the grid there), made here since a
+            // page may lay the grid out before it is first shown
+            LayoutTab.Items.Add(new UserControl());
             _drawline_button.Name = "画线";
             Loaded += ChartGridWidget_Loaded;
+            PreviewKeyDown += HandlePreviewKeyDown;
+            PreviewMouseWheel += HandlePreviewMouseWheel;
             IsVisibleChanged += is_page_visable_change_watcher;
             IsVisibleChanged += (sender, e) =>
             {
@@ -52,7 +57,6 @@ namespace Weldalio.Widgets
 
         public override WidgetLayout CreateDefaultLayout()
         {
-            LayoutTab.Items.Add(new UserControl());
             Focusable = true;
             // in the automatic mode the auction view is checked again every 5 seconds
             DrawLineTools_instance.instance.acution_timer.Interval = new TimeSpan(0, 0, 0, 5);
@@ -168,7 +172,81 @@ namespace Weldalio.Widgets
                 ConsoleCommands.quotation_active_sub_page_tabitem.command.Execute(new sub_page_path_args("分时", "", ""), Application.Current.MainWindow);
             else
                 ConsoleCommands.quotation_period_change_command.command.Execute((candle_list[index] as IPeriodSettable).module_period, Application.Current.MainWindow);
-            e.Handled = true;
+            if (e != null)
+                e.Handled = true;
+        }
+
+        /// <summary>In the multi-chart grid the wheel pages through the securities.</summary>
+        void HandlePreviewMouseWheel(object sender, MouseWheelEventArgs e)
+        {
+            if (tab_list.Count > 1)
+            {
+                go_next_page(e.Delta < 0);
+                e.Handled = true;
+            }
+        }
+
+        /// <summary>
+        /// A page of the multi-chart grid further down (or up) the securities: down stops when a full
+        /// page would pass the last one, up stops at the first.
+        /// </summary>
+        void go_next_page(bool is_down)
+        {
+            if (chart_securities == null || chart_securities.Count <= 0)
+                return;
+            int page_count = main_grid.RowDefinitions.Count * main_grid.ColumnDefinitions.Count;
+            int last = chart_securities.Count - 1;
+            if (is_down && CurrentSecurityIndex + page_count > last)
+                return;
+            int index = Math.Min(last, Math.Max(0, CurrentSecurityIndex + (is_down ? page_count : -page_count)));
+            if (index != CurrentSecurityIndex)
+            {
+                CurrentSecurityIndex = index;
+                set_lastSecurities(chart_securities, CurrentSecurityIndex);
+            }
+        }
+
+        /// <summary>
+        /// The multi-chart grid's keys: F5 switches every cell between trend and day candles, Enter
+        /// opens the focused cell's security, PageUp/PageDown page, and the arrows move the focus
+        /// (left to a chart that shows its cross line).
+        /// </summary>
+        void HandlePreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            if (tab_list.Count <= 1)
+                return;
+            int cells = main_grid.RowDefinitions.Count * main_grid.ColumnDefinitions.Count;
+            if (e.Key == Key.F5)
+            {
+                MultiPeriodChanged(multiPeriod == Periods.trend ? Periods.day : Periods.trend);
+                Focus();
+            }
+            else if (e.Key == Key.Return)
+            {
+                goto_quotation_page(trend_list[focus_index], null);
+            }
+            else if (e.Key == Key.Next || e.Key == Key.Prior)
+            {
+                go_next_page(e.Key == Key.Next);
+                e.Handled = true;
+            }
+            else if (e.Key == Key.Up || e.Key == Key.Down || e.Key == Key.Left || e.Key == Key.Right)
+            {
+                if ((trend_list[focus_index].IsVisible && (trend_list[focus_index] as IChartGroupConfigurable).menu_is_show_cross_line)
+                    || (candle_list[focus_index].IsVisible && (candle_list[focus_index] as IChartGroupConfigurable).menu_is_show_cross_line))
+                    return;
+                int columns = main_grid.ColumnDefinitions.Count;
+                int skip = e.Key == Key.Down ? columns : e.Key == Key.Up ? -columns : e.Key == Key.Left ? -1 : 1;
+                if ((e.Key == Key.Down && focus_index + skip >= cells) || (e.Key == Key.Up && focus_index + skip < 0))
+                {
+                    e.Handled = true;
+                    return;
+                }
+                int new_focus_index = Math.Min(Math.Max(0, focus_index + skip), cells - 1);
+                if (new_focus_index != focus_index)
+                    set_focus(new_focus_index);
+                e.Handled = true;
+            }
         }
 
         /// <summary>The focus frame moves to the cell (row by row), whose security the F1/F2 keys then use.</summary>

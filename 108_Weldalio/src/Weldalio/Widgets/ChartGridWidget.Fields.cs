@@ -76,6 +76,7 @@ namespace Weldalio.Widgets
             VerticalContentAlignment = VerticalAlignment.Center
         };
         public Button tool_button => _tool_button;
+        public Label drawline_button => _drawline_button;
         Button btn_diy = new NomalBtn("")
         {
             Content = "自定义",
