@@ -34,11 +34,6 @@ namespace GalvoLin
         /// </summary>
         public Func<Rect, Pen, GuidelineSet> GuideLineGenerater { get; set; }
 
-        /// <summary>
-        /// Whether a dot marks the line's last point.
-        /// </summary>
-        public bool IsDrawHead { get; set; }
-
         public override void PlotToDc(DrawingContext dc)
         {
             var croods = Croods;

@@ -40,6 +40,26 @@ namespace Weldalio.Tests.Charting
         }
 
         [Fact]
+        public void PriceAxisPlacesPricesOnItsSplits()
+        {
+            List<IVariable> Prices(params double[] values) => values.Select(it => (IVariable)it.ToFormatVisualData()).ToList();
+            var data = Prices(2.0, 2.3, 2.8, 3.0);
+            // The option charts' pipeline: the split prices on equal ratios (XaxisPricePipeLine).
+            var axis = new PriceAxisContextData(data, false, Prices(2.0, 2.5, 3.0), Tools.GetAverageRatiosWithZero(2), null);
+            Assert.Equal(0.25, axis.GetRatio(new Value<double>(2.25)), 6);
+            Assert.Equal(0.9, axis.GetRatio(new Value<double>(2.9)), 6);
+            Assert.True(double.IsNaN(axis.GetRatio(new Value<double>(3.1))));
+
+            // A left-out stretch takes no room: 2.0 to 2.2 is gone, so 2.35 is half way to 2.5.
+            var cut = new PriceAxisContextData(data, false, Prices(2.0, 2.5, 3.0), Tools.GetAverageRatiosWithZero(2),
+                new List<ValueSection> { new ValueSection(2.0.ToFormatVisualData(), 2.2.ToFormatVisualData()) });
+            Assert.Equal(0.25, cut.GetRatio(new Value<double>(2.35)), 6);
+
+            // Without splits, between the lowest and highest price of the data.
+            Assert.Equal(0.3, new PriceAxisContextData(data, false, null, null, null).GetRatio(new Value<double>(2.3)), 6);
+        }
+
+        [Fact]
         public void ContinuousAxisSpanSplitsAndBase()
         {
             var axis = new ContinuousAxisContextData(new Range(-2, 6), 4);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Weldalio.Core.Interfaces;
 
 namespace GalvoLin.Abstractions
@@ -22,5 +23,10 @@ namespace GalvoLin.Abstractions
         /// 分组条件
         /// </summary>
         public Func<IVariable, Value<double>, bool> GroupCondition { get; set; }
+
+        /// <summary>
+        /// How a mark series shows the group's points; none draws nothing.
+        /// </summary>
+        public HashSet<DrawPointLineType> DrawPointLineTypes { get; set; } = new HashSet<DrawPointLineType>();
     }
 }

@@ -85,6 +85,12 @@ namespace GalvoLin.Abstractions
         public object SeriesType { get; set; }
 
         /// <summary>
+        /// Whether the series marks its head: a line its last point, and a chart's header lists
+        /// the series' legend.
+        /// </summary>
+        public bool IsDrawHead { get; set; }
+
+        /// <summary>
         /// The points mapped to the plot area by the last CalculateRequireData.
         /// </summary>
         public List<ChartCrood> Croods { get; protected set; } = new List<ChartCrood>();

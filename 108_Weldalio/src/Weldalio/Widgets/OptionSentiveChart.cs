@@ -11,7 +11,6 @@ using Weldalio.UI;
 using Weldalio.Util;
 using GalvoLin.Abstractions;
 using GalvoLin.Charting;
-using GalvoLin.Drawing;
 using Weldalio.Widgets.Analysis.Piplines;
 using System.Collections.Generic;
 using Weldalio.Interface;
@@ -28,7 +27,7 @@ namespace Weldalio.Widgets
     /// <summary>
     /// 此控件为期权组合希腊字母敏感性图
     /// </summary>
-    public class OptionSentiveChart : ChartWidget, INewThemeColorChangedInterface, IFieldSettable
+    public class OptionSentiveChart : ChartWidget, INewThemeColorChangedInterface, Weldalio.Context.IFieldSettable
     {
         private PriceXAxis _axisX;
         private ContinuousAxis _axisY;

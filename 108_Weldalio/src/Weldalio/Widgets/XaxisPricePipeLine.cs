@@ -1,7 +1,6 @@
 using GalvoLin;
 using System;
 using System.Linq;
-using GalvoLin.Fragmentation;
 using System.Collections.Generic;
 using GalvoLin.Charting;
 using GalvoLin.Abstractions;
@@ -42,7 +41,7 @@ namespace Weldalio.Widgets
                         axis.Ratios = ratios;
                     }, priceAxis, beforeSplits.Select(it => it.ToFormatVisualData()).ToList(),
                     calcedFragments.Select(it => new ValueSection(it[0].ToFormatVisualData(), it[1].ToFormatVisualData())).ToList(),
-                    Tools.GetAverageRatiosWithZero(beforeSplits.Count - 1));
+                    GalvoLin.Tools.GetAverageRatiosWithZero(beforeSplits.Count - 1));
             }
 
             // Every pass goes on to the next step, whatever IsRequestResponse is.
