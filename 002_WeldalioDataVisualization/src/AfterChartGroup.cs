@@ -6,7 +6,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 
 using Weldalio.Core;
-using Weldalio.Core.Periods;
+using static Weldalio.Core.Periods;
 using Weldalio.Sdk;
 using System.Threading.Tasks;
 using Weldalio.DataVisualization.Interface;
