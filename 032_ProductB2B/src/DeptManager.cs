@@ -45,7 +45,7 @@ internal static class DeptManager
         {
             // The setting is a flat list of alternating ID and name, e.g. "001|North|002|South"
             // gives two branches; an odd trailing ID gets an empty name and is skipped.
-            string[] ids = branchsValue.Split('|', StringSplitOptions.None);
+            string[] ids = branchsValue.Split(new[] { '|' }, StringSplitOptions.None);
             // 营业部数组的长度，用作边界控制
             int arrayLength = ids.Length;
             for (int i = 0; i < arrayLength; i = i + 2)

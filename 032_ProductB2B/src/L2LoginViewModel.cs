@@ -66,7 +66,7 @@ public class L2LoginViewModel : NotifyPropertyChanged
         get
         {
             // Computed on every read from the current password, so it stays in step with edits.
-            var md5Encry = Password.ConvertInPutPasswordToMd5Encry();
+            var md5Encry = Password.ConvertInPutPasswordToMd5Encry((Username, NewProtocol.UserRecordHistory));
             return md5Encry;
         }
     }

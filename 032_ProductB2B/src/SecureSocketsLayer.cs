@@ -172,7 +172,7 @@ public class SecureSocketsLayerConfig
 
                 // "3,5,,9" yields ["3","5","9"]; entries are not trimmed, so " 5" does not match
                 // an account ending in 5.
-                _accountDigits = GmGrayTarget.Split(",").Where(it => !string.IsNullOrEmpty(it)).ToList();
+                _accountDigits = GmGrayTarget.Split(',').Where(it => !string.IsNullOrEmpty(it)).ToList();
             }
 
             return _accountDigits;

@@ -3,6 +3,7 @@ using Weldalio.Sdk;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using System;
+using LoginData = Weldalio.Sdk.Util.LoginHelpers;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;

@@ -225,7 +225,7 @@ namespace Product.B2B.BaseControl
                 new Binding("TargetVerifyTextValue") { Mode = BindingMode.OneWayToSource });
             this.VerifyControl.SetBinding(VerifyControl.VerifyControlTextProperty,
                 new Binding("VerifyControlTextValue") { Mode = BindingMode.TwoWay });
-            this.VerifyControl.SetBinding(VerifyControl.NumbBlockVisilibilityProperty, new Binding("VerifyComboxSelectedItem")
+            this.VerifyControl.SetBinding(VerifyControl.NumbBlockVisilibityProperty, new Binding("VerifyComboxSelectedItem")
             {
                 Converter = new VerifyTypeVisibilityConverter(),
                 ConverterParameter = VerifyType.LocalAuthCode

@@ -1,3 +1,4 @@
+using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

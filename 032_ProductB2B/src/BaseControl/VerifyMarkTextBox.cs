@@ -14,5 +14,11 @@ namespace Product.B2B.BaseControl
             this.BorderThickness = new System.Windows.Thickness(0);
             this.tb_main.BorderThickness = new System.Windows.Thickness(0);
         }
+
+        /// <summary>Empties the box.</summary>
+        public void Clear()
+        {
+            this.Text = string.Empty;
+        }
     }
 }

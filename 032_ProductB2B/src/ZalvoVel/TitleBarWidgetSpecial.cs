@@ -53,7 +53,7 @@ public class TitleBarWidgetSpecial : TitleBarWidget
     /// The risk notice is resolved relative to the application through the core utility's path
     /// lookup, so the html file must ship under ProductRes.
     /// </summary>
-    protected override string ZongHeUserAgreeUrl { get { return Weldalio.Core.Utility.Instance.GetPath(@"ProductRes/html/风险提示说明书"); } }
+    protected override string ZongHeUserAgreeUrl { get { return Utility.Instance.GetPath(@"ProductRes/html/风险提示说明书"); } }
 
     public TitleBarWidgetSpecial(Weldalio.Sdk.ModuleModel.ViewableModule parent_module) : base(parent_module)
     {

@@ -6,7 +6,6 @@ using System.Security.Cryptography;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using VerifyType = Weldalio.NanoApps.B2BBase.VerifyType;
 
 namespace Product.B2B.ZalvoVelLogin
 {
