@@ -1,4 +1,3 @@
-using ControlExtentions;
 using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Sdk;
 using System.Windows;

@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Weldalio.TelnoRex;
 using Weldalio.Api.Quotes;
 using System.Windows.Data;
 using Product.B2B.BaseControl;
-using Product.Generic;
 using Weldalio.Core.DataModel;
 using Newtonsoft.Json.Linq;
 

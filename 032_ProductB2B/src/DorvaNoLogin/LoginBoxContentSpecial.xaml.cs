@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core;
-using Weldalio.LayoutManager.IdentifyGenerate;
 
 namespace Product.B2B.DorvaNoLogin
 {

@@ -39,13 +39,13 @@ namespace Product.B2B.EvreRix
         public override InformationPage CreateInformationPageInstance ()
         {
             // Name ties the page to PageNames.InfoPage, which the title bar enables.
-            return new InfomationPageSpecial () { Name = Weldalio.Sdk.PageNames.InfoPage };
+            return new InfomationPageSpecial () { Name = Weldalio.Context.Misc.PageNames.InfoPage };
         }
 
         public override IwencaiTagPages CreateIwencaiTagPagesInstance ()
         {
             // Name ties the page to PageNames.IwencaiPage in the title bar list.
-            return new IwencaiTagPagesSpecial () { Name = Weldalio.Sdk.PageNames.IwencaiPage };
+            return new IwencaiTagPagesSpecial () { Name = Weldalio.Context.Misc.PageNames.IwencaiPage };
         }
 
         public override ChinaMarketPage CreateChineseMarketPageInstance ()

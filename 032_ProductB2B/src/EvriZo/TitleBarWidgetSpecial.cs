@@ -5,11 +5,8 @@ namespace Product.B2B.EvriZo
     using System.Windows;
     using System.Windows.Controls;
     using Weldalio.Core;
-    using Weldalio.Core.Security;
     using Weldalio.Sdk;
     using Weldalio.Sdk.ModuleModel;
-    using Weldalio.Sdk.NanoApps;
-    using Weldalio.Sdk.Userinfo;
     using global::Product.B2B.NormeVik;
     using global::Product.B2B.EvriZoLogin;
 

@@ -1,4 +1,3 @@
-using WeldalioNext.B2B.Options;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,7 +9,6 @@ using System.Windows.Controls;
 using Weldalio.Core.Protocols;
 using System.Windows.Data;
 using Product.B2B.BaseControl;
-using WeldalioNext.B2B.LoginControl;
 
 namespace Product.B2B.EvriZoLogin
 {

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using Weldalio.TelnoRex;
 using Weldalio.Api.Quotes;
 using Product.B2B.BaseControl;
-using Product.Generic;
 using Weldalio.Core.DataModel;
 using Newtonsoft.Json.Linq;
 

@@ -70,7 +70,7 @@ namespace Product.B2B.LorroZa
             return new PublicKeyConfigSpecial();
         }
 
-        public override Weldalio.Sdk.WebIntegration.BaseWebPage CreateFinancingPageInstance()
+        public override BaseWebPage CreateFinancingPageInstance()
         {
             return new FinancingPageSpecial();
         }
@@ -83,7 +83,7 @@ namespace Product.B2B.LorroZa
             return new AboutBoxSpecial(resouceKey);
         }
 
-        public override Weldalio.Sdk.WebIntegration.BaseWebPage CreateCustomerServicePageInstance()
+        public override BaseWebPage CreateCustomerServicePageInstance()
         {
             return new CustomerServicePageSpecial();
         }

@@ -1,6 +1,4 @@
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.Widgets;
-using Product.B2B.Mobile;
 
 namespace Product.B2B.LorroZa
 {

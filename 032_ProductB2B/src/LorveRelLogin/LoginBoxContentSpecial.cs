@@ -13,7 +13,7 @@ namespace Product.B2B.LorveRelLogin
         /// </summary>
         protected override List<AccountListItem> AccountComboxItems { get; } = new List<AccountListItem>()
         {
-            new AccountListItem(Weldalio.Common.Login.AccountType.FundAccount,""),
+            new AccountListItem(AccountType.FundAccount,""),
 
         };
 

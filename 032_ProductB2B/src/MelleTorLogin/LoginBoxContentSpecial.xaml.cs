@@ -8,12 +8,8 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.CommonInfo;
-using Weldalio.Sdk.Text;
 using System.IO;
-using WeldalioNext.Design.Font.Resource;
 using Weldalio.Core.Protocols;
-using WeldalioNext.B2B.SDK.Module.LoginBox.Helper;
 
 namespace Product.B2B.MelleTorLogin
 {

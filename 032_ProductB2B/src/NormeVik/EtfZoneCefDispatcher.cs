@@ -12,7 +12,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.SelfStockExtention;
 using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Trade;
-using WebExtensionExtentions.SelfStockExtention;
 using System.Text.Json.Serialization;
 
 namespace Product.B2B.NormeVik

@@ -1,4 +1,3 @@
-using Weldalio.B2B;
 using Weldalio.Common;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

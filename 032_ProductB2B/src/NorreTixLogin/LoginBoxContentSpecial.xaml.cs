@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Input;
 using Weldalio.Sdk.Auth;
-using WeldalioNext.B2B.Common;
 
 namespace Product.B2B.NorreTixLogin;
 

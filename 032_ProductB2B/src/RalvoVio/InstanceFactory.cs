@@ -66,7 +66,7 @@ namespace Product.B2B.RalvoVio
         /// </summary>
         public override InformationPage CreateInformationPageInstance()
         {
-            return new InfomationPageSpecial() { Name = Weldalio.Sdk.PageNames.InfoPage };
+            return new InfomationPageSpecial() { Name = Weldalio.Context.Misc.PageNames.InfoPage };
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace Product.B2B.RalvoVio
         /// </summary>
         public override IwencaiTagPages CreateIwencaiTagPagesInstance()
         {
-            return new IwencaiTagPagesSpecial() { Name = Weldalio.Sdk.PageNames.IwencaiPage };
+            return new IwencaiTagPagesSpecial() { Name = Weldalio.Context.Misc.PageNames.IwencaiPage };
         }
 
         /// <summary>

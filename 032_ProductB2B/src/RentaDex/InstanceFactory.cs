@@ -1,3 +1,4 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
 using Product.B2B.RentaDexLogin;
 using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Sdk;

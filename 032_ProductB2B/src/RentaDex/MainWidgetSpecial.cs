@@ -2,7 +2,6 @@ using Weldalio.NanoApps.LegacyPages;
 using TabNames = Weldalio.NanoApps.LegacyPages.TabNames;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using WeldalioEdwardApplication.DataSupply;
 
 namespace Product.B2B.RentaDex
 {

@@ -1,3 +1,4 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -7,7 +8,6 @@ using Weldalio.UI.Controls;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using ZenveFen.ZenveFenCommunicationSDK.Busniess.StrategyFavourite;
 
 namespace Product.B2B.RentaDex
 {

@@ -6,9 +6,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.CommonInfo;
 using System.Windows.Forms;
-using Weldalio.Sdk.Text;
 
 namespace Product.B2B.RentaDexLogin
 {

@@ -1,6 +1,5 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.B2B;
 using System.Collections.Generic;
 using Weldalio.Common;
 using System.Windows.Controls;

@@ -1,5 +1,4 @@
 using Weldalio.Core.DataModel;
-using TelnoRex;
 using Weldalio.NanoApps.LegacyPages;
 using System.Collections.Concurrent;
 

@@ -44,13 +44,13 @@ namespace Product.B2B.SyriTro
         {
             // Name is set at creation so the page is found under PageNames.InfoPage, which the
             // title bar enables.
-            return new InfomationPageSpecial () { Name = Weldalio.Sdk.PageNames.InfoPage };
+            return new InfomationPageSpecial () { Name = Weldalio.Context.Misc.PageNames.InfoPage };
         }
 
         public override IwencaiTagPages CreateIwencaiTagPagesInstance ()
         {
             // Name set here links the page to PageNames.IwencaiPage in the title bar list.
-            return new IwencaiTagPagesSpecial () { Name = Weldalio.Sdk.PageNames.IwencaiPage };
+            return new IwencaiTagPagesSpecial () { Name = Weldalio.Context.Misc.PageNames.IwencaiPage };
         }
 
         public override ChinaMarketPage CreateChineseMarketPageInstance ()

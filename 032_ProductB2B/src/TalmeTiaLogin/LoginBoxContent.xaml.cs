@@ -1,13 +1,7 @@
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Utils;
 using Weldalio.UI.Controls;
-using Product.B2B.Action;
-using Product.B2B.Actions;
 using Product.B2B.BaseControl;
-using Product.B2B.LoginBox.Utils;
-using Product.B2B.LoginBoxBase.Data;
-using Product.B2B.ServiceRequests;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
