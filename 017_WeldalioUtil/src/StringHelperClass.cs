@@ -72,6 +72,20 @@ public static class StringHelperClass
         return result;
     }
 
+    /// <summary>
+    /// The kind of a futures code: its leading letters ("rb2410" gives "rb", "IF8888" gives "IF");
+    /// empty when the code does not begin with a letter.
+    /// </summary>
+    public static string GetTypeStr(string code)
+    {
+        if (string.IsNullOrEmpty(code))
+            return string.Empty;
+        int length = 0;
+        while (length < code.Length && char.IsLetter(code[length]) && code[length] < 128)
+            length++;
+        return code.Substring(0, length);
+    }
+
     public static string GetStringByPtrAndLength(IntPtr stringPtr, int length)
     {
         if (length == 0)

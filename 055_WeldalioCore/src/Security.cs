@@ -32,6 +32,9 @@ namespace Weldalio.Core
             get { return _bad; }
 		}
 
+        /// <summary>The bad security under the name the older SDK files read.</summary>
+        public static Security bad_value => _bad;
+
 
         public static Security FromString(string marketCodeString)
         {

@@ -32,7 +32,7 @@ namespace Weldalio.Sdk
             }
             try
             {
-                var content = await HttpHelper.HttpGetStringAsync(Weldalio.Util.HttpManager.GetReplaceUrl(Util.UrlType.EarningRatio));
+                var content = await HttpHelper.HttpGetStringAsync(Weldalio.Util.HttpManager.GetReplaceUrl(Weldalio.Util.UrlType.EarningRatio));
                 var earningratioMode = JsonNode.Parse(content);
                 // Reads data.data[0].gcny1_earning_ratio as a string. A missing path leaves the
                 // default in place.

@@ -10,6 +10,7 @@ using System.Windows.Input;
 
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI;
 
 /// <summary>
 /// Collapsible group of related quotation fields: a header bar with an expand arrow, a name and an

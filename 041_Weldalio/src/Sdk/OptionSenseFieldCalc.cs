@@ -19,7 +19,7 @@ namespace Weldalio.Sdk
             // optionData is passed by ref but is a local copy, so the caller never sees any
             // changes the library makes.
             OptCalcErrorCode errorCode = OptionSenseFieldCalcDllImport.CalcSingleSensitive(mode, field, ref optionData, ref sensitiveField);
-            if (errorCode == OptCalcErrorCode.CALC_OK)
+            if (errorCode == OptCalcErrorCode.Ok)
             {
                 return sensitiveField;
             }
@@ -32,7 +32,7 @@ namespace Weldalio.Sdk
             OptCalcErrorCode errorCode = OptionSenseFieldCalcDllImport.CalcAllSensitive(mode, ref optionData, ref sensitiveParameter);
             // Returns null, not a default struct, so callers can tell a failed calculation from
             // all-zero results.
-            if (errorCode == OptCalcErrorCode.CALC_OK)
+            if (errorCode == OptCalcErrorCode.Ok)
             {
                 return sensitiveParameter;
             }
@@ -43,7 +43,7 @@ namespace Weldalio.Sdk
         {
             double historyVolatility = 0;
             OptCalcErrorCode errorCode = OptionSenseFieldCalcDllImport.CalcHistoryVolatility(hisCloseArray, hisCloseSize, ref historyVolatility);
-            if (errorCode == OptCalcErrorCode.CALC_OK)
+            if (errorCode == OptCalcErrorCode.Ok)
             {
                 return historyVolatility;
             }

@@ -623,7 +623,7 @@ namespace Weldalio.Sdk
                     //获取相关港B或者可转债的任务
                     var getBHBondTask = Task.Run(async () =>
                     {                        
-                        var gSet = UndirectedGraph.Instance.Query(curSecurity); //B股：szb200018, 可转债：sh113011, 港股：02303
+                        var gSet = NewUndirectedGraph.Instance.Query(curSecurity); //B股：szb200018, 可转债：sh113011, 港股：02303
                         if (gSet != null && gSet.Any())
                         {
                             var bhBondList = new List<OverlapSecuritiy>();
@@ -831,14 +831,24 @@ namespace Weldalio.Sdk
         /// <summary>
         /// 玩法是主图为A股或者港股
         /// </summary>
-        public bool IsHSJStockA(Security security) => SeurityExtension.IsHSJStockA(security);
+        public bool IsHSJStockA(Security security)
+        {
+            if(Security.IsNullOrBad(security))
+            {
+                return false;
+            }
             return security.Market.IsOneOfShanghaiShenzhenStockA() || security.Market.IsOneOf(Markets.USTM); // STM美股
         }
 
         /// <summary>
         /// 玩法是主图为指数类
         /// </summary>
-        public bool IsMaketIndex(Security security) => SeurityExtension.IsMaketIndex(security);
+        public bool IsMaketIndex(Security security)
+        {
+            if(Security.IsNullOrBad(security))
+            {
+                return false;
+            }
             return security.Market.IsOneOf(
                         Markets.HongkongIndex,    // 恒生指数
                         Markets.ShanghaiIndex,    // 上证指数
@@ -987,7 +997,7 @@ namespace Weldalio.Sdk
             {
                 if (!string.IsNullOrEmpty(sub))
                 {
-                    var subArray = sub.Split("&");
+                    var subArray = sub.Split('&');
                     if (subArray.Length >= 3)
                     {
                         OverlapSecuritiy overlapSecurity = new OverlapSecuritiy
@@ -1062,7 +1072,7 @@ namespace Weldalio.Sdk
                 // can write to a node that does not exist yet.
                 var tmpPathList = pathList.Take(i + 1).ToList();
                 var nodeName = tmpPathList.Last();
-                var singlePath = string.Join('/', tmpPathList);
+                var singlePath = string.Join("/", tmpPathList);
                 var tmpNode = _xmlDocument.SelectSingleNode(singlePath);
                 if (tmpNode == null)
                 {

@@ -103,7 +103,7 @@ public static class GeneralPreferencesSettings
         {
             var type = updateMode.GetString() == "download-ask"
                 ? AutoUpgradeType.AutoDownload
-                : AutoUpgradeType.Notify;
+                : AutoUpgradeType.Normal;
             UpdaterManager.SetAutoUpgradeType(type);
             // Read back to confirm the updater kept the value; otherwise the caller is told it
             // failed.

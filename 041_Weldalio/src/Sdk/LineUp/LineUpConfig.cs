@@ -55,7 +55,7 @@ namespace Weldalio.Sdk.LineUp
         /// </summary>
         public void GetLineUpConfig()
         {
-            var lineupHeaderConfig = XmlHelper.XmlDeserialize<LineUpAllHeaderConfig>(AppDomain.CurrentDomain.BaseDirectory, @"modules\grid_config\grid_lineup.xml");
+            var lineupHeaderConfig = Weldalio.Core.Helpers.XmlHelper.XmlDeserialize<LineUpAllHeaderConfig>(AppDomain.CurrentDomain.BaseDirectory, @"modules\grid_config\grid_lineup.xml");
             if (lineupHeaderConfig != null)
             {
                 foreach (var headerConfig in lineupHeaderConfig.Config)
@@ -71,7 +71,7 @@ namespace Weldalio.Sdk.LineUp
                     DicGridHeaderUnitFunction[headerConfig.ID] = headerConfig.Unit;
                     // The two colour checks are independent, so a column lands in at most one
                     // colour list; any other ColorType adds it to neither.
-                    if (headerConfig.ColorType == ColorType.RedAndGreen)
+                    if (headerConfig.ColorType == ColorType.RedGreen)
                     {
                         SupportRedGreenColorHeaderList.Add(headerConfig.ID);
                     }

@@ -27,6 +27,13 @@ namespace Jalsavan.Sdk
         public static bool IsTreasuryFuture(Security security) =>
             !Security.IsNullOrBad(security) && security.Market.IsIndexFuture() && security.Code.ToString().StartsWith("T");
 
+        /// <summary>
+        /// A futures kind's own index (the index of all contracts of one kind): a code carrying 8888,
+        /// the code the grids and menus name the index contract.
+        /// </summary>
+        public static bool IsFuturesDIYIndex(Security security) =>
+            !Security.IsNullOrBad(security) && security.Code.ToString().Contains("8888");
+
         /// <summary>A domestic futures contract other than the financial (index and bond) futures.</summary>
         public static bool IsHomeFuturesWithoutIndex(Security security) =>
             !Security.IsNullOrBad(security) && security.Market.IsHomeFutures() && !security.Market.IsIndexFuture();

@@ -58,7 +58,7 @@ namespace Weldalio.Common
             {
                 price = temp0.ValueAsDouble();
                 price_temp = 0.0d;
-                if (temp0.TryValueAsDouble(ref price) && temp1.TryValueAsDouble(ref price_temp))
+                if (temp0.TryValueAsDouble(out price) && temp1.TryValueAsDouble(out price_temp))
                 {
                     // The rate is taken as a percentage: rate 90 and a Hong Kong price 10 give
                     // base 9; an A price of 9.9 yields (9.9 - 9) / 9 * 100 = 10. A zero base gives
@@ -71,7 +71,7 @@ namespace Weldalio.Common
                 temp_data1.TryGetValue(QuoteFields.latest, out temp0) && temp_data2.TryGetValue(QuoteFields.latest, out temp1))
             {
                 double pricev0 = 0, pricev1 = 0;
-                if (temp0.TryValueAsDouble(ref pricev0) && temp1.TryValueAsDouble(ref pricev1))
+                if (temp0.TryValueAsDouble(out pricev0) && temp1.TryValueAsDouble(out pricev1))
                 {
                     y0 = (pricev0 - exchanged_rate / 100.0d * pricev1) / (exchanged_rate / 100.0d * pricev1) * 100;
                 }

@@ -5,11 +5,11 @@ using System.Windows;
 using Newtonsoft.Json.Linq;
 using Weldalio.Core;
 using Weldalio.Context.Misc;
-using Weldalio.Sdk.StockQuote;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.Util;
 using Weldalio.Sdk.Util;
 using WarnType = Weldalio.Sdk.Warn.WarnCondType;
+using WarnStatus = Weldalio.Sdk.Warn.WarnStatus;
 
 namespace Weldalio.Sdk.MCP.ToosEngine.Tools
 {

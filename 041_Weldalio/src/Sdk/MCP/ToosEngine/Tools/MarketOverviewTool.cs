@@ -15,6 +15,7 @@ using Weldalio.Core.Interfaces.Reponse;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using PrefabComponent.Business;
+using QueryLimitUpperParam = Weldalio.Api.Quotes.Protocols.DataModel.Params.QueryLimitUpperParameters;
 
 namespace Weldalio.Sdk.MCP.ToosEngine.Tools
 {
@@ -223,7 +224,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                     Date = new DateTimeOffset(date)
                 };
                 var response = await DataAccessor.QueryLimitUpperInfoAsync(limitParam);
-                if (response.InvokeCode == ResultCode.Success && response.Value != null)
+                if (response.InvokeCode == ResultCode.OK && response.Value != null)
                 {
                     var todayInfo = response.Value.Data?.LimitUpInfo;
                     if (todayInfo != null)
