@@ -11,7 +11,7 @@ using static Weldalio.Sdk.NewProtocol;
 
 namespace Weldalio.CompositeControl
 {
-    public class Level2SettinHome : UserControl
+    public partial class Level2SettinHome : UserControl
     {
         static BitmapImage _userBitMap;
 

@@ -56,13 +56,13 @@ namespace Weldalio.CompositeControl
             // dispatcher once the new token is stored.
             Task.Factory.StartNew(async () =>
             {
-                NewProtocol.CurrentToken = await AuthCenter.AuthAsync(NewProtocol.UserName, NewProtocol.Password);//请求回调刷新
+                NewProtocol.CurrentToken = await AuthCenter.AuthAsync(new Weldalio.Core.Auth.V1.AuthLoginTokenV1 { Account = NewProtocol.UserName, AccountToken = NewProtocol.Password });//请求回调刷新
                 this.Dispatcher.Invoke(() =>
                 {
                     // Home stays hidden from now on; the token's level decides which result panel
                     // shows.
                     home.Visibility = Visibility.Collapsed;
-                    if (NewProtocol.CurrentToken.AuthPassport.IsLevel2)
+                    if (Weldalio.Core.Auth.V1.AuthTokenExtension.IsLevel2(NewProtocol.CurrentToken.AuthPassport))
                     {
                         level2.Visibility = Visibility.Visible;
                     }

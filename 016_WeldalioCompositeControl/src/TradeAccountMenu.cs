@@ -13,7 +13,7 @@ namespace Weldalio.CompositeControl
     /// account", a separator, the other-clients submenu (only when the ini lists any), simulated
     /// trading, and order management.
     /// </summary>
-    public class TradeAccountMenu : ContextMenu
+    public partial class TradeAccountMenu : ContextMenu
     {
 
         public List<MenuItem> AccountMenuItemsList = new List<MenuItem>();

@@ -39,7 +39,12 @@ namespace Weldalio.UI.Attach
         /// <summary>
         /// 粗蓝，深橘
         /// </summary>   
-        DarkRed
+        DarkRed,
+
+        /// <summary>
+        /// The level-2 expiry tip's renew button (059 UserLevel2DaysIsNotSupplyTip): next free (Ruling 3).
+        /// </summary>
+        Profit
     }
 
 }

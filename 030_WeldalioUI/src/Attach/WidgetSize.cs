@@ -38,6 +38,12 @@ namespace Weldalio.UI.Attach
         /// <summary>
         /// The multi-stock comparison bar's buttons (108 StockCompareBar): next free (Ruling 3).
         /// </summary>
-        Small1
+        Small1,
+
+        /// <summary>
+        /// The user centre's account buttons, which fill their bar (059 UserInfoCenterPopuoControl):
+        /// next free (Ruling 3); no standard padding, as the NP sizes.
+        /// </summary>
+        Full
     }
 }

@@ -13,9 +13,13 @@ namespace Weldalio.UI.Controls
         public static readonly DependencyProperty ClearButtonVisibleProperty =
             DependencyProperty.Register(nameof(ClearButtonVisible), typeof(Visibility), typeof(WeldalioStatisticsTextBox), new PropertyMetadata(Visibility.Collapsed));
 
+        public static readonly DependencyProperty CornerRadiusProperty =
+            DependencyProperty.Register(nameof(CornerRadius), typeof(CornerRadius), typeof(WeldalioStatisticsTextBox), new PropertyMetadata(new CornerRadius(0)));
+
         private TextBlock _tip;
         private TextBlock _preview;
         private string _previewTextKey;
+        private string _previewText;
 
         static WeldalioStatisticsTextBox()
         {
@@ -26,6 +30,25 @@ namespace Weldalio.UI.Controls
         {
             get => (Visibility)GetValue(ClearButtonVisibleProperty);
             set => SetValue(ClearButtonVisibleProperty, value);
+        }
+
+        public CornerRadius CornerRadius
+        {
+            get => (CornerRadius)GetValue(CornerRadiusProperty);
+            set => SetValue(CornerRadiusProperty, value);
+        }
+
+        /// <summary>
+        /// A literal text shown while the box is empty, when no <see cref="PreviewTextKey"/> is set.
+        /// </summary>
+        public string PreviewText
+        {
+            get => _previewText;
+            set
+            {
+                _previewText = value;
+                ShowPreview();
+            }
         }
 
         public string PreviewTextKey
@@ -67,7 +90,7 @@ namespace Weldalio.UI.Controls
             if (_preview == null)
                 return;
             if (string.IsNullOrEmpty(_previewTextKey))
-                _preview.ClearValue(TextBlock.TextProperty);
+                _preview.Text = _previewText;
             else
                 _preview.SetResourceReference(TextBlock.TextProperty, _previewTextKey);
             _preview.Visibility = Text.Length == 0 ? Visibility.Visible : Visibility.Collapsed;

@@ -3,6 +3,7 @@ using Weldalio.Sdk.WebIntegration;
 using System.Windows.Controls;
 using Weldalio.Core.Auth.V1;
 using System.Windows;
+using Weldalio.Common;
 
 namespace Weldalio.Sdk
 {

@@ -47,6 +47,11 @@ namespace Weldalio.Sdk
 
         WithButton = Normal,
 
-        OkCancel = Normal
+        OkCancel = Normal,
+
+        /// <summary>
+        /// The user centre's switch-account question: two buttons, the normal box, as its siblings.
+        /// </summary>
+        TwoButton = Normal
     }
 }

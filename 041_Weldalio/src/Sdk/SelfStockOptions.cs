@@ -9,5 +9,7 @@ namespace Weldalio.Sdk
         none = 0,
         RollBack = 1,
         NeedNotifyChanged = 2,
+        /// <summary>The user centre's sync when its pop-up opens with local changes (next free flag, Ruling 3).</summary>
+        Replace = 4,
     }
 }

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Controls;
 using Weldalio.Context;
+using Weldalio.Context.Misc;
 
 namespace Weldalio.Sdk.Config;
 

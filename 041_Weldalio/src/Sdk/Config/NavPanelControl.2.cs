@@ -1,13 +1,9 @@
 using Weldalio.Context;
-using Weldalio.EventAggregator;
-using Weldalio.MarketData.Command;
-using Weldalio.Sdk.DataServices;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.ModuleModel.LumiPrimary;
-using Weldalio.SimpleCharting;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using WeldalioContextHelper;
+using static Weldalio.Sdk.WeldalioContextHelper;
 using Microsoft.Scripting.Utils;
 using System;
 using System.Collections.Generic;
@@ -304,7 +300,7 @@ namespace Weldalio.Sdk.Config
                     // Removing the leaf first shifts every later gap down by one. For example,
                     // with old index 1 and gap 4, the leaf goes to index 3.
                     int newIndex = insertIndex > oldIndex ? insertIndex - 1 : insertIndex;
-                    newIndex = Math.Clamp(newIndex, 0, sourceGroup.Children.Count);
+                    newIndex = Math.Max(0, Math.Min(newIndex, sourceGroup.Children.Count));
 
                     for (int i = 0; i < sourceGroup.Children.Count; i++)
                     {
@@ -326,7 +322,7 @@ namespace Weldalio.Sdk.Config
             
             // The target index is clamped because it was measured against the panel, which may
             // count other rows than Children does.
-            int targetInsertIndex = Math.Clamp(insertIndex, 0, _dropTargetGroup.Children.Count);
+            int targetInsertIndex = Math.Max(0, Math.Min(insertIndex, _dropTargetGroup.Children.Count));
 
             for (int i = 0; i < _dropTargetGroup.Children.Count; i++)
             {
@@ -2328,7 +2324,7 @@ namespace Weldalio.Sdk.Config
                 showBtn.Visibility = Visibility.Collapsed;
                 hideBtn.Visibility = Visibility.Visible;
                 rename.Visibility = grid.IsMouseOver ? Visibility.Visible : Visibility.Collapsed;
-                addNewPage.Visibility = WeldalioContext.InEditMode && LumiSystemSupport.IsLumiEnabledAtStartup() && PrimaryModeRuntime.IsLumiChild && grid.IsMouseOver ? Visibility.Visible : Visibility.Collapsed;
+                addNewPage.Visibility = !isShowAdd && LumiSystemSupport.IsLumiEnabledAtStartup() && PrimaryModeRuntime.IsLumiChild && grid.IsMouseOver ? Visibility.Visible : Visibility.Collapsed;
                 if (Groups != null)
                 {
                     var currentIndex = Groups.IndexOf(group);

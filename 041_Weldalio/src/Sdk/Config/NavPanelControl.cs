@@ -3,6 +3,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.ModuleModel.LumiPrimary;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using static Weldalio.Sdk.WeldalioContextHelper;
 using Microsoft.Scripting.Utils;
 using System.Windows;
 using System.Windows.Controls;

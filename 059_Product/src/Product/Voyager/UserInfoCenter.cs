@@ -11,6 +11,7 @@ using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Auth;
 using Weldalio.Sdk.Controls;
+using Weldalio.CompositeControl;
 using static Weldalio.CompositeControl.Level2SettinHome;
 using static Weldalio.Sdk.NewProtocol;
 using Weldalio.UI;
@@ -18,6 +19,7 @@ using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using System.Windows.Controls.Primitives;
 using Weldalio.Sdk.WebIntegration;
+using Weldalio.Context.Misc;
 using System.Xml.Linq;
 using Product.Voyager.BaseControl;
 using System.Timers;
@@ -140,8 +142,8 @@ namespace Product.Voyager
                 Popup.Placement = PlacementMode.Bottom;
                 Popup.VerticalOffset = 1;
             }
-            if (SelfStock.IsSelfStockChanged)
-                SelfStock.SyncNow(SelfStockOptions.Replace);
+            if (NewProtocol.SelfStock.IsSelfStockChanged)
+                NewProtocol.SelfStock.SyncNow(SelfStockOptions.Replace);
             WeldalioBratenor.Current.SendActionAnywhere(25068, PageNames.GlobalPage, BratenorInputDevice.Mouse, BratenorUserInput.LButtonDown, BratenorBurying.ElementClick, "切换账号", "账户设置");
             Popup.IsOpen = !Popup.IsOpen;
             e.Handled = true;
@@ -149,7 +151,7 @@ namespace Product.Voyager
 
         private void ShowPasswordToChange()
         {
-            var currentUser = UserRecordHistory.FindUserhistoryRecord(UserName);
+            var currentUser = NewProtocol.UserRecordHistory.FindUserhistoryRecord(UserName);
             if (currentUser.NeetPromptChangePassword)
             {
                 TextBlock tip1 = new TextBlock() { Text = "为了您的账号安全，请及时" };
@@ -183,8 +185,8 @@ namespace Product.Voyager
 
                     var u = currentUser;
                     u.NeetPromptChangePassword = false;
-                    UserRecordHistory.UpdateUser(u);
-                    UserRecordHistory.Save(UserHistoryMD5Path);
+                    NewProtocol.UserRecordHistory.UpdateUser(u);
+                    NewProtocol.UserRecordHistory.Save(UserHistoryMD5Path);
                 };
                 tip1.Inlines.Add(modify);
 
@@ -245,7 +247,7 @@ namespace Product.Voyager
         {
             try
             {
-                string result = await Globals.HttpGetStringAsync("http://auth.example/verify2?reqtype=verify_simple_passwd&userid=" + CurrentToken.Info.UserID + "&sessionid=" + DataCenter.UserToken.Info.SessionID + "&show=1",false);
+                string result = await Globals.HttpGetStringAsync("http://auth.example/verify2?reqtype=verify_simple_passwd&userid=" + CurrentToken.Info.UserID + "&sessionid=" + NewProtocol.DataCenter.UserToken.Info.SessionID + "&show=1",false);
                 if (!string.IsNullOrEmpty(result))
                 {
                     var xe = XElement.Parse(result);
@@ -394,7 +396,7 @@ namespace Product.Voyager
             var leftDays = await MagicWaveLeftDays();
             if (leftDays is null or <= 0)
             {
-                await DataCenter.UpdatePassPort();
+                await NewProtocol.DataCenter.UpdatePassPort();
                 Logger.Info("【请求通行证】");
                 if (!CurrentToken.AuthPassport.IsMagicWave())
                 {
@@ -435,7 +437,7 @@ namespace Product.Voyager
         { var leftDays = await AiTopBottomLeftDays();
             if (leftDays is null or <= 0)
             {
-                await DataCenter.UpdatePassPort();
+                await NewProtocol.DataCenter.UpdatePassPort();
                 if (!CurrentToken.AuthPassport.IsAITopBottom())
                 {
                     AggregatorInstance.EventAggregator.GetEvent<CloseAiTopBottomEvent>().Publish();
@@ -492,7 +494,7 @@ namespace Product.Voyager
             var leftDays = await MainCapitalLeftDays();
             if (leftDays is null or <= 0)
             {
-                await DataCenter.UpdatePassPort();
+                await NewProtocol.DataCenter.UpdatePassPort();
                 if (!CurrentToken.AuthPassport.IsMainCapital())
                 {
                     Logger.Info("[MainCapital] 失去主力密码权限");

@@ -1,6 +1,8 @@
 using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
 using Weldalio.Core.Common;
+using Weldalio.CompositeControl;
+using Weldalio.Context.Misc;
 using Weldalio.Sdk;
 using Weldalio.Sdk.AiTopBottom;
 using Weldalio.Sdk.Controls;
@@ -530,7 +532,7 @@ namespace Product.Voyager
         {
             var notifyBox = new NotifyBox
             {
-                Mode = NotifyType.TwoButton,
+                Mode = Weldalio.Sdk.NotifyType.TwoButton,
                 MessageContent = {Text = "您确定要退出，更换其他账号登录吗?"}
             };
             notifyBox.MessageTitle.Visibility = Visibility.Collapsed;

@@ -6,6 +6,7 @@ namespace Product.Voyager
     using System.Windows.Documents;
     using Weldalio.Sdk;
     using Weldalio.Sdk.Util;
+    using Weldalio.Context.Misc;
     using Weldalio.UI;
     using Weldalio.UI.Attach;
     using Weldalio.UI.Controls;

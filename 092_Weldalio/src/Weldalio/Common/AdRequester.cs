@@ -280,7 +280,7 @@ namespace Weldalio.Common
             {
             }
         }
-        public static WeldalioWindow show_operation_window(string key,string url)
+        public static WeldalioWindow show_operation_window(string key,string url, bool bFixedTitle = false)
         {
             CefWinformBrowser browser;
             cef_dic.TryGetValue(key, out browser);
@@ -315,7 +315,7 @@ namespace Weldalio.Common
                             {
                                 return;
                             }
-                            if (!string.IsNullOrEmpty(title) && web_window.IsLoaded)
+                            if (!bFixedTitle && !string.IsNullOrEmpty(title) && web_window.IsLoaded)
                             {
                                 title = title.GetLimitedTitle( );
                                 web_window.SetTitleContent(title);

@@ -1,0 +1,16 @@
+namespace Weldalio.CompositeControl
+{
+    /// <summary>
+    /// STAND-IN (the guide: ad services are not rebuilt and get a plain stand-in). The open-account
+    /// window shows the account-opening page that the ad and operations service hands out (the
+    /// title bar's open-account bubble opens it); that service is not rebuilt here and no file gives
+    /// the page's address, so no window opens and the request is written to the log.
+    /// </summary>
+    public partial class TradeAccountMenu
+    {
+        public static void ShowOpenAccountWindow()
+        {
+            Weldalio.Core.Protocols.Logger.Info("[TradeAccountMenu] open-account window asked: the ad service that gives its page is a stand-in, nothing to show");
+        }
+    }
+}
