@@ -2,6 +2,7 @@ using Weldalio.Core.DataModel;
 using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.CompositeControl;
+using System.Linq;
 
 namespace Weldalio.Sdk
 {
@@ -40,7 +41,8 @@ namespace Weldalio.Sdk
         /// </summary>
         public CellData extra { get; set; }
 
-        public StickyNoteItem Lbl_StickyNote = null;
+        /// <summary>The security's notes (the sticky-note service's, which the grids set); the newest is shown.</summary>
+        public Weldalio.Context.SecurityStickyNote Lbl_StickyNote = null;
 
         /// <summary>The column's visual (histogram, heat map) that the code cell draws beside the text.</summary>
         public Weldalio.Sdk.LineUp.IVisualData VisualData { get; set; }
@@ -91,11 +93,13 @@ namespace Weldalio.Sdk
             if (this.Lbl_StickyNote != null && data.Lbl_StickyNote != null) {
                 // Both cells have notes: any differing displayed note field counts as a change, so
                 // the popup is redrawn.
-                if (this.Lbl_StickyNote.SecurityName != data.Lbl_StickyNote.SecurityName
-                    || this.Lbl_StickyNote.SpareTitle != data.Lbl_StickyNote.SpareTitle
+                var note = this.Lbl_StickyNote.StickyNotes?.LastOrDefault();
+                var otherNote = data.Lbl_StickyNote.StickyNotes?.LastOrDefault();
+                if (!Equals(this.Lbl_StickyNote.Security, data.Lbl_StickyNote.Security)
+                    || this.Lbl_StickyNote.TitleVisible != data.Lbl_StickyNote.TitleVisible
                     || this.Lbl_StickyNote.Title!= data.Lbl_StickyNote.Title
-                    || this.Lbl_StickyNote.DateTime != data.Lbl_StickyNote.DateTime
-                    || this.Lbl_StickyNote.Content!= data.Lbl_StickyNote.Content) {
+                    || note?.TimeStamp != otherNote?.TimeStamp
+                    || note?.Content!= otherNote?.Content) {
                     return false;
                 } 
             }

@@ -8,6 +8,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -368,7 +369,7 @@ namespace Weldalio.CompositeControl
         {
             // The popup only opens when the memo has body content. A title-only memo shows the tag
             // but no tooltip.
-            if (!String.IsNullOrEmpty(CellDataText?.Lbl_StickyNote?.Content) && ToolTipPopup != null)
+            if (!String.IsNullOrEmpty(CellDataText?.Lbl_StickyNote?.StickyNotes?.LastOrDefault()?.Content) && ToolTipPopup != null)
             {
 
                 ToolTipPopup.Set_PopupValue(CellDataText);
@@ -451,9 +452,9 @@ namespace Weldalio.CompositeControl
                     }
                    
                 }
-                // The memo tag only appears when SpareTitle is exactly the string "true". In every
-                // other case it is collapsed.
-                if (t_cellData.Lbl_StickyNote != null && t_cellData.Lbl_StickyNote.SpareTitle == "true")
+                // The memo tag only appears when the note's title is set to show. In every other
+                // case it is collapsed.
+                if (t_cellData.Lbl_StickyNote != null && t_cellData.Lbl_StickyNote.TitleVisible)
                 {
                     /*
                      * 备忘录文字截取内容
@@ -509,7 +510,7 @@ namespace Weldalio.CompositeControl
                     t_securitylabel._isShowNote = true;
                     // With both content and title empty, the tag is hidden after all. A
                     // placeholder only shows when content exists without a title.
-                    if (String.IsNullOrEmpty(t_securitylabel.CellDataText?.Lbl_StickyNote?.Content)&& String.IsNullOrEmpty(t_securitylabel.CellDataText?.Lbl_StickyNote?.Title))
+                    if (String.IsNullOrEmpty(t_securitylabel.CellDataText?.Lbl_StickyNote?.StickyNotes?.LastOrDefault()?.Content)&& String.IsNullOrEmpty(t_securitylabel.CellDataText?.Lbl_StickyNote?.Title))
                     {
                         t_securitylabel.txt_Note.Visibility = Visibility.Collapsed;
                         t_securitylabel._isShowNote = false;

@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using System.Linq;
 namespace Weldalio.CompositeControl
 {
     /// <summary>
@@ -162,7 +163,7 @@ namespace Weldalio.CompositeControl
             {
                 // The title shows the cell text, not the note's Title; with no note, the date and
                 // content become null and show empty.
-                this.DateTime.Content = _CellData.Lbl_StickyNote?.DateTime;
+                this.DateTime.Content = _CellData.Lbl_StickyNote?.StickyNotes?.LastOrDefault()?.TimeStamp;
             }
             if (this.Title != null)
             {
@@ -170,7 +171,7 @@ namespace Weldalio.CompositeControl
             }
             if (this.NoteContent != null)
             {
-                this.NoteContent.Text = _CellData.Lbl_StickyNote?.Content;
+                this.NoteContent.Text = _CellData.Lbl_StickyNote?.StickyNotes?.LastOrDefault()?.Content;
             }
         }
     }

@@ -6,6 +6,9 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System.Windows;
 using System.Windows.Controls;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
