@@ -8,12 +8,8 @@ using System.Net.Http;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Weldalio.Api;
-using Weldalio.Api.PersonalCenter;
 using Weldalio.Api.Quotes;
-using Weldalio.Api.Quotes.Models;
 using Weldalio.Context;
-using Weldalio.Context.Interface;
 using Weldalio.Core;
 using Weldalio.Core.Common;
 using Weldalio.Core.DataModel;
@@ -21,7 +17,6 @@ using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.LayoutManager;
-using Weldalio.Plugin;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Datas;
@@ -30,17 +25,16 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using Weldalio.Util;
-using Garnonex.UIComponent;
-using Garnonex.UIComponent.Base;
-using Garnonex.UIComponent.Basic;
-using Garnonex.UIComponent.Core;
-using Garnonex.UIComponent.Interface;
-using Garnonex.UIComponent.ModuleModel;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using static Weldalio.Api.Functions.WeldalioFunctions;
-using static Weldalio.Api.Quotes.Datas.QuoteDatas;
-using static Weldalio.Sdk.Controls.GridController.GridBaseController;
+
+using IFieldsSettable = Weldalio.Context.IFieldsSettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using IIndexSettable = Weldalio.Context.IIndexSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
+
+using ICustomBusinessCast = Weldalio.Sdk.Plugin.ICustomBusinessCast;
 
 namespace Weldalio.Widgets
 {

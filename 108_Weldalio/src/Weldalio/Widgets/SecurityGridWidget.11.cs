@@ -19,7 +19,6 @@ using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using Weldalio.Context;
 using Microsoft.Scripting;
-using Weldalio.Context.Interface;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.TradeData;
@@ -38,6 +37,8 @@ using IBlockSettable = Weldalio.Context.IBlockSettable;
 using IIndexSettable = Weldalio.Context.IIndexSettable;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
+
+using SortArgs = Weldalio.Core.SortArgs;
 
 namespace Weldalio.Widgets
 {

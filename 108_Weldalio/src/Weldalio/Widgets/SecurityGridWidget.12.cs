@@ -15,7 +15,6 @@ using Weldalio.Sdk.Extension;
 using Weldalio.Sdk.Interface;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Plugin;
-using Weldalio.Sdk.Service;
 using Weldalio.Sdk.Util;
 using Weldalio.Util;
 using System;

@@ -20,7 +20,6 @@ using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
 using Weldalio.Context;
-using Weldalio.Context.Interface;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
@@ -32,8 +31,9 @@ using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.Util;
-using Weldalio.Core.Common.ConfigOption;
 using static Weldalio.Sdk.NewProtocol;
+
+using SortArgs = Weldalio.Core.SortArgs;
 
 namespace Weldalio.Widgets
 {

@@ -14,7 +14,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Weldalio.Api.Quotes;
 using Weldalio.Context;
-using Weldalio.Context.Interface;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.DataModel.Business;
@@ -35,6 +34,8 @@ using IBlockSettable = Weldalio.Context.IBlockSettable;
 using IIndexSettable = Weldalio.Context.IIndexSettable;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
+
+using TelsatixField = Weldalio.Sdk.Datas.Telsatix.TelsatixField;
 
 namespace Weldalio.Widgets
 {

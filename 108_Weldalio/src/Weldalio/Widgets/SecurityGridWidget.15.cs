@@ -1,6 +1,3 @@
-using ANTD.NativeHost.Agents;
-using ANTD.NativeHost.Handlers;
-using ANTD.NativeHost.Protocol;
 using Weldalio.Api.Quotes;
 using Weldalio.Context;
 using Weldalio.Context.Interface.MCP;
@@ -9,7 +6,6 @@ using Weldalio.Core.Common;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
-using Weldalio.DataModel;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.EventAggragetor;
@@ -29,11 +25,6 @@ using Weldalio.UI;
 using Weldalio.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Quote;
-using Quote.Client;
-using SimpleHTTPClient.NewBase;
-using SimpleHTTPClient.New_Version.ExtensionFunc;
-using SimpleHTTPClient.New_Version.Interface;
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -57,6 +48,14 @@ using DataGrid = System.Windows.Controls.DataGrid;
 using Image = System.Windows.Controls.Image;
 using ToolTip = System.Windows.Controls.ToolTip;
 using WindowState = System.Windows.WindowState;
+
+using IFieldsSettable = Weldalio.Context.IFieldsSettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using IIndexSettable = Weldalio.Context.IIndexSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
+
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Weldalio.Widgets {
     public partial class SecurityGridWidget : Widget, ISecuritiesSettable, IFieldsSettable, ISecurityCastable, IBlockSettable, ISecuritySettable, ISpecialTemp, ISecurityGridConfigurable, IMarketSupportable, IFunctionSettable, ILocalSecuritiesSettable, IFavoriteSchemeSettable, IBoardTypeSettable, IBoardTypeSettable2, IBelongsLocation, IConstituentStock, IGridConf, IMiniAppConfig, ISecondCastGroup, IIndexSettable, IScollToSpecifyIndex, IMainAndFollow, ISetStockPoolDataSettable, IShanghaiFuturesGettabe, IWeekEventLanguage, IChangeCodeNotify, ILocalDataSettable, INotSupportSortFieldsSettable, ISecuritiesChangedable, IGotoMainWindow, IFrozenColumnCountSettable, IResetColumnSettable, ISecurityGridConfig, ISetSecurityGridUI, ISecurityGridVScrollPositionChanged, IInjectMenus, ISmallWindowConfig, ILocalSecuritiesCallBackAble, INewThemeColorChangedInterface, IOverlapFunction, IStoreBlockSettable, ITimerCallBackSettable, ICellShowProvider, ICustomBusinessCast, IMcpGetDataInterface, ISealedContainerInterface, IClawContext {

@@ -2,8 +2,6 @@ using Weldalio.Context;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Core;
 using Weldalio.Core.Common;
-using Weldalio.Core.Common.JsonContracts;
-using Weldalio.Core.Common.MCP;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
@@ -38,7 +36,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Color = System.Windows.Media.Color;
-using DataGridColumnPersistence = Weldalio.Core.DataGridColumnPersistence;
 using DataTable = System.Data.DataTable;
 using DateTime = System.DateTime;
 using Button = System.Windows.Controls.Button;
@@ -64,11 +61,15 @@ using Weldalio.Widgets;
 using System.Dynamic;
 using System.Text.Encodings.Web;
 using System.Threading.Channels;
-using DrawLineTempCommon.Channel;
-using Weldalio.Context.Interface;
-using static Weldalio.Sdk.ModuleModel.AiJsonData;
 using Newtonsoft.Json.Linq;
-using DrawLineTempCommon.Channel.Reply;
+
+using IFieldsSettable = Weldalio.Context.IFieldsSettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using IIndexSettable = Weldalio.Context.IIndexSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
+
+using SortArgs = Weldalio.Core.SortArgs;
 
 namespace Weldalio.Widgets
 {

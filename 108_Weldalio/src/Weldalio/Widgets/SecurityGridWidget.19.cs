@@ -23,8 +23,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
-using static Weldalio.Core.FieldValue.CCBAStringEffect;
-using static Weldalio.UI.Controls.BrisaLioDescriptionDialog;
+using IFieldsSettable = Weldalio.Context.IFieldsSettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using IIndexSettable = Weldalio.Context.IIndexSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
+
 namespace Weldalio.Widgets
 {
     /// <summary>

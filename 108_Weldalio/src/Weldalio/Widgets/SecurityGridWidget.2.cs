@@ -9,7 +9,6 @@ namespace Weldalio.Widgets
     using System.Windows.Input;
     using System.Windows.Media;
     using System.Windows.Threading;
-    using Weldalio.Api.hq;
     using Weldalio.Core;
     using Weldalio.Core.Protocols;
     using Weldalio.Sdk;
@@ -24,8 +23,14 @@ namespace Weldalio.Widgets
     using FontFamily = System.Windows.Media.FontFamily;
     using Timer = System.Timers.Timer;
     using Weldalio.Sdk.Controls;
-    using static Dm2poinformation;
     using Weldalio.DataModel.Business;
+    using IFieldsSettable = Weldalio.Context.IFieldsSettable;
+    using IBlockSettable = Weldalio.Context.IBlockSettable;
+    using IIndexSettable = Weldalio.Context.IIndexSettable;
+    using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+    using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
+    using IDDtos = Weldalio.Table.BaseModel.IDDtos;
+    using NotifyMessageCode = Weldalio.Widgets.B2B.NotifyMessageCode;
 
     public partial class SecurityGridWidget : Widget, ISecuritiesSettable, IFieldsSettable, ISecurityCastable, IBlockSettable, ISecuritySettable, ISpecialTemp, Weldalio.Sdk.Controls.ISecurityGridConfigurable, IMarketSupportable, IFunctionSettable, ILocalSecuritiesSettable, global::Weldalio.Sdk.IFavoriteSchemeSettable, global::Weldalio.Sdk.IBoardTypeSettable, global::Weldalio.Sdk.IBoardTypeSettable2, global::Weldalio.Sdk.ModuleModel.IBelongsLocation, IConstituentStock, IGridConf, IMiniAppConfig, ISecondCastGroup, IIndexSettable, IScollToSpecifyIndex, IMainAndFollow, ISetStockPoolDataSettable, IShanghaiFuturesGettabe, global::Weldalio.UI.IWeekEventLanguage, IChangeCodeNotify, ILocalDataSettable, INotSupportSortFieldsSettable, ISecuritiesChangedable, IGotoMainWindow, IFrozenColumnCountSettable, IResetColumnSettable, ISecurityGridConfig, ISetSecurityGridUI, ISecurityGridVScrollPositionChanged, IInjectMenus, Weldalio.Sdk.Interface.ISmallWindowConfig, ILocalSecuritiesCallBackAble, Weldalio.UI.INewThemeColorChangedInterface, Weldalio.Sdk.IOverlapFunction, global::Weldalio.Sdk.ModuleModel.IStoreBlockSettable, global::Weldalio.Core.ITimerCallBackSettable, global::Weldalio.Sdk.ModuleModel.ICellShowProvider, global::Weldalio.Sdk.Plugin.ICustomBusinessCast, global::Weldalio.Context.Interface.MCP.IMcpGetDataInterface, global::Weldalio.Sdk.ISealedContainerInterface, IClawContext
     {

@@ -31,6 +31,8 @@ using IIndexSettable = Weldalio.Context.IIndexSettable;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
+using SortArgs = Weldalio.Table.SortArgs;
+
 namespace Weldalio.Widgets
 {
     public partial class SecurityGridWidget : Widget, ISecuritiesSettable, IFieldsSettable

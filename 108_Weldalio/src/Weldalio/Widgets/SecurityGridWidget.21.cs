@@ -1,15 +1,9 @@
-using GlobalContextDemoForAdvUI;
-using Weldalio.Api.DataModel;
-using Weldalio.Api.DataModel.JavaScript;
 using Weldalio.Api.Quotes;
-using Weldalio.Api.ScriptModel;
 using Weldalio.Context;
-using Weldalio.Context.Interface;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Context.Tools;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Interfaces.Trade;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Resource.Cursors;
@@ -35,15 +29,14 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Xml.Serialization;
-using MarketBlock = Weldalio.Core.DataModel.MarketBlock;
-using Block = Weldalio.Core.DataModel.Block;
-using SortDirection = Weldalio.Core.SortDirection;
-using TechParamItem = Weldalio.Context.Interface.Quote.TechParamItem;
-using TradeStatisticsResponse = Weldalio.Context.Interface.Quote.TradeStatisticsResponse;
-using CompareDataV2Response = Weldalio.Context.Interface.Quote.CompareDataV2Response;
-using CompareDataInfo = Weldalio.Core.Protocols.CompareDataInfo;
-using QuoteContextSubscribeKey = Weldalio.DataModel.QuoteContextSubscribeKey;
-using reply_datas_sr = Weldalio.Sdk.Datas.reply_datas_sr;
+
+using IFieldsSettable = Weldalio.Context.IFieldsSettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using IIndexSettable = Weldalio.Context.IIndexSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
+
+using SortArgs = Weldalio.Core.SortArgs;
 
 namespace Weldalio.Widgets
 {

@@ -1,13 +1,11 @@
 using Weldalio.Api.Quotes;
 using Weldalio.Context;
-using Weldalio.Context.Interface;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
-using Weldalio.Plugin.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ApmReport;
 using Weldalio.Sdk.Config;
@@ -36,7 +34,15 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
-using UnifiedControl.Sdk;
+
+using IFieldsSettable = Weldalio.Context.IFieldsSettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using IIndexSettable = Weldalio.Context.IIndexSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
+
+using NotifyMessageCode = Weldalio.Widgets.B2B.NotifyMessageCode;
+using TelsatixField = Weldalio.Sdk.Datas.Telsatix.TelsatixField;
 
 namespace Weldalio.Widgets
 {

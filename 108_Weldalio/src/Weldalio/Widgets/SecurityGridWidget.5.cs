@@ -12,7 +12,6 @@ using TextBlock = System.Windows.Controls.TextBlock;
 using VerticalAlignment = System.Windows.VerticalAlignment;
 using Weldalio.Core;
 using Weldalio.Core.Common;
-using Weldalio.Core.Common.Blocks;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces;
 using Weldalio.DataModel.Business;
@@ -25,9 +24,7 @@ using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;
-using PersonalizedPushChannel;
 using Weldalio.Context;
-using Weldalio.Context.Interface;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.DataVisualization;
 using Weldalio.DataVisualization.Interface;
@@ -37,6 +34,12 @@ using System.Windows.Controls.Primitives;
 using DataGrid = Weldalio.Sdk.Controls.GarvitiaDataGrid;
 using System.Windows.Data;
 
+
+using IFieldsSettable = Weldalio.Context.IFieldsSettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using IIndexSettable = Weldalio.Context.IIndexSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
 namespace Weldalio.Widgets
 {

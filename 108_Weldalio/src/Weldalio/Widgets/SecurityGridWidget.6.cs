@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using WeldalioComponentLibrary.Controls.FlowList;
 using Weldalio.Context;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Core;
@@ -25,7 +24,6 @@ using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
-using MyStockEvents.Events;
 using Microsoft.Scripting.Utils;
 using Path = System.IO.Path;
 using Point = System.Drawing.Point;
@@ -33,6 +31,12 @@ using Rectangle = System.Drawing.Rectangle;
 using Size = System.Windows.Size;
 using Control = System.Windows.Controls.Control;
 using DataGridColumn = System.Windows.Controls.DataGridColumn;
+
+using IFieldsSettable = Weldalio.Context.IFieldsSettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using IIndexSettable = Weldalio.Context.IIndexSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
 namespace Weldalio.Widgets
 {

@@ -1,4 +1,3 @@
-using Weldalio.Api;
 using Weldalio.Context;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Core;

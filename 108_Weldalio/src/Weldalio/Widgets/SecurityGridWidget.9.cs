@@ -23,28 +23,27 @@ using Weldalio.Sdk.Plugin;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
-using Security.Sort;
 using Weldalio.Core.Common;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Warn;
 using Weldalio.Core.DataModel;
 using Weldalio.Sdk.Interface;
 using Weldalio.Sdk.Quotes;
-using HvCharting.service;
 using System.Windows.Threading;
 using System.Windows.Media.Animation;
 using System.Windows.Documents;
-using Ext.Sys.Preferences;
-using Weldalio.Context.Interface;
 using Weldalio.Resource.Cursors;
-using com.teldaria.hikit.nugets.protocol.Websocket;
 using System.Windows.Automation;
-using Weldalio.DataModel;
-using TempleSdk;
 using System.ComponentModel.DataAnnotations;
 using Weldalio.Core.Interfaces;
 using Newtonsoft.Json;
 using Button = System.Windows.Controls.Button;
+
+using IFieldsSettable = Weldalio.Context.IFieldsSettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using IIndexSettable = Weldalio.Context.IIndexSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
 namespace Weldalio.Widgets
 {

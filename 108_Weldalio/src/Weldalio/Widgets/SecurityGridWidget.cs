@@ -27,6 +27,14 @@ using Weldalio.Sdk.ApmReport;
 using System.Windows.Threading;
 using Weldalio.Context.Interface.MCP;
 using System.Text.Json.Nodes;
+// The grid takes the context's forms (Securities, Fields, Block, Index), as its members are named, as its other pieces.
+using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
+using IFieldsSettable = Weldalio.Context.IFieldsSettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using IIndexSettable = Weldalio.Context.IIndexSettable;
+using MiniAppDelegate = Weldalio.Sdk.MiniAppDelegate;
+using CheckSettingControl = Weldalio.CompositeControl.CheckSettingControl;
 
 namespace Weldalio.Widgets
 {
