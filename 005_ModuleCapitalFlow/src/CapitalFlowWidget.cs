@@ -171,76 +171,76 @@ namespace Module.CapitalFlow
             CapitalFlowData data = new CapitalFlowData();
             foreach (Field f in dic_value.Keys)
             {
-                if (f.id == QuoteField.BIGBUYMONEY1.id)
+                if (f.FieldID == QuoteField.BIGBUYMONEY1.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.bigger_in); if (double.IsNaN(data.bigger_in)) { data.bigger_in = 0; } }
 
-                if (f.id == QuoteField.BIGSELLMONEY1.id)
+                if (f.FieldID == QuoteField.BIGSELLMONEY1.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.bigger_out); if (double.IsNaN(data.bigger_out)) { data.bigger_out = 0; } }
 
-                if (f.id == QuoteField.BIGBUYMONEY2.id)
+                if (f.FieldID == QuoteField.BIGBUYMONEY2.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.big_in); if (double.IsNaN(data.big_in)) { data.big_in = 0; } }
 
-                if (f.id == QuoteField.BIGSELLMONEY2.id)
+                if (f.FieldID == QuoteField.BIGSELLMONEY2.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.big_out); if (double.IsNaN(data.big_out)) { data.big_out = 0; } }
 
-                if (f.id == QuoteField.BIGBUYMONEY3.id)
+                if (f.FieldID == QuoteField.BIGBUYMONEY3.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.middle_in); if (double.IsNaN(data.middle_in)) { data.middle_in = 0; } }
 
-                if (f.id == QuoteField.BIGSELLMONEY3.id)
+                if (f.FieldID == QuoteField.BIGSELLMONEY3.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.middle_out); if (double.IsNaN(data.middle_out)) { data.middle_out = 0; } }
 
-                if (f.id == QuoteField.BIGBUYMONEY4.id)
+                if (f.FieldID == QuoteField.BIGBUYMONEY4.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.small_in); if (double.IsNaN(data.small_in)) { data.small_in = 0; } }
 
-                if (f.id == QuoteField.BIGSELLMONEY4.id)
+                if (f.FieldID == QuoteField.BIGSELLMONEY4.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.small_out); if (double.IsNaN(data.small_out)) { data.small_out = 0; } }
 
-                if (f.id == QuoteField.BIGBUY1.id)
+                if (f.FieldID == QuoteField.BIGBUY1.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.bigger_in); if (double.IsNaN(data.bigger_in)) { data.bigger_in = 0; } }
 
-                if (f.id == QuoteField.BIGSELL1.id)
+                if (f.FieldID == QuoteField.BIGSELL1.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.bigger_out); if (double.IsNaN(data.bigger_out)) { data.bigger_out = 0; } }
 
-                if (f.id == QuoteField.BIGBUY2.id)
+                if (f.FieldID == QuoteField.BIGBUY2.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.big_in); if (double.IsNaN(data.big_in)) { data.big_in = 0; } }
 
-                if (f.id == QuoteField.BIGSELL2.id)
+                if (f.FieldID == QuoteField.BIGSELL2.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.big_out); if (double.IsNaN(data.big_out)) { data.big_out = 0; } }
 
-                if (f.id == QuoteField.BIGBUY3.id)
+                if (f.FieldID == QuoteField.BIGBUY3.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.middle_in); if (double.IsNaN(data.middle_in)) { data.middle_in = 0; } }
 
-                if (f.id == QuoteField.BIGSELL3.id)
+                if (f.FieldID == QuoteField.BIGSELL3.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.middle_out); if (double.IsNaN(data.middle_out)) { data.middle_out = 0; } }
 
-                if (f.id == QuoteField.BIGBUY4.id)
+                if (f.FieldID == QuoteField.BIGBUY4.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.small_in); if (double.IsNaN(data.small_in)) { data.small_in = 0; } }
 
-                if (f.id == QuoteField.BIGSELL4.id)
+                if (f.FieldID == QuoteField.BIGSELL4.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.small_out); if (double.IsNaN(data.small_out)) { data.small_out = 0; } }
 
-                if (f.id == QuoteField.P_BIGBUY1.id)
+                if (f.FieldID == QuoteField.P_BIGBUY1.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.p_bigger_in); if (double.IsNaN(data.p_bigger_in)) { data.p_bigger_in = 0; } }
 
-                if (f.id == QuoteField.P_BIGSELL1.id)
+                if (f.FieldID == QuoteField.P_BIGSELL1.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.p_bigger_out); if (double.IsNaN(data.p_bigger_out)) { data.p_bigger_out = 0; } }
 
-                if (f.id == QuoteField.P_BIGBUY2.id)
+                if (f.FieldID == QuoteField.P_BIGBUY2.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.p_big_in); if (double.IsNaN(data.p_big_in)) { data.p_big_in = 0; } }
 
-                if (f.id == QuoteField.P_BIGSELL2.id)
+                if (f.FieldID == QuoteField.P_BIGSELL2.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.p_big_out); if (double.IsNaN(data.p_big_out)) { data.p_big_out = 0; } }
 
-                if (f.id == QuoteField.P_BIGBUY3.id)
+                if (f.FieldID == QuoteField.P_BIGBUY3.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.p_middle_in); if (double.IsNaN(data.p_middle_in)) { data.p_middle_in = 0; } }
 
-                if (f.id == QuoteField.P_BIGSELL3.id)
+                if (f.FieldID == QuoteField.P_BIGSELL3.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.p_middle_out); if (double.IsNaN(data.p_middle_out)) { data.p_middle_out = 0; } }
 
-                if (f.id == QuoteField.transaction_amount.id)
+                if (f.FieldID == QuoteField.transaction_amount.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.amount); if (double.IsNaN(data.amount)) { data.amount = 0; } }
 
-                if (f.id == QuoteField.transaction_volume.id)
+                if (f.FieldID == QuoteField.transaction_volume.FieldID)
                 { dic_value[f].TryValueAs<double>(out data.estimate); if (double.IsNaN(data.estimate)) { data.estimate = 0; } }
             }
             sum = data.get_sum();

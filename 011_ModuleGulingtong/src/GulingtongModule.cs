@@ -108,7 +108,7 @@ namespace Module.Gulingtong
 
 			var node1 = doc.CreateElement("msg_node");
 			// The current timestamp goes into the query string next to the stock code.
-			var url = string.Format("http://{0}?code={1}&time={2}&ts=1&size=780*640", "t.10jqka.com.cn/group/theory/stock/", security.code.ToString(), Weldalio.Sdk.Misc.converter.to_timestamp(DateTime.Now));
+			var url = string.Format("http://{0}?code={1}&time={2}&ts=1&size=780*640", "t.10jqka.com.cn/group/theory/stock/", security.Code.ToString(), Weldalio.Sdk.Misc.converter.to_timestamp(DateTime.Now));
 			node1.SetAttribute("val",url);
 			node.AppendChild(node1);
 			var text = doc.InnerXml;

@@ -16,6 +16,7 @@ using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using WaterMarkTextBox = Weldalio.CompositeControl.WaterMarkTextBox;
 
 namespace module
 {
@@ -119,7 +120,7 @@ namespace module
                 string correspond_title=string.Empty;
 
                 (parent_window as WeldalioWindow).CaptionBar.Title.Margin = new Thickness(5,0,0,0);
-                correspond_title = string.Format(Helpers.StickyNotesTitle, security.code.ToString());
+                correspond_title = string.Format(Helpers.StickyNotesTitle, security.Code.ToString());
                 // The caption margin and correspond_title are set before this check, so a bad
                 // security still gets them but skips the name request.
                 if (security.IsBad) {
@@ -138,7 +139,7 @@ namespace module
                         if (rrd.data[security].TryGetValue(QuoteField.security_name, out value)) {
                             // The title places the security name before its code, in the format
                             // given in title_format.
-                            string title = string.Format(title_format, value.ValueAs<string>(), security.code.ToString());
+                            string title = string.Format(title_format, value.ValueAs<string>(), security.Code.ToString());
                             parent_window.Title = title;
                             (parent_window as WeldalioWindow).SetTitleContent(title);
                         }

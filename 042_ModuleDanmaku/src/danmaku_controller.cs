@@ -237,12 +237,12 @@ namespace Module.Danmaku
             }
             string str_text = input_box.Text;
             Security security = (m_navi as ISecuritySettable).security;
-            if (security.market == Markets.ShanghaiStockA ||
-                security.market == Markets.ShenzhenStockA ||
-                security.market == Markets.ShanghaiIndex ||
-                security.market == Markets.ShenzhenIndex ||
-                security.market == Markets.ShanghaiRisk ||
-                security.market == Markets.QuitArrange)
+            if (security.Market == Markets.ShanghaiStockA ||
+                security.Market == Markets.ShenzhenStockA ||
+                security.Market == Markets.ShanghaiIndex ||
+                security.Market == Markets.ShenzhenIndex ||
+                security.Market == Markets.ShanghaiRisk ||
+                security.Market == Markets.QuitArrange)
             {
                 Thread t = new Thread(new ParameterizedThreadStart(thread_send_message));
                 t.Start(str_text);
@@ -361,7 +361,7 @@ namespace Module.Danmaku
 
             source = s1User + s2Ticket;
             Security security = (m_navi as ISecuritySettable).security;
-            string send_message_post_param = string.Format(send_message_url, security.code.ToString(), _item_string, img, ip, source);
+            string send_message_post_param = string.Format(send_message_url, security.Code.ToString(), _item_string, img, ip, source);
             http_request request = new http_request();
             request.set_header("charset", "UTF-8\r\n");
             request.set_user_agent("Cookie Session");
@@ -386,7 +386,7 @@ namespace Module.Danmaku
                                 this.Dispatcher.Invoke(DispatcherPriority.Send, on_reply_handle, send_success, _item_string);
                                 try
                                 {
-                                    Bratenor.Current.SendAction(security.market.ToString(), security.code.ToString(), "弹幕条.发帖成功", Weldalio.Sdk.Bratenor.input_mode_type.GuiAuto, "");
+                                    Bratenor.Current.SendAction(security.Market.ToString(), security.Code.ToString(), "弹幕条.发帖成功", Weldalio.Sdk.Bratenor.input_mode_type.GuiAuto, "");
                                 }
                                 catch (Exception ex)
                                 {
@@ -399,7 +399,7 @@ namespace Module.Danmaku
                             {
                                 try
                                 {
-                                    Bratenor.Current.SendAction(security.market.ToString(), security.code.ToString(), "弹幕条.发帖失败", Weldalio.Sdk.Bratenor.input_mode_type.GuiAuto, errorMsg);
+                                    Bratenor.Current.SendAction(security.Market.ToString(), security.Code.ToString(), "弹幕条.发帖失败", Weldalio.Sdk.Bratenor.input_mode_type.GuiAuto, errorMsg);
                                 }
                                 catch (Exception ex)
                                 {
@@ -418,7 +418,7 @@ namespace Module.Danmaku
             this.Dispatcher.Invoke(DispatcherPriority.Send, on_reply_handle, -1, "异常");
             try
             {
-                Bratenor.Current.SendAction(security.market.ToString(), security.code.ToString(), "弹幕条.异常", Weldalio.Sdk.Bratenor.input_mode_type.GuiAuto, "");
+                Bratenor.Current.SendAction(security.Market.ToString(), security.Code.ToString(), "弹幕条.异常", Weldalio.Sdk.Bratenor.input_mode_type.GuiAuto, "");
             }
             catch (Exception ex)
             {

@@ -13,6 +13,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Internals;
 using System.Windows.Interactivity;
 using Weldalio.Sdk.Quotes;
+using Block = Weldalio.Core.Block;
 using Weldalio.UI.Controls;
 using CodeListItem = Weldalio.Core.CodeListItem;
 namespace Module.BlockStockSetPanel

@@ -164,7 +164,7 @@ namespace Module.BigTradeHistory
 			{
 				// The title text is built only when security_name is present, so the code and name
 				// always appear together.
-				txt_title.Text = code_name + " " + _security.code + " 成交明细";
+				txt_title.Text = code_name + " " + _security.Code + " 成交明细";
 				LatestLab.SetForegroundKey(FieldColorKeyCoverter.Convert(this.security, QuoteField.latest, dic, (FieldValueColor)9));
 				RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(this.security, QuoteField.rise_percentage, dic, (FieldValueColor)11));
 				LatestLab.Content = latesttext;
@@ -221,7 +221,7 @@ namespace Module.BigTradeHistory
 			if (market.Length == 2)
 			{
 				if (_security.IsBad) return;
-				if (security.market.ToString().IndexOf(market) == 1)
+				if (security.Market.ToString().IndexOf(market) == 1)
 				{
 					RestartDataFeed();
 				}

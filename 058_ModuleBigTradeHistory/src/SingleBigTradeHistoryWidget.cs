@@ -410,8 +410,8 @@ namespace Module.BigTradeHistory
         {
             // The volume filter bar is shown only for these market kinds. It is Hidden rather than
             // Collapsed so the title height does not change.
-            if (_security.market.IsOneOfShanghaiShenzhenStockA || _security.market.IsOneOfStockB || _security.market.IsOneofBonds
-                || _security.market.IsOneOfFund)
+            if (_security.Market.IsOneOfShanghaiShenzhenStockA || _security.Market.IsOneOfStockB || _security.Market.IsOneofBonds
+                || _security.Market.IsOneOfFund)
             {
                 SecondPanle.Visibility = Visibility.Visible;
             }
@@ -1327,18 +1327,18 @@ namespace Module.BigTradeHistory
 
             my_trade.Count = del_count;
             string bigCount = string.Empty;
-            if (_security.market == Markets.HongkongStock ||
-                _security.market == Markets.UsaNyse ||
-                _security.market == Markets.UsaAmes ||
-                _security.market == Markets.UsaNasdaqQ ||
-                _security.market == Markets.UsaNasdaqS ||
-                _security.market == Markets.HongkongStockG)
+            if (_security.Market == Markets.HongkongStock ||
+                _security.Market == Markets.UsaNyse ||
+                _security.Market == Markets.UsaAmes ||
+                _security.Market == Markets.UsaNasdaqQ ||
+                _security.Market == Markets.UsaNasdaqS ||
+                _security.Market == Markets.HongkongStockG)
             {
                 // On these markets volume is shown raw, and from 10000 upward it is shown in
                 // thousands with integer division. For example, 23456 is shown as "23K".
                 bigCount = del_count < 10000 ? del_count.ToString() : ((del_count / 1000) + "K");
             }
-            else if (_security.market.IsFutureOrSpot)
+            else if (_security.Market.IsFutureOrSpot)
             {
                 bigCount = del_count.ToString();
             }
@@ -1562,7 +1562,7 @@ namespace Module.BigTradeHistory
             {
                 // Restarts only when the two-letter market code appears at offset 1 of the
                 // security's market string.
-                if (_security.market.ToString().IndexOf(market) == 1)
+                if (_security.Market.ToString().IndexOf(market) == 1)
                 {
                     ClearAllRowData();
                     RestartDataFeed();

@@ -572,7 +572,7 @@ namespace Module.SecurityRank
 
             foreach (Field field in _fields_array)
             {
-                sort_field_name = field.UniqueName;
+                sort_field_name = field.FieldUniqueID;
 
                 // In ascending order a rise field is shown as a fall, for example "涨" becomes "跌".
                 // The set_menu tick test uses this text with Contains.
@@ -669,7 +669,7 @@ namespace Module.SecurityRank
 
                     Field[] e = value.ToArray();
 
-                    if (s[0].id == e[0].id)
+                    if (s[0].FieldID == e[0].FieldID)
                         return;
                 }
                 is_need_request_by_order_changed = false;
@@ -878,7 +878,7 @@ namespace Module.SecurityRank
                 double pre_colse_price = 0;
 
                 security_name = dict[QuoteField.security_name].ValueAs<string>();
-                security_code = item.Key.code.ToString();
+                security_code = item.Key.Code.ToString();
                 lastest_price = dict[QuoteField.latest].ValueAs<double>();
                 pre_colse_price = dict[QuoteField.prev_close].ValueAs<double>();
 
@@ -969,7 +969,7 @@ namespace Module.SecurityRank
                 reply_data.TryGetValue(sort_field, out sort_field_value);
                 foreach (DataRow dr in data_table.Rows)
                 {
-                    if (security.code.ToString() == dr[SECURITY_CODE].ToString())
+                    if (security.Code.ToString() == dr[SECURITY_CODE].ToString())
                     {
                         insert_to_dr(dr, security_name, "", lastest_price, pre_colse_price, sort_field_value, true);
                     }
@@ -996,7 +996,7 @@ namespace Module.SecurityRank
                 double pre_colse_price = 0;
 
                 security_name = dict[QuoteField.security_name].ValueAs<string>();
-                security_code = item.Key.code.ToString();
+                security_code = item.Key.Code.ToString();
                 lastest_price = dict[QuoteField.latest].ValueAs<double>();
                 pre_colse_price = dict[QuoteField.prev_close].ValueAs<double>();
 
@@ -1147,7 +1147,7 @@ namespace Module.SecurityRank
                     {
                         int index = titletopbar.minute_menu.Items.IndexOf(i_menu);
                         fields = new Field[] { _perido_field_config[index] };
-                        Bratenor.Current.SendAction("", "", "盯盘助手.content", Bratenor.input_mode_type.secondary_menu_option, _perido_field_config[index].UniqueName);
+                        Bratenor.Current.SendAction("", "", "盯盘助手.content", Bratenor.input_mode_type.secondary_menu_option, _perido_field_config[index].FieldUniqueID);
                     };
             }
             titletopbar.minute_menu.IsVisibleChanged += (sender, e) =>

@@ -261,8 +261,8 @@ namespace Module.KeyboardElf {
       var blockIssueData = InitDiyBlocks();
       // Functions, blocks, period keys and quick order commands are all listed under the pseudo
       // market "SPECIAL". Only real securities reach the else branch.
-      if (args.new_security.market.ToString() == "SPECIAL") {
-        var str_code = args.new_security.code.ToString();
+      if (args.new_security.Market.ToString() == "SPECIAL") {
+        var str_code = args.new_security.Code.ToString();
         if (str_code == "1" || str_code == "3") {
           ModuleHost.Current.Product.MainWidget.GotoPage(PageNames.ChineseMarketPage, args);
           ConsoleCommands.keyboard_elf_result_cast.command.Execute(args, Application.Current.MainWindow);
@@ -303,70 +303,70 @@ namespace Module.KeyboardElf {
         else if (str_code == ".++" || str_code == "++") {
           // Quick order commands act on Helpers._Security, not on the chosen item. The price field
           // passed is the upper limit, the lower limit, or one of the bid or ask levels.
-          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.upperlim.id);
+          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.upperlim.FieldID);
         }
         else if (str_code == ".--" || str_code == "--") {
-          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.lowerlim.id);
+          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.lowerlim.FieldID);
         }
         else if (str_code == ".+01") {
-          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.bid_price_1.id);
+          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.bid_price_1.FieldID);
         }
         else if (str_code == ".+02") {
-          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.bid_price_2.id);
+          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.bid_price_2.FieldID);
         }
         else if (str_code == ".+03") {
-          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.bid_price_3.id);
+          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.bid_price_3.FieldID);
         }
         else if (str_code == ".+04") {
-          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.bid_price_4.id);
+          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.bid_price_4.FieldID);
         }
         else if (str_code == ".+05") {
-          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.bid_price_5.id);
+          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.bid_price_5.FieldID);
         }
         else if (str_code == ".+1") {
-          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.ask_price_1.id);
+          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.ask_price_1.FieldID);
         }
         else if (str_code == ".+2") {
-          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.ask_price_2.id);
+          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.ask_price_2.FieldID);
         }
         else if (str_code == ".+3") {
-          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.ask_price_3.id);
+          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.ask_price_3.FieldID);
         }
         else if (str_code == ".+4") {
-          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.ask_price_4.id);
+          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.ask_price_4.FieldID);
         }
         else if (str_code == ".+5") {
-          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.ask_price_5.id);
+          trade_commands.instance.DoPKXiadan("XD_MAIRU", Helpers._Security, (int)QuoteField.ask_price_5.FieldID);
         }
         else if (str_code == ".-1") {
-          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.bid_price_1.id);
+          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.bid_price_1.FieldID);
         }
         else if (str_code == ".-2") {
-          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.bid_price_2.id);
+          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.bid_price_2.FieldID);
         }
         else if (str_code == ".-3") {
-          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.bid_price_3.id);
+          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.bid_price_3.FieldID);
         }
         else if (str_code == ".-4") {
-          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.bid_price_4.id);
+          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.bid_price_4.FieldID);
         }
         else if (str_code == ".-5") {
-          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.bid_price_5.id);
+          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.bid_price_5.FieldID);
         }
         else if (str_code == ".-01") {
-          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.ask_price_1.id);
+          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.ask_price_1.FieldID);
         }
         else if (str_code == ".-02") {
-          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.ask_price_2.id);
+          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.ask_price_2.FieldID);
         }
         else if (str_code == ".-03") {
-          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.ask_price_3.id);
+          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.ask_price_3.FieldID);
         }
         else if (str_code == ".-04") {
-          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.ask_price_4.id);
+          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.ask_price_4.FieldID);
         }
         else if (str_code == ".-05") {
-          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.ask_price_5.id);
+          trade_commands.instance.DoPKXiadan("XD_MAICHU", Helpers._Security, (int)QuoteField.ask_price_5.FieldID);
         }
         else if (str_code == "01") {
           ModuleHost.Current.Product.MainWidget.GotoPage(PageNames.TradeDetailPage, null);
@@ -681,7 +681,7 @@ namespace Module.KeyboardElf {
       }
       // Quick order commands are offered only while the quotation page is selected and the current
       // security is not in either B-share market.
-      if ((content as WidgetLayout).Name == PageNames.QuotationPage && Helpers._Security.market != Markets.ShanghaiStockB && Helpers._Security.market != Markets.ShenzhenStockB) {
+      if ((content as WidgetLayout).Name == PageNames.QuotationPage && Helpers._Security.Market != Markets.ShanghaiStockB && Helpers._Security.Market != Markets.ShenzhenStockB) {
         foreach (var it in Queck_XD_Dic)
           if (it.Key.IndexOf(query_key) >= 0) {
             var code_list_item = new CodeListItem("SPECIAL", it.Key, it.Value, it.Key);

@@ -4,8 +4,10 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using ReplyData = Weldalio.Sdk.ReplyData;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Threading;
 using System.Windows.Controls;
@@ -105,7 +107,7 @@ namespace Module.SomeInfos
 
                 var dataDict = redata.data[security];
 
-                string Name = FieldTextConverter.Convert(security, QuoteField.security_name, dataDict);
+                string Name = FieldTextConverter.Convert(security, QuoteField.security_name, dataDict.ToDictionary(pair => pair.Key, pair => pair.Value.value), FieldValueFormat.text);
                 StockNameLab.Content = Name;
             });
         }
