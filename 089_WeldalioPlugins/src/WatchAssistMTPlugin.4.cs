@@ -6,6 +6,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
+using Weldalio.Table;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -144,7 +145,7 @@ namespace Weldalio.Plugins
             var dataList = GetCurrentListRefer();
             // Only the All filter is cut at the market timestamp; other filters always show their
             // full list.
-            if (CurrentFilter != DisplayFilters.All) return dataList;
+            if (CurrentFilter != DisplayFilters.AllMarket) return dataList;
 
             // The cutoff is the latest timestamp across all markets; with no markets recorded it
             // falls back to 0, so nothing is cut off and the whole list is shown.

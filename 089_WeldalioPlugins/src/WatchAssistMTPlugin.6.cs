@@ -328,7 +328,7 @@ namespace Weldalio.Plugins
 				// Row height is the height of one CJK glyph at the new size plus 2 pixels of
 				// spacing; panel layout depends on it, so it is recomputed before the resize and
 				// refresh.
-				_rowHeight = Weldalio.UI.Theme.Fonts.MakeFormattedText("国", Brushes.White, FontSize).Height + 2.0;
+				_rowHeight = Weldalio.UI.Theme.Fonts.MakeFormattedText("国", System.Windows.Media.Brushes.White, FontSize).Height + 2.0;
 				ReSizePanel(_mainPanel.ActualWidth, _mainPanel.ActualHeight);
 				OnRefreshPanel();
 			}

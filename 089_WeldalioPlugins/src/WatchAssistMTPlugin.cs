@@ -86,7 +86,7 @@ namespace Weldalio.Plugins
                     await DoStockARequest(_currentSecurity.Market, countNew, mriInfo?.Timestamp, new List<Code> { _currentSecurity.Code });
                 };
             }
-            else if (CurrentFilter == DisplayFilters.AllMakerts)
+            else if (CurrentFilter == DisplayFilters.AllMarket)
             {
                 var taskList = new List<Task<bool>>();
                 List<Market> marketList = new List<Market>()

@@ -189,7 +189,7 @@ namespace Weldalio.Plugins.WatchAssist
                                     // again.
                                     if (WatchAssistMTPlugin.newStockSecurity.Count == 0)
                                     {
-                                        List<Security> securities = await Singleton<WenCaiHttpQuery>.GetInstance().GetNewStocks(1);
+                                        var securities = await Singleton<WenCaiHttpQuery>.GetInstance().GetNewStocks(1);
                                         foreach (Security security in securities)
                                         {
                                             WatchAssistMTPlugin.newStockSecurity.Add(security);

@@ -82,7 +82,7 @@ namespace Weldalio.Plugins.WatchAssist
                 // it.
                 ModuleHost.apply_settings();
             };
-            Extensions.EnableEscapeQuit(window);
+            WeldalioWindowExtension.EnableEscapeQuit(window);
             window.HideMaxAndMinBtn();
             window.SetTitleContentByKey("VoiceSetting.PlaySetting");
             window.Content = ctr;

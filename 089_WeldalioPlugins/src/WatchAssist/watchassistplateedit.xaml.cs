@@ -54,7 +54,7 @@ namespace Weldalio.Plugins.WatchAssist
             border.Child = scrollViewer;
             Panel.Children.Add(border);
             ChooseNumber.Text = Languages.GetCurrentLanguageText("已选择板块") + "：0";
-            Input.SetPlaceholder(Languages.GetCurrentLanguageText("请输入代码/名称"));
+            Weldalio.UI.Theming.Attach.WeldalioInfoElement.SetPlaceholder(Input, Languages.GetCurrentLanguageText("请输入代码/名称"));
             Input.TextChanged += (sender, e) =>
             {
                 var searchkey = (sender as TextBox).Text;
@@ -63,7 +63,7 @@ namespace Weldalio.Plugins.WatchAssist
             RightPanel.GotFocus += (sender, e) =>
             {
                 border.Visibility = Visibility.Collapsed;
-                Input.SetPlaceholder(Languages.GetCurrentLanguageText("请输入代码/名称"));
+                Weldalio.UI.Theming.Attach.WeldalioInfoElement.SetPlaceholder(Input, Languages.GetCurrentLanguageText("请输入代码/名称"));
                 Input.Width = 200;
                 Input.Text = "";
                 ScreenTree.Visibility = Visibility.Visible;
@@ -135,7 +135,7 @@ namespace Weldalio.Plugins.WatchAssist
                     SToBdic.TryGetValue(sec, out var tt);
                     if (tt != null)
                     {
-                        var id = Sdk.InitTransXml.GetBlockNameByBlockId(tt.id);
+                        var id = Sdk.InitTransXml.GetBlockNameByBlockId(new Core.Block(tt.id));
                         if (!string.IsNullOrEmpty(id))
                         {
                             Core.Block block = new Core.Block(tt.id, id);
@@ -175,7 +175,7 @@ namespace Weldalio.Plugins.WatchAssist
             Items.Children.Clear();
             ChooseNumber.Text = Languages.GetCurrentLanguageText("已选择板块") + ": 0";
             border.Visibility = Visibility.Collapsed;
-            Input.SetPlaceholder(Languages.GetCurrentLanguageText("请输入代码/名称"));
+            Weldalio.UI.Theming.Attach.WeldalioInfoElement.SetPlaceholder(Input, Languages.GetCurrentLanguageText("请输入代码/名称"));
             Input.Width = 200;
             Input.Text = "";
             Input.BorderThickness=new Thickness(1,1,1,1);

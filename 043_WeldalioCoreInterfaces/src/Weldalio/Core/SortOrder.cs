@@ -66,5 +66,6 @@ namespace Weldalio.Core
         none = None,
         no = None,
         A2DESC = Descending,
+        REVERSE = Descending,
     }
 }
