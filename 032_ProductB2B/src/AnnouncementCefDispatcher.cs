@@ -12,6 +12,10 @@ namespace Product.B2B
         public override bool isAsync => true;
 
         public override string name => "Announcement";
+
+        public AnnouncementCefDispatcher(CefWinformBrowser webbrowser) : base(webbrowser)
+        {
+        }
         private bool isPC => true;
 
         public bool IsPC()

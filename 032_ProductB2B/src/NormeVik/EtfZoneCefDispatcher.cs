@@ -12,7 +12,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.SelfStockExtention;
 using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Trade;
-using WebExtensionExtentions.SelfStockExtention;
 using System.Text.Json.Serialization;
 
 namespace Product.B2B.NormeVik
@@ -71,7 +70,7 @@ namespace Product.B2B.NormeVik
                             for (int i = 0; i < codestr.Length; i++)
                             {
                                 if (String.IsNullOrEmpty(codestr[i])) { continue; }
-                                var code = codestr[i].Split(":");
+                                var code = codestr[i].Split(':');
                                 if (code.Length == 2)
                                 {
                                     codes.Add(new Security(code[0], code[1]));

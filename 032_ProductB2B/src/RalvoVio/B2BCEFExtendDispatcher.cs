@@ -17,7 +17,6 @@ using System.Security.Cryptography;
 using System.Windows;
 using System.Windows.Automation.Peers;
 using System.Windows.Controls;
-using static Weldalio.Sdk.WebIntegration.WebBrowserExecuteCenter;
 
 namespace Product.B2B.RalvoVio
 {

@@ -29,7 +29,7 @@ namespace Weldalio.Sdk.WebIntegration
             };
         }
 
-        public static void CloseWebWindow(CefWinformBrowser webBrowser)
+        public static void CloseWebWindow(this CefWinformBrowser webBrowser)
         {
             var dispatcher = Application.Current.Dispatcher;
             // BeginInvoke queues this on the UI thread and returns at once, so the caller does not
