@@ -13,21 +13,6 @@ namespace Weldalio.Util;
 public static class StringHelperClass
 {
     /// <summary>
-    /// The kind of a futures code: its letters before the first digit ("rb2410" gives "rb", "IF2506"
-    /// gives "IF"); empty for a code that does not start with letters (Ruling 4, from the callers that
-    /// group contracts by kind).
-    /// </summary>
-    public static string GetTypeStr(string code)
-    {
-        if (string.IsNullOrEmpty(code))
-            return string.Empty;
-        int length = 0;
-        while (length < code.Length && char.IsLetter(code[length]))
-            length++;
-        return length < code.Length && char.IsDigit(code[length]) ? code.Substring(0, length) : (length == code.Length ? code : string.Empty);
-    }
-
-    /// <summary>
     /// Returns a pinned handle to the UTF-8 bytes, with no terminating zero added. The caller must
     /// Free the handle, or the array stays pinned and is never collected.
     /// </summary>

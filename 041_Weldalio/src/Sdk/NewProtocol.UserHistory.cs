@@ -7,12 +7,6 @@ namespace Weldalio.Sdk
     public static partial class NewProtocol
     {
         /// <summary>
-        /// The accounts this client signed in with (names, saved passwords, the active one); a login
-        /// box replaces it with its product's kind of history and fills it from the file.
-        /// </summary>
-        public static UserRecordHistory UserRecordHistory { get; set; } = new UserRecordHistory();
-
-        /// <summary>
         /// The file that <see cref="UserRecordHistory"/> is saved to (encoded by
         /// <c>UserRecordHistory.Save</c>), under the program's workspace folder beside the plain
         /// <c>UserHistory.xml</c> that the update check names.
