@@ -28,6 +28,7 @@ using Newtonsoft.Json;
 using Formatting = Newtonsoft.Json.Formatting;
 using Common = Weldalio.Sdk.Common;
 using ApiResponse = Weldalio.Indicator.ApiResponse;
+using IndexedPalette = Weldalio.Sdk.Controls.IndexedPalette;
 using System.Threading;
 using System.Windows.Threading;
 using System.Windows.Media.Effects;
