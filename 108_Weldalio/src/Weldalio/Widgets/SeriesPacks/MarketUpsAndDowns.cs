@@ -136,7 +136,7 @@ namespace Weldalio.Widgets.SeriesPacks
                 {
                     // Band names become the category keys, and the same data is given to every
                     // series typed by QuoteChangeType.
-                    data = singleData.Data.ToDictionary(it => it.Key.ToString(), it => it.Value).ToVisualData();
+                    data = singleData.Data.ToDictionary(it => it.Key.ToString(), it => it.Value).ToFormatVisualData();
                 }
                 finally
                 {

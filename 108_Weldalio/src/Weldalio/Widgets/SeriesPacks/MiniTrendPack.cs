@@ -139,7 +139,7 @@ namespace Weldalio.Widgets.SeriesPacks
 
                 Logger.Prompt($"左侧小图请求{context_security}发送", true);
 
-                var trendRsp = await NewProtocol.DataCenter.RequestTrendV2(207, context_security, requestDay: "0", this.fields).ConfigureAwait(false);
+                var trendRsp = await NewProtocol.DataCenter.RequestTrendV2(207, context_security, date: "0", this.fields).ConfigureAwait(false);
                 Logger.Prompt($"左侧小图请求{context_security}回报成功", true);
                 if (this.IsParamsChanged(context_security))
                 {

@@ -57,14 +57,14 @@ namespace Weldalio.Widgets.SeriesPacks
                 //通过slim锁定结果集
                 reply.SyncRoot.EnterReadLock();
 
-                contextData = reply.Data.ToVisualData();
+                contextData = reply.Data.ToFormatVisualData();
                 reply.SyncRoot.ExitReadLock();
             }
             if (contextData == null)
             {
                 // A bad or missing reply clears every visual with an empty series rather than
                 // leaving old points.
-                contextData = new Dictionary<double, double>().ToVisualData();
+                contextData = new Dictionary<double, double>().ToFormatVisualData();
             }
 
             foreach (var pack in SeriesVisuals)

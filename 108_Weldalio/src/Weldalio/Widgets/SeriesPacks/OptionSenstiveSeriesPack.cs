@@ -50,14 +50,14 @@ namespace Weldalio.Widgets.SeriesPacks
                 //通过slim锁定结果集
                 reply.SyncRoot.EnterReadLock();
 
-                contextData = reply.Data.ToVisualData();
+                contextData = reply.Data.ToFormatVisualData();
                 reply.SyncRoot.ExitReadLock();
             }
             if (contextData == null)
             {
                 // Missing or bad replies give every visual an empty series so stale points are not
                 // shown.
-                contextData = new Dictionary<double, double>().ToVisualData();
+                contextData = new Dictionary<double, double>().ToFormatVisualData();
             }
 
             foreach (var pack in SeriesVisuals)

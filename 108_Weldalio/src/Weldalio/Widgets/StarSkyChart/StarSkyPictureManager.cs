@@ -226,7 +226,7 @@ namespace Weldalio.Widgets.StarSkyChart
         public void MaketStarsSkyBlock(Weldalio.Sdk.ModuleModel.Widget starsSkyWidget, Block block)
         {
             ((IBlockSettable)starsSkyWidget).Block = block;
-            InitTransXml.GetSecurity(new requestSecuritiesArgs(block, RequestType.DataOnTimer)).RequestNewMarketIni((__, data) =>
+            new RequestSecuritiy(block).RequestNewMarketIni((__, data) =>
             {
                 List<Security> securities = ((data as MarketSecurities).securities.Where(x=> !Security.IsNullOrBad(x))).ToList();
                 ((ISecuritiesSettable)starsSkyWidget).Securities = securities;
