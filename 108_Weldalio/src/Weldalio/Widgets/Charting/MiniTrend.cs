@@ -12,6 +12,7 @@ using GalvoLin.Abstractions;
 using GalvoLin.Charting;
 using Weldalio.Widgets.Templates;
 using Weldalio.Sdk;
+using Weldalio.Core.Protocols;
 
 namespace Weldalio.Widgets.Charting
 {
