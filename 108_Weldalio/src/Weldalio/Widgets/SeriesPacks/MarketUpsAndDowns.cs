@@ -2,11 +2,9 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Util;
-using WeldalioData;
 using GalvoLin;
 using GalvoLin.Abstractions;
 using GalvoLin.Charting;
-using WeldalioWidgets;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -136,7 +134,7 @@ namespace Weldalio.Widgets.SeriesPacks
                 {
                     // Band names become the category keys, and the same data is given to every
                     // series typed by QuoteChangeType.
-                    data = singleData.Data.ToDictionary(it => it.Key.ToString(), it => it.Value).ToVisualData();
+                    data = singleData.Data.ToDictionary(it => it.Key.ToString(), it => it.Value).ToFormatVisualData();
                 }
                 finally
                 {
