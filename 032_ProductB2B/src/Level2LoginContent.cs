@@ -75,7 +75,7 @@ namespace Product.B2B
         {
             // Any mode other than Level2 closes the dialog with DialogResult true and never checks
             // the credentials.
-            if (this.Model.L2LoginTypes != L2LoginTypes.Level2)
+            if (this.Model.L2LoginTypes != L2LoginTypes.LoginByAccount)
             {
                 CloseWindow();
                 return;

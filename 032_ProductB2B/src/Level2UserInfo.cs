@@ -44,6 +44,12 @@ namespace Product.B2B
         /// Static initialisers run in textual order, so _sync is created after _instanse's field
         /// but before any call to the getter, which is what the lock needs.
         /// </summary>
+        /// <summary>The login mode the Level-2 sign-in asks for: the product's (Utility.GetRequestType).</summary>
+        public static Syleren.Identity.Client.Application.Contracts.Dto.AuthRequestType GetRequestType()
+        {
+            return Utility.Instance.GetRequestType();
+        }
+
         static object _sync { get; } = new object();
 
         /// <summary>

@@ -9,7 +9,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using Product.B2B.BaseControl;
-using Syleren.Identity.Client.Application.Contracts.Dto;
 using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
 using Weldalio.Core.Protocols;
@@ -343,7 +342,7 @@ namespace Product.B2B
                     {
                         Account = record.InputedUserName,
                         AccountToken = LoginModel.PasswordText,
-                        LoginMode = AuthRequestType.Login,
+                        LoginMode = Utility.Instance.GetRequestType(),
                     });
                 }
                 catch (Exception ex)

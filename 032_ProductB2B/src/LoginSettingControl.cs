@@ -17,6 +17,9 @@ using System.Threading;
 using System.Windows.Media;
 using System.Windows.Threading;
 
+using CancelButton = Product.B2B.BaseControl.CancelButton;
+using OkButton = Product.B2B.BaseControl.OkButton;
+
 namespace Product.B2B
 {
     public class LoginSettingControl : UserControl

@@ -11,6 +11,7 @@ using System.Xml;
 using System.Xml.Serialization;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
+using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
 using Weldalio.Core.Extension;

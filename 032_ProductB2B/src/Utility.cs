@@ -22,6 +22,15 @@ namespace Product.B2B
     {
         public static Utility Instance { get; set; } = new Utility();
 
+        /// <summary>
+        /// The login mode a sign-in asks the auth centre for: by account and password, the mode the
+        /// auth token's session takes when it names none.
+        /// </summary>
+        public virtual Syleren.Identity.Client.Application.Contracts.Dto.AuthRequestType GetRequestType()
+        {
+            return Syleren.Identity.Client.Application.Contracts.Dto.AuthRequestType.Login;
+        }
+
         /// <summary>Opens an address in the system's browser.</summary>
         public void StartWebProcess(string url)
         {
