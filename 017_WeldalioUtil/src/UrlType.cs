@@ -197,5 +197,7 @@ namespace Weldalio.Util
         GlobalsettingBindTelephoneUrl,
         // The feedback window's share address (092 CommonHelpers); no file gives the address, so it has no entry in ReplaceUrls.
         sys_feedback_ys_share,
+        // A security's trade days and sessions over a date range (041 TradeDayAndTimeManager); no file gives the address, so it has no entry in ReplaceUrls.
+        GetTradeTimeList,
     }
 }

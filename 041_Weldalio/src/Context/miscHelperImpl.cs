@@ -87,6 +87,9 @@ namespace Weldalio.Context
                 interfaceFactory?.AddInterfaceResolver<IBlockStockFunc>(() => { return Singleton<BlockStockFunc>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IBelongBlock>(() => { return Singleton<BelongBlock>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IIpcHelper>(() => { return Singleton<IpcHelper>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IBlockStockHelper>(() => { return Singleton<BlockStockHelper>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IWindowHelper>(() => { return Singleton<WindowHelper>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IMainCapital>(() => { return Singleton<MainCapital>.GetInstance(); });
 
                 // The services whose classes are not built yet register in miscHelperImpl.Pending.cs.
                 RegisterPendingInterfaces(interfaceFactory);

@@ -149,7 +149,9 @@ public enum OptCalcField
 	Vega = 5,
 	Theta = 6,
     Rho = 7,
-    Rlvra = 8
+    Rlvra = 8,
+    // The error-code slot, which OptionSenseFieldCalc reads as no value (the next free number).
+    OCF_ERROR_CODE = 9
 };
 
 public enum OptCalcErrorCode

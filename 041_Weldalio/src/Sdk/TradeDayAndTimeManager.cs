@@ -8,6 +8,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Weldalio.Util;
 
 namespace Weldalio.Sdk
 {
@@ -181,7 +182,7 @@ namespace Weldalio.Sdk
                 // in 2024 the range is 20160101 to 20251230.
                 string startDate = DateTime.Now.Year - 8 + "0101";
                 string endDate = DateTime.Now.Year + 1 + "1230";
-                string result = await Util.HttpHelper.HttpGetStringAsync(string.Format(HttpManager.GetReplaceUrl(UrlType.GetTradeTimeList), security.Code.ToString(), security.Market.ToString(), startDate, endDate));
+                string result = await Weldalio.Util.HttpHelper.HttpGetStringAsync(string.Format(HttpManager.GetReplaceUrl(UrlType.GetTradeTimeList), security.Code.ToString(), security.Market.ToString(), startDate, endDate));
                 if (string.IsNullOrEmpty(result))
                     return false;
                 // Another fetch may already have filled the cache. This counts as success without
@@ -273,7 +274,7 @@ namespace Weldalio.Sdk
             }
             catch (Exception ex)
             {
-                Util.LogHelper.Quote.LogError($"TradeDayAndTimeManager.RequestTradeDayAndTime Error: security-{security.ToString()} error-{ex.ToString()}");
+                Weldalio.Util.LogHelper.Quote.LogError($"TradeDayAndTimeManager.RequestTradeDayAndTime Error: security-{security.ToString()} error-{ex.ToString()}");
                 return false;
             }
             finally

@@ -132,7 +132,7 @@ namespace Weldalio.Common
             // dictionary, and then the second Add throws on the duplicate key.
             if (!stock_future_securites.ContainsKey(block))
             {
-                var result = await BlockRequestSecurityClass.GetSecurity(new SecurityRequestModel(block, Weldalio.Sdk.StockDataCorrelation.Enum.RequestTypeEnum.Normal));
+                var result = await BlockRequestSecurityClass.GetSecurity(new SecurityRequestModel(block, Weldalio.Sdk.StockDataCorrelation.Enum.RequestTypeEnum.ByBlockId));
                 stock_future_securites.Add(block,result);
                 if (receive_data_changed != null)
                 {

@@ -1,0 +1,14 @@
+namespace Weldalio.Sdk.Indicator
+{
+    /// <summary>
+    /// The level from which the native script parser reports to its logger callback
+    /// (MyScriptParserDllImport.SetParserLoggerCallback): everything from Debug when the quote
+    /// log's debug switch is on, else only errors. No file gives the library's numbers: the next
+    /// free ones.
+    /// </summary>
+    public enum LogLevelEnumJob
+    {
+        Debug = 0,
+        Error = 1,
+    }
+}
