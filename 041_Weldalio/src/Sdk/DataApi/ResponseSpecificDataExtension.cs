@@ -41,5 +41,27 @@ namespace Weldalio.Sdk.DataApi
 
             return resultDict;
         }
+
+        /// <summary>
+        /// The same table for the data API's own fields (DataApiFieldHelper's requests), whose
+        /// index in the reply is their IndexId.
+        /// </summary>
+        public static Dictionary<Security, Dictionary<Field, object>> ToFieldDictionary(this ResponseSpecificData data, IEnumerable<DataApiField> fieldList)
+        {
+            var resultDict = new Dictionary<Security, Dictionary<Field, object>>();
+            foreach (var item in data.Data)
+            {
+                if (Security.IsNullOrBad(item.Security))
+                    continue;
+                var securityDict = new Dictionary<Field, object>();
+                resultDict[item.Security] = securityDict;
+                foreach (var field in fieldList)
+                {
+                    var index = data.Indexes.FindIndex(it => it.IndexId == field.IndexId);
+                    securityDict[field] = item.Data.FirstOrDefault(it => it.Idx == index)?.Value;
+                }
+            }
+            return resultDict;
+        }
     }
 }
