@@ -1,0 +1,35 @@
+using System;
+using System.Collections.Generic;
+using Weldalio.Sdk;
+using Xunit;
+
+namespace Weldalio.Tests.Trading
+{
+    /// <summary>A trading day's sessions from the trade-time table the server sends for a security.</summary>
+    public class TradeDayTimeTests
+    {
+        [Fact]
+        public void ASessionPastMidnightEndsTheNextDayAuctionsAreLeftOutAndASpecialDayReplacesTheTimetable()
+        {
+            var table = new TradeDayTime { TradeDays = new List<string> { "20261211", "20261214", "20261215" } };
+            table.CommonTradeTimes[Tuple.Create("20260101", "20261231")] = new List<TradeTime>
+            {
+                new TradeTime { StartTime = "210000", EndTime = "023000", DateOffset = -3, TimeType = "continuous" },
+                new TradeTime { StartTime = "085500", EndTime = "090000", TimeType = "auction" },
+                new TradeTime { StartTime = "090000", EndTime = "101500", TimeType = "continuous" },
+            };
+            table.SpecialTradeTimes["20261211"] = new List<TradeTime> { new TradeTime { StartTime = "20261211090000", EndTime = "20261211113000" } };
+            var manager = TradeDayAndTimeManager.GetInstance();
+
+            var monday = manager.GetTradeTimeListByTradeDay(table, "20261214", null);
+            var friday = manager.GetTradeTimeListByTradeDay(table, "20261211", null);
+
+            Assert.Equal(new[]
+            {
+                Tuple.Create(new DateTime(2026, 12, 11, 21, 0, 0), new DateTime(2026, 12, 12, 2, 30, 0)),
+                Tuple.Create(new DateTime(2026, 12, 14, 9, 0, 0), new DateTime(2026, 12, 14, 10, 15, 0)),
+            }, monday);
+            Assert.Equal(new[] { Tuple.Create(new DateTime(2026, 12, 11, 9, 0, 0), new DateTime(2026, 12, 11, 11, 30, 0)) }, friday);
+        }
+    }
+}
