@@ -199,5 +199,7 @@ namespace Weldalio.Util
         sys_feedback_ys_share,
         // The F10 page's futures address (092 F10WebPage); no file gives the address, so it has no entry in ReplaceUrls.
         FutureIndex,
+        // A security's trade days and sessions over a date range (041 TradeDayAndTimeManager); no file gives the address, so it has no entry in ReplaceUrls.
+        GetTradeTimeList,
     }
 }
