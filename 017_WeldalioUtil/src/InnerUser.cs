@@ -14,6 +14,9 @@ namespace Weldalio.Util
             "sample_user09", "sample_user10", "sample_user11", "sample_user12", "sample_user13"
         };
 
+        /// <summary>The inner users' names and accounts (the monitor's user list, RuntimeMonitor.ListUsers).</summary>
+        public static IReadOnlyList<string> InnerUserNames => _innerUserNameOrAccount;
+
         private static string _userID = string.Empty;
         private static string _userName = string.Empty;
         private static string _userAccount = string.Empty;

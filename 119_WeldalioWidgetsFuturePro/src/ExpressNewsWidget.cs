@@ -1,6 +1,7 @@
 using CefSharp;
 using CefSharp.WinForms;
 using Weldalio.Core;
+using Weldalio.Common;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;

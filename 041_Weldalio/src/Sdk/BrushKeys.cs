@@ -260,6 +260,10 @@ namespace Weldalio.Sdk
         /// the property names do not show.
         /// </summary>
         public static string HighLightBorder { get; } = "Brush.WeldalioTag.HighLightBorder";
+        /// <summary>
+        /// The accent colour of a border or check (the express news' "只看要闻" box): the highlight border's colour (Ruling 3).
+        /// </summary>
+        public static string AccentBorder { get; } = "Brush.WeldalioTag.HighLightBorder";
         public static string OtherBorder { get; } = "Brush.WeldalioTag.OtherBorder";
         public static string NotificationCenter { get; } = "Brush.NotificationCenter";
         /// <summary>

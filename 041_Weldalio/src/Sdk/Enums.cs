@@ -102,6 +102,8 @@ namespace Weldalio.Sdk
         Normal = action,
         // The user centre's name for the click on one of its elements (Ruling 3: the action of a click).
         ElementClick = action,
+        // FuturePro's express news sends it when the widget is shown (Ruling 3: a show record).
+        FuturePro_ExpressNews = show,
     }
 
     public enum BratenorInputDevice

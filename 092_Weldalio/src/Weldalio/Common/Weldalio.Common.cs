@@ -178,6 +178,12 @@ namespace Weldalio.Common
         public static RuntimeMonitor Current { get; } = new RuntimeMonitor();
 
         /// <summary>
+        /// The users who get the monitor's test pages and the widgets' own logs: the inner users'
+        /// names and accounts.
+        /// </summary>
+        public static IReadOnlyList<string> ListUsers => InnerUser.InnerUserNames;
+
+        /// <summary>
         /// The company's own (inner) users, who get the chart's timing and the test items.
         /// </summary>
         public bool IsCompanyUsers() => InnerUser.IsInner();
