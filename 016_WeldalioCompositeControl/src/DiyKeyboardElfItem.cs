@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using System.Windows.Input;
 using Jalsavan.Sdk;
 using Weldalio.UI;

@@ -34,5 +34,7 @@ namespace Weldalio.Core
     Decimal32Bits = Floating,
     /// <summary>The upper-case name 108's results pool gives text fields: the text type.</summary>
     STRING = String,
+    /// <summary>The option board's name for 32-bit whole numbers (its days-left column).</summary>
+    FieldDataTypeInt32 = Int32,
   }
 }

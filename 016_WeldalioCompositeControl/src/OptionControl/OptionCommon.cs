@@ -833,7 +833,7 @@ namespace Weldalio.CompositeControl.OptionControl
                         return OptionTargetSecurityDic[security];
                     }
                     //指数期权&&期货期权
-                    var secFuture = await FutureHelper.GetOptionTargetCode(security);
+                    var secFuture = FutureHelper.GetOptionTargetCode(security);
                     if (Security.IsGood(secFuture))
                     {
                         OptionTargetSecurityDic.TryAdd(security, secFuture);
@@ -896,7 +896,7 @@ namespace Weldalio.CompositeControl.OptionControl
                 }
                 else
                 {
-                    contractList.Add(QuerySupport.ConvertSecurityToContractInfo(security));
+                    contractList.Add(QuerySupport.ConvertSecurityToContractInfo(security, ProductClass.Futures));
                 }
             }
             return contractList;
@@ -1223,7 +1223,7 @@ namespace Weldalio.CompositeControl.OptionControl
         {
             // A trailing "A" is stripped before parsing and reported through isAppendA, e.g.
             // "3500A" gives 3500 and true.
-            if (exePriceStr.EndsWith('A'))
+            if (exePriceStr.EndsWith("A"))
             {
                 exePriceStr = exePriceStr.Remove(exePriceStr.Length - 1);
                 isAppendA = true;
@@ -1439,7 +1439,7 @@ namespace Weldalio.CompositeControl.OptionControl
             if (!Security.IsNullOrBad(security) && security.Market == Markets.OptionStrategy && !string.IsNullOrEmpty(security.Code.ToString()))
             {
                 // Only the first market:code pair of the strategy code is used.
-                var codeStr = security.Code.ToString().Split(":");
+                var codeStr = security.Code.ToString().Split(':');
                 if (codeStr.Length >= 2)
                 {
                     var market = codeStr[0];

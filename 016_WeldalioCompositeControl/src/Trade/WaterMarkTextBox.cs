@@ -2,6 +2,7 @@ using Weldalio.Interface;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Sdk;
+using Weldalio.UI.Controls;
 
 namespace Weldalio.CompositeControl.Trade
 {

@@ -1,7 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
 using static Weldalio.Sdk.NewProtocol;
-using Product.B2B.Utilities;
 using System;
 using System.Text.Json.Serialization;
 using System.Xml.Serialization;
@@ -57,7 +56,7 @@ namespace Product.B2B.BehaviorAnalysis
 
         protected BaseBehavior()
         {
-            var now = DataCenter.Current.ServerTimeV2;
+            var now = NewProtocol.DataCenter.ServerTimeV2;
             var time1970 = new DateTime(1970, 1, 1, 8, 0, 0, DateTimeKind.Utc);
             time = (long)(now - time1970).TotalMilliseconds;
             distinct_id = macAddress;

@@ -2,7 +2,6 @@ using System.Text.Json;
 using System.Text.Json.Serialization;
 using Weldalio.Sdk;
 using Product.B2B.BehaviorAnalysis;
-using static Product.B2B.BehaviorAnalysis.BehaviorPropertyNames;
 using static Product.B2B.BehaviorAnalysis.BehaviorConfig;
 namespace Product.B2B.BehaviorAnalysis
 {

@@ -784,5 +784,9 @@ namespace Weldalio.Sdk.ModuleModel
 		// Named by BottomPanel's index labels; next free, name order.
 		Float1 = 153,
 		Float_Percent = 154,
+		// Named by the option board's futures quote: a price with its rise sign, and a plain price at the
+		// security's decimals.
+		Symbol = QFWZAF,
+		Base = QFWPriceType,
 	}
 }

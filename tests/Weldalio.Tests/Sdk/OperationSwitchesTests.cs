@@ -40,6 +40,8 @@ namespace Weldalio.Tests.Sdk
                 Assert.True(await switches.IsOpen("any", 1627, false));
                 Assert.True(await switches.IsOpen(OperationSwitches.USAOperationString, 1, false));
                 Assert.True(await switches.IsOpen("unknown", 1, true));
+                Assert.Equal(0, switches.GetOperationConfig("UsaPage").IsAvailable);
+                Assert.Null(switches.GetOperationConfig("unknown"));
                 Assert.Equal(2, asked);
             }
             finally

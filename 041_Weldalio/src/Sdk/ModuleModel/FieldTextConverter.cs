@@ -1142,7 +1142,7 @@ namespace Weldalio.Sdk.ModuleModel
             return brushKeys;
         }
 
-        public static string Convert(Weldalio.Core.Security security, Weldalio.Core.Field id, IReadOnlyDictionary<Weldalio.Core.Field, object> fields_data, FieldValueFormat cell_format)
+        public static string Convert(Weldalio.Core.Security security, Weldalio.Core.Field id, IReadOnlyDictionary<Weldalio.Core.Field, object> fields_data, FieldValueFormat cell_format = FieldValueFormat.text)
         {
             string str_value = EMPTY_SLASH;
 

@@ -121,6 +121,23 @@ namespace Weldalio.Sdk
             return -1;
         }
 
+        /// <summary>
+        /// The named switch as an operation config (IsAvailable 1 when open, else 0); null while it
+        /// is unknown (the fetch is started if it has not been).
+        /// </summary>
+        public OperationConfig GetOperationConfig(string name)
+        {
+            foreach (var item in _switches.Values)
+            {
+                if (item.Name == name)
+                {
+                    return new OperationConfig { DisplayName = item.Name, Url = item.Url, IsAvailable = item.IsOpen ? 1 : 0 };
+                }
+            }
+            _ = InitialOperationSwich();
+            return null;
+        }
+
         /// <summary>Opens the web page of the named operation in the operation window, where the server gives one.</summary>
         public void OpenOperationWeb(string name)
         {
