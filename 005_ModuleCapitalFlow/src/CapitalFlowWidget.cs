@@ -15,6 +15,7 @@ using System.Linq;
 using System.Windows.Input;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
+using Weldalio.UI.Controls;
 
 namespace Module.CapitalFlow
 {

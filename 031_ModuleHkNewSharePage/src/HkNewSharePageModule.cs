@@ -17,6 +17,7 @@ using Weldalio.Sdk.Misc;
 using Newtonsoft.Json.Linq;
 using System.Windows.Media.Imaging;
 using ReplyData = Weldalio.Sdk.ReplyData;
+using Weldalio.UI.Controls;
 
 namespace Module.HkNewSharePage
 {

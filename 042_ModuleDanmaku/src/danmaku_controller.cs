@@ -15,6 +15,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.Xml;
 using Weldalio.UI.Controls;
+using Weldalio.DataModel.Business;
 
 namespace Module.Danmaku
 {
@@ -236,7 +237,7 @@ namespace Module.Danmaku
                 return;
             }
             string str_text = input_box.Text;
-            Security security = (m_navi as ISecuritySettable).security;
+            Security security = (m_navi as ISecuritySettable).Security;
             if (security.Market == Markets.ShanghaiStockA ||
                 security.Market == Markets.ShenzhenStockA ||
                 security.Market == Markets.ShanghaiIndex ||
@@ -360,7 +361,7 @@ namespace Module.Danmaku
             }
 
             source = s1User + s2Ticket;
-            Security security = (m_navi as ISecuritySettable).security;
+            Security security = (m_navi as ISecuritySettable).Security;
             string send_message_post_param = string.Format(send_message_url, security.Code.ToString(), _item_string, img, ip, source);
             http_request request = new http_request();
             request.set_header("charset", "UTF-8\r\n");

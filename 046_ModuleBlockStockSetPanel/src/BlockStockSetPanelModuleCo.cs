@@ -14,6 +14,7 @@ using Weldalio.Sdk.Internals;
 using System.Windows.Interactivity;
 using Weldalio.Sdk.Quotes;
 using Block = Weldalio.Core.Block;
+using Weldalio.Core;
 using Weldalio.UI.Controls;
 using CodeListItem = Weldalio.Core.CodeListItem;
 namespace Module.BlockStockSetPanel

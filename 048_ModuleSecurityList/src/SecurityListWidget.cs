@@ -52,7 +52,7 @@ namespace Module.SecurityList
                     IGroupable i = securitysettable as IGroupable;
                     if (i.CastGroup == CastGroup && i != this)
                     {
-                        securitysettable.security = security;
+                        securitysettable.Security = security;
                     }
                 }
             }
@@ -69,7 +69,7 @@ namespace Module.SecurityList
                     // Views in un_set are skipped and keep their current security.
                     if (i.CastGroup == CastGroup && i != this && !un_set.Any(item => item == securitysettable))
                     {
-                        securitysettable.security = security;
+                        securitysettable.Security = security;
                     }
                 }
             }
@@ -482,9 +482,9 @@ namespace Module.SecurityList
             List<Security> security_array = new List<Security>();
             foreach (var realtimePresent in Helpers.find_logic_children<ISecuritySettable>(this))
             {
-                if (!realtimePresent.security.IsBad && security_array.IndexOf(realtimePresent.security) < 0)
+                if (!realtimePresent.Security.IsBad && security_array.IndexOf(realtimePresent.Security) < 0)
                 {
-                    security_array.Add(realtimePresent.security);
+                    security_array.Add(realtimePresent.Security);
                 }
             }
             if (security_array.Count <= 0)
@@ -708,7 +708,7 @@ namespace Module.SecurityList
                     };
 
             (_widget as IFieldLayoutsSettable).fields_and_layouts = brief_field;
-            (_widget as ISecuritySettable).security = security;
+            (_widget as ISecuritySettable).Security = security;
             return _widget;
 
         }
@@ -734,7 +734,7 @@ namespace Module.SecurityList
                         new LabelConfig(double.NaN, 22, true, FieldValueColor.Gray2, value_format, HorizontalAlignment.Left, VerticalAlignment.Top, "FontSize.Normal", false, false, false,FieldValueColor.Gray2),
                     };
             (_widget as IFieldLayoutsSettable).fields_and_layouts = brief_field;
-            (_widget as ISecuritySettable).security = security;
+            (_widget as ISecuritySettable).Security = security;
             return _widget;
         }
 
@@ -1004,7 +1004,7 @@ namespace Module.SecurityList
             Security security = default(Security);
             if ((sel as ListBoxItem).Content is ISecuritySettable)
             {
-                security = ((sel as ListBoxItem).Content as ISecuritySettable).security;
+                security = ((sel as ListBoxItem).Content as ISecuritySettable).Security;
             }
             return security;
         }
@@ -1027,7 +1027,7 @@ namespace Module.SecurityList
                     // Rows past the end of the list are collapsed instead of removed, so the row
                     // count always matches the fitted page size.
                     Security security = val >= 0 && val < _list.Count ? _list[val] : Security.BadSecurity;
-                    ((item as ListBoxItem).Content as ISecuritySettable).security = security;
+                    ((item as ListBoxItem).Content as ISecuritySettable).Security = security;
                     (item as ListBoxItem).Visibility = Visibility.Visible;
                     // The row holding page_security is kept selected as the window scrolls. If it
                     // scrolls out of view, the selection is cleared.
@@ -1077,7 +1077,7 @@ namespace Module.SecurityList
                 ListBoxItem lbi = item as ListBoxItem;
                 if (lbi.IsVisible)//无须检测不可见的
                 {
-                    Security security = (lbi.Content as ISecuritySettable).security;
+                    Security security = (lbi.Content as ISecuritySettable).Security;
                     if (page_security == security)
                     {
                         this._brief_list_box.SelectedItem = lbi;

@@ -1,4 +1,5 @@
 using Weldalio.UI.Controls;
+using Weldalio.DataModel.Business;
 namespace Module.BigTradeHistory {
 	using System;
 	using System.Collections.Generic;
@@ -121,11 +122,11 @@ namespace Module.BigTradeHistory {
 			set{
 				if(value == _security) return;
 				_security = value;
-				_is_show_bids_count = _security.market.IsOneOf(
+				_is_show_bids_count = _security.Market.IsOneOf(
 					Markets.ShenzhenStockA,Markets.ShenzhenStockB,Markets.ShanghaiStockB,Markets.ShanghaiFund,Markets.ShenzhenFund,
 					Markets.ShanghaiBond,Markets.ShenzhenBond
 				);
-				_is_show_count=_security.market.IsOneOf(
+				_is_show_count=_security.Market.IsOneOf(
 				              	Markets.BasicForeignExchange,Markets.ReverseForeignExchange,Markets.CrossForeignExchange
 				               );
 				if(!IsVisible) return;
@@ -135,7 +136,7 @@ namespace Module.BigTradeHistory {
 		
 		private void security_request_data(){
 			//沪深，B股，基金 保留两位小数 ，其余3位
-			if(_security.market.IsOneOfShanghaiShenzhenStockA || _security.market.IsOneOfStockB || _security.market.IsOneofBonds || _security.market.IsOneOfFund){
+			if(_security.Market.IsOneOfShanghaiShenzhenStockA() || _security.Market.IsOneOfStockB() || _security.Market.IsOneofBonds() || _security.Market.IsOneOfFund()){
 				second_panel.Visibility=Visibility.Visible;
 			}
 			else{
@@ -497,7 +498,7 @@ namespace Module.BigTradeHistory {
 				double tmp_pre_setlement = tmp_quote_data.data[_security][QuoteField.pre_settlement].ValueAs<double>();
 				// Futures and spot markets compare against the previous settlement when one
 				// exists. Every other market uses the previous close.
-				if(_security.market.IsFutureOrSpot && !double.IsNaN(tmp_pre_setlement)){
+				if(_security.Market.IsFutureOrSpot() && !double.IsNaN(tmp_pre_setlement)){
 					pre_close=tmp_pre_setlement;
 				}
 				else{
@@ -511,7 +512,7 @@ namespace Module.BigTradeHistory {
 			// Price text uses the security's own decimal count, for example "F3" for three places.
 			// This runs before the reply arrives, so prices formatted before then fall back to two
 			// places.
-			_price_format="F"+_security.profile.price_decimal.ToString();
+			_price_format="F"+_security.Market.Info.DecimalDigits.ToString();
 		}
 
 		private void UpdateInfo(Dictionary<Field,FieldValue> dic)
@@ -522,7 +523,7 @@ namespace Module.BigTradeHistory {
 			latesttext=FieldTextConverter.Convert(security,QuoteField.latest,dic,FieldValueFormat.Percentage);
 			percentagetext=FieldTextConverter.Convert(security,QuoteField.rise_percentage,dic,FieldValueFormat.ChineseUnit);
 			Dispatcher.BeginInvoke((Action)(()=>{
-            	   txt_title.Text=code_name+" "+_security.code.ToString()+" 成交明细";
+            	   txt_title.Text=code_name+" "+_security.Code.ToString()+" 成交明细";
             	  LatestLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security,QuoteField.latest,dic,FieldValueColor.Close));
 				  RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security,QuoteField.rise_percentage,dic,FieldValueColor.RiseRatio));
             	   LatestLab.Content=latesttext;
@@ -1209,20 +1210,20 @@ namespace Module.BigTradeHistory {
 					length=(int)latest_transaction_volume;
 				}
 				var newCountString=string.Empty;
-				if(_security.market == Markets.HongkongStock||_security.market == Markets.UsaNyse||_security.market==Markets.UsaAmes||_security.market==Markets.UsaNasdaqQ||_security.market==Markets.UsaNasdaqS ||_security.market == Markets.HongkongStockG)
+				if(_security.Market == Markets.HongkongStock||_security.Market == Markets.UsaNyse||_security.Market==Markets.UsaAmes||_security.Market==Markets.UsaNasdaqQ||_security.Market==Markets.UsaNasdaqS ||_security.Market == Markets.HongkongStockG)
 				{
 					// For these markets, volumes of 10000 or more are shown in thousands: 25300
 					// becomes "25K".
 					newCountString = (length < 10000) ? length.ToString() : (length/1000).ToString()+"K";
-				} else if (_security.market.IsFutureOrSpot) {
+				} else if (_security.Market.IsFutureOrSpot()) {
                     newCountString=length.ToString();
 				}else{
-					newCountString = FieldTextConverter.get_volume(length,security.profile.volume_unit);
+					newCountString = FieldTextConverter.get_volume(length,security.Market.Info.ShareCountPerUnit);
 				}
 				// Volume is counted in volume units so it can be compared with the filter bounds
 				// the user types in. For example, 3500 shares with a unit of 100 gives 35; the
 				// integer division drops the remainder.
-				cur_trade.Volume = length/(int)security.profile.volume_unit;
+				cur_trade.Volume = length/(int)security.Market.Info.ShareCountPerUnit;
 				cur_trade.m_count = newCountString;
 				if(str_latest.Length == 0) {
 					cur_trade.m_count=string.Empty;
@@ -1338,7 +1339,7 @@ namespace Module.BigTradeHistory {
 			if(market.Length==2 && !_security.IsBad){
 				// The two-letter market argument has to match the market name starting at its
 				// second character.
-				if(_security.market.ToString().IndexOf(market)==1){
+				if(_security.Market.ToString().IndexOf(market)==1){
 					ClearAllRowData();
 					RestartDataFeed();
 				}

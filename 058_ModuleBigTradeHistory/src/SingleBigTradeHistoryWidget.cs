@@ -18,6 +18,8 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Weldalio.Sdk.Controls;
 using Weldalio.Core;
+using Weldalio.UI.Controls;
+using Weldalio.DataModel.Business;
 
 namespace Module.BigTradeHistory
 {
@@ -838,7 +840,7 @@ namespace Module.BigTradeHistory
 
             // The price format follows the security's decimal count. For example, 3 decimals gives
             // "F3".
-            _price_format = "F" + _security.profile.price_decimal.ToString();
+            _price_format = "F" + _security.Market.Info.DecimalDigits.ToString();
         }
 
         public string to_text_convert(transaction_list trade, string text_id)
@@ -1346,11 +1348,11 @@ namespace Module.BigTradeHistory
             {
                 // On other markets volume is shown in lots of volume_unit. For example, 1500 with
                 // a unit of 100 is shown as "15".
-                bigCount = (del_count / (long)security.profile.volume_unit).ToString();
+                bigCount = (del_count / (long)security.Market.Info.ShareCountPerUnit).ToString();
             }
 
             // Volume in lots is what the filter range is compared against.
-            my_trade.Volume = (del_count / (int)security.profile.volume_unit);
+            my_trade.Volume = (del_count / (int)security.Market.Info.ShareCountPerUnit);
             my_trade.m_count = bigCount;
             // A trade without a price also hides its volume, so a half-filled row never shows.
             if (check_price.Length == 0)

@@ -16,6 +16,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 namespace Module.SecurityRank
 {
     /// <summary>

@@ -18,6 +18,7 @@ using CodeListReplyData = Weldalio.Sdk.Quotes.CodeListReplyData;
 using Newtonsoft.Json;
 using Clipboard = System.Windows.Clipboard;
 using Weldalio.UI.Controls;
+using Weldalio.DataModel.Business;
 
 #endregion
 

@@ -12,6 +12,6 @@ namespace Weldalio.Sdk.Controls
         /// </summary>
         bool IsHeadEditable { set; }
 
-        ModuleModel.RelatedQuotationDefinition[] CurrentHeadList { get; }
+        Table.BaseModel.IDDtos[] CurrentHeadList { get; }
     }
 }

@@ -55,7 +55,7 @@ namespace Module.SecurityBriefBoard
             {
                 // The code must appear starting at the second character of the security's market
                 // text; a match elsewhere is ignored.
-                if(security.market.ToString().IndexOf(market)==1)
+                if(security.Market.ToString().IndexOf(market)==1)
                 this.RestartDataFeed();
             }
         }

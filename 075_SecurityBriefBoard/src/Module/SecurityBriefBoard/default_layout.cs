@@ -16,6 +16,7 @@ using System.Windows.Media;
 using System.Text.RegularExpressions;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 
 
 namespace Module.SecurityBriefBoard
@@ -153,7 +154,7 @@ namespace Module.SecurityBriefBoard
                     dot3.Visibility = Visibility.Hidden;
                     // For the A/B share markets the folded heights are kept as they are; other
                     // markets go back to sizing to content.
-                    if (!current_security.market.IsOneOf(Markets.ShanghaiStockA, Markets.ShanghaiStockB, Markets.ShenzhenStockA,
+                    if (!current_security.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShanghaiStockB, Markets.ShenzhenStockA,
                         Markets.ShenzhenStockB, Markets.ShanghaiRisk))
                     {
                         _scroll_view.Height = double.NaN;
@@ -255,17 +256,17 @@ namespace Module.SecurityBriefBoard
             // and only the security is swapped. Funds always rebuild because the layout depends on
             // the fund's block, not only its market. Group 0 is shared by every market not listed
             // in get_market_group, so moving between two such markets also keeps the old layout.
-            if ( get_market_group (old_security.market)   == get_market_group (current_security.market)
+            if ( get_market_group (old_security.Market)   == get_market_group (current_security.Market)
                 && !old_security.IsBad
-                && !is_fund_market(current_security.market)  
+                && !is_fund_market(current_security.Market)  
                 )
             {
-                _brief_Widget.security = current_security;
+                _brief_Widget.Security = current_security;
                 return;
             }
             if (mode == brief_board_mode_type.单行)
             {
-                if (current_security.market == Markets.ShanghaiIndex || current_security.market == Markets.ShenzhenIndex)
+                if (current_security.Market == Markets.ShanghaiIndex || current_security.Market == Markets.ShenzhenIndex)
                 {
                     change_field(new List<Field>
                     {
@@ -283,7 +284,7 @@ namespace Module.SecurityBriefBoard
                         QuoteField.BUYMONEY5,QuoteField.SELLMONEY5
                     }, 2);
                 }
-                else if (current_security.market == Markets.BasicForeignExchange || current_security.market == Markets.ReverseForeignExchange || current_security.market == Markets.CrossForeignExchange)
+                else if (current_security.Market == Markets.BasicForeignExchange || current_security.Market == Markets.ReverseForeignExchange || current_security.Market == Markets.CrossForeignExchange)
                 {
                     change_field(new List<Field>
                     {
@@ -292,7 +293,7 @@ namespace Module.SecurityBriefBoard
                         QuoteField.high,QuoteField.low,
                     }, 2);
                 }
-                else if (current_security.market.IsOneOf(Markets.UsaNyse, Markets.UsaAmes, Markets.UsaNasdaqQ, Markets.UsaNasdaqS))
+                else if (current_security.Market.IsOneOf(Markets.UsaNyse, Markets.UsaAmes, Markets.UsaNasdaqQ, Markets.UsaNasdaqS))
                 {
                     change_field(new List<Field>
                     {
@@ -307,7 +308,7 @@ namespace Module.SecurityBriefBoard
                         QuoteField.year_low,QuoteField.zero
                     }, 2);
                 }
-                else if(current_security.code.ToString().Contains("883900"))
+                else if(current_security.Code.ToString().Contains("883900"))
                 {
                    change_field(new List<Field>
                     {
@@ -317,7 +318,7 @@ namespace Module.SecurityBriefBoard
                         QuoteField.transaction_volume,QuoteField.transaction_amount,
                     }, 2);
                 }
-                else if(current_security.market == Markets.JalsavanIndex)
+                else if(current_security.Market == Markets.JalsavanIndex)
                 {
                     change_field(new List<Field>
                     {
@@ -328,7 +329,7 @@ namespace Module.SecurityBriefBoard
                         QuoteField.transaction_amount,QuoteField.zero
                     }, 2);
                 }
-                else if (current_security.market.IsOneOf(Markets.HongkongStock, Markets.HongkongStockG, Markets.HongkongFund, Markets.HongkongB, Markets.HongkongD,Markets.HongkongW))
+                else if (current_security.Market.IsOneOf(Markets.HongkongStock, Markets.HongkongStockG, Markets.HongkongFund, Markets.HongkongB, Markets.HongkongD,Markets.HongkongW))
                 {
                     change_field(new List<Field>
                     {
@@ -344,7 +345,7 @@ namespace Module.SecurityBriefBoard
                         QuoteField.ZGJ52Z,QuoteField.ZDJ52Z,
                      }, 2);
                 }
-                else if (current_security.market == Markets.HongkongIndex)
+                else if (current_security.Market == Markets.HongkongIndex)
                 {
                     change_field(new List<Field>
                     {
@@ -356,7 +357,7 @@ namespace Module.SecurityBriefBoard
                     }, 2);
                 }
                 
-                else if (current_security.market == Markets.UsaIndex)
+                else if (current_security.Market == Markets.UsaIndex)
                 {
                     change_field(new List<Field>
                     {
@@ -365,7 +366,7 @@ namespace Module.SecurityBriefBoard
                         QuoteField.low,QuoteField.transaction_volume,
                     }, 1);
                 }
-                else if (current_security.market.IsOneOf(Markets.IndexFuture, Markets.ShangHaiFutures, Markets.DaLianFutures, Markets.ZhengZhouFutures, Markets.ForeignFutures))
+                else if (current_security.Market.IsOneOf(Markets.IndexFuture, Markets.ShangHaiFutures, Markets.DaLianFutures, Markets.ZhengZhouFutures, Markets.ForeignFutures))
                 {
                     // In these layouts the order-book counts and the commission difference sit
                     // beside their price fields, so their label names are hidden.
@@ -397,7 +398,7 @@ namespace Module.SecurityBriefBoard
                     
                     }, 2);
                 }
-                else if (current_security.market.IsOneOf(Markets.ShangHaiGold))
+                else if (current_security.Market.IsOneOf(Markets.ShangHaiGold))
                 {
                     change_field(new List<Field>
                     {
@@ -416,11 +417,11 @@ namespace Module.SecurityBriefBoard
                        QuoteField.in_volume,
                     }, 2);
                  }
-                else if (is_fund_market(current_security.market))
+                else if (is_fund_market(current_security.Market))
                 {
                     fund_change_field(current_security);
                 }
-                else if (current_security.market.IsOneofBonds)
+                else if (current_security.Market.IsOneofBonds)
                 {
                     change_field(new List<Field>
                     {
@@ -437,7 +438,7 @@ namespace Module.SecurityBriefBoard
                        QuoteField.in_volume,
                     }, 2);
                  }
-                else if (current_security.market == Markets.PreciousMetal )
+                else if (current_security.Market == Markets.PreciousMetal )
                 {
                     _fields_of_hide_lable_name = new List<Field>() { 
                         QuoteField.ask_count_1,
@@ -458,7 +459,7 @@ namespace Module.SecurityBriefBoard
 
                     }, 2);
                 }
-                else if(current_security.market.IsOneOfNewThree)
+                else if(current_security.Market.IsOneOfNewThree())
                 {
                     change_field(new List<Field>
                     {
@@ -495,7 +496,7 @@ namespace Module.SecurityBriefBoard
             }
             else if(mode == brief_board_mode_type.差异化)
             {
-                if (current_security.market.IsOneOf(Markets.NewThreeBoardA, Markets.NewThreeBoardB, Markets.NewThreeBoardT))
+                if (current_security.Market.IsOneOf(Markets.NewThreeBoardA, Markets.NewThreeBoardB, Markets.NewThreeBoardT))
                 {
                     change_field(new List<Field>
                 {
@@ -505,7 +506,7 @@ namespace Module.SecurityBriefBoard
                     QuoteField.HBZL, QuoteField.HYZL
                     }, 1, true);
                 }
-                else if(current_security.market.IsOneOf(Markets.HongkongStock))
+                else if(current_security.Market.IsOneOf(Markets.HongkongStock))
                 {
                     change_field(new List<Field>
                    {
@@ -545,7 +546,7 @@ namespace Module.SecurityBriefBoard
                 // IwencaiField; if either is missing, a null or index exception follows. The first
                 // field is copied so its display name can be changed without touching the shared
                 // definition.
-                moduleinfo modulein = tape_custom_manager.current.tab_page_definition_model_data.Find(item => item.ModuleName == "gsgy");
+                moduleinfo modulein = tape_custom_manager.current.tab_page_definition.Find(item => item.ModuleName == "gsgy");
                 IwencaiField iwf_profile = modulein.fields[0].related_obj as IwencaiField;
                 IwencaiField iwf_mainb = modulein.fields[1].related_obj as IwencaiField;
                 var iwf_extra = iwf_profile.copy();
@@ -579,7 +580,7 @@ namespace Module.SecurityBriefBoard
                 }, 2, true);
             }
 
-            _brief_Widget.security = current_security;
+            _brief_Widget.Security = current_security;
         }
 
         /// <summary>
@@ -613,7 +614,7 @@ namespace Module.SecurityBriefBoard
             {
                 return 6;
             }
-            else if (market.IsFutureOrSpot)
+            else if (market.IsFutureOrSpot())
             {
                 return 7;
             }
@@ -727,7 +728,7 @@ namespace Module.SecurityBriefBoard
                     f_color = FieldValueColor.CompareAgainstPreClose;
                 }
                 var fsize = Theme.ResourceAsBaseType<double>("FontSize.Normal");
-                var name = item.UniqueName;
+                var name = item.FieldUniqueID;
                 if (Helpers.ExtentionField.Keys.Contains(item))
                 {
                     name = name + Helpers.ExtentionField[item].Item2;
@@ -757,7 +758,7 @@ namespace Module.SecurityBriefBoard
                 // A field with id 0 (QuoteField.zero) is a placeholder: it widens the previous
                 // label to span into this cell by 119 and itself shows no label. A zero as the
                 // first item has no previous label and is laid out as an ordinary cell.
-                if (item.id == 0 && lastLabelConfig != null)
+                if (item.FieldID == 0 && lastLabelConfig != null)
                 {
                     lastLabelConfig.is_column_span = true;
                     lastLabelConfig.dx += 119;
@@ -871,7 +872,7 @@ namespace Module.SecurityBriefBoard
                             
                             // The report list page is the fixed site plus the security code, in
                             // the format "{site}/{code}/finance.html".
-                            url = string.Format(urlFormat, "http://basic.finance.example", this.current_security.code);
+                            url = string.Format(urlFormat, "http://basic.finance.example", this.current_security.Code);
                             WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.Unknown, BratenorUserInput.Unknown, BratenorBurying.Unknown,
                                 new[] { "财报下载", "财务", "盘口" });
                             if (this.current_security != Security.BadSecurity)
@@ -910,7 +911,7 @@ namespace Module.SecurityBriefBoard
 
             if (mode == brief_board_mode_type.单行)
             {
-                var is_belong = current_security.market.IsOneOf(Markets.ShanghaiStockA, Markets.ShanghaiStockB,
+                var is_belong = current_security.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShanghaiStockB,
                     Markets.ShenzhenStockA, Markets.ShenzhenStockB, Markets.ShanghaiRisk);
                 // The dots and the click-to-fold behaviour only apply to Shanghai and Shenzhen A/B
                 // shares and the Shanghai risk board, and only when there are more than 3 rows.
@@ -929,7 +930,7 @@ namespace Module.SecurityBriefBoard
             old_fields_and_layouts.is_need_push = is_need_push;
             ((IFieldLayoutsSettable)_brief_Widget).fields_and_layouts = old_fields_and_layouts;
 
-            _brief_Widget.security = current_security;
+            _brief_Widget.Security = current_security;
         }
 
         /// <summary>
@@ -1072,7 +1073,7 @@ namespace Module.SecurityBriefBoard
         /// </summary>
         public override void start_data_service()
         {
-            if (current_security.market.IsFutureOrSpot)
+            if (current_security.Market.IsFutureOrSpot())
             {
                 Security[] securities = new[]
                 { 
@@ -1093,7 +1094,7 @@ namespace Module.SecurityBriefBoard
         {
             List<Field> status_field = tape_custom_manager.current.status_field;
             change_field(status_field, 2);
-            _brief_Widget.security = cursecurity;
+            _brief_Widget.Security = cursecurity;
         }
         /// <summary>
         /// Cancels every request and subscription made in start_data_service and clears the lists,

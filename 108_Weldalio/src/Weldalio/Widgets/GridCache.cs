@@ -37,6 +37,14 @@ using Weldalio.UI;
 using Weldalio.Util;
 using Newtonsoft.Json.Linq;
 using static Weldalio.Sdk.NewProtocol;
+using GridState = Weldalio.Widgets.B2B.GridState;
+using QuotationNotifyFieldsReplyEventHandler = Weldalio.Widgets.B2B.QuotationNotifyFieldsReplyEventHandler;
+using QuotationReplyDelayEventHandler = Weldalio.Widgets.B2B.QuotationReplyDelayEventHandler;
+using IwencaiHeaderEventHandler = Weldalio.Widgets.B2B.IwencaiHeaderEventHandler;
+using TelsatixField = Weldalio.Sdk.Datas.Telsatix.TelsatixField;
+
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 
 namespace Weldalio.Widgets
 {

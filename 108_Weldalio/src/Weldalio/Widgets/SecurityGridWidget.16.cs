@@ -71,6 +71,9 @@ using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
 using SortArgs = Weldalio.Core.SortArgs;
 
+using SelfStockManager = Weldalio.Sdk.SelfStockManager;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+
 namespace Weldalio.Widgets
 {
     public partial class SecurityGridWidget : Widget, ISecurityCastable, IFieldsSettable, ICustomBusinessCast, IMarketSupportable, ISecuritiesSettable, IFunctionSettable, IBlockSettable, ILocalSecuritiesSettable, IFavoriteSchemeSettable, IBoardTypeSettable, ISecuritySettable, IBoardTypeSettable2, IBelongsLocation, ISpecialTemp, IConstituentStock, IGridConf, ISecurityGridConfigurable, IMiniAppConfig, ISecondCastGroup, IIndexSettable, IScollToSpecifyIndex, IMainAndFollow, ISetStockPoolDataSettable, IShanghaiFuturesGettabe, IWeekEventLanguage, IChangeCodeNotify, ILocalDataSettable, INotSupportSortFieldsSettable, ISecuritiesChangedable, IGotoMainWindow, IFrozenColumnCountSettable, IResetColumnSettable, ISecurityGridConfig, ISetSecurityGridUI, ISecurityGridVScrollPositionChanged, IInjectMenus, ISmallWindowConfig, ILocalSecuritiesCallBackAble, INewThemeColorChangedInterface, IOverlapFunction, IStoreBlockSettable, ITimerCallBackSettable, ICellShowProvider, IMcpGetDataInterface, ISealedContainerInterface, IClawContext

@@ -29,6 +29,9 @@ using IIndexSettable = Weldalio.Context.IIndexSettable;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+
 namespace Weldalio.Widgets
 {
     /// <summary>

@@ -33,6 +33,11 @@ using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
 using SortArgs = Weldalio.Table.SortArgs;
 
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+
 namespace Weldalio.Widgets
 {
     public partial class SecurityGridWidget : Widget, ISecuritiesSettable, IFieldsSettable

@@ -33,6 +33,8 @@ using Weldalio.EventAggragetor;
 using Weldalio.Table;
 using System.Text.Json;
 
+using SortArgs = Weldalio.Core.SortArgs;
+
 namespace Weldalio.Widgets
 {
     public partial class SecurityGridWidget : Widget,

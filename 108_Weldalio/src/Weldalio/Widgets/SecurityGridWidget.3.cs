@@ -44,6 +44,8 @@ using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 using NotifyMessageCode = Weldalio.Widgets.B2B.NotifyMessageCode;
 using TelsatixField = Weldalio.Sdk.Datas.Telsatix.TelsatixField;
 
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+
 namespace Weldalio.Widgets
 {
     public partial class SecurityGridWidget : Widget, ISecuritiesSettable, IFieldsSettable, ISecurityCastable, IBlockSettable, ISecuritySettable,

@@ -38,6 +38,12 @@ using IIndexSettable = Weldalio.Context.IIndexSettable;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using SelfStockManager = Weldalio.Sdk.SelfStockManager;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+
 namespace Weldalio.Widgets
 {
     public partial class SecurityGridWidget :

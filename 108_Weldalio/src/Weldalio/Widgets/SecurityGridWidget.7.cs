@@ -31,6 +31,10 @@ using IBlockSettable = Weldalio.Context.IBlockSettable;
 using IIndexSettable = Weldalio.Context.IIndexSettable;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
+using SelfStockManager = Weldalio.Sdk.SelfStockManager;
+using SortArgs = Weldalio.Core.SortArgs;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+
 namespace Weldalio.Widgets
 {
     public partial class SecurityGridWidget : Weldalio.Sdk.ModuleModel.Widget, ISecuritiesSettable, IFieldsSettable,

@@ -10,7 +10,10 @@ using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
+using Weldalio.UI.Controls;
+using Logger = Weldalio.Core.Protocols.Logger;
 using SortArgs = Weldalio.Core.SortArgs;
+using IDDtos = Weldalio.Table.BaseModel.IDDtos;
 
 namespace Weldalio.Widgets
 {
@@ -22,9 +25,23 @@ namespace Weldalio.Widgets
     public partial class SecurityGridWidget
     {
         private Tuple<bool, bool> _MainAndFollow;
-        private int _GetVisibleBegin;
-        private SortArgs _GetSortArgs;
         private int _index;
+
+        /// <summary>
+        /// The header's columns as the grid shows them, which its cache maps to the fields.
+        /// </summary>
+        public IDDtos[] CurrentHeadList
+        {
+            get { return head_list; }
+        }
+
+        /// <summary>
+        /// Whether the user may rearrange the header (Ruling 4: the columns' drag-reordering).
+        /// </summary>
+        public bool IsHeadEditable
+        {
+            set { data_grid.CanUserReorderColumns = value; }
+        }
 
         public List<Market> support_markets { get; set; }
 
@@ -75,7 +92,7 @@ namespace Weldalio.Widgets
         /// </summary>
         public void UpdateHeader(Block block)
         {
-            if (!block.Equals(Blocks.my_favourite) && !block.IsSelfBlock)
+            if (!block.Equals(Blocks.my_favourite) && !block.IsSelfBlock())
             {
                 update_header2(QuoteFields.rise_percentage, SortOrder.Decrease);
             }
@@ -127,7 +144,7 @@ namespace Weldalio.Widgets
         /// </summary>
         public void SetFavoriteBoardType(string type)
         {
-            SetBoardType(GridIdentity.CreateGridIdentity(GridBoardTypes.MY_FAVOURITE, type));
+            SetBoardType(GridIdentity.CreateGridIdentity(GridBoardTypes.MyFavourite, type));
         }
 
         /// <summary>

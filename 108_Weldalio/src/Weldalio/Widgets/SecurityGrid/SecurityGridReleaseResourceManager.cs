@@ -1,6 +1,4 @@
 using Weldalio.Sdk;
-using Weldalio.Widgets.Recommend;
-using Weldalio.Widgets.StarSkyChart;
 using System;
 using System.Collections.Generic;
 using System.Linq;
