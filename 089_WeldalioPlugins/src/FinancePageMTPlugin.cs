@@ -1,6 +1,15 @@
 #pragma warning disable CS8632,CS8602,CS8618,CS8629
 
+using System;
+using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using Weldalio.Context;
+using Weldalio.Sdk;
+using Weldalio.Sdk.ModuleModel;
 using System.Text.Json;
 using Weldalio.Core;
 using System.Windows.Documents;
@@ -11,6 +20,8 @@ using Newtonsoft.Json.Linq;
 using Weldalio.Plugin.Interface;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ITimerCallBackSettable = Weldalio.Core.ITimerCallBackSettable;
 namespace Weldalio.Plugins
 {
     /// <summary>

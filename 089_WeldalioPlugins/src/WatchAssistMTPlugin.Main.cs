@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
+using System.Xml.Linq;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
@@ -736,7 +737,8 @@ namespace Weldalio.Plugins
         private void screeningHelp(object sender, RoutedEventArgs e)
         {
             _watchAssistsConfig = new WatchAssistsConfig();
-            _watchAssistsConfig.ImportConfig(WatchAssistsUserConfig.Instance.WatchAssistsConfig.ExportConfig());
+            // ExportConfig wraps the list in its user-config element; ImportConfig reads the inner one.
+            _watchAssistsConfig.ImportConfig(WatchAssistsUserConfig.Instance.WatchAssistsConfig.ExportConfig().Element("WatchAssistsConfig"));
             int index = Math.Max(0, _watchAssistsConfig.WatchAssistItemes.FindIndex(item => item.Identity == CurrentFilter.ToString()));
             var window = new WeldalioWindow(false, false)
             {
