@@ -46,6 +46,16 @@ namespace Weldalio.Sdk.WebIntegration
         // The kind 076's HKWoLunPage gives its web pages (Ruling 3: the next free number).
         JSDispatch = 34,
         AddStockexchange = 35,
-        EnableIwencaiStockSelection = 36
+        EnableIwencaiStockSelection = 36,
+        // The kinds other pages hand their browsers (108's notification item and 002's AI trend handler, 076's and
+        // 059's creation platform pages, 092's F10 page, the FenviVio and ZalmeVo title bars): Ruling 3, the next free numbers.
+        App = 37,
+        NuniqueString = 38,
+        WebBrowerInvStage = 39,
+        Cefsharp = 40,
+        MyProcess = 41,
+        Weldalio = 42,
+        Other = 43,
+        Service = 44
     }
 }
