@@ -123,6 +123,22 @@ namespace Weldalio.Plugins
             set { this._functionColors = value; this.OnPropertyChanged("FunctionColors"); }
         }
 
+        /// <summary>
+        /// Every colour of the theme by its brush key, the five lists in order (the theme server hands it on).
+        /// </summary>
+        public System.Collections.Generic.Dictionary<string, string> GetKeyValue()
+        {
+            var result = new System.Collections.Generic.Dictionary<string, string>();
+            foreach (var colors in new[] { FillColors, TagColors, ContentColors, LineColors, FunctionColors })
+            {
+                foreach (var color in colors)
+                {
+                    result[color.Key] = color.Value;
+                }
+            }
+            return result;
+        }
+
         protected void OnPropertyChanged(string propertyName)
         {
             PropertyChangedEventHandler handler = this.PropertyChanged;

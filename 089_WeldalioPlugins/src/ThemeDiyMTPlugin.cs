@@ -1,3 +1,4 @@
+using Weldalio.Context;
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugin.Settings;
 using Weldalio.UI;
@@ -13,7 +14,7 @@ namespace Weldalio.Plugins
     /// <summary>
     /// 外观设置
     /// </summary>
-    public class ThemeDiyMTPlugin : MTPluginBase<ThemeDiyMTOptions, ThemeDiyMTGeneralSettings, ThemeDiyMTSecureSettings>
+    public partial class ThemeDiyMTPlugin : MTPluginBase<ThemeDiyMTOptions, ThemeDiyMTGeneralSettings, ThemeDiyMTSecureSettings>
     {
         public override bool isLogicSealMember { get; set; }
 
