@@ -136,11 +136,19 @@ namespace GalvoLin
 
         public override void CalculateRequireData()
         {
-            if (!Tools.TryTransformVisualData(VisualData, out DiscreteAxisContextData data))
-                return;
+            if (Tools.TryTransformVisualData(VisualData, out DiscreteAxisContextData data))
+                CalculateRequireData(data, null);
+        }
+
+        /// <summary>
+        /// Works out the values' ratios and slots and the splits from the axis' data, the splits on
+        /// the given ratios (null: worked out from the data).
+        /// </summary>
+        protected void CalculateRequireData(DiscreteAxisContextData data, List<double> ratios)
+        {
             var isInterregional = IsInterregional;
             var splitValues = SplitValues;
-            if (!CalculateDrawingParams(End - Start, Start, null, ref isInterregional, ref splitValues,
+            if (!CalculateDrawingParams(End - Start, Start, ratios, ref isInterregional, ref splitValues,
                     out var sortedSplitRatios, out var valueRatios, out var valueRatioCoordinates, out var sortedSplitPoints))
                 return;
             FollowData = true;
@@ -218,20 +226,8 @@ namespace GalvoLin
 
         public override void CalculateRequireData()
         {
-            if (!Tools.TryTransformVisualData(VisualData, out DiscreteAxisContextData data))
-                return;
-            var isInterregional = IsInterregional;
-            var splitValues = SplitValues;
-            var ratios = Ratios != null && splitValues != null && Ratios.Count == splitValues.Count ? Ratios : null;
-            if (!CalculateDrawingParams(End - Start, Start, ratios, ref isInterregional, ref splitValues,
-                    out var sortedSplitRatios, out var valueRatios, out var valueRatioCoordinates, out var sortedSplitPoints))
-                return;
-            FollowData = true;
-            data.Items[ContextDataItem.SplitValues] = splitValues;
-            ValueRatios = valueRatios;
-            ValueRatioCoordinates = valueRatioCoordinates;
-            SortedSplitRatios = sortedSplitRatios;
-            SortedSplitPoints = sortedSplitPoints;
+            if (Tools.TryTransformVisualData(VisualData, out DiscreteAxisContextData data))
+                CalculateRequireData(data, Ratios != null && SplitValues != null && Ratios.Count == SplitValues.Count ? Ratios : null);
         }
     }
 

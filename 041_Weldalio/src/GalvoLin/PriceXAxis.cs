@@ -38,18 +38,8 @@ namespace GalvoLin
             if (!Tools.TryTransformVisualData(VisualData, out DiscreteAxisContextData data))
                 return;
             VisualData = new PriceAxisContextData(data.Data, IsInterregional, SplitValues, Ratios, ExceptSections);
-            var isInterregional = IsInterregional;
-            var splitValues = SplitValues;
-            var ratios = Ratios != null && splitValues != null && Ratios.Count == splitValues.Count ? Ratios : null;
-            if (!CalculateDrawingParams(End - Start, Start, ratios, ref isInterregional, ref splitValues,
-                    out var sortedSplitRatios, out var valueRatios, out var valueRatioCoordinates, out var sortedSplitPoints))
-                return;
-            FollowData = true;
-            VisualData.Items[ContextDataItem.SplitValues] = splitValues;
-            ValueRatios = valueRatios;
-            ValueRatioCoordinates = valueRatioCoordinates;
-            SortedSplitRatios = sortedSplitRatios;
-            SortedSplitPoints = sortedSplitPoints;
+            CalculateRequireData((DiscreteAxisContextData)VisualData,
+                Ratios != null && SplitValues != null && Ratios.Count == SplitValues.Count ? Ratios : null);
         }
     }
 
