@@ -33,7 +33,9 @@ namespace Weldalio.Widgets.SeriesPacks
         /// Only the short-selling balance and the trade date are requested. The change is computed
         /// here from consecutive balances.
         /// </summary>
-        List<Weldalio.Core.QuoteField> fields = new List<Weldalio.Core.QuoteField>() { QuoteFields.rq_money, QuoteFields.date_time };
+        /// <summary>The balance whose day-on-day change the pack draws: the securities-lending balance here.</summary>
+        protected virtual Weldalio.Core.QuoteField money_field => QuoteFields.rq_money;
+        List<Weldalio.Core.QuoteField> fields => new List<Weldalio.Core.QuoteField>() { money_field, QuoteFields.date_time };
 
         /// <summary>
         /// Reference comparison against the current property value. A different instance means the
@@ -89,7 +91,7 @@ namespace Weldalio.Widgets.SeriesPacks
                 FieldValue date_time = FieldValue.bad_value;
                 FieldValue rq_money = FieldValue.bad_value;
                 m.TryGetValue(QuoteFields.date_time, out date_time);
-                m.TryGetValue(QuoteFields.rq_money, out rq_money);
+                m.TryGetValue(money_field, out rq_money);
                 // The previous and current balances advance before the row filters run. A skipped
                 // row still moves the pair forward.
                 last_money = current_money;
@@ -132,7 +134,7 @@ namespace Weldalio.Widgets.SeriesPacks
                     FieldValue date_time = FieldValue.bad_value;
                     FieldValue rq_money = FieldValue.bad_value;
                     m.TryGetValue(QuoteFields.date_time, out date_time);
-                    m.TryGetValue(QuoteFields.rq_money, out rq_money);
+                    m.TryGetValue(money_field, out rq_money);
                     last_money = current_money;
                     current_money = rq_money;
 
