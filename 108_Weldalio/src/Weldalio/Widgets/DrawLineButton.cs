@@ -18,6 +18,17 @@ namespace Weldalio.Widgets
 
         public DrawLineButton()
         {
+            // the themed icon and text are made when the button is first shown, once the theme's
+            // drawings are loaded
+            Loaded += (sender, e) =>
+            {
+                if (Content == null)
+                    Content = MakeContent();
+            };
+        }
+
+        UIElement MakeContent()
+        {
             var text = new ThemeDraingImageLabel("DrawingGroup.DrawLineButton", "画线", null, true) { label_text_key = "Common.DrawLine" };
             var arrow = new Label() { Content = "▾", Padding = new Thickness(3, 0, 0, 0), VerticalContentAlignment = VerticalAlignment.Center };
             var menu = new ContextMenu() { PlacementTarget = this };
@@ -33,7 +44,7 @@ namespace Weldalio.Widgets
             var panel = new StackPanel() { Orientation = Orientation.Horizontal };
             panel.Children.Add(text);
             panel.Children.Add(arrow);
-            Content = panel;
+            return panel;
         }
     }
 }
