@@ -64,5 +64,7 @@ namespace Weldalio.Core
     RealTime = Stock,
     /// <summary>The class of the pools' own columns that no quote server gives (108's results pool, its forecast column; no file gives its number: the next free one).</summary>
     Other = 21,
+    /// <summary>The class of the finance chart's cash-flow rows (108 Charting/FinanceData; no file gives its number: the next free one).</summary>
+    Finance = 22,
   }
 }
