@@ -21,6 +21,8 @@ namespace Weldalio.Core
     EntireBackward,
     RightDefault,
     Forbidden,
+    /// <summary>The mode the 60-day mini candle pack asks for (108 CandlePack60; no file gives its code: the next free number).</summary>
+    IncrRight,
     /// <summary>
     /// The V4 protocol's name ("actual") for unadjusted prices, the same value as Exclude.
     /// </summary>
