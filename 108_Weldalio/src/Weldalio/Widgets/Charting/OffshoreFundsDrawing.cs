@@ -3,6 +3,7 @@ using GalvoLin.Abstractions;
 using GalvoLin.Charting;
 using Weldalio.Context;
 using Weldalio.Core;
+using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.UI;
@@ -97,8 +98,8 @@ namespace Weldalio.Widgets.Charting
                     new TimeOffset(9,10),
                     new TimeOffset(10,30),
                     new TimeOffset(11,30),
-                    new TimeOffset(14),
-                    new TimeOffset(15),
+                    new TimeOffset(14, 0),
+                    new TimeOffset(15, 0),
                 }
             });
             AddResponsePipline(new DataHeaderDefaultPipline());
