@@ -6,6 +6,7 @@ using Weldalio.Widgets.SeriesPacks;
 using Weldalio.Widgets.Templates;
 using Weldalio.Widgets.Analysis.Piplines;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using GalvoLin;
 using Weldalio.UI;
 using Weldalio.Widgets.Analysis;
@@ -56,8 +57,8 @@ namespace Weldalio.Widgets.Charting
                 SplitNum = 4
             };
 
-            security_amp = new Security(Market.URFI, "883906");
-            security_Hs = new Security(Market.USHI, "1A0001");
+            security_amp = new Security(Markets.JalsavanIndex, new Code("883906"));
+            security_Hs = new Security(Markets.USHI, new Code("1A0001"));
 
             this.Name = "昨日高振幅";
 
@@ -79,7 +80,7 @@ namespace Weldalio.Widgets.Charting
             ChartTemplate = new DefaultChartTemplate(this);
             // Response pipelines are added in this order and run after data arrives; this one is
             // given the time axis and the chart.
-            base.AddResponsePipline(new BasePiplines.YesterdayAmpUtils(axisX, this));
+            base.AddResponsePipline(new XAxisSecurityTradeMinuteTime(axisX));
             base.AddResponsePipline(new DataHeaderDefaultPipline());
             OnStartup += YesterdayHighAmp_OnStartup;
 

@@ -57,8 +57,8 @@ namespace Weldalio.Widgets.Charting
 
             // Built with Security.FromString here, while the high-amplitude chart uses the
             // constructor.
-            security_volume = Security.FromString(Market.URFI, "883902");
-            security_Hs = Security.FromString(Market.USHI, "1A0001");
+            security_volume = Security.FromString(Markets.JalsavanIndex, "883902");
+            security_Hs = Security.FromString(Markets.USHI, "1A0001");
 
             this.Name = "昨日成交前十";
 
@@ -79,7 +79,7 @@ namespace Weldalio.Widgets.Charting
             AddSeriesPack(percentagePack);
             AddSeriesPack(percentagePack2);
             ChartTemplate = new DefaultChartTemplate(this);
-            base.AddResponsePipline(new BasePiplines.YesterdayVolumeUtils(axisX));
+            base.AddResponsePipline(new XAxisSecurityTradeMinuteTime(axisX));
             base.AddResponsePipline(new DataHeaderDefaultPipline());
             // Added last among the pipelines, so it adjusts the Y range after the other pipelines
             // have run.
