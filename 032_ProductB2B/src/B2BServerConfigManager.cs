@@ -13,6 +13,7 @@ using Logger = Weldalio.Core.Protocols.Logger;
 using Weldalio.Sdk;
 using System.Linq;
 using System.Text.Json.Serialization;
+using Weldalio.Util;
 
 namespace Product.B2B
 {

@@ -125,7 +125,7 @@ namespace Product.B2B
         {
             if (msgIds == null || msgIds.Count == 0) return "";
 
-            var v = string.Join(',', msgIds);
+            var v = string.Join(",", msgIds);
 
             if (needLastComma)
             {

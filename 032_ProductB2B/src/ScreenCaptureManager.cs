@@ -13,6 +13,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Tip;
 using Weldalio.Util;
+using OS = Weldalio.Sdk.Misc.OS;
 
 namespace Product.B2B {
     /// <summary>

@@ -128,6 +128,47 @@ namespace Product.B2B
             return HealthReport.CaculateMD5(text);
         }
 
+        /// <summary>The MD5 of a file's bytes as lower-case hex (as the operation server's hash codes are compared).</summary>
+        public string GetMD5HashFromFile(string path)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            using (var stream = System.IO.File.OpenRead(path))
+            {
+                return ConvertHexToString(md5.ComputeHash(stream));
+            }
+        }
+
+        /// <summary>
+        /// "Type.Method: " of the method the given number of frames up the stack (1 is the caller), to
+        /// start a log line with; empty where the stack is not that deep.
+        /// </summary>
+        public string GetStackTopXMethodName(int depth)
+        {
+            var method = new System.Diagnostics.StackTrace(depth, false).GetFrame(0)?.GetMethod();
+            return method == null ? string.Empty : $"{method.DeclaringType?.Name}.{method.Name}: ";
+        }
+
+        /// <summary>A modal message with one button that closes it.</summary>
+        public void ShowModalOKMessage(string message, string okText, string title, Window owner, bool topmost)
+        {
+            var window = new Weldalio.Sdk.Controls.LoginMessageWindow(message, string.Empty)
+            {
+                Title = title,
+                Topmost = topmost,
+                SizeToContent = SizeToContent.WidthAndHeight,
+                WindowStartupLocation = owner == null ? WindowStartupLocation.CenterScreen : WindowStartupLocation.CenterOwner,
+                ResizeMode = ResizeMode.NoResize,
+            };
+            if (owner != null)
+            {
+                window.Owner = owner;
+            }
+            var ok = new System.Windows.Controls.Button { Content = okText, MinWidth = 60 };
+            ok.Click += (sender, e) => window.DialogResult = true;
+            window.ButtonDpn.AddChild(ok, System.Windows.Controls.Dock.Right);
+            window.ShowDialog();
+        }
+
         /// <summary>The bytes as lower-case hex digits, two a byte.</summary>
         public string ConvertHexToString(byte[] bytes)
         {
