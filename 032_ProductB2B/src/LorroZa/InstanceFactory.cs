@@ -49,7 +49,7 @@ namespace Product.B2B.LorroZa
         /// </summary>
         public override InformationPage CreateInformationPageInstance()
         {
-            return new InfomationPageSpecial() { Name = Weldalio.Sdk.PageNames.InfoPage };
+            return new InfomationPageSpecial() { Name = Weldalio.Context.Misc.PageNames.InfoPage };
         }
 
         /// <summary>
@@ -57,7 +57,7 @@ namespace Product.B2B.LorroZa
         /// </summary>
         public override IwencaiTagPages CreateIwencaiTagPagesInstance()
         {
-            return new IwencaiTagPagesSpecial() { Name = Weldalio.Sdk.PageNames.IwencaiPage };
+            return new IwencaiTagPagesSpecial() { Name = Weldalio.Context.Misc.PageNames.IwencaiPage };
         }
 
         public override ChinaMarketPage CreateChineseMarketPageInstance()

@@ -1,3 +1,4 @@
+using Product.B2B.SydeNoLogin;
 using Weldalio.NanoApps.LegacyPages;
 using Weldalio.Sdk.ModuleModel;
 using PageNames = Weldalio.Context.Misc.PageNames;

@@ -1,3 +1,4 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using System.Collections.Generic;

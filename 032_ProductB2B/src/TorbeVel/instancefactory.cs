@@ -1,3 +1,4 @@
+using Product.B2B.TorbeVelLogin;
 using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Product.B2B.TorbeVel
