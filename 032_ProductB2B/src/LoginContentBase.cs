@@ -26,7 +26,8 @@ namespace Product.B2B
     /// named controls (AccountCombox, AccountBranchCombox, UserNameTextBox, VerifyCompleteControl,
     /// process) and the lists of account kinds and verify methods; this class joins them to the
     /// login models and signs in through the auth centre. LoginSuccess is raised only when the auth
-    /// centre has handed back a sound token and the data centre has started on it.
+    /// centre has handed back a sound token and the data centre has started on it. A view whose box
+    /// has a password field names it PasswordTextBox.
     /// </summary>
     public abstract class LoginContentBase : UserControl, ILoginable
     {
@@ -124,6 +125,11 @@ namespace Product.B2B
                 userName.SetBinding(NewUserNameTextBox.InputBoxFocusProperty, new Binding(nameof(LoginViewModel.AccountInputBoxFocus)));
                 userName.RevertWindowValue += LoginBoxContent_RevertWindowValue;
                 userName.MarkContent = AccountMark(LoginModel.AccountComboxSelectedItem);
+            }
+            if (FindName("PasswordTextBox") is NewPasswordTextBox password)
+            {
+                password.SetBinding(NewPasswordTextBox.TextProperty, new Binding(nameof(LoginViewModel.PasswordText)) { Mode = BindingMode.TwoWay });
+                password.SetBinding(NewPasswordTextBox.InputBoxFocusProperty, new Binding(nameof(LoginViewModel.PasswordInputBoxFocus)));
             }
             if (FindName("VerifyCompleteControl") is VerifyCompleteControl verify)
             {
