@@ -30,7 +30,7 @@ namespace Weldalio.Sdk
                 Owner = owner,
                 WindowStartupLocation = WindowStartupLocation.CenterOwner,
             };
-            Extensions.EnableEscapeQuit(noteWindow);
+            WeldalioWindowExtension.EnableEscapeQuit(noteWindow);
             noteWindow.SetResourceReference(System.Windows.Window.TitleProperty, titleKey);
             var stickyNote = ModuleHost.CreateWidget(WidgetKeys.StickyNotes);
             stickyNote.Tag = security;
@@ -58,7 +58,7 @@ namespace Weldalio.Sdk
 
             void CarryNoteWindow_Loaded(object sender, System.Windows.RoutedEventArgs e)
             {
-                (stickyNote as ISecuritySettable).Security = security;
+                (stickyNote as Weldalio.Sdk.ModuleModel.ISecuritySettable).Security = security;
                 noteWindow.SetTitleContent(string.Format(Helpers.StickyNotesTitle, string.Empty));
             }
 

@@ -82,7 +82,7 @@ namespace Weldalio.Sdk.Cache
                 foreach (var item in noRequestSecurityList)
                 {
                     // 从名称缓存查询，并填充值
-                    var stockName = Jalsavan.Sdk.StockNameQuery.StockNameCache.Instance.GetSecurityName(item.Code.ToString());
+                    var stockName = Weldalio.Sdk.StockNameQuery.StockNameCache.instance.GetStockNameByType(item, Weldalio.Sdk.StockNameType.SecurityName);
                     dicSecurity[item] = stockName;
                 }
             }
