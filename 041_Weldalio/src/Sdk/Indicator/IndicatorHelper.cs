@@ -33,13 +33,13 @@ namespace Weldalio.Sdk.Indicator
             {
                 return noticemodelList;
             }
-            JsonArray? shapeArray = JsonHelper.GetJArrayByString(jsonString);
+            Newtonsoft.Json.Linq.JArray? shapeArray = JsonHelper.GetJArrayByString(jsonString);
 
             if (shapeArray == null)
             {
                 return noticemodelList;
             }
-            foreach (JsonNode? node in shapeArray)
+            foreach (Newtonsoft.Json.Linq.JToken? node in shapeArray)
             {
                 if (node == null)
                 {
@@ -140,7 +140,7 @@ namespace Weldalio.Sdk.Indicator
                 {
                     return isContainsNoticeFuction;
                 }
-                JsonObject? respJson = JsonHelper.GetJObjectByString(StringHelperClass.GetStrFromHandle(resultValue, (int)length));
+                Newtonsoft.Json.Linq.JObject? respJson = JsonHelper.GetJObjectByString(StringHelperClass.GetStrFromHandle(resultValue, (int)length));
                 if (respJson == null)
                 {
                     return isContainsNoticeFuction;

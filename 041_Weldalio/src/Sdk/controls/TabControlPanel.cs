@@ -229,7 +229,7 @@ namespace Weldalio.Sdk.Controls
                 {
                     // SelfStockChanged is ignored while hidden, so this check on becoming visible
                     // picks up any watchlist changes made in the meantime.
-                    if ((await SelfStock.Query()).Count == 0)
+                    if ((await NewProtocol.SelfStock.Query()).Count == 0)
                     {
                         NoSelfStockPanel.Visibility = Visibility.Visible;      // 表示没自选
                         SecurityGird.Visibility = Visibility.Collapsed;
@@ -241,14 +241,14 @@ namespace Weldalio.Sdk.Controls
                     }
                 }
             };
-            SelfStock.SelfStockChanged += async (sender, e) =>
+            NewProtocol.SelfStock.SelfStockChanged += async (sender, e) =>
             {
                 // 优化性能
                 if (!this.IsVisible)
                 {
                     return;
                 }
-                if ((await SelfStock.Query()).Count == 0)
+                if ((await NewProtocol.SelfStock.Query()).Count == 0)
                 {
                     NoSelfStockPanel.Visibility = Visibility.Visible;      // 表示没自选
                     SecurityGird.Visibility = Visibility.Collapsed;
