@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Xml;
+using CSharpGMS.defines;
 namespace Weldalio.Sdk
 {
 	public class ConnectionManager

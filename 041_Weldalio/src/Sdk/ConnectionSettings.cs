@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using CSharpGMS.defines;
 
 namespace Weldalio.Sdk {
   /// <summary>
