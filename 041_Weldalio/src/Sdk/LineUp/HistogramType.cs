@@ -13,6 +13,10 @@ namespace Weldalio.Sdk.LineUp
         /// <summary>
         /// 双向柱状图
         /// </summary>
-        TwoWayHistogram = 1
+        TwoWayHistogram = 1,
+        /// <summary>
+        /// 以0为基坐标的柱状图 (GridCellVisual's plain bar from zero; the next free number)
+        /// </summary>
+        NormalHistogram = 2
     }
 }

@@ -22,7 +22,7 @@ namespace Weldalio.Sdk.ModuleModel
         /// <summary>
         /// Only ThreeDigit gives k/m/b; any other segmentation falls back to the four-digit units.
         /// </summary>
-        public static string GetUintStringValue(NumberSegmentation seg, DataDigits digit)
+        public static string GetUintStringValue(this NumberSegmentation seg, DataDigits digit)
         {
             switch (seg)
             {
@@ -77,7 +77,7 @@ namespace Weldalio.Sdk.ModuleModel
         /// <param name="Value"></param>
         /// <param name="digit"></param>
         /// <returns></returns>
-        public static DataDigits GetValueNumberSegmentation(double Value, NumberSegmentation digit)
+        public static DataDigits GetValueNumberSegmentation(this double Value, NumberSegmentation digit)
         {
             switch (digit)
             {
@@ -133,7 +133,7 @@ namespace Weldalio.Sdk.ModuleModel
         /// <param name="value"></param>
         /// <param name="digit"></param>
         /// <returns></returns>
-        public static double GetValueByNumberSegmentation(double value, DataDigits digit)
+        public static double GetValueByNumberSegmentation(this double value, DataDigits digit)
         {
             // Divides by 10 to the power of the enum's numeric value, so each DataDigits member
             // must hold its exponent, e.g. 3 turns 25000 into 25.
