@@ -1,7 +1,9 @@
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Operations;
-using TelnoRex;
+using System;
+using System.Threading;
+using System.Threading.Tasks;
 using Weldalio.Sdk;
 using System.Threading.Channels;
 
@@ -136,8 +138,13 @@ namespace Product.Voyager.Trade.Legacy
         /// </summary>
         private async Task StartMessageProcessingAsync()
         {
-            await foreach (var message in _messageReader.ReadAllAsync().ConfigureAwait(false))
+            // net48's channel reader has no ReadAllAsync: wait for a message, then take it.
+            while (await _messageReader.WaitToReadAsync().ConfigureAwait(false))
             {
+                if (!_messageReader.TryRead(out var message))
+                {
+                    continue;
+                }
                 // After Dispose, the next message read is dropped together with anything still
                 // queued behind it.
                 if (_disposed)
