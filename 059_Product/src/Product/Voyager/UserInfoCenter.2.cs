@@ -12,7 +12,7 @@ namespace Product.Voyager
         /// <summary>
         /// The security check's timer (every 30 s once the server said the password is a simple
         /// one): while the window is active and not minimised, shows the change-password notice
-        /// under the user centre once, stops the timer and keeps today as the day checked, so
+        /// under the user centre once (until it is clicked), stops the timer and keeps today as the day checked, so
         /// the check runs again only the next day.
         /// </summary>
         private void OnCheckUserSecurity(object sender, EventArgs e)
@@ -26,7 +26,10 @@ namespace Product.Voyager
             CheckSecurityTimer.Stop();
             CheckSecurityTimer.Tick -= OnCheckUserSecurity;
             WeldalioFunctionManager.instance.SetValue("CheckLowSecurityUserTime", DateTime.Now.ToString("yyyyMMdd"));
-            CheckSecurityPopup.Child = new TextBlock { Text = "为了您的账号安全，请及时修改密码", Margin = new Thickness(12, 5, 12, 5) };
+            var notice = new TextBlock { Text = "为了您的账号安全，请及时修改密码", Margin = new Thickness(12, 5, 12, 5) };
+            // The pop-up stays open until the notice is clicked.
+            notice.MouseLeftButtonDown += (s, a) => CheckSecurityPopup.IsOpen = false;
+            CheckSecurityPopup.Child = notice;
             CheckSecurityPopup.PlacementTarget = this;
             CheckSecurityPopup.Placement = PlacementMode.Bottom;
             CheckSecurityPopup.IsOpen = true;
