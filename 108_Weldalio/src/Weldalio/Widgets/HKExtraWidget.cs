@@ -120,7 +120,7 @@ namespace Weldalio.Widgets
             {
                 var list = new List<QuoteField>
                 {
-                    DataModel.Business.QuoteFields.m_nflag
+                    QuoteField.m_nflag
                 };
                 var parameter = DataAccessor.ParameterFactory.Realtime.Create(_security, list);
                 pushWrapper = DataAccessor.SubscribeRealtime(parameter);
@@ -134,7 +134,7 @@ namespace Weldalio.Widgets
         {
             // Pushes for any security other than the current one are dropped.
             if(!subScribeData.Data.TryGetValue(_security, out var d)) return;
-            if(d.TryGetValue(DataModel.Business.QuoteFields.m_nflag, out var o))
+            if(d.TryGetValue(QuoteField.m_nflag, out var o))
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
@@ -150,13 +150,13 @@ namespace Weldalio.Widgets
         private async void do_request(Security security)
         {
             if (Security.IsNullOrBad(security)) return;
-            var parameter = DataAccessor.ParameterFactory.Realtime.Create(security, new[] { DataModel.Business.QuoteFields.m_nflag });
+            var parameter = DataAccessor.ParameterFactory.Realtime.Create(security, new[] { QuoteField.m_nflag });
             var r = await DataAccessor.RequestRealtimeDataAsync(parameter);
             // The first value comes from a one-shot request; later changes arrive through the
             // subscription.
             if (r.Data is { } && r.Data.TryGetValue(security, out var d))
             {
-                var result = d[DataModel.Business.QuoteFields.m_nflag].ToString();
+                var result = d[QuoteField.m_nflag].ToString();
                 SetStateByResult(result);
             }
 
