@@ -30,6 +30,11 @@ using RowDefinition = System.Windows.Controls.RowDefinition;
 using Style = System.Windows.Style;
 using System.Windows.Media.Animation;
 using System.Windows.Media;
+using FuturesDetailFilter = Weldalio.Common.FuturesDetailFilter;
+using Weldalio.DataModel.Business;
+using Weldalio.Core.Extension;
+using Weldalio.Table;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Widgets
 {
@@ -245,7 +250,7 @@ namespace Weldalio.Widgets
 			{
 				_data_table.Rows.Add();
 				DataRow dr = _data_table.Rows[_data_table.Rows.Count - 1];
-				dr[DEAL_TIME] = new TradeHistoryRowValue("", "", null, Sdk.ThickNessHelper.zero, null);
+				dr[DEAL_TIME] = new TradeHistoryRowValue("", "", null, ThickNessHelper.zero, null);
 				dr[PRICE] = new TradeHistoryItemDataValue("", null);
 				dr[COUNT] = new TradeHistoryItemDataValue("", null);
 				dr[RISE] = new TradeHistoryItemDataValue("", null);
@@ -1039,7 +1044,7 @@ namespace Weldalio.Widgets
 			{
 				if (item.IsBad)
 				{
-					dr[DEAL_TIME] = new TradeHistoryRowValue("", "", null, Sdk.ThickNessHelper.zero, null);
+					dr[DEAL_TIME] = new TradeHistoryRowValue("", "", null, ThickNessHelper.zero, null);
 					dr[PRICE] = new TradeHistoryItemDataValue("", null);
 					dr[COUNT] = new TradeHistoryItemDataValue("", null);
 					dr[RISE] = new TradeHistoryItemDataValue("", null);
@@ -1155,7 +1160,7 @@ namespace Weldalio.Widgets
 					dr[SUMCOUNT] = new TradeHistoryItemDataValue(zongshou.ToString("F0"), BrushKeys.C2);
 				}
 
-				dr[DEAL_TIME] = new TradeHistoryRowValue("", time_text, null, Sdk.ThickNessHelper.zero, null);
+				dr[DEAL_TIME] = new TradeHistoryRowValue("", time_text, null, ThickNessHelper.zero, null);
 			}
 			catch (Exception ex)
 			{
@@ -1360,7 +1365,7 @@ namespace Weldalio.Widgets
 
 			factoriLabel.SetValue(ContentControl.ContentProperty, foregroundBinding);
 			factoriLabel.SetValue(Control.HorizontalContentAlignmentProperty, HorizontalAlignment.Left);
-			factoriLabel.SetValue(Border.PaddingProperty, Sdk.ThickNessHelper.zero);
+			factoriLabel.SetValue(Border.PaddingProperty, ThickNessHelper.zero);
 			itemTemplate.VisualTree = factoriLabel;
 
 			column.CellTemplate = itemTemplate;
