@@ -176,5 +176,8 @@ namespace Weldalio.CompositeControl
         Weldalio_bh,
         // The command 089's HotBlockMTPlugin gives its block buttons (Ruling 3: the next free number).
         ChangeBlock,
+        // The commands the new three board and bonds pages (076) give their block buttons (Ruling 3: the next free numbers).
+        Set,
+        SwitchBlock,
     }
 }

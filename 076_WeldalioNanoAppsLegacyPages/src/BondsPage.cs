@@ -17,10 +17,12 @@ using System.Windows.Controls;
 using Weldalio.CompositeControl;
 using RecursiveLayouter = Weldalio.Sdk.RecursiveLayouter;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using BlockBarCommand = Weldalio.CompositeControl.BlockBarCommand;
 
 namespace Weldalio.NanoApps.LegacyPages;
 
-public class BondsPage : UserControl, IClawBasePage
+public partial class BondsPage : UserControl, IClawBasePage
 {
     /// <summary>
     /// Describes a quote-table tab: the tab tag it matches, the board type, the initial sort, and

@@ -60,27 +60,27 @@ namespace Weldalio.NanoApps.LegacyPages
                 if (!Pages.TryGetValue(value, out targetPage))
                 {
                     //真新建页面
-                    if (value.Equals(Sdk.PageNames.NewThreeBoardPage))
+                    if (value.Equals(Context.Misc.PageNames.NewThreeBoardPage))
                     {
                         targetPage = ExpandPageFactory.GetNewThreeBoardPage;
                     }
-                    else if (value.Equals(Sdk.PageNames.FuturesPage))
+                    else if (value.Equals(Context.Misc.PageNames.FuturesPage))
                     {
                         targetPage = ExpandPageFactory.GetFuturesPage;
                     }
-                    else if (value.Equals(Sdk.PageNames.OptionPage))
+                    else if (value.Equals(Context.Misc.PageNames.OptionPage))
                     {
                         targetPage = ExpandPageFactory.GetOptionPage;
                     }
-                    else if (value.Equals(Sdk.PageNames.ShangHaiGoldPage))
+                    else if (value.Equals(Context.Misc.PageNames.ShangHaiGoldPage))
                     {
                         targetPage = ExpandPageFactory.GetShangHaiGoldPage;
                     }
-                    else if (value.Equals(Sdk.PageNames.BondsPage))
+                    else if (value.Equals(Context.Misc.PageNames.BondsPage))
                     {
                         targetPage = ExpandPageFactory.GetBondsPage;
                     }
-                    else if (value.Equals(Sdk.PageNames.ForeignExchangePage))
+                    else if (value.Equals(Context.Misc.PageNames.ForeignExchangePage))
                     {
                         targetPage = ExpandPageFactory.GetForeignExchangePage;
                     }

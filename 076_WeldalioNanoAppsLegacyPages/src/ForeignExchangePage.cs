@@ -15,10 +15,11 @@ using Weldalio.DataModel.Business;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
-    public class ForeignExchangePage : UserControl, IClawBasePage
+    public partial class ForeignExchangePage : UserControl, IClawBasePage
     {
         public string ClawPageName { get; set; } = "RMB.Main/ForeignExchange";
 
@@ -195,7 +196,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 {
                     //1.请求本地证券
                     MarketListReplyData data = new MarketListReplyData(await Weldalio.Core.DataCenterExtension.RequestMarketSecurityListV2(
-                        NewProtocol.DataCenter, market));
+                        NewProtocol.DataCenter, market, 0, 0, QuoteFields.security_name, SortOrder.Ascending));
 
                     //2.设置本地证券
                     (widge as ILocalSecuritiesSettable).OnlySetSecurities(data.securities);

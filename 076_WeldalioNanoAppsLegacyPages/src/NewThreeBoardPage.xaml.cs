@@ -19,7 +19,13 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using WpfLumi.Hosting.Services;
+using Weldalio.CompositeControl;
+using BlockBarCommand = Weldalio.CompositeControl.BlockBarCommand;
+using ExtraDataType = Weldalio.CompositeControl.ExtraDataType;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using Weldalio.EventAggragetor.Abstraction;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
@@ -424,7 +430,7 @@ namespace Weldalio.NanoApps.LegacyPages
         {
             this.Init();
             // Lets debug-window events reach this page through the page interface handler.
-            Weldalio.Widgets.LumiWidgetContainer.Subscribe<LumiDebugWindowEvent>(AggregatorInstance.EventAggregator, ((IClawBasePage)this).OnLumiDebugWindowEvent);
+            Weldalio.Widgets.LumiWidgetContainer.Subscribe<LumiDebugWindowEvent>(AggregatorInstance.EventAggregator, ((IClawBasePage)this).OnLumiDebugWindowEvent, ThreadOption.UIThread);
             MainTab.Init();
 
             // Tabs that already exist after MainTab.Init cannot be reset.
@@ -634,11 +640,11 @@ namespace Weldalio.NanoApps.LegacyPages
                     {
                         string p = q[1];
                         int int_block = int.Parse(p, System.Globalization.NumberStyles.HexNumber);
-                        string chn_name = InitTransXml.GetBlockNameByBlockId(int_block);
+                        string chn_name = InitTransXml.GetBlockNameByBlockId(new Block(int_block));
                         // Ids with no block name produce no button.
                         if (!string.IsNullOrEmpty(chn_name))
                         {
-                            Weldalio.UI.Controls.IconToggleButton btn = new IconToggleButton() { Text = chn_name };
+                            IconToggleButton btn = new IconToggleButton() { Text = chn_name };
                             list_toggle_button.Add(btn);
                             spl.Children.Add(btn);
                             btn.Click += (object sender, RoutedEventArgs e) =>
@@ -703,7 +709,7 @@ namespace Weldalio.NanoApps.LegacyPages
             // InvalidCastException.
             if (isFilterProcess)
             {
-                wi.GetInterface<IQuotationTableConfiguration>().ConfigureQuoteService(new NewThreeBoardBusiness(gi, field, order, string.Empty, supportsSetting: true, isFilterProcess: false));
+                wi.GetInterface<IQuotationTableConfiguration>().ConfigureQuoteService(new NewThreeBoardBusiness(gi, field, order, string.Empty, true));
             }
             else
             {

@@ -14,6 +14,8 @@ using Weldalio.Widgets;
 using Weldalio.Table;
 using Weldalio.DataModel.Business;
 using Weldalio.Api.Quotes;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 // 文件功能描述： 上海黄金交易页
 
 namespace Weldalio.NanoApps.LegacyPages

@@ -9,12 +9,12 @@ namespace Weldalio.Sdk
     /// </summary>
     public static partial class Helpers
     {
-        public static Widget MakeChartNumber01(ChartGroupBarTypes chartGroupBarTypes)
+        public static Widget MakeChartNumber01(ChartGroupBarTypes chartGroupBarTypes = ChartGroupBarTypes.None)
         {
             return MakeChartGroupByPosition(ChartPostions.Number01, chartGroupBarTypes);
         }
 
-        public static Widget MakeChartNumber02(ChartGroupBarTypes chartGroupBarTypes)
+        public static Widget MakeChartNumber02(ChartGroupBarTypes chartGroupBarTypes = ChartGroupBarTypes.None)
         {
             return MakeChartGroupByPosition(ChartPostions.Number02, chartGroupBarTypes);
         }

@@ -39,6 +39,7 @@ namespace Weldalio.Core
         new_storck_info = 14364, // 新三板资讯
         multiply_futures = 14365, // 多省期货
         guzhuan_news = 14366, // 股转系统盘面资讯
+        StocksDaily = guzhuan_news, // 股转资讯: the share-transfer system's news (076 NewThreeBoardPage)
         guzhuan_news2 = 14367, // 股转自选资讯 new 不限盘面
         commodityindex = 14368,
         // Hong Kong board, discovery and market news (076 HkPage); no file gives their ids, so they take the next free ids of the Hong Kong range after hk_pan_info (Ruling 3).

@@ -122,5 +122,13 @@ namespace Weldalio.Sdk.ModuleModel
         Level1,
         // The multi-period page's trend charts (MutilPeirodStock); next free.
         multi_trend_chart,
+        // The foreign exchange and new three board pages' grids (076 ForeignExchangePage, NewThreeBoardPage); next free.
+        index_quote,
+        foreign_exchange_quote,
+        rmb_main,
+        InMultiplePage1,
+        DoubleClick,
+        USTDDoubleClick,
+        DeleteCode,
     }
 }
