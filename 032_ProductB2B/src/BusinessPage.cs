@@ -12,6 +12,11 @@ namespace Product.B2B
     public partial class BusinessPage : UserControl
     {
         /// <summary>
+        /// The page calls its browser serves: the program's general web calls, as the community pages' browsers.
+        /// </summary>
+        protected virtual DispatchType[] DispatchTypeArray => new[] { DispatchType.WeldalioCef, DispatchType.Util, DispatchType.CefExternal, DispatchType.external };
+
+        /// <summary>
         /// Static event, so every subscriber receives every token passed to ReceivedToken,
         /// whichever page instance raised it.
         /// </summary>

@@ -9,6 +9,11 @@ namespace Product.B2B
 {
     public partial class NetHallPage : UserControl
     {
+        /// <summary>
+        /// The page calls its browser serves: the program's general web calls, as the community pages' browsers.
+        /// </summary>
+        protected virtual DispatchType[] DispatchTypeArray => new[] { DispatchType.WeldalioCef, DispatchType.Util, DispatchType.CefExternal, DispatchType.external };
+
         protected CefWinformBrowser cefWinform;
         protected Border boder { get; } = new Border();
 
