@@ -83,7 +83,9 @@ namespace Weldalio.Widgets
         {
             if (!bNeedResetTablist)
                 return;
-            if (is_reset)
+            // the check boxes are made from the saved periods first, so a rebuild before the first
+            // reset does not save an empty choice over them
+            if (is_reset || MultiPageSettingInstance.get_instance().list_check_box.Count == 0)
                 reset_period_list_box(PeriodSelector, PeriodDropDownPopup);
 
             WeldalioTag cur_sel_item = security_chart_tab_bar.SelectedItem;
