@@ -134,7 +134,7 @@ namespace Weldalio.Widgets
                 }
             }
 
-            if (show_period_tab && list_show_period.Count > 0)
+            if (show_period_tab && list_show_period.Count > 0 && AllPeriodTag != null)
             {
                 security_chart_tab_bar.period_panel.Children.Add(AllPeriodTag);
                 security_chart_tab_bar.list_tab_control.Add(AllPeriodTag);
@@ -149,7 +149,7 @@ namespace Weldalio.Widgets
                 var tab = dic_period_to_tab_index.FirstOrDefault(p => p.Key.name == cur_period_key).Value;
                 if (tab != null)
                     tab.IsChecked = true;
-                else if (show_period_tab && MiniPeriodComboBox.SelectedItem != null)
+                else if (show_period_tab && AllPeriodTag != null && MiniPeriodComboBox.SelectedItem != null)
                     AllPeriodTag.IsChecked = true;
             }
 
