@@ -75,6 +75,12 @@ using Weldalio.Api.Quotes.Cache;
 using Weldalio.Screenshot;
 using Weldalio.Screenshot.Interop;
 using static Weldalio.Sdk.CopyData;
+using Logger = Weldalio.Core.Protocols.Logger;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using Functions = Weldalio.Sdk.Functions;
+using NotifyType = Weldalio.Sdk.NotifyType;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Product.Voyager
 {
