@@ -360,7 +360,7 @@ namespace Weldalio.Widgets
         private async Task RequestQuoteRealtime(IEnumerable<Security> securities,
             List<QuoteField> quote_fields)
         {
-            var resp = await DataCenter.RequestRealTimeV2WithCache(securities, quote_fields);
+            var resp = await NewProtocol.DataCenter.RequestRealTimeV2WithCache(securities, quote_fields);
             try
             {
                 if (resp.RealTimeResponse.IsTimeOutResponse())
@@ -402,7 +402,7 @@ namespace Weldalio.Widgets
         {
             int CurrentRequestId = structRequest.requestID;
             var resp =
-                await DataCenter.RequestBelongIndustryNameV2(structRequest.securities);
+                await NewProtocol.DataCenter.RequestBelongIndustryNameV2(structRequest.securities);
             try
             {
                 if (structRequest.requestID != CurrentRequestId)
@@ -445,7 +445,7 @@ namespace Weldalio.Widgets
                 //获取股票对应的债券
                 //转债的行业信息应该和正股保持一致
                 var securities = NewUndirectedGraph.Instance.Query(structRequest.securities);
-                var resp = await DataCenter.RequestBelongIndustryNameV2(securities);
+                var resp = await NewProtocol.DataCenter.RequestBelongIndustryNameV2(securities);
 
                 if (CurrentRequestId != structRequest.requestID)
                     return;
@@ -488,7 +488,7 @@ namespace Weldalio.Widgets
 
             var cookieStr = await UGCHelpers.GetCookies();
             var cookies = UGCHelpers.MakeCookieContainer(cookieStr, apiUrl);
-            var response = await DataCenter.RequestTelsatixDataWithCookie(new TelsatixRequestModel
+            var response = await NewProtocol.DataCenter.RequestTelsatixDataWithCookie(new TelsatixRequestModel
             {
                 Include = new CodesTelsatixRequestRangeInfo
                 {
@@ -638,9 +638,9 @@ namespace Weldalio.Widgets
             IEnumerable<Field> iwencai_list)
         {
             WencaiRealtimeReplyData reply;
-            if (DataCenter.IsWencaiTest)
+            if (NewProtocol.DataCenter.IsWencaiTest)
             {
-                var data = await DataCenter.RequestWencaiRealtimeV3(securities,
+                var data = await NewProtocol.DataCenter.RequestWencaiRealtimeV3(securities,
                     iwencai_list.Select(item => (item as IwencaiField).ui_text),
                     iwencai_list.Select(item => (item as IwencaiField).index),
                     iwencai_list.Select(item => (item as IwencaiField).timestamp));
@@ -649,7 +649,7 @@ namespace Weldalio.Widgets
             }
             else
             {
-                var data = await DataCenter.RequestWencaiRealtime(securities,
+                var data = await NewProtocol.DataCenter.RequestWencaiRealtime(securities,
                     iwencai_list.Select(item => (item as IwencaiField).ui_text),
                     iwencai_list.Select(item => (item as IwencaiField).index.ToString()),
                     iwencai_list.Select(item => (item as IwencaiField).timestamp));
@@ -726,7 +726,7 @@ namespace Weldalio.Widgets
                 List<Security> real_code_list =
                     securities.Where(p => p.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA,
                         Markets.ShanghaiRisk, Markets.StockOff, Markets.QuitArrange)).ToList();
-                var data = await DataCenter.RequestRealTimeV2WithCache(real_code_list, ListFields);
+                var data = await NewProtocol.DataCenter.RequestRealTimeV2WithCache(real_code_list, ListFields);
                 var sec_data = new RealtimeReplyDataWithCache(data, ListFields);
                 foreach (var kvp in sec_data.Data)
                 {
@@ -789,7 +789,7 @@ namespace Weldalio.Widgets
             var currentRequestID = structRequest.requestID;
             var req_fields = new[] { structRequest.fieldRequest };
             var response =
-                await DataCenter.RequestStatscalcRealtimeV3(structRequest.securities, req_fields);
+                await NewProtocol.DataCenter.RequestStatscalcRealtimeV3(structRequest.securities, req_fields);
             if (currentRequestID != structRequest.requestID) return;
             try
             {
@@ -863,9 +863,9 @@ namespace Weldalio.Widgets
             var iwencai_list = GetReTryFields().Select(item => item as IwencaiField);
 
             WencaiRealtimeReplyData reply;
-            if (DataCenter.IsWencaiTest)
+            if (NewProtocol.DataCenter.IsWencaiTest)
             {
-                var data = await DataCenter.RequestWencaiRealtimeV3(request_securities,
+                var data = await NewProtocol.DataCenter.RequestWencaiRealtimeV3(request_securities,
                     iwencai_list.Select(item => item.ui_text),
                     iwencai_list.Select(item => item.index),
                     iwencai_list.Select(item => item.timestamp));
@@ -873,7 +873,7 @@ namespace Weldalio.Widgets
             }
             else
             {
-                var data = await DataCenter.RequestWencaiRealtime(request_securities,
+                var data = await NewProtocol.DataCenter.RequestWencaiRealtime(request_securities,
                     iwencai_list.Select(item => item.ui_text),
                     iwencai_list.Select(item => item.index.ToString()),
                     iwencai_list.Select(item => item.timestamp));
@@ -967,7 +967,7 @@ namespace Weldalio.Widgets
             {
                 var key = security_color_converter.GetSecurityColorKey(replied_security);
                 if (string.IsNullOrEmpty(key))
-                    key = SelfStock.Contains(replied_security)
+                    key = NewProtocol.SelfStock.Contains(replied_security)
                         ? BrushKeys.SelfSecurityName
                         : BrushKeys.SecurityName;
                 var cell = row[col_index] as CellData;
@@ -1045,7 +1045,7 @@ namespace Weldalio.Widgets
             }
 
             if (string.IsNullOrEmpty(key))
-                key = SelfStock.Contains(replied_security)
+                key = NewProtocol.SelfStock.Contains(replied_security)
                     ? BrushKeys.SelfSecurityName
                     : BrushKeys.SecurityName;
             var cellData = new CellData(FieldTextConverter.Convert(replied_security, field, fields_data, def.Format),
@@ -1114,7 +1114,7 @@ namespace Weldalio.Widgets
 
                             cell = new CellData(
                                 code,
-                                SelfStock.Contains(replied_security)
+                                NewProtocol.SelfStock.Contains(replied_security)
                                     ? BrushKeys.SelfSecurityName
                                     : BrushKeys.SecurityName)
                             {
@@ -1228,7 +1228,7 @@ namespace Weldalio.Widgets
                         cell = new CellData
                         (
                             code,
-                            SelfStock.Contains(replied_security) ? BrushKeys.SelfSecurityName : BrushKeys.SecurityName
+                            NewProtocol.SelfStock.Contains(replied_security) ? BrushKeys.SelfSecurityName : BrushKeys.SecurityName
                         );
                     }
                     else if (field.Equals(QuoteFields.latest))

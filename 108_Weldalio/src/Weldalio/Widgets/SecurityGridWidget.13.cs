@@ -181,7 +181,7 @@ namespace Weldalio.Widgets
             try
             {
                 var args = new SortArgs(0, 0, SortOrder.desc, QuoteFields.latest);
-                var replydata = new RealtimeReplyData(await DataCenter.RequestSortedCollectionV2(_block.id,
+                var replydata = new RealtimeReplyData(await NewProtocol.DataCenter.RequestSortedCollectionV2(_block.id,
                     args));
                 var seclist = replydata.data.Keys.ToList();
                 //根据最新值排序后，取code列表
@@ -189,7 +189,7 @@ namespace Weldalio.Widgets
                 {
                     (sort_field as QuoteField)
                 };
-                var datalist2 = await DataCenter.RequestRealtimeV2(seclist, codelist);
+                var datalist2 = await NewProtocol.DataCenter.RequestRealtimeV2(seclist, codelist);
                 var replydata2 = new RealtimeReplyData(datalist2, seclist, codelist);
                 // The response is reset once its values have been copied into replydata2; pushdata
                 // is read only from that copy.
@@ -238,14 +238,14 @@ namespace Weldalio.Widgets
             {
                 //先按最新值对板块排整体序
                 var sort_args = new SortArgs(0, 0, SortOrder.desc, QuoteFields.latest);
-                var replydata = new RealtimeReplyData(await DataCenter.RequestSortedCollectionV2(_block.id,
+                var replydata = new RealtimeReplyData(await NewProtocol.DataCenter.RequestSortedCollectionV2(_block.id,
                     sort_args));
                 var seclist = replydata.data.Keys.ToList();
                 var blockInfo_secs = NewUndirectedGraph.Instance.Query(seclist);
 
                 // 请求行业信息
                 args.sort_by = QuoteFields.industry;
-                var replydata_v2 = new SortedCollectionReplyData(await DataCenter.RequestIndustrySortedSecuritiesV2(blockInfo_secs
+                var replydata_v2 = new SortedCollectionReplyData(await NewProtocol.DataCenter.RequestIndustrySortedSecuritiesV2(blockInfo_secs
                 , args), args);
 
                 // blockInfo_secs的退市股剔除
@@ -317,7 +317,7 @@ namespace Weldalio.Widgets
             // all_security_list is a shared instance and this appends to it, so each call adds
             // another copy of the rate security.
             seclist.Add(new Security("USHI", "1A0001"));
-           var  response = await DataCenter.RequestRealtimeV2(seclist, codelist);
+           var  response = await NewProtocol.DataCenter.RequestRealtimeV2(seclist, codelist);
             try
             {
                 var replydata2 = new RealtimeReplyData(response);
@@ -363,7 +363,7 @@ namespace Weldalio.Widgets
             {
                 QuoteFields.ah_premium_rate
             };
-            var datalist = await DataCenter.RequestRealtimeV2(seclist, codelist);
+            var datalist = await NewProtocol.DataCenter.RequestRealtimeV2(seclist, codelist);
             try
             {
                 var replydata2 = new RealtimeReplyData(datalist);
@@ -403,7 +403,7 @@ namespace Weldalio.Widgets
         {
             PushStop();
             SubScribe_fields = subscriefields;
-            var jobs = DataCenter.SubscribeRealtimeV2(subscrieCodes, subscriefields);
+            var jobs = NewProtocol.DataCenter.SubscribeRealtimeV2(subscrieCodes, subscriefields);
             foreach (var job in jobs)
             {
                 job.Pushed += DoComCompareSecuritesSubscribeHandle;
@@ -507,7 +507,7 @@ namespace Weldalio.Widgets
                 return;
             }
 
-            var pagedata = new SensitiveParameterReplyData(await DataCenter.RequestOptionArg(Securities, requestFields), Securities, requestFields);
+            var pagedata = new SensitiveParameterReplyData(await NewProtocol.DataCenter.RequestOptionArg(Securities, requestFields), Securities, requestFields);
 
             var ChangedList = new List<CellChangeData>();
 
@@ -519,7 +519,7 @@ namespace Weldalio.Widgets
                     // limits read next come from fresh data.
                     if (security_data.Key.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiRisk, Markets.StockOff, Markets.QuitArrange))
                     {
-                        new RealtimeReplyDataWithCache(await DataCenter.RequestRealTimeV2WithCache(new List<Security> { security_data.Key }, ListFields), ListFields);
+                        new RealtimeReplyDataWithCache(await NewProtocol.DataCenter.RequestRealTimeV2WithCache(new List<Security> { security_data.Key }, ListFields), ListFields);
                     }
 
                     var upperlim = DataPool.GetDoubleValue(security_data.Key, QuoteFields.upperlim);

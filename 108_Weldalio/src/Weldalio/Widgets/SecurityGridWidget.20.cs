@@ -38,6 +38,8 @@ using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
 using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
+using PageNames = Weldalio.Context.Misc.PageNames;
+
 namespace Weldalio.Widgets
 {
     public partial class SecurityGridWidget : Widget, ISecuritiesSettable, IFieldsSettable

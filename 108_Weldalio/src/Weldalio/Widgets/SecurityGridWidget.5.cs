@@ -46,6 +46,8 @@ using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
 using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
+using PageNames = Weldalio.Context.Misc.PageNames;
+
 namespace Weldalio.Widgets
 {
     public partial class SecurityGridWidget : Widget, ISecuritySettable, IFieldsSettable, IConstituentStock, IBelongsLocation, ISpecialTemp,

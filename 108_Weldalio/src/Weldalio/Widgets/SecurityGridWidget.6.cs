@@ -44,6 +44,8 @@ using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
 using SelfStockManager = Weldalio.Sdk.SelfStockManager;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
+using PageNames = Weldalio.Context.Misc.PageNames;
+
 namespace Weldalio.Widgets
 {
     public partial class SecurityGridWidget :

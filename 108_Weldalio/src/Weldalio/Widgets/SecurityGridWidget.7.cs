@@ -35,6 +35,8 @@ using SelfStockManager = Weldalio.Sdk.SelfStockManager;
 using SortArgs = Weldalio.Core.SortArgs;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
+using PageNames = Weldalio.Context.Misc.PageNames;
+
 namespace Weldalio.Widgets
 {
     public partial class SecurityGridWidget : Weldalio.Sdk.ModuleModel.Widget, ISecuritiesSettable, IFieldsSettable,
