@@ -156,7 +156,7 @@ namespace Weldalio.NanoApps.LegacyPages
         /// </summary>
         protected virtual Widget create_golobal_by_block_id(Block id)
         {
-            var w = WeldalioTableHelper.CreateTableWidget(GridBoardTypes.Quote, QuoteFields.LocalSecurities);
+            var w = WeldalioTableHelper.CreateTableWidget(GridBoardTypes.Quote, QuoteFields.LocalSecurities, SortOrder.None, true, false, false);
             (w as ITableWidgetInterface).GetInterface<IBlockSettable>().Block = id;
             return w;
         }

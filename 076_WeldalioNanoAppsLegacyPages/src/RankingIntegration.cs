@@ -23,6 +23,12 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Plugin.Interface;
 using Weldalio.Util;
 using OS = Weldalio.Util.OS;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using IQuoteFieldsSettable = Weldalio.Context.IQuoteFieldsSettable;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -104,6 +104,8 @@ namespace Weldalio.Sdk
         ElementClick = action,
         // FuturePro's express news sends it when the widget is shown (Ruling 3: a show record).
         FuturePro_ExpressNews = show,
+        // The ranking integration's name for the plain action of its tab and shortcut (076 RankingIntegration, Ruling 3).
+        PARAM_HANDS_OUT = action,
     }
 
     public enum BratenorInputDevice
@@ -142,6 +144,9 @@ namespace Weldalio.Sdk
         ClickButton = mouse,
         // The title bar's device for actions the program starts itself (Ruling 3: next free number).
         CONSOLE = 5,
+        // The ranking integration's names for the mouse and the keyboard (076 RankingIntegration).
+        COMPUTER_MOUSE = mouse,
+        COMPUTER_KEYBOARD = keyborad,
     }
 
     public enum BratenorUserInput
@@ -189,6 +194,9 @@ namespace Weldalio.Sdk
         // The user centre's names (Ruling 3): a left button press is a click; no input.
         LButtonDown = click,
         NoneInput = none,
+        // The ranking integration's names for a tab turned by a click and a shortcut key pressed (076 RankingIntegration, Ruling 3: a click).
+        SYSTEM_TURN = click,
+        SHORTCUT_BUTTON = click,
     }
 
     public enum ChartGroupBarTypes

@@ -36,6 +36,10 @@ namespace Weldalio.Core
         golabl_market = 10244,// 全球行情
         golabl_finance   = 10245,  // 全球财经
         golabl_economic_data = 10246,// 全球经济数据
+        // The global market page's news boxes under its names (076 GlobalMarketPage: 全球, 全球财经, 经济数据).
+        GlobalNews = golabl_market,
+        ZLHYNews = golabl_finance,
+        ZLHGNews = golabl_economic_data,
         new_storck_info = 14364, // 新三板资讯
         multiply_futures = 14365, // 多省期货
         guzhuan_news = 14366, // 股转系统盘面资讯

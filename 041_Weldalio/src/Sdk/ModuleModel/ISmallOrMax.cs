@@ -11,5 +11,10 @@ namespace Weldalio.Sdk.ModuleModel
         bool IsSmall { get; set; }
 
         Border outer_border { get; }
+
+        /// <summary>
+        /// What a led ranking lists, set once by RankingIntegration: 0 not yet, 1 industries, 2 concepts.
+        /// </summary>
+        int creat_concept_industy { get; set; }
     }
 }
