@@ -405,6 +405,14 @@ namespace Weldalio.DataVisualization
         /// </summary>
         /// <param name="security"></param>
         /// <param name="data"></param>
+        /// <summary>
+        /// Computes the indicator over every cached candle.
+        /// </summary>
+        public virtual void CalculateAllCustomIndicatorData(Security security)
+        {
+            CalAllCustomIndicatorData(security, _candleDataHandler.GetAllCandleCacheData());
+        }
+
         public void CalAllCustomIndicatorData(Security security, System.Collections.Generic.SortedDictionary<DateTime, System.Collections.Generic.Dictionary<Field, FieldValue>> data)
         {
             stopWatch.Restart();

@@ -22,7 +22,7 @@ namespace Weldalio.DataVisualization
         /// </summary>
         protected const int additionCount = 100;
 
-        protected XAxisHandler candleXAxisHandler = new XAxisHandler();
+        protected XAxisHandler candleXAxisHandler = new CandleXAxisHandler();
         protected YAxisHandler candleYAxisHandler = new DeputyChartYAxisHandler();
 
         protected CandleIndicatorsBaseDataHandler(ICandleInnerDataProvider candleDataHandler)
