@@ -35,5 +35,24 @@ namespace Weldalio.Tests.Trading
             Assert.Equal("m", QuerySupport.GetTypeByOptionSymbol(QuerySupport.GetExchangeCode(option)));
             Assert.Equal(option, QuerySupport.ConvertSymbolToSecurity("m2409-C-3100"));
         }
+
+        [Fact]
+        public void The_quotes_contract_list_takes_futures_by_code_and_options_by_name()
+        {
+            var contracts = QuerySupport.ContractInfosFromNames(new Dictionary<Security, string>
+            {
+                [new Security(Markets.ShangHaiFutures, "rb2501")] = "螺纹2501",
+                [new Security(Markets.DLOption, "90004321")] = "m2409-C-3100",
+                [new Security(Markets.DLOption, "90004322")] = null,
+                [new Security(Markets.ShanghaiStockA, "600000")] = "浦发银行",
+            });
+
+            Assert.Equal(3, contracts.Count);
+            Assert.Equal(("rb2501", "螺纹2501", Exchange_F.SHFE, ProductClass.Home),
+                (contracts[0].Symbol, contracts[0].ContractName, contracts[0].Exchange, contracts[0].ProductClass));
+            Assert.Equal(("m2409-C-3100", Exchange_F.DCE, ProductClass.Option),
+                (contracts[1].Symbol, contracts[1].Exchange, contracts[1].ProductClass));
+            Assert.Equal(("90004322", "90004322"), (contracts[2].Symbol, contracts[2].ContractName));
+        }
     }
 }

@@ -1,7 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Flight.Base;
 using Weldalio.Core;
+using Weldalio.Core.Extension;
+using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.StockNameQuery;
@@ -34,6 +37,98 @@ namespace Jalsavan.Sdk
             new KeyValuePair<Market, Exchange_F>(Markets.ZZSOption, Exchange_F.CZCE),
             new KeyValuePair<Market, Exchange_F>(Markets.IndexOption, Exchange_F.CFFEX),
         };
+
+        /// <summary>
+        /// The contracts known from the quotes: the futures and option contracts of the markets
+        /// above, as the quote server lists those markets (null until the first
+        /// InitTradeContractInfos that finds any).
+        /// </summary>
+        public static List<ContractInfo> ContractInfosFromQuotes { get; private set; }
+
+        /// <summary>
+        /// Loads ContractInfosFromQuotes from the quote server's security list of the futures
+        /// markets, and of the option markets too with initAll, with each security's name.
+        /// cacheFirst keeps a list that already holds contracts of those classes; isUpdateQuotes
+        /// also merges the names into the quote pool (which the lookups above read). Contracts of
+        /// a class not asked for are kept. True when the list holds contracts of the asked classes
+        /// afterwards.
+        /// </summary>
+        public static async Task<bool> InitTradeContractInfos(bool initAll, bool cacheFirst, bool isUpdateQuotes)
+        {
+            var markets = MarketExchanges.Select(pair => pair.Key).Where(market => initAll || !market.IsOption()).ToList();
+            var classes = markets.Select(ContractClassOf).Distinct().ToList();
+            var held = ContractInfosFromQuotes;
+            if (cacheFirst && held != null && classes.All(c => held.Any(contract => contract.ProductClass == c)))
+            {
+                return true;
+            }
+
+            var list = new MarketListReplyData(await NewProtocol.DataCenter.RequestMarketsSecurityListV2Async(markets, 0, 0, QuoteFields.security_name, SortOrder.Ascend));
+            if (list.securities == null || list.securities.Count == 0)
+            {
+                return false;
+            }
+
+            var fields = new List<QuoteField> { QuoteFields.security_name };
+            var reply = new RealtimeReplyData(await NewProtocol.DataCenter.RequestRealtimeV2(list.securities, fields), list.securities, fields);
+            var names = list.securities.Select(security =>
+            {
+                string name = reply.data.TryGetValue(security, out var values) && values.TryGetValue(QuoteFields.security_name, out var value) ? value?.ValueAsString() : null;
+                return new KeyValuePair<Security, string>(security, name);
+            }).ToList();
+            if (isUpdateQuotes)
+            {
+                foreach (var pair in names.Where(pair => !string.IsNullOrEmpty(pair.Value)))
+                {
+                    DataPool.MergeDataTable(pair.Key, new Dictionary<QuoteField, object> { { QuoteFields.security_name, pair.Value } });
+                }
+            }
+
+            var contracts = ContractInfosFromNames(names);
+            if (contracts.Count == 0)
+            {
+                return false;
+            }
+
+            var kept = held?.Where(contract => !classes.Contains(contract.ProductClass)) ?? Enumerable.Empty<ContractInfo>();
+            ContractInfosFromQuotes = kept.Concat(contracts).ToList();
+            return true;
+        }
+
+        /// <summary>
+        /// The contracts of listed securities with their names: those of the futures and option
+        /// markets above, an option under its name (its contract code, as the name cache gives it),
+        /// a future under its code; futures are of the Home class, options of the Option class.
+        /// </summary>
+        public static List<ContractInfo> ContractInfosFromNames(IEnumerable<KeyValuePair<Security, string>> names)
+        {
+            var contracts = new List<ContractInfo>();
+            foreach (var pair in names)
+            {
+                var security = pair.Key;
+                var exchange = MarketExchanges.FirstOrDefault(e => e.Key.Equals(security?.Market));
+                if (Security.IsNullOrBad(security) || exchange.Key == null)
+                {
+                    continue;
+                }
+
+                string name = pair.Value == "--" ? null : pair.Value;
+                string symbol = security.Market.IsOption() && !string.IsNullOrEmpty(name) ? name : security.Code.ToString();
+                contracts.Add(new ContractInfo
+                {
+                    Exchange = exchange.Value,
+                    Symbol = symbol,
+                    ContractName = string.IsNullOrEmpty(name) ? symbol : name,
+                    ProductClass = ContractClassOf(security.Market)
+                });
+            }
+            return contracts;
+        }
+
+        private static ProductClass ContractClassOf(Market market)
+        {
+            return market.IsOption() ? ProductClass.Option : ProductClass.Home;
+        }
 
         /// <summary>
         /// The code the security trades under (the stock name cache's exchange code).
