@@ -1,8 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
+using Weldalio.Context.Misc;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
@@ -43,6 +45,51 @@ namespace Product.B2B
 
         public abstract string DisplayName { get; }
 
+        /// <summary>
+        /// The edition's captions of the web-app categories, by app type; they replace the shared
+        /// captions of those types. None by default.
+        /// </summary>
+        protected virtual Dictionary<int, string> ReplaceApptype => null;
+
+        /// <summary>
+        /// The edition's web apps, matched by id with the shared system apps: an entry without a
+        /// name takes that app out, any other replaces it (or is added). None by default.
+        /// </summary>
+        protected virtual List<WebAppItem> ReplaceWebAppItems => null;
+
+        /// <summary>
+        /// Registers the edition's own web-page dispatchers with the browser, before any page is
+        /// made. None by default.
+        /// </summary>
+        protected virtual void RegisterSepcialCefDispatch()
+        {
+        }
+
+        /// <summary>
+        /// Puts the edition's web-app categories and apps into the shared web-app data.
+        /// </summary>
+        public void ApplyWebApps(IWebAppsData data)
+        {
+            if (data == null)
+                return;
+            if (ReplaceApptype != null)
+            {
+                data.AppType = data.AppType ?? new Dictionary<int, string>();
+                foreach (var pair in ReplaceApptype)
+                    data.AppType[pair.Key] = pair.Value;
+            }
+            if (ReplaceWebAppItems != null)
+            {
+                data.SysAppList = data.SysAppList ?? new List<WebAppItem>();
+                foreach (var item in ReplaceWebAppItems)
+                {
+                    data.SysAppList.RemoveAll(app => app.id == item.id);
+                    if (item.name != null)
+                        data.SysAppList.Add(item);
+                }
+            }
+        }
+
         public override string WidgetKey => GetType().FullName;
 
         public ProductWidget MainWidget => _main_widget ?? (_main_widget = InstanceFactory.CreateMainWidgetInstance(this));
@@ -70,6 +117,8 @@ namespace Product.B2B
         /// </summary>
         public Window CreateMainWindow()
         {
+            RegisterSepcialCefDispatch();
+            ApplyWebApps(WeldalioContextHelper.WeldalioContext?.MiscHelper?.WebAppsData);
             var login_box = InstanceFactory.CreateLoginBoxInstance();
             login_box.LoginSuccess += (sender, e) => ShowMainWindow();
             LoginWindow = new WeldalioWindow()

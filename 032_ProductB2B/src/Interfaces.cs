@@ -122,13 +122,6 @@ namespace Product.B2B
         string lastOnlineVersion { get; }
     }
 
-    public interface INoticeSpecial
-    {
-        void StartShowNoticeWindow();
-
-        void ClickShowNoticeWindow();
-    }
-
     public interface IOperation
     {
         void StartRequest();

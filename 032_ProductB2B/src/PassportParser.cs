@@ -656,6 +656,8 @@ namespace Product.B2B
 
         public SubscribeLevel2 SubscribeLevel2 { get; set; }
 
+        public NoticeSpecial NoticeSpecial { get; set; }
+
         /// <summary>
         /// Reads the passport that the sign-in's reply carries and hands it on as it came. A reply
         /// with no passport or one that is no configuration leaves the current configuration.

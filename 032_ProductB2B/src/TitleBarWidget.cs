@@ -1,5 +1,7 @@
+using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -7,6 +9,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using Weldalio.Context.Misc;
 using Weldalio.Core;
+using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 
@@ -58,6 +61,17 @@ namespace Product.B2B
         protected virtual string HelpManualUrl => null;
 
         /// <summary>
+        /// The edition's notice: offered the first time the title bar shows (it decides whether it
+        /// is due) and on demand from the personal menu; none by default.
+        /// </summary>
+        protected virtual INoticeSpecial NoticeSpecial => null;
+
+        /// <summary>
+        /// The entries the expand-trade tab offers, in order: each starts its trade program.
+        /// </summary>
+        protected virtual List<ExpandTradeInfo> ExpandTradeMenuHeadersKeys { get; set; } = new List<ExpandTradeInfo>();
+
+        /// <summary>
         /// The resource key of the logo drawing the about box shows.
         /// </summary>
         protected string DrawingAboutKey { get; set; }
@@ -85,6 +99,13 @@ namespace Product.B2B
             bar.Children.Add(menu_button);
             bar.Children.Add(_page_tabs);
             Child = bar;
+            RoutedEventHandler show_notice = null;
+            show_notice = (sender, e) =>
+            {
+                Loaded -= show_notice;
+                NoticeSpecial?.StartShowNoticeWindow();
+            };
+            Loaded += show_notice;
         }
 
         /// <summary>
@@ -95,9 +116,54 @@ namespace Product.B2B
         private ToggleButton MakePageTab(string page_name)
         {
             var tab = new ToggleButton() { Content = page_name.GetCurrentLanguageText(), Tag = page_name, Margin = new Thickness(2, 0, 2, 0) };
+            if (page_name == PageNames.ExpandTradePage)
+            {
+                tab.Click += (sender, e) => ShowExpandTradeMenu(tab);
+                return tab;
+            }
             tab.Click += (sender, e) => ModuleHost.Product.MainWidget.GotoPage(page_name);
             ModuleHost.Product.MainWidget.PageChanged += (sender, e) => tab.IsChecked = (e as PageChangedEventArgs)?.PageName == page_name;
             return tab;
+        }
+
+        /// <summary>
+        /// The expand-trade tab's menu: one entry a trade program, under its resource text.
+        /// </summary>
+        private void ShowExpandTradeMenu(ToggleButton tab)
+        {
+            tab.IsChecked = false;
+            var menu = new ContextMenu() { PlacementTarget = tab, Placement = PlacementMode.Bottom };
+            foreach (var info in ExpandTradeMenuHeadersKeys)
+            {
+                var entry = new MenuItem();
+                entry.SetResourceReference(HeaderedItemsControl.HeaderProperty, info.resourceKey);
+                entry.Click += (sender, e) => StartExpandTrade(info);
+                menu.Items.Add(entry);
+            }
+            menu.IsOpen = menu.Items.Count > 0;
+        }
+
+        /// <summary>
+        /// Starts an expand-trade entry: the order client for a trade entry, else the entry's
+        /// program (its module path and name beside this program, with its parameter). A program
+        /// that is not there shows the entry's tip, where it has one.
+        /// </summary>
+        protected void StartExpandTrade(ExpandTradeInfo info)
+        {
+            var program = info.type == ExpandTradeType.Trade
+                ? trade_commands.XiadanPath
+                : Path.Combine(AppDomain.CurrentDomain.BaseDirectory, info.modulePath ?? string.Empty, info.exeName + ".exe");
+            if (File.Exists(program))
+            {
+                if (info.type == ExpandTradeType.Trade)
+                    trade_commands.instance.call_xia_dan(info.strParam, string.Empty, string.Empty);
+                else
+                    Process.Start(program, info.strParam ?? string.Empty);
+            }
+            else if (!string.IsNullOrEmpty(info.tipsResourceKey))
+            {
+                Utility.Instance.ShowModalOKMessage(TryFindResource(info.tipsResourceKey) as string ?? info.tipsResourceKey, "确定", "提示", Window.GetWindow(this), true);
+            }
         }
 
         /// <summary>
@@ -120,6 +186,12 @@ namespace Product.B2B
                 AddLinkMenu("Setting.Help", "DrawingGroup.Help.New", HelpManualUrl, null);
             if (!string.IsNullOrEmpty(ZongHeUserAgreeUrl))
                 AddLinkMenu("Setting.RiskNotice", "Geometry.Data", ZongHeUserAgreeUrl, null);
+            if (NoticeSpecial != null)
+            {
+                var notice = MakeMenu("Setting.Notice", "Geometry.Data");
+                notice.Click += (sender, e) => NoticeSpecial.ClickShowNoticeWindow();
+                m_personal_context_menu.Items.Add(notice);
+            }
             item_about = MakeMenu("Setting.About", "DrawingGroup.About");
             item_about.Click += (sender, e) =>
             {

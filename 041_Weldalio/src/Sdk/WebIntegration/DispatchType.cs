@@ -56,6 +56,8 @@ namespace Weldalio.Sdk.WebIntegration
         MyProcess = 41,
         Weldalio = 42,
         Other = 43,
-        Service = 44
+        Service = 44,
+        // The kind ZalvoTro's title bar gives its quote window's browser (Ruling 3: the next free number).
+        EsyQuote = 45
     }
 }

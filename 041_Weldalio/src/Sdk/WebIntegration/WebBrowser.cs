@@ -11,6 +11,9 @@ namespace Weldalio.Sdk.WebIntegration
 		/// 客服页
 		/// </summary>
 		public static readonly string CustomerServicePage = "CustomerServicePage";
+
+		public static readonly string BusinessPage = "BusinessPage";
+		public static readonly string EtfZonePage = "EtfZonePage";
 	}
 
 

@@ -1,0 +1,9 @@
+namespace Product.B2B
+{
+    public interface INoticeSpecial
+    {
+        void StartShowNoticeWindow();
+
+        void ClickShowNoticeWindow();
+    }
+}
