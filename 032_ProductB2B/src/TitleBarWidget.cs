@@ -74,7 +74,7 @@ namespace Product.B2B
         /// <summary>
         /// The resource key of the logo drawing the about box shows.
         /// </summary>
-        protected string DrawingAboutKey { get; set; }
+        public string DrawingAboutKey { get; set; }
 
         protected readonly ContextMenu m_personal_context_menu = new ContextMenu();
 
@@ -215,7 +215,7 @@ namespace Product.B2B
         /// The header of a menu item: the icon of a resource key, then the text of a language key,
         /// indented by the given margin.
         /// </summary>
-        protected FrameworkElement MakeUserMenuItem(string header_key, string icon_key, double indent)
+        protected FrameworkElement MakeUserMenuItem(string header_key, string icon_key, double indent = 0)
         {
             var icon = new Image() { Width = 16, Height = 16, Margin = new Thickness(indent, 0, 6, 0) };
             if (TryFindResource(icon_key) is Drawing drawing)

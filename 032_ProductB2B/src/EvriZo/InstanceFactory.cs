@@ -2,6 +2,7 @@ namespace Product.B2B.EvriZo
 {
     using Weldalio.Sdk;
     using Weldalio.Sdk.ModuleModel;
+    using PageNames = Weldalio.Context.Misc.PageNames;
     using global::Product.B2B.EvriZoLogin;
 
     /// <summary>

@@ -2,6 +2,7 @@ namespace Product.B2B.EvriZo
 {
     using System.Collections.Generic;
 
+    using Weldalio.Context.Misc;
     using Weldalio.Sdk;
 
     /// <summary>
@@ -91,7 +92,7 @@ namespace Product.B2B.EvriZo
                                                                         id = new System.Guid("5627CAB4-6E5B-4427-BF81-FBFC1F6A1C9D"),
                                                                         name = "示例投教",
                                                                         Url = @"http://edu.broker.example/",
-                                                                        thumbnail = Weldalio.Sdk.WebIcon.Gmxx,
+                                                                        thumbnail = WebIcon.Gmxx,
                                                                         apptype = 4
                                                                     },
                                                                     new WebAppItem
@@ -99,7 +100,7 @@ namespace Product.B2B.EvriZo
                                                                         id = new System.Guid("51CE5DA3-7B3A-4628-8F24-031311516D51"),
                                                                         name = "示例公告",
                                                                         Url = @"http://www.broker.example/newsite/online/announcement.html",
-                                                                        thumbnail = Weldalio.Sdk.WebIcon.Sjzx,
+                                                                        thumbnail = WebIcon.Sjzx,
                                                                         apptype = 1
                                                                     },
                                                                     new WebAppItem
@@ -107,7 +108,7 @@ namespace Product.B2B.EvriZo
                                                                         id = new System.Guid("3D7C104F-470E-423B-BA73-6D65374F5B50"),
                                                                         name = "示例研究",
                                                                         Url = @"http://www.broker.example/yhwz/yhyj/index.shtml",
-                                                                        thumbnail = Weldalio.Sdk.WebIcon.Sjzx,
+                                                                        thumbnail = WebIcon.Sjzx,
                                                                         apptype = 1
                                                                     },
                                                                     new WebAppItem
@@ -115,7 +116,7 @@ namespace Product.B2B.EvriZo
                                                                         id = new System.Guid("2434AEB0-7B80-4AFD-B55C-542EC9A593EE"),
                                                                         name = "下载中心",
                                                                         Url = @"http://www.broker.example/newsite/online/downloadCenter.html",
-                                                                        thumbnail = Weldalio.Sdk.WebIcon.Sjzx,
+                                                                        thumbnail = WebIcon.Sjzx,
                                                                         apptype = 99
                                                                     },
                                                                     new WebAppItem

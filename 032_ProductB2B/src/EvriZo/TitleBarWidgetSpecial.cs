@@ -7,6 +7,7 @@ namespace Product.B2B.EvriZo
     using Weldalio.Core;
     using Weldalio.Sdk;
     using Weldalio.Sdk.ModuleModel;
+    using PageNames = Weldalio.Context.Misc.PageNames;
     using global::Product.B2B.NormeVik;
     using global::Product.B2B.EvriZoLogin;
 

@@ -55,7 +55,7 @@ namespace Product.B2B.EvriZoLogin
             // Must run after the lists are filled, because the binding copies their contents at
             // the time it is created.
             InitServerRoutingCombox();
-            this.LoginModel.IsLinkFast = Weldalio.Core.DataModel.DataModelEnums.IsLinkFast.False;
+            this.LoginModel.IsLinkFast = IsLinkFast.False;
         }
 
         private void InitServerRoutingComboxSource()

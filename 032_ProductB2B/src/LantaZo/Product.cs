@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Weldalio.Context.Misc;
 
 namespace Product.B2B.LantaZo
 {
@@ -55,115 +56,115 @@ namespace Product.B2B.LantaZo
         /// A new list on every read. Entries with a null name carry only an id, and every other
         /// entry supplies name, address, icon and group.
         /// </summary>
-        protected override List<Weldalio.Sdk.WebAppItem> ReplaceWebAppItems => new List<Weldalio.Sdk.WebAppItem>
+        protected override List<WebAppItem> ReplaceWebAppItems => new List<WebAppItem>
         {
-            new Weldalio.Sdk.WebAppItem
+            new WebAppItem
             {
                 // Ids are fixed GUIDs, so changing one makes it a different entry.
                 id = new Guid("e5156c58-f76d-48fa-8852-d1f36e5f2e9c"),
                 name = null
             },
-            new Weldalio.Sdk.WebAppItem
+            new WebAppItem
             {
                 id = new Guid("48839628-6A7D-4CE9-960F-A2BAA6EEBD15"),
                 name = null
             },
-            new Weldalio.Sdk.WebAppItem
+            new WebAppItem
             {
                 id = new Guid("1a9f8477-3cb7-4088-a0da-4b48af9cdf50"),
                 name = null
             },
-            new Weldalio.Sdk.WebAppItem
+            new WebAppItem
             {
                 id = new Guid("c70ef885-0c9c-4e9d-b550-88b986fe28cc"),
                 name = null
             },
-            new Weldalio.Sdk.WebAppItem
+            new WebAppItem
             {
                 id = new Guid("5627CAB4-6E5B-4427-BF81-FBFC1F6A1C9D"),
                 name = "远航投教",
                 Url = "http://edu.jalreren.com.cn/",
-                thumbnail = Weldalio.Sdk.WebIcon.Gmxx,
+                thumbnail = WebIcon.Gmxx,
                 apptype = 4
             },
-            new Weldalio.Sdk.WebAppItem
+            new WebAppItem
             {
                 id = new Guid("51CE5DA3-7B3A-4628-8F24-031311516D51"),
                 name = "远航公告",
                 Url = "http://www.jalreren.com.cn/newsite/online/announcement.html",
-                thumbnail = Weldalio.Sdk.WebIcon.Sjzx,
+                thumbnail = WebIcon.Sjzx,
                 apptype = 1
             },
-            new Weldalio.Sdk.WebAppItem
+            new WebAppItem
             {
                 id = new Guid("3D7C104F-470E-423B-BA73-6D65374F5B50"),
                 name = "远航研究",
                 Url = "http://www.jalreren.com.cn/yhwz/yhyj/index.shtml",
-                thumbnail = Weldalio.Sdk.WebIcon.Sjzx,
+                thumbnail = WebIcon.Sjzx,
                 apptype = 1
             },
-            new Weldalio.Sdk.WebAppItem
+            new WebAppItem
             {
                 id = new Guid("2434AEB0-7B80-4AFD-B55C-542EC9A593EE"),
                 name = "下载中心",
                 Url = "http://www.jalreren.com.cn/newsite/online/downloadCenter.html",
-                thumbnail = Weldalio.Sdk.WebIcon.Sjzx,
+                thumbnail = WebIcon.Sjzx,
                 apptype = 99
             },
-            new Weldalio.Sdk.WebAppItem
+            new WebAppItem
             {
                 id = new Guid("99E80B1D-ABF3-4577-97F1-271C302AD3DD"),
                 name = "远航观点",
                 Url = "http://www.jalreren.com.cn/newsite/insights.html",
-                thumbnail = Weldalio.Sdk.WebIcon.Sjzx,
+                thumbnail = WebIcon.Sjzx,
                 apptype = 1
             },
-            new Weldalio.Sdk.WebAppItem
+            new WebAppItem
             {
                 id = new Guid("8BF7F6CC-40C3-4D9E-838C-08492A37AD30"),
                 name = "远航开户",
                 Url = "http://www.jalreren.com.cn/newsite/online/openAccount.html",
-                thumbnail = Weldalio.Sdk.WebIcon.Sjzx,
+                thumbnail = WebIcon.Sjzx,
                 apptype = 4
             },
-            new Weldalio.Sdk.WebAppItem
+            new WebAppItem
             {
                 id = new Guid("7616862B-E220-46FB-B373-0C3EC16F08DE"),
                 name = "营业网点",
                 Url = "http://www.jalreren.com.cn/newsite/online/branchNetwork.html",
-                thumbnail = Weldalio.Sdk.WebIcon.Sjzx,
+                thumbnail = WebIcon.Sjzx,
                 apptype = 4
             },
-            new Weldalio.Sdk.WebAppItem
+            new WebAppItem
             {
                 id = new Guid("2DF72A0F-EF82-4511-A472-6E9919EE8C5B"),
                 name = "在线客服",
                 Url = "https://cdns.jalreren.com.cn/cdn/online-client/#/chat",
-                thumbnail = Weldalio.Sdk.WebIcon.Sjzx,
+                thumbnail = WebIcon.Sjzx,
                 apptype = 4
             },
-            new Weldalio.Sdk.WebAppItem
+            new WebAppItem
             {
                 id = new Guid("51F687E4-EEAE-958C-A3EA-491A892CC891"),
                 name = "应急措施公告",
                 Url = "https://www.jalreren.com.cn/newsite/online/announcementDetail.html?docId=6956142 ",
-                thumbnail = Weldalio.Sdk.WebIcon.Sjzx,
+                thumbnail = WebIcon.Sjzx,
                 apptype = 99
             },
-            new Weldalio.Sdk.WebAppItem
+            new WebAppItem
             {
                 id = new Guid("812A42FC-71C6-41C7-9177-BF786D07142C"),
                 name = "重点监控证券",
                 Url = "https://cdns.jalreren.com.cn/cdn/stock-monitor/#/?from=pc",
-                thumbnail = Weldalio.Sdk.WebIcon.Sjzx,
+                thumbnail = WebIcon.Sjzx,
                 apptype = 1
             },
-            new Weldalio.Sdk.WebAppItem
+            new WebAppItem
             {
                 id = new Guid("8CC3FCE0-2B8B-4802-9739-3B5CD9E10956"),
                 name = "防非提示",
                 Url = "https://www.jalreren.com.cn/newsite/online/announcement.html?tab=dfzl&channel=szx",
-                thumbnail = Weldalio.Sdk.WebIcon.WebAlert,
+                thumbnail = WebIcon.WebAlert,
                 apptype = 2
             }
 

@@ -10,6 +10,7 @@ using Product.B2B.NormeVik;
 using System.Windows.Controls;
 using System.Runtime.CompilerServices;
 
+using PageNames = Weldalio.Context.Misc.PageNames;
 namespace Product.B2B.LantaZo
 {
     public partial class TitleBarWidgetSpecial : TitleBarWidget

@@ -42,7 +42,7 @@ namespace Product.B2B.LantaZoLogin
             InitLoginContent();
             this.VerifyCompleteControl.DataContext = this.VerifyModel;
             // Level-2 login for this edition is by fund account code.
-            this.L2LoginModel.L2LoginTypes = Weldalio.Sdk.Auth.L2LoginTypes.FUND_CODE;
+            this.L2LoginModel.L2LoginTypes = L2LoginTypes.FUND_CODE;
         }
 
         protected override void InitUserControls()
@@ -54,7 +54,7 @@ namespace Product.B2B.LantaZoLogin
             InitAccountBranchSource();
             // Fast linking is turned off after the base setup, so this value replaces whatever the
             // base set.
-            LoginModel.IsLinkFast = Weldalio.Sdk.Auth.IsLinkFast.False;
+            LoginModel.IsLinkFast = IsLinkFast.False;
         }
 
     }

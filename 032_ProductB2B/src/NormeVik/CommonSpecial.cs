@@ -2,6 +2,7 @@ namespace Product.B2B.NormeVik;
 
 using System;
 using System.Collections.Generic;
+using Weldalio.Context.Misc;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

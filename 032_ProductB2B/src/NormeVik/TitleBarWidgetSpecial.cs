@@ -5,6 +5,7 @@ using System.Windows;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 /// <summary>
 /// Title bar for this edition: visible pages, trade menu, notices and extra menu items.

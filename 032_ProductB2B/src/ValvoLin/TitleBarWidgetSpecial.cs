@@ -11,6 +11,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
+using PageNames = Weldalio.Context.Misc.PageNames;
 namespace Product.B2B.ValvoLin
 {
     public class TitleBarWidgetSpecial : TitleBarWidget

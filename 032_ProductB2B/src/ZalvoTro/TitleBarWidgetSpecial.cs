@@ -115,7 +115,7 @@ namespace Product.B2B.ZalvoTro
                 web_window.EnableEscapeQuit();
                 // The same assignment stores the browser in the field that marks the window as
                 // open.
-                web_window.Content = cefWinform = new WebIntegration.CefWinformBrowser(WebIntegration.DispatchType.EsyQuote)
+                web_window.Content = cefWinform = new Weldalio.Sdk.WebIntegration.CefWinformBrowser(Weldalio.Sdk.WebIntegration.DispatchType.EsyQuote)
                 {
                     EnableHttps = false,
                     Url = url,
@@ -146,7 +146,7 @@ namespace Product.B2B.ZalvoTro
                         }
                         catch (Exception Exce)
                         {
-                            TelnoRex.Logger.Warning("on_show_web_dialog Error " + Exce.ToString(), true);
+                            Weldalio.Core.Protocols.Logger.Warning("on_show_web_dialog Error " + Exce.ToString(), true);
                         }
                     }));
                 };

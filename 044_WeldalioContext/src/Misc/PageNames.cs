@@ -150,6 +150,11 @@ namespace Weldalio.Context.Misc
 
         public static readonly string ExpandTradePage = "TransactionExPage";
 
+        // The ETF-zone and business web pages the B2B editions show (Ruling 3: the pages' own names).
+        public static readonly string EtfZonePage = "EtfZonePage";
+
+        public static readonly string BusinessPage = "BusinessPage";
+
         public static readonly string SmartTradePage = "SmartTransactionPage";
 
         public static readonly string FundPage = "FundPage";

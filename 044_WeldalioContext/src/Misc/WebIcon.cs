@@ -11,6 +11,10 @@ namespace Weldalio.Context.Misc
         public static readonly string DefaultBrowser = "DrawingGroup.DefaultBrowser";
         public static readonly string Xxjk = "DrawingGroup.Xxjk";
         /// <summary>
+        /// 防非提示 (the editions' fraud-warning page): Ruling 3, a key in its siblings' form.
+        /// </summary>
+        public static readonly string WebAlert = "DrawingGroup.WebAlert";
+        /// <summary>
         /// 数据挖掘
         /// </summary>
         public static readonly string DataDig = "DrawingGroup.DataDig";
