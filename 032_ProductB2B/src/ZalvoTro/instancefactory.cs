@@ -22,7 +22,7 @@ namespace Product.B2B.ZalvoTro
         }
         public override Weldalio.Sdk.ModuleModel.ILoginable CreateLoginBoxInstance()
         {
-            return new LoginBoxContentSpecial();
+            return new ZalvoTroLogin.LoginBoxContentSpecial();
         }
         public override MainWidget CreateMainWidgetInstance(Weldalio.Sdk.ModuleModel.ViewableModule module)
         {
