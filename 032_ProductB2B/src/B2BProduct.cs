@@ -113,7 +113,8 @@ namespace Product.B2B
         }
 
         /// <summary>
-        /// The login window, which the application starts on.
+        /// The login window, which the application starts on; first the edition's web-page
+        /// dispatchers and web apps are put in place.
         /// </summary>
         public Window CreateMainWindow()
         {
