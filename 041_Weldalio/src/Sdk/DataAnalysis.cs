@@ -45,6 +45,8 @@ namespace Weldalio.Sdk
         HSTurnover60,
         FinanceData,
         MarginNet,
+        // 108's DataAnalysisFactory: the Stock Connect money today, shown with the northbound chart.
+        LgtNetToday,
 
         // The dockable (MT) plug-ins' names for the charts above: 089's directors name them, and
         // 108's DataAnalysisFactory makes each chart of its value.
@@ -61,5 +63,13 @@ namespace Weldalio.Sdk
         YieldInSouthBound = SouthLgtCumulative,
         RiseInNorthBound = NorthLgtMoney,
         YieldInNorthBound = NorthLgtCumulative,
+
+        // 108's DataAnalysisFactory names these charts so: the yesterday funds top ten, the 60-minute
+        // turnover, the full-screen offshore funds, and each side's net flow today.
+        YesterdayTopten = YesterdayFundsTopten,
+        HSTurnover = HSTurnover60,
+        FullScreenLgtMoney = FullScreenOffshoreFundsDrawing,
+        SouthLgtNetToday = SouthLgtToday,
+        NorthNetInflow = NorthLgtToday,
     }
 }
