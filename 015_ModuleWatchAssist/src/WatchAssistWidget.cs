@@ -1002,7 +1002,7 @@ namespace Module.WatchAssist
                             {
                                 return;
                             }
-                            ModuleHost.Current.Product.MainWidget.GotoPage(Weldalio.Sdk.PageNames.QuotationPage, null);
+                            ModuleHost.Current.Product.MainWidget.GotoPage(Weldalio.Context.Misc.PageNames.QuotationPage, null);
                             ConsoleCommands.keyboard_elf_result_cast.command.Execute(args, Application.Current.MainWindow);
                         }
                     }

@@ -7,6 +7,7 @@ using System.Windows.Controls.Primitives;
 using Weldalio.Sdk;
 using Weldalio.Interface;
 using Weldalio.Bratenor;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.CompositeControl
 {

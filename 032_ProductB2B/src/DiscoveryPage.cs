@@ -13,7 +13,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Controls;
-using PageNames = Weldalio.Sdk.PageNames;
+using PageNames = Weldalio.Context.Misc.PageNames;
 using Border = System.Windows.Controls.Border;
 using UserControl = System.Windows.Controls.UserControl;
 

@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using PageNames = Weldalio.Sdk.PageNames;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Product.B2B
 {
@@ -37,7 +37,7 @@ namespace Product.B2B
                 // parameter that is not sub_page_path_args would throw on the switch.
                 switch (param.target_type)
                 {
-                    case PageNames.GlobalMarketPage: break;
+                    case var target when target == PageNames.GlobalMarketPage: break;
                     default: return;
                 }
             };

@@ -110,7 +110,7 @@ namespace Weldalio.Widgets.B2B
             {
                 // Ctrl+4, Ctrl+9 and Ctrl+6 open the multi-stock page with a 2x2, 3x3 or 4x4 grid.
                 // The three branches differ only in size and the reported action.
-                Weldalio.Sdk.ModuleModel.ModuleHost.Product.MainWidget.GotoPage(Weldalio.Sdk.PageNames.MultiStockPage, null);
+                Weldalio.Sdk.ModuleModel.ModuleHost.Product.MainWidget.GotoPage(Weldalio.Context.Misc.PageNames.MultiStockPage, null);
                 Weldalio.UI.Controls.WeldalioWindow window = Weldalio.UI.Controls.WeldalioWindow.GetParentWindow(this);
                 // When set, the main application window is maximised instead of the grid's own
                 // window. Either may be null, so the raise is guarded.
@@ -136,7 +136,7 @@ namespace Weldalio.Widgets.B2B
             }
             else if (Weldalio.UI.Controls.KeyEventArgsExtension.IsKeyPack(e, Key.D9, ModifierKeys.Control) || Weldalio.UI.Controls.KeyEventArgsExtension.IsKeyPack(e, Key.NumPad9, ModifierKeys.Control))
             {
-                Weldalio.Sdk.ModuleModel.ModuleHost.Product.MainWidget.GotoPage(Weldalio.Sdk.PageNames.MultiStockPage, null);
+                Weldalio.Sdk.ModuleModel.ModuleHost.Product.MainWidget.GotoPage(Weldalio.Context.Misc.PageNames.MultiStockPage, null);
                 Weldalio.UI.Controls.WeldalioWindow window = Weldalio.UI.Controls.WeldalioWindow.GetParentWindow(this);
                 if (_IsgotoMainWindow)
                 {
@@ -158,7 +158,7 @@ namespace Weldalio.Widgets.B2B
             }
             else if (Weldalio.UI.Controls.KeyEventArgsExtension.IsKeyPack(e, Key.D6, ModifierKeys.Control) || Weldalio.UI.Controls.KeyEventArgsExtension.IsKeyPack(e, Key.NumPad6, ModifierKeys.Control))
             {
-                Weldalio.Sdk.ModuleModel.ModuleHost.Product.MainWidget.GotoPage(Weldalio.Sdk.PageNames.MultiStockPage, null);
+                Weldalio.Sdk.ModuleModel.ModuleHost.Product.MainWidget.GotoPage(Weldalio.Context.Misc.PageNames.MultiStockPage, null);
                 Weldalio.UI.Controls.WeldalioWindow window = Weldalio.UI.Controls.WeldalioWindow.GetParentWindow(this);
                 if (_IsgotoMainWindow)
                 {

@@ -840,7 +840,7 @@ namespace Module.TorteLio
             PoolItem.Checked += (sender, e) =>
             {
                 tagBorder.SetBackgroundKey("Brush.Transparent");
-                WeldalioBratenor.Current.SendActionAnywhere(Weldalio.Sdk.PageNames.FavouritesPage, BratenorInputDevice.Mouse, BratenorUserInput.Left, BratenorBurying.Button, new string[] { _Content, "智能分组" });
+                WeldalioBratenor.Current.SendActionAnywhere(Weldalio.Context.Misc.PageNames.FavouritesPage, BratenorInputDevice.Mouse, BratenorUserInput.Left, BratenorBurying.Button, new string[] { _Content, "智能分组" });
             };
             PoolItem.SizeChanged += (sender, e) =>
             {

@@ -45,7 +45,7 @@ namespace Module.TorteLio
                 {
                     AddQueryChanged(query);
                 }
-                WeldalioBratenor.Current.SendActionAnywhereKeyvalue(Weldalio.Sdk.PageNames.FavouritesPage, BratenorInputDevice.IID_Mouse,
+                WeldalioBratenor.Current.SendActionAnywhereKeyvalue(Weldalio.Context.Misc.PageNames.FavouritesPage, BratenorInputDevice.IID_Mouse,
                     BratenorUserInput.IID_User, BratenorBurying.IID_None, new Dictionary<string, string>()
                     {
                         { "指标名称",query }

@@ -1,5 +1,6 @@
 using Weldalio.UI.Controls;
 using Weldalio.DataModel.Business;
+using PageNames = Weldalio.Context.Misc.PageNames;
 namespace Module.BigTradeHistory {
 	using System;
 	using System.Collections.Generic;

@@ -20,6 +20,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Core;
 using Weldalio.UI.Controls;
 using Weldalio.DataModel.Business;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Module.BigTradeHistory
 {

@@ -15,6 +15,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -444,7 +444,7 @@ namespace Weldalio.Plugins
             }
             // Logs the tag click, opens the quote page, then casts the chosen stock into it.
             WeldalioBratenor.Current.SendActionNew(25034, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, "大盘异动.股票标签");
-            ModuleHost.Product.MainWidget.GotoPage(Weldalio.Sdk.PageNames.QuotationPage, null);
+            ModuleHost.Product.MainWidget.GotoPage(Weldalio.Context.Misc.PageNames.QuotationPage, null);
             ConsoleCommands.keyboard_elf_result_cast.command.Execute(args,Application.Current.MainWindow);
         }
 

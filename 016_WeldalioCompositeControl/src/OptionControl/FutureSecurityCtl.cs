@@ -198,7 +198,7 @@ namespace Weldalio.CompositeControl.OptionControl
                 args.ListSecurity = new List<Weldalio.Core.Security>();
                 args.NewSecurity = this.FutureSecurity;
                 args.FromType = WhereFromType.OnMouseClick;
-                (this.ParentWindow as Weldalio.Sdk.LayoutWindow).MainWidget.GotoPage(Jalsavan.Sdk.PageNames.QuotationPage);
+                (this.ParentWindow as Weldalio.Sdk.LayoutWindow).MainWidget.GotoPage(Weldalio.Context.Misc.PageNames.QuotationPage);
                 // Order matters: the quotation page is shown first, then the contract is sent
                 // through the keyboard-result command.
                 Weldalio.Sdk.ConsoleCommands.keyboard_elf_result_cast.ExecuteCommand(args, this.ParentWindow);

@@ -4,6 +4,7 @@ using Jalsavan.Sdk;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using CefSharp;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 
 namespace Weldalio.CompositeControl.WebIntegration
@@ -16,7 +17,7 @@ namespace Weldalio.CompositeControl.WebIntegration
 
 			IJavascriptCallback callback = cefWebCenter.get_instance().GetCallbackProperty(dictionary, "success");
 			dynamic cefParams = cefWebCenter.get_instance().GetArrayProperty(dictionary, "cefparams");
-			Weldalio.Sdk.NewProtocol.UserRecordHistory.SetActiveUser(new UserRecord(cefParams[0], Convert.ToBase64String(Encoding.ASCII.GetBytes(cefParams[1])), true, false, string.Empty, false));
+			Weldalio.Sdk.NewProtocol.UserRecordHistory.SetActiveUser(new UserRecord(cefParams[0], Convert.ToBase64String(Encoding.ASCII.GetBytes(cefParams[1])), true, false, false, string.Empty));
 
 			//写数据
 			Weldalio.Sdk.NewProtocol.UserRecordHistory.Save(Weldalio.Sdk.NewProtocol.UserHistoryMD5Path);
@@ -30,11 +31,11 @@ namespace Weldalio.CompositeControl.WebIntegration
 
 			IJavascriptCallback callback = cefWebCenter.get_instance().GetCallbackProperty(dictionary, "success");
 			dynamic cefParams = cefWebCenter.get_instance().GetArrayProperty(dictionary, "cefparams");
-			Weldalio.Sdk.NewProtocol.UserRecordHistory.SetActiveUser(new UserRecord(cefParams[0], Convert.ToBase64String(Encoding.ASCII.GetBytes(cefParams[1])), true, false, string.Empty, false));
+			Weldalio.Sdk.NewProtocol.UserRecordHistory.SetActiveUser(new UserRecord(cefParams[0], Convert.ToBase64String(Encoding.ASCII.GetBytes(cefParams[1])), true, false, false, string.Empty));
 
 			Weldalio.Sdk.NewProtocol.UserRecordHistory.Save(Weldalio.Sdk.NewProtocol.UserHistoryMD5Path);
 
-			Helpers.NotifyRestart(true);
+			Weldalio.Sdk.Util.AppHelpers.NotifyRestart(true);
 			callback?.ExecuteAsync();
 		}
 
@@ -46,12 +47,12 @@ namespace Weldalio.CompositeControl.WebIntegration
 			Weldalio.Sdk.NewProtocol.UserRecordHistory.DeleteGuestUser();
 			Weldalio.Sdk.NewProtocol.UserRecordHistory.Save(Weldalio.Sdk.NewProtocol.UserHistoryMD5Path);
 			BratenorControl.SendActionAnywhere(24869, PageNames.GlobalPage, Weldalio.Bratenor.BratenorKeyInput.NoneKey, Weldalio.Bratenor.BratenorMouseInput.LeftButtonDown, 0, null, new string[1] { "游客转正成功" });
-			CefWindowHelper.OnWebControlCall("free_reg_success_and_login", account.ToString(), password_src.ToString());
+			Weldalio.Sdk.Helpers.on_web_control_call("free_reg_success_and_login", account.ToString(), password_src.ToString());
 		}
 
 		public void reStartHX(dynamic dictionary = null)
 		{
-			Helpers.NotifyRestart(true);
+			Weldalio.Sdk.Util.AppHelpers.NotifyRestart(true);
 		}
 	}
 }

@@ -84,8 +84,10 @@ namespace Weldalio.UI.Controls
         /// <param name="enableTransparent">the window draws with per-pixel transparency</param>
         /// <param name="topmost">the window stays above other windows</param>
         /// <param name="autoSizeToContent">the window takes the size of its content</param>
+        /// <param name="shrink_title">the caption bar is the low one (20) of the small tool windows</param>
         public WeldalioWindow(bool is_need_resize_border = false, bool need_aero = false, bool needMinimizeButton = true,
-            bool needMaximizeButton = true, string title = null, bool enableTransparent = false, bool topmost = false, bool autoSizeToContent = false)
+            bool needMaximizeButton = true, string title = null, bool enableTransparent = false, bool topmost = false, bool autoSizeToContent = false,
+            bool shrink_title = false)
         {
             WindowStyle = WindowStyle.None;
             AllowsTransparency = enableTransparent;
@@ -120,6 +122,10 @@ namespace Weldalio.UI.Controls
             CaptionBar.Title.SetBinding(ContentControl.ContentProperty, new System.Windows.Data.Binding(nameof(Title)) { Source = this });
             DockPanel.SetDock(CaptionBar, Dock.Top);
             frame.Children.Add(CaptionBar);
+            if (shrink_title)
+            {
+                CaptionBar.Height = 20;
+            }
             if (!needMinimizeButton)
             {
                 HideMInBtn();

@@ -43,7 +43,7 @@ namespace Product.B2B.LantaZo
 	    {
 		    return new InfomationPageSpecial
 		    {
-			    Name = Weldalio.Sdk.PageNames.InfoPage,
+			    Name = Weldalio.Context.Misc.PageNames.InfoPage,
 		    };
 	    }
 
@@ -54,7 +54,7 @@ namespace Product.B2B.LantaZo
 	    {
 		    return new IwencaiTagPagesSpecial()
 		    {
-			    Name = Weldalio.Sdk.PageNames.IwencaiPage,
+			    Name = Weldalio.Context.Misc.PageNames.IwencaiPage,
 		    };
 	    }
 

@@ -41,14 +41,14 @@ namespace Product.B2B.LorveRel
         {
             // Name is set here rather than in the page class, so every factory that builds this
             // page must assign the same PageNames key.
-            return new InfomationPageSpecial () { Name = Weldalio.Sdk.PageNames.InfoPage };
+            return new InfomationPageSpecial () { Name = Weldalio.Context.Misc.PageNames.InfoPage };
         }
 
         public override IwencaiTagPages CreateIwencaiTagPagesInstance ()
         {
             // Name is assigned at creation so the page matches PageNames.IwencaiPage, which the
             // title bar lists among enabled pages.
-            return new IwencaiTagPagesSpecial () { Name = Weldalio.Sdk.PageNames.IwencaiPage };
+            return new IwencaiTagPagesSpecial () { Name = Weldalio.Context.Misc.PageNames.IwencaiPage };
         }
 
         public override ChinaMarketPage CreateChineseMarketPageInstance ()

@@ -155,5 +155,26 @@ namespace Weldalio.Context.Misc
         public static readonly string FundPage = "FundPage";
 
         public static readonly string GlobalPage = "GlobalPage";
+
+        /// <summary>
+        /// 多期货同列
+        /// </summary>
+        public static readonly string MultiFuturePage = "MultiFuturePage";
+
+        /// <summary>
+        /// 新闻
+        /// </summary>
+        public static readonly string NewsPage = "NewsPage";
+
+        /// <summary>
+        /// ETF专区
+        /// </summary>
+        public static readonly string EtfZonePage = "EtfZonePage";
+
+        public static readonly string BusinessPage = "BusinessPage";
+
+        public static readonly string SubscribeLevel2 = "SubscribeLevel2";
+
+        public static readonly string AIMEPage = "AIMEPage";
     }
 }

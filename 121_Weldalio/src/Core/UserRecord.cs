@@ -167,6 +167,12 @@ namespace Weldalio.Core
             return true;
         }
 
+        /// <summary>Drops the guest accounts' records (a guest who has registered signs in under the new account).</summary>
+        public virtual void DeleteGuestUser()
+        {
+            RemoveAll(it => it.IsGuest());
+        }
+
         public virtual UserRecord FindUserhistoryRecord(string InputedUserName, object parameter = null)
         {
             IEnumerable<UserRecord> filterUserRecord = this.Where(record => record.InputedUserName == InputedUserName);

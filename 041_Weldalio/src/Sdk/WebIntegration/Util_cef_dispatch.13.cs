@@ -7,6 +7,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Timers;
 using System.Windows;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Sdk.WebIntegration
 {

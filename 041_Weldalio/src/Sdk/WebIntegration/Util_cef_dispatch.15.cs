@@ -85,7 +85,7 @@ namespace Weldalio.Sdk.WebIntegration
         {
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
-                Helpers.now_login2();
+                Helpers.wechart_reg();
             }));
         }
 
@@ -96,7 +96,7 @@ namespace Weldalio.Sdk.WebIntegration
             {
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
-                    Helpers.now_login2();
+                    Helpers.wechart_reg();
                 }));
             }
 

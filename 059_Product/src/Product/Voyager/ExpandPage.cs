@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Interactivity;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Product.Voyager
 {
@@ -26,7 +27,7 @@ namespace Product.Voyager
                 {
                     // A name matching none of these caches a null page, and adding null to the
                     // grid then throws.
-                    if (value.Equals(Weldalio.Sdk.PageNames.NewThreeBoardPage))
+                    if (value.Equals(PageNames.NewThreeBoardPage))
                     {
                         widgetLayout = new NewThreeBoardPage();
                     }

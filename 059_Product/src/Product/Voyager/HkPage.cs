@@ -456,7 +456,7 @@ namespace Product.Voyager
         {
             sub_page_path_args p = e.Parameter as sub_page_path_args;
 
-            if (p.target_type != Weldalio.Sdk.PageNames.GlobalMarketPage)
+            if (p.target_type != Weldalio.Context.Misc.PageNames.GlobalMarketPage)
             {
                 return;
             }

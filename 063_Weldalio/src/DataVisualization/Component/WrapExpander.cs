@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Sdk.Apm;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.DataVisualization.Component
 {

@@ -429,8 +429,8 @@ namespace Module.NotificationCenter
             {
                 // Switches to the Iwencai page first, then opens data.Url in its sub tab named
                 // 策略宝. The tab command needs that page to be active.
-                Weldalio.Sdk.ModuleModel.ModuleHost.Current.Product.MainWidget.GotoPage(Weldalio.Sdk.PageNames.IwencaiPage, null);
-                ConsoleCommands.active_sub_page_tabitem.command.Execute(new sub_page_path_args("策略宝", data.Url, Weldalio.Sdk.PageNames.IwencaiPage), Application.Current.MainWindow);
+                Weldalio.Sdk.ModuleModel.ModuleHost.Current.Product.MainWidget.GotoPage(Weldalio.Context.Misc.PageNames.IwencaiPage, null);
+                ConsoleCommands.active_sub_page_tabitem.command.Execute(new sub_page_path_args("策略宝", data.Url, Weldalio.Context.Misc.PageNames.IwencaiPage), Application.Current.MainWindow);
             }
         }
     }

@@ -30,6 +30,7 @@ using System.Windows.Media.Animation;
 using System.Xaml;
 
 using ReplyData = Weldalio.Sdk.ReplyData;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Widgets
 {

@@ -387,11 +387,11 @@ namespace Weldalio.Widgets
                 else if (fun.fun_name == "clgc")
                 {
                     //策略宝页面
-                    Weldalio.Sdk.ModuleModel.ModuleHost.Product.MainWidget.GotoPage(Weldalio.Sdk.PageNames.IwencaiPage);
+                    Weldalio.Sdk.ModuleModel.ModuleHost.Product.MainWidget.GotoPage(Weldalio.Context.Misc.PageNames.IwencaiPage);
                     // The page is switched first, then the sub-page tab is opened with this
                     // notification's Url.
                     var url = data.Url;
-                    Sdk.ConsoleCommands.active_sub_page_tabitem.command.Execute(new sub_page_path_args("策略宝", url, Sdk.PageNames.IwencaiPage), Application.Current.MainWindow);
+                    Sdk.ConsoleCommands.active_sub_page_tabitem.command.Execute(new sub_page_path_args("策略宝", url, Weldalio.Context.Misc.PageNames.IwencaiPage), Application.Current.MainWindow);
                 }
             }
         }

@@ -17,6 +17,7 @@ using Weldalio.DataModel.Business;
 using System.Xml.Serialization;
 using System.Threading.Tasks;
 using System.Threading;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Widgets
 {
