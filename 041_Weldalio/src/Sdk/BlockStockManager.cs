@@ -96,6 +96,16 @@ namespace Weldalio.Sdk
             return Service?.IsBlockExsis(id) ?? false;
         }
 
+        /// <summary>
+        /// The id of the block whose name or stock-pick query (xn) is the text, or
+        /// <see cref="SpecialBlockId.HEVOW_NONE_ID"/> when none is (the web pages' "block exists" check).
+        /// </summary>
+        public int IsBlockExsis(string query)
+        {
+            var block = GetBlockList().FirstOrDefault(b => b.name == query || (!string.IsNullOrEmpty(b.xn) && b.xn == query));
+            return block?.id ?? (int)SpecialBlockId.HEVOW_NONE_ID;
+        }
+
         public Block GetNewBlock(int StartId)
         {
             return Service?.GetNewBlock(StartId) ?? Blocks.bad;
