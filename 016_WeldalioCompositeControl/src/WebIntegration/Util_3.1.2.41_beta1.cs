@@ -32,7 +32,7 @@ namespace Weldalio.CompositeControl.WebIntegration
             {
                 await Task.Factory.StartNew(new Action(async () =>
                 {
-                    Weldalio.Sdk.NewProtocol.CurrentToken = await Weldalio.Core.AuthCenter.AuthAsync(Weldalio.Sdk.NewProtocol.UserName, Weldalio.Sdk.NewProtocol.Password);
+                    Weldalio.Sdk.NewProtocol.CurrentToken = await Weldalio.Core.AuthCenter.AuthAsync(new Weldalio.Core.Auth.V1.AuthLoginTokenV1 { Account = Weldalio.Sdk.NewProtocol.UserName, AccountToken = Weldalio.Sdk.NewProtocol.Password });
                 }));
             }
             await callback.ExecuteAsync();
@@ -186,7 +186,7 @@ namespace Weldalio.CompositeControl.WebIntegration
             Application.Current.Dispatcher.BeginInvoke(new Action(() =>
             {
                 //用户注册
-                CefWindowHelper.NowLoginSecend();
+                Weldalio.Sdk.Helpers.wechart_reg();
             }), System.Array.Empty<object>());
         }
 
