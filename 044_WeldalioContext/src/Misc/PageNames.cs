@@ -171,13 +171,6 @@ namespace Weldalio.Context.Misc
         /// </summary>
         public static readonly string NewsPage = "NewsPage";
 
-        /// <summary>
-        /// ETF专区
-        /// </summary>
-        public static readonly string EtfZonePage = "EtfZonePage";
-
-        public static readonly string BusinessPage = "BusinessPage";
-
         public static readonly string SubscribeLevel2 = "SubscribeLevel2";
 
         public static readonly string AIMEPage = "AIMEPage";
