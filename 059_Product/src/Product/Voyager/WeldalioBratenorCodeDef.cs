@@ -1,0 +1,15 @@
+namespace Product.Voyager
+{
+    /// <summary>
+    /// Action codes sent through WeldalioBratenor.SendActionNew for the claw panels. No file gives them:
+    /// the next free codes after the highest one the project sends (29917).
+    /// </summary>
+    public static class WeldalioBratenorCodeDef
+    {
+        public static class E_1
+        {
+            public const int TempClawOpration = 29918;
+            public const int PersistentClawOpration = 29919;
+        }
+    }
+}
