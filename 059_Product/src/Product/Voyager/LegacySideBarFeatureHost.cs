@@ -252,7 +252,8 @@ namespace Product.Voyager
 
         private static FrameworkElement CreateMiniAppsPanel(string pageName)
         {
-            var panel = new WrapPanel().SetBackgroundKey(BrushKeys.F1);
+            var panel = new WrapPanel();
+            panel.SetBackgroundKey(BrushKeys.F1);
             string content = ReadMiniAppsConfig();
             // An empty or missing config shows a text message in place of buttons instead of
             // throwing.
@@ -335,7 +336,7 @@ namespace Product.Voyager
             var textBlock = new TextBlock()
             {
                 Text = Languages.GetCurrentLanguageText(item.buttonname, false, false),
-                FontSize = Fonts.Normal,
+                FontSize = Theme.Fonts.Normal,
                 HorizontalAlignment = HorizontalAlignment.Center,
                 VerticalAlignment = VerticalAlignment.Center,
             }.SetForegroundKey(BrushKeys.Gray8);
