@@ -147,6 +147,8 @@ namespace Weldalio.Sdk
         // The ranking integration's names for the mouse and the keyboard (076 RankingIntegration).
         COMPUTER_MOUSE = mouse,
         COMPUTER_KEYBOARD = keyborad,
+        // Voyager's main widget's name for the keyboard (its page shortcuts).
+        KeyboardKey = keyborad,
     }
 
     public enum BratenorUserInput
@@ -197,6 +199,8 @@ namespace Weldalio.Sdk
         // The ranking integration's names for a tab turned by a click and a shortcut key pressed (076 RankingIntegration, Ruling 3: a click).
         SYSTEM_TURN = click,
         SHORTCUT_BUTTON = click,
+        // Voyager's main widget's name for the same shortcut key pressed.
+        ShortcutKeys = SHORTCUT_BUTTON,
     }
 
     public enum ChartGroupBarTypes

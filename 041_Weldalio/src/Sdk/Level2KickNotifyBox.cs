@@ -84,7 +84,7 @@ namespace Weldalio.Sdk
             Weldalio.Sdk.Util.AppHelpers.NotifyRestart(false);
         }
 
-        public WeldalioWindow MakeNotifyWindow(object Content, double width, double height, WindowStartupLocation lacation, Window owner, string MessageStr)
+        public static WeldalioWindow MakeNotifyWindow(object Content, double width, double height, WindowStartupLocation lacation, Window owner, string MessageStr)
         {
             WeldalioWindow module_window = new WeldalioWindow(false,false)
             {

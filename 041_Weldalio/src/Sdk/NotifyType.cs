@@ -52,6 +52,11 @@ namespace Weldalio.Sdk
         /// <summary>
         /// The user centre's switch-account question: two buttons, the normal box, as its siblings.
         /// </summary>
-        TwoButton = Normal
+        TwoButton = Normal,
+
+        /// <summary>
+        /// Voyager's one-button notice (its button on the left): the normal box, as its siblings.
+        /// </summary>
+        OneButtonWithLeft = Normal
     }
 }

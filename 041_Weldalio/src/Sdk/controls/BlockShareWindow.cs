@@ -19,7 +19,7 @@ namespace Weldalio.Sdk.Controls
     /// </summary>
     public class BlockShareWindow : WeldalioWindow
     {
-        public const string Function = "BlockShare";
+        private static readonly string Function = HRemoteFuctions.BlockShare.ToString();
 
         public Block block;
         public List<Security> securities = new List<Security>();

@@ -117,7 +117,7 @@ namespace Product.Voyager
             QuoteFields.ZPWPPL,QuoteFields.ZPWPPJE,QuoteFields.ZPJJL,QuoteFields.ZPJJJE,QuoteFields.DDE_MONEY,QuoteFields.NCZJ,
             QuoteFields.WPWPPL,QuoteFields.WPWPPJE,QuoteFields.WPJJL,QuoteFields.WPJJJE,QuoteFields.JJZF,QuoteFields.rise_limit_count,
             QuoteFields.turnover_rate,QuoteFields.market_capitalization,QuoteFields.PriceCageUpLimit,QuoteFields.PriceCageDownLimit,
-            QuoteFields.JZZPJJLBZ,QuoteFields.AuctionTurnoverRate,new QuoteField(199190, "", FieldDataType.Str, TradeClass.Extend),
+            QuoteFields.JZZPJJLBZ,QuoteFields.AuctionTurnoverRate,new QuoteField(199190, "", FieldDataType.String, TradeClass.Extend),
             QuoteFields.BLOCK_DDE,QuoteFields.volume_ratio,QuoteFields.ZHANGDIFU_5D,QuoteFields.ZHANGDIFU_10D,QuoteFields.ZHANGDIFU_20D,QuoteFields.price_to_earning_ratio_new
         };
         private Dictionary<string, string> _dicTagsToUpLoadMarket = new Dictionary<string, string> { { "16", "HS_L2" }, { "32", "HS_L2" }, { "128", "ZJ_L2" } };
@@ -288,7 +288,7 @@ namespace Product.Voyager
                 }
             };
 
-            HuaCodeManager.instance.received += HandleHuaCodeReceived;
+            HuaCodeManager.instance.HuaCodeReceived += HandleHuaCodeReceived;
             DataCenter.Current.KickUsers += HandleKickUsers;
             PageChanged += HandlePageChanged;
             this.Loaded += OnLoaded;
@@ -506,7 +506,7 @@ namespace Product.Voyager
         }
         private static void InjectionDrawLine()
         {
-            DrawLineControler.Current
+            Weldalio.DrawLineLib.Interfaces.DrawLineControler.Current
                 .RegisterType<WeldalioDrawLineTheme, Weldalio.DrawLineLib.Interfaces.IDrawlineTheme>(true)
                  .RegisterType<Injection.BusinessServices.WeldalioHttpService, Weldalio.DrawLineLib.Interfaces.IHttpService>(true)
                 .RegisterType<WeldalioDrawLineAccountStorage, Weldalio.UGC.IAccountStorage>(true)
@@ -514,7 +514,7 @@ namespace Product.Voyager
                 .RegisterType<Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool.DrawLineChartFunction, Weldalio.DrawLineLib.Interfaces.IDrawLineChartFunction>(false)
                   .Build();
 
-            DrawLineControler.Current.AddDrawLineFunctionType(Weldalio.DrawLineLib.Define.DrawLineFunctionType.VerticalLine);
+            Weldalio.DrawLineLib.Interfaces.DrawLineControler.Current.AddDrawLineFunctionType(Weldalio.DrawLineLib.Define.DrawLineFunctionType.VerticalLine);
 
         }
         #region Init Weldalio review
@@ -526,11 +526,11 @@ namespace Product.Voyager
         private void InitWeldalioCoreLanguage(string langId)
         {
             if (langId == LanguageType.en_us.ToString().ToLower())
-                WeldalioCoreLanguage.Current = LanguageKey.en_us;
+                WeldalioCoreLanguage.Current = LanguageKey.En_Us;
             else if(langId == LanguageType.zh_tw.ToString().ToLower())
-                WeldalioCoreLanguage.Current = LanguageKey.zh_tw;
+                WeldalioCoreLanguage.Current = LanguageKey.Zh_Tw;
             else
-                WeldalioCoreLanguage.Current = LanguageKey.zh_cn;
+                WeldalioCoreLanguage.Current = LanguageKey.Zh_Cn;
         }
 
         #endregion
@@ -878,7 +878,7 @@ namespace Product.Voyager
             {
                 KeyboardElfResultCastArgs arg = new KeyboardElfResultCastArgs
                 {
-                    from_type = where_from_type.shortcut_button,
+                    from_type = where_from_type.is_form_F3_F4,
                     new_security = new Security("USHI", "1A0001"),
                 };
                 BratenorData.add_cur_to_module_op(B_Actions.G_To_Page, BratenorInputDevice.KeyboardKey, BratenorUserInput.ShortcutKeys);
@@ -889,7 +889,7 @@ namespace Product.Voyager
             {
                 KeyboardElfResultCastArgs arg = new KeyboardElfResultCastArgs
                 {
-                    from_type = where_from_type.shortcut_button,
+                    from_type = where_from_type.is_form_F3_F4,
                     new_security = new Security("USZI", "399001"),
                 };
                 BratenorData.add_cur_to_module_op(B_Actions.G_To_Page, BratenorInputDevice.KeyboardKey, BratenorUserInput.ShortcutKeys);
@@ -939,7 +939,7 @@ namespace Product.Voyager
                 QuotationPageHandlePreviewKeyDown(e);
             }
             //添加截图快捷键调用
-            else if (e.IsKeyPackSpecialAlt(Key.S, ModifierKeys.Alt))
+            else if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPackSpecialAlt(e, Key.S, ModifierKeys.Alt))
             {
 
                 WeldalioBratenor.Current.SendActionNew(24578, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, new string[] { "圈选", "快捷键" });
@@ -1037,7 +1037,7 @@ namespace Product.Voyager
                 NativeMethods.POINT pt = Win32Helper.GetPhysicalMousePosition();
                 if (!screen.Bounds.Contains(pt.X, pt.Y))
                 {
-                    ShowMildTip(Languages.GetCurrentLanguageText("当前仅支持分析客户端内容，您可以移动鼠标至端内再圈选!", removeSymbol: false),Application.Current.MainWindow,"",new(0,100), 2, direction: DirectionType.Center, tipIconType: TipIconType.CommonTip, closeType: BubbleCloseType.AutoClose).OpenTip();
+                    ShowMildTip(Languages.GetCurrentLanguageText("当前仅支持分析客户端内容，您可以移动鼠标至端内再圈选!"),Application.Current.MainWindow,"",new(0,100), 2, direction: DirectionType.Center, tipIconType: TipIconType.CommonTip, closeType: BubbleCloseType.AutoClose).OpenTip();
                     Logger.Info("AimeImageRecongnition out of bounds Exit");
                     return;
                 }
@@ -1047,13 +1047,13 @@ namespace Product.Voyager
                 if (source != null)
                 {
                     WeldalioBratenor.Current.SendActionNew(24578, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, new string[] { "圈选", "发送" });
-                    var tip = ShowMildTip(Languages.GetCurrentLanguageText("正在分析中...", removeSymbol: false), Application.Current.MainWindow, "", new(0, 100), 3, direction: DirectionType.Center, tipIconType: TipIconType.DisPlay, closeType: BubbleCloseType.Manual);
+                    var tip = ShowMildTip(Languages.GetCurrentLanguageText("正在分析中..."), Application.Current.MainWindow, "", new(0, 100), 3, direction: DirectionType.Center, tipIconType: TipIconType.DisPlay, closeType: BubbleCloseType.Manual);
                     tip.OpenTip();
                     var imageUrl = await LgtPublishManager.GetUploadBase64ImageUrlAync(source, "3", "b2c");
                     if (string.IsNullOrEmpty(imageUrl))
                     {
                         tip.Close();
-                        ShowMildTip(Languages.GetCurrentLanguageText("上传失败了，请再试一次吧！", removeSymbol: false), Application.Current.MainWindow, "", new(0, 100), 3, direction: DirectionType.Center, tipIconType: TipIconType.SMSErrors, closeType: BubbleCloseType.CloseButton).OpenTip();
+                        ShowMildTip(Languages.GetCurrentLanguageText("上传失败了，请再试一次吧！"), Application.Current.MainWindow, "", new(0, 100), 3, direction: DirectionType.Center, tipIconType: TipIconType.SMSErrors, closeType: BubbleCloseType.CloseButton).OpenTip();
                         return;
                     }
                     var contentSecurityResult = await ContentSecurityValidate.ValidateImageAsync(new RequestAimeModel
@@ -1087,10 +1087,10 @@ namespace Product.Voyager
                             ConsoleCommands.WebBrowserChangeCommand.command.Execute(eventArgs, Application.Current.MainWindow);
                             break;
                         default:
-                            ShowMildTip(Languages.GetCurrentLanguageText("上传失败了，请再试一次吧！", removeSymbol: false), Application.Current.MainWindow, "", new(0, 100), 3, direction: DirectionType.Center, tipIconType: TipIconType.SMSErrors, closeType: BubbleCloseType.CloseButton).OpenTip();
+                            ShowMildTip(Languages.GetCurrentLanguageText("上传失败了，请再试一次吧！"), Application.Current.MainWindow, "", new(0, 100), 3, direction: DirectionType.Center, tipIconType: TipIconType.SMSErrors, closeType: BubbleCloseType.CloseButton).OpenTip();
                             break;
                         case ContentSecurityResult.Fobidden:
-                            ShowMildTip(Languages.GetCurrentLanguageText("很抱歉，您截取的图片审核未通过，请重新截取合适的图片上传！", removeSymbol: false), Application.Current.MainWindow, "", new(0, 100), 3, direction: DirectionType.Center, tipIconType: TipIconType.SMSErrors, closeType: BubbleCloseType.CloseButton).OpenTip();
+                            ShowMildTip(Languages.GetCurrentLanguageText("很抱歉，您截取的图片审核未通过，请重新截取合适的图片上传！"), Application.Current.MainWindow, "", new(0, 100), 3, direction: DirectionType.Center, tipIconType: TipIconType.SMSErrors, closeType: BubbleCloseType.CloseButton).OpenTip();
                             break;
                     }
                 }
@@ -1409,7 +1409,7 @@ namespace Product.Voyager
 
                 // Prepare the Grid for the visual tree
                 FrameworkElementFactory g = new FrameworkElementFactory(typeof(System.Windows.Controls.Grid));
-                g.SetValue(Panel.BackgroundProperty, Brushes.Transparent);
+                g.SetValue(Panel.BackgroundProperty, System.Windows.Media.Brushes.Transparent);
                 // Add the Border to the Grid
                 FrameworkElementFactory b = new FrameworkElementFactory(typeof(Border));
                 b.SetValue(Border.WidthProperty, 1.0);
@@ -1694,7 +1694,7 @@ namespace Product.Voyager
             {
                 KeyboardElfResultCastArgs e = new KeyboardElfResultCastArgs();
                 e.new_security = securities[0];
-                e.from_type = where_from_type.keyboard;
+                e.from_type = where_from_type.is_from_keyboard;
                 ModuleHost.Product.MainWidget.GotoPage(PageNames.QuotationPage);
                 ConsoleCommands.keyboard_elf_result_cast.command.Execute(e, ParentWindow);
             }
@@ -2198,7 +2198,7 @@ namespace Product.Voyager
 
                 var notify_data = new NotifyData(NotificationTypes.RealtimeAnalysis, info.Title, info.Alert, info.ProtocolObj.Url, "", "none", "", "", "", "", false);
 
-                NotificationManager.NotifyIncomeFirst?.Invoke(info, new NotifyIncomeArgs { data = notify_data, IsPopu = true });
+                NotificationManager.NotifyIncomeFirst?.Invoke(info, new Weldalio.Sdk.NotifyIncomeArgs { data = notify_data, IsPopu = true });
             });
         }
         DateTime jiepan_lasetest_date_time = new DateTime(1, 1, 1);
