@@ -146,6 +146,16 @@ namespace Weldalio.Sdk.ModuleModel
         }
 
         /// <summary>
+        /// Tells the companion the tools the program offers now (an McpToolContext notification): the
+        /// global ones, the shown page's, the shown chart's components, and the version, which rises with
+        /// each change; false without a client or when the write fails.
+        /// </summary>
+        public Task<bool> SendMcpToolContextAsync(string[] globalTools, string[] pageTools, System.Collections.Generic.Dictionary<string, object> components, int version)
+        {
+            return SendMessageAsync("notify", "McpToolContext", new { version, globalTools, pageTools, components });
+        }
+
+        /// <summary>
         /// Tells the shell the page now shown (cause "visit", or "replay" after a restore) on the
         /// navigation state it last gave, as a NavigationSnapshot notification; false without a state,
         /// without a client or when the write fails.
