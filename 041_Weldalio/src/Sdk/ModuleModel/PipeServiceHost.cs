@@ -25,7 +25,7 @@ namespace Weldalio.Sdk.ModuleModel
         /// <summary>
         /// Raised by components that report to the companion when they are shown or hidden.
         /// </summary>
-        public static Action<object, bool> OnComponentVisibilityChanged;
+        public static Action<Weldalio.Context.Interface.MCP.IMcpCapabilityProvider, bool> OnComponentVisibilityChanged;
 
         /// <summary>
         /// Raised after a client connects or disconnects.

@@ -1079,7 +1079,7 @@ namespace Product.Voyager
                             //开启截图分析
                             var eventArgs = new WebBrowserChangeEventArgs()
                             {
-                                ArgsType = WebBrowserChangeEventArgs.EventArgsType.AimeRecognisation,
+                                ArgsType = WebBrowserChangeEventArgs.EventArgsType.Image,
                                 AimeQuestion = isCircled ? "对图中圈选部分的内容做进一步解读" : "对图片内容做进一步解读",
                                 ImageUrl = imageUrl,
                                 IsCircled = isCircled
@@ -1089,7 +1089,7 @@ namespace Product.Voyager
                         default:
                             ShowMildTip(Languages.GetCurrentLanguageText("上传失败了，请再试一次吧！"), Application.Current.MainWindow, "", new(0, 100), 3, direction: DirectionType.Center, tipIconType: TipIconType.SMSErrors, closeType: BubbleCloseType.CloseButton).OpenTip();
                             break;
-                        case ContentSecurityResult.Fobidden:
+                        case ContentSecurityResult.Fail:
                             ShowMildTip(Languages.GetCurrentLanguageText("很抱歉，您截取的图片审核未通过，请重新截取合适的图片上传！"), Application.Current.MainWindow, "", new(0, 100), 3, direction: DirectionType.Center, tipIconType: TipIconType.SMSErrors, closeType: BubbleCloseType.CloseButton).OpenTip();
                             break;
                     }
