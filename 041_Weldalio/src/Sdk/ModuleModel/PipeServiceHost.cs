@@ -25,7 +25,7 @@ namespace Weldalio.Sdk.ModuleModel
         /// <summary>
         /// Raised by components that report to the companion when they are shown or hidden.
         /// </summary>
-        public static Action<object, bool> OnComponentVisibilityChanged;
+        public static Action<Weldalio.Context.Interface.MCP.IMcpCapabilityProvider, bool> OnComponentVisibilityChanged;
 
         /// <summary>
         /// Raised after a client connects or disconnects.
@@ -143,6 +143,16 @@ namespace Weldalio.Sdk.ModuleModel
         public Task<bool> SendCommandAsync(string type, string command, object data = null)
         {
             return SendMessageAsync(type, command, data);
+        }
+
+        /// <summary>
+        /// Tells the companion the tools the program offers now (an McpToolContext notification): the
+        /// global ones, the shown page's, the shown chart's components, and the version, which rises with
+        /// each change; false without a client or when the write fails.
+        /// </summary>
+        public Task<bool> SendMcpToolContextAsync(string[] globalTools, string[] pageTools, System.Collections.Generic.Dictionary<string, object> components, int version)
+        {
+            return SendMessageAsync("notify", "McpToolContext", new { version, globalTools, pageTools, components });
         }
 
         /// <summary>
