@@ -76,6 +76,12 @@ namespace Product.B2B
         public static string IsWhereFrom = "isfrom";
         public static string IsFromDefault = "default";
         public static string IsFromUser = "user";
+        /// <summary>
+        /// The quote bar board's sources (IsWhereFrom.txt, IsWhereFrom.userCtrl), in the values the
+        /// library's XMLPosition gives them.
+        /// </summary>
+        public static string IsFromTxt = "txt";
+        public static string IsFromUserControl = "userControl";
     }
        /// <summary>
        /// Loads, creates and edits the per-user index config. The path and the loaded document are

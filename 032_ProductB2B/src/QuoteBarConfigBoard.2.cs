@@ -3,7 +3,6 @@ using Weldalio.Core.Interfaces;
 using Weldalio.LayoutManager;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets;
-using WeldalioQuote.Modules;
 using System;
 using System.Collections.Generic;
 using System.Data;

@@ -8,7 +8,7 @@ namespace Product.B2B
     using System.Windows.Documents;
     using System.Windows.Input;
     using Weldalio.Core;
-    using StockDjr.Notes;
+    using Weldalio.DataModel.Business;
     using System.Windows;
 
     public partial class QuoteBarConfigBoard : UserControl, ISetThreeSecurity

@@ -1,5 +1,4 @@
 using Weldalio.Core;
-using Syleren.Identity.Client.UserInterface;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -15,10 +14,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using System.Xml.Linq;
-using rr = Weldalio.Core.Language;
-using som = Weldalio.B2B.Api.Quote.Stockopedia;
-using MessageBox = Weldalio.UI.Controls.WeldalioMessageBox;
-using B2BMainApp = WeldalioNext.B2B.Modules;
 using Weldalio.UI.Controls;
 using Weldalio.Core.Common;
 using Syleren.Identity.Client;
@@ -783,7 +778,7 @@ namespace Product.B2B
         /// <summary>
         /// A fixed security on the Shenzhen A-share market, code 300033.
         /// </summary>
-        private Weldalio.Core.Security ts = new Weldalio.Core.Security(Weldalio.Core.Markets.ShenzhenStockA, new Weldalio.Core.Code("300033"));
+        private Weldalio.Core.Security ts = new Weldalio.Core.Security(Weldalio.DataModel.Business.Markets.ShenzhenStockA, new Weldalio.Core.Code("300033"));
         private System.Windows.Controls.StackPanel tsp = new System.Windows.Controls.StackPanel { Orientation = Orientation.Horizontal };
         private Button bt1 = new Button();
         private Button bt2 = new Button();

@@ -12,6 +12,7 @@ namespace Product.B2B
     using System.Windows.Threading;
     using System.Xml.XPath;
     using Weldalio.Core;
+    using Weldalio.Sdk;
     using Weldalio.UI;
     using Weldalio.UI.Controls;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.Sdk;
+using Weldalio.DataModel.Business;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System.Windows;
