@@ -409,12 +409,12 @@ public class StockNoteContentView : UserControl
             // 本地便签标题未通过时
             if (ViewModel.IsTitleModified)
             {
-                if (!await ContentSecurityTipAsync(SecurityAppId.StickyNote, _txtDescription.Text, _txtDescription, new(0, 4), DirectionType.Bottom))
+                if (!await ContentSecurityTipAsync(SecurityAppId.StickyNoteTextMarker, _txtDescription.Text, _txtDescription, new(0, 4), DirectionType.Bottom))
                 {
                     //校验不通过
                     _txtDescription.Focus();
                     _txtDescription.CaretIndex = _txtDescription.Text?.Length ?? 0;
-                    Logger.Error($"stocknote title error SaveNotesWithSecurityCheckAsync {this.Security}{_txtDescription.Text}", needWrite: true);
+                    Logger.Error($"stocknote title error SaveNotesWithSecurityCheckAsync {this.Security}{_txtDescription.Text}");
                     return saveSuccess;
                 }
 
@@ -440,13 +440,13 @@ public class StockNoteContentView : UserControl
 
                 // Content and title are joined into one string, so a single check covers both.
                 var title = noteItem.Content + noteItem.Title;
-                var result = await ContentSecurityTipAsync(SecurityAppId.StickyNote, title, itemView.NoteBox, new(0, 4), DirectionType.Bottom);
+                var result = await ContentSecurityTipAsync(SecurityAppId.StickyNoteTextMarker, title, itemView.NoteBox, new(0, 4), DirectionType.Bottom);
                 //内容校验不通过
                 if (!result)
                 {
                     itemView.NoteBox.Focus();
                     itemView.NoteBox.CaretIndex = itemView.NoteBox.Text?.Length ?? 0;
-                    Logger.Error($"stocknote content error SaveNotesWithSecurityCheckAsync {this.Security}{noteItem.Title}", needWrite: true);
+                    Logger.Error($"stocknote content error SaveNotesWithSecurityCheckAsync {this.Security}{noteItem.Title}");
                     return saveSuccess;
                 }
             }
@@ -516,8 +516,8 @@ public class StockNoteContentView : UserControl
         {
             MildTip tip = new(frameworkElement);
             tip.DirectionType = directionType;
-            tip.TextKey = res == ContentSecurityResult.FailNotCompliance ? "Danmaku.NoCompliance" : "ContentSecurity.ErrorTip";
-            tip.TipTypeKey = TipIconType.Warning;
+            tip.TextKey = res == ContentSecurityResult.Fail ? "Danmaku.NoCompliance" : "ContentSecurity.ErrorTip";
+            tip.TipTypeKey = TipIconType.Warn;
             tip.CloseType = bubbleCloseType;
             // The fixed (0, 2) offset replaces the offset parameter, which is never read.
             tip.Offset = (0, 2);

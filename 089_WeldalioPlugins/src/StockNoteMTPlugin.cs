@@ -60,6 +60,7 @@ namespace Weldalio.Plugins
             _viewModel = new StockNoteViewModel(this.MTOptions.GeneralSettings);
             this.MTPluginContent = _contentView;
             DataContext = _viewModel;
+            (MTPluginTitleBar as PrefabComponent.UI.PluginTitleCommonBar)?.SetBinding("PluginBarModel");
             // Note edits go out to the sibling panels of this type, carrying the security and the
             // changed property name.
             _viewModel.OnStickNoteChanged = (s, e) =>
@@ -93,7 +94,7 @@ namespace Weldalio.Plugins
                 return;
             }
 
-            if (name == nameof(_viewModel.StickyNotes))
+            if (name == nameof(Weldalio.Context.SecurityStickyNote.StickyNotes))
             {
                 await _viewModel.LoadNotes(_viewModel.Security);
             }
@@ -104,12 +105,12 @@ namespace Weldalio.Plugins
         }
 
         /// <summary>
-        /// Only write tool calls can change notes, so reads and other calls are ignored. async
-        /// void: an exception from the reload is not awaited by any caller.
+        /// The sticky-note tool publishes only for its writes (add, update, title, delete), so
+        /// other tools' calls are ignored. async void: an exception from the reload is not awaited by any caller.
         /// </summary>
         private async void ToolCallEventChanged(AIToolCallEvent argEvent)
         {
-            if (argEvent.EventType != ToolCallType.Write.ToString())
+            if (argEvent.EventType != ToolCallType.StickyNote.ToString())
             { return;}
 
             var sender = argEvent.Sender as Security;
