@@ -66,5 +66,9 @@ namespace Weldalio.Core
     Other = 21,
     /// <summary>The class of the finance chart's cash-flow rows (108 Charting/FinanceData; no file gives its number: the next free one).</summary>
     Finance = 22,
+    /// <summary>The class of an extended field that the main widget asks for by its id (no file gives its number: the next free one).</summary>
+    Extend = 23,
+    /// <summary>The class of the plain fields that the trade client's quote requests name (no file gives its number: the next free one).</summary>
+    Simple = 24,
   }
 }

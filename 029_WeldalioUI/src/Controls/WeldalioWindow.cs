@@ -338,7 +338,7 @@ namespace Weldalio.UI.Controls
         /// </summary>
         public bool CanEscapeClose { get; set; }
 
-        public event EventHandler EscCloseWindowEvent;
+        public EventHandler EscCloseWindowEvent;
 
         public void EnableEscapeQuit() => CanEscapeClose = true;
 

@@ -57,6 +57,11 @@ namespace Weldalio.Sdk
         /// <summary>
         /// Voyager's one-button notice (its button on the left): the normal box, as its siblings.
         /// </summary>
-        OneButtonWithLeft = Normal
+        OneButtonWithLeft = Normal,
+
+        /// <summary>
+        /// The product's notice window with a choice of the two buttons its caller labels: the normal box, as its siblings.
+        /// </summary>
+        NormalChoose = Normal
     }
 }

@@ -43,11 +43,11 @@ namespace Weldalio.Sdk
             return Task.Run(() => GetStockLink(section_name));
         }
 
-        /// <summary>Drops the table read so far and reads the file again.</summary>
-        public Task RequestStockLink()
+        /// <summary>Drops the table read so far and reads the file again; true when it holds a section.</summary>
+        public Task<bool> RequestStockLink()
         {
             sections = null;
-            return Task.Run(() => GetStockLink(string.Empty));
+            return Task.Run(() => { GetStockLink(string.Empty); return sections != null && sections.Count > 0; });
         }
     }
 }

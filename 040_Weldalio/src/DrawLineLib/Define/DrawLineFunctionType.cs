@@ -26,5 +26,10 @@ namespace Weldalio.DrawLineLib.Define
 		/// </summary>
 		Enable_Drawline_Async = 1 << 2,
 
+		/// <summary>
+		/// The vertical-line tool, which the Voyager main widget enables (no file gives its bit: the next free one).
+		/// </summary>
+		VerticalLine = 1 << 3,
+
 	}
 }

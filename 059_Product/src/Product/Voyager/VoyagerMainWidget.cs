@@ -173,7 +173,7 @@ namespace Product.Voyager
                 List<Widget> widgets = new List<Widget>();
                 var chartPacks = VirtualTreeHelpers.FindVisualChildren<ChartPack>(LeftSideBar.Content as DependencyObject);
                 if (chartPacks != null)
-                    widgets.AddRange(chartPacks);
+                    foreach (var chartPack in chartPacks.Where(p => p.IsVisible)) chartPack.MarketChanged(e.market);
                 var pageWidgets = VirtualTreeHelpers.FindVisualChildren<Widget>(LayoutTab.SelectedItem as DependencyObject);
                 if (pageWidgets != null)
                     widgets.AddRange(pageWidgets);
@@ -277,12 +277,12 @@ namespace Product.Voyager
                 {
                     curWindow.Owner = Application.Current.MainWindow;
                     curWindow.Tag = args.Security;
-                    Helpers.ShowedWeldalioWindows.Add(new WeakReference<FrameworkElement>(curWindow));
+                    Helpers.ShowedWeldalioWindows.Add(floatWindow as Widget);
                     (floatWindow as FrameworkElement).Unloaded += (s, a) =>
                     {
                         if (Window.GetWindow(floatWindow) == null)
                         {
-                            Helpers.ShowedWeldalioWindows.RemoveAll(wr => !wr.TryGetTarget(out var target) || target == curWindow);
+                            Helpers.ShowedWeldalioWindows.Remove(floatWindow as Widget);
                         }
                     };
                 }
@@ -586,7 +586,7 @@ namespace Product.Voyager
         {
             try
             {
-                await _level2DownShiftNotifyBox.DownShiftMarket(newDownShiftMarkets).ConfigureAwait(false);
+                await _level2DownShiftNotifyBox.DownShiftMarket(newDownShiftMarkets, true).ConfigureAwait(false);
             }
             catch (Exception e)
             {
@@ -1677,7 +1677,7 @@ namespace Product.Voyager
 
         public override void StartDataFeed()
         {
-            trader_instance.instance.handle_mainwindow = this.ParentWindow.GetWin32Handle();
+            trader_instance.instance.handle_mainwindow = (int)new System.Windows.Interop.WindowInteropHelper(this.ParentWindow).Handle;
         }
         public override void StopDataFeed()
         {
@@ -1949,7 +1949,7 @@ namespace Product.Voyager
                     return;
                 string real_data = previous_data.Substring(data_offset + 5);
 
-                string key = Codecs.DigestString(COPYDATA_KEY);
+                string key = Codecs.DigestString(COPYDATA_KEY, false);
                 try
                 {
                     Directory.CreateDirectory(user_dir);
@@ -2222,7 +2222,7 @@ namespace Product.Voyager
         {
             try
             {
-                bool success = await StockLinkClass.instance.GetStockLink();
+                bool success = await StockLinkClass.instance.RequestStockLink();
                 (keyboardElf as Weldalio.Sdk.Interface.IKeyboardElf).StartDataInit();
                 if (!success)
                 {

@@ -18,7 +18,7 @@ namespace Product.Voyager.Injection.BusinessServices
         {
             NotifyBox box = new NotifyBox
             {
-                Mode = NotifyType.NormalChoose
+                Mode = Weldalio.Sdk.NotifyType.NormalChoose
             };
 
             box.MessageContent.Text = notifyParams.ShowText;
@@ -85,6 +85,12 @@ namespace Product.Voyager.Injection.BusinessServices
 
         }
 
+        /// <summary>The page in the shared web window, under the given title and size.</summary>
+        public void OpenWebWindow(string url, string title, double width, double height)
+        {
+            WebWindowControl.OpenWebWindow(WebKeys.Common, url, title, width, height)?.Show();
+        }
+
         public bool? ShowDialogWithLayer(Window window)
         {
             // A window that is not a WeldalioWindow is not shown and yields false.
@@ -109,7 +115,7 @@ namespace Product.Voyager.Injection.BusinessServices
 
         public void ShowDefaultTipByText(FrameworkElement targetUI, string text)
         {
-            targetUI.ShowDefaultTipByText(text);
+            targetUI.ShowDefaultTipByText(DirectionType.TopCenter, TipIconType.Info, text);
         }
 
         public void ShowWechartRegWindow()
