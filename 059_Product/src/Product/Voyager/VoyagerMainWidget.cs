@@ -102,8 +102,8 @@ namespace Product.Voyager
         private DockPanel dock_panel = new DockPanel { LastChildFill = true };
         protected readonly UserControl LeftSideBar = new UserControl();
         RecursiveLayouter mainLayout = new RecursiveLayouter();
-        private RankingIntegration _rankingIntergration;
-        private RankingIntegration RankingIntergration
+        private Weldalio.NanoApps.LegacyPages.RankingIntegration _rankingIntergration;
+        private Weldalio.NanoApps.LegacyPages.RankingIntegration RankingIntergration
         {
             get
             {
@@ -1958,10 +1958,10 @@ namespace Product.Voyager
                     int real_byte_len = System.Text.Encoding.Default.GetBytes(real_data).Length;
                     int save_real_byte_len = ((real_byte_len - 1) / 8 + 1) * 8;
 
-                    Weldalio.Sdk.Packet_Des packet_des = new Weldalio.Sdk.Packet_Des();
+                    Weldalio.Util.Packet_Des packet_des = new Weldalio.Util.Packet_Des();
                     byte[] real_data_byte = new byte[save_real_byte_len];
 
-                    packet_des.do_des(real_data, ref real_data_byte, real_byte_len, key, false);
+                    packet_des.do_des(real_data, ref real_data_byte, real_byte_len, key);
                     des_file.Write(real_data_byte, 0, save_real_byte_len);
                     des_file.Close();
                 }

@@ -1,5 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Core.Extension;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using System;
@@ -118,7 +119,7 @@ namespace Weldalio.Sdk.controls.Rank
             // whatever the market unit is.
             if (personal_center.instance.GetValue("basic_set/Keyboard/Money") == "true")
             {
-                content = FieldTextConverter.Convert(Core.FieldDataType.Decimal, localPrice * sumHands * 100, null) + "元";
+                content = FieldTextConverter.Convert(Core.FieldDataType.Money, localPrice * sumHands * 100, null) + "元";
             }
             else
             {
