@@ -19,5 +19,11 @@ namespace Weldalio.Sdk
 
         /// <summary>The full-market big-trade push widget the chart grid's tools menu makes once and reuses.</summary>
         public Weldalio.Sdk.ModuleModel.Widget big_trade_waring { get; set; }
+
+        /// <summary>Tells the big-trade push widget, once made, that the market changed (the main widget's market-change handler calls it).</summary>
+        public void MarketChanged(string market)
+        {
+            big_trade_waring?.MarketChanged(market);
+        }
     }
 }
