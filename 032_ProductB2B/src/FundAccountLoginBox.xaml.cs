@@ -4,7 +4,7 @@ namespace Product.B2B
 {
     /// <summary>
     /// The login box of the editions whose instance factories make one that no file held (DalteNo,
-    /// LorroZa, SydeNo, TorbeVel: each edition's LoginBoxContentSpecial is this box): a fund account
+    /// LorroZa, SydeNo, TorbeVel, ZalvoTro: each edition's LoginBoxContentSpecial is this box): a fund account
     /// verified by the drawn code or a certificate, the pair most editions offer.
     /// </summary>
     public partial class FundAccountLoginBox : LoginContentBase
