@@ -149,6 +149,8 @@ namespace Weldalio.Sdk
         COMPUTER_KEYBOARD = keyborad,
         // Voyager's main widget's name for the keyboard (its page shortcuts).
         KeyboardKey = keyborad,
+        // The star-sky canvas's name for a device it does not name (as Others) (Ruling 3).
+        other = none,
     }
 
     public enum BratenorUserInput
@@ -198,6 +200,8 @@ namespace Weldalio.Sdk
         NoneInput = none,
         // The ranking integration's names for a tab turned by a click and a shortcut key pressed (076 RankingIntegration, Ruling 3: a click).
         SYSTEM_TURN = click,
+        // The star-sky canvas's name for an input it does not name (as unknown) (Ruling 3).
+        other = none,
         SHORTCUT_BUTTON = click,
         // Voyager's main widget's name for the same shortcut key pressed.
         ShortcutKeys = SHORTCUT_BUTTON,

@@ -11,6 +11,14 @@ using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI;
+using Weldalio.UI.Controls;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using QuickBrushes = Weldalio.Sdk.QuickBrushes;
+using Weldalio.Widgets.StarSkyChart;
+using InnerCanvas = Weldalio.Widgets.InnerCanvas;
+using BrushKeys = Weldalio.UI.BrushKeys;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 
 namespace Module.StarsSkyPicture
@@ -208,13 +216,13 @@ namespace Module.StarsSkyPicture
                         }
                         list_Ellipse[i].Visibility = Visibility.Visible;
                     }
-                    // The label sits 7 to the right of and 11 above the point. The 10x10 dot is
-                    // offset by -5 so it is centred on the point.
+                    // The label sits 7 to the right of and 11 above the point. The dot is
+                    // offset by half its size so it is centred on the point.
                     Canvas.SetLeft(list_textblock[i], left + 7);
                     Canvas.SetTop(list_textblock[i], top - 11);
 
-                    Canvas.SetLeft(list_Ellipse[i], left - 5);
-                    Canvas.SetTop(list_Ellipse[i], top - 5);
+                    Canvas.SetLeft(list_Ellipse[i], left - list_Ellipse[i].Width / 2);
+                    Canvas.SetTop(list_Ellipse[i], top - list_Ellipse[i].Height / 2);
                 }
                 else
                 {
@@ -252,12 +260,16 @@ namespace Module.StarsSkyPicture
                     textBlockSecurityName.Visibility = System.Windows.Visibility.Collapsed;
                 }
 
-                var ellipse = new Ellipse() { Height = 10, Width = 10 };
-                // Dots with y_value >= 0 take the rise colour; negative ones take the fall colour.
-                ellipse.Fill = sd.y_value >= 0 ? QuickBrushes.DataRise : QuickBrushes.DataFall;
+                var ellipse = new Ellipse() { Height = sd.Size, Width = sd.Size };
+                // A dot takes the colour band the widget chose for it; without one, dots with
+                // y_value >= 0 take the rise colour and negative ones the fall colour.
+                if (!string.IsNullOrEmpty(sd.ColorBrushKey))
+                    ellipse.SetResourceReference(Shape.FillProperty, sd.ColorBrushKey);
+                else
+                    ellipse.Fill = sd.y_value >= 0 ? QuickBrushes.DataRise : QuickBrushes.DataFall;
                 this.Children.Add(ellipse);
-                Canvas.SetLeft(ellipse, left - 5);
-                Canvas.SetTop(ellipse, top - 5);
+                Canvas.SetLeft(ellipse, left - sd.Size / 2.0);
+                Canvas.SetTop(ellipse, top - sd.Size / 2.0);
                 list_Ellipse.Add(ellipse);
                 list_textblock.Add(textBlockSecurityName);
                 ellipse.ToolTip = MakeToolTip(sd);
@@ -275,16 +287,7 @@ namespace Module.StarsSkyPicture
                         if (RadioButtonSelectindex == 1)//选择跳转下拉展开行情
                         {
                             //打开行情
-                            var request = new requestSecuritiesArgs((ellipse_item.Tag as security_data).security_name, RequestType.market);
-                            // The securities list is filled when the reply arrives, but the block
-                            // and radio button are set right away. Bad securities are dropped from
-                            // the reply.
-                            InitTransXml.Instance.GetSecurity(request).RequestNewMarketIni((_, _data) =>
-                            {
-                                var result = (_data as MarketSecurities).securities.Where(x => !x.IsBad).ToList();
-                                (starsSkyWidget as ISecuritiesSettable).securities = result;
-                            });
-                            (starsSkyWidget as IBlockSettable).block = new Block(0, (ellipse_item.Tag as security_data).security_name);
+                            StarSkyPictureManager.Instance.MaketStarsSkyBlock(starsSkyWidget, new Block(0, (ellipse_item.Tag as security_data).security_name));
 
                             QuotationRadiobutton.IsChecked = true;
                         }
@@ -432,5 +435,12 @@ namespace Module.StarsSkyPicture
         public double latest;
         public double rise_amount;
         public double rise_precent;
+
+        // The star-sky widget's colour and size metrics for this security (null where the metric
+        // is not chosen or not given), and the dot's brush key and size that it works out from them.
+        public double? colorValue;
+        public double? sizeValue;
+        public string ColorBrushKey;
+        public int Size = 10;
     }
 }

@@ -1,4 +1,5 @@
 using full_security_data = Module.StarsSkyPicture.full_security_data;
+using OutCanvas = Module.StarsSkyPicture.OutCanvas;
 using System;
 using System.Linq;
 using System.Collections.Generic;
