@@ -17,7 +17,7 @@ using Weldalio.DataModel.Business;
 
 namespace Weldalio.CompositeControl
 {
-    public class BlockMenu : UserControl
+    public partial class BlockMenu : UserControl
     {
         private BlockMenuType type;
         private Widget StarsSkyWidget;

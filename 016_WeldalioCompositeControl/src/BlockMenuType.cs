@@ -10,6 +10,8 @@ namespace Weldalio.CompositeControl
         /// </summary>
         Region,
         Industry,
-        Idea
+        Idea,
+        // The star-sky widget's name for the concept blocks (概念): Idea's (Ruling 3).
+        Concept = Idea
     }
 }

@@ -31,6 +31,14 @@ namespace Weldalio.Core
             }
         }
 
+        /// <summary>
+        /// The field a Wencai question asks for (a menu entry's question text); null for no text.
+        /// </summary>
+        public static Field Query(string question)
+        {
+            return string.IsNullOrEmpty(question) ? null : IwencaiField.from_ui_text(question);
+        }
+
         public bool IsLocal()
         {
             // Ids 900000 to 901000 inclusive count as local fields.

@@ -32,6 +32,14 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>A copy of the list, in its order.</summary>
+        /// <summary>
+        /// The program's own stocks (the data service's list), for callers that await it.
+        /// </summary>
+        public static System.Threading.Tasks.Task<List<Security>> Query()
+        {
+            return System.Threading.Tasks.Task.FromResult(DataService.Current.selfstock.query());
+        }
+
         public List<Security> query()
         {
             lock (_lock)

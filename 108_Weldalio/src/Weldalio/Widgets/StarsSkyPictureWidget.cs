@@ -25,6 +25,8 @@ using Module.StarsSkyPicture;
 using ReplyData = Weldalio.Sdk.ReplyData;
 using IBlockSettable = Weldalio.Context.IBlockSettable;
 using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
+using BlockMenu = Weldalio.CompositeControl.BlockMenu;
+using BlockMenuType = Weldalio.CompositeControl.BlockMenuType;
 using Weldalio.Util;
 using Weldalio.Core.DataModel;
 using Weldalio.Table;
@@ -39,7 +41,7 @@ using System.Runtime.CompilerServices;
 
 namespace Weldalio.Widgets;
 
-public class StarsSkyPictureWidget: Widget, ISecuritiesSettable, IBlockSettable
+public partial class StarsSkyPictureWidget: Widget, ISecuritiesSettable, IBlockSettable
 {
 	public override bool isLogicSealMember
 	{
@@ -784,7 +786,7 @@ public class StarsSkyPictureWidget: Widget, ISecuritiesSettable, IBlockSettable
 				operationTextBlock.Text = string.Format(operationText, myComboxBtn.Content.ToString());
 				// The submenu position picks the block, so blockList order must match the order of
 				// the three items added above.
-				Weldalio.Sdk.InitTransXml.GetSecurity(new requestSecuritiesArgs(blockList[BlockMenu.Items.IndexOf(item)])).RequestNewMarketIni(BlockSecuritiesReplied);
+				new RequestSecuritiy(blockList[BlockMenu.Items.IndexOf(item)]).RequestNewMarketIni(BlockSecuritiesReplied);
 			};
 		}
 	}
