@@ -14,14 +14,8 @@ namespace Weldalio.Context
         {
             partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory)
             {
-                interfaceFactory?.AddInterfaceResolver<ILgtManager>(() => { return Singleton<LgtManager>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IAdRequester>(() => { return Singleton<AdRequester>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<IInitTransXml>(() => { return Singleton<InitTransXml>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<ISecurityExtension>(() => { return Singleton<SecurityExtension>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<IAiTopBottom>(() => { return Singleton<AiTopBottom>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<IMagicWave>(() => { return Singleton<MagicWave>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<IWebAppManager>(() => { return Weldalio.Sdk.WebAppManager.instance; });
-                interfaceFactory?.AddInterfaceResolver<IWebAppsData>(() => { return Singleton<Weldalio.Sdk.WebAppsData>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IHelpers>(() => { return Singleton<Helpers>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IStockNameRequestManager>(() => { return Weldalio.Sdk.StockNameRequestManager.instance; });
             }

@@ -90,6 +90,12 @@ namespace Weldalio.Context
                 interfaceFactory?.AddInterfaceResolver<IBlockStockHelper>(() => { return Singleton<BlockStockHelper>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IWindowHelper>(() => { return Singleton<WindowHelper>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IMainCapital>(() => { return Singleton<MainCapital>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<ILgtManager>(() => { return Singleton<LgtManager>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IInitTransXml>(() => { return Singleton<InitTransXml>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IAiTopBottom>(() => { return Singleton<AiTopBottom>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IMagicWave>(() => { return Singleton<MagicWave>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IWebAppManager>(() => { return Weldalio.Sdk.WebAppManager.instance; });
+                interfaceFactory?.AddInterfaceResolver<IWebAppsData>(() => { return Weldalio.Sdk.WebAppsData.Accessor.instance; });
 
                 // The services whose classes are not built yet register in miscHelperImpl.Pending.cs.
                 RegisterPendingInterfaces(interfaceFactory);

@@ -85,6 +85,84 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// The sectors directly under the tree node of this id (not deeper): those that hold
+        /// securities or nothing. Empty when the id or the tree is missing.
+        /// </summary>
+        public static List<Block> GetSecondAreaByBlockId(int blockType)
+        {
+            try
+            {
+                var root = Nodes(Root, BlockIniFile.block_tree).FirstOrDefault(q => ToBlock(q).id == blockType);
+                return root == null ? new List<Block>() : root.ChildNodes.Cast<XmlNode>()
+                    .Where(q => q.LocalName.ToUpper().Contains(BlockIniFile.block_tree.ToUpper()))
+                    .Where(q => q.ChildNodes.Count == 0 || q.ChildNodes[0].LocalName == BlockIniFile.securityNode)
+                    .Select(ToBlock).ToList();
+            }
+            catch (Exception)
+            {
+                return new List<Block>();
+            }
+        }
+
+        /// <summary>The id of the block of this display name; -100 when the tree lacks it.</summary>
+        public static int GetBlockIdByBlockName(string blockName)
+        {
+            try
+            {
+                var node = Nodes(Root, BlockIniFile.block_tree).FirstOrDefault(q => q.Attributes[StaticString.DisplayName]?.InnerText == blockName);
+                return node == null ? -100 : ToBlock(node).id;
+            }
+            catch (Exception)
+            {
+                return -100;
+            }
+        }
+
+        /// <summary>The tree's display name of the block of this id, "" when the tree lacks it.</summary>
+        public static string GetBlockNameByBlockId(int blockId)
+        {
+            return GetBlockNameByBlockId(new Block(blockId, ""));
+        }
+
+        /// <summary>
+        /// Whether the block is a subdivision (GetSubdivideBlocks): its tree node sits under a block
+        /// node that lists securities of its own, an index's block, not under a grouping node.
+        /// </summary>
+        public static bool IsSubdivideBlock(Block block)
+        {
+            try
+            {
+                var parent = Nodes(Root, BlockIniFile.block_tree).FirstOrDefault(q => ToBlock(q).id == block.id)?.ParentNode;
+                return parent != null && parent.LocalName.ToUpper().Contains(BlockIniFile.block_tree.ToUpper())
+                    && parent.ChildNodes.Cast<XmlNode>().Any(q => q.LocalName == BlockIniFile.securityNode);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// The securities of a subdivision: those its own security nodes list (a subdivision
+        /// holds no deeper blocks).
+        /// </summary>
+        public static List<Security> GetConceptSecurities(Block block)
+        {
+            try
+            {
+                var node = Nodes(Root, BlockIniFile.block_tree).FirstOrDefault(q => ToBlock(q).id == block.id);
+                return node == null ? new List<Security>() : node.ChildNodes.Cast<XmlNode>()
+                    .Where(q => q.LocalName == BlockIniFile.securityNode)
+                    .SelectMany(q => q.Attributes[StaticString.SecuritieCodes].InnerText.Split(','))
+                    .Select(ParseSecurity).Where(it => it != null).Distinct().ToList();
+            }
+            catch (Exception)
+            {
+                return new List<Security>();
+            }
+        }
+
+        /// <summary>
         /// Every block whose SecurityCode node lists the security as "market:code" (the old numeric
         /// market id when it has one).
         /// </summary>

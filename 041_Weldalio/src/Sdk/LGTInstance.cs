@@ -1,4 +1,7 @@
+using Weldalio.Core;
+using Weldalio.Sdk.StockNameQuery;
 using Weldalio.Sdk.WebIntegration;
+using Weldalio.Util;
 
 namespace Weldalio.Sdk
 {
@@ -25,6 +28,19 @@ namespace Weldalio.Sdk
             }
             window.Show();
             window.Activate();
+        }
+
+        /// <summary>
+        /// Shows the security's community page (UrlType.CommunityUrl: its code, name and market).
+        /// </summary>
+        public void on_show_lgt(Security security)
+        {
+            if (Security.IsNullOrBad(security))
+            {
+                return;
+            }
+            string name = StockNameCache.instance.GetStockNameByType(security, StockNameType.SecurityName) ?? "";
+            ShowLgtWindow(string.Format(HttpManager.GetReplaceUrl(UrlType.CommunityUrl), security.Code, System.Uri.EscapeDataString(name), security.Market.OldIdOrNewMarket));
         }
     }
 }

@@ -27,7 +27,7 @@ namespace Weldalio.Context.Misc
             var body = LgtPublishManager.MakeRequestLgtPublishBody(security, type, content, urls);
             var result = await LgtPublishManager.PulishToLgtAsync(body);
 
-            return result;
+            return (LgtPublishStatus)result;
         }
 
         public void ShowLgt(Security security)

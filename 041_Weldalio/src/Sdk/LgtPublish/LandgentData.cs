@@ -1,9 +1,4 @@
 using Weldalio.Api.Quotes.Protocols.Api.Request;
-using Weldalio.Core.Http;
-using Weldalio.CoreImplementation.Utils;
-using Weldalio.Util.CollectionHelper;
-using Weldalio.Util.Tool;
-using Weldalio.Util.WebHelper;
 using System;
 using System.Collections.Generic;
 using System.Linq;
