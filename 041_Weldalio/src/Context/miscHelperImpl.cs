@@ -96,6 +96,7 @@ namespace Weldalio.Context
                 interfaceFactory?.AddInterfaceResolver<IMagicWave>(() => { return Singleton<MagicWave>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IWebAppManager>(() => { return Weldalio.Sdk.WebAppManager.instance; });
                 interfaceFactory?.AddInterfaceResolver<IWebAppsData>(() => { return Weldalio.Sdk.WebAppsData.Accessor.instance; });
+                interfaceFactory?.AddInterfaceResolver<IStockNameRequestManager>(() => { return Weldalio.Sdk.StockNameRequestManager.instance; });
 
                 // The services whose classes are not built yet register in miscHelperImpl.Pending.cs.
                 RegisterPendingInterfaces(interfaceFactory);
