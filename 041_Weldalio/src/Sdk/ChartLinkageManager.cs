@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Interface;
 using System;
 using System.Collections.Generic;
