@@ -22,6 +22,11 @@ using Weldalio.UI.Controls;
 using Weldalio.UI;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using ITimerCallBackSettable = Weldalio.Core.ITimerCallBackSettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using Logger = Weldalio.Core.Protocols.Logger;
 namespace Weldalio.Plugins
 {
     /// <summary>
@@ -118,7 +123,7 @@ namespace Weldalio.Plugins
 
         }
 
-        private async void on_show_web_dialog(string content, string url)
+        private void on_show_web_dialog(string content, string url)
         {
             WeldalioWindow web_window = null;
             web_window = new WeldalioWindow(title: this.ComponentName)
@@ -126,12 +131,9 @@ namespace Weldalio.Plugins
                 Width = 1225,
                 Height = 680
             };
-            cefWinform = await Weldalio.Sdk.WebIntegration.CefWinformBrowser.CreateWPFHosting();
-            this.cefWinform.AddressUrl = url;
-            this.cefWinform.WebContent = content;
-            this.cefWinform.IsOuterNavigating = true;
-            this.cefWinform.IsDealBusinessURL = false;
-            web_window.WindowHeader = this.cefWinform;
+            cefWinform = new Weldalio.Sdk.WebIntegration.CefWinformBrowser();
+            this.cefWinform.Url = url;
+            web_window.Child.AddChild(this.cefWinform, Dock.Left);
             web_window.Closed += (sender2, e2) => 
             {
                 /* 容器关闭释放CefWinformBrowser资源 */
@@ -290,7 +292,7 @@ namespace Weldalio.Plugins
                             if (index == 3 || index == 4)
                                 it.Text = numx.ToString("F3") + Theme.Languages.GetCurrentLanguageText("元");
                             else if (index == 12 || index == 14 || index == 16 || index > this.boardElement.Indexes[2])
-                                it.Text = Weldalio.Sdk.ModuleModel.FieldTextConverter.get_volume(numx);
+                                it.Text = Weldalio.Sdk.ModuleModel.FieldTextConverter.get_volume(numx, 1U);
                             else if ((index >= 5))
                                 it.Text = numx.ToString("F2") + "%";
                             else
