@@ -1,5 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Table.BaseModel;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
 
 namespace Weldalio.Plugins
 {
@@ -84,7 +85,7 @@ namespace Weldalio.Plugins
         {
         }
 
-        public Table.BaseModel.FieldValueColor RenderColor { get; set; } = Table.BaseModel.FieldValueColor.COMMON;
+        public FieldValueColor RenderColor { get; set; } = FieldValueColor.None;
 
         GeneField(uint id, System.Tuple<string, Core.FieldDataType> property) : base(id, property.Item1, property.Item2)
         {
@@ -104,7 +105,7 @@ namespace Weldalio.Plugins
         public string ShowTextKey { set; get; }
 
         /// <summary>
-        /// Every field is typed as RawString here, whatever its content.
+        /// Every field is typed as String here, whatever its content.
         /// </summary>
         static System.Tuple<string, Core.FieldDataType> PropertyOfID(uint id)
         {
@@ -114,7 +115,7 @@ namespace Weldalio.Plugins
                 name = "<Property>";
             }
 
-            var FieldDataType = global::Weldalio.Core.FieldDataType.RawString;
+            var FieldDataType = global::Weldalio.Core.FieldDataType.String;
             return new System.Tuple<string, Weldalio.Core.FieldDataType>(name, FieldDataType);
         }
 

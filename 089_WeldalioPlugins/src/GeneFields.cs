@@ -29,10 +29,10 @@ namespace Weldalio.Plugins
         /// </summary>
         public static System.Collections.Generic.List<GeneField> fileds_nextday { set; get; } = new System.Collections.Generic.List<GeneField>()
         {
-            new GeneField(7, "LimitupGene.HighStartPercent", Table.BaseModel.FieldValueColor.HighDown){ ExtendUnit = "%" },
-            new GeneField(8, "LimitupGene.HighStartAverage", Table.BaseModel.FieldValueColor.HighUp){ ExtendUnit = "%" },
-            new GeneField(9, "LimitupGene.RisePercentage", Table.BaseModel.FieldValueColor.HighDown){ ExtendUnit = "%" },
-            new GeneField(10, "LimitupGene.AverageRise", Table.BaseModel.FieldValueColor.HighUp){ ExtendUnit = "%" },
+            new GeneField(7, "LimitupGene.HighStartPercent", Sdk.ModuleModel.FieldValueColor.HighDown){ ExtendUnit = "%" },
+            new GeneField(8, "LimitupGene.HighStartAverage", Sdk.ModuleModel.FieldValueColor.HighUp){ ExtendUnit = "%" },
+            new GeneField(9, "LimitupGene.RisePercentage", Sdk.ModuleModel.FieldValueColor.HighDown){ ExtendUnit = "%" },
+            new GeneField(10, "LimitupGene.AverageRise", Sdk.ModuleModel.FieldValueColor.HighUp){ ExtendUnit = "%" },
         };
 
         

@@ -1,4 +1,5 @@
-using Weldalio.Table.BaseModel;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 using System;
 using System.Windows;
 
@@ -67,7 +68,7 @@ namespace Weldalio.Plugins
         /// The colour rule is passed to FieldColorKeyCoverter, which picks each cell's foreground
         /// key.
         /// </summary>
-        public FieldValueColor Color { get; set; } = FieldValueColor.COMMON;
+        public FieldValueColor Color { get; set; } = FieldValueColor.None;
 
         /// <summary>
         /// 列排序字段

@@ -1,4 +1,5 @@
 using Weldalio.Sdk.ModuleModel;
+using static Weldalio.Sdk.GridExtension;
 using Weldalio.Core;
 using Weldalio.Table.BaseModel;
 using Weldalio.UI;
@@ -107,7 +108,7 @@ namespace Weldalio.Plugins
                     textBlock.SetFontSizeKey(column.GridAttribute.FontSize);
                     border.Child = textBlock;
 
-                    string foregroundKey = FieldColorKeyCoverter.Convert(Security.BadSecurity, property, keyValues, column.ColumnAttribute.Color, FieldColorKeyCoverter.ConvertStatus.Afactory);
+                    string foregroundKey = FieldColorKeyCoverter.Convert(Security.BadSecurity, property, keyValues, column.ColumnAttribute.Color, FieldColorKeyCoverter.ConvertStatus.NotSystemSet);
                     textBlock.SetForegroundKey(foregroundKey);
 
                     //添加元素

@@ -27,6 +27,8 @@ using Weldalio.UI;
 using Weldalio.Context.Interface.MCP;
 using LoggerAi = Weldalio.Sdk.LoggerAi;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Plugins
 {
@@ -60,6 +62,24 @@ namespace Weldalio.Plugins
         #endregion
 
         public override bool isLogicSealMember { get; set; }
+
+        /// <summary>
+        /// Written from the plug-in's members and 103's widget form: the grids and the pop-up's frame
+        /// are made, the panel is laid out once, and the feedback link shows where the special
+        /// config allows it.
+        /// </summary>
+        public LimitupGeneMTPlugin(IPluginDirectorCommon pluginDirector, string pluginGuid = "")
+            : base(pluginDirector, pluginGuid)
+        {
+            gf = new GridFactory();
+            mainPanel = new System.Windows.Controls.StackPanel { Orientation = Orientation.Vertical };
+            db = new Border();
+            nextday_behavior_grid = new KeyValueGrid();
+            tb_feedback.Visibility = Visibility.Collapsed;
+            CreateDefaultLayout();
+            SetTbFeedbackVisible();
+            Loaded += LimitupGeneMTPlugin_Loaded;
+        }
 
         #region ev-Handlers
 
@@ -232,14 +252,14 @@ namespace Weldalio.Plugins
                             var ea = new KeyboardElfResultCastArgs()
                             {
                                 new_security = Security,
-                                from_type = where_from_type.from_other
+                                from_type = where_from_type.other
                             };
                             ConsoleCommands.keyboard_elf_result_cast.command.Execute(ea, Application.Current.MainWindow);
 
                             var ea1 = new KeyboardElfResultCastArgs()
                             {
                                 new_security = new Security("SPECIAL", "CANDLE"),
-                                from_type = where_from_type.from_other,
+                                from_type = where_from_type.other,
                                 extra_params = new Dictionary<string, object>
                                 {
                                     { "location_time", DateTime.Parse(datetime.Text) }
@@ -276,8 +296,8 @@ namespace Weldalio.Plugins
         {
             var len = GeneFields.fileds_nextday.Count;
             // 初始化行列
-            2.LoopAction(() => nextday_behavior_grid.ColumnDefinitions.Add(new ColumnDefinition()));
-            len.LoopAction(() => nextday_behavior_grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(22) }));
+            Helpers.LoopAction(2, () => nextday_behavior_grid.ColumnDefinitions.Add(new ColumnDefinition()));
+            Helpers.LoopAction(len, () => nextday_behavior_grid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(22) }));
 
             for (int i = 0; i < len; i++)
             {
@@ -353,7 +373,7 @@ namespace Weldalio.Plugins
                     var ea = new KeyboardElfResultCastArgs()
                     {
                         new_security = new Security("SPECIAL", "CANDLE"),
-                        from_type = where_from_type.from_other,
+                        from_type = where_from_type.other,
                         extra_params = new Dictionary<string, object>()
                     };
                     ea.extra_params.Add("location_time", datetime);
@@ -371,7 +391,7 @@ namespace Weldalio.Plugins
         {
             if (widget == null)
             {
-                this.widget = ChartGroupBarTypes.BarLeft.MakeChartNumber01();
+                this.widget = Helpers.MakeChartNumber01(ChartGroupBarTypes.BarLeft);
                 widget.IsHitTestVisible = false;
             }
             var grid = sender as Grid;
@@ -614,7 +634,7 @@ namespace Weldalio.Plugins
                                 var colorKey = FieldColorKeyCoverter.Convert(Security, gf, new Dictionary<Field, object>()
                                 {
                                     { gf, value.value }
-                                }, gf.RenderColor, FieldColorKeyCoverter.ConvertStatus.VALUE);
+                                }, gf.RenderColor, FieldColorKeyCoverter.ConvertStatus.NotSystemSet);
                                 textblock.SetForegroundKey(colorKey);
                             }
                             textblock.Text = !string.IsNullOrEmpty(gf.ExtendUnit) && !value.IsBad ? value.ToString() + gf.ExtendUnit : value.ToString();
@@ -1284,14 +1304,14 @@ namespace Weldalio.Plugins
                 ea = new KeyboardElfResultCastArgs()
                 {
                     new_security = Security,
-                    from_type = where_from_type.from_other
+                    from_type = where_from_type.other
                 };
                 ConsoleCommands.keyboard_elf_result_cast.command.Execute(ea, Application.Current.MainWindow);
 
                 ea1 = new KeyboardElfResultCastArgs()
                 {
                     new_security = new Security("SPECIAL", "CANDLE"),
-                    from_type = where_from_type.from_other,
+                    from_type = where_from_type.other,
                     extra_params = new Dictionary<string, object>
                     {
                         { "location_time", locationTime }

@@ -244,6 +244,8 @@ namespace Weldalio.Sdk
         NumberGrid5,
         // The chart of each cell of 108's multi-stock comparison (ChartCoupleView): next free.
         DEAL,
+        // The history-trend popup beside 089's limit-up gene list (LimitupGeneMTPlugin.ShowPop): next free.
+        BarLeft,
     }
 
     public enum ChartPostions

@@ -548,6 +548,9 @@ namespace Weldalio.Sdk.ModuleModel
 		Price = 85,
 		// Named by BottomPanel's index labels; next free.
 		QuoteDynamic = 86,
+		// The limit-up gene's next-day statistics (089 GeneFields) alternate these two; next free.
+		HighUp = 87,
+		HighDown = 88,
 	}
 	
 	/// <summary>
