@@ -113,6 +113,6 @@ namespace Weldalio.Plugins
         /// <summary>
         /// True whenever the current passport is not level 2.
         /// </summary>
-        public static bool ShowMask => !CurrentToken.AuthPassport.IsLevel2();
+        public static bool ShowMask => !Weldalio.Sdk.NewProtocol.CurrentToken.AuthPassport.IsLevel2();
     }
 }
