@@ -18,9 +18,9 @@ using Weldalio.Util;
 using Jalsavan.Sdk;
 using Weldalio.CompositeControl.Contorls;
 using Weldalio.CompositeControl.OptionControl;
-using Weldalio.Api.QuotationModelV2;
-using Weldalio.Api.QuoteServer;
-using Weldalio.Core.Interfaces.Rpc;
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.DataModel.Business;
+using static Weldalio.UI.BrushKeys;
 
 namespace Weldalio.CompositeControl
 {
@@ -92,12 +92,12 @@ namespace Weldalio.CompositeControl
             Margin = new Thickness(4),
             VerticalAlignment = VerticalAlignment.Center,
         };
-        WaterMarkTextBox _waterMarkTxt;
+        Trade.WaterMarkTextBox _waterMarkTxt;
         public bool CatchSpaceHotKey { get; set; } = true;
         DateTime _lastUpdateTime;
         public SecuritySearchTextBox()
         {
-            _waterMarkTxt = new WaterMarkTextBox();
+            _waterMarkTxt = new Trade.WaterMarkTextBox(string.Empty);
             _waterMarkTxt.TxtMain.BorderThickness = new Thickness(0);
             _waterMarkTxt.TxtMain.IsUndoEnabled = false;
             _waterMarkTxt.TxtMain.VerticalContentAlignment = VerticalAlignment.Center;
@@ -552,7 +552,7 @@ namespace Weldalio.CompositeControl
             }
             catch (Exception ex)
             {
-                ex.AddQuoteExceptionAndLocal("MarketChanged.OptionTargetSecuritySearch");
+                APMLogger.AddQuoteExceptionAndLocal(ex, "MarketChanged.OptionTargetSecuritySearch");
             }
         }
     }

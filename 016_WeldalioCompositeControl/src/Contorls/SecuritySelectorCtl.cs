@@ -15,6 +15,8 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using Jalsavan.Sdk;
+using Weldalio.Sdk;
+using BrushKeys = Weldalio.UI.BrushKeys;
 
 namespace Weldalio.CompositeControl.Contorls
 {

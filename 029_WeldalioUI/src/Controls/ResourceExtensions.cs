@@ -228,6 +228,15 @@ namespace Weldalio.UI.Controls
             dock_panel.AddChild(element, dock);
         }
 
+        /// <summary>
+        /// The trading controls' form without a dock: the child is stacked at the top (a title
+        /// above the list that fills the rest as the panel's last child).
+        /// </summary>
+        public static void AddChildFLight(this DockPanel dock_panel, UIElement element)
+        {
+            dock_panel.AddChild(element, Dock.Top);
+        }
+
         public static void SetBackgroundKey(this DockPanel dock_panel, string background_key)
         {
             dock_panel.SetResourceReference(DockPanel.BackgroundProperty, background_key);

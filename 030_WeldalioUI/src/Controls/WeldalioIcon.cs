@@ -152,6 +152,13 @@ namespace Weldalio.UI.Controls
             set => IconGeometryKey = value;
         }
 
+        /// <summary>The icon's resource key as the watch-assist settings' XAML sets it; the same as GeometryKey.</summary>
+        public string Value
+        {
+            get => IconGeometryKey;
+            set => IconGeometryKey = value;
+        }
+
         public string IconFillKey
         {
             set

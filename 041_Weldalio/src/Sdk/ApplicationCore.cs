@@ -42,6 +42,7 @@ namespace Weldalio.Sdk
                         Initialize(containerBuilder);
                         _container = containerBuilder.Build();
                         Jalsavan.Sdk.AppService.RegisterService<Weldalio.Interface.Rpc.IConsoleEventService>(new Weldalio.Interface.Rpc.ConsoleEventService());
+                        Jalsavan.Sdk.AppService.RegisterService<Weldalio.Interface.Rpc.ICodeDBAccessorService>(new Weldalio.Interface.Rpc.CodeDBAccessorService());
                     }
                 }
             }

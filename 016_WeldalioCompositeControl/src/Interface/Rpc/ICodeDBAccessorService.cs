@@ -1,3 +1,6 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
 namespace Weldalio.Interface.Rpc
 {
     /// <summary>
@@ -7,5 +10,8 @@ namespace Weldalio.Interface.Rpc
     public interface ICodeDBAccessorService
     {
         CodeModel GetCodeModel(string code);
+
+        /// <summary>The entries a typed key matches (code, trading code or name).</summary>
+        Task<List<CodeModel>> GetCodeModelByKeyAsync(string key);
     }
 }

@@ -18,6 +18,30 @@ namespace Jalsavan.Sdk
 
         public string InstrumentId { get; }
 
+        /// <summary>The code of no contract (an empty symbol).</summary>
+        public static Code_F BadValue => new Code_F(string.Empty);
+
+        public bool IsBad => string.IsNullOrEmpty(InstrumentId);
+
+        /// <summary>The code as lists show it: the instrument id, without the exchange.</summary>
+        public string DisplayCode => InstrumentId;
+
+        /// <summary>
+        /// The contract's name from the quotes (the security its symbol stands for); the display
+        /// code while no name is held.
+        /// </summary>
+        public string GetChineseName()
+        {
+            var security = QuerySupport.ConvertSymbolToSecurity(ToString());
+            return Weldalio.Sdk.StockNameQuery.StockNameCache.instance.GetStockNameByType(security, Weldalio.Sdk.StockNameType.SecurityName) ?? DisplayCode;
+        }
+
+        /// <summary>The symbol: "EXCHANGE.instrument", or the instrument alone when no exchange is given.</summary>
+        public override string ToString()
+        {
+            return Exchange.Length == 0 ? InstrumentId : Exchange + "." + InstrumentId;
+        }
+
         /// <summary>The variety of the contract: the letters its instrument id begins with ("au" for au1910).</summary>
         public string GetVarietyCode()
         {

@@ -170,6 +170,25 @@ namespace Jalsavan.Sdk
             };
         }
 
+        /// <summary>Whether the contract is its variety's main contract (as MainContractClass keeps them).</summary>
+        public static bool IsMainContract(ContractInfo contract)
+        {
+            return contract != null && MainContractClass.Getinstance().IsMainContract(ConvertSymbolToSecurity(contract.Symbol));
+        }
+
+        /// <summary>
+        /// The quotes' market code and security code of a trading symbol (the security
+        /// ConvertSymbolToSecurity finds); false, with both empty, when it stands for none.
+        /// </summary>
+        public static bool GetJALSAVANMarketCode(Code_F code, out string marketCode, out string securityCode)
+        {
+            var security = ConvertSymbolToSecurity(code?.ToString());
+            bool found = !Security.IsNullOrBad(security);
+            marketCode = found ? security.Market.ToString() : string.Empty;
+            securityCode = found ? security.Code.ToString() : string.Empty;
+            return found;
+        }
+
         /// <summary>
         /// The security a trading symbol ("rb2501", or "SHFE.rb2501" with its exchange) stands
         /// for: in the markets of its exchange (all of them when it names none), the first whose

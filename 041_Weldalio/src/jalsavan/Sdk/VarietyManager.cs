@@ -40,6 +40,12 @@ namespace Jalsavan.Sdk
             }
         }
 
+        /// <summary>The trade unit (quantity a lot) of the contract's variety; 1 for a variety not held.</summary>
+        public static double GetTradeUnit(Code_F code)
+        {
+            return VarietyInfos.TryGetValue(code.GetVarietyCode(), out var variety) && variety.TradeUnit > 0 ? variety.TradeUnit : 1;
+        }
+
         /// <summary>
         /// The varieties of a reply by their code (the first of a code that stands twice); empty
         /// for an empty reply, one whose code is not 0, or one without a data list.

@@ -130,6 +130,8 @@ namespace Flight.Base
         public string Symbol { get; set; }
         public string ContractName { get; set; }
         public ProductClass ProductClass { get; set; }
+        /// <summary>品种代码: the letters the contract's instrument id begins with</summary>
+        public string VarietyCode => new Jalsavan.Sdk.Code_F(Symbol).GetVarietyCode();
         /// <summary>合约乘数</summary>
         public int Lots { get; set; }
         /// <summary>最小变动价位</summary>

@@ -14,5 +14,16 @@ namespace Flight.Base
         public double TradeUnit { get; set; }
         /// <summary>是否有夜盘</summary>
         public bool IsNightTrading { get; set; }
+        /// <summary>品种名称 ("螺纹钢")</summary>
+        public string Name { get; set; }
+        /// <summary>品种类别: the key of its lot setting</summary>
+        public string Type { get; set; }
+        /// <summary>交易所</summary>
+        public Exchange_F Market { get; set; }
+        public ProductClass ProductClass { get; set; }
+        /// <summary>交易单位的单位 ("吨")</summary>
+        public string UnitName { get; set; }
+        /// <summary>报价单位 ("元/吨")</summary>
+        public string PriceUnit { get; set; }
     }
 }

@@ -35,6 +35,15 @@ namespace Flight.Sdk
             Store(isGlobal).SetValue(key, value);
         }
 
+        /// <summary>
+        /// The signed-in person's default order lots of a variety type (of that product class),
+        /// kept under "Lots/{class}/{type}"; empty when none is set.
+        /// </summary>
+        public string GetLotsByVariety(string type, Flight.Base.ProductClass productClass)
+        {
+            return GetValue($"Lots/{productClass}/{type}", string.Empty);
+        }
+
         private personal_center Store(bool isGlobal)
         {
             if (isGlobal)
