@@ -54,5 +54,22 @@ namespace Weldalio.Tests.Trading
                 (contracts[1].Symbol, contracts[1].Exchange, contracts[1].ProductClass));
             Assert.Equal(("90004322", "90004322"), (contracts[2].Symbol, contracts[2].ContractName));
         }
+
+        [Fact]
+        public void A_trading_symbol_gives_its_quotes_codes_and_the_name_the_search_box_shows()
+        {
+            var future = new Security(Markets.ShangHaiFutures, "ag2412");
+            DataPool.MergeDataTable(future, new Dictionary<QuoteField, object> { [QuoteFields.security_name] = "白银2412" });
+
+            Assert.True(QuerySupport.GetJALSAVANMarketCode(new Code_F("SHFE.ag2412"), out var market, out var code));
+            Assert.Equal(future, new Security(market, code));
+            Assert.Equal("白银2412", new Code_F("SHFE.ag2412").GetChineseName());
+            Assert.Equal(("SHFE.ag2412", "ag2412"), (new Code_F(" SHFE.ag2412 ").ToString(), new Code_F("SHFE.ag2412").DisplayCode));
+
+            Assert.False(QuerySupport.GetJALSAVANMarketCode(new Code_F("DCE.ag2412"), out market, out code));
+            Assert.Equal((string.Empty, string.Empty), (market, code));
+            Assert.Equal("zz2501", new Code_F("SHFE.zz2501").GetChineseName());
+            Assert.True(Code_F.BadValue.IsBad);
+        }
     }
 }
