@@ -12,7 +12,7 @@ namespace Weldalio.CompositeControl.Contorls
         TargetSecurity = 1,
         /// <summary>A contract to move a position to: symbol and contract name.</summary>
         RePositionSecurity = 2,
-        /// <summary>A contract to trade (the strategy window's variety picker).</summary>
-        TradeSecurity = 3,
+        /// <summary>A contract to trade (the strategy window's variety picker, which lists several product classes): the positioning layout, the only one with a multi-class form.</summary>
+        TradeSecurity = Positioning,
     }
 }
