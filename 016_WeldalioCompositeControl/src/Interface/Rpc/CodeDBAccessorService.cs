@@ -15,7 +15,7 @@ namespace Weldalio.Interface.Rpc
     /// </summary>
     public class CodeDBAccessorService : ICodeDBAccessorService
     {
-        /// <summary>The entry whose quotes code or trading code is the code (any case); null when none is held.</summary>
+        /// <summary>The entry whose trading code (with or without its exchange) is the code, in any case; null when none is held.</summary>
         public CodeModel GetCodeModel(string code)
         {
             if (string.IsNullOrEmpty(code))
