@@ -27,7 +27,7 @@ namespace Weldalio.CompositeControl.NewsWindow
                 // clears it so the next call builds a fresh window.
                 if (_cefWinform == null)
                 {
-                    _webWindow = new WeldalioWindow(useWinTheme: true, releaseInstanceProject: false);
+                    _webWindow = new WeldalioWindow(true, false);
                     _webWindow.EnableEscapeQuit();
                     _cefWinform = new CefWPFBrowser(DispatchType.WeldalioCef, DispatchType.Quote, DispatchType.Util, DispatchType.CefExternal, DispatchType.Passport,
                         DispatchType.Session)
