@@ -90,8 +90,8 @@ namespace Weldalio.NanoApps.LegacyPages
             {
                 { "ComponentId", ComponentId },
                 { "ComponentName", ComponentName },
-                { "共同板块",await (block_list as SecurityGridWidget)?.GetPluginContext()},
-                { "相似个股",await (stock_list as SecurityGridWidget)?.GetPluginContext()},
+                { "共同板块",await (block_list as IClawContext)?.GetPluginContext()},
+                { "相似个股",await (stock_list as IClawContext)?.GetPluginContext()},
                 { "Description", $"{Security}的AI相似个股" },
             };
         }

@@ -330,7 +330,7 @@ namespace Weldalio.NanoApps.LegacyPages
                     // is queried.
                     if (tokens.Length > 1)
                     {
-                        var gpdm = tokens.Contains("HK") ? string.Join("", tokens.Reverse().ToList()) : tokens.FirstOrDefault() ?? "";
+                        var gpdm = tokens.Contains("HK") ? string.Join("", Enumerable.Reverse(tokens).ToList()) : tokens.FirstOrDefault() ?? "";
                         query_json = new CodeListReplyData(await DataCenterExtension.RequestQuerySecuritiesV2(Weldalio.Sdk.NewProtocol.DataCenter, gpdm));
                     }
                     else

@@ -1,6 +1,6 @@
 using Weldalio.Api.Quotes;
-using Weldalio.Api.Quotes.Args;
 using Weldalio.Context;
+using Weldalio.Core;
 using Weldalio.Core.Common;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
@@ -26,8 +26,8 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Size = Weldalio.LayoutManager.Size;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -1,5 +1,3 @@
-using Apm;
-using CurrentContext;
 using Weldalio;
 using Weldalio.Context;
 using Weldalio.Core;
@@ -26,6 +24,10 @@ using System.Windows.Input;
 using System.Windows.Interop;
 using System.Windows.Threading;
 using static Weldalio.Sdk.Helpers;
+using BratenorMouseInput = Weldalio.Sdk.BratenorMouseInput;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -13,6 +13,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using IBlockSettable = Weldalio.Context.IBlockSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using StockWarn = Weldalio.Sdk.StockWarn;
 namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>

@@ -12,7 +12,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using static Weldalio.Sdk.QuotationPageModel;
+using StockWarn = Weldalio.Sdk.StockWarn;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -25,10 +25,14 @@ using Weldalio.Plugin.Interface;
 using Weldalio.Sdk.StockWarn;
 using static System.Windows.Forms.AxHost;
 using System.Windows.Interop;
-using static Weldalio.NanoApps.Qx6.Util.TableColumnConfig;
 using Weldalio.Widgets;
 using IBlockSettable = Weldalio.Context.IBlockSettable;
 using Block = Weldalio.Core.Block;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
@@ -155,11 +159,11 @@ namespace Weldalio.NanoApps.LegacyPages
 
 
 
-            var info_tab = Weldalio.Sdk.Controls.TabItemHelp.MakeTemp("Product.Info", null, border);
+            var info_tab = TabItemHelp.MakeTemp("Product.Info", null, border);
             info_tab.Name = "资讯";
             border.AddItem(info_tab);
 
-            MarketAnalysisTag = Weldalio.Sdk.Controls.TabItemHelp.MakeTemp("Product.MarketAnalysis", null, border);
+            MarketAnalysisTag = TabItemHelp.MakeTemp("Product.MarketAnalysis", null, border);
             border.AddItem(MarketAnalysisTag);
 
             var dp = new DockPanel();

@@ -1,4 +1,3 @@
-using Weldalio.Api.Basic;
 using Weldalio.Core;
 using Weldalio.Core.Data;
 using Weldalio.Core.DataModel;
@@ -18,7 +17,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
-using TransientHandler;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

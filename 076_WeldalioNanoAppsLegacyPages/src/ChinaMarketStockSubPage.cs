@@ -25,6 +25,10 @@ using static Weldalio.Sdk.Controls.BelongsWindow;
 using Weldalio.ContextImpl;
 using Weldalio.Widgets;
 using Weldalio.DataVisualization.Interface;
+using BratenorMouseInput = Weldalio.Sdk.BratenorMouseInput;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

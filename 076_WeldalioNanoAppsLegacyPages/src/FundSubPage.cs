@@ -7,13 +7,13 @@ using Weldalio.Sdk.Plugin;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using DrawLineLib;
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Weldalio.Plugin.Interface;
+using Weldalio.Core;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Weldalio.Api.Quotes.Pub;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
@@ -22,6 +21,8 @@ using Weldalio.Table;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Newtonsoft.Json;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using StockWarn = Weldalio.Sdk.StockWarn;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

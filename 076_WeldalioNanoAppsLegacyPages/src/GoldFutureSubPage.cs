@@ -230,7 +230,7 @@ namespace Weldalio.NanoApps.LegacyPages
             if (right_layouter != null)
             {
                 // IsBigger is tested first, so if both flags are true the width is 290, not 300.
-                right_layouter.Width = Fonts.IsBigger ? 290 : Fonts.IsBiggest ? 300 : 252;
+                right_layouter.Width = Theme.Fonts.IsBigger ? 290 : Theme.Fonts.IsBiggest ? 300 : 252;
             }
         }
     }

@@ -16,6 +16,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using StockWarn = Weldalio.Sdk.StockWarn;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

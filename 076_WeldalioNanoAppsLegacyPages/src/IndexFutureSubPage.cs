@@ -35,6 +35,9 @@ namespace Weldalio.NanoApps.LegacyPages
     {
         Widget brief_board;
 
+        /// <summary>The chart grid the CME tips point at.</summary>
+        private Widget _mainChartGroup => ChartGridModule;
+
         public IndexFutureSubPage(string Key)
         {
             this.page_name = Key;
@@ -218,7 +221,7 @@ namespace Weldalio.NanoApps.LegacyPages
             {
                 // The right column here is wider than on the gold page: 402 at the biggest font
                 // size, otherwise 350.
-                right_layouter.Width = Fonts.IsBiggest ? 402 : 350;
+                right_layouter.Width = Theme.Fonts.IsBiggest ? 402 : 350;
             }
         }
 

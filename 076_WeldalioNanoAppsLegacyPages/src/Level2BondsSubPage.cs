@@ -215,7 +215,7 @@ namespace Weldalio.NanoApps.LegacyPages
             grid.Children.Add(bid_ask_rank_buy_board);
             Grid.SetColumn(bid_ask_rank_buy_board, 1);
 
-            bid_ask_rank_tag = Weldalio.Sdk.Controls.TabItemHelp.MakeTemp("Product.Queue", grid, appendix_tab);
+            bid_ask_rank_tag = TabItemHelp.MakeTemp("Product.Queue", grid, appendix_tab);
             appendix_tab.AddItem(bid_ask_rank_tag);
             // PreviewMouseDown runs before the tab switches, so the height adjustment happens
             // ahead of the selection change.

@@ -38,6 +38,11 @@ using System.Windows.Threading;
 using System.Windows.Media.Animation;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using BratenorMouseInput = Weldalio.Sdk.BratenorMouseInput;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using Ellipse = System.Windows.Shapes.Ellipse;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

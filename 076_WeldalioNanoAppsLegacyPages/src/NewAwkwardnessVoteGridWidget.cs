@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using Weldalio.Core.Common;
 using System.Text.Json;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
@@ -115,7 +116,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 widgetETF.CastGroup = WidgetGroups.NoGroup;
                 (widgetETF as IBoardTypeSettable).SetBoardType(GridIdentity.CreateGridIdentity((GridBoardTypes)167, ""));
                 (widgetETF as IBlockSettable).Block = DataModel.Business.Blocks.ETFHoldSharesStock;
-                (widgetETF as IBoardTypeSettable).SetDefaultFields(DataModel.Business.QuoteFields.ETF_ZJZ, SortOrder.Descending);
+                (widgetETF as IBoardTypeSettable).SetDefaultFields(QuoteFields.ETF_ZJZ, SortOrder.Descending);
                 (widgetETF as IFrozenColumnCountSettable).SetFrozenColumnCount(6);
                 (widgetETF as IFunctionSettable).weldalio_func = weldalio_function.命名;
                 (widgetETF as IFunctionSettable).weldalio_func = weldalio_function.代码;
@@ -187,7 +188,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 foreach (var data in ETFHoldSharesStockDatas)
                 {
                     Dictionary<Field, object> realTimeDictData = new Dictionary<Field, object>();
-                    realTimeDictData.Add(DataModel.Business.QuoteFields.ETF_ZJZ, data.NumRate);
+                    realTimeDictData.Add(QuoteFields.ETF_ZJZ, data.NumRate);
                     // Dictionary.Add throws on a duplicate security. A reply that lists one
                     // holding twice therefore ends in the catch and shows the empty-data tip.
                     realTimeData.Add(data.security, realTimeDictData);

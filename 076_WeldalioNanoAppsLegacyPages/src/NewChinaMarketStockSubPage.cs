@@ -20,6 +20,7 @@ using Newtonsoft.Json.Linq;
 using Weldalio.Core.DataModel;
 using System.Windows.Ink;
 using System.Windows.Threading;
+using StockWarn = Weldalio.Sdk.StockWarn;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

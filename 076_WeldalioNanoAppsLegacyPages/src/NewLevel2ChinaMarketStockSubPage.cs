@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
-    public class NewLevel2ChinaMarketStockSubPage : Weldalio.Sdk.QuotationSubPage, Weldalio.Sdk.ModuleModel.ISubPageHandlers
+    public class NewLevel2ChinaMarketStockSubPage : QuotationSubPage, Weldalio.Sdk.ModuleModel.ISubPageHandlers
     {
         Weldalio.Sdk.ModuleModel.Widget bid_ask_board;
         Weldalio.Sdk.ModuleModel.Widget info_box;
@@ -275,7 +276,7 @@ namespace Weldalio.NanoApps.LegacyPages
             Weldalio.Sdk.system_variable_instance.instance.DicPageNameToIndicator[page_name] = candleindicator;
 
             var chartGroup = MakeChartContainer();
-            Weldalio.Sdk.DrawLineTools_instance.instance.AddChartGroupToPageName(page_name, chartGroup);
+            Weldalio.Common.DrawLineTools_instance.instance.AddChartGroupToPageName(page_name, chartGroup);
             return chartGroup;
         }
 
@@ -457,12 +458,12 @@ namespace Weldalio.NanoApps.LegacyPages
             var rank = Weldalio.Sdk.ModuleModel.ModuleHost.CreateWidget(Weldalio.Sdk.ModuleModel.WidgetKeys.Rank);
             rank.CastGroup = Weldalio.Sdk.ModuleModel.WidgetGroups.InLayout;
             rank.Loaded += this.AddDefaultSecurity;
-            this.bid_ask_rank_tag = Weldalio.Sdk.Controls.TabItemHelp.MakeTemp("Product.Queue", rank, appendix_tab);
+            this.bid_ask_rank_tag = TabItemHelp.MakeTemp("Product.Queue", rank, appendix_tab);
             appendix_tab.AddItem(this.bid_ask_rank_tag);
-            this.info_tag = Weldalio.Sdk.Controls.TabItemHelp.MakeTemp("Product.Info", null, appendix_tab);
+            this.info_tag = TabItemHelp.MakeTemp("Product.Info", null, appendix_tab);
             appendix_tab.AddItem(this.info_tag);
 
-            this.info_YanBao = Weldalio.Sdk.Controls.TabItemHelp.MakeTemp("Product.YanBao", null, appendix_tab);
+            this.info_YanBao = TabItemHelp.MakeTemp("Product.YanBao", null, appendix_tab);
             info_YanBao.Name = "研报";
             // The research report tab is added only when that function is enabled. The default is
             // enabled.
@@ -471,16 +472,16 @@ namespace Weldalio.NanoApps.LegacyPages
                 appendix_tab.AddItem(info_YanBao);
             }
 
-            this.info_industry_tag = Weldalio.Sdk.Controls.TabItemHelp.MakeTemp("Product.InfoIndustry", null, appendix_tab);
+            this.info_industry_tag = TabItemHelp.MakeTemp("Product.InfoIndustry", null, appendix_tab);
             info_industry_tag.Name = "行业资讯";
             appendix_tab.AddItem(info_industry_tag);
 
-            this.relative_quotation_tag = Weldalio.Sdk.Controls.TabItemHelp.MakeTemp("Product.RelativeQuotation", null, appendix_tab);
+            this.relative_quotation_tag = TabItemHelp.MakeTemp("Product.RelativeQuotation", null, appendix_tab);
             relative_quotation_tag.Name = "关联报价";
             relative_quotation_tag.IsTabStop = false;
             appendix_tab.AddItem(relative_quotation_tag);
 
-            this.AI_similarity_tag = Weldalio.Sdk.Controls.TabItemHelp.MakeTemp("Product.AISimilarity", null, appendix_tab);
+            this.AI_similarity_tag = TabItemHelp.MakeTemp("Product.AISimilarity", null, appendix_tab);
             var tabAIHeader = new System.Windows.Controls.Label();
             this.AI_similarity_tag.Header = tabAIHeader;
             tabAIHeader.SetResourceReference(System.Windows.Controls.ContentControl.ContentProperty, "Product.AISimilarity");

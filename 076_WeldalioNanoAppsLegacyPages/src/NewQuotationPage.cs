@@ -85,7 +85,7 @@ namespace Weldalio.NanoApps.LegacyPages
             this.TrendIndicator = Weldalio.Sdk.IndicatorConfigManager.Instance.GetTrendIndicators(page_name);
             this.CandleIndicator = Weldalio.Sdk.IndicatorConfigManager.Instance.GetCandleIndicators(page_name);
             this.ChartGridModule = base.MakeChartContainer();
-            Weldalio.Sdk.DrawLineTools_instance.instance.AddChartGroupToPageName(page_name, this.ChartGridModule);
+            Weldalio.Common.DrawLineTools_instance.instance.AddChartGroupToPageName(page_name, this.ChartGridModule);
             return this.ChartGridModule;
         }
 

@@ -26,6 +26,11 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorKeyInput = Weldalio.Sdk.BratenorKeyInput;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

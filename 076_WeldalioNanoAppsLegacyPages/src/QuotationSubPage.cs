@@ -227,6 +227,30 @@ namespace Weldalio.NanoApps.LegacyPages
         }
 
         /// <summary>
+        /// Adds the news tab to a page's bottom container, as the fund page makes its own: the news
+        /// box in the layout's link group under "Product.Info", opening the folded container when
+        /// clicked. Returns the news box (null when the module host has none).
+        /// </summary>
+        protected Widget AddNewsBoxTab(WidgetContainer container)
+        {
+            var info_box = ModuleHost.CreateWidget(WidgetKeys.NewsBox);
+            if (info_box == null)
+                return null;
+            info_box.CastGroup = WidgetGroups.InLayout;
+            var info_tag = TabItemHelp.MakeTemp("Product.Info", null, container);
+            info_tag.Content = info_box;
+            info_tag.Name = "资讯";
+            container.Items.Add(info_tag);
+            info_tag.PreviewMouseDown += (sender, e) => set_tag_height(container);
+            info_tag.IsVisibleChanged += (sender, e) =>
+            {
+                if (!(bool)e.NewValue)
+                    tab_index = 0;
+            };
+            return info_box;
+        }
+
+        /// <summary>
         /// Opens the folded bottom container on the tab it showed; true when it had to be opened.
         /// </summary>
         public bool set_tag_height(WidgetContainer tabcontrol)
@@ -322,6 +346,20 @@ namespace Weldalio.NanoApps.LegacyPages
         {
             if (ChartGridModule is IQuotationChartSet chart)
                 chart.dock_grid = grid;
+        }
+
+        /// <summary>
+        /// The chart tab and period the page shows, handed on to the page the layout switches to.
+        /// </summary>
+        public SubPageInfo get_current_page_info()
+        {
+            return new SubPageInfo { chart_info = (ChartGridModule as IQuotationChartSet)?.chart_info };
+        }
+
+        public void set_page_info(SubPageInfo info)
+        {
+            if (ChartGridModule is IQuotationChartSet chart && info?.chart_info != null)
+                chart.chart_info = info.chart_info;
         }
 
         /// <summary>

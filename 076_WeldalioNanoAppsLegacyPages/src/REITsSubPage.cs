@@ -22,6 +22,7 @@ using Weldalio.Sdk.StockWarn;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.EventAggragetor;
 using Weldalio.Sdk.Misc;
+using Weldalio.Core;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

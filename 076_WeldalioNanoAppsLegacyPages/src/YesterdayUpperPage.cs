@@ -12,6 +12,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using StockWarn = Weldalio.Sdk.StockWarn;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -1,6 +1,8 @@
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk.Controls;
 using Weldalio.NanoApps.LegacyPages;
 using System;
 using System.Collections.Generic;

@@ -17,6 +17,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
@@ -196,8 +197,8 @@ namespace Weldalio.NanoApps.LegacyPages
             {
                 { "ComponentId", ComponentId },
                 { "ComponentName", ComponentName },
-                { "Blocks",await (block_list as SecurityGridWidget)?.GetPluginContext()},
-                { "Security",await (stock_list as SecurityGridWidget)?.GetPluginContext()},
+                { "Blocks",await (block_list as IClawContext)?.GetPluginContext()},
+                { "Security",await (stock_list as IClawContext)?.GetPluginContext()},
                 { "Description", $"{security}的关联报价" },
             };
         }

@@ -75,5 +75,15 @@ namespace Weldalio.UI.Attach
         /// 禁止 (a text refused by the content check): the red X
         /// </summary>
         Forbidden = Failure,
+
+        /// <summary>
+        /// 重要 (the CME expiry and renewal tips): the big warning icon
+        /// </summary>
+        Important = BigWarning,
+
+        /// <summary>
+        /// 礼物 (the CME free-trial claim tip; Ruling 3: the next free number, shown without an icon of its own, as Hot)
+        /// </summary>
+        Gift = WarnDarkCircleFilled + 1,
     }
 }

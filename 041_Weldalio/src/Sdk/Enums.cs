@@ -166,6 +166,7 @@ namespace Weldalio.Sdk
         // The same inputs under the names other callers use.
         None = none,
         DoubleClick = d_click,
+        double_click = d_click,
         // The header menus' name for a (left) click.
         LeftClick = click,
         Single = click,
@@ -201,6 +202,11 @@ namespace Weldalio.Sdk
         SHORTCUT_BUTTON = click,
         // Voyager's main widget's name for the same shortcut key pressed.
         ShortcutKeys = SHORTCUT_BUTTON,
+        // The quotation sub-pages' names (076 BeiJingASubPage, ChinaIndexSubPage; Ruling 3): the mouse over a panel, no
+        // input, a key pressed.
+        SHOW_QUOTEABOUT = hover,
+        DO_NOTHING = none,
+        KeyDown = SHORTCUT_BUTTON,
     }
 
     public enum ChartGroupBarTypes

@@ -69,5 +69,10 @@ namespace Weldalio.Sdk
         /// Shows or hides the moving-average lines of the chart shown (the quotation page's toggle).
         /// </summary>
         void change_ma_show();
+
+        /// <summary>
+        /// The selected chart tab and its period, as a sub-page hands it on to the next one.
+        /// </summary>
+        ChartInfo chart_info { get; set; }
     }
 }

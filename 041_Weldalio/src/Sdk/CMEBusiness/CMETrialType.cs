@@ -17,6 +17,9 @@ namespace Weldalio.Sdk.CMEBusiness
         /// <summary>
         /// 查询错误
         /// </summary>
-        Error 
+        Error ,
+        // The names the index-futures sub-page asks under: not yet trialled, and trialled with the trial over.
+        NotTrialedYet = Untrialed,
+        AlreadyTrialedAndInValid = Trialed
     }
 }

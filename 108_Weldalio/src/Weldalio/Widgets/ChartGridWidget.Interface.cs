@@ -25,6 +25,8 @@ namespace Weldalio.Widgets
 
         object IQuotationChartSet.cur_statistic => get_cur_statistic();
 
+        ChartInfo IQuotationChartSet.chart_info { get => get_chart_info(); set => set_chart_info(value); }
+
         /// <summary>Raised with the security the grid moved to, for the window that holds it.</summary>
         public event SendSecurityInfoMessage SendProcessMessage;
 
