@@ -70,5 +70,7 @@ namespace Weldalio.Core
     Extend = 23,
     /// <summary>The class of the plain fields that the trade client's quote requests name (no file gives its number: the next free one).</summary>
     Simple = 24,
+    /// <summary>The cash (spot) market's class, as the AI-similarity page looks its columns up: the stock class.</summary>
+    cash = Stock,
   }
 }

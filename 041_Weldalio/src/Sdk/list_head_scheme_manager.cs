@@ -132,6 +132,15 @@ namespace Weldalio.Sdk
             return defs.Any() ? defs : GetSystemItemsDefs(GridBoardTypes.default_type);
         }
 
+        /// <summary>
+        /// Where the row-number column ("排序", see EnsureSortColumn) stands among a grid's columns;
+        /// -1 when its columns have none (the related-quote grids then lay out without it).
+        /// </summary>
+        public int GetOrderIndex(GridIdentity gridIdentity)
+        {
+            return GetItemsDefs(gridIdentity).FindIndex(it => it.FieldName == "排序");
+        }
+
         /// <summary>The columns of list un_selecttype (what may be added) that the board does not show yet.</summary>
         public List<IDDtos> GetItemsDefs(GridBoardTypes type, GridBoardTypes un_selecttype)
         {
