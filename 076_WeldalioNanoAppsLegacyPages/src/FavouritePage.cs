@@ -27,12 +27,16 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 
-using static Weldalio.Sdk.Controls.BarEventArgs;
+using Weldalio.CompositeControl;
 using Weldalio.Table.BaseModel;
 
 using Weldalio.Sdk.ModuleModel;
 
 using Weldalio.Widgets;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BlockBarCommand = Weldalio.CompositeControl.BlockBarCommand;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 
 namespace Weldalio.NanoApps.LegacyPages
