@@ -1,4 +1,5 @@
 using Weldalio.NanoApps.LegacyPages;
+using static Weldalio.NanoApps.LegacyPages.TabNames;
 
 namespace Product.B2B.RalriVik
 {
