@@ -4,7 +4,6 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Weldalio.Core;
-using Weldalio.Core.Auth.V1;
 
 namespace Product.B2B
 {
@@ -32,15 +31,6 @@ namespace Product.B2B
         /// allows passing a single path.
         /// </summary>
         Task<Dictionary<string, List<Security>>> ParseToAccountSecuritiesDictionaryAsync(params string[] filePaths);
-    }
-
-    public interface IAuthCenterB2BManager
-    {
-        Task<AuthTokenV1> AuthAsync(AuthLoginTokenV1 loginToken);
-
-        WeituoHelper Helper { get; set; }
-
-        List<AuthCenterItemB2B> AuthCenterUrlList { get; set; }
     }
 
     public interface IAuthCenterSpecial
