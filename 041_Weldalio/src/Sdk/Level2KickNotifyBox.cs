@@ -56,7 +56,7 @@ namespace Weldalio.Sdk
 
 
 
-        public Image GetResImage(string path)
+        public static Image GetResImage(string path)
         {
             System.Windows.Media.Imaging.BitmapImage bitImg = new System.Windows.Media.Imaging.BitmapImage(new Uri(AppDomain.CurrentDomain.BaseDirectory + path));
             var img = new Image()

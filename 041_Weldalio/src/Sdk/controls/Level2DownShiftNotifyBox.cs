@@ -166,7 +166,7 @@ namespace Weldalio.Sdk.Controls
             Image img = Level2KickNotifyBox.GetResImage("res/warning_normal.png");
             ImageLabel.Content = img;
             // The icon spans both rows of column 0, with title and content stacked in column 1.
-            MessageGrid.AddElement(ImageLabel, 0, 0, rowSpan: 2);
+            MessageGrid.AddElement(ImageLabel, 0, 0, row_span: 2);
 
             #endregion
 
@@ -237,7 +237,7 @@ namespace Weldalio.Sdk.Controls
                 {
                     marketList = newDownShiftMarkets.ToList();
                 }
-                Logger.Info("降档市场为" + String.Join(',', marketList));
+                Logger.Info("降档市场为" + String.Join(",", marketList));
                 // Pages are reset directly first, then the same change is published for any other
                 // listeners.
                 foreach (var downShiftPage in DownShiftPages)
@@ -327,7 +327,7 @@ namespace Weldalio.Sdk.Controls
                 // UpLoadAuthCenterDownShiftMarket; GetDownShiftList must run before KickDown or
                 // the previous (or empty) value is sent. With tags {"HS_L2","ZJ_L2"} both open,
                 // this becomes "HS_L2,ZJ_L2".
-                _strDownShiftMarket = string.Join(',', needDownGradeMarketList);
+                _strDownShiftMarket = string.Join(",", needDownGradeMarketList);
             }
             return needDownGradeMarketList;
         }
