@@ -1,5 +1,6 @@
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineLib.ConfigModels;
+using Weldalio.Measurablity;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Tip;
@@ -58,7 +59,7 @@ namespace Product.Voyager.Injection
             _authResponse = null;
             string response = await DrawlineUtil.DrawlineHttpCommonRequestAsync(
                 Weldalio.DataVisualization.Interface.IDrawLineHttpHelper.HttpMethod.POST,
-                "https://auth.example/lgt/publish/auth/api/post/publish/check");
+                "https://auth.example/lgt/publish/auth/api/post/publish/check", "application/json", string.Empty, string.Empty);
             // True only when the body is non-empty and deserializes into the response model.
             return !string.IsNullOrEmpty(response) && JsonHelper.DeserializeObject(response, ref _authResponse);
         }
