@@ -10,7 +10,7 @@ namespace Weldalio.Tests.Charting
 {
     /// <summary>
     /// The multi-day trend asks the trade client for a day's buy/sell points with the account the
-    /// charts show; the auction panes read the interval-data reply's values per code.
+    /// charts show (set from the client's account message, dropped at its logout); the auction panes read the interval-data reply's values per code.
     /// </summary>
     public class TradeClientRequestTests
     {
@@ -30,6 +30,24 @@ namespace Weldalio.Tests.Charting
             Assert.Equal("20240105", request.SelectSingleNode("param/date").InnerText);
             Assert.Equal("123456", request.SelectSingleNode("param/zjzh").InnerText);
             Assert.Equal("88", request.SelectSingleNode("param/qsid").InnerText);
+        }
+
+        [Fact]
+        public void ClientsAccountMessageSetsTheChartsAccountUntilLogout()
+        {
+            var manager = TradePointManager.instance;
+            manager.ParseCnadleBSAccountInfo("sync_state=13&qsid=88&zjzh=123456&button_clicked=51");
+
+            Assert.Equal("88", manager.CANDLEQSID);
+            Assert.Equal("123456", manager.CANDLEZJZH);
+            Assert.Equal("88123456", manager.CandleZjzh);
+
+            manager.Clear(true);
+            Assert.Equal("88123456", manager.CandleZjzh);
+
+            manager.Clear();
+            Assert.Null(manager.CANDLEQSID);
+            Assert.Equal(string.Empty, manager.CandleZjzh);
         }
 
         [Fact]

@@ -14,6 +14,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.Sdk.Util;
 using Weldalio.UI.Controls;
+using Weldalio.UI.Controls.Windows;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System.Diagnostics;
@@ -218,7 +219,7 @@ namespace Product.Voyager
                     }
                     else
                     {
-                        var pluginTitleBar = FindChildByType(xx, typeof(PrefabComponent.UI.PluginTitleBar)) as PrefabComponent.UI.PluginTitleBar;
+                        var pluginTitleBar = FindChildByType(xx, typeof(Weldalio.Plugins.PluginTitleBar)) as Weldalio.Plugins.PluginTitleBar;
                         if (pluginTitleBar != null)
                         {
                             var titleLabelText = pluginTitleBar.TitleLabel?.Content?.ToString();

@@ -1,0 +1,19 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// Forgetting the parameters read from the users' indicator files (written from its caller, Voyager's
+    /// McpComponent, which calls it after importing those files): each pack's per-period parameters and
+    /// lines are dropped, so the next ask reads the files again.
+    /// </summary>
+    public partial class IndicatorParamterManager
+    {
+        public void ClearCache()
+        {
+            foreach (var setParamter in DefualtParamterDic.Values)
+            {
+                setParamter.ParamDic.Clear();
+                setParamter.LineInfoDic.Clear();
+            }
+        }
+    }
+}
