@@ -11,7 +11,7 @@ namespace Weldalio.Sdk
     /// Plays beeps and spoken text in order on a single background loop. Each request added to the
     /// queue releases the signal once.
     /// </summary>
-    public class VoicePlayer
+    public class VoicePlayer : IAsyncDisposable
     {
         private bool _isHasTestVoice = false;
         private bool _isSpeechSupported;
@@ -116,6 +116,16 @@ namespace Weldalio.Sdk
 
         }
         
+        /// <summary>
+        /// Stops the playback loop (as StopTaskAsync) and frees its signals; the player is not used again.
+        /// </summary>
+        public async ValueTask DisposeAsync()
+        {
+            await StopTaskAsync().ConfigureAwait(false);
+            _playbackSignal.Dispose();
+            _beepSemaphore.Dispose();
+        }
+
         private async Task PlaybackLoopAsync()
         {
             Logger.Info("后台播放线程已启动。", true);

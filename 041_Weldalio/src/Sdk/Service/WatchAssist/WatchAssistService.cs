@@ -292,7 +292,7 @@ namespace Weldalio.Sdk.Service.WatchAssist
             {
                 try
                 {
-                    var Replied = new RealtimeReplyData(await NewProtocol.DataCenter.RequestMarketSecurityListV2(market, 0, 9999, QuoteFields.security_name));
+                    var Replied = new RealtimeReplyData(await NewProtocol.DataCenter.RequestMarketSecurityListV2(market, 0, 9999, QuoteFields.security_name, SortOrder.Ascend));
                     if (Replied.data == null)
                         Logger.Error($"初始化市场 {market} 缓存时，返回数据为空。");
                 }
@@ -577,7 +577,7 @@ namespace Weldalio.Sdk.Service.WatchAssist
             {
                 string jsonContent = File.ReadAllText(filePath);
                 List<WatchAssistBlockConfig> wconfig_list = null;
-                bool res = JsonHelper.DeserializeObject(jsonContent, out wconfig_list);
+                bool res = JsonHelper.DeserializeObject(jsonContent, ref wconfig_list);
                 if (!res)
                 {
                     return new List<Security>();
