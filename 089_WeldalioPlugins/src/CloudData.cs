@@ -5,7 +5,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 using System.Net.Http;
 using System.Windows;
-using static Weldalio.Plugins.Telsatix.TelsatixData;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Weldalio.Plugins;
