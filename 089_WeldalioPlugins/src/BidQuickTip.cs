@@ -13,6 +13,8 @@ using System.Windows;
 using System.Windows.Controls;
 using static Weldalio.Widgets.BidAskBoard.BidAskConstDefine;
 
+using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 namespace Weldalio.Plugins
 { 
     public class BidQuickTip  

@@ -26,6 +26,9 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
+using bid_count_show_type = Weldalio.Sdk.bid_count_show_type;
+using IQuickTipFullSpeedInterface = Weldalio.Widgets.BidAskBoard.IQuickTipFullSpeedInterface;
+using security_list_base_infomation = Weldalio.Widgets.FuturePro.security_list_base_infomation;
 namespace Weldalio.Plugins
 {	
 	public partial class FullSpeedBoard : Grid, ISecuritySettable, IBidAskDateReplyed, IQuickTipFullSpeedInterface

@@ -26,6 +26,7 @@ using Weldalio.LayoutManager.Interface;
 using Weldalio.Table.BaseModel;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
+using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
 namespace Weldalio.Plugins
 {
     public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptions, NewBidAskBoardMTGeneralSettings, NewBidAskBoardMTSecureSettings>,

@@ -17,10 +17,11 @@ using Weldalio.Widgets;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Weldalio.DataVisualization;
-using BratenorThemeVersion = Weldalio.Sdk.Theme.Bratenor.V1;
 using Weldalio.UI.Controls;
 using Button = System.Windows.Controls.Button;
 
+using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 namespace Weldalio.Plugins
 {
     /// <summary>

@@ -30,12 +30,11 @@ using Weldalio.Sdk.Trade;
 using System.Windows.Forms;
 using Weldalio.Context.Interface;
 using Form = System.Windows.Forms.Form;
-using DockStyle = Weldalio.Core.DockStyle;
-using KeyEventArgs = Garnonex.PrefabLibrary.KeyEventArgs;
-using MouseEventArgs = Garnonex.PrefabLibrary.MouseEventArgs;
 using Microsoft.Extensions.Logging;
 using Weldalio.Context.Interface.MCP;
 
+using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 namespace Weldalio.Plugins
 {
     public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptions, NewBidAskBoardMTGeneralSettings, NewBidAskBoardMTSecureSettings>,

@@ -11,7 +11,6 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
-using DLTool = Weldalio.DrawLineLib.DrawLineTool;
 using Weldalio.Context.Interface;
 using Weldalio.Core.Common;
 using Weldalio.Core.DataModel;
@@ -32,19 +31,12 @@ using System.Linq.Expressions;
 using Weldalio.DataVisualization.Component;
 using Weldalio.Plugin.Interface;
 using Newtonsoft.Json;
-using BytellieInfo = MProteins.Contracts.BytellieInfo;
-using InnerTradeInfo = MProteins.Contracts.InnerTradeInfo;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
-using NewSecurityClinked = MProteins.Contracts.NewSecurityClinked;
-using NewSecurityClinkedReplyed = MProteins.Contracts.NewSecurityClinkedReplyed;
-using StockBytellieInfo = MProteins.Contracts.StockBytellieInfo;
-using TelListInfo = MProteins.Contracts.TelListInfo;
 using VerticalAlignment = System.Windows.VerticalAlignment;
-using StockChangeInfo = MProteins.Contracts.StockChangeInfo;
-using BankInfo = MProteins.Contracts.BankInfo;
 using Visibility = System.Windows.Visibility;
 using Weldalio.Core.Extension;
 
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 namespace Weldalio.Plugins
 {
 	public partial class NewBidAskBoardMTPlugin

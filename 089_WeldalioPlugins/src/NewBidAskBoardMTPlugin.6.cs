@@ -36,6 +36,8 @@ using Microsoft.Expression.Drawing.Core;
 using Microsoft.Xaml.Behaviors;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
+using bid_count_show_type = Weldalio.Sdk.bid_count_show_type;
+using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
 namespace Weldalio.Plugins
 {
     public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptions, NewBidAskBoardMTGeneralSettings,

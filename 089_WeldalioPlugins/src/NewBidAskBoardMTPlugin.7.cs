@@ -32,6 +32,8 @@ using Timer = System.Timers.Timer;
 
 using Weldalio.Plugin.Interface;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using bid_count_show_type = Weldalio.Sdk.bid_count_show_type;
+using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
 namespace Weldalio.Plugins
 {
     public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptions,

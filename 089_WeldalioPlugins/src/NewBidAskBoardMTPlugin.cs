@@ -41,6 +41,8 @@ using Weldalio.Plugin.Interface;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 // ReSharper disable InconsistentNaming
 
+using bid_count_show_type = Weldalio.Sdk.bid_count_show_type;
+using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
 namespace Weldalio.Plugins;
 
 [PluginGuid("1a0be915-c77e-49e3-983a-5644875f1218")]

@@ -27,11 +27,12 @@ using System.Runtime.ExceptionServices;
 using CommunityToolkit.Mvvm.ComponentModel;
 using Weldalio.Util;
 using System.Windows.Interop;
-using static Weldalio.Core.Constants.ProductConstants;
 using CommunityToolkit.Mvvm.Input;
 using static Weldalio.Plugins.NewBidAskBoardMTPlugin;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
+using bid_count_show_type = Weldalio.Sdk.bid_count_show_type;
+using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
 namespace Weldalio.Plugins
 {
     public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptions, NewBidAskBoardMTGeneralSettings, NewBidAskBoardMTSecureSettings>, ISecuritySettable, ITradeInterface, IBidAskDateReplyed, ISetFields, IQuickTipInterface, ISetHeaderVisibility, ISetBidAskBoardSpecial, IBidCountShowTypeSettable, IShieldFunctionSettable
