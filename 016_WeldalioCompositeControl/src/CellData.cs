@@ -47,6 +47,15 @@ namespace Weldalio.Sdk
         /// <summary>The column's visual (histogram, heat map) that the code cell draws beside the text.</summary>
         public Weldalio.Sdk.LineUp.IVisualData VisualData { get; set; }
 
+        /// <summary>The cell's background brush keys (the converter's IsChangeBackGroud: a limit-up fill), drawn in order.</summary>
+        public System.Collections.Generic.List<string> background_key;
+
+        /// <summary>Whether the text is drawn underlined (the security grid's limit-up and limit-down prices).</summary>
+        public bool isUnderline;
+
+        /// <summary>The text's side in the cell (the security grid's iwencai cells: text left, numbers right).</summary>
+        public Weldalio.Table.BaseModel.ColumnAlignment Alignment;
+
         /// <summary>
         /// Only text and colour key are set; field, background, extra and the sticky note stay
         /// unset until assigned.

@@ -484,6 +484,8 @@ namespace Weldalio.Core
 		/// AH股溢价
 		/// </summary>
 		public static QuoteField AH_PREMIUM { get; } = DataModelConstants.GetQuoteField(2597, TradeClass.Stock);
+		/// <summary>The security grid's name for the A/H premium.</summary>
+		public static QuoteField ah_premium_rate => AH_PREMIUM;
 		/// <summary>
 		/// 深圳成指贡献
 		/// </summary>

@@ -38,6 +38,9 @@ namespace Weldalio.Context
 
 				// The checker's names for the same two apps (it sends them as TextBasedLineDraw and SearchBox).
 				TextCellLineDraw = TextBasedLineDraw,
-				SearchAds = SearchBox
+				SearchAds = SearchBox,
+			// The smart stock pick's names: its strategy name and its iwencai search (the strategy name and search apps).
+			iWenCai = StrategyNameEdit,
+			iWenCaiSearch = StrategySearch
 		}
 }

@@ -36,5 +36,8 @@ namespace Weldalio.Core
     STRING = String,
     /// <summary>The option board's name for 32-bit whole numbers (its days-left column).</summary>
     FieldDataTypeInt32 = Int32,
+      // The security grid's names: a number, and raw bytes (Ruling 3: the next free number).
+      NUMERIC = Floating,
+      BINARY = 14,
   }
 }

@@ -70,5 +70,10 @@ namespace Weldalio.Core
     Extend = 23,
     /// <summary>The class of the plain fields that the trade client's quote requests name (no file gives its number: the next free one).</summary>
     Simple = 24,
+      // The security grid's names for a share's class (A shares, equity, the normal cash trade) and its text columns' own class (Ruling 3: the next free number).
+      A = Stock,
+      EQUITY = Stock,
+      CASH_NORMAL = Stock,
+      Str = 25,
   }
 }

@@ -21,6 +21,11 @@ namespace Weldalio.Table.BaseModel
         DataAPI,
         /// <summary>The row-number column a favourites' scheme leads with (the next free number).</summary>
         排序,
+        /// <summary>A column of several numbers (the security grid's; the next free number).</summary>
+        DoubleArray,
+        /// <summary>The smart stock pick's iwencai and Telsatix-indicator columns (the next free numbers).</summary>
+        Wencai,
+        TelsatixIc,
     }
 
     public enum ColumnAlignment
@@ -31,6 +36,7 @@ namespace Weldalio.Table.BaseModel
         Center = 3,
         // The names the 108 table's header and helper test an alignment by (none: not set).
         none = Auto, RIGHT = Right, CENTER = Center,
+        Default = Auto,
     }
 
     public enum FieldValueColor
@@ -69,6 +75,13 @@ namespace Weldalio.Table.BaseModel
         COMMON,
         /// <summary>The name the Wencai cells give the colour by the value's sign against zero.</summary>
         ZeroColor = rise_fall_by_zero,
+        // The security grid's names (108 SecurityGridWidget): no colour and its coloured-text column (the next free
+        // numbers), the colour by the sign against zero.
+        No_Color = 32,
+        CaiZiDuan = 33,
+        Number_By_Zero = rise_fall_by_zero,
+        // The smart stock pick's colour of an iwencai column's second value (the next free number).
+        COLOR_INDEX_VALUE2 = 34,
     }
 
     public enum FieldValueFormat
@@ -136,6 +149,15 @@ namespace Weldalio.Table.BaseModel
         ENumTipsStopBkType, // rise/latest columns that also show the stop mark (stop_brand)
         /// <summary>The name the Wencai cells give the percentage format.</summary>
         Percentage = percentage,
+        // The security grid's names (108 SecurityGridWidget): a whole number, the rise rate, the trading-halt and
+        // the full-code columns' formats (the next free numbers), a percentage.
+        Integer = 61,
+        RiseRate = 62,
+        Stop = 63,
+        FullCode = 64,
+        Percent = percentage,
+        // The smart stock pick's default format: text (the value 0's format).
+        DEFAULT = text,
     }
 
     public enum SchemePreviewStates

@@ -75,5 +75,8 @@ namespace Weldalio.UI.Attach
         /// 禁止 (a text refused by the content check): the red X
         /// </summary>
         Forbidden = Failure,
+        // The security grid's names for the failure and success icons.
+        Bad = Failure,
+        Right = Success,
     }
 }

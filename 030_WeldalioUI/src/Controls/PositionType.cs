@@ -38,6 +38,9 @@ namespace Weldalio.UI.Controls
         /// <summary>
         /// 自定义框
         /// </summary>
-        Custom
+        Custom,
+        // The limit-up grid's note bubble: above its target (the bubble's side) and aligned to its left (the alignment).
+        TopCenter = Top,
+        TopLeft = Left,
     }
 }

@@ -294,6 +294,15 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// The security grid's form for an action in the given page: the action's names only, a click as the
+        /// in-page form of the same shape (Bratenor.InPage) records it.
+        /// </summary>
+        public void SendActionAnywhere(int id, string page, string[] args)
+        {
+            SendActionAnywhere(id, page, BratenorInputDevice.mouse, BratenorUserInput.click, BratenorBurying.action, args ?? new string[0]);
+        }
+
+        /// <summary>
         /// 发送基于当前页面的操作, 可以为任意大层级的页面，页面名称类似“行情页.资金流向图.八档快照.路径”(包括路径)
         /// </summary>
         public void SendActionInPage(int id, BratenorInputDevice op_type, BratenorUserInput input_type, BratenorBurying burying_type, params string[] action_name)

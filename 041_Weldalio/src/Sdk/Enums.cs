@@ -106,6 +106,10 @@ namespace Weldalio.Sdk
         FuturePro_ExpressNews = show,
         // The ranking integration's name for the plain action of its tab and shortcut (076 RankingIntegration, Ruling 3).
         PARAM_HANDS_OUT = action,
+        // The security grid's names: the plain action of a click, and no type.
+        CLG79 = action,
+        yes = action,
+        Empty = None,
     }
 
     public enum BratenorInputDevice
@@ -201,6 +205,9 @@ namespace Weldalio.Sdk
         SHORTCUT_BUTTON = click,
         // Voyager's main widget's name for the same shortcut key pressed.
         ShortcutKeys = SHORTCUT_BUTTON,
+        // The security grid's names: a key let go, a button clicked (Ruling 3: a click for the button; next free for the key).
+        Button_Click = click,
+        KeyUp = 11,
     }
 
     public enum ChartGroupBarTypes
@@ -591,6 +598,13 @@ namespace Weldalio.Sdk
         industry_debt_model, concept_debt_model, industry_list_model,
         // The annual-report earnings pool's board (108 AchievementExpectedIncreaselPoolWidget; Ruling 3: the next free number).
         AnnualReportEarnings,
+        // The security grid's boards (108 SecurityGridWidget; Ruling 3: the next free numbers; None is no list).
+        A_COLUMN, BoardType_customstock, BoardType_sharstock, C2, CustomBlock, CustomMyFavourite, CustomStrategy,
+        Financial_opvalue, Financial_opvalue_no_du, Future, Futures, Futures_LNG, GLOBAL_QUOTE_LIST, New, ScreenBoard,
+        SecurityHqbGrid, Stock, WencaiFormula, abnormalstock, store_block,
+        // The limit-up pools' boards (the limit-up list, consecutive boards, limit-down, sprint, opened boards; next free).
+        涨停列表, 连板池, 跌停板, 涨停冲刺, 开板池,
+        None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,
     }

@@ -14,6 +14,8 @@ namespace Weldalio.Sdk
         RetrunToTabPanel,
         TabSelectionChanged,
         TabFirstSelected,
-        SelectionChanged
+        SelectionChanged,
+        // What the security grid tells a mini app (108 SecurityGridWidget; Ruling 3: the next free numbers).
+        ChangeStock, FutureStock, MA_Info_GetHoldingStockValid, newstock
     }
 }

@@ -37,6 +37,20 @@ namespace Weldalio.Sdk
         /// <summary>A Beijing exchange stock whose code was switched (the 北交所存量切换 block).</summary>
         public bool IsBeiJingToggle(Security security) => IsInBlock(Blocks.BeiJingToggle, security);
 
+        /// <summary>A small public-offering bond (the xiaogongmu_bonds block; the security grid marks it "Q").</summary>
+        public bool IsXiaoGongMu(Security security) => IsInBlock(Blocks.xiaogongmu_bonds, security);
+
+        /// <summary>
+        /// The security's board mark for the margin-trading column: "KCDR" for a CDR on the STAR market, "CDR" for
+        /// another CDR, "K" for a STAR share, else empty (Ruling 4: the marks the security grid tests).
+        /// </summary>
+        public string GetSymbol(Security security)
+        {
+            if (IsCdrSecurity(security))
+                return IsKCBSecurity(security) ? "KCDR" : "CDR";
+            return IsKCBSecurity(security) ? "K" : string.Empty;
+        }
+
         /// <summary>A Hong Kong security of the CNY-traded block (人民币 counter).</summary>
         public bool IsHKCNYSecurity(Security security) => security != null && security.Market.IsOneOfHongkong() && IsInBlock(Blocks.RMB, security);
 

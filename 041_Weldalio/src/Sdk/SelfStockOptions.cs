@@ -11,5 +11,7 @@ namespace Weldalio.Sdk
         NeedNotifyChanged = 2,
         /// <summary>The user centre's sync when its pop-up opens with local changes (next free flag, Ruling 3).</summary>
         Replace = 4,
+        // Sync the list with the server now (the security grid's; Ruling 3: the next free flag).
+        Sync = 8,
     }
 }

@@ -13,5 +13,16 @@ namespace Weldalio.Sdk
         // next free number; no mark sort applies to it).
         default_sort = DefaultSort,
         self_sort = 3,
+        // The security grid's names: the same sorts; the list's reversed order, a column's current sort, by
+        // security type and by the block manager's order (Ruling 3: the next free numbers).
+        None = DefaultSort,
+        sort_number = NumberCheckSort,
+        sort_color = ColorCheckSort,
+        SORT_BY_CUSTOM = self_sort,
+        mysort = self_sort,
+        reversesort = 4,
+        CurrentSort = 5,
+        securityType = 6,
+        BlockManage = 7,
     }
 }

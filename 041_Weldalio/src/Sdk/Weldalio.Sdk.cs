@@ -548,6 +548,10 @@ namespace Weldalio.Sdk.ModuleModel
 		Price = 85,
 		// Named by BottomPanel's index labels; next free.
 		QuoteDynamic = 86,
+		// The security grid's names: no colour, by the sign against zero, and its coloured-text column (next free).
+		No_Color = None,
+		Number_By_Zero = rise_fall_by_zero,
+		CaiZiDuan = 87,
 	}
 	
 	/// <summary>
@@ -788,5 +792,12 @@ namespace Weldalio.Sdk.ModuleModel
 		// security's decimals.
 		Symbol = QFWZAF,
 		Base = QFWPriceType,
+		// The security grid's names: a whole number, a percentage; the rise rate, the trading-halt and the full-code
+		// columns' own formats (next free).
+		Integer = d0,
+		Percent = percentage,
+		RiseRate = 155,
+		Stop = 156,
+		FullCode = 157,
 	}
 }

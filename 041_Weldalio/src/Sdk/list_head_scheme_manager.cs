@@ -102,6 +102,29 @@ namespace Weldalio.Sdk
             return Boards().SelectMany(it => it.Schemes).FirstOrDefault(it => it.ID == schemeId);
         }
 
+        /// <summary>The board's columns: the user's scheme of its name, else its system columns (the security grid's reset).</summary>
+        public List<IDDtos> GetUserOrSystemItemsDefs(GridBoardTypes type)
+        {
+            return GetItemsDefs(type.ToString());
+        }
+
+        /// <summary>How many schemes the user keeps (none: the grids fall back to the system's columns).</summary>
+        public int GetUserItemsDefsCount()
+        {
+            return userSchemes.Value.Count;
+        }
+
+        /// <summary>
+        /// A column's field: the iwencai or Telsatix field it carries, else the quote field of its id and name;
+        /// none for no column.
+        /// </summary>
+        public static Weldalio.Core.Field ParseField(IDDtos column)
+        {
+            if (column == null)
+                return null;
+            return column.RelatedObj as Weldalio.Core.Field ?? new Weldalio.Core.QuoteField((uint)column.RealID, column.FieldName);
+        }
+
         public bool IsContains(string boardTypeName)
         {
             return GetSchemeById(boardTypeName) != null;

@@ -83,5 +83,11 @@ namespace Weldalio.Sdk
         product_adapter = 58,
         // A block picked in the security's belongs list (108 SecurityBelongsWidget; Ruling 3: the next free number).
         SAB = 59,
+        // The security grid's sources of a jump (108 SecurityGridWidget; Ruling 3: the next free numbers).
+        enter = 60,
+        from_menu_chart = 61,
+        price_volume_distribution = 62,
+        security_block = 63,
+        whole_market = 64,
     }
 }

@@ -25,6 +25,9 @@ namespace Weldalio.Context.Misc
 				/// <summary>
 				/// 更新名称
 				/// </summary>
-				Update=4
+				Update=4,
+			// The smart stock pick's names: a block created, a block's content updated.
+			CREATE = Add,
+			UPDATECONTENT = Update
 		}
 }

@@ -19,5 +19,10 @@ namespace Weldalio.Core
         none = None,
         NONE = None,
         no = None,
+        // The security grid's exclusions (ChiNext, STAR, ST and STAR, long options; Ruling 3: the next free flags).
+        NotCyb = 16,
+        NotKcb = 32,
+        ExcludeSTAndStar = 64,
+        EXCLUDE_BLOCK_LONGOPT = 128,
     }
 }

@@ -21,5 +21,7 @@ namespace Weldalio.Core
         BLOCK_ID = ByBlockIds,
         codeAndBlockId = ByCodesAndBockIds,
         BOTH = ByCodesAndBockIds,
+        // The security grid's exclusion of one-stop lists (Ruling 3: the next free number).
+        EXCLUDE_ONE_STOP = 4,
     }
 }

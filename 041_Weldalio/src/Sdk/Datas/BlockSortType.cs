@@ -6,6 +6,9 @@ namespace Weldalio.Sdk.Datas
     public enum BlockSortType
     {
         TableSort,
-        SideBarJump
+        SideBarJump,
+        // The security grid's names: a table's sort, and a block's list from the HTTP block service (Ruling 3: the next free number).
+        normal = TableSort,
+        HttpBlock = 2,
     }
 }

@@ -29,5 +29,9 @@ namespace Weldalio.Sdk.Datas
         OK,
         ERROR_OUT_TIME,
         ERROR_NOT_FOUND,
+        // The security grid's names for the same results.
+        Success = OK,
+        SortedTimeOut = ERROR_OUT_TIME,
+        NO_DATA = ERROR_NOT_FOUND,
     }
 }

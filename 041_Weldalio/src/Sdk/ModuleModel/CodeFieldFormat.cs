@@ -22,6 +22,16 @@ namespace Weldalio.Sdk.ModuleModel
         /// <summary>
         /// The same date form with the extra digits the name shows.
         /// </summary>
-        CodeDataTimeyyyyMMddmm //DataTime YYYYMMDDmm
+        CodeDataTimeyyyyMMddmm, //DataTime YYYYMMDDmm
+        // The security grid's names: the same text, number and date forms, a yyyy-MM-dd HH:mm:ss time, and
+        // its own code columns' kinds (Ruling 3: the next free numbers).
+        Code = CodeString,
+        Double = CodeDouble,
+        YYMDTime = CodeDataTimeyyyyMMdd,
+        YYMDHMSTime = 4,
+        Num = 5,
+        BlueFlag = 6,
+        Remark = 7,
+        ShortCode = 8,
     }
 }

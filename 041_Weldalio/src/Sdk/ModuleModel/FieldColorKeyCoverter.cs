@@ -450,6 +450,20 @@ namespace Weldalio.Sdk.ModuleModel
         /// <summary>
         /// Only Normal consults the user's list colour settings.
         /// </summary>
+        /// <summary>
+        /// A column definition's colour rule (<see cref="IDDtos.Color"/>, the table's enum) as the rule of the
+        /// same name here; a name that this enum lacks is the plain colour.
+        /// </summary>
+        public static FieldValueColor ToSdkColor(Weldalio.Table.BaseModel.FieldValueColor color)
+        {
+            return Enum.TryParse(color.ToString(), out FieldValueColor sdk) ? sdk : FieldValueColor.plain;
+        }
+
+        public static string Convert(Security security, Field id, IReadOnlyDictionary<Field, object> fields_data, Weldalio.Table.BaseModel.FieldValueColor cell_color, ConvertStatus convertStatus = ConvertStatus.Normal)
+        {
+            return Convert(security, id, fields_data, ToSdkColor(cell_color), convertStatus);
+        }
+
         public enum ConvertStatus
         {
             //正常的着色
@@ -457,7 +471,9 @@ namespace Weldalio.Sdk.ModuleModel
             //不是系统着色
             NotSystemSet = 2,
             //实时行情的着色（统计表的证券行），不读用户的列表着色
-            RealTime = 3
+            RealTime = 3,
+            //表格单元格的着色（证券表格的单元格，同正常着色；Ruling 3: the next free number）
+            Format = 4
         }
     }
 }

@@ -1330,6 +1330,25 @@ namespace Weldalio.Sdk.ModuleModel
         }
 
 
+
+        /// <summary>
+        /// A column definition's format (<see cref="IDDtos.Format"/>, the table's enum) as the format of the
+        /// same name here; a name that this enum lacks formats as text.
+        /// </summary>
+        public static FieldValueFormat ToSdkFormat(Weldalio.Table.BaseModel.FieldValueFormat format)
+        {
+            return Enum.TryParse(format.ToString(), out FieldValueFormat sdk) ? sdk : FieldValueFormat.text;
+        }
+
+        public static List<string> IsChangeBackGroud(Weldalio.Core.Security security, Weldalio.Core.Field id, IDictionary<Weldalio.Core.Field, object> fields_data, Weldalio.Table.BaseModel.FieldValueColor cell_color)
+        {
+            return IsChangeBackGroud(security, id, fields_data, FieldColorKeyCoverter.ToSdkColor(cell_color));
+        }
+
+        public static string Convert(Weldalio.Core.Security security, Weldalio.Core.Field id, IReadOnlyDictionary<Weldalio.Core.Field, object> fields_data, Weldalio.Table.BaseModel.FieldValueFormat cell_format)
+        {
+            return Convert(security, id, fields_data, ToSdkFormat(cell_format));
+        }
     }
     #endregion
 }

@@ -130,5 +130,11 @@ namespace Weldalio.Sdk.ModuleModel
         DoubleClick,
         USTDDoubleClick,
         DeleteCode,
+        // The security grid's functions (108 SecurityGridWidget; Ruling 3: the next free numbers).
+        MainPlate, MoneyFlow, OverBoundsForce, SecuritiesScreening, SelfstockPage, WELDALIO_FUNCTION_GET_SPECIAL_QUANTIZATION,
+        _market_heat_index, business_type_rise_ratio, call_put_option, mainfollow, mm_stk_intro, optimal, option_exe_price,
+        ranged_quote, stock_rate, toplist_beb, total_member_ranking, wind_curve, first_overview,
+        // The limit-up grid's switches (108 ChangeGridWidget; Ruling 3: the next free numbers).
+        super_pen, key_elf, flexible_operator,
     }
 }

@@ -19,5 +19,8 @@ namespace Weldalio.Sdk.Controls
 		colse = FuturesExit + 1,
 		// The drawing widget's name for the yes/no pair.
 		YesNo = yes_or_no,
+		// The security grid's names for the one-button box.
+		OnlyOk = yes,
+		message_box_confirm = yes,
 	}
 }

@@ -50,6 +50,8 @@ namespace Weldalio.Core.Interfaces.DataAccess.Business
         /// <summary>The names the older news-flash provider gives the last two.</summary>
         ParsingError = ClientParseMessageError,
         CommunicationError = HttpContentIsNullError,
+        /// <summary>The smart stock pick's name for TimeOut.</summary>
+        BussinessTimeOut = TimeOut,
     }
 
     /// <summary>

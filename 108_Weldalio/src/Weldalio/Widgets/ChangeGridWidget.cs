@@ -30,6 +30,9 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using Block = Weldalio.Core.Block;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Widgets
 {
@@ -305,6 +308,12 @@ namespace Weldalio.Widgets
             return filds.ToString();
         }
 
+        /// <summary>The limit-up grid of its module (ChangeGridModule): the pool buttons over the change list.</summary>
+        public ChangeGridWidget(ViewableModule parent_module) : base(parent_module)
+        {
+            CreateDefaultLayout();
+        }
+
         public void CreateDefaultLayout()
         {
             Label lbl_limitup_list = new Label()
@@ -397,7 +406,7 @@ namespace Weldalio.Widgets
             ChangeSecurityGridWidgetBlockAndType(SelectedBlock, SelectedStrategy);
         }
 
-        public async Task<(List<Security>, RealtimeReplyData, int)> Request(bool needRequestTotal)
+        public async Task<(List<Security> Securities, RealtimeReplyData IndexResult, int Total)> Request(bool needRequestTotal = false)
         {
             List<Security> resultSecurities = new List<Security>();
             Dictionary<Security, Dictionary<Core.Field, object>> resultFieldData = new Dictionary<Security, Dictionary<Core.Field, object>>();

@@ -43,8 +43,10 @@ using QuotationReplyDelayEventHandler = Weldalio.Widgets.B2B.QuotationReplyDelay
 using IwencaiHeaderEventHandler = Weldalio.Widgets.B2B.IwencaiHeaderEventHandler;
 using TelsatixField = Weldalio.Sdk.Datas.Telsatix.TelsatixField;
 
-using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
-using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using FieldValueColor = Weldalio.Table.BaseModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Table.BaseModel.FieldValueFormat;
+using StockNameCache = Weldalio.Sdk.StockNameQuery.StockNameCache;
+using Weldalio.Sdk.Datas.Telsatix;
 
 namespace Weldalio.Widgets
 {
@@ -261,26 +263,26 @@ namespace Weldalio.Widgets
                     ColumnDefinitions?.Clear();
                     IwencaiFields.Clear();
                     
-                    foreach (Field field in value)
+                    foreach (Field @field in value)
                     {
-                        if (field is IwencaiField || field is TelsatixField)
-                            IwencaiFields.Add(field);
-                        else if ((QuoteField)field == QuoteFields.OptionalTime ||
-                                 (QuoteField)field == QuoteFields.OptionalPrice ||
-                                 (QuoteField)field == QuoteFields.OptionalProfit)
+                        if (@field is IwencaiField || @field is TelsatixField)
+                            IwencaiFields.Add(@field);
+                        else if ((QuoteField)@field == QuoteFields.OptionalTime ||
+                                 (QuoteField)@field == QuoteFields.OptionalPrice ||
+                                 (QuoteField)@field == QuoteFields.OptionalProfit)
                         {
-                            LocalDealFields.Add(field);
+                            LocalDealFields.Add(@field);
                         }
                         
 
 
-                        if (DataColumnIndexs.ContainsKey(field))
+                        if (DataColumnIndexs.ContainsKey(@field))
                         {
                             count++;
                             continue;
                         }
-                        DataColumnIndexs[field] = count;
-                        ColumnDefinitions[field] = GridReleatedWidget.CurrentHeadList[count - 1];
+                        DataColumnIndexs[@field] = count;
+                        ColumnDefinitions[@field] = GridReleatedWidget.CurrentHeadList[count - 1];
 
                         try
                         {

@@ -40,8 +40,8 @@ using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
 using SortArgs = Weldalio.Core.SortArgs;
 
-using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
-using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using FieldValueColor = Weldalio.Table.BaseModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Table.BaseModel.FieldValueFormat;
 
 namespace Weldalio.Widgets
 {
@@ -388,7 +388,7 @@ namespace Weldalio.Widgets
             }
             // The query text is appended as given, so the caller must pass it already URL-encoded.
             // At most 600 results are requested.
-            string response = await Globals.HttpGetStringAsync("http://zx.stockquery.example/i/index/index/app/19/?num=600&query=" + IwencaiParse + "&stock_suffix=number", ignoreCookies: false);
+            string response = await Globals.HttpGetStringAsync("http://zx.stockquery.example/i/index/index/app/19/?num=600&query=" + IwencaiParse + "&stock_suffix=number");
             try
             {
                 Newtonsoft.Json.Linq.JObject jsonData = Newtonsoft.Json.Linq.JObject.Parse(response);

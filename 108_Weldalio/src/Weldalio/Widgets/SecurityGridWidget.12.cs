@@ -166,9 +166,9 @@ namespace Weldalio.Widgets
 			{
 				push_job.Pushed -= DoSubScribeReply;
 			}
-			push_jobs.Stop();
+			push_jobs.ForEach(job => job.Stop());
 			push_jobs.Clear();
-            Weldalio.Sdk.GlobalTimers.Instance.UnRegistry(this);
+            Weldalio.Core.GlobalTimers.Instance.UnRegistry(this);
             _requestOptionArgTimer?.Stop();
         }
 
@@ -457,7 +457,7 @@ namespace Weldalio.Widgets
 				{
 					// Sorting by QuoteFields.zero registers the global timer with 3; PushStop
 					// unregisters it.
-					Weldalio.Sdk.GlobalTimers.Instance.Registry(this, 3);
+					Weldalio.Core.GlobalTimers.Instance.Registry(this, 3);
 				}
 
 				//每次执行1次 请求超盘期权 专用指标

@@ -34,6 +34,10 @@ using Weldalio.Util;
 using static Weldalio.Sdk.NewProtocol;
 
 using SortArgs = Weldalio.Core.SortArgs;
+using FocusBlockDataSevice = Weldalio.Common.FocusBlockDataSevice;
+using china_hongkong_compare_data = Weldalio.Common.china_hongkong_compare_data;
+using extrange_list_comparer = Weldalio.Common.extrange_list_comparer;
+using hk_ah_list_comparer = Weldalio.Common.hk_ah_list_comparer;
 
 namespace Weldalio.Widgets
 {
@@ -160,11 +164,11 @@ namespace Weldalio.Widgets
                 var primary_amount = (short)this.manager.portview_size;
 
                 var today_sort_args = new SortArgs(this.visible_begin, primary_amount,
-                    sort_order: this.sort_order_type,
+                    order: this.sort_order_type,
                     sort_by: sort_field);
                 var replydata_v2 =
                     new SortedCollectionReplyData(
-                        await DataCenter.RequestSortedSecuritiesV2(e,
+                        await NewProtocol.DataCenter.RequestSortedSecuritiesV2(e,
                             today_sort_args), today_sort_args);
                 this.SetScrollbarMaxvalue(replydata_v2.total);
                 this.done_realy_data(replydata_v2.securities);
@@ -283,7 +287,7 @@ namespace Weldalio.Widgets
                 {
 
                     var args = new SortArgs(visible_begin, (short)manager.portview_size,
-                        sort_order: this.sort_order_type,
+                        order: this.sort_order_type,
                         sort_by: QuoteFields.industry);
 
                     // The args carry visible_begin and the page size. The returned list is shown
@@ -307,7 +311,7 @@ namespace Weldalio.Widgets
         /// </summary>
         private async void request_compare_exchange_rate_sort_securites()
         {
-            var seclist = china_hongkong_compare_data.instance.all_security_list;
+            var seclist = china_hongkong_compare_data.instance.get_all_security_list();
             var codelist = new List<QuoteField>()
             {
                 QuoteFields.full_code,
@@ -333,7 +337,7 @@ namespace Weldalio.Widgets
                         _local_securities = stock_security;
                         if (price.TryValueAsDouble(out var exchange_rate))
                         {
-                            stock_security.AddRange(await china_hongkong_compare_data.instance.stock_list);
+                            stock_security.AddRange(await china_hongkong_compare_data.instance.get_stock_list());
                             stock_security.Sort(new extrange_list_comparer(exchange_rate, pushdata,
                                 this.sort_order_type == SortOrder.desc));
                             done_realy_data(stock_security.GetRange(visible_begin,
@@ -358,7 +362,7 @@ namespace Weldalio.Widgets
         /// </summary>
         private async void request_compare_hk_sort_securites()
         {
-            var seclist = china_hongkong_compare_data.instance.all_security_list;
+            var seclist = china_hongkong_compare_data.instance.get_all_security_list();
             var codelist = new List<QuoteField>()
             {
                 QuoteFields.ah_premium_rate
@@ -543,7 +547,7 @@ namespace Weldalio.Widgets
 
         void update_single_security_data(Security replied_security, Dictionary<Weldalio.Core.Field, object> fields_data)
         {
-            update_local_field_single_security_data(replied_security, fields_data);
+            _ = update_local_field_single_security_data(replied_security, fields_data, false);
         }
 
         /// <summary>

@@ -36,6 +36,7 @@ using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
 using TelsatixField = Weldalio.Sdk.Datas.Telsatix.TelsatixField;
+using china_hongkong_compare_data = Weldalio.Common.china_hongkong_compare_data;
 
 namespace Weldalio.Widgets
 {

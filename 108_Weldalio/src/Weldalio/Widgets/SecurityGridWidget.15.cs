@@ -57,7 +57,7 @@ using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
 using ReplyData = Weldalio.Sdk.ReplyData;
 
-using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using FieldValueFormat = Weldalio.Table.BaseModel.FieldValueFormat;
 
 namespace Weldalio.Widgets {
     public partial class SecurityGridWidget : Widget, ISecuritiesSettable, IFieldsSettable, ISecurityCastable, IBlockSettable, ISecuritySettable, ISpecialTemp, ISecurityGridConfigurable, IMarketSupportable, IFunctionSettable, ILocalSecuritiesSettable, IFavoriteSchemeSettable, IBoardTypeSettable, IBoardTypeSettable2, IBelongsLocation, IConstituentStock, IGridConf, IMiniAppConfig, ISecondCastGroup, IIndexSettable, IScollToSpecifyIndex, IMainAndFollow, ISetStockPoolDataSettable, IShanghaiFuturesGettabe, IWeekEventLanguage, IChangeCodeNotify, ILocalDataSettable, INotSupportSortFieldsSettable, ISecuritiesChangedable, IGotoMainWindow, IFrozenColumnCountSettable, IResetColumnSettable, ISecurityGridConfig, ISetSecurityGridUI, ISecurityGridVScrollPositionChanged, IInjectMenus, ISmallWindowConfig, ILocalSecuritiesCallBackAble, INewThemeColorChangedInterface, IOverlapFunction, IStoreBlockSettable, ITimerCallBackSettable, ICellShowProvider, ICustomBusinessCast, IMcpGetDataInterface, ISealedContainerInterface, IClawContext {
@@ -399,7 +399,7 @@ namespace Weldalio.Widgets {
             }
 
             var settables =
-                ParentLogicModuleGroupObject.FindLogicWigetChildren<ISecuritySettable>();
+                Weldalio.Sdk.Util.LogicTreeHelpers.FindLogicWigetChildren<ISecuritySettable>(ParentModuleGroupObject);
             cast_sercurity_internal(settables, param_security);
             WarnController.Instance.Security = this.followcode;
         }
@@ -599,7 +599,7 @@ namespace Weldalio.Widgets {
 
             // The block goes to every groupable visual child of the layout except this one,
             // whatever its cast group.
-            foreach (var widget in this.ParentLayout.FindVisualWigetChildren<IBlockSettable>()) {
+            foreach (var widget in Weldalio.Sdk.Util.VirtualTreeHelpers.FindVisualWigetChildren<IBlockSettable>(this.ParentLayout)) {
                 if (widget is IGroupable && widget as IGroupable != this) {
                     widget.Block = block_id;
                 }

@@ -30,6 +30,8 @@ using Weldalio.Context.Interface.MCP;
 using IFieldsSettable = Weldalio.Context.IFieldsSettable;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
+using TelsatixField = Weldalio.Sdk.Datas.Telsatix.TelsatixField;
+using Weldalio.Sdk.Util;
 
 namespace Weldalio.Widgets
 {

@@ -31,6 +31,7 @@ using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
 using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
 using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using china_hongkong_compare_data = Weldalio.Common.china_hongkong_compare_data;
 
 namespace Weldalio.Widgets
 {
@@ -99,7 +100,7 @@ namespace Weldalio.Widgets
         /// </summary>
         private async System.Threading.Tasks.Task __handle_ymc_order()
         {
-            List<Security> stock_list = await china_hongkong_compare_data.instance.stock_list;
+            List<Security> stock_list = await china_hongkong_compare_data.instance.get_stock_list();
             // When the list is null there is nothing to sort. Sorting by AH premium is also
             // skipped here.
             if (stock_list == null || this.sort_field.Equals(QuoteFields.AH_PREMIUM))
@@ -117,7 +118,7 @@ namespace Weldalio.Widgets
                 // The comparison list replaces the local securities before sorting, so the sort
                 // runs over the whole list.
                 this._local_securities = stock_list;
-                var result_info = await Weldalio.Sdk.Datas.SortHelper.SecuriteisSortedAsync(this._local_securities, args, isOrdered: true);
+                var result_info = await Weldalio.Sdk.Datas.SortHelper.SecuriteisSortedAsync(this._local_securities, args, isSortAll: true);
                 await handle_goto_security_list(result_info.Securities.ToList(), true);
             }
             else if ((int)tag.FieldID < 0)//X小于0降序排序，按点击第一列的逆序输出

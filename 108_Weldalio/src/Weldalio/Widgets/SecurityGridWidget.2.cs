@@ -436,7 +436,7 @@ namespace Weldalio.Widgets
                     // is attached at most once across repeated Loaded events.
                     if (scrollView is null)
                     {
-                        scrollView = CommonHelpers.FindVisualChild<ScrollViewer>(this.data_grid, "DG_ScrollViewer");
+                        scrollView = Weldalio.Sdk.CommonHelpers.FindVisualChild<ScrollViewer>(this.data_grid, "DG_ScrollViewer");
                         if (scrollView != null)
                         {
                             scrollView.ScrollChanged += new ScrollChangedEventHandler(this.scrollView_ValueChanged);

@@ -13,7 +13,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Plugin;
 using Weldalio.Table;
 using Weldalio.UI;
-using Weldalio.UI.Controls;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -39,6 +38,9 @@ using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 using PageNames = Weldalio.Context.Misc.PageNames;
+using good_future_compare_data = Weldalio.Common.good_future_compare_data;
+using WeldalioWindow = Weldalio.UI.Controls.WeldalioWindow;
+using static Weldalio.UI.Controls.ControlExtension;
 
 namespace Weldalio.Widgets
 {
@@ -162,12 +164,12 @@ namespace Weldalio.Widgets
 
                 // The multi-stock page is opened first, both when no compare widget exists and
                 // when the current one is not named "window".
-                if (Weldalio.Sdk.ModuleModel.CompareManager.Instance.CurStockCompareWidget == null)
+                if (CompareManager.Instance.CurStockCompareWidget == null)
                 {
                     ModuleHost.Product.MainWidget.GotoPage(PageNames.MultiStockPage);
                 }
 
-                if (Weldalio.Sdk.ModuleModel.CompareManager.Instance.CurStockCompareWidget.Name != "window")
+                if (CompareManager.Instance.CurStockCompareWidget.Name != "window")
                 {
                     ModuleHost.Product.MainWidget.GotoPage(PageNames.MultiStockPage);
                 }
@@ -199,12 +201,12 @@ namespace Weldalio.Widgets
 					return;
 				}
 
-                if (Weldalio.Sdk.ModuleModel.CompareManager.Instance.CurStockCompareWidget == null)
+                if (CompareManager.Instance.CurStockCompareWidget == null)
                 {
                     ModuleHost.Product.MainWidget.GotoPage(PageNames.MultiStockPage);
                 }
 
-                if (Weldalio.Sdk.ModuleModel.CompareManager.Instance.CurStockCompareWidget.Name != "window")
+                if (CompareManager.Instance.CurStockCompareWidget.Name != "window")
                 {
                     ModuleHost.Product.MainWidget.GotoPage(PageNames.MultiStockPage);
                 }
@@ -232,12 +234,12 @@ namespace Weldalio.Widgets
 					return;
 				}
 
-                if (Weldalio.Sdk.ModuleModel.CompareManager.Instance.CurStockCompareWidget == null)
+                if (CompareManager.Instance.CurStockCompareWidget == null)
                 {
                     ModuleHost.Product.MainWidget.GotoPage(PageNames.MultiStockPage);
                 }
 
-                if (Weldalio.Sdk.ModuleModel.CompareManager.Instance.CurStockCompareWidget.Name != "window")
+                if (CompareManager.Instance.CurStockCompareWidget.Name != "window")
                 {
                     ModuleHost.Product.MainWidget.GotoPage(PageNames.MultiStockPage);
                 }
@@ -512,7 +514,7 @@ namespace Weldalio.Widgets
                 BratenorData.add_cur_to_module_op("goto_page", BratenorInputDevice.Keyboard, BratenorUserInput.KeyUp);
                 // The F10 action is queued on the dispatcher so it runs after this key event has
                 // finished.
-                await Dispatcher.BeginInvoke(new Action(bsx));
+                await Dispatcher.BeginInvoke(new Action(GotoQuotationPageF10));
                 return;
             }
             else if (e.Key == Key.F1)
@@ -582,9 +584,9 @@ namespace Weldalio.Widgets
 			, ImmutableHashSet<QuoteField> options)
 		{
 			// Without any sort column nothing is fetched and the method returns null.
-			if (grid_sort_args.Sortings.Count != 0)
+			if (grid_sort_args.Field != null)
 			{
-				IEnumerable<DataResponseV2> rsp_v2 = await request_all_securities_v2(options.To<Weldalio.Core.QuoteFields>());
+				IEnumerable<DataResponseV2> rsp_v2 = await request_all_securities_v2(options.ToList());
 				var reply = new RealtimeReplyData(rsp_v2, new List<QuoteField>{sort_field as QuoteField}, null);
 				// For the futures price spread sort, these three index rows are removed so that
 				// only futures are ranked.
@@ -594,7 +596,7 @@ namespace Weldalio.Widgets
 					reply.data.Remove(Security.FromString("USHI1B0905"));
 					reply.data.Remove(Security.FromString("USZI399300"));
 				}
-				var sortResult = good_future_compare_data.instance.OrderBy(reply.data, grid_sort_args);
+				var sortResult = good_future_compare_data.instance.OrderBy(reply.data, new Weldalio.Core.SortArgs(grid_sort_args.Begin, grid_sort_args.Count, grid_sort_args.Order, grid_sort_args.Field));
 				return new SortedCollectionReplyData(sortResult.Securities, sortResult.Total);
 			}
 

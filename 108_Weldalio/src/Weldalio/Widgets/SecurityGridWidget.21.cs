@@ -37,6 +37,8 @@ using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
 using SortArgs = Weldalio.Core.SortArgs;
+using good_future_compare_data = Weldalio.Common.good_future_compare_data;
+using market_future_compare_data = Weldalio.Common.market_future_compare_data;
 
 namespace Weldalio.Widgets
 {
@@ -63,7 +65,7 @@ namespace Weldalio.Widgets
                     // self or strategy, recent and held sources.
                     if (is_block_custom_sorting && !is_market_request)
                     {
-                        list = good_future_compare_data.instance.get_stock_list(_block);
+                        list = await good_future_compare_data.instance.get_stock_list(_block);
                     }
                     else if (is_market_custom_sorting)
                     {
@@ -73,7 +75,7 @@ namespace Weldalio.Widgets
                         {
                             Core.Market market = null;
                             get_block_market(_block, ref market);
-                            list = market_future_compare_data.instance.get_stock_list(market);
+                            list = await market_future_compare_data.instance.get_stock_list(market);
                         }
                     }
                     else if (is_MainContractorKind || is_quamevik_for_option || is_special_grid || useLocalSecurities)
@@ -100,7 +102,7 @@ namespace Weldalio.Widgets
                     }
                     else if (_block == Blocks.HoldStock)
                     {
-                        list = await TradeData.PositionManager.ToSecurities();
+                        list = await PositionManager.ToSecurities();
                     }
                     // An empty list, whether no branch matched or the chosen source had nothing,
                     // falls back to the server-sorted collection for the block, starting at
@@ -144,28 +146,10 @@ namespace Weldalio.Widgets
                             if (rsp_v2.All(rsp => rsp.IsBad))
                                 return false;
 
-                            //Sort
-                            var data = await Task.Run<Core.SortedCollectionReplyData>(() =>
-                            {
-                                var reply_datas = rsp_v2.ToReplyDatas();
-                                // The count comes from grid_sort_args, so a caller reaching this
-                                // path with the default null grid_sort_args throws here; the
-                                // exception is caught below and the method still returns true.
-                                var sorted = sort_datas_with_fnsh(reply_datas, new Tuple<QuoteField, SortDirectionV2, uint>(sort_field as QuoteField,
-                                                                  (SortDirectionV2)sort_order_type,
-                                                                  (uint)grid_sort_args.count_.rs), grid_sort_args);
-                                return new Core.SortedCollectionReplyData()
-                                {
-                                    total = sorted.total,
-                                    securities = (from d in sorted.datas
-                                                  select d.code).ToList()
-                                };
-                            });
-                            handle_security_list_request(new SortedResult()
-                            {
-                                TotalCount = data.total,
-                                Securities = data.securities
-                            });
+                            //Sort: the list by the sort field's values over the grid's window (the SDK's sort of a
+                            // list; the older in-place sorter this called is in no file).
+                            var data = await SortHelper.SecuriteisSortedAsync(list, grid_sort_args, true);
+                            handle_security_list_request(data);
                         }
                     }
                     else

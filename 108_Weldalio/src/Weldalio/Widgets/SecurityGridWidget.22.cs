@@ -34,6 +34,7 @@ using Weldalio.Table;
 using System.Text.Json;
 
 using SortArgs = Weldalio.Core.SortArgs;
+using china_hongkong_compare_data = Weldalio.Common.china_hongkong_compare_data;
 
 namespace Weldalio.Widgets
 {
@@ -83,9 +84,9 @@ namespace Weldalio.Widgets
             // clamped at zero. The size passed is that start plus 400, so with visible_begin 500
             // it is offset 300, size 700; with visible_begin 50 it is offset 0, size 400.
             SortArgs args = new SortArgs(
-                offset: Math.Max(0, visible_begin - 200), 
-                size: Math.Max(0, visible_begin - 200) + 400,
-                order_type: sort_order_type, 
+                begin: Math.Max(0, visible_begin - 200), 
+                count: Math.Max(0, visible_begin - 200) + 400,
+                order: sort_order_type, 
                 sort_by: sort_field);
 
             // 判断是自选股 + 默认排序
@@ -168,9 +169,9 @@ namespace Weldalio.Widgets
                 // Favourites with a real sort field are sorted as a whole list, offset 0 and size
                 // equal to the count, not with the visible window used elsewhere.
                 HandleSortedSecuritiesThenGotoMultiStockPage(secs, new SortArgs(
-                    offset: 0, 
-                    size: secs.Count, 
-                    order_type: sort_order_type, 
+                    begin: 0, 
+                    count: secs.Count, 
+                    order: sort_order_type, 
                     sort_by: sort_field), true);
                 return;
             }
@@ -182,12 +183,12 @@ namespace Weldalio.Widgets
                 ChangeGridWidget grid = WindowHelpers.GetNearestLogicalParentWithType<ChangeGridWidget>(this);
                 if (grid == null)
                     return;
-                var request_tuple = await grid!.Request(with_board: true);
+                var request_tuple = await grid!.Request(true);
                 List<Security>? limitupPoolSecuritites = request_tuple.Item1;
                 // Only a name sort is applied on this side; for any other field the order returned
                 // by the request is kept.
                 if (sort_field.Equals(QuoteFields.security_name))
-                    limitupPoolSecuritites = (await SortHelper.SecuriteisSortedAsync(request_tuple.Item1, new SortArgs(offset: 0, size: limitupPoolSecuritites.Count, order_type: sort_order_type, sort_by: sort_field))).Securities.ToList();
+                    limitupPoolSecuritites = (await SortHelper.SecuriteisSortedAsync(request_tuple.Item1, new SortArgs(begin: 0, count: limitupPoolSecuritites.Count, order: sort_order_type, sort_by: sort_field))).Securities.ToList();
                 // An empty pool opens nothing.
                 if (limitupPoolSecuritites.Count > 0)
                 {
@@ -215,23 +216,23 @@ namespace Weldalio.Widgets
             }
             else if (_block == Blocks.china_hongkong_compare && (int)sort_field.FieldID > 0)
             {
-                var stock_list = await china_hongkong_compare_data.instance.stock_list;
+                var stock_list = await china_hongkong_compare_data.instance.get_stock_list();
                 if (stock_list == null) return;
                 // The fetched comparison list replaces the local list before sorting, so later
                 // local lookups see the same securities.
                 _local_securities = stock_list;
-                var result = await SortHelper.SecuriteisSortedAsync(stock_list, new SortArgs(offset: 0, size: stock_list.Count, order_type: sort_order_type, sort_by: sort_field), true);
+                var result = await SortHelper.SecuriteisSortedAsync(stock_list, new SortArgs(begin: 0, count: stock_list.Count, order: sort_order_type, sort_by: sort_field), true);
                 handle_multistock_request(result);
             }
             else if (_block == Blocks.china_hongkong_compare && (int)sort_field.FieldID < 0)
             {
-                var stock_list = await china_hongkong_compare_data.instance.stock_list;
+                var stock_list = await china_hongkong_compare_data.instance.get_stock_list();
                 stock_list = china_hongkong_compare_data.instance.get_hk_security_list(stock_list); 
                 var sort_by_field = sort_field;
                 sort_by_field = (sort_field.FieldID == 0 - QuoteFields.latest.FieldID) ? QuoteFields.latest : QuoteFields.rise_percentage;
                 // Unlike the positive branch, this one sorts only the visible window: offset is
                 // the first visible row and size is the viewport size.
-                var result = await SortHelper.SecuriteisSortedAsync(stock_list, new SortArgs(offset: visible_begin, size: (short)manager.portview_size, order_type: sort_order_type, sort_by: sort_by_field));
+                var result = await SortHelper.SecuriteisSortedAsync(stock_list, new SortArgs(begin: visible_begin, count: (short)manager.portview_size, order: sort_order_type, sort_by: sort_by_field));
                 handle_multistock_request(result);
             }
             else if (_block == Blocks.industry_type)
@@ -242,7 +243,7 @@ namespace Weldalio.Widgets
                 }
                 // Both zeros are passed as offset and size, and the reply total is carried into
                 // the result.
-                var result0 = await DataCenter.RequestRelatedSecuritiesV2(_security, 0, 0, sort_field as QuoteField, order_type: sort_order_type);
+                var result0 = await NewProtocol.DataCenter.RequestRelatedSecuritiesV2(_security, 0, 0, sort_field as QuoteField, sort_order: sort_order_type);
                 var replyData = new SortedCollectionReplyData(result0);
                 handle_multistock_request(new SortedResult()
                 {
@@ -274,10 +275,10 @@ namespace Weldalio.Widgets
                 {
                     return;
                 }
-                var result0 = await DataCenter.RequestMarketSecurityListV2(
+                var result0 = await NewProtocol.DataCenter.RequestMarketSecurityListV2(
                     old_market,
                     0, 0,
-                    sort_field, order_type: sort_order_type);
+                    sort_field, sort_order: sort_order_type);
                 var request_data0 = new Weldalio.Core.MarketListReplyData(result0);
 
                 // The reply list is raised even when it may be null.

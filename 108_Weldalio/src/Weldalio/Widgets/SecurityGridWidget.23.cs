@@ -5,6 +5,7 @@ using Weldalio.Sdk.Apm;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using china_hongkong_compare_data = Weldalio.Common.china_hongkong_compare_data;
 #pragma warning disable 1591
 namespace Weldalio.Widgets
 {
@@ -15,12 +16,12 @@ namespace Weldalio.Widgets
         {
             // Maps the stock list to its Hong Kong counterparts, so the sort request ranks the
             // Hong Kong listings.
-            var total_secs = Weldalio.Sdk.china_hongkong_compare_data.instance.get_hk_security_list(await Weldalio.Sdk.china_hongkong_compare_data.instance.stock_list);
+            var total_secs = Weldalio.Common.china_hongkong_compare_data.instance.get_hk_security_list(await Weldalio.Common.china_hongkong_compare_data.instance.get_stock_list());
 
             // Only a field whose ID is the negation of latest's ID sorts by latest. Any other sort
             // field falls back to rise_percentage.
             Field sortField = sort_field.FieldID == 0 - QuoteFields.latest.FieldID ? QuoteFields.latest : QuoteFields.rise_percentage;
-            var args = new SortArgs(visible_begin, manager.portview_size, sort_order_type,
+            var args = new SortArgs(visible_begin, (int)manager.portview_size, sort_order_type,
                 sortField, ExcludeOption.None, null, ExcludeBlockIds.None);
 
             var data = await Sdk.NewProtocol.DataCenter.RequestSortedSecuritiesV2(total_secs, args);
@@ -32,7 +33,7 @@ namespace Weldalio.Widgets
 
             // Rows come back as Hong Kong securities and are mapped to stock securities before
             // display.
-            done_realy_data(Weldalio.Sdk.china_hongkong_compare_data.instance.get_stock_security_list(data_obtained3.securities));
+            done_realy_data(Weldalio.Common.china_hongkong_compare_data.instance.get_stock_security_list(data_obtained3.securities));
         }
 
         private async Task request_compare_securites()
@@ -45,7 +46,7 @@ namespace Weldalio.Widgets
             list.Add(QuoteFields.rise_percentage);
             list.Add(QuoteFields.exchange_rate);
 
-            List<Security> secs = Sdk.china_hongkong_compare_data.instance.get_all_security_list(Securities);
+            List<Security> secs = Weldalio.Common.china_hongkong_compare_data.instance.get_all_security_list(Securities);
             //加入沪股通指数
             secs.Add(new Security("USHI", "1A0001"));
 

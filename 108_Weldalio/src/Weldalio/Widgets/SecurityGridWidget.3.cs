@@ -44,7 +44,8 @@ using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 using NotifyMessageCode = Weldalio.Widgets.B2B.NotifyMessageCode;
 using TelsatixField = Weldalio.Sdk.Datas.Telsatix.TelsatixField;
 
-using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using FieldValueFormat = Weldalio.Table.BaseModel.FieldValueFormat;
+using Weldalio.Sdk.Datas.Telsatix;
 
 namespace Weldalio.Widgets
 {

@@ -27,6 +27,7 @@ using IBlockSettable = Weldalio.Context.IBlockSettable;
 using IIndexSettable = Weldalio.Context.IIndexSettable;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
+using InitTransXml = Weldalio.Sdk.InitTransXml;
 
 namespace Weldalio.Widgets
 {
@@ -291,7 +292,7 @@ namespace Weldalio.Widgets
 			// count shows zero.
 			if (text == "" && this.is_futures_stock_link)
 			{
-				foreach (object obj in this.ParentModuleGroupObject.FindVisualWigetChildren<IBlockSettable>())
+				foreach (object obj in Weldalio.Sdk.Util.VirtualTreeHelpers.FindVisualWigetChildren<IBlockSettable>(this.ParentModuleGroupObject))
 				{
 					if (obj is IGroupable && obj as IGroupable != this)
 						(obj as IBlockSettable as ISecuritiesSettable).Securities = new List<Security>();

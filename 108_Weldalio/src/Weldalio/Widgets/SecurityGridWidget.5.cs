@@ -47,6 +47,8 @@ using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 using PageNames = Weldalio.Context.Misc.PageNames;
+using TelsatixField = Weldalio.Sdk.Datas.Telsatix.TelsatixField;
+using Weldalio.Sdk.Datas.Telsatix;
 
 namespace Weldalio.Widgets
 {
@@ -147,7 +149,7 @@ namespace Weldalio.Widgets
             DataTemplate tempcell = new DataTemplate();
             FrameworkElementFactory renderProtype_factory = new FrameworkElementFactory(typeof(WencaiGridCell));
             DataGridColumnHeader colhead = add_header(field, item.Alignment);
-            colhead.ToolTip = field is Core.IwencaiField ? field.GetFieldDisplayName() : (field as Table.BaseModel.TelsatixField).DisplayName;
+            colhead.ToolTip = field is Core.IwencaiField ? field.GetFieldDisplayName() : (field as TelsatixField).DisplayName;
             if (type != null && type == "STR")
             {
                 renderProtype_factory.SetValue(WencaiGridCell.WemcaiColumnAlignmentProperty, Table.BaseModel.ColumnAlignment.Left);

@@ -221,7 +221,7 @@ namespace Weldalio.Widgets
                 {
                     if (scheme.IsDefault)
                     {
-                        // A default scheme is not edited in place. It is added through GroupHeader
+                        // A default scheme is not edited in place. It is added through NewProtocol.GroupHeader
                         // as a new scheme, loses its default flag, and the board points at its ID.
                         // This runs off the UI thread.
                         Task.Run(async () =>
@@ -231,7 +231,7 @@ namespace Weldalio.Widgets
                             // the favourite type was this scheme, it is marked in use again
                             // afterwards under its ID.
                             var isNeedReset = defaultSchemeId == scheme.ID;
-                            await GroupHeader.AddScheme(scheme);
+                            await NewProtocol.GroupHeader.AddScheme(scheme);
                             scheme.IsDefault = false;
                             CurrentGridBoardType.HeadGroupUniqueID = scheme.ID;
                             if (isNeedReset)
@@ -251,7 +251,7 @@ namespace Weldalio.Widgets
                         Task.Run(async () =>
                         {
                             scheme.IDDtos = ids;
-                            await GroupHeader.UpdateHeaderGroup(scheme).ConfigureAwait(false);
+                            await NewProtocol.GroupHeader.UpdateHeaderGroup(scheme).ConfigureAwait(false);
                             list_head_scheme_manager.instance.save();
                         });
                     }
@@ -382,7 +382,7 @@ namespace Weldalio.Widgets
                 {
                     // The recent and favourite blocks switch through the global in-use scheme ID
                     // and do not touch per-block settings. The task is not awaited.
-                    GroupHeader.SetInUsedId(schemeId).ConfigureAwait(false);
+                    NewProtocol.GroupHeader.SetInUsedId(schemeId).ConfigureAwait(false);
                     return;
                 }
 

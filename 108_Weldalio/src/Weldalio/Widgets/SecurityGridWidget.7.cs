@@ -36,6 +36,8 @@ using SortArgs = Weldalio.Core.SortArgs;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 using PageNames = Weldalio.Context.Misc.PageNames;
+using TelsatixField = Weldalio.Sdk.Datas.Telsatix.TelsatixField;
+using Weldalio.Sdk.Datas.Telsatix;
 
 namespace Weldalio.Widgets
 {
@@ -152,7 +154,7 @@ namespace Weldalio.Widgets
             this.data_grid.UnselectAll();
             this.request_securites();
             // Reports the restore action for statistics. It has no effect on the grid.
-            WeldalioBratenor.Current.SendActionInPage(24929, args: new string[] { "排序", "恢复" });
+            WeldalioBratenor.Current.SendActionInPage(24929, property: new string[] { "排序", "恢复" });
         }
 
         internal ContextMenu GetDropContextMenu()

@@ -185,7 +185,7 @@ namespace Weldalio.Widgets
                 await handle_goto_security_list(data.securities, false).ConfigureAwait(false);
             }
             else if (_block == Blocks.kezhuan_bonds && sort_field is QuoteField &&
-                     ((sort_field as QuoteField).IsSpecialCalclatorId() || sort_field.Equals(QuoteFields.ZGIndustry)))
+                     (CalculatorCenter.IsSpecialCalclatorId(sort_field as QuoteField) || sort_field.Equals(QuoteFields.ZGIndustry)))
             {
                 if (args.IsBad)
                 {

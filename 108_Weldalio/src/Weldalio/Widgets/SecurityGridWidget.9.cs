@@ -24,7 +24,6 @@ using Weldalio.Sdk.StockWarn;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using Weldalio.Core.Common;
-using Weldalio.UI.Controls;
 using Weldalio.Sdk.Warn;
 using Weldalio.Core.DataModel;
 using Weldalio.Sdk.Interface;
@@ -46,6 +45,8 @@ using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using ISecuritiesSettable = Weldalio.Context.ISecuritiesSettable;
 
 using SelfStockManager = Weldalio.Sdk.SelfStockManager;
+using SelfStockHelper = Weldalio.Sdk.SelfStockExtention.SelfStockHelper;
+using static Weldalio.UI.Controls.ControlExtension;
 
 namespace Weldalio.Widgets
 {
@@ -487,7 +488,7 @@ namespace Weldalio.Widgets
       }
       else
       {
-        SelfStock.RemoveRange(selected_securities);
+        NewProtocol.SelfStock.RemoveRange(selected_securities);
       }
     }
 

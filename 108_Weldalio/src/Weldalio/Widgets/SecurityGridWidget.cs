@@ -168,7 +168,7 @@ namespace Weldalio.Widgets
         /// SecurityGridWidget instance. A WPF element can have only one logical parent, so each
         /// item can sit in only one menu at a time.
         /// </summary>
-        private static CheckSettingControl m_check_Item = new CheckSettingControl(AriaResourceToString.GetString("STR_CLOSE"), ManageMenu_CheckSetting_Clicked);
+        private static CheckSettingControl m_check_Item = CreateCheckSettingControl(AriaResourceToString.GetString("STR_CLOSE"), ManageMenu_CheckSetting_Clicked);
         private static MenuItem set_top_item = new MenuItem() { Header = AriaResourceToString.GetString("STRING_SET_TOP") };
         private static MenuItem set_down_item = new MenuItem() { Header = AriaResourceToString.GetString("STRING_PUT_DOWN") };
         private static MenuItem stock_warning_item = new MenuItem() { Header = AriaResourceToString.GetString("STRING_CREATE_WARNING") };

@@ -16,6 +16,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using Weldalio.Sdk;
+using china_hongkong_compare_data = Weldalio.Common.china_hongkong_compare_data;
+using TelsatixField = Weldalio.Sdk.Datas.Telsatix.TelsatixField;
 
 namespace Weldalio.Widgets
 {
@@ -398,26 +400,26 @@ namespace Weldalio.Widgets
                         // HH:mm:ss" timestamp.
                         if (grid_sort_args.order == 0)
                         {
-                            if (this.CodeFieldDic[grid_sort_args.sort_by] == CodeFieldFormat.Code)
+                            if (CodeFieldDic[grid_sort_args.sort_by] == CodeFieldFormat.Code)
                             {
 
                                 _local_securities = updateLocal.OrderBy(q => q.Value[grid_sort_args.sort_by])
                                                ?.ToDictionary(q => q.Key, o => o.Value).Keys?.ToList();
 
                             }
-                            else if (this.CodeFieldDic[grid_sort_args.sort_by] == CodeFieldFormat.Double)
+                            else if (CodeFieldDic[grid_sort_args.sort_by] == CodeFieldFormat.Double)
                             {
                                 _local_securities = updateLocal.OrderBy(q => Convert.ToDouble(q.Value[grid_sort_args.sort_by]))
                                                ?.ToDictionary(q => q.Key, o => o.Value).Keys?.ToList();
 
                             }
-                            else if (this.CodeFieldDic[grid_sort_args.sort_by] == CodeFieldFormat.YYMDTime)
+                            else if (CodeFieldDic[grid_sort_args.sort_by] == CodeFieldFormat.YYMDTime)
                             {
                                 _local_securities = updateLocal.OrderBy(q => DateTime.ParseExact(q.Value[grid_sort_args.sort_by].ValueAsString(), "yyyyMMdd", System.Globalization.CultureInfo.CurrentCulture))
                                                                           ?.ToDictionary(q => q.Key, o => o.Value).Keys?.ToList();
 
                             }
-                            else if (this.CodeFieldDic[grid_sort_args.sort_by] == CodeFieldFormat.YYMDHMSTime)
+                            else if (CodeFieldDic[grid_sort_args.sort_by] == CodeFieldFormat.YYMDHMSTime)
                             {
                                 _local_securities = updateLocal.OrderBy(q => DateTime.ParseExact(q.Value[grid_sort_args.sort_by].ValueAsString(), "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.CurrentCulture))
                                                                           ?.ToDictionary(q => q.Key, o => o.Value).Keys?.ToList();
@@ -426,26 +428,26 @@ namespace Weldalio.Widgets
                         }
                         else
                         {
-                            if (this.CodeFieldDic[grid_sort_args.sort_by] == CodeFieldFormat.Code)
+                            if (CodeFieldDic[grid_sort_args.sort_by] == CodeFieldFormat.Code)
                             {
 
                                 _local_securities = updateLocal.OrderByDescending(q => q.Value[grid_sort_args.sort_by])
                                                ?.ToDictionary(q => q.Key, o => o.Value).Keys?.ToList();
 
                             }
-                            else if (this.CodeFieldDic[grid_sort_args.sort_by] == CodeFieldFormat.Double)
+                            else if (CodeFieldDic[grid_sort_args.sort_by] == CodeFieldFormat.Double)
                             {
                                 _local_securities = updateLocal.OrderByDescending(q => Convert.ToDouble(q.Value[grid_sort_args.sort_by]))
                                                ?.ToDictionary(q => q.Key, o => o.Value).Keys?.ToList();
 
                             }
-                            else if (this.CodeFieldDic[grid_sort_args.sort_by] == CodeFieldFormat.YYMDTime)
+                            else if (CodeFieldDic[grid_sort_args.sort_by] == CodeFieldFormat.YYMDTime)
                             {
                                 _local_securities = updateLocal.OrderByDescending(q => DateTime.ParseExact(q.Value[grid_sort_args.sort_by].ValueAsString(), "yyyyMMdd", System.Globalization.CultureInfo.CurrentCulture))
                                                                           ?.ToDictionary(q => q.Key, o => o.Value).Keys?.ToList();
 
                             }
-                            else if (this.CodeFieldDic[grid_sort_args.sort_by] == CodeFieldFormat.YYMDHMSTime)
+                            else if (CodeFieldDic[grid_sort_args.sort_by] == CodeFieldFormat.YYMDHMSTime)
                             {
                                 _local_securities = updateLocal.OrderByDescending(q => DateTime.ParseExact(q.Value[grid_sort_args.sort_by].ValueAsString(), "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.CurrentCulture))
                                                                           ?.ToDictionary(q => q.Key, o => o.Value).Keys?.ToList();
@@ -594,7 +596,7 @@ namespace Weldalio.Widgets
                     request_compare_exchange_rate_sort_securites();
                     return;
                 }
-                else if (_block == Blocks.kezhuan_bonds && sort_field is QuoteField && (sort_field as QuoteField).IsSpecialCalclatorId())
+                else if (_block == Blocks.kezhuan_bonds && sort_field is QuoteField && CalculatorCenter.IsSpecialCalclatorId(sort_field as QuoteField))
                 {
                     RequestBondsSpecialCalcSortSecurites();
                     return;
@@ -611,7 +613,7 @@ namespace Weldalio.Widgets
                 }
                 else if (_block == Blocks.china_hongkong_compare && (int)sort_field.FieldID > 0)
                 {
-                    var securites = await china_hongkong_compare_data.instance.stock_list;
+                    var securites = await china_hongkong_compare_data.instance.get_stock_list();
                     if (securites == null)
                     {
                         return;

@@ -22,7 +22,6 @@ using Timer = System.Timers.Timer;
 using Weldalio.Core.Extension;
 using Weldalio.Table.BaseModel;
 using Weldalio.DataModel.Business;
-using Garnonex.PrefabLibrary.Chart.Renko;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
 using System.Xml;
 using System.IO;
@@ -31,7 +30,6 @@ using Weldalio.Core.Interfaces.DataAccess.Business;
 using Weldalio.Widgets.HttpModel;
 using Weldalio.Sdk;
 using Weldalio.Widgets;
-using Garnonex.Prefabs.PrefabLibrary;
 using Weldalio.Core.Interfaces.DataAccess;
 using System.Collections;
 using Microsoft.Scripting.Utils;
@@ -41,9 +39,11 @@ using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Reponse;
 using Weldalio.DataVisualization;
 using Weldalio.LayoutManager.Layout;
-using Model.Sort;
 using System.Windows.Controls;
 using Weldalio.Api.Quotes;
+using JsonHelper = Weldalio.Util.JsonHelper;
+using IwencaiIdManager = Weldalio.Sdk.IwencaiIdManager;
+using BlockListChangedAction = Weldalio.Context.Misc.BlockListChangedAction;
 
 namespace Weldalio.Widgets
 {
@@ -1730,7 +1730,7 @@ namespace Weldalio.Widgets
                 // A query is split on spaces, newlines, commas and semicolons, and each part
                 // becomes its own history entry. Example: "PE<10，ROE>15" adds "PE<10" and
                 // "ROE>15".
-                IList<string> newHistory = curMsg.Split(new char[] { ' ', '\n', ',', ';', '，' }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+                IList<string> newHistory = curMsg.Split(new char[] { ' ', '\n', ',', ';', '，' }, StringSplitOptions.RemoveEmptyEntries).Select(it => it.Trim()).Where(it => it.Length > 0).ToList();
                 Application.Current.Dispatcher.BeginInvoke(new Action(() =>
                 {
                     for (int i = 0; i < newHistory.Count; i++)

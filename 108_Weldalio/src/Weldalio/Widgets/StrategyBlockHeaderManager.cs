@@ -5,6 +5,7 @@ using Weldalio.Core.Helpers;
 using Weldalio.Sdk;
 using Weldalio.Util;
 using Weldalio.Widgets.HttpModel;
+using JsonHelper = Weldalio.Util.JsonHelper;
 
 namespace Weldalio.Widgets
 {
@@ -50,7 +51,7 @@ namespace Weldalio.Widgets
             {
                 return;
             }
-            BlockListConfig = JsonHelper.ReadJsonFileData<StrategyBlockListConfig>(_filePath);
+            BlockListConfig = JsonHelper.ReadJsonFileData<StrategyBlockListConfig>(_filePath, out _);
         }
         public void SaveToJson()
         {

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using Weldalio.Core;
+
+namespace Weldalio.Sdk.Biz.Request
+{
+    /// <summary>
+    /// The request side's shared field lists. UnSupportPushFields: the fields that the quote push does not carry,
+    /// which the grids (108 SecurityGridWidget's timer, 089 HeapGrid) request on their timer instead of
+    /// subscribing to. No file names one (Ruling 4: the set is empty until a caller adds to it).
+    /// </summary>
+    public static class RequestParam
+    {
+        public static HashSet<Field> UnSupportPushFields { get; } = new HashSet<Field>();
+    }
+}
