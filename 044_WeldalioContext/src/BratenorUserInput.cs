@@ -17,5 +17,8 @@ namespace Weldalio.Context
         down_roll = 9,
         // The strategy bar's name for a click (as the Sdk's and the measurability enums name it).
         Click = click,
+        // The stock pick's names for no input on a button (as the Sdk's Invalid).
+        Invalid = none,
+        NoTriggered = none,
     }
 }

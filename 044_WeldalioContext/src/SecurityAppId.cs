@@ -41,6 +41,8 @@ namespace Weldalio.Context
 				SearchAds = SearchBox,
 			// The smart stock pick's names: its strategy name and its iwencai search (the strategy name and search apps).
 			iWenCai = StrategyNameEdit,
-			iWenCaiSearch = StrategySearch
+			iWenCaiSearch = StrategySearch,
+			// The stock pick's name for its strategy rename (the strategy name app).
+			WencaiHelper = StrategyNameEdit
 		}
 }

@@ -78,5 +78,7 @@ namespace Weldalio.UI.Attach
         // The security grid's names for the failure and success icons.
         Bad = Failure,
         Right = Success,
+        // The stock pick's name for the warning icon.
+        Warning = Warn,
     }
 }

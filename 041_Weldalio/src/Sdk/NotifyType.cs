@@ -62,6 +62,8 @@ namespace Weldalio.Sdk
         /// <summary>
         /// The product's notice window with a choice of the two buttons its caller labels: the normal box, as its siblings.
         /// </summary>
-        NormalChoose = Normal
+        NormalChoose = Normal,
+        // The stock pick's name for its plain tip box.
+        BaseTips = Normal
     }
 }

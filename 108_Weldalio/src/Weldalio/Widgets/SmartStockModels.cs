@@ -77,6 +77,15 @@ namespace Weldalio.Widgets
             set { _isEnterRiseArea = value; RaisePropertyChanged(nameof(IsEnterRiseArea)); }
         }
 
+        private System.Windows.Visibility _itemVisibility = System.Windows.Visibility.Visible;
+
+        /// <summary>Whether the item shows (hidden while it is dragged to another place).</summary>
+        public System.Windows.Visibility ItemVisibility
+        {
+            get { return _itemVisibility; }
+            set { _itemVisibility = value; RaisePropertyChanged(nameof(ItemVisibility)); }
+        }
+
         /// <summary>The block's rise (BlockPencentageExtension's reply).</summary>
         public BlockStockPercentData PercentData
         {

@@ -15,6 +15,10 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
+using BratenorKeyInput = Weldalio.Context.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Context.BratenorMouseInput;
+using BratenorUserInput = Weldalio.Context.BratenorUserInput;
+using NotifyType = Weldalio.Sdk.NotifyType;
 
 namespace Weldalio.Widgets
 {
@@ -188,7 +192,7 @@ namespace Weldalio.Widgets
                 Popup_Tbx.SelectionLength = Popup_Tbx.Text.Length;
                 // The callout outline is sized from the inner grid's current ActualWidth and
                 // ActualHeight, which are 0 until it has been laid out.
-                Popup_path.Data = PopopHelper.GetPathGeometry(Popup_grid.ActualWidth, Popup_grid.ActualHeight, 5, 7, 0.86, Weldalio.Sdk.Controls.Direction.TOP);
+                Popup_path.Data = PopopHelper.GetPathGeometry(Popup_grid.ActualWidth, Popup_grid.ActualHeight, 5, 7, 0.86, Weldalio.Sdk.Direction.top);
                 EditPopup.Focus();
                 e.Handled = true;
             }

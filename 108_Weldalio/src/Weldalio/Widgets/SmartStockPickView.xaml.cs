@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Context;
 using Weldalio.Sdk;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.Widgets
 {
