@@ -85,5 +85,10 @@ namespace Weldalio.UI.Attach
         /// 礼物 (the CME free-trial claim tip; Ruling 3: the next free number, shown without an icon of its own, as Hot)
         /// </summary>
         Gift = WarnDarkCircleFilled + 1,
+        // The security grid's names for the failure and success icons.
+        Bad = Failure,
+        Right = Success,
+        // The stock pick's name for the warning icon.
+        Warning = Warn,
     }
 }

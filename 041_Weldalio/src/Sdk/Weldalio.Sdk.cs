@@ -551,6 +551,10 @@ namespace Weldalio.Sdk.ModuleModel
 		// The limit-up gene's next-day statistics (089 GeneFields) alternate these two; next free.
 		HighUp = 87,
 		HighDown = 88,
+		// The security grid's names: no colour, by the sign against zero, and its coloured-text column (next free).
+		No_Color = None,
+		Number_By_Zero = rise_fall_by_zero,
+		CaiZiDuan = 89,
 	}
 	
 	/// <summary>
@@ -791,5 +795,12 @@ namespace Weldalio.Sdk.ModuleModel
 		// security's decimals.
 		Symbol = QFWZAF,
 		Base = QFWPriceType,
+		// The security grid's names: a whole number, a percentage; the rise rate, the trading-halt and the full-code
+		// columns' own formats (next free).
+		Integer = d0,
+		Percent = percentage,
+		RiseRate = 155,
+		Stop = 156,
+		FullCode = 157,
 	}
 }
