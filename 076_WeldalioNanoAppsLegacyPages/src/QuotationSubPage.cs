@@ -137,6 +137,14 @@ namespace Weldalio.NanoApps.LegacyPages
         }
 
         /// <summary>
+        /// Hides the 论股堂 (stock discussion) button of the bottom strip (the B2B editions' pages).
+        /// </summary>
+        public void SetLunGuTangCollassed()
+        {
+            btn_lgt.Visibility = Visibility.Collapsed;
+        }
+
+        /// <summary>
         /// The layouter the page divides into its cells.
         /// </summary>
         public FuturesLayout MakeRootLayouter()
