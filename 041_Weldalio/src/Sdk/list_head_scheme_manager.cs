@@ -133,12 +133,13 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
-        /// Where the row-number column ("排序", see EnsureSortColumn) stands among a grid's columns;
-        /// -1 when its columns have none (the related-quote grids then lay out without it).
+        /// Where the row-number column ("排序", id 0, see EnsureSortColumn; its name is not kept in the
+        /// files) stands among a grid's columns; -1 when its columns have none (the related-quote grids
+        /// then lay out without it).
         /// </summary>
         public int GetOrderIndex(GridIdentity gridIdentity)
         {
-            return GetItemsDefs(gridIdentity).FindIndex(it => it.FieldName == "排序");
+            return GetItemsDefs(gridIdentity).FindIndex(it => it.ID == 0);
         }
 
         /// <summary>The columns of list un_selecttype (what may be added) that the board does not show yet.</summary>
