@@ -240,5 +240,37 @@ namespace Product.B2B
             m_personal_context_menu.Items.Insert(index < 0 ? m_personal_context_menu.Items.Count : index, item);
             return item;
         }
+
+        /// <summary>
+        /// Adds a menu item, before the configured item (at the end when it is not in the menu), that opens
+        /// a window titled by the configured key and showing the texts of the configured keys, one a line.
+        /// </summary>
+        protected void AddTextDisplayWindowToSettingMenu(TextDisplayWindowInSettingMenuConfiger config)
+        {
+            var item = MakeMenu(config.MenuHeaderKey, config.MenuIconKey);
+            item.Click += (sender, e) =>
+            {
+                var panel = new StackPanel() { Margin = new Thickness(20) };
+                foreach (var key in config.WinDisplayTextKeys)
+                {
+                    var text = new TextBlock() { Margin = new Thickness(0, 4, 0, 4) };
+                    text.SetResourceReference(TextBlock.TextProperty, key);
+                    panel.Children.Add(text);
+                }
+                var window = new Weldalio.UI.Controls.WeldalioWindow(false, false, false, false)
+                {
+                    Owner = Window.GetWindow(this),
+                    WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                    ResizeMode = ResizeMode.NoResize,
+                    SizeToContent = SizeToContent.WidthAndHeight,
+                    Content = panel,
+                };
+                window.SetTitleContentByKey(config.WindowTitle);
+                window.EnableDragging();
+                window.ShowDialog();
+            };
+            var index = config.RefetBeferMenu == null ? -1 : m_personal_context_menu.Items.IndexOf(config.RefetBeferMenu);
+            m_personal_context_menu.Items.Insert(index < 0 ? m_personal_context_menu.Items.Count : index, item);
+        }
     }
 }

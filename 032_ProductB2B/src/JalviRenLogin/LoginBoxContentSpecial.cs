@@ -1,0 +1,10 @@
+namespace Product.B2B.JalviRenLogin
+{
+    /// <summary>
+    /// The JalviRen edition's login box, which its instance factory makes and no file held: the shared
+    /// fund-account box.
+    /// </summary>
+    public class LoginBoxContentSpecial : FundAccountLoginBox
+    {
+    }
+}
