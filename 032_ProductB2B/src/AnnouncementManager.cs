@@ -1,6 +1,7 @@
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk.B2B;
 using Weldalio.UI.Controls;
 using System;
 using System.Collections.Generic;
@@ -108,7 +109,7 @@ namespace Product.B2B
             }
             EffectiveWindow.Content = EffectiveWidget;
             (EffectiveWidget as IAnnouncementSettable).CurrentItemId = item.ID;
-            (EffectiveWidget as IAnnouncementSettable).CanRemind = item.PopupType == AnnouncementPopupType.RemindUntilActive;
+            (EffectiveWidget as IAnnouncementSettable).CanRemind = item.PopupType == AnnouncementPopupType.EveryTime;
             EffectiveWindow.Show();
             EffectiveWindow.Closed += EffectiveWindow_Closed;
             // The item is marked as popped today when it is shown, not when it is closed, so a
@@ -178,8 +179,8 @@ namespace Product.B2B
 
         /// <summary>
         /// Returns true when the record does not yet show the item as handled for its rule.
-        /// PopupOnce: any pop-up day ever recorded. RemindUntilActive: snoozed today or later.
-        /// PopupForActive: already popped today. Unknown popup types always pop.
+        /// OnlyOnce: any pop-up day ever recorded. EveryTime: snoozed today or later.
+        /// EveryDay: already popped today. Unknown popup types always pop.
         /// </summary>
         private bool IsNeedPopup(AnnouncementContentItem item)
         {
@@ -190,13 +191,13 @@ namespace Product.B2B
             bool needPopup = false;
             switch (item.PopupType)
             {
-                case AnnouncementPopupType.PopupOnce:
+                case AnnouncementPopupType.OnlyOnce:
                     needPopup = RecordManager.IsPopupedOnce(item.ID);
                     break;
-                case AnnouncementPopupType.RemindUntilActive:
+                case AnnouncementPopupType.EveryTime:
                     needPopup = RecordManager.IsRemindToday(item.ID);
                     break;
-                case AnnouncementPopupType.PopupForActive:
+                case AnnouncementPopupType.EveryDay:
                     needPopup = RecordManager.IsPopupedToday(item.ID);
                     break;
             }

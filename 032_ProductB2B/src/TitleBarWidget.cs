@@ -74,6 +74,12 @@ namespace Product.B2B
         /// <summary>
         /// The resource key of the logo drawing the about box shows.
         /// </summary>
+        /// <summary>
+        /// Whether the personal menu offers the languages the program remembers (simplified and
+        /// traditional Chinese), switching the shown texts. Off by default.
+        /// </summary>
+        protected virtual bool EnableMultiLanguage => false;
+
         public string DrawingAboutKey { get; set; }
 
         protected readonly ContextMenu m_personal_context_menu = new ContextMenu();
@@ -191,6 +197,22 @@ namespace Product.B2B
                 var notice = MakeMenu("Setting.Notice", "Geometry.Data");
                 notice.Click += (sender, e) => NoticeSpecial.ClickShowNoticeWindow();
                 m_personal_context_menu.Items.Add(notice);
+            }
+            if (EnableMultiLanguage)
+            {
+                var language = MakeMenu("Setting.Language", "Geometry.Data");
+                foreach (var (id, name) in new[] { ("zh_cn", "简体中文"), ("zh_tw", "繁體中文") })
+                {
+                    var entry = new MenuItem() { Header = name };
+                    entry.Click += (sender, e) => Weldalio.UI.Theme.Languages.SetLanguage(id);
+                    language.Items.Add(entry);
+                }
+                language.SubmenuOpened += (sender, e) =>
+                {
+                    foreach (MenuItem entry in language.Items)
+                        entry.IsChecked = (string)entry.Header == (Weldalio.UI.Theme.CurrentLanguageID == "zh_tw" ? "繁體中文" : "简体中文");
+                };
+                m_personal_context_menu.Items.Add(language);
             }
             item_about = MakeMenu("Setting.About", "DrawingGroup.About");
             item_about.Click += (sender, e) =>

@@ -123,6 +123,23 @@ namespace Product.B2B
             return HardWareHelper.GetMacAddress()?.Replace("-", separator);
         }
 
+        /// <summary>
+        /// Whether this program's version lies between the two versions, both included; an empty or
+        /// unreadable bound does not limit (an announcement for every version gives none); the version is the
+        /// program file's product version up to any build suffix.
+        /// </summary>
+        public bool IsInVersionRange(string startVersion, string endVersion)
+        {
+            var version = (Weldalio.Sdk.Helpers.GetExeVersion() ?? string.Empty).Split('+', '-', ' ')[0];
+            if (!Version.TryParse(version, out var current))
+                return true;
+            if (Version.TryParse(startVersion ?? string.Empty, out var start) && current < start)
+                return false;
+            if (Version.TryParse(endVersion ?? string.Empty, out var end) && current > end)
+                return false;
+            return true;
+        }
+
         public string CalculateMD5(string text)
         {
             return HealthReport.CaculateMD5(text);

@@ -1,6 +1,7 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using System.Collections.Generic;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Product.B2B.CyraRio
 {
