@@ -74,6 +74,12 @@ namespace Product.B2B
         /// <summary>
         /// The resource key of the logo drawing the about box shows.
         /// </summary>
+        /// <summary>
+        /// Whether the personal menu offers the languages the program remembers (simplified and
+        /// traditional Chinese), switching the shown texts. Off by default.
+        /// </summary>
+        protected virtual bool EnableMultiLanguage => false;
+
         public string DrawingAboutKey { get; set; }
 
         protected readonly ContextMenu m_personal_context_menu = new ContextMenu();
@@ -192,6 +198,22 @@ namespace Product.B2B
                 notice.Click += (sender, e) => NoticeSpecial.ClickShowNoticeWindow();
                 m_personal_context_menu.Items.Add(notice);
             }
+            if (EnableMultiLanguage)
+            {
+                var language = MakeMenu("Setting.Language", "Geometry.Data");
+                foreach (var (id, name) in new[] { ("zh_cn", "简体中文"), ("zh_tw", "繁體中文") })
+                {
+                    var entry = new MenuItem() { Header = name };
+                    entry.Click += (sender, e) => Weldalio.UI.Theme.Languages.SetLanguage(id);
+                    language.Items.Add(entry);
+                }
+                language.SubmenuOpened += (sender, e) =>
+                {
+                    foreach (MenuItem entry in language.Items)
+                        entry.IsChecked = (string)entry.Header == (Weldalio.UI.Theme.CurrentLanguageID == "zh_tw" ? "繁體中文" : "简体中文");
+                };
+                m_personal_context_menu.Items.Add(language);
+            }
             item_about = MakeMenu("Setting.About", "DrawingGroup.About");
             item_about.Click += (sender, e) =>
             {
@@ -239,6 +261,38 @@ namespace Product.B2B
             var index = before == null ? -1 : m_personal_context_menu.Items.IndexOf(before);
             m_personal_context_menu.Items.Insert(index < 0 ? m_personal_context_menu.Items.Count : index, item);
             return item;
+        }
+
+        /// <summary>
+        /// Adds a menu item, before the configured item (at the end when it is not in the menu), that opens
+        /// a window titled by the configured key and showing the texts of the configured keys, one a line.
+        /// </summary>
+        protected void AddTextDisplayWindowToSettingMenu(TextDisplayWindowInSettingMenuConfiger config)
+        {
+            var item = MakeMenu(config.MenuHeaderKey, config.MenuIconKey);
+            item.Click += (sender, e) =>
+            {
+                var panel = new StackPanel() { Margin = new Thickness(20) };
+                foreach (var key in config.WinDisplayTextKeys)
+                {
+                    var text = new TextBlock() { Margin = new Thickness(0, 4, 0, 4) };
+                    text.SetResourceReference(TextBlock.TextProperty, key);
+                    panel.Children.Add(text);
+                }
+                var window = new Weldalio.UI.Controls.WeldalioWindow(false, false, false, false)
+                {
+                    Owner = Window.GetWindow(this),
+                    WindowStartupLocation = WindowStartupLocation.CenterOwner,
+                    ResizeMode = ResizeMode.NoResize,
+                    SizeToContent = SizeToContent.WidthAndHeight,
+                    Content = panel,
+                };
+                window.SetTitleContentByKey(config.WindowTitle);
+                window.EnableDragging();
+                window.ShowDialog();
+            };
+            var index = config.RefetBeferMenu == null ? -1 : m_personal_context_menu.Items.IndexOf(config.RefetBeferMenu);
+            m_personal_context_menu.Items.Insert(index < 0 ? m_personal_context_menu.Items.Count : index, item);
         }
     }
 }
