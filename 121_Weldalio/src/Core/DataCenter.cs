@@ -116,6 +116,12 @@ namespace Weldalio.Core
 
         public bool IsV3Overwritten { get; set; }
 
+        /// <summary>
+        /// Whether the quotes server takes the V1 protocol (023's copy of this class reads it from its config, with the V1
+        /// sessions this one does not hold): false here, so the V1 paths (the stock-name SQLite pack) are not taken.
+        /// </summary>
+        public bool IsHqSupportV1 { get; set; }
+
         public bool IsOnline { get; internal set; } = false;
 
         public bool IsWencaiTest { get; set; } = false;
