@@ -37,6 +37,11 @@ namespace Weldalio.CompositeControl
         public event Action<FlightTextBoxWithUpDown, bool> UpDownClick;
 
         /// <summary>
+        /// The text when the box last took the focus (the option board compares it on leaving).
+        /// </summary>
+        public string LastText { get; set; } = string.Empty;
+
+        /// <summary>
         /// 是否开启校验规则
         /// </summary>
         public static readonly DependencyProperty EnableValidateRuleProperty =

@@ -209,7 +209,7 @@ public class OptionWatchAssistItemModel : WatchAssistItemDataModel
         }
 
         //当日成交量
-        if (QuoteFieldsDic.TryGetValue(QuoteFields.TransactionVolume, out object dayTransactionCountObj) && double.TryParse(dayTransactionCountObj.ToString(), out double dayTransactionCount))
+        if (QuoteFieldsDic.TryGetValue(QuoteFields.transaction_volume, out object dayTransactionCountObj) && double.TryParse(dayTransactionCountObj.ToString(), out double dayTransactionCount))
         {
             _dayTransactionCount = dayTransactionCount;
         }
@@ -319,7 +319,7 @@ public class OptionWatchAssistItemModel : WatchAssistItemDataModel
             return this.Name;
         }
         // 变动时间
-        else if (quoteField.Equals(QuoteFields.TimeStamp))
+        else if (quoteField.Equals(QuoteFields.time_stamp))
         {
             return this.Time.ToString("yyyy/MM/dd HH:mm:ss");
         }

@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using Weldalio.Core;
+
+namespace Weldalio.CompositeControl.WatchAssist;
+
+/// <summary>
+/// The option watch board's grid (108's OptionWatchSecurityGridWidget, created by
+/// SecurityGridHelper for the OptionWatchAssist block): the board hands it the engine's caches and
+/// its filter, and pages history in through its handlers.
+/// </summary>
+public interface IOptionWatchGridInterface
+{
+    /// <summary>Whether the grid redraws on new data (off while history is paged in or hidden).</summary>
+    bool IsCanUpdate { get; set; }
+
+    /// <summary>The first row shown (0: the top).</summary>
+    int GridDataOrderBegin { get; }
+
+    /// <summary>The timestamps of the items the grid lists, in its order.</summary>
+    List<long> AllDateTimeList { get; set; }
+
+    ConcurrentDictionary<long, OptionWatchAssistItemModel> AllWatchDataCacheDic { get; set; }
+
+    ConcurrentDictionary<long, Security> AllSecurityCacheDic { get; set; }
+
+    /// <summary>Re-filters the cached items into the grid (true: keep the position).</summary>
+    Func<bool, Task> FilterDataHandler { get; set; }
+
+    Func<Field, SortOrder, Task> ColumnFieldSortedHandler { get; set; }
+
+    /// <summary>Pages earlier items in (count, whether to refresh); true while more remain.</summary>
+    Func<int, bool, Task<bool>> RequestForwardHandler { get; set; }
+
+    Func<OptionWatchAssistItemModel, bool> IsFeedFilterFunc { get; set; }
+}
