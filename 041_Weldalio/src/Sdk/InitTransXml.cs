@@ -201,23 +201,6 @@ namespace Weldalio.Sdk
             }
         }
 
-        /// <summary>
-        /// The id of the tree's block of that display name (BlockTreeXmlManager's lookup); -100 when the tree
-        /// lacks it.
-        /// </summary>
-        public static int GetBlockIdByBlockName(string blockName)
-        {
-            try
-            {
-                var node = Nodes(Root, BlockIniFile.block_tree).FirstOrDefault(q => q.Attributes[StaticString.DisplayName]?.InnerText == blockName);
-                return node == null ? -100 : ToBlock(node).id;
-            }
-            catch (Exception)
-            {
-                return -100;
-            }
-        }
-
         /// <summary>The tree's display name of the block, "" when the tree lacks it.</summary>
         public static string GetBlockNameByBlockId(Block block)
         {
