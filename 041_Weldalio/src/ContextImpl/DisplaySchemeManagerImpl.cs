@@ -11,10 +11,8 @@ namespace Weldalio.ContextImpl
     /// Registers the colour, field-text, number and axis-scale converters and resolves each
     /// property through the same factory.
     /// </summary>
-    partial class DisplaySchemeManagerImpl : Singleton<DisplaySchemeManagerImpl>, IDisplaySchemeManager
+    class DisplaySchemeManagerImpl : Singleton<DisplaySchemeManagerImpl>, IDisplaySchemeManager
     {
-        partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory);
-
         internal void RegisterInterfaces(IInterfaceFactory interfaceFactory)
         {
             InterfaceFactory = interfaceFactory;
@@ -22,9 +20,6 @@ namespace Weldalio.ContextImpl
             interfaceFactory.AddInterfaceResolver<IAxisScaleAdapter>(() => Singleton<AxisScaleAdapter>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IFieldTextConverter>(() => Singleton<FieldTextConverter>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IColorKeyConverter>(() => Singleton<Sdk.ModuleModel.ColorConvert>.GetInstance());
-
-            // The services whose classes are not built yet register in DisplaySchemeManagerImpl.Pending.cs.
-            RegisterPendingInterfaces(interfaceFactory);
 
             // The manager itself is registered after its converters, so they are present once it
             // can be obtained.
