@@ -176,7 +176,7 @@ namespace Product.B2B
         {
             var wnd = new SmsVerificationWindow()
             {
-                Owner = (Window)(ModuleModel.ModuleHost.Product as B2BProduct).LoginWindow
+                Owner = (Window)(Weldalio.Sdk.ModuleModel.ModuleHost.Product as B2BProduct).LoginWindow
             };
             wnd.SetMessage(message);
             wnd.HandleBeginVerify = beginVerify;
@@ -250,7 +250,7 @@ namespace Product.B2B
 
             HostNotificationData jsonData = new HostNotificationData()
             {
-                Type = HostNoticationType.SecurityChanged,
+                Type = ZenveFen.NET.SDK.HostNoticationType.SecurityChanged,
                 Data = data
             };
             string jsonStr = JsonSerializer.Serialize(jsonData);
