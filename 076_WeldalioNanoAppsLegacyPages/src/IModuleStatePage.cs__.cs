@@ -16,10 +16,17 @@ namespace Weldalio.NanoApps.LegacyPages
         LeftLayoutButtonClick,
         CloseAll,
         OpenAll,
+        // The quotation page's and its layout's messages (QuotationPage, QuotationLayout; Ruling 3: the next free numbers).
+        QuotationPagesGotoHistoryPageFailed,
+        RightLayouterVisibleChanged,
+        LeftLayouterVisibleChanged,
+        BottomLayouterVisibleChanged,
+        TaskRestCallBack,
     }
 
     /// <summary>
-    /// Handlers receive only the message kind; no sender or payload comes with it.
+    /// Handlers receive the message kind, whether the panel it names is now shown, and whether
+    /// the change is to be saved (the quotation page's handler and its layout's calls give both).
     /// </summary>
-    public delegate void EventMessageNotify(MessageType type);
+    public delegate void EventMessageNotify(MessageType type, bool visible = false, bool isWriteFile = true);
 }

@@ -31,6 +31,8 @@ using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
 using BratenorKeyInput = Weldalio.Sdk.BratenorKeyInput;
 using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using BlockExtension = Weldalio.Sdk.BlockExtension;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

@@ -3,6 +3,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
+using DrawLineTools_instance = Weldalio.Common.DrawLineTools_instance;
 using Weldalio.NanoApps.LegacyPages;
 using System;
 using System.Collections.Generic;

@@ -117,6 +117,7 @@ namespace Weldalio.Sdk
         // The same devices under the names other callers use.
         Mouse = mouse,
         Keyboard = keyborad,
+        keyboard = keyborad,
         None = none,
         // The chart handlers' name for a mouse click (038's enum names the same device MouseBtnL).
         MouseClick = mouse,
@@ -207,6 +208,9 @@ namespace Weldalio.Sdk
         SHOW_QUOTEABOUT = hover,
         DO_NOTHING = none,
         KeyDown = SHORTCUT_BUTTON,
+        // The quotation page's names: a hot key pressed, the mouse wheel turned (Ruling 3).
+        hotkey = SHORTCUT_BUTTON,
+        wheel = roll,
     }
 
     public enum ChartGroupBarTypes

@@ -83,5 +83,16 @@ namespace Weldalio.Sdk
         product_adapter = 58,
         // A block picked in the security's belongs list (108 SecurityBelongsWidget; Ruling 3: the next free number).
         SAB = 59,
+        // The quotation page's sources: its next/previous security, the AI data models, the industry quadrant list, a
+        // page switch, the keyboard elf's navigation, a navigation button, the block module, the chart's top-left tag
+        // (076 QuotationPage; Ruling 3: the next free numbers).
+        QuotationNextPage = 60,
+        AIDataModelManager = 61,
+        IndustryQuadrantListToQuotation = 62,
+        ChangeCurrentPage = 63,
+        KeyboardElfNavigation = 64,
+        NavigationButtonClick = 65,
+        BlockModule = 66,
+        Chart_TL = 67,
     }
 }
