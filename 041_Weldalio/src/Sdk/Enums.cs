@@ -121,6 +121,7 @@ namespace Weldalio.Sdk
         // The same devices under the names other callers use.
         Mouse = mouse,
         Keyboard = keyborad,
+        keyboard = keyborad,
         None = none,
         // The chart handlers' name for a mouse click (038's enum names the same device MouseBtnL).
         MouseClick = mouse,
@@ -218,6 +219,9 @@ namespace Weldalio.Sdk
         // The security grid's names: a key let go, a button clicked (Ruling 3: a click for the button; next free for the key).
         Button_Click = click,
         KeyUp = 11,
+        // The quotation page's names: a hot key pressed, the mouse wheel turned (Ruling 3).
+        hotkey = SHORTCUT_BUTTON,
+        wheel = roll,
     }
 
     public enum ChartGroupBarTypes

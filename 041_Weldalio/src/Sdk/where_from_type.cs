@@ -89,5 +89,16 @@ namespace Weldalio.Sdk
         price_volume_distribution = 62,
         security_block = 63,
         whole_market = 64,
+        // The quotation page's sources: its next/previous security, the AI data models, the industry quadrant list, a
+        // page switch, the keyboard elf's navigation, a navigation button, the block module, the chart's top-left tag
+        // (076 QuotationPage; Ruling 3: the next free numbers).
+        QuotationNextPage = 65,
+        AIDataModelManager = 66,
+        IndustryQuadrantListToQuotation = 67,
+        ChangeCurrentPage = 68,
+        KeyboardElfNavigation = 69,
+        NavigationButtonClick = 70,
+        BlockModule = 71,
+        Chart_TL = 72,
     }
 }
