@@ -1,4 +1,7 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
 using Weldalio.Core;
 using Weldalio.Sdk.Config;
 
@@ -18,6 +21,25 @@ namespace Weldalio.Sdk
 
         /// <summary>Whether the buy/sell points are signed for (sync states 9 and 12 clear it).</summary>
         public bool IsBSSigned { get; set; }
+
+        /// <summary>Whether the trade client sends its account fields encoded (its account messages' encode="1").</summary>
+        public bool IsEnableAccountEnCode { get; set; }
+
+        /// <summary>The K-line account chosen last in the trade client (its selection key), null before any choice.</summary>
+        public string CandleAccountSelectionKey { get; private set; }
+
+        /// <summary>Counts the changes of <see cref="CandleAccountSelectionKey"/>: what is decided per selection starts again when it moves.</summary>
+        public long CandleAccountSelectionVersion { get; private set; }
+
+        /// <summary>Records the account chosen in the trade client; choosing the same account again changes nothing.</summary>
+        public void ObserveCandleAccountSelection(string selectionKey)
+        {
+            if (!string.Equals(CandleAccountSelectionKey, selectionKey, StringComparison.Ordinal))
+            {
+                CandleAccountSelectionKey = selectionKey;
+                CandleAccountSelectionVersion++;
+            }
+        }
 
         /// <summary>The broker id and fund account of today's points (sync state 9).</summary>
         public string BSQSID { get; private set; }
@@ -45,7 +67,7 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
-        /// Drops the points held: with <paramref name="candleOnly"/> the K-line (history) points alone,
+        /// Drops the points held, and the K-line requests made for them: with <paramref name="candleOnly"/> the K-line (history) points alone,
         /// as when the K-line account changes; else every point, both accounts and the waiting trend
         /// requests, as when the client logs out or its points file is removed.
         /// </summary>
@@ -60,6 +82,10 @@ namespace Weldalio.Sdk
                     _trendPoints.Clear();
                 }
             }
+            lock (_sentKlineBstRequests)
+            {
+                _sentKlineBstRequests.Clear();
+            }
             if (!candleOnly)
             {
                 while (_pendingTrendRequests.TryDequeue(out _))
@@ -69,6 +95,71 @@ namespace Weldalio.Sdk
                 _candleZjzh = null;
                 BSQSID = null;
                 BSZJZH = null;
+            }
+        }
+
+        private readonly HashSet<string> _sentKlineBstRequests = new HashSet<string>();
+
+        /// <summary>
+        /// The K-line points' request to the trade client, as the main widget writes it at the client's sync state 13:
+        /// <c>&lt;request encode="1"&gt;</c> with <c>cmd</c> get_kline_bst and the days from the account's last stored
+        /// day (its <c>BSData\&lt;CandleZjzh&gt;\LatestDate.ini</c>, a unix time) or else a year back, to today, then the
+        /// account's zjzh and qsid. Null while no account is known, or when the same request was made already: its
+        /// text is the <paramref name="fingerprint"/>, kept until <see cref="RollbackKlineBstRequestDedup"/> drops it.
+        /// </summary>
+        public string TryBuildKlineBstRequestXml(ref string fingerprint)
+        {
+            if (string.IsNullOrWhiteSpace(CANDLEQSID) && string.IsNullOrWhiteSpace(CANDLEZJZH))
+            {
+                return null;
+            }
+            DateTime end = DateTime.Now;
+            DateTime begin = end.AddYears(-1);
+            string latestDatePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
+                $"users\\{NewProtocol.CurrentToken?.Info?.Account}\\BSData\\{CandleZjzh}", "LatestDate.ini");
+            if (File.Exists(latestDatePath) && long.TryParse(File.ReadAllText(latestDatePath).Trim(), out long latest))
+            {
+                begin = Weldalio.Core.Protocols.WeldalioHelper.UnixTimeStampToDateTime(latest);
+            }
+
+            var doc = new XmlDocument();
+            var request = doc.CreateElement("request");
+            request.SetAttribute("encode", "1");
+            doc.AppendChild(request);
+            var cmd = doc.CreateElement("cmd");
+            cmd.InnerText = "get_kline_bst";
+            request.AppendChild(cmd);
+            var param = doc.CreateElement("param");
+            request.AppendChild(param);
+            foreach (var (name, value) in new[] { ("begindate", begin.ToString("yyyyMMdd")), ("enddate", end.ToString("yyyyMMdd")), ("zjzh", CANDLEZJZH), ("qsid", CANDLEQSID) })
+            {
+                var node = doc.CreateElement(name);
+                node.InnerText = value ?? string.Empty;
+                param.AppendChild(node);
+            }
+
+            string xml = doc.InnerXml;
+            lock (_sentKlineBstRequests)
+            {
+                if (!_sentKlineBstRequests.Add(xml))
+                {
+                    return null;
+                }
+            }
+            fingerprint = xml;
+            return xml;
+        }
+
+        /// <summary>A request that was not sent may be made again.</summary>
+        public void RollbackKlineBstRequestDedup(string fingerprint)
+        {
+            if (fingerprint == null)
+            {
+                return;
+            }
+            lock (_sentKlineBstRequests)
+            {
+                _sentKlineBstRequests.Remove(fingerprint);
             }
         }
 

@@ -51,6 +51,36 @@ namespace Weldalio.Tests.Charting
         }
 
         [Fact]
+        public void KlinePointsRequestGoesOncePerAccountUntilRolledBack()
+        {
+            var manager = TradePointManager.instance;
+            manager.Clear();
+            string fingerprint = null;
+            Assert.Null(manager.TryBuildKlineBstRequestXml(ref fingerprint));
+
+            manager.ParseCnadleBSAccountInfo("qsid=88&zjzh=123456");
+            var xml = manager.TryBuildKlineBstRequestXml(ref fingerprint);
+            var request = new System.Xml.XmlDocument();
+            request.LoadXml(xml);
+            Assert.Equal("1", request.DocumentElement.GetAttribute("encode"));
+            Assert.Equal("get_kline_bst", request.SelectSingleNode("/request/cmd").InnerText);
+            Assert.Equal(System.DateTime.Now.ToString("yyyyMMdd"), request.SelectSingleNode("/request/param/enddate").InnerText);
+            Assert.Equal("123456", request.SelectSingleNode("/request/param/zjzh").InnerText);
+            Assert.Equal("88", request.SelectSingleNode("/request/param/qsid").InnerText);
+
+            string again = null;
+            Assert.Null(manager.TryBuildKlineBstRequestXml(ref again));
+            manager.RollbackKlineBstRequestDedup(fingerprint);
+            Assert.Equal(xml, manager.TryBuildKlineBstRequestXml(ref again));
+
+            long version = manager.CandleAccountSelectionVersion;
+            manager.ObserveCandleAccountSelection("88|123456||");
+            manager.ObserveCandleAccountSelection("88|123456||");
+            Assert.Equal(version + 1, manager.CandleAccountSelectionVersion);
+            manager.Clear();
+        }
+
+        [Fact]
         public void IntervalReplyGivesEachCodesValues()
         {
             const string reply = "{\"status_code\":0,\"status_msg\":\"\",\"data\":{\"time_range\":[\"20240105-20240105\"]," +
