@@ -474,7 +474,7 @@ namespace Weldalio.Widgets
                 step_count = data_table.Rows.Count;
 
             data_table.EndLoadData();
-            Logger.PerformanceOutput($"触发 IntradeGridWidget："+Block.name+ $" 子控件加载完毕 高度：{ActualHeight}");
+            Logger.PerformanceOutput($"触发 SecurityGridWidget："+Block.name+ $" 子控件加载完毕 高度：{ActualHeight}");
         }
 
         public void updatelayout_rowsByBlockSameCol(object sender, EventArgs e)
