@@ -251,6 +251,16 @@ namespace Product.B2B
             LoginModel.RememberBoxChecked = (sender as ToggleButton)?.IsChecked == true;
         }
 
+        /// <summary>
+        /// The machine's information that the sign-in reports (network card, program version, system), in a
+        /// message over the login box.
+        /// </summary>
+        protected void HardwareBtnsClick(object sender, RoutedEventArgs e)
+        {
+            var text = "MAC: " + Utility.Instance.GetMacAddress("-") + "\n版本: " + Helpers.GetExeVersion() + "\n系统: " + Helpers.GetWindowsVersionName();
+            Utility.Instance.ShowModalOKMessage(text, "确定", "硬件信息", Window.GetWindow(this), true);
+        }
+
         /// <summary>The network settings (proxy, servers), in a window over the login box.</summary>
         protected void SettingBtnsClick(object sender, RoutedEventArgs e)
         {

@@ -82,6 +82,12 @@ namespace Product.B2B
 
         public string DrawingAboutKey { get; set; }
 
+        /// <summary>
+        /// The bar's function search box (the function search module's widget, where the host has that
+        /// module); an edition may hide it.
+        /// </summary>
+        protected readonly ContentControl SearchWidget = new ContentControl();
+
         protected readonly ContextMenu m_personal_context_menu = new ContextMenu();
 
         protected MenuItem item_about;
@@ -103,6 +109,9 @@ namespace Product.B2B
             var bar = new DockPanel();
             DockPanel.SetDock(menu_button, Dock.Right);
             bar.Children.Add(menu_button);
+            SearchWidget.Content = ModuleHost.CreateWidget(WidgetKeys.FunctionSearch);
+            DockPanel.SetDock(SearchWidget, Dock.Right);
+            bar.Children.Add(SearchWidget);
             bar.Children.Add(_page_tabs);
             Child = bar;
             RoutedEventHandler show_notice = null;
