@@ -1,4 +1,3 @@
-using Weldalio.B2B;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
