@@ -140,6 +140,20 @@ namespace Product.B2B
             return true;
         }
 
+        /// <summary>
+        /// Saves the file at an address to a path (the operation pictures' cache), making its folder and
+        /// replacing what was there.
+        /// </summary>
+        public async Task DownloadImgAsync(string url, string filePath)
+        {
+            using (var client = new System.Net.Http.HttpClient())
+            {
+                var bytes = await client.GetByteArrayAsync(url);
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(filePath)));
+                File.WriteAllBytes(filePath, bytes);
+            }
+        }
+
         public string CalculateMD5(string text)
         {
             return HealthReport.CaculateMD5(text);
