@@ -16,6 +16,7 @@ using System.Windows.Data;
 using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Core;
+using web_windows_show = Weldalio.Common.web_windows_show;
 using ReplyData = Weldalio.Sdk.ReplyData;
 using Weldalio.UI.Controls;
 
@@ -26,7 +27,7 @@ namespace Module.FiveHundredPrice
     {
         double SigWidth = 240;                                                          // 每个板块宽度
         double RowHeight = 25;                                                          // 行高
-        Weldalio.Sdk.Controls.RankControl DetialControl;                                    // 详细控件
+        Weldalio.CompositeControl.RankControl DetialControl;                                    // 详细控件
         Point OffestPoint;                                                              // 偏移坐标位置
         private int ViewCount;                                                          // 当前可见行数
         private int TitleCount;                                                         // 最大标题数
@@ -94,7 +95,7 @@ namespace Module.FiveHundredPrice
         // 构造函数中加载设置UI
         public FiveHundredPriceWidget(ViewableModule parent_module) : base(parent_module)
         {
-            DetialControl = new Weldalio.Sdk.Controls.RankControl(SetPosition);
+            DetialControl = new Weldalio.CompositeControl.RankControl(SetPosition);
             // UI
             DockPanel Panle2 = new DockPanel();
             Panle2.AddChild(PanelBar, Dock.Bottom);
@@ -421,7 +422,7 @@ namespace Module.FiveHundredPrice
                         double pric = double.NaN;
                         // If the price cannot be read it stays NaN. NaN compares neither greater
                         // nor less than preClose, so GetBrushKey gives it the neutral brush.
-                        temp[QuoteField.latest].TryValueAs(out pric);
+                        temp[QuoteField.latest].TryValueAsDouble(out pric);
                         double volume = temp[QuoteField.transaction_volume].ValueAs<double>();
                         Pa.SetValue(pric, volume, GetBrushKey(pric));
                     }
@@ -436,7 +437,7 @@ namespace Module.FiveHundredPrice
                     {
                         Dictionary<Field, FieldValue> temp = Sellata[Pa.Index];
                         double pric = double.NaN;
-                        temp[QuoteField.latest].TryValueAs(out pric);
+                        temp[QuoteField.latest].TryValueAsDouble(out pric);
                         double volume = temp[QuoteField.transaction_volume].ValueAs<double>();
                         Pa.SetValue(pric, volume, GetBrushKey(pric));
                     }
@@ -499,7 +500,7 @@ namespace Module.FiveHundredPrice
         {
             var args = new RealtimeRequestArgs(security, ReqFileds);
             PrecolseRequstor = DataService.Current.Provider.SendRequest(args);
-            PrecolseRequstor.RequestReplied += OnPrevCloseReply;
+            PrecolseRequstor.RequestReplied(OnPrevCloseReply);
         }
 
         // 请求五百档
@@ -507,7 +508,7 @@ namespace Module.FiveHundredPrice
         {
             Level2OrderNRequestArgs args = new Level2OrderNRequestArgs(security);
             FiveRequestor = DataService.Current.Provider.SendRequest(args);
-            FiveRequestor.RequestReplied += OnHandleReply;
+            FiveRequestor.RequestReplied(OnHandleReply);
         }
 
         // 请求回调
@@ -601,7 +602,7 @@ namespace Module.FiveHundredPrice
             {
                 // The market code must be found at position 1 of the security's market text. A
                 // match anywhere else does not trigger a restart.
-                if (_security.market.ToString().IndexOf(market) == 1)
+                if (_security.Market.ToString().IndexOf(market) == 1)
                 {
                     // The cache is reset before the restart so levels from the old session are not
                     // mixed with the new reply.
@@ -625,7 +626,7 @@ namespace Module.FiveHundredPrice
                 if (fieldReplies.ContainsKey(QuoteField.prev_close))
                 {
                     // If prev_close is missing or unreadable, preClose keeps its previous value.
-                    fieldReplies[QuoteField.prev_close].TryValueAs(out preClose);
+                    fieldReplies[QuoteField.prev_close].TryValueAsDouble(out preClose);
                 }
 
                 double sellprice = fieldReplies[QuoteField.avg_sell_price].ValueAs<double>();
@@ -640,7 +641,7 @@ namespace Module.FiveHundredPrice
                 {
                     LeftSell.SetData(sellprice, sellvolume, allvolume, GetBrushKey(sellprice));
                     LeftBuy.SetData(buyprice, buyvolume, allvolume, GetBrushKey(buyprice));
-                    string Text = " " + Codename + " " + _security.code.ToString() + " 完整报价";
+                    string Text = " " + Codename + " " + _security.Code.ToString() + " 完整报价";
                     Bar.SetContent(Text);
                 }));
             }
