@@ -10,7 +10,6 @@ using System.Linq;
 using System.Collections.ObjectModel;
 using Weldalio.Core;
 using QuoteField = Weldalio.Core.QuoteField;
-using SecurityField = Weldalio.Sdk.SecurityField;
 
 namespace module {
     public class HKSeatsWidget:Weldalio.Sdk.ModuleModel.Widget,Weldalio.Sdk.ModuleModel.ISecuritySettable,ISetHKIteams {
@@ -280,7 +279,7 @@ namespace module {
             return new Weldalio.Sdk.ModuleModel.WidgetLayout { Content=rootPanel};
         }
         Weldalio.Core.Security Weldalio.Sdk.ModuleModel.ISecuritySettable.Security { get => security; set => security = value; }
-        public Weldalio.Sdk.Security security {
+        public Weldalio.Core.Security security {
             get {
                 return _security;
             }

@@ -12,6 +12,8 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using web_windows_show = Weldalio.Common.web_windows_show;
+using RankControl = Weldalio.CompositeControl.RankControl;
 
 
 namespace Module.BidAskBoard

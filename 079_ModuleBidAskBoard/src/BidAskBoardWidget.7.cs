@@ -262,7 +262,6 @@ namespace Module.BidAskBoard
 
         }
 
-        Dictionary<Field, FieldValue> lastedCache;
 
         // 数据进来更新
         public void update_data(Dictionary<Field, FieldValue> data)

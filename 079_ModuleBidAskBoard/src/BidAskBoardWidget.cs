@@ -14,6 +14,8 @@ using System.Timers;
 using System.Linq;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using web_windows_show = Weldalio.Common.web_windows_show;
+using RankControl = Weldalio.CompositeControl.RankControl;
 
 
 namespace Module.BidAskBoard

@@ -15,6 +15,7 @@ using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using ReplyData = Weldalio.Sdk.ReplyData;
 using Weldalio.Core;
+using Weldalio.Common;
 
 namespace Module.HkWidthHs {
 	public class AHPREMIUM {

@@ -1129,6 +1129,7 @@ namespace Module.SecurityRank
 
         Border border = new Border();
         public Border outer_border { get { return border; } }
+        public int creat_concept_industy { get; set; }
         
 
         public void init_main_panel()

@@ -37,7 +37,7 @@ namespace Module.LimitUpperGrid
         private FormattedText size = OS.make_formatted_text(TestText, Brushes.White, Theme.GetFontSize("FontSize.Smallest"));
         private ScrollBar scroll_bar = new ScrollBar();
 
-        public Weldalio.Sdk.Security _CurrentSecurity = new Security(new Market(""), new Code(""));
+        public Weldalio.Core.Security _CurrentSecurity = new Security(new Market(""), new Code(""));
 
         //删除,加入自选股
         private MenuItem StockDelMenu = new MenuItem();
