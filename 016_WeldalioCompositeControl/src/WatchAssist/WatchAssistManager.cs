@@ -46,6 +46,14 @@ namespace Weldalio.CompositeControl.WatchAssist
         public event Action ChangeFuturesWatchAssistSettingEvent;
 
         /// <summary>
+        /// The settings pages pass their own range (Futures, Option) and the assistants the stored
+        /// one (FuturesWatch, OptionWatch): both pick the same stored settings.
+        /// </summary>
+        private static bool IsFuturesStore(WatchRange watchRange) => watchRange == WatchRange.FuturesWatch || watchRange == WatchRange.Futures;
+
+        private static bool IsOptionStore(WatchRange watchRange) => watchRange == WatchRange.OptionWatch || watchRange == WatchRange.Option;
+
+        /// <summary>
         /// 添加成功后的回调函数
         /// </summary>
         public void InvokeChangeFuturesWatchAssistSettingEvent()
@@ -61,7 +69,7 @@ namespace Weldalio.CompositeControl.WatchAssist
             WatchAssistSelfBlockModel blockModel = new WatchAssistSelfBlockModel { BlockIds = blockList };
             // Futures and options sectors are stored under separate keys; any range other than
             // futures maps to the options key.
-            ConfigAccessor.Set(blockModel, watchRange == WatchRange.FuturesWatch ? "FutureWatchAssistSelfBlock" : "OptionWatchAssistSelfBlock");
+            ConfigAccessor.Set(blockModel, IsFuturesStore(watchRange) ? "FutureWatchAssistSelfBlock" : "OptionWatchAssistSelfBlock");
         }
 
         /// <summary>
@@ -69,7 +77,7 @@ namespace Weldalio.CompositeControl.WatchAssist
         /// </summary>
         public List<int> GetBlockValue(WatchRange watchRange)
         {
-            var blockModel = ConfigAccessor.Get<WatchAssistSelfBlockModel>(watchRange == WatchRange.FuturesWatch ? "FutureWatchAssistSelfBlock" : "OptionWatchAssistSelfBlock");
+            var blockModel = ConfigAccessor.Get<WatchAssistSelfBlockModel>(IsFuturesStore(watchRange) ? "FutureWatchAssistSelfBlock" : "OptionWatchAssistSelfBlock");
             // A missing entry yields an empty list, never null.
             return blockModel?.BlockIds ?? new List<int>();
         }
@@ -95,13 +103,13 @@ namespace Weldalio.CompositeControl.WatchAssist
         {
             try
             {
-                if (watchRange == WatchRange.FuturesWatch)
+                if (IsFuturesStore(watchRange))
                 {
                     ConfigAccessor.Set(new FuturesCheckBoxItemModel());
                     ConfigAccessor.Set(new FuturesWatchAssistAllParameterModel());
                     ConfigAccessor.Set(new WatchAssistSelfBlockModel(), "FutureWatchAssistSelfBlock");
                 }
-                else if (watchRange == WatchRange.OptionWatch)
+                else if (IsOptionStore(watchRange))
                 {
                     ConfigAccessor.Set(new OptionCheckBoxItemModel());
                     ConfigAccessor.Set(new OptionWatchAssistAllParameterModel());
@@ -124,7 +132,7 @@ namespace Weldalio.CompositeControl.WatchAssist
             try
             {
                 CheckBoxItemModel nodeModel;
-                if (watchRange == WatchRange.OptionWatch)
+                if (IsOptionStore(watchRange))
                 {
                     nodeModel = ConfigAccessor.Get<OptionCheckBoxItemModel>();
                 }
@@ -182,7 +190,7 @@ namespace Weldalio.CompositeControl.WatchAssist
             try
             {
                 WatchAssistAllParameterModel defaultModel;
-                if (watchRange == WatchRange.FuturesWatch)
+                if (IsFuturesStore(watchRange))
                 {
                     defaultModel = new FuturesWatchAssistAllParameterModel();
                 }
@@ -193,7 +201,7 @@ namespace Weldalio.CompositeControl.WatchAssist
 
                 WatchAssistAllParameterModel parameterModel;
 
-                if (watchRange == WatchRange.FuturesWatch)
+                if (IsFuturesStore(watchRange))
                 {
                     parameterModel = ConfigAccessor.Get<FuturesWatchAssistAllParameterModel>();
                 }
@@ -220,7 +228,7 @@ namespace Weldalio.CompositeControl.WatchAssist
                 LogHelper.Quote.LogError("FuturesWatchAssistGetAllCheckValueError:" + e.Message);
                 this.RebuildNewConfigurationFile(watchRange);
                 WatchAssistAllParameterModel parameterModel;
-                if (watchRange == WatchRange.FuturesWatch)
+                if (IsFuturesStore(watchRange))
                 {
                     parameterModel = new FuturesWatchAssistAllParameterModel();
                 }
@@ -240,7 +248,7 @@ namespace Weldalio.CompositeControl.WatchAssist
             // Cast to the concrete type matching the range; a model of the other range's type
             // throws here.
             this.CheckNecessaryCondition(model);
-            if (watchRange == WatchRange.FuturesWatch)
+            if (IsFuturesStore(watchRange))
             {
                 ConfigAccessor.Set<FuturesWatchAssistAllParameterModel>((FuturesWatchAssistAllParameterModel)model);
             }
@@ -292,7 +300,7 @@ namespace Weldalio.CompositeControl.WatchAssist
         {
             CheckBoxItemModel nodeModel;
 
-            if (watchRange == WatchRange.OptionWatch)
+            if (IsOptionStore(watchRange))
             {
                 nodeModel = ConfigAccessor.Get<OptionCheckBoxItemModel>();
             }
@@ -356,7 +364,7 @@ namespace Weldalio.CompositeControl.WatchAssist
         public void SaveCheckValue(CheckBoxItemModel headNode, ObservableCollection<CheckBoxItemModel> childNodes,WatchRange watchRange = WatchRange.FuturesWatch)
         {
             CheckBoxItemModel rootModel;
-            if (watchRange == WatchRange.OptionWatch)
+            if (IsOptionStore(watchRange))
             {
                 rootModel = this._optionRootModel;
             }
@@ -413,7 +421,7 @@ namespace Weldalio.CompositeControl.WatchAssist
                 CheckBoxItemModel defaultClass = CreateDefault(watchRange);
 
                 CheckBoxItemModel localClass;
-                if (watchRange == WatchRange.OptionWatch)
+                if (IsOptionStore(watchRange))
                 {
                     localClass = ConfigAccessor.Get<OptionCheckBoxItemModel>();
                 }
@@ -450,7 +458,7 @@ namespace Weldalio.CompositeControl.WatchAssist
                         }
                     }
                 }
-                if (watchRange == WatchRange.FuturesWatch)
+                if (IsFuturesStore(watchRange))
                 {
                     ConfigAccessor.Set(defaultClass as FuturesCheckBoxItemModel);
                 }
@@ -488,7 +496,7 @@ namespace Weldalio.CompositeControl.WatchAssist
         public static CheckBoxItemModel CreateDefault(WatchRange watchRange)
         {
             CheckBoxItemModel defaultClass;
-            if (watchRange == WatchRange.FuturesWatch)
+            if (IsFuturesStore(watchRange))
             {
                 defaultClass = new FuturesCheckBoxItemModel();
             }

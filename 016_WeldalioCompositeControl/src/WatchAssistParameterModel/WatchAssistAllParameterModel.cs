@@ -51,12 +51,12 @@ namespace Weldalio.CompositeControl.WatchAssistParameterModel
 
         /// <summary>
         /// A stored model may lack alert kinds (a file written before they were added, or a null in
-        /// it): each missing one takes the defaults of the range's model (futures for FuturesWatch,
+        /// it): each missing one takes the defaults of the range's model (futures for FuturesWatch and Futures,
         /// options otherwise).
         /// </summary>
         public void CheckAndCorrectModel(WatchRange watchRange)
         {
-            WatchAssistAllParameterModel defaults = watchRange == WatchRange.FuturesWatch
+            WatchAssistAllParameterModel defaults = watchRange == WatchRange.FuturesWatch || watchRange == WatchRange.Futures
                 ? new FuturesWatchAssistAllParameterModel()
                 : new OptionWatchAssistAllParameterModel();
             WatchAssistBigBuyModel ??= defaults.WatchAssistBigBuyModel;
