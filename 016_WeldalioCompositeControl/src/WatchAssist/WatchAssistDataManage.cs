@@ -65,7 +65,7 @@ public class WatchAssistDataManage
         { UnusualSubIDs.TopFallVolumeSlump, WatchAssistKey.TopFallVolumeSlump },
     };
 
-    /// <summary>The futures exchanges of the check trees by their quote market.</summary>
+    /// <summary>The futures exchanges of the check trees by their quote market (the foreign ones, delayed, as one).</summary>
     private static readonly Dictionary<Market, WatchAssistKey> FuturesExchanges = new Dictionary<Market, WatchAssistKey>
     {
         { Markets.IndexFuture, WatchAssistKey.CFFE },
@@ -74,6 +74,7 @@ public class WatchAssistDataManage
         { Markets.ZhengZhouFutures, WatchAssistKey.ZCEX },
         { OptionCommon.ShangNengYuan, WatchAssistKey.UCFS },
         { Markets.GuangZhouFutures, WatchAssistKey.GZFE },
+        { Markets.ForeignFutures, WatchAssistKey.ForeignFutureAndIndex },
     };
 
     /// <summary>The option markets of the check trees' exchanges.</summary>
@@ -512,7 +513,7 @@ public class WatchAssistDataManage
             var added = await AddOptionItemsAsync(items);
             if (added.Count > 0)
             {
-                await OnOptionItemsAdded(added);
+                OnOptionItemsAdded(added);
             }
         }
         catch (Exception e)
@@ -521,7 +522,7 @@ public class WatchAssistDataManage
         }
     }
 
-    private Task OnOptionItemsAdded(List<OptionWatchAssistItemModel> added)
+    private void OnOptionItemsAdded(List<OptionWatchAssistItemModel> added)
     {
         IDictionary<long, OptionWatchAssistItemModel> batch = added.GroupBy(p => p.Timestamp).ToDictionary(p => p.Key, p => p.Last());
         List<Action<IDictionary<long, OptionWatchAssistItemModel>>> subscribers;
@@ -533,7 +534,6 @@ public class WatchAssistDataManage
         {
             subscriber(batch);
         }
-        return Task.CompletedTask;
     }
 
     #endregion
