@@ -19,6 +19,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Jalsavan.Sdk;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.CompositeControl.OptionControl
 {
@@ -208,7 +209,7 @@ namespace Weldalio.CompositeControl.OptionControl
                 // underlyings, are treated as Shanghai index securities.
                 if(searchSecurity == null && OptionCommon.IndexOptionSecurityCodeDic.ContainsKey(obj.DisplayCode))
                 {
-                    searchSecurity = new Security(Markets.ShanghaiIndex, obj.DisplayCode);
+                    searchSecurity = new Security(Markets.ShanghaiIndex, new Code(obj.DisplayCode));
                 }
                 List<Security> optionSecurities = new List<Security>();
                 if (searchSecurity != null && Security.IsGood(searchSecurity))
@@ -244,7 +245,7 @@ namespace Weldalio.CompositeControl.OptionControl
             // The grid's default is time descending. Sorting by timestamp with a direction needs
             // no reload, while clearing the sort or sorting any other column re-pages the history
             // without the early cached-refresh shortcut.
-            if (!QuoteFields.TimeStamp.Equals(field) || sortOrder == SortOrder.NONE)
+            if (!QuoteFields.time_stamp.Equals(field) || sortOrder == SortOrder.NONE)
             {
                 await RequestAllData(false);
             }
@@ -678,7 +679,7 @@ namespace Weldalio.CompositeControl.OptionControl
             {
                 ReqBlock = Blocks.OptionWatchAssist,
                 BoardType = board_type.OptionWatch,
-                SortField = QuoteFields.TimeStamp,
+                SortField = QuoteFields.time_stamp,
                 SortOrder = SortOrder.DESC,
                 GridDisplayName = "期权异动",
                 DefaultFrozenColumnCount = 0,

@@ -2,14 +2,16 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Weldalio.CompositeControl.WatchAssist;
 using Weldalio.Core;
 
-namespace Weldalio.CompositeControl.WatchAssist;
+namespace Weldalio.CompositeControl.OptionControl;
 
 /// <summary>
 /// The option watch board's grid (108's OptionWatchSecurityGridWidget, created by
 /// SecurityGridHelper for the OptionWatchAssist block): the board hands it the engine's caches and
-/// its filter, and pages history in through its handlers.
+/// its filter, and pages history in through its handlers. It stands in the option controls'
+/// namespace, which the board, that grid and its base SecurityPaintGridBaseWidget all import.
 /// </summary>
 public interface IOptionWatchGridInterface
 {
