@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.Threading.Tasks;
+using Jalsavan.Sdk;
 using Weldalio.CompositeControl.WatchAssist;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
@@ -48,6 +51,37 @@ namespace Weldalio.Tests.Controls
             Assert.DoesNotContain(Markets.ShangHaiFutures, engine.GetMarkets(WatchRange.Option));
             Assert.DoesNotContain(Markets.SHOption, engine.GetMarkets(WatchRange.Futures));
             Assert.Contains(Markets.ShangHaiFutures, engine.GetMarkets(WatchRange.All));
+        }
+
+        [Fact]
+        public async Task ItemsPassTheFeedFilterByRangeKindAndCheckedExchange()
+        {
+            var previous = AppService.ConfigAccessor;
+            var dir = Path.Combine(Path.GetTempPath(), "weldalio-watch-" + Guid.NewGuid().ToString("N"));
+            AppService.ConfigAccessor = new UserConfigStore(dir);
+            try
+            {
+                var engine = WatchAssistDataManage.GetInstance();
+                await engine.InitSettingCache(); // nothing stored: each tree's defaults
+                var option = WatchAssistDataManage.CreateItem(Record("UCFXcu2501C80000", UnusualSubIDs.OptionBigBuy, 2));
+                var futures = WatchAssistDataManage.CreateItem(Record("UCFSrb2501", UnusualSubIDs.LockTopFall, 1));
+                var optionTrend = WatchAssistDataManage.CreateItem(Record("UCFXcu2501C80000", UnusualSubIDs.LockTopRise, 3));
+
+                Assert.True(engine.IsFeedFilterSetting(option, WatchRange.Option, true));    // its exchange is checked in the option tree
+                Assert.True(engine.IsFeedFilterSetting(option, WatchRange.All, true));
+                Assert.False(engine.IsFeedFilterSetting(option, WatchRange.Futures, false)); // an option item in the futures range
+                Assert.True(engine.IsFeedFilterSetting(futures, WatchRange.Futures, false));
+                Assert.False(engine.IsFeedFilterSetting(futures, WatchRange.Futures, true)); // its exchange is not checked in the futures tree
+                Assert.False(engine.IsFeedFilterSetting(optionTrend, WatchRange.Option, false)); // a kind the option tree does not hold
+            }
+            finally
+            {
+                AppService.ConfigAccessor = previous;
+                if (Directory.Exists(dir))
+                {
+                    Directory.Delete(dir, true);
+                }
+            }
         }
     }
 }
