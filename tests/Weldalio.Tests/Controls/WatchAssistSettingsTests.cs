@@ -1,7 +1,9 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using System.Xml.Serialization;
+using Jalsavan.Sdk;
 using Weldalio.CompositeControl.WatchAssist;
 using Xunit;
 
@@ -35,6 +37,35 @@ namespace Weldalio.Tests.Controls
             Assert.Equal("800", loaded.TextNode.GetValue(WatchKeys.SelVolume));
             Assert.Equal("3", loaded.TextNode.GetValue("sel_days"));
             Assert.Null(loaded.TextNode.GetValue("missing"));
+        }
+
+        [Fact]
+        public void TheSettingsPagesRangesSaveIntoTheirAssistantsStoredSettings()
+        {
+            var previous = AppService.ConfigAccessor;
+            var dir = Path.Combine(Path.GetTempPath(), "weldalio-watch-" + Guid.NewGuid().ToString("N"));
+            AppService.ConfigAccessor = new UserConfigStore(dir);
+            try
+            {
+                var manager = WatchAssistManager.Instance;
+                string selectSecurity = WatchAssistKey.OptionSelectSecurity.ToString();
+                manager.GetAllCheckValue(WatchRange.OptionWatch); // nothing stored: the defaults are written
+                manager.GetAllCheckValue(WatchRange.FuturesWatch);
+                manager.CheckFile();
+                // The option page saves under its own range; the option assistant reads it.
+                manager.SaveCheckValue(new CheckBoxItemModel { Name = selectSecurity, IsChecked = true }, null, WatchRange.Option);
+                manager.SaveFile();
+                Assert.True(manager.GetAllCheckValue(WatchRange.OptionWatch)[selectSecurity].IsChecked);
+                Assert.False(manager.GetAllCheckValue(WatchRange.FuturesWatch).ContainsKey(selectSecurity));
+            }
+            finally
+            {
+                AppService.ConfigAccessor = previous;
+                if (Directory.Exists(dir))
+                {
+                    Directory.Delete(dir, true);
+                }
+            }
         }
     }
 }
