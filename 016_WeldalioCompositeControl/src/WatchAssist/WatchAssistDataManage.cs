@@ -115,15 +115,15 @@ public class WatchAssistDataManage
     /// <summary>The security of each option item held, by its event timestamp.</summary>
     public ConcurrentDictionary<long, Security> AllSecurityCacheDic { get; } = new();
 
-    /// <summary>The person's self-selected securities, read by InitSettingCache.</summary>
-    public List<Security> SelfStock { get; private set; } = new List<Security>();
+    /// <summary>The person's self-selected securities (the data service's list, as it stands).</summary>
+    public List<Security> SelfStock => DataService.Current.selfstock.query();
 
     /// <summary>False once an option market's history gave less than a full page.</summary>
     public bool IsCanRequestForward { get; private set; } = true;
 
     #region Settings and filter
 
-    /// <summary>Reads the check trees of both watch assistants and the self-selected securities.</summary>
+    /// <summary>Reads the check trees of both watch assistants.</summary>
     public Task InitSettingCache()
     {
         return Task.Run(() =>
@@ -132,7 +132,6 @@ public class WatchAssistDataManage
             {
                 _futuresSettings = WatchAssistManager.Instance.GetAllCheckValue(WatchRange.FuturesWatch);
                 _optionSettings = WatchAssistManager.Instance.GetAllCheckValue(WatchRange.OptionWatch);
-                SelfStock = DataService.Current.selfstock.query() ?? new List<Security>();
             }
             catch (Exception e)
             {
@@ -297,7 +296,12 @@ public class WatchAssistDataManage
             }
         }
         SortDataList(items);
-        await AddOptionItemsAsync(items);
+        // The option items among them reach the option boards too, whichever push comes first.
+        var added = await AddOptionItemsAsync(items);
+        if (added.Count > 0)
+        {
+            OnOptionItemsAdded(added);
+        }
         return items;
     }
 

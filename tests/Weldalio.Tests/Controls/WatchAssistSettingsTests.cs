@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Weldalio.Tests.Controls
 {
+    [Collection("AppService.ConfigAccessor")]
     public class WatchAssistSettingsTests
     {
         [Fact]

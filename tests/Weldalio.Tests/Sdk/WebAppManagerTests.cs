@@ -9,6 +9,7 @@ using Xunit;
 
 namespace Weldalio.Tests.Sdk
 {
+    [Collection("AppService.ConfigAccessor")]
     public class WebAppManagerTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "weldalio-webapps-" + Guid.NewGuid().ToString("N"));
