@@ -65,7 +65,7 @@ public class WatchAssistDataManage
         { UnusualSubIDs.TopFallVolumeSlump, WatchAssistKey.TopFallVolumeSlump },
     };
 
-    /// <summary>The futures exchanges of the check trees by their quote market.</summary>
+    /// <summary>The futures exchanges of the check trees by their quote market (the foreign ones, delayed, as one).</summary>
     private static readonly Dictionary<Market, WatchAssistKey> FuturesExchanges = new Dictionary<Market, WatchAssistKey>
     {
         { Markets.IndexFuture, WatchAssistKey.CFFE },
@@ -74,6 +74,7 @@ public class WatchAssistDataManage
         { Markets.ZhengZhouFutures, WatchAssistKey.ZCEX },
         { OptionCommon.ShangNengYuan, WatchAssistKey.UCFS },
         { Markets.GuangZhouFutures, WatchAssistKey.GZFE },
+        { Markets.ForeignFutures, WatchAssistKey.ForeignFutureAndIndex },
     };
 
     /// <summary>The option markets of the check trees' exchanges.</summary>
@@ -114,15 +115,15 @@ public class WatchAssistDataManage
     /// <summary>The security of each option item held, by its event timestamp.</summary>
     public ConcurrentDictionary<long, Security> AllSecurityCacheDic { get; } = new();
 
-    /// <summary>The person's self-selected securities, read by InitSettingCache.</summary>
-    public List<Security> SelfStock { get; private set; } = new List<Security>();
+    /// <summary>The person's self-selected securities (the data service's list, as it stands).</summary>
+    public List<Security> SelfStock => DataService.Current.selfstock.query();
 
     /// <summary>False once an option market's history gave less than a full page.</summary>
     public bool IsCanRequestForward { get; private set; } = true;
 
     #region Settings and filter
 
-    /// <summary>Reads the check trees of both watch assistants and the self-selected securities.</summary>
+    /// <summary>Reads the check trees of both watch assistants.</summary>
     public Task InitSettingCache()
     {
         return Task.Run(() =>
@@ -131,7 +132,6 @@ public class WatchAssistDataManage
             {
                 _futuresSettings = WatchAssistManager.Instance.GetAllCheckValue(WatchRange.FuturesWatch);
                 _optionSettings = WatchAssistManager.Instance.GetAllCheckValue(WatchRange.OptionWatch);
-                SelfStock = DataService.Current.selfstock.query() ?? new List<Security>();
             }
             catch (Exception e)
             {
@@ -296,7 +296,12 @@ public class WatchAssistDataManage
             }
         }
         SortDataList(items);
-        await AddOptionItemsAsync(items);
+        // The option items among them reach the option boards too, whichever push comes first.
+        var added = await AddOptionItemsAsync(items);
+        if (added.Count > 0)
+        {
+            OnOptionItemsAdded(added);
+        }
         return items;
     }
 
@@ -512,7 +517,7 @@ public class WatchAssistDataManage
             var added = await AddOptionItemsAsync(items);
             if (added.Count > 0)
             {
-                await OnOptionItemsAdded(added);
+                OnOptionItemsAdded(added);
             }
         }
         catch (Exception e)
@@ -521,7 +526,7 @@ public class WatchAssistDataManage
         }
     }
 
-    private Task OnOptionItemsAdded(List<OptionWatchAssistItemModel> added)
+    private void OnOptionItemsAdded(List<OptionWatchAssistItemModel> added)
     {
         IDictionary<long, OptionWatchAssistItemModel> batch = added.GroupBy(p => p.Timestamp).ToDictionary(p => p.Key, p => p.Last());
         List<Action<IDictionary<long, OptionWatchAssistItemModel>>> subscribers;
@@ -533,7 +538,6 @@ public class WatchAssistDataManage
         {
             subscriber(batch);
         }
-        return Task.CompletedTask;
     }
 
     #endregion
