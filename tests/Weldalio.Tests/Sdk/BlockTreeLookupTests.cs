@@ -8,6 +8,11 @@ using Xunit;
 
 namespace Weldalio.Tests.Sdk
 {
+    // Reads securities by their markets' old ids while other tests add markets: run alone.
+    [CollectionDefinition("MarketDictionaryReaders", DisableParallelization = true)]
+    public class MarketDictionaryReaders { }
+
+    [Collection("MarketDictionaryReaders")]
     public class BlockTreeLookupTests
     {
         [Fact]
