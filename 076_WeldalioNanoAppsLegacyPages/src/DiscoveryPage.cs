@@ -1,3 +1,4 @@
+using LightweightJsonConverter;
 using Weldalio.Context;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Context.Misc;

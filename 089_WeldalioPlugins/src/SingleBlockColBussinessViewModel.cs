@@ -494,6 +494,12 @@ namespace Weldalio.Plugins
 				UpdateCount(_count);
 			}
 		}
+		/// <summary> The average rise after the count's text, in the rise colour above zero, the fall colour below. </summary>
+		private void UpdatePercentage(double percent)
+		{
+			SingleBlockColModel.BlockPercentageText = double.IsNaN(percent) ? "--" : percent.ToString("F2") + "%";
+			SingleBlockColModel.PercentageColor = percent > 0 ? UI.BrushKeys.DataRise : percent < 0 ? UI.BrushKeys.DataFall : UI.BrushKeys.DataUnchanged;
+		}
 		private void UpdateCount(int countText)
 		{
 			SingleBlockColModel.StockCountText = string.Format("共有{0}只股票，均涨幅：", countText);
@@ -534,7 +540,7 @@ namespace Weldalio.Plugins
 			}
 		}
 		/// <summary> 刷新平台语言显示 </summary>
-		public void LanguageChanged(UI.LanguageType lang_id)
+		public void LanguageChanged(string lang_id)
 		{
 			InitMenu();
 			SetTitle(UI.Theme.Strings["SingleBlockColWidget.GridBackgroundTitle"]);

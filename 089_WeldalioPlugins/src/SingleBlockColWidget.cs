@@ -240,7 +240,7 @@ namespace Weldalio.Plugins
             }
         }
 
-        public void BlockListChangedNotify(ReplyData data)
+        public void BlockListChangedNotify(Weldalio.Sdk.ReplyData data)
         {
             // Only list changes for the sector currently shown are handled; other replies and
             // other sectors are ignored.

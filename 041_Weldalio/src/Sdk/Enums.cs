@@ -31,6 +31,10 @@ namespace Weldalio.Sdk
         Modify,
         Sort,
         Update,
+        // The block column's names: a block's stocks changed, its name changed, the block deleted.
+        BA_BlockStockModified = Modify,
+        BA_BlockNameModified = Update,
+        BA_BlockDeleted = Remove,
     }
 
     public enum BlockMenuType
@@ -110,6 +114,9 @@ namespace Weldalio.Sdk
         CLG79 = action,
         yes = action,
         Empty = None,
+        // The block column's names: an action inside a page, and no type (Ruling 3).
+        InPage = action,
+        未知 = None,
     }
 
     public enum BratenorInputDevice
@@ -156,6 +163,8 @@ namespace Weldalio.Sdk
         KeyboardKey = keyborad,
         // The star-sky canvas's name for a device it does not name (as Others) (Ruling 3).
         other = none,
+        // The block column's name for no device (Ruling 3).
+        未知 = none,
     }
 
     public enum BratenorUserInput
@@ -196,6 +205,7 @@ namespace Weldalio.Sdk
         NONE = none,
         unknown = none,
         Unknown = none,
+        未知 = none,
         Right = 10,
         // The chart grid's name for a choice in its right-click (system) menu: a click (Ruling 3).
         SYSMENU = click,

@@ -53,6 +53,9 @@ namespace Weldalio.Sdk
         /// </summary>
         public bool IsActiovePop = true;
 
+        // XAML creates the popup through a constructor without parameters.
+        public TopMostPopup() : this(true) { }
+
         public TopMostPopup(bool needAddToList = true):base(needAddToList)
         {
             this.Opened += TopMostPopup_Opened;

@@ -90,7 +90,7 @@ namespace PrefabComponent.Business
             this.PopupViewModel.SetItems(items);
         }
 
-        public void SetSizeAndInterval(int width, int height, int interval, CornerRadius cornerRadius)
+        public void SetSizeAndInterval(int width, int height, int interval, CornerRadius cornerRadius = default)
         {
             this.PopupViewModel.SetSize(width, height);
             this.PopupViewModel.SetInterval(interval);
