@@ -15,6 +15,13 @@ namespace Weldalio.Sdk
     /// </summary>
     public static class ini_file
     {
+        // The block layout (its columns or rows, blocks and colours), which PositionBlockManager keeps in its files.
+        public static int GetPositionColOrRow(string ColOrRow) => PositionBlockManager.GetPositionColOrRow(ColOrRow);
+        public static Dictionary<int, Core.Block> GetPositionBlock() => PositionBlockManager.GetPositionBlock();
+        public static Dictionary<int, string> GetPositionColor() => PositionBlockManager.GetPositionColor();
+        public static void CreatePositionXml(int Row, int col, Dictionary<int, Core.Block> positionBlock) => PositionBlockManager.CreatePositionXml(Row, col, positionBlock);
+        public static void CreatePositionColorXml(int Row, int col, Dictionary<int, string> positionColor) => PositionBlockManager.CreatePositionColorXml(Row, col, positionColor);
+
         /// <summary>The value under the section and key; defaultValue when either is not there.</summary>
         public static string GetPrivateProfileString(IniDictionary ini, string section, string key, string defaultValue)
         {
