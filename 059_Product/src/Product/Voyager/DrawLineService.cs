@@ -10,6 +10,7 @@ using Weldalio.Indicator;
 using Weldalio.Sdk;
 using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Newtonsoft.Json.Linq;
+using ToolType = Weldalio.DrawLineLib.ConfigModels.ToolType;
 
 namespace Product.Voyager
 {
