@@ -90,5 +90,8 @@ namespace Weldalio.UI.Attach
         Right = Success,
         // The stock pick's name for the warning icon.
         Warning = Warn,
+        // The danmaku's names for a sent and a failed comment.
+        Ok = Success,
+        Error = Failure,
     }
 }

@@ -114,6 +114,8 @@ namespace Weldalio.UI.Controls
         /// 气泡在遮罩的上方
         /// </summary>
         Top,
+        // The danmaku's and the discovery's name for above.
+        Up = Top,
 
         /// <summary>
         /// 气泡在遮罩的下方

@@ -110,6 +110,8 @@ namespace Weldalio.Sdk
         CLG79 = action,
         yes = action,
         Empty = None,
+        // The discovery's name for the plain action of a click (Ruling 3).
+        Widget = action,
     }
 
     public enum BratenorInputDevice
@@ -156,6 +158,9 @@ namespace Weldalio.Sdk
         KeyboardKey = keyborad,
         // The star-sky canvas's name for a device it does not name (as Others) (Ruling 3).
         other = none,
+        // The discovery's names for a click on its buttons (Ruling 3: the mouse).
+        Default = mouse,
+        Point = mouse,
     }
 
     public enum BratenorUserInput
@@ -222,6 +227,9 @@ namespace Weldalio.Sdk
         // The quotation page's names: a hot key pressed, the mouse wheel turned (Ruling 3).
         hotkey = SHORTCUT_BUTTON,
         wheel = roll,
+        // The discovery's names for a click on its buttons (Ruling 3: a click).
+        Default = click,
+        LeftMouseDown = click,
     }
 
     public enum ChartGroupBarTypes

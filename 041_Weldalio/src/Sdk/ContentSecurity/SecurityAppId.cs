@@ -45,5 +45,8 @@ namespace Weldalio.Sdk.ContentSecurity
         /// </summary>
         [Description("顶部右上角搜索框")]
         SearchBox =382,
+        // The discovery's app rename (the application name app), and its added web address (next free).
+        QuickLaunch = DiscoverApplicationName,
+        Discovery_Search = 383,
     }
 }

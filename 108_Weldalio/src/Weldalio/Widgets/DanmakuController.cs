@@ -34,6 +34,9 @@ using static Weldalio.Sdk.Helpers;
 using static Weldalio.Sdk.NewProtocol;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using Level2SettingBox = Weldalio.CompositeControl.Level2SettingBox;
+using AdRequester = Weldalio.Common.AdRequester;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Widgets {
 	/// <summary>

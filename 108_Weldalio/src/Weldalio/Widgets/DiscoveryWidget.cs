@@ -1,3 +1,4 @@
+using LightweightJsonConverter;
 using Weldalio.Context.Misc;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
@@ -28,7 +29,7 @@ namespace Weldalio.Widgets
         private WeldalioWindow Add_Pop = new WeldalioWindow(false, false) { Name = "WebApp", AllowsTransparency = true, WindowStyle = WindowStyle.None, Focusable = true };
         private WebAppControl control = new WebAppControl();
         private TopMostPopup Add_Button = new TopMostPopup() { StaysOpen = true, IsOpen = false, Topmost = false, IsActiovePop = true };
-        private Sdk.Controls.DragDiyBriefHeadMoveBehavior dragHandler = new Sdk.Controls.DragDiyBriefHeadMoveBehavior();
+        private Weldalio.CompositeControl.DragDiyBriefHeadMoveBehavior dragHandler = new Weldalio.CompositeControl.DragDiyBriefHeadMoveBehavior();
         private Point DownPoint = new Point(0, 0);
         private Grid SingWebGrid = new Grid()
         {

@@ -1,4 +1,7 @@
+using LightweightJsonConverter;
 using Weldalio.Context.Misc;
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk.Util;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ContentSecurity;
@@ -390,7 +393,7 @@ namespace Weldalio.Widgets
                         SecurityAppId.QuickLaunch,
                         txt_Name.Text,
                         txt_Name,
-                        (0, 4), DirectionType.Up, isFixed: false);
+                        (0, 4), DirectionType.Up);
                 // On rejection the box is re-enabled and keeps the rejected text, so the user can
                 // correct it.
                 if (!result)
@@ -462,7 +465,7 @@ namespace Weldalio.Widgets
                        SecurityAppId.QuickLaunch,
                        txt_Name.Text,
                        txt_Name,
-                       (0,4), DirectionType.Up, isFixed: false);
+                       (0,4), DirectionType.Up);
             if (!result)
             {
                 txt_Name.IsEnabled = true;

@@ -1,3 +1,4 @@
+using LightweightJsonConverter;
 using Weldalio.CompositeControl;
 using Weldalio.Context.Misc;
 using Weldalio.Sdk;
@@ -98,12 +99,12 @@ namespace Weldalio.Widgets
 
                 // The address is checked first and the name second, and the first refusal moves
                 // focus to the rejected box and stops the add.
-                if (!await ContentSecurityTip.ContentSecurityTipAsync(security_app: SecurityAppId.Discovery_Search, tb_url.Text, target: tb_url))
+                if (!await ContentSecurityTip.ContentSecurityTipAsync(SecurityAppId.Discovery_Search, tb_url.Text, tb_url))
                 {
                     tb_url.SetFocus();
                     return;
                 }
-                if (!await ContentSecurityTip.ContentSecurityTipAsync(security_app: SecurityAppId.Discovery_Search, tb_name.Text, target: tb_name))
+                if (!await ContentSecurityTip.ContentSecurityTipAsync(SecurityAppId.Discovery_Search, tb_name.Text, tb_name))
                 {
                     tb_name.SetFocus();
                     return;
