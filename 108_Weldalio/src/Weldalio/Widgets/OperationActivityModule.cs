@@ -1,3 +1,4 @@
+using SuperTransBuilder = Weldalio.Common.SuperTransBuilder;
 using Weldalio.Util;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

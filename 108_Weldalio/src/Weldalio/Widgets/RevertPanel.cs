@@ -1,3 +1,4 @@
+using VolumeMask = Module.BigTradeHistory.VolumeMask;
 using System;
 using System.Linq;
 using System.Windows;

@@ -1,3 +1,4 @@
+using IPaintDrawingVisual = GalvoLin.Interface.IPaintDrawingVisual;
 using Weldalio.Interface;
 using System;
 using System.Collections.Generic;

@@ -1,3 +1,4 @@
+using CellValueFormat = Weldalio.Interface.CellValueFormat;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Media;

@@ -1,3 +1,4 @@
+using IPaintDrawingVisual = GalvoLin.Interface.IPaintDrawingVisual;
 using Weldalio.Interface;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows;

@@ -1,3 +1,4 @@
+using IPaintGridOuterDataProvider = Weldalio.Interface.IPaintGridOuterDataProvider;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Windows;
