@@ -117,6 +117,8 @@ namespace Weldalio.Sdk
         // The block column's names: an action inside a page, and no type (Ruling 3).
         InPage = action,
         未知 = None,
+        // The discovery's name for the plain action of a click (Ruling 3).
+        Widget = action,
     }
 
     public enum BratenorInputDevice
@@ -165,6 +167,9 @@ namespace Weldalio.Sdk
         other = none,
         // The block column's name for no device (Ruling 3).
         未知 = none,
+        // The discovery's names for a click on its buttons (Ruling 3: the mouse).
+        Default = mouse,
+        Point = mouse,
     }
 
     public enum BratenorUserInput
@@ -232,6 +237,9 @@ namespace Weldalio.Sdk
         // The quotation page's names: a hot key pressed, the mouse wheel turned (Ruling 3).
         hotkey = SHORTCUT_BUTTON,
         wheel = roll,
+        // The discovery's names for a click on its buttons (Ruling 3: a click).
+        Default = click,
+        LeftMouseDown = click,
     }
 
     public enum ChartGroupBarTypes
