@@ -70,7 +70,7 @@ namespace Weldalio.Sdk
         // Opened from the forward-looking news calendar (108 InfoRecord; Ruling 3: the next free number).
         fin_news = 53,
         // The order-detail tools' jump to a security's quote page (108 weituotools; Ruling 3: the next free number).
-        auto_chect_turnover_rate_for_security = 54,
+        auto_chect_turnover_rate_for_security = 73,
         // The chart group's cross line found no candle under the mouse (Ruling 3: the next free number).
         kline_area_cross_not_find = 54,
         // Opened from another page's list (036's news calendar; Ruling 3: the next free number).
