@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 
@@ -53,10 +54,9 @@ namespace Weldalio.Sdk.Quotes
     /// The code-list query of a CodeListRequestArgs through the running DataCenter; a bad response
     /// is the failure.
     /// </summary>
-    internal class CodeListRequest : BaseRequest
+    internal class CodeListRequest : DataCenterRequest<DataResponseV2>
     {
         private readonly CodeListRequestArgs _args;
-        private CancellationTokenSource _cancel;
 
         public CodeListRequest(CodeListRequestArgs args, InternalReplyHandler reply_handler, InternalFailHandler fail_handler)
             : base(reply_handler, fail_handler)
@@ -64,47 +64,21 @@ namespace Weldalio.Sdk.Quotes
             _args = args;
         }
 
-        protected override void DetachHandler()
+        protected override Task<DataResponseV2> Fetch()
         {
-            ReplyHandler = null;
-            FailHandler = null;
+            return string.IsNullOrEmpty(_args.markets)
+                ? NewProtocol.DataCenter.RequestQuerySecuritiesV2(_args.query_key)
+                : NewProtocol.DataCenter.RequestQuerySecuritiesWithMarketV2(_args.query_key, _args.markets);
         }
 
-        public override async void SendAsync(CancellationToken cancel_token)
+        protected override ReplyData MakeReply(DataResponseV2 response)
         {
-            _cancel = CancellationTokenSource.CreateLinkedTokenSource(cancel_token);
-            var token = _cancel.Token;
-            DataResponseV2 response;
-            try
-            {
-                response = string.IsNullOrEmpty(_args.markets)
-                    ? await NewProtocol.DataCenter.RequestQuerySecuritiesV2(_args.query_key)
-                    : await NewProtocol.DataCenter.RequestQuerySecuritiesWithMarketV2(_args.query_key, _args.markets);
-            }
-            catch (Exception ex)
-            {
-                if (!token.IsCancellationRequested)
-                {
-                    FailHandler?.Invoke(new FailData(ex.Message));
-                }
-                return;
-            }
-            if (token.IsCancellationRequested)
-            {
-                return;
-            }
-            if (response == null || response.IsBad)
-            {
-                FailHandler?.Invoke(new FailData("code list query failed: " + _args.query_key));
-                return;
-            }
-            ReplyHandler?.Invoke(new CodeListReplyData(new Weldalio.Core.CodeListReplyData(response).data));
+            return new CodeListReplyData(new Weldalio.Core.CodeListReplyData(response).data);
         }
 
-        public override void Cancel()
+        protected override string Failure(DataResponseV2 response)
         {
-            DetachHandler();
-            _cancel?.Cancel();
+            return response == null || response.IsBad ? "code list query failed: " + _args.query_key : null;
         }
     }
 }

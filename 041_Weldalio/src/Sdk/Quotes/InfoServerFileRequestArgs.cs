@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 
@@ -46,10 +47,9 @@ namespace Weldalio.Sdk.Quotes
     /// The file request of an InfoServerFileRequestArgs through the running DataCenter; a request
     /// that throws is the failure.
     /// </summary>
-    internal class InfoServerFileRequest : BaseRequest
+    internal class InfoServerFileRequest : DataCenterRequest<DataResponseV2>
     {
         private readonly InfoServerFileRequestArgs _args;
-        private CancellationTokenSource _cancel;
 
         public InfoServerFileRequest(InfoServerFileRequestArgs args, InternalReplyHandler reply_handler, InternalFailHandler fail_handler)
             : base(reply_handler, fail_handler)
@@ -57,40 +57,14 @@ namespace Weldalio.Sdk.Quotes
             _args = args;
         }
 
-        protected override void DetachHandler()
+        protected override Task<DataResponseV2> Fetch()
         {
-            ReplyHandler = null;
-            FailHandler = null;
+            return NewProtocol.DataCenter.RequestInfoServerFileV2(_args.path);
         }
 
-        public override async void SendAsync(CancellationToken cancel_token)
+        protected override ReplyData MakeReply(DataResponseV2 response)
         {
-            _cancel = CancellationTokenSource.CreateLinkedTokenSource(cancel_token);
-            var token = _cancel.Token;
-            DataResponseV2 response;
-            try
-            {
-                response = await NewProtocol.DataCenter.RequestInfoServerFileV2(_args.path);
-            }
-            catch (Exception ex)
-            {
-                if (!token.IsCancellationRequested)
-                {
-                    FailHandler?.Invoke(new FailData(ex.Message));
-                }
-                return;
-            }
-            if (token.IsCancellationRequested)
-            {
-                return;
-            }
-            ReplyHandler?.Invoke(new InfoServerFileReplyData(new Weldalio.Core.InfoServerFileReplyData(response).data));
-        }
-
-        public override void Cancel()
-        {
-            DetachHandler();
-            _cancel?.Cancel();
+            return new InfoServerFileReplyData(new Weldalio.Core.InfoServerFileReplyData(response).data);
         }
     }
 }

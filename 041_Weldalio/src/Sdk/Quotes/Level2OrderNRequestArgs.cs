@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 
@@ -51,10 +52,9 @@ namespace Weldalio.Sdk.Quotes
     /// The ranking request of a Level2OrderNRequestArgs through the running DataCenter; a request
     /// that throws is the failure.
     /// </summary>
-    internal class Level2OrderNRequest : BaseRequest
+    internal class Level2OrderNRequest : DataCenterRequest<DataResponseV2>
     {
         private readonly Level2OrderNRequestArgs _args;
-        private CancellationTokenSource _cancel;
 
         public Level2OrderNRequest(Level2OrderNRequestArgs args, InternalReplyHandler reply_handler, InternalFailHandler fail_handler)
             : base(reply_handler, fail_handler)
@@ -62,40 +62,14 @@ namespace Weldalio.Sdk.Quotes
             _args = args;
         }
 
-        protected override void DetachHandler()
+        protected override Task<DataResponseV2> Fetch()
         {
-            ReplyHandler = null;
-            FailHandler = null;
+            return NewProtocol.DataCenter.RequestBidAsk500Rank(_args.security);
         }
 
-        public override async void SendAsync(CancellationToken cancel_token)
+        protected override ReplyData MakeReply(DataResponseV2 response)
         {
-            _cancel = CancellationTokenSource.CreateLinkedTokenSource(cancel_token);
-            var token = _cancel.Token;
-            DataResponseV2 response;
-            try
-            {
-                response = await NewProtocol.DataCenter.RequestBidAsk500Rank(_args.security);
-            }
-            catch (Exception ex)
-            {
-                if (!token.IsCancellationRequested)
-                {
-                    FailHandler?.Invoke(new FailData(ex.Message));
-                }
-                return;
-            }
-            if (token.IsCancellationRequested)
-            {
-                return;
-            }
-            ReplyHandler?.Invoke(new Level2OrderNReplyData(new BidAsk500RankReplyData(response)));
-        }
-
-        public override void Cancel()
-        {
-            DetachHandler();
-            _cancel?.Cancel();
+            return new Level2OrderNReplyData(new BidAsk500RankReplyData(response));
         }
     }
 

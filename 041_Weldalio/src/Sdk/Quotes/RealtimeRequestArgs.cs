@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 
@@ -77,52 +78,26 @@ namespace Weldalio.Sdk.Quotes
     /// The realtime request of a RealtimeRequestArgs through the running DataCenter. Only quote
     /// fields go to the server; a request that throws is the failure.
     /// </summary>
-    internal class RealtimeRequest : BaseRequest
+    internal class RealtimeRequest : DataCenterRequest<IEnumerable<DataResponseV2>>
     {
         private readonly RealtimeRequestArgs _args;
-        private CancellationTokenSource _cancel;
+        private readonly List<QuoteField> _fields;
 
         public RealtimeRequest(RealtimeRequestArgs args, InternalReplyHandler reply_handler, InternalFailHandler fail_handler)
             : base(reply_handler, fail_handler)
         {
             _args = args;
+            _fields = args.fields.OfType<QuoteField>().ToList();
         }
 
-        protected override void DetachHandler()
+        protected override Task<IEnumerable<DataResponseV2>> Fetch()
         {
-            ReplyHandler = null;
-            FailHandler = null;
+            return NewProtocol.DataCenter.RequestRealtimeV2(_args.securities, _fields);
         }
 
-        public override async void SendAsync(CancellationToken cancel_token)
+        protected override ReplyData MakeReply(IEnumerable<DataResponseV2> response)
         {
-            _cancel = CancellationTokenSource.CreateLinkedTokenSource(cancel_token);
-            var token = _cancel.Token;
-            var fields = _args.fields.OfType<QuoteField>().ToList();
-            IEnumerable<DataResponseV2> responses;
-            try
-            {
-                responses = await NewProtocol.DataCenter.RequestRealtimeV2(_args.securities, fields);
-            }
-            catch (Exception ex)
-            {
-                if (!token.IsCancellationRequested)
-                {
-                    FailHandler?.Invoke(new FailData(ex.Message));
-                }
-                return;
-            }
-            if (token.IsCancellationRequested)
-            {
-                return;
-            }
-            ReplyHandler?.Invoke(new RealtimeReplyData(new Weldalio.Core.RealtimeReplyData(responses, _args.securities, fields)));
-        }
-
-        public override void Cancel()
-        {
-            DetachHandler();
-            _cancel?.Cancel();
+            return new RealtimeReplyData(new Weldalio.Core.RealtimeReplyData(response, _args.securities, _fields));
         }
     }
 }

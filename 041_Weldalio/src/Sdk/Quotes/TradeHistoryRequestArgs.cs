@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 
@@ -72,54 +73,28 @@ namespace Weldalio.Sdk.Quotes
     /// The trade-history request of a TradeHistoryRequestArgs through the running DataCenter. Only
     /// quote fields go to the server; a request that throws is the failure.
     /// </summary>
-    internal class TradeHistoryRequest : BaseRequest
+    internal class TradeHistoryRequest : DataCenterRequest<DataResponseV2>
     {
         private readonly TradeHistoryRequestArgs _args;
-        private CancellationTokenSource _cancel;
+        private readonly List<QuoteField> _fields;
 
         public TradeHistoryRequest(TradeHistoryRequestArgs args, InternalReplyHandler reply_handler, InternalFailHandler fail_handler)
             : base(reply_handler, fail_handler)
         {
             _args = args;
+            _fields = args.fields.OfType<QuoteField>().ToList();
         }
 
-        protected override void DetachHandler()
+        protected override Task<DataResponseV2> Fetch()
         {
-            ReplyHandler = null;
-            FailHandler = null;
+            return _args.end_time.HasValue
+                ? NewProtocol.DataCenter.RequestTradeHistoryV2(_args.security, _args.end_time.Value, _args.count, _fields)
+                : NewProtocol.DataCenter.RequestTradeHistoryV2(_args.security, _args.end, _args.count, _fields);
         }
 
-        public override async void SendAsync(CancellationToken cancel_token)
+        protected override ReplyData MakeReply(DataResponseV2 response)
         {
-            _cancel = CancellationTokenSource.CreateLinkedTokenSource(cancel_token);
-            var token = _cancel.Token;
-            var fields = _args.fields.OfType<QuoteField>().ToList();
-            DataResponseV2 response;
-            try
-            {
-                response = _args.end_time.HasValue
-                    ? await NewProtocol.DataCenter.RequestTradeHistoryV2(_args.security, _args.end_time.Value, _args.count, fields)
-                    : await NewProtocol.DataCenter.RequestTradeHistoryV2(_args.security, _args.end, _args.count, fields);
-            }
-            catch (Exception ex)
-            {
-                if (!token.IsCancellationRequested)
-                {
-                    FailHandler?.Invoke(new FailData(ex.Message));
-                }
-                return;
-            }
-            if (token.IsCancellationRequested)
-            {
-                return;
-            }
-            ReplyHandler?.Invoke(new TradeHistoryReplyData(new Weldalio.Core.TradeHistoryReplyData(response)));
-        }
-
-        public override void Cancel()
-        {
-            DetachHandler();
-            _cancel?.Cancel();
+            return new TradeHistoryReplyData(new Weldalio.Core.TradeHistoryReplyData(response));
         }
     }
 }
