@@ -119,6 +119,8 @@ namespace Weldalio.Sdk
         未知 = None,
         // The discovery's name for the plain action of a click (Ruling 3).
         Widget = action,
+        // 108's futures detail filter's name for opening its window (Ruling 3: a show record).
+        Visit = show,
     }
 
     public enum BratenorInputDevice
@@ -223,6 +225,8 @@ namespace Weldalio.Sdk
         SYSTEM_TURN = click,
         // The star-sky canvas's name for an input it does not name (as unknown) (Ruling 3).
         other = none,
+        // 108's futures detail filter's name for the same input (Ruling 3).
+        Other = other,
         SHORTCUT_BUTTON = click,
         // Voyager's main widget's name for the same shortcut key pressed.
         ShortcutKeys = SHORTCUT_BUTTON,

@@ -46,7 +46,7 @@ namespace Weldalio.Common
 
         public FuturesDetailFilter()
         {
-            _widget = ModuleHost.CreateWidget(WidgetKeys.FuturesFilter);
+            _widget = ModuleHost.CreateWidget(WidgetKeys.FuturesFilterWindow);
         }
 
         private void CreateWindow(Window ownerWindow = null)
