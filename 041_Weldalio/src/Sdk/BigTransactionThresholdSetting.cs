@@ -257,6 +257,22 @@ namespace Weldalio.Sdk
             ThresholdValueChanged?.Invoke();
         }
 
+        /// <summary>
+        /// Yesterday's average lots a trade of the security: the global multiple is taken of it.
+        /// </summary>
+        public void SetYestertodayAverageTransactionCount(double value)
+        {
+            _yestertodayAverageTransactionCount = value;
+        }
+
+        /// <summary>
+        /// The next GetThresholdSetWindow builds the window again.
+        /// </summary>
+        public void SetCurrentWindowNull()
+        {
+            _bigTransactionSettingWindow = null;
+        }
+
         public double GetThresholdValue()
         {
             return _bigTransactionThresholdValue;

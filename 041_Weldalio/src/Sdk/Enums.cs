@@ -121,6 +121,8 @@ namespace Weldalio.Sdk
         Widget = action,
         // 108's futures detail filter's name for opening its window (Ruling 3: a show record).
         Visit = show,
+        // 108's futures trade history's record of its tool leaving the view (Ruling 3: next free number).
+        UnExpose = 4,
     }
 
     public enum BratenorInputDevice

@@ -31,6 +31,7 @@ using Style = System.Windows.Style;
 using System.Windows.Media.Animation;
 using System.Windows.Media;
 using FuturesDetailFilter = Weldalio.Common.FuturesDetailFilter;
+using BigTransactionGeneralConverter = Weldalio.Widgets.FuturePro.BigTransactionGeneralConverter;
 using Weldalio.DataModel.Business;
 using Weldalio.Core.Extension;
 using Weldalio.Table;
@@ -207,7 +208,7 @@ namespace Weldalio.Widgets
 				{
 					// The reply is expected to hold two daily candles, and the second one is used.
 					// Any other count leaves the average at 0.
-					var dataResponseV2 = NewProtocol.DataCenter.RequestCandleV2(requestSecurity, Periods.day, 1, "0", new List<QuoteField> { QuoteFields.transaction_count, QuoteFields.transaction_volume });
+					var dataResponseV2 = NewProtocol.DataCenter.RequestCandleV2(requestSecurity, Periods.day, 1, "0", new List<QuoteField> { QuoteFields.transaction_count, QuoteFields.transaction_volume }, new RightArgs { Status = RightStatus.None });
 					var replyData = new CandleReplyDataV2(await dataResponseV2, Periods.day);
 					if (replyData.data.Count == 2)
 					{
