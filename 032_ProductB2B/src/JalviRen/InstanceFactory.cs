@@ -46,7 +46,7 @@ namespace Product.B2B.JalviRen
 
         public override InformationPage CreateInformationPageInstance()
         {
-            return new InfomationPageSpecial() { Name = Weldalio.Context.Misc.PageNames.InfoPage };
+            return new GarleVo.InfomationPageSpecial() { Name = Weldalio.Context.Misc.PageNames.InfoPage };
         }
 
         public override IwencaiTagPages CreateIwencaiTagPagesInstance()

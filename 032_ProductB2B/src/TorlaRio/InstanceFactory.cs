@@ -41,7 +41,7 @@ namespace Product.B2B.TorlaRio
 
         public override InformationPage CreateInformationPageInstance()
         {
-            return new InfomationPageSpecial() { Name = Weldalio.Context.Misc.PageNames.InfoPage };
+            return new GarleVo.InfomationPageSpecial() { Name = Weldalio.Context.Misc.PageNames.InfoPage };
         }
 
         public override IwencaiTagPages CreateIwencaiTagPagesInstance()
