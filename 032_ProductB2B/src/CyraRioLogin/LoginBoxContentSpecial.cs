@@ -1,25 +1,10 @@
-using System.Collections.Generic;
-
 namespace Product.B2B.CyraRioLogin
 {
     /// <summary>
-    /// The CyraRio edition's login box, which its instance factory makes and no file held: the shared
-    /// fund-account box with the accounts and verification of the edition's older box (YH.LoginBoxWidget).
+    /// The CyraRio edition's login box, which its instance factory makes and no file held: its older box
+    /// (YH.LoginBoxWidget) lists the same accounts and verification as ZalmeVo's, so it is that box.
     /// </summary>
-    public class LoginBoxContentSpecial : FundAccountLoginBox
+    public class LoginBoxContentSpecial : ZalmeVoLogin.LoginBoxContentSpecial
     {
-        protected override List<AccountListItem> AccountComboxItems { get; } = new List<AccountListItem>
-        {
-            new AccountListItem(AccountType.ClientID, "客户号"),
-            new AccountListItem(AccountType.SH_A, "上证A股"),
-            new AccountListItem(AccountType.SH_B, "深证A股"),
-            new AccountListItem(AccountType.SZ_A, "上证B股"),
-            new AccountListItem(AccountType.SZ_B, "深圳B股"),
-        };
-
-        protected override List<VerifyListItem> VerifyComboxItems { get; } = new List<VerifyListItem>
-        {
-            new VerifyListItem(VerifyType.LocalAuthCode, "验证码"),
-        };
     }
 }
