@@ -93,6 +93,7 @@ namespace Weldalio.Sdk
         Chart = action,
         Active = action,
         Actively = action,
+        Automatic = action,
         Common = action,
         CID_COM_BURYING_CLICK = action,
         UnKnown = None,
@@ -196,6 +197,7 @@ namespace Weldalio.Sdk
         mouse = click,
         button = click,
         Click = click,
+        ByClick = click,
         // The chart group's names (Ruling 3): a click, no input, a right click (next free).
         Mouse = click,
         Left = click,

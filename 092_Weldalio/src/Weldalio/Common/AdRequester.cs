@@ -237,6 +237,17 @@ namespace Weldalio.Common
                 return L2_intro;
             }
         }
+        /// <summary>Whether the operation entry is shown: its flag in function_show_dic, false when it has none.</summary>
+        public bool get_visiblity_by_opertion(string function)
+        {
+            bool visible = false;
+            lock (supertrans_locker)
+            {
+                function_show_dic.TryGetValue(function, out visible);
+            }
+            return visible;
+        }
+
         public string get_url_to_pay(string function)
         {
             string url = string.Empty;

@@ -23,8 +23,7 @@ namespace Weldalio.Common
     {
         private delegate void OperationHandler(UserAppAccess userAppAccess);
         /// <summary>
-        /// Raised at the end of Refresh with the same item, which may be null. Nothing subscribes
-        /// to it in this file.
+        /// Raised at the end of Refresh with the same item, which may be null.
         /// </summary>
         private event OperationHandler OnInitComplete;
         /// <summary>
@@ -81,6 +80,13 @@ namespace Weldalio.Common
                 (element.Parent as DockPanel).Children.Clear();
             }
             dock_content_super_query.AddChild(element, Dock.Top);
+        }
+
+        /// <summary>The dialog over a builder for one app (its alias); on_init_complete gets the access item of each Refresh.</summary>
+        public OperationAccessWindowContent(BaseBuilder element, string app_alias, Action<UserAppAccess> on_init_complete) : this(element)
+        {
+            AppAlias = app_alias;
+            OnInitComplete += access => on_init_complete?.Invoke(access);
         }
 
         public OperationAccessWindowContent()

@@ -6,7 +6,14 @@ namespace Weldalio.Common
         UsedOutTimes,
         IsAccessable,
         IsExpired,
-        Default
+        Default,
+        // The names the operation banner's access switch uses (Ruling 3): a trial is the next free
+        // number, the others are the states above under their other names.
+        Trail,
+        None = NoPermission,
+        Forever = IsAccessable,
+        Expired = IsExpired,
+        Limited = UsedOutTimes,
     }
 
     /// <summary>

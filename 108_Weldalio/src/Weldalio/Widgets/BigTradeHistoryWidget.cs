@@ -30,6 +30,11 @@ using Weldalio.Context;
 using Newtonsoft.Json.Linq;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using PushJobsExtension = Weldalio.Table.PushJobsExtension;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Widgets
 {
@@ -1559,7 +1564,7 @@ namespace Weldalio.Widgets
                 item.m_bidscount = string.Empty;
                 // When a push carries no update for the total, the previous total is reused, so
                 // this row shows a delta of 0.
-                if (DoubleExtension.IsPushNoUpdate(transactionCount))
+                if (Weldalio.Core.Protocols.DoubleExtension.IsPushNoUpdate(transactionCount))
                 {
                     transactionCount = PreBidCount;
                 }

@@ -1,4 +1,6 @@
 using SuperTransBuilder = Weldalio.Common.SuperTransBuilder;
+using Weldalio.Common;
+using AppAccessType = Weldalio.Common.AppAccessType;
 using Weldalio.Util;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
@@ -91,7 +93,7 @@ namespace Weldalio.Widgets
                 // to true.
                 if(Helpers.GetSpecialConfig(Functions.GuestMode, true) && NewProtocol.CurrentToken.IsGuest)
                 {
-                    Helpers.ShowGuestUserMessageBox(518, 516);
+                    Helpers.ShowGuestUserMessageBox(518, 516, null);
                     return;
                 }
 
@@ -104,7 +106,7 @@ namespace Weldalio.Widgets
                 }
                 else if (btn_click.Tag.Equals("l2"))
                 {
-                    ExplorerHelper.OpenHttp(Singleton<AdRequester>.GetInstance().l2_url);
+                    ExplorerHelper.OpenHttp(Singleton<AdRequester>.GetInstance().get_l2_url());
                     WeldalioBratenor.Current.SendActionInPage(24868, BratenorInputDevice.Mouse, BratenorUserInput.ByClick, BratenorBurying.Automatic, "level2介绍", "超级资金运营");   // 7.查看详细
                     return;
                 }
@@ -219,7 +221,7 @@ namespace Weldalio.Widgets
                 }
             };
 
-            AppAccessWindow w = OperationExtension.CreateAppAccessWindow(new OperationAccessWindowContent(superTrans, "supertrans", fill_btn), Helpers.GetSpecialResourceKey("Common.SuperTrans"));
+            var w = OperationExtension.CreateAppAccessWindow(new OperationAccessWindowContent(superTrans, "supertrans", fill_btn), Helpers.GetSpecialResourceKey("Common.SuperTrans"));
             // The window may be null, hence the conditional call; Build still runs either way.
             w?.Show();
 
