@@ -17,7 +17,6 @@ using System.Timers;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
-using WeldalioDataPushItem = Weldalio.Core.Protocols.GenericDataResponse<Weldalio.Core.Protocols.IUpdateItemV2>;
 using ListBinder = System.Windows.Data.Binding;
 using RealtimeReplyType = Weldalio.Core.RealtimeReplyDataWithCache;
 using WidgetKeys = Weldalio.Sdk.ModuleModel.WidgetKeys;

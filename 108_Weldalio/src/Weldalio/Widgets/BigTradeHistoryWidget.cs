@@ -504,6 +504,20 @@ namespace Weldalio.Widgets
             PreRowCount = RowCount;
         }
 
+        /// <summary>
+        /// The panel's constructor, in the older 058 widget's order (InitTitleBar sets the labels'
+        /// resource keys here): size and load handlers, then the page grid and title bar, shown
+        /// through the default layout.
+        /// </summary>
+        public BigTradeHistoryWidget(ViewableModule parent_module) : base(parent_module)
+        {
+            this.SizeChanged += (sender, e) => OnSizeChanged();
+            this.Loaded += (sender, e) => security_request_data();
+            InitPageGrid();
+            InitTitleBar();
+            base.Child = CreateDefaultLayout();
+        }
+
         public UserControl CreateDefaultLayout()
         {
             UserControl layout = new UserControl();
