@@ -30,6 +30,11 @@ using Weldalio.Context;
 using Newtonsoft.Json.Linq;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using PushJobsExtension = Weldalio.Table.PushJobsExtension;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Widgets
 {
@@ -497,6 +502,20 @@ namespace Weldalio.Widgets
             }
             // The count is recorded after the checks, so the next resize can tell whether it grew.
             PreRowCount = RowCount;
+        }
+
+        /// <summary>
+        /// The panel's constructor, in the older 058 widget's order (InitTitleBar sets the labels'
+        /// resource keys here): size and load handlers, then the page grid and title bar, shown
+        /// through the default layout.
+        /// </summary>
+        public BigTradeHistoryWidget(ViewableModule parent_module) : base(parent_module)
+        {
+            this.SizeChanged += (sender, e) => OnSizeChanged();
+            this.Loaded += (sender, e) => security_request_data();
+            InitPageGrid();
+            InitTitleBar();
+            base.Child = CreateDefaultLayout();
         }
 
         public UserControl CreateDefaultLayout()
@@ -1559,7 +1578,7 @@ namespace Weldalio.Widgets
                 item.m_bidscount = string.Empty;
                 // When a push carries no update for the total, the previous total is reused, so
                 // this row shows a delta of 0.
-                if (DoubleExtension.IsPushNoUpdate(transactionCount))
+                if (Weldalio.Core.Protocols.DoubleExtension.IsPushNoUpdate(transactionCount))
                 {
                     transactionCount = PreBidCount;
                 }
