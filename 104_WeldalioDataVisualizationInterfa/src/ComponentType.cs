@@ -87,5 +87,6 @@ namespace Weldalio.DataVisualization.Interface
         ChartUnsupportedReplayPeriodWaterMark,
         ChartUnsupportedReplaySecurityWaterMark,
         OverIndicatorComponent,
+        DiyArbitrageContractCalculateProgress,
     }
 }

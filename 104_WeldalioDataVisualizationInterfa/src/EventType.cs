@@ -574,5 +574,6 @@ namespace Weldalio.DataVisualization.Interface
         TradingDateChanged,
         ChartStyleTheme,
         ChartEditRegionClosed,
+        ParameterUpdate,
     }
 }

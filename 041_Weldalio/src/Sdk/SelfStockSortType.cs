@@ -24,5 +24,7 @@ namespace Weldalio.Sdk
         CurrentSort = 5,
         securityType = 6,
         BlockManage = 7,
+        // The grid menus' name for the list's stored order with no sort (the default sort).
+        Normal = DefaultSort,
     }
 }

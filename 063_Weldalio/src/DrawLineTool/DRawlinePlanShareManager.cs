@@ -1,6 +1,6 @@
 using Flight.Base;
 using Weldalio.Api.Quotes;
-using Weldalio.CompositeControl.DrawLineTool;
+using Weldalio.Sdk.DrawLineTool;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization.Component.DrawLineTool;

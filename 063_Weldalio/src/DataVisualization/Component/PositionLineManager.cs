@@ -1,4 +1,3 @@
-using Flight.Sdk.Business;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Interface.Rpc;

@@ -1,3 +1,4 @@
+using Weldalio.DataModel.Business;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.DataVisualization.Interface;
@@ -18,6 +19,11 @@ namespace Weldalio.DataVisualization.Component
     /// </summary>
     public class ProgressBarFunction : IChartFunction
     {
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
+
         private ProgressBar _progress;
         private TextBlock _tbProgressValue;
         private Grid _gridProgress;

@@ -5,6 +5,7 @@ namespace Weldalio.DataVisualization.Component
     using System.Threading.Tasks;
     using Weldalio.BusinessModule;
     using Weldalio.Core;
+    using Weldalio.DataModel.Business;
     using Weldalio.Interface;
     using Weldalio.Sdk;
 
@@ -77,7 +78,7 @@ namespace Weldalio.DataVisualization.Component
 
             // Shown only while the grid displays a user-defined stock group, since the removal
             // targets that group's id.
-            return this.SecurityGrid.GridBlock.isBlockStockId();
+            return this.SecurityGrid.GridBlock.isBlockStockId;
         }
 
         /// <summary>

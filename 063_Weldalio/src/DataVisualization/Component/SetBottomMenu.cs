@@ -67,7 +67,7 @@ public class SetBottomMenu : BaseSecurityGridMenuItem, IPaintGridFunction
 
         // Reordering applies only to the favourites list and user stock blocks, whose order is
         // stored.
-        if (!SecurityGrid.GridBlock.isBlockStockId() && !SecurityGrid.GridBlock.Equals(Blocks.my_favourite))
+        if (!SecurityGrid.GridBlock.isBlockStockId && !SecurityGrid.GridBlock.Equals(Blocks.my_favourite))
             return false;
 
         // Moving rows is offered only in the natural stored order. Under a column sort or a
@@ -87,7 +87,7 @@ public class SetBottomMenu : BaseSecurityGridMenuItem, IPaintGridFunction
         {
             AppService.GetService<ISelfStockFun>().MoveSecuritiesToEnd(SelectedSecurities);
         }
-        else if (SecurityGrid.GridBlock.isBlockStockId())
+        else if (SecurityGrid.GridBlock.isBlockStockId)
         {
             // After the list is reordered, the grid reloads the block so the rows show their new
             // positions.

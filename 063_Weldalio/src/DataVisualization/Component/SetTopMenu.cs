@@ -66,7 +66,7 @@ public class SetTopMenu : BaseSecurityGridMenuItem, IPaintGridFunction
 
         // Reordering applies only to the favourites list and user stock blocks, whose order is
         // stored.
-        if (!SecurityGrid.GridBlock.isBlockStockId() && !SecurityGrid.GridBlock.Equals(Blocks.my_favourite))
+        if (!SecurityGrid.GridBlock.isBlockStockId && !SecurityGrid.GridBlock.Equals(Blocks.my_favourite))
             return false;
 
         // Moving rows is offered only in the natural stored order. Under a column sort or a
@@ -86,7 +86,7 @@ public class SetTopMenu : BaseSecurityGridMenuItem, IPaintGridFunction
         {
             AppService.GetService<ISelfStockFun>().MoveSecuritiesToBegin(SelectedSecurities);
         }
-        else if (SecurityGrid.GridBlock.isBlockStockId())
+        else if (SecurityGrid.GridBlock.isBlockStockId)
         {
             // After the list is reordered, the grid reloads the block so the rows show their new
             // positions.

@@ -1,4 +1,3 @@
-using Flight.Sdk.Business;
 using Weldalio.BusinessModule;
 using Weldalio.CompositeControl;
 using Weldalio.Core;

@@ -1,5 +1,5 @@
 using Weldalio.Bratenor;
-using Weldalio.CompositeControl.DrawLineTool;
+using Weldalio.Sdk.DrawLineTool;
 using Weldalio.Core;
 using Weldalio.DataVisualization.Component.DrawLineTool;
 using Weldalio.DrawLineTool.Model;

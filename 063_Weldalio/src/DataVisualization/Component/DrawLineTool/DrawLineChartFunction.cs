@@ -1,5 +1,4 @@
 using Flight.Base;
-using Flight.Sdk.Business;
 using Weldalio.Core;
 using Weldalio.Interface;
 using GalvoLin.Interface;

@@ -1,6 +1,5 @@
 using Flight.Base;
 using Flight.Sdk;
-using Flight.Sdk.Business;
 using Weldalio.Bratenor;
 using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
@@ -25,6 +24,11 @@ namespace Weldalio.DataVisualization.Component.MeasurementTool
     /// </summary>
     public class MeasurementChartFuntion : IChartFunction
     {
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
+
         #region 字段
 
         private Cursor _whiteCursor;
