@@ -21,6 +21,11 @@ namespace Weldalio.Sdk
         BossKey,
 
         /// <summary>
+        /// A tip with two buttons the caller labels (the draw-line tool's dialogs): the normal box
+        /// </summary>
+        Tip = Normal,
+
+        /// <summary>
         /// A yes/no question: the normal box, whose two buttons the caller labels
         /// </summary>
         YesNo = Normal,

@@ -49,5 +49,15 @@ namespace Jalsavan.Sdk
             while (end < InstrumentId.Length && char.IsLetter(InstrumentId[end])) end++;
             return InstrumentId.Substring(0, end);
         }
+
+        /// <summary>
+        /// The variety's name from the variety list (VarietyManager, which the callers load first); the
+        /// variety code while the list holds no such variety.
+        /// </summary>
+        public string GetVarietyChineseName()
+        {
+            var code = GetVarietyCode();
+            return VarietyManager.VarietyInfos.TryGetValue(code, out var info) && !string.IsNullOrEmpty(info.Name) ? info.Name : code;
+        }
     }
 }

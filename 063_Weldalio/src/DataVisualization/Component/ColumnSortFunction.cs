@@ -1,5 +1,5 @@
 using Weldalio.CompositeControl.WatchAssist;
-using Weldalio.CompositeControl.WatchAssist.Interface;
+using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Util;

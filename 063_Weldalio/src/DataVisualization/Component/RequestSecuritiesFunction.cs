@@ -1,15 +1,12 @@
 using Weldalio.BusinessModule;
 using Weldalio.Core;
 using Weldalio.CompositeControl.OptionControl;
-using Weldalio.CompositeControl.WatchAssist.BLL;
-using Weldalio.CompositeControl.WatchAssist.Interface;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Extension;
 using Weldalio.Interface;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Weldalio.BusinessModule.DataVisualization;
 using System.Threading.Tasks;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

@@ -5,14 +5,16 @@ using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.DrawLineTool;
+using Weldalio.DrawLineTool.Model;
 using Weldalio.UI.StandardWindows;
 using Jalsavan.Sdk;
 using System.Threading.Tasks;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.CompositeControl;
 using Weldalio.Util;
-using Jalsavan.Sdk.StockListService.StockListServiceData;
-using Jalsavan.Sdk.StockNameQuery;
+using Weldalio.DataModel.Business;
+using Weldalio.Api.Web.IxleNix;
+using Weldalio.Sdk.StockNameQuery;
 using System.Text.RegularExpressions;
 
 namespace Weldalio.DataVisualization.Component.DrawLineTool
@@ -83,7 +85,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         public List<PeriodInformation> GetSelectedPeriodsList(Market market)
         {
             List<Period> periodList = Helpers.GetShowPeriods(false);
-            periodList = Helpers.SortListPeriod(periodList);
+            periodList = Helpers.sort_list_period(periodList);
             bool hasSecondPeriodChinaFutures = market.IsHasSecondPeriodChinaFutures();
             //排序
             var periods = new List<Period>(periodList.OrderBy(x => x.GetRealId()));
@@ -219,9 +221,9 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             else if (security.Market.IsOneOf(Markets.DLOption, Markets.SHOption, Markets.ZZOption))
             {
                 //期权品种分享，取下im字段的字母
-                string key = await StockNameCache.Instance.AsyncGetOptionCodeByKey(security);
+                string key = await StockNameCache.instance.AsyncGetOptionCodeByKey(security);
                 //取品种code
-                string name = StockNameCache.Instance.GetSecurityName(security.Code.ToString());
+                string name = StockNameCache.instance.GetStockNameByType(security, StockNameType.SecurityName) ?? string.Empty;
                 Regex digit = new Regex(@"\d");
                 // A failed Regex match has Index 0, so an originIndex of 0 or less covers a key
                 // with no digit or a leading digit. Those keys, and keys equal to the plain code,
@@ -260,7 +262,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             else if (security.Market.IsOneOf(Markets.DLOption, Markets.SHOption, Markets.ZZOption))
             {
                 //取品种code
-                string name = StockNameCache.Instance.GetSecurityName(security.Code.ToString());
+                string name = StockNameCache.instance.GetStockNameByType(security, StockNameType.SecurityName) ?? string.Empty;
                 Regex digit = new Regex(@"\d");
                 int nameIndex = digit.Match(name).Index;
                 string var_name = string.Empty;

@@ -9,6 +9,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 using Jalsavan.Sdk;
+using Weldalio.DataVisualization.Component.UniversalComponent.Util;
 
 namespace Weldalio.DataVisualization.Component.DrawLineTool
 {
@@ -24,8 +25,8 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         /// </summary>
         private string _userName = NewProtocol.CurrentToken.Info.Account;
 
-        public string RiseBrushKey { get; set; } = ChartShowConfig.KLineParameter.NormalKLine.BorderRisePen;
-        public string FallBrushKey { get; set; } = ChartShowConfig.KLineParameter.NormalKLine.BorderFallPen;
+        public string RiseBrushKey { get; set; } = ChartConfigManager.ChartShowConfig.KLineParameter.NormalKLine.BorderRisePen;
+        public string FallBrushKey { get; set; } = ChartConfigManager.ChartShowConfig.KLineParameter.NormalKLine.BorderFallPen;
 
         public string UserName { get => _userName; set => _userName = value; }
 
@@ -76,7 +77,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         //获取首字母拼音
         public string GetFirstPinYinSpell(string text)
         {
-            return PinYinClass.GetFirstSpell(text);
+            return PingYinHelper.GetFirstSpell(text);
         }
 
         //获取对应周期跨周期线条是否显示
@@ -85,12 +86,12 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             //跨周期显示
             if (Periods.one_min.GetRealId() - 5 <= periodId && periodId < Periods.five_sec.GetRealId())
             {
-                if (!ChartShowConfig.MinuteLevelPeriods.IsChecked)
+                if (!ChartConfigManager.ChartShowConfig.MinuteLevelPeriods.IsChecked)
                 {
                     return false;
                 }
                 var crossPeriodItem =
-                    ChartShowConfig.MinuteLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
+                    ChartConfigManager.ChartShowConfig.MinuteLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
                 if (crossPeriodItem != null && !crossPeriodItem.IsChecked)
                 {
                     return false;
@@ -98,12 +99,12 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             }
             else if (Periods.five_sec.GetRealId() - 5 <= periodId && periodId < Periods.day.GetRealId())
             {
-                if (!ChartShowConfig.SecondLevelPeriods.IsChecked)
+                if (!ChartConfigManager.ChartShowConfig.SecondLevelPeriods.IsChecked)
                 {
                     return false;
                 }
                 var crossPeriodItem =
-                    ChartShowConfig.SecondLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
+                    ChartConfigManager.ChartShowConfig.SecondLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
                 if (crossPeriodItem != null && !crossPeriodItem.IsChecked)
                 {
                     return false;
@@ -111,11 +112,11 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             }
             else if (Periods.day.GetRealId() <= periodId && periodId < Periods.week.GetRealId())
             {
-                if (!ChartShowConfig.DayLevelPeriods.IsChecked)
+                if (!ChartConfigManager.ChartShowConfig.DayLevelPeriods.IsChecked)
                 {
                     return false;
                 }
-                var crossPeriodItem = ChartShowConfig.DayLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
+                var crossPeriodItem = ChartConfigManager.ChartShowConfig.DayLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
                 if (crossPeriodItem != null && !crossPeriodItem.IsChecked)
                 {
                     return false;
@@ -123,12 +124,12 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             }
             else if (Periods.week.GetRealId() <= periodId && periodId < Periods.month.GetRealId())
             {
-                if (!ChartShowConfig.WeekLevelPeriods.IsChecked)
+                if (!ChartConfigManager.ChartShowConfig.WeekLevelPeriods.IsChecked)
                 {
                     return false;
                 }
                 var crossPeriodItem =
-                    ChartShowConfig.WeekLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
+                    ChartConfigManager.ChartShowConfig.WeekLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
                 if (crossPeriodItem != null && !crossPeriodItem.IsChecked)
                 {
                     return false;
@@ -139,24 +140,24 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
                 //季
                 if (periodId == Periods.season.GetRealId())
                 {
-                    if (!ChartShowConfig.SeasonLevelPeriods.IsChecked)
+                    if (!ChartConfigManager.ChartShowConfig.SeasonLevelPeriods.IsChecked)
                     {
                         return false;
                     }
                     var crossPeriodItem =
-                        ChartShowConfig.SeasonLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
+                        ChartConfigManager.ChartShowConfig.SeasonLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
                     if (crossPeriodItem != null && !crossPeriodItem.IsChecked)
                     {
                         return false;
                     }
                 }
 
-                if (!ChartShowConfig.MonthLevelPeriods.IsChecked)
+                if (!ChartConfigManager.ChartShowConfig.MonthLevelPeriods.IsChecked)
                 {
                     return false;
                 }
                 var crossPeriodItem2 =
-                    ChartShowConfig.MonthLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
+                    ChartConfigManager.ChartShowConfig.MonthLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
                 if (crossPeriodItem2 != null && !crossPeriodItem2.IsChecked)
                 {
                     return false;
@@ -164,12 +165,12 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             }
             else if (periodId >= Periods.year.GetRealId())
             {
-                if (!ChartShowConfig.YearLevelPeriods.IsChecked)
+                if (!ChartConfigManager.ChartShowConfig.YearLevelPeriods.IsChecked)
                 {
                     return false;
                 }
                 var crossPeriodItem =
-                    ChartShowConfig.YearLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
+                    ChartConfigManager.ChartShowConfig.YearLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
                 if (crossPeriodItem != null && !crossPeriodItem.IsChecked)
                 {
                     return false;
@@ -183,7 +184,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         //获取中轴Catalog
         public bool GetKLineAxisOverTurn()
         {
-            return ChartShowConfig.KLineAxisOverTurn;
+            return ChartConfigManager.ChartShowConfig.KLineAxisOverTurn;
         }
 
         //对话框

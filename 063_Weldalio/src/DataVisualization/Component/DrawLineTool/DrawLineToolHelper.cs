@@ -2,6 +2,8 @@ using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using System;
 using Jalsavan.Sdk;
+using Weldalio.Util;
+using static Weldalio.Sdk.DrawlineSDKHelper;
 
 namespace Weldalio.DataVisualization.Component.DrawLineTool
 {
@@ -12,7 +14,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     public class DrawLineToolHelper
     {
         private static DrawLineToolHelper _drawLineToolInit;
-        private static Flight.TradeCenter.DrawLineTool DrawLineTool;
+        private static DrawLineTool DrawLineTool;
         private static readonly string _productName = "futures-pc";
 
         /// <summary>
@@ -22,7 +24,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         static DrawLineToolHelper()
         {
             _drawLineToolInit = new DrawLineToolHelper();
-            DrawLineTool = new Flight.TradeCenter.DrawLineTool();
+            DrawLineTool = new DrawLineTool();
 
             DrawlineToolInit.InitDrawLineTool(DrawLineTool);
 
