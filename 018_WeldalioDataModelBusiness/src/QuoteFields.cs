@@ -2020,6 +2020,13 @@ namespace Weldalio.Core
 		public static QuoteField FinanceDataYearOnYear { get; } = new QuoteField(900120, "", FieldDataType.String, TradeClass.Stock);
 
 		/// <summary>
+		/// The position-profit chart's two series keys, the account's current and opening equity (no file gives an
+		/// id: the next free local ids, 900121 and 900122).
+		/// </summary>
+		public static QuoteField TradeCurrentBalance { get; } = new QuoteField(900121, "", FieldDataType.String, TradeClass.Stock);
+		public static QuoteField TradePreBalance { get; } = new QuoteField(900122, "", FieldDataType.String, TradeClass.Stock);
+
+		/// <summary>
 		/// Ids 900200 to 900230 run consecutively in declaration order and come from the shared
 		/// table. For example, KFJLRTB is 900221.
 		/// </summary>
