@@ -1,23 +1,12 @@
-using System.Threading.Tasks;
-using Weldalio.Core;
-using Weldalio.Core.Protocols;
-
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// The news and information requests of the charts and news widgets, on the data centre's
-    /// information service (written from its callers: the candle pack's K-line notices, the research
-    /// report selector and the futures news widget ask one kind of information of a security).
+    /// The news requests the charts and news widgets use (the candle pack's K-line notices, the
+    /// research report selector, the news boxes): the SDK's <see cref="NewsRequest"/>, which a
+    /// product replaces with its own (the B2B product's gives the items its page links).
     /// </summary>
     public class NewsCenter
     {
-        public static NewsCenter Instanse { get; } = new NewsCenter();
-
-        /// <summary>The information list of one kind for a security; an empty reply when the request fails.</summary>
-        public async Task<InfoReplyData> RequestSecurityInfoNews(InfoType info_field, Security security)
-        {
-            DataResponseV2 response = await NewProtocol.DataCenter.RequestSecurityInfoListV2(security, info_field);
-            return new InfoReplyData(response);
-        }
+        public static NewsRequest Instanse { get; set; } = new NewsRequest();
     }
 }
