@@ -13,17 +13,21 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.TextFormatting;
-using Concurrency;
 using Weldalio.Core;
 using Weldalio.Core.Common;
 using Weldalio.DataModel.Business;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
+using Weldalio.UI.Controls.Windows;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 using Weldalio.Widgets;
 using Weldalio.Sdk.Config;
 using WeldalioContextHelper = Weldalio.Sdk.WeldalioContextHelper;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
 using Weldalio.DataVisualization.Interface;
 using static OxyPlot.Axes.CategoryAxis;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
@@ -41,17 +45,17 @@ namespace Weldalio.Plugins
         /// </summary>
         private static List<LayoutConfig> _layoutConfigs = new List<LayoutConfig>
         {
-            new LayoutConfig("DrawingGroup.MutilPeriod.OneRowTwoCol", "MutilPeriod.Tip.OneRowTwoCol", "-1,5", 1, 2, LayoutType.Normal, 2, "OneRowTwoCol", 0),
-            new LayoutConfig("DrawingGroup.MutilPeriod.TwoLeftOneRight", "MutilPeriod.Tip.TwoLeftOneRight", "-1,5,11", 2, 1, LayoutType.TwoLeftOneRight, 3, "TwoLeftOneRight", 6)
+            new LayoutConfig("DrawingGroup.MutilPeriod.OneRowTwoCol", "MutilPeriod.Tip.OneRowTwoCol", "-1,5", 1, 2, LayoutType.Rank, 2, "OneRowTwoCol", 0),
+            new LayoutConfig("DrawingGroup.MutilPeriod.TwoLeftOneRight", "MutilPeriod.Tip.TwoLeftOneRight", "-1,5,11", 2, 1, LayoutType.LeftRight, 3, "TwoLeftOneRight", 6)
             { 
                 LayoutModelType = (int)LayoutModelType.TwoLeftOneRight
             },
-            new LayoutConfig("DrawingGroup.MutilPeriod.TwoRowTwoCol", "MutilPeriod.Tip.TwoRowTwoCol", "-1,5,11,12", 2, 2, LayoutType.Normal, 4, "TwoRowTwoCol", 9),
-            new LayoutConfig("DrawingGroup.MutilPeriod.TwoUpThreeDown", "MutilPeriod.Tip.TwoUpThreeDown", "-1,5,11,12,13", 2, 3, LayoutType.TwoUpThreeDown, 5, "TwoUpThreeDown", 0)
+            new LayoutConfig("DrawingGroup.MutilPeriod.TwoRowTwoCol", "MutilPeriod.Tip.TwoRowTwoCol", "-1,5,11,12", 2, 2, LayoutType.Rank, 4, "TwoRowTwoCol", 9),
+            new LayoutConfig("DrawingGroup.MutilPeriod.TwoUpThreeDown", "MutilPeriod.Tip.TwoUpThreeDown", "-1,5,11,12,13", 2, 3, LayoutType.UpDown, 5, "TwoUpThreeDown", 0)
             {
                 LayoutModelType = (int)LayoutModelType.TwoUpThreeDown
             },
-            new LayoutConfig("DrawingGroup.MutilPeriod.TwoRowThreeCol", "MutilPeriod.Tip.TwoRowThreeCol", "-1,5,11,12,13,14", 2, 3, LayoutType.Normal, 6, "TwoRowThreeCol", 19),
+            new LayoutConfig("DrawingGroup.MutilPeriod.TwoRowThreeCol", "MutilPeriod.Tip.TwoRowThreeCol", "-1,5,11,12,13,14", 2, 3, LayoutType.Rank, 6, "TwoRowThreeCol", 19),
 
         };
 
@@ -229,7 +233,7 @@ namespace Weldalio.Plugins
                     break;
 
                 }
-                WeldalioBratenor.Current.SendActionInPage(25158, BratenorInputDevice.MouseLeft, BratenorUserInput.Click, BratenorBurying.Expose, "板块同列", key);
+                WeldalioBratenor.Current.SendActionInPage(25158, BratenorInputDevice.Mouse, BratenorUserInput.Click, BratenorBurying.show, "板块同列", key);
             }
         }
         #region
@@ -242,10 +246,10 @@ namespace Weldalio.Plugins
         {
             WeldalioSvgSecondaryBorderButton radioBtn = new WeldalioSvgSecondaryBorderButton() ;
             radioBtn.Content = "组合";
-            radioBtn.Size = WidgetSize.Medium;
+            radioBtn.Size = WidgetSize.Normal;
             radioBtn.Margin = new Thickness(8, 0, 0, 0);
             radioBtn.GeometryKey = "DrawingGroup.SimpleDown";
-            radioBtn.IconDock = Dock.Right;
+            WeldalioIconElement.SetDock(radioBtn, Dock.Right);
             return radioBtn;
         }
         #endregion

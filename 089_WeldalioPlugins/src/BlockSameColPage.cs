@@ -1,4 +1,3 @@
-using Concurrency;
 using Weldalio.Core;
 using Weldalio.Core.Common;
 using Weldalio.DataModel.Business;
@@ -86,7 +85,7 @@ namespace Weldalio.Plugins
         {
             // Normal grids are named by row and column, for example 2 rows and 3 columns give
             // "2X3"; other layouts use their enum name, such as "TwoLeftOneRight".
-            if (layoutConfig.LayoutModelType == (int)LayoutModelType.NormalGrid)
+            if (layoutConfig.LayoutModelType == (int)LayoutModelType.Uniform)
             {
                 _layoutConfigName = $"{layoutConfig.Row}X{layoutConfig.Col}";
             }
@@ -292,14 +291,14 @@ namespace Weldalio.Plugins
             {
                 Directory.CreateDirectory(dir);
             }
-            model.SaveJsonFile(path);
+            Weldalio.Util.JsonHelper.SaveJsonFile(model, path);
         }
         private LayoutModel GetConfig(LayoutConfig layoutConfig, string fileName)
         {
             LayoutModel model;
 
             //先读用户文件
-            model = (_currentUserConfig + fileName).ReadJsonFileData<LayoutModel>(out var isSuccess, false);
+            model = Weldalio.Util.JsonHelper.ReadJsonFileData<LayoutModel>(_currentUserConfig + fileName, out var isSuccess, false);
             // With no readable user layout, a model is generated from the layout type, rows and
             // columns; system files are not used for layouts.
             if (!isSuccess)
@@ -314,13 +313,13 @@ namespace Weldalio.Plugins
             T model;
 
             //先读用户文件
-            model = (_currentUserConfig + subDoc).ReadJsonFileData<T>(out var isSuccess, false);
+            model = Weldalio.Util.JsonHelper.ReadJsonFileData<T>(_currentUserConfig + subDoc, out var isSuccess, false);
             // If neither file can be read the result may be null, and every cell then gets a
             // generated config.
             if (!isSuccess)
             {
                 //否则读系统文件
-                model = (_currentSystemConfig + subDoc).ReadJsonFileData<T>(out var isSuccess2, false);
+                model = Weldalio.Util.JsonHelper.ReadJsonFileData<T>(_currentSystemConfig + subDoc, out var isSuccess2, false);
             }
             return model;
         }

@@ -27,11 +27,11 @@ namespace Weldalio.Plugins
 			// GetLayoutModel then turns it into an empty root rather than null.
 			if (!int.TryParse(rowcolcount[0], out var row) || !int.TryParse(rowcolcount[1], out var col)) return null;
 
-			return GetLayoutModel(LayoutModelType.rowcolcount, row, col);
+			return GetLayoutModel(LayoutModelType.Uniform, row, col);
 		}
 
 		/// <summary>
-		/// Passes 0,0 for the counts because presets ignore them. Asking for rowcolcount this way
+		/// Passes 0,0 for the counts because presets ignore them. Asking for Uniform this way
 		/// returns an empty root.
 		/// </summary>
 		public static LayoutModel Generate(LayoutModelType layoutType)
@@ -43,14 +43,14 @@ namespace Weldalio.Plugins
 
 
 		/// <summary>
-		/// rowCount and colCount are read only for rowcolcount. Every call builds a new tree, so
+		/// rowCount and colCount are read only for Uniform. Every call builds a new tree, so
 		/// callers can change the result without touching later calls.
 		/// </summary>
 		public static LayoutModel GetLayoutModel(LayoutModelType layoutType, int rowCount = 0, int colCount = 0)
 		{
 			switch (layoutType)
 			{
-				case LayoutModelType.rowcolcount:
+				case LayoutModelType.Uniform:
 					// The root always takes the whole 1000 and starts with an empty child list,
 					// which the branches below fill.
 					var rootlayout = new LayoutModel
@@ -121,7 +121,7 @@ namespace Weldalio.Plugins
 				#region 1,2,3,4,5,6,7,8,9,10,13,14,15
 				// The preset ratios are whole numbers, so a three-way split of 333 each sums to
 				// 999 rather than 1000. Some presets below use 333/333/334 to reach 1000.
-				case LayoutModelType.v1:
+				case LayoutModelType.OneLeftThreeRight:
 					// Gives a left half, and a right half stacked into three rows.
 					return new LayoutModel
 					{
@@ -170,7 +170,7 @@ namespace Weldalio.Plugins
 						}//three
 					};
 
-				case LayoutModelType.v2:
+				case LayoutModelType.TwoLeftOneRight:
 					// Gives a left half stacked into two rows, and a plain right half.
 					return new LayoutModel
 					{
@@ -212,7 +212,7 @@ namespace Weldalio.Plugins
 						}
 					};
 
-				case LayoutModelType.v3:
+				case LayoutModelType.TwoTopOneBottom:
 					// Gives a top half split into two columns, and a plain bottom half. The root
 					// docks Left while its children dock Top.
 					return new LayoutModel
@@ -255,7 +255,7 @@ namespace Weldalio.Plugins
 						}
 					};
 
-				case LayoutModelType.v4:
+				case LayoutModelType.OneLeftTwoRight:
 					// Gives a plain left half, and a right half stacked into two rows.
 					return new LayoutModel
 					{
@@ -297,7 +297,7 @@ namespace Weldalio.Plugins
 						}
 					};
 
-				case LayoutModelType.v5:
+				case LayoutModelType.OneUpTwoDown:
 					// This root docks Top, unlike most presets. It gives a plain top half and a
 					// bottom half split into two columns.
 					return new LayoutModel
@@ -340,7 +340,7 @@ namespace Weldalio.Plugins
 						}
 					};
 
-				case LayoutModelType.v6:
+				case LayoutModelType.OneUpThreeDown:
 					// Gives a plain top half and a bottom half split into three columns of 333.
 					return new LayoutModel
 					{
@@ -390,7 +390,7 @@ namespace Weldalio.Plugins
 					};
 
 
-				case LayoutModelType.v7:
+				case LayoutModelType.OneUpFourDown:
 					// Gives a plain top half and a bottom half split into four columns of 250.
 					return new LayoutModel
 					{
@@ -446,7 +446,7 @@ namespace Weldalio.Plugins
 						}
 					};
 
-				case LayoutModelType.v8:
+				case LayoutModelType.TwoUpOneDown:
 					// This root docks Top. It gives a top half split into two columns and a plain
 					// bottom half.
 					return new LayoutModel
@@ -489,7 +489,7 @@ namespace Weldalio.Plugins
 						}
 					};
 
-				case LayoutModelType.v9:
+				case LayoutModelType.TwoUpThreeDown:
 					// Gives a top half split into two columns and a bottom half split into three
 					// columns (333/333/334).
 					return new LayoutModel
@@ -554,7 +554,7 @@ namespace Weldalio.Plugins
 								}
 						}
 					};
-				case LayoutModelType.v10:
+				case LayoutModelType.ThreeUpOneDown:
 					// Gives a top half split into three columns (333/333/334) and a plain bottom
 					// half.
 					return new LayoutModel
@@ -603,7 +603,7 @@ namespace Weldalio.Plugins
 								}
 						}
 					};
-				case LayoutModelType.v14:
+				case LayoutModelType.ThreeLeftOneRight:
 					// Gives a left half stacked into three rows (333/333/334) and a plain right
 					// half.
 					return new LayoutModel
@@ -652,7 +652,7 @@ namespace Weldalio.Plugins
 								}
 						}
 					};
-				case LayoutModelType.v15:
+				case LayoutModelType.OneLeftFourRight:
 					// Gives a plain left half and a right half stacked into four rows of 250.
 					return new LayoutModel
 					{
@@ -707,7 +707,7 @@ namespace Weldalio.Plugins
 								}
 						}
 					};
-				case LayoutModelType.v13:
+				case LayoutModelType.OneBigFiveSmall:
 					// Uses unequal shares. The top 666 row holds a 666 panel on the left and, on
 					// the right, a 333 column of two stacked 333 panels. The bottom 333 row holds
 					// three 333 columns.
@@ -817,11 +817,11 @@ namespace Weldalio.Plugins
 					// A malformed grid string does not return here. It still gets a chance to
 					// match a preset name below.
 					if (int.TryParse(rowcolcount[0], out int row) && int.TryParse(rowcolcount[1], out int col))
-						return GetLayoutModel(LayoutModelType.rowcolcount, row, col);
+						return GetLayoutModel(LayoutModelType.Uniform, row, col);
 				}
 			}
 
-			// The lookup ignores case, so "V5" matches v5. Enum.TryParse also accepts digit
+			// The lookup ignores case, so "oneuptwodown" matches OneUpTwoDown. Enum.TryParse also accepts digit
 			// strings as underlying values, so a bare number can select a type.
 			if (System.Enum.TryParse<LayoutModelType>(layoutName, true, out LayoutModelType layootType))
 				return GetLayoutModel(layootType);

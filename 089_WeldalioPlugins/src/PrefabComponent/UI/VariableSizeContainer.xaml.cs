@@ -6,6 +6,7 @@ using System.Windows.Data;
 using System.Windows.Documents;
 using System.Windows.Media.Media3D;
 using Weldalio.UI.Controls;
+using Weldalio.Common;
 using PrefabComponent.Base;
 using PrefabComponent.Model;
 
