@@ -555,6 +555,14 @@ namespace Weldalio.Sdk.ModuleModel
 		No_Color = None,
 		Number_By_Zero = rise_fall_by_zero,
 		CaiZiDuan = 89,
+		// The fund-info board's (108 OtcFundInfoWidget): its plain rows, which carry no field, in the main text colour,
+		// and its rise and rise-rate rows by their sign against zero (Ruling 3: the held rules of those names).
+		PriceColor = C1,
+		RiseAmountColor = CompareBaseValue,
+		// The level-2 big-trade title's latest price (against the previous close) and its rise rate (by the sign
+		// against zero): the held rules of that kind (Ruling 3).
+		bg2 = Default,
+		bg4 = CompareBaseValue,
 	}
 	
 	/// <summary>
@@ -791,6 +799,10 @@ namespace Weldalio.Sdk.ModuleModel
 		// Named by BottomPanel's index labels; next free, name order.
 		Float1 = 153,
 		Float_Percent = 154,
+		// The level-2 big-trade title's latest price (three decimals) and rise rate (two decimals, signed): the held
+		// forms that print so (Ruling 3).
+		Float3 = QFWStock,
+		Percent2 = QFWPct,
 		// Named by the option board's futures quote: a price with its rise sign, and a plain price at the
 		// security's decimals.
 		Symbol = QFWZAF,

@@ -473,7 +473,11 @@ namespace Weldalio.Sdk.ModuleModel
             //实时行情的着色（统计表的证券行），不读用户的列表着色
             RealTime = 3,
             //表格单元格的着色（证券表格的单元格，同正常着色；Ruling 3: the next free number）
-            Format = 4
+            Format = 4,
+            //Dark-theme colouring (the fund-info board); it does not read the user's list colours (Ruling 3: the next free number)
+            DarkMode = 5,
+            //Foreground colouring of a title's labels (the level-2 big-trade title); as DarkMode (Ruling 3: the next free number)
+            Forgournd = 6
         }
     }
 }

@@ -21,6 +21,9 @@ using Weldalio.UI.Theming;
 using QuoteFields = Weldalio.Core.QuoteFields;
 using WidgetKeys = Weldalio.Sdk.ModuleModel.WidgetKeys;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using static Weldalio.Table.PushJobsExtension;
 #pragma warning disable DF0000
 
 namespace Weldalio.Widgets {
