@@ -346,6 +346,8 @@ namespace Weldalio.Sdk
         UserSelectChange,
         // Named by 016's system settings (the trade lock switched); next free.
         TradeLock,
+        // Named by 108's futures best bid/ask panel (open the order helper at a clicked price); next free.
+        Create,
     }
 
     public enum ConvertMethod
@@ -411,6 +413,8 @@ namespace Weldalio.Sdk
         OrderOrSelectToCDJF,
         // Named by 016's system settings (the trade lock changes what the fund panels allow); next free.
         FundChanged,
+        // Named by 108's futures best bid/ask panel (the financial futures order helper); next free.
+        金融期货下单助手,
     }
 
     /// <summary>

@@ -563,6 +563,8 @@ namespace Weldalio.Sdk.ModuleModel
 		// against zero): the held rules of that kind (Ruling 3).
 		bg2 = Default,
 		bg4 = CompareBaseValue,
+		// The futures best bid/ask panel's average-price colour: the rule the field tables give that field (Ruling 3).
+		K线颜色_自定义 = PosColor2,
 	}
 	
 	/// <summary>
@@ -803,6 +805,8 @@ namespace Weldalio.Sdk.ModuleModel
 		// forms that print so (Ruling 3).
 		Float3 = QFWStock,
 		Percent2 = QFWPct,
+		// The futures best bid/ask panel's default for a field the tables do not list: text (Ruling 3).
+		Text = text,
 		// Named by the option board's futures quote: a price with its rise sign, and a plain price at the
 		// security's decimals.
 		Symbol = QFWZAF,

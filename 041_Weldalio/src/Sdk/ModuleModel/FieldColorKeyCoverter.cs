@@ -477,7 +477,9 @@ namespace Weldalio.Sdk.ModuleModel
             //Dark-theme colouring (the fund-info board); it does not read the user's list colours (Ruling 3: the next free number)
             DarkMode = 5,
             //Foreground colouring of a title's labels (the level-2 big-trade title); as DarkMode (Ruling 3: the next free number)
-            Forgournd = 6
+            Forgournd = 6,
+            //The colouring of a panel's labels (the futures best bid/ask panel); as DarkMode (Ruling 3: the next free number)
+            UseParent = 7
         }
     }
 }

@@ -19,6 +19,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Shapes;
+using static Weldalio.Table.PushJobsExtension;
 
 namespace Weldalio.Widgets
 {
