@@ -16,6 +16,9 @@ using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using ReplyData = Weldalio.Sdk.ReplyData;
 using Weldalio.Core;
 using Weldalio.Common;
+using Weldalio.DataModel.Business;
+using Weldalio.UI.Controls;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Module.HkWidthHs {
 	public class AHPREMIUM {
@@ -54,7 +57,7 @@ namespace Module.HkWidthHs {
 			// When HeaderSec is the mainland listing, the linked price is converted and subtracted
 			// from the header price. Example: linked 10.00, rate 90 gives 9.00 converted; header
 			// 12.00 gives (12 - 9) / 9 * 100 = 33.33.
-			if (HeaderSec.market.IsOneOfShanghaiShenzhenStockA) {
+			if (HeaderSec.Market.IsOneOfShanghaiShenzhenStockA()) {
 				HuanSuanPrice = prclose * ExchangeRate* 0.01;
 				aprice = (prclose_h - HuanSuanPrice) / (prclose* ExchangeRate* 0.01);
 			}
@@ -71,7 +74,7 @@ namespace Module.HkWidthHs {
 		/// </summary>
 		public string CalcPrice() {
 			string ret = string.Empty;
-			uint decimatl = LinkedSec.profile.price_decimal;
+			uint decimatl = LinkedSec.Market.Info.DecimalDigits;
 			string str = "F"+decimatl.ToString();
 			string linkPrice = string.Empty;
 			string PreCloseStr=string.Empty;
@@ -124,17 +127,17 @@ namespace Module.HkWidthHs {
 				// never uses a stale link.
 				Init();
 				_security = value;
-				if (value.market.IsOneOfHongkong) {
+				if (value.Market.IsOneOfHongkong()) {
 					StrBlock1.Text = "A股: ";
 				}
-				else if (value.market.IsOneOfShanghaiShenzhenStockA) {
+				else if (value.Market.IsOneOfShanghaiShenzhenStockA()) {
 					StrBlock1.Text = "H股: ";
 				}
 				else {
 					Visibility = System.Windows.Visibility.Collapsed;
 					return;
 				}
-				List<Security> _linkedlist = china_hongkong_compare_data.instance.stock_list;
+				List<Security> _linkedlist = LoadedLinkList();
 				// While the link list is still null, visibility is left as it is.
 				// Instance_receive_data_changed decides once the list arrives.
 				if (_linkedlist != null) {
@@ -167,7 +170,7 @@ namespace Module.HkWidthHs {
 		/// <summary>
 		/// Requested only for its exchange_rate field, which feeds the premium conversion.
 		/// </summary>
-		Security Szzs = new Security((Market)"USHI",(Code)"1A0001");
+		Security Szzs = new Security((Market)"USHI",new Code("1A0001"));
 		Security LinkedSec = default(Security);
 		AHPREMIUM AhMember = new AHPREMIUM();
 		public HkWidthHsWidget(ViewableModule parent_module) : base(parent_module) {
@@ -210,12 +213,21 @@ namespace Module.HkWidthHs {
 				// The page switch must come first so the cast command lands on the quotation page.
 				ModuleHost.Current.Product.MainWidget.GotoPage(PageNames.QuotationPage, null);
 				ConsoleCommands.keyboard_elf_result_cast.command.Execute(ar, Application.Current.MainWindow);
-				WeldalioBratenor.Current.SendActionAnywhere(PageNames.QuotationPage, BratenorInputDevice.None, BratenorUserInput.LeftClick, BratenorBurying.Button, new string[] { "个股.AH关联" });
+				WeldalioBratenor.Current.SendActionAnywhere(24981, PageNames.QuotationPage, BratenorInputDevice.None, BratenorUserInput.LeftClick, BratenorBurying.Button, new string[] { "个股.AH关联" });
 			}
 		}
 
 		private void Init() {
 			LinkedSec = default(Security);
+		}
+
+		/// <summary>
+		/// The A/H pair list once it has loaded, else null (a load is started; its arrival raises
+		/// receive_data_changed).
+		/// </summary>
+		private static List<Security> LoadedLinkList() {
+			var load = china_hongkong_compare_data.instance.get_stock_list();
+			return load.Status == System.Threading.Tasks.TaskStatus.RanToCompletion ? load.Result : null;
 		}
 
 		private void Instance_receive_data_changed(object e, stocklist_changed_args args) {
@@ -236,11 +248,11 @@ namespace Module.HkWidthHs {
 				trend_popup = MakeTrendPopup();
 			}
 			if (!LinkedSec.IsBad) {
-				PopupChart.security = LinkedSec;
+				PopupChart.Security = LinkedSec;
 				trend_popup.PlacementTarget = sender as UIElement;
 				trend_popup.IsOpen = true;
 			}
-			WeldalioBratenor.Current.SendActionAnywhere(PageNames.QuotationPage, BratenorInputDevice.None, BratenorUserInput.MouseHover, BratenorBurying.Button, new string[] { "个股.AH关联_浮窗查看" });
+			WeldalioBratenor.Current.SendActionAnywhere(24982, PageNames.QuotationPage, BratenorInputDevice.None, BratenorUserInput.MouseHover, BratenorBurying.Button, new string[] { "个股.AH关联_浮窗查看" });
 
 		}
 
@@ -266,7 +278,7 @@ namespace Module.HkWidthHs {
 			this.PopupChart =chart as ISecuritySettable;
 			chart.CastGroup = WidgetGroups.InLayout;
 			(chart as IChartFamilySettable).family = chart_family.Us;
-			(chart as i_indictorKeys_settable).indicatorKeys = new List<string> { indictorskeys.TrendAndMaPack, indictorskeys.VolumePack };
+			(chart as i_indictorKeys_settable).indicatorKeys = new HashSet<string> { indictorskeys.TrendAndMaPack, indictorskeys.VolumePack };
 			(chart as IChartGroupConfigurable).menu_is_show_info_mine_bar = false;
 			chart.BorderThickness = new Thickness(2);
 			(chart as IChartGroupConfigurable).show_tag = false;
@@ -297,7 +309,7 @@ namespace Module.HkWidthHs {
 		private void DoRequest() {
 			if (!IsVisible) return;
 			StopDataFeed();
-			List<Security> _linkedlist = china_hongkong_compare_data.instance.stock_list;
+			List<Security> _linkedlist = LoadedLinkList();
 			if (_linkedlist == null)
 				return;
 			LinkedSec = china_hongkong_compare_data.instance.GetLinkedSecurity(security);
@@ -399,7 +411,7 @@ namespace Module.HkWidthHs {
 			// Only two-letter market codes are handled. The code must appear at index 1 of the
 			// security's market string to trigger a refresh.
 			if (market.Length == 2) {
-				if (!_security.IsBad && _security.market.ToString().IndexOf(market) == 1) {
+				if (!_security.IsBad && _security.Market.ToString().IndexOf(market) == 1) {
 					DoRequest();
 				}
 			}

@@ -124,6 +124,8 @@ namespace Weldalio.Sdk
         Visit = show,
         // 108's futures trade history's record of its tool leaving the view (Ruling 3: next free number).
         UnExpose = 4,
+        // The A/H panel's name for the action of a click or hover on its button (Ruling 3).
+        Button = action,
     }
 
     public enum BratenorInputDevice
@@ -248,6 +250,8 @@ namespace Weldalio.Sdk
         // The discovery's names for a click on its buttons (Ruling 3: a click).
         Default = click,
         LeftMouseDown = click,
+        // The A/H panel's name for the mouse over its link (Ruling 3).
+        MouseHover = hover,
     }
 
     public enum ChartGroupBarTypes

@@ -87,6 +87,8 @@ namespace Weldalio.Sdk
         a = 73,
         // The money bargain-hunting pane (051's CandleFundBarginHuntingPack, w9i): the next free id.
         Family_ZiJinChaoDi = 74,
+        // The A/H panel's trend popup (081's HkWidthHsWidget): the next free id.
+        Us = 75,
         // Their other names for held families.
         kline = candle,
         candle_family = candle,
