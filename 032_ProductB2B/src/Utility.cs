@@ -56,6 +56,46 @@ namespace Product.B2B
             window.Show();
         }
 
+        /// <summary>
+        /// The programs installed on this computer, by their shown name, with their install folder: the
+        /// entries of the system's uninstall lists (the machine's, its 32-bit view's and the user's) that
+        /// give both; the first entry of a name is kept.
+        /// </summary>
+        public Dictionary<string, string> GetComputerAllProgramAndInstallPath()
+        {
+            const string uninstallKey = @"Software\Microsoft\Windows\CurrentVersion\Uninstall";
+            var programs = new Dictionary<string, string>();
+            foreach (var (root, path) in new[] {
+                (Microsoft.Win32.Registry.LocalMachine, uninstallKey),
+                (Microsoft.Win32.Registry.LocalMachine, @"Software\WOW6432Node\Microsoft\Windows\CurrentVersion\Uninstall"),
+                (Microsoft.Win32.Registry.CurrentUser, uninstallKey) })
+            {
+                try
+                {
+                    using (var list = root.OpenSubKey(path))
+                    {
+                        foreach (var name in list?.GetSubKeyNames() ?? new string[0])
+                        {
+                            using (var entry = list.OpenSubKey(name))
+                            {
+                                var shownName = entry?.GetValue("DisplayName") as string;
+                                var folder = entry?.GetValue("InstallLocation") as string;
+                                if (!string.IsNullOrWhiteSpace(shownName) && !string.IsNullOrWhiteSpace(folder) && !programs.ContainsKey(shownName))
+                                {
+                                    programs[shownName] = folder;
+                                }
+                            }
+                        }
+                    }
+                }
+                catch (Exception ex) when (ex is System.Security.SecurityException || ex is UnauthorizedAccessException || ex is IOException)
+                {
+                    Weldalio.Core.Protocols.Logger.Error("GetComputerAllProgramAndInstallPath: " + ex.Message, true);
+                }
+            }
+            return programs;
+        }
+
         /// <summary>A file the product ships beside the program (<c>ProductRes/...</c>).</summary>
         public virtual string GetPath(string relativePath)
         {
