@@ -14,6 +14,7 @@ using Weldalio.Context;
 using Weldalio.Context.Misc;
 using Weldalio.LayoutManager;
 using Weldalio.Core.Protocols;
+using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.DataVisualization
 {

@@ -23,6 +23,11 @@ using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorKeyInput = Weldalio.Sdk.BratenorKeyInput;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
 
 namespace Weldalio.DataVisualization
 {

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Weldalio.Api.Quotes.Entity;
 using Weldalio.Api.Quotes;
 using Weldalio.Context.Interface;
 using Weldalio.Context.Interface.MCP;
@@ -24,10 +23,14 @@ using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization.DataHandler;
 using Weldalio.Core;
 using Weldalio.Context;
-using Weldalio.Context.Context.SubContextImpl.Pane;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
 using Weldalio.Util;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorKeyInput = Weldalio.Sdk.BratenorKeyInput;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
 
 
 namespace Weldalio.DataVisualization

@@ -14,7 +14,6 @@ using Microsoft.Scripting.Runtime;
 using Newtonsoft.Json.Linq;
 using System.ComponentModel.Composition;
 using Weldalio.Sdk.Config;
-using Weldalio.Context.Interface.Peers;
 using static System.Windows.Forms.LinkLabel;
 using System.Windows.Media.Animation;
 using Weldalio.Sdk;

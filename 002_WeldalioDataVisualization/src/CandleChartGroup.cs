@@ -22,7 +22,7 @@ using Weldalio.DataVisualization.Component;
 using Weldalio.DataVisualization.Interface;
 using GalvoLin.Interface;
 using Weldalio.DrawLineLib;
-using Weldalio.EventAggregator;
+using Weldalio.EventAggragetor;
 using Weldalio.Indicator;
 using Weldalio.LayoutManager;
 using Weldalio.Sdk;

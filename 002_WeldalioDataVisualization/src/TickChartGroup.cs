@@ -501,7 +501,7 @@ namespace Weldalio.DataVisualization
         /// </summary>
         /// <param name="btn">副图指标按钮</param>
         /// <returns>副图指标实例</returns>
-        public IChart CreateChartAndDataHandler(IconToggleButton btn)
+        public IChart CreateChartAndDataHandler(Weldalio.CompositeControl.IconToggleButton btn)
         {
             // Returns null if the data handler cannot be created or if anything throws. The
             // exception is logged and reported instead of being passed on.
