@@ -23,7 +23,7 @@ namespace Weldalio.DataVisualization
         public List<double> OtherData = new List<double>();
 
         public ExtraPointItem(DateTime time, double val, string text, string colorStr, int wd=1)
-            : base(time, val, text, colorStr, wd)
+            : base(time, new List<double> { val }, text, colorStr, wd)
         {
         }
     }

@@ -12,7 +12,7 @@ namespace Weldalio.DataVisualization
         public double LowVal { get; set; }
 
         public TradePointItem(DateTime time, double val)
-            : base(time, val)
+            : base(time, new System.Collections.Generic.List<double> { val })
         {
         }
 
