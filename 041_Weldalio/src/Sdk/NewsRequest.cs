@@ -43,7 +43,7 @@ namespace Weldalio.Sdk
             return new InfoReplyData(response);
         }
 
-        public virtual async Task<NewsReplyData> RequestNews(InfoType info_field, Security security, NewsRequestType newsRequestType, string reqOffset)
+        public virtual async Task<NewsReplyData> RequestNews(InfoType info_field, Security security, NewsRequestType newsRequestType, string reqOffset = "")
         {
             InfoReplyData info = await RequestSecurityInfoNews(info_field, security);
             string type = GetItemType(info_field);

@@ -50,6 +50,9 @@ namespace Weldalio.Core
         HK_Plate_Info = 32772,
         HK_Find_Info = 32773,
         HK_Market_Info = 32774,
+        // The F10 news and notice lists under the names the MCP stock-events tool asks for (the security's own news and notices).
+        F10资讯 = stock_info,
+        F10公告 = announcement,
         QTSJ_GPGGK = 32775, // 个股公告: the K-line notices (no file gives the id: the next free one)
     }
 }

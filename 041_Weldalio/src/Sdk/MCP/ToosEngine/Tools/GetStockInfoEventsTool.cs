@@ -249,7 +249,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
                 // The path is built from the market's OldID and the code, such as
                 // {OldID}/{code}.txt.
                 string url = string.Format("http://eq.quotes.example/stockCourier/api/courier/eventData/{0}/{1}.txt", security.Market.Info.OldID, security.Code);
-                string text = await Globals.HttpGetStringAsync(url, bCharLimit: true);
+                string text = await Globals.HttpGetStringAsync(url);
                 if (string.IsNullOrEmpty(text))
                 {
                     return result;
