@@ -1,4 +1,4 @@
-using Weldalio.Table.Core.Rendering.Engine;
+using Weldalio.Table.Core.Rendering.Cell;
 using Weldalio.UI;
 using System.Windows;
 

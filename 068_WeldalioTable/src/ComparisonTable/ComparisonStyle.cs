@@ -7,7 +7,7 @@ namespace Weldalio.Table.ComparisonTable
     /// Theme brush keys and grid line thickness for the comparison table; setters go through
     /// SetProperty so changes can be observed.
     /// </summary>
-    public class ComparisonStyle : ComparisonTablePropertyBase
+    public class ComparisonStyle : Core.ViewModels.ViewModelBase
     {
         string _gridLineBrushKey = BrushKeys.L1;
         public string GridLineBrushKey

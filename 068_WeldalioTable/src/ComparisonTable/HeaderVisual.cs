@@ -1,3 +1,4 @@
+using Weldalio.Table.Core.Rendering.Cell;
 using Weldalio.Table.Core.Rendering.Engine.Cell;
 using Weldalio.UI;
 using System.Collections.Generic;
