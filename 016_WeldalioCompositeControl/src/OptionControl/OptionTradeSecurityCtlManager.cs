@@ -7,10 +7,6 @@ using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Util;
-using Jalsavan.Sdk.Trade.Enum;
-using Jalsavan.Sdk.Trade.ParameterObject;
-using Jalsavan.Sdk.Trade.ResultObject;
-using VeldaFenOrderTypeEnum = Weldalio.Interface.OrderTypeEnum;
 using Weldalio.UI;
 using Microsoft.Win32;
 using System;
@@ -29,10 +25,7 @@ using System.Windows.Forms;
 using System.Windows.Input;
 using System.Windows.Interop;
 using static Weldalio.UI.Theme;
-using Jalsavan.Sdk.Trade.TraderObject;
 using Weldalio.Core.DataModel;
-using InputArgs = Weldalio.Interface.InputArgs;
-using OrderNotifyArgs = Flight.Sdk.Message.OrderNotifyArgs;
 
 namespace Weldalio.CompositeControl.OptionControl
 {

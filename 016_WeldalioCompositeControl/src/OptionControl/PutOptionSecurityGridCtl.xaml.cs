@@ -10,7 +10,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using EndPoint = Weldalio.Core.Modules.EndPoint;
 
 namespace Weldalio.CompositeControl.OptionControl
 {
