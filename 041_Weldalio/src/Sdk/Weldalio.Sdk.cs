@@ -565,6 +565,8 @@ namespace Weldalio.Sdk.ModuleModel
 		bg4 = CompareBaseValue,
 		// The futures best bid/ask panel's average-price colour: the rule the field tables give that field (Ruling 3).
 		K线颜色_自定义 = PosColor2,
+		// The market-movement panel's stock tags colour their rise rate by its sign (Ruling 3: the held rule).
+		RedOrGreen = CompareBaseValue,
 	}
 	
 	/// <summary>
@@ -807,6 +809,8 @@ namespace Weldalio.Sdk.ModuleModel
 		Percent2 = QFWPct,
 		// The futures best bid/ask panel's default for a field the tables do not list: text (Ruling 3).
 		Text = text,
+		// The market-movement panel's stock tags show a rise rate: the held signed two-decimal form (Ruling 3).
+		General = QFWPct,
 		// Named by the option board's futures quote: a price with its rise sign, and a plain price at the
 		// security's decimals.
 		Symbol = QFWZAF,

@@ -123,8 +123,9 @@ namespace Weldalio.Widgets
             SecurityName.SetFontSizeKey(FontKeys.Smaller);
             Value.SetFontSizeKey(FontKeys.Smaller);
 
-            this.SetBackgroundKey(BrushKeys.F2);
-            this.CornerRadius = new CornerRadius(2);
+            // The rounded background is a border's (a user control has no corner radius).
+            var border = new Border { CornerRadius = new CornerRadius(2) };
+            border.SetBackgroundKey(BrushKeys.F2);
 
 
             this.IsVisibleChanged += this.SecurityTag_IsVisibleChanged;
@@ -136,7 +137,8 @@ namespace Weldalio.Widgets
             dockPanel.AddChild(this.SecurityName, Dock.Left);
             dockPanel.AddChild(this.Value, Dock.Right);
 
-            this.Child = dockPanel;
+            border.Child = dockPanel;
+            this.Content = border;
         }
 
         #region event

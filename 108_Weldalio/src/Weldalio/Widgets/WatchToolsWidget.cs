@@ -17,6 +17,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Threading;
+using PushJobsExtension = Weldalio.Table.PushJobsExtension;
 
 
 namespace Weldalio.Widgets
@@ -50,7 +51,7 @@ namespace Weldalio.Widgets
             scrollViewer.Content = listBox;
             Child = panel;
 
-            Weldalio.UI.Controls.ModuleBlock mo = new ModuleBlock("大盘异动", Date);
+            Weldalio.UI.Controls.ModuleBlock mo = new Weldalio.UI.Controls.ModuleBlock("大盘异动", Date);
             mo.Set_Ui_Text("WatchTool.Yidong");
             Date.Margin = new Thickness(0, 2, 8, 0);
             DockPanelExtension.SetBackgroundKey(Title, BrushKeys.F1);
@@ -310,10 +311,7 @@ namespace Weldalio.Widgets
             {
                 Margin = new Thickness(2, 1, 0, 2)
             };
-            grid.AddColumn();
-            grid.AddColumn();
-            grid.AddRow();
-            grid.AddRow();
+            grid.AddColumnsRows(2, 2);
             var textBlock = new TextBlock
             {
                 Text = _date.ToString("HH:mm"),
@@ -359,7 +357,7 @@ namespace Weldalio.Widgets
 
                     // Starts with a bad security; it gets a real one from the cache now or from
                     // the code lookup later.
-                    SecurityTag securityTag = new SecurityTag(Core.Security.BadSecurity, Weldalio.Table.BaseModel.FieldValueFormat.General, Weldalio.Table.BaseModel.FieldValueColor.RedOrGreen, true)
+                    SecurityTag securityTag = new SecurityTag(Core.Security.BadSecurity, Weldalio.Sdk.ModuleModel.FieldValueFormat.General, Weldalio.Sdk.ModuleModel.FieldValueColor.RedOrGreen, true)
                     {
                         MinWidth = 107,
                         Height = 18,
