@@ -567,6 +567,8 @@ namespace Weldalio.Sdk.ModuleModel
 		K线颜色_自定义 = PosColor2,
 		// The market-movement panel's stock tags colour their rise rate by its sign (Ruling 3: the held rule).
 		RedOrGreen = CompareBaseValue,
+		// The flash-news items' stock tags: their rise rate's text coloured by its sign (Ruling 3: the held rule).
+		ColoredText = CompareBaseValue,
 	}
 	
 	/// <summary>

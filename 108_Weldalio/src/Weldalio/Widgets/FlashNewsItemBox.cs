@@ -15,6 +15,9 @@ using Weldalio.UI.Controls;
 using System.Windows.Controls.Primitives;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Resource.Cursors;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Widgets
 {
@@ -257,7 +260,7 @@ namespace Weldalio.Widgets
             if (Security.IsNullOrBad(security) || SercurityTagList.Any(tag => tag.Security == security))
                 return null;
 
-            var tag = new SecurityTag(security, FieldValueFormat.Default, FieldValueColor.ColoredText, deal: true, showName: false);
+            var tag = new SecurityTag(security, FieldValueFormat.General, FieldValueColor.ColoredText, isEnableClick: false);
             tag.SetSecurityName(Languages.GetCurrentLanguageText(stcok.Name));
             tag.Margin = new Thickness(4, 4, 4, 0);
             tag.MinWidth = 116;

@@ -22,6 +22,8 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using static Weldalio.UI.Controls.WeldalioWindow;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using Weldalio.Core.Extension;
+using static Weldalio.Table.PushJobsExtension;
 
 namespace Weldalio.Widgets
 {
