@@ -201,5 +201,7 @@ namespace Weldalio.Util
         FutureIndex,
         // A security's trade days and sessions over a date range (041 TradeDayAndTimeManager); no file gives the address, so it has no entry in ReplaceUrls.
         GetTradeTimeList,
+        // The live view's page (108 LiveViewWidget, a theme name in its {0}); no file gives the address, so it has no entry in ReplaceUrls.
+        LiveView,
     }
 }
