@@ -521,12 +521,13 @@ namespace Module.BigTradeHistory {
 			string latesttext="--";
 			string percentagetext="--";
 			string code_name=dic[QuoteField.security_name].ValueAs<string>();
-			latesttext=FieldTextConverter.Convert(security,QuoteField.latest,dic,FieldValueFormat.Percentage);
-			percentagetext=FieldTextConverter.Convert(security,QuoteField.rise_percentage,dic,FieldValueFormat.ChineseUnit);
+			var values=dic.ToDictionary(pair=>pair.Key,pair=>pair.Value.value);
+			latesttext=FieldTextConverter.Convert(security,QuoteField.latest,values,FieldValueFormat.etfPrecise);
+			percentagetext=FieldTextConverter.Convert(security,QuoteField.rise_percentage,values,FieldValueFormat.percentage);
 			Dispatcher.BeginInvoke((Action)(()=>{
             	   txt_title.Text=code_name+" "+_security.Code.ToString()+" 成交明细";
-            	  LatestLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security,QuoteField.latest,dic,FieldValueColor.Close));
-				  RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security,QuoteField.rise_percentage,dic,FieldValueColor.RiseRatio));
+            	  LatestLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security,QuoteField.latest,values,FieldValueColor.rise_fall_by_preclose));
+				  RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security,QuoteField.rise_percentage,values,FieldValueColor.rise_fall_by_zero));
             	   LatestLab.Content=latesttext;
             	   RisePercentageLab.Content=percentagetext;
 			})); 

@@ -157,16 +157,17 @@ namespace Module.BigTradeHistory
 			// This indexer requires security_name in the dictionary; the request always asks for
 			// it, but the subscription lists only latest and rise_percentage.
 			var code_name = dic[QuoteField.security_name].ValueAs<String>();
-			// ShowEmptyIfZero makes a zero price show as empty instead of a misleading zero.
-			latesttext = FieldTextConverter.Convert(this.security, QuoteField.latest, dic, FieldValueFormat.Price | FieldValueFormat.ShowEmptyIfZero);
-			percentagetext = FieldTextConverter.Convert(this.security, QuoteField.rise_percentage, dic, FieldValueFormat.Percentage);
+			var values = dic.ToDictionary(pair => pair.Key, pair => pair.Value.value);
+			// A zero price shows as empty instead of a misleading zero.
+			latesttext = values.TryGetValue(QuoteField.latest, out object latest) && latest is double price && price == 0 ? string.Empty : FieldTextConverter.Convert(this.security, QuoteField.latest, values, FieldValueFormat.etfPrecise);
+			percentagetext = FieldTextConverter.Convert(this.security, QuoteField.rise_percentage, values, FieldValueFormat.Percentage);
 			Dispatcher.BeginInvoke(new Action(() =>
 			{
 				// The title text is built only when security_name is present, so the code and name
 				// always appear together.
 				txt_title.Text = code_name + " " + _security.Code + " 成交明细";
-				LatestLab.SetForegroundKey(FieldColorKeyCoverter.Convert(this.security, QuoteField.latest, dic, (FieldValueColor)9));
-				RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(this.security, QuoteField.rise_percentage, dic, (FieldValueColor)11));
+				LatestLab.SetForegroundKey(FieldColorKeyCoverter.Convert(this.security, QuoteField.latest, values, (FieldValueColor)9));
+				RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(this.security, QuoteField.rise_percentage, values, (FieldValueColor)11));
 				LatestLab.Content = latesttext;
 				RisePercentageLab.Content = percentagetext;
 			}));

@@ -413,8 +413,8 @@ namespace Module.BigTradeHistory
         {
             // The volume filter bar is shown only for these market kinds. It is Hidden rather than
             // Collapsed so the title height does not change.
-            if (_security.Market.IsOneOfShanghaiShenzhenStockA || _security.Market.IsOneOfStockB || _security.Market.IsOneofBonds
-                || _security.Market.IsOneOfFund)
+            if (_security.Market.IsOneOfShanghaiShenzhenStockA() || _security.Market.IsOneOfStockB() || _security.Market.IsOneofBonds()
+                || _security.Market.IsOneOfFund())
             {
                 SecondPanle.Visibility = Visibility.Visible;
             }
@@ -897,7 +897,7 @@ namespace Module.BigTradeHistory
             MainDockPanel.Children.Add(WrapDealPanel);
             WrapDealPanel.PreviewKeyDown += new KeyEventHandler(GridKeyDown);
             WrapDealPanel.PreviewMouseWheel += new MouseWheelEventHandler(OnMouseWheel);
-            MouseDoubleClick += new MouseButtonEventHandler(OnMouseDoubleClick);
+            MouseLeftButtonDown += (sender, e) => { if (e.ClickCount == 2) OnMouseDoubleClick(sender, e); };
             PreviewMouseLeftButtonDown += new MouseButtonEventHandler(OnMouseLeftButtonDown);
         }
 
@@ -1341,7 +1341,7 @@ namespace Module.BigTradeHistory
                 // thousands with integer division. For example, 23456 is shown as "23K".
                 bigCount = del_count < 10000 ? del_count.ToString() : ((del_count / 1000) + "K");
             }
-            else if (_security.Market.IsFutureOrSpot)
+            else if (_security.Market.IsFutureOrSpot())
             {
                 bigCount = del_count.ToString();
             }
@@ -1501,7 +1501,7 @@ namespace Module.BigTradeHistory
 
             var date_trade = datalist[relatied_index];
             var del_time = (int)date_trade.Key.to_timestamp();
-            foreach (var child in ParentLayout.find_visual_children<ITradeTimeSettable>())
+            foreach (var child in Helpers.find_visual_children<ITradeTimeSettable>(ParentLayout))
             {
                 if (child is IGroupable)
                 {

@@ -177,6 +177,8 @@ namespace Weldalio.Sdk
         // The discovery's names for a click on its buttons (Ruling 3: the mouse).
         Default = mouse,
         Point = mouse,
+        // 058's trade-history list's name for a device it does not name (Ruling 3).
+        unknown = none,
     }
 
     public enum BratenorUserInput
@@ -252,6 +254,8 @@ namespace Weldalio.Sdk
         LeftMouseDown = click,
         // The A/H panel's name for the mouse over its link (Ruling 3).
         MouseHover = hover,
+        // 058's trade-history list's name for a double click (Ruling 3).
+        double_press = d_click,
     }
 
     public enum ChartGroupBarTypes
