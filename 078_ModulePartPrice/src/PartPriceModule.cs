@@ -4,6 +4,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using PriceVolumeStatusReplyData = Weldalio.Sdk.Quotes.PriceVolumeStatusReplyData;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
@@ -294,7 +295,7 @@ namespace Module.PartPrice
 
             // The price is formatted to the security's decimal places, e.g. 2 gives "F2" and 3.5
             // shows as "3.50".
-            string format = "F" + _security.profile.price_decimal;
+            string format = "F" + _security.Market.Info.DecimalDigits;
             foreach (var dic in reply.data)
             {
                 string amount = string.Empty;
