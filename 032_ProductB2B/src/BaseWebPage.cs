@@ -29,12 +29,18 @@ namespace Product.B2B
 
         public string Url => string.IsNullOrEmpty(WebConfig?.WebURL) ? NormalWebUrl : WebConfig.WebURL;
 
+        /// <summary>
+        /// The address the page loads: <see cref="Url"/>, unless the edition builds its own from it
+        /// (the business page adds the order client's token).
+        /// </summary>
+        protected virtual string WebUrl => Url;
+
         protected BaseWebPage()
         {
             Loaded += (sender, e) =>
             {
                 if (Browser.Address == null)
-                    Browser.Load(Url);
+                    Browser.Load(WebUrl);
             };
             Child = Browser;
         }
@@ -54,7 +60,7 @@ namespace Product.B2B
         /// </summary>
         public void PageRefreshed()
         {
-            Browser.Load(Url);
+            Browser.Load(WebUrl);
         }
     }
 

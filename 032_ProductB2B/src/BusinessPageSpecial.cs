@@ -18,6 +18,8 @@ namespace Product.B2B
         /// </summary>
         string NormalUrl = "https://im.broker.example/wskh/sx-business/#/";
 
+        protected override string NormalWebUrl => NormalUrl;
+
         public BusinessPageSpecial()
         {
             this.IsVisibleChanged += new System.Windows.DependencyPropertyChangedEventHandler(BusinessPageSpecial_IsVisibleChanged);

@@ -17,7 +17,7 @@ namespace Product.B2B
     /// Static helpers shared by the order-window integration; they hold no state of their own and
     /// read XiaDanHelper.list_hWndLogin where needed.
     /// </summary>
-    public static class IntradeUtility
+    public static partial class IntradeUtility
     {
 
         /// <summary>
@@ -133,20 +133,6 @@ namespace Product.B2B
                     return item.handle;
             }
             return -1;
-        }
-
-        /// <summary>
-        /// 窗口是否存在
-        /// </summary>
-        public static bool IsActiveWindow(int hWnd)
-        {
-            // Zero and negative handles are rejected before asking the OS, so -1 from
-            // GetFirstHandle always reads as not present.
-            if (hWnd > 0 && Weldalio.UI.Theming.WinApi.IsWindow(new IntPtr(hWnd)))
-            {
-                return true;
-            }
-            return false;
         }
 
         /// <summary>

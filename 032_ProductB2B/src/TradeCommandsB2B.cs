@@ -3,18 +3,43 @@ using Weldalio.Sdk;
 namespace Product.B2B
 {
     /// <summary>
-    /// The B2B editions' commands to the order client, on top of the shared ones. Only the member the
-    /// program's files call is here: a jump to one of the order client's menus (the clearance page is
-    /// menu "630"), sent as one command to its window like the shared commands.
+    /// The B2B editions' commands to the order client, on top of the shared ones (the running
+    /// <see cref="trade_commands.instance"/> from the product's start): a jump to one of the order
+    /// client's menus (the clearance page is menu "630"), the order window's show mode and a request
+    /// for the trade token that the business page passes on; each sent as one command to its window
+    /// like the shared commands.
     /// </summary>
     public class TradeCommandsB2B : trade_commands
     {
         /// <summary>The command that opens a menu of the order client (Ruling 3: the callers' name for it).</summary>
         public const string JumpMenuCommand = "JumpMenu";
 
+        /// <summary>The command that sets the order window's show mode (Ruling 3: the callers' name for it).</summary>
+        public const string ShowModeCommand = "MinMax";
+
+        /// <summary>The command that asks the order client for a trade token (Ruling 3: the callers' name for it).</summary>
+        public const string TradeTokenCommand = "TradeToken";
+
         public void SendJumpMenuToTrade(string menuId)
         {
-            FastCallXiadanSingle(JumpMenuCommand, string.Empty, "<menuid>" + System.Security.SecurityElement.Escape(menuId) + "</menuid>",
+            SendToTrade(JumpMenuCommand, "<menuid>" + System.Security.SecurityElement.Escape(menuId) + "</menuid>");
+        }
+
+        /// <summary>The order window's show mode, as its number in <see cref="TradeChangeShowMode"/>.</summary>
+        public void SendMinMaxToTrade(TradeChangeShowMode mode)
+        {
+            SendToTrade(ShowModeCommand, "<showmode>" + (int)mode + "</showmode>");
+        }
+
+        /// <summary>Asks for a trade token; the order client's answer goes to <see cref="TradeTokenReplyNotify"/>.</summary>
+        public void RequestTradeToken()
+        {
+            SendToTrade(TradeTokenCommand, string.Empty);
+        }
+
+        private void SendToTrade(string command, string xml)
+        {
+            FastCallXiadanSingle(command, string.Empty, xml,
                 hide_active: false, pop_up: true, close_alert: true, return_result: false,
                 hwnd: trader_instance.get_instance().handle_xiadan, hq_callway: "0");
         }

@@ -13,6 +13,7 @@ using Weldalio.Sdk.SelfStockExtention;
 using static Weldalio.Sdk.NewProtocol;
 using Weldalio.Sdk.Trade;
 using System.Text.Json.Serialization;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Product.B2B.NormeVik
 {
@@ -143,7 +144,7 @@ namespace Product.B2B.NormeVik
                 // A handle of zero or less, or one that no longer names a live window, means the
                 // order window is absent, so it is opened with empty arguments; an existing window
                 // is left as is.
-                var handle = trade_commands.instance.handle_xiadan;
+                var handle = trader_instance.instance.handle_xiadan;
                 if (handle <= 0 || !Weldalio.UI.Theming.WinApi.IsWindow((IntPtr)handle))
                 {
                     trade_commands.instance.call_xia_dan("", "", "");

@@ -18,7 +18,8 @@ namespace Weldalio.Sdk
     /// </summary>
     public partial class trade_commands
     {
-        public static trade_commands instance { get; } = new trade_commands();
+        /// <summary>The running commands; a product with commands of its own (the B2B editions') puts them in at its start.</summary>
+        public static trade_commands instance { get; set; } = new trade_commands();
 
         /// <summary>Win32 ShowWindow: restores a minimised window.</summary>
         private const int SW_RESTORE = 9;

@@ -14,7 +14,8 @@ namespace Weldalio.Sdk
     /// </summary>
     public class trader_instance
     {
-        public static readonly trader_instance instance = new trader_instance();
+        /// <summary>The running session; a product with a session of its own (the B2B editions') puts it in at its start.</summary>
+        public static trader_instance instance = new trader_instance();
 
         public static trader_instance get_instance()
         {
