@@ -5,6 +5,7 @@ using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
+using Weldalio.CompositeControl;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -546,7 +546,7 @@ namespace Weldalio.DataVisualization.Component
     /// <summary>
     /// Default starts at -1 for new instances.
     /// </summary>
-    class IndicatorCombinationDragDataModel : UI.IDragDataModel, ICloneable
+    class IndicatorCombinationDragDataModel : UI.Controls.IDragDataModel, ICloneable
     {
         public int Default { get; set; } = -1;
 
