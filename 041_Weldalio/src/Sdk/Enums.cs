@@ -124,6 +124,8 @@ namespace Weldalio.Sdk
         Visit = show,
         // 108's futures trade history's record of its tool leaving the view (Ruling 3: next free number).
         UnExpose = 4,
+        // The A/H panel's name for the action of a click or hover on its button (Ruling 3).
+        Button = action,
     }
 
     public enum BratenorInputDevice
@@ -175,6 +177,8 @@ namespace Weldalio.Sdk
         // The discovery's names for a click on its buttons (Ruling 3: the mouse).
         Default = mouse,
         Point = mouse,
+        // 058's trade-history list's name for a device it does not name (Ruling 3).
+        unknown = none,
     }
 
     public enum BratenorUserInput
@@ -248,6 +252,10 @@ namespace Weldalio.Sdk
         // The discovery's names for a click on its buttons (Ruling 3: a click).
         Default = click,
         LeftMouseDown = click,
+        // The A/H panel's name for the mouse over its link (Ruling 3).
+        MouseHover = hover,
+        // 058's trade-history list's name for a double click (Ruling 3).
+        double_press = d_click,
     }
 
     public enum ChartGroupBarTypes
@@ -346,6 +354,8 @@ namespace Weldalio.Sdk
         UserSelectChange,
         // Named by 016's system settings (the trade lock switched); next free.
         TradeLock,
+        // Named by 108's futures best bid/ask panel (open the order helper at a clicked price); next free.
+        Create,
     }
 
     public enum ConvertMethod
@@ -411,6 +421,8 @@ namespace Weldalio.Sdk
         OrderOrSelectToCDJF,
         // Named by 016's system settings (the trade lock changes what the fund panels allow); next free.
         FundChanged,
+        // Named by 108's futures best bid/ask panel (the financial futures order helper); next free.
+        金融期货下单助手,
     }
 
     /// <summary>
