@@ -28,7 +28,6 @@ using Weldalio.UI.Controls;
 using Weldalio.DataVisualization.Component;
 using Weldalio.UI.Attach;
 using Weldalio.DataVisualization.ExpandChartGroup;
-using Weldalio.DataVisualization.ExpandChartGroup.MainChartGroupModel;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
