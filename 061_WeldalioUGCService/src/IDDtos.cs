@@ -26,6 +26,8 @@ namespace Weldalio.Table.BaseModel
         /// <summary>The smart stock pick's iwencai and Telsatix-indicator columns (the next free numbers).</summary>
         Wencai,
         TelsatixIc,
+        // The wencai header search's name for an iwencai field column (RelatedObj the IwencaiField, as iwc).
+        IWencai = iwc,
     }
 
     public enum ColumnAlignment
@@ -82,6 +84,8 @@ namespace Weldalio.Table.BaseModel
         Number_By_Zero = rise_fall_by_zero,
         // The smart stock pick's colour of an iwencai column's second value (the next free number).
         COLOR_INDEX_VALUE2 = 34,
+        // The wencai header search's colour of an added iwencai column (the next free number).
+        cwTip = 35,
     }
 
     public enum FieldValueFormat
@@ -158,6 +162,8 @@ namespace Weldalio.Table.BaseModel
         Percent = percentage,
         // The smart stock pick's default format: text (the value 0's format).
         DEFAULT = text,
+        // The wencai header search's format of an added iwencai column (the next free number).
+        cw_100 = 65,
     }
 
     public enum SchemePreviewStates

@@ -17,6 +17,8 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Table.BaseModel;
 using Weldalio.Sdk.Controls;
+using FieldValueColor = Weldalio.Table.BaseModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Table.BaseModel.FieldValueFormat;
 
 namespace Weldalio.Sdk
 {
@@ -474,7 +476,7 @@ namespace Weldalio.Sdk
 
                         if (viz.Content is StackPanel dStack)
                         {
-                            TextBlock listTb = dStack.get_first_visual_child<TextBlock>();
+                            TextBlock listTb = Helpers.get_first_visual_child<TextBlock>(dStack);
                             if (listTb is object)
                             {
                                 // The TextBlock Tag holds the full suggestion string, not just the
