@@ -109,8 +109,8 @@ namespace Weldalio.Sdk.Config
 			{
 				_lumiSettingsMigrationNotice.Visibility = Visibility.Visible;
 				// Hides the whole row grid holding each label, not just the label itself.
-				_loginExitTextBlock.Parent.AsUIElement().Visibility = Visibility.Collapsed;
-				_hideTextBlock.Parent.AsUIElement().Visibility = Visibility.Collapsed;
+				((UIElement)_loginExitTextBlock.Parent).Visibility = Visibility.Collapsed;
+				((UIElement)_hideTextBlock.Parent).Visibility = Visibility.Collapsed;
 				_level2Config.Visibility = Visibility.Collapsed;
 			}
 		}
