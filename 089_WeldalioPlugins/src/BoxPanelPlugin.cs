@@ -15,6 +15,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Microsoft.Expression.Drawing.Core;
 using QuoteFields = Weldalio.Core.QuoteFields;
+using Markets = Weldalio.DataModel.Business.Markets;
 
 
 namespace Weldalio.Plugins
@@ -270,8 +271,8 @@ namespace Weldalio.Plugins
                 if (realtimeData.Data.ContainsKey(security))
                 {
                     var dic = realtimeData.Data[security];
-                    upperLimitPrice = Helpers.get_value(dic, QuoteFields.upperlim);
-                    lowerLimitPrice = Helpers.get_value(dic, QuoteFields.lowerlim);
+                    upperLimitPrice = dic.get_value(QuoteFields.upperlim);
+                    lowerLimitPrice = dic.get_value(QuoteFields.lowerlim);
                 }
             }
 
@@ -357,8 +358,8 @@ namespace Weldalio.Plugins
         public string brush { get; set; }
         public bool isUnderline { get; set; }
 
-        public Weldalio.UGC.Service.FieldValueColor forgroudKey { get; set; }
-        public Weldalio.UGC.Service.FieldValueFormat fieldValueFormat { get; set; }
+        public Weldalio.Sdk.ModuleModel.FieldValueColor forgroudKey { get; set; }
+        public Weldalio.Sdk.ModuleModel.FieldValueFormat fieldValueFormat { get; set; }
 
         public string tooltips { get; set; }
     }
