@@ -1,7 +1,6 @@
 using Weldalio.UI.Controls;
 using System.Collections.Generic;
 using System.Windows.Controls;
-using static Plugin.Interface.ControllerPlugin;
 
 namespace Weldalio.Plugins
 {

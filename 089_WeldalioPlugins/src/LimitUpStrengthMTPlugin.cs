@@ -132,7 +132,7 @@ namespace Weldalio.Plugins
             base.RestartDataFeed();
         }
 
-        public override void InitMTPluginContextMenu()
+        public override void InitMTPluginContextMenu(ContextMenu contextMenu)
         {
             MenuItem HsPlateMenu = new MenuItem();
             HsPlateMenu.IsChecked = this.StatisticsGme2Str;
