@@ -124,6 +124,15 @@ namespace Weldalio.Table
         }
 
         /// <summary>
+        /// How the cell's text sits in its header column: the column's alignment as the header
+        /// helper settles it for the column's field.
+        /// </summary>
+        public ColumnAlignment GetAlignment(IDDtos header)
+        {
+            return TableHelper.GetAlignment(TableFieldHelper.GetFieldFromIDDtos(header), header.Alignment);
+        }
+
+        /// <summary>
         /// Where a point of the cell falls; a plain cell only tells whether it was drawn there.
         /// </summary>
         public virtual HitTestResult HitTest(Point position)

@@ -65,3 +65,23 @@ namespace Weldalio.Table
         string GetWebTheme();
     }
 }
+
+namespace Weldalio.Table
+{
+    /// <summary>
+    /// The rise and fall colours of a colour converter: the keys it gives a value above and below
+    /// zero, and the theme's brushes under them (the optimized renderer's flash backgrounds).
+    /// </summary>
+    public static class ColorKeyConvertExtensions
+    {
+        public static string GetRiseBrushKey(this IColorKeyConvert convert) => convert.ConvertWhenByZero(1);
+
+        public static string GetFallBrushKey(this IColorKeyConvert convert) => convert.ConvertWhenByZero(-1);
+
+        public static System.Windows.Media.Brush GetRiseBrush(this IColorKeyConvert convert) =>
+            Core.Rendering.SafeWpfResource.GetThemeBrush(convert.GetRiseBrushKey());
+
+        public static System.Windows.Media.Brush GetFallBrush(this IColorKeyConvert convert) =>
+            Core.Rendering.SafeWpfResource.GetThemeBrush(convert.GetFallBrushKey());
+    }
+}

@@ -544,7 +544,7 @@ internal sealed class QuotationDynamicBackgroundTracker
     /// A weak table, so tracking does not keep cells alive. The value is wrapped because
     /// ConditionalWeakTable needs a reference-type value that it holds.
     /// </summary>
-    private readonly ConditionalWeakTable<CellDataBase, DisplayedExtra> _displayedExtras = new();
+    private ConditionalWeakTable<CellDataBase, DisplayedExtra> _displayedExtras = new();
 
     internal bool LastTakeMatchedDisplayedExtraForTest { get; private set; }
 
@@ -587,7 +587,8 @@ internal sealed class QuotationDynamicBackgroundTracker
 
     public void Clear()
     {
-        _displayedExtras.Clear();
+        // net48's weak table has no Clear: a new, empty table replaces it.
+        _displayedExtras = new ConditionalWeakTable<CellDataBase, DisplayedExtra>();
     }
 
     private sealed class DisplayedExtra

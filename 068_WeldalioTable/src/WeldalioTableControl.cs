@@ -277,8 +277,9 @@ namespace Weldalio.Table
 
         /// <summary>
         /// Builds the table: its list (mediator), data, view and scroll bars, the handlers of its
-        /// events, timers, menu and shortcuts. With optimizedRendering the pushed columns are redrawn
-        /// every renderInterval instead of every 200 ms.
+        /// events, timers, menu and shortcuts. With optimizedRendering the pushed columns are gathered
+        /// every renderInterval instead of every 200 ms and drawn by the view's optimized renderer
+        /// (snapshots on the UI thread, drawings built off it, committed in batches).
         /// </summary>
         public QuotationTableControl(bool optimizedRendering, TimeSpan renderInterval)
         {
@@ -310,6 +311,7 @@ namespace Weldalio.Table
             if (optimizedRendering)
             {
                 _timerPush.Interval = renderInterval.TotalMilliseconds;
+                TableView.OptimizedRenderer = new OptimizedQuotationRenderer(TableView, renderInterval);
             }
             InitKeyBoardManager();
             BindingEvent();
@@ -1547,6 +1549,8 @@ namespace Weldalio.Table
                 _timerPush = null;
                 _timerWarn.Stop();
                 _timerWarn = null;
+                TableView.OptimizedRenderer?.Dispose();
+                TableView.OptimizedRenderer = null;
             }
         }
 

@@ -59,7 +59,7 @@ namespace Weldalio.Table.Core.Rendering
         /// Any error from the theme lookup, such as a missing key, becomes null, so callers only
         /// need to check for null.
         /// </summary>
-        private static Brush GetThemeBrush(string brushKey)
+        internal static Brush GetThemeBrush(string brushKey)
         {
             if (string.IsNullOrEmpty(brushKey))
             {

@@ -1677,6 +1677,36 @@ namespace Weldalio.Widgets.WeldalioTable
         /// </summary>
         public void DrawPushColumnDataByField()
         {
+            DrawPushColumns(OptimizedRenderer != null);
+        }
+
+        /// <summary>
+        /// The optimized table's renderer (QuotationTableControl's optimized form sets it): pushed
+        /// columns are handed to it and drawn in its timed batches instead of at once.
+        /// </summary>
+        internal OptimizedQuotationRenderer OptimizedRenderer { get; set; }
+
+        /// <summary>
+        /// One pushed column handed to the optimized renderer, with the layout the direct draw uses.
+        /// </summary>
+        private void RequestPushColumn(uint fieldID)
+        {
+            var findItem = FindFieldInListHead(fieldID);
+            if (this._tableMediator.CurDrawData == null || findItem.Value == null || findItem.Key < 0
+                || findItem.Key >= this._tableMediator.CurDrawData.Count || findItem.Key >= CurrentStrategy.GetColumnsVisualCount())
+            {
+                return;
+            }
+            var data = this._tableMediator.CurDrawData[findItem.Key];
+            if (data.ListCellDataBase.Count > 0)
+            {
+                OptimizedRenderer.RequestColumn(findItem.Key, data, findItem.Value, CurrentStrategy.GetColumnVisual(findItem.Key),
+                    this.ActualWidth, this.ActualHeight, this.RowHeaderHeight, this._curScreenColumnInfo, this._listRowInfo);
+            }
+        }
+
+        private void DrawPushColumns(bool throughRenderer)
+        {
             if (this._tableMediator.ConcurrentPushDic.IsEmpty)
                 return;
             this.Dispatcher.Invoke(new Action(() =>
@@ -1691,16 +1721,27 @@ namespace Weldalio.Widgets.WeldalioTable
 
                 foreach (var item in list)
                 {
-                    DrawTableColumnData(item.FieldID, true);
+                    if (throughRenderer)
+                    {
+                        RequestPushColumn(item.FieldID);
+                    }
+                    else
+                    {
+                        DrawTableColumnData(item.FieldID, true);
+                    }
                 }
             }));
         }
 
         /// <summary>
-        /// The pushed columns drawn at once: this view keeps no redraw schedule, so it is the same
-        /// draw as <see cref="DrawPushColumnDataByField"/>.
+        /// The pushed columns drawn at once: the optimized renderer's queued and running batches
+        /// are dropped first, so that none of them overwrites this draw.
         /// </summary>
-        public void DrawPushColumnDataByFieldImmediately() => DrawPushColumnDataByField();
+        public void DrawPushColumnDataByFieldImmediately()
+        {
+            OptimizedRenderer?.InvalidatePendingRenderingForImmediateDraw();
+            DrawPushColumns(false);
+        }
 
         public void DrawWarnColumnDataByField()
         {
@@ -1746,6 +1787,8 @@ namespace Weldalio.Widgets.WeldalioTable
 
         public void Dispose()
         {
+            OptimizedRenderer?.Dispose();
+            OptimizedRenderer = null;
             if (this._timerPopup != null)
             {
                 this._timerPopup.Stop();
