@@ -23,6 +23,11 @@ namespace Weldalio.Core
         ALL_PACKET_ID_REQUEST_LEV2_BUYORDER = 0x000004C9,
         //补充卖队列
         ALL_PACKET_ID_REQUEST_LEV2_SELLORDER = 0x000004CA,
+        // 108's bid/ask queue board's names for the same queues: the first-price queues and the full ones.
+        BUY_5_QUEUE = PACKET_ID_REQUEST_LEV2_BUYORDER,
+        SELL_5_QUEUE = PACKET_ID_REQUEST_LEV2_SELLORDER,
+        BUY_FULL_QUEUE = ALL_PACKET_ID_REQUEST_LEV2_BUYORDER,
+        SELL_FULL_QUEUE = ALL_PACKET_ID_REQUEST_LEV2_SELLORDER,
     }
 
     /// <summary>
@@ -43,6 +48,9 @@ namespace Weldalio.Core
         //逐笔成交
         PACKET_ID_PUSH_REQUEST_LEV2_ORDER = 0x000027DE,
         //十档500强
-        PACKET_ID_PUSH_REQUEST_LEV2_BIDASK500 = 0x000027DF
+        PACKET_ID_PUSH_REQUEST_LEV2_BIDASK500 = 0x000027DF,
+        // 108's bid/ask queue board's names for the same pushes.
+        BUY_QUEUE = PACKET_ID_PUSH_LEV2_BUYORDER,
+        SELL_QUEUE = PACKET_ID_PUSH_LEV2_SELLORDER,
     }
 }

@@ -1,5 +1,4 @@
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.TradeController;
 using System.ComponentModel.Composition;
 
 namespace Module.BidAskRankBoard

@@ -1,5 +1,13 @@
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
+using IDataPushJob = Weldalio.Core.Protocols.DataPushJob;
+using RealtimeReplyData = Weldalio.Core.RealtimeReplyData;
+using GenericSubscribePushData = Weldalio.Api.Quotes.GenericSubscribePushData;
+using static Weldalio.Table.PushJobsExtension;
+using Weldalio.UI;
+using Weldalio.UI.Controls;
+using Weldalio.DataModel.Business;
+using Weldalio.Core.Extension;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
@@ -77,6 +85,7 @@ namespace Module.BidAskRankBoard
             WeituoTitlelabel.SetContentKey("BidAskRankBorad.WeiBuyQueue");
         }
 
+        Security ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get
@@ -216,7 +225,7 @@ namespace Module.BidAskRankBoard
             if (reply.data.Count <= 0) return;
             if (reply.data.ContainsKey(_security))
             {
-                Dictionary<Field, FieldValue> dic = reply.data[_security];
+                Dictionary<Field, object> dic = reply.data[_security];
                 if (dic.ContainsKey(QuoteFields.prev_close))
                 {
                     dic[QuoteFields.prev_close].TryValueAsDouble(out preClose);
@@ -785,7 +794,7 @@ namespace Module.BidAskRankBoard
             Market m = security.Market;
             // Funds, Shanghai B shares and Shanghai CDRs are shown with three decimals. All other
             // securities use two.
-            if (m.IsOneOfFund || (security.Market == Markets.ShanghaiStockB) || (security.Market == Markets.ShanghaiCDR))
+            if (m.IsOneOfFund() || (security.Market == Markets.ShanghaiStockB) || (security.Market == Markets.ShanghaiCDR))
                 format = "F3";
             if (!double.IsNaN(reply.Price))
             {
