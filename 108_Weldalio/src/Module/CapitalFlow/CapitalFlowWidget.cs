@@ -14,8 +14,15 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Quotes;
 
 using Microsoft.Expression.Shapes;
-using Weldalio.Sdk.Extensions.Avalon;
-using Weldalio.Sdk.NetProtocol.Models;
+using IDataPushJob = Weldalio.Core.Protocols.DataPushJob;
+using RealtimeReplyData = Weldalio.Core.RealtimeReplyData;
+using GenericSubscribePushData = Weldalio.Api.Quotes.GenericSubscribePushData;
+using static Weldalio.Table.PushJobsExtension;
+using Weldalio.UI;
+using Weldalio.UI.Controls;
+using Weldalio.DataModel.Business;
+using Weldalio.Core.Extension;
+using Weldalio.Core.Auth.V1;
 using System.Windows.Threading;
 using System.Linq;
 
@@ -95,7 +102,7 @@ namespace Module.CapitalFlow
         private int bar_alignment_width = 25;
 
         ArcChart arc_chart = new ArcChart();
-        bool is_level2 = NewProtocol.CurrentToken.Passport.IsLevel2;
+        bool is_level2 = NewProtocol.CurrentToken.AuthPassport.IsLevel2();
         ScrollViewer temp_scroll = new ScrollViewer();
         private txt_panel_tip arc_tip = new txt_panel_tip();
 
@@ -122,6 +129,7 @@ namespace Module.CapitalFlow
         }
         List<Arc> _dic_arc = new List<Arc>();
         Security _security = Security.BadSecurity;
+        Security ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get { return _security; }
@@ -172,7 +180,7 @@ namespace Module.CapitalFlow
                 // covers them when they are shown.
                 if (!IsVisible)
                     return;
-                if (this.Parent is Weldalio.Sdk.Controls.WeldalioTabItem && !(this.Parent as Weldalio.Sdk.Controls.WeldalioTabItem).IsSelected)
+                if (this.Parent is TabItem && !(this.Parent as TabItem).IsSelected)
                     return;
                 // A new data object is used so that amounts from the old security are not mixed
                 // into the first update.
@@ -286,7 +294,7 @@ namespace Module.CapitalFlow
             QuoteFields.full_code
         };
 
-        public void request_current_security_data(Dictionary<Field, FieldValue> dic_value)
+        public void request_current_security_data(Dictionary<Field, object> dic_value)
         {
             // The update writes into _lastedData itself. Any field missing from a partial push
             // keeps its previous value, so the push only has to carry the fields that changed.
