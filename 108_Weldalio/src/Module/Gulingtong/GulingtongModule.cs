@@ -5,10 +5,10 @@ using System.Windows;
 using System.Diagnostics;
 using System.Runtime.InteropServices;
 using System.ComponentModel.Composition;
-using Weldalio.Sdk.Analyzer;
 using System.Windows.Interop;
 using Weldalio.Core;
-using Weldalio.Sdk.CopyData;
+using static Weldalio.Sdk.CopyData;
+using Misc = Weldalio.Sdk.Misc;
 using static Weldalio.Sdk.NewProtocol;
 using System.Windows.Threading;
 using System.Xml;
@@ -29,7 +29,7 @@ namespace Module.Gulingtong
 
         public GulingtongModule()
         {
-            DataCenter.Onlined += on_logined;
+            NewProtocol.DataCenter.Onlined += on_logined;
             // The client starts three seconds after the main window loads.
             m_timer_run_glt.Interval = new TimeSpan(0, 0, 0, 3);
         }
@@ -46,7 +46,7 @@ namespace Module.Gulingtong
         {
             // Unsubscribing on the first sign-in means the launch is wired up only once, even if
             // Onlined fires again.
-            DataCenter.Onlined -= on_logined;
+            NewProtocol.DataCenter.Onlined -= on_logined;
             Application.Current.MainWindow.Loaded += (sender1, e1) =>
             {
                 m_timer_run_glt.Stop();
@@ -69,7 +69,7 @@ namespace Module.Gulingtong
                     var account = token.Info.Account;
                     string msgCode;
                     // Without a "msgcode" passport entry the client is not started.
-                    if (!token.Passport.PassportValueDictionary.TryGetValue("msgcode", out msgCode))
+                    if (!token.AuthPassport.PassportValueDictionary.TryGetValue("msgcode", out msgCode))
                     {
                         return;
                     }

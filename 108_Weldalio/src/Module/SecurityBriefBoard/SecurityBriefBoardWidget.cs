@@ -17,6 +17,7 @@ namespace Module.SecurityBriefBoard
         /// <summary>
         /// The security lives in the default layout, not in the widget, so both stay in step.
         /// </summary>
+        Security ISecuritySettable.Security { get => security; set => security = value; }
         public Security security
         {
             get
