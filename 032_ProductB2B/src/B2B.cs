@@ -20,7 +20,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.UI.Theming;
 using Product.B2B.Center;
-using Product.B2B.Modules;
 using Product.B2B.Defines;
 
 namespace Product.B2B
