@@ -27,7 +27,7 @@ using Weldalio.Widgets;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
-    public class CustomPage : WidgetLayout, IClawBasePage
+    public partial class CustomPage : WidgetLayout, IClawBasePage
     {
         #region MyRegion
 

@@ -3,7 +3,7 @@ using Weldalio.Sdk.ModuleModel;
 using System.Windows;
 using System.Windows.Controls;
 
-namespace Weldalio.NanoApps.LegacyPages.CustomPage
+namespace Weldalio.NanoApps.LegacyPages.CustomPages
 {
     /// <summary>
     /// CustomEditPage.xaml 的交互逻辑

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 
-namespace Weldalio.NanoApps.LegacyPages.CustomPage
+namespace Weldalio.NanoApps.LegacyPages.CustomPages
 {
     public partial class CustomPage : Page
     {
