@@ -28,7 +28,7 @@ namespace Weldalio.NanoApps.LegacyPages
     /// Tab page for world markets. Each tab's content is built the first time that tab is selected,
     /// not when the page is created.
     /// </summary>
-    public class GlobalMarketPage : WidgetLayout, IMcpCapabilityProvider,IClawBasePage
+    public partial class GlobalMarketPage : WidgetLayout, IMcpCapabilityProvider,IClawBasePage
     {
         /// <summary>
         /// 页面名称，用于CLAW CBAS打点
