@@ -11,7 +11,7 @@ using Weldalio.DataModel.Business;
 
 namespace Weldalio.CompositeControl
 {
-    public class BlockThirdBar : UserControl
+    public partial class BlockThirdBar : UserControl
     {
         public System.Windows.Controls.TabItem TargetTabItem;
 

@@ -28,20 +28,25 @@ using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.Table;
 using Weldalio.Util;
 using Weldalio.CompositeControl;
+using Split_Button = Weldalio.Sdk.Split_Button;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BlockBarCommand = Weldalio.CompositeControl.BlockBarCommand;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
     public partial class UsaPage : System.Windows.Controls.UserControl, ITimerCallBackSettable, IMcpCapabilityProvider, IClawBasePage
     {
         private Weldalio.Sdk.WebIntegration.CefWinformBrowser OperationCefWinform = null;
-        private Weldalio.Sdk.Controls.BlockThirdBar etfBar;
+        private BlockThirdBar etfBar;
         private Dictionary<string, List<Weldalio.Core.Block>> PageNameAndBlocks = null;
 
         WeldalioTag CurrentEtfTag = null;
 
         private DragTabItem _selectedDragTab;
         private GridLength right_column_length = new GridLength(1, GridUnitType.Star);
-        private readonly List<Weldalio.Sdk.ModuleGroupContentControl> _moduleGroupsManager = new List<ModuleGroupContentControl>();
+        private readonly List<ModuleGroupContentControl> _moduleGroupsManager = new List<ModuleGroupContentControl>();
         
         public string ClawPageName { get; set; }
         public SetableDragControl MainTab { get; set; }
@@ -386,7 +391,7 @@ namespace Weldalio.NanoApps.LegacyPages
             Grid.SetRow(panel, row);
         }
 
-        protected Weldalio.UI.Controls.RecursiveLayouter make_layouter(Widget wid, BlockThirdBar bar)
+        protected Weldalio.Sdk.RecursiveLayouter make_layouter(Widget wid, BlockThirdBar bar)
         {
             var wid1 = Helpers.MakeChartNumber01(ChartGroupBarTypes.UsaIndustry);
             wid1.CastGroup = WidgetGroups.InLayout;
@@ -400,7 +405,7 @@ namespace Weldalio.NanoApps.LegacyPages
             container2.HideHeader(false);
             container2.SetSingleWidget(wid2);
 
-            var layout = new Weldalio.UI.Controls.RecursiveLayouter();
+            var layout = new Weldalio.Sdk.RecursiveLayouter();
             // The 100-star left part against the stored right width keeps the table flexible,
             // while the chart column keeps the last dragged pixel width.
             var rl0 = layout.DivideToChilds(Dock.Left, new GridLength(100, GridUnitType.Star), right_column_length);
@@ -614,7 +619,7 @@ namespace Weldalio.NanoApps.LegacyPages
             // Commands other than block_changed keep Blocks.bad, which is IsBad, so the tables are
             // left unchanged.
             var block = Blocks.bad;
-            if (type == BlockBarCommand.block_changed)
+            if (type == BlockBarCommand.BlockChanged)
             {
                 block = e.block;
             }
@@ -662,13 +667,13 @@ namespace Weldalio.NanoApps.LegacyPages
             // The bar must target this tab, set below, before its radio events can find the
             // tables.
             this.etfBar = new BlockThirdBar { Visibility = Visibility.Visible };
-            this.etfBar.RadioChanged += new Action<object, BarEventArgs>(ThirdBarBarRadioChanged);
-            this.etfBar.AddButtonMapping("Product.AllUsa", BlockBarCommand.block_changed, Blocks.all_usa);
-            this.etfBar.AddButtonMapping("Common.UsaBPCFG", BlockBarCommand.block_changed, Blocks.UsaBPCFG);
-            this.etfBar.AddButtonMapping("Common.UsaDZCFG", BlockBarCommand.block_changed, Blocks.UsaDZCFG);
-            this.etfBar.AddButtonMapping("Common.UsaNZCFG", BlockBarCommand.block_changed, Blocks.UsaNZCFG);
-            this.etfBar.AddButtonMapping("Product.WellKnownUsa", BlockBarCommand.block_changed, Blocks.famous_usa_stock);
-            this.etfBar.AddButtonMapping("Common.UsaZGG", BlockBarCommand.block_changed, Blocks.UsaZGG);
+            this.etfBar.RadioChanged += ThirdBarBarRadioChanged;
+            this.etfBar.AddButtonMapping("Product.AllUsa", BlockBarCommand.BlockChanged, Blocks.all_usa);
+            this.etfBar.AddButtonMapping("Common.UsaBPCFG", BlockBarCommand.BlockChanged, Blocks.UsaBPCFG);
+            this.etfBar.AddButtonMapping("Common.UsaDZCFG", BlockBarCommand.BlockChanged, Blocks.UsaDZCFG);
+            this.etfBar.AddButtonMapping("Common.UsaNZCFG", BlockBarCommand.BlockChanged, Blocks.UsaNZCFG);
+            this.etfBar.AddButtonMapping("Product.WellKnownUsa", BlockBarCommand.BlockChanged, Blocks.famous_usa_stock);
+            this.etfBar.AddButtonMapping("Common.UsaZGG", BlockBarCommand.BlockChanged, Blocks.UsaZGG);
             var table_instance = ModuleHost.CreateWidget(WidgetKeys.WeldalioTableWidget);
             var numberTable = (table_instance as Weldalio.Table.ITableWidgetInterface)?.GetInterface<Weldalio.Table.IQuotationTableConfiguration>();
             numberTable?.ConfigureQuoteService(new Weldalio.Table.StocksQuoteService(new Weldalio.Table.TableGridIdentity
@@ -687,7 +692,7 @@ namespace Weldalio.NanoApps.LegacyPages
         {
             ModuleGroupContentControl nn = null;
             this.etfBar = new BlockThirdBar { Visibility = Visibility.Visible };
-            this.etfBar.RadioChanged += new Action<object, BarEventArgs>(ThirdBarBarRadioChanged);
+            this.etfBar.RadioChanged += ThirdBarBarRadioChanged;
             // The first tag is kept as the current one so it can be checked, and later given the
             // default block, before any menu is opened.
             CurrentEtfTag = this.AddExpandPageTag(UsaSecondAndThirdPageKeys.DPZS);
@@ -710,7 +715,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 { BoardTypeName = GridBoardTypes.USStockETF.ToString(), BoardType = (int)GridBoardTypes.USStockETF }, QuoteFields.rise_percentage, SortOrder.kDescending));
             table_instance.CastGroup = WidgetGroups.InLayout;
            
-            nn = new Weldalio.Sdk.ModuleGroupContentControl(this.make_layouter(table_instance, this.etfBar));
+            nn = new ModuleGroupContentControl(this.make_layouter(table_instance, this.etfBar));
             nn.IsVisibleChanged += EtfLaouter_IsVisibleChanged;
 
             dragTabItem.Content= nn;

@@ -1,0 +1,34 @@
+using System.Windows;
+using System.Windows.Controls;
+using Weldalio.Sdk;
+using Weldalio.Sdk.WebIntegration;
+
+namespace Weldalio.NanoApps.LegacyPages
+{
+    public partial class UsaPage
+    {
+        /// <summary>
+        /// The US operation web panel in the given cell of the home grid. It starts collapsed:
+        /// the home grid's visibility handler shows it when the US operation switch is open. On
+        /// its first showing it opens the page that the server gives for that switch.
+        /// </summary>
+        private void AddOperationToGrid(Grid grid, int row, int col)
+        {
+            var browser = new CefWinformBrowser { Visibility = Visibility.Collapsed };
+            var navigated = false;
+            browser.IsVisibleChanged += (sender, e) =>
+            {
+                var url = OperationSwitches.Instance.GetOperationConfig(OperationSwitches.USAOperationString)?.Url;
+                if ((bool)e.NewValue && !navigated && !string.IsNullOrEmpty(url))
+                {
+                    navigated = true;
+                    browser.Navigate(url);
+                }
+            };
+            this.OperationCefWinform = browser;
+            Grid.SetRow(browser, row);
+            Grid.SetColumn(browser, col);
+            grid.Children.Add(browser);
+        }
+    }
+}
