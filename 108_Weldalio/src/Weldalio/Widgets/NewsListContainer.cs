@@ -9,6 +9,7 @@ using Weldalio.Context;
 using Weldalio.Sdk;
 using Weldalio.UI.Controls;
 using ITimerCallBackSettable = Weldalio.Core.ITimerCallBackSettable;
+using GlobalTimers = Weldalio.Core.GlobalTimers;
 
 
 namespace Weldalio.Widgets
@@ -154,11 +155,11 @@ namespace Weldalio.Widgets
 
             NewsBoxItem newsBoxItem = null;
             NewsBoxItemInfo info = new NewsBoxItemInfo(category, title, url, time, 200d);
-            // Any column type other than SingleType shows the same info in both panels and uses
+            // Any column type other than one column shows the same info in both panels and uses
             // the two-column item template.
             switch(this.configItem.columnType)
             {
-                case ColumnType.SingleType:
+                case InfoColumnType.OneColumn:
                     newsBoxItem = new NewsBoxItem(info);
                     break;
                 default:
