@@ -46,16 +46,7 @@ namespace Weldalio.Sdk
         public virtual async Task<NewsReplyData> RequestNews(InfoType info_field, Security security, NewsRequestType newsRequestType, string reqOffset = "")
         {
             InfoReplyData info = await RequestSecurityInfoNews(info_field, security);
-            string type = GetItemType(info_field);
-            var items = info.data.Select(d => new NewInfoReplyDataItem
-            {
-                ItemId = d.id,
-                Title = d.title,
-                Time = FormatTime(d.time),
-                Url = d.url,
-                AbstractInfo = d.summary,
-                Type = type,
-            }).ToList();
+            List<NewInfoReplyDataItem> items = ToItems<NewInfoReplyDataItem>(info, info_field);
             var reply = new NewsReplyData();
             reply.listData = TakePage(items, newsRequestType, reqOffset, out string offset);
             reply.offset = offset;
@@ -65,15 +56,7 @@ namespace Weldalio.Sdk
         public virtual async Task<NewsResearchReportReplyData> RequestReport(Security security, NewsRequestType newsRequestType, string reqOffset)
         {
             InfoReplyData info = await RequestSecurityInfoNews(InfoType.stock_research_report, security);
-            var items = info.data.Select(d => new ResearchReportDataItem
-            {
-                ItemId = d.id,
-                Title = d.title,
-                Time = FormatTime(d.time),
-                Url = d.url,
-                AbstractInfo = d.summary,
-                Type = GetItemType(InfoType.stock_research_report),
-            }).ToList();
+            List<ResearchReportDataItem> items = ToItems<ResearchReportDataItem>(info, InfoType.stock_research_report);
             var reply = new NewsResearchReportReplyData();
             reply.listData = TakePage(items, newsRequestType, reqOffset, out string offset);
             reply.offset = offset;
@@ -98,7 +81,20 @@ namespace Weldalio.Sdk
             }
         }
 
-        private static string FormatTime(DateTime time) => time.ToString("yyyy-MM-dd HH:mm");
+        /// <summary>The list's records as the lists' items, each with the kind's name.</summary>
+        private static List<T> ToItems<T>(InfoReplyData info, InfoType info_field) where T : NewInfoReplyDataItem, new()
+        {
+            string type = GetItemType(info_field);
+            return info.data.Select(d => new T
+            {
+                ItemId = d.id,
+                Title = d.title,
+                Time = d.time.ToString("yyyy-MM-dd HH:mm"),
+                Url = d.url,
+                AbstractInfo = d.summary,
+                Type = type,
+            }).ToList();
+        }
 
         /// <summary>
         /// A page turn (or a report page with an offset) gives the page after the items held; a
