@@ -143,7 +143,7 @@ namespace Weldalio.NanoApps.LegacyPages
 
         /// <summary>
         /// Builds one of the six small grids of the overview page. The Shanghai grid is kept in
-        /// sh_widget because create_multiplepage hooks its first-visibility reload.
+        /// sh_widget because the overview pages hook its first-visibility reload.
         /// </summary>
         private Widget create_multiple_by_block_id(GridBoardTypes header, Block id, string name)
         {
@@ -204,9 +204,43 @@ namespace Weldalio.NanoApps.LegacyPages
         }
         /// <summary>
         /// Overview layout: a 3×5 grid. The 1-pixel column 1 and rows 1 and 3 hold divider lines,
-        /// and the six quote grids sit in rows 0, 2, 4 and columns 0, 2.
+        /// and the six quote grids sit in rows 0, 2, 4 and columns 0, 2. An edition may lay out its own.
         /// </summary>
-        private Grid create_multiplepage()
+        protected virtual Grid create_multiplepage()
+        {
+            var ment = MakeDividedGrid(3);
+            AddSecurityNavitoGrid(GridBoardTypes.general_jinrong_future, Blocks.jinrong_futures, "", Blocks.jinrong_futures.name, ment, 0, 2);
+            AddSecurityNavitoGrid(GridBoardTypes.general_zheng_shang_future, Blocks.zheng_shang_futures, "Product.ZhengShangGoodFutures", "郑州商品期货", ment, 2, 0);
+            AddSecurityNavitoGrid(GridBoardTypes.foreign_future, Blocks.foreign_futures, "Product.ForeignFutures", "境外商品期货", ment, 2, 2);
+            AddSecurityNavitoGrid(GridBoardTypes.general_zheng_shang_future, Blocks.da_shang_futures, "Product.DaShangGoodFutures", "大连商品期货", ment, 4, 0);
+            AddSecurityNavitoGrid(GridBoardTypes.foreign_futures_v2, Blocks.local_securities, "Product.YYFutures", "原油期货", ment, 4, 2);
+            //常用选项第一个放的是上海期货
+            AddSecurityNavitoGrid(GridBoardTypes.general_zheng_shang_future, Blocks.shang_futures, "Product.ShangGoodFutures", "上海商品期货", ment, 0, 0);
+            ReloadShanghaiOnFirstShow();
+            return ment;
+        }
+
+        /// <summary>
+        /// The four-quadrant overview: a 3×3 grid of the four domestic exchanges (Shanghai and the
+        /// financial futures above, Zhengzhou and Dalian below), without the foreign and crude oil
+        /// grids of the six-grid overview.
+        /// </summary>
+        protected Grid Create4SquaresPage()
+        {
+            var ment = MakeDividedGrid(2);
+            AddSecurityNavitoGrid(GridBoardTypes.general_jinrong_future, Blocks.jinrong_futures, "", Blocks.jinrong_futures.name, ment, 0, 2);
+            AddSecurityNavitoGrid(GridBoardTypes.general_zheng_shang_future, Blocks.zheng_shang_futures, "Product.ZhengShangGoodFutures", "郑州商品期货", ment, 2, 0);
+            AddSecurityNavitoGrid(GridBoardTypes.general_zheng_shang_future, Blocks.da_shang_futures, "Product.DaShangGoodFutures", "大连商品期货", ment, 2, 2);
+            AddSecurityNavitoGrid(GridBoardTypes.general_zheng_shang_future, Blocks.shang_futures, "Product.ShangGoodFutures", "上海商品期货", ment, 0, 0);
+            ReloadShanghaiOnFirstShow();
+            return ment;
+        }
+
+        /// <summary>
+        /// Two star columns and the given number of star rows, with a 1-pixel column and 1-pixel rows
+        /// between them for the divider lines; the quote grids go in the even rows and columns.
+        /// </summary>
+        private Grid MakeDividedGrid(int rows)
         {
             var ment = new Grid();
             ment.SetBackgroundKey(BrushKeys.F1);
@@ -216,43 +250,35 @@ namespace Weldalio.NanoApps.LegacyPages
             ment.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Pixel) });
             ment.ColumnDefinitions.Add(new ColumnDefinition() { Width = new GridLength(1, GridUnitType.Star) });
 
-            //添加修改五行数据
-            ment.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Star) });
-            ment.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Pixel) });
-            ment.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Star) });
-            ment.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Pixel) });
-            ment.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Star) });
-
             // The splitters are disabled, so they only draw the divider lines and cannot be
             // dragged.
             var splitter = new GridSplitter() { IsEnabled = false, FocusVisualStyle = null, Width = 1 };
-
-            var splittery1 = new GridSplitter() { IsEnabled = false, FocusVisualStyle = null, Height = 1, HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch };
-            var splittery2 = new GridSplitter() { IsEnabled = false, FocusVisualStyle = null, Height = 1, HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch };
             ment.Children.Add(splitter);
-            ment.Children.Add(splittery1);
-            ment.Children.Add(splittery2);
-
-            //设置分割线
             Grid.SetColumn(splitter, 1);
-            Grid.SetRowSpan(splitter, 5);
+            Grid.SetRowSpan(splitter, 2 * rows - 1);
+            for (int i = 0; i < rows; i++)
+            {
+                if (i > 0)
+                {
+                    ment.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Pixel) });
+                    var splittery = new GridSplitter() { IsEnabled = false, FocusVisualStyle = null, Height = 1, HorizontalAlignment = System.Windows.HorizontalAlignment.Stretch };
+                    ment.Children.Add(splittery);
+                    Grid.SetRow(splittery, 2 * i - 1);
+                    Grid.SetColumnSpan(splittery, 3);
+                }
+                ment.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(1, GridUnitType.Star) });
+            }
+            return ment;
+        }
 
-            Grid.SetRow(splittery1, 1);
-            Grid.SetRow(splittery2, 3);
-            Grid.SetColumnSpan(splittery1, 3);
-            Grid.SetColumnSpan(splittery2, 3);
-
-            AddSecurityNavitoGrid(GridBoardTypes.general_jinrong_future, Blocks.jinrong_futures, "", Blocks.jinrong_futures.name, ment, 0, 2);
-            AddSecurityNavitoGrid(GridBoardTypes.general_zheng_shang_future, Blocks.zheng_shang_futures, "Product.ZhengShangGoodFutures", "郑州商品期货", ment, 2, 0);
-            AddSecurityNavitoGrid(GridBoardTypes.foreign_future, Blocks.foreign_futures, "Product.ForeignFutures", "境外商品期货", ment, 2, 2);
-            AddSecurityNavitoGrid(GridBoardTypes.general_zheng_shang_future, Blocks.da_shang_futures, "Product.DaShangGoodFutures", "大连商品期货", ment, 4, 0);
-            AddSecurityNavitoGrid(GridBoardTypes.foreign_futures_v2, Blocks.local_securities, "Product.YYFutures", "原油期货", ment, 4, 2);
-            //常用选项第一个放的是上海期货
-            AddSecurityNavitoGrid(GridBoardTypes.general_zheng_shang_future, Blocks.shang_futures, "Product.ShangGoodFutures", "上海商品期货", ment, 0, 0);
-            // On the first time the Shanghai grid becomes visible, Block is set to bad and then
-            // back to shang_futures. Setting a different value first makes the second assignment a
-            // real change, so the grid requests its data again. This runs once per page because
-            // is_first_load is shared.
+        /// <summary>
+        /// On the first time the Shanghai grid becomes visible, Block is set to bad and then back
+        /// to shang_futures. Setting a different value first makes the second assignment a real
+        /// change, so the grid requests its data again. This runs once per page because
+        /// is_first_load is shared.
+        /// </summary>
+        private void ReloadShanghaiOnFirstShow()
+        {
             sh_widget.IsVisibleChanged += (s, e) =>
             {
                 if (is_first_load)
@@ -262,8 +288,6 @@ namespace Weldalio.NanoApps.LegacyPages
                     is_first_load = false;
                 }
             };
-
-            return ment;
         }
 
         /// <summary>

@@ -4,10 +4,16 @@ namespace Product.B2B.RalriVik
 {
     /// <summary>
     /// The RalriVik edition's factory, which its product names and no file held: it makes the edition's own
-    /// pages, settings, main widget and login box (it has no title bar of its own: the base one).
+    /// pages (its futures page the four-quadrant overview), settings, main widget and login box (it has no
+    /// title bar of its own: the base one).
     /// </summary>
     internal class InstanceFactory : B2BInstanceFactory
     {
+        public override Weldalio.NanoApps.LegacyPages.FuturesPage CreateFuturePageInstance()
+        {
+            return new FuturesPageSpecial();
+        }
+
         public override HkPage CreateHkPageInstance()
         {
             return new HkPageSpecial();
