@@ -15,7 +15,7 @@ namespace Product.B2B{
 
 			public string SoruceId { get; set; }
 
-			public Weldalio.Sdk.NotificationTypeItem TypeItem { get; set; }
+			public Weldalio.Context.Misc.NotificationTypeItem TypeItem { get; set; }
 		}
 
 		private string _CacheFilePath;
@@ -101,7 +101,8 @@ namespace Product.B2B{
 					// is removed once every item is saved under the new one.
 					if(dataList.GropuType != newTypeId) {
 						foreach(var item in dataList.DataList) {
-							item.Type = newTypeId;
+							// Every item the manager holds is its NotifyData, whose type is its group.
+							((Weldalio.Sdk.NotifyData)item).Type = newTypeId;
 							Weldalio.Sdk.NotificationManager.Current.SaveItemData(item);
 						}
 						Weldalio.Sdk.NotificationManager.Current.RemoveGroup(dataList.GropuType);

@@ -1,6 +1,7 @@
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
+using NotificationTypes = Weldalio.Context.Misc.NotificationTypes;
 using System;
 using System.IO;
 using System.Timers;
@@ -17,7 +18,7 @@ namespace Product.B2B
         /// </summary>
         Timer timer_request_jiepan { get; } = new Timer() { AutoReset = false };
         Weldalio.Core.Security RequestSecurity { get; } = new Weldalio.Core.Security("USHI", "1A0001");
-        public int NotificationType => Weldalio.Sdk.NotificationTypes.RealtimeAnalysis;
+        public int NotificationType => NotificationTypes.RealtimeAnalysis;
 
         public bool Init()
         {
