@@ -8,6 +8,11 @@ namespace Weldalio.DataVisualization.Interface
         Trend,
         Candle,
         Tick,//AKA. Trend&Candle
-        SuperTrade
+        SuperTrade,
+        // 002's ChartGroupAgent makes its chart groups by these: the next free values (README, issue 26 wave 14).
+        UNKNOWN,
+        MULTIDAYS,
+        MULTIPERIOD,
+        TICK,
     }
 }

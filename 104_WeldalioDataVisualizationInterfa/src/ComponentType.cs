@@ -88,5 +88,15 @@ namespace Weldalio.DataVisualization.Interface
         ChartUnsupportedReplaySecurityWaterMark,
         OverIndicatorComponent,
         DiyArbitrageContractCalculateProgress,
+        // 002's chart groups and main chart page name these: the next free values (README, issue 26 wave 14).
+        DrawLine,
+        DrawLineCursor,
+        IntervalStatistic,
+        K_Averige,
+        RangeSelect,
+        StockChipDistributionChart,
+        TotalAmountRepeated,
+        TrendLine,
+        ValueHelpBuyAndSell,
     }
 }

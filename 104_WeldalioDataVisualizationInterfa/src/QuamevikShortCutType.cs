@@ -158,6 +158,34 @@ namespace Weldalio.DataVisualization.Interface
         /// <summary>
         /// 合约K线-开仓引导线开关
         /// </summary>
-        KxydShortKey = 30
+        KxydShortKey = 30,
+
+        // 002's chart groups, its main chart page and its multi-period page send these keys: the next free numbers (README, issue 26 wave 14).
+        ADD_SELF_GROUP = 31,
+        ALT_P = 32,
+        ALT_Year = 33,
+        AddSelfStock = 34,
+        BAR_CHART = 35,
+        BRAR = 36,
+        BSJ = 37,
+        DELETE_STOCK = 38,
+        End = 39,
+        Enter = 40,
+        HIDE_DEPUTY_INDEX = 41,
+        HIDE_MAIN_INDEX = 42,
+        Home = 43,
+        KDJ = 44,
+        RemoveSelfStock = 45,
+        S = 46,
+        SWITCH_DEPUTY_INDEX = 47,
+        SWITCH_DEPUTY_INDEX_REVERSE = 48,
+        SWITCH_MAIN_INDEX = 49,
+        SWITCH_MAIN_INDEX_REVERSE = 50,
+        SwitchShowCorssCurse = 51,
+        TIMEMODE_BACKKEY = 52,
+        TIMEMODE_ESCKEY = 53,
+        Tab = 54,
+        VOL = 55,
+        X = 56
     }
 }
