@@ -46,6 +46,8 @@ namespace Weldalio.Core
     backward = Backward,
     forward = Forward,
     original = Exclude,
+    /// <summary>The pipe service's name (source data) for unadjusted prices.</summary>
+    SrcData = Exclude,
     不复权 = Exclude,
     NOFUFUQUAN = Exclude,
     NotRight = Exclude,

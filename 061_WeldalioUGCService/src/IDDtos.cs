@@ -28,6 +28,12 @@ namespace Weldalio.Table.BaseModel
         TelsatixIc,
         // The wencai header search's name for an iwencai field column (RelatedObj the IwencaiField, as iwc).
         IWencai = iwc,
+        // The table-head MCP tool's names: an iwencai and a Telsatix column, and for a column the field library lacks,
+        // one with an id (custom) and one without (the next free numbers).
+        IwencaiField = iwc,
+        TelsaTixField = telsatix,
+        CustomField = 11,
+        SimpleField = 12,
     }
 
     public enum ColumnAlignment
@@ -86,6 +92,9 @@ namespace Weldalio.Table.BaseModel
         COLOR_INDEX_VALUE2 = 34,
         // The wencai header search's colour of an added iwencai column (the next free number).
         cwTip = 35,
+        // The table-head MCP tool's colours of a new column: the common colour.
+        Default = plain,
+        Normal = plain,
     }
 
     public enum FieldValueFormat
@@ -164,6 +173,8 @@ namespace Weldalio.Table.BaseModel
         DEFAULT = text,
         // The wencai header search's format of an added iwencai column (the next free number).
         cw_100 = 65,
+        // The table-head MCP tool's format of a new column: text (the value 0's format).
+        NoFormat = text,
     }
 
     public enum SchemePreviewStates

@@ -183,6 +183,23 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// The tree's blocks whose display name holds the keyword (case ignored), in the tree's order,
+        /// at most limit of them. Empty when the tree is missing.
+        /// </summary>
+        public static List<Block> SearchBlocksByName(string keyword, int limit)
+        {
+            try
+            {
+                return Nodes(Root, BlockIniFile.block_tree).Select(ToBlock)
+                    .Where(q => q.name?.IndexOf(keyword, StringComparison.OrdinalIgnoreCase) >= 0).Take(limit).ToList();
+            }
+            catch (Exception)
+            {
+                return new List<Block>();
+            }
+        }
+
+        /// <summary>
         /// The blocks directly under the tree node whose id is blockId (its text as the tree writes
         /// it): a block's subdivision. Empty when the id or the tree is missing.
         /// </summary>

@@ -279,6 +279,24 @@ namespace Weldalio.Sdk
             return true;
         }
 
+        /// <summary>Raised by NotifySchemeChanged after the schemes were edited outside a grid.</summary>
+        public event EventHandler SchemeChanged;
+
+        /// <summary>Tells the grids and pages that show schemes that the schemes changed.</summary>
+        public void NotifySchemeChanged()
+        {
+            SchemeChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// The id of a scheme the user creates here, before the cloud gives it one (ModifiedSchemeId
+        /// then follows the cloud's): the board's name and a new GUID, so that no held scheme has it.
+        /// </summary>
+        public static string GetLocalId(string name, GridBoardTypes boardType)
+        {
+            return boardType + "_" + Guid.NewGuid().ToString("N");
+        }
+
         /// <summary>Adds the scheme to the board's schemes (or replaces the one of its id) and saves.</summary>
         public bool AddScheme(SchemeDto scheme, GridBoardTypes boardType)
         {

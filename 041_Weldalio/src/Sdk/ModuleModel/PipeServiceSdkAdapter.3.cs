@@ -105,9 +105,9 @@ namespace Weldalio.Sdk.ModuleModel
             // The cookie is treated as a header-style list: pairs are separated by ';', and each
             // pair is split only at its first '=' so values containing '=' stay whole. A pair with
             // no '=' is skipped. For example, "a=1; b=x=y; c" yields a=1 and b=x=y.
-            foreach (var pair in cookie.Split(';', StringSplitOptions.RemoveEmptyEntries))
+            foreach (var pair in cookie.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                var kv = pair.Split('=', 2);
+                var kv = pair.Split(new[] { '=' }, 2);
                 if (kv.Length >= 2) container.Add(new System.Net.Cookie(kv[0].Trim(), kv[1].Trim()));
             }
             var result = await Weldalio.Api.Quotes.Protocols.Telsatix.TelsatixExtention.RequestTelsatixDataWithCookie(Weldalio.Core.DataCenter.Current, requestModel, container);
@@ -158,6 +158,54 @@ namespace Weldalio.Sdk.ModuleModel
                 time = info.Time.ToUnixTimeSeconds()
             }).ToList();
             return new { success = true, infos };
+        }
+
+        /// <summary>
+        /// Each security's candles, in the per-security flow of the trends: "period" a period id
+        /// (default 5, the day) and "adjustType" a RightStatus (default source data), as the candle
+        /// subscription reads them; the range from "timeRange" when given, else the latest
+        /// timeRange.offset candles (default 100).
+        /// </summary>
+        private async Task<object?> CandleAsync(JsonElement p)
+        {
+            var securities = ParseSecurities(p);
+            var fields = ParseFields(p);
+            var validationError = CheckHistoryLimits(p, securities, fields);
+            if (validationError is not null) return validationError;
+            var adjustType = p.TryGetProperty("adjustType", out var adjEl) ? (RightStatus)adjEl.GetInt32() : RightStatus.SrcData;
+            var period = PeriodFromId(p.TryGetProperty("period", out var perEl) ? perEl.GetInt32() : 5);
+            var timeRange = ParseTimeRange(p);
+            var data = new Dictionary<string, object?>();
+            foreach (var sec in securities)
+            {
+                var param = timeRange != null
+                    ? Accessor.ParameterFactory.Candle.Create(sec, fields, adjustType, period, timeRange)
+                    : Accessor.ParameterFactory.Candle.Create(sec, fields, adjustType, period, (uint)GetCandleOffset(p, 100), DateTime.Now);
+                var result = await Accessor.RequestCandleDataAsync(param);
+                if (result != null)
+                    data[sec.ToString()] = BuildTimeSeriesRows(result, period);
+            }
+            return new { success = true, data };
+        }
+
+        /// <summary>
+        /// The trend of each security for "tradeClass" (default the intraday one, the accessor's),
+        /// in the intraday trend's flow.
+        /// </summary>
+        private async Task<object?> TrendAsync(JsonElement p)
+        {
+            var securities = ParseSecurities(p);
+            var fields = ParseFields(p);
+            var tradeClass = p.TryGetProperty("tradeClass", out var tcEl) ? (TradeClass)tcEl.GetInt32() : TradeClass.Intraday;
+            var data = new Dictionary<string, object?>();
+            foreach (var sec in securities)
+            {
+                var param = Accessor.ParameterFactory.Trend.Create(sec, fields);
+                var result = await Accessor.RequestTrendDataAsync(param, tradeClass);
+                if (result != null)
+                    data[sec.ToString()] = BuildTrendRows(result);
+            }
+            return new { success = true, data };
         }
 
         /// <summary>

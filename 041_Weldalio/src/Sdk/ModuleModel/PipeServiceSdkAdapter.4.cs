@@ -60,7 +60,7 @@ public partial class PipeServiceSdkAdapter
     {
         if (!extra.TryGetValue("timeindex", out var raw) || string.IsNullOrEmpty(raw)) return extra;
         var epoch = new System.DateTime(1970, 1, 1, 8, 0, 0, 0, System.DateTimeKind.Utc);
-        var parts = raw.Split(',', System.StringSplitOptions.RemoveEmptyEntries);
+        var parts = raw.Split(new[] { ',' }, System.StringSplitOptions.RemoveEmptyEntries);
         var converted = string.Join(",", parts.Select(p =>
             int.TryParse(p, out var i) ? ((long)(GarvitiaMinuteTime.GarvitiaTimeToUnixDateTime(i) - epoch).TotalSeconds).ToString() : p));
         var copy = new Dictionary<string, string>(extra) { ["timeindex"] = converted };
@@ -76,14 +76,14 @@ public partial class PipeServiceSdkAdapter
         foreach (var sec in securities)
         {
             // Query side 0 (asks)
-            var askParam = Accessor.ParameterFactory.Business.CreateOrdersLevelParameters(sec, 0, orderLevels, QuoteDepth.Depth200, false);
+            var askParam = Accessor.ParameterFactory.Business.CreateOrdersLevelParameters(sec, 0, orderLevels, 200, false);
             var askResult = await Accessor.QueryOrdersLevelAsync(askParam);
             var asksList = askResult is { StatusCode: 0 }
                 ? askResult.Data?.OrderLevels?.Select(ol => new { price = ol.Price, volume = ol.TotalQuantity }).ToList()
                 : (object)new List<object>();
 
             // Query side 1 (bids)
-            var bidParam = Accessor.ParameterFactory.Business.CreateOrdersLevelParameters(sec, 1, orderLevels, QuoteDepth.Depth200, false);
+            var bidParam = Accessor.ParameterFactory.Business.CreateOrdersLevelParameters(sec, 1, orderLevels, 200, false);
             var bidResult = await Accessor.QueryOrdersLevelAsync(bidParam);
             var bidsList = bidResult is { StatusCode: 0 }
                 ? bidResult.Data?.OrderLevels?.Select(ol => new { price = ol.Price, volume = ol.TotalQuantity }).ToList()
@@ -273,18 +273,8 @@ public partial class PipeServiceSdkAdapter
             ? System.Text.Json.JsonSerializer.Deserialize<Dictionary<string, string>>(headersEl.GetRawText()) : null;
 
         var telsatixParam = sortList != null
-            ? Accessor.ParameterFactory.TelsatixBuilders.CreateSpecificParameters(
-                codeSelector: codeSelector,
-                indexes: indexes,
-                pageInfo: pageInfo,
-                sort: sortList,
-                filters: null)
-            : Accessor.ParameterFactory.TelsatixBuilders.CreateSpecificParameters(
-                codeSelector: codeSelector,
-                indexes: indexes,
-                pageInfo: null,
-                sort: null,
-                filters: null);
+            ? Accessor.ParameterFactory.TelsatixBuilders.CreateSpecificParameters(codeSelector, indexes, pageInfo, sortList, null)
+            : Accessor.ParameterFactory.TelsatixBuilders.CreateSpecificParameters(codeSelector, indexes, null, null, null);
 
         var result = await Accessor.QueryTelsatixSpecificDataAsync(telsatixParam, requestUrl, headerParams);
         if (result == null) return new { isSuccess = false, reason = "telsatix_result_null" };

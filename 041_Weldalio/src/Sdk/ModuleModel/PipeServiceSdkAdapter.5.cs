@@ -8,9 +8,6 @@ using System.Text;
 using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
-using BaseBusiness;
-using BaseData;
-using BaseData.Model;
 using Weldalio.Api;
 using Weldalio.Context;
 using Weldalio.Core;
@@ -21,6 +18,7 @@ using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.DataModel.Business;
+using Weldalio.Sdk.ModuleModel.LumiPrimary;
 using Weldalio.Sdk.ModuleModel.PrisalinPrimary;
 using Weldalio.UGC.Service;
 using Newtonsoft.Json.Linq;
@@ -109,7 +107,7 @@ namespace Weldalio.Sdk.ModuleModel
             }
             result.Insert(Math.Min(1, result.Count), new ClientDirectoryEntry
             {
-                Id = PageNames.QuotationPage,
+                Id = Weldalio.Context.Misc.PageNames.QuotationPage,
                 Name = "个股",
                 Children = new List<ClientDirectoryEntry>()
             });
@@ -208,7 +206,7 @@ namespace Weldalio.Sdk.ModuleModel
             using var response = await _httpClient
                 .SendAsync(request, ct)
                 .ConfigureAwait(false);
-            var content = await response.Content.ReadAsStringAsync(ct).ConfigureAwait(false);
+            var content = await response.Content.ReadAsStringAsync().ConfigureAwait(false);
             response.EnsureSuccessStatusCode();
             return content;
         }

@@ -86,7 +86,7 @@ public partial class PipeServiceSdkAdapter
         {
             ["market"] = s.Market.OldIdOrNewMarket.ToString(),
             ["code"] = s.Code,
-            ["name"] = s.GetName().ToLanguageString() ?? "",
+            ["name"] = StockNameQuery.StockNameCache.instance.GetStockNameByType(s, StockNameType.SecurityName) ?? "",
         }).ToList();
 
         return new

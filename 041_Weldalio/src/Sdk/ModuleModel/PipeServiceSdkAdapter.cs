@@ -7,7 +7,6 @@ using System.Threading.Channels;
 using System.Threading.Tasks;
 using System.Text.Json;
 using Newtonsoft.Json.Linq;
-using Weldalio.Api.Web.Protocol;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces;
@@ -16,16 +15,10 @@ using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.Core.Interfaces.Interface.Reponse;
 using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Protocols;
-using Tick = Weldalio.Quotes.NewProtocol.Package.Hq.Tick;
 using Weldalio.Api.Quotes;
 using MarketType = Weldalio.DataModel.Business.MarketTypeExtension;
 using Weldalio.Context;
-using Weldalio.Core.Interfaces.Model.Diagram;
-using Weldalio.Core.Interfaces.Model.Drawline;
-using OrderLevel = Weldalio.SimpleCharting.Manager.Manager.OrderLevel;
 using Weldalio.Api.Web;
-using Weldalio.Api.Web.Context;
-using Weldalio.Core.Interfaces.TelsatixEx;
 using Weldalio.DataModel.Business;
 
 namespace Weldalio.Sdk.ModuleModel
@@ -139,7 +132,7 @@ namespace Weldalio.Sdk.ModuleModel
                 ];
             }
 
-            var tradeDateParameters = Accessor.ParameterFactory.Business.CreateTradeDateParameters(date, marketCode: 0, tradeDateType: 1);
+            var tradeDateParameters = Accessor.ParameterFactory.Business.CreateTradeDateParameters(date, 0, 1);
             if (security.Market.IsOneOfHongkong())
             {
                 tradeDateParameters.Domain = "hk";
@@ -161,7 +154,7 @@ namespace Weldalio.Sdk.ModuleModel
             }
 
             var tradeDateResponse = await Accessor.QueryTradeDateAsync(tradeDateParameters);
-            if (tradeDateResponse.Value?.ErrorCode != BussinessResponseCode.ErrorCodeNo
+            if (tradeDateResponse.Value?.ErrorCode != BussinessResponseCode.ErrorNone
                 || tradeDateResponse.Value.Data?.IsTradingDay == null)
             {
                 throw new InvalidOperationException("无法获取交易日历，请稍后重试");
@@ -205,7 +198,7 @@ namespace Weldalio.Sdk.ModuleModel
                             request.Fields,
                             timeRange));
                 var response = await Accessor.RequestCallAuctionDataAsync(parameters);
-                if (response == null || response.IsBad || response.ErrorCode != BussinessResponseCode.ErrorCodeNo)
+                if (response == null || response.IsBad || response.ErrorCode != BussinessResponseCode.ErrorNone)
                 {
                     throw new InvalidOperationException("集合竞价数据请求失败，请稍后重试");
                 }
@@ -474,7 +467,7 @@ namespace Weldalio.Sdk.ModuleModel
                     "RequestPostMarketTrendDataAsync"    => await PostMarketTrendAsync(parameters),
                     "RequestCallAuctionDataAsync"        => await CallAuctionAsync(parameters),
                     "QueryCallAuctionDataAsync"          => await QueryCallAuctionAsync(parameters),
-                    "RequestTickDataAsync"              => await TickAsync(parameters),
+                    "RequestTickDataAsync"              => await CallTypedQueryTickDataAsync(parameters),
                     "RequestIntradayTickDataAsync"      => await IntradayTickAsync(parameters),
                     "RequestPreMarketTickDataAsync"     => await PreMarketTickAsync(parameters),
                     "RequestPostMarketTickDataAsync"    => await PostMarketTickAsync(parameters),
@@ -486,8 +479,8 @@ namespace Weldalio.Sdk.ModuleModel
                     "SearchSecuritiesAsync"             => await SearchAsync(parameters),
                     "SearchBlocksAsync"                 => SearchBlocks(parameters),
                     "QueryNewsFlashAsync"               => await NewsFlashAsync(parameters),
-                    "RequestSortDataAsync"              => await SortAsync(parameters),
-                    "QueryTelsatixIntervalDataAsync"       => await QueryTelsatixIntervalAsync(parameters),
+                    "RequestSortDataAsync"              => await CallTypedQuerySortDataAsync(parameters),
+                    "QueryTelsatixIntervalDataAsync"       => await CallIntervalTelsatixDataAsync(parameters),
                     "QueryCloudMapInfoAsync"            => await QueryCloudMapAsync(parameters),
                     // 自选股
                     "SelfStock.Fetch"                   => SelfStockFetch(),
@@ -529,7 +522,7 @@ namespace Weldalio.Sdk.ModuleModel
             }
             var limit = parameters.TryGetProperty("limit", out var limitEl)
                          && limitEl.TryGetInt32(out var requestedLimit)
-                ? Math.Clamp(requestedLimit, 1, 200)
+                ? Math.Max(1, Math.Min(requestedLimit, 200))
                 : 50;
             var items = InitTransXml.SearchBlocksByName(keyword, limit)
                 .Select(block => new
