@@ -39,5 +39,7 @@ namespace Weldalio.Core
       // The security grid's names: a number, and raw bytes (Ruling 3: the next free number).
       NUMERIC = Floating,
       BINARY = 14,
+      /// <summary>No declared type: 089's field panel's label, shown as its text (Ruling 3: the next free number).</summary>
+      None = 15,
   }
 }

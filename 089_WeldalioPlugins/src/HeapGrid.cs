@@ -12,6 +12,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;
+using Weldalio.Table;
 using Weldalio.Widgets;
 using Newtonsoft.Json.Linq;
 using System;

@@ -13,6 +13,7 @@ using Weldalio.Plugin.Settings;
 using System;
 using System.Windows.Media;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
@@ -192,9 +193,9 @@ namespace Weldalio.Plugins
             }
             
         }
-        public override void InitMTPluginContextMenu()
+        public override void InitMTPluginContextMenu(ContextMenu contextMenu)
         {
-            heapGridLayout.CreateSettingMenu(MTPluginContextMenu);
+            heapGridLayout.CreateSettingMenu(contextMenu);
         }
         public override void CastMessage(PluginMessageArgs args)
         {
@@ -224,7 +225,7 @@ namespace Weldalio.Plugins
 
         private void HeapGridLayout_UpdateDisplayField(string marketKey, ICollection<KeyStaticsItem> fields)
         {
-            var updateArgs = new NewWatchFieldsArgs(this) { MarketKey = marketKey, Fields = fields };
+            var updateArgs = new NewWatchFieldsArgs(this, null) { MarketKey = marketKey, Fields = fields };
             CastMessage(updateArgs);
         }
 

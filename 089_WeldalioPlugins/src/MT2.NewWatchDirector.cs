@@ -3,6 +3,7 @@
 using System;
 using System.Linq;
 using Weldalio.Plugin.Interface;
+using Weldalio.Sdk;
 using Weldalio.UI.Controls;
 using Weldalio.UGC.Service;
 

@@ -11,5 +11,11 @@ namespace Weldalio.Sdk.Biz.Request
     public static class RequestParam
     {
         public static HashSet<Field> UnSupportPushFields { get; } = new HashSet<Field>();
+
+        /// <summary>
+        /// By page name (FutureHelper.GetPageNameBySecury): the fields that page's securities do not carry, which 089's
+        /// HeapGrid shows as empty (NaN). No file names one (Ruling 4: empty until a caller adds to it).
+        /// </summary>
+        public static Dictionary<string, List<Field>> PageNotSupportFields { get; } = new Dictionary<string, List<Field>>();
     }
 }
