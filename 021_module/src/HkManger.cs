@@ -8,6 +8,7 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using Weldalio.Core;
+using Weldalio.Common;
 using InfoServerFileReplyData = Weldalio.Sdk.Quotes.InfoServerFileReplyData;
 
 namespace module
