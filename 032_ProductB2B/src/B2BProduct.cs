@@ -114,14 +114,15 @@ namespace Product.B2B
 
         /// <summary>
         /// The login window, which the application starts on; first the B2B session and commands with
-        /// the order client, the news requests (which give the items the B2B page links), the edition's
-        /// web-page dispatchers and web apps are put in place.
+        /// the order client, the news requests (which give the items the B2B page links), the watch
+        /// list's column schemes kept here, the edition's web-page dispatchers and web apps are put in place.
         /// </summary>
         public Window CreateMainWindow()
         {
             trader_instance.instance = new TradeInstanceB2B();
             trade_commands.instance = new TradeCommandsB2B();
             NewsCenter.Instanse = new NewsRequestB2B();
+            NewProtocol.GroupHeader = new FavoriteHeaderSyncImplB2B();
             RegisterSepcialCefDispatch();
             ApplyWebApps(WeldalioContextHelper.WeldalioContext?.MiscHelper?.WebAppsData);
             var login_box = InstanceFactory.CreateLoginBoxInstance();

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Interface;
 using Weldalio.UGC.Service;
+using Weldalio.Table.BaseModel;
 
 namespace Product.B2B
 {
