@@ -40,11 +40,15 @@ namespace Product.B2B
         }
 
         /// <summary>
-        /// Composes the exported modules, registers the products of this assembly and the plug-in
-        /// directors (as Voyager's LoadAssemblysInterface does).
+        /// Hands the data center the B2B application's abilities (compression, cryptography, Base64,
+        /// notices, which the library reads through AppAbilityControler) and loads the market table, as
+        /// Voyager's InitialDataCenter does; then composes the exported modules, registers the products
+        /// of this assembly and the plug-in directors (as Voyager's LoadAssemblysInterface does).
         /// </summary>
         private static void StartModuleHost()
         {
+            Weldalio.Core.DataCenter.Current.Initialize(new Weldalio.Api.Quotes.DataCenterSettings { ApplicationAbility = new ApplicationAbility() });
+            Weldalio.Core.DataCenter.Current.InitMarketDataService();
             ModuleHost.InjectProct(ModuleHost.GetTypesByInterfaceFromFile<IProduct>(Assembly.GetExecutingAssembly()));
             Weldalio.Plugins.PluginHelps.RegistPluguins(WeldalioContextHelper.WeldalioContext);
             ModuleHost.start();
