@@ -37,6 +37,11 @@ namespace Weldalio.Sdk.ContentSecurity
         [Description("指标编写&指标名称")]
         IndicatorEditName = 336,
 
+        /// <summary>
+        /// The rename box of an indicator written in the my-language editor (the same scene).
+        /// </summary>
+        MyLanguage = IndicatorEditName,
+
         [Description("发现-应用名称")]
         DiscoverApplicationName = 338,
 
