@@ -1814,7 +1814,7 @@ namespace Weldalio.DataVisualization
         {
             // Returns 0 for an unreadable time, a bad security or a missing session, and also
             // after the last session ends.
-            DateTime time = UnixTimeStampToDateTime(currTime);
+            DateTime time = WeldalioHelper.UnixTimeStampToDateTime(currTime);
             if (time == DateTime.MinValue || time == DateTime.MaxValue)
                 return 0;
 
@@ -2051,7 +2051,7 @@ namespace Weldalio.DataVisualization
             {
                 // Parameters are appended to the name. For example, the name with parameters [12,
                 // 26] becomes "name(12,26)".
-                text = Common.DisplayUtils.ProcessIndexNameForDisplay(displayName) + "(" + String.Join(",", ListParam) + ")";
+                text = Weldalio.Sdk.Common.DisplayUtils.ProcessIndexNameForDisplay(displayName) + "(" + String.Join(",", ListParam) + ")";
             }
             if (!string.IsNullOrEmpty(text))
             {
@@ -2259,6 +2259,15 @@ namespace Weldalio.DataVisualization
                 }
             }
             return titleArgsList;
+        }
+
+        /// <summary>
+        /// The unit (1, 万, 亿, 万亿) that the y axis shows a line's values in: a right-axis line
+        /// ("Curve_Right") reads the right axis, any other the left.
+        /// </summary>
+        protected double GetUnit(bool isRightAxis)
+        {
+            return BaseYAxisHandler.GetYValueUnit(isRightAxis ? AxisPosition.Right : AxisPosition.Left);
         }
 
         public static string GetMyLanguageParamsStr(string indicatorName, bool isMain, bool isSystem)

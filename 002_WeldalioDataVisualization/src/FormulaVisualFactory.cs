@@ -268,7 +268,7 @@ namespace Weldalio.DataVisualization
         /// <param name="series">SeriesListPoint</param>
         /// <param name="showDiamond">Can show Diamond </param>
         /// <returns>Drawing visual</returns>
-        public IPaintDrawingVisual DrawStepLine(SeriesListPoint series, bool showDiamond)
+        public IPaintDrawingVisual DrawStepLine(SeriesListPoint series, bool showDiamond = false)
         {
             // Unlike DrawCurve, NaN points are kept here, so the visual receives every bar.
             IPolyLineVisual polyLine = new StepLineVisual { IsShowDiamond = showDiamond };
@@ -489,7 +489,7 @@ namespace Weldalio.DataVisualization
         /// <param name="color">Columu Color</param>
         /// <param name="is_little_column">Is little Column visual</param>
         /// <returns> DrawColumn IDrawingVisual</returns>
-        public IPaintDrawingVisual DrawColumn(List<SeriesPointItem> listPoint, Color_Schemes schemes, Color color, bool is_little_column)
+        public IPaintDrawingVisual DrawColumn(List<SeriesPointItem> listPoint, Color_Schemes schemes, Color color, bool is_little_column = false)
         {
             // Volume-style columns rise from 0 to ListData[0]. When ListOtherData is present, it
             // holds open (index 0) and close (index 1), which are used for coloring.
