@@ -3,7 +3,7 @@ namespace Weldalio.Sdk {
     using System.IO;
     using System.Security.Cryptography;
 
-    internal static class RSAPEMHelper {
+    public static class RSAPEMHelper {
         /// <summary>
         /// Encrypts in chunks so data longer than one RSA block fits; output is the encrypted
         /// blocks joined in order.

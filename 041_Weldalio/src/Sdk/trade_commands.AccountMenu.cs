@@ -29,17 +29,31 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// The quick order from a quote level (盘口下单: the bid/ask boards, the big-trade list, the pages'
+        /// fast orders): the command (XD_MAIRU buy, XD_MAICHU sell) for the security's code with the price
+        /// the quote field of that level holds now, as "&lt;price&gt;" (Ruling 3: the callers name it a
+        /// price level); with no price held, none is sent and the order window asks for one. Sent as
+        /// <see cref="SendToXiadan"/> sends.
+        /// </summary>
+        public void DoPKXiadan(string cmd, Weldalio.Core.Security security, long fieldId)
+        {
+            var price = Weldalio.Core.Protocols.DataPool.GetDoubleValue(security, Weldalio.Core.Data.DataModelConstants.GetQuoteField((uint)fieldId));
+            var xml = double.IsNaN(price) ? string.Empty : "<price>" + price.ToString(System.Globalization.CultureInfo.InvariantCulture) + "</price>";
+            SendToXiadan(cmd, xml, security.Code.ToString());
+        }
+
+        /// <summary>
         /// Sends a command to the order window as the pages' fast calls do (shown, alerts closed);
         /// starts the client first when it is not running.
         /// </summary>
-        private void SendToXiadan(string cmd, string xml)
+        private void SendToXiadan(string cmd, string xml, string code = "")
         {
             var handle = trader_instance.get_instance().handle_xiadan;
             if (handle <= 0 || !WinApi.IsWindow((IntPtr)handle))
             {
                 DoShowXiadan();
             }
-            FastCallXiadanSingle(cmd, string.Empty, xml, false, true, true, false, handle, "0");
+            FastCallXiadanSingle(cmd, code, xml, false, true, true, false, handle, "0");
         }
     }
 }
