@@ -11,6 +11,8 @@ namespace Weldalio.Context
         None = 0,
         Dark,
         Light,
+        /// <summary>The palette calculation's name for the light style (its lightest shades fixed, 041 WeldalioResources).</summary>
+        White = Light,
     }
 
     /// <summary>

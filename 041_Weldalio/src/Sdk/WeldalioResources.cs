@@ -98,9 +98,9 @@ namespace Weldalio.Sdk
 
             // CalcHsbs reads index 0 as hue, 1 as saturation and 2 as brightness. With Level 10
             // the palette has ten entries.
-            var baseHSB = Sdk.CalcBrushControl.rgb2hsb(color.R, color.G, color.B);
+            var baseHSB = Weldalio.Common.CalcBrushControl.rgb2hsb(color.R, color.G, color.B);
             var lstHSB = CalcHsbs(baseHSB, 10, true, data.ThemeStyle);
-            var caleDicColors = CalcBrushControl.CalcColors(lstHSB, new int[] { color.R, color.G, color.B });
+            var caleDicColors = Weldalio.Common.CalcBrushControl.CalcColors(lstHSB, new int[] { color.R, color.G, color.B });
             // ColorData, CreateTheme and SetCurrentTheme all run together on the UI thread. The
             // new theme becomes current only when CreateTheme returns true.
             var result = await Application.Current.Dispatcher.InvokeAsync(() =>

@@ -469,6 +469,27 @@ namespace Weldalio.Common
         /// <param name="ListHSB"></param>
         /// <param name="BaseRgb"></param>
         /// <returns></returns>
+        /// <summary>
+        /// A palette's colours under the theme keys this tool applies its shades to (ApplyBtn_Click): the
+        /// first four shades are F1-F4, and L1, L2 take the third and fourth. No file keys the further
+        /// shades, so they are left out (Ruling 4). Keys are the scheme's brush keys, values "#rrggbb".
+        /// </summary>
+        public static Dictionary<string, string> CalcColors(List<List<float>> ListHSB, int[] BaseRgb)
+        {
+            var keys = new[] { BrushKeys.F1, BrushKeys.F2, BrushKeys.F3, BrushKeys.F4 };
+            var colors = new Dictionary<string, string>();
+            for (int i = 0; i < keys.Length && i < ListHSB.Count; i++)
+            {
+                colors[keys[i]] = hsb2rgb(ListHSB[i][0], ListHSB[i][1], ListHSB[i][2], BaseRgb);
+            }
+            if (colors.Count == keys.Length)
+            {
+                colors[BrushKeys.L1] = colors[BrushKeys.F3];
+                colors[BrushKeys.L2] = colors[BrushKeys.F4];
+            }
+            return colors;
+        }
+
         private List<string> CalcRgbs(List<List<float>> ListHSB, int[] BaseRgb)
         {
             List<string> ListRgb = new List<string>();
