@@ -7,6 +7,9 @@ using Weldalio.UI.Controls;
 using Weldalio.Util;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Bratenor;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
 
 namespace Weldalio.CompositeControl
 {
