@@ -208,6 +208,10 @@ namespace Weldalio.DataModel.Business
         /// </summary>
         public static readonly Block HoldStock = new Block(-60, "持仓股");
         /// <summary>
+        /// 期权异动: the option watch board's client-side list (the next free client id)
+        /// </summary>
+        public static readonly Block OptionWatchAssist = new Block(-61, "期权异动");
+        /// <summary>
         /// 陆股通ETF板块
         /// </summary>
         public static readonly Block LGTETF = new Block(50180, "陆股通ETF");

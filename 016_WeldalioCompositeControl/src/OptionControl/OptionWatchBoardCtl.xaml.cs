@@ -20,6 +20,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Jalsavan.Sdk;
 using Weldalio.DataModel.Business;
+using Blocks = Weldalio.DataModel.Business.Blocks;
 
 namespace Weldalio.CompositeControl.OptionControl
 {

@@ -187,6 +187,24 @@ namespace Weldalio.Sdk
                 return _quotationPageConfig;
             }
         }
+
+        /// <summary>
+        /// 期权页 (the option page's boards keep their settings under its directory)
+        /// </summary>
+        public OptionPage.MultiOptionPageConfig OptionPageConfigInstance
+        {
+            get
+            {
+                if (_optionPageConfig == null)
+                {
+                    _optionPageConfig = new OptionPage.MultiOptionPageConfig();
+                    _optionPageConfig.ConfigDirectoryName = ProjectType.Current + "/" + ID;
+                }
+
+                return _optionPageConfig;
+            }
+        }
+        private OptionPage.MultiOptionPageConfig _optionPageConfig;
         #endregion
 
         #region "构造方法"

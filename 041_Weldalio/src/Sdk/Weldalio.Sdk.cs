@@ -3,7 +3,7 @@ namespace Weldalio.Sdk
 {
 	/// <summary>
 	/// Identifies which quote list or board a screen shows. Every member has an explicit value, and
-	/// the values run from 0 to 184 with no gaps or repeats. Give a new member the next unused
+	/// the values run from 0 to 185 with no gaps or repeats. Give a new member the next unused
 	/// number so no two names share a value. When two names share a value, ToString and
 	/// Enum.GetName return only one of them.
 	/// </summary>
@@ -395,10 +395,15 @@ namespace Weldalio.Sdk
 		hk_etf = 183,/*港股ETF  (行情)*/
 		
 		/// <summary>
-		/// The highest value is 184. Casting any other int to this enum still compiles and runs
+		/// The highest value is 185. Casting any other int to this enum still compiles and runs
 		/// without error, so test numbers that come from outside with Enum.IsDefined.
 		/// </summary>
 		hq_hk_etf = 184,
+
+		/// <summary>
+		/// The option watch board's list of unusual option events (the next free number).
+		/// </summary>
+		OptionWatch = 185,
 		}
 }
 

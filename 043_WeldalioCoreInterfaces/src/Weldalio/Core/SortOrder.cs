@@ -64,6 +64,7 @@ namespace Weldalio.Core
         descend = Descending,
         down = Descending,
         none = None,
+        NONE = None,
         Neutral = None,
         no = None,
         A2DESC = Descending,

@@ -35,5 +35,19 @@ namespace Weldalio.Interface
         GoToQuotationPage,
         IconSetting,
         ListenerAndFunction,
+        /// <summary>
+        /// A button that puts the grid's column scheme back to its default.
+        /// </summary>
+        ResetSchemeButton,
+        /// <summary>
+        /// The names the grid pages (SecurityGridHelper, the option boards) give the components above.
+        /// </summary>
+        SchemeButton = ColumnHeaderSetting,
+        CodeSearchBox = LOCATE_SECURITY_FUNCTION,
+        SecurityFilterSet = DataGridFilterFunction,
+        GoToQuotationButton = GoToQuotationPage,
+        Serial = GoToQuotationPage,
+        SecurityIcon = IconAdd,
+        MiniTrend = MIN_TREND_FUNCTION,
     }
 }

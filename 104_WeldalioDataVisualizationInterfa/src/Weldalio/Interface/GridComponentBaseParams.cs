@@ -1,0 +1,33 @@
+using Weldalio.Sdk.FuturePro;
+
+namespace Weldalio.Interface
+{
+    /// <summary>
+    /// The settings a page hands to one of a security grid's components, keyed by the component's
+    /// <see cref="PaintGridComponentType"/> (SecurityGridModel.CustomComponentParams); each component
+    /// kind reads its own derived form.
+    /// </summary>
+    public abstract class GridComponentBaseParams
+    {
+    }
+
+    /// <summary>
+    /// The go-to-quotation component's settings: where the grid stands (the quotation page, a DIY
+    /// widget, the futures small window or multiple page), which watch list it shows, and whether a
+    /// selection carries the grid's list with it (on unless turned off).
+    /// </summary>
+    public class GoToQuatationPageParam : GridComponentBaseParams
+    {
+        public bool IsInQuotationPage { get; set; }
+
+        public bool IsDiyWidget { get; set; }
+
+        public bool IsFuturesSmallWindow { get; set; }
+
+        public bool IsFuturesMutiplesPage { get; set; }
+
+        public WatchListType CurrentSelfStockShowType { get; set; }
+
+        public bool IsReplaceList { get; set; } = true;
+    }
+}

@@ -1,0 +1,24 @@
+namespace Weldalio.Interface
+{
+    /// <summary>
+    /// The entries of a security grid's context menu that the component agent binds.
+    /// </summary>
+    public enum PaintGridMenuType
+    {
+        Order = 0,
+        Sell5 = 1,
+        Buy5 = 2,
+        Sell1 = 3,
+        OneKeyBuy = 4,
+        OneKeySell = 5,
+        HistoyTransaction = 6,
+        ExpandCode = 7,
+        DelPricingPlan = 8,
+        Matching = 9,
+        Charts = 10,
+        Quotation = 11,
+        FastTrade = 12,
+        GridScroll = 13,
+        SchemeButton = 14,
+    }
+}
