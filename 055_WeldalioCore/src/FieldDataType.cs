@@ -39,5 +39,8 @@ namespace Weldalio.Core
       // The security grid's names: a number, and raw bytes (Ruling 3: the next free number).
       NUMERIC = Floating,
       BINARY = 14,
+    /// <summary>An amount of money shown in 万/亿 units (the trade lists' amount columns; the converter's floating case splits it so).</summary>
+    Currency = Floating,
+    Decimal = Floating,
   }
 }

@@ -103,6 +103,10 @@ namespace Weldalio.UI.Controls
         OnlyCloseByClose = OnClickCloseBtn,
         // The note bubble of the table's name cell: closes when its container hides or the mouse leaves.
         InvisibleCloseParentMouseLeaveAndMoveCursorOut = OnTargetUICollapsed | OnLeaveTarget,
+        /// <summary>
+        /// The trade list's new-trades tip: closed only by its owner, when the list shows the newest rows or stops (Ruling 3: the next free flag 0x80)
+        /// </summary>
+        noQuoteQuotation = 0x80,
     }
 
     /// <summary>
@@ -154,5 +158,10 @@ namespace Weldalio.UI.Controls
         TopRight,
         // The stock warn tips' name for the bubble above its target.
         TopCenter = Top,
+
+        /// <summary>
+        /// 气泡在遮罩的左边，顶端对齐 (the trade list's new-trades tip; the next free number)
+        /// </summary>
+        LeftTop = 9,
     }
 }

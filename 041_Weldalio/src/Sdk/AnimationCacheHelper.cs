@@ -9,9 +9,20 @@ namespace Weldalio.Sdk
     /// </summary>
     public static class AnimationCacheHelper
     {
-        public static DoubleAnimation GetDoubleAnimation(double from_value, double to_value, double timeSpan = 200, bool isFreeze = false)
+        /// <summary>
+        /// With showEasineFunction the caller gets its own copy of the animation that slows down as it ends (the
+        /// trade list's sliding hint), so the shared one stays plain.
+        /// </summary>
+        public static DoubleAnimation GetDoubleAnimation(double from_value, double to_value, double timeSpan = 200, bool isFreeze = false, bool showEasineFunction = false)
         {
-            return TableAnimationCacheHelper.GetDoubleAnimation(from_value, to_value, timeSpan, isFreeze);
+            var animation = TableAnimationCacheHelper.GetDoubleAnimation(from_value, to_value, timeSpan, isFreeze);
+            if (!showEasineFunction)
+            {
+                return animation;
+            }
+            var eased = animation.Clone();
+            eased.EasingFunction = new CubicEase { EasingMode = EasingMode.EaseOut };
+            return eased;
         }
     }
 }

@@ -2,7 +2,7 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// Shows order-book quantity in lots (hand) or as an amount of money. The level-2 boards name
-    /// the lot count count/Vol and the money amount amount/BidCost/show_amount.
+    /// the lot count count/Vol and the money amount amount/BidCost/show_amount/HowMoney.
     /// </summary>
     public enum bid_count_show_type
     {
@@ -12,6 +12,7 @@ namespace Weldalio.Sdk
         Vol = hand,
         amount = money,
         BidCost = money,
-        show_amount = money
+        show_amount = money,
+        HowMoney = money
     }
 }

@@ -14,6 +14,8 @@ namespace Weldalio.Common
         Forever = IsAccessable,
         Expired = IsExpired,
         Limited = UsedOutTimes,
+        // The trade list's name for the same super-trans free trial that the operation banner calls Trail (both label it free).
+        LimitedTimeFree = Trail,
     }
 
     /// <summary>

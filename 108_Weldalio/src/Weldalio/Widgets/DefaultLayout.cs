@@ -119,7 +119,7 @@ namespace Weldalio.Widgets
 
 		private bool _EnableBindVisibleChangedHandle;
 
-		private bid_count_show_type _bidCountType;
+		private Sdk.bid_count_show_type _bidCountType;
 
 		private List<QuoteField> _fields = new List<QuoteField> { QuoteFields.prev_close };
 
@@ -320,7 +320,7 @@ namespace Weldalio.Widgets
 			// Level-2 users see the trade-count column for more markets than other users.
 			_is_show_bids_count = (NewProtocol.CurrentToken.AuthPassport.IsLevel2() ? (_security.Market.IsOneOfShanghaiShenzhenStockA() || _security.Market.IsOneOf(Markets.ShanghaiFund, Markets.ShenzhenFund) || _security.Market.IsOneOfStockB() || _security.Market.IsOneofBonds() || SecurityToBlock.instance.IsCdrSecurity(_security)) : _security.Market.IsOneOf(Markets.ShenzhenStockA, Markets.ShanghaiFund, Markets.ShenzhenFund, Markets.ShanghaiBond, Markets.ShenzhenBond, Markets.USTD, Markets.ShanghaiStockB, Markets.ShenzhenStockB, Markets.ShanghaiCDR));
 			_is_show_count = _security.Market.IsOneOf(Markets.BasicForeignExchange, Markets.RegularForeignExChange, Markets.ReverseForeignExchange, Markets.CrossForeignExchange, Markets.PreciousMetal) || _security.Market.IsNeedReveal();
-			((DockTip)_newMessageAlert)?.CloseTip();
+			_newMessageAlert?.CloseTip();
 			if (base.IsLoaded)
 			{
 				ResizeColumnWidth();
@@ -611,7 +611,7 @@ namespace Weldalio.Widgets
 						}
 						long unixTimeStamp = curIndexInfo.Key.DateTimeToUnixTimeStamp();
 						ITickQuoteParameter parameter = DataAccessor.ParameterFactory.Tick.Create(_security, list_field, (uint)(count + 2), unixTimeStamp);
-						IIntradayTickReplyData realtimeData = await DataAccessor.RequestIntradayTickDataAsync(parameter);
+						Weldalio.Core.Interfaces.Interface.Reponse.ITickMarketReplyData realtimeData = await DataAccessor.RequestIntradayTickDataAsync(parameter);
 						TradeHistoryReplyData data = TrendDetailsDataCache.FromTickMarketReplyData(realtimeData);
 						DoHistoryData(data, KeyAction.KeyUp);
 						// The UI update is queued on the dispatcher and kept so a later request
@@ -1038,7 +1038,7 @@ namespace Weldalio.Widgets
 				fields = TradeFieldsKCB;
 			}
 			ITickQuoteParameter parameters = DataAccessor.ParameterFactory.Tick.Create(Security, fields, (uint)(RequestCount + 10), 0L);
-			IIntradayTickReplyData realtimeData = await DataAccessor.RequestIntradayTickDataAsync(parameters);
+			Weldalio.Core.Interfaces.Interface.Reponse.ITickMarketReplyData realtimeData = await DataAccessor.RequestIntradayTickDataAsync(parameters);
 			TradeHistoryReplyData data = TrendDetailsDataCache.FromTickMarketReplyData(realtimeData);
 			PreBidCount = 0;
 			PreBidCountUp = 0;
@@ -1418,7 +1418,7 @@ namespace Weldalio.Widgets
 			// and is closed.
 			if (FirstIndex == GetBigDataListCount() - RowCount)
 			{
-				((DockTip)_newMessageAlert)?.CloseTip();
+				_newMessageAlert?.CloseTip();
 			}
 		}
 
@@ -1436,7 +1436,7 @@ namespace Weldalio.Widgets
 			{
 				ClearBigList();
 				pushWrapper?.Close();
-				((DockTip)_newMessageAlert)?.CloseTip();
+				_newMessageAlert?.CloseTip();
 				RequestCount = 0;
 				OldSelectIndex = 0;
 			}
@@ -1636,7 +1636,7 @@ namespace Weldalio.Widgets
 
 		public Widget FriendWidget { get; set; }
 
-		public void SetBidCountShowType(bid_count_show_type _bidCountShowType)
+		public void SetBidCountShowType(Sdk.bid_count_show_type _bidCountShowType)
 		{
 			_bidCountType = _bidCountShowType;
 			(FriendWidget as IBidCountShow)?.SetBidCountShowType(_bidCountShowType);

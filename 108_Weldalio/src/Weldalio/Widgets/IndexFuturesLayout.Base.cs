@@ -20,6 +20,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Widgets
 {

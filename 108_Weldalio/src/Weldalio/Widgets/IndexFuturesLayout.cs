@@ -22,6 +22,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using static Weldalio.Table.PushJobsExtension;
 
 namespace Weldalio.Widgets
 {

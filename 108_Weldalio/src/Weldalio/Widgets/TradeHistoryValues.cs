@@ -16,7 +16,7 @@ namespace Weldalio.Widgets
         /// brushkey must be a key present in Theme.Brushes, or the colour converter fails on
         /// lookup.
         /// </summary>
-        public TradeHistoryItemDataValue(string value,string brushkey)
+        public TradeHistoryItemDataValue(string value,string brushkey = null)
         {
             this.m_value = value;
             foreground_key = brushkey;
@@ -60,7 +60,7 @@ namespace Weldalio.Widgets
         /// markkey and brushkey must be keys present in Theme.Drawings and Theme.Brushes for the
         /// arrow bindings to resolve.
         /// </summary>
-        public TradeHistoryRowValue(string value, string _time, string markkey, System.Windows.Thickness ness, string brushkey)
+        public TradeHistoryRowValue(string value, string _time, string markkey, System.Windows.Thickness ness, string brushkey = null)
         {
             m_value = value;
             time = _time;

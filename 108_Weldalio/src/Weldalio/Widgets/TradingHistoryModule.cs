@@ -11,7 +11,7 @@ namespace Weldalio.Widgets
 
         public override Widget CreateWidget()
         {
-            return new DefaultLayout();
+            return new DefaultLayout(this);
         }
     }
 }

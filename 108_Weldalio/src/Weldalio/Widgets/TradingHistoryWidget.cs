@@ -1,5 +1,6 @@
 using Weldalio.Util;
-using Common.Core.Diagnostics;
+using Weldalio.Common;
+using Weldalio.DataModel.Business;
 using Weldalio;
 using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
@@ -14,7 +15,9 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets.TradeHistory;
-using Lib.msg.v1;
+using static Weldalio.Table.PushJobsExtension;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using AppAccessType = Weldalio.Common.AppAccessType;
 using Microsoft.Xaml.Behaviors.Core;
 using System;
 using System.Collections.Generic;
@@ -213,7 +216,7 @@ namespace Weldalio.Widgets
 			}
 		}
 
-		public bid_count_show_type? FixedShowType
+		public Sdk.bid_count_show_type? FixedShowType
 		{
 			get;
 			set;
@@ -823,11 +826,11 @@ namespace Weldalio.Widgets
 			key = ((item.bids == "5" || item.bids == "16" || item.bids == "21") ? BrushKeys.DataRise : ((!(item.bids == "1") && !(item.bids == "17")) ? BrushKeys.DataUnchanged : BrushKeys.DataFall));
 			string mark = GetMark(item);
 			bool showMoney = personal_center.instance.GetValue("basic_set/Keyboard/Money") == "true";
-			bid_count_show_type? fixedShowType = FixedShowType;
+			Sdk.bid_count_show_type? fixedShowType = FixedShowType;
 			if (fixedShowType.HasValue)
 			{
 				fixedShowType = FixedShowType;
-				bid_count_show_type bid_count_show_type = bid_count_show_type.HowMoney;
+				Sdk.bid_count_show_type bid_count_show_type = Sdk.bid_count_show_type.HowMoney;
 				// FixedShowType, when set, overrides the user setting: money is shown only when it
 				// equals HowMoney.
 				showMoney = (fixedShowType.GetValueOrDefault() == bid_count_show_type && fixedShowType.HasValue);
@@ -966,7 +969,7 @@ namespace Weldalio.Widgets
 					}
 					else if (textBlock2.Tag.Equals("l2"))
 					{
-						ExplorerHelper.OpenHttp(Singleton<AdRequester>.GetInstance().l2_url);
+						ExplorerHelper.OpenHttp(Singleton<AdRequester>.GetInstance().get_l2_url());
 						Weldalio.Sdk.WeldalioBratenor.Current.SendActionInPage(24868, BratenorInputDevice.Mouse, BratenorUserInput.None, BratenorBurying.None, "level2介绍", "超级资金运营");
 					}
 				};
@@ -998,11 +1001,11 @@ namespace Weldalio.Widgets
 		private void SetModuleText()
 		{
 			bool flag = personal_center.instance.GetValue("basic_set/Keyboard/Money") == "true";
-			bid_count_show_type? fixedShowType = FixedShowType;
+			Sdk.bid_count_show_type? fixedShowType = FixedShowType;
 			if (fixedShowType.HasValue)
 			{
 				fixedShowType = FixedShowType;
-				bid_count_show_type bid_count_show_type = bid_count_show_type.HowMoney;
+				Sdk.bid_count_show_type bid_count_show_type = Sdk.bid_count_show_type.HowMoney;
 				flag = (fixedShowType.GetValueOrDefault() == bid_count_show_type && fixedShowType.HasValue);
 			}
 			if (flag)
