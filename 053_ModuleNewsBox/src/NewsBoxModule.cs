@@ -1,6 +1,7 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Widgets;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;

@@ -54,5 +54,23 @@ namespace Weldalio.Core
         F10资讯 = stock_info,
         F10公告 = announcement,
         QTSJ_GPGGK = 32775, // 个股公告: the K-line notices (no file gives the id: the next free one)
+        // The news box's kinds (108 NewsBoxWidget): its A-share, industry and Hong Kong lists are the kinds above under its names
+        // (055's InfoType gives hk_announcement the notices' id); the others no file gives an id for, so they take the next free
+        // ids (Ruling 3): the Hong Kong ones after QTSJ_GPGGK, the rest after into_kxyd.
+        NewsCN = stock_info,
+        AnnouncementCN = announcement,
+        ResearchReport = stock_research_report,
+        ResearchReportCN = stock_research_report,
+        IndustryNews = industry_info,
+        HkNews = hk_news,
+        HkAnnouncement = announcement,
+        HkResearchReport = 32776,
+        HkEvent = 32777,
+        Event = 14372,
+        JuGuanRecord = 14373,
+        JGCBHF = 14374,
+        OfferDynamics = 14375,
+        TransactionData = 14376,
+        TickData = 14377,
     }
 }

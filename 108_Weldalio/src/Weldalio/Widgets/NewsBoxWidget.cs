@@ -1,6 +1,7 @@
 using Weldalio.Context;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
