@@ -49,6 +49,10 @@ namespace Weldalio.Core
         idea = 概念,
         region = 地域,
         industry = 行业,
+        /// <summary>The names 108 Module.SecurityBelongs gives them, by the block list each opens (CSRC: the industry list, Industry: the concept list).</summary>
+        CSRC = 行业,
+        Regional = 地域,
+        Industry = 概念,
     }
 
     /// <summary>

@@ -20,6 +20,11 @@ using System.Threading.Tasks;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
 using Weldalio.UI;
+using Weldalio.DataModel.Business;
+using Weldalio.Context.Misc;
+using ReplyData = Weldalio.Sdk.ReplyData;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using QuickBrushes = Weldalio.UI.QuickBrushes;
 namespace Module.SecurityBelongs{
 	public class SecurityBelongsWidget : Widget, IBelongsConfigurable, ISecuritySettable,GridControllable {
 		bool _is_requested;
@@ -220,8 +225,8 @@ namespace Module.SecurityBelongs{
 				QuoteFields.rise_percentage
 			};
 			if(list.Count!=0){
-				var replies=await DataCenter.RequestRealtimeV2(list,req_field);	
-				var data=new RealtimeReplyData(replies,req_field);
+				var replies=await NewProtocol.DataCenter.RequestRealtimeV2(list,req_field);	
+				var data=new RealtimeReplyData(new Weldalio.Core.RealtimeReplyData(replies,req_field));
 				replies.Reset();
 				foreach (var item in data.data){
 					var data1=list_data.FirstOrDefault(it=>it.IndexCode==item.Key.ToString());
@@ -229,7 +234,7 @@ namespace Module.SecurityBelongs{
 						var _v=item.Value[QuoteFields.rise_percentage];
 						if(!_v.IsBad){
 							data1.increase_value = double.Parse(item.Value[QuoteFields.rise_percentage].ToString());
-							data1.increase=FieldTextConverter.Convert(item.Key, QuoteFields.security_name,item.Value[QuoteFields.rise_percentage].ToString(),FieldValueFormat.RISE_FIXED_2,null);
+							data1.increase=FieldTextConverter.Convert(item.Key, QuoteFields.security_name,item.Value[QuoteFields.rise_percentage].ToString(),FieldValueFormat.precise,null);
 							if(string.IsNullOrEmpty(_v.ToString()))
 								data1.increase="--";
 						}
@@ -282,7 +287,7 @@ namespace Module.SecurityBelongs{
 					var _v=item.Value[QuoteFields.rise_percentage];
 					if(!_v.IsBad){
 						data1.increase_value = double.Parse(item.Value[QuoteFields.rise_percentage].ToString());
-						data1.increase=FieldTextConverter.Convert(item.Key, QuoteFields.security_name,item.Value[QuoteFields.rise_percentage].ToString(),FieldValueFormat.RISE_FIXED_2,null);
+						data1.increase=FieldTextConverter.Convert(item.Key, QuoteFields.security_name,item.Value[QuoteFields.rise_percentage].ToString(),FieldValueFormat.precise,null);
 						if(string.IsNullOrEmpty(_v.ToString()))
 							data1.increase="--";
 					}
@@ -343,8 +348,8 @@ namespace Module.SecurityBelongs{
 			// With nothing to quote, the rows are still sorted and shown, and every change column
 			// stays at its default.
 			if(list.Count!=0){
-				var replies=await DataCenter.RequestRealtimeV2(list,req_field);	
-				var data=new RealtimeReplyData(replies,req_field);
+				var replies=await NewProtocol.DataCenter.RequestRealtimeV2(list,req_field);	
+				var data=new RealtimeReplyData(new Weldalio.Core.RealtimeReplyData(replies,req_field));
 				replies.Reset();
 				handle_realtime_request(data,datalist);
 			}else{
@@ -362,7 +367,7 @@ namespace Module.SecurityBelongs{
 			if(sec.Any(it=>it.Code.ToString().Equals(_security.Code.ToString())))
 				list_data.Insert(0, new BlockTable {name="自选股",Category=(Category)0,num=sec.Count ,increase="--"});
 			//将包含板块代码
-			var data1 = (await DataCenter.RequestSecurityBlockNamesV2(_security)).AsString();
+			var data1 = (await NewProtocol.DataCenter.RequestSecurityBlockNamesV2(_security)).AsString();
 			await handle_block_request(data1);
 		}
 		private void InitGrid() {
@@ -565,7 +570,7 @@ namespace Module.SecurityBelongs{
 		/// the placeholder with id -100.
 		/// </summary>
 		private Block Foreach(BlockTable  bt ){
-			var aa=new Block(){id=-100};
+			var aa=new Block(-100);
 			if(bt.Category == Category.Regional){
 					aa= Blocks.region_stocks_list.FirstOrDefault(it=>it.name.Equals(bt.name));
 			}
@@ -649,7 +654,7 @@ namespace Module.SecurityBelongs{
 		private void bbb(object sender, MouseButtonEventArgs e)
 		{
         KeyboardElfResultCastArgs result = new KeyboardElfResultCastArgs();
-				location_security_args _out_jump=new location_security_args(_security,where_from_type.block);
+				location_security_args _out_jump=new location_security_args(_security,where_from_type.SAB);
 				var ym=data_grid.SelectedItem as BlockTable;
 				if(ym!=null){
 					// The watch-list row opens the favourites page and does not use the market
@@ -657,11 +662,11 @@ namespace Module.SecurityBelongs{
 					if(ym.Category==(Category)0){
 						_out_jump.target_block=new Block(-1,"自选股");
 						result.block=Blocks.my_favourite;
-						result.from_type=where_from_type.block;
+						result.from_type=where_from_type.SAB;
 						result.new_security=_security;
 						//选中的
-						sub_page_path_args args=new sub_page_path_args ("自选股","自选股", PageNames.FavouritesPage){from_type=where_from_type.block,extra_agrs=result};
-						BratenorData.add_cur_to_module_op("goto_page", BratenorInputDevice.MouseDevice1, BratenorUserInput.MouseButtonLeftClick1);
+						sub_page_path_args args=new sub_page_path_args ("自选股","自选股", PageNames.FavouritesPage){from_type=where_from_type.SAB,extra_agrs=result};
+						BratenorData.add_cur_to_module_op("goto_page", BratenorInputDevice.mouse, BratenorUserInput.click);
 						//消除弹出框
 						ModuleHost.Current.Product.MainWidget.GotoPage(PageNames.FavouritesPage);
 						
@@ -676,11 +681,11 @@ namespace Module.SecurityBelongs{
 					if(!bbb.IsBad){
 						result.block=bbb;
 						result.new_security=_security;
-						result.from_type=where_from_type.block;
+						result.from_type=where_from_type.SAB;
 						_out_jump.target_block=bbb;
 					}
 				
-					BratenorData.add_cur_to_module_op("goto_page", BratenorInputDevice.MouseDevice1, BratenorUserInput.MouseButtonLeftClick1);
+					BratenorData.add_cur_to_module_op("goto_page", BratenorInputDevice.mouse, BratenorUserInput.click);
 					ModuleHost.Current.Product.MainWidget.GotoPage(PageNames.ChineseMarketPage,result);
 				}
 		}
