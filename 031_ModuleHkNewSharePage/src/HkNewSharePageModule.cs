@@ -200,7 +200,7 @@ namespace Module.HkNewSharePage
         /// </summary>
         private void SetRightIfos(string name)
         {                
-            var SetSomeInfosNameWidget = DependencyObjectExtension.get_nearest_parent_with_type<ISecuritySettable>(this);
+            var SetSomeInfosNameWidget = Helpers.get_nearest_parent_with_type<ISecuritySettable>(this);
             if (SetSomeInfosNameWidget != null)
             {
                 var Widget = SetSomeInfosNameWidget as SetSomeInfos;
@@ -294,7 +294,7 @@ namespace Module.HkNewSharePage
             else
             {
                 (SecondaryWidget as ILocalSecuritiesSettable).local_securities = List1;
-                (SecondaryWidget as ISetStockPoolDataSettable).StockPoolData = rd;
+                (SecondaryWidget as ISetStockPoolDataSettable).StockPoolData = ToCoreReply(rd);
                 // The requestor is handed to GC_Timer_Instance only when the list has stocks.
                 // Empty replies are not registered.
                 GC_Timer_Instance.GetInstance().AddNewRequest(req);
@@ -316,7 +316,7 @@ namespace Module.HkNewSharePage
             else
             {
                 (UnlistedWidget as ILocalSecuritiesSettable).local_securities = List2;
-                (UnlistedWidget as ISetStockPoolDataSettable).StockPoolData = rd;
+                (UnlistedWidget as ISetStockPoolDataSettable).StockPoolData = ToCoreReply(rd);
                 GC_Timer_Instance.GetInstance().AddNewRequest(req);
             }
         }
@@ -346,17 +346,15 @@ namespace Module.HkNewSharePage
                 // an empty map.
                 if (code == "0")
                 {
-                    MarketsService oldservice = DataService.Current.FindService<MarketsService>();
                     foreach (var item in result1)
                     {
                         string QuoteCode = item["stock_code"].ToString();
                         string face_all_issue = item["market"].ToString();
                         string riflect = item["industry_ratio"].ToString();
-                        // "market" holds an old numeric market id that MarketsService maps to the
-                        // current id. A value that is not numeric throws, which stops parsing at
-                        // that item.
-                        string Newmarketid = oldservice.GetMarketByOldId(Convert.ToInt32(face_all_issue));
-                        Security SecObj = new Security(new Weldalio.Sdk.Market(Newmarketid), new Weldalio.Sdk.Code(QuoteCode));
+                        // "market" holds an old numeric market id, mapped to the current market; a
+                        // value that is not an old id gives the bad market.
+                        Market Newmarketid = Market.ParseFromOldID(face_all_issue);
+                        Security SecObj = new Security(Newmarketid, new Code(QuoteCode));
 
                         list.Add(SecObj);
 
@@ -386,6 +384,12 @@ namespace Module.HkNewSharePage
 
             realdata = new RealtimeReplyData(rd);
             return realdata;
+        }
+
+        /// <summary>The grids' pool data takes the core's reply: the same rows with each value unwrapped.</summary>
+        private static Weldalio.Core.RealtimeReplyData ToCoreReply(RealtimeReplyData reply)
+        {
+            return new Weldalio.Core.RealtimeReplyData(reply.data.ToDictionary(row => row.Key, row => row.Value.ToDictionary(it => it.Key, it => it.Value.value)));
         }
 
         public override void MarketChanged(string market)

@@ -17,6 +17,10 @@ using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
 using WaterMarkTextBox = Weldalio.CompositeControl.WaterMarkTextBox;
+using sticky_note = Weldalio.CompositeControl.sticky_note;
+using StickyHelper = Weldalio.CompositeControl.StickyHelper;
+using GridExtension = Weldalio.UI.Controls.GridExtension;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace module
 {
@@ -35,7 +39,7 @@ namespace module
                 // load in the Loaded handler, always has a usable key. A null value is not covered
                 // and would throw here.
                 if (_security.IsBad) {
-                    _security = new Security(new Market("USHI"), new Code("1A0001"));
+                    _security = new Security(Market.Parse("USHI"), new Code("1A0001"));
                 }
             }
         }
@@ -105,7 +109,7 @@ namespace module
         {
             // Loading must fill group_panel before the last child is read. With no children the
             // index is -1, and the focus call throws.
-            ini_file.load_notes(security, group_panel, TxtDescription);
+            StickyHelper.load_notes(security, group_panel, TxtDescription);
             (group_panel.Children[group_panel.Children.Count - 1] as sticky_note).note_box.Focus();
 
             DoRequest(sender);
@@ -223,7 +227,7 @@ namespace module
             // IsSave makes saving a one-time action for each instance. A second confirm, or a
             // cancel after a confirm, will not write again or raise the refresh again.
             if (!IsSave) {
-                ini_file.save_notes(security, TxtDescription.Text, group_panel);
+                StickyHelper.save_notes(security, TxtDescription.Text, group_panel);
                 //更新便签专用---start
                 if (CloseWindow != null && CloseWindow.GetInvocationList().Count() != 0)
                 {
