@@ -250,7 +250,7 @@ namespace Product.B2B
 		/// </summary>
 		private static string EncryprtParam(string param)
 		{
-			var encode = Utility.Instance.EncryptPEM(WeldalioHelper.GbkEncoding.GetBytes(param), PublicKeys.WatchList, false);
+			var encode = Utility.Instance.EncryptPEM(WeldalioHelper.GbkEncoding.GetBytes(param), B2BProduct.PublicKeys.WatchList, false);
 			var base64Encode = AppAbilityControler.Base64.Encode(Base64Type.Base64, encode);
 			return base64Encode;
 		}

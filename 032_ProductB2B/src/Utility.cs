@@ -245,5 +245,14 @@ namespace Product.B2B
         {
             return BitConverter.ToString(bytes).Replace("-", string.Empty).ToLowerInvariant();
         }
+
+        /// <summary>
+        /// The data encrypted with an RSA public key in PEM form (the library's PEM helper: block by block,
+        /// OAEP padding when asked); null when the key or the data cannot be used.
+        /// </summary>
+        public byte[] EncryptPEM(byte[] data, string publicKeyPem, bool oaepPadding)
+        {
+            return Weldalio.Sdk.RSAPEMHelper.EncryptPEM(data, publicKeyPem, oaepPadding);
+        }
     }
 }
