@@ -20,5 +20,7 @@ namespace Weldalio.Core
 		public static QuoteField rise_percentage_byOpen { get; } = DataModelConstants.GetQuoteField(8000113, TradeClass.Stock);
 		/// <summary>持仓增幅(日)-PRE</summary>
 		public static QuoteField position_increase_daily_percent { get; } = DataModelConstants.GetQuoteField(8000114, TradeClass.Stock);
+		/// <summary>分时缩略图: the grid's mini-trend (thumbnail) column, drawn by the grid and filled by no server (next free id)</summary>
+		public static QuoteField MiniTrend { get; } = DataModelConstants.GetQuoteField(8000115, TradeClass.Stock);
 	}
 }
