@@ -1109,11 +1109,11 @@ namespace Weldalio.DataVisualization
         /// <summary>
         /// 计算脚本请求的时间范围，返回值表示是否允许发起请求
         /// </summary>
-        protected (bool, ScriptTimeRange) GetScriptTimeRange(int count, bool isOnTimer)
+        protected (bool, ScriptTimeRange) GetScriptTimeRange(int count = 0, bool requestMode = false)
         {
-            // Timer refreshes skip throttling and only ask for the last 3 bars. These are merged
-            // into the existing series afterwards.
-            if (isOnTimer)
+            // Timer refreshes (requestMode) skip throttling and only ask for the last 3 bars. These
+            // are merged into the existing series afterwards.
+            if (requestMode)
                 return (true, ScriptTimeRange.TailCount(3));
 
             // Non-timer requests closer together than REQUEST_INTERVAL_MS (500 ms) are refused.
@@ -1405,7 +1405,7 @@ namespace Weldalio.DataVisualization
             return new JArray();
         }
 
-        protected virtual void PreXYInit(Security security, DateTime currentPushedTime, bool isPush)
+        protected virtual void PreXYInit(Security security, DateTime currentPushedTime = default, bool isPush = false)
         {
             try
             {
@@ -1864,7 +1864,7 @@ namespace Weldalio.DataVisualization
             return double.NaN;
         }
 
-        public string GetCustomIndicatorSourceCode(string packName, bool isSystem, bool isMainPack, bool isMyLanguageSyntax, bool isPineScript, bool isStrategy, bool isPattern)
+        public string GetCustomIndicatorSourceCode(string packName, bool isSystem, bool isMainPack, bool isMyLanguageSyntax, bool isPineScript, bool isStrategy = false, bool isPattern = false)
         {
             try
             {

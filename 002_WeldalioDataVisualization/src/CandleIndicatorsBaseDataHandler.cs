@@ -22,6 +22,12 @@ namespace Weldalio.DataVisualization
         /// </summary>
         protected const int additionCount = 100;
 
+        /// <summary>
+        /// Bars a script indicator needs before the first one it draws (its parser's MaxPeriodCount);
+        /// the candle chart group asks for at least this many more candles.
+        /// </summary>
+        public int ExtraRequestCount { get; set; }
+
         protected XAxisHandler candleXAxisHandler = new CandleXAxisHandler();
         protected YAxisHandler candleYAxisHandler = new DeputyChartYAxisHandler();
 

@@ -77,5 +77,10 @@ namespace Weldalio.Core
       EQUITY = Stock,
       CASH_NORMAL = Stock,
       Str = 25,
+    /// <summary>The names the script (formula) indicator handlers give the cash market's class when they look their extra fields up: the stock class, as cash.</summary>
+    Cash = Stock,
+    SPOT = Stock,
+    /// <summary>The class of the fields a Python indicator asks for by id (no file gives its number: the next free one).</summary>
+    QUAMEVIK = 26,
   }
 }

@@ -179,7 +179,7 @@ namespace Weldalio.Sdk
         protected static Task<IndicatorParseResult> ExecutePatternAsync(Security sec, Period period, string indicatorID, int count, string indicatorTitle = "")
         {
             // 执行指标
-            IIndicator IH = WeldalioContextHelper.IndictorEngine;
+            IndictorEngine IH = WeldalioContextHelper.IndictorEngine;
             // The indicator runs over only the last count bars of the series.
             ScriptTimeRange TimeRange = ScriptTimeRange.TailCount(count);
             // Returns a null task, not a task yielding null, when no indicator engine is set, so

@@ -8,7 +8,7 @@ namespace Weldalio.Sdk {
         /// Input looks like "[..]messageERRLINE:12"; errLine is set to 0 when the tail is not an
         /// integer, and is left untouched when the marker is absent.
         /// </summary>
-        public static void SplitErrMsgAndLine(ref string errMsg, ref int errLine, bool isTitle) {
+        public static void SplitErrMsgAndLine(ref string errMsg, ref int errLine, bool isTitle = false) {
             if (!string.IsNullOrEmpty(errMsg)) {
                 int index = errMsg.IndexOf(ERR_LINE_STR);
                 if (index != -1) {

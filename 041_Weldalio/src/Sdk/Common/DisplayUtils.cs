@@ -12,7 +12,7 @@ namespace Weldalio.Sdk.Common
         /// </summary>
         /// <param name="indexName">原始指数名称</param>
         /// <returns>处理后的显示名称</returns>
-        public static string ProcessIndexNameForDisplay(string indexName)
+        public static string ProcessIndexNameForDisplay(this string indexName)
         {
             // Null and empty are returned unchanged.
             if (string.IsNullOrEmpty(indexName))

@@ -1,0 +1,12 @@
+namespace Weldalio.DataVisualization
+{
+    /// <summary>
+    /// Separators of the script parser's lists. No file gives the character: a comma, as the
+    /// indicators' parameter lists are joined (README, issue 26 wave 14).
+    /// </summary>
+    public static class WeldalioSeperator
+    {
+        /// <summary>Splits one "RealtimeFieldList" entry into its three parts.</summary>
+        public const char ParaListSeparator = ',';
+    }
+}
