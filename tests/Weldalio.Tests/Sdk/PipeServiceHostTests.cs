@@ -88,5 +88,36 @@ namespace Weldalio.Tests.Sdk
                 host.Dispose();
             }
         }
+
+        [Fact]
+        public async Task AnMcpCallOnThePipeRunsTheToolAndIsAnsweredThere()
+        {
+            var host = PipeServiceHost.Instance;
+            var connected = new TaskCompletionSource<bool>();
+            host.OnConnectionChanged += () => { if (host.IsConnected) connected.TrySetResult(true); };
+            host.Start("weldalio" + Guid.NewGuid().ToString("N"));
+            using var client = new NamedPipeClientStream(".", host.PipeName, PipeDirection.InOut, PipeOptions.Asynchronous);
+            client.Connect(5000);
+            await Task.WhenAny(connected.Task, Task.Delay(5000));
+            try
+            {
+                // The call-auction tool refuses a call without a security before it asks for data.
+                await host.WriteFrameAsync(client, "{\"type\":\"McpCall\",\"requestId\":\"r1\",\"toolName\":\"queryCallAuction\",\"parameters\":{\"market\":\"USHA\"}}");
+                await host.WriteFrameAsync(client, "{\"type\":\"McpCall\",\"requestId\":\"r2\",\"toolName\":\"noSuchTool\",\"parameters\":{}}");
+
+                var replies = new[] { JsonDocument.Parse(PipeServiceHost.ReadFrame(client)), JsonDocument.Parse(PipeServiceHost.ReadFrame(client)) };
+                var known = Array.Find(replies, reply => reply.RootElement.GetProperty("requestId").GetString() == "r1").RootElement;
+                var unknown = Array.Find(replies, reply => reply.RootElement.GetProperty("requestId").GetString() == "r2").RootElement;
+                Assert.Equal("McpCallResult", known.GetProperty("type").GetString());
+                Assert.False(known.GetProperty("data").GetProperty("success").GetBoolean());
+                Assert.Contains("code", known.GetProperty("data").GetRawText());
+                Assert.Equal("noSuchTool", unknown.GetProperty("data").GetProperty("toolName").GetString());
+                Assert.Contains("不支持该工具", unknown.GetProperty("data").GetProperty("error").GetString());
+            }
+            finally
+            {
+                host.Dispose();
+            }
+        }
     }
 }

@@ -477,10 +477,10 @@ internal sealed class PipeServiceCallGovernor
                 paramObj = Newtonsoft.Json.Linq.JObject.Parse(parameters.GetRawText());
             }
 
-            var engine = Util.Singleton<Weldalio.Sdk.MCP.ToosEngine.AgentFunctionToolEngine>.GetInstance();
+            var engine = Weldalio.Util.Singleton<Weldalio.Sdk.MCP.ToosEngine.AgentFunctionToolEngine>.GetInstance();
             // A missing requestId is replaced with a fresh id for the engine. The client still
             // gets no reply in that case, because every write below is gated on requestId.
-            var execTask = engine.ExecuteToolAsync(toolName, paramObj, requestId ?? Guid.NewGuid().ToString("N"), isLocal: false);
+            var execTask = engine.ExecuteToolAsync(toolName, paramObj, requestId ?? Guid.NewGuid().ToString("N"), isExternal: true);
             // The delay also ends early when the connection token is cancelled. Task.WhenAny then
             // returns the faulted delay task, which is handled as a timeout.
             var timeoutTask = Task.Delay(McpCallTimeout, ct);

@@ -89,7 +89,7 @@ namespace Weldalio.Sdk.ModuleModel
                     string frame;
                     while ((frame = ReadFrame(pipe)) != null)
                     {
-                        Receive(frame);
+                        Receive(frame, pipe);
                     }
                 }
                 catch (Exception e)
@@ -173,16 +173,31 @@ namespace Weldalio.Sdk.ModuleModel
 
         /// <summary>
         /// A frame from the client, in the notifications' form {"type", "name", "data"}: a
-        /// NavigationState one (Ruling 4: the name of the state it carries) replaces the kept state;
-        /// others, and frames that are no such JSON, change nothing.
+        /// NavigationState one (Ruling 4: the name of the state it carries) replaces the kept state.
+        /// A call, {"type": "request", "requestId", "api", "parameters"} or {"type": "McpCall",
+        /// "requestId", "toolName", "parameters"} (the call governor's two kinds, Ruling 4), goes to
+        /// <see cref="PipeServiceCallGovernor"/>, which answers on the pipe it came by. Other frames,
+        /// and frames that are no such JSON, change nothing.
         /// </summary>
-        internal void Receive(string frame)
+        internal void Receive(string frame, NamedPipeServerStream pipe = null)
         {
             try
             {
                 using (var document = JsonDocument.Parse(frame))
                 {
                     var root = document.RootElement;
+                    var type = root.ValueKind == JsonValueKind.Object && root.TryGetProperty("type", out var typeValue) && typeValue.ValueKind == JsonValueKind.String
+                        ? typeValue.GetString() : null;
+                    if (pipe != null && (type == "request" || type == "McpCall"))
+                    {
+                        var requestId = root.TryGetProperty("requestId", out var id) && id.ValueKind == JsonValueKind.String ? id.GetString() : null;
+                        var parameters = root.TryGetProperty("parameters", out var p) ? p.Clone() : default;
+                        var callee = root.TryGetProperty(type == "request" ? "api" : "toolName", out var n) && n.ValueKind == JsonValueKind.String ? n.GetString() : "";
+                        _ = type == "request"
+                            ? PipeServiceCallGovernor.Instance.ExecuteOrQueueRequestAsync(pipe, requestId, callee, parameters, CancellationToken.None)
+                            : PipeServiceCallGovernor.Instance.ExecuteOrQueueMcpCallAsync(pipe, requestId, callee, parameters, CancellationToken.None);
+                        return;
+                    }
                     if (root.ValueKind == JsonValueKind.Object && root.TryGetProperty("name", out var name) && name.ValueKind == JsonValueKind.String
                         && name.GetString() == nameof(NavigationState) && root.TryGetProperty("data", out var data) && data.ValueKind == JsonValueKind.Object)
                     {
@@ -218,6 +233,30 @@ namespace Weldalio.Sdk.ModuleModel
             finally
             {
                 _writeGate.Release();
+            }
+        }
+
+        /// <summary>
+        /// Writes one frame of a request's reply, its diagnostics (none: a plain write) told of the
+        /// write's start and its end: "success", "cancelled" or "failed" (a failure is thrown on).
+        /// </summary>
+        internal async Task WriteFrameAsync(PipeStream pipe, string json, PipeLocalDiagnostics.Request diagnostic, CancellationToken ct)
+        {
+            diagnostic?.BeginWrite();
+            try
+            {
+                await WriteFrameAsync(pipe, json, ct);
+                diagnostic?.EndWrite("success");
+            }
+            catch (OperationCanceledException)
+            {
+                diagnostic?.EndWrite("cancelled");
+                throw;
+            }
+            catch
+            {
+                diagnostic?.EndWrite("failed");
+                throw;
             }
         }
 
