@@ -5,6 +5,7 @@ using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
+using Theme = Weldalio.UI.Theme;
 
 namespace Module.TorteLio
 {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.UI.Controls;
+using close_check_box = System.Windows.Controls.CheckBox;
 
 namespace Module.TorteLio
 {
