@@ -39,9 +39,9 @@ namespace Weldalio.Core
       // The security grid's names: a number, and raw bytes (Ruling 3: the next free number).
       NUMERIC = Floating,
       BINARY = 14,
-    /// <summary>An amount of money shown in 万/亿 units (the trade lists' amount columns; the converter's floating case splits it so).</summary>
-    Currency = Floating,
-    Decimal = Floating,
+      /// <summary>An amount of money shown in 万/亿 units (the trade lists' amount columns; the converter's floating case splits it so).</summary>
+      Currency = Floating,
+      Decimal = Floating,
       /// <summary>No declared type: 089's field panel's label, shown as its text (Ruling 3: the next free number).</summary>
       None = 15,
   }
