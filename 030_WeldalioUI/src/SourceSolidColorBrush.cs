@@ -167,6 +167,22 @@ namespace Weldalio.UI
         }
 
         /// <summary>A frozen brush of this colour: <see cref="Factory.CreateFrozenSolidColorBrush"/>, as callers reach it through the brushes.</summary>
+        /// <summary>
+        /// The temporary brush key of a colour that an indicator's formula gives by number (brushKey, the
+        /// text it came in): "TempBrushKey." and that text, its brush (frozen, of the colour) put beside the
+        /// theme's brushes on first use, as Theme.GetTempBrushKeyFromColorStr does for a colour given as text.
+        /// With no theme dictionary the key is returned all the same.
+        /// </summary>
+        public string GetTempBrushKeyFromColor(Color color, string brushKey)
+        {
+            string key = "TempBrushKey." + brushKey;
+            if (BrushesResources != null && !(BrushesResources[key] is SolidColorBrush))
+            {
+                BrushesResources[key] = CreateFrozenSolidColorBrush(color);
+            }
+            return key;
+        }
+
         public SolidColorBrush CreateFrozenSolidColorBrush(Color color)
         {
             return Factory.CreateFrozenSolidColorBrush(color);
