@@ -1109,11 +1109,11 @@ namespace Weldalio.DataVisualization
         /// <summary>
         /// 计算脚本请求的时间范围，返回值表示是否允许发起请求
         /// </summary>
-        protected (bool, ScriptTimeRange) GetScriptTimeRange(int count, bool isOnTimer)
+        protected (bool, ScriptTimeRange) GetScriptTimeRange(int count = 0, bool requestMode = false)
         {
-            // Timer refreshes skip throttling and only ask for the last 3 bars. These are merged
-            // into the existing series afterwards.
-            if (isOnTimer)
+            // Timer refreshes (requestMode) skip throttling and only ask for the last 3 bars. These
+            // are merged into the existing series afterwards.
+            if (requestMode)
                 return (true, ScriptTimeRange.TailCount(3));
 
             // Non-timer requests closer together than REQUEST_INTERVAL_MS (500 ms) are refused.
@@ -1405,7 +1405,7 @@ namespace Weldalio.DataVisualization
             return new JArray();
         }
 
-        protected virtual void PreXYInit(Security security, DateTime currentPushedTime, bool isPush)
+        protected virtual void PreXYInit(Security security, DateTime currentPushedTime = default, bool isPush = false)
         {
             try
             {
@@ -1814,7 +1814,7 @@ namespace Weldalio.DataVisualization
         {
             // Returns 0 for an unreadable time, a bad security or a missing session, and also
             // after the last session ends.
-            DateTime time = UnixTimeStampToDateTime(currTime);
+            DateTime time = WeldalioHelper.UnixTimeStampToDateTime(currTime);
             if (time == DateTime.MinValue || time == DateTime.MaxValue)
                 return 0;
 
@@ -1864,7 +1864,7 @@ namespace Weldalio.DataVisualization
             return double.NaN;
         }
 
-        public string GetCustomIndicatorSourceCode(string packName, bool isSystem, bool isMainPack, bool isMyLanguageSyntax, bool isPineScript, bool isStrategy, bool isPattern)
+        public string GetCustomIndicatorSourceCode(string packName, bool isSystem, bool isMainPack, bool isMyLanguageSyntax, bool isPineScript, bool isStrategy = false, bool isPattern = false)
         {
             try
             {
@@ -2051,7 +2051,7 @@ namespace Weldalio.DataVisualization
             {
                 // Parameters are appended to the name. For example, the name with parameters [12,
                 // 26] becomes "name(12,26)".
-                text = Common.DisplayUtils.ProcessIndexNameForDisplay(displayName) + "(" + String.Join(",", ListParam) + ")";
+                text = Weldalio.Sdk.Common.DisplayUtils.ProcessIndexNameForDisplay(displayName) + "(" + String.Join(",", ListParam) + ")";
             }
             if (!string.IsNullOrEmpty(text))
             {
@@ -2259,6 +2259,15 @@ namespace Weldalio.DataVisualization
                 }
             }
             return titleArgsList;
+        }
+
+        /// <summary>
+        /// The unit (1, 万, 亿, 万亿) that the y axis shows a line's values in: a right-axis line
+        /// ("Curve_Right") reads the right axis, any other the left.
+        /// </summary>
+        protected double GetUnit(bool isRightAxis)
+        {
+            return BaseYAxisHandler.GetYValueUnit(isRightAxis ? AxisPosition.Right : AxisPosition.Left);
         }
 
         public static string GetMyLanguageParamsStr(string indicatorName, bool isMain, bool isSystem)
