@@ -24,6 +24,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using InfoReplyData = Weldalio.Sdk.Quotes.InfoReplyData;
 
 namespace Module.NewsBox
 {
@@ -408,7 +409,7 @@ namespace Module.NewsBox
         }
         private void basisSecurityGetListDataAndDealData(Security security)
         {
-            var researchreport_info_request = new InfoRequestArgs(security, Weldalio.Core.InfoType.research_report);
+            var researchreport_info_request = new InfoRequestArgs(security, Weldalio.Core.InfoType.ResearchReport);
             if (result_request != null)
             {
                 result_request.Cancel();
@@ -444,8 +445,8 @@ namespace Module.NewsBox
                     // equal to the first one would also be taken as the header.
                     if (re.Equals(Listdata[0]))
                     {
-                        var info = Listdata[0].properities;
-                        // The JSON payload follows a "\ninfo=" marker inside properities. If
+                        var info = Listdata[0].properties;
+                        // The JSON payload follows a "\ninfo=" marker inside properties. If
                         // several markers are present, the last match wins. With no marker, the
                         // whole string is parsed as it is.
                         foreach (Match m in Regex.Matches(info, @"\ninfo=.*"))
@@ -457,7 +458,7 @@ namespace Module.NewsBox
                     }
                     else
                     {
-                        string param = re.properities;
+                        string param = re.properties;
                         foreach (Match m in Regex.Matches(param, @"\ninfo=.*"))
                         {
                             param = m.Value.Replace("\ninfo=", "");
@@ -576,10 +577,10 @@ namespace Module.NewsBox
         {           
             // Tag holds the rewritten report url, bound only on the title column's cell panel.
             string str = (sender as DockPanel).Tag.ToString();            
-            var tb = (sender as DockPanel).find_visual_children<TextBlock>().FirstOrDefault();
+            var tb = Helpers.find_visual_children<TextBlock>(sender as DockPanel).FirstOrDefault();
             string tbStr = tb?.Text;           
             on_show_web_dialog(str, tbStr);
-            WeldalioBratenor.Current.SendActionInPage(Weldalio.Sdk.BratenorInputDevice.mouse, Weldalio.Sdk.BratenorUserInput.left_click, Weldalio.Sdk.BratenorBurying.named,
+            WeldalioBratenor.Current.SendActionInPage(24963, Weldalio.Sdk.BratenorInputDevice.mouse, Weldalio.Sdk.BratenorUserInput.click, Weldalio.Sdk.BratenorBurying.action,
                                                    "点击", "研报内容", "资讯模块"); 
         }
         private void FEFMouseEnter(object sender, System.Windows.Input.MouseEventArgs e)
