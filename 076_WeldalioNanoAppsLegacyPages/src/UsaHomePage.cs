@@ -9,6 +9,8 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Table;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using PageNames = Weldalio.Context.Misc.PageNames;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.DataVisualization.Interface;

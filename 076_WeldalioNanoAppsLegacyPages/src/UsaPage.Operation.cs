@@ -7,12 +7,24 @@ namespace Weldalio.NanoApps.LegacyPages
 {
     public partial class UsaPage
     {
-        /// <summary>
-        /// The US operation web panel in the given cell of the home grid. It starts collapsed:
-        /// the home grid's visibility handler shows it when the US operation switch is open. On
-        /// its first showing it opens the page that the server gives for that switch.
-        /// </summary>
         private void AddOperationToGrid(Grid grid, int row, int col)
+        {
+            this.OperationCefWinform = UsaOperationPanel.AddTo(grid, row, col);
+        }
+    }
+
+    /// <summary>
+    /// The US operation web panel that the US page's home grid and the older home page put in a
+    /// cell of their grid.
+    /// </summary>
+    internal static class UsaOperationPanel
+    {
+        /// <summary>
+        /// The panel in the given cell of the home grid. It starts collapsed: the home grid's
+        /// visibility handler shows it when the US operation switch is open. On its first showing
+        /// it opens the page that the server gives for that switch.
+        /// </summary>
+        public static CefWinformBrowser AddTo(Grid grid, int row, int col)
         {
             var browser = new CefWinformBrowser { Visibility = Visibility.Collapsed };
             var navigated = false;
@@ -25,10 +37,10 @@ namespace Weldalio.NanoApps.LegacyPages
                     browser.Navigate(url);
                 }
             };
-            this.OperationCefWinform = browser;
             Grid.SetRow(browser, row);
             Grid.SetColumn(browser, col);
             grid.Children.Add(browser);
+            return browser;
         }
     }
 }

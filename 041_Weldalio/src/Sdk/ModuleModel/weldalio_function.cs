@@ -155,5 +155,7 @@ namespace Weldalio.Sdk.ModuleModel
         ranged_quote, stock_rate, toplist_beb, total_member_ranking, wind_curve, first_overview,
         // The limit-up grid's switches (108 ChangeGridWidget; Ruling 3: the next free numbers).
         super_pen, key_elf, flexible_operator,
+        // The US home page's block lists (076 UsaHomePage); next free.
+        Name, last_deal,
     }
 }
