@@ -17,6 +17,7 @@ using Weldalio.Sdk;
 using Weldalio.Core.Interfaces;
 using Weldalio.DataModel.Business;
 using Block = Weldalio.Core.Block;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

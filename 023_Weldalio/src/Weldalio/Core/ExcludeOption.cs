@@ -23,5 +23,7 @@ namespace Weldalio.Core
         BOTH = ByCodesAndBockIds,
         // The security grid's exclusion of one-stop lists (Ruling 3: the next free number).
         EXCLUDE_ONE_STOP = 4,
+        // The hot block page's sort of the futures-linked stocks (076 hot_block_page; Ruling 3: the next free number).
+        NoStopPrice = 5,
     }
 }

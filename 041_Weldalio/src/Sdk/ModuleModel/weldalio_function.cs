@@ -157,5 +157,7 @@ namespace Weldalio.Sdk.ModuleModel
         super_pen, key_elf, flexible_operator,
         // The US home page's block lists (076 UsaHomePage); next free.
         Name, last_deal,
+        // The hot block page's grids (076 hot_block_page); next free.
+        快捷键1, 快捷键8, 快捷键11, 快捷键13_期股联动, 快捷键01_置顶选中项,
     }
 }
