@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 
 using Weldalio.LayoutManager.Interface;
+using Weldalio.Plugins;
 
 namespace Weldalio.Plugin.Interface
 {
@@ -16,6 +17,11 @@ namespace Weldalio.Plugin.Interface
         UIElement MTPluginContent { get; }
 
         ContextMenu MTPluginContextMenu { get; }
+
+        /// <summary>
+        /// The plug-in's title bar (null for a plug-in shown without one).
+        /// </summary>
+        PluginTitleBar MTPluginTitleBar { get; }
 
         bool IsDockingLayout { get; }
 
