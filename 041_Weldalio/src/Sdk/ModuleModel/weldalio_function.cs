@@ -155,5 +155,9 @@ namespace Weldalio.Sdk.ModuleModel
         ranged_quote, stock_rate, toplist_beb, total_member_ranking, wind_curve, first_overview,
         // The limit-up grid's switches (108 ChangeGridWidget; Ruling 3: the next free numbers).
         super_pen, key_elf, flexible_operator,
+        // The US home page's block lists (076 UsaHomePage); next free.
+        Name, last_deal,
+        // The hot block page's grids (076 hot_block_page); next free.
+        快捷键1, 快捷键8, 快捷键11, 快捷键13_期股联动, 快捷键01_置顶选中项,
     }
 }
