@@ -395,7 +395,7 @@ namespace Weldalio.Sdk
 		hk_etf = 183,/*港股ETF  (行情)*/
 		
 		/// <summary>
-		/// The highest value is 185. Casting any other int to this enum still compiles and runs
+		/// The highest value is 188. Casting any other int to this enum still compiles and runs
 		/// without error, so test numbers that come from outside with Enum.IsDefined.
 		/// </summary>
 		hq_hk_etf = 184,
@@ -404,6 +404,21 @@ namespace Weldalio.Sdk
 		/// The option watch board's list of unusual option events (the next free number).
 		/// </summary>
 		OptionWatch = 185,
+
+		/// <summary>
+		/// The achievement-expected-increase pool's board (049; the next free number).
+		/// </summary>
+		THIRD_PARTY = 186,
+
+		/// <summary>
+		/// The negative stock pool's board (049; the next free number).
+		/// </summary>
+		market_b = 187,
+
+		/// <summary>
+		/// The multi-tray stock pool's board (049; the next free number).
+		/// </summary>
+		market_c = 188,
 		}
 }
 
