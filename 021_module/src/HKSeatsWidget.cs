@@ -363,7 +363,7 @@ namespace module {
                 // Once a non-empty previous close has arrived, later calls send no request.
                 if(IsGotPrevClose)return;
                 var request_PrevClose=new RealtimeRequestArgs(security,new Field[]{QuoteField.prev_close});
-                DataService.Current.Provider.SendRequest(request_PrevClose).RequestReplied += (_,data)=>{
+                DataService.Current.Provider.SendRequest(request_PrevClose).RequestReplied((_,data)=>{
                         var data1=(data as RealtimeReplyData).data;
                         Dictionary<Field,FieldValue> dic=new Dictionary<Field, FieldValue>();
                         // A reply without this security leaves PrevClose and the flag unchanged,
@@ -373,7 +373,7 @@ namespace module {
                             PrevClose=dic[QuoteField.prev_close].ToString();
                             if(!string.IsNullOrEmpty (PrevClose)) IsGotPrevClose=true;
                         }
-                };
+                });
         }
         /// <summary>
         /// One-off request for the same fields as the subscription, plus m_nflag. Its reply seeds
@@ -448,7 +448,7 @@ namespace module {
                 QuoteField.m_nflag
                 
             }); 
-            DataService.Current.Provider.SendRequest(req).RequestReplied +=(requestor,data) => {
+            DataService.Current.Provider.SendRequest(req).RequestReplied((requestor,data) => {
                 var data1=(data as RealtimeReplyData).data;
                Dictionary<Field,FieldValue> dic=new Dictionary<Field,FieldValue>();
                 // IsRequested is set only when the reply holds this security. Until then the
@@ -468,7 +468,7 @@ namespace module {
                 }
                 // The requestor is handed over whether or not the reply held this security.
                 GC_Timer_Instance.GetInstance().AddNewRequest(requestor);
-            };
+            });
         }
         private void Init()
         {
@@ -538,15 +538,5 @@ namespace module {
         #endregion
 
 
-    }
-    /// <summary>
-    /// Target that HkSeatsHelper receives as this, holding the buy-seat and sell-seat items and the
-    /// index labels.
-    /// </summary>
-    public interface ISetHKIteams
-    {
-        ObservableCollection<HKSeatsItem> MRIteams {get;set;}
-        ObservableCollection<HKSeatsItem> MCIteams { get; set;}   
-        List<string> IndexList {get;set;}
     }
 }
