@@ -40,6 +40,10 @@ namespace Weldalio.Sdk
             MOUSE_MOVE_ON = 53,
             L_MENU_CLICK = 64,
             R_MENU_CLICK = 65,
+            secondary_menu_option = 66,
+            二次输入 = 67,
+            直接输入 = 68,
+            input_mode_type_ask = 69,
         }
         private Bratenor()
         {
@@ -237,7 +241,7 @@ ar：action_rank一次xi内客户端action的顺序
                 single_param = string.Format("&lt={0}", list_time);
                 url_param += single_param;
             }
-            PushC10(url_param, MonitorNetworkPage.BratenorSendRightNow);
+            PushC10(url_param, Weldalio.Bratenor.BratenorData.IsSendRightNow);
         }
         public void SendActionWithTimeLimit(string market, string code, string action,
             input_mode_type input_mode, string mode_instr,  int time)

@@ -39,6 +39,15 @@ namespace Weldalio.Sdk
         public AuthInfo auth_info { get; } = new AuthInfo();
 
         /// <summary>
+        /// The service of the type that the program registered (Jalsavan.Sdk.AppService); null
+        /// when none is registered.
+        /// </summary>
+        public T FindService<T>() where T : class
+        {
+            return Jalsavan.Sdk.AppService.GetService<T>();
+        }
+
+        /// <summary>
         /// A market's (re)initialisation: the same notice as Jalsavan.Sdk.DataService.MarketChanged.
         /// </summary>
         public static event MarketChangedEventHandler MarketChanged

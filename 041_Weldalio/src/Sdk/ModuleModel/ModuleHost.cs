@@ -208,6 +208,7 @@ namespace Weldalio.Sdk.ModuleModel
         public static void RunProduct(Application application, IProduct product)
         {
             Product = product;
+            Jalsavan.Sdk.AppService.RegisterService(new Weldalio.Core.BratenorService());
             application.Run(product.CreateMainWindow());
         }
 

@@ -97,8 +97,8 @@ namespace Weldalio.DataVisualization.Component
             
             BratenorControl.SendActionInPage(
                 25004,
-                Bratenor.BratenorKeyInput.NoneKey,
-                Bratenor.BratenorMouseInput.LeftButtonDown,
+                BratenorKeyInput.NoneKey,
+                BratenorMouseInput.LeftButtonDown,
                 new string[] { "删除自选股", "右键" });
             await Task.CompletedTask;
             return;
