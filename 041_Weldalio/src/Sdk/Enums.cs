@@ -658,6 +658,8 @@ namespace Weldalio.Sdk
         SecurityHqbGrid, Stock, WencaiFormula, abnormalstock, store_block,
         // The limit-up pools' boards (the limit-up list, consecutive boards, limit-down, sprint, opened boards; next free).
         涨停列表, 连板池, 跌停板, 涨停冲刺, 开板池,
+        // The older board_type names that had no board here, so that each maps by its name (GridIdentity; Ruling 3: next free).
+        selfstock_type2, selfstock_type3, selfstock_type4, selfstock_type5, OptionWatch, market_b, market_c,
         None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,

@@ -23,6 +23,17 @@ namespace Weldalio.Sdk
             return Weldalio.Table.TableGridIdentity.CreateGridIdentity(type.ToString(), (int)type, id);
         }
 
+        /// <summary>
+        /// The older grids' board: GridBoardTypes lists every board_type name, so the board of the same
+        /// name, with no header group id. 049's older pool names its board THIRD_PARTY where 108's newer
+        /// version of the same pool sets AnnualReportEarnings.
+        /// </summary>
+        public static implicit operator GridIdentity(board_type type)
+        {
+            return CreateGridIdentity(type == board_type.THIRD_PARTY ? GridBoardTypes.AnnualReportEarnings
+                : (GridBoardTypes)System.Enum.Parse(typeof(GridBoardTypes), type.ToString()));
+        }
+
         public static GridIdentity CreateGridIdentity(GridBoardTypes type, string id)
         {
             return new GridIdentity

@@ -3,9 +3,10 @@ namespace Weldalio.Sdk
 {
 	/// <summary>
 	/// Identifies which quote list or board a screen shows. Every member has an explicit value, and
-	/// the values run from 0 to 185 with no gaps or repeats. Give a new member the next unused
+	/// the values run from 0 to 188 with no gaps or repeats. Give a new member the next unused
 	/// number so no two names share a value. When two names share a value, ToString and
-	/// Enum.GetName return only one of them.
+	/// Enum.GetName return only one of them. A new member also needs a GridBoardTypes member of the same
+	/// name: a board_type becomes a GridIdentity by its name.
 	/// </summary>
 	public enum board_type
 	{

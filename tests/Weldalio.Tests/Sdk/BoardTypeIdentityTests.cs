@@ -1,0 +1,26 @@
+using System;
+using Weldalio.Sdk;
+using Xunit;
+
+namespace Weldalio.Tests.Sdk
+{
+    /// <summary>The older grids' board_type as the GridIdentity that IBoardTypeSettable takes (the pools, option grids).</summary>
+    public class BoardTypeIdentityTests
+    {
+        [Fact]
+        public void EveryBoardTypeBecomesTheBoardOfItsName()
+        {
+            foreach (board_type type in Enum.GetValues(typeof(board_type)))
+            {
+                GridIdentity identity = type;
+                Assert.Equal(string.Empty, identity.HeadGroupUniqueID);
+                if (type != board_type.THIRD_PARTY)
+                {
+                    Assert.Equal(type.ToString(), identity.BoardType.ToString());
+                }
+            }
+            Assert.Equal(GridBoardTypes.AnnualReportEarnings, ((GridIdentity)board_type.THIRD_PARTY).BoardType);
+            Assert.Equal(GridBoardTypes.negative_stock_pool_type, ((GridIdentity)board_type.negative_stock_pool_type).BoardType);
+        }
+    }
+}
