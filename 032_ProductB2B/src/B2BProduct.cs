@@ -92,6 +92,8 @@ namespace Product.B2B
 
         public override string WidgetKey => GetType().FullName;
 
+        public ProductVersion Version { get; } = new ProductVersion();
+
         public ProductWidget MainWidget => _main_widget ?? (_main_widget = InstanceFactory.CreateMainWidgetInstance(this));
 
         public TitleBarWidget TitleBar => _title_bar ?? (_title_bar = InstanceFactory.CreateTitleBarWidgetInstance(this));

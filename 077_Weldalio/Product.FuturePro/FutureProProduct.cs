@@ -21,6 +21,8 @@ namespace Product.FuturePro
 
         public string DisplayName => OemManager.Instance.GetTitleName();
 
+        public ProductVersion Version { get; } = new ProductVersion();
+
         /// <summary>
         /// The shell of the primary window.
         /// </summary>

@@ -19,6 +19,11 @@ namespace Weldalio.Sdk.ModuleModel
         ProductWidget MainWidget { get; }
 
         /// <summary>
+        /// The product's edition settings that its widgets read.
+        /// </summary>
+        ProductVersion Version { get; }
+
+        /// <summary>
         /// Builds the main window the application runs with.
         /// </summary>
         Window CreateMainWindow();

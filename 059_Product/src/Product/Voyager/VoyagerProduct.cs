@@ -16,6 +16,8 @@ namespace Product.Voyager
 
         public string DisplayName => VoyagerApplication.ProductName;
 
+        public ProductVersion Version { get; } = new ProductVersion();
+
         public ProductWidget MainWidget => _main_widget ?? (_main_widget = new VoyagerMainWidget(this));
 
         public override Widget CreateWidget() => MainWidget;

@@ -19,19 +19,4 @@ namespace Weldalio.Widgets
             return new DefaultLayout(this);
         }
     }
-
-    /// <summary>
-    /// Same as TradeHistoryModule but registered under the index-futures key with its own layout.
-    /// </summary>
-    public class IndexFutrueTradeHistoryModule : ViewableModule
-    { 
-        public override string WidgetKey
-        {
-            get { return WidgetKeys.IndexFutrueTradingHistory; }
-        }
-        public override Widget CreateWidget()
-        {
-            return new IndexFuturesLayout(this);
-        }
-    }
 }
