@@ -33,6 +33,8 @@ namespace Product.B2B
 
         public static OperationInfoHelper OperationInfoHelper { get; } = new OperationInfoHelper();
 
+        public static B2BWatchListService B2BWatchListService { get; } = new B2BWatchListService();
+
         protected B2BProduct(B2BInstanceFactory instance_factory)
         {
             InstanceFactory = instance_factory;
@@ -113,7 +115,8 @@ namespace Product.B2B
         }
 
         /// <summary>
-        /// The login window, which the application starts on; first the B2B session and commands with
+        /// The login window, which the application starts on (the main window, after the sign-in, takes
+        /// the order client's messages); first the B2B session and commands with
         /// the order client, the news requests (which give the items the B2B page links), the watch
         /// list's column schemes kept here, the edition's web-page dispatchers and web apps are put in place.
         /// </summary>
@@ -150,10 +153,22 @@ namespace Product.B2B
                 WindowState = WindowState.Maximized,
             };
             Application.Current.MainWindow = main_window;
+            main_window.FuncHandle += ReceiveCopyData;
             main_window.Show();
+            trader_instance.instance.handle_mainwindow = main_window.GetWin32Handle();
             LoginWindow.Close();
             LoginWindow = null;
             MainWidget.GotoPage(Config.DefaultPage);
+            _ = B2BWatchListService.OnFinanceAccountOrWatchListAccountLogInAsync();
+        }
+
+        /// <summary>
+        /// The order client's messages to the main window: its sign-in report goes to the B2B session.
+        /// </summary>
+        private static void ReceiveCopyData(int hWnd, int type, CopyData.COPYDATASTRUCT_C_SHARP_EX data)
+        {
+            if ((type & IntradeConst.CPYDATA_TYPE_MASK) == IntradeConst.CPYDATA_LOGIN_PASS)
+                (trader_instance.instance as TradeInstanceB2B)?.ReceiveLoginReport(hWnd, data.lpData);
         }
     }
 }
