@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Newtonsoft.Json.Linq;
@@ -64,6 +65,14 @@ namespace Weldalio.DataVisualization
         public List<QuoteField> AdditionRealtimeFieldList => DataHandler.AdditionRealtimeFieldList;
 
         public bool IsNeedRequestOtherData => (DataHandler as IndicatorsBaseDataHandler)?.IsNeedRequestOtherData ?? false;
+
+        /// <summary>
+        /// The data of an indicator pane that needs more than the chart's own.
+        /// </summary>
+        public virtual Task RequestOtherData()
+        {
+            return (DataHandler as IndicatorsBaseDataHandler)?.RequestOtherData() ?? Task.CompletedTask;
+        }
 
         public abstract void CalcPlotData(Security calSecurity = null, bool isPush = false);
 

@@ -30,5 +30,15 @@ namespace Weldalio.DataVisualization.Interface
         bool IsShowDateLine();
 
         ChartGroupBarTypes GetChartGroupBarType();
+
+        /// <summary>
+        /// The x of the crosshair's vertical line.
+        /// </summary>
+        double CrossLineMouseX { get; set; }
+
+        /// <summary>
+        /// The element the crosshair and its sliders stand on, over the charts.
+        /// </summary>
+        UIElement GetMask();
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
+using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using Weldalio.Core;
 
@@ -31,5 +32,24 @@ namespace Weldalio.DataVisualization.Interface
         void ClearData();
 
         JArray GetPackJsonData();
+
+        /// <summary>
+        /// Whether the pane draws its x-axis labels (the bottom pane of a group).
+        /// </summary>
+        bool XAxisVisiblity { get; set; }
+
+        void CalcPlotData(Security calSecurity = null, bool isPush = false);
+
+        void PlotParameterInit(bool isPush = false);
+
+        /// <summary>
+        /// The pane's title values for the bar at date.
+        /// </summary>
+        void TitleInfoControlInit(DateTime date = default);
+
+        /// <summary>
+        /// Asks the data the pane needs besides the chart's own (IsNeedRequestOtherData).
+        /// </summary>
+        Task RequestOtherData();
     }
 }
