@@ -98,5 +98,7 @@ namespace Weldalio.DataVisualization.Interface
         TotalAmountRepeated,
         TrendLine,
         ValueHelpBuyAndSell,
+        // 063's LimitUpDownAndNoticeManagement (the limit-up analysis and important-notice tags) names it so (README, issue 26 wave 15).
+        LimitUpDownAndImportant = LimitUpAnalysisNotice,
     }
 }

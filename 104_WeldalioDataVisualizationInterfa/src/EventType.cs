@@ -690,7 +690,14 @@ namespace Weldalio.DataVisualization.Interface
         Visibility2,
         XAxisSessionDataChanged,
         YAXIS_RANGE_CHANGE,
+        // 063's LimitUpDownAndNoticeManagement waits for these: the next free values (README, issue 26 wave 15).
+        AddChartFunction,
+        RemoveChartFunction,
+        PlotAreaChanged,
         // Their other spelling of a held event; an alias, so it stays last.
         DataHandlerReset = DataHandlerReSet,
+        // 063's components read the security change (SecurityChangedArgs) under these names (README, issue 26 wave 15).
+        SecuritySet = SecurityChanged,
+        ContractChanged = SecurityChanged,
     }
 }

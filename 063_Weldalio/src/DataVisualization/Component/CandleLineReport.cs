@@ -17,7 +17,10 @@ using System.Collections.Generic;
 using Weldalio.Util;
 using System.Windows.Input;
 using Weldalio.Sdk;
-using Monitor = Weldalio.Util.Monitor;
+using ISecuritySettable = Weldalio.Context.ISecuritySettable;
+using Weldalio.Context.Misc;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorKeyInput = Weldalio.Sdk.BratenorKeyInput;
 using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.DataVisualization.Component
@@ -118,9 +121,9 @@ namespace Weldalio.DataVisualization.Component
             // security.
             string name = "";
             var _realtimeData = DataProvider.candleDataCollection.GetRealtimeCacheData();
-            if (_realtimeData != null && _realtimeData.ContainsKey(Security) && _realtimeData[Security].ContainsKey(DataModel.Business.QuoteFields.security_name))
+            if (_realtimeData != null && _realtimeData.ContainsKey(Security) && _realtimeData[Security].ContainsKey(QuoteFields.security_name))
             {
-                name = _realtimeData[Security][DataModel.Business.QuoteFields.security_name].ValueAsString();
+                name = _realtimeData[Security][QuoteFields.security_name].ValueAsString();
             }
             ModuleHost.Product.MainWidget.GotoPage(PageNames.CandleReportPage, new KeyboardElfResultCastArgs
             {
