@@ -100,5 +100,7 @@ namespace Weldalio.DataVisualization.Interface
         ValueHelpBuyAndSell,
         // 063's LimitUpDownAndNoticeManagement (the limit-up analysis and important-notice tags) names it so (README, issue 26 wave 15).
         LimitUpDownAndImportant = LimitUpAnalysisNotice,
+        // 063's K-line type menu item names its component so (README, issue 26 wave 15).
+        KLineTypeMenuItem = KLineType,
     }
 }

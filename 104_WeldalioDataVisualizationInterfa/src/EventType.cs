@@ -694,6 +694,8 @@ namespace Weldalio.DataVisualization.Interface
         AddChartFunction,
         RemoveChartFunction,
         PlotAreaChanged,
+        // 063's KLineTypeMenuItem tells its chart group the chosen candle drawing (KLineTypeChangedArgs): the next free value.
+        KLineTypeChanged,
         // Their other spelling of a held event; an alias, so it stays last.
         DataHandlerReset = DataHandlerReSet,
         // 063's components read the security change (SecurityChangedArgs) under these names (README, issue 26 wave 15).

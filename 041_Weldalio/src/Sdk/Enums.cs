@@ -102,6 +102,8 @@ namespace Weldalio.Sdk
         button = action,
         // The stock warn's name for the click on a system icon (Ruling 3: the action of a click).
         ClickSystemDefinedIcon = action,
+        // 063's K-line type menu's name for the choice of a drawing (Ruling 3: the action of a click).
+        Wan = action,
         // The chart grid's names for the plain action of a menu choice (Ruling 3).
         SYSMENU = action,
         Normal = action,
