@@ -3,14 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using Flight.Base.Utils;
 using Weldalio.CompositeControl;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk.Controls;
 using Weldalio.Util;
-using ApplicationContext = Weldalio.Sdk.ApplicationContext;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -104,7 +103,7 @@ namespace Weldalio.DataVisualization.Component
                 if (layoutWindow == null)
                     return;
 
-                ((UIElement)BelongsWindow.Current.GetWindow(layoutWindow)).Visibility = Visibility.Visible;
+                ((UIElement)BelongsWindow.Current.getWindow(layoutWindow)).Visibility = Visibility.Visible;
                 SetBelongsHeaderAsync(SelectedSecurity, true);
             }
             catch (Exception e)
@@ -129,7 +128,7 @@ namespace Weldalio.DataVisualization.Component
                         securityName = string.Empty,
                         security = selectedSecurity
                     };
-                    await BelongsWindow.Current.SetContent(belongsConfiguare);
+                    await BelongsWindow.Current.setContent(belongsConfiguare);
                 }
             }
             catch (Exception e)
