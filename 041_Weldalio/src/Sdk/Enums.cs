@@ -660,6 +660,8 @@ namespace Weldalio.Sdk
         涨停列表, 连板池, 跌停板, 涨停冲刺, 开板池,
         // The older board_type names that had no board here, so that each maps by its name (GridIdentity; Ruling 3: next free).
         selfstock_type2, selfstock_type3, selfstock_type4, selfstock_type5, OptionWatch, market_b, market_c,
+        // The header schemes' boards of those names (041 GridHeaderSchemeManager; Ruling 3: next free).
+        watchlist_type, futures_stock_type_tl, commodityindex_futures, contract_index_futures, option_rank_type, diy_arbitrage_type,
         None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,

@@ -16,6 +16,11 @@ using Weldalio.Api.Quotes;
 using Weldalio.Sdk.ModuleModel;
 using Flight.Base;
 using System.Threading;
+using Jalsavan.Sdk.Ugc;
+using Weldalio.Sdk.HeadScheme;
+using ColumnAlignment = Weldalio.Table.BaseModel.ColumnAlignment;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 
 namespace Weldalio.Sdk
 {
@@ -593,8 +598,7 @@ namespace Weldalio.Sdk
         {
             foreach (XmlNode itemGroup in systemSchemeNotesXml.SelectSingleNode(_commSchemeNodeStr).ChildNodes)
             {
-                if (Enum.TryParse(typeof(board_type),itemGroup.Attributes[ListHeadConstStrings.name].Value,out object item)) {
-                    board_type boardType = (board_type)item;
+                if (Enum.TryParse(itemGroup.Attributes[ListHeadConstStrings.name].Value, out board_type boardType)) {
                     var groupItems = new List<RelatedQuotationDefinition>();
                     foreach (XmlNode item1 in itemGroup.ChildNodes)
                     {
@@ -666,9 +670,9 @@ namespace Weldalio.Sdk
         private bool TryGetReplaceName(int fieldId, ref string name)
         {
 
-            if (fieldId == (int)QuoteFields.TransactionVolume.FieldID)
+            if (fieldId == (int)QuoteFields.transaction_volume.FieldID)
             {
-                name = QuoteFields.TransactionVolume.GetFieldDisplayName();
+                name = QuoteFields.transaction_volume.GetFieldDisplayName();
                 return true;
             }
             if (fieldId == (int)QuoteFields.transaction_amount.FieldID)

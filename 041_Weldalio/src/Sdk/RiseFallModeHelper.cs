@@ -112,5 +112,39 @@ namespace Weldalio.Sdk
             }
             return yesCp;
         }
+
+        /// <summary>
+        /// The rise column of the current mode, the one the header schemes put in place of any rise
+        /// column: the futures rise by the previous close, the rise by the previous settlement, or the
+        /// rise by the open; in the other modes the default futures rise.
+        /// </summary>
+        public static QuoteField GetRiseFallField()
+        {
+            switch (Api.Quotes.RiseType.ShowRiseType)
+            {
+                case RiseType.RiseFallModeType.RiseFallByPrevSettle:
+                    return QuoteFields.rise_amount_byPreClose;
+                case RiseType.RiseFallModeType.RiseFallByOpen:
+                    return QuoteFields.rise_amount_byOpen;
+                default:
+                    return QuoteFields.futures_rise_amount;
+            }
+        }
+
+        /// <summary>The rise-rate column of the current mode, as GetRiseFallField; the default rise rate otherwise.</summary>
+        public static QuoteField GetRiseFallPercentField()
+        {
+            switch (Api.Quotes.RiseType.ShowRiseType)
+            {
+                case RiseType.RiseFallModeType.RiseFallByPrevClose:
+                    return QuoteFields.futures_rise_percentage;
+                case RiseType.RiseFallModeType.RiseFallByPrevSettle:
+                    return QuoteFields.rise_percentage_byPreClose;
+                case RiseType.RiseFallModeType.RiseFallByOpen:
+                    return QuoteFields.rise_percentage_byOpen;
+                default:
+                    return QuoteFields.rise_percentage;
+            }
+        }
     }
 }

@@ -3,7 +3,7 @@ namespace Weldalio.Sdk
 {
 	/// <summary>
 	/// Identifies which quote list or board a screen shows. Every member has an explicit value, and
-	/// the values run from 0 to 188 with no gaps or repeats. Give a new member the next unused
+	/// the values run from 0 to 194 with no gaps or repeats. Give a new member the next unused
 	/// number so no two names share a value. When two names share a value, ToString and
 	/// Enum.GetName return only one of them. A new member also needs a GridBoardTypes member of the same
 	/// name: a board_type becomes a GridIdentity by its name.
@@ -396,7 +396,7 @@ namespace Weldalio.Sdk
 		hk_etf = 183,/*港股ETF  (行情)*/
 		
 		/// <summary>
-		/// The highest value is 188. Casting any other int to this enum still compiles and runs
+		/// The highest value is 194. Casting any other int to this enum still compiles and runs
 		/// without error, so test numbers that come from outside with Enum.IsDefined.
 		/// </summary>
 		hq_hk_etf = 184,
@@ -420,6 +420,18 @@ namespace Weldalio.Sdk
 		/// The multi-tray stock pool's board (049; the next free number).
 		/// </summary>
 		market_c = 188,
+
+		/// <summary>
+		/// The boards that 041's GridHeaderSchemeManager keys its header schemes by and no file gave: the
+		/// watch list, the Singapore iron-ore futures, the commodity indexes, the index-futures contracts,
+		/// the option ranking and the custom arbitrage list (Ruling 3: the next free numbers).
+		/// </summary>
+		watchlist_type = 189,
+		futures_stock_type_tl = 190,
+		commodityindex_futures = 191,
+		contract_index_futures = 192,
+		option_rank_type = 193,
+		diy_arbitrage_type = 194,
 		}
 }
 

@@ -33,6 +33,8 @@ namespace Weldalio.Sdk.HeadScheme
         /// stay as written.
         /// </summary>
         public static readonly string SchemeName = "scheme_name";
+        /// <summary>A board's pinned column count (Ruling 3: the plain name, as name and width are).</summary>
+        public static readonly string count = "count";
 
     }
 }
