@@ -42,6 +42,8 @@ namespace Weldalio.Core
       /// <summary>An amount of money shown in 万/亿 units (the trade lists' amount columns; the converter's floating case splits it so).</summary>
       Currency = Floating,
       Decimal = Floating,
+      /// <summary>076's turnover widget's name for an amount in 万/亿 units: the same amount type.</summary>
+      AMOUNT_ZH = Currency,
       /// <summary>No declared type: 089's field panel's label, shown as its text (Ruling 3: the next free number).</summary>
       None = 15,
   }

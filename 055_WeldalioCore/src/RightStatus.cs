@@ -38,6 +38,7 @@ namespace Weldalio.Core
     Front = Forward,
     Pre = Forward,
     BeforeRight = Forward,
+    adjusted_forward = Forward,
     Back = Backward,
     AfterRight = Backward,
     no_right = Exclude,

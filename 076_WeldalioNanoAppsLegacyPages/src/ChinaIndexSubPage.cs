@@ -33,6 +33,8 @@ using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
 using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using DrawLineTools_instance = Weldalio.Common.DrawLineTools_instance;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
@@ -364,7 +366,7 @@ namespace Weldalio.NanoApps.LegacyPages
         {
 
             brief_board = ModuleHost.CreateWidget(WidgetKeys.SecurityBriefBoard);
-            (brief_board as i_mode_settable).mode = BriefBoardType.index;
+            (brief_board as i_mode_settable).mode = brief_board_mode_type.index;
             brief_board.CastGroup = WidgetGroups.InLayout;
             brief_board.BorderThickness = new Thickness(0, 0, 0, 1);
             return brief_board;
@@ -439,9 +441,9 @@ namespace Weldalio.NanoApps.LegacyPages
         protected virtual DockPanel MakeAbnormalWidget()
         {
             var breifBoard = MakeNewStatusBoard();
-            var indexIndicatorWidget = new CN0YValueWidget();
-            var handleAmoutWidget = new HSTransactionAmountWidget();
-            var handicap = new ChinaIndexRightHandiCap();
+            var indexIndicatorWidget = new CN0YValueWidget(null);
+            var handleAmoutWidget = new HSTransactionAmountWidget(null);
+            var handicap = new ChinaIndexRightHandiCap(null);
             var vitalityWidget = PluginInfoFactory.CreatePlugin(WidgetKeys.MarketVolatilityMT).AsWidget();
             var dock = new DockPanel();
             dock.AddChild(indexIndicatorWidget, Dock.Top);

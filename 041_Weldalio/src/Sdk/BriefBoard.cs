@@ -30,6 +30,8 @@ namespace Weldalio.Sdk
         offline8 = 14,
         trade = 15,
         bid_ask_board = 16,
-        bidask_board = 17
+        bidask_board = 17,
+        // The index page's brief board (076 ChinaIndexSubPage; Ruling 3: the next free number).
+        index = 18
     }
 }

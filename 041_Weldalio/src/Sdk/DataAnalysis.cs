@@ -71,5 +71,7 @@ namespace Weldalio.Sdk
         FullScreenLgtMoney = FullScreenOffshoreFundsDrawing,
         SouthLgtNetToday = SouthLgtToday,
         NorthNetInflow = NorthLgtToday,
+        // 076's Shanghai-Shenzhen turnover widget's pop-up: the turnover chart under its name (Ruling 3).
+        TopN_Volume = HSTurnover60,
     }
 }

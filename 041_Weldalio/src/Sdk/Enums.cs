@@ -126,6 +126,8 @@ namespace Weldalio.Sdk
         UnExpose = 4,
         // The A/H panel's name for the action of a click or hover on its button (Ruling 3).
         Button = action,
+        // The index page's record of a click on its right-hand tabs (076 ChinaIndexSubPage, Ruling 3).
+        BiaochengMaiDain = action,
     }
 
     public enum BratenorInputDevice

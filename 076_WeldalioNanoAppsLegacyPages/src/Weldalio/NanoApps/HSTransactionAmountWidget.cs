@@ -18,10 +18,12 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Table;
+using Weldalio.Util;
 
 namespace Weldalio.NanoApps
 {
-    public class HSTransactionAmountWidget : Widget
+    public partial class HSTransactionAmountWidget : Widget
     {
         private readonly List<QuoteField> _fields = new() { QuoteFields.transaction_amount };
         private readonly List<Security> _securities = new() { releated_securites.sh_index, releated_securites.sz_index, new Security("USTI899050") };
