@@ -8,6 +8,8 @@ using System.Windows.Threading;
 using System.Windows.Controls;
 using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using ReplyData = Weldalio.Sdk.ReplyData;
+using SearchLikeSecurityReplyData = Weldalio.Sdk.Quotes.SearchLikeSecurityReplyData;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Windows;
@@ -205,8 +207,8 @@ namespace Module.TorteLio
                 // FirstOrDefault on a dictionary returns a pair with a null key when nothing
                 // matches. The key comparison on the next line skips such securities, so they get
                 // no forecast field.
-                var rightpair = pooldata.FirstOrDefault(i => i.Key == sec.code.ToString());
-                if (rightpair.Key == sec.code.ToString()) 
+                var rightpair = pooldata.FirstOrDefault(i => i.Key == sec.Code.ToString());
+                if (rightpair.Key == sec.Code.ToString()) 
                 {
                     var temp = new Dictionary<Field, FieldValue>();
                     // Field 900005 carries the forecast text that is shown against each security

@@ -12,9 +12,6 @@ using System.Windows.Shapes;
 using System.Windows.Interactivity;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using NIDemand.DynamicData;
-using NIDemand.DynamicData.Recipes;
-using Archon.Entity;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
@@ -707,7 +704,7 @@ namespace Module.TorteLio
 				temp_request_timer.Stop();
 			};
 		}
-        public void set_securities(Weldalio.Core.StrategryResult result)
+        public void set_securities(StrategryResult result)
         {
         }
         /// <summary>

@@ -3,6 +3,9 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using ReplyData = Weldalio.Sdk.ReplyData;
+using SearchLikeSecurityReplyData = Weldalio.Sdk.Quotes.SearchLikeSecurityReplyData;
+using WencaiSelectedSecuritiesReplyData = Weldalio.Sdk.Quotes.WencaiSelectedSecuritiesReplyData;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -318,8 +321,8 @@ namespace Module.TorteLio
                 // FirstOrDefault on a dictionary returns a default pair with a null key when
                 // nothing matches, so the key comparison below is what filters out securities
                 // missing from the pool.
-                var keyAndValue = pooldata.FirstOrDefault(i => i.Key == sec.code.ToString());
-                if (keyAndValue.Key == sec.code.ToString())
+                var keyAndValue = pooldata.FirstOrDefault(i => i.Key == sec.Code.ToString());
+                if (keyAndValue.Key == sec.Code.ToString())
                 {
                     Dictionary<Field, FieldValue> fields = new Dictionary<Field, FieldValue>();
                     // Field IDs 900007 and 900006 must match the columns the security grid shows

@@ -3,6 +3,9 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using ReplyData = Weldalio.Sdk.ReplyData;
+using SearchLikeSecurityReplyData = Weldalio.Sdk.Quotes.SearchLikeSecurityReplyData;
+using InfoServerFileReplyData = Weldalio.Sdk.Quotes.InfoServerFileReplyData;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -149,10 +152,10 @@ namespace Module.TorteLio
             {
                 // Find returns the first matching pool item. Since Disinct ran first, that is the
                 // newest entry for the stock; securities with no pool item get no extra fields.
-                var pooldata_item = re_data.Find(i => i.Stock == sec.code.ToString());
+                var pooldata_item = re_data.Find(i => i.Stock == sec.Code.ToString());
                 if (pooldata_item != null)
                 {
-                    if (pooldata_item.Stock == sec.code.ToString())
+                    if (pooldata_item.Stock == sec.Code.ToString())
                     {
                         Dictionary<Field, FieldValue> fields = new Dictionary<Field, FieldValue>();
                         // Field IDs 900000 to 900003 must match the columns the grid shows for the

@@ -15,6 +15,10 @@ using Weldalio.UI.Controls;
 using Weldalio.Core;
 
 
+using PageNames = Weldalio.Context.Misc.PageNames;
+using NotifyType = Weldalio.Sdk.NotifyType;
+using ReplyData = Weldalio.Sdk.ReplyData;
+using KeyEventArgsExtension = Weldalio.Sdk.KeyEventArgsExtension;
 namespace Module.TorteLio
 {
     class SearchControl:UserControl,IBlockStrategySettable,IBlockStrategySecuritiesSettable,IResultSettable
@@ -835,9 +839,9 @@ namespace Module.TorteLio
                             {
                                 Thicking.Visibility = Visibility.Collapsed;
                             }
-                            else if (Thicking.IwencaiQuery != r.Text)
+                            else if (Thicking.TalvinorQuery != r.Text)
                              {
-                                Thicking.IwencaiQuery = r.Text;
+                                Thicking.TalvinorQuery = r.Text;
                                 Thicking.Margin = new Thickness(ThickingDefaultMargin.Left + rect.Left, ThickingDefaultMargin.Top + rect.Top,0,0);
                                 Thicking.ReleatedRun = r;
                                 Thicking.Visibility = Visibility.Visible;
@@ -894,7 +898,7 @@ namespace Module.TorteLio
             // Ctrl+C copies only inlines lying wholly inside the selection, joined by full-width
             // commas the same way NofityQuery joins them. The key is always marked handled, so the
             // box's own copy never runs, even when nothing is copied.
-            if (e.IsKeyPack(Key.C, ModifierKeys.Control))
+            if (KeyEventArgsExtension.IsKeyPack(e, Key.C, ModifierKeys.Control))
             {
                 TextPointer start = InputBox.Selection.Start;
                 TextPointer end = InputBox.Selection.End;
@@ -932,7 +936,7 @@ namespace Module.TorteLio
                 }
                 e.Handled = true;
             }
-            else if (e.IsKeyPack(Key.V, ModifierKeys.Control) && (Clipboard.ContainsImage() ))
+            else if (KeyEventArgsExtension.IsKeyPack(e, Key.V, ModifierKeys.Control) && (Clipboard.ContainsImage() ))
             {
                 e.Handled = true;
             }

@@ -42,7 +42,7 @@ namespace Module.TorteLio
             VerticalAlignment = VerticalAlignment.Center
         };
 
-        public StrategyTag button = new StrategyTag();
+        public WeldalioTopTag button = new WeldalioTopTag();
         private WeldalioIcon editimage = new WeldalioIcon("DrawingGroup.Edit") { Height = 13, Width = 12 };
         private WeldalioIcon saveimage = new WeldalioIcon("DrawingGroup.Save") { Height = 13, Width = 12 };
         private WeldalioIcon deleimage = new WeldalioIcon("DrawingGroup.Delete") { Height = 13, Width = 12 };

@@ -4,6 +4,7 @@ using Weldalio.Sdk.ModuleModel;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -235,7 +236,7 @@ namespace Module.TorteLio
             {
                 _GridResult = value;
 
-                if (_GridResult == ResultType.True)
+                if (_GridResult == ResultType.Nomal)
                 {
                     loading_tip.Visibility = Visibility.Hidden;
                     GridBorder.Visibility = Visibility.Visible;
@@ -349,7 +350,7 @@ namespace Module.TorteLio
 
             if (result != null)
             {
-                List<IRequestable> list_children = Weldalio.Sdk.Helpers.find_logic_children<IRequestable>(result.ParentLayout);
+                List<IRequestable> list_children = Weldalio.Sdk.Helpers.find_logic_children<IRequestable>(result.ParentLayout).ToList();
 
                 foreach (IRequestable item in list_children)
                 {

@@ -188,8 +188,8 @@ namespace Module.TorteLio
             {
                 // Throws if this control is not inside a BlockStrategyFilterBoardWidget, since the
                 // result is used without a null check.
-                foreach (var childwidget in Helpers.get_nearest_logical_parent_with_type<BlockStrategyFilterBoardWidget>(this).ParentLayout
-                    .find_logic_children<IBlockStrategySecuritiesSettable>())
+                foreach (var childwidget in Helpers.find_logic_children<IBlockStrategySecuritiesSettable>(
+                    Helpers.get_nearest_logical_parent_with_type<BlockStrategyFilterBoardWidget>(this).ParentLayout))
                 {
                     childwidget.set_query(value);
                 }

@@ -303,6 +303,24 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// The older forms without an id (049's strategy board): the record carries no id (0).
+        /// </summary>
+        public void SendActionAnywhereKeyvalue(string page, BratenorInputDevice op_type, BratenorUserInput input_type, BratenorBurying burying_type, Dictionary<string, string> keyvalue, params string[] action_name)
+        {
+            SendActionAnywhereKeyvalue(0, page, op_type, input_type, burying_type, keyvalue, action_name);
+        }
+
+        public void SendActionAnywhere(string page, BratenorInputDevice op_type, BratenorUserInput input_type, BratenorBurying burying_type, params string[] action_name)
+        {
+            SendActionAnywhere(0, page, op_type, input_type, burying_type, action_name);
+        }
+
+        public void SendActionInPage(BratenorInputDevice op_type, BratenorUserInput input_type, BratenorBurying burying_type, params string[] action_name)
+        {
+            SendActionInPage(0, op_type, input_type, burying_type, action_name);
+        }
+
+        /// <summary>
         /// 发送基于当前页面的操作, 可以为任意大层级的页面，页面名称类似“行情页.资金流向图.八档快照.路径”(包括路径)
         /// </summary>
         public void SendActionInPage(int id, BratenorInputDevice op_type, BratenorUserInput input_type, BratenorBurying burying_type, params string[] action_name)

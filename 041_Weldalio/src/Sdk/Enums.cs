@@ -126,6 +126,7 @@ namespace Weldalio.Sdk
         UnExpose = 4,
         // The A/H panel's name for the action of a click or hover on its button (Ruling 3).
         Button = action,
+        IID_None = None,
     }
 
     public enum BratenorInputDevice
@@ -179,6 +180,8 @@ namespace Weldalio.Sdk
         Point = mouse,
         // 058's trade-history list's name for a device it does not name (Ruling 3).
         unknown = none,
+        // The strategy board's names (049 StrategyRecommendPanle): a mouse click.
+        IID_Mouse = mouse,
     }
 
     public enum BratenorUserInput
@@ -256,6 +259,7 @@ namespace Weldalio.Sdk
         MouseHover = hover,
         // 058's trade-history list's name for a double click (Ruling 3).
         double_press = d_click,
+        IID_User = click,
     }
 
     public enum ChartGroupBarTypes

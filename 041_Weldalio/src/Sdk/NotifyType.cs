@@ -69,6 +69,9 @@ namespace Weldalio.Sdk
         /// </summary>
         NormalChoose = Normal,
         // The stock pick's name for its plain tip box.
-        BaseTips = Normal
+        BaseTips = Normal,
+        // The strategy board's names (049) for its plain tip box.
+        Simple = Normal,
+        Description = Normal
     }
 }

@@ -71,6 +71,15 @@ namespace Weldalio.Sdk.Quotes
 
         public Dictionary<Security, Dictionary<Field, FieldValue>> data { get; } = new Dictionary<Security, Dictionary<Field, FieldValue>>();
 
+        /// <summary>
+        /// The core's reply that the grids' pool data takes (ISetStockPoolDataSettable): the same rows,
+        /// each value unwrapped.
+        /// </summary>
+        public static implicit operator Weldalio.Core.RealtimeReplyData(RealtimeReplyData reply)
+        {
+            return new Weldalio.Core.RealtimeReplyData(reply.data.ToDictionary(row => row.Key, row => row.Value.ToDictionary(it => it.Key, it => it.Value.value)));
+        }
+
         public List<Field> notReplyedFields { get; }
     }
 
