@@ -35,6 +35,11 @@ namespace Weldalio.Interface
         /// </summary>
         public bool GroupSecurityIsCall { get; set; } = true;
 
+        /// <summary>
+        /// Whether the strategy's group security is bought (its ask side is the one a click takes).
+        /// </summary>
+        public bool GroupSecurityIsBuy { get; set; } = true;
+
         public Dictionary<OptionLegsFormType, List<object>> OptionLegsFormDic { get; set; } = new Dictionary<OptionLegsFormType, List<object>>();
 
         /// <summary>

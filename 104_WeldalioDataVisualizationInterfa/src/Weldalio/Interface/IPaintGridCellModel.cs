@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows;
 using Weldalio.Core;
 
@@ -27,6 +28,17 @@ namespace Weldalio.Interface
         Rect CurrentCellRect { get; set; }
 
         bool IsShowMainContractBorder { get; set; }
+
+        /// <summary>The cell's text is drawn as unavailable (an option leg the chosen strategy cannot take).</summary>
+        bool IsTextDisabled { get; set; }
+    }
+
+    /// <summary>
+    /// A grid data provider that hands out the painted cells of some columns, with each cell's security.
+    /// </summary>
+    public interface IPaintGridDataGettable
+    {
+        Dictionary<IPaintGridCellModel, Security> GetCellModels(List<Field> fieldList);
     }
 
     /// <summary>
