@@ -130,6 +130,8 @@ namespace Weldalio.Sdk
         Button = action,
         // The index page's record of a click on its right-hand tabs (076 ChinaIndexSubPage, Ruling 3).
         BiaochengMaiDain = action,
+        // 049's strategy recommendation's record of a click with no burying kind (Ruling 3).
+        IID_None = None,
     }
 
     public enum BratenorInputDevice
@@ -183,6 +185,8 @@ namespace Weldalio.Sdk
         Point = mouse,
         // 058's trade-history list's name for a device it does not name (Ruling 3).
         unknown = none,
+        // The strategy board's names (049 StrategyRecommendPanle): a mouse click.
+        IID_Mouse = mouse,
     }
 
     public enum BratenorUserInput
@@ -260,6 +264,7 @@ namespace Weldalio.Sdk
         MouseHover = hover,
         // 058's trade-history list's name for a double click (Ruling 3).
         double_press = d_click,
+        IID_User = click,
     }
 
     public enum ChartGroupBarTypes
