@@ -1,4 +1,3 @@
-using DataVisualization.Component;
 using Weldalio.Sdk;
 using Weldalio.Sdk.LineUp;
 using Weldalio.UI;

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using System.Text.Json.Serialization;
-using DataVisualization.Component;
-using DataVisualization.Interface;
 
 namespace Weldalio.Widgets.LineUp
 {

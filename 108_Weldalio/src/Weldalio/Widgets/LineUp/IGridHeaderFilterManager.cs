@@ -9,7 +9,7 @@ namespace Weldalio.Widgets.LineUp
     /// Manages the column-header filters: per-field range conditions sent as a query string, and a
     /// board filter applied to the loaded securities.
     /// </summary>
-    interface IGridHeaderFilterManager
+    public interface IGridHeaderFilterManager
     {
         void CreateFilterWindow(FrameworkElement Obj);
         void AddFilterCondition(Field field, GridRangeDataModel gridFilterData);

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Text.Json.Serialization;
-using DataVisualization.Component;
 using Weldalio.Core;
 using Weldalio.Sdk.LineUp;
 using Weldalio.Sdk.ModuleModel;
@@ -91,7 +90,7 @@ namespace Weldalio.Widgets.LineUp
                 // The scale is picked from the smaller magnitude of the two limits, so a wide
                 // range is not scaled down so far that its small end rounds to zero.
                 double segmentationValue = Math.Min(Math.Abs(chartData.MaxValue.Value), Math.Abs(chartData.MinValue.Value));
-                var DataDigits = Weldalio.Sdk.ModuleModel.DataUnitsExtension.GetValueNumberSegmentation(segmentationValue);
+                var DataDigits = Weldalio.Sdk.ModuleModel.DataUnitsExtension.GetValueNumberSegmentation(segmentationValue, Weldalio.Sdk.ModuleModel.NumberSegmentation.FourSeg);
 
                 double maxValue = chartData.MaxValue.Value;
                 maxValue = maxValue.GetValueByNumberSegmentation(DataDigits);

@@ -3,7 +3,6 @@ using System.Collections.ObjectModel;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Text.Json.Serialization;
-using DataVisualization.Component;
 using Weldalio.Core;
 using Weldalio.Sdk.LineUp;
 using Weldalio.Sdk.ModuleModel;
