@@ -70,12 +70,13 @@ namespace Weldalio.Sdk.ModuleModel
             }
             PipeName = pipeName;
             IsStarted = true;
-            new Thread(Serve) { IsBackground = true, Name = "PipeServiceHost" }.Start();
+            new Thread(() => Serve(pipeName)) { IsBackground = true, Name = "PipeServiceHost" }.Start();
         }
 
-        private void Serve()
+        // Serves until stopped or started again on another name (a start after Dispose has its own thread).
+        private void Serve(string pipeName)
         {
-            while (IsStarted)
+            while (IsStarted && PipeName == pipeName)
             {
                 var pipe = new NamedPipeServerStream(PipeName, PipeDirection.InOut, 1, PipeTransmissionMode.Byte, PipeOptions.Asynchronous);
                 _listening = pipe;
@@ -101,8 +102,7 @@ namespace Weldalio.Sdk.ModuleModel
                 }
                 finally
                 {
-                    bool wasConnected = ReferenceEquals(_pipe, pipe);
-                    _pipe = null;
+                    bool wasConnected = ReferenceEquals(Interlocked.CompareExchange(ref _pipe, null, pipe), pipe);
                     pipe.Dispose();
                     if (wasConnected)
                     {
