@@ -569,7 +569,7 @@ namespace Weldalio.DataVisualization
         /// three public events below are raised in addition to the dictionary, so a listener
         /// attached on both paths gets the event twice.
         /// </summary>
-        public void RaiseNotifyCustomizedEvent(EventType type, EventArgs e)
+        public void RaiseNotifyCustomizedEvent(EventType type, EventArgs e = null)
         {
             if (EventChartNotifyEventHandlerDic.ContainsKey(type))
                 EventChartNotifyEventHandlerDic[type]?.Invoke(type, e);

@@ -27,7 +27,7 @@ public partial class CandleChartGroup : BaseChartGroup, ICandleChartGroupGettabl
         this.ShowMainChart(btn, true, false, false, false);
     }
 
-    private void ShowMainChart(ToggleButton btn, bool isPython, bool isMyLanguage, bool isPineScript, bool isStrategyScript, bool isPattern = false)
+    private void ShowMainChart(ToggleButton btn, bool isPython = false, bool isMyLanguage = false, bool isPineScript = false, bool isStrategyScript = false, bool isPattern = false)
     {
         // Single-period charts allow at most five main indicators (the check fires once the
         // dictionary already holds more than four); multi-period charts use the configured

@@ -391,7 +391,7 @@ namespace Weldalio.DataVisualization {
                 stockName = firstItem.Value[QuoteFields.security_name] as string;
             }
 
-            return await GetData(moduleName, stockName, includeDataConfig);
+            return await GetDataToMcpServiceAsync(moduleName, stockName, includeDataConfig);
         }
 
         /// <summary>

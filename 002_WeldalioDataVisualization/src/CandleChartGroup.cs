@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Security.Authentication;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -16,6 +17,8 @@ using Weldalio.ContextImpl;
 using Weldalio.Core;
 using Weldalio.Core.Common;
 using Weldalio.Core.Interfaces;
+using Weldalio.Core.Interfaces.Interface;
+using Weldalio.Core.Interfaces.Interface.Models;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Component;
@@ -30,6 +33,7 @@ using Weldalio.Sdk.Config;
 using Weldalio.Util;
 using Newtonsoft.Json;
 using Weldalio.Sdk.ModuleModel;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.DataVisualization
 {
@@ -590,6 +594,610 @@ namespace Weldalio.DataVisualization
                 WeldalioBratenor.Current.SendActionNew(25225, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, new string[] { "个股", "图表", "K线", "恢复" });
             };
             return refreshButton;
+        }
+
+        #endregion
+    }
+
+    /// <summary>
+    /// The candle chart group's core, which no shipped partial holds: the security and its data
+    /// feed (the candle request and the intraday candle subscription), the crosshair and title,
+    /// the mouse (crosshair, dragging the candles), the arrow keys and the wheel, the charts'
+    /// calculate / bind / draw passes, and the interfaces' indicator calls.
+    /// </summary>
+    public partial class CandleChartGroup
+    {
+        private readonly List<IPushWrapper<IQuoteSubscribeData>> _candlePushes = new List<IPushWrapper<IQuoteSubscribeData>>();
+
+        public override ChartGroupBarTypes MiniChartGroupBarTypes
+        {
+            get => _MiniChartGroupBarTypes;
+            set => _MiniChartGroupBarTypes = value;
+        }
+
+        /// <summary>
+        /// A new security goes to every chart and the candle pack, and its data feed starts.
+        /// </summary>
+        public override Security Security
+        {
+            get => _security;
+            set
+            {
+                if (!DataChangeEnabled || Equals(_security, value))
+                {
+                    return;
+                }
+                _security = value;
+                foreach (Chart chart in ChartGrid.Children.OfType<Chart>())
+                {
+                    chart.security = value;
+                }
+                candlePack.security = value;
+                RaiseNotifyCustomizedEvent(EventType.CHART_GROUP_SECURITY_CHANGED, new SecurityChangedArgs(value));
+                StartDataFeed();
+            }
+        }
+
+        #region data feed
+
+        public override async void StartDataFeed()
+        {
+            if (!IsVisible || Security.IsNullOrBad(Security))
+            {
+                return;
+            }
+            var requested = Security;
+            await DoRequestAndPlot();
+            if (!Equals(requested, Security))
+            {
+                return;
+            }
+            InitCandlePush(requested);
+        }
+
+        public override void StopDataFeed()
+        {
+            CloseCandlePushes();
+            base.StopDataFeed();
+        }
+
+        /// <summary>
+        /// The candles of the group's period and rights, as many as the plot shows plus the
+        /// indicators' history, then the indicators' own data, and every chart drawn.
+        /// </summary>
+        public async Task DoRequestAndPlot()
+        {
+            var requested = Security;
+            var handler = candlePack.DataHandler;
+            handler.KlinePeriod = module_period;
+            handler.RightOpt = rightOpt;
+            candlePack.ClearData();
+            await handler.RequestCandleData(requested, handler.GetShowCount() + handler.additional_request_count, DateTime.Now);
+            if (!Equals(requested, Security))
+            {
+                return;
+            }
+            await RequestIndicatorExtraData(false);
+            if (!IsAllPlotAreaValid())
+            {
+                await ChartSizechangedComleted();
+            }
+            if (ChartHelpers.IsPlotAreaValid(candlePack.PlotAreaData))
+            {
+                CalcAllChart();
+                InitAllParameter();
+                ReplotAllChart();
+            }
+            crossLineController.CurrentDateTime = candlePack.GetLastShowTime();
+            UpdateTitleInfo();
+        }
+
+        private void InitCandlePush(Security security)
+        {
+            CloseCandlePushes();
+            var handler = candlePack.DataHandler;
+            var parameters = BaseDataHandler.DataAccessor.ParameterFactory.Candle.Create(security, handler.get_request_fields(), rightOpt.Status, handler.KlinePeriod);
+            var push = BaseDataHandler.DataAccessor.SubscribeIntradayCandle(parameters);
+            if (push == null)
+            {
+                return;
+            }
+            push.ParseDataPushed += OnCandlePushed;
+            _candlePushes.Add(push);
+        }
+
+        private void CloseCandlePushes()
+        {
+            foreach (var push in _candlePushes)
+            {
+                push.ParseDataPushed -= OnCandlePushed;
+                push.Close();
+            }
+            _candlePushes.Clear();
+        }
+
+        /// <summary>
+        /// Pushed candles of the shown security go into the cache on the UI thread and the charts
+        /// are drawn again.
+        /// </summary>
+        private void OnCandlePushed(IPushWrapper<IQuoteSubscribeData> push, IQuoteSubscribeData data)
+        {
+            Dispatcher.BeginInvoke(new Action(() =>
+            {
+                if (data?.Data == null || !data.Data.TryGetValue(Security, out var rows))
+                {
+                    return;
+                }
+                foreach (var row in rows)
+                {
+                    candlePack.DataHandler.CachePushedCandle(row);
+                }
+                CalcAllChart(true);
+                InitAllParameter(true);
+                ReplotAllChart();
+                if (IsVisible)
+                {
+                    UpdateCrossLineAndTitle(Mouse.GetPosition(ChartGrid));
+                }
+            }));
+        }
+
+        #endregion
+
+        #region charts
+
+        public override void CalcAllChart(bool isPush = false)
+        {
+            foreach (IChart chart in ChartGrid.Children.OfType<IChart>())
+            {
+                ChartBussinessDic[chart].CalcPlotData(Security, isPush);
+            }
+        }
+
+        /// <summary>
+        /// The sub-charts again, after the candle window moved (the master chart's candles are
+        /// already the new ones).
+        /// </summary>
+        private void ReCalcDeoutyChart()
+        {
+            foreach (IChart chart in ChartGrid.Children.OfType<IChart>().Where(c => !c.Equals(MasterChart)))
+            {
+                ChartBussinessDic[chart].CalcPlotData(Security, false);
+            }
+        }
+
+        public override void InitAllParameter(bool isPush = false)
+        {
+            foreach (IChart chart in ChartGrid.Children.OfType<IChart>())
+            {
+                ChartBussinessDic[chart].PlotParameterInit(isPush);
+            }
+        }
+
+        public override void ReplotAllChart()
+        {
+            foreach (IChart chart in ChartGrid.Children.OfType<IChart>())
+            {
+                chart.Replot();
+            }
+        }
+
+        /// <summary>
+        /// Intraday panes shown in the group shade their auctions again.
+        /// </summary>
+        public override void ResetAutionRectParamter()
+        {
+            foreach (var pack in ChartBussinessDic.Values.OfType<TrendBasePack>())
+            {
+                pack.SetAuctionRectParameter(Security);
+            }
+        }
+
+        protected override XAxisHandler GetXAxisHandler()
+        {
+            return candlePack.DataHandler.BaseXAxisHandler;
+        }
+
+        public override double AddCrossLineToCenter(double MouseX)
+        {
+            return candlePack.DataHandler.AddCrossLineToCenter(MouseX);
+        }
+
+        public override string ConvertXSliderFormmat(DateTime date)
+        {
+            return candlePack.DataHandler.ConvertXSliderFormmat(date);
+        }
+
+        public override void UpdateTitleInfo()
+        {
+            foreach (IChart chart in ChartGrid.Children.OfType<IChart>().Where(c => c.AsFrameworkElement().IsVisible))
+            {
+                ChartBussinessDic[chart].TitleInfoControlInit(crossLineController.CurrentDateTime);
+            }
+        }
+
+        #endregion
+
+        #region crosshair and mouse
+
+        /// <summary>
+        /// The crosshair follows the point while it is shown and inside the charts; otherwise it
+        /// hides and the title shows the newest candle.
+        /// </summary>
+        private void UpdateCrossLineAndTitle(Point point)
+        {
+            bool outRange = IsOutRange(point);
+            if (is_have_cross_line && menu_is_show_cross_line && !outRange)
+            {
+                UpdateCrossLine(point);
+            }
+            else
+            {
+                crossLineController.CurrentDateTime = candlePack.GetLastShowTime();
+                HideCrossLineAndFloat();
+            }
+            UpdateTitleInfo();
+        }
+
+        /// <summary>
+        /// The crosshair on the candle offest steps from time (the end keys: the first or last
+        /// shown), with its sliders, the titles and the host told.
+        /// </summary>
+        private void UpdateCrossLineAndTitle(int offest, DateTime time)
+        {
+            var movePoint = MasterChart.bussinessPack.GetMoveNextPoint(offest, time);
+            Point p = MasterChart.AsFrameworkElement().TranslatePoint(movePoint.Item1, crossLineController.GetMask());
+            crossLineController.ReSetLocation(p);
+            crossLineController.CurrentDateTime = movePoint.Item2;
+            var ySlider = MasterChart.bussinessPack.GetYSliderValue(movePoint.Item1);
+            crossLineController.ReSetSliderContent(ySlider[0], ySlider[1], ConvertXSliderFormmat(movePoint.Item2));
+            UpdateTitleInfo();
+            RaiseNotifyCustomizedEvent(EventType.CROSS_DATA_CHANGED, new CrossDateChangedArgs
+            {
+                time = movePoint.Item2,
+                MouseX = p.X,
+                IsOverMainChart = MasterChart.AsFrameworkElement().IsMouseOver
+            });
+        }
+
+        /// <summary>
+        /// Dragging with the left button (crosshair hidden) moves the candles by whole sticks;
+        /// otherwise the crosshair follows the mouse.
+        /// </summary>
+        public override void ChartGroup_MouseMove(object sender, MouseEventArgs e)
+        {
+            Point p = Mouse.GetPosition(ChartGrid);
+            if (_mouseButtonRecord == MouseButton.Left && e.LeftButton == MouseButtonState.Pressed && DragStartPoint.X >= 0 && !menu_is_show_cross_line)
+            {
+                var handler = candlePack.DataHandler;
+                int shift = -(int)((p.X - DragStartPoint.X) / (handler.stickWidth + handler.stickInterval));
+                if (shift != 0)
+                {
+                    isInDraging = true;
+                    DragStartPoint = p;
+                    if (candlePack.UpdateAndPlotWhenKlineMove(shift))
+                    {
+                        ReCalcDeoutyChart();
+                        InitAllParameter(false);
+                        ReplotAllChart();
+                        UpdateTitleInfo();
+                    }
+                }
+                return;
+            }
+            UpdateCrossLineAndTitle(p);
+        }
+
+        public override void ChartGroup_MouseLeave(object sender, MouseEventArgs e)
+        {
+            if (!menu_is_show_cross_line)
+            {
+                crossLineController.CurrentDateTime = candlePack.GetLastShowTime();
+                UpdateTitleInfo();
+            }
+        }
+
+        /// <summary>
+        /// A left click shows the crosshair and takes the keys.
+        /// </summary>
+        public override void ChartGroup_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            if (!is_have_cross_line)
+            {
+                return;
+            }
+            menu_is_show_cross_line = true;
+            Focus();
+        }
+
+        private void CandleChartGroup_MouseDown(object sender, MouseButtonEventArgs e)
+        {
+            _mouseButtonRecord = e.ChangedButton;
+            if (e.ChangedButton == MouseButton.Left)
+            {
+                DragStartPoint = e.GetPosition(ChartGrid);
+            }
+            RaiseNotifyCustomizedEvent(EventType.MasterChartMouseDown, e);
+        }
+
+        private void CandleChartGroup_MouseUp(object sender, MouseButtonEventArgs e)
+        {
+            _mouseButtonRecord = null;
+            RaiseNotifyCustomizedEvent(EventType.MasterChartMouseUp, e);
+        }
+
+        /// <summary>
+        /// The end of a drag: a window dragged to the first cached candle asks older ones.
+        /// </summary>
+        private async void CandleChartGroup_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
+        {
+            DragStartPoint = new Point(-1, -1);
+            if (!isInDraging)
+            {
+                return;
+            }
+            isInDraging = false;
+            var handler = candlePack.DataHandler;
+            if (handler.IndexOfFirstKlineInCache == 0 && !handler.isDataToLeftEnd)
+            {
+                await handler.RequestFrontCandleData(Security, handler.GetShowCount());
+                await RequestIndicatorExtraData(true);
+                CalcAllChart();
+                InitAllParameter();
+                ReplotAllChart();
+            }
+        }
+
+        private void CandleChartGroup_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            _lastRightButtonPressed = true;
+            RaiseNotifyCustomizedEvent(EventType.MasterChartMouseRightButtonDown, e);
+        }
+
+        private void CandleChartGroup_MouseLeave(object sender, MouseEventArgs e)
+        {
+            _mouseButtonRecord = null;
+            DragStartPoint = new Point(-1, -1);
+            RaiseNotifyCustomizedEvent(EventType.MasterChartMouseLeave, e);
+        }
+
+        /// <summary>
+        /// The arrow keys step the crosshair (Ctrl: 10, Ctrl+Alt: 30 candles; Home/End: the ends),
+        /// moving the candles when it would leave them and asking older ones at the cache's start.
+        /// </summary>
+        public override async void LeftRightKeyDown(object sender, KeyEventArgs e)
+        {
+            var (isLeft, isRight, isHome, isEnd) = GetModifiedKey(e);
+            if (!isLeft && !isRight && !isHome && !isEnd)
+            {
+                return;
+            }
+            bool wasShown = menu_is_show_cross_line;
+            if (!IsCrossLineHandled(e))
+            {
+                return;
+            }
+            e.Handled = true;
+            var (offset, step) = GetOffset(e, wasShown, isLeft, isRight, isHome, isEnd);
+            DateTime date = crossLineController.CurrentDateTime;
+            if (offset != -1 && offset != 1)
+            {
+                UpdateCrossLineAndTitle(offset, date);
+                return;
+            }
+            var points = candlePack.GetCandleData().points;
+            int index = points.FindIndex(p => p.date_time == date);
+            int target = index + offset * step;
+            if (index >= 0 && target >= 0 && target < points.Count)
+            {
+                UpdateCrossLineAndTitle(0, points[target].date_time);
+                return;
+            }
+            var handler = candlePack.DataHandler;
+            int shift = target < 0 ? target : target - points.Count + 1;
+            if (shift < 0 && handler.IndexOfFirstKlineInCache + shift < 0 && !handler.isDataToLeftEnd)
+            {
+                await handler.RequestFrontCandleData(Security, -shift + handler.additional_request_count);
+                await RequestIndicatorExtraData(true);
+            }
+            if (candlePack.UpdateAndPlotWhenKlineMove(shift))
+            {
+                ReCalcDeoutyChart();
+                InitAllParameter(false);
+                ReplotAllChart();
+            }
+            var shown = candlePack.GetCandleData().points;
+            if (shown.Count > 0)
+            {
+                UpdateCrossLineAndTitle(0, shift < 0 ? shown[0].date_time : shown[shown.Count - 1].date_time);
+            }
+        }
+
+        /// <summary>
+        /// The wheel up shows fewer, wider candles, down more, thinner ones.
+        /// </summary>
+        public override async Task ZoomChartGroup(object sender, MouseWheelEventArgs e)
+        {
+            await HandleZoomAsync(e.Delta < 0);
+        }
+
+        #endregion
+
+        #region chart events
+
+        private void CandleChartGroup_Loaded(object sender, RoutedEventArgs e)
+        {
+            RaiseNotifyCustomizedEvent(EventType.CHART_GROUP_LOADED, e);
+        }
+
+        private void CandleChartGroup_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            RaiseNotifyCustomizedEvent(EventType.VISIBLE_CHANGED, new IsVisibleChangedArgs(Convert.ToBoolean(e.NewValue)));
+        }
+
+        private void CandleChartGroup_RangeChanged()
+        {
+            RaiseNotifyCustomizedEvent(EventType.YAXIS_RANGE_CHANGE, null);
+        }
+
+        /// <summary>
+        /// A new size shows another number of candles: after a sub-chart was removed only the
+        /// drawing is bound again, after one was added its data is asked, else every chart is
+        /// calculated again.
+        /// </summary>
+        private void candleMasterChart_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            if (Security.IsNullOrBad(Security))
+            {
+                return;
+            }
+            if (isRemoveDeputyIndicator)
+            {
+                InitAllParameter();
+                ReplotAllChart();
+            }
+            else if (isAddDeputyIndicator)
+            {
+                HandleAddDeputyIndicator();
+                UpdateTitleInfo();
+            }
+            else
+            {
+                CalcAllChart();
+                InitAllParameter();
+                ReplotAllChart();
+                HandleAllIndicatorOtherRequest();
+            }
+            isRemoveDeputyIndicator = false;
+            isAddDeputyIndicator = false;
+            isAddAdditionRequestField = false;
+            RaiseNotifyCustomizedEvent(EventType.CHART_GROUP_SIZE_CHANGED, e);
+        }
+
+        /// <summary>
+        /// The rights button shows the rights chosen whenever it appears.
+        /// </summary>
+        private void ChufuquanBtn_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if ((bool)e.NewValue)
+            {
+                SetChufuquanContent();
+            }
+        }
+
+        #endregion
+        #region indicators
+
+        /// <summary>
+        /// The main-chart indicators in the visible state the ones given: those not given leave
+        /// the chart, the given ones are checked. A list for another page than the shown
+        /// security's is left alone.
+        /// </summary>
+        public void ReStoreDefaultIndicators(List<string> indicators, string pageName)
+        {
+            if (!Security.IsNullOrBad(Security) && !string.IsNullOrEmpty(pageName) && FutureHelper.GetPageNameBySecury(Security) != pageName)
+            {
+                return;
+            }
+            var wanted = new HashSet<string>(indicators ?? new List<string>());
+            foreach (var key in MainIndicatorBtnDic.Keys.Where(k => !wanted.Contains(k)).ToList())
+            {
+                RemoveMainChart(key);
+            }
+            foreach (var key in DeputyIndicatorBtnChartDic.Keys.Where(k => !wanted.Contains(k)).ToList())
+            {
+                RemoveDeputyChart(key);
+            }
+            foreach (var key in wanted)
+            {
+                var button = FindIndexBtn(key);
+                if (button != null && button.IsChecked != true)
+                {
+                    button.IsChecked = true;
+                }
+            }
+        }
+
+        public void ReloadIndicators(List<string> candleindicator, string pageName)
+        {
+            ReStoreDefaultIndicators(candleindicator, pageName);
+        }
+
+        /// <summary>
+        /// Whether a shown main-chart indicator needs data besides the candles.
+        /// </summary>
+        private bool IsUpdateCustomIndicatorAddOnFields()
+        {
+            return candlePack.currentMainIndicators.Any(i => i.IsVisible && i.IsNeedRequestOtherData);
+        }
+
+        /// <summary>
+        /// Renamed indicators keep their panes: their handlers and buttons take the new names.
+        /// </summary>
+        private void IndicatorRenameCommand_binding_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (!(e.Parameter is IndicatorRenameArgs args))
+            {
+                return;
+            }
+            var handlers = candlePack.currentMainIndicators.Cast<IndicatorsBaseDataHandler>()
+                .Concat(ChartBussinessDic.Values.OfType<BasePack>().Select(p => p.DataHandler).OfType<IndicatorsBaseDataHandler>()).ToList();
+            foreach (var pair in args.listOldNameToNewName)
+            {
+                foreach (var handler in handlers.Where(h => h.PackName == pair.Key))
+                {
+                    handler.PackName = pair.Value;
+                    handler.Display_name = pair.Value;
+                }
+                foreach (var info in AllToggleBtnList.Select(b => b.Tag).OfType<IndicatorInfo>().Where(i => i.PackName == pair.Key))
+                {
+                    info.PackName = pair.Value;
+                }
+            }
+            UpdateTitleInfo();
+        }
+
+        /// <summary>
+        /// Tells the moving-average component whether the MA main indicator is shown.
+        /// </summary>
+        private void SendKAverigeStatus()
+        {
+            RaiseNotifyCustomizedEvent(EventType.KAverageShowOrHideTypeNotify, new IsVisibleChangedArgs(MainIndicatorBtnDic.ContainsKey(IndicatorKeys.CandleMaPack)));
+        }
+
+        /// <summary>
+        /// The Python formula drawn on the main chart.
+        /// </summary>
+        public IFormulaGettable GetFormulaPack()
+        {
+            return candlePack.currentMainIndicators.OfType<CandleMainFormulaDataHandler>()
+                .FirstOrDefault(h => h._indicatorLanguageType == IndicatorLanguageType.Python);
+        }
+
+        /// <summary>
+        /// The my-language indicator on the main chart, or in a sub-chart.
+        /// </summary>
+        public IFormulaGettable GetMyLanguagePack(bool isMain)
+        {
+            if (isMain)
+            {
+                return candlePack.currentMainIndicators.OfType<CandleMainFormulaDataHandler>()
+                    .FirstOrDefault(h => h._indicatorLanguageType == IndicatorLanguageType.MyLanguage);
+            }
+            return ChartBussinessDic.Values.OfType<CandleMyLanguagePack>().FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The group's script indicators run in the editor's test mode.
+        /// </summary>
+        public void SetTestMode()
+        {
+            var handlers = candlePack.currentMainIndicators.OfType<CandleFormulaDataHandler>()
+                .Concat(ChartBussinessDic.Values.OfType<BasePack>().Select(p => p.DataHandler).OfType<CandleFormulaDataHandler>());
+            foreach (var handler in handlers)
+            {
+                handler.IsTestMode = true;
+            }
         }
 
         #endregion

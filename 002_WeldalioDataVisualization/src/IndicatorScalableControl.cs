@@ -8,6 +8,7 @@ namespace Weldalio.DataVisualization
     using Weldalio.DataVisualization.Component;
     using Weldalio.DataVisualization.Interface;
     using Weldalio.Sdk;
+    using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
     using Weldalio.Sdk.Controls;
     using Weldalio.Sdk.Tip;
     using Weldalio.UI;
