@@ -70,5 +70,9 @@ namespace Weldalio.Core
     Normal = Exclude,
     FuQuan = Forward,
     Opened = Forward,
+    // The candle chart group's rights menu (wave 15).
+    NoneRight = Exclude,
+    FrontRight = Forward,
+    BackRight = Backward,
   }
 }

@@ -7,5 +7,7 @@ namespace Weldalio.DataVisualization.Interface
         /// </summary>
         HideCourierWindow,
         CourierClosedForFirstTime,
+        // The chart group's Esc closes the courier window (wave 15): next free.
+        CloseCourierWindow,
     }
 }

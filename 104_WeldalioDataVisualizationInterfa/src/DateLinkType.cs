@@ -10,5 +10,7 @@ namespace Weldalio.DataVisualization.Interface
         /// </summary>
         DatePoint,
         DateRange,
+        // The candle chart group's link after a zoom (wave 15): next free.
+        ZoomIn,
     }
 }

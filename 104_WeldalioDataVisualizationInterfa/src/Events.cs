@@ -126,7 +126,7 @@ namespace Weldalio.DataVisualization.Interface
 
         public FrameworkElement Element { get; set; }
 
-        public CourierEventArgs(CourierEventType eventType, FrameworkElement element)
+        public CourierEventArgs(CourierEventType eventType, FrameworkElement element = null)
         {
             this.EventType = eventType;
             this.Element = element;

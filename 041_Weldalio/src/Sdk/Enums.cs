@@ -126,6 +126,9 @@ namespace Weldalio.Sdk
         Visit = show,
         // 108's futures trade history's record of its tool leaving the view (Ruling 3: next free number).
         UnExpose = 4,
+        // The candle chart group's names (wave 15): NONE is None; Args, an indicator pane opened by its arguments, next free.
+        NONE = None,
+        Args = 5,
         // The A/H panel's name for the action of a click or hover on its button (Ruling 3).
         Button = action,
         // The index page's record of a click on its right-hand tabs (076 ChinaIndexSubPage, Ruling 3).
@@ -171,6 +174,9 @@ namespace Weldalio.Sdk
         ClickButton = mouse,
         // The title bar's device for actions the program starts itself (Ruling 3: next free number).
         CONSOLE = 5,
+        // The candle chart group's names (wave 15): NONE is none; System, the program itself (an indicator pane it opens), next free.
+        NONE = none,
+        System = 6,
         // The ranking integration's names for the mouse and the keyboard (076 RankingIntegration).
         COMPUTER_MOUSE = mouse,
         COMPUTER_KEYBOARD = keyborad,
@@ -254,6 +260,8 @@ namespace Weldalio.Sdk
         // The security grid's names: a key let go, a button clicked (Ruling 3: a click for the button; next free for the key).
         Button_Click = click,
         KeyUp = 11,
+        // The candle chart group's name for an action the program takes itself (wave 15): next free.
+        System = 12,
         // The quotation page's names: a hot key pressed, the mouse wheel turned (Ruling 3).
         hotkey = SHORTCUT_BUTTON,
         wheel = roll,
@@ -298,6 +306,8 @@ namespace Weldalio.Sdk
         Usa,
         UsaIndustry,
         main_chart,
+        // The chart groups' name for a group on the multi-period page (wave 15): its bar.
+        MutilPeriod = MultiPeriodMini,
         risk,
         wave,
         // The popup chart of 108's futures-chain boxes (PlotRectangle): next free.
@@ -365,6 +375,8 @@ namespace Weldalio.Sdk
         TradeLock,
         // Named by 108's futures best bid/ask panel (open the order helper at a clicked price); next free.
         Create,
+        // The chart group's draw-line order opens the price order box (wave 15).
+        PriceOrder = ShowPriceOederBox,
     }
 
     public enum ConvertMethod
@@ -432,6 +444,8 @@ namespace Weldalio.Sdk
         FundChanged,
         // Named by 108's futures best bid/ask panel (the financial futures order helper); next free.
         金融期货下单助手,
+        // The chart group's draw-line order (画线下单, wave 15): next free.
+        ConditionOrder,
     }
 
     /// <summary>

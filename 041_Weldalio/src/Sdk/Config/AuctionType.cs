@@ -29,5 +29,7 @@ namespace Weldalio.Sdk.Config
         auto = Auto,
         enable = Visable,
         disable = Hidden,
+        // The super-trade pack's name for the auction shown (wave 15).
+        Open = Visable,
     }
 }

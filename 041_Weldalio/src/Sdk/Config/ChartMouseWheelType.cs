@@ -12,6 +12,9 @@ namespace Weldalio.Sdk.Config
         /// <summary>
         /// 鼠标滚轮组合Ctrl键
         /// </summary>
-        CtrlMouseWheel
+        CtrlMouseWheel,
+        // The chart groups' names for the zoom gesture (wave 15): the plain wheel, Ctrl and the wheel.
+        PureWheelForZoom = MouseWheel,
+        AltWheelForZoom = CtrlMouseWheel
     }
 }
