@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
+using Weldalio.Table;
 using Weldalio.Core;
 using static Weldalio.Core.Periods;
 using Weldalio.Sdk;

@@ -595,7 +595,7 @@ namespace Weldalio.DataVisualization
             return packInfosList.Any(f => f.PackName.Equals(packName)) || yhbFileList.Any(f => f.PackName.Equals(packName));
         }
 
-        private bool CheckCustomIndicatorIsExist(string indicatorName,bool isMain,bool isPython,bool isMyLanguage)
+        private bool CheckCustomIndicatorIsExist(string indicatorName,bool isMain,bool isPython,bool isMyLanguage = false)
         {
             if (isPython)
             {

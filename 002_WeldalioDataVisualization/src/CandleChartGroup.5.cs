@@ -358,7 +358,7 @@ namespace Weldalio.DataVisualization {
 
             // Hidden groups keep the setting and skip the redraw.
             if (IsVisible) {
-                ZoomWithReplot(isFromUser: true);
+                ZoomWithReplot(true);
             }
         }
 

@@ -38,7 +38,7 @@ namespace Weldalio.DataVisualization
         public string EditorPythonCode { get; set; } = "";
         public string ComponentName { get; set; } = "策略";
 
-        public CandleMainFormulaDataHandler(ICandleInnerDataProvider candleDataHandler, string packKey, string packName, IndicatorLanguageType indicatorLanguageType, string parserInstanceUniqueName)
+        public CandleMainFormulaDataHandler(ICandleInnerDataProvider candleDataHandler, string packKey, string packName, IndicatorLanguageType indicatorLanguageType, string parserInstanceUniqueName = null)
             : base(candleDataHandler, packKey, packName, parserInstanceUniqueName, indicatorLanguageType)  
         {
             PackKey = packKey;

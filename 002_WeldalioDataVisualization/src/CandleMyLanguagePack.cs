@@ -141,7 +141,7 @@ namespace Weldalio.DataVisualization
         /// The order matters: IsSystem and the handler must exist before LoadSourceCode, which
         /// reads both through Params and ExtraYAxisParams.
         /// </summary>
-        public CandleMyLanguagePack(string key, string name, ICandleInnerDataProvider candleDataProvider, bool is_system, string instanceParserUniqueName, bool needSetDiplayName)
+        public CandleMyLanguagePack(string key, string name, ICandleInnerDataProvider candleDataProvider, bool is_system, string instanceParserUniqueName, bool needSetDiplayName = false)
         {
             PackKey = key;
             PackName = name;

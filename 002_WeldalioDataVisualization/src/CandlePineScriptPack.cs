@@ -38,7 +38,7 @@ namespace Weldalio.DataVisualization
 
         public override void InitVisual() { }
 
-        public CandlePineScriptPack(string key, string name, ICandleInnerDataProvider candleDataProvider,bool isSystem,bool needSetDiplayName)
+        public CandlePineScriptPack(string key, string name, ICandleInnerDataProvider candleDataProvider,bool isSystem,bool needSetDiplayName = false)
         {
             PackKey = key;
             PackName = name;

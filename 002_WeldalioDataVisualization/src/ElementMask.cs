@@ -120,7 +120,7 @@ namespace Weldalio.DataVisualization
         /// <summary>
         /// Despite the name, true shows the bar and false collapses it.
         /// </summary>
-        public void HideTopTitleBar(bool isShow)
+        public void HideTopTitleBar(bool isShow = false)
         {
             _topTitleGrid.Visibility = isShow ? Visibility.Visible : Visibility.Collapsed;
         }

@@ -1,3 +1,4 @@
+using Weldalio.Table;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;

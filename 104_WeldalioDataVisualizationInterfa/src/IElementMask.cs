@@ -11,7 +11,7 @@ namespace Weldalio.DataVisualization.Interface
     {
         Canvas AsCanvas();
 
-        void HideTopTitleBar(bool isShow);
+        void HideTopTitleBar(bool isShow = false);
 
         void AddTopControl(UIElement control, Dock dock, bool IsTitle = false);
 

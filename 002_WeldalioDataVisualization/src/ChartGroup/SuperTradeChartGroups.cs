@@ -1,4 +1,5 @@
 using TradeHistoryReplyData = Weldalio.Core.TradeHistoryReplyData;
+using Weldalio.Table;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;

@@ -20,7 +20,7 @@ namespace Weldalio.Sdk
         /// Suffix precedence is .sgy, then .txt, then .py.
         /// </summary>
         public static string GetFormulaIndicatorPath(string pack_name, bool is_candle, bool is_system, bool is_mainpack, bool save_txt,
-            bool isMyLanguage, bool isStrategy)
+            bool isMyLanguage, bool isStrategy = false)
         {
             string tmppath = "\\function\\";
             if (is_candle)
