@@ -102,5 +102,7 @@ namespace Weldalio.DataVisualization.Interface
         LimitUpDownAndImportant = LimitUpAnalysisNotice,
         // 063's K-line type menu item names its component so (README, issue 26 wave 15).
         KLineTypeMenuItem = KLineType,
+        // 063's overlaid-indicator title manager names its component so (README, issue 26 wave 15).
+        OverIndicatorTitleManager = OverIndicatorTitle,
     }
 }

@@ -338,6 +338,10 @@ namespace Weldalio.DataVisualization.Interface
         public Point EndPoint { get; set; }//测量距离终点
     }
 
+    /// <summary>
+    /// A removal names only the security, a hide its texts too (063's OverIndicatorTitleManager): the texts and brush key
+    /// are optional, null where not given.
+    /// </summary>
     public class OverlapTitleArgs: ChartEventArgs
     {
         public OverlapTitleType overlapTitleType { get; }
@@ -349,7 +353,7 @@ namespace Weldalio.DataVisualization.Interface
         public List<string> titleMsg { get; }
         public string brushKey { get; }
         public bool OverlapLineHide { get; set; } = false;
-        public OverlapTitleArgs(OverlapTitleType overlapTitleType, Security security, List<string> titleMsg, string brushKey)
+        public OverlapTitleArgs(OverlapTitleType overlapTitleType, Security security, List<string> titleMsg = null, string brushKey = null)
         {
             this.overlapTitleType = overlapTitleType;
             this.security = security;
