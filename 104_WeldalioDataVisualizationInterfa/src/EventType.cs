@@ -696,10 +696,18 @@ namespace Weldalio.DataVisualization.Interface
         PlotAreaChanged,
         // 063's KLineTypeMenuItem tells its chart group the chosen candle drawing (KLineTypeChangedArgs): the next free value.
         KLineTypeChanged,
+        // 063's TrendBigTrade (the big-trade bubbles on the trend chart) waits for these: the next free values.
+        ContainerChanged,
+        VisibleChanged,
+        DarkThemeChanged,
+        None,
+        ThemeAnimationFinished,
         // Their other spelling of a held event; an alias, so it stays last.
         DataHandlerReset = DataHandlerReSet,
         // 063's components read the security change (SecurityChangedArgs) under these names (README, issue 26 wave 15).
         SecuritySet = SecurityChanged,
         ContractChanged = SecurityChanged,
+        // TrendBigTrade reads AuctionMenuItem's auction setting (AuctionSetArgs, raised as AuctionSet) under this name.
+        AuctionSettingChanged = AuctionSet,
     }
 }

@@ -17,6 +17,12 @@ namespace Weldalio.Sdk
 
         public bool IsOpenUnusualBigTrade { get; set; }
 
+        /// <summary>
+        /// The web side's grant of the unusual big trades to users without Level-2 (063's big-trade chart function and
+        /// menu item read it beside the Level-2 check). No file sets it, so it stays off and the Level-2 check decides.
+        /// </summary>
+        public bool IsWebOpenUnusualBigTrade { get; set; }
+
         /// <summary>The full-market big-trade push widget the chart grid's tools menu makes once and reuses.</summary>
         public Weldalio.Sdk.ModuleModel.Widget big_trade_waring { get; set; }
 

@@ -1,10 +1,10 @@
-using Weldalio.Api.DataProtocol;
 using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
+using Weldalio.Context.Misc;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Misc;
