@@ -85,6 +85,12 @@ namespace Weldalio.Sdk
         /// </summary>
         public double Opacity { get; set; } = 1.0;
         public bool IsShow { get; set; } = true; 
+        /// <summary>
+        /// The line's shipped visibility and colour, kept beside the user's (041's IndicatorParamters reads them for its
+        /// defaults, as IndicatorParamsInfo keeps _defaultParamValue beside ParamValue).
+        /// </summary>
+        public bool _defaultIsShow { get; set; } = true;
+        public String _defaultColorIndex { get; set; } = "0";
         public String name { get; set; } 
         /// <summary>
         /// The line's name under the form the later settings read it ("MID", "UPPER", ...).
