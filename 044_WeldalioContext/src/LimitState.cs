@@ -49,5 +49,10 @@ namespace Weldalio.Context
 				SecondContinuousAuction,
 				AfterHoursBiddingStart,
 				AfterHoursBiddingEnd,
+				// The AI context's names of the realtime states (Ruling 3: the same states).
+				Raised = Up,
+				Drop = Down,
+				Blown = Bomb,
+				Tilt = Upwarp,
 		};
 }

@@ -14,8 +14,6 @@ namespace Weldalio.Context
         {
             partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory)
             {
-                interfaceFactory?.AddInterfaceResolver<IAdRequester>(() => { return Singleton<AdRequester>.GetInstance(); });
-                interfaceFactory?.AddInterfaceResolver<ISecurityExtension>(() => { return Singleton<SecurityExtension>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IHelpers>(() => { return Singleton<Helpers>.GetInstance(); });
             }
         }

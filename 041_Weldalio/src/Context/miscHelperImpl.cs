@@ -74,6 +74,8 @@ namespace Weldalio.Context
                 interfaceFactory?.AddInterfaceResolver<ITradeDataManager>(() => { return TradeAccountManger.instance; });
                 interfaceFactory?.AddInterfaceResolver<ITradeProtocolFactory>(() => { return Singleton<Weldalio.Sdk.TradeProtocol.TradeProtocolFactory>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IRegisterHotKey>(() => { return Weldalio.Sdk.RegisterHotKey.Current; });
+                interfaceFactory?.AddInterfaceResolver<IAdRequester>(() => { return Singleton<AdRequester>.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<ISecurityExtension>(() => { return Singleton<SecurityExtension>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IBossKey>(() => { return Weldalio.Sdk.BossKey.Current; });
                 interfaceFactory?.AddInterfaceResolver<IFormulas>(() => { return Singleton<Formulas>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<IBaseSet>(() => { return BaseSet.GetInstance(); });

@@ -11,7 +11,6 @@ namespace Weldalio.ContextImpl
         partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory)
         {
             interfaceFactory.AddInterfaceResolver<ILimitStateManager>(() => Singleton<LimitStateManager>.GetInstance());
-            interfaceFactory.AddInterfaceResolver<IClientContextManager>(() => Singleton<ClientContextManager>.GetInstance());
         }
     }
 }

@@ -36,6 +36,7 @@ namespace Weldalio.ContextImpl
             interfaceFactory.AddInterfaceResolver<ISecurityBelongTo>(() => Singleton<SecurityBelongTo>.GetInstance());           
             interfaceFactory.AddInterfaceResolver<IMultiStock>(() => Singleton<MultiStock>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IStockStatusQueryService>(() => StockQueryService.GetInstance());
+            interfaceFactory.AddInterfaceResolver<IClientContextManager>(() => Singleton<ClientContextManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IClawManager>(() => Singleton<ClawManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IRecentSecurityTracker>(() => RecentSecurityTracker.GetInstance());
             // The services whose classes are not built yet register in AppBusinessImpl.Pending.cs.

@@ -395,7 +395,7 @@ namespace Weldalio.ContextImpl
 
         private static async Task<string> GetPriceLimitState(Core.Security security)
         {
-            var state = await WeldalioContextHelper.ServiceProvider.GetRequiredService<IStockStatusQueryService>().GetStockLimitState(security);
+            var state = await WeldalioContextHelper.WeldalioContext.GetInterface<IStockStatusQueryService>().GetStockLimitState(security);
             switch (state)
             {
                 case Context.LimitState.Raised:

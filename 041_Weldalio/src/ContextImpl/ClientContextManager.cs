@@ -11,92 +11,26 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using Weldalio.Context;
-using Weldalio.Context.Interface.Calendar;
-using Weldalio.Context.Interface.Chart;
-using Weldalio.Context.Interface.Context.Information;
-using Weldalio.Context.Interface.Context.Workspace.Favorites.StockList;
-using Weldalio.Context.Interface.Data;
-using Weldalio.Context.Interface.Info;
-using Weldalio.Context.Interface.Info.DataAccessor;
-using Weldalio.Context.Interface.Layout;
-using Weldalio.Context.Interface.Market;
-using Weldalio.Context.Interface.Mcp;
 using Weldalio.Context.Interface.MCP;
-using Weldalio.Context.Interface.MCP.DataModel;
-using Weldalio.Context.Interface.Money;
-using Weldalio.Context.Interface.News;
-using Weldalio.Context.Interface.News.LiveRoomHandle;
-using Weldalio.Context.Interface.News.LiveRoomHandle.Enum;
-using Weldalio.Context.Interface.Popup;
-using Weldalio.Context.Interface.Recommendation;
-using Weldalio.Context.Interface.Security;
-using Weldalio.Context.Interface.Settings;
-using Weldalio.Context.Interface.Thread;
-using Weldalio.Context.Interface.Utilities.Models;
-using Weldalio.Context.Interface.UGC;
-using Weldalio.Context.Interface.Widgets.FileReader;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Ipc.SigninValidator.Data;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
-using Weldalio.Sdk.Imitation;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.ModuleModel.Html;
-using Weldalio.Sdk.ModuleModel.Pages;
 using Weldalio.Sdk.Quotes;
-using Weldalio.Sdk.Security;
-using Weldalio.Sdk.Utility;
 using Weldalio.Util;
 using Newtonsoft.Json;
 using Microsoft.Extensions.Primitives;
 using Newtonsoft.Json.Linq;
 
-using avalon = Weldalio.Context.Interface.Info.Avalon;
-using landStar = Weldalio.Context.Interface.Info.LandStar;
-using streamline = Weldalio.Context.Interface.Info.Streamline;
-using Institution = Weldalio.Context.Interface.Info.Avalon.Institution;
 using Microsoft.Extensions.Caching.Memory;
-using Weldalio.Context.Interface.Hotspot;
-using Weldalio.Context.Interface.Theme;
-using Weldalio.Context.Interface.Widgets.ModuleManager;
-using Weldalio.Context.Interface.Feedback;
-using Weldalio.Context.Interface.Widgets.NoticeCenter;
-using Weldalio.Widget.Agreement;
-using Weldalio.Context.Interface.InnerNotice;
-using Weldalio.Context.Interface.Tigerpaw;
 using System.Security.Cryptography;
-using Weldalio.Context.Interface.Adventurer;
-using Weldalio.Context.Interface.Widgets.NewsDetailPushDescription;
-using Weldalio.Context.Interface.Hexagon;
 using Weldalio.Api.Quotes;
 using Newtonsoft.Json.Converters;
-using SecurityNewsState = Weldalio.Context.Interface.Context.Information.SecurityNewsState;
-using MessageCenter;
-using Weldalio.Context.Interface.Widgets.NotificationBoardState;
-using Weldalio.Sdk.News;
-using Weldalio.Context.Interface.SectorCharts;
-using News = Weldalio.DataModel.Business.News;
 using System.IO;
-using Weldalio.Context.Interface.GmAgent;
-using Weldalio.Widget.GlobalSearch.WidgetContent.SearchArea;
-using Weldalio.Core.Web;
-using Weldalio.Widget.GmAgent;
-using Weldalio.AppContext.Service;
-using Weldalio.CloudDriveService.Service.Models;
-using Weldalio.AppContext;
-using Weldalio.Context.Interface.Module;
-using Weldalio.Context.Interface.Model;
-using Weldalio.Widget.DappContainer.HandleData;
-using Weldalio.Widget.DappContainer;
-using Weldalio.DesktopApp.UIComponent.UnifiedControl.ToolTip;
-using Weldalio.Sdk.News.Model;
 using Security = Weldalio.Core.Security;
 using Weldalio.Core.Interfaces;
-using Weldalio.Core.Protocols.Quotes;
-using Weldalio.Core.Protocols.Leader;
-using Weldalio.Core.Protocols.Board;
 
 
 namespace Weldalio.ContextImpl;
@@ -427,7 +361,7 @@ public class ClientContextManager : Singleton<ClientContextManager>, IClientCont
         StringBuilder stringBuilder = new StringBuilder();
         stringBuilder.Append("所属行业:[" + await GetBlongIndustry(security) + "], 所属板块: [");
         bool isAdd = false;
-        List<IBlockBlongTo> blongToIndexList = await Sdk.WeldalioContextHelper.WeldalioContext.GetInterface<ISecurityBelongTo>().GetBlongToIndexAsync(security);
+        List<IBlockBlongTo> blongToIndexList = (await Sdk.WeldalioContextHelper.WeldalioContext.GetInterface<ISecurityBelongTo>().GetBlongToIndexAsync(security)).ToList();
         foreach (var block in blongToIndexList)
         {
             if (isAdd)
@@ -514,7 +448,7 @@ public class ClientContextManager : Singleton<ClientContextManager>, IClientCont
 
         // The request goes out under the mapped market, but the result is looked up under the
         // unmapped security.
-        var reply = await Sdk.NewProtocol.DataCenter.RequestRealTimeV2WithCache(securities: new List<Security> { GetTargetSecurity(security) }, fields: fields);
+        var reply = await Sdk.NewProtocol.DataCenter.RequestRealTimeV2WithCache(securities: new List<Security> { GetTargetSecurity(security) }, reqFields: fields);
         var replyData = new RealtimeReplyDataWithCache(reply, new List<Security> { GetTargetSecurity(security) }, fields);
         if (replyData.Data.TryGetValue(security, out var data))
         {
@@ -575,7 +509,7 @@ public class ClientContextManager : Singleton<ClientContextManager>, IClientCont
     {
         try
         {
-            var dataTable = await Sdk.NewsCenter.Instanse.RequestNews(InfoType.StockNews, security: security, infoType: Weldalio.Sdk.NewsRequestType.FirstRequest, topMax: "0");
+            var dataTable = await Sdk.NewsCenter.Instanse.RequestNews(InfoType.stock_info, security, Weldalio.Sdk.NewsRequestType.FirstRequest);
             var news = ConvertNewsData(dataTable, 5);
             var result = JsonSerializer.Serialize(news, _jsonOptions);
             return result;
@@ -629,7 +563,7 @@ public class ClientContextManager : Singleton<ClientContextManager>, IClientCont
     {
         try
         {
-            var dataTable = await Sdk.NewsCenter.Instanse.RequestNews(InfoType.StockNotice, security: security, infoType: Weldalio.Sdk.NewsRequestType.FirstRequest, topMax: "0");
+            var dataTable = await Sdk.NewsCenter.Instanse.RequestNews(InfoType.announcement, security, Weldalio.Sdk.NewsRequestType.FirstRequest);
             var news = ConvertNewsData(dataTable, 5);
             var result = JsonSerializer.Serialize(news, _jsonOptions);
             return result;
@@ -647,7 +581,7 @@ public class ClientContextManager : Singleton<ClientContextManager>, IClientCont
     {
         try
         {
-            var dataTable = await Sdk.NewsCenter.Instanse.RequestNews(InfoType.StockNotice, security: security, infoType: Weldalio.Sdk.NewsRequestType.FirstRequest, topMax: "0");
+            var dataTable = await Sdk.NewsCenter.Instanse.RequestNews(InfoType.announcement, security, Weldalio.Sdk.NewsRequestType.FirstRequest);
             var news = ConvertNewsData(dataTable, 5);
             var result = JsonSerializer.Serialize(news, _jsonOptions);
             return result;

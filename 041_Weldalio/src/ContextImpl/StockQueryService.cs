@@ -23,6 +23,8 @@ namespace Weldalio.ContextImpl
         private IDataAccessor DataAccessor { get; } = WeldalioContextHelper.DataAccessor;
         private IWeldalioContext WeldalioContext { get; } = WeldalioContextHelper.WeldalioContext;
 
+        public Task<Weldalio.Context.LimitState> GetStockLimitState(Weldalio.Core.Security security) => Helpers.GetRealtimeLimitState(security);
+
         /// <summary>
         /// 盘中状态查询
         /// </summary>

@@ -20,5 +20,8 @@ namespace Weldalio.Sdk
         /// next and prev are counts of trading days to fetch after and before the given date.
         /// </summary>
         Task<IReadOnlyList<DateTime>> GetTradeDaysAsync(Security security, DateTime dateTime, long next, long prev);
+
+        /// <summary>The security's price-limit state now (the AI context's market state).</summary>
+        Task<Weldalio.Context.LimitState> GetStockLimitState(Security security);
     }
 }

@@ -8,31 +8,31 @@ namespace Weldalio.Context.Misc
     class AdRequester : Util.Singleton<AdRequester>, IAdRequester
 #pragma warning restore BitHound_Framework__AnonymousClassDeclaration // Class is instantiated more than once
     {
-        public string GetL2Url() => Sdk.AdRequester.GetInstance().get_l2_url();
+        public string GetL2Url() => global::Weldalio.Common.AdRequester.GetInstance().get_l2_url();
 
         /// <summary>
         /// The function argument is passed through as given to select the payment link.
         /// </summary>
-        public string GetUrlToPay(string function) => Sdk.AdRequester.GetInstance().get_url_to_pay(function);
+        public string GetUrlToPay(string function) => global::Weldalio.Common.AdRequester.GetInstance().get_url_to_pay(function);
 
         public System.Threading.Tasks.Task InitAdLink()
         {
-            return Sdk.AdRequester.GetInstance().InitAdLink();
+            return global::Weldalio.Common.AdRequester.GetInstance().InitAdLink();
         }
 
         public System.Threading.Tasks.Task InitQuitData()
         {
-            return Sdk.AdRequester.GetInstance().InitQuitData();
+            return global::Weldalio.Common.AdRequester.GetInstance().InitQuitData();
         }
 
         public System.Threading.Tasks.Task RefreshControlAccess()
         {
-            return Sdk.AdRequester.GetInstance().RefreshControlAccess();
+            return global::Weldalio.Common.AdRequester.GetInstance().RefreshControlAccess();
         }
 
         public void ShowOpenAccountWindow()
         {
-            Sdk.AdRequester.ShowOpenAccountWindow();
+            global::Weldalio.Common.AdRequester.ShowOpenAccountWindow();
         }
 
         /// <summary>
@@ -40,7 +40,7 @@ namespace Weldalio.Context.Misc
         /// </summary>
         public System.Windows.Window ShowOperationWindow(string key, string url, bool bFixedTitle = false)
         {
-            return Sdk.AdRequester.show_operation_window(key, url, bFixedTitle);
+            return global::Weldalio.Common.AdRequester.show_operation_window(key, url, bFixedTitle);
         }
     }
 }

@@ -20,7 +20,7 @@ using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
 
 namespace Weldalio.Common
 {
-    public class AdRequester : Singleton<AdRequester>
+    public partial class AdRequester : Singleton<AdRequester>
     {
         private static object supertrans_locker = new object( );
         public string L2_intro = "https://product.broker.example/l2/index.html?bfid=weldalio_per.level2";

@@ -1,0 +1,30 @@
+using System.Threading.Tasks;
+
+namespace Weldalio.Common
+{
+    /// <summary>
+    /// STAND-IN (the guide: ad services are not rebuilt and get a plain stand-in). The ad links, the
+    /// quit dialog's ads and the control switches come from the ad and operations service, which is
+    /// not rebuilt here and whose addresses for these lists no file gives: each load answers no ad
+    /// (nothing is added) and writes that to the log. The open-account page is 016's stand-in.
+    /// </summary>
+    public partial class AdRequester
+    {
+        public Task InitAdLink() => NoAdService("ad links");
+
+        public Task InitQuitData() => NoAdService("quit dialog ads");
+
+        public Task RefreshControlAccess() => NoAdService("control switches");
+
+        public static void ShowOpenAccountWindow()
+        {
+            Weldalio.CompositeControl.TradeAccountMenu.ShowOpenAccountWindow();
+        }
+
+        private static Task NoAdService(string what)
+        {
+            Weldalio.Core.Protocols.Logger.Info("[AdRequester] " + what + " asked: the ad service is a stand-in, no ad");
+            return Task.CompletedTask;
+        }
+    }
+}
