@@ -28,6 +28,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using SecurityAppId = Weldalio.Sdk.ContentSecurity.SecurityAppId;
 
 namespace Weldalio.NanoApps.LegacyPages
 {

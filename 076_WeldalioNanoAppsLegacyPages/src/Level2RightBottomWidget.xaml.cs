@@ -7,6 +7,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using Weldalio.Core;
 using Weldalio.Sdk;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
@@ -67,7 +68,7 @@ namespace Weldalio.NanoApps.LegacyPages
 
             this.finance_nav = ModuleHost.CreateWidget(WidgetKeys.SecurityBriefBoard);
             finance_nav.CastGroup = WidgetGroups.InLayout;
-            ((finance_nav as i_mode_settable)).mode = BriefBoardType.Finance;
+            ((finance_nav as i_mode_settable)).mode = brief_board_mode_type.finance;
             ModuleDictionary[WidgetKeys.SecurityBriefBoard.ToString()] = finance_nav;
             finance_nav.VerticalAlignment = VerticalAlignment.Stretch;
 
@@ -103,7 +104,7 @@ namespace Weldalio.NanoApps.LegacyPages
                     }
                     catch (Exception error)
                     {
-                        Protocols.Logger.Error("transaction_and_captal_tab_Loaded:" + error.Message, true);
+                        Weldalio.Core.Protocols.Logger.Error("transaction_and_captal_tab_Loaded:" + error.Message, true);
                     }
                 }
             };
@@ -358,16 +359,16 @@ namespace Weldalio.NanoApps.LegacyPages
                 if (ModuleDictionary.ContainsKey(moduleinfo.ModuleKey) && !moduleinfo.isVisible)
                 {
                     var obj = ModuleDictionary[moduleinfo.ModuleKey] as ISecuritySettable;
-                    if (obj != null && !obj.security.Equals(_value))
+                    if (obj != null && !obj.Security.Equals(_value))
                     {
-                        obj.security = _value;
+                        obj.Security = _value;
                     }
                 }
             }
         }
 
         public Security _security = Security.BadSecurity;
-        public Security security
+        public Security Security
         {
             get { return _security; }
             set
@@ -403,7 +404,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 }
                 catch (Exception ex)
                 {
-                    Protocols.Logger.Error("Level2RightBottomWidget.Security:" + ex.Message, true);
+                    Weldalio.Core.Protocols.Logger.Error("Level2RightBottomWidget.Security:" + ex.Message, true);
                     return;
                 }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Context;
@@ -65,6 +66,17 @@ namespace Weldalio.NanoApps.LegacyPages
                 return tabs;
             }
         }
+
+        /// <summary>
+        /// The most tabs the add button makes room for; 0 sets no limit.
+        /// </summary>
+        public int MaxTabCount { get; set; }
+
+        /// <summary>
+        /// The check a renamed tab's new name passes before it is kept (the tab and the name); a
+        /// refused name gives the tab its former one back.
+        /// </summary>
+        public Func<FrameworkElement, string, Task<bool>> CheckBefore { get; set; }
 
         public event EventHandler<DragTabItemEventArgs> OnAddItem;
         public event EventHandler<DragTabItemEventArgs> OnRemoveItem;
@@ -481,6 +493,8 @@ namespace Weldalio.NanoApps.LegacyPages
 
         protected override void AddItemCommand_OnExecute(object sender, EventArgs e)
         {
+            if (MaxTabCount > 0 && Items.Count >= MaxTabCount)
+                return;
             var name = "新建标签";
             // Makes the default header unique by bumping a trailing number: "name", "name1",
             // "name2" and so on.
@@ -561,8 +575,13 @@ namespace Weldalio.NanoApps.LegacyPages
             SaveSerializedData();
         }
 
-        private void SaveableDragTabWrapping_OnRenameItem(TabItem tabItem)
+        private async void SaveableDragTabWrapping_OnRenameItem(TabItem tabItem)
         {
+            if (CheckBefore != null && tabItem is SaveableDragTabItem renamed && !await CheckBefore(renamed, renamed.Header.ToString()))
+            {
+                renamed.Header = renamed.FullName;
+                return;
+            }
             var args = new DragTabItemEventArgs(tabItem);
             CallHandle(OnRenameItem, args);
             if (tabItem is SaveableDragTabItem item)

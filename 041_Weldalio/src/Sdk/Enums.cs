@@ -62,6 +62,8 @@ namespace Weldalio.Sdk
         UnlistedStock = 5,
         NewBoradType = 6,
         KZZRightBoard = 7,
+        // 076's level-2 Hong Kong page's boards (Ruling 3: the next free number).
+        KeyboardToHongkongJJL2 = 8,
     }
 
     public enum BsHistoryRepairSource
@@ -128,6 +130,8 @@ namespace Weldalio.Sdk
         Button = action,
         // The index page's record of a click on its right-hand tabs (076 ChinaIndexSubPage, Ruling 3).
         BiaochengMaiDain = action,
+        // The level-2 bottom tabs' record of a click on their buttons (076 Level2RightBottomWidget, Ruling 3).
+        ClickButton = action,
     }
 
     public enum BratenorInputDevice

@@ -589,6 +589,12 @@ namespace Weldalio.Sdk.ModuleModel
 		RedOrGreen = CompareBaseValue,
 		// The flash-news items' stock tags: their rise rate's text coloured by its sign (Ruling 3: the held rule).
 		ColoredText = CompareBaseValue,
+		// The older names 076's level-2 Hong Kong page gives its brief boards: a fixed plain colour and green are the held
+		// ones; bold and orange have none (next free).
+		Stable = Normal,
+		Green = green,
+		Bold = 90,
+		Orange = 91,
 	}
 	
 	/// <summary>
@@ -844,5 +850,14 @@ namespace Weldalio.Sdk.ModuleModel
 		RiseRate = 155,
 		Stop = 156,
 		FullCode = 157,
+		// The older names 076's level-2 Hong Kong page gives its brief boards: plain, two decimals, a number, a percentage
+		// and hundred millions are the held forms; the extended percentage and the board name have none (next free).
+		FMT_NORMAL = Normal,
+		FMT_DATA_2 = precise,
+		FMT_DEC = number,
+		FMT_PERCENT = percentage,
+		FMT_BILLION = Hundred_million_Format,
+		FMT_PERCENT_EX = 158,
+		FMT_BOARD = 159,
 	}
 }

@@ -53,5 +53,7 @@ namespace Weldalio.Sdk.ContentSecurity
         // The discovery's app rename (the application name app), and its added web address (next free).
         QuickLaunch = DiscoverApplicationName,
         Discovery_Search = 383,
+        // The quotation page's handicap tabs check their new names under this name: the custom tab name scene.
+        Advice = CustomTabName,
     }
 }
