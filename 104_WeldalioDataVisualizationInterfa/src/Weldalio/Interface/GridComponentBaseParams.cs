@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Weldalio.Sdk.FuturePro;
 
 namespace Weldalio.Interface
@@ -29,5 +30,14 @@ namespace Weldalio.Interface
         public WatchListType CurrentSelfStockShowType { get; set; }
 
         public bool IsReplaceList { get; set; } = true;
+    }
+
+    /// <summary>
+    /// The settings of a component that acts on some columns only (the option grids' bid/ask click): the fields
+    /// whose cells it handles.
+    /// </summary>
+    public class FieldAssociatedComponentParam : GridComponentBaseParams
+    {
+        public HashSet<Weldalio.Core.Field> SupportFieldList { get; set; }
     }
 }
