@@ -102,6 +102,8 @@ namespace Weldalio.Sdk
         button = action,
         // The stock warn's name for the click on a system icon (Ruling 3: the action of a click).
         ClickSystemDefinedIcon = action,
+        // 063's K-line type menu's name for the choice of a drawing (Ruling 3: the action of a click).
+        Wan = action,
         // The chart grid's names for the plain action of a menu choice (Ruling 3).
         SYSMENU = action,
         Normal = action,
@@ -126,6 +128,10 @@ namespace Weldalio.Sdk
         UnExpose = 4,
         // The A/H panel's name for the action of a click or hover on its button (Ruling 3).
         Button = action,
+        // The index page's record of a click on its right-hand tabs (076 ChinaIndexSubPage, Ruling 3).
+        BiaochengMaiDain = action,
+        // 049's strategy recommendation's record of a click with no burying kind (Ruling 3).
+        IID_None = None,
     }
 
     public enum BratenorInputDevice
@@ -179,6 +185,8 @@ namespace Weldalio.Sdk
         Point = mouse,
         // 058's trade-history list's name for a device it does not name (Ruling 3).
         unknown = none,
+        // The strategy board's names (049 StrategyRecommendPanle): a mouse click.
+        IID_Mouse = mouse,
     }
 
     public enum BratenorUserInput
@@ -256,6 +264,7 @@ namespace Weldalio.Sdk
         MouseHover = hover,
         // 058's trade-history list's name for a double click (Ruling 3).
         double_press = d_click,
+        IID_User = click,
     }
 
     public enum ChartGroupBarTypes
@@ -658,6 +667,10 @@ namespace Weldalio.Sdk
         SecurityHqbGrid, Stock, WencaiFormula, abnormalstock, store_block,
         // The limit-up pools' boards (the limit-up list, consecutive boards, limit-down, sprint, opened boards; next free).
         涨停列表, 连板池, 跌停板, 涨停冲刺, 开板池,
+        // The older board_type names that had no board here, so that each maps by its name (GridIdentity; Ruling 3: next free).
+        selfstock_type2, selfstock_type3, selfstock_type4, selfstock_type5, OptionWatch, market_b, market_c,
+        // The header schemes' boards of those names (041 GridHeaderSchemeManager; Ruling 3: next free).
+        watchlist_type, futures_stock_type_tl, commodityindex_futures, contract_index_futures, option_rank_type, diy_arbitrage_type,
         None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,
