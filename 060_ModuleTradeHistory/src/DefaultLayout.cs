@@ -21,6 +21,9 @@ using TradeHistoryReplyData = Weldalio.Sdk.Quotes.TradeHistoryReplyData;
 using Theme = Weldalio.UI.Theme;
 using Weldalio.Sdk.Misc;
 using Module.BigTradeHistory;
+using Weldalio.DataModel.Business;
+using Weldalio.UI.Controls;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Module.TradeHistory
 {
@@ -88,7 +91,7 @@ namespace Module.TradeHistory
             ThemeFontSizeEventMananger.AddListener(Theme.current, this);
             this.Loaded += (_, e) =>
             {
-                var test = OS.make_formatted_text(TestStr, Brushes.White, FontSize);
+                var test = OS.make_formatted_text(TestStr, Brushes.White, TextElement.GetFontSize(this));
                 // The row height follows the rendered height of a four-glyph sample string plus 2
                 // pixels of margin. It is recomputed when the theme font size changes.
                 row_height = test.Height + 2;
@@ -133,7 +136,7 @@ namespace Module.TradeHistory
                 if (value == _security) return;
                 _security = value;
 
-                set_operation(_security.market.IsOneOfShanghaiShenzhenStockA);
+                set_operation(_security.Market.IsOneOfShanghaiShenzhenStockA());
                 operation.security = value;
 
                 if (_IsDataFromSuperTradeCache)
@@ -145,13 +148,13 @@ namespace Module.TradeHistory
                 _data_grid.UnselectAll();
                 if (DataService.Current.auth_info.IsServicePermission(36, 1))
                 {
-                    _is_show_bids_count = _security.market.IsOneOfShanghaiShenzhenStockA || _security.market.IsOneOf(Markets.ShanghaiFund, Markets.ShenzhenFund) || _security.market.IsOneOfStockB || _security.market.IsOneofBonds;
+                    _is_show_bids_count = _security.Market.IsOneOfShanghaiShenzhenStockA() || _security.Market.IsOneOf(Markets.ShanghaiFund, Markets.ShenzhenFund) || _security.Market.IsOneOfStockB() || _security.Market.IsOneofBonds();
                 }
                 else
                 {
-                    _is_show_bids_count = _security.market.IsOneOf(Markets.ShenzhenStockA, Markets.ShanghaiFund, Markets.ShenzhenFund, Markets.ShanghaiBond, Markets.ShenzhenBond, Markets.ShanghaiStockB, Markets.ShenzhenStockB);
+                    _is_show_bids_count = _security.Market.IsOneOf(Markets.ShenzhenStockA, Markets.ShanghaiFund, Markets.ShenzhenFund, Markets.ShanghaiBond, Markets.ShenzhenBond, Markets.ShanghaiStockB, Markets.ShenzhenStockB);
                 }
-                _is_show_count = _security.market.IsOneOf(Markets.BasicForeignExchange, Markets.ReverseForeignExchange, Markets.CrossForeignExchange);
+                _is_show_count = _security.Market.IsOneOf(Markets.BasicForeignExchange, Markets.ReverseForeignExchange, Markets.CrossForeignExchange);
                 Tipborder.Visibility = Visibility.Collapsed;
                 if (!IsVisible) return;
                 ResizeColumnWidth();
@@ -223,7 +226,7 @@ namespace Module.TradeHistory
                 var time = info.Key;
                 var ts = (int)time.to_timestamp();
 
-                foreach (var item in ParentLayout.find_visual_children<ITradeTimeSettable>())
+                foreach (var item in Helpers.find_visual_children<ITradeTimeSettable>(ParentLayout))
                 {
                     if (item is IGroupable)
                     {
@@ -247,7 +250,7 @@ namespace Module.TradeHistory
                 // the selection, so the change is not echoed back in a loop.
                 if (_IsDataFromSuperTradeCache && !UnNotifyCurTime && _CurTime.Year > 1970 && _CurTime != time)
                 {
-                    var pcollection = this.get_nearest_parent_with_type<ITradeCollection>();
+                    var pcollection = Helpers.get_nearest_parent_with_type<ITradeCollection>(this);
                     if (pcollection != null)
                     {
                         foreach (var inf in pcollection.TradeInterfaces)
@@ -684,7 +687,7 @@ namespace Module.TradeHistory
             }
             // For spot markets, the height is taken from the whole widget minus 27 rather than
             // from the grid.
-            if (security.market.IsSpot)
+            if (security.Market.IsSpot())
                 height = this.ActualHeight - 27;
             RowCount = (int)(height / row_height);
             if (RowCount > 0)
@@ -883,7 +886,7 @@ namespace Module.TradeHistory
                 if (!reply_data.data.ContainsKey(_security)) return;
                 var value = reply_data.data[_security][QuoteField.prev_close].ValueAs<double>();
                 var value1 = reply_data.data[_security][QuoteField.pre_settlement].ValueAs<double>();
-                if (security.market.IsFutureOrSpot && !double.IsNaN(value1))
+                if (security.Market.IsFutureOrSpot() && !double.IsNaN(value1))
                 {
                     pre_close = value1;
                 }
@@ -893,7 +896,7 @@ namespace Module.TradeHistory
                 }
                 request_transaction_history_data();
             });
-            _price_format = "F" + _security.profile.price_decimal;
+            _price_format = "F" + _security.GetCodeDecimal();
         }
 
         private void request_transaction_history_data()
@@ -1118,23 +1121,23 @@ namespace Module.TradeHistory
                     value.Count = nVolume;
 
                     string tmp_count = string.Empty;
-                    if (_security.market == Markets.HongkongStock || _security.market == Markets.UsaNyse
-                    || _security.market == Markets.UsaAmes || _security.market == Markets.UsaNasdaqQ
-                    || _security.market == Markets.UsaNasdaqS || _security.market == Markets.HongkongStockG)
+                    if (_security.Market == Markets.HongkongStock || _security.Market == Markets.UsaNyse
+                    || _security.Market == Markets.UsaAmes || _security.Market == Markets.UsaNasdaqQ
+                    || _security.Market == Markets.UsaNasdaqS || _security.Market == Markets.HongkongStockG)
                     {
                         // For Hong Kong and US markets, volumes of 10000 or more are shown in
                         // thousands. For example, 25300 gives "25K".
                         tmp_count = nVolume < 10000 ? nVolume.ToString() : (nVolume / 1000).ToString() + "K"; ;
                     }
-                    else if (_security.market.IsFutureOrSpot)
+                    else if (_security.Market.IsFutureOrSpot())
                     {
                         tmp_count = nVolume.ToString();
                     }
                     else
                     {
-                        tmp_count = FieldTextConverter.get_volume(nVolume, security.profile.volume_unit);
+                        tmp_count = FieldTextConverter.get_volume(nVolume, security.Market.Info.ShareCountPerUnit);
                     }
-                    value.Volume = nVolume / (int)security.profile.volume_unit;
+                    value.Volume = nVolume / (int)security.Market.Info.ShareCountPerUnit;
                     value.m_count = tmp_count;
 
                     // A trade with no price shows no volume either.
@@ -1266,7 +1269,7 @@ namespace Module.TradeHistory
             {
                 // A two-letter market code is matched against the security's market text from its
                 // second character onward. On a match, all trades are cleared and requested again.
-                if (_security.market.ToString().IndexOf(market) == 1)
+                if (_security.Market.ToString().IndexOf(market) == 1)
                 {
                     ClearAllRowData();
                     RequestAllStart();
@@ -1287,7 +1290,7 @@ namespace Module.TradeHistory
                 _mode = value;
                 if (_mode == WidgetMode.Brief)
                 {
-                    FontSize = 12;
+                    TextElement.SetFontSize(this, 12);
                     _data_grid.RowHeight = DefaultLayout.BriefHeight;
                 }
             }

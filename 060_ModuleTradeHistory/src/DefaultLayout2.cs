@@ -10,6 +10,7 @@ using Weldalio.Sdk.Cache;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Core;
+using Weldalio.Common;
 using TradeHistoryReplyData = Weldalio.Sdk.Quotes.TradeHistoryReplyData;
 
 namespace Module.TradeHistory

@@ -9,12 +9,13 @@ namespace Module.LimitupGene
 {
     public class GeneField : Field
     {
+        public override string FieldUniqueID => string.Format("GeneField_{0}", FieldID);
 
-        public override bool Equals(Field other)
+        public bool Equals(Field other)
         {
             // Only the id is compared; name, colour and unit are ignored, so fields built
             // differently with the same id count as equal.
-            return (object)other != null && this.id == other.id;
+            return (object)other != null && this.FieldID == other.FieldID;
         }
 
         /// <summary>
@@ -22,7 +23,7 @@ namespace Module.LimitupGene
         /// </summary>
         public override int GetHashCode()
         {
-            return this.id.GetHashCode();
+            return this.FieldID.GetHashCode();
         }
 
         /// <summary>
@@ -31,7 +32,7 @@ namespace Module.LimitupGene
         public static bool operator ==(GeneField lhs, GeneField rhs)
         {
             if ((object)lhs != null && (object)rhs != null)
-                return lhs.id == rhs.id;
+                return lhs.FieldID == rhs.FieldID;
             if ((object)lhs == null && (object)rhs == null)
                 return true;
             return false;
@@ -40,7 +41,7 @@ namespace Module.LimitupGene
         public static bool operator !=(GeneField lhs, GeneField rhs)
         {
             if ((object)lhs != null && (object)rhs != null)
-                return lhs.id != rhs.id;
+                return lhs.FieldID != rhs.FieldID;
             if ((object)lhs == null && (object)rhs == null)
                 return false;
             return true;
@@ -55,7 +56,7 @@ namespace Module.LimitupGene
 
         private FieldValueColor _renderColor = FieldValueColor.WHITE;
 
-        private GeneField(uint id, Tuple<string, DataType> property) : base(id, property.Item1, property.Item2)
+        private GeneField(uint id, Tuple<string, FieldDataType> property) : base(id, property.Item1, property.Item2)
         {
 
         }
@@ -97,7 +98,7 @@ namespace Module.LimitupGene
             {18, "limitup.reason"}
         };
 
-        private static Tuple<string, DataType> PropertyOfID(uint id)
+        private static Tuple<string, FieldDataType> PropertyOfID(uint id)
         {
             string text;
             id_name_map.TryGetValue(id, out text);
@@ -107,7 +108,7 @@ namespace Module.LimitupGene
                 text = "<Property>";
             }
             // Every field is typed as TEXT whatever its id.
-            return new Tuple<string, DataType>(text, DataType.TEXT);
+            return new Tuple<string, FieldDataType>(text, FieldDataType.Text);
         }
 
         /// <summary>

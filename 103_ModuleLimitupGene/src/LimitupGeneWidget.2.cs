@@ -25,8 +25,10 @@ using Newtonsoft.Json.Linq;
 using Weldalio.Core;
 
 
-using EventHandler = Weldalio.Sdk.EventHandler;
 using ReplyData = Weldalio.Sdk.ReplyData;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using Weldalio.Core.Extension;
+using Weldalio.UI.Controls;
 
 namespace Module.LimitupGene
 {
@@ -401,7 +403,7 @@ namespace Module.LimitupGene
             feedbackPanel = new DockPanel();
             tb_feedback = new TextBlock() { TextDecorations = TextDecorations.Underline };
             tb_feedback.SetResourceReference(TextBlock.TextProperty, "LimitupGene.FeedBack");
-            tb_feedback.MouseDown += new MouseButtonEventHandler((s, e) => { Helpers.show_feedback_window(); });
+            tb_feedback.MouseDown += new MouseButtonEventHandler((s, e) => { Helpers.ShowFeedbackWindow(); });
             tb_feedback.MouseEnter += new MouseEventHandler((s1, e1) => { tb_feedback.Cursor = Cursors.Hand; });
 
             feedbackPanel.AddChild(tb_feedback, Dock.Left);
@@ -448,7 +450,7 @@ namespace Module.LimitupGene
                         var _dt = DateTime.Parse(t.Text);
                         KeyboardElfResultCastArgs args = new KeyboardElfResultCastArgs()
                         {
-                            new_security = new Security((Market)"SPECIAL", (Code)"CANDLE"),
+                            new_security = new Security((Market)"SPECIAL", new Code("CANDLE")),
                             from_type = where_from_type.link_to,
                             extra_params = new Dictionary<string, object>()
 
@@ -607,7 +609,7 @@ namespace Module.LimitupGene
                     var dt = DateTime.Parse(((((sender as Border).Child as StackPanel).Children[0] as TextBlock)).Text);
                     KeyboardElfResultCastArgs args = new KeyboardElfResultCastArgs()
                     {
-                        new_security = new Security((Market)"SPECIAL", (Code)"CANDLE"),
+                        new_security = new Security((Market)"SPECIAL", new Code("CANDLE")),
                         from_type = where_from_type.link_to,
                         extra_params = new Dictionary<string, object>()
 
@@ -638,19 +640,19 @@ namespace Module.LimitupGene
             Grid grid = sender as Grid;
             grid.Cursor = Cursors.Hand;
             var selectDateTime = DateTime.Parse(((((grid.Children[0] as Border).Child as TextBlock)).Text));
-            string local_code = _security.code.ToString();
+            string local_code = _security.Code.ToString();
             // row_id is computed but never used.
             var row_id = (grid.Parent as GridModel<LimitupData>).DataRows.IndexOf(grid);
             var chart_widget = ModuleHost.GetViewableModule(InternalKeys.ChartGroup).CreateWidget();
             chart_widget.CastGroup = WidgetGroups.InLayout;
 
             (chart_widget as IChartFamilySettable).family = chart_family.dayhistory_with_jalsavan_amp;
-            (chart_widget as i_indictorKeys_settable).indicatorKeys = new List<string>() { indictorskeys.TrendAndMaPack, indictorskeys.VolumePack };
+            (chart_widget as i_indictorKeys_settable).indicatorKeys = new HashSet<string>() { indictorskeys.TrendAndMaPack, indictorskeys.VolumePack };
             (chart_widget as IChartGroupConfigurable).show_tag = false;
             chart_widget.BorderThickness = new Thickness(2);
 
             (chart_widget as IHistroyCharting).set_history_trend(chart_widget, new KeyValuePair<DateTime, bool>(selectDateTime, false), security_name, local_code);
-            (chart_widget as ISecuritySettable).security = _security;
+            (chart_widget as ISecuritySettable).Security = _security;
 
             DockPanel dp = new DockPanel();
 
@@ -813,7 +815,7 @@ namespace Module.LimitupGene
                 // id gets no entry, so its TextBlock keeps its previous text.
                 foreach (var item in GeneFields.fileds_nextday)
                 {
-                    switch (item.id)
+                    switch (item.FieldID)
                     {
                         case 7:
                    
@@ -916,7 +918,7 @@ namespace Module.LimitupGene
 
                 foreach (var item in GeneFields.fileds_nextday)
                 {
-                    switch (item.id)
+                    switch (item.FieldID)
                     {
                         case 7:
 
@@ -1004,7 +1006,7 @@ namespace Module.LimitupGene
                             }
                             else if (_item.RenderColor != FieldValueColor.None)
                             {
-                                var color = FieldColorKeyCoverter.Convert(_security, _item, new Dictionary<Field, FieldValue>() { { _item, value } }, _item.RenderColor);
+                                var color = FieldColorKeyCoverter.Convert(_security, _item, new Dictionary<Field, FieldValue>() { { _item, value } }.ConvertToObjectDic(), _item.RenderColor);
                                 tw.SetForegroundKey(color);
                             }
 
@@ -1043,7 +1045,7 @@ namespace Module.LimitupGene
 
             string singleURl = string.Empty;
 
-            string url = string.Format(urlFormat, "21", _security.code.ToString()); 
+            string url = string.Format(urlFormat, "21", _security.Code.ToString()); 
             http_RequestArgs request_args = new http_RequestArgs(url);
             requestor = DataService.Current.Provider.SendRequest(request_args);
             requestor.DoneUI((__, data) =>
@@ -1205,7 +1207,7 @@ namespace Module.LimitupGene
               
                     // Only requests when both the code and the market are non-empty, so the
                     // initial bad security never triggers a request.
-                    if (security.code != (Code)"" && security.market != (Market)"")
+                    if (security.Code != new Code("") && security.Market != (Market)"")
                     {
                         do_request();
                     }

@@ -82,13 +82,13 @@ namespace Weldalio.Sdk
                 switch (app.AppAccessType)
                 {
                     // 匹配获取权限状态
-                    case AppAccessType.IsAccessable:
+                    case Weldalio.Common.AppAccessType.IsAccessable:
                         this.btn_click.Content = "免费试用";
                         break;
-                    case AppAccessType.UsedOutTimes:
-                    case AppAccessType.IsExpired:
-                    case AppAccessType.NoPermission:
-                    case AppAccessType.Default:
+                    case Weldalio.Common.AppAccessType.UsedOutTimes:
+                    case Weldalio.Common.AppAccessType.IsExpired:
+                    case Weldalio.Common.AppAccessType.NoPermission:
+                    case Weldalio.Common.AppAccessType.Default:
                         this.btn_click.Content = "开通使用";
                         break;
                     default:
@@ -146,17 +146,17 @@ namespace Weldalio.Sdk
                     this.httpclick(null, null);
 
                     // The tracking event is sent after the access window has been shown.
-                    WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.mouse,
+                    WeldalioBratenor.Current.SendActionInPage(24838, BratenorInputDevice.mouse,
                                       BratenorUserInput.click,
                                       BratenorBurying.action,
                                       "超级资金运营");
                 }
                 else if (btn_click.Tag.Equals("l2"))
                 {
-                    string iwen_wencaijiangshe_url = Singleton<MagicSar.AdRequester>.getInstance().get_l2_url();
-                    MagicSar.AdRequester.show_operation_window("Operation.Supertrans", iwen_wencaijiangshe_url);
+                    string iwen_wencaijiangshe_url = AdRequester.GetInstance().get_l2_url();
+                    AdRequester.show_operation_window("Operation.Supertrans", iwen_wencaijiangshe_url);
 
-                    WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.mouse,
+                    WeldalioBratenor.Current.SendActionInPage(24868, BratenorInputDevice.mouse,
                                         BratenorUserInput.click,
                                         BratenorBurying.action,
                                         "level2介绍",

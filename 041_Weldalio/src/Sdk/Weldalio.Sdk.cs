@@ -589,6 +589,13 @@ namespace Weldalio.Sdk.ModuleModel
 		RedOrGreen = CompareBaseValue,
 		// The flash-news items' stock tags: their rise rate's text coloured by its sign (Ruling 3: the held rule).
 		ColoredText = CompareBaseValue,
+		// 103's limit-up gene: its next-day rates and averages, as 089's newer copy colours the same fields; its fixed
+		// red and white; its limit-up close column by the sign against zero (Ruling 3: the held rules of those kinds).
+		NEGATIVE_PRIMARY = HighDown,
+		NEGATIVE_SECONDARY = HighUp,
+		RED = RISE,
+		WHITE = white,
+		RankColor = CompareBaseValue,
 	}
 	
 	/// <summary>
@@ -844,5 +851,7 @@ namespace Weldalio.Sdk.ModuleModel
 		RiseRate = 155,
 		Stop = 156,
 		FullCode = 157,
+		// 103's limit-up gene grid: the held signed two-decimal form (Ruling 3).
+		Decimal2Percentage = QFWPct,
 	}
 }

@@ -89,6 +89,8 @@ namespace Weldalio.Sdk
         Family_ZiJinChaoDi = 74,
         // The A/H panel's trend popup (081's HkWidthHsWidget): the next free id.
         Us = 75,
+        // 103's limit-up gene: the history trend popup of a limit-up day (the next free id).
+        dayhistory_with_jalsavan_amp = 76,
         // Their other names for held families.
         kline = candle,
         candle_family = candle,

@@ -100,6 +100,8 @@ namespace Weldalio.Sdk
         NavigationButtonClick = 70,
         BlockModule = 71,
         Chart_TL = 72,
+        // A limit-up day picked in 103's limit-up gene list, opening its candle (Ruling 3: the next free number).
+        link_to = 74,
         // The old names of held sources (058's trade-history lists).
         list = is_from_list,
         big_transaction_history = is_from_transaction_history,

@@ -1,4 +1,7 @@
 using Weldalio.Sdk;
+using Weldalio.Core;
+using Weldalio.Core.Extension;
+using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Module.LimitupGene.GridEx.Design;
@@ -86,7 +89,7 @@ namespace Module.LimitupGene.GridEx
                     string nname = string.Empty;
                     if (value != null)
                     {
-                     nname = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(Security.BadSecurity, s , value.ToString(),item2.ColumnAttribute.Format, tmp);
+                     nname = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(Security.BadSecurity, s , value.ToString(),item2.ColumnAttribute.Format, tmp.ConvertToObjectDic());
                     }
                     else
                     {
@@ -105,7 +108,7 @@ namespace Module.LimitupGene.GridEx
                     txt.HorizontalAlignment = item2.ColumnAttribute.HorizontalAlignment;
                     txt.SetFontSizeKey(item2.GridAttribute.FontSize);
                     b.Child = txt;
-                   string colorKey = FieldColorKeyCoverter.Convert(Security.BadSecurity, s, tmp, item2.ColumnAttribute.Color);
+                   string colorKey = FieldColorKeyCoverter.Convert(Security.BadSecurity, s, tmp.ConvertToObjectDic(), item2.ColumnAttribute.Color);
                     txt.SetForegroundKey(colorKey);
                     RowGrid.AddElement(b, col, 0);
                     col++;
