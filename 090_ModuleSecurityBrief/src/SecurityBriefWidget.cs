@@ -32,7 +32,7 @@ namespace Module.SecurityBrief {
 					return;
 
 				_security = value;
-				_field_grid.security = value;
+				_field_grid.Security = value;
 
 				if (_security.IsBad)
 					return;
@@ -512,32 +512,32 @@ namespace Module.SecurityBrief {
 			return subber;
 		}
 
-		public security_field_and_layouts fields_and_layouts {
+		public SecurityFieldAndLayouts fields_and_layouts {
 			set {
-				current_fields = value.fields;
-				_field_grid.is_show_price_background_change = value.is_show_price_background_change;
-				_field_grid.is_need_push = value.is_need_push;
+				current_fields = value.Fields;
+				_field_grid.IsPriceChangeFlash = value.IsShowPriceBackgroundFlash;
+				_field_grid.IsNeedPush = value.IsNeedPush;
 				
 				// The label grid is rebuilt only when the row or column count changes. Otherwise
 				// only the labels are reset.
-				if (_field_grid.label_grid.ColumnDefinitions.Count != value.label_layout.column_count
-				    || _field_grid.label_grid.RowDefinitions.Count != value.label_layout.row_count)
+				if (_field_grid.ActualGrid?.ColumnDefinitions.Count != value.LabelLayout.column_count
+				    || _field_grid.ActualGrid?.RowDefinitions.Count != value.LabelLayout.row_count)
 				{
 
-				    if (value.isWhereFrom == brief_board_mode_type.offline8)
+				    if (value.isWhereFrom == BriefBoardType.offline8)
 				    {
-				        _field_grid.reset_labels_and_gridNormal(value.label_layout.column_count,
-				            value.label_layout.row_count, current_fields, value.label_layout.label_configs,
+				        _field_grid.reset_labels_and_gridNormal(value.LabelLayout.column_count,
+				            value.LabelLayout.row_count, current_fields, value.LabelLayout.label_configs,
 				            value.isWhereFrom);
 				    }
 				    else
 				    {
-                        _field_grid.reset_labels_and_grid(value.label_layout.column_count,
-				            value.label_layout.row_count, current_fields, value.label_layout.label_configs);
+                        _field_grid.ResetLabelsAndGrid(value.LabelLayout.column_count,
+				            value.LabelLayout.row_count, current_fields, value.LabelLayout.label_configs);
                     }
 
 				} else {
-					_field_grid.reset_labels(current_fields, value.label_layout.label_configs);
+					_field_grid.reset_labels(current_fields, value.LabelLayout.label_configs);
 				}
 
 				//如果字段列表中包含动态市盈率，就应加上每股税后利润
@@ -624,7 +624,7 @@ namespace Module.SecurityBrief {
 				StopDataFeed();
 				brief_requestor = do_request();
 
-				if (_field_grid.is_need_push)
+				if (_field_grid.IsNeedPush)
 				{
 				    brief_subscriptor = do_subscription();
 				}
@@ -652,11 +652,11 @@ namespace Module.SecurityBrief {
 			}
 		}
 
-		public void OnCommitDataReady(RealtimeReplyData reply) {
+		public void OnCommitDataReady(Dictionary<Security, Dictionary<Field, object>> data) {
 			// Commit data is applied only while commit mode is on and the reply holds the current
 			// security.
-			if (is_commit_request && reply.data.ContainsKey(_security)) {
-				_field_grid.update_data(reply.data[_security], false);
+			if (is_commit_request && data.ContainsKey(_security)) {
+				_field_grid.update_data(data[_security], false);
 			}
 		}
 

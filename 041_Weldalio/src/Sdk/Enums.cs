@@ -62,6 +62,8 @@ namespace Weldalio.Sdk
         UnlistedStock = 5,
         NewBoradType = 6,
         KZZRightBoard = 7,
+        // 090's brief: the offline mode whose labels take the normal grid (brief_board_mode_type.offline8; Ruling 3: the next free number).
+        offline8 = 8,
     }
 
     public enum BsHistoryRepairSource

@@ -609,6 +609,8 @@ namespace Weldalio.Sdk.ModuleModel
 		RED = RISE,
 		WHITE = white,
 		RankColor = CompareBaseValue,
+		// FieldGrid's index-futures average left uncoloured while no settlement price came (Ruling 3: the next free number).
+		OffsetF = 90,
 	}
 	
 	/// <summary>

@@ -513,7 +513,7 @@ namespace Weldalio.Sdk.Controls
 
             if (label_config != null)
             {
-                text_block.Text = FieldTextConverter.Convert(this.Security, field_id, value, label_config.ValueFormat);
+                text_block.Text = FieldTextConverter.Convert(this.Security, field_id, value, label_config.ValueFormat, new Dictionary<Field, object>());
             }
         }
 
@@ -734,7 +734,7 @@ namespace Weldalio.Sdk.Controls
                                             text_block.SetForegroundKey(Weldalio.UI.BrushKeys.C2);
                                         }
                                         else if (!(label_config.ValueColor ==
-                                        FieldValueColor.OffsetF &&
+                                        Weldalio.Sdk.ModuleModel.FieldValueColor.OffsetF &&
                                         Field.FieldID == QuoteFields.index_futures_average.FieldID
                                         && !data.ContainsKey(QuoteFields.pre_settlement)))
                                         {
