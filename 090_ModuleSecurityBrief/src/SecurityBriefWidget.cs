@@ -12,6 +12,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Timers;
 using Weldalio.Sdk.Cache;
+using Weldalio.Core.Extension;
+using Weldalio.DataModel.Business;
 
 namespace Module.SecurityBrief {
 	/// <summary>
@@ -104,7 +106,7 @@ namespace Module.SecurityBrief {
 					req_fields.Add(QuoteField.WFPLR);
 					req_fields.Add(QuoteField.total_capital_stock);
 				} else {
-                    if (security.market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiStockB, Markets.ShenzhenStockB) && _IsStopShow && it.id == QuoteField.rise_percentage.id) 
+                    if (security.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiStockB, Markets.ShenzhenStockB) && _IsStopShow && it.FieldID == QuoteField.rise_percentage.FieldID) 
                     {//如果是沪深指数且不包含停牌见水印字段时 增添停牌见水印字段                       
                         if (!req_fields.Contains(QuoteField.stop_brand))
                         {
@@ -138,7 +140,7 @@ namespace Module.SecurityBrief {
             
             string CWGXSJString = CWGXSJ.ToString();
             Dictionary<Field, FieldValue> got = new Dictionary<Field, FieldValue>() { { QuoteField.CWGXSJ, (FieldValue)CWGXSJ } };
-			Dispatcher.BeginInvoke(new Action(() => { _field_grid.update_data(got, false); })) ;
+			Dispatcher.BeginInvoke(new Action(() => { _field_grid.update_data(got.ConvertToObjectDic(), false); })) ;
 
 		    double GDZSQJ = 0;
             var GDZS = prev_data.Where(it => it.Key == QuoteField.GDZS);
@@ -173,7 +175,7 @@ namespace Module.SecurityBrief {
 				    fs.Add(it);
 
 			        var ax = new CandleRequestArgs(security, Periods.candle_financial, "0", 0L,
-                    RightArgs.no_right, fs, true);
+                    new RightArgs { Status = RightStatus.no_right }, fs, true);
 					var kx1 = DataService.Current.Provider.SendRequest(ax);
 					// user_data is set after SendRequest. The reply handler returns early if it
 					// finds no tuple in user_data.
@@ -283,7 +285,7 @@ namespace Module.SecurityBrief {
                 {
                     if (flagGDZS == 1 || flagYYLR == 1)
                     {
-                        _field_grid.update_data(extra_dic, false);
+                        _field_grid.update_data(extra_dic.ConvertToObjectDic(), false);
                     }
                 }            
             }));
@@ -337,7 +339,7 @@ namespace Module.SecurityBrief {
 				// through user_data.
 				var req_fields = new List<Field>() { QuoteField.JLR};
 				var ax = new CandleRequestArgs(t, Periods.candle_financial, "0", 0L,
-					RightArgs.no_right, req_fields, true);
+					new RightArgs { Status = RightStatus.no_right }, req_fields, true);
 
 				var kx2 = DataService.Current.Provider.SendRequest(ax);
 
@@ -362,7 +364,7 @@ namespace Module.SecurityBrief {
 					if (reply.data[_security].ContainsKey(QuoteField.CWGXSJ))
 						reply.data[_security].Remove(QuoteField.CWGXSJ);
 
-					_field_grid.update_data(reply.data[_security], false);
+					_field_grid.update_data(reply.data[_security].ConvertToObjectDic(), false);
                     if (IsStateBar)//如果是状态栏要将实时推送更新的内容传过去                                        
                     {
                         StateBarEvent?.Invoke(_security, reply.data[_security][QuoteField.transaction_amount]);//创建StateBar实时事件                       
@@ -499,7 +501,7 @@ namespace Module.SecurityBrief {
                 if (it.ContainsKey(QuoteField.CWGXSJ))
 					it.Remove(QuoteField.CWGXSJ);
 
-				_field_grid.update_data(it, true);
+				_field_grid.update_data(it.ConvertToObjectDic(), true);
                 if (IsStateBar)//如果是状态栏要将实时推送更新的内容传过去                                        
                 {
                     // This indexer assumes transaction_amount is present in every push that
@@ -591,7 +593,7 @@ namespace Module.SecurityBrief {
 				_CurTime = value;
 
 				// Replay reads the cache at the given time for the current security and fields.
-				var data = SuperTradeCache.instance.GetData(_security, value, current_fields as List<Field>);
+				var data = SuperTradeCache.instance.GetData(_security, value, current_fields?.OfType<QuoteField>().ToList());
 				update_data(data);
 			}
 		}
@@ -599,7 +601,7 @@ namespace Module.SecurityBrief {
 		  
         private void update_data(Dictionary<Field, FieldValue> data)
         {           
-            _field_grid.update_data(data, false);            
+            _field_grid.update_data(data.ConvertToObjectDic(), false);            
         }
 
         private bool remove_zero_predic(Field field)
@@ -647,7 +649,7 @@ namespace Module.SecurityBrief {
 			// Only two-character market codes are handled. The feed restarts only when the code
 			// appears starting at index 1 of the security's market string.
 			if (market.Length == 2 && !_security.IsBad) {
-				if (_security.market.ToString().IndexOf(market) == 1)
+				if (_security.Market.ToString().IndexOf(market) == 1)
 					RestartDataFeed();
 			}
 		}
