@@ -64,6 +64,8 @@ namespace Weldalio.Sdk
         KZZRightBoard = 7,
         // 076's level-2 Hong Kong page's boards (Ruling 3: the next free number).
         KeyboardToHongkongJJL2 = 8,
+        // 090's brief: the offline mode whose labels take the normal grid (brief_board_mode_type.offline8; Ruling 3: the next free number).
+        offline8 = 9,
     }
 
     public enum BsHistoryRepairSource
