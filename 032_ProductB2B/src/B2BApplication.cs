@@ -26,7 +26,7 @@ namespace Product.B2B
         /// </summary>
         public static void RunProduct(B2BApplication application)
         {
-            StartModuleHost();
+            StartModuleHost(application);
             ModuleHost.RunProduct(application, application.ProductTypeName);
         }
 
@@ -35,18 +35,20 @@ namespace Product.B2B
         /// </summary>
         public static void RunProduct(B2BApplication application, IProduct product)
         {
-            StartModuleHost();
+            StartModuleHost(application);
             ModuleHost.RunProduct(application, product);
         }
 
         /// <summary>
-        /// Hands the data center the B2B application's abilities (compression, cryptography, Base64,
+        /// Gives the core's log lines to the B2B logger (the log file named by the edition's id), as Voyager's start does; then
+        /// hands the data center the B2B application's abilities (compression, cryptography, Base64,
         /// notices, which the library reads through AppAbilityControler) and loads the market table, as
         /// Voyager's InitialDataCenter does; then composes the exported modules, registers the products
         /// of this assembly and the plug-in directors (as Voyager's LoadAssemblysInterface does).
         /// </summary>
-        private static void StartModuleHost()
+        private static void StartModuleHost(B2BApplication application)
         {
+            Weldalio.Core.Interfaces.LoggerAbilityControl.InitLogger(new LoggerAbility(application.ProductId));
             Weldalio.Core.DataCenter.Current.Initialize(new Weldalio.Api.Quotes.DataCenterSettings { ApplicationAbility = new ApplicationAbility() });
             Weldalio.Core.DataCenter.Current.InitMarketDataService();
             ModuleHost.InjectProct(ModuleHost.GetTypesByInterfaceFromFile<IProduct>(Assembly.GetExecutingAssembly()));

@@ -10,9 +10,9 @@ namespace Product.B2B
             {
                 {LogLevel.Debug,Weldalio.Tool.LogLevel.Debug },
                 {LogLevel.Error,Weldalio.Tool.LogLevel.Error },
-                {LogLevel.Fatal,Weldalio.Tool.LogLevel.Fatal },
                 {LogLevel.Info,Weldalio.Tool.LogLevel.Info },
-                {LogLevel.Warning,Weldalio.Tool.LogLevel.Warn },
+                {LogLevel.Prompt,Weldalio.Tool.LogLevel.Prompt },
+                {LogLevel.Warning,Weldalio.Tool.LogLevel.Warning },
             };
 
         public LoggerAbility(string productName)
