@@ -26,7 +26,7 @@ namespace Product.B2B
 
             // Initial security so the widget has something to show before any selection arrives.
             Security security = new Security(Markets.ShenzhenStockA, new Code("300033"));
-            (price_and_volume_distributio as ISecuritySettable).security = security;
+            (price_and_volume_distributio as ISecuritySettable).Security = security;
 
             ConsoleCommands.keyboard_elf_result_cast.command_binding.Executed += (sender, e) =>
             {
@@ -34,7 +34,7 @@ namespace Product.B2B
                 // Unusable results are ignored, so the widget keeps its last valid security.
                 if (!api.new_security.IsBad)
                 {
-                    (price_and_volume_distributio as ISecuritySettable).security = api.new_security;
+                    (price_and_volume_distributio as ISecuritySettable).Security = api.new_security;
                 }
             };
             ConsoleCommands.app_setf1f2_Secutity.command_binding.Executed += (sender, e) =>
@@ -42,7 +42,7 @@ namespace Product.B2B
                 var api = e.Parameter as KeyboardElfResultCastArgs;
                 if (!api.new_security.IsBad)
                 {
-                    (price_and_volume_distributio as ISecuritySettable).security = api.new_security;
+                    (price_and_volume_distributio as ISecuritySettable).Security = api.new_security;
                 }
             };
 
@@ -53,7 +53,7 @@ namespace Product.B2B
             {
                 if ((bool)e.NewValue && !Helpers._Security.IsBad)
                 {
-                    (price_and_volume_distributio as ISecuritySettable).security = Helpers._Security;
+                    (price_and_volume_distributio as ISecuritySettable).Security = Helpers._Security;
                     LayoutSecurity = Helpers._Security;
                 }
             };
