@@ -312,8 +312,7 @@ namespace Weldalio.Sdk
         Usa,
         UsaIndustry,
         main_chart,
-        // The chart groups' name for a group on the multi-period page (wave 15): its bar.
-        MutilPeriod = MultiPeriodMini,
+        // The chart groups' other bars (next free).
         risk,
         wave,
         // The popup chart of 108's futures-chain boxes (PlotRectangle): next free.
@@ -326,6 +325,8 @@ namespace Weldalio.Sdk
         DEAL,
         // The history-trend popup beside 089's limit-up gene list (LimitupGeneMTPlugin.ShowPop): next free.
         BarLeft,
+        // The chart groups' name for a group on the multi-period page: its bar (an alias, last so the numbering above runs on).
+        MutilPeriod = MultiPeriodMini,
     }
 
     public enum ChartPostions
