@@ -25,7 +25,8 @@ namespace Product.B2B
         /// <summary>
         /// Takes the order client's sign-in report (copy-data kind <see cref="IntradeConst.CPYDATA_LOGIN_PASS"/>,
         /// sent by its window <paramref name="hWnd"/>): its fields, its trade code as the session's
-        /// account, its window as the order window; the session is then logged in.
+        /// account, its window as the order window, which gets the commands queued for it; the session is then
+        /// logged in.
         /// </summary>
         public void ReceiveLoginReport(int hWnd, string report)
         {
@@ -35,6 +36,17 @@ namespace Product.B2B
                 account_trade_code = trade_code;
             }
             handle_xiadan = hWnd;
+            // The commands queued while no order window ran go to the one that logged in, but the guide
+            // page's click notices (as Voyager's login handler does); each once, even if the window goes.
+            if (!m_list_xiadan_queue.IsEmpty && IntradeUtility.IsActiveWindow(hWnd))
+            {
+                for (int left = m_list_xiadan_queue.Count; left > 0 && m_list_xiadan_queue.TryDequeue(out var queued); left--)
+                {
+                    if (queued.str_cmd != IntradeConst.XD_ZYY_BTNCLICKED)
+                        trade_commands.instance.FastCallXiadanSingle(queued.str_cmd, queued.str_StockCode, queued.str_XMLData,
+                            hide_active: false, pop_up: true, close_alert: true, return_result: false, hwnd: hWnd, hq_callway: "0");
+                }
+            }
             is_loging = true;
         }
     }
