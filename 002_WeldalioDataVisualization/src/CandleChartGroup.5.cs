@@ -358,7 +358,7 @@ namespace Weldalio.DataVisualization {
 
             // Hidden groups keep the setting and skip the redraw.
             if (IsVisible) {
-                ZoomWithReplot(isFromUser: true);
+                ZoomWithReplot(true);
             }
         }
 
@@ -391,7 +391,7 @@ namespace Weldalio.DataVisualization {
                 stockName = firstItem.Value[QuoteFields.security_name] as string;
             }
 
-            return await GetData(moduleName, stockName, includeDataConfig);
+            return await GetDataToMcpServiceAsync(moduleName, stockName, includeDataConfig);
         }
 
         /// <summary>
