@@ -104,5 +104,7 @@ namespace Weldalio.DataVisualization.Interface
         KLineTypeMenuItem = KLineType,
         // 063's overlaid-indicator title manager names its component so (README, issue 26 wave 15).
         OverIndicatorTitleManager = OverIndicatorTitle,
+        // 063's trend playback component names its component so.
+        TrendLiveDataPlayback = TrendPlayback,
     }
 }

@@ -709,5 +709,7 @@ namespace Weldalio.DataVisualization.Interface
         ContractChanged = SecurityChanged,
         // TrendBigTrade reads AuctionMenuItem's auction setting (AuctionSetArgs, raised as AuctionSet) under this name.
         AuctionSettingChanged = AuctionSet,
+        // 063's TrendPlaybackComponent tells the chart the playback time (TrendPlaybackTimeEventArgs) under this name.
+        TrendLiveDataPlaybackUpdateTime = TrendPlaybackTimeChanged,
     }
 }

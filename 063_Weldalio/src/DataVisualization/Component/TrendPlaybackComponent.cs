@@ -6,9 +6,6 @@ using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
-using ChannelDataEventArgs = Weldalio.DataVisualization.Interface.ChannelDataEventArgs;
-using ChartComponentType = Weldalio.Core.ChartComponentType;
-using Keyboard = Weldalio.Sdk.PureMargin.Keyboard;
 using System.Windows.Input;
 
 namespace Weldalio.DataVisualization.Component
