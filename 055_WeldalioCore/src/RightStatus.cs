@@ -38,6 +38,7 @@ namespace Weldalio.Core
     Front = Forward,
     Pre = Forward,
     BeforeRight = Forward,
+    adjusted_forward = Forward,
     Back = Backward,
     AfterRight = Backward,
     no_right = Exclude,
@@ -69,5 +70,9 @@ namespace Weldalio.Core
     Normal = Exclude,
     FuQuan = Forward,
     Opened = Forward,
+    // The candle chart group's rights menu (wave 15).
+    NoneRight = Exclude,
+    FrontRight = Forward,
+    BackRight = Backward,
   }
 }

@@ -62,6 +62,10 @@ namespace Weldalio.Sdk
         UnlistedStock = 5,
         NewBoradType = 6,
         KZZRightBoard = 7,
+        // 076's level-2 Hong Kong page's boards (Ruling 3: the next free number).
+        KeyboardToHongkongJJL2 = 8,
+        // 090's brief: the offline mode whose labels take the normal grid (brief_board_mode_type.offline8; Ruling 3: the next free number).
+        offline8 = 9,
     }
 
     public enum BsHistoryRepairSource
@@ -126,8 +130,17 @@ namespace Weldalio.Sdk
         Visit = show,
         // 108's futures trade history's record of its tool leaving the view (Ruling 3: next free number).
         UnExpose = 4,
+        // The candle chart group's names (wave 15): NONE is None; Args, an indicator pane opened by its arguments, next free.
+        NONE = None,
+        Args = 5,
         // The A/H panel's name for the action of a click or hover on its button (Ruling 3).
         Button = action,
+        // The index page's record of a click on its right-hand tabs (076 ChinaIndexSubPage, Ruling 3).
+        BiaochengMaiDain = action,
+        // The level-2 bottom tabs' record of a click on their buttons (076 Level2RightBottomWidget, Ruling 3).
+        ClickButton = action,
+        // 049's strategy recommendation's record of a click with no burying kind (Ruling 3).
+        IID_None = None,
     }
 
     public enum BratenorInputDevice
@@ -167,6 +180,9 @@ namespace Weldalio.Sdk
         ClickButton = mouse,
         // The title bar's device for actions the program starts itself (Ruling 3: next free number).
         CONSOLE = 5,
+        // The candle chart group's names (wave 15): NONE is none; System, the program itself (an indicator pane it opens), next free.
+        NONE = none,
+        System = 6,
         // The ranking integration's names for the mouse and the keyboard (076 RankingIntegration).
         COMPUTER_MOUSE = mouse,
         COMPUTER_KEYBOARD = keyborad,
@@ -181,6 +197,8 @@ namespace Weldalio.Sdk
         Point = mouse,
         // 058's trade-history list's name for a device it does not name (Ruling 3).
         unknown = none,
+        // The strategy board's names (049 StrategyRecommendPanle): a mouse click.
+        IID_Mouse = mouse,
     }
 
     public enum BratenorUserInput
@@ -248,6 +266,8 @@ namespace Weldalio.Sdk
         // The security grid's names: a key let go, a button clicked (Ruling 3: a click for the button; next free for the key).
         Button_Click = click,
         KeyUp = 11,
+        // The candle chart group's name for an action the program takes itself (wave 15): next free.
+        System = 12,
         // The quotation page's names: a hot key pressed, the mouse wheel turned (Ruling 3).
         hotkey = SHORTCUT_BUTTON,
         wheel = roll,
@@ -258,6 +278,7 @@ namespace Weldalio.Sdk
         MouseHover = hover,
         // 058's trade-history list's name for a double click (Ruling 3).
         double_press = d_click,
+        IID_User = click,
     }
 
     public enum ChartGroupBarTypes
@@ -291,6 +312,8 @@ namespace Weldalio.Sdk
         Usa,
         UsaIndustry,
         main_chart,
+        // The chart groups' name for a group on the multi-period page (wave 15): its bar.
+        MutilPeriod = MultiPeriodMini,
         risk,
         wave,
         // The popup chart of 108's futures-chain boxes (PlotRectangle): next free.
@@ -358,6 +381,8 @@ namespace Weldalio.Sdk
         TradeLock,
         // Named by 108's futures best bid/ask panel (open the order helper at a clicked price); next free.
         Create,
+        // The chart group's draw-line order opens the price order box (wave 15).
+        PriceOrder = ShowPriceOederBox,
     }
 
     public enum ConvertMethod
@@ -425,6 +450,8 @@ namespace Weldalio.Sdk
         FundChanged,
         // Named by 108's futures best bid/ask panel (the financial futures order helper); next free.
         金融期货下单助手,
+        // The chart group's draw-line order (画线下单, wave 15): next free.
+        ConditionOrder,
     }
 
     /// <summary>
@@ -660,6 +687,10 @@ namespace Weldalio.Sdk
         SecurityHqbGrid, Stock, WencaiFormula, abnormalstock, store_block,
         // The limit-up pools' boards (the limit-up list, consecutive boards, limit-down, sprint, opened boards; next free).
         涨停列表, 连板池, 跌停板, 涨停冲刺, 开板池,
+        // The older board_type names that had no board here, so that each maps by its name (GridIdentity; Ruling 3: next free).
+        selfstock_type2, selfstock_type3, selfstock_type4, selfstock_type5, OptionWatch, market_b, market_c,
+        // The header schemes' boards of those names (041 GridHeaderSchemeManager; Ruling 3: next free).
+        watchlist_type, futures_stock_type_tl, commodityindex_futures, contract_index_futures, option_rank_type, diy_arbitrage_type,
         None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,

@@ -3,9 +3,10 @@ namespace Weldalio.Sdk
 {
 	/// <summary>
 	/// Identifies which quote list or board a screen shows. Every member has an explicit value, and
-	/// the values run from 0 to 185 with no gaps or repeats. Give a new member the next unused
+	/// the values run from 0 to 194 with no gaps or repeats. Give a new member the next unused
 	/// number so no two names share a value. When two names share a value, ToString and
-	/// Enum.GetName return only one of them.
+	/// Enum.GetName return only one of them. A new member also needs a GridBoardTypes member of the same
+	/// name: a board_type becomes a GridIdentity by its name.
 	/// </summary>
 	public enum board_type
 	{
@@ -395,7 +396,7 @@ namespace Weldalio.Sdk
 		hk_etf = 183,/*港股ETF  (行情)*/
 		
 		/// <summary>
-		/// The highest value is 188. Casting any other int to this enum still compiles and runs
+		/// The highest value is 194. Casting any other int to this enum still compiles and runs
 		/// without error, so test numbers that come from outside with Enum.IsDefined.
 		/// </summary>
 		hq_hk_etf = 184,
@@ -419,6 +420,18 @@ namespace Weldalio.Sdk
 		/// The multi-tray stock pool's board (049; the next free number).
 		/// </summary>
 		market_c = 188,
+
+		/// <summary>
+		/// The boards that 041's GridHeaderSchemeManager keys its header schemes by and no file gave: the
+		/// watch list, the Singapore iron-ore futures, the commodity indexes, the index-futures contracts,
+		/// the option ranking and the custom arbitrage list (Ruling 3: the next free numbers).
+		/// </summary>
+		watchlist_type = 189,
+		futures_stock_type_tl = 190,
+		commodityindex_futures = 191,
+		contract_index_futures = 192,
+		option_rank_type = 193,
+		diy_arbitrage_type = 194,
 		}
 }
 
@@ -589,6 +602,21 @@ namespace Weldalio.Sdk.ModuleModel
 		RedOrGreen = CompareBaseValue,
 		// The flash-news items' stock tags: their rise rate's text coloured by its sign (Ruling 3: the held rule).
 		ColoredText = CompareBaseValue,
+		// The older names 076's level-2 Hong Kong page gives its brief boards: a fixed plain colour and green are the held
+		// ones; bold and orange have none (next free).
+		Stable = Normal,
+		Green = green,
+		Bold = 90,
+		Orange = 91,
+		// 103's limit-up gene: its next-day rates and averages, as 089's newer copy colours the same fields; its fixed
+		// red and white; its limit-up close column by the sign against zero (Ruling 3: the held rules of those kinds).
+		NEGATIVE_PRIMARY = HighDown,
+		NEGATIVE_SECONDARY = HighUp,
+		RED = RISE,
+		WHITE = white,
+		RankColor = CompareBaseValue,
+		// FieldGrid's index-futures average left uncoloured while no settlement price came (Ruling 3: the next free number).
+		OffsetF = 92,
 	}
 	
 	/// <summary>
@@ -844,5 +872,16 @@ namespace Weldalio.Sdk.ModuleModel
 		RiseRate = 155,
 		Stop = 156,
 		FullCode = 157,
+		// The older names 076's level-2 Hong Kong page gives its brief boards: plain, two decimals, a number, a percentage
+		// and hundred millions are the held forms; the extended percentage and the board name have none (next free).
+		FMT_NORMAL = Normal,
+		FMT_DATA_2 = precise,
+		FMT_DEC = number,
+		FMT_PERCENT = percentage,
+		FMT_BILLION = Hundred_million_Format,
+		FMT_PERCENT_EX = 158,
+		FMT_BOARD = 159,
+		// 103's limit-up gene grid: the held signed two-decimal form (Ruling 3).
+		Decimal2Percentage = QFWPct,
 	}
 }
