@@ -318,8 +318,8 @@ namespace Weldalio.DataVisualization
                 // Special-config keys, the candle pack itself and the adjustment set are part of
                 // the chart, not switchable indicators, so they get no button.
                 if (Sdk.Helpers.GetSpecialConfigSet(Sdk.Functions.Indicators).Contains(packKey) ||
-                    packKey.Equals(IndicatorKeys.CandlePack) ||
-                    packKey.Equals(IndicatorKeys.CandleCFQSet))
+                    packKey.Equals(Sdk.IndicatorKeys.CandlePack) ||
+                    packKey.Equals(Sdk.IndicatorKeys.CandleCFQSet))
                 {
                     continue;
                 }
@@ -363,11 +363,11 @@ namespace Weldalio.DataVisualization
                     if(CheckCustomIndicatorIsExist(fileName, true, true))
                         AddIndicatorKey(fileName, true, true, false);
                 }
-                else if (packKey == IndicatorKeys.CandleMyLanguagePack)
+                else if (packKey == Sdk.IndicatorKeys.CandleMyLanguagePack)
                 {
                     AddIndicatorKey(packKey, false, false, false, true);
                 }
-                else if (packKey == IndicatorKeys.CandleMainMyLanguagePack)
+                else if (packKey == Sdk.IndicatorKeys.CandleMainMyLanguagePack)
                 {
                     AddIndicatorKey(packKey, true, false, false, true);
                 }

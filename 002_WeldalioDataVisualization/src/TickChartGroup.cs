@@ -63,7 +63,7 @@ namespace Weldalio.DataVisualization
             foreach (var indicatorKey in IndicatorKeys)
             {
                 //主图指标也做为副图指标，这样在资讯快捷切换时才可以用
-                if (indicatorKey.Equals(IndicatorKeys.TickPack))
+                if (indicatorKey.Equals(Sdk.IndicatorKeys.TickPack))
                 {
                     continue;
                 }

@@ -524,6 +524,8 @@ namespace Weldalio.Sdk
         多显示证券名称,
         Index_License_Signal_Border,
         // The chart group's futures position and resting-order lines (its special-config switch); next free.
-        FuturePositionAndRestInfo_show
+        FuturePositionAndRestInfo_show,
+        // The candle chart group's list of indicator keys that get no button (its special-config set); next free.
+        Indicators
     }
 }
