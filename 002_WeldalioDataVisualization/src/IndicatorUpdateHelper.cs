@@ -110,7 +110,7 @@ namespace Weldalio.DataVisualization
             Window mainWin = System.Windows.Application.Current?.MainWindow;
             if (mainWin == null) return;
 
-            var chartGroups = mainWin.FindVisualChildren<CandleChartGroup>().ToList();
+            var chartGroups = VirtualTreeHelpers.FindVisualChildren<CandleChartGroup>(mainWin).ToList();
             foreach (CandleChartGroup group in chartGroups)
             {
                 // Only full-size charts are refreshed; mini charts keep their current indicators.

@@ -1,4 +1,5 @@
 using Weldalio.Table;
+using PageNames = Weldalio.Context.Misc.PageNames;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
@@ -512,7 +513,7 @@ namespace Weldalio.DataVisualization
                 string key = btn.Tag.ToString();
                 chart = new Chart();
                 TickIndicatorsPack indicatorsPack = new TickIndicatorsPack(key, btn.Name);
-                if (!indicatorsPack.CreateDataHandler(tickPack.DataHandler))
+                if (!indicatorsPack.CreateDataHandler(tickPack.DataHandler as ITickInnerDataProvider))
                 {
                     return null;
                 }

@@ -23,7 +23,7 @@ namespace Weldalio.Sdk
             return ShowGuestUserBox(new GuestUserPushBox(messageLines), width, height);
         }
 
-        public static bool? ShowGuestUserMessageBox(double width, double height, GuestUserPushBox.MessageInfo info)
+        public static bool? ShowGuestUserMessageBox(double width, double height, GuestUserPushBox.MessageInfo info = null)
         {
             info ??= new GuestUserPushBox.MessageInfo { Message = Theme.Strings["Common.Greeting"] };
             return ShowGuestUserBox(new GuestUserPushBox(info), width, height);
