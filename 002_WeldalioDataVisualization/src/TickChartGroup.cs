@@ -1,4 +1,5 @@
 using Weldalio.Table;
+using PageNames = Weldalio.Context.Misc.PageNames;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
@@ -63,7 +64,7 @@ namespace Weldalio.DataVisualization
             foreach (var indicatorKey in IndicatorKeys)
             {
                 //主图指标也做为副图指标，这样在资讯快捷切换时才可以用
-                if (indicatorKey.Equals(IndicatorKeys.TickPack))
+                if (indicatorKey.Equals(Sdk.IndicatorKeys.TickPack))
                 {
                     continue;
                 }
@@ -512,7 +513,7 @@ namespace Weldalio.DataVisualization
                 string key = btn.Tag.ToString();
                 chart = new Chart();
                 TickIndicatorsPack indicatorsPack = new TickIndicatorsPack(key, btn.Name);
-                if (!indicatorsPack.CreateDataHandler(tickPack.DataHandler))
+                if (!indicatorsPack.CreateDataHandler(tickPack.DataHandler as ITickInnerDataProvider))
                 {
                     return null;
                 }
