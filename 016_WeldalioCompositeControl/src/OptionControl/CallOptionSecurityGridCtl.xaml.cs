@@ -15,6 +15,7 @@ using Weldalio.Sdk.OptionStrategy;
 using Weldalio.UI;
 using Weldalio.Util;
 using Jalsavan.Sdk;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.CompositeControl.OptionControl;
 

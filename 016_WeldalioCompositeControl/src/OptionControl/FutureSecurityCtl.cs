@@ -11,6 +11,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
+using Weldalio.DataModel.Business;
+using System.Linq;
 namespace Weldalio.CompositeControl.OptionControl
 {
     /// <summary>

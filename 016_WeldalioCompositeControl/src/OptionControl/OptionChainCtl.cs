@@ -19,6 +19,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.CompositeControl.OptionControl
 {

@@ -21,6 +21,8 @@ using System.Windows.Threading;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using Weldalio.DataModel.Business;
+using System.Linq;
 
 namespace Weldalio.CompositeControl.OptionControl
 {

@@ -1,3 +1,4 @@
+using Weldalio.DataModel.Business;
 namespace Weldalio.CompositeControl.OptionControl
 {
     using Flight.Base;
