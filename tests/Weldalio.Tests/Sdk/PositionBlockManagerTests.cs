@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Weldalio.Tests.Sdk
 {
+    [Collection("AppService.ConfigAccessor")]
     public class PositionBlockManagerTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "weldalio-position-" + Guid.NewGuid().ToString("N"));
