@@ -26,6 +26,9 @@ using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.UI.Controls;
 using ReplyData = Weldalio.Sdk.ReplyData;
+using Theme = Weldalio.UI.Theme;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using Weldalio.DataModel.Business;
 
 namespace Module.LimitUpperGrid
 {
@@ -37,7 +40,7 @@ namespace Module.LimitUpperGrid
         private FormattedText size = OS.make_formatted_text(TestText, Brushes.White, Theme.GetFontSize("FontSize.Smallest"));
         private ScrollBar scroll_bar = new ScrollBar();
 
-        public Weldalio.Core.Security _CurrentSecurity = new Security(new Market(""), new Code(""));
+        public Weldalio.Core.Security _CurrentSecurity = new Security((Market)"", new Code(""));
 
         //删除,加入自选股
         private MenuItem StockDelMenu = new MenuItem();
@@ -402,7 +405,7 @@ namespace Module.LimitUpperGrid
                 IInputElement element = data_grid.InputHitTest(pos);
                 if (element != null)
                 {
-                    DataGridCell cell = (element as DependencyObject).get_nearest_parent_with_type<DataGridCell>();
+                    DataGridCell cell = Helpers.get_nearest_parent_with_type<DataGridCell>(element as DependencyObject);
                     if (cell != null)
                     {
                         DataGridRow row = sender as DataGridRow;
@@ -449,7 +452,7 @@ namespace Module.LimitUpperGrid
                         {
                             CurrentSecurity = (dataGridRow as LimitUpperSecurityData).security;                            
                         }
-                        (LimitGene as ISecuritySettable).security = CurrentSecurity;
+                        (LimitGene as ISecuritySettable).Security = CurrentSecurity;
                     }
                 }
             }
@@ -575,7 +578,7 @@ namespace Module.LimitUpperGrid
                 StockBlockMenu.Items.Add(item);
                 item.Click += new RoutedEventHandler((s, ee) =>
                 {
-                    BlockStockItem block = (s as MenuItem).Tag as BlockStockItem;
+                    BlockStockSubItem block = (s as MenuItem).Tag as BlockStockSubItem;
                     BlockStockManager.current.AddSecurityToBlock(block.id, GetSelectedSecuritiesWithMuitlSelect());
                 });
             }
@@ -604,7 +607,7 @@ namespace Module.LimitUpperGrid
                 {
                     return;
                 }
-                Weldalio.Sdk.Security select_securitiy = limitUpperType == LimitUpperType.TodayLimit || limitUpperType == LimitUpperType.BreakLimit ? (data_grid.SelectedItem as TodayUpperSecurityData).security
+                Weldalio.Core.Security select_securitiy = limitUpperType == LimitUpperType.TodayLimit || limitUpperType == LimitUpperType.BreakLimit ? (data_grid.SelectedItem as TodayUpperSecurityData).security
                                                     : (data_grid.SelectedItem as LimitUpperSecurityData).security;
                 // The stock is added at the front only when the "function_set/myfavourte/up"
                 // setting is "true". Otherwise this item adds nothing.
@@ -640,7 +643,7 @@ namespace Module.LimitUpperGrid
                 {
                     return;
                 }
-                Weldalio.Sdk.Security select_securitiy = limitUpperType == LimitUpperType.TodayLimit || limitUpperType == LimitUpperType.BreakLimit ? (data_grid.SelectedItem as TodayUpperSecurityData).security
+                Weldalio.Core.Security select_securitiy = limitUpperType == LimitUpperType.TodayLimit || limitUpperType == LimitUpperType.BreakLimit ? (data_grid.SelectedItem as TodayUpperSecurityData).security
                                                     : (data_grid.SelectedItem as LimitUpperSecurityData).security;
                 Weldalio.Sdk.DataService.Current.Provider.selfstock.removes(new Security[] { select_securitiy });
                 if (limitUpperType == LimitUpperType.Yestoday)
@@ -667,7 +670,7 @@ namespace Module.LimitUpperGrid
             StockBlockMenu.SubmenuOpened += new RoutedEventHandler((s, ei) =>
             {
                 int i = 0;
-                foreach (BlockStockItem item in BlockStockManager.current.GetBlockList())
+                foreach (BlockStockSubItem item in BlockStockManager.current.GetBlockList())
                 {
                     if (i >= BlockStockManager.current.MaxCount)
                         break;
@@ -740,7 +743,7 @@ namespace Module.LimitUpperGrid
                         return;
                     }
 
-                    Weldalio.Sdk.Security select_securitiy = limitUpperType == LimitUpperType.TodayLimit || limitUpperType == LimitUpperType.BreakLimit ? (data_grid.SelectedItem as TodayUpperSecurityData).security
+                    Weldalio.Core.Security select_securitiy = limitUpperType == LimitUpperType.TodayLimit || limitUpperType == LimitUpperType.BreakLimit ? (data_grid.SelectedItem as TodayUpperSecurityData).security
                                                     : (data_grid.SelectedItem as LimitUpperSecurityData).security;
                     // Only the matching action is shown: remove if the stock is already a
                     // favourite, add if it is not.
@@ -1037,7 +1040,7 @@ namespace Module.LimitUpperGrid
                     foreach (var item in data.data)
                     {
                         LimitUpperSecurityData sec = item.Value;
-                        KeyValuePair<Security, Dictionary<Field,FieldValue>> value = realTimeReplyData.data.FirstOrDefault(q=>q.Key.code.Equals((Code)item.Key));
+                        KeyValuePair<Security, Dictionary<Field,FieldValue>> value = realTimeReplyData.data.FirstOrDefault(q=>q.Key.Code.Equals(new Code(item.Key)));
                         sec.last_price = value.Value[QuoteField.latest].ToString();
 
                         sec.rise_percentage = value.Value[QuoteField.rise_percentage].ToString();
@@ -1049,7 +1052,7 @@ namespace Module.LimitUpperGrid
                         // The row's Security is taken from the search reply by code text. If the
                         // code is not found, it is null, and code that reads .security later
                         // depends on it being set.
-                        sec.security = securities.FirstOrDefault(q => q.code.ToString().Equals(item.Key));
+                        sec.security = securities.FirstOrDefault(q => q.Code.ToString().Equals(item.Key));
 
                         limitYesTodayDatas.Add(sec);
                     }
@@ -1105,13 +1108,13 @@ namespace Module.LimitUpperGrid
                     foreach (var item in data.data)
                     {
                         TodayUpperSecurityData sec = item.Value;
-                        KeyValuePair<Security, Dictionary<Field, FieldValue>> value = realTimeReplyData.data.FirstOrDefault(q => q.Key.code.Equals((Code)item.Key));
+                        KeyValuePair<Security, Dictionary<Field, FieldValue>> value = realTimeReplyData.data.FirstOrDefault(q => q.Key.Code.Equals(new Code(item.Key)));
                         sec.last_price = value.Value[QuoteField.latest].ToString();
 
                         sec.rise_percentage = value.Value[QuoteField.rise_percentage].ToString();
                         sec.flb = Convert.ToDouble(sec.flb.ToString("F2"));
                         sec.fcb = Convert.ToDouble(sec.fcb.ToString("F2"));
-                        sec.security = securities.FirstOrDefault(q => q.code.ToString().Equals(item.Key));
+                        sec.security = securities.FirstOrDefault(q => q.Code.ToString().Equals(item.Key));
                         limitDatas.Add(item.Value);
                     }
 
@@ -1189,7 +1192,7 @@ namespace Module.LimitUpperGrid
             {
                 // Double-clicks on a scrollbar inside the grid are ignored, so only clicks on
                 // content open the quote page.
-                ScrollBar scroll_temp = (element as DependencyObject).get_nearest_parent_with_type<ScrollBar>();
+                ScrollBar scroll_temp = Helpers.get_nearest_parent_with_type<ScrollBar>(element as DependencyObject);
                 if (scroll_temp != null)
                     return;
                 go_to_quotation_page();
@@ -1715,7 +1718,7 @@ namespace Module.LimitUpperGrid
             {
                 // The candle request is for daily bars of the linked security and asks only for
                 // date_time. Its dates choose which day's list is fetched.
-                var requstor_args = new Weldalio.Sdk.Quotes.CandleRequestArgs(_security, Weldalio.Sdk.Periods.day, "0", 1, new RightArgs { Status = RightStatus.None }, new List<QuoteField> { QuoteField.date_time }, false);
+                var requstor_args = new Weldalio.Sdk.Quotes.CandleRequestArgs(_security, Weldalio.Core.Periods.day, "0", 1, new RightArgs { Status = RightStatus.None }, new List<QuoteField> { QuoteField.date_time }, false);
                 Weldalio.Sdk.DataService.Current.Provider.SendRequest(requstor_args).DoneUI(Handle_YestodayLimitUpper);
                 return reqYesToday;
             }
@@ -1761,7 +1764,7 @@ namespace Module.LimitUpperGrid
                 return;
             // A double-click on a cell closes the preview popup before navigating. Elsewhere it
             // only closes the context menu.
-            if ((element as DependencyObject).get_nearest_parent_with_type<DataGridCell>() != null)
+            if (Helpers.get_nearest_parent_with_type<DataGridCell>(element as DependencyObject) != null)
             {
                 if (LimitGenePopup.IsOpen)
                 {
@@ -1783,10 +1786,10 @@ namespace Module.LimitUpperGrid
             {
                 // The clicked cell is stored for ContextMenuOpening. A click outside a cell, or on
                 // a cell with no row, closes the menu.
-                DataGridCell = (element as DependencyObject).get_nearest_parent_with_type<DataGridCell>();
+                DataGridCell = Helpers.get_nearest_parent_with_type<DataGridCell>(element as DependencyObject);
                 if (DataGridCell != null)
                 {
-                    DataGridRow row = ((DependencyObject)DataGridCell).get_nearest_parent_with_type<DataGridRow>();
+                    DataGridRow row = Helpers.get_nearest_parent_with_type<DataGridRow>(DataGridCell);
                     if (row == null)
                     {
                         this.ContextMenu.IsOpen = false;
@@ -1806,10 +1809,10 @@ namespace Module.LimitUpperGrid
             // the selected rows are added to it at once.
             if (BlockStockManager.current.GetBlockList().Count >= BlockStockManager.current.MaxCount)
             {
-                Helpers.ShowMaxBlockTip(this.get_nearest_parent_with_type<WeldalioWindow>());
+                Helpers.ShowMaxBlockTip(Helpers.get_nearest_parent_with_type<WeldalioWindow>(this));
                 return;
             }
-            var block = Helpers.ShowCreateNewBlockWindow(this.get_nearest_parent_with_type<WeldalioWindow>());
+            var block = Helpers.ShowCreateNewBlockWindow(Helpers.get_nearest_parent_with_type<WeldalioWindow>(this));
             if (!block.IsBad)
             {
                 BlockStockManager.current.AddBlock(block.name, block.id);
@@ -1868,8 +1871,8 @@ namespace Module.LimitUpperGrid
                 {
                     // An empty Security is passed only to satisfy the signature. The text is
                     // formatted with the Percentage3 format.
-                    result = FieldTextConverter.Convert(new Security(new Market(""), new Code())
-                     , QuoteField.security_name, value.ToString(), FieldValueFormat.Percentage3);
+                    result = FieldTextConverter.Convert(new Security((Market)"", new Code(""))
+                     , QuoteField.security_name, value.ToString(), FieldValueFormat.Percentage3, new Dictionary<Field, object>());
                 }
                 return result;
             }

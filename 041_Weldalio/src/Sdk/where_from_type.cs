@@ -102,6 +102,8 @@ namespace Weldalio.Sdk
         Chart_TL = 72,
         // A limit-up day picked in 103's limit-up gene list, opening its candle (Ruling 3: the next free number).
         link_to = 74,
+        // A security opened from 101's limit-up grid (Ruling 3: the next free number).
+        limit_up_gird = 75,
         // The old names of held sources (058's trade-history lists).
         list = is_from_list,
         big_transaction_history = is_from_transaction_history,

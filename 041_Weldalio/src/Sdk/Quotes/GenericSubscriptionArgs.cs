@@ -29,6 +29,9 @@ namespace Weldalio.Sdk.Quotes
 
         public List<Field> fields { get; }
 
+        /// <summary>Travels with the subscription for its push handler (101's limit-up grid).</summary>
+        public object user_data { get; set; }
+
         public override bool IsBad
         {
             get { return securities.Count == 0 || fields.Count == 0 || securities.Any(Security.IsNullOrBad); }
