@@ -884,6 +884,6 @@ namespace Weldalio.Sdk.ModuleModel
 		// 103's limit-up gene grid: the held signed two-decimal form (Ruling 3).
 		Decimal2Percentage = QFWPct,
 		// 101's limit-up grid's rise column (Ruling 3: the next free number).
-		Percentage3 = 158,
+		Percentage3 = 160,
 	}
 }
