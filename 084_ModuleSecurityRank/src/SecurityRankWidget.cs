@@ -17,6 +17,8 @@ using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
+using SortedCollectionReplyData = Weldalio.Sdk.Quotes.SortedCollectionReplyData;
+using Theme = Weldalio.UI.Theme;
 namespace Module.SecurityRank
 {
     /// <summary>
@@ -1068,7 +1070,7 @@ namespace Module.SecurityRank
 
                 // If the sort value is missing or cannot be read as a double, fvalue_ stays 0 and
                 // is shown as 0.
-                sort_field_value.TryValueAs<double>(ref fvalue_);
+                if (sort_field_value.TryValueAsDouble(out var read_value)) fvalue_ = read_value;
                 if (Double.IsNaN(fvalue_))
                 {
                     dr[sort_field_name] = new item_data_value("--", "Brush.TextHighlight");

@@ -278,6 +278,9 @@ namespace Weldalio.Sdk
         MouseHover = hover,
         // 058's trade-history list's name for a double click (Ruling 3).
         double_press = d_click,
+        // 084's rank list: the Return key that opens a security, the wheel that moves the selection (Ruling 3: a key pressed, a roll).
+        keyboard_return = SHORTCUT_BUTTON,
+        mouse_scroll_wheel = roll,
         IID_User = click,
     }
 
