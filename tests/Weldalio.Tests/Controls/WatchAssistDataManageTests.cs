@@ -12,7 +12,7 @@ using Xunit;
 namespace Weldalio.Tests.Controls
 {
     /// <summary>The watch assistants' data engine: event records to watch items, their order, colours and markets.</summary>
-    [Collection("AppService.ConfigAccessor")]
+    [Collection("SignedInUser")]
     public class WatchAssistDataManageTests
     {
         private static Dictionary<Field, object> Record(string fullCode, int unusualId, long stamp) => new Dictionary<Field, object>

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Weldalio.Tests.Controls
 {
-    [Collection("AppService.ConfigAccessor")]
+    [Collection("SignedInUser")]
     public class WatchAssistSettingsTests
     {
         [Fact]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Weldalio.Tests.Sdk
 {
-    [Collection("AppService.ConfigAccessor")]
+    [Collection("SignedInUser")]
     public class DiyArbitrageTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "weldalio-diyarb-" + Guid.NewGuid().ToString("N"));

@@ -13,7 +13,7 @@ using Xunit;
 namespace Weldalio.Tests.Sdk
 {
     /// <summary>The security grids' header schemes: a user's columns saved, read back from the file and kept in the cloud copy.</summary>
-    [Collection("AppService.ConfigAccessor")]
+    [Collection("SignedInUser")]
     public class GridHeaderSchemeTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "weldalio-grid-" + Guid.NewGuid().ToString("N"));

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Weldalio.Tests.Sdk
 {
-    [Collection("AppService.ConfigAccessor")]
+    [Collection("SignedInUser")]
     public class PositionBlockManagerTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "weldalio-position-" + Guid.NewGuid().ToString("N"));

@@ -10,7 +10,7 @@ using Xunit;
 namespace Weldalio.Tests.Sdk
 {
     // Replaces the shared configuration store while it runs, as DiyArbitrageTests does: not beside it.
-    [Collection("AppService.ConfigAccessor")]
+    [Collection("SignedInUser")]
     public class WebAppManagerTests : IDisposable
     {
         private readonly string dir = Path.Combine(Path.GetTempPath(), "weldalio-webapps-" + Guid.NewGuid().ToString("N"));
