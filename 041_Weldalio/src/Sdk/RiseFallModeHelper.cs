@@ -120,30 +120,27 @@ namespace Weldalio.Sdk
         /// </summary>
         public static QuoteField GetRiseFallField()
         {
-            switch (Api.Quotes.RiseType.ShowRiseType)
-            {
-                case RiseType.RiseFallModeType.RiseFallByPrevSettle:
-                    return QuoteFields.rise_amount_byPreClose;
-                case RiseType.RiseFallModeType.RiseFallByOpen:
-                    return QuoteFields.rise_amount_byOpen;
-                default:
-                    return QuoteFields.futures_rise_amount;
-            }
+            return FieldOfMode(QuoteFields.futures_rise_amount, QuoteFields.rise_amount_byPreClose, QuoteFields.rise_amount_byOpen, QuoteFields.futures_rise_amount);
         }
 
         /// <summary>The rise-rate column of the current mode, as GetRiseFallField; the default rise rate otherwise.</summary>
         public static QuoteField GetRiseFallPercentField()
         {
+            return FieldOfMode(QuoteFields.futures_rise_percentage, QuoteFields.rise_percentage_byPreClose, QuoteFields.rise_percentage_byOpen, QuoteFields.rise_percentage);
+        }
+
+        private static QuoteField FieldOfMode(QuoteField byPrevClose, QuoteField byPrevSettle, QuoteField byOpen, QuoteField otherwise)
+        {
             switch (Api.Quotes.RiseType.ShowRiseType)
             {
                 case RiseType.RiseFallModeType.RiseFallByPrevClose:
-                    return QuoteFields.futures_rise_percentage;
+                    return byPrevClose;
                 case RiseType.RiseFallModeType.RiseFallByPrevSettle:
-                    return QuoteFields.rise_percentage_byPreClose;
+                    return byPrevSettle;
                 case RiseType.RiseFallModeType.RiseFallByOpen:
-                    return QuoteFields.rise_percentage_byOpen;
+                    return byOpen;
                 default:
-                    return QuoteFields.rise_percentage;
+                    return otherwise;
             }
         }
     }
