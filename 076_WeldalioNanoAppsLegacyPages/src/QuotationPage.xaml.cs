@@ -12,6 +12,7 @@ using Weldalio.Sdk.Debug;
 using Weldalio.Sdk.Internals;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.ModuleModel.LumiPrimary;
+using Weldalio.Sdk.ModuleModel.PrisalinPrimary;
 using Weldalio.Sdk.StockWarn;
 using Weldalio.Sdk.TradeProtocol;
 using Weldalio.Sdk.Util;
@@ -843,7 +844,7 @@ namespace Weldalio.NanoApps.LegacyPages
                         pre_args.new_security = !Security.IsNullOrBad(default_castor.Security) ? default_castor.Security : new Security("USZA", "300033");
                     }
 
-                    var ee = await DataCenter.RequestMarketSecurityListV2(pre_args.new_security.Market, 0, 0, QuoteFields.full_code, SortOrder.ASC);
+                    var ee = await NewProtocol.DataCenter.RequestMarketSecurityListV2(pre_args.new_security.Market, 0, 0, QuoteFields.full_code, SortOrder.ASC);
                     var marketList = new MarketListReplyData(ee);
 
                     List<Security> list = marketList.securities;
@@ -935,7 +936,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 if (Security.IsNullOrBad(pre_args.new_security))
                     pre_args.new_security = default_castor.Security;
 
-                var marketData = await DataCenter.RequestMarketSecurityListV2(pre_args.new_security.Market, 0, 0, QuoteFields.full_code, SortOrder.ASC);
+                var marketData = await NewProtocol.DataCenter.RequestMarketSecurityListV2(pre_args.new_security.Market, 0, 0, QuoteFields.full_code, SortOrder.ASC);
 
                 var list = new MarketListReplyData(marketData);
 
@@ -979,7 +980,7 @@ namespace Weldalio.NanoApps.LegacyPages
                     return;
                 }
 
-                var ee = await DataCenter.RequestSortedSecuritiesV2(block_security, args);
+                var ee = await NewProtocol.DataCenter.RequestSortedSecuritiesV2(block_security, args);
                 reply_data = new SortedCollectionReplyData(ee, args);
             }
             else if (pre_args.block == Blocks.local_securities)
@@ -996,7 +997,7 @@ namespace Weldalio.NanoApps.LegacyPages
                     FutureProRiseSecuritiesEvent(pre_args.block, block_security, security);
                     return;
                 }
-                var ee = await DataCenter.RequestSortedSecuritiesV2(block_security, args);
+                var ee = await NewProtocol.DataCenter.RequestSortedSecuritiesV2(block_security, args);
                 reply_data = new SortedCollectionReplyData(ee, args);
             }
             else if (pre_args.block == Blocks.my_favourite)
@@ -1004,7 +1005,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 var list = await SelfStock.Query();
                 SortArgs sortArgs = new SortArgs(0, list.Count, pre_args.order, pre_args.sort_id, ExcludeOption.NONE, null, ExcludeBlockIds.NONE);
                 //获取自选股列表的回包
-                var ee = await DataCenter.RequestSortedSecuritiesV2(list, sortArgs);
+                var ee = await NewProtocol.DataCenter.RequestSortedSecuritiesV2(list, sortArgs);
                 reply_data = new SortedCollectionReplyData(ee, sortArgs);
             }
             else if (
@@ -1030,7 +1031,7 @@ namespace Weldalio.NanoApps.LegacyPages
 
                 SortArgs _args = new SortArgs(0, securities.Count, pre_args.order, pre_args.sort_id, ExcludeOption.NONE, null, ExcludeBlockIds.NONE);
 
-                var ee = await DataCenter.RequestSortedSecuritiesV2(securities, _args);
+                var ee = await NewProtocol.DataCenter.RequestSortedSecuritiesV2(securities, _args);
                 reply_data = new SortedCollectionReplyData(ee, _args);
                 _args = null;
             }
@@ -1047,7 +1048,7 @@ namespace Weldalio.NanoApps.LegacyPages
 
                 SortArgs _args = new SortArgs(0, list.Count, pre_args.order, c_sortid, ExcludeOption.NONE, null, ExcludeBlockIds.NONE);
 
-                var ee = await DataCenter.RequestSortedSecuritiesV2(list, _args);
+                var ee = await NewProtocol.DataCenter.RequestSortedSecuritiesV2(list, _args);
                 reply_data = new SortedCollectionReplyData(ee, _args);
                 _args = null;
             }
@@ -1058,7 +1059,7 @@ namespace Weldalio.NanoApps.LegacyPages
                     return;
                 }
 
-                var data = await DataCenter.RequestRelatedSecuritiesV2(
+                var data = await NewProtocol.DataCenter.RequestRelatedSecuritiesV2(
                        pre_args.link_security,
                        0,
                        200,
@@ -1094,7 +1095,7 @@ namespace Weldalio.NanoApps.LegacyPages
                     }
                     return;
                 }
-                var ee = await DataCenter.RequestSortedCollectionV2(pre_args.block.id, args);
+                var ee = await NewProtocol.DataCenter.RequestSortedCollectionV2(pre_args.block.id, args);
                 reply_data = new SortedCollectionReplyData(ee, args);
             }
 
@@ -1106,7 +1107,7 @@ namespace Weldalio.NanoApps.LegacyPages
             //请求新数据
             if (m_block == Blocks.ShanghaiEngery && sortArg.sort_by != QuoteFields.unusual_type)
             {
-                var ee = await DataCenter.RequestSortedCollectionV2(Blocks.ShanghaiEngery.id, sortArg);
+                var ee = await NewProtocol.DataCenter.RequestSortedCollectionV2(Blocks.ShanghaiEngery.id, sortArg);
                 var res_arg = new SortedCollectionReplyData(ee, sortArg);
                 return new MarketListReplyData(res_arg.securities, res_arg.total);
             }
@@ -1115,7 +1116,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 Market market = null;
                 get_block_market(m_block, ref market);
 
-                var ee = await DataCenter.RequestMarketSecurityListV2(market, begin, Count, sortArg.sort_by, sortArg.order);
+                var ee = await NewProtocol.DataCenter.RequestMarketSecurityListV2(market, begin, Count, sortArg.sort_by, sortArg.order);
                 return new MarketListReplyData(ee);
             }
         }
@@ -1182,7 +1183,7 @@ namespace Weldalio.NanoApps.LegacyPages
 
         public async void NotifyXiadanChanged(Security code, string PageName)
         {
-            var reply_data26 = new RealtimeReplyDataWithCache(await DataCenter.RequestRealTimeV2WithCache(new List<Security> { code }, new List<QuoteField> { QuoteFields.security_name }));
+            var reply_data26 = new RealtimeReplyDataWithCache(await NewProtocol.DataCenter.RequestRealTimeV2WithCache(new List<Security> { code }, new List<QuoteField> { QuoteFields.security_name }));
             string SecurityName = "";
             if (reply_data26.Data != null && reply_data26.Data.ContainsKey(code))
             {
