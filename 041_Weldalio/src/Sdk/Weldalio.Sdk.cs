@@ -608,6 +608,15 @@ namespace Weldalio.Sdk.ModuleModel
 		Green = green,
 		Bold = 90,
 		Orange = 91,
+		// 103's limit-up gene: its next-day rates and averages, as 089's newer copy colours the same fields; its fixed
+		// red and white; its limit-up close column by the sign against zero (Ruling 3: the held rules of those kinds).
+		NEGATIVE_PRIMARY = HighDown,
+		NEGATIVE_SECONDARY = HighUp,
+		RED = RISE,
+		WHITE = white,
+		RankColor = CompareBaseValue,
+		// FieldGrid's index-futures average left uncoloured while no settlement price came (Ruling 3: the next free number).
+		OffsetF = 92,
 	}
 	
 	/// <summary>
@@ -872,5 +881,7 @@ namespace Weldalio.Sdk.ModuleModel
 		FMT_BILLION = Hundred_million_Format,
 		FMT_PERCENT_EX = 158,
 		FMT_BOARD = 159,
+		// 103's limit-up gene grid: the held signed two-decimal form (Ruling 3).
+		Decimal2Percentage = QFWPct,
 	}
 }
