@@ -11,6 +11,7 @@ using Weldalio.Sdk.Quotes;
 using Newtonsoft.Json.Linq;
 using System.Windows.Threading;
 using Weldalio.UI.Controls;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Module.TorteLio
 {
@@ -155,7 +156,7 @@ namespace Module.TorteLio
       trend_chart_group = ModuleHost.GetViewableModule(InternalKeys.ChartGroup).CreateWidget();
       trend_chart_group.CastGroup = WidgetGroups.Number01;
       (trend_chart_group as IChartFamilySettable).family = chart_family.trend_mode;
-      (trend_chart_group as i_indictorKeys_settable).indicatorKeys = new List<string>()
+      (trend_chart_group as i_indictorKeys_settable).indicatorKeys = new HashSet<string>()
             {
                 indictorskeys.TrendAndMaPack,
                 indictorskeys.VolumePack
@@ -167,7 +168,7 @@ namespace Module.TorteLio
       candle_chart= ModuleHost.GetViewableModule(InternalKeys.ChartGroup).CreateWidget();
       candle_chart.CastGroup = WidgetGroups.Number01;
       (candle_chart as IChartFamilySettable).family = chart_family.candle_mode;
-      (candle_chart as i_indictorKeys_settable).indicatorKeys = new List<string>()
+      (candle_chart as i_indictorKeys_settable).indicatorKeys = new HashSet<string>()
             {
                 indictorskeys.CandlePack,
                 indictorskeys.candle_volume_pack,

@@ -141,6 +141,8 @@ namespace Weldalio.Sdk
         ClickButton = action,
         // 049's strategy recommendation's record of a click with no burying kind (Ruling 3).
         IID_None = None,
+        // 049's i-wencai picker's name for the action of a click (Ruling 3).
+        BratenorBuryingAutomatic = action,
     }
 
     public enum BratenorInputDevice
@@ -199,6 +201,8 @@ namespace Weldalio.Sdk
         unknown = none,
         // The strategy board's names (049 StrategyRecommendPanle): a mouse click.
         IID_Mouse = mouse,
+        // 049's i-wencai picker's name for a left-button click (Ruling 3: the mouse).
+        BratenorInputDeviceLeftMouse = mouse,
     }
 
     public enum BratenorUserInput
@@ -282,6 +286,8 @@ namespace Weldalio.Sdk
         keyboard_return = SHORTCUT_BUTTON,
         mouse_scroll_wheel = roll,
         IID_User = click,
+        // 049's i-wencai picker's name for a click (Ruling 3).
+        BratenorUserInputClick = click,
     }
 
     public enum ChartGroupBarTypes

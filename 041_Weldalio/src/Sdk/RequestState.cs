@@ -8,6 +8,7 @@ namespace Weldalio.Sdk
         NotReplied = 0,
         // A new Requestor waits for its reply in this state, the one its handlers register in.
         Responding = NotReplied,
+        Waiting = NotReplied,
         Handled = 1,
         Rejected = 2,
         Cancelled = 3,

@@ -94,6 +94,9 @@ namespace Weldalio.Sdk
         // Their other names for held families.
         kline = candle,
         candle_family = candle,
+        // 049's i-wencai picker's names for its trend and candle charts.
+        trend_mode = trend,
+        candle_mode = candle,
         STOCK = Stock,
         stock = Stock,
         Trade = trade,
