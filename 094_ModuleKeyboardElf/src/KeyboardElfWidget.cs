@@ -19,6 +19,8 @@ using Newtonsoft.Json;
 using Clipboard = System.Windows.Clipboard;
 using Weldalio.UI.Controls;
 using Weldalio.DataModel.Business;
+using Weldalio.Util;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 #endregion
 
@@ -105,9 +107,9 @@ namespace Module.KeyboardElf {
                                                                                           new Security((Market)reply.
                                                                                                          code_item.
                                                                                                          market,
-                                                                                                       (Code)reply.
+                                                                                                       new Code(reply.
                                                                                                          code_item.
-                                                                                                         code)
+                                                                                                         code))
                                                                                       };
                                              // The mouse path reports the action in the repeated
                                              // input mode. The Return-key path below reports it in
@@ -163,7 +165,7 @@ namespace Module.KeyboardElf {
                                    };
       // Cached replies are cleared on a market change, because results depend on the current
       // market.
-      Weldalio.Sdk.DataService.Current.MarketChanged += delegate { dic_cache.Clear(); };
+      Weldalio.Sdk.DataService.MarketChanged += delegate { dic_cache.Clear(); };
       var center = new DockPanel {
                                    MaxWidth      = 256,
                                    LastChildFill = true
@@ -233,7 +235,7 @@ namespace Module.KeyboardElf {
         if (selected_item == null) return;
         var result_cast_args = new KeyboardElfResultCastArgs();
         var reply            = (selected_item as NofocusButHighLightListBoxItem).Content as KeyboardElfItem;
-        result_cast_args.new_security = new Security((Market)reply.code_item.market, (Code)reply.code_item.code);
+        result_cast_args.new_security = new Security((Market)reply.code_item.market, new Code(reply.code_item.code));
 
         Bratenor.Current.SendAction("", "", "搜索结果.content", Bratenor.input_mode_type.直接输入, e.Key.ToString(),
                                 "to_stock", result_cast_args.new_security.ToString());
@@ -378,7 +380,7 @@ namespace Module.KeyboardElf {
         else if (str_code == "03") {
           var args1 = new KeyboardElfResultCastArgs {
                                                       new_security =
-                                                        new Security((Market)"USHI", (Code)"1A0001"),
+                                                        new Security((Market)"USHI", new Code("1A0001")),
                                                       from_type = where_from_type.快捷操作
                                                     };
           ModuleHost.Current.Product.MainWidget.GotoPage(PageNames.QuotationPage, null);
@@ -386,7 +388,7 @@ namespace Module.KeyboardElf {
         }
         else if (str_code == "04") {
           var args1 = new KeyboardElfResultCastArgs {
-                                                      new_security = new Security((Market)"USZI", (Code)"399001"),
+                                                      new_security = new Security((Market)"USZI", new Code("399001")),
                                                       from_type    = where_from_type.快捷操作
                                                     };
           ModuleHost.Current.Product.MainWidget.GotoPage(PageNames.QuotationPage, null);
@@ -401,7 +403,7 @@ namespace Module.KeyboardElf {
             var args1 = new KeyboardElfResultCastArgs();
             ConsoleCommands.get_security_args_command.command.Execute(args1, Application.Current.MainWindow);
             if (args1.new_security.IsBad) {
-              args1.new_security = new Security((Market)"USZA", (Code)"300033");
+              args1.new_security = new Security((Market)"USZA", new Code("300033"));
             }
             ModuleHost.Current.Product.MainWidget.GotoPage(PageNames.QuotationPage, null);
             ConsoleCommands.keyboard_elf_result_cast.command.Execute(args1, Application.Current.MainWindow);
@@ -455,7 +457,7 @@ namespace Module.KeyboardElf {
                 var args1 = new KeyboardElfResultCastArgs();
                 ConsoleCommands.get_security_args_command.command.Execute(args1, Application.Current.MainWindow);
                 if (args1.new_security.IsBad) {
-                  args1.new_security = new Security((Market)"USZA", (Code)"300033");
+                  args1.new_security = new Security((Market)"USZA", new Code("300033"));
                 }
                 ModuleHost.Current.Product.MainWidget.GotoPage(PageNames.QuotationPage, args);
                 args1.from_type = where_from_type.默认;
@@ -512,7 +514,7 @@ namespace Module.KeyboardElf {
     /// <summary>
     /// Returns the block manager's current list each time it is called. Nothing is cached.
     /// </summary>
-    public List<BlockStockItem> GetDiyBlock() {
+    public List<BlockStockSubItem> GetDiyBlock() {
       var blockManager = BlockStockManager.current.GetBlockList();
       return blockManager;
     }

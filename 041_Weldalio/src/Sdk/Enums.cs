@@ -203,6 +203,9 @@ namespace Weldalio.Sdk
         IID_Mouse = mouse,
         // 049's i-wencai picker's name for a left-button click (Ruling 3: the mouse).
         BratenorInputDeviceLeftMouse = mouse,
+        // 094's keyboard elf's names for the mouse and the keyboard.
+        鼠标 = mouse,
+        键盘 = keyborad,
     }
 
     public enum BratenorUserInput
@@ -288,6 +291,9 @@ namespace Weldalio.Sdk
         IID_User = click,
         // 049's i-wencai picker's name for a click (Ruling 3).
         BratenorUserInputClick = click,
+        // 094's keyboard elf: a result picked with the mouse, a result opened with Return (Ruling 3: a click, a key pressed).
+        all_rank = click,
+        keyboardelf = SHORTCUT_BUTTON,
     }
 
     public enum ChartGroupBarTypes

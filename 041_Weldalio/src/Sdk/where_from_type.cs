@@ -104,6 +104,12 @@ namespace Weldalio.Sdk
         link_to = 74,
         // A security opened from 101's limit-up grid (Ruling 3: the next free number).
         limit_up_gird = 75,
+        // 094's keyboard elf: a shortcut code (03, 04 and the like) and a security searched for (Ruling 3: the next
+        // free numbers); its default source is none, and its own source is keyboard_elf.
+        快捷操作 = 76,
+        搜索 = 77,
+        默认 = none,
+        键盘精灵 = keyboard_elf,
         // The old names of held sources (058's trade-history lists).
         list = is_from_list,
         big_transaction_history = is_from_transaction_history,

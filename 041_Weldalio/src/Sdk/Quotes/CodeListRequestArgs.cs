@@ -18,7 +18,11 @@ namespace Weldalio.Sdk.Quotes
         {
             this.query_key = query_key;
             this.markets = markets;
+            content = query_key;
         }
+
+        // The key the keyboard elf last looked up (its cache hits set it too); it starts as the query.
+        public string content { get; set; }
 
         public string query_key { get; }
 
