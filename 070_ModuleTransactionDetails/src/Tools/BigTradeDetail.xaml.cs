@@ -15,6 +15,7 @@ using Weldalio.Sdk.Controls;
 using System.Windows.Media;
 using System.Windows.Data;
 using System.Windows.Threading;
+using Theme = Weldalio.UI.Theme;
 
 namespace Module.TransactionDetails.Tools
 {
