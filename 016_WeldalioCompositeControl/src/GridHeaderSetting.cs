@@ -13,9 +13,10 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
-using FieldValueFormat = Weldalio.Interface.FieldValueFormat;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 using HorizontalAlignment = System.Windows.HorizontalAlignment;
 using Weldalio.CompositeControl.Contorls;
+using DragItemModel = Weldalio.CompositeControl.Contorls.DragItemModel;
 
 namespace Weldalio.CompositeControl
 {
@@ -166,7 +167,7 @@ namespace Weldalio.CompositeControl
                 { QuoteFields.ZHANGDIFU_30D, "30日涨幅%" },
                 { QuoteFields.CapitalDeposit, "沉淀资金" },
                 { QuoteFields.transaction_amount, "成交额" },
-                { QuoteFields.TransactionVolume, "成交量" },
+                { QuoteFields.transaction_volume, "成交量" },
                 { QuoteFields.position, "持仓" },
                 { QuoteFields.full_code, "代码" },
                 { QuoteFields.option_exercise_day, "到期日" },
@@ -232,7 +233,7 @@ namespace Weldalio.CompositeControl
                 { QuoteFields.ZHANGDIFU_30D, "30日涨幅%" },
                 { QuoteFields.CapitalDeposit, "沉淀资金" },
                 { QuoteFields.transaction_amount, "成交额" },
-                { QuoteFields.TransactionVolume, "成交量" },
+                { QuoteFields.transaction_volume, "成交量" },
                 { QuoteFields.position, "持仓" },
                 { QuoteFields.full_code, "代码" },
                 { QuoteFields.lowerlim, "跌停" },
@@ -279,7 +280,7 @@ namespace Weldalio.CompositeControl
                 { QuoteFields.new_in_volume, "内盘" },
                 { QuoteFields.CapitalDeposit, "沉淀资金" },
                 { QuoteFields.transaction_amount, "成交额" },
-                { QuoteFields.TransactionVolume, "成交量" },
+                { QuoteFields.transaction_volume, "成交量" },
                 { QuoteFields.position, "持仓" },
                 { QuoteFields.out_volume, "外盘" },
                 { QuoteFields.ArbitrageExp, "公式" },
@@ -370,7 +371,7 @@ namespace Weldalio.CompositeControl
                                                                                   { QuoteFields.futures_rise_fifteen_minutes, "15分钟涨速" },
                                                                                   { QuoteFields.CapitalDeposit, "沉淀资金" },
                                                                                   { QuoteFields.transaction_amount, "成交额" },
-                                                                                  { QuoteFields.TransactionVolume, "成交量" },
+                                                                                  { QuoteFields.transaction_volume, "成交量" },
                                                                                   { QuoteFields.position, "持仓" },
                                                                                   { QuoteFields.full_code, "代码" },
                                                                                   { QuoteFields.turnover_rate, "换手%" },

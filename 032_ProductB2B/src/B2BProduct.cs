@@ -162,6 +162,7 @@ namespace Product.B2B
             LoginWindow = null;
             MainWidget.GotoPage(Config.DefaultPage);
             _ = B2BWatchListService.OnFinanceAccountOrWatchListAccountLogInAsync();
+            _ = GridHeaderSchemeManager.Instance.InitConfigAsync();
         }
 
         /// <summary>
