@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
@@ -62,11 +60,8 @@ namespace Product.B2B
 
         internal static string ReadZippedReply(byte[] data)
         {
-            if (data.Length < 2 || data[0] != 0x1F || data[1] != 0x8B)
-                return Encoding.UTF8.GetString(data);
-            using (var zip = new GZipStream(new MemoryStream(data), CompressionMode.Decompress))
-            using (var reader = new StreamReader(zip, Encoding.UTF8))
-                return reader.ReadToEnd();
+            bool gzipped = data.Length >= 2 && data[0] == 0x1F && data[1] == 0x8B;
+            return Encoding.UTF8.GetString(gzipped ? Weldalio.Common.GzipUtil.Decompress(data) : data);
         }
     }
 }
