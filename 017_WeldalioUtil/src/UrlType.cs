@@ -203,5 +203,8 @@ namespace Weldalio.Util
         GetTradeTimeList,
         // The live view's page (108 LiveViewWidget, a theme name in its {0}); no file gives the address, so it has no entry in ReplaceUrls.
         LiveView,
+        // The option board's analysis page (016 OptionDataBoardCtl: month, kind, money kind and the board's id in its
+        // {0}-{3}); no file gives the address, so it has no entry in ReplaceUrls.
+        OptionAnalysisWebPage,
     }
 }

@@ -179,6 +179,14 @@ namespace Weldalio.DataModel.Business
         }
 
         /// <summary>
+        /// 是否系列期权: the Zhengzhou and Dalian serial-option markets (郑州系列期权, 大连系列期权).
+        /// </summary>
+        public static bool IsSerialOption(this Market market)
+        {
+            return market.IsOneOf(Markets.ZZSOption, Markets.DLSOption);
+        }
+
+        /// <summary>
         /// 是否国内期权
         /// </summary>
         public static bool IsProOrderOption(this Market market)

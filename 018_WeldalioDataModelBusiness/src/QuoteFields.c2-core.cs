@@ -22,5 +22,8 @@ namespace Weldalio.Core
 		public static QuoteField position_increase_daily_percent { get; } = DataModelConstants.GetQuoteField(8000114, TradeClass.Stock);
 		/// <summary>分时缩略图: the grid's mini-trend (thumbnail) column, drawn by the grid and filled by no server (next free id)</summary>
 		public static QuoteField MiniTrend { get; } = DataModelConstants.GetQuoteField(8000115, TradeClass.Stock);
+		/// <summary>原始代码: an arbitrage or option contract's code as its exchange writes it (the option
+		/// chain's and the futures list's text column; a server field whose id no file gives: next free id)</summary>
+		public static QuoteField original_code { get; } = DataModelConstants.GetQuoteField(8000116, TradeClass.Stock);
 	}
 }

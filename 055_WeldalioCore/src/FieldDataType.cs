@@ -46,5 +46,7 @@ namespace Weldalio.Core
       AMOUNT_ZH = Currency,
       /// <summary>No declared type: 089's field panel's label, shown as its text (Ruling 3: the next free number).</summary>
       None = 15,
+      /// <summary>The option chain's and the older grids' name for a floating value.</summary>
+      Float = Floating,
   }
 }

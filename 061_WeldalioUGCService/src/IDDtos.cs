@@ -45,6 +45,8 @@ namespace Weldalio.Table.BaseModel
         // The names the 108 table's header and helper test an alignment by (none: not set).
         none = Auto, RIGHT = Right, CENTER = Center,
         Default = Auto,
+        // The option chain's: text columns (code, name, industry) left, every other column right (the next free number).
+        Unify = 4,
     }
 
     public enum FieldValueColor

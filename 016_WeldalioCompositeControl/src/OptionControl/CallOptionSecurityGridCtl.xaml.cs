@@ -16,6 +16,7 @@ using Weldalio.UI;
 using Weldalio.Util;
 using Jalsavan.Sdk;
 using Weldalio.DataModel.Business;
+using Weldalio.Table;
 
 namespace Weldalio.CompositeControl.OptionControl;
 
@@ -255,13 +256,13 @@ public partial class CallOptionSecurityGridCtl : UserControl
         GridHeaderIsHide = isGridHeaderHide;
         IsSerialOption = isSerialOption;
         _isDiy = isDiy;
-        if (Jalsavan.Sdk.MainContractClass.Getinstance().IsMainContract(FutureSecurity) && DataBoardType != OptionDataBoardType.Temporary)
+        if (Weldalio.Sdk.MainContractClass.Getinstance().IsMainContract(FutureSecurity) && DataBoardType != OptionDataBoardType.Temporary)
         {
             MainBorder.Visibility = Visibility.Visible;
         }
         _isGridSecurityTradeEnable = isSecurityTrade;
         // 监听涨跌幅模式切换
-        Jalsavan.Sdk.AppService.ConfigAccessor.Subscribe<Flight.Base.ChartShowConfig, int>(s => s.RiseAndFallMode, RiseTypeChangedAsync);
+        Jalsavan.Sdk.AppService.ConfigAccessor.Subscribe<Weldalio.Sdk.ChartShowConfig, int>(s => s.RiseAndFallMode, RiseTypeChangedAsync);
         // Live pushes run only while the control is visible. Hiding stops them and showing
         // resubscribes.
         IsVisibleChanged += CallOptionSecurityGridCtl_IsVisibleChanged;
@@ -832,7 +833,7 @@ public partial class CallOptionSecurityGridCtl : UserControl
         // Replies not touching the underlying are ignored.
         if (!(rspV2 as DataResponseV2).AsPushChanged().ContainsKey(FutureSecurity)) return;
         var pushData = new GenericSubscribePushData(rspV2 as DataResponseV2, _subScribeFields);
-        var dic = pushData.FindDataBySecurity(FutureSecurity);
+        var dic = pushData.find_data_by_security(FutureSecurity);
         double lastPrice = double.NaN;
         string percentagetext = string.Empty, priceBrush = string.Empty, secStatus = string.Empty, unserpuortInfo = string.Empty;
         bool isSuccess = OptionCommon.GetSecurityPriceInfo(FutureSecurity, dic, double.MinValue, ref lastPrice, ref unserpuortInfo, ref secStatus, ref percentagetext, ref priceBrush);
@@ -852,7 +853,7 @@ public partial class CallOptionSecurityGridCtl : UserControl
     {
         PushStop();
         _callSecurityGrid?.Dispose();
-        Jalsavan.Sdk.AppService.ConfigAccessor.Unsubscribe<Flight.Base.ChartShowConfig, int>(s => s.RiseAndFallMode, RiseTypeChangedAsync);
+        Jalsavan.Sdk.AppService.ConfigAccessor.Unsubscribe<Weldalio.Sdk.ChartShowConfig, int>(s => s.RiseAndFallMode, RiseTypeChangedAsync);
     }
     public void UpdateShouldRequestWhenInvisible(bool value)
     {

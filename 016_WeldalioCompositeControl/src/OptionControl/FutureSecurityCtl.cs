@@ -12,6 +12,8 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using Weldalio.DataModel.Business;
+using Weldalio.Sdk;
+using Weldalio.Table;
 using System.Linq;
 namespace Weldalio.CompositeControl.OptionControl
 {
@@ -90,7 +92,7 @@ namespace Weldalio.CompositeControl.OptionControl
             this.IsJumpEnable = isJumpEnable;
             this.IsSerialOption = isSerialOption;
             // Dispose removes this same handler.
-            AppService.ConfigAccessor.Subscribe<Flight.Base.ChartShowConfig, int>(s => s.RiseAndFallMode, RiseTypeChangedAsync);
+            AppService.ConfigAccessor.Subscribe<Weldalio.Sdk.ChartShowConfig, int>(s => s.RiseAndFallMode, RiseTypeChangedAsync);
         }
         /// <summary>
         /// 设置序列代码
@@ -160,7 +162,7 @@ namespace Weldalio.CompositeControl.OptionControl
             var data = new Weldalio.Api.Quotes.GenericSubscribePushData(
                 rspV2 as Weldalio.Core.Protocols.DataResponseV2,
                 _subScribeFields
-            ).FindDataBySecurity(this.FutureSecurity);
+            ).find_data_by_security(this.FutureSecurity);
             double newlastPrice = double.NaN;
             string lastText = string.Empty;
             string amountttext = string.Empty;
@@ -240,7 +242,7 @@ namespace Weldalio.CompositeControl.OptionControl
         }
         public void Dispose()
         {
-            AppService.ConfigAccessor.Unsubscribe<Flight.Base.ChartShowConfig, int>(s => s.RiseAndFallMode, this.RiseTypeChangedAsync);
+            AppService.ConfigAccessor.Unsubscribe<Weldalio.Sdk.ChartShowConfig, int>(s => s.RiseAndFallMode, this.RiseTypeChangedAsync);
         }
     }
 }

@@ -20,6 +20,8 @@ using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;
 using Weldalio.DataModel.Business;
+using Weldalio.Context.Misc;
+using ColumnAlignment = Weldalio.Table.BaseModel.ColumnAlignment;
 
 namespace Weldalio.CompositeControl.OptionControl
 {
@@ -1103,7 +1105,7 @@ namespace Weldalio.CompositeControl.OptionControl
                         // Put columns keep the configured order. Call columns (the loop below) are
                         // built in reverse, so the two sides mirror each other around the strike
                         // column.
-                        putFieldList.Add(new QuoteField((uint)headerList[i].id, headerList[i].name, FieldDataType.Float, 1));
+                        putFieldList.Add(new QuoteField((uint)headerList[i].id, headerList[i].name, FieldDataType.Float));
                     }
                     PutHeadList.Add(headerList[i]);
                 }
@@ -1112,7 +1114,7 @@ namespace Weldalio.CompositeControl.OptionControl
                 {
                     if (!hideHeaderList.Contains(headerList[i].id.ToString()))
                     {
-                        fieldList.Add(new QuoteField((uint)headerList[i].id, headerList[i].name, FieldDataType.Float, 1));
+                        fieldList.Add(new QuoteField((uint)headerList[i].id, headerList[i].name, FieldDataType.Float));
                     }
                     CallHeadList.Add(headerList[i]);
                 }
@@ -2005,7 +2007,7 @@ namespace Weldalio.CompositeControl.OptionControl
             {
                 var securityGridHead = new SecurityGridHeadModel();
                 securityGridHead.ColumnAlignment = HorizontalAlignment.Left;
-                var field = new QuoteField((uint)item.id, item.name, FieldDataType.Float, 1);
+                var field = new QuoteField((uint)item.id, item.name, FieldDataType.Float);
                 // OptionPreciseFormat is replaced by five decimals for display. The flag makes
                 // OptionChainCtl_Loaded store the converted schemes.
                 if (item.m_format == FieldValueFormat.OptionPreciseFormat)

@@ -1468,6 +1468,17 @@ namespace Weldalio.CompositeControl.OptionControl
         }
 
         #endregion
+
+        /// <summary>
+        /// The option grids' form of setting a paint grid's board with its cached header columns:
+        /// the board first (which loads its default columns), then the cached columns in their place.
+        /// </summary>
+        public static void SetBoardType(this IBoardTypeSettable grid, GridIdentity type, List<RelatedQuotationDefinition> headList)
+        {
+            grid.SetBoardType(type);
+            var fields = headList.Select(d => (Field)QuoteFieldExtension.GetQuoteField((uint)d.id)).ToList();
+            (grid as ISecurityGridViewInterface)?.SetGridColumnHeader(fields, false, true);
+        }
     }
 
 }

@@ -26,7 +26,14 @@ using Jalsavan.Sdk;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using System.IO;
+using System.Linq;
+using CefSharp;
+using Weldalio.DataModel.Business;
 using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using DragItemModel = Weldalio.Sdk.DragItemModel;
 
 namespace Weldalio.CompositeControl.OptionControl
 {
@@ -279,8 +286,8 @@ namespace Weldalio.CompositeControl.OptionControl
 
             PriceDiffFilterBtn.FilterNumberChanged += PriceDiffFilterNumberChanged;
 
-            DownCollapseIcon.FillResouceKey = BrushKeys.C2;
-            UpCollapseIcon.FillResouceKey = BrushKeys.C2;
+            DownCollapseIcon.IconFillKey = BrushKeys.C2;
+            UpCollapseIcon.IconFillKey = BrushKeys.C2;
         }
 
         public void Dispose()
@@ -655,7 +662,7 @@ namespace Weldalio.CompositeControl.OptionControl
         }
 
         /// <summary>
-        /// Unsaved changes prompt for confirmation. Cancel keeps the window open. Closing with no
+        /// Unsaved changes prompt for confirmation. Closing the prompt by its icon keeps the window open; its 取消 does not save. Closing with no
         /// changes counts as No.
         /// </summary>
         private void GridHeaderSettingWindow_Closing()
@@ -663,7 +670,7 @@ namespace Weldalio.CompositeControl.OptionControl
             if (_dragSettingCtl != null && _dragSettingCtl.HadChanged)
             {
                 var result = DialogWindowShow.Show("确认保存修改内容？", "保存设置", "确认保存", "取消",
-                    owner: _gridHeaderSettingWindow);
+                    parent: _gridHeaderSettingWindow);
                 if (_gridHeaderSettingWindow != null)
                 {
                     switch (result)
@@ -674,7 +681,7 @@ namespace Weldalio.CompositeControl.OptionControl
                         case StandardDialogResult.No:
                             _gridHeaderSettingWindow.DialogResult = StandardDialogResult.No;
                             break;
-                        case StandardDialogResult.Cancel:
+                        case StandardDialogResult.Close:
                             _gridHeaderSettingWindow.IsCancelOnClosing = true;
                             break;
                     }
@@ -2357,7 +2364,7 @@ namespace Weldalio.CompositeControl.OptionControl
                     latestPrice.SelectedMonth = monthText;
                     // IsNormal rejects 0, NaN, infinities and subnormal values, so those prices
                     // are sent as an empty string.
-                    if (double.IsNormal(keyValue.Value))
+                    if (Math.Abs(keyValue.Value) >= 2.2250738585072014E-308 && !double.IsInfinity(keyValue.Value))
                     {
                         latestPrice.LatestPrice = keyValue.Value.ToString();
                     }
@@ -2753,7 +2760,7 @@ namespace Weldalio.CompositeControl.OptionControl
                     // ranks in the opposite direction from the others.
                     GetMatchedKeyValuePair(false, key, _optionType, 5, lastPrice,
                         callExercisePriceDic, putExercisePriceDic, _callVolumeDic, _putVolumeDic,
-                        QuoteFields.TransactionVolume,
+                        QuoteFields.transaction_volume,
                         ref outExerciseList, ref outCallExercisePriceDic, ref outPutExercisePriceDic);
                     break;
 

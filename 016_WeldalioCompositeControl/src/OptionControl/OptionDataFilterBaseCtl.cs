@@ -818,7 +818,7 @@ namespace Weldalio.CompositeControl.OptionControl
                             var exercisePrice = dic[QuoteFields.option_exercise_price].ValueAsDouble().ToString();
 
                             //现有沪深交易所部分标的低行权价会标记A，但是实际不需要调整，所以特殊处理加上显示
-                            if (dic.ContainsKey(QuoteFields.security_name) && dic[QuoteFields.security_name].ValueAsString().EndsWith('A'))
+                            if (dic.ContainsKey(QuoteFields.security_name) && dic[QuoteFields.security_name].ValueAsString().EndsWith("A"))
                             {
                                 exercisePrice += "A";
                                 OptionCommon.OptionExePriceDicAppendADic[security] = dic[QuoteFields.security_name].ValueAsString();//临时存储带有A行权价，用于出错兼容处理
@@ -1440,7 +1440,7 @@ namespace Weldalio.CompositeControl.OptionControl
                     {
                         // A trailing 'A' is stripped before parsing. Example: "2.95A" parses as
                         // 2.95.
-                        double exercisePrice = item.Value.EndsWith('A') ? item.Value.Remove(item.Value.Length - 1).ValueAsDouble() : item.Value.ValueAsDouble();
+                        double exercisePrice = item.Value.EndsWith("A") ? item.Value.Remove(item.Value.Length - 1).ValueAsDouble() : item.Value.ValueAsDouble();
                         if (exercisePrice < lastPrice)
                             callExercisePriceDic.Add(item.Key, item.Value);
                         else //虚补，虚拟合约元素，方便无虚值合约场景展示
@@ -1448,7 +1448,7 @@ namespace Weldalio.CompositeControl.OptionControl
                     }
                     foreach (var item in _putExercisePriceDic[key])
                     {
-                        double exercisePrice = item.Value.EndsWith('A') ? item.Value.Remove(item.Value.Length - 1).ValueAsDouble() : item.Value.ValueAsDouble();
+                        double exercisePrice = item.Value.EndsWith("A") ? item.Value.Remove(item.Value.Length - 1).ValueAsDouble() : item.Value.ValueAsDouble();
                         if (exercisePrice > lastPrice)
                             putExercisePriceDic.Add(item.Key, item.Value);
                         else//虚补，虚拟合约元素，方便无虚值合约场景展示
@@ -1461,7 +1461,7 @@ namespace Weldalio.CompositeControl.OptionControl
                     // becomes a placeholder in both modes.
                     foreach (var item in _callExercisePriceDic[key])
                     {
-                        double exercisePrice = item.Value.EndsWith('A') ? item.Value.Remove(item.Value.Length - 1).ValueAsDouble() : item.Value.ValueAsDouble();
+                        double exercisePrice = item.Value.EndsWith("A") ? item.Value.Remove(item.Value.Length - 1).ValueAsDouble() : item.Value.ValueAsDouble();
                         if (exercisePrice > lastPrice)
                             callExercisePriceDic.Add(item.Key, item.Value);
                         else//虚补，虚拟合约元素，方便无虚值合约场景展示
@@ -1469,7 +1469,7 @@ namespace Weldalio.CompositeControl.OptionControl
                     }
                     foreach (var item in _putExercisePriceDic[key])
                     {
-                        double exercisePrice = item.Value.EndsWith('A') ? item.Value.Remove(item.Value.Length - 1).ValueAsDouble() : item.Value.ValueAsDouble();
+                        double exercisePrice = item.Value.EndsWith("A") ? item.Value.Remove(item.Value.Length - 1).ValueAsDouble() : item.Value.ValueAsDouble();
                         if (exercisePrice < lastPrice)
                             putExercisePriceDic.Add(item.Key, item.Value);
                         else//虚补，虚拟合约元素，方便无虚值合约场景展示
@@ -1581,7 +1581,7 @@ namespace Weldalio.CompositeControl.OptionControl
                     {
                         // Ascending takes from the tail of the descending ranking, so the smallest
                         // values are picked.
-                        foreach (var callKvp in (isAscent ? callCheckDataDic.TakeLast(callTopNum).ToList() : callCheckDataDic.Take(callTopNum).ToList()))
+                        foreach (var callKvp in (isAscent ? callCheckDataDic.Skip(Math.Max(0, callCheckDataDic.Count - callTopNum)).ToList() : callCheckDataDic.Take(callTopNum).ToList()))
                         {
                             if (callFilterData.TryGetValue(callKvp.Key, out string exerciseValue))
                             {
@@ -1612,7 +1612,7 @@ namespace Weldalio.CompositeControl.OptionControl
                     }
                     else
                     {
-                        foreach (var putKvp in (isAscent ? putCheckDataDic.TakeLast(putTopNum).ToList() : putCheckDataDic.Take(putTopNum).ToList()))
+                        foreach (var putKvp in (isAscent ? putCheckDataDic.Skip(Math.Max(0, putCheckDataDic.Count - putTopNum)).ToList() : putCheckDataDic.Take(putTopNum).ToList()))
                         {
                             if (putFilterData.TryGetValue(putKvp.Key, out string exerciseValue))
                             {

@@ -814,7 +814,7 @@ namespace Weldalio.CompositeControl.OptionControl
         {
             if (Security.IsGood(security))
             {
-                PutOptionSendProcessMessage?.Invoke(security);
+                PutOptionSendProcessMessage?.Invoke(security, _args);
             }
         }
 

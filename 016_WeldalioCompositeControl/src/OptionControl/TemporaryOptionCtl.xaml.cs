@@ -222,7 +222,7 @@ namespace Weldalio.CompositeControl.OptionControl
                 this._optionGridCtl.VisibleMonths.Remove(key);
             }
             // The grid is filled folded, with one expiry date.
-            await this.FillGridData(btnKey, security, isSerialOption, false, true, expireDateCt: 1);
+            await this.FillGridData(btnKey, security, isSerialOption, false, true, priceCount: 1);
             this.SetGridVisibility(true, false);
         }
 
@@ -233,7 +233,7 @@ namespace Weldalio.CompositeControl.OptionControl
             {
                 this._optionGridCtl.VisibleMonths.Add(key);
             }
-            await this.FillGridData(btnKey, security, isSerialOption, false, false, expireDateCt: 1);
+            await this.FillGridData(btnKey, security, isSerialOption, false, false, priceCount: 1);
             this.SetGridVisibility(true, false);
         }
 
@@ -476,7 +476,7 @@ namespace Weldalio.CompositeControl.OptionControl
                                 }
                             }
                         }
-                        await this.FillGridData(keys[1], btn.Security, serial, false, isFold, expireDateCt: 1);
+                        await this.FillGridData(keys[1], btn.Security, serial, false, isFold, priceCount: 1);
                     }
                 }
             }
@@ -681,7 +681,7 @@ namespace Weldalio.CompositeControl.OptionControl
                                 if (!isHas)
                                 {
                                     await this.InitOptionSecuritiesAsync(month, security, btn.IsSerial, true);
-                                    await this.FillGridData(month, security, btn.IsSerial, true, true, expireDateCt: 1);
+                                    await this.FillGridData(month, security, btn.IsSerial, true, true, priceCount: 1);
                                     this._loadedKeys.Add(temporaryButtonModel.Key);
                                 }
                             }
@@ -831,7 +831,7 @@ namespace Weldalio.CompositeControl.OptionControl
             if (isFold)
             {
                 this.GetOptionTypeData(key, lastPrice, OptionType.RealType, out var callExercisePrice, out var putExercisePrice);
-                this.GetMatchedKeyValuePair(false, key, OptionType.RealType, 1, lastPrice, callExercisePrice, putExercisePrice, this._callVolumeDic, this._putVolumeDic, QuoteFields.TransactionVolume, ref exerciseList, ref callExercisePriceDic, ref putExercisePriceDic);
+                this.GetMatchedKeyValuePair(false, key, OptionType.RealType, 1, lastPrice, callExercisePrice, putExercisePrice, this._callVolumeDic, this._putVolumeDic, QuoteFields.transaction_volume, ref exerciseList, ref callExercisePriceDic, ref putExercisePriceDic);
                 return true;
             }
             return base.GetFilterData(key, lastPrice, ref exerciseList, ref callExercisePriceDic, ref putExercisePriceDic, isFold);

@@ -32,6 +32,7 @@ namespace Weldalio.UI.StandardWindows
             BtnRight.Click += (sender, e) => Press(StandardDialogResult.Right, OnRightButtonClick);
             BtnRecover.Click += (sender, e) => OnRecoverButtonClick?.Invoke();
             CloseButton.PreviewMouseLeftButtonDown += (sender, e) => OnIconCloseMouseDown?.Invoke();
+            Closing += BusinessWindow_Closing;
 
             var bar = new DockPanel { LastChildFill = false, Margin = new Thickness(12, 8, 12, 12) };
             DockPanel.SetDock(BtnRecover, Dock.Left);
@@ -78,7 +79,13 @@ namespace Weldalio.UI.StandardWindows
         }
 
         /// <summary>
-        /// Closing the window (icon, Alt+F4) counts as the right button: Cancel, and its handlers run.
+        /// Raised when the user closes the window (icon, Alt+F4), before it closes: a handler may set
+        /// DialogResult, or IsCancelOnClosing to keep the window open.
+        /// </summary>
+        public new event Action OnClosing;
+
+        /// <summary>
+        /// Set by an OnClosing handler: this closing is called off and the window stays open.
         /// </summary>
         public bool IsCancelOnClosing { get; set; }
 
@@ -104,13 +111,17 @@ namespace Weldalio.UI.StandardWindows
 
         private bool pressing;
 
-        protected override void OnClosing(CancelEventArgs e)
+        private void BusinessWindow_Closing(object sender, CancelEventArgs e)
         {
-            base.OnClosing(e);
-            if (!pressing && IsCancelOnClosing)
+            if (!pressing)
             {
-                DialogResult = StandardDialogResult.Cancel;
-                OnRightButtonClick?.Invoke();
+                OnClosing?.Invoke();
+                if (IsCancelOnClosing)
+                {
+                    IsCancelOnClosing = false;
+                    e.Cancel = true;
+                    return;
+                }
             }
             if (IsHiddenOnClosing && !e.Cancel)
             {

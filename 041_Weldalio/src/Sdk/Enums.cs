@@ -707,6 +707,8 @@ namespace Weldalio.Sdk
         selfstock_type2, selfstock_type3, selfstock_type4, selfstock_type5, OptionWatch, market_b, market_c,
         // The header schemes' boards of those names (041 GridHeaderSchemeManager; Ruling 3: next free).
         watchlist_type, futures_stock_type_tl, commodityindex_futures, contract_index_futures, option_rank_type, diy_arbitrage_type,
+        // The option boards' grids (016 OptionControl; Ruling 3: next free).
+        call_option, TOTAL_OPTION_CALL, TOTAL_OPTION_PUT, option_chain_titled, OptionQuote,
         None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,

@@ -432,6 +432,17 @@ namespace Weldalio.Sdk
 		contract_index_futures = 192,
 		option_rank_type = 193,
 		diy_arbitrage_type = 194,
+
+		/// <summary>
+		/// The option boards' grids (016 OptionControl): the call list, the whole-chain call and put
+		/// sides, the titled put side of the chain, the option quote board's columns (Ruling 3: the
+		/// next free numbers).
+		/// </summary>
+		call_option = 195,
+		TOTAL_OPTION_CALL = 196,
+		TOTAL_OPTION_PUT = 197,
+		option_chain_titled = 198,
+		OptionQuote = 199,
 		}
 }
 
@@ -885,5 +896,9 @@ namespace Weldalio.Sdk.ModuleModel
 		Decimal2Percentage = QFWPct,
 		// 101's limit-up grid's rise column (Ruling 3: the next free number).
 		Percentage3 = 160,
+		// The option chain's names: the option price format (期权保留4位小数) and the five-decimal form it
+		// shows option prices in (the next free number).
+		OptionPreciseFormat = option_precise,
+		FiveDecimal = 161,
 	}
 }

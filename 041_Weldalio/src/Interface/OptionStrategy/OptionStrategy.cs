@@ -56,6 +56,24 @@ namespace Weldalio.Interface
         public bool IsOneLegStrategy => LegCount <= 1;
 
         /// <summary>
+        /// Every option leg is a call (the board then shows the call side only).
+        /// </summary>
+        public bool IsFullCallLegs => LegsAreAll(true);
+
+        /// <summary>
+        /// Every option leg is a put.
+        /// </summary>
+        public bool IsFullPutLegs => LegsAreAll(false);
+
+        private bool LegsAreAll(bool isCall)
+        {
+            return LegCount > 0
+                && OptionLegsFormDic.TryGetValue(OptionLegsFormType.First, out var calls)
+                && calls.Count >= LegCount
+                && calls.Take(LegCount).All(c => (bool)c == isCall);
+        }
+
+        /// <summary>
         /// The contracts leg i trades: positive when it buys, negative when it sells.
         /// </summary>
         public int GetStrategyLegTradeCount(int legIndex)

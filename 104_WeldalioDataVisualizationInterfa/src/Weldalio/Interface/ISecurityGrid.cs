@@ -25,5 +25,10 @@ namespace Weldalio.Interface
         void RequestBlockSecurities(Block block);
 
         void OutSetLocalSecurities(List<Security> securities);
+
+        /// <summary>
+        /// Stops the grid's pushes (its boards call it when they hide or close).
+        /// </summary>
+        void PushStop();
     }
 }

@@ -18,5 +18,10 @@ namespace Weldalio.Interface
         void SetScrollbarMaxValue(int max, bool isHorizontalBar = false);
 
         void SetScrollbarValue(int value, bool isHorizontalBar);
+
+        /// <summary>
+        /// Scrolls the columns so that the given one is the first after the frozen columns.
+        /// </summary>
+        void SetHorizontalOffset(int value);
     }
 }

@@ -40,6 +40,10 @@ namespace Weldalio.Interface
         /// </summary>
         ResetSchemeButton,
         /// <summary>
+        /// The option grids' bid/ask column click, which hands the clicked contract to the trade manager.
+        /// </summary>
+        BidAskColumnClick,
+        /// <summary>
         /// The names the grid pages (SecurityGridHelper, the option boards) give the components above.
         /// </summary>
         SchemeButton = ColumnHeaderSetting,
@@ -49,5 +53,9 @@ namespace Weldalio.Interface
         Serial = GoToQuotationPage,
         SecurityIcon = IconAdd,
         MiniTrend = MIN_TREND_FUNCTION,
+        // The option grids' names: the go-to-quotation component's settings, the bid/ask click's.
+        QuotationPage = GoToQuotationPage,
+        LinkType = GoToQuotationPage,
+        BidAskType = BidAskColumnClick,
     }
 }
