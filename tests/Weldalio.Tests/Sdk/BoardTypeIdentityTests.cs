@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Weldalio.Sdk;
 using Xunit;
 
@@ -16,7 +17,9 @@ namespace Weldalio.Tests.Sdk
                 Assert.Equal(string.Empty, identity.HeadGroupUniqueID);
                 if (type != board_type.THIRD_PARTY)
                 {
-                    Assert.Equal(type.ToString(), identity.BoardType.ToString());
+                    // A board with two names (self_stock = selfstock_type) prints either: its names must hold this one.
+                    Assert.Contains(type.ToString(), Enum.GetNames(typeof(GridBoardTypes))
+                        .Where(name => Enum.Parse(typeof(GridBoardTypes), name).Equals(identity.BoardType)));
                 }
             }
             Assert.Equal(GridBoardTypes.AnnualReportEarnings, ((GridIdentity)board_type.THIRD_PARTY).BoardType);
