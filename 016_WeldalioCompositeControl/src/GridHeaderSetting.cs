@@ -869,7 +869,7 @@ namespace Weldalio.CompositeControl
                 MinWidth = 48,
                 VerticalAlignment = VerticalAlignment.Center,
                 VerticalContentAlignment = VerticalAlignment.Center,
-                Background = Brushes.Transparent,
+                Background = System.Windows.Media.Brushes.Transparent,
                 HorizontalAlignment = HorizontalAlignment.Left,
                 Margin = new Thickness(10, 0, 00, 0),
                 Text = _pinnedColumnCount.ToString()
@@ -915,7 +915,7 @@ namespace Weldalio.CompositeControl
                 _isPinnedCountChanged = true;
                 _pinnedColumnCount = textBox.Text.ValueAsInt32New();
                 // Keeps the pinned divider in the drag list in step with the typed number.
-                _dragSettingCtl.UpdateDisplayItem(_pinnedColumnCount);
+                _dragSettingCtl.UpdateDisplayItem(_pinnedColumnCount, false);
             }
             else
             {

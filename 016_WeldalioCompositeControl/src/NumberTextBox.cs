@@ -68,7 +68,7 @@ namespace Weldalio.CompositeControl
         public NumberTextBox() : this(999999, 1)
         { }
 
-        public NumberTextBox(int max, int min)
+        public NumberTextBox(int max, int min = 1)
         {
             // The style is stored under the TextBox type key in local resources so the reference
             // set below resolves to it.

@@ -25,5 +25,23 @@ namespace Weldalio.Core
 		/// <summary>原始代码: an arbitrage or option contract's code as its exchange writes it (the option
 		/// chain's and the futures list's text column; a server field whose id no file gives: next free id)</summary>
 		public static QuoteField original_code { get; } = DataModelConstants.GetQuoteField(8000116, TradeClass.Stock);
+		/// <summary>期权到期剩余天数: the option boards' days-left column (OptionCommon.OptionExpireLeftDays, id 900001)</summary>
+		public static QuoteField option_left_day { get; } = DataModelConstants.GetQuoteField(900001, TradeClass.Stock);
+		// The grid header setting's columns (016 GridHeaderSetting): server fields whose ids no file gives, each the
+		// next free client id, in this order.
+		/// <summary>分组标记 (the stock's group mark column)</summary>
+		public static QuoteField StockGroupMark { get; } = DataModelConstants.GetQuoteField(8000117, TradeClass.Stock);
+		/// <summary>30日涨幅%</summary>
+		public static QuoteField ZHANGDIFU_30D { get; } = DataModelConstants.GetQuoteField(8000118, TradeClass.Stock);
+		/// <summary>沉淀资金</summary>
+		public static QuoteField CapitalDeposit { get; } = DataModelConstants.GetQuoteField(8000119, TradeClass.Stock);
+		/// <summary>月涨幅</summary>
+		public static QuoteField MonthRiseFall { get; } = DataModelConstants.GetQuoteField(8000120, TradeClass.Stock);
+		/// <summary>周涨幅</summary>
+		public static QuoteField WeekRiseFall { get; } = DataModelConstants.GetQuoteField(8000121, TradeClass.Stock);
+		/// <summary>资金流向</summary>
+		public static QuoteField CapitalFlow { get; } = DataModelConstants.GetQuoteField(8000122, TradeClass.Stock);
+		/// <summary>公式 (an arbitrage contract's formula)</summary>
+		public static QuoteField ArbitrageExp { get; } = DataModelConstants.GetQuoteField(8000123, TradeClass.Stock);
 	}
 }

@@ -13,8 +13,16 @@ namespace Weldalio.UI.StandardWindows
     /// </summary>
     public class BusinessWindow : WeldalioWindow
     {
+        /// <summary>
+        /// A window whose content the caller puts into DiyContentControl.
+        /// </summary>
+        public BusinessWindow() : this(null)
+        {
+        }
+
         public BusinessWindow(FrameworkElement content, BottomBarType bottomBarType = BottomBarType.OkCancel)
         {
+            DiyContentControl.Content = content;
             BottomBarType = bottomBarType;
             ResizeMode = ResizeMode.NoResize;
             WindowStartupLocation = WindowStartupLocation.CenterOwner;
@@ -44,11 +52,16 @@ namespace Weldalio.UI.StandardWindows
             var body = new DockPanel { LastChildFill = true };
             DockPanel.SetDock(bar, Dock.Bottom);
             body.Children.Add(bar);
-            body.Children.Add(content);
+            body.Children.Add(DiyContentControl);
             Content = body;
         }
 
         public BottomBarType BottomBarType { get; }
+
+        /// <summary>
+        /// The area above the button bar that holds the window's own panel.
+        /// </summary>
+        public ContentControl DiyContentControl { get; } = new ContentControl();
 
         public new StandardDialogResult DialogResult { get; set; }
 

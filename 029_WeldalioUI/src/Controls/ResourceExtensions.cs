@@ -258,6 +258,15 @@ namespace Weldalio.UI.Controls
         }
 
         /// <summary>
+        /// Places an element (a child of the grid, or one inside such a child) at a zero-based column and row.
+        /// </summary>
+        public static void SetChildColumnRow(this Grid grid, UIElement element, int column, int row)
+        {
+            Grid.SetColumn(element, column);
+            Grid.SetRow(element, row);
+        }
+
+        /// <summary>
         /// Gives the grid this many more columns and rows (default definitions), for children placed by AddChild.
         /// </summary>
         public static void AddColumnsRows(this Grid grid, int columns, int rows)

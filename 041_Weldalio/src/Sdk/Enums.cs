@@ -709,6 +709,9 @@ namespace Weldalio.Sdk
         watchlist_type, futures_stock_type_tl, commodityindex_futures, contract_index_futures, option_rank_type, diy_arbitrage_type,
         // The option boards' grids (016 OptionControl; Ruling 3: next free).
         call_option, TOTAL_OPTION_CALL, TOTAL_OPTION_PUT, option_chain_titled, OptionQuote,
+        // The grid header setting's boards (016 GridHeaderSetting and its window; Ruling 3: next free).
+        _STOCK_, _FUTURES_, _FOREIGN_EXCHANGE, Arbitrage, MyFutures, DYNAMIC_MY_SELF_SELECT_STOCK, MKTINDEX_DOMESTIC_FUTURE,
+        SPREAD_VARIETY_LIST, STANDARD_STOCK, STANDARD_INDEX, STANDARD_FOREXLAST,
         None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,

@@ -443,6 +443,23 @@ namespace Weldalio.Sdk
 		TOTAL_OPTION_PUT = 197,
 		option_chain_titled = 198,
 		OptionQuote = 199,
+
+		/// <summary>
+		/// The grid header setting's boards (016 GridHeaderSetting: stock, futures, foreign exchange, arbitrage and the
+		/// futures watch list's field sets; GridHeaderSettingWindow's menu: the watch list, domestic futures, the
+		/// spread list, stocks, indexes, foreign exchange) (Ruling 3: the next free numbers).
+		/// </summary>
+		_STOCK_ = 200,
+		_FUTURES_ = 201,
+		_FOREIGN_EXCHANGE = 202,
+		Arbitrage = 203,
+		MyFutures = 204,
+		DYNAMIC_MY_SELF_SELECT_STOCK = 205,
+		MKTINDEX_DOMESTIC_FUTURE = 206,
+		SPREAD_VARIETY_LIST = 207,
+		STANDARD_STOCK = 208,
+		STANDARD_INDEX = 209,
+		STANDARD_FOREXLAST = 210,
 		}
 }
 
@@ -628,6 +645,10 @@ namespace Weldalio.Sdk.ModuleModel
 		RankColor = CompareBaseValue,
 		// FieldGrid's index-futures average left uncoloured while no settlement price came (Ruling 3: the next free number).
 		OffsetF = 92,
+		// The grid header setting's: its order-number column in the plain fixed colour (Ruling 3: Normal), and its
+		// margin-trading text column's colour (the next free number).
+		Middle = Normal,
+		Start = 93,
 	}
 	
 	/// <summary>
