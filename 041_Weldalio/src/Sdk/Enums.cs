@@ -79,6 +79,10 @@ namespace Weldalio.Sdk
         WaitingReply,
         WaitingTimeout,
         WaitingTimeoutPartial,
+        // 063's repair menu's names for the same stages (Ruling 3).
+        Waiting = WaitingReply,
+        Timeout = WaitingTimeout,
+        TimeoutPartial = WaitingTimeoutPartial,
     }
 
     public enum BratenorBurying

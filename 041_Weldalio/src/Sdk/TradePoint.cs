@@ -27,5 +27,25 @@ namespace Weldalio.Sdk
 
         /// <summary>The icon the intraday chart draws for this point.</summary>
         public TradePointDrawingInfo drawingInfo;
+
+        /// <summary>
+        /// The security (the trade client's parent market id and the code), the trade day (yyyyMMdd) and
+        /// the account of the point, and its order and deal numbers, as the history replies and the
+        /// account's BSData files carry them (the history repair keys its files and changes by them).
+        /// </summary>
+        public int m_market;
+
+        public string m_cCode;
+
+        public long m_lDate;
+
+        public long m_lAccountID;
+
+        public string m_contractNumber;
+
+        public string m_dealNumber;
+
+        /// <summary>The point's own id, the change key of a point without a deal number.</summary>
+        public string ID;
     }
 }

@@ -1,32 +1,12 @@
-using BinaryPack;
 using Weldalio.Api;
-using Weldalio.Compute;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Interfaces;
-using Weldalio.Core.Model;
-using Weldalio.Core.Model.KLineVersion;
 using Weldalio.Core.Protocols;
-using Weldalio.Core.Utils;
-using Weldalio.DataFeed;
-using Weldalio.Db;
 using Weldalio.Indicator;
 using Weldalio.MarketData;
-using Weldalio.Sdk.TradingModel;
-using Weldalio.Table.DrawingTypes;
 using Weldalio.Util;
-using Weldalio.WeldalioProtocol.Client;
-using Weldalio.WeldalioProtocol.Model;
-using Weldalio.Polaris.Service.DataStore;
-using Weldalio.Protocol;
-using Weldalio.Protocol.Model;
-using Weldalio.Sdk.ComputeSections;
-using Weldalio.Sdk.Item;
-using Weldalio.Sdk.Macd;
-using Weldalio.Sdk.MarketData;
-using Weldalio.Sdk.Px;
-using Weldalio.Sdk.Redis;
 using Weldalio.Sdk.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -37,16 +17,11 @@ using System.Diagnostics.Contracts;
 using System.Globalization;
 using System.Resources;
 using System.Threading.Tasks;
-using Weldalio.Core.Model.Item;
-using Weldalio.DataFeed.Model.History;
 using System.Security.Cryptography;
 using System.Windows;
 using System.Windows.Interop;
-using Weldalio.Core.History;
 
 
-using NormalHistoryEntity = Weldalio.Core.History.HistoryEntity<Weldalio.Core.Model.TradePoint>;
-using BollHistoryEntity = Weldalio.DataFeed.HistoryEntity<Weldalio.Core.Model.TradePoint>;
 
 namespace Weldalio.Sdk
 {

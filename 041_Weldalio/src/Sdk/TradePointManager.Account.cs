@@ -103,7 +103,7 @@ namespace Weldalio.Sdk
         /// <summary>
         /// The K-line points' request to the trade client, as the main widget writes it at the client's sync state 13:
         /// <c>&lt;request encode="1"&gt;</c> with <c>cmd</c> get_kline_bst and the days from the account's last stored
-        /// day (its <c>BSData\&lt;CandleZjzh&gt;\LatestDate.ini</c>, a unix time) or else a year back, to today, then the
+        /// day (its <c>BSData\&lt;CandleZjzh&gt;\LatestDate.ini</c>, a yyyyMMdd day as the history repair writes it) or else a year back, to today, then the
         /// account's zjzh and qsid. Null while no account is known, or when the same request was made already: its
         /// text is the <paramref name="fingerprint"/>, kept until <see cref="RollbackKlineBstRequestDedup"/> drops it.
         /// </summary>
@@ -115,13 +115,28 @@ namespace Weldalio.Sdk
             }
             DateTime end = DateTime.Now;
             DateTime begin = end.AddYears(-1);
-            string latestDatePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
-                $"users\\{NewProtocol.CurrentToken?.Info?.Account}\\BSData\\{CandleZjzh}", "LatestDate.ini");
-            if (File.Exists(latestDatePath) && long.TryParse(File.ReadAllText(latestDatePath).Trim(), out long latest))
+            string latestDatePath = Path.Combine(GetBsDataRootPath(NewProtocol.CurrentToken?.Info?.Account), CandleZjzh, "LatestDate.ini");
+            if (File.Exists(latestDatePath) && DateTime.TryParseExact(File.ReadAllText(latestDatePath).Trim(), "yyyyMMdd",
+                    System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime latest))
             {
-                begin = Weldalio.Core.Protocols.WeldalioHelper.UnixTimeStampToDateTime(latest);
+                begin = latest;
             }
 
+            string xml = BuildKlineBstRequestXml(begin, end);
+            lock (_sentKlineBstRequests)
+            {
+                if (!_sentKlineBstRequests.Add(xml))
+                {
+                    return null;
+                }
+            }
+            fingerprint = xml;
+            return xml;
+        }
+
+        /// <summary>The get_kline_bst request for the days from <paramref name="begin"/> to <paramref name="end"/> of the K-line account.</summary>
+        private string BuildKlineBstRequestXml(DateTime begin, DateTime end)
+        {
             var doc = new XmlDocument();
             var request = doc.CreateElement("request");
             request.SetAttribute("encode", "1");
@@ -138,16 +153,7 @@ namespace Weldalio.Sdk
                 param.AppendChild(node);
             }
 
-            string xml = doc.InnerXml;
-            lock (_sentKlineBstRequests)
-            {
-                if (!_sentKlineBstRequests.Add(xml))
-                {
-                    return null;
-                }
-            }
-            fingerprint = xml;
-            return xml;
+            return doc.InnerXml;
         }
 
         /// <summary>A request that was not sent may be made again.</summary>

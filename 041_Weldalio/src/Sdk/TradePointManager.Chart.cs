@@ -33,7 +33,7 @@ namespace Weldalio.Sdk
         /// </summary>
         public List<TradePoint> GetHistoryPoints(Security code, DateTime candleTime)
         {
-            var points = CopyOf(_historyPoints, code).Where(p => p.time.Date == candleTime.Date).ToList();
+            var points = HistoryPointsOf(code).Where(p => p.time.Date == candleTime.Date).ToList();
             return points.Count > 0 ? points : null;
         }
 

@@ -33,7 +33,8 @@ namespace Weldalio.Sdk
 
         private readonly object _pointsLock = new object();
         private readonly Dictionary<Security, List<TradePoint>> _trendPoints = new Dictionary<Security, List<TradePoint>>();
-        private readonly Dictionary<Security, List<TradePoint>> _historyPoints = new Dictionary<Security, List<TradePoint>>();
+        // The K-line points by their security's file key (market_code, as the account's BSData files are named).
+        private readonly Dictionary<string, List<TradePoint>> _historyPoints = new Dictionary<string, List<TradePoint>>(StringComparer.Ordinal);
         private readonly Dictionary<Security, List<TradePoint>> _historyTrendDetailPoints = new Dictionary<Security, List<TradePoint>>();
         private readonly ConcurrentQueue<(Security code, string date, string flag)> _pendingTrendRequests = new ConcurrentQueue<(Security, string, string)>();
         private string _candleQsid;
@@ -91,7 +92,7 @@ namespace Weldalio.Sdk
         /// </summary>
         public Task<List<TradePoint>> GetNowHistoryPoints(Security code)
         {
-            return Task.FromResult(CopyOf(_historyPoints, code));
+            return Task.FromResult(HistoryPointsOf(code));
         }
 
         /// <summary>
@@ -100,6 +101,15 @@ namespace Weldalio.Sdk
         public bool HasHistoryTrendDetailPoints(Security code, DateTime tradeDate)
         {
             return CopyOf(_historyTrendDetailPoints, code).Any(p => p.time.Date == tradeDate.Date);
+        }
+
+        private List<TradePoint> HistoryPointsOf(Security code)
+        {
+            lock (_pointsLock)
+            {
+                return code != null && _historyPoints.TryGetValue(GetTrendCodeCacheKey((int)code.Market.ParentOldId, code.Code.ToString()), out var points)
+                    ? points.ToList() : new List<TradePoint>();
+            }
         }
 
         private List<TradePoint> CopyOf(Dictionary<Security, List<TradePoint>> store, Security code)

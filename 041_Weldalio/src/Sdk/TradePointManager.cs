@@ -1,18 +1,8 @@
 using CefSharp;
 using Weldalio.Api.Web;
 using Weldalio.Context;
-using Weldalio.IndicatorBase;
 using Weldalio.Sdk.BsHistory;
-using Weldalio.Sdk.ContractsHelper;
-using Weldalio.Sdk.HttpServer;
-using Weldalio.Sdk.MarketData;
-using Weldalio.Sdk.MarketData.Service;
 using Weldalio.Sdk.Util;
-using Weldalio.SocketServer.Service;
-using Weldalio.Table.BaseModel.DataModel;
-using Weldalio.Table.Interface;
-using Weldalio.Table.Model;
-using Weldalio.Table.Service;
 using Weldalio.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -25,7 +15,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Forms;
-using TcpServerDeal;
 
 namespace Weldalio.Sdk {
     public partial class TradePointManager : System.IDisposable {

@@ -1,10 +1,6 @@
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
-using Weldalio.Sdk.AccountContext;
 using Weldalio.Sdk.BsHistory;
-using Weldalio.Sdk.DataResource;
-using Weldalio.Sdk.Logic;
-using Weldalio.Sdk.Message;
 using Weldalio.Sdk.Util;
 using Microsoft.Extensions.Caching.Memory;
 using Newtonsoft.Json;

@@ -81,6 +81,35 @@ namespace Weldalio.Tests.Charting
         }
 
         [Fact]
+        public void KlineReplyOfTheChartsAccountGivesTheCandlesPoints()
+        {
+            var manager = TradePointManager.instance;
+            manager.Clear();
+            manager.ParseCnadleBSAccountInfo("qsid=88&zjzh=123456");
+            var security = Security.FromString("USHA600000");
+            string Reply(string zjzh) =>
+                "<reply encode=\"1\"><cmd>get_kline_bst</cmd><request><param><qsid>88</qsid><zjzh>" + zjzh + "</zjzh></param></request>" +
+                "<kline_bst_data_reply_cache>" + System.Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(
+                    "{\"err_code\":0,\"total\":1,\"data\":[{\"time\":\"2024-01-05T10:30:00\",\"m_lOperate\":1,\"m_lAmount\":100," +
+                    "\"m_dPrice\":10.5,\"m_market\":" + security.Market.ParentOldId + ",\"m_cCode\":\"600000\",\"m_lDate\":20240105}]}")) +
+                "</kline_bst_data_reply_cache></reply>";
+
+            var other = new System.Xml.XmlDocument();
+            other.LoadXml(Reply("999"));
+            manager.ParseJson(other.SelectSingleNode("/reply/cmd"), 0).Wait();
+            Assert.Null(manager.GetHistoryPoints(security, new System.DateTime(2024, 1, 5)));
+
+            var reply = new System.Xml.XmlDocument();
+            reply.LoadXml(Reply("123456"));
+            manager.ParseJson(reply.SelectSingleNode("/reply/cmd"), 0).Wait();
+            var point = Assert.Single(manager.GetHistoryPoints(security, new System.DateTime(2024, 1, 5)));
+            Assert.Equal(10.5, point.m_dPrice);
+            Assert.True(manager.IsSupportBTSPoint(security));
+            Assert.False(manager.IsSupportBTSPoint(Security.FromString("UHKM00700")));
+            manager.Clear();
+        }
+
+        [Fact]
         public void IntervalReplyGivesEachCodesValues()
         {
             const string reply = "{\"status_code\":0,\"status_msg\":\"\",\"data\":{\"time_range\":[\"20240105-20240105\"]," +

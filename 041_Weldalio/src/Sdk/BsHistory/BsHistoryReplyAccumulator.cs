@@ -3,14 +3,6 @@ using System.Collections.Generic;
 
 namespace Weldalio.Sdk.BsHistory
 {
-    internal enum BsHistoryBatchState
-    {
-        Waiting,
-        Complete,
-        Duplicate,
-        Invalid
-    }
-
     internal sealed class BsHistoryBatchResult<T>
     {
         public BsHistoryBatchState State { get; set; }
