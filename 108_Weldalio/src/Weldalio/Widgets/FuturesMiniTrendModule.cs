@@ -12,11 +12,12 @@ namespace Weldalio.Widgets
         public override string WidgetKey => WidgetKeys.FuturesMiniTrend;
 
         /// <summary>
-        /// Each call makes a new widget bound to this module.
+        /// Each call makes a new widget bound to this module: the ChartCore tile, which the list
+        /// rows drive through IMiniTrendRequestSettable (FuturesMiniTrendWidget is its older form).
         /// </summary>
         public override Widget CreateWidget()
         {
-            return new FuturesMiniTrendWidget(this);
+            return new FuturesMiniTrendNewWidget { ParentModule = this, WidgetKey = WidgetKey };
         }
     }
 

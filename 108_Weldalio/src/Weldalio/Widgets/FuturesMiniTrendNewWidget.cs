@@ -8,6 +8,8 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.Util;
 using Weldalio.Widgets.ChartCore;
+using Weldalio.DataModel.Business;
+using static Weldalio.Table.PushJobsExtension;
 using Jalsavan.Sdk;
 using System;
 using System.Collections.Generic;
@@ -53,6 +55,17 @@ public sealed class FuturesMiniTrendNewWidget : Widget, ISecuritySettable, IMini
 	public bool IsStopRequest { get; set; }
 
 	public bool IsSubscribe { get; set; } = true;
+
+	/// <summary>
+	/// A row that refreshes the tile on its own timer keeps the widget from subscribing.
+	/// </summary>
+	public bool IsTimerRequestMode
+	{
+		get => !IsSubscribe;
+		set => IsSubscribe = !value;
+	}
+
+	Security ISecuritySettable.Security { get => security; set => security = value; }
 
 	public override bool isLogicSealMember { get; set; }
 
@@ -191,10 +204,10 @@ public sealed class FuturesMiniTrendNewWidget : Widget, ISecuritySettable, IMini
 		{
 			// Session times are fetched once per security and cached in the shared service.
 			// UpdateReplied builds the x axis from them.
-			if (string.IsNullOrEmpty(TimeZoneMarketInfoService.instance.GetSession(tempSecurity, false, 0)))
+			if (string.IsNullOrEmpty(time_zone_market_info_service.instance.GetSession(tempSecurity)))
 			{
 				string session = (await DataCenterWrap.RequestTodayTimeInfoV2(tempSecurity)).AsString();
-				TimeZoneMarketInfoService.instance.SaveData(tempSecurity, session);
+				time_zone_market_info_service.instance.SaveData(tempSecurity, session);
 			}
 			if (!_security.Equals(tempSecurity))
 			{
@@ -235,7 +248,7 @@ public sealed class FuturesMiniTrendNewWidget : Widget, ISecuritySettable, IMini
 						requestType = dataRequest.RequestType;
 						if (requestType.RequestID.Equals(207u))
 						{
-							ConvertTimeArg convertTimeArg = JalsavanSdkHelper.GetTimeConvertArg(_security, false, _security);
+							ConvertTimeArg convertTimeArg = Helpers.GetTimeConvertArg(_security, false, _security);
 							trendReplyData = new TrendReplyData(dataResponseV, convertTimeArg);
 						}
 					}
@@ -343,7 +356,7 @@ public sealed class FuturesMiniTrendNewWidget : Widget, ISecuritySettable, IMini
 			// In new-time mode the push time is floored to the minute and labelled with the end of
 			// that minute. For example, 09:30:42 becomes 09:31, but a result of hh:01 stays at
 			// hh:00.
-			if (TimeZoneMarketInfoService.instance.IsNewTime(_security))
+			if (time_zone_market_info_service.instance.IsNewTime(_security))
 			{
 				DateTime date_time = trendPushDataItemV.date_time;
 				date_time = date_time.AddSeconds(-trendPushDataItemV.date_time.Second);
@@ -386,7 +399,7 @@ public sealed class FuturesMiniTrendNewWidget : Widget, ISecuritySettable, IMini
 			}
 			if (flag)
 			{
-				_trendReplyDataCache.data.Add(new TrendReplyDataItem(dateTime, trendPushDataItemV.field_values, fillBlankValue: true));
+				_trendReplyDataCache.data.Add(new TrendReplyDataItem(dateTime, trendPushDataItemV.field_values, true));
 			}
 			double num2 = ((!trendPushDataItemV.field_values.ContainsKey(QuoteFields.latest)) ? double.NaN : trendPushDataItemV.field_values[QuoteFields.latest].ValueAsDouble());
 			// A missing or MinValue price is drawn at the baseline, so the line gets no gap or
@@ -462,12 +475,12 @@ public sealed class FuturesMiniTrendNewWidget : Widget, ISecuritySettable, IMini
 		{
 			_chartData = new ChartData();
 		}
-		string session = TimeZoneMarketInfoService.instance.GetSession(security, false, 0);
+		string session = time_zone_market_info_service.instance.GetSession(security);
 		if (!string.IsNullOrEmpty(session))
 		{
-			ConvertTimeArg timeConvertArg = JalsavanSdkHelper.GetTimeConvertArg(security, false, security);
+			ConvertTimeArg timeConvertArg = Helpers.GetTimeConvertArg(security, false, security);
 			TradeTimeSpanCollection timeSpanCollection;
-			SecurityTradeTimeManager.TrySetTradeTime(security, session, timeConvertArg, out timeSpanCollection, false, 0);
+			SecurityTradeTimeManager.TrySetTradeTime(security, session, timeConvertArg, out timeSpanCollection);
 			List<double> item = OpsDataConverter.GetXAxis(timeSpanCollection).Item1;
 			_chartData.XValues = item;
 		}
@@ -551,6 +564,14 @@ public sealed class FuturesMiniTrendNewWidget : Widget, ISecuritySettable, IMini
 		{
 			RestartDataFeed();
 		}
+	}
+
+	/// <summary>
+	/// The owner's timer run: only the trend is asked again, on the previous price already held.
+	/// </summary>
+	public Task TimerRequestTrendAsyac()
+	{
+		return Weldalio.Core.Security.IsNullOrBad(_security) ? Task.CompletedTask : RequestTrendAsync(_security, true);
 	}
 
 	public override void StartDataFeed()
