@@ -1,4 +1,5 @@
 using System.Windows;
+using Weldalio.Context.Misc;
 
 namespace Weldalio.Sdk.ModuleModel
 {
@@ -17,6 +18,16 @@ namespace Weldalio.Sdk.ModuleModel
             if (page is WidgetLayout layout && args != null)
                 layout.change_page_show_tab(args);
             return page;
+        }
+
+        /// <summary>
+        /// Whether the page shown takes a security picked in the keyboard elf itself: the quotation
+        /// page does (its list and charts follow the pick); on any other page the elf opens the
+        /// quotation page first.
+        /// </summary>
+        public bool IsKeyBordHandled()
+        {
+            return IsPageShow(PageNames.QuotationPage);
         }
     }
 }
