@@ -9,6 +9,10 @@ namespace Module.SecurityHeader
     using Weldalio.Sdk.Misc;
     using Weldalio.Sdk.ModuleModel;
     using Weldalio.Sdk.Quotes;
+    using Weldalio.CompositeControl;
+    using Weldalio.DataModel.Business;
+    using Weldalio.Core.Extension;
+    using Theme = Weldalio.UI.Theme;
     using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
     using ReplyData = Weldalio.Sdk.ReplyData;
     using System;
@@ -89,7 +93,7 @@ namespace Module.SecurityHeader
         private SecurityNameLabel NameLab = new SecurityNameLabel()
         {
             Padding = new Thickness(0),
-            IsSecurityHeader = StickyNotePosition.BottomLeft
+            IsSecurityHeader = true
         };
         private Label LatestLab = new Label()
         {
@@ -385,7 +389,7 @@ namespace Module.SecurityHeader
             }
         }
 
-        public List<Field> CurtimeFields = new List<Field>() {
+        public List<QuoteField> CurtimeFields = new List<QuoteField>() {
             QuoteField.prev_close,
             QuoteField.latest,
             QuoteField.rise_percentage
@@ -409,6 +413,11 @@ namespace Module.SecurityHeader
         public event GetSecurityNameHandle GetSecurityName;
         public event UpdateSecurityLabelHandle UpdateSecurityLabel;
         public event UpdateAverageHandle UpdateAvgHandle;
+        public bool IsHasCheckTable { get; set; }
+        public void UpdateAverage(double percentage)
+        {
+            UpdateAvgHandle?.Invoke(percentage);
+        }
         /// <summary>
         /// Cancels whatever is running. Only the subscriptor is nulled here. DoRequest nulls the
         /// requestors itself before it replaces them.
@@ -448,7 +457,7 @@ namespace Module.SecurityHeader
 
             // stop_brand is appended on every call, so switching between A/B-share securities adds
             // repeated entries to the list.
-            if (security.market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiStockB, Markets.ShenzhenStockB))
+            if (security.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiStockB, Markets.ShenzhenStockB))
             {
                 this.StaticListFields.Add(QuoteField.stop_brand);
             }
@@ -493,10 +502,10 @@ namespace Module.SecurityHeader
                 isR = target[IwencaiField.from_ui_text("融资融券")].ToString().Contains("融资融券");
                 // The R mark shows only for Shanghai or Shenzhen A-shares with margin trading. The
                 // code and price margins change with it to make room for the mark.
-                RLab.Visibility = _security.market.IsOneOfShanghaiShenzhenStockA && isR ? Visibility.Visible : Visibility.Collapsed;
+                RLab.Visibility = _security.Market.IsOneOfShanghaiShenzhenStockA() && isR ? Visibility.Visible : Visibility.Collapsed;
                 RLab.SetForegroundKey("Brush.SecurityName");
-                CodeLab.Margin = _security.market.IsOneOfShanghaiShenzhenStockA && isR ? new Thickness(0, 0, 10, 0) : new Thickness(3, 0, 10, 0);
-                LatestLab.Margin = _security.market.IsOneOfShanghaiShenzhenStockA && isR ? new Thickness(9, 0, 10, 0) : new Thickness(2, 0, 10, 0);
+                CodeLab.Margin = _security.Market.IsOneOfShanghaiShenzhenStockA() && isR ? new Thickness(0, 0, 10, 0) : new Thickness(3, 0, 10, 0);
+                LatestLab.Margin = _security.Market.IsOneOfShanghaiShenzhenStockA() && isR ? new Thickness(9, 0, 10, 0) : new Thickness(2, 0, 10, 0);
             });
             HeaderAiWenCaiRequestor.FailUI(delegate (Requestor _, FailData data)
             {
@@ -523,21 +532,21 @@ namespace Module.SecurityHeader
             GetLatestContent(QuoteField.latest, dic);
             string tri = "--";
             string tryr = "--";
-            if (!security.market.IsFutureOrSpot)
+            if (!security.Market.IsFutureOrSpot())
             {
-                tri = FieldTextConverter.Convert(security, QuoteField.rise_amount, dic, FieldValueFormat.Price_Always_Flush_With_Sign);
-                tryr = FieldTextConverter.Convert(security, QuoteField.rise_percentage, dic, FieldValueFormat.Format_As_Condition);
-                RiseAmountLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security, QuoteField.rise_amount, dic, FieldValueColor.storage_deifferent_color));
-                RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security, QuoteField.rise_percentage, dic, FieldValueColor.storage_deifferent_color));
+                tri = FieldTextConverter.Convert(security, QuoteField.rise_amount, dic.ConvertToObjectDic(), FieldValueFormat.Price_Always_Flush_With_Sign);
+                tryr = FieldTextConverter.Convert(security, QuoteField.rise_percentage, dic.ConvertToObjectDic(), FieldValueFormat.Format_As_Condition);
+                RiseAmountLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security, QuoteField.rise_amount, dic.ConvertToObjectDic(), FieldValueColor.storage_deifferent_color));
+                RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security, QuoteField.rise_percentage, dic.ConvertToObjectDic(), FieldValueColor.storage_deifferent_color));
             }
             else
             {
-                tri = FieldTextConverter.Convert(security, QuoteField.futures_rise_amount, dic, FieldValueFormat.Price_Always_Flush_With_Sign);
-                tryr = FieldTextConverter.Convert(security, QuoteField.futures_rise_percentage, dic, FieldValueFormat.Value_As_Specified);
-                RiseAmountLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security, QuoteField.futures_rise_amount, dic, FieldValueColor.storage_deifferent_color));
-                RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security, QuoteField.futures_rise_percentage, dic, FieldValueColor.storage_deifferent_color));
+                tri = FieldTextConverter.Convert(security, QuoteField.futures_rise_amount, dic.ConvertToObjectDic(), FieldValueFormat.Price_Always_Flush_With_Sign);
+                tryr = FieldTextConverter.Convert(security, QuoteField.futures_rise_percentage, dic.ConvertToObjectDic(), FieldValueFormat.Value_As_Specified);
+                RiseAmountLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security, QuoteField.futures_rise_amount, dic.ConvertToObjectDic(), FieldValueColor.storage_deifferent_color));
+                RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security, QuoteField.futures_rise_percentage, dic.ConvertToObjectDic(), FieldValueColor.storage_deifferent_color));
             }
-            LatestLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security, QuoteField.latest, dic, FieldValueColor.apply_last_tick_change_label_color));
+            LatestLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security, QuoteField.latest, dic.ConvertToObjectDic(), FieldValueColor.apply_last_tick_change_label_color));
                 RiseAmountLab.Content = tri;
             // A suspended security shows its status text in the plain text colour, not in the rise
             // or fall colour.
@@ -563,20 +572,20 @@ namespace Module.SecurityHeader
                 if (val.IsBad || val.ToString() == "--" || val.ToString() == "")
                 {
                     LatestPrice.SetForegroundKey("Brush.Text");
-                    LatestPrice.Content = FieldTextConverter.Convert(security, QuoteField.latest, FieldData, FieldValueFormat.Date_Yymmdd_With_Hhmm);
+                    LatestPrice.Content = FieldTextConverter.Convert(security, QuoteField.latest, FieldData.ConvertToObjectDic(), FieldValueFormat.Date_Yymmdd_With_Hhmm);
                     ArrowKey = string.Empty;
                     return;
                 }
                 double num = val.ValueAs<double>();
                 // Decimal places come from the security's profile, with 2 when the security is
                 // bad. For example, 12.3456 with 2 places shows as "12.35".
-                uint decimalplace = this.security.IsBad ? 2U : security.profile.price_decimal;
+                uint decimalplace = this.security.IsBad ? 2U : security.GetCodeDecimal();
                 latenContent = num.ToString("F" + decimalplace);
                 FieldValue fieldValue;
                 if (FieldData.TryGetValue(QuoteField.prev_close, out fieldValue))
                 {
                     double prevclose = FieldData[QuoteField.prev_close].ValueAs<double>();
-                    if (security.market.IsFutureOrSpot)
+                    if (security.Market.IsFutureOrSpot())
                     {
                         // For futures and spot, the arrow compares against pre_settlement when it
                         // is present, and falls back to the previous close when it is NaN.
@@ -590,7 +599,7 @@ namespace Module.SecurityHeader
                 }
             }
             LatestPriceLaeContent = latenContent;
-            LatestPrice.SetForegroundKey(FieldColorKeyCoverter.Convert(security, QuoteField.latest, FieldData, FieldValueColor.apply_last_tick_change_label_color));
+            LatestPrice.SetForegroundKey(FieldColorKeyCoverter.Convert(security, QuoteField.latest, FieldData.ConvertToObjectDic(), FieldValueColor.apply_last_tick_change_label_color));
         }
 
         /// <summary>
@@ -619,7 +628,7 @@ namespace Module.SecurityHeader
             {
                 return;
             }
-            if (security.market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiStockB, Markets.ShenzhenStockB))
+            if (security.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiStockB, Markets.ShenzhenStockB))
             {
                 this.ActiveLisstFields.Add(QuoteField.stop_brand);
             }
@@ -673,7 +682,7 @@ namespace Module.SecurityHeader
                 // "1" and -1 shows as nothing.
                 var CheckNumberCellData = new CellData(vl >= 0 ? (vl + 1).ToString() : string.Empty, GetSecurityCheckColorKey(security));
                 cellData.extra = CheckNumberCellData;
-                bool hasNote = ini_file.IsWriteContent(Helpers.GetCurUserName(), security);
+                bool hasNote = WeldalioContextHelper.StickyNoteManager?.StickyNoteExist(security) == true;
 
                 if (hasNote)
                 {
@@ -681,11 +690,11 @@ namespace Module.SecurityHeader
                     // that slot.
                     if (cellData.extra?.value == "-1" || string.IsNullOrEmpty(cellData.extra?.value))
                     {
-                        cellData.extra.Lbl_StickyNote = ini_file.GetSecurityContents(Helpers.GetCurUserName(), security);
+                        cellData.extra.Lbl_StickyNote = WeldalioContextHelper.StickyNoteManager.GetStickyNote(security);
                     }
                 }
                 NameLab.CellDataText = cellData;
-                NameLab.SetSecurityNameResourceProperty(Control.ForegroundProperty, FieldColorKeyCoverter.Convert(security, QuoteField.security_name, dic, FieldValueColor.color_of_instument_category));
+                NameLab.SetSecurityNameResourceProperty(Control.ForegroundProperty, FieldColorKeyCoverter.Convert(security, QuoteField.security_name, dic.ConvertToObjectDic(), FieldValueColor.color_of_instument_category));
                 NameLab.SetTxtNoteValueProperty(Control.MarginProperty, new Thickness(4, 0, -2, 0));
             }
             catch (Exception)
@@ -713,19 +722,19 @@ namespace Module.SecurityHeader
                 UpdateAvgHandle(dic[QuoteField.rise_percentage].ValueAs<double>());
             }
 
-            string SecurityName = FieldTextConverter.Convert(security, QuoteField.security_name, dic, FieldValueFormat.Value_As_Specified);
-            CodeLab.Content = security.code.ToString();
+            string SecurityName = FieldTextConverter.Convert(security, QuoteField.security_name, dic.ConvertToObjectDic(), FieldValueFormat.Value_As_Specified);
+            CodeLab.Content = security.Code.ToString();
             CellData = new CellData(SecurityName, "Brush.Transparent");
             int vl = SelfStockManager.instance.get_number_check(security.ToString());
             var CheckNumberCellData = new CellData(vl >= 0 ? (vl + 1).ToString() : string.Empty, GetSecurityCheckColorKey(security));
             CellData.extra = CheckNumberCellData;
-            bool hasNote = ini_file.IsWriteContent(Helpers.GetCurUserName(), security);
+            bool hasNote = WeldalioContextHelper.StickyNoteManager?.StickyNoteExist(security) == true;
 
             if (hasNote)
             {
                 if (CellData.extra?.value == "-1" || string.IsNullOrEmpty(CellData.extra?.value))
                 {
-                    CellData.extra.Lbl_StickyNote = ini_file.GetSecurityContents(Helpers.GetCurUserName(), security);
+                    CellData.extra.Lbl_StickyNote = WeldalioContextHelper.StickyNoteManager.GetStickyNote(security);
                 }
             }
             NameLab.CellDataText = CellData;
@@ -734,10 +743,10 @@ namespace Module.SecurityHeader
             {
                 GetSecurityName(this.SecurityName);
             }
-            NameLab.SetSecurityNameResourceProperty(Control.ForegroundProperty, FieldColorKeyCoverter.Convert(security, QuoteField.security_name, dic, FieldValueColor.color_of_instument_category));
+            NameLab.SetSecurityNameResourceProperty(Control.ForegroundProperty, FieldColorKeyCoverter.Convert(security, QuoteField.security_name, dic.ConvertToObjectDic(), FieldValueColor.color_of_instument_category));
             NameLab.SetTxtNoteValueProperty(Control.MarginProperty, new Thickness(4, 0, -2, 0));
             NameLab.SetTxtNoteValueProperty(Control.VerticalContentAlignmentProperty, VerticalAlignment.Center);
-            CodeLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security, QuoteField.full_code, dic, FieldValueColor.color_of_basic_text_content));
+            CodeLab.SetForegroundKey(FieldColorKeyCoverter.Convert(security, QuoteField.full_code, dic.ConvertToObjectDic(), FieldValueColor.color_of_basic_text_content));
             UpdateInfo(dic);
         }
     }

@@ -617,6 +617,12 @@ namespace Weldalio.Sdk.ModuleModel
 		RankColor = CompareBaseValue,
 		// FieldGrid's index-futures average left uncoloured while no settlement price came (Ruling 3: the next free number).
 		OffsetF = 92,
+		// 097's quote header (Ruling 3: the held rules of those kinds): its rise and rise rate by their sign, its latest
+		// price against the previous close (or settlement), as the newer header colours them; its code in the main text colour.
+		storage_deifferent_color = CompareBaseValue,
+		apply_last_tick_change_label_color = Default,
+		color_of_instument_category = Default,
+		color_of_basic_text_content = C1,
 	}
 	
 	/// <summary>
@@ -885,5 +891,11 @@ namespace Weldalio.Sdk.ModuleModel
 		Decimal2Percentage = QFWPct,
 		// 101's limit-up grid's rise column (Ruling 3: the next free number).
 		Percentage3 = 160,
+		// 097's quote header (Ruling 3): the rise as a signed price, the rise rate as a signed two-decimal percentage,
+		// the value's own text (the held forms that print so); a latest time with its date has none (next free).
+		Price_Always_Flush_With_Sign = QFWZAF,
+		Format_As_Condition = QFWPct,
+		Value_As_Specified = String,
+		Date_Yymmdd_With_Hhmm = 161,
 	}
 }
