@@ -16,7 +16,7 @@ namespace Weldalio.Tests.Sdk
                 Assert.Equal(string.Empty, identity.HeadGroupUniqueID);
                 if (type != board_type.THIRD_PARTY)
                 {
-                    Assert.Equal(type.ToString(), identity.BoardType.ToString());
+                    Assert.Equal(Enum.Parse(typeof(GridBoardTypes), type.ToString()), identity.BoardType);
                 }
             }
             Assert.Equal(GridBoardTypes.AnnualReportEarnings, ((GridIdentity)board_type.THIRD_PARTY).BoardType);
