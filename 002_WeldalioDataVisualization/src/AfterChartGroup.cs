@@ -273,7 +273,7 @@ namespace Weldalio.DataVisualization
 
         private void Job_Pushed(DataPushJob pushJob, DataResponse data_response)
         {
-            TradeHistoryReplyData replydata = (data_response as DataResponseV2).FromDataResponseV2();
+            var replydata = TrendDetailsDataCache.FromDataResponseV2(data_response as DataResponseV2);
             (OthersTrendPack as AfterTradingPack).CachedData(replydata);
 
             // Push updates arrive off the UI thread; caching happens here, while the chart work is

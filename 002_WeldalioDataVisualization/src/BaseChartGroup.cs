@@ -1097,7 +1097,7 @@ namespace Weldalio.DataVisualization
                 case QuamevikShortCutType.SWITCH_DEPUTY_INDEX_REVERSE: this.SwitchDeputyIndicator(isPositive: false); break;
                 case QuamevikShortCutType.HIDE_MAIN_INDEX: this.HideMainIndicator(); break;
                 case QuamevikShortCutType.HIDE_DEPUTY_INDEX: this.HideDeputyIndicator(); break;
-                case QuamevikShortCutType.ADD_SELF_GROUP: SelfStockExtention.SelfStockHelper.AddSecurity(Security); break;
+                case QuamevikShortCutType.ADD_SELF_GROUP: Weldalio.Sdk.SelfStockExtention.SelfStockHelper.AddSecurity(Security); break;
                 // These shortcuts are a no-op here.
                 case QuamevikShortCutType.BAR_CHART:break; // 柱状图
                 case QuamevikShortCutType.VOL:break; // vol
@@ -1111,7 +1111,7 @@ namespace Weldalio.DataVisualization
             Security orderSecurity = null;
             // IsForbidQuamevikOrder also fills orderSecurity, the security whose order code is looked
             // up below.
-            if (!FutureHelper.IsForbidQuamevikOrder(this.Security, ref orderSecurity))
+            if (!FutureHelper.IsForbidQuamevikOrder(this.Security, out orderSecurity))
             {
                 WeldalioBratenor.Current.SendActionInPage(WeldalioBratenorEvent.OPEN_PRICE_CONDITION, BratenorInputDevice.NONE, BratenorUserInput.NONE,
                     BratenorBurying.NONE, "画线下单");

@@ -197,7 +197,7 @@ namespace Weldalio.DataVisualization
                 // The BOLL sub-chart is saved by its pack key and all others by their display
                 // name, since the saved layout value is matched against one of these forms.
                 string new_pack_key = packKey == IndicatorKeys.CandleBollMelviNexPack ? IndicatorKeys.CandleBollMelviNexPack : indicatorname;
-                personal_center.instance.SetLayoutValue("layout_set/layout_btn_state/" + IndicatorGroupName + "/candle_index", new_pack_key);
+                personal_center.instance.SetLayoutValue("layout_set/layout_btn_state/" + IndicatorGroupName + "/candle_index", new_pack_key, "true");
                 Logger.Info("K线副图添加指标:" + indicatorname + "， 并且已经写入配置文件");
 
                 OnUserActionHandler?.Invoke(string.Format("{0} 添加副图指标 {1}", module_period, (btn.Tag as IndicatorInfo).PackName));

@@ -13,6 +13,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk.Config;
 using Weldalio.DataModel.Business;
 using Weldalio.Table;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
@@ -342,7 +343,7 @@ namespace Weldalio.DataVisualization
                 foreach (IChart chart in ChartGrid.Children.OfType<IChart>())
                 {
                     chart.security = value;
-                    chart.bussinessPack.security = value;
+                    (chart.bussinessPack as BasePack).security = value;
                 }
                 trendPack.security = value;
                 menu_is_show_cross_line = false;

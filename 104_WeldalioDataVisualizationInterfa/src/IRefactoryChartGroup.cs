@@ -37,7 +37,7 @@ namespace Weldalio.DataVisualization.Interface
 
         ChartGroupBarTypes MiniChartGroupBarTypes { get; set; }
 
-        bool is_have_cross_line { get; }
+        bool is_have_cross_line { get; set; }
 
         bool menu_is_show_cross_line { get; set; }
 

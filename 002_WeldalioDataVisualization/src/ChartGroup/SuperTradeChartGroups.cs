@@ -8,6 +8,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -539,7 +540,7 @@ namespace Weldalio.DataVisualization.ChartGroup
 
             if (value is IFloatWindow)
             {
-                ((value as IFloatWindow).CrossLineMaskCanvas = (crossLineController.GetMask() as Canvas));
+                (value as IFloatWindow).CrossLineMaskCanvas = crossLineController.GetMask() as Canvas;
             }
         }
 
@@ -947,7 +948,7 @@ namespace Weldalio.DataVisualization.ChartGroup
         /// the calling thread. All chart work is then posted to the UI dispatcher, because WPF
         /// elements can only be touched there.
         /// </summary>
-        public void OnDataRelyPushed(Security code, TradeHistoryReplyData dt)
+        public void OnDataRelyPushed(Security code, Weldalio.Context.Misc.TradeHistoryReplyData dt)
         {
             if (Security != code)
             {

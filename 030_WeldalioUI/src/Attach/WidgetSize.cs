@@ -44,6 +44,11 @@ namespace Weldalio.UI.Attach
         /// The user centre's account buttons, which fill their bar (059 UserInfoCenterPopuoControl):
         /// next free (Ruling 3); no standard padding, as the NP sizes.
         /// </summary>
-        Full
+        Full,
+
+        /// <summary>
+        /// The candle chart group's indicator buttons (002 CandleChartGroup): the small mode (Ruling 3).
+        /// </summary>
+        minisize = Small
     }
 }

@@ -19,7 +19,11 @@ namespace Weldalio.Sdk
         public enum Action
         {
             Open,
-            Close
+            Close,
+            // 002's chart groups open the right page by these: each opens it, as Open does (README, issue 26 wave 16).
+            OpenQuotePageRight = Open,
+            IndicatorEditor = Open,
+            ADD_INDICATOR = Open,
         }
     }
 }

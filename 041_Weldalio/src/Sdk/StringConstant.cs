@@ -9,6 +9,13 @@ namespace Weldalio.Sdk
         /// The entry assembly's directory, read once on first use of the class.
         /// </summary>
         public static string CurrentPath = Path.GetDirectoryName((Assembly.GetEntryAssembly()).Location);
+
+        /// <summary>
+        /// The candle chart's zoom-lock button tips, unlocked and locked. No file gives their text
+        /// (README, issue 26 wave 16).
+        /// </summary>
+        public const string LockZoomScaleTips = "锁定K线缩放比例";
+        public const string LockZoomScaleOpenTips = "解除K线缩放比例锁定";
     }
 
 }

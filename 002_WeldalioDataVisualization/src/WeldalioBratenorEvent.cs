@@ -1,0 +1,15 @@
+namespace Weldalio.DataVisualization
+{
+    /// <summary>
+    /// The analytics ids of the chart groups' key zoom, page operation, indicator switch and
+    /// price-condition actions. No file gives their numbers: they take the next free ids after the
+    /// highest the program sends (Ruling 3).
+    /// </summary>
+    public static class WeldalioBratenorEvent
+    {
+        public const int KEYUP = 458783;
+        public const int PAGE_OPERATION = 458784;
+        public const int REFRESH = 458785;
+        public const int OPEN_PRICE_CONDITION = 458786;
+    }
+}
