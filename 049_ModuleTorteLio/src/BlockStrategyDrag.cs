@@ -10,6 +10,10 @@ using System.Windows.Input;
 using System.Windows.Interactivity;
 using System.Windows.Media;
 using System.Windows.Shapes;
+using Weldalio.UI;
+using Weldalio.UI.Controls;
+using Weldalio.DataModel.Business;
+using NotifyType = Weldalio.Sdk.NotifyType;
 
 namespace Module.TorteLio
 {
@@ -656,8 +660,7 @@ namespace Module.TorteLio
             // Releasing a top-tag drag only shows the tip, and the drag state is left unchanged.
             if (IsShowTip && IsNeedShowTip)
             {
-                Weldalio.Sdk.Overlays.Window tip = Weldalio.Sdk.Helpers.make_Tip("\"利空股票池\"不可移动");
-                tip.ShowDialog();
+                Weldalio.CompositeControl.DialogWindowShow.OnlyLeftButtonShow("\"利空股票池\"不可移动");
                 IsShowTip = false;
                 return;
             }

@@ -18,6 +18,10 @@ using Weldalio.Sdk.Quotes;
 using Console = System.Console;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using Weldalio.UI;
+using Weldalio.DataModel.Business;
+using NotifyType = Weldalio.Sdk.NotifyType;
+using WencaiSelectedSecuritiesReplyData = Weldalio.Sdk.Quotes.WencaiSelectedSecuritiesReplyData;
 
 namespace Module.TorteLio
 {
@@ -388,7 +392,7 @@ namespace Module.TorteLio
             BlockStrategyHelperBarWidget parent = this.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>();
             if (parent != null)
             {
-                foreach (var item in this.find_logic_children<IBlockStrategySecuritiesSettable>(parent.ParentLayout))
+                foreach (var item in Helpers.find_logic_children<IBlockStrategySecuritiesSettable>(parent.ParentLayout))
                 {
                     // Other StrategyItems are skipped, so only result views receive the list and
                     // query.
@@ -413,7 +417,7 @@ namespace Module.TorteLio
             BlockStrategyHelperBarWidget parent = this.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>();
             if (parent != null)
             {
-                foreach (var item in this.find_logic_children<IBlockStrategySecuritiesSettable>(parent.ParentLayout))
+                foreach (var item in Helpers.find_logic_children<IBlockStrategySecuritiesSettable>(parent.ParentLayout))
                 {
                     if (item != this && !(item is StrategyItem))
                     {
@@ -432,11 +436,11 @@ namespace Module.TorteLio
             // codes in market 17 and one in market 33 give "17(a,b);33(c)".
             foreach (var item in _securities)
             {
-                var type = item.market.ToString();
+                var type = item.Market.ToString();
                 if (!data.ContainsKey(type)) {
                     data.Add(type,new List<string>());
                 }
-                data[type].Add(item.code.ToString());
+                data[type].Add(item.Code.ToString());
             }
             var parastr = string.Empty;
             foreach (var item in data)
@@ -713,7 +717,7 @@ namespace Module.TorteLio
                 BlockStrategyHelperBarWidget parent = this.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>();
                 if (parent != null)
                 {
-                    foreach (var item in this.find_logic_children<IResultSettable>(parent.ParentLayout))
+                    foreach (var item in Helpers.find_logic_children<IResultSettable>(parent.ParentLayout))
                     {
                         item.GridResult=type;
                     }

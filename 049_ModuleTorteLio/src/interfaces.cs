@@ -40,7 +40,11 @@
         /// <summary>
         /// Compared with NoResult, this adds the edit mode context.
         /// </summary>
-        NoResultEditMode
+        NoResultEditMode,
+        /// <summary>
+        /// The strategy items' name for an edited strategy's empty result: the edit-mode one.
+        /// </summary>
+        FirstIn = NoResultEditMode,
     }
     interface IRequestable
     {

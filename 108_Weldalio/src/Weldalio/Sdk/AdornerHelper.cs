@@ -27,6 +27,15 @@ namespace Weldalio.Sdk
 
         public static void SetIsShowAdorner(DependencyObject obj, bool value) => obj.SetValue(IsShowAdornerProperty, value);
 
+        /// <summary>
+        /// Puts the mark on the strategy helper bars' recommended strategy (shown until they set IsShowAdorner off).
+        /// </summary>
+        public static void SetReCommandAdorner(DependencyObject obj)
+        {
+            SetHasAdorner(obj, true);
+            SetIsShowAdorner(obj, true);
+        }
+
         private static void OnChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (d is FrameworkElement element)
