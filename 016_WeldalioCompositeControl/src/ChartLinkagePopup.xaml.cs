@@ -6,8 +6,12 @@ using Jalsavan.Sdk;
 using System.Windows.Controls.Primitives;
 using Weldalio.Sdk;
 using Weldalio.Interface;
+using ChartGroupBusType = Weldalio.DataVisualization.Interface.ChartGroupBusType;
 using Weldalio.Bratenor;
 using PageNames = Weldalio.Context.Misc.PageNames;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
 
 namespace Weldalio.CompositeControl
 {
@@ -203,7 +207,7 @@ namespace Weldalio.CompositeControl
             // config.
             if(chkCrossLine.IsChecked.Value)
             {
-                BratenorControl.SendActionAnywhere(24959, PageNames.GlobalPage, BratenorKeyInput.NoneKey, BratenorMouseInput.NoneMouse, BratenorBurying.NONE, null, "图表联动", "十字线");
+                BratenorControl.SendActionAnywhere(24959, PageNames.GlobalPage, BratenorKeyInput.NoneKey, BratenorMouseInput.NoneMouse, BratenorBurying.None, null, "图表联动", "十字线");
             }
         }
 
@@ -212,7 +216,7 @@ namespace Weldalio.CompositeControl
             ChartConfigManager.ChartShowConfig.ChartLinkage.IsTimeLink = chkTime.IsChecked.Value;
             if (chkTime.IsChecked.Value)
             {
-                BratenorControl.SendActionAnywhere(24959, PageNames.GlobalPage, BratenorKeyInput.NoneKey, BratenorMouseInput.NoneMouse, BratenorBurying.NONE, null, "图表联动", "时间");
+                BratenorControl.SendActionAnywhere(24959, PageNames.GlobalPage, BratenorKeyInput.NoneKey, BratenorMouseInput.NoneMouse, BratenorBurying.None, null, "图表联动", "时间");
             }
         }
 
@@ -221,7 +225,7 @@ namespace Weldalio.CompositeControl
             ChartConfigManager.ChartShowConfig.ChartLinkage.IsPeriodLink = chkPeriod.IsChecked.Value;
             if (chkPeriod.IsChecked.Value)
             {
-                BratenorControl.SendActionAnywhere(24959, PageNames.GlobalPage, BratenorKeyInput.NoneKey, BratenorMouseInput.NoneMouse, BratenorBurying.NONE, null, "图表联动", "周期");
+                BratenorControl.SendActionAnywhere(24959, PageNames.GlobalPage, BratenorKeyInput.NoneKey, BratenorMouseInput.NoneMouse, BratenorBurying.None, null, "图表联动", "周期");
             }
         }
 
@@ -230,7 +234,7 @@ namespace Weldalio.CompositeControl
             ChartConfigManager.ChartShowConfig.ChartLinkage.IsSecurityLink = chkSecurity.IsChecked.Value;
             if (chkSecurity.IsChecked.Value)
             {
-                BratenorControl.SendActionAnywhere(24959, PageNames.GlobalPage, BratenorKeyInput.NoneKey, BratenorMouseInput.NoneMouse, BratenorBurying.NONE, null, "图表联动", "代码");
+                BratenorControl.SendActionAnywhere(24959, PageNames.GlobalPage, BratenorKeyInput.NoneKey, BratenorMouseInput.NoneMouse, BratenorBurying.None, null, "图表联动", "代码");
             }
         }
 
@@ -239,7 +243,7 @@ namespace Weldalio.CompositeControl
             ChartConfigManager.ChartShowConfig.ChartLinkage.IsTimeRangeLink = chkTimeRange.IsChecked.Value;
             if (chkTimeRange.IsChecked.Value)
             {
-                BratenorControl.SendActionAnywhere(24959, PageNames.GlobalPage, BratenorKeyInput.NoneKey, BratenorMouseInput.NoneMouse, BratenorBurying.NONE, null, "图表联动", "时间轴");
+                BratenorControl.SendActionAnywhere(24959, PageNames.GlobalPage, BratenorKeyInput.NoneKey, BratenorMouseInput.NoneMouse, BratenorBurying.None, null, "图表联动", "时间轴");
             }
         }
     }
