@@ -1,6 +1,8 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI;
+using Weldalio.UI.Controls;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -656,7 +658,7 @@ namespace Module.TorteLio
             // Releasing a top-tag drag only shows the tip, and the drag state is left unchanged.
             if (IsShowTip && IsNeedShowTip)
             {
-                Weldalio.Sdk.Overlays.Window tip = Weldalio.Sdk.Helpers.make_Tip("\"利空股票池\"不可移动");
+                Window tip = Weldalio.Sdk.Helpers.make_Tip("\"利空股票池\"不可移动");
                 tip.ShowDialog();
                 IsShowTip = false;
                 return;

@@ -18,6 +18,8 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Threading;
 using Weldalio.UI.Controls;
+using Theme = Weldalio.UI.Theme;
+using NotifyType = Weldalio.Sdk.NotifyType;
 
 namespace Module.TorteLio
 {
@@ -182,11 +184,11 @@ namespace Module.TorteLio
                     if ((ModifyingStrategy == null) || (!ModifyingStrategy.IsVisible))
                     {
 						
-						var others = ParentLayout.find_logic_children<IBlockStrategySettable>();
+						var others = Helpers.find_logic_children<IBlockStrategySettable>(ParentLayout);
 						foreach (var child in others) {
 							child.mode = SearchControlMode.Normal;
 						}
-						var results = ParentLayout.find_logic_children<IResultSettable>();
+						var results = Helpers.find_logic_children<IResultSettable>(ParentLayout);
 						foreach(var result in results)
                            result.GridResult = ResultType.NoStrategy;
 					}
@@ -280,7 +282,7 @@ namespace Module.TorteLio
 			}else{
 		    isFirstLoaded = true;
             var channel_i = personal_center.instance.GetValue("function_set/information/show_recomment_strategy");
-            List<BlockStockItem> items = BlockStockManager.current.GetStragyBlockList();
+            var items = BlockStockManager.current.GetStragyBlockList();
             if (CurrentPoolType == PoolType.StrategyFilterBoard)
             {
                 if (items.Count > 0)
@@ -300,7 +302,7 @@ namespace Module.TorteLio
                         i.xn = i.xn.Replace(',', '，');
                         item.IwencaiQuery = i.xn;
 						item.button.Checked += OnItemCheckMode;
-                        item.block = new Weldalio.Sdk.Block(i.id, i.name);
+                        item.block = new Weldalio.Core.Block(i.id, i.name);
                         item.securities = BlockStockManager.current.GetBlockSecurities(i.id);
                         StrategyPanel.Children.Add(item);
                         // Only the first saved strategy is checked on load, and it becomes
@@ -321,7 +323,7 @@ namespace Module.TorteLio
                     {
                         if ((ModifyingStrategy == null) || (!ModifyingStrategy.IsVisible))
                         {
-							var results = ParentLayout.find_logic_children<IResultSettable>();
+							var results = Helpers.find_logic_children<IResultSettable>(ParentLayout);
 							foreach(var result in results)
                             	result.GridResult = ResultType.NoStrategy;
 						}
@@ -488,7 +490,7 @@ namespace Module.TorteLio
 
         public void OnReCommandItemCheckMode(object o, EventArgs e)
         {
-			var others = ParentLayout.find_logic_children<IBlockStrategySettable>();
+			var others = Helpers.find_logic_children<IBlockStrategySettable>(ParentLayout);
 			foreach (var child in others) {
 				child.mode = SearchControlMode.Recommend;
 			}
@@ -500,8 +502,8 @@ namespace Module.TorteLio
         /// </summary>
         public void OnItemCheckMode(object o, EventArgs e)
         {
-			var others = ParentLayout.find_logic_children<IBlockStrategySettable>();
-            StrategyItem item = (o as FrameworkElement).get_logical_parent<StrategyItem>();
+			var others = Helpers.find_logic_children<IBlockStrategySettable>(ParentLayout);
+            StrategyItem item = Helpers.get_nearest_logical_parent_with_type<StrategyItem>(o as FrameworkElement);
 			foreach (var child in others) {
 				if (item == ModifyingStrategy)
 				{

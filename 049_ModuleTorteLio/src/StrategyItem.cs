@@ -18,6 +18,10 @@ using Weldalio.Sdk.Quotes;
 using Console = System.Console;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
+using Theme = Weldalio.UI.Theme;
+using NotifyType = Weldalio.Sdk.NotifyType;
+using WencaiSelectedSecuritiesReplyData = Weldalio.Sdk.Quotes.WencaiSelectedSecuritiesReplyData;
 
 namespace Module.TorteLio
 {
@@ -127,7 +131,7 @@ namespace Module.TorteLio
         }
 
         private void OnSave(object o, MouseButtonEventArgs e) {
-            BlockStrategyHelperBarWidget parent = this.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>();
+            BlockStrategyHelperBarWidget parent = Helpers.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>(this);
             if (parent != null) {
                 parent.Save();
                 isEdit = false;
@@ -137,7 +141,7 @@ namespace Module.TorteLio
         }
 
         private void OnEdit(object o, MouseButtonEventArgs e) {
-            BlockStrategyHelperBarWidget parent = this.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>();
+            BlockStrategyHelperBarWidget parent = Helpers.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>(this);
             if (parent != null) {
                 parent.ModifyingStrategy = this;
                 isEdit = true;
@@ -385,10 +389,10 @@ namespace Module.TorteLio
         public List<Security> EmptySecuriites = new List<Security>();
 
         public void CastSecurities(ICollection<Security> securities,ICollection<string> chunks_info) {
-            BlockStrategyHelperBarWidget parent = this.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>();
+            BlockStrategyHelperBarWidget parent = Helpers.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>(this);
             if (parent != null)
             {
-                foreach (var item in this.find_logic_children<IBlockStrategySecuritiesSettable>(parent.ParentLayout))
+                foreach (var item in Helpers.find_logic_children<IBlockStrategySecuritiesSettable>(parent.ParentLayout))
                 {
                     // Other StrategyItems are skipped, so only result views receive the list and
                     // query.
@@ -410,10 +414,10 @@ namespace Module.TorteLio
 
         public void CastQuery()
         {
-            BlockStrategyHelperBarWidget parent = this.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>();
+            BlockStrategyHelperBarWidget parent = Helpers.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>(this);
             if (parent != null)
             {
-                foreach (var item in this.find_logic_children<IBlockStrategySecuritiesSettable>(parent.ParentLayout))
+                foreach (var item in Helpers.find_logic_children<IBlockStrategySecuritiesSettable>(parent.ParentLayout))
                 {
                     if (item != this && !(item is StrategyItem))
                     {
@@ -432,11 +436,11 @@ namespace Module.TorteLio
             // codes in market 17 and one in market 33 give "17(a,b);33(c)".
             foreach (var item in _securities)
             {
-                var type = item.market.ToString();
+                var type = item.Market.ToString();
                 if (!data.ContainsKey(type)) {
                     data.Add(type,new List<string>());
                 }
-                data[type].Add(item.code.ToString());
+                data[type].Add(item.Code.ToString());
             }
             var parastr = string.Empty;
             foreach (var item in data)
@@ -710,10 +714,10 @@ namespace Module.TorteLio
             // Result state is only pushed by the checked item, so background items do not change
             // the shared grid.
             if (isChecked) {
-                BlockStrategyHelperBarWidget parent = this.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>();
+                BlockStrategyHelperBarWidget parent = Helpers.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>(this);
                 if (parent != null)
                 {
-                    foreach (var item in this.find_logic_children<IResultSettable>(parent.ParentLayout))
+                    foreach (var item in Helpers.find_logic_children<IResultSettable>(parent.ParentLayout))
                     {
                         item.GridResult=type;
                     }

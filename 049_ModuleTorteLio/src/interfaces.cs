@@ -40,7 +40,9 @@
         /// <summary>
         /// Compared with NoResult, this adds the edit mode context.
         /// </summary>
-        NoResultEditMode
+        NoResultEditMode,
+        // A strategy being edited that found nothing yet (Ruling 3: the held edit-mode no-result state).
+        FirstIn = NoResultEditMode
     }
     interface IRequestable
     {

@@ -27,6 +27,11 @@ namespace Weldalio.Sdk
 
         public static void SetIsShowAdorner(DependencyObject obj, bool value) => obj.SetValue(IsShowAdornerProperty, value);
 
+        /// <summary>
+        /// Marks the strategy helper's recommended-strategy button as new once it is shown.
+        /// </summary>
+        public static void SetReCommandAdorner(DependencyObject obj) => SetIsShowAdorner(obj, true);
+
         private static void OnChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             if (d is FrameworkElement element)
