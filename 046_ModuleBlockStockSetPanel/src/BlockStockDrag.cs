@@ -1,6 +1,7 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI.Controls;
 using System;
 using System.Collections.Generic;
 using System.Windows;

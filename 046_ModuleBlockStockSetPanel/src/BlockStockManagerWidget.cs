@@ -12,6 +12,8 @@ using System.ComponentModel.Composition;
 using Weldalio.Sdk;
 using Weldalio.Core;
 using Weldalio.UI.Controls;
+using Weldalio.UI;
+using NotifyType = Weldalio.Sdk.NotifyType;
 
 
 namespace Module.BlockStockSetPanel
@@ -40,7 +42,7 @@ namespace Module.BlockStockSetPanel
             : base(parent_module)
         {
             BorderThickness = new Thickness(1);
-            ContentControlExtension.SetBorderBrushKey(this, "Brush.WindowBorder");
+            this.SetBorderBrushKey("Brush.WindowBorder");
             Background = Brushes.Transparent;
 
         }

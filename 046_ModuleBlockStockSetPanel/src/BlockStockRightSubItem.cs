@@ -11,6 +11,9 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using Weldalio.UI.Controls;
 using CodeListItem = Weldalio.Core.CodeListItem;
+using Weldalio.Core;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using CodeListReplyData = Weldalio.Sdk.Quotes.CodeListReplyData;
 
 namespace Module.BlockStockSetPanel
 {
@@ -144,8 +147,8 @@ namespace Module.BlockStockSetPanel
                             FieldValue name;
                             if (kv.Value.TryGetValue(QuoteField.security_name, out name))
                             {
-                                List.Add(new CodeListItem(kv.Key.market.ToString(), kv.Key.code.ToString(),
-                                    name.ToString(), kv.Key.code.ToString()));
+                                List.Add(new CodeListItem(kv.Key.Market.ToString(), kv.Key.Code.ToString(),
+                                    name.ToString(), kv.Key.Code.ToString()));
                             }
                         }
                         // The reply may arrive off the UI thread, so the panel is filled through
@@ -179,7 +182,7 @@ namespace Module.BlockStockSetPanel
                     option_item.Visibility = Visibility.Collapsed;
                     // Uses the block held when clicked, which may differ from the one the row was
                     // built for if the selection changed meanwhile.
-                    _ReleatedItem.RemoveSecurity(new Security((Market)option_item.code_item.market, (Code)option_item.code_item.code));
+                    _ReleatedItem.RemoveSecurity(new Security((Market)option_item.code_item.market, new Code(option_item.code_item.code)));
                 };
                 MainPanel.Children.Add(option_item);
                 DockPanel.SetDock(option_item, Dock.Top);

@@ -17,6 +17,10 @@ using Block = Weldalio.Core.Block;
 using Weldalio.Core;
 using Weldalio.UI.Controls;
 using CodeListItem = Weldalio.Core.CodeListItem;
+using CodeListReplyData = Weldalio.Sdk.Quotes.CodeListReplyData;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using Theme = Weldalio.UI.Theme;
+using Weldalio.Util;
 namespace Module.BlockStockSetPanel
 {
     /// <summary>
@@ -132,7 +136,7 @@ namespace Module.BlockStockSetPanel
                     if (
                         (e.ImeProcessedKey >= Key.A && e.ImeProcessedKey <= Key.Z) ||
                         (e.ImeProcessedKey >= Key.D0 && e.ImeProcessedKey <= Key.D9) ||
-                        e.ImeProcessedKey.IsNumPad() || e.ImeProcessedKey == Key.Back ||
+                        Weldalio.UI.Controls.KeyExtension.IsNumPad(e.ImeProcessedKey) || e.ImeProcessedKey == Key.Back ||
                         e.ImeProcessedKey == Key.Return || e.ImeProcessedKey == Key.Delete)
                     {
                         inputbox.Focus();
@@ -206,7 +210,7 @@ namespace Module.BlockStockSetPanel
                 // the added text.
                 if (!stock_item.isIn)
                 {
-                    BlockManager.AddSecurityToBlock(CurrentBlock, new List<Security>() { new Security((Market)stock_item.code_item.market, (Code)stock_item.code_item.code) });
+                    BlockManager.AddSecurityToBlock(CurrentBlock, new List<Security>() { new Security((Market)stock_item.code_item.market, new Code(stock_item.code_item.code)) });
 
                     stock_item.isIn = true;
                 }
@@ -251,7 +255,7 @@ namespace Module.BlockStockSetPanel
 
                     if (item.Value.TryGetValue(QuoteField.security_name, out temp))
                     {
-                        codesList.Add(new CodeListItem(item.Key.market.ToString(), item.Key.code.ToString(), temp.ToString(), item.Key.code.ToString()));
+                        codesList.Add(new CodeListItem(item.Key.Market.ToString(), item.Key.Code.ToString(), temp.ToString(), item.Key.Code.ToString()));
 
                     }
                 }
@@ -297,9 +301,8 @@ namespace Module.BlockStockSetPanel
         //建立关闭按钮
         private Button make_close_button()
         {
-            var close_button = new SystemButton()
+            var close_button = new SystemButton(TitleButtonContent.Close)
             {
-                ButtonType = SystemButtonType.Close,
                 Padding = new Thickness(6),
                 Height = 24,
                 Background = Brushes.Transparent,
@@ -310,10 +313,10 @@ namespace Module.BlockStockSetPanel
             {
                 // The panel may be hosted in a Popup or a WeldalioWindow. Both are looked up and
                 // whichever exists is closed.
-                var popup = (sender as DependencyObject).get_nearest_logical_parent_with_type<Popup>();
+                var popup = Helpers.get_nearest_logical_parent_with_type<Popup>(sender as DependencyObject);
                 if (popup != null)
                     popup.IsOpen = false;
-                var window = (sender as DependencyObject).get_nearest_logical_parent_with_type<WeldalioWindow>();
+                var window = Helpers.get_nearest_logical_parent_with_type<WeldalioWindow>(sender as DependencyObject);
                 if (window != null)
                     window.Close();
             };
@@ -412,7 +415,7 @@ namespace Module.BlockStockSetPanel
                        if (!s.isIn)
                        {
                            //添加到板块
-                           BlockManager.AddSecurityToBlock(CurrentBlock, new List<Security>() { new Security((Market)s.code_item.market, (Code)s.code_item.code) });
+                           BlockManager.AddSecurityToBlock(CurrentBlock, new List<Security>() { new Security((Market)s.code_item.market, new Code(s.code_item.code)) });
                            s.isIn = true;
 
                        }
@@ -423,7 +426,7 @@ namespace Module.BlockStockSetPanel
                 // add icon.
                 if (BlockManager != null)
                 {
-                    stockItem.isIn = BlockManager.IsInBlock(CurrentBlock, new Security((Market)item.market, (Code)item.code));
+                    stockItem.isIn = BlockManager.IsInBlock(CurrentBlock, new Security((Market)item.market, new Code(item.code)));
                 }
 
                 var item2 = new ListBoxItem() { Padding = new Thickness(3) };

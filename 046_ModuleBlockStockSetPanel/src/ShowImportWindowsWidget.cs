@@ -22,6 +22,8 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
+using Weldalio.DataModel.Business;
+using SearchLikeSecurityReplyData = Weldalio.Sdk.Quotes.SearchLikeSecurityReplyData;
 
 namespace Module.BlockStockSetPanel
 {
@@ -180,7 +182,7 @@ namespace Module.BlockStockSetPanel
                 try
                 {
                     // Manual file import is refused on Windows XP with a tip dialog.
-                    if (Helpers.GetWindowsVersion() == Helpers.OsVersion.Winxp)
+                    if (Helpers.GetWindowsVersion() == WinVersion.WindowsXp)
                     {
                         make_Tip("XP系统下暂不支持手动导入").ShowDialog();
                         return;

@@ -143,6 +143,8 @@ namespace Weldalio.Sdk
         IID_None = None,
         // 049's i-wencai picker's name for the action of a click (Ruling 3).
         BratenorBuryingAutomatic = action,
+        // 046's block manager's record of a click on its new, add and import buttons (Ruling 3: the action of a click).
+        CarryOut = action,
     }
 
     public enum BratenorInputDevice

@@ -72,6 +72,8 @@ namespace Weldalio.Sdk
         BaseTips = Normal,
         // The strategy board's names (049) for its plain tip box.
         Simple = Normal,
-        Description = Normal
+        Description = Normal,
+        // 046's block manager's save-or-not question: the normal box, as YesNo (Ruling 3).
+        Confirm = Normal
     }
 }
