@@ -5,6 +5,7 @@ using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Interface;
 using Weldalio.Sdk;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk.Internals;
 using Weldalio.Sdk.ModuleModel;
 using Jalsavan.Sdk;

@@ -7,6 +7,7 @@ using Weldalio.Interface;
 using Weldalio.Sdk.ModuleModel;
 using Jalsavan.Sdk;
 using Weldalio.Sdk;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -96,7 +97,7 @@ namespace Weldalio.DataVisualization.Component
                 SecurityGrid.GridBlock = keyboard_elf_args.BlockID;
 
                 // 向服务器请求当前板块数据， 获取本次定位在请求的板块数据中第几位
-                if (keyboard_elf_args.BlockID == Weldalio.Core.Blocks.jalsavan_hs_bk && keyboard_elf_args.FromType == WhereFromType.CyeRankingView)
+                if (keyboard_elf_args.BlockID == Blocks.jalsavan_hs_bk && keyboard_elf_args.FromType == WhereFromType.CyeRankingView)
                 {
                     // The two zeros passed to SortArgs sit alongside the grid's current sort order
                     // and field, and the whole reply list is searched for the security.
@@ -107,7 +108,7 @@ namespace Weldalio.DataVisualization.Component
                 }
                 // For the favourites block, the grid switches to that block but no locate is
                 // attempted.
-                if (keyboard_elf_args.BlockID == Weldalio.Core.Blocks.my_favourite)
+                if (keyboard_elf_args.BlockID == Blocks.my_favourite)
                 {
                     return;
                 }
