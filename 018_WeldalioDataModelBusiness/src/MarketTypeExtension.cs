@@ -196,6 +196,24 @@ namespace Weldalio.DataModel.Business
         }
 
         /// <summary>
+        /// An option or an exchange's standard arbitrage contract: the two whose lists show the
+        /// exchange's own code (original_code) instead of the client's.
+        /// </summary>
+        public static bool IsOptionOrArbitrageMarket(this Market market)
+        {
+            return market.IsOption() || market.IsArbitrageMarket();
+        }
+
+        /// <summary>
+        /// A Shanghai or Shenzhen stock (one under either exchange's index), the markets whose
+        /// lists show the day's price limits.
+        /// </summary>
+        public static bool IsChinaStock(this Market market)
+        {
+            return market.IsOneOfShanghaiStock() || market.IsOneOfShenzhenStock();
+        }
+
+        /// <summary>
         /// 是否自定义套利组合（用户自建的价差合约）
         /// </summary>
         public static bool IsDiyArbitrageMarket(this Market market)

@@ -27,6 +27,9 @@ namespace Weldalio.DataVisualization.Interface
         public static Pen BollMidPen { get; set; } // 布林的笔
         public static Pen ExclaimationPen { get; set; }
 
+        /// <summary>The text a quote shows for a value it has not got (the "--" the field texts give).</summary>
+        public const string BadValue = "--";
+
         public static readonly double LeftAxisWidth = 58;
         public static readonly double MiniLeftAxisWidth = 8;
         public static readonly double MiniWidthJudge = 380;

@@ -617,6 +617,14 @@ namespace Weldalio.Sdk.ModuleModel
 		RankColor = CompareBaseValue,
 		// FieldGrid's index-futures average left uncoloured while no settlement price came (Ruling 3: the next free number).
 		OffsetF = 92,
+		// The futures list rows (108 FutureSecurityList/ItemViewModel): the name by whether it is a self stock, the
+		// code's own colour, the latest price against the previous close or settlement, the rise rate by its sign and,
+		// for an extra field with no rule of its own, the plain data colour (Ruling 3: the held rules of those kinds).
+		SecurityName = ChangeState,
+		SecurityFullCode = StockCode,
+		RealtimeLatest = Default,
+		LatestChg = CompareBaseValue,
+		Basic = None,
 	}
 	
 	/// <summary>
@@ -885,5 +893,9 @@ namespace Weldalio.Sdk.ModuleModel
 		Decimal2Percentage = QFWPct,
 		// 101's limit-up grid's rise column (Ruling 3: the next free number).
 		Percentage3 = 160,
+		// The futures list rows: the latest price at the contract's decimals (the previous close or settlement while no
+		// trade came) and the signed rise rate (Ruling 3: the held forms; no held percentage form draws an arrow).
+		Realtime_BothLatest_V2 = QFWPriceType,
+		ContractChgperAndArrow_V2 = QFWPct,
 	}
 }

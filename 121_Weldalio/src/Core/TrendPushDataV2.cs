@@ -22,6 +22,15 @@ namespace Weldalio.Core
 		public Security FullCode;
 		public List<TrendPushDataItemV2> data { get; private set; }
 
+        /// <summary>
+        /// A push that a list row makes from its own realtime push, for the mini trend it hands it to.
+        /// </summary>
+        public TrendPushDataV2(List<TrendPushDataItemV2> data, Security fullCode)
+        {
+            this.data = data;
+            FullCode = fullCode;
+        }
+
         public TrendPushDataV2(DataResponseV2 rsp_v2, ConvertTimeArg convertTimeArg=null)
 		{
 			// If nothing is parsed, data stays null.

@@ -16,6 +16,7 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Jalsavan.Sdk;
 using Weldalio.Util;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets.FutureSecurityList
 {
@@ -142,7 +143,7 @@ namespace Weldalio.Widgets.FutureSecurityList
                 if (ItemFieldType == LeftItemFieldType.MiniTrend)
                 {
                     var settable = _miniTrend as ISecuritySettable;
-                    if (settable != null) settable.security = ItemVM.Security;
+                    if (settable != null) settable.Security = ItemVM.Security;
                 }
                 if (_miniTrend != null)
                     _miniTrend.Visibility = ItemFieldType == LeftItemFieldType.MiniTrend ? Visibility.Visible : Visibility.Collapsed;
@@ -164,7 +165,7 @@ namespace Weldalio.Widgets.FutureSecurityList
             {
                 TryInitMiniTrend();
                 var settable = _miniTrend as ISecuritySettable;
-                if (settable != null && ItemVM.IsVMLoaded) settable.security = ItemVM.Security;
+                if (settable != null && ItemVM.IsVMLoaded) settable.Security = ItemVM.Security;
             }
 
             if (_miniTrend != null && ItemVM.IsVMLoaded)
@@ -550,8 +551,8 @@ namespace Weldalio.Widgets.FutureSecurityList
         {
             if (ItemVM == null)
                 return;
-            ItemVM.NameForegroundKey = Helpers.GetSecurityNameBrushColorKey(ItemVM.Security);
-            _securityName.SetForegroundKey(Helpers.GetSecurityNameBrushColorKey(ItemVM.Security));
+            ItemVM.NameForegroundKey = Helpers.GetSelfStockBrushColorKey(ItemVM.Security);
+            _securityName.SetForegroundKey(Helpers.GetSelfStockBrushColorKey(ItemVM.Security));
         }
 
         /// <summary>

@@ -15,6 +15,8 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.DiyArbitrage;
+using Weldalio.DataModel.Business;
+using static Weldalio.Table.PushJobsExtension;
 
 namespace Weldalio.Widgets.FutureSecurityList
 {
@@ -412,7 +414,7 @@ namespace Weldalio.Widgets.FutureSecurityList
                         {
                             if (Security2VMDic.TryGetValue(security, out var itemVM))
                             {
-                                itemVM.UpdateData(createdPushData.FindDataBySecurity(security), true, CenterField);
+                                itemVM.UpdateData(createdPushData.find_data_by_security(security), true, CenterField);
 
                                 PushNotifyEvent?.Invoke();
                             }

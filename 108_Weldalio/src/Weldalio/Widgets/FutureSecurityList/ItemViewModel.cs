@@ -12,6 +12,9 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.DiyArbitrage;
+using Weldalio.DataModel.Business;
+using Weldalio.DataVisualization.Interface;
+using Weldalio.Sdk.StockNameQuery;
 
 namespace Weldalio.Widgets.FutureSecurityList
 {
@@ -133,7 +136,7 @@ namespace Weldalio.Widgets.FutureSecurityList
             DiyFieldForegroundKey = BrushKeys.C2;
 
             // Replaces the name colour set in the branch above.
-            NameForegroundKey = Weldalio.Sdk.Helpers.GetSecurityNameBrushColorKey(Security);
+            NameForegroundKey = Weldalio.Sdk.Helpers.GetSelfStockBrushColorKey(Security);
             CodeForegroundKey = FieldColorKeyCoverter.get_single_brush(FieldValueColor.SecurityFullCode);
 
             Refresh();
@@ -176,7 +179,7 @@ namespace Weldalio.Widgets.FutureSecurityList
                 string code;
                 if (MarketTypeExtension.IsOption(Security.Market) || SecurityExtension.IsOtcFund(Security))
                 {
-                    code = await CodeDBHelper.AsyncGetOptionCodeByKey(Security, true);
+                    code = await StockNameCache.instance.AsyncGetOptionCodeByKey(Security);
                 }
                 else if (MarketTypeExtension.IsDiyArbitrageMarket(Security.Market))
                 {
@@ -211,8 +214,8 @@ namespace Weldalio.Widgets.FutureSecurityList
                 // GetRequestFields requests them.
                 if(personal_center.instance.GetValue("quotation_set/flag/rise_down_flag") == "true")
                 {
-                    Upperlim = Weldalio.Sdk.Helpers.getValue(dic, QuoteFields.upperlim);
-                    Lowerlim = Weldalio.Sdk.Helpers.getValue(dic, QuoteFields.lowerlim);
+                    Upperlim = dic.get_value(QuoteFields.upperlim);
+                    Lowerlim = dic.get_value(QuoteFields.lowerlim);
                 }
             }
 
