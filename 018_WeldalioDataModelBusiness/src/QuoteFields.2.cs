@@ -11,11 +11,6 @@ namespace Weldalio.Core
 	/// </summary>
 	public static partial class QuoteFields
 	{
-		/// <summary>
-		/// 原始代码: an option's or arbitrage contract's code at its exchange; the protocol's
-		/// SM_HQ_RAWCODE (126, HdV1Const), beside the option's target code (127).
-		/// </summary>
-		public static QuoteField original_code { get; } = DataModelConstants.GetQuoteField(126, TradeClass.Stock);
 		/// <summary>可赎回 (calculated from option_callput_flag)</summary>
 		public static QuoteField CanRedemption { get; } = DataModelConstants.GetQuoteField(8000103, TradeClass.Stock);
 		/// <summary>可申购 (calculated from ExerciseMethod)</summary>
