@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using static Plugin.Interface.ControllerPlugin;
 
 namespace Weldalio.Plugins
 {
@@ -49,7 +48,7 @@ namespace Weldalio.Plugins
 
         private readonly WeldalioTabControl _mainTab = new WeldalioTabControl()
         {
-            WeldalioTabItemStyle = WeldalioTabItemStyles.LineTop,
+            WeldalioTabItemStyle = WeldalioTabItemStyles.LineTopTabItem,
         };
 
         private Security _targetSecurity;
@@ -69,11 +68,11 @@ namespace Weldalio.Plugins
             // opened from any instance.
             _dockingPoolCenter = LayoutCenterFactory.Instance.GetSingletonCenter<IDockingPoolCenter>();
             _backDockingCenter = LayoutCenterFactory.Instance.GetSingletonCenter<IFloatingDockCenter>();
-            var guBaoJiaAppStoreWidgetBox = CreateAppStoreWidgetBox(PluginHelps.GeGuBaoJiaPlugins.ToArray());
-            var gegRentetiaXiAppStoreWidgetBox = CreateAppStoreWidgetBox(PluginHelps.GeGuRentetiaXiBoxPlugins.ToArray());
+            var guBaoJiaAppStoreWidgetBox = CreateAppStoreWidgetBox(PluginIdManager.GeGuBaoJiaPlugins.ToArray());
+            var gegRentetiaXiAppStoreWidgetBox = CreateAppStoreWidgetBox(PluginIdManager.GeGuRentetiaXiBoxPlugins.ToArray());
             // This list is modified in place below, so whether the addition persists across
             // instances depends on whether PluginHelps hands out the same list each time.
-            var toolPlugins = PluginHelps.TongYongGongJuBoxPlugins;
+            var toolPlugins = PluginIdManager.TongYongGongJuBoxPlugins;
             // The cloud map tool is only offered to users of this Level-2 login type.
             if (Level2UserInfo.Instanse.L2LoginTypes == L2LoginTypes.大池)
             {
@@ -103,7 +102,7 @@ namespace Weldalio.Plugins
             // off.
             if (Helpers.GetSpecialConfig(Functions.TradeOut, false))
             {
-                var jiaoYiGongJu = PluginHelps.JiaoYiGongJuBoxPlugins;
+                var jiaoYiGongJu = PluginIdManager.JiaoYiGongJuBoxPlugins;
                 // The profit widget is dropped when TradeInside is off; that config defaults to
                 // on. This Remove edits the shared list from PluginHelps.
                 if (!Helpers.GetSpecialConfig(Functions.TradeInside, true) && jiaoYiGongJu.Contains("VeldaFenProfitMT"))
