@@ -432,6 +432,17 @@ namespace Weldalio.Sdk
 		contract_index_futures = 192,
 		option_rank_type = 193,
 		diy_arbitrage_type = 194,
+
+		/// <summary>
+		/// The option boards' grids (016 OptionControl): the call list, the whole-chain call and put
+		/// sides, the titled put side of the chain, the option quote board's columns (Ruling 3: the
+		/// next free numbers).
+		/// </summary>
+		call_option = 195,
+		TOTAL_OPTION_CALL = 196,
+		TOTAL_OPTION_PUT = 197,
+		option_chain_titled = 198,
+		OptionQuote = 199,
 		}
 }
 
@@ -623,6 +634,14 @@ namespace Weldalio.Sdk.ModuleModel
 		apply_last_tick_change_label_color = Default,
 		color_of_instument_category = Default,
 		color_of_basic_text_content = C1,
+		// The futures list rows (108 FutureSecurityList/ItemViewModel): the name by whether it is a self stock, the
+		// code's own colour, the latest price against the previous close or settlement, the rise rate by its sign and,
+		// for an extra field with no rule of its own, the plain data colour (Ruling 3: the held rules of those kinds).
+		SecurityName = ChangeState,
+		SecurityFullCode = StockCode,
+		RealtimeLatest = Default,
+		LatestChg = CompareBaseValue,
+		Basic = None,
 	}
 	
 	/// <summary>
@@ -891,11 +910,19 @@ namespace Weldalio.Sdk.ModuleModel
 		Decimal2Percentage = QFWPct,
 		// 101's limit-up grid's rise column (Ruling 3: the next free number).
 		Percentage3 = 160,
+		// The option chain's names: the option price format (期权保留4位小数) and the five-decimal form it
+		// shows option prices in (the next free number).
+		OptionPreciseFormat = option_precise,
+		FiveDecimal = 161,
 		// 097's quote header (Ruling 3): the rise as a signed price, the rise rate as a signed two-decimal percentage,
 		// the value's own text (the held forms that print so); a latest time with its date has none (next free).
 		Price_Always_Flush_With_Sign = QFWZAF,
 		Format_As_Condition = QFWPct,
 		Value_As_Specified = String,
-		Date_Yymmdd_With_Hhmm = 161,
+		Date_Yymmdd_With_Hhmm = 162,
+		// The futures list rows: the latest price at the contract's decimals (the previous close or settlement while no
+		// trade came) and the signed rise rate (Ruling 3: the held forms; no held percentage form draws an arrow).
+		Realtime_BothLatest_V2 = QFWPriceType,
+		ContractChgperAndArrow_V2 = QFWPct,
 	}
 }
