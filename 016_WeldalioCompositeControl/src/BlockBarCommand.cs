@@ -179,5 +179,10 @@ namespace Weldalio.CompositeControl
         // The commands the new three board and bonds pages (076) give their block buttons (Ruling 3: the next free numbers).
         Set,
         SwitchBlock,
+        // The commands 089's all-A-shares plug-in gives its plate, bond, fund and option buttons (Ruling 3: the next free numbers).
+        PlateChanged,
+        BondChanged,
+        FundationsChanged,
+        MarketChanged,
     }
 }

@@ -22,6 +22,10 @@ using System.IO;
 using System.Threading.Tasks;
 using PrefabComponent.UI;
 using plugin = Weldalio.Plugin.Interface.IPluginDirectorCommon;
+using BlockThirdBar = Weldalio.CompositeControl.BlockThirdBar;
+using BarEventArgs = Weldalio.CompositeControl.BarEventArgs;
+using BlockBarCommand = Weldalio.CompositeControl.BlockBarCommand;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
 
 namespace Weldalio.Plugins
 {
@@ -115,7 +119,7 @@ namespace Weldalio.Plugins
 
         private void FileterBoxContent_OnUpdateFilterHandler(FilterBlock filterBlock, int listedDays)
         {
-            var message = new PluginFilterBlockArgs(this)
+            var message = new PluginFilterBlockArgs(this, null)
             {
                 FilterBlock = filterBlock,
                 ListedDays = listedDays
@@ -381,10 +385,10 @@ namespace Weldalio.Plugins
             // ["cyb","KCB"] gives Cyb | Kcb.
             var filterBlock = FilterBlock.None;
 
-            if (blocks.Contains("cyb")) filterBlock |= FilterBlock.Cyb;
-            if (blocks.Contains("KCB")) filterBlock |= FilterBlock.Kcb;
-            if (blocks.Contains("st_block")) filterBlock |= FilterBlock.St;
-            if (blocks.Contains("newBlock")) filterBlock |= FilterBlock.NewShares;
+            if (blocks.Contains("cyb")) filterBlock |= FilterBlock.StartBlock;
+            if (blocks.Contains("KCB")) filterBlock |= FilterBlock.ScienceAndTechnologyBlock;
+            if (blocks.Contains("st_block")) filterBlock |= FilterBlock.StBlock;
+            if (blocks.Contains("newBlock")) filterBlock |= FilterBlock.NewBlock;
 
             // The filter box is a UI element, so the update is marshalled to the dispatcher
             // thread. When the filter button is disabled by config, _filterBoxContent is null and
@@ -423,10 +427,10 @@ namespace Weldalio.Plugins
 
             // The flags map back to the same four names filter_stocks accepts, so a status result
             // can be passed straight back as the blocks parameter.
-            if (currentFilter.HasFlag(FilterBlock.Cyb)) currentBlocks.Add("cyb");
-            if (currentFilter.HasFlag(FilterBlock.Kcb)) currentBlocks.Add("KCB");
-            if (currentFilter.HasFlag(FilterBlock.St)) currentBlocks.Add("st_block");
-            if (currentFilter.HasFlag(FilterBlock.NewShares)) currentBlocks.Add("newBlock");
+            if (currentFilter.HasFlag(FilterBlock.StartBlock)) currentBlocks.Add("cyb");
+            if (currentFilter.HasFlag(FilterBlock.ScienceAndTechnologyBlock)) currentBlocks.Add("KCB");
+            if (currentFilter.HasFlag(FilterBlock.StBlock)) currentBlocks.Add("st_block");
+            if (currentFilter.HasFlag(FilterBlock.NewBlock)) currentBlocks.Add("newBlock");
 
             var availableBlocks = new List<JObject>
             {
@@ -472,8 +476,8 @@ namespace Weldalio.Plugins
                     if (security == null)
                         continue;
                         
-                    // 从缓存获取证券名称，NamesTypeShort通常对应security_name字段
-                    var name = StockNameCache.instance.GetStockNameByType(security, StockNameType.NamesTypeShort);
+                    // 从缓存获取证券名称，SecurityName对应security_name字段
+                    var name = Weldalio.Sdk.StockNameQuery.StockNameCache.instance.GetStockNameByType(security, Weldalio.Sdk.StockNameType.SecurityName);
                     if (!string.IsNullOrEmpty(name))
                     {
                         nameDict[security] = name;
@@ -492,8 +496,8 @@ namespace Weldalio.Plugins
                     var fetchedDict = Task.Run(async () =>
                     {
                         var fields = new List<QuoteField> { QuoteFields.security_name };
-                        var parameter = WeldalioContext.DataAccessor.ParameterFactory.Realtime.Create(missingSecurities, fields);
-                        var data = await WeldalioContext.DataAccessor.RequestRealtimeDataAsync(parameter);
+                        var parameter = WeldalioContextHelper.WeldalioContext.DataAccessor.ParameterFactory.Realtime.Create(missingSecurities, fields);
+                        var data = await WeldalioContextHelper.WeldalioContext.DataAccessor.RequestRealtimeDataAsync(parameter);
                         
                         var tempDict = new Dictionary<Security, string>();
                         foreach (var security in missingSecurities)

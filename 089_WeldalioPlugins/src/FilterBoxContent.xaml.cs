@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Sdk.ModuleModel;
+using BarEventArgs = Weldalio.CompositeControl.BarEventArgs;
 
 namespace Weldalio.Plugins
 {
@@ -154,7 +155,7 @@ namespace Weldalio.Plugins
         /// </summary>
         private void InitData()
         {
-            _filterBlock = FilterBlock.none;
+            _filterBlock = FilterBlock.None;
             var startBlock = personal_center.instance.GetValue("block_filter_set/special_blocks/start_block");
             var scienceTechnologyBlock = personal_center.instance.GetValue("block_filter_set/special_blocks/science_technology_block");
             var middleSmallBlock = personal_center.instance.GetValue("block_filter_set/special_blocks/middle_small_block");
@@ -176,17 +177,17 @@ namespace Weldalio.Plugins
             if (!bool.TryParse(middleSmallBlock, out result))
                 result = false;
             if (result)
-                _filterBlock |= FilterBlock.MiddleSmallBlock;
+                _filterBlock |= FilterBlock.MiddleAndSmallBlock;
 
             if (!bool.TryParse(stBlock, out result))
                 result = false;
             if (result)
-                _filterBlock |= FilterBlock.ST;
+                _filterBlock |= FilterBlock.StBlock;
 
             if (!bool.TryParse(newBlock, out result))
                 result = false;
             if (result)
-                _filterBlock |= FilterBlock.Newshare;
+                _filterBlock |= FilterBlock.NewBlock;
 
             // Unparsable days fall back to 1.
             filterControl.UpdateUI(new FilterSpecialStockMode(_filterBlock, int.TryParse(newBlocDay, out var listedDays) ? listedDays : 1));
@@ -199,16 +200,16 @@ namespace Weldalio.Plugins
         /// </summary>
         private void UpdateUI(FilterBlock filterBlock)
         {
-            if (filterBlock.Equals(FilterBlock.none))
+            if (filterBlock.Equals(FilterBlock.None))
             {
                 rightTextBlock.Text = string.Empty;
                 return;
             }
             var text = "过滤：" + (filterBlock.HasFlag(FilterBlock.StartBlock) ? "创业，" : String.Empty) +
                 (filterBlock.HasFlag(FilterBlock.ScienceAndTechnologyBlock) ? "科创，" : String.Empty) +
-                (filterBlock.HasFlag(FilterBlock.MiddleSmallBlock) ? "中小版，" : String.Empty) +
-                (filterBlock.HasFlag(FilterBlock.ST) ? "ST，" : String.Empty) +
-                (filterBlock.HasFlag(FilterBlock.Newshare) ? "新股，" : String.Empty);
+                (filterBlock.HasFlag(FilterBlock.MiddleAndSmallBlock) ? "中小版，" : String.Empty) +
+                (filterBlock.HasFlag(FilterBlock.StBlock) ? "ST，" : String.Empty) +
+                (filterBlock.HasFlag(FilterBlock.NewBlock) ? "新股，" : String.Empty);
             // Drops the trailing separator; safe because at least one flag is set here, so text
             // ends with "，".
             text = text.Remove(text.Length - 1, 1);
@@ -224,11 +225,11 @@ namespace Weldalio.Plugins
             personal_center.instance.SetValue("block_filter_set/special_blocks/start_block", startBlock, true);
             var scienceTechnologyBlock = filterBlock.HasFlag(FilterBlock.ScienceAndTechnologyBlock) ? true.ToString() : false.ToString();
             personal_center.instance.SetValue("block_filter_set/special_blocks/science_technology_block", scienceTechnologyBlock, true);
-            var middleSmallBlock = filterBlock.HasFlag(FilterBlock.MiddleSmallBlock) ? true.ToString() : false.ToString();
+            var middleSmallBlock = filterBlock.HasFlag(FilterBlock.MiddleAndSmallBlock) ? true.ToString() : false.ToString();
             personal_center.instance.SetValue("block_filter_set/special_blocks/middle_small_block", middleSmallBlock, true);
-            var stBlock = filterBlock.HasFlag(FilterBlock.ST) ? true.ToString() : false.ToString();
+            var stBlock = filterBlock.HasFlag(FilterBlock.StBlock) ? true.ToString() : false.ToString();
             personal_center.instance.SetValue("block_filter_set/special_blocks/st_block", stBlock, true);
-            var newBlock = filterBlock.HasFlag(FilterBlock.Newshare) ? true.ToString() : false.ToString();
+            var newBlock = filterBlock.HasFlag(FilterBlock.NewBlock) ? true.ToString() : false.ToString();
             personal_center.instance.SetValue("block_filter_set/special_blocks/new_block", newBlock, true);
             // Zero or negative days are stored as 1, the same default InitData uses.
             days = days <= 0 ? 1 : days;
@@ -252,7 +253,7 @@ namespace Weldalio.Plugins
             {
                 blocks.Add(Blocks.KCB);
             }
-            if (filterBlock.HasFlag(FilterBlock.ST))
+            if (filterBlock.HasFlag(FilterBlock.StBlock))
             {
                 blocks.Add(Blocks.st_block);
             }
@@ -260,7 +261,7 @@ namespace Weldalio.Plugins
             // Stays null when new listings are not filtered; otherwise it holds stocks listed
             // within the last days.
             IEnumerable<Weldalio.Core.Security> newssecurities = null;
-            if (filterBlock.HasFlag(FilterBlock.Newshare))
+            if (filterBlock.HasFlag(FilterBlock.NewBlock))
                 newssecurities = await WenCaiHttpQuery.GetInstance().GetNewStocks(days);
             _allASharesMTPlugin.FilterSpecialStocks?.FilterSpecialStocks(newssecurities, blocks);
         }
