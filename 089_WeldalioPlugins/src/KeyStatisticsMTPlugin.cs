@@ -369,7 +369,7 @@ namespace Weldalio.Plugins
             };
             MTPluginContextMenu.Items.Add(this._editMenuItem);
 
-            MTPluginContextMenu.Items.Add(new Separator());
+            MTPluginContextMenu.Items.Add(new Weldalio.DataVisualization.Component.SpliterMenuItem());
 
             _setDisplayStyleItem = new MenuItem();
             Weldalio.Sdk.UiTextExtension.set_header_text(_setDisplayStyleItem, "KeyStatistics.SetDisplayStyle");
