@@ -20,7 +20,7 @@ namespace Weldalio.Widgets
             Child = page;
         }
 
-        public bid_count_show_type? FixedShowType
+        public Weldalio.Sdk.bid_count_show_type? FixedShowType
         {
             get
             {

@@ -33,7 +33,7 @@ namespace Weldalio.Widgets
         /// Null until a host sets it; the bid/ask board and tape start from the
         /// "SUPER_TRADE/SHOW_AMOUNT" preference instead.
         /// </summary>
-        private bid_count_show_type? _fixedShowType = null;
+        private Weldalio.Sdk.bid_count_show_type? _fixedShowType = null;
 
         private Widget security_trend_chart;
 
@@ -158,7 +158,7 @@ namespace Weldalio.Widgets
             }
         }
 
-        public bid_count_show_type? FixedShowType
+        public Weldalio.Sdk.bid_count_show_type? FixedShowType
         {
             get
             {
@@ -225,7 +225,7 @@ namespace Weldalio.Widgets
             ((ISetFields)widget).SetFields(fields);
             ((ISetHeaderVisibility)widget).HeaderVisibility = Visibility.Collapsed;
             (widget as IBidCountShowTypeSettable).FixedShowType = personal_center.instance.GetBoolValue("SUPER_TRADE/SHOW_AMOUNT", false) ?
-                bid_count_show_type.amount : bid_count_show_type.count;
+                Weldalio.Sdk.bid_count_show_type.amount : Weldalio.Sdk.bid_count_show_type.count;
             widget.CastGroup = WidgetGroups.InLayout;
             return widget;
         }
@@ -276,7 +276,7 @@ namespace Weldalio.Widgets
             (_transactionHistory as ITradeInterface).IsDataFromSuperTradeCache = true;
             (_transactionHistory as ITradeHistoryInterface).IsShowLastTrade = false;
             (_transactionHistory as IBidCountShowTypeSettable).FixedShowType = personal_center.instance.GetBoolValue("SUPER_TRADE/SHOW_AMOUNT", false) ?
-                bid_count_show_type.amount : bid_count_show_type.count;
+                Weldalio.Sdk.bid_count_show_type.amount : Weldalio.Sdk.bid_count_show_type.count;
             _transactionHistory.CastGroup = WidgetGroups.InLayout;
             container.SetSingleWidget(_transactionHistory, "Common.Brief", "明细", Visibility.Visible);
             _transactionHistory.BorderThickness = new Thickness(0, 1, 0, 0);
