@@ -36,6 +36,9 @@ namespace Weldalio.Core
     STRING = String,
     /// <summary>The option board's name for 32-bit whole numbers (its days-left column).</summary>
     FieldDataTypeInt32 = Int32,
+    /// <summary>108's candle share-table reader's name for its 32-bit columns, and 108's field item's for a floating value.</summary>
+    int32 = Int32,
+    DATATYPE_DOUBLE = Floating,
       // The security grid's names: a number, and raw bytes (Ruling 3: the next free number).
       NUMERIC = Floating,
       BINARY = 14,

@@ -88,6 +88,8 @@ namespace Weldalio.Table.BaseModel
         // The security grid's names (108 SecurityGridWidget): no colour and its coloured-text column (the next free
         // numbers), the colour by the sign against zero.
         No_Color = 32,
+        // 108's field item's starting colour: no colour (the same as No_Color).
+        None = No_Color,
         CaiZiDuan = 33,
         Number_By_Zero = rise_fall_by_zero,
         // The smart stock pick's colour of an iwencai column's second value (the next free number).
