@@ -1,6 +1,8 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.UI;
+using Weldalio.UI.Controls;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -10,10 +12,6 @@ using System.Windows.Input;
 using System.Windows.Interactivity;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Weldalio.UI;
-using Weldalio.UI.Controls;
-using Weldalio.DataModel.Business;
-using NotifyType = Weldalio.Sdk.NotifyType;
 
 namespace Module.TorteLio
 {
@@ -660,7 +658,8 @@ namespace Module.TorteLio
             // Releasing a top-tag drag only shows the tip, and the drag state is left unchanged.
             if (IsShowTip && IsNeedShowTip)
             {
-                Weldalio.CompositeControl.DialogWindowShow.OnlyLeftButtonShow("\"利空股票池\"不可移动");
+                Window tip = Weldalio.Sdk.Helpers.make_Tip("\"利空股票池\"不可移动");
+                tip.ShowDialog();
                 IsShowTip = false;
                 return;
             }

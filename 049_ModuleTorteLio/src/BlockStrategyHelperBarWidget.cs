@@ -18,8 +18,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Threading;
 using Weldalio.UI.Controls;
-using Weldalio.UI;
-using Weldalio.DataModel.Business;
+using Theme = Weldalio.UI.Theme;
 using NotifyType = Weldalio.Sdk.NotifyType;
 
 namespace Module.TorteLio
@@ -283,7 +282,7 @@ namespace Module.TorteLio
 			}else{
 		    isFirstLoaded = true;
             var channel_i = personal_center.instance.GetValue("function_set/information/show_recomment_strategy");
-            List<BlockStockSubItem> items = BlockStockManager.current.GetStragyBlockList();
+            var items = BlockStockManager.current.GetStragyBlockList();
             if (CurrentPoolType == PoolType.StrategyFilterBoard)
             {
                 if (items.Count > 0)

@@ -18,8 +18,8 @@ using Weldalio.Sdk.Quotes;
 using Console = System.Console;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
-using Weldalio.UI;
 using Weldalio.DataModel.Business;
+using Theme = Weldalio.UI.Theme;
 using NotifyType = Weldalio.Sdk.NotifyType;
 using WencaiSelectedSecuritiesReplyData = Weldalio.Sdk.Quotes.WencaiSelectedSecuritiesReplyData;
 
@@ -131,7 +131,7 @@ namespace Module.TorteLio
         }
 
         private void OnSave(object o, MouseButtonEventArgs e) {
-            BlockStrategyHelperBarWidget parent = this.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>();
+            BlockStrategyHelperBarWidget parent = Helpers.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>(this);
             if (parent != null) {
                 parent.Save();
                 isEdit = false;
@@ -141,7 +141,7 @@ namespace Module.TorteLio
         }
 
         private void OnEdit(object o, MouseButtonEventArgs e) {
-            BlockStrategyHelperBarWidget parent = this.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>();
+            BlockStrategyHelperBarWidget parent = Helpers.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>(this);
             if (parent != null) {
                 parent.ModifyingStrategy = this;
                 isEdit = true;
@@ -389,7 +389,7 @@ namespace Module.TorteLio
         public List<Security> EmptySecuriites = new List<Security>();
 
         public void CastSecurities(ICollection<Security> securities,ICollection<string> chunks_info) {
-            BlockStrategyHelperBarWidget parent = this.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>();
+            BlockStrategyHelperBarWidget parent = Helpers.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>(this);
             if (parent != null)
             {
                 foreach (var item in Helpers.find_logic_children<IBlockStrategySecuritiesSettable>(parent.ParentLayout))
@@ -414,7 +414,7 @@ namespace Module.TorteLio
 
         public void CastQuery()
         {
-            BlockStrategyHelperBarWidget parent = this.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>();
+            BlockStrategyHelperBarWidget parent = Helpers.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>(this);
             if (parent != null)
             {
                 foreach (var item in Helpers.find_logic_children<IBlockStrategySecuritiesSettable>(parent.ParentLayout))
@@ -714,7 +714,7 @@ namespace Module.TorteLio
             // Result state is only pushed by the checked item, so background items do not change
             // the shared grid.
             if (isChecked) {
-                BlockStrategyHelperBarWidget parent = this.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>();
+                BlockStrategyHelperBarWidget parent = Helpers.get_nearest_parent_with_type<BlockStrategyHelperBarWidget>(this);
                 if (parent != null)
                 {
                     foreach (var item in Helpers.find_logic_children<IResultSettable>(parent.ParentLayout))

@@ -41,10 +41,8 @@
         /// Compared with NoResult, this adds the edit mode context.
         /// </summary>
         NoResultEditMode,
-        /// <summary>
-        /// The strategy items' name for an edited strategy's empty result: the edit-mode one.
-        /// </summary>
-        FirstIn = NoResultEditMode,
+        // A strategy being edited that found nothing yet (Ruling 3: the held edit-mode no-result state).
+        FirstIn = NoResultEditMode
     }
     interface IRequestable
     {

@@ -651,6 +651,14 @@ namespace Weldalio.Sdk.ModuleModel
 		apply_last_tick_change_label_color = Default,
 		color_of_instument_category = Default,
 		color_of_basic_text_content = C1,
+		// The futures list rows (108 FutureSecurityList/ItemViewModel): the name by whether it is a self stock, the
+		// code's own colour, the latest price against the previous close or settlement, the rise rate by its sign and,
+		// for an extra field with no rule of its own, the plain data colour (Ruling 3: the held rules of those kinds).
+		SecurityName = ChangeState,
+		SecurityFullCode = StockCode,
+		RealtimeLatest = Default,
+		LatestChg = CompareBaseValue,
+		Basic = None,
 		// The grid header setting's: its order-number column in the plain fixed colour (Ruling 3: Normal), and its
 		// margin-trading text column's colour (the next free number).
 		Middle = Normal,
@@ -933,5 +941,9 @@ namespace Weldalio.Sdk.ModuleModel
 		Format_As_Condition = QFWPct,
 		Value_As_Specified = String,
 		Date_Yymmdd_With_Hhmm = 162,
+		// The futures list rows: the latest price at the contract's decimals (the previous close or settlement while no
+		// trade came) and the signed rise rate (Ruling 3: the held forms; no held percentage form draws an arrow).
+		Realtime_BothLatest_V2 = QFWPriceType,
+		ContractChgperAndArrow_V2 = QFWPct,
 	}
 }

@@ -28,13 +28,9 @@ namespace Weldalio.Sdk
         public static void SetIsShowAdorner(DependencyObject obj, bool value) => obj.SetValue(IsShowAdornerProperty, value);
 
         /// <summary>
-        /// Puts the mark on the strategy helper bars' recommended strategy (shown until they set IsShowAdorner off).
+        /// Marks the strategy helper's recommended-strategy button as new once it is shown.
         /// </summary>
-        public static void SetReCommandAdorner(DependencyObject obj)
-        {
-            SetHasAdorner(obj, true);
-            SetIsShowAdorner(obj, true);
-        }
+        public static void SetReCommandAdorner(DependencyObject obj) => SetIsShowAdorner(obj, true);
 
         private static void OnChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
