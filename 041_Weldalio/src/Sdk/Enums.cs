@@ -147,6 +147,8 @@ namespace Weldalio.Sdk
         IID_None = None,
         // 049's i-wencai picker's name for the action of a click (Ruling 3).
         BratenorBuryingAutomatic = action,
+        // 032's quote bar's record of a click on its bar (Ruling 3: the action of a click).
+        Burying = action,
     }
 
     public enum BratenorInputDevice

@@ -42,6 +42,8 @@ namespace Weldalio.Sdk
                     SelfStockMaxCount = product?.Element("SelfStockMaxCount")?.Value ?? SelfStockMaxCount;
                     var components = product?.Element("ComponentItems");
                     if (components != null) Components = components.Elements("Component").Select(it => it.Value.Trim()).Where(it => it.Length > 0).ToList();
+                    var authCenters = product?.Element("AuthCenterItems");
+                    if (authCenters != null) AuthCenterItems = authCenters.Elements("AuthCenterItem").Select(it => new AuthCenterItem(it)).Where(it => it.Url.Length > 0).ToList();
                 }
             }
             catch (Exception e)
@@ -53,6 +55,9 @@ namespace Weldalio.Sdk
 
         /// <summary>The product's installed components (Product/ComponentItems/Component, as the updater reads them).</summary>
         public List<string> Components { get; private set; } = new List<string>();
+
+        /// <summary>The sign-in center's addresses (Product/AuthCenterItems; none where the file gives none).</summary>
+        public List<AuthCenterItem> AuthCenterItems { get; private set; } = new List<AuthCenterItem>();
 
         /// <summary>
         /// The components as the update check sends them: their names joined by commas (Ruling 3).

@@ -617,6 +617,11 @@ namespace Weldalio.Sdk.ModuleModel
 		RankColor = CompareBaseValue,
 		// FieldGrid's index-futures average left uncoloured while no settlement price came (Ruling 3: the next free number).
 		OffsetF = 92,
+		// 032's quote bar's brief labels (Ruling 3, the held rules of those kinds): the latest price against the previous
+		// close, the rise and rise rate by their sign, the amount in the plain colour.
+		Is_Latest = rise_fall_by_preclose,
+		Is_Rise = CompareBaseValue,
+		Is_Amount = plain,
 	}
 	
 	/// <summary>
@@ -885,5 +890,11 @@ namespace Weldalio.Sdk.ModuleModel
 		Decimal2Percentage = QFWPct,
 		// 101's limit-up grid's rise column (Ruling 3: the next free number).
 		Percentage3 = 160,
+		// 032's quote bar's brief labels (Ruling 3, the held forms of those kinds): the price, one decimal, the signed
+		// two-decimal percentage, the amount in money units.
+		Is_Latest = Price,
+		Is_Float_1 = Float1,
+		Is_Add_Percent_2 = QFWPct,
+		Is_Amount_5 = no_demo_money,
 	}
 }

@@ -108,6 +108,8 @@ namespace Weldalio.Sdk
         // free numbers); its default source is none, and its own source is keyboard_elf.
         快捷操作 = 76,
         搜索 = 77,
+        // A security opened from 032's quote bar (Ruling 3: the next free number).
+        table_view = 78,
         默认 = none,
         键盘精灵 = keyboard_elf,
         // The old names of held sources (058's trade-history lists).

@@ -23,7 +23,8 @@ namespace Weldalio.Tests.Programs
             try
             {
                 string path = Path.Combine(dir, "Product.xml");
-                File.WriteAllText(path, "<Weldalio><Product><ProductName>Voyager</ProductName></Product></Weldalio>");
+                File.WriteAllText(path, "<Weldalio><Product><ProductName>Voyager</ProductName><AuthCenterItems>" +
+                    "<AuthCenterItem Url=\"tcp://auth.example:9000\" Type=\"1,2\"/><AuthCenterItem Url=\"\"/></AuthCenterItems></Product></Weldalio>");
                 var info = ProductInfo.Current;
                 info.ProductId = "WeldalioB2C";
                 string nameSeen = null;
@@ -33,6 +34,9 @@ namespace Weldalio.Tests.Programs
                 Assert.Equal("Voyager", nameSeen);
                 Assert.Equal("WeldalioB2C", info.ProductId);
                 Assert.False(info.IsB2BProduct());
+                var authCenter = Assert.Single(info.AuthCenterItems);
+                Assert.Equal("tcp://auth.example:9000", authCenter.Url);
+                Assert.Equal("1,2", authCenter.Type);
 
                 // No file: the values stand and the start goes on.
                 nameSeen = null;

@@ -649,7 +649,7 @@ namespace Weldalio.Sdk.Trade
 
         private static void AttachSummaryTextLanguageChange(TextBlock textBlock, string sourceText)
         {
-            void UpdateLanguageText(LanguageType languageType)
+            void UpdateLanguageText(string langId)
             {
                 textBlock.Text = ConvertSummaryText(sourceText);
             }
@@ -908,7 +908,13 @@ namespace Weldalio.Sdk.Trade
         private static T CreateHistoryData<T>(TradePoint point, TradePointDetail detail, string security, uint decimalDigits)
             where T : TrendHistoryTradeDataBase, new()
         {
-            T data = new T();
+            // The brush is init-only (IBTSData), so it is given in the initializer.
+            T data = new T
+            {
+                ValueForeground = Application.Current.FindResource(detail.buy_direction.Contains("买")
+                    ? BrushKeys.DataRise
+                    : BrushKeys.DataFall) as SolidColorBrush
+            };
             data.Time = detail.Time.Replace(point.time.ToString("yyyyMMdd"), "");
             data.SecurityName = security;
             data.Price = detail.deal_price == 0 ? "--" : detail.deal_price.ToString($"F{decimalDigits}");
@@ -917,9 +923,6 @@ namespace Weldalio.Sdk.Trade
                 ? Theme.Languages.GetCurrentLanguageText("买入", false, false)
                 : Theme.Languages.GetCurrentLanguageText("卖出", false, false);
             data.Result = Theme.Languages.GetCurrentLanguageText(detail.Status ?? "状态", false, false) ?? "";
-            data.ValueForeground = Application.Current.FindResource(detail.buy_direction.Contains("买")
-                ? BrushKeys.DataRise
-                : BrushKeys.DataFall) as SolidColorBrush;
             return data;
         }
 

@@ -13,7 +13,7 @@ namespace Weldalio.Sdk.Trade
         /// Abstract so the DataSourceBinding sits on the override, which is where the header text
         /// for column zero is given.
         /// </summary>
-        public abstract string Time { get; init; }
+        public abstract string Time { get; set; }
 
         [DataSourceBinding("成交均价", 1, HorizontalAlignment.Right)]
         public string Price { get; set; }
@@ -22,10 +22,10 @@ namespace Weldalio.Sdk.Trade
         public string Count { get; set; }
 
         [DataSourceBinding("状态", 3, HorizontalAlignment.Right)]
-        public string Status { get; init; }
+        public string Status { get; set; }
 
         [DataSourceBinding(1, 0, HorizontalAlignment.Left)]
-        public string SecurityName { get; init; }
+        public string SecurityName { get; set; }
 
         [DataSourceBinding(1, 3, HorizontalAlignment.Right, "Brush.Gray8")]
         public string Result { get; set; }
@@ -46,7 +46,7 @@ namespace Weldalio.Sdk.Trade
     public class TrendCurrentHistoryTradeData : TrendHistoryTradeDataBase
     {
         [DataSourceBinding("委托时间", 0, HorizontalAlignment.Left)]
-        public override string Time { get; init; }
+        public override string Time { get; set; }
     }
 
     /// <summary>
@@ -56,6 +56,6 @@ namespace Weldalio.Sdk.Trade
     {
 
         [DataSourceBinding("成交时间", 0, HorizontalAlignment.Left)]
-        public override string Time { get; init; }
+        public override string Time { get; set; }
     }
 }
