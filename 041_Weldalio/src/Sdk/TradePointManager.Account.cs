@@ -91,6 +91,10 @@ namespace Weldalio.Sdk
                 while (_pendingTrendRequests.TryDequeue(out _))
                 {
                 }
+                lock (_todayOrders)
+                {
+                    _todayOrders.Clear();
+                }
                 _candleQsid = null;
                 _candleZjzh = null;
                 BSQSID = null;

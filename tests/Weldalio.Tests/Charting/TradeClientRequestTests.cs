@@ -110,6 +110,45 @@ namespace Weldalio.Tests.Charting
         }
 
         [Fact]
+        public void TradeWindowsOrdersGiveTheBoardsSignsUntilItsNextList()
+        {
+            var manager = TradePointManager.instance;
+            manager.Clear();
+            var security = Security.FromString("USHA600000");
+            int notified = 0;
+            System.Action onNotify = () => notified++;
+            manager.OnBidAskNofity += onNotify;
+            System.Xml.XmlNode Orders(string items)
+            {
+                var doc = new System.Xml.XmlDocument();
+                doc.LoadXml("<icon_logo><add><data>" + items + "</data></add></icon_logo>");
+                return doc.DocumentElement;
+            }
+            string Item(string htbh, string direct, int status, string price, int volume) =>
+                "<item><code>600000</code><market>" + security.Market.Info.OldID + "</market><htbh>" + htbh + "</htbh><order_direct>" + direct +
+                "</order_direct><order_status>" + status + "</order_status><price>" + price + "</price><wtsl>" + volume + "</wtsl><cjsl>0</cjsl></item>";
+            try
+            {
+                manager.ParseXml(Orders(Item("1", "B", 1, "10.5", 200) + Item("2", "B", 2, "10.5", 100) + Item("3", "B", 4, "10.5", 900) + Item("4", "S", 1, "11", 300)), 7);
+
+                Assert.Equal(4, manager.GetSecurityTodayDatas(security).Count);
+                var buys = manager.GetHandicapData(security, 10.5, "B");
+                Assert.Equal(300, buys.wtsl);
+                Assert.Null(manager.GetHandicapData(security, 10.5, "S"));
+
+                manager.ParseXml(Orders(Item("4", "S", 1, "11", 300)), 7);
+                Assert.Null(manager.GetHandicapData(security, 10.5, "B"));
+                Assert.Equal(300, manager.GetHandicapData(security, 11, "S").wtsl);
+                Assert.Equal(2, notified);
+            }
+            finally
+            {
+                manager.OnBidAskNofity -= onNotify;
+                manager.Clear();
+            }
+        }
+
+        [Fact]
         public void IntervalReplyGivesEachCodesValues()
         {
             const string reply = "{\"status_code\":0,\"status_msg\":\"\",\"data\":{\"time_range\":[\"20240105-20240105\"]," +
