@@ -242,7 +242,8 @@ namespace Weldalio.Sdk
             }
             else if (batch.State == BsHistoryBatchState.Waiting)
             {
-                await CompleteManualHistoryReplyAfterQuietPeriodAsync(context, batch.Version).ConfigureAwait(false);
+                // Not awaited: the reply queue goes on to the next packet, which makes this quiet period's version stale.
+                _ = CompleteManualHistoryReplyAfterQuietPeriodAsync(context, batch.Version);
             }
         }
 
@@ -431,17 +432,33 @@ namespace Weldalio.Sdk
             }
         }
 
-        /// <summary>Sends a request to the trade client's order window from the main window; false when either is missing.</summary>
+        /// <summary>Sends a request to the trade client's order window from the main window; false when either is missing or the send fails.</summary>
         private static async Task<bool> SendToTradeClientAsync(string requestXml)
         {
             int targetHandle = XiaDanHelper.GetFirstHandle(XiaDanHelper.xidanName);
-            Window mainWindow = Application.Current?.MainWindow;
-            if (targetHandle <= 0 || mainWindow == null)
+            if (targetHandle <= 0)
             {
                 return false;
             }
-            string payload = "<?xml version=\"1.0\" encoding=\"GB2312\"?>" + requestXml;
-            IntPtr source = (IntPtr)0;
+            try
+            {
+                return await SendFromMainWindowAsync(targetHandle, "<?xml version=\"1.0\" encoding=\"GB2312\"?>" + requestXml).ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error("BS 历史请求发送失败：" + ex.Message, true);
+                return false;
+            }
+        }
+
+        private static async Task<bool> SendFromMainWindowAsync(int targetHandle, string payload)
+        {
+            Window mainWindow = Application.Current?.MainWindow;
+            if (mainWindow == null)
+            {
+                return false;
+            }
+            IntPtr source = IntPtr.Zero;
             await mainWindow.Dispatcher.InvokeAsync(() => source = new WindowInteropHelper(mainWindow).Handle);
             await IpcHelpers.SendCopyDataAsync(source, (IntPtr)targetHandle, payload, payload.Length, false).ConfigureAwait(false);
             return true;

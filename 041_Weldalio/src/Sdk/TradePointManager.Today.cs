@@ -62,8 +62,18 @@ namespace Weldalio.Sdk
         {
             lock (_todayOrders)
             {
-                return _todayOrders.Values.SelectMany(list => list).Where(order => order.code == security).ToList();
+                return _todayOrders.Values.SelectMany(list => list).Where(order => IsSameTradeSecurity(order.code, security)).ToList();
             }
+        }
+
+        /// <summary>
+        /// The trade client names a market by its old id, which several markets may share: an order is the
+        /// security's when the code and the market's old id agree.
+        /// </summary>
+        private static bool IsSameTradeSecurity(Security order, Security security)
+        {
+            return !Security.IsNullOrBad(security) && order.Market.Info.OldID == security.Market.Info.OldID
+                && string.Equals(order.Code.ToString(), security.Code.ToString(), StringComparison.OrdinalIgnoreCase);
         }
 
         /// <summary>The chart's order lines' name for <see cref="GetSecurityTodayDatas"/>.</summary>

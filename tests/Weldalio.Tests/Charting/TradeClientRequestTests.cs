@@ -12,6 +12,8 @@ namespace Weldalio.Tests.Charting
     /// The multi-day trend asks the trade client for a day's buy/sell points with the account the
     /// charts show (set from the client's account message, dropped at its logout); the auction panes read the interval-data reply's values per code.
     /// </summary>
+    // Reads securities by their markets' old ids while other tests add markets: run alone.
+    [Collection("MarketDictionaryReaders")]
     public class TradeClientRequestTests
     {
         [Fact]
@@ -144,6 +146,30 @@ namespace Weldalio.Tests.Charting
             finally
             {
                 manager.OnBidAskNofity -= onNotify;
+                manager.Clear();
+            }
+        }
+
+        [Fact]
+        public void RepairWithoutAccountOrTradeWindowFailsAndLeavesTheNextRepairFree()
+        {
+            var manager = TradePointManager.instance;
+            manager.Clear();
+            var noAccount = manager.UpdateOneYearBsHistoryAsync().Result;
+            Assert.False(noAccount.Success);
+            Assert.False(noAccount.RequestSent);
+
+            manager.ParseCnadleBSAccountInfo("qsid=88&zjzh=123456");
+            try
+            {
+                var noWindow = manager.UpdateOneYearBsHistoryAsync().Result;
+                Assert.False(noWindow.Success);
+                Assert.False(noWindow.RequestSent);
+                var again = manager.UpdateOneYearBsHistoryAsync().Result;
+                Assert.False(again.Busy);
+            }
+            finally
+            {
                 manager.Clear();
             }
         }
