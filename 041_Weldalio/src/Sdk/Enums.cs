@@ -149,6 +149,8 @@ namespace Weldalio.Sdk
         BratenorBuryingAutomatic = action,
         // 032's quote bar's record of a click on its bar (Ruling 3: the action of a click).
         Burying = action,
+        // 046's block manager's record of a click on its new, add and import buttons (Ruling 3: the action of a click).
+        CarryOut = action,
     }
 
     public enum BratenorInputDevice
