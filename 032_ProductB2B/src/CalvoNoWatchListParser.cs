@@ -84,8 +84,7 @@ namespace Product.B2B
 
                         // The watch-list key comes from the file name, for example "ZXG_abc.blk"
                         // gives "abc". If nothing is left after stripping, the guest name is used.
-                        var matchResult = fileObj.Name.Replace("ZXG_", "", StringComparison.CurrentCultureIgnoreCase)
-                            .Replace("ZXG", "", StringComparison.CurrentCultureIgnoreCase)
+                        var matchResult = Regex.Replace(Regex.Replace(fileObj.Name, "ZXG_", "", RegexOptions.IgnoreCase), "ZXG", "", RegexOptions.IgnoreCase)
                             .Replace(WatchListFileExtension, "");
                         var watchListKey = string.IsNullOrWhiteSpace(matchResult) ? ProgramWatchListDataSource.GuestName : matchResult;
 

@@ -13,7 +13,7 @@ namespace Product.B2B
     {
         public SearceWatchListFilesResult SearceWatchListFiles(KeyValuePair<string, string> programInfo)
         {
-            SearceWatchListFilesResult searceWatchListFilesResult = new SearceWatchListFilesResult() { IsSuccess = false, WatchListFileType = WatchListFileType.TongHuaShun };
+            SearceWatchListFilesResult searceWatchListFilesResult = new SearceWatchListFilesResult() { IsSuccess = false, WatchListFileType = WatchListFileType.DalnoRia };
             try
             {
                 // Each configured guest name is a subfolder under the install path that may hold

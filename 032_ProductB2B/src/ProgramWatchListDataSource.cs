@@ -59,7 +59,7 @@ namespace Product.B2B
             {
                 switch (watchListFile.WatchListFileType)
                 {
-                    case WatchListFileType.TongHuaShun:
+                    case WatchListFileType.DalnoRia:
                     {
                         // Duplicate securities within one user's list are dropped; each remaining
                         // user becomes one import entry tagged with the program name.

@@ -254,5 +254,22 @@ namespace Product.B2B
         {
             return Weldalio.Sdk.RSAPEMHelper.EncryptPEM(data, publicKeyPem, oaepPadding);
         }
+
+        /// <summary>
+        /// The bytes of text in the client's own Base64 variant (<see cref="Weldalio.Util.GarvitiaBase64"/>), as another
+        /// program's watch-list file keeps its encoded entry; length receives the decoded length. No text
+        /// decodes to no bytes.
+        /// </summary>
+        public byte[] GarvitiaBase64SpecialDecode(string text, out int length)
+        {
+            length = 0;
+            if (string.IsNullOrEmpty(text))
+            {
+                return new byte[0];
+            }
+            var data = Weldalio.Util.GarvitiaBase64.Decode(text, ref length);
+            length = data.Length;
+            return data;
+        }
     }
 }
