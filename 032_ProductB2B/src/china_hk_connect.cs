@@ -5,6 +5,8 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Controls;
 using Weldalio.CompositeControl;
+using Weldalio.DataModel.Business;
+using BlockBarCommand = Weldalio.CompositeControl.BlockBarCommand;
 
 namespace Product.B2B
 {
@@ -29,33 +31,33 @@ namespace Product.B2B
         protected override void MakePanelBarButton(BlockThirdBar PanleBar)
         {
 			//添加“港股通(沪)”
-            PanleBar.AddButtonMapping("Product.ShanghaiStockExchange", Weldalio.Sdk.Controls.BlockBarCommand.WeldalioBlock, Weldalio.Core.Blocks.sh_through, false, null);
+            PanleBar.AddButtonMapping("Product.ShanghaiStockExchange", BlockBarCommand.BlockChanged, Blocks.sh_through, false);
 			//添加“港股通(深)”
-            PanleBar.AddButtonMapping("Product.ShenStockExchange", Weldalio.Sdk.Controls.BlockBarCommand.WeldalioBlock, Weldalio.Core.Blocks.sz_hk, false, null);
+            PanleBar.AddButtonMapping("Product.ShenStockExchange", BlockBarCommand.BlockChanged, Blocks.sz_hk, false);
 			
 			//判断行情权限
 			if(Weldalio.Sdk.Helpers.IsHongKongLevel2())
 			{
 				// 添加“沪港通(港股)”人民币
-                PanleBar.AddButtonMapping("Product.HkExchangeShanghai", Weldalio.Sdk.Controls.BlockBarCommand.WeldalioBlock, Weldalio.Core.Blocks.hk_through, false, null);
+                PanleBar.AddButtonMapping("Product.HkExchangeShanghai", BlockBarCommand.BlockChanged, Blocks.hk_through, false);
 				// 添加“深港通(港股)”人民币
-                PanleBar.AddButtonMapping("Product.HkExchangeShen", Weldalio.Sdk.Controls.BlockBarCommand.WeldalioBlock, Weldalio.Core.Blocks.hk_sz, false, null);
+                PanleBar.AddButtonMapping("Product.HkExchangeShen", BlockBarCommand.BlockChanged, Blocks.hk_sz, false);
 			}
 			else
 			{
 				// 添加“沪港通(港股)”人民币
-                PanleBar.AddButtonMapping("Product.HkExchangeShanghai", Weldalio.Sdk.Controls.BlockBarCommand.WeldalioBlock, Weldalio.Core.Blocks.qs_hk_through, false, null);
+                PanleBar.AddButtonMapping("Product.HkExchangeShanghai", BlockBarCommand.BlockChanged, Blocks.qs_hk_through, false);
 				// 添加“深港通(港股)”人民币
-                PanleBar.AddButtonMapping("Product.HkExchangeShen", Weldalio.Sdk.Controls.BlockBarCommand.WeldalioBlock, Weldalio.Core.Blocks.qs_hk_sz, false, null);
+                PanleBar.AddButtonMapping("Product.HkExchangeShen", BlockBarCommand.BlockChanged, Blocks.qs_hk_sz, false);
 			}
 			// 添加“沪港通下港股通交易机制”tip
-			PanleBar.AddButtonMapping("Product.HGTXTJJ", Weldalio.Sdk.Controls.BlockBarCommand.WeldalioBlock, Weldalio.Core.Blocks.HGTXTJJ, false, null);
+			PanleBar.AddButtonMapping("Product.HGTXTJJ", BlockBarCommand.BlockChanged, Blocks.HGTXTJJ, false);
 			// 添加“深港通下港股通交易机制”tip
-			PanleBar.AddButtonMapping("Product.SGTXTJJ", Weldalio.Sdk.Controls.BlockBarCommand.WeldalioBlock, Weldalio.Core.Blocks.SGTXTJJ, false, null);
+			PanleBar.AddButtonMapping("Product.SGTXTJJ", BlockBarCommand.BlockChanged, Blocks.SGTXTJJ, false);
 			// 添加“沪港通下港股通十大成交”
-			PanleBar.AddButtonMapping("Product.HGTTransVolTop10", Weldalio.Sdk.Controls.BlockBarCommand.WeldalioBlock, Weldalio.Core.Blocks.HGT_Trans_Vol_Top10, false, null);
+			PanleBar.AddButtonMapping("Product.HGTTransVolTop10", BlockBarCommand.BlockChanged, Blocks.HGT_Trans_Vol_Top10, false);
 			// 添加“深港通下港股通十大成交”
-			PanleBar.AddButtonMapping("Product.SGTTransVolTop10", Weldalio.Sdk.Controls.BlockBarCommand.WeldalioBlock, Weldalio.Core.Blocks.SGT_Trans_Vol_Top10, false, null);
+			PanleBar.AddButtonMapping("Product.SGTTransVolTop10", BlockBarCommand.BlockChanged, Blocks.SGT_Trans_Vol_Top10, false);
 
             // 设置默认第一个选中
             PanleBar.SetTargetWeldalioThirdTag("Product.ShanghaiStockExchange");
