@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.NanoApps;
 using Weldalio.Plugins;
 using Weldalio.Sdk;

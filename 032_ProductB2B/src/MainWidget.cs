@@ -7,8 +7,9 @@ namespace Product.B2B
 {
     /// <summary>
     /// The shell of a B2B edition: it holds the pages and makes each on its first visit, the
-    /// edition's own pages through the product's instance factory, every other page through the
-    /// module registered under the page's name.
+    /// edition's own pages through the product's instance factory, the global market and expand
+    /// pages of the title bar as the B2B's own, every other page through the module registered
+    /// under the page's name.
     /// </summary>
     public class MainWidget : ProductWidget
     {
@@ -54,6 +55,8 @@ namespace Product.B2B
             if (name == PageNames.FinancingPage) return factory.CreateFinancingPageInstance();
             if (name == PageNames.NetHallPage) return factory.CreateNetHallPageInstance();
             if (name == PageNames.CustomerServicePage) return factory.CreateCustomerServicePageInstance();
+            if (name == PageNames.GlobalMarketPage) return new GlobalMarketPage();
+            if (name == PageNames.ExpandPage) return new ExpandPage();
             return ModuleHost.CreateObject(name) as FrameworkElement;
         }
     }

@@ -159,5 +159,7 @@ namespace Weldalio.Sdk.ModuleModel
         Name, last_deal,
         // The hot block page's grids (076 hot_block_page); next free.
         快捷键1, 快捷键8, 快捷键11, 快捷键13_期股联动, 快捷键01_置顶选中项,
+        // The B2B global market page's grids (032 GlobalMarketPage); next free.
+        weldalio_arbitrage_settle_price, weldalio_all,
     }
 }
