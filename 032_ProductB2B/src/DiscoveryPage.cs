@@ -13,6 +13,8 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Controls;
+using LightweightJsonConverter;
+using Weldalio.Context.Misc;
 using PageNames = Weldalio.Context.Misc.PageNames;
 using Border = System.Windows.Controls.Border;
 using UserControl = System.Windows.Controls.UserControl;
@@ -70,7 +72,7 @@ namespace Product.B2B
         public DiscoveryPage()
         {
             // Web items are initialised before any tab or browser is built.
-            WebAppManager.instance.init_WebItems();
+            WebAppManager.instance.InitWebItems();
             if (tabControl == null)
             {
                 tabControl = new WeldalioTabControl() { TabItemMinWidth = 32 };
@@ -304,7 +306,7 @@ namespace Product.B2B
             }
             // The hit element may be nested deep inside the tab, so the tab is found by walking up
             // the parents.
-            var targetItem = dob.get_nearest_parent_with_type<DiyTabItem>();
+            var targetItem = dob.GetNearestParentWithType<DiyTabItem>();
             if (targetItem != null)
             {
                 if (targetItem.IsClickClosing)
@@ -415,7 +417,7 @@ namespace Product.B2B
         /// </summary>
         public void NotifyToDefault(RefreshType type, object data)//异常页面发送命令:通知浏览器页面刷新
         {
-            foreach (var widget in this.find_logic_children<IDiscoveryModifyRec>())
+            foreach (var widget in this.FindLogicChildren<IDiscoveryModifyRec>())
             {
                 widget.RefreshDefault(type, data);
             }
@@ -426,7 +428,7 @@ namespace Product.B2B
         /// </summary>
         public void NotifyToControl(OpType type, object data)//之前逻辑委托给这里, 需要根据传过来的参数进行转换, 发送新的refresh命令给widget
         {
-            foreach (var widget in this.find_logic_children<IDiscoveryModifyRec>())
+            foreach (var widget in this.FindLogicChildren<IDiscoveryModifyRec>())
             {
                 widget.RefreshControl(type, data);
             }

@@ -7,8 +7,8 @@ namespace Product.B2B
 {
     /// <summary>
     /// The shell of a B2B edition: it holds the pages and makes each on its first visit, the
-    /// edition's own pages through the product's instance factory, the global market and expand
-    /// pages of the title bar as the B2B's own, every other page through the module registered
+    /// edition's own pages through the product's instance factory, the global market, expand and
+    /// discovery pages of the title bar as the B2B's own, every other page through the module registered
     /// under the page's name.
     /// </summary>
     public class MainWidget : ProductWidget
@@ -57,6 +57,7 @@ namespace Product.B2B
             if (name == PageNames.CustomerServicePage) return factory.CreateCustomerServicePageInstance();
             if (name == PageNames.GlobalMarketPage) return new GlobalMarketPage();
             if (name == PageNames.ExpandPage) return new ExpandPage();
+            if (name == PageNames.DiscoveryPage) return new DiscoveryPage();
             return ModuleHost.CreateObject(name) as FrameworkElement;
         }
     }

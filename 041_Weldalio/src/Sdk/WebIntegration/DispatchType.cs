@@ -58,6 +58,8 @@ namespace Weldalio.Sdk.WebIntegration
         Other = 43,
         Service = 44,
         // The kind ZalvoTro's title bar gives its quote window's browser (Ruling 3: the next free number).
-        EsyQuote = 45
+        EsyQuote = 45,
+        // The kind the B2B discovery page's web pages are made with (Ruling 3: the next free number).
+        SYSTEM_ORDER = 46
     }
 }
