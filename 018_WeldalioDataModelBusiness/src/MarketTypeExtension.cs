@@ -179,6 +179,14 @@ namespace Weldalio.DataModel.Business
         }
 
         /// <summary>
+        /// 是否系列期权: the Zhengzhou and Dalian serial-option markets (郑州系列期权, 大连系列期权).
+        /// </summary>
+        public static bool IsSerialOption(this Market market)
+        {
+            return market.IsOneOf(Markets.ZZSOption, Markets.DLSOption);
+        }
+
+        /// <summary>
         /// 是否国内期权
         /// </summary>
         public static bool IsProOrderOption(this Market market)
@@ -193,6 +201,24 @@ namespace Weldalio.DataModel.Business
         public static bool IsArbitrageMarket(this Market market)
         {
             return market.IsOneOf(Markets.UDFM, Markets.UZFM, Markets.UGAM);
+        }
+
+        /// <summary>
+        /// An option or an exchange's standard arbitrage contract: the two whose lists show the
+        /// exchange's own code (original_code) instead of the client's.
+        /// </summary>
+        public static bool IsOptionOrArbitrageMarket(this Market market)
+        {
+            return market.IsOption() || market.IsArbitrageMarket();
+        }
+
+        /// <summary>
+        /// A Shanghai or Shenzhen stock (one under either exchange's index), the markets whose
+        /// lists show the day's price limits.
+        /// </summary>
+        public static bool IsChinaStock(this Market market)
+        {
+            return market.IsOneOfShanghaiStock() || market.IsOneOfShenzhenStock();
         }
 
         /// <summary>

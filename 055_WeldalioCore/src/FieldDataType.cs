@@ -36,6 +36,9 @@ namespace Weldalio.Core
     STRING = String,
     /// <summary>The option board's name for 32-bit whole numbers (its days-left column).</summary>
     FieldDataTypeInt32 = Int32,
+    /// <summary>108's candle share-table reader's name for its 32-bit columns, and 108's field item's for a floating value.</summary>
+    int32 = Int32,
+    DATATYPE_DOUBLE = Floating,
       // The security grid's names: a number, and raw bytes (Ruling 3: the next free number).
       NUMERIC = Floating,
       BINARY = 14,
@@ -46,5 +49,7 @@ namespace Weldalio.Core
       AMOUNT_ZH = Currency,
       /// <summary>No declared type: 089's field panel's label, shown as its text (Ruling 3: the next free number).</summary>
       None = 15,
+      /// <summary>The option chain's and the older grids' name for a floating value.</summary>
+      Float = Floating,
   }
 }
