@@ -161,5 +161,7 @@ namespace Weldalio.Sdk.ModuleModel
         快捷键1, 快捷键8, 快捷键11, 快捷键13_期股联动, 快捷键01_置顶选中项,
         // 032's quote bar's pop-up trend chart; next free.
         quote_bar_trend,
+        // The B2B global market page's grids (032 GlobalMarketPage); next free.
+        weldalio_arbitrage_settle_price, weldalio_all,
     }
 }
