@@ -181,5 +181,39 @@ namespace Weldalio.DataVisualization
             chart.AdjustVisuals(xAxisMarkLinePlotter);
             base.SetContainer(chart);
         }
+
+        /// <summary>
+        /// The grid and axes of a candle sub-pane on the candle chart's sticks: the price axes as
+        /// the K-line position setting says (0 both, 1 left, 2 right), the dates when the x axis
+        /// is shown.
+        /// </summary>
+        protected void PlotCandleAxes(ICandleInnerDataProvider candles, bool isYAxisOverflow = false)
+        {
+            var xAxis = DataHandler.BaseXAxisHandler as CandleXAxisHandler;
+            xAxis.LeftDefaultMargin = candles.LeftDefaultMargin;
+            xAxis.StickInterval = candles.stickInterval;
+            xAxis.StickWidth = candles.stickWidth;
+            xAxis.Candle_period = candles.KlinePeriod;
+            xAxis.NeedSplit = true;
+            var lines = xAxis.GetVerticalParameter();
+            lines.AddRange(DataHandler.BaseYAxisHandler.GetHorizontalParameter());
+            gridLineVisual.ListLineParameter = lines;
+            var position = Weldalio.Sdk.ChartConfigManager.ChartShowConfig.KLinePositionSetting;
+            yLeftAxisVisual.DataParameter = position == 0 || position == 1
+                ? DataHandler.BaseYAxisHandler.GetAxisPlotParameter(AxisPosition.Left, isYAxisOverflow) : new FormattedTextDataSet();
+            yRightAxisVisual.DataParameter = position == 0 || position == 2
+                ? DataHandler.BaseYAxisHandler.GetAxisPlotParameter(AxisPosition.Right, isYAxisOverflow) : new FormattedTextDataSet();
+            if (XAxisVisiblity)
+            {
+                var marks = xAxis.GetCandleAxisPlotParamer();
+                xAxisVisual.DataParameter = marks.Item1;
+                xAxisMarkLinePlotter.ListLineParameter = marks.Item2;
+            }
+            else
+            {
+                xAxisVisual.DataParameter.Clear();
+                xAxisMarkLinePlotter.ListLineParameter.Clear();
+            }
+        }
     }
 }

@@ -249,8 +249,7 @@ namespace Weldalio.DataVisualization
             // result leaves the chart unchanged.
             var addIndicatorResult = IndicatorUpdateHelper.UpdateIndicatorList(param.IndicatorId, param.PineScript?.Name,
                 param.PineScript, param.IsAdd, param.PageName);
-            if (addIndicatorResult == IndicatorUpdateHelper.UpdateResult.AddSuccess ||
-                addIndicatorResult == IndicatorUpdateHelper.UpdateResult.RemoveSuccess)
+            if (addIndicatorResult == IndicatorUpdateHelper.UpdateResult.Success)
             {
 
                 // The layout is stored per user under users/<user>/index_setting/index_show.ini,

@@ -13,8 +13,9 @@ namespace Weldalio.DataVisualization
         public override bool isLogicSealMember { get; set; }
 
         /// <summary>
-        /// Factory that maps a chart family to its chart group. UNKNOWN and any unlisted value
-        /// return null, so callers must handle null.
+        /// Factory that maps a chart family to its chart group: the trend, candle and tick
+        /// families that the pages ask by (as their multi-day, multi-period and tick names). UNKNOWN
+        /// and any unlisted value return null, so callers must handle null.
         /// </summary>
         public IRefactoryChartGroup MakeChartGroup(ChartFamily chartFamily)
         {
@@ -22,14 +23,17 @@ namespace Weldalio.DataVisualization
             {
                 case ChartFamily.UNKNOWN:
                     break;
+                case ChartFamily.Trend:
                 case ChartFamily.MULTIDAYS:
                     {
                         return new TrendChartGroup(this.ParentModule);
                     }
+                case ChartFamily.Candle:
                 case ChartFamily.MULTIPERIOD:
                     {
                         return new CandleChartGroup(this.ParentModule);
                     }
+                case ChartFamily.Tick:
                 case ChartFamily.TICK:
                     {
                         return new TickChartGroup(this.ParentModule);

@@ -174,7 +174,7 @@ namespace Weldalio.DataVisualization
             _DataHandler.CachedMultiData(code, Date, reply);
         }
 
-        internal void CachedRealTimeData(TradeHistoryReplyData reply)
+        internal void CachedRealTimeData(Weldalio.Context.Misc.TradeHistoryReplyData reply)
         {
             _DataHandler.CacheRealTimeData(reply);
         }
@@ -446,10 +446,10 @@ namespace Weldalio.DataVisualization
             // Otherwise both stay null, which gives the handler no auction times.
             if (FutureHelper.IsAuctionSupportedBySecurity(security) && !IsMultipleTrend() && IsShowAuction())
             {
-                auctionTradeTimeSpan = _DataHandler.GetAuctionTradeTimeSpan();
+                auctionTradeTimeSpan = _DataHandler.GetAuctionTradeTimeSpan(true);
                 if (FutureHelper.IsSupportShowCloseAuction(security))
                 {
-                    closeAuctionTradeTimeSpan = _DataHandler.GetAuctionCloseTradeTimeSpan();
+                    closeAuctionTradeTimeSpan = _DataHandler.GetAuctionCloseTradeTimeSpan(true);
                 }
             }
 
@@ -695,7 +695,7 @@ namespace Weldalio.DataVisualization
             if (_auctionRectVisual?.rectParamter?.FirstOrDefault()?.rect is Rect rect
                 && rect.Contains(point))
             {
-                return _DataHandler.GetAuctionPoint(_DataHandler.AuctionSeriesData, point);
+                return _DataHandler.GetAuctionPoint(_DataHandler.AuctionSeriesData, point, true);
             }
             if (_auctionCloseRectVisual?.rectParamter?.FirstOrDefault()?.rect is Rect closeAuctionPackRect
                  && closeAuctionPackRect.Contains(point))

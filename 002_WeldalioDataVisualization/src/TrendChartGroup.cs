@@ -50,7 +50,7 @@ namespace Weldalio.DataVisualization
             trendPack = new TrendPack(IndicatorKeys.TrendAndMaPack);
             trendPack.SetContainer(MasterChart);
             trendPack.XAxisVisiblity = false;
-            trendPack.SetAuctionState(AuctionType.Open);
+            trendPack.SetAuctionState(TrendConfig.BeforeAuctionType);
             MasterChart.bussinessPack = trendPack;
             AddMasterChart(MasterChart);
             ChartBussinessDic.Add(MasterChart, trendPack);

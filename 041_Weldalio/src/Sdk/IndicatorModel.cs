@@ -22,5 +22,8 @@ namespace Weldalio.Sdk
 
         /// <summary>The four extra y-axis lines, comma-separated ("1,,3," gives lines 1 and 3).</summary>
         public string ExtraYLines { get; set; }
+
+        /// <summary>Saved from the editor but not yet published: offered in no indicator list.</summary>
+        public bool IsDraft { get; set; }
     }
 }
