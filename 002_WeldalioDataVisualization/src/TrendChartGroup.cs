@@ -267,6 +267,10 @@ namespace Weldalio.DataVisualization
         /// </summary>
         public async void AddLabel_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
+            if (Security.IsNullOrBad(Security))
+            {
+                return;
+            }
             using (await _multipleAsyncLock.LockAsync())
             {
                 WeldalioBratenor.Current.SendActionNew(25221, e != null ? WeldalioBratenor.NoneKey : new BratenorKeyInput { Key_value = Key.Down }, e == null ? WeldalioBratenor.NoneMouse : WeldalioBratenor.LeftButtonDown, "个股", "图表", "分时", "增加多日");
@@ -289,6 +293,10 @@ namespace Weldalio.DataVisualization
         /// </summary>
         public async void ReduceLabel_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
+            if (Security.IsNullOrBad(Security))
+            {
+                return;
+            }
             using (await _multipleAsyncLock.LockAsync())
             {
                 WeldalioBratenor.Current.SendActionNew(25221, e != null ? WeldalioBratenor.NoneKey : new BratenorKeyInput { Key_value = Key.Up }, e == null ? WeldalioBratenor.NoneMouse : WeldalioBratenor.LeftButtonDown, "个股", "图表", "分时", "减少多日");

@@ -81,6 +81,8 @@ namespace Weldalio.DataVisualization
                 _DataHandler.security = value;
                 Digit = "F" + collection_profile.GetCodeDecimal(value);
                 DataHandler.BaseYAxisHandler.SetDigit(Digit);
+                // Whether the auctions show depends on the security's market.
+                SetAuctionState(_auctionState);
             }
         }
 
