@@ -78,6 +78,8 @@ namespace Weldalio.Core
 		/// 行情更新时间 如66290.652表示当天15点34分50秒652毫秒
 		/// </summary>
 		public static QuoteField time_stamp { get; } = DataModelConstants.GetQuoteField(199, TradeClass.Stock);
+		/// <summary>The watch-assist rows' time key (the option watch grid and its sorter name it so): time_stamp.</summary>
+		public static QuoteField TimeStamp => time_stamp;
 		/// <summary>
 		/// 昨收
 		/// </summary>

@@ -1,4 +1,4 @@
-using CellValueFormat = Weldalio.Interface.CellValueFormat;
+using Weldalio.Interface;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Media;
@@ -18,6 +18,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
         public double Value { get; set; }
         public string DisplayText { get; set; } = string.Empty;
         public bool IsTextDisabled { get; set; }
+        public bool IsShowMainContractBorder { get; set; }
         public string ForegroundBrushKey { get; set; }
 
         private DrawingImage _stickyCountImg; //便签图标缓存

@@ -1,4 +1,4 @@
-using IPaintGridOuterDataProvider = Weldalio.Interface.IPaintGridOuterDataProvider;
+using Weldalio.Interface;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Windows;
@@ -96,6 +96,11 @@ namespace Weldalio.Widgets.NewSecurityGrid
         /// </summary>
         public List<Field> LocalSortFields
         { get; } = new();
+
+        /// <summary>
+        /// 禁止排序的字段 (the paint grid family's set, as 002's provider gives it)
+        /// </summary>
+        public HashSet<Field> ForbidSortFields { get; } = new() { QuoteFields.zero, QuoteFields.futures_spot_price, QuoteFields.futures_price_diff };
 
 
         /// <summary>

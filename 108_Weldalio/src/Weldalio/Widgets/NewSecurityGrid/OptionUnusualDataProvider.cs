@@ -2,6 +2,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using Weldalio.Core;
 using Weldalio.CompositeControl.WatchAssist;
+using Weldalio.Interface;
 
 namespace Weldalio.Widgets.NewSecurityGrid
 {
