@@ -23,6 +23,9 @@ namespace Weldalio.Core
         AtTheMoney = 8,
         PutInside = 9,
         PutOut = 10,
-        PutAt = 11
+        PutAt = 11,
+        // 108's paint grid background reads the call grid's in/out-of-the-money marks under these names.
+        Invalue = InTheMoney,
+        Outvalue = OutOfTheMoney
     }
 }

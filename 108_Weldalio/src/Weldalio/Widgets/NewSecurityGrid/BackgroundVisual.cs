@@ -89,14 +89,14 @@ namespace Weldalio.Widgets.NewSecurityGrid
                     index++;
                     continue;
                 }
-                PaintGridInterface.OptionType value;
+                Core.OptionType value;
                 if (OptionDataProvider.SecurityTypeDic.TryGetValue(sec, out value))
                 {
-                    if (value == PaintGridInterface.OptionType.Invalue)
+                    if (value == Core.OptionType.Invalue)
                     {
                         inMoneyRowIndex.Add(index);
                     }
-                    else if (value == PaintGridInterface.OptionType.Outvalue)
+                    else if (value == Core.OptionType.Outvalue)
                     {
                         outMoneyRowIndex.Add(index);
                     }
