@@ -152,7 +152,7 @@ namespace Product.B2B
             int now_minu = 0;
             try
             {
-                var sTime = DataCenter.ServerTimeV2;
+                var sTime = NewProtocol.DataCenter.ServerTimeV2;
                 now_hour = sTime.Hour;
                 now_minu = sTime.Minute;
             }
