@@ -16,6 +16,11 @@ using web_windows_show = Weldalio.Common.web_windows_show;
 using RankControl = Weldalio.CompositeControl.RankControl;
 
 
+using Theme = Weldalio.UI.Theme;
+using Weldalio.Context.Misc;
+using Weldalio.DataModel.Business;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using ReplyData = Weldalio.Sdk.ReplyData;
 namespace Module.BidAskBoard
 {
     /// <summary>
@@ -78,17 +83,17 @@ namespace Module.BidAskBoard
             {
                 // A click does nothing for B-share markets. The Opened handler also closes the
                 // menu for those markets, so the check is repeated here.
-                if (!security.market.IsOneOfStockB)
+                if (!security.Market.IsOneOfStockB())
                     QuickXiaDan("XD_MAIRU");
             };
             BedAskContextMenu.Items.Add(QuickBidMenuItem);
 
-            //快速卖出  security.market.IsOneOfStockB 只有A股沪深显示快速买入，卖出
+            //快速卖出  security.Market.IsOneOfStockB() 只有A股沪深显示快速买入，卖出
             MenuItem QuickAskMenuItem = new MenuItem();
             QuickAskMenuItem.SetResourceReference(MenuItem.HeaderProperty, "BidAskBoard.QuickAsk");
             QuickAskMenuItem.Click += (sender, e) =>
             {
-                if(!security.market.IsOneOfStockB)
+                if(!security.Market.IsOneOfStockB())
                 QuickXiaDan("XD_MAICHU");
             };
             BedAskContextMenu.Items.Add(QuickAskMenuItem);
@@ -96,7 +101,7 @@ namespace Module.BidAskBoard
             // trade items can't be used there.
             BedAskContextMenu.Opened += (sender, e) =>
             {
-                if (security.market.IsOneOfStockB)
+                if (security.Market.IsOneOfStockB())
                 {
                     (sender as ContextMenu).IsOpen = false;
                 }
@@ -137,7 +142,7 @@ namespace Module.BidAskBoard
                     Ellipse ell = x.Value.Content as Ellipse;
                     // Dots are shown only when detail is on, the market is Shenzhen A-shares, and
                     // the level has a price in its Tag. In every other case they are collapsed.
-                    if (bOpen && security.market.IsOneOf(Markets.ShenzhenStockA) && ell.Tag != null)
+                    if (bOpen && security.Market.IsOneOf(Markets.ShenzhenStockA) && ell.Tag != null)
                     {
                         ell.Visibility = Visibility.Visible;
                     }
@@ -212,7 +217,7 @@ namespace Module.BidAskBoard
             // it follows the current security.
             if (FiveHundred_Widget != null)
             {
-                (FiveHundred_Widget as ISecuritySettable).security = security;
+                (FiveHundred_Widget as ISecuritySettable).Security = security;
             }
         }
 
@@ -256,7 +261,7 @@ namespace Module.BidAskBoard
         {
             // Quick orders are never placed for this market, even if the menu is reached some
             // other way.
-            if (security.market.Equals(Markets.ShangHaiGold))
+            if (security.Market.Equals(Markets.ShangHaiGold))
             {
                 return;
             }
@@ -270,8 +275,8 @@ namespace Module.BidAskBoard
                     // only placed when the quote at that level is not marked bad.
                     if (!quotefield.IsBad)
                     {
-                        trade_commands.instance.DoPKXiadan(cmd, security, quotefield.id);
-                        Bratenor.Current.SendAction(_security.market.ToString(), _security.code.ToString(), "闪电交易.content", Bratenor.input_mode_type.Pointer,
+                        trade_commands.instance.DoPKXiadan(cmd, security, quotefield.FieldID);
+                        Bratenor.Current.SendAction(_security.Market.ToString(), _security.Code.ToString(), "闪电交易.content", Bratenor.input_mode_type.Pointer,
                             "下单");
                         int index = 0;
                         string buy_sell = string.Empty;
@@ -320,7 +325,7 @@ namespace Module.BidAskBoard
             // selected row from CurrentListBox. It must run before any menu item is clicked.
             BidAskContextMenu.Opened += (sender, e) =>
             {
-                if (security.market.Equals(Markets.ShangHaiGold))
+                if (security.Market.Equals(Markets.ShangHaiGold))
                 {
                     (sender as ContextMenu).IsOpen = false;
                     return;
@@ -548,7 +553,7 @@ namespace Module.BidAskBoard
             // only set if a caller assigns it.
             BidAskContextMenu.Opened += (sender, e) =>
             {
-                if (security.market.Equals(Markets.ShangHaiGold))
+                if (security.Market.Equals(Markets.ShangHaiGold))
                 {
                     (sender as ContextMenu).IsOpen = false;
                     return;

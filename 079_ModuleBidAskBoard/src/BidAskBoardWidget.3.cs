@@ -11,6 +11,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
+using Theme = Weldalio.UI.Theme;
+using Weldalio.Context.Misc;
+using Weldalio.DataModel.Business;
+using Weldalio.UI.Controls;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using ReplyData = Weldalio.Sdk.ReplyData;
 namespace Module.BidAskBoard
 {
     public partial class BidAskBoardWidget : Widget, ISecuritySettable, ISetFields, IItemsCountSettable, ITradeInterface, IResizeWidth, IWeekEventListenerNode
@@ -373,7 +379,7 @@ namespace Module.BidAskBoard
                 // Quick ordering from a double-click is turned off for Shanghai and Shenzhen
                 // B-share markets. CurrentListBox has to be set before QuickXiaDan, which tells it
                 // which side was clicked.
-                if (security.market != Markets.ShanghaiStockB && security.market != Markets.ShenzhenStockB)
+                if (security.Market != Markets.ShanghaiStockB && security.Market != Markets.ShenzhenStockB)
                 {
                     CurrentListBox = ask_list_box;
                     QuickXiaDan("XD_MAIRU");
@@ -748,7 +754,7 @@ namespace Module.BidAskBoard
             // order. The same B-share exclusion applies.
             bid_list_box.MouseDoubleClick += (sender, e) =>
             {
-                if (security.market != Markets.ShanghaiStockB && security.market != Markets.ShenzhenStockB)
+                if (security.Market != Markets.ShanghaiStockB && security.Market != Markets.ShenzhenStockB)
                 {
                     CurrentListBox = bid_list_box;
                     QuickXiaDan("XD_MAICHU");

@@ -12,6 +12,12 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 
 
+using Theme = Weldalio.UI.Theme;
+using Weldalio.Context.Misc;
+using Weldalio.DataModel.Business;
+using Weldalio.UI.Controls;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using ReplyData = Weldalio.Sdk.ReplyData;
 namespace Module.BidAskBoard
 {
     public partial class BidAskBoardWidget : Widget, ISecuritySettable, ISetFields, IItemsCountSettable, ITradeInterface, IResizeWidth, IWeekEventListenerNode
@@ -31,7 +37,7 @@ namespace Module.BidAskBoard
             ask_list_box.MouseDoubleClick += (sender, e) =>
             {
                 // B-share markets do not support quick ordering from a double-click.
-                if (security.market.IsOneOfStockB) { return; }
+                if (security.Market.IsOneOfStockB()) { return; }
                 // CurrentListBox is set before QuickXiaDan runs. The ask list passes XD_MAIRU and
                 // the bid list passes XD_MAICHU.
                 CurrentListBox = ask_list_box; QuickXiaDan("XD_MAIRU");
@@ -46,7 +52,7 @@ namespace Module.BidAskBoard
             bid_list_box = create_single_bid_ask_list_box(index_sorting.ascending, 5);
             bid_list_box.MouseDoubleClick += (sender, e) =>
             {
-                if (security.market.IsOneOfStockB) { return; }
+                if (security.Market.IsOneOfStockB()) { return; }
                 CurrentListBox = bid_list_box; QuickXiaDan("XD_MAICHU");
             };
             bid_list_box.SetBorderBrushKey("Brush.ContainerBorder");
@@ -76,7 +82,7 @@ namespace Module.BidAskBoard
             ask_list_box = create_single_bid_ask_list_box_for_small_heper(0,index_sorting.ascending,5);
             ask_list_box.MouseDoubleClick += (sender, e) =>
             {
-                if (security.market.IsOneOfStockB) { return; }
+                if (security.Market.IsOneOfStockB()) { return; }
                 CurrentListBox = ask_list_box; QuickXiaDan("XD_MAIRU");
             };
             ask_list_box.BorderThickness = new Thickness(0, 1, 0, 0);
@@ -101,7 +107,7 @@ namespace Module.BidAskBoard
             bid_list_box = create_single_bid_ask_list_box_for_small_heper(1,index_sorting.ascending,5);
             bid_list_box.MouseDoubleClick += (sender, e) =>
             {
-                if (security.market.IsOneOfStockB) { return; }
+                if (security.Market.IsOneOfStockB()) { return; }
                 CurrentListBox = bid_list_box; QuickXiaDan("XD_MAICHU");
             };
             bid_list_box.SetBorderBrushKey("Brush.ContainerBorder");
@@ -236,12 +242,12 @@ namespace Module.BidAskBoard
                 // The new security is pushed to every child source before judget and StartDataFeed
                 // run, so they all start on the same code.
                 m_is_change_code = true;
-                if (commision_security != null) commision_security.security = _security;
-                if (ask_security != null) ask_security.security = _security;
-                if (bid_security != null) bid_security.security = _security;
+                if (commision_security != null) commision_security.Security = _security;
+                if (ask_security != null) ask_security.Security = _security;
+                if (bid_security != null) bid_security.Security = _security;
                 foreach (var s in bid_ask_securities)
                 {
-                    s.security = value;
+                    s.Security = value;
                 }
                 judget(_security);
                 StartDataFeed();
@@ -254,7 +260,7 @@ namespace Module.BidAskBoard
         /// </summary>
         private void judget(Security value)
         {
-            var IsAShare = value.market.IsOneOf(Markets.ShenzhenStockA, Markets.ShanghaiStockA, Markets.ShanghaiRisk, Markets.QuitArrange);
+            var IsAShare = value.Market.IsOneOf(Markets.ShenzhenStockA, Markets.ShanghaiStockA, Markets.ShanghaiRisk, Markets.QuitArrange);
             Level2DetialIconLab.Visibility = IsAShare ? Visibility.Visible : Visibility.Collapsed;
             NormalDetialIconLab.Visibility = IsAShare ? Visibility.Visible : Visibility.Collapsed;
             if (IsAShare)
@@ -267,7 +273,7 @@ namespace Module.BidAskBoard
             {
                 _bid_count_show_type = bid_count_show_type.hand;
             }
-            if (value.market.Equals(Markets.ShenzhenStockA))
+            if (value.Market.Equals(Markets.ShenzhenStockA))
             { full_price_item.Visibility = Visibility.Visible; DetailMenuItem.Visibility = Visibility.Visible; }
             else { full_price_item.Visibility = Visibility.Collapsed; DetailMenuItem.Visibility = Visibility.Collapsed; }
         
@@ -337,7 +343,7 @@ namespace Module.BidAskBoard
                 if (!_lastPrice.Equals(FieldValue.bad_value) && (!(limtUpper.Equals(FieldValue.bad_value) || limtLower.Equals(FieldValue.bad_value))))
                 {
                     //当前的涨跌停状态的判断
-                    if (security.market.IsOneOfShanghaiShenzhenStockA)
+                    if (security.Market.IsOneOfShanghaiShenzhenStockA())
                     {
                         //判断涨停
                         if (_lastPrice.ValueAs<double>() >= limtUpper.ValueAs<double>() && ask_price_1.Equals(FieldValue.bad_value))

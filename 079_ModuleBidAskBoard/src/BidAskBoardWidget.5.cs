@@ -14,6 +14,12 @@ using Microsoft.Win32;
 using System.Windows.Media.Animation;
 
 
+using Theme = Weldalio.UI.Theme;
+using Weldalio.Context.Misc;
+using Weldalio.DataModel.Business;
+using Weldalio.UI.Controls;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using ReplyData = Weldalio.Sdk.ReplyData;
 namespace Module.BidAskBoard
 {
     public partial class BidAskBoardWidget : Widget, IItemsCountSettable, ISetFields, ITradeInterface, ISecuritySettable, IResizeWidth, IWeekEventListenerNode
@@ -51,7 +57,7 @@ namespace Module.BidAskBoard
                     // form knows which queue was clicked.
                     ask_list_box.MouseDoubleClick += (sender, e) => 
                     { 
-                        if (!security.market.IsOneOfStockB)
+                        if (!security.Market.IsOneOfStockB())
                         {
                             CurrentListBox = ask_list_box;
                             QuickXiaDan("XD_MAIRU"); 
@@ -278,7 +284,7 @@ namespace Module.BidAskBoard
             // queue, B-share markets are excluded.
             bid_list_box.MouseDoubleClick += (sender, e) =>
             {
-                if (!security.market.IsOneOfStockB)
+                if (!security.Market.IsOneOfStockB())
                 {
                     CurrentListBox = bid_list_box;
                     this.QuickXiaDan("XD_MAICHU");

@@ -17,6 +17,12 @@ using System.Timers;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 
+using Theme = Weldalio.UI.Theme;
+using Weldalio.Context.Misc;
+using Weldalio.DataModel.Business;
+using Weldalio.UI.Controls;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using ReplyData = Weldalio.Sdk.ReplyData;
 namespace Module.BidAskBoard
 {
     public partial class BidAskBoardWidget
@@ -351,7 +357,7 @@ namespace Module.BidAskBoard
             // clicked.
             ask_list_box.MouseDoubleClick += (sender, e) =>
                 {
-                    if (!security.market.IsOneOfStockB)
+                    if (!security.Market.IsOneOfStockB())
                     {
                         CurrentListBox = ask_list_box;
                         this.QuickXiaDan("XD_MAIRU");
@@ -710,7 +716,7 @@ namespace Module.BidAskBoard
             // markets.
             bid_list_box.MouseDoubleClick += (sender, e) =>
                 {
-                    if (!security.market.IsOneOfStockB)
+                    if (!security.Market.IsOneOfStockB())
                     {
                         CurrentListBox = bid_list_box;
                         this.QuickXiaDan("XD_MAICHU");

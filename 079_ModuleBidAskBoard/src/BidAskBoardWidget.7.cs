@@ -18,9 +18,15 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using PriceVolumeStatusReplyData = Weldalio.Sdk.Quotes.PriceVolumeStatusReplyData;
 using Weldalio.Sdk.Controls;
 using Weldalio.Core;
 
+using Theme = Weldalio.UI.Theme;
+using Weldalio.Context.Misc;
+using Weldalio.DataModel.Business;
+using Weldalio.UI.Controls;
+using ReplyData = Weldalio.Sdk.ReplyData;
 namespace Module.BidAskBoard
 {
 	public partial class BidAskBoardWidget : Widget ,ITradeInterface,ISecuritySettable,ISetFields,IItemsCountSettable,IResizeWidth,IWeekEventListenerNode
@@ -228,28 +234,28 @@ namespace Module.BidAskBoard
             {
                 // Fields with ids from level 6 to level 10 are requested only with the service
                 // permission or Hong Kong level 2. Ids outside that range are always added.
-                if (havePermission || qf.id < QuoteField.bid_count_6.id || qf.id > QuoteField.bid_count_10.id)
+                if (havePermission || qf.FieldID < QuoteField.bid_count_6.FieldID || qf.FieldID > QuoteField.bid_count_10.FieldID)
                 {
                     current_fields.Add(qf);
                 }
             }
             foreach (var qf in ask_count_filed_id)
             {
-                if (havePermission || qf.id < QuoteField.ask_count_6.id || qf.id > QuoteField.ask_count_10.id)
+                if (havePermission || qf.FieldID < QuoteField.ask_count_6.FieldID || qf.FieldID > QuoteField.ask_count_10.FieldID)
                 {
                     current_fields.Add(qf);
                 }
             }
             foreach (var qf in bid_price_filed_id)
             {
-                if (havePermission || qf.id < QuoteField.bid_price_6.id || qf.id > QuoteField.bid_price_10.id)
+                if (havePermission || qf.FieldID < QuoteField.bid_price_6.FieldID || qf.FieldID > QuoteField.bid_price_10.FieldID)
                 {
                     current_fields.Add(qf);
                 }
             }
             foreach (var qf in ask_price_filed_id)
             {
-                if (havePermission || qf.id < QuoteField.ask_price_6.id || qf.id > QuoteField.ask_price_10.id)
+                if (havePermission || qf.FieldID < QuoteField.ask_price_6.FieldID || qf.FieldID > QuoteField.ask_price_10.FieldID)
                 {
                     current_fields.Add(qf);
                 }
@@ -303,7 +309,7 @@ namespace Module.BidAskBoard
                                 // never made bold.
                                 if (buy_or_sell_cash >= 30000000)
                                 {
-                                    if (!security.market.IsOneOfHongkong)
+                                    if (!security.Market.IsOneOfHongkong())
                                     {
                                         lb.FontWeight = FontWeights.Bold;
                                     }
@@ -667,7 +673,7 @@ namespace Module.BidAskBoard
                         // The Tag gets the price whenever the level is big, even while the marker
                         // is hidden.
                         bool bigger = volume > 20000;
-                        bool mark = security.market.IsOneOf(Markets.ShenzhenStockA);
+                        bool mark = security.Market.IsOneOf(Markets.ShenzhenStockA);
 
                         (map_id_to_rectanges[bid_count_filed_id[i]].Content as Ellipse).Visibility
                                      = bigger
@@ -728,7 +734,7 @@ namespace Module.BidAskBoard
                         Ellipse gg = ((map_id_to_rectanges[ask_count_filed_id[i]].Content as Ellipse));
 
                         bool bigger = volume > 20000;
-                        bool mark = security.market.IsOneOf(Markets.ShenzhenStockA);
+                        bool mark = security.Market.IsOneOf(Markets.ShenzhenStockA);
 
                         gg.Visibility
                              = bigger
@@ -911,7 +917,7 @@ namespace Module.BidAskBoard
             {
                 // Restart only when the given two-letter market code is found starting at index 1
                 // of the security's market text.
-                if ((_security.market.ToString().IndexOf(market) == 1))
+                if ((_security.Market.ToString().IndexOf(market) == 1))
                 {
                     RestartDataFeed();
                 }

@@ -10,6 +10,13 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using System.Windows.Media;
 
+using Theme = Weldalio.UI.Theme;
+using Weldalio.Context.Misc;
+using Weldalio.DataModel.Business;
+using Weldalio.Core;
+using Weldalio.UI.Controls;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using ReplyData = Weldalio.Sdk.ReplyData;
 namespace Module.BidAskBoard
 {
     public partial class BidAskBoardWidget : Widget, ISecuritySettable, ISetFields, IItemsCountSettable, ITradeInterface, IResizeWidth, IWeekEventListenerNode
@@ -23,13 +30,17 @@ namespace Module.BidAskBoard
         {
             hand,
             money,
-            money_with_yuan
+            money_with_yuan,
+            // The older name of the count in lots (the menu's unchecked state, 0).
+            volume = hand
         }
 
         public enum index_sorting
         {
             ascending,
-            discending
+            discending,
+            // The older name of the order that counts the rows up from 1 (the bid list's).
+            SORT_BY_INCREASE = ascending
         }
 
         public void SetFields(string Key)

@@ -18,6 +18,10 @@ using web_windows_show = Weldalio.Common.web_windows_show;
 using RankControl = Weldalio.CompositeControl.RankControl;
 
 
+using Theme = Weldalio.UI.Theme;
+using Weldalio.Context.Misc;
+using Weldalio.DataModel.Business;
+using ReplyData = Weldalio.Sdk.ReplyData;
 namespace Module.BidAskBoard
 {
     public partial class BidAskBoardWidget : Widget, ISecuritySettable, ISetFields, IItemsCountSettable, ITradeInterface, IResizeWidth, Weldalio.Sdk.ModuleModel.IWeekEventListenerNode
