@@ -133,7 +133,7 @@ namespace Module.BidAskBoard
                 if (bOpen) WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.Pointer, BratenorUserInput.Click, BratenorBurying.Feature, new string[] { "显示队列明细", "level2" });
                 // The value is saved lowercase so that it matches the "true" comparison used when
                 // the menu is rebuilt.
-                personal_center.instance.SetValue<string>("basic_set/Keyboard/Detail", bOpen.ToString().ToLower());
+                personal_center.instance.SetValue("basic_set/Keyboard/Detail", bOpen.ToString().ToLower());
 
                 foreach (KeyValuePair<Field, System.Windows.Controls.Label> x in map_id_to_rectanges)
                 {

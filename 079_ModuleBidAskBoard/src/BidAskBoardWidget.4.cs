@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -307,7 +308,7 @@ namespace Module.BidAskBoard
             {
                 _CurTime = value;//相当于_CurTime
                 (commission_Widget as ITradeInterface).CurTime = value;
-                Dictionary<Field, FieldValue> data = Weldalio.Sdk.Cache.SuperTradeCache.instance.GetData(_security, value, list_current_fields);
+                Dictionary<Field, FieldValue> data = Weldalio.Sdk.Cache.SuperTradeCache.instance.GetData(_security, value, list_current_fields.OfType<QuoteField>().ToList());
                 update_data(data);
             }
 

@@ -21,6 +21,7 @@ using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using PriceVolumeStatusReplyData = Weldalio.Sdk.Quotes.PriceVolumeStatusReplyData;
 using Weldalio.Sdk.Controls;
 using Weldalio.Core;
+using Weldalio.Core.Extension;
 
 using Theme = Weldalio.UI.Theme;
 using Weldalio.Context.Misc;
@@ -300,7 +301,7 @@ namespace Module.BidAskBoard
                                 double buy_or_sell_cash = lws.value * fcs.ValueAs<double>();
                                 // This text is reused both for the tooltip above and for money
                                 // mode below.
-                                string show_text = FieldTextConverter.Convert(DataType.single, new FieldValue(buy_or_sell_cash), null);
+                                string show_text = FieldTextConverter.Convert(FieldDataType.Floating, new FieldValue(buy_or_sell_cash), null);
 
                                 // The money amount is volume times price. For example, 1,000,000
                                 // at 35.00 gives 35,000,000, which passes the 30,000,000 mark: the
@@ -328,7 +329,7 @@ namespace Module.BidAskBoard
                                 {
                                     // Volume mode shows the field in its configured format and
                                     // keeps the big-amount marking.
-                                    lb.Content = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(security, kv.Key, kvs, lc.f_format);
+                                    lb.Content = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(security, kv.Key, kvs.ConvertToObjectDic(), lc.ValueFormat);
                                     map_id_to_label_struct[kv.Key] = lws;
                                 }
                                 else if (_bid_count_show_type == bid_count_show_type.money)
@@ -350,20 +351,20 @@ namespace Module.BidAskBoard
                             lb.FontWeight = FontWeights.Normal;
                             lb.ToolTip = null;
                             lws.show_price = string.Empty;
-                            lb.Content = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(security, kv.Key, kvs, lc.f_format);
+                            lb.Content = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(security, kv.Key, kvs.ConvertToObjectDic(), lc.ValueFormat);
                         }
                     }
                     if (lc != null)
                     {
                         // A single-colour config uses a fixed brush. Otherwise the colour depends
                         // on the field's value.
-                        if (FieldColorKeyCoverter.is_single_color(lc.c_color))
+                        if (FieldColorKeyCoverter.is_single_color(lc.ValueColor))
                         {
-                            lb.SetForegroundKey(FieldColorKeyCoverter.get_single_brush(lc.c_color));
+                            lb.SetForegroundKey(FieldColorKeyCoverter.get_single_brush(lc.ValueColor));
                         }
                         else
                         {
-                            lb.SetForegroundKey(FieldColorKeyCoverter.Convert(security, kv.Key, kvs, lc.c_color));
+                            lb.SetForegroundKey(FieldColorKeyCoverter.Convert(security, kv.Key, kvs.ConvertToObjectDic(), lc.ValueColor));
                         }
                     }
                 }
@@ -853,7 +854,7 @@ namespace Module.BidAskBoard
                                     string text = string.Empty;
                                     // The diff is formatted with the diff field's own format
                                     // before the sign is added.
-                                    text = FieldTextConverter.Convert(security, bid_diff_filed_id[i], lastOne.ToString(), lc.f_format, data);
+                                    text = FieldTextConverter.Convert(security, bid_diff_filed_id[i], lastOne.ToString(), lc.ValueFormat, data.ConvertToObjectDic());
                                     if (lastOne > 0)
                                     {
                                         text = "+" + text;
@@ -892,7 +893,7 @@ namespace Module.BidAskBoard
                                 else
                                 {
                                     string text = string.Empty;
-                                    text = FieldTextConverter.Convert(security, ask_diff_filed_id[i], lastOne.ToString(), lc.f_format, data);
+                                    text = FieldTextConverter.Convert(security, ask_diff_filed_id[i], lastOne.ToString(), lc.ValueFormat, data.ConvertToObjectDic());
                                     if (lastOne > 0)
                                     {
                                         text = "+" + text;

@@ -127,23 +127,23 @@ namespace Module.BidAskBoard
 
         private void Set5Money()
         {
-            lbl_Fifth_Three_Tip.Content = FieldTextConverter.Convert(DataType.String, new FieldValue("--"), null);
+            lbl_Fifth_Three_Tip.Content = FieldTextConverter.Convert(FieldDataType.String, new FieldValue("--"), null);
             (lbl_Fifth_Three_Tip as ContentControl).SetForegroundKey(Weldalio.Sdk.ModuleModel.FieldColorKeyCoverter.get_single_brush(FieldValueColor.Highlight));
         }
         private void Reset5Money()
         {
-            lbl_Fifth_Three_Tip.Content = FieldTextConverter.Convert(DataType.String, new FieldValue("--"), null);
+            lbl_Fifth_Three_Tip.Content = FieldTextConverter.Convert(FieldDataType.String, new FieldValue("--"), null);
             (lbl_Fifth_Three_Tip as ContentControl).SetForegroundKey(Weldalio.Sdk.ModuleModel.FieldColorKeyCoverter.get_single_brush(FieldValueColor.Highlight));
         }
 
         private void ResetBid5Money()
         {
-            Bidlbl_Fifth_Three_Tip.Content = FieldTextConverter.Convert(DataType.String, new FieldValue("--"), null);
+            Bidlbl_Fifth_Three_Tip.Content = FieldTextConverter.Convert(FieldDataType.String, new FieldValue("--"), null);
             (Bidlbl_Fifth_Three_Tip as ContentControl).SetForegroundKey(Weldalio.Sdk.ModuleModel.FieldColorKeyCoverter.get_single_brush(FieldValueColor.Highlight));
         }
         private void OnFail(Requestor requestor, FailData data)
         {
-            Bidlbl_Fifth_Three_Tip.Content = FieldTextConverter.Convert(DataType.String, new FieldValue("--"), null);
+            Bidlbl_Fifth_Three_Tip.Content = FieldTextConverter.Convert(FieldDataType.String, new FieldValue("--"), null);
             (Bidlbl_Fifth_Three_Tip as ContentControl).SetForegroundKey(Weldalio.Sdk.ModuleModel.FieldColorKeyCoverter.get_single_brush(FieldValueColor.Highlight));
         }
 
@@ -166,7 +166,7 @@ namespace Module.BidAskBoard
                 {
                     // preClose is updated only when the reply carries a previous close, so a reply
                     // without it keeps the colouring against the last known value.
-                    dic.Value[QuoteField.prev_close].TryValueAs<double>(ref preClose);
+                    if (dic.Value[QuoteField.prev_close].TryValueAsDouble(out double pc)) preClose = pc;
                 }
 
 

@@ -349,7 +349,7 @@ namespace Module.BidAskBoard
                     // Takes the first reply field that is an IwencaiField. If none exists, the
                     // default pair has a null key, and the ToString call throws into the catch
                     // below.
-                    KeyValuePair<Field, FieldValue> upperResult = tmp.Value.FirstOrDefault((KeyValuePair<Field, FieldValue> q) => q.Key is Weldalio.Sdk.IwencaiField);
+                    KeyValuePair<Field, FieldValue> upperResult = tmp.Value.FirstOrDefault((KeyValuePair<Field, FieldValue> q) => q.Key is IwencaiField);
                     // The field name decides the target label. A limit-up reason category goes to
                     // the ask-side tip, and any other Iwencai field goes to the bid-side tip.
                     if (upperResult.Key.ToString().Contains("涨停原因类别"))
