@@ -443,6 +443,23 @@ namespace Weldalio.Sdk
 		TOTAL_OPTION_PUT = 197,
 		option_chain_titled = 198,
 		OptionQuote = 199,
+
+		/// <summary>
+		/// The grid header setting's boards (016 GridHeaderSetting: stock, futures, foreign exchange, arbitrage and the
+		/// futures watch list's field sets; GridHeaderSettingWindow's menu: the watch list, domestic futures, the
+		/// spread list, stocks, indexes, foreign exchange) (Ruling 3: the next free numbers).
+		/// </summary>
+		_STOCK_ = 200,
+		_FUTURES_ = 201,
+		_FOREIGN_EXCHANGE = 202,
+		Arbitrage = 203,
+		MyFutures = 204,
+		DYNAMIC_MY_SELF_SELECT_STOCK = 205,
+		MKTINDEX_DOMESTIC_FUTURE = 206,
+		SPREAD_VARIETY_LIST = 207,
+		STANDARD_STOCK = 208,
+		STANDARD_INDEX = 209,
+		STANDARD_FOREXLAST = 210,
 		}
 }
 
@@ -628,6 +645,11 @@ namespace Weldalio.Sdk.ModuleModel
 		RankColor = CompareBaseValue,
 		// FieldGrid's index-futures average left uncoloured while no settlement price came (Ruling 3: the next free number).
 		OffsetF = 92,
+		// 032's quote bar's brief labels (Ruling 3, the held rules of those kinds): the latest price against the previous
+		// close, the rise and rise rate by their sign, the amount in the plain colour.
+		Is_Latest = rise_fall_by_preclose,
+		Is_Rise = CompareBaseValue,
+		Is_Amount = plain,
 		// 097's quote header (Ruling 3: the held rules of those kinds): its rise and rise rate by their sign, its latest
 		// price against the previous close (or settlement), as the newer header colours them; its code in the main text colour.
 		storage_deifferent_color = CompareBaseValue,
@@ -642,6 +664,10 @@ namespace Weldalio.Sdk.ModuleModel
 		RealtimeLatest = Default,
 		LatestChg = CompareBaseValue,
 		Basic = None,
+		// The grid header setting's: its order-number column in the plain fixed colour (Ruling 3: Normal), and its
+		// margin-trading text column's colour (the next free number).
+		Middle = Normal,
+		Start = 93,
 	}
 	
 	/// <summary>
@@ -910,6 +936,12 @@ namespace Weldalio.Sdk.ModuleModel
 		Decimal2Percentage = QFWPct,
 		// 101's limit-up grid's rise column (Ruling 3: the next free number).
 		Percentage3 = 160,
+		// 032's quote bar's brief labels (Ruling 3, the held forms of those kinds): the price, one decimal, the signed
+		// two-decimal percentage, the amount in money units.
+		Is_Latest = Price,
+		Is_Float_1 = Float1,
+		Is_Add_Percent_2 = QFWPct,
+		Is_Amount_5 = no_demo_money,
 		// The option chain's names: the option price format (期权保留4位小数) and the five-decimal form it
 		// shows option prices in (the next free number).
 		OptionPreciseFormat = option_precise,

@@ -12,6 +12,8 @@ namespace Weldalio.Tests.Charting
     /// The multi-day trend asks the trade client for a day's buy/sell points with the account the
     /// charts show (set from the client's account message, dropped at its logout); the auction panes read the interval-data reply's values per code.
     /// </summary>
+    // Reads securities by their markets' old ids while other tests add markets: run alone.
+    [Collection("MarketDictionaryReaders")]
     public class TradeClientRequestTests
     {
         [Fact]
@@ -107,6 +109,69 @@ namespace Weldalio.Tests.Charting
             Assert.True(manager.IsSupportBTSPoint(security));
             Assert.False(manager.IsSupportBTSPoint(Security.FromString("UHKM00700")));
             manager.Clear();
+        }
+
+        [Fact]
+        public void TradeWindowsOrdersGiveTheBoardsSignsUntilItsNextList()
+        {
+            var manager = TradePointManager.instance;
+            manager.Clear();
+            var security = Security.FromString("USHA600000");
+            int notified = 0;
+            System.Action onNotify = () => notified++;
+            manager.OnBidAskNofity += onNotify;
+            System.Xml.XmlNode Orders(string items)
+            {
+                var doc = new System.Xml.XmlDocument();
+                doc.LoadXml("<icon_logo><add><data>" + items + "</data></add></icon_logo>");
+                return doc.DocumentElement;
+            }
+            string Item(string htbh, string direct, int status, string price, int volume) =>
+                "<item><code>600000</code><market>" + security.Market.Info.OldID + "</market><htbh>" + htbh + "</htbh><order_direct>" + direct +
+                "</order_direct><order_status>" + status + "</order_status><price>" + price + "</price><wtsl>" + volume + "</wtsl><cjsl>0</cjsl></item>";
+            try
+            {
+                manager.ParseXml(Orders(Item("1", "B", 1, "10.5", 200) + Item("2", "B", 2, "10.5", 100) + Item("3", "B", 4, "10.5", 900) + Item("4", "S", 1, "11", 300)), 7);
+
+                Assert.Equal(4, manager.GetSecurityTodayDatas(security).Count);
+                var buys = manager.GetHandicapData(security, 10.5, "B");
+                Assert.Equal(300, buys.wtsl);
+                Assert.Null(manager.GetHandicapData(security, 10.5, "S"));
+
+                manager.ParseXml(Orders(Item("4", "S", 1, "11", 300)), 7);
+                Assert.Null(manager.GetHandicapData(security, 10.5, "B"));
+                Assert.Equal(300, manager.GetHandicapData(security, 11, "S").wtsl);
+                Assert.Equal(2, notified);
+            }
+            finally
+            {
+                manager.OnBidAskNofity -= onNotify;
+                manager.Clear();
+            }
+        }
+
+        [Fact]
+        public void RepairWithoutAccountOrTradeWindowFailsAndLeavesTheNextRepairFree()
+        {
+            var manager = TradePointManager.instance;
+            manager.Clear();
+            var noAccount = manager.UpdateOneYearBsHistoryAsync().Result;
+            Assert.False(noAccount.Success);
+            Assert.False(noAccount.RequestSent);
+
+            manager.ParseCnadleBSAccountInfo("qsid=88&zjzh=123456");
+            try
+            {
+                var noWindow = manager.UpdateOneYearBsHistoryAsync().Result;
+                Assert.False(noWindow.Success);
+                Assert.False(noWindow.RequestSent);
+                var again = manager.UpdateOneYearBsHistoryAsync().Result;
+                Assert.False(again.Busy);
+            }
+            finally
+            {
+                manager.Clear();
+            }
         }
 
         [Fact]
