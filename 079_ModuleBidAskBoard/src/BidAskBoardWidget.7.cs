@@ -18,9 +18,16 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using PriceVolumeStatusReplyData = Weldalio.Sdk.Quotes.PriceVolumeStatusReplyData;
 using Weldalio.Sdk.Controls;
 using Weldalio.Core;
+using Weldalio.Core.Extension;
 
+using Theme = Weldalio.UI.Theme;
+using Weldalio.Context.Misc;
+using Weldalio.DataModel.Business;
+using Weldalio.UI.Controls;
+using ReplyData = Weldalio.Sdk.ReplyData;
 namespace Module.BidAskBoard
 {
 	public partial class BidAskBoardWidget : Widget ,ITradeInterface,ISecuritySettable,ISetFields,IItemsCountSettable,IResizeWidth,IWeekEventListenerNode
@@ -228,28 +235,28 @@ namespace Module.BidAskBoard
             {
                 // Fields with ids from level 6 to level 10 are requested only with the service
                 // permission or Hong Kong level 2. Ids outside that range are always added.
-                if (havePermission || qf.id < QuoteField.bid_count_6.id || qf.id > QuoteField.bid_count_10.id)
+                if (havePermission || qf.FieldID < QuoteField.bid_count_6.FieldID || qf.FieldID > QuoteField.bid_count_10.FieldID)
                 {
                     current_fields.Add(qf);
                 }
             }
             foreach (var qf in ask_count_filed_id)
             {
-                if (havePermission || qf.id < QuoteField.ask_count_6.id || qf.id > QuoteField.ask_count_10.id)
+                if (havePermission || qf.FieldID < QuoteField.ask_count_6.FieldID || qf.FieldID > QuoteField.ask_count_10.FieldID)
                 {
                     current_fields.Add(qf);
                 }
             }
             foreach (var qf in bid_price_filed_id)
             {
-                if (havePermission || qf.id < QuoteField.bid_price_6.id || qf.id > QuoteField.bid_price_10.id)
+                if (havePermission || qf.FieldID < QuoteField.bid_price_6.FieldID || qf.FieldID > QuoteField.bid_price_10.FieldID)
                 {
                     current_fields.Add(qf);
                 }
             }
             foreach (var qf in ask_price_filed_id)
             {
-                if (havePermission || qf.id < QuoteField.ask_price_6.id || qf.id > QuoteField.ask_price_10.id)
+                if (havePermission || qf.FieldID < QuoteField.ask_price_6.FieldID || qf.FieldID > QuoteField.ask_price_10.FieldID)
                 {
                     current_fields.Add(qf);
                 }
@@ -294,7 +301,7 @@ namespace Module.BidAskBoard
                                 double buy_or_sell_cash = lws.value * fcs.ValueAs<double>();
                                 // This text is reused both for the tooltip above and for money
                                 // mode below.
-                                string show_text = FieldTextConverter.Convert(DataType.single, new FieldValue(buy_or_sell_cash), null);
+                                string show_text = FieldTextConverter.Convert(FieldDataType.Floating, new FieldValue(buy_or_sell_cash), null);
 
                                 // The money amount is volume times price. For example, 1,000,000
                                 // at 35.00 gives 35,000,000, which passes the 30,000,000 mark: the
@@ -303,7 +310,7 @@ namespace Module.BidAskBoard
                                 // never made bold.
                                 if (buy_or_sell_cash >= 30000000)
                                 {
-                                    if (!security.market.IsOneOfHongkong)
+                                    if (!security.Market.IsOneOfHongkong())
                                     {
                                         lb.FontWeight = FontWeights.Bold;
                                     }
@@ -322,7 +329,7 @@ namespace Module.BidAskBoard
                                 {
                                     // Volume mode shows the field in its configured format and
                                     // keeps the big-amount marking.
-                                    lb.Content = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(security, kv.Key, kvs, lc.f_format);
+                                    lb.Content = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(security, kv.Key, kvs.ConvertToObjectDic(), lc.ValueFormat);
                                     map_id_to_label_struct[kv.Key] = lws;
                                 }
                                 else if (_bid_count_show_type == bid_count_show_type.money)
@@ -344,20 +351,20 @@ namespace Module.BidAskBoard
                             lb.FontWeight = FontWeights.Normal;
                             lb.ToolTip = null;
                             lws.show_price = string.Empty;
-                            lb.Content = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(security, kv.Key, kvs, lc.f_format);
+                            lb.Content = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(security, kv.Key, kvs.ConvertToObjectDic(), lc.ValueFormat);
                         }
                     }
                     if (lc != null)
                     {
                         // A single-colour config uses a fixed brush. Otherwise the colour depends
                         // on the field's value.
-                        if (FieldColorKeyCoverter.is_single_color(lc.c_color))
+                        if (FieldColorKeyCoverter.is_single_color(lc.ValueColor))
                         {
-                            lb.SetForegroundKey(FieldColorKeyCoverter.get_single_brush(lc.c_color));
+                            lb.SetForegroundKey(FieldColorKeyCoverter.get_single_brush(lc.ValueColor));
                         }
                         else
                         {
-                            lb.SetForegroundKey(FieldColorKeyCoverter.Convert(security, kv.Key, kvs, lc.c_color));
+                            lb.SetForegroundKey(FieldColorKeyCoverter.Convert(security, kv.Key, kvs.ConvertToObjectDic(), lc.ValueColor));
                         }
                     }
                 }
@@ -667,7 +674,7 @@ namespace Module.BidAskBoard
                         // The Tag gets the price whenever the level is big, even while the marker
                         // is hidden.
                         bool bigger = volume > 20000;
-                        bool mark = security.market.IsOneOf(Markets.ShenzhenStockA);
+                        bool mark = security.Market.IsOneOf(Markets.ShenzhenStockA);
 
                         (map_id_to_rectanges[bid_count_filed_id[i]].Content as Ellipse).Visibility
                                      = bigger
@@ -728,7 +735,7 @@ namespace Module.BidAskBoard
                         Ellipse gg = ((map_id_to_rectanges[ask_count_filed_id[i]].Content as Ellipse));
 
                         bool bigger = volume > 20000;
-                        bool mark = security.market.IsOneOf(Markets.ShenzhenStockA);
+                        bool mark = security.Market.IsOneOf(Markets.ShenzhenStockA);
 
                         gg.Visibility
                              = bigger
@@ -847,7 +854,7 @@ namespace Module.BidAskBoard
                                     string text = string.Empty;
                                     // The diff is formatted with the diff field's own format
                                     // before the sign is added.
-                                    text = FieldTextConverter.Convert(security, bid_diff_filed_id[i], lastOne.ToString(), lc.f_format, data);
+                                    text = FieldTextConverter.Convert(security, bid_diff_filed_id[i], lastOne.ToString(), lc.ValueFormat, data.ConvertToObjectDic());
                                     if (lastOne > 0)
                                     {
                                         text = "+" + text;
@@ -886,7 +893,7 @@ namespace Module.BidAskBoard
                                 else
                                 {
                                     string text = string.Empty;
-                                    text = FieldTextConverter.Convert(security, ask_diff_filed_id[i], lastOne.ToString(), lc.f_format, data);
+                                    text = FieldTextConverter.Convert(security, ask_diff_filed_id[i], lastOne.ToString(), lc.ValueFormat, data.ConvertToObjectDic());
                                     if (lastOne > 0)
                                     {
                                         text = "+" + text;
@@ -911,7 +918,7 @@ namespace Module.BidAskBoard
             {
                 // Restart only when the given two-letter market code is found starting at index 1
                 // of the security's market text.
-                if ((_security.market.ToString().IndexOf(market) == 1))
+                if ((_security.Market.ToString().IndexOf(market) == 1))
                 {
                     RestartDataFeed();
                 }

@@ -10,6 +10,13 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Quotes;
 using System.Windows.Media;
 
+using Theme = Weldalio.UI.Theme;
+using Weldalio.Context.Misc;
+using Weldalio.DataModel.Business;
+using Weldalio.Core;
+using Weldalio.UI.Controls;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using ReplyData = Weldalio.Sdk.ReplyData;
 namespace Module.BidAskBoard
 {
     public partial class BidAskBoardWidget : Widget, ISecuritySettable, ISetFields, IItemsCountSettable, ITradeInterface, IResizeWidth, IWeekEventListenerNode
@@ -23,13 +30,17 @@ namespace Module.BidAskBoard
         {
             hand,
             money,
-            money_with_yuan
+            money_with_yuan,
+            // The older name of the count in lots (the menu's unchecked state, 0).
+            volume = hand
         }
 
         public enum index_sorting
         {
             ascending,
-            discending
+            discending,
+            // The older name of the order that counts the rows up from 1 (the bid list's).
+            SORT_BY_INCREASE = ascending
         }
 
         public void SetFields(string Key)
@@ -116,23 +127,23 @@ namespace Module.BidAskBoard
 
         private void Set5Money()
         {
-            lbl_Fifth_Three_Tip.Content = FieldTextConverter.Convert(DataType.String, new FieldValue("--"), null);
+            lbl_Fifth_Three_Tip.Content = FieldTextConverter.Convert(FieldDataType.String, new FieldValue("--"), null);
             (lbl_Fifth_Three_Tip as ContentControl).SetForegroundKey(Weldalio.Sdk.ModuleModel.FieldColorKeyCoverter.get_single_brush(FieldValueColor.Highlight));
         }
         private void Reset5Money()
         {
-            lbl_Fifth_Three_Tip.Content = FieldTextConverter.Convert(DataType.String, new FieldValue("--"), null);
+            lbl_Fifth_Three_Tip.Content = FieldTextConverter.Convert(FieldDataType.String, new FieldValue("--"), null);
             (lbl_Fifth_Three_Tip as ContentControl).SetForegroundKey(Weldalio.Sdk.ModuleModel.FieldColorKeyCoverter.get_single_brush(FieldValueColor.Highlight));
         }
 
         private void ResetBid5Money()
         {
-            Bidlbl_Fifth_Three_Tip.Content = FieldTextConverter.Convert(DataType.String, new FieldValue("--"), null);
+            Bidlbl_Fifth_Three_Tip.Content = FieldTextConverter.Convert(FieldDataType.String, new FieldValue("--"), null);
             (Bidlbl_Fifth_Three_Tip as ContentControl).SetForegroundKey(Weldalio.Sdk.ModuleModel.FieldColorKeyCoverter.get_single_brush(FieldValueColor.Highlight));
         }
         private void OnFail(Requestor requestor, FailData data)
         {
-            Bidlbl_Fifth_Three_Tip.Content = FieldTextConverter.Convert(DataType.String, new FieldValue("--"), null);
+            Bidlbl_Fifth_Three_Tip.Content = FieldTextConverter.Convert(FieldDataType.String, new FieldValue("--"), null);
             (Bidlbl_Fifth_Three_Tip as ContentControl).SetForegroundKey(Weldalio.Sdk.ModuleModel.FieldColorKeyCoverter.get_single_brush(FieldValueColor.Highlight));
         }
 
@@ -155,7 +166,7 @@ namespace Module.BidAskBoard
                 {
                     // preClose is updated only when the reply carries a previous close, so a reply
                     // without it keeps the colouring against the last known value.
-                    dic.Value[QuoteField.prev_close].TryValueAs<double>(ref preClose);
+                    if (dic.Value[QuoteField.prev_close].TryValueAsDouble(out double pc)) preClose = pc;
                 }
 
 
