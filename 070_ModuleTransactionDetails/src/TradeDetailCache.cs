@@ -4,6 +4,7 @@ using System.Linq;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Core;
+using Weldalio.Widgets;
 using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.TransactionDetails

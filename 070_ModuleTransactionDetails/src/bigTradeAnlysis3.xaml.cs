@@ -18,6 +18,8 @@ using System.ComponentModel.DataAnnotations;
 using System.Security.Principal;
 using Module.TransactionDetails;
 using Weldalio.UI.Controls;
+using Weldalio.Core;
+using HuaCodeHead = Weldalio.Context.Misc.HuaCodeHead;
 
 
 namespace Module.TransactionDetails 
@@ -92,7 +94,7 @@ namespace Module.TransactionDetails
             list_every_trade = new every_trade_struct[21];
             out_put_trade_map();
         }
-        public Weldalio.Sdk.Security security
+        public Security security
         {
             get
             {

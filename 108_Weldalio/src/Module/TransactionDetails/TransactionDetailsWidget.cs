@@ -12,6 +12,8 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
+using Weldalio.Widgets;
+using IDataPushJob = Weldalio.Core.Protocols.DataPushJob;
 
 namespace Module.TransactionDetails {
     internal class TransactionDetailsWidget : Widget, ISecuritySettable, ITradeTimeSettable, ISetBigTradeDetails, IDateTimeConfigurable, ITradeInterface, IWeekEventListenerNode, IFutureProductSetable {
@@ -80,6 +82,8 @@ namespace Module.TransactionDetails {
         private DateTime _history_trend_date;
 
         private bool _is_history_trend;
+        Security ISecuritySettable.Security { get => security; set => security = value; }
+        public bool is_history_lastest_day { get; set; }
 
         private bool _IsDataFromSuperTradeCache;
 
