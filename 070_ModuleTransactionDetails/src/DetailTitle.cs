@@ -12,6 +12,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using Weldalio.UI.Controls;
+using Theme = Weldalio.UI.Theme;
 using BigTradeAnlysis3 = Module.TransactionDetails.NewBigTradeAnlysis3; // the super users' analysis: 070's NewBigTradeAnlysis3 holds its members
 
 namespace Module.TransactionDetails

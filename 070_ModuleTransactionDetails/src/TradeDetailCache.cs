@@ -4,7 +4,6 @@ using System.Linq;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Quotes;
 using Weldalio.Core;
-using Weldalio.Widgets;
 using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.TransactionDetails

@@ -167,6 +167,7 @@ namespace Weldalio.Sdk
         // The chart handlers' name for a mouse click (038's enum names the same device MouseBtnL).
         MouseClick = mouse,
         button = mouse,
+        Button = mouse,
         // A device the caller does not know (the trade-detail cache's 'Unknown').
         Unknown = none,
         Others = none,

@@ -2,11 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Core;
-using Weldalio.Core.Common.Utils;
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
+using Weldalio.Context.Misc;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets
 {
