@@ -14,6 +14,12 @@ using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Widgets;
 using IDataPushJob = Weldalio.Core.Protocols.DataPushJob;
+using Weldalio.Table;
+using Weldalio.Core.Extension;
+using Weldalio.UI;
+using Weldalio.UI.Controls;
+using Weldalio.Context.Misc;
+using Weldalio.DataModel.Business;
 
 namespace Module.TransactionDetails {
     internal class TransactionDetailsWidget : Widget, ISecuritySettable, ITradeTimeSettable, ISetBigTradeDetails, IDateTimeConfigurable, ITradeInterface, IWeekEventListenerNode, IFutureProductSetable {
@@ -155,7 +161,7 @@ namespace Module.TransactionDetails {
         /// RowHeight is the measured height of TestStr at the current font size plus 2 pixels.
         /// </summary>
         void TransactionDetailsWidget_Loaded(object sender, RoutedEventArgs e) {
-            var ftext = Weldalio.Sdk.Misc.OS.make_formatted_text(TestStr, Brushes.White, FontSize);
+            var ftext = Weldalio.Sdk.Misc.OS.make_formatted_text(TestStr, Brushes.White, System.Windows.Documents.TextElement.GetFontSize(this));
             RowHeight = ftext.Height + 2.0;
         }
 
@@ -601,7 +607,7 @@ namespace Module.TransactionDetails {
                 return;
             }
             if (reply_data.data.ContainsKey(_security)) {
-                Dictionary<Field, FieldValue> valus = reply_data.data[_security];
+                var valus = reply_data.data[_security];
                 if (valus.ContainsKey(QuoteFields.prev_close)) {
                     valus[QuoteFields.prev_close].TryValueAsDouble(out preClose);
                     UpdateValueUI();

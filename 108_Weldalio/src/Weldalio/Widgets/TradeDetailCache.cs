@@ -408,7 +408,7 @@ namespace Weldalio.Widgets
         /// <summary>
         /// 逐笔成交 - 试算
         /// </summary>
-        public CurTimeDetailData get_selected_data(double price, double volume, int bidsCount, long time, int count, int offset)
+        public CurTimeDetailData get_selected_data(double price, double volume, int bidsCount, long time, int count, int offset = 0)
         {
             CurTimeDetailData cache_info = new CurTimeDetailData();
 
