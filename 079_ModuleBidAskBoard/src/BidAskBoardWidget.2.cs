@@ -43,28 +43,30 @@ namespace Module.BidAskBoard
             }
             newWidget.Padding = new Thickness(4, 0, 4, 0);
 
-            (newWidget as IFieldLayoutsSettable).fields_and_layouts = new security_field_and_layouts
+            SecurityFieldAndLayouts layouts = new SecurityFieldAndLayouts
             {
-                fields = fields,
-                isWhereFrom = brief_board_mode_type.bid_ask_board
+                Fields = fields,
+                isWhereFrom = BriefBoardType.bid_ask_board
             };
-            (newWidget as IFieldLayoutsSettable).fields_and_layouts.label_layout.column_count = 2;
-            (newWidget as IFieldLayoutsSettable).fields_and_layouts.label_layout.row_count = 1;
+            layouts.LabelLayout.column_count = 2;
+            layouts.LabelLayout.row_count = 1;
 
-            (newWidget as IFieldLayoutsSettable).fields_and_layouts.label_layout.label_configs = new List<LabelConfig>
+            layouts.LabelLayout.label_configs = new List<LabelConfig>
                     {
-                        new LabelConfig(double.NaN, double.NaN, true, value_color: FieldValueColor.RiseOrFall, value_format: FieldValueFormat.FiveHundredPrice,
-                            h_align: HorizontalAlignment.Right, FontSizeKey: "FontSize.Normal",
-                            tip_color: FieldValueColor.LabelTipColor)
+                        new LabelConfig(double.NaN, double.NaN, true, FieldValueColor.RiseOrFall, FieldValueFormat.FiveHundredPrice,
+                            HorizontalAlignment.Right, VerticalAlignment.Center, "FontSize.Normal")
                         {
+                            field_name_color = FieldValueColor.LabelTipColor,
                             margin_th = new Thickness(4, 0, 4, 0)
                         },
-                        new LabelConfig(double.NaN, double.NaN, true, value_color: FieldValueColor.LabelValueColor, value_format: FieldValueFormat.SecurityVolume,
-                            h_align: HorizontalAlignment.Right, FontSizeKey: "FontSize.Normal", tip_color: FieldValueColor.LabelTipColor)
+                        new LabelConfig(double.NaN, double.NaN, true, FieldValueColor.LabelValueColor, FieldValueFormat.SecurityVolume,
+                            HorizontalAlignment.Right, VerticalAlignment.Center, "FontSize.Normal")
                         {
+                            field_name_color = FieldValueColor.LabelTipColor,
                             margin_th = new Thickness(4, 0, 4, 0)
                         }
                     };
+            (newWidget as IFieldLayoutsSettable).fields_and_layouts = layouts;
             return newWidget;
         }
 
@@ -306,7 +308,7 @@ namespace Module.BidAskBoard
                         // leaves buy_sell empty; either way the event is skipped.
                         if (!string.IsNullOrEmpty(buy_sell) && index != 0)
                         {
-                            WeldalioBratenor.Current.SendActionExtraPage(PageNames.QuotationPage, BratenorInputDevice.Pointer, BratenorUserInput.Click, BratenorBurying.Feature, new string[] { buy_sell + index, "快捷交易" });
+                            WeldalioBratenor.Current.SendActionExactPage(0, PageNames.QuotationPage, BratenorInputDevice.Pointer, BratenorUserInput.Click, BratenorBurying.Feature, new string[] { buy_sell + index, "快捷交易" });
                         }
                     }
                 }
@@ -334,14 +336,14 @@ namespace Module.BidAskBoard
             };
 
             //价格列
-            LabelConfig label_price = new LabelConfig(value_color: FieldValueColor.RiseOrFall, value_format: FieldValueFormat.FiveHundredPrice,
-                h_align: HorizontalAlignment.Right, FontSizeKey: FontSizeKey, tip_color: FieldValueColor.LabelTipColor);
+            LabelConfig label_price = new LabelConfig(double.NaN, double.NaN, false, FieldValueColor.RiseOrFall, FieldValueFormat.FiveHundredPrice,
+                HorizontalAlignment.Right, VerticalAlignment.Center, FontSizeKey) { field_name_color = FieldValueColor.LabelTipColor };
             //数量列
-            LabelConfig label_count = new LabelConfig(value_color: FieldValueColor.LabelValueColor, value_format: FieldValueFormat.SecurityVolume,
-                h_align: HorizontalAlignment.Right, FontSizeKey: FontSizeKey, tip_color: FieldValueColor.LabelTipColor);
+            LabelConfig label_count = new LabelConfig(double.NaN, double.NaN, false, FieldValueColor.LabelValueColor, FieldValueFormat.SecurityVolume,
+                HorizontalAlignment.Right, VerticalAlignment.Center, FontSizeKey) { field_name_color = FieldValueColor.LabelTipColor };
             //委托数量列
-            LabelConfig label_shiliang = new LabelConfig(value_color: FieldValueColor.LabelSmallValueColor, value_format: FieldValueFormat.SecurityVolume,
-                h_align: HorizontalAlignment.Right, FontSizeKey: "FontSize.Smallest", tip_color: FieldValueColor.LabelTipColor);
+            LabelConfig label_shiliang = new LabelConfig(double.NaN, double.NaN, false, FieldValueColor.LabelSmallValueColor, FieldValueFormat.SecurityVolume,
+                HorizontalAlignment.Right, VerticalAlignment.Center, "FontSize.Smallest") { field_name_color = FieldValueColor.LabelTipColor };
 
 
             // Bid rows are numbered 1..n top to bottom, and ask rows n..1, so the best ask sits
@@ -561,11 +563,11 @@ namespace Module.BidAskBoard
                 CurrentListBox = list_box;
             };
             //价格列
-            LabelConfig label_price = new LabelConfig(value_color: FieldValueColor.RiseOrFall, value_format: FieldValueFormat.FiveHundredPrice,
-                h_align: HorizontalAlignment.Right, FontSizeKey: FontSizeKey, tip_color: FieldValueColor.LabelTipColor, dx: priceWidth);
+            LabelConfig label_price = new LabelConfig(priceWidth, double.NaN, false, FieldValueColor.RiseOrFall, FieldValueFormat.FiveHundredPrice,
+                HorizontalAlignment.Right, VerticalAlignment.Center, FontSizeKey) { field_name_color = FieldValueColor.LabelTipColor };
             //数量列
-            LabelConfig label_count = new LabelConfig(value_color: FieldValueColor.LabelValueColor, value_format: FieldValueFormat.SecurityVolume,
-                h_align: HorizontalAlignment.Right, FontSizeKey: FontSizeKey, tip_color: FieldValueColor.LabelTipColor, dx: countWidth);
+            LabelConfig label_count = new LabelConfig(countWidth, double.NaN, false, FieldValueColor.LabelValueColor, FieldValueFormat.SecurityVolume,
+                HorizontalAlignment.Right, VerticalAlignment.Center, FontSizeKey) { field_name_color = FieldValueColor.LabelTipColor };
 
             int _idx = 1;
             int index_in_id_tag = 1;

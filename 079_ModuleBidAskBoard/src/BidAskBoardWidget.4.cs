@@ -355,11 +355,11 @@ namespace Module.BidAskBoard
                             if (is_in_trade && IsAskShinkPanelVisible)
                             {
                                 request_price_distribution_data();
-                                _price_distribution_requestor.RequestReplied += RequestReplied_Price_distribution;
-                                _price_distribution_requestor.FailUI += (_, data) =>
+                                _price_distribution_requestor.RequestReplied(RequestReplied_Price_distribution);
+                                _price_distribution_requestor.FailUI((_, data) =>
                                 {
                                     Dispatcher.BeginInvoke(new Action(() => { request_fail_Price_distribution_distribution(); }));
-                                };
+                                });
                                 is_in_trade = false;
                             }
                             if (is_in_Result)
@@ -386,11 +386,11 @@ namespace Module.BidAskBoard
                             if (is_in_trade && IsBidShinkPanelVisible)
                             {
                                 request_price_distribution_data();
-                                _price_distribution_requestor.RequestReplied += RequestReplied_Price_distribution;
-                                _price_distribution_requestor.FailUI += (_, data) =>
+                                _price_distribution_requestor.RequestReplied(RequestReplied_Price_distribution);
+                                _price_distribution_requestor.FailUI((_, data) =>
                                 {
                                     Dispatcher.BeginInvoke(new Action(() => { request_fail_Price_distribution_distribution(); }));
-                                };
+                                });
                                 is_in_trade = false;
                             }
                             if (is_in_Result)

@@ -403,20 +403,20 @@ namespace Module.BidAskBoard
                 (widget as ITradeInterface).IsDataFromSuperTradeCache = true;
             }
             IFieldLayoutsSettable settable = widget as IFieldLayoutsSettable;
-            security_field_and_layouts layouts =
-                new security_field_and_layouts
+            SecurityFieldAndLayouts layouts =
+                new SecurityFieldAndLayouts
                 {
-                    fields = fields,
-                    isWhereFrom = brief_board_mode_type.bidask_board
+                    Fields = fields,
+                    isWhereFrom = BriefBoardType.bidask_board
                 };
             // The column count must match the two label configs below. One row times two columns
             // holds exactly two fields.
-            layouts.label_layout.column_count = 2;
-            layouts.label_layout.row_count = 1;
-            layouts.label_layout.label_configs = new List<LabelConfig>
+            layouts.LabelLayout.column_count = 2;
+            layouts.LabelLayout.row_count = 1;
+            layouts.LabelLayout.label_configs = new List<LabelConfig>
             {
-                new LabelConfig(double.NaN, double.NaN, false, FieldValueColor.change, FieldValueFormat.general, HorizontalAlignment.Center, VerticalAlignment.Center, "FontSize.Normal", false, false, false, FieldValueColor.neutral),
-                new LabelConfig(double.NaN, double.NaN, false, FieldValueColor.change, FieldValueFormat.bid_ask_board, HorizontalAlignment.Center, VerticalAlignment.Center, "FontSize.Normal", false, false, false, FieldValueColor.neutral)
+                new LabelConfig(double.NaN, double.NaN, false, FieldValueColor.change, FieldValueFormat.general, HorizontalAlignment.Center, VerticalAlignment.Center, "FontSize.Normal") { field_name_color = FieldValueColor.neutral },
+                new LabelConfig(double.NaN, double.NaN, false, FieldValueColor.change, FieldValueFormat.bid_ask_board, HorizontalAlignment.Center, VerticalAlignment.Center, "FontSize.Normal") { field_name_color = FieldValueColor.neutral }
             };
             settable.fields_and_layouts = layouts;
             return widget;

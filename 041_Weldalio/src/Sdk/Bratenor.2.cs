@@ -44,6 +44,8 @@ namespace Weldalio.Sdk
             二次输入 = 67,
             直接输入 = 68,
             input_mode_type_ask = 69,
+            // 079's bid/ask board's name for its flash-trade click (Ruling 3: a left mouse click).
+            Pointer = MOUSE_L_CLICK,
         }
         private Bratenor()
         {

@@ -66,6 +66,9 @@ namespace Weldalio.Sdk
         KeyboardToHongkongJJL2 = 8,
         // 090's brief: the offline mode whose labels take the normal grid (brief_board_mode_type.offline8; Ruling 3: the next free number).
         offline8 = 9,
+        // 079's bid/ask board: its two inner boards (brief_board_mode_type.bid_ask_board/bidask_board; Ruling 3: the next free numbers).
+        bid_ask_board = 10,
+        bidask_board = 11,
     }
 
     public enum BsHistoryRepairSource
@@ -151,6 +154,9 @@ namespace Weldalio.Sdk
         Burying = action,
         // 046's block manager's record of a click on its new, add and import buttons (Ruling 3: the action of a click).
         CarryOut = action,
+        // 079's bid/ask board's records of a click on its menu, its lists and its amount switch (Ruling 3: the action of a click).
+        Feature = action,
+        java = action,
     }
 
     public enum BratenorInputDevice
@@ -214,6 +220,8 @@ namespace Weldalio.Sdk
         // 094's keyboard elf's names for the mouse and the keyboard.
         鼠标 = mouse,
         键盘 = keyborad,
+        // 079's bid/ask board's name for the mouse (Ruling 3).
+        Pointer = mouse,
     }
 
     public enum BratenorUserInput
@@ -302,6 +310,8 @@ namespace Weldalio.Sdk
         // 094's keyboard elf: a result picked with the mouse, a result opened with Return (Ruling 3: a click, a key pressed).
         all_rank = click,
         keyboardelf = SHORTCUT_BUTTON,
+        // 079's bid/ask board's name for a left click (Ruling 3: a click).
+        left_click = click,
     }
 
     public enum ChartGroupBarTypes

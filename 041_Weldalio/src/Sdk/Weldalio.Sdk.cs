@@ -668,6 +668,16 @@ namespace Weldalio.Sdk.ModuleModel
 		// margin-trading text column's colour (the next free number).
 		Middle = Normal,
 		Start = 93,
+		// 079's bid/ask board (Ruling 3, the held rules of those kinds): its prices against the previous close, its
+		// commission ratio and difference by their sign, its field names in the header colour, its counts in the main and
+		// the secondary text colour, its fifth-level money tip in the main text colour, its plain tip colour.
+		RiseOrFall = Default,
+		change = CompareBaseValue,
+		LabelTipColor = Header,
+		LabelValueColor = C1,
+		LabelSmallValueColor = C2,
+		Highlight = C1,
+		neutral = Normal,
 	}
 	
 	/// <summary>
@@ -956,5 +966,11 @@ namespace Weldalio.Sdk.ModuleModel
 		// trade came) and the signed rise rate (Ruling 3: the held forms; no held percentage form draws an arrow).
 		Realtime_BothLatest_V2 = QFWPriceType,
 		ContractChgperAndArrow_V2 = QFWPct,
+		// 079's bid/ask board (Ruling 3, the held forms): its prices, its counts, its commission ratio in the plain form
+		// and its commission difference as a volume.
+		FiveHundredPrice = Price,
+		SecurityVolume = Volume,
+		general = Normal,
+		bid_ask_board = Volume,
 	}
 }
