@@ -44,6 +44,10 @@ namespace Weldalio.Interface
         /// </summary>
         BidAskColumnClick,
         /// <summary>
+        /// 108's paint grid's row-hover component; registering it turns on the grid's column sorting.
+        /// </summary>
+        PaintGridComponentType_HoverRow,
+        /// <summary>
         /// The names the grid pages (SecurityGridHelper, the option boards) give the components above.
         /// </summary>
         SchemeButton = ColumnHeaderSetting,

@@ -89,5 +89,31 @@ namespace Weldalio.Interface
         ModelChanged,
         NeedReverseNotifyCustomerEvent,
         AddMarkDotOnChartView,
+        /// <summary>
+        /// 108's paint grid's own events that no other name gives (the next free numbers).
+        /// </summary>
+        PaintGridEvent_ShowToolTip,
+        PaintGridEvent_HideToolTip,
+        PaintGridEvent_IsVisibleChanged,
+        PaintGridEvent_TradeManager,
+        /// <summary>
+        /// 108's paint grid's names for the events above that its panel raises and the built grid
+        /// functions listen to.
+        /// </summary>
+        PaintGridEvent_CursorChange = SetCursor,
+        PaintGridEvent_ColumnDragDrop = ColumnOrderChanged,
+        PaintGridEvent_DragColumnWidth = SetColumnWidth,
+        PaintGridEvent_SelectionChanged = SelectedSecuritiesChanged,
+        PaintGridEvent_RequestSecurities = RequestSecurities,
+        PaintGridEvent_ClickDoubleClick = SecuritySelected,
+        PaintGridEvent_LocateSecurity = LocateSecurity,
+        PaintGridEvent_GroupMultipleOf = ToMultiStockPageEvent,
+        PaintGridEvent_BelongBlockHotKey = NotifyBelongToBlockEvent,
+        PaintGridEvent_SecurityNoteHotKey = AddOrDelSecruityNoteEvent,
+        PaintGridEvent_SortSecurities = PreColumnSort,
+        PaintGridEvent_RequestDataCacheCompleted = LoadDataCompleted,
+        PaintGridEvent_ReplotDataComplete = RepaintAllCompleted,
+        PaintGridEvent_ReplotGrid = ReplotDataGridEvent,
+        SortFieldChanged = SortFieldEvent,
     }
 }

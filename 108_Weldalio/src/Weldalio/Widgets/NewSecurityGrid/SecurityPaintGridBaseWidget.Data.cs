@@ -10,14 +10,17 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.QuoteReplay;
 using Weldalio.Util;
+using Weldalio.Interface;
+using Weldalio.DataModel.Business;
+using Weldalio.Table;
 using Weldalio.CompositeControl;
 using Weldalio.CompositeControl.OptionControl;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.DiyArbitrage;
 using Generic = System.Collections.Generic;
 using Concurrent = System.Collections.Concurrent;
-using FieldValueFormat = Weldalio.Interface.FieldValueFormat;
-using FieldValueColor = Weldalio.Interface.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
 
 namespace Weldalio.Widgets.NewSecurityGrid
 {

@@ -17,12 +17,13 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.CompositeControl;
 using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Util;
+using Weldalio.DataModel.Business;
 using Weldalio.Core.Protocols;
 using Jalsavan.Sdk;
 using Jalsavan.Sdk.DiyArbitrage;
 using Weldalio.Interface;
-using FieldValueColor = Weldalio.Interface.FieldValueColor;
-using FieldValueFormat = Weldalio.Interface.FieldValueFormat;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 using Weldalio.Sdk.QuoteReplay;
 using System.Threading.Tasks;
 using System.Windows.Input;
@@ -546,7 +547,6 @@ namespace Weldalio.Widgets.NewSecurityGrid
             value.Containers = this._dataGridPanel;
             value.DataProvider = this._dataProvider;
             value.SecurityGrid = this;
-            value.RegistComponent();
             if (value.ComponentType == PaintGridComponentType.PaintGridComponentType_HoverRow)
             {
                 // Registering the hover-row component is what turns on column sorting.
@@ -1619,9 +1619,9 @@ namespace Weldalio.Widgets.NewSecurityGrid
                     // when it differs, so the setter is not triggered again.
                     if (itemGroupable.CastGroup == this.CastGroup && itemGroupable != this)
                     {
-                        if (setable.security == null || !setable.security.Equals(security))
+                        if (setable.Security == null || !setable.Security.Equals(security))
                         {
-                            setable.security = security;
+                            setable.Security = security;
                         }
                     }
                     // Besides its main cast group, the selection also reaches security grid
@@ -1630,9 +1630,9 @@ namespace Weldalio.Widgets.NewSecurityGrid
                     {
                         if (setable is SecurityGridWidget)
                         {
-                            if (setable.security == null || !setable.security.Equals(security))
+                            if (setable.Security == null || !setable.Security.Equals(security))
                             {
-                                setable.security = security;
+                                setable.Security = security;
                             }
                         }
                     }
