@@ -624,6 +624,13 @@ namespace Weldalio.CompositeControl
             return 0;
         }
 
+        /// <summary>The count of the security's notes (TryGetTitleAndRecordCount without its title).</summary>
+        public static int TryGetRecordCount(Weldalio.Core.Security security)
+        {
+            string title = string.Empty;
+            return TryGetTitleAndRecordCount(security, ref title);
+        }
+
         // load already right now sticky notes
         public static void load_notes(Weldalio.Core.Security security, DockPanel group_panel, WaterMarkTextBox TxtDescription)
         {

@@ -731,6 +731,9 @@ namespace Weldalio.Sdk
         // The grid header setting's boards (016 GridHeaderSetting and its window; Ruling 3: next free).
         _STOCK_, _FUTURES_, _FOREIGN_EXCHANGE, Arbitrage, MyFutures, DYNAMIC_MY_SELF_SELECT_STOCK, MKTINDEX_DOMESTIC_FUTURE,
         SPREAD_VARIETY_LIST, STANDARD_STOCK, STANDARD_INDEX, STANDARD_FOREXLAST,
+        // 108's paint grid's boards (Ruling 3: next free).
+        board_type_percentageoften, board_type_plate_rise_descent_rate, board_type_industry, board_type_grade, board_type_choose_stock_input_high, board_type_black_lev, board_type_ceiling_down,
+        board_type_ceiling_up, board_type_ceiling_down2, board_type_rise_down2, board_type_compactness, board_type_diy_arbitrage, board_type_SR_IO_contract,
         None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,

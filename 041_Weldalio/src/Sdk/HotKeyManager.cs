@@ -445,5 +445,14 @@ namespace Weldalio.Sdk
 			}
 			document.Save(WeldalioHotKeyConfigfilePath);
 		}
+
+		/// <summary>
+		/// Records a global hot key that a view acted on, as an in-page keyboard action named after the
+		/// hot key (the usage records' id-less form).
+		/// </summary>
+		public static void SendAction(HotkeyEnum hotkeyEnum)
+		{
+			WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.keyborad, BratenorUserInput.click, BratenorBurying.action, "快捷键", hotkeyEnum.ToString());
+		}
 	}
 }

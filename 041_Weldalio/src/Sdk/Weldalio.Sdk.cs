@@ -460,6 +460,24 @@ namespace Weldalio.Sdk
 		STANDARD_STOCK = 208,
 		STANDARD_INDEX = 209,
 		STANDARD_FOREXLAST = 210,
+
+		/// <summary>
+		/// 108's paint grid's boards (NewSecurityGrid: the boards whose rise columns follow the rise mode, the custom
+		/// arbitrage list, the Zhengzhou sugar options' contracts) (Ruling 3: the next free numbers).
+		/// </summary>
+		board_type_percentageoften = 211,
+		board_type_plate_rise_descent_rate = 212,
+		board_type_industry = 213,
+		board_type_grade = 214,
+		board_type_choose_stock_input_high = 215,
+		board_type_black_lev = 216,
+		board_type_ceiling_down = 217,
+		board_type_ceiling_up = 218,
+		board_type_ceiling_down2 = 219,
+		board_type_rise_down2 = 220,
+		board_type_compactness = 221,
+		board_type_diy_arbitrage = 222,
+		board_type_SR_IO_contract = 223,
 		}
 }
 
@@ -668,6 +686,8 @@ namespace Weldalio.Sdk.ModuleModel
 		// margin-trading text column's colour (the next free number).
 		Middle = Normal,
 		Start = 93,
+		// 108's paint grid: a security name coloured by its kind (an option's call or put side) (the next free number).
+		G_Color_DirectionSecurityTypeSensitive = 94,
 		// 079's bid/ask board (Ruling 3, the held rules of those kinds): its prices against the previous close, its
 		// commission ratio and difference by their sign, its field names in the header colour, its counts in the main and
 		// the secondary text colour, its fifth-level money tip in the main text colour, its plain tip colour.
@@ -972,5 +992,12 @@ namespace Weldalio.Sdk.ModuleModel
 		SecurityVolume = Volume,
 		general = Normal,
 		bid_ask_board = Volume,
+		// 108's paint grid's text columns, not sorted as numbers: a date and a time are the held forms; a time with
+		// milliseconds and a branch name have none (Ruling 3: the next free numbers); its trading-halt form is Stop.
+		YYYYMMDD = Date,
+		HHMMSS = time,
+		HHMMSSEF = 163,
+		Branch = 164,
+		StopBrand = Stop,
 	}
 }

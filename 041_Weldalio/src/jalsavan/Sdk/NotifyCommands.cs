@@ -20,5 +20,13 @@ namespace Jalsavan.Sdk
         {
             TradeSettingsChanged?.Invoke(key);
         }
+
+        /// <summary>A system setting (a personal_center key such as "quotation_set/flag/rise_down_flag") was changed.</summary>
+        public event Action<string> SystemSettingsChanged;
+
+        public void InvokeSystemSettingsChanged(string key)
+        {
+            SystemSettingsChanged?.Invoke(key);
+        }
     }
 }

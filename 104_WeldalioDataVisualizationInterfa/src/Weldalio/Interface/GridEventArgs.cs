@@ -96,4 +96,18 @@ namespace Weldalio.Interface
     {
         public Security SelectedSecurity { get; set; }
     }
+
+    /// <summary>
+    /// The selected securities to show on the multi-stock page in a grid of Number charts (4, 9, 16
+    /// or 25).
+    /// </summary>
+    public class MultiStockPageArgs : DataGridBaseEventArgs
+    {
+        public MultiStockPageArgs(int number)
+        {
+            Number = number;
+        }
+
+        public int Number { get; }
+    }
 }

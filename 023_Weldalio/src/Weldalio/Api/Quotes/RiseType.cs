@@ -15,6 +15,14 @@ namespace Weldalio.Api.Quotes
             RiseFallByPrevClose = ClosingPrice,
             RiseFallByPrevSettle = SettlementPrice,
             RiseFallByOpen = OpenPrice,
+            // 108's paint grid's names: the quote mode shows futures rises (against the settlement), the contract mode
+            // rises against the previous close, the open mode against the open.
+            Quote = SettlementPrice,
+            Contract = ClosingPrice,
+            Open = OpenPrice,
+            // 108's option grids' names of the previous close and settlement modes.
+            PreClose = ClosingPrice,
+            PreSettlement = SettlementPrice,
         }
     }
 }

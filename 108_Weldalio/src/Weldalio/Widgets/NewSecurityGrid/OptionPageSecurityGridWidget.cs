@@ -1,6 +1,7 @@
 using Weldalio.Api.Quotes;
 using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using Weldalio.Interface;
@@ -547,15 +548,15 @@ namespace Weldalio.Widgets.NewSecurityGrid
                     {
                         // Chart views in the same group get the normal form of the security and
                         // skip the checks below.
-                        if (security_settable is IRefactoryChartGroup)
+                        if (security_settable is Weldalio.DataVisualization.Interface.IRefactoryChartGroup)
                         {
                             Security security1 = await OptionCommon.ConvertToNormalSecurity(security, true);
-                            security_settable.security = security1;
+                            security_settable.Security = security1;
                             continue;
                         }
                         else
                         {
-                            security_settable.security = security;
+                            security_settable.Security = security;
                         }
                     }
                     // Ungrouped linked views get the underlying of an option or the normal form of
@@ -567,23 +568,23 @@ namespace Weldalio.Widgets.NewSecurityGrid
                             Security targetSecurity = await OptionCommon.GetTargetSecurityAsync(security);
                             // The view is only reset when the underlying differs from what it
                             // already shows.
-                            if (!Security.IsNullOrBad(targetSecurity) && !security_settable.security.Equals(targetSecurity))
+                            if (!Security.IsNullOrBad(targetSecurity) && !security_settable.Security.Equals(targetSecurity))
                             {
-                                security_settable.security = targetSecurity;
+                                security_settable.Security = targetSecurity;
                             }
                         }
                         if (!Security.IsNullOrBad(security) && security.Market == Markets.OptionStrategy)
                         {
-                            security_settable.security = await OptionCommon.ConvertToNormalSecurity(security, false);
+                            security_settable.Security = await OptionCommon.ConvertToNormalSecurity(security, false);
                         }
                     }
                     // Other security grids in any of this widget's cast groups get the same
                     // security, set only when it differs.
                     if (CastGroups != null && CastGroups.IndexOf(groupable.CastGroup) >= 0 && security_settable is SecurityGridWidget)
                     {
-                        if (security_settable.security == null || !security_settable.security.Equals(security))
+                        if (security_settable.Security == null || !security_settable.Security.Equals(security))
                         {
-                            security_settable.security = security;
+                            security_settable.Security = security;
                         }
                     }
                 }

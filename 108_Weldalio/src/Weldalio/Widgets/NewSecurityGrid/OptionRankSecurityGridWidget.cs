@@ -1,6 +1,7 @@
 using Weldalio.CompositeControl;
 using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Core.Protocols;
 using Weldalio.Interface;
 using Weldalio.Sdk;
@@ -225,30 +226,30 @@ public class OptionRankSecurityGridWidget : SecurityPaintGridBaseWidget, IOption
                 var groupable = security_settable as IGroupable;
                 if (groupable.CastGroup == this.CastGroup && groupable != this)
                 {
-                    if (security_settable.security == null || !security_settable.security.Equals(security))
+                    if (security_settable.Security == null || !security_settable.Security.Equals(security))
                     {
-                        security_settable.security = security;
+                        security_settable.Security = security;
                     }
                 }
                 // Ungrouped panels receive the underlying security of an option instead of the
                 // option itself.
                 if (groupable.CastGroup == WidgetGroups.NoGroup && groupable != this && !Security.IsNullOrBad(security) && security.Market.IsOption())
                 {
-                    var mapSecurity = await security.GetTargetSecurityAsync();
+                    var mapSecurity = await OptionCommon.GetTargetSecurityAsync(security);
                     if (!Security.IsNullOrBad(mapSecurity))
                     {
-                        if (!security_settable.security.Equals(mapSecurity))
+                        if (!security_settable.Security.Equals(mapSecurity))
                         {
-                            security_settable.security = mapSecurity;
+                            security_settable.Security = mapSecurity;
                         }
                     }
                 }
                 // Grid widgets in any of the extra cast groups receive the option itself.
                 if (this.CastGroups != null && this.CastGroups.IndexOf(groupable.CastGroup) >= 0 && security_settable is SecurityGridWidget)
                 {
-                    if (security_settable.security == null || !security_settable.security.Equals(security))
+                    if (security_settable.Security == null || !security_settable.Security.Equals(security))
                     {
-                        security_settable.security = security;
+                        security_settable.Security = security;
                     }
                 }
             }

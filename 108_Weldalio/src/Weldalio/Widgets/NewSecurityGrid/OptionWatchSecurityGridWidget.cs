@@ -2,6 +2,7 @@ using Weldalio.CompositeControl;
 using Weldalio.CompositeControl.OptionControl;
 using Weldalio.CompositeControl.WatchAssist;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Core.Protocols;
 using Weldalio.Interface;
 using Weldalio.Sdk;
@@ -34,7 +35,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
         private int _previousOrderBegin = -1;
         private Timer _requestOptionArgTimer;
         public ConcurrentDictionary<long, ConcurrentDictionary<uint, IPaintGridCellModel>> UnusualAllDisplayedData => _optionUnusualDataProvider.UnusualAllDisplayedData;
-        public ConcurrentDictionary<long, WatchAssist.OptionWatchAssistItemModel> FilterWatchDataCacheDic { get; set; } = new();
+        public ConcurrentDictionary<long, CompositeControl.WatchAssist.OptionWatchAssistItemModel> FilterWatchDataCacheDic { get; set; } = new();
         private List<QuoteField> _optionArgFields = new List<QuoteField>()
         {
             QuoteFields.implied_volatility
@@ -46,7 +47,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
             QuoteFields.rise_percentage,
             QuoteFields.unusual_type,
             QuoteFields.option_expire_day,
-            new QuoteField(900001,"到期剩余天数", FieldDataType.Int64,1)
+            new QuoteField(900001,"到期剩余天数", FieldDataType.Int64)
         };
         private List<Field> _canSortFields = new List<Field>()
         {
@@ -171,7 +172,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                 }
             }
         }
-        public ConcurrentDictionary<long, WatchAssist.OptionWatchAssistItemModel> AllWatchDataCacheDic { get => _optionUnusualDataProvider.AllWatchDataCacheDic; set => _optionUnusualDataProvider.AllWatchDataCacheDic = value; }
+        public ConcurrentDictionary<long, CompositeControl.WatchAssist.OptionWatchAssistItemModel> AllWatchDataCacheDic { get => _optionUnusualDataProvider.AllWatchDataCacheDic; set => _optionUnusualDataProvider.AllWatchDataCacheDic = value; }
         public OptionUnusualDataProvider OptionUnusualData => _optionUnusualDataProvider;
         public Func<Field, SortOrder, Task> ColumnFieldSortedHandler { get; set; }
         public Func<bool, Task> FilterDataHandler { get; set; }
@@ -208,7 +209,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
         }
 
         public Func<int, bool, Task<bool>> RequestForwardHandler { get; set; }
-        public Func<WatchAssist.OptionWatchAssistItemModel, bool> IsFeedFilterFunc { get; set; }
+        public Func<CompositeControl.WatchAssist.OptionWatchAssistItemModel, bool> IsFeedFilterFunc { get; set; }
         public bool IsCanRequest { get; set; } = true;
         /// <summary>
         /// Rows left before the end at which more records are wanted; its use lies outside this
@@ -480,7 +481,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                     {
                         reqFields.Remove(item_limit_type);
                     }
-                    List<QuoteField> parameters = reqFields.Where(item => item is QuoteField && !item.IsBad && list_head_scheme_manager.GetUnSurportIds().IndexOf(item.FieldID) < 0).Select(item => item as QuoteField).ToList();
+                    List<QuoteField> parameters = reqFields.Where(item => item is QuoteField && !item.IsBad && list_head_scheme_manager.UnSurportIds.IndexOf(item.FieldID) < 0).Select(item => item as QuoteField).ToList();
                     if (parameters?.Count > 0)
                     {
                         await RequestQuoteRealtimeAsync(list, parameters, needRedrawFixedData).ConfigureAwait(false);
@@ -535,7 +536,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
             DoSubscribe();
         }
 
-        private Dictionary<Field, object> RequestStaticFieldValue(Dictionary<Field, object> data, WatchAssist.OptionWatchAssistItemModel dataModel)
+        private Dictionary<Field, object> RequestStaticFieldValue(Dictionary<Field, object> data, CompositeControl.WatchAssist.OptionWatchAssistItemModel dataModel)
         {
             // Watch values overwrite any quote value of the same field, because the record's own
             // value is what the row shows.
@@ -690,9 +691,9 @@ namespace Weldalio.Widgets.NewSecurityGrid
                     IGroupable groupable = security_settable as IGroupable;
                     if (groupable.CastGroup == this.CastGroup && !object.ReferenceEquals(groupable, this))
                     {
-                        if (security_settable.security == null || !security_settable.security.Equals(security))
+                        if (security_settable.Security == null || !security_settable.Security.Equals(security))
                         {
-                            security_settable.security = security;
+                            security_settable.Security = security;
                         }
                     }
 
@@ -705,9 +706,9 @@ namespace Weldalio.Widgets.NewSecurityGrid
                             Security targetSecurity = await OptionCommon.GetTargetSecurityAsync(security);
                             if (!Security.IsNullOrBad(targetSecurity))
                             {
-                                if (!security_settable.security.Equals(targetSecurity))
+                                if (!security_settable.Security.Equals(targetSecurity))
                                 {
-                                    security_settable.security = targetSecurity;
+                                    security_settable.Security = targetSecurity;
                                 }
                             }
                         }
@@ -719,9 +720,9 @@ namespace Weldalio.Widgets.NewSecurityGrid
                     {
                         if (security_settable is SecurityGridWidget)
                         {
-                            if (security_settable.security == null || !security_settable.security.Equals(security))
+                            if (security_settable.Security == null || !security_settable.Security.Equals(security))
                             {
-                                security_settable.security = security;
+                                security_settable.Security = security;
                             }
                         }
                     }

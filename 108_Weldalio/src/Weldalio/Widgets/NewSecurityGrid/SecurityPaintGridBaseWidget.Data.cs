@@ -110,7 +110,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                 }
 
                 // Keeps only valid quote fields that are not on the unsupported list.
-                realtimeReqFields = reqFields.Where(item => item is QuoteField && !item.IsBad && list_head_scheme_manager.GetUnSurportIds().IndexOf(item.FieldID) < 0).Select(item => item as QuoteField).ToList();
+                realtimeReqFields = reqFields.Where(item => item is QuoteField && !item.IsBad && list_head_scheme_manager.UnSurportIds.IndexOf(item.FieldID) < 0).Select(item => item as QuoteField).ToList();
             }
             return realtimeReqFields;
         }

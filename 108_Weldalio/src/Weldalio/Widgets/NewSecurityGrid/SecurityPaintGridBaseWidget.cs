@@ -1384,7 +1384,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
             {
                 // Removal goes to the block, the arbitrage manager or favourites, depending on
                 // what the grid shows.
-                if (BlockExtension.isBlockStockId(this.GridBlock))
+                if (this.GridBlock.isBlockStockId)
                 {
                     Weldalio.Sdk.BlockStockManager.current.DelSecurityToBlock(this.GridBlock.id, securities);
                     Weldalio.Sdk.BlockStockManager.current.NotifyUpdate();
@@ -1466,7 +1466,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
         /// <returns></returns>
         private void SetHeadList()
         {
-            List<RelatedQuotationDefinition> list = list_head_scheme_manager.instance.GetItemsDefs(MBoardType);
+            List<RelatedQuotationDefinition> list = list_head_scheme_manager.instance.GetItemsDefs(MBoardType).ToRelatedDefinitions();
             List<RelatedQuotationDefinition> replaceList = ReplacePercentageHead(list);
             if (replaceList == null)
             {
@@ -2315,7 +2315,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
             }
 
             PushStop();
-            List<RelatedQuotationDefinition> systemHeadScheme = list_head_scheme_manager.instance.GetSystemItemsDefs(MBoardType);
+            List<RelatedQuotationDefinition> systemHeadScheme = list_head_scheme_manager.instance.GetSystemItemsDefs(MBoardType.ToGridBoard()).ToRelatedDefinitions();
             List<RelatedQuotationDefinition> listHeadDef = new List<RelatedQuotationDefinition>();
             foreach (var field in headerFields)
             {

@@ -1,0 +1,48 @@
+using System;
+using System.IO;
+using System.Linq;
+using Weldalio.Sdk;
+using Weldalio.Sdk.ModuleModel;
+using Weldalio.Widgets.NewSecurityGrid;
+using Xunit;
+
+namespace Weldalio.Tests.Widgets
+{
+    /// <summary>
+    /// 108's paint grid keeps its columns (SaveScheme: InsertData) and reads them back (SetHeadList:
+    /// GetItemsDefs) through the IDDtos scheme manager, under the GridBoardTypes board of its board_type.
+    /// </summary>
+    public class PaintGridSchemeTests : IDisposable
+    {
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "w17e_paint_" + Guid.NewGuid().ToString("N"));
+
+        private list_head_scheme_manager NewManager() => new list_head_scheme_manager(Path.Combine(dir, "users.json"), Path.Combine(dir, "system.json"));
+
+        public void Dispose()
+        {
+            if (Directory.Exists(dir))
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        [Fact]
+        public void SavedColumnsComeBackInOrderWithWidthColourAndFormatAndVariantIdsAsTheirField()
+        {
+            Directory.CreateDirectory(dir);
+            var columns = new[]
+            {
+                new RelatedQuotationDefinition("涨幅", 20490, FieldValueColor.rise_fall_by_preclose, FieldValueFormat.percentage, 96),
+                new RelatedQuotationDefinition("名称", 55, FieldValueColor.self_name, FieldValueFormat.precise, 120),
+            };
+
+            NewManager().InsertData(board_type.board_type_industry, columns, false);
+            var back = NewManager().GetItemsDefs(board_type.board_type_industry).ToRelatedDefinitions();
+
+            Assert.Equal(new[] { 10, 55 }, back.Select(it => it.id));
+            Assert.Equal(new[] { 96, 120 }, back.Select(it => it.width));
+            Assert.Equal(new[] { FieldValueColor.rise_fall_by_preclose, FieldValueColor.self_name }, back.Select(it => it.m_color));
+            Assert.Equal(new[] { FieldValueFormat.percentage, FieldValueFormat.precise }, back.Select(it => it.m_format));
+        }
+    }
+}
