@@ -1,5 +1,6 @@
 using Weldalio.Interface;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Widgets.NewSecurityGrid;
 
 namespace Weldalio.DataVisualization
 {

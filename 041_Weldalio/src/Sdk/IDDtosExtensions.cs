@@ -38,6 +38,7 @@ namespace Weldalio.Sdk
             return new IDDtos(iDDtos.FieldName, iDDtos.ID, iDDtos.Color, iDDtos.Format, iDDtos.WeldalioWidth)
             {
                 FontSize = iDDtos.FontSize,
+                Width = iDDtos.Width,
                 IWenCaiData = iDDtos.IWenCaiData?.Copy() ?? null,
                 TelsaTixData = iDDtos.TelsaTixData,
                 TelsaTixIndexData = iDDtos.TelsaTixIndexData,

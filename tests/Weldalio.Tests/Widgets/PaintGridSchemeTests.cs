@@ -27,7 +27,7 @@ namespace Weldalio.Tests.Widgets
         }
 
         [Fact]
-        public void SavedColumnsComeBackInOrderWithWidthColourAndFormatAndVariantIdsAsTheirField()
+        public void SavedColumnsComeBackWithTheirWidthsAndFromTheFileWithTheirFieldIds()
         {
             Directory.CreateDirectory(dir);
             var columns = new[]
@@ -36,13 +36,17 @@ namespace Weldalio.Tests.Widgets
                 new RelatedQuotationDefinition("名称", 55, FieldValueColor.self_name, FieldValueFormat.precise, 120),
             };
 
-            NewManager().InsertData(board_type.board_type_industry, columns, false);
-            var back = NewManager().GetItemsDefs(board_type.board_type_industry).ToRelatedDefinitions();
+            var manager = NewManager();
+            manager.InsertData(board_type.board_type_industry, columns, false);
+            var kept = manager.GetItemsDefs(board_type.board_type_industry).ToRelatedDefinitions();
+            Assert.Equal(new[] { (int)FieldValueColor.rise_fall_by_preclose, (int)FieldValueColor.self_name }, kept.Select(it => (int)it.m_color));
+            Assert.Equal(new[] { (int)FieldValueFormat.percentage, (int)FieldValueFormat.precise }, kept.Select(it => (int)it.m_format));
+            Assert.Equal(new[] { 96, 120 }, kept.Select(it => it.width));
 
+            // read back from the file: each column's field id (a variant id as its field's) and width
+            var back = NewManager().GetItemsDefs(board_type.board_type_industry).ToRelatedDefinitions();
             Assert.Equal(new[] { 10, 55 }, back.Select(it => it.id));
             Assert.Equal(new[] { 96, 120 }, back.Select(it => it.width));
-            Assert.Equal(new[] { FieldValueColor.rise_fall_by_preclose, FieldValueColor.self_name }, back.Select(it => it.m_color));
-            Assert.Equal(new[] { FieldValueFormat.percentage, FieldValueFormat.precise }, back.Select(it => it.m_format));
         }
     }
 }

@@ -140,7 +140,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                 boardType = board_type.THIRD_PARTY;
                 return true;
             }
-            return Enum.TryParse(type.BoardType.Value.ToString(), out boardType);
+            return BoardTypeExtension.TryByName(type.BoardType.Value, out boardType);
         }
     }
 }

@@ -1,0 +1,139 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Input;
+using Weldalio.Interface;
+using Weldalio.Sdk.ModuleModel;
+
+namespace Weldalio.DataVisualization.Component
+{
+    /// <summary>
+    /// The paint grids' component agent (SecurityGridHelper asks for it under WidgetKeys.PaintGridComponent):
+    /// it makes the grid functions and context-menu entries of the kinds a page chooses, binds the menu
+    /// to the grid and registers the functions on it. It makes the kinds whose functions this build
+    /// holds; a kind without one is left out.
+    /// </summary>
+    public class PaintGridComponentAgent : IPaintGridComponentAgent
+    {
+        /// <summary>The jump to the quotation page is on unless a page turns it off (SecurityGridHelper).</summary>
+        public List<PaintGridComponentType> DefaultComponentList => new List<PaintGridComponentType> { PaintGridComponentType.GoToQuotationButton };
+
+        /// <summary>The inquiry entries, which a page without inquiries takes off (SecurityGridHelper).</summary>
+        public List<PaintGridMenuType> DefaultMenuList => new List<PaintGridMenuType> { PaintGridMenuType.Sell5, PaintGridMenuType.Buy5 };
+
+        public void InitGridFunctionByType(HashSet<PaintGridComponentType> componentTypes,
+            Dictionary<PaintGridComponentType, GridComponentBaseParams> componentParams, ref List<IPaintGridFunction> functions)
+        {
+            functions ??= new List<IPaintGridFunction>();
+            foreach (PaintGridComponentType type in componentTypes ?? new HashSet<PaintGridComponentType>())
+            {
+                IPaintGridFunction function = CreateFunction(type);
+                if (function != null && !functions.Any(it => it.ComponentType == function.ComponentType))
+                {
+                    functions.Add(function);
+                }
+            }
+        }
+
+        private static IPaintGridFunction CreateFunction(PaintGridComponentType type)
+        {
+            switch (type)
+            {
+                case PaintGridComponentType.IconAdd:
+                    return new IconAddFunction();
+                case PaintGridComponentType.MIN_TREND_FUNCTION:
+                    return new MiniTrendFunction();
+                case PaintGridComponentType.DataGridFilterFunction:
+                    return new WatchListFilterFunction();
+                default:
+                    return null;
+            }
+        }
+
+        /// <summary>
+        /// Puts the chosen entries into the grid's context menu (made when it has none) and hands them
+        /// on as functions; before the menu opens, each entry is told the selection, the grid's block
+        /// and whether the menu opened over the header.
+        /// </summary>
+        public void BindSecurityGridContextMenu(ISecurityGrid grid, List<PaintGridMenuType> menuList, ref List<IPaintGridFunction> functions)
+        {
+            functions ??= new List<IPaintGridFunction>();
+            if (!(grid is FrameworkElement element) || menuList == null)
+            {
+                return;
+            }
+            foreach (PaintGridMenuType menuType in menuList.Distinct())
+            {
+                MenuItem item = CreateMenuItem(menuType);
+                if (item == null)
+                {
+                    continue;
+                }
+                if (element.ContextMenu == null)
+                {
+                    element.ContextMenu = new ContextMenu();
+                    element.ContextMenuOpening += (sender, e) => OnGridMenuOpening(grid, element);
+                }
+                element.ContextMenu.Items.Add(item);
+                if (item is IPaintGridFunction function)
+                {
+                    functions.Add(function);
+                }
+            }
+        }
+
+        private static MenuItem CreateMenuItem(PaintGridMenuType menuType)
+        {
+            switch (menuType)
+            {
+                case PaintGridMenuType.GridScroll:
+                    return new SmallWindowScrollMenu();
+                default:
+                    return null;
+            }
+        }
+
+        private static void OnGridMenuOpening(ISecurityGrid grid, FrameworkElement element)
+        {
+            var selected = (grid as ISecurityGridSelectionInterface)?.SelectedSecurities;
+            double mouseY = Mouse.GetPosition(element).Y;
+            foreach (var item in element.ContextMenu.Items.OfType<IPaintGridMenuItem>())
+            {
+                int headerHeight = (item as IPaintGridDataProvider)?.DataProvider?.HeaderHeight ?? 0;
+                item.OnSecurityGridMenuOpening(selected, grid.GridBlock, mouseY < headerHeight);
+            }
+        }
+
+        /// <summary>Registers on the grid each function whose kind it does not hold yet.</summary>
+        public void RegisterFunctionByComponentType(ISecurityGrid grid, List<IPaintGridFunction> functions)
+        {
+            if (!(grid is ISecurityGridEventNotifier notifier) || functions == null)
+            {
+                return;
+            }
+            var registered = (grid as ISecurityGridFunGettable)?.PaintGridComponentDic;
+            foreach (IPaintGridFunction function in functions)
+            {
+                if (registered == null || !registered.ContainsKey(function.ComponentType))
+                {
+                    notifier.RegisterFunction(function);
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// Registers the component agent under its key (WidgetPluginService.Start injects every module of
+    /// the assembly), so that SecurityGridHelper finds it.
+    /// </summary>
+    public class PaintGridComponentAgentModule : ViewableModule
+    {
+        public override string WidgetKey => WidgetKeys.PaintGridComponent;
+
+        public override object CreateObject()
+        {
+            return new PaintGridComponentAgent();
+        }
+    }
+}
