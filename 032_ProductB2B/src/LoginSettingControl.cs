@@ -11,6 +11,7 @@ using System.Timers;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.Sdk.ModuleModel;
+using static Weldalio.Sdk.HttpProxyHelper;
 using Product.B2B.BaseControl;
 using System.Threading.Tasks;
 using System.Threading;

@@ -27,6 +27,16 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using static Weldalio.Core.DataCenterExtension;
 using static Weldalio.Sdk.HttpProxyHelper;
+using Weldalio.DataModel.Business;
+using Brushes = System.Windows.Media.Brushes;
+using Link = Weldalio.Common.Link;
+using Func = Weldalio.Common.Func;
+using PassToFunction = Weldalio.Common.PassToFunction;
+using action = Weldalio.Common.action;
+using ParamName = Weldalio.Common.ParamName;
+using Function = Weldalio.Common.Function;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using NetworkStatusIcon = Weldalio.Common.NetworkStatusIcon;
 
 namespace Product.B2B
 {

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
@@ -368,6 +369,51 @@ namespace Weldalio.NanoApps.LegacyPages
         {
             if (ChartGridModule is IQuotationChartSet chart && info?.chart_info != null)
                 chart.chart_info = info.chart_info;
+        }
+
+        /// <summary>
+        /// Whether the page's chart grid shows its intraday, candle or tick chart.
+        /// </summary>
+        public bool IsTrendVisible => ChartGridModule is IQuotationChartSet chart && chart.TrendVisibility;
+
+        public bool IsCandleVisible => ChartGridModule is IQuotationChartSet chart && chart.CandleVisibility;
+
+        public bool IsTickVisible => ChartGridModule is IQuotationChartSet chart && chart.TickVisibility;
+
+        /// <summary>
+        /// The period the chart shows: the candle chart's period while it is shown, else tick
+        /// while the tick chart is shown, else the intraday period.
+        /// </summary>
+        public Period GetCurrentPeriod()
+        {
+            if (IsCandleVisible && (ChartGridModule as IQuotationChartSet).get_period_settable()?.module_period is Period period)
+                return period;
+            return IsTickVisible ? Periods.tick : Periods.trend;
+        }
+
+        /// <summary>
+        /// Shows the chart a page code names ("F5", "F10", a period key, ...); false when the page
+        /// has no chart grid or the code names no chart.
+        /// </summary>
+        public bool change_page(string code)
+        {
+            return ChartGridModule is IQuotationChartSet chart && chart.change_page(code);
+        }
+
+        /// <summary>
+        /// Shows the given period on the page's chart and selects its tab button.
+        /// </summary>
+        public void change_period_and_button(Period period)
+        {
+            (ChartGridModule as IQuotationChartSet)?.change_period_and_button(period, null);
+        }
+
+        /// <summary>
+        /// Moves the candle chart to the given time (a chart link that carries a time).
+        /// </summary>
+        public void changeCandleCurrentTime(DateTime time)
+        {
+            (ChartGridModule as IQuotationChartSet)?.get_datetime(time, false, false);
         }
 
         /// <summary>

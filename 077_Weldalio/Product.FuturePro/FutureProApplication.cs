@@ -1,6 +1,8 @@
 using System.Reflection;
 using System.Windows;
+using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Widgets;
 
 namespace Product.FuturePro
 {
@@ -17,6 +19,9 @@ namespace Product.FuturePro
             var application = new FutureProApplication();
             ModuleHost.InjectProct(ModuleHost.GetTypesByInterfaceFromFile<IProduct>(Assembly.GetExecutingAssembly()));
             ModuleHost.start();
+            // The library's widget modules (the start page's futures list among them), as the
+            // other products' starts register them.
+            WidgetPluginService.Start(WeldalioContextHelper.WeldalioContext);
             ModuleHost.RunProduct(application, ProductTypeName);
         }
     }

@@ -1,6 +1,8 @@
+using System;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using Weldalio.Core;
+using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.Sdk
 {
@@ -74,5 +76,32 @@ namespace Weldalio.Sdk
         /// The selected chart tab and its period, as a sub-page hands it on to the next one.
         /// </summary>
         ChartInfo chart_info { get; set; }
+
+        /// <summary>
+        /// Whether the intraday, candle or tick chart is the one shown (the quotation page asks
+        /// before it steps periods or records the page's period).
+        /// </summary>
+        bool TrendVisibility { get; }
+
+        bool CandleVisibility { get; }
+
+        bool TickVisibility { get; }
+
+        /// <summary>
+        /// The candle chart's period holder.
+        /// </summary>
+        IPeriodSettable get_period_settable();
+
+        /// <summary>
+        /// Shows the given period and its tab button (the pack name, when given, is the
+        /// multi-chart cells' indicator to show with it).
+        /// </summary>
+        void change_period_and_button(Period period, string pack_name);
+
+        /// <summary>
+        /// Moves the candle chart's time axis to the given time (stepping to the next or previous
+        /// candle first when the cross line moves).
+        /// </summary>
+        void get_datetime(DateTime datetime, bool is_page_up_or_down, bool is_move_cross);
     }
 }
