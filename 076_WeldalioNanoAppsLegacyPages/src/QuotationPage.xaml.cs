@@ -337,7 +337,7 @@ namespace Weldalio.NanoApps.LegacyPages
             Loaded -= HandleLoadedAfterActiveF10;
             // Focus goes to the first focusable control under the root layout so the side panel
             // selection is not affected by where focus was left.
-            var focusedTo = (RootLayouter as DependencyObject).FindFocusableControl();
+            var focusedTo = Weldalio.Sdk.Util.VirtualTreeHelpers.FindFocusableControl(RootLayouter);
             if (focusedTo != null)
             {
                 focusedTo.Focus();
@@ -729,25 +729,25 @@ namespace Weldalio.NanoApps.LegacyPages
             }
 
             QuotationSubPage q = SubPage;
-            if (e.IsKeyPack(Key.D4, ModifierKeys.Control) || e.IsKeyPack(Key.NumPad4, ModifierKeys.Control))
+            if (Weldalio.UI.Controls.KeyEventArgsExtension.IsKeyPack(e, Key.D4, ModifierKeys.Control) || Weldalio.UI.Controls.KeyEventArgsExtension.IsKeyPack(e, Key.NumPad4, ModifierKeys.Control))
             {
                 this.multi_stock_row_count = 2;
                 goto_multi_stock_page();
                 e.Handled = true;
             }
-            else if (e.IsKeyPack(Key.D9, ModifierKeys.Control) || e.IsKeyPack(Key.NumPad9, ModifierKeys.Control))
+            else if (Weldalio.UI.Controls.KeyEventArgsExtension.IsKeyPack(e, Key.D9, ModifierKeys.Control) || Weldalio.UI.Controls.KeyEventArgsExtension.IsKeyPack(e, Key.NumPad9, ModifierKeys.Control))
             {
                 this.multi_stock_row_count = 3;
                 goto_multi_stock_page();
                 e.Handled = true;
             }
-            else if (e.IsKeyPack(Key.D6, ModifierKeys.Control) || e.IsKeyPack(Key.NumPad6, ModifierKeys.Control))
+            else if (Weldalio.UI.Controls.KeyEventArgsExtension.IsKeyPack(e, Key.D6, ModifierKeys.Control) || Weldalio.UI.Controls.KeyEventArgsExtension.IsKeyPack(e, Key.NumPad6, ModifierKeys.Control))
             {
                 this.multi_stock_row_count = 4;
                 goto_multi_stock_page();
                 e.Handled = true;
             }
-            else if (e.IsKeyPack(Key.R, ModifierKeys.Control))
+            else if (Weldalio.UI.Controls.KeyEventArgsExtension.IsKeyPack(e, Key.R, ModifierKeys.Control))
             {
 
                 WeldalioBratenor.Current.SendActionNew(25218, new BratenorKeyInput()
@@ -763,7 +763,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 window.Loaded -= set_belongs_header;
                 window.Loaded += set_belongs_header;
             }
-            else if (e.IsKeyPackSpecialAlt(Key.Q, ModifierKeys.Alt))
+            else if (Weldalio.UI.Controls.KeyEventArgsExtension.IsKeyPackSpecialAlt(e, Key.Q, ModifierKeys.Alt))
             {
                 WeldalioBratenor.Current.SendActionNew(25217, new BratenorKeyInput()
                 {
@@ -772,7 +772,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 }, WeldalioBratenor.NoneMouse, "个股", "图表", "右键菜单", "股市便签");
                 ShowStickyWindow();
             }
-            else if (e.Key.IsOneOf(Key.F5, Key.Enter))
+            else if (Weldalio.UI.Controls.KeyExtension.IsOneOf(e.Key, Key.F5, Key.Enter))
             {
                 q.change_page(e.Key == Key.F5 ? "F5" : "Enter");
                 e.Handled = true;
@@ -788,7 +788,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 // sub-page handler.
                 return;
             }
-            else if (e.IsKeyPack(Key.F8, ModifierKeys.Control))
+            else if (Weldalio.UI.Controls.KeyEventArgsExtension.IsKeyPack(e, Key.F8, ModifierKeys.Control))
             {
                 change_to_next_period(false);
             }
@@ -1040,7 +1040,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 //获取回包
                 var list = await china_hongkong_compare_data.instance.stock_list;
                 list = china_hongkong_compare_data.instance.get_hk_security_list(list);
-                QuoteField c_sortid = pre_args.sort_id;
+                QuoteField c_sortid = (QuoteField)pre_args.sort_id;
                 // Negative field ids mark the Hong Kong side of the comparison; the negated latest
                 // id maps to latest, and any other negative id maps to rise percentage.
                 c_sortid = (c_sortid.FieldID == (uint)0 - (uint)QuoteFields.latest.FieldID) ?
@@ -1175,7 +1175,7 @@ namespace Weldalio.NanoApps.LegacyPages
         /// </summary>
         public void ChangePage(Security code, string PageName)
         {
-            if (XiaDanHelper.GetFirstHandle("Xiadan").ToInt32() != -1)
+            if (XiaDanHelper.GetFirstHandle("Xiadan") != -1)
             {
                 base.Dispatcher.BeginInvoke(new Action<Security, string>(NotifyXiadanChanged), new object[] { code, PageName });
             }
