@@ -58,6 +58,9 @@ namespace Product.B2B
             if (name == PageNames.GlobalMarketPage) return new GlobalMarketPage();
             if (name == PageNames.ExpandPage) return new ExpandPage();
             if (name == PageNames.DiscoveryPage) return new DiscoveryPage();
+            if (name == PageNames.UsaPage) return new UsaPage();
+            if (name == PageNames.EtfZonePage) return factory.CreateEtfZonePageInstance();
+            if (name == PageNames.BusinessPage) return factory.CreateBusinessPageInstance();
             return ModuleHost.CreateObject(name) as FrameworkElement;
         }
     }
