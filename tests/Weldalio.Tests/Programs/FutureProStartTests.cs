@@ -31,6 +31,14 @@ namespace Weldalio.Tests.Programs
         }
 
         [Fact]
+        public void TheWidgetModulesStartFindsTheMarkManagementConfig()
+        {
+            // WidgetPluginService.Start (the FuturePro, B2B and Voyager starts) hands MarkHelper this
+            // embedded config before any window opens; a missing resource would end the start there.
+            Assert.NotNull(WeldalioMarkHelper.GetManagementWindowConfig());
+        }
+
+        [Fact]
         public void ThePrimaryWindowsChartLayoutIsRead()
         {
             IAuthToken before = NewProtocol.CurrentToken;
