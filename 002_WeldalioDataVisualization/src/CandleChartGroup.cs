@@ -1187,6 +1187,16 @@ namespace Weldalio.DataVisualization
         }
 
         /// <summary>
+        /// The indicator manager: the group asks the chart functions registered for
+        /// OpenIndicatorManageWin to open it for the shown security's page at the given tab.
+        /// </summary>
+        public void ShowFuncEditor(object sender, string type, Action onWindowClosed)
+        {
+            RaiseNotifyCustomizedEvent(EventType.OpenIndicatorManageWin,
+                new IndicatorManageArgs(this, FutureHelper.GetPageNameBySecury(Security), type) { OnWindowClosed = onWindowClosed });
+        }
+
+        /// <summary>
         /// The group's script indicators run in the editor's test mode.
         /// </summary>
         public void SetTestMode()

@@ -74,6 +74,8 @@ namespace Weldalio.Sdk
         Simple = Normal,
         Description = Normal,
         // 046's block manager's save-or-not question: the normal box, as YesNo (Ruling 3).
-        Confirm = Normal
+        Confirm = Normal,
+        // 063's indicator manager's notice box (CommonPackName.MakeNotifyBox): the normal box (Ruling 3).
+        Error = Normal
     }
 }
