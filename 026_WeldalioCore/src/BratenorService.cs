@@ -23,6 +23,23 @@ namespace Weldalio.Core
             await Weldalio.Core.DataCenter.Current.PushBratenor(value, rightnow);
         }
 
+        /// <summary>
+        /// The sign-in pack that a quote session sends first: the signed-in user's login body (the token's
+        /// auth pack bytes) behind a plain pack head, as the main session's client sends it; empty before
+        /// a login.
+        /// </summary>
+        public byte[] GetAuthString()
+        {
+            var token = Weldalio.Sdk.NewProtocol.CurrentToken;
+            if (token == null)
+            {
+                return new byte[0];
+            }
+            var pack = new Weldalio.Core.Protocols.BinaryPack();
+            pack.FillBody(token.GetAuthPackBytes(token));
+            return pack.FullBytes;
+        }
+
         /// <summary>The main session's server time (the local time before a login), in Unix seconds.</summary>
         public long GetServerTime()
         {

@@ -8,6 +8,8 @@ using System.Threading.Tasks;
 using Weldalio.New.Internals;
 using Weldalio;
 using Weldalio.Sdk;
+using Weldalio.Core;
+using Weldalio.Common;
 
 
 namespace Weldalio.New
@@ -215,7 +217,7 @@ namespace Weldalio.New
             get {
                 ResponseType res_type = pack.GetResponseType();
                 switch (res_type) {
-                    case ResponseType.CheckAuth:
+                    case ResponseType.Auth:
                         return InstanceIDProvider.ConstAuthID();                       
                     case ResponseType.Normal:
                         return Convert.ToUInt32(ResponseInfo["instid"]);                                         
@@ -353,7 +355,7 @@ namespace Weldalio.New
         /// ask for a whole market. Codes are joined through their ToString, for example
         /// "&lt;OldID&gt;(A,B)".
         /// </summary>
-        public async Task RequestSuperCash(Weldalio.Sdk.Market market, IEnumerable<Code> codes, int LowerLimit, RespondedEventHandler handler)
+        public async Task RequestSuperCash(Market market, IEnumerable<Code> codes, int LowerLimit, RespondedEventHandler handler)
         {
             var param_map = new Dictionary<string, string>() {
                 { "codelist", string.Format("{0}({1})", market.Info.OldID, string.Join(",", codes.Select(code => code))) },
@@ -397,7 +399,7 @@ namespace Weldalio.New
         /// </summary>
         private void _DispatchToRelativeHandler(Weldalio.New.Internals.PackClient.PackReceivedEventArgs e) {            
             var decoded_pack = new DecodedPackV3(e.RspPack);//将响应包解包成为decoded_pack
-            if (decoded_pack.pack.GetResponseType() == ResponseType.CheckAuth) {
+            if (decoded_pack.pack.GetResponseType() == ResponseType.Auth) {
                 AuthResponseData auth_response_info = new AuthResponseData();               
                 // NUL separators become line breaks so that the parser, which splits on '\r' and
                 // '\n', sees one pair per line.

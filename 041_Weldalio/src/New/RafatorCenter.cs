@@ -1,6 +1,7 @@
 using Weldalio;
 using Weldalio.Sdk;
 using Weldalio.Core;
+using Weldalio.Common;
 using System.Threading;
 using System;
 using System.Threading.Tasks;
@@ -63,7 +64,7 @@ namespace Weldalio.New
             return true;
         }
 
-        private Weldalio.Sdk.ServerInfo cur_sever = null;
+        private Weldalio.Sdk.ServerInfo cur_sever;
         
         /// <summary>
         /// DNS results come first, then two fixed fallback hosts unless DNS already returned them,
@@ -177,17 +178,17 @@ namespace Weldalio.New
             {
                 return;
             }
-            List<Sdk.Code> code_list_ushas = new List<Code>();   
+            List<Code> code_list_ushas = new List<Code>();   
             EventWaitHandle event_wait_handle = new EventWaitHandle(false, EventResetMode.ManualReset);
-            this.session_v3.RequestSuperCash(new Market("USHA"), code_list_ushas, limit_money, new RespondedEventHandler((RespondedEventArgs e) => {                
+            this.session_v3.RequestSuperCash(Market.Parse("USHA"), code_list_ushas, limit_money, new RespondedEventHandler((RespondedEventArgs e) => {                
                 reply(e.DataSetsToString_WithCode(), true);
                 event_wait_handle.Set();
             })).GetAwaiter().GetResult();
 
 
             EventWaitHandle event_wait_handle_1 = new EventWaitHandle(false, EventResetMode.ManualReset);
-            List<Sdk.Code> code_list_uszas = new List<Code>();
-            this.session_v3.RequestSuperCash(new Market("USZA"), code_list_uszas, limit_money, new RespondedEventHandler((RespondedEventArgs e1) => {
+            List<Code> code_list_uszas = new List<Code>();
+            this.session_v3.RequestSuperCash(Market.Parse("USZA"), code_list_uszas, limit_money, new RespondedEventHandler((RespondedEventArgs e1) => {
                 reply(e1.DataSetsToString_WithCode(), false);
                 event_wait_handle_1.Set();
             })).GetAwaiter().GetResult();
@@ -199,10 +200,10 @@ namespace Weldalio.New
             {
                 return;
             }
-            List<Sdk.Code> code_list = new List<Code>();
-            code_list.Add(sec.code);
+            List<Code> code_list = new List<Code>();
+            code_list.Add(sec.Code);
             EventWaitHandle event_wait_handle = new EventWaitHandle(false, EventResetMode.ManualReset);
-            this.session_v3.RequestSuperCash(sec.market, code_list, limit_money, new RespondedEventHandler((RespondedEventArgs e) => {
+            this.session_v3.RequestSuperCash(sec.Market, code_list, limit_money, new RespondedEventHandler((RespondedEventArgs e) => {
                 // A data part of 4 bytes or fewer holds at most one length prefix, so an empty
                 // dictionary is passed on without decoding.
                 if (e.decoded_pack.DataLength <= 4)

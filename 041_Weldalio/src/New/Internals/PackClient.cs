@@ -130,7 +130,7 @@ namespace Weldalio.New.Internals
                         }
                         catch (Exception err)
                         {
-                            Weldalio.Sdk.RuntimeMonitor.Current.OutPutLogger( "解析包时，发生了意外" + err.Message);
+                            Weldalio.Common.RuntimeMonitor.Current.OutPutLogger( "解析包时，发生了意外" + err.Message);
                         }
                     }
                    
@@ -139,7 +139,7 @@ namespace Weldalio.New.Internals
             }
             catch (Exception)
             {
-                Sdk.RuntimeMonitor.Current.OutPutLogger("TCP startloop 崩啦");
+                Weldalio.Common.RuntimeMonitor.Current.OutPutLogger("TCP startloop 崩啦");
             }
         }
 
@@ -188,7 +188,7 @@ namespace Weldalio.New.Internals
            // the buffer.
            await tcp_client.GetStream().WriteAsync(req_pack.FullBytes, 0, req_pack.FullBytes.Length);
             req_pack.SentTime = DateTime.Now;
-            RuntimeMonitor.Current.OutPutLogger("send a pack");
+            Weldalio.Common.RuntimeMonitor.Current.OutPutLogger("send a pack");
             
 
         }
@@ -199,7 +199,7 @@ namespace Weldalio.New.Internals
         {
             // The raw overload writes the whole array and records no send time.
             await tcp_client.GetStream().WriteAsync(req_pack, 0, req_pack.Length);
-            RuntimeMonitor.Current.OutPutLogger("send a pack");
+            Weldalio.Common.RuntimeMonitor.Current.OutPutLogger("send a pack");
 
         }
     }

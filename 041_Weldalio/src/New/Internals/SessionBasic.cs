@@ -254,7 +254,7 @@ namespace Weldalio.New.Internals
             MID_Length += 2;
 
 
-            var client_version = "weldalio_" + Misc.application.get_version();
+            var client_version = "weldalio_" + Weldalio.Sdk.Misc.application.get_version();
             var UserName = DataService.Current.auth_info.UserName;
             string VerifyType = "4";
             var part2 = String.Format("{0}={1}\n{2}={3}\n{4}={5}\n{6}=",

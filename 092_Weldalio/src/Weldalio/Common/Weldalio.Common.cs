@@ -193,6 +193,14 @@ namespace Weldalio.Common
         /// </summary>
         public bool IsSuperUsers() => InnerUser.IsInner();
 
+        /// <summary>
+        /// A line of the monitor's output: a debug line of the quote log, written while the log is on.
+        /// </summary>
+        public void OutPutLogger(string content)
+        {
+            LogHelper.Quote.LogDebug(content);
+        }
+
         public void PowerOn(LayoutWindow window)
         {
             if (window != null)
