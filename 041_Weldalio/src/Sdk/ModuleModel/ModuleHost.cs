@@ -209,7 +209,18 @@ namespace Weldalio.Sdk.ModuleModel
         {
             Product = product;
             Jalsavan.Sdk.AppService.RegisterService(new Weldalio.Core.BratenorService());
+            Weldalio.Core.DataCenter.Current.LoginSuccessed += StartBigDealSessionOnce;
             application.Run(product.CreateMainWindow());
+        }
+
+        /// <summary>
+        /// RafatorCenter's big-deal session signs in with the signed-in user's pack (BratenorService's), so
+        /// it starts at the main session's first sign-in.
+        /// </summary>
+        private static void StartBigDealSessionOnce(string[] server_tags)
+        {
+            Weldalio.Core.DataCenter.Current.LoginSuccessed -= StartBigDealSessionOnce;
+            Weldalio.New.RafatorCenter.Current.Start();
         }
 
         /// <summary>
