@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.Core.Helpers;
 using Weldalio.Core.Protocols;
+using Weldalio.Core.Common.Extensions;
 
 #endregion
 
@@ -40,7 +41,7 @@ namespace Weldalio.Plugins
             // logged. A success status with missing data also returns null.
             if (!string.IsNullOrEmpty(jsonString))
             {
-                var convertedModel = jsonString.NewDeserializeObjectByString<StockRankData>();
+                var convertedModel = JsonHelper.NewDeserializeObjectByString<StockRankData>(jsonString);
                 if (convertedModel != null)
                 {
                     if (convertedModel.StatusCode == 0)
@@ -84,7 +85,7 @@ namespace Weldalio.Plugins
             string jsonString = await Globals.HttpGetStringAsync(queryUrl, false);
             if (!string.IsNullOrEmpty(jsonString))
             {
-                var convertedModel = jsonString.NewDeserializeObjectByString<AllStockRankData>();
+                var convertedModel = JsonHelper.NewDeserializeObjectByString<AllStockRankData>(jsonString);
                 if (convertedModel != null)
                 {
                     if (convertedModel.StatusCode == 0)
