@@ -106,5 +106,7 @@ namespace Weldalio.DataVisualization.Interface
         OverIndicatorTitleManager = OverIndicatorTitle,
         // 063's trend playback component names its component so.
         TrendLiveDataPlayback = TrendPlayback,
+        // 092's FuncComponentConfigManager names the trade-points component (BTSpoints, which the trade-mark menu item shows) so.
+        TradeMark = BTSpoints,
     }
 }

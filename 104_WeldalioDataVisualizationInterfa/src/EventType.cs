@@ -711,5 +711,7 @@ namespace Weldalio.DataVisualization.Interface
         AuctionSettingChanged = AuctionSet,
         // 063's TrendPlaybackComponent tells the chart the playback time (TrendPlaybackTimeEventArgs) under this name.
         TrendLiveDataPlaybackUpdateTime = TrendPlaybackTimeChanged,
+        // 108's SuperTraderPage tells its chart the auction mode (AuctionSetArgs) under this name; the super-trade chart group reads it as TrendAuctionChanged.
+        SetAuctionMode = TrendAuctionChanged,
     }
 }

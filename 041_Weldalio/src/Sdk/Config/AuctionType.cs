@@ -31,5 +31,8 @@ namespace Weldalio.Sdk.Config
         disable = Hidden,
         // The super-trade pack's name for the auction shown (wave 15).
         Open = Visable,
+        // The super-trader page's names: the auction only (shown) or the whole day without it (hidden), as its IsShowAution says.
+        JustAuction = Visable,
+        AllDay = Hidden,
     }
 }

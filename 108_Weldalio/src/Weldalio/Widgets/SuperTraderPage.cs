@@ -296,8 +296,8 @@ namespace Weldalio.Widgets
             (_bidRankWidget as ISetFields).SetFields("AllSell");
             _bidRankWidget.BorderThickness = new Thickness(0, 0, 1, 0);
 
-            1.LoopAction(() => grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(100, GridUnitType.Star) }));
-            2.LoopAction(() => grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(50, GridUnitType.Star) }));
+            Helpers.LoopAction(1, () => grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(100, GridUnitType.Star) }));
+            Helpers.LoopAction(2, () => grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(50, GridUnitType.Star) }));
             grid.Children.Add(_bidRankWidget);
 
             _askRankWidget = ModuleHost.CreateWidget(WidgetKeys.BidAskRankBoard);
