@@ -17,6 +17,7 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Windows.Threading;
 using Weldalio.UI.Controls;
+using CodeListItem = Weldalio.Core.CodeListItem;
 
 
 

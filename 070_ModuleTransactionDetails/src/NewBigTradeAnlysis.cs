@@ -87,7 +87,7 @@ namespace Module.TransactionDetails
         private Label HuaCodeTipLabel;
         private WeldalioIcon about;
         private Button menu_button;
-        public ModuleModel.ViewableModule _ParentModule;
+        public ViewableModule _ParentModule;
         private SortedList<double, data_struct> dic_index_to_price_volume = new SortedList<double, data_struct>();
         private long newest_datetime;
         private every_trade_struct[] list_every_trade = new every_trade_struct[5];
@@ -141,6 +141,6 @@ namespace Module.TransactionDetails
         private System.Windows.Controls.TextBlock tb_btn;
         private string str_date;
         private double cb_money;
-        public event OnSuperCashMarketReply market_cash_reply;
+        public event Weldalio.New.RafatorCenter.OnSuperCashMarketReply market_cash_reply;
     }
 }

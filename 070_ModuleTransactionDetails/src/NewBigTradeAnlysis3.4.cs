@@ -8,7 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Markup;
 using System.Dynamic;
-using WeldalioWebBrowser;
 using Newtonsoft.Json.Linq;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Misc;
