@@ -239,11 +239,11 @@ namespace Weldalio.NanoApps.LegacyPages
                         {
                             if (visible)
                             {
-                                item.Value.bottom_layouter.GetFirstVisualChild<WidgetContainer>().ShowTabContentLayout(true);  //显示下方的layout
+                                item.Value.bottom_layouter.GetFirstVisualChild<WidgetContainer>().SetCollapsed(false);  //显示下方的layout
                             }
                             else
                             {
-                                item.Value.bottom_layouter.GetFirstVisualChild<WidgetContainer>().HideTabContetnLayout();
+                                item.Value.bottom_layouter.GetFirstVisualChild<WidgetContainer>().SetCollapsed(true);
 
                             }
                         }
