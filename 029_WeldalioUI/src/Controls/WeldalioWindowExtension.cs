@@ -25,5 +25,18 @@ namespace Weldalio.UI.Controls
         {
             window.EnableEscapeQuit();
         }
+
+        /// <summary>
+        /// The status bars' search button: opens the window's keyboard elf (a full window's code
+        /// search pop-up) and runs the keyboard_elf_popup command, which the elf widget answers by
+        /// focusing its input box and listing its history. A window without one shows nothing.
+        /// </summary>
+        public static void PopupKeyboardElf(Window window)
+        {
+            if (!(window is WeldalioFullWindow full_window) || full_window.keyboard_elf_popup == null)
+                return;
+            full_window.keyboard_elf_popup.IsOpen = true;
+            Weldalio.Sdk.ConsoleCommands.keyboard_elf_popup.command.Execute(null, full_window);
+        }
     }
 }

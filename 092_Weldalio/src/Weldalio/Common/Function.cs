@@ -8,6 +8,8 @@ namespace Weldalio.Common
         Ad,
         Quit,
         // Named by AdRequester (the operation slot's click) and held by no file: next free.
-        Live
+        Live,
+        // The B2B status bar's ad link (next free).
+        WeldalioB2b
     }
 }

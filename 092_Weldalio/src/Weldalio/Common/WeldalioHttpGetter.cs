@@ -18,7 +18,9 @@ namespace Weldalio.Common
 
     public enum ParamName
     {
-        URLTEXT
+        URLTEXT,
+        // The B2B status bar hands its ad link's text under this name (next free).
+        Title
     }
 
     public enum AnalysisType

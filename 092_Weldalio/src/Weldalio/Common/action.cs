@@ -7,6 +7,8 @@ namespace Weldalio.Common
         /// </summary>
         openUrl,
         switchPage,
-        nothing
+        nothing,
+        // The B2B status bar's ad links open their address (Ruling 3: the URL action under that name).
+        url = openUrl
     }
 }
