@@ -50,6 +50,8 @@ namespace Weldalio.Plugins
         /// <summary>True while the newest trades are shown, so that pushes move the board on.</summary>
         private bool _followLast = true;
         private bool _isRequestingMore;
+        /// <summary>True once a request for earlier trades came back empty: the day's first trade is cached.</summary>
+        private bool _historyEnded;
 
         public override bool isLogicSealMember { get; set; } = true;
 
@@ -113,6 +115,7 @@ namespace Weldalio.Plugins
             _pushJobs.Clear();
             _cache.Clear();
             _isRequestingMore = false;
+            _historyEnded = false;
             Redraw();
         }
 
@@ -203,7 +206,7 @@ namespace Weldalio.Plugins
         /// </summary>
         private async void RequestEarlierTrades(int scrollCount)
         {
-            if (_isRequestingMore || _cache.Empty())
+            if (_isRequestingMore || _historyEnded || _cache.Empty())
             {
                 return;
             }
@@ -216,7 +219,9 @@ namespace Weldalio.Plugins
             {
                 return;
             }
-            _cache.OnCacheReplyFullData(new TransactionDetailReplyData(response) { code = security }, scrollCount);
+            var reply = new TransactionDetailReplyData(response) { code = security };
+            _historyEnded = reply.data.Count == 0;
+            _cache.OnCacheReplyFullData(reply, scrollCount);
         }
 
         /// <summary>
@@ -267,6 +272,11 @@ namespace Weldalio.Plugins
                 : _cache.OnGetByPos(_firstIndex, _firstIndex + _adapter.Count - 1);
             _firstIndex = data.CacheIndex;
             var rows = data.valuelist.Select(v => v.Item2).ToList();
+            if (_followLast && rows.Count < _adapter.Count)
+            {
+                // A board larger than what the first request brought fills up with earlier trades.
+                RequestEarlierTrades(0);
+            }
 
             var tableItems = new List<TradeDetailBaseItem>();
             var layerItems = new List<TradeDetailBaseItem>();
