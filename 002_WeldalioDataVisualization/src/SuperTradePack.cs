@@ -329,7 +329,7 @@ namespace Weldalio.DataVisualization
 
         internal bool IsMultipleTrend()
         {
-            if (DataHandler.BaseXAxisHandler is SuperTradeXAxisHandler handler)
+            if (DataHandler.BaseXAxisHandler is TrendXAxisHandler handler)
             {
                 return handler.IsMultipleTrend;
             }
@@ -758,7 +758,7 @@ namespace Weldalio.DataVisualization
             _auctionMaPolyLinePlotter.listParameter.Clear();
             _auctionCloseTrendPolyLinePlotter.listParameter.Clear();
 
-            (_DataHandler.BaseXAxisHandler as SuperTradeXAxisHandler).FuturesMultipleTrendTimeIndex.Clear();
+            (_DataHandler.BaseXAxisHandler as TrendXAxisHandler).FuturesMultipleTrendTimeIndex.Clear();
             _DataHandler.ClearMultipleTrendAndMaData();
         }
 
