@@ -8,6 +8,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
+using Weldalio.Table;
 using Weldalio.UI;
 
 namespace Weldalio.DataVisualization
@@ -259,8 +260,8 @@ namespace Weldalio.DataVisualization
 
         private async Task DoRequest()
         {
-            var rsp_v2_historyTrend = await NewProtocol.DataCenter.RequestTradeHistoryV2(security, pre_request_fields: pre_request_fields,
-                       safetyzone: "49ge" + Weldalio.Sdk.BigTransactionThresholdSetting.SingletonThresholdSetting.GetThresholdValue());
+            var rsp_v2_historyTrend = await NewProtocol.DataCenter.RequestTradeHistoryV2(security, 0, 0, pre_request_fields, null, true,
+                       "49ge" + Weldalio.Sdk.BigTransactionThresholdSetting.SingletonThresholdSetting.GetThresholdValue());
 
             TradeHistoryReplyData replyData = await Task.Run(() => new TradeHistoryReplyData(rsp_v2_historyTrend));
             // The await can finish after the security has changed. A reply for another code is
@@ -344,7 +345,7 @@ namespace Weldalio.DataVisualization
             // Ends the previous subscription so pushes are not counted twice.
             pushJob?.Stop(); //清除上一个订阅任务
             pushJob.Clear();
-            var job = NewProtocol.DataCenter.SubscribeTradeHistoryV2(security, pre_request_fields: pre_request_fields);
+            var job = NewProtocol.DataCenter.SubscribeTradeHistoryV2(security, pre_request_fields);
             if (job != null)
             {
                 pushJob.Add(job);
