@@ -93,5 +93,7 @@ namespace Weldalio.UI.Attach
         // The danmaku's names for a sent and a failed comment.
         Ok = Success,
         Error = Failure,
+        // 063's indicator lists' name for the plain prompt icon.
+        Prompt = CommonTip,
     }
 }

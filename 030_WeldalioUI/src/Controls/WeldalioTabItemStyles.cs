@@ -23,6 +23,16 @@ namespace Weldalio.UI.Controls
         /// <summary>
         /// 首页风格选项卡（next free value, the stock warn window's condition tabs）
         /// </summary>
-        StockHomeTab
+        StockHomeTab,
+
+        /// <summary>
+        /// 063's indicator lists' name for the line-top style
+        /// </summary>
+        LineTop = LineTopTabItem,
+
+        /// <summary>
+        /// 表头下划线选项卡（next free value, 063's my-creation tabs）
+        /// </summary>
+        HeaderUnderline = 4
     }
 }

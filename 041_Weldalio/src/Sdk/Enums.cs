@@ -157,6 +157,10 @@ namespace Weldalio.Sdk
         // 079's bid/ask board's records of a click on its menu, its lists and its amount switch (Ruling 3: the action of a click).
         Feature = action,
         java = action,
+        // 063's indicator manager's record of an indicator added to a list, sent with no device and no input: no burying kind (Ruling 3).
+        Off = None,
+        // 063's indicator lists' record of a click on a tab or an install button (Ruling 3: the action of a click).
+        Manual = action,
     }
 
     public enum BratenorInputDevice
@@ -193,6 +197,8 @@ namespace Weldalio.Sdk
         Input = mouse,
         // The indicator manager's name for a device it does not name (as Others) (Ruling 3).
         Other = none,
+        OtherInput = none,
+        NoneDevice = none,
         // The user centre's name for its buttons: the mouse (Ruling 3).
         ClickButton = mouse,
         // The title bar's device for actions the program starts itself (Ruling 3: next free number).
@@ -250,6 +256,8 @@ namespace Weldalio.Sdk
         button = click,
         Click = click,
         ByClick = click,
+        // 063's my-creation list's name for a click (Ruling 3).
+        UserClick = click,
         // The chart group's names (Ruling 3): a click, no input, a right click (next free).
         Mouse = click,
         Left = click,

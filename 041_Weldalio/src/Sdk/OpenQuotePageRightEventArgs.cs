@@ -24,6 +24,8 @@ namespace Weldalio.Sdk
             OpenQuotePageRight = Open,
             IndicatorEditor = Open,
             ADD_INDICATOR = Open,
+            // 063's indicator lists open a Pine Script indicator there to edit it: the right page opens on it, as Open (issue 26 wave 17).
+            Edit = Open,
         }
     }
 }

@@ -77,6 +77,17 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// A paid sub-chart indicator: one that the Level-2 list of sub-chart indicators holds and the
+        /// Level-1 list does not, since it is drawn from the paid Level-2 data (063's combination cards
+        /// mark such indicators).
+        /// </summary>
+        public bool IsCharge(string key)
+        {
+            return Weldalio.DataVisualization.Component.CommonPackName.Level2ListMelvinexPackname.Contains(key)
+                && !Weldalio.DataVisualization.Component.CommonPackName.Level1ListMelvinexPackname.Contains(key);
+        }
+
+        /// <summary>
         /// Keeps a page's indicators: in the table, and as the "Candle" entry of the page's section
         /// in the signed-in user's index_show.ini, which IndicatorConfigManager reads back.
         /// </summary>

@@ -1,3 +1,5 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
+using Weldalio.Widgets;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Tip;

@@ -599,12 +599,12 @@ namespace Weldalio.DataVisualization.Component
         {
             // System functions only. Names are stored as given, and entries with an empty name are
             // skipped.
-            var list = IndicatorFileManager.GetSystemFunInfoList();//取出函数库
+            var list = Weldalio.Sdk.IndicatorFileManager.GetSystemFunInfoList();//取出函数库
             foreach (var fun in list)                              //循环函数库每一个函数
             {
                 if (string.IsNullOrEmpty(fun.Name)) continue;
                 var funData = new MyCompletionData(fun.Name, 0, fun.Category, fun.ShortDefine, fun.IsBracketFunction);
-                funData.Description = IndicatorFileManager.GetComposedFullDesp(fun);
+                funData.Description = Weldalio.Sdk.IndicatorFileManager.GetComposedFullDesp(fun);
                 // Indexer assignment, so a duplicate name replaces the earlier entry instead of
                 // throwing.
                 _completionDataDictionary[fun.Name] = funData;

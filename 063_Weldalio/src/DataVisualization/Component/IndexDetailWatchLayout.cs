@@ -1,3 +1,5 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
+using Weldalio.Widgets;
 using System;
 using Weldalio.UI;
 using System.Collections.Generic;

@@ -1,5 +1,6 @@
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
+using NotifyType = Weldalio.Sdk.NotifyType;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Microsoft.Xaml.Behaviors;
@@ -130,7 +131,9 @@ namespace Weldalio.DataVisualization.Component
             TextBlock titleTextBlock = new TextBlock()
             {
                 Margin = new Thickness(8, 0, 0, 0)
-            }.set_ui_text("IndicatorCombination.Main.Tips").SetForegroundKey(BrushKeys.C2).SetFontSizeKey(FontKeys.Smaller);
+            };
+            titleTextBlock.set_ui_text("IndicatorCombination.Main.Tips");
+            titleTextBlock.SetForegroundKey(BrushKeys.C2).SetFontSizeKey(FontKeys.Smaller);
             WeldalioIcon linkIcon = new WeldalioIcon("DrawingGroup.Image") { Width = 12, Height = 12 };
             linkIcon.PreviewMouseLeftButtonDown += LinkIcon_PreviewMouseLeftButtonDown;
 
@@ -153,9 +156,12 @@ namespace Weldalio.DataVisualization.Component
             TransparentButton transparentButton = new TransparentButton
             {
                 VerticalAlignment = VerticalAlignment.Center,
-            }.set_ui_text("Common.ResetDefault").SetFontSizeKey(FontKeys.Smaller);
+            };
+            transparentButton.set_ui_text("Common.ResetDefault");
+            transparentButton.SetFontSizeKey(FontKeys.Smaller);
             transparentButton.PreviewMouseLeftButtonDown += ResetBtn_PreviewMouseLeftButtonDown;
-            CombinationCountTbk.SetForegroundKey(BrushKeys.C3).SetFontSizeKey(FontKeys.Smaller).VerticalAlignment = VerticalAlignment.Center;
+            CombinationCountTbk.SetForegroundKey(BrushKeys.C3).SetFontSizeKey(FontKeys.Smaller);
+            CombinationCountTbk.VerticalAlignment = VerticalAlignment.Center;
             dockPanel.AddChild(AddButton, Dock.Left);
             dockPanel.AddChild(CombinationCountTbk, Dock.Left);
             dockPanel.AddChild(transparentButton, Dock.Right);

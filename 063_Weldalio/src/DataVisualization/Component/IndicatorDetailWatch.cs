@@ -94,7 +94,7 @@ namespace Weldalio.DataVisualization.Component
             WrapPanel tag_s = new WrapPanel() { Margin = new Thickness(8, 4, 0, 0) };
             foreach (string item in indexCard.Tags)
             {
-                Border border = Card.CreateBorder(item);
+                Border border = CardBaseClass.CreateBorder(item);
                 // The first tag gets no left margin, so the row lines up with the name above it.
                 // Each later tag is spaced 4 px from the previous one.
                 border.Margin = i == 0 ? new Thickness(0) : new Thickness(4, 0, 0, 0);
@@ -131,7 +131,7 @@ namespace Weldalio.DataVisualization.Component
                 if (IndicatorFileManager.DeleteIndex(Path.Combine(IndicatorFileManager.BaseDir, "users", Helpers.GetCurUserName(), "function", "candle", indexCard.index_name)))
                 {
                     TippBox.Show("Common.TipBox.UnInstallSuccessful", root);
-                    IndicatorFileHelper.XmlDeleter(Path.Combine(IndicatorFileManager.BaseDir, "users", Helpers.GetCurUserName(), "UserIndexConfig.xml"), Helpers.GetCurUserName(), indexCard.IndexId);
+                    IndexFileTools.XmlDeleter(Path.Combine(IndicatorFileManager.BaseDir, "users", Helpers.GetCurUserName(), "UserIndexConfig.xml"), Helpers.GetCurUserName(), indexCard.IndexId);
                     // The uninstall callback fires only when the files were actually deleted.
                     setUpHappended?.Invoke(new SetStruct() { IndexID = indexCard.IndexId, intallType = IntallType.Uninstall }, this, false);
                 }
@@ -139,7 +139,7 @@ namespace Weldalio.DataVisualization.Component
                 {
                     // The user's config entry is removed even when file deletion fails, so the
                     // indicator is no longer listed for the user.
-                    IndicatorFileHelper.XmlDeleter(Path.Combine(IndicatorFileManager.BaseDir, "users", Helpers.GetCurUserName(), "UserIndexConfig.xml"), Helpers.GetCurUserName(), indexCard.IndexId);//删除用户数据信息
+                    IndexFileTools.XmlDeleter(Path.Combine(IndicatorFileManager.BaseDir, "users", Helpers.GetCurUserName(), "UserIndexConfig.xml"), Helpers.GetCurUserName(), indexCard.IndexId);//删除用户数据信息
                 }
 
                 (sender as Button).Content = "安装";

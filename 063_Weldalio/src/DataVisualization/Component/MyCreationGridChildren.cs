@@ -1,10 +1,15 @@
+using IntallType = Weldalio.Widgets.IntallType;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
 using System;
 using System.Collections.Generic;
 using System.Text.Json;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using Weldalio.Api.Quotes.Coder;
 using Weldalio.Context;
 using Weldalio.ContextImpl;
 using Weldalio.Core;
@@ -54,7 +59,7 @@ namespace Weldalio.DataVisualization.Component
             }
         }
 
-        private void OnLanguageChanged(LanguageType lang_id)
+        private void OnLanguageChanged(string lang_id)
         {
             // Language changes may arrive off the UI thread. Rebuilding through the dispatcher
             // keeps the controls on the thread that owns them.

@@ -1,3 +1,9 @@
+using IntallType = Weldalio.Widgets.IntallType;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -213,7 +219,7 @@ namespace Weldalio.DataVisualization.Component
             if (_card.isSetup)
             {
                 var result = UpdateIndicator(_card, false);
-                if (result == IndicatorUpdateHelper.UpdateResult.SUCCESS)
+                if (result == IndicatorUpdateHelper.UpdateResult.Success)
                 {
                     _setUpHappended?.Invoke(new SetStruct
                     {
@@ -253,7 +259,7 @@ namespace Weldalio.DataVisualization.Component
 
                 // Any result other than SUCCESS, apart from the limit case above, shows a failure
                 // tip and leaves the star as it was.
-                if (result != IndicatorUpdateHelper.UpdateResult.SUCCESS)
+                if (result != IndicatorUpdateHelper.UpdateResult.Success)
                 {
 
                     TippBox.Show("", "安装" + Weldalio.Sdk.Common.DisplayUtils.ProcessIndexNameForDisplay(_card.index_name) + "指标失败", _root, System.Windows.Controls.Primitives.PlacementMode.Center, 2);

@@ -1,3 +1,8 @@
+using PageNames = Weldalio.Context.Misc.PageNames;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
@@ -88,7 +93,7 @@ public class RightWholeGridChildren : UserControl
     /// Rebuilds every tab so headers and texts pick up the new language. The old rows stay in
     /// _listItems and keep getting star refreshes.
     /// </summary>
-    private void OnLanguageChanged(UI.LanguageType lang_id)
+    private void OnLanguageChanged(string lang_id)
     {
         Application.Current.Dispatcher.BeginInvoke(() =>
         {
@@ -489,7 +494,7 @@ public class IndicatorListItem : Grid
                 // the new list.
                 IndicatorConfigManager.Instance.ClearCandleCache();
 
-                Tip.TippBox.Show("Common.TipBox.UnInstallSuccessful", _root, PlacementMode.Center, 2);
+                TippBox.Show("Common.TipBox.UnInstallSuccessful", _root, PlacementMode.Center, 2);
 
                 // 触发事件更新买卖点菜单列表
                 _setUpHappended?.Invoke(new SetStruct { IndexID = _card.IndexId, IndexName = _card.index_name, intallType = IntallType.Uninstall }, null, false);
@@ -518,7 +523,7 @@ public class IndicatorListItem : Grid
                     if (uploadResult == IndicatorUpdateHelper.UpdateResult.MainIndicatorLimitExceeded)
                     {
                         //主图超额
-                        Tip.TippBox.Show("Common.TipBox.MainReachMaxIndexNum", _root, PlacementMode.Center, 2);
+                        TippBox.Show("Common.TipBox.MainReachMaxIndexNum", _root, PlacementMode.Center, 2);
                         _setUpHappended?.Invoke(new SetStruct { IndexID = _card.IndexId, IndexName = _card.index_name, intallType = IntallType.Install }, null, false);
                         UpdateStar();
                         e.Handled = true;
@@ -527,7 +532,7 @@ public class IndicatorListItem : Grid
                     else if (uploadResult != IndicatorUpdateHelper.UpdateResult.Success)
                     {
 
-                        Tip.TippBox.Show("", "安装" + DisplayUtils.ProcessIndexNameForDisplay(_card.index_name) + "指标失败", _root, PlacementMode.Center, 2);
+                        TippBox.Show("", "安装" + DisplayUtils.ProcessIndexNameForDisplay(_card.index_name) + "指标失败", _root, PlacementMode.Center, 2);
                         UpdateStar();
                         e.Handled = true;
                         return;
@@ -548,7 +553,7 @@ public class IndicatorListItem : Grid
                     if (uploadResult == IndicatorUpdateHelper.UpdateResult.MainIndicatorLimitExceeded)
                     {
                         //主图超额
-                        Tip.TippBox.Show("Common.TipBox.MainReachMaxIndexNum", _root, PlacementMode.Center, 2);
+                        TippBox.Show("Common.TipBox.MainReachMaxIndexNum", _root, PlacementMode.Center, 2);
                         _setUpHappended?.Invoke(new SetStruct { IndexID = _card.IndexId, IndexName = _card.index_name, intallType = IntallType.Install }, null, false);
                         UpdateStar();
                         e.Handled = true;
@@ -557,7 +562,7 @@ public class IndicatorListItem : Grid
                     else if (uploadResult != IndicatorUpdateHelper.UpdateResult.Success)
                     {
 
-                        Tip.TippBox.Show("", "安装" + DisplayUtils.ProcessIndexNameForDisplay(_card.index_name) + "指标失败", _root, PlacementMode.Center, 2);
+                        TippBox.Show("", "安装" + DisplayUtils.ProcessIndexNameForDisplay(_card.index_name) + "指标失败", _root, PlacementMode.Center, 2);
                         UpdateStar();
                         e.Handled = true;
                         return;
@@ -571,7 +576,7 @@ public class IndicatorListItem : Grid
                 // 触发事件更新买卖点菜单列表
                 _setUpHappended?.Invoke(new SetStruct { IndexID = _card.IndexId, IndexName = _card.index_name, intallType = IntallType.Install }, null, false);
 
-                Tip.TippBox.Show("", "安装" + DisplayUtils.ProcessIndexNameForDisplay(_card.index_name) + "指标成功", _root, PlacementMode.Center, 2);
+                TippBox.Show("", "安装" + DisplayUtils.ProcessIndexNameForDisplay(_card.index_name) + "指标成功", _root, PlacementMode.Center, 2);
 
 
                 //bratenor

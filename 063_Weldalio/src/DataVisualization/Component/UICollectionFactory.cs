@@ -1,3 +1,4 @@
+using Weldalio.Widgets.Charting.IndexManager;
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Core.DataModel;

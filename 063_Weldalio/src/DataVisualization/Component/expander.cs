@@ -309,7 +309,7 @@ namespace Weldalio.DataVisualization.Component
             // never flagged or removed.
             if ((sender as ExpanderItem).IsFromIndexMarket)
             {
-                Sdk.Tip.TippBox.Show("Common.TipBox.UnInstallIndex", Application.Current.MainWindow, PlacementMode.Center, 1);
+                Sdk.TippBox.Show("Common.TipBox.UnInstallIndex", Application.Current.MainWindow, PlacementMode.Center, 1);
                 return;
             }
             var notify_box = CommonPackName.MakeNotifyBox("确定要删除选中的指标吗?\r\n删除之后不可恢复。", "Common.DialogDelete", "Common.DialogCancel");
