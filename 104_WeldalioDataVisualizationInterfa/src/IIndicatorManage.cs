@@ -12,5 +12,8 @@ namespace Weldalio.DataVisualization.Interface
         List<ToggleButton> AllMainToggleBtnList { get; }
 
         List<ToggleButton> AllDeputyToggleBtnList { get; }
+
+        /// <summary>Shows these indicators on the page's chart, in place of the ones it shows (the manager's restore of a default set).</summary>
+        void ReStoreDefaultIndicators(List<string> indicators, string pageName);
     }
 }

@@ -25,5 +25,8 @@ namespace Weldalio.Sdk
 
         /// <summary>Saved from the editor but not yet published: offered in no indicator list.</summary>
         public bool IsDraft { get; set; }
+
+        /// <summary>The script kind: "MyLanguage", "Strategy", "Pattern" or "PineScript" (the indicator manager lists each kind by it).</summary>
+        public string Type { get; set; }
     }
 }

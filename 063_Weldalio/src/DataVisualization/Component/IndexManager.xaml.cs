@@ -1,3 +1,7 @@
+using MyLanguageEditor = Weldalio.CompositeControl.MyLanguageEditor;
+using ManagerIndexType = Weldalio.Widgets.ManagerIndexType;
+using IntallType = Weldalio.Widgets.IntallType;
+using PageNames = Weldalio.Context.Misc.PageNames;
 using System;
 using System.Collections.Generic;
 using System.Collections.Concurrent;
@@ -106,16 +110,16 @@ namespace Weldalio.DataVisualization.Component
             viewer.Content = right_index_manager_panel;
 
             var rightGrid = new Grid();
-            GridExtension.AddRow(rightGrid, new GridLength(10, GridUnitType.Star));
-            GridExtension.AddRow(rightGrid, GridLength.Auto);
+            rightGrid.AddRow(new GridLength(10, GridUnitType.Star));
+            rightGrid.AddRow(GridLength.Auto);
             DockPanelExtension.AddChild(rightDock, rightGrid, Dock.Top);
             // The four content views share cell (0,0), and the tag handlers switch between them
             // through Visibility. Row 1 holds the save/cancel bar.
-            GridExtension.AddChild(rightGrid, viewer, 0, 0);
-            GridExtension.AddChild(rightGrid, right_whole_grid_dock, 0, 0);
-            GridExtension.AddChild(rightGrid, right_my_creation_dock, 0, 0);
-            GridExtension.AddChild(rightGrid, RightIndexCombination, 0, 0);
-            GridExtension.AddChild(rightGrid, right_index_edit, 0, 1);
+            rightGrid.AddChild(viewer, 0, 0);
+            rightGrid.AddChild(right_whole_grid_dock, 0, 0);
+            rightGrid.AddChild(right_my_creation_dock, 0, 0);
+            rightGrid.AddChild(RightIndexCombination, 0, 0);
+            rightGrid.AddChild(right_index_edit, 0, 1);
 
             var saveButton = new Button
             {
@@ -608,7 +612,7 @@ namespace Weldalio.DataVisualization.Component
                 candleindicator = CommonPackName.listZhutuPackname.ToList();
                 candleindicator_melvinex = new List<string>
                 {
-                    CandlePack,
+                    Weldalio.Sdk.IndicatorKeys.CandlePack,
                     CandleCFQSet ,
                     candle_volume_pack,
                     candle_amount_pack,
@@ -635,7 +639,7 @@ namespace Weldalio.DataVisualization.Component
                 };
                 candleindicator_melvinex = new List<string>
                 {
-                    CandlePack,
+                    Weldalio.Sdk.IndicatorKeys.CandlePack,
                     CandleCFQSet ,
                     candle_volume_pack,
                     candle_amount_pack,
@@ -975,7 +979,7 @@ namespace Weldalio.DataVisualization.Component
         private void SaveIndicator(bool reload)
         {
             //保存主图指标
-            List<string> list_pack = new List<string> { CandlePack, CandleCFQSet };
+            List<string> list_pack = new List<string> { Weldalio.Sdk.IndicatorKeys.CandlePack, CandleCFQSet };
             // list_pack always starts with CandlePack and CandleCFQSet, followed by main-chart
             // keys and then sub-chart keys, in panel order. This order is what gets saved. The
             // expanders must already exist, which means ReloadAll has run.

@@ -6,6 +6,9 @@ namespace Weldalio.Widgets
     public enum ManagerIndexType
     {
         myIndex = 1,
-        wholeIndex = 2
+        wholeIndex = 2,
+        // 063's indicator manager's two other tabs, my creations and the combinations (Ruling 3: the next free values).
+        myCreation = 3,
+        indexCombination = 4
     }
 }
