@@ -60,11 +60,6 @@ namespace Weldalio.Sdk
         TwoButton = Normal,
 
         /// <summary>
-        /// An error (063's indicator notices): the normal box, with the caller's image and text, as Warning
-        /// </summary>
-        Error = Normal,
-
-        /// <summary>
         /// Voyager's one-button notice (its button on the left): the normal box, as its siblings.
         /// </summary>
         OneButtonWithLeft = Normal,

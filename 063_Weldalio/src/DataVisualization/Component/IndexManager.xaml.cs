@@ -1136,7 +1136,7 @@ namespace Weldalio.DataVisualization.Component
                 all_indexs.Add(new IndicatorPackInfo(it, false, false, false, false, false, false, false, false));
             }
 
-            var index_pack_list = IndicatorFileManager.GetCustomIndicatorPathFilesListWithSuffix(false, ".py");
+            var index_pack_list = Weldalio.Sdk.IndicatorFileManager.GetCustomIndicatorPathFilesListWithSuffix(false, ".py");
 
             foreach (var pack in index_pack_list)
             {
@@ -1158,7 +1158,7 @@ namespace Weldalio.DataVisualization.Component
                 all_indexs.Add(pack);
             }
 
-            var user_custom_packs = IndicatorFileManager.GetUserCustomIndicatorDicWithSuffix(".py");
+            var user_custom_packs = Weldalio.Sdk.IndicatorFileManager.GetUserCustomIndicatorDicWithSuffix(".py");
 
             foreach (var pack in user_custom_packs.Values.ToList())
             {
