@@ -9,8 +9,6 @@ namespace Weldalio.ContextImpl
     /// </summary>
     partial class AppBusinessImpl : Singleton<AppBusinessImpl>, IAppBusiness
     {
-        partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory);
-
         /// <summary>
         /// Must run before any property below is read: each property reads InterfaceFactory, which
         /// stays null until this call.
@@ -39,8 +37,7 @@ namespace Weldalio.ContextImpl
             interfaceFactory.AddInterfaceResolver<IClientContextManager>(() => Singleton<ClientContextManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IClawManager>(() => Singleton<ClawManager>.GetInstance());
             interfaceFactory.AddInterfaceResolver<IRecentSecurityTracker>(() => RecentSecurityTracker.GetInstance());
-            // The services whose classes are not built yet register in AppBusinessImpl.Pending.cs.
-            RegisterPendingInterfaces(interfaceFactory);
+            interfaceFactory.AddInterfaceResolver<ILimitStateManager>(() => Singleton<LimitStateManager>.GetInstance());
 
             // Registered last as a ready instance, so callers can get IAppBusiness after the other
             // resolvers have been added.
