@@ -20,5 +20,11 @@ namespace Weldalio.Context
         // The stock pick's names for no input on a button (as the Sdk's Invalid).
         Invalid = none,
         NoTriggered = none,
+        // The wencai result view's names: the left-button click, and no input on the wheel and right button.
+        eUserInputMouseLeft = click,
+        eUserInputpcAppNormal = none,
+        // The smart stock pick's input box's names for the same two.
+        LeftButtonDown = click,
+        None = none,
     }
 }

@@ -43,6 +43,8 @@ namespace Weldalio.Context
 			iWenCai = StrategyNameEdit,
 			iWenCaiSearch = StrategySearch,
 			// The stock pick's name for its strategy rename (the strategy name app).
-			WencaiHelper = StrategyNameEdit
+			WencaiHelper = StrategyNameEdit,
+			// The smart stock pick's input box checks its search text before saving it as a strategy (the strategy search app).
+			SmartStockPick = StrategySearch
 		}
 }

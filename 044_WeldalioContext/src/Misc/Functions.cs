@@ -107,6 +107,12 @@ namespace Weldalio.Context.Misc
         /// <summary>
         /// The helper bar switch that BlockStrategyBarContainer reads (next free value).
         /// </summary>
-        EASTMONEYHELPERBAR
+        EASTMONEYHELPERBAR,
+
+        /// <summary>
+        /// The wencai result view's auto-refresh and local-sync switches (the Sdk's names, next free values).
+        /// </summary>
+        SELFSYNC_ONWITHLOGOUT,
+        IWENCAI_STRATEGY_LOCALSYNC
     }
 }

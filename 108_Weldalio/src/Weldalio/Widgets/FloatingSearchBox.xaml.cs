@@ -94,7 +94,7 @@ namespace Weldalio.Widgets
                         Stroke = Theme.Brushes["Brush.L3"],
                         StrokeThickness = 1,
                         SnapsToDevicePixels = true,
-                        Data = PopopHelper.GetPathGeometry(160d, 30, 0, 7, 0.5, Direction.Left)
+                        Data = PopopHelper.GetPathGeometry(160d, 30, 0, 7, 0.5, Weldalio.Sdk.Direction.left)
                     };
 
 

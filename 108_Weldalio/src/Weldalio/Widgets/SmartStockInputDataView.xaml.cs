@@ -10,6 +10,9 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Threading;
 using System.Collections.Generic;
+using BratenorKeyInput = Weldalio.Context.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Context.BratenorMouseInput;
+using BratenorUserInput = Weldalio.Context.BratenorUserInput;
 
 namespace Weldalio.Widgets
 {
@@ -324,7 +327,7 @@ namespace Weldalio.Widgets
         private void TipBtn_Click(object sender, RoutedEventArgs e)
         {
             BuildTip.IsOpen = true;
-            Popup_path.Data = Weldalio.Sdk.Controls.PopopHelper.GetPathGeometry(Popup_grid.ActualWidth, Popup_grid.ActualHeight, 0, 7, 0.2, Weldalio.Sdk.Controls.Direction.Up);
+            Popup_path.Data = Weldalio.Sdk.Controls.PopopHelper.GetPathGeometry(Popup_grid.ActualWidth, Popup_grid.ActualHeight, 0, 7, 0.2, Weldalio.Sdk.Direction.top);
         }
 
         /// <summary>
@@ -340,7 +343,7 @@ namespace Weldalio.Widgets
                     PublicTip.IsOpen = true;
                     // The tip outline is built from the grid's current size, so it is built after
                     // the popup opens.
-                    SavedTipPath.Data = Weldalio.Sdk.Controls.PopopHelper.GetPathGeometry(SavedTipGrid.ActualWidth, SavedTipGrid.ActualHeight, 0, 7, 0.5, Weldalio.Sdk.Controls.Direction.Down);
+                    SavedTipPath.Data = Weldalio.Sdk.Controls.PopopHelper.GetPathGeometry(SavedTipGrid.ActualWidth, SavedTipGrid.ActualHeight, 0, 7, 0.5, Weldalio.Sdk.Direction.bottom);
                     dispatcherTimer.Start();
                 }
                 else
@@ -413,7 +416,7 @@ namespace Weldalio.Widgets
             if (!SavedFailedTip.IsOpen)
             {
                 SavedFailedTip.IsOpen = true;
-                SavedFailedTipPath.Data = Weldalio.Sdk.Controls.PopopHelper.GetPathGeometry(SavedFailedTipGrid.ActualWidth, SavedFailedTipGrid.ActualHeight, 0, 7, 0.5, Weldalio.Sdk.Controls.Direction.Down);
+                SavedFailedTipPath.Data = Weldalio.Sdk.Controls.PopopHelper.GetPathGeometry(SavedFailedTipGrid.ActualWidth, SavedFailedTipGrid.ActualHeight, 0, 7, 0.5, Weldalio.Sdk.Direction.bottom);
                 dispatcherTimerSaveFailed.Start();
             }
         }

@@ -11,7 +11,8 @@ namespace Weldalio.Widgets
 
         public override Widget CreateWidget()
         {
-            return new StategyBlockWidget(this);
+            // The strategy block shows A shares, as 076's BlockStragePage makes it.
+            return new StategyBlockWidget(WeldalioTableHelper.GetIndentity(Weldalio.Sdk.GridBoardTypes.BOARD_TYPE_AGUP));
         }
     }
 }

@@ -294,9 +294,9 @@ namespace Weldalio.Widgets
 
         }
 
-        private void BarContainer_StrategyTypeChanged(object sender, Weldalio.Widgets.StratrgyType type)
+        private void BarContainer_StrategyTypeChanged(object sender, Weldalio.Sdk.StratrgyType type)
         {
-            if (type == Weldalio.Widgets.StratrgyType.Block)
+            if (type == Weldalio.Sdk.StratrgyType.Block)
             {
                 MiddleGrid.Visibility = Visibility.Visible;
                 if (LocalStrategyWidget != null)

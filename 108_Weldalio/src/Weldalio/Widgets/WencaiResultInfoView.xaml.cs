@@ -21,6 +21,9 @@ using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.Table;
 using Weldalio.UI.Controls;
 using Weldalio.UI.Attach;
+using BratenorKeyInput = Weldalio.Context.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Context.BratenorMouseInput;
+using Functions = Weldalio.Context.Misc.Functions;
 
 namespace Weldalio.Widgets
 {
@@ -146,7 +149,7 @@ namespace Weldalio.Widgets
                 Tag = iRow,
                 Margin = new Thickness(2, 3, 0, 1),
                 Content = name,
-                Size = WidgetSize.small,
+                Size = WidgetSize.Small,
             };
             // Each chip runs the view model's UpdateSelectedCommand with its own text as the
             // parameter. The Click handler only records the usage event.
@@ -469,7 +472,7 @@ namespace Weldalio.Widgets
                     SelfStockTipGrid.Height,
                     0.0,
                     7.0,
-                    0.5);
+                    0.5, Weldalio.Sdk.Direction.top);
             }
         }
 
@@ -524,7 +527,7 @@ namespace Weldalio.Widgets
                         this.Row1.ActualHeight + this.Row2.ActualHeight + this.Row3.ActualHeight + 0.5,
                         0.0,
                         7.0,
-                        0.7);
+                        0.7, Weldalio.Sdk.Direction.top);
                 }
             }
             this.BlockStockPopup.StaysOpen = false;
@@ -555,7 +558,7 @@ namespace Weldalio.Widgets
                     this.Row1.ActualHeight+ this.Row2.ActualHeight + this.Row3.ActualHeight + 0.5,
                     0.0,
                     7.0,
-                    0.7);
+                    0.7, Weldalio.Sdk.Direction.top);
                 // The click is marked handled so that it does not reach the popup's outside-click
                 // handling and close the popup right after it opens.
                 e.Handled = true;  //event's handled
@@ -656,7 +659,7 @@ namespace Weldalio.Widgets
                     this.Row1.ActualHeight + this.Row2.ActualHeight + this.Row3.ActualHeight + 0.5,
                     0.0,
                     7.0,
-                    0.7);
+                    0.7, Weldalio.Sdk.Direction.top);
         }
 
         public void MystrategyCountUpdate(object sender, EventArgs e)
