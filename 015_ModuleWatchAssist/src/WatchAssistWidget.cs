@@ -16,6 +16,8 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
 using ReplyData = Weldalio.Sdk.ReplyData;
+using Weldalio.DataModel.Business;
+using Theme = Weldalio.UI.Theme;
 
 namespace Module.WatchAssist
 {
@@ -300,7 +302,7 @@ namespace Module.WatchAssist
                     }
                 };
 
-            MouseDoubleClick += OnMouseDoubleClick;
+            MouseLeftButtonDown += (sender, e) => { if (e.ClickCount == 2) OnMouseDoubleClick(sender, e); };
             // Preview is used so the hit test and focus move happen before child panels handle the
             // click.
             PreviewMouseLeftButtonDown += OnMouseLeftButtonDown;
@@ -616,7 +618,7 @@ namespace Module.WatchAssist
                     {
                         return;
                     }
-                    (MiniApp.AppWindow.Content as MiniAppBoard)._CenterPanel._TabControlPanel.Tab.SelectedIndex = 2;
+                    (MiniApp.AppWindow.Content as MiniAppBoard).ShowApp(MinAppType.WatchAssistTab, string.Empty, null);
                     if (MiniApp.AppWindow.WindowState == WindowState.Minimized)
                     {
                         MiniApp.AppWindow.WindowState = WindowState.Normal;
@@ -624,12 +626,12 @@ namespace Module.WatchAssist
 
                 }
                 Bratenor.Current.SendAction("", "", "小窗短线精灵.content", Bratenor.input_mode_type.action_mini_app_watch_assist, "");
-                WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.mouse, BratenorUserInput.click, BratenorBurying.normal,
+                WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.mouse, BratenorUserInput.click, BratenorBurying.Normal,
                    "调出小窗助手", "盯盘助手");
             };
             set_button.MouseLeftButtonDown += (sender, e) =>
             {
-                WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.mouse, BratenorUserInput.click, BratenorBurying.normal,
+                WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.mouse, BratenorUserInput.click, BratenorBurying.Normal,
                     "短线精灵设置", "盯盘助手");
                 ShowSetDialog();
             };
@@ -2479,7 +2481,7 @@ namespace Module.WatchAssist
             {
                 if (!_current_security.IsBad)
                 {
-                    if (_current_security.market.ToString().IndexOf(market) == 1)
+                    if (_current_security.Market.ToString().IndexOf(market) == 1)
                     {
                         ClearAllRowData();
                         RestartDataFeed();
@@ -2545,7 +2547,7 @@ namespace Module.WatchAssist
                     filter_button.SetContentKey(MenuHeadersKeys[CurrentFilter] + "DXJL");
                     FirstIndex = GetCurrentDataCount() - ViewCount;
 
-                    WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.mouse, BratenorUserInput.click, BratenorBurying.normal,
+                    WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.mouse, BratenorUserInput.click, BratenorBurying.Normal,
                       CbsStr, "盯盘助手");
                 };
 

@@ -46,6 +46,8 @@ namespace Weldalio.Sdk
             input_mode_type_ask = 69,
             // 079's bid/ask board's name for its flash-trade click (Ruling 3: a left mouse click).
             Pointer = MOUSE_L_CLICK,
+            // 015's watch assistant opening the mini window (Ruling 3: next free number).
+            action_mini_app_watch_assist = 70,
         }
         private Bratenor()
         {

@@ -15,6 +15,9 @@ namespace Weldalio.Sdk
 
         public static WeldalioFullWindow AppWindow => appWindow ?? (appWindow = new WeldalioFullWindow());
 
+        /// <summary>Whether the watch assistant has been cast into the mini window (015's mini-helper button sets it).</summary>
+        public static bool is_cast_watchassist { get; set; }
+
         public static void AppWindowShow(MinAppType type)
         {
             AppWindowShow(typeof(MiniApp), type, string.Empty, null);

@@ -16,6 +16,8 @@ namespace Weldalio.Sdk
         TabFirstSelected,
         SelectionChanged,
         // What the security grid tells a mini app (108 SecurityGridWidget; Ruling 3: the next free numbers).
-        ChangeStock, FutureStock, MA_Info_GetHoldingStockValid, newstock
+        ChangeStock, FutureStock, MA_Info_GetHoldingStockValid, newstock,
+        // The watch assistant's security for the mini map while the main window is minimised (015; Ruling 3: next free).
+        type_minimap
     }
 }

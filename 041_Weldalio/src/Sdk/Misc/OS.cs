@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace Weldalio.Sdk.Misc
 {
@@ -60,6 +61,12 @@ namespace Weldalio.Sdk.Misc
         public static void SendKeyboardEvent(byte key, byte scan, int flags, int extra_info)
         {
             Weldalio.UI.Theming.WinApi.keybd_event(key, scan, (uint)flags, (uint)extra_info);
+        }
+
+        /// <summary>Whether the text typed is digits only (none typed is not a number).</summary>
+        public static bool IsNumberic(string text)
+        {
+            return !string.IsNullOrEmpty(text) && text.All(char.IsDigit);
         }
     }
 }
