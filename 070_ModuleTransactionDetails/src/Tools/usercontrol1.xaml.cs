@@ -18,6 +18,7 @@ using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using Theme = Weldalio.UI.Theme;
 
 
 
@@ -75,9 +76,9 @@ namespace Module.TransactionDetails.Tools {
                     List<Security> list_send = new List<Security>();
                     foreach (var h in list_Data) {
                         string strcode = h.Key;
-                        Security sq0 = new Security(new Market("USHA"), new Code(strcode));
+                        Security sq0 = new Security(Market.Parse("USHA"), new Code(strcode));
                         if (is_usha == false) {
-                            sq0 = new Security(new Market("USZA"), new Code(strcode));
+                            sq0 = new Security(Market.Parse("USZA"), new Code(strcode));
                         }
                         // With the watchlist filter (index 1) selected, stocks that are not in the
                         // watchlist fetched at the last refresh are dropped.
@@ -96,10 +97,10 @@ namespace Module.TransactionDetails.Tools {
                             // Rows with fewer than four fields are skipped; the four fields read
                             // below are looked up by key.
                             if (row.Count >= 4) {
-                                string field_time = row[(uint)QuoteField.date_time.id];
-                                string field_pan = row[(uint)QuoteField.volclass.id];
-                                string field_volum = row[(uint)QuoteField.transaction_volume.id];
-                                string field_amount = row[(uint)QuoteField.transaction_amount.id];
+                                string field_time = row[(uint)QuoteField.date_time.FieldID];
+                                string field_pan = row[(uint)QuoteField.volclass.FieldID];
+                                string field_volum = row[(uint)QuoteField.transaction_volume.FieldID];
+                                string field_amount = row[(uint)QuoteField.transaction_amount.FieldID];
                                 DateTime dt1 = Weldalio.Sdk.Misc.converter.to_datetime(Convert.ToInt64(field_time),-28800,false);
                                 double field_Value = Convert.ToDouble(field_amount);
                                 // Average price = amount / volume, e.g. 12,000,000 / 1,000,000 =
@@ -176,7 +177,7 @@ namespace Module.TransactionDetails.Tools {
                     double zhangfu_s = reply_data.data[sec][QuoteField.LTSZ].ValueAs<double>();
                         table_class tab_data = null;
                     // Only quoted securities that also have an aggregate row are shown.
-                    if(dic_tabclass.TryGetValue(sec.code.ToString(), out tab_data)==true){
+                    if(dic_tabclass.TryGetValue(sec.Code.ToString(), out tab_data)==true){
                             string com_zf = zhangfu.ToString("F2")+"%";
                             // Only positive changes get a "+"; negative values keep their own "-",
                             // which color_convert uses to choose the fall color.
@@ -185,7 +186,7 @@ namespace Module.TransactionDetails.Tools {
                             }
                             // LTSZ is shown in units of 100,000,000 (亿); the trade sums are shown
                             // in units of 10,000 (万), rounded to whole numbers.
-                            list_temp.Add(new TabHeaderClass(sec.code.ToString(), nameStd, (zhangfu_s / 100000000).ToString("F0")+"亿", (tab_data.Zhudong_Buy / 10000).ToString("F0")+ "万", (tab_data.BeiDong_Buy / 10000).ToString("F0") + "万", (tab_data.Zhudong_Sell / 10000).ToString("F0") + "万", (tab_data.BeiDong_sell / 10000).ToString("F0") + "万", (tab_data.total / 10000).ToString("F0") + "万", com_zf, "查看详情"));
+                            list_temp.Add(new TabHeaderClass(sec.Code.ToString(), nameStd, (zhangfu_s / 100000000).ToString("F0")+"亿", (tab_data.Zhudong_Buy / 10000).ToString("F0")+ "万", (tab_data.BeiDong_Buy / 10000).ToString("F0") + "万", (tab_data.Zhudong_Sell / 10000).ToString("F0") + "万", (tab_data.BeiDong_sell / 10000).ToString("F0") + "万", (tab_data.total / 10000).ToString("F0") + "万", com_zf, "查看详情"));
                     }
                 }
                         this.Dispatcher.Invoke(() => {
