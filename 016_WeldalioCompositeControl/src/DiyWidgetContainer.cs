@@ -27,6 +27,9 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using Jalsavan.Sdk;
+using Weldalio.Table;
+using Weldalio.DataModel.Business;
+using ChartGroupBusType = Weldalio.DataVisualization.Interface.ChartGroupBusType;
 
 namespace Weldalio.CompositeControl
 {
@@ -78,7 +81,7 @@ namespace Weldalio.CompositeControl
                         ISecuritySettable settable = item.Content as ISecuritySettable;
                         if (settable != null)
                         {
-                            settable.security = SelectedSecurity;
+                            settable.Security = SelectedSecurity;
                         }
                     }
                 }
@@ -716,7 +719,7 @@ namespace Weldalio.CompositeControl
             // dereferences it.
             double rightSettingWidth = this.mainTabControl.RightSettingContent != null && double.IsNaN(this.mainTabControl.RightSettingContent.ActualWidth) ? 0 : this.mainTabControl.RightSettingContent.ActualWidth;
 
-            double headerPanelWidth = this.mainTabControl._headerPanel != null && double.IsNaN(this.mainTabControl._headerPanel.ActualWidth) ? 0 : this.mainTabControl._headerPanel.ActualWidth;
+            double headerPanelWidth = this.mainTabControl.HeaderPanel != null && double.IsNaN(this.mainTabControl.HeaderPanel.ActualWidth) ? 0 : this.mainTabControl.HeaderPanel.ActualWidth;
 
             double resizeWidth = this.mainTabControl.ActualWidth - rightSettingWidth - headerPanelWidth - this.mainTabControl.LeftSettingCtrlContent.Margin.Right - this.mainTabControl.LeftSettingCtrlContent.Margin.Left;
 
@@ -1130,7 +1133,7 @@ namespace Weldalio.CompositeControl
             }
 
             GenericSubscribePushData push_data = new GenericSubscribePushData(rsp_v2 as DataResponseV2, _subscribeFields);
-            Dictionary<Field, object> datalist = push_data.FindDataBySecurity(_selectedSecurity);
+            Dictionary<Field, object> datalist = push_data.find_data_by_security(_selectedSecurity);
             if (datalist == null)
             {
                 return;
@@ -1330,7 +1333,7 @@ namespace Weldalio.CompositeControl
         private void InnerButton_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
             this._searchBorder.Visibility = Visibility.Collapsed;
-            this.mainTabControl._headerPanel.Visibility = Visibility.Visible;
+            this.mainTabControl.HeaderPanel.Visibility = Visibility.Visible;
         }
 
         private void SearchIcon_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
@@ -1338,12 +1341,12 @@ namespace Weldalio.CompositeControl
             if (this._searchBorder.IsVisible)
             {
                 this._searchBorder.Visibility = Visibility.Collapsed;
-                this.mainTabControl._headerPanel.Visibility = Visibility.Visible;
+                this.mainTabControl.HeaderPanel.Visibility = Visibility.Visible;
             }
             else
             {
                 this._searchBorder.Visibility = Visibility.Visible;
-                this.mainTabControl._headerPanel.Visibility = Visibility.Collapsed;
+                this.mainTabControl.HeaderPanel.Visibility = Visibility.Collapsed;
                 this._innerTextBox.Focus();
             }
             this.ResizeSearchBorder();
@@ -1402,7 +1405,7 @@ namespace Weldalio.CompositeControl
                         ISecuritySettable settable = ele as ISecuritySettable;
                         if (settable != null)
                         {
-                            settable.security = diyWidgetContainer.SelectedSecurity;
+                            settable.Security = diyWidgetContainer.SelectedSecurity;
                         }
                     }
                     IMainChartGroupPageInteractive groupPanle = ele as IMainChartGroupPageInteractive;
