@@ -57,6 +57,8 @@ namespace Weldalio.Core
     NONE = Exclude,
     none = Exclude,
     kNoRight = Exclude,
+    /// <summary>The trend's yesterday-volume pane's name for unadjusted day candles (002 TrendYesterdayVolumeHandler).</summary>
+    RightNone = Exclude,
     PRE = Forward,
     kDirect = Forward,
     front_adjusted = Forward,

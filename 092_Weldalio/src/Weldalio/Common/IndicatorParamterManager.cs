@@ -546,6 +546,32 @@ namespace Weldalio.Sdk
             return new List<string>();
         }
         /// <summary>
+        /// The pack's parameters as infos, one per parameter caption: the period's value (the
+        /// default where the period has none), the default, the allowed range where one is given,
+        /// and the show flag of its place among the defaults (1 shows). Unknown keys give none.
+        /// </summary>
+        public List<IndicatorParamsInfo> GetParamsInfoList(string packKey, Period period)
+        {
+            if (!DefualtParamterDic.TryGetValue(packKey, out var setParamter))
+            {
+                return new List<IndicatorParamsInfo>();
+            }
+            var values = GetParamList(packKey, period);
+            var defaults = setParamter.GetDefaultParam();
+            var shows = setParamter.GetDefaultShow();
+            var ranges = setParamter.ParamMinMaxList ?? new List<KeyValuePair<int, int>>();
+            return setParamter.GetDefaultLeftParamName().Select((name, i) => new IndicatorParamsInfo
+            {
+                DisplayName = name,
+                _defaultParamValue = i < defaults.Count ? defaults[i] : 0,
+                ParamValue = i < values.Count ? values[i] : (i < defaults.Count ? defaults[i] : 0),
+                Min = i < ranges.Count ? ranges[i].Key : 0,
+                Max = i < ranges.Count ? ranges[i].Value : 0,
+                IsShow = i < shows.Count && shows[i] == 1,
+                _defaultIsShow = i < shows.Count && shows[i] == 1,
+            }).ToList();
+        }
+        /// <summary>
         /// 获取包的最大最小参数列表
         /// </summary>
         /// <param name="packKey"></param>
