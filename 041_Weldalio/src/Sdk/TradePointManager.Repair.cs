@@ -73,7 +73,12 @@ namespace Weldalio.Sdk
         /// stored points with them. Busy while another repair runs; failed without an account or when the
         /// trade client cannot be reached.
         /// </summary>
-        public async Task<BsHistoryManualRefreshResult> UpdateOneYearBsHistoryAsync()
+        public Task<BsHistoryManualRefreshResult> UpdateOneYearBsHistoryAsync()
+        {
+            return UpdateOneYearBsHistoryAsync(BsHistoryRepairSource.Manual);
+        }
+
+        private async Task<BsHistoryManualRefreshResult> UpdateOneYearBsHistoryAsync(BsHistoryRepairSource source)
         {
             DateTime now = DateTime.Now;
             BsHistoryRepairContext context;
@@ -91,7 +96,7 @@ namespace Weldalio.Sdk
                 {
                     RequestId = Guid.NewGuid().ToString("N"),
                     Account = CandleZjzh,
-                    Source = BsHistoryRepairSource.Manual,
+                    Source = source,
                     SentAt = now,
                     RepairEndDate = now.ToString("yyyyMMdd", CultureInfo.InvariantCulture)
                 };
@@ -101,7 +106,7 @@ namespace Weldalio.Sdk
             BsPointTraceLogHelper.UpdateSummary(state =>
             {
                 state.ResetRefresh(now);
-                state.TaskSource = "手动修正";
+                state.TaskSource = source == BsHistoryRepairSource.Weekly ? WeeklyTaskSource : "手动修正";
                 state.MarkStep("修正交易标记数据触发", BsFlowStatus.Success, "request_id=" + context.RequestId, BsPointTraceLogHelper.CurrentSequence, now);
             });
             if (!await SendToTradeClientAsync(requestXml).ConfigureAwait(false))
@@ -468,6 +473,7 @@ namespace Weldalio.Sdk
         public void Dispose()
         {
             _repairCancellation.Cancel();
+            _weeklyRefreshLoop.Dispose();
         }
 
         /// <summary>One running repair: its request, its account, the packets gathered, and how it ends.</summary>

@@ -175,6 +175,28 @@ namespace Weldalio.Tests.Charting
         }
 
         [Fact]
+        public void WeeklyRefreshRunsOnlyWhenThePolicyAllowsAndWaitsAfterAFailedAttempt()
+        {
+            var manager = TradePointManager.instance;
+            manager.Clear();
+            var monday = new System.DateTime(2030, 1, 7, 10, 0, 0);
+            Assert.False(manager.TryWeeklyBsHistoryRefreshAsync(monday, true, true).Result);
+
+            manager.ParseCnadleBSAccountInfo("qsid=88&zjzh=123456");
+            try
+            {
+                Assert.False(manager.TryWeeklyBsHistoryRefreshAsync(monday, false, true).Result);
+                Assert.True(manager.TryWeeklyBsHistoryRefreshAsync(monday, true, true).Result);
+                Assert.False(manager.TryWeeklyBsHistoryRefreshAsync(monday.AddMinutes(10), true, true).Result);
+                Assert.True(manager.TryWeeklyBsHistoryRefreshAsync(monday.AddMinutes(31), true, true).Result);
+            }
+            finally
+            {
+                manager.Clear();
+            }
+        }
+
+        [Fact]
         public void IntervalReplyGivesEachCodesValues()
         {
             const string reply = "{\"status_code\":0,\"status_msg\":\"\",\"data\":{\"time_range\":[\"20240105-20240105\"]," +

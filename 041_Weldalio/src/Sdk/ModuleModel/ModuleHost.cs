@@ -209,18 +209,19 @@ namespace Weldalio.Sdk.ModuleModel
         {
             Product = product;
             Jalsavan.Sdk.AppService.RegisterService(new Weldalio.Core.BratenorService());
-            Weldalio.Core.DataCenter.Current.LoginSuccessed += StartBigDealSessionOnce;
+            Weldalio.Core.DataCenter.Current.LoginSuccessed += StartSignedInServicesOnce;
             application.Run(product.CreateMainWindow());
         }
 
         /// <summary>
-        /// RafatorCenter's big-deal session signs in with the signed-in user's pack (BratenorService's), so
-        /// it starts at the main session's first sign-in.
+        /// At the main session's first sign-in: RafatorCenter's big-deal session (it signs in with the
+        /// signed-in user's pack, BratenorService's) and the weekly refresh of the buy/sell points.
         /// </summary>
-        private static void StartBigDealSessionOnce(string[] server_tags)
+        private static void StartSignedInServicesOnce(string[] server_tags)
         {
-            Weldalio.Core.DataCenter.Current.LoginSuccessed -= StartBigDealSessionOnce;
+            Weldalio.Core.DataCenter.Current.LoginSuccessed -= StartSignedInServicesOnce;
             Weldalio.New.RafatorCenter.Current.Start();
+            TradePointManager.instance.StartWeeklyBsHistoryRefresh();
         }
 
         /// <summary>
