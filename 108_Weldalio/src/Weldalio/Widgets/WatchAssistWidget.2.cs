@@ -1,3 +1,4 @@
+using Weldalio.Sdk;
 using Weldalio.Sdk.Common;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Widgets.WatchAssist;

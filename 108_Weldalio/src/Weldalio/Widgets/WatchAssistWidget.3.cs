@@ -14,7 +14,6 @@ using Weldalio.UI;
 using static Weldalio.UI.Theme;
 using Weldalio.Widgets.WatchAssist;
 using Newtonsoft.Json;
-using ITrendLine = Weldalio.DataVisualization.Interface.ITrendLine;
 
 namespace Weldalio.Widgets
 {

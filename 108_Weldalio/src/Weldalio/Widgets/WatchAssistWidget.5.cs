@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using MultiLanguageConvertor;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using System.Linq;
