@@ -678,6 +678,8 @@ namespace Weldalio.Sdk.ModuleModel
 		LabelSmallValueColor = C2,
 		Highlight = C1,
 		neutral = Normal,
+		// 075's brief board: a field with no colour of its own, against the previous close (Ruling 3: Default).
+		CompareAgainstPreClose = Default,
 	}
 	
 	/// <summary>
@@ -972,5 +974,7 @@ namespace Weldalio.Sdk.ModuleModel
 		SecurityVolume = Volume,
 		general = Normal,
 		bid_ask_board = Volume,
+		// 075's brief board: its financial report's period (a year and month; Ruling 3: the next free number).
+		SecurityTimeMonth = 163,
 	}
 }

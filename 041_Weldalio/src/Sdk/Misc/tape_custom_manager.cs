@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Weldalio.Core;
+using Weldalio.Sdk.ModuleModel;
 using Newtonsoft.Json;
 using Weldalio.Util;
 
@@ -30,6 +33,20 @@ namespace Weldalio.Sdk.Misc
         public List<moduleinfo> get_tab_page_definition()
         {
             return tab_page_definition;
+        }
+
+        /// <summary>
+        /// The fields of the tape's status page (the "StatusBoard" tab, the handicap data) in its columns' order:
+        /// a query column's own field, else the quote field of the column's id; none while that page has no columns.
+        /// </summary>
+        public List<Field> status_field
+        {
+            get
+            {
+                var page = tab_page_definition.Find(it => it.ModuleKey == "StatusBoard");
+                return (page?.fields ?? new List<RelatedQuotationDefinition>())
+                    .Select(column => column.related_obj as Field ?? QuoteField.FromID((uint)column.id)).ToList();
+            }
         }
 
         /// <summary>Takes the edited tab pages in place of the current ones and saves them.</summary>
@@ -70,5 +87,7 @@ namespace Weldalio.Sdk.Misc
         public bool isVisible { get; set; }
         public bool isCustom { get; set; }
         public bool is_can_drag { get; set; }
+        /// <summary>The page's columns (a quotation page's header scheme), kept with the page.</summary>
+        public List<RelatedQuotationDefinition> fields { get; set; }
     }
 }

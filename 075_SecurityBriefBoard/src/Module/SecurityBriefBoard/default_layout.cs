@@ -17,6 +17,7 @@ using System.Text.RegularExpressions;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
+using Theme = Weldalio.UI.Theme;
 
 
 namespace Module.SecurityBriefBoard
@@ -421,7 +422,7 @@ namespace Module.SecurityBriefBoard
                 {
                     fund_change_field(current_security);
                 }
-                else if (current_security.Market.IsOneofBonds)
+                else if (current_security.Market.IsOneofBonds())
                 {
                     change_field(new List<Field>
                     {
@@ -702,11 +703,11 @@ namespace Module.SecurityBriefBoard
         /// </summary>
         void change_field(ICollection<Field> fields, uint column_count, bool is_show_scroll = false, bool is_need_push = true)
         {
-            security_field_and_layouts old_fields_and_layouts = new security_field_and_layouts
+            SecurityFieldAndLayouts old_fields_and_layouts = new SecurityFieldAndLayouts
             {
-                isWhereFrom = brief_board_mode_type.增强版,
-                fields = fields,
-                label_layout =
+                isWhereFrom = BriefBoardType.Normal,
+                Fields = fields,
+                LabelLayout =
                     {
                         label_configs = new List<LabelConfig>(),
                         column_count = column_count,
@@ -714,9 +715,9 @@ namespace Module.SecurityBriefBoard
             };
 
             LabelConfig lastLabelConfig = null;
-            for (int i = 0; i < old_fields_and_layouts.fields.Count; i++)
+            for (int i = 0; i < old_fields_and_layouts.Fields.Count; i++)
             {
-                var item = old_fields_and_layouts.fields.ElementAt(i);
+                var item = old_fields_and_layouts.Fields.ElementAt(i);
                 FieldValueFormat f_format;
                 if (!FieldConvertors.TextMap.TryGetValue(item, out f_format))
                 {
@@ -725,7 +726,7 @@ namespace Module.SecurityBriefBoard
                 FieldValueColor f_color;
                 if (!FieldConvertors.ColorMap.TryGetValue(item, out f_color))
                 {
-                    f_color = FieldValueColor.CompareAgainstPreClose;
+                    f_color = FieldValueColor.Default;
                 }
                 var fsize = Theme.ResourceAsBaseType<double>("FontSize.Normal");
                 var name = item.FieldUniqueID;
@@ -738,7 +739,7 @@ namespace Module.SecurityBriefBoard
                 int dx = 0;
                 // Single-column layouts offset each value 125 from its label, except in the 差异化
                 // mode, which uses no offset.
-                if (old_fields_and_layouts.label_layout.column_count == 1)
+                if (old_fields_and_layouts.LabelLayout.column_count == 1)
                 {
                     if (mode == brief_board_mode_type.差异化)
                     {
@@ -760,18 +761,18 @@ namespace Module.SecurityBriefBoard
                 // first item has no previous label and is laid out as an ordinary cell.
                 if (item.FieldID == 0 && lastLabelConfig != null)
                 {
-                    lastLabelConfig.is_column_span = true;
+                    lastLabelConfig.IsSpan2Columns = true;
                     lastLabelConfig.dx += 119;
                     dx = 0;
                     is_show = false;
 
                 }
-                var label_config = new LabelConfig(dx, double.NaN, is_show, f_color, f_format);
+                var label_config = new LabelConfig(dx, is_show, f_color, f_format);
                 // Text-heavy fields and wencai fields get a wider, right-aligned value cell.
                 if (item.Equals(QuoteField.HYZL) || item.Equals(QuoteField.TPBZ) || item is IwencaiField)
                 {
                     label_config = new LabelConfig(170, double.NaN, is_show, f_color, f_format,
-                        HorizontalAlignment.Right, VerticalAlignment.Center, "FontSize.Normal", false, true);
+                        HorizontalAlignment.Right, VerticalAlignment.Center, "FontSize.Normal") { bold_font = true };
                 }
                 
                 if (mode == brief_board_mode_type.差异化)
@@ -884,7 +885,7 @@ namespace Module.SecurityBriefBoard
                         container.AddChild(time, Dock.Left);
                         label_config.is_custom = true;
                         label_config.customPanel = container;
-                        label_config.f_format = FieldValueFormat.SecurityTimeMonth;
+                        label_config.ValueFormat = FieldValueFormat.SecurityTimeMonth;
                         time.Tag = label_config;
                         
                     }
@@ -892,7 +893,7 @@ namespace Module.SecurityBriefBoard
                 }
                 label_config.margin_th = new Thickness(4, 0, 0, 0);
                 lastLabelConfig = label_config;
-                old_fields_and_layouts.label_layout.label_configs.Add(label_config);
+                old_fields_and_layouts.LabelLayout.label_configs.Add(label_config);
             }
             
             // Row count is the ceiling of fields over columns: 25 fields in 2 columns give 12 full
@@ -902,11 +903,11 @@ namespace Module.SecurityBriefBoard
             var lineNumber = (uint)(fields.Count / column_count);
             if (remainder > 0)
             {
-                old_fields_and_layouts.label_layout.row_count = lineNumber + 1;
+                old_fields_and_layouts.LabelLayout.row_count = lineNumber + 1;
             }
             else
             {
-                old_fields_and_layouts.label_layout.row_count = lineNumber;
+                old_fields_and_layouts.LabelLayout.row_count = lineNumber;
             }
 
             if (mode == brief_board_mode_type.单行)
@@ -915,7 +916,7 @@ namespace Module.SecurityBriefBoard
                     Markets.ShenzhenStockA, Markets.ShenzhenStockB, Markets.ShanghaiRisk);
                 // The dots and the click-to-fold behaviour only apply to Shanghai and Shenzhen A/B
                 // shares and the Shanghai risk board, and only when there are more than 3 rows.
-                NeedDot3Visiable = old_fields_and_layouts.label_layout.row_count > 3 & is_belong;
+                NeedDot3Visiable = old_fields_and_layouts.LabelLayout.row_count > 3 & is_belong;
             }
             else if (mode == brief_board_mode_type.差异化)
             {
@@ -927,7 +928,7 @@ namespace Module.SecurityBriefBoard
                 _scroll_view.VerticalScrollBarVisibility = ScrollBarVisibility.Auto;
             }
 
-            old_fields_and_layouts.is_need_push = is_need_push;
+            old_fields_and_layouts.IsNeedPush = is_need_push;
             ((IFieldLayoutsSettable)_brief_Widget).fields_and_layouts = old_fields_and_layouts;
 
             _brief_Widget.Security = current_security;
@@ -940,7 +941,7 @@ namespace Module.SecurityBriefBoard
         /// </summary>
         private void on_show_web_dialog(string content)
         {
-            m_popup.PlacementTarget = this.ParentWindow;
+            m_popup.PlacementTarget = Window.GetWindow(this);
             WeldalioWindow web_window = null;
 
             string web_url = string.Empty;
