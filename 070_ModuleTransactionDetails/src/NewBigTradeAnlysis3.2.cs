@@ -11,6 +11,14 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Threading;
 
+using Weldalio.Core;
+using Weldalio.DataModel.Business;
+using Theme = Weldalio.UI.Theme;
+using ReplyData = Weldalio.Sdk.ReplyData;
+using Label = System.Windows.Controls.Label;
+using NotifyType = Weldalio.Sdk.NotifyType;
+using WarnTag = Weldalio.Sdk.Warn.WarnTag;
+using Level2BigTradeHelpers = Weldalio.CompositeControl.Level2BigTradeHelpers;
 namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis3 : UserControl, IWeakEventListener
@@ -552,60 +560,60 @@ namespace Module.TransactionDetails
             // The totals panel replaces the message that an earlier empty run may have left in
             // br_total.
             br_total.Child = total_anlysis;
-            tb_buy.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Double, new FieldValue(total_buy), null);
+            tb_buy.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_buy), null);
             tb_buy.Foreground = QuickBrushes.DataRise;
-            tb_sell.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Double, new FieldValue(total_Sel), null);
+            tb_sell.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_Sel), null);
             tb_sell.Foreground = QuickBrushes.DataFall;
             // A net of exactly zero is shown in the falling colour.
             if (total_buy - total_Sel <= 0)
             {
-                tb_jmr.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Double, new FieldValue(total_buy - total_Sel), null);
+                tb_jmr.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_buy - total_Sel), null);
                 tb_jmr.Foreground = QuickBrushes.DataFall;
             }
             else
             {
-                tb_jmr.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Double, new FieldValue(total_buy - total_Sel), null);
+                tb_jmr.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_buy - total_Sel), null);
                 tb_jmr.Foreground = QuickBrushes.DataRise;
             }
             // In each size bucket a zero total also gets the falling colour.
             if (total_0_10 > 0)
             {
-                tb_0_10.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Double, new FieldValue(total_0_10), null);
+                tb_0_10.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_0_10), null);
                 tb_0_10.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                tb_0_10.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Double, new FieldValue(total_0_10), null);
+                tb_0_10.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_0_10), null);
                 tb_0_10.Foreground = QuickBrushes.DataFall;
             }
             if (total_10_30 > 0)
             {
-                tb_10_30.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Double, new FieldValue(total_10_30), null);
+                tb_10_30.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_10_30), null);
                 tb_10_30.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                tb_10_30.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Double, new FieldValue(total_10_30), null);
+                tb_10_30.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_10_30), null);
                 tb_10_30.Foreground = QuickBrushes.DataFall;
             }
             if (total_30_100 > 0)
             {
-                tb_30_100.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Double, new FieldValue(total_30_100), null);
+                tb_30_100.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_30_100), null);
                 tb_30_100.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                tb_30_100.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Double, new FieldValue(total_30_100), null);
+                tb_30_100.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_30_100), null);
                 tb_30_100.Foreground = QuickBrushes.DataFall;
             }
             if (total_100 > 0)
             {
-                tb_100.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Double, new FieldValue(total_100), null);
+                tb_100.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_100), null);
                 tb_100.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                tb_100.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Double, new FieldValue(total_100), null);
+                tb_100.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_100), null);
                 tb_100.Foreground = QuickBrushes.DataFall;
             }
             // When the user asked to stay at the end of the list, this scrolls to the last row. It

@@ -18,6 +18,13 @@ using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Core;
 #endregion
 
+using Weldalio.DataModel.Business;
+using Theme = Weldalio.UI.Theme;
+using ReplyData = Weldalio.Sdk.ReplyData;
+using Label = System.Windows.Controls.Label;
+using NotifyType = Weldalio.Sdk.NotifyType;
+using WarnTag = Weldalio.Sdk.Warn.WarnTag;
+using Level2BigTradeHelpers = Weldalio.CompositeControl.Level2BigTradeHelpers;
 namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis3 : UserControl, IWeakEventListener
@@ -563,62 +570,62 @@ namespace Module.TransactionDetails
                 }
             }
 
-            this.tb_buy.Text = FieldTextConverter.Convert(DataType.Currency, new FieldValue(total_buy), null);
+            this.tb_buy.Text = FieldTextConverter.Convert(FieldDataType.Currency, new FieldValue(total_buy), null);
             this.tb_buy.Foreground = QuickBrushes.DataRise;
-            this.tb_sell.Text = FieldTextConverter.Convert(DataType.Currency, new FieldValue(total_Sel), null);
+            this.tb_sell.Text = FieldTextConverter.Convert(FieldDataType.Currency, new FieldValue(total_Sel), null);
             this.tb_sell.Foreground = QuickBrushes.DataFall;
 
             // A net value of exactly zero is painted in the falling colour, because only a
             // strictly positive value gets the rising colour.
             if (total_buy - total_Sel > 0)
             {
-                this.tb_jmr.Text = FieldTextConverter.Convert(DataType.Currency, new FieldValue(total_buy - total_Sel), null);
+                this.tb_jmr.Text = FieldTextConverter.Convert(FieldDataType.Currency, new FieldValue(total_buy - total_Sel), null);
                 this.tb_jmr.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                this.tb_jmr.Text = FieldTextConverter.Convert(DataType.Currency, new FieldValue(total_buy - total_Sel), null);
+                this.tb_jmr.Text = FieldTextConverter.Convert(FieldDataType.Currency, new FieldValue(total_buy - total_Sel), null);
                 this.tb_jmr.Foreground = QuickBrushes.DataFall;
             }
 
             if (total_0_10 > 0)
             {
-                this.tb_0_10.Text = FieldTextConverter.Convert(DataType.Currency, new FieldValue(total_0_10), null);
+                this.tb_0_10.Text = FieldTextConverter.Convert(FieldDataType.Currency, new FieldValue(total_0_10), null);
                 this.tb_0_10.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                this.tb_0_10.Text = FieldTextConverter.Convert(DataType.Currency, new FieldValue(total_0_10), null);
+                this.tb_0_10.Text = FieldTextConverter.Convert(FieldDataType.Currency, new FieldValue(total_0_10), null);
                 this.tb_0_10.Foreground = QuickBrushes.DataFall;
             }
             if (total_10_30 > 0)
             {
-                this.tb_10_30.Text = FieldTextConverter.Convert(DataType.Currency, new FieldValue(total_10_30), null);
+                this.tb_10_30.Text = FieldTextConverter.Convert(FieldDataType.Currency, new FieldValue(total_10_30), null);
                 this.tb_10_30.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                this.tb_10_30.Text = FieldTextConverter.Convert(DataType.Currency, new FieldValue(total_10_30), null);
+                this.tb_10_30.Text = FieldTextConverter.Convert(FieldDataType.Currency, new FieldValue(total_10_30), null);
                 this.tb_10_30.Foreground = QuickBrushes.DataFall;
             }
             if (total_30_100 > 0)
             {
-                this.tb_30_100.Text = FieldTextConverter.Convert(DataType.Currency, new FieldValue(total_30_100), null);
+                this.tb_30_100.Text = FieldTextConverter.Convert(FieldDataType.Currency, new FieldValue(total_30_100), null);
                 this.tb_30_100.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                this.tb_30_100.Text = FieldTextConverter.Convert(DataType.Currency, new FieldValue(total_30_100), null);
+                this.tb_30_100.Text = FieldTextConverter.Convert(FieldDataType.Currency, new FieldValue(total_30_100), null);
                 this.tb_30_100.Foreground = QuickBrushes.DataFall;
             }
             if (total_100 > 0)
             {
-                this.tb_100.Text = FieldTextConverter.Convert(DataType.Currency, new FieldValue(total_100), null);
+                this.tb_100.Text = FieldTextConverter.Convert(FieldDataType.Currency, new FieldValue(total_100), null);
                 this.tb_100.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                this.tb_100.Text = FieldTextConverter.Convert(DataType.Currency, new FieldValue(total_100), null);
+                this.tb_100.Text = FieldTextConverter.Convert(FieldDataType.Currency, new FieldValue(total_100), null);
                 this.tb_100.Foreground = QuickBrushes.DataFall;
             }
 
@@ -876,7 +883,7 @@ namespace Module.TransactionDetails
         {
             this.pop_up.IsOpen = false;
 
-            Security sec = new Security((Weldalio.Sdk.Market)option_item.code_item.market, (Code)option_item.code_item.code);
+            Security sec = new Security((Weldalio.Core.Market)option_item.code_item.market, new Code(option_item.code_item.code));
             var arg = new RealtimeRequestArgs(new List<Security>() { sec }, list_fields);
             DataService.Current.Provider.SendRequest(arg).DoneUI((Requestor e, ReplyData data) =>
             {
@@ -901,7 +908,7 @@ namespace Module.TransactionDetails
                 // Assumes the reply holds QuoteField.security_name for this security. The indexer
                 // throws if that field is missing.
                 security_name = item[QuoteField.security_name].ValueAs<string>();
-                this.main_textbox.Text = sec.code.ToString() + " " + security_name;
+                this.main_textbox.Text = sec.Code.ToString() + " " + security_name;
                 this.main_textbox.Tag = new WarnTag(sec, security_name);
 
                 _security = sec;

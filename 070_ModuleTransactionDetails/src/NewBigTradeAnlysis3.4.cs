@@ -14,6 +14,15 @@ using Weldalio.Sdk.Misc;
 using Weldalio.New;
 using Weldalio.Sdk.Quotes;
 
+using Weldalio.Core;
+using Weldalio.DataModel.Business;
+using Theme = Weldalio.UI.Theme;
+using ReplyData = Weldalio.Sdk.ReplyData;
+using Label = System.Windows.Controls.Label;
+using NotifyType = Weldalio.Sdk.NotifyType;
+using WarnTag = Weldalio.Sdk.Warn.WarnTag;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using Level2BigTradeHelpers = Weldalio.CompositeControl.Level2BigTradeHelpers;
 namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis3 : UserControl, IWeakEventListener
@@ -720,9 +729,9 @@ namespace Module.TransactionDetails
 
         private void fu(object sender1, MouseButtonEventArgs e1)
         {
-            Weldalio.Sdk.WarnTag tag_tb = main_textbox.Tag as Weldalio.Sdk.WarnTag;
+            WarnTag tag_tb = main_textbox.Tag as WarnTag;
             if (tag_tb != null)
-                main_textbox.Text = tag_tb.WarnSecurity.code + " " + tag_tb.Name;
+                main_textbox.Text = tag_tb.WarnSecurity.Code + " " + tag_tb.Name;
         }
 
         private void fv(object sender, RoutedEventArgs e)
@@ -759,14 +768,14 @@ namespace Module.TransactionDetails
                 m_timer_queset_ad.Start();
                 // The index security is only used to get the session and trade date; its data is
                 // fetched once if the session is not cached.
-                Weldalio.Sdk.Security temp_security = new Security((Market)"USHI", (Code)"1A0001");
+                Weldalio.Core.Security temp_security = new Security((Market)"USHI", new Code("1A0001"));
                 if (string.IsNullOrEmpty(time_zone_market_info_service.instance.GetSession(temp_security)))
                 {
                     BlockServerRequestReleatedBlockIdArgs arg = new BlockServerRequestReleatedBlockIdArgs(temp_security, Weldalio.Sdk.Quotes.BlockServerFuncType.REF_RATIO);
                     DataService.Current.Provider.SendRequest(arg).DoneUI((sender, e) =>
                     {
                         BlockServerIndustyReplyData block_data = e as Weldalio.Sdk.Quotes.BlockServerIndustyReplyData;
-                        Weldalio.Sdk.Security security = (sender.request_args as Weldalio.Sdk.Quotes.BlockServerRequestReleatedBlockIdArgs).security;
+                        Weldalio.Core.Security security = (sender.request_args as Weldalio.Sdk.Quotes.BlockServerRequestReleatedBlockIdArgs).security;
                         time_zone_market_info_service.instance.SaveData(security, block_data._data);
                         string s_tradeTime = time_zone_market_info_service.instance.GetTradeDate(temp_security);
                         GC_Timer_Instance.GetInstance().AddNewRequest(sender);

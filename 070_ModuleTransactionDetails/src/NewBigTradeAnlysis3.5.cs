@@ -21,6 +21,15 @@ using CodeListItem = Weldalio.Core.CodeListItem;
 
 #endregion
 
+using Weldalio.Core;
+using Weldalio.DataModel.Business;
+using Theme = Weldalio.UI.Theme;
+using ReplyData = Weldalio.Sdk.ReplyData;
+using Label = System.Windows.Controls.Label;
+using NotifyType = Weldalio.Sdk.NotifyType;
+using WarnTag = Weldalio.Sdk.Warn.WarnTag;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using Level2BigTradeHelpers = Weldalio.CompositeControl.Level2BigTradeHelpers;
 namespace Module.TransactionDetails
 {
     // 主控件，大单分析
@@ -215,7 +224,7 @@ namespace Module.TransactionDetails
                         WarnTag warn = this.main_textbox.Tag as WarnTag;
                         if (warn != null)
                         {
-                            this.main_textbox.Text = warn.WarnSecurity.code + " " + warn.Name;
+                            this.main_textbox.Text = warn.WarnSecurity.Code + " " + warn.Name;
                         }
                         
                     };
@@ -370,9 +379,9 @@ namespace Module.TransactionDetails
 
             // Only Shanghai/Shenzhen A shares and Markets.QuitArrange are requested; others stop
             // here with the timeout timer stopped and state reset.
-            if (!this.security.market.IsOneOfShanghaiShenzhenStockA)
+            if (!this.security.Market.IsOneOfShanghaiShenzhenStockA)
             {
-                if (this.security.market != Markets.QuitArrange)
+                if (this.security.Market != Markets.QuitArrange)
                 {
                     this.tb_state.Text = "暂不支持当前品种！";
                     this.m_timer_time_out.Stop();

@@ -30,6 +30,14 @@ using System.Reflection;
 using Module.TransactionDetails.Tools;
 using Weldalio.Sdk.Misc;
 
+using Weldalio.Core;
+using Weldalio.DataModel.Business;
+using Theme = Weldalio.UI.Theme;
+using ReplyData = Weldalio.Sdk.ReplyData;
+using NotifyType = Weldalio.Sdk.NotifyType;
+using WarnTag = Weldalio.Sdk.Warn.WarnTag;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using Level2BigTradeHelpers = Weldalio.CompositeControl.Level2BigTradeHelpers;
 namespace Module.TransactionDetails
 {
 	public partial class NewBigTradeAnlysis3 : UserControl, IWeakEventListener
@@ -59,7 +67,7 @@ namespace Module.TransactionDetails
 			tb_100 = new TextBlock();
 			btn_makert = new Weldalio.Sdk.Controls.NomalBtn("") { Content = "全市场大单监控", Margin = new Thickness(4, 0, 0, 0) };
 			// These four fields are the level-2 amounts for active and passive buying and selling.
-			_l2fields = new List<Weldalio.Sdk.Field>() { QuoteField.ZDMRJE, QuoteField.ZDMCJE, QuoteField.BDMRJE, QuoteField.BDMCJE };
+			_l2fields = new List<Weldalio.Core.Field>() { QuoteField.ZDMRJE, QuoteField.ZDMCJE, QuoteField.BDMRJE, QuoteField.BDMCJE };
 			tb = new TextBlock();
 			list_req = new List<Requestor>();
 			// -1 marks the limit and close prices as not yet known. They are filled in once the
@@ -470,7 +478,7 @@ namespace Module.TransactionDetails
 
 				(m_chart as IChartGroupConfigurable).show_tag = false;
 				(m_chart as IChartFamilySettable).family = Weldalio.Sdk.chart_family.DailyMinute;
-				(m_chart as ISecuritySettable).security = new Security(new Market("USHA"), new Code("600000"));
+				(m_chart as ISecuritySettable).Security = new Security(Market.Parse("USHA"), new Code("600000"));
 				m_chart.Visibility = Visibility.Collapsed;
 			}
 			//-------------- 成交明细分布的图
@@ -907,10 +915,10 @@ namespace Module.TransactionDetails
 					// box.
 					this.PreviewMouseDown += (sender1, e1) =>
 					{
-						Weldalio.Sdk.WarnTag tag = main_textbox.Tag as Weldalio.Sdk.WarnTag;
+						WarnTag tag = main_textbox.Tag as WarnTag;
 						if (tag != null)
 						{
-							main_textbox.Text = tag.WarnSecurity.code + " " + tag.Name;
+							main_textbox.Text = tag.WarnSecurity.Code + " " + tag.Name;
 						}
 					};
 					is_first_loaded = false;
@@ -969,7 +977,7 @@ namespace Module.TransactionDetails
 					change_menu_title_name();
 					m_timer_queset_ad.Stop();
 					m_timer_queset_ad.Start();
-					Security sec = new Security((Market)"USHI", (Code)"1A0001");
+					Security sec = new Security((Market)"USHI", new Code("1A0001"));
 					if (string.IsNullOrEmpty(time_zone_market_info_service.instance.GetSession(sec)))
 					{
 						BlockServerRequestReleatedBlockIdArgs args_hsgt = new BlockServerRequestReleatedBlockIdArgs(sec, BlockServerFuncType.GetHkRelateMk);
@@ -1216,7 +1224,7 @@ namespace Module.TransactionDetails
 				//根据条件  --------价格条件
 
 
-				if (!security.market.IsOneOfShanghaiShenzhenStockA && security.market != Markets.QuitArrange)
+				if (!security.Market.IsOneOfShanghaiShenzhenStockA && security.Market != Markets.QuitArrange)
 				{
 					tb_state.Text = "暂不支持当前品种！";
 					this.m_timer_time_out.Stop();

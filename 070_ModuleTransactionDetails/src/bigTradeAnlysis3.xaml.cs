@@ -22,6 +22,14 @@ using Weldalio.Core;
 using HuaCodeHead = Weldalio.Context.Misc.HuaCodeHead;
 
 
+using Weldalio.DataModel.Business;
+using Theme = Weldalio.UI.Theme;
+using ReplyData = Weldalio.Sdk.ReplyData;
+using Label = System.Windows.Controls.Label;
+using NotifyType = Weldalio.Sdk.NotifyType;
+using WarnTag = Weldalio.Sdk.Warn.WarnTag;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using Level2BigTradeHelpers = Weldalio.CompositeControl.Level2BigTradeHelpers;
 namespace Module.TransactionDetails 
 {
     [ColorBrushSetting(
@@ -110,7 +118,7 @@ namespace Module.TransactionDetails
                     slider.security = value;
                     if (m_chart != null)
                     {
-                        (m_chart as ISecuritySettable).security = value;
+                        (m_chart as ISecuritySettable).Security = value;
                     }
                 }
             }
@@ -490,8 +498,8 @@ namespace Module.TransactionDetails
             doc.AppendChild(doc.CreateXmlDeclaration("1.0", "utf-8", ""));
             XmlElement root = doc.CreateElement(Function);
             doc.AppendChild(root);
-            root.SetAttribute("weldalio_market", security.market.ToString());
-            root.SetAttribute("code", security.code.ToString());
+            root.SetAttribute("weldalio_market", security.Market.ToString());
+            root.SetAttribute("code", security.Code.ToString());
             root.SetAttribute("name", security_name);
             root.SetAttribute("filter", tb1.Text);
             root.SetAttribute("preclose", _prev_close_price.ToString("F2"));
@@ -611,7 +619,7 @@ namespace Module.TransactionDetails
         }
         private void ShowHelpDialog()
         {
-            Weldalio.Sdk.Controls.Level2BigTradeHelpers huacode_helper = new Weldalio.Sdk.Controls.Level2BigTradeHelpers();
+            Level2BigTradeHelpers huacode_helper = new Level2BigTradeHelpers();
 
             WeldalioWindow module_window = new WeldalioWindow(false, false)
             {
