@@ -26,5 +26,8 @@ namespace Weldalio.Sdk
         BlockManage = 7,
         // The grid menus' name for the list's stored order with no sort (the default sort).
         Normal = DefaultSort,
+        // The paint grid's request function's smart sort: the list reordered by CheckSort, not
+        // paged (Ruling 3: the next free number).
+        智能排序 = 8,
     }
 }

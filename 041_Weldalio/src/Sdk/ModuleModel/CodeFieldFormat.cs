@@ -33,5 +33,11 @@ namespace Weldalio.Sdk.ModuleModel
         BlueFlag = 6,
         Remark = 7,
         ShortCode = 8,
+        // The paint grid's request function's names for its local sort columns: values compared as
+        // they are (text), as numbers, as yyyyMMdd dates and as yyyy-MM-dd HH:mm:ss times.
+        默认格式 = CodeString,
+        缩小默认格式 = CodeDouble,
+        日期格式 = CodeDataTimeyyyyMMdd,
+        时间格式 = YYMDHMSTime,
     }
 }

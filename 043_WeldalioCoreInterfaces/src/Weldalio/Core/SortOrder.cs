@@ -68,6 +68,8 @@ namespace Weldalio.Core
         Neutral = None,
         no = None,
         A2DESC = Descending,
+        // The paint grid's request function names the ascending order by its Chinese name.
+        升序 = Ascending,
         REVERSE = Descending,
     }
 }

@@ -11,6 +11,8 @@ using System.Threading.Tasks;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Jalsavan.Sdk;
+using Weldalio.DataModel.Business;
+using Weldalio.Sdk.FuturePro;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -60,17 +62,17 @@ namespace Weldalio.DataVisualization.Component
         /// </summary>
         private static readonly Dictionary<Field, CodeFieldFormat> _codeFieldDic = new Dictionary<Field, CodeFieldFormat>
         {
-            { new QuoteField(900000u, "", FieldDataType.String, 1), CodeFieldFormat.默认格式 },
-            { new QuoteField(900001u, "", FieldDataType.String, 1), CodeFieldFormat.缩小默认格式 },
-            { new QuoteField(900002u, "", FieldDataType.String, 1), CodeFieldFormat.缩小默认格式 },
-            { new QuoteField(900007u, "", FieldDataType.String, 1), CodeFieldFormat.日期格式 },
-            { new QuoteField(900003u, "", FieldDataType.String, 1), CodeFieldFormat.时间格式 },
-            { new QuoteField(900005u, "", FieldDataType.String, 1), CodeFieldFormat.默认格式 },
-            { new QuoteField(900006u, "", FieldDataType.String, 1), CodeFieldFormat.缩小默认格式 },
-            { new QuoteField(900010u, "", FieldDataType.String, 1), CodeFieldFormat.默认格式 },
-            { new QuoteField(900014u, "", FieldDataType.String, 1), CodeFieldFormat.缩小默认格式 },
-            { new QuoteField(900111u, "", FieldDataType.String, 1), CodeFieldFormat.缩小默认格式 },
-            { new QuoteField(900027u, "", FieldDataType.String, 1), CodeFieldFormat.缩小默认格式 }
+            { new QuoteField(900000u, "", FieldDataType.String), CodeFieldFormat.默认格式 },
+            { new QuoteField(900001u, "", FieldDataType.String), CodeFieldFormat.缩小默认格式 },
+            { new QuoteField(900002u, "", FieldDataType.String), CodeFieldFormat.缩小默认格式 },
+            { new QuoteField(900007u, "", FieldDataType.String), CodeFieldFormat.日期格式 },
+            { new QuoteField(900003u, "", FieldDataType.String), CodeFieldFormat.时间格式 },
+            { new QuoteField(900005u, "", FieldDataType.String), CodeFieldFormat.默认格式 },
+            { new QuoteField(900006u, "", FieldDataType.String), CodeFieldFormat.缩小默认格式 },
+            { new QuoteField(900010u, "", FieldDataType.String), CodeFieldFormat.默认格式 },
+            { new QuoteField(900014u, "", FieldDataType.String), CodeFieldFormat.缩小默认格式 },
+            { new QuoteField(900111u, "", FieldDataType.String), CodeFieldFormat.缩小默认格式 },
+            { new QuoteField(900027u, "", FieldDataType.String), CodeFieldFormat.缩小默认格式 }
         };
 
         /// <summary>
@@ -189,7 +191,7 @@ namespace Weldalio.DataVisualization.Component
                 {
                     this.NotifyHostEvent?.Invoke(PaintGridEventType.TimeOutReceived, null, null);
                 }
-                var sortedReply = new SortedCollectionReplyData(responses, gridSortArgs, false);
+                var sortedReply = new SortedCollectionReplyData(responses, gridSortArgs);
                 // For this field type the reply's total is replaced by the local list size, so the
                 // scrollbar reflects the local universe.
                 if (gridSortArgs.sort_by is IwencaiField)
@@ -263,7 +265,7 @@ namespace Weldalio.DataVisualization.Component
             else
             {
 
-                var reply = await BlockSecurityRequestManager.GetSortSecuritiesByBlockid(this.SecurityGrid.GridBlock, gridSortArgs, (this.SecurityGrid as ISecuritySettable).security);
+                var reply = await BlockSecurityRequestManager.GetSortSecuritiesByBlockid(this.SecurityGrid.GridBlock, gridSortArgs, (this.SecurityGrid as ISecuritySettable).Security);
 
                 if (reply.total > 0 && reply.securities != null)
                     (this.SecurityGrid as ISecurityGridScrollBar).SetScrollbarMaxValue(reply.total);
@@ -274,7 +276,7 @@ namespace Weldalio.DataVisualization.Component
                 {
                     // This paging applies only to block-stock IDs and the recent list. Other
                     // blocks display the reply as returned.
-                    if ((Weldalio.Sdk.BlockExtension.isBlockStockId(this.SecurityGrid.GridBlock) || this.SecurityGrid.GridBlock == Blocks.my_recent))
+                    if ((this.SecurityGrid.GridBlock.isBlockStockId || this.SecurityGrid.GridBlock == Blocks.my_recent))
                     {
                         if (gridSortArgs.sort_by.FieldID == QuoteFields.zero.FieldID)
                         {

@@ -29,6 +29,9 @@ namespace Weldalio.Interface
 
         HashSet<Field> ForbidSortFields { get; }
 
+        /// <summary>The fields the grid sorts itself (the server does not sort them).</summary>
+        List<Field> LocalSortFields { get; }
+
         List<Field> HeaderOrderedColumns { get; set; }
 
         Dictionary<Field, Rect> HeadersDrawArea { get; set; }

@@ -14,7 +14,16 @@ namespace Weldalio.Interface
 
         Block GridBlock { get; set; }
 
-        List<Security> DisplayedSecurities { get; }
+        /// <summary>
+        /// Sets the rows shown; the request function hands the page it fetched.
+        /// </summary>
+        List<Security> DisplayedSecurities { get; set; }
+
+        /// <summary>
+        /// Values a page hands the grid for its rows (null when the grid reads them from the
+        /// server): the request function then sorts and pages those rows.
+        /// </summary>
+        RealtimeReplyData ExtraRealtimeData { get; set; }
 
         List<Security> LocalSecurities { get; }
 

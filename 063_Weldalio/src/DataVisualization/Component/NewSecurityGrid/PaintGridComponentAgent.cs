@@ -16,8 +16,16 @@ namespace Weldalio.DataVisualization.Component
     /// </summary>
     public class PaintGridComponentAgent : IPaintGridComponentAgent
     {
-        /// <summary>The jump to the quotation page is on unless a page turns it off (SecurityGridHelper).</summary>
-        public List<PaintGridComponentType> DefaultComponentList => new List<PaintGridComponentType> { PaintGridComponentType.GoToQuotationButton };
+        /// <summary>
+        /// The jump to the quotation page is on unless a page turns it off (SecurityGridHelper); every
+        /// grid asks for its securities (its GetSecurities raises RequestSecurities), so the request
+        /// function is always made.
+        /// </summary>
+        public List<PaintGridComponentType> DefaultComponentList => new List<PaintGridComponentType>
+        {
+            PaintGridComponentType.GoToQuotationButton,
+            PaintGridComponentType.RequestSecuritiesFunction,
+        };
 
         /// <summary>The inquiry entries, which a page without inquiries takes off (SecurityGridHelper).</summary>
         public List<PaintGridMenuType> DefaultMenuList => new List<PaintGridMenuType> { PaintGridMenuType.Sell5, PaintGridMenuType.Buy5 };
@@ -46,6 +54,8 @@ namespace Weldalio.DataVisualization.Component
                     return new MiniTrendFunction();
                 case PaintGridComponentType.DataGridFilterFunction:
                     return new WatchListFilterFunction();
+                case PaintGridComponentType.RequestSecuritiesFunction:
+                    return new RequestSecuritiesFunction();
                 default:
                     return null;
             }

@@ -26,6 +26,9 @@ namespace Weldalio.Widgets.NewSecurityGrid
             set => _ownWindowId = value ?? string.Empty;
         }
 
+        /// <summary>Rows and values a page hands the grid (ISecurityGrid); null while it reads them from the server.</summary>
+        public Weldalio.Core.RealtimeReplyData ExtraRealtimeData { get; set; }
+
         /// <summary>The filter function's chosen tags (the first tag, all, at the start).</summary>
         public HashSet<int> CurrentFilterTagIndexSet { get; set; } = new HashSet<int> { 0 };
 
