@@ -15,5 +15,22 @@ namespace Weldalio.DataModel.Business
         {
             return block == Blocks.market_type;
         }
+
+        private static readonly Block[] ForeignBlocks =
+        {
+            Blocks.foreign_futures, Blocks.NewYork_Nymex, Blocks.NewYork_Comex, Blocks.Chicago_Cbot, Blocks.Chicago_CME,
+            Blocks.London_Ice, Blocks.NewYork_Ice, Blocks.Singapore_Sgx, Blocks.HongKongFutures, Blocks.HongKongFuturesIndex,
+            Blocks.HongKongFuturesStock, Blocks.HongKongFuturesInterestRate, Blocks.HongKongFuturesOtherMarket,
+            Blocks.HongKongCommodity, Blocks.HongKongExchange, Blocks.Malaysia_Bmd, Blocks.London_Lme,
+        };
+
+        /// <summary>
+        /// A foreign (outside) market's block: the blocks Blocks lists under its outside-markets region,
+        /// and the outside futures' continuous block (Ruling 4).
+        /// </summary>
+        public static bool isForeignBlock(this Block block)
+        {
+            return System.Array.IndexOf(ForeignBlocks, block) >= 0;
+        }
     }
 }

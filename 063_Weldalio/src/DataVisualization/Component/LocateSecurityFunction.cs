@@ -102,7 +102,7 @@ namespace Weldalio.DataVisualization.Component
                     // The two zeros passed to SortArgs sit alongside the grid's current sort order
                     // and field, and the whole reply list is searched for the security.
                     var sortArgs = new SortArgs((short)0, (short)0, DataProvider.SortOrderType, DataProvider.SortField);
-                    var args = new SortedCollectionReplyData(await DataCenterWrap.RequestSortedCollectionV2(keyboard_elf_args.BlockID.id, sortArgs), sortArgs, false);
+                    var args = new SortedCollectionReplyData(await DataCenterWrap.RequestSortedCollectionV2(keyboard_elf_args.BlockID.id, sortArgs), sortArgs);
                     LocateBySercurities(args.securities, keyboard_elf_args, false);
                     return;
                 }

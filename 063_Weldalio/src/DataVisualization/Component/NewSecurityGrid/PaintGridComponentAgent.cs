@@ -18,13 +18,14 @@ namespace Weldalio.DataVisualization.Component
     {
         /// <summary>
         /// The jump to the quotation page is on unless a page turns it off (SecurityGridHelper); every
-        /// grid asks for its securities (its GetSecurities raises RequestSecurities), so the request
-        /// function is always made.
+        /// grid asks for its securities (its GetSecurities raises RequestSecurities) and can be told to
+        /// find a security (its DealLocation raises LocateSecurity), so those two functions are always made.
         /// </summary>
         public List<PaintGridComponentType> DefaultComponentList => new List<PaintGridComponentType>
         {
             PaintGridComponentType.GoToQuotationButton,
             PaintGridComponentType.RequestSecuritiesFunction,
+            PaintGridComponentType.LOCATE_SECURITY_FUNCTION,
         };
 
         /// <summary>The inquiry entries, which a page without inquiries takes off (SecurityGridHelper).</summary>
@@ -56,6 +57,8 @@ namespace Weldalio.DataVisualization.Component
                     return new WatchListFilterFunction();
                 case PaintGridComponentType.RequestSecuritiesFunction:
                     return new RequestSecuritiesFunction();
+                case PaintGridComponentType.LOCATE_SECURITY_FUNCTION:
+                    return new LocateSecurityFunction();
                 default:
                     return null;
             }
