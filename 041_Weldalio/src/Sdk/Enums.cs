@@ -157,6 +157,10 @@ namespace Weldalio.Sdk
         // 079's bid/ask board's records of a click on its menu, its lists and its amount switch (Ruling 3: the action of a click).
         Feature = action,
         java = action,
+        // 063's indicator manager's record of an indicator added to a list, sent with no device and no input: no burying kind (Ruling 3).
+        Off = None,
+        // 063's indicator lists' record of a click on a tab or an install button (Ruling 3: the action of a click).
+        Manual = action,
     }
 
     public enum BratenorInputDevice
@@ -193,6 +197,8 @@ namespace Weldalio.Sdk
         Input = mouse,
         // The indicator manager's name for a device it does not name (as Others) (Ruling 3).
         Other = none,
+        OtherInput = none,
+        NoneDevice = none,
         // The user centre's name for its buttons: the mouse (Ruling 3).
         ClickButton = mouse,
         // The title bar's device for actions the program starts itself (Ruling 3: next free number).
@@ -250,6 +256,8 @@ namespace Weldalio.Sdk
         button = click,
         Click = click,
         ByClick = click,
+        // 063's my-creation list's name for a click (Ruling 3).
+        UserClick = click,
         // The chart group's names (Ruling 3): a click, no input, a right click (next free).
         Mouse = click,
         Left = click,
@@ -731,6 +739,9 @@ namespace Weldalio.Sdk
         // The grid header setting's boards (016 GridHeaderSetting and its window; Ruling 3: next free).
         _STOCK_, _FUTURES_, _FOREIGN_EXCHANGE, Arbitrage, MyFutures, DYNAMIC_MY_SELF_SELECT_STOCK, MKTINDEX_DOMESTIC_FUTURE,
         SPREAD_VARIETY_LIST, STANDARD_STOCK, STANDARD_INDEX, STANDARD_FOREXLAST,
+        // 108's paint grid's boards (Ruling 3: next free).
+        board_type_percentageoften, board_type_plate_rise_descent_rate, board_type_industry, board_type_grade, board_type_choose_stock_input_high, board_type_black_lev, board_type_ceiling_down,
+        board_type_ceiling_up, board_type_ceiling_down2, board_type_rise_down2, board_type_compactness, board_type_diy_arbitrage, board_type_SR_IO_contract,
         None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,
