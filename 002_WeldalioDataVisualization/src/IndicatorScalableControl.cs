@@ -581,7 +581,7 @@ namespace Weldalio.DataVisualization
                 spackkeys = CommonPackName.Level1ListMelvinexPackname.ToList();
             }
 
-            foreach (var indicatorPackInfoobj in IndicatorFileManager.GetCustomIndicatorPathFilesListWithSuffix(false, ".py"))
+            foreach (var indicatorPackInfoobj in Weldalio.Sdk.IndicatorFileManager.GetCustomIndicatorPathFilesListWithSuffix(false, ".py"))
             {
                 if (indicatorPackInfoobj.IsMainPack)
                 {
@@ -598,7 +598,7 @@ namespace Weldalio.DataVisualization
                 }
             }
 
-            foreach (var indicatorPackInfoobj in IndicatorFileManager.GetUserCustomIndicatorDicWithSuffix(".py").Values.ToList())
+            foreach (var indicatorPackInfoobj in Weldalio.Sdk.IndicatorFileManager.GetUserCustomIndicatorDicWithSuffix(".py").Values.ToList())
             {
                 if (indicatorPackInfoobj.IsMainPack)
                 {
