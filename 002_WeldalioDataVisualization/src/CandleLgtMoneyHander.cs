@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
-using System.Threading.Tasks;
 using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
 using GalvoLin.Interface;
@@ -11,29 +9,24 @@ using Weldalio.UI;
 namespace Weldalio.DataVisualization
 {
     /// <summary>
-    /// 陆股通资金: the Stock Connect net buying of the shown stock by day, from the holdings
-    /// service that 108's CandleLgtMoneyPack reads (id 3, WeldalioHttpUrl.ShareinfoUrl), drawn as columns (rise colour for net
-    /// buying, fall colour for net selling).
+    /// 陆股通资金: the Stock Connect net buying of the shown stock by day (id 3), as 108's
+    /// CandleLgtMoneyPack reads it (WeldalioHttpUrl.ShareinfoUrl), drawn as columns (rise colour
+    /// for net buying, fall colour for net selling).
     /// </summary>
-    public class CandleLgtMoneyHander : CandleIndicatorsBaseDataHandler
+    public class CandleLgtMoneyHander : CandleLgtBaseHandler
     {
         private readonly ColumnDataSet moneyData = new ColumnDataSet();
-        private readonly IColumnVisual moneyPlotter = new CandleColumnVisual();
-        private readonly List<MainTitleArgs> titleArgsList = new List<MainTitleArgs>();
-        private SortedDictionary<DateTime, Dictionary<string, double>> lgtData = new SortedDictionary<DateTime, Dictionary<string, double>>();
-        private readonly YAxisHandler deputyChartNormalYAxisHandler = new DeputyChartNormalYAxisHandler();
+        private readonly IColumnVisual moneyPlotter;
 
-        public override YAxisHandler BaseYAxisHandler => deputyChartNormalYAxisHandler;
+        protected override string UrlFormat => WeldalioHttpUrl.ShareinfoUrl;
 
-        public CandleLgtMoneyHander(ICandleInnerDataProvider candleDataHandler) : base(candleDataHandler)
+        public CandleLgtMoneyHander(ICandleInnerDataProvider candleDataHandler) : this(candleDataHandler, new CandleColumnVisual())
         {
-            visualList.Add(moneyPlotter);
-            IsNeedRequestOtherData = true;
         }
 
-        public override async Task RequestOtherData()
+        private CandleLgtMoneyHander(ICandleInnerDataProvider candleDataHandler, IColumnVisual plotter) : base(candleDataHandler, plotter)
         {
-            lgtData = await CandleLgtPositionHandler.RequestLgtDataAsync(_candleDataHandler.curSecurity, WeldalioHttpUrl.ShareinfoUrl);
+            moneyPlotter = plotter;
         }
 
         public override void ClearData()
@@ -47,15 +40,10 @@ namespace Weldalio.DataVisualization
         public override void CalcPlotData(Security calSecurity, bool isPush = false)
         {
             moneyData.points.Clear();
-            var candles = _candleDataHandler.GetCandleSeriesData();
-            if (candles?.points == null)
-            {
-                return;
-            }
             double min = 0, max = 0;
-            foreach (var candle in candles.points)
+            foreach (var candle in _candleDataHandler.GetCandleSeriesData()?.points ?? new List<CandlePoint>())
             {
-                if (lgtData.TryGetValue(candle.date_time, out var values) && values.TryGetValue("3", out var net))
+                if (TryGetDayValue(candle.date_time, "3", out var net))
                 {
                     moneyData.points.Add(new ColumnPonit(candle.date_time, 0, net, net >= 0 ? ChartHelpers.RisePen : ChartHelpers.FallPen, true, -1));
                     min = Math.Min(min, net);
@@ -89,7 +77,7 @@ namespace Weldalio.DataVisualization
         public override List<MainTitleArgs> GetTitleInfoDataSet(DateTime dateTime)
         {
             titleArgsList.Clear();
-            if (!lgtData.TryGetValue(dateTime, out var values) || !values.TryGetValue("3", out var net))
+            if (!TryGetDayValue(dateTime, "3", out var net))
             {
                 titleArgsList.Add(new MainTitleArgs("陆股通资金:--", BrushKeys.Gray8, null, ChartHelpers.DefaultZeroThickness));
                 return titleArgsList;

@@ -6,14 +6,14 @@ namespace Weldalio.Tests.Charting
 {
     /// <summary>
     /// The Stock Connect holdings service's reply read by day for the candle chart's holdings and
-    /// net-buying panes (CandleLgtPositionHandler.ParseLgtReply).
+    /// net-buying panes (CandleLgtBaseHandler.ParseLgtReply).
     /// </summary>
     public class StockConnectHoldingsReplyTests
     {
         [Fact]
         public void DaysAreReadByIdAndEmptyOrUnreadableEntriesAreLeftOut()
         {
-            var days = CandleLgtPositionHandler.ParseLgtReply(
+            var days = CandleLgtBaseHandler.ParseLgtReply(
                 "{\"errorcode\":0,\"result\":{\"20240305\":{\"1\":\"1200000\",\"2\":\"3.25\"}," +
                 "\"20240304\":{\"1\":\"1100000\",\"2\":\"\"},\"20240306\":{\"1\":\"\"},\"2024-03-07\":{\"1\":\"5\"}}}");
 
@@ -22,8 +22,8 @@ namespace Weldalio.Tests.Charting
             Assert.False(days[new DateTime(2024, 3, 4)].ContainsKey("2"));
             Assert.Equal(3.25, days[new DateTime(2024, 3, 5)]["2"]);
 
-            Assert.Empty(CandleLgtPositionHandler.ParseLgtReply("not json"));
-            Assert.Empty(CandleLgtPositionHandler.ParseLgtReply("{\"errorcode\":1}"));
+            Assert.Empty(CandleLgtBaseHandler.ParseLgtReply("not json"));
+            Assert.Empty(CandleLgtBaseHandler.ParseLgtReply("{\"errorcode\":1}"));
         }
     }
 }
