@@ -14,5 +14,10 @@ public enum ProxyType
 
     Socks4 = 2,
 
-    Socks5 = 3
+    Socks5 = 3,
+
+    /// <summary>
+    /// The service chooses the proxy type itself (CostomProxy's other categories; the next free number).
+    /// </summary>
+    Auto = 4
 }

@@ -61,6 +61,21 @@ namespace Weldalio.Tests.Core
         }
 
         [Fact]
+        public void TheGmsProxyHandlerTakesTheSavedProxyAndLetsTheServiceChooseWithoutOne()
+        {
+            UseProxy(ProxyCategory.Socket5, "ann", "pw");
+            var socks = new Weldalio.Sdk.Custom.CostomProxy().ProxyInfo;
+            Assert.Equal(CSharpGMS.defines.ProxyType.Socks5, socks.ConnectProxyType);
+            Assert.Equal(((IPEndPoint)proxy.LocalEndpoint).Port, (int)socks.Port);
+            Assert.Equal("ann", socks.Account);
+
+            UseProxy(ProxyCategory.Http, "", "");
+            Assert.Equal(CSharpGMS.defines.ProxyType.HTTP, new Weldalio.Sdk.Custom.CostomProxy().ProxyInfo.ConnectProxyType);
+            UseProxy(ProxyCategory.None, "", "");
+            Assert.Equal(CSharpGMS.defines.ProxyType.Auto, new Weldalio.Sdk.Custom.CostomProxy().ProxyInfo.ConnectProxyType);
+        }
+
+        [Fact]
         public async Task SavedSocks5SettingsConnectThroughTheProxyWithUserAndPassword()
         {
             UseProxy(ProxyCategory.Socket5, "ann", "pw");

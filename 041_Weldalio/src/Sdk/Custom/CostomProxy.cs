@@ -27,7 +27,7 @@ public class CostomProxy : IProxyHandler
         // SOCKS5 and automatic.
         if (Core.NetworkManager.Current.Proxy.Category == ProxyCategory.Http || Core.NetworkManager.Current.Proxy.Category == ProxyCategory.Socket)
         {
-            return ProxyType.Http;
+            return ProxyType.HTTP;
         }
         else if (Core.NetworkManager.Current.Proxy.Category == ProxyCategory.Socket5)
         {
