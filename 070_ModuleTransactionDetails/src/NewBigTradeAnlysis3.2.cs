@@ -12,13 +12,6 @@ using System.Windows.Documents;
 using System.Windows.Threading;
 
 using Weldalio.Core;
-using Weldalio.DataModel.Business;
-using Theme = Weldalio.UI.Theme;
-using ReplyData = Weldalio.Sdk.ReplyData;
-using Label = System.Windows.Controls.Label;
-using NotifyType = Weldalio.Sdk.NotifyType;
-using WarnTag = Weldalio.Sdk.Warn.WarnTag;
-using Level2BigTradeHelpers = Weldalio.CompositeControl.Level2BigTradeHelpers;
 namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis3 : UserControl, IWeakEventListener

@@ -15,14 +15,9 @@ using Weldalio.New;
 using Weldalio.Sdk.Quotes;
 
 using Weldalio.Core;
-using Weldalio.DataModel.Business;
-using Theme = Weldalio.UI.Theme;
 using ReplyData = Weldalio.Sdk.ReplyData;
-using Label = System.Windows.Controls.Label;
-using NotifyType = Weldalio.Sdk.NotifyType;
 using WarnTag = Weldalio.Sdk.Warn.WarnTag;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
-using Level2BigTradeHelpers = Weldalio.CompositeControl.Level2BigTradeHelpers;
 namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis3 : UserControl, IWeakEventListener

@@ -23,13 +23,8 @@ using CodeListItem = Weldalio.Core.CodeListItem;
 
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
-using Theme = Weldalio.UI.Theme;
-using ReplyData = Weldalio.Sdk.ReplyData;
-using Label = System.Windows.Controls.Label;
-using NotifyType = Weldalio.Sdk.NotifyType;
 using WarnTag = Weldalio.Sdk.Warn.WarnTag;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
-using Level2BigTradeHelpers = Weldalio.CompositeControl.Level2BigTradeHelpers;
 namespace Module.TransactionDetails
 {
     // 主控件，大单分析

@@ -33,11 +33,8 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Theme = Weldalio.UI.Theme;
-using ReplyData = Weldalio.Sdk.ReplyData;
-using NotifyType = Weldalio.Sdk.NotifyType;
 using WarnTag = Weldalio.Sdk.Warn.WarnTag;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
-using Level2BigTradeHelpers = Weldalio.CompositeControl.Level2BigTradeHelpers;
 namespace Module.TransactionDetails
 {
 	public partial class NewBigTradeAnlysis3 : UserControl, IWeakEventListener

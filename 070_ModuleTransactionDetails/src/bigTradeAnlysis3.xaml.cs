@@ -22,13 +22,9 @@ using Weldalio.Core;
 using HuaCodeHead = Weldalio.Context.Misc.HuaCodeHead;
 
 
-using Weldalio.DataModel.Business;
 using Theme = Weldalio.UI.Theme;
-using ReplyData = Weldalio.Sdk.ReplyData;
 using Label = System.Windows.Controls.Label;
 using NotifyType = Weldalio.Sdk.NotifyType;
-using WarnTag = Weldalio.Sdk.Warn.WarnTag;
-using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Level2BigTradeHelpers = Weldalio.CompositeControl.Level2BigTradeHelpers;
 namespace Module.TransactionDetails 
 {

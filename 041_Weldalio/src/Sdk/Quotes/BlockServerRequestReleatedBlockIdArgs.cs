@@ -18,7 +18,7 @@ namespace Weldalio.Sdk.Quotes
         /// <summary>The blocks a security belongs to, "id,name,index code,count;..." (RequestSecurityBlockNamesV2).</summary>
         get_sercurity_belongs_block = 18,
         BlockBelongReq = 18,
-        /// <summary>The block server's content of the named block.</summary>
+        /// <summary>A block-server function on a block name (102's select-stock button; the next free funcid).</summary>
         ActiveFetchInitOptional = 23,
         /// <summary>A market's session, trade date and time zone (RequestTodayTimeInfoV2), which time_zone_market_info_service keeps.</summary>
         BLOCK_TIME_INFO = BlockServerRequestReleatedBlockIdArgs.TimeInfoRequestId,
