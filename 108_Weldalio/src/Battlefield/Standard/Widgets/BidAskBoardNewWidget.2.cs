@@ -9,6 +9,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets;
+using label_with_layout = Module.BidAskBoard.label_with_layout;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -16,6 +17,8 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Shapes;
 using System.Xml.Serialization;
+using Weldalio.DataModel.Business;
+using QuickBrushes = Weldalio.UI.QuickBrushes;
 
 #endregion
 
@@ -24,12 +27,6 @@ namespace Battlefield.Standard.Widgets {
 	public partial class BidAskBoardNewWidget : NewWidget, INewSecuritySettable,ISetFields,IItemsCountSettable,ITradeInterface,IResizeWidth,IWeekEventListenerNode,IProductTypeSettable  {
 
 		//根据指定的买卖档数生成买卖盘listbox
-
-		public enum index_sorting
-		{
-			ascending,
-			descending
-		}
 
 		/// <summary>
 		/// Builds one bid (ascending) or ask (descending) list with one row per price level, and

@@ -13,13 +13,15 @@ using Weldalio.Nano;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Widgets;
+using label_with_layout = Module.BidAskBoard.label_with_layout;
 using Battlefield.Engine;
-using Battlefield.Resources;
 using System.Xml.Linq;
 using System.Threading.Tasks;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Quotes;
 using System.Timers;
+using Weldalio.DataModel.Business;
+using RealtimeReplyData = Weldalio.Core.RealtimeReplyData;
 namespace Battlefield.Standard.Widgets
 {
     public partial class BidAskBoardNewWidget : NewWidget, INewSecuritySettable, IResizeWidth, ISetFields, IItemsCountSettable, ITradeInterface, IWeekEventListenerNode, IProductTypeSettable

@@ -7,7 +7,6 @@ using System.Windows.Threading;
 using Weldalio.Core;
 using Weldalio.Sdk;
 
-using BF;
 using Battlefield.Engine;
 using Weldalio.Nano;
 using Weldalio.UI;
@@ -20,13 +19,12 @@ using Weldalio.UI.Controls;
 using Weldalio.Sdk.ModuleModel;
 using System.Reflection;
 using System.Windows.Media.Animation;
-using Battlefield.Standard.Widgets.BidAskBoardModule;
 using System.Windows.Controls.Primitives;
-using Battlefield.Standard.Widgets.BidAskBoardModule.Core;
 using System.Net.Http;
 using System.Windows.Interactivity;
 using Weldalio.Widgets;
-using Battlefield.Standard.Widgets.BidAskBoardModule.Object;
+using Weldalio.DataModel.Business;
+using ImageType = Module.BidAskBoard.ImageType;
 
 namespace Battlefield.Standard.Widgets
 {
@@ -360,14 +358,14 @@ namespace Battlefield.Standard.Widgets
                                         // client coordinates. The offsets below turn it into
                                         // screen coordinates so the futures helper can open next
                                         // to the clicked price level.
-                                        Point p = item.TranslatePoint(new Point(0, 0), App.Current.MainWindow);
+                                        Point p = item.TranslatePoint(new Point(0, 0), Application.Current.MainWindow);
                                         // A maximized window's Left/Top do not give its real
                                         // client origin. In that case the working area of the
                                         // monitor under the cursor is used as the origin instead.
                                         // For example, a row at (120, 300) on a second monitor
                                         // whose working area starts at X=1920 ends up at (2040,
                                         // 300).
-                                        if (App.Current.MainWindow.WindowState == WindowState.Maximized)
+                                        if (Application.Current.MainWindow.WindowState == WindowState.Maximized)
                                         {
                                             System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromPoint(System.Windows.Forms.Cursor.Position);
                                             p.X = p.X + screen.WorkingArea.X;
@@ -375,8 +373,8 @@ namespace Battlefield.Standard.Widgets
                                         }
                                         else
                                         {
-                                            p.X = p.X + App.Current.MainWindow.Left;
-                                            p.Y = p.Y + App.Current.MainWindow.Top;
+                                            p.X = p.X + Application.Current.MainWindow.Left;
+                                            p.Y = p.Y + Application.Current.MainWindow.Top;
                                         }
                                         // The helper message is one comma-separated string: the
                                         // point (whose own text may carry a separator), the
@@ -394,7 +392,7 @@ namespace Battlefield.Standard.Widgets
                                             MessageType = CommandMessageType.UserMessage,
                                             MessageArg = new[] { msg }
                                         };
-                                        ConsoleCommands.future_helper_command.command.Execute(arg, App.Current.MainWindow);
+                                        ConsoleCommands.future_helper_command.command.Execute(arg, Application.Current.MainWindow);
                                     }
                                 }
                             }
@@ -774,8 +772,8 @@ namespace Battlefield.Standard.Widgets
                                     var field = item.Tag as QuoteField;
                                     if (!field.IsBad)
                                     {
-                                        Point p = item.TranslatePoint(new Point(0, 0), App.Current.MainWindow);
-                                        if (App.Current.MainWindow.WindowState == WindowState.Maximized)
+                                        Point p = item.TranslatePoint(new Point(0, 0), Application.Current.MainWindow);
+                                        if (Application.Current.MainWindow.WindowState == WindowState.Maximized)
                                         {
                                             System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromPoint(System.Windows.Forms.Cursor.Position);
                                             p.X = p.X + screen.WorkingArea.X;
@@ -783,8 +781,8 @@ namespace Battlefield.Standard.Widgets
                                         }
                                         else
                                         {
-                                            p.X = p.X + App.Current.MainWindow.Left;
-                                            p.Y = p.Y + App.Current.MainWindow.Top;
+                                            p.X = p.X + Application.Current.MainWindow.Left;
+                                            p.Y = p.Y + Application.Current.MainWindow.Top;
                                         }
                                         var code = _security.Code.ToString();
                                         lastedCache.TryGetValue(field, out var val);
@@ -797,7 +795,7 @@ namespace Battlefield.Standard.Widgets
                                             MessageType = CommandMessageType.UserMessage,
                                             MessageArg = new[] { msg }
                                         };
-                                        ConsoleCommands.future_helper_command.command.Execute(arg, App.Current.MainWindow);
+                                        ConsoleCommands.future_helper_command.command.Execute(arg, Application.Current.MainWindow);
                                     }
                                 }
                             }

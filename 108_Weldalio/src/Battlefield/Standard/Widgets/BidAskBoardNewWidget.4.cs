@@ -13,6 +13,8 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets;
+using Weldalio.DataModel.Business;
+using operaType = Module.BidAskBoard.operaType;
 
 namespace Battlefield.Standard.Widgets
 {

@@ -20,6 +20,7 @@ namespace Battlefield.Standard.Widgets
     using System.Windows.Media;
     using System.Windows.Media.Animation;
     using System.Windows.Threading;
+    using ImageType = Module.BidAskBoard.ImageType;
 
     public partial class BidAskBoardNewWidget : NewWidget
     {

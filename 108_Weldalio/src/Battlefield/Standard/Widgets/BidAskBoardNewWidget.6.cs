@@ -8,9 +8,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Media.Animation;
 using System.Windows.Controls.Primitives;
-using Management;
-using Eyas.TaskScheduler;
-using WPFCommon;
 using Weldalio;
 using Weldalio.Nano;
 using Weldalio.Sdk;
@@ -22,8 +19,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.Widgets;
 using Microsoft.Scripting.Utils;
 using Battlefield.Engine;
-using Battlefield.Standard.Memos;
-using Battlefield.Standard.Memos.Level2BiddingMemo.OutsideMenus;
+using ImageType = Module.BidAskBoard.ImageType;
 
 namespace Battlefield.Standard.Widgets
 {

@@ -8,6 +8,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets;
+using operaType = Module.BidAskBoard.operaType;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +17,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Windows.Threading;
+using Weldalio.DataModel.Business;
+using QuickBrushes = Weldalio.UI.QuickBrushes;
 
 namespace Battlefield.Standard.Widgets
 {

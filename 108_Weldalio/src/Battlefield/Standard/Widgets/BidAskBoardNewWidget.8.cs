@@ -53,6 +53,7 @@ namespace Battlefield.Standard.Widgets
             /// Volumes display either as a lot count (hand) or as a money amount.
             /// </summary>
             hand,
+            count = hand,
             money,
             money_with_yuan
         }

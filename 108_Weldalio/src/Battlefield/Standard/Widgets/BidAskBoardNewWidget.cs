@@ -18,7 +18,11 @@ using System.Linq.Expressions;
 using Weldalio.Nano;
 using Battlefield.Engine;
 using Weldalio.Widgets;
+using web_windows_show = Weldalio.Common.web_windows_show;
+using RankControl = Weldalio.CompositeControl.RankControl;
 using Weldalio.UI;
+using Weldalio.DataModel.Business;
+using Weldalio.Context.Misc;
 
 namespace Battlefield.Standard.Widgets
 {

@@ -17,7 +17,9 @@ using System.Windows.Shapes;
 using System.Timers;
 using Weldalio.Core.Protocols;
 using Weldalio.Widgets;
-using Order = Weldalio.Sdk.Protocol.Order;
+using label_with_layout = Module.BidAskBoard.label_with_layout;
+using web_windows_show = Weldalio.Common.web_windows_show;
+using RankControl = Weldalio.CompositeControl.RankControl;
 using System.Threading.Tasks;
 using System.Windows.Threading;
 
@@ -167,7 +169,6 @@ namespace Battlefield.Standard.Widgets
         private TextBlock tb_weipipei_vol_ask;
         private TextBlock tb_weipipei_vol_bid;
 
-        public bid_count_show_type __bid_count_show_type;
         private Dictionary<double, double> map_buy_price_to_volume;
         private Dictionary<double, double> map_sell_price_to_volume;
         private Dictionary<int, double> map_buy_index_to_diff;
