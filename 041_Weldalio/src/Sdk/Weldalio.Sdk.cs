@@ -698,6 +698,8 @@ namespace Weldalio.Sdk.ModuleModel
 		LabelSmallValueColor = C2,
 		Highlight = C1,
 		neutral = Normal,
+		// 075's brief board: a field with no colour of its own, against the previous close (Ruling 3: Default).
+		CompareAgainstPreClose = Default,
 	}
 	
 	/// <summary>
@@ -999,5 +1001,7 @@ namespace Weldalio.Sdk.ModuleModel
 		HHMMSSEF = 163,
 		Branch = 164,
 		StopBrand = Stop,
+		// 075's brief board: its financial report's period (a year and month; Ruling 3: the next free number).
+		SecurityTimeMonth = 165,
 	}
 }
