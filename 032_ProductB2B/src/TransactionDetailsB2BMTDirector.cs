@@ -1,4 +1,3 @@
-using Gat.Controls;
 using Weldalio.Plugin.Interface;
 using Weldalio.Plugins;
 using Weldalio.UI.Controls;
