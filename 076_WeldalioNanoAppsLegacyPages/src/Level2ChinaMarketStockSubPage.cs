@@ -344,6 +344,42 @@ namespace Weldalio.NanoApps.LegacyPages
         }
 
         /// <summary>
+        /// The right editor layer: the Pine Script editor's browser with the resizing overlay over it, in a border
+        /// that ShowRightWebLayer and HideRightWebLayer slide over the handicap through its transform; hidden until
+        /// it is opened.
+        /// </summary>
+        private void InitializeRightWebLayer()
+        {
+            _rightWebBrowser = new CefWinformBrowser { Visibility = Visibility.Collapsed };
+            InitializeResizingOverlay();
+            var layer = new Grid();
+            layer.Children.Add(_rightWebBrowser);
+            layer.Children.Add(_resizingOverlay);
+            _rightWebTransform = new TranslateTransform();
+            _rightWebLayer = new Border
+            {
+                Child = layer,
+                RenderTransform = _rightWebTransform,
+                HorizontalAlignment = HorizontalAlignment.Right,
+                Visibility = Visibility.Collapsed,
+            };
+            _rightContentContainer.Children.Add(_rightWebLayer);
+            SetupSplitterOverlayEvents();
+        }
+
+        /// <summary>
+        /// The strategy tools switch the bottom tabs to the strategy backtest tab (after setting the strategy they
+        /// opened); it is selected where this security shows it.
+        /// </summary>
+        private void SwitchBottomTabCommand_command_binding_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (StrategyTag != null && StrategyTag.Visibility == Visibility.Visible)
+            {
+                StrategyTag.IsSelected = true;
+            }
+        }
+
+        /// <summary>
         /// This opens the right editor layer. It sets the target URL, widens the root's last
         /// column, and then slides the layer in from the right. It returns without effect until
         /// both the container and the layer exist.

@@ -321,6 +321,9 @@ namespace Weldalio.Sdk
         keyboardelf = SHORTCUT_BUTTON,
         // 079's bid/ask board's name for a left click (Ruling 3: a click).
         left_click = click,
+        // 076's level-2 A-share page's names: the mouse over its word cloud, no roll or right input (Ruling 3).
+        Hover = hover,
+        Hidden = none,
     }
 
     public enum ChartGroupBarTypes

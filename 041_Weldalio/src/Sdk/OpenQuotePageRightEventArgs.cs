@@ -26,6 +26,8 @@ namespace Weldalio.Sdk
             ADD_INDICATOR = Open,
             // 063's indicator lists open a Pine Script indicator there to edit it: the right page opens on it, as Open (issue 26 wave 17).
             Edit = Open,
+            // 076's level-2 A-share page hides its right editor layer by this: a close (Ruling 3).
+            Hide = Close,
         }
     }
 }

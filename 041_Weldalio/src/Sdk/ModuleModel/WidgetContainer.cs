@@ -208,7 +208,7 @@ namespace Weldalio.Sdk.ModuleModel
 
         /// <summary>
         /// Folds the container to its tab strip (no tab selected) or opens it again on the tab and
-        /// at the height it had when it was folded.
+        /// at the height UseDefaultShowHeight chooses.
         /// </summary>
         public void SetCollapsed(bool collapsed)
         {
@@ -224,10 +224,16 @@ namespace Weldalio.Sdk.ModuleModel
             }
             else
             {
-                Height = expanded_height;
+                Height = UseDefaultShowHeight ? double.NaN : expanded_height;
                 SelectedIndex = collapsed_index < 0 ? 0 : collapsed_index;
             }
         }
+
+        /// <summary>
+        /// Whether the container opened again from its strip takes the height its layout gives it
+        /// (true) or the height it had when it was folded (false).
+        /// </summary>
+        public bool UseDefaultShowHeight { get; set; } = true;
 
         /// <summary>
         /// The height of the folded container before its strip has been measured.
