@@ -11,6 +11,7 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 
 
+using Weldalio.Core;
 namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis : UserControl, IWeakEventListener
@@ -599,62 +600,62 @@ namespace Module.TransactionDetails
             }
 
             br_total.Child = total_anlysis;
-            tb_buy.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Money, new FieldValue(total_buy), null);
+            tb_buy.Text = FieldTextConverter.Convert(FieldDataType.Money, new FieldValue(total_buy), null);
             tb_buy.Foreground = Weldalio.Sdk.QuickBrushes.DataRise;
-            tb_sell.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Money, new FieldValue(total_Sel), null);
+            tb_sell.Text = FieldTextConverter.Convert(FieldDataType.Money, new FieldValue(total_Sel), null);
             tb_sell.Foreground = Weldalio.Sdk.QuickBrushes.DataFall;
 
             // A net of exactly zero falls into the else branch and uses the fall brush.
             if ((total_buy - total_Sel) > 0)
             {
-                tb_jmr.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Money, new FieldValue(total_buy - total_Sel), null);
+                tb_jmr.Text = FieldTextConverter.Convert(FieldDataType.Money, new FieldValue(total_buy - total_Sel), null);
                 tb_jmr.Foreground = Weldalio.Sdk.QuickBrushes.DataRise;
             }
             else
             {
-                tb_jmr.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Money, new FieldValue(total_buy - total_Sel), null);
+                tb_jmr.Text = FieldTextConverter.Convert(FieldDataType.Money, new FieldValue(total_buy - total_Sel), null);
                 tb_jmr.Foreground = Weldalio.Sdk.QuickBrushes.DataFall;
             }
             // A positive bucket total means net buying in that size class, and it is shown with
             // the rise brush.
             if (total_0_10 > 0)
             {
-                tb_0_10.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Money, new FieldValue(total_0_10), null);
+                tb_0_10.Text = FieldTextConverter.Convert(FieldDataType.Money, new FieldValue(total_0_10), null);
                 tb_0_10.Foreground = Weldalio.Sdk.QuickBrushes.DataRise;
             }
             else
             {
-                tb_0_10.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Money, new FieldValue(total_0_10), null);
+                tb_0_10.Text = FieldTextConverter.Convert(FieldDataType.Money, new FieldValue(total_0_10), null);
                 tb_0_10.Foreground = Weldalio.Sdk.QuickBrushes.DataFall;
             }
             if (total_10_30 > 0)
             {
-                tb_10_30.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Money, new FieldValue(total_10_30), null);
+                tb_10_30.Text = FieldTextConverter.Convert(FieldDataType.Money, new FieldValue(total_10_30), null);
                 tb_10_30.Foreground = Weldalio.Sdk.QuickBrushes.DataRise;
             }
             else
             {
-                tb_10_30.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Money, new FieldValue(total_10_30), null);
+                tb_10_30.Text = FieldTextConverter.Convert(FieldDataType.Money, new FieldValue(total_10_30), null);
                 tb_10_30.Foreground = Weldalio.Sdk.QuickBrushes.DataFall;
             }
             if (total_30_100 > 0)
             {
-                tb_30_100.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Money, new FieldValue(total_30_100), null);
+                tb_30_100.Text = FieldTextConverter.Convert(FieldDataType.Money, new FieldValue(total_30_100), null);
                 tb_30_100.Foreground = Weldalio.Sdk.QuickBrushes.DataRise;
             }
             else
             {
-                tb_30_100.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Money, new FieldValue(total_30_100), null);
+                tb_30_100.Text = FieldTextConverter.Convert(FieldDataType.Money, new FieldValue(total_30_100), null);
                 tb_30_100.Foreground = Weldalio.Sdk.QuickBrushes.DataFall;
             }
             if (total_100 > 0)
             {
-                tb_100.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Money, new FieldValue(total_100), null);
+                tb_100.Text = FieldTextConverter.Convert(FieldDataType.Money, new FieldValue(total_100), null);
                 tb_100.Foreground = Weldalio.Sdk.QuickBrushes.DataRise;
             }
             else
             {
-                tb_100.Text = FieldTextConverter.Convert(Weldalio.Sdk.DataType.Money, new FieldValue(total_100), null);
+                tb_100.Text = FieldTextConverter.Convert(FieldDataType.Money, new FieldValue(total_100), null);
                 tb_100.Foreground = Weldalio.Sdk.QuickBrushes.DataFall;
             }
             // The view scrolls to the last row only when the grid is visible and not empty.

@@ -20,6 +20,7 @@ using Weldalio.Core;
 using System.Windows.Threading;
 using ReplyData = Weldalio.Sdk.ReplyData;
 
+using Label = System.Windows.Controls.Label;
 namespace Module.TransactionDetails
 {
     /// <summary>

@@ -14,15 +14,14 @@ using Weldalio.Sdk.Quotes;
 using CodeListReplyData = Weldalio.Sdk.Quotes.CodeListReplyData;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Sdk.Controls;
-using Module.TransactionDetails.Util;
-using Module.TransactionDetails.DBControl;
-using Module.TransactionDetails.CustomMenu;
 using Weldalio.Sdk.Misc;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 
+using ReplyData = Weldalio.Sdk.ReplyData;
+using WarnTag = Weldalio.Sdk.Warn.WarnTag;
 namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis : UserControl,
@@ -554,61 +553,61 @@ namespace Module.TransactionDetails
                     }
                 }
             }
-            this.tb_buy.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_buy), null);
+            this.tb_buy.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_buy), null);
             this.tb_buy.Foreground = QuickBrushes.DataRise;
-            this.tb_sell.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_Sel), null);
+            this.tb_sell.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_Sel), null);
             this.tb_sell.Foreground = QuickBrushes.DataFall;
             // A net value of exactly zero takes the falling colour.
             if (total_buy - total_Sel > 0)
             {
-                this.tb_jmr.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_buy - total_Sel), null);
+                this.tb_jmr.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_buy - total_Sel), null);
                 this.tb_jmr.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                this.tb_jmr.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_buy - total_Sel), null);
+                this.tb_jmr.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_buy - total_Sel), null);
                 this.tb_jmr.Foreground = QuickBrushes.DataFall;
             }
 
             if (total_0_10 > 0)
             {
-                this.tb_0_10.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_0_10), null);
+                this.tb_0_10.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_0_10), null);
                 this.tb_0_10.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                this.tb_0_10.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_0_10), null);
+                this.tb_0_10.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_0_10), null);
                 this.tb_0_10.Foreground = QuickBrushes.DataFall;
             }
             if (total_10_30 > 0)
             {
-                this.tb_10_30.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_10_30), null);
+                this.tb_10_30.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_10_30), null);
                 this.tb_10_30.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                this.tb_10_30.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_10_30), null);
+                this.tb_10_30.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_10_30), null);
                 this.tb_10_30.Foreground = QuickBrushes.DataFall;
             }
             if (total_30_100 > 0)
             {
-                this.tb_30_100.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_30_100), null);
+                this.tb_30_100.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_30_100), null);
                 this.tb_30_100.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                this.tb_30_100.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_30_100), null);
+                this.tb_30_100.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_30_100), null);
                 this.tb_30_100.Foreground = QuickBrushes.DataFall;
             }
             if (total_100 > 0)
             {
-                this.tb_100.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_100), null);
+                this.tb_100.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_100), null);
                 this.tb_100.Foreground = QuickBrushes.DataRise;
             }
 
             else
             {
-                this.tb_100.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_100), null);
+                this.tb_100.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_100), null);
                 this.tb_100.Foreground = QuickBrushes.DataFall;
             }
 

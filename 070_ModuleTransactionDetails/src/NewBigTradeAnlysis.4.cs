@@ -27,6 +27,7 @@ using Module.TransactionDetails;
 using Weldalio.UI.Controls;
 using ReplyData = Weldalio.Sdk.ReplyData;
 
+using WarnTag = Weldalio.Sdk.Warn.WarnTag;
 namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis : UserControl, System.Windows.IWeakEventListener
@@ -842,7 +843,7 @@ namespace Module.TransactionDetails
             if (_item != null)
             {
                 // Clicking restores the full "code name" text from the tagged alert item.
-                main_textbox.Text = _item.WarnSecurity.code.ToString() + " " + _item.Name;
+                main_textbox.Text = _item.WarnSecurity.Code.ToString() + " " + _item.Name;
 
             }
         }
@@ -887,7 +888,7 @@ namespace Module.TransactionDetails
                 m_timer_queset_ad.Start();
                 // This fixed index security is used only to find the trading session and date, not
                 // for the displayed quote.
-                Security security = new Security((Market)"USHI", (Code)"1A0001");
+                Security security = new Security((Market)"USHI", new Code("1A0001"));
                 string str_trade_date = time_zone_market_info_service.instance.GetSession(security);
                 // Without cached session data, the market info is fetched and saved first. The
                 // date is set and the quote requested only after that reply.

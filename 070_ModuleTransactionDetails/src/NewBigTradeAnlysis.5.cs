@@ -21,6 +21,11 @@ using CodeListItem = Weldalio.Core.CodeListItem;
 
 
 
+using Weldalio.Core;
+using Weldalio.DataModel.Business;
+using ReplyData = Weldalio.Sdk.ReplyData;
+using WarnTag = Weldalio.Sdk.Warn.WarnTag;
+using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis : UserControl, IWeakEventListener
@@ -226,7 +231,7 @@ namespace Module.TransactionDetails
                     WarnTag tag = this.main_textbox.Tag as WarnTag;
                     if (tag != null)
                     {
-                        this.main_textbox.Text = tag.WarnSecurity.code + " " + tag.Name;
+                        this.main_textbox.Text = tag.WarnSecurity.Code + " " + tag.Name;
                     }
                 });
                 is_first_loaded = false;
@@ -385,8 +390,8 @@ namespace Module.TransactionDetails
 
             // Only Shanghai/Shenzhen A-shares and the QuitArrange market are handled. Any other
             // market stops here with a message and sends no request.
-            if (!this.security.market.IsOneOfShanghaiShenzhenStockA &&
-                            this.security.market != Weldalio.Sdk.Markets.QuitArrange
+            if (!this.security.Market.IsOneOfShanghaiShenzhenStockA &&
+                            this.security.Market != Markets.QuitArrange
                             )
             {
                 this.tb_state.Text = "暂不支持当前品种！";

@@ -1,4 +1,5 @@
 using Weldalio.UI.Controls;
+using Label = System.Windows.Controls.Label;
 namespace Module.TransactionDetails
 {
     using Weldalio;

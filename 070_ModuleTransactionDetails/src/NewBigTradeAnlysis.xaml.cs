@@ -19,6 +19,10 @@ using System.Xml;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
 using HuaCodeHead = Weldalio.Context.Misc.HuaCodeHead;
+using Theme = Weldalio.UI.Theme;
+using Label = System.Windows.Controls.Label;
+using NotifyType = Weldalio.Sdk.NotifyType;
+using Level2BigTradeHelpers = Weldalio.CompositeControl.Level2BigTradeHelpers;
 namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis : UserControl, IWeakEventListener
@@ -125,7 +129,7 @@ namespace Module.TransactionDetails
                     slider.security = value;
                     if (m_chart != null)
                     {
-                        (m_chart as ISecuritySettable).security = value;
+                        (m_chart as ISecuritySettable).Security = value;
                     }
                     
                 }
@@ -549,8 +553,8 @@ namespace Module.TransactionDetails
             // the two must match for a shared code to open.
             XmlElement root = doc.CreateElement(Function);
             doc.AppendChild(root);
-            root.SetAttribute("weldalio_market", security.market.ToString());
-            root.SetAttribute("code", security.code.ToString());
+            root.SetAttribute("weldalio_market", security.Market.ToString());
+            root.SetAttribute("code", security.Code.ToString());
             root.SetAttribute("name", this.security_name);
             root.SetAttribute("filter", tb1.Text);
             // Prices are written with two decimals, so a value such as 10.256 is shared as
@@ -591,7 +595,7 @@ namespace Module.TransactionDetails
             XmlAttribute code_att = node.Attributes["code"];
             // The market and code attributes are required; when either is absent this throws a
             // NullReferenceException.
-            this.slider.security = new Security((Market)node.Attributes["weldalio_market"].Value, (Code)code_att.Value);
+            this.slider.security = new Security((Market)node.Attributes["weldalio_market"].Value, new Code(code_att.Value));
             XmlAttribute name_att = node.Attributes["name"];
             this.main_textbox.Text = code_att.Value + " " + name_att.Value;
             this.main_textbox.IsEnabled = false;
