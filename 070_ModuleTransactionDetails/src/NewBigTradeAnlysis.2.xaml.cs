@@ -21,6 +21,7 @@ using System.Windows.Threading;
 using ReplyData = Weldalio.Sdk.ReplyData;
 
 using Label = System.Windows.Controls.Label;
+using Weldalio.UI.Controls;
 namespace Module.TransactionDetails
 {
     /// <summary>

@@ -22,6 +22,7 @@ using Weldalio.Core;
 
 using ReplyData = Weldalio.Sdk.ReplyData;
 using WarnTag = Weldalio.Sdk.Warn.WarnTag;
+using Weldalio.UI.Controls;
 namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis : UserControl,
@@ -874,7 +875,7 @@ namespace Module.TransactionDetails
             this.pop_up.IsOpen = false;
             // The search result's market and code are cast to Market and Code to build the
             // security whose fields list_fields are then requested.
-            var sec = new Security((Market)option_item.code_item.market, (Code)option_item.code_item.code);
+            var sec = new Security((Market)option_item.code_item.market, new Code(option_item.code_item.code));
             RealtimeRequestArgs args = new RealtimeRequestArgs(new List<Security> { sec }, list_fields);
 
             DataService.Current.Provider.SendRequest(args).DoneUI((Requestor e, ReplyData data) =>
@@ -894,7 +895,7 @@ namespace Module.TransactionDetails
                 var data_item = replay.data[sec];
                 this.security_name = data_item[QuoteField.security_name].ValueAs<string>();
 
-                this.main_textbox.Text = sec.code.ToString() + " " + security_name;
+                this.main_textbox.Text = sec.Code.ToString() + " " + security_name;
                 this.main_textbox.Tag = new WarnTag(sec, security_name);
                 this._security = sec;
                 this.slider.security = sec;

@@ -22,6 +22,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Core;
 using ReplyData = Weldalio.Sdk.ReplyData;
 using Label = System.Windows.Controls.Label;
+using Weldalio.UI.Controls;
 namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis3 : UserControl,IWeakEventListener

@@ -20,6 +20,7 @@ using Weldalio.Core;
 
 using ReplyData = Weldalio.Sdk.ReplyData;
 using WarnTag = Weldalio.Sdk.Warn.WarnTag;
+using Weldalio.UI.Controls;
 namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis3 : UserControl, IWeakEventListener
