@@ -20,6 +20,8 @@ using Weldalio.Core;
 using System.Windows.Threading;
 using ReplyData = Weldalio.Sdk.ReplyData;
 
+using Label = System.Windows.Controls.Label;
+using Weldalio.UI.Controls;
 namespace Module.TransactionDetails
 {
     /// <summary>

@@ -14,15 +14,15 @@ using Weldalio.Sdk.Quotes;
 using CodeListReplyData = Weldalio.Sdk.Quotes.CodeListReplyData;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Sdk.Controls;
-using Module.TransactionDetails.Util;
-using Module.TransactionDetails.DBControl;
-using Module.TransactionDetails.CustomMenu;
 using Weldalio.Sdk.Misc;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Core;
 
+using ReplyData = Weldalio.Sdk.ReplyData;
+using WarnTag = Weldalio.Sdk.Warn.WarnTag;
+using Weldalio.UI.Controls;
 namespace Module.TransactionDetails
 {
     public partial class NewBigTradeAnlysis : UserControl,
@@ -554,61 +554,61 @@ namespace Module.TransactionDetails
                     }
                 }
             }
-            this.tb_buy.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_buy), null);
+            this.tb_buy.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_buy), null);
             this.tb_buy.Foreground = QuickBrushes.DataRise;
-            this.tb_sell.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_Sel), null);
+            this.tb_sell.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_Sel), null);
             this.tb_sell.Foreground = QuickBrushes.DataFall;
             // A net value of exactly zero takes the falling colour.
             if (total_buy - total_Sel > 0)
             {
-                this.tb_jmr.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_buy - total_Sel), null);
+                this.tb_jmr.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_buy - total_Sel), null);
                 this.tb_jmr.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                this.tb_jmr.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_buy - total_Sel), null);
+                this.tb_jmr.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_buy - total_Sel), null);
                 this.tb_jmr.Foreground = QuickBrushes.DataFall;
             }
 
             if (total_0_10 > 0)
             {
-                this.tb_0_10.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_0_10), null);
+                this.tb_0_10.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_0_10), null);
                 this.tb_0_10.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                this.tb_0_10.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_0_10), null);
+                this.tb_0_10.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_0_10), null);
                 this.tb_0_10.Foreground = QuickBrushes.DataFall;
             }
             if (total_10_30 > 0)
             {
-                this.tb_10_30.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_10_30), null);
+                this.tb_10_30.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_10_30), null);
                 this.tb_10_30.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                this.tb_10_30.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_10_30), null);
+                this.tb_10_30.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_10_30), null);
                 this.tb_10_30.Foreground = QuickBrushes.DataFall;
             }
             if (total_30_100 > 0)
             {
-                this.tb_30_100.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_30_100), null);
+                this.tb_30_100.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_30_100), null);
                 this.tb_30_100.Foreground = QuickBrushes.DataRise;
             }
             else
             {
-                this.tb_30_100.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_30_100), null);
+                this.tb_30_100.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_30_100), null);
                 this.tb_30_100.Foreground = QuickBrushes.DataFall;
             }
             if (total_100 > 0)
             {
-                this.tb_100.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_100), null);
+                this.tb_100.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_100), null);
                 this.tb_100.Foreground = QuickBrushes.DataRise;
             }
 
             else
             {
-                this.tb_100.Text = FieldTextConverter.Convert(DataType.Double, new FieldValue(total_100), null);
+                this.tb_100.Text = FieldTextConverter.Convert(FieldDataType.Double, new FieldValue(total_100), null);
                 this.tb_100.Foreground = QuickBrushes.DataFall;
             }
 
@@ -875,7 +875,7 @@ namespace Module.TransactionDetails
             this.pop_up.IsOpen = false;
             // The search result's market and code are cast to Market and Code to build the
             // security whose fields list_fields are then requested.
-            var sec = new Security((Market)option_item.code_item.market, (Code)option_item.code_item.code);
+            var sec = new Security((Market)option_item.code_item.market, new Code(option_item.code_item.code));
             RealtimeRequestArgs args = new RealtimeRequestArgs(new List<Security> { sec }, list_fields);
 
             DataService.Current.Provider.SendRequest(args).DoneUI((Requestor e, ReplyData data) =>
@@ -895,7 +895,7 @@ namespace Module.TransactionDetails
                 var data_item = replay.data[sec];
                 this.security_name = data_item[QuoteField.security_name].ValueAs<string>();
 
-                this.main_textbox.Text = sec.code.ToString() + " " + security_name;
+                this.main_textbox.Text = sec.Code.ToString() + " " + security_name;
                 this.main_textbox.Tag = new WarnTag(sec, security_name);
                 this._security = sec;
                 this.slider.security = sec;
