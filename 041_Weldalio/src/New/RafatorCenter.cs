@@ -67,13 +67,20 @@ namespace Weldalio.New
         private Weldalio.Sdk.ServerInfo cur_sever;
         
         /// <summary>
-        /// DNS results come first, then two fixed fallback hosts unless DNS already returned them,
+        /// The servers the RafatorServers element of workspace\datacenter.xml names, when it names any;
+        /// else DNS results first, then two fixed fallback hosts unless DNS already returned them,
         /// all on the same port. A DNS failure leaves only the fallbacks, so the list is never
         /// empty.
         /// </summary>
         public List<ServerInformation> GetBkServerInfos()
         {
-            List<ServerInformation> xddItem = new List<ServerInformation>();
+            List<ServerInformation> xddItem = DataCenter.Current.ConfigXml.Element("RafatorServers")?.Elements("Server")
+                .Select(server => new ServerInformation() { Ip = (string)server.Attribute("ip"), Port = (string)server.Attribute("port") }).ToList()
+                ?? new List<ServerInformation>();
+            if (xddItem.Count > 0)
+            {
+                return xddItem;
+            }
             List<string> hasAdd = new List<string>();
             try
             {
