@@ -426,6 +426,8 @@ namespace Weldalio.Sdk
         Create,
         // The chart group's draw-line order opens the price order box (wave 15).
         PriceOrder = ShowPriceOederBox,
+        // 108's futures bid/ask board: a clicked price handed to the futures helper (its point and price); next free.
+        PointParam = Create + 1,
     }
 
     public enum ConvertMethod
@@ -495,6 +497,8 @@ namespace Weldalio.Sdk
         金融期货下单助手,
         // The chart group's draw-line order (画线下单, wave 15): next free.
         ConditionOrder,
+        // 108's futures bid/ask board asks the futures helper to show its price tip; next free.
+        ShowTip,
     }
 
     /// <summary>

@@ -700,6 +700,12 @@ namespace Weldalio.Sdk.ModuleModel
 		neutral = Normal,
 		// 075's brief board: a field with no colour of its own, against the previous close (Ruling 3: Default).
 		CompareAgainstPreClose = Default,
+		// 108's futures bid/ask board (Ruling 3, as 079's board colours the same columns): its prices against the
+		// previous close, its field names in the header colour, its counts in the main text colour, its differences by sign.
+		F4 = Default,
+		F2 = Header,
+		F3 = C1,
+		F7 = CompareBaseValue,
 	}
 	
 	/// <summary>
@@ -994,6 +1000,9 @@ namespace Weldalio.Sdk.ModuleModel
 		SecurityVolume = Volume,
 		general = Normal,
 		bid_ask_board = Volume,
+		// 108's futures bid/ask board (Ruling 3, as 079's board): its prices, its counts and differences.
+		Native = Price,
+		S11111 = Volume,
 		// 108's paint grid's text columns, not sorted as numbers: a date and a time are the held forms; a time with
 		// milliseconds and a branch name have none (Ruling 3: the next free numbers); its trading-halt form is Stop.
 		YYYYMMDD = Date,

@@ -479,7 +479,9 @@ namespace Weldalio.Sdk.ModuleModel
             //Foreground colouring of a title's labels (the level-2 big-trade title); as DarkMode (Ruling 3: the next free number)
             Forgournd = 6,
             //The colouring of a panel's labels (the futures best bid/ask panel); as DarkMode (Ruling 3: the next free number)
-            UseParent = 7
+            UseParent = 7,
+            //108's futures bid/ask board's labels: as the futures best bid/ask panel's (Ruling 3)
+            BidAskBoard = UseParent
         }
     }
 }

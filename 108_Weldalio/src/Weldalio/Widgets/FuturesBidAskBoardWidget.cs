@@ -27,6 +27,8 @@ using System.Windows.Media.Effects;
 using System.Windows.Shapes;
 using System.Xml.Serialization;
 using Weldalio.UGC.Service;
+using Weldalio.DataModel.Business;
+using static Weldalio.Table.PushJobsExtension;
 namespace Weldalio.Widgets
 {
     /// <summary>
@@ -73,7 +75,7 @@ namespace Weldalio.Widgets
         private Dictionary<int, double> _mapAskIndexToDiff;
         private string _pageKey;
         private WidgetMode ModuleType;   //0 : default , 1 : brief
-        private BidAskCountShowType _bidAskCountShowType = BidAskCountShowType.Hand;
+        private Weldalio.Sdk.bid_count_show_type _bidAskCountShowType = Weldalio.Sdk.bid_count_show_type.hand;
         StackPanel _bidAskStackPanelContainer;
         private bool _isChangedCode = false;
         private bool _progressBarEnabled;
@@ -463,7 +465,7 @@ namespace Weldalio.Widgets
                                     textBlock.ToolTip = null;
                                     textBlockWithLayout.DisplayPrice = string.Empty;
                                 }
-                                if (_bidAskCountShowType == BidAskCountShowType.Hand)
+                                if (_bidAskCountShowType == Weldalio.Sdk.bid_count_show_type.hand)
                                 {
                                     textBlock.Text = FieldTextConverter.Convert(Security, pr.Key, tmpData, labelConfig.ValueFormat);
                                     _bidAskProgressBar.TryGetValue(pr.Key, out Rectangle progressBar);
@@ -498,7 +500,7 @@ namespace Weldalio.Widgets
                                     }
                                     _bidAskProgressBar[pr.Key] = progressBar;
                                 }
-                                else if (_bidAskCountShowType == BidAskCountShowType.Money)
+                                else if (_bidAskCountShowType == Weldalio.Sdk.bid_count_show_type.money)
                                 {
                                     textBlock.Text = strPrice;
                                     textBlock.FontWeight = FontWeights.Normal;
@@ -1011,7 +1013,7 @@ namespace Weldalio.Widgets
                 tbPriceColumn2.MouseLeftButtonDown += async (object sender, MouseButtonEventArgs e) =>
                 {
                     if (Helpers.GetSpecialConfig(Functions.Functions89)
-                    && _security.IsForbidQuamevikOrder(out var sec) == false)
+                    && FutureHelper.IsForbidQuamevikOrder(_security, out var sec) == false)
                     {
                         TextBlock currentTextBlock = sender as TextBlock;
                         if (currentTextBlock != null)
@@ -1033,7 +1035,7 @@ namespace Weldalio.Widgets
                                 pt.X = pt.X + Application.Current.MainWindow.Left;
                                 pt.Y = pt.Y + Application.Current.MainWindow.Top;
                             }
-                            var tradeCode = await sec.GetQuamevikOrderCode();
+                            var tradeCode = await FutureHelper.GetQuamevikOrderCode(sec);
                             var currentText = currentTextBlock.Text;
                             _lastCachedFieldsMap.TryGetValue(QuoteFields.open, out var cacheOpenPrice);
                             // The argument is the point, the trade code, the clicked price text
