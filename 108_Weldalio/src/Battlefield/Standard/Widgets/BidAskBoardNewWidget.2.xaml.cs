@@ -48,7 +48,7 @@ namespace Battlefield.Standard.Widgets
                 bid_title.Visibility = System.Windows.Visibility.Visible;
                 // The market can ask for the price levels to be hidden. This applies only when
                 // titles exist, because the titles and list boxes are toggled together.
-                if (_security.Market.ShouldHiddenFiveQuotation)
+                if (_security.Market.ShouldHiddenFiveQuotation())
                 {
                     ask_list_box.Visibility = System.Windows.Visibility.Collapsed;
                     bid_list_box.Visibility = System.Windows.Visibility.Collapsed;
@@ -162,7 +162,7 @@ namespace Battlefield.Standard.Widgets
                                 // column when the diffs are reset.
                                 if (money >= 30000000)
                                 {
-                                    if (!security.Market.IsOneOfHongkong)
+                                    if (!security.Market.IsOneOfHongkong())
                                     {
                                         label.FontWeight = FontWeights.Bold;
                                     }
@@ -262,7 +262,7 @@ namespace Battlefield.Standard.Widgets
 
                         // Level-1 prices are bolded last, after the money logic above may have set
                         // the weight back to normal.
-                        if (security.Market.IsShangHaiFutures || security.Market.IsFiveQuotationOption)
+                        if (security.Market.IsShangHaiFutures() || security.Market.IsFiveQuotationOption())
                         {
                             if (item.Key.Equals(QuoteFields.ask_price_1) || item.Key.Equals(QuoteFields.bid_price_1))
                             {
@@ -302,6 +302,11 @@ namespace Battlefield.Standard.Widgets
         /// 盘口数量内部变量
         /// </summary>
         bid_count_show_type __bid_count_show_type;
+
+        /// <summary>
+        /// The largest count the bars were drawn against so far (raised as larger counts arrive).
+        /// </summary>
+        private double maxVolume;
 
         /// <summary>
         /// 盘口数量外部调用变量
@@ -497,7 +502,7 @@ namespace Battlefield.Standard.Widgets
                 this._timer_Result.Start();
                 // Futures and spot markets also need the prior settlement. The Contains check
                 // stops the field from being added again on each restart.
-                if (security.Market.IsFutureOrSpot && !list_current_fields.Contains(QuoteFields.pre_settlement))
+                if (security.Market.IsFutureOrSpot() && !list_current_fields.Contains(QuoteFields.pre_settlement))
                 {
                     list_current_fields.Add(QuoteFields.pre_settlement);
                 }

@@ -341,7 +341,7 @@ namespace Battlefield.Standard.Widgets
                     if (CurProductType == ProductTypes.Trade)
                     {
                         var market = _security.Market;
-                        if (market.IsChinaFutures && !FutureProHelper.IsForbidQuamevikOrder(_security))
+                        if (market.IsChinaFutures() && !FutureProHelper.IsForbidQuamevikOrder(_security))
                         {
                             CurrentListBox = ask_list_box;
                             if (CurrentListBox != null)
@@ -762,7 +762,7 @@ namespace Battlefield.Standard.Widgets
                     if (CurProductType == ProductTypes.Trade)
                     {
                         var market = _security.Market;
-                        if (market.IsChinaFutures && !FutureProHelper.IsForbidQuamevikOrder(_security))
+                        if (market.IsChinaFutures() && !FutureProHelper.IsForbidQuamevikOrder(_security))
                         {
                             CurrentListBox = bid_list_box;
                             if (CurrentListBox != null)

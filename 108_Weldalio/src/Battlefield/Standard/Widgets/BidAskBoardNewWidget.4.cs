@@ -71,7 +71,7 @@ namespace Battlefield.Standard.Widgets
             FontSizeKey = Weldalio.UI.FontKeys.Smaller;
 
             DockPanel sell_list_panel = new DockPanel();
-            Label askLab = new Label() { Content = "卖  盘", VerticalContentAlignment = VerticalAlignment.Center, HorizontalContentAlignment = HorizontalAlignment.Center, BorderThickness = Weldalio.Sdk.ThickNessHelper.zero };
+            Label askLab = new Label() { Content = "卖  盘", VerticalContentAlignment = VerticalAlignment.Center, HorizontalContentAlignment = HorizontalAlignment.Center, BorderThickness = Weldalio.UI.Controls.ThickNessHelper.zero };
             askLab.SetBorderBrushKey(Weldalio.UI.BrushKeys.InnerLight);
             sell_list_panel.LastChildFill = true;
             ask_list_box = create_single_bid_ask_list_box_for_small_heper(0, index_sorting.ascending, 5);
@@ -338,7 +338,7 @@ namespace Battlefield.Standard.Widgets
                 Market obj = security.Market;
                 // Sealed-order figures apply only to Shanghai and Shenzhen A shares. Every other
                 // market shows the normal panels.
-                if ((obj.IsOneOfShanghaiShenzhenStockA))
+                if ((obj.IsOneOfShanghaiShenzhenStockA()))
                 {
                     String symbol_p = "";
                     // The first character is read only when StopBrandStr has at least two

@@ -23,6 +23,7 @@ using RankControl = Weldalio.CompositeControl.RankControl;
 using Weldalio.UI;
 using Weldalio.DataModel.Business;
 using Weldalio.Context.Misc;
+using Functions = Weldalio.Sdk.Functions;
 
 namespace Battlefield.Standard.Widgets
 {
