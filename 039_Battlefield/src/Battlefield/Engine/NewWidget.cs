@@ -19,6 +19,12 @@ namespace Battlefield.Engine
         /// </summary>
         public WidgetMetaData MetaData { get; internal set; }
 
+        /// <summary>
+        /// The widget's link group, saved with its configuration; a widget not linked to others
+        /// is in the group with no name.
+        /// </summary>
+        public NewWidgetGroup LinkGroup { get; set; } = new NewWidgetGroup(string.Empty);
+
         public abstract void Activate();
 
         public abstract void Deactive();
