@@ -321,6 +321,9 @@ namespace Weldalio.Sdk
         keyboardelf = SHORTCUT_BUTTON,
         // 079's bid/ask board's name for a left click (Ruling 3: a click).
         left_click = click,
+        // 076's level-2 A-share page's names: the mouse over its word cloud, no roll or right input (Ruling 3).
+        Hover = hover,
+        Hidden = none,
     }
 
     public enum ChartGroupBarTypes
@@ -426,6 +429,8 @@ namespace Weldalio.Sdk
         Create,
         // The chart group's draw-line order opens the price order box (wave 15).
         PriceOrder = ShowPriceOederBox,
+        // 108's futures bid/ask board: a clicked price handed to the futures helper (its point and price); next free.
+        PointParam = Create + 1,
     }
 
     public enum ConvertMethod
@@ -495,6 +500,8 @@ namespace Weldalio.Sdk
         金融期货下单助手,
         // The chart group's draw-line order (画线下单, wave 15): next free.
         ConditionOrder,
+        // 108's futures bid/ask board asks the futures helper to show its price tip; next free.
+        ShowTip,
     }
 
     /// <summary>

@@ -18,7 +18,12 @@ using System.Linq.Expressions;
 using Weldalio.Nano;
 using Battlefield.Engine;
 using Weldalio.Widgets;
+using web_windows_show = Weldalio.Common.web_windows_show;
+using RankControl = Weldalio.CompositeControl.RankControl;
 using Weldalio.UI;
+using Weldalio.DataModel.Business;
+using Weldalio.Context.Misc;
+using Functions = Weldalio.Sdk.Functions;
 
 namespace Battlefield.Standard.Widgets
 {
