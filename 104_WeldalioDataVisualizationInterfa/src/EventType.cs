@@ -702,6 +702,10 @@ namespace Weldalio.DataVisualization.Interface
         DarkThemeChanged,
         None,
         ThemeAnimationFinished,
+        // 063's CandlePriceLimits (the limit-day marks on the candles) waits for these: no held event means the realtime
+        // limit-state reply or all candles fetched, so the next free values.
+        RealtimeStateProberResponse,
+        GetAllCandleFinish,
         // Their other spelling of a held event; an alias, so it stays last.
         DataHandlerReset = DataHandlerReSet,
         // 063's components read the security change (SecurityChangedArgs) under these names (README, issue 26 wave 15).
@@ -713,5 +717,9 @@ namespace Weldalio.DataVisualization.Interface
         TrendLiveDataPlaybackUpdateTime = TrendPlaybackTimeChanged,
         // 108's SuperTraderPage tells its chart the auction mode (AuctionSetArgs) under this name; the super-trade chart group reads it as TrendAuctionChanged.
         SetAuctionMode = TrendAuctionChanged,
+        // CandlePriceLimits' names for a held event: a new right (复权) option, and its limit marks (PriceLimitsEventArgs)
+        // as the candle chart group reads them.
+        UpdateRightOpt = RightStatusChanged,
+        KLinePriceLimtRefresh = PriceLimitsChange,
     }
 }
