@@ -706,6 +706,15 @@ namespace Weldalio.DataVisualization.Interface
         // limit-state reply or all candles fetched, so the next free values.
         RealtimeStateProberResponse,
         GetAllCandleFinish,
+        // The draw-line chart function (063 DrawLineTool/DrawLineChartFunction) waits for these: the cross-period
+        // line setting changed, an indicator pane's data updated, and what it asks its host (the cross line at the
+        // drawing, a picture of the chart, the plan's period and security); no held event means them, so the next free values.
+        CrossPeriodLineSettingChanged,
+        IndicatorDataUpdated,
+        SetPositionCross,
+        ChartScreenShot,
+        SetOwnerPeriod,
+        SetOwnerSecurity,
         // Their other spelling of a held event; an alias, so it stays last.
         DataHandlerReset = DataHandlerReSet,
         // 063's components read the security change (SecurityChangedArgs) under these names (README, issue 26 wave 15).

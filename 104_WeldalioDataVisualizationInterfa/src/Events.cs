@@ -413,6 +413,32 @@ namespace Weldalio.DataVisualization.Interface
         }
     }
 
+    /// <summary>The folder and file a draw-line chart asks its host to save a picture of the chart to.</summary>
+    public class DrawLineScreenShotArgs : ChartEventArgs
+    {
+        public string SaveDir { get; }
+        public string FileName { get; }
+
+        public DrawLineScreenShotArgs(string saveDir, string fileName)
+        {
+            this.SaveDir = saveDir;
+            this.FileName = fileName;
+        }
+    }
+
+    /// <summary>The period (its name and id) a draw-line chart asks its host to show.</summary>
+    public class DrawLinePeriodChangedArgs : ChartEventArgs
+    {
+        public string Name { get; }
+        public int PeriodID { get; }
+
+        public DrawLinePeriodChangedArgs(string name, int periodID)
+        {
+            this.Name = name;
+            this.PeriodID = periodID;
+        }
+    }
+
     public class ShowCourierWindowEventArgs : ChartEventArgs
     {
         public bool IsVisible { get; set; }

@@ -260,6 +260,16 @@ namespace Weldalio.Sdk
         public bool KLineHorSplitter { get; set; } = true;
 
         /// <summary>
+        /// Where a cross-period line shows (the draw-line chart function reads them): on every period,
+        /// on the periods each level's list checks, on shorter or on longer periods than its own.
+        /// By default on every period, which is what a cross-period line is drawn for.
+        /// </summary>
+        public bool DrawLineFixCrossPeriod { get; set; } = true;
+        public bool DrawLineDiyCrossPeriod { get; set; }
+        public bool DrawLineCrossToSmallPeriod { get; set; }
+        public bool DrawLineCrossToBigPeriod { get; set; }
+
+        /// <summary>
         /// The handler is copied to a local so an unsubscribe between the null check and the call
         /// cannot leave it null.
         /// </summary>

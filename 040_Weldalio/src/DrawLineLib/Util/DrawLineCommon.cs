@@ -11,6 +11,8 @@ using System.Windows.Media;
 using System.Xml;
 using Weldalio.Util;
 using System.IO;
+using Weldalio.Core;
+using ChartShowConfig = Weldalio.Sdk.ChartShowConfig;
 
 namespace Weldalio.DrawLineLib.Util
 {
@@ -1073,6 +1075,199 @@ namespace Weldalio.DrawLineLib.Util
         internal static object ReturnTrue(string nodevalue, GraphicsBase graphics, int lineType)
         {
             return true;
+        }
+
+        //获取品种可见的周期
+        public static bool GetCrossPeriodLineVisible(int periodId)
+        {
+            // Each band checks the master switch for its level first, then the entry for this
+            // period id. A period that is not in the list stays visible. The minute and second
+            // bands start 5 ids below their base value.
+            if ((int)Periods.one_min.GetRealId() - 5 <= periodId && periodId < Periods.five_sec.GetRealId())//分钟级
+            {
+                if (!Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>().MinuteLevelPeriods.IsChecked)
+                {
+                    return false;
+                }
+                var crossItem = Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>().MinuteLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
+                if (crossItem != null && !crossItem.IsChecked)
+                {
+                    return false;
+                }
+            }
+            else if (Periods.five_sec.GetRealId() - 5 <= periodId && periodId < Periods.day.GetRealId())//秒级
+            {
+                if (!Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>().SecondLevelPeriods.IsChecked)
+                {
+                    return false;
+                }
+                var crossItem = Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>().SecondLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
+                if (crossItem != null && !crossItem.IsChecked)
+                {
+                    return false;
+                }
+            }
+            else if (Periods.day.GetRealId() <= periodId && periodId < Periods.week.GetRealId())//日线级
+            {
+                if (!Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>().DayLevelPeriods.IsChecked)
+                {
+                    return false;
+                }
+                var crossItem = Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>().DayLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
+                if (crossItem != null && !crossItem.IsChecked)
+                {
+                    return false;
+                }
+            }
+            else if (Periods.week.GetRealId() <= periodId && periodId < Periods.month.GetRealId())//周线级
+            {
+                if (!Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>().WeekLevelPeriods.IsChecked)
+                {
+                    return false;
+                }
+                var crossItem = Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>().WeekLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
+                if (crossItem != null && !crossItem.IsChecked)
+                {
+                    return false;
+                }
+            }
+            else if (Periods.month.GetRealId() <= periodId && periodId < Periods.year.GetRealId())//月, 季线级
+            {
+                // Season must pass its own switch and then the month-level switch as well.
+                if (periodId == Periods.season.GetRealId())//季线
+                {
+                    if (!Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>().SeasonLevelPeriods.IsChecked)
+                    {
+                        return false;
+                    }
+                    var seasonItem = Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>().SeasonLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
+                    if (seasonItem != null && !seasonItem.IsChecked)
+                    {
+                        return false;
+                    }
+                }
+                if (!Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>().MonthLevelPeriods.IsChecked)
+                {
+                    return false;
+                }
+                var crossItem = Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>().MonthLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
+                if (crossItem != null && !crossItem.IsChecked)
+                {
+                    return false;
+                }
+            }
+            else if (periodId >= Periods.year.GetRealId())//年
+            {
+                if (!Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>().YearLevelPeriods.IsChecked)
+                {
+                    return false;
+                }
+                var crossItem = Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>().YearLevelPeriods.CrossPeriodList.Find(x => x.PeriodId == periodId);
+                if (crossItem != null && !crossItem.IsChecked)
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        public static int GetPeriodRangeCount(int periodID)
+        {
+            int k = 1;
+            // Each period family has a base id, and the offset from it is the multiplier. For
+            // example, 20485 gives 5. An offset of 0 counts as 1, except for the 12544 family,
+            // where it counts as 5.
+            if (periodID >= 28672)
+            {
+                k = periodID - 28672;
+            }
+            else if (periodID >= 24576)
+            {
+                k = periodID - 24576;
+            }
+            else if (periodID >= 20480)
+            {
+                k = periodID - 20480;
+            }
+            else if (periodID >= 16384)
+            {
+                k = periodID - 16384;
+            }
+            else if (periodID >= 12544)
+            {
+                k = periodID - 12544;
+                if (k == 0)
+                {
+                    return 5;
+                }
+            }
+            else if (periodID >= 12288)
+            {
+                k = periodID - 12288;
+            }
+
+            if (k == 0)
+            {
+                return 1;
+            }
+            return k;
+        }
+
+        public static int GetPeriodOneDayCandleCount(int periodID, double tradeMinutes)
+        {
+            int candleCount = 0;
+            // Only ids below 16384 are counted; larger ids return 0. In the 12544 family, 60 /
+            // multiple candles are counted per trade minute, so multiple 5 gives 12 per minute and
+            // 240 minutes give 2880. In the 12288 family with multiple 5, 240 minutes give
+            // Ceiling(48) = 48, and multiple 0 gives 241 (minutes + 1).
+            if (periodID < 16384)
+            {
+                if (periodID >= 12544)
+                {
+                    int multiple = periodID - 12544;
+                    if (multiple == 0)
+                    {
+                        multiple = 5;
+                    }
+
+                    // Integer division, so a multiple above 60 gives 0 candles.
+                    int candleNum = 60 / multiple;
+                    candleCount = (int)(tradeMinutes * candleNum);
+                }
+                else if (periodID >= 12288)
+                {
+                    int multiple = periodID - 12288;
+                    if (multiple == 0)
+                    {
+                        candleCount = (int)tradeMinutes + 1;
+                    }
+                    else
+                    {
+                        candleCount = (int)Math.Ceiling(tradeMinutes / multiple);
+                    }
+                }
+                else
+                {
+                    candleCount = (int)tradeMinutes;
+                }
+            }
+
+            return candleCount;
+        }
+
+        /// <summary>
+        /// 自增一天，跳过周六日
+        /// </summary>
+        public static DateTime AddOneDay(DateTime currentDateTime)
+        {
+            // Only weekends are skipped, not holidays. For example, Friday moves to Monday.
+            currentDateTime = currentDateTime.AddDays(1);
+            //遇到周六日跳天，如周五右边偏移后进入周六，自增有效点到周一
+            while (currentDateTime.DayOfWeek == DayOfWeek.Saturday || currentDateTime.DayOfWeek == DayOfWeek.Sunday)
+            {
+                currentDateTime = currentDateTime.AddDays(1);
+            }
+            return currentDateTime;
         }
     }
 }

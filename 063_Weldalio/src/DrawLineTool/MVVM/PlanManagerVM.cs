@@ -1306,7 +1306,7 @@ namespace Weldalio.DrawLineTool.MVVM
                     string filename = DrawlinePlanShareManager.GetInstance().GetSharedPlanFileName(_currentPeriodID, string.Empty, "Local", "png");
 
                     //Load图片不完全的话用当前图片overwrite
-                    func.ScreenShot(folder, filename);
+                    func.ScreenShotToFile(folder, filename);
                 }
 
                 localImage = DrawlineUtil.GetBitmapImageFromFile(localPictureFilePath);

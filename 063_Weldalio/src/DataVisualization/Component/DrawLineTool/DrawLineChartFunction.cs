@@ -6,11 +6,13 @@ using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Util;
 using Weldalio.CompositeControl;
-using Weldalio.DrawLineTool;
-using Weldalio.DrawLineTool.Graphics;
-using Weldalio.DrawLineTool.Model;
-using Weldalio.DrawLineTool.UIControl;
-using Weldalio.DrawLineTool.Util;
+using Weldalio.DrawLineLib;
+using Weldalio.DrawLineLib.ConfigModels;
+using Weldalio.DrawLineLib.Graphics;
+using Weldalio.DrawLineLib.Interfaces;
+using Weldalio.DrawLineLib.Models;
+using Weldalio.DrawLineLib.UIControl;
+using Weldalio.DrawLineLib.Util;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -21,12 +23,18 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using System.Xml;
 using Jalsavan.Sdk;
 using static Jalsavan.Sdk.AppService;
+using ToolType = Weldalio.DrawLineLib.ConfigModels.ToolType;
+using DrawLineState = Weldalio.DrawLineLib.DrawLineState;
+using ChartFunctionManager = Weldalio.DrawLineLib.ChartFunctionManager;
+using ChartFunctionName = Weldalio.DrawLineLib.ChartFunctionManager.ChartFunctionName;
 
 #nullable disable
-namespace Weldalio.DataVisualization.Component.DrawLineTool
+namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 {
   /// <summary>
   /// Drawing component attached to one chart. Every instance registers itself with DrawlineManager
@@ -34,7 +42,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
   /// mouse-down becomes DrawlineManager.CurrentFunc, and hot keys and ESC act on that instance, not
   /// on the one that received the event.
   /// </summary>
-  public class DrawLineChartFunction : IChartFunction
+  public class DrawLineChartFunction : IChartFunction, IDrawLineChartFunction
   {
     private string _lastSecurityInfo = string.Empty;
     /// <summary>
@@ -45,7 +53,9 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     private System.Timers.Timer _timer = new System.Timers.Timer(300.0);
     private GraphicsOwnerVisual _drawlineOwnerVisual;
     private GraphicsCixi _ciXiVisual;
+#if DRAWLINE_PLAN_SHARE // the shared plans: 063's plan manager (DrawlinePlanShareManager, ChangeLocalPlanTipBox) is out with the share server's plan models (README, issue 26)
     private ChangeLocalPlanTipBox _tipBox;
+#endif
     private int _tradeMinutes;
     private IGetContainer _containers;
     private Canvas _currentCanvas;
@@ -55,6 +65,9 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     /// </summary>
     private long _appliedPlanShareID = -1;
     private DrawLineState _currentState;
+    /// <summary>The host's trade data (price steps and trade times of a security).</summary>
+    private static readonly ITradeDataProvider TradeData = new Weldalio.DataVisualization.Component.DrawLineTool.DrawLineTradeDataProvider();
+    private double _priceStep = 1.0;
 
     public long AppliedPlanShareID
     {
@@ -70,7 +83,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
     public string IndicatorId { get; set; } = string.Empty;
 
-    public List<GraphicsBase> GraphicsList = new List<GraphicsBase>();
+    public List<GraphicsBase> GraphicsList { get; } = new List<GraphicsBase>();
 
     public bool IsDeputyChart { get; set; }
 
@@ -80,12 +93,12 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
     public List<EventType> NeededEvents { get; set; } = new List<EventType>()
     {
-      EventType.DataLoaded,
+      EventType.StartDataFeed,
       EventType.SecurityChanged,
       EventType.IndicatorParamChanged,
-      EventType.MoveMouseWheel,
+      EventType.MouseWheel,
       EventType.CrossPeriodLineSettingChanged,
-      EventType.SetIndicatorInfo,
+      EventType.MainPack,
       EventType.ThemeChanged
     };
 
@@ -130,10 +143,10 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
           return;
         // Each visual is removed before it is added, so assigning Containers again re-registers it
         // on the new master chart instead of registering it a second time.
-        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._drawlineOwnerVisual, VisualType.DrawingVisual, VisualLevelType.Top, CurdType.Remove);
-        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._drawlineOwnerVisual, VisualType.DrawingVisual, VisualLevelType.Top, CurdType.Add);
-        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._ciXiVisual, VisualType.DrawingVisual, VisualLevelType.Top, CurdType.Remove);
-        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._ciXiVisual, VisualType.DrawingVisual, VisualLevelType.Top, CurdType.Add);
+        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._drawlineOwnerVisual, VisualType.DrawLineVisual, CurdType.Remove);
+        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._drawlineOwnerVisual, VisualType.DrawLineVisual, CurdType.Add);
+        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._ciXiVisual, VisualType.DrawLineVisual, CurdType.Remove);
+        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._ciXiVisual, VisualType.DrawLineVisual, CurdType.Add);
         // The mask canvas is cached here. CurrentCanvas falls back to asking the chart only while
         // this cache is null.
         this._currentCanvas = this.Containers.MasterChart.GetElementMask().AsCanvas();
@@ -157,13 +170,13 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       get => DrawlineManager.GetInstance().ToolType;
       set
       {
-        if (value == ToolType.None)
+        if (value == ToolType.Pointer)
         {
           this.SetCursor(Cursors.Arrow);
         }
         else
         {
-          Tool toolByType = HelperFunctions.GetToolByType(value);
+          Weldalio.DrawLineLib.Tool toolByType = HelperFunctions.GetToolByType(value);
           this.SetCursor(toolByType.ToolCursor);
         }
       }
@@ -175,103 +188,89 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       set => this._currentState = value;
     }
 
-    public ComponentType componentType => ComponentType.Drawline;
+    public ComponentType componentType => ComponentType.DrawLine;
 
     public Security CurrentSecurity { get; set; }
 
-    public ConcurrentStack<OperationUnit> OperationRecord = new ConcurrentStack<OperationUnit>();
-    public Dictionary<long, ConcurrentStack<string>> DrawLineHistoryXml = new Dictionary<long, ConcurrentStack<string>>();
+    public ConcurrentStack<OperationUnit> OperationRecord { get; } = new ConcurrentStack<OperationUnit>();
+    public Dictionary<long, ConcurrentStack<string>> DrawLineHistoryXml { get; } = new Dictionary<long, ConcurrentStack<string>>();
 
     /// <summary>
     /// onlyDisplay charts subscribe only to the base events and never get mouse or key input.
     /// Deputy (indicator) charts listen to the Indicator* variants of the mouse and data events,
     /// and the main chart listens to the Chart* variants.
     /// </summary>
-    public DrawLineChartFunction(bool onlyDisplay, bool isDeputyChart)
+    public DrawLineChartFunction(bool onlyDisplay, bool isDeputyChart) : this()
     {
-      this._drawlineOwnerVisual = new GraphicsOwnerVisual(this);
-      this._ciXiVisual = new GraphicsCixi(this);
       this.OnlyDisplay = onlyDisplay;
       this.IsDeputyChart = isDeputyChart;
       if (!onlyDisplay)
       {
         if (isDeputyChart)
-        {
-          this.NeededEvents.Add(EventType.IndicatorChartMouseDown);
-          this.NeededEvents.Add(EventType.IndicatorChartMouseUp);
-          this.NeededEvents.Add(EventType.IndicatorChartDoubleClick);
-          this.NeededEvents.Add(EventType.IndicatorDataUpdated);
-          this.NeededEvents.Add(EventType.IndicatorVisibleChanged);
-        }
+          ChartFunctionHelper.WidthDeputChartEvents(this);
         else
-        {
-          this.NeededEvents.Add(EventType.ChartMouseDown);
-          this.NeededEvents.Add(EventType.ChartMouseUp);
-          this.NeededEvents.Add(EventType.ChartDoubleClick);
-          this.NeededEvents.Add(EventType.ChartDataUpdated);
-          this.NeededEvents.Add(EventType.ChartVisibleChanged);
-        }
-        this.NeededEvents.Add(EventType.ChartMouseMove);
-        this.NeededEvents.Add(EventType.DeleteKeyDown);
-        this.NeededEvents.Add(EventType.KeyDown);
-        this.NeededEvents.Add(EventType.HandleDrawlineUndoOperation);
-        this.NeededEvents.Add(EventType.HandleDrawlineCopyOperation);
-        this.NeededEvents.Add(EventType.HandleDrawlineHideOperation);
-        this.NeededEvents.Add(EventType.HandleDrawlineDeleteOperation);
-        this.NeededEvents.Add(EventType.HandleDrawlineLockOperation);
-        this.NeededEvents.Add(EventType.HandleDrawlineProperty);
-        this.NeededEvents.Add(EventType.HandleDrawlineContinue);
+          ChartFunctionHelper.WidthMainChartEvents(this);
       }
+      DrawlineManager.GetInstance().DrawLineChartFunctions.Add(this);
+    }
+
+    /// <summary>
+    /// The form the chart groups and the component factory use: they give it its pane's events
+    /// (ChartFunctionHelper) and add it to DrawlineManager themselves.
+    /// </summary>
+    public DrawLineChartFunction()
+    {
+      this._drawlineOwnerVisual = new GraphicsOwnerVisual(this);
+      this._ciXiVisual = new GraphicsCixi(this);
       // Subscribed once here. RemoveComponent disposes the timer, so an instance is not reusable
       // after removal.
       this._timer.Elapsed += new ElapsedEventHandler(this.Timer_Elapsed);
-      DrawlineManager.GetInstance().DrawLineChartFunctions.Add(this);
     }
 
     public void OnNotifyCustomizedEvent(EventType type, EventArgs e)
     {
       switch (type)
       {
-        case EventType.ChartDataUpdated:
+        case EventType.MasterChartDataUpdateComplete:
         case EventType.IndicatorDataUpdated:
           this.RemoveUnfinishedLine();
           this.ReDraw();
           break;
-        case EventType.DataLoaded:
+        case EventType.StartDataFeed:
           this.StartDataFeed();
           break;
         case EventType.SecurityChanged:
           this.SecurityChanged(e);
           break;
         case EventType.ChartVisibleChanged:
-        case EventType.IndicatorVisibleChanged:
+        case EventType.DeputyChartIsVisibleChanged:
           this.VisibleChanged(e);
           break;
-        case EventType.MoveMouseWheel:
+        case EventType.MouseWheel:
           AnchorPointValueWindow.GetInstance().HidePointValueWindow();
           break;
-        case EventType.ChartMouseDown:
-        case EventType.IndicatorChartMouseDown:
+        case EventType.MasterChartMouseDown:
+        case EventType.DeputyChartMouseDown:
           // Mouse input is handled only while the chart is in crosshair mode or drawing mode, so
           // other chart functions keep their own clicks.
-          if (ChartFunctionManager.GetInstance().CurrentChartFuntion != ChartFunctionName.显示十字线 && ChartFunctionManager.GetInstance().CurrentChartFuntion != ChartFunctionName.DrawLineMode)
+          if (ChartFunctionManager.GetInstance().CurrentChartFuntion != ChartFunctionName.None && ChartFunctionManager.GetInstance().CurrentChartFuntion != ChartFunctionName.Drawline)
             break;
           this.ChartMouseDown(e);
           break;
-        case EventType.ChartMouseUp:
-        case EventType.IndicatorChartMouseUp:
-          if (ChartFunctionManager.GetInstance().CurrentChartFuntion != ChartFunctionName.显示十字线 && ChartFunctionManager.GetInstance().CurrentChartFuntion != ChartFunctionName.DrawLineMode)
+        case EventType.MasterChartMouseUp:
+        case EventType.DeputyChartMouseUp:
+          if (ChartFunctionManager.GetInstance().CurrentChartFuntion != ChartFunctionName.None && ChartFunctionManager.GetInstance().CurrentChartFuntion != ChartFunctionName.Drawline)
             break;
           this.ChartMouseUp(e);
           break;
         case EventType.ChartMouseMove:
-          if (ChartFunctionManager.GetInstance().CurrentChartFuntion != ChartFunctionName.显示十字线 && ChartFunctionManager.GetInstance().CurrentChartFuntion != ChartFunctionName.DrawLineMode)
+          if (ChartFunctionManager.GetInstance().CurrentChartFuntion != ChartFunctionName.None && ChartFunctionManager.GetInstance().CurrentChartFuntion != ChartFunctionName.Drawline)
             break;
           this.ChartMouseMove(e);
           break;
-        case EventType.ChartDoubleClick:
-        case EventType.IndicatorChartDoubleClick:
-          if (ChartFunctionManager.GetInstance().CurrentChartFuntion != ChartFunctionName.显示十字线 && ChartFunctionManager.GetInstance().CurrentChartFuntion != ChartFunctionName.DrawLineMode)
+        case EventType.MasterChartMouseDoubleClick:
+        case EventType.DeputyChartMouseDoubleClick:
+          if (ChartFunctionManager.GetInstance().CurrentChartFuntion != ChartFunctionName.None && ChartFunctionManager.GetInstance().CurrentChartFuntion != ChartFunctionName.Drawline)
             break;
           this.ChartDoubleClick(e);
           break;
@@ -288,7 +287,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         case EventType.ThemeChanged:
           this.RefreshDrawingWhenChangeColor();
           break;
-        case EventType.DeleteKeyDown:
+        case EventType.DeleteKey:
           if (this.IsAppliedLocalPlan)
           {
             this.DeleteKeyDown(e);
@@ -296,7 +295,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
           }
           this.ShowChangeLocalPlanTip();
           break;
-        case EventType.SetIndicatorInfo:
+        case EventType.MainPack:
           this.SetIndicateInfo(e);
           break;
         case EventType.CrossPeriodLineSettingChanged:
@@ -306,18 +305,18 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             break;
           this.SetCrossPeriodLineVisible();
           break;
-        case EventType.HandleDrawlineUndoOperation:
-        case EventType.HandleDrawlineCopyOperation:
-        case EventType.HandleDrawlineHideOperation:
-        case EventType.HandleDrawlineDeleteOperation:
-        case EventType.HandleDrawlineLockOperation:
-        case EventType.HandleDrawlineProperty:
+        case EventType.DrawlineUndo:
+        case EventType.DrawlineCopy:
+        case EventType.DrawlineHide:
+        case EventType.DrawlineDelete:
+        case EventType.DrawlineLock:
+        case EventType.DrawlineShowProperty:
           this.HandleHotKeyDown(type, e);
           break;
-        case EventType.HandleDrawlineContinue:
+        case EventType.DrawlineContinue:
           // "Continue drawing" is not toggled in the middle of creating or dragging a line, so the
           // current gesture keeps its mode.
-          if (this.CurrentState == DrawLineState.ModifyGraphics || this.CurrentState == DrawLineState.MouseMoveModifyGraphic || this.CurrentState == DrawLineState.MoveCreateGraphic)
+          if (IsDrawing(this.CurrentState))
             break;
           this.HandleHotKeyDown(type, e);
           break;
@@ -341,8 +340,8 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       AnchorPointValueWindow.GetInstance().HidePointValueWindow();
       if (this._containers != null)
       {
-        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._drawlineOwnerVisual, VisualType.DrawingVisual, VisualLevelType.Top, CurdType.Remove);
-        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._ciXiVisual, VisualType.DrawingVisual, VisualLevelType.Top, CurdType.Remove);
+        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._drawlineOwnerVisual, VisualType.DrawLineVisual, CurdType.Remove);
+        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._ciXiVisual, VisualType.DrawLineVisual, CurdType.Remove);
       }
       this.GraphicsList.Clear();
       DrawlineManager.GetInstance().DrawLineChartFunctions.Remove(this);
@@ -374,11 +373,14 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     /// </summary>
     private void SetIndicateInfo(EventArgs e)
     {
-      if (e == null || !(e is IndicatorArgs indicatorArgs))
+      // The chart group sends the pane's indicator as its pack info; the main chart's own pack is
+      // no indicator to draw on.
+      IndicatorInfo indicatorInfo = (e as IndicatorInfoCollectionArgs)?.IndicatorInfos?.FirstOrDefault(info => !info.IsMainPack);
+      if (indicatorInfo == null)
         return;
-      this.CurrentSecurity = indicatorArgs.security;
-      this.IndicatorKey = indicatorArgs.PackName.ToLower();
-      this.IndicatorId = indicatorArgs.PackId;
+      this.CurrentSecurity = ((IndicatorInfoCollectionArgs) e).Security;
+      this.IndicatorKey = indicatorInfo.PackName.ToLower();
+      this.IndicatorId = indicatorInfo.PackKey;
       this.IsDeputyChart = true;
       this.GraphicsList.Clear();
       if (Security.IsNullOrBad(this.CurrentSecurity))
@@ -417,7 +419,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
           this._lastSecurityInfo = securityInfo;
           this.GraphicsList.Clear();
           this.CurrentState = DrawLineState.None;
-          DrawlineManager.GetInstance().ToolType = ToolType.None;
+          DrawlineManager.GetInstance().ToolType = ToolType.Pointer;
           this.HideDrawlineLineTipPopup();
           DrawlineHoverToolBarWindow.GetInstance()?.HideToolBar();
           AnchorPointValueWindow.GetInstance().HidePointValueWindow();
@@ -447,48 +449,46 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       // The compat period ID (+1 for the 20480, 24576 and 28672 periods) is the one used as the
       // key for plans and storage.
       string periodId = this.GetPeriodID(true);
+#if DRAWLINE_PLAN_SHARE // the shared plans: 063's plan manager (DrawlinePlanShareManager, ChangeLocalPlanTipBox) is out with the share server's plan models (README, issue 26)
       long appliedPlanShareId = DrawlinePlanShareManager.GetInstance().GetAppliedPlanShareID(market, code, periodId);
       this.AppliedPlanShareID = appliedPlanShareId;
+#else
+      this.AppliedPlanShareID = -1L;
+#endif
     }
 
     private void ChartMouseDown(EventArgs e)
     {
       // While another chart is in the middle of creating or modifying a line, this chart ignores
       // the mouse, so the gesture cannot jump between charts.
-      if (DrawlineManager.GetInstance().CurrentFunc != null && DrawlineManager.GetInstance().CurrentFunc != this && (DrawlineManager.GetInstance().CurrentFunc.CurrentState == DrawLineState.ModifyGraphics || DrawlineManager.GetInstance().CurrentFunc.CurrentState == DrawLineState.MouseMoveModifyGraphic || DrawlineManager.GetInstance().CurrentFunc.CurrentState == DrawLineState.MoveCreateGraphic))
+      if (DrawlineManager.GetInstance().CurrentFunc != null && DrawlineManager.GetInstance().CurrentFunc != this && (IsDrawing(DrawlineManager.GetInstance().CurrentFunc.CurrentState)))
         return;
       // Only single clicks inside this chart's area are handled. A right click is handled only
       // when no tool is active, because a right click during drawing is taken by ChartMouseUp to
       // cancel.
-      if (e != null && e is MouseButtonEventArgs eventArgs && (eventArgs.ClickCount <= 1 && this.InsideCurrentChart((MouseEventArgs) eventArgs)) && (eventArgs.ChangedButton != MouseButton.Right || this.CurrentToolType == ToolType.None))
+      if (e != null && e is MouseButtonEventArgs eventArgs && (eventArgs.ClickCount <= 1 && this.InsideCurrentChart((MouseEventArgs) eventArgs)) && (eventArgs.ChangedButton != MouseButton.Right || this.CurrentToolType == ToolType.Pointer))
       {
         DrawlineManager.GetInstance().CurrentFunc = this;
         DrawlineManager.GetInstance().IsSelectedMoving = false;
         // Starting a line on a shared plan is refused. The tool is reset and the user is asked to
         // switch to the local plan. The click still goes on to the None tool below.
-        if (!this.IsAppliedLocalPlan && this.CurrentSecurity != null && this.CurrentState == DrawLineState.CreateGraphic)
+        if (!this.IsAppliedLocalPlan && this.CurrentSecurity != null && this.CurrentState == DrawLineState.ButtonClickNotStart)
         {
-          DrawlineManager.GetInstance().ToolType = ToolType.None;
+          DrawlineManager.GetInstance().ToolType = ToolType.Pointer;
           DrawlineManager.GetInstance().UnCheckZiZhuButton();
           this.CurrentState = DrawLineState.None;
           this.ShowChangeLocalPlanTip();
         }
-        Tool toolByType = HelperFunctions.GetToolByType(this.CurrentToolType);
-        toolByType.CurChartFunction = (IChartFunction) this;
+        Weldalio.DrawLineLib.Tool toolByType = HelperFunctions.GetToolByType(this.CurrentToolType);
+        toolByType.CurChartFunction = this;
         toolByType.OnMouseDown(eventArgs);
         if (this.CurrentState != DrawLineState.None)
           this.NotifyCrossLine();
         string message = string.Empty;
-        // These tools are main-chart only. The warning is shown after the click was handed to the
-        // tool, and only on deputy charts.
-        if (this.CurrentToolType == ToolType.RegressionLine)
-          message = DrawlineConfigSetting.AllZiZhuDic[DrawlineConfigNames.Regressionline];
-        else if (this.CurrentToolType == ToolType.BullProfitLossLine)
-          message = DrawlineConfigSetting.AllZiZhuDic[DrawlineConfigNames.BullProfitLossLine];
-        else if (this.CurrentToolType == ToolType.BearProfitLossLine)
-          message = DrawlineConfigSetting.AllZiZhuDic[DrawlineConfigNames.BearProfitLossLine];
-        else if (this.CurrentToolType == ToolType.NewboxLine)
-          message = DrawlineConfigSetting.AllZiZhuDic[DrawlineConfigNames.NewboxLine];
+        // These tools are main-chart only (the library's list of them). The warning is shown after
+        // the click was handed to the tool, and only on deputy charts.
+        if (DrawlineConfigSetting.DeputNoSupportTypes.Contains(this.CurrentToolType))
+          message = HelperFunctions.CreateGraphicsById((int) this.CurrentToolType)?.Name;
         if (string.IsNullOrEmpty(message) || !this.IsDeputyChart)
           return;
         MessageTipWindowShow.GlobalTipShow(message + "不支持副图画线", "GeometryGroup.Warning");
@@ -497,26 +497,26 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
     private void ChartMouseMove(EventArgs e)
     {
-      if (DrawlineManager.GetInstance().CurrentFunc != null && DrawlineManager.GetInstance().CurrentFunc != this && (DrawlineManager.GetInstance().CurrentFunc.CurrentState == DrawLineState.ModifyGraphics || DrawlineManager.GetInstance().CurrentFunc.CurrentState == DrawLineState.MouseMoveModifyGraphic || DrawlineManager.GetInstance().CurrentFunc.CurrentState == DrawLineState.MoveCreateGraphic))
+      if (DrawlineManager.GetInstance().CurrentFunc != null && DrawlineManager.GetInstance().CurrentFunc != this && (IsDrawing(DrawlineManager.GetInstance().CurrentFunc.CurrentState)))
         return;
       if (e != null && e is ChartEventArgs chartEventArgs && chartEventArgs.RealEventArgs != null && chartEventArgs.RealEventArgs is MouseEventArgs realEventArgs)
       {
-        if (!this.InsideCurrentChart(realEventArgs) && this.CurrentToolType != ToolType.TimeMachine)
+        if (!this.InsideCurrentChart(realEventArgs))
           return;
-        Tool toolByType = HelperFunctions.GetToolByType(this.CurrentToolType);
-        toolByType.CurChartFunction = (IChartFunction) this;
-        toolByType.OnMouseMove(chartEventArgs);
+        Weldalio.DrawLineLib.Tool toolByType = HelperFunctions.GetToolByType(this.CurrentToolType);
+        toolByType.CurChartFunction = this;
+        toolByType.OnMouseMove(realEventArgs);
       }
       // The magnet guide line stays visible only while creating a line with the magnet mode on.
       // Any other move clears it.
-      if (this.CurrentState == DrawLineState.CreateGraphic && DrawlineManager.GetInstance().IsCixiState)
+      if (this.CurrentState == DrawLineState.ButtonClickNotStart && DrawlineManager.GetInstance().IsCixiState)
         return;
       this.ClearCixiLine();
     }
 
     private void ChartMouseUp(EventArgs e)
     {
-      if (DrawlineManager.GetInstance().CurrentFunc != null && DrawlineManager.GetInstance().CurrentFunc != this && (DrawlineManager.GetInstance().CurrentFunc.CurrentState == DrawLineState.ModifyGraphics || DrawlineManager.GetInstance().CurrentFunc.CurrentState == DrawLineState.MouseMoveModifyGraphic || DrawlineManager.GetInstance().CurrentFunc.CurrentState == DrawLineState.MoveCreateGraphic))
+      if (DrawlineManager.GetInstance().CurrentFunc != null && DrawlineManager.GetInstance().CurrentFunc != this && (IsDrawing(DrawlineManager.GetInstance().CurrentFunc.CurrentState)))
         return;
       if (e != null && e is MouseButtonEventArgs eventArgs)
       {
@@ -528,16 +528,14 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         }
         else
         {
-          // The TimeMachine tool keeps receiving mouse-up outside the plot, just as it does for
-          // mouse-move.
-          if (eventArgs.ClickCount > 1 || this.GraphicsList.Count == 0 || !this.InsideCurrentChart((MouseEventArgs) eventArgs) && this.CurrentToolType != ToolType.TimeMachine)
+          if (eventArgs.ClickCount > 1 || this.GraphicsList.Count == 0 || !this.InsideCurrentChart((MouseEventArgs) eventArgs))
             return;
-          Tool toolByType = HelperFunctions.GetToolByType(this.CurrentToolType);
-          toolByType.CurChartFunction = (IChartFunction) this;
+          Weldalio.DrawLineLib.Tool toolByType = HelperFunctions.GetToolByType(this.CurrentToolType);
+          toolByType.CurChartFunction = this;
           toolByType.OnMouseUp(eventArgs);
-          // In continue mode, and always for TimeMachine, the finished line is saved, and the
-          // state stays CreateGraphic so the next click starts another line.
-          if (this.CurrentState == DrawLineState.CreateGraphic && (DrawlineManager.GetInstance().IsContinueState || this.CurrentToolType == ToolType.TimeMachine))
+          // In continue mode the finished line is saved, and the state stays ready to draw, so the
+          // next click starts another line.
+          if (this.CurrentState == DrawLineState.ButtonClickNotStart && DrawlineManager.GetInstance().IsContinueState)
           {
             this.SaveContinueStateNewLine(toolByType);
           }
@@ -545,14 +543,14 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
           {
             // When a single line completes, the chart returns to crosshair mode and the line is
             // saved.
-            if (this.CurrentState == DrawLineState.CreateGraphicSucceed)
+            if (this.CurrentState == DrawLineState.OverAndSelected)
             {
               this.CurrentState = DrawLineState.None;
-              ChartFunctionManager.GetInstance().CurrentChartFuntion = ChartFunctionName.显示十字线;
+              ChartFunctionManager.GetInstance().CurrentChartFuntion = ChartFunctionName.None;
               DrawlineCloudStorageManager.GetInstance().SaveDataToXml(this, true, true, true);
             }
             else if (this.CurrentState == DrawLineState.None)
-              ChartFunctionManager.GetInstance().CurrentChartFuntion = ChartFunctionName.显示十字线;
+              ChartFunctionManager.GetInstance().CurrentChartFuntion = ChartFunctionName.None;
           }
           DrawlineManager.GetInstance().IsSelectedMoving = false;
         }
@@ -563,7 +561,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     {
       if (e == null || !(e is ChartEventArgs chartEventArgs))
         return;
-      if (DrawlineManager.GetInstance().CurrentFunc != null && DrawlineManager.GetInstance().CurrentFunc != this && (DrawlineManager.GetInstance().CurrentFunc.CurrentState == DrawLineState.ModifyGraphics || DrawlineManager.GetInstance().CurrentFunc.CurrentState == DrawLineState.MouseMoveModifyGraphic || DrawlineManager.GetInstance().CurrentFunc.CurrentState == DrawLineState.MoveCreateGraphic))
+      if (DrawlineManager.GetInstance().CurrentFunc != null && DrawlineManager.GetInstance().CurrentFunc != this && (IsDrawing(DrawlineManager.GetInstance().CurrentFunc.CurrentState)))
       {
         // The double click is marked done so no other component acts on it while another chart is
         // mid-edit.
@@ -575,18 +573,18 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
           return;
         if (!this.IsAppliedLocalPlan)
         {
-          DrawlineManager.GetInstance().ToolType = ToolType.None;
+          DrawlineManager.GetInstance().ToolType = ToolType.Pointer;
           DrawlineManager.GetInstance().UnCheckZiZhuButton();
           this.CurrentState = DrawLineState.None;
           this.ShowChangeLocalPlanTip();
         }
         else
         {
-          if (this.CurrentToolType != ToolType.None)
+          if (this.CurrentToolType != ToolType.Pointer)
           {
-            Tool toolByType = HelperFunctions.GetToolByType(this.CurrentToolType);
-            toolByType.CurChartFunction = (IChartFunction) this;
-            toolByType.OnMouseDoubleClick(chartEventArgs);
+            Weldalio.DrawLineLib.Tool toolByType = HelperFunctions.GetToolByType(this.CurrentToolType);
+            toolByType.CurChartFunction = this;
+            toolByType.OnMouseDoubleClick(realEventArgs);
             this.NotifyCrossLine();
           }
           else
@@ -594,28 +592,28 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             // With no tool active, a double click edits the selected text-type graphic. The tool
             // is chosen by graphic type and defaults to TextCallOut. GraphicsArrowMarker is tested
             // after the two arrow subtypes, so a subclass gets its own tool if it is one of them.
-            GraphicsBase graphicsBase = this.GraphicsList.Find((Predicate<GraphicsBase>) (item => item is GraphicsTextBase && item.IsSelected));
+            GraphicsBase graphicsBase = this.GraphicsList.Find((Predicate<GraphicsBase>) (item => item is IGraphicsTextBase && item.IsSelected));
             if (graphicsBase == null)
               return;
             this.NotifyCrossLine();
-            Tool tool = HelperFunctions.GetToolByType(ToolType.TextCallOut);
+            Weldalio.DrawLineLib.Tool tool = HelperFunctions.GetToolByType(ToolType.Text);
             switch (graphicsBase)
             {
               case GraphicsCallout _:
                 tool = HelperFunctions.GetToolByType(ToolType.Callout);
                 break;
               case GraphicsArrowMarkUp _:
-                tool = HelperFunctions.GetToolByType(ToolType.UpTag);
+                tool = HelperFunctions.GetToolByType(ToolType.ArrowMarkUp);
                 break;
               case GraphicsArrowMarkDown _:
-                tool = HelperFunctions.GetToolByType(ToolType.DownTag);
+                tool = HelperFunctions.GetToolByType(ToolType.ArrowMarkDown);
                 break;
               case GraphicsArrowMarker _:
-                tool = HelperFunctions.GetToolByType(ToolType.VerticalMarkLine);
+                tool = HelperFunctions.GetToolByType(ToolType.ArrowMarker);
                 break;
             }
-            tool.CurChartFunction = (IChartFunction) this;
-            tool.OnMouseDoubleClick(chartEventArgs);
+            tool.CurChartFunction = this;
+            tool.OnMouseDoubleClick(realEventArgs);
           }
         }
       }
@@ -623,7 +621,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
     private void DeleteKeyDown(EventArgs e)
     {
-      if (e == null || !(e is KeyResultArgs keyResultArgs) || (keyResultArgs.IsDone || keyResultArgs.ComponentType != ComponentType.Drawline))
+      if (e == null || !(e is KeyResultArgs keyResultArgs) || (keyResultArgs.IsDone || keyResultArgs.ComponentType != ComponentType.DrawLine))
         return;
       // IsDone is set only when something was selected, so an unhandled Delete key can still reach
       // other components.
@@ -632,12 +630,12 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
     private void ESCKeyDown(EventArgs e)
     {
-      if (e == null || !(e is KeyResultArgs keyResultArgs) || keyResultArgs.ComponentType != ComponentType.Drawline || keyResultArgs.IsDone)
+      if (e == null || !(e is KeyResultArgs keyResultArgs) || keyResultArgs.ComponentType != ComponentType.DrawLine || keyResultArgs.IsDone)
         return;
       // ESC acts on the active chart, not necessarily the one that got the key.
-      if (DrawlineManager.GetInstance().CurrentFunc != null)
+      if (DrawlineManager.GetInstance().CurrentFunc is DrawLineChartFunction currentFunc)
       {
-        if (!DrawlineManager.GetInstance().CurrentFunc.EscExcute())
+        if (!currentFunc.EscExcute())
           return;
         keyResultArgs.IsDone = true;
       }
@@ -682,25 +680,25 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         chartEventArgs.IsDone = true;
         switch (type)
         {
-          case EventType.HandleDrawlineUndoOperation:
+          case EventType.DrawlineUndo:
             DrawlineManager.GetInstance().CurrentFunc?.UndoDrawlineOperation();
             break;
-          case EventType.HandleDrawlineCopyOperation:
+          case EventType.DrawlineCopy:
             DrawlineManager.GetInstance().CurrentFunc?.CopyDrawline();
             break;
-          case EventType.HandleDrawlineHideOperation:
+          case EventType.DrawlineHide:
             DrawlineManager.GetInstance().CurrentFunc?.HideDrawline();
             break;
-          case EventType.HandleDrawlineDeleteOperation:
+          case EventType.DrawlineDelete:
             DrawlineManager.GetInstance().CurrentFunc?.DeleteGraphics();
             break;
-          case EventType.HandleDrawlineLockOperation:
+          case EventType.DrawlineLock:
             DrawlineManager.GetInstance().CurrentFunc?.LockDrawline();
             break;
-          case EventType.HandleDrawlineProperty:
+          case EventType.DrawlineShowProperty:
             DrawlineManager.GetInstance().CurrentFunc?.ShowDrawlineProperty();
             break;
-          case EventType.HandleDrawlineContinue:
+          case EventType.DrawlineContinue:
             DrawlineManager.GetInstance().SetDrawlineContinue(!DrawlineManager.GetInstance().IsContinueState);
             break;
         }
@@ -718,15 +716,14 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     /// </summary>
     private async Task GetSecurityTradeInfoAsync()
     {
-      TradeTimeSpanCollection tradeTimeSpansAsync = await DrawLineCommon.GetTradeTimeHandlerAsync(this.CurrentSecurity);
+      TradeTimeSpanCollection tradeTimeSpansAsync = await TradeData.GetTradeTimeHandlerAsync(this.CurrentSecurity);
       if (tradeTimeSpansAsync != null)
       {
         this.TradeTimeSpans = tradeTimeSpansAsync;
         this.OpenTime = tradeTimeSpansAsync.First<TradeTimeSpan>().start;
         this.CloseTime = tradeTimeSpansAsync.Last<TradeTimeSpan>().stop;
       }
-      await DrawlineManager.GetInstance().SetPriceStepAsync(this.CurrentSecurity);
-      await DrawlineManager.GetInstance().SetTradeUnitAsync(this.CurrentSecurity);
+      this._priceStep = await TradeData.GetPriceStepHandlerAsync(this.CurrentSecurity);
     }
 
     private void ResetDrawlineData()
@@ -737,8 +734,10 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       {
         if (this.IsAppliedLocalPlan)
           DrawlineCloudStorageManager.GetInstance().LoadGraphicsFromFile(this, true);
+#if DRAWLINE_PLAN_SHARE // the shared plans: 063's plan manager (DrawlinePlanShareManager, ChangeLocalPlanTipBox) is out with the share server's plan models (README, issue 26)
         else
           DrawlinePlanShareManager.GetInstance().LoadSharedGraphics(this);
+#endif
       }));
     }
 
@@ -869,14 +868,14 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       // No candles while a candle collection exists means the data is not ready. The security key
       // is cleared so the next DataLoaded reloads, and every line is hidden instead of being
       // mapped to nothing.
-      if (candleDateTimes.Count == 0 && this.DataProvider.CandleDataCollection != null)
+      if (candleDateTimes.Count == 0 && this.DataProvider.candleDataCollection != null)
         this._lastSecurityInfo = string.Empty;
       for (int index = 0; index < this.GraphicsList.Count; ++index)
       {
         GraphicsBase graphics = this.GraphicsList[index];
-        if (candleDateTimes.Count == 0 && this.DataProvider.CandleDataCollection != null)
+        if (candleDateTimes.Count == 0 && this.DataProvider.candleDataCollection != null)
           graphics.CanDraw = false;
-        else if (!DrawlineManager.GetInstance().IsSelectedMoving && (!(graphics is GraphicsTextBase) || !(graphics as GraphicsTextBase).IsEdittingText))
+        else if (!DrawlineManager.GetInstance().IsSelectedMoving && (!(graphics is IGraphicsTextBase) || !graphics.IsEdittingText))
           graphics.CanDraw = graphics.XmlPointToKeyPoint(candleDateTimes, firstScreenPointMouseX, firstScreenPointDate, firstScreenPointInAllDataIndex);
       }
       this.RefreshDrawing();
@@ -890,14 +889,14 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     private bool EscExcute()
     {
       this.HideDrawlineLineTipPopup();
-      if (this.CurrentToolType != ToolType.None)
+      if (this.CurrentToolType != ToolType.Pointer)
       {
-        if (this.CurrentState == DrawLineState.MoveCreateGraphic || this.CurrentState == DrawLineState.MouseMoveModifyGraphic || this.CurrentState == DrawLineState.ModifyGraphics)
+        if (IsDrawing(this.CurrentState))
         {
           GraphicsBase graphicsBase = this.GraphicsList.Find((Predicate<GraphicsBase>) (g => g.IsSelected));
           if (graphicsBase != null)
             this.GraphicsList.Remove(graphicsBase);
-          this.CurrentState = DrawLineState.CreateGraphic;
+          this.CurrentState = DrawLineState.ButtonClickNotStart;
           DrawlineManager.GetInstance().ToolType = this.CurrentToolType;
         }
         else
@@ -906,7 +905,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
           AnchorPointValueWindow.GetInstance().HidePointValueWindow();
           this.GraphicsList.ForEach((Action<GraphicsBase>) (g => g.IsSelected = false));
           this.CurrentState = DrawLineState.None;
-          DrawlineManager.GetInstance().ToolType = ToolType.None;
+          DrawlineManager.GetInstance().ToolType = ToolType.Pointer;
           DrawlineManager.GetInstance().UnCheckZiZhuButton();
           if (DrawlineManager.GetInstance().IsCixiState)
             this.ClearCixiLine();
@@ -934,19 +933,19 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       FieldValue highValue;
       candlePt.TryGetValue((Field) QuoteFields.high, out highValue);
       double highY;
-      this.DataProvider.CandleDataCollection.GetMouseYbyYValue(highValue.ValueAsDouble(), out highY);
+      this.DataProvider.candleDataCollection.GetMouseYbyYValue(highValue.ValueAsDouble(), out highY);
       FieldValue openValue;
       candlePt.TryGetValue((Field) QuoteFields.open, out openValue);
       double openY;
-      this.DataProvider.CandleDataCollection.GetMouseYbyYValue(openValue.ValueAsDouble(), out openY);
+      this.DataProvider.candleDataCollection.GetMouseYbyYValue(openValue.ValueAsDouble(), out openY);
       FieldValue lowValue;
       candlePt.TryGetValue((Field) QuoteFields.low, out lowValue);
       double lowY;
-      this.DataProvider.CandleDataCollection.GetMouseYbyYValue(lowValue.ValueAsDouble(), out lowY);
+      this.DataProvider.candleDataCollection.GetMouseYbyYValue(lowValue.ValueAsDouble(), out lowY);
       FieldValue closeValue;
       candlePt.TryGetValue((Field) QuoteFields.close, out closeValue);
       double closeY;
-      this.DataProvider.CandleDataCollection.GetMouseYbyYValue(closeValue.ValueAsDouble(), out closeY);
+      this.DataProvider.candleDataCollection.GetMouseYbyYValue(closeValue.ValueAsDouble(), out closeY);
       double highDistance = Math.Pow(curPt.X - ptX, 2.0) + Math.Pow(curPt.Y - highY, 2.0);
       double openDistance = Math.Pow(curPt.X - ptX, 2.0) + Math.Pow(curPt.Y - openY, 2.0);
       double lowDistance = Math.Pow(curPt.X - ptX, 2.0) + Math.Pow(curPt.Y - lowY, 2.0);
@@ -1044,12 +1043,12 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     {
       // Returns true only when an unfinished line was removed. ChartMouseUp uses this to decide
       // whether the right click is consumed.
-      if (this.CurrentToolType != ToolType.None && this.GraphicsList.Count != 0 && (this.CurrentState == DrawLineState.MouseMoveModifyGraphic || this.CurrentState == DrawLineState.ModifyGraphics || this.CurrentState == DrawLineState.MoveCreateGraphic))
+      if (this.CurrentToolType != ToolType.Pointer && this.GraphicsList.Count != 0 && (IsDrawing(this.CurrentState)))
       {
         GraphicsBase graphicsBase = this.GraphicsList.Find((Predicate<GraphicsBase>) (g => g.IsSelected));
         if (graphicsBase != null)
           this.GraphicsList.Remove(graphicsBase);
-        this.CurrentState = DrawLineState.CreateGraphic;
+        this.CurrentState = DrawLineState.ButtonClickNotStart;
         DrawlineManager.GetInstance().ToolType = this.CurrentToolType;
         this.RefreshDrawing();
         return true;
@@ -1072,7 +1071,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       xmlDoc.LoadXml(xml);
       if (xmlDoc.FirstChild == null)
         return;
-      GraphicsBase restoredGraphics = DrawLineCommon.GetDrawLineFromXml((IChartFunction)this, xmlDoc.FirstChild, allDateTimes, firstPtX, firstTime, firstInAllDataIndex);
+      GraphicsBase restoredGraphics = DrawLineCommon.GetDrawLineFromXml(this, xmlDoc.FirstChild, allDateTimes, firstPtX, firstTime, firstInAllDataIndex);
       if (restoredGraphics == null)
         return;
       GraphicsBase existingGraphics = (GraphicsBase) null;
@@ -1097,15 +1096,17 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
     public void ShowChangeLocalPlanTip()
     {
+#if DRAWLINE_PLAN_SHARE // the shared plans: 063's plan manager (DrawlinePlanShareManager, ChangeLocalPlanTipBox) is out with the share server's plan models (README, issue 26)
       if (this._tipBox == null)
         this._tipBox = new ChangeLocalPlanTipBox();
       this._tipBox.Market = this.CurrentSecurity.Market.ToString();
       this._tipBox.Code = this.CurrentSecurity.Code.ToString();
       this._tipBox.PeriodID = this.GetPeriodID(true);
       this._tipBox.Placement = PlacementMode.Center;
-      this._tipBox.PlacementTarget = (UIElement) this.Containers.ChartGrid;
-      this._tipBox.VerticalOffset = -1.0 * this.Containers.ChartGrid.ActualHeight / 3.0;
+      this._tipBox.PlacementTarget = (UIElement) this.ChartGrid;
+      this._tipBox.VerticalOffset = -1.0 * this.ChartGrid.ActualHeight / 3.0;
       this._tipBox.IsOpen = true;
+#endif
     }
 
     public async Task StartLoadDrawlineDataAsync()
@@ -1117,7 +1118,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       this.ResetDrawlineData();
     }
 
-    public void SaveContinueStateNewLine(Tool tool)
+    public void SaveContinueStateNewLine(Weldalio.DrawLineLib.Tool tool)
     {
       this.GraphicsList.ForEach((Action<GraphicsBase>) (x => x.IsSelected = false));
       this.SetCursor(tool.ToolCursor);
@@ -1229,7 +1230,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         return;
       switch (unit.OperationType)
       {
-        case OperationType.Insert:
+        case OperationType.New:
           foreach (GraphicsBase graphics in this.GraphicsList)
           {
             graphics.IsSelected = false;
@@ -1288,7 +1289,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
     public void CopyDrawline()
     {
-      if (this.CurrentState == DrawLineState.MouseMoveModifyGraphic || this.CurrentState == DrawLineState.ModifyGraphics || this.CurrentState == DrawLineState.MoveCreateGraphic)
+      if (IsDrawing(this.CurrentState))
         return;
       List<GraphicsBase> graphicsBaseList = new List<GraphicsBase>();
       foreach (GraphicsBase graphics in this.GraphicsList)
@@ -1307,7 +1308,6 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         return;
       this.GraphicsList.AddRange((IEnumerable<GraphicsBase>) graphicsBaseList);
       Window window = Window.GetWindow((DependencyObject) this.CurrentCanvas);
-      DrawlineHoverToolBarWindow.AllowInitialization = true;
       DrawlineHoverToolBarWindow.GetInstance()?.ShowToolBar(graphicsBaseList, this, window);
       this.RefreshDrawing();
       DrawlineCloudStorageManager.GetInstance().SaveDataToXml(this, true, true, true);
@@ -1331,24 +1331,24 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       graphicsById.BackgroundBrushKey = graphicsBase.BackgroundBrushKey;
       graphicsById.BackgroundOpacity = graphicsBase.BackgroundOpacity;
       graphicsById.BackgroundVisible = graphicsBase.BackgroundVisible;
-      graphicsById.LastModifyPeriodID = graphicsBase.LastModifyPeriodID;
+      graphicsById.PeriodID = graphicsBase.PeriodID;
       graphicsById.SourcePeriodID = graphicsBase.SourcePeriodID;
-      if (graphicsBase is GraphicsTextBase graphicsTextBase)
+      if (graphicsBase is IGraphicsTextBase)
       {
-        ((GraphicsTextBase) graphicsById).TextContent = graphicsTextBase.TextContent;
-        ((GraphicsTextBase) graphicsById).TextFontBrushKey = graphicsTextBase.TextFontBrushKey;
-        ((GraphicsTextBase) graphicsById).TextFontSize = graphicsTextBase.TextFontSize;
-        ((GraphicsTextBase) graphicsById).BorderVisible = graphicsTextBase.BorderVisible;
-        ((GraphicsTextBase) graphicsById).TextBold = graphicsTextBase.TextBold;
-        ((GraphicsTextBase) graphicsById).TextFontFamilyName = graphicsTextBase.TextFontFamilyName;
-        ((GraphicsTextBase) graphicsById).TextUnderline = graphicsTextBase.TextUnderline;
+        graphicsById.TextContent = graphicsBase.TextContent;
+        graphicsById.TextFontBrushKey = graphicsBase.TextFontBrushKey;
+        graphicsById.TextFontSize = graphicsBase.TextFontSize;
+        graphicsById.BorderVisible = graphicsBase.BorderVisible;
+        graphicsById.TextBold = graphicsBase.TextBold;
+        graphicsById.TextFontFamilyName = graphicsBase.TextFontFamilyName;
+        graphicsById.TextUnderline = graphicsBase.TextUnderline;
       }
       if (graphicsBase is GraphicsMultiScaleLinesBase)
       {
-        ((GraphicsMultiScaleLinesBase) graphicsById).LineConfigs.Clear();
-        foreach (LinePropertyConfig lineConfig in ((GraphicsMultiScaleLinesBase) graphicsBase).LineConfigs)
+        graphicsById.LineConfigs.Clear();
+        foreach (Weldalio.DrawLineLib.LinePropertyConfig lineConfig in graphicsBase.LineConfigs)
         {
-          LinePropertyConfig linePropertyConfig = new LinePropertyConfig()
+          Weldalio.DrawLineLib.LinePropertyConfig linePropertyConfig = new Weldalio.DrawLineLib.LinePropertyConfig()
           {
             Index = lineConfig.Index,
             FirstPoint = lineConfig.FirstPoint,
@@ -1358,10 +1358,10 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             IsChecked = lineConfig.IsChecked,
             Price = lineConfig.Price
           };
-          ((GraphicsMultiScaleLinesBase) graphicsById).LineConfigs.Add(linePropertyConfig);
+          graphicsById.LineConfigs.Add(linePropertyConfig);
         }
       }
-      graphicsById.ChartFunction = (IChartFunction) this;
+      graphicsById.ChartFunction = this;
       graphicsById.KeyPoints = this.GetKeyPoints(graphicsBase.KeyPoints, offset, offset, 0);
       graphicsById.ReSetKeyPoints();
       graphicsById.KeyPointToXmlPoint(-1);
@@ -1370,25 +1370,19 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
     public void HideDrawline()
     {
-      if (this.CurrentState == DrawLineState.MouseMoveModifyGraphic || this.CurrentState == DrawLineState.ModifyGraphics || this.CurrentState == DrawLineState.MoveCreateGraphic)
+      if (IsDrawing(this.CurrentState))
         return;
       // Hide and show are global through DrawlineManager and synced to other charts, not limited
       // to this chart.
       if (DrawlineManager.GetInstance().IsVisibleState)
       {
         DrawlineManager.GetInstance().HideAllDrawlines();
-        DrawlineManager.GetInstance().DrawlineContorlStateSync(new DrawlineControlStateChartEventArgs((object) null, DrawlineControlStateType.RefreshIsVisibleState)
-        {
-          IsVisible = false
-        });
+        DrawlineManager.GetInstance().DrawlineContorlStateSync(DrawlineControlStateType.DrawlineVisibleChanged, false);
       }
       else
       {
         DrawlineManager.GetInstance().ShowAllDrawlines();
-        DrawlineManager.GetInstance().DrawlineContorlStateSync(new DrawlineControlStateChartEventArgs((object) null, DrawlineControlStateType.RefreshIsVisibleState)
-        {
-          IsVisible = true
-        });
+        DrawlineManager.GetInstance().DrawlineContorlStateSync(DrawlineControlStateType.DrawlineVisibleChanged, true);
       }
       DrawlineHoverToolBarWindow.GetInstance()?.HideToolBar();
       AnchorPointValueWindow.GetInstance().HidePointValueWindow();
@@ -1396,7 +1390,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
     public void LockDrawline()
     {
-      if (this.CurrentState == DrawLineState.MouseMoveModifyGraphic || this.CurrentState == DrawLineState.ModifyGraphics || this.CurrentState == DrawLineState.MoveCreateGraphic)
+      if (IsDrawing(this.CurrentState))
         return;
       bool changed = false;
       foreach (GraphicsBase graphics in this.GraphicsList)
@@ -1420,7 +1414,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
     public void ShowDrawlineProperty()
     {
-      if (this.CurrentState == DrawLineState.MouseMoveModifyGraphic || this.CurrentState == DrawLineState.ModifyGraphics || this.CurrentState == DrawLineState.MoveCreateGraphic)
+      if (IsDrawing(this.CurrentState))
         return;
       foreach (GraphicsBase graphics in this.GraphicsList)
       {
@@ -1452,7 +1446,6 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       Window window = Window.GetWindow((DependencyObject) this.CurrentCanvas);
       window.Activate();
       DrawlinePropertySettingWindow.GetInstance().SetGraphicsProperty(graphicsBase, graphicsBase.SelectedHandleNumber);
-      DrawlineHoverToolBarWindow.AllowInitialization = true;
       if (DrawlinePropertySettingWindow.GetInstance().ShowDialogResult)
       {
         graphicsBase.Modified = true;
@@ -1516,7 +1509,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     /// </summary>
     public bool DeleteGraphics(bool recordOperte = true)
     {
-      if (this.CurrentState == DrawLineState.MouseMoveModifyGraphic || this.CurrentState == DrawLineState.ModifyGraphics || this.CurrentState == DrawLineState.MoveCreateGraphic)
+      if (IsDrawing(this.CurrentState))
         DrawlineManager.GetInstance().UnCheckZiZhuButton();
       bool handled = false;
       List<GraphicsBase> removeGraphics = new List<GraphicsBase>();
@@ -1535,11 +1528,11 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       {
         if (hasCrossPeriodLine && recordOperte)
         {
-          Window ownerWindow = DrawlineUtil.GetOwnerWindow((UIElement) this.Containers.ChartGrid);
+          // The library's delete box takes its text as a text key and sits on the main window.
           if (removeGraphics.Count == 1)
-            confirmed = DrawlineManager.GetInstance().ShowDeleteLineNotify("该画线为跨周期画线，删除后其他周期将不再显示，是否删除？", ownerWindow);
+            confirmed = DrawlineManager.GetInstance().ShowDeleteLineNotify("该画线为跨周期画线，删除后其他周期将不再显示，是否删除？");
           else
-            confirmed = DrawlineManager.GetInstance().ShowDeleteLineNotify("待删除画线包括跨周期画线，删除后其他周期将不再显示，是否删除？", ownerWindow);
+            confirmed = DrawlineManager.GetInstance().ShowDeleteLineNotify("待删除画线包括跨周期画线，删除后其他周期将不再显示，是否删除？");
         }
         handled = true;
         if (confirmed)
@@ -1555,13 +1548,10 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
           string code = this.CurrentSecurity.Code.ToString();
           string periodId = this.GetPeriodID(true);
           this.DeleteLines(removeGraphics, market, code, periodId, true);
-          DrawlineManager.GetInstance().ToolType = ToolType.None;
+          DrawlineManager.GetInstance().ToolType = ToolType.Pointer;
           DrawlineHoverToolBarWindow.GetInstance()?.HideToolBar();
           AnchorPointValueWindow.GetInstance().HidePointValueWindow();
-          DistributedEventBus.Instance.Publish<DrawlineUpdated>(new DrawlineUpdated()
-          {
-            SrcChartHashcode = this.GetHashCode()
-          });
+          // DeleteLines has the other charts reload their lines (DrawlineManager.UpdateOtherChartLines).
         }
       }
       return handled;
@@ -1579,9 +1569,9 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       // Up to DrawlineRequestBatchSize lines go in one request. Larger sets are split, and both
       // uploading keys are flagged for the duration. Example: batch size 50 and 120 lines give 3
       // requests of 50, 50 and 20. Only the last is flagged as the final partial request.
-      if (removeGraphics.Count < DrawlineManager.GetInstance().DrawlineRequestBatchSize + 1)
+      if (removeGraphics.Count < DrawlineManager.DrawlineRequestBatchSize + 1)
       {
-        Dictionary<DrawLineChartFunction, List<GraphicsBase>> drawlineChartFunctions = new Dictionary<DrawLineChartFunction, List<GraphicsBase>>()
+        Dictionary<IDrawLineChartFunction, List<GraphicsBase>> drawlineChartFunctions = new Dictionary<IDrawLineChartFunction, List<GraphicsBase>>()
         {
           {
             this,
@@ -1598,7 +1588,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         DrawlineCloudStorageManager.GetInstance().UploadingStateDic[key1] = true;
         DrawlineCloudStorageManager.GetInstance().UploadingStateDic[key2] = true;
         int skipCount = 0;
-        int requestBatchSize = DrawlineManager.GetInstance().DrawlineRequestBatchSize;
+        int requestBatchSize = DrawlineManager.DrawlineRequestBatchSize;
         int batchCount = (int) Math.Ceiling((double) removeGraphics.Count / (double) requestBatchSize);
         bool isParitialRemoveRequest = true;
         bool isLastpPartialRemoveRequest = false;
@@ -1606,7 +1596,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         {
           List<GraphicsBase> list = removeGraphics.Skip<GraphicsBase>(skipCount).Take<GraphicsBase>(requestBatchSize).ToList<GraphicsBase>();
           skipCount += requestBatchSize;
-          Dictionary<DrawLineChartFunction, List<GraphicsBase>> drawlineChartFunctions = new Dictionary<DrawLineChartFunction, List<GraphicsBase>>()
+          Dictionary<IDrawLineChartFunction, List<GraphicsBase>> drawlineChartFunctions = new Dictionary<IDrawLineChartFunction, List<GraphicsBase>>()
           {
             {
               this,
@@ -1620,29 +1610,28 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       }
     }
 
-    internal IPlotArea PlotAreaData() => this.Containers.MasterChart.GetPlotAreaData();
+    public IPlotArea PlotAreaData() => this.Containers.MasterChart.GetPlotAreaData();
 
     public string GetDigit()
     {
-      if (this.DataProvider.IndicatorCollection != null)
-        return this.DataProvider.IndicatorCollection.GetDigit();
-      if (this.DataProvider.TrendDataCollection != null)
-        return this.DataProvider.TrendDataCollection.GetDigit();
-      // The first collection present decides: indicator, then trend, then candle. "F2" is used
+      if (this.DataProvider.trendDataCollection != null)
+        return this.DataProvider.trendDataCollection.GetDigit();
+      // The first collection present decides: trend, then candle (an indicator pane has the
+      // candles' format). "F2" is used
       // when none exists.
-      return this.DataProvider.CandleDataCollection != null ? this.DataProvider.CandleDataCollection.GetDigit() : "F2";
+      return this.DataProvider.candleDataCollection != null ? this.DataProvider.candleDataCollection.GetDigit() : "F2";
     }
 
     public DateTime GetDatetimeByMouseX(double pt_x)
     {
-      if (this.DataProvider.CandleDataCollection != null)
-        return this.DataProvider.CandleDataCollection.GetDatetimeByMouseX(pt_x);
-      return this.DataProvider.TrendDataCollection != null ? this.DataProvider.TrendDataCollection.GetDatetimeByMouseX(pt_x) : DateTime.MinValue;
+      if (this.DataProvider.candleDataCollection != null)
+        return this.DataProvider.candleDataCollection.GetDatetimeByMouseX(pt_x);
+      return this.DataProvider.trendDataCollection != null ? this.DataProvider.trendDataCollection.GetDatetimeByMouseX(pt_x) : DateTime.MinValue;
     }
 
     public double FixPointX(double x)
     {
-      if (this.DataProvider.CandleDataCollection == null)
+      if (this.DataProvider.candleDataCollection == null)
       {
         if (x < this.PlotAreaData().LeftAxisWidth)
           x = this.PlotAreaData().LeftAxisWidth;
@@ -1650,9 +1639,9 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
           x = this.PlotAreaData().GetPlotArea().Right;
         // Trend X is clamped between the left axis width and the plot's right edge before
         // snapping.
-        return this.DataProvider.TrendDataCollection.AddCrossLineToCenter(x);
+        return this.DataProvider.trendDataCollection.AddCrossLineToCenter(x);
       }
-      return this.DataProvider.CandleDataCollection.FixPointToKLineCenter(x);
+      return this.DataProvider.candleDataCollection.FixPointToKLineCenter(x);
     }
 
     public bool GetMouseYbyYValue(double price, out double pointY)
@@ -1660,7 +1649,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       pointY = 0.0;
       if (this.PlotAreaData() == null)
         return false;
-      if (this.DataProvider.IndicatorCollection != null)
+      if (this.DataProvider.indicatorCollection != null)
       {
         // The 成交量 indicator axis is scaled in units of ShareCountPerUnit, so the price is divided
         // here, and GetYValueByMouseY multiplies back.
@@ -1669,12 +1658,12 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
           uint shareCountPerUnit = this.CurrentSecurity.Market.Info.ShareCountPerUnit;
           price /= (double) shareCountPerUnit;
         }
-        this.DataProvider.IndicatorCollection.GetMouseYbyYValue(price, out pointY);
+        pointY = this.GetIndicatorMouseY(price);
       }
-      else if (this.DataProvider.CandleDataCollection != null)
-        this.DataProvider.CandleDataCollection.GetMouseYbyYValue(price, out pointY);
-      else if (this.DataProvider.TrendDataCollection != null)
-        this.DataProvider.TrendDataCollection.GetMouseYbyYValue(price, out pointY);
+      else if (this.DataProvider.candleDataCollection != null)
+        this.DataProvider.candleDataCollection.GetMouseYbyYValue(price, out pointY);
+      else if (this.DataProvider.trendDataCollection != null)
+        this.DataProvider.trendDataCollection.GetMouseYbyYValue(price, out pointY);
       // Returns false when no Y could be computed, including when no collection exists and pointY
       // stays 0 (not NaN), which returns true with 0.
       return !double.IsNaN(pointY);
@@ -1686,73 +1675,72 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       // 0.75.
       double ratio = 1.0 - (mouseY - this.PlotAreaData().GetPlotArea().TopLeft.Y) / this.PlotAreaData().PlotAreaHeight;
       double yvalueByMouseY = 0.0;
-      if (this.DataProvider.IndicatorCollection != null)
+      if (this.DataProvider.indicatorCollection != null)
       {
-        yvalueByMouseY = this.DataProvider.IndicatorCollection.GetYAxis().ConvertRatioToPrice(ratio);
+        yvalueByMouseY = this.DataProvider.indicatorCollection.GetYAxis().ConvertRatioToPrice(ratio);
         if (this.IndicatorKey == "成交量")
         {
           uint shareCountPerUnit = this.CurrentSecurity.Market.Info.ShareCountPerUnit;
           yvalueByMouseY *= (double) shareCountPerUnit;
         }
       }
-      else if (this.DataProvider.CandleDataCollection != null)
-        yvalueByMouseY = this.DataProvider.CandleDataCollection.GetYAxis().ConvertRatioToPrice(ratio);
-      else if (this.DataProvider.TrendDataCollection != null)
-        yvalueByMouseY = this.DataProvider.TrendDataCollection.GetYAxis().ConvertRatioToPrice(ratio);
+      else if (this.DataProvider.candleDataCollection != null)
+        yvalueByMouseY = this.DataProvider.candleDataCollection.GetYAxis().ConvertRatioToPrice(ratio);
+      else if (this.DataProvider.trendDataCollection != null)
+        yvalueByMouseY = this.DataProvider.trendDataCollection.GetYAxis().ConvertRatioToPrice(ratio);
       return yvalueByMouseY;
     }
 
     public int GetXAxisCount()
     {
       int xaxisCount = 0;
-      if (this.DataProvider.CandleDataCollection != null)
-        xaxisCount = this.DataProvider.CandleDataCollection.GetXAxisCount();
-      else if (this.DataProvider.TrendDataCollection != null)
-        xaxisCount = this.DataProvider.TrendDataCollection.GetXAxisCount();
+      if (this.DataProvider.candleDataCollection != null)
+        xaxisCount = this.DataProvider.candleDataCollection.GetXAxisCount();
+      else if (this.DataProvider.trendDataCollection != null)
+        xaxisCount = this.DataProvider.trendDataCollection.GetXAxisCount();
       return xaxisCount;
     }
 
     public double GetMouseXByIndex(int index)
     {
-      if (this.DataProvider.IndicatorCollection != null)
-        return this.DataProvider.IndicatorCollection.GetMouseXByIndex(index);
-      if (this.DataProvider.CandleDataCollection != null)
-        return this.DataProvider.CandleDataCollection.GetMouseXByIndex(index);
-      return this.DataProvider.TrendDataCollection != null ? this.DataProvider.TrendDataCollection.GetMouseXByIndex(index) : -1.0;
+      // An indicator pane shares the candles' time axis.
+      if (this.DataProvider.candleDataCollection != null)
+        return this.DataProvider.candleDataCollection.GetMouseXByIndex(index);
+      return this.DataProvider.trendDataCollection != null ? this.DataProvider.trendDataCollection.GetMouseXByIndex(index) : -1.0;
     }
 
-    public double GetMouseXByDatetime(DateTime dateTime)
+    public double GetMouseXByDatetime(DateTime dateTime, bool drawUnvisble = false)
     {
-      if (this.DataProvider.CandleDataCollection != null)
-        return this.DataProvider.CandleDataCollection.GetMouseXByDatetime(dateTime);
-      return this.DataProvider.TrendDataCollection != null ? this.DataProvider.TrendDataCollection.GetMouseXByDatetime(dateTime) : 0.0;
+      if (this.DataProvider.candleDataCollection != null)
+        return this.DataProvider.candleDataCollection.GetMouseXByDatetime(dateTime, drawUnvisble);
+      return this.DataProvider.trendDataCollection != null ? this.DataProvider.trendDataCollection.GetMouseXByDatetime(dateTime) : 0.0;
     }
 
     public int GetIndexByDatetime(DateTime dateTime)
     {
       int index = -1;
-      if (this.DataProvider.CandleDataCollection != null)
-        index = this.DataProvider.CandleDataCollection.GetIndexByDatetime(dateTime);
-      else if (this.DataProvider.TrendDataCollection != null)
-        index = this.DataProvider.TrendDataCollection.GetIndexByDatetime(dateTime);
+      if (this.DataProvider.candleDataCollection != null)
+        index = this.DataProvider.candleDataCollection.GetIndexByDatetime(dateTime);
+      else if (this.DataProvider.trendDataCollection != null)
+        index = this.DataProvider.trendDataCollection.GetIndexByDatetime(dateTime);
       return index;
     }
 
     public int GetIndexByMouseX(double mouseX)
     {
       int indexByMouseX = -1;
-      if (this.DataProvider.CandleDataCollection != null)
-        indexByMouseX = this.DataProvider.CandleDataCollection.GetIndexByMouseX(mouseX);
-      else if (this.DataProvider.TrendDataCollection != null)
-        indexByMouseX = this.DataProvider.TrendDataCollection.GetIndexByMouseX(mouseX);
+      if (this.DataProvider.candleDataCollection != null)
+        indexByMouseX = this.DataProvider.candleDataCollection.GetIndexByMouseX(mouseX);
+      else if (this.DataProvider.trendDataCollection != null)
+        indexByMouseX = this.DataProvider.trendDataCollection.GetIndexByDatetime(this.DataProvider.trendDataCollection.GetDatetimeByMouseX(mouseX));
       return indexByMouseX;
     }
 
     public DateTime GetDateTimeByIndex(int index)
     {
-      if (this.DataProvider.CandleDataCollection != null)
-        return this.DataProvider.CandleDataCollection.GetDatetimeByIndex(index);
-      return this.DataProvider.TrendDataCollection != null ? this.DataProvider.TrendDataCollection.GetDatetimeByIndex(index) : DateTime.MinValue;
+      if (this.DataProvider.candleDataCollection != null)
+        return this.DataProvider.candleDataCollection.GetDatetimeByIndex(index);
+      return this.DataProvider.trendDataCollection != null ? this.DataProvider.trendDataCollection.GetDatetimeByIndex(index) : DateTime.MinValue;
     }
 
     /// <summary>
@@ -1776,7 +1764,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
             DateTime openDay = DateTime.MinValue;
             if (this.OpenTime.Date != this.CloseTime.Date && this.IsKlineRepresentNextDay())
             {
-              foreach (DateTime trendCacheDatum in this.DataProvider.TrendDataCollection.GetAllTrendCacheData())
+              foreach (DateTime trendCacheDatum in this.DataProvider.trendDataCollection.GetAllTrendCacheData())
               {
                 if (trendCacheDatum.Hour == this.OpenTime.Hour && trendCacheDatum.Minute == this.OpenTime.Minute && trendCacheDatum < dateTime)
                   openDay = trendCacheDatum;
@@ -1797,7 +1785,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
           return -1;
       }
       pt.CurrentDisplayTime = dateTime;
-      return this.DataProvider.TrendDataCollection.GetIndexOfContainedDatetime(dateTime);
+      return this.DataProvider.trendDataCollection.GetIndexByDatetime(dateTime);
     }
 
     /// <summary>
@@ -2366,7 +2354,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     {
       if (this.GraphicsList.Count == 0 || this.Containers == null || !this.CurrentCanvas.IsVisible)
         return;
-      if (this.CurrentState == DrawLineState.MouseMoveModifyGraphic || this.CurrentState == DrawLineState.ModifyGraphics || this.CurrentState == DrawLineState.MoveCreateGraphic)
+      if (IsDrawing(this.CurrentState))
       {
         foreach (GraphicsBase graphics in this.GraphicsList)
         {
@@ -2380,7 +2368,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         }
         this.CurrentState = DrawLineState.None;
         this.HideDrawlineLineTipPopup();
-        DrawlineManager.GetInstance().ToolType = ToolType.None;
+        DrawlineManager.GetInstance().ToolType = ToolType.Pointer;
         DrawlineManager.GetInstance().UnCheckZiZhuButton();
         DrawlineHoverToolBarWindow.GetInstance()?.HideToolBar();
         AnchorPointValueWindow.GetInstance().HidePointValueWindow();
@@ -2392,12 +2380,12 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     /// </summary>
     public double GetStickWidth()
     {
-      return this.DataProvider.CandleDataCollection == null ? 5.0 : this.DataProvider.CandleDataCollection.GetCandleSeriesData().stickWidth;
+      return this.DataProvider.candleDataCollection == null ? 5.0 : this.DataProvider.candleDataCollection.GetCandleSeriesData().stickWidth;
     }
 
     public double GetStickInterval()
     {
-      return this.DataProvider.CandleDataCollection == null ? 2.0 : this.DataProvider.CandleDataCollection.GetCandleSeriesData().stickInterval;
+      return this.DataProvider.candleDataCollection == null ? 2.0 : this.DataProvider.candleDataCollection.GetCandleSeriesData().stickInterval;
     }
 
     /// <summary>
@@ -2410,10 +2398,10 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     {
       if (!this.IsCandle())
         return pt;
-      int indexByMouseX = this.DataProvider.CandleDataCollection.GetIndexByMouseX(pt.X);
+      int indexByMouseX = this.DataProvider.candleDataCollection.GetIndexByMouseX(pt.X);
       if (indexByMouseX < 0)
         return pt;
-      List<Dictionary<Field, FieldValue>> list = this.DataProvider.CandleDataCollection.GetPartialCacheData().Values.ToList<Dictionary<Field, FieldValue>>();
+      List<Dictionary<Field, FieldValue>> list = this.DataProvider.candleDataCollection.GetPartialCacheData().Values.ToList<Dictionary<Field, FieldValue>>();
       if (list.Count == 0)
         return pt;
       Dictionary<Field, FieldValue> candlePt1 = list[indexByMouseX];
@@ -2428,15 +2416,15 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
       double yValue3 = 0.0;
       double yValue4 = 0.0;
       double yValue5 = 0.0;
-      double mouseXbyIndex1 = this.DataProvider.CandleDataCollection.GetMouseXByIndex(indexByMouseX);
+      double mouseXbyIndex1 = this.DataProvider.candleDataCollection.GetMouseXByIndex(indexByMouseX);
       double minDistance1 = this.GetMinDistance(pt, candlePt1, mouseXbyIndex1, ref yValue1);
-      double mouseXbyIndex2 = this.DataProvider.CandleDataCollection.GetMouseXByIndex(indexByMouseX - 1 >= 0 ? indexByMouseX - 1 : 0);
+      double mouseXbyIndex2 = this.DataProvider.candleDataCollection.GetMouseXByIndex(indexByMouseX - 1 >= 0 ? indexByMouseX - 1 : 0);
       double minDistance2 = this.GetMinDistance(pt, candlePt2, mouseXbyIndex2, ref yValue2);
-      double mouseXbyIndex3 = this.DataProvider.CandleDataCollection.GetMouseXByIndex(indexByMouseX - 2 >= 0 ? indexByMouseX - 2 : 0);
+      double mouseXbyIndex3 = this.DataProvider.candleDataCollection.GetMouseXByIndex(indexByMouseX - 2 >= 0 ? indexByMouseX - 2 : 0);
       double minDistance3 = this.GetMinDistance(pt, candlePt3, mouseXbyIndex3, ref yValue3);
-      double mouseXbyIndex4 = this.DataProvider.CandleDataCollection.GetMouseXByIndex(indexByMouseX + 1 < list.Count ? indexByMouseX + 1 : list.Count - 1);
+      double mouseXbyIndex4 = this.DataProvider.candleDataCollection.GetMouseXByIndex(indexByMouseX + 1 < list.Count ? indexByMouseX + 1 : list.Count - 1);
       double minDistance4 = this.GetMinDistance(pt, candlePt4, mouseXbyIndex4, ref yValue4);
-      double mouseXbyIndex5 = this.DataProvider.CandleDataCollection.GetMouseXByIndex(indexByMouseX + 2 < list.Count ? indexByMouseX + 2 : list.Count - 1);
+      double mouseXbyIndex5 = this.DataProvider.candleDataCollection.GetMouseXByIndex(indexByMouseX + 2 < list.Count ? indexByMouseX + 2 : list.Count - 1);
       double minDistance5 = this.GetMinDistance(pt, candlePt5, mouseXbyIndex5, ref yValue5);
       if (minDistance1 > 2500.0 && minDistance2 > 2500.0 && minDistance4 > 2500.0 && minDistance3 > 2500.0 && minDistance5 > 2500.0)
         return pt;
@@ -2472,9 +2460,9 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
     public Period GetPeriod()
     {
-      if (this.DataProvider.CandleDataCollection != null)
-        return this.DataProvider.CandleDataCollection.KlinePeriod;
-      return this.DataProvider.TrendDataCollection != null ? Periods.trend : Periods.day;
+      if (this.DataProvider.candleDataCollection != null)
+        return this.DataProvider.candleDataCollection.KlinePeriod;
+      return this.DataProvider.trendDataCollection != null ? Periods.trend : Periods.day;
     }
 
     /// <summary>
@@ -2483,7 +2471,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     /// </summary>
     public int GetPeriodIntID(bool needCompat)
     {
-      int realId = this.IsCandle() ? this.DataProvider.CandleDataCollection.KlinePeriod.GetRealId() : 8192;
+      int realId = this.IsCandle() ? this.DataProvider.candleDataCollection.KlinePeriod.GetRealId() : 8192;
       if (needCompat)
       {
         switch (realId)
@@ -2504,7 +2492,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     {
       if (this.IsCandle())
       {
-        double openPriceByDateTime = this.DataProvider.CandleDataCollection.GetOpenPriceByDateTime(date);
+        double openPriceByDateTime = this.DataProvider.candleDataCollection.GetOpenPriceByDateTime(date);
         if (!double.IsNaN(openPriceByDateTime))
           return openPriceByDateTime;
       }
@@ -2518,9 +2506,9 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     {
       try
       {
-        if (this.DataProvider != null && this.DataProvider.CandleDataCollection != null)
+        if (this.DataProvider != null && this.DataProvider.candleDataCollection != null)
         {
-          List<DateTime> list = this.DataProvider.CandleDataCollection.GetAllCandleCacheData().Keys.ToList<DateTime>();
+          List<DateTime> list = this.DataProvider.candleDataCollection.GetAllCandleCacheData().Keys.ToList<DateTime>();
           firstScreenPointMouseX = this.GetMouseXByIndex(0);
           firstScreenPointDate = this.GetDateTimeByIndex(0);
           firstScreenPointInAllDataIndex = list.BinarySearch(firstScreenPointDate);
@@ -2542,26 +2530,26 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
 
     public bool IsCandle()
     {
-      return this.DataProvider != null && this.DataProvider.CandleDataCollection != null;
+      return this.DataProvider != null && this.DataProvider.candleDataCollection != null;
     }
 
-    public void RefreshDrawing() => this._drawlineOwnerVisual.DrawAllVisual(false);
+    public void RefreshDrawing() => this._drawlineOwnerVisual.DrawAllVisual();
 
-    public void RefreshDrawingWhenChangeColor() => this._drawlineOwnerVisual.DrawAllVisual(true);
+    public void RefreshDrawingWhenChangeColor() => this._drawlineOwnerVisual.DrawAllVisual();
 
-    public void DrawCiXiLine(Point point) => this._ciXiVisual.DrawDashedLine(point);
+    public void DrawCiXiLine(Point point, bool isMouseDown) => this._ciXiVisual.DrawDashedLine(point, isMouseDown);
 
-    public void ClearCixiLine() => this._ciXiVisual.ClearCixiLine();
+    public void ClearCixiLine() => this._ciXiVisual.RenderOpen().Close();
 
     public void SetCursor(Cursor cursor)
     {
       ChartNotifyHostEventHandler notifyHostEvent = this.NotifyHostEvent;
       if (notifyHostEvent == null)
         return;
-      notifyHostEvent(EventType.Cursor, (object) this, (EventArgs) new CursorArgs(cursor));
+      notifyHostEvent(EventType.ChartCursor, (object) this, (EventArgs) new CursorArgs(cursor));
     }
 
-    public void ScreenShot(string saveDir, string fileName)
+    public void ScreenShotToFile(string saveDir, string fileName)
     {
       ChartNotifyHostEventHandler notifyHostEvent = this.NotifyHostEvent;
       if (notifyHostEvent == null)
@@ -2598,16 +2586,20 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
         this.DrawLineHistoryXml.Add(id, concurrentStack);
     }
 
-    public void UpdateDrawLineHistoryXml(long id, string xml)
+    /// <summary>
+    /// True when the XML went onto the line's history, false when it started the line's history.
+    /// </summary>
+    public bool UpdateDrawLineHistoryXml(long id, string xml)
     {
       if (this.DrawLineHistoryXml.ContainsKey(id))
       {
         if (this.DrawLineHistoryXml[id] == null)
           this.DrawLineHistoryXml[id] = new ConcurrentStack<string>();
         this.DrawLineHistoryXml[id].Push(xml);
+        return true;
       }
-      else
-        this.AddDrawLineXmlToStack(id, xml);
+      this.AddDrawLineXmlToStack(id, xml);
+      return false;
     }
 
     /// <summary>
@@ -2649,7 +2641,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     {
       if (Security.IsNullOrBad(this.CurrentSecurity) || this.CloseTime == DateTime.MinValue)
         return true;
-      ConvertTimeArg timeConvertArg = JalsavanSdkHelper.GetTimeConvertArg(this.CurrentSecurity, false, this.CurrentSecurity);
+      ConvertTimeArg timeConvertArg = Weldalio.Sdk.Helpers.GetTimeConvertArg(this.CurrentSecurity, false, this.CurrentSecurity);
       int hourOffset = -timeConvertArg.TimeZoneConvert / 3600 + (timeConvertArg.IsDayLightConvert ? 1 : 0) - (-timeConvertArg.TimeZone / 3600 + (timeConvertArg.IsDayLight ? 1 : 0));
       return this.CloseTime.AddHours((double) -hourOffset).Date == this.CloseTime.Date;
     }
@@ -2683,7 +2675,7 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
           return this.GetFutureCandleDataTimeByDistance(latestDateTime, distance);
         return new List<DateTime>();
       }
-      if (graphic.LastModifyPeriodID == realId.ToString() && maxKeyPointX <= right)
+      if (graphic.PeriodID == realId.ToString() && maxKeyPointX <= right)
         return this.GetFutureCandleDataTimeByDistance(latestDateTime, distance);
       int otherDistance = (int) ((maxKeyPointX - latestMouseX) / (this.GetStickInterval() + this.GetStickWidth()));
       return this.GetFutureCandleDataTimeByDistance(latestDateTime, otherDistance);
@@ -2693,6 +2685,298 @@ namespace Weldalio.DataVisualization.Component.DrawLineTool
     {
       int realId = this.GetPeriod().GetRealId();
       return distance <= 0 || realId <= 0 ? new List<DateTime>() : this.GetAllFutureDateTimes(baseDateTime, distance, realId);
+    }
+
+    // IChartFunction's data collections, read and written through DataProvider as the built chart
+    // functions do.
+    ITrendOuterDataProvider IChartFunction.trendDataCollection { get => this.DataProvider.trendDataCollection; set => this.DataProvider.trendDataCollection = value; }
+    ICandleOuterDataProvider IChartFunction.candleDataCollection { get => this.DataProvider.candleDataCollection; set => this.DataProvider.candleDataCollection = value; }
+    ITickOuterDataProvider IChartFunction.tickDataCollection { get => this.DataProvider.tickDataCollection; set => this.DataProvider.tickDataCollection = value; }
+
+    /// <summary>
+    /// The chart group's grid: the chart group puts each of its charts in it, so a chart's parent
+    /// grid is the group's. A chart that stands in no grid gives the nearest grid above its canvas.
+    /// </summary>
+    /// <summary>A line is being drawn: the library's states of a gesture in progress.</summary>
+    private static bool IsDrawing(DrawLineState state)
+    {
+      return state == DrawLineState.Drawing || state == DrawLineState.DrawingThirdPoint || state == DrawLineState.DrawingFourthPoint;
+    }
+
+    public Grid ChartGrid
+    {
+      get
+      {
+        if ((this.Containers as IChart)?.AsFrameworkElement()?.Parent is Grid grid)
+          return grid;
+        DependencyObject element = this._currentCanvas ?? this.Containers?.MasterChart?.GetElementMask()?.AsCanvas();
+        while (element != null && !(element is Grid))
+          element = System.Windows.Media.VisualTreeHelper.GetParent(element);
+        return element as Grid;
+      }
+    }
+
+    public bool IsContainerExist => this.Containers != null;
+
+    /// <summary>The highest and lowest price of the shown candles; on other charts the Y axis's range.</summary>
+    public double MaxPrice => this.IsCandle() ? this.DataProvider.candleDataCollection.maxPrice : this.GetYAxisRange().Item2;
+
+    public double MinPrice => this.IsCandle() ? this.DataProvider.candleDataCollection.minPrice : this.GetYAxisRange().Item1;
+
+    /// <summary>The decimals of the chart's price format ("F2" gives 2).</summary>
+    public int Decimals => int.TryParse(this.GetDigit().Substring(1), out int decimals) ? decimals : 0;
+
+    /// <summary>Only candles are adjusted for rights, so only their lines follow the adjustment.</summary>
+    public bool IsEnableFuquan => this.IsCandle();
+
+    /// <summary>The candle chart's Y axis drawn upside down (the main chart's or the deputy charts' setting).</summary>
+    public bool KLineAxisOverTurn => this.IsCandle() && (this.IsDeputyChart ? Weldalio.Sdk.ChartConfigManager.ChartShowConfig.KLineDeputyAxisOverTurn : Weldalio.Sdk.ChartConfigManager.ChartShowConfig.KLineAxisOverTurn);
+
+    /// <summary>The times of all cached candles, or of the cached trend.</summary>
+    public List<DateTime> AllDateTimes
+    {
+      get
+      {
+        if (this.IsCandle())
+          return this.DataProvider.candleDataCollection.GetAllCandleCacheData().Keys.ToList<DateTime>();
+        return this.DataProvider?.trendDataCollection?.GetAllTrendCacheData() ?? new List<DateTime>();
+      }
+    }
+
+    public Rect GetPlotArea() => this.PlotAreaData().GetPlotArea();
+
+    public DateTime GetDatetimeByIndex(int index) => this.GetDateTimeByIndex(index);
+
+    public double GetMouseYbyYValue(double price) => this.GetMouseYbyYValue(price, out double pointY) ? pointY : double.NaN;
+
+    /// <summary>The range of the pane's Y axis (the indicator's on a deputy chart).</summary>
+    public (double, double) GetYAxisRange()
+    {
+      NumericAxis axis = this.DataProvider.indicatorCollection != null ? this.DataProvider.indicatorCollection.GetYAxis() : this.DataProvider.CurDataCollection?.GetYAxis();
+      double min = 0.0;
+      double max = 0.0;
+      axis?.GetRange(out min, out max);
+      return (min, max);
+    }
+
+    /// <summary>The scales of the trend's time axis (a trend chart spreads its plot over them).</summary>
+    public int GetXAxisScalesCount() => this.DataProvider.trendDataCollection?.XAxisDataHandler.GetScalesCount() ?? this.GetXAxisCount();
+
+    /// <summary>The security's price step, fetched with its trade times (GetSecurityTradeInfoAsync).</summary>
+    public double GetPriceStep() => this._priceStep;
+
+    public RightArgs GetRightArgs() => this.IsCandle() ? this.DataProvider.candleDataCollection.GetRightArgs() : new RightArgs();
+
+    /// <summary>The days a trend chart shows together; a candle chart shows none.</summary>
+    public int GetGlobalMultipleTrendCount() => this.DataProvider?.trendDataCollection?.GetGlobalMultipleTrendCount() ?? 0;
+
+    /// <summary>The times of the first and last candle on the screen.</summary>
+    public (DateTime?, DateTime?) GetCurrentScreenTimeRanage()
+    {
+      if (!this.IsCandle())
+        return (null, null);
+      SortedDictionary<DateTime, Dictionary<Field, FieldValue>> candles = this.DataProvider.candleDataCollection.GetAllCandleCacheData(out int beginIndex, out int endIndex);
+      if (beginIndex < 0 || endIndex < beginIndex || endIndex >= candles.Count)
+        return (null, null);
+      return (candles.Keys.ElementAt(beginIndex), candles.Keys.ElementAt(endIndex));
+    }
+
+    public ICandleCacheData GetAllCandleCacheData() => new CandleCacheData(this.IsCandle() ? this.DataProvider.candleDataCollection.GetAllCandleCacheData() : new SortedDictionary<DateTime, Dictionary<Field, FieldValue>>());
+
+    public ITrendCacheData GetCachedTrendRepliedData() => new TrendCacheData(this.DataProvider?.trendDataCollection?.GetCachedTrendRepliedData());
+
+    public IReadOnlyList<Tuple<DateTime, Dictionary<QuoteField, object>>> GetAllTrendCacheData()
+    {
+      TrendCacheData trend = new TrendCacheData(this.DataProvider?.trendDataCollection?.GetCachedTrendRepliedData());
+      List<Tuple<DateTime, Dictionary<QuoteField, object>>> rows = new List<Tuple<DateTime, Dictionary<QuoteField, object>>>();
+      for (int index = 0; index < trend.Totoal; ++index)
+      {
+        (DateTime time, Dictionary<QuoteField, object> values) = trend.GetCacheValueData(index);
+        rows.Add(Tuple.Create(time, values));
+      }
+      return rows;
+    }
+
+    /// <summary>A line's dash kind as the chart settings draw it (0 solid, 1 dashed, 2 dotted).</summary>
+    public DashStyle GetDashStyle(int dashLineType) => Weldalio.Sdk.ChartConfigManager.GetDashStyle(dashLineType);
+
+    public RenderTargetBitmap ScreenShot { get; set; }
+
+    /// <summary>Takes a picture of the chart group (the drawing share sends it with the lines).</summary>
+    public void NotifyScreenShot()
+    {
+      Grid grid = this.ChartGrid;
+      if (grid == null || grid.ActualWidth <= 0.0 || grid.ActualHeight <= 0.0)
+      {
+        this.ScreenShot = null;
+        return;
+      }
+      RenderTargetBitmap bitmap = new RenderTargetBitmap((int) Math.Ceiling(grid.ActualWidth), (int) Math.Ceiling(grid.ActualHeight), 96.0, 96.0, PixelFormats.Pbgra32);
+      bitmap.Render(grid);
+      this.ScreenShot = bitmap;
+    }
+
+    /// <summary>
+    /// A stored support/pressure (98) or golden-section (99) line keeps its two prices in its points:
+    /// its lines are placed again at those prices across the plot.
+    /// </summary>
+    public void ResetIntelligenceLine(GraphicsBase graphics, ToolType toolType)
+    {
+      if (graphics.XmlPointData.Count < 2)
+        return;
+      double firstPrice = graphics.XmlPointData[0].Price;
+      double secondPrice = graphics.XmlPointData[1].Price;
+      double left = this.GetPlotArea().Left;
+      Point first = new Point(left, this.GetMouseYbyYValue(firstPrice));
+      Point second = new Point(left, this.GetMouseYbyYValue(secondPrice));
+      if (toolType == ToolType.IWC_Press_line && graphics is GraphicsChengyaAnalysis pressLine)
+        pressLine.ResetPoints(first, second, firstPrice, secondPrice);
+      else if (toolType == ToolType.IWC_Gold_line && graphics is GraphicsGoldenAnalysis goldenLine)
+        goldenLine.ResetPoints(first, second, firstPrice, secondPrice);
+    }
+
+    /// <summary>A text line's content passes the content check of text lines before it is kept.</summary>
+    public Task<bool> ContentSecurityTipAsync(string content, TextBox textBox, (int, int) tipOffset)
+    {
+      return Weldalio.Sdk.ContentSecurity.ContentSecurityTip.ContentSecurityTipAsync(Weldalio.Sdk.ContentSecurity.SecurityAppId.TextBasedLineDraw, content, textBox, (tipOffset.Item1, tipOffset.Item2));
+    }
+
+    /// <summary>
+    /// Draws one line of the tool's kind through the given points (time and price each), with the
+    /// points' colour and text, and saves it; the result names it by its interaction id.
+    /// </summary>
+    public Task<DrawLineResult> AddDrawLineAsync(ToolType type, List<LinePointItem> points, int lineThickness, int dashLineType)
+    {
+      DrawLineResult result = new DrawLineResult();
+      DrawLineItemResult item = new DrawLineItemResult();
+      result.Results.Add(item);
+      GraphicsBase graphics = HelperFunctions.CreateGraphicsById((int) type);
+      if (graphics == null || points == null || points.Count == 0)
+      {
+        item.ErrorType = "UnsupportedType";
+        item.Message = $"不支持的画线类型: {type}";
+        return Task.FromResult(result);
+      }
+      List<Point> keyPoints = new List<Point>();
+      foreach (LinePointItem point in points)
+      {
+        double x = this.GetMouseXByDatetime(point.Time, true);
+        double y = this.GetMouseYbyYValue(point.ListData.Count > 0 ? point.ListData[0] : double.NaN);
+        if (double.IsNaN(x) || double.IsNaN(y))
+        {
+          item.ErrorType = "PointOutOfChart";
+          item.Message = $"画线点不在图表上: {point.Time:yyyy-MM-dd HH:mm}";
+          return Task.FromResult(result);
+        }
+        keyPoints.Add(new Point(x, y));
+      }
+      LinePointItem firstPoint = points[0];
+      graphics.ChartFunction = this;
+      graphics.LineThickness = lineThickness;
+      graphics.DashLineType = dashLineType;
+      if (!string.IsNullOrEmpty(firstPoint.Color))
+        graphics.LineBrushKey = firstPoint.Color;
+      if (graphics is IGraphicsTextBase && !string.IsNullOrEmpty(firstPoint.Text))
+        graphics.TextContent = firstPoint.Text;
+      graphics.KeyPoints = keyPoints;
+      graphics.ReSetKeyPoints();
+      graphics.KeyPointToXmlPoint(-1);
+      this.GraphicsList.Add(graphics);
+      this.RefreshDrawing();
+      DrawlineCloudStorageManager.GetInstance().SaveDataToXml(this, true, true, true);
+      item.IsSuccess = true;
+      item.LineId = graphics.McpInteractionId;
+      item.Message = graphics.Name;
+      return Task.FromResult(result);
+    }
+
+    /// <summary>Deletes the lines of the given kind's name (such as 水平线); false when none is drawn.</summary>
+    public bool DeleteDrawLineAsync(string name)
+    {
+      bool found = false;
+      foreach (GraphicsBase graphics in this.GraphicsList)
+      {
+        graphics.IsSelected = graphics.Name == name;
+        found |= graphics.IsSelected;
+      }
+      return found && this.DeleteGraphics(false);
+    }
+
+    /// <summary>The deputy pane's Y of a value: its axis's ratio of the value over the plot's height.</summary>
+    private double GetIndicatorMouseY(double value)
+    {
+      Rect plotArea = this.PlotAreaData().GetPlotArea();
+      return plotArea.Top + (1.0 - this.DataProvider.indicatorCollection.GetYAxis().ConvertValueToRatio(value)) * this.PlotAreaData().PlotAreaHeight;
+    }
+
+    /// <summary>The chart's candle cache in the draw-line library's form (values by quote field).</summary>
+    private sealed class CandleCacheData : ICandleCacheData
+    {
+      private readonly SortedDictionary<DateTime, Dictionary<Field, FieldValue>> _candles;
+
+      public CandleCacheData(SortedDictionary<DateTime, Dictionary<Field, FieldValue>> candles) => this._candles = candles;
+
+      public int Totoal => this._candles.Count;
+
+      public List<DateTime> GetTimes() => this._candles.Keys.ToList<DateTime>();
+
+      public Tuple<DateTime, Dictionary<QuoteField, object>> GetCacheValueData(int index)
+      {
+        KeyValuePair<DateTime, Dictionary<Field, FieldValue>> candle = this._candles.ElementAt(index);
+        return Tuple.Create(candle.Key, ToQuoteValues(candle.Value));
+      }
+
+      public double GetLastValue(QuoteField field)
+      {
+        if (this._candles.Count == 0 || !this._candles.Values.Last().TryGetValue(field, out FieldValue value))
+          return double.NaN;
+        return value.ValueAsDouble();
+      }
+
+      public bool GetKlineData(DateTime time, out double high, out double open, out double low, out double close)
+      {
+        bool found = this.GetKlineData(time, QuoteFields.high, out high);
+        found &= this.GetKlineData(time, QuoteFields.open, out open);
+        found &= this.GetKlineData(time, QuoteFields.low, out low);
+        found &= this.GetKlineData(time, QuoteFields.close, out close);
+        return found;
+      }
+
+      public bool GetKlineData(DateTime time, QuoteField field, out double value)
+      {
+        value = double.NaN;
+        if (!this._candles.TryGetValue(time, out Dictionary<Field, FieldValue> candle) || !candle.TryGetValue(field, out FieldValue fieldValue))
+          return false;
+        value = fieldValue.ValueAsDouble();
+        return !double.IsNaN(value);
+      }
+    }
+
+    /// <summary>The chart's trend rows in the draw-line library's form.</summary>
+    private sealed class TrendCacheData : ITrendCacheData
+    {
+      private readonly List<TrendReplyDataItem> _rows;
+
+      public TrendCacheData(TrendReplyData trend) => this._rows = trend?.data ?? new List<TrendReplyDataItem>();
+
+      public int Totoal => this._rows.Count;
+
+      public (DateTime finalDateTime, Dictionary<QuoteField, object> values) GetCacheValueData(int index)
+      {
+        TrendReplyDataItem row = this._rows[index];
+        return (row.date_time, row.field_values.ToDictionary(it => it.Key, it => it.Value.value));
+      }
+    }
+
+    private static Dictionary<QuoteField, object> ToQuoteValues(Dictionary<Field, FieldValue> values)
+    {
+      Dictionary<QuoteField, object> quoteValues = new Dictionary<QuoteField, object>();
+      foreach (KeyValuePair<Field, FieldValue> value in values)
+      {
+        if (value.Key is QuoteField quoteField)
+          quoteValues[quoteField] = value.Value.value;
+      }
+      return quoteValues;
     }
   }
 }
