@@ -161,6 +161,8 @@ namespace Weldalio.Sdk
         Off = None,
         // 063's indicator lists' record of a click on a tab or an install button (Ruling 3: the action of a click).
         Manual = action,
+        // 063's market big-trade push menu item's record of its click (Ruling 3: the action of a click).
+        CLicked = action,
     }
 
     public enum BratenorInputDevice

@@ -6,6 +6,9 @@ namespace Weldalio.Sdk
     public enum OrderDirection
     {
         Bid = 1,//买入
-        Ask = 2//卖出
+        Ask = 2,//卖出
+        // 063's trend order-line menu items name them so (Ruling 3: the same directions).
+        buy = Bid,
+        sell = Ask
     }
 }

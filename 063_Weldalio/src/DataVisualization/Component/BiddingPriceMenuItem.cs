@@ -9,6 +9,8 @@ using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using ModuleModel = Weldalio.Sdk.ModuleModel;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.DataVisualization.Component
 {

@@ -298,12 +298,12 @@ namespace Weldalio.DataVisualization.Component
                 {
                     // The first argument selects the magnetic variant: false here and true for
                     // MagneticDrawLine. isDeputyChart is passed through unchanged.
-                    DrawLineTool.DrawLineChartFunction drawLineChartFunction = new DrawLineTool.DrawLineChartFunction(false, isDeputyChart);
+                    UniversalComponent.DrawLineTool.DrawLineChartFunction drawLineChartFunction = new UniversalComponent.DrawLineTool.DrawLineChartFunction(false, isDeputyChart);
                     fuctionList.Add(drawLineChartFunction);
                 }
                 else if (type == ComponentType.NormalComponentType_MagneticDrawLine)
                 {
-                    DrawLineTool.DrawLineChartFunction drawLineChartFunction = new DrawLineTool.DrawLineChartFunction(true, isDeputyChart);
+                    UniversalComponent.DrawLineTool.DrawLineChartFunction drawLineChartFunction = new UniversalComponent.DrawLineTool.DrawLineChartFunction(true, isDeputyChart);
                     fuctionList.Add(drawLineChartFunction);
                 }
                 else if (type == ComponentType.NormalComponentType_BigFloatWindow)
