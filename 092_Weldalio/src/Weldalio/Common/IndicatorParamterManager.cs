@@ -572,6 +572,22 @@ namespace Weldalio.Sdk
             }).ToList();
         }
         /// <summary>
+        /// The pack's scheme for the period: this table keeps one scheme a pack (id 0), whichever id
+        /// is asked (-100, the current one), with the period's parameters and lines. A pack without
+        /// parameters or lines gives none.
+        /// </summary>
+        public IndicatorScheme GetIndicatorConfigParamter(string packKey, Period period, int schemeId)
+        {
+            if (!DefualtParamterDic.ContainsKey(packKey))
+            {
+                return null;
+            }
+            var scheme = new IndicatorScheme();
+            scheme.IndicatorParamter.ParamList = GetParamsInfoList(packKey, period);
+            scheme.IndicatorParamter.LineInfoList = GetLineInfoList(packKey, period);
+            return scheme;
+        }
+        /// <summary>
         /// 获取包的最大最小参数列表
         /// </summary>
         /// <param name="packKey"></param>
