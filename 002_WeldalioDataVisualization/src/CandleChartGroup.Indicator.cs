@@ -666,5 +666,60 @@ namespace Weldalio.DataVisualization
             }
             CalIndicatorAllCachedData(false);
         }
+
+        /// <summary>
+        /// The overlap messages: the shown security's overlaid securities (the overlap manager's
+        /// candle settings) are taken again with their candles and titles, and drawn.
+        /// </summary>
+        private async Task HandleOverlapMsg(EventType type, EventArgs e)
+        {
+            await LoadOverlapsAsync();
+            CalcParameterAndPlot(false);
+        }
+
+        /// <summary>
+        /// The overlaid securities of the shown one onto the candle pane; their titles are added,
+        /// updated or removed (OverlapTitle) as they come and go.
+        /// </summary>
+        private async Task LoadOverlapsAsync()
+        {
+            var before = candlePack.OverlapBrushKeys.Keys.ToList();
+            var overlaps = Weldalio.Core.Security.IsNullOrBad(Security) ? new List<OverlapSecuritiy>()
+                : OverlapManager.Instance.ConvertToOverlapInfo(false, Security).ActuralOverlapedSecurities;
+            await candlePack.SetOverlapsAsync(overlaps);
+            foreach (var gone in before.Where(s => overlaps.All(o => o.Security != s)))
+            {
+                this.RaiseNotifyCustomizedEvent(EventType.OverlapTitle, new OverlapTitleArgs(OverlapTitleType.Remove, gone));
+            }
+            foreach (var o in overlaps.Where(o => candlePack.OverlapBrushKeys.ContainsKey(o.Security)))
+            {
+                var kind = before.Contains(o.Security) ? OverlapTitleType.Update : OverlapTitleType.Add;
+                this.RaiseNotifyCustomizedEvent(EventType.OverlapTitle, new OverlapTitleArgs(kind, o.Security,
+                    new List<string> { o.SecurityName }, candlePack.OverlapBrushKeys[o.Security]) { OverlapLineHide = o.LineHide });
+            }
+        }
+
+        /// <summary>
+        /// An overlap title's action (remove, hide or show its line) kept in the overlap settings,
+        /// then the overlaps drawn again.
+        /// </summary>
+        private async void HandleOverlapTitleMsg(EventArgs e)
+        {
+            if (!(e is OverlapTitleArgs args) || Weldalio.Core.Security.IsNullOrBad(args.security))
+            {
+                return;
+            }
+            var operations = new Dictionary<OverlapTitleType, OverlapOperation>
+            {
+                { OverlapTitleType.Remove, OverlapOperation.Remove },
+                { OverlapTitleType.NoticeHide, OverlapOperation.HideLine },
+                { OverlapTitleType.NoticeShow, OverlapOperation.ShowLine }
+            };
+            if (operations.TryGetValue(args.overlapTitleType, out var operation))
+            {
+                OverlapManager.Instance.UpdateXmlDocument(false, Security, operation, args.security);
+                await HandleOverlapMsg(EventType.OverlapConfigChanged, e);
+            }
+        }
     }
 }

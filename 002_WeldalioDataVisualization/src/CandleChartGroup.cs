@@ -677,6 +677,7 @@ namespace Weldalio.DataVisualization
                 return;
             }
             await RequestIndicatorExtraData(false);
+            await LoadOverlapsAsync();
             if (!IsAllPlotAreaValid())
             {
                 await ChartSizechangedComleted();

@@ -149,6 +149,47 @@ namespace Weldalio.DataVisualization
             return new CandlePoint(time, high, low, open, close, double.IsNaN(volume) ? 0.0 : volume);
         }
 
+        /// <summary>
+        /// An overlaid security's candles on the shown days, scaled so that its close on the first
+        /// shown day it holds meets the shown candle's close (the two lines start together).
+        /// </summary>
+        public static List<CandlePoint> ScaleOverlapCandles(IEnumerable<CandlePoint> shown, IDictionary<DateTime, Dictionary<Field, FieldValue>> rows)
+        {
+            var result = new List<CandlePoint>();
+            double factor = double.NaN;
+            foreach (var candle in shown)
+            {
+                var p = rows.TryGetValue(candle.date_time, out var row) ? ToCandlePoint(candle.date_time, row) : null;
+                if (p == null || (double.IsNaN(factor) && p.close == 0))
+                {
+                    continue;
+                }
+                if (double.IsNaN(factor))
+                {
+                    factor = candle.close / p.close;
+                }
+                result.Add(new CandlePoint(p.date_time, p.high * factor, p.low * factor, p.open * factor, p.close * factor, p.transaction));
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// An overlaid security's candles of this period and rights from the first cached day on
+        /// (none before a candle is cached).
+        /// </summary>
+        public async Task<SortedDictionary<DateTime, Dictionary<Field, FieldValue>>> RequestOverlapRowsAsync(Security security)
+        {
+            var rows = new SortedDictionary<DateTime, Dictionary<Field, FieldValue>>();
+            if (cacheKeys.Count == 0 || Security.IsNullOrBad(security))
+            {
+                return rows;
+            }
+            var parameters = DataAccessor.ParameterFactory.Candle.Create(security, CandleFields, RightOpt.Status, KlinePeriod, cacheKeys[0], DateTime.Now);
+            parameters.IsExcludeAdjustVolume = RightOpt.IsVolumeExclude;
+            MergeCandleRows(rows, await DataAccessor.RequestCandleDataAsync(parameters));
+            return rows;
+        }
+
         public void ClearData()
         {
             candleCache.Clear();

@@ -30,7 +30,7 @@ namespace Weldalio.DataVisualization
     /// zoom (an index into ChartHelpers' stick widths, kept when locked) and the candles coloured
     /// by their price-limit state.
     /// </summary>
-    public class CandlePack : CandleMainBasePack, INotifyPropertyChanged
+    public partial class CandlePack : CandleMainBasePack, INotifyPropertyChanged
     {
         private readonly CandleDataHandler candleDataHandler = new CandleDataHandler();
         private readonly SortedDictionary<LimitState, BoolMelviNexColorChangeData> _limitColorDic = new SortedDictionary<LimitState, BoolMelviNexColorChangeData>();
@@ -179,6 +179,7 @@ namespace Weldalio.DataVisualization
         public override void CalcPlotData(Security calSecurity = null, bool isPush = false)
         {
             candleDataHandler.CalcPlotData(calSecurity ?? security);
+            CalcOverlapData();
             foreach (var indicator in currentMainIndicators.Where(i => i.IsVisible))
             {
                 indicator.plotAreaData = PlotAreaData;
@@ -467,6 +468,7 @@ namespace Weldalio.DataVisualization
             {
                 InitVisualParameter(indicator);
             }
+            InitOverlapParameters();
             NotifySyncBindingComplete();
         }
 
