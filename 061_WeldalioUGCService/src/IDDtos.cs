@@ -34,6 +34,10 @@ namespace Weldalio.Table.BaseModel
         TelsaTixField = telsatix,
         CustomField = 11,
         SimpleField = 12,
+        // The grid header charts' names of the three kinds (DataToChartConfig.GetFieldType).
+        HQ = hq,
+        IWENCAI = iwc,
+        TELSATIX = telsatix,
     }
 
     public enum ColumnAlignment
@@ -179,6 +183,20 @@ namespace Weldalio.Table.BaseModel
         cw_100 = 65,
         // The table-head MCP tool's format of a new column: text (the value 0's format).
         NoFormat = text,
+        // The grid header charts' formats (DataToChartConfig: those whose charts take "%" as their unit or the
+        // except_vol_unit rule): a percentage, the others the next free numbers.
+        PERCENT = percentage,
+        PERCENT_WITH_SIGN = 66,
+        STOCK_VERUNIT = 67,
+        EXPAND_A = 68,
+        UNIT_WITH_SINGLE_DPPOINT = 69,
+        MARKET_CAP_SPECIAL = 70,
+        MARKET_CAP_SPECIAL_PERSEC = 71,
+        PERCENT_BEFORE = 72,
+        PERCENT_BEFORE_WITH_DPPOINT1 = 73,
+        PERCENT_BEFORE_WITH_DPPOINT2 = 74,
+        PERCENT_BEFORE_WITH_DPPOINT3 = 75,
+        DPPOINT_3_WITH_PERCENT = 76,
     }
 
     public enum SchemePreviewStates

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Core.Interfaces;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Sdk;
 

@@ -98,6 +98,9 @@ namespace Weldalio.Sdk
             return null;
         }
 
+        /// <summary>The field a column shows (the header scheme's parse of its id, type and data).</summary>
+        public static Field ParseField(this IDDtos iDDtos) => list_head_scheme_manager.ParseField(iDDtos);
+
         /// <summary>
         /// 创建WencaiField
         /// </summary>

@@ -12,6 +12,12 @@ namespace Weldalio.Sdk
         public bool IsAnyKZZSecurity(Security security) => IsKZZSecurity(security)
             || IsInBlock(Blocks.beijing_kezhuan_bonds, security) || IsInBlock(Blocks.newthreeboard_kezhuan_bonds, security);
 
+        /// <summary>A bond of the Beijing exchange (the 北证债券 block), whose bid/ask board has its own page.</summary>
+        public bool IsBeiJingBonds(Security security) => IsInBlock(Blocks.beijing_bonds, security);
+
+        /// <summary>A convertible bond of the Beijing exchange (the 可转债（北证） block).</summary>
+        public bool IsBJKZZSecurity(Security security) => IsInBlock(Blocks.beijing_kezhuan_bonds, security);
+
         /// <summary>An exchange-traded fund (the ETF基金 block).</summary>
         public bool IsETFSecurity(Security security) => IsInBlock(Blocks.etf_fund, security);
     }

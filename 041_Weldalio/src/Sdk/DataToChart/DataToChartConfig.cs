@@ -5,6 +5,8 @@ using Weldalio.Sdk.DataToChart.Cef;
 using Weldalio.Sdk.Datas.Telsatix;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UGC.Service;
+using Weldalio.Table.BaseModel;
+using Weldalio.Util;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -17,6 +19,9 @@ using System.Xml.Serialization;
 
 namespace Weldalio.Sdk.DataToChart
 {
+    // The columns' format (IDDtos.Format), which Weldalio.Sdk's FieldValueFormat would hide here.
+    using FieldValueFormat = Weldalio.Table.BaseModel.FieldValueFormat;
+
     /// <summary>
     /// Singleton that decides which grid header fields can open a chart. It builds and caches one
     /// WebChartItem per real field id.
