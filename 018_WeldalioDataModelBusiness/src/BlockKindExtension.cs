@@ -16,6 +16,15 @@ namespace Weldalio.DataModel.Business
             return block == Blocks.market_type;
         }
 
+        /// <summary>
+        /// A block whose rows the grid itself holds and orders (Ruling 4): its local list
+        /// (Blocks.local_securities), its list of markets, or the option watch board's items.
+        /// </summary>
+        public static bool IsLocalSecuritiesBlock(this Block block)
+        {
+            return block == Blocks.local_securities || block.IsMultiMarketsBlock() || block == Blocks.OptionWatchAssist;
+        }
+
         private static readonly Block[] ForeignBlocks =
         {
             Blocks.foreign_futures, Blocks.NewYork_Nymex, Blocks.NewYork_Comex, Blocks.Chicago_Cbot, Blocks.Chicago_CME,

@@ -37,4 +37,13 @@ public interface IOptionWatchGridInterface
     Func<int, bool, Task<bool>> RequestForwardHandler { get; set; }
 
     Func<OptionWatchAssistItemModel, bool> IsFeedFilterFunc { get; set; }
+
+    /// <summary>The cached items that pass the board's filter (the rows the grid can list).</summary>
+    ConcurrentDictionary<long, OptionWatchAssistItemModel> FilterWatchDataCacheDic { get; set; }
+
+    /// <summary>The cells of the rows shown, by the item's timestamp and the field's id.</summary>
+    ConcurrentDictionary<long, ConcurrentDictionary<uint, Weldalio.Interface.IPaintGridCellModel>> UnusualAllDisplayedData { get; }
+
+    /// <summary>Whether the grid pages earlier items in when it scrolls to its end.</summary>
+    bool IsCanRequest { get; set; }
 }

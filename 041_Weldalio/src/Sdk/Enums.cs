@@ -752,6 +752,8 @@ namespace Weldalio.Sdk
         None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,
+        // The column-sort function's name for the option watch board (the same board).
+        board_type_option_assist = OptionWatch,
     }
 
     public enum HandlingThread

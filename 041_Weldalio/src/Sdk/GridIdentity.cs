@@ -34,6 +34,20 @@ namespace Weldalio.Sdk
                 : (GridBoardTypes)System.Enum.Parse(typeof(GridBoardTypes), type.ToString()));
         }
 
+        /// <summary>
+        /// Whether the identity is the older grids' board (the grid functions compare the grid's board with a
+        /// board_type): the same board, whatever its header group id.
+        /// </summary>
+        public static bool operator ==(GridIdentity identity, board_type type)
+        {
+            return identity?.BoardType != null && identity.BoardType == ((GridIdentity)type).BoardType;
+        }
+
+        public static bool operator !=(GridIdentity identity, board_type type)
+        {
+            return !(identity == type);
+        }
+
         public static GridIdentity CreateGridIdentity(GridBoardTypes type, string id)
         {
             return new GridIdentity

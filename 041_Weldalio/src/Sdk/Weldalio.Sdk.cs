@@ -406,6 +406,9 @@ namespace Weldalio.Sdk
 		/// </summary>
 		OptionWatch = 185,
 
+		/// <summary>The option watch board's board under the name the column-sort function reads.</summary>
+		board_type_option_assist = OptionWatch,
+
 		/// <summary>
 		/// The achievement-expected-increase pool's board (049; the next free number).
 		/// </summary>

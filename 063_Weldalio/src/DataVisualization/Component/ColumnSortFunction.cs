@@ -3,6 +3,7 @@ using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Util;
+using Weldalio.DataModel.Business;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;

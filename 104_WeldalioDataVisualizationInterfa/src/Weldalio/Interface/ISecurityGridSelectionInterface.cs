@@ -20,5 +20,8 @@ namespace Weldalio.Interface
         void SetSelectedSecurity(Security security, int index = -1);
 
         void ClearSelection();
+
+        /// <summary>Clears the choice and has the first row chosen once the next list is loaded.</summary>
+        void NeedAutoSelectWhenDataLoaded();
     }
 }

@@ -19,13 +19,15 @@ namespace Weldalio.DataVisualization.Component
         /// <summary>
         /// The jump to the quotation page is on unless a page turns it off (SecurityGridHelper); every
         /// grid asks for its securities (its GetSecurities raises RequestSecurities) and can be told to
-        /// find a security (its DealLocation raises LocateSecurity), so those two functions are always made.
+        /// find a security (its DealLocation raises LocateSecurity) and sorts by a header click (its panel raises
+        /// PreColumnSort), so those three functions are always made.
         /// </summary>
         public List<PaintGridComponentType> DefaultComponentList => new List<PaintGridComponentType>
         {
             PaintGridComponentType.GoToQuotationButton,
             PaintGridComponentType.RequestSecuritiesFunction,
             PaintGridComponentType.LOCATE_SECURITY_FUNCTION,
+            PaintGridComponentType.ColumnSort,
         };
 
         /// <summary>The inquiry entries, which a page without inquiries takes off (SecurityGridHelper).</summary>
@@ -59,6 +61,8 @@ namespace Weldalio.DataVisualization.Component
                     return new RequestSecuritiesFunction();
                 case PaintGridComponentType.LOCATE_SECURITY_FUNCTION:
                     return new LocateSecurityFunction();
+                case PaintGridComponentType.ColumnSort:
+                    return new ColumnSortFunction();
                 default:
                     return null;
             }

@@ -758,6 +758,12 @@ namespace Weldalio.Widgets.NewSecurityGrid
             {
                 ReplotDataGrid(true);
             }
+            // the column-sort function asks for the list again in the new order
+            else if (type.Equals(PaintGridEventType.LocalSecurityRefreshed))
+            {
+                _isNeedReDrawBackground = true;
+                GetSecurities();
+            }
             else
             {
                 RaiseNotifyCustomizedEvent(type, e);
@@ -2445,6 +2451,16 @@ namespace Weldalio.Widgets.NewSecurityGrid
             _selectedFirstSecurity = Security.BadSecurity;
             _selectedIndex = 0;
             _dataGridPanel.ClearSelectedColor();
+        }
+
+        /// <summary>
+        /// Clears the choice; the next list chooses its first row once (a new sort starts from the top).
+        /// </summary>
+        public void NeedAutoSelectWhenDataLoaded()
+        {
+            ClearSelection();
+            AutoSelectedOnlyOnce = true;
+            _selectionEnable = true;
         }
         #endregion
 
