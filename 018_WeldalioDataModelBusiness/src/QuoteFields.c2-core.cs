@@ -43,5 +43,17 @@ namespace Weldalio.Core
 		public static QuoteField CapitalFlow { get; } = DataModelConstants.GetQuoteField(8000122, TradeClass.Stock);
 		/// <summary>公式 (an arbitrage contract's formula)</summary>
 		public static QuoteField ArbitrageExp { get; } = DataModelConstants.GetQuoteField(8000123, TradeClass.Stock);
+		// Battlefield's bid/ask board's limit panels: values it computes from the book and shows by field (each the next
+		// free client id, in this order).
+		/// <summary>涨停成交额: the volume traded at the upper limit times that price</summary>
+		public static QuoteField self_upper_change_rate { get; } = DataModelConstants.GetQuoteField(8000124, TradeClass.Stock);
+		/// <summary>跌停成交额: the volume traded at the lower limit times that price</summary>
+		public static QuoteField self_lower_change_rate { get; } = DataModelConstants.GetQuoteField(8000125, TradeClass.Stock);
+		/// <summary>封单额: the sealed level-1 count times the latest price</summary>
+		public static QuoteField single_column_price { get; } = DataModelConstants.GetQuoteField(8000126, TradeClass.Stock);
+		/// <summary>封成比: the sealed count against the traded volume, in percent</summary>
+		public static QuoteField single_column_closing_colume { get; } = DataModelConstants.GetQuoteField(8000127, TradeClass.Stock);
+		/// <summary>封流比: the sealed count against the outstanding shares, in percent</summary>
+		public static QuoteField single_outstanding_shares { get; } = DataModelConstants.GetQuoteField(8000128, TradeClass.Stock);
 	}
 }

@@ -72,6 +72,11 @@ namespace Weldalio.UI
         public static string L5 { get; } = "Brush.L5";
 
         /// <summary>
+        /// The faint inner border of a board's cells (Battlefield's bid/ask board): the first line brush (Ruling 3).
+        /// </summary>
+        public static string InnerLight => L1;
+
+        /// <summary>
         /// These literals are the same fourteen strings as the properties from DataRise to
         /// PositionLine, in the same order. They are written out rather than read from those
         /// properties, so changing a key in one place needs the same change in the other. The array

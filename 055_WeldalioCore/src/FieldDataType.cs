@@ -51,5 +51,7 @@ namespace Weldalio.Core
       None = 15,
       /// <summary>The option chain's and the older grids' name for a floating value.</summary>
       Float = Floating,
+      /// <summary>Battlefield's bid/ask board's name for a whole number (its blank tips): the integer type.</summary>
+      Int = Integer,
   }
 }

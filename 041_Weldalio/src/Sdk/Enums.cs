@@ -69,6 +69,8 @@ namespace Weldalio.Sdk
         // 079's bid/ask board: its two inner boards (brief_board_mode_type.bid_ask_board/bidask_board; Ruling 3: the next free numbers).
         bid_ask_board = 10,
         bidask_board = 11,
+        // Battlefield's bid/ask board names its inner boards' kind so (Ruling 3: 079's name for the same boards).
+        BidAskBoard = bid_ask_board,
     }
 
     public enum BsHistoryRepairSource
@@ -161,6 +163,9 @@ namespace Weldalio.Sdk
         Off = None,
         // 063's indicator lists' record of a click on a tab or an install button (Ruling 3: the action of a click).
         Manual = action,
+        // Battlefield's bid/ask board's records of a click on its detail button and its right-click menu items (Ruling 3: the action of a click).
+        Buried = action,
+        ElementID = action,
     }
 
     public enum BratenorInputDevice
@@ -229,6 +234,9 @@ namespace Weldalio.Sdk
         键盘 = keyborad,
         // 079's bid/ask board's name for the mouse (Ruling 3).
         Pointer = mouse,
+        // Battlefield's bid/ask board's names for a left and a right mouse click (Ruling 3: the mouse).
+        LeftClick = mouse,
+        MouseR = mouse,
     }
 
     public enum BratenorUserInput
@@ -324,6 +332,8 @@ namespace Weldalio.Sdk
         // 076's level-2 A-share page's names: the mouse over its word cloud, no roll or right input (Ruling 3).
         Hover = hover,
         Hidden = none,
+        // Battlefield's bid/ask board's name for a click on its detail button (Ruling 3: a click).
+        ClickButton = click,
     }
 
     public enum ChartGroupBarTypes
@@ -431,6 +441,8 @@ namespace Weldalio.Sdk
         PriceOrder = ShowPriceOederBox,
         // 108's futures bid/ask board: a clicked price handed to the futures helper (its point and price); next free.
         PointParam = Create + 1,
+        // Battlefield's bid/ask board hands the futures helper the same clicked-price message (Ruling 3).
+        UserMessage = PointParam,
     }
 
     public enum ConvertMethod
@@ -502,6 +514,8 @@ namespace Weldalio.Sdk
         ConditionOrder,
         // 108's futures bid/ask board asks the futures helper to show its price tip; next free.
         ShowTip,
+        // Battlefield's bid/ask board: the same price tip at the clicked level (Ruling 3).
+        Location = ShowTip,
     }
 
     /// <summary>

@@ -32,6 +32,10 @@ namespace Weldalio.Sdk
 
         public bool IsREITs(Security security) => IsInBlock(Blocks.reits_hs, security);
 
+        /// <summary>A New Third Board share traded by call auction (集合竞价转让, the base or the innovation layer's block).</summary>
+        public bool IsNewThreeJingjiaSecurity(Security security) =>
+            IsInBlock(Blocks.BiddingTransfer_three, security) || IsInBlock(Blocks.BiddingTransfer_three_New, security);
+
         public bool IsBeiJingA(Security security) => IsInBlock(Blocks.BeiJingA, security);
 
         /// <summary>A Beijing exchange stock whose code was switched (the 北交所存量切换 block).</summary>

@@ -19,6 +19,9 @@ namespace Weldalio.Sdk
         /// <summary>A security that the Stock Connect (陆股通) trades.</summary>
         public static bool IsLgt(this Security security) => SecurityToBlock.instance.IsInBlock(Blocks.lgt, security);
 
+        /// <summary>A Shanghai depositary receipt (the Shanghai CDR market).</summary>
+        public static bool IsShanghaiCDR(this Security security) => !Security.IsNullOrBad(security) && security.Market.Equals(Markets.ShanghaiCDR);
+
         // The market classes below (Ruling 4 where noted): the index and A-share sets are the ones the
         // overlay manager's main-chart rules name.
 

@@ -706,6 +706,17 @@ namespace Weldalio.Sdk.ModuleModel
 		F2 = Header,
 		F3 = C1,
 		F7 = CompareBaseValue,
+		// Battlefield's bid/ask board (Ruling 3, as 079's built board colours the same columns): its prices against the
+		// previous close, its counts in the main text colour, its differences by sign; its commission brief in the third
+		// text colour; its side briefs' average price against the previous close and total count in the main text colour;
+		// its blank fifth-level tip in the plain colour.
+		FlashBackground = Default,
+		Foreground = C1,
+		Bid = CompareBaseValue,
+		TertiaryFontColor = C3,
+		BidAskUp = Default,
+		BidAskDown = C1,
+		Indeterminacy = Normal,
 	}
 	
 	/// <summary>
@@ -1012,5 +1023,13 @@ namespace Weldalio.Sdk.ModuleModel
 		StopBrand = Stop,
 		// 075's brief board: its financial report's period (a year and month; Ruling 3: the next free number).
 		SecurityTimeMonth = 165,
+		// Battlefield's bid/ask board (Ruling 3, as 079's built board formats the same columns): its prices, its counts
+		// and differences; its side briefs' average price and total count; its commission brief's second column (the
+		// commission difference, a lot count, as 079's bid_ask_board).
+		Final = Price,
+		FinalBold = Volume,
+		MillionVolume = Price,
+		MillionPcsStd = Volume,
+		春节彩蛋 = Volume,
 	}
 }

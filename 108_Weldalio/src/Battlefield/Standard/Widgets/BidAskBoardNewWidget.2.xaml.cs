@@ -22,6 +22,8 @@ using Weldalio.Sdk.Quotes;
 using System.Timers;
 using Weldalio.DataModel.Business;
 using RealtimeReplyData = Weldalio.Core.RealtimeReplyData;
+using GenericSubscribePushData = Weldalio.Api.Quotes.GenericSubscribePushData;
+using static Weldalio.Table.PushJobsExtension;
 namespace Battlefield.Standard.Widgets
 {
     public partial class BidAskBoardNewWidget : NewWidget, INewSecuritySettable, IResizeWidth, ISetFields, IItemsCountSettable, ITradeInterface, IWeekEventListenerNode, IProductTypeSettable

@@ -105,7 +105,7 @@ namespace Battlefield.Standard.Widgets
                 Child = innerPanel,
                 BorderThickness = new Thickness(0, 1, 0, 1)
             };
-            innerPanel_border.SetBorderBrushKey("InnerLight");
+            innerPanel_border.SetBorderBrushKey(BrushKeys.InnerLight);
 
             StackPanel sp_1 = new StackPanel { Orientation = Orientation.Horizontal };
             StackPanel sp_2 = new StackPanel { Orientation = Orientation.Horizontal };

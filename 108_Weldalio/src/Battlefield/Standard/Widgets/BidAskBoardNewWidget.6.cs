@@ -290,7 +290,7 @@ namespace Battlefield.Standard.Widgets
                 IsAskShinkPanelVisible = true;
                 // Persists the collapsed choice so it can be restored later; the value is the
                 // string "TRUE" or "FALSE", not a bool.
-                personal_center.instance.SetValue("function_set/LimitAnalysis/AskShinkPanel_HideKey", "TRUE", samelevel: true);
+                personal_center.instance.SetValue("function_set/LimitAnalysis/AskShinkPanel_HideKey", "TRUE");
                 transform.BeginAnimation(TranslateTransform.XProperty, doubleAnimation);
             };
 
@@ -420,7 +420,7 @@ namespace Battlefield.Standard.Widgets
                 ShirinkPanel.Visibility = Visibility.Collapsed;
                 IsAskShinkPanelVisible = false;
 
-                personal_center.instance.SetValue("function_set/LimitAnalysis/AskShinkPanel_HideKey", "FALSE", samelevel: true);
+                personal_center.instance.SetValue("function_set/LimitAnalysis/AskShinkPanel_HideKey", "FALSE");
                 ask_panel.Visibility = Visibility.Visible;
                 ask_LeftImage.Visibility = Visibility.Visible;
                 // From and To are read at click time, so the slide uses the list's current width.
@@ -598,7 +598,7 @@ namespace Battlefield.Standard.Widgets
                 bid_panel.Visibility = Visibility.Collapsed;
                 BidShirinkPanel.Visibility = Visibility.Visible;
                 IsBidShinkPanelVisible = true;
-                personal_center.instance.SetValue("function_set/LimitAnalysis/BidShinkPanel_HideKey", "TRUE", samelevel: true);
+                personal_center.instance.SetValue("function_set/LimitAnalysis/BidShinkPanel_HideKey", "TRUE");
                 transformBidImage.BeginAnimation(TranslateTransform.XProperty, doubleAnimation);
 
             };
@@ -697,7 +697,7 @@ namespace Battlefield.Standard.Widgets
                 BidShirinkPanel.Visibility = Visibility.Collapsed;
                 IsBidShinkPanelVisible = false;
 
-                personal_center.instance.SetValue("function_set/LimitAnalysis/BidShinkPanel_HideKey", "FALSE", samelevel: true);
+                personal_center.instance.SetValue("function_set/LimitAnalysis/BidShinkPanel_HideKey", "FALSE");
                 bid_panel.Visibility = Visibility.Visible;
                 bid_LeftImage.Visibility = Visibility.Visible;
                 transformBidImageShriink.BeginAnimation(TranslateTransform.XProperty, doubleAnimation);

@@ -291,7 +291,7 @@ namespace Battlefield.Standard.Widgets
         /// </summary>
         private void get_current_fields(ref List<QuoteField> current_fields)
         {
-            bool isLevel2Permission = NewProtocol.CurrentToken.Passport.IsLevel2 || Weldalio.Sdk.Helpers.IsHongKongLevel2();
+            bool isLevel2Permission = Weldalio.Core.Auth.V1.AuthTokenExtension.IsLevel2(NewProtocol.CurrentToken.AuthPassport) || Weldalio.Sdk.Helpers.IsHongKongLevel2();
 
             current_fields.Add(QuoteFields.prev_close);
 

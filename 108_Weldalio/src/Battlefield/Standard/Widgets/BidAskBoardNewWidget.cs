@@ -57,13 +57,13 @@ namespace Battlefield.Standard.Widgets
             {
                 fieldsAndLayouts.LabelLayout.label_configs = new List<LabelConfig>
                 {
-                    new LabelConfig(fieldvalue_color: FieldValueColor.TertiaryFontColor)
+                    new LabelConfig(color: FieldValueColor.TertiaryFontColor)
                     {
                         fieldvalue_right_padding = new Thickness(6, 1, 0, 1),
                         FontSizeKey = FontKeys.Smaller,
                         fontsize = 12
                     },
-                    new LabelConfig(fieldvalue_color: FieldValueColor.TertiaryFontColor, fieldvalue_format: FieldValueFormat.春节彩蛋)
+                    new LabelConfig(color: FieldValueColor.TertiaryFontColor, format: FieldValueFormat.春节彩蛋)
                     {
                         fieldvalue_right_padding = new Thickness(6, 1, 0, 1),                            
                         FontSizeKey = FontKeys.Smaller,
@@ -75,11 +75,11 @@ namespace Battlefield.Standard.Widgets
             {
                 fieldsAndLayouts.LabelLayout.label_configs = new List<LabelConfig>
                 {
-                    new LabelConfig(fieldvalue_color: FieldValueColor.TertiaryFontColor)
+                    new LabelConfig(color: FieldValueColor.TertiaryFontColor)
                     {
                         fieldvalue_right_padding = new Thickness(6, 1, 0, 1)
                     },
-                    new LabelConfig(fieldvalue_color: FieldValueColor.TertiaryFontColor, fieldvalue_format: FieldValueFormat.春节彩蛋)
+                    new LabelConfig(color: FieldValueColor.TertiaryFontColor, format: FieldValueFormat.春节彩蛋)
                     {
                         fieldvalue_right_padding = new Thickness(6, 1, 0, 1)
                     }
@@ -114,11 +114,11 @@ namespace Battlefield.Standard.Widgets
             fieldsAndLayouts.LabelLayout.row_count = 1;
             fieldsAndLayouts.LabelLayout.label_configs = new List<LabelConfig>
             {
-                new LabelConfig(mousein:true, fieldvalue_color: FieldValueColor.BidAskUp, fieldvalue_format: FieldValueFormat.MillionVolume)
+                new LabelConfig(color: FieldValueColor.BidAskUp, format: FieldValueFormat.MillionVolume)
                 {
                     margin_th = new Thickness(4, 0, 4, 0)
                 },
-                new LabelConfig(mousein: true, fieldvalue_color: FieldValueColor.BidAskDown, fieldvalue_format: FieldValueFormat.MillionPcsStd)
+                new LabelConfig(color: FieldValueColor.BidAskDown, format: FieldValueFormat.MillionPcsStd)
                 {
                     margin_th = new Thickness(4, 0, 4, 0)
                 }
@@ -352,7 +352,7 @@ namespace Battlefield.Standard.Widgets
                 // This check runs on every opening and uses the security current at that moment,
                 // not when the menu was built. For B-share markets without support, the menu
                 // closes straight away instead of being hidden.
-                if (security.Market.IsOneOfStockB && !Weldalio.Sdk.trade_commands.instance.IsSupportMarketB)
+                if (security.Market.IsOneOfStockB() && !Weldalio.Sdk.trade_commands.instance.IsSupportMarketB)
                 {
                     (sender as ContextMenu).IsOpen = false;
                 }
@@ -649,12 +649,12 @@ namespace Battlefield.Standard.Widgets
                 return;
             }
             //B股行情支持一般户产品类型调整，非一般户按照行情优先显示，无法交易  //20948 产品类型调整，非一般户隐藏B股快捷买卖(B股支持快捷买卖仅针对一般户)
-            if (security.Market.IsOneOfStockB && !trade_commands.instance.IsSupportMarketB)
+            if (security.Market.IsOneOfStockB() && !trade_commands.instance.IsSupportMarketB)
             {
                 return;
             }
             //20965
-            if (security.IsShanghaiCDR && !trade_commands.instance.IsSupportCDR)
+            if (security.IsShanghaiCDR() && !trade_commands.instance.IsSupportCDR)
             {
                 return;
             }
