@@ -189,7 +189,7 @@ namespace Module.TransactionDetails
             {
                 // The delta of -28800 seconds shifts the timestamp by 8 hours before its hour and
                 // minute are read.
-                DateTime newest_date_time_check = converter.to_datetime(newest_datetime, delta: -28800);
+                DateTime newest_date_time_check = converter.to_datetime(newest_datetime, -28800);
                 // A newest trade at 14:59 moves the slider's right bound to 15:00, matching the
                 // default maximum used when no trade time is known.
                 if (newest_date_time_check.Hour == 14 && newest_date_time_check.Minute == 59)

@@ -731,7 +731,7 @@ namespace Module.TransactionDetails
                 if (e.Key == Key.ImeProcessed)
                 {
                     Key key = e.ImeProcessedKey;
-                    if ((key >= Key.A && key <= Key.Z) || (key >= Key.D0 && key <= Key.D9) || key.IsNumPad() || key == Key.Back || key == Key.Return || key == Key.Delete)
+                    if ((key >= Key.A && key <= Key.Z) || (key >= Key.D0 && key <= Key.D9) || Weldalio.UI.Controls.KeyExtension.IsNumPad(key) || key == Key.Back || key == Key.Return || key == Key.Delete)
                     {
                         this.main_textbox.Focus();
                     }

@@ -169,7 +169,7 @@ namespace Module.TransactionDetails
             {
                 // The last trade's time is converted with a -8 hour offset before capping the
                 // slider's right end, so the slider cannot run past the newest trade.
-                DateTime dt = converter.to_datetime(this.list_all_trade_data[this.list_all_trade_data.Count - 1].time, -8 * 3600, false);
+                DateTime dt = converter.to_datetime((long)this.list_all_trade_data[this.list_all_trade_data.Count - 1].time, -8 * 3600, false);
                 this.slider.right_value_max = dt;
             }
             
@@ -265,7 +265,7 @@ namespace Module.TransactionDetails
         /// </summary>
         private void btn_cal_Click(object se1, RoutedEventArgs e1)
         {
-            Bratenor.Current.SendAction("", "", "超级资金.计算");
+            Bratenor.Current.SendAction("", "", "超级资金.计算", Bratenor.input_mode_type.both_have, "");
             WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.Unknown, BratenorUserInput.Unknown, BratenorBurying.Unknown,
                     new string[] { "计算金额" + this.tb1.Text, "超级资金" });
             this._is_to_end_when_push = true;
@@ -374,7 +374,7 @@ namespace Module.TransactionDetails
 
             // Only Shanghai/Shenzhen A shares and Markets.QuitArrange are requested; others stop
             // here with the timeout timer stopped and state reset.
-            if (!this.security.Market.IsOneOfShanghaiShenzhenStockA)
+            if (!this.security.Market.IsOneOfShanghaiShenzhenStockA())
             {
                 if (this.security.Market != Markets.QuitArrange)
                 {

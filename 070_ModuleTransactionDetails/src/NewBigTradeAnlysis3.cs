@@ -64,6 +64,8 @@ namespace Module.TransactionDetails
         BreakingStocks break_stocks;
         Rectangle rec_rise, rec_fall;
         DockPanel panel_bottom_button;
+        DockPanel panel_slider;
+        bool is_first_loaded, is_delay_request;
         Border border_top;
 
 

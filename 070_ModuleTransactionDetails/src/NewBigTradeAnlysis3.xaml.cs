@@ -35,6 +35,7 @@ using Weldalio.DataModel.Business;
 using Theme = Weldalio.UI.Theme;
 using WarnTag = Weldalio.Sdk.Warn.WarnTag;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+using RuntimeMonitor = Weldalio.Common.RuntimeMonitor;
 namespace Module.TransactionDetails
 {
 	public partial class NewBigTradeAnlysis3 : UserControl, IWeakEventListener
@@ -110,7 +111,7 @@ namespace Module.TransactionDetails
 			security_name = string.Empty;
 			no_resule_label = new Label() { Content = "没有匹配到合适的股票" };
 			tip_lab = new Label() { Content = "输入代码/名称/拼音" };
-			pop_up = new Weldalio.Sdk.Controls.TopMostPopup() { Focusable = true, IsActiovePop = false, Topmost = false };
+			pop_up = new TopMostPopup() { Focusable = true, IsActiovePop = false, Topmost = false };
 			option_listbox = new ListBox() { MaxHeight = 210, BorderThickness = new Thickness(1) };
 			tb_title = new TextBlock();
 			tb_btn = new TextBlock { Text = "▼", Width = 17 };
@@ -255,7 +256,7 @@ namespace Module.TransactionDetails
 				out_put_data(false);
 				out_put_trade_map();
 			};
-			var panel_slider = new DockPanel { Height = 36, Margin = new Thickness(1, 0, 10, 0) };
+			panel_slider = new DockPanel { Height = 36, Margin = new Thickness(1, 0, 10, 0) };
 			slider.VerticalAlignment = VerticalAlignment.Bottom;
 
 			btn_reset_push = new Button
@@ -394,7 +395,7 @@ namespace Module.TransactionDetails
 			lb_right_image.Height = 60;
 			lb_right_image.Width = 12;
 			lb_right_image.ToolTip = "隐藏分布图";
-			lb_right_image.Click += RightButton_Click;
+			lb_right_image.Click += fp;
 
 			var sc2 = new ScrollViewer
 			{
@@ -631,7 +632,7 @@ namespace Module.TransactionDetails
 				str_date = picker.SelectedDate.Value.ToString("yyyyMMdd");
 			};
 
-			btn_clear = new Weldalio.Sdk.Controls.DialogButton() { Content = "重置" };
+			btn_clear = new Weldalio.UI.Controls.DialogButton() { Content = "重置" };
 			// Reset restores the defaults of today, 30 and 99999 with the full time range, and
 			// then runs a new calculation.
 			btn_clear.Click += (sender, e) =>
@@ -678,7 +679,7 @@ namespace Module.TransactionDetails
 					"超级资金");
 			};
 
-			btn_cal = new Weldalio.Sdk.Controls.OkButton() { Content = "计算" };
+			btn_cal = new Weldalio.UI.Controls.OkButton() { Content = "计算" };
 			btn_cal.Margin = new Thickness(0, 0, 10, 0);
 
 			panel_bottom_button.Children.Add(btn_clear);
@@ -704,7 +705,7 @@ namespace Module.TransactionDetails
 					module_window.Focus();
 					module_window.Height = 540;
 					module_window.Owner = Application.Current.MainWindow;
-					Extensions.EnableEscapeQuit(module_window);
+					module_window.EnableEscapeQuit();
 					module_window.Loaded += (sender1, e1) =>
 					{
 						module_window.Title = "全市场大单监控";
@@ -818,7 +819,7 @@ namespace Module.TransactionDetails
 			panel_slider.Visibility = Visibility.Collapsed;
 
 			pannel_middle.LastChildFill = false;
-			tb1 = new Weldalio.Sdk.NumberOnlyTextBox(max_num: 99999, min_num: 0)
+			tb1 = new Weldalio.Sdk.NumberOnlyTextBox(99999, 0)
 			{
 				Text = "30",
 				Width = 61,
@@ -851,7 +852,7 @@ namespace Module.TransactionDetails
 					data_subscriptor.Cancel();
 				}
 			};
-			tb2 = new Weldalio.Sdk.NumberOnlyTextBox(max_num: 99999, min_num: 0)
+			tb2 = new Weldalio.Sdk.NumberOnlyTextBox(99999, 0)
 			{
 				Text = "99999",
 				Width = 61,
@@ -900,7 +901,7 @@ namespace Module.TransactionDetails
 			DockPanel.SetDock(tb1, Dock.Right);
 			#endregion
 
-			bool is_first_loaded = true;
+			is_first_loaded = true;
 
 			// The mouse hook and the first ad request are added only on the first load. Later
 			// loads just restore the distribution panel state that the user saved.
@@ -1054,7 +1055,7 @@ namespace Module.TransactionDetails
 			m_timer_queset_ad.Elapsed += (sender, e) => { request_ad(); };
 			m_timer_queset_ad.Start();
 
-			bool is_delay_request = false;
+			is_delay_request = false;
 			// The timer clears the repeat-request window after 10 s and stops itself, so it acts
 			// as a one-shot timer.
 			m_timer.Elapsed += (sender, e) =>
@@ -1070,7 +1071,7 @@ namespace Module.TransactionDetails
 			{
 				this.Dispatcher.Invoke(new System.Action(() =>
 				{
-					request_next();//请求
+					request_next("");//请求
 				}));
 				m_timer_fresh.Stop();
 
@@ -1221,7 +1222,7 @@ namespace Module.TransactionDetails
 				//根据条件  --------价格条件
 
 
-				if (!security.Market.IsOneOfShanghaiShenzhenStockA && security.Market != Markets.QuitArrange)
+				if (!security.Market.IsOneOfShanghaiShenzhenStockA() && security.Market != Markets.QuitArrange)
 				{
 					tb_state.Text = "暂不支持当前品种！";
 					this.m_timer_time_out.Stop();

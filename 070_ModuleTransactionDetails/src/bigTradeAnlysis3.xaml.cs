@@ -377,7 +377,7 @@ namespace Module.TransactionDetails
                       return;
                   }
 
-                  Bratenor.Current.SendAction("", "", "花口令.超级资金分享", Bratenor.input_mode_type.click);
+                  Bratenor.Current.SendAction("", "", "花口令.超级资金分享", Bratenor.input_mode_type.click, "");
                   WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.MousePad, BratenorUserInput.MouseLeft, BratenorBurying.Statistics, "分享", "超级资金");
                   string content = CreateHuaCodeSharedContent();
                   string guid = HuaCodeManager.instance.CreateGUid();

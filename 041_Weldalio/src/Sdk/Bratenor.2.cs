@@ -48,6 +48,9 @@ namespace Weldalio.Sdk
             Pointer = MOUSE_L_CLICK,
             // 015's watch assistant opening the mini window (Ruling 3: next free number).
             action_mini_app_watch_assist = 70,
+            // 070's super-funds window: its share click is a button click; its calculation, started by the button or the Enter key, the next free number (Ruling 3).
+            click = BUTTON_CLICK,
+            both_have = 71,
         }
         private Bratenor()
         {

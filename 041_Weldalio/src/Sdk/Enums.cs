@@ -161,6 +161,10 @@ namespace Weldalio.Sdk
         Off = None,
         // 063's indicator lists' record of a click on a tab or an install button (Ruling 3: the action of a click).
         Manual = action,
+        // 070's super-funds window's records of a click on its distribution, reset, time-filter and share buttons (Ruling 3: the action of a click).
+        CashFlowButton = action,
+        onlyEventTrack = action,
+        Statistics = action,
     }
 
     public enum BratenorInputDevice
@@ -229,6 +233,8 @@ namespace Weldalio.Sdk
         键盘 = keyborad,
         // 079's bid/ask board's name for the mouse (Ruling 3).
         Pointer = mouse,
+        // 070's super-funds window's name for the mouse of its share button (Ruling 3).
+        MousePad = mouse,
     }
 
     public enum BratenorUserInput
@@ -324,6 +330,9 @@ namespace Weldalio.Sdk
         // 076's level-2 A-share page's names: the mouse over its word cloud, no roll or right input (Ruling 3).
         Hover = hover,
         Hidden = none,
+        // 070's super-funds window's names for a click on its buttons (Ruling 3).
+        operate = click,
+        MouseLeft = click,
     }
 
     public enum ChartGroupBarTypes

@@ -12,7 +12,7 @@ namespace Weldalio.Sdk
     /// short code through the share server and uploading codes are the server's side, which no file
     /// gives, so they are not written.
     /// </summary>
-    public class HuaCodeManager : IHuaCodeManager
+    public partial class HuaCodeManager : IHuaCodeManager
     {
         public static HuaCodeManager instance { get; } = new HuaCodeManager();
 

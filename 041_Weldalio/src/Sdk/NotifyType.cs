@@ -76,6 +76,8 @@ namespace Weldalio.Sdk
         // 046's block manager's save-or-not question: the normal box, as YesNo (Ruling 3).
         Confirm = Normal,
         // 063's indicator manager's notice box (CommonPackName.MakeNotifyBox): the normal box (Ruling 3).
-        Error = Normal
+        Error = Normal,
+        // 070's super-funds window's network-error notice with one OK button: the normal box (Ruling 3).
+        OkBox = Normal
     }
 }

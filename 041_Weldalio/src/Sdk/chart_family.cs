@@ -102,5 +102,7 @@ namespace Weldalio.Sdk
         Trade = trade,
         INVEST = invest,
         Normal = normal,
+        // 070's super-funds window's chart of the day's trades: the day's minute trend.
+        DailyMinute = trend,
     }
 }
