@@ -166,6 +166,11 @@ namespace Weldalio.Sdk
         // Battlefield's bid/ask board's records of a click on its detail button and its right-click menu items (Ruling 3: the action of a click).
         Buried = action,
         ElementID = action,
+
+        // 070's super-funds window's records of a click on its distribution, reset, time-filter and share buttons (Ruling 3: the action of a click).
+        CashFlowButton = action,
+        onlyEventTrack = action,
+        Statistics = action,
     }
 
     public enum BratenorInputDevice
@@ -237,6 +242,9 @@ namespace Weldalio.Sdk
         // Battlefield's bid/ask board's names for a left and a right mouse click (Ruling 3: the mouse).
         LeftClick = mouse,
         MouseR = mouse,
+
+        // 070's super-funds window's name for the mouse of its share button (Ruling 3).
+        MousePad = mouse,
     }
 
     public enum BratenorUserInput
@@ -334,6 +342,10 @@ namespace Weldalio.Sdk
         Hidden = none,
         // Battlefield's bid/ask board's name for a click on its detail button (Ruling 3: a click).
         ClickButton = click,
+
+        // 070's super-funds window's names for a click on its buttons (Ruling 3).
+        operate = click,
+        MouseLeft = click,
     }
 
     public enum ChartGroupBarTypes
