@@ -8,6 +8,7 @@ using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.EventAggragetor.Abstraction;
 using Weldalio.Sdk;
+using Weldalio.Plugins.Controls;
 using static Weldalio.UI.Theme;
 using ComboBox = System.Windows.Controls.ComboBox;
 using Point = System.Windows.Point;

@@ -38,6 +38,10 @@ using PrefabComponent.Model;
 using Weldalio.Context.Interface.MCP;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using Weldalio.Plugins.Controls;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using OS = Weldalio.Util.OS;
 
 namespace Weldalio.Plugins
 {
@@ -45,7 +49,7 @@ namespace Weldalio.Plugins
     /// Treemap widget plugin that also answers assistant (MCP) calls. The selected colour field,
     /// area field and icon switch are kept in GeneralSettings, and every setter saves them at once.
     /// </summary>
-    public class MarketCloudMapMTPlugin : MTPluginBase<MarketCloudMapMTOptions,MarketCloudMapMTGeneralSettings,MarketCloudMapMTSecureSettings>, IMcpComponentInstance, IMcpGetDataInterface
+    public partial class MarketCloudMapMTPlugin : MTPluginBase<MarketCloudMapMTOptions,MarketCloudMapMTGeneralSettings,MarketCloudMapMTSecureSettings>, IMcpComponentInstance, IMcpGetDataInterface
     {
         MarketCloudMapViewModel _viewModel;
 
@@ -74,10 +78,10 @@ namespace Weldalio.Plugins
         private void MarketCloudMapMTPlugin_Loaded(object sender, RoutedEventArgs e)
         {
             _viewModel.IsShowAppIcon = IsShowIcon;
-            var select_area = new QuoteField(SelectAreaId, "", FieldDataType.String, TradeClass.Pull);
+            var select_area = new QuoteField(SelectAreaId, "", FieldDataType.String, TradeClass.None);
             _viewModel.SetAreaSelectId(select_area);
             _control.SelectAreaItem(select_area);
-            var select_color = new QuoteField(SelectColorId, "", FieldDataType.String, TradeClass.Pull);
+            var select_color = new QuoteField(SelectColorId, "", FieldDataType.String, TradeClass.None);
             _viewModel.SetColorSelectId(select_color);
             _control.SelectColorItem(select_color);
 
@@ -87,17 +91,17 @@ namespace Weldalio.Plugins
             // A classification change saves nothing, because there is no setting for it. It still
             // sends an event. An unknown combo type sends an event with an empty name.
             string bratenor_event = string.Empty;
-            if (e.Type == PrefabComponent.Business.MarketCloudMap.ComboxType.ColorField)
+            if (e.Type == ComboxType.Color)
             {
                 SelectColorId = e.DataId.FieldID;
                 bratenor_event = $"大盘云图_颜色.{e.SelectedName}";
             }
-            else if (e.Type == PrefabComponent.Business.MarketCloudMap.ComboxType.AreaField)
+            else if (e.Type == ComboxType.Area)
             {
                 SelectAreaId = e.DataId.FieldID;
                 bratenor_event = $"大盘云图_面积.{e.SelectedName}";
             }
-            else if (e.Type == PrefabComponent.Business.MarketCloudMap.ComboxType.ClassificationMethod)
+            else if (e.Type == ComboxType.Market)
             {
                 bratenor_event = $"大盘云图_分类.{e.SelectedName}";
             }
@@ -106,7 +110,7 @@ namespace Weldalio.Plugins
             WeldalioBratenor.Current.SendActionNew(28890, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, bratenor_event);
         }
         
-        private void DoubleClickEventHandle(object sender, PrefabComponent.Business.MarketCloudMap.DoubleClickEvent e)
+        private void DoubleClickEventHandle(object sender, DoubleClickEvent e)
         {
             // The node Tag holds the security code string. A parent node with no valid code fails
             // the check below, so double-clicking it does nothing.
@@ -119,7 +123,7 @@ namespace Weldalio.Plugins
                 ConsoleCommands.keyboard_elf_result_cast.command.Execute(code, Application.Current.MainWindow);
             }
         }
-        private void ClickEventHandle(object sender, PrefabComponent.Business.MarketCloudMap.ClickEvent e)
+        private void ClickEventHandle(object sender, ClickEvent e)
         {
             var code = Security.FromString(e.NodeData.Value.NodeModel.Tag.ToString());
             if (!Security.IsNullOrBad(code))
@@ -187,24 +191,24 @@ namespace Weldalio.Plugins
             // caption, whatever node is in view.
             var request = LgtPublishManager.MakeRequestLgtPublishBody(new Security("USHI1A0001"), 3, "今日大盘云图", new string[] { imageurl });
             var dataResultStatus = await LgtPublishManager.PulishToLgtAsync(request);
-            if (dataResultStatus == LgtPublishStatus.Other)
+            if (dataResultStatus == LgtPublishStatus.ServerInnerError)
             {
                 this.ShowTip(element, NetworkOrSyntaxErrorText);
                 return;
             }
-            if (dataResultStatus == LgtPublishStatus.Stop)
+            if (dataResultStatus == LgtPublishStatus.AccountBaned)
             {
                 // A suspended account or a missing phone binding closes the share window before
                 // the follow-up flow opens, so the dialog is not left behind it.
                 window.Close();
-                new UserAuthSuspended().Execute();
+                new UserAuthSuspended().Execute(-16);
             }
-            else if (dataResultStatus == LgtPublishStatus.BindPhone)
+            else if (dataResultStatus == LgtPublishStatus.PhoneAuthFailed)
             {
                 window.Close();
-                new UserAuthPhoneNumLinked().Execute();
+                new UserAuthPhoneNumLinked().Execute(-99);
             }
-            else if (dataResultStatus == LgtPublishStatus.Success)
+            else if (dataResultStatus == LgtPublishStatus.PublishedSucess)
             {
                 ShowTip(element, PublishSuccessText, "DrawingGroup.SuccessTip");
                 // After success the share button is disabled, so the same image cannot be posted
@@ -283,7 +287,7 @@ namespace Weldalio.Plugins
             var button = new WeldalioFuncSecodaryBoardButton()
             {
                 Content = Languages.GetCurrentLanguageText("分享至上证指数论股堂"),
-                Size = WidgetSize.Tiny,
+                Size = WidgetSize.Small,
                 MinWidth = 120,
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Right,
                 Margin = new Thickness(0, 0, 8, 0),
@@ -296,7 +300,7 @@ namespace Weldalio.Plugins
             var copyButton = new WeldalioFuncSecodaryBoardButton()
             {
                 Content = Languages.GetCurrentLanguageText("复制截图"),
-                Size = WidgetSize.Tiny,
+                Size = WidgetSize.Small,
                 MinWidth = 120,
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Right,
                 Margin = new Thickness(0, 0, 8, 0),
@@ -312,7 +316,7 @@ namespace Weldalio.Plugins
                 }
                 catch (Exception ex)
                 {
-                    Protocols.Logger.Error("Copy error: " + ex.Message, true);
+                    Weldalio.Core.Protocols.Logger.Error("Copy error: " + ex.Message, true);
                     return;
                 }
                 ShowTip(copyButton, "复制成功", "DrawingGroup.SuccessTip");
@@ -320,7 +324,7 @@ namespace Weldalio.Plugins
             var save_button = new WeldalioFuncSecodaryBoardButton()
             {
                 Content = Languages.GetCurrentLanguageText("下载截图"),
-                Size = WidgetSize.Tiny,
+                Size = WidgetSize.Small,
                 MinWidth = 120,
                 HorizontalAlignment = System.Windows.HorizontalAlignment.Right,
                 Margin = new Thickness(0, 0, 8, 0),
@@ -674,7 +678,7 @@ namespace Weldalio.Plugins
                 // the same way as on load.
                 SelectColorId = colorId;
 
-                var quoteField = new QuoteField(colorId, "", FieldDataType.String, TradeClass.Pull);
+                var quoteField = new QuoteField(colorId, "", FieldDataType.String, TradeClass.None);
                 _viewModel.SetColorSelectId(quoteField);
                 _control.SelectColorItem(quoteField);
 
@@ -701,7 +705,7 @@ namespace Weldalio.Plugins
                 uint areaId = GetAreaIdFromField(field);
                 SelectAreaId = areaId;
 
-                var quoteField = new QuoteField(areaId, "", FieldDataType.String, TradeClass.Pull);
+                var quoteField = new QuoteField(areaId, "", FieldDataType.String, TradeClass.None);
                 _viewModel.SetAreaSelectId(quoteField);
                 _control.SelectAreaItem(quoteField);
 
@@ -1039,14 +1043,14 @@ namespace Weldalio.Plugins
 
         public override void StartDataFeed()
         {
-            _viewModel.Start();
+            _viewModel.StartDataFeed();
         }
         /// <summary>
         /// Keeps the stored setting in step when the view model changes the icon flag itself.
         /// </summary>
         private void ViewModel_PropertyChanged(object s, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(PrefabComponent.ViewModel.MarketCloudMapViewModel.IsShowAppIcon))
+            if (e.PropertyName == nameof(MarketCloudMapViewModel.IsShowAppIcon))
             {
                 IsShowIcon = _viewModel.IsShowAppIcon;
             }
@@ -1054,7 +1058,7 @@ namespace Weldalio.Plugins
         
         public override void StopDataFeed()
         {
-            _viewModel.Stop();
+            _viewModel.StopDataFeed();
         }
     }
 }

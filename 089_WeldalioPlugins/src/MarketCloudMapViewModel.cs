@@ -250,7 +250,8 @@ namespace Weldalio.Plugins
 
                                 // The tile text is rebuilt from the colour cell's value that was
                                 // just fetched, so the tile matches the tooltip.
-                                string textConvert = FieldTextConverter.Convert(iconNodeModel.NodeSecurity, _colorField, _tipsItems[_colorField].FieldValue);
+                                string textConvert = FieldTextConverter.Convert(iconNodeModel.NodeSecurity, _colorField,
+                                    new Dictionary<Field, object> { [_colorField] = _tipsItems[_colorField].FieldValue });
                                 formattedValueText.GetFormattedText(textConvert, formattedValueText.MaxTextWidth, formattedValueText.MaxTextHeight,
                                     true);
                                 multiLevelTreeMapViewModel.RefreshNode();

@@ -16,6 +16,7 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using Weldalio.Table.BaseModel;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 
 namespace Weldalio.Plugins
 {
@@ -329,8 +330,8 @@ namespace Weldalio.Plugins
                 var indexChangePercent =
                     FieldTextConverter.Convert(ms, QuoteFields.rise_percentage, fieldValues, FieldValueFormat.Percent2);
                 var indexName = FieldTextConverter.Convert(ms, QuoteFields.security_name, fieldValues);
-                var indexPrice = FieldTextConverter.Convert(ms, QuoteFields.latest, fieldValues, FieldValueFormat.Point);
-                var myBrushKey = FieldColorKeyCoverter.Convert(ms, QuoteFields.rise_amount, fieldValues);
+                var indexPrice = FieldTextConverter.Convert(ms, QuoteFields.latest, fieldValues, FieldValueFormat.precise);
+                var myBrushKey = FieldColorKeyCoverter.Convert(ms, QuoteFields.rise_amount, fieldValues, Weldalio.Sdk.ModuleModel.FieldValueColor.rise_fall_by_zero);
                 var fieldIcon = string.Empty;
                 if (fieldValues.ContainsKey(QuoteFields.latest) && fieldValues.ContainsKey(QuoteFields.prev_close)
                                                                 && fieldValues[QuoteFields.latest].TryValueAsDouble(out var latest)

@@ -27,7 +27,9 @@ namespace Weldalio.Plugins
                     // chosen.
                     security = Const.shIndex;
                 }
-                return Weldalio.Sdk.ModuleModel.FieldColorKeyCoverter.Convert(security, field, value);
+                // The value is handed on as the one field of a row, coloured by the field's own rule.
+                return Weldalio.Sdk.ModuleModel.FieldColorKeyCoverter.Convert(security, field,
+                    new System.Collections.Generic.Dictionary<Weldalio.Core.Field, object> { [field] = value }, Weldalio.Sdk.ModuleModel.FieldValueColor.Default);
             }
             return DependencyProperty.UnsetValue;
         }

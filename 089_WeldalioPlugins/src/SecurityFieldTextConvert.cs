@@ -32,7 +32,9 @@ namespace Weldalio.Plugins
                 object value = values[1];
                 Weldalio.Core.Field field = values[2] as Weldalio.Core.Field;
 
-                return Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(security, field, value);
+                // The value is handed on as the one field of a row, in the field's own format.
+                return Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(security, field,
+                    new System.Collections.Generic.Dictionary<Weldalio.Core.Field, object> { [field] = value });
             }
             // Any other count of inputs returns UnsetValue.
             return DependencyProperty.UnsetValue;
