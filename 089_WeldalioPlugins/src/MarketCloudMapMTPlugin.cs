@@ -78,10 +78,10 @@ namespace Weldalio.Plugins
         private void MarketCloudMapMTPlugin_Loaded(object sender, RoutedEventArgs e)
         {
             _viewModel.IsShowAppIcon = IsShowIcon;
-            var select_area = new QuoteField(SelectAreaId, "", FieldDataType.String, TradeClass.None);
+            var select_area = new QuoteField(SelectAreaId, "", FieldDataType.String, TradeClass.Intraday);
             _viewModel.SetAreaSelectId(select_area);
             _control.SelectAreaItem(select_area);
-            var select_color = new QuoteField(SelectColorId, "", FieldDataType.String, TradeClass.None);
+            var select_color = new QuoteField(SelectColorId, "", FieldDataType.String, TradeClass.Intraday);
             _viewModel.SetColorSelectId(select_color);
             _control.SelectColorItem(select_color);
 
@@ -678,7 +678,7 @@ namespace Weldalio.Plugins
                 // the same way as on load.
                 SelectColorId = colorId;
 
-                var quoteField = new QuoteField(colorId, "", FieldDataType.String, TradeClass.None);
+                var quoteField = new QuoteField(colorId, "", FieldDataType.String, TradeClass.Intraday);
                 _viewModel.SetColorSelectId(quoteField);
                 _control.SelectColorItem(quoteField);
 
@@ -705,7 +705,7 @@ namespace Weldalio.Plugins
                 uint areaId = GetAreaIdFromField(field);
                 SelectAreaId = areaId;
 
-                var quoteField = new QuoteField(areaId, "", FieldDataType.String, TradeClass.None);
+                var quoteField = new QuoteField(areaId, "", FieldDataType.String, TradeClass.Intraday);
                 _viewModel.SetAreaSelectId(quoteField);
                 _control.SelectAreaItem(quoteField);
 
