@@ -333,7 +333,7 @@ namespace Weldalio.DataVisualization
                     {
                         // The factory-wide set is used only as the starting value when no set has
                         // been synced yet.
-                        IndexBoxControl indexBox = new IndexBoxControl(chart_Family: chart_Family, IsSyncMiniAndCandel: true) { DefaultSelectedIndicators = MiniTrendIndicator ?? ChartGroupFactory.GetIntance().MiniTrendIndicator, MainChartIndicators = GetIndicators(IndicatorType.Trend), };
+                        IndexBoxControl indexBox = new IndexBoxControl(chart_Family) { DefaultSelectedIndicators = MiniTrendIndicator ?? ChartGroupFactory.GetIntance().MiniTrendIndicator, MainChartIndicators = GetIndicators(IndicatorType.Trend), };
                         indexBox.OnSelectionChanged += indicatorSelectionChanged;
                         Popup blurryPopUp = MakeBluryPopUp(indexBox);
                         TrendBlurry = blurryPopUp;
@@ -343,7 +343,7 @@ namespace Weldalio.DataVisualization
                 case chart_family.candle:
                     if (this.CandleBlurry == null)
                     {
-                        IndexBoxControl indexBox = new IndexBoxControl(chart_Family: chart_Family, IsSyncMiniAndCandel: true) { DefaultSelectedIndicators = MiniCandleIndicator ?? ChartGroupFactory.GetIntance().MiniCandleIndicator, MainChartIndicators = GetIndicators(IndicatorType.CandleMain), MelvinexChartIndicators = GetIndicators(IndicatorType.CandleMelvinex) };
+                        IndexBoxControl indexBox = new IndexBoxControl(chart_Family) { DefaultSelectedIndicators = MiniCandleIndicator ?? ChartGroupFactory.GetIntance().MiniCandleIndicator, MainChartIndicators = GetIndicators(IndicatorType.CandleMain), MelvinexChartIndicators = GetIndicators(IndicatorType.CandleMelvinex) };
                         indexBox.OnSelectionChanged += indicatorSelectionChanged;
                         Popup blurryPopUp = MakeBluryPopUp(indexBox);
                         this.CandleBlurry = blurryPopUp;

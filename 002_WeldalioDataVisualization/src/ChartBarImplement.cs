@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;

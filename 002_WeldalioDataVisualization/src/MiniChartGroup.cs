@@ -152,10 +152,10 @@ namespace Weldalio.DataVisualization
             CurrentDateTime = (MiniChart as IChangeTrendCanldeSettable)?.GetCrossDateTime() ?? default;
             return CurrentDateTime;
         }
-        public void MoveToDate(DateTime dateTime, DateTime preDateTime, Period OriginPeriod, bool IsShowCrossLine)
+        public void MoveToDate(DateTime dateTime, DateTime preDateTime, Period OriginPeriod, bool IsShowCrossLine, double priceValue)
         {
             CurrentDateTime = dateTime;
-            (MiniChart as IChangeTrendCanldeSettable)?.MoveToDate(dateTime, preDateTime, OriginPeriod, IsShowCrossLine);
+            (MiniChart as IChangeTrendCanldeSettable)?.MoveToDate(dateTime, preDateTime, OriginPeriod, IsShowCrossLine, priceValue);
 
 
         }
@@ -177,7 +177,7 @@ namespace Weldalio.DataVisualization
         }
 
         #region 保存用户最新选择的副图指标  2023.10.31
-        private string PriewPageName { get; set; }
+        public string PriewPageName { get; set; }
 
         /// <summary>
         /// Shown: restore the choices from the saved entry for this page and ChartGuid, or else
@@ -271,10 +271,18 @@ namespace Weldalio.DataVisualization
         }
         #endregion
 
-        public void RegistryFuncCallBack(Action<DateTime> action)
+        public void RegistryFuncCallBack(Action<DateTime, double> action)
         {
             (MiniChart as IChartGroupForMultiChart)?.RegistryFuncCallBack(action);
         }
+
+        public void RegistryIndicatorCallBack(Action<Period, List<string>, object> action) => MiniChart.RegistryIndicatorCallBack(action);
+
+        public void SetIntermediateTime(Period period, DateTime intermediateDate) => MiniChart.SetIntermediateTime(period, intermediateDate);
+
+        public void SetDateRange(DateTime preDate, Period period, DateTime beginDate, DateTime endDate) => MiniChart.SetDateRange(preDate, period, beginDate, endDate);
+
+        public DateTime GetPreDatetimeInCache(DateTime CurTime) => MiniChart.GetPreDatetimeInCache(CurTime);
 
         public void AddMiniTrendIndicator(string PackKey, string PackName, bool isMain)
         {

@@ -582,7 +582,7 @@ namespace Weldalio.DataVisualization
                 // time through MoveToDate do not echo it back.
                 if (this.IsMouseOver)
                 {
-                    ActionCross?.Invoke(args.time);
+                    ActionCross?.Invoke(args.time, args.PriceValue);
                 }
 
             }
@@ -675,6 +675,8 @@ namespace Weldalio.DataVisualization
 
                 ChartBarBase?.SyncStates(MiniCandleIndicator.ToHashSet(), ChartFamily.CandleChart);
             }
+            var period = (DataContext as SimpleChartGroupViewModel).module_period;
+            ActionIndicator?.Invoke(period, period.Equals(Periods.trend) ? MiniTrendIndicator : MiniCandleIndicator, this);
             OnConfigChanged?.Invoke();
         }
 
@@ -754,9 +756,9 @@ namespace Weldalio.DataVisualization
         }
 
 
-        public void MoveToDate(DateTime dateTime, DateTime preDateTime, Period OriginPeriod, bool isShowCorssLine)
+        public void MoveToDate(DateTime dateTime, DateTime preDateTime, Period OriginPeriod, bool isShowCorssLine, double priceValue)
         {
-            (CurrentChartGroup as BaseChartGroup)?.UpdateCrossLine(dateTime, preDateTime, OriginPeriod, isShowCorssLine);
+            (CurrentChartGroup as BaseChartGroup)?.UpdateCrossLine(dateTime, preDateTime, OriginPeriod, isShowCorssLine, priceValue);
 
         }
         public void MoveToDateAndPointY(DateTime dateTime, double pointY)
@@ -810,16 +812,33 @@ namespace Weldalio.DataVisualization
             }
         }
 
-        private Action<DateTime> ActionCross { get; set; }
+        private Action<DateTime, double> ActionCross { get; set; }
+
+        private Action<Period, List<string>, object> ActionIndicator { get; set; }
 
         /// <summary>
         /// Only one callback is kept, and each call replaces the previous one.
         /// </summary>
-        public void RegistryFuncCallBack(Action<DateTime> action)
+        public void RegistryFuncCallBack(Action<DateTime, double> action)
         {
 
             ActionCross = action;
         }
+
+        /// <summary>
+        /// Told the period and the edited indicator list each time the user checks or unchecks an
+        /// indicator here; one callback is kept.
+        /// </summary>
+        public void RegistryIndicatorCallBack(Action<Period, List<string>, object> action)
+        {
+            ActionIndicator = action;
+        }
+
+        public void SetIntermediateTime(Period period, DateTime intermediateDate) => (CurrentChartGroup as BaseChartGroup)?.SetIntermediateTime(period, intermediateDate);
+
+        public void SetDateRange(DateTime preDate, Period period, DateTime beginDate, DateTime endDate) => (CurrentChartGroup as BaseChartGroup)?.SetDateRange(preDate, period, beginDate, endDate);
+
+        public DateTime GetPreDatetimeInCache(DateTime CurTime) => (CurrentChartGroup as BaseChartGroup)?.GetPreDatetimeInCache(CurTime) ?? default(DateTime);
 
     }
 }

@@ -324,7 +324,7 @@ namespace Weldalio.DataVisualization
         /// </summary>
         public override HashSet<string> GetIndicators(IndicatorType type)
         {
-            var pageName = security.GetPageNameBySecury();
+            var pageName = FutureHelper.GetPageNameBySecury(security);
             if (type == IndicatorType.Trend)
             {
                 return new HashSet<string>(IndicatorConfigManager.Instance.GetTrendIndicators(pageName));

@@ -394,6 +394,13 @@ namespace Weldalio.Sdk
         BarLeft,
         // The chart groups' name for a group on the multi-period page: its bar (an alias, last so the numbering above runs on).
         MutilPeriod = MultiPeriodMini,
+        // 002's chart-bar factory's names of the bars above (aliases).
+        Normal = Default,
+        miniView = NormalMini,
+        miniViewWithMenu = NormalMiniWithMenu,
+        MultiPeriodMiniView = MultiPeriodMini,
+        MultStockMiniView = MultiStockMini,
+        GlobalIndexChart = GlobalIndex,
     }
 
     public enum ChartPostions

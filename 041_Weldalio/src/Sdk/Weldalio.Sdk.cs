@@ -720,6 +720,11 @@ namespace Weldalio.Sdk.ModuleModel
 		BidAskUp = Default,
 		BidAskDown = C1,
 		Indeterminacy = Normal,
+		// 002's mini chart bars (Ruling 3, the held rules of those kinds): the high and latest prices against the
+		// previous close, the security name in the main text colour.
+		high = Default,
+		ComparePreClose = Default,
+		Title = C1,
 	}
 	
 	/// <summary>
