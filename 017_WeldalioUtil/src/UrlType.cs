@@ -206,5 +206,9 @@ namespace Weldalio.Util
         // The option board's analysis page (016 OptionDataBoardCtl: month, kind, money kind and the board's id in its
         // {0}-{3}); no file gives the address, so it has no entry in ReplaceUrls.
         OptionAnalysisWebPage,
+        // A futures contract's spot prices (041 CommodityDataManager: code, spot id, count and period in its {0}-{3})
+        // and the spot list of the futures kinds; no file gives the addresses, so they have no entry in ReplaceUrls.
+        CommodityDataV2,
+        CommodityDataInfoV2,
     }
 }

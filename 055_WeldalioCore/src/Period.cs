@@ -38,6 +38,26 @@ namespace Weldalio.Core
         public bool IsSecond => _periodId >= Periods.five_sec.Id() && _periodId <= Periods.thirty_sec.Id();
 
         /// <summary>
+        /// The kind of bar (the ops indicators' period encoder reads it): seconds and minutes as their ids give,
+        /// a custom id by its base (0x5000 weeks, 0x6000 months, 0x7000 years), week, month, season and year by
+        /// theirs, the other periods over a day (the day and the multi-day ids) as days, and Defalt for the rest
+        /// (trend, tick, the financial candle).
+        /// </summary>
+        public PeriodTypes PeriodType
+        {
+            get
+            {
+                if (IsSecond) return PeriodTypes.Second;
+                if (IsMinute) return PeriodTypes.Minute;
+                if (_periodId > 0x7000 || _periodId == Periods.year.Id()) return PeriodTypes.Year;
+                if (_periodId > 0x6000 || _periodId == Periods.month.Id()) return PeriodTypes.Month;
+                if (_periodId > 0x5000 || _periodId == Periods.week.Id()) return PeriodTypes.Week;
+                if (_periodId == Periods.season.Id()) return PeriodTypes.Season;
+                return IsOverDay ? PeriodTypes.Day : PeriodTypes.Defalt;
+            }
+        }
+
+        /// <summary>
         /// The id in the encoded form the quote server takes; encoded ids come back unchanged.
         /// </summary>
         public int GetRealId()

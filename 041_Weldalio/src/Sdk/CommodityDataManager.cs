@@ -177,7 +177,7 @@ namespace Weldalio.Sdk
             try
             {
                 var composedUrl = string.Format(HttpManager.GetReplaceUrl(UrlType.CommodityDataV2), code, spotId, count, periodType);
-                var stringData = await HttpHelper.HttpGetStringAsync(composedUrl, "application/x-www-form-urlencoded", 4000, WeldalioHelper.GbkEncoding, null, null, null, 1);
+                var stringData = await HttpHelper.HttpGetStringAsync(composedUrl, "application/x-www-form-urlencoded", 4000, WeldalioHelper.GbkEncoding, null, null);
                 SpotPriceListResp response = JsonParser.Instanse.DeserializeToStr<SpotPriceListResp>(stringData);
                 // Empty responses are not cached, so a later call will try the request again.
                 if (response != null && response?.data?.Count>0 && !_spotPriceMap.ContainsKey(key))
@@ -299,7 +299,7 @@ namespace Weldalio.Sdk
                 return;
             }
             // Unlike the price request, this call passes no encoding.
-            var stringData = await HttpHelper.HttpGetStringAsync(HttpManager.GetReplaceUrl(UrlType.CommodityDataInfoV2), "application/x-www-form-urlencoded", 4000, null, null, null, null, 1);
+            var stringData = await HttpHelper.HttpGetStringAsync(HttpManager.GetReplaceUrl(UrlType.CommodityDataInfoV2), "application/x-www-form-urlencoded", 4000, null, null, null);
             if (!string.IsNullOrEmpty(stringData) && CloudStorageUtil.IsValidJson(stringData))
             {
                 // 在这里解析 JSON 数据

@@ -32,7 +32,7 @@ namespace Weldalio.Sdk.OpsIndicators
             { Weldalio.Core.PeriodTypes.Day, PeriodType.Day },
             { Weldalio.Core.PeriodTypes.Week, PeriodType.Week },
             { Weldalio.Core.PeriodTypes.Month, PeriodType.Month },
-            { Weldalio.Core.PeriodTypes.Quarter, PeriodType.Quarter },
+            { Weldalio.Core.PeriodTypes.Season, PeriodType.Quarter },
             { Weldalio.Core.PeriodTypes.Year, PeriodType.Year }
         };
 
