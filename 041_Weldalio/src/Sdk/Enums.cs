@@ -749,6 +749,8 @@ namespace Weldalio.Sdk
         // 108's paint grid's boards (Ruling 3: next free).
         board_type_percentageoften, board_type_plate_rise_descent_rate, board_type_industry, board_type_grade, board_type_choose_stock_input_high, board_type_black_lev, board_type_ceiling_down,
         board_type_ceiling_up, board_type_ceiling_down2, board_type_rise_down2, board_type_compactness, board_type_diy_arbitrage, board_type_SR_IO_contract,
+        // The simulated-trading board (the paint grid's jump to the quotation page; Ruling 3: next free).
+        PointareaQQ,
         None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,

@@ -56,5 +56,25 @@ namespace Weldalio.Sdk
         public int TotalCount { get => total_count; set => total_count = value; }
 
         public Dictionary<string, object> ExtraParams { get => extra_params; set => extra_params = value; }
+
+        public int Index { get => index; set => index = value; }
+
+        public SortOrder CurrentOrder { get => order; set => order = value; }
+
+        public Weldalio.Core.Field SortId { get => sort_id; set => sort_id = value; }
+
+        public Weldalio.Core.Security LinkSecurity { get => link_security; set => link_security = value; }
+
+        public object Source { get => source; set => source = value; }
+
+        /// <summary>
+        /// The grid's own order (its default sort and its list before sorting), which the paint grid's jump to
+        /// the quotation page hands on with the list.
+        /// </summary>
+        public Weldalio.Core.Field defaultSortField;
+
+        public SortOrder defaultSortOrder = SortOrder.Descending;
+
+        public List<Weldalio.Core.Security> defaultLocalSecurities;
     }
 }

@@ -481,6 +481,12 @@ namespace Weldalio.Sdk
 		board_type_compactness = 221,
 		board_type_diy_arbitrage = 222,
 		board_type_SR_IO_contract = 223,
+
+		/// <summary>
+		/// The simulated-trading (QQ) board, whose sorted list may hold other securities than the grid's (the
+		/// paint grid's jump to the quotation page; Ruling 3: the next free number).
+		/// </summary>
+		PointareaQQ = 224,
 		}
 }
 

@@ -3,7 +3,7 @@ namespace Weldalio.Sdk.FuturePro
 {
 
 	/// <summary>
-	/// Description attributes hold display text; the values are 0 to 3 in declaration order.
+	/// Description attributes hold display text; the values are 0 upwards in declaration order.
 	/// </summary>
 	public enum WatchListType
 	{
@@ -13,6 +13,12 @@ namespace Weldalio.Sdk.FuturePro
 		StockWatchList,
 		[Description("全部自选")]
 		BothWatchList,
-		Custom
+		Custom,
+		// The self-stock lists the paint grid's jump to the quotation page tells apart (the positions, the
+		// current list, my own list, the newer list; Ruling 3: the next free numbers).
+		Position,
+		Current,
+		Self,
+		VS3,
 	}
 }

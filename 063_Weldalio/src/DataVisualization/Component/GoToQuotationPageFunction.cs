@@ -14,6 +14,7 @@ using System.Threading.Tasks;
 using Weldalio.Util;
 using System.Windows;
 using Weldalio.Sdk.FuturePro;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -183,18 +184,18 @@ namespace Weldalio.DataVisualization.Component
             {
                 await GoToQuotationPageFromIndustry();
             }
-            else if (Weldalio.Core.BlockExtension.isMarketBlock(this._gridBlock)|| Weldalio.Sdk.BlockExtension.isBlockStockId(this._gridBlock))
+            else if (Weldalio.Core.BlockExtension.isMarketBlock(this._gridBlock)|| this._gridBlock.isBlockStockId)
             {
                 // Start and count of 0 are passed for the whole sorted list, not one page of it.
                 SortArgs gridSortArgs = new SortArgs(0,0,DataProvider.SortOrderType,DataProvider.SortField) ;
-                SortedSecurityReply gridcollectionV2 = await BlockSecurityRequestManager.GetSortSecuritiesByBlockid(_gridBlock, gridSortArgs);
+                SortedSecurityReply gridcollectionV2 = await BlockSecurityRequestManager.GetSortSecuritiesByBlockid(_gridBlock, gridSortArgs, (SecurityGrid as ISecuritySettable)?.Security);
                 await HandleGotoSecurityListAsync(gridcollectionV2.securities, _gridBlock);
             }
             else if (this._gridBlock == Blocks.foreign_futures)
             {
                 try
                 {
-                    var gridcollectionV2 = await BlockSecurityRequestManager.GetSortSecuritiesByBlockid(Blocks.foreign_futures);
+                    var gridcollectionV2 = await BlockSecurityRequestManager.GetSortSecuritiesByBlockid(Blocks.foreign_futures, new SortArgs(0, 0, SortOrder.Descending, QuoteFields.zero), null);
                     GotoQuoationPageFromSortSecurities(this._gridBlock, gridcollectionV2.securities);
                 }
                 catch (Exception e)
@@ -213,7 +214,7 @@ namespace Weldalio.DataVisualization.Component
         {
             if (block.IsBad) return;
             SortArgs gridSortArgs = new SortArgs(0, 0, DataProvider.SortOrderType, DataProvider.SortField);
-            SortedSecurityReply gridcollectionV2 = await BlockSecurityRequestManager.GetSortSecuritiesByBlockid(_gridBlock, gridSortArgs);
+            SortedSecurityReply gridcollectionV2 = await BlockSecurityRequestManager.GetSortSecuritiesByBlockid(_gridBlock, gridSortArgs, (SecurityGrid as ISecuritySettable)?.Security);
             // On timeout only a warning is logged and no navigation happens.
             if (gridcollectionV2.isTimeOut)
             {
@@ -320,7 +321,7 @@ namespace Weldalio.DataVisualization.Component
 
         async Task GoToQuotationPageFromIndustry()
         {
-            Security securitySelected = (SecurityGrid as ISecuritySettable).security;
+            Security securitySelected = (SecurityGrid as ISecuritySettable).Security;
 
             // Without a selected security or a valid sort field, related securities cannot be
             // requested, so displayed rows are used when there are any.
@@ -367,16 +368,16 @@ namespace Weldalio.DataVisualization.Component
 
             // When an industry block belongs to an index security, the block is titled with that
             // security's name, fetched live; if the lookup throws, a fixed title is used instead.
-            if (block == Blocks.industry_type && SecurityGrid is ISecuritySettable gridSecuritySettable && gridSecuritySettable.security.Market.Equals(Markets.JalsavanIndex))
+            if (block == Blocks.industry_type && SecurityGrid is ISecuritySettable gridSecuritySettable && gridSecuritySettable.Security.Market.Equals(Markets.JalsavanIndex))
             {
-                var securities = new List<Security>() { gridSecuritySettable.security };
+                var securities = new List<Security>() { gridSecuritySettable.Security };
                 var fields = new List<QuoteField> { QuoteFields.security_name };
                 var dataCollection = await DataCenterWrap.RequestRealtimeV2(securities, fields);
                 RealtimeReplyData gridCollection = new RealtimeReplyData(dataCollection);
                 try
                 {
                     dataCollection.Reset();
-                    string name = gridCollection.data[gridSecuritySettable.security][QuoteFields.security_name].ValueAsString();
+                    string name = gridCollection.data[gridSecuritySettable.Security][QuoteFields.security_name].ValueAsString();
                     HandleGoToQuotationPage(new Block(block.id, name), data);
                 }
                 catch (Exception e)
@@ -435,7 +436,7 @@ namespace Weldalio.DataVisualization.Component
                     {
                         // For industry blocks, the security the grid is bound to is linked instead
                         // of the clicked row.
-                        e.LinkSecurity = (SecurityGrid as ISecuritySettable).security;
+                        e.LinkSecurity = (SecurityGrid as ISecuritySettable).Security;
                     }
                     e.FromType = WhereFromType.GridPage;
                     e.Source = this;

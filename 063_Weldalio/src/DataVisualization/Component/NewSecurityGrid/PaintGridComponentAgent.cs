@@ -39,7 +39,9 @@ namespace Weldalio.DataVisualization.Component
             functions ??= new List<IPaintGridFunction>();
             foreach (PaintGridComponentType type in componentTypes ?? new HashSet<PaintGridComponentType>())
             {
-                IPaintGridFunction function = CreateFunction(type);
+                GridComponentBaseParams parameters = null;
+                componentParams?.TryGetValue(type, out parameters);
+                IPaintGridFunction function = CreateFunction(type, parameters);
                 if (function != null && !functions.Any(it => it.ComponentType == function.ComponentType))
                 {
                     functions.Add(function);
@@ -47,7 +49,7 @@ namespace Weldalio.DataVisualization.Component
             }
         }
 
-        private static IPaintGridFunction CreateFunction(PaintGridComponentType type)
+        private static IPaintGridFunction CreateFunction(PaintGridComponentType type, GridComponentBaseParams parameters)
         {
             switch (type)
             {
@@ -63,6 +65,8 @@ namespace Weldalio.DataVisualization.Component
                     return new LocateSecurityFunction();
                 case PaintGridComponentType.ColumnSort:
                     return new ColumnSortFunction();
+                case PaintGridComponentType.GoToQuotationPage:
+                    return new GoToQuotationPageFunction(parameters as GoToQuatationPageParam);
                 default:
                     return null;
             }
