@@ -334,6 +334,8 @@ namespace Weldalio.Sdk
         Hidden = none,
         // Battlefield's bid/ask board's name for a click on its detail button (Ruling 3: a click).
         ClickButton = click,
+        // 108's finance page's name for a click on its buttons (Ruling 3: a click).
+        NormalUserInput = click,
     }
 
     public enum ChartGroupBarTypes

@@ -21,6 +21,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Sdk.Apm;
+using Weldalio.DataModel.Business;
 
 /// <summary>
 /// Panel for one security. It shows the latest report's figures in a board that can be swapped for
@@ -46,7 +47,9 @@ public class FinancePageWidget : Widget, ISecuritySettable, IWeekEventLanguage
         {
             Weldalio.Sdk.WeldalioBratenor.Current.SendActionInPage(24914, BratenorInputDevice.Mouse, BratenorUserInput.NormalUserInput, BratenorBurying.Burying, "财务", "盘口");
         };
-        TextBlock Interpretationblock = new TextBlock() { Margin = new Thickness(4,2,0,2) }.set_ui_text("FinancePage.Interpretation").SetFontSizeKey(FontKeys.Normal);
+        TextBlock Interpretationblock = new TextBlock() { Margin = new Thickness(4,2,0,2) };
+        Interpretationblock.set_ui_text("FinancePage.Interpretation");
+        Interpretationblock.SetFontSizeKey(FontKeys.Normal);
         var scroll_inter = new ScrollViewerNonSpace() { HorizontalScrollBarVisibility = ScrollBarVisibility.Disabled, VerticalScrollBarVisibility = ScrollBarVisibility.Auto,MaxHeight= 168 };
         scroll_inter.Content = showWordsPanel;
         var interpretation = new StackPanel()
@@ -64,7 +67,9 @@ public class FinancePageWidget : Widget, ISecuritySettable, IWeekEventLanguage
         iconButton.VerticalAlignment = VerticalAlignment.Center;
         var DownloadButton = new WeldalioIcon("DrawingGroup.FinancialDownload") { VerticalAlignment = VerticalAlignment.Center };
         DownloadButton.PreviewMouseLeftButtonDown += DownloadButton_PreviewMouseLeftButtonDown;
-        var title = new TextBlock() { Margin = new Thickness(4, 2, 0, 2) }.set_ui_text("FinancePage.Data").SetFontSizeKey(FontKeys.Normal);
+        var title = new TextBlock() { Margin = new Thickness(4, 2, 0, 2) };
+        title.set_ui_text("FinancePage.Data");
+        title.SetFontSizeKey(FontKeys.Normal);
         head.AddChild(title, Dock.Left);
         head.AddChild(iconButton, Dock.Right);
         head.AddChild(DownloadButton, Dock.Right);
@@ -200,24 +205,14 @@ public class FinancePageWidget : Widget, ISecuritySettable, IWeekEventLanguage
         }
     }
 
-    private async void on_show_web_dialog(string content, string url)
+    private void on_show_web_dialog(string content, string url)
     {
-        var web_window = new WeldalioWindow
-        (
-            Weldalio.Sdk.ModuleModel.WindowType.Normal,
-            new System.Windows.Controls.DockPanel() { LastChildFill = true },
-            MessengerPane.CurrentPane,
-            new SizeToContent(),
-            window_owner: MainWindow.Current
-        );
+        var web_window = new WeldalioWindow { Owner = Application.Current.MainWindow };
 
         // The field holds only the most recently opened browser. Each dialog's Closed handler
         // disposes its browser through this field.
-        cefWinform = new CefWinformBrowser(web_window);
-
-        // The response string is awaited before the window gets any content. The result is not
-        // used further here.
-        var html = await cefWinform.GetResponseString(url);
+        cefWinform = new CefWinformBrowser();
+        cefWinform.Url = url;
 
         web_window.Loaded += (sender2, e2) =>
         {
@@ -233,6 +228,15 @@ public class FinancePageWidget : Widget, ISecuritySettable, IWeekEventLanguage
         };
 
         web_window.Child.AddChild(cefWinform, Dock.Left);
+        web_window.Show();
+    }
+
+    /// <summary>The finance chart: the data-analysis widget showing the finance data (the charts get the security from the caller).</summary>
+    private Widget CreateChartWidget()
+    {
+        var widget = ModuleHost.CreateWidget(WidgetKeys.DataAnalysis);
+        ((IDataAnalysisConfigurable)widget).DataAnalysisTypes = new[] { DataAnalysis.FinanceData };
+        return widget;
     }
 
     public Action<string> ChangePaneTitle { get; set; }
@@ -290,7 +294,7 @@ public class FinancePageWidget : Widget, ISecuritySettable, IWeekEventLanguage
         // Stopping clears the verdicts and scrolls every inner scroll viewer back to the top, so a
         // new security starts from a clean view.
         showWordsPanel.Children.Clear();
-        this.find_logic_children<ScrollViewerNonSpace>().ToList().ForEach(it => it.ScrollToHome());
+        Helpers.find_logic_children<ScrollViewerNonSpace>(this).ToList().ForEach(it => it.ScrollToHome());
     }
 
     /// <summary>
@@ -383,7 +387,7 @@ public class FinancePageWidget : Widget, ISecuritySettable, IWeekEventLanguage
                         // decimals.
                         if (info_index is 12 or 14 or 16 || info_index > 8)
                         {
-                            finance_textBlock.Text = FieldTextConverter.Volume(value_double);
+                            finance_textBlock.Text = FieldTextConverter.get_volume(value_double, 1U);
                             continue;
                         }
 
