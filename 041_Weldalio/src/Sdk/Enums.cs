@@ -166,6 +166,11 @@ namespace Weldalio.Sdk
         // Battlefield's bid/ask board's records of a click on its detail button and its right-click menu items (Ruling 3: the action of a click).
         Buried = action,
         ElementID = action,
+
+        // 070's super-funds window's records of a click on its distribution, reset, time-filter and share buttons (Ruling 3: the action of a click).
+        CashFlowButton = action,
+        onlyEventTrack = action,
+        Statistics = action,
     }
 
     public enum BratenorInputDevice
@@ -237,6 +242,9 @@ namespace Weldalio.Sdk
         // Battlefield's bid/ask board's names for a left and a right mouse click (Ruling 3: the mouse).
         LeftClick = mouse,
         MouseR = mouse,
+
+        // 070's super-funds window's name for the mouse of its share button (Ruling 3).
+        MousePad = mouse,
     }
 
     public enum BratenorUserInput
@@ -336,6 +344,10 @@ namespace Weldalio.Sdk
         ClickButton = click,
         // 108's finance page's name for a click on its buttons (Ruling 3: a click).
         NormalUserInput = click,
+
+        // 070's super-funds window's names for a click on its buttons (Ruling 3).
+        operate = click,
+        MouseLeft = click,
     }
 
     public enum ChartGroupBarTypes
@@ -768,6 +780,8 @@ namespace Weldalio.Sdk
         None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,
+        // The column-sort function's name for the option watch board (the same board).
+        board_type_option_assist = OptionWatch,
     }
 
     public enum HandlingThread
