@@ -342,6 +342,8 @@ namespace Weldalio.Sdk
         Hidden = none,
         // Battlefield's bid/ask board's name for a click on its detail button (Ruling 3: a click).
         ClickButton = click,
+        // 108's finance page's name for a click on its buttons (Ruling 3: a click).
+        NormalUserInput = click,
 
         // 070's super-funds window's names for a click on its buttons (Ruling 3).
         operate = click,
