@@ -406,6 +406,9 @@ namespace Weldalio.Sdk
 		/// </summary>
 		OptionWatch = 185,
 
+		/// <summary>The option watch board's board under the name the column-sort function reads.</summary>
+		board_type_option_assist = OptionWatch,
+
 		/// <summary>
 		/// The achievement-expected-increase pool's board (049; the next free number).
 		/// </summary>
@@ -478,6 +481,12 @@ namespace Weldalio.Sdk
 		board_type_compactness = 221,
 		board_type_diy_arbitrage = 222,
 		board_type_SR_IO_contract = 223,
+
+		/// <summary>
+		/// The simulated-trading (QQ) board, whose sorted list may hold other securities than the grid's (the
+		/// paint grid's jump to the quotation page; Ruling 3: the next free number).
+		/// </summary>
+		PointareaQQ = 224,
 		}
 }
 
@@ -706,6 +715,22 @@ namespace Weldalio.Sdk.ModuleModel
 		F2 = Header,
 		F3 = C1,
 		F7 = CompareBaseValue,
+		// Battlefield's bid/ask board (Ruling 3, as 079's built board colours the same columns): its prices against the
+		// previous close, its counts in the main text colour, its differences by sign; its commission brief in the third
+		// text colour; its side briefs' average price against the previous close and total count in the main text colour;
+		// its blank fifth-level tip in the plain colour.
+		FlashBackground = Default,
+		Foreground = C1,
+		Bid = CompareBaseValue,
+		TertiaryFontColor = C3,
+		BidAskUp = Default,
+		BidAskDown = C1,
+		Indeterminacy = Normal,
+		// 002's mini chart bars (Ruling 3, the held rules of those kinds): the high and latest prices against the
+		// previous close, the security name in the main text colour.
+		high = Default,
+		ComparePreClose = Default,
+		Title = C1,
 	}
 	
 	/// <summary>
@@ -1012,5 +1037,13 @@ namespace Weldalio.Sdk.ModuleModel
 		StopBrand = Stop,
 		// 075's brief board: its financial report's period (a year and month; Ruling 3: the next free number).
 		SecurityTimeMonth = 165,
+		// Battlefield's bid/ask board (Ruling 3, as 079's built board formats the same columns): its prices, its counts
+		// and differences; its side briefs' average price and total count; its commission brief's second column (the
+		// commission difference, a lot count, as 079's bid_ask_board).
+		Final = Price,
+		FinalBold = Volume,
+		MillionVolume = Price,
+		MillionPcsStd = Volume,
+		春节彩蛋 = Volume,
 	}
 }
