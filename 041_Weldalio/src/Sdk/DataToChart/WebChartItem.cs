@@ -66,3 +66,62 @@ namespace Weldalio.Sdk.DataToChart
         public string Code { get; set; }
     }
 }
+
+namespace Weldalio.Sdk.DataToChart
+{
+    /// <summary>
+    /// The data the grid sends a chart page (108's RequestChartData): the fields (IDList) and one row of values per
+    /// security (DataList). Names in the snake case of the request's own (Ruling 3).
+    /// </summary>
+    public class ChartDataModel
+    {
+        [JsonPropertyName("id_list")]
+        public List<IDInfo> IDList { get; set; }
+
+        [JsonPropertyName("data_list")]
+        public List<ChartRealData> DataList { get; set; }
+    }
+
+    /// <summary>One field of the chart data: its real id, how many past values it has and their time axis.</summary>
+    public class IDInfo
+    {
+        [JsonPropertyName("id")]
+        public string ID { get; set; }
+
+        [JsonPropertyName("history_num")]
+        public int HistoryNum { get; set; }
+
+        [JsonPropertyName("value_type")]
+        public string ValueType { get; set; }
+
+        [JsonPropertyName("time_range")]
+        public List<string> TimeRange { get; set; }
+    }
+
+    /// <summary>One security's row of the chart data: the values of the IDList's fields in order, as text.</summary>
+    public class ChartRealData
+    {
+        [JsonPropertyName("market")]
+        public string Market { get; set; }
+
+        [JsonPropertyName("code")]
+        public string Code { get; set; }
+
+        [JsonPropertyName("name")]
+        public string Name { get; set; }
+
+        /// <summary>Shares per hand of the security.</summary>
+        [JsonPropertyName("vol_unit")]
+        public int VolUnit { get; set; }
+
+        [JsonPropertyName("data")]
+        public List<string> Data { get; set; }
+    }
+
+    /// <summary>The index service's reply to a history request: its "data" holds the series by security.</summary>
+    public class ResponseIndexModel
+    {
+        [JsonPropertyName("data")]
+        public ResponseIntervalData Data { get; set; }
+    }
+}
