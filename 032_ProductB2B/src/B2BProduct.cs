@@ -147,6 +147,11 @@ namespace Product.B2B
             var shell = new DockPanel();
             DockPanel.SetDock(TitleBar, Dock.Top);
             shell.Children.Add(TitleBar);
+            // The edition's status bar (index quotes, ads, server pings) under the pages, at the height Voyager's
+            // main widget gives its own.
+            var status_bar = new StatusBarWidget { Height = 26 };
+            DockPanel.SetDock(status_bar, Dock.Bottom);
+            shell.Children.Add(status_bar);
             shell.Children.Add(MainWidget);
             var main_window = new WeldalioWindow(true)
             {

@@ -183,7 +183,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 HideRightWebLayer();
                 return;
             }
-            if (args.Operation != OpenQuotePageRightEventArgs.Action.Show)
+            if (args.Operation != OpenQuotePageRightEventArgs.Action.Open)
                 return;
 
             // Toggle：强制刷新时，忽略“相同ID直接关闭”的优化
@@ -297,10 +297,10 @@ namespace Weldalio.NanoApps.LegacyPages
             right_top.ChildCell_1.SetContent(MakeWordCloudImageWidget());
             right_top.ChildCell_1.MouseEnter += delegate (object sender, MouseEventArgs e)
             {
-                WeldalioBratenor.Current.SendActionNew(25165u, WeldalioBratenor.NoneKey, new BratenorMouseInput {
-                    Left_value = BratenorUserInput.MouseOver,
-                    Roll_value = BratenorUserInput.MouseNone,
-                    Right_value = BratenorUserInput.MouseNone
+                WeldalioBratenor.Current.SendActionNew(25165, WeldalioBratenor.NoneKey, new BratenorMouseInput {
+                    Left_value = BratenorUserInput.Hover,
+                    Roll_value = BratenorUserInput.Hidden,
+                    Right_value = BratenorUserInput.Hidden
                 }, new string[] { "个股", "盘口", "概念词云" });
                
             };
@@ -328,7 +328,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 // The key here has a double slash while other keys have one. Reads go through
                 // GetLayoutValue, so the key is left as it is.
                 personal_center.instance.SetLayoutValue("layout_set/layout_btn_state//" + page_name + "/level1_right_bar_expand", "true", "right_layout");
-                WeldalioBratenor.Current.SendActionNew(24945u, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, new string[]
+                WeldalioBratenor.Current.SendActionNew(24945, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, new string[]
                 {
                         "个股",
                         "盘口",
@@ -336,14 +336,14 @@ namespace Weldalio.NanoApps.LegacyPages
                 });
             };
 
-            right_container.InnerTab.RightSettingContent = diy_layout_icom;
+            right_container.AddRightControl(diy_layout_icom);
 
             editPage.SwitchEvent += () =>
             {
                 SetSingleRightBar();
                 SetSingleRightBarWidth();
                 personal_center.instance.SetLayoutValue("layout_set/layout_btn_state//" + page_name + "/level1_right_bar_expand", "false", "right_layout");
-                WeldalioBratenor.Current.SendActionNew(24945u, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, new string[]
+                WeldalioBratenor.Current.SendActionNew(24945, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, new string[]
                 {
                         "个股",
                         "盘口",
@@ -411,7 +411,7 @@ namespace Weldalio.NanoApps.LegacyPages
             // Removed then added, so repeated clicks do not stack Loaded handlers on the shared
             // window.
             window.Loaded -= set_belongs_header; window.Loaded += set_belongs_header;
-            WeldalioBratenor.Current.SendActionNew(25165u, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, new string[] { "个股", "盘口", "概念词云" });
+            WeldalioBratenor.Current.SendActionNew(25165, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, new string[] { "个股", "盘口", "概念词云" });
         }
         private async void set_belongs_header(bool isexpose)
         {
@@ -509,12 +509,11 @@ namespace Weldalio.NanoApps.LegacyPages
             plugin_context["Tab"] = tab;
 
             var isHide = true;
-            // bottom_button.Tag is assumed to be a FrameworkElement. A null Tag throws here.
-            if ((bottom_button.Tag as System.Windows.FrameworkElement).Name == "LeftPanel")
+            if (BottomContainer.IsCollapsed)
             {
                 plugin_context["status"] = $"已折叠";
             }
-            else if ((bottom_button.Tag as System.Windows.FrameworkElement).Name == "RightPanel")
+            else
             {
                 plugin_context["status"] = $"已展开";
                 isHide = false;
@@ -525,7 +524,7 @@ namespace Weldalio.NanoApps.LegacyPages
             {
                 // Only research report data is reported, and only when the bar is expanded and
                 // that tab is selected.
-                if (info_YanBao.IsSelected && info_YanBao.Content is ResearchReportWidget widget)
+                if (info_YanBao.IsSelected && info_YanBao.Content is IClawContext widget)
                 {
                     plugin_context["SelectTabItemData"] = widget.GetPluginContext();
                 }
@@ -610,7 +609,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 string filePath = Constants.CoreServerCachePath + "\\Scheme\\Platform\\" + strategy.ID;
                 if (!System.IO.File.Exists(filePath))
                 {
-                    System.IO.File.WriteAllText(filePath, strategy.Content);
+                    System.IO.File.WriteAllText(filePath, strategy.ScriptSourceCode);
                 }
 
             };
@@ -1326,6 +1325,37 @@ namespace Weldalio.NanoApps.LegacyPages
                 middle_right_layouter.ColumnDefinitions.Last().Width = new GridLength(width);
             }
         }
+        /// <summary>
+        /// The right editor layer (the Pine Script editor's browser under the resizing overlay), laid over the right
+        /// column and slid in and out by ShowRightWebLayer/HideRightWebLayer through its transform; hidden until opened.
+        /// </summary>
+        private void InitializeRightWebLayer()
+        {
+            _rightWebBrowser = new CefWinformBrowser { Visibility = Visibility.Collapsed };
+            InitializeResizingOverlay();
+            _rightWebTransform = new TranslateTransform();
+            _rightWebLayer = new Border
+            {
+                Child = new Grid { Children = { _rightWebBrowser, _resizingOverlay } },
+                RenderTransform = _rightWebTransform,
+                HorizontalAlignment = HorizontalAlignment.Right,
+                Visibility = Visibility.Collapsed,
+            };
+            _rightContentContainer.Children.Add(_rightWebLayer);
+            SetupSplitterOverlayEvents();
+        }
+
+        /// <summary>
+        /// The strategy tools ask for the bottom strategy backtest tab: it is selected where this security shows it.
+        /// </summary>
+        private void SwitchBottomTabCommand_command_binding_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            if (StrategyTag?.Visibility == Visibility.Visible)
+            {
+                StrategyTag.IsSelected = true;
+            }
+        }
+
         #region 拖拽事件 
         private void SetupSplitterOverlayEvents()
         {

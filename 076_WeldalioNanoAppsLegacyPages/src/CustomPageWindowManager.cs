@@ -10,12 +10,11 @@ using System.Windows.Media;
 using WrapPanel = System.Windows.Controls.WrapPanel;
 using System.IO;
 using System.Text.Json;
-using Weldalio.Api.QuoteBase.InfoDatas;
 using Weldalio.Sdk.Common;
 using Weldalio.Sdk.Util;
 using Weldalio.UI.Controls;
+using Weldalio.Widgets;
 using CefSharp.DevTools.Network;
-using static Weldalio.Api.Miscellanea.SDK.StockKLApi;
 using Weldalio.Plugin.Interface;
 
 namespace Weldalio.NanoApps.LegacyPages
@@ -329,15 +328,15 @@ namespace Weldalio.NanoApps.LegacyPages
             // that order.
             window.PreviewTextInput += (sender, e) =>
             {
-                WeldalioWindow? mainWindow = null;
+                WeldalioFullWindow? mainWindow = null;
                 FrameworkElement? popupChild = null;
 
-                Weldalio.Sdk.WeldalioWindowExtension.TryHandleKeyboardElfTextInput(
+                Weldalio.UI.Controls.WeldalioWindowExtension.TryHandleKeyboardElfTextInput(
                     window,
                     e,
                     () =>
                     {
-                        mainWindow = Application.Current.MainWindow as WeldalioWindow;
+                        mainWindow = Application.Current.MainWindow as WeldalioFullWindow;
                         popupChild = mainWindow?.keyboard_elf_popup?.Child as FrameworkElement;
                         return popupChild != null;
                     },
@@ -349,7 +348,7 @@ namespace Weldalio.NanoApps.LegacyPages
                         // of the main window finish first.
                         mainWindow.Dispatcher.BeginInvoke(() =>
                         {
-                            Weldalio.Sdk.WeldalioWindowExtension.PopupKeyboardElf(mainWindow);
+                            Weldalio.UI.Controls.WeldalioWindowExtension.PopupKeyboardElf(mainWindow);
                             // The text box exists only after the popup opens, so the typed text is
                             // added in a second, later dispatcher pass.
                             mainWindow.Dispatcher.BeginInvoke(() =>

@@ -65,7 +65,13 @@ namespace Weldalio.NanoApps.LegacyPages
         private readonly HandicapWidthGuard _handicapGuard;
         private FuturesLayout Left_HeadLayouter_part;
         private FuturesLayout Right_HeadLayouter_part;
-        private Level2ChinaMarketCustomEditPage _level2ChinaMarketCustomEditPage;
+        private Level2ChinaMarketCustomEditPage _editPage;
+
+        /// <summary>
+        /// The multi-column edit page of the right column, made when first asked for; an edition gives its own
+        /// (the B2B's adds its trade switch).
+        /// </summary>
+        protected virtual Level2ChinaMarketCustomEditPage _level2ChinaMarketCustomEditPage => _editPage ?? (_editPage = new Level2ChinaMarketCustomEditPage());
 
         #region 右侧 WebLayer
         private Grid _rightContentContainer;
@@ -793,7 +799,6 @@ namespace Weldalio.NanoApps.LegacyPages
             this.BottomContainer.AddRightControl(btn_lgt);
 
             // 创建并添加自定义编辑插件到右侧列
-            _level2ChinaMarketCustomEditPage = new Level2ChinaMarketCustomEditPage();
             this.RightLayouterChild1.Children.Add(_level2ChinaMarketCustomEditPage);
 
 

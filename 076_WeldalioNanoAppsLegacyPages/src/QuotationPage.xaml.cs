@@ -547,6 +547,12 @@ namespace Weldalio.NanoApps.LegacyPages
         bool IsFirstGotoPage = true;
         KeyboardElfResultCastArgs pre_args = new KeyboardElfResultCastArgs();  //快捷切换入口的argv
 
+        /// <summary>
+        /// Where the page's casts also go and whose security stands in for a cast that names none: the sub-page
+        /// shown (the page has no list of its own; the main window's left side bar hears the casts by command).
+        /// </summary>
+        private ISecurityCastable default_castor => SubPage;
+
         public TimeRecord Record { get; set; }
 
         #region Field

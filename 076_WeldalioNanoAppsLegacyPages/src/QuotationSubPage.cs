@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
@@ -18,7 +19,7 @@ namespace Weldalio.NanoApps.LegacyPages
     /// Each page lays these out itself from MakeRootLayouter. The page's security goes to every
     /// widget of the page that is in the layout's link group.
     /// </summary>
-    public class QuotationSubPage : Border
+    public class QuotationSubPage : Border, ISecurityCastable
     {
         /// <summary>
         /// The layout key of the page (a QuotationLayoutKeys value); the saved panel states and the
@@ -271,6 +272,34 @@ namespace Weldalio.NanoApps.LegacyPages
             SaveButtonState(BottomButtonKey, false);
             return true;
         }
+
+        /// <summary>
+        /// The quotation page folded or opened the bottom containers of its pages: the page keeps its bottom
+        /// container's state as its own, so it opens again as it was left.
+        /// </summary>
+        public void ChangedBottomBtnStatus()
+        {
+            if (BottomContainer != null)
+                SaveButtonState(BottomButtonKey, BottomContainer.IsCollapsed);
+        }
+
+        /// <summary>
+        /// The keys the quotation page leaves go on to the page's chart grid (its own shortcut keys) while the
+        /// keyboard focus is outside it (the chart grid hears them itself when it holds the focus).
+        /// </summary>
+        public virtual void HandlePreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            var chart = ChartGridModule;
+            if (chart == null || e.Handled || chart.IsKeyboardFocusWithin || e.InputSource == null)
+                return;
+            var forwarded = new KeyEventArgs(e.KeyboardDevice, e.InputSource, e.Timestamp, e.Key) { RoutedEvent = Keyboard.PreviewKeyDownEvent };
+            chart.RaiseEvent(forwarded);
+            e.Handled = forwarded.Handled;
+        }
+
+        Security ISecurityCastable.Security => security;
+
+        void ISecurityCastable.cast_security(Security security) => this.security = security;
 
         /// <summary>
         /// Takes a security cast to the page: the chart steps through the list it was picked from,

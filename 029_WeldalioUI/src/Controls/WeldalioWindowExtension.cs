@@ -1,4 +1,8 @@
+using System;
+using System.Linq;
 using System.Windows;
+using System.Windows.Controls.Primitives;
+using System.Windows.Input;
 
 namespace Weldalio.UI.Controls
 {
@@ -37,6 +41,21 @@ namespace Weldalio.UI.Controls
                 return;
             full_window.keyboard_elf_popup.IsOpen = true;
             Weldalio.Sdk.ConsoleCommands.keyboard_elf_popup.command.Execute(null, full_window);
+        }
+
+        /// <summary>
+        /// Text typed in a floating window that starts a code search (letters and digits, while no input box of the
+        /// window has the focus) goes to the main window's keyboard elf: find_elf tells whether that elf is there;
+        /// if so the input is taken and show_elf opens it with the text. Returns whether the text was taken.
+        /// </summary>
+        public static bool TryHandleKeyboardElfTextInput(Window window, TextCompositionEventArgs e, Func<bool> find_elf, Action<string> show_elf)
+        {
+            if (e.Handled || string.IsNullOrEmpty(e.Text) || !e.Text.All(char.IsLetterOrDigit)
+                || FocusManager.GetFocusedElement(window) is TextBoxBase || !find_elf())
+                return false;
+            e.Handled = true;
+            show_elf(e.Text);
+            return true;
         }
     }
 }

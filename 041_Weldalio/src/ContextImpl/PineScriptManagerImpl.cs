@@ -87,6 +87,14 @@ namespace Weldalio.ContextImpl
             return WeldalioSystemScripts.FirstOrDefault(e => e.Type == "PineScript");
         }
 
+        /// <summary>
+        /// The script open in the strategy editor (CurrentStrategyContext), else the default script.
+        /// </summary>
+        public IPineScript GetCurrentPineScript()
+        {
+            return GetScriptByID(CurrentStrategyContext.CurrentStrategyId) ?? GetDefaultScript();
+        }
+
         public IPineScript GetScriptByName(string packName)
         {
             var userScript = WeldalioUserScripts.FirstOrDefault(item => item.Name == packName) as IPineScript;

@@ -44,6 +44,11 @@ namespace Weldalio.Sdk
         /// </summary>
         public object source;
 
+        /// <summary>
+        /// Whether the quotation page was shown when it took the cast.
+        /// </summary>
+        public bool isVisible;
+
         // The same fields under the names the newer callers give them.
         public Weldalio.Core.Security NewSecurity { get => new_security; set => new_security = value; }
 

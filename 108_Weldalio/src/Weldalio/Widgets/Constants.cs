@@ -10,5 +10,10 @@ namespace Weldalio.Widgets
         /// </summary>
         public static double LabelFontSize = Theme.Fonts.Smaller;
         public const int local_time_zone = -28800;
+        /// <summary>
+        /// The local strategy server's cache folder beside the program, where the A-share page's strategy backtest
+        /// tab leaves the current script (Scheme\Platform\id) before it opens.
+        /// </summary>
+        public static string CoreServerCachePath => System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Cache");
     }
 }
