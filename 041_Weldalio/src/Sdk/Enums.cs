@@ -756,6 +756,10 @@ namespace Weldalio.Sdk
         self_stock = selfstock_type,
         // The column-sort function's name for the option watch board (the same board).
         board_type_option_assist = OptionWatch,
+        // The header-setting function's name for the custom arbitrage list (the same board).
+        board_type_arbitrage = board_type_diy_arbitrage,
+        // The bid/ask click's name for the option call grid's board (the same board).
+        boardtype_option = call_option,
     }
 
     public enum HandlingThread

@@ -38,6 +38,27 @@ namespace Weldalio.Sdk
         /// Whether the identity is the older grids' board (the grid functions compare the grid's board with a
         /// board_type): the same board, whatever its header group id.
         /// </summary>
+        /// <summary>
+        /// The older grids' board of this identity (the board_type of one of its board's names; AnnualReportEarnings
+        /// is THIRD_PARTY), the header setting window's board; default_type when the board has none.
+        /// </summary>
+        public board_type Value
+        {
+            get
+            {
+                if (BoardType == GridBoardTypes.AnnualReportEarnings)
+                {
+                    return board_type.THIRD_PARTY;
+                }
+                board_type type = board_type.default_type;
+                if (BoardType != null)
+                {
+                    Weldalio.Widgets.NewSecurityGrid.BoardTypeExtension.TryByName(BoardType.Value, out type);
+                }
+                return type;
+            }
+        }
+
         public static bool operator ==(GridIdentity identity, board_type type)
         {
             return identity?.BoardType != null && identity.BoardType == ((GridIdentity)type).BoardType;

@@ -35,7 +35,8 @@ namespace Weldalio.Sdk
         /// <summary>
         /// Drops what is no good security and orders the rest by the sort: the default keeps the
         /// given order; the number (colour) sort puts the marked securities first, by their mark's
-        /// index, then the unmarked ones, each in the given order (Ruling 4).
+        /// index, then the unmarked ones, each in the given order; the mark sort (WithUp) puts every marked
+        /// security first in the given order (Ruling 4).
         /// </summary>
         public List<Security> CheckSort(List<Security> list)
         {
@@ -48,6 +49,9 @@ namespace Weldalio.Sdk
                     break;
                 case SelfStockSortType.ColorCheckSort:
                     mark = it => get_color_check(it.ToString());
+                    break;
+                case SelfStockSortType.WithUp:
+                    mark = it => get_number_check(it.ToString()) >= 0 || get_color_check(it.ToString()) >= 0 ? 0 : -1;
                     break;
                 default:
                     return securities;

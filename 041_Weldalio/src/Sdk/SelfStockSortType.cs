@@ -29,5 +29,8 @@ namespace Weldalio.Sdk
         // The paint grid's request function's smart sort: the list reordered by CheckSort, not
         // paged (Ruling 3: the next free number).
         智能排序 = 8,
+        // The header-setting menu's mark sort: the marked securities (a number or a colour mark) go up
+        // (Ruling 3: the next free number).
+        WithUp = 9,
     }
 }

@@ -487,6 +487,12 @@ namespace Weldalio.Sdk
 		/// paint grid's jump to the quotation page; Ruling 3: the next free number).
 		/// </summary>
 		PointareaQQ = 224,
+
+		/// <summary>The custom arbitrage list under the name the header-setting function reads (the same board).</summary>
+		board_type_arbitrage = board_type_diy_arbitrage,
+
+		/// <summary>The option call grid's board under the name the bid/ask click reads (the same board).</summary>
+		boardtype_option = call_option,
 		}
 }
 

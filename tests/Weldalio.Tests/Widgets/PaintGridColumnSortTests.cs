@@ -88,6 +88,8 @@ namespace Weldalio.Tests.Widgets
             public Rect CurrentCellRect { get; set; }
             public bool IsShowMainContractBorder { get; set; }
             public bool IsTextDisabled { get; set; }
+            public bool IsBold { get; set; }
+            public bool IsUnderLine { get; set; }
         }
 
         private class Provider : IPaintGridOuterDataProvider

@@ -25,7 +25,9 @@ namespace Weldalio.Bratenor
         // The name of a control's event (a click, or a setting's box reported as ticked) (Ruling 3).
         Control = action,
         // The settings report's name for each setting sent with its current value (a status) (Ruling 3).
-        AttachParams = status
+        AttachParams = status,
+        // The header-setting menu's name for its add-securities click (an action) (Ruling 3).
+        DoubleClickMinimize = action
     }
 
     public enum BratenorUserInput

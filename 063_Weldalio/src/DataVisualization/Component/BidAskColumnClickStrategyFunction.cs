@@ -13,6 +13,9 @@ namespace Weldalio.DataVisualization.Component
     using System.Windows;
     using System.Windows.Input;
     using Jalsavan.Sdk;
+    using Weldalio.DataModel.Business;
+    using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+    using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
 
     /// <summary>
     /// Grid add-on for bid/ask price columns. It registers itself and its grid parts with a shared
@@ -262,7 +265,7 @@ namespace Weldalio.DataVisualization.Component
                         // Only other visible grids are asked to resend the mouse move, so their
                         // enabled cells match the new choice. The casts assume every entry in
                         // AllGridFunList is this type with a Widget grid.
-                        if (((grid as IPaintGridDataProvider).SecurityGrid as Widget).IsVisible && (grid as IPaintGridDataProvider).SecurityGrid != _securityGrid)
+                        if (((grid as IPaintGridFunction).SecurityGrid as Widget).IsVisible && (grid as IPaintGridFunction).SecurityGrid != _securityGrid)
                         {
                             (grid as BidAskColumnClickStrategyFunction).NotifyHostEvent(PaintGridEventType.ResendMouseMove, null, null);
                         }

@@ -14,6 +14,7 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using Weldalio.Sdk;
 using Weldalio.Util;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -261,7 +262,7 @@ namespace Weldalio.DataVisualization.Component
         
         private void HandleAddSecurityClick(object sender, RoutedEventArgs e)
         {
-            CommonHelpers.ShowBlockStockAddSecuritesWindow("Common.AddStock",
+            Helpers.ShowBlockStockAddSecuritesWindow("Common.AddStock",
                                                              WeldalioWindow.GetParentWindow(Containers.GetPaintPanel()),
                                                              Helpers.GetNearestParentWithType<IBlockStockChangeSetable>(Containers.GetPaintPanel()),
                                                               SecurityGrid.GridBlock);

@@ -39,6 +39,25 @@ namespace Weldalio.Interface
     }
 
     /// <summary>
+    /// The mouse over a grid's row: the row's security, its cells by field id and the point in the grid.
+    /// </summary>
+    public class MouseMoveArgs : DataGridBaseEventArgs
+    {
+        public MouseMoveArgs(Security security, Dictionary<uint, IPaintGridCellModel> cellModels, System.Windows.Point point)
+        {
+            SelectedSecurity = security;
+            CurrentSecCellModelDic = cellModels;
+            MousePoint = point;
+        }
+
+        public Security SelectedSecurity { get; }
+
+        public Dictionary<uint, IPaintGridCellModel> CurrentSecCellModelDic { get; }
+
+        public System.Windows.Point MousePoint { get; }
+    }
+
+    /// <summary>
     /// The securities now selected in a grid and the row index the selection begins at (a
     /// security may stand in more than one row).
     /// </summary>

@@ -31,6 +31,10 @@ namespace Weldalio.Interface
 
         /// <summary>The cell's text is drawn as unavailable (an option leg the chosen strategy cannot take).</summary>
         bool IsTextDisabled { get; set; }
+
+        bool IsBold { get; set; }
+
+        bool IsUnderLine { get; set; }
     }
 
     /// <summary>

@@ -90,12 +90,17 @@ namespace Weldalio.Interface
         NeedReverseNotifyCustomerEvent,
         AddMarkDotOnChartView,
         /// <summary>
-        /// 108's paint grid's own events that no other name gives (the next free numbers).
+        /// 108's paint grid shown again, which its functions take as the grid loaded (the header-setting icon is
+        /// placed then).
         /// </summary>
-        PaintGridEvent_ShowToolTip,
-        PaintGridEvent_HideToolTip,
-        PaintGridEvent_IsVisibleChanged,
-        PaintGridEvent_TradeManager,
+        PaintGridEvent_IsVisibleChanged = PaintGridLoaded,
+        /// <summary>
+        /// The mouse over a row as 108's grid hands it on: to the tool tip (MouseMoveType, MouseLeaveType) and to the
+        /// option grids' bid/ask click (MouseMove).
+        /// </summary>
+        PaintGridEvent_ShowToolTip = MouseMoveType,
+        PaintGridEvent_HideToolTip = MouseLeaveType,
+        PaintGridEvent_TradeManager = MouseMove,
         /// <summary>
         /// 108's paint grid's names for the events above that its panel raises and the built grid
         /// functions listen to.

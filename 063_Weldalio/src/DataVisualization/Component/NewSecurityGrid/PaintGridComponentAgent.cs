@@ -67,6 +67,13 @@ namespace Weldalio.DataVisualization.Component
                     return new ColumnSortFunction();
                 case PaintGridComponentType.GoToQuotationPage:
                     return new GoToQuotationPageFunction(parameters as GoToQuatationPageParam);
+                case PaintGridComponentType.ColumnHeaderSetting:
+                    return new ColumnHeaderSettingFunction();
+                case PaintGridComponentType.BidAskColumnClick:
+                    // the option grids' click-to-trade works through their trade manager, which the page hands in
+                    return parameters is CompositeControl.OptionControl.BidAskColumnClickStrategyParam bidAsk && bidAsk.CtlManager != null
+                        ? new BidAskColumnClickStrategyFunction(bidAsk.CtlManager) { SupportFieldList = bidAsk.SupportFieldList }
+                        : null;
                 default:
                     return null;
             }
@@ -110,6 +117,8 @@ namespace Weldalio.DataVisualization.Component
             {
                 case PaintGridMenuType.GridScroll:
                     return new SmallWindowScrollMenu();
+                case PaintGridMenuType.SchemeButton:
+                    return new OpenHeaderSettingMenu();
                 default:
                     return null;
             }

@@ -62,7 +62,11 @@ namespace Weldalio.Widgets.NewSecurityGrid
             MouseLeftButtonDown += OnMouseLeftButtonDown;
             MouseLeftButtonUp += OnMouseLeftButtonUp;
             MouseMove += OnMouseMove;
-            MouseLeave += (s, e) => ClearMouseOverColor();
+            MouseLeave += (s, e) =>
+            {
+                ClearMouseOverColor();
+                Notify(PaintGridEventType.PaintGridEvent_HideToolTip, null);
+            };
         }
 
         public event GridNotifyHostEventHandler DrawingPanelNotifyHostEvent;
@@ -373,6 +377,23 @@ namespace Weldalio.Widgets.NewSecurityGrid
             Notify(PaintGridEventType.PaintGridEvent_CursorChange, new GridCursorArgs(cursor));
         }
 
+        /// <summary>
+        /// Hands the functions the row under the mouse with its cells (the tool tip, the option grids' bid/ask click);
+        /// off the rows, the tool tip is hidden.
+        /// </summary>
+        private void NotifyRowMouseMove(int row, Point point)
+        {
+            if (row < 0 || OptionUnusualDataProvider != null || row >= _dataProvider.DisplayedDataOrder.Count
+                || !_dataProvider.AllDisplayedData.TryGetValue(_dataProvider.DisplayedDataOrder[row], out var cells))
+            {
+                Notify(PaintGridEventType.PaintGridEvent_HideToolTip, null);
+                return;
+            }
+            var args = new MouseMoveArgs(_dataProvider.DisplayedDataOrder[row], cells.ToDictionary(it => it.Key, it => (IPaintGridCellModel)it.Value), point);
+            Notify(PaintGridEventType.PaintGridEvent_ShowToolTip, args);
+            Notify(PaintGridEventType.PaintGridEvent_TradeManager, args);
+        }
+
         private int RowAt(Point point)
         {
             if (point.Y < _dataProvider.HeaderHeight)
@@ -485,6 +506,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                 _dataProvider.MouseEnterRowIndex = row;
                 ReplotBackgroundVisual();
             }
+            NotifyRowMouseMove(row, point);
             // A column that a registered component handles keeps the cursor that component sets.
             if (!(TryGetColumnAt(point.X, out var column) && ComponentSupportFieldDic.Values.Any(fields => fields != null && fields.Contains(column.Field))))
             {

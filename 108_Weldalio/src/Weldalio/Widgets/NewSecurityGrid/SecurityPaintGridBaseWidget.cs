@@ -952,6 +952,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                 {
                     UpdateLayoutRows();
                 }
+                RaiseNotifyCustomizedEvent(PaintGridEventType.PaintGridEvent_IsVisibleChanged, null);
             }
             else
             {
