@@ -481,6 +481,12 @@ namespace Weldalio.Sdk
 		board_type_compactness = 221,
 		board_type_diy_arbitrage = 222,
 		board_type_SR_IO_contract = 223,
+
+		/// <summary>
+		/// The simulated-trading (QQ) board, whose sorted list may hold other securities than the grid's (the
+		/// paint grid's jump to the quotation page; Ruling 3: the next free number).
+		/// </summary>
+		PointareaQQ = 224,
 		}
 }
 
@@ -720,6 +726,11 @@ namespace Weldalio.Sdk.ModuleModel
 		BidAskUp = Default,
 		BidAskDown = C1,
 		Indeterminacy = Normal,
+		// 002's mini chart bars (Ruling 3, the held rules of those kinds): the high and latest prices against the
+		// previous close, the security name in the main text colour.
+		high = Default,
+		ComparePreClose = Default,
+		Title = C1,
 	}
 	
 	/// <summary>
