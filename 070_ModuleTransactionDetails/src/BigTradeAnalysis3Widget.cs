@@ -1,6 +1,7 @@
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using BigTradeAnlysis3 = Module.TransactionDetails.NewBigTradeAnlysis3; // the super users' analysis: 070's NewBigTradeAnlysis3 holds its members
 
 namespace Module.TransactionDetails
 {

@@ -13,6 +13,9 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Documents;
 using Weldalio.UI.Controls;
 using Theme = Weldalio.UI.Theme;
+using Weldalio.DataModel.Business;
+using RuntimeMonitor = Weldalio.Common.RuntimeMonitor;
+using WeiTuoTools = Weldalio.Widgets.WeiTuoTools;
 using BigTradeAnlysis3 = Module.TransactionDetails.NewBigTradeAnlysis3; // the super users' analysis: 070's NewBigTradeAnlysis3 holds its members
 
 namespace Module.TransactionDetails
@@ -243,6 +246,12 @@ namespace Module.TransactionDetails
         }
 
         /// <summary>
+        /// Set by the futures product's transaction details (108's widget): a futures security gets no
+        /// super-funds button, as bonds, funds and B shares get none.
+        /// </summary>
+        public bool IsFuture { get; set; }
+
+        /// <summary>
         /// Setting the security also hides the fund button for bond, fund and B-share markets;
         /// value must not be null because its market is read.
         /// </summary>
@@ -256,7 +265,7 @@ namespace Module.TransactionDetails
             {
                 this.security = value;
                  
-                if ((value.market.IsOneofBonds || value.market.IsOneOfFund || value.market.IsOneOfStockB) )
+                if ((IsFuture || value.Market.IsOneofBonds() || value.Market.IsOneOfFund() || value.Market.IsOneOfStockB()) )
                 {
                     // btn_all is created in the constructor, so this setter must not run before
                     // construction finishes.

@@ -718,7 +718,7 @@ namespace Module.TransactionDetails
                 {
                     if ((e.ImeProcessedKey >= System.Windows.Input.Key.A && e.ImeProcessedKey <= System.Windows.Input.Key.Z)
                         || (e.ImeProcessedKey >= System.Windows.Input.Key.D0 && e.ImeProcessedKey <= System.Windows.Input.Key.D9)
-                        || e.ImeProcessedKey.IsNumPad()
+                        || Weldalio.UI.Controls.KeyExtension.IsNumPad(e.ImeProcessedKey)
                         || e.ImeProcessedKey == System.Windows.Input.Key.Back || e.ImeProcessedKey == System.Windows.Input.Key.Return
                         || e.ImeProcessedKey == System.Windows.Input.Key.Delete)
                     {

@@ -84,7 +84,7 @@ namespace Module.TransactionDetails
             module_window.Focus();
             module_window.Height = 540;
             module_window.Owner = Application.Current.MainWindow;
-            Extensions.EnableEscapeQuit(module_window);
+            module_window.EnableEscapeQuit();
             module_window.Loaded += delegate
             {
                 module_window.Title = "全市场大单监控";
@@ -185,7 +185,6 @@ namespace Module.TransactionDetails
                 DateTime d = Weldalio.Sdk.Misc.converter.to_datetime((long)list_all_trade_data[list_all_trade_data.Count - 1].time, -28800, false);
                 slider.right_value_max = d;
             }
-            DockPanel panel_slider = (DockPanel)object_dictionary["panel_slider"];
             panel_slider.Visibility = Visibility.Visible;
             Weldalio.Sdk.WeldalioBratenor.Current.SendActionInPage((Weldalio.Sdk.BratenorInputDevice)0, (Weldalio.Sdk.BratenorUserInput)0, (Weldalio.Sdk.BratenorBurying)0, new string[]{
 
@@ -197,7 +196,6 @@ namespace Module.TransactionDetails
         }
         void pop_hide()
         {
-            DockPanel panel_slider = (DockPanel)object_dictionary["panel_slider"];
             panel_slider.Visibility = Visibility.Collapsed;
             // Hiding the time filter turns it off, restores the full session range, and redraws
             // the output unfiltered.
@@ -390,7 +388,7 @@ namespace Module.TransactionDetails
 
             // Only Shanghai/Shenzhen A-shares and the QuitArrange market are handled. Any other
             // market stops here with a message and sends no request.
-            if (!this.security.Market.IsOneOfShanghaiShenzhenStockA &&
+            if (!this.security.Market.IsOneOfShanghaiShenzhenStockA() &&
                             this.security.Market != Markets.QuitArrange
                             )
             {

@@ -32,6 +32,7 @@ namespace Module.TransactionDetails
         private DatePicker picker;
         private TextBlock label_date;
         private DoubleSlider slider;
+        private DockPanel panel_slider;
         private bool _is_filter_time;
         private bool _is_to_end_when_push;
         private bool _is_watch_scroll_change;

@@ -443,7 +443,7 @@ namespace Module.TransactionDetails
                 // displayed once the upload has not returned -1.
                 string share_str = CreateHuaCodeSharedContent();
                 string hua_code = HuaCodeManager.instance.CreateGUid();
-                int result = HuaCodeManager.instance.UploadHuaCodeText(hua_code, "BigTradeAnlysis", share_str, false);
+                int result = HuaCodeManager.instance.UploadHuaCodeText(hua_code, "BigTradeAnlysis", share_str);
                 if (result == -1)
                 {
                     ShowNetErrorDialog();
@@ -451,7 +451,7 @@ namespace Module.TransactionDetails
                 }
                 // security_name is trimmed here, so it must not be null.
                 string title = string.Format("【{0}】今日盘中超级资金", security_name.Trim());
-                string hua_code_str = HuaCodeManager.instance.CreateHuaCodeWithTitile(hua_code, title, 1);
+                string hua_code_str = HuaCodeManager.instance.CreateHuaCodeWithTitile(hua_code, title);
                 HuaCodeCopySharedControl content = new HuaCodeCopySharedControl(hua_code_str);
                 WeldalioWindow weldalio_window = new WeldalioWindow(false,false) { Height = 200, Width = 345, Owner = parent_window, WindowStartupLocation = WindowStartupLocation.CenterScreen, ResizeMode = ResizeMode.NoResize, ShowInTaskbar = false, Content = content, BorderThickness = new Thickness(1) };
                 weldalio_window.EnableEscapeQuit();

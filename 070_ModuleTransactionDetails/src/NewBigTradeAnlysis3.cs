@@ -213,5 +213,17 @@ namespace Module.TransactionDetails
         double cb_money = 0.0;
 
         #endregion
+
+        /// <summary>
+        /// Another screen's call (IOperationFunction, through BigTradeAnalysis3Widget): the analysis of the
+        /// security for trades of at least money (the lower bound the first box holds), calculated as the
+        /// calculate button does.
+        /// </summary>
+        public void set_function(Security security, double money)
+        {
+            this.security = security;
+            tb1.Text = money.ToString();
+            btn_cal.RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
+        }
     }
 }

@@ -48,8 +48,12 @@ namespace Weldalio.Sdk
             Pointer = MOUSE_L_CLICK,
             // 015's watch assistant opening the mini window (Ruling 3: next free number).
             action_mini_app_watch_assist = 70,
-            // 070's super-funds window: its share click is a button click; its calculation, started by the button or the Enter key, the next free number (Ruling 3).
+            // 070's super-funds windows: their share click is a button click, none no input mode; the calculation, started by the button or the Enter key, the next free number (Ruling 3).
             click = BUTTON_CLICK,
+            HuaCode = BUTTON_CLICK,
+            none = DEFAULT,
+            // 070's transaction-details title opening the super-funds window from its tool-bar button (Ruling 3: a button click).
+            right_tool_bar = BUTTON_CLICK,
             both_have = 71,
         }
         private Bratenor()

@@ -161,10 +161,14 @@ namespace Weldalio.Sdk
         Off = None,
         // 063's indicator lists' record of a click on a tab or an install button (Ruling 3: the action of a click).
         Manual = action,
-        // 070's super-funds window's records of a click on its distribution, reset, time-filter and share buttons (Ruling 3: the action of a click).
+        // 070's super-funds windows' records of a click on their distribution, reset, time-filter and share buttons (Ruling 3: the action of a click).
         CashFlowButton = action,
         onlyEventTrack = action,
         Statistics = action,
+        Control = action,
+        F1 = action,
+        // 108's transaction details' record of its detail or revert tab shown (Ruling 3: a show record).
+        page = show,
     }
 
     public enum BratenorInputDevice
@@ -233,8 +237,9 @@ namespace Weldalio.Sdk
         键盘 = keyborad,
         // 079's bid/ask board's name for the mouse (Ruling 3).
         Pointer = mouse,
-        // 070's super-funds window's name for the mouse of its share button (Ruling 3).
+        // 070's super-funds windows' names for the mouse of their share and distribution buttons (Ruling 3).
         MousePad = mouse,
+        LeftButton = mouse,
     }
 
     public enum BratenorUserInput

@@ -77,7 +77,8 @@ namespace Weldalio.Sdk
         Confirm = Normal,
         // 063's indicator manager's notice box (CommonPackName.MakeNotifyBox): the normal box (Ruling 3).
         Error = Normal,
-        // 070's super-funds window's network-error notice with one OK button: the normal box (Ruling 3).
-        OkBox = Normal
+        // 070's super-funds windows' network-error notice with one OK button: the normal box (Ruling 3).
+        OkBox = Normal,
+        OkButton = Normal
     }
 }

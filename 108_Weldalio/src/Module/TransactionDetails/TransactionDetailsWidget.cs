@@ -139,10 +139,10 @@ namespace Module.TransactionDetails {
             MainTab.IsVisibleChanged += (_, e) => {
                 if ((bool)e.NewValue) {
                     if (DetailTabItem.IsSelected) {
-                        WeldalioBratenor.Current.SendActionExtraPage(PageNames.QuotationPage, BratenorInputDevice.mouse, BratenorUserInput.click, BratenorBurying.page, new[] { "逐笔成交", "level2" });
+                        WeldalioBratenor.Current.SendActionExactPage(0, PageNames.QuotationPage, BratenorInputDevice.mouse, BratenorUserInput.click, BratenorBurying.page, new[] { "逐笔成交", "level2" });
                     }
                     else if (RevertTabItem.IsSelected) {
-                        WeldalioBratenor.Current.SendActionExtraPage(PageNames.QuotationPage, BratenorInputDevice.mouse, BratenorUserInput.click, BratenorBurying.page, new[] { "逐笔还原", "level2" });
+                        WeldalioBratenor.Current.SendActionExactPage(0, PageNames.QuotationPage, BratenorInputDevice.mouse, BratenorUserInput.click, BratenorBurying.page, new[] { "逐笔还原", "level2" });
                     }
                 }
             };
@@ -279,12 +279,12 @@ namespace Module.TransactionDetails {
                     DrawCanva.Children.Clear();
                     T_Manger.viewport_size = 50000;
                     OnSizeChange(true);
-                    WeldalioBratenor.Current.SendActionExtraPage(PageNames.QuotationPage, default(BratenorInputDevice), default(BratenorUserInput), default(BratenorBurying), new[] { "逐笔成交", "level2" });
+                    WeldalioBratenor.Current.SendActionExactPage(0, PageNames.QuotationPage, default(BratenorInputDevice), default(BratenorUserInput), default(BratenorBurying), new[] { "逐笔成交", "level2" });
                 }
                 else {
                     R_Manger.viewport_size = 50000;
                     OnSizeChangedWidthRevert(true);
-                    WeldalioBratenor.Current.SendActionExtraPage(PageNames.QuotationPage, default(BratenorInputDevice), default(BratenorUserInput), default(BratenorBurying), new[] { "逐笔还原", "level2" });
+                    WeldalioBratenor.Current.SendActionExactPage(0, PageNames.QuotationPage, default(BratenorInputDevice), default(BratenorUserInput), default(BratenorBurying), new[] { "逐笔还原", "level2" });
                 }
             };
             main_RevertPanel.Loaded += (sender, e) => {
