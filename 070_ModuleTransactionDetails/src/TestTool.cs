@@ -19,6 +19,10 @@ using System.Windows.Threading;
 using System.Xml;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
+using Weldalio.Context.Misc;
+using ReplyData = Weldalio.Sdk.ReplyData;
+using SearchLikeSecurityReplyData = Weldalio.Sdk.Quotes.SearchLikeSecurityReplyData;
 
 namespace Module.TransactionDetails
 {
@@ -434,7 +438,7 @@ namespace Module.TransactionDetails
                 {
                     weldalio_market = "USZA";
                 }
-                Weldalio.Sdk.Security security = new Security(weldalio_market, startcode);
+                Security security = new Security(weldalio_market, startcode);
 
                 List<KeyValuePair<string, double>> data_list = item.Value;
                 RealtimeRequestArgs args = new RealtimeRequestArgs(security, ReqFileds);
@@ -456,7 +460,7 @@ namespace Module.TransactionDetails
                         string code_name = "";
                         if (values.ContainsKey(QuoteField.security_name))
                         {
-                            values[QuoteField.security_name].TryValueAs<string>(out code_name);
+                            values[QuoteField.security_name].TryValueAsString(out code_name);
                         }
                         bool is_first1 = true;
                         string show_text = "";
@@ -689,8 +693,8 @@ namespace Module.TransactionDetails
             {
 
                 XmlElement el = xmlDocument.CreateElement("item");
-                el.SetAttribute("weldalio_market", item.market.ToString());
-                el.SetAttribute("code", item.code.ToString());
+                el.SetAttribute("weldalio_market", item.Market.ToString());
+                el.SetAttribute("code", item.Code.ToString());
                 string pinyin = "";
                 // A security with no stored name gets an empty name attribute.
                 dic_sec_to_name.TryGetValue(item, out pinyin);
@@ -911,13 +915,13 @@ namespace Module.TransactionDetails
             string describe = CreateHuaCodeSharedContent();
             string guid = HuaCodeManager.instance.CreateGUid();
             // A return of -1 from the upload ends the share with no dialog.
-            if (HuaCodeManager.instance.UploadHuaCodeText(guid, Function, describe, false) == -1)
+            if (HuaCodeManager.instance.UploadHuaCodeText(guid, Function, describe) == -1)
             {
                 return;
             }
             string hua_code_content = string.Empty;
             hua_code_content = "这是我近日重点关注的股票";
-            HuaCodeCopySharedControl hccSharedC = new HuaCodeCopySharedControl(HuaCodeManager.instance.CreateHuaCodeWithTitile(guid, hua_code_content, 1));
+            HuaCodeCopySharedControl hccSharedC = new HuaCodeCopySharedControl(HuaCodeManager.instance.CreateHuaCodeWithTitile(guid, hua_code_content));
             WeldalioWindow dlg = new WeldalioWindow(false, false)
             {
                 Height = 200,
@@ -996,7 +1000,7 @@ namespace Module.TransactionDetails
                                 string code_name = "";
                                 if (data.ContainsKey(QuoteField.security_name))
                                 {
-                                    data[QuoteField.security_name].TryValueAs<string>(out code_name);
+                                    data[QuoteField.security_name].TryValueAsString(out code_name);
                                 }
 
                                 this.Dispatcher.BeginInvoke(new Action(() =>

@@ -20,6 +20,10 @@ using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
+using Weldalio.Context.Misc;
+using ReplyData = Weldalio.Sdk.ReplyData;
+using SearchLikeSecurityReplyData = Weldalio.Sdk.Quotes.SearchLikeSecurityReplyData;
 
 namespace Module.TransactionDetails
 {
@@ -382,10 +386,10 @@ namespace Module.TransactionDetails
                         string key = pair.Key;
                         // The Shanghai market is assumed, and it is replaced by Shenzhen when
                         // is_usha is false.
-                        Security sec = new Security(new Market("USHA"), new Weldalio.Sdk.Code(key));
+                        Security sec = new Security(Market.Parse("USHA"), new Code(key));
                         if (!is_usha)
                         {
-                            sec = new Security(new Market("USZA"), new Weldalio.Sdk.Code(key));
+                            sec = new Security(Market.Parse("USZA"), new Code(key));
                         }
                         list_empt_sec.Add(sec);
                         List<Dictionary<uint, string>> list_sec_values = pair.Value;
@@ -404,7 +408,7 @@ namespace Module.TransactionDetails
                             // and amount. Other records are skipped.
                             if (vm.Count != 4)
                                 continue;
-                            DateTime dt = Misc.converter.to_datetime(Convert.ToInt64(vm[0]), -28800);
+                            DateTime dt = Weldalio.Sdk.Misc.converter.to_datetime(Convert.ToInt64(vm[0]), -28800);
                             string com = vm[1];
                             string v1 = vm[2];
                             double pp = Convert.ToDouble(vm[3]);
@@ -480,7 +484,7 @@ namespace Module.TransactionDetails
                             table_class ttc = null;
                             // The quote reply is keyed by Security. Its code string maps back to
                             // the totals built above.
-                            if (dic_tabclass.TryGetValue(sec.code.ToString(), out ttc))
+                            if (dic_tabclass.TryGetValue(sec.Code.ToString(), out ttc))
                             {
                                 string rise_text = rise.ToString("F2") + "%";
                                 if (rise > 0)
@@ -493,7 +497,7 @@ namespace Module.TransactionDetails
                                     bool is_parsed = DateTime.TryParseExact(vm.time, "HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dt);
                                     if (!is_parsed)
                                         continue;
-                                    list_temp.Add(dt, new BigTradeTableClass(vm.time, vm.fangxiang, vm.money, vm.ave_price, name, sec.code.ToString()));
+                                    list_temp.Add(dt, new BigTradeTableClass(vm.time, vm.fangxiang, vm.money, vm.ave_price, name, sec.Code.ToString()));
                                 }
                             }
                         }
@@ -631,7 +635,7 @@ namespace Module.TransactionDetails
                             {
                                 continue;
                             }
-                            DateTime dt = Misc.converter.to_datetime(Convert.ToInt64(l1), -28800);
+                            DateTime dt = Weldalio.Sdk.Misc.converter.to_datetime(Convert.ToInt64(l1), -28800);
                             if (dt.Hour != 9 || dt.Minute != 25)
                             {
                                 continue;
@@ -702,7 +706,7 @@ namespace Module.TransactionDetails
                                         {
                                             continue;
                                         }
-                                        DateTime dt = Misc.converter.to_datetime(Convert.ToInt64(l1), -28800);
+                                        DateTime dt = Weldalio.Sdk.Misc.converter.to_datetime(Convert.ToInt64(l1), -28800);
                                         double vv = Convert.ToDouble(vol_1);
                                         if (vv < 20000000)
                                         {
@@ -785,8 +789,8 @@ namespace Module.TransactionDetails
             foreach (var vm in list_Sec)
             {
                 XmlElement itemNode = document.CreateElement("item");
-                itemNode.SetAttribute("weldalio_market", vm.market.ToString());
-                itemNode.SetAttribute("code", vm.code.ToString());
+                itemNode.SetAttribute("weldalio_market", vm.Market.ToString());
+                itemNode.SetAttribute("code", vm.Code.ToString());
                 string name = "";
                 // A stock with no entry in dic_sec_to_name gets null here, which leaves the name
                 // attribute empty.
@@ -905,7 +909,7 @@ namespace Module.TransactionDetails
                     {
                         continue;
                     }
-                    DateTime dt = Misc.converter.to_datetime(Convert.ToInt64(l1), -28800);
+                    DateTime dt = Weldalio.Sdk.Misc.converter.to_datetime(Convert.ToInt64(l1), -28800);
                     double vv = Convert.ToDouble(vol_1);
                     if (vv < limit_money * 10000)
                     {

@@ -110,6 +110,9 @@ namespace Weldalio.Sdk
         搜索 = 77,
         // A security opened from 032's quote bar (Ruling 3: the next free number).
         table_view = 78,
+        // 070's test tools casting a security they searched for to the quotation page (Ruling 3: the next free numbers).
+        Smart = 79,
+        TransactionDetails_Page = 80,
         默认 = none,
         键盘精灵 = keyboard_elf,
         // The old names of held sources (058's trade-history lists).

@@ -20,6 +20,8 @@ namespace Weldalio.Sdk.Quotes
         BlockBelongReq = 18,
         /// <summary>A block-server function on a block name (102's select-stock button; the next free funcid).</summary>
         ActiveFetchInitOptional = 23,
+        /// <summary>The header of a block by its name (070's test tool; the next free funcid).</summary>
+        Get_Current_Block_Hender = 24,
         /// <summary>A market's session, trade date and time zone (RequestTodayTimeInfoV2), which time_zone_market_info_service keeps.</summary>
         BLOCK_TIME_INFO = BlockServerRequestReleatedBlockIdArgs.TimeInfoRequestId,
         REF_RATIO = BlockServerRequestReleatedBlockIdArgs.TimeInfoRequestId,
