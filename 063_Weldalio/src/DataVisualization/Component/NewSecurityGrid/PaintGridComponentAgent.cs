@@ -19,13 +19,15 @@ namespace Weldalio.DataVisualization.Component
         /// <summary>
         /// The jump to the quotation page is on unless a page turns it off (SecurityGridHelper); every
         /// grid asks for its securities (its GetSecurities raises RequestSecurities) and can be told to
-        /// find a security (its DealLocation raises LocateSecurity), so those two functions are always made.
+        /// find a security (its DealLocation raises LocateSecurity) and sorts by a header click (its panel raises
+        /// PreColumnSort), so those three functions are always made.
         /// </summary>
         public List<PaintGridComponentType> DefaultComponentList => new List<PaintGridComponentType>
         {
             PaintGridComponentType.GoToQuotationButton,
             PaintGridComponentType.RequestSecuritiesFunction,
             PaintGridComponentType.LOCATE_SECURITY_FUNCTION,
+            PaintGridComponentType.ColumnSort,
         };
 
         /// <summary>The inquiry entries, which a page without inquiries takes off (SecurityGridHelper).</summary>
@@ -37,7 +39,9 @@ namespace Weldalio.DataVisualization.Component
             functions ??= new List<IPaintGridFunction>();
             foreach (PaintGridComponentType type in componentTypes ?? new HashSet<PaintGridComponentType>())
             {
-                IPaintGridFunction function = CreateFunction(type);
+                GridComponentBaseParams parameters = null;
+                componentParams?.TryGetValue(type, out parameters);
+                IPaintGridFunction function = CreateFunction(type, parameters);
                 if (function != null && !functions.Any(it => it.ComponentType == function.ComponentType))
                 {
                     functions.Add(function);
@@ -45,7 +49,7 @@ namespace Weldalio.DataVisualization.Component
             }
         }
 
-        private static IPaintGridFunction CreateFunction(PaintGridComponentType type)
+        private static IPaintGridFunction CreateFunction(PaintGridComponentType type, GridComponentBaseParams parameters)
         {
             switch (type)
             {
@@ -59,6 +63,10 @@ namespace Weldalio.DataVisualization.Component
                     return new RequestSecuritiesFunction();
                 case PaintGridComponentType.LOCATE_SECURITY_FUNCTION:
                     return new LocateSecurityFunction();
+                case PaintGridComponentType.ColumnSort:
+                    return new ColumnSortFunction();
+                case PaintGridComponentType.GoToQuotationPage:
+                    return new GoToQuotationPageFunction(parameters as GoToQuatationPageParam);
                 default:
                     return null;
             }
