@@ -168,11 +168,14 @@ namespace Weldalio.Sdk
         // Battlefield's bid/ask board's records of a click on its detail button and its right-click menu items (Ruling 3: the action of a click).
         Buried = action,
         ElementID = action,
-
-        // 070's super-funds window's records of a click on its distribution, reset, time-filter and share buttons (Ruling 3: the action of a click).
+        // 070's super-funds windows' records of a click on their distribution, reset, time-filter and share buttons (Ruling 3: the action of a click).
         CashFlowButton = action,
         onlyEventTrack = action,
         Statistics = action,
+        Control = action,
+        F1 = action,
+        // 108's transaction details' record of its detail or revert tab shown (Ruling 3: a show record).
+        page = show,
     }
 
     public enum BratenorInputDevice
@@ -244,9 +247,9 @@ namespace Weldalio.Sdk
         // Battlefield's bid/ask board's names for a left and a right mouse click (Ruling 3: the mouse).
         LeftClick = mouse,
         MouseR = mouse,
-
-        // 070's super-funds window's name for the mouse of its share button (Ruling 3).
+        // 070's super-funds windows' names for the mouse of their share and distribution buttons (Ruling 3).
         MousePad = mouse,
+        LeftButton = mouse,
     }
 
     public enum BratenorUserInput
