@@ -12,6 +12,8 @@ using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets;
+using Weldalio.CompositeControl;
+using Weldalio.Table;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,6 +5,7 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets;
+using Weldalio.LayoutManager.Interface;
 using System;
 using System.Collections.Generic;
 using System.Windows;

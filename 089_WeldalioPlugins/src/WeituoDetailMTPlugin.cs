@@ -1,4 +1,5 @@
 using Weldalio.Api.Quotes;
+using Weldalio.CompositeControl;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
@@ -7,10 +8,12 @@ using Weldalio.Plugin.Interface;
 using Weldalio.Plugin.Settings;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Plugin;
+using Weldalio.Sdk.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets;
+using Weldalio.Table;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -241,7 +244,7 @@ namespace Weldalio.Plugins
             functionTip.SetResourceReference(HeaderedItemsControl.HeaderProperty, "WeiTuoDetail.FunctionTip");
             functionTip.Click += (sender, e) =>
             {
-                WeldalioBratenor.Current.SendActionNew(29898, WeldalioBratenor.NoneKey, WeldalioBratenor.NoneMouse, "组件库", "委托明细", "功能介绍");
+                Weldalio.Sdk.WeldalioBratenor.Current.SendActionNew(29898, Weldalio.Sdk.WeldalioBratenor.NoneKey, Weldalio.Sdk.WeldalioBratenor.NoneMouse, "组件库", "委托明细", "功能介绍");
                 WebWindowControl.OpenWebWindow(WebKeys.WeituoDetails, _functionIntroduceUrl, string.Empty, 950, 700)?.Show();
             };
             MTPluginContextMenu.Items.Add(new Separator());
@@ -862,5 +865,107 @@ namespace Weldalio.Plugins
             }
         }
 
+    }
+
+    public partial class WeiTuoDetailMTPlugin
+    {
+        /// <summary>
+        /// Makes the parts that CreateWeiTuoDetailWidget lays out and wires (the lists, their scroll
+        /// bars and managers, the order cache, the 2-second request timer), then shows the widget
+        /// with the no-data tip over it; a user without level-2 rights sees it under the level-1
+        /// mask, fed with the sample rows (IsL1DemoMode).
+        /// </summary>
+        public WeiTuoDetailMTPlugin(IPluginDirectorCommon director, string pluginGuid = "")
+            : base(director, pluginGuid)
+        {
+            _filterComboBox = new WeldalioBorderComboBox { Width = 50, Margin = new Thickness(0, 0, 4, 0), VerticalAlignment = VerticalAlignment.Center };
+            _markComboBox = new WeldalioBorderComboBox { Width = 50, Margin = new Thickness(0, 0, 4, 0), VerticalAlignment = VerticalAlignment.Center };
+            _mainDoc = new DockPanel { LastChildFill = true };
+            _titleBarDoc = new DockPanel { LastChildFill = false, Height = 30 };
+            _orderGridPanel = new DockPanel { LastChildFill = true };
+            _orderUniformGrid = new UniformGrid { Focusable = true, VerticalAlignment = VerticalAlignment.Top };
+            _cheDanUniformGrid = new UniformGrid { Focusable = true, Columns = 1, VerticalAlignment = VerticalAlignment.Top };
+            WTManger = new WeldalioScrollBarManger();
+            CDManger = new WeldalioScrollBarManger();
+            WTScrollBar = new NewScrollBar();
+            CDScrollBar = new NewScrollBar();
+            _caches = new BidCaches();
+            RequestTimer = new DispatcherTimer();
+            WTPanelsList = new List<OrderPanel>();
+            CDPanelsList = new List<OrderPanel>();
+            _dicProgressBarToButton = new Dictionary<DynamicProgressBar, Button>();
+            _pricePushJob = new List<DataPushJob>();
+            _stopBrandPushJob = new List<DataPushJob>();
+            _tbIntroduce = new TextBlock { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
+            _showCancelOrderPanel = ShowCancelOrderPanel;
+            _fontSize = FontSize;
+            IsL1DemoMode = PluginMask.ShowMask;
+
+            UserControl widget = CreateWeiTuoDetailWidget();
+            var root = new Grid();
+            root.Children.Add(IsL1DemoMode ? (UIElement)CreateL1Layout(widget) : widget);
+            root.Children.Add(_tbIntroduce);
+            MTPluginContent = root;
+            Loaded += WeituoDetailMTPlugin_Loaded;
+        }
+        /// <summary>
+        /// Moves the first shown row of the order (WeiTuo) or cancel list by count; the scroll bar
+        /// manager keeps it within the list, and its bound bar's ValueChanged redraws the rows.
+        /// </summary>
+        private void SetFirstIndex(WrapModes mode, int count)
+        {
+            if (mode == WrapModes.CheDan)
+                CDManger.value += count;
+            else
+                WTManger.value += count;
+        }
+
+        /// <summary>
+        /// The row font sizes offered under the menu's display style (字体样式): the theme's
+        /// smaller, small, normal and bigger text.
+        /// </summary>
+        private static readonly double[] DisplayFontSizes = { Weldalio.UI.Theme.Fonts.Smaller, Weldalio.UI.Theme.Fonts.Small, Weldalio.UI.Theme.Fonts.Normal, Weldalio.UI.Theme.Fonts.Bigger };
+
+        /// <summary>
+        /// Opens, beside the menu item, the list of row font sizes with the current one checked; a
+        /// pick sets FontSize (saved, and the rows laid out again) and closes the list.
+        /// </summary>
+        private void DisplayStyleItemMouseEnter(object sender, MouseEventArgs e)
+        {
+            if (_displayStyleSelectorPopup == null)
+            {
+                _displayStylePopupBorder = new Border { BorderThickness = new Thickness(1), Padding = new Thickness(4) };
+                _displayStylePopupBorder.SetBackgroundKey(BrushKeys.F4);
+                _displayStylePopupBorder.SetBorderBrushKey(BrushKeys.L1);
+                _displayStylePopupBorder.MouseLeave += DisplayStylePopupBorderMouseLeave;
+                _displayStyleSelectorPopup = new Popup
+                {
+                    Child = _displayStylePopupBorder,
+                    Placement = PlacementMode.Right,
+                    StaysOpen = true,
+                    AllowsTransparency = true
+                };
+            }
+            var list = new StackPanel();
+            foreach (double size in DisplayFontSizes.Distinct())
+            {
+                var item = new RadioButton
+                {
+                    Content = size.ToString("0.#"),
+                    FontSize = size,
+                    IsChecked = size == FontSize,
+                    Margin = new Thickness(4, 2, 4, 2)
+                };
+                item.Checked += (s, args) =>
+                {
+                    FontSize = size;
+                    _displayStyleSelectorPopup.IsOpen = false;
+                };
+                list.Children.Add(item);
+            }
+            _displayStylePopupBorder.Child = list;
+            _displayStyleSelectorPopup.PlacementTarget = sender as UIElement;
+            _displayStyleSelectorPopup.IsOpen = true;
+        }
     }
 }

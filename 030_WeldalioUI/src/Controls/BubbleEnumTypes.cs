@@ -40,6 +40,8 @@ namespace Weldalio.UI.Controls
         ClickClose = OnClick,
         SideMouseLeave = OnLeaveTarget,
         Mouse = OnLeaveTarget,
+        /// <summary>The entrust-detail plug-in's pause tip: closes when the mouse moves off its target (同 OnLeaveTarget)</summary>
+        MouseMove = OnLeaveTarget,
         /// <summary>The grid name cell's note bubble: closes when the mouse goes out over the cell (同 OnLeaveTarget)</summary>
         OutOver = OnLeaveTarget,
 

@@ -75,16 +75,16 @@ namespace Weldalio.Widgets
             this.Content = dp;
         }
 
-        public void SetData(BidData data, string brushkey, bid_count_show_type bidCountShowType = bid_count_show_type.count)
+        public void SetData(BidData data, string brushkey, Weldalio.Sdk.bid_count_show_type bidCountShowType = Weldalio.Sdk.bid_count_show_type.count)
         {
             // Falls back to 2 decimals when no valid security is set.
             uint DataDecimal = (Security.IsNullOrBad(Helpers._Security) ? 2 : collection_profile.GetCodeDecimal(Helpers._Security));
             PriceLab.Text = data.Price.ToString("F" + DataDecimal);
-            if (bidCountShowType == bid_count_show_type.BidCost)
+            if (bidCountShowType == Weldalio.Sdk.bid_count_show_type.BidCost)
             {
                 // The amount is price times volume times shares-per-unit, which requires a valid
                 // security even though the decimals above allow a bad one.
-                string showtext = FieldTextConverter.Convert(FieldDataType.normal_price, data.Price * data.Volume * Helpers._Security.Market.Info.ShareCountPerUnit);
+                string showtext = FieldTextConverter.Convert(FieldDataType.Double, data.Price * data.Volume * Helpers._Security.Market.Info.ShareCountPerUnit);
                 VolumeLab.Text = showtext;
             }
             else
@@ -162,11 +162,11 @@ namespace Weldalio.Widgets
             {
                 return;
             }
-            string showcolor = (int)this.type == (int)EntrustType.buy ? BrushKeys.Red3 : BrushKeys.Green3;
+            string showcolor = (int)this.type == (int)EntrustType.Buy ? BrushKeys.Red3 : BrushKeys.Green3;
             Level2Window.GetLevel2WindowAndShowDetail(this, Helpers._Security, type, price, showcolor, point);
         }
 
-        public void SetData(double price, double volume, string brushkey, bid_count_show_type bidCountShowType = bid_count_show_type.count, double firstgearprice = -1)
+        public void SetData(double price, double volume, string brushkey, Weldalio.Sdk.bid_count_show_type bidCountShowType = Weldalio.Sdk.bid_count_show_type.count, double firstgearprice = -1)
         {
             // 价格
             if (!double.IsNaN(price))
@@ -184,18 +184,18 @@ namespace Weldalio.Widgets
             // 余额
             if (!double.IsNaN(volume))
             {
-                if (bidCountShowType == bid_count_show_type.BidCost)
+                if (bidCountShowType == Weldalio.Sdk.bid_count_show_type.BidCost)
                 {
                     // -1 means no first-level price was given, so the row's own price is used for
                     // the amount.
                     if (firstgearprice != -1)
                     {
-                        string showtext = FieldTextConverter.Convert(FieldDataType.normal_price, firstgearprice * volume);
+                        string showtext = FieldTextConverter.Convert(FieldDataType.Double, firstgearprice * volume);
                         this.VolumeLab.Text = showtext;
                     }
                     else
                     {
-                        string showtext = FieldTextConverter.Convert(FieldDataType.normal_price, price * volume);
+                        string showtext = FieldTextConverter.Convert(FieldDataType.Double, price * volume);
                         this.VolumeLab.Text = showtext;
                     }
 
@@ -259,6 +259,61 @@ namespace Weldalio.Widgets
 
         public int Index { get; set; }
         private const int offsetY = 4;
+
+        /// <summary>
+        /// One row of the order (WeiTuo) or cancel (CheDan) list: time, direction, price, volume,
+        /// money and remark columns sized in proportion, the first five at 1.5/1/1.25/1.25/1.5
+        /// parts and the remark column at what is left of ratio (the plug-in's width share of a
+        /// list column). An order row draws its fill line (LineLab) under the money.
+        /// </summary>
+        public OrderPanel(double fontSize, WrapModes mode, double ratio)
+        {
+            TimeLab = NewColumnLabel(fontSize, TextAlignment.Left);
+            OrLab = NewColumnLabel(fontSize, TextAlignment.Left);
+            PriceLab = NewColumnLabel(fontSize, TextAlignment.Right);
+            CountLab = NewColumnLabel(fontSize, TextAlignment.Right);
+            MoneyLab = NewColumnLabel(fontSize, TextAlignment.Right);
+            OtherLab = NewColumnLabel(fontSize, TextAlignment.Right);
+            LineLab = new ProgressBarLine
+            {
+                HorizontalAlignment = HorizontalAlignment.Right,
+                VerticalAlignment = VerticalAlignment.Bottom,
+                Margin = new Thickness(0, 0, 4, 1),
+                Visibility = mode == WrapModes.CheDan ? Visibility.Collapsed : Visibility.Visible
+            };
+            moneyLabGrid = new Grid();
+            moneyLabGrid.Children.Add(MoneyLab);
+            moneyLabGrid.Children.Add(LineLab);
+            // SetOrderData drops the money's decimals when its column is narrower than 60.
+            moneyLabGrid.SizeChanged += (sender, e) => MoneyLab.Width = e.NewSize.Width;
+
+            double[] parts = { 1.5, 1, 1.25, 1.25, 1.5 };
+            UIElement[] cells = { TimeLab, OrLab, PriceLab, CountLab, moneyLabGrid, OtherLab };
+            Grid row = new Grid();
+            for (int i = 0; i < cells.Length; i++)
+            {
+                double part = i < parts.Length ? parts[i] : Math.Max(1, ratio - parts.Sum());
+                row.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(part, GridUnitType.Star) });
+                Grid.SetColumn(cells[i], i);
+                row.Children.Add(cells[i]);
+            }
+            MainPanel = new DockPanel();
+            MainPanel.Children.Add(row);
+            Content = MainPanel;
+            Data = new BidData();
+            DataSec = Security.BadSecurity;
+        }
+
+        private static TextLabel NewColumnLabel(double fontSize, TextAlignment alignment)
+        {
+            return new TextLabel
+            {
+                FontSize = fontSize,
+                TextAlignment = alignment,
+                TextPadding = new Thickness(2, 0, 2, 0),
+                VerticalAlignment = VerticalAlignment.Center
+            };
+        }
 
         /// <summary>
         /// The row keeps a reference to data, not a copy, so detail replies write straight into the
@@ -515,7 +570,7 @@ namespace Weldalio.Widgets
             MoneyLab.Text = "";
             CountLab.Text = "";
             OtherLab.Text = "";
-            LineLab.LineStyle = ProgressBarLine.ProgressBarLineStyleEnum.Alone;
+            LineLab.LineStyle = ProgressBarLine.ProgressBarLineStyleEnum.OrderCompleted;
             Data = new BidData();
             // With a bad security, later detail requests and ShowTrackWindow return early until
             // the row is set again.
@@ -563,7 +618,7 @@ namespace Weldalio.Widgets
             if (TicksVolume > 0 && TicksVolume < data.Volume && CancelVolume == 0)
             {
                 str = "部成";
-                LineLab.LineStyle = ProgressBarLine.ProgressBarLineStyleEnum.BDAndCD;
+                LineLab.LineStyle = ProgressBarLine.ProgressBarLineStyleEnum.PartialOrderCompleted;
                 LineLab.Proportion = (double)TicksVolume / data.Volume;
                 return false;
             }
@@ -578,7 +633,7 @@ namespace Weldalio.Widgets
                 {
                     OtherLab.text.SetForegroundKey(BrushKeys.Green6);
                 }
-                LineLab.LineStyle = ProgressBarLine.ProgressBarLineStyleEnum.Alone;
+                LineLab.LineStyle = ProgressBarLine.ProgressBarLineStyleEnum.OrderCompleted;
                 return true;
             }
             else if (CancelVolume > 0 && CancelVolume == data.Volume && TicksVolume == 0)
@@ -596,14 +651,14 @@ namespace Weldalio.Widgets
                 {
                     str = span.Seconds.ToString() + "s" + str;
                 }
-                LineLab.LineStyle = ProgressBarLine.ProgressBarLineStyleEnum.CDOnly;
+                LineLab.LineStyle = ProgressBarLine.ProgressBarLineStyleEnum.OrderCanceled;
                 LineLab.Proportion = 1;
                 return true;
             }
             else if (TicksVolume > 0 && TicksVolume < data.Volume && CancelVolume > 0 && CancelVolume < data.Volume)
             {
                 str = "部成/部撤";
-                LineLab.LineStyle = ProgressBarLine.ProgressBarLineStyleEnum.BDAndPartCD;
+                LineLab.LineStyle = ProgressBarLine.ProgressBarLineStyleEnum.PartialOrderCompletedAndCanceled;
                 LineLab.Proportion = (double)TicksVolume / data.Volume;
                 return true;
             }
@@ -619,7 +674,7 @@ namespace Weldalio.Widgets
                 {
                     OtherLab.text.SetForegroundKey(BrushKeys.Green4);
                 }
-                LineLab.LineStyle = ProgressBarLine.ProgressBarLineStyleEnum.Wait;
+                LineLab.LineStyle = ProgressBarLine.ProgressBarLineStyleEnum.OrderInLine;
                 LineLab.Proportion = 0;
                 return false;
             }
@@ -657,7 +712,7 @@ namespace Weldalio.Widgets
                     item.SetData(Data.isBuy, TrackList[index], type, index);
                     index++;
                 }
-                double preClose = Convert.ToDouble(Protocols.DataPool.GetValue(DataSec, Weldalio.Core.QuoteFields.prev_close));
+                double preClose = Convert.ToDouble(Weldalio.Core.Protocols.DataPool.GetValue(DataSec, Weldalio.Core.QuoteFields.prev_close));
                 BidData.mainPanel.level2_show.SetData(isbuy, total_ShareValue, Data.Time, Data.Price, Data.Money, preClose, true);
                 BidData.mainPanel.level3_show.SetData(isbuy, Data.ActiveVolume * 1.0 / ShareCountPerUnit, Data.ActiveMoney, Data.PasstiveVolume * 1.0 / ShareCountPerUnit, Data.PasstiveMoney);
                 BidData.mainPanel.last_show.SetData(isbuy, cancel_ShareValue, Data.CheDanTime, Data.Price, Data.Price * Data.CancelVolume, preClose, false);
@@ -685,7 +740,7 @@ namespace Weldalio.Widgets
                 item.SetData(Data.isBuy, TrackList2[index2], type2, index2);
                 index2++;
             }
-            double preClose2 = Protocols.DataPool.GetDoubleValue(DataSec, Weldalio.Core.QuoteFields.prev_close);
+            double preClose2 = Weldalio.Core.Protocols.DataPool.GetDoubleValue(DataSec, Weldalio.Core.QuoteFields.prev_close);
             BidData.mainPanel.level2_show.SetData(isbuy2, CalRealData(Data.OringinVolume, ShareCountPerUnit), Data.Time, Data.Price, Data.Money, preClose2, true);
             BidData.mainPanel.level3_show.SetData(isbuy2, CalRealData(Data.ActiveVolume, ShareCountPerUnit), Data.ActiveMoney, CalRealData(Data.PasstiveVolume, ShareCountPerUnit), Data.PasstiveMoney);
             BidData.mainPanel.last_show.SetData(isbuy2, CalRealData(Data.CancelVolume, ShareCountPerUnit), Data.CheDanTime, Data.Price, Data.Price * Data.CancelVolume, preClose2, false);

@@ -120,8 +120,8 @@ namespace Weldalio.Widgets
             // Only the exact setting "true" selects money; any other value, including a missing
             // one, shows volume.
             _bidCountShowType = personal_center.instance.GetValue("basic_set/Keyboard/Money") == "true" ?
-                 bid_count_show_type.money :
-                 bid_count_show_type.Vol;
+                 Weldalio.Sdk.bid_count_show_type.money :
+                 Weldalio.Sdk.bid_count_show_type.Vol;
         }
 
         /// <summary>
@@ -307,7 +307,7 @@ namespace Weldalio.Widgets
 
             await caches.StartRequestAsync();
         }
-        public void SetBidCountShowType(bid_count_show_type bidCountShowType)
+        public void SetBidCountShowType(Weldalio.Sdk.bid_count_show_type bidCountShowType)
         {
             _bidCountShowType = bidCountShowType;
             // Before any quote arrives, lastedCache is empty. The lookups in UpdateUi then throw
@@ -357,7 +357,7 @@ namespace Weldalio.Widgets
         /// without new data.
         /// </summary>
         Dictionary<Field, object> lastedCache = new Dictionary<Field, object>();
-        private bid_count_show_type _bidCountShowType;
+        private Weldalio.Sdk.bid_count_show_type _bidCountShowType;
 
         List<DataPushJob> PricePushJob = new List<DataPushJob>();
         List<QuoteField> Fields = new List<QuoteField>
