@@ -163,14 +163,19 @@ namespace Weldalio.Sdk
         Off = None,
         // 063's indicator lists' record of a click on a tab or an install button (Ruling 3: the action of a click).
         Manual = action,
+        // 063's market big-trade push menu item's record of its click (Ruling 3: the action of a click).
+        CLicked = action,
         // Battlefield's bid/ask board's records of a click on its detail button and its right-click menu items (Ruling 3: the action of a click).
         Buried = action,
         ElementID = action,
-
-        // 070's super-funds window's records of a click on its distribution, reset, time-filter and share buttons (Ruling 3: the action of a click).
+        // 070's super-funds windows' records of a click on their distribution, reset, time-filter and share buttons (Ruling 3: the action of a click).
         CashFlowButton = action,
         onlyEventTrack = action,
         Statistics = action,
+        Control = action,
+        F1 = action,
+        // 108's transaction details' record of its detail or revert tab shown (Ruling 3: a show record).
+        page = show,
     }
 
     public enum BratenorInputDevice
@@ -242,9 +247,9 @@ namespace Weldalio.Sdk
         // Battlefield's bid/ask board's names for a left and a right mouse click (Ruling 3: the mouse).
         LeftClick = mouse,
         MouseR = mouse,
-
-        // 070's super-funds window's name for the mouse of its share button (Ruling 3).
+        // 070's super-funds windows' names for the mouse of their share and distribution buttons (Ruling 3).
         MousePad = mouse,
+        LeftButton = mouse,
     }
 
     public enum BratenorUserInput
@@ -342,6 +347,8 @@ namespace Weldalio.Sdk
         Hidden = none,
         // Battlefield's bid/ask board's name for a click on its detail button (Ruling 3: a click).
         ClickButton = click,
+        // 108's finance page's name for a click on its buttons (Ruling 3: a click).
+        NormalUserInput = click,
 
         // 070's super-funds window's names for a click on its buttons (Ruling 3).
         operate = click,
@@ -782,11 +789,17 @@ namespace Weldalio.Sdk
         // 108's paint grid's boards (Ruling 3: next free).
         board_type_percentageoften, board_type_plate_rise_descent_rate, board_type_industry, board_type_grade, board_type_choose_stock_input_high, board_type_black_lev, board_type_ceiling_down,
         board_type_ceiling_up, board_type_ceiling_down2, board_type_rise_down2, board_type_compactness, board_type_diy_arbitrage, board_type_SR_IO_contract,
+        // The simulated-trading board (the paint grid's jump to the quotation page; Ruling 3: next free).
+        PointareaQQ,
         None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,
         // The column-sort function's name for the option watch board (the same board).
         board_type_option_assist = OptionWatch,
+        // The header-setting function's name for the custom arbitrage list (the same board).
+        board_type_arbitrage = board_type_diy_arbitrage,
+        // The bid/ask click's name for the option call grid's board (the same board).
+        boardtype_option = call_option,
     }
 
     public enum HandlingThread

@@ -481,6 +481,18 @@ namespace Weldalio.Sdk
 		board_type_compactness = 221,
 		board_type_diy_arbitrage = 222,
 		board_type_SR_IO_contract = 223,
+
+		/// <summary>
+		/// The simulated-trading (QQ) board, whose sorted list may hold other securities than the grid's (the
+		/// paint grid's jump to the quotation page; Ruling 3: the next free number).
+		/// </summary>
+		PointareaQQ = 224,
+
+		/// <summary>The custom arbitrage list under the name the header-setting function reads (the same board).</summary>
+		board_type_arbitrage = board_type_diy_arbitrage,
+
+		/// <summary>The option call grid's board under the name the bid/ask click reads (the same board).</summary>
+		boardtype_option = call_option,
 		}
 }
 

@@ -39,7 +39,9 @@ namespace Weldalio.DataVisualization.Component
             functions ??= new List<IPaintGridFunction>();
             foreach (PaintGridComponentType type in componentTypes ?? new HashSet<PaintGridComponentType>())
             {
-                IPaintGridFunction function = CreateFunction(type);
+                GridComponentBaseParams parameters = null;
+                componentParams?.TryGetValue(type, out parameters);
+                IPaintGridFunction function = CreateFunction(type, parameters);
                 if (function != null && !functions.Any(it => it.ComponentType == function.ComponentType))
                 {
                     functions.Add(function);
@@ -47,7 +49,7 @@ namespace Weldalio.DataVisualization.Component
             }
         }
 
-        private static IPaintGridFunction CreateFunction(PaintGridComponentType type)
+        private static IPaintGridFunction CreateFunction(PaintGridComponentType type, GridComponentBaseParams parameters)
         {
             switch (type)
             {
@@ -63,6 +65,15 @@ namespace Weldalio.DataVisualization.Component
                     return new LocateSecurityFunction();
                 case PaintGridComponentType.ColumnSort:
                     return new ColumnSortFunction();
+                case PaintGridComponentType.GoToQuotationPage:
+                    return new GoToQuotationPageFunction(parameters as GoToQuatationPageParam);
+                case PaintGridComponentType.ColumnHeaderSetting:
+                    return new ColumnHeaderSettingFunction();
+                case PaintGridComponentType.BidAskColumnClick:
+                    // the option grids' click-to-trade works through their trade manager, which the page hands in
+                    return parameters is CompositeControl.OptionControl.BidAskColumnClickStrategyParam bidAsk && bidAsk.CtlManager != null
+                        ? new BidAskColumnClickStrategyFunction(bidAsk.CtlManager) { SupportFieldList = bidAsk.SupportFieldList }
+                        : null;
                 default:
                     return null;
             }
@@ -106,6 +117,8 @@ namespace Weldalio.DataVisualization.Component
             {
                 case PaintGridMenuType.GridScroll:
                     return new SmallWindowScrollMenu();
+                case PaintGridMenuType.SchemeButton:
+                    return new OpenHeaderSettingMenu();
                 default:
                     return null;
             }
