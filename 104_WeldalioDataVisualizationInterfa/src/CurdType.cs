@@ -7,5 +7,7 @@ namespace Weldalio.DataVisualization.Interface
         /// </summary>
         Add,
         Remove,
+        // 063's trend order line adds its visuals under this name (Ruling 3: an alias).
+        paintElement = Add,
     }
 }

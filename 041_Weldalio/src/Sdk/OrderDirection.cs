@@ -9,6 +9,9 @@ namespace Weldalio.Sdk
         Ask = 2,//卖出
         // 063's trend order-line menu items name them so (Ruling 3: the same directions).
         buy = Bid,
-        sell = Ask
+        sell = Ask,
+        // 059's CopyHqDataHandler names the entrust lines' directions so.
+        Buy = Bid,
+        Sell = Ask
     }
 }

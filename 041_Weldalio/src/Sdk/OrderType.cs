@@ -6,6 +6,10 @@ namespace Weldalio.Sdk
     public enum OrderType
     {
         Normal = 0,
-        Condition = 1
+        Condition = 1,
+        // The order client's entrust lines (059's CopyHqDataHandler): a normal entrust is Normal, a
+        // withdrawal the next free value (Ruling 3).
+        Currencyorder = Normal,
+        WithdrawOrder = 2
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using Weldalio.Core;
 using Weldalio.DataModel.Business;
 
@@ -5,12 +6,16 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// The trend chart's order lines (the orders placed at a price of the intraday chart through the
-    /// order window). Held by no file; written from its callers: 063's bid/ask order-line menu items
-    /// ask which securities take such an order.
+    /// order window). Held by no file; written from its callers: the order client's entrust lines
+    /// come in (059's CopyHqDataHandler), 063's trend order line draws the shown security's, and the
+    /// bid/ask order-line menu items ask which securities take such an order.
     /// </summary>
     public class TrendOrderLineManager
     {
         public static TrendOrderLineManager Instanse { get; } = new TrendOrderLineManager();
+
+        /// <summary>The entrust line of each security, by its code.</summary>
+        private readonly ConcurrentDictionary<string, TrendOrderLineData> _orderLines = new ConcurrentDictionary<string, TrendOrderLineData>();
 
         private TrendOrderLineManager()
         {
@@ -23,6 +28,25 @@ namespace Weldalio.Sdk
         public bool IsSupportType(Security security)
         {
             return !Security.IsNullOrBad(security) && security.Market.IsOneOfSHSZ();
+        }
+
+        /// <summary>An entrust line replaces the security's line; its withdrawal removes it.</summary>
+        public void AddTrendEndalriVoData(TrendOrderLineData orderData)
+        {
+            if (orderData?.Code == null)
+                return;
+            if (orderData.OrderType == OrderType.WithdrawOrder)
+                _orderLines.TryRemove(orderData.Code, out _);
+            else
+                _orderLines[orderData.Code] = orderData;
+        }
+
+        /// <summary>The security's entrust line, or null when it has none.</summary>
+        public TrendOrderLineData GetTrendOrderData(Security security)
+        {
+            if (Security.IsNullOrBad(security))
+                return null;
+            return _orderLines.TryGetValue(security.Code.ToString(), out var orderData) ? orderData : null;
         }
     }
 }
