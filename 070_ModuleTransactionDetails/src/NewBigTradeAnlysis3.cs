@@ -64,6 +64,8 @@ namespace Module.TransactionDetails
         BreakingStocks break_stocks;
         Rectangle rec_rise, rec_fall;
         DockPanel panel_bottom_button;
+        DockPanel panel_slider;
+        bool is_first_loaded, is_delay_request;
         Border border_top;
 
 
@@ -211,5 +213,17 @@ namespace Module.TransactionDetails
         double cb_money = 0.0;
 
         #endregion
+
+        /// <summary>
+        /// Another screen's call (IOperationFunction, through BigTradeAnalysis3Widget): the analysis of the
+        /// security for trades of at least money (the lower bound the first box holds), calculated as the
+        /// calculate button does.
+        /// </summary>
+        public void set_function(Security security, double money)
+        {
+            this.security = security;
+            tb1.Text = money.ToString();
+            btn_cal.RaiseEvent(new RoutedEventArgs(ButtonBase.ClickEvent));
+        }
     }
 }
