@@ -11,6 +11,7 @@ using System.Windows.Threading;
 using System.Windows.Interop;
 using System.Windows.Forms.Integration;
 using System.Windows.Forms;
+using System.Windows.Forms.DataVisualization.Charting;
 using Weldalio.Core.Data;
 using System.Collections;
 
