@@ -12,7 +12,7 @@ namespace Weldalio.Widgets
     /// except OringinVolume and the tick, cancel and active/passive volumes of the detail reply, which
     /// are in shares; times are the quote server's second timestamps.
     /// </summary>
-    public class BidData
+    public partial class BidData
     {
         /// <summary>Bit of Volclass that marks a buy order (a sell order has bit 2).</summary>
         private const int BuyFlag = 1;

@@ -140,6 +140,32 @@ namespace Weldalio.Widgets
         }
 
         private readonly EntrustType type;
+
+        /// <summary>
+        /// One price level of a side: its level number, price, volume and the large-order marker,
+        /// whose click opens that price's order detail (Level2Window).
+        /// </summary>
+        public IndexPanle(EntrustType type)
+        {
+            this.type = type;
+            IndexLab = new TextLabel() { Width = 20, TextAlignment = TextAlignment.Left };
+            PriceLab = new TextLabel() { Width = 50, TextAlignment = TextAlignment.Right };
+            VolumeLab = new TextLabel() { TextPadding = new Thickness(0, 0, 4, 0), TextAlignment = TextAlignment.Right };
+            IndexLab.FontSize = PriceLab.FontSize = VolumeLab.FontSize = Theme.Fonts.Smaller;
+            IndexLab.text.SetForegroundKey(BrushKeys.C2);
+            VolumeLab.text.SetForegroundKey(BrushKeys.DataFieldValue);
+            ellipse = new WeldalioRoundButton() { Width = 8, Height = 8, VerticalAlignment = VerticalAlignment.Center, Visibility = Visibility.Collapsed };
+            ellipse.SetResourceReference(BackgroundProperty, type == EntrustType.Buy ? BrushKeys.Red3 : BrushKeys.Green3);
+            lb = new Label() { Content = ellipse, Padding = new Thickness(2, 0, 2, 0), Cursor = Cursors.Hand };
+            lb.PreviewMouseLeftButtonDown += Lb_PreviewMouseLeftButtonDown;
+            DockPanel dp = new DockPanel();
+            dp.AddChild(IndexLab, Dock.Left);
+            dp.AddChild(PriceLab, Dock.Left);
+            dp.AddChild(lb, Dock.Right);
+            dp.Children.Add(VolumeLab);
+            Content = dp;
+            Clear();
+        }
         private void Lb_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             // Clicks do nothing unless the large-order marker is shown.

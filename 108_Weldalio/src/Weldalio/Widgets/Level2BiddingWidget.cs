@@ -3,6 +3,7 @@ using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
+using Weldalio.Table;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
@@ -187,7 +188,7 @@ namespace Weldalio.Widgets
             // level 2, which UpdateUi relies on.
             for (int i = 2; i > 0; i--)
             {
-                IndexPanle itempanle = new IndexPanle(EntrustType.S) { Index = i, Margin = new Thickness(0) };
+                IndexPanle itempanle = new IndexPanle(EntrustType.Sell) { Index = i, Margin = new Thickness(0) };
                 itempanle.PanleField = i == 2 ? QuoteFields.ask_price_2 : QuoteFields.ask_price_1;
                 itempanle.Clear();
                 SellIndexPanleList.Add(itempanle);
@@ -219,7 +220,7 @@ namespace Weldalio.Widgets
             // the title and the five buy panels.
             for (int i = 0; i < 2; i++)
             {
-                IndexPanle itempanle = new IndexPanle(EntrustType.B) { Index = i + 1 };
+                IndexPanle itempanle = new IndexPanle(EntrustType.Buy) { Index = i + 1 };
                 itempanle.PanleField = i == 0 ? QuoteFields.bid_price_1 : QuoteFields.bid_price_2;
                 itempanle.Clear();
                 BuyIndexPanleList.Add(itempanle);
@@ -305,7 +306,7 @@ namespace Weldalio.Widgets
             // Subscribes after the snapshot is drawn, so pushes always land on a known preClose.
             DoSubscribe_PriceAsync();
 
-            await caches.StartRequestAsync();
+            await caches.StartRequestAsync(true, 0, int.MaxValue, BidMode.Common);
         }
         public void SetBidCountShowType(Weldalio.Sdk.bid_count_show_type bidCountShowType)
         {
@@ -402,10 +403,10 @@ namespace Weldalio.Widgets
             BuyPrice1 = bid1;
             SellPrice1 = ask1;
 
-            BuyIndexPanleList[0].SetData(bid1, bidcount1, BidData.GetBrushKey(bid1, preClose),_bidCountShowType, AverageLeastPrice: -1);
-            BuyIndexPanleList[1].SetData(bid2, bidcount2, BidData.GetBrushKey(bid2, preClose),_bidCountShowType, AverageLeastPrice: bid1);
-            SellIndexPanleList[0].SetData(ask2, askcount2, BidData.GetBrushKey(ask2, preClose),_bidCountShowType, AverageLeastPrice: ask1);
-            SellIndexPanleList[1].SetData(ask1, askcount1, BidData.GetBrushKey(ask1, preClose),_bidCountShowType, AverageLeastPrice: -1);
+            BuyIndexPanleList[0].SetData(bid1, bidcount1, BidData.GetBrushKey(bid1, preClose),_bidCountShowType, firstgearprice: -1);
+            BuyIndexPanleList[1].SetData(bid2, bidcount2, BidData.GetBrushKey(bid2, preClose),_bidCountShowType, firstgearprice: bid1);
+            SellIndexPanleList[0].SetData(ask2, askcount2, BidData.GetBrushKey(ask2, preClose),_bidCountShowType, firstgearprice: ask1);
+            SellIndexPanleList[1].SetData(ask1, askcount1, BidData.GetBrushKey(ask1, preClose),_bidCountShowType, firstgearprice: -1);
 
             // Set only after every field was read and drawn, so a throwing dictionary is never
             // cached.
