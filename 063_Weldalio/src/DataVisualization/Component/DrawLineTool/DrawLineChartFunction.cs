@@ -142,14 +142,15 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
         if (this._containers == null)
           return;
         // Each visual is removed before it is added, so assigning Containers again re-registers it
-        // on the new master chart instead of registering it a second time.
-        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._drawlineOwnerVisual, VisualType.DrawLineVisual, CurdType.Remove);
-        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._drawlineOwnerVisual, VisualType.DrawLineVisual, CurdType.Add);
-        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._ciXiVisual, VisualType.DrawLineVisual, CurdType.Remove);
-        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._ciXiVisual, VisualType.DrawLineVisual, CurdType.Add);
+        // on the new chart instead of registering it a second time. The container is the chart
+        // itself (104's IGetContainer), which the chart group hands in.
+        this._containers.AdjustVisuals((IPaintDrawingVisual) this._drawlineOwnerVisual, VisualType.DrawLineVisual, CurdType.Remove);
+        this._containers.AdjustVisuals((IPaintDrawingVisual) this._drawlineOwnerVisual, VisualType.DrawLineVisual, CurdType.Add);
+        this._containers.AdjustVisuals((IPaintDrawingVisual) this._ciXiVisual, VisualType.DrawLineVisual, CurdType.Remove);
+        this._containers.AdjustVisuals((IPaintDrawingVisual) this._ciXiVisual, VisualType.DrawLineVisual, CurdType.Add);
         // The mask canvas is cached here. CurrentCanvas falls back to asking the chart only while
         // this cache is null.
-        this._currentCanvas = this.Containers.MasterChart.GetElementMask().AsCanvas();
+        this._currentCanvas = this.Containers.GetElementMask().AsCanvas();
       }
     }
 
@@ -157,7 +158,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
     {
       get
       {
-        return this._currentCanvas != null ? this._currentCanvas : this.Containers.MasterChart.GetElementMask().AsCanvas();
+        return this._currentCanvas != null ? this._currentCanvas : this.Containers.GetElementMask().AsCanvas();
       }
     }
 
@@ -340,8 +341,8 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       AnchorPointValueWindow.GetInstance().HidePointValueWindow();
       if (this._containers != null)
       {
-        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._drawlineOwnerVisual, VisualType.DrawLineVisual, CurdType.Remove);
-        this._containers.MasterChart.AdjustVisuals((IPaintDrawingVisual) this._ciXiVisual, VisualType.DrawLineVisual, CurdType.Remove);
+        this._containers.AdjustVisuals((IPaintDrawingVisual) this._drawlineOwnerVisual, VisualType.DrawLineVisual, CurdType.Remove);
+        this._containers.AdjustVisuals((IPaintDrawingVisual) this._ciXiVisual, VisualType.DrawLineVisual, CurdType.Remove);
       }
       this.GraphicsList.Clear();
       DrawlineManager.GetInstance().DrawLineChartFunctions.Remove(this);
@@ -760,7 +761,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
         {
           // The direction is flipped only for a positive offset whose first point lacks room. On a
           // later point (i > 0) the earlier points used the old offset, so the pass restarts.
-          if (baseKeyPoint.X < this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Left + offsetX && offsetX > 0.0)
+          if (baseKeyPoint.X < this.Containers.GetPlotAreaData().GetPlotArea().Left + offsetX && offsetX > 0.0)
           {
             offsetX = -offsetX;
             if (i > 0)
@@ -769,7 +770,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
               break;
             }
           }
-          if (baseKeyPoint.Y < this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Top + offsetY && offsetY > 0.0)
+          if (baseKeyPoint.Y < this.Containers.GetPlotAreaData().GetPlotArea().Top + offsetY && offsetY > 0.0)
           {
             offsetY = -offsetY;
             if (i > 0)
@@ -782,26 +783,26 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
           // After the direction is set, x is clamped to Left+2, and the offset is reduced so that
           // this point lands exactly there. Example: X = 60, Left = 10, offset 55 gives x = 12,
           // offset 48.
-          if (offsetX > 0.0 && x < this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Left + 2.0)
+          if (offsetX > 0.0 && x < this.Containers.GetPlotAreaData().GetPlotArea().Left + 2.0)
           {
-            x = this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Left + 2.0;
-            offsetX = baseKeyPoint.X - this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Left - 2.0;
+            x = this.Containers.GetPlotAreaData().GetPlotArea().Left + 2.0;
+            offsetX = baseKeyPoint.X - this.Containers.GetPlotAreaData().GetPlotArea().Left - 2.0;
             if (i > 0)
             {
               completed = false;
               break;
             }
           }
-          if (offsetX < 0.0 && x > this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Right - 2.0)
+          if (offsetX < 0.0 && x > this.Containers.GetPlotAreaData().GetPlotArea().Right - 2.0)
           {
-            x = this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Right - 2.0;
-            offsetX = baseKeyPoint.X - this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Right + 2.0;
+            x = this.Containers.GetPlotAreaData().GetPlotArea().Right - 2.0;
+            offsetX = baseKeyPoint.X - this.Containers.GetPlotAreaData().GetPlotArea().Right + 2.0;
             if (i > 0)
             {
               completed = false;
               // If even the shrunk rightward offset would push the leftmost point past the left
               // margin, there is no room either way, and the copy keeps the original X.
-              if (baseKeyPoints.Min<Point>((Func<Point, double>) (t => t.X)) - offsetX < this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Left + 2.0)
+              if (baseKeyPoints.Min<Point>((Func<Point, double>) (t => t.X)) - offsetX < this.Containers.GetPlotAreaData().GetPlotArea().Left + 2.0)
               {
                 offsetX = 0.0;
                 break;
@@ -810,25 +811,25 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
             }
           }
           y = baseKeyPoint.Y - offsetY;
-          if (offsetY > 0.0 && y < this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Top + 2.0)
+          if (offsetY > 0.0 && y < this.Containers.GetPlotAreaData().GetPlotArea().Top + 2.0)
           {
-            y = this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Top + 2.0;
-            offsetY = baseKeyPoint.Y - this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Top - 2.0;
+            y = this.Containers.GetPlotAreaData().GetPlotArea().Top + 2.0;
+            offsetY = baseKeyPoint.Y - this.Containers.GetPlotAreaData().GetPlotArea().Top - 2.0;
             if (i > 0)
             {
               completed = false;
               break;
             }
           }
-          if (offsetY < 0.0 && y > this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Bottom - 2.0)
+          if (offsetY < 0.0 && y > this.Containers.GetPlotAreaData().GetPlotArea().Bottom - 2.0)
           {
-            y = this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Bottom - 2.0;
-            offsetY = baseKeyPoint.Y - this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Bottom + 2.0;
+            y = this.Containers.GetPlotAreaData().GetPlotArea().Bottom - 2.0;
+            offsetY = baseKeyPoint.Y - this.Containers.GetPlotAreaData().GetPlotArea().Bottom + 2.0;
             if (i > 0)
             {
               completed = false;
               // Same rule for Y: when neither direction fits, the vertical shift is dropped.
-              if (baseKeyPoints.Min<Point>((Func<Point, double>) (t => t.Y)) - offsetY < this.Containers.MasterChart.GetPlotAreaData().GetPlotArea().Top + 2.0)
+              if (baseKeyPoints.Min<Point>((Func<Point, double>) (t => t.Y)) - offsetY < this.Containers.GetPlotAreaData().GetPlotArea().Top + 2.0)
               {
                 offsetY = 0.0;
                 break;
@@ -851,7 +852,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       if (e == null || this.Containers == null || !this.CurrentCanvas.IsVisible)
         return false;
       Point position = e.GetPosition((IInputElement) this.CurrentCanvas);
-      IPlotArea plotAreaData = this.Containers.MasterChart.GetPlotAreaData();
+      IPlotArea plotAreaData = this.Containers.GetPlotAreaData();
       // The bounds include the axes, the right tag, the title bar and the bottom strip, not just
       // the plot area, so a click on the axes still counts as inside.
       return position.X > 0.0 && position.Y > 0.0 && position.X < plotAreaData.PlotAreaWidth + plotAreaData.LeftAxisWidth + plotAreaData.RightAxisWidth + plotAreaData.RightTagWidth && position.Y < plotAreaData.PlotAreaHeight + plotAreaData.TitleBarHeight + plotAreaData.BottomHeight;
@@ -1610,7 +1611,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       }
     }
 
-    public IPlotArea PlotAreaData() => this.Containers.MasterChart.GetPlotAreaData();
+    public IPlotArea PlotAreaData() => this.Containers.GetPlotAreaData();
 
     public string GetDigit()
     {
@@ -2709,7 +2710,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       {
         if ((this.Containers as IChart)?.AsFrameworkElement()?.Parent is Grid grid)
           return grid;
-        DependencyObject element = this._currentCanvas ?? this.Containers?.MasterChart?.GetElementMask()?.AsCanvas();
+        DependencyObject element = this._currentCanvas ?? this.Containers?.GetElementMask()?.AsCanvas();
         while (element != null && !(element is Grid))
           element = System.Windows.Media.VisualTreeHelper.GetParent(element);
         return element as Grid;
