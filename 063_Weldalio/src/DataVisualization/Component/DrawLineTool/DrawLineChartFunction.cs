@@ -2725,7 +2725,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
     public double MinPrice => this.IsCandle() ? this.DataProvider.candleDataCollection.minPrice : this.GetYAxisRange().Item1;
 
     /// <summary>The decimals of the chart's price format ("F2" gives 2).</summary>
-    public int Decimals => int.TryParse(this.GetDigit().Substring(1), out int decimals) ? decimals : 0;
+    public int Decimals => int.TryParse(this.GetDigit()?.TrimStart('F', 'f'), out int decimals) ? decimals : 0;
 
     /// <summary>Only candles are adjusted for rights, so only their lines follow the adjustment.</summary>
     public bool IsEnableFuquan => this.IsCandle();
