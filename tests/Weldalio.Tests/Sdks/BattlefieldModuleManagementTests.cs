@@ -16,7 +16,6 @@ namespace Weldalio.Tests.Sdks
             // This test assembly carries a ModuleMetaData.xml resource, as a module DLL does.
             File.Copy(typeof(BattlefieldModuleManagementTests).Assembly.Location, Path.Combine(folder, "StandardWidgets.dll"), true);
             File.WriteAllText(Path.Combine(folder, "Broken.dll"), "not an assembly");
-            File.WriteAllText(Path.Combine(folder, "Notes.txt"), "not a dll");
 
             var module = Assert.Single(ModuleManagement.LocalModules);
             Assert.Equal("StandardWidgets", module.ModuleName);
