@@ -15,12 +15,14 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Misc;
 using Weldalio.Core;
+using Weldalio.Core.Extension;
 using System.Windows.Documents;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Internals;
 using Weldalio.Sdk.Quotes;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
 using Weldalio.UI.Controls;
+using Theme = Weldalio.UI.Theme;
 
 namespace Module.SecurityList
 {
@@ -523,7 +525,7 @@ namespace Module.SecurityList
                 var d = (data as RealtimeReplyData);
                 foreach (var widget in Helpers.find_logic_children<ICommitRequest>(this))
                 {
-                    widget.OnCommitDataReady(d);
+                    widget.OnCommitDataReady(d.data.ConvertToObjectDic());
                 }
             });
 
@@ -671,8 +673,8 @@ namespace Module.SecurityList
             }
             (_widget as IShowStopBrandSettable).IsStopShow = true;
 
-            security_field_and_layouts brief_field = new security_field_and_layouts();
-            brief_field.is_show_price_background_change = true;
+            SecurityFieldAndLayouts brief_field = new SecurityFieldAndLayouts();
+            brief_field.IsShowPriceBackgroundFlash = true;
             Field sort_real_id = RealSortField();
 
             FieldValueColor sorted_value_color = FieldValueColor.FieldColor;
@@ -682,29 +684,29 @@ namespace Module.SecurityList
             {
                 sorted_value_color = FieldValueColor.FieldColor;
             }
-            brief_field.fields = RealTimeFields;
-            brief_field.label_layout.column_count = 3;
-            brief_field.label_layout.row_count = 2;
+            brief_field.Fields = RealTimeFields;
+            brief_field.LabelLayout.column_count = 3;
+            brief_field.LabelLayout.row_count = 2;
 
 
             LabelConfig sorted_label_config = null;
             if (sort_real_id is IwencaiField && (sort_real_id as IwencaiField).ui_text.Contains("融资融券"))
             {
-                sorted_label_config = new LabelConfig(60, 27, false, sorted_value_color, FieldValueFormat.BigNumber, HorizontalAlignment.Right, VerticalAlignment.Top, "FontSize.Normal", false, true, false, FieldValueColor.Gray7);
+                sorted_label_config = new LabelConfig(60, 27, false, sorted_value_color, FieldValueFormat.BigNumber, HorizontalAlignment.Right, VerticalAlignment.Top, "FontSize.Normal") { is_show_tip = false, bold_font = true, is_tip_fixed = false, field_name_color = FieldValueColor.Gray7 };
             }
             else
             {
-                sorted_label_config = new LabelConfig(60, 27, false, sorted_value_color, sorted_value_format, HorizontalAlignment.Right, VerticalAlignment.Top, "FontSize.Normal", false, true, false, FieldValueColor.Gray7);
+                sorted_label_config = new LabelConfig(60, 27, false, sorted_value_color, sorted_value_format, HorizontalAlignment.Right, VerticalAlignment.Top, "FontSize.Normal") { is_show_tip = false, bold_font = true, is_tip_fixed = false, field_name_color = FieldValueColor.Gray7 };
             }
-            LabelConfig label_name = new LabelConfig(120, 27, false, FieldValueColor.FieldColor3, FieldValueFormat.Text, HorizontalAlignment.Left, VerticalAlignment.Bottom, "FontSize.Normal", true, false, false, FieldValueColor.Gray7) { margin_th = new Thickness(4, 0, 0, 0), is_column_span = true };
-            brief_field.label_layout.label_configs = new List<LabelConfig>
+            LabelConfig label_name = new LabelConfig(120, 27, false, FieldValueColor.FieldColor3, FieldValueFormat.Text, HorizontalAlignment.Left, VerticalAlignment.Bottom, "FontSize.Normal") { is_show_tip = true, bold_font = false, is_tip_fixed = false, field_name_color = FieldValueColor.Gray7, margin_th = new Thickness(4, 0, 0, 0), IsSpan2Columns = true };
+            brief_field.LabelLayout.label_configs = new List<LabelConfig>
                     {
                         label_name,
-                        new LabelConfig(0, 27, false, FieldValueColor.FieldColor, FieldValueFormat.Text, HorizontalAlignment.Right, VerticalAlignment.Bottom, "FontSize.Normal", false, false, false, FieldValueColor.Gray7),
-                        new LabelConfig(95, 27, false, FieldValueColor.Digit, FieldValueFormat.RisePercentage, HorizontalAlignment.Right, VerticalAlignment.Bottom, "FontSize.Normal", true, false, true, FieldValueColor.Gray7),
-                        new LabelConfig(60, 27, false, FieldValueColor.Gray7, FieldValueFormat.Text, HorizontalAlignment.Left, VerticalAlignment.Top, "FontSize.Normal", false, false, false, FieldValueColor.Gray7) { margin_th = new Thickness(4, 0, 0, 0)},
+                        new LabelConfig(0, 27, false, FieldValueColor.FieldColor, FieldValueFormat.Text, HorizontalAlignment.Right, VerticalAlignment.Bottom, "FontSize.Normal") { is_show_tip = false, bold_font = false, is_tip_fixed = false, field_name_color = FieldValueColor.Gray7 },
+                        new LabelConfig(95, 27, false, FieldValueColor.Digit, FieldValueFormat.RisePercentage, HorizontalAlignment.Right, VerticalAlignment.Bottom, "FontSize.Normal") { is_show_tip = true, bold_font = false, is_tip_fixed = true, field_name_color = FieldValueColor.Gray7 },
+                        new LabelConfig(60, 27, false, FieldValueColor.Gray7, FieldValueFormat.Text, HorizontalAlignment.Left, VerticalAlignment.Top, "FontSize.Normal") { is_show_tip = false, bold_font = false, is_tip_fixed = false, field_name_color = FieldValueColor.Gray7, margin_th = new Thickness(4, 0, 0, 0) },
                         sorted_label_config,
-                        new LabelConfig(95, 27, false, FieldValueColor.Digit1, FieldValueFormat.TotalVolume, HorizontalAlignment.Right, VerticalAlignment.Top, "FontSize.Normal", false, false, false, FieldValueColor.Gray7),
+                        new LabelConfig(95, 27, false, FieldValueColor.Digit1, FieldValueFormat.TotalVolume, HorizontalAlignment.Right, VerticalAlignment.Top, "FontSize.Normal") { is_show_tip = false, bold_font = false, is_tip_fixed = false, field_name_color = FieldValueColor.Gray7 },
                     };
 
             (_widget as IFieldLayoutsSettable).fields_and_layouts = brief_field;
@@ -721,17 +723,17 @@ namespace Module.SecurityList
             }
             Widget _widget = ModuleHost.GetViewableModule(InternalKeys.SecurityBrief).CreateWidget();
             _widget.SetBackgroundKey("Data.axis_label");
-            security_field_and_layouts brief_field = new security_field_and_layouts();
+            SecurityFieldAndLayouts brief_field = new SecurityFieldAndLayouts();
             FieldValueFormat value_format = FieldValueFormat.Latest;
             FieldConvertors.TextMap.TryGetValue(id, out value_format);
-            brief_field.fields = new List<Field>() {            
+            brief_field.Fields = new List<Field>() {            
                 id,
             };
-            brief_field.label_layout.column_count = 1;
-            brief_field.label_layout.row_count = 1;
-            brief_field.label_layout.label_configs = new List<LabelConfig>
+            brief_field.LabelLayout.column_count = 1;
+            brief_field.LabelLayout.row_count = 1;
+            brief_field.LabelLayout.label_configs = new List<LabelConfig>
                     {
-                        new LabelConfig(double.NaN, 22, true, FieldValueColor.Gray2, value_format, HorizontalAlignment.Left, VerticalAlignment.Top, "FontSize.Normal", false, false, false,FieldValueColor.Gray2),
+                        new LabelConfig(double.NaN, 22, true, FieldValueColor.Gray2, value_format, HorizontalAlignment.Left, VerticalAlignment.Top, "FontSize.Normal") { is_show_tip = false, bold_font = false, is_tip_fixed = false, field_name_color = FieldValueColor.Gray2 },
                     };
             (_widget as IFieldLayoutsSettable).fields_and_layouts = brief_field;
             (_widget as ISecuritySettable).Security = security;

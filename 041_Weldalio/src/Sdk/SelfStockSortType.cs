@@ -24,6 +24,8 @@ namespace Weldalio.Sdk
         CurrentSort = 5,
         securityType = 6,
         BlockManage = 7,
+        // 048's security list's name for the favourites in the block manager's order.
+        FavouriteManage = BlockManage,
         // The grid menus' name for the list's stored order with no sort (the default sort).
         Normal = DefaultSort,
         // The paint grid's request function's smart sort: the list reordered by CheckSort, not

@@ -731,6 +731,14 @@ namespace Weldalio.Sdk.ModuleModel
 		high = Default,
 		ComparePreClose = Default,
 		Title = C1,
+		// 048's security list (Ruling 3): a field's own colour and the code (against the previous close), the name in the
+		// main text colour, the rise rate by its sign, the volume in the main text colour, the field names' greys.
+		FieldColor = Default,
+		FieldColor3 = C1,
+		Digit = CompareBaseValue,
+		Digit1 = C1,
+		Gray7 = C3,
+		Gray2 = C2,
 	}
 	
 	/// <summary>
@@ -1045,5 +1053,11 @@ namespace Weldalio.Sdk.ModuleModel
 		MillionVolume = Price,
 		MillionPcsStd = Volume,
 		春节彩蛋 = Volume,
+		// 048's security list (Ruling 3): the latest price, the margin-trading amounts and the total volume (counts),
+		// the signed rise rate.
+		Latest = Price,
+		BigNumber = Volume,
+		TotalVolume = Volume,
+		RisePercentage = QFWPct,
 	}
 }

@@ -113,6 +113,12 @@ namespace Weldalio.Sdk
         // 070's test tools casting a security they searched for to the quotation page (Ruling 3: the next free numbers).
         Smart = 79,
         TransactionDetails_Page = 80,
+        // 048's security list: its own cast of a row picked by key, and the sources it tests (the recent-visit bar, the
+        // K-line, the self-selected list) (Ruling 3: the next free numbers).
+        respond_keyboard = 81,
+        recent_visit_bar = 82,
+        kkline = 83,
+        self_select = 84,
         默认 = none,
         键盘精灵 = keyboard_elf,
         // The old names of held sources (058's trade-history lists).
