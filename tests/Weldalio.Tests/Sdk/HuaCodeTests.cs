@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Reflection;
 using Weldalio.Context.Misc;
 using Weldalio.Sdk;
 using Xunit;
@@ -24,6 +25,22 @@ namespace Weldalio.Tests.Sdk
 
             Assert.Equal(2, heard.Count);
             Assert.Equal(("BlockShare", "a******2", code), heard[0]);
+        }
+
+        [Fact]
+        public void ASharedDocumentIsACodeTheReceiverTakesWithItsFunctionAndData()
+        {
+            var make = typeof(HuaCodeManager).GetMethod("MakeHuaCodeDocument", BindingFlags.Static | BindingFlags.NonPublic);
+            var shared = (string)make.Invoke(null, new object[] { "ab12", "BigTradeAnlysis", "<?xml version=\"1.0\" encoding=\"utf-8\"?><BigTradeAnlysis code=\"600000\"><data/></BigTradeAnlysis>" });
+            var heard = new List<(string function, string data)>();
+            IHuaCodeManager manager = HuaCodeManager.instance;
+            manager.HuaCodeReceived += (head, data) => heard.Add((head.Fuction, data));
+
+            manager.HandleHuaCode(shared, true);
+
+            var (function, data) = Assert.Single(heard);
+            Assert.Equal("BigTradeAnlysis", function);
+            Assert.Contains("<BigTradeAnlysis code=\"600000\"><data /></BigTradeAnlysis>", data);
         }
     }
 }
