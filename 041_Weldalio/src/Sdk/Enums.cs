@@ -163,6 +163,8 @@ namespace Weldalio.Sdk
         Off = None,
         // 063's indicator lists' record of a click on a tab or an install button (Ruling 3: the action of a click).
         Manual = action,
+        // 063's market big-trade push menu item's record of its click (Ruling 3: the action of a click).
+        CLicked = action,
         // Battlefield's bid/ask board's records of a click on its detail button and its right-click menu items (Ruling 3: the action of a click).
         Buried = action,
         ElementID = action,
@@ -794,6 +796,10 @@ namespace Weldalio.Sdk
         self_stock = selfstock_type,
         // The column-sort function's name for the option watch board (the same board).
         board_type_option_assist = OptionWatch,
+        // The header-setting function's name for the custom arbitrage list (the same board).
+        board_type_arbitrage = board_type_diy_arbitrage,
+        // The bid/ask click's name for the option call grid's board (the same board).
+        boardtype_option = call_option,
     }
 
     public enum HandlingThread
