@@ -34,6 +34,7 @@ using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 using PageNames = Weldalio.Context.Misc.PageNames;
 using BlockExtension = Weldalio.Sdk.BlockExtension;
+using china_hongkong_compare_data = Weldalio.Common.china_hongkong_compare_data;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
@@ -1029,7 +1030,7 @@ namespace Weldalio.NanoApps.LegacyPages
             }
             else if (pre_args.block == Blocks.china_hongkong_compare && (int)pre_args.sort_id.FieldID > 0)
             {
-                var securities = await china_hongkong_compare_data.instance.stock_list;
+                var securities = await china_hongkong_compare_data.instance.get_stock_list();
                 if (securities == null)
                 {
                     return;
@@ -1044,7 +1045,7 @@ namespace Weldalio.NanoApps.LegacyPages
             else if (pre_args.block == Blocks.china_hongkong_compare && (int)pre_args.sort_id.FieldID < 0)
             {
                 //获取回包
-                var list = await china_hongkong_compare_data.instance.stock_list;
+                var list = await china_hongkong_compare_data.instance.get_stock_list();
                 list = china_hongkong_compare_data.instance.get_hk_security_list(list);
                 QuoteField c_sortid = (QuoteField)pre_args.sort_id;
                 // Negative field ids mark the Hong Kong side of the comparison; the negated latest
