@@ -8,6 +8,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.DataVisualization.Interface;
 using System.Collections.Generic;
 using Weldalio.UI;
+using Weldalio.Table;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
 using System.Threading.Tasks;
