@@ -58,32 +58,14 @@ namespace Weldalio.Sdk.Quotes
     }
 
     /// <summary>
-    /// Subscribes the trades of a security as they happen; each push is a TraderDetailPushdata with the
-    /// new trades.
+    /// Subscribes the trades of a security as they happen, as a TransactionHistorySubscriptionArgs does; each
+    /// push is a TraderDetailPushdata with the new trades in the old SDK's rows.
     /// </summary>
-    public class TraderDetailSubscriptionArgs : SubscriptionArgs
+    public class TraderDetailSubscriptionArgs : TransactionHistorySubscriptionArgs
     {
-        private readonly string _info;
-
         public TraderDetailSubscriptionArgs(string info, Security security, IEnumerable<Field> fields)
+            : base(info, security, fields)
         {
-            _info = info;
-            this.security = security;
-            this.fields = fields?.ToList() ?? new List<Field>();
-        }
-
-        public Security security { get; }
-
-        public List<Field> fields { get; }
-
-        public override bool IsBad
-        {
-            get { return Security.IsNullOrBad(security) || fields.Count == 0; }
-        }
-
-        public override string subscrib_info
-        {
-            get { return _info; }
         }
 
         internal override Subscription MakeSubscription()
