@@ -32,5 +32,7 @@ namespace Weldalio.Sdk
         // The header-setting menu's mark sort: the marked securities (a number or a colour mark) go up
         // (Ruling 3: the next free number).
         WithUp = 9,
+        // The sort-restore link's name for the list's own (custom) order.
+        by通达讯自定义 = self_sort,
     }
 }

@@ -36,10 +36,6 @@ namespace Weldalio.Interface
         IconSetting,
         ListenerAndFunction,
         /// <summary>
-        /// A button that puts the grid's column scheme back to its default.
-        /// </summary>
-        ResetSchemeButton,
-        /// <summary>
         /// The option grids' bid/ask column click, which hands the clicked contract to the trade manager.
         /// </summary>
         BidAskColumnClick,
@@ -51,6 +47,8 @@ namespace Weldalio.Interface
         /// The names the grid pages (SecurityGridHelper, the option boards) give the components above.
         /// </summary>
         SchemeButton = ColumnHeaderSetting,
+        // The grid's "restore default" (SecurityGridModel.IsSupportColumnRestore): the sort-restore link.
+        ResetSchemeButton = ColumnSortRestore,
         CodeSearchBox = LOCATE_SECURITY_FUNCTION,
         SecurityFilterSet = DataGridFilterFunction,
         GoToQuotationButton = GoToQuotationPage,

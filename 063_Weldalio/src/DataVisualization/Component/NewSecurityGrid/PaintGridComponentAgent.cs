@@ -69,6 +69,8 @@ namespace Weldalio.DataVisualization.Component
                     return new GoToQuotationPageFunction(parameters as GoToQuatationPageParam);
                 case PaintGridComponentType.ColumnHeaderSetting:
                     return new ColumnHeaderSettingFunction();
+                case PaintGridComponentType.ColumnSortRestore:
+                    return new ColumnSortRestoreFunction();
                 case PaintGridComponentType.BidAskColumnClick:
                     // the option grids' click-to-trade works through their trade manager, which the page hands in
                     return parameters is CompositeControl.OptionControl.BidAskColumnClickStrategyParam bidAsk && bidAsk.CtlManager != null

@@ -525,6 +525,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
         private event GridNotifyEventHandler ReplotDataCompleteEventHandler;
         private event GridNotifyEventHandler HoverTextLineEventHandler;
         private event GridNotifyEventHandler TradeSecurityManagerEventHandler;
+        private event GridNotifyEventHandler ColumnSortPressedEventHandler;
         public void RegisterFunction(IPaintGridFunction value)
         {
             this._functionList.Add(value);
@@ -585,6 +586,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
             EventGridNotifyEventHandlerDic.Add(PaintGridEventType.PaintGridEvent_RequestDataCacheCompleted, this.RequestDataCacheedCompleteEventHandler);
             EventGridNotifyEventHandlerDic.Add(PaintGridEventType.PaintGridEvent_ReplotDataComplete, this.ReplotDataCompleteEventHandler);
             EventGridNotifyEventHandlerDic.Add(PaintGridEventType.PaintGridEvent_TradeManager, this.TradeSecurityManagerEventHandler);
+            EventGridNotifyEventHandlerDic.Add(PaintGridEventType.ColumnSortTextPressedNotify, this.ColumnSortPressedEventHandler);
 
         }
 
@@ -742,6 +744,8 @@ namespace Weldalio.Widgets.NewSecurityGrid
                     }
                     // notify subscriber event
                     RaiseNotifyCustomizedEvent(type, e);
+                    // a header pressed to sort (the sort-restore link shows)
+                    RaiseNotifyCustomizedEvent(PaintGridEventType.ColumnSortTextPressedNotify, e);
                 }
             }
 
@@ -758,8 +762,8 @@ namespace Weldalio.Widgets.NewSecurityGrid
             {
                 ReplotDataGrid(true);
             }
-            // the column-sort function asks for the list again in the new order
-            else if (type.Equals(PaintGridEventType.LocalSecurityRefreshed))
+            // the column-sort function asks for the list again in the new order, the sort-restore link in the default one
+            else if (type.Equals(PaintGridEventType.LocalSecurityRefreshed) || type.Equals(PaintGridEventType.LoadData))
             {
                 _isNeedReDrawBackground = true;
                 GetSecurities();
