@@ -517,6 +517,10 @@ namespace Weldalio.UI.Controls
             icon_stocklist_last,
             // The tables' name for the last securities' change (Ruling 3: the same event).
             LastChange = LastSecuritesChanged,
+            // The paint grid's multi-stock menu's names: the list the multi-stock page shows, and its grid size
+            // (the same events).
+            ShowLastPage = LastSecurities,
+            ToMultiStockCountPage = MultiStockCountChanged,
         }
 
         public void WeldalioRaiseEvent(RaseEventType type, EventArgs args)

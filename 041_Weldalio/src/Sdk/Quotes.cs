@@ -18,6 +18,16 @@ namespace Weldalio.Sdk
         public Block block_id;//新建pack所属的block
         public ICollection<Security> lastSecurities;//上一codeBar数据源，用于初始化KXB实例
         public Security CurrentSecurity;//当前商品
+
+        // The same fields under the names the paint grid's multi-stock menu gives them.
+        public Block Block { get => block_id; set => block_id = value; }
+
+        public ICollection<Security> LastSecurities { get => lastSecurities; set => lastSecurities = value; }
+
+        /// <summary>The grid's sort when the list was sent (the menu hands its list in the grid's order).</summary>
+        public SortOrder SortOrder;
+
+        public Field SortFiled;
     }
 
     /// <summary>

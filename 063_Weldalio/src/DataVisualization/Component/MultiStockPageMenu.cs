@@ -16,6 +16,8 @@ namespace Weldalio.DataVisualization.Component
     using Weldalio.UI.StandardWindows;
     using Weldalio.Util;
     using Jalsavan.Sdk;
+    using Weldalio.DataModel.Business;
+    using PageNames = Weldalio.Context.Misc.PageNames;
 
     /// <summary>
     /// 多股同列功能菜单
@@ -124,8 +126,8 @@ namespace Weldalio.DataVisualization.Component
 
             BratenorControl.SendActionInPage(
                 24985,
-                Bratenor.BratenorKeyInput.NoneKey,
-                Bratenor.BratenorMouseInput.LeftButtonDown,
+                Weldalio.Bratenor.BratenorKeyInput.NoneKey,
+                Weldalio.Bratenor.BratenorMouseInput.LeftButtonDown,
                 new string[] { "多股同列", "右键" });
 
             // With several selected, only those securities are shown, as a local list; with one,
@@ -173,7 +175,7 @@ namespace Weldalio.DataVisualization.Component
                     var sortedSecurityReply = await BlockSecurityRequestManager.GetSortSelfSecurities(this.GetCurrentPaintGridConfig().CurrentWatchListType, this.SecurityGrid.WindowId, this.GetCurrentPaintGridConfig().IsFromDiyWidget, this.GetCurrentPaintGridConfig().IsFromFuturesSmallWindow, this.SecurityGrid.GetHashCode().ToString(), sortArgs);
                     await this.SetSecuritiesAsync(sortedSecurityReply.securities);
                 }
-                else if (currBlock == Blocks.my_recent || currBlock.isBlockStockId())
+                else if (currBlock == Blocks.my_recent || currBlock.isBlockStockId)
                 {
                     var sortedSecurityReply = await BlockSecurityRequestManager.GetSortSecuritiesByBlockid(currBlock, largeFontSortArgs, null);
 
@@ -272,7 +274,7 @@ namespace Weldalio.DataVisualization.Component
         {
             try
             {
-                var gridSecurity = (this.SecurityGrid as ISecuritySettable).security;
+                var gridSecurity = (this.SecurityGrid as ISecuritySettable).Security;
                 Block block;
                 // For an industry grid showing an index security, the block is renamed after that
                 // security's real-time name, which needs its own quote request.
@@ -467,7 +469,7 @@ namespace Weldalio.DataVisualization.Component
                     break;
             }
 
-            BratenorControl.SendActionInPage(24975, new Bratenor.BratenorKeyInput { Ctrl_press = true }, Bratenor.BratenorMouseInput.NoneMouse, new string[] { bigButtonName, "多股同列" });
+            BratenorControl.SendActionInPage(24975, new Weldalio.Bratenor.BratenorKeyInput { Ctrl_press = true }, Weldalio.Bratenor.BratenorMouseInput.NoneMouse, new string[] { bigButtonName, "多股同列" });
         }
 
         public void RemoveComponent()

@@ -121,6 +121,9 @@ namespace Weldalio.DataVisualization.Component
                     return new SmallWindowScrollMenu();
                 case PaintGridMenuType.SchemeButton:
                     return new OpenHeaderSettingMenu();
+                case PaintGridMenuType.Charts:
+                    // the multi-chart page of the chosen securities (also the grid's multi-stock hot keys)
+                    return new MultiStockPageMenu();
                 default:
                     return null;
             }
