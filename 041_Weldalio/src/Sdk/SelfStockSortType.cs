@@ -24,6 +24,8 @@ namespace Weldalio.Sdk
         CurrentSort = 5,
         securityType = 6,
         BlockManage = 7,
+        // 048's security list's name for the favourites in the block manager's order.
+        FavouriteManage = BlockManage,
         // The grid menus' name for the list's stored order with no sort (the default sort).
         Normal = DefaultSort,
         // The paint grid's request function's smart sort: the list reordered by CheckSort, not
@@ -32,5 +34,7 @@ namespace Weldalio.Sdk
         // The header-setting menu's mark sort: the marked securities (a number or a colour mark) go up
         // (Ruling 3: the next free number).
         WithUp = 9,
+        // The sort-restore link's name for the list's own (custom) order.
+        by通达讯自定义 = self_sort,
     }
 }
