@@ -73,5 +73,10 @@ namespace Weldalio.Sdk
         NorthNetInflow = NorthLgtToday,
         // 076's Shanghai-Shenzhen turnover widget's pop-up: the turnover chart under its name (Ruling 3).
         TopN_Volume = HSTurnover60,
+        // 108's header tags' pop-ups (Ruling 3): the financing balance and the securities-lending (short) chart of the
+        // margin tag, the Stock Connect running total of its tag (as the grid cells' pop-up shows).
+        RZYEDataChart = FinancingBalance,
+        RQYEDataChart = SellingShort,
+        NorthernFundsChart = LgtCumulative,
     }
 }

@@ -176,6 +176,8 @@ namespace Weldalio.Sdk
         F1 = action,
         // 108's transaction details' record of its detail or revert tab shown (Ruling 3: a show record).
         page = show,
+        // 108's header tags' hover over a tag (Ruling 3: an action record).
+        NeedBurying = action,
     }
 
     public enum BratenorInputDevice
@@ -250,6 +252,8 @@ namespace Weldalio.Sdk
         // 070's super-funds windows' names for the mouse of their share and distribution buttons (Ruling 3).
         MousePad = mouse,
         LeftButton = mouse,
+        // 108's header tags' hover over a tag (Ruling 3: the mouse).
+        MouseHover = mouse,
     }
 
     public enum BratenorUserInput
@@ -353,6 +357,8 @@ namespace Weldalio.Sdk
         // 070's super-funds window's names for a click on its buttons (Ruling 3).
         operate = click,
         MouseLeft = click,
+        // 108's header tags' hover over a tag (Ruling 3: a hover).
+        HoverTab = hover,
     }
 
     public enum ChartGroupBarTypes

@@ -10,5 +10,7 @@ namespace Weldalio.Sdk
         EnalbeBlurry = 2,
         NoTitle = NoneTitle,
         Blurry = EnalbeBlurry,
+        // 108's header tags' chart pop-ups (Ruling 3): the plain template, as the grid cells' same pop-up sets.
+        Display = Default,
     }
 }

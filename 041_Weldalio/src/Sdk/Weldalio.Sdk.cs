@@ -737,6 +737,10 @@ namespace Weldalio.Sdk.ModuleModel
 		high = Default,
 		ComparePreClose = Default,
 		Title = C1,
+		// 108's header tags' brief pop-up (Ruling 3, as the label colours): the values in the main text colour, the
+		// field names in the header colour.
+		V5 = C1,
+		V4 = Header,
 	}
 	
 	/// <summary>
@@ -1051,5 +1055,7 @@ namespace Weldalio.Sdk.ModuleModel
 		MillionVolume = Price,
 		MillionPcsStd = Volume,
 		春节彩蛋 = Volume,
+		// 108's header tags: the dates of a board's brief in their pop-up (Ruling 3: the held date form).
+		Datetime = Date,
 	}
 }

@@ -22,10 +22,16 @@ using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.WebIntegration;
+using Weldalio.Table;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using GalvoLin.Abstractions;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 
 namespace Weldalio.Widgets
@@ -551,9 +557,9 @@ namespace Weldalio.Widgets
                 PopupAnimation = PopupAnimation.Fade
             };
             (chartgrid as IDataAnalysisConfigurable).DataAnalysisTypes = dataAnalysis;
-            foreach (Chart it in (chartgrid as IDataAnalysisConfigurable).Charts)
+            foreach (var it in (chartgrid as IDataAnalysisConfigurable).Charts)
             {
-                ((it as IChartConfiguarable)).TemplateStyle = TemplateStyle.Display;
+                ((it as ITemplateConfiguarable)).TemplateStyle = TemplateStyle.Display;
             }
             // Only the two-chart case is split into a 1×2 grid with a 4 px gap. A single chart
             // keeps the default layout.
@@ -608,6 +614,22 @@ namespace Weldalio.Widgets
             Blurry.Margin = new Thickness(-6, -4, -6, -4);
             Blurry.BlurContainer = Application.Current.MainWindow.Content as UIElement;
             return Blurry;
+        }
+
+        /// <summary>
+        /// The delay tag's window (a click, where the DelayTagWeb setting is on): the delayed market's note that the
+        /// tag's pop-up shows, in a window of its own owned by the main window.
+        /// </summary>
+        private void ShowDelayWindow()
+        {
+            var note = new TextBlock { Text = this.DelayMarket.Text, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(8) };
+            note.SetFontSizeKey(FontKeys.Smaller);
+            new WeldalioWindow
+            {
+                Owner = Application.Current.MainWindow,
+                Content = note,
+                SizeToContent = SizeToContent.WidthAndHeight,
+            }.Show();
         }
 
         private WeldalioPopUp BlurryDelayToolTip()
@@ -710,7 +732,7 @@ namespace Weldalio.Widgets
         {
             if (!(lgt is null))
             {
-                foreach (Chart it in ((lgt as IDataAnalysisConfigurable).Charts))
+                foreach (var it in ((lgt as IDataAnalysisConfigurable).Charts))
                 {
                     (it as ISecuritySettable).Security = security;
                 }
@@ -721,7 +743,7 @@ namespace Weldalio.Widgets
         {
             if (!(rzrq is null))
             {
-                foreach (Chart it in ((rzrq as IDataAnalysisConfigurable).Charts))
+                foreach (var it in ((rzrq as IDataAnalysisConfigurable).Charts))
                 {
                     (it as ISecuritySettable).Security = security;
                 }

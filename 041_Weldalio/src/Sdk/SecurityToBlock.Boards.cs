@@ -1,0 +1,20 @@
+using Weldalio.Core;
+using Weldalio.DataModel.Business;
+
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// The board checks of 108's header tags (Ruling 4: membership of the quotes server's block of that name).
+    /// </summary>
+    public partial class SecurityToBlock
+    {
+        /// <summary>A global depositary receipt (the 沪伦通GDR block).</summary>
+        public bool IsGdrSecurity(Security security) => IsInBlock(Blocks.cn_GDR, security);
+
+        /// <summary>A Shanghai REIT (上证REITs).</summary>
+        public bool IsSHREITs(Security security) => IsInBlock(Blocks.reits_h, security);
+
+        /// <summary>A Shenzhen REIT (深证REITs).</summary>
+        public bool IsSZREITs(Security security) => IsInBlock(Blocks.reits_s, security);
+    }
+}
