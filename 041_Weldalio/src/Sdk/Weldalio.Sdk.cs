@@ -1057,5 +1057,7 @@ namespace Weldalio.Sdk.ModuleModel
 		春节彩蛋 = Volume,
 		// 108's header tags: the dates of a board's brief in their pop-up (Ruling 3: the held date form).
 		Datetime = Date,
+		// 108's candle report's cells (Ruling 3): the candle rows' code decimals, as CandleDataConverter shows them.
+		Easy = QFWSimpleRaisePercent,
 	}
 }

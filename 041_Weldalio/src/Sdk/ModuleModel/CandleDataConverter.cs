@@ -12,7 +12,7 @@ namespace Weldalio.Sdk.ModuleModel
     /// candle row's fixed column colour (FieldColorKeyCoverter's row form: open and low falling, close and high
     /// rising, the rest unchanged).
     /// </summary>
-    public static class CandleDataConverter
+    public static partial class CandleDataConverter
     {
         public static KeyValuePair<string, string> GetDisplayTextAndForegroundKey(Security security, Field field, Dictionary<Field, object> row)
         {

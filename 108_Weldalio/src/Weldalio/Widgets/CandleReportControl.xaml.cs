@@ -602,8 +602,8 @@ namespace Weldalio.Widgets
                 {
                     _cellDataStyleDic.Add(item.Key, new CellDataStyle()
                     {
-                        FieldValueFormat = Table.BaseModel.FieldValueFormat.Easy,
-                        FieldValueColor = Table.BaseModel.FieldValueColor.Yellow
+                        FieldValueFormat = FieldValueFormat.Easy,
+                        FieldValueColor = FieldValueColor.yellow
                     });
                 }
                 if (!_fieldIndexDic.ContainsKey(item.Key))
@@ -645,16 +645,15 @@ namespace Weldalio.Widgets
 
         async Task RequestDataAsync()
         {
-            string fq = Sdk.RightManager.instance.GetCurrentState();
+            string fq = Sdk.RightManager.instance.get_key_value("fuquan_state");
             var right = Sdk.RightManager.instance.GetRight(fq);
 
             // A period change clears the cache and loads up to 1000 bars ending at the period's
             // end time. The anchor is then reset to the latest bar.
             _candleDataHandler.ClearData();
             _candleDataHandler.RightOpt = right;
-            var _fields = _candleDataHandler.request_fields;
-            var endTime = _candleDataHandler.GetEndTimeByPeriod(Weldalio.Core.DataCenter.Current.ServerTimeV2, this.Security, this.Security);
-            await _candleDataHandler.RequestCandleData(_security, _fields, endTime, 1000);
+            var endTime = Weldalio.Core.DataCenter.Current.ServerTimeV2;
+            await _candleDataHandler.RequestCandleData(_security, 1000, endTime);
             var allData = _candleDataHandler.GetAllCandleCacheData();
             if (allData.Count > 0)
             {

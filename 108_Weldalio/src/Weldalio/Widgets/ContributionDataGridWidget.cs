@@ -116,6 +116,47 @@ namespace Weldalio.Widgets
         }
         public Dictionary<Field, int> FieldIndex { get; set; }
         public DataGrid ContributionGrid { get; }
+
+        /// <summary>
+        /// The title bar (the title left, the page buttons right) over the grid; it shows only for a sorting part
+        /// (IsSortPart), which pages through its sort with the buttons.
+        /// </summary>
+        public NewContributionDataGridWidget(bool IsSortPart)
+        {
+            _isSortfalg = IsSortPart;
+            CastGroup = WidgetGroups.InLayout;
+            ContributionGrid = new DataGrid
+            {
+                IsReadOnly = true,
+                CanUserResizeColumns = false,
+                CanUserReorderColumns = false,
+                BorderThickness = new Thickness(0),
+                RowHeight = 22,
+                HorizontalAlignment = HorizontalAlignment.Stretch,
+                VerticalScrollBarVisibility = ScrollBarVisibility.Hidden,
+                HorizontalScrollBarVisibility = ScrollBarVisibility.Hidden,
+            };
+            ContributionGrid.AutoGeneratingColumn += do_grid_column_style_customization;
+            ContributionGrid.MouseDoubleClick += to_grid_column_style_customization;
+            Content = dockpanel;
+            dockpanel.Children.Add(title_panel);
+            title_panel.Children.Add(title);
+            title_panel.LastChildFill = false;
+            DockPanel.SetDock(title, Dock.Left);
+            title.SetBackgroundKey(BrushKeys.F2);
+            var next_page = new TransparentButton { Content = Theme.Languages.GetCurrentLanguageText("下一页") + " >", BorderThickness = ThickNessHelper.zero, Margin = new Thickness(10, 0, 0, 0) };
+            next_page.Click += do_next_request_data;
+            var previous_page = new TransparentButton { Content = " < " + Theme.Languages.GetCurrentLanguageText("上一页"), BorderThickness = ThickNessHelper.zero };
+            previous_page.Click += to_previous_request_data;
+            title_panel.Children.Add(next_page);
+            DockPanel.SetDock(next_page, Dock.Right);
+            title_panel.Children.Add(previous_page);
+            DockPanel.SetDock(previous_page, Dock.Right);
+            title_panel.Visibility = IsSortPart ? Visibility.Visible : Visibility.Hidden;
+            dockpanel.Children.Add(ContributionGrid);
+            DockPanel.SetDock(ContributionGrid, Dock.Bottom);
+            DockPanel.SetDock(title_panel, Dock.Bottom);
+        }
         public Security Security { get; set; }
         private int _maxRowCount;
         public int MaxRowCount
