@@ -741,6 +741,14 @@ namespace Weldalio.Sdk.ModuleModel
 		// field names in the header colour.
 		V5 = C1,
 		V4 = Header,
+		// 048's security list (Ruling 3): a field's own colour and the code (against the previous close), the name in the
+		// main text colour, the rise rate by its sign, the volume in the main text colour, the field names' greys.
+		FieldColor = Default,
+		FieldColor3 = C1,
+		Digit = CompareBaseValue,
+		Digit1 = C1,
+		Gray7 = C3,
+		Gray2 = C2,
 	}
 	
 	/// <summary>
@@ -1059,5 +1067,11 @@ namespace Weldalio.Sdk.ModuleModel
 		Datetime = Date,
 		// 108's candle report's cells (Ruling 3): the candle rows' code decimals, as CandleDataConverter shows them.
 		Easy = QFWSimpleRaisePercent,
+		// 048's security list (Ruling 3): the latest price, the margin-trading amounts and the total volume (counts),
+		// the signed rise rate.
+		Latest = Price,
+		BigNumber = Volume,
+		TotalVolume = Volume,
+		RisePercentage = QFWPct,
 	}
 }
