@@ -737,6 +737,10 @@ namespace Weldalio.Sdk.ModuleModel
 		high = Default,
 		ComparePreClose = Default,
 		Title = C1,
+		// 108's header tags' brief pop-up (Ruling 3, as the label colours): the values in the main text colour, the
+		// field names in the header colour.
+		V5 = C1,
+		V4 = Header,
 		// 048's security list (Ruling 3): a field's own colour and the code (against the previous close), the name in the
 		// main text colour, the rise rate by its sign, the volume in the main text colour, the field names' greys.
 		FieldColor = Default,
@@ -1059,6 +1063,10 @@ namespace Weldalio.Sdk.ModuleModel
 		MillionVolume = Price,
 		MillionPcsStd = Volume,
 		春节彩蛋 = Volume,
+		// 108's header tags: the dates of a board's brief in their pop-up (Ruling 3: the held date form).
+		Datetime = Date,
+		// 108's candle report's cells (Ruling 3): the candle rows' code decimals, as CandleDataConverter shows them.
+		Easy = QFWSimpleRaisePercent,
 		// 048's security list (Ruling 3): the latest price, the margin-trading amounts and the total volume (counts),
 		// the signed rise rate.
 		Latest = Price,
