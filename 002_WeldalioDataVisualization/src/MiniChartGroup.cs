@@ -50,6 +50,14 @@ namespace Weldalio.DataVisualization
                     MiniChart.CurrentChartGroup.SetKlineType(ResetMiniKlineType(Security));
             }
         }
+        public bool IsPeriodInit
+        {
+            get => MiniChart.IsPeriodInit;
+            set => MiniChart.IsPeriodInit = value;
+        }
+
+        public void IndicatorChange(Period period, List<string> indicators, object source) => MiniChart.IndicatorChange(period, indicators, source);
+
         public List<string> MiniTrendIndicator
         {
             get

@@ -615,13 +615,38 @@ namespace Weldalio.DataVisualization
                 // switch, and listeners are told afterwards.
                 module_period = (e.AddedItems[0] as ComboBoxItem).Tag as Period;
 
-                OnConfigChanged?.Invoke();
+                // A period restored by the page (IsPeriodInit) selects the box too; it is not a choice to save.
+                if (!IsPeriodInit)
+                    OnConfigChanged?.Invoke();
             }
 
 
         }
 
         public Action OnConfigChanged { get; set; }
+
+        public bool IsPeriodInit
+        {
+            get => (DataContext as SimpleChartGroupViewModel).IsPeriodInit;
+            set => (DataContext as SimpleChartGroupViewModel).IsPeriodInit = value;
+        }
+
+        /// <summary>
+        /// A chart other than the source takes the edited list for the period's family (a copy: the setters filter in place)
+        /// and shows it when that family is on screen.
+        /// </summary>
+        public void IndicatorChange(Period period, List<string> indicators, object source)
+        {
+            if (ReferenceEquals(source, this))
+                return;
+            var isTrend = period.Equals(Periods.trend);
+            if (isTrend)
+                MiniTrendIndicator = indicators.ToList();
+            else
+                MiniCandleIndicator = indicators.ToList();
+            if (isTrend == (DataContext as SimpleChartGroupViewModel).IsShowTrend)
+                SyncIndicatorStates();
+        }
 
         private void Indicatro_OnSelectionChanged(bool IsChecked, string PackKey, string PackName, bool isMain)
         {

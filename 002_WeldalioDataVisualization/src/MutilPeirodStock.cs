@@ -27,6 +27,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.DataVisualization
 {
@@ -342,14 +343,14 @@ namespace Weldalio.DataVisualization
                     tempPeriods.Add((it as IPeriodSettable).module_period.Id().ToString());
                     // The trend indicator list is written through the byte overload with GBK
                     // encoding, while the candle list and periods go through the string overload.
-                    WinApi.WritePrivateProfileString(WeldalioHelper.GbkEncoding.GetBytes(sectionKey), WeldalioHelper.GbkEncoding.GetBytes($"TrendSelectIndex{i}"), WeldalioHelper.GbkEncoding.GetBytes(string.Join(',', (it as IIndicatorSettable).MiniTrendIndicator)), configPath);
-                    WinApi.WritePrivateProfileString(sectionKey, $"CandleSelectIndex{i}", string.Join(',', (it as IIndicatorSettable).MiniCandleIndicator), configPath);
+                    WinApi.WritePrivateProfileString(WeldalioHelper.GbkEncoding.GetBytes(sectionKey), WeldalioHelper.GbkEncoding.GetBytes($"TrendSelectIndex{i}"), WeldalioHelper.GbkEncoding.GetBytes(string.Join(",", (it as IIndicatorSettable).MiniTrendIndicator)), configPath);
+                    WinApi.WritePrivateProfileString(sectionKey, $"CandleSelectIndex{i}", string.Join(",", (it as IIndicatorSettable).MiniCandleIndicator), configPath);
                 }
                 // Writes Period only when at least one chart was visible, so an empty or hidden
                 // grid does not overwrite stored periods with a blank list.
                 if (tempPeriods.Count > 0)
                 {
-                    WinApi.WritePrivateProfileString(sectionKey, "Period", string.Join(',', tempPeriods), configPath);
+                    WinApi.WritePrivateProfileString(sectionKey, "Period", string.Join(",", tempPeriods), configPath);
                 }
             }
             catch (Exception ex)
@@ -698,7 +699,7 @@ namespace Weldalio.DataVisualization
                 var chart_group = Helpers.MakeChartNumber01(ChartGroupBarTypes.HorizontalWithLeftPriceAxis);
                 chart_group.MouseDown += Chart_group_MouseDown;
                 Security sec = default;
-                if (!ModuleHost.Product.MainWidget.TryGetQuotationPageSecurity(ref sec))
+                if (!ModuleHost.Product.MainWidget.TryGetQuotationPageSecurity(out sec))
                 {
                     sec = Helpers._Security;
                 }
@@ -825,8 +826,8 @@ namespace Weldalio.DataVisualization
                             var tempSection = "MutilPeriod_" + (i >= rows ? i + 3 - rows : i).ToString();
                             var periodStr = ini_file.GetPrivateProfileString(fileDicDefaultWs_userdef_option, tempSection, "CandlePeriod", "");
                             var period = IsValidePeriod(periodStr);
-                            (chart_group as IIndicatorSettable).MiniTrendIndicator = ini_file.GetPrivateProfileString(fileDicDefaultWs_userdef_option, tempSection, "TrendSelectIndex", string.Join(',', Weldalio.Common.ChartGroupFactory.GetIntance().MiniTrendIndicator)).Split(',').Distinct().ToList();
-                            (chart_group as IIndicatorSettable).MiniCandleIndicator = ini_file.GetPrivateProfileString(fileDicDefaultWs_userdef_option, tempSection, "CandleSelectIndex", string.Join(',', Weldalio.Common.ChartGroupFactory.GetIntance().MiniCandleIndicator)).Split(',').Distinct().ToList();
+                            (chart_group as IIndicatorSettable).MiniTrendIndicator = ini_file.GetPrivateProfileString(fileDicDefaultWs_userdef_option, tempSection, "TrendSelectIndex", string.Join(",", Weldalio.Common.ChartGroupFactory.GetIntance().MiniTrendIndicator)).Split(',').Distinct().ToList();
+                            (chart_group as IIndicatorSettable).MiniCandleIndicator = ini_file.GetPrivateProfileString(fileDicDefaultWs_userdef_option, tempSection, "CandleSelectIndex", string.Join(",", Weldalio.Common.ChartGroupFactory.GetIntance().MiniCandleIndicator)).Split(',').Distinct().ToList();
                             (chart_group as IPeriodSettable).IsPeriodInit = true;
                             (chart_group as IPeriodSettable).module_period = period;
                             (chart_group as IPeriodSettable).IsPeriodInit = false;
@@ -842,8 +843,8 @@ namespace Weldalio.DataVisualization
                     // A stored list shorter than the chart count fills the remaining charts with
                     // the day period.
                     var period = i >= ns.Length ? Periods.day : IsValidePeriod(ns[i]);
-                    (chart_group as IIndicatorSettable).MiniTrendIndicator = ini_file.GetPrivateProfileString(fileDicDefaultWs_userdef_option, $"{PageName}_SubLayout{_layoutIndex}", $"TrendSelectIndex{i}", string.Join(',', Weldalio.Common.ChartGroupFactory.GetIntance().MiniTrendIndicator)).Split(',').Distinct().ToList();
-                    (chart_group as IIndicatorSettable).MiniCandleIndicator = ini_file.GetPrivateProfileString(fileDicDefaultWs_userdef_option, $"{PageName}_SubLayout{_layoutIndex}", $"CandleSelectIndex{i}", string.Join(',', Weldalio.Common.ChartGroupFactory.GetIntance().MiniCandleIndicator)).Split(',').Distinct().ToList();
+                    (chart_group as IIndicatorSettable).MiniTrendIndicator = ini_file.GetPrivateProfileString(fileDicDefaultWs_userdef_option, $"{PageName}_SubLayout{_layoutIndex}", $"TrendSelectIndex{i}", string.Join(",", Weldalio.Common.ChartGroupFactory.GetIntance().MiniTrendIndicator)).Split(',').Distinct().ToList();
+                    (chart_group as IIndicatorSettable).MiniCandleIndicator = ini_file.GetPrivateProfileString(fileDicDefaultWs_userdef_option, $"{PageName}_SubLayout{_layoutIndex}", $"CandleSelectIndex{i}", string.Join(",", Weldalio.Common.ChartGroupFactory.GetIntance().MiniCandleIndicator)).Split(',').Distinct().ToList();
 
                     (chart_group as IPeriodSettable).IsPeriodInit = true;
                     (chart_group as IPeriodSettable).module_period = period;

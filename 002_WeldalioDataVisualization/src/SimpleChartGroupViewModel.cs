@@ -82,6 +82,11 @@ namespace Weldalio.DataVisualization
         /// Stays _bad_value until a period is assigned.
         /// </summary>
         private Period _period = Period._bad_value;
+
+        /// <summary>
+        /// Set while the owner restores a saved period; the mini chart group then does not save the period box's choice.
+        /// </summary>
+        public bool IsPeriodInit { get; set; }
         public Period module_period
         {
             get

@@ -72,6 +72,18 @@ namespace Weldalio.Plugins
             }
         }
 
+        public bool IsPeriodInit
+        {
+            get => (MiniChart as IPeriodSettable)?.IsPeriodInit ?? false;
+            set
+            {
+                if (MiniChart is IPeriodSettable chart)
+                {
+                    chart.IsPeriodInit = value;
+                }
+            }
+        }
+
         /// <summary>The page the chart's state is kept under.</summary>
         public string PriewPageName { get; set; }
 

@@ -12,5 +12,8 @@ namespace Weldalio.DataVisualization.Interface
         DateRange,
         // The candle chart group's link after a zoom (wave 15): next free.
         ZoomIn,
+        // 002's multi-period page's names of the two links above (aliases).
+        TimeNode = DatePoint,
+        TimeRange = DateRange,
     }
 }

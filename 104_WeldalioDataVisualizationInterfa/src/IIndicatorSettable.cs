@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Weldalio.Core;
 
 namespace Weldalio.DataVisualization.Interface
 {
@@ -10,5 +11,10 @@ namespace Weldalio.DataVisualization.Interface
         List<string> MiniTrendIndicator { get; set; }
 
         List<string> MiniCandleIndicator { get; set; }
+
+        /// <summary>
+        /// Another chart of the page (source) changed its indicator list for the period's family (002's multi-period page's indicator link).
+        /// </summary>
+        void IndicatorChange(Period period, List<string> indicators, object source);
     }
 }

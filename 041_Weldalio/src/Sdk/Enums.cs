@@ -414,6 +414,8 @@ namespace Weldalio.Sdk
         MultiPeriodMiniView = MultiPeriodMini,
         MultStockMiniView = MultiStockMini,
         GlobalIndexChart = GlobalIndex,
+        // The charts of 002's multi-period page (MutilPeirodStock): the multi-period mini bar, each chart with its period box.
+        HorizontalWithLeftPriceAxis = MultiPeriodMini,
     }
 
     public enum ChartPostions

@@ -83,6 +83,11 @@ namespace Weldalio.Widgets
         }
         public security_releted_type releted_type { get; set; }
 
+        /// <summary>
+        /// Set by a page while it restores a saved period (IPeriodSettable).
+        /// </summary>
+        public bool IsPeriodInit { get; set; }
+
         public Period module_period
         {
             get { return _module_period; }
