@@ -5,6 +5,8 @@ using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
+using Weldalio.UI.Tools;
+using Weldalio.Context.Misc;
 using Microsoft.Scripting;
 using System;
 using System.Collections.Generic;

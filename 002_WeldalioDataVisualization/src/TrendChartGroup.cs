@@ -29,7 +29,7 @@ namespace Weldalio.DataVisualization
     /// quote requests and their pushes, the auctions, the earlier days of a multi-day view (the
     /// add / reduce / restore buttons and the up and down keys), the crosshair and the titles.
     /// </summary>
-    public class TrendChartGroup : BaseChartGroup
+    public class TrendChartGroup : BaseChartGroup, ICreateTrendDataHandler
     {
         private readonly AsyncLock _multipleAsyncLock = new AsyncLock();
         private readonly List<IPushWrapper<IQuoteSubscribeData>> _trendPushes = new List<IPushWrapper<IQuoteSubscribeData>>();
@@ -60,6 +60,19 @@ namespace Weldalio.DataVisualization
         }
 
         public override bool isLogicSealMember { get; set; }
+
+        /// <summary>
+        /// The main pane's handler made by the given factory (the mini chart group's playback mode: a TrendDetailsDataHandler).
+        /// </summary>
+        public CreateDataHandlerDelegate CreateTrendDataHandler
+        {
+            set
+            {
+                trendPack.DataHandler.BaseYAxisHandler.RangeChanged -= TrendChartGroup_RangeChanged;
+                trendPack.SetDataHandler((TrendDataHandler)value());
+                trendPack.DataHandler.BaseYAxisHandler.RangeChanged += TrendChartGroup_RangeChanged;
+            }
+        }
 
         public override ChartGroupBarTypes MiniChartGroupBarTypes { get; set; }
 

@@ -26,7 +26,7 @@ namespace Weldalio.DataVisualization
     /// </summary>
     public class TrendPack : TrendBasePack
     {
-        private readonly TrendDataHandler _DataHandler = new TrendDataHandler();
+        private TrendDataHandler _DataHandler = new TrendDataHandler();
         private Security _security = Security.BadSecurity;
         private IPlotArea plotArea;
         private readonly PolyLineVisual _trendPolylinePlotter = new PolyLineVisual { IsDrawSkipLine = false };
@@ -183,6 +183,19 @@ namespace Weldalio.DataVisualization
         #endregion
 
         #region auction
+
+        /// <summary>
+        /// Draws from another trend handler (the intraday playback's details handler), given the pack's security, plot area and auction state.
+        /// </summary>
+        internal void SetDataHandler(TrendDataHandler handler)
+        {
+            _DataHandler = handler;
+            _DataHandler.security = _security;
+            if (plotArea != null)
+                _DataHandler.plotAreaData = plotArea;
+            DataHandler.BaseYAxisHandler.SetDigit(Digit);
+            SetAuctionState(_auctionState);
+        }
 
         internal void SetAuctionState(AuctionType state)
         {

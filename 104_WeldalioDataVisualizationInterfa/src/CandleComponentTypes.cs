@@ -52,5 +52,7 @@ namespace Weldalio.DataVisualization.Interface
         REITs_B2B_NorreTix,
         MiniCandleWithoutTool,
         MiniCandleWithoutFloatWindow,
+        // The candle chart of 002's mini chart group in its candle-in-trend mode (Ruling 3: next free).
+        Asset,
     }
 }

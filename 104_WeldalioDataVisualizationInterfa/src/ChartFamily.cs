@@ -14,5 +14,8 @@ namespace Weldalio.DataVisualization.Interface
         MULTIDAYS,
         MULTIPERIOD,
         TICK,
+        // 002's mini chart group's names of the two families above (aliases).
+        TrendChart = Trend,
+        CandleChart = Candle,
     }
 }

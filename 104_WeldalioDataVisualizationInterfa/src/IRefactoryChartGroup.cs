@@ -45,11 +45,11 @@ namespace Weldalio.DataVisualization.Interface
 
         void InitFloatMask();
 
-        void ShowChart(string packKey, string packName, bool isMain);
+        void ShowChart(string packKey, string packName, bool isMain = false);
 
         bool OnAddtionalEventSolution<T>(T Param);
 
-        void RemoveChart(string packKey, string packName, bool isMain);
+        void RemoveChart(string packKey, string packName, bool isMain = false);
 
         void RegisterFunction(IChartFunction value);
 

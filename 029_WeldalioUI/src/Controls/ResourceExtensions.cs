@@ -248,6 +248,14 @@ namespace Weldalio.UI.Controls
         /// <summary>
         /// Adds the element at a zero-based column and row, spanning one cell unless told otherwise.
         /// </summary>
+        /// <summary>
+        /// Adds the element at the grid's first cell.
+        /// </summary>
+        public static void AddChild(this Grid grid, UIElement element)
+        {
+            grid.Children.Add(element);
+        }
+
         public static void AddChild(this Grid grid, UIElement element, int column, int row, int column_span = 1, int row_span = 1)
         {
             Grid.SetColumn(element, column);

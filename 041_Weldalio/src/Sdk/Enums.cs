@@ -405,6 +405,12 @@ namespace Weldalio.Sdk
         DEAL,
         // The history-trend popup beside 089's limit-up gene list (LimitupGeneMTPlugin.ShowPop): next free.
         BarLeft,
+        // The modes of 002's mini chart group (MiniChartGroupView) that no bar above names: next free.
+        TrendInCandle,
+        SoloMultiPeriod,
+        CandleInTrend,
+        MultiStockGroup,
+        SoloTrend,
         // The chart groups' name for a group on the multi-period page: its bar (an alias, last so the numbering above runs on).
         MutilPeriod = MultiPeriodMini,
         // 002's chart-bar factory's names of the bars above (aliases).
@@ -416,6 +422,9 @@ namespace Weldalio.Sdk
         GlobalIndexChart = GlobalIndex,
         // The charts of 002's multi-period page (MutilPeirodStock): the multi-period mini bar, each chart with its period box.
         HorizontalWithLeftPriceAxis = MultiPeriodMini,
+        // 002's mini chart group's names of two bars above (aliases).
+        MiniMultiPeriod = MultiPeriodMini,
+        TrendPlayback = TrendPalyback,
     }
 
     public enum ChartPostions

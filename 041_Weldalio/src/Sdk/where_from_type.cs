@@ -119,6 +119,8 @@ namespace Weldalio.Sdk
         recent_visit_bar = 82,
         kkline = 83,
         self_select = 84,
+        // 002's mini chart group's double click that opens the quotation page (Ruling 3: the next free number).
+        f_k_m_o_t_c_cx = 85,
         默认 = none,
         键盘精灵 = keyboard_elf,
         // The old names of held sources (058's trade-history lists).

@@ -91,6 +91,10 @@ namespace Weldalio.Common
         None,                           //无走势图组件
         MiniTrendWithoutTool,           //Mini版走势图
         MiniTrendWithoutFloatWindow,    //Mini版走势图(去除浮窗)
+        // The trend charts of 002's mini chart group's solo multi-period, candle-in-trend and multi-stock modes (Ruling 3: next free).
+        SoloMultiPeriod,
+        Win20,
+        Win17,
     }
 
     /// <summary>
