@@ -38,6 +38,8 @@ namespace Weldalio.Table.BaseModel
         HQ = hq,
         IWENCAI = iwc,
         TELSATIX = telsatix,
+        // A bare quote column of a field id (108's grid header charts, for an id no header holds).
+        RealTimeK = hq,
     }
 
     public enum ColumnAlignment

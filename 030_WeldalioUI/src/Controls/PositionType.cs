@@ -42,5 +42,8 @@ namespace Weldalio.UI.Controls
         // The limit-up grid's note bubble: above its target (the bubble's side) and aligned to its left (the alignment).
         TopCenter = Top,
         TopLeft = Left,
+        // The grid chart button's tip: over its target (the bubble's side) and aligned to its right (the alignment).
+        Inside = Center,
+        BottomRight = Right,
     }
 }

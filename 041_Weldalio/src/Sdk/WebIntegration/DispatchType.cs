@@ -60,6 +60,10 @@ namespace Weldalio.Sdk.WebIntegration
         // The kind ZalvoTro's title bar gives its quote window's browser (Ruling 3: the next free number).
         EsyQuote = 45,
         // The kind the B2B discovery page's web pages are made with (Ruling 3: the next free number).
-        SYSTEM_ORDER = 46
+        SYSTEM_ORDER = 46,
+        // The kinds 108's grid chart pages ask for (Ruling 3: the next free numbers).
+        Cross_Executed_Script = 47,
+        Clipboard = 48,
+        Prop_Call = 49
     }
 }
