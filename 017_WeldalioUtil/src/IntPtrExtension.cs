@@ -24,7 +24,7 @@ namespace Weldalio.Util
         /// <summary>
         /// Reads the text up to its terminating zero; a null pointer gives an empty string.
         /// </summary>
-        public static string IntptrToStr(IntPtr pointer)
+        public static string IntptrToStr(this IntPtr pointer)
         {
             if (pointer == IntPtr.Zero)
             {

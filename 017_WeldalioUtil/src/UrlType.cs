@@ -210,5 +210,8 @@ namespace Weldalio.Util
         // and the spot list of the futures kinds; no file gives the addresses, so they have no entry in ReplaceUrls.
         CommodityDataV2,
         CommodityDataInfoV2,
+        // The option indicators' gateway (041 OpsIndicatorClientManager), as host:port; no file gives the address, so
+        // it has no entry in ReplaceUrls (the workspace's HttpReplaceConfig.json points it at a gateway).
+        Gateway_OpsIndicator,
     }
 }

@@ -1,3 +1,8 @@
+using System;
+using System.IO;
+using Serilog.Core;
+using Serilog.Events;
+
 namespace Weldalio.Util.Logs
 {
     /// <summary>
@@ -20,5 +25,11 @@ namespace Weldalio.Util.Logs
             get => LogHelper.Quote.EnableDebugLog;
             set => LogHelper.Quote.EnableDebugLog = value;
         }
+
+        /// <summary>The program's log folder ("log" beside it, as the telemetry log's), where a library's own log goes.</summary>
+        public string LogFilePath => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "log");
+
+        /// <summary>The lowest level written: debug lines while Enable is on, else information.</summary>
+        public LoggingLevelSwitch LoggingLevel => new LoggingLevelSwitch(Enable ? LogEventLevel.Debug : LogEventLevel.Information);
     }
 }
