@@ -100,7 +100,7 @@ namespace Weldalio.Plugins
 
             _auctionDataView = new AuctionDataView();
             MTPluginContent = _auctionDataView;
-            ((ContentControl)this).DataContext = _auctionDataViewModel;
+            DataContext = _auctionDataViewModel;
         }
 
         /// <summary>
