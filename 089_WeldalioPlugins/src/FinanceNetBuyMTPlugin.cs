@@ -142,7 +142,7 @@ namespace Weldalio.Plugins
 			// Series are read straight from the chart's PlotModel, so the assistant receives
 			// whatever is drawn at that moment; moduleName labels the result, and the other two
 			// flags are not used.
-			JArray barData = BuildResultTool.BuildResultFromUnifiedData(BuildResultTool.ExtractFromOxyPlotSeries(ViewModel?.BarChartViewModel.PlotModel.Series),moduleName);
+			JArray barData = BuildPlotResultData.BuildResultFromUnifiedData(BuildResultTool.ExtractFromOxyPlotSeries(ViewModel?.BarChartViewModel.PlotModel.Series),moduleName);
 
 			return barData;
 		}

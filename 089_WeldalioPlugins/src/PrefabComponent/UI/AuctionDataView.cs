@@ -1,9 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Data;
-using System.Windows.Media;
-using OxyPlot;
 using PrefabComponent.Business;
+using Weldalio.Plugins;
 using Weldalio.UI;
 
 namespace PrefabComponent.UI
@@ -15,7 +13,7 @@ namespace PrefabComponent.UI
     public class AuctionDataView : UserControl
     {
         private readonly StackPanel _tabs = new StackPanel { Orientation = Orientation.Horizontal };
-        private readonly PlotModelView _plot = new PlotModelView();
+        private readonly SimpleBarChartVisual _chart = new SimpleBarChartVisual();
         private AuctionDataViewModel _viewModel;
 
         public AuctionDataView()
@@ -23,7 +21,7 @@ namespace PrefabComponent.UI
             var root = new DockPanel();
             DockPanel.SetDock(_tabs, Dock.Top);
             root.Children.Add(_tabs);
-            root.Children.Add(_plot);
+            root.Children.Add(_chart);
             Content = root;
             DataContextChanged += (sender, e) => Attach(e.NewValue as AuctionDataViewModel);
         }
@@ -31,8 +29,7 @@ namespace PrefabComponent.UI
         /// <summary>Takes the theme's colours (the plug-in calls it when the theme has changed while it was stopped).</summary>
         public void OnThemeChanged()
         {
-            _viewModel?.BarChartViewModel.SetColors(Color(BrushKeys.Text), Color(BrushKeys.OtherBorder), Color(BrushKeys.TextHighlight),
-                Color(BrushKeys.DataRise), Color(BrushKeys.DataFall));
+            _chart.ApplyTheme();
             BuildTabs();
         }
 
@@ -40,22 +37,14 @@ namespace PrefabComponent.UI
         {
             if (_viewModel != null)
             {
-                _viewModel.BarChartViewModel.Changed -= OnChartChanged;
                 _viewModel.PropertyChanged -= OnViewModelPropertyChanged;
             }
             _viewModel = viewModel;
-            _plot.Model = viewModel?.BarChartViewModel.PlotModel;
             if (viewModel != null)
             {
-                viewModel.BarChartViewModel.Changed += OnChartChanged;
                 viewModel.PropertyChanged += OnViewModelPropertyChanged;
-                OnThemeChanged();
             }
-        }
-
-        private void OnChartChanged(object sender, System.EventArgs e)
-        {
-            Dispatcher.BeginInvoke(new System.Action(_plot.InvalidateVisual));
+            BuildTabs();
         }
 
         private void OnViewModelPropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
@@ -78,7 +67,7 @@ namespace PrefabComponent.UI
                 int index = i;
                 var tab = new TextBlock
                 {
-                    Text = Weldalio.UI.Theme.Languages.GetCurrentLanguageText(_viewModel.Tabs[i], false, false),
+                    Text = Theme.Languages.GetCurrentLanguageText(_viewModel.Tabs[i], false, false),
                     Margin = new Thickness(8, 4, 8, 4),
                     Foreground = Theme.ResourceBrush(index == _viewModel.SelectedIndex ? BrushKeys.TextHighlight : BrushKeys.Text),
                     Cursor = System.Windows.Input.Cursors.Hand,
@@ -86,12 +75,6 @@ namespace PrefabComponent.UI
                 tab.MouseLeftButtonUp += (sender, e) => _viewModel.SelectedIndex = index;
                 _tabs.Children.Add(tab);
             }
-        }
-
-        private static OxyColor Color(string key)
-        {
-            var color = Theme.ResourceSolidColorBrush(key)?.Color ?? Colors.Gray;
-            return OxyColor.FromArgb(color.A, color.R, color.G, color.B);
         }
     }
 }
