@@ -7,8 +7,8 @@ namespace Product.B2B
 {
     /// <summary>
     /// The shell of a B2B edition: it holds the pages and makes each on its first visit, the
-    /// edition's own pages through the product's instance factory, the global market, expand and
-    /// discovery pages of the title bar as the B2B's own, every other page through the module registered
+    /// edition's own pages through the product's instance factory, the quotation page and the global
+    /// market, expand and discovery pages of the title bar as the B2B's own, every other page through the module registered
     /// under the page's name.
     /// </summary>
     public class MainWidget : ProductWidget
@@ -47,6 +47,7 @@ namespace Product.B2B
             var factory = B2BProduct.InstanceFactory;
             if (name == PageNames.FavouritesPage) return factory.CreateFavouritePageInstance();
             if (name == PageNames.ChineseMarketPage) return factory.CreateChineseMarketPageInstance();
+            if (name == PageNames.QuotationPage) return new QuotationPage();
             if (name == PageNames.IwencaiPage) return factory.CreateIwencaiTagPagesInstance();
             if (name == PageNames.InfoPage) return factory.CreateInformationPageInstance();
             if (name == PageNames.HkPage) return factory.CreateHkPageInstance();
