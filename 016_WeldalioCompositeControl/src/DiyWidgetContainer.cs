@@ -58,7 +58,7 @@ namespace Weldalio.CompositeControl
 
                 // A security that qualifies as a TAS contract is replaced by a SecurityTAS with
                 // the same market and code before it is stored, shown and passed to the tabs.
-                if (Jalsavan.Sdk.TasContractClass.Getinstance().IsTasContract(value))
+                if (TasContractClass.Getinstance().IsTasContract(value))
                     value = new SecurityTAS(value.Market, value.Code);
                 if (NewProtocol.SelfStock.Contains(value))
                 {
@@ -520,7 +520,7 @@ namespace Weldalio.CompositeControl
         {
             // The product class is updated only for securities allowed to take futures orders, and
             // only when the derived order code is valid.
-            if (!SecurityHelper.IsForbidQuamevikOrder(selectedSecurity, true, true))
+            if (!FutureHelper.IsForbidQuamevikOrder(selectedSecurity, true))
             {
                 Code_F code_F = new Code_F(await FutureHelper.GetQuamevikOrderCode(selectedSecurity));
                 if (!code_F.IsBad)
@@ -1745,7 +1745,7 @@ namespace Weldalio.CompositeControl
 
         private async void QueryAndFillOptions(string queryKey)
         {
-            var dt = await Jalsavan.Sdk.StockNameQuery.StockNameCache.Instance.AsyncQueryByKey(queryKey);
+            var dt = await Weldalio.Sdk.StockNameQuery.StockNameCache.instance.AsyncQueryByKey(queryKey);
             var reply = new CodeListReplyData(await NewProtocol.DataCenter.RequestQuerySecuritiesV2(queryKey));
             // The list is cleared after both awaits, so results from an older query can still
             // replace newer ones if they arrive later.

@@ -45,6 +45,22 @@ namespace Weldalio.UI.Controls
             }
         }
         /// <summary>
+        /// Where the tab stands in the order shown (after drags), as a press reads it: the DIY
+        /// container lists its widgets in this order.
+        /// </summary>
+        public int CurrentIndex => mouseDownIndex;
+        /// <summary>
+        /// Whether the divider at the tab's right edge is drawn; the DIY container hides it beside
+        /// the selected tab. Its tab style binds the divider's visibility to it.
+        /// </summary>
+        public static readonly DependencyProperty ShowRightLineProperty =
+            DependencyProperty.Register(nameof(ShowRightLine), typeof(bool), typeof(DragTabItem), new PropertyMetadata(true));
+        public bool ShowRightLine
+        {
+            get { return (bool)GetValue(ShowRightLineProperty); }
+            set { SetValue(ShowRightLineProperty, value); }
+        }
+        /// <summary>
         /// 可以讓滑動的等待長度
         /// </summary>
         private const double WaitLength = 20;

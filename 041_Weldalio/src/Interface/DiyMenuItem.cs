@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 
 namespace Weldalio.Interface
 {
@@ -22,5 +23,8 @@ namespace Weldalio.Interface
         public string GestureText { get; set; }
 
         public Action ClickAction { get; set; }
+
+        /// <summary>The entries of its sub-menu (none for a plain entry).</summary>
+        public List<DiyMenuItem> ChildMenuItems { get; set; }
     }
 }

@@ -1073,5 +1073,7 @@ namespace Weldalio.Sdk.ModuleModel
 		BigNumber = Volume,
 		TotalVolume = Volume,
 		RisePercentage = QFWPct,
+		// 016's DIY container's title: the latest price (Ruling 3: the held price form).
+		FlowPrice = Price,
 	}
 }

@@ -1,5 +1,6 @@
 using System.Collections.Concurrent;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Threading.Tasks;
 using Weldalio.Core;
@@ -108,6 +109,26 @@ namespace Weldalio.Sdk.StockNameQuery
         {
             var found = _exchangeCodes.FirstOrDefault(pair => pair.Value == code && pair.Key.Market.Equals(market));
             return found.Key == null ? code : found.Key.Code.ToString();
+        }
+
+        /// <summary>
+        /// The local search of a key: the securities the pool holds whose code begins with it or whose
+        /// name holds it, as a table of MARKET, CODE and NAME rows (the market in its string form).
+        /// </summary>
+        public Task<DataTable> AsyncQueryByKey(string key)
+        {
+            return Task.Run(() =>
+            {
+                var table = new DataTable();
+                table.Columns.Add("MARKET", typeof(string));
+                table.Columns.Add("CODE", typeof(string));
+                table.Columns.Add("NAME", typeof(string));
+                foreach (var pair in DataPool.GetDataPool(TradeClass.ExchangeTrade).FindByCodeOrName(key, QuoteFields.security_name))
+                {
+                    table.Rows.Add(pair.Key.Market.ToString(), pair.Key.Code.ToString(), pair.Value == "--" ? string.Empty : pair.Value);
+                }
+                return table;
+            });
         }
 
         private static bool IsNamedByCode(Security security)

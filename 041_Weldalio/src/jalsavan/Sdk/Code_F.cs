@@ -36,6 +36,21 @@ namespace Jalsavan.Sdk
             return Weldalio.Sdk.StockNameQuery.StockNameCache.instance.GetStockNameByType(security, Weldalio.Sdk.StockNameType.SecurityName) ?? DisplayCode;
         }
 
+        /// <summary>
+        /// The kind of product the contract trades as: an option when the security its symbol stands
+        /// for is of an option market, else a future (the classes the trade panels are set to).
+        /// </summary>
+        public Flight.Base.ProductClass ProductClass
+        {
+            get
+            {
+                var security = QuerySupport.ConvertSymbolToSecurity(ToString());
+                return !Weldalio.Core.Security.IsNullOrBad(security) && Weldalio.DataModel.Business.MarketTypeExtension.IsOption(security.Market)
+                    ? Flight.Base.ProductClass.Option
+                    : Flight.Base.ProductClass.Futures;
+            }
+        }
+
         /// <summary>The symbol: "EXCHANGE.instrument", or the instrument alone when no exchange is given.</summary>
         public override string ToString()
         {

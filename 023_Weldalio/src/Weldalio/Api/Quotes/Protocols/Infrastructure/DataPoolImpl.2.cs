@@ -31,5 +31,36 @@ namespace Weldalio.Api.Quotes.Protocols.Infrastructure
             }
             return target as Dictionary<T, object> ?? new Dictionary<T, object>(target);
         }
+
+        /// <summary>
+        /// The securities held whose code begins with the key or whose value of the name field holds
+        /// it (case ignored), each with that name (empty when none is held): the local search of a
+        /// name or code.
+        /// </summary>
+        public List<KeyValuePair<Security, string>> FindByCodeOrName(string key, QuoteField nameField)
+        {
+            var found = new List<KeyValuePair<Security, string>>();
+            if (string.IsNullOrEmpty(key))
+            {
+                return found;
+            }
+
+            lock (lockObj)
+            {
+                foreach (var market in _dataPool)
+                {
+                    foreach (var section in market.Value.Sections)
+                    {
+                        string name = section.Value.TryGetValue(nameField.FieldID, out var value) ? value?.ToString() ?? string.Empty : string.Empty;
+                        if (section.Key.StartsWith(key, System.StringComparison.OrdinalIgnoreCase)
+                            || name.IndexOf(key, System.StringComparison.OrdinalIgnoreCase) >= 0)
+                        {
+                            found.Add(new KeyValuePair<Security, string>(new Security(market.Key, section.Key), name));
+                        }
+                    }
+                }
+            }
+            return found;
+        }
     }
 }
