@@ -53,5 +53,7 @@ namespace Weldalio.Core
       Float = Floating,
       /// <summary>Battlefield's bid/ask board's name for a whole number (its blank tips): the integer type.</summary>
       Int = Integer,
+      /// <summary>108's new header tags' name for a defined text field (协议控制; the older header gives it String): the text type.</summary>
+      Define = String,
   }
 }

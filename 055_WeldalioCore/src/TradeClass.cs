@@ -82,5 +82,7 @@ namespace Weldalio.Core
     SPOT = Stock,
     /// <summary>The class of the fields a Python indicator asks for by id (no file gives its number: the next free one).</summary>
     QUAMEVIK = 26,
+    /// <summary>The class of a level-2 field that 108's new header tags ask for by id (no file gives its number: the next free one).</summary>
+    Level2 = 27,
   }
 }

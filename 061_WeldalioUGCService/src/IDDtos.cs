@@ -103,6 +103,8 @@ namespace Weldalio.Table.BaseModel
         // The table-head MCP tool's colours of a new column: the common colour.
         Default = plain,
         Normal = plain,
+        // 108's new header tags' sector rise rate, by its sign (the next free number; the SDK colour of that name).
+        WithData = 36,
     }
 
     public enum FieldValueFormat

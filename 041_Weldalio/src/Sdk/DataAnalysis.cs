@@ -78,5 +78,9 @@ namespace Weldalio.Sdk
         RZYEDataChart = FinancingBalance,
         RQYEDataChart = SellingShort,
         NorthernFundsChart = LgtCumulative,
+        // The same pop-ups of 108's new header tags (Ruling 3, as the older header's).
+        Rongzi = FinancingBalance,
+        Rongquan = SellingShort,
+        Lgt = LgtCumulative,
     }
 }

@@ -254,6 +254,8 @@ namespace Weldalio.Sdk
         LeftButton = mouse,
         // 108's header tags' hover over a tag (Ruling 3: the mouse).
         MouseHover = mouse,
+        // 108's new header tags' hover over a tag (Ruling 3: the mouse).
+        MOUSE = mouse,
     }
 
     public enum BratenorUserInput
@@ -359,6 +361,8 @@ namespace Weldalio.Sdk
         MouseLeft = click,
         // 108's header tags' hover over a tag (Ruling 3: a hover).
         HoverTab = hover,
+        // 108's new header tags' hover over a tag or the header (Ruling 3: a hover, as the older header's).
+        MouseOperation = hover,
     }
 
     public enum ChartGroupBarTypes
@@ -405,6 +409,8 @@ namespace Weldalio.Sdk
         DEAL,
         // The history-trend popup beside 089's limit-up gene list (LimitupGeneMTPlugin.ShowPop): next free.
         BarLeft,
+        // The sector's trend pop-up of 108's new header tags, a chart with its title: next free.
+        WithTitle,
         // The chart groups' name for a group on the multi-period page: its bar (an alias, last so the numbering above runs on).
         MutilPeriod = MultiPeriodMini,
         // 002's chart-bar factory's names of the bars above (aliases).

@@ -16,5 +16,11 @@ namespace Weldalio.Sdk
 
         /// <summary>A Shenzhen REIT (深证REITs).</summary>
         public bool IsSZREITs(Security security) => IsInBlock(Blocks.reits_s, security);
+
+        /// <summary>A share of the STAR Market growth tier listed before its start (存量科创成长层股票).</summary>
+        public bool IsKCB_CZC_Old(Security security) => IsInBlock(Blocks.KCB_CZC_Old, security);
+
+        /// <summary>A share of the STAR Market growth tier newly registered (新注册科创成长层股票).</summary>
+        public bool IsKCB_CZC_New(Security security) => IsInBlock(Blocks.KCB_CZC_New, security);
     }
 }

@@ -12,5 +12,7 @@ namespace Weldalio.Sdk
         Blurry = EnalbeBlurry,
         // 108's header tags' chart pop-ups (Ruling 3): the plain template, as the grid cells' same pop-up sets.
         Display = Default,
+        // 108's new header tags' chart pop-ups (Ruling 3): the plain template, which has the title.
+        WithTitle = Default,
     }
 }

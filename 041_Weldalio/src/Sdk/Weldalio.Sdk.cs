@@ -749,6 +749,11 @@ namespace Weldalio.Sdk.ModuleModel
 		Digit1 = C1,
 		Gray7 = C3,
 		Gray2 = C2,
+		// 108's new header tags (Ruling 3): the sector's rise rate by its sign; the brief pop-up's values in the main text
+		// colour and its field names in the header colour (as the older header's V5/V4).
+		WithData = CompareBaseValue,
+		WithoutSpecialColor = C1,
+		HighlightText = Header,
 	}
 	
 	/// <summary>
@@ -1073,5 +1078,9 @@ namespace Weldalio.Sdk.ModuleModel
 		BigNumber = Volume,
 		TotalVolume = Volume,
 		RisePercentage = QFWPct,
+		// 108's new header tags (Ruling 3): the sector's signed rise rate (as RisePercentage); the brief pop-up's values
+		// (a decimal with thousands separators: no held form writes them, the next free number).
+		PercentageIntCaseA = QFWPct,
+		DecimalWithQianfenWei = 166,
 	}
 }

@@ -481,7 +481,9 @@ namespace Weldalio.Sdk.ModuleModel
             //The colouring of a panel's labels (the futures best bid/ask panel); as DarkMode (Ruling 3: the next free number)
             UseParent = 7,
             //108's futures bid/ask board's labels: as the futures best bid/ask panel's (Ruling 3)
-            BidAskBoard = UseParent
+            BidAskBoard = UseParent,
+            //108's new header tags' sector rise rate, recoloured when the list settings change: the normal colouring, which reads them (Ruling 3)
+            Data = Normal
         }
     }
 }

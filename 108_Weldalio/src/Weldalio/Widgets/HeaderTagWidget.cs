@@ -618,11 +618,13 @@ namespace Weldalio.Widgets
 
         /// <summary>
         /// The delay tag's window (a click, where the DelayTagWeb setting is on): the delayed market's note that the
-        /// tag's pop-up shows, in a window of its own owned by the main window.
+        /// tag's pop-up shows, in a window of its own owned by the main window (the new header's delay tag opens the same).
         /// </summary>
-        private void ShowDelayWindow()
+        private void ShowDelayWindow() => ShowDelayWindow(this.DelayMarket.Text);
+
+        internal static void ShowDelayWindow(string text)
         {
-            var note = new TextBlock { Text = this.DelayMarket.Text, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(8) };
+            var note = new TextBlock { Text = text, TextWrapping = TextWrapping.Wrap, Margin = new Thickness(8) };
             note.SetFontSizeKey(FontKeys.Smaller);
             new WeldalioWindow
             {

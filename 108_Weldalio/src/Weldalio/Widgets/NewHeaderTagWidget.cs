@@ -33,10 +33,14 @@ using GalvoLin.Abstractions;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.DataVisualization;
-using Prefab.Library.Theming;
 using Weldalio.Sdk.Apm;
 using Weldalio.EventAggragetor;
 using Weldalio.Sdk.Config;
+using Weldalio.Table;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using IChartConfiguarable = Weldalio.Sdk.ITemplateConfiguarable;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Widgets
 {
@@ -724,7 +728,7 @@ namespace Weldalio.Widgets
                 {
                     // Clicking opens the delay window only when the real-time delay list switch is
                     // on, and it counts as on when unset.
-                    switch (Helpers.GetSpecialConfig(Functions.OnOff_real_time_delay_list, defaultVal: true))
+                    switch (Helpers.GetSpecialConfig(Functions.OnOff_real_time_delay_list, true))
                     {
                         case true:
                             ShowDelayWindow();
@@ -937,6 +941,8 @@ namespace Weldalio.Widgets
             Blurry.BlurContainer = (Application.Current.MainWindow.Content as UIElement);
             return Blurry;
         }
+
+        private void ShowDelayWindow() => HeaderTagWidget.ShowDelayWindow(DelayMarket.Text);
 
         private void HeaderTagWidget_MouseEnter(object sender, MouseEventArgs e)
         {
