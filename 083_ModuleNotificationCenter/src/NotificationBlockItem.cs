@@ -10,6 +10,7 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI.Controls;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Module.NotificationCenter
 {
@@ -104,7 +105,7 @@ namespace Module.NotificationCenter
             this.SetBackgroundKey("Brush.Transparent");
             // Set before the children are built so TypeImg already holds its drawing when it is
             // docked, and MakeContent sees the right type.
-            GropuType = data.GropuType; 
+            GropuType = (NotificationType)data.GropuType; 
 
             Rectangle TopLine = new Rectangle
             {
@@ -252,7 +253,7 @@ namespace Module.NotificationCenter
                     // NotificationTypeMap; a type absent from that map throws KeyNotFoundException
                     // on click.
                     WeldalioBratenor.Current.SendActionAnywhere(PageNames.GlobalPage, BratenorInputDevice.Default, BratenorUserInput.None, BratenorBurying.Normal,
-                        "列表查看", NotifyData.NotificationTypeMap[GropuType], "消息中心");
+                        "列表查看", NotificationTypeManager.Instance.GetKeyName((int)GropuType), "消息中心");
                 };
             }
             else if (GropuType.Equals(NotificationType.Stock))
@@ -262,9 +263,9 @@ namespace Module.NotificationCenter
                 // warning result dialog.
                 grid.PreviewMouseLeftButtonDown += (sender, e) =>
                 {
-                    StockWarn.GetInstance.ResultDialog();
+                    Weldalio.Sdk.StockWarn.StockWarnModule.ShowWindow(new Weldalio.Sdk.StockWarn.WarnWindowRequest { Tab = Weldalio.Sdk.StockWarn.Core.Model.WarnWindowTab.Message });
                     WeldalioBratenor.Current.SendActionAnywhere(PageNames.GlobalPage, BratenorInputDevice.Default, BratenorUserInput.None, BratenorBurying.Normal,
-                        "列表查看", NotifyData.NotificationTypeMap[GropuType], "消息中心");
+                        "列表查看", NotificationTypeManager.Instance.GetKeyName((int)GropuType), "消息中心");
                 };
             }
             else if (GropuType.Equals(NotificationType.Event))
@@ -278,7 +279,7 @@ namespace Module.NotificationCenter
                     NotificationClient.Current.SendReply(data);
                     on_show_web_dialog(data.Url);
                     WeldalioBratenor.Current.SendActionAnywhere(PageNames.GlobalPage, BratenorInputDevice.Default, BratenorUserInput.None, BratenorBurying.Normal,
-                        "列表查看", NotifyData.NotificationTypeMap[GropuType], "消息中心");
+                        "列表查看", NotificationTypeManager.Instance.GetKeyName((int)GropuType), "消息中心");
                 };
             }
             else if (GropuType.Equals(NotificationType.Ding))
@@ -292,7 +293,7 @@ namespace Module.NotificationCenter
                     NotificationClient.Current.SendReply(data);
                     trade_commands.instance.RentetiaGuShengGou("button_clicked=41", "zyy_btnclicked", "");
                     WeldalioBratenor.Current.SendActionAnywhere(PageNames.GlobalPage, BratenorInputDevice.Default, BratenorUserInput.None, BratenorBurying.Normal,
-                        "列表查看", NotifyData.NotificationTypeMap[GropuType], "消息中心");
+                        "列表查看", NotificationTypeManager.Instance.GetKeyName((int)GropuType), "消息中心");
                 };
             }
             else if (GropuType.Equals(NotificationType.My))
@@ -306,7 +307,7 @@ namespace Module.NotificationCenter
                     NotificationClient.Current.SendReply(data);
                     on_show_web_dialog(data.Url);
                     WeldalioBratenor.Current.SendActionAnywhere(PageNames.GlobalPage, BratenorInputDevice.Default, BratenorUserInput.None, BratenorBurying.Normal,
-                        "列表查看", NotifyData.NotificationTypeMap[GropuType], "消息中心");
+                        "列表查看", NotificationTypeManager.Instance.GetKeyName((int)GropuType), "消息中心");
                 };
             }
             else if (GropuType.Equals(NotificationType.Require))
@@ -319,14 +320,14 @@ namespace Module.NotificationCenter
                     NotificationClient.Current.SendReply(data);
                     on_show_web_dialog(data.Url);
                     WeldalioBratenor.Current.SendActionAnywhere(PageNames.GlobalPage, BratenorInputDevice.Default, BratenorUserInput.None, BratenorBurying.Normal,
-                        "列表查看", NotifyData.NotificationTypeMap[GropuType], "消息中心");
+                        "列表查看", NotificationTypeManager.Instance.GetKeyName((int)GropuType), "消息中心");
                 };
             }
             else if (GropuType.Equals(NotificationType.HuaCode))
             {
                 // The result of make_formatted_text is discarded; MessageBlock is then set to the
                 // plain message text.
-                OS.make_formatted_text(NotifyData.TestString, Brushes.White, MessageBlock.FontSize);
+                OS.make_formatted_text(data.Message, Brushes.White, MessageBlock.FontSize);
                 MessageBlock.Text = data.Message;
                 grid.PreviewMouseLeftButtonDown += (sender, e) =>
                 {
@@ -335,7 +336,7 @@ namespace Module.NotificationCenter
                     // Message carries the code, not display prose.
                     HuaCodeManager.instance.HandleHuaCode(data.Message, true, true);
                     WeldalioBratenor.Current.SendActionAnywhere(PageNames.GlobalPage, BratenorInputDevice.Default, BratenorUserInput.None, BratenorBurying.Normal,
-                        "列表查看", NotifyData.NotificationTypeMap[GropuType], "消息中心");
+                        "列表查看", NotificationTypeManager.Instance.GetKeyName((int)GropuType), "消息中心");
                 };
             }
 

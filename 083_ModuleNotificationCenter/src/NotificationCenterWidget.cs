@@ -70,7 +70,7 @@ namespace Module.NotificationCenter
             Bottom.AddChild(SetLab, Dock.Left);
             // Only company users get the connection icon and server menu, so the Onlined and
             // Offlined handlers are wired only for them.
-            if (RuntimeMonitor.Current.IsCompanyUsers())
+            if (Weldalio.Common.RuntimeMonitor.Current.IsCompanyUsers())
             {
                 MakeServerIcon(Bottom);
             }
@@ -151,6 +151,13 @@ namespace Module.NotificationCenter
             Focusable = true;
         }
 
+        /// <summary>
+        /// The recommendation page's browser, which the title bar reloads when it shows the hidden
+        /// message center again; this version of the center has no recommendation tab, so it holds
+        /// the browser that a host hands it.
+        /// </summary>
+        public Weldalio.Sdk.WebIntegration.CefWinformBrowser RecommendCefWinform { get; set; }
+
         public int SelectedIndex
         {
             get
@@ -165,7 +172,7 @@ namespace Module.NotificationCenter
 
         private void LinkBlock_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            Helpers.show_feedback_window();
+            Helpers.ShowFeedbackWindow();
         }
 
 
@@ -210,10 +217,10 @@ namespace Module.NotificationCenter
             }
 
             int row = 0;
-            foreach (GroupNotifyData data in NotificationManager.Current.ListDataList)
+            foreach (Weldalio.Context.Misc.GroupNotifyData data in NotificationManager.Current.ListDataList)
             {
-                NotificationGroup temp_notification = new NotificationGroup(data.GropuType);
-                temp_notification.DataList = data.DataList;
+                NotificationGroup temp_notification = new NotificationGroup((NotificationType)data.GropuType);
+                temp_notification.DataList = data.DataList.ConvertAll(item => item as NotifyData ?? new NotifyData(item));
                 Grid.SetRow(temp_notification, row);
                 grid.Children.Add(temp_notification);
                 row++;
@@ -229,7 +236,7 @@ namespace Module.NotificationCenter
             }
         }
 
-        private object MakeSetPageContent()
+        private UIElement MakeSetPageContent()
         {
             DockPanel doc = new DockPanel();
 
@@ -279,7 +286,7 @@ namespace Module.NotificationCenter
                 // Every child of PageInfosGrid is added by MakeInfosPageContent as a
                 // NotificationGroup, so this cast relies on nothing else being put in that grid.
                 NotificationGroup t=child as NotificationGroup;
-                if (e.data.GropuType.Equals(t.GropuType))
+                if (e.data.GropuType.Equals((int)t.GropuType))
                 {
                     FirtstList = t;
                 }
@@ -513,7 +520,7 @@ namespace Module.NotificationCenter
             // and the branches below attach it again after the dialog closes.
             window.Deactivated -= NotifyData.HiddenEvent;
 
-            NotifyBox box = new NotifyBox() { Mode = NotifyType.Custom};
+            NotifyBox box = new NotifyBox() { Mode = Weldalio.Sdk.NotifyType.Custom};
             box.MessageContent.set_ui_text("NotificationCenterWidget.AskClear");
             box.MessageContent.TextWrapping = TextWrapping.Wrap;
 

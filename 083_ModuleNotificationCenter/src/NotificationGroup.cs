@@ -1,4 +1,5 @@
 using Weldalio.UI.Controls;
+    using Weldalio.UI;
 namespace Module.NotificationCenter
 {
     using Weldalio.Sdk;
@@ -115,7 +116,7 @@ namespace Module.NotificationCenter
             // The count comes from the live number of children, so it must be recomputed after
             // every add or remove. For example, 4 items give the type name followed by （4）, using
             // full-width parentheses.
-            return string.Format("{0}（{1}）", (object)NotifyData.NotificationTypeMap[this.GropuType], (object)this.BlockListPanle.Children.Count.ToString());
+            return string.Format("{0}（{1}）", (object)NotificationTypeManager.Instance.GetKeyName((int)this.GropuType), (object)this.BlockListPanle.Children.Count.ToString());
         }
 
         public NotificationGroup(NotificationType type)
@@ -126,7 +127,7 @@ namespace Module.NotificationCenter
             FoldLab.set_ui_text("Common.Fold");
             this.GropuType = type;
             // Set after GropuType so the per-type limit replaces the field's initial value of 1.
-            this.DefaultViewCount = NotifyData.GetDefaultViewCount(this.GropuType);
+            this.DefaultViewCount = NotificationTypeManager.Instance.GetDefaultViewCount((int)this.GropuType);
             this.TitleBlock.SetForegroundKey("Brush.TextHighlight");
             Rectangle rectangle = new Rectangle()
             {
@@ -191,14 +192,14 @@ namespace Module.NotificationCenter
                 this.SetItemTextWrapping(true);
                 this.FoldLab.Visibility = Visibility.Visible;
                 this.ExPandLab.Visibility = Visibility.Collapsed;
-                WeldalioBratenor.Current.SendActionAnywhere(PageNames.GlobalPage, BratenorInputDevice.Controller, BratenorUserInput.Click, BratenorBurying.ToHere, "展开", NotifyData.NotificationTypeMap[this.GropuType], "消息中心");
+                WeldalioBratenor.Current.SendActionAnywhere(Weldalio.Context.Misc.PageNames.GlobalPage, BratenorInputDevice.Controller, BratenorUserInput.Click, BratenorBurying.ToHere, "展开", NotificationTypeManager.Instance.GetKeyName((int)this.GropuType), "消息中心");
             });
             this.FoldLab.PreviewMouseLeftButtonDown += (MouseButtonEventHandler)((sender, e) =>
             {
                 this.SetItemTextWrapping(false);
                 this.FoldLab.Visibility = Visibility.Collapsed;
                 this.ExPandLab.Visibility = Visibility.Visible;
-                WeldalioBratenor.Current.SendActionAnywhere(PageNames.GlobalPage, BratenorInputDevice.Controller, BratenorUserInput.Click, BratenorBurying.ToHere, "折叠", NotifyData.NotificationTypeMap[this.GropuType], "消息中心");
+                WeldalioBratenor.Current.SendActionAnywhere(Weldalio.Context.Misc.PageNames.GlobalPage, BratenorInputDevice.Controller, BratenorUserInput.Click, BratenorBurying.ToHere, "折叠", NotificationTypeManager.Instance.GetKeyName((int)this.GropuType), "消息中心");
             });
             this.UpLab.PreviewMouseLeftButtonDown += (MouseButtonEventHandler)((sender, e) =>
             {
@@ -206,7 +207,7 @@ namespace Module.NotificationCenter
                 this.SetItemVisibility(this.DefaultViewCount);
                 this.UpLab.Visibility = Visibility.Collapsed;
                 this.DownLab.Visibility = Visibility.Visible;
-                WeldalioBratenor.Current.SendActionAnywhere(PageNames.GlobalPage, BratenorInputDevice.Controller, BratenorUserInput.Click, BratenorBurying.ToHere, "上拉", NotifyData.NotificationTypeMap[this.GropuType], "消息中心");
+                WeldalioBratenor.Current.SendActionAnywhere(Weldalio.Context.Misc.PageNames.GlobalPage, BratenorInputDevice.Controller, BratenorUserInput.Click, BratenorBurying.ToHere, "上拉", NotificationTypeManager.Instance.GetKeyName((int)this.GropuType), "消息中心");
             });
             this.DownLab.PreviewMouseLeftButtonDown += (MouseButtonEventHandler)((sender, e) =>
             {
@@ -214,7 +215,7 @@ namespace Module.NotificationCenter
                 this.SetItemVisibility(this.BlockListPanle.Children.Count);
                 this.DownLab.Visibility = Visibility.Collapsed;
                 this.UpLab.Visibility = Visibility.Visible;
-                WeldalioBratenor.Current.SendActionAnywhere(PageNames.GlobalPage, BratenorInputDevice.Controller, BratenorUserInput.Click, BratenorBurying.ToHere, "下拉", NotifyData.NotificationTypeMap[this.GropuType], "消息中心");
+                WeldalioBratenor.Current.SendActionAnywhere(Weldalio.Context.Misc.PageNames.GlobalPage, BratenorInputDevice.Controller, BratenorUserInput.Click, BratenorBurying.ToHere, "下拉", NotificationTypeManager.Instance.GetKeyName((int)this.GropuType), "消息中心");
             });
             this.Loaded += (RoutedEventHandler)((sender, e) =>
             {
@@ -229,7 +230,7 @@ namespace Module.NotificationCenter
             });
             // The handler is attached to a static event, so the event source keeps this group
             // reachable as long as it holds the handler.
-            NotificationManager.NotifyIncomeSecond += new NotifyIncomeHandler(this.NotifyIncomeSeond);
+            NotificationManager.NotifyIncomeSecond += this.NotifyIncomeSeond;
             this.SetBackgroundKey("Brush.Transparent");
             this.Content = (object)innerPanel;
         }
@@ -253,10 +254,10 @@ namespace Module.NotificationCenter
             window.Deactivated -= new EventHandler(NotifyData.HiddenEvent);
             NotifyBox notifyBox = new NotifyBox()
             {
-                Mode = NotifyType.Ok,
+                Mode = Weldalio.Sdk.NotifyType.Ok,
                 MessageContent =
                 {
-                    Text = ("是否清空 \"" + NotifyData.NotificationTypeMap[this.GropuType] + "\" 所有消息"),
+                    Text = ("是否清空 \"" + NotificationTypeManager.Instance.GetKeyName((int)this.GropuType) + "\" 所有消息"),
                     TextWrapping = TextWrapping.Wrap
                 },
                 MessageTitle =
@@ -289,10 +290,10 @@ namespace Module.NotificationCenter
                 this.DownLab.Visibility = Visibility.Collapsed;
                 this.UpLab.Visibility = Visibility.Collapsed;
                 this.Visibility = Visibility.Collapsed;
-                NotificationManager.Current.RemoveGroup(this.GropuType);
+                NotificationManager.Current.RemoveGroup((int)this.GropuType);
                 window.Deactivated += new EventHandler(NotifyData.HiddenEvent);
                 NotificationManager.ClearData?.Invoke((object)this, NotificationManager.Current.HasMessage());
-                WeldalioBratenor.Current.SendActionAnywhere(PageNames.GlobalPage, BratenorInputDevice.Controller, BratenorUserInput.Click, BratenorBurying.ToHere, "清空", NotifyData.NotificationTypeMap[this.GropuType], "消息中心");
+                WeldalioBratenor.Current.SendActionAnywhere(Weldalio.Context.Misc.PageNames.GlobalPage, BratenorInputDevice.Controller, BratenorUserInput.Click, BratenorBurying.ToHere, "清空", NotificationTypeManager.Instance.GetKeyName((int)this.GropuType), "消息中心");
             }
             else
                 window.Deactivated += new EventHandler(NotifyData.HiddenEvent);
@@ -355,7 +356,7 @@ namespace Module.NotificationCenter
         {
             // Every group receives every incoming message, so messages of other types are ignored
             // here.
-            if (!e.data.GropuType.Equals((object)this.GropuType))
+            if (!e.data.GropuType.Equals((int)this.GropuType))
                 return;
             // A group hidden while empty becomes visible again when its first new message arrives.
             this.Visibility = Visibility.Visible;

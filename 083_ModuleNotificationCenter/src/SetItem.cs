@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input; 
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
+using Weldalio.UI.Controls;
 
 namespace Module.NotificationCenter
 {
@@ -66,7 +67,7 @@ namespace Module.NotificationCenter
             };
             Label GroupName = new Label()
             {
-                Content = NotifyData.NotificationTypeMap[type]
+                Content = NotificationTypeManager.Instance.GetKeyName((int)type)
             };
             CheckBox PopuWindowCheck = new CheckBox
             {
@@ -78,8 +79,8 @@ namespace Module.NotificationCenter
             };
             // Keys "Subscrip" and "popuWindow" must match the spelling used in the SetValue calls
             // below.
-            SubscripCheck.IsChecked = NotificationSetManger.Current.GetValue(type, "Subscrip");
-            PopuWindowCheck.IsChecked = NotificationSetManger.Current.GetValue(type, "popuWindow");
+            SubscripCheck.IsChecked = NotificationSetManger.Current.GetValue((int)type, "Subscrip");
+            PopuWindowCheck.IsChecked = NotificationSetManger.Current.GetValue((int)type, "popuWindow");
             // Weldalio notifications cannot be unsubscribed: always checked and locked, whatever is
             // stored.
             if (type.Equals(NotificationType.Weldalio))
@@ -102,7 +103,7 @@ namespace Module.NotificationCenter
             // state does not write it back or raise CheckEventHandler.
             SubscripCheck.Checked += (sender, e) =>
             {
-                NotificationSetManger.Current.SetValue(type, "Subscrip", SubscripCheck.IsChecked.Value);
+                NotificationSetManger.Current.SetValue((int)type, "Subscrip", SubscripCheck.IsChecked.Value);
                 PopuWindowCheck.IsEnabled = true;
                 CheckEventHandler?.Invoke(this, e);
 
@@ -114,7 +115,7 @@ namespace Module.NotificationCenter
                 // row is visible at that moment.
                 PopuWindowCheck.IsChecked = false;
                 PopuWindowCheck.IsEnabled = false;
-                NotificationSetManger.Current.SetValue(type, "Subscrip", SubscripCheck.IsChecked.Value);
+                NotificationSetManger.Current.SetValue((int)type, "Subscrip", SubscripCheck.IsChecked.Value);
                 CheckEventHandler?.Invoke(this, e);
             };
 
@@ -124,7 +125,7 @@ namespace Module.NotificationCenter
                 // from the other view, are not persisted or re-broadcast.
                 if (IsVisible)
                 {
-                    NotificationSetManger.Current.SetValue(type, "popuWindow", PopuWindowCheck.IsChecked.Value);
+                    NotificationSetManger.Current.SetValue((int)type, "popuWindow", PopuWindowCheck.IsChecked.Value);
                     if (type.Equals(NotificationType.Event))
                     {
                         // Event pop-up changes are mirrored outward as "Notify2Jiepan"; incoming
@@ -143,7 +144,7 @@ namespace Module.NotificationCenter
             {
                 if (IsVisible)
                 {
-                    NotificationSetManger.Current.SetValue(type, "popuWindow", PopuWindowCheck.IsChecked.Value);
+                    NotificationSetManger.Current.SetValue((int)type, "popuWindow", PopuWindowCheck.IsChecked.Value);
                     if (type.Equals(NotificationType.Event))
                     {
                         NotificationManager.NotifyUI?.Invoke(this, new NotifyUiArgs

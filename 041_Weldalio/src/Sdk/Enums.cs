@@ -178,6 +178,8 @@ namespace Weldalio.Sdk
         page = show,
         // 108's header tags' hover over a tag (Ruling 3: an action record).
         NeedBurying = action,
+        // The message center's groups' name for the action of a click on their labels (Ruling 3).
+        ToHere = action,
     }
 
     public enum BratenorInputDevice
@@ -208,6 +210,8 @@ namespace Weldalio.Sdk
         Nonsense = none,
         UnKnown = none,
         KeyboardMouse = 4,
+        // The message center's groups' name for a click on one of their labels: the mouse (Ruling 3).
+        Controller = mouse,
         mouse_or_keyboard = KeyboardMouse,
         // The chart grid's names for its right-click (system) menu and its tab clicks: the mouse (Ruling 3).
         SYSMENU = mouse,

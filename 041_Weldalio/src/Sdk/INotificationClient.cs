@@ -12,5 +12,11 @@ namespace Weldalio.Sdk {
         void Start(List<ServerInfo> infos, Button lab);
         ServerInfo GetCurrentServer();
         List<ServerInfo> GetServerInfos();
+        /// <summary>Makes the given push server the current one (the message center's server menu).</summary>
+        void SwitchServer(ServerInfo info);
+        /// <summary>Raised on the UI thread when the push connection comes up.</summary>
+        event System.EventHandler Onlined;
+        /// <summary>Raised on the UI thread when the push connection goes down.</summary>
+        event System.EventHandler Offlined;
   }
 }

@@ -65,7 +65,28 @@ namespace Weldalio.Sdk
             // event.
             DataCenter.Current.RequestPersonalizedChannelLogin(true, Appid);
             DataCenter.Current.PersonalizedMessaged += OnResponsedEventHandle;
+            // The pushes come over the core's connection, so the client is online while it is.
+            DataCenter.Current.Onlined += () => RaiseOnUi(Onlined);
+            DataCenter.Current.Offlined += () => RaiseOnUi(Offlined);
         }
+
+        public event EventHandler Onlined;
+        public event EventHandler Offlined;
+
+        private void RaiseOnUi(EventHandler handler)
+        {
+            var dispatcher = System.Windows.Application.Current?.Dispatcher;
+            if (dispatcher == null || dispatcher.CheckAccess())
+            {
+                handler?.Invoke(this, EventArgs.Empty);
+            }
+            else
+            {
+                dispatcher.BeginInvoke(new Action(() => handler?.Invoke(this, EventArgs.Empty)));
+            }
+        }
+
+        private ServerInfo _currentServer;
 
         private const string serverTag = "udns";//使用udns的登录，获取未读信息总数
         private const string MainTag = "16";//使用16服务器连接长连接，获取消息推送
@@ -103,7 +124,18 @@ namespace Weldalio.Sdk
 
         public ServerInfo GetCurrentServer()
         {
-            return default;
+            return _currentServer;
+        }
+
+        /// <summary>
+        /// Keeps the server as the current one and logs the personalised channel in again (out, then
+        /// in, as at the main server's login), so the pushes start over from it.
+        /// </summary>
+        public void SwitchServer(ServerInfo info)
+        {
+            _currentServer = info;
+            DataCenter.Current.RequestPersonalizedChannelLogin(false, Appid);
+            DataCenter.Current.RequestPersonalizedChannelLogin(true, Appid);
         }
 
         /// <summary>

@@ -77,6 +77,16 @@ namespace Weldalio.Sdk
             return fun;
         }
 
+        /// <summary>
+        /// Hides the window whose Deactivated event it handles: the message center attaches it to
+        /// its window so that the window hides when the user leaves it, and takes it off while its own
+        /// confirmation dialogs are open.
+        /// </summary>
+        public static void HiddenEvent(object sender, EventArgs e)
+        {
+            (sender as System.Windows.Window)?.Hide();
+        }
+
         public static int GetIntValidTime(string time)
         {
             if(!string.IsNullOrEmpty(time))

@@ -52,6 +52,11 @@ namespace Weldalio.Sdk
 
         WithButton = Normal,
 
+        /// <summary>
+        /// The message center's questions, whose text, image and buttons the caller sets: the normal box.
+        /// </summary>
+        Custom = Normal,
+
         OkCancel = Normal,
 
         /// <summary>

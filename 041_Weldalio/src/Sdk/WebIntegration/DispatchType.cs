@@ -60,6 +60,8 @@ namespace Weldalio.Sdk.WebIntegration
         // The kind ZalvoTro's title bar gives its quote window's browser (Ruling 3: the next free number).
         EsyQuote = 45,
         // The kind the B2B discovery page's web pages are made with (Ruling 3: the next free number).
-        SYSTEM_ORDER = 46
+        SYSTEM_ORDER = 46,
+        // The kind 083's notification item gives the web dialog it opens (Ruling 3: the next free number).
+        Live2D = 47
     }
 }
