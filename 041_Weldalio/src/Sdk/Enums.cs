@@ -178,6 +178,8 @@ namespace Weldalio.Sdk
         page = show,
         // 108's header tags' hover over a tag (Ruling 3: an action record).
         NeedBurying = action,
+        // The message center's groups' name for the action of a click on their labels (Ruling 3).
+        ToHere = action,
     }
 
     public enum BratenorInputDevice
@@ -208,6 +210,8 @@ namespace Weldalio.Sdk
         Nonsense = none,
         UnKnown = none,
         KeyboardMouse = 4,
+        // The message center's groups' name for a click on one of their labels: the mouse (Ruling 3).
+        Controller = mouse,
         mouse_or_keyboard = KeyboardMouse,
         // The chart grid's names for its right-click (system) menu and its tab clicks: the mouse (Ruling 3).
         SYSMENU = mouse,
@@ -254,6 +258,8 @@ namespace Weldalio.Sdk
         LeftButton = mouse,
         // 108's header tags' hover over a tag (Ruling 3: the mouse).
         MouseHover = mouse,
+        // 108's new header tags' hover over a tag (Ruling 3: the mouse).
+        MOUSE = mouse,
     }
 
     public enum BratenorUserInput
@@ -359,6 +365,8 @@ namespace Weldalio.Sdk
         MouseLeft = click,
         // 108's header tags' hover over a tag (Ruling 3: a hover).
         HoverTab = hover,
+        // 108's new header tags' hover over a tag or the header (Ruling 3: a hover, as the older header's).
+        MouseOperation = hover,
     }
 
     public enum ChartGroupBarTypes
@@ -405,6 +413,8 @@ namespace Weldalio.Sdk
         DEAL,
         // The history-trend popup beside 089's limit-up gene list (LimitupGeneMTPlugin.ShowPop): next free.
         BarLeft,
+        // The sector's trend pop-up of 108's new header tags, a chart with its title: next free.
+        WithTitle,
         // The modes of 002's mini chart group (MiniChartGroupView) that no bar above names: next free.
         TrendInCandle,
         SoloMultiPeriod,
