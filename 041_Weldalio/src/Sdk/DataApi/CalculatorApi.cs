@@ -1,6 +1,7 @@
 using Weldalio.Util;
 using Weldalio.Core;
 using Weldalio.Core.Data;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk.Misc;
 using System;
 using System.Collections.Generic;
@@ -119,7 +120,9 @@ namespace Weldalio.Sdk.DataApi
             var uid = NewProtocol.CurrentToken.Info.UserID;
             // The user id is MD5-hashed to uppercase hex and combined with the block code to form
             // the request id.
-            var hashcid = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(uid)));
+            string hashcid;
+            using (var md5 = MD5.Create())
+                hashcid = BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(uid))).Replace("-", "");
             var rangeRequestModel = new RangeRequestModel($"{hashcid}_{security.Code}",
                 new()
                 {
@@ -166,7 +169,7 @@ namespace Weldalio.Sdk.DataApi
             }
             catch (Exception ex)
             {
-                Protocols.Logger.Error($"【RequestRangeCal】{ex.Message}", true);
+                Core.Protocols.Logger.Error($"【RequestRangeCal】{ex.Message}", true);
             }
             return null;
         }
