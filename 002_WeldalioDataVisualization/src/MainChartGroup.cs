@@ -33,6 +33,8 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Common;
 using Newtonsoft.Json.Linq;
+using static Weldalio.DataVisualization.ExpandChartGroup.MainChartGroupModel;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.DataVisualization
 {

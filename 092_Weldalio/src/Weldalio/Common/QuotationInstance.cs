@@ -1,5 +1,6 @@
 using Weldalio.CompositeControl;
 using Weldalio.Sdk;
+using QuotationBarCommandInfo = Weldalio.Sdk.QuotationBarCommandInfo;
 
 namespace Weldalio.Common
 {
