@@ -699,8 +699,10 @@ namespace Weldalio.Table.BaseModel
             if (value is IDDtosTypes)
             {
                 var valueType = (IDDtosTypes)value;
-                // Enum member names are the wire format, so renaming a member changes the JSON.
-                writer.WriteValue(valueType.ToString());
+                // Enum member names are the wire format, so renaming a member changes the JSON; of a value's
+                // names the first declared is written (the later ones are other files' aliases).
+                writer.WriteValue(typeof(IDDtosTypes).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+                    .FirstOrDefault(f => (IDDtosTypes)f.GetValue(null) == valueType)?.Name ?? valueType.ToString());
             }
         }
     }
