@@ -67,10 +67,12 @@ namespace Weldalio.Tests.Sdk
                     var reply = await wrapper.QueryParallelAsync("optioncalc", "trend", "{\"code\":\"10000001\"}");
 
                     Assert.Equal((GatewayClient.GatewayErrorCode.GATEWAY_ERROR_SUCCESS, "{\"echo\":\"optioncalc/trend/{\"code\":\"10000001\"}\"}"), reply);
-                    for (int i = 0; i < 50 && records.Count == 0; i++)
+                    // The monitor is static: other tests' records may come first, so wait for this wrapper's.
+                    Predicate<GatewaySyncMonitorData> ours = r => r.Handle == wrapper.Handle && r.ServiceName == "optioncalc" && r.Type == GatewaySyncType.QueryResponse;
+                    for (int i = 0; i < 250 && !HasRecord(records, ours); i++)
                         await Task.Delay(20);
                     lock (records)
-                        Assert.Contains(records, r => r.Handle == wrapper.Handle && r.ServiceName == "optioncalc" && r.Type == GatewaySyncType.QueryResponse);
+                        Assert.Contains(records, ours);
                 }
             }
             finally
@@ -79,6 +81,12 @@ namespace Weldalio.Tests.Sdk
                 listener.Stop();
             }
             await server;
+        }
+
+        private static bool HasRecord(List<GatewaySyncMonitorData> records, Predicate<GatewaySyncMonitorData> match)
+        {
+            lock (records)
+                return records.Exists(match);
         }
 
         private static void Reply(Stream stream, Action<BinaryWriter> body)
