@@ -64,6 +64,8 @@ namespace Weldalio.Sdk.WebIntegration
         // The kinds 108's grid chart pages ask for (Ruling 3: the next free numbers).
         Cross_Executed_Script = 47,
         Clipboard = 48,
-        Prop_Call = 49
+        Prop_Call = 49,
+        // The kind 083's notification item gives the web dialog it opens (Ruling 3: the next free number).
+        Live2D = 50
     }
 }
