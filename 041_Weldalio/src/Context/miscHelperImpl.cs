@@ -66,6 +66,7 @@ namespace Weldalio.Context
                 // MiscInputHelper is registered under IInputHelper, so the type registered here
                 // does not match the interface name.
                 interfaceFactory?.AddInterfaceResolver<IInputHelper>(() => { return MiscInputHelper.GetInstance(); });
+                interfaceFactory?.AddInterfaceResolver<IHelpers>(() => { return Singleton<HelpersImpl>.GetInstance(); });
                 interfaceFactory?.AddInterfaceResolver<ITimeZoneMarketInfoService>(() => { return Weldalio.Sdk.time_zone_market_info_service.instance; });
                 interfaceFactory?.AddInterfaceResolver<ITimeHelper>(() => { return Singleton<TimeHelper>.GetInstance(); });
                 // The trade services are resolved like the rest, so a trade component created
@@ -100,9 +101,6 @@ namespace Weldalio.Context
                 interfaceFactory?.AddInterfaceResolver<IWebAppsData>(() => { return Weldalio.Sdk.WebAppsData.Accessor.instance; });
                 interfaceFactory?.AddInterfaceResolver<IStockNameRequestManager>(() => { return Weldalio.Sdk.StockNameRequestManager.instance; });
 
-                // The services whose classes are not built yet register in miscHelperImpl.Pending.cs.
-                RegisterPendingInterfaces(interfaceFactory);
-
                 // This class registers itself as a ready-made instance rather than as a resolver,
                 // so the factory hands back this exact object for IMiscHelper.
                 interfaceFactory?.AddInterfaceInstance(this as IMiscHelper);
@@ -113,7 +111,6 @@ namespace Weldalio.Context
             /// </summary>
             public IInterfaceFactory InterfaceFactory { get; private set; }
 
-            partial void RegisterPendingInterfaces(IInterfaceFactory interfaceFactory);
             /// <summary>
             /// Each property looks its service up through the factory on every read rather than
             /// caching it. Before registration, or with a null factory, it returns null, so callers

@@ -1,5 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

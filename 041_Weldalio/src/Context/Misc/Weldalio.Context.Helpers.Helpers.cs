@@ -15,7 +15,7 @@ namespace Weldalio.Context.Misc
     /// Helpers class.
     /// </summary>
     [WeldalioInterface(typeof(IHelpers))]
-    class Helpers : Singleton<Helpers>, IHelpers
+    class HelpersImpl : Singleton<HelpersImpl>, IHelpers
     {
         #region 图片相关
         public Image GetExitResImage(string imgNameFullPath)
