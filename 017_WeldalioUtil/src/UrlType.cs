@@ -213,5 +213,8 @@ namespace Weldalio.Util
         // The option indicators' gateway (041 OpsIndicatorClientManager), as host:port; no file gives the address, so
         // it has no entry in ReplaceUrls (the workspace's HttpReplaceConfig.json points it at a gateway).
         Gateway_OpsIndicator,
+        // The AI F10 page (092 F10WebPage, in the normal F10's form: the address, the market's old id and the code);
+        // no file gives the address, so it has no entry in ReplaceUrls.
+        AiF10,
     }
 }

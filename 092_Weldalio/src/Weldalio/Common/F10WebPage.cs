@@ -71,6 +71,18 @@ namespace Weldalio.Common
 
         public WidgetGroup CastGroup { get; set; }
 
+        /// <summary>
+        /// Whether the page shows the AI F10 (the F10 setting "AI") instead of the normal one: the same address form
+        /// under the AI F10's address (UrlType.AiF10). The chart group sets it before it shows or refreshes the page.
+        /// </summary>
+        public bool UseAiF10 { get; set; }
+
+        /// <summary>Loads the page's address again, for the security and F10 kind set now.</summary>
+        public void RefreshF10Url()
+        {
+            SetCefWinformUrl();
+        }
+
         private void SetCefWinformUrl()
         {
             if (_cefWinform == null)
@@ -92,7 +104,8 @@ namespace Weldalio.Common
             }
             // Default target is base URL plus code. Listed market types replace it with a URL that
             // puts the parent market's old id before the code.
-            var targeturl = Path.Combine(url, _security.Code.ToString());
+            string baseUrl = UseAiF10 ? HttpManager.GetReplaceUrl(UrlType.AiF10) : url;
+            var targeturl = Path.Combine(baseUrl, _security.Code.ToString());
 
             StringHelperClass.GetTypeStr(_security.Code.ToString());
             if (_security.Market.IsOneOfShanghaiShenzhenStockA() || _security.Market.IsOneofBonds()
@@ -101,7 +114,7 @@ namespace Weldalio.Common
                 if (Market.IsNullOrBad(_security.Market)) return;
                 int old_id = _security.Market.ParentMarket.Info.OldID;
                 // For example, with old id 1 and code 600000, the URL becomes base + "1/600000/".
-                targeturl = url + old_id.ToString() + "/" + _security.Code.ToString() + "/";
+                targeturl = baseUrl + old_id.ToString() + "/" + _security.Code.ToString() + "/";
             }
             else if (_security.Market.IsHomeFutures())
             {
