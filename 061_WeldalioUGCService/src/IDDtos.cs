@@ -38,6 +38,8 @@ namespace Weldalio.Table.BaseModel
         HQ = hq,
         IWENCAI = iwc,
         TELSATIX = telsatix,
+        // A bare quote column of a field id (108's grid header charts, for an id no header holds).
+        RealTimeK = hq,
     }
 
     public enum ColumnAlignment
@@ -103,6 +105,8 @@ namespace Weldalio.Table.BaseModel
         // The table-head MCP tool's colours of a new column: the common colour.
         Default = plain,
         Normal = plain,
+        // 108's new header tags' sector rise rate, by its sign (the next free number; the SDK colour of that name).
+        WithData = 36,
     }
 
     public enum FieldValueFormat
@@ -695,8 +699,10 @@ namespace Weldalio.Table.BaseModel
             if (value is IDDtosTypes)
             {
                 var valueType = (IDDtosTypes)value;
-                // Enum member names are the wire format, so renaming a member changes the JSON.
-                writer.WriteValue(valueType.ToString());
+                // Enum member names are the wire format, so renaming a member changes the JSON; of a value's
+                // names the first declared is written (the later ones are other files' aliases).
+                writer.WriteValue(typeof(IDDtosTypes).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+                    .FirstOrDefault(f => (IDDtosTypes)f.GetValue(null) == valueType)?.Name ?? valueType.ToString());
             }
         }
     }
