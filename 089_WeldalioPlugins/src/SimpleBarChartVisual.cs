@@ -11,7 +11,7 @@ using Weldalio.UI;
 namespace Weldalio.Plugins
 {
     /// <summary>
-    /// Shows the chart (BarChartViewModel) of its DataContext's BarChartViewModel property in the theme's
+    /// Shows the chart (BarChartViewModel) of its DataContext's BarChartViewModel property (or the property named) in the theme's
     /// colours, drawing again whenever the chart changes. The colours are taken when it is loaded and on
     /// ApplyTheme.
     /// </summary>
@@ -22,10 +22,14 @@ namespace Weldalio.Plugins
 
         private readonly PlotModelView _plot = new PlotModelView();
 
-        public SimpleBarChartVisual()
+        public SimpleBarChartVisual() : this("BarChartViewModel")
+        {
+        }
+
+        public SimpleBarChartVisual(string chartPath)
         {
             Content = _plot;
-            SetBinding(ChartProperty, new Binding("BarChartViewModel"));
+            SetBinding(ChartProperty, new Binding(chartPath));
             Loaded += (sender, e) => ApplyTheme();
         }
 

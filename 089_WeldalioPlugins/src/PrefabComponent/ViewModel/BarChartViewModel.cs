@@ -23,6 +23,7 @@ namespace PrefabComponent.ViewModel
         private OxyColor _lineColor = OxyColors.Gold;
         private OxyColor _riseColor = OxyColors.Red;
         private OxyColor _fallColor = OxyColors.Green;
+        private IReadOnlyList<bool> _fallingBars;
 
         public PlotModel PlotModel { get; } = new PlotModel();
 
@@ -39,9 +40,13 @@ namespace PrefabComponent.ViewModel
             Show(labels, series, format);
         }
 
-        /// <summary>Shows the values as bars: positive ones in the rise colour, negative ones in the fall colour.</summary>
-        public void ShowBars(string title, IReadOnlyList<string> labels, IReadOnlyList<double> values, string format)
+        /// <summary>
+        /// Shows the values as bars: positive ones in the rise colour, negative ones in the fall colour; or, where
+        /// fallingBars is given, each bar in the fall colour where it says so and in the rise colour elsewhere.
+        /// </summary>
+        public void ShowBars(string title, IReadOnlyList<string> labels, IReadOnlyList<double> values, string format, IReadOnlyList<bool> fallingBars = null)
         {
+            _fallingBars = fallingBars;
             var series = new WeldalioBarSeries { Title = title, XAxisKey = ValueAxisKey, YAxisKey = CategoryAxisKey };
             foreach (var value in values)
             {
@@ -96,6 +101,10 @@ namespace PrefabComponent.ViewModel
                 {
                     bars.FillColor = _riseColor;
                     bars.NegativeFillColor = _fallColor;
+                    for (int i = 0; _fallingBars != null && i < bars.Items.Count && i < _fallingBars.Count; i++)
+                    {
+                        bars.Items[i].Color = _fallingBars[i] ? _fallColor : _riseColor;
+                    }
                 }
             }
         }
