@@ -1,5 +1,6 @@
 using Weldalio.Plugin.Interface;
 using Weldalio.Sdk.Biz;
+using MainMarket = Weldalio.Sdk.Biz.MainMarket;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using PrefabComponent.UI;
