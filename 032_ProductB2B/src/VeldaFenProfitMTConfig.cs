@@ -1,6 +1,7 @@
 using Weldalio.Plugins;
 using Weldalio.Plugin.Settings;
 using Weldalio.Plugin;
+using Weldalio.Plugin.Interface;
 
 namespace Product.B2B
 {
