@@ -245,7 +245,7 @@ public class ReplaceSecurityMenu : BaseSecurityGridMenuItem, IPaintGridFunction
             {
                 AppService.GetService<ISelfStockFun>().MoveSecuritiesBefore(replace.Key, new List<Security>() { replace.Value });
             }
-            else if (SecurityGrid.GridBlock.isBlockStockId())
+            else if (SecurityGrid.GridBlock.isBlockStockId)
             {
                 BlockStockManager.current.MoveSecurityBefore(SecurityGrid.GridBlock.id, replace.Key, replace.Value);
             }
@@ -263,7 +263,7 @@ public class ReplaceSecurityMenu : BaseSecurityGridMenuItem, IPaintGridFunction
         {
             AppService.GetService<ISelfStockFun>().RemoveRange(replaceSecurityDic.Select(dr => dr.Key));
         }
-        else if (SecurityGrid.GridBlock.isBlockStockId())
+        else if (SecurityGrid.GridBlock.isBlockStockId)
         {
             BlockStockManager.current.DelSecurityToBlock(SecurityGrid.GridBlock.id, replaceSecurityDic.Select(dr => dr.Key).ToList());
             BlockStockManager.current.NotifyUpdate();
@@ -289,7 +289,7 @@ public class ReplaceSecurityMenu : BaseSecurityGridMenuItem, IPaintGridFunction
     /// </summary>
     private bool IsValidBlockForReplacement()
     {
-        return SecurityGrid.GridBlock.isBlockStockId() ||
+        return SecurityGrid.GridBlock.isBlockStockId ||
                SecurityGrid.GridBlock.Equals(Blocks.my_favourite) ||
                SecurityGrid.GridBlock.Equals(Blocks.my_recent);
     }

@@ -20,5 +20,7 @@ namespace Weldalio.Interface
         FastTrade = 12,
         GridScroll = 13,
         SchemeButton = 14,
+        // The "replace with" entry of the self-stock, block and recent lists (063's ReplaceSecurityMenu): the next free.
+        ReplaceSecurity = 15,
     }
 }

@@ -30,8 +30,11 @@ namespace Weldalio.DataVisualization.Component
             PaintGridComponentType.ColumnSort,
         };
 
-        /// <summary>The inquiry entries, which a page without inquiries takes off (SecurityGridHelper).</summary>
-        public List<PaintGridMenuType> DefaultMenuList => new List<PaintGridMenuType> { PaintGridMenuType.Sell5, PaintGridMenuType.Buy5 };
+        /// <summary>
+        /// The inquiry entries, which a page without inquiries takes off (SecurityGridHelper), and the
+        /// "replace with" entry, which shows itself only on the self-stock, block and recent lists.
+        /// </summary>
+        public List<PaintGridMenuType> DefaultMenuList => new List<PaintGridMenuType> { PaintGridMenuType.Sell5, PaintGridMenuType.Buy5, PaintGridMenuType.ReplaceSecurity };
 
         public void InitGridFunctionByType(HashSet<PaintGridComponentType> componentTypes,
             Dictionary<PaintGridComponentType, GridComponentBaseParams> componentParams, ref List<IPaintGridFunction> functions)
@@ -121,6 +124,8 @@ namespace Weldalio.DataVisualization.Component
                     return new SmallWindowScrollMenu();
                 case PaintGridMenuType.SchemeButton:
                     return new OpenHeaderSettingMenu();
+                case PaintGridMenuType.ReplaceSecurity:
+                    return new ReplaceSecurityMenu();
                 case PaintGridMenuType.Charts:
                     // the multi-chart page of the chosen securities (also the grid's multi-stock hot keys)
                     return new MultiStockPageMenu();

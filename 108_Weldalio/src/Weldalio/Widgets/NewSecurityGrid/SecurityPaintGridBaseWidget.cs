@@ -762,6 +762,14 @@ namespace Weldalio.Widgets.NewSecurityGrid
             {
                 ReplotDataGrid(true);
             }
+            // a function asks the grid to choose another security (the replace menu: the contract that took the chosen one's place)
+            else if (type.Equals(PaintGridEventType.ReqeustSwitchSelectedSecurity))
+            {
+                if (e is SelectedSecuritiesArgs switchArgs && switchArgs.SelectedSecurities?.Count > 0)
+                {
+                    SetSelectedSecurity(switchArgs.SelectedSecurities[0]);
+                }
+            }
             // the column-sort function asks for the list again in the new order, the sort-restore link in the default one
             else if (type.Equals(PaintGridEventType.LocalSecurityRefreshed) || type.Equals(PaintGridEventType.LoadData))
             {
