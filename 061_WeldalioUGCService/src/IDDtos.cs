@@ -38,6 +38,8 @@ namespace Weldalio.Table.BaseModel
         HQ = hq,
         IWENCAI = iwc,
         TELSATIX = telsatix,
+        // A bare quote column of a field id (108's grid header charts, for an id no header holds).
+        RealTimeK = hq,
     }
 
     public enum ColumnAlignment
@@ -103,6 +105,8 @@ namespace Weldalio.Table.BaseModel
         // The table-head MCP tool's colours of a new column: the common colour.
         Default = plain,
         Normal = plain,
+        // 108's new header tags' sector rise rate, by its sign (the next free number; the SDK colour of that name).
+        WithData = 36,
     }
 
     public enum FieldValueFormat
