@@ -178,6 +178,8 @@ namespace Weldalio.Sdk
         page = show,
         // 108's header tags' hover over a tag (Ruling 3: an action record).
         NeedBurying = action,
+        // Voyager's status bar's clicks (Ruling 3: an action record).
+        Event = action,
     }
 
     public enum BratenorInputDevice
@@ -256,6 +258,8 @@ namespace Weldalio.Sdk
         MouseHover = mouse,
         // 108's new header tags' hover over a tag (Ruling 3: the mouse).
         MOUSE = mouse,
+        // Voyager's status bar's clicks (Ruling 3: the mouse).
+        MouseLeftButtonClick = mouse,
     }
 
     public enum BratenorUserInput
@@ -363,6 +367,8 @@ namespace Weldalio.Sdk
         HoverTab = hover,
         // 108's new header tags' hover over a tag or the header (Ruling 3: a hover, as the older header's).
         MouseOperation = hover,
+        // Voyager's status bar's clicks (Ruling 3: a click).
+        MouseLeftButtonDown = click,
     }
 
     public enum ChartGroupBarTypes
@@ -411,6 +417,8 @@ namespace Weldalio.Sdk
         BarLeft,
         // The sector's trend pop-up of 108's new header tags, a chart with its title: next free.
         WithTitle,
+        // The pop-up chart of the bottom index bar's index (108 NewQuoteBar): next free.
+        InstANDQuotation,
         // The chart groups' name for a group on the multi-period page: its bar (an alias, last so the numbering above runs on).
         MutilPeriod = MultiPeriodMini,
         // 002's chart-bar factory's names of the bars above (aliases).

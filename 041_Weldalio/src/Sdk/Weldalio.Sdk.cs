@@ -754,6 +754,8 @@ namespace Weldalio.Sdk.ModuleModel
 		WithData = CompareBaseValue,
 		WithoutSpecialColor = C1,
 		HighlightText = Header,
+		// 108's bottom index bar (Ruling 3): its rise rate by its sign.
+		Text = CompareBaseValue,
 	}
 	
 	/// <summary>
@@ -1082,5 +1084,11 @@ namespace Weldalio.Sdk.ModuleModel
 		// (a decimal with thousands separators: no held form writes them, the next free number).
 		PercentageIntCaseA = QFWPct,
 		DecimalWithQianfenWei = 166,
+		// 108's bottom index bar (Ruling 3, as 032's quote bar's brief labels): the latest price, the signed rise, the
+		// signed rise rate, the amount in money units.
+		CellText = Price,
+		CellTextWithSymbol = QFWZAF,
+		CellTextWithPercent = QFWPct,
+		CellTextWithUnit = no_demo_money,
 	}
 }

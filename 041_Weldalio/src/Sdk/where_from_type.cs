@@ -119,6 +119,9 @@ namespace Weldalio.Sdk
         recent_visit_bar = 82,
         kkline = 83,
         self_select = 84,
+        // The bottom index bar's cast of its index to the quotation page (108 NewQuoteBar): a source that shows no
+        // security list (Ruling 3: the next free number).
+        NonSecurityWidget = 85,
         默认 = none,
         键盘精灵 = keyboard_elf,
         // The old names of held sources (058's trade-history lists).

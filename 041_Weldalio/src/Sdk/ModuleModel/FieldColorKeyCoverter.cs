@@ -483,7 +483,9 @@ namespace Weldalio.Sdk.ModuleModel
             //108's futures bid/ask board's labels: as the futures best bid/ask panel's (Ruling 3)
             BidAskBoard = UseParent,
             //108's new header tags' sector rise rate, recoloured when the list settings change: the normal colouring, which reads them (Ruling 3)
-            Data = Normal
+            Data = Normal,
+            //The bottom index bar's rise-rate colour (108 NewQuoteBar), the bar's own key without the user's list colours (Ruling 3: the next free number)
+            ColorKey = 8
         }
     }
 }

@@ -163,5 +163,7 @@ namespace Weldalio.Sdk.ModuleModel
         quote_bar_trend,
         // The B2B global market page's grids (032 GlobalMarketPage); next free.
         weldalio_arbitrage_settle_price, weldalio_all,
+        // Voyager's status bar's system status board (108 NewStatusBarWidget); next free.
+        static_widget_market_selection,
     }
 }

@@ -7,9 +7,9 @@ namespace Weldalio.Sdk.Controls
     /// One index of the bottom quote bar, as the bar's settings files (NewIndexConfig.xml, the
     /// old IndexConfig.xml) hold it: its name, market and code, whether it is one of the system's
     /// items (Default, -1 for an index the user added) and its place on the bar (Index,
-    /// StatusXmlManager.UnSelectedIndex when it is not shown).
+    /// StatusXmlManager.UnSelectedIndex when it is not shown). The status bar's settings board shows it in drag tags.
     /// </summary>
-    public class QuoteBarDataModel
+    public class QuoteBarDataModel : Weldalio.UI.Controls.IDragDataModel
     {
         public string Name { get; set; }
 
@@ -27,6 +27,8 @@ namespace Weldalio.Sdk.Controls
         {
             return (QuoteBarDataModel)MemberwiseClone();
         }
+
+        object System.ICloneable.Clone() => Clone();
     }
 
     public static class QuoteBarDataModelExtension

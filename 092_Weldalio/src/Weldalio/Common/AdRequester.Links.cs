@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace Weldalio.Common
@@ -11,6 +12,9 @@ namespace Weldalio.Common
     public partial class AdRequester
     {
         public Task InitAdLink() => NoAdService("ad links");
+
+        /// <summary>The ad links loaded so far (none while the service is the stand-in); Voyager's status bar asks for them.</summary>
+        public List<Link> GetLinks() => links;
 
         public Task InitQuitData() => NoAdService("quit dialog ads");
 

@@ -10,6 +10,8 @@ namespace Weldalio.Common
         // Named by AdRequester (the operation slot's click) and held by no file: next free.
         Live,
         // The B2B status bar's ad link (next free).
-        WeldalioB2b
+        WeldalioB2b,
+        // Voyager's status bar's ad link (next free).
+        status_bar_ads
     }
 }

@@ -757,7 +757,7 @@ namespace Weldalio.Common
 
         private WeldalioIconConst DisconnectedIcon = new WeldalioIconConst("DrawingGroup.Disconnected");
 
-        TransparentButton IconButton = new TransparentButton()
+        public TransparentButton IconButton = new TransparentButton()
         {
             VerticalAlignment = VerticalAlignment.Center,
             HorizontalAlignment = HorizontalAlignment.Center,

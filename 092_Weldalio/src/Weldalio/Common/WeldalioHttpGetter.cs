@@ -20,7 +20,9 @@ namespace Weldalio.Common
     {
         URLTEXT,
         // The B2B status bar hands its ad link's text under this name (next free).
-        Title
+        Title,
+        // Voyager's status bar hands the same text under this name.
+        text = Title
     }
 
     public enum AnalysisType

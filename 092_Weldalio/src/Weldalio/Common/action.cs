@@ -9,6 +9,8 @@ namespace Weldalio.Common
         switchPage,
         nothing,
         // The B2B status bar's ad links open their address (Ruling 3: the URL action under that name).
-        url = openUrl
+        url = openUrl,
+        // Voyager's status bar's own link (a web page) opens its address (Ruling 3: the URL action).
+        web_page = openUrl
     }
 }

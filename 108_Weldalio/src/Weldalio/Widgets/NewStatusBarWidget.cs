@@ -17,6 +17,17 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using Link = Weldalio.Common.Link;
+using AdRequester = Weldalio.Common.AdRequester;
+using NetworkStatusIcon = Weldalio.Common.NetworkStatusIcon;
+using Func = Weldalio.Common.Func;
+using PassToFunction = Weldalio.Common.PassToFunction;
+using Function = Weldalio.Common.Function;
+using ParamName = Weldalio.Common.ParamName;
+using action = Weldalio.Common.action;
+using Brushes = System.Windows.Media.Brushes;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using LumiPrimary = Weldalio.Sdk.ModuleModel.LumiPrimary;
 
 namespace Weldalio.Widgets {
     public class NewStatusBarWidget : Widget, IWeekEventFont, ISetADS, ISealedContainerInterface {
@@ -169,7 +180,7 @@ namespace Weldalio.Widgets {
             this.AdsTextBlock.MaxWidth = !string.IsNullOrEmpty(textWidth) ? System.Convert.ToDouble(textWidth) : 100;
             if (Helpers.GetSpecialConfig(Functions.EnableStatusBarADS)) {
                 Singleton<AdRequester>.GetInstance().AdCallBack +=
-                      (List<Link> Links) => {
+                      (object Links) => {
                           Application.Current.Dispatcher.BeginInvoke(new Action(() => {
                               SetData(Links);
                           }));

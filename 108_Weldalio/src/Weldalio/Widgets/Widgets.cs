@@ -31,6 +31,13 @@ using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Widgets
 {
@@ -393,7 +400,7 @@ namespace Weldalio.Widgets
             // security cannot overwrite the fields while the new request is in flight.
             StopSubscription();
 
-            var response = await DataCenter.RequestRealtimeV2(200, security.Market, new List<Code>() { security.Code }, allFields);
+            var response = await NewProtocol.DataCenter.RequestRealtimeV2(200, security.Market, new List<Code>() { security.Code }, allFields);
 
             var dataResponse = new RealtimeReplyData(response, security, allFields);
 
@@ -423,7 +430,7 @@ namespace Weldalio.Widgets
             // DoRequest runs again.
             if (IsVisible)
             {
-                var jobs = DataCenter.SubscribeRealtimeV2(new List<Security>(1) { _security }, allFields);
+                var jobs = NewProtocol.DataCenter.SubscribeRealtimeV2(new List<Security>(1) { _security }, allFields);
 
                 foreach (DataPushJob job in jobs)
                     job.Pushed += OnPushed;
@@ -496,8 +503,8 @@ namespace Weldalio.Widgets
             {
                 var args = new KeyboardElfResultCastArgs
                 {
-                    ["new_security"] = new_sec,
-                    ["from_type"] = where_from_type.NonSecurityWidget
+                    new_security = new_sec,
+                    from_type = where_from_type.NonSecurityWidget
                 };
 
                 BratenorData.add_cur_to_module_op("goto_page", BratenorInputDevice.Mouse, BratenorUserInput.Click);
