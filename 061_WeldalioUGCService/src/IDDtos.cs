@@ -38,6 +38,8 @@ namespace Weldalio.Table.BaseModel
         HQ = hq,
         IWENCAI = iwc,
         TELSATIX = telsatix,
+        // A bare quote column of a field id (108's grid header charts, for an id no header holds).
+        RealTimeK = hq,
     }
 
     public enum ColumnAlignment
@@ -697,8 +699,10 @@ namespace Weldalio.Table.BaseModel
             if (value is IDDtosTypes)
             {
                 var valueType = (IDDtosTypes)value;
-                // Enum member names are the wire format, so renaming a member changes the JSON.
-                writer.WriteValue(valueType.ToString());
+                // Enum member names are the wire format, so renaming a member changes the JSON. The aliases share a value and
+                // ToString may give any of them, so the name written is the first declared one (hq, iwc, telsatix).
+                writer.WriteValue(typeof(IDDtosTypes).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+                    .First(field => (IDDtosTypes)field.GetValue(null) == valueType).Name);
             }
         }
     }

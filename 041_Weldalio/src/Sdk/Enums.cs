@@ -180,6 +180,8 @@ namespace Weldalio.Sdk
         NeedBurying = action,
         // Voyager's status bar's clicks (Ruling 3: an action record).
         Event = action,
+        // The message center's groups' name for the action of a click on their labels (Ruling 3).
+        ToHere = action,
     }
 
     public enum BratenorInputDevice
@@ -210,6 +212,8 @@ namespace Weldalio.Sdk
         Nonsense = none,
         UnKnown = none,
         KeyboardMouse = 4,
+        // The message center's groups' name for a click on one of their labels: the mouse (Ruling 3).
+        Controller = mouse,
         mouse_or_keyboard = KeyboardMouse,
         // The chart grid's names for its right-click (system) menu and its tab clicks: the mouse (Ruling 3).
         SYSMENU = mouse,
@@ -428,6 +432,8 @@ namespace Weldalio.Sdk
         MultiPeriodMiniView = MultiPeriodMini,
         MultStockMiniView = MultiStockMini,
         GlobalIndexChart = GlobalIndex,
+        // The charts of 002's multi-period page (MutilPeirodStock): the multi-period mini bar, each chart with its period box.
+        HorizontalWithLeftPriceAxis = MultiPeriodMini,
     }
 
     public enum ChartPostions

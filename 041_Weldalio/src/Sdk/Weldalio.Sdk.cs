@@ -1080,6 +1080,8 @@ namespace Weldalio.Sdk.ModuleModel
 		BigNumber = Volume,
 		TotalVolume = Volume,
 		RisePercentage = QFWPct,
+		// 016's DIY container's title: the latest price (Ruling 3: the held price form).
+		FlowPrice = Price,
 		// 108's new header tags (Ruling 3): the sector's signed rise rate (as RisePercentage); the brief pop-up's values
 		// (a decimal with thousands separators: no held form writes them, the next free number).
 		PercentageIntCaseA = QFWPct,
