@@ -618,7 +618,7 @@ namespace Module.TransactionDetails
             return doc.InnerXml;
         }
         //设置花口令数据
-        public void SetData(Weldalio.Sdk.HuaCodeHead head, string Data)
+        public void SetData(Weldalio.Context.Misc.HuaCodeHead head, string Data)
         {
             // Earlier snapshot rows are dropped, so loading twice does not merge the data.
             list_all_trade_data.Clear();

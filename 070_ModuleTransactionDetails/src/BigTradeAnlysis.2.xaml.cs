@@ -5,8 +5,6 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Quotes;
 using CodeListReplyData = Weldalio.Sdk.Quotes.CodeListReplyData;
 using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
-using Module.Frame;
-using Module.Frame.DlgMenu;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

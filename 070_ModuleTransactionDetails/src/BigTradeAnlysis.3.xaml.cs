@@ -15,7 +15,6 @@ using System.IO;
 using Weldalio.Sdk.Controls;
 using System.Windows.Media;
 using System.Globalization;
-using Module.TransactionDetails.Operations;
 using System.Timers;
 using System.Collections.Concurrent;
 using W = System.Windows;
@@ -599,7 +598,7 @@ namespace Module.TransactionDetails
 
         public class WarnKeyboardElfItem : UserControl
         {
-            Weldalio.Sdk.Quotes.CodeListItem _code_item;
+            Weldalio.Core.CodeListItem _code_item;
             internal static Brush market_brush = new SolidColorBrush(Color.FromRgb(0, 150, 255));
             TextBlock code_text = new TextBlock()
             {
@@ -642,7 +641,7 @@ namespace Module.TransactionDetails
 
             public static double RowHight = 20;
 
-            public Weldalio.Sdk.Quotes.CodeListItem code_item
+            public Weldalio.Core.CodeListItem code_item
             {
                 set
                 {
