@@ -13,6 +13,12 @@ namespace Module.TransactionDetails
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Input;
+    using Weldalio.Core;
+    using WarnTag = Weldalio.Sdk.Warn.WarnTag;
+    using ReplyData = Weldalio.Sdk.ReplyData;
+    using Blocks = Weldalio.DataModel.Business.Blocks;
+    using RealtimeReplyData = Weldalio.Sdk.Quotes.RealtimeReplyData;
+    using SortedCollectionReplyData = Weldalio.Sdk.Quotes.SortedCollectionReplyData;
 
     public partial class BigTradeAnlysis : UserControl, IWeakEventListener
     {
@@ -78,7 +84,7 @@ namespace Module.TransactionDetails
                                 if (direction == "1")
                                 {
                                     // 买入
-                                    list_data.Add(new BigTradeTableClass(dt.ToString("HHmm"), "  买入", "  " + (v / 10000).ToString("F2") + "万元", security_code));
+                                    list_data.Add(new BigTradeTableClass(dt.ToString("HHmm"), "  买入", "  " + (v / 10000).ToString("F2") + "万元", security_code, null));
                                 }
                             }
                         }
@@ -169,7 +175,7 @@ namespace Module.TransactionDetails
                         // shown as "123.46万元", and a net sell never appears.
                         if (item.Value > 100 * 10000)
                         {
-                            list_data.Add(new BigTradeTableClass(item.Key, "  买入", "  " + (item.Value / 10000).ToString("F2") + "万元", ""));
+                            list_data.Add(new BigTradeTableClass(item.Key, "  买入", "  " + (item.Value / 10000).ToString("F2") + "万元", "", null));
                         }
                     }
                 }
@@ -289,7 +295,7 @@ namespace Module.TransactionDetails
                                     if (flag)
                                     {
                                         // 写入股票代码作为区分
-                                        list_data.Add(new BigTradeTableClass(security_code, "", "  ", ""));
+                                        list_data.Add(new BigTradeTableClass(security_code, "", "  ", "", null));
                                         flag = false;
                                     }
 
@@ -313,7 +319,7 @@ namespace Module.TransactionDetails
 
                                     // info[2] is shown as is with "万元" appended. It is not
                                     // rescaled like in the other views.
-                                    list_data.Add(new BigTradeTableClass(info[0], "  主动买入", "  " + info[2] + "万元", extra_info));
+                                    list_data.Add(new BigTradeTableClass(info[0], "  主动买入", "  " + info[2] + "万元", extra_info, null));
                                 }
                             }
                         }
@@ -385,7 +391,7 @@ namespace Module.TransactionDetails
                     if (num_1 >= 50 * 100 && num_1 - num_2 >= 40 * 100)
                     {
                         double v = num_1 - num_2;
-                        list_data.Add(new BigTradeTableClass(security_code, num_1.ToString(), num_2.ToString(), v.ToString()));
+                        list_data.Add(new BigTradeTableClass(security_code, num_1.ToString(), num_2.ToString(), v.ToString(), null));
                     }
                 }
             }
@@ -752,7 +758,7 @@ namespace Module.TransactionDetails
 
                             // Columns are padded to 8, 8 and 7 characters with no decimals. The
                             // same text goes to the table and, tab-separated, to the file.
-                            list_data.Add(new BigTradeTableClass(block, sum_1.ToString("F0").PadLeft(8), sum_2.ToString("F0").PadLeft(8), (sum_1 - sum_2).ToString("F0").PadLeft(7)));
+                            list_data.Add(new BigTradeTableClass(block, sum_1.ToString("F0").PadLeft(8), sum_2.ToString("F0").PadLeft(8), (sum_1 - sum_2).ToString("F0").PadLeft(7), null));
                             sw.WriteLine(block + "\t" + sum_1.ToString("F0").PadLeft(8) + "\t" + sum_2.ToString("F0").PadLeft(8) + "\t" +
 (sum_1 - sum_2).ToString("F0").PadLeft(7));
                         }
@@ -900,7 +906,7 @@ namespace Module.TransactionDetails
             if (tag != null)
             {
                 // 设置好当前的
-                main_textbox.Text = tag.WarnSecurity.code + " " + tag.Name;
+                main_textbox.Text = tag.WarnSecurity.Code + " " + tag.Name;
             }
         }
 

@@ -31,6 +31,9 @@ using System.Reflection;
 using System.Windows.Controls.Primitives;
 using Weldalio.Core;
 using ReplyData = Weldalio.Sdk.ReplyData;
+using Weldalio.UI.Controls;
+using Theme = Weldalio.UI.Theme;
+using Label = System.Windows.Controls.Label;
 
 namespace Module.TransactionDetails
 {
@@ -191,7 +194,7 @@ namespace Module.TransactionDetails
                 _security = value;
                 slider.security = value;
                 if (m_chart != null)
-                    (m_chart as ISecuritySettable).security = value;
+                    (m_chart as ISecuritySettable).Security = value;
             }
         }
 
@@ -426,7 +429,7 @@ namespace Module.TransactionDetails
             Label download = new Label() { Content = "分享给朋友" };
 
             //取得图片
-            shared_image = new Weldalio.Sdk.Controls.WeldalioIconConst("DrawingGroup.Sharing");
+            shared_image = new Weldalio.UI.Controls.WeldalioIconConst("DrawingGroup.Sharing");
             DockPanel shared_button = new DockPanel()
             {
                 VerticalAlignment = System.Windows.VerticalAlignment.Bottom
@@ -460,7 +463,7 @@ namespace Module.TransactionDetails
                     return;
                 }
 
-                Bratenor.Current.SendAction("", "", "花口令.超级资金分享", Bratenor.input_mode_type.DingLong, "");
+                Bratenor.Current.SendAction("", "", "花口令.超级资金分享", Bratenor.input_mode_type.HuaCode, "");
 
                 WeldalioBratenor.Current.SendActionInPage(BratenorInputDevice.Keyboard, BratenorUserInput.Invalid,
                     BratenorBurying.Burying, new string[] { "分享", "超级资金" });
@@ -470,7 +473,7 @@ namespace Module.TransactionDetails
 
                 // A return of -1 from the upload means failure. In that case no share window
                 // opens.
-                if (HuaCodeManager.instance.UploadHuaCodeText(guid, "BigTradeAnlysis", doc_str, false) == -1)
+                if (HuaCodeManager.instance.UploadHuaCodeText(guid, "BigTradeAnlysis", doc_str) == -1)
                 {
                     ShowNetErrorDialog();
                     return;
@@ -480,7 +483,7 @@ namespace Module.TransactionDetails
                 string last_title = string.Format("【{0}】今日盘中超级资金", security_name.Trim());
                 Weldalio.Sdk.Controls.HuaCodeCopySharedControl hc = new Weldalio.Sdk.Controls.HuaCodeCopySharedControl(
                     Weldalio.Sdk.HuaCodeManager.instance.CreateHuaCodeWithTitile(
-                        guid, last_title, 1));
+                        guid, last_title));
 
                 Weldalio.UI.Controls.WeldalioWindow win = new Weldalio.UI.Controls.WeldalioWindow(false, false)
                 {
@@ -518,9 +521,9 @@ namespace Module.TransactionDetails
         //分享错误后，显示
         void ShowNetErrorDialog()
         {
-            var message = new Weldalio.Sdk.Controls.NotifyBox()
+            var message = new Weldalio.Sdk.NotifyBox()
             {
-                Mode = NotifyType.MessageBox,
+                Mode = Weldalio.Sdk.NotifyType.OkButton,
                 MessageContent = { Text = "访问服务器异常，请检查您的网络状况，或稍后重试！", Width = 280 },
                 MessageTitle = { Content = "花口令分享失败", HorizontalContentAlignment = System.Windows.HorizontalAlignment.Center },
             };
@@ -601,8 +604,8 @@ namespace Module.TransactionDetails
             System.Xml.XmlElement root_node = doc.CreateElement(Function);
             doc.AppendChild(root_node);
 
-            root_node.SetAttribute("weldalio_market", this._security.market.ToString());
-            root_node.SetAttribute("code", this._security.code.ToString());
+            root_node.SetAttribute("weldalio_market", this._security.Market.ToString());
+            root_node.SetAttribute("code", this._security.Code.ToString());
             root_node.SetAttribute("name", this.security_name);
             root_node.SetAttribute("filter", tb1.Text);
             // Prices are written with two decimals, and SetData reads them back with
@@ -646,8 +649,8 @@ namespace Module.TransactionDetails
             var code_attr = node.Attributes["code"];
             // The weldalio_market attribute must hold a numeric enum value. market.ToString() on the
             // sending side has to produce text that this cast accepts.
-            slider.security = new Security((Weldalio.Sdk.Market)(node.Attributes["weldalio_market"].Value),
-                code_attr.Value);
+            slider.security = new Security((Market)(node.Attributes["weldalio_market"].Value),
+                new Code(code_attr.Value));
 
             var name_attr = node.Attributes["name"];
 
@@ -760,7 +763,7 @@ namespace Module.TransactionDetails
 
         void ShowHelpDialog()
         {
-            var control = new Weldalio.Sdk.Controls.Level2BigTradeHelpers();
+            var control = new Weldalio.CompositeControl.Level2BigTradeHelpers();
             var module_window = new Weldalio.UI.Controls.WeldalioWindow(false, false)
             {
                 Content = control,

@@ -24,6 +24,7 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using Weldalio.UI.Controls;
 using ReplyData = Weldalio.Sdk.ReplyData;
+using WarnTag = Weldalio.Sdk.Warn.WarnTag;
 
 namespace Module.TransactionDetails
 {
@@ -151,7 +152,7 @@ namespace Module.TransactionDetails
                 // Clearing the time/money list here keeps each code's list separate from the code
                 // before it.
                 dic_time_to_money.Clear();
-                tb_total.Text = "正在请求" + list_all_code[cur_index].code.ToString() + "  第" + cur_index.ToString() + "个";
+                tb_total.Text = "正在请求" + list_all_code[cur_index].Code.ToString() + "  第" + cur_index.ToString() + "个";
                 var args = new transaction_detail_RequestArgs(list_all_code[cur_index], end_time, start_time, request_fileds);
                 DataService.Current.Provider.SendRequest(args).RequestReplied(OnHandleAllCodeHistoryReply);
             }
@@ -239,7 +240,7 @@ namespace Module.TransactionDetails
                     //这里代表输入法状态下的按键，过滤方向键和功能键
                     if ((e.ImeProcessedKey >= Key.A && e.ImeProcessedKey <= Key.Z)
                         || (e.ImeProcessedKey >= Key.D0) && e.ImeProcessedKey <= Key.D9
-                        || e.ImeProcessedKey.IsNumPad()
+                        || Weldalio.UI.Controls.KeyExtension.IsNumPad(e.ImeProcessedKey)
                         || e.ImeProcessedKey == Key.Back
                         || e.ImeProcessedKey == Key.Return
                         || e.ImeProcessedKey == Key.Delete)
@@ -368,7 +369,7 @@ namespace Module.TransactionDetails
         public void on_result_item_click(WarnKeyboardElfItem option_item)
         {
             pop_up.IsOpen = false;
-            var option_sec = new Security((Market)option_item.code_item.market, (Code)option_item.code_item.code);
+            var option_sec = new Security((Market)option_item.code_item.market, new Code(option_item.code_item.code));
 
             var request_args = new RealtimeRequestArgs(new List<Security> { option_sec }, list_fields);
             DataService.Current.Provider.SendRequest(request_args).DoneUI((requestor, data) =>
@@ -387,7 +388,7 @@ namespace Module.TransactionDetails
                 // The name is read only when the reply contains the chosen security; otherwise the
                 // box and data stay unchanged.
                 security_name = data[QuoteField.security_name].ValueAs<string>();
-                main_textbox.Text = sec.code.ToString() + " " + security_name;
+                main_textbox.Text = sec.Code.ToString() + " " + security_name;
                 main_textbox.Tag = new WarnTag(sec, security_name);
                 _security = sec;
                 slider.security = sec;
@@ -760,7 +761,7 @@ namespace Module.TransactionDetails
             if (list_all_code.Count <= 0)
                 return;
 
-            tb_total.Text = "正在请求" + list_all_code[cur_index].code.ToString();
+            tb_total.Text = "正在请求" + list_all_code[cur_index].Code.ToString();
             var args = new transaction_detail_RequestArgs(list_all_code[cur_index], end_time, start_time, request_fileds);
             DataService.Current.Provider.SendRequest(args).RequestReplied(OnDownLoadAllCodeReply);
         }
@@ -784,7 +785,7 @@ namespace Module.TransactionDetails
                     if (cur_index < list_all_code.Count)
                     {
                         dic_time_to_money.Clear();
-                        tb_total.Text = "正在请求" + list_all_code[cur_index].code.ToString() + "  第" + cur_index.ToString() + "个";
+                        tb_total.Text = "正在请求" + list_all_code[cur_index].Code.ToString() + "  第" + cur_index.ToString() + "个";
                         var args = new transaction_detail_RequestArgs(list_all_code[cur_index], end_time, start_time, request_fileds);
                         DataService.Current.Provider.SendRequest(args).RequestReplied(OnDownLoadAllCodeReply);
                     }
@@ -843,7 +844,7 @@ namespace Module.TransactionDetails
                     if (cur_index < list_all_code.Count)
                     {
                         dic_time_to_money.Clear();
-                        tb_total.Text = "正在请求" + list_all_code[cur_index].code.ToString() + "  第" + cur_index.ToString() + "个";
+                        tb_total.Text = "正在请求" + list_all_code[cur_index].Code.ToString() + "  第" + cur_index.ToString() + "个";
                         var args = new transaction_detail_RequestArgs(list_all_code[cur_index], end_time, start_time, request_fileds);
                         DataService.Current.Provider.SendRequest(args).RequestReplied(OnDownLoadAllCodeReply);
                     }

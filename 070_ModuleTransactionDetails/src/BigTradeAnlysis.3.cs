@@ -12,6 +12,8 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
+using Weldalio.Core;
+using Weldalio.UI.Controls;
 
 namespace Module.TransactionDetails
 {
@@ -497,15 +499,15 @@ namespace Module.TransactionDetails
             // an empty block.
             tb_total.SetForegroundKey("Brush.Text");
             tb_total.Inlines.Add(new Run("总主动买入: "));
-            tb_total.Inlines.Add(new Run(FieldTextConverter.Convert(DataType.Integer, new FieldValue(total_buy)) + "\r\n") { Foreground = QuickBrushes.DataRise });
+            tb_total.Inlines.Add(new Run(FieldTextConverter.Convert(FieldDataType.Integer, new FieldValue(total_buy)) + "\r\n") { Foreground = QuickBrushes.DataRise });
             tb_total.Inlines.Add(new Run("总主动卖出: "));
-            tb_total.Inlines.Add(new Run(FieldTextConverter.Convert(DataType.Integer, new FieldValue(total_Sel)) + "\r\n") { Foreground = QuickBrushes.DataFall });
+            tb_total.Inlines.Add(new Run(FieldTextConverter.Convert(FieldDataType.Integer, new FieldValue(total_Sel)) + "\r\n") { Foreground = QuickBrushes.DataFall });
             tb_total.Inlines.Add(new Run("大单净买入: "));
             // A net value of exactly zero is shown in the falling colour.
             if (total_buy - total_Sel > 0)
-                tb_total.Inlines.Add(new Run(FieldTextConverter.Convert(DataType.Integer, new FieldValue(total_buy - total_Sel))) { Foreground = QuickBrushes.DataRise });
+                tb_total.Inlines.Add(new Run(FieldTextConverter.Convert(FieldDataType.Integer, new FieldValue(total_buy - total_Sel))) { Foreground = QuickBrushes.DataRise });
             else
-                tb_total.Inlines.Add(new Run(FieldTextConverter.Convert(DataType.Integer, new FieldValue(total_buy - total_Sel))) { Foreground = QuickBrushes.DataFall });
+                tb_total.Inlines.Add(new Run(FieldTextConverter.Convert(FieldDataType.Integer, new FieldValue(total_buy - total_Sel))) { Foreground = QuickBrushes.DataFall });
 
             // trade_on_upper_limit is only read here and is not computed in this method. The
             // right-hand block is filled only when it is positive. Otherwise that block stays
@@ -513,13 +515,13 @@ namespace Module.TransactionDetails
             if (trade_on_upper_limit > 0)
             {
                 tb_total_right.Inlines.Add(new Run("涨停总买入: "));
-                tb_total_right.Inlines.Add(new Run(FieldTextConverter.Convert(DataType.Integer, new FieldValue(trade_on_upper_limit)) + "\r\n") { Foreground = QuickBrushes.DataRise });
+                tb_total_right.Inlines.Add(new Run(FieldTextConverter.Convert(FieldDataType.Integer, new FieldValue(trade_on_upper_limit)) + "\r\n") { Foreground = QuickBrushes.DataRise });
                 tb_total_right.Inlines.Add(new Run("涨停大单买入(估算): "));
-                tb_total_right.Inlines.Add(new Run(FieldTextConverter.Convert(DataType.Integer, new FieldValue(big_trade_on_upper_limit)) + "\r\n") { Foreground = QuickBrushes.DataRise });
+                tb_total_right.Inlines.Add(new Run(FieldTextConverter.Convert(FieldDataType.Integer, new FieldValue(big_trade_on_upper_limit)) + "\r\n") { Foreground = QuickBrushes.DataRise });
                 tb_total_right.Inlines.Add(new Run("大单(净买入+涨停买入): "));
                 // This adds the limit-up estimate on top of the net big-trade amount, so the
                 // figure is larger than the plain net value whenever the estimate is positive.
-                tb_total_right.Inlines.Add(new Run(FieldTextConverter.Convert(DataType.Integer, new FieldValue(total_buy - total_Sel + big_trade_on_upper_limit)) + "\r\n") { Foreground = QuickBrushes.DataRise });
+                tb_total_right.Inlines.Add(new Run(FieldTextConverter.Convert(FieldDataType.Integer, new FieldValue(total_buy - total_Sel + big_trade_on_upper_limit)) + "\r\n") { Foreground = QuickBrushes.DataRise });
             }
 
             // The grid scrolls to the newest row only when auto-scroll is on and the grid is
@@ -1003,14 +1005,14 @@ namespace Module.TransactionDetails
             // second time below the previous one.
             tb_total.Text = "";
             tb_total.Inlines.Add(new Run("总主动买入: "));
-            tb_total.Inlines.Add(new Run(FieldTextConverter.Convert(DataType.Integer, new FieldValue(total_buy)) + "\r\n") { Foreground = QuickBrushes.DataRise });
+            tb_total.Inlines.Add(new Run(FieldTextConverter.Convert(FieldDataType.Integer, new FieldValue(total_buy)) + "\r\n") { Foreground = QuickBrushes.DataRise });
             tb_total.Inlines.Add(new Run("总主动卖出: "));
-            tb_total.Inlines.Add(new Run(FieldTextConverter.Convert(DataType.Integer, new FieldValue(total_Sel)) + "\r\n") { Foreground = QuickBrushes.DataFall });
+            tb_total.Inlines.Add(new Run(FieldTextConverter.Convert(FieldDataType.Integer, new FieldValue(total_Sel)) + "\r\n") { Foreground = QuickBrushes.DataFall });
             tb_total.Inlines.Add(new Run("大单净买入: "));
             if (total_buy - total_Sel > 0)
-                tb_total.Inlines.Add(new Run(FieldTextConverter.Convert(DataType.Integer, new FieldValue(total_buy - total_Sel))) { Foreground = QuickBrushes.DataRise });
+                tb_total.Inlines.Add(new Run(FieldTextConverter.Convert(FieldDataType.Integer, new FieldValue(total_buy - total_Sel))) { Foreground = QuickBrushes.DataRise });
             else
-                tb_total.Inlines.Add(new Run(FieldTextConverter.Convert(DataType.Integer, new FieldValue(total_buy - total_Sel))) { Foreground = QuickBrushes.DataFall });
+                tb_total.Inlines.Add(new Run(FieldTextConverter.Convert(FieldDataType.Integer, new FieldValue(total_buy - total_Sel))) { Foreground = QuickBrushes.DataFall });
 
             // The grid scrolls to the new last row only when auto-scroll is on and the grid is
             // visible with rows in it.

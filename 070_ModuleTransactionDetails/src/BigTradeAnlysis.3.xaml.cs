@@ -396,14 +396,14 @@ namespace Module.TransactionDetails
                 this.m_timer_queset_ad.Stop();
                 this.m_timer_queset_ad.Start();
 
-                Security secc = new Security((Weldalio.Sdk.Market)"USHI", (Code)"1A0001");
+                Security secc = new Security((Market)"USHI", new Code("1A0001"));
                 string value = time_zone_market_info_service.instance.GetSession(secc);
                 // If no session is cached, the trade date cannot be read yet. The industry data is
                 // requested first, and the picker and realtime request run only in the reply, so
                 // the method returns early.
                 if (string.IsNullOrEmpty(value))
                 {
-                   BlockServerRequestReleatedBlockIdArgs ar = new BlockServerRequestReleatedBlockIdArgs(secc, BlockServerFuncType.industry_maintain);
+                   BlockServerRequestReleatedBlockIdArgs ar = new BlockServerRequestReleatedBlockIdArgs(secc, BlockServerFuncType.BLOCK_TIME_INFO);
                     DataService.Current.Provider.SendRequest(ar).DoneUI((sender, e10) =>
                     {
                         BlockServerIndustyReplyData data5 = e10 as BlockServerIndustyReplyData;
@@ -417,7 +417,7 @@ namespace Module.TransactionDetails
 
                             this.picker.SelectedDate = m_dt;
                             RealtimeRequestArgs request_args = new RealtimeRequestArgs(new List<Security> { _security }, list_fields);
-                            Subscriptor cf = DataService.Current.Provider.SendRequest(request_args).DoneUI((@as, data) =>
+                            Requestor cf = DataService.Current.Provider.SendRequest(request_args).DoneUI((@as, data) =>
                             {
                                 RealtimeReplyData value8 = data as RealtimeReplyData;
                                 InitAddDialogData(value8, _security);
@@ -436,7 +436,7 @@ namespace Module.TransactionDetails
                 DateTime time = DateTime.ParseExact(time_zone_market_info_service.instance.GetTradeDate(secc), "yyyyMMdd", CultureInfo.CurrentCulture); this.picker.SelectedDate = time;
 
                 RealtimeRequestArgs args1 = new RealtimeRequestArgs(new List<Security> { _security }, list_fields);
-                Subscriptor r = DataService.Current.Provider.SendRequest(args1).DoneUI((e, data) =>
+                Requestor r = DataService.Current.Provider.SendRequest(args1).DoneUI((e, data) =>
                 {
                     RealtimeReplyData value8 = data as RealtimeReplyData;
                     InitAddDialogData(value8, _security);
@@ -555,11 +555,11 @@ namespace Module.TransactionDetails
                             {
                                 if (arry[1] == "SH")
                                 {
-                                    list_all_code.Add(new Security((Weldalio.Sdk.Market)"USHA", (Code)arry[0]));
+                                    list_all_code.Add(new Security((Market)"USHA", new Code(arry[0])));
                                 }
                                 else
                                 {
-                                    list_all_code.Add(new Security((Weldalio.Sdk.Market)"USZA", (Code)arry[0]));
+                                    list_all_code.Add(new Security((Market)"USZA", new Code(arry[0])));
                                 }
 
                             }
@@ -576,7 +576,7 @@ namespace Module.TransactionDetails
             }
             // The first request uses cur_index. Later codes are requested in turn from the reply
             // handler and timers through request_next.
-            tb_total.Text = "正在请求" + list_all_code[cur_index].code;
+            tb_total.Text = "正在请求" + list_all_code[cur_index].Code;
             var args = new transaction_detail_RequestArgs(list_all_code[cur_index], end_time, start_time, request_fileds);
             DataService.Current.Provider.SendRequest(args).RequestReplied(OnHandleAllCodeHistoryReply);
             return;

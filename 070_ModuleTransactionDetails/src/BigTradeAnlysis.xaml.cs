@@ -14,6 +14,9 @@ using Weldalio.Sdk.Quotes;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Controls;
 using System.Timers;
+using Weldalio.Core;
+using Weldalio.UI.Controls;
+using ReplyData = Weldalio.Sdk.ReplyData;
 
 namespace Module.TransactionDetails
 {

@@ -122,7 +122,7 @@ namespace Module.TransactionDetails {
 
         private int CurVolume = 0;
         private int CurTimesCount;
-        private CurTimeDetailData PreSelectdata;
+        private Weldalio.Widgets.CurTimeDetailData PreSelectdata;
 
         public TransactionDetailsWidget(ViewableModule parent_module)
             : base(parent_module) {
@@ -396,7 +396,7 @@ namespace Module.TransactionDetails {
                     if (!CheckScrollvalue(value)) {
                         return;
                     }
-                    CurTimeDetailData data = new CurTimeDetailData();
+                    Weldalio.Widgets.CurTimeDetailData data = new Weldalio.Widgets.CurTimeDetailData();
                     int startIndex = Math.Max(NewValue, 0);
 
 
@@ -849,7 +849,7 @@ namespace Module.TransactionDetails {
         /// True only while all four selection values still match the snapshot. Background searches
         /// use it to stop after a newer selection.
         /// </summary>
-        private bool IsCheckTime(InqueryInfo info) {
+        private bool IsCheckTime(Weldalio.Widgets.InqueryInfo info) {
             lock (_Sync) {
                 if (info.CurTime == CurTime && info.Curprice == Curprice && info.CurVolume == CurVolume && info.CurTimesCount == CurTimesCount) {
                     return true;
@@ -896,9 +896,9 @@ namespace Module.TransactionDetails {
             }
         }
 
-        private InqueryInfo GetInqueryInfo() {
+        private Weldalio.Widgets.InqueryInfo GetInqueryInfo() {
             lock (_Sync) {
-                return new InqueryInfo(CurTime, Curprice, CurVolume, CurTimesCount);
+                return new Weldalio.Widgets.InqueryInfo(CurTime, Curprice, CurVolume, CurTimesCount);
             }
         }
 
@@ -907,7 +907,7 @@ namespace Module.TransactionDetails {
                 return;
             }
 
-            InqueryInfo info = GetInqueryInfo();
+            Weldalio.Widgets.InqueryInfo info = GetInqueryInfo();
             FindFromAllData(info);
         }
 
@@ -916,10 +916,10 @@ namespace Module.TransactionDetails {
         /// been stored. The second pair of passes repeats the same window order with an extra
         /// argument of 100 for get_selected_data.
         /// </summary>
-        private void FindFromAllData(InqueryInfo info) {
+        private void FindFromAllData(Weldalio.Widgets.InqueryInfo info) {
             Task.Factory.StartNew(() => {
 
-                CurTimeDetailData pretimedata = null;
+                Weldalio.Widgets.CurTimeDetailData pretimedata = null;
 
                 //先搜索当前秒之前-9秒到当前秒完全匹配，没有的话当前秒之后1到4秒秒，都匹配
                 for (int i = 0; i < 9; ++i) {
@@ -1050,7 +1050,7 @@ namespace Module.TransactionDetails {
         /// Only highlights and run boxes are updated; row texts stay as drawn. DetailPanles[i] is
         /// indexed by list position, so the list must not be longer than the number of panels.
         /// </summary>
-        private void UpdatePreSelectdataUI(CurTimeDetailData data) {
+        private void UpdatePreSelectdataUI(Weldalio.Widgets.CurTimeDetailData data) {
             int index = 0;
             int i = -1;
             if (MainTab.SelectedIndex == 0 || !IsBigTradeMode) {
@@ -1157,7 +1157,7 @@ namespace Module.TransactionDetails {
             }
         }
 
-        private void UpPanelUI(CurTimeDetailData data, bool islatest = false) {
+        private void UpPanelUI(Weldalio.Widgets.CurTimeDetailData data, bool islatest = false) {
             int index = 0;
             int i = -1;
             long prevTime = 0;
@@ -1497,7 +1497,7 @@ namespace Module.TransactionDetails {
         /// Returns null while the layout or preClose is not ready. The returned data is kept as
         /// PreSelectdata for later highlight moves.
         /// </summary>
-        private CurTimeDetailData UpdatelatestUI() {
+        private Weldalio.Widgets.CurTimeDetailData UpdatelatestUI() {
             if (ViewCount <= 0 || DetailPanles.Count < 0 || double.IsNaN(preClose)) {
                 return null;
             }
