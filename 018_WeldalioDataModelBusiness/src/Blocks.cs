@@ -1249,11 +1249,6 @@ namespace Weldalio.DataModel.Business
         /// </summary>
         public static readonly Block Singapore_Sgx = new Block(55547, "新加坡SGX");
         /// <summary>
-        /// TAS合约 (trading at settlement): its id is the next free one after the highest block id the files give
-        /// (61478), since no file gives the server's (README, issue 27 wave 19)
-        /// </summary>
-        public static readonly Block TasSecurities = new Block(61479, "TAS合约");
-        /// <summary>
         /// 香港期货
         /// </summary>
         public static readonly Block HongKongFutures = new Block(55549, "香港HKEX");
