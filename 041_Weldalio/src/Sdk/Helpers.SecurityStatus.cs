@@ -25,5 +25,20 @@ namespace Weldalio.Sdk
             return new ProductStatusHelper(security, stop_brand).IsTemporayStop()
                 || (stop_brand.Length >= 2 && stop_brand[1] == '1');
         }
+
+        /// <summary>
+        /// The header's text of a stop brand (TPBZ) alone, in the codes FieldTextConverter.GetZRZTText reads: F 正常交易,
+        /// T 停牌无申报, H 停牌有申报; any other code nothing.
+        /// </summary>
+        public static string GetTPBZText(string tpbz)
+        {
+            switch (tpbz)
+            {
+                case "F": return "正常交易";
+                case "T": return "停牌无申报";
+                case "H": return "停牌有申报";
+                default: return string.Empty;
+            }
+        }
     }
 }
