@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using System.Windows.Threading;
 using PrefabComponent.Base;
 using PrefabComponent.Interfaces;
 using PrefabComponent.ViewModel;
@@ -24,7 +23,7 @@ namespace PrefabComponent.Business
     /// The auction is asked on start and on a new security; while it is on, again every three seconds
     /// while the plug-in is shown (IsPluginVisible).
     /// </summary>
-    public class AuctionDataViewModel : BaseViewModel, ILanguageChangedInterface
+    public class AuctionDataViewModel : RefreshingViewModel, ILanguageChangedInterface
     {
         private static readonly QuoteField[] RequestFields =
         {
@@ -32,16 +31,14 @@ namespace PrefabComponent.Business
             QuoteFields.bid_count_2, QuoteFields.ask_count_2, QuoteFields.ZPWPPL,
         };
 
-        private readonly DispatcherTimer _timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(3) };
         private Security _security = Security.BadSecurity;
         private int _selectedIndex;
         private List<AuctionTick> _ticks = new List<AuctionTick>();
         private TradeTimeSpan _auctionSpan;
 
         /// <param name="settings">The plug-in's group settings; the group's casts reach the plug-in, which sets Security.</param>
-        public AuctionDataViewModel(AuctionDataMTGeneralSettings settings)
+        public AuctionDataViewModel(AuctionDataMTGeneralSettings settings) : base(TimeSpan.FromSeconds(3))
         {
-            _timer.Tick += (sender, e) => OnTimer();
         }
 
         public Func<bool> IsPluginVisible { get; set; }
@@ -81,19 +78,6 @@ namespace PrefabComponent.Business
             }
         }
 
-        public override void Start()
-        {
-            base.Start();
-            _timer.Start();
-            _ = RefreshAsync();
-        }
-
-        public override void Stop()
-        {
-            base.Stop();
-            _timer.Stop();
-        }
-
         public void LanguageChanged(object sender, EventArgs e)
         {
             OnPropertyChanged(nameof(Tabs));
@@ -102,7 +86,7 @@ namespace PrefabComponent.Business
         }
 
         /// <summary>Asks the followed security's opening auction (running, shown, and a security with an auction only).</summary>
-        public async Task RefreshAsync()
+        public override async Task RefreshAsync()
         {
             var security = Security;
             if (!IsRunning || Security.IsNullOrBad(security) || IsPluginVisible?.Invoke() == false || !security.IsAuctionSupportedBySecurity())
@@ -135,12 +119,13 @@ namespace PrefabComponent.Business
             Draw();
         }
 
-        private void OnTimer()
+        /// <summary>A tick asks again only while the auction is on.</summary>
+        protected override void OnTimer()
         {
             var now = DateTime.Now;
-            if (_auctionSpan != null && now >= _auctionSpan.start && now <= _auctionSpan.stop + _timer.Interval)
+            if (_auctionSpan != null && now >= _auctionSpan.start && now <= _auctionSpan.stop + RefreshInterval)
             {
-                _ = RefreshAsync();
+                base.OnTimer();
             }
         }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using System.Windows.Threading;
 using PrefabComponent.Base;
 using Weldalio.Api.Quotes.Protocols.DataModel.Params;
 using Weldalio.Core;
@@ -16,14 +15,13 @@ namespace PrefabComponent.Business
     /// the SDK's limit-up request gives them. The six cards are the limit-up strength plug-in's; asked on start,
     /// on a filter change and every three minutes while running.
     /// </summary>
-    public class LimitUpIntensityViewModel : BaseViewModel
+    public class LimitUpIntensityViewModel : RefreshingViewModel
     {
         private const string FilterHS = "HS";
         private const string FilterGem = "GEM2STAR";
         private const string FilterSt = "ST";
 
         private readonly List<string> _filter = new List<string> { FilterHS };
-        private readonly DispatcherTimer _timer = new DispatcherTimer { Interval = TimeSpan.FromMinutes(3) };
         private readonly LimitlabelDataModel _limitUp = Card("Brush.Red6", "Brush.Red2", "LimitUpAnalyse.RaisingLimit");
         private readonly LimitlabelDataModel _limitUpRate = Card("Brush.Red6", "Brush.Red2", "LimitUpAnalyse.LimitUpClosureRate");
         private readonly LimitlabelDataModel _limitUpOpen = Card("Brush.Red6", "Brush.Red2", "LimitUpAnalyse.DailyLimitOpen");
@@ -31,10 +29,9 @@ namespace PrefabComponent.Business
         private readonly LimitlabelDataModel _limitDownRate = Card("Brush.Green6", "Brush.Green2", "LimitUpAnalyse.LimitDownClosureRate");
         private readonly LimitlabelDataModel _limitDownOpen = Card("Brush.Green6", "Brush.Green2", "LimitUpAnalyse.DropLimitOpen");
 
-        public LimitUpIntensityViewModel()
+        public LimitUpIntensityViewModel() : base(TimeSpan.FromMinutes(3))
         {
             Cards = new[] { _limitUp, _limitUpRate, _limitUpOpen, _limitDown, _limitDownRate, _limitDownOpen };
-            _timer.Tick += async (sender, e) => await RequestLimitUpperAsync();
         }
 
         /// <summary>The cards in their order on the board (limit-up row, then limit-down row).</summary>
@@ -49,18 +46,7 @@ namespace PrefabComponent.Business
         /// <summary>Whether ST shares are counted.</summary>
         public void FilterST(bool statistics) => SetFilter(FilterSt, statistics);
 
-        public override void Start()
-        {
-            base.Start();
-            _timer.Start();
-            _ = RequestLimitUpperAsync();
-        }
-
-        public override void Stop()
-        {
-            base.Stop();
-            _timer.Stop();
-        }
+        public override Task RefreshAsync() => RequestLimitUpperAsync();
 
         public async Task RequestLimitUpperAsync()
         {

@@ -1,6 +1,5 @@
 using System;
 using System.Threading.Tasks;
-using System.Windows.Threading;
 using PrefabComponent.Base;
 using PrefabComponent.ViewModel;
 using Weldalio.Core;
@@ -12,33 +11,18 @@ namespace PrefabComponent.Business
     /// A market board's chart made from the A-share markets' index quotes (MarketIndexQuotes): the fields given
     /// are asked on start and every minute while running, and each reply is shown (Show).
     /// </summary>
-    public abstract class MarketIndexChartViewModel : BaseViewModel
+    public abstract class MarketIndexChartViewModel : RefreshingViewModel
     {
         private readonly QuoteField[] _fields;
-        private readonly DispatcherTimer _timer = new DispatcherTimer { Interval = TimeSpan.FromMinutes(1) };
 
-        protected MarketIndexChartViewModel(params QuoteField[] fields)
+        protected MarketIndexChartViewModel(params QuoteField[] fields) : base(TimeSpan.FromMinutes(1))
         {
             _fields = fields;
-            _timer.Tick += async (sender, e) => await RefreshAsync();
         }
 
         public BarChartViewModel ChartViewModel { get; } = new BarChartViewModel();
 
-        public override void Start()
-        {
-            base.Start();
-            _timer.Start();
-            _ = RefreshAsync();
-        }
-
-        public override void Stop()
-        {
-            base.Stop();
-            _timer.Stop();
-        }
-
-        public async Task RefreshAsync()
+        public override async Task RefreshAsync()
         {
             if (!IsRunning)
             {

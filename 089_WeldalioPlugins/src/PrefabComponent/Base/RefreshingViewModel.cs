@@ -1,0 +1,44 @@
+using System;
+using System.Threading.Tasks;
+using System.Windows.Threading;
+
+namespace PrefabComponent.Base
+{
+    /// <summary>
+    /// A component's view model whose data is asked on start and again at an interval while it runs (OnTimer
+    /// decides whether a tick asks).
+    /// </summary>
+    public abstract class RefreshingViewModel : BaseViewModel
+    {
+        private readonly DispatcherTimer _timer = new DispatcherTimer();
+
+        protected RefreshingViewModel(TimeSpan interval)
+        {
+            _timer.Interval = interval;
+            _timer.Tick += (sender, e) => OnTimer();
+        }
+
+        protected TimeSpan RefreshInterval => _timer.Interval;
+
+        public override void Start()
+        {
+            base.Start();
+            _timer.Start();
+            _ = RefreshAsync();
+        }
+
+        public override void Stop()
+        {
+            base.Stop();
+            _timer.Stop();
+        }
+
+        /// <summary>Asks the data and shows it (running only).</summary>
+        public abstract Task RefreshAsync();
+
+        protected virtual void OnTimer()
+        {
+            _ = RefreshAsync();
+        }
+    }
+}
