@@ -42,15 +42,17 @@ namespace PrefabComponent.Business
             _ = RefreshAsync();
         }
 
-        /// <summary>Asks the index's daily values of the security and shows them (a security that is still followed only).</summary>
+        /// <summary>The code whose values are asked: the followed security's (none while it is bad).</summary>
+        protected virtual string RequestCode => Security.IsNullOrBad(Security) ? null : Code(Security);
+
+        /// <summary>Asks the index's daily values of the code and shows them (a code that is still asked only).</summary>
         public async Task RefreshAsync()
         {
-            var security = Security;
-            if (!IsRunning || Security.IsNullOrBad(security))
+            var code = RequestCode;
+            if (!IsRunning || code == null)
             {
                 return;
             }
-            var code = Code(security);
             var request = new RequestIntervalDataModel
             {
                 TimeRange = new IntervalTimeRange
@@ -65,7 +67,7 @@ namespace PrefabComponent.Business
                 },
             };
             var result = await DataCenter.DataAccessor.QueryTelsatixIntervalDataAsync(request);
-            if (result?.Value?.Data != null && security.Equals(Security))
+            if (result?.Value?.Data != null && code == RequestCode)
             {
                 Show(code, result.Value.Data);
             }
