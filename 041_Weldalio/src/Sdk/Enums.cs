@@ -178,6 +178,8 @@ namespace Weldalio.Sdk
         page = show,
         // 108's header tags' hover over a tag (Ruling 3: an action record).
         NeedBurying = action,
+        // Voyager's status bar's clicks (Ruling 3: an action record).
+        Event = action,
         // The message center's groups' name for the action of a click on their labels (Ruling 3).
         ToHere = action,
     }
@@ -260,6 +262,8 @@ namespace Weldalio.Sdk
         MouseHover = mouse,
         // 108's new header tags' hover over a tag (Ruling 3: the mouse).
         MOUSE = mouse,
+        // Voyager's status bar's clicks (Ruling 3: the mouse).
+        MouseLeftButtonClick = mouse,
     }
 
     public enum BratenorUserInput
@@ -367,6 +371,8 @@ namespace Weldalio.Sdk
         HoverTab = hover,
         // 108's new header tags' hover over a tag or the header (Ruling 3: a hover, as the older header's).
         MouseOperation = hover,
+        // Voyager's status bar's clicks (Ruling 3: a click).
+        MouseLeftButtonDown = click,
     }
 
     public enum ChartGroupBarTypes
@@ -415,6 +421,14 @@ namespace Weldalio.Sdk
         BarLeft,
         // The sector's trend pop-up of 108's new header tags, a chart with its title: next free.
         WithTitle,
+        // The modes of 002's mini chart group (MiniChartGroupView) that no bar above names: next free.
+        TrendInCandle,
+        SoloMultiPeriod,
+        CandleInTrend,
+        MultiStockGroup,
+        SoloTrend,
+        // The pop-up chart of the bottom index bar's index (108 NewQuoteBar): next free.
+        InstANDQuotation,
         // The chart groups' name for a group on the multi-period page: its bar (an alias, last so the numbering above runs on).
         MutilPeriod = MultiPeriodMini,
         // 002's chart-bar factory's names of the bars above (aliases).
@@ -426,6 +440,9 @@ namespace Weldalio.Sdk
         GlobalIndexChart = GlobalIndex,
         // The charts of 002's multi-period page (MutilPeirodStock): the multi-period mini bar, each chart with its period box.
         HorizontalWithLeftPriceAxis = MultiPeriodMini,
+        // 002's mini chart group's names of two bars above (aliases).
+        MiniMultiPeriod = MultiPeriodMini,
+        TrendPlayback = TrendPalyback,
     }
 
     public enum ChartPostions
