@@ -1,14 +1,16 @@
 using Weldalio.Api.Quotes;
-using Weldalio.Api.Quotes.ViewModel;
 using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
 using Weldalio.LayoutManager;
 using Weldalio.LayoutManager.Model;
+using Weldalio.Plugin.Interface;
 using Weldalio.Plugins;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Util;
 using Weldalio.UI;
+using Weldalio.Widgets;
+using static Weldalio.Sdk.NewProtocol;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Collections.Generic;
