@@ -20,7 +20,11 @@ namespace Weldalio.CompositeControl
         /// <summary>
         /// 格子恢复
         /// </summary>
-        recover_type
-
+        recover_type,
+        // The names 063's MarkMenu gives the same kinds: a number, a colour, the note, the marks cleared.
+        mk_num = number_type,
+        mk_color = color_type,
+        mk_text = StickyNote_Type,
+        mk_normal = recover_type,
     }
 }

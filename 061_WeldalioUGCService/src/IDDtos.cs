@@ -699,8 +699,10 @@ namespace Weldalio.Table.BaseModel
             if (value is IDDtosTypes)
             {
                 var valueType = (IDDtosTypes)value;
-                // Enum member names are the wire format, so renaming a member changes the JSON.
-                writer.WriteValue(valueType.ToString());
+                // Enum member names are the wire format, so renaming a member changes the JSON. A kind
+                // with several names (HQ, RealTimeK) goes out under its first declared one, the server's.
+                writer.WriteValue(typeof(IDDtosTypes).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
+                    .First(field => valueType.Equals(field.GetValue(null))).Name);
             }
         }
     }

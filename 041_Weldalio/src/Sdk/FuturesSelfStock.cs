@@ -28,6 +28,13 @@ namespace Weldalio.Sdk
     {
         // 通知网格：行情数据已更新
         public event SelfStockChangedEventHandler SelfStockChanged;
+        public event Action MarkChanged;
+
+        /// <summary>Tells the listeners that a mark of the list's securities changed (the mark menu saved it).</summary>
+        public void NotifyMarkChanged()
+        {
+            MarkChanged?.Invoke();
+        }
 
         // 新版本操作统一添加到 _stockSelf 中
         private readonly SelfStock _stockSelf = new SelfStock();

@@ -33,6 +33,9 @@ namespace Weldalio.Sdk {
         Task NotifyUpdate(int data_version);
         bool IsSelfStockChanged { get; }
         event SelfStockChangedEventHandler SelfStockChanged;
+        /// <summary>Raised after a security's number or colour mark was changed and saved (the grids redraw their marks).</summary>
+        event System.Action MarkChanged;
+        void NotifyMarkChanged();
         void SubscribeEvents(Weldalio.PPC.InterfaceRequest.IPPCAggragetorEvent aggragetorEvent);
     }
 }

@@ -18,6 +18,8 @@ namespace Weldalio.DataVisualization.Component
     using Weldalio.UI.StandardWindows;
     using Weldalio.Util;
     using Jalsavan.Sdk;
+    using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+    using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
 
     /// <summary>
     /// Provides functionality for marking securities within a data grid.
@@ -154,11 +156,11 @@ namespace Weldalio.DataVisualization.Component
                 {
                     // Update number check.
                     int marknum = SelfStockManager.instance.get_number_check(sec.ToString());
-                    this._checkItem.number_check.active_number = marknum;
+                    this._checkItem.number_check.set_active_number(marknum);
 
                     // Update color check.
                     marknum = SelfStockManager.instance.get_color_check(sec.ToString());
-                    this._checkItem.color_check.active_color = marknum;
+                    this._checkItem.color_check.set_active_color(marknum);
                 }
             }
         }
@@ -287,10 +289,10 @@ namespace Weldalio.DataVisualization.Component
             // Clicking the entry that is already current for a number mark toggles it off: the
             // mark is deleted and the check control shows no active number (-1). Any other index
             // replaces the stored mark.
-            if (this._checkItem.number_check.cur_index == info.m_index)
+            if (this._checkItem.number_check.get_cur_index() == info.m_index)
             {
                 SelfStockManager.instance.delete_number_check(security.ToString(), true);
-                this._checkItem.number_check.active_number = -1;
+                this._checkItem.number_check.set_active_number(-1);
             }
             else
             {
@@ -309,10 +311,10 @@ namespace Weldalio.DataVisualization.Component
         {
             // Same toggle rule as number marks: picking the current colour again removes the
             // colour mark and resets the active colour to -1.
-            if (this._checkItem.color_check.cur_index == info.m_index)
+            if (this._checkItem.color_check.get_cur_index() == info.m_index)
             {
                 SelfStockManager.instance.delete_color_check(security.ToString(), true);
-                this._checkItem.color_check.active_color = -1;
+                this._checkItem.color_check.set_active_color(-1);
             }
             else
             {
@@ -332,10 +334,10 @@ namespace Weldalio.DataVisualization.Component
             // security. The false passed here differs from the true used by the single-mark
             // toggles.
             SelfStockManager.instance.delete_number_check(security.ToString(), false);
-            this._checkItem.number_check.active_number = -1;
+            this._checkItem.number_check.set_active_number(-1);
 
             SelfStockManager.instance.delete_color_check(security.ToString(), false);
-            this._checkItem.color_check.active_color = -1;
+            this._checkItem.color_check.set_active_color(-1);
 
             StickyHelper.DeleteNoteSecuritySpareTitle(security, false);
 
@@ -393,7 +395,7 @@ namespace Weldalio.DataVisualization.Component
             if (Security.IsNullOrBad(sec)) return;
 
             // Multiple notes for one stock are not allowed.
-            if (CommonHelpers.ShowedWeldalioWindows.Any(q => (Security)q.Tag == sec)) return;
+            if (Weldalio.Sdk.Helpers.ShowedWeldalioWindows.Any(q => (Security)q.Tag == sec)) return;
 
             WeldalioWindow noteWindow = this.CreateStickyWindow(ownerWindow);
             Widget stickyNote = this.CreateStickyNoteWidget(sec);
@@ -430,7 +432,7 @@ namespace Weldalio.DataVisualization.Component
             // The widget is added to the shared list before the window is shown. The Closing
             // handler takes it out again, and ShowStickyWindow uses that list to refuse a second
             // note for the same security.
-            CommonHelpers.ShowedWeldalioWindows.Add(stickyNote);
+            Weldalio.Sdk.Helpers.ShowedWeldalioWindows.Add(stickyNote);
 
             return stickyNote;
         }
@@ -442,7 +444,7 @@ namespace Weldalio.DataVisualization.Component
             // is formatted with an empty string as its argument.
             noteWindow.Loaded += (sender, e) =>
             {
-                (stickyNote as Weldalio.Interface.ISecuritySettable).security = sec;
+                (stickyNote as Weldalio.Sdk.ModuleModel.ISecuritySettable).Security = sec;
                 noteWindow.SetTitleContent(string.Format(Weldalio.Sdk.Helpers.StickyNotesTitle, string.Empty));
             };
 
@@ -456,7 +458,7 @@ namespace Weldalio.DataVisualization.Component
                 // The note's inner control is reached through the widget's child and content. If
                 // that control does not implement ICloseWindow, no close callback is wired, and a
                 // cast failure is only logged.
-                if (((ContentControl)(((Decorator)stickyNote).Child as UserControl))?.Content is Weldalio.Interface.ICloseWindow userControl)
+                if (((ContentControl)(((Decorator)stickyNote).Child as UserControl))?.Content is Weldalio.Sdk.ModuleModel.ICloseWindow userControl)
                 {
                     userControl.CloseWindow += (isClose) =>
                     {
@@ -474,16 +476,16 @@ namespace Weldalio.DataVisualization.Component
         private void HandleWindowClosing(WeldalioWindow noteWindow, Widget stickyNote, LayoutWindow ownerWindow)
         {
             // Clear cached reference.
-            if (CommonHelpers.ShowedWeldalioWindows.Any(q => (Security)q.Tag == (Security)(noteWindow.Content as Widget).Tag))
+            if (Weldalio.Sdk.Helpers.ShowedWeldalioWindows.Any(q => (Security)q.Tag == (Security)(noteWindow.Content as Widget).Tag))
             {
-                CommonHelpers.ShowedWeldalioWindows.Remove(noteWindow.Content as Widget);
+                Weldalio.Sdk.Helpers.ShowedWeldalioWindows.Remove(noteWindow.Content as Widget);
             }
 
             // When closed via the X or Escape key, confirm if there are unsaved edits.
             if (noteWindow.Tag == null || (string)noteWindow.Tag != "IsConfirm")
             {
-                Weldalio.Interface.ICloseWindow closeWindow = ((ContentControl)(((Decorator)stickyNote).Child as UserControl))?.Content as Weldalio.Interface.ICloseWindow;
-                if (closeWindow != null && closeWindow.GetIsTip() && Weldalio.Sdk.Helpers.TipIsClose("Common.Tip.MyNotes.IsNeedSave", ownerWindow) == StandardDialogResult.Yes)
+                Weldalio.Sdk.ModuleModel.ICloseWindow closeWindow = ((ContentControl)(((Decorator)stickyNote).Child as UserControl))?.Content as Weldalio.Sdk.ModuleModel.ICloseWindow;
+                if (closeWindow != null && closeWindow.GetIsTip() && Weldalio.Sdk.Helpers.TipIsClose("Common.Tip.MyNotes.IsNeedSave") == true)
                 {
                     // Tag is set before saving so later code can tell that the note was saved
                     // through this prompt.

@@ -22,5 +22,7 @@ namespace Weldalio.Interface
         SchemeButton = 14,
         // The "replace with" entry of the self-stock, block and recent lists (063's ReplaceSecurityMenu): the next free.
         ReplaceSecurity = 15,
+        // The number and colour marks of the chosen securities (063's MarkMenu): the next free.
+        Mark = 16,
     }
 }

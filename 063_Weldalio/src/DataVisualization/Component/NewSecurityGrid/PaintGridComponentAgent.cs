@@ -32,9 +32,10 @@ namespace Weldalio.DataVisualization.Component
 
         /// <summary>
         /// The inquiry entries, which a page without inquiries takes off (SecurityGridHelper), and the
-        /// "replace with" entry, which shows itself only on the self-stock, block and recent lists.
+        /// "replace with" entry, which shows itself only on the self-stock, block and recent lists, and the
+        /// marks of the chosen securities.
         /// </summary>
-        public List<PaintGridMenuType> DefaultMenuList => new List<PaintGridMenuType> { PaintGridMenuType.Sell5, PaintGridMenuType.Buy5, PaintGridMenuType.ReplaceSecurity };
+        public List<PaintGridMenuType> DefaultMenuList => new List<PaintGridMenuType> { PaintGridMenuType.Sell5, PaintGridMenuType.Buy5, PaintGridMenuType.ReplaceSecurity, PaintGridMenuType.Mark };
 
         public void InitGridFunctionByType(HashSet<PaintGridComponentType> componentTypes,
             Dictionary<PaintGridComponentType, GridComponentBaseParams> componentParams, ref List<IPaintGridFunction> functions)
@@ -126,6 +127,8 @@ namespace Weldalio.DataVisualization.Component
                     return new OpenHeaderSettingMenu();
                 case PaintGridMenuType.ReplaceSecurity:
                     return new ReplaceSecurityMenu();
+                case PaintGridMenuType.Mark:
+                    return new MarkMenu();
                 case PaintGridMenuType.Charts:
                     // the multi-chart page of the chosen securities (also the grid's multi-stock hot keys)
                     return new MultiStockPageMenu();
