@@ -24,5 +24,13 @@ namespace Weldalio.Interface
         ReplaceSecurity = 15,
         // The number and colour marks of the chosen securities (063's MarkMenu): the next free.
         Mark = 16,
+        // The self-stock and block entries of 063 (JoinFavouriteMenu, RemoveFavouriteMenu, JoinMyBlockMenu, RemoveFromBlockMenu,
+        // SetTopMenu, SetBottomMenu): the next free.
+        JoinFavourite = 17,
+        RemoveFavourite = 18,
+        JoinMyBlock = 19,
+        RemoveFromBlock = 20,
+        SetTop = 21,
+        SetBottom = 22,
     }
 }

@@ -31,11 +31,18 @@ namespace Weldalio.DataVisualization.Component
         };
 
         /// <summary>
-        /// The inquiry entries, which a page without inquiries takes off (SecurityGridHelper), and the
-        /// "replace with" entry, which shows itself only on the self-stock, block and recent lists, and the
+        /// The inquiry entries, which a page without inquiries takes off (SecurityGridHelper); the
+        /// self-stock and block entries (add to or remove from the self-stocks or a block, to the top or
+        /// bottom of the list, "replace with"), each of which shows itself only where it applies; and the
         /// marks of the chosen securities.
         /// </summary>
-        public List<PaintGridMenuType> DefaultMenuList => new List<PaintGridMenuType> { PaintGridMenuType.Sell5, PaintGridMenuType.Buy5, PaintGridMenuType.ReplaceSecurity, PaintGridMenuType.Mark };
+        public List<PaintGridMenuType> DefaultMenuList => new List<PaintGridMenuType>
+        {
+            PaintGridMenuType.Sell5, PaintGridMenuType.Buy5,
+            PaintGridMenuType.JoinFavourite, PaintGridMenuType.RemoveFavourite, PaintGridMenuType.JoinMyBlock,
+            PaintGridMenuType.RemoveFromBlock, PaintGridMenuType.SetTop, PaintGridMenuType.SetBottom,
+            PaintGridMenuType.ReplaceSecurity, PaintGridMenuType.Mark,
+        };
 
         public void InitGridFunctionByType(HashSet<PaintGridComponentType> componentTypes,
             Dictionary<PaintGridComponentType, GridComponentBaseParams> componentParams, ref List<IPaintGridFunction> functions)
@@ -129,6 +136,18 @@ namespace Weldalio.DataVisualization.Component
                     return new ReplaceSecurityMenu();
                 case PaintGridMenuType.Mark:
                     return new MarkMenu();
+                case PaintGridMenuType.JoinFavourite:
+                    return new JoinFavouriteMenu();
+                case PaintGridMenuType.RemoveFavourite:
+                    return new RemoveFavouriteMenu();
+                case PaintGridMenuType.JoinMyBlock:
+                    return new JoinMyBlockMenu();
+                case PaintGridMenuType.RemoveFromBlock:
+                    return new RemoveFromBlockMenu();
+                case PaintGridMenuType.SetTop:
+                    return new SetTopMenu();
+                case PaintGridMenuType.SetBottom:
+                    return new SetBottomMenu();
                 case PaintGridMenuType.Charts:
                     // the multi-chart page of the chosen securities (also the grid's multi-stock hot keys)
                     return new MultiStockPageMenu();
