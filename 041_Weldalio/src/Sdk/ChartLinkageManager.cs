@@ -11,7 +11,7 @@ namespace Weldalio.Sdk
     /// <summary>
     /// 行情窗口图表联动分类，可以根据联动类型分类进行联动
     /// </summary>
-    public class ChartLinkageManager
+    public partial class ChartLinkageManager
     {
         #region 单例模式
 

@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.UI;
 using Weldalio.Util;
 using System;
@@ -73,6 +74,8 @@ namespace Weldalio.Widgets
         private Grid _mainGrid = new Grid();
 
         private Security _security;
+
+        Security ISecuritySettable.Security { get => security; set => security = value; }
         public override void MarketChanged(string market)
         {
         }
@@ -128,7 +131,7 @@ namespace Weldalio.Widgets
             _optionDataBoard.MonthSelectionChangedEvent += OptionDataBoard_MonthSelectionChangedEvent;
             _optionDataBoard.OptionSecuritySelectionChangedEvent += OptionDataBoard_OptionSecuritySelectionChangedEvent;
 
-            LinkageManager.GetInstance().AddOptionMonthLinkWidget(this);
+            ChartLinkageManager.GetInstance().AddOptionMonthLinkWidget(this);
         }
 
         /// <summary>
@@ -156,14 +159,14 @@ namespace Weldalio.Widgets
                     // when the extra text (main, serial) changed since the last event.
                     if (Security.IsNullOrBad(security) || (security.Market.IsOneOf(new Market[] { Markets.ShanghaiIndex, Markets.ShenzhenIndex, Markets.ShanghaiFund, Markets.ShenzhenFund })) || _extraText != extraText)
                     {
-                        LinkageManager.GetInstance().NotifyOptionMonthLinkage(OptionLinkageParam); //主力连续合约变更才进行联动
+                        ChartLinkageManager.GetInstance().NotifyOptionMonthLinkage(OptionLinkageParam); //主力连续合约变更才进行联动
                     }
                 }
                 // Security linkage is skipped when the board reports the security already held, so
                 // a value this widget set is not broadcast back.
                 if (!Security.IsNullOrBad(security) && (_security != security))
                 {
-                    LinkageManager.GetInstance().NotifySecurityLinkage(parentContainer.ChartLinkagePara, security);
+                    ChartLinkageManager.GetInstance().NotifySecurityLinkage(parentContainer.GetLinkageRangeParam(), security);
                 }
             }
             // Stored even without a parent container, so the next event compares against the
@@ -190,7 +193,7 @@ namespace Weldalio.Widgets
                 // them throws.
                 _isSelfLinkage = true;
                 parentContainer.SelectedSecurity = security;
-                LinkageManager.GetInstance().NotifySecurityLinkage(parentContainer.ChartLinkagePara, security);
+                ChartLinkageManager.GetInstance().NotifySecurityLinkage(parentContainer.GetLinkageRangeParam(), security);
                 _isSelfLinkage = false;
             }
         }
@@ -384,7 +387,7 @@ namespace Weldalio.Widgets
                 if (parentContainer != null)
                 {
                     _optionLinkageParam.DiyGroupName = parentContainer.Group;
-                    _optionLinkageParam.DiyPageHashCode = parentContainer.DiyPageHashCode;
+                    _optionLinkageParam.DiyPageHashCode = Window.GetWindow(parentContainer)?.GetHashCode() ?? 0;
                     _optionLinkageParam.DiyContainerHashCode = parentContainer.GetHashCode();
                 }
 
@@ -402,7 +405,7 @@ namespace Weldalio.Widgets
         {
             _optionDataBoard.MonthSelectionChangedEvent -= OptionDataBoard_MonthSelectionChangedEvent;
             _optionDataBoard.OptionSecuritySelectionChangedEvent -= OptionDataBoard_OptionSecuritySelectionChangedEvent;
-            LinkageManager.GetInstance().RemoveOptionMonthLinkWidget(this);
+            ChartLinkageManager.GetInstance().RemoveOptionMonthLinkWidget(this);
 
             _optionDataBoard.Dispose();
             base.Dispose();
