@@ -292,13 +292,13 @@ namespace Module.TransactionDetails
                     parent_control.on_result_item_click(this);
                 });
             }
-            private Weldalio.Sdk.Quotes.CodeListItem _code_item;
+            private Weldalio.Core.CodeListItem _code_item;
             internal static Brush market_brush = new SolidColorBrush(Color.FromRgb(0, 150, 255));
             private TextBlock code_text = new TextBlock { Width = 64 };
             private ShowTipTextBlock name_text = new ShowTipTextBlock { Width = 90 };
             public TextBlock market_text = new TextBlock { Foreground = market_brush, Width = 45 };
             private DockPanel format_panel = new DockPanel { LastChildFill = false };
-            public Weldalio.Sdk.Quotes.CodeListItem code_item
+            public Weldalio.Core.CodeListItem code_item
             {
                 get
                 {

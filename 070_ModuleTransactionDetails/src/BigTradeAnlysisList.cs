@@ -18,6 +18,8 @@ using Weldalio.Sdk.Controls;
 using System.ComponentModel;
 using Weldalio.UI.Controls;
 using ReplyData = Weldalio.Sdk.ReplyData;
+using WarnTag = Weldalio.Sdk.Warn.WarnTag;
+using Weldalio.DataModel.Business;
 
 namespace Module.TransactionDetails
 {
@@ -49,7 +51,7 @@ namespace Module.TransactionDetails
         DataGrid data_grid = new DataGrid { IsReadOnly = true, CanUserSortColumns = true };
         ObservableCollection<BigTradeTableClass> list_data = new ObservableCollection<BigTradeTableClass>();
         ContextMenu DisplayMenu;
-        public ModuleModel.ViewableModule _ParentModule;
+        public Weldalio.Sdk.ModuleModel.ViewableModule _ParentModule;
         SortedList<double, data_struct> dic_index_to_price_volume = new SortedList<double, data_struct>();
         long newest_datetime = -1;
         every_trade_struct[] list_every_trade = new every_trade_struct[21];
@@ -114,13 +116,13 @@ namespace Module.TransactionDetails
             DockPanel.SetDock(panel_buttons, Dock.Top);
 
             slider.Margin=new Thickness(10,0,10,0);
-            slider.LeftValueChanged+=new DoubleSlider.LeftValueChangedEventHandler(()=>
+            slider.LeftValueChanged+=(()=>
             {
                 _is_filter_time=true;
                 slider.is_filter=true;
                 out_put_data();
             });
-            slider.RightValueChanged+=new DoubleSlider.RightValueChangedEventHandler(()=>
+            slider.RightValueChanged+=(()=>
             {
                 _is_filter_time=true;
                 slider.is_filter=true;
@@ -276,7 +278,7 @@ namespace Module.TransactionDetails
                         var Tag=main_textbox.Tag as WarnTag;
                         if(Tag != null)
                         {     
-                            main_textbox.Text=Tag.WarnSecurity.code+" "+Tag.Name;                           
+                            main_textbox.Text=Tag.WarnSecurity.Code+" "+Tag.Name;                           
                         }
                     });                              
                     is_first_loaded=false;
@@ -374,7 +376,7 @@ namespace Module.TransactionDetails
            
             btn_cal.Click+=new RoutedEventHandler((se1,e1)=>
             { 
-                Bratenor.Current.SendAction("", "", "超级资金.计算", Bratenor.input_mode_type.Button, "");
+                Bratenor.Current.SendAction("", "", "超级资金.计算", Bratenor.input_mode_type.none, "");
                 _is_to_end_when_push = true;
                 _is_watch_scroll_change = false;
 
@@ -435,7 +437,7 @@ namespace Module.TransactionDetails
               
                // Only Shanghai/Shenzhen A-shares and the QuitArrange market are calculated.
                // Anything else returns here, after the state has been reset.
-               if(!(security.market.IsOneOfShanghaiShenzhenStockA || security.market==Markets.QuitArrange))
+               if(!(security.Market.IsOneOfShanghaiShenzhenStockA() || security.Market==Markets.QuitArrange))
                 {                   
                     return;
                 }
@@ -520,7 +522,7 @@ namespace Module.TransactionDetails
 
                             // The tick request is only sent after the limit prices are known,
                             // because the merge step tags trades by comparing against them.
-                            var request_args = new Weldalio.Sdk.Quotes.transaction_detail_RequestArgs(_security, 0, 1, request_fileds);
+                            var request_args = new Weldalio.Sdk.Quotes.transaction_detail_RequestArgs(_security, end_time, start_time, request_fileds);
                             DataService.Current.Provider.SendRequest(request_args).RequestReplied(new RequestRepliedEventHandler(OnHandleReply));
                         }
                         else
@@ -1395,7 +1397,7 @@ namespace Module.TransactionDetails
                 if (e.Key == Key.ImeProcessed)
                 {
                     var ime_key = e.ImeProcessedKey;
-                    if ((ime_key >= Key.A && ime_key <= Key.Z) || (ime_key >= Key.D0 && ime_key <= Key.D9) || KeyExtension.IsNumPad(ime_key) || ime_key == Key.Back || ime_key == Key.Return || ime_key == Key.Delete)
+                    if ((ime_key >= Key.A && ime_key <= Key.Z) || (ime_key >= Key.D0 && ime_key <= Key.D9) || Weldalio.UI.Controls.KeyExtension.IsNumPad(ime_key) || ime_key == Key.Back || ime_key == Key.Return || ime_key == Key.Delete)
                     {
                         main_textbox.Focus();
                     }
@@ -1535,7 +1537,7 @@ namespace Module.TransactionDetails
                 var row = replay.data[sec];
                 string name = string.Empty;
                 name = row[QuoteField.security_name].ValueAs<string>();
-                main_textbox.Text = sec.code.ToString() + " " + name;
+                main_textbox.Text = sec.Code.ToString() + " " + name;
                 main_textbox.Tag = new WarnTag(sec, name);
                 _security = sec;
                 list_data.Clear();
