@@ -210,5 +210,11 @@ namespace Weldalio.Util
         // and the spot list of the futures kinds; no file gives the addresses, so they have no entry in ReplaceUrls.
         CommodityDataV2,
         CommodityDataInfoV2,
+        // The option indicators' gateway (041 OpsIndicatorClientManager), as host:port; no file gives the address, so
+        // it has no entry in ReplaceUrls (the workspace's HttpReplaceConfig.json points it at a gateway).
+        Gateway_OpsIndicator,
+        // The AI F10 page (092 F10WebPage, in the normal F10's form: the address, the market's old id and the code);
+        // no file gives the address, so it has no entry in ReplaceUrls.
+        AiF10,
     }
 }

@@ -749,6 +749,13 @@ namespace Weldalio.Sdk.ModuleModel
 		Digit1 = C1,
 		Gray7 = C3,
 		Gray2 = C2,
+		// 108's new header tags (Ruling 3): the sector's rise rate by its sign; the brief pop-up's values in the main text
+		// colour and its field names in the header colour (as the older header's V5/V4).
+		WithData = CompareBaseValue,
+		WithoutSpecialColor = C1,
+		HighlightText = Header,
+		// 108's bottom index bar (Ruling 3): its rise rate by its sign.
+		Text = CompareBaseValue,
 	}
 	
 	/// <summary>
@@ -1073,5 +1080,17 @@ namespace Weldalio.Sdk.ModuleModel
 		BigNumber = Volume,
 		TotalVolume = Volume,
 		RisePercentage = QFWPct,
+		// 016's DIY container's title: the latest price (Ruling 3: the held price form).
+		FlowPrice = Price,
+		// 108's new header tags (Ruling 3): the sector's signed rise rate (as RisePercentage); the brief pop-up's values
+		// (a decimal with thousands separators: no held form writes them, the next free number).
+		PercentageIntCaseA = QFWPct,
+		DecimalWithQianfenWei = 166,
+		// 108's bottom index bar (Ruling 3, as 032's quote bar's brief labels): the latest price, the signed rise, the
+		// signed rise rate, the amount in money units.
+		CellText = Price,
+		CellTextWithSymbol = QFWZAF,
+		CellTextWithPercent = QFWPct,
+		CellTextWithUnit = no_demo_money,
 	}
 }
