@@ -22,5 +22,15 @@ namespace Weldalio.Interface
         SchemeButton = 14,
         // The "replace with" entry of the self-stock, block and recent lists (063's ReplaceSecurityMenu): the next free.
         ReplaceSecurity = 15,
+        // The number and colour marks of the chosen securities (063's MarkMenu): the next free.
+        Mark = 16,
+        // The self-stock and block entries of 063 (JoinFavouriteMenu, RemoveFavouriteMenu, JoinMyBlockMenu, RemoveFromBlockMenu,
+        // SetTopMenu, SetBottomMenu): the next free.
+        JoinFavourite = 17,
+        RemoveFavourite = 18,
+        JoinMyBlock = 19,
+        RemoveFromBlock = 20,
+        SetTop = 21,
+        SetBottom = 22,
     }
 }
