@@ -1522,6 +1522,11 @@ namespace Weldalio.DataModel.Business
         /// </summary>
         public static readonly Block ZQM = new Block(53988, "债券(美ETF)");
         /// <summary>
+        /// TAS合约: the TAS contracts' block (TasContractClass asks the server for it; no file gives its id: the
+        /// next free server id)
+        /// </summary>
+        public static readonly Block TasSecurities = new Block(61438, "TAS合约");
+        /// <summary>
         /// 自定义板块列表
         /// </summary>
         public static readonly List<Block> SystemBlockList = new List<Block>
