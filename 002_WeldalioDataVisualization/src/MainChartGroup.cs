@@ -192,7 +192,7 @@ namespace Weldalio.DataVisualization
         private Button btnOk;
 
         //F10按钮标签
-        Weldalio.Sdk.WebIntegration.WebPage.F10WebPage _f10Page;
+        F10WebPage _f10Page;
         DiagnosticWebPage _diagnostPage;
         private Label right_button;
         private Grid ControlGrid;
@@ -1050,7 +1050,7 @@ namespace Weldalio.DataVisualization
         {
             if (_f10Page == null)
             {
-                _f10Page = new Sdk.WebIntegration.WebPage.F10WebPage();
+                _f10Page = new F10WebPage();
                 _f10Page.UseAiF10 = isAiF10;
                 _f10Page.Security = Security;
                 AddControlToGrid(_f10Page);
