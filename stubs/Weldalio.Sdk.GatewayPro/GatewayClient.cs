@@ -317,7 +317,10 @@ namespace Weldalio.Sdk.GatewayPro
             try
             {
                 lock (LogLock)
+                {
+                    Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(_logFilePath)));
                     File.AppendAllText(_logFilePath, $"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} [{level}] {text}{Environment.NewLine}");
+                }
             }
             catch (IOException ex)
             {
