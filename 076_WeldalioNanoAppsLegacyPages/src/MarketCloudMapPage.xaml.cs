@@ -1,4 +1,3 @@
-using Hithink.PrefabLibrary.Docking;
 using System.Windows.Controls;
 using Weldalio.Plugins;
 using Weldalio.LayoutManager;
