@@ -82,5 +82,8 @@ namespace Weldalio.Sdk
         Rongzi = FinancingBalance,
         Rongquan = SellingShort,
         Lgt = LgtCumulative,
+        // 108's quotation page's left list rows: their minute and daily mini charts (Ruling 3: the mini trend and candle).
+        MiniMinute = MiniTrend,
+        MiniDaily60 = MiniCandle,
     }
 }

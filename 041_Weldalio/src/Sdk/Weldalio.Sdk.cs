@@ -756,6 +756,13 @@ namespace Weldalio.Sdk.ModuleModel
 		HighlightText = Header,
 		// 108's bottom index bar (Ruling 3): its rise rate by its sign.
 		Text = CompareBaseValue,
+		// 108's quotation page's left list rows (Ruling 3): the rise rate by its sign, the code's own colour, the latest
+		// price against the previous close, an added field with no rule of its own in the plain data colour (as the
+		// futures list rows' Basic).
+		Average = CompareBaseValue,
+		Detail2 = StockCode,
+		Detail3 = Default,
+		Detail = None,
 	}
 	
 	/// <summary>
@@ -1092,5 +1099,8 @@ namespace Weldalio.Sdk.ModuleModel
 		CellTextWithSymbol = QFWZAF,
 		CellTextWithPercent = QFWPct,
 		CellTextWithUnit = no_demo_money,
+		// 108's quotation page's left list rows (Ruling 3): the margin amount in money units, the signed rise rate.
+		Amount = no_demo_money,
+		RisePercent = QFWPct,
 	}
 }

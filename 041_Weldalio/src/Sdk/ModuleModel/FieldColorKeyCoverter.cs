@@ -485,7 +485,9 @@ namespace Weldalio.Sdk.ModuleModel
             //108's new header tags' sector rise rate, recoloured when the list settings change: the normal colouring, which reads them (Ruling 3)
             Data = Normal,
             //The bottom index bar's rise-rate colour (108 NewQuoteBar), the bar's own key without the user's list colours (Ruling 3: the next free number)
-            ColorKey = 8
+            ColorKey = 8,
+            //108's quotation page's left list rows' colouring (Ruling 3: the next free number)
+            Answer = 9
         }
     }
 }

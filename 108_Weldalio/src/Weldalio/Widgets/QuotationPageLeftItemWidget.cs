@@ -14,6 +14,11 @@ using Weldalio.Table.BaseModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using Weldalio.Sdk.Datas.Telsatix;
+using StockNameCache = Weldalio.Sdk.StockNameQuery.StockNameCache;
+using Weldalio.Table;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -301,7 +306,7 @@ namespace Weldalio.Widgets
                         }
                     }
 
-                    Dispatcher.Invoke(new Action(() => { selected_star.Visibility = (SecurityLocal.LocalSecurityList.Contains(_security)) ? Visibility.Visible : Visibility.Collapsed; }));
+                    Dispatcher.Invoke(new Action(() => { selected_star.Visibility = (SecurityLocalConfig.SecurityLocal.LocalSecurityList.Contains(_security)) ? Visibility.Visible : Visibility.Collapsed; }));
                 }
                 do_subscription();
             }
@@ -525,7 +530,7 @@ namespace Weldalio.Widgets
 
             this.Dispatcher.Invoke(new Action(() =>
             {
-                this.selected_star.Visibility = (SecurityLocal.LocalSecurityList.Contains(_security)) ? Visibility.Visible : Visibility.Collapsed;
+                this.selected_star.Visibility = (SecurityLocalConfig.SecurityLocal.LocalSecurityList.Contains(_security)) ? Visibility.Visible : Visibility.Collapsed;
                 update_data(dic, false, add_field);
             }));
         }
@@ -709,7 +714,7 @@ namespace Weldalio.Widgets
 
                 if (dic.ContainsKey(QuoteFields.security_name))
                 {
-                    var name = FieldTextConverter.Convert(_security, QuoteFields.security_name, dic, 0);
+                    var name = FieldTextConverter.Convert(_security, QuoteFields.security_name, dic, FieldValueFormat.text);
                     var formattedText = Theme.Fonts.MakeFormattedText(name, Brushes.Black, Theme.Fonts.Normal);
                     var nameWidth = formattedText.Width + this.Margin.Left;
                     
@@ -799,12 +804,12 @@ namespace Weldalio.Widgets
                 // markets, and only when an extra limit request answers for this security.
                 if (this._security.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA, Markets.ShanghaiRisk, Markets.StockOff, Markets.QuitArrange))
                 {
-                    var latest = Helpers.get_value(dic, QuoteFields.latest);
+                    var latest = RealtimeRowExtension.get_value(dic, QuoteFields.latest);
                     var rsp = new RealtimeReplyDataWithCache(await Weldalio.Core.DataCenterExtension.RequestRealTimeV2WithCache(Weldalio.Sdk.NewProtocol.DataCenter, new List<Security> { this._security }, this.ListFields), this.ListFields);
                     if (rsp.Data.TryGetValue(this._security, out var dic1))
                     {
-                        var up = Helpers.get_value(dic1, QuoteFields.upperlim);
-                        var down = Helpers.get_value(dic1, QuoteFields.lowerlim);
+                        var up = RealtimeRowExtension.get_value(dic1, QuoteFields.upperlim);
+                        var down = RealtimeRowExtension.get_value(dic1, QuoteFields.lowerlim);
                         if (Helpers.IsLimitUpOrLimitDown(latest, up, down))
                         {
                             this.security_latest.TextDecorations = TextDecorations.Underline;
