@@ -699,10 +699,10 @@ namespace Weldalio.Table.BaseModel
             if (value is IDDtosTypes)
             {
                 var valueType = (IDDtosTypes)value;
-                // Enum member names are the wire format, so renaming a member changes the JSON. The aliases share a value and
-                // ToString may give any of them, so the name written is the first declared one (hq, iwc, telsatix).
+                // Enum member names are the wire format, so renaming a member changes the JSON; of a value's
+                // names the first declared is written (the later ones are other files' aliases).
                 writer.WriteValue(typeof(IDDtosTypes).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)
-                    .First(field => (IDDtosTypes)field.GetValue(null) == valueType).Name);
+                    .FirstOrDefault(f => (IDDtosTypes)f.GetValue(null) == valueType)?.Name ?? valueType.ToString());
             }
         }
     }

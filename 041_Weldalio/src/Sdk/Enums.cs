@@ -421,6 +421,12 @@ namespace Weldalio.Sdk
         BarLeft,
         // The sector's trend pop-up of 108's new header tags, a chart with its title: next free.
         WithTitle,
+        // The modes of 002's mini chart group (MiniChartGroupView) that no bar above names: next free.
+        TrendInCandle,
+        SoloMultiPeriod,
+        CandleInTrend,
+        MultiStockGroup,
+        SoloTrend,
         // The pop-up chart of the bottom index bar's index (108 NewQuoteBar): next free.
         InstANDQuotation,
         // The chart groups' name for a group on the multi-period page: its bar (an alias, last so the numbering above runs on).
@@ -434,6 +440,9 @@ namespace Weldalio.Sdk
         GlobalIndexChart = GlobalIndex,
         // The charts of 002's multi-period page (MutilPeirodStock): the multi-period mini bar, each chart with its period box.
         HorizontalWithLeftPriceAxis = MultiPeriodMini,
+        // 002's mini chart group's names of two bars above (aliases).
+        MiniMultiPeriod = MultiPeriodMini,
+        TrendPlayback = TrendPalyback,
     }
 
     public enum ChartPostions
