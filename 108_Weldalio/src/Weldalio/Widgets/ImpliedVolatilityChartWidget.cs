@@ -9,6 +9,8 @@ using Jalsavan.Sdk;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.CompositeControl.OptionControl;
+using Weldalio.DataModel.Business;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.OpsIndicators;
@@ -74,6 +76,8 @@ namespace Weldalio.Widgets
                 ReloadPeriodCmb();
             }
         }
+
+        Security ISecuritySettable.Security { get => security; set => security = value; }
 
         public OptionStrategy? CurOptionStrategy
         {
@@ -245,10 +249,10 @@ namespace Weldalio.Widgets
             var curSecurity = security;
 
             // 确保市场时间表已缓存
-            if (string.IsNullOrEmpty(TimeZoneMarketInfoService.instance.GetSession(curSecurity)))
+            if (string.IsNullOrEmpty(time_zone_market_info_service.instance.GetSession(curSecurity)))
             {
                 var timeZoneInfoRes = await DataCenterWrap.RequestTodayTimeInfoV2(curSecurity);
-                TimeZoneMarketInfoService.instance.SaveData(curSecurity, timeZoneInfoRes.AsString());
+                time_zone_market_info_service.instance.SaveData(curSecurity, timeZoneInfoRes.AsString());
             }
 
             var addFields = new List<QuoteField> { QuoteFields.ImpliedVolatilityField };
@@ -289,10 +293,10 @@ namespace Weldalio.Widgets
                 // Refreshes reuse the existing axis and only convert the rows by date_time.
                 if (_isDataReload && period == Periods.trend)
                 {
-                    var sessionStr = TimeZoneMarketInfoService.instance.GetSession(curSecurity);
+                    var sessionStr = time_zone_market_info_service.instance.GetSession(curSecurity);
                     if (!string.IsNullOrEmpty(sessionStr))
                     {
-                        var convertArg = JalsavanSdkHelper.GetTimeConvertArg(curSecurity, false, curSecurity);
+                        var convertArg = Helpers.GetTimeConvertArg(curSecurity, false, curSecurity);
                         SecurityTradeTimeManager.TrySetTradeTime(
                             curSecurity, sessionStr, convertArg, out var tradeTimeCollection);
                         var (timeList, indices) = OpsDataConverter.GetXAxis(tradeTimeCollection);
@@ -461,7 +465,7 @@ namespace Weldalio.Widgets
         {
             var list = Helpers.GetAllPeiods(true, true);
             list.Remove(Periods.tick);
-            this._periodList = Helpers.SortListPeriod(list);
+            this._periodList = Helpers.sort_list_period(list);
             // The trend view is always the first choice, even when the period helper leaves it
             // out.
             if (_periodList.IndexOf(Periods.trend) < 0)
