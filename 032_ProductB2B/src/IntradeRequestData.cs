@@ -97,7 +97,7 @@ namespace Product.B2B
         /// <summary>
         /// B2B消息回复消息体
         /// </summary>
-        [JsonPropertyName("reply")]
+        [JsonPropertyName("reply"), Newtonsoft.Json.JsonProperty("reply")]
         public IntradeReplyData ReplyData { get; set; }
     }
 

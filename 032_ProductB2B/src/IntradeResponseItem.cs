@@ -1,5 +1,6 @@
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
+using Weldalio.Util;
 
 namespace Product.B2B;
 
