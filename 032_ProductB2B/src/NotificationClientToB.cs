@@ -122,6 +122,8 @@ class NotificationClientToB: INotificationClient {
 				serverInfos = infos;
 				tcp = new TcpClientToB(serverInfos);
 				tcp.BodyReplay += BodyReplyCallBack;
+				tcp.Connected += () => RaiseOnUi(Onlined);
+				tcp.Disconnected += () => RaiseOnUi(Offlined);
 				HttpNotifyClient.SetUserId(tcp.PushRegister.UserId);
 				// Categories are loaded before the connection starts so the first pushes find
 				// their category ids registered.
@@ -139,6 +141,16 @@ class NotificationClientToB: INotificationClient {
 				SetTCPServer(infos);
 		}
 		#region TCP操作
+		/// <summary>Raised on the UI thread when the push connection comes up.</summary>
+		public event EventHandler Onlined;
+		/// <summary>Raised on the UI thread when the push connection goes down.</summary>
+		public event EventHandler Offlined;
+
+		// The TCP client calls back on socket threads; the message center's handlers touch its window.
+		private void RaiseOnUi(EventHandler handler) {
+				Application.Current.Dispatcher.BeginInvoke(new Action(() => handler?.Invoke(this, EventArgs.Empty)));
+		}
+
 		/// <summary>
 		/// 获取当前所用Server信息
 		/// </summary>

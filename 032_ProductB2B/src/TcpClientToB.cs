@@ -24,6 +24,10 @@ namespace Product.B2B {
 
         //定义事件  
         public event BodyReplyEventHandler BodyReplay;
+        /// <summary>Raised when the push connection is up and registered.</summary>
+        public event Action Connected;
+        /// <summary>Raised when the push connection is lost (once, as reconnecting starts).</summary>
+        public event Action Disconnected;
         #endregion
 
         public TcpClientToB(List<ServerInfo> infolist) {
@@ -66,6 +70,7 @@ namespace Product.B2B {
             if (!ReConnectTimer.Enabled) {
                 Logger.Info("正在重连 消息推送 服务", true);
                 ReConnectTimer.Start();
+                Disconnected?.Invoke();
             }
         }
 
@@ -97,6 +102,7 @@ namespace Product.B2B {
                     BeginReadHeader(NotificationService.PacketHeaderLength);
 
                     ReConnectTimer.Stop();
+                    Connected?.Invoke();
                     return;
                 }
             }

@@ -1591,7 +1591,7 @@ namespace Product.Voyager
                 // minimized.
                 if (NotificationWindow.Visibility == Visibility.Hidden)
                 {
-                    ((NotificatioWidget as Weldalio.Sdk.PageIndex)).RecommendCefWinform.Reload();
+                    ((NotificatioWidget as Weldalio.Sdk.PageIndex)).RecommendCefWinform?.Reload();
                     Weldalio.Core.Protocols.Logger.Info("推荐页刷新!");
                     if (NotificationWindow.WindowState == WindowState.Minimized)
                     {
