@@ -22,11 +22,18 @@ namespace Weldalio.Plugins
             }
         }
 
+        /// <summary>
+        /// The class's name unless the factory (Environments) names it after its EnvironmentNames entry.
+        /// </summary>
         public string EnvironmentName
         {
             get
             {
-                return GetType().Name;
+                return _environmentName ?? GetType().Name;
+            }
+            set
+            {
+                _environmentName = value;
             }
         }
 
@@ -99,6 +106,7 @@ namespace Weldalio.Plugins
         /// </summary>
         private string _uiLang = Weldalio.UI.Theme.Languages.CurrentLanguageID;
         private Dictionary<string, string> _resourceStringDictionary;
+        private string _environmentName;
 
     }
 }

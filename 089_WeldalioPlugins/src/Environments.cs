@@ -60,7 +60,7 @@ namespace Weldalio.Plugins
             var environmentBase = iEnvironment as EnvironmentBase;
             // Only EnvironmentBase subclasses learn their own name. Other IEnvironment
             // implementations are returned unnamed.
-            if (environmentBase != null) environmentBase.EnvironmentName = environmentName;
+            if (environmentBase != null) environmentBase.EnvironmentName = environmentName.ToString();
 
             return iEnvironment;
         }
