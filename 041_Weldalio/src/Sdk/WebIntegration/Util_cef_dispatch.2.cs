@@ -398,11 +398,15 @@ namespace Weldalio.Sdk.WebIntegration
                 if (success != null && !success.IsDisposed)
                 {
                     long type = cefWebCenter.get_instance().getProperty<long>(dic, "type");
-                    // Only this event type is registered. The key includes the type, so
-                    // registering again replaces the earlier callback.
+                    // Type 26 is kept under a shared key, so registering again replaces the earlier
+                    // callback; other types (a chart page's 21/22) are keyed by this browser's user_data.
                     if (type == 26)
                     {
                         DicCefCallback[$"RegisterEventExNotify_{type}"] = success;
+                    }
+                    else
+                    {
+                        cefWebCenter.get_instance().EventCallbackRegistors[(m_CefWinformBrowser.user_data as string) + "_" + type] = new List<CefSharp.IJavascriptCallback> { success };
                     }
                 }
             }
