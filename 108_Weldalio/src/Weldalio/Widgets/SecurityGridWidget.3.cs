@@ -53,7 +53,7 @@ namespace Weldalio.Widgets
             ISpecialTemp, ISecurityGridConfigurable, IMarketSupportable, IFunctionSettable, ILocalSecuritiesSettable, IFavoriteSchemeSettable,
             IBoardTypeSettable, IBoardTypeSettable2, IBelongsLocation, IConstituentStock, ISecondCastGroup, IGridConf, IMiniAppConfig, IIndexSettable, IScollToSpecifyIndex, IMainAndFollow, ISetStockPoolDataSettable, IShanghaiFuturesGettabe, IWeekEventLanguage, IChangeCodeNotify,
             ILocalDataSettable, INotSupportSortFieldsSettable, ISecuritiesChangedable, IGotoMainWindow, IFrozenColumnCountSettable, IResetColumnSettable, ISecurityGridConfig, ISetSecurityGridUI, ISecurityGridVScrollPositionChanged, IInjectMenus, ISmallWindowConfig, ILocalSecuritiesCallBackAble, INewThemeColorChangedInterface, IOverlapFunction, IStoreBlockSettable, ITimerCallBackSettable, ICellShowProvider,
-            Weldalio.Context.Interface.MCP.IMcpGetDataInterface, ICustomBusinessCast, ISealedContainerInterface, IClawContext
+            Weldalio.Context.Interface.MCP.IMcpGetDataInterface, ICustomBusinessCast, ISealedContainerInterface, IClawContext, DataToChart.IGridFixedChartPosition
     {
         /// <summary>
         /// Returns the grid's data area in device-independent screen coordinates, below the header
