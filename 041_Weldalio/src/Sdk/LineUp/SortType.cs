@@ -18,6 +18,16 @@ namespace Weldalio.Sdk.LineUp
         /// <summary>
         /// 按照字母排序
         /// </summary>
-        AlphabeticalSort = 2
+        AlphabeticalSort = 2,
+
+        /// <summary>
+        /// 升降序排序 (the grid header's two-way sort: the number sort, whose icons it picks; alias)
+        /// </summary>
+        AscendAndDescend = NumberSort,
+
+        /// <summary>
+        /// 降序 (the header's plain descending icon: the number sort; alias)
+        /// </summary>
+        Descending = NumberSort
     }
 }

@@ -101,7 +101,7 @@ namespace Weldalio.Widgets.LineUp
         private void InitGridHeaderToggleButton()
         {
             // 找出所有的ToggleButton
-            List<ToggleButton> childrens = UIExtension.FindVisualChildren<ToggleButton>(this);
+            List<ToggleButton> childrens = UIExtension.FindVisualChildren<ToggleButton>(this).ToList();
             foreach (ToggleButton children in childrens)
             {
                 if (children.Name == MoreBtnName)
@@ -149,7 +149,7 @@ namespace Weldalio.Widgets.LineUp
         /// </summary>
         private void InitGridHeaderGrid()
         {
-            List<Grid> childrens = UIExtension.FindVisualChildren<Grid>(this);
+            List<Grid> childrens = UIExtension.FindVisualChildren<Grid>(this).ToList();
             foreach (Grid children in childrens)
             {
                 if (children.Name == HeaderGridName)
@@ -180,7 +180,7 @@ namespace Weldalio.Widgets.LineUp
         private void InitGridHeaderStackPanel()
         {
             // 找出所有的StackPanel
-            List<StackPanel> childrens = UIExtension.FindVisualChildren<StackPanel>(this);
+            List<StackPanel> childrens = UIExtension.FindVisualChildren<StackPanel>(this).ToList();
             foreach (StackPanel children in childrens)
             {
                 if (children.Name == ContentPanelName)

@@ -151,7 +151,7 @@ namespace Weldalio.Widgets.LineUp
             }
         }
 
-        public void Languages_LanguageChanged(LanguageType id)
+        public void Languages_LanguageChanged(string id)
         {
             if (this.IsVisible == true)
             {
