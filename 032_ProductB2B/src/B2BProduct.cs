@@ -168,6 +168,13 @@ namespace Product.B2B
             MainWidget.GotoPage(Config.DefaultPage);
             _ = B2BWatchListService.OnFinanceAccountOrWatchListAccountLogInAsync();
             _ = GridHeaderSchemeManager.Instance.InitConfigAsync();
+            // The push client of the message center, on the servers the passport names.
+            var notification_server = PassportParser.Current.NotificationServer;
+            if (Config.EnableNotificationServer && notification_server != null)
+            {
+                Weldalio.Sdk.NotificationClient.Current = new NotificationClientToB(notification_server.URL);
+                Weldalio.Sdk.NotificationClient.Current.Start(DomainNameParser.Instance.GetIpsPortsByAddress(notification_server.Address, notification_server.Port), null);
+            }
         }
 
         /// <summary>

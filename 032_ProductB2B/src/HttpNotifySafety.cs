@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
+using Weldalio.Util;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;

@@ -1,5 +1,6 @@
 using Weldalio.Core.Helpers;
 using Weldalio.Sdk;
+using Weldalio.Util;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -186,7 +187,7 @@ class NotificationClientToB: INotificationClient {
 		/// TCP包响应方法
 		/// </summary>
 		/// <param name="data"></param>
-		public void SendReply(NotifyData data) {
+		public void SendReply(Weldalio.Context.Misc.INotifyData data) {
 				// Messages with the default push id have no server record, so they are never
 				// reported as read.
 				if(!data.IsDefaultPushId && !data.IsRead) {
@@ -311,7 +312,7 @@ class NotificationClientToB: INotificationClient {
 		/// </summary>
 		/// <param name="data"></param>
 		/// <returns></returns>
-		public async Task BeforeOpenMessage(NotifyData data) {
+		public async Task BeforeOpenMessage(Weldalio.Context.Misc.INotifyData data) {
 				try {
 
 						// A message with the default push id has no server detail to fetch.
@@ -351,7 +352,7 @@ class NotificationClientToB: INotificationClient {
 						// idle priority, so the list redraws after current UI work.
 						if(isModifyTitleOrMessage) {
 								Application.Current.Dispatcher.BeginInvoke(DispatcherPriority.ApplicationIdle, new Action(() => {
-										NotificationManager.NotifyIncomeSecond?.Invoke(this, new NotifyIncomeArgs { data = data, IsPopu = false });
+										NotificationManager.NotifyIncomeSecond?.Invoke(this, new NotifyIncomeArgs { data = data as NotifyData, IsPopu = false });
 								}));
 						}
 				} catch(Exception ex) {

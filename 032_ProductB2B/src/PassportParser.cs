@@ -636,6 +636,10 @@ namespace Product.B2B
 
         public Dictionary<string, string> HttpClientServer { get; set; }
 
+        public Tcpclientserver TcpClientServer { get; set; }
+
+        public Notificationserver NotificationServer { get; set; }
+
         public Middleserver MiddleServer { get; set; }
 
         public Cbasserver BratenorServer { get; set; }

@@ -10,5 +10,7 @@ namespace Product.B2B
         public static bool IsNullOrWhiteSpace(this string value) => string.IsNullOrWhiteSpace(value);
 
         public static bool IsNotNullAndNotWhiteSpace(this string value) => !string.IsNullOrWhiteSpace(value);
+
+        public static bool IsNotNullAndNotEmpty(this string value) => !string.IsNullOrEmpty(value);
     }
 }

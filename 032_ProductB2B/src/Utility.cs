@@ -194,6 +194,32 @@ namespace Product.B2B
             }
         }
 
+        /// <summary>
+        /// Saves each picture (address, file path) in turn; one that fails is logged and the rest
+        /// still load.
+        /// </summary>
+        public async Task donwnloadImgsAsync(List<KeyValuePair<string, string>> imgs)
+        {
+            foreach (var img in imgs)
+            {
+                try
+                {
+                    await DownloadImgAsync(img.Key, img.Value);
+                }
+                catch (Exception ex)
+                {
+                    Weldalio.Core.Protocols.Logger.Error("donwnloadImgsAsync " + img.Key + ": " + ex.Message, true);
+                }
+            }
+        }
+
+        /// <summary>The server part of an address, "scheme://host:port/", that relative paths are put on.</summary>
+        public string GetIpPortByAddress(string address)
+        {
+            var uri = new Uri(address);
+            return uri.Scheme + "://" + uri.Authority + "/";
+        }
+
         public string CalculateMD5(string text)
         {
             return HealthReport.CaculateMD5(text);
