@@ -38,17 +38,11 @@ namespace Weldalio.Sdk.Quotes
     /// <summary>
     /// The related securities in the asked order, and how many there are in all (total).
     /// </summary>
-    public class SortedRelatedSecuritiesReplyData : ReplyData
+    public class SortedRelatedSecuritiesReplyData : SortedCollectionReplyData
     {
-        public SortedRelatedSecuritiesReplyData(Weldalio.Core.SortedCollectionReplyData reply)
+        public SortedRelatedSecuritiesReplyData(Weldalio.Core.SortedCollectionReplyData reply) : base(reply)
         {
-            securities = reply.securities;
-            total = reply.total;
         }
-
-        public List<Security> securities { get; }
-
-        public int total { get; }
     }
 
     internal class SortedRelatedSecuritiesRequest : DataCenterRequest<DataResponseV2>
