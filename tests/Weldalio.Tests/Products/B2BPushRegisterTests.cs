@@ -8,6 +8,7 @@ namespace Weldalio.Tests.Products
     /// station type; the guest app code where the passport gives none), and the logout and gateway
     /// states.
     /// </summary>
+    [Collection("SignedInUser")]
     public class B2BPushRegisterTests
     {
         [Fact]
