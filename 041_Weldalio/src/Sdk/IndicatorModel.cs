@@ -28,5 +28,14 @@ namespace Weldalio.Sdk
 
         /// <summary>The script kind: "MyLanguage", "Strategy", "Pattern" or "PineScript" (the indicator manager lists each kind by it).</summary>
         public string Type { get; set; }
+
+        /// <summary>What the indicator is, as its list shows it.</summary>
+        public string Description { get; set; }
+
+        /// <summary>The user may not edit it.</summary>
+        public bool IsReadonly { get; set; }
+
+        /// <summary>The key the charts load it by (for a Pine Script: its prefixed id).</summary>
+        public string IndicatorKey { get; set; }
     }
 }

@@ -293,9 +293,9 @@ namespace Product.Voyager
                 // When neither prefix matches, the whole name is used as the id and no script
                 // object is passed.
                 var result = IndicatorUpdateHelper.UpdateIndicatorList(
-                    id: realId ?? indexName,
-                    indexName: pineScript?.Name,
-                    pineScript: pineScript,
+                    indicatorId: realId ?? indexName,
+                    indicatorName: pineScript?.Name,
+                    script: pineScript,
                     isAdd: true,
                     pageName: pageName);
 
@@ -616,9 +616,9 @@ namespace Product.Voyager
 
         private static bool CopySystemIndicatorToUserDirectory(string packName)
         {
-            string sourceDir = System.IO.Path.Combine(IndicatorFileManager.BaseDir, "modules", "System_Index", packName);
+            string sourceDir = System.IO.Path.Combine(Weldalio.Sdk.IndicatorFileManager.BaseDir, "modules", "System_Index", packName);
             string targetDir = System.IO.Path.Combine(
-                IndicatorFileManager.BaseDir,
+                Weldalio.Sdk.IndicatorFileManager.BaseDir,
                 "users",
                 Helpers.GetCurUserName(),
                 "function",
@@ -630,7 +630,7 @@ namespace Product.Voyager
             {
                 return true;
             }
-            return IndicatorFileManager.Copy(sourceDir, targetDir, false);
+            return Weldalio.DataVisualization.Component.IndicatorFileManager.Copy(sourceDir, targetDir, false);
         }
 
         private static List<IndicatorPackInfo> GetIndicatorManagerCandidates(Weldalio.Core.Security security)
@@ -661,7 +661,7 @@ namespace Product.Voyager
                 candidates.Add(new IndicatorPackInfo(indictorskeys.CandleFutureQZXPack, false, false, false, false, false, false, false, false));
             }
 
-            foreach (var systemIndicator in IndicatorFileManager.GetCustomIndicatorPathFilesListWithSuffix(false, ".py"))
+            foreach (var systemIndicator in Weldalio.Sdk.IndicatorFileManager.GetCustomIndicatorPathFilesListWithSuffix(false, ".py"))
             {
                 // These system packs are left out: one is listed above, one is never offered, and
                 // two depend on the market or the Level-2 flag.
@@ -675,7 +675,7 @@ namespace Product.Voyager
                 candidates.Add(systemIndicator);
             }
 
-            candidates.AddRange(IndicatorFileManager.GetUserCustomIndicatorDicWithSuffix(".py").Values.ToList());
+            candidates.AddRange(Weldalio.Sdk.IndicatorFileManager.GetUserCustomIndicatorDicWithSuffix(".py").Values.ToList());
 
             foreach (var model in IndicatorConfig.GetCustomIndicatorModels())
             {
