@@ -111,5 +111,7 @@ namespace Weldalio.DataVisualization.Interface
         TrendLiveDataPlayback = TrendPlayback,
         // 092's FuncComponentConfigManager names the trade-points component (BTSpoints, which the trade-mark menu item shows) so.
         TradeMark = BTSpoints,
+        // 063's trade price cage menu item names its component so.
+        TradePriceCage = TrendPriceCage,
     }
 }

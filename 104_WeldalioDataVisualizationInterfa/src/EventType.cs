@@ -730,5 +730,9 @@ namespace Weldalio.DataVisualization.Interface
         // as the candle chart group reads them.
         UpdateRightOpt = RightStatusChanged,
         KLinePriceLimtRefresh = PriceLimitsChange,
+        // 063's trade price cage menu item hears the chart's right-button menu and raises its setting change
+        // (PriceCageArgs) under these names.
+        RightButtonMenu = MasterChartMouseRightButtonDown,
+        PriceCageSettingChanged = TrendPriceCage,
     }
 }

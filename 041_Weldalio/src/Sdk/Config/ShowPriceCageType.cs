@@ -17,6 +17,10 @@ namespace Weldalio.Sdk.Config
         /// <summary>
         /// 永远隐藏
         /// </summary>
-        AlwaysHide
+        AlwaysHide,
+        // 063's trade price cage menu item names the modes so (the automatic mode's text is "TradePriceCageAutoHide").
+        AutoHide = Auto,
+        Show = AlwaysShow,
+        Hide = AlwaysHide,
     }
 }
