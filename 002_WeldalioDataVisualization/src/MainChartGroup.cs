@@ -35,6 +35,11 @@ using Weldalio.Common;
 using Newtonsoft.Json.Linq;
 using static Weldalio.DataVisualization.ExpandChartGroup.MainChartGroupModel;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using DrawlineStateManager = Weldalio.DrawLineLib.DrawlineStateManager;
+using Logger = Weldalio.Core.Protocols.Logger;
+using MultiPageSettingInstance = Weldalio.Widgets.MultiPageSettingInstance;
+using CustomPeriodSetCtrol = Weldalio.CompositeControl.CustomPeriodSetCtrol;
 
 namespace Weldalio.DataVisualization
 {
@@ -131,6 +136,16 @@ namespace Weldalio.DataVisualization
             }
         }
         public ChartGroupBusType ChartGroupType { get; set; }
+
+        public MainChartGroup(ViewableModule parent_module)
+            : base(parent_module)
+        {
+        }
+
+        /// <summary>
+        /// The DIY container's link group this page stands in (none outside a DIY container).
+        /// </summary>
+        public string DiyGroup { get; set; }
 
         //顶部X项
         private WeldalioTag CandleTag
@@ -504,7 +519,7 @@ namespace Weldalio.DataVisualization
         private void CustomPeriodWindow_Loaded(object sender, RoutedEventArgs e)
         {
             var window = sender as WeldalioWindow;
-            window.CaptionBar.BorderThickness = Weldalio.Sdk.ThickNessHelper.zero;
+            window.CaptionBar.BorderThickness = ThickNessHelper.zero;
             window.ResizeMode = ResizeMode.NoResize;
             window.SetTitleContent("自定义周期");
             window.MinimizeButton.Visibility = Visibility.Collapsed;
@@ -1984,7 +1999,8 @@ namespace Weldalio.DataVisualization
         #region 右侧联动按钮（收起与展开最右边的阿AIMARK按钮）
         public Label MakeRightCollapsedButton()
         {
-            right_button = WeldalioIcon.MakeBoolStatusLabel("DrawingGroup.RightPanel", "DrawingGroup.LeftPanel", "Brush.C4");
+            right_button = Weldalio.UI.Theme.MakeBoolStatusLabel("DrawingGroup.RightPanel", "DrawingGroup.LeftPanel");
+            ((WeldalioIcon)right_button.Content).IconFillKey = ((WeldalioIcon)right_button.Tag).IconFillKey = "Brush.C4";
             right_button.MouseLeftButtonDown += (sender2, e2) =>
             {
                 if (((right_button.Tag as WeldalioIcon) as FrameworkElement).Name == "RightPanel")
@@ -2114,7 +2130,7 @@ namespace Weldalio.DataVisualization
                                 break;
                             }
                         }
-                        Weldalio.Sdk.Tip.TippBox.Show("Common.TipBox.DayLineAutoDraw", this, PlacementMode.Center, 1);
+                        Weldalio.Sdk.TippBox.Show("Common.TipBox.DayLineAutoDraw", this, PlacementMode.Center, 1);
                         break;
                     case "71":
                     case "HJFX":
@@ -2131,7 +2147,7 @@ namespace Weldalio.DataVisualization
                                 break;
                             }
                         }
-                        Weldalio.Sdk.Tip.TippBox.Show("Common.TipBox.DayLineAutoDraw", this, PlacementMode.Center, 1);
+                        Weldalio.Sdk.TippBox.Show("Common.TipBox.DayLineAutoDraw", this, PlacementMode.Center, 1);
                         break;
 
                     case "311":
@@ -2305,7 +2321,7 @@ namespace Weldalio.DataVisualization
             {
                 return;
             }
-            if (e.IsKeyPack(Key.L, ModifierKeys.Control))
+            if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.L, ModifierKeys.Control))
             {
                 if (!this._isFullScreen)//个股页面的切换按钮事件
                 {
@@ -2318,17 +2334,17 @@ namespace Weldalio.DataVisualization
                     e.Handled = true;
                 }
             }
-            else if (e.IsKeyPackSpecialAlt(Key.F1, ModifierKeys.Alt))
+            else if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPackSpecialAlt(e, Key.F1, ModifierKeys.Alt))
             {
                 SendShortCutToChartGroup(QuamevikShortCutType.KDJ);
                 e.Handled = true;
             }
-            else if (e.IsKeyPackSpecialAlt(Key.F12, ModifierKeys.Control))
+            else if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPackSpecialAlt(e, Key.F12, ModifierKeys.Control))
             {
                 SendShortCutToChartGroup(QuamevikShortCutType.BRAR);
                 e.Handled = true;
             }
-            else if (e.IsKeyPack(Key.OemPlus, ModifierKeys.Control))
+            else if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.OemPlus, ModifierKeys.Control))
             {
                 if (MutilPeriodPage.IsVisible)
                 {
@@ -2340,7 +2356,7 @@ namespace Weldalio.DataVisualization
                 }
                 e.Handled = true;
             }
-            else if (e.IsKeyPack(Key.OemMinus, ModifierKeys.Control))
+            else if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.OemMinus, ModifierKeys.Control))
             {
                 if (MutilPeriodPage.IsVisible)
                 {
@@ -2352,7 +2368,7 @@ namespace Weldalio.DataVisualization
                 }
                 e.Handled = true;
             }
-            else if (e.IsKeyPackSpecialAlt(Key.R, ModifierKeys.Alt))
+            else if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPackSpecialAlt(e, Key.R, ModifierKeys.Alt))
             {
                 if (MutilPeriodPage.IsVisible)
                 {
@@ -2364,7 +2380,7 @@ namespace Weldalio.DataVisualization
                 }
                 e.Handled = true;
             }
-            else if (e.IsKeyPackSpecialAlt(Key.E, ModifierKeys.Alt))
+            else if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPackSpecialAlt(e, Key.E, ModifierKeys.Alt))
             {
                 if (MutilPeriodPage.IsVisible)
                 {
@@ -2410,12 +2426,12 @@ namespace Weldalio.DataVisualization
                     SendShortCutToChartGroup(QuamevikShortCutType.Enter, e);
                 }
             }
-            else if (e.IsKeyPackSpecialAlt(Key.Q, ModifierKeys.Control) || e.IsKeyPackSpecialAlt(Key.B, ModifierKeys.Control))
+            else if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPackSpecialAlt(e, Key.Q, ModifierKeys.Control) || Weldalio.Sdk.KeyEventArgsExtension.IsKeyPackSpecialAlt(e, Key.B, ModifierKeys.Control))
             {
                 SendShortCutToChartGroup(QuamevikShortCutType.BSJ, e);
                 e.Handled = true;
             }
-            else if (e.IsKeyPackSpecialAlt(Key.Space, ModifierKeys.Alt))
+            else if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPackSpecialAlt(e, Key.Space, ModifierKeys.Alt))
             {
                 if (_candleChartGroup?.IsVisible == true)
                 {

@@ -112,6 +112,9 @@ namespace Weldalio.CompositeControl
         /// show_period keeps only periods still in periods, so a deleted period also drops out of
         /// the shown list.
         /// </summary>
+        /// <summary>Raised after the periods are saved (002's main chart page then rebuilds its period tabs).</summary>
+        public event System.Action RefreshPeriodPanel;
+
         public void Save()
         {
 
@@ -138,6 +141,7 @@ namespace Weldalio.CompositeControl
                 periodsString += string.Format("{0}|{1},", item.Id(), item.name);
             }
             personal_center.instance.SetValue("periods/show_period", periodsString, true);
+            RefreshPeriodPanel?.Invoke();
         }
         #endregion
     }

@@ -30,13 +30,27 @@ namespace Weldalio.CompositeControl
 
         public List<Period> CurrentPeriod => left.CurrentPeriod;
 
+        /// <summary>The list of the user's custom periods (002's main chart page hears its changes).</summary>
+        public CustomPeriodLeftModule leftModule => left;
+
+        /// <summary>The dialog's tip (002's main chart page gives one): when set, the add button's line shows in it too.</summary>
+        public MildTip MildTip { get; set; }
+
         public CustomPeriodSetCtrol()
         {
             foreach (var unit in Units)
                 unit_box.Items.Add(unit.name);
             unit_box.SelectedIndex = 0;
             var add = new Button() { Content = "添加", Width = 62, Height = 24, Margin = new Thickness(0, 12, 0, 0), HorizontalAlignment = HorizontalAlignment.Left };
-            add.Click += (sender, e) => tip.Text = AddPeriod(count_box.Text, unit_box.SelectedIndex);
+            add.Click += (sender, e) =>
+            {
+                tip.Text = AddPeriod(count_box.Text, unit_box.SelectedIndex);
+                if (MildTip != null && tip.Text.Length > 0)
+                {
+                    MildTip.Text = tip.Text;
+                    MildTip.OpenTip();
+                }
+            };
             tip.SetForegroundKey(BrushKeys.C2);
 
             var row = new StackPanel() { Orientation = Orientation.Horizontal };

@@ -330,6 +330,15 @@ namespace Weldalio.DataModel.Business
         }
 
         /// <summary>
+        /// A market that has no F10 profile (002's main chart page hides its F10 tab): the foreign-exchange
+        /// markets, which quote no company.
+        /// </summary>
+        public static bool IsUnSupportF10(this Market market)
+        {
+            return market.IsOneOfForeign();
+        }
+
+        /// <summary>
         /// 判断市场是否为债券市场
         /// </summary>
         public static bool IsOneofBonds(this Market market)

@@ -19,7 +19,7 @@ namespace Weldalio.DataVisualization.Interface
 
         DateTime time { get; set; }
 
-        Grid ParentGrid { get; }
+        Grid ParentGrid { get; set; }
 
         string IndicatorGroupName { get; set; }
 

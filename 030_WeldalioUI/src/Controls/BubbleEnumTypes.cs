@@ -76,6 +76,11 @@ namespace Weldalio.UI.Controls
         Manual = OnClickCloseBtn,
 
         /// <summary>
+        /// 用户操作关闭气泡 (002's main chart page's tip): 同 OnClickCloseBtn
+        /// </summary>
+        UserAction = OnClickCloseBtn,
+
+        /// <summary>
         /// 一直打开气泡
         /// </summary>
         KeepOpen = 0x10,

@@ -27,6 +27,11 @@ namespace Weldalio.Sdk
         /// </summary>
         public static bool IsLumiEnabledAtStartup() => enabledAtStartup.Value;
 
+        /// <summary>
+        /// Whether the machine can run Lumi (002's main chart page shows its side-panel fold buttons then).
+        /// </summary>
+        public static bool IsSupported => IsLumiSupportedForCurrentMachine();
+
         private static readonly Lazy<bool> enabledAtStartup = new Lazy<bool>(() =>
             IsLumiSupportedForCurrentMachine() && Environment.GetCommandLineArgs().Contains("--lumi-primary"));
     }

@@ -10,5 +10,9 @@ namespace Weldalio.Sdk
         Right,
         BottomHeader,
         Bottom,
+        // 002's main chart page tells its page to fold or unfold a side panel under these names.
+        LeftPanel = Left,
+        RightPanel = Right,
+        BottomPanel = Bottom,
     }
 }

@@ -45,5 +45,11 @@ namespace Weldalio.Sdk.FuturePro
         SwitchSubKIndicator,
         Overlap,
         ShowMeasureWarn,
+        // 002's main chart page's futures keys (a period to the left or right, the year candles, the
+        // intraday-spread period); next free.
+        Left,
+        Right,
+        AltYear,
+        TransformToISPeriod,
     }
 }
