@@ -390,13 +390,13 @@ namespace Weldalio.CompositeControl
 
             var viewModel = new MouseHoverTooTipViewModel();
             viewModel.FuncName = func.Name;
-            viewModel.FuncDisplayName = func.func_define;
-            viewModel.ShortBrief = func.short_define;
+            viewModel.FuncDisplayName = func.FuncDefine;
+            viewModel.ShortBrief = func.ShortDefine;
 
             //在参数上，最好显示参数的说明
             if (showParamDefine)
             {
-                viewModel.Instruction = func.param_desp;
+                viewModel.Instruction = func.ParamDesp;
                 viewModel.IsParam = true;
             }
             else
@@ -653,13 +653,13 @@ namespace Weldalio.CompositeControl
         {
             try
             {
-                var funcList = await IndicatorFileManager.GetSystemFunInfoListAsync();
+                var funcList = await Task.Run(() => IndicatorFileManager.GetSystemFunInfoList());
 
                 foreach (var f in funcList)
                 {
                     if (!string.IsNullOrEmpty(f.Name))
                     {
-                        var completion = new MyCompletionData(f.Name, 0, f.Category, f.short_define, f.bracket_function)
+                        var completion = new MyCompletionData(f.Name, 0, f.Category, f.ShortDefine, f.IsBracketFunction)
                         {
                             Description = IndicatorFileManager.GetComposedFullDesp(f)
                         };

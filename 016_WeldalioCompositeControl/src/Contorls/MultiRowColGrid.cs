@@ -2,6 +2,7 @@ using Flight.Base;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;
+using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Jalsavan.Sdk;
@@ -155,7 +156,7 @@ public class MultiRowColGrid : Grid, IHotKeyboardGlobal, IDisposable
         {
             // The icon and the full-screen target follow the hover cell only when the panel
             // reports a good security. Otherwise _fullScreenControl keeps its earlier value.
-            if (control is ISecuritySettable security&&security.security.IsGood())
+            if (control is ISecuritySettable security&&security.Security.IsGood())
             {
                 _iconFullScreen.Visibility = Visibility.Visible;
                 _fullScreenControl = control;

@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Jalsavan.Sdk;
 using Weldalio.Core.Extension;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
@@ -18,7 +19,7 @@ namespace Weldalio.Widgets.WeldalioTable
         /// </summary>
         public void UpdateSecurityOrder(Security targetSecurity, Security beforeThisSecurity)
         {
-            SelfStock.MoveSecuritiesBefore(beforeThisSecurity, new Security[] { targetSecurity });
+            AppService.GetService<ISelfStockFun>().MoveSecuritiesBefore(beforeThisSecurity, new Security[] { targetSecurity });
         }
     }
 }
