@@ -156,7 +156,7 @@ public class MultiRowColGrid : Grid, IHotKeyboardGlobal, IDisposable
         {
             // The icon and the full-screen target follow the hover cell only when the panel
             // reports a good security. Otherwise _fullScreenControl keeps its earlier value.
-            if (control is ISecuritySettable security&&security.Security.IsGood())
+            if (control is ISecuritySettable security&&Security.IsGood(security.Security))
             {
                 _iconFullScreen.Visibility = Visibility.Visible;
                 _fullScreenControl = control;
@@ -482,7 +482,7 @@ public class MultiRowColGrid : Grid, IHotKeyboardGlobal, IDisposable
                 {
                     if (splitterObject is Style style)
                     {
-                        WeldalioGridSplitter splitter = new WeldalioGridSplitter()
+                        GridSplitter splitter = new GridSplitter()
                         {
                             HorizontalAlignment = HorizontalAlignment.Stretch,
                             VerticalAlignment = VerticalAlignment.Bottom,
@@ -520,7 +520,7 @@ public class MultiRowColGrid : Grid, IHotKeyboardGlobal, IDisposable
                 {
                     if (splitterObject is Style style)
                     {
-                        WeldalioGridSplitter splitter = new WeldalioGridSplitter()
+                        GridSplitter splitter = new GridSplitter()
                         {
                             HorizontalAlignment = HorizontalAlignment.Right,
                             VerticalAlignment = VerticalAlignment.Stretch,

@@ -89,7 +89,7 @@ namespace Weldalio.CompositeControl.FloatSetting
             ChartConfigManager.ExecuteEvent(ChartConfigEunm.CrossFloatFontColor);
         }
 
-        private void SilderSetting_OpacityChangedEvent(ChartConfig.ChartControl.ColorAndSlider arg1, double opacity)
+        private void SilderSetting_OpacityChangedEvent(Weldalio.CompositeControl.ChartConfig.ChartControl.ColorAndSlider arg1, double opacity)
         {
             ChartConfigManager.ChartShowConfig.CrossFloat.FloatOpacoty = opacity;
             ChartConfigManager.ExecuteEvent(ChartConfigEunm.CrossFloatOpacity);
