@@ -1,3 +1,5 @@
+using System.Windows;
+
 namespace Weldalio.UI.Controls
 {
     /// <summary>
@@ -5,6 +7,18 @@ namespace Weldalio.UI.Controls
     /// </summary>
     public class WeldalioTextButton : WeldalioCustomButton
     {
+        /// <summary>
+        /// Whether the button's template shows its split part (108's grid header filter view sets it
+        /// false on its Reset/OK/Cancel buttons); kept for the template to bind.
+        /// </summary>
+        public static readonly DependencyProperty ShowSplitProperty = DependencyProperty.Register("ShowSplit", typeof(bool), typeof(WeldalioTextButton), new PropertyMetadata(true));
+
+        public bool ShowSplit
+        {
+            get => (bool)GetValue(ShowSplitProperty);
+            set => SetValue(ShowSplitProperty, value);
+        }
+
         public WeldalioTextButton()
         {
             this.StyleKey = "Weldalio.TextButtonStyle";

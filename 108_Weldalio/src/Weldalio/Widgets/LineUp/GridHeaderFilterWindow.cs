@@ -35,7 +35,7 @@ namespace Weldalio.Widgets.LineUp
             {
                 Width = 248,
                 Height = 115,
-                DataContext = manager.GetFilterWndData()
+                DataContext = manager.GetFilterWndData().FilterCollection
             };
             var border = new Border();
             border.SetBackgroundKey(BrushKeys.Blue4);
