@@ -55,5 +55,7 @@ namespace Weldalio.Core
       Int = Integer,
       /// <summary>108's new header tags' name for a defined text field (协议控制; the older header gives it String): the text type.</summary>
       Define = String,
+      /// <summary>108's status-board loader's type for its board fields: a number shown in base 10, the floating type.</summary>
+      Radix10 = Floating,
   }
 }

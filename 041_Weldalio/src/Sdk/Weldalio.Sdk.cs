@@ -718,6 +718,8 @@ namespace Weldalio.Sdk.ModuleModel
 		// 108's futures bid/ask board (Ruling 3, as 079's board colours the same columns): its prices against the
 		// previous close, its field names in the header colour, its counts in the main text colour, its differences by sign.
 		F4 = Default,
+		// 108's status-board loader: a field known to neither of its lists gets the generic (通用) colour.
+		Generic = plain,
 		F2 = Header,
 		F3 = C1,
 		F7 = CompareBaseValue,

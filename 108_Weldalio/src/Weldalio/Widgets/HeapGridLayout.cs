@@ -12,6 +12,8 @@ using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Util;
 using Weldalio.Widgets.NewFieldGrid;
 using BoxPanelShowViewBase = Weldalio.Widgets.NewFieldGrid.BoxPanelShowViewBase;
+using UserStatus = Weldalio.Widgets.NewFieldGrid.UserStatus;
+using NotifyType = Weldalio.Sdk.NotifyType;
 
 namespace Weldalio.Widgets
 {
@@ -90,7 +92,7 @@ namespace Weldalio.Widgets
             }
             // The global layout gets no suffix. Other layouts show the expanded marker only for
             // Open.
-            string endName = _key == ConfigPageKeys.Global ? "" : ((status == UserStatus.Open) ? "（展开）" : "（收起）");
+            string endName = _key == QuotationLayoutKeys.@global ? "" : ((status == UserStatus.Open) ? "（展开）" : "（收起）");
             var head = (moduleBlock.dock_header.Children[0] as Label)?.Content.ToString();
             head = head.Split(new string[] { "（" }, StringSplitOptions.None).FirstOrDefault();
 
@@ -276,7 +278,7 @@ namespace Weldalio.Widgets
         public void UnSaveCancle()
         {
             var configContent = (configwindow.Content as KeyDataSettings);
-            var CheckPanels = configContent.find_logic_children<NewFieldGrid.CheckBoxPanel>();
+            var CheckPanels = Helpers.find_logic_children<NewFieldGrid.CheckBoxPanel>(configContent);
             // Prompts only when the settings view or one of its check panels reports a change.
             // Otherwise the window closes at once.
             if (configContent.ischanged || CheckPanels.Where(it => it.ischanged).Count() > 0)
@@ -303,7 +305,7 @@ namespace Weldalio.Widgets
         public void SaveCancle()
         {
             var configContent = (configwindow.Content as KeyDataSettings);
-            var CheckPanels = configContent.find_logic_children<NewFieldGrid.CheckBoxPanel>();
+            var CheckPanels = Helpers.find_logic_children<NewFieldGrid.CheckBoxPanel>(configContent);
             var _newFieldGrid = CheckPanels.FirstOrDefault(it => it.HasChecked);
             configContent.SaveFieldConfig();
             var fileds = _newFieldGrid.GetActualFields();

@@ -23,8 +23,6 @@ namespace Weldalio.Widgets
     /// </summary>
     internal delegate void BoadTypeChangedHandler(head_scheme_selected_change_EventArgs args);
 
-    public delegate void OnCheckChanged(int id);
-
 
     public enum BlockStockBarItemType
     {

@@ -7,6 +7,9 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.Cache;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
+using Weldalio.DataModel.Business;
+using Weldalio.Core.Extension;
+using Weldalio.Table;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -248,43 +251,43 @@ namespace Weldalio.Widgets.NewFieldGrid
         {
             if (market.IsBad) return -1;
 
-            if (market == Weldalio.Core.Markets.ShanghaiIndex
-                || market == Weldalio.Core.Markets.ShenzhenIndex
-                || market == Weldalio.Core.Markets.UZZI)
+            if (market == Markets.ShanghaiIndex
+                || market == Markets.ShenzhenIndex
+                || market == Markets.UZZI)
             {
                 return 1;   // A 股 指数
             }
-            else if (market.IsOneOf(Weldalio.Core.Markets.UsaNyse,
-                                    Weldalio.Core.Markets.UsaAmes,
-                                    Weldalio.Core.Markets.UsaNasdaqQ,
-                                    Weldalio.Core.Markets.UsaNasdaqS))
+            else if (market.IsOneOf(Markets.UsaNyse,
+                                    Markets.UsaAmes,
+                                    Markets.UsaNasdaqQ,
+                                    Markets.UsaNasdaqS))
             {
                 return 2;   // 美股
             }
-            else if (market == Weldalio.Core.Markets.JalsavanIndex || market == Weldalio.Core.Markets.JalsavanTreeIndustry)
+            else if (market == Markets.JalsavanIndex || market == Markets.JalsavanTreeIndustry)
             {
                 return 3;   // 自编指数以及行业指数 包括 两市细分
             }
             else if (market.IsOneOf(
-                Weldalio.Core.Markets.HongkongStock,
-                Weldalio.Core.Markets.HongkongStockG,
-                Weldalio.Core.Markets.HongkongFund,
-                Weldalio.Core.Markets.HongkongB,
-                Weldalio.Core.Markets.HongkongD,
-                Weldalio.Core.Markets.HongkongW,
-                Weldalio.Core.Markets.USKM,
-                Weldalio.Core.Markets.USKG,
-                Weldalio.Core.Markets.UZKM,
-                Weldalio.Core.Markets.USKT,
-                Weldalio.Core.Markets.UZKT))
+                Markets.HongkongStock,
+                Markets.HongkongStockG,
+                Markets.HongkongFund,
+                Markets.HongkongB,
+                Markets.HongkongD,
+                Markets.HongkongW,
+                Markets.USKM,
+                Markets.USKG,
+                Markets.UZKM,
+                Markets.USKT,
+                Markets.UZKT))
             {
                 return 4;   // 港股、科创板、创业板
             }
-            else if (market.IsOneOf(Weldalio.Core.Markets.HongkongIndex, Weldalio.Core.Markets.USKI, Weldalio.Core.Markets.UZKI))
+            else if (market.IsOneOf(Markets.HongkongIndex, Markets.USKI, Markets.UZKI))
             {
                 return 5;   // 港股指数、科创板指数、创业板指数
             }
-            else if (market == Weldalio.Core.Markets.UsaIndex)
+            else if (market == Markets.UsaIndex)
             {
                 return 6;   // 美股指数
             }
@@ -292,23 +295,23 @@ namespace Weldalio.Widgets.NewFieldGrid
             {
                 return 7;   // 国内期货
             }
-            else if (market == Weldalio.Core.Markets.ShenzhenFund
-                || market == Weldalio.Core.Markets.ShanghaiFund)
+            else if (market == Markets.ShenzhenFund
+                || market == Markets.ShanghaiFund)
             {
                 return 8;   // 沪深基金
             }
-            else if (market == Weldalio.Core.Markets.BasicForeignExchange || market == Weldalio.Core.Markets.ReverseForeignExchange
-                     || market == Weldalio.Core.Markets.CrossForeignExchange)
+            else if (market == Markets.BasicForeignExchange || market == Markets.ReverseForeignExchange
+                     || market == Markets.CrossForeignExchange)
             {
                 return 9;   // 外汇
             }
-            else if(market == Weldalio.Core.Markets.PreciousMetal)
+            else if(market == Markets.PreciousMetal)
             {
                 // Precious metals share group 9 with foreign exchange.
                 return 9;
             }
-            else if (market == Weldalio.Core.Markets.ForeignFutures
-                || market == Weldalio.Core.Markets.SpecialFutures)
+            else if (market == Markets.ForeignFutures
+                || market == Markets.SpecialFutures)
             {
                 return 10;  // 外期 / 特殊期货
             }
@@ -480,4 +483,10 @@ namespace Weldalio.Widgets.NewFieldGrid
         }
     }
 
+}
+
+namespace Weldalio.Widgets
+{
+    // Moved from SecurityHead.cs (out), the heap grid's check event.
+    public delegate void OnCheckChanged(int id);
 }

@@ -209,7 +209,7 @@ namespace Weldalio.Widgets.NewFieldGrid
                 // An id that does not parse stays 0, and that field gets id 0.
                 int.TryParse(node.Attributes["id"].Value, out id);
                 var def = new MD.RelatedQuotationDefinition(name, id, color, format, 0);
-                var field = new QuoteField((uint)id, name, FieldDataType.Radix10, decimal.One);
+                var field = new QuoteField((uint)id, name, FieldDataType.Radix10);
                 mustAddFieldDefinitions[field] = def;
             }
         }
@@ -247,7 +247,7 @@ namespace Weldalio.Widgets.NewFieldGrid
                 var format = (MD.FieldValueFormat)Enum.Parse(typeof(MD.FieldValueFormat), node.Attributes["format"].Value);
                 int.TryParse(node.Attributes["id"].Value, out id);
                 var def = new MD.RelatedQuotationDefinition(name, id, color, format, 0);
-                var field = new QuoteField((uint)id, name, FieldDataType.Radix10, decimal.One);
+                var field = new QuoteField((uint)id, name, FieldDataType.Radix10);
                 _UserConfigFieldDefinitions[field] = def;
             }
         }
@@ -263,11 +263,11 @@ namespace Weldalio.Widgets.NewFieldGrid
                 var format = (MD.FieldValueFormat)Enum.Parse(typeof(MD.FieldValueFormat), node.Attributes["format"].Value);
                 int.TryParse(node.Attributes["id"].Value, out id);
                 var def = new MD.RelatedQuotationDefinition(name, id, color, format, 0);
-                var field = new QuoteField((uint)id, name, FieldDataType.Radix10, decimal.One);
+                var field = new QuoteField((uint)id, name, FieldDataType.Radix10);
                 // A field is kept when the user holds a Level2 passport, the Level2 audit switch
                 // is off, or the id is not in the unsupported list; otherwise it is dropped from
                 // both the list and the map.
-                if (AuthTokenExtension.IsLevel2(CurrentToken.AuthPassport) ||
+                if (AuthTokenExtension.IsLevel2(NewProtocol.CurrentToken.AuthPassport) ||
                     !OperationSwitches.Instance.IsOpen(Weldalio.Sdk.Operations.Defines.OperationDefines.Level2Audit, false) ||
                     !list_head_scheme_manager.UnSurportIds.Contains((uint)id))
                 {
@@ -442,7 +442,7 @@ namespace Weldalio.Widgets.NewFieldGrid
             List<Field> fields = new List<Field>();
             foreach (var v in list)
             {
-                fields.Add(new QuoteField((uint)v.id, v.name, FieldDataType.Radix10, decimal.One));
+                fields.Add(new QuoteField((uint)v.id, v.name, FieldDataType.Radix10));
             }
             return fields;
         }

@@ -6,6 +6,9 @@ namespace Weldalio.Widgets.NewFieldGrid
     public enum UserStatus
     {
         Open,
-        Shrink
+        Shrink,
+        // The status-board file's names: "0" is up (open), any other value down (shrunk).
+        Up = Open,
+        Down = Shrink,
     }
 }
