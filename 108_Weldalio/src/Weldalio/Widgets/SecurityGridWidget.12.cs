@@ -40,7 +40,7 @@ namespace Weldalio.Widgets
 			}
 			set
 			{
-				_securities = value;
+				_securities = FilterByLineUpHeader(value);
 
 				// Only a visible grid restarts its data. Stopping the cache and the push jobs
 				// first keeps replies for the old list from landing on the new one.

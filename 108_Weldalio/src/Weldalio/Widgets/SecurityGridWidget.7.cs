@@ -389,11 +389,11 @@ namespace Weldalio.Widgets
 
         protected DataGridColumnHeader add_header(Field field, ColumnAlignment alignment)
         {
-            DataGridColumnHeader column_header = new DataGridColumnHeader()
-            {
-                Tag = field,
-                Cursor = Cursors.Hand
-            };
+            DataGridColumnHeader column_header = LineUpHeaderManager?.CreateCustomGridHeader(field, alignment) ?? new DataGridColumnHeader();
+            column_header.Tag = field;
+            column_header.Cursor = Cursors.Hand;
+            // A LineUp header sorts through its own click (HeaderManager), once.
+            if (!(column_header is LineUp.CustomGridHeader))
             column_header.Click += new RoutedEventHandler(delegate (object sender, RoutedEventArgs args)
             {
                 var header = sender as DataGridColumnHeader;

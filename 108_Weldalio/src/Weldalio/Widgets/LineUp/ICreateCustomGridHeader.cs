@@ -1,9 +1,15 @@
+using System.Windows.Controls.Primitives;
+using Weldalio.Core;
+using Weldalio.Table.BaseModel;
+
 namespace Weldalio.Widgets.LineUp
 {
     /// <summary>
-    /// Marks the maker of the grid's custom column headers (HeaderManager); no caller reads a member.
+    /// The maker of the grid's custom column headers (HeaderManager); the securities grid asks it for a
+    /// column's header.
     /// </summary>
     public interface ICreateCustomGridHeader
     {
+        DataGridColumnHeader CreateCustomGridHeader(Field field, ColumnAlignment columnAlignment);
     }
 }
