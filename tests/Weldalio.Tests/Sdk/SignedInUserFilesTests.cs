@@ -135,5 +135,31 @@ namespace Weldalio.Tests.Sdk
             Assert.Equal("CTRL + Q", saved.BaseSet.BossKeyConfig.BossKeyValue);
             Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", account, "ChartConfig", "ChartConfig.json")));
         }
+
+        // The manager loads the signed-in user's file when it is first touched: not before the
+        // test has signed in (a method of its own, compiled when it is called).
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static Weldalio.Sdk.Managers.SelfStockRecommendMng Recommendations() =>
+            Weldalio.Sdk.Managers.SelfStockRecommendMng.Instance;
+
+        [Fact]
+        public void TheRecommendedStocksAreTheLatestDaysPicksOfTheUsersFile()
+        {
+            var account = SignIn();
+            var dir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", account, "favorite_info");
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "recommend.xml"),
+                "<weldalio IsOpen=\"true\" Mode=\"4\">" +
+                "<Recommend time=\"20240102\"><SelfStock Code=\"USZA000001\" tags=\"银行\"/></Recommend>" +
+                "<Recommend time=\"20240103\"><SelfStock Code=\"USHA600000\" tags=\"银行,低估值\"/></Recommend>" +
+                "</weldalio>");
+
+            var recommend = Recommendations();
+
+            Assert.Equal(new[] { Weldalio.Core.Security.FromString("USHA600000") }, recommend.GetSecurities());
+            Assert.Equal(2, recommend.GetAllSecurities().Count);
+            Assert.Equal("银行， 低估值", recommend.GetReason(Weldalio.Core.Security.FromString("USHA600000")));
+            Assert.Equal("", recommend.GetReason(Weldalio.Core.Security.FromString("USZA000001")));
+        }
     }
 }

@@ -209,6 +209,7 @@ namespace Weldalio.Sdk.ModuleModel
         {
             Product = product;
             Jalsavan.Sdk.AppService.RegisterService(new Weldalio.Core.BratenorService());
+            new Weldalio.Sdk.Custom.Personal.PersonalNotification();
             Weldalio.Core.DataCenter.Current.LoginSuccessed += StartSignedInServicesOnce;
             application.Run(product.CreateMainWindow());
         }
