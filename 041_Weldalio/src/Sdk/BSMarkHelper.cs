@@ -79,7 +79,7 @@ namespace Weldalio.Sdk
 					string symbol = item["contract"].ToString();
 					// marketCode and code are reused across items and overwritten by each lookup.
 					// Contracts that can't be resolved are skipped.
-					if (!QuerySupport.GetJALSAVANMarketCode(new Code_F(symbol), ref marketCode, ref code))
+					if (!QuerySupport.GetJALSAVANMarketCode(new Code_F(symbol), out marketCode, out code))
 					{
 						continue;
 					}
@@ -272,7 +272,7 @@ namespace Weldalio.Sdk
 			try
 			{
 				string dataStr = "{\"code\":0,\"msg\":\"success\",\"data\":[{\"id\":\"0000000608040428\",\"date\":\"2023-03-20\",\"marketCode\":\"65\",\"marketName\":\"上期所\",\"contractCode\":\"hc2305\",\"contractName\":\"热卷2301\",\"busName\":\"买\",\"price\":\"3611.0000\",\"number\":\"1\",\"establishOrClose\":\"开\",\"profit\":\"0.0000\",\"optionProfit\":\"0.000\"},{\"id\":\"0000000617569090\",\"date\":\"2022-11-15\",\"marketCode\":\"66\",\"marketName\":\"大商所\",\"contractCode\":\"lh2301\",\"contractName\":\"生猪2301\",\"busName\":\"买\",\"price\":\"21645.0000\",\"number\":\"1\",\"establishOrClose\":\"开\",\"profit\":\"0.0000\",\"optionProfit\":\"0.000\"},{\"id\":\"0000000626712636\",\"date\":\"2022-11-22\",\"marketCode\":\"65\",\"marketName\":\"上期所\",\"contractCode\":\"ag2212\",\"contractName\":\"沪银2212\",\"busName\":\"卖\",\"price\":\"4843.0000\",\"number\":\"1\",\"establishOrClose\":\"平\",\"profit\":\"3045.0000\",\"optionProfit\":\"0.000\"},{\"id\":\"0000000634854235\",\"date\":\"2022-11-29\",\"marketCode\":\"65\",\"marketName\":\"上期所\",\"contractCode\":\"rb2301\",\"contractName\":\"螺纹2301\",\"busName\":\"买\",\"price\":\"3792.0000\",\"number\":\"1\",\"establishOrClose\":\"开\",\"profit\":\"0.0000\",\"optionProfit\":\"0.000\"},{\"id\":\"0000000636028507\",\"date\":\"2022-11-30\",\"marketCode\":\"65\",\"marketName\":\"上期所\",\"contractCode\":\"rb2301\",\"contractName\":\"螺纹2301\",\"busName\":\"买\",\"price\":\"3747.0000\",\"number\":\"1\",\"establishOrClose\":\"开\",\"profit\":\"0.0000\",\"optionProfit\":\"0.000\"},{\"id\":\"0000000642497429\",\"date\":\"2022-12-06\",\"marketCode\":\"65\",\"marketName\":\"上期所\",\"contractCode\":\"hc2301\",\"contractName\":\"热卷2301\",\"busName\":\"卖\",\"price\":\"3916.0000\",\"number\":\"1\",\"establishOrClose\":\"平\",\"profit\":\"3050.0000\",\"optionProfit\":\"0.000\"},{\"id\":\"0000000642651422\",\"date\":\"2022-12-06\",\"marketCode\":\"67\",\"marketName\":\"郑商所\",\"contractCode\":\"OI2301\",\"contractName\":\"菜油2301\",\"busName\":\"买\",\"price\":\"11016.0000\",\"number\":\"1\",\"establishOrClose\":\"开\",\"profit\":\"0.0000\",\"optionProfit\":\"0.000\"},{\"id\":\"0000000644109278\",\"date\":\"2022-12-07\",\"marketCode\":\"67\",\"marketName\":\"郑商所\",\"contractCode\":\"OI2301\",\"contractName\":\"菜油2301\",\"busName\":\"买\",\"price\":\"11028.0000\",\"number\":\"1\",\"establishOrClose\":\"开\",\"profit\":\"0.0000\",\"optionProfit\":\"0.000\"},{\"id\":\"0000000644179282\",\"date\":\"2022-12-07\",\"marketCode\":\"67\",\"marketName\":\"郑商所\",\"contractCode\":\"OI2301\",\"contractName\":\"菜油2301\",\"busName\":\"卖\",\"price\":\"11079.0000\",\"number\":\"1\",\"establishOrClose\":\"平\",\"profit\":\"630.0000\",\"optionProfit\":\"0.000\"},{\"id\":\"0000000644520996\",\"date\":\"2022-12-07\",\"marketCode\":\"67\",\"marketName\":\"郑商所\",\"contractCode\":\"OI2301\",\"contractName\":\"菜油2301\",\"busName\":\"卖\",\"price\":\"10979.0000\",\"number\":\"1\",\"establishOrClose\":\"平\",\"profit\":\"-490.0000\",\"optionProfit\":\"0.000\"}]}";
-				dataStr = await HttpHelper.GetStringAsync(
+				dataStr = await HttpHelper.HttpGetStringAsync(
 					"https://ftapi.example/futgwapi/api/simulation/v1/accountAnalysis/tradeInfo?account=" + account + "&startDate=" + startDate.ToString("yyyy-MM-dd") + "&endDate=" + endDate.ToString("yyyy-MM-dd"), "application/x-www-form-urlencoded");
 				if (!string.IsNullOrEmpty(dataStr))
 				{
@@ -352,7 +352,7 @@ namespace Weldalio.Sdk
 			{
 				if (trade != null)
 				{
-					if (QuerySupport.GetJALSAVANMarketCode(new Code_F(trade.Symbol), ref marketCode, ref code))
+					if (QuerySupport.GetJALSAVANMarketCode(new Code_F(trade.Symbol), out marketCode, out code))
 					{
 						var security = new Security(marketCode, code);
 						// Candle marks group trades only when both the exact execution time and
@@ -418,7 +418,7 @@ namespace Weldalio.Sdk
 					};
 					var codeF = new Code_F(trade.Symbol);
 					bsmark.BSMarkType = GetBSMarkType(trade.OrderSide, trade.Offset);
-					if (QuerySupport.GetJALSAVANMarketCode(codeF, ref marketCode, ref code))
+					if (QuerySupport.GetJALSAVANMarketCode(codeF, out marketCode, out code))
 					{
 						var security = new Security(marketCode, code);
 						bsmark.Security = security;

@@ -1,3 +1,5 @@
+using System;
+
 namespace Jalsavan.Sdk
 {
     /// <summary>
@@ -10,11 +12,18 @@ namespace Jalsavan.Sdk
         {
             symbol = symbol?.Trim() ?? string.Empty;
             int dot = symbol.IndexOf('.');
-            Exchange = dot < 0 ? string.Empty : symbol.Substring(0, dot);
+            _exchangeText = dot < 0 ? string.Empty : symbol.Substring(0, dot);
+            Exchange = Enum.TryParse(_exchangeText, true, out Flight.Base.Exchange_F exchange) ? exchange : Flight.Base.Exchange_F.None;
             InstrumentId = dot < 0 ? symbol : symbol.Substring(dot + 1);
         }
 
-        public string Exchange { get; }
+        private readonly string _exchangeText;
+
+        /// <summary>
+        /// The exchange the symbol names before its dot (the member of that name, as the trade
+        /// records take it); None when it names none or an unknown one.
+        /// </summary>
+        public Flight.Base.Exchange_F Exchange { get; }
 
         public string InstrumentId { get; }
 
@@ -54,7 +63,7 @@ namespace Jalsavan.Sdk
         /// <summary>The symbol: "EXCHANGE.instrument", or the instrument alone when no exchange is given.</summary>
         public override string ToString()
         {
-            return Exchange.Length == 0 ? InstrumentId : Exchange + "." + InstrumentId;
+            return _exchangeText.Length == 0 ? InstrumentId : _exchangeText + "." + InstrumentId;
         }
 
         /// <summary>The variety of the contract: the letters its instrument id begins with ("au" for au1910).</summary>

@@ -204,7 +204,7 @@ namespace Jalsavan.Sdk
 
             foreach (var pair in MarketExchanges)
             {
-                if (codeF.Exchange.Length > 0 && pair.Value.ToString() != codeF.Exchange.ToUpperInvariant())
+                if (codeF.ToString() != codeF.InstrumentId && pair.Value != codeF.Exchange)
                 {
                     continue;
                 }
