@@ -10,6 +10,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using Weldalio.Plugins.Controls;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Plugins
 {
@@ -87,7 +89,7 @@ namespace Weldalio.Plugins
         /// On a single click, the stock held in the node's "Extension" string is shared with the
         /// other panels. Nodes without one, or with a string that does not parse, are ignored.
         /// </summary>
-        void ClickEventHandle(object sender, MarketCloudMap.ClickEvent e)
+        void ClickEventHandle(object sender, ClickEvent e)
         {
             var nodeModel = e.NodeData.Value.NodeModel;
             if (nodeModel != null && nodeModel.NodeDataDirectory.TryGetValue("Extension", out object extension))
@@ -114,7 +116,7 @@ namespace Weldalio.Plugins
         /// On a double click, the quote page opens and then switches to the stock through the
         /// keyboard-elf command.
         /// </summary>
-        void DoubleClickEventHandle(object sender, MarketCloudMap.DoubleClickEvent e)
+        void DoubleClickEventHandle(object sender, DoubleClickEvent e)
         {
             var nodeModel = e.NodeData.Value.NodeModel;
             if (nodeModel != null && nodeModel.NodeDataDirectory.TryGetValue("Extension", out object extension))
