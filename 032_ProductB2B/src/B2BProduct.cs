@@ -178,12 +178,27 @@ namespace Product.B2B
         }
 
         /// <summary>
-        /// The order client's messages to the main window: its sign-in report goes to the B2B session.
+        /// The order client's messages to the main window: its sign-in report goes to the B2B session, and its
+        /// window becomes its account's in the in-quote trading (whose pages are told the account); its replies
+        /// and pushes go to the in-quote trading's request centre.
         /// </summary>
         private static void ReceiveCopyData(int hWnd, int type, CopyData.COPYDATASTRUCT_C_SHARP_EX data)
         {
-            if ((type & IntradeConst.CPYDATA_TYPE_MASK) == IntradeConst.CPYDATA_LOGIN_PASS)
-                (trader_instance.instance as TradeInstanceB2B)?.ReceiveLoginReport(hWnd, data.lpData);
+            int kind = type & IntradeConst.CPYDATA_TYPE_MASK;
+            if (kind == IntradeConst.CPYDATA_LOGIN_PASS && trader_instance.instance is TradeInstanceB2B session)
+            {
+                session.ReceiveLoginReport(hWnd, data.lpData);
+                var account = session.account_trade_code;
+                if (string.IsNullOrEmpty(account))
+                    return;
+                IntradeAccountManager.Instanse.AddAccount(account, hWnd);
+                IntradeState.Current.SetAccount(account);
+                IntradeProtocol.AccountChanged?.Invoke(session, new AccountChangedEventArgs(account));
+            }
+            else if (kind == IntradeConst.CPYDATA_YH_TRANS_DATA)
+            {
+                IntradeProtocol.Current.Receive(data.lpData);
+            }
         }
     }
 }

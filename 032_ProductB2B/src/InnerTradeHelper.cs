@@ -6,6 +6,7 @@ using Weldalio.Sdk;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio.Sdk.Controls;
+using NotifyType = Weldalio.Sdk.NotifyType;
 
 namespace Product.B2B
 {

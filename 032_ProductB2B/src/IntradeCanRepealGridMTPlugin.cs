@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.Plugin.Interface;
 using Weldalio.Plugins;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

@@ -11,19 +11,19 @@ namespace Product.B2B
         /// <summary>
         /// 请求信息
         /// </summary>
-        [JsonPropertyName("standard")]
+        [JsonPropertyName("standard"), Newtonsoft.Json.JsonProperty("standard")]
         public object StandardData { get; set; }
 
         /// <summary>
         /// 扩展信息
         /// </summary>
-        [JsonPropertyName("extra")]
+        [JsonPropertyName("extra"), Newtonsoft.Json.JsonProperty("extra")]
         public object ExtraData { get; set; }
 
         /// <summary>
         /// 消息唯一标识
         /// </summary>
-        [JsonPropertyName("local")]
+        [JsonPropertyName("local"), Newtonsoft.Json.JsonProperty("local")]
         public object LocalData { get; set; }
     }
 
@@ -35,19 +35,19 @@ namespace Product.B2B
         /// <summary>
         /// 指令类型
         /// </summary>
-        [JsonPropertyName("reqtype")]
+        [JsonPropertyName("reqtype"), Newtonsoft.Json.JsonProperty("reqtype")]
         public string Reqtype { get; set; }
 
         /// <summary>
         /// 是否刷新权限
         /// </summary>
-        [JsonPropertyName("refresh")]
+        [JsonPropertyName("refresh"), Newtonsoft.Json.JsonProperty("refresh")]
         public string Refresh { get; set; }
 
         /// <summary>
         /// 消息数据
         /// </summary>
-        [JsonPropertyName("cachedata")]
+        [JsonPropertyName("cachedata"), Newtonsoft.Json.JsonProperty("cachedata")]
         public string Cachedata { get; set; }
     }
 
@@ -60,19 +60,19 @@ namespace Product.B2B
         /// <summary>
         /// 指令
         /// </summary>
-        [JsonPropertyName("cmd")]
+        [JsonPropertyName("cmd"), Newtonsoft.Json.JsonProperty("cmd")]
         public string Command { get; set; }
 
         /// <summary>
         /// 类型
         /// </summary>
-        [JsonPropertyName("type")]
+        [JsonPropertyName("type"), Newtonsoft.Json.JsonProperty("type")]
         public string Type { get; set; }
 
         /// <summary>
         /// 业务模式
         /// </summary>
-        [JsonPropertyName("mode")]
+        [JsonPropertyName("mode"), Newtonsoft.Json.JsonProperty("mode")]
         public string Mode { get; set; }
     }
 
@@ -85,7 +85,7 @@ namespace Product.B2B
         /// 先匹配指令，再匹配对应的请求的Id 
         /// <para>指令 - key  组合唯一性  <see  langword="requestid"/> - val 消息请求Id，可以随机字符串生产</para>
         /// </summary>
-        [JsonPropertyName("requestid")]
+        [JsonPropertyName("requestid"), Newtonsoft.Json.JsonProperty("requestid")]
         public string RequestID { get; set; }
     }
 
@@ -109,43 +109,43 @@ namespace Product.B2B
         /// <summary>
         /// 请求Id
         /// </summary>
-        [JsonPropertyName("requestid")]
+        [JsonPropertyName("requestid"), Newtonsoft.Json.JsonProperty("requestid")]
         public string RequestID { get; set; }
 
         /// <summary>
         /// 账户
         /// </summary>
-        [JsonPropertyName("zjzh")]
+        [JsonPropertyName("zjzh"), Newtonsoft.Json.JsonProperty("zjzh")]
         public string Account { get; set; }
 
         /// <summary>
         /// 请求指令
         /// </summary>
-        [JsonPropertyName("cmd")]
+        [JsonPropertyName("cmd"), Newtonsoft.Json.JsonProperty("cmd")]
         public string Command { get; set; }
 
         /// <summary>
         /// 类型
         /// </summary>
-        [JsonPropertyName("type")]
+        [JsonPropertyName("type"), Newtonsoft.Json.JsonProperty("type")]
         public string Type { get; set; }
 
         /// <summary>
         /// 业务模式
         /// </summary>
-        [JsonPropertyName("mode")]
+        [JsonPropertyName("mode"), Newtonsoft.Json.JsonProperty("mode")]
         public string Mode { get; set; }
 
         /// <summary>
         /// 交易类型
         /// </summary>
-        [JsonPropertyName("cxtype")]
+        [JsonPropertyName("cxtype"), Newtonsoft.Json.JsonProperty("cxtype")]
         public string CxType { get; set; }
 
         /// <summary>
         /// 当前面向
         /// </summary>
-        [JsonPropertyName("curtab")]
+        [JsonPropertyName("curtab"), Newtonsoft.Json.JsonProperty("curtab")]
         public string Curtab { get; set; }
     }
 }

@@ -250,7 +250,7 @@ namespace Product.B2B
         /// <summary>
         /// 创建磨砂画布
         /// </summary>
-        public static Grid CreateVisualBrushGrid(FrameworkElement visual_element, FrameworkElement cover_element = null)
+        public static Grid CreateVisualBrushGrid(this FrameworkElement visual_element, FrameworkElement cover_element = null)
         {
             var grid = new Grid();
             var border = new Border();

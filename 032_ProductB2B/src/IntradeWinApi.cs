@@ -14,6 +14,18 @@ namespace Product.B2B
         [DllImport("user32.dll", EntryPoint = "SendMessage")]
         public static extern IntPtr SendMessage(IntPtr hWnd, Int32 Msg, Int32 wParam, byte[] lParam);
 
+        /// <summary>A copy-data record (WM_COPYDATA's lParam): its kind, the data's size and the data.</summary>
+        [StructLayout(LayoutKind.Sequential)]
+        public struct CopyDataRecord
+        {
+            public IntPtr dwData;
+            public int cbData;
+            public IntPtr lpData;
+        }
+
+        [DllImport("user32.dll", EntryPoint = "SendMessage")]
+        public static extern IntPtr SendMessage(IntPtr hWnd, Int32 Msg, IntPtr wParam, ref CopyDataRecord lParam);
+
         [DllImport("user32.dll")]
         public static extern bool SetWindowDisplayAffinity(IntPtr hWnd, WindowDisplayAffinityFlags affinity);
 

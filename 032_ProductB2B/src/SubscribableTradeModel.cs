@@ -4,7 +4,6 @@ using Weldalio.Sdk;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using static Weldalio.Core.Constants;
 namespace Product.B2B
 {
     /// <summary>

@@ -5,8 +5,6 @@ using Weldalio.Core;
 using System.Windows.Media;
 using System.Windows.Input;
 using Weldalio.Sdk.Controls;
-using Interop.ZenveFen;
-using Weldalio.Probuf.Protocols;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk;
 using static Weldalio.UI.Theme;
