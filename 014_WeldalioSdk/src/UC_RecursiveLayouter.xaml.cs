@@ -78,6 +78,21 @@ namespace Weldalio.Sdk
             return DivideToChilds(dock_position, DefaultLength, DefaultLength);
         }
         /// <summary>
+        /// The same division, each of the two cells kept at least <paramref name="minWidth"/> wide and
+        /// <paramref name="minHeight"/> high (076's favourites page; the form of 059's claw layouter).
+        /// </summary>
+        public List<RecursiveLayouter> DivideToChilds(Dock dock_position, GridLength part1_length, GridLength part2_length, double minWidth, double minHeight)
+        {
+            var cells = DivideToChilds(dock_position, part1_length, part2_length);
+            foreach (var cell in cells)
+            {
+                cell.MinWidth = minWidth;
+                cell.MinHeight = minHeight;
+            }
+            return cells;
+        }
+
+        /// <summary>
         /// 把面板按指定的GridLength分割成两个
         /// </summary>
         /// <param name="dock_position"></param>

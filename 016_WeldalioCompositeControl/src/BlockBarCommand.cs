@@ -184,5 +184,11 @@ namespace Weldalio.CompositeControl
         BondChanged,
         FundationsChanged,
         MarketChanged,
+        // The moves and the radio change of a third bar that 076's favourites page takes the block of (Ruling 3: the next free numbers).
+        UP,
+        DOWN,
+        SHIFT_LEFT,
+        SHIFT_RIGHT,
+        RADIO_CHANGED,
     }
 }

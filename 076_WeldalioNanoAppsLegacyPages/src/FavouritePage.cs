@@ -19,6 +19,8 @@ using Weldalio.LayoutManager.Interface;
 using Weldalio.LayoutManager.Layout;
 using Weldalio.Plugin.Settings;
 using Weldalio.Plugins;
+using Weldalio.Plugin.Interface;
+using Weldalio.DataModel.Business.Foundation;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.Managers;

@@ -84,6 +84,30 @@ namespace Weldalio.Plugins
             }
         }
 
+        /// <summary>
+        /// The security the chart is pinned to (a security's text, kept in the general settings); the chart
+        /// shows it.
+        /// </summary>
+        public string FixSecurity
+        {
+            get => MTOptions.GeneralSettings.FixSecurity;
+            set
+            {
+                MTOptions.GeneralSettings.FixSecurity = value;
+                if (!string.IsNullOrEmpty(value))
+                {
+                    Security = new Security(value);
+                }
+            }
+        }
+
+        /// <summary>What the chart follows (kept in the general settings).</summary>
+        public Weldalio.DataModel.Business.Foundation.AnalysisChartType CurChartType
+        {
+            get => MTOptions.GeneralSettings.ChartType;
+            set => MTOptions.GeneralSettings.ChartType = value;
+        }
+
         /// <summary>The page the chart's state is kept under.</summary>
         public string PriewPageName { get; set; }
 

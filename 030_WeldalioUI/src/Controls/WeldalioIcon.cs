@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using System.Windows.Media.Imaging;
 using Weldalio.UI.Controls.Windows;
 
 namespace Weldalio.UI.Controls
@@ -104,6 +105,39 @@ namespace Weldalio.UI.Controls
         {
             get => GetValue(SourceProperty);
             set => SetValue(SourceProperty, value);
+        }
+
+        /// <summary>
+        /// An image file's URI to show (076's favourites page's help icon); an image that cannot be
+        /// loaded shows nothing.
+        /// </summary>
+        public string ImagePath
+        {
+            get => _imagePath;
+            set
+            {
+                _imagePath = value;
+                try
+                {
+                    Source = string.IsNullOrEmpty(value) ? null : new BitmapImage(new System.Uri(value, System.UriKind.RelativeOrAbsolute));
+                }
+                catch (System.Exception)
+                {
+                    Source = null;
+                }
+            }
+        }
+
+        private string _imagePath;
+
+        /// <summary>
+        /// Shows no hover state: the icon keeps its normal look under the mouse (the inverse of
+        /// <see cref="IsEnableHoverChange"/>).
+        /// </summary>
+        public bool HideStatus
+        {
+            get => !IsEnableHoverChange;
+            set => IsEnableHoverChange = !value;
         }
 
         public Stretch IconStretch

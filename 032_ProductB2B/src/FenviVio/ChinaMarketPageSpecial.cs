@@ -63,7 +63,7 @@ namespace Product.B2B.FenviVio
         public override string NewsAccessKey => "<NEWS_ACCESS_KEY>";
 	}
 
-	internal class FavouritePageSpecial : FavouritePage
+	internal class FavouritePageSpecial : global::Product.B2B.FavouritePage
 	{
 	}
 
@@ -132,7 +132,7 @@ namespace Product.B2B.FenviVio
 			return new TitleBarWidgetSpecial(module);
 		}
 
-		public override FavouritePage CreateFavouritePageInstance()
+		public override global::Product.B2B.FavouritePage CreateFavouritePageInstance()
 		{
 			return new FavouritePageSpecial();
 		}

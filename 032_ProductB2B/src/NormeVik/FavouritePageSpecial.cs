@@ -6,7 +6,7 @@ using Weldalio.NanoApps.LegacyPages;
 /// <summary>
 /// Selects this edition's favourites page tabs by overriding the default selected tab keys.
 /// </summary>
-internal class FavouritePageSpecial : FavouritePage {
+internal class FavouritePageSpecial : global::Product.B2B.FavouritePage {
     /// <summary>
     /// These string keys must match the tab keys the base page looks up. The list order is kept as
     /// written.

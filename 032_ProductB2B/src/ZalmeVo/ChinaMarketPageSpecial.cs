@@ -79,7 +79,7 @@ namespace Product.B2B.ZalmeVo
         public override string NewsAccessKey => "<NEWS_ACCESS_KEY>";
 	}
 
-	internal class FavouritePageSpecial : FavouritePage
+	internal class FavouritePageSpecial : global::Product.B2B.FavouritePage
 	{
 	}
 
@@ -151,7 +151,7 @@ namespace Product.B2B.ZalmeVo
 			return new TitleBarWidgetSpecial(module);
 		}
 
-		public override FavouritePage CreateFavouritePageInstance()
+		public override global::Product.B2B.FavouritePage CreateFavouritePageInstance()
 		{
 			return new FavouritePageSpecial();
 		}

@@ -768,6 +768,9 @@ namespace Weldalio.Sdk
         /// </summary>
         /// <param name="index"> 设置路径 0为一级路径，1为二级路径，以此类推</param>
         /// <param name="value"> 要设置的值</param>
+        /// <summary>The level's entry of the current path (076's favourites page names the level).</summary>
+        public static void SetCurPath(ePageNodeLevel level, string value, bool is_push = false) => SetCurPath((int)level, value, is_push);
+
         public static void SetCurPath(int index, string value, bool is_push = false)
         {
             // Writing level n clears n and every deeper level but keeps the shallower ones.

@@ -41,6 +41,16 @@ namespace Weldalio.Sdk
                 _orderLines[orderData.Code] = orderData;
         }
 
+        /// <summary>
+        /// The order window's delete of its price line (059's CopyHqDataHandler, which passes 0): with 0 no
+        /// entrust line is left to draw; another value keeps them as they are.
+        /// </summary>
+        public void RefreshTradeConditonLine(int count)
+        {
+            if (count == 0)
+                _orderLines.Clear();
+        }
+
         /// <summary>The security's entrust line, or null when it has none.</summary>
         public TrendOrderLineData GetTrendOrderData(Security security)
         {

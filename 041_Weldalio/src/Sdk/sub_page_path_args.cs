@@ -20,6 +20,9 @@ namespace Weldalio.Sdk
 
         public string page_name;
 
+        /// <summary>The page the path is for (076's favourites page reads it under this name).</summary>
+        public string target_type => page_name;
+
         public where_from_type from_type;
 
         /// <summary>The security or block cast the tab takes once shown.</summary>

@@ -145,7 +145,7 @@ namespace Weldalio.Sdk
         {
             if (hwnd <= 0 || !WinApi.IsWindow((IntPtr)hwnd))
             {
-                trader_instance.get_instance().m_list_xiadan_queue.Enqueue(new trader_req_queue { str_cmd = cmd, str_StockCode = code, str_XMLData = xml });
+                trader_instance.get_instance().m_list_xiadan_queue.Enqueue(new trader_req_queue { str_cmd = cmd, str_StockCode = code, str_XMLData = xml, HqCallway = hq_callway });
                 return;
             }
             var message = MakeXiadanMessage(cmd, code, xml, hide_active, pop_up, close_alert, return_result, hq_callway);

@@ -8,5 +8,8 @@ namespace Weldalio.Sdk
         public string str_StockCode { get; set; }
 
         public string str_XMLData { get; set; }
+
+        /// <summary>How the quote side called the order window (the message's <c>hq_callway</c>), kept for the replay.</summary>
+        public string HqCallway { get; set; }
     }
 }

@@ -124,6 +124,10 @@ namespace Weldalio.Sdk
         // The bottom index bar's cast of its index to the quotation page (108 NewQuoteBar): a source that shows no
         // security list (Ruling 3: the next free number).
         NonSecurityWidget = 86,
+        // 059's trade client handler: the order window asking the quote side to show a code (Ruling 3: the next free number).
+        gaojiquan = 87,
+        // 076's favourites page: a strategy block opened from another market page (Ruling 3: the next free number).
+        other_dapan = 88,
         默认 = none,
         键盘精灵 = keyboard_elf,
         // The old names of held sources (058's trade-history lists).

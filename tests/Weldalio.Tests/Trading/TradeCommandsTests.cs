@@ -25,12 +25,14 @@ namespace Weldalio.Tests.Trading
             Drain();
             trader_instance.get_instance().handle_xiadan = 0;
 
-            trade_commands.instance.FastCallXiadanSingle("XD_FOCUS", "600000", "<x/>", false, true, true, false, 0, "0");
+            trade_commands.instance.FastCallXiadanSingle("XD_FOCUS", "600000", "<x/>", false, true, true, false, 0, "2");
             trade_commands.instance.registerJsonEx("{\"type\":\"order\"}");
 
             var queued = Drain();
             Assert.Equal(2, queued.Length);
             Assert.Equal(("XD_FOCUS", "600000", "<x/>"), (queued[0].str_cmd, queued[0].str_StockCode, queued[0].str_XMLData));
+            // the login's replay sends it with the call way it was asked with
+            Assert.Equal("2", queued[0].HqCallway);
             // the page's extension request goes out as it is when the window arrives
             Assert.Equal(("Inside_Msg", "{\"type\":\"order\"}"), (queued[1].str_cmd, queued[1].str_XMLData));
         }

@@ -165,5 +165,7 @@ namespace Weldalio.Sdk.ModuleModel
         weldalio_arbitrage_settle_price, weldalio_all,
         // Voyager's status bar's system status board (108 NewStatusBarWidget); next free.
         static_widget_market_selection,
+        // 076's favourites page's ranking grids: the grid head's key-code function, then the ranking itself; next free.
+        KeyCode, Ranking,
     }
 }

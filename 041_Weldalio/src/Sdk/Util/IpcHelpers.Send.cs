@@ -49,13 +49,14 @@ namespace Weldalio.Sdk.Util
 
         /// <summary>
         /// Sends the first <paramref name="length"/> characters of <paramref name="xml"/> to
-        /// <paramref name="targetWnd"/>; does nothing when either window is missing.
+        /// <paramref name="targetWnd"/>; does nothing when either window is missing. True when the
+        /// receiver handled the record (WM_COPYDATA's answer), as 059's K-line point request checks.
         /// </summary>
-        public static unsafe void SendCopyXmlData(IntPtr srcWnd, IntPtr targetWnd, string xml, int length, bool isEncode = true)
+        public static unsafe bool SendCopyXmlData(IntPtr srcWnd, IntPtr targetWnd, string xml, int length, bool isEncode = true)
         {
             if (targetWnd == IntPtr.Zero || targetWnd == new IntPtr(-1) || string.IsNullOrEmpty(xml))
             {
-                return;
+                return false;
             }
             byte[] body = Encoding.GetEncoding("GB2312").GetBytes(xml.Substring(0, Math.Max(0, Math.Min(length, xml.Length))));
             int headSize = sizeof(IpcXmlHead);
@@ -65,7 +66,7 @@ namespace Weldalio.Sdk.Util
                 m_ulPacketLen = (uint)(headSize + body.Length),
                 m_dwStyle = isEncode ? 1u : 0u,
             };
-            SendCopyRecord(srcWnd, targetWnd, CopyDataHqDataXml, headSize + body.Length, data =>
+            return SendCopyRecord(srcWnd, targetWnd, CopyDataHqDataXml, headSize + body.Length, data =>
             {
                 Marshal.StructureToPtr(head, data, false);
                 Marshal.Copy(body, 0, data + headSize, body.Length);
@@ -73,7 +74,7 @@ namespace Weldalio.Sdk.Util
         }
 
         /// <summary>One WM_COPYDATA record of the given type whose <paramref name="size"/> bytes <paramref name="fill"/> writes.</summary>
-        private static void SendCopyRecord(IntPtr srcWnd, IntPtr targetWnd, int type, int size, Action<IntPtr> fill)
+        private static bool SendCopyRecord(IntPtr srcWnd, IntPtr targetWnd, int type, int size, Action<IntPtr> fill)
         {
             IntPtr data = Marshal.AllocHGlobal(size);
             IntPtr record = Marshal.AllocHGlobal(Marshal.SizeOf(typeof(CopyDataStruct)));
@@ -81,7 +82,7 @@ namespace Weldalio.Sdk.Util
             {
                 fill(data);
                 Marshal.StructureToPtr(new CopyDataStruct { dwData = new IntPtr(type), cbData = size, lpData = data }, record, false);
-                SendMessage(targetWnd, CopyData.WM_COPYDATA, srcWnd, record);
+                return SendMessage(targetWnd, CopyData.WM_COPYDATA, srcWnd, record) != IntPtr.Zero;
             }
             finally
             {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Weldalio.Core;
@@ -34,6 +35,24 @@ namespace Weldalio.Sdk.Util
             var found = await provider.SearchAsync(code);
             var hit = found?.FirstOrDefault(it => it != null && !string.IsNullOrEmpty(it.Market) && string.Equals(it.Code, code, StringComparison.OrdinalIgnoreCase));
             return hit == null ? Security.BadSecurity : new Security(hit.Market, hit.Code);
+        }
+
+        /// <summary>
+        /// The securities of a list of codes (059's trade client messages): the n-th code goes with the n-th
+        /// market, a code past the markets given with an unknown one; codes that give no security are left out.
+        /// </summary>
+        public async Task<List<Security>> GetSecuritiesAsync(IList<string> codes, IList<string> markets)
+        {
+            var securities = new List<Security>();
+            for (int i = 0; i < codes.Count; i++)
+            {
+                var security = await GetSecurityAsync(markets != null && i < markets.Count ? markets[i] : AnyMarket, codes[i]);
+                if (!Security.IsNullOrBad(security))
+                {
+                    securities.Add(security);
+                }
+            }
+            return securities;
         }
     }
 }

@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
+using Weldalio.Context.Misc;
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;

@@ -11,6 +11,8 @@ namespace Weldalio.DataModel.Business.Foundation
         Industry,
         Bond,
         Fixed,
-        BlockCandle
+        BlockCandle,
+        /// <summary>The candles of the pinned security (076's favourites page's index charts; Ruling 3: the next free number).</summary>
+        candle
     }
 }
