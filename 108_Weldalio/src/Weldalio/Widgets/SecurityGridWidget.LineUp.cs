@@ -51,6 +51,17 @@ namespace Weldalio.Widgets
                         });
                     }
                     _lineUpHeaderManager = new HeaderManager(this);
+                    // The docked chart's button over the data grid's top right corner; the docked chart follows
+                    // the grid's visibility.
+                    if (_lineUpHeaderManager.FixedCefChartManager is DataToChart.GridFixedChartManager fixedChart)
+                    {
+                        _gridLayout.Children.Add(fixedChart.CreateFixedCefChartBtn());
+                        if (IsVisible)
+                        {
+                            _lineUpHeaderManager.SetFixedCefChartVisible(true);
+                        }
+                        IsVisibleChanged += (sender, e) => _lineUpHeaderManager.SetFixedCefChartVisible((bool)e.NewValue);
+                    }
                 }
                 if (!_block.IsBad)
                 {
