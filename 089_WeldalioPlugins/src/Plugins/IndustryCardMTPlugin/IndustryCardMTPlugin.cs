@@ -11,6 +11,7 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Plugins.Plugins.IndustryCardMTPlugin
 {
