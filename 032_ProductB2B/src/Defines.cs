@@ -145,6 +145,13 @@ namespace Product.B2B
             if (push_jobs != null)
                 push_jobs.ToList().ForEach(job => job.Stop());
         }
+
+        /// <summary>The quote push jobs of a trade panel (its securities' quotes), each stopped.</summary>
+        public static void Stop(this IEnumerable<DataPushJob> push_jobs)
+        {
+            if (push_jobs != null)
+                push_jobs.ToList().ForEach(job => job.Stop());
+        }
     }
     /// <summary>
     /// WeldalioNext获取自身API报价的请求对象

@@ -96,6 +96,10 @@ namespace Product.B2B
         public Task<IntradeResponse> RequestDealInfoAsync(string account, int begin, int end, List<IntradeField> fields, string cmd = IntradeConst.GET_ITEM_INFO, bool isrefreshdata = false)
             => RequestTableAsync(account, IntradeRequestType.DealInfo, IntradeConst.QUERY_CHENGJIAO, cmd, begin, end, fields, isrefreshdata);
 
+        /// <summary>How many new issues the account can subscribe to today (the new-issue query's count).</summary>
+        public Task<IntradeResponse> RequestNewEpisodesInfoAsync(string account)
+            => RequestTableAsync(account, IntradeRequestType.NewEpisodesOnly, IntradeConst.CX_XGINFO, IntradeConst.GET_ITEM_COUNT, -1, -1, null, false);
+
         /// <summary>Starts, closes, locks or unlocks the in-quote trading of the signed-in account's order window.</summary>
         public Task<IntradeResponse> ChangedTradeModeAsync(IntradeMode mode)
             => SendAsync(IntradeState.Current.AccountChangedArgs.Account, new IntradeRequestData
