@@ -79,6 +79,8 @@ namespace Weldalio.Sdk.ModuleModel
             var page = FindWidgetLayoutByName(page_name);
             if (page == null)
                 return null;
+            if (LayoutTab.SelectedItem is FrameworkElement left && left != page)
+                PageSecurityMap[left] = Helpers._Security;
             if (!LayoutTab.Items.Contains(page))
                 LayoutTab.Items.Add(page);
             LayoutTab.SelectedItem = page;

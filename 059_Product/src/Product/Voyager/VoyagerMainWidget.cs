@@ -78,6 +78,7 @@ using static Weldalio.Sdk.CopyData;
 using Logger = Weldalio.Core.Protocols.Logger;
 using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
 using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using RankControl = Weldalio.CompositeControl.RankControl;
 using Functions = Weldalio.Sdk.Functions;
 using NotifyType = Weldalio.Sdk.NotifyType;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
