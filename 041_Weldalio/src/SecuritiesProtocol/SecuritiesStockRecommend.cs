@@ -1,8 +1,8 @@
 namespace SecuritiesProtocol
 {
     /// <summary>
-    /// The self-stock recommendation's heartbeat data, the type of <c>SelfStockRecommendMng.UpDatas</c>. Held by no
-    /// file and no file reads a member of it (its message format was not shipped), so it carries none.
+    /// The recommendation heartbeat's data, the type of SelfStockRecommendMng.UpDatas; no file
+    /// reads or sets a member of it.
     /// </summary>
     public class SecuritiesStockRecommend
     {
