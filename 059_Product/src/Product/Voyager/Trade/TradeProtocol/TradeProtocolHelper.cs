@@ -189,7 +189,7 @@ namespace Product.Voyager.Trade.TradeProtocol
                         continue;
                     // The short name is written as a "name" attribute on codeindex, not as an
                     // item.
-                    if (item2.Key. FieldID == ((int)QuoteFields.sname))
+                    if (item2.Key.FieldID == QuoteFields.security_name.FieldID)
                     {
                         attr = xmlDoc.CreateAttribute("name");
                         string name = item2.Value.ValueAsString();
@@ -233,7 +233,7 @@ namespace Product.Voyager.Trade.TradeProtocol
                         }
 
                     }
-                    else if (item2.Value.TryValueAsDouble(ref dblValue))
+                    else if (item2.Value.TryValueAsDouble(out dblValue))
                     {
                         fieldValue = dblValue.ToString("F4");
                         fieldValue += "\t";
@@ -255,7 +255,7 @@ namespace Product.Voyager.Trade.TradeProtocol
                             {
                                 foreach (var trend_item in trend_data.data)
                                 {
-                                    long time = trend_item.date_time.ToGarvitiaTime();
+                                    long time = TimeHelper.ToGarvitiaTime(trend_item.date_time);
 
                                     fieldValue += time.ToString() + "\t";
                                 }
@@ -272,7 +272,7 @@ namespace Product.Voyager.Trade.TradeProtocol
                     else
                     {
 
-                        if (item2.Key.FieldID == (int)QuoteFields.latest)
+                        if (item2.Key.FieldID == QuoteFields.latest.FieldID)
                         {
                             // For period "8192", the latest price is replaced by the whole
                             // tab-separated trend series. A missing value or "--" becomes an empty
@@ -294,7 +294,7 @@ namespace Product.Voyager.Trade.TradeProtocol
                                         }
                                         else
                                         {
-                                            var field_value = trend_data_item.field_values[QuoteFields.latest] as FieldValue;
+                                            var field_value = trend_data_item.field_values[QuoteFields.latest];
                                             tmp_value = field_value.ValueAsString();
                                         }
                                         if (tmp_value == "--")   //好多为null的时候，返回了--，因此应该改为\t
