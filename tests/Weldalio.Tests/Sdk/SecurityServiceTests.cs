@@ -37,5 +37,16 @@ namespace Weldalio.Tests.Sdk
             Assert.True(Security.IsNullOrBad(await service.GetSecurityAsync("-1", "6000")));
             Assert.True(Security.IsNullOrBad(await service.GetSecurityAsync("-1", " ")));
         }
+
+        [Fact]
+        public async Task ACodeListTakesItsMarketsInOrderAndDropsCodesWithoutASecurity()
+        {
+            McpBridge.RegisterLocalService<IStockSearchProvider>(new Search());
+
+            // the trade client's code list: the markets it gives go with the first codes, the others are searched
+            var found = await SecurityService.GetInstance().GetSecuritiesAsync(new[] { "600001", "600000", "6000" }, new[] { "USHI" });
+
+            Assert.Equal(new[] { new Security("USHI", "600001"), new Security("USHA", "600000") }, found);
+        }
     }
 }
