@@ -25,7 +25,7 @@ namespace Weldalio.NanoApps.LegacyPages
             MainTab = new SetableDragControl(ClawPageName);
             Loaded += FavouritePage_Loaded;
             IsVisibleChanged += FavouritePage_IsVisibleChanged;
-            (ConsoleCommands.active_sub_page_tabitem as ConsoleCommand).command_binding.Executed += OnSubPagePathExecuted;
+            ConsoleCommands.active_sub_page_tabitem.command_binding.Executed += OnSubPagePathExecuted;
             list_head_scheme_manager.instance.SchemeChanged += OnSchemeContentChanged;
             InitUI();
         }
