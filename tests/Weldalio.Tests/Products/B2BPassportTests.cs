@@ -8,6 +8,7 @@ namespace Weldalio.Tests.Products
     /// statistics key and the feedback address follow it; a passport that is no configuration
     /// leaves the one read before.
     /// </summary>
+    [Collection("SignedInUser")]
     public class B2BPassportTests
     {
         [Fact]
