@@ -30,20 +30,13 @@ namespace Weldalio.Widgets.LineUp
         {
             DependencyObject parentObject = VisualTreeHelper.GetParent(toggleButton);
             
-            CustomGridHeader customGridHeader = null;
-            // Walks up the visual tree from the button, but takes the first non-null ancestor
-            // after the direct parent, whatever its type; the "as" cast yields null when that is
-            // not a CustomGridHeader.
+            // Walks up the visual tree from the button to the header it sits in.
             while (!(parentObject is CustomGridHeader)
                 && parentObject != null)
             {
                 parentObject = VisualTreeHelper.GetParent(parentObject);
-                if (parentObject != null)
-                {
-                    customGridHeader = parentObject as CustomGridHeader;
-                    break;
-                }
             }
+            CustomGridHeader customGridHeader = parentObject as CustomGridHeader;
 
             string strGuometry = SortColumnHeader?.GridHeaderSortType == SortType.AscendAndDescend ? CustomGridHeader.DescendResName : CustomGridHeader.AlphabeticalDescendResName;
 
