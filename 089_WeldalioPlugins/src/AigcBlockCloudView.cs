@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using PrefabComponent.UI;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 
@@ -13,13 +14,12 @@ namespace Weldalio.Plugins
     /// the text the larger the more stocks at the limit (12 to 24), in the rise colour; a click on one goes
     /// to the view model. EmptyText shows while there is no item (its plug-in sets the text).
     /// </summary>
-    public class AigcBlockCloudView : UserControl
+    public class AigcBlockCloudView : ItemsBoundView<AigcBlockCloudViewModel>
     {
         private const double SmallestFont = 12;
         private const double LargestFont = 24;
 
         private readonly WrapPanel _cloud = new WrapPanel { Margin = new Thickness(4) };
-        private AigcBlockCloudViewModel _viewModel;
 
         public AigcBlockCloudView()
         {
@@ -29,34 +29,16 @@ namespace Weldalio.Plugins
             grid.Children.Add(new ScrollViewer { VerticalScrollBarVisibility = ScrollBarVisibility.Auto, Content = _cloud });
             grid.Children.Add(EmptyText);
             Content = grid;
-            DataContextChanged += (sender, e) => Bind(e.NewValue as AigcBlockCloudViewModel);
         }
 
         public TextBlock EmptyText { get; }
 
-        private void Bind(AigcBlockCloudViewModel viewModel)
-        {
-            if (_viewModel != null)
-            {
-                _viewModel.Items.CollectionChanged -= Items_CollectionChanged;
-            }
-            _viewModel = viewModel;
-            if (_viewModel != null)
-            {
-                _viewModel.Items.CollectionChanged += Items_CollectionChanged;
-            }
-            ShowItems();
-        }
+        protected override INotifyCollectionChanged ItemsOf(AigcBlockCloudViewModel viewModel) => viewModel.Items;
 
-        private void Items_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            ShowItems();
-        }
-
-        private void ShowItems()
+        protected override void ShowItems()
         {
             _cloud.Children.Clear();
-            var items = _viewModel?.Items.ToList();
+            var items = ViewModel?.Items.ToList();
             EmptyText.Visibility = items == null || items.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
             if (items == null || items.Count == 0)
             {
@@ -73,7 +55,7 @@ namespace Weldalio.Plugins
                     FontSize = SmallestFont + (LargestFont - SmallestFont) * item.LimitUpCount / most,
                 };
                 text.SetForegroundKey(BrushKeys.DataRise);
-                text.MouseLeftButtonUp += (sender, e) => _viewModel?.Click(item);
+                text.MouseLeftButtonUp += (sender, e) => ViewModel?.Click(item);
                 _cloud.Children.Add(text);
             }
         }

@@ -13,44 +13,25 @@ namespace PrefabComponent.UI
     /// The cards of its DataContext's IndustryCardListViewModel, two a row: the index's name over its change in
     /// the rise or fall colour. A click selects the card's index, a double click opens it.
     /// </summary>
-    public class IndustryCardListView : UserControl
+    public class IndustryCardListView : ItemsBoundView<IndustryCardListViewModel>
     {
         private readonly UniformGrid _cards = new UniformGrid { Columns = 2, VerticalAlignment = VerticalAlignment.Top };
-        private IndustryCardListViewModel _viewModel;
 
         public IndustryCardListView()
         {
             Content = new ScrollViewer { VerticalScrollBarVisibility = ScrollBarVisibility.Auto, Content = _cards };
-            DataContextChanged += (sender, e) => Bind(e.NewValue as IndustryCardListViewModel);
         }
 
-        private void Bind(IndustryCardListViewModel viewModel)
-        {
-            if (_viewModel != null)
-            {
-                _viewModel.Cards.CollectionChanged -= Cards_CollectionChanged;
-            }
-            _viewModel = viewModel;
-            if (_viewModel != null)
-            {
-                _viewModel.Cards.CollectionChanged += Cards_CollectionChanged;
-            }
-            ShowCards();
-        }
+        protected override INotifyCollectionChanged ItemsOf(IndustryCardListViewModel viewModel) => viewModel.Cards;
 
-        private void Cards_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
-        {
-            ShowCards();
-        }
-
-        private void ShowCards()
+        protected override void ShowItems()
         {
             _cards.Children.Clear();
-            if (_viewModel == null)
+            if (ViewModel == null)
             {
                 return;
             }
-            foreach (var card in _viewModel.Cards)
+            foreach (var card in ViewModel.Cards)
             {
                 var name = new TextBlock { Text = card.Name, HorizontalAlignment = HorizontalAlignment.Center, TextTrimming = TextTrimming.CharacterEllipsis };
                 name.SetForegroundKey(BrushKeys.T1);
@@ -65,11 +46,11 @@ namespace PrefabComponent.UI
                 {
                     if (e.ClickCount == 2)
                     {
-                        _viewModel?.Open(card);
+                        ViewModel?.Open(card);
                     }
                     else
                     {
-                        _viewModel?.Select(card);
+                        ViewModel?.Select(card);
                     }
                 };
                 _cards.Children.Add(border);
