@@ -42,7 +42,7 @@ namespace Weldalio.CompositeControl
         /// </summary>
         private void OnMenuItemClick(object sender, RoutedEventArgs e)
         {
-            if (FlightCache.flightState == FlightState.LiveTrade)
+            if (FlightCache.flightState == FlightState.Logined)
             {
                 var currentAccount = TradeCallerManager.Main?.BrokerAccount?.AccountID;
                 if (!string.IsNullOrEmpty(currentAccount))

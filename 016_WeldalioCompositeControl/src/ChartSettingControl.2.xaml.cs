@@ -203,7 +203,7 @@ namespace Weldalio.CompositeControl
                                 // client is not logged in, or there is no main trade caller or
                                 // broker account, the checkbox keeps whatever state it had. An
                                 // account with no stored entry reads as false and shows unchecked.
-                                if (FuturePro.FlightCache.flightState == FlightState.Login_Success)
+                                if (FuturePro.FlightCache.flightState == FlightState.Logined)
                                 {
                                     if (TradeCallerManager.Main?.BrokerAccount != null)
                                     {

@@ -227,7 +227,7 @@ namespace Weldalio.CompositeControl
                                 // The candle buy/sell mark applies only to a real broker session
                                 // with a known account. In any other state the box keeps whatever
                                 // value it already had.
-                                if (FlightCache.flightState == FlightState.RealBroker)
+                                if (FlightCache.flightState == FlightState.Logined)
                                 {
                                     if (TradeCallerManager.Main?.BrokerAccount != null)
                                     {

@@ -198,7 +198,7 @@ namespace Weldalio.CompositeControl
 
         public void SetTradeSettingEnable(ChartShowConfig chartShowConfig)
         {
-            bool isConnected = FlightCache.flightState == FlightState.Connected;
+            bool isConnected = FlightCache.flightState == FlightState.Logined;
             // Both flags start equal to isConnected, so when disconnected they are false without
             // asking ConditionHelper. Only a connected session queries the broker account.
             bool hasCondi = isConnected;
@@ -342,7 +342,7 @@ namespace Weldalio.CompositeControl
 
         private void UpdateCandleBSMarkCheckboxStatus()
         {
-            if (FlightCache.flightState == FlightState.Connected)
+            if (FlightCache.flightState == FlightState.Logined)
             {
                 // The switch is stored per broker account ID. An account with no stored entry, or
                 // a disconnected session, shows the box unchecked.

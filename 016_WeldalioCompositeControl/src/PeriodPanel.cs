@@ -10,6 +10,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Jalsavan.Sdk;
 using System.Collections.Generic;
+using MultiPageSettingInstance = Weldalio.Widgets.MultiPageSettingInstance;
 
 namespace Weldalio.CompositeControl
 {
@@ -170,7 +171,7 @@ namespace Weldalio.CompositeControl
         
         private void BtnDiy_Click(object sender, RoutedEventArgs e)
         {
-            var window = new WeldalioWindow(hasSizeChanger: true, hasTooltip: false)
+            var window = new WeldalioWindow(is_need_resize_border: true)
             {
                 Title = "自定义周期",
                 WindowStartupLocation = WindowStartupLocation.CenterOwner,
@@ -199,7 +200,7 @@ namespace Weldalio.CompositeControl
         private void BtnOk_Click(object sender, RoutedEventArgs e)
         {
             List<Period> ListNow = new List<Period>();
-            foreach (var item in MultiPageSettingInstance.instance.list_check_box)
+            foreach (var item in MultiPageSettingInstance.get_instance().list_check_box)
             {
                 if (item.IsChecked == true)
                 {
@@ -394,7 +395,7 @@ namespace Weldalio.CompositeControl
         {
             //获得需要显示的周期
             List<Period> periodsList = Helpers.GetShowPeriods(false);
-            periodsList = Helpers.SortListPeriod(periodsList);
+            periodsList = Helpers.sort_list_period(periodsList);
             ReSetChartTabBar(periodsList);
         }
         /// <summary>
@@ -670,7 +671,7 @@ namespace Weldalio.CompositeControl
         {
             // The shared checkbox list is rebuilt on every open. BtnOk_Click reads it back, so it
             // must match what the popup shows.
-            MultiPageSettingInstance.instance.list_check_box.Clear();
+            MultiPageSettingInstance.get_instance().list_check_box.Clear();
             foreach (Period period in Helpers.GetAllPeiods(false, true))
             {
                 CheckBox box = new CheckBox { 
@@ -678,12 +679,12 @@ namespace Weldalio.CompositeControl
                     Content = period.name.ToString(), 
                     Tag = period
                 }; //必须等于内容
-                MultiPageSettingInstance.instance.list_check_box.Add(box);
+                MultiPageSettingInstance.get_instance().list_check_box.Add(box);
 
                 box.Margin = new Thickness(10, 0, 0, 0); //box里面文字整体留白
             }
             List<Period> oldValue = Helpers.GetShowPeriods(false);
-            foreach (CheckBox box in MultiPageSettingInstance.instance.list_check_box)
+            foreach (CheckBox box in MultiPageSettingInstance.get_instance().list_check_box)
             {
                 foreach (Period period in oldValue)
                 {
@@ -699,7 +700,7 @@ namespace Weldalio.CompositeControl
             SortListCheckBox();
 
             panel.Children.Clear();
-            foreach (CheckBox box in MultiPageSettingInstance.instance.list_check_box)
+            foreach (CheckBox box in MultiPageSettingInstance.get_instance().list_check_box)
             {
                 var lb_color = new Label { Content = box };
                 lb_color.Margin = new Thickness(4, 3, 4, 3); //控制下拉框 文字整体留白
@@ -743,7 +744,7 @@ namespace Weldalio.CompositeControl
         {
             SortedDictionary<int, CheckBox> sortDic1 = new SortedDictionary<int, CheckBox>();
             SortedDictionary<int, CheckBox> sortDic2 = new SortedDictionary<int, CheckBox>();
-            foreach (var checkBox in MultiPageSettingInstance.instance.list_check_box)
+            foreach (var checkBox in MultiPageSettingInstance.get_instance().list_check_box)
             {
                 Period period = (Period)checkBox.Tag;
                 if (period.GetRealId() >= 16384)
@@ -760,14 +761,14 @@ namespace Weldalio.CompositeControl
                 }
             }
             //排序
-            MultiPageSettingInstance.instance.list_check_box.Clear();
+            MultiPageSettingInstance.get_instance().list_check_box.Clear();
             foreach (var kv in sortDic1)
             {
-                MultiPageSettingInstance.instance.list_check_box.Add(kv.Value);
+                MultiPageSettingInstance.get_instance().list_check_box.Add(kv.Value);
             }
             foreach (var kv in sortDic2)
             {
-                MultiPageSettingInstance.instance.list_check_box.Add(kv.Value);
+                MultiPageSettingInstance.get_instance().list_check_box.Add(kv.Value);
             }
         }
 

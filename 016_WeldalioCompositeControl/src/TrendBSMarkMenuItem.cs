@@ -41,7 +41,7 @@ namespace Weldalio.CompositeControl
         {
             // When connected, the mark setting is flipped and the trend view refreshed; otherwise
             // the install helper is shown and the setting stays as it was.
-            if (FlightCache.flightState == FlightState.FLIGHT_CONNECT)
+            if (FlightCache.flightState == FlightState.Logined)
             {
                 ChartConfigManager.ChartShowConfig.IsTrendBSMarkEnabled = !ChartConfigManager.ChartShowConfig.IsTrendBSMarkEnabled;
                 ChartConfigManager.ExecuteEvent(ChartConfigEunm.Flight_RefreshV2TrendView);

@@ -222,7 +222,7 @@ namespace Weldalio.CompositeControl
             // occurrence. Index 0 is orange-red; index 1 gets a border and a 10 bottom margin.
             if (Content_List.IndexOf(text) % 2 == 0)
             {
-                testlabel.Foreground = Theme.SolidColorBrushes.CreateFrozenSolidColorBrush(Colors.OrangeRed);
+                testlabel.Foreground = Factory.CreateFrozenSolidColorBrush(Colors.OrangeRed);
             }
             else
             {

@@ -107,7 +107,7 @@ namespace Weldalio.CompositeControl
             this.DialogResult = true;
             // Buy/sell candle marks for this account are switched off only while connected and
             // with a non-empty account id, then charts are told to refresh mark visibility.
-            if (FlightCache.flightState == FlightState.Connected)
+            if (FlightCache.flightState == FlightState.Logined)
             {
                 var accountID = TradeCallerManager.Main?.BrokerAccount?.AccountID;
                 if (!string.IsNullOrEmpty(accountID))

@@ -216,5 +216,8 @@ namespace Weldalio.Util
         // The AI F10 page (092 F10WebPage, in the normal F10's form: the address, the market's old id and the code);
         // no file gives the address, so it has no entry in ReplaceUrls.
         AiF10,
+        // The version history's base address (016 VersionHistory, which appends its query to it); no file gives the
+        // address, so it has no entry in ReplaceUrls.
+        upgrade_base_path,
     }
 }

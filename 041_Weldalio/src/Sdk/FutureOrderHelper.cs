@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Interop;
 using System.IO;
 using Weldalio.Core.Protocols;
-using Weldalio.Sdk.Events;
+using Weldalio.DataModel.Business;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.FuturePro;
@@ -26,7 +26,7 @@ namespace Weldalio.Sdk
         /// <summary>
         /// Keyed by Security, so at most one push job is held per contract.
         /// </summary>
-        private static ConcurrentDictionary<Security, IDataPushJob> _pushJobs = new ConcurrentDictionary<Security, IDataPushJob>();
+        private static ConcurrentDictionary<Security, DataPushJob> _pushJobs = new ConcurrentDictionary<Security, DataPushJob>();
 
         private static List<QuoteField> _fieldList = new List<QuoteField>
         {
@@ -142,11 +142,11 @@ namespace Weldalio.Sdk
                     break;
 
                 case FlightState.NotLogin:
-                    WeldalioFutureAPI.Provider.SendAsync(MsgType.ShowOrHideWindow, ((int)WindowType.FutureLogin).ToString());
+                    WeldalioFutureAPI.Provider.SendAsync(MsgType.ShowOrHideWindow, ((int)WindowType.Login).ToString());
                     break;
 
                 case FlightState.Logined:
-                    WeldalioFutureAPI.Provider.SendAsync(MsgType.ShowOrHideWindow, ((int)WindowType.TradeWindow).ToString());
+                    WeldalioFutureAPI.Provider.SendAsync(MsgType.ShowOrHideWindow, ((int)WindowType.MainTrade).ToString());
                     break;
             }
         }
@@ -175,7 +175,7 @@ namespace Weldalio.Sdk
                     // A program that is running but not logged in still has a login window open;
                     // it is closed first so LoginFuture does not leave two of them.
                     if (FlightCache.flightState == FlightState.NotLogin)//关闭原来的子系统,然后再弹出登录窗口
-                        WeldalioFutureAPI.Provider.SendAsync(MsgType.CloseWindow, ((int)WindowType.FutureLogin).ToString());//关闭原来的登录窗口                    
+                        WeldalioFutureAPI.Provider.SendAsync(MsgType.CloseWindow, ((int)WindowType.Login).ToString());//关闭原来的登录窗口                    
 
                     LoginFuture(startType);
                 }
@@ -213,7 +213,7 @@ namespace Weldalio.Sdk
                 if (result)
                 {
                     if (FlightCache.flightState == FlightState.NotLogin)//关闭原来的子系统,然后再弹出登录窗口
-                        WeldalioFutureAPI.Provider.SendAsync(MsgType.CloseWindow, ((int)WindowType.FutureLogin).ToString());//关闭原来的登录窗口
+                        WeldalioFutureAPI.Provider.SendAsync(MsgType.CloseWindow, ((int)WindowType.Login).ToString());//关闭原来的登录窗口
 
                     LoginFuture(startType, otherMsg);
                 }
@@ -269,7 +269,7 @@ namespace Weldalio.Sdk
 
                 // Code is passed only for pro-order futures whose code has none of 7777, 8888 or
                 // 9999; otherwise the Code argument is empty.
-                if (_currentFutureSecutity.Market.IsProOrderFuture&&!_currentFutureSecutity.Code.ToString().Contains("7777") &&
+                if (_currentFutureSecutity.Market.IsProOrderFuture()&&!_currentFutureSecutity.Code.ToString().Contains("7777") &&
                     !_currentFutureSecutity.Code.ToString().Contains("8888") && !_currentFutureSecutity.Code.ToString().Contains("9999"))
                     ForeceBillCode = _currentFutureSecutity.Code.ToString();
                 
@@ -313,7 +313,7 @@ namespace Weldalio.Sdk
 
             PositonLineSecurity = security;
 
-            if (!security.Market.IsProOrderFuture)
+            if (!security.Market.IsProOrderFuture())
                 return;
 
             // Codes containing 7777, 8888 or 9999 get no position or pending-order request.
@@ -499,7 +499,7 @@ namespace Weldalio.Sdk
             // contract is not sent.
             ClosePriceOrder();//关闭之前的价格线下单窗口
 
-            if (security.Market.IsProOrderFuture)
+            if (security.Market.IsProOrderFuture())
             {
                 //主连合约发送合约不发送任何消息,持仓线也不发送
                 if (IsForbidOrder(security))
