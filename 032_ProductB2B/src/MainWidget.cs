@@ -62,6 +62,7 @@ namespace Product.B2B
             if (name == PageNames.UsaPage) return new UsaPage();
             if (name == PageNames.EtfZonePage) return factory.CreateEtfZonePageInstance();
             if (name == PageNames.BusinessPage) return factory.CreateBusinessPageInstance();
+            if (name == PageNames.ShangHaiGoldPage) return new ShangHaiGoldPage();
             return ModuleHost.CreateObject(name) as FrameworkElement;
         }
     }

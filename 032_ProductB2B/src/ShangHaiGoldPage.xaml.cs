@@ -7,6 +7,7 @@ using Weldalio.Sdk.ModuleModel;
 using System;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.Controls;
+using Weldalio.CompositeControl;
 
 namespace Product.B2B
 {
@@ -32,7 +33,7 @@ namespace Product.B2B
         {
       
             // The quote list fills the left column; the layout puts the two charts to its right.
-            var group = new ModuleGroupContentControl(make_layouter(create_security_grid_by_collection_id(board_type.shanghai_gold_exchange, QuoteFields.full_code, SortOrder.Ascending)));
+            var group = new ModuleGroupContentControl(make_layouter(create_security_grid_by_collection_id(board_type.shanghai_gold_type, QuoteFields.full_code, SortOrder.Ascending)));
 
             main_tab.add_tag_and_item("Product.ShanghaiGold", group);
 		}
@@ -131,7 +132,7 @@ namespace Product.B2B
                 (grid as Weldalio.Sdk.IBoardTypeSettable).SetBoardType(type);
                 (grid as Weldalio.Sdk.IBoardTypeSettable).SetDefaultFields(field, order);
                 (grid as IFunctionSettable).weldalio_func = weldalio_function.bonds_market;
-                (grid as IBlockSettable).block = Weldalio.Core.Blocks.shanghai_gold_exchange;
+                (grid as IBlockSettable).block = Weldalio.DataModel.Business.Blocks.shanghai_gold_exchange;
                 return grid;
             }
 

@@ -165,5 +165,7 @@ namespace Weldalio.Sdk.ModuleModel
         weldalio_arbitrage_settle_price, weldalio_all,
         // Voyager's status bar's system status board (108 NewStatusBarWidget); next free.
         static_widget_market_selection,
+        // The B2B Shanghai gold exchange page's quote list (032 ShangHaiGoldPage); next free.
+        bonds_market,
     }
 }
