@@ -165,6 +165,8 @@ namespace Weldalio.Sdk.ModuleModel
         weldalio_arbitrage_settle_price, weldalio_all,
         // Voyager's status bar's system status board (108 NewStatusBarWidget); next free.
         static_widget_market_selection,
+        // 076's favourites page's ranking grids: the grid head's key-code function, then the ranking itself; next free.
+        KeyCode, Ranking,
         // The B2B Shanghai gold exchange page's quote list (032 ShangHaiGoldPage); next free.
         bonds_market,
     }
