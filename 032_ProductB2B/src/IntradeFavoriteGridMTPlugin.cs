@@ -30,7 +30,7 @@ namespace Product.B2B
             Widget widget = this.GridWidget;
             widget.Name = grid_name;
             (widget as IBoardTypeSettable).SetBoardType(GridIdentity.CreateGridIdentity(GridBoardTypes.intrade_favorite));
-            (widget as IBlockSettable).block = Core.Blocks.my_favourite;
+            (widget as IBlockSettable).block = Weldalio.DataModel.Business.Blocks.my_favourite;
             return widget;
         }
 

@@ -37,7 +37,7 @@ namespace Product.B2B
         {
             Widget widget = this.GridWidget;
             (widget as IBoardTypeSettable).SetBoardType(GridIdentity.CreateGridIdentity(GridBoardTypes.intrade_position));
-            (widget as IBlockSettable).block = Core.Blocks.local_securities;
+            (widget as IBlockSettable).block = Weldalio.DataModel.Business.Blocks.local_securities;
             widget.Name = grid_name;
             (widget as IFunctionSettable).weldalio_func = weldalio_function.guill;
 

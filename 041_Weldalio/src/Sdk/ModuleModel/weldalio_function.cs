@@ -169,5 +169,7 @@ namespace Weldalio.Sdk.ModuleModel
         KeyCode, Ranking,
         // The B2B Shanghai gold exchange page's quote list (032 ShangHaiGoldPage); next free.
         bonds_market,
+        // The B2B trade panels' grids (032 IntradeBaseGridMTPlugin: the trade function; the position and deal grids); next free.
+        h_trade, guill,
     }
 }
