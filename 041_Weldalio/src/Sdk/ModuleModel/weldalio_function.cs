@@ -167,5 +167,9 @@ namespace Weldalio.Sdk.ModuleModel
         static_widget_market_selection,
         // 076's favourites page's ranking grids: the grid head's key-code function, then the ranking itself; next free.
         KeyCode, Ranking,
+        // The B2B Shanghai gold exchange page's quote list (032 ShangHaiGoldPage); next free.
+        bonds_market,
+        // The B2B trade panels' grids (032 IntradeBaseGridMTPlugin: the trade function; the position and deal grids); next free.
+        h_trade, guill,
     }
 }
