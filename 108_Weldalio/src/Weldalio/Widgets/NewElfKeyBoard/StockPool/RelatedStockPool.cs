@@ -1,4 +1,5 @@
-using DataModel.BusinessObjectModel.ProtocolData;
+using Weldalio.Core;
+using UndirectedGraph = Weldalio.Core.NewUndirectedGraph;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
