@@ -142,7 +142,7 @@ namespace Weldalio.UI
         /// <param name="brushkey"></param>
         /// <param name="opacity"></param>
         /// <returns></returns>
-        public SolidColorBrush MakeOpacityBrush(string brushkey, double opacity)
+        public SolidColorBrush MakeOpacityBrush(string brushkey, double opacity = 1)
         {
             if (string.IsNullOrEmpty(brushkey)) return null;
 
