@@ -15,7 +15,7 @@ namespace Weldalio.DataVisualization
     /// Base chart control. A drawing canvas sits under an element mask, with an optional float mask
     /// added on top. The canvas ignores hit testing, so mouse input reaches the masks.
     /// </summary>
-    public class Chart : UserControl, IChart, ISecurSettable, IGetContainer
+    public class Chart : UserControl, IChart, ISecurSettable, IGetContainer, IChartContainer
     {
         protected FloatElementMask floatElementMask = null;
         private readonly Grid MainGrid = new Grid() ;
@@ -86,6 +86,29 @@ namespace Weldalio.DataVisualization
         }
 
 
+
+        /// <summary>
+        /// The level places the visual in the canvas's drawing order: a background image goes under
+        /// every other visual; any other level leaves it where its own z-index puts it.
+        /// </summary>
+        public void AdjustVisuals(IPaintDrawingVisual visual, VisualType visualType, VisualLevelType visualLevelType, CurdType curd = CurdType.Add)
+        {
+            chartCanvas.AdjustVisuals(visual, visualType, curd);
+            if (curd == CurdType.Add && visualLevelType == VisualLevelType.backgroundImage)
+            {
+                chartCanvas.AdjustVisualsToButtom(visual);
+            }
+        }
+
+        public bool IsContainsVisual(IPaintDrawingVisual visual) => chartCanvas.IsContainsVisual(visual);
+
+        public void AdjustVisualsToButtom(IPaintDrawingVisual visual) => chartCanvas.AdjustVisualsToButtom(visual);
+
+        public void ReplaceVisuals(IPaintDrawingVisual oldVisual, IPaintDrawingVisual newVisual, VisualType visualType)
+        {
+            chartCanvas.AdjustVisuals(oldVisual, visualType, CurdType.Remove);
+            chartCanvas.AdjustVisuals(newVisual, visualType, CurdType.Add);
+        }
 
         public FrameworkElement AsFrameworkElement() => this;
         public IGetContainer AsIGetVisual() => this;

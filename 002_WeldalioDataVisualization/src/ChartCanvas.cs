@@ -121,6 +121,31 @@ namespace Weldalio.DataVisualization
 
         }
 
+        public bool IsContainsVisual(IPaintDrawingVisual visual)
+        {
+            return Visuals.Contains(visual.AsDrawingVisual());
+        }
+
+        /// <summary>
+        /// Gives the visual the lowest layer and the first place in the render list, so it draws
+        /// under every visual of the canvas, and default-layer visuals added later draw above it.
+        /// A visual that is not on the canvas is left off it.
+        /// </summary>
+        public void AdjustVisualsToButtom(IPaintDrawingVisual visual)
+        {
+            var paintVisual = visual.AsDrawingVisual();
+            if (!Visuals.Contains(paintVisual))
+                return;
+
+            CanvasLayered.SetZIndex(paintVisual, TrendCandleZIndexValue.Default);
+            Visuals.Remove(paintVisual);
+            _sortedVisuals.Remove(paintVisual);
+            Visuals.Insert(0, paintVisual);
+            // The add callback placed it after the visuals of its layer; the bottom is the first place.
+            _sortedVisuals.Remove(paintVisual);
+            _sortedVisuals.Insert(0, paintVisual);
+        }
+
         /// <summary>
         /// Moves the given visual to just below the polyline tagged targetVisualName in the Visuals
         /// collection; an index of 0 is clamped so it never goes negative. With no match nothing

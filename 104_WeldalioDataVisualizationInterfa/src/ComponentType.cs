@@ -101,6 +101,8 @@ namespace Weldalio.DataVisualization.Interface
         // 063's bid and ask order-line menu items of the trend chart (BiddingPriceMenuItem.cs): the next free values.
         TrendBidOrderLineMenuItem,
         TrendAskOrderLineMenuItem,
+        // 063's replay water mark (the replay mode's picture): the next free value.
+        ChartReplayingWaterMark,
         // 063's LimitUpDownAndNoticeManagement (the limit-up analysis and important-notice tags) names it so (README, issue 26 wave 15).
         LimitUpDownAndImportant = LimitUpAnalysisNotice,
         // 063's K-line type menu item names its component so (README, issue 26 wave 15).

@@ -9,5 +9,9 @@ namespace Weldalio.DataVisualization.Interface
         Remove,
         // 063's trend order line adds its visuals under this name (Ruling 3: an alias).
         paintElement = Add,
+        // 063's water marks and previous-close line name the two so (Ruling 3: aliases).
+        Delete = Remove,
+        CURD_ADD = Add,
+        CURD_DELETE = Remove,
     }
 }

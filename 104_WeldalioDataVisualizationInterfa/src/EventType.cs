@@ -715,6 +715,8 @@ namespace Weldalio.DataVisualization.Interface
         ChartScreenShot,
         SetOwnerPeriod,
         SetOwnerSecurity,
+        // 063's replay water mark hears the replay mode turned on or off (BoolArgs) so: the next free value.
+        ReplayingFlagChanged,
         // Their other spelling of a held event; an alias, so it stays last.
         DataHandlerReset = DataHandlerReSet,
         // 063's components read the security change (SecurityChangedArgs) under these names (README, issue 26 wave 15).

@@ -19,6 +19,16 @@ namespace Weldalio.DataVisualization.Interface
         /// </summary>
         void AdjustVisualIndex(string targetVisualName, IPolyLineVisual visual);
 
+        /// <summary>
+        /// Whether the visual is one of the canvas's visuals.
+        /// </summary>
+        bool IsContainsVisual(IPaintDrawingVisual visual);
+
+        /// <summary>
+        /// Moves a visual of the canvas under all the others.
+        /// </summary>
+        void AdjustVisualsToButtom(IPaintDrawingVisual visual);
+
         void ReplotMainVisual();
         void ReplotTitleInfoVisual();
     }

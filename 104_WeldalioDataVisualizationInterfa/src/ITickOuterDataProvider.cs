@@ -6,5 +6,9 @@ namespace Weldalio.DataVisualization.Interface
     /// </summary>
     public interface ITickOuterDataProvider : IBaseOuterDataProvider
     {
+        /// <summary>
+        /// The y coordinate of a price on the tick chart's axis (063's previous-close line).
+        /// </summary>
+        bool GetMouseYbyYValue(double YValue, out double mouseY);
     }
 }

@@ -18,6 +18,8 @@ namespace Weldalio.DataVisualization.Interface
         AuxiiaryTextVisual,
         RELATE_YAXIS,
         KLineTargetVisual,
+        // 063's time-locate shadow adds its rectangle so (Ruling 3: the next free value).
+        Rectangle,
         // 063's trend order line names the chart's own visuals so (Ruling 3: an alias).
         chartObject = MainVisual,
     }

@@ -56,5 +56,8 @@ namespace Weldalio.Interface
         void SetTimeLink(TimeLinkageParam timeLinkageParam);
 
         void SetTimeRangeLink(TimeLinkageParam timeLinkageParam);
+
+        /// <summary>Clears the chart's located-time shadow (ChartLinkageManager.NotifyClearLocateCandleTimeShadow).</summary>
+        void ClearLocateCandleTimeShadow();
     }
 }

@@ -335,5 +335,20 @@ namespace Weldalio.Sdk
                 }
             }
         }
+
+        /// <summary>
+        /// Clears the located-time shadow on every visible time-linked chart, with no range filter
+        /// (063's LocateCandleTimeShadow, when its own shadow is cleared).
+        /// </summary>
+        public void NotifyClearLocateCandleTimeShadow()
+        {
+            foreach (var action in TimeLinkChartDic)
+            {
+                if ((action as UIElement).IsVisible)
+                {
+                    action.ClearLocateCandleTimeShadow();
+                }
+            }
+        }
     }
 }

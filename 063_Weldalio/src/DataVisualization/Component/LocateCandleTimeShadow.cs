@@ -97,13 +97,13 @@ namespace Weldalio.DataVisualization.Component
                 return;
             }
 
-            rectVisual.RectParamter.Clear();
+            rectVisual.rectParamter.Clear();
             var rectangle = new RectParameter();
-            rectVisual.RectParamter.Add(rectangle);
+            rectVisual.rectParamter.Add(rectangle);
 
             //因为要画矩形需要知道Rect的坐标
             //只有k线数据有Index
-            var candleData = DataProvider.CandleDataCollection;
+            var candleData = DataProvider.candleDataCollection;
             var lineData = candleData.GetCandleSeriesData();
             if(lineData.points.Count == 0)
             {
@@ -146,13 +146,13 @@ namespace Weldalio.DataVisualization.Component
             // Runs only when something is drawn. This avoids redrawing and sending the linkage
             // clear notice on every mouse move, but it also means the stored times are kept while
             // nothing is shown.
-            if (rectVisual.RectParamter.Count > 0)
+            if (rectVisual.rectParamter.Count > 0)
             {
                 _starTime = null;
                 _endTime = null;
-                rectVisual.RectParamter.Clear();
+                rectVisual.rectParamter.Clear();
                 rectVisual.DoPlot();
-                LinkageManager.GetInstance().NotifyClearLocateCandleTimeShadow();
+                ChartLinkageManager.GetInstance().NotifyClearLocateCandleTimeShadow();
             }
         }
 

@@ -221,7 +221,7 @@ namespace Weldalio.DataVisualization.Component {
 
             // On daily candlestick charts the previous close is discarded, so no line is drawn
             // there even when the quote field is present.
-            if (this.DataProvider.IsCandle && KLineConfigManager.CurrentKLineType == KLineType.Daily)
+            if (this.DataProvider.IsCandle && CandleConfig.CurrentKLineType == KLineType.Daily)
                 preClose = double.NaN;
         }
         /// <summary>
@@ -255,12 +255,12 @@ namespace Weldalio.DataVisualization.Component {
             mouseY = 0;
             // The candle collection is checked first, then tick, then trend; when none is set the
             // method returns false and no line is drawn.
-            if (this.DataProvider.CandleDataCollection != null) {
-                result = this.DataProvider.CandleDataCollection.GetMouseYbyYValue(yValue, out mouseY);
-            } else if (this.DataProvider.TickDataCollection != null) {
-                result = this.DataProvider.TickDataCollection.GetMouseYbyYValue(yValue, ref mouseY);
-            } else if (this.DataProvider.TrendDataCollection != null) {
-                result = this.DataProvider.TrendDataCollection.GetMouseYbyYValue(yValue, out mouseY);
+            if (this.DataProvider.candleDataCollection != null) {
+                result = this.DataProvider.candleDataCollection.GetMouseYbyYValue(yValue, out mouseY);
+            } else if (this.DataProvider.tickDataCollection != null) {
+                result = this.DataProvider.tickDataCollection.GetMouseYbyYValue(yValue, out mouseY);
+            } else if (this.DataProvider.trendDataCollection != null) {
+                result = this.DataProvider.trendDataCollection.GetMouseYbyYValue(yValue, out mouseY);
             }
 
             return result;

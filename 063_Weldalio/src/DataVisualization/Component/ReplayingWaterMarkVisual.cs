@@ -53,7 +53,7 @@ namespace Weldalio.DataVisualization.Component
         }
 
         private BitmapImage? _whiteWaterMark;
-        private Weldalio.Interface.IImageVisual? _waterMarkVisual;
+        private Weldalio.Common.IImageVisual? _waterMarkVisual;
         #endregion
 
 
@@ -107,7 +107,7 @@ namespace Weldalio.DataVisualization.Component
             {
                 if(_waterMarkVisual == null)
                 {
-                    _waterMarkVisual = new ImageVisual();
+                    _waterMarkVisual = new Weldalio.Common.ImageVisual();
                 }
                 InitVisual();
                 if (Containers?.MasterChart.IsContainsVisual(_waterMarkVisual) == false)
