@@ -32,6 +32,9 @@ namespace Weldalio.DataVisualization
             InitLayout();
             Content = MainGrid;
             SizeChanged += BaseChart_SizeChanged;
+            // The chart groups hand their master chart to each chart function as its Containers, and
+            // the functions draw on Containers.MasterChart: the chart is its own master chart.
+            MasterChart = this;
         }
 
         public virtual void InitLayout()
