@@ -42,7 +42,7 @@ namespace Product.B2B
             var grid = GridWidget;
             grid.Name = grid_name;
             (grid as IBoardTypeSettable).SetBoardType(GridIdentity.CreateGridIdentity(GridBoardTypes.KEHUXXIADAN, string.Empty));
-            (grid as IBlockSettable).block = Core.Blocks.local_securities;
+            (grid as IBlockSettable).block = Weldalio.DataModel.Business.Blocks.local_securities;
             (grid as IFunctionSettable).weldalio_func = weldalio_function.trade_repeal; //双击撤销,h,需要自己设置
             InitGridClickEventDelegate();
             return grid;
@@ -99,7 +99,7 @@ namespace Product.B2B
             catch (Exception ex)
             {
                 // A failure here is only logged; the user gets no message and nothing is sent.
-                Protocols.Logger.Error("RepealGridItem Error " + ex.ToString(), true);
+                Weldalio.Core.Protocols.Logger.Error("RepealGridItem Error " + ex.ToString(), true);
             }
         }
         #endregion

@@ -198,6 +198,16 @@ namespace Weldalio.Sdk.FuturePro
         /// <summary>
         /// 小窗口位置
         /// </summary>
-        SmallWindowPosition = 600
+        SmallWindowPosition = 600,
+
+        /// <summary>
+        /// 请求持仓和挂单数据
+        /// </summary>
+        PosRestingRequest = 601,
+
+        /// <summary>
+        /// 定位到期货合约
+        /// </summary>
+        LocateFutureCode = 602
     }
 }

@@ -11,6 +11,7 @@ namespace Weldalio.Sdk.FuturePro
 		CFMMC,
 		HitPriceOrder,
 		SettleQryAndMfyPwd,
-		TranferAccount
+		TranferAccount,
+		ForcePriceWindow
 	}
 }

@@ -171,5 +171,7 @@ namespace Weldalio.Sdk.ModuleModel
         bonds_market,
         // The B2B trade panels' grids (032 IntradeBaseGridMTPlugin: the trade function; the position and deal grids); next free.
         h_trade, guill,
+        // The B2B can-repeal grid's function (032 IntradeCanRepealGridMTPlugin: a double-click cancels); next free.
+        trade_repeal,
     }
 }
