@@ -19,6 +19,11 @@ namespace Weldalio.Sdk.FuturePro
         public static FlightState flightState = FlightState.NotStart;
 
         /// <summary>
+        /// Condition orders (the chart's condition lines) can be placed: the program is signed in.
+        /// </summary>
+        public static bool EnableCondition => flightState == FlightState.Logined;
+
+        /// <summary>
         /// Follows the order program's reports on this link; calling it again does not add a second
         /// handler.
         /// </summary>
