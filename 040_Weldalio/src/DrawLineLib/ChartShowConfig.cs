@@ -269,6 +269,9 @@ namespace Weldalio.Sdk
         public bool DrawLineCrossToSmallPeriod { get; set; }
         public bool DrawLineCrossToBigPeriod { get; set; }
 
+        /// <summary>分时成交点标注: the trend chart's buy/sell marks, one switch for every account (063's menu item).</summary>
+        public bool IsTrendBSMarkEnabled { get; set; }
+
         /// <summary>
         /// The handler is copied to a local so an unsubscribe between the null check and the call
         /// cannot leave it null.

@@ -186,6 +186,9 @@ namespace Weldalio.Sdk
         //分时最新价横线
         TrendLatestPriceLine = 66,
 
+        // 分时成交点标注: the trend buy/sell marks' switch (063's menu item); next free below 100.
+        UpdateTrendBSMarkSwitch = 67,
+
         /// <summary>
         /// Values 100 and 101 sit apart from the sequential chart settings; new chart items should
         /// take numbers below them.

@@ -504,6 +504,8 @@ namespace Weldalio.Sdk
         PointParam = Create + 1,
         // Battlefield's bid/ask board hands the futures helper the same clicked-price message (Ruling 3).
         UserMessage = PointParam,
+        // Named by 063's trend buy/sell mark menu item (the futures helper's trend marks page); next free.
+        TrendPointsMarking = PointParam + 1,
     }
 
     public enum ConvertMethod
@@ -577,6 +579,8 @@ namespace Weldalio.Sdk
         ShowTip,
         // Battlefield's bid/ask board: the same price tip at the clicked level (Ruling 3).
         Location = ShowTip,
+        // 063's buy/sell mark menu items ask the futures helper to show a page; next free.
+        Display,
     }
 
     /// <summary>

@@ -27,7 +27,9 @@ namespace Weldalio.Bratenor
         // The settings report's name for each setting sent with its current value (a status) (Ruling 3).
         AttachParams = status,
         // The header-setting menu's name for its add-securities click (an action) (Ruling 3).
-        DoubleClickMinimize = action
+        DoubleClickMinimize = action,
+        // The buy/sell mark menu items' name for their report (a show) (Ruling 3).
+        Displayed = show
     }
 
     public enum BratenorUserInput

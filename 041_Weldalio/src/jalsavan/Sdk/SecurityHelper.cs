@@ -17,6 +17,12 @@ namespace Jalsavan.Sdk
         public static bool IsForbidQuamevikOrder(Security security, out Security convertSecurity) =>
             FutureHelper.IsForbidQuamevikOrder(security, out convertSecurity);
 
+        /// <summary>
+        /// A security whose buy/sell marks are not shown: none, or one the order program takes no orders
+        /// for (index and continuous codes), so it has no trades of its own to mark.
+        /// </summary>
+        public static bool IsNeedFilterSecurity(Security security) => Security.IsNullOrBad(security) || IsForbidQuamevikOrder(security);
+
         /// <summary>Whether a simulated replacement order is forbidden.</summary>
         public static bool IsForbidQuamevikReplace(Security security) => FutureHelper.IsForbidQuamevikReplace(security);
 

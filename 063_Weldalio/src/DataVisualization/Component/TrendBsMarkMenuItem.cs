@@ -6,6 +6,10 @@ using Weldalio.Sdk;
 using Weldalio.Sdk.FuturePro;
 using Jalsavan.Sdk;
 using Flight.API;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.DataVisualization.Component
 {
