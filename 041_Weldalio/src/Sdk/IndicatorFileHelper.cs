@@ -124,6 +124,17 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// Writes an edited custom indicator back into its own folder: the PineScript one when its name is among the
+        /// PineScript packs, else the MyLanguage one.
+        /// </summary>
+        public static bool TrySaveCustomIndicatorModelToFile(IndicatorModel indicatorModel, bool isSystem = false)
+        {
+            return system_variable_instance.instance.PineScriptPackNameList.Contains(indicatorModel.Name)
+                ? TrySavePineScriptFile(indicatorModel, isSystem)
+                : TrySaveMyLanguageFile(indicatorModel, isSystem);
+        }
+
+        /// <summary>
         /// Deletes the JSON file for a user indicator; a missing folder or file still counts as
         /// success.
         /// </summary>

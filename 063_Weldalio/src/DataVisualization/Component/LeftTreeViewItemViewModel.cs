@@ -156,7 +156,7 @@ namespace Weldalio.DataVisualization.Component
                         if (model != null && model.IsMain != value)
                         {
                             model.IsMain = value;
-                            IndicatorConfig.TrySaveCustomIndicatorModelToFile(model);
+                            IndicatorFileHelper.TrySaveCustomIndicatorModelToFile(model);
                         }
                     }
                 }
@@ -472,7 +472,7 @@ namespace Weldalio.DataVisualization.Component
                 // example "12", "", "88", "" gives "12,,88,".
                 var extraYLinesStr = ExtraYAxisValue1 + "," + ExtraYAxisValue2 + "," + ExtraYAxisValue3 + "," + ExtraYAxisValue4;
                 model.ExtraYLines = extraYLinesStr;
-                IndicatorConfig.TrySaveCustomIndicatorModelToFile(model);
+                IndicatorFileHelper.TrySaveCustomIndicatorModelToFile(model);
             }
         }
 

@@ -3,7 +3,7 @@ namespace Weldalio.Sdk
     /// <summary>
     /// Forgetting the parameters read from the users' indicator files (written from its caller, Voyager's
     /// McpComponent, which calls it after importing those files): each pack's per-period parameters and
-    /// lines are dropped, so the next ask reads the files again.
+    /// lines are dropped, with the settings the dialogs hold as schemes, so the next ask reads the files again.
     /// </summary>
     public partial class IndicatorParamterManager
     {
@@ -14,6 +14,7 @@ namespace Weldalio.Sdk
                 setParamter.ParamDic.Clear();
                 setParamter.LineInfoDic.Clear();
             }
+            _configParamtersDic.Clear();
         }
     }
 }
