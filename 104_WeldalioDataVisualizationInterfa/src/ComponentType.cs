@@ -113,5 +113,7 @@ namespace Weldalio.DataVisualization.Interface
         TradeMark = BTSpoints,
         // 063's trade price cage menu item names its component so.
         TradePriceCage = TrendPriceCage,
+        // 063's delegate (order distribution) menu item names its component so: the next free value.
+        PriceAndVolume = 89,
     }
 }

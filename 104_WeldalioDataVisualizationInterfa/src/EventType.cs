@@ -734,5 +734,9 @@ namespace Weldalio.DataVisualization.Interface
         // (PriceCageArgs) under these names.
         RightButtonMenu = MasterChartMouseRightButtonDown,
         PriceCageSettingChanged = TrendPriceCage,
+        // 063's delegate menu item hears the chart's right-button menu, and tells the limit-up/down coordinates
+        // (LimitUpDownArgs, as LimitUpAxisMenuItem does), under these names.
+        ContextMenuOpening = MasterChartMouseRightButtonDown,
+        LimitUpDown = SetLimitUpDownCoordinate,
     }
 }

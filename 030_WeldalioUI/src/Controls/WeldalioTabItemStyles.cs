@@ -33,6 +33,11 @@ namespace Weldalio.UI.Controls
         /// <summary>
         /// 表头下划线选项卡（next free value, 063's my-creation tabs）
         /// </summary>
-        HeaderUnderline = 4
+        HeaderUnderline = 4,
+
+        /// <summary>
+        /// 063's delegate settings tabs' name for the line-top style
+        /// </summary>
+        Line = LineTopTabItem
     }
 }

@@ -264,6 +264,8 @@ namespace Weldalio.Sdk
         MOUSE = mouse,
         // Voyager's status bar's clicks (Ruling 3: the mouse).
         MouseLeftButtonClick = mouse,
+        // 063's delegate menu item's device for its level-2 box (the box and its buy button): next free number (Ruling 3).
+        Saccharine = 7,
     }
 
     public enum BratenorUserInput

@@ -17,5 +17,9 @@ namespace Weldalio.Sdk.Config
         /// 全屏模式委托条
         /// </summary>
         FullMode,
+        /// <summary>
+        /// 063's delegate menu item's name for the hidden mode
+        /// </summary>
+        DelegateHidden = Hidden,
     }
 }

@@ -21,6 +21,8 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;
+using Weldalio.CompositeControl;
+using Weldalio.Context.Misc;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -130,7 +132,7 @@ namespace Weldalio.DataVisualization.Component
                 {
                     Height = 10,
                     Width = 12,
-                    Background = Brushes.White,
+                    Background = System.Windows.Media.Brushes.White,
                     HorizontalAlignment = System.Windows.HorizontalAlignment.Center,
                     VerticalAlignment = System.Windows.VerticalAlignment.Center
                 };
