@@ -103,6 +103,8 @@ namespace Weldalio.DataVisualization.Interface
         TrendAskOrderLineMenuItem,
         // 063's replay water mark (the replay mode's picture): the next free value.
         ChartReplayingWaterMark,
+        // 063's delegate (order distribution) menu item names its component so: the next free value.
+        PriceAndVolume,
         // 063's LimitUpDownAndNoticeManagement (the limit-up analysis and important-notice tags) names it so (README, issue 26 wave 15).
         LimitUpDownAndImportant = LimitUpAnalysisNotice,
         // 063's K-line type menu item names its component so (README, issue 26 wave 15).
@@ -115,7 +117,5 @@ namespace Weldalio.DataVisualization.Interface
         TradeMark = BTSpoints,
         // 063's trade price cage menu item names its component so.
         TradePriceCage = TrendPriceCage,
-        // 063's delegate (order distribution) menu item names its component so: the next free value.
-        PriceAndVolume = 89,
     }
 }
