@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Weldalio.Tests.Core
 {
-    [Collection("HttpManager.HttpReplaceConfig")]
+    [Collection("SignedInUser")]
     public class GlobalsTests
     {
         private static string FreeUrl(string path)

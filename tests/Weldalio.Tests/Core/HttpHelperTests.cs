@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Weldalio.Tests.Core
 {
-    [Collection("HttpManager.HttpReplaceConfig")]
+    [Collection("SignedInUser")]
     public class HttpHelperTests
     {
         private static int FreePort()

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Weldalio.Tests.Core
 {
-    [Collection("HttpManager.HttpReplaceConfig")]
+    [Collection("SignedInUser")]
     public class UtilTests
     {
         [Fact]

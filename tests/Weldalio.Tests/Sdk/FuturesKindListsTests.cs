@@ -14,7 +14,7 @@ namespace Weldalio.Tests.Sdk
     /// and the futures industries with their varieties (MainContractClass), each read from its
     /// configured address.
     /// </summary>
-    [Collection("HttpManager.HttpReplaceConfig")]
+    [Collection("SignedInUser")]
     public class FuturesKindListsTests
     {
         [Fact]

@@ -11,7 +11,7 @@ namespace Weldalio.Tests.Sdk
     /// The operation server's switch store: fetched once from its configured address, a failed
     /// fetch asked again, an unknown switch answered with the caller's default.
     /// </summary>
-    [Collection("HttpManager.HttpReplaceConfig")]
+    [Collection("SignedInUser")]
     public class OperationSwitchesTests
     {
         [Fact]
