@@ -79,14 +79,12 @@ namespace Weldalio.Plugins
                 return;
             }
             var type = BlockCloudItemType;
-            var accessor = DataCenter.DataAccessor;
-            var sorted = await accessor.RequestSortDataAsync(
-                accessor.ParameterFactory.Sort.Create(BlockOf(type), QuoteFields.rise_limit_count, SortOrder.Desc, 0, MaxItems));
-            var blocks = sorted?.securities?.ToList();
-            if (blocks == null || blocks.Count == 0)
+            var blocks = await RequestTopAsync(BlockOf(type), QuoteFields.rise_limit_count, MaxItems);
+            if (blocks.Count == 0)
             {
                 return;
             }
+            var accessor = DataCenter.DataAccessor;
             var quotes = await accessor.RequestRealtimeDataAsync(accessor.ParameterFactory.Realtime.Create(blocks, ItemFields));
             if (quotes != null && IsRunning && type == BlockCloudItemType)
             {

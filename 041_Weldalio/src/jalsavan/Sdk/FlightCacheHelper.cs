@@ -12,7 +12,7 @@ namespace Jalsavan.Sdk
     {
         /// <summary>Enable while the order program is signed in.</summary>
         public static Flight.Base.FlightState FuturesLoginState =>
-            FlightCache.flightState == FlightState.Logined ? Flight.Base.FlightState.Enable : Flight.Base.FlightState.Disable;
+            FlightCache.EnableCondition ? Flight.Base.FlightState.Enable : Flight.Base.FlightState.Disable;
 
         public static Flight.Base.FlightState StockOptionLoginState => FuturesLoginState;
 

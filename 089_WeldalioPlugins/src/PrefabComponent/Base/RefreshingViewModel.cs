@@ -1,6 +1,11 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Threading;
+using Weldalio.Core;
+using Weldalio.Core.Interfaces.Reponse;
+using Weldalio.DataModel.Business;
 
 namespace PrefabComponent.Base
 {
@@ -39,6 +44,14 @@ namespace PrefabComponent.Base
         protected virtual void OnTimer()
         {
             _ = RefreshAsync();
+        }
+
+        /// <summary>The block's first count securities sorted by the field, the largest first; empty when none is replied.</summary>
+        protected static async Task<List<Security>> RequestTopAsync(Block block, QuoteField field, int count)
+        {
+            var accessor = DataCenter.DataAccessor;
+            var sorted = await accessor.RequestSortDataAsync(accessor.ParameterFactory.Sort.Create(block, field, SortOrder.Desc, 0, count));
+            return sorted?.securities?.Take(count).ToList() ?? new List<Security>();
         }
     }
 }

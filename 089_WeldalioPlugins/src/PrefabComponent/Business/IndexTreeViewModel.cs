@@ -68,20 +68,17 @@ namespace PrefabComponent.Business
             {
                 return;
             }
-            var accessor = DataCenter.DataAccessor;
             var groups = new List<(string Name, IReadOnlyList<Security> Indexes)>();
             foreach (var (nameKey, block) in Groups)
             {
-                var sorted = await accessor.RequestSortDataAsync(
-                    accessor.ParameterFactory.Sort.Create(block, QuoteFields.transaction_amount, SortOrder.Desc, 0, IndexesPerGroup));
-                var indexes = sorted?.securities?.Take(IndexesPerGroup).ToList() ?? new List<Security>();
-                groups.Add((GroupName(nameKey), indexes));
+                groups.Add((GroupName(nameKey), await RequestTopAsync(block, QuoteFields.transaction_amount, IndexesPerGroup)));
             }
             var all = groups.SelectMany(group => group.Indexes).Distinct().ToList();
             if (all.Count == 0)
             {
                 return;
             }
+            var accessor = DataCenter.DataAccessor;
             var quotes = await accessor.RequestRealtimeDataAsync(accessor.ParameterFactory.Realtime.Create(all, TileFields));
             if (quotes != null && IsRunning)
             {

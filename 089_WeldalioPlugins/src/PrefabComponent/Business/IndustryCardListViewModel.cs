@@ -60,14 +60,12 @@ namespace PrefabComponent.Business
             {
                 return;
             }
-            var accessor = DataCenter.DataAccessor;
-            var sorted = await accessor.RequestSortDataAsync(
-                accessor.ParameterFactory.Sort.Create(Blocks.HK_HY, QuoteFields.rise_percentage, SortOrder.Desc, 0, CardCount));
-            var indexes = sorted?.securities?.Take(CardCount).ToList();
-            if (indexes == null || indexes.Count == 0)
+            var indexes = await RequestTopAsync(Blocks.HK_HY, QuoteFields.rise_percentage, CardCount);
+            if (indexes.Count == 0)
             {
                 return;
             }
+            var accessor = DataCenter.DataAccessor;
             var quotes = await accessor.RequestRealtimeDataAsync(accessor.ParameterFactory.Realtime.Create(indexes, CardFields));
             if (quotes != null && IsRunning)
             {
