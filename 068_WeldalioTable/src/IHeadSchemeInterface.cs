@@ -40,5 +40,12 @@ namespace Weldalio.Table
         /// Field ids that the tables do not show.
         /// </summary>
         List<uint> UnSurportIds { get; }
+
+        /// <summary>
+        /// Saves a board's column order (and widths) into its header scheme, as the table's header
+        /// drag and column-width events ask; both scheme services (108's HeadSchemeWrapper, 089's
+        /// BlockSameGridHeadManager) hold it.
+        /// </summary>
+        void UpdateSchemeOrder(TableGridIdentity currentGridBoardType, List<IDDtos> listIDDtos);
     }
 }

@@ -304,6 +304,9 @@ namespace Weldalio.Table
                 { WeldalioTableEventMessageType.UpdatePushData, new UpdateRequestDataStrategy() },
                 { WeldalioTableEventMessageType.SecurityChange, new SecurityChangeStrategy() },
                 { WeldalioTableEventMessageType.ReSizeColumnWidth, new ReSizeColumnWidthStrategy() },
+                { WeldalioTableEventMessageType.DragHeader, new DragHeaderStrategy() },
+                { WeldalioTableEventMessageType.DragRow, new DragRowStrategy() },
+                { WeldalioTableEventMessageType.UpdateColumnWidth, new UpdateColumnWidthStrategy() },
             };
             CreateDeaultLayout();
             InitContextMenu();

@@ -2,6 +2,7 @@ using Weldalio.Sdk;
 using Weldalio.Table.BaseModel;
 using Weldalio.Widgets.WeldalioTable;
 using System.Collections.Generic;
+using Weldalio.Table;
 
 namespace Weldalio.Widgets.WeldalioTable
 {
@@ -11,7 +12,7 @@ namespace Weldalio.Widgets.WeldalioTable
     /// </summary>
     public class DragHeaderStrategy : IWeldalioTableEventStrategy
     {
-        public bool HandleEvent(WeldalioTableEventArgs args, WeldalioTableWidget weldalioTable)
+        public bool HandleEvent(WeldalioTableEventArgs args, QuotationTableControl weldalioTable)
         {
             List<IDDtos> listAllHeaders = weldalioTable.Bussiness.ListAllHeaderItems;
             //触发拖动的列
@@ -34,7 +35,7 @@ namespace Weldalio.Widgets.WeldalioTable
             }
             // This still runs when either argument is null, and then saves and redraws the current
             // order unchanged.
-            HeadSchemeManager.UpdateSchemeOrder(weldalioTable.Bussiness.GridIdentity, listAllHeaders);
+            weldalioTable.Bussiness.HeadSchemeService.UpdateSchemeOrder(weldalioTable.Bussiness.GridIdentity, listAllHeaders);
             weldalioTable.HeadSchemeManager.InitDicitionary(listAllHeaders);
             weldalioTable.TableView.SetColumnsInfo(listAllHeaders);
             return false;

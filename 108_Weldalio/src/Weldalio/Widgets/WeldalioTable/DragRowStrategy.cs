@@ -1,5 +1,6 @@
 using Weldalio.Core;
 using Weldalio.Widgets.WeldalioTable;
+using Weldalio.Table;
 
 namespace Weldalio.Widgets.WeldalioTable
 {
@@ -8,7 +9,7 @@ namespace Weldalio.Widgets.WeldalioTable
     /// </summary>
     public class DragRowStrategy : IWeldalioTableEventStrategy
     {
-        public bool HandleEvent(WeldalioTableEventArgs args, WeldalioTableWidget weldalioTable)
+        public bool HandleEvent(WeldalioTableEventArgs args, QuotationTableControl weldalioTable)
         {
             // A new FavouriteStocksFunction is created for every drag. Args1 and Args2 must be
             // Security objects, or null is passed in.

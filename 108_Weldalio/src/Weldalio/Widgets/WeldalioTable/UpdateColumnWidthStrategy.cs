@@ -1,5 +1,6 @@
 using Weldalio.Table.BaseModel;
 using System.Collections.Generic;
+using Weldalio.Table;
 
 namespace Weldalio.Widgets.WeldalioTable
 {
@@ -9,13 +10,13 @@ namespace Weldalio.Widgets.WeldalioTable
     /// </summary>
     public class UpdateColumnWidthStrategy : IWeldalioTableEventStrategy
     {
-        public bool HandleEvent(WeldalioTableEventArgs args, WeldalioTableWidget weldalioTable)
+        public bool HandleEvent(WeldalioTableEventArgs args, QuotationTableControl weldalioTable)
         {
             // The view's header list becomes the business list, so both now point to the same list
             // before the scheme is saved.
             List<IDDtos> listAllHeaders = weldalioTable.TableView.ListAllHeaderItems;
             weldalioTable.Bussiness.ListAllHeaderItems = listAllHeaders;
-            HeadSchemeManager.UpdateSchemeOrder(weldalioTable.Bussiness.GridIdentity, listAllHeaders);
+            weldalioTable.Bussiness.HeadSchemeService.UpdateSchemeOrder(weldalioTable.Bussiness.GridIdentity, listAllHeaders);
             weldalioTable.HeadSchemeManager.InitDicitionary(listAllHeaders);
             weldalioTable.TableView.SetColumnsInfo(listAllHeaders);
             return false;
