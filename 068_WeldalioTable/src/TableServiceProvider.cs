@@ -65,6 +65,10 @@ namespace Weldalio.Table
             SelfStockService = selfStockService;
             StockWarnService = stockWarnService;
             CommonMenuService = commonMenuService;
+            // The table layer's own classes (businesses, menus, the control) read these services
+            // from TableInternalInstance: the same services, handed on.
+            var inner = TableInternalInstance.Instance;
+            inner.InitConvert(colorKeyConvert, textConvert, headSchemeService, selfStockService, stockWarnService, commonMenuService, inner.TableBussinessFunction);
             IsInitialized = true;
         }
     }
