@@ -21,8 +21,12 @@ namespace Weldalio.Widgets
         {
             // The switch defaults to off, so a plain control is created unless the switch is
             // enabled.
-            return !OperationSwitches.Instance.IsOpen(OperationDefines.WeldalioTableOptimizedRendering, false) ? new QuotationTableControl() : new QuotationTableControl(
+            var control = !OperationSwitches.Instance.IsOpen(OperationDefines.WeldalioTableOptimizedRendering, false) ? new QuotationTableControl() : new QuotationTableControl(
                        true, OptimizedRenderInterval);
+            // Each table asks the quote server through its own request service (its request ids,
+            // data pool and pushes), as the older table module gave its widget one.
+            control.RequestService = new RequestService();
+            return control;
         }
     }
 
