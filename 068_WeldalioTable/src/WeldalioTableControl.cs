@@ -283,9 +283,6 @@ namespace Weldalio.Table
         /// </summary>
         public QuotationTableControl(bool optimizedRendering, TimeSpan renderInterval)
         {
-            // The host registers the tables' services (header schemes, favourites, marks) before the
-            // first table reads them.
-            TableServiceProvider.Instance.EnsureInitialized();
             TableMediator = new TableMediator();
             HeadSchemeManager = new HeadSchemeManager();
             TableData = new WeldalioTableData(TableMediator) { CellDataHandler = this };
