@@ -45,11 +45,12 @@ namespace Weldalio.Util
         }
         /// <summary>
         /// Returns the built-in URL for urlType, unless a configured entry matches it. In that case
-        /// NewUrlString is returned exactly as stored.
+        /// NewUrlString is returned exactly as stored; a key with no built-in URL is read from the
+        /// configuration alone (null when it has no entry either).
         /// </summary>
         public  static string GetReplaceUrl(UrlType urlType)
         {
-            string preUrl = WeldalioHttpReplaceUrl.ReplaceUrls[urlType];
+            WeldalioHttpReplaceUrl.ReplaceUrls.TryGetValue(urlType, out string preUrl);
             var replaceConfig = GetReplaceConfig(urlType);
             if (replaceConfig != null)
             {

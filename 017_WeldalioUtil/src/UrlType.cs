@@ -219,5 +219,8 @@ namespace Weldalio.Util
         // The version history's base address (016 VersionHistory, which appends its query to it); no file gives the
         // address, so it has no entry in ReplaceUrls.
         upgrade_base_path,
+        // The trace service's statistics upload (041 Net.TraceSend, gzipped, the app id as a query parameter); no file
+        // gives the address, so it has no entry in ReplaceUrls.
+        TraceStatistic,
     }
 }

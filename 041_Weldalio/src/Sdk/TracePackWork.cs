@@ -1,4 +1,5 @@
 using ITimerCallBackSettable = Weldalio.Core.ITimerCallBackSettable;
+using GlobalTimers = Weldalio.Core.GlobalTimers;
 
 namespace Weldalio.Sdk
 {
