@@ -3,12 +3,9 @@ using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;
-using Weldalio.Sdk.QuoteDataWrapper;
 using Weldalio.Sdk.Service;
-using Weldalio.Sdk.Utils;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
-using QuoteMsg;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -26,6 +23,12 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Timer = System.Timers.Timer;
+using TabHeaderClass = Weldalio.Widgets.TabHeaderClass;
+using mini_color_convert = Weldalio.Widgets.mini_color_convert;
+using color_type = Weldalio.Widgets.color_type;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using Markets = Weldalio.DataModel.Business.Markets;
+using RuntimeMonitor = Weldalio.Common.RuntimeMonitor;
 
 namespace Weldalio.Sdk
 {
