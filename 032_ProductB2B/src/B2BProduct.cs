@@ -199,6 +199,10 @@ namespace Product.B2B
             {
                 IntradeProtocol.Current.Receive(data.lpData);
             }
+            else if (kind == IntradeConst.CPYDATA_HQ_DATA_XML)
+            {
+                XDRequestManager.Instance.Receive(data.lpData);
+            }
         }
     }
 }

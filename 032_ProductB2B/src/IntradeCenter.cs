@@ -100,6 +100,13 @@ namespace Product.B2B
         public Task<IntradeResponse> RequestNewEpisodesInfoAsync(string account)
             => RequestTableAsync(account, IntradeRequestType.NewEpisodesOnly, IntradeConst.CX_XGINFO, IntradeConst.GET_ITEM_COUNT, -1, -1, null, false);
 
+        /// <summary>
+        /// Opens the order client's new-issue subscription (一键申购) window for the account: the new-issue query with
+        /// the subscription unit's command.
+        /// </summary>
+        public Task<IntradeResponse> RequestNewEpisodesWindowAsync(string account)
+            => RequestTableAsync(account, IntradeRequestType.NewEpisodesOnly, IntradeConst.CX_XGINFO, IntradeConst.UNIT_JYSG_STATUS, -1, -1, null, false);
+
         /// <summary>Starts, closes, locks or unlocks the in-quote trading of the signed-in account's order window.</summary>
         public Task<IntradeResponse> ChangedTradeModeAsync(IntradeMode mode)
             => SendAsync(IntradeState.Current.AccountChangedArgs.Account, new IntradeRequestData

@@ -16,7 +16,7 @@ namespace Product.B2B
     /// Two-row widget: holding profit and loss on the first row, today's profit and loss on the
     /// second, each with a masked "**" twin that shows instead of the number.
     /// </summary>
-    public class ProfitAndLossControl : Weldalio.Sdk.ModuleModel.Widget
+    public class ProfitAndLossControl : Weldalio.Sdk.ModuleModel.Widget, IVeldaFenStateListener
     {
 
         /// <summary>

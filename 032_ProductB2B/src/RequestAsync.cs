@@ -35,8 +35,7 @@ namespace Product.B2B
 
         public void SetException(int exCode, string exMessage)
         {
-            _exception = new Exception(exMessage);
-            _exception.HResult = exCode;
+            _exception = new System.Runtime.InteropServices.ExternalException(exMessage, exCode);
             _semaphore.Release();
         }
 

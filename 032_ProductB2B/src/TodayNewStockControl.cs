@@ -12,7 +12,7 @@ namespace Product.B2B
     /// <summary>
     /// 新股中签统计
     /// </summary>
-    public class TodayNewStockControl : Widget
+    public class TodayNewStockControl : Widget, IVeldaFenStateListener
     {
 
         /// <summary>

@@ -20,6 +20,18 @@ namespace Product.B2B
         /// <summary>The command that asks the order client for a trade token (Ruling 3: the callers' name for it).</summary>
         public const string TradeTokenCommand = "TradeToken";
 
+        /// <summary>The command that asks the order client for the cleared stocks' review (Ruling 3: the callers' name for it).</summary>
+        public const string ClearanceStockReviewCommand = "ClearanceStockReivew";
+
+        /// <summary>
+        /// Asks the order client for the cleared stocks' review; the XML carries the query id under which its reply
+        /// comes back to <see cref="XDRequestManager"/>.
+        /// </summary>
+        public void RequestClearanceStockReivew(string xml)
+        {
+            SendToTrade(ClearanceStockReviewCommand, xml);
+        }
+
         public void SendJumpMenuToTrade(string menuId)
         {
             SendToTrade(JumpMenuCommand, "<menuid>" + System.Security.SecurityElement.Escape(menuId) + "</menuid>");

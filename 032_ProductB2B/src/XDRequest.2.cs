@@ -18,5 +18,6 @@ namespace Product.B2B
     {
         public const string LOCAL = "local";
         public const string QUERY_ID = "query_id";
+        public const string DATA = "data";
     }
 }

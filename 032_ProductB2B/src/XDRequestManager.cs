@@ -68,6 +68,29 @@ namespace Product.B2B
 
 
         /// <summary>
+        /// An XML reply of the order client (<c>&lt;reply&gt;&lt;local&gt;&lt;query_id&gt;…&lt;/local&gt;&lt;data&gt;…&lt;/data&gt;&lt;/reply&gt;</c>):
+        /// its data goes to the request with its query id; text that is not XML is logged and dropped.
+        /// </summary>
+        public void Receive(string xml)
+        {
+            var document = new XmlDocument();
+            try
+            {
+                document.LoadXml(xml);
+            }
+            catch (XmlException ex)
+            {
+                Weldalio.Core.Protocols.Logger.Error("XDRequestManager.Receive: " + ex.Message, true);
+                return;
+            }
+            XmlNode local = document.DocumentElement?.SelectSingleNode(XDRequestConst.LOCAL);
+            if (local != null)
+            {
+                CallReceiveData(local, document.DocumentElement.SelectSingleNode(XDRequestConst.DATA));
+            }
+        }
+
+        /// <summary>
         /// 当收到数据
         /// </summary>
         public void CallReceiveData(XmlNode localXmlNode, XmlNode dataXmlNode)
