@@ -117,5 +117,7 @@ namespace Weldalio.DataVisualization.Interface
         TradeMark = BTSpoints,
         // 063's trade price cage menu item names its component so.
         TradePriceCage = TrendPriceCage,
+        // 063's CandleBottomLine names itself so.
+        CBL = CandleBottomLine,
     }
 }

@@ -740,5 +740,11 @@ namespace Weldalio.DataVisualization.Interface
         // (LimitUpDownArgs, as LimitUpAxisMenuItem does), under these names.
         ContextMenuOpening = MasterChartMouseRightButtonDown,
         LimitUpDown = SetLimitUpDownCoordinate,
+        // 063's CandleBottomLine (the date markers under the candles) names held events so: the chart replotted with new
+        // candles, its size changed (SizeChangedEventArgs), its shown range moved, the theme changed.
+        CandlestickUpdatedSent = ReplotCandleIncoming,
+        Portreform = SizeChanged,
+        CandleLeftRefresh = MainChartRangeChanged,
+        SystemThemeChanged = ThemeChanged,
     }
 }

@@ -7,7 +7,6 @@ using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Config;
 using Weldalio.Sdk.Controls;
-using Weldalio.Sdk.Profiling;
 using Weldalio.Sdk.Trade;
 using Weldalio.Sdk.Util;
 using System;
@@ -33,6 +32,10 @@ namespace Weldalio.DataVisualization.Component
     /// </summary>
     public class BTSpoints : Canvas, IChartFunction
     {
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
         /// <summary>
         /// Tag of a candle marker icon. Holding this type makes the mouse-enter handler open the
         /// candle popup with the candle time and the period kind.

@@ -1,4 +1,3 @@
-using Weldalio.Api.Quotes.Messages;
 using Weldalio.Context.Interface;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
@@ -26,6 +25,8 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.Xml;
 using static Weldalio.Sdk.NewProtocol;
+using static Weldalio.Widgets.UIExtension;
+using web_windows_show = Weldalio.Common.web_windows_show;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -306,7 +307,7 @@ namespace Weldalio.DataVisualization.Component
                 try
                 {
                     var res = $"/zx/harden.lua?code={_security.Code.ToString()}";
-                    var resv2 = await DataCenter.RequestInfoServerFileV2(res);
+                    var resv2 = await NewProtocol.DataCenter.RequestInfoServerFileV2(res);
                     var replyDatav2 = new InfoServerFileReplyData(resv2);
                     var xupdatetime = replyDatav2.data;
 
@@ -337,7 +338,7 @@ namespace Weldalio.DataVisualization.Component
                 {
                     // 获取龙虎榜
                     var res = "client/lhb/" + _security.Code.ToString() + ".xml";
-                    var resv2 = await DataCenter.RequestInfoServerFileV2(res);
+                    var resv2 = await NewProtocol.DataCenter.RequestInfoServerFileV2(res);
                     var replyDatav2 = new InfoServerFileReplyData(resv2);
                     var replyData = replyDatav2.data;
 
@@ -366,7 +367,7 @@ namespace Weldalio.DataVisualization.Component
                 try
                 {
                     var res = "client/report/" + _security.Code.ToString() + ".xml";
-                    var resv2 = await DataCenter.RequestInfoServerFileV2(res);
+                    var resv2 = await NewProtocol.DataCenter.RequestInfoServerFileV2(res);
                     var replyDatav2 = new InfoServerFileReplyData(resv2);
                     var replyData = replyDatav2.data;
 
@@ -429,7 +430,7 @@ namespace Weldalio.DataVisualization.Component
                 var TimeDic = new Dictionary<DateTime, string>();
                 try
                 {
-                    var cb = await DataCenter.RequestCandleV2(_security, Periods.candle_financial, 0, "0",
+                    var cb = await NewProtocol.DataCenter.RequestCandleV2(_security, Periods.candle_financial, 0, "0",
                         new List<QuoteField>()
                         {
                             QuoteFields.date_time,
@@ -495,7 +496,7 @@ namespace Weldalio.DataVisualization.Component
                 }
                 try
                 {
-                    var cb = await DataCenter.RequestCandleV2(_security, Periods.candle_financial, 0, "0",
+                    var cb = await NewProtocol.DataCenter.RequestCandleV2(_security, Periods.candle_financial, 0, "0",
                         new List<QuoteField>()
                         {
                             QuoteFields.DQLTG2,
@@ -540,7 +541,7 @@ namespace Weldalio.DataVisualization.Component
                 {
                     List<QuoteField> fields = new() { QuoteFields.security_name };
 
-                    var res = await DataCenter.RequestRealTimeV2WithCache(new List<Security> { _security }, fields);
+                    var res = await NewProtocol.DataCenter.RequestRealTimeV2WithCache(new List<Security> { _security }, fields);
                     var repdata = new RealtimeReplyDataWithCache(res);
 
                     if (!repdata.Data.ContainsKey(_security))

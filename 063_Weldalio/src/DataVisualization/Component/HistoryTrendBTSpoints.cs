@@ -13,6 +13,7 @@ using Weldalio.Sdk.TradeProtocol;
 using Weldalio.UI;
 using Weldalio.Util;
 using Weldalio.Indicator;
+using TradePoint = Weldalio.Sdk.TradePoint;
 
 namespace Weldalio.DataVisualization.Component
 {

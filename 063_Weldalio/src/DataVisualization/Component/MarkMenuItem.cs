@@ -6,6 +6,7 @@ using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using PrefabComponent.Business;
+using Weldalio.CompositeControl;
 using Weldalio.UI.Attach;
 
 namespace Weldalio.DataVisualization.Component

@@ -288,7 +288,7 @@ namespace Weldalio.Common
                 web_window.Show();
             }
         }
-        public void show_Q_window(UserControl cn, TabControl tabcontrol, double width = 360, double height = 340)
+        public void show_Q_window(UserControl cn, Control tabcontrol, double width = 360, double height = 340)
         {
             if (web_window == null)
             {
