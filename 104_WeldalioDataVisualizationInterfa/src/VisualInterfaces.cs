@@ -20,6 +20,8 @@ namespace Weldalio.DataVisualization.Interface
         KLineTargetVisual,
         // 063's time-locate shadow adds its rectangle so (Ruling 3: the next free value).
         Rectangle,
+        // 063's interval statistics add their range rectangle so (Ruling 3: the next free value).
+        IntervalStatitistic,
         // 063's trend order line names the chart's own visuals so (Ruling 3: an alias).
         chartObject = MainVisual,
     }

@@ -152,6 +152,11 @@ namespace Weldalio.DrawLineLib.ConfigModels {
 		/// </summary>
 		IWC_Press_line = 98,
 
-		IWC_Gold_line = 99
+		IWC_Gold_line = 99,
+
+		/// <summary>
+		/// 063's interval statistics tools name the pointer so (an alias).
+		/// </summary>
+		Point = Pointer
 	}
 }

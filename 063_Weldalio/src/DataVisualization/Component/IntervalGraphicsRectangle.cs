@@ -92,7 +92,7 @@ namespace Weldalio.DataVisualization.Component
 
 			else		//look for outline if not selected
 			{
-				if (new RectangleGeometry(CurrentRect).StrokeContains(Factory.CreateFrozenPen(Brushes.Black, LineHitTestWidth), pt))
+				if (new RectangleGeometry(CurrentRect).StrokeContains(Factory.CreateFrozenPen(System.Windows.Media.Brushes.Black, LineHitTestWidth), pt))
 				{
 					return true;
 				}
