@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Context;
 using Weldalio.Context.Interface;
+using Weldalio.Context.Misc;
 using Weldalio.Context.Interface.MCP;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
@@ -23,6 +24,7 @@ using Newtonsoft.Json.Linq;
 using PrefabComponent.Business;
 using PrefabComponent.Plugin.Interface;
 using PrefabComponent.UI;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 namespace Weldalio.Plugins
 {
@@ -42,6 +44,10 @@ namespace Weldalio.Plugins
         public Timer MouseOverTimer { get; set; }
         public WeldalioPopUp chartTipPopup { get; set; }
         public Widget chartWidget { get; set; }
+
+        public void Show(FrameworkElement TargetUIElement, System.Windows.Input.MouseEventArgs e) => CellMouseOverShowExtensions.Show(this, TargetUIElement, e);
+
+        public void Hide(UIElement TargetUIElement, System.Windows.Input.MouseEventArgs e) => CellMouseOverShowExtensions.Hide(this, TargetUIElement, e);
         #endregion
 
         public Core.Security Security
@@ -172,7 +178,7 @@ namespace Weldalio.Plugins
 
         private void SelfStock_SelfStockChanged(object sender, SelfStockChangedEventArgs args)
         {
-            this.UpdateLeadStocksBrush(SelfStock.SelfSecuities);
+            this.UpdateLeadStocksBrush(NewProtocol.SelfStock.SelfSecuities);
         }
 
         private void MarkManager_MarkChanged(IReadOnlyList<Security> obj)
@@ -208,7 +214,7 @@ namespace Weldalio.Plugins
             _contentDataContext.KeyMouseEnterAction -= StockList_KeyMouseEnter;
             _contentDataContext.KeyMouseLeaveAction -= StockList_KeyMouseLeave;
             _contentDataContext.KeyMouseDownAction -= StockList_KeyMouseDown;
-            SelfStock.SelfStockChanged -= SelfStock_SelfStockChanged;
+            NewProtocol.SelfStock.SelfStockChanged -= SelfStock_SelfStockChanged;
             PositionManager.PositionChanged -= PositionManager_PositionChanged;
             WeldalioContextHelper.MarkManager.MarkChanged -= MarkManager_MarkChanged;
 
@@ -217,7 +223,7 @@ namespace Weldalio.Plugins
                 _contentDataContext.KeyMouseEnterAction += StockList_KeyMouseEnter;
                 _contentDataContext.KeyMouseLeaveAction += StockList_KeyMouseLeave;
                 _contentDataContext.KeyMouseDownAction += StockList_KeyMouseDown;
-                SelfStock.SelfStockChanged += SelfStock_SelfStockChanged;
+                NewProtocol.SelfStock.SelfStockChanged += SelfStock_SelfStockChanged;
                 PositionManager.PositionChanged += PositionManager_PositionChanged;
                 WeldalioContextHelper.MarkManager.MarkChanged += MarkManager_MarkChanged;
             }

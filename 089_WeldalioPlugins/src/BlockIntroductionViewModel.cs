@@ -8,6 +8,7 @@ using System.Windows;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
+using Weldalio.Core.Interfaces.DataAccess.Business;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.DataApi;
@@ -347,7 +348,7 @@ namespace Weldalio.Plugins
             };
             vipRequestModel.CodeSelectors = codeSelectors;
             vipRequestModel.Indexes = _indices.Select(it => new SpecificIndexes { IndexId = it.Item2, TimeStamp = "0", TimeType = "SNAPSHOT" }).ToList();
-            var vipTags = await DataApiHelper.RequestSpecificDataAsync(vipRequestModel, "b2b-yhb-block-brief-info");
+            var vipTags = await DataApiHelper.RequestTelsatixSpecificDataAsync(vipRequestModel, "b2b-yhb-block-brief-info");
             foreach (var mdata in vipTags.Data)
             {
                 var rt_Model = new Dictionary<Field, object>();
@@ -463,7 +464,7 @@ namespace Weldalio.Plugins
         {
             var leadStock = new LeadStockParameter();
             // Returns the top _leadStockCount members by rise percentage, highest first.
-            var relatedSecurities = await DataCenter.Current.RequestRelatedSecuritiesV2(Security, resultCount: _leadStockCount, sortField: QuoteFields.rise_percentage, sortOrder: SortOrder.Descending);
+            var relatedSecurities = await DataCenter.Current.RequestRelatedSecuritiesV2(Security, sort_begin: 0, sort_count: _leadStockCount, sort_field: QuoteFields.rise_percentage, sort_order: SortOrder.Descending);
             var stocksArray = new SortedCollectionReplyData(relatedSecurities);
             leadStock.LeadStocks = stocksArray.securities;
             // With no lead stocks the label stays empty.

@@ -693,6 +693,8 @@ namespace Weldalio.Sdk.ModuleModel
 		// code's own colour, the latest price against the previous close or settlement, the rise rate by its sign and,
 		// for an extra field with no rule of its own, the plain data colour (Ruling 3: the held rules of those kinds).
 		SecurityName = ChangeState,
+		// 089's sector introduction's leading stocks: the name in the self-stock colour, redrawn on a self-stock change (Ruling 3).
+		TextColor = ChangeState,
 		SecurityFullCode = StockCode,
 		RealtimeLatest = Default,
 		LatestChg = CompareBaseValue,
@@ -1104,5 +1106,8 @@ namespace Weldalio.Sdk.ModuleModel
 		// 108's quotation page's left list rows (Ruling 3): the margin amount in money units, the signed rise rate.
 		Amount = no_demo_money,
 		RisePercent = QFWPct,
+		// 089's sector introduction: its leading stocks' rise rates and the sector's year-to-date change (Ruling 3: the
+		// held signed two-decimal form).
+		Text_AddPlus = QFWPct,
 	}
 }

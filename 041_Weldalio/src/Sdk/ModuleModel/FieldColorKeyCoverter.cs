@@ -487,7 +487,9 @@ namespace Weldalio.Sdk.ModuleModel
             //The bottom index bar's rise-rate colour (108 NewQuoteBar), the bar's own key without the user's list colours (Ruling 3: the next free number)
             ColorKey = 8,
             //108's quotation page's left list rows' colouring (Ruling 3: the next free number)
-            Answer = 9
+            Answer = 9,
+            //089's sector introduction's leading stocks' names: without the user's list colours (Ruling 3: the next free number)
+            Bare = 10
         }
     }
 }

@@ -294,6 +294,9 @@ namespace Weldalio.Sdk.ModuleModel
         }
         #endregion
 
+        /// <summary>A value's text in a format that reads no other field of its row (089's sector introduction).</summary>
+        public static string Convert(Weldalio.Core.Security security, Weldalio.Core.Field id, object field_value, FieldValueFormat cell_format) => Convert(security, id, field_value, cell_format, null);
+
         // 返回字段显示的文字, 注意, field_value 如果是 null，意味着没有值，对于带有颜色提示的列，应该为白色，而类似于数字这样的列，应该没有值。
         public static string Convert(Weldalio.Core.Security security, Weldalio.Core.Field id, object field_value, FieldValueFormat cell_format, IReadOnlyDictionary<Weldalio.Core.Field, object> fields_data)
         {
