@@ -7,6 +7,8 @@ namespace Weldalio.Sdk
         // The tables' names: new favourites at the top (Up) or after the older ones (Oldest).
         Up = Top,
         Oldest = Bottom,
+        // The favourites grid's name for adding new favourites at the head of the list.
+        Left = Top,
     }
 
     public enum AppAccessType
@@ -322,6 +324,8 @@ namespace Weldalio.Sdk
         SYSTEM_TURN = click,
         // The star-sky canvas's name for an input it does not name (as unknown) (Ruling 3).
         other = none,
+        // The favourites grid's name for an input it does not name (as unknown).
+        _UNKNOWN_ = none,
         // 108's futures detail filter's name for the same input (Ruling 3).
         Other = other,
         SHORTCUT_BUTTON = click,
@@ -841,6 +845,8 @@ namespace Weldalio.Sdk
         board_type_arbitrage = board_type_diy_arbitrage,
         // The bid/ask click's name for the option call grid's board (the same board).
         boardtype_option = call_option,
+        // The favourites grid's board (FavoriteStockWidget): its header scheme is the header group it names, as the favourites' board.
+        StockCenter = selfstock_type,
     }
 
     public enum HandlingThread

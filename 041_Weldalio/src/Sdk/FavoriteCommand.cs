@@ -37,5 +37,13 @@ namespace Weldalio.Sdk
         /// 打开板块设置（表格右键使用）
         /// </summary>
         ShowBlockManagerSet,
+        /// <summary>
+        /// The recent-stock page selects its tab's block again (after a header scheme change; the next free number)
+        /// </summary>
+        SelectChanged,
+        /// <summary>
+        /// The favourites plug-in's name for the block switch
+        /// </summary>
+        ChangeBlock = BlockChanged,
     }
 }

@@ -248,6 +248,22 @@ namespace Weldalio.Sdk
         /// <summary>The id of the favourites' scheme in use.</summary>
         public string favorite_type => GetUserComm().UsedID;
 
+        /// <summary>
+        /// The header group of the recent-stock list: the favourites' scheme in use (the recent page makes its
+        /// first tab with favorite_type and takes the tab of recent_type again), Ruling 4.
+        /// </summary>
+        public string recent_type => favorite_type;
+
+        /// <summary>
+        /// The header group a self block's grid shows (Ruling 4): the scheme the block uses, else the
+        /// favourites' scheme in use.
+        /// </summary>
+        public string get_block_type(int blockId)
+        {
+            var used = Board(BlockKey(blockId)).UsedID;
+            return string.IsNullOrEmpty(used) ? favorite_type : used;
+        }
+
         /// <summary>The favourites' schemes by id and name.</summary>
         public Dictionary<string, string> favorite_schemes => GetUserComm().Schemes.GroupBy(it => it.ID).ToDictionary(it => it.Key, it => it.First().Name);
 

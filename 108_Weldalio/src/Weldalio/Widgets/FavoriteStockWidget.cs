@@ -30,6 +30,12 @@ using System.Windows.Media.Animation;
 using System.Xaml;
 
 using ReplyData = Weldalio.Sdk.ReplyData;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using BlockExtension = Weldalio.Sdk.BlockExtension;
+using AdRequester = Weldalio.Common.AdRequester;
 using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Widgets
@@ -46,8 +52,8 @@ namespace Weldalio.Widgets
         DateTime _securityDateTime;
         DateTime _blockDateTime;
 
-        public readonly DataStatistics SecurityStatistics = new DataStatistics(typeof(Security));
-        public readonly DataStatistics BlockStatistics = new DataStatistics(typeof(Block));
+        public readonly DataStatistics SecurityStatistics = new DataStatistics();
+        public readonly DataStatistics BlockStatistics = new DataStatistics();
 
         private QuotationTableControl _tableControl;
   
@@ -62,6 +68,42 @@ namespace Weldalio.Widgets
         private Widget BlockStockImportWidget;
         Block _BlockStockId = Blocks.my_recent;
         private BlockSameMenus _menuFactory;
+
+        /// <summary>
+        /// The favourites grid (FavoriteStockModel, WidgetKeys.FavoriteStockWidget): the quote table of the shown
+        /// block (the recent stocks until a caller sets BlockStockId) with the float buttons over it that the
+        /// converters show for an empty or short list (import or add favourites, add to a self block, trade
+        /// login and account opening for the holdings).
+        /// </summary>
+        public FavoriteStockWidget(ViewableModule module) : base(module)
+        {
+            BlockFloatBtnsViewModel = new BlockFloatBtnsViewModel();
+            _tableViewModel = new QuotationTableViewModel();
+            _tableViewModel.SecuritiesChanged += OnSecuritiesChanged;
+            ConfigureTable(_BlockStockId);
+            _tableControl = WeldalioTableControlFactory.CreateQuotationTableControl();
+            _tableControl.DataContext = _tableViewModel;
+
+            ImportOrAddWatchlistBtns = new Grid();
+            AddToBlockBtns = new Grid();
+            LoginAndOpenAccountBtns = new Grid();
+            CreateAllFavoritePanel();
+            CreateSelfStockPanel();
+            CreateMyPositionPanel();
+            OnIsLoginChanged();
+
+            var root = new Grid();
+            root.Children.Add(_tableControl);
+            root.Children.Add(ImportOrAddWatchlistBtns);
+            root.Children.Add(AddToBlockBtns);
+            root.Children.Add(LoginAndOpenAccountBtns);
+            Child = root;
+
+            _securityDateTime = _blockDateTime = DateTime.Now;
+            Loaded += OnLoaded;
+            IsVisibleChanged += FavoriteBlockStockGridCtrl_IsVisibleChanged;
+            IsVisibleChanged += bme;
+        }
 
         public string[] GetMcpTools()
         {
@@ -155,16 +197,18 @@ namespace Weldalio.Widgets
                 MaxWidth = tipMaxWidth + tipHorizontalPadding * 2,
                 Padding = new Thickness(tipHorizontalPadding,0, tipHorizontalPadding, 0),
                 TextWrapping = TextWrapping.NoWrap
-            }
-             .set_ui_text(tip)
-             .SetForegroundKey(BrushKeys.C2);
+            };
+            tipTb.set_ui_text(tip);
+            tipTb.SetForegroundKey(BrushKeys.C2);
 
 
             DockPanel stackPanel = new DockPanel()
             {
                 VerticalAlignment = VerticalAlignment.Center,
                 HorizontalAlignment = HorizontalAlignment.Center,
-            }.AddChild(borderIcon, Dock.Top).AddChild(tipTb, Dock.Top);
+            };
+            stackPanel.AddChild(borderIcon, Dock.Top);
+            stackPanel.AddChild(tipTb, Dock.Top);
 
             return stackPanel;
         }
@@ -189,7 +233,9 @@ namespace Weldalio.Widgets
             {
                 VerticalAlignment = VerticalAlignment.Center,
                 HorizontalAlignment = HorizontalAlignment.Center,
-            }.AddChild(leftPanel, Dock.Left).AddChild(rightPanel, Dock.Right);
+            };
+            all.AddChild(leftPanel, Dock.Left);
+            all.AddChild(rightPanel, Dock.Right);
 
             ImportOrAddWatchlistBtns.Children.Add(all);
             // These buttons are shown or hidden from the block, the row count and the one-screen
@@ -215,7 +261,9 @@ namespace Weldalio.Widgets
                 {
                     VerticalAlignment = VerticalAlignment.Center,
                     HorizontalAlignment = HorizontalAlignment.Center,
-                }.AddChild(leftPanel, Dock.Left).AddChild(rightPanel, Dock.Right);
+                };
+            all.AddChild(leftPanel, Dock.Left);
+            all.AddChild(rightPanel, Dock.Right);
                 AddToBlockBtns.Children.Add(all);
             }
             else
@@ -239,7 +287,9 @@ namespace Weldalio.Widgets
             {
                 VerticalAlignment = VerticalAlignment.Center,
                 HorizontalAlignment = HorizontalAlignment.Center,
-            }.AddChild(leftPanel, Dock.Left).AddChild(rightPanel, Dock.Right);
+            };
+            all.AddChild(leftPanel, Dock.Left);
+            all.AddChild(rightPanel, Dock.Right);
             LoginAndOpenAccountBtns.Children.Add(all);
             // Visibility depends on the block and the trade login state, so the login state must
             // be kept current, see OnIsLoginChanged.
@@ -549,7 +599,7 @@ namespace Weldalio.Widgets
         {
             if (blockid.IsSelfBlockOrStrategyBlock())
             {
-                BlockStockManager.current.AddSecurityToBlock(blockid, codes);
+                BlockStockManager.current.AddSecurityToBlock(blockid.id, codes);
                 // With the Left direction the new codes are moved to the top of the block;
                 // otherwise they stay where the manager placed them.
                 if (SystemConfig.Instance.BaseSet.AddStockDirectionType == AddStockDirectionType.Left)
@@ -593,7 +643,7 @@ namespace Weldalio.Widgets
         {
             if (blockid.IsSelfBlockOrStrategyBlock())
             {
-                BlockStockManager.current.DelBlock(blockid, codes);
+                BlockStockManager.current.DelSecurityToBlock(blockid.id, codes);
             }
             else if (blockid.Equals(Blocks.my_favourite))
             {
