@@ -119,5 +119,7 @@ namespace Weldalio.DataVisualization.Interface
         TradePriceCage = TrendPriceCage,
         // 063's CandleBottomLine names itself so.
         CBL = CandleBottomLine,
+        // 063's DelegateDetail (the trend chart's order distribution) names itself so.
+        Delegate = TrendDelegate,
     }
 }

@@ -13,5 +13,7 @@ namespace Weldalio.DataVisualization.Interface
         Delete = Remove,
         CURD_ADD = Add,
         CURD_DELETE = Remove,
+        // 063's delegate detail adds its bars under this name (Ruling 3: an alias).
+        Build = Add,
     }
 }

@@ -717,6 +717,12 @@ namespace Weldalio.DataVisualization.Interface
         SetOwnerSecurity,
         // 063's replay water mark hears the replay mode turned on or off (BoolArgs) so: the next free value.
         ReplayingFlagChanged,
+        // 063's delegate detail waits for these: the orders closed, the chart's lines added or removed, a replot of
+        // every chart; no held event means them, so the next free values.
+        CloseOrders,
+        ChartlinesAdded,
+        ChartlinesRemoved,
+        ReplotAll,
         // Their other spelling of a held event; an alias, so it stays last.
         DataHandlerReset = DataHandlerReSet,
         // 063's components read the security change (SecurityChangedArgs) under these names (README, issue 26 wave 15).
@@ -746,5 +752,10 @@ namespace Weldalio.DataVisualization.Interface
         Portreform = SizeChanged,
         CandleLeftRefresh = MainChartRangeChanged,
         SystemThemeChanged = ThemeChanged,
+        // 063's delegate detail names held events so: the price (Y) range changed, the page showed the chart group
+        // (IsVisibleChangedArgs), the trend chart started its data flow (the function then asks its data).
+        PriceScaleChanged = YRangeChanged,
+        WindowVisibleChanged = Visibility,
+        ChartFunctionActivated = StartDataflow,
     }
 }

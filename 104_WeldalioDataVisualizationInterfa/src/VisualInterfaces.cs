@@ -22,6 +22,8 @@ namespace Weldalio.DataVisualization.Interface
         Rectangle,
         // 063's interval statistics add their range rectangle so (Ruling 3: the next free value).
         IntervalStatitistic,
+        // 063's delegate detail adds its order-volume bars so (Ruling 3: the next free value).
+        Other,
         // 063's trend order line names the chart's own visuals so (Ruling 3: an alias).
         chartObject = MainVisual,
     }

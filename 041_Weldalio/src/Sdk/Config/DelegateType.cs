@@ -21,5 +21,11 @@ namespace Weldalio.Sdk.Config
         /// 063's delegate menu item's name for the hidden mode
         /// </summary>
         DelegateHidden = Hidden,
+        /// <summary>
+        /// 063's delegate detail's names for the three modes (the menu item publishes them as above)
+        /// </summary>
+        Off = Hidden,
+        Standard = StandardMode,
+        Manual = FullMode,
     }
 }

@@ -22,6 +22,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Weldalio.Util;
+using static Weldalio.Table.PushJobsExtension;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -846,7 +847,7 @@ namespace Weldalio.DataVisualization.Component
                     {
                         var intVal = 0;
                         var amount = item.TryGetValue(QuoteFields.transaction_volume, out var vol) &&
-                                     vol.TryValueAsInt32(ref intVal)
+                                     vol.TryValueAsInt32(out intVal)
                             ? intVal
                             : 0;
                         if (amount > 0)
@@ -888,7 +889,7 @@ namespace Weldalio.DataVisualization.Component
                     {
                         var intVal = 0;
                         var amount = item.TryGetValue(QuoteFields.transaction_volume, out var vol) &&
-                                     vol.TryValueAsInt32(ref intVal)
+                                     vol.TryValueAsInt32(out intVal)
                             ? intVal
                             : 0;
                         if (amount > 0)
@@ -1002,7 +1003,7 @@ namespace Weldalio.DataVisualization.Component
                     {
                         var intVal = 0;
                         var amount = item.TryGetValue(QuoteFields.transaction_volume, out var vol) &&
-                                     vol.TryValueAsInt32(ref intVal)
+                                     vol.TryValueAsInt32(out intVal)
                             ? intVal
                             : 0;
                         var priceKey = priceDouble.ToString(digit);
