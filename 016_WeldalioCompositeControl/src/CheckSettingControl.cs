@@ -13,7 +13,7 @@ namespace Weldalio.CompositeControl
     /// Marking menu stacked top-down: number flags, colour swatches, sticky-note entry and
     /// clear-marks entry, with 1-pixel separators between them.
     /// </summary>
-    public class CheckSettingControl:  UserControl, ISetShowNumPanel
+    public partial class CheckSettingControl:  UserControl, ISetShowNumPanel
     {
         
         List<Core.Security> m_control_list = new List<Core.Security>();

@@ -31,5 +31,10 @@ namespace Weldalio.Sdk
         /// ColorCheckSetting (2) and NumberCheckSetting (1) also work as single bits.
         /// </summary>
         MarkManagement = 1 << 4,
+
+        /// <summary>
+        /// 063's chart mark menu (Ruling 3: the next free flag)
+        /// </summary>
+        Mark = 1 << 5,
     }
 }
