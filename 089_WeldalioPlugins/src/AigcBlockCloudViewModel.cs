@@ -84,8 +84,7 @@ namespace Weldalio.Plugins
             {
                 return;
             }
-            var accessor = DataCenter.DataAccessor;
-            var quotes = await accessor.RequestRealtimeDataAsync(accessor.ParameterFactory.Realtime.Create(blocks, ItemFields));
+            var quotes = await RequestQuotesAsync(blocks, ItemFields);
             if (quotes != null && IsRunning && type == BlockCloudItemType)
             {
                 Show(blocks, quotes);

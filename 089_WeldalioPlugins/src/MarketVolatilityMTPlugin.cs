@@ -16,6 +16,7 @@ using PrefabComponent.Business;
 using PrefabComponent.UI;
 using PrefabComponent.ViewModel;
 using static Weldalio.UI.Theme;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.Plugins
 {

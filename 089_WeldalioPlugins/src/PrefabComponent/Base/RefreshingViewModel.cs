@@ -46,6 +46,13 @@ namespace PrefabComponent.Base
             _ = RefreshAsync();
         }
 
+        /// <summary>The securities' realtime values of the fields (null when nothing is replied).</summary>
+        protected static Task<IRealtimeReplyData> RequestQuotesAsync(IReadOnlyCollection<Security> securities, IReadOnlyCollection<QuoteField> fields)
+        {
+            var accessor = DataCenter.DataAccessor;
+            return accessor.RequestRealtimeDataAsync(accessor.ParameterFactory.Realtime.Create(securities, fields));
+        }
+
         /// <summary>The block's first count securities sorted by the field, the largest first; empty when none is replied.</summary>
         protected static async Task<List<Security>> RequestTopAsync(Block block, QuoteField field, int count)
         {

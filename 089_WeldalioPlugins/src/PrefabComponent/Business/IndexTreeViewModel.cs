@@ -78,8 +78,7 @@ namespace PrefabComponent.Business
             {
                 return;
             }
-            var accessor = DataCenter.DataAccessor;
-            var quotes = await accessor.RequestRealtimeDataAsync(accessor.ParameterFactory.Realtime.Create(all, TileFields));
+            var quotes = await RequestQuotesAsync(all, TileFields);
             if (quotes != null && IsRunning)
             {
                 Show(groups, quotes);

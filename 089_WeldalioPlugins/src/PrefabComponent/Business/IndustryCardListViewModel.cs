@@ -65,8 +65,7 @@ namespace PrefabComponent.Business
             {
                 return;
             }
-            var accessor = DataCenter.DataAccessor;
-            var quotes = await accessor.RequestRealtimeDataAsync(accessor.ParameterFactory.Realtime.Create(indexes, CardFields));
+            var quotes = await RequestQuotesAsync(indexes, CardFields);
             if (quotes != null && IsRunning)
             {
                 Show(indexes, quotes);
