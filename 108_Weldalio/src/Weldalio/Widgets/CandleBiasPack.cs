@@ -9,7 +9,6 @@ using Weldalio.Core;
 using Weldalio.Api.Quotes;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Common;
-using Weldalio.Core.Common.Mapping;
 using Weldalio.Sdk.Misc;
 using Weldalio.UI;
 using System.Windows.Media;

@@ -1,3 +1,5 @@
+using Weldalio.Widgets.Charting.IndexManager;
+
 namespace Weldalio.Widgets
 {
     /// <summary>
