@@ -39,6 +39,8 @@ namespace Weldalio.Core
     /// <summary>108's candle share-table reader's name for its 32-bit columns, and 108's field item's for a floating value.</summary>
     int32 = Int32,
     DATATYPE_DOUBLE = Floating,
+    /// <summary>059's trade-client handler's name for a 64-bit floating field (the V1 wire's double, SF_DOUBLE).</summary>
+    FLOAT64 = Floating,
       // The security grid's names: a number, and raw bytes (Ruling 3: the next free number).
       NUMERIC = Floating,
       BINARY = 14,

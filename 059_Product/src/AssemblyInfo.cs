@@ -12,6 +12,7 @@ using System.Runtime.InteropServices;
 [assembly: AssemblyProduct("Weldalio 5.0 Client")]
 [assembly: AssemblyCopyright("")]
 [assembly: AssemblyTrademark("")]
+[assembly: InternalsVisibleTo("Weldalio.Tests")]
 [assembly: AssemblyCulture("")]
 
 // Setting ComVisible to false makes the types in this assembly not visible 

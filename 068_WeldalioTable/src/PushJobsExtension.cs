@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Weldalio.Table
 {
-    internal static class PushJobsExtension
+    public static class PushJobsExtension
     {
         /// <summary>
         /// A null sequence is ignored. Jobs are copied to a list first, then each one is stopped.

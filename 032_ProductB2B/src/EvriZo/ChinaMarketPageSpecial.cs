@@ -5,7 +5,7 @@ namespace Product.B2B.EvriZo
     /// <summary>
     /// 二级页配置
     /// </summary>
-    internal class ChinaMarketPageSpecial : ChinaMarketPage
+    internal class ChinaMarketPageSpecial : global::Product.B2B.ChinaMarketPage
     {
         /// <summary>
         /// Only the second-level pages whose keys are listed here are enabled in the China market

@@ -13,7 +13,7 @@ namespace Product.B2B.FenviVio
 	/// Market page for this edition, which opens on the market view tab and limits the second-level
 	/// tabs to the list below.
 	/// </summary>
-	internal class ChinaMarketPageSpecial : ChinaMarketPage
+	internal class ChinaMarketPageSpecial : global::Product.B2B.ChinaMarketPage
 	{
 		/// <summary>
 		/// This key must also be in EnableSecondPageKeys, or the default tab would point at a
@@ -149,7 +149,7 @@ namespace Product.B2B.FenviVio
 			};
 		}
 
-		public override IwencaiTagPages CreateIwencaiTagPagesInstance()
+		public override global::Product.B2B.IwencaiTagPages CreateIwencaiTagPagesInstance()
 		{
 			return new IwencaiTagPagesSpecial()
 			{
@@ -157,7 +157,7 @@ namespace Product.B2B.FenviVio
 			};
 		}
 
-		public override ChinaMarketPage CreateChineseMarketPageInstance()
+		public override global::Product.B2B.ChinaMarketPage CreateChineseMarketPageInstance()
 		{
 			return new ChinaMarketPageSpecial();
 		}
@@ -168,7 +168,7 @@ namespace Product.B2B.FenviVio
 		}
 	}
 
-	internal class IwencaiTagPagesSpecial : IwencaiTagPages
+	internal class IwencaiTagPagesSpecial : global::Product.B2B.IwencaiTagPages
 	{
 	}
 

@@ -13,7 +13,7 @@ namespace Product.B2B.ZalmeVo
 	/// Market page for this edition, which opens on the market view tab and limits the second-level
 	/// tabs to the list below.
 	/// </summary>
-	internal class ChinaMarketPageSpecial : ChinaMarketPage
+	internal class ChinaMarketPageSpecial : global::Product.B2B.ChinaMarketPage
 	{
 		/// <summary>
 		/// This key must also be in EnableSecondPageKeys, or the default tab would point at a
@@ -177,7 +177,7 @@ namespace Product.B2B.ZalmeVo
 		/// The Name is set here to the shared page name so the page matches its IwencaiPage entry
 		/// in the title bar.
 		/// </summary>
-		public override IwencaiTagPages CreateIwencaiTagPagesInstance()
+		public override global::Product.B2B.IwencaiTagPages CreateIwencaiTagPagesInstance()
 		{
 			return new IwencaiTagPagesSpecial()
 			{
@@ -185,7 +185,7 @@ namespace Product.B2B.ZalmeVo
 			};
 		}
 
-		public override ChinaMarketPage CreateChineseMarketPageInstance()
+		public override global::Product.B2B.ChinaMarketPage CreateChineseMarketPageInstance()
 		{
 			return new ChinaMarketPageSpecial();
 		}
@@ -196,7 +196,7 @@ namespace Product.B2B.ZalmeVo
         }
     }
 
-	internal class IwencaiTagPagesSpecial : IwencaiTagPages
+	internal class IwencaiTagPagesSpecial : global::Product.B2B.IwencaiTagPages
 	{
 	}
 

@@ -14,5 +14,7 @@ namespace Weldalio.Sdk
         HistoryName = 104,
         FullName = 102,
         ShowCode = 115,
+        /// <summary>The name in the program's language (059's MCP tools; the next free number).</summary>
+        LocalizedChineseAndEnglishName = 117,
     }
 }

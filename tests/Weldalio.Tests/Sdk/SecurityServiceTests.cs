@@ -9,6 +9,7 @@ using Xunit;
 namespace Weldalio.Tests.Sdk
 {
     /// <summary>A tool's code turned into a security, its market given or found by the stock search.</summary>
+    [Collection("StockSearch")]
     public class SecurityServiceTests
     {
         // The same hits as StockValidationTests' search, which registers in the same place.
@@ -47,6 +48,36 @@ namespace Weldalio.Tests.Sdk
             var found = await SecurityService.GetInstance().GetSecuritiesAsync(new[] { "600001", "600000", "6000" }, new[] { "USHI" });
 
             Assert.Equal(new[] { new Security("USHI", "600001"), new Security("USHA", "600000") }, found);
+        }
+
+        [Fact]
+        public async Task AFoundCodeIsSearchedAgainOnlyAfterItsMarketIsInitialised()
+        {
+            var search = new CountingSearch();
+            McpBridge.RegisterLocalService<IStockSearchProvider>(search);
+            var service = SecurityService.GetInstance();
+            service.HandleMarketChanged("USZA");
+
+            await service.GetSecurityAsync("-1", "000777");
+            await service.GetSecurityAsync("-1", "000777");
+            service.HandleMarketChanged("USHA");
+            await service.GetSecurityAsync("-1", "000777");
+            Assert.Equal(1, search.Calls);
+
+            service.HandleMarketChanged("USZA");
+            Assert.Equal(new Security("USZA", "000777"), await service.GetSecurityAsync("-1", "000777"));
+            Assert.Equal(2, search.Calls);
+        }
+
+        private sealed class CountingSearch : IStockSearchProvider
+        {
+            public int Calls;
+
+            public Task<IEnumerable<StockSearchResult>> SearchAsync(string keyword)
+            {
+                Calls++;
+                return Task.FromResult<IEnumerable<StockSearchResult>>(new[] { new StockSearchResult { Code = "000777", Market = "USZA", Name = "Only" } });
+            }
         }
     }
 }

@@ -7,6 +7,7 @@ using Xunit;
 namespace Weldalio.Tests.Sdk
 {
     /// <summary>A tool's code and market checked against the stock search service.</summary>
+    [Collection("StockSearch")]
     public class StockValidationTests
     {
         private sealed class Search : IStockSearchProvider

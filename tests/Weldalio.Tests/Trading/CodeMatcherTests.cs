@@ -12,6 +12,7 @@ namespace Weldalio.Tests.Trading
     /// A position or condition order that the trade client sent with a bad market gets its quote
     /// security from the stock search: the hit with the trade's stock name, else the code's only hit.
     /// </summary>
+    [Collection("StockSearch")]
     public class CodeMatcherTests
     {
         // The same hits as StockValidationTests' search, which registers in the same place.

@@ -38,6 +38,7 @@ namespace Weldalio.Sdk.StockNameQuery
             switch (type)
             {
                 case StockNameType.SecurityName:
+                case StockNameType.LocalizedChineseAndEnglishName:
                     return GetPoolName(security);
                 case StockNameType.TrasactionCode:
                     return GetOptionCodeByKey(security);

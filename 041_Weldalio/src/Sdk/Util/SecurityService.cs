@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -11,11 +12,16 @@ namespace Weldalio.Sdk.Util
     /// A security from a market id and a code, as the MCP tools take them. A market id of "-1" (or
     /// none) says that the market is not known: it is taken from the first hit of the stock search
     /// (the IStockSearchProvider that searchStock uses) whose code is the code asked for; with no
-    /// such hit, or no search service, the result is Security.BadSecurity.
+    /// such hit, or no search service, the result is Security.BadSecurity. A code's market found so
+    /// is kept until that market is initialised again (<see cref="HandleMarketChanged"/>).
     /// </summary>
     public class SecurityService : Singleton<SecurityService>
     {
         public const string AnyMarket = "-1";
+
+        /// <summary>The securities the search found, by code, with the market the search named.</summary>
+        private readonly ConcurrentDictionary<string, (string Market, Security Security)> _found =
+            new ConcurrentDictionary<string, (string, Security)>(StringComparer.OrdinalIgnoreCase);
 
         public async Task<Security> GetSecurityAsync(string market, string code)
         {
@@ -28,13 +34,35 @@ namespace Weldalio.Sdk.Util
             {
                 return new Security(market, code);
             }
+            if (_found.TryGetValue(code, out var known))
+            {
+                return known.Security;
+            }
             if (!McpBridge.TryResolve<IStockSearchProvider>(out var provider))
             {
                 return Security.BadSecurity;
             }
             var found = await provider.SearchAsync(code);
             var hit = found?.FirstOrDefault(it => it != null && !string.IsNullOrEmpty(it.Market) && string.Equals(it.Code, code, StringComparison.OrdinalIgnoreCase));
-            return hit == null ? Security.BadSecurity : new Security(hit.Market, hit.Code);
+            if (hit == null)
+            {
+                return Security.BadSecurity;
+            }
+            var security = new Security(hit.Market, hit.Code);
+            _found[code] = (hit.Market, security);
+            return security;
+        }
+
+        /// <summary>
+        /// A market was initialised again (the main widget's market-change handler): the codes whose market
+        /// the search found there are searched again when next asked, since the market's list may have changed.
+        /// </summary>
+        public void HandleMarketChanged(string market)
+        {
+            foreach (var entry in _found.Where(entry => string.Equals(entry.Value.Market, market, StringComparison.OrdinalIgnoreCase)).ToList())
+            {
+                _found.TryRemove(entry.Key, out _);
+            }
         }
 
         /// <summary>

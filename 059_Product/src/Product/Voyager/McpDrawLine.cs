@@ -19,6 +19,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Threading.Tasks;
+using ToolType = Weldalio.DrawLineLib.ConfigModels.ToolType;
 
 namespace Product.Voyager
 {
@@ -174,7 +175,7 @@ namespace Product.Voyager
                     // AddDrawLineAsync.
                     points.Add(new LinePointItem(anchorDate.Value, price, color, 1, "")); // 使用颜色参数
                     LoggerAi.Info(string.Format("AddDrawLine HorizontalLine \r\n dateTime={0:yyyyMMdd}, \r\n price={1}, \r\n color={2}\r\n ", anchorDate, price, color));
-                    result = await DrawLineService.AddDrawLineAsync(ToolType.HorizontalLine, points, width, style, null);
+                    result = await DrawLineService.AddDrawLineAsync(ToolType.HorizonLine, points, width, style, null);
                 }
                 else if (drawingType == "VerticalLine")
                 {
@@ -380,33 +381,33 @@ namespace Product.Voyager
         }
 
         /// <summary>
-        /// Any type missing from this switch maps to ToolType.NULL. A type added to a two-point
+        /// Any type missing from this switch maps to ToolType.Pointer (no drawing tool); each name is the drawing library's tool of that kind. A type added to a two-point
         /// branch in AddDrawLineAsync also needs a case here.
         /// </summary>
         private ToolType GetToolType(string drawingType)
         {
             switch (drawingType)
             {
-				case "ArrowMarkUp": return ToolType.ArrowUp;
-				case "ArrowMarkDown": return ToolType.ArrowDown;
+				case "ArrowMarkUp": return ToolType.ArrowMarkUp;
+				case "ArrowMarkDown": return ToolType.ArrowMarkDown;
 				case "Text": return ToolType.Text;
                 case "StraightLine": return ToolType.StraightLine;
-                case "RayLine": return ToolType.RayLine;
-                case "SegmentLine": return ToolType.SegmentLine;
+                case "RayLine": return ToolType.HalfLine;
+                case "SegmentLine": return ToolType.Line;
                 case "ArrowLine": return ToolType.ArrowLine;
                 case "Rectangle": return ToolType.Rectangle;
-                case "EquidistantCycle": return ToolType.EquidistantCycle;
-                case "GoldenSection": return ToolType.GoldenSection;
-                case "GannAngle": return ToolType.GannAngle;
+                case "EquidistantCycle": return ToolType.PeriodLine;
+                case "GoldenSection": return ToolType.GoldenSectionLine;
+                case "GannAngle": return ToolType.JiangEnAngleLine;
                 case "AmplitudeRuler": return ToolType.AmplitudeRuler;
-                case "FibonacciCycle": return ToolType.FibonacciCycle;
+                case "FibonacciCycle": return ToolType.FibPeriodLine;
                 case "TimeRuler": return ToolType.TimeRuler;
                 case "SpeedResistance": return ToolType.SpeedResistance;
-                case "BoxLine": return ToolType.BoxLine;
-                case "PercentageRetracement": return ToolType.PercentageRetracement;
+                case "BoxLine": return ToolType.NewBoxLine;
+                case "PercentageRetracement": return ToolType.PercentageLine;
                 case "Triangle": return ToolType.Triangle;
                 case "Callout": return ToolType.Callout;
-                default: return ToolType.NULL;
+                default: return ToolType.Pointer;
             }
         }
 
@@ -442,9 +443,9 @@ namespace Product.Voyager
             return new DrawLineService.DrawingStyleOptions
             {
                 LineColor = lineColor,
-                LineOpacity = lineOpacity.HasValue ? Math.Clamp(lineOpacity.Value, 0d, 1d) : null,
+                LineOpacity = lineOpacity.HasValue ? Math.Max(0d, Math.Min(1d, lineOpacity.Value)) : null,
                 FillColor = fillColor,
-                FillOpacity = fillOpacity.HasValue ? Math.Clamp(fillOpacity.Value, 0d, 1d) : null,
+                FillOpacity = fillOpacity.HasValue ? Math.Max(0d, Math.Min(1d, fillOpacity.Value)) : null,
                 TextColor = textColor,
                 TextSize = ParseTextSize(drawInfo)
             };

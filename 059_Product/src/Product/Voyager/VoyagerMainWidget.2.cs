@@ -1,3 +1,5 @@
+using System;
+using System.Runtime.InteropServices;
 using Weldalio.Sdk;
 
 namespace Product.Voyager
@@ -16,6 +18,19 @@ namespace Product.Voyager
         public void RaiseCopyData(int hWnd, int type, CopyData.COPYDATASTRUCT_C_SHARP_EX data)
         {
             FuncHandle?.Invoke(hWnd, type, data);
+        }
+
+        /// <summary>
+        /// The trading client's CPYDATA_SHOW_MINIXD (whether the quotes side shows its mini order window):
+        /// the record's data is a 32-bit flag; a non-zero one brings the order window up (or starts the
+        /// order client), as the other show commands do; zero or no data asks nothing.
+        /// </summary>
+        private void handle_trade_window_state(IntPtr data)
+        {
+            if (data != IntPtr.Zero && Marshal.ReadInt32(data) != 0)
+            {
+                trade_commands.instance.DoShowXiadan();
+            }
         }
     }
 }

@@ -21,6 +21,8 @@ using Weldalio.Sdk.TradeData;
 using Weldalio.Sdk.TradeProtocol;
 using Weldalio.Sdk.Util;
 using Weldalio.Sdk.WebIntegration;
+using Weldalio.Table;
+using SortArgs = Weldalio.Core.SortArgs;
 using Weldalio.UI.Theming;
 using Weldalio.Util;
 using Product.Voyager.Trade.Legacy;
@@ -520,7 +522,7 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 				var doc = new XmlDocument();
 				doc.LoadXml(reply_is_support_wnd_ontop);
 				var out_data = doc.InnerXml;
-				IpcHelpers.SendCopyXmlData(TradeCopyDataReceiver.Current.MainWindowHandle, hWndSendMsg, out_data, out_data.Length, false);
+				IpcHelpers.SendCopyXmlData(TradeCopyDataReceiver.Current.MainWindowHandle, (IntPtr)hWndSendMsg, out_data, out_data.Length, false);
 			}
 
 		}
@@ -621,7 +623,7 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 				{
 					// A market whose security list request fails is skipped, and the reply still
 					// goes out with the remaining markets' stocks.
-					var result = await DataCenter.Current.RequestMarketSecurityListV2(market, 0, 0);
+					var result = await DataCenter.Current.RequestMarketSecurityListV2(market, 0, 0, QuoteFields.full_code, SortOrder.None);
 					if (result.IsBad)
 					{
 						Logger.Info("初始化失败");
@@ -663,7 +665,7 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 				}
 
 				var out_data = node.InnerXml;
-				IpcHelpers.SendCopyXmlData(hwnd, u_hwnd, out_data, out_data.Length, false);
+				IpcHelpers.SendCopyXmlData(hwnd, (IntPtr)u_hwnd, out_data, out_data.Length, false);
 				Logger.Info(String.Format("发送键盘精灵信息给交易{0},总字节：{1}", u_hwnd.ToString(), out_data.Length));
 			});
 		}
@@ -756,7 +758,7 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 							}
 
 							var out_data = node.InnerXml;
-							IpcHelpers.SendCopyXmlData(hwnd, u_hwnd, out_data, out_data.Length, false);
+							IpcHelpers.SendCopyXmlData(hwnd, (IntPtr)u_hwnd, out_data, out_data.Length, false);
 							Logger.Info(string.Format("发送键盘精灵信息给交易{0},{1},{2}, 总字节：{3}", u_hwnd.ToString(), blockID, market, out_data.Length));
 						}
 
@@ -1098,7 +1100,7 @@ internal class CopyHqDataXmlHandler : IBatchProtocolHandler
 			}
 
 			var send_data = doc.InnerXml;
-			var hwnd = XiaDanHelper.GetFirstHandle("Xiadan");
+			var hwnd = (IntPtr)XiaDanHelper.GetFirstHandle("Xiadan");
 
 			// If the Xiadan window is gone, registrations and push jobs are dropped so pushes
 			// stop. The notice is still sent to the stale handle once.
