@@ -26,6 +26,7 @@ using Weldalio.Core.Interfaces.Reponse;
 using Weldalio.Table;
 using Weldalio.Table.BaseModel;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.Plugins
 {
@@ -58,7 +59,7 @@ namespace Weldalio.Plugins
                 _security = value;
                 // The security is also pushed to the nearest enclosing WidgetLayout, if there is
                 // one.
-                var widgetLayout = this.get_nearest_parent_with_type<WidgetLayout>();
+                var widgetLayout = Helpers.get_nearest_parent_with_type<WidgetLayout>(this);
                 if (widgetLayout != null)
                 {
                     widgetLayout.LayoutSecurity = value;

@@ -42,6 +42,10 @@ namespace Weldalio.Sdk
         /// </summary>
         SelectChanged,
         /// <summary>
+        /// A block tag of the block bar was clicked (BlockStockBarModuleItem; the next free number)
+        /// </summary>
+        Add,
+        /// <summary>
         /// The favourites plug-in's name for the block switch
         /// </summary>
         ChangeBlock = BlockChanged,

@@ -16,5 +16,10 @@ namespace Weldalio.Sdk
         /// product's bar (Product.Voyager's FavoriteEventArgs) has it.
         /// </summary>
         public Block block = Blocks.my_favourite;
+
+        /// <summary>
+        /// The block is shown again because the cloud's header schemes were updated (FavoriteBlockMTPlugin).
+        /// </summary>
+        public bool IsCloudUpdateEvent;
     }
 }

@@ -29,6 +29,22 @@ namespace Weldalio.Widgets
         private IConstituentStock blockStockPercent { get; set; }
 
         /// <summary>
+        /// The entry is its tag: checking the tag (a click, or the bar's drag behaviour on a release
+        /// without a move) selects its block.
+        /// </summary>
+        public BlockStockBarModuleItem()
+        {
+            _outterPanel = new StackPanel();
+            _txtBlockName = new TextBlock();
+            _splitLine = new Rectangle();
+            _txtPercent = new TextBlock();
+            _btnDropDwon = new TransparentButton();
+            BlockButton = new WeldalioTag();
+            BlockButton.Checked += OnBlockTagClick;
+            Content = CreateLayout();
+        }
+
+        /// <summary>
         /// Reads IsVisible, so this returns false while the control is not shown even if the button
         /// was set visible.
         /// </summary>
@@ -81,7 +97,7 @@ namespace Weldalio.Widgets
 
         public void AddIcon(string iconName, Dock dock)
         {
-            this.BlockButton.IconGeometryKey = iconName;
+            this.BlockButton.IconGeometry = iconName;
             this.BlockButton.IconDockKey = dock;
         }
 
