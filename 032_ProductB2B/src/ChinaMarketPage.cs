@@ -12,23 +12,7 @@ namespace Product.B2B
         /// <summary>
         /// The second-level pages shown, in order.
         /// </summary>
-        protected virtual string[] EnableSecondPageKeys { get; } =
-        {
-            TabNames.ChineseMarketPage.MarketView,
-            TabNames.ChineseMarketPage.HsIndex,
-            TabNames.ChineseMarketPage.HSJ,
-            TabNames.ChineseMarketPage.HotBlock,
-            TabNames.ChineseMarketPage.NewShare,
-            TabNames.ChineseMarketPage.SsHk,
-            TabNames.ChineseMarketPage.KCB,
-            TabNames.ChineseMarketPage.CDR,
-            TabNames.ChineseMarketPage.StockIndexFuture,
-            TabNames.ChineseMarketPage.HsB,
-            TabNames.ChineseMarketPage.JalsavanFund,
-            TabNames.ChineseMarketPage.CapitalFlow,
-            TabNames.ChineseMarketPage.OtcFund,
-            TabNames.ChineseMarketPage.REITs
-        };
+        protected virtual string[] EnableSecondPageKeys { get; } = Weldalio.NanoApps.LegacyPages.ChinaMarketPage.AllSecondPageKeys;
 
         /// <summary>
         /// The page the market page opens on; null opens the first.

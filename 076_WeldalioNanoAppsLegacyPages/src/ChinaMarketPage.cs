@@ -18,8 +18,8 @@ namespace Weldalio.NanoApps.LegacyPages
     {
         private readonly WidgetContainer tabs = new WidgetContainer { isStop = true };
 
-        /// <summary>The second-level pages shown, in order.</summary>
-        protected virtual string[] EnableSecondPageKeys { get; } =
+        /// <summary>Every second-level page of the market, in order (the pages shown unless an edition picks others).</summary>
+        public static string[] AllSecondPageKeys => new[]
         {
             TabNames.ChineseMarketPage.MarketView,
             TabNames.ChineseMarketPage.HsIndex,
@@ -36,6 +36,9 @@ namespace Weldalio.NanoApps.LegacyPages
             TabNames.ChineseMarketPage.OtcFund,
             TabNames.ChineseMarketPage.REITs
         };
+
+        /// <summary>The second-level pages shown, in order.</summary>
+        protected virtual string[] EnableSecondPageKeys { get; } = AllSecondPageKeys;
 
         /// <summary>The page the market page opens on; null opens the first.</summary>
         protected virtual string DefaultPageKey => null;
