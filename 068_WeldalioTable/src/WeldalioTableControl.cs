@@ -283,6 +283,9 @@ namespace Weldalio.Table
         /// </summary>
         public QuotationTableControl(bool optimizedRendering, TimeSpan renderInterval)
         {
+            // The host registers the tables' services (header schemes, favourites, marks) before the
+            // first table reads them.
+            TableServiceProvider.Instance.EnsureInitialized();
             TableMediator = new TableMediator();
             HeadSchemeManager = new HeadSchemeManager();
             TableData = new WeldalioTableData(TableMediator) { CellDataHandler = this };
@@ -304,6 +307,9 @@ namespace Weldalio.Table
                 { WeldalioTableEventMessageType.UpdatePushData, new UpdateRequestDataStrategy() },
                 { WeldalioTableEventMessageType.SecurityChange, new SecurityChangeStrategy() },
                 { WeldalioTableEventMessageType.ReSizeColumnWidth, new ReSizeColumnWidthStrategy() },
+                { WeldalioTableEventMessageType.DragHeader, new DragHeaderStrategy() },
+                { WeldalioTableEventMessageType.DragRow, new DragRowStrategy() },
+                { WeldalioTableEventMessageType.UpdateColumnWidth, new UpdateColumnWidthStrategy() },
             };
             CreateDeaultLayout();
             InitContextMenu();

@@ -117,5 +117,9 @@ namespace Weldalio.DataVisualization.Interface
         TradeMark = BTSpoints,
         // 063's trade price cage menu item names its component so.
         TradePriceCage = TrendPriceCage,
+        // 063's CandleBottomLine names itself so.
+        CBL = CandleBottomLine,
+        // 063's DelegateDetail (the trend chart's order distribution) names itself so.
+        Delegate = TrendDelegate,
     }
 }
