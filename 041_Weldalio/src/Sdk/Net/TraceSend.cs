@@ -1,10 +1,9 @@
 using System;
-using System.IO;
-using System.IO.Compression;
 using System.Net.Http;
 using System.Net.Http.Headers;
 using System.Text;
 using System.Threading.Tasks;
+using Weldalio.Common;
 using Weldalio.Core.Common.Extensions;
 using Weldalio.Core.Protocols;
 using Weldalio.Util;
@@ -26,14 +25,7 @@ namespace Weldalio.Sdk.Net
             {
                 string url = HttpManager.GetReplaceUrl(UrlType.TraceStatistic);
                 url += (url.Contains("?") ? "&" : "?") + "appid=" + Uri.EscapeDataString(appid);
-                byte[] bytes = Encoding.UTF8.GetBytes(data);
-                var packed = new MemoryStream();
-                using (var zip = new GZipStream(packed, CompressionMode.Compress, true))
-                {
-                    zip.Write(bytes, 0, bytes.Length);
-                }
-                packed.Position = 0;
-                var content = new StreamContent(packed);
+                var content = new ByteArrayContent(GzipUtil.Compress(Encoding.UTF8.GetBytes(data)));
                 content.Headers.ContentType = new MediaTypeHeaderValue("application/json");
                 content.Headers.ContentEncoding.Add("gzip");
                 (await Client.PostAsyncWithLog(url, content).ConfigureAwait(false)).Dispose();
