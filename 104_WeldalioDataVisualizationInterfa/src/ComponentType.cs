@@ -121,5 +121,11 @@ namespace Weldalio.DataVisualization.Interface
         CBL = CandleBottomLine,
         // 063's DelegateDetail (the trend chart's order distribution) names itself so.
         Delegate = TrendDelegate,
+        // 063's F10 box, courier box, chip container (the candle group asks its chip view of the
+        // StockChipDistributionChart function) and overlay menu item name themselves so (README, issue 26 w22d).
+        FullDelegateF10 = SimpleF10,
+        GarvitiaCourierBox = GarviTiaCourier,
+        ChipsPartition = StockChipDistributionChart,
+        OverLapMenuItem = Overlapping,
     }
 }

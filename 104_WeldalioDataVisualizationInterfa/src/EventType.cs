@@ -723,6 +723,11 @@ namespace Weldalio.DataVisualization.Interface
         ChartlinesAdded,
         ChartlinesRemoved,
         ReplotAll,
+        // 063's ChipsContainer hands these on to its chip distribution beside the candle data's own events; no held
+        // event names them (README, issue 26 w22d: the next free values).
+        Btn88ColorChanged,
+        Btn90ColorChanged,
+        HistoryMinRefreshed,
         // Their other spelling of a held event; an alias, so it stays last.
         DataHandlerReset = DataHandlerReSet,
         // 063's components read the security change (SecurityChangedArgs) under these names (README, issue 26 wave 15).
@@ -757,5 +762,33 @@ namespace Weldalio.DataVisualization.Interface
         PriceScaleChanged = YRangeChanged,
         WindowVisibleChanged = Visibility,
         ChartFunctionActivated = StartDataflow,
+        // 063's overlay menu and picker (OverLapMenuItem, VarityOverlappingControl) tell the chart group that the
+        // overlay settings (041's OverlapManager) changed, after they stored the change: a security added (one, or the
+        // shown security's list by code), removed, cleared, its line hidden or shown. The candle group draws its
+        // overlays again from the settings on these (README, issue 26 w22d).
+        VarityOverlapping = AddOverlapMessage,
+        OverlappingRequestDataUpdate = AddOverlapMessage,
+        OverlappingRequestDataByCode = OverlapManyMessage,
+        CancelVarityOverlapping = OverlapConfigChanged,
+        ClearVarityOverlapping = OverlapConfigChanged,
+        OverlappingRequestDataDelete = OverlapConfigChanged,
+        OverlappingRemoveAll = OverlapConfigChanged,
+        OverlappingLineHide = OverlapConfigChanged,
+        OverlappingLineShow = OverlapConfigChanged,
+        // 063's F10 and courier boxes (trend chart) name held events so: the chart started its data flow (its mask
+        // takes their controls), the group's size change ended, the shown range moved, the trend data came, the
+        // chart's size changed (SizeChangedEventArgs), the courier window's events (ShowCourierWindow's args).
+        MakeRadyToLink = StartDataflow,
+        SizeChangedEnd = CHART_GROUP_SIZE_CHANGED,
+        IntervalChanged = MainChartRangeChanged,
+        DataCollectionUpdated = TrendData,
+        LayoutChanged = SizeChanged,
+        CourierEvent = ShowCourierWindow,
+        // 063's ChipsContainer (candle chart) names held events so: the candle period changed, the history came, a
+        // candle was pushed, the user's candle colours changed.
+        KLinePeriodChanged = PeriodChanged,
+        HistoryRefreshed = DataFeedRefreshEnd,
+        NewTickRefreshed = CandlePushTypeNotify,
+        UserColorChanged = KLineColorSettingChanged,
     }
 }

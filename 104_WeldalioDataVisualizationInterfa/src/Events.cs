@@ -517,12 +517,15 @@ namespace Weldalio.DataVisualization.Interface
         public bool IsTrend { get; }
         public EventType OverlapType { get; set; }
         public bool IsHistoryTrend { get; set; }
-        public VarityOverlappingEventArgs(bool isTrend, List<Security> securities, Dictionary<Security, OverlapDetail> overlapDetail, Security baseSecurity, bool isReplot = false)
+        /// <summary>
+        /// 063's overlay menu item gives no base security (and no details when it clears): the base is then none.
+        /// </summary>
+        public VarityOverlappingEventArgs(bool isTrend, List<Security> securities, Dictionary<Security, OverlapDetail> overlapDetail = null, Security baseSecurity = null, bool isReplot = false)
         {
             this.IsTrend = isTrend;
             this.OverlappedSecurities = securities;
             this.OverlapDetailDic = overlapDetail;
-            this.BaseSecurity = baseSecurity;
+            this.BaseSecurity = baseSecurity ?? Security.BadSecurity;
             this.IsReplot = isReplot;
         }
     }

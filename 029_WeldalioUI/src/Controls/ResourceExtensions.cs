@@ -285,6 +285,18 @@ namespace Weldalio.UI.Controls
                 grid.RowDefinitions.Add(new RowDefinition());
         }
 
+        /// <summary>Sets an element's column and row spans (the courier box spans its blur layer so).</summary>
+        public static void SetChildColumnRowSpan(this Grid grid, UIElement element, int column_span, int row_span)
+        {
+            Grid.SetColumnSpan(element, column_span);
+            Grid.SetRowSpan(element, row_span);
+        }
+
+        /// <summary>The grid's row and column definitions by zero-based index (the overlay picker sizes them so).</summary>
+        public static RowDefinition RowAt(this Grid grid, int row) => grid.RowDefinitions[row];
+
+        public static ColumnDefinition ColumnAt(this Grid grid, int column) => grid.ColumnDefinitions[column];
+
         /// <summary>
         /// The name the trading controls add their grid children by; the same as AddChild.
         /// </summary>

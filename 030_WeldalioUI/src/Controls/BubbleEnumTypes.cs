@@ -152,6 +152,8 @@ namespace Weldalio.UI.Controls
         /// 气泡在遮罩的上面
         /// </summary>
         InnerBottom,
+        // The overlay picker's name for the bubble inside its target's bottom.
+        BIn = InnerBottom,
 
         /// <summary>
         /// 气泡在屏幕的中心

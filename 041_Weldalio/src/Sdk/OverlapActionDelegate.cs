@@ -47,6 +47,20 @@ namespace Weldalio.Sdk
         RelateBlock,
         RelateIndex,
         TradeForm,
+
+        // The names 063's overlay picker and menu (VarityOverlappingControl, OverLapMenuItem) give the kinds above: an
+        // overlay kept for the shown security only or for its whole market, the related market and industry indices,
+        // the watch list, the Hong Kong share and the convertible bond of an A share.
+        Common = CurrentStock,
+        Global = SameMarket,
+        CorrespondingMkt = MarketIndex,
+        CorrespondingIndustry = IndustryIndex,
+        CustomStock = SelfStock,
+        HStock = HongKongStock,
+        Conversion = ConvertibleBond,
+        // The A share that the menu's B/H entry lists beside the H share and the bond; the manager finds none for an
+        // A-share chart (no built kind means it: the next free number, README w22d).
+        AStock = 17,
     }
 
     // 重叠操作
@@ -87,6 +101,21 @@ namespace Weldalio.Sdk
 
         //清空所有
         ClearAll,
+
+        // The names 063's overlay picker and menu give the operations above (the automatic market, industry and B/H
+        // options; the picker's delete, kind change, line hide/show and clear of the shown security; the menu's clear).
+        AddAutomaticMarketIndex = AddMarketIndex,
+        RemoveAutomaticMarketIndex = CancelMarketIndex,
+        AddAutomaticIndustryIndex = AddIndustryIndex,
+        RemoveAutomaticIndustryIndex = CancelIndustryIndex,
+        AddAutomaticBHStockConvertibleBond = AddBHStockConvertibleBond,
+        RemoveAutomaticBHStockConvertibleBond = CancelBHStockConvertibleBond,
+        Delete = Remove,
+        TitleChange = Update,
+        LineHide = HideLine,
+        LineShow = ShowLine,
+        Reset = Clear,
+        ClearOverlap = ClearAll,
     }
 
     // 委托交易页面点击表格时发送指令转到行情页面

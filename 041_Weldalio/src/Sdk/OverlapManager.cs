@@ -80,7 +80,7 @@ namespace Weldalio.Sdk
         /// <summary>
         /// 保存到XML文件，对应XML结构：用户-->overlap.xml-->Overlap-->(Trend/Candle)-->(StockMarket/Security)-->OverlapInfo
         /// </summary>
-        public void UpdateXmlDocument(bool isTrend, Security curSecurity, OverlapOperation operation, Security overlapSecurity, string securityName = null, OverlapKind overlapKind = OverlapKind.CurrentStock)
+        public void UpdateXmlDocument(bool isTrend, Security curSecurity, OverlapOperation operation, Security overlapSecurity = null, string securityName = null, OverlapKind overlapKind = OverlapKind.CurrentStock)
         {
             if (Security.IsNullOrBad(curSecurity)) return;
             // All reads and writes of the XML document go through _xmlLock.

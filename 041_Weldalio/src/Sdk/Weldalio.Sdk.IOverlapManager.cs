@@ -25,7 +25,7 @@ namespace Weldalio.Sdk
         /// Persists one overlap operation for the current security; isTrend selects the trend chart
         /// or the K-line chart.
         /// </summary>
-        void UpdateXmlDocument(bool isTrend, Security curSecurity, OverlapOperation operation, Security overlapSecurity, string securityName = null, OverlapKind overlapKind = OverlapKind.CurrentStock);
+        void UpdateXmlDocument(bool isTrend, Security curSecurity, OverlapOperation operation, Security overlapSecurity = null, string securityName = null, OverlapKind overlapKind = OverlapKind.CurrentStock);
 
         string GetStockMarket(Security sec);
 

@@ -14,6 +14,11 @@ namespace Weldalio.DataVisualization.Component
     /// </summary>
     public class ChipsContainer :  IChartFunction,IChipsInterface
     {
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
+
         #region IChipsInterface
         /// <summary>
         /// Starts as BadSecurity so GetChipControl can tell that no security has been set yet.

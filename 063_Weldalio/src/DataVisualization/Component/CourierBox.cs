@@ -11,6 +11,7 @@ using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using static Weldalio.UI.Theme;
+using BoxState = Weldalio.Widgets.F10BoxState;
 
 namespace Weldalio.DataVisualization.Component
 {

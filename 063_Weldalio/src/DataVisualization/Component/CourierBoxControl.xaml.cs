@@ -20,6 +20,8 @@ using Weldalio.UI;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk.Apm;
 using Weldalio.Util;
+using BoxState = Weldalio.Widgets.F10BoxState;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.DataVisualization.Component
 {

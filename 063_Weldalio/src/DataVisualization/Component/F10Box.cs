@@ -12,6 +12,7 @@ using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using Weldalio.Util;
+using F10BoxState = Weldalio.Widgets.F10BoxState;
 
 namespace Weldalio.DataVisualization.Component
 {

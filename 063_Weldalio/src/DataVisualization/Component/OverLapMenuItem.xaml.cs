@@ -263,7 +263,7 @@ namespace Weldalio.DataVisualization.Component
             OverlapHandler.UpdateXmlDocument(_isTrend, _security, isChecked ? OverlapOperation.AddAutomaticMarketIndex : OverlapOperation.RemoveAutomaticMarketIndex);
             if (marketSecurity.IsNullOrBad())
             {
-                Weldalio.Sdk.Tip.TippBox.Show(string.Empty,
+                Weldalio.Sdk.TippBox.Show(string.Empty,
                     Languages.GetCurrentLanguageText("未找到对应大盘指数"),
                     Application.Current.MainWindow,
                     System.Windows.Controls.Primitives.PlacementMode.Center,
@@ -318,7 +318,7 @@ namespace Weldalio.DataVisualization.Component
             OverlapHandler.UpdateXmlDocument(_isTrend, _security, isChecked ? OverlapOperation.AddAutomaticIndustryIndex : OverlapOperation.RemoveAutomaticIndustryIndex);
             if (industryIndexSecurity.IsNullOrBad())
             {
-                Weldalio.Sdk.Tip.TippBox.Show(string.Empty,
+                Weldalio.Sdk.TippBox.Show(string.Empty,
                     Languages.GetCurrentLanguageText("未找到对应行业指数"),
                     Application.Current.MainWindow,
                     System.Windows.Controls.Primitives.PlacementMode.Center,

@@ -28,7 +28,7 @@ namespace Weldalio.DataVisualization.Component
     /// overlay list for CurSecurity through OverlapHandler and reports every add, remove, hide and
     /// show to the chart host through NotifyHostEvent.
     /// </summary>
-    public class VarityOverlappingControl : UserControl, INewThemeColorChangedInterface, IOverlapFunction
+    public partial class VarityOverlappingControl : UserControl, INewThemeColorChangedInterface, IOverlapFunction
     {
         #region Members
         private DispatcherTimer m_tip_timer;
@@ -265,7 +265,7 @@ namespace Weldalio.DataVisualization.Component
                         // plain branch below.
                         if (@if.ImeProcessedKey >= Key.A && @if.ImeProcessedKey <= Key.Z ||
                             @if.ImeProcessedKey >= Key.D0 && @if.ImeProcessedKey <= Key.D9 ||
-                            @if.ImeProcessedKey.IsNumPad() ||
+                            Weldalio.Sdk.KeyExtension.IsNumPad(@if.ImeProcessedKey) ||
                             @if.ImeProcessedKey == Key.Back ||
                             @if.ImeProcessedKey == Key.Enter ||
                             @if.ImeProcessedKey == Key.Delete)

@@ -17,6 +17,9 @@ namespace Weldalio.Widgets
         /// <summary>
         /// 鼠标移入状态
         /// </summary>
-        Selected = 2
+        Selected = 2,
+
+        // 063's courier box (BoxState, the same three states) names the steady state so.
+        Normal = Normol,
     }
 }
