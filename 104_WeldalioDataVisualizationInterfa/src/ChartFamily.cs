@@ -17,5 +17,12 @@ namespace Weldalio.DataVisualization.Interface
         // 002's mini chart group's names of the two families above (aliases).
         TrendChart = Trend,
         CandleChart = Candle,
+        // 092's ComponentsHelpers and FuncComponentConfigManager name the families so (aliases): the trend chart (its
+        // business lines, big trades, danmaku and float window), the candle chart, the super-trade chart.
+        FAMILY_BUSSINESS = Trend,
+        FAMILY_REALTIME = Trend,
+        FAMILY_KXDY = Candle,
+        FAMILY_SUPER_TREND = SuperTrade,
+        SuperTrend = SuperTrade,
     }
 }

@@ -24,6 +24,8 @@ namespace Weldalio.DataVisualization.Interface
         IntervalStatitistic,
         // 063's delegate detail adds its order-volume bars so (Ruling 3: the next free value).
         Other,
+        // 063's underlying-stock and valuation lines add their lines so (Ruling 3: the next free value).
+        Grid,
         // 063's trend order line names the chart's own visuals so (Ruling 3: an alias).
         chartObject = MainVisual,
     }

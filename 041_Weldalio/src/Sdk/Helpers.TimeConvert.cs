@@ -8,7 +8,7 @@ namespace Weldalio.Sdk
         /// From the source security's time zone and daylight saving to the target security's
         /// (exchange time) or, when exchange time is not shown, to the local zone.
         /// </summary>
-        public static ConvertTimeArg GetTimeConvertArg(Security sourceSecurity, bool showExchangeTime, Security targetSecurity)
+        public static ConvertTimeArg GetTimeConvertArg(this Security sourceSecurity, bool showExchangeTime, Security targetSecurity)
         {
             var service = time_zone_market_info_service.instance;
             return new ConvertTimeArg

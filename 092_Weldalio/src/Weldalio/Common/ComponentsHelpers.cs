@@ -487,7 +487,7 @@ namespace Weldalio.Common
                         break;
                     case IMenuItemsTypecs.TREND_VOLUME_MONITOR:
                         // Shown only to company users.
-                        if (Weldalio.Sdk.RuntimeMonitor.Current.IsCompanyUsers())
+                        if (RuntimeMonitor.Current.IsCompanyUsers())
                         {
                             menuItems.Add(new MarketBigVolumeMonitorMenuItem());
                         }
@@ -497,7 +497,7 @@ namespace Weldalio.Common
                         break;
                     case IMenuItemsTypecs.FreeMemoryCleanUp:
                         // Memory clean-up is limited to company users.
-                        if (Weldalio.Sdk.RuntimeMonitor.Current.IsCompanyUsers())
+                        if (RuntimeMonitor.Current.IsCompanyUsers())
                         {
                             menuItems.Add(new FreeMemoryMenuItem());
                         }
@@ -507,7 +507,7 @@ namespace Weldalio.Common
                         break;
                     case IMenuItemsTypecs.VOLUMEMONITORPUSH:
                         // Shown to company users or to holders of the level-2 passport read above.
-                        if (Weldalio.Sdk.RuntimeMonitor.Current.IsCompanyUsers() || isLvt2)
+                        if (RuntimeMonitor.Current.IsCompanyUsers() || isLvt2)
                         {
                             menuItems.Add(new MarketBigVolumePushMenuItem());
                         }
