@@ -757,5 +757,8 @@ namespace Weldalio.DataVisualization.Interface
         PriceScaleChanged = YRangeChanged,
         WindowVisibleChanged = Visibility,
         ChartFunctionActivated = StartDataflow,
+        // 063's SingleIndicatorsDialog tells the chart so that the indicator's parameters were reset (an alias: the
+        // parameters of the current period changed, which the candle group recalculates).
+        IndicatorDialog_Reset = OnCurrentPeriodArgsChangeProxy,
     }
 }
