@@ -15,5 +15,9 @@ namespace Weldalio.DataVisualization.Interface
         CURD_DELETE = Remove,
         // 063's delegate detail adds its bars under this name (Ruling 3: an alias).
         Build = Add,
+        // 063's position line, trade condition line and quick-trade icon add their visuals under these names (Ruling 3: aliases).
+        Create = Add,
+        CreateCurd = Add,
+        SVG = Add,
     }
 }

@@ -723,6 +723,15 @@ namespace Weldalio.DataVisualization.Interface
         ChartlinesAdded,
         ChartlinesRemoved,
         ReplotAll,
+        // 063's position line and trade condition line (the order lines on the charts) wait for these: the positions,
+        // the condition orders, the sign-in result, the trend and candle order lines and the account's equity changed;
+        // no held event means them, so the next free values.
+        POSITION_UPDATED,
+        ConditionTradesChanged,
+        LoginDoneResult,
+        TrendOrderLineChanged,
+        CandleOrderLineChanged,
+        EquityChanged,
         // Their other spelling of a held event; an alias, so it stays last.
         DataHandlerReset = DataHandlerReSet,
         // 063's components read the security change (SecurityChangedArgs) under these names (README, issue 26 wave 15).
@@ -757,5 +766,28 @@ namespace Weldalio.DataVisualization.Interface
         PriceScaleChanged = YRangeChanged,
         WindowVisibleChanged = Visibility,
         ChartFunctionActivated = StartDataflow,
+        // 063's position line and trade condition line name held events so: the visuals set up, the security changed,
+        // the data loaded again, the price range changed, the container changed, the left button pressed and released
+        // (the preview events, so a line sees them before the chart), the mouse moved and released, the hot-area test,
+        // the cursor; the cross line's mouse events are the chart's own; a redraw is a replot of every chart.
+        INIT_VISUAL = InitVisualType,
+        SECURITY_CHANGED = SecurityChanged,
+        ChartReload = DataHandlerReSet,
+        ChartParamChanged = YRangeChanged,
+        CONTAINER_CHANGED = ContainerChanged,
+        LEFT_BUTTON_DOWN = PreviewMouseLeftButtonDown,
+        LEFT_BUTTON_UP = PreviewMouseLeftButtonUp,
+        MOUSE_MOVE = MouseMove,
+        MOUSE_UP = MouseUp,
+        TEST_MOUSE_HOT_AREA = TestMouseHotArea,
+        EventTestHotArea = TestMouseHotArea,
+        SET_CURSOR = SetCursor,
+        CrossLineMouseMove = MouseMove,
+        CrossLineMouseLeftButtonDown = MouseDown,
+        CrossLineMouseLeftButtonUp = MouseUp,
+        CrossLineMouseLeave = MouseLeave,
+        CrossLineMouseDoubleClick = MouseDoubleClick,
+        CrossLineMouseEnter = MouseEnter,
+        Render = ReplotAll,
     }
 }

@@ -26,6 +26,11 @@ namespace Weldalio.DataVisualization.Interface
         Other,
         // 063's trend order line names the chart's own visuals so (Ruling 3: an alias).
         chartObject = MainVisual,
+        // 063's position line, trade condition line and quick-trade icon add their visuals so and draw them themselves
+        // (Ruling 3: aliases; no replot list, as the delegate detail's bars; the icon is an image).
+        INTERNAL_CHART_ADD_ON = Other,
+        KLine = Other,
+        TwoPartsRightScrollInMainArea = ImageVisual,
     }
 
     /// <summary>

@@ -10,6 +10,10 @@ namespace Weldalio.Sdk
         // The order client's entrust lines (059's CopyHqDataHandler): a normal entrust is Normal, a
         // withdrawal the next free value (Ruling 3).
         Currencyorder = Normal,
-        WithdrawOrder = 2
+        WithdrawOrder = 2,
+        // 063's trade condition line reads the entrust line's kind so: an order at the trend chart's price is a normal
+        // entrust, a condition order a condition one (Ruling 3: aliases).
+        TrendOrder = Normal,
+        ConditionOrder = Condition
     }
 }

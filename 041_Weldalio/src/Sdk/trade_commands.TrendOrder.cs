@@ -1,5 +1,3 @@
-using System.Globalization;
-
 namespace Weldalio.Sdk
 {
     /// <summary>
@@ -16,8 +14,7 @@ namespace Weldalio.Sdk
         public void DoTrendOrder(Weldalio.Core.Security security, OrderDirection direction, string price)
         {
             var cmd = direction == OrderDirection.Bid ? "XD_MAIRU" : "XD_MAICHU";
-            var xml = double.TryParse(price, NumberStyles.Float, CultureInfo.InvariantCulture, out _) ? "<price>" + price + "</price>" : string.Empty;
-            SendToXiadan(cmd, xml, security.Code.ToString());
+            SendToXiadan(cmd, PriceXml(price), security.Code.ToString());
         }
     }
 }
