@@ -17,5 +17,9 @@ namespace Weldalio.DataVisualization.Interface
         // 002's mini chart group's names of the two families above (aliases).
         TrendChart = Trend,
         CandleChart = Candle,
+        // 063's trade points' names: the multi-day trade points (ManyDaysBTSpoints) draw on the trend chart's window, the
+        // history trend's points (HistoryTrendBTSpoints) when they were opened from the K-line (candle) chart.
+        Window = Trend,
+        k_line = Candle,
     }
 }

@@ -105,6 +105,8 @@ namespace Weldalio.DataVisualization.Interface
         ChartReplayingWaterMark,
         // 063's delegate (order distribution) menu item names its component so: the next free value.
         PriceAndVolume,
+        // 063's multi-day trade points (ManyDaysBTSpoints, made beside BTSpoints) name their component so: the next free value.
+        KLineBuySellPoint,
         // 063's LimitUpDownAndNoticeManagement (the limit-up analysis and important-notice tags) names it so (README, issue 26 wave 15).
         LimitUpDownAndImportant = LimitUpAnalysisNotice,
         // 063's K-line type menu item names its component so (README, issue 26 wave 15).
@@ -121,5 +123,7 @@ namespace Weldalio.DataVisualization.Interface
         CBL = CandleBottomLine,
         // 063's DelegateDetail (the trend chart's order distribution) names itself so.
         Delegate = TrendDelegate,
+        // 063's trade points (BTSpoints) name their component so.
+        BTS = BTSpoints,
     }
 }

@@ -723,6 +723,8 @@ namespace Weldalio.DataVisualization.Interface
         ChartlinesAdded,
         ChartlinesRemoved,
         ReplotAll,
+        // 063's multi-day trade points (ManyDaysBTSpoints) clear their marks on this; no held event means it, so the next free value.
+        NormalPointUp,
         // Their other spelling of a held event; an alias, so it stays last.
         DataHandlerReset = DataHandlerReSet,
         // 063's components read the security change (SecurityChangedArgs) under these names (README, issue 26 wave 15).
@@ -757,5 +759,31 @@ namespace Weldalio.DataVisualization.Interface
         PriceScaleChanged = YRangeChanged,
         WindowVisibleChanged = Visibility,
         ChartFunctionActivated = StartDataflow,
+        // 063's trade points (BTSpoints) name held events so: the trade points told (TradeNotice), the security changed
+        // (SecurityChangedArgs: its marks of the last security go), the candles replotted or a push merged into them, the bar
+        // width reset, the right (复权) option, the candle zoom (ConvertKline), the X axis's dates, the plot's size, a quote or
+        // tick push, the component container shown (the layer puts itself on the mask again).
+        GetTradePoint = TradeNotice,
+        ReceiveTradePoint = SecurityChanged,
+        ReceiveDayKlineUpdated = CandleReplotNotify,
+        ReceiveMinKlineMerged = CandlePushTypeNotify,
+        ResetXAxisMinBarWidth = VisibleBarCountChanged,
+        RightChanged = RightStatusChanged,
+        ConvertChanged = ConvertKline,
+        ChartCalendarDisplayChanged = OnXAxisChanged,
+        ChartEdgeInsetsChanged = MasterChartSizeChanged,
+        ReceiveQuotesUpdated = RealTimeQuoteChanged,
+        ReceiveTickDataFromServer = TickPushed,
+        UpdateDisplayLayout = ComponentContainerVisibleChanged,
+        // 063's multi-day trade points (ManyDaysBTSpoints) name held events so: the multi-day points told
+        // (TradeNoticeHistoryPoint), the cross line shown, a chart (day) removed, the trend replotted, the container's border
+        // dragged (its size), the mask shown, and the Up/Down key (its handler reads KeyEventArgs, as BTSpoints' KeyDown).
+        KLineBuySellPoints = TradeNoticeHistoryPoint,
+        KLineCrossHairLineShow = ShowCrossLine,
+        ChartDeleted = RemoveChart,
+        Repaint = TrendReplotNotify,
+        ContainerBorderDraged = MasterChartSizeChanged,
+        ContainerMaskVisibilityChanged = ComponentContainerVisibleChanged,
+        VisibilityChanged = KeyDown,
     }
 }

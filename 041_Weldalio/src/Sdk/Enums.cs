@@ -295,6 +295,8 @@ namespace Weldalio.Sdk
         button = click,
         Click = click,
         ByClick = click,
+        // 063's trade points' popup reports its showing under this name.
+        SingleClick = click,
         // 063's my-creation list's name for a click (Ruling 3).
         UserClick = click,
         // The chart group's names (Ruling 3): a click, no input, a right click (next free).

@@ -8,5 +8,10 @@ namespace Weldalio.Sdk
         BuyOperate = 0,
         SellOperate = 1,
         TOperate = 2,
+        // 063's trade points' names for the combined mark (a buy and a sell on one bar): in their three copies of the
+        // marker's side rule it is the type whose side isShowUp decides.
+        BTS = TOperate,
+        Other = TOperate,
+        CLOSE = TOperate,
     }
 }

@@ -47,5 +47,29 @@ namespace Weldalio.Sdk
 
         /// <summary>The point's own id, the change key of a point without a deal number.</summary>
         public string ID;
+
+        /// <summary>
+        /// The account's name, what is left of the position after the trade and its cost price, and the chart period the
+        /// point was reported for, as the trade client's replies carry them (063's BTSpoints copies them into the points
+        /// it merges for display).
+        /// </summary>
+        public string m_cAccName;
+
+        public long m_lSurplus;
+
+        public double m_dbCostPrice;
+
+        public string period;
+
+        /// <summary>Whether <see cref="Title"/> is the heading of the trade's push (a merged display point keeps such a title first).</summary>
+        public bool HasTradePushTitle;
+
+        /// <summary>
+        /// The icon the charts draw for this point: its own <see cref="drawingInfo"/>, else the icon of its own fills by
+        /// the rule <see cref="TradePointManager.GetKLineDrawingInfo"/> gives every point (a display point merged from
+        /// several has none of its own).
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public TradePointDrawingInfo TradeDrawingInfo => drawingInfo ?? TradePointManager.instance.GetKLineDrawingInfo(new List<TradePoint> { this }, m_dPrice);
     }
 }

@@ -67,12 +67,19 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// What the charts keep of the points drawn (063's BTSpoints sets its marker icon pools' clear here); it runs
+        /// whenever <see cref="Clear"/> drops points.
+        /// </summary>
+        public Action OnClearUiCaches { get; set; }
+
+        /// <summary>
         /// Drops the points held, and the K-line requests made for them: with <paramref name="candleOnly"/> the K-line (history) points alone,
         /// as when the K-line account changes; else every point, both accounts and the waiting trend
         /// requests, as when the client logs out or its points file is removed.
         /// </summary>
         public void Clear(bool candleOnly = false)
         {
+            OnClearUiCaches?.Invoke();
             lock (_pointsLock)
             {
                 _historyPoints.Clear();

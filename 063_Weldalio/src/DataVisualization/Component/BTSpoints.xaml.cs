@@ -1,3 +1,4 @@
+using Weldalio.Context.Misc;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Extension;
@@ -373,7 +374,7 @@ namespace Weldalio.DataVisualization.Component
             {
                 var trendPoint = icon?.Tag as TradePoint;
                 isSeriesPoint = trendPoint != null && TradePointManager.instance
-                    .GetRealtimeTrendPoints(security)
+                    .GetTodayPoints(security)
                     .Any(p => p.ID == trendPoint.ID);
             }
 
@@ -681,7 +682,7 @@ namespace Weldalio.DataVisualization.Component
                 return null;
             }
 
-            var closingAuctionSpan = time_zone_market_info_service.instance.GetAuctionTimeSpan(currentSecurity, isClosingAuction: true);
+            var closingAuctionSpan = time_zone_market_info_service.instance.GetAuctionTimeSpan(currentSecurity, isClose: true);
             if (closingAuctionSpan == null)
             {
                 return null;
@@ -923,7 +924,7 @@ namespace Weldalio.DataVisualization.Component
                     if (string.IsNullOrEmpty(key))
                     {
                         bool hasTodayData = TradePointManager.instance.GetTodayDatas(security).Count > 0;
-                        var trendPoints = TradePointManager.instance.GetRealtimeTrendPoints(security);
+                        var trendPoints = TradePointManager.instance.GetTodayPoints(security);
                         // When the policy says so, points are looked up by code instead of the
                         // realtime series. It decides from whether today has any data and from the
                         // realtime count.

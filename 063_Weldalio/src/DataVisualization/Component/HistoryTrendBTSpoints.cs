@@ -177,7 +177,7 @@ namespace Weldalio.DataVisualization.Component
                     bool hasTodayData = isTargetToday &&
                                         TradePointManager.instance.GetTodayDatas(security).Count > 0;
                     var realtimeTrendPoints = isTargetToday
-                        ? TradePointManager.instance.GetRealtimeTrendPoints(security)
+                        ? TradePointManager.instance.GetTodayPoints(security)
                         : new List<TradePoint>();
                     if (RealtimeTrendFallbackPolicy.ShouldUseFallback(hasTodayData, realtimeTrendPoints.Count))
                     {
