@@ -121,5 +121,7 @@ namespace Weldalio.DataVisualization.Interface
         CBL = CandleBottomLine,
         // 063's DelegateDetail (the trend chart's order distribution) names itself so.
         Delegate = TrendDelegate,
+        // 063's BussinessLineControler (the condition lines of the chart) names itself so.
+        BusinessLine = BussinessLine,
     }
 }

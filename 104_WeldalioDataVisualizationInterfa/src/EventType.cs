@@ -732,6 +732,10 @@ namespace Weldalio.DataVisualization.Interface
         TrendOrderLineChanged,
         CandleOrderLineChanged,
         EquityChanged,
+        // 063's business-line controller pushes its lines' data again when every chart's data is cleared or loaded;
+        // no held event means them, so the next free values.
+        ClearData_GlobalAll,
+        LoadData_GlobalAll,
         // Their other spelling of a held event; an alias, so it stays last.
         DataHandlerReset = DataHandlerReSet,
         // 063's components read the security change (SecurityChangedArgs) under these names (README, issue 26 wave 15).
@@ -789,5 +793,13 @@ namespace Weldalio.DataVisualization.Interface
         CrossLineMouseDoubleClick = MouseDoubleClick,
         CrossLineMouseEnter = MouseEnter,
         Render = ReplotAll,
+        // 063's business-line controller names held events so: the chart loaded, the function asks its data, the data
+        // loaded again, the main chart's data cleared, the chart's key sent to each function (KeyResultArgs), cleaned.
+        LoadedEvent = Loaded,
+        GetChartGlobalData = StartDataflow,
+        RequestReLoadData = DataHandlerReSet,
+        ClearData = MainChartClearData,
+        GlobalKeyDownEvent = ShortcutNotify,
+        ClearChartGlobalData = Clean,
     }
 }

@@ -512,6 +512,12 @@ namespace Weldalio.Sdk
         UserMessage = PointParam,
         // Named by 063's trend buy/sell mark menu item (the futures helper's trend marks page); next free.
         TrendPointsMarking = PointParam + 1,
+        // 063's condition lines name held messages so: ask for the condition orders, an order added/changed/deleted,
+        // the toolbar's button state, the modify dialog (Ruling 3: aliases).
+        RequestFuturesConditionOrder = RequestConditionOrder,
+        Future = OperateConditionOrder,
+        ConditionButtonStatusChanged = ConditionSetButtonStatus,
+        ConditionsMotifyDialog = ShowConditionWindow,
     }
 
     public enum ConvertMethod
@@ -526,6 +532,10 @@ namespace Weldalio.Sdk
         Add,
         Update,
         Delete,
+        // 063's business and condition lines name them so (Ruling 3: aliases; the number goes to the futures helper).
+        Modify = Update,
+        DataOperateType_Modify = Update,
+        DataOperateType_Remove = Delete,
     }
 
     public enum EventTypes
@@ -542,6 +552,11 @@ namespace Weldalio.Sdk
         Position,
         Resting,
         UpSD,
+        // 063's condition-line manager names the same events so (Ruling 3: aliases).
+        AddDrawingConditionLine = ConditionLineSet,
+        EraserConditionLine = ConditionEraser,
+        CancelConditionLineStauts = ConditionStatusCancel,
+        ClearAllConditionLines = ClearAllConditionLine,
     }
 
     /// <summary>
@@ -587,6 +602,12 @@ namespace Weldalio.Sdk
         Location = ShowTip,
         // 063's buy/sell mark menu items ask the futures helper to show a page; next free.
         Display,
+        // 063's condition lines name held commands so: register for an event, get its state, send a message, a
+        // condition order's operation (Ruling 3: aliases).
+        Register = RegitEvent,
+        Load = Get,
+        Request = SendMessage,
+        OperateConditionOrder = ConditionOrder,
     }
 
     /// <summary>

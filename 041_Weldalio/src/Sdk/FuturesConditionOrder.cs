@@ -79,6 +79,12 @@ namespace Weldalio.Sdk
 
 
 
+        /// <summary>A copy to change without changing this one (every member is a value or a string).</summary>
+        public FuturesConditionOrder DeepCopy()
+        {
+            return (FuturesConditionOrder)MemberwiseClone();
+        }
+
         /// <summary>
         /// 把数据结构转换为飞行命令协议的字符串形式
         /// </summary>

@@ -16,6 +16,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using ConsoleEvents = Jalsavan.Sdk.ConsoleEvents;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -26,6 +27,27 @@ namespace Weldalio.DataVisualization.Component
     /// </summary>
     public class BussinessLineControler : IChartFunction, IBussinessLineControler
     {
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
+
+        /// <summary>
+        /// The lines' list, the hidden-lines label and the cursors are made here, and each kind of line gets its
+        /// manager, keyed by its <see cref="BusLineType"/> (the condition lines: the only kind of this generation).
+        /// </summary>
+        public BussinessLineControler()
+        {
+            BusLineList = new List<BusBaseLine>();
+            showVisibleItems = new List<string>();
+            lblVisibleTip = new System.Windows.Controls.Label();
+            CreateCursor();
+            _lineManagerDic = new Dictionary<BusLineType, BusLineBaseManager>
+            {
+                { BusLineType.ConditionLine, new ConditionLineManager(this) },
+            };
+        }
+
         public ComponentType componentType
         {
             get { return ComponentType.BusinessLine; }
@@ -164,7 +186,7 @@ namespace Weldalio.DataVisualization.Component
             }
         }
 
-        private Security _security = new Security();
+        private Security _security = Security.BadSecurity;
         private bool _isLoaded;
         private Dictionary<BusLineType, BusLineBaseManager> _lineManagerDic;
         private BusBaseLine _lastOverLine;      // 上一次的鼠标经过线

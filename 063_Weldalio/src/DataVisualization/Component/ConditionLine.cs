@@ -10,6 +10,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using Weldalio.Common;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -219,7 +220,7 @@ namespace Weldalio.DataVisualization.Component
             {
                 return;
             }
-            FormattedText formattedText = Weldalio.UI.Theme.Fonts.MakeFormattedText(text, (Brush)Brushes.White, 10.0);
+            FormattedText formattedText = Weldalio.UI.Theme.Fonts.MakeFormattedText(text, (Brush)System.Windows.Media.Brushes.White, 10.0);
             if (border.Child is TextBlock)
             {
                 (border.Child as TextBlock).Text = text;

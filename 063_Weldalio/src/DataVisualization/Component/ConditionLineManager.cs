@@ -18,6 +18,8 @@ using Weldalio.DrawLineLib;
 using Weldalio.Sdk;
 using Weldalio.Sdk.FuturePro;
 using Weldalio.Util;
+using Weldalio.Common;
+using static Weldalio.Table.PushJobsExtension;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -46,7 +48,7 @@ namespace Weldalio.DataVisualization.Component
                 UnSubscribe();
                 if (!_controler.ChartVisible)
                     return;
-                if (Security.IsNullOrBad(value) || FutureHelper.IsForbidQuamevikOrder(security, compliance: false))
+                if (Security.IsNullOrBad(value) || FutureHelper.IsForbidQuamevikOrder(security, false))
                     return;
                 // This is not awaited: the setter returns immediately, and the subscription starts
                 // only after the first latest-price request completes.
@@ -184,7 +186,7 @@ namespace Weldalio.DataVisualization.Component
         public void SetHideContent()
         {
             if (DrawLineTools_instance.instance.HideConditionLine && FlightCache.EnableCondition &&
-                _controler.ChartVisible && FutureHelper.IsForbidQuamevikOrder(security, compliance: false) == false)  //If hide condition line
+                _controler.ChartVisible && FutureHelper.IsForbidQuamevikOrder(security, false) == false)  //If hide condition line
                 _controler.ShowVisibleTip("条件单线", true);
             else
                 _controler.ShowVisibleTip("条件单线", false);
@@ -201,7 +203,7 @@ namespace Weldalio.DataVisualization.Component
                 return;
             SetHideContent();
             if (Security.IsNullOrBad(security) == false &&
-                FutureHelper.IsForbidQuamevikOrder(security, compliance: false) == false)
+                FutureHelper.IsForbidQuamevikOrder(security, false) == false)
             {
                 // When condition lines are hidden, existing lines are cleared and no server
                 // request is made.
@@ -230,7 +232,7 @@ namespace Weldalio.DataVisualization.Component
         {
             // Lines load only when the chart is visible, the security is valid, and futures orders
             // are allowed for it. Any other payload type is ignored.
-            if (!(!_controler.ChartVisible || FutureHelper.IsForbidQuamevikOrder(security, compliance: false) ||
+            if (!(!_controler.ChartVisible || FutureHelper.IsForbidQuamevikOrder(security, false) ||
                   Security.IsNullOrBad(security) ||
                   FutureHelper.IsForbidQuamevikOrder(security, out Security security1)))
             {
@@ -242,7 +244,7 @@ namespace Weldalio.DataVisualization.Component
 
         public void DrawConditionNewLine(object lineInfo)
         {
-            if (_controler.ChartVisible && !FutureHelper.IsForbidQuamevikOrder(security, compliance: false) &&
+            if (_controler.ChartVisible && !FutureHelper.IsForbidQuamevikOrder(security, false) &&
                 _controler.DrawNewLine(BusLineType.ConditionLine, lineInfo))
             {
                 Application.Current.MainWindow.Focus();
@@ -251,7 +253,7 @@ namespace Weldalio.DataVisualization.Component
 
         public void UserConditionEraser(object lineType)
         {
-            if (_controler.ChartVisible && !FutureHelper.IsForbidQuamevikOrder(security, compliance: false))
+            if (_controler.ChartVisible && !FutureHelper.IsForbidQuamevikOrder(security, false))
             {
                 Application.Current.MainWindow.Focus();
                 _controler.UserEraser(BusLineType.ConditionLine);
@@ -390,7 +392,7 @@ namespace Weldalio.DataVisualization.Component
             // is shown and nothing is drawn.
             if (double.IsNaN(value))
             {
-                Weldalio.Sdk.Tip.TippBox.Show("", "当前时间不允许进行画线下单操作", canvas, System.Windows.Controls.Primitives.PlacementMode.Top, mouse.Y, mouse.X, 2);
+                Weldalio.Sdk.TippBox.Show("", "当前时间不允许进行画线下单操作", canvas, System.Windows.Controls.Primitives.PlacementMode.Top, mouse.Y, mouse.X, 2);
                 return false;
             }
             ConditionLine conditionLine = new ConditionLine(this);
