@@ -123,6 +123,8 @@ namespace Weldalio.DataVisualization.Interface
         CBL = CandleBottomLine,
         // 063's DelegateDetail (the trend chart's order distribution) names itself so.
         Delegate = TrendDelegate,
+        // 063's BussinessLineControler (the condition lines of the chart) names itself so.
+        BusinessLine = BussinessLine,
         // 092's ComponentsHelpers (the chart component factory) and the page configuration it reads name the components so (aliases).
         DATAEXPORT = DataExport,
         CandleKxydReport = CandleReport,
