@@ -170,5 +170,12 @@ namespace Weldalio.DataVisualization.Interface
         CHART_NOTIFY_COMPONENT = ChartNotify,
         // 063's trade points (BTSpoints) name their component so.
         BTS = BTSpoints,
+
+        // 063's F10 box, courier box, chip container (the candle group asks its chip view of the
+        // StockChipDistributionChart function) and overlay menu item name themselves so (README, issue 26 w22d).
+        FullDelegateF10 = SimpleF10,
+        GarvitiaCourierBox = GarviTiaCourier,
+        ChipsPartition = StockChipDistributionChart,
+        OverLapMenuItem = Overlapping,
     }
 }
