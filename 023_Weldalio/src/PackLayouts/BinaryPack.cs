@@ -2,6 +2,7 @@ using App.Parsing;
 using App.Text;
 using DataProtocolHandlers;
 using Weldalio.Core.Protocols;
+using InstanceIDProvider = Weldalio.New.Internals.InstanceIDProvider;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -29,6 +29,11 @@ namespace Weldalio.Core.Protocols
             Valid = 0,
 
             /// <summary>
+            /// The name UltiDataPackLayout reads the valid state under.
+            /// </summary>
+            Normal = Valid,
+
+            /// <summary>
             /// 文件版本错误
             /// </summary>
             ErrorVer = -1,

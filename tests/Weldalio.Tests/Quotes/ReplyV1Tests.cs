@@ -1,0 +1,64 @@
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
+using Weldalio.Core.Protocols;
+using Xunit;
+
+namespace Weldalio.Tests.Quotes
+{
+    /// <summary>
+    /// V1 replies that the test makes: after the pack's head, blocks of an UltiDataHead, an
+    /// UltiReplyData, the block's text and its data. The layout is internal, so it is taken by name.
+    /// </summary>
+    public class ReplyV1Tests
+    {
+        private static readonly System.Reflection.Assembly Library = typeof(UltiReplyData).Assembly;
+
+        internal static byte[] Block(uint id, short subType, string text, byte[] data)
+        {
+            var head = new UltiDataHead(id, subType, 0);
+            var bytes = new byte[Marshal.SizeOf(head)];
+            var handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+            Marshal.StructureToPtr(head, handle.AddrOfPinnedObject(), false);
+            handle.Free();
+            var textBytes = Encoding.ASCII.GetBytes(text);
+            var block = new MemoryStream();
+            var w = new BinaryWriter(block);
+            w.Write(bytes);
+            w.Write(textBytes.Length + data.Length); w.Write(textBytes.Length);
+            w.Write(textBytes); w.Write(data);
+            return block.ToArray();
+        }
+
+        internal static object Layout(params byte[][] blocks)
+        {
+            var pack = new BinaryPack();
+            pack.FillBody(blocks.SelectMany(b => b).ToArray());
+            return Activator.CreateInstance(Library.GetType("PackLayouts.UltiDataPackLayout", true),
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new object[] { pack }, null);
+        }
+
+        private static object Call(object target, string name) =>
+            target.GetType().GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(target, null);
+
+        private static T Get<T>(object target, string name) => (T)target.GetType().GetProperty(name).GetValue(target);
+
+        [Fact]
+        public void AReplyIsSplitIntoItsBlocksAndTheLastBlockGivesTheInstanceId()
+        {
+            var layout = Layout(
+                Block(0x00010001, 1, "ret=1,", new byte[] { 1, 2, 3 }),
+                Block(0x00010FFF, 1, "ret=2,", new byte[] { 4, 5 }));
+
+            var messages = ((IEnumerable)Call(layout, "ParseMessages")).Cast<object>().ToList();
+
+            Assert.Equal(new[] { "ret=1,", "ret=2," }, messages.Select(m => Get<string>(m, "Text")));
+            Assert.Equal(new byte[] { 4, 5 }, Get<byte[]>(messages[1], "Payload"));
+            Assert.Equal((short)1, Get<UltiDataHead>(messages[0], "Head").nSubType);
+            Assert.Equal(0x00010FFF, (int)Call(layout, "GetInstanceId"));
+        }
+    }
+}
