@@ -283,6 +283,8 @@ namespace Weldalio.Table
         /// </summary>
         public QuotationTableControl(bool optimizedRendering, TimeSpan renderInterval)
         {
+            // The host registers the table services (converters, schemes, favourites) at the first table.
+            TableServiceProvider.Instance.EnsureInitialized();
             TableMediator = new TableMediator();
             HeadSchemeManager = new HeadSchemeManager();
             TableData = new WeldalioTableData(TableMediator) { CellDataHandler = this };

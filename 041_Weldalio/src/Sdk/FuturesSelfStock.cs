@@ -13,6 +13,11 @@ using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using System.Timers;
+using EntityFile = Weldalio.Api.Web.IxleNix.EntityFile;
+using GarvitiaCloud = Weldalio.Api.Web.IxleNix.GarvitiaCloud;
+using UploadRequest = Weldalio.Api.Web.IxleNix.UploadRequest;
+using Markets = Weldalio.DataModel.Business.Markets;
+using static Weldalio.DataModel.Business.MarketTypeExtension;
 
 
 namespace Weldalio.Sdk
@@ -149,7 +154,7 @@ namespace Weldalio.Sdk
                             {
                                 if (!_latestSecurities.Contains(securityInOriginaSelf))
                                 {
-                                    if (!securityInOriginaSelf.Market.IsFuturesSelf)
+                                    if (!securityInOriginaSelf.Market.IsFuturesSelf())
                                     {
                                         _latestSecurities.Add(securityInOriginaSelf);
                                     }
@@ -187,7 +192,7 @@ namespace Weldalio.Sdk
         /// </summary>
         private async void UpdateJalsavanStockSelfToLocal()
         {
-            var jalsavanStockSelf = await _stockSelf.Query();
+            var jalsavanStockSelf = _stockSelf.query();
             _stockSelfSecurities = jalsavanStockSelf;
         }
 
@@ -205,7 +210,7 @@ namespace Weldalio.Sdk
             // Compares the stock watchlist held by _stockSelf with the copy held here. Only a
             // count check and three sample positions are used. For 5 items, indices 0, 4 and 2 are
             // compared.
-            var currentLocalSecurities = await _stockSelf.Query();
+            var currentLocalSecurities = _stockSelf.query();
             // 本地数据
             var currentFutureSecurities = _stockSelfSecurities;
 
@@ -237,7 +242,7 @@ namespace Weldalio.Sdk
         /// </summary>
         private async void UpdateFuturesSelfToLocal()
         {
-            int version = 0;
+            long version = 0;
             if (_currentSelfStockStamp != null)
             {
                 version = _currentSelfStockStamp.VersionNumber;
@@ -257,7 +262,7 @@ namespace Weldalio.Sdk
         /// <summary>
         /// 与云端立即同步
         /// </summary>
-        public Task SyncNow()
+        public Task SyncNow(SelfStockOptions options = SelfStockOptions.none)
         {
             // Futures are uploaded first, then the stock watchlist, the same order as the timer
             // tick.
@@ -309,7 +314,7 @@ namespace Weldalio.Sdk
                 // 如果是最新版本直接同步即可 如果版本号不符合 要覆盖之前的
 
                 // 获取自选股最新版本
-                int currentVersion = 0;
+                long currentVersion = 0;
                 if (_currentSelfStockStamp != null)
                 {
                     currentVersion = _currentSelfStockStamp.VersionNumber;
@@ -364,7 +369,7 @@ namespace Weldalio.Sdk
                         evInfo.state = SelfState.Uploading;
                     }
                     toBeUploadedSelfCodes =
-                        CurrentSecuities.Where(f => f.Market.IsFuturesSelf).ToList();
+                        CurrentSecuities.Where(f => f.Market.IsFuturesSelf()).ToList();
                 }
 
                 if (changed)
@@ -529,7 +534,7 @@ namespace Weldalio.Sdk
                 return;
             }
             // 远航版的没有期货的自选股，不添加。
-            if (!security.Market.IsFuturesSelf)
+            if (!security.Market.IsFuturesSelf())
             {
                 // Stock entries also go to _stockSelf. The action is still queued here so that the
                 // merged list shows it at once.
@@ -566,7 +571,7 @@ namespace Weldalio.Sdk
             var filterSecs = new List<Security>();
             foreach (var security in secs)
             {
-                if (!security.Market.IsFuturesSelf)
+                if (!security.Market.IsFuturesSelf())
                 {
                     filterSecs.Add(security);
                 }
@@ -600,7 +605,7 @@ namespace Weldalio.Sdk
         public void Remove(Security security)
         {
             // 远航版的没有期货的自选股，不添加。
-            if (!security.Market.IsFuturesSelf)
+            if (!security.Market.IsFuturesSelf())
             {
                 _stockSelf.Remove(security);
             }
@@ -624,7 +629,7 @@ namespace Weldalio.Sdk
             var filterSecs = new List<Security>();
             foreach (var security in secs)
             {
-                if (!security.Market.IsFuturesSelf)
+                if (!security.Market.IsFuturesSelf())
                 {
                     filterSecs.Add(security);
                 }
@@ -660,7 +665,7 @@ namespace Weldalio.Sdk
         {
             var securities = movedSecurities.ToList();
             // 远航版的没有期货的自选股，不添加。
-            if (!security.Market.IsFuturesSelf)
+            if (!security.Market.IsFuturesSelf())
             {
                 _stockSelf.MoveSecuritiesBefore(security, securities);
             }
@@ -692,13 +697,16 @@ namespace Weldalio.Sdk
             var securities = movedSecurities.ToList();
 
             // 远航版的没有期货的自选股，不添加。
-            if (!security.Market.IsFuturesSelf)
+            if (!security.Market.IsFuturesSelf())
             {
                 _stockSelf.MoveSecuritiesAfter(security, securities);
             }
 
             // If the target is not in the list, IndexOf returns -1 and Pos becomes 0, the head.
-            var ev = new SelfStockEventInfo { Behave = SelfBehaveType.Move, Pos = GetSecurityIndex(security) + 1 };
+            var newPos = GetSecurityIndex(security) + 1;
+            // The moved securities above the target are taken out first, as in MoveSecuritiesBefore.
+            newPos -= securities.Count(se => GetSecurityIndex(se) < newPos);
+            var ev = new SelfStockEventInfo { Behave = SelfBehaveType.Move, Pos = newPos };
             ev.securities.AddRange(securities);
 
             AddBehaviour(ev);
@@ -719,7 +727,7 @@ namespace Weldalio.Sdk
             var filterSecs = new List<Security>();
             foreach (var security in secs)
             {
-                if (!security.Market.IsFuturesSelf)
+                if (!security.Market.IsFuturesSelf())
                 {
                     filterSecs.Add(security);
                 }
@@ -749,7 +757,7 @@ namespace Weldalio.Sdk
             var filterSecs = new List<Security>();
             foreach (var security in secs)
             {
-                if (!security.Market.IsFuturesSelf)
+                if (!security.Market.IsFuturesSelf())
                 {
                     filterSecs.Add(security);
                 }
@@ -959,7 +967,7 @@ namespace Weldalio.Sdk
                     var stamp = await DownloadCloudDataAsync(0);
                     _currentSelfStockStamp = stamp;
                     var toBeUploadedSelfCodes =
-                        CurrentSecuities.Where(f => f.Market.IsFuturesSelf).ToList();
+                        CurrentSecuities.Where(f => f.Market.IsFuturesSelf()).ToList();
 
                     content = GetComposedFileBytes(await GetUploadSelfCodes(toBeUploadedSelfCodes));
                     pushResponseData = await NewProtocol.DataCenter
@@ -1139,7 +1147,7 @@ namespace Weldalio.Sdk
                 var futuresSelfStockList = _currentSelfStockStamp.Securities;
                 LogToFile($"DoQuery:期货自选股的数量为:{futuresSelfStockList.Count.ToString()}");
                 // 获取远航版的
-                var synthsSelfWeldalio = await _stockSelf.Query();
+                var synthsSelfWeldalio = _stockSelf.query();
                 LogToFile($"DoQuery:远航版的自选股数量为:{synthsSelfWeldalio.Count}");
 
                 _stockSelfSecurities = synthsSelfWeldalio;
@@ -1173,6 +1181,18 @@ namespace Weldalio.Sdk
             return SelfSecuities;
         }
 
+
+        public int GetMaxCount => s_maxSelfCodeCount;
+
+        /// <summary>
+        /// Listens to the push channel's watch-list changes (the self-stock parser publishes them
+        /// with the cloud's new version; the header-scheme parser publishes the same type, and its
+        /// versions only cause a sync that finds nothing newer).
+        /// </summary>
+        public void SubscribeEvents(Weldalio.PPC.InterfaceRequest.IPPCAggragetorEvent aggragetorEvent)
+        {
+            aggragetorEvent.Subscribe<Weldalio.PPC.SchemeModifiedNotifyInfo>(info => _ = NotifyUpdate((int)info.Ver));
+        }
 
         public async Task NotifyUpdate(int data_version)
         {

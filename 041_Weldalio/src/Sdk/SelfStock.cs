@@ -14,7 +14,7 @@ namespace Weldalio.Sdk
     /// program), with the added and removed securities (Security.ToString() form; both lists are
     /// empty for a reorder).
     /// </summary>
-    public class SelfStock
+    public partial class SelfStock
     {
         readonly object _lock = new object();
 
@@ -29,6 +29,11 @@ namespace Weldalio.Sdk
         public SelfStock(SynchronizationContext ui_context)
         {
             _ui_context = ui_context;
+        }
+
+        /// <summary>A list of its own (FuturesSelfStock's stock half), posting to the current context.</summary>
+        public SelfStock() : this(SynchronizationContext.Current)
+        {
         }
 
         /// <summary>A copy of the list, in its order.</summary>
@@ -185,6 +190,13 @@ namespace Weldalio.Sdk
 
         void raise_changed(IEnumerable<Security> added, IEnumerable<Security> removed)
         {
+            _edited = true;
+            notify_changed(added, removed);
+        }
+
+        void notify_changed(IEnumerable<Security> added, IEnumerable<Security> removed)
+        {
+            SelfStockChanged?.Invoke(this, new SelfStockChangedEventArgs { Added = added.ToList(), Removed = removed.ToList() });
             var pack = new SelfStockSecuritiesDataPack();
             pack.AddSecurities.AddRange(added.Select(security => security.ToString()));
             pack.DelSecurities.AddRange(removed.Select(security => security.ToString()));

@@ -209,6 +209,9 @@ namespace Weldalio.Sdk.ModuleModel
         {
             Product = product;
             Jalsavan.Sdk.AppService.RegisterService(new Weldalio.Core.BratenorService());
+            var selfStock = new FuturesSelfStock();
+            Jalsavan.Sdk.AppService.RegisterService<ISelfStockFun>(selfStock);
+            selfStock.SubscribeEvents(Weldalio.PPC.PersonalizedPushChannel.Instance.PPCAggragetorEvent);
             new Weldalio.Sdk.Custom.Personal.PersonalNotification();
             Weldalio.Core.DataCenter.Current.LoginSuccessed += StartSignedInServicesOnce;
             application.Run(product.CreateMainWindow());

@@ -35,7 +35,7 @@ namespace Weldalio.Api.Web
         /// <summary>One shared client with 026's two-second timeout.</summary>
         private static readonly HttpClient Client = new HttpClient { Timeout = TimeSpan.FromSeconds(2) };
 
-        public static async Task<CloudRespondData> PullCloundData(IAuthSession info, string biz, string path, long version, QueryEncoding encoding = QueryEncoding.Normal)
+        public static async Task<CloudRespondData> PullCloundData(IAuthSession info, string biz, string path, long version, QueryEncoding encoding = QueryEncoding.Normal, string clientType = "weldalio_pc")
         {
             var form = new Dictionary<string, string>
             {
@@ -47,7 +47,7 @@ namespace Weldalio.Api.Web
                 { "token", info.ThirdSign },
                 { "appname", biz },
                 { "storetype", ((int)encoding).ToString() },
-                { "clienttype", "weldalio_pc" },
+                { "clienttype", clientType },
                 { "version", version.ToString() },
             };
             var content = new ByteArrayContent(WeldalioHelper.GbkEncoding.GetBytes(WeldalioHelper.MakeQueryString(form)));
@@ -72,7 +72,7 @@ namespace Weldalio.Api.Web
             return result;
         }
 
-        public static async Task<CloudRespondData> PushCloundData(IAuthSession info, string biz, string path, long version, string fileName, byte[] file, QueryEncoding encoding = QueryEncoding.Normal)
+        public static async Task<CloudRespondData> PushCloundData(IAuthSession info, string biz, string path, long version, string fileName, byte[] file, QueryEncoding encoding = QueryEncoding.Normal, string clientType = "weldalio_pc")
         {
             var form = new Dictionary<string, string>
             {
@@ -81,7 +81,7 @@ namespace Weldalio.Api.Web
                 { "version", version.ToString() },
                 { "storepath", path },
                 { "storetype", ((int)encoding).ToString() },
-                { "clienttype", "weldalio_pc" },
+                { "clienttype", clientType },
                 { "compresstype", "none" },
                 { "compresstype_upload", "none" },
                 { "compresstype_download", "none" },

@@ -24,16 +24,17 @@ namespace Weldalio.Api.Web.IxleNix {
     static CloudStorageReflection() {
       byte[] descriptorData = global::System.Convert.FromBase64String(
           string.Concat(
-            "ChNjbG91ZF9zdG9yYWdlLnByb3RvEgdpeGxlbml4IicKCkVudGl0eUZpbGUS",
-            "CgoCaWQYASABKAwSDQoFdmFsdWUYAiABKAwiMgoNVXBsb2FkUmVxdWVzdBIh",
-            "CgRmaWxlGAEgAygLMhMuaXhsZW5peC5FbnRpdHlGaWxlIkYKEERvd25sb2Fk",
-            "UmVzcG9uc2USDwoHdmVyc2lvbhgBIAEoAxIhCgRmaWxlGAIgAygLMhMuaXhs",
-            "ZW5peC5FbnRpdHlGaWxlIiEKDlVwbG9hZFJlc3BvbnNlEg8KB3ZlcnNpb24Y",
-            "ASABKANCG6oCGFdlbGRhbGlvLkFwaS5XZWIuSXhsZU5peGIGcHJvdG8z"));
+            "ChNjbG91ZF9zdG9yYWdlLnByb3RvEgdpeGxlbml4IjgKCkVudGl0eUZpbGUS",
+            "CgoCaWQYASABKAwSDQoFdmFsdWUYAiABKAwSDwoHdmVyc2lvbhgDIAEoAyIy",
+            "Cg1VcGxvYWRSZXF1ZXN0EiEKBGZpbGUYASADKAsyEy5peGxlbml4LkVudGl0",
+            "eUZpbGUiRgoQRG93bmxvYWRSZXNwb25zZRIPCgd2ZXJzaW9uGAEgASgDEiEK",
+            "BGZpbGUYAiADKAsyEy5peGxlbml4LkVudGl0eUZpbGUiIQoOVXBsb2FkUmVz",
+            "cG9uc2USDwoHdmVyc2lvbhgBIAEoA0IbqgIYV2VsZGFsaW8uQXBpLldlYi5J",
+            "eGxlTml4YgZwcm90bzM="));
       descriptor = pbr::FileDescriptor.FromGeneratedCode(descriptorData,
           new pbr::FileDescriptor[] { },
           new pbr::GeneratedClrTypeInfo(null, null, new pbr::GeneratedClrTypeInfo[] {
-            new pbr::GeneratedClrTypeInfo(typeof(global::Weldalio.Api.Web.IxleNix.EntityFile), global::Weldalio.Api.Web.IxleNix.EntityFile.Parser, new[]{ "Id", "Value" }, null, null, null, null),
+            new pbr::GeneratedClrTypeInfo(typeof(global::Weldalio.Api.Web.IxleNix.EntityFile), global::Weldalio.Api.Web.IxleNix.EntityFile.Parser, new[]{ "Id", "Value", "Version" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Weldalio.Api.Web.IxleNix.UploadRequest), global::Weldalio.Api.Web.IxleNix.UploadRequest.Parser, new[]{ "File" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Weldalio.Api.Web.IxleNix.DownloadResponse), global::Weldalio.Api.Web.IxleNix.DownloadResponse.Parser, new[]{ "Version", "File" }, null, null, null, null),
             new pbr::GeneratedClrTypeInfo(typeof(global::Weldalio.Api.Web.IxleNix.UploadResponse), global::Weldalio.Api.Web.IxleNix.UploadResponse.Parser, new[]{ "Version" }, null, null, null, null)
@@ -44,7 +45,8 @@ namespace Weldalio.Api.Web.IxleNix {
   }
   #region Messages
   /// <summary>
-  /// One file of the store: its name (id) and its content, as the client's bytes.
+  /// One file of the store: its name (id), its content, as the client's bytes, and the store version
+  /// it was written at (the futures watch list, FuturesSelfStock, takes the file of the answer's version).
   /// </summary>
   [global::System.Diagnostics.DebuggerDisplayAttribute("{ToString(),nq}")]
   public sealed partial class EntityFile : pb::IMessage<EntityFile>
@@ -83,6 +85,7 @@ namespace Weldalio.Api.Web.IxleNix {
     public EntityFile(EntityFile other) : this() {
       id_ = other.id_;
       value_ = other.value_;
+      version_ = other.version_;
       _unknownFields = pb::UnknownFieldSet.Clone(other._unknownFields);
     }
 
@@ -116,6 +119,18 @@ namespace Weldalio.Api.Web.IxleNix {
       }
     }
 
+    /// <summary>Field number for the "version" field.</summary>
+    public const int VersionFieldNumber = 3;
+    private long version_;
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
+    [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
+    public long Version {
+      get { return version_; }
+      set {
+        version_ = value;
+      }
+    }
+
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute]
     [global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
     public override bool Equals(object other) {
@@ -133,6 +148,7 @@ namespace Weldalio.Api.Web.IxleNix {
       }
       if (Id != other.Id) return false;
       if (Value != other.Value) return false;
+      if (Version != other.Version) return false;
       return Equals(_unknownFields, other._unknownFields);
     }
 
@@ -142,6 +158,7 @@ namespace Weldalio.Api.Web.IxleNix {
       int hash = 1;
       if (Id.Length != 0) hash ^= Id.GetHashCode();
       if (Value.Length != 0) hash ^= Value.GetHashCode();
+      if (Version != 0L) hash ^= Version.GetHashCode();
       if (_unknownFields != null) {
         hash ^= _unknownFields.GetHashCode();
       }
@@ -168,6 +185,10 @@ namespace Weldalio.Api.Web.IxleNix {
         output.WriteRawTag(18);
         output.WriteBytes(Value);
       }
+      if (Version != 0L) {
+        output.WriteRawTag(24);
+        output.WriteInt64(Version);
+      }
       if (_unknownFields != null) {
         _unknownFields.WriteTo(output);
       }
@@ -186,6 +207,10 @@ namespace Weldalio.Api.Web.IxleNix {
         output.WriteRawTag(18);
         output.WriteBytes(Value);
       }
+      if (Version != 0L) {
+        output.WriteRawTag(24);
+        output.WriteInt64(Version);
+      }
       if (_unknownFields != null) {
         _unknownFields.WriteTo(ref output);
       }
@@ -201,6 +226,9 @@ namespace Weldalio.Api.Web.IxleNix {
       }
       if (Value.Length != 0) {
         size += 1 + pb::CodedOutputStream.ComputeBytesSize(Value);
+      }
+      if (Version != 0L) {
+        size += 1 + pb::CodedOutputStream.ComputeInt64Size(Version);
       }
       if (_unknownFields != null) {
         size += _unknownFields.CalculateSize();
@@ -219,6 +247,9 @@ namespace Weldalio.Api.Web.IxleNix {
       }
       if (other.Value.Length != 0) {
         Value = other.Value;
+      }
+      if (other.Version != 0L) {
+        Version = other.Version;
       }
       _unknownFields = pb::UnknownFieldSet.MergeFrom(_unknownFields, other._unknownFields);
     }
@@ -247,6 +278,10 @@ namespace Weldalio.Api.Web.IxleNix {
             Value = input.ReadBytes();
             break;
           }
+          case 24: {
+            Version = input.ReadInt64();
+            break;
+          }
         }
       }
     #endif
@@ -272,6 +307,10 @@ namespace Weldalio.Api.Web.IxleNix {
           }
           case 18: {
             Value = input.ReadBytes();
+            break;
+          }
+          case 24: {
+            Version = input.ReadInt64();
             break;
           }
         }
