@@ -60,5 +60,15 @@ namespace Weldalio.Sdk.Plugin
             "AuctionMonitorMTPluginMT"
         };
 
+        /// <summary>
+        /// 交易工具: the trade plug-ins, as 032's IntradeState lists them
+        /// </summary>
+        public static List<string> JiaoYiGongJuBoxPlugins { get; set; } = new List<string>()
+        {
+            "VeldaFenBoardMT", "VeldaFenProfitMT",
+            "IntradePositionGridMT", "IntradeFavoriteGridMT",
+            "IntradeDealGridMT", "IntradeCanRepealGridMT"
+        };
+
     }
 }
