@@ -4,6 +4,7 @@ using Weldalio.Context.Interface.MCP;
 using Weldalio.Core;
 using Weldalio.Plugin.Interface;
 using Weldalio.Sdk;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
 using Newtonsoft.Json.Linq;
