@@ -105,6 +105,8 @@ namespace Weldalio.DataVisualization.Interface
         ChartReplayingWaterMark,
         // 063's delegate (order distribution) menu item names its component so: the next free value.
         PriceAndVolume,
+        // 063's multi-day trade points (ManyDaysBTSpoints, made beside BTSpoints) name their component so: the next free value.
+        KLineBuySellPoint,
         // 063's LimitUpDownAndNoticeManagement (the limit-up analysis and important-notice tags) names it so (README, issue 26 wave 15).
         LimitUpDownAndImportant = LimitUpAnalysisNotice,
         // 063's K-line type menu item names its component so (README, issue 26 wave 15).
@@ -121,6 +123,54 @@ namespace Weldalio.DataVisualization.Interface
         CBL = CandleBottomLine,
         // 063's DelegateDetail (the trend chart's order distribution) names itself so.
         Delegate = TrendDelegate,
+        // 063's BussinessLineControler (the condition lines of the chart) names itself so.
+        BusinessLine = BussinessLine,
+        // 092's ComponentsHelpers (the chart component factory) and the page configuration it reads name the components so (aliases).
+        DATAEXPORT = DataExport,
+        CandleKxydReport = CandleReport,
+        F10_FUNCTION_ITEM = AuctionControl,
+        BottomCandlePriceLine = CandleBottomLine,
+        LWPLINE = BussinessLine,
+        MANY_T_LINES = DrawLineTool,
+        FLOAT_WINDOW = FloatWindow,
+        POSITIONLINE = PositionLine,
+        TRADELINE = TradeConditionLine,
+        QUICK_TRADE_FEATURE = QuickTradeFeature,
+        HISTORY_TREND_COMPONENT = HistoryTrend,
+        INDICATOR_WINDOW = IndicatorManagement,
+        INDICTORSETTING = IndicatorSetting,
+        LIMIT_UP_AXIS_MENU_ITEM = LimitUpAxisMenuItem,
+        OVERINDICATOR_MANAGE = OverIndicatorManage,
+        OVERINDICATOR_TITLE_MANAGER = OverIndicatorTitle,
+        VARITY_OVERLAPPING_MANAGE = Overlapping,
+        OVERLAPINDICATOR_TITLE_MANAGER = OverlapTile,
+        CHANGE_BIG_SHOW_TYPE = ChangeAxisY,
+        CAP_CONTROL = ShowCap,
+        LAST_PRICE_TAG = LastPriceTag,
+        INTERVAL_STATISTICS_COMPONENT = IntervalStatistic,
+        F10BOX = SimpleF10,
+        TREND_BIG_TRADE = TrendBigTrade,
+        DANMAKU_CONTROL = Danmaku,
+        BTS_POINT = BTSpoints,
+        LIMIT_UP_DOWN_AND_NOTICE_MANAGEMENT = LimitUpAnalysisNotice,
+        STOCK_INFO = TrendInfoMine,
+        KX_STOCK_INFO = CandleInfoMine,
+        OVERLAP_SERIES_TITLE = KLineChange,
+        CHIPS_CONTAINER = Chips,
+        COURIR_BOX = GarviTiaCourier,
+        REAL_TIME_VALUATION_LINE = ValuationLine,
+        UNDERLYING_STOCK_LINE = UnderlyingStockLine,
+        TIMEAREASHADOW_COMPONENT = TimeAreaShadow,
+        TREND_ORDER_LINE_COMPONENT = TrendOrderLine,
+        DELEGATE_DETAIL_COMPONENT = TrendDelegate,
+        CANDLE_PRICE_LIMIT = CandlePriceLimits,
+        INDICATORTITLECOMPONENT = IndicatorTitle,
+        HISTORY_TREND_BIGBOAT = HistoryTrendBTSpoints,
+        TREND_AI_TOP_BOTTOM = TrendAiTopBottom,
+        CHART_NOTIFY_COMPONENT = ChartNotify,
+        // 063's trade points (BTSpoints) name their component so.
+        BTS = BTSpoints,
+
         // 063's F10 box, courier box, chip container (the candle group asks its chip view of the
         // StockChipDistributionChart function) and overlay menu item name themselves so (README, issue 26 w22d).
         FullDelegateF10 = SimpleF10,

@@ -723,6 +723,23 @@ namespace Weldalio.DataVisualization.Interface
         ChartlinesAdded,
         ChartlinesRemoved,
         ReplotAll,
+        // 063's position line and trade condition line (the order lines on the charts) wait for these: the positions,
+        // the condition orders, the sign-in result, the trend and candle order lines and the account's equity changed;
+        // no held event means them, so the next free values.
+        POSITION_UPDATED,
+        ConditionTradesChanged,
+        LoginDoneResult,
+        TrendOrderLineChanged,
+        CandleOrderLineChanged,
+        EquityChanged,
+        // 063's multi-day trade points (ManyDaysBTSpoints) clear their marks on this; no held event means it, so the next free value.
+        NormalPointUp,
+
+        // 063's business-line controller pushes its lines' data again when every chart's data is cleared or loaded;
+        // no held event means them, so the next free values.
+        ClearData_GlobalAll,
+        LoadData_GlobalAll,
+
         // 063's ChipsContainer hands these on to its chip distribution beside the candle data's own events; no held
         // event names them (README, issue 26 w22d: the next free values).
         Btn88ColorChanged,
@@ -762,6 +779,69 @@ namespace Weldalio.DataVisualization.Interface
         PriceScaleChanged = YRangeChanged,
         WindowVisibleChanged = Visibility,
         ChartFunctionActivated = StartDataflow,
+        // 063's position line and trade condition line name held events so: the visuals set up, the security changed,
+        // the data loaded again, the price range changed, the container changed, the left button pressed and released
+        // (the preview events, so a line sees them before the chart), the mouse moved and released, the hot-area test,
+        // the cursor; the cross line's mouse events are the chart's own; a redraw is a replot of every chart.
+        INIT_VISUAL = InitVisualType,
+        SECURITY_CHANGED = SecurityChanged,
+        ChartReload = DataHandlerReSet,
+        ChartParamChanged = YRangeChanged,
+        CONTAINER_CHANGED = ContainerChanged,
+        LEFT_BUTTON_DOWN = PreviewMouseLeftButtonDown,
+        LEFT_BUTTON_UP = PreviewMouseLeftButtonUp,
+        MOUSE_MOVE = MouseMove,
+        MOUSE_UP = MouseUp,
+        TEST_MOUSE_HOT_AREA = TestMouseHotArea,
+        EventTestHotArea = TestMouseHotArea,
+        SET_CURSOR = SetCursor,
+        CrossLineMouseMove = MouseMove,
+        CrossLineMouseLeftButtonDown = MouseDown,
+        CrossLineMouseLeftButtonUp = MouseUp,
+        CrossLineMouseLeave = MouseLeave,
+        CrossLineMouseDoubleClick = MouseDoubleClick,
+        CrossLineMouseEnter = MouseEnter,
+        Render = ReplotAll,
+        // 063's SingleIndicatorsDialog tells the chart so that the indicator's parameters were reset (an alias: the
+        // parameters of the current period changed, which the candle group recalculates).
+        IndicatorDialog_Reset = OnCurrentPeriodArgsChangeProxy,
+
+        // 063's trade points (BTSpoints) name held events so: the trade points told (TradeNotice), the security changed
+        // (SecurityChangedArgs: its marks of the last security go), the candles replotted or a push merged into them, the bar
+        // width reset, the right (复权) option, the candle zoom (ConvertKline), the X axis's dates, the plot's size, a quote or
+        // tick push, the component container shown (the layer puts itself on the mask again).
+        GetTradePoint = TradeNotice,
+        ReceiveTradePoint = SecurityChanged,
+        ReceiveDayKlineUpdated = CandleReplotNotify,
+        ReceiveMinKlineMerged = CandlePushTypeNotify,
+        ResetXAxisMinBarWidth = VisibleBarCountChanged,
+        RightChanged = RightStatusChanged,
+        ConvertChanged = ConvertKline,
+        ChartCalendarDisplayChanged = OnXAxisChanged,
+        ChartEdgeInsetsChanged = MasterChartSizeChanged,
+        ReceiveQuotesUpdated = RealTimeQuoteChanged,
+        ReceiveTickDataFromServer = TickPushed,
+        UpdateDisplayLayout = ComponentContainerVisibleChanged,
+        // 063's multi-day trade points (ManyDaysBTSpoints) name held events so: the multi-day points told
+        // (TradeNoticeHistoryPoint), the cross line shown, a chart (day) removed, the trend replotted, the container's border
+        // dragged (its size), the mask shown, and the Up/Down key (its handler reads KeyEventArgs, as BTSpoints' KeyDown).
+        KLineBuySellPoints = TradeNoticeHistoryPoint,
+        KLineCrossHairLineShow = ShowCrossLine,
+        ChartDeleted = RemoveChart,
+        Repaint = TrendReplotNotify,
+        ContainerBorderDraged = MasterChartSizeChanged,
+        ContainerMaskVisibilityChanged = ComponentContainerVisibleChanged,
+        VisibilityChanged = KeyDown,
+
+        // 063's business-line controller names held events so: the chart loaded, the function asks its data, the data
+        // loaded again, the main chart's data cleared, the chart's key sent to each function (KeyResultArgs), cleaned.
+        LoadedEvent = Loaded,
+        GetChartGlobalData = StartDataflow,
+        RequestReLoadData = DataHandlerReSet,
+        ClearData = MainChartClearData,
+        GlobalKeyDownEvent = ShortcutNotify,
+        ClearChartGlobalData = Clean,
+
         // 063's overlay menu and picker (OverLapMenuItem, VarityOverlappingControl) tell the chart group that the
         // overlay settings (041's OverlapManager) changed, after they stored the change: a security added (one, or the
         // shown security's list by code), removed, cleared, its line hidden or shown. The candle group draws its
