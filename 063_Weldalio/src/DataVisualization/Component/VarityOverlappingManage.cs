@@ -133,12 +133,13 @@ namespace Weldalio.DataVisualization.Component
             return new List<QuoteField>();
         }
 
-        /// <summary>Nothing to register: the picker is made when the first overlay event comes.</summary>
+        /// <summary>The picker is made when the first overlay event comes; once made, registering reloads its list quietly.</summary>
         public void RegistComponent()
         {
             _control?.LoadSecuritiesOverlap(false);
         }
 
+        /// <summary>The picker stops telling the groups; the next overlay event makes a new one.</summary>
         public void RemoveComponent()
         {
             _control?.UpdatNotifyHostEvent(null);
