@@ -24,9 +24,10 @@ namespace Weldalio.DataVisualization.Interface
         FAMILY_KXDY = Candle,
         FAMILY_SUPER_TREND = SuperTrade,
         SuperTrend = SuperTrade,
-        // 063's trade points' names: the multi-day trade points (ManyDaysBTSpoints) draw on the trend chart's window, the
-        // history trend's points (HistoryTrendBTSpoints) when they were opened from the K-line (candle) chart.
+        // 063's trade points' names: the multi-day trade points (ManyDaysBTSpoints) draw on the trend chart's window; the
+        // history trend's points (HistoryTrendBTSpoints, opened from the K line) on the history trend's chart, a trend chart
+        // (092's factory leaves its family at the default, 063's HistoryTrendManagement gives it its trend chart group's).
         Window = Trend,
-        k_line = Candle,
+        k_line = Trend,
     }
 }
