@@ -123,6 +123,8 @@ namespace Weldalio.DataVisualization.Interface
         CBL = CandleBottomLine,
         // 063's DelegateDetail (the trend chart's order distribution) names itself so.
         Delegate = TrendDelegate,
+        // 063's BussinessLineControler (the condition lines of the chart) names itself so.
+        BusinessLine = BussinessLine,
         // 092's ComponentsHelpers (the chart component factory) and the page configuration it reads name the components so (aliases).
         DATAEXPORT = DataExport,
         CandleKxydReport = CandleReport,
@@ -168,5 +170,12 @@ namespace Weldalio.DataVisualization.Interface
         CHART_NOTIFY_COMPONENT = ChartNotify,
         // 063's trade points (BTSpoints) name their component so.
         BTS = BTSpoints,
+
+        // 063's F10 box, courier box, chip container (the candle group asks its chip view of the
+        // StockChipDistributionChart function) and overlay menu item name themselves so (README, issue 26 w22d).
+        FullDelegateF10 = SimpleF10,
+        GarvitiaCourierBox = GarviTiaCourier,
+        ChipsPartition = StockChipDistributionChart,
+        OverLapMenuItem = Overlapping,
     }
 }
