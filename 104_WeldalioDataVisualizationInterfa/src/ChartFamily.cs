@@ -24,6 +24,8 @@ namespace Weldalio.DataVisualization.Interface
         FAMILY_KXDY = Candle,
         FAMILY_SUPER_TREND = SuperTrade,
         SuperTrend = SuperTrade,
+        // 108's super-trade chart module registers its components under this name (an alias: the family it makes).
+        Stock = SuperTrade,
         // 063's trade points' names: the multi-day trade points (ManyDaysBTSpoints) draw on the trend chart's window, the
         // history trend's points (HistoryTrendBTSpoints) when they were opened from the K-line (candle) chart.
         Window = Trend,

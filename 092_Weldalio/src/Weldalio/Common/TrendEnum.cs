@@ -95,6 +95,8 @@ namespace Weldalio.Common
         SoloMultiPeriod,
         Win20,
         Win17,
+        // 108's super-trade chart module asks its components (linked and not linked) so (Ruling 3: next free).
+        LinkedAndNoLinked,
     }
 
     /// <summary>
