@@ -17,5 +17,19 @@ namespace Weldalio.DataVisualization.Interface
         // 002's mini chart group's names of the two families above (aliases).
         TrendChart = Trend,
         CandleChart = Candle,
+        // 092's ComponentsHelpers and FuncComponentConfigManager name the families so (aliases): the trend chart (its
+        // business lines, big trades, danmaku and float window), the candle chart, the super-trade chart.
+        FAMILY_BUSSINESS = Trend,
+        FAMILY_REALTIME = Trend,
+        FAMILY_KXDY = Candle,
+        FAMILY_SUPER_TREND = SuperTrade,
+        SuperTrend = SuperTrade,
+        // 108's super-trade chart module registers its components under this name (an alias: the family it makes).
+        Stock = SuperTrade,
+        // 063's trade points' names: the multi-day trade points (ManyDaysBTSpoints) draw on the trend chart's window; the
+        // history trend's points (HistoryTrendBTSpoints, opened from the K line) on the history trend's chart, a trend chart
+        // (092's factory leaves its family at the default, 063's HistoryTrendManagement gives it its trend chart group's).
+        Window = Trend,
+        k_line = Trend,
     }
 }
