@@ -69,12 +69,16 @@ namespace Weldalio.Plugins.Plugins.HkHot24HMTPlugin
             }
         }
 
+        /// <summary>The list is the Hong Kong market's whatever security is cast, so a received cast leaves it as it is.</summary>
         public override void ReceviceMessage(PluginMessageArgs args)
         {
+            // Nothing to take from a cast: the list does not follow a security.
         }
 
+        /// <summary>A market change asks the list again at once.</summary>
         public override void MarketChanged(string market)
         {
+            _ = _viewModel.RefreshAsync();
         }
 
         public override void StartDataFeed()

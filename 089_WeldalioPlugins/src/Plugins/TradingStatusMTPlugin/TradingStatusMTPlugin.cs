@@ -48,14 +48,19 @@ namespace Weldalio.Plugins.Plugins.TradingStatusMTPlugin
 
         public override void CastMessage(PluginMessageArgs args)
         {
+            PluginsManagerCenter.CastToAllBusinesses(args);
         }
 
+        /// <summary>The board shows the Hong Kong market whatever security is cast, so a received cast leaves it as it is.</summary>
         public override void ReceviceMessage(PluginMessageArgs args)
         {
+            // Nothing to take from a cast: the state shown is the market's, not a security's.
         }
 
+        /// <summary>A market change asks the state again at once.</summary>
         public override void MarketChanged(string market)
         {
+            _ = _viewModel.RefreshAsync();
         }
 
         public override void StartDataFeed()
