@@ -33,6 +33,15 @@ namespace Weldalio.DataVisualization
         private CandleSimple cChart;
 
         private Grid GridLayout;
+
+        // The component sets of the mini modes; a product's view (032's B2B) puts its own.
+        protected virtual TrendComponentTypes _trendMiniType => TrendComponentTypes.MiniTrendWithoutTool;
+        protected virtual TrendComponentTypes _trendMiniWithoutFloatType => TrendComponentTypes.MiniTrendWithoutFloatWindow;
+        protected virtual TrendComponentTypes _trendMiniMultiStockType => TrendComponentTypes.Win17;
+        protected virtual CandleComponentTypes _candleMiniWithoutFloatType => CandleComponentTypes.MiniCandleWithoutFloatWindow;
+
+        // A plug-in's title bar that this view shows in place of the plug-in's own layout (null: none).
+        private readonly Weldalio.Plugins.PluginTitleBar _pluginTitleBar;
         public Period module_period
         {
             get { return (DataContext as SimpleChartGroupViewModel).module_period; }
@@ -348,7 +357,7 @@ namespace Weldalio.DataVisualization
                 case ChartGroupBarTypes.TrendInCandle:
                     (tChart.Content as IRefactoryChartGroup).AllIndicatorKeys = ChartGroupFactory.GetIntance().Trendindicators;
                     (cChart.Content as IRefactoryChartGroup).AllIndicatorKeys = ChartGroupFactory.GetIntance().Candleindicators;
-                    this.tChart.RegisterFunction(ChartFamily.TrendChart, ChartGroupFactory.GetIntance().MiniTrendComponents);
+                    this.tChart.RegisterFunction(ChartFamily.TrendChart, FuncComponentConfigManager.Instance.GetTrendComponents(_trendMiniType));
                     this.cChart.RegisterFunction(ChartFamily.CandleChart, ChartGroupFactory.GetIntance().MiniCandleComponents);
                     RegistryContext();
                     break;
@@ -388,8 +397,8 @@ namespace Weldalio.DataVisualization
                     // The MiniMultiPeriod mode registers the component sets without a float
                     // window. Crosshair data is shown in the toolbar header instead, as in
                     // MiniChartGroupView_CrossTimeChangedNotify.
-                    this.tChart.RegisterFunction(ChartFamily.TrendChart, ChartGroupFactory.GetIntance().MiniTrendComponentsWithoutFloatWindow);
-                    this.cChart.RegisterFunction(ChartFamily.CandleChart, ChartGroupFactory.GetIntance().MiniCandleComponentsWithoutFloatWindow);
+                    this.tChart.RegisterFunction(ChartFamily.TrendChart, FuncComponentConfigManager.Instance.GetTrendComponents(_trendMiniWithoutFloatType));
+                    this.cChart.RegisterFunction(ChartFamily.CandleChart, FuncComponentConfigManager.Instance.GetCandleComponents(_candleMiniWithoutFloatType));
                     RegistryContext();
                     break;
                 case ChartGroupBarTypes.SoloMultiPeriod:
@@ -419,7 +428,7 @@ namespace Weldalio.DataVisualization
                 case ChartGroupBarTypes.MultiStockGroup:
                     (this.tChart.Content as IRefactoryChartGroup).AllIndicatorKeys = ChartGroupFactory.GetIntance().Trendindicators;
                     (cChart.Content as IRefactoryChartGroup).AllIndicatorKeys = ChartGroupFactory.GetIntance().Candleindicators;
-                    this.tChart.RegisterFunction(ChartFamily.TrendChart, FuncComponentConfigManager.Instance.GetTrendComponents(TrendComponentTypes.Win17));
+                    this.tChart.RegisterFunction(ChartFamily.TrendChart, FuncComponentConfigManager.Instance.GetTrendComponents(_trendMiniMultiStockType));
                     (this.tChart.Content as IRefactoryChartGroup).ShowIndicatorKeys = ChartGroupFactory.GetIntance().MiniCandleIndicator;
                     (this.cChart.Content as IRefactoryChartGroup).ShowIndicatorKeys = ChartGroupFactory.GetIntance().MiniTrendIndicator;
                     MiniCandleIndicator = ChartGroupFactory.GetIntance().MiniCandleIndicator.ToList();
@@ -461,7 +470,10 @@ namespace Weldalio.DataVisualization
             // auto-sized row above the charts.
             if (ChartBarBase != null)
             {
-                GridLayout.AddChild(ChartBarBase);
+                if (_pluginTitleBar != null)
+                    _pluginTitleBar.AddTitleBarTailElement(ChartBarBase);
+                else
+                    GridLayout.AddChild(ChartBarBase);
             }
 
         }
@@ -543,6 +555,15 @@ namespace Weldalio.DataVisualization
 
         }
 
+
+        /// <summary>
+        /// The view of a plug-in that hands it its title bar: the title bar takes the first row and holds the chart bar.
+        /// </summary>
+        public MiniChartGroupView(Weldalio.Plugins.PluginTitleBar pluginTitleBar) : this()
+        {
+            _pluginTitleBar = pluginTitleBar;
+            GridLayout.AddChild(pluginTitleBar);
+        }
 
         private RoutedEventHandler _ContextMenuEventHandler;
         public RoutedEventHandler ContextMenuEventHandler

@@ -1,4 +1,5 @@
 using System.Reflection;
+using System.Threading.Tasks;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 
@@ -54,9 +55,19 @@ namespace Product.B2B
             Weldalio.Core.DataCenter.Current.InitMarketDataService();
             ModuleHost.InjectProct(ModuleHost.GetTypesByInterfaceFromFile<IProduct>(Assembly.GetExecutingAssembly()));
             Weldalio.Widgets.WidgetPluginService.Start(WeldalioContextHelper.WeldalioContext);
-            Weldalio.Plugins.PluginHelps.RegistPluguins(WeldalioContextHelper.WeldalioContext);
+            RegistPluginDirectors(WeldalioContextHelper.WeldalioContext);
             Weldalio.Sdk.AutoImportWatchList.ProgramsUsersSecuritiesDataSource.GetDataFunc = ProgramWatchListDataSource.GetDatas;
             ModuleHost.start();
+        }
+
+        /// <summary>
+        /// The library's scanned plug-in directors, then the B2B ones: the scan registers after its await, and a later
+        /// director of an id replaces the earlier, so the B2B list (which holds 089's mini chart, trade details and
+        /// favourites ids) is registered when the scan's registration is done.
+        /// </summary>
+        internal static Task RegistPluginDirectors(Weldalio.Context.IWeldalioContext context)
+        {
+            return Weldalio.Plugins.PluginHelps.RegistPluguins(context).ContinueWith(_ => B2BPluginHelps.RegistPluguins(), TaskContinuationOptions.ExecuteSynchronously);
         }
     }
 }

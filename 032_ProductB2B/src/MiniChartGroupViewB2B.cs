@@ -1,6 +1,8 @@
 namespace Product.B2B
 {
     using Weldalio.Common;
+    using Weldalio.DataVisualization;
+    using Weldalio.DataVisualization.Interface;
     using Weldalio.Plugins;
     using Weldalio.Sdk.ModuleModel;
 

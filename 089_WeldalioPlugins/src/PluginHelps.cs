@@ -33,11 +33,11 @@ namespace Weldalio.Plugins
         public static readonly string CopyrightText = "Example Vendor Corp.";
 
         /// <summary>
-        /// async void, so callers cannot await it. Scanning runs on the thread pool, and the lines
-        /// after the await resume on the caller's synchronization context. WeldalioContext is set
-        /// before the await, so it is available at once.
+        /// Scanning runs on the thread pool, and the lines after the await resume on the caller's
+        /// synchronization context; the task ends when the directors are registered (B2B's start
+        /// registers its own after it). WeldalioContext is set before the await, so it is available at once.
         /// </summary>
-        public static async void RegistPluguins(Weldalio.Context.IWeldalioContext weldalioContext)
+        public static async Task RegistPluguins(Weldalio.Context.IWeldalioContext weldalioContext)
         {
             WeldalioContext = weldalioContext;
             PluginsManagerCenter.ExceptionEventHandler += PluginsManagerCenter_ExceptionEventHandler;

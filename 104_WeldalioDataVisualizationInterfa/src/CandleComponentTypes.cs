@@ -54,5 +54,7 @@ namespace Weldalio.DataVisualization.Interface
         MiniCandleWithoutFloatWindow,
         // The candle chart of 002's mini chart group in its candle-in-trend mode (Ruling 3: next free).
         Asset,
+        // The no-float candle chart of 032's B2B mini chart plug-in view (Ruling 3: next free).
+        CandleMiniNoFloatB2BPlugin,
     }
 }

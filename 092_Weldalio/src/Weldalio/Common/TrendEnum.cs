@@ -97,6 +97,10 @@ namespace Weldalio.Common
         Win17,
         // 108's super-trade chart module asks its components (linked and not linked) so (Ruling 3: next free).
         LinkedAndNoLinked,
+        // 032's B2B mini chart plug-in view asks its mini, no-float and multi-stock trend components so (Ruling 3: next free).
+        MiniTrendB2BPlugin,
+        MiniTrendNoFloatB2BPlugin,
+        MiniTrendMultiStockB2BPlugin,
     }
 
     /// <summary>
