@@ -1,3 +1,4 @@
+using System.Windows.Controls;
 using Weldalio.Context.Misc;
 using TabNames = Weldalio.NanoApps.LegacyPages.TabNames;
 
@@ -21,7 +22,24 @@ namespace Product.B2B
 
         public ChinaMarketPage()
         {
+            // The connect tab's board is made when the tab is first shown, like the other tabs' widgets.
+            Tabs.SelectionChanged += (sender, e) =>
+            {
+                if (e.Source == Tabs && Tabs.SelectedItem is TabItem item && item.Content == null
+                    && Equals(item.Tag, TabNames.ChineseMarketPage.SsHk))
+                {
+                    item.Content = MakeChinaHKConnect();
+                }
+            };
             MakeTabs(PageNames.ChineseMarketPage, EnableSecondPageKeys, DefaultPageKey);
+        }
+
+        /// <summary>
+        /// The Shanghai/Shenzhen-Hong Kong connect board of the connect tab; an edition gives its own.
+        /// </summary>
+        protected virtual Weldalio.NanoApps.LegacyPages.china_hk_connect MakeChinaHKConnect()
+        {
+            return new china_hk_connect();
         }
     }
 }

@@ -1,3 +1,6 @@
+using BlockBarCommand = Weldalio.CompositeControl.BlockBarCommand;
+using BlockThirdBar = Weldalio.CompositeControl.BlockThirdBar;
+using Blocks = Weldalio.DataModel.Business.Blocks;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.NanoApps.LegacyPages;
@@ -14,14 +17,14 @@ namespace Product.B2B.GaltaLia
     {
         protected override void MakePanelBarButton(BlockThirdBar PanleBar)
         {
-            PanleBar.AddButtonMapping("Product.ShanghaiStockExchange", BlockBarCommand.Change, Blocks.sh_through, false, null);
-            PanleBar.AddButtonMapping("Product.ShenStockExchange", BlockBarCommand.Change, Blocks.sz_hk, false, null);
-            PanleBar.AddButtonMapping("Product.HkExchangeShanghai", BlockBarCommand.Change, Blocks.hk_through, false, null);
-            PanleBar.AddButtonMapping("Product.HkExchangeShen", BlockBarCommand.Change, Blocks.hk_sz, false, null);
-            PanleBar.AddButtonMapping("Product.LGTETF", BlockBarCommand.Change, Blocks.LGTETF, false, null);
-            PanleBar.AddButtonMapping("Product.LGTXTJJ", BlockBarCommand.Change, Blocks.LGTXTJJ, false, null);
-            PanleBar.AddButtonMapping("Product.HGTTransVolTop10", BlockBarCommand.Change, Blocks.HGT_Trans_Vol_Top10, false, null);
-            PanleBar.AddButtonMapping("Product.SGTTransVolTop10", BlockBarCommand.Change, Blocks.SGT_Trans_Vol_Top10, false, null);
+            PanleBar.AddButtonMapping("Product.ShanghaiStockExchange", BlockBarCommand.BlockChanged, Blocks.sh_through, false);
+            PanleBar.AddButtonMapping("Product.ShenStockExchange", BlockBarCommand.BlockChanged, Blocks.sz_hk, false);
+            PanleBar.AddButtonMapping("Product.HkExchangeShanghai", BlockBarCommand.BlockChanged, Blocks.hk_through, false);
+            PanleBar.AddButtonMapping("Product.HkExchangeShen", BlockBarCommand.BlockChanged, Blocks.hk_sz, false);
+            PanleBar.AddButtonMapping("Product.LGTETF", BlockBarCommand.BlockChanged, Blocks.LGTETF, false);
+            PanleBar.AddButtonMapping("Product.LGTXTJJ", BlockBarCommand.BlockChanged, Blocks.LGTXTJJ, false);
+            PanleBar.AddButtonMapping("Product.HGTTransVolTop10", BlockBarCommand.BlockChanged, Blocks.HGT_Trans_Vol_Top10, false);
+            PanleBar.AddButtonMapping("Product.SGTTransVolTop10", BlockBarCommand.BlockChanged, Blocks.SGT_Trans_Vol_Top10, false);
 
             // This tag must match one of the mapping keys above, otherwise no block starts
             // selected.

@@ -20,7 +20,7 @@ namespace Product.B2B.GaltaLia
     class ChinaMarketPageSpecial : ChinaMarketPage
     {
         protected override string DefaultPageKey => TabNames.ChineseMarketPage.MarketView;
-        protected override china_hk_connect MakeChinaHKConnect()
+        protected override Weldalio.NanoApps.LegacyPages.china_hk_connect MakeChinaHKConnect()
         {
             return new ChinaHkConnectSpecial();
         }

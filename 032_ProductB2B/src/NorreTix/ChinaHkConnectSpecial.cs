@@ -1,3 +1,6 @@
+using BlockBarCommand = Weldalio.CompositeControl.BlockBarCommand;
+using BlockThirdBar = Weldalio.CompositeControl.BlockThirdBar;
+using Blocks = Weldalio.DataModel.Business.Blocks;
 using Weldalio.Sdk.Controls;
 using Weldalio.Core;
 using Weldalio.NanoApps.LegacyPages;
@@ -12,14 +15,14 @@ internal class ChinaHkConnectSpecial : china_hk_connect
     /// </summary>
     protected override void MakePanelBarButton(BlockThirdBar PanleBar)
     {
-        PanleBar.AddButtonMapping("Product.ShanghaiStockExchange", BlockBarCommand.ChangeBlock, Blocks.sh_through, false, null);
-        PanleBar.AddButtonMapping("Product.ShenStockExchange", BlockBarCommand.ChangeBlock, Blocks.sz_hk, false, null);
-        PanleBar.AddButtonMapping("Product.HkExchangeShanghai", BlockBarCommand.ChangeBlock, Blocks.hk_through, false, null);
-        PanleBar.AddButtonMapping("Product.HkExchangeShen", BlockBarCommand.ChangeBlock, Blocks.hk_sz, false, null);
-        PanleBar.AddButtonMapping("Product.LGTETF", BlockBarCommand.ChangeBlock, Blocks.LGTETF, false, null);
-        PanleBar.AddButtonMapping("Product.LGTXTJJ", BlockBarCommand.ChangeBlock, Blocks.LGTXTJJ, false, null);
-        PanleBar.AddButtonMapping("Product.HGTTransVolTop10", BlockBarCommand.ChangeBlock, Blocks.HGT_Trans_Vol_Top10, false, null);
-        PanleBar.AddButtonMapping("Product.SGTTransVolTop10", BlockBarCommand.ChangeBlock, Blocks.SGT_Trans_Vol_Top10, false, null);
+        PanleBar.AddButtonMapping("Product.ShanghaiStockExchange", BlockBarCommand.BlockChanged, Blocks.sh_through, false);
+        PanleBar.AddButtonMapping("Product.ShenStockExchange", BlockBarCommand.BlockChanged, Blocks.sz_hk, false);
+        PanleBar.AddButtonMapping("Product.HkExchangeShanghai", BlockBarCommand.BlockChanged, Blocks.hk_through, false);
+        PanleBar.AddButtonMapping("Product.HkExchangeShen", BlockBarCommand.BlockChanged, Blocks.hk_sz, false);
+        PanleBar.AddButtonMapping("Product.LGTETF", BlockBarCommand.BlockChanged, Blocks.LGTETF, false);
+        PanleBar.AddButtonMapping("Product.LGTXTJJ", BlockBarCommand.BlockChanged, Blocks.LGTXTJJ, false);
+        PanleBar.AddButtonMapping("Product.HGTTransVolTop10", BlockBarCommand.BlockChanged, Blocks.HGT_Trans_Vol_Top10, false);
+        PanleBar.AddButtonMapping("Product.SGTTransVolTop10", BlockBarCommand.BlockChanged, Blocks.SGT_Trans_Vol_Top10, false);
         // This key has to match one of the mappings added above, or no tab is selected.
         PanleBar.SetTargetWeldalioThirdTag("Product.ShanghaiStockExchange");
     }

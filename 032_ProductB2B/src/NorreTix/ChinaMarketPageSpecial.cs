@@ -10,7 +10,7 @@ internal class ChinaMarketPageSpecial : ChinaMarketPage
     /// <summary>
     /// Returns the brokerage variant so this page gets the same connect tabs as the Hong Kong page.
     /// </summary>
-    protected override china_hk_connect MakeChinaHKConnect()
+    protected override Weldalio.NanoApps.LegacyPages.china_hk_connect MakeChinaHKConnect()
     {
         return new ChinaHkConnectSpecial();
     }
