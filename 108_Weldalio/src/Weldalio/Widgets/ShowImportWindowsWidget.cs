@@ -415,7 +415,7 @@ namespace Weldalio.Widgets
             {
                 // The reply is wrapped and only its matched securities are imported; if nothing is
                 // found, nothing is added.
-                SearchLikeSecurityReplyData data = new(await DataCenter.RequestFuzzySecurityV2(codelist1, ""));
+                SearchLikeSecurityReplyData data = new(await NewProtocol.DataCenter.RequestFuzzySecurityV2(codelist1, ""));
 
 
                 if (data.securities.Count.Equals(0))
@@ -708,17 +708,17 @@ namespace Weldalio.Widgets
             // Defaults to allowed, so an exception thrown by the query, or any path that is not
             // favourites or a block, leaves importing enabled.
             IsCanAdd = true;
-            List<Security> secList = await SelfStock.Query();
+            List<Security> secList = await NewProtocol.SelfStock.Query();
 
             if (IsFromToFavorite)
             {
                 // Rejects the import when the incoming count is larger than the free slots; for
                 // example, with a maximum of 500 and 495 held, 6 codes give 6 - 5 = 1 > 0 and are
                 // blocked, while 5 are allowed.
-                if (Count_b - (SelfStock.GetMaxCount - secList.Count) > 0)
+                if (Count_b - (NewProtocol.SelfStock.GetMaxCount - secList.Count) > 0)
                 {
 
-                    make_Tip($"自选股数量限{SelfStock.GetMaxCount}个品种，请删除一些后再进行导入").ShowDialog();
+                    make_Tip($"自选股数量限{NewProtocol.SelfStock.GetMaxCount}个品种，请删除一些后再进行导入").ShowDialog();
                     // A failed capacity check blocks only the import step that called it; the
                     // caller still closes the window afterwards when it returns early only from
                     // the local branch.
@@ -744,9 +744,9 @@ namespace Weldalio.Widgets
                 }
                 // A block target that is the favourite block itself uses the favourites limit
                 // instead of the custom block limit.
-                if ((Local_Count_b - (SelfStock.GetMaxCount - secList.Count)) > 0 && block.Equals(Blocks.my_favourite))
+                if ((Local_Count_b - (NewProtocol.SelfStock.GetMaxCount - secList.Count)) > 0 && block.Equals(Blocks.my_favourite))
                 {
-                    make_Tip($"自选股数量限{SelfStock.GetMaxCount}个品种，请删除一些后再进行导入").ShowDialog();
+                    make_Tip($"自选股数量限{NewProtocol.SelfStock.GetMaxCount}个品种，请删除一些后再进行导入").ShowDialog();
                     IsCanAdd = false;
                     return;
                 }
@@ -879,7 +879,7 @@ namespace Weldalio.Widgets
         {
             if (securityList != null)
             {
-                var data = await DataCenter.RequestFuzzySecurityV2(securityList, "");
+                var data = await NewProtocol.DataCenter.RequestFuzzySecurityV2(securityList, "");
                 SearchLikeSecurityReplyData symbolDataReply = new(data);
 
                 List<Security> security_client = symbolDataReply.securities;
