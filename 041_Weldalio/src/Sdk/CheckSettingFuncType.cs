@@ -36,5 +36,10 @@ namespace Weldalio.Sdk
         /// 063's chart mark menu (Ruling 3: the next free flag)
         /// </summary>
         Mark = 1 << 5,
+
+        /// <summary>
+        /// 108's limit-up ladder's mark menu over its security cells (Ruling 3: the next free flag)
+        /// </summary>
+        SecurityPage = 1 << 6,
     }
 }

@@ -184,6 +184,8 @@ namespace Weldalio.Sdk
         Event = action,
         // The message center's groups' name for the action of a click on their labels (Ruling 3).
         ToHere = action,
+        // 108's limit-up ladder's menu clicks and key commands (Ruling 3: an action record).
+        Total = action,
     }
 
     public enum BratenorInputDevice
@@ -291,6 +293,8 @@ namespace Weldalio.Sdk
         Single = click,
         single = click,
         mouse_left = click,
+        // 108's limit-up ladder's stock-warn menu item, a click that opens the warn window (Ruling 3).
+        ClickClose = click,
         mouse = click,
         button = click,
         Click = click,

@@ -695,6 +695,8 @@ namespace Weldalio.Sdk.ModuleModel
 		SecurityName = ChangeState,
 		// 089's sector introduction's leading stocks: the name in the self-stock colour, redrawn on a self-stock change (Ruling 3).
 		TextColor = ChangeState,
+		// 108's limit-up ladder's name cells: in the self-stock colour, redrawn after a favourites change (Ruling 3).
+		Value = ChangeState,
 		SecurityFullCode = StockCode,
 		RealtimeLatest = Default,
 		LatestChg = CompareBaseValue,

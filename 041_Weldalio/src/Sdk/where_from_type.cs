@@ -128,6 +128,10 @@ namespace Weldalio.Sdk
         gaojiquan = 87,
         // 076's favourites page: a strategy block opened from another market page (Ruling 3: the next free number).
         other_dapan = 88,
+        // 108's limit-up ladder (EvenPlateLadderGridWidget): its cast of the picked security to the quotation page, and
+        // its go-to-information (Ruling 3: the next free numbers).
+        where_from_type_even_plate_ladder_grid = 89,
+        where_from_type_stock_information = 90,
         默认 = none,
         键盘精灵 = keyboard_elf,
         // The old names of held sources (058's trade-history lists).

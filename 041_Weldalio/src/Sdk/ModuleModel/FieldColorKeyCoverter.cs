@@ -489,7 +489,9 @@ namespace Weldalio.Sdk.ModuleModel
             //108's quotation page's left list rows' colouring (Ruling 3: the next free number)
             Answer = 9,
             //089's sector introduction's leading stocks' names: without the user's list colours (Ruling 3: the next free number)
-            Bare = 10
+            Bare = 10,
+            //108's limit-up ladder's name cells recoloured after a favourites change: the normal colouring (Ruling 3)
+            Font = Normal
         }
     }
 }

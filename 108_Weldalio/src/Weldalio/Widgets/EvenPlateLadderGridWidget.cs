@@ -28,6 +28,13 @@ using System.Text.Json;
 using System.Collections.Generic;
 using System.Data;
 using System.Collections.Concurrent;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
 
 namespace Weldalio.Widgets
 {
@@ -40,7 +47,7 @@ namespace Weldalio.Widgets
         public static int Limit = 50;
         public static ConcurrentDictionary<Security, string> evenSecurityToName = new ConcurrentDictionary<Security, string>();
         static List<Security> evenSecurityList = new List<Security>();
-        private static ICookieManager _cookieManager => WeldalioContext.CookieManager;
+        private static ICookieManager _cookieManager => WidgetPluginService.WeldalioContext.CookieManager;
         private const string _requestPrefix = "http://quotes.example/telsatix/pc_weldalio_ztjj/focus_limit_up/v1/change-table?";
         readonly static double _cellWidth = 100;
         readonly static double _cellHeight = 26;
@@ -94,7 +101,7 @@ namespace Weldalio.Widgets
                 {
                     _security = value;
                     Dispatcher.Invoke(() => {
-                        foreach (var widgetContext in LogicTreeHelpers.FindLogicWigetChildren<Weldalio.Context.ISecuritySettable>(ParentLogicModuleGroupObject))
+                        foreach (var widgetContext in LogicTreeHelpers.FindLogicWigetChildren<Weldalio.Context.ISecuritySettable>(Helpers.get_nearest_parent_with_type<IModuleGroup>(this) as DependencyObject))
                     {
                         var groupContext = widgetContext as IGroupable;
                         // Links only to panels in the same cast group, and leaves out this grid
@@ -616,7 +623,7 @@ namespace Weldalio.Widgets
             mark.Items.Add(GetMarkSubMenu());
             addToFavoriteBlock.Click += OnAddToFavoriteBlockClick;
             removeFromFavoriteBlock.Click += OnDeleteMyFavouriteClick;
-            SecurityGridWidget.InitStockBlockItems(addToSelfBlocks, GetSelectedSecurities);
+            Weldalio.Table.TableStaticFunction.InitStockBlockItems(addToSelfBlocks, GetSelectedSecurities);
             writeNote.Click += OnShowStickyWindow;
             belongsModelMenuItem.Click += OnHandleBelongsClick;
             //股票预警
@@ -657,7 +664,7 @@ namespace Weldalio.Widgets
                 bool bIsSelfStock = true;
                 foreach (var item in list)
                 {
-                    if (SelfStock.Contains(item) == false)
+                    if (NewProtocol.SelfStock.Contains(item) == false)
                     {
                         bIsSelfStock = false;
                         break;
@@ -701,7 +708,7 @@ namespace Weldalio.Widgets
             dropDownMenuItem.Header = _checkItem;
             //每次二级菜单显示时，会触发Loaded事件，为两个按钮添加指向PopWindow的监听器
             //这样，当用户点击Mark或StickyNote时，对应的PopWindow就能打开。
-            dropDownMenuItem.Loaded += SecurityGridWidget.Sub_item_Loaded;
+            dropDownMenuItem.Loaded += Weldalio.DataVisualization.Component.MarkMenuItem.Sub_item_Loaded;
             return dropDownMenuItem;
         }
 
@@ -713,19 +720,19 @@ namespace Weldalio.Widgets
             var securityNameColor = security_color_converter.GetSecurityColorKey(security);
             if (string.IsNullOrEmpty(securityNameColor))
             {
-                securityNameColor = SelfStock.Contains(security) ? BrushKeys.SelfSecurityName : BrushKeys.SecurityName;
+                securityNameColor = NewProtocol.SelfStock.Contains(security) ? BrushKeys.SelfSecurityName : BrushKeys.SecurityName;
             }
             // The indexer throws if the stock is missing from the name map, so it relies on
             // Request having filled in every stock that is shown.
-            Dictionary<Field, object> extraData = new() { { DataModel.Business.QuoteFields.security_name, evenSecurityToName[security] } };
+            Dictionary<Field, object> extraData = new() { { Weldalio.Core.QuoteFields.security_name, evenSecurityToName[security] } };
             CellData data = new(
                 FieldTextConverter.Convert(
                     security,
-                    DataModel.Business.QuoteFields.security_name,
+                    Weldalio.Core.QuoteFields.security_name,
                     extraData,
                     default(FieldValueFormat)),
                 securityNameColor)
-            { security = security, field = DataModel.Business.QuoteFields.security_name };
+            { security = security, field = Weldalio.Core.QuoteFields.security_name };
 
             //获取此证券的Mark信息
             var markInfo = WidgetPluginService.MarkManager?.GetNumberMarkInfo(security);
@@ -827,25 +834,25 @@ namespace Weldalio.Widgets
         /// <returns></returns>
         private async Task OnDataGridPreviewKeyDown(KeyEventArgs e)
         {
-            if (e.IsKeyPack(Key.D4, ModifierKeys.Control) || e.IsKeyPack(Key.NumPad4, ModifierKeys.Control))
+            if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.D4, ModifierKeys.Control) || Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.NumPad4, ModifierKeys.Control))
             {
                 GotoMultiStockPage(2, 2);
                 WeldalioBratenor.Current.SendActionInPage(24975, BratenorInputDevice.Keyboard, BratenorUserInput.KeyDown, BratenorBurying.Total, new string[] { "4图", "多股同列" });
                 e.Handled = true;
             }
-            else if (e.IsKeyPack(Key.D9, ModifierKeys.Control) || e.IsKeyPack(Key.NumPad9, ModifierKeys.Control))
+            else if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.D9, ModifierKeys.Control) || Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.NumPad9, ModifierKeys.Control))
             {
                 GotoMultiStockPage(3, 3);
                 WeldalioBratenor.Current.SendActionInPage(24958, BratenorInputDevice.Keyboard, BratenorUserInput.KeyDown, BratenorBurying.Total, new string[] { "9图", "多股同列" });
                 e.Handled = true;
             }
-            else if (e.IsKeyPack(Key.D6, ModifierKeys.Control) || e.IsKeyPack(Key.NumPad6, ModifierKeys.Control))
+            else if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.D6, ModifierKeys.Control) || Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.NumPad6, ModifierKeys.Control))
             {
                 GotoMultiStockPage(4, 4);
                 WeldalioBratenor.Current.SendActionInPage(24877, BratenorInputDevice.Keyboard, BratenorUserInput.KeyDown, BratenorBurying.Total, new string[] { "16图", "多股同列" });
                 e.Handled = true;
             }
-            else if (e.IsKeyPack(Key.R, ModifierKeys.Control))
+            else if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPack(e, Key.R, ModifierKeys.Control))
             {
                 BelongsWindow.Current.getWindow().Visibility = Visibility.Visible;
                 if (_evenDataGrid.SelectedCells.Count > 0 && Security != null && !Security.IsNullOrBad(Security))
@@ -858,11 +865,11 @@ namespace Weldalio.Widgets
                     });
                 }
             }
-            else if (e.IsKeyPackSpecialAlt(Key.Q, ModifierKeys.Alt))
+            else if (Weldalio.Sdk.KeyEventArgsExtension.IsKeyPackSpecialAlt(e, Key.Q, ModifierKeys.Alt))
             {
                 OnShowStickyWindow();
             }
-            else if (e.Key.IsOneOf(Key.Enter, Key.F5))
+            else if (Weldalio.Sdk.KeyExtension.IsOneOf(e.Key, Key.Enter, Key.F5))
             {
                 var selectedList = GetSelectedSecurities();
                 // First() throws on an empty selection, and the ?. only guards a null list, so
@@ -883,7 +890,7 @@ namespace Weldalio.Widgets
                 });
             }
 
-            else if (e.Key.IsOneOf(Key.Insert, Key.Delete))//Add Security to favourite stock
+            else if (Weldalio.Sdk.KeyExtension.IsOneOf(e.Key, Key.Insert, Key.Delete))//Add Security to favourite stock
             {
                 SecurityGridWidget.InsetOrDeleteKeyDown(Blocks.even_plate_ladder, GetSelectedSecurities(), e);
                 SetFavoriteStockBrush();
@@ -964,7 +971,7 @@ namespace Weldalio.Widgets
             List<Security> selectedSecurities = GetSelectedSecurities();
             if (selectedSecurities.Count > 0)
             {
-                SelfStock.RemoveRange(selectedSecurities);
+                NewProtocol.SelfStock.RemoveRange(selectedSecurities);
                 SetFavoriteStockBrush();
             }
         }
@@ -1005,14 +1012,14 @@ namespace Weldalio.Widgets
                                     Security security = data.security;
                                     if (selectedSecList.Contains(security))
                                     {
-                                        Dictionary<Field, object> extraData = new() { { DataModel.Business.QuoteFields.security_name, data.value } };
+                                        Dictionary<Field, object> extraData = new() { { Weldalio.Core.QuoteFields.security_name, data.value } };
                                         row[col] = new CellData(FieldTextConverter.Convert(security,
-                                                                                           DataModel.Business.QuoteFields.security_name,
+                                                                                           Weldalio.Core.QuoteFields.security_name,
                                                                                            evenSecurityToName[security],
                                                                                            default(FieldValueFormat),
                                                                                            extraData),
                                                                 FieldColorKeyCoverter.Convert(security,
-                                                                                              DataModel.Business.QuoteFields.security_name,
+                                                                                              Weldalio.Core.QuoteFields.security_name,
                                                                                               extraData,
                                                                                               FieldValueColor.Value,
                                                                                               FieldColorKeyCoverter.ConvertStatus.Font))

@@ -27,6 +27,20 @@ namespace Weldalio.Widgets
     // is the body of the grid's B2B copy, 034 IntradeGridWidget.4).
     public partial class SecurityGridWidget
     {
+        /// <summary>
+        /// Adds the securities to the favourites (the limit-up ladder's menu): with the list full, the tip says so over
+        /// the owner, kept in <paramref name="tip"/>, and nothing is added.
+        /// </summary>
+        public static void AddStockToFavourite(FrameworkElement owner, List<Security> securities, ref Weldalio.UI.Controls.MildTip tip)
+        {
+            if (NewProtocol.SelfStock.CurrentSecuities.Count >= NewProtocol.SelfStock.GetMaxCount)
+            {
+                tip = owner.ShowDefaultTip(Weldalio.UI.Controls.DirectionType.Top, Weldalio.UI.Attach.TipIconType.Error, "Common.TipBox.NoMoreSelfStock");
+                return;
+            }
+            Weldalio.Sdk.SelfStockExtention.SelfStockHelper.AddSecurity(securities);
+        }
+
         /// <summary>The pieces' form of the local sort: the visible rows, the sort and whether the local list is used.</summary>
         private Task<bool> HandleLocalSort(short visible_row_count, SortArgs grid_sort_args, bool useLocalSecurities)
         {
