@@ -105,6 +105,8 @@ namespace Weldalio.DataVisualization.Interface
         ChartReplayingWaterMark,
         // 063's delegate (order distribution) menu item names its component so: the next free value.
         PriceAndVolume,
+        // 063's multi-day trade points (ManyDaysBTSpoints, made beside BTSpoints) name their component so: the next free value.
+        KLineBuySellPoint,
         // 063's LimitUpDownAndNoticeManagement (the limit-up analysis and important-notice tags) names it so (README, issue 26 wave 15).
         LimitUpDownAndImportant = LimitUpAnalysisNotice,
         // 063's K-line type menu item names its component so (README, issue 26 wave 15).
@@ -121,6 +123,8 @@ namespace Weldalio.DataVisualization.Interface
         CBL = CandleBottomLine,
         // 063's DelegateDetail (the trend chart's order distribution) names itself so.
         Delegate = TrendDelegate,
+        // 063's BussinessLineControler (the condition lines of the chart) names itself so.
+        BusinessLine = BussinessLine,
         // 092's ComponentsHelpers (the chart component factory) and the page configuration it reads name the components so (aliases).
         DATAEXPORT = DataExport,
         CandleKxydReport = CandleReport,
@@ -164,5 +168,14 @@ namespace Weldalio.DataVisualization.Interface
         HISTORY_TREND_BIGBOAT = HistoryTrendBTSpoints,
         TREND_AI_TOP_BOTTOM = TrendAiTopBottom,
         CHART_NOTIFY_COMPONENT = ChartNotify,
+        // 063's trade points (BTSpoints) name their component so.
+        BTS = BTSpoints,
+
+        // 063's F10 box, courier box, chip container (the candle group asks its chip view of the
+        // StockChipDistributionChart function) and overlay menu item name themselves so (README, issue 26 w22d).
+        FullDelegateF10 = SimpleF10,
+        GarvitiaCourierBox = GarviTiaCourier,
+        ChipsPartition = StockChipDistributionChart,
+        OverLapMenuItem = Overlapping,
     }
 }

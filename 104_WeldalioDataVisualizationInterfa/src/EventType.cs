@@ -732,6 +732,19 @@ namespace Weldalio.DataVisualization.Interface
         TrendOrderLineChanged,
         CandleOrderLineChanged,
         EquityChanged,
+        // 063's multi-day trade points (ManyDaysBTSpoints) clear their marks on this; no held event means it, so the next free value.
+        NormalPointUp,
+
+        // 063's business-line controller pushes its lines' data again when every chart's data is cleared or loaded;
+        // no held event means them, so the next free values.
+        ClearData_GlobalAll,
+        LoadData_GlobalAll,
+
+        // 063's ChipsContainer hands these on to its chip distribution beside the candle data's own events; no held
+        // event names them (README, issue 26 w22d: the next free values).
+        Btn88ColorChanged,
+        Btn90ColorChanged,
+        HistoryMinRefreshed,
         // Their other spelling of a held event; an alias, so it stays last.
         DataHandlerReset = DataHandlerReSet,
         // 063's components read the security change (SecurityChangedArgs) under these names (README, issue 26 wave 15).
@@ -789,5 +802,73 @@ namespace Weldalio.DataVisualization.Interface
         CrossLineMouseDoubleClick = MouseDoubleClick,
         CrossLineMouseEnter = MouseEnter,
         Render = ReplotAll,
+        // 063's SingleIndicatorsDialog tells the chart so that the indicator's parameters were reset (an alias: the
+        // parameters of the current period changed, which the candle group recalculates).
+        IndicatorDialog_Reset = OnCurrentPeriodArgsChangeProxy,
+
+        // 063's trade points (BTSpoints) name held events so: the trade points told (TradeNotice), the security changed
+        // (SecurityChangedArgs: its marks of the last security go), the candles replotted or a push merged into them, the bar
+        // width reset, the right (复权) option, the candle zoom (ConvertKline), the X axis's dates, the plot's size, a quote or
+        // tick push, the component container shown (the layer puts itself on the mask again).
+        GetTradePoint = TradeNotice,
+        ReceiveTradePoint = SecurityChanged,
+        ReceiveDayKlineUpdated = CandleReplotNotify,
+        ReceiveMinKlineMerged = CandlePushTypeNotify,
+        ResetXAxisMinBarWidth = VisibleBarCountChanged,
+        RightChanged = RightStatusChanged,
+        ConvertChanged = ConvertKline,
+        ChartCalendarDisplayChanged = OnXAxisChanged,
+        ChartEdgeInsetsChanged = MasterChartSizeChanged,
+        ReceiveQuotesUpdated = RealTimeQuoteChanged,
+        ReceiveTickDataFromServer = TickPushed,
+        UpdateDisplayLayout = ComponentContainerVisibleChanged,
+        // 063's multi-day trade points (ManyDaysBTSpoints) name held events so: the multi-day points told
+        // (TradeNoticeHistoryPoint), the cross line shown, a chart (day) removed, the trend replotted, the container's border
+        // dragged (its size), the mask shown, and the Up/Down key (its handler reads KeyEventArgs, as BTSpoints' KeyDown).
+        KLineBuySellPoints = TradeNoticeHistoryPoint,
+        KLineCrossHairLineShow = ShowCrossLine,
+        ChartDeleted = RemoveChart,
+        Repaint = TrendReplotNotify,
+        ContainerBorderDraged = MasterChartSizeChanged,
+        ContainerMaskVisibilityChanged = ComponentContainerVisibleChanged,
+        VisibilityChanged = KeyDown,
+
+        // 063's business-line controller names held events so: the chart loaded, the function asks its data, the data
+        // loaded again, the main chart's data cleared, the chart's key sent to each function (KeyResultArgs), cleaned.
+        LoadedEvent = Loaded,
+        GetChartGlobalData = StartDataflow,
+        RequestReLoadData = DataHandlerReSet,
+        ClearData = MainChartClearData,
+        GlobalKeyDownEvent = ShortcutNotify,
+        ClearChartGlobalData = Clean,
+
+        // 063's overlay menu and picker (OverLapMenuItem, VarityOverlappingControl) tell the chart group that the
+        // overlay settings (041's OverlapManager) changed, after they stored the change: a security added (one, or the
+        // shown security's list by code), removed, cleared, its line hidden or shown. The candle group draws its
+        // overlays again from the settings on these (README, issue 26 w22d).
+        VarityOverlapping = AddOverlapMessage,
+        OverlappingRequestDataUpdate = AddOverlapMessage,
+        OverlappingRequestDataByCode = OverlapManyMessage,
+        CancelVarityOverlapping = OverlapConfigChanged,
+        ClearVarityOverlapping = OverlapConfigChanged,
+        OverlappingRequestDataDelete = OverlapConfigChanged,
+        OverlappingRemoveAll = OverlapConfigChanged,
+        OverlappingLineHide = OverlapConfigChanged,
+        OverlappingLineShow = OverlapConfigChanged,
+        // 063's F10 and courier boxes (trend chart) name held events so: the chart started its data flow (its mask
+        // takes their controls), the group's size change ended, the shown range moved, the trend data came, the
+        // chart's size changed (SizeChangedEventArgs), the courier window's events (ShowCourierWindow's args).
+        MakeRadyToLink = StartDataflow,
+        SizeChangedEnd = CHART_GROUP_SIZE_CHANGED,
+        IntervalChanged = MainChartRangeChanged,
+        DataCollectionUpdated = TrendData,
+        LayoutChanged = SizeChanged,
+        CourierEvent = ShowCourierWindow,
+        // 063's ChipsContainer (candle chart) names held events so: the candle period changed, the history came, a
+        // candle was pushed, the user's candle colours changed.
+        KLinePeriodChanged = PeriodChanged,
+        HistoryRefreshed = DataFeedRefreshEnd,
+        NewTickRefreshed = CandlePushTypeNotify,
+        UserColorChanged = KLineColorSettingChanged,
     }
 }
