@@ -92,6 +92,7 @@ namespace Weldalio.DataVisualization
             ChartHelpers.ReloadPenAndBrush();
 
             InitializeEventDic();
+            NotifyCostomizedEvent += (type, e) => ChartFunctionEvents.HandOnToListeners(ListFunc, type, e);
             InitializeShortcutKeys();
             ChartGridAndMaskParent.MouseLeftButtonDown += new MouseButtonEventHandler(ChartGroup_MouseLeftButtonDown);
             ChartGridAndMaskParent.MouseMove += new MouseEventHandler(ChartGroup_MouseMove);

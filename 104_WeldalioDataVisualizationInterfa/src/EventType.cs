@@ -581,9 +581,6 @@ namespace Weldalio.DataVisualization.Interface
         AllowFloatWinDragSetNotify,
         AllowFloatWinIinDragSetNotify,
         BackKey,
-        CHART_GROUP_LOADED,
-        CHART_GROUP_SECURITY_CHANGED,
-        CHART_GROUP_SIZE_CHANGED,
         CROSS_DATA_CHANGED,
         CancelMainPack,
         CandleChartGroupXAxisSessionDataChanged,
@@ -685,11 +682,9 @@ namespace Weldalio.DataVisualization.Interface
         UpdateCandleMaTags,
         UpdateCandleMaTtitle,
         UpdateMaLineAfterDoubleClick,
-        VISIBLE_CHANGED,
         Visibility,
         Visibility2,
         XAxisSessionDataChanged,
-        YAXIS_RANGE_CHANGE,
         // 063's LimitUpDownAndNoticeManagement waits for these: the next free values (README, issue 26 wave 15).
         AddChartFunction,
         RemoveChartFunction,
@@ -750,6 +745,14 @@ namespace Weldalio.DataVisualization.Interface
         // 063's components read the security change (SecurityChangedArgs) under these names (README, issue 26 wave 15).
         SecuritySet = SecurityChanged,
         ContractChanged = SecurityChanged,
+        // The candle, trend and tick chart groups raise their own security, load, visibility, price-range and master-chart
+        // size changes under these names; the groups' event table (BaseChartGroup.InitializeEventDic) holds them under
+        // the names their functions ask for, so they are those events (README, issue 26 w22k).
+        CHART_GROUP_SECURITY_CHANGED = SecurityChanged,
+        CHART_GROUP_LOADED = Loaded,
+        VISIBLE_CHANGED = IsVisibleChanged,
+        YAXIS_RANGE_CHANGE = YRangeChanged,
+        CHART_GROUP_SIZE_CHANGED = MasterChartSizeChanged,
         // TrendBigTrade reads AuctionMenuItem's auction setting (AuctionSetArgs, raised as AuctionSet) under this name.
         AuctionSettingChanged = AuctionSet,
         // 063's TrendPlaybackComponent tells the chart the playback time (TrendPlaybackTimeEventArgs) under this name.
