@@ -191,9 +191,12 @@ namespace Weldalio.Core.Protocols
             }
         }
 
-        private static Dictionary<string, Mode> FileHeadTypeDict => _fileHeadTypeDict;
 
-        private static readonly Dictionary<string, Mode> _fileHeadTypeDict = new Dictionary<string, Mode> { { StringTable.GetString634(), Mode.Starting }, { StringTable.GetString635(), Mode.Running }, { StringTable.GetString639(), Mode.Failed }, { StringTable.GetString640(), Mode.Recovering } };
+        // Built on first use: its keys are hidden StringTable entries, so only the format lookup, which
+        // needs them, fails without them, not every use of the file flag.
+        private static Dictionary<string, Mode> _fileHeadTypeDict;
+
+        private static Dictionary<string, Mode> FileHeadTypeDict => _fileHeadTypeDict ??= new Dictionary<string, Mode> { { StringTable.GetString634(), Mode.Starting }, { StringTable.GetString635(), Mode.Running }, { StringTable.GetString639(), Mode.Failed }, { StringTable.GetString640(), Mode.Recovering } };
 
         public int GetDataType(int* pdwType, HdV1FileFlag* pFileHead, int nCount, List<HdV1FieldDescr> fieldDescrs)
         {
