@@ -61,19 +61,19 @@ namespace Weldalio.Tests.Quotes
             Assert.Equal(0x00010FFF, (int)Call(layout, "GetInstanceId"));
         }
         [Fact]
-        public void ABlocksRecordsAreReadByFieldAsTheReplysRows()
+        public void AReplysRecordsAreReadByFieldAsItsRows()
         {
             var fields = new[] { (5u, (ushort)0x2000, (ushort)16), (10u, (ushort)0x3000, (ushort)4) };
             var row = new byte[20];
             Encoding.ASCII.GetBytes("USHA600000").CopyTo(row, 0);
             BitConverter.GetBytes(1234).CopyTo(row, 16);
             var file = ReplyFileTests.HdSegment("hd1.0", fields, new byte[0], 20, row).Skip(4).ToArray();
-            var message = ((IEnumerable)Call(Layout(Block(0x00020FFF, 1, "", file)), "ParseMessages")).Cast<object>().Single();
+            var pack = new BinaryPack();
+            pack.FillBody(Block(0x00020FFF, 1, "", file));
+            var reply = new DataResponseV1();
+            reply.FromBinaryPack(pack);
 
-            var readerType = Library.GetType("DataProtocolHandlers.ProtocolReader", true);
-            var reader = Activator.CreateInstance(readerType, Get<byte[]>(message, "Payload"), 0, Get<int>(message, "PayloadLength"));
-            readerType.GetProperty("Mode").SetValue(reader, Enum.ToObject(Library.GetType("DataProtocolHandlers.Direction", true), 1));
-            var rows = (System.Collections.Generic.List<System.Collections.Generic.Dictionary<Weldalio.Core.QuoteField, object>>)readerType.GetMethod("GetRows").Invoke(reader, null);
+            var rows = reply.AsListDictionary();
 
             Assert.Equal("USHA600000", Assert.Single(rows)[Weldalio.Core.QuoteFields.full_code]);
             Assert.Equal(1234.0, rows[0][Weldalio.Core.QuoteFields.latest]);

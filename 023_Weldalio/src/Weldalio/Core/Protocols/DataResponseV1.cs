@@ -12,6 +12,7 @@ using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using PackLayouts;
+using PackReceivedEventArgs = Weldalio.Core.Protocols.Base.PackReceivedEventArgs;
 
 namespace Weldalio.Core.Protocols;
 
@@ -182,12 +183,12 @@ public class DataResponseV1 : DataResponse
                 return false;
             }
 
-            var nPD_BASE = UltiDataConsts.PD_BASE(GetPacket().FirstHead.nPeriod);
+            var nPD_BASE = UltiDataConsts.PD_BASE(GetPacket().FirstHead().nPeriod);
 
             // A packet counts as level-2 data when its period base is 7168 or its sub type equals
             // HQ_INIT_PART.
             return nPD_BASE == 7168 ||
-                   GetPacket().FirstHead.nSubType == HQ_INIT_PART;
+                   GetPacket().FirstHead().nSubType == HQ_INIT_PART;
         }
     }
 
@@ -205,8 +206,8 @@ public class DataResponseV1 : DataResponse
                 return true;
             }
 
-            var bPush = GetPacket().FirstHead.nSubType == 3 ||
-                        GetPacket().FirstHead.nSubType == HQ_INIT_PART;
+            var bPush = GetPacket().FirstHead().nSubType == 3 ||
+                        GetPacket().FirstHead().nSubType == HQ_INIT_PART;
             // Both tests must hold: the low 12 bits of the instance id are all ones and the sub
             // type is 3 or HQ_INIT_PART.
             return ((GetPacket().GetInstanceId() & 0xFFF) == 0xFFF) & bPush;
@@ -280,7 +281,7 @@ public class DataResponseV1 : DataResponse
                     // Source text is split on several separators and each "name=value" piece
                     // becomes an entry; a later message's value for the same name overwrites an
                     // earlier one.
-                    var items   = strdata.Split(new[] { StringTable.Text345(), StringTable.GetString602(), StringTable.Text51(), StringTable.GetString434() }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
+                    var items   = strdata.Split(new[] { StringTable.Text345(), StringTable.GetString602(), StringTable.Text51(), StringTable.GetString434() }, StringSplitOptions.RemoveEmptyEntries).Select(item => item.Trim());
                     foreach (var ss in items)
                     {
                         if (string.IsNullOrEmpty(ss) || !ss.Contains('='))
@@ -381,7 +382,7 @@ public class DataResponseV1 : DataResponse
         }
 
         // Each data set is copied so that merging never alters tables owned by the reader.
-        var datasets = GetResponses().Select(m=>m.BuildDataSet().Copy());
+        var datasets = GetResponses().Select(m=>m.BuildDataSet.Copy());
 
         foreach (var ds in datasets)
         {
@@ -591,7 +592,7 @@ public class DataResponseV1 : DataResponse
         foreach (var k in GetResponses())
         {
             var sWriter = new StringWriter();
-            k.BuildDataSet().WriteXml(sWriter, XmlWriteMode.IgnoreSchema);
+            k.BuildDataSet.WriteXml(sWriter, XmlWriteMode.IgnoreSchema);
             // Each message contributes its source text followed by its schema-less XML; the result
             // is wrapped once in a shared head and tail.
             xmlstr = xmlstr + k.SourceName + sWriter;
@@ -636,7 +637,7 @@ public class DataResponseV1 : DataResponse
             {
                 // A missing code is logged as an error except for part-initialised packets, where
                 // it is expected; either way the default key is used.
-                if(GetPacket().FirstHead.nSubType != HQ_INIT_PART)
+                if(GetPacket().FirstHead().nSubType != HQ_INIT_PART)
                 {
                     Logger.Error(StringTable.MissingCodeMessage(), true);
                 }
@@ -651,7 +652,7 @@ public class DataResponseV1 : DataResponse
     {
         // Level-2 periods 7169–7177 map to a level-2 group name; any other period, including a
         // missing packet, gives a market-only key.
-        var cDetailPeriod =  GetPacket()?.FirstHead.nPeriod ?? 0;
+        var cDetailPeriod =  GetPacket()?.FirstHead().nPeriod ?? 0;
         var group = string.Empty;
         switch (cDetailPeriod)
         {

@@ -23,6 +23,9 @@ namespace Weldalio.Core.Protocols
 
         public short nSubType;
 
+        /// <summary>The data's period; its base (UltiDataConsts.PD_BASE) 7168 marks level-2 data.</summary>
+        public ushort nPeriod;
+
         public UltiDataHead(uint id, short subType, uint options)
         {
             nType = HdV1Const.ULTIMATEDATA;
@@ -30,6 +33,23 @@ namespace Weldalio.Core.Protocols
             lId = id;
             lOptions = options;
             nSubType = subType;
+            nPeriod = 0;
+        }
+
+        /// <summary>The head's bytes as they go on the wire (the reply packer of DataResponseV1).</summary>
+        public byte[] ConvertToByteArray()
+        {
+            var bytes = new byte[Marshal.SizeOf(typeof(UltiDataHead))];
+            var handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
+            try
+            {
+                Marshal.StructureToPtr(this, handle.AddrOfPinnedObject(), false);
+            }
+            finally
+            {
+                handle.Free();
+            }
+            return bytes;
         }
     }
 }

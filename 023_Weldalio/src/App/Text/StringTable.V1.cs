@@ -1,0 +1,20 @@
+namespace App.Text
+{
+    /// <summary>
+    /// Named entries of this table that the V1 reply (DataResponseV1) reads and no file holds
+    /// (Ruling 1): the keys, formats and texts of its field dictionary, XML and push keys. As in
+    /// StringTable.Entries.cs, each reads only its own cache slot (the next free slots after
+    /// StringTable.c2-app.cs's); no offset, length or text is known, and nothing is decoded here.
+    /// </summary>
+    internal partial class StringTable
+    {
+        public static string GroupIdFieldKey() => CachedStrings[1359];
+        public static string TimeFieldKey() => CachedStrings[1360];
+        public static string XmlHead() => CachedStrings[1361];
+        public static string XmlTail() => CachedStrings[1362];
+        public static string MissingCodeMessage() => CachedStrings[1363];
+        public static string DefaultPushKey() => CachedStrings[1364];
+        public static string GroupPushKeyFormat() => CachedStrings[1365];
+        public static string RetIdTimeFormat() => CachedStrings[1366];
+    }
+}
