@@ -4,6 +4,10 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
+using Weldalio.Core;
+using Weldalio.Core.Interfaces.Interface.Reponse;
+using Weldalio.Core.Interfaces.Parser;
+using Weldalio.Core.Interfaces.Response;
 using Weldalio.Core.Protocols;
 using Xunit;
 
@@ -60,23 +64,35 @@ namespace Weldalio.Tests.Quotes
             Assert.Equal((short)1, Get<UltiDataHead>(messages[0], "Head").nSubType);
             Assert.Equal(0x00010FFF, (int)Call(layout, "GetInstanceId"));
         }
-        [Fact]
-        public void AReplysRecordsAreReadByFieldAsItsRows()
+        private static byte[] Row(string code, int time, int price)
         {
-            var fields = new[] { (5u, (ushort)0x2000, (ushort)16), (10u, (ushort)0x3000, (ushort)4) };
-            var row = new byte[20];
-            Encoding.ASCII.GetBytes("USHA600000").CopyTo(row, 0);
-            BitConverter.GetBytes(1234).CopyTo(row, 16);
-            var file = ReplyFileTests.HdSegment("hd1.0", fields, new byte[0], 20, row).Skip(4).ToArray();
+            var row = new byte[24];
+            Encoding.ASCII.GetBytes(code).CopyTo(row, 0);
+            BitConverter.GetBytes(time).CopyTo(row, 16);
+            BitConverter.GetBytes(price).CopyTo(row, 20);
+            return row;
+        }
+
+        [Fact]
+        public void TickRepliesTakeTheSecurityFromTheirRowsAndTimesAsDates()
+        {
+            var fields = new[] { (5u, (ushort)0x2000, (ushort)16), (1u, (ushort)0x3000, (ushort)4), (10u, (ushort)0x3000, (ushort)4) };
+            var file = ReplyFileTests.HdSegment("hd1.0", fields, new byte[0], 24, Row("USHA600000", 1700000000, 1234), Row("USHA600000", 1700000060, 1240)).Skip(4).ToArray();
             var pack = new BinaryPack();
             pack.FillBody(Block(0x00020FFF, 1, "", file));
             var reply = new DataResponseV1();
             reply.FromBinaryPack(pack);
+            var parser = (ITickParser)Activator.CreateInstance(Library.GetType("Snapshots.TickParserV1", true), true);
+            var response = (IResponse)Activator.CreateInstance(Library.GetType("Snapshots.SecurityResponse", true),
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, new object[] { Security.BadSecurity, reply }, null);
+            ITickMarketReplyData data = null;
 
-            var rows = reply.AsListDictionary();
+            parser.Parse(null, response, ref data);
 
-            Assert.Equal("USHA600000", Assert.Single(rows)[Weldalio.Core.QuoteFields.full_code]);
-            Assert.Equal(1234.0, rows[0][Weldalio.Core.QuoteFields.latest]);
+            Assert.Equal(new Security("USHA600000"), data.DataEx[QuoteFields.full_code]);
+            Assert.Equal(2, data.Data.Count);
+            Assert.Equal(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(1700000060).ToLocalTime(), data.Data[1][QuoteFields.date_time]);
+            Assert.Equal(1240.0, data.Data[1][QuoteFields.latest]);
         }
     }
 }
