@@ -80,17 +80,23 @@ namespace PrefabComponent.ViewModel
             Changed?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>The plot's texts, border, axes and grid in the theme's text and axis colours (the bar and line charts' frame).</summary>
+        internal static void ApplyFrameColors(PlotModel plotModel, OxyColor text, OxyColor axisColor)
+        {
+            plotModel.TextColor = text;
+            plotModel.PlotAreaBorderColor = axisColor;
+            foreach (var axis in plotModel.Axes)
+            {
+                axis.TextColor = text;
+                axis.TicklineColor = axisColor;
+                axis.AxislineColor = axisColor;
+                axis.MajorGridlineColor = axisColor;
+            }
+        }
+
         private void ApplyColors()
         {
-            PlotModel.TextColor = _textColor;
-            PlotModel.PlotAreaBorderColor = _axisColor;
-            foreach (var axis in PlotModel.Axes)
-            {
-                axis.TextColor = _textColor;
-                axis.TicklineColor = _axisColor;
-                axis.AxislineColor = _axisColor;
-                axis.MajorGridlineColor = _axisColor;
-            }
+            ApplyFrameColors(PlotModel, _textColor, _axisColor);
             foreach (var series in PlotModel.Series)
             {
                 if (series is LineSeries line)

@@ -76,15 +76,7 @@ namespace PrefabComponent.ViewModel
 
         private void ApplyColors()
         {
-            PlotModel.TextColor = _textColor;
-            PlotModel.PlotAreaBorderColor = _axisColor;
-            foreach (var axis in PlotModel.Axes)
-            {
-                axis.TextColor = _textColor;
-                axis.TicklineColor = _axisColor;
-                axis.AxislineColor = _axisColor;
-                axis.MajorGridlineColor = _axisColor;
-            }
+            BarChartViewModel.ApplyFrameColors(PlotModel, _textColor, _axisColor);
             foreach (var series in PlotModel.Series)
             {
                 if (series is LineSeries line)
