@@ -2,6 +2,8 @@ using CefSharp;
 using Weldalio.CompositeControl.WebIntegration;
 using Weldalio.Core;
 using Weldalio.Interface;
+using Weldalio.DataVisualization.Interface;
+using Weldalio.Sdk.ModuleModel;
 using Weldalio.Interface.Rpc;
 using Weldalio.Sdk;
 using Weldalio.UI;
@@ -617,7 +619,7 @@ namespace Weldalio.CompositeControl
           throw new InvalidOperationException();
       }
 
-      var chartGroupTmp = _miniTrendChartGroup as Interface.IChartGroupForMultiChart;
+      var chartGroupTmp = _miniTrendChartGroup as IChartGroupForMultiChart;
       if (chartGroupTmp != null)
       {
         chartGroupTmp.SetTitleEmptyWidth(10, true);
@@ -649,7 +651,7 @@ namespace Weldalio.CompositeControl
 
         if (_miniTrendChartGroup is ISecuritySettable settable)//类型测试并转换
         {
-          settable.security = security;
+          settable.Security = security;
         }
 
         _miniTrendPop.PlacementTarget = placementTarget;
@@ -707,7 +709,7 @@ namespace Weldalio.CompositeControl
       //构造一个迷你趋势图（但不显示，光标移上去了以后才显示）
       this._miniTrendChartGroup =
         Weldalio.Sdk.ModuleModel.ModuleHost.CreateObject(Weldalio.Sdk.ModuleModel.WidgetKeys.RefactoryChartGroup, null) is IChartGroupAgent agent
-        ? agent.MakeChartGroup(Weldalio.Interface.ChartFamily.TrendGroup) as Weldalio.Sdk.ModuleModel.Widget
+        ? agent.MakeChartGroup(ChartFamily.TrendGroup) as Weldalio.Sdk.ModuleModel.Widget
         : null;
 
       if (this._miniTrendChartGroup == null)
@@ -717,10 +719,10 @@ namespace Weldalio.CompositeControl
         throw new InvalidCastException();
       }
 
-      this._miniTrendChartGroup.CastGroup = Weldalio.Interface.WidgetGroups.InLayout;
+      this._miniTrendChartGroup.CastGroup = Weldalio.Sdk.ModuleModel.WidgetGroups.InLayout;
 
       //关闭：标题内右侧按钮、指标按钮
-      if (this._miniTrendChartGroup is Weldalio.Interface.IRefactoryChartGroup refactoryChartGroup)
+      if (this._miniTrendChartGroup is IRefactoryChartGroup refactoryChartGroup)
       {
         refactoryChartGroup.IsShowMainChartBtn = false; //不显示主图切换按钮：K线、分时、趋势
         refactoryChartGroup.IsShowIndicatorListBtn = false; //左侧添加指标按钮
@@ -753,10 +755,10 @@ namespace Weldalio.CompositeControl
 
       if (this._miniTrendChartGroup is IChartRegisterable chartRegister)
       {
-        List<Weldalio.Interface.ComponentType> tmpShowComponentType = new List<Weldalio.Interface.ComponentType>();
-        List<Weldalio.Interface.IChartFunction> functions = new List<Weldalio.Interface.IChartFunction>();
+        List<ComponentType> tmpShowComponentType = new List<ComponentType>();
+        List<IChartFunction> functions = new List<IChartFunction>();
 
-        var componentAgent = Weldalio.Sdk.ModuleModel.ModuleHost.CreateObject(Weldalio.Sdk.ModuleModel.WidgetKeys.RefactoryComponent, null) as Weldalio.Interface.IComponentAgent;
+        var componentAgent = Weldalio.Sdk.ModuleModel.ModuleHost.CreateObject(Weldalio.Sdk.ModuleModel.WidgetKeys.RefactoryComponent, null) as IComponentAgent;
         //（期已有）：量柱、买卖量柱、主力买、主力卖、净主力买入、净主力卖出、MACD、KDJ、RSI、十字光标
         componentAgent?.InitFunctionByComponentType(ChartFamily.TrendGroup, tmpShowComponentType, ref functions, false, false);
         componentAgent?.RegisterFunctionByComponentType(chartRegister, functions); //更新图组件

@@ -133,9 +133,9 @@ namespace Weldalio.Common.FuturePro
             // A null row returns before either chart receives the security.
             if (dataGridRow == null) return;
 
-            ((ISecuritySettable)miniFuturesCandleChartGroup).security = security;
+            ((ISecuritySettable)miniFuturesCandleChartGroup).Security = security;
 
-            ((ISecuritySettable)miniTrendChartGroup).security = security;
+            ((ISecuritySettable)miniTrendChartGroup).Security = security;
 
             // Rebuilds the period items for this security's market and keeps the earlier period
             // where the market allows it.
