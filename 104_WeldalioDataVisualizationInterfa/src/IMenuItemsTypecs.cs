@@ -44,9 +44,10 @@ namespace Weldalio.DataVisualization.Interface
         VOLUMEMONITORPUSH,
         TrendPlayBack,
         TrendOrderBidLine,
-        TradeMark,
         TradeMarkClose,
         SaleStrength,
         Hongtou,
+        // The trade-mark menu FuncComponentConfigManager adds where the BTS marks are on: the TradeLine case makes it.
+        TradeMark = TradeLine,
     }
 }

@@ -42,9 +42,13 @@ namespace Weldalio.Tests.Charting
                 Assert.NotNull(config.GetCandleToolMenuItems(page));
             }
 
-            Assert.True(config.GetTrendComponent(TrendComponentTypes.SHSZ).SequenceEqual(new[] { ComponentType.FloatWindow, ComponentType.IndicatorTitle }));
+            Assert.True(config.GetTrendComponent(TrendComponentTypes.SHSZ).SequenceEqual(new[] { ComponentType.FLOAT_WINDOW, ComponentType.INDICATORTITLECOMPONENT, ComponentType.LAST_PRICE_TAG, ComponentType.STOCK_INFO,
+                ComponentType.F10BOX, ComponentType.DANMAKU_CONTROL, ComponentType.POSITIONLINE, ComponentType.TRADELINE, ComponentType.QUICK_TRADE_FEATURE,
+                ComponentType.LWPLINE, ComponentType.BTS_POINT, ComponentType.TREND_ORDER_LINE_COMPONENT, ComponentType.TREND_BIG_TRADE,
+                ComponentType.DELEGATE_DETAIL_COMPONENT, ComponentType.COURIR_BOX, ComponentType.TREND_AI_TOP_BOTTOM, ComponentType.LIMIT_UP_DOWN_AND_NOTICE_MANAGEMENT }));
             Assert.True(config.GetTrendComponent(TrendComponentTypes.MiniTrendWithoutFloatWindow).SequenceEqual(new[] { ComponentType.IndicatorTitle }));
-            Assert.True(config.GetCandleMenuItems(CandleMenuItemsTypes.SHSZ).SequenceEqual(new[] { IMenuItemsTypecs.ADD_BLOCK_SIMPLE }));
+            Assert.True(config.GetCandleMenuItems(CandleMenuItemsTypes.SHSZ).SequenceEqual(new[] { IMenuItemsTypecs.ADD_BLOCK_SIMPLE, IMenuItemsTypecs.MENU_OVERLAP, IMenuItemsTypecs.ShowCap, IMenuItemsTypecs.KXYDMERIGE_ITEM,
+                IMenuItemsTypecs.CANDLE_REPORT }));
         }
     }
 }
