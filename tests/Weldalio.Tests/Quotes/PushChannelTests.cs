@@ -7,6 +7,8 @@ using Xunit;
 
 namespace Weldalio.Tests.Quotes
 {
+    // The personal channel's self-stock version is the signed-in user's (041's SelfStock sets it after a cloud sync).
+    [Collection("SignedInUser")]
     public class PushChannelTests
     {
         private static JsonElement Push(string json) => JsonDocument.Parse(json).RootElement;
