@@ -12,6 +12,7 @@ namespace Weldalio.Tests.Charting
     /// The data a grid's chart page gets for its quote fields (RequestChartData): one row a security, with the
     /// requested fields' values as text in the order of the field list the first row gives.
     /// </summary>
+    [Collection("DataToChartConfig")]
     public class GridChartDataTests
     {
         static GridChartDataTests()

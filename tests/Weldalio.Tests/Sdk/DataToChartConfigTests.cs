@@ -11,6 +11,12 @@ namespace Weldalio.Tests.Sdk
     /// Which grid header fields open a chart (the header menu's chart item) and the chart each gets: the fields
     /// that modules\grid_config\datatochart.xml lists under a header type, with that type's period and refresh.
     /// </summary>
+    // The config is read once, by whichever test makes it first, from the file this class writes: these tests run
+    // alone, so no other test's XML reading runs beside that first read.
+    [CollectionDefinition("DataToChartConfig", DisableParallelization = true)]
+    public class DataToChartConfigCollection { }
+
+    [Collection("DataToChartConfig")]
     public class DataToChartConfigTests
     {
         static DataToChartConfigTests()
