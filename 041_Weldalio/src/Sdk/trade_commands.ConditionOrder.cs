@@ -33,7 +33,7 @@ namespace Weldalio.Sdk
             SendToXiadan("XD_TIAOJIAN_MAICHU", PriceXml(price), security.Code.ToString());
         }
 
-        /// <summary>A buy (XD_MAIRU) or sell (XD_MAICHU) at the price of the chart's price line, as <see cref="DoTrendOrder"/> sends.</summary>
+        /// <summary>A buy (XD_MAIRU) or sell (XD_MAICHU) at the price of the chart's price line (<see cref="DoTrendOrder"/> sends through it).</summary>
         public void DoPriceLineXiadan(string cmd, Weldalio.Core.Security security, string price)
         {
             SendToXiadan(cmd, PriceXml(price), security.Code.ToString());

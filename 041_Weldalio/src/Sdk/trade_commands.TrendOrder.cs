@@ -13,8 +13,7 @@ namespace Weldalio.Sdk
         /// </summary>
         public void DoTrendOrder(Weldalio.Core.Security security, OrderDirection direction, string price)
         {
-            var cmd = direction == OrderDirection.Bid ? "XD_MAIRU" : "XD_MAICHU";
-            SendToXiadan(cmd, PriceXml(price), security.Code.ToString());
+            DoPriceLineXiadan(direction == OrderDirection.Bid ? "XD_MAIRU" : "XD_MAICHU", security, price);
         }
     }
 }

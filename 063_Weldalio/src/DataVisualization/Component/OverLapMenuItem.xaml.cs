@@ -193,17 +193,7 @@ namespace Weldalio.DataVisualization.Component
             if (_currentOverlapWindow == null)
             {
                 _varityOverlappingControl = GetControlSingleton();
-                _currentOverlapWindow = new WeldalioWindow(autoSizeToContent: false)
-                {
-                    ResizeMode = ResizeMode.NoResize,
-                    Width = 465,
-                    Height = 362,
-                    ShowInTaskbar = true,
-                    WindowStartupLocation = WindowStartupLocation.CenterScreen,
-                };
-                _currentOverlapWindow.HideMaxAndMinBtn();
-                _currentOverlapWindow.SetTitleContentByKey("Charting.OverlaySecurity");
-                _currentOverlapWindow.Content = _varityOverlappingControl;
+                _currentOverlapWindow = CreateOverlapWindow(_varityOverlappingControl);
             }
             // The handler, security and mode are pushed on every call, not only when the window is
             // built, because the reused control may hold values from an earlier opening.
@@ -212,6 +202,23 @@ namespace Weldalio.DataVisualization.Component
             _varityOverlappingControl.IsTrend = _isTrend;
             _currentOverlapWindow.ShowDialogWithLayer();
             _currentOverlapWindow = null;
+        }
+
+        /// <summary>The overlay picker's dialog window around the control (this menu's and 063's VarityOverlappingManage's).</summary>
+        internal static WeldalioWindow CreateOverlapWindow(VarityOverlappingControl control)
+        {
+            var window = new WeldalioWindow(autoSizeToContent: false)
+            {
+                ResizeMode = ResizeMode.NoResize,
+                Width = 465,
+                Height = 362,
+                ShowInTaskbar = true,
+                WindowStartupLocation = WindowStartupLocation.CenterScreen,
+            };
+            window.HideMaxAndMinBtn();
+            window.SetTitleContentByKey("Charting.OverlaySecurity");
+            window.Content = control;
+            return window;
         }
 
         public void OnNotifyCustomizedEvent(EventType type, EventArgs e)

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using System.Windows;
 using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
-using Weldalio.UI.Controls;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -113,17 +111,7 @@ namespace Weldalio.DataVisualization.Component
         /// <summary>The picker in a modal window (as the overlay menu item shows it); the window gives it back when closed.</summary>
         private static void ShowWindow(VarityOverlappingControl control)
         {
-            var window = new WeldalioWindow(autoSizeToContent: false)
-            {
-                ResizeMode = ResizeMode.NoResize,
-                Width = 465,
-                Height = 362,
-                ShowInTaskbar = true,
-                WindowStartupLocation = WindowStartupLocation.CenterScreen,
-                Content = control,
-            };
-            window.HideMaxAndMinBtn();
-            window.SetTitleContentByKey("Charting.OverlaySecurity");
+            var window = OverLapMenuItem.CreateOverlapWindow(control);
             window.ShowDialogWithLayer();
             window.Content = null;
         }
