@@ -83,7 +83,7 @@ namespace Weldalio.CompositeControl.FloatSetting
             _isFirstOpen = false;
         }
 
-        private void SilderSetting_BrushKeyChangedEvent(ColorOnlyButton arg1, string brushKey)
+        private void SilderSetting_BrushKeyChangedEvent(Weldalio.UI.Controls.ColorOnlyButton arg1, string brushKey)
         {
             ChartConfigManager.ChartShowConfig.CrossFloat.FloatBrush = brushKey;
             ChartConfigManager.ExecuteEvent(ChartConfigEunm.CrossFloatFontColor);

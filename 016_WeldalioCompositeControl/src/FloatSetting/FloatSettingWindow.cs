@@ -4,6 +4,8 @@ using Weldalio.Sdk.Managers;
 using System;
 using System.Windows;
 using Weldalio.UI.Controls;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
 
 namespace Weldalio.CompositeControl.FloatSetting
 {

@@ -293,6 +293,15 @@ namespace Weldalio.Sdk
     {
         public bool CrossFloatStatus { get; set; }
         public int CrossFloatStyle { get; set; }
+        /// <summary>
+        /// The float box's width, as 016's FloatSettingControl sets it: 0 two columns, 1 one column.
+        /// The defaults here are the ones that panel's reset button restores.
+        /// </summary>
+        public int FloatWidth { get; set; }
+        /// <summary>The float box's opacity, 0 to 1.</summary>
+        public double FloatOpacoty { get; set; } = 1;
+        /// <summary>The brush key of the float box's text.</summary>
+        public string FloatBrush { get; set; } = Weldalio.UI.BrushKeys.F1;
     }
 
     /// <summary>

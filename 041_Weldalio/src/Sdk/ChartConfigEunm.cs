@@ -142,6 +142,15 @@ namespace Weldalio.Sdk
 
         FloatOpacoty = 49,
 
+        // The names 016's float settings panel raises for the four members above.
+        CrossFloatStyle = FloatType,
+
+        CrossFloatFontColor = FloatBrush,
+
+        CrossFloatWidth = FloatWidth,
+
+        CrossFloatOpacity = FloatOpacoty,
+
         KLineMode = 50,
 
         /// <summary>
