@@ -57,7 +57,7 @@ using Newtonsoft.Json;
 
 namespace Weldalio.Core
 {
-    public class DataCenter : IConfigable, IDataCenter
+    public partial class DataCenter : IConfigable, IDataCenter
     {
         public static DataCenter Current { get; } = new DataCenter();
         public static IDataAccessor DataAccessor => Weldalio.Api.Quotes.Protocols.Api.DataCenterService.Current.DataAccessor;
@@ -117,8 +117,8 @@ namespace Weldalio.Core
         public bool IsV3Overwritten { get; set; }
 
         /// <summary>
-        /// Whether the quotes server takes the V1 protocol (023's copy of this class reads it from its config, with the V1
-        /// sessions this one does not hold): false here, so the V1 paths (the stock-name SQLite pack) are not taken.
+        /// Whether the quotes server takes the V1 protocol: the QuoteV1 setting of workspace\datacenter.xml
+        /// (ImportV1Config); off, the V1 paths (the stock-name SQLite pack, the V1 dispatchers) are not taken.
         /// </summary>
         public bool IsHqSupportV1 { get; set; }
 
@@ -857,6 +857,8 @@ namespace Weldalio.Core
                     Logger.EnableRequestLog = quotesDebugNode.Attribute("Logger").Value == "true";
                 }
             }
+
+            ImportV1Config(xe);
 
             var dataSessionsNode = xe.Element("DataSessions");
 

@@ -48,7 +48,7 @@ namespace Weldalio.Core.Protocols
         private int TimeOutRequestCount = 0;
         private int BadResponseRequestCount = 0;
         public int ResponseTimeout = BinaryPackClientDefines.ResponseTimeout;
-        private IBinaryPackClient PackClient { get; set; }
+        protected IBinaryPackClient PackClient { get; set; }
         public string TagString { get; internal set; }
         public ISessionOperation SessionService { get; set; }
         Dictionary<string, DataSubscription> server_subscriptions = new Dictionary<string, DataSubscription>();
@@ -490,7 +490,7 @@ namespace Weldalio.Core.Protocols
         /// <summary>
         /// 设置登录返回结果
         /// </summary>
-        public void SetLoginResult(LoginResult result)
+        public virtual void SetLoginResult(LoginResult result)
         {
             // ResultMap must not be null here; the user_ip entry is optional and only overwrites
             // UserRealIp when present.
@@ -536,6 +536,12 @@ namespace Weldalio.Core.Protocols
 
 
 
+
+        /// <summary>Raises Requested for a request a derived session sends itself.</summary>
+        protected void DoRequested(DataRequest request)
+        {
+            Requested?.Invoke(request);
+        }
 
         private Task CreateSubscriptionSenderTask()
         {
@@ -686,7 +692,7 @@ namespace Weldalio.Core.Protocols
             return context;
 
         }
-        private void AddTimeOutString(DataRequestT request)
+        protected void AddTimeOutString(DataRequestT request)
         {
             // The list keeps the latest 50 entries: after the 51st enqueue the oldest is dropped,
             // while TimeOutRequestCount keeps counting all of them.
@@ -722,7 +728,7 @@ namespace Weldalio.Core.Protocols
             return false;
         }
 
-        private async Task<DataResponseT> SendRequestAsync(DataRequestT request)
+        protected virtual async Task<DataResponseT> SendRequestAsync(DataRequestT request)
         {
             try
             {
@@ -813,7 +819,7 @@ namespace Weldalio.Core.Protocols
         /// <param name="user_subscription"></param>
         /// <param name="server_subscription"></param>
         /// <returns></returns>
-        private DataSubscription MergeSubscription(DataSubscription user_subscription, DataSubscription server_subscription = null)
+        protected virtual DataSubscription MergeSubscription(DataSubscription user_subscription, DataSubscription server_subscription = null)
         {
             lock (ActivePushJobLock)
             {
@@ -1003,23 +1009,23 @@ namespace Weldalio.Core.Protocols
             AddSubscriptionToDequeue(user_subscription);
         }
 
-        private object ActivePushJobLock { get; } = new object();
+        protected object ActivePushJobLock { get; } = new object();
         private ConcurrentDictionary<int, DataRequest> ActiveRequests { get; } = new ConcurrentDictionary<int, DataRequest>();
         private Dictionary<string, List<DataPushJob>> ActivePushJobs { get; } = new Dictionary<string, List<DataPushJob>>();
         private ConcurrentQueue<DataSubscription> PendingSubscriptions { get; } = new ConcurrentQueue<DataSubscription>();
-        private void AddActiveRequest(DataRequest request)
+        protected void AddActiveRequest(DataRequest request)
         {
             ActiveRequests.TryAdd(request.InstanceID, request);
             SendRequestTotalCount++;
             Interlocked.Increment(ref _traceStatisticPackTotalCount);
         }
 
-        private void RemoveActiveRequest(DataRequest request)
+        protected void RemoveActiveRequest(DataRequest request)
         {
             ActiveRequests.TryRemove(request.InstanceID, out var _);
         }
 
-        private DataRequest FindActiveRequest(DataResponse response)
+        protected DataRequest FindActiveRequest(DataResponse response)
         {
             ActiveRequests.TryGetValue(response.InstanceID, out var request);
             return request;
@@ -1044,7 +1050,7 @@ namespace Weldalio.Core.Protocols
             return false;
         }
 
-        private List<DataPushJob> FindActivePushJobs(DataResponse response)
+        protected List<DataPushJob> FindActivePushJobs(DataResponse response)
         {
             // When the response carries several share keys, jobs from every matching key are
             // gathered; otherwise only the single shared key is used.
@@ -1067,7 +1073,7 @@ namespace Weldalio.Core.Protocols
             }
         }
 
-        private List<DataPushJob> FindActivePushJobs(string shared_instance_key)
+        protected List<DataPushJob> FindActivePushJobs(string shared_instance_key)
         {
             // A null or empty key returns null, not an empty list, so callers must check both.
             if (string.IsNullOrEmpty(shared_instance_key))
@@ -1127,7 +1133,7 @@ namespace Weldalio.Core.Protocols
             }
         }
 
-        public DataResponse ParseResonse(IBinaryPack pack)
+        public virtual DataResponse ParseResonse(IBinaryPack pack)
         {
             DataResponseT response = new DataResponseT();
             response.FromBinaryPack(pack);
@@ -1155,6 +1161,15 @@ namespace Weldalio.Core.Protocols
         }
 
         public void NotifyPush(DataResponse data_response)
+        {
+            ProcessPushAsync(data_response);
+        }
+
+        /// <summary>
+        /// Hands a push to the jobs subscribed to it (a session of another protocol first turns its
+        /// pushes into what its jobs read).
+        /// </summary>
+        protected virtual void ProcessPushAsync(DataResponse data_response)
         {
             List<DataPushJob> array = new List<DataPushJob>();
             // Recipients are collected under the lock but invoked outside it, so handlers may
@@ -1211,7 +1226,7 @@ namespace Weldalio.Core.Protocols
             data_response.Reset();
         }
 
-        public void NotifyResponse(DataResponse dataResponse)
+        public virtual void NotifyResponse(DataResponse dataResponse)
         {
             DataRequest request = FindActiveRequest(dataResponse);
             if (request != null)
