@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using App.Text;
 using Weldalio.Core.Protocols;
+using InstanceIDProvider = Weldalio.New.Internals.InstanceIDProvider;
 
 namespace DataProtocolHandlers
 {
@@ -21,7 +22,7 @@ namespace DataProtocolHandlers
             Dictionary<string, string> pairs = WeldalioHelper.ParseKeyValueString(requestString, true, new char[] { '\n' });
             if (!pairs.ContainsKey(InstanceIdKey))
             {
-                int instanceId = InstanceIDProvider.GetNext();
+                int instanceId = (int)InstanceIDProvider.GetNext();
                 pairs[InstanceIdKey] = instanceId.ToString();
             }
             return pairs;

@@ -140,7 +140,7 @@ public class DataSubscriptionV1 : DataSubscription
                 if (index <= endIndex)
                 {
                     // 解析证券代码
-                    var result = marketStr.Substring(index, endIndex - index).Split(StringTable.Text345()).ToList();
+                    var result = marketStr.Substring(index, endIndex - index).Split(new[] { StringTable.Text345() }, StringSplitOptions.None).ToList();
                     result.Sort();
 
                     pushKey.CounterDictionary[StringTable.GetString589()] = result;

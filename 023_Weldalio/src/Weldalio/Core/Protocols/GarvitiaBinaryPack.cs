@@ -6,7 +6,7 @@ namespace Weldalio.Core.Protocols
     /// 121's <see cref="BinaryPack"/> head (16 bytes, the body length at its start, the plain-body
     /// flag last).
     /// </summary>
-    public class GarvitiaBinaryPack : BinaryPack
+    public partial class GarvitiaBinaryPack : BinaryPack
     {
         /// <summary>Where the head holds the body's length.</summary>
         public const int BodyLengthStart = 0;

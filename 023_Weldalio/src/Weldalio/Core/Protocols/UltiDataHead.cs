@@ -26,14 +26,42 @@ namespace Weldalio.Core.Protocols
         /// <summary>The data's period; its base (UltiDataConsts.PD_BASE) 7168 marks level-2 data.</summary>
         public ushort nPeriod;
 
+        /// <summary>
+        /// A request's operation (high byte: 0x02 add, 0x03 cancel a subscription) and its subtype
+        /// or subscription group (low byte), as DataSessionV1 and TickSubscribeOperation set it.
+        /// </summary>
+        public ushort OperCode;
+
+        /// <summary>When the head was made (ticks), or the caller's business send time.</summary>
+        public long lTimeStamp;
+
         public UltiDataHead(uint id, short subType, uint options)
+            : this(id, subType, 0, options, 0)
+        {
+        }
+
+        public UltiDataHead(uint id, short subType, ushort operCode, uint options)
+            : this(id, subType, operCode, options, 0)
+        {
+        }
+
+        /// <summary>The request head in the argument order its callers give: id, subtype, operation, options, period.</summary>
+        public UltiDataHead(uint id, short subType, ushort operCode, uint options, ushort period)
         {
             nType = HdV1Const.ULTIMATEDATA;
             nHeadLength = (short)Marshal.SizeOf(typeof(UltiDataHead));
             lId = id;
             lOptions = options;
             nSubType = subType;
-            nPeriod = 0;
+            nPeriod = period;
+            OperCode = operCode;
+            lTimeStamp = System.DateTime.Now.Ticks;
+        }
+
+        public System.DateTime TimeStamp
+        {
+            get => new System.DateTime(lTimeStamp);
+            set => lTimeStamp = value.Ticks;
         }
 
         /// <summary>The head's bytes as they go on the wire (the reply packer of DataResponseV1).</summary>
