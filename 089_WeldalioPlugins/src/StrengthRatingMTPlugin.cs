@@ -1,4 +1,5 @@
 using Weldalio.Util;
+using PrefabComponent.UI;
 using Newtonsoft.Json.Linq;
 using PrefabComponent.Base;
 using PrefabComponent.Business;
@@ -8,7 +9,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using ContextMenu = System.Windows.Controls.ContextMenu;
-using StringTable = PrefabComponent.Util.BusinessTool.StringTable;
 using ToggleButton = System.Windows.Controls.Primitives.ToggleButton;
 
 using Weldalio.Plugin.Interface;
@@ -101,7 +101,7 @@ namespace Weldalio.Plugins {
             // Null when the DataContext is not a StrengthRatingViewModel; the series then passed
             // on are null.
             var SeriesCollection = (ViewModel as StrengthRatingViewModel)?.ChartViewModel.PlotModel.Series;
-            List<CDataStruct> ls = BuildResultTool
+            var ls = BuildResultTool
                 .ExtractFromOxyPlotSeries(SeriesCollection);//生成可访问格式（自定义用
             
             return Weldalio.Sdk.BuildPlotResultData.BuildResultFromUnifiedData(ls, moduleName);//组件数据转为通用格式
