@@ -104,5 +104,7 @@ namespace Weldalio.Sdk
         Normal = normal,
         // 070's super-funds window's chart of the day's trades: the day's minute trend.
         DailyMinute = trend,
+        // 108's DBCD pack's lower pane: the family of its sibling indicator panes (CandleCRPack's).
+        bottom = other,
     }
 }

@@ -9,7 +9,7 @@ using System.Linq;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.DataVisualization.Component;
-using static Weldalio.Sdk.Protocols.NewProtocolConverter;
+using RuntimeMonitor = Weldalio.Common.RuntimeMonitor;
 
 namespace Weldalio.Widgets
 {

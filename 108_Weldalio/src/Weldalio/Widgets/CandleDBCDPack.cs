@@ -5,7 +5,6 @@ using System.Windows;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Weldalio.UI;
-using PeriodType = Weldalio.Core.PeriodType;
 
 namespace Weldalio.Widgets
 {
