@@ -186,6 +186,8 @@ namespace Weldalio.Sdk
         ToHere = action,
         // 108's limit-up ladder's menu clicks and key commands (Ruling 3: an action record).
         Total = action,
+        // 108's entrust-detail widget's click that opens an order's trace window over the page (Ruling 3: an action record).
+        NavigationNoChange = action,
     }
 
     public enum BratenorInputDevice

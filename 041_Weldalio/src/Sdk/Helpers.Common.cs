@@ -16,6 +16,12 @@ namespace Weldalio.Sdk
 		private static readonly string bad_value = "bad_value";
 
 		/// <summary>
+		/// The sample text whose height sizes a list's rows (108's entrust-detail widget); seven of the
+		/// wide character that the other lists measure (Ruling 3).
+		/// </summary>
+		public static readonly string TestStr7 = "国国国国国国国";
+
+		/// <summary>
 		/// The note windows' widgets now shown (one a security). The list stands in a class of its own
 		/// so that Helpers loads where the WPF assemblies do not (the tests).
 		/// </summary>

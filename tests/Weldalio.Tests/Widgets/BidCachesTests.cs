@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Weldalio.Core;
 using Weldalio.Widgets;
 using Xunit;
@@ -47,6 +48,29 @@ namespace Weldalio.Tests.Widgets
 
             // a request for more skips the order numbers already held
             caches.InitAllData(new List<Dictionary<Field, FieldValue>> { Row(2, 1, 10.5, unit, 1700000001) }, isPush: false, isRequestMore: true);
+            Assert.Equal(3, caches.OrderData.Count);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task The_entrust_detail_filter_keeps_orders_from_the_typed_lots_up()
+        {
+            // WeiTuoDetailWidget's filter box: the typed count is the lower bound, with no upper one (-1).
+            var security = new Security("USHA600000");
+            int unit = (int)security.Market.Info.ShareCountPerUnit;
+            var caches = new BidCaches { security = security };
+            caches.InitAllData(new List<Dictionary<Field, FieldValue>>
+            {
+                Row(1, 1, 10.5, 3 * unit, 1700000000),
+                Row(2, 1, 10.5, 2 * unit, 1700000001),
+                Row(3, 2, 10.6, 400 * unit, 1700000002),
+            }, isPush: false, isRequestMore: false);
+            int raised = 0;
+            caches.UpdateWeiTuoChanged += e => raised++;
+
+            await caches.UpdateConditionCache(3, -1, BidMode.FilterVolume);
+
+            Assert.Equal(1, raised);
+            Assert.Equal(new[] { 3, 400 }, caches.FilterOrderDataVolume.Select(d => d.Volume).OrderBy(v => v));
             Assert.Equal(3, caches.OrderData.Count);
         }
 

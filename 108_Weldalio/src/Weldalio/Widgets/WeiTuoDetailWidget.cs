@@ -19,11 +19,15 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using WeldalioScrollBarManger = Weldalio.CompositeControl.WeldalioScrollBarManger;
+using Weldalio.LayoutManager.Interface;
+using static Weldalio.Table.PushJobsExtension;
 
 namespace Weldalio.Widgets
 {
-    public class WeiTuoDetailWidget : Widget, ISecuritySettable, IWeiTuoDetailSetJiHeable, IWeekEventLanguage
+    public class WeiTuoDetailWidget : Widget, ISecuritySettable, IWeiTuoDetailSetJiHeable, IWeekEventLanguage, IDockingWidget
     {
+        // Set by the layout item that docks the widget; the order-trace window takes its owner from the widget.
+        public ILayoutContent DockingLayout { get; set; }
         private System.Windows.Threading.DispatcherOperation _updateWeiTuoUIPushChangedDisOp = null;
         private System.Windows.Threading.DispatcherOperation _updateCheDanUIPushChangedDisOp = null;
         private PushArgs _weiTuoArgs = new PushArgs(BidPushType.WeiTuo, 0, 0);
@@ -142,8 +146,12 @@ namespace Weldalio.Widgets
         private WindowCaptionBar Bar = new WindowCaptionBar("WeiTuoDetail");
         private DockPanel TitleBarDoc = new DockPanel() { LastChildFill = false, Margin = new Thickness(10, 0, 10, 0) };
 
-        private OrderPanel WTHeaderPanle = new OrderPanel() { Height = 28 };
-        private OrderPanel CDHeaderPanle = new OrderPanel() { Height = 28 };
+        private OrderPanel WTHeaderPanle = new OrderPanel(RowFontSize, WrapModes.WeiTuo, WTPanelRatio) { Height = 28 };
+        private OrderPanel CDHeaderPanle = new OrderPanel(RowFontSize, WrapModes.CheDan, CDPanelRatio) { Height = 28 };
+        // The rows' font size (the size the row height is measured at) and the remark column's share, as the entrust-detail plug-in's rows.
+        private const double RowFontSize = 14;
+        private const double WTPanelRatio = 8.525;
+        private const double CDPanelRatio = 8.275;
 
         private Label ZTWMLab { get; } = new Label() { VerticalAlignment = VerticalAlignment.Center };
 
@@ -225,7 +233,7 @@ namespace Weldalio.Widgets
             set
             {
                 _ImputCount = value;
-                caches.UpdateConditionCache(value, CurrentMode);
+                caches.UpdateConditionCache(value, -1, CurrentMode);
             }
         }
 
@@ -244,7 +252,7 @@ namespace Weldalio.Widgets
             MainDoc.AddChild(TitleBarDoc, Dock.Top);
             MainDoc.AddChild(LeftRightPanel, Dock.Top);
 
-            caches.UpdateWeiTuoChanged += () =>
+            caches.UpdateWeiTuoChanged += _ =>
             {
                 Dispatcher.Invoke(() => {
                     if (IsVisible == false)
@@ -261,7 +269,7 @@ namespace Weldalio.Widgets
                     UpdateUi();
                 });
             };
-            caches.UpdateCheDanChanged += () =>
+            caches.UpdateCheDanChanged += _ =>
             {
                 Dispatcher.Invoke(() => {
                     if (IsVisible == false)
@@ -280,7 +288,7 @@ namespace Weldalio.Widgets
 
             Loaded += (sender, e) =>
             {               
-                var formattedText = Fonts.MakeFormattedText(Helpers.TestStr7, Brushes.White, 14);
+                var formattedText = Theme.Fonts.MakeFormattedText(Helpers.TestStr7, System.Windows.Media.Brushes.White, RowFontSize);
                 // Row height follows the measured height of sample text at size 14, plus 4 pixels
                 // of padding.
                 RowHeight = formattedText.Height + 4;
@@ -466,7 +474,7 @@ namespace Weldalio.Widgets
                 CurrentMode = BidMode.Common;
                 ImputTextbox.IsEnabled = false;
                 Combox.IsEnabled = false;
-                caches.UpdateConditionCache(ImputCount, CurrentMode);
+                caches.UpdateConditionCache(ImputCount, -1, CurrentMode);
             };
             FilterCheckgBox.Checked += (sender, e) =>
             {
@@ -483,7 +491,7 @@ namespace Weldalio.Widgets
                     CurrentMode = BidMode.FilterMoney;
                 }
 
-                caches.UpdateConditionCache(ImputCount, CurrentMode);
+                caches.UpdateConditionCache(ImputCount, -1, CurrentMode);
             };
             ZTWMLab.set_ui_text("WeiTuoDetailWidget.DailyLimitBidAmount");
             DTWMLab.set_ui_text("WeiTuoDetailWidget.FallLimitAskAmount");
@@ -497,7 +505,7 @@ namespace Weldalio.Widgets
             TitleBarDoc.AddChild(Combox, Dock.Right);
             TitleBarDoc.AddChild(FilterCheckgBox, Dock.Right);
             #region 员工盘口价格刷新
-            if (RuntimeMonitor.Current.IsCompanyUsers())
+            if (Weldalio.Common.RuntimeMonitor.Current.IsCompanyUsers())
             {
                 CheckBox dataModeCheckBox = new CheckBox();
                 dataModeCheckBox.set_ui_text("WeiTuoDetailWidget.OnlyRequestLatest");
@@ -939,7 +947,7 @@ namespace Weldalio.Widgets
             // Re-assigning StopBrand to itself is needed: it rebuilds the title now that CodeName
             // is known, and re-applies the auction-marker state.
             StopBrand = this.StopBrand;
-            caches.StartRequestAsync(isCheckNew);
+            caches.StartRequestAsync(isCheckNew, ImputCount, -1, CurrentMode);
             RequestTimer.Stop();
             RequestTimer.Start();
             // The timer is restarted for every market and then stopped again for Shanghai stocks,
@@ -1066,7 +1074,7 @@ namespace Weldalio.Widgets
                 {
                     // A bad security falls back to 2 decimals.
                     uint m_decimals = Security.IsNullOrBad(Security) ? 2 : collection_profile.GetCodeDecimal(Security);
-                    panel.SetChedanData(data[index], preClose, m_decimals);
+                    panel.SetChedanData(data[index], preClose, m_decimals, upperlim, lowerlim);
                 }
                 else
                 {
@@ -1159,7 +1167,7 @@ namespace Weldalio.Widgets
                 if (ViewCount > WTPanelesList.Count)
                     Helpers.LoopAction(ViewCount - WTPanelesList.Count, () =>
                     {
-                        OrderPanel panel = new OrderPanel();
+                        OrderPanel panel = new OrderPanel(RowFontSize, WrapModes.WeiTuo, WTPanelRatio);
                         WTPanelesList.Add(panel);
                         WrapWeiTuoPanel.Children.Add(panel);
                     });
@@ -1218,7 +1226,7 @@ namespace Weldalio.Widgets
                 if (ViewCount > CDPanelesList.Count)
                     Helpers.LoopAction(ViewCount - CDPanelesList.Count, () =>
                     {
-                        OrderPanel panel = new OrderPanel();
+                        OrderPanel panel = new OrderPanel(RowFontSize, WrapModes.CheDan, CDPanelRatio);
                         CDPanelesList.Add(panel);
                         WrapCheDanPanel.Children.Add(panel);
                     
