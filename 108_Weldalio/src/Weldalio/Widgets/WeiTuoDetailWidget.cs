@@ -24,8 +24,10 @@ using static Weldalio.Table.PushJobsExtension;
 
 namespace Weldalio.Widgets
 {
-    public class WeiTuoDetailWidget : Widget, ISecuritySettable, IWeiTuoDetailSetJiHeable, IWeekEventLanguage, IDockingWidget
+    public class WeiTuoDetailWidget : Widget, ISecuritySettable, IWeiTuoDetailSetJiHeable, IWeekEventLanguage, IDockingWidget, Weldalio.Nano.INewSecuritySettable
     {
+        // Battlefield's bid/ask board gives the security through its own interface.
+        Security Weldalio.Nano.INewSecuritySettable.security { get => Security; set => Security = value; }
         // Set by the layout item that docks the widget; the order-trace window takes its owner from the widget.
         public ILayoutContent DockingLayout { get; set; }
         private System.Windows.Threading.DispatcherOperation _updateWeiTuoUIPushChangedDisOp = null;
