@@ -9,33 +9,33 @@ using System.Linq;
 
 namespace DataProtocolHandlers
 {
-    class DataSessionRouter : SessionManagerBase<DataRequestV1, DataResponseV1, DataSubscriptionV1, DataPushJob, DataSessionV1>
+    class DataSessionRouter : DataSessionDispatcher<DataRequestV1, DataResponseV1, DataSubscriptionV1, DataPushJob, DataSessionV1>
     {
 
         public DataSessionRouter()
         {
-            base.SetSessionOperation(new BinaryPackSessionOperation());
+            SessionService = new BinaryPackSessionOperation();
         }
 
         public DataSessionV1 FindSessionByKey(string key)
         {
             DataSessionV1 re;
-            if (GetSessionMap().TryGetValue(key, out re)) return re;
+            if (SessionDictionary.TryGetValue(key, out re)) return re;
             else
             {
-                foreach (var item in GetSessionMap())
+                foreach (var item in SessionDictionary)
                 {
                     // Contains is only a cheap prefilter: "12" is inside "123", so the split check
                     // below requires an exact tag match.
                     if (item.Key.Contains(key))
                     {
-                        string[] tags = item.Key.Split(",");
+                        string[] tags = item.Key.Split(',');
                         if (tags.Contains(key)) return item.Value;
                     }
                 }
 
                 // The empty-key session acts as the catch-all when no tag matches.
-                if (GetSessionMap().TryGetValue(string.Empty, out re)) return re;
+                if (SessionDictionary.TryGetValue(string.Empty, out re)) return re;
                 return null;
             }
         }
@@ -74,11 +74,11 @@ namespace DataProtocolHandlers
             return false;
         }
 
-        public override DataSessionV1 FindSession(RequestInfo request)
+        public override DataSessionV1 PickSession(RequestInfo request)
         {
             // Default when no rule below matches or an exception is caught; null when the map is
             // empty.
-            DataSessionV1 session = GetSessionMap().Values.FirstOrDefault();
+            DataSessionV1 session = SessionDictionary.Values.FirstOrDefault();
        
 
 
@@ -88,7 +88,7 @@ namespace DataProtocolHandlers
                 {
                     // A non-empty Key always returns here, even when no session carries that tag;
                     // the result is then null rather than the first session.
-                    session = GetAllSessions().FirstOrDefault(x => x.CurrentServerGroup.ServiceTags.Contains(request.Key));
+                    session = Sessions.FirstOrDefault(x => x.CurrentServerGroup.ServiceTags.Contains(request.Key));
                     return session;
                 }
 
@@ -100,7 +100,7 @@ namespace DataProtocolHandlers
                 {
                         var market = Market.ParseFromParentOldID(parseOldID);
                         var searchID = market.ToString();
-                        session2s = GetSessionMap().Where(x => x.Value.CurrentServerGroup.SupportedMarkets.Contains(market)).Select(x => x.Value);
+                        session2s = SessionDictionary.Where(x => x.Value.CurrentServerGroup.SupportedMarkets.Contains(market)).Select(x => x.Value);
 
                         if (!session2s.Any())
                         {
@@ -109,14 +109,14 @@ namespace DataProtocolHandlers
                             if (market.Info.OldID > 0)
                             {
                                 //如果指定的运营商不见了-然后尝试过滤源，-意味着可能允许丢掉该运营商的数据，从别的数据源代替。
-                                session2s = GetSessionMap().Where(x => x.Value.CurrentServerGroup.SupportedMarkets.FirstOrDefault(y => y.IsMatchMainMarketName(searchID)) != null).Select(x => x.Value);
+                                session2s = SessionDictionary.Where(x => x.Value.CurrentServerGroup.SupportedMarkets.FirstOrDefault(y => y.IsMatchMainMarketName(searchID)) != null).Select(x => x.Value);
                             }
                             else if (searchID.Length>=3)
                             {
                                 // Otherwise match on the first three characters of the market
                                 // name, e.g. "ABCD" matches a session listing "ABC".
                                 var shortKey = searchID.Substring(0, 3);
-                                session2s = GetSessionMap().Where(x => x.Value.CurrentServerGroup.SupportedMarkets.Any(y => y.ToString()==shortKey )).Select(x => x.Value);
+                                session2s = SessionDictionary.Where(x => x.Value.CurrentServerGroup.SupportedMarkets.Any(y => y.ToString()==shortKey )).Select(x => x.Value);
                             }
                         }
 
@@ -134,7 +134,7 @@ namespace DataProtocolHandlers
                 {
                     // Session keys may list several comma-separated market ids; an exact id match
                     // is required.
-                    session2s = GetSessionMap().Where(x => x.Key.Split(',').Contains(marketID)).Select(x => x.Value);
+                    session2s = SessionDictionary.Where(x => x.Key.Split(',').Contains(marketID)).Select(x => x.Value);
                     if (session2s.Any())
                     {
                         session = session2s.First();

@@ -1,15 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml.Linq;
+using App.Text;
+using DataProtocolHandlers;
+using Weldalio.Api.Quotes.Protocols.Api;
+using Weldalio.Core.DataModel.Statistic;
 using Weldalio.Core.Protocols;
+using Weldalio.Core.Protocols.Base;
+using Weldalio.Core.Protocols.Model;
 using Weldalio.DataModel.Business;
 
 namespace Weldalio.Core
 {
     /// <summary>
-    /// The V1 (legacy quotes) side of the data center: its setting, its server groups and the ids of
-    /// its requests. 023's copy of this class held the V1 session router; this one, the one built, had
+    /// The V1 (legacy quotes) side of the data center: its setting, its sessions and server groups,
+    /// its requests and subscriptions and their ids. 023's copy of this class held the V1 session router; this one, the one built, had
     /// none, so the V1 members its callers (023's DataCenterExtension V1 requests and dispatchers,
     /// 041's StockNameSqlite) name are written here from them.
     /// </summary>
@@ -48,6 +55,96 @@ namespace Weldalio.Core
                 return false;
             }
             return securities != null && securities.All(security => security.Market.IsOneOfHongkong());
+        }
+
+        /// <summary>The V1 sessions, one a V1 server group, routed by 023's DataSessionRouter.</summary>
+        internal DataSessionRouter SessionDispatcherV1 { get; } = new DataSessionRouter();
+
+        /// <summary>
+        /// Starts the V1 sessions when the quotes server takes V1: on the QuoteV1 setting's groups, or
+        /// else the signed-in passport's V1 groups. False when V1 is off or no session came up.
+        /// </summary>
+        internal async Task<bool> TryStartV1SessionsAsync()
+        {
+            if (!IsHqSupportV1)
+            {
+                return false;
+            }
+            if (_serverGroupsV1.Count == 0 && UserToken?.AuthPassport is Core.Auth.V1.AuthPassportV1 passport && passport.ServerGroupsV1 != null)
+            {
+                _serverGroupsV1.AddRange(passport.ServerGroupsV1);
+            }
+            SessionDispatcherV1.DataServerGroups = _serverGroupsV1;
+            return await SessionDispatcherV1.TryStartAllSessionsAsync(UserToken);
+        }
+
+        /// <summary>Forwards the V1 sessions' events to the data center's, as the V2 ones are.</summary>
+        private void SubscribeV1Events()
+        {
+            SessionDispatcherV1.Requesting += request => Requesting?.Invoke(request);
+            SessionDispatcherV1.Requested += request => Requested?.Invoke(request);
+            SessionDispatcherV1.Responsed += response => Responsed?.Invoke(response);
+            SessionDispatcherV1.Pushed += response => Pushed?.Invoke(response);
+            SessionDispatcherV1.MarketInitialed += response => MarketInitial?.Invoke(response);
+            SessionDispatcherV1.KickUsers += (session, response) => KickUsers?.Invoke(session, response);
+            SessionDispatcherV1.LoginSuccessed += serverTags => LoginSuccessed?.Invoke(serverTags);
+        }
+
+        /// <summary>Sends a V1 request (its text and head) on the V1 session its text routes to.</summary>
+        public Task<DataResponseV1> RequestDataV1Async(string request_string, UltiDataHead head, HqStatisticTraceInfo traceInfo = null)
+        {
+            return SessionDispatcherV1.DispatchRequestAsync(CreateV1RequestInfo(request_string, head, traceInfo));
+        }
+
+        /// <summary>
+        /// Asks a V1 session for the server's market code table (the reply of subtype 1, the one the
+        /// server also pushes unasked), for the session to merge into the local table.
+        /// </summary>
+        internal Task<DataResponseV1> RequestServerDataAsync(DataSessionV1 session, HqStatisticTraceInfo traceInfo, string caller)
+        {
+            uint id = UTID();
+            Logger.Info("V1 market table requested by " + caller, true);
+            return session.RequestDataAsync(CreateV1RequestInfo(string.Format(StringTable.GetString447(), id), new UltiDataHead(id, 1, q1(), 0u), traceInfo));
+        }
+
+        /// <summary>
+        /// Subscribes a V1 push given as its text; extraParams carry its head (under the key the V1
+        /// requests file it under).
+        /// </summary>
+        public DataPushJob SubscribeDataV1Async(string request_string, Dictionary<string, object> extraParams = null)
+        {
+            return SessionDispatcherV1.DispatchSubscriptionAsync(new RequestInfo
+            {
+                RequestString = request_string,
+                RequestType = ProtocolType.V1,
+                ExtraParams = extraParams
+            });
+        }
+
+        /// <summary>
+        /// Subscribes a V1 push given as a subscribe model, on a V1 session of its server tag, with the
+        /// plain subscription head (operation 2, options 8192).
+        /// </summary>
+        public DataPushJob SubscribeDataV1Async(ISubscribeV1 subscribeData)
+        {
+            return SessionDispatcherV1.DispatchSubscriptionAsync(new RequestInfo
+            {
+                Subscribe = subscribeData,
+                RequestType = ProtocolType.V1,
+                Key = subscribeData.ServerTag,
+                ExtraParams = new Dictionary<string, object> { { StringTable.Text322(), new UltiDataHead(0, 2, 0, 8192, 0) } }
+            });
+        }
+
+        private static RequestInfo CreateV1RequestInfo(string request_string, UltiDataHead head, HqStatisticTraceInfo traceInfo)
+        {
+            return new RequestInfo
+            {
+                RequestString = request_string,
+                TraceInfo = traceInfo,
+                RequestType = ProtocolType.V1,
+                ExtraParams = new Dictionary<string, object> { { StringTable.Text322(), head } }
+            };
         }
 
         /// <summary>

@@ -377,6 +377,7 @@ namespace Weldalio.Core
         private void BindEvents()
         {
 
+            SubscribeV1Events();
             SubscribeV2Events();
 
             SubscribeV3Events();
@@ -459,6 +460,7 @@ namespace Weldalio.Core
             taskList.Add(t2);
 
             _ = SessionDispatcherSlots.TryStartAllSessionsAsync(UserToken);
+            _ = TryStartV1SessionsAsync();
             await Task.WhenAll(taskList);
 
             if (IsM_hqMainOnlined)
@@ -1174,6 +1176,7 @@ namespace Weldalio.Core
         public void CloseAllOnlineSession()
         {
             Logger.Info($"关闭所有的在线连接,{SessionDispatcherV2.OnlinedSessions.Count()}个V2,{SessionDispatcherV3.OnlinedSessions.Count()}个V3,");
+            CloseSessions(SessionDispatcherV1.OnlinedSessions);
             CloseSessions(SessionDispatcherV2.OnlinedSessions);
             CloseSessions(SessionDispatcherV3.OnlinedSessions);
 

@@ -1,4 +1,4 @@
-using Weldalio.Core.Auth.V1;
+﻿using Weldalio.Core.Auth.V1;
 using Weldalio.Core.Interfaces.Auth;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Base;
@@ -122,9 +122,9 @@ where DataPushJobT : DataPushJob, new()
             // object.
             if (!string.IsNullOrEmpty(info.RequestString))
             {
-                return session.SubscribeDataAsync(info.RequestString);
+                return session.SubscribeDataAsync(info.RequestString, info.ExtraParams);
             }
-            return session.SubscribeDataAsync(info.Subscribe);
+            return session.SubscribeDataAsync(info.Subscribe, info.ExtraParams);
         }
         public string GetSubscriptionStatus()
         {

@@ -321,11 +321,12 @@ namespace Weldalio.Core.Protocols
         /// </summary>
         /// <param name="subscriptionString"></param>
         /// <returns></returns>
-        public DataPushJobT SubscribeDataAsync(string subscriptionString)
+        public DataPushJobT SubscribeDataAsync(string subscriptionString, Dictionary<string, object> headerParams = null)
         {
             DataSubscriptionT data_subscription = new DataSubscriptionT()
             {
-                SubscriptionString = subscriptionString
+                SubscriptionString = subscriptionString,
+                HeaderParams = headerParams
             };
             DataSubscription subscription = data_subscription as DataSubscription;
             var callback = new DataPushJobT()
@@ -342,12 +343,13 @@ namespace Weldalio.Core.Protocols
         /// </summary>
         /// <param name="subscriptionString"></param>
         /// <returns></returns>
-        internal DataPushJobT SubscribeDataAsync(ISubscribe subscribe)
+        internal DataPushJobT SubscribeDataAsync(ISubscribe subscribe, Dictionary<string, object> headerParams = null)
         {
             if (subscribe == null) throw new ArgumentNullException(nameof(subscribe));
             DataSubscriptionT data_subscription = new DataSubscriptionT()
             {
-                Subscribe = subscribe
+                Subscribe = subscribe,
+                HeaderParams = headerParams
             };
             DataSubscription subscription = data_subscription as DataSubscription;
             var callback = new DataPushJobT()

@@ -19,7 +19,7 @@ namespace Weldalio.Core.Protocols;
 /// <summary>
 ///     行情数据应答
 /// </summary>
-public class DataResponseV1 : DataResponse
+public partial class DataResponseV1 : DataResponse
 {
     /// <summary>
     ///     整数压缩掩码,带符号位

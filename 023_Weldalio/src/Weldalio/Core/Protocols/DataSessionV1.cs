@@ -9,7 +9,9 @@ using System.Threading.Tasks;
 using Api.Quotes.OrdersLevel;
 using App.Parsing;
 using App.Text;
+using Weldalio.Core.DataModel;
 using Weldalio.Core.Extension;
+using Weldalio.Util;
 using Weldalio.Core.Protocols.Base;
 using Weldalio.DataModel.Business;
 using Weldalio.MarketData.Registry;
@@ -18,8 +20,8 @@ using Weldalio.SnapFlux.Services.Subscription;
 using Weldalio.SnapFlux.Transcoding;
 using Microsoft.Extensions.Logging;
 using Snapshots;
-using BinaryPack = Weldalio.Core.Protocols.Base.BinaryPack;
-using IBinaryPack = Weldalio.Core.Protocols.Base.IBinaryPack;
+using BinaryPack = Weldalio.Core.Protocols.BinaryPack;
+using IBinaryPack = Weldalio.Core.Protocols.IBinaryPack;
 using Weldalio.MarketData.Events;
 
 namespace Weldalio.Core.Protocols
@@ -498,10 +500,9 @@ namespace Weldalio.Core.Protocols
         protected void ProcessL2Data(DataResponse data_response)
         {
             var jobs = new List<DataPushJob>();
-            // Matching jobs are copied under the read lock, and the events are raised after it is
+            // Matching jobs are copied under the lock, and the events are raised after it is
             // released, so handlers never run while the lock is held.
-            ActivePushJobLock.EnterReadLock();
-            try
+            lock (ActivePushJobLock)
             {
                 var active_push_jobs = FindActivePushJobs(data_response);
                 if (active_push_jobs == null)
@@ -516,10 +517,6 @@ namespace Weldalio.Core.Protocols
                 {
                     jobs.AddRange(active_push_jobs);
                 }
-            }
-            finally
-            {
-                ActivePushJobLock.ExitReadLock();
             }
             TriggerEvent(data_response);
             foreach (var j in jobs)
@@ -678,9 +675,10 @@ namespace Weldalio.Core.Protocols
                     var strResp = WeldalioHelper.GbkEncoding.GetString(szResp, (int)c);
 
                     Dictionary<string, FieldValue> respkv = new Dictionary<string, FieldValue>();
-                    var arrKeyValuePair = strResp.Split(new string[] { ",", "\n", StringTable.Text51(), " " }, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
-                    foreach (var item in arrKeyValuePair)
+                    var arrKeyValuePair = strResp.Split(new string[] { ",", "\n", StringTable.Text51(), " " }, StringSplitOptions.RemoveEmptyEntries);
+                    foreach (var entry in arrKeyValuePair)
                     {
+                        var item = entry.Trim();
                         if (string.IsNullOrEmpty(item) || !item.Contains('='))
                             continue;
                         var kv = item.Split('=');
@@ -703,11 +701,11 @@ namespace Weldalio.Core.Protocols
                 return;
             // An unsolicited response with instance id 0 and subtype 1 carries the server's market
             // table.
-            if (respv1.InstanceID == 0 && respv1.GetPacket().Head.nSubType == 1)
+            if (respv1.InstanceID == 0 && respv1.GetPacket().FirstHead().nSubType == 1)
             {
                 SaveMarketInfoToFile(respv1);
             }
-            Logger.Info(string.Format("提供了推送的行情快照数据:{0}-{1}", respv1.InstanceID, respv1.GetPacket().Head.nSubType), true);
+            Logger.Info(string.Format("提供了推送的行情快照数据:{0}-{1}", respv1.InstanceID, respv1.GetPacket().FirstHead().nSubType), true);
         }
 
         /// <summary>
