@@ -46,14 +46,14 @@ namespace Weldalio.Core.Protocols
         }
 
         /// <summary>The request head in the argument order its callers give: id, subtype, operation, options, period.</summary>
-        public UltiDataHead(uint id, short subType, ushort operCode, uint options, ushort period)
+        public UltiDataHead(uint id, short subType, ushort operCode, uint options, uint period)
         {
             nType = HdV1Const.ULTIMATEDATA;
             nHeadLength = (short)Marshal.SizeOf(typeof(UltiDataHead));
             lId = id;
             lOptions = options;
             nSubType = subType;
-            nPeriod = period;
+            nPeriod = (ushort)period;
             OperCode = operCode;
             lTimeStamp = System.DateTime.Now.Ticks;
         }
