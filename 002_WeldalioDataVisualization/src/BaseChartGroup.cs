@@ -615,6 +615,10 @@ namespace Weldalio.DataVisualization
             RowDefinition rowDefinition = new RowDefinition { Height = new GridLength(8, GridUnitType.Star) };
             ChartGrid.RowDefinitions.Add(rowDefinition);
             Grid.SetRow(chart.AsFrameworkElement(), ChartGrid.RowDefinitions.Count - 1);
+            // The master chart's element mask holds the functions' own controls (GetComponentsContainer): they hear when it
+            // is shown or hidden, and put themselves on it then.
+            chart.GetElementMask().AsCanvas().IsVisibleChanged += (sender, e) =>
+                RaiseNotifyCustomizedEvent(EventType.ComponentContainerVisibleChanged, new IsVisibleChangedArgs((bool)e.NewValue));
         }
 
         protected void AddDeputyChart(IChart chart)

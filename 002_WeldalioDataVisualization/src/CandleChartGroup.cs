@@ -735,6 +735,7 @@ namespace Weldalio.DataVisualization
                 CalcAllChart(true);
                 InitAllParameter(true);
                 ReplotAllChart();
+                RaiseNotifyCustomizedEvent(EventType.CandlePushTypeNotify, null);
                 if (IsVisible)
                 {
                     UpdateCrossLineAndTitle(Mouse.GetPosition(ChartGrid));
@@ -774,12 +775,16 @@ namespace Weldalio.DataVisualization
             }
         }
 
+        /// <summary>
+        /// The charts are drawn again; the functions that draw over the candles (CandleReplotNotify) follow.
+        /// </summary>
         public override void ReplotAllChart()
         {
             foreach (IChart chart in ChartGrid.Children.OfType<IChart>())
             {
                 chart.Replot();
             }
+            RaiseNotifyCustomizedEvent(EventType.CandleReplotNotify, null);
         }
 
         /// <summary>

@@ -508,6 +508,7 @@ namespace Weldalio.DataVisualization
             ReplotAllChart();
             UpdateTitleInfo();
             RaiseNotifyCustomizedEvent(EventType.TrendData, null);
+            RaiseNotifyCustomizedEvent(EventType.TrendPushTypeNotify, null);
         }
 
         private void RedrawAll(bool isPush)
@@ -547,6 +548,7 @@ namespace Weldalio.DataVisualization
                 chart.GetPlotAreaData().RightAxisWidth = RightAxisWidth;
                 chart.Replot();
             }
+            RaiseNotifyCustomizedEvent(EventType.TrendReplotNotify, null);
         }
 
         public override void ResetAutionRectParamter()

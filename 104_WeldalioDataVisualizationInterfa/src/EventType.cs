@@ -583,7 +583,6 @@ namespace Weldalio.DataVisualization.Interface
         BackKey,
         CROSS_DATA_CHANGED,
         CancelMainPack,
-        CandleChartGroupXAxisSessionDataChanged,
         CandleIndicatorBarReplotEvent,
         CandlePushTypeNotify,
         CandleReplotMainNotify,
@@ -873,5 +872,8 @@ namespace Weldalio.DataVisualization.Interface
         HistoryRefreshed = DataFeedRefreshEnd,
         NewTickRefreshed = CandlePushTypeNotify,
         UserColorChanged = KLineColorSettingChanged,
+        // The candle group raises the change of its x axis's dates (CandleDataHandler.OnXAxisSessionDataChanged) under
+        // this name; the groups' event table holds it as OnXAxisChanged, which its functions ask for (README, issue 26 w23c).
+        CandleChartGroupXAxisSessionDataChanged = OnXAxisChanged,
     }
 }

@@ -38,6 +38,8 @@ namespace Weldalio.Tests.Charting
             // CHART_GROUP_SIZE_CHANGED: the same table entries that the trade marks ask for.
             Assert.Equal(EventType.SecurityChanged, EventType.CHART_GROUP_SECURITY_CHANGED);
             Assert.Equal(EventType.MasterChartSizeChanged, EventType.CHART_GROUP_SIZE_CHANGED);
+            // The candle group's x-axis dates change (CandleChartGroupXAxisSessionDataChanged) is the BTS marks' OnXAxisChanged.
+            Assert.Equal(EventType.OnXAxisChanged, EventType.CandleChartGroupXAxisSessionDataChanged);
 
             var marks = new Listener { NeededEvents = new List<EventType> { EventType.SecurityChanged, EventType.MainChartRangeChanged } };
             var box = new Listener { NeededEvents = new List<EventType> { EventType.TrendData } };

@@ -48,7 +48,7 @@ namespace Weldalio.Tests.Charting
                 ComponentType.DELEGATE_DETAIL_COMPONENT, ComponentType.COURIR_BOX, ComponentType.TREND_AI_TOP_BOTTOM, ComponentType.LIMIT_UP_DOWN_AND_NOTICE_MANAGEMENT }));
             Assert.True(config.GetTrendComponent(TrendComponentTypes.MiniTrendWithoutFloatWindow).SequenceEqual(new[] { ComponentType.IndicatorTitle }));
             Assert.True(config.GetCandleMenuItems(CandleMenuItemsTypes.SHSZ).SequenceEqual(new[] { IMenuItemsTypecs.ADD_BLOCK_SIMPLE, IMenuItemsTypecs.MENU_OVERLAP, IMenuItemsTypecs.ShowCap, IMenuItemsTypecs.KXYDMERIGE_ITEM,
-                IMenuItemsTypecs.CANDLE_REPORT }));
+                IMenuItemsTypecs.CANDLE_REPORT, IMenuItemsTypecs.STOCK_NOTES, IMenuItemsTypecs.STOCK_WARN_ITEM }));
         }
     }
 }
