@@ -97,6 +97,15 @@ namespace Weldalio.DataVisualization
             ChartGridAndMaskParent.MouseLeftButtonDown += new MouseButtonEventHandler(ChartGroup_MouseLeftButtonDown);
             ChartGridAndMaskParent.MouseMove += new MouseEventHandler(ChartGroup_MouseMove);
             ChartGridAndMaskParent.MouseLeave += new MouseEventHandler(ChartGroup_MouseLeave);
+            // The charts' mouse reaches the functions as the wheel does (MouseWheel below): the trade lines, the quick-trade
+            // icon, the range statistics and the float window take these (MouseEventArgs, positions on their own canvas).
+            ChartGridAndMaskParent.MouseDown += (sender, e) => RaiseNotifyCustomizedEvent(EventType.MouseDown, e);
+            ChartGridAndMaskParent.MouseUp += (sender, e) => RaiseNotifyCustomizedEvent(EventType.MouseUp, e);
+            ChartGridAndMaskParent.MouseMove += (sender, e) => RaiseNotifyCustomizedEvent(EventType.MouseMove, e);
+            ChartGridAndMaskParent.MouseEnter += (sender, e) => RaiseNotifyCustomizedEvent(EventType.MouseEnter, e);
+            ChartGridAndMaskParent.MouseLeave += (sender, e) => RaiseNotifyCustomizedEvent(EventType.MouseLeave, e);
+            ChartGridAndMaskParent.PreviewMouseLeftButtonDown += (sender, e) => RaiseNotifyCustomizedEvent(EventType.PreviewMouseLeftButtonDown, e);
+            ChartGridAndMaskParent.PreviewMouseLeftButtonUp += (sender, e) => RaiseNotifyCustomizedEvent(EventType.PreviewMouseLeftButtonUp, e);
             Weldalio.Sdk.NewProtocol.SelfStock.SelfStockChanged += SelfStock_SelfStockChanged;
             Focusable = true;
             this.IndicatorControl = new IndicatorScalableControl(this) { Margin = new Thickness(3.0) };
