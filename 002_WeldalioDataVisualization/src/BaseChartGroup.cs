@@ -2643,6 +2643,8 @@ namespace Weldalio.DataVisualization
                 ChartHelpers.ReloadPenAndBrush();
                 ResetAutionRectParamter();
                 ReplotAllChart();
+                // The functions that paint in theme colours (the draw lines, the quick-trade icon) paint again.
+                RaiseNotifyCustomizedEvent(EventType.ThemeChanged, null);
                 this.RestartDataFeed();
                 ReloadTitleBarFormattedText();
             }

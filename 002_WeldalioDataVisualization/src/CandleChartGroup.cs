@@ -668,6 +668,7 @@ namespace Weldalio.DataVisualization
         {
             var requested = Security;
             var handler = candlePack.DataHandler;
+            bool periodChanged = !Equals(handler.KlinePeriod, module_period);
             handler.KlinePeriod = module_period;
             handler.RightOpt = rightOpt;
             candlePack.ClearData();
@@ -690,6 +691,12 @@ namespace Weldalio.DataVisualization
             }
             crossLineController.CurrentDateTime = candlePack.GetLastShowTime();
             UpdateTitleInfo();
+            // The functions read the period and the candles from the handler, which holds the new ones now.
+            if (periodChanged)
+            {
+                RaiseNotifyCustomizedEvent(EventType.PeriodChanged, null);
+            }
+            RaiseNotifyCustomizedEvent(EventType.DataFeedRefreshEnd, null);
         }
 
         private void InitCandlePush(Security security)

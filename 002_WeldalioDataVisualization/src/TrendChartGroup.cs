@@ -403,6 +403,7 @@ namespace Weldalio.DataVisualization
             await HandleAllIndicatorOtherRequest();
             InitPushes(requested);
             RaiseNotifyCustomizedEvent(EventType.StartDataflow, null);
+            RaiseNotifyCustomizedEvent(EventType.DataFeedRefreshEnd, null);
         }
 
         public override void StopDataFeed()
