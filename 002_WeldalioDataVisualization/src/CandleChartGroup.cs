@@ -154,7 +154,11 @@ namespace Weldalio.DataVisualization
             Weldalio.Sdk.RightManager.instance.notifyrightchanged += (object sender, Weldalio.Core.RightArgs right) =>
             {
                 if (IsVisible)
+                {
                     RestartDataFeed();
+                    // The functions that ask their own adjusted candles or rescale their marks follow the new rights.
+                    RaiseNotifyCustomizedEvent(EventType.RightStatusChanged, null);
+                }
             };
             candlePack.PropertyChanged += OnPropertyChanged;
 
