@@ -643,6 +643,8 @@ namespace Weldalio.DataVisualization
                 InitAllParameter(false);
                 ReplotAllChart();
                 UpdateCrossLineAndTitle(0, crossLineController.CurrentDateTime);
+                // The zoom changed how many candles the plot shows: the marks placed per candle go again.
+                RaiseNotifyCustomizedEvent(EventType.VisibleBarCountChanged, null);
             }
         }
 
