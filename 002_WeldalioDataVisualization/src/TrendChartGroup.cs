@@ -484,6 +484,7 @@ namespace Weldalio.DataVisualization
             {
                 trendPack.TrendHandler.CalculateRealtimePushedData(data.Data);
                 RedrawPushed();
+                RaiseNotifyCustomizedEvent(EventType.RealTimeQuoteChanged, null);
             }));
         }
 
