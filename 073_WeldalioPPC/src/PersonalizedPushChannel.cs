@@ -35,6 +35,17 @@ namespace Weldalio.PPC
         }
 
         /// <summary>
+        /// Answers a strategy's question about this client: the signed-in user (the current login
+        /// token's user id; null before a login) as JSON. Other questions have no answer (null).
+        /// </summary>
+        public string CallStrategy(CallStrategyEnmu strategy, object args)
+        {
+            return strategy == CallStrategyEnmu.GetPrincipalInfo
+                ? System.Text.Json.JsonSerializer.Serialize(new PrincipalData { UserID = Weldalio.Sdk.NewProtocol.CurrentToken?.Info?.UserID })
+                : null;
+        }
+
+        /// <summary>
         /// Parses the data of one business key with the strategy registered for it.
         /// </summary>
         public bool ParseData<T>(string key, string dataStr, out T result) where T : class

@@ -132,6 +132,21 @@ namespace Weldalio.Tests.Quotes
         }
 
         [Fact]
+        public void GroupChangesReachThisUserAndVersionUpdatesEveryUserOfTheProduct()
+        {
+            var info = PersonalizedPushChannel.Instance.InitInfo;
+            info.ProType = "pc";
+            info.UName = "u1";
+            bool Parse(string proType, int dataType, string user) => Strategy("SelfBlockParserStrategy").ParseData(
+                "{\"proType\":\"" + proType + "\",\"dataType\":" + dataType + ",\"usrid\":\"" + user + "\",\"data\":{\"ver\":\"3\"}}", out IParseData _);
+
+            Assert.True(Parse("pc", (int)UpdateType.VersionUpdate, "u2"));
+            Assert.True(Parse("pc", 1, "u1"));
+            Assert.False(Parse("pc", 1, "u2"));                              // another user's groups
+            Assert.False(Parse("web", (int)UpdateType.VersionUpdate, "u1")); // another product type
+        }
+
+        [Fact]
         public void StartingTheChannelTellsItsSubscribersThePersonalLoginSucceeded()
         {
             var arrived = new ManualResetEventSlim();
