@@ -34,6 +34,7 @@ namespace Weldalio.Core.Interfaces
     {
         Zlib = 0,
         Snappy = 1,
+        Gzip = 2,
     }
 
     /// <summary>

@@ -11,6 +11,7 @@ using Weldalio.Core.Data;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Slot;
+using Weldalio.Core.Protocols.Slot.GMS;
 using Weldalio.DataModel.Business;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
@@ -777,7 +778,7 @@ namespace WelmeVan
                         // tables are left unchanged.
                         if (rsp.IsPushResponse && rsp.PushKey != null && rsp.PushKey.SharedKey == "udns")
                         {
-                            textString = rsp.AsStringList().FirstOrDefault();
+                            textString = rsp.AsStringList(Encoding.UTF8).FirstOrDefault();
                             ResponseXmlTextBox.Text = textString;
                             return;
                         }

@@ -1,6 +1,7 @@
 using Weldalio.Core.Interfaces;
 using Weldalio.Core.Protocols;
 using Weldalio.Core.Protocols.Slot;
+using Core = Weldalio.Core;
 
 namespace WelmeVan
 {
@@ -237,7 +238,7 @@ namespace WelmeVan
                     }
                     else
                     {
-                        MarkName = $"{response.PushKey.SharedKey}:{string.Join(':', response.PushKey.SubShareKey)}";
+                        MarkName = $"{response.PushKey.SharedKey}:{string.Join(":", response.PushKey.SubShareKey)}";
                         Type = "推送";
                         Status = "Ok";
                     }
@@ -353,7 +354,7 @@ namespace WelmeVan
                 var p = new Core.Interfaces.CompressFlow();
                 p.SourceBytes = result;
                 p.Count = result.Length;
-                var returnResult = AppAbilityControler.ApplicationAbility?.Compressor.Run(new Core.Interfaces.CompressParam(Core.Interfaces.CompressAction.Decompression, Core.Interfaces.CompressType.Gzip, p));
+                var returnResult = AppAbilityControler.ApplicationAbility?.Compressor.Run(new Core.Interfaces.CompressParam(Core.Interfaces.CompressAction.Decompress, Core.Interfaces.CompressType.Gzip, p));
                 var bytes = returnResult;
                 return WeldalioHelper.GbkEncoding.GetString(bytes);
             }
