@@ -5,6 +5,7 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Infrastructure.HttpClients;
 using Weldalio.Measurablity;
+using Weldalio.New.Internals;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -22,35 +23,35 @@ namespace Weldalio.Core
 {
     public static partial class DataCenterExtension
     {
-        private static readonly List<QuoteField> BlockAccerFields = new System.Collections.Generic.List<Weldalio.DataModel.Business.QuoteField>
+        private static readonly List<QuoteField> BlockAccerFields = new System.Collections.Generic.List<QuoteField>
         {
             Weldalio.Core.QuoteFields.BLOCK_ACCER,
         };
 
-        private static readonly List<QuoteField> ZhangDiFuFields = new System.Collections.Generic.List<Weldalio.DataModel.Business.QuoteField>
+        private static readonly List<QuoteField> ZhangDiFuFields = new System.Collections.Generic.List<QuoteField>
         {
             Weldalio.Core.QuoteFields.ZHANGDIFU_5D,
             Weldalio.Core.QuoteFields.ZHANGDIFU_10D,
             Weldalio.Core.QuoteFields.ZHANGDIFU_20D
         };
 
-        private static readonly List<QuoteField> IndustryFields = new System.Collections.Generic.List<Weldalio.DataModel.Business.QuoteField>
+        private static readonly List<QuoteField> IndustryFields = new System.Collections.Generic.List<QuoteField>
         {
             Weldalio.Core.QuoteFields.industry,
         };
 
-        private static readonly List<QuoteField> PositionFields = new System.Collections.Generic.List<Weldalio.DataModel.Business.QuoteField>
+        private static readonly List<QuoteField> PositionFields = new System.Collections.Generic.List<QuoteField>
         {
             Weldalio.Core.QuoteFields.pre_posistion,
             Weldalio.Core.QuoteFields.position_increase_daily,
         };
 
-        private static readonly List<QuoteField> CdrFields = new System.Collections.Generic.List<Weldalio.DataModel.Business.QuoteField>
+        private static readonly List<QuoteField> CdrFields = new System.Collections.Generic.List<QuoteField>
         {
             Weldalio.Core.QuoteFields.CDR_YJL,
         };
 
-        internal static readonly List<QuoteField> NczjFields = new System.Collections.Generic.List<Weldalio.DataModel.Business.QuoteField>
+        internal static readonly List<QuoteField> NczjFields = new System.Collections.Generic.List<QuoteField>
         {
             Weldalio.Core.QuoteFields.NCZJ,
         };
@@ -277,7 +278,7 @@ namespace Weldalio.Core
             // below.
             session.AddDate(UltiDataFormat.Security.SQUEEZE_FORMAT, time: start_time, securitys: new List<Security>() { security });
             session.AddDate(UltiDataFormat.DataTag.CANDLE_FIELDS, fields);
-            session.AddDate(UltiDataFormat.Candle.PERIOD, (long)period);
+            session.AddDate(UltiDataFormat.Candle.PERIOD, period.Id());
             session.AddDate(UltiDataFormat.Candle.REQUEST_START, start_time);
             session.AddDate(UltiDataFormat.Candle.REQUEST_END, end_time);
             // Rights arguments are sent as their ToString() text.
@@ -310,7 +311,7 @@ namespace Weldalio.Core
             string pageId = "", DateTime? businessSendTime = null)
         {
             UltiDataSession session = new UltiDataSession();
-            session.AddDate(UltiDataFormat.Security.SQUEEZE_FORMAT, time: timeRange.StartTime, securitys: new List<Security>() { security });
+            session.AddDate(UltiDataFormat.Security.SQUEEZE_FORMAT, time: timeRange.BeginTime, securitys: new List<Security>() { security });
             session.AddDate(UltiDataFormat.DataTag.CANDLE_FIELDS, fields.ToList());
             // Every key/value pair from the time range is added as its own session entry, with the
             // key turned into a string.
@@ -362,7 +363,7 @@ namespace Weldalio.Core
             UltiDataSession v = new UltiDataSession();
             v.AddDate(UltiDataFormat.Security.CODE_NAME, new List<Security>() { security });
             v.AddDate(UltiDataFormat.DataTag.FIELDS, fields);
-            v.AddDate(UltiDataFormat.DataTag.DATA_TAG, (long)data_tag);
+            v.AddDate(UltiDataFormat.DataTag.DATA_TAG, string.Join(",", data_tag.BuildParameters()));
             // This head uses 256 where the candle head uses 8192.
             UltiDataHead head = new UltiDataHead(data_center.SendRealtimeUTID(),
                 (short)EBusinessID.B_1880_REQUEST_REETIME_Ex, DataCenter.q1(), 256);

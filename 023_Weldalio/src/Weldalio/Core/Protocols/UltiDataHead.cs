@@ -45,6 +45,12 @@ namespace Weldalio.Core.Protocols
         {
         }
 
+        /// <summary>A request head of a business subtype: id, subtype and operation, no options.</summary>
+        public static UltiDataHead Create(EBusinessID businessId, ushort operCode, uint id)
+        {
+            return new UltiDataHead(id, (short)businessId, operCode, 0u);
+        }
+
         /// <summary>The request head in the argument order its callers give: id, subtype, operation, options, period.</summary>
         public UltiDataHead(uint id, short subType, ushort operCode, uint options, uint period)
         {
