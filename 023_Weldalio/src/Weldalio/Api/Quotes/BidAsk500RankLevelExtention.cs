@@ -33,6 +33,7 @@ namespace Weldalio.Api.Quotes
         private static readonly List<IDataDispatcher> _dispatcherCacheList = new List<IDataDispatcher>
         {
             new BidAsk500RankDispatcher(),
+            new global::App.Dispatchers2.BidAsk500RankTickDispatcher(),
         };
 
         internal static List<IDataDispatcher> GetDispatchers() => _dispatcherCacheList;

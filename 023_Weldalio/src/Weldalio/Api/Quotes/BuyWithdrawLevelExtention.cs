@@ -27,7 +27,8 @@ namespace Weldalio.Api.Quotes
     {
         private static readonly List<IDataDispatcher> _dispatcherCacheList = new List<IDataDispatcher>
         {
-            new Level2BuyWithdrawDispatcher()
+            new Level2BuyWithdrawDispatcher(),
+            new global::App.Dispatchers2.BuyWithdrawDispatcher()
         };
 
         internal static List<IDataDispatcher> GetDispatchers() => _dispatcherCacheList;

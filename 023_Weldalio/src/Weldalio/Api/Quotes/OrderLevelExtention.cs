@@ -27,7 +27,7 @@ namespace Weldalio.Api.Quotes
         /// requests together, not per data center.
         /// </summary>
         private static readonly SlidingWindowLimiter fetchL2OrderLimit = new SlidingWindowLimiter(StringTable.Text12(), 30, 30);
-        private static readonly List<IDataDispatcher> customDataDispatchers = new List<IDataDispatcher> { new OrderLevel2Dispatcher() };
+        private static readonly List<IDataDispatcher> customDataDispatchers = new List<IDataDispatcher> { new OrderLevel2Dispatcher(), new global::App.Dispatchers.OrderQuoteDispatcher() };
 
         internal static List<IDataDispatcher> GetDispatchers() => customDataDispatchers;
 

@@ -32,6 +32,7 @@ namespace Weldalio.Api.Quotes
         [DebuggerBrowsable(DebuggerBrowsableState.Never)]
         private static readonly List<IDataDispatcher> Dispatchers = new List<IDataDispatcher>()
         {
+            new global::QuoteDispatchers.TickOrderDispatcher()
         };
 
         internal static List<IDataDispatcher> GetDispatchers() => Dispatchers;

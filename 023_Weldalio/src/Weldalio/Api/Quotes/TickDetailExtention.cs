@@ -41,7 +41,7 @@ namespace Weldalio.Api.Quotes
         {
             //注册L2分笔任务拆单 实现
             IDataDispatcher itickdispatcher2 = new TickTransactionDispatcher();
-            _dispatchers = new List<IDataDispatcher> { itickdispatcher2 };
+            _dispatchers = new List<IDataDispatcher> { itickdispatcher2, new global::App.Dispatchers.TickTradeDispatcher() };
         }
 
         /// <summary>The dispatchers.</summary>

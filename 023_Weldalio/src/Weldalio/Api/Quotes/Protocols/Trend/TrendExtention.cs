@@ -26,7 +26,8 @@ namespace Weldalio.Api.Quotes.Protocols.Trend
         private static readonly List<IDataDispatcher> _marketTrend = new()
         {
             new IntradayTrendProvider(),
-            new global::App.Parsing.TrendDispatcher()
+            new global::App.Parsing.TrendDispatcher(),
+            new global::App.Parsing.IntradayTrendDispatcher()
         };
 
         private static readonly List<IDataDispatcher> _preMarketTrend = new()
