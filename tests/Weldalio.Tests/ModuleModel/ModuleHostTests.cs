@@ -41,7 +41,7 @@ namespace Weldalio.Tests.ModuleModel
         [Fact]
         public void ProductsAreCreatedOnlyFromProductTypes()
         {
-            Assert.Throws<InvalidOperationException>(() => ModuleHost.CreateProduct("Product.Voyager.VoyagerProduct"));
+            Assert.Throws<InvalidOperationException>(() => ModuleHost.CreateProduct("Product.Voyager.NoSuchProduct"));
             Assert.Throws<InvalidOperationException>(() => ModuleHost.CreateProduct(typeof(ProbePart).FullName));
         }
     }
