@@ -487,6 +487,9 @@ namespace Weldalio.Sdk
 		/// paint grid's jump to the quotation page; Ruling 3: the next free number).
 		/// </summary>
 		PointareaQQ = 224,
+		
+		// The B2B held-stock panel's grid (034 HoldStockWidget; Ruling 3: the next free number).
+		pelselectivestock = 225,
 
 		/// <summary>The custom arbitrage list under the name the header-setting function reads (the same board).</summary>
 		board_type_arbitrage = board_type_diy_arbitrage,

@@ -173,5 +173,7 @@ namespace Weldalio.Sdk.ModuleModel
         h_trade, guill,
         // The B2B can-repeal grid's function (032 IntradeCanRepealGridMTPlugin: a double-click cancels); next free.
         trade_repeal,
+        // The B2B held-stock panel's grid (034 HoldStockWidget: the trade function); next free.
+        trade,
     }
 }
