@@ -96,6 +96,12 @@ namespace Weldalio.Core
             return SessionDispatcherV1.DispatchRequestAsync(CreateV1RequestInfo(request_string, head, traceInfo));
         }
 
+        /// <summary>Sends a V1 request built as its values (023's UltiDataSession): their text with the head.</summary>
+        public Task<DataResponseV1> RequestDataV1Async(UltiDataSession session, UltiDataHead head)
+        {
+            return RequestDataV1Async(session.RequestString, head);
+        }
+
         /// <summary>
         /// Asks a V1 session for the server's market code table (the reply of subtype 1, the one the
         /// server also pushes unasked), for the session to merge into the local table.
