@@ -865,6 +865,8 @@ namespace Weldalio.Sdk
         board_type_ceiling_up, board_type_ceiling_down2, board_type_rise_down2, board_type_compactness, board_type_diy_arbitrage, board_type_SR_IO_contract,
         // The simulated-trading board (the paint grid's jump to the quotation page; Ruling 3: next free).
         PointareaQQ,
+        // The DIY block grid's futures board (Ruling 3: next free).
+        futures,
         None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,

@@ -488,6 +488,9 @@ namespace Weldalio.Sdk
 		/// </summary>
 		PointareaQQ = 224,
 
+		/// <summary>The DIY block grid's futures board (108 DiyBlockSecurityGridListWidget; Ruling 3: the next free number).</summary>
+		futures = 225,
+
 		/// <summary>The custom arbitrage list under the name the header-setting function reads (the same board).</summary>
 		board_type_arbitrage = board_type_diy_arbitrage,
 

@@ -20,5 +20,10 @@ namespace Weldalio.Sdk.FuturePro
 		Current,
 		Self,
 		VS3,
+		// The DIY block grid's watch types (108 DiyBlockSecurityGridListWidget: its favourites split into the futures
+		// ones, the others, and the recent list; Ruling 3: the next free numbers).
+		MyFolltow,
+		HKFolltow,
+		MyRecent,
 	}
 }

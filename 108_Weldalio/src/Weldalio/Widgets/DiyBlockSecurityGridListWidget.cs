@@ -4,6 +4,7 @@ using Weldalio.BusinessModule;
 using Weldalio.CompositeControl;
 using Weldalio.CompositeControl.WebIntegration;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
@@ -434,8 +435,8 @@ namespace Weldalio.Widgets
                     {
                         _lastSecurity = sec;
                         widgetContainer.SelectedSecurity = sec;
-                        Weldalio.Interface.ChartLinkageRangeParam range = widgetContainer.ChartLinkagePara;
-                        LinkageManager.GetInstance().NotifySecurityLinkage(range, sec);
+                        Weldalio.Interface.ChartLinkageRangeParam range = widgetContainer.GetLinkageRangeParam();
+                        ChartLinkageManager.GetInstance().NotifySecurityLinkage(range, sec);
                     }
                 }
             }
@@ -445,8 +446,8 @@ namespace Weldalio.Widgets
                 {
                     _lastSecurity = security;
                     widgetContainer.SelectedSecurity = security;
-                    Weldalio.Interface.ChartLinkageRangeParam range = widgetContainer.ChartLinkagePara;
-                    LinkageManager.GetInstance().NotifySecurityLinkage(range, security);
+                    Weldalio.Interface.ChartLinkageRangeParam range = widgetContainer.GetLinkageRangeParam();
+                    ChartLinkageManager.GetInstance().NotifySecurityLinkage(range, security);
                 }
             }
         }
@@ -459,7 +460,7 @@ namespace Weldalio.Widgets
 
         private void OnStockAdd(object sender, MouseButtonEventArgs e)
         {
-            CommonHelpers.ShowBlockStockAddSecuritesWindow("Common.AddStock", WeldalioWindow.GetParentWindow(this), this, CurrentBlock);
+            Helpers.ShowBlockStockAddSecuritesWindow("Common.AddStock", WeldalioWindow.GetParentWindow(this), this, CurrentBlock);
         }
         private void RegistorBlockListCallBack(ReplyData replyData)
         {
@@ -671,7 +672,7 @@ namespace Weldalio.Widgets
         {
             var clickBtn = BlockBtnContextMenu.PlacementTarget as WeldalioTag;
             Block block = (Block)clickBtn.Tag;
-            block = CommonHelpers.ShowRenameBlockWindow(WeldalioWindow.GetParentWindow(this), block);
+            block = Helpers.ShowRenameBlockWindow(WeldalioWindow.GetParentWindow(this), block);
             if (block.IsBad)
             {
                 return;
@@ -739,9 +740,9 @@ namespace Weldalio.Widgets
         public bool IsInBlock(Block blockid, Security security)
         {
             // Ids that are not user block-stock ids are never reported as containing the security.
-            if (BlockExtension.isBlockStockId(blockid))
+            if (blockid.isBlockStockId)
             {
-                return BlockStockManager.current.IsInBlock(blockid, security);
+                return BlockStockManager.current.IsInBlock(blockid.id, security);
             }
             return false;
         }
@@ -751,9 +752,9 @@ namespace Weldalio.Widgets
         /// </summary>
         public bool AddSecurityToBlock(Block blockid, List<Security> codes)
         {
-            if (BlockExtension.isBlockStockId(blockid))
+            if (blockid.isBlockStockId)
             {
-                BlockStockManager.current.AddSecurityToBlock(blockid, codes);
+                BlockStockManager.current.AddSecurityToBlock(blockid.id, codes);
                 BlockStockManager.current.NotifyUpdate();
             }
             return true;
@@ -761,9 +762,9 @@ namespace Weldalio.Widgets
 
         public bool DelBlock(Block blockid, List<Security> codes)
         {
-            if (BlockExtension.isBlockStockId(blockid))
+            if (blockid.isBlockStockId)
             {
-                BlockStockManager.current.DelBlock(blockid, codes);
+                BlockStockManager.current.DelSecurityToBlock(blockid.id, codes);
             }
             return true;
         }
@@ -798,11 +799,7 @@ namespace Weldalio.Widgets
         {
             _menuItems.Clear();
 
-            DiyMenuItem diyMenuItem2 = new DiyMenuItem(
-                defaultHeaderKey: "",
-                needLocalizer: false,
-                action: () => OnStockAdd(null, null)
-            );
+            DiyMenuItem diyMenuItem2 = new DiyMenuItem("", false, () => OnStockAdd(null, null));
             diyMenuItem2.Header = "添加板块股";
             _menuItems.Add(diyMenuItem2);
         }

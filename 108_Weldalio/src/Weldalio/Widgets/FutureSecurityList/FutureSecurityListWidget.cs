@@ -18,7 +18,8 @@ namespace Weldalio.Widgets
     /// (<see cref="VisibilityReporterBehavior"/>) the view model asks quotes and pushes for. The rows'
     /// middle column shows <see cref="ItemFieldType"/>; a row of the commodity-code kind takes the list's.
     /// </summary>
-    public class FutureSecurityListWidget : Widget, ISecuritiesSettable
+    public class FutureSecurityListWidget : Widget, ISecuritiesSettable, IChangeCodeNotify, IDiyWidget, IkeyboardHandle,
+        IFuturesWatchListFilterConfig, IBlockSettable, ILocalSecuritiesSettable
     {
         private readonly ListBox _list = new ListBox
         {
@@ -42,6 +43,7 @@ namespace Weldalio.Widgets
             Interaction.GetBehaviors(_list).Add(new VisibilityReporterBehavior { ReportIndicesCommand = ViewModel.UpdateVisibleIndicesCommand });
             Child = _list;
 
+            _list.SelectionChanged += OnRowSelected;
             Loaded += (s, e) => ViewModel.RefreshSubScriptioin();
             Unloaded += (s, e) => ViewModel.UnSubScriptioin();
         }
@@ -68,7 +70,89 @@ namespace Weldalio.Widgets
             set
             {
                 _securities = value ?? new List<Security>();
-                ViewModel.GetSecurityData(_securities.ToList());
+                ViewModel.GetSecurityData(FilterByCategory(_securities));
+            }
+        }
+
+        /// <summary>Raised with the security of the row the user picks (the DIY pages pass it to their linked charts).</summary>
+        public event SendSecurityInfoMessage SendProcessMessage;
+
+        /// <summary>Set by the DIY page that hosts the list: its category filter is then kept per list.</summary>
+        public bool IsDiyWidget { get; set; }
+
+        /// <summary>The block whose securities the list shows.</summary>
+        public Block block { get; set; } = Block.BadBlock;
+
+        public bool is_sort_default_header { get; set; }
+
+        public ICollection<Security> local_securities
+        {
+            get => securities;
+            set => securities = value;
+        }
+
+        public void OnlySetSecurities(ICollection<Security> securities) => this.securities = securities;
+
+        private HashSet<int> _filterTagIndexSet = new HashSet<int> { 0 };
+
+        /// <summary>
+        /// The filter menu's category indexes (0: all). The categories' markets come from the
+        /// <see cref="FuturesWatchListFilterManager"/>, kept under this list's hash like a DIY grid's.
+        /// </summary>
+        public HashSet<int> CurrentFilterTagIndexSet
+        {
+            get => _filterTagIndexSet;
+            set
+            {
+                var manager = FuturesWatchListFilterManager.GetInstance();
+                var key = GetHashCode().ToString();
+                foreach (var index in _filterTagIndexSet)
+                {
+                    manager.RemoveFilterMarketSets(_ownerWindow, index, true, key);
+                }
+                _filterTagIndexSet = value ?? new HashSet<int> { 0 };
+                manager.LoadFilterConfig(_ownerWindow, true, _filterTagIndexSet, key);
+                ViewModel.GetSecurityData(FilterByCategory(_securities));
+            }
+        }
+
+        /// <summary>
+        /// The rows shown: all securities while "all" (0) or nothing is chosen, else those whose market
+        /// is in the chosen categories' markets.
+        /// </summary>
+        private List<Security> FilterByCategory(IEnumerable<Security> list)
+        {
+            if (_filterTagIndexSet.Count == 0 || _filterTagIndexSet.Contains(0))
+            {
+                return list.ToList();
+            }
+            var markets = FuturesWatchListFilterManager.GetInstance().GetFilterMarketSets(_ownerWindow, true, GetHashCode().ToString(), false);
+            return list.Where(s => markets.Contains(s.Market)).ToList();
+        }
+
+        /// <summary>
+        /// A security picked in the keyboard elf (handed on by the page): the list selects its row when it
+        /// lists it; a cast this list sent itself is dropped.
+        /// </summary>
+        public void OnkeyboardHandle(object obj, KeyboardElfResultCastArgs e)
+        {
+            if (e == null || Equals(e.source, this))
+            {
+                return;
+            }
+            var row = ViewModel.SecurityCollection.FirstOrDefault(vm => vm.Security == e.new_security);
+            if (row != null)
+            {
+                _list.SelectedItem = row;
+                _list.ScrollIntoView(row);
+            }
+        }
+
+        private void OnRowSelected(object sender, SelectionChangedEventArgs e)
+        {
+            if (_list.SelectedItem is ItemViewModel row)
+            {
+                SendProcessMessage?.Invoke(row.Security, new KeyboardElfResultCastArgs { new_security = row.Security, block = block, source = this });
             }
         }
 
