@@ -104,14 +104,16 @@ namespace Weldalio.Widgets
             get => _filterTagIndexSet;
             set
             {
+                // The filter is kept under the grid this list was paired with, if any (as the manager's own look-ups do).
                 var manager = FuturesWatchListFilterManager.GetInstance();
-                var key = GetHashCode().ToString();
+                var own = GetHashCode().ToString();
+                var key = manager.FuturesListHashCodeToSecurityGridHashCodeDic.TryGetValue(own, out var grid) ? grid : own;
                 foreach (var index in _filterTagIndexSet)
                 {
                     manager.RemoveFilterMarketSets(_ownerWindow, index, true, key);
                 }
                 _filterTagIndexSet = value ?? new HashSet<int> { 0 };
-                manager.LoadFilterConfig(_ownerWindow, true, _filterTagIndexSet, key);
+                manager.LoadFilterConfig(_ownerWindow, true, _filterTagIndexSet, own);
                 ViewModel.GetSecurityData(FilterByCategory(_securities));
             }
         }
