@@ -2079,7 +2079,8 @@ namespace Weldalio.DataVisualization
             var btn = new NoBorderComboBox()
             {
                 Margin = new Thickness() { Left = 4 },
-                IsEnabled = !this.IsMiniChart
+                IsEnabled = !this.IsMiniChart,
+                Visibility = this.IsShowIndicatorListBtn ? Visibility.Visible : Visibility.Collapsed
             };
 
             btn.FontSize = Theme.Fonts.Smaller;
@@ -2312,6 +2313,49 @@ namespace Weldalio.DataVisualization
         public bool IsShowIndicatorManage { set; get; }
         public bool _ShowIndicatorPanel = true;
 
+        /// <summary>
+        /// Whether the title shows the main-chart switch (candle, trend, tick). The built chart groups place no such
+        /// switch, so the flag is only kept for the pages that turn it off.
+        /// </summary>
+        public bool IsShowMainChartBtn { get; set; } = true;
+
+        /// <summary>
+        /// Whether the panes' indicator lists (the combo boxes at the left of a pane's title) are shown; read when a
+        /// pane's title is made, so it is set before InitializeLayout.
+        /// </summary>
+        public bool IsShowIndicatorListBtn { get; set; } = true;
+
+        /// <summary>
+        /// Whether the panes' indicator setting buttons are shown; read when a pane's title is made.
+        /// </summary>
+        public bool IsShowIndicatorSetBtn { get; set; } = true;
+
+        /// <summary>
+        /// The indicators opened in the panes: the shown keys under the name the pop-ups set them by.
+        /// </summary>
+        public HashSet<string> OpenedIndicatorKeys
+        {
+            get => this.ShowIndicatorKeys;
+            set => this.ShowIndicatorKeys = value;
+        }
+
+        /// <summary>
+        /// Shows or hides the indicator panel from outside, and with it the indicator manager button. Hiding takes
+        /// the panel's row out, so it is done only when the panel is shown.
+        /// </summary>
+        public void OuterSetIndicatorPanelVisible(bool isVisible, bool isShowManageBtn)
+        {
+            this.IsShowIndicatorManage = isShowManageBtn;
+            if (!isShowManageBtn)
+            {
+                this.IndicatorControl.IndexManagerBtn.Visibility = Visibility.Collapsed;
+            }
+            if (this.ShowIndicatorPanel != isVisible)
+            {
+                this.ShowIndicatorPanel = isVisible;
+            }
+        }
+
         protected Label MakeSettingButton(BasePack pack)
         {
             var Setlabel = new Label();
@@ -2320,6 +2364,7 @@ namespace Weldalio.DataVisualization
             Setlabel.VerticalAlignment = VerticalAlignment.Center;
             Setlabel.Content = new WeldalioIcon("DrawingGroup.Settings");
             Setlabel.MouseDown += SetButton_MouseDown;
+            Setlabel.Visibility = this.IsShowIndicatorSetBtn ? Visibility.Visible : Visibility.Collapsed;
 
             return Setlabel;
         }

@@ -144,6 +144,17 @@ namespace Weldalio.DataVisualization
         /// 判断是否超出图表范围
         /// </summary>
         /// <returns></returns>
+        public bool ShowSimpleTrendTitle
+        {
+            get => MiniChart.ShowSimpleTrendTitle;
+            set => MiniChart.ShowSimpleTrendTitle = value;
+        }
+
+        public void SetTitleEmptyWidth(double width, bool isLeft)
+        {
+            MiniChart.SetTitleEmptyWidth(width, isLeft);
+        }
+
         public bool IsOutPlotRange()
         {
             // When the view does not implement the interface, this counts as out of range.

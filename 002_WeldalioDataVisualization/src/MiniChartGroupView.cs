@@ -614,7 +614,7 @@ namespace Weldalio.DataVisualization
 
             // The header is shown whenever the crosshair is visible, even when the event arguments
             // carry no time.
-            if ((CurrentChartGroup as BaseChartGroup).IsShowCrossLine())
+            if (!this.ShowSimpleTrendTitle && (CurrentChartGroup as BaseChartGroup).IsShowCrossLine())
             {
 
                 ChartBarBase?.ShowHeader();
@@ -784,6 +784,42 @@ namespace Weldalio.DataVisualization
                 }
 
             }
+        }
+
+        private bool _showSimpleTrendTitle;
+
+        /// <summary>
+        /// A simple title keeps the bar without the crosshair's quote header.
+        /// </summary>
+        public bool ShowSimpleTrendTitle
+        {
+            get => _showSimpleTrendTitle;
+            set
+            {
+                _showSimpleTrendTitle = value;
+                if (value)
+                {
+                    ChartBarBase?.HideHeader();
+                }
+            }
+        }
+
+        public void SetTitleEmptyWidth(double width, bool isLeft)
+        {
+            if (ChartBarBase == null)
+            {
+                return;
+            }
+            var margin = ChartBarBase.Margin;
+            if (isLeft)
+            {
+                margin.Left = width;
+            }
+            else
+            {
+                margin.Right = width;
+            }
+            ChartBarBase.Margin = margin;
         }
 
         public bool IsOutPlotRange()

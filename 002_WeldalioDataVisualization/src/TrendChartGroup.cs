@@ -29,7 +29,7 @@ namespace Weldalio.DataVisualization
     /// quote requests and their pushes, the auctions, the earlier days of a multi-day view (the
     /// add / reduce / restore buttons and the up and down keys), the crosshair and the titles.
     /// </summary>
-    public class TrendChartGroup : BaseChartGroup, ICreateTrendDataHandler
+    public class TrendChartGroup : BaseChartGroup, ICreateTrendDataHandler, ITrendChartGroupSettable
     {
         private readonly AsyncLock _multipleAsyncLock = new AsyncLock();
         private readonly List<IPushWrapper<IQuoteSubscribeData>> _trendPushes = new List<IPushWrapper<IQuoteSubscribeData>>();
@@ -278,9 +278,14 @@ namespace Weldalio.DataVisualization
         /// One earlier day more (the down key comes here with no mouse args); the charts are drawn
         /// again with it. Changes run one at a time.
         /// </summary>
+        /// <summary>
+        /// Whether days can be added to the trend (the multi-day trend); a one-day pop-up turns it off.
+        /// </summary>
+        public bool IsSupportMultipleTrend { get; set; } = true;
+
         public async void AddLabel_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (Security.IsNullOrBad(Security))
+            if (!IsSupportMultipleTrend || Security.IsNullOrBad(Security))
             {
                 return;
             }

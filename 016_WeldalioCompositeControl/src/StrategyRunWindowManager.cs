@@ -1,6 +1,7 @@
 using CefSharp;
 using Weldalio.CompositeControl.WebIntegration;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Interface;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk.ModuleModel;
@@ -21,6 +22,7 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
 using Jalsavan.Sdk;
 using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
+using IndicatorCloudEnum = Weldalio.Sdk.IndicatorCloudEnum;
 
 namespace Weldalio.CompositeControl
 {

@@ -222,5 +222,12 @@ namespace Weldalio.Util
         // The trace service's statistics upload (041 Net.TraceSend, gzipped, the app id as a query parameter); no file
         // gives the address, so it has no entry in ReplaceUrls.
         TraceStatistic,
+        // The strategy back-testing home page (016 StrategyBacktestingWindow.OpenHomePage: code, market id, market name,
+        // code name and theme in its {0}-{4}) and the strategy details page, without and with the back-test id (code,
+        // code name, market id, theme, indicator id, version, type, from and back id in its {0}-{8}); no file gives
+        // the addresses, so they have no entry in ReplaceUrls.
+        BackTestingPageUrl,
+        StrategyDetailsPageUrl,
+        StrategyDetailsPageUrlWithBack,
     }
 }

@@ -398,6 +398,14 @@ namespace Weldalio.DataModel.Business
         }
 
         /// <summary>
+        /// Only the four domestic futures exchanges (中金，上期所，大商所，郑商所): IsDomesticFuture without the gold exchange.
+        /// </summary>
+        public static bool IsOnlyChinaFutures(this Market market)
+        {
+            return market.IsOneOf(Markets.IndexFuture, Markets.ShangHaiFutures, Markets.DaLianFutures, Markets.ZhengZhouFutures);
+        }
+
+        /// <summary>
         /// 国内期货: the domestic futures under the name the rise-and-fall rules give them.
         /// </summary>
         public static bool IsHomeFutures(this Market market) => market.IsDomesticFuture();

@@ -31,5 +31,7 @@ namespace Weldalio.DataVisualization.Interface
         // (092's factory leaves its family at the default, 063's HistoryTrendManagement gives it its trend chart group's).
         Window = Trend,
         k_line = Trend,
+        // 016's strategy-run mini trend pop-up asks for the trend chart group so (an alias).
+        TrendGroup = Trend,
     }
 }

@@ -18,5 +18,15 @@ namespace Weldalio.DataVisualization.Interface
         void RegistryFuncCallBack(Action<DateTime, double> action);
 
         void RegistryIndicatorCallBack(Action<Core.Period, List<string>, object> action);
+
+        /// <summary>
+        /// Whether the title stays simple: no crosshair quote header over it.
+        /// </summary>
+        bool ShowSimpleTrendTitle { get; set; }
+
+        /// <summary>
+        /// Leaves an empty width at the title's left (isLeft) or right.
+        /// </summary>
+        void SetTitleEmptyWidth(double width, bool isLeft);
     }
 }

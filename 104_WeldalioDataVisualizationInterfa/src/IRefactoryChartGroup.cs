@@ -41,6 +41,16 @@ namespace Weldalio.DataVisualization.Interface
 
         bool menu_is_show_cross_line { get; set; }
 
+        bool IsShowMainChartBtn { get; set; }
+
+        bool IsShowIndicatorListBtn { get; set; }
+
+        bool IsShowIndicatorSetBtn { get; set; }
+
+        HashSet<string> OpenedIndicatorKeys { get; set; }
+
+        void OuterSetIndicatorPanelVisible(bool isVisible, bool isShowManageBtn);
+
         void InitializeLayout();
 
         void InitFloatMask();

@@ -255,6 +255,8 @@ namespace Weldalio.Sdk {
         public static readonly string Trend9ZhuanIndicatorId = "73661961245663493"; //分时-9转
         public static readonly string TrendBigVolumeIndicatorId = "74430365401567490"; //分时-现手
         public static readonly string TrendTASVolumeIndicatorId = "73661961245675781"; //分时-转换的成交量
+        // 分时-均价: the average line is drawn by the trend chart's own pack (TrendDataHandler), so it is that pack's id.
+        public static readonly string TrendAverageIndicatorId = TrendIndicatorId;
 
         /// <summary>
         /// Candlestick indicator IDs start here. Some entries share the same indicator name as a

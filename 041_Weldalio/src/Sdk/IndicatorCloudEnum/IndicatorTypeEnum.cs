@@ -1,0 +1,11 @@
+namespace Weldalio.Sdk.IndicatorCloudEnum;
+
+/// <summary>
+/// The kind of a cloud indicator, compared by its description with the indicator type the strategy
+/// pages hand over (016 StrategyBacktestingWindow.OpenStrategyDetailPage). No file gives the texts, so a
+/// member carries no Description and GetDescription gives its name.
+/// </summary>
+public enum IndicatorTypeEnum
+{
+    Strategy, // 策略
+}
