@@ -154,7 +154,11 @@ namespace Weldalio.DataVisualization
             Weldalio.Sdk.RightManager.instance.notifyrightchanged += (object sender, Weldalio.Core.RightArgs right) =>
             {
                 if (IsVisible)
+                {
                     RestartDataFeed();
+                    // The functions that ask their own adjusted candles or rescale their marks follow the new rights.
+                    RaiseNotifyCustomizedEvent(EventType.RightStatusChanged, null);
+                }
             };
             candlePack.PropertyChanged += OnPropertyChanged;
 
@@ -668,6 +672,7 @@ namespace Weldalio.DataVisualization
         {
             var requested = Security;
             var handler = candlePack.DataHandler;
+            bool periodChanged = !Equals(handler.KlinePeriod, module_period);
             handler.KlinePeriod = module_period;
             handler.RightOpt = rightOpt;
             candlePack.ClearData();
@@ -690,6 +695,12 @@ namespace Weldalio.DataVisualization
             }
             crossLineController.CurrentDateTime = candlePack.GetLastShowTime();
             UpdateTitleInfo();
+            // The functions read the period and the candles from the handler, which holds the new ones now.
+            if (periodChanged)
+            {
+                RaiseNotifyCustomizedEvent(EventType.PeriodChanged, null);
+            }
+            RaiseNotifyCustomizedEvent(EventType.DataFeedRefreshEnd, null);
         }
 
         private void InitCandlePush(Security security)
@@ -735,6 +746,7 @@ namespace Weldalio.DataVisualization
                 CalcAllChart(true);
                 InitAllParameter(true);
                 ReplotAllChart();
+                RaiseNotifyCustomizedEvent(EventType.CandlePushTypeNotify, null);
                 if (IsVisible)
                 {
                     UpdateCrossLineAndTitle(Mouse.GetPosition(ChartGrid));
@@ -774,12 +786,16 @@ namespace Weldalio.DataVisualization
             }
         }
 
+        /// <summary>
+        /// The charts are drawn again; the functions that draw over the candles (CandleReplotNotify) follow.
+        /// </summary>
         public override void ReplotAllChart()
         {
             foreach (IChart chart in ChartGrid.Children.OfType<IChart>())
             {
                 chart.Replot();
             }
+            RaiseNotifyCustomizedEvent(EventType.CandleReplotNotify, null);
         }
 
         /// <summary>

@@ -408,6 +408,7 @@ namespace Weldalio.DataVisualization
             await HandleAllIndicatorOtherRequest();
             InitPushes(requested);
             RaiseNotifyCustomizedEvent(EventType.StartDataflow, null);
+            RaiseNotifyCustomizedEvent(EventType.DataFeedRefreshEnd, null);
         }
 
         public override void StopDataFeed()
@@ -488,6 +489,7 @@ namespace Weldalio.DataVisualization
             {
                 trendPack.TrendHandler.CalculateRealtimePushedData(data.Data);
                 RedrawPushed();
+                RaiseNotifyCustomizedEvent(EventType.RealTimeQuoteChanged, null);
             }));
         }
 
@@ -513,6 +515,7 @@ namespace Weldalio.DataVisualization
             ReplotAllChart();
             UpdateTitleInfo();
             RaiseNotifyCustomizedEvent(EventType.TrendData, null);
+            RaiseNotifyCustomizedEvent(EventType.TrendPushTypeNotify, null);
         }
 
         private void RedrawAll(bool isPush)
@@ -552,6 +555,7 @@ namespace Weldalio.DataVisualization
                 chart.GetPlotAreaData().RightAxisWidth = RightAxisWidth;
                 chart.Replot();
             }
+            RaiseNotifyCustomizedEvent(EventType.TrendReplotNotify, null);
         }
 
         public override void ResetAutionRectParamter()
