@@ -140,10 +140,6 @@ namespace Weldalio.DataVisualization
         {
 
         }
-        /// <summary>
-        /// 判断是否超出图表范围
-        /// </summary>
-        /// <returns></returns>
         public bool ShowSimpleTrendTitle
         {
             get => MiniChart.ShowSimpleTrendTitle;
@@ -155,6 +151,10 @@ namespace Weldalio.DataVisualization
             MiniChart.SetTitleEmptyWidth(width, isLeft);
         }
 
+        /// <summary>
+        /// 判断是否超出图表范围
+        /// </summary>
+        /// <returns></returns>
         public bool IsOutPlotRange()
         {
             // When the view does not implement the interface, this counts as out of range.

@@ -275,14 +275,14 @@ namespace Weldalio.DataVisualization
         #region multi-day
 
         /// <summary>
-        /// One earlier day more (the down key comes here with no mouse args); the charts are drawn
-        /// again with it. Changes run one at a time.
-        /// </summary>
-        /// <summary>
         /// Whether days can be added to the trend (the multi-day trend); a one-day pop-up turns it off.
         /// </summary>
         public bool IsSupportMultipleTrend { get; set; } = true;
 
+        /// <summary>
+        /// One earlier day more (the down key comes here with no mouse args); the charts are drawn
+        /// again with it. Changes run one at a time.
+        /// </summary>
         public async void AddLabel_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             if (!IsSupportMultipleTrend || Security.IsNullOrBad(Security))
