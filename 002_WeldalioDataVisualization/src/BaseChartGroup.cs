@@ -625,9 +625,10 @@ namespace Weldalio.DataVisualization
             ChartGrid.RowDefinitions.Add(rowDefinition);
             Grid.SetRow(chart.AsFrameworkElement(), ChartGrid.RowDefinitions.Count - 1);
             // The master chart's element mask holds the functions' own controls (GetComponentsContainer): they hear when it
-            // is shown or hidden, and put themselves on it then.
+            // is shown or hidden, and put themselves on it then; and when its size changes.
             chart.GetElementMask().AsCanvas().IsVisibleChanged += (sender, e) =>
                 RaiseNotifyCustomizedEvent(EventType.ComponentContainerVisibleChanged, new IsVisibleChangedArgs((bool)e.NewValue));
+            chart.GetElementMask().AsCanvas().SizeChanged += (sender, e) => RaiseNotifyCustomizedEvent(EventType.ComponentContainerSizeChanged, e);
         }
 
         protected void AddDeputyChart(IChart chart)

@@ -636,7 +636,6 @@ namespace Weldalio.DataVisualization.Interface
         OnCurrentPeriodArgsChangeProxy,
         OnHistoryTrendCrossLineDataChanged,
         OnKxydChanged,
-        OnNeedBts,
         OpenHistoryTrendNotify,
         OpenIndicator,
         OpenIndicatorDetailPadEvent,
@@ -813,6 +812,9 @@ namespace Weldalio.DataVisualization.Interface
         // width reset, the right (复权) option, the candle zoom (ConvertKline), the X axis's dates, the plot's size, a quote or
         // tick push, the component container shown (the layer puts itself on the mask again).
         GetTradePoint = TradeNotice,
+        // The candle group's BTS reply (ICandleBTSDateReplyed.BTSCandleDateReply, when the trade client's points arrive) is
+        // the trade points told (README, issue 26 w23n).
+        OnNeedBts = TradeNotice,
         ReceiveTradePoint = SecurityChanged,
         ReceiveDayKlineUpdated = CandleReplotNotify,
         ReceiveMinKlineMerged = CandlePushTypeNotify,

@@ -187,16 +187,38 @@ namespace Weldalio.Sdk
             RefreshBTSCandleDataReply();
         }
 
-        /// <summary>The trend charts draw their points again.</summary>
+        /// <summary>The trend charts draw their points again; the open trend views hear the reply (<see cref="ITrendBTSDateReplyed"/>).</summary>
         public void RefreshBTSTrendDataReply()
         {
             AggregatorInstance.EventAggregator.Publisher(new BtsPonitReplotEvent { BTSPeriod = Periods.trend });
+            ReplyToOpen<ITrendBTSDateReplyed>(view => view.BTSTrendDateReply());
         }
 
-        /// <summary>The candle charts draw their points again.</summary>
+        /// <summary>The candle charts draw their points again; the open candle chart groups hear the reply (<see cref="ICandleBTSDateReplyed"/>).</summary>
         public void RefreshBTSCandleDataReply()
         {
             AggregatorInstance.EventAggregator.Publisher(new BtsPonitReplotEvent { BTSPeriod = Periods.day });
+            ReplyToOpen<ICandleBTSDateReplyed>(group => group.BTSCandleDateReply());
+        }
+
+        /// <summary>
+        /// Hands the reply to each view of the main window that takes it (found as 002 finds its open chart groups). The
+        /// trade client's messages arrive on the window's thread; elsewhere (no window's dispatcher runs) no view is told.
+        /// </summary>
+        private static void ReplyToOpen<T>(Action<T> reply) where T : class
+        {
+            if (System.Threading.SynchronizationContext.Current is System.Windows.Threading.DispatcherSynchronizationContext)
+            {
+                ReplyToMainWindow(reply);
+            }
+        }
+
+        private static void ReplyToMainWindow<T>(Action<T> reply) where T : class
+        {
+            foreach (T view in Helpers.FindVisualChildren<T>(System.Windows.Application.Current?.MainWindow))
+            {
+                reply(view);
+            }
         }
 
         /// <summary>The value of one "name=value" field of a message whose fields are joined by '&amp;'; null when absent.</summary>

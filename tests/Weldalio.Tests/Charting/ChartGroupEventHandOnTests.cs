@@ -40,6 +40,8 @@ namespace Weldalio.Tests.Charting
             Assert.Equal(EventType.MasterChartSizeChanged, EventType.CHART_GROUP_SIZE_CHANGED);
             // The candle group's x-axis dates change (CandleChartGroupXAxisSessionDataChanged) is the BTS marks' OnXAxisChanged.
             Assert.Equal(EventType.OnXAxisChanged, EventType.CandleChartGroupXAxisSessionDataChanged);
+            // The candle group's BTS reply (OnNeedBts) is the trade points told that the BTS marks hear (GetTradePoint).
+            Assert.Equal(EventType.GetTradePoint, EventType.OnNeedBts);
 
             var marks = new Listener { NeededEvents = new List<EventType> { EventType.SecurityChanged, EventType.MainChartRangeChanged } };
             var box = new Listener { NeededEvents = new List<EventType> { EventType.TrendData } };
