@@ -625,9 +625,10 @@ namespace Weldalio.DataVisualization
             ChartGrid.RowDefinitions.Add(rowDefinition);
             Grid.SetRow(chart.AsFrameworkElement(), ChartGrid.RowDefinitions.Count - 1);
             // The master chart's element mask holds the functions' own controls (GetComponentsContainer): they hear when it
-            // is shown or hidden, and put themselves on it then.
+            // is shown or hidden, and put themselves on it then; and when its size changes.
             chart.GetElementMask().AsCanvas().IsVisibleChanged += (sender, e) =>
                 RaiseNotifyCustomizedEvent(EventType.ComponentContainerVisibleChanged, new IsVisibleChangedArgs((bool)e.NewValue));
+            chart.GetElementMask().AsCanvas().SizeChanged += (sender, e) => RaiseNotifyCustomizedEvent(EventType.ComponentContainerSizeChanged, e);
         }
 
         protected void AddDeputyChart(IChart chart)
@@ -2092,7 +2093,8 @@ namespace Weldalio.DataVisualization
             var btn = new NoBorderComboBox()
             {
                 Margin = new Thickness() { Left = 4 },
-                IsEnabled = !this.IsMiniChart
+                IsEnabled = !this.IsMiniChart,
+                Visibility = this.IsShowIndicatorListBtn ? Visibility.Visible : Visibility.Collapsed
             };
 
             btn.FontSize = Theme.Fonts.Smaller;
@@ -2325,6 +2327,49 @@ namespace Weldalio.DataVisualization
         public bool IsShowIndicatorManage { set; get; }
         public bool _ShowIndicatorPanel = true;
 
+        /// <summary>
+        /// Whether the title shows the main-chart switch (candle, trend, tick). The built chart groups place no such
+        /// switch, so the flag is only kept for the pages that turn it off.
+        /// </summary>
+        public bool IsShowMainChartBtn { get; set; } = true;
+
+        /// <summary>
+        /// Whether the panes' indicator lists (the combo boxes at the left of a pane's title) are shown; read when a
+        /// pane's title is made, so it is set before InitializeLayout.
+        /// </summary>
+        public bool IsShowIndicatorListBtn { get; set; } = true;
+
+        /// <summary>
+        /// Whether the panes' indicator setting buttons are shown; read when a pane's title is made.
+        /// </summary>
+        public bool IsShowIndicatorSetBtn { get; set; } = true;
+
+        /// <summary>
+        /// The indicators opened in the panes: the shown keys under the name the pop-ups set them by.
+        /// </summary>
+        public HashSet<string> OpenedIndicatorKeys
+        {
+            get => this.ShowIndicatorKeys;
+            set => this.ShowIndicatorKeys = value;
+        }
+
+        /// <summary>
+        /// Shows or hides the indicator panel from outside, and with it the indicator manager button. Hiding takes
+        /// the panel's row out, so it is done only when the panel is shown.
+        /// </summary>
+        public void OuterSetIndicatorPanelVisible(bool isVisible, bool isShowManageBtn)
+        {
+            this.IsShowIndicatorManage = isShowManageBtn;
+            if (!isShowManageBtn)
+            {
+                this.IndicatorControl.IndexManagerBtn.Visibility = Visibility.Collapsed;
+            }
+            if (this.ShowIndicatorPanel != isVisible)
+            {
+                this.ShowIndicatorPanel = isVisible;
+            }
+        }
+
         protected Label MakeSettingButton(BasePack pack)
         {
             var Setlabel = new Label();
@@ -2333,6 +2378,7 @@ namespace Weldalio.DataVisualization
             Setlabel.VerticalAlignment = VerticalAlignment.Center;
             Setlabel.Content = new WeldalioIcon("DrawingGroup.Settings");
             Setlabel.MouseDown += SetButton_MouseDown;
+            Setlabel.Visibility = this.IsShowIndicatorSetBtn ? Visibility.Visible : Visibility.Collapsed;
 
             return Setlabel;
         }

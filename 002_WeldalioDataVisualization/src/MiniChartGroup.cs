@@ -140,6 +140,17 @@ namespace Weldalio.DataVisualization
         {
 
         }
+        public bool ShowSimpleTrendTitle
+        {
+            get => MiniChart.ShowSimpleTrendTitle;
+            set => MiniChart.ShowSimpleTrendTitle = value;
+        }
+
+        public void SetTitleEmptyWidth(double width, bool isLeft)
+        {
+            MiniChart.SetTitleEmptyWidth(width, isLeft);
+        }
+
         /// <summary>
         /// 判断是否超出图表范围
         /// </summary>
