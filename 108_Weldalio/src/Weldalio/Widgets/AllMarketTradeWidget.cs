@@ -23,6 +23,9 @@ using System.Runtime;
 using System.Threading.Tasks;
 using Weldalio.Api.Quotes;
 using System.Windows.Threading;
+using RuntimeMonitor = Weldalio.Common.RuntimeMonitor;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using table_class = Weldalio.Widgets.UserControl1.table_class; // the per-stock flow sums: the same class as the panel beside it
 
 namespace Weldalio.Widgets
 {

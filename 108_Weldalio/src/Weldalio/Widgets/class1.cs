@@ -31,17 +31,4 @@ namespace Weldalio.Widgets
             return new BigTradeAnalysis3Widget(this);
         }
     }
-
-    public class MarketTradeAnlysisModule : ViewableModule
-    {
-        public override string WidgetKey
-        {
-            get { return WidgetKeys.AllMarketTradeAnlysis; }
-        }
-
-        public override Widget CreateWidget()
-        {
-            return new AllMarketTradeWidget(this);
-        }
-    }
 }
