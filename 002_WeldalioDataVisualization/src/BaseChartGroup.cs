@@ -97,6 +97,15 @@ namespace Weldalio.DataVisualization
             ChartGridAndMaskParent.MouseLeftButtonDown += new MouseButtonEventHandler(ChartGroup_MouseLeftButtonDown);
             ChartGridAndMaskParent.MouseMove += new MouseEventHandler(ChartGroup_MouseMove);
             ChartGridAndMaskParent.MouseLeave += new MouseEventHandler(ChartGroup_MouseLeave);
+            // The charts' mouse reaches the functions as the wheel does (MouseWheel below): the trade lines, the quick-trade
+            // icon, the range statistics and the float window take these (MouseEventArgs, positions on their own canvas).
+            ChartGridAndMaskParent.MouseDown += (sender, e) => RaiseNotifyCustomizedEvent(EventType.MouseDown, e);
+            ChartGridAndMaskParent.MouseUp += (sender, e) => RaiseNotifyCustomizedEvent(EventType.MouseUp, e);
+            ChartGridAndMaskParent.MouseMove += (sender, e) => RaiseNotifyCustomizedEvent(EventType.MouseMove, e);
+            ChartGridAndMaskParent.MouseEnter += (sender, e) => RaiseNotifyCustomizedEvent(EventType.MouseEnter, e);
+            ChartGridAndMaskParent.MouseLeave += (sender, e) => RaiseNotifyCustomizedEvent(EventType.MouseLeave, e);
+            ChartGridAndMaskParent.PreviewMouseLeftButtonDown += (sender, e) => RaiseNotifyCustomizedEvent(EventType.PreviewMouseLeftButtonDown, e);
+            ChartGridAndMaskParent.PreviewMouseLeftButtonUp += (sender, e) => RaiseNotifyCustomizedEvent(EventType.PreviewMouseLeftButtonUp, e);
             Weldalio.Sdk.NewProtocol.SelfStock.SelfStockChanged += SelfStock_SelfStockChanged;
             Focusable = true;
             this.IndicatorControl = new IndicatorScalableControl(this) { Margin = new Thickness(3.0) };
@@ -615,6 +624,10 @@ namespace Weldalio.DataVisualization
             RowDefinition rowDefinition = new RowDefinition { Height = new GridLength(8, GridUnitType.Star) };
             ChartGrid.RowDefinitions.Add(rowDefinition);
             Grid.SetRow(chart.AsFrameworkElement(), ChartGrid.RowDefinitions.Count - 1);
+            // The master chart's element mask holds the functions' own controls (GetComponentsContainer): they hear when it
+            // is shown or hidden, and put themselves on it then.
+            chart.GetElementMask().AsCanvas().IsVisibleChanged += (sender, e) =>
+                RaiseNotifyCustomizedEvent(EventType.ComponentContainerVisibleChanged, new IsVisibleChangedArgs((bool)e.NewValue));
         }
 
         protected void AddDeputyChart(IChart chart)
@@ -2630,6 +2643,8 @@ namespace Weldalio.DataVisualization
                 ChartHelpers.ReloadPenAndBrush();
                 ResetAutionRectParamter();
                 ReplotAllChart();
+                // The functions that paint in theme colours (the draw lines, the quick-trade icon) paint again.
+                RaiseNotifyCustomizedEvent(EventType.ThemeChanged, null);
                 this.RestartDataFeed();
                 ReloadTitleBarFormattedText();
             }

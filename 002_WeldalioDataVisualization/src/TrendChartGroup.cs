@@ -403,6 +403,7 @@ namespace Weldalio.DataVisualization
             await HandleAllIndicatorOtherRequest();
             InitPushes(requested);
             RaiseNotifyCustomizedEvent(EventType.StartDataflow, null);
+            RaiseNotifyCustomizedEvent(EventType.DataFeedRefreshEnd, null);
         }
 
         public override void StopDataFeed()
@@ -483,6 +484,7 @@ namespace Weldalio.DataVisualization
             {
                 trendPack.TrendHandler.CalculateRealtimePushedData(data.Data);
                 RedrawPushed();
+                RaiseNotifyCustomizedEvent(EventType.RealTimeQuoteChanged, null);
             }));
         }
 
@@ -508,6 +510,7 @@ namespace Weldalio.DataVisualization
             ReplotAllChart();
             UpdateTitleInfo();
             RaiseNotifyCustomizedEvent(EventType.TrendData, null);
+            RaiseNotifyCustomizedEvent(EventType.TrendPushTypeNotify, null);
         }
 
         private void RedrawAll(bool isPush)
@@ -547,6 +550,7 @@ namespace Weldalio.DataVisualization
                 chart.GetPlotAreaData().RightAxisWidth = RightAxisWidth;
                 chart.Replot();
             }
+            RaiseNotifyCustomizedEvent(EventType.TrendReplotNotify, null);
         }
 
         public override void ResetAutionRectParamter()
