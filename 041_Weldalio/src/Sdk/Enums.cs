@@ -188,6 +188,8 @@ namespace Weldalio.Sdk
         Total = action,
         // 108's entrust-detail widget's click that opens an order's trace window over the page (Ruling 3: an action record).
         NavigationNoChange = action,
+        // 108's self-stock recommendation widget's records (Ruling 3: an action record).
+        Interface = action,
     }
 
     public enum BratenorInputDevice
@@ -272,6 +274,10 @@ namespace Weldalio.Sdk
         MouseLeftButtonClick = mouse,
         // 063's delegate menu item's device for its level-2 box (the box and its buy button): next free number (Ruling 3).
         Saccharine = 7,
+        // 108's self-stock recommendation widget's clicks and key presses in its rows (Ruling 3: the mouse or keyboard).
+        MouseBoard = KeyboardMouse,
+        // 108's self-stock recommendation widget's records of its web-served state (opened, shut by the operations switch, a pick added): next free number (Ruling 3).
+        Browser = 8,
     }
 
     public enum BratenorUserInput
@@ -387,6 +393,10 @@ namespace Weldalio.Sdk
         MouseOperation = hover,
         // Voyager's status bar's clicks (Ruling 3: a click).
         MouseLeftButtonDown = click,
+        // 108's self-stock recommendation widget's double click on a pick (Ruling 3: a double click).
+        LeftDbClick = d_click,
+        // 108's self-stock recommendation widget's records of a state change the user's operation led to: next free number (Ruling 3).
+        ManualOpEvent = 13,
     }
 
     public enum ChartGroupBarTypes

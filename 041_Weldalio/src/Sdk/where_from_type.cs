@@ -9,6 +9,8 @@ namespace Weldalio.Sdk
         /// none means the source was not specified.
         /// </summary>
         none = 0,
+        /// <summary>108's self-stock recommendation widget's name for an unspecified source.</summary>
+        UnKnown = none,
         is_from_keyboard = 1,
         is_from_blockSameCol = 2,
         is_from_list = 3,

@@ -27,6 +27,12 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
 
 namespace Weldalio.Widgets.Recommend
 {
@@ -76,6 +82,13 @@ namespace Weldalio.Widgets.Recommend
                 //年初至今涨跌幅（截至过去一个交易日）
                 QuoteFields.field0xe011205d
             };
+        public FavoriteStockRecommendWidget(ViewableModule parent_module)
+            : base(parent_module)
+        {
+            Child = CreateDefaultLayout();
+            Loaded += HandleLoaded;
+            IsBindHandler = true;
+        }
         public GridLength DefaultHeight
         {
             get { return new GridLength(202); }
@@ -128,11 +141,11 @@ namespace Weldalio.Widgets.Recommend
                     _bindSelfStockChanged = value;
                     if (_bindSelfStockChanged)
                     {
-                        SelfStock.SelfStockChanged += HandleSelfStockChanged;
+                        NewProtocol.SelfStock.SelfStockChanged += HandleSelfStockChanged;
                     }
                     else
                     {
-                        SelfStock.SelfStockChanged -= HandleSelfStockChanged;
+                        NewProtocol.SelfStock.SelfStockChanged -= HandleSelfStockChanged;
                     }
                 }
             }
@@ -161,7 +174,7 @@ namespace Weldalio.Widgets.Recommend
                 {
                     // After any watchlist change, every item's watchlist flag is refreshed, not
                     // just the flags of the added stocks.
-                    item.isSelfStock = SelfStock.Contains(item.Code);
+                    item.isSelfStock = NewProtocol.SelfStock.Contains(item.Code);
                 }
             }
         }
@@ -522,7 +535,7 @@ namespace Weldalio.Widgets.Recommend
             {
                 j.Pushed -= DoSubScribeReply;
             }
-            Weldalio.Sdk.PushJobsExtension.Stop(push_jobs);
+            Weldalio.Table.PushJobsExtension.Stop(push_jobs);
             push_jobs.Clear();
         }
 
@@ -590,7 +603,7 @@ namespace Weldalio.Widgets.Recommend
             {
                 // An empty rules string is passed. Any failure is swallowed, so the items keep
                 // their previous values.
-                var raw_reply = await DataCenterExtension.RequestRealTimeV2WithCache(NewProtocol.DataCenter, securities, quote_fields, rules: "");
+                var raw_reply = await DataCenterExtension.RequestRealTimeV2WithCache(NewProtocol.DataCenter, securities, quote_fields, "");
                 var reply = new RealtimeReplyDataWithCache(raw_reply, securities, quote_fields);
                 foreach (var item in Items)
                 {

@@ -13,6 +13,7 @@ using Weldalio.Sdk.Managers;
 using Weldalio.Sdk.Tip;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using SelfStockHelper = Weldalio.Sdk.SelfStockExtention.SelfStockHelper;
 
 namespace Weldalio.Widgets.Recommend
 {
@@ -36,7 +37,7 @@ namespace Weldalio.Widgets.Recommend
         TextBlock NCZJRisePercentage;
         TextBlock FavoriteType;
         Boolean _isSelfStock = false;
-        protected Security _Code = Sdk.NewProtocol.Security.BadSecurity;
+        protected Security _Code = Security.BadSecurity;
         public Boolean IsSelect
         {
             get { return _IsSelect; }
@@ -184,16 +185,16 @@ namespace Weldalio.Widgets.Recommend
             };
             FavoriteType.MouseDown += (sender, e) =>
             {
-                if (SelfStock.Contains(Code))
+                if (NewProtocol.SelfStock.Contains(Code))
                 {
-                    SelfStock.Remove(Code);
+                    NewProtocol.SelfStock.Remove(Code);
                     isSelfStock = false;
                 }
                 else
                 {
                     // The add is refused when the watchlist is already at its maximum; the tip is
                     // shown above the button and the label stays as it was.
-                    if (SelfStock.CurrentSecuities.Count >= SelfStock.GetMaxCount)
+                    if (NewProtocol.SelfStock.CurrentSecuities.Count >= NewProtocol.SelfStock.GetMaxCount)
                     {
                         TippBox.Show("Common.TipBox.NoMore", String.Empty, this.FavoriteType, PlacementMode.Top, 1);
                         return;
@@ -254,7 +255,7 @@ namespace Weldalio.Widgets.Recommend
                     // update carries that field.
                     Clear();
                     _Code = value;
-                    isSelfStock = SelfStock.Contains(_Code);
+                    isSelfStock = NewProtocol.SelfStock.Contains(_Code);
                 }
             }
         }
