@@ -15,6 +15,10 @@ using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.Cache;
 using System.Windows.Threading;
 using Weldalio.Core.Extension;
+using Weldalio.DataModel.Business;
+using Weldalio.Table;
+using RefreshByMoney = Weldalio.Common.RefreshByMoney;
+using BigTradeAnlysis3 = Module.TransactionDetails.NewBigTradeAnlysis3; // the super users' big-trade analysis window: 070's NewBigTradeAnlysis3, as 070's widget names it
 namespace Weldalio.Widgets
 {
     internal class NewTransactionDetailsWidget : Widget, ISecuritySettable, ITradeTimeSettable, ITradeInterface, IWeekEventLanguage, IWeekEventFont
