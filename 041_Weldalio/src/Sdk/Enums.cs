@@ -877,6 +877,8 @@ namespace Weldalio.Sdk
         PointareaQQ,
         // The DIY block grid's futures board (Ruling 3: next free).
         futures,
+        // The B2B held-stock panel's board (034 HoldStockWidget; Ruling 3: next free).
+        pelselectivestock,
         None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,

@@ -487,9 +487,12 @@ namespace Weldalio.Sdk
 		/// paint grid's jump to the quotation page; Ruling 3: the next free number).
 		/// </summary>
 		PointareaQQ = 224,
-
+		
 		/// <summary>The DIY block grid's futures board (108 DiyBlockSecurityGridListWidget; Ruling 3: the next free number).</summary>
 		futures = 225,
+
+		// The B2B held-stock panel's grid (034 HoldStockWidget; Ruling 3: the next free number).
+		pelselectivestock = 226,
 
 		/// <summary>The custom arbitrage list under the name the header-setting function reads (the same board).</summary>
 		board_type_arbitrage = board_type_diy_arbitrage,
