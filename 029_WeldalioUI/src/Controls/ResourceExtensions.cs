@@ -256,6 +256,14 @@ namespace Weldalio.UI.Controls
             grid.Children.Add(element);
         }
 
+        /// <summary>
+        /// Adds the element at a zero-based column of the first row (108's recommendation grid puts its header so).
+        /// </summary>
+        public static void AddChild(this Grid grid, UIElement element, int column)
+        {
+            grid.AddChild(element, column, 0);
+        }
+
         public static void AddChild(this Grid grid, UIElement element, int column, int row, int column_span = 1, int row_span = 1)
         {
             Grid.SetColumn(element, column);

@@ -62,6 +62,6 @@ namespace Weldalio.Core.Protocols
 
         /// <summary>The request's text: one key=value line for each value.</summary>
         public string RequestString =>
-            string.Join("\n", _values.Select(pair => pair.Key + "=" + pair.Value));
+            string.Join("\n", _values.Select(pair => DataCenterExtension.JoinPair(pair.Key, pair.Value?.ToString())));
     }
 }

@@ -1,11 +1,9 @@
 using System.Windows;
-using System.Windows.Controls;
 
 namespace Weldalio.Widgets.Recommend
 {
     /// <summary>
-    /// The element forms the recommendation grid is built with: a property set in an initializer
-    /// chain, and a child placed in a column of the grid's first row (its header row).
+    /// The element form the recommendation grid is built with: a property set in an initializer chain.
     /// </summary>
     internal static class ElementExtensions
     {
@@ -13,12 +11,6 @@ namespace Weldalio.Widgets.Recommend
         {
             element.SetValue(property, value);
             return element;
-        }
-
-        public static void AddChild(this Grid grid, UIElement element, int column)
-        {
-            Grid.SetColumn(element, column);
-            grid.Children.Add(element);
         }
     }
 }
