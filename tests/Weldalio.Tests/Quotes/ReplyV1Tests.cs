@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Text;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Interface.Reponse;
@@ -24,10 +23,7 @@ namespace Weldalio.Tests.Quotes
         internal static byte[] Block(uint id, short subType, string text, byte[] data)
         {
             var head = new UltiDataHead(id, subType, 0);
-            var bytes = new byte[Marshal.SizeOf(head)];
-            var handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
-            Marshal.StructureToPtr(head, handle.AddrOfPinnedObject(), false);
-            handle.Free();
+            var bytes = head.ConvertToByteArray();
             var textBytes = Encoding.ASCII.GetBytes(text);
             var block = new MemoryStream();
             var w = new BinaryWriter(block);

@@ -73,17 +73,7 @@ namespace Weldalio.Core.Protocols
         /// <summary>The head's bytes as they go on the wire (the reply packer of DataResponseV1).</summary>
         public byte[] ConvertToByteArray()
         {
-            var bytes = new byte[Marshal.SizeOf(typeof(UltiDataHead))];
-            var handle = GCHandle.Alloc(bytes, GCHandleType.Pinned);
-            try
-            {
-                Marshal.StructureToPtr(this, handle.AddrOfPinnedObject(), false);
-            }
-            finally
-            {
-                handle.Free();
-            }
-            return bytes;
+            return WeldalioHelper.StructToBytes(this);
         }
     }
 }
