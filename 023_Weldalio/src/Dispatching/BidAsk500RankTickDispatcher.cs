@@ -49,7 +49,7 @@ namespace Dispatching
                 {
                     var response = msg as DataResponseV1;
                     // Packets with any other period, or with no packet, are ignored.
-                    if(response != null && response.GetPacket()?.a().nPeriod == 7177)
+                    if(response != null && response.GetPacket()?.FirstHead().nPeriod == 7177)
                     {
                         var data = this.ConvertRankTickData(response, security);
                         if(data.Data.Count > 0)

@@ -47,7 +47,7 @@ namespace Dispatching
                     var response = msg as DataResponseV1;
                     // The job can deliver other packet periods. Only nPeriod 7170 is converted,
                     // and a null packet fails the check through the null-conditional.
-                    if(response != null && response.GetPacket()?.a().nPeriod == 7170)
+                    if(response != null && response.GetPacket()?.FirstHead().nPeriod == 7170)
                     {
                         var data = this.ConvertTickData(response, security);
                         if(data.Data.Count > 0)

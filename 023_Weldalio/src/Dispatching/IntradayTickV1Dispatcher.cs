@@ -17,6 +17,7 @@ using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Serialization;
+using TickQuoteRequest = App.Quotes.Realtime.TickQuoteRequest;
 
 namespace Dispatching
 {

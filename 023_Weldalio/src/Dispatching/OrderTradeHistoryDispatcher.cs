@@ -60,8 +60,8 @@ namespace Dispatching
                 if (data != null)
                 {
                     //过滤掉 按笔订单数据 (按笔委托需要订阅独立接口 科创板（688）的逐笔挂单才能收到 科创板最新服务端没有在该协议推送 ，这样的订阅模式对科创板来讲，会浪费带宽)
-                    if ((orderType == OrderType.Buy && data.GetPacket()?.GetHead().nPeriod == 7173) ||
-                        (orderType == OrderType.Sell && data.GetPacket()?.GetHead().nPeriod == 7174)
+                    if ((orderType == OrderType.Buy && data.GetPacket()?.FirstHead().nPeriod == 7173) ||
+                        (orderType == OrderType.Sell && data.GetPacket()?.FirstHead().nPeriod == 7174)
                         )
                     {
                         // The packet can be null here only when the comparison above already

@@ -70,7 +70,7 @@ namespace Dispatching
                     var info = assyResponse.GetPacket();
                     // Pushes with any other period, or without a packet, are ignored, so only
                     // 7171-period data is raised.
-                    if (info!=null && info.a().nPeriod == 7171) 
+                    if (info!=null && info.FirstHead().nPeriod == 7171) 
                     {
                         IQuoteSubscribeData ret = this.BuildSubscribeData(assyResponse,security);
                         // Empty results are not raised, so subscribers never get a push with no

@@ -56,7 +56,7 @@ namespace Dispatching
                 DataResponseV1 responseV1;
                 // Pushes that are not V1 responses, or whose packet nPeriod is not 7175, are
                 // ignored, so other traffic on the job is never forwarded.
-                if ((responseV1 = response as DataResponseV1) == null || responseV1.GetPacket()?.a().nPeriod != 7175) return;
+                if ((responseV1 = response as DataResponseV1) == null || responseV1.GetPacket()?.FirstHead().nPeriod != 7175) return;
 
                 var data = this.BuildTickData(responseV1, security);
 

@@ -13,6 +13,7 @@ using Weldalio.Api.Quotes.Protocols.Api.Request.SellWithdraw;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
 using Snapshots;
+using Define = Weldalio.Api.Quotes.Protocols.Api.Define;
 
 namespace QuoteDispatchers
 {

@@ -27,7 +27,7 @@ namespace RealtimeCalcFields
         public string SharedKey { get; set; } = StringTable.Text1263(); //共享Key
 
         /// <inheritdoc />
-        public ISubscribeOperation SubscribeOperation => DataCenterService.Current.Resolve<SubscribeOperationV1>();
+        public ISubscribeOperation SubscribeOperation => (ISubscribeOperation)DataCenterService.Current.Resolve<SubscribeOperationV1>();
 
         #region ISubscribeParam V1继承
 

@@ -73,7 +73,7 @@ namespace App.Parsing
                         // a time stamp.
                         var  etime = GetNotOverRange(dataModel.TimePeriod, dataModel.TimeRange.EndTime, false);
 
-                        taskList.Add(Weldalio.Core.DataCenterExtension.RequestCandleV1(dataCenter as DataCenter,security, dataModel.Fields, dataModel.TimePeriod, btime, etime,right: new RightArgs { Status = dataModel.AdjustTtype, IsVolumeExclude = dataModel.IsExcludeAdjustVolume }, StringTable.Text64()));
+                        taskList.Add(Weldalio.Core.DataCenterExtension.RequestCandleV1(dataCenter as DataCenter,security, dataModel.Fields, dataModel.TimePeriod, btime, etime,rights_args: new RightArgs { Status = dataModel.AdjustTtype, IsVolumeExclude = dataModel.IsExcludeAdjustVolume }, StringTable.Text64()));
                     }
                     else
                     {
@@ -81,7 +81,7 @@ namespace App.Parsing
                         var btime = GetNotOverRange(dataModel.TimePeriod, dataModel.TimeRange.BeginTime);
                         var etime = GetNotOverRange(dataModel.TimePeriod, dataModel.TimeRange.EndTime, false);
 
-                        taskList.Add(Weldalio.Core.DataCenterExtension.RequestCandleV1(dataCenter as DataCenter, security, dataModel.Fields, dataModel.TimePeriod, btime, etime, right: new RightArgs { Status = dataModel.AdjustTtype,IsVolumeExclude = dataModel.IsExcludeAdjustVolume }, StringTable.Text64()));
+                        taskList.Add(Weldalio.Core.DataCenterExtension.RequestCandleV1(dataCenter as DataCenter, security, dataModel.Fields, dataModel.TimePeriod, btime, etime, rights_args: new RightArgs { Status = dataModel.AdjustTtype,IsVolumeExclude = dataModel.IsExcludeAdjustVolume }, StringTable.Text64()));
                     }
                 }
                 

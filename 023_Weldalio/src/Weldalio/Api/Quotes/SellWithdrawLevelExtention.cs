@@ -33,6 +33,7 @@ namespace Weldalio.Api.Quotes
         private static readonly List<IDataDispatcher> Dispatchers = new List<IDataDispatcher>()
         {
             new SellWithdrawDispatcher2(),
+            new global::QuoteDispatchers.SellWithdrawDispatcher(),
         };
 
         internal static List<IDataDispatcher> GetDispatchers() => Dispatchers;

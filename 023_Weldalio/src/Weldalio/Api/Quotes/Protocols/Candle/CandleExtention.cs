@@ -29,7 +29,8 @@ namespace Weldalio.Api.Quotes.Protocols.Candle {
         /// </summary>
         internal static List<IDataDispatcher> RequestDispatchers { get; } = new List<IDataDispatcher>() {
             new CandleV2Dispatcher(),
-            new CandleListDispatcher()
+            new CandleListDispatcher(),
+            new global::App.Parsing.CandleV1Dispatcher()
         };
         /// <summary>
         /// This is the built-in dispatcher for intraday candle indicators.

@@ -89,7 +89,8 @@ namespace Weldalio.Api.Quotes.Protocols.Realtime
                 new RealtimeSubscribeV4Dispatcher(),
                 new RealtimeSubscribeV2Dispatcher(),
                 new RealtimeSubscribeDispatcher(),
-                new RealtimeQuoteDispatcherV2()
+                new RealtimeQuoteDispatcherV2(),
+                new global::Dispatching.RealtimeQuoteDispatcherV1()
             };
         }
 

@@ -22,7 +22,8 @@ namespace Weldalio.Api.Quotes.Protocols.Tick
         /// </summary>
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private static readonly List<IDataDispatcher> dispatchers = new List<IDataDispatcher>{
-             new BuyWithdrawLevel2Dispatcher()
+             new BuyWithdrawLevel2Dispatcher(),
+             new BuyWithdrawTickDispatcher()
         };
 
         internal static List<IDataDispatcher> GetDispatchers() => dispatchers;

@@ -22,7 +22,8 @@ namespace Weldalio.Api.Quotes.Protocols.Tick
         /// </summary>
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private static readonly List<IDataDispatcher> dispatchers = new List<IDataDispatcher>{
-             new OrderLevel2RankDispatcher()
+             new OrderLevel2RankDispatcher(),
+             new OrderTradeHistoryDispatcher()
         };
 
         internal static List<IDataDispatcher> GetDispatchers() => dispatchers;

@@ -21,7 +21,8 @@ namespace Weldalio.Api.Quotes.Protocols.Tick
         /// </summary>
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private static readonly List<IDataDispatcher> dispatchers = new List<IDataDispatcher>{
-             new Level2TickOrderDispatcher()
+             new Level2TickOrderDispatcher(),
+             new global::Dispatching.TradeHistoryTickDispatcher()
         };
 
         internal static List<IDataDispatcher> GetDispatchers() => dispatchers;

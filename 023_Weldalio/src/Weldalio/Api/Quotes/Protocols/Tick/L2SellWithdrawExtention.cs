@@ -22,7 +22,8 @@ namespace Weldalio.Api.Quotes.Protocols.Tick
         /// </summary>
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private static readonly List<IDataDispatcher> dispatchers = new List<IDataDispatcher>{
-             new Level2SellSubscribeDispatcher()
+             new Level2SellSubscribeDispatcher(),
+             new global::Dispatching.TickSubscribeDispatcher()
         };
 
         internal static List<IDataDispatcher> GetDispatchers() => dispatchers;

@@ -21,7 +21,8 @@ namespace Weldalio.Api.Quotes.Protocols.Tick
         /// </summary>
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private static readonly List<IDataDispatcher> dispatchers = new List<IDataDispatcher>{
-         new TickTraderDetailDispatcher()
+         new TickTraderDetailDispatcher(),
+         new global::Dispatching.TickTradeHistoryDispatcher()
          };
 
         internal static List<IDataDispatcher> GetDispatchers() => dispatchers;

@@ -34,22 +34,26 @@ namespace Weldalio.Api.Quotes.Protocols.Tick
         /// </summary>
         internal static List<IDataDispatcher> TickDispatchers { get; } = new List<IDataDispatcher>
         {
-            new DataApiQuoteDispatcher()
+            new DataApiQuoteDispatcher(),
+            new global::Snapshots.IntradayTickDispatcher()
         };
 
         internal static List<IDataDispatcher> QuoteDispatchers { get; } = new List<IDataDispatcher>
         {
+            new global::QuoteDispatchers.PreMarketTradeHistoryV1()
         };
 
         internal static List<IDataDispatcher> RealtimeTickDispatchers { get; } = new List<IDataDispatcher>
         {
-            new PostMarketTickSubscriber()
+            new PostMarketTickSubscriber(),
+            new global::QuoteDispatchers.PostMarketTradeHistoryV1()
         };
 
         internal static List<IDataDispatcher> IntradayTickDispatchers { get; } = new List<IDataDispatcher>
         {
             new IntradayTickV4Dispatcher(),
-            new global::LegacyTickDispatchers.IntradayTickDispatcher()
+            new global::LegacyTickDispatchers.IntradayTickDispatcher(),
+            new global::Dispatching.IntradayTickV1Dispatcher()
         };
 
         internal static List<IDataDispatcher> PreMarketTickDispatchers { get; } = new List<IDataDispatcher>
@@ -214,7 +218,8 @@ namespace Weldalio.Api.Quotes.Protocols.Tick
     {
         internal static List<IDataDispatcher> BidAsk500RankDispatchers { get; } = new List<IDataDispatcher>
         {
-            new BidAsk500RankLevel2Dispatcher()
+            new BidAsk500RankLevel2Dispatcher(),
+            new global::Dispatching.BidAsk500RankTickDispatcher()
         };
 
         /// <summary>

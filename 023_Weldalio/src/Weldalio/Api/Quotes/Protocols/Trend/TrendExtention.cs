@@ -197,7 +197,8 @@ namespace Weldalio.Api.Quotes.Protocols.Trend
         private static readonly List<IDataDispatcher> _intradayTrendV4 = new()
         {
             new IntradayTrendV4SubscribeDispatcher(),
-            new IntradayTrendJobDispatcher()
+            new IntradayTrendJobDispatcher(),
+            new global::Dispatching.TrendSubscribeDispatcher()
         };
         internal static List<IDataDispatcher> _preMarketTrendV4Subscribe = new()
         {
@@ -208,7 +209,8 @@ namespace Weldalio.Api.Quotes.Protocols.Trend
         internal static List<IDataDispatcher> _postMarketTrendV4 = new()
         {
             new PostMarketTrendV4SubscribeDispatcher(),
-            new PostMarketTrendV2JobDispatcher()
+            new PostMarketTrendV2JobDispatcher(),
+            new global::Dispatching.PostMarketTrendV1SubscribeDispatcher()
         };
 
         #endregion
