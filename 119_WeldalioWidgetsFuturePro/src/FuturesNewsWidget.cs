@@ -12,20 +12,24 @@ using System.Windows.Input;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk.StockNameQuery;
 using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Module.NewsBox;
 
 namespace Weldalio.Widgets.FuturePro
 {
     using System.Net;
+    using InfoConfigItem = Weldalio.Core.InfoConfigItem;
 
 
     public partial class FuturesNewsWidget : Widget, ISecuritySettable
     {
-        readonly List<NewsListContainer> _containers = new List<NewsListContainer>();
+        readonly List<FuturesNewsListContainer> _containers = new List<FuturesNewsListContainer>();
 
         /// <summary>
         /// 180000 ms is three minutes. The timer is started only by the security setter and
@@ -278,7 +282,7 @@ namespace Weldalio.Widgets.FuturePro
                     for (int i = 0; i < newboxs.Length && i < _containers.Count; i++)
                     {
                         _containers[i].Visibility = Visibility.Visible;
-                        _containers[i].config_item = newboxs[i];
+                        _containers[i].InfoConfigItem = newboxs[i];
 
                         if (newis_width > 0)
                         {
@@ -372,8 +376,8 @@ namespace Weldalio.Widgets.FuturePro
                 for (int i = 0; i < newboxs.Length && i < _containers.Count; i++)
                 {
                     _containers[i].Visibility = Visibility.Visible;
-                    _containers[i].config_item = newboxs[i];
-                    _containers[i].is_first_req_this_security = true;
+                    _containers[i].InfoConfigItem = newboxs[i];
+                    _containers[i].IsFirstReqThisSecurity = true;
 
 
                     if (width > 0)
@@ -463,7 +467,7 @@ namespace Weldalio.Widgets.FuturePro
             for (int i = 0; i < newboxs.Length && i < _containers.Count; i++)
             {
                 _containers[i].Visibility = Visibility.Visible;
-                _containers[i].config_item = newboxs[i];
+                _containers[i].InfoConfigItem = newboxs[i];
 
                 if (width > 0)
                 {
@@ -487,7 +491,7 @@ namespace Weldalio.Widgets.FuturePro
 
             // Only visible containers share the width used to size each item in AddOrderData.
             int container_visble_count = 0;
-            foreach (NewsListContainer container in container_grid.Children)
+            foreach (FuturesNewsListContainer container in container_grid.Children)
             {
                 if (container.Visibility == Visibility.Visible)
                 {
@@ -499,23 +503,23 @@ namespace Weldalio.Widgets.FuturePro
             {
                 await StockNameRequestManager.instance.RequestStockName(StockNameRequestManager.instance.GetMainMarket(security));
             }
-            foreach (NewsListContainer container in container_grid.Children)
+            foreach (FuturesNewsListContainer container in container_grid.Children)
             {
                 // Each refresh clears the selection and keeps the boxes out of Tab and arrow-key
                 // navigation.
-                container.news_list_box.SelectedIndex = -1;
+                container.NewsListBox.SelectedIndex = -1;
                 KeyboardNavigation.SetControlTabNavigation(container, KeyboardNavigationMode.None);
                 KeyboardNavigation.SetDirectionalNavigation(container, KeyboardNavigationMode.None);
                 KeyboardNavigation.SetIsTabStop(container, false);
                 // This returns from the whole refresh, not just this container, so containers
                 // after it are left as they were.
-                if (container.config_item == null)
+                if (container.InfoConfigItem == null)
                 {
                     return;
                 }
 
                 InfoReplyData reply_data = null;
-                var info_field = container.config_item.type;
+                var info_field = container.InfoConfigItem.type;
 
                 // Type-specific feeds are checked before the per-security request, so these types
                 // never use the security.
@@ -555,15 +559,15 @@ namespace Weldalio.Widgets.FuturePro
                             var code = Regex.Replace((await StockNameCache.instance.AsyncGetOptionCodeByKey(security)).Substring(0, 5), @"[0-9]", "", RegexOptions.IgnoreCase).Trim();
                             if (security.Market.Equals(Markets.DLOption))
                             {
-                                reqSecurity = new Security(Markets.DaLianFutures, code + @"9999");
+                                reqSecurity = new Security(Markets.DaLianFutures, new Code(code + @"9999"));
                             }
                             else if (security.Market.Equals(Markets.SHOption))
                             {
-                                reqSecurity = new Security(Markets.ShangHaiFutures, code + @"9999");
+                                reqSecurity = new Security(Markets.ShangHaiFutures, new Code(code + @"9999"));
                             }
                             else if (security.Market.Equals(Markets.ZZOption))
                             {
-                                reqSecurity = new Security(Markets.ZhengZhouFutures, code + @"9999");
+                                reqSecurity = new Security(Markets.ZhengZhouFutures, new Code(code + @"9999"));
                             }
                         }
                     }
@@ -583,7 +587,7 @@ namespace Weldalio.Widgets.FuturePro
                     }
                 }
 
-                if (container.config_item.type == InfoType.Notice)
+                if (container.InfoConfigItem.type == InfoType.Notice)
                 {
                     List<InfoReplyDataItem> temp_list = new List<InfoReplyDataItem>();
                     foreach (InfoReplyDataItem item in reply_data.data)
@@ -618,7 +622,7 @@ namespace Weldalio.Widgets.FuturePro
                     // other branch moves on with continue.
                     if (temp_list.Count == 0)
                     {
-                        container.news_list_box.Items.Clear();
+                        container.NewsListBox.Items.Clear();
                         return;
                     }
 
@@ -630,10 +634,10 @@ namespace Weldalio.Widgets.FuturePro
                 {
                     // The first-request flag, set by the security setter, is cleared only here, so
                     // notice containers keep it set.
-                    container.is_first_req_this_security = false;
+                    container.IsFirstReqThisSecurity = false;
                     if (reply_data.data.Count == 0)
                     {
-                        container.news_list_box.Items.Clear();
+                        container.NewsListBox.Items.Clear();
                         continue;
                     }
                     var ordered_data = reply_data.data.OrderByDescending(item => item.time).ToList();
@@ -648,7 +652,7 @@ namespace Weldalio.Widgets.FuturePro
         {
             var str = await GetJsonString(security);
             // A null return signals UpdateNews to fall back to the NewsCenter request.
-            if (!FuturesWatchList.IsValidJson(str) || string.IsNullOrEmpty(str))
+            if (!FuturesSelfStock.IsValidJson(str) || string.IsNullOrEmpty(str))
             {
                 return null;
             }
@@ -730,18 +734,18 @@ namespace Weldalio.Widgets.FuturePro
         /// <summary>
         /// 将数据绑定到情报盒上
         /// </summary>    
-        public void AddOrderData(List<InfoReplyDataItem> ordered_data, NewsListContainer container, int container_visble_count)
+        public void AddOrderData(List<InfoReplyDataItem> ordered_data, FuturesNewsListContainer container, int container_visble_count)
         {
             // The existing item controls are reused. The pool grows with blank items or shrinks
             // from the end until it matches the reply count.
-            while (ordered_data.Count > container.news_list_box.Items.Count)
+            while (ordered_data.Count > container.NewsListBox.Items.Count)
             {
-                container.add_item("", DateTime.MinValue, "", "");//池不足则添加
+                container.AddItem("", DateTime.MinValue, "", "");//池不足则添加
             }
 
-            while (ordered_data.Count < container.news_list_box.Items.Count)
+            while (ordered_data.Count < container.NewsListBox.Items.Count)
             {
-                container.pop_item();    //池有多余则剔除
+                container.PopItem();    //池有多余则剔除
             }
 
             // With no visible container the pool is resized but left unfilled.
@@ -757,8 +761,8 @@ namespace Weldalio.Widgets.FuturePro
             for (int i = 0; i < ordered_data.Count; i++)
             {
                 InfoReplyDataItem tmp_item = ordered_data[i];
-                NewsBoxItem get_box_item = null;
-                get_box_item = container.news_list_box.Items[i] as NewsBoxItem;
+                news_item get_box_item = null;
+                get_box_item = container.NewsListBox.Items[i] as news_item;
                 if (get_box_item != null)
                 {
                     if (!string.IsNullOrEmpty(tmp_item.extra_name))
@@ -768,8 +772,8 @@ namespace Weldalio.Widgets.FuturePro
                     }
                     else
                     {
-                        get_box_item.category_text_block.Text = container.config_item.category_text_block;
-                        get_box_item.category_text_block.Tag = container.config_item.category;
+                        get_box_item.category_text_block.Text = container.InfoConfigItem.category_text_block;
+                        get_box_item.category_text_block.Tag = container.InfoConfigItem.category;
                     }
                 }
 
@@ -783,7 +787,7 @@ namespace Weldalio.Widgets.FuturePro
                 get_box_item.title_text_block.Text = temp_title;
 
                 // 商品资讯不显示时间
-                if (container.config_item.type == InfoType.InfoGlobalCommodity)
+                if (container.InfoConfigItem.type == InfoType.InfoGlobalCommodity)
                 {
                     get_box_item.date_time_text_block.Text = "";
                 }
@@ -802,9 +806,9 @@ namespace Weldalio.Widgets.FuturePro
             }
         }
 
-        NewsListContainer AddNewContainer()
+        FuturesNewsListContainer AddNewContainer()
         {
-            var container = new NewsListContainer(ShowWebDialogue);
+            var container = new FuturesNewsListContainer(ShowWebDialogue);
             // Each container gets its own star column, and its index is the column count minus
             // one. The name uses the child count before the add, giving InfoBox_0 and InfoBox_1.
             container_grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });

@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -298,6 +299,17 @@ namespace Weldalio.UI.Controls
         {
             Grid.SetColumnSpan(element, column_span);
             Grid.SetRowSpan(element, row_span);
+        }
+
+        /// <summary>
+        /// Takes out the children placed at a zero-based column and row (108's order-book settings
+        /// window swaps its tab's panel so).
+        /// </summary>
+        public static void RemoveChild(this Grid grid, int column, int row)
+        {
+            var children = grid.Children.OfType<UIElement>().Where(c => Grid.GetColumn(c) == column && Grid.GetRow(c) == row).ToList();
+            foreach (var child in children)
+                grid.Children.Remove(child);
         }
 
         /// <summary>The grid's row and column definitions by zero-based index (the overlay picker sizes them so).</summary>

@@ -36,6 +36,21 @@ namespace Weldalio.Sdk
             return new InfoReplyData(rss);
         }
 
+        /// <summary>The share-transfer system's news, read from its own feed (the futures news box's 股转 kind).</summary>
+        public virtual Task<InfoReplyData> RequestGuZhuanNews()
+        {
+            return RequestOtherInfoRoutesNews(InfoType.guzhuan_news);
+        }
+
+        /// <summary>
+        /// The commodity-index news, read from its kind's own feed: an empty reply while the routes
+        /// name none for it.
+        /// </summary>
+        public virtual Task<InfoReplyData> RequestCommodityIndexNews()
+        {
+            return RequestOtherInfoRoutesNews(InfoType.commodityindex);
+        }
+
         /// <summary>The tape-reading commentary published after the latest one the caller holds.</summary>
         public virtual async Task<InfoReplyData> RequestJalsavanTapeReadingNews(Security security, DateTime jiepan_lasetest_date_time)
         {

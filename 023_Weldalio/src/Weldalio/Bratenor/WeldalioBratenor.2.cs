@@ -29,7 +29,9 @@ namespace Weldalio.Bratenor
         // The header-setting menu's name for its add-securities click (an action) (Ruling 3).
         DoubleClickMinimize = action,
         // The buy/sell mark menu items' name for their report (a show) (Ruling 3).
-        Displayed = show
+        Displayed = show,
+        // The futures news list's name for the click on an item (an action) (Ruling 3).
+        CLICK = action
     }
 
     public enum BratenorUserInput

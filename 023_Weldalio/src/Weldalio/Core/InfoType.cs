@@ -72,5 +72,20 @@ namespace Weldalio.Core
         OfferDynamics = 14375,
         TransactionData = 14376,
         TickData = 14377,
+        // The futures news boxes' kinds (119 FuturesNewsWidget), under its names for the kinds above (Ruling 3): a security's
+        // news and notices, research reports, the index tape reading and market news, Hong Kong news, index-futures news, the
+        // commodity-futures feed, the foreign-exchange news and finance feeds, commodity-index news and the share-transfer news.
+        InfoBusiness = stock_info,
+        Notice = announcement,
+        InfoReport = stock_research_report,
+        DongTouYanJiu = market_tape_reading,
+        DaPanTouCe = market_news,
+        HKNewsHot = hk_news,
+        InfoFutures = index_futures,
+        InfoFuturesDom = multiply_futures,
+        JianLiContent = foreign_exchange_news,
+        JianLiIndex = foreign_exchange_cj,
+        InfoGlobalCommodity = commodityindex,
+        GuZhuanRihui = guzhuan_news,
     }
 }

@@ -10,6 +10,8 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using System.Collections.Generic;
 using Jalsavan.Sdk;
+using Module.NewsBox;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
 
 namespace Weldalio.Widgets
 {
@@ -22,9 +24,13 @@ namespace Weldalio.Widgets
         private int _currentPage = 1;
         private int _pageSize = 20;
         private int _pageMax = 200;
-        internal InfoConfigItem InfoConfigItem { get; set; }
+        internal Weldalio.Core.InfoConfigItem InfoConfigItem { get; set; }
         private readonly Action<string> _onShowWebDialog;
         public ListBox NewsListBox;
+        /// <summary>
+        /// Set while the list waits for its first page of a newly set security.
+        /// </summary>
+        public bool IsFirstReqThisSecurity { get; set; } = true;
         public int PageMax
         {
             get
@@ -71,7 +77,7 @@ namespace Weldalio.Widgets
 
         private void NewsListBox_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            foreach (NewsBoxItem item in (sender as ListBox).Items)
+            foreach (news_item item in (sender as ListBox).Items)
             {
                 // Keeps each item 32 narrower than the list, e.g. a width of 300 gives items of
                 // 268; never below zero.
@@ -79,13 +85,13 @@ namespace Weldalio.Widgets
             }
         }
 
-        private void NewsBoxItemClickHandled(object sender, EventArgs e)
+        private void news_itemClickHandled(object sender, EventArgs e)
         {
-            var url = (sender as NewsBoxItem).url;
+            var url = (sender as news_item).url;
             if (!string.IsNullOrEmpty(url))
             {
                 _onShowWebDialog.Invoke(url);
-                var label = ((sender as NewsBoxItem).category_text_block).Tag as string;
+                var label = ((sender as news_item).category_text_block).Tag as string;
                 if (!string.IsNullOrEmpty(label))
                 {
                     // 1.8需求：点击率，U4个股详情-新闻资讯
@@ -142,10 +148,10 @@ namespace Weldalio.Widgets
         }
         public void AddItem(string category, DateTime dateTime, string title, string url)
         {
-            var item = new NewsBoxItem(category, dateTime, title, url);
+            var item = new news_item(category, dateTime, title, url);
             // Each item's click handler is removed again in PopItem, which only takes the last
             // item.
-            item.PreviewMouseLeftButtonDown += NewsBoxItemClickHandled;
+            item.PreviewMouseLeftButtonDown += news_itemClickHandled;
             NewsListBox.Items.Add(item);
         }
 
@@ -154,9 +160,9 @@ namespace Weldalio.Widgets
             if (NewsListBox.Items.Count > 0)
             {
                 var lastItem = NewsListBox.Items[NewsListBox.Items.Count - 1];
-                if (lastItem is NewsBoxItem)
+                if (lastItem is news_item)
                 {
-                    (lastItem as NewsBoxItem).PreviewMouseLeftButtonDown -= NewsBoxItemClickHandled;
+                    (lastItem as news_item).PreviewMouseLeftButtonDown -= news_itemClickHandled;
                 }
                 NewsListBox.Items.Remove(lastItem);
             }

@@ -8,6 +8,10 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Bratenor;
 using Jalsavan.Sdk;
+using Weldalio.Sdk;
+using Weldalio.DataModel.Business;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
 
 namespace Weldalio.Widgets
 {

@@ -13,6 +13,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Flight.Base;
 using static Jalsavan.Sdk.AppService;
+using DragItemModel = Weldalio.Sdk.DragItemModel;
 
 namespace Weldalio.Widgets
 {
