@@ -118,6 +118,15 @@ namespace Weldalio.CompositeControl
             tb_main.Focus();
         }
 
+        /// <summary>
+        /// Puts the caret after the last character, with nothing selected (the login box's user
+        /// name after a pick from the history).
+        /// </summary>
+        public void MoveSelectionToEnd()
+        {
+            tb_main.Select(tb_main.Text.Length, 0);
+        }
+
         public WaterMarkTextBox(string waterMark_key)
         {
             this.tb_main.SetBorderBrushKey(BrushKeys.L2);

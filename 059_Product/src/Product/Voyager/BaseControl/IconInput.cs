@@ -113,8 +113,9 @@ namespace Product.Voyager.BaseControl
             // handlers to input.
             var dock = new DockPanel();
 
-            var separator = new Separator() { Height = 1 }
-                .SetForegroundKey("BaseBrush.Border").SetBackgroundKey("BaseBrush.Border");
+            var separator = new Separator() { Height = 1 };
+            separator.SetForegroundKey("BaseBrush.Border");
+            separator.SetBackgroundKey("BaseBrush.Border");
             // The separator is docked first at the bottom so it spans the full width under header,
             // input and tail.
             dock.AddChild(separator, Dock.Bottom);
@@ -139,8 +140,8 @@ namespace Product.Voyager.BaseControl
                 IsHeaderHover = false;
                 separator.SetBackgroundKey("BaseBrush.Border");
             };
-            if (input is Weldalio.Sdk.Controls.Integrate)
-                ((Weldalio.Sdk.Controls.Integrate)input).IntegrateInto();
+            if (input is Weldalio.Sdk.Integrate)
+                ((Weldalio.Sdk.Integrate)input).IntegrateInto();
             // The input is added last so it fills the space left between header and tail.
             dock.AddChild(input);
 

@@ -93,12 +93,14 @@ namespace Product.Voyager.BaseControl
 
             // A 1-pixel-wide label with the border brush acts as the vertical divider between
             // region code and number.
-            dock.AddChild(new Label()
+            var divider = new Label()
             {
                 Width = 1,
                 Height = 20,
                 Margin = new Thickness(1, 0, 1, 0)
-            }.SetBackgroundKey("BaseBrush.Border"));
+            };
+            divider.SetBackgroundKey("BaseBrush.Border");
+            dock.AddChild(divider);
 
 
             dock.AddChild(TextBox);

@@ -87,9 +87,9 @@ namespace Product.Voyager.TitleBar
 
         Button MakeSmallIconButton(string res_key)
         {
-            // The empty Text leaves an icon-only glyph. Hover change lets the icon react to the
+            // WeldalioIcon shows no text, so this is an icon-only glyph. Hover change lets the icon react to the
             // mouse.
-            var img = new WeldalioIcon(res_key) { Text=string.Empty, IsEnableHoverChange=true };
+            var img = new WeldalioIcon(res_key) { IsEnableHoverChange=true };
             return MakeSmallButton(img);
         }
 
@@ -104,7 +104,7 @@ namespace Product.Voyager.TitleBar
 
         Button MakeBigIconButton(string res_key)
         {
-            var img = new WeldalioIcon(res_key) { Text = string.Empty, IsEnableHoverChange = true };
+            var img = new WeldalioIcon(res_key) { IsEnableHoverChange = true };
             return MakeBigButton(img);
         }
 
