@@ -26,6 +26,7 @@ using ICSharpCode.AvalonEdit.Highlighting.Xshd;
 using System.Reflection;
 using System.Xml;
 using Weldalio.Sdk;
+using Weldalio.DataVisualization.Component;
 using Weldalio.Util;
 using Jalsavan.Sdk.SecurityCenter;
 using Jalsavan.Sdk.DataModel;

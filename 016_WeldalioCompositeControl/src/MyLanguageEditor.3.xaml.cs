@@ -10,6 +10,7 @@ using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Interface;
 using Weldalio.Sdk;
+using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk.IndicatorCloudModel;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.StandardWindows;

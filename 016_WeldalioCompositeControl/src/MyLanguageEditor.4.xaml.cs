@@ -12,6 +12,7 @@ using Jalsavan.Sdk;
 using Weldalio.Bratenor;
 using Weldalio.Interface;
 using Weldalio.Sdk;
+using Weldalio.DataVisualization.Component;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;

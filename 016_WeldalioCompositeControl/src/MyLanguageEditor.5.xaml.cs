@@ -3,6 +3,7 @@ using CefSharp.Wpf;
 using Weldalio.Core.Extension;
 using Weldalio.Interface;
 using Weldalio.Sdk;
+using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk.IndicatorCloudModel;
 using Weldalio.Util;
 using Microsoft.Win32;

@@ -1,6 +1,7 @@
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;
+using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk.Indicator;
 using Weldalio.UI.Controls;
 using Weldalio.UI.StandardWindows;

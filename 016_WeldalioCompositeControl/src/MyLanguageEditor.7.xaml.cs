@@ -5,6 +5,7 @@ using System.Windows.Input;
 using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Sdk;
+using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk.Indicator;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

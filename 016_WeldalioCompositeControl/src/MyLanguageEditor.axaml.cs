@@ -20,6 +20,7 @@ using Weldalio.Api.Data.Quote;
 using Weldalio.Api.Quotes;
 using Weldalio.Interface;
 using Weldalio.Sdk;
+using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk.Indicator;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

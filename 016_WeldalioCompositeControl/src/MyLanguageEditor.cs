@@ -12,6 +12,7 @@ using Weldalio.UI;
 using Weldalio.Interface;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk;
+using Weldalio.DataVisualization.Component;
 using Weldalio.UI.StandardWindows;
 using ICSharpCode.AvalonEdit;
 using ICSharpCode.AvalonEdit.CodeCompletion;

@@ -14,6 +14,8 @@ using Weldalio.Core;
 using Weldalio.Interface;
 using Weldalio.Interface.Rpc;
 using Weldalio.Sdk;
+using Weldalio.DataVisualization.Component;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.Controls;
 using ICSharpCode.AvalonEdit;

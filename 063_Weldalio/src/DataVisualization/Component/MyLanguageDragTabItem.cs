@@ -115,8 +115,8 @@ namespace Weldalio.DataVisualization.Component
 
         public override void OnApplyTemplate()
         {
-            TabPanel = MyLanguageDragTabItem.FindParent<MyLanguageDragTabPanel>(this);
-            TabControlParent = MyLanguageDragTabItem.FindParent<MyLanguageDragTabControl>(this);
+            TabPanel = Weldalio.Sdk.Helpers.FindVisualParent<MyLanguageDragTabPanel>(this);
+            TabControlParent = Weldalio.Sdk.Helpers.FindVisualParent<MyLanguageDragTabControl>(this);
         }
 
 
@@ -242,7 +242,7 @@ namespace Weldalio.DataVisualization.Component
         {
             this.TargetOffsetX = resultX;
 
-            var parent = MyLanguageDragTabItem.FindParent<MyLanguageDragTabControl>(this);
+            var parent = Weldalio.Sdk.Helpers.FindVisualParent<MyLanguageDragTabControl>(this);
             if (parent == null)
             {
                 return;
