@@ -9,8 +9,8 @@ namespace Weldalio.DataVisualization.Component
 {
     /// <summary>
     /// The header panel (PART_HeaderPanel) of MyLanguageDragTabControl: its tab items side by side in
-    /// their CurrentIndex order. Each item keeps the place of its child order and is moved to its slot
-    /// by its offset (TargetOffsetX), which the items' drag code shifts as they swap.
+    /// their CurrentIndex order. Each item is placed in its child order and moved to its slot by its
+    /// offset (TargetOffsetX), which the items' drag code shifts as they swap.
     /// </summary>
     public class MyLanguageDragTabPanel : Panel
     {
@@ -51,48 +51,56 @@ namespace Weldalio.DataVisualization.Component
             return ordered;
         }
 
-        private double ItemWidthFor(int count, double available)
-        {
-            var owner = TemplatedParent as MyLanguageDragTabControl ?? Weldalio.Sdk.Helpers.FindVisualParent<MyLanguageDragTabControl>(this);
-            double width = owner == null ? 0 : (owner.TabItemWidth > 0 ? owner.TabItemWidth : owner.TabItemMaxWidth);
-            if (width <= 0 || count == 0)
-                width = count == 0 ? 0 : available / count;
-            if (!JustShowVisiableItem && count * width > available)
-                width = Math.Max(owner?.TabItemMinWidth ?? 0, available / count);
-            return double.IsInfinity(width) || double.IsNaN(width) ? 0 : width;
-        }
-
+        /// <summary>
+        /// A tab is the control's TabItemWidth wide, else its TabItemMaxWidth, else as wide as its
+        /// header; once JustShowVisiableItem is false, tabs that do not fit together share the width,
+        /// each not below TabItemMinWidth.
+        /// </summary>
         protected override Size MeasureOverride(Size availableSize)
         {
             var ordered = OrderedItems();
-            double available = double.IsInfinity(availableSize.Width) ? ActualRemainForLayout : availableSize.Width;
-            double width = ItemWidthFor(ordered.Count, available);
+            var owner = TemplatedParent as MyLanguageDragTabControl ?? Weldalio.Sdk.Helpers.FindVisualParent<MyLanguageDragTabControl>(this);
+            double fixedWidth = owner == null ? 0 : (owner.TabItemWidth > 0 ? owner.TabItemWidth : owner.TabItemMaxWidth);
+            double available = double.IsInfinity(availableSize.Width) && ActualRemainForLayout > 0 ? ActualRemainForLayout : availableSize.Width;
             double height = 0;
             foreach (var item in ordered)
             {
-                item.ItemWidth = width;
-                item.Measure(new Size(width, availableSize.Height));
+                item.Measure(new Size(fixedWidth > 0 ? fixedWidth : double.PositiveInfinity, availableSize.Height));
+                item.ItemWidth = fixedWidth > 0 ? fixedWidth : item.DesiredSize.Width;
+            }
+            double total = ordered.Sum(r => r.ItemWidth);
+            if (!JustShowVisiableItem && ordered.Count > 0 && total > available)
+            {
+                double share = Math.Max(owner?.TabItemMinWidth ?? 0, available / ordered.Count);
+                foreach (var item in ordered)
+                    item.ItemWidth = share;
+                total = share * ordered.Count;
+            }
+            foreach (var item in ordered)
+            {
+                item.Measure(new Size(item.ItemWidth, availableSize.Height));
                 height = Math.Max(height, item.DesiredSize.Height);
             }
-            return new Size(Math.Min(available, width * ordered.Count), height);
+            return new Size(double.IsInfinity(available) ? total : Math.Min(available, total), height);
         }
 
         protected override Size ArrangeOverride(Size finalSize)
         {
-            OrderedItems();
+            var ordered = OrderedItems();
             var children = Children.OfType<MyLanguageDragTabItem>().ToList();
-            for (int i = 0; i < children.Count; i++)
+            double place = 0;
+            foreach (var item in children)
             {
-                var item = children[i];
-                double place = i * item.ItemWidth;
-                double slot = item.CurrentIndex * item.ItemWidth;
+                double slot = ordered.TakeWhile(r => r != item).Sum(r => r.ItemWidth);
                 bool shown = !JustShowVisiableItem || slot + item.ItemWidth <= finalSize.Width;
                 item.Arrange(shown ? new Rect(place, 0, item.ItemWidth, finalSize.Height) : new Rect());
                 // The tab being dragged (it holds the mouse) keeps the offset the pointer gives it.
-                if (item.IsMouseCaptured)
-                    continue;
-                item.TargetOffsetX = slot - place;
-                item.RenderTransform = new TranslateTransform(item.TargetOffsetX, 0);
+                if (!item.IsMouseCaptured)
+                {
+                    item.TargetOffsetX = slot - place;
+                    item.RenderTransform = new TranslateTransform(item.TargetOffsetX, 0);
+                }
+                place += item.ItemWidth;
             }
             return finalSize;
         }
