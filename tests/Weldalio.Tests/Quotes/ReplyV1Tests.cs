@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text;
 using Weldalio.Core;
 using Weldalio.Core.Interfaces.Interface.Reponse;
+using Weldalio.Core.Interfaces.Model;
 using Weldalio.Core.Interfaces.Parser;
 using Weldalio.Core.Interfaces.Response;
 using Weldalio.Core.Protocols;
@@ -89,6 +90,32 @@ namespace Weldalio.Tests.Quotes
             Assert.Equal(2, data.Data.Count);
             Assert.Equal(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(1700000060).ToLocalTime(), data.Data[1][QuoteFields.date_time]);
             Assert.Equal(1240.0, data.Data[1][QuoteFields.latest]);
+        }
+
+        [Fact]
+        public void CandleRowsAreTimedByTheirPackedMinutesAndALaterReplyRefreshesTheRowOfItsTime()
+        {
+            var fields = new[] { (5u, (ushort)0x2000, (ushort)16), (1u, (ushort)0x3000, (ushort)4), (10u, (ushort)0x3000, (ushort)4) };
+            int minute = (123 << 20) | (11 << 16) | (14 << 11) | (9 << 6) | 31;
+            DataResponseV1 Reply(params byte[][] rows)
+            {
+                var pack = new BinaryPack();
+                pack.FillBody(Block(0x00020FFF, 1, "", ReplyFileTests.HdSegment("hd1.0", fields, new byte[0], 24, rows).Skip(4).ToArray()));
+                var reply = new DataResponseV1();
+                reply.FromBinaryPack(pack);
+                return reply;
+            }
+            var parameters = (ICandleQuoteParameters)Activator.CreateInstance(Library.GetType("Api.Quotes.OrdersLevel.CandleQuoteParameters", true),
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public, null, new object[] { new Security("USHA600000"), null, null }, null);
+            var parser = (ICandleParser)Activator.CreateInstance(Library.GetType("App.Parsing.CandleParserV1", true), true);
+            ICandleReplyData data = null;
+
+            parser.Parse(Reply(Row("USHA600000", minute, 1234), Row("USHA600000", minute + 1, 1240)), parameters, ref data);
+            parser.Parse(Reply(Row("USHA600000", minute + 1, 1250)), parameters, ref data);
+
+            Assert.Equal(2, data.Data.Count);
+            Assert.Equal(1234.0, data.TimeToDictionary[new DateTime(2023, 11, 14, 9, 31, 0)][QuoteFields.latest]);
+            Assert.Equal(1250.0, data.TimeToDictionary[new DateTime(2023, 11, 14, 9, 32, 0)][QuoteFields.latest]);
         }
     }
 }
