@@ -27,5 +27,7 @@ namespace Weldalio.Sdk
         NEUTRAL = Fixed, Mark_None = None, Percent = 19,
         // The bargain-hunting pane names its marks by colour: red rising, green falling, black unchanged.
         red = Rise, green = Fall, black = Fixed,
+        // The big-money trend pane's unchanged mark.
+        equal = Fixed,
     }
 }

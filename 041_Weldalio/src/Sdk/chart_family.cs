@@ -91,6 +91,9 @@ namespace Weldalio.Sdk
         Us = 75,
         // 103's limit-up gene: the history trend popup of a limit-up day (the next free id).
         dayhistory_with_jalsavan_amp = 76,
+        // 108's tick panes (TickVolumePack, TickPositionPack: as 051's candle DMI pane) and the big-money trend pane's arrows: the next free ids.
+        finance = 77,
+        multi_arrows = 78,
         // Their other names for held families.
         kline = candle,
         candle_family = candle,

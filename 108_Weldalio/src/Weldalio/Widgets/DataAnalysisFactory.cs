@@ -75,7 +75,7 @@ namespace Weldalio.Widgets
                     // Shanghai and Shenzhen turnover.
                     return new HSTurnover();//沪深成交额
                 case DataAnalysis.FullScreenLgtMoney:
-                    return new FullScreenOffshoreFundsDrawing();
+                    return new OffshoreFundsDrawing();
                 case DataAnalysis.FullScreenLgtMoneyRatio:
                     return new FullScreenLgtMoneyRatio();
                 case DataAnalysis.FullScreenFinancingNet:

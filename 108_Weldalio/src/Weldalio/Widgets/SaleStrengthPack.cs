@@ -4,7 +4,6 @@ using Weldalio.UI;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using static Weldalio.Core.ProtoResult;
 using static Weldalio.UI.Theme;
 using static Weldalio.Core.QuoteFields;
 using Weldalio.Core.Protocols;
@@ -340,7 +339,7 @@ namespace Weldalio.Widgets
                 double[] array_dea = new double[vol_list.Count];
                 // All six arrays have vol_list.Count entries. The last four are outputs written by
                 // the formula.
-                Misc.formulas.get_sale_strength_data(array_vol, array_position, array_bid, array_ask, array_dif, array_dea);
+                formulas.get_sale_strength_data(array_vol, array_position, array_bid, array_ask, array_dif, array_dea);
                 for (int i = 0; i < vol_list.Count; i++)
                 {
                     // ask_series_data receives the bid values and is later drawn by

@@ -4,10 +4,10 @@ using System.Linq;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Widgets;
 using Weldalio.Sdk.Controls;
 using System.Windows;
-using static Weldalio.Widgets.SeriesParam;
 
 namespace Weldalio.Widgets
 {

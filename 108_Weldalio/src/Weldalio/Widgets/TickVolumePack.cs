@@ -15,7 +15,6 @@ using ICSharpCode.AvalonEdit.Highlighting;
 using ICSharpCode.AvalonEdit.Highlighting.Xshd;
 using IronPython.Hosting;
 using Microsoft.Scripting.Hosting;
-using static Weldalio.Widgets.SeriesParam;
 
 namespace Weldalio.Widgets
 {

@@ -11,6 +11,8 @@ using System.Xml.Serialization;
 using System.Globalization;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
+using Weldalio.Core.Auth.V1;
+using RuntimeMonitor = Weldalio.Common.RuntimeMonitor;
 
 namespace Weldalio.Widgets {
     /// <summary>
@@ -209,7 +211,7 @@ namespace Weldalio.Widgets {
                     if (ts.TotalSeconds <= 30)
                         return;
                 }
-                bool is_level2 = NewProtocol.CurrentToken.AuthPassport.IsLevel2;
+                bool is_level2 = NewProtocol.CurrentToken.AuthPassport.IsLevel2();
                 if (is_level2) {
                     var fields = new HashSet<QuoteField>() { QuoteFields.BIGBUYMONEY1, QuoteFields.BIGBUYMONEY2, QuoteFields.P_BIGBUYMONEY1, QuoteFields.P_BIGBUYMONEY2,
                         QuoteFields.BIGSELLMONEY1, QuoteFields.BIGSELLMONEY2, QuoteFields.P_BIGSELLMONEY1, QuoteFields.P_BIGSELLMONEY2
@@ -724,13 +726,13 @@ namespace Weldalio.Widgets {
             var rl = (uint)Math.Floor(parent_canvas.plot_area.Height / 2 / 30) * 2;
             if (rl < 1)
                 rl = 1U;
-            parent_canvas.axes.y_ratios = Weldalio.Sdk.Misc.average_layout(rl);
-            parent_canvas.grid_lines.y_ratios = Weldalio.Sdk.Misc.average_layout(rl);
+            parent_canvas.axes.y_ratios = Misc.average_layout(rl);
+            parent_canvas.grid_lines.y_ratios = Misc.average_layout(rl);
         }
 
         public void UpdateTitleData() {
             try {
-                var chart_navi_p = chart_navi_panel;
+                var chart_navi_p = Helpers.get_nearest_parent_with_type<ChartGroupWidget>(parent_chart_navi);
                 if (chart_navi_p.menu_is_show_cross_line && !chart_navi_p.is_out_chart_grid())                
                     return;                
                 // When both the auction area and the y-axis area have zero width, a fixed 100 px
