@@ -129,6 +129,13 @@ public enum OptCalcModule
 {
     Bs = 1,
     Binomial = 2,
+    // The names the option calculator and sensitivity chart give the two models: the Black-Scholes
+    // model for other underlyings, the (Cox-Ross-Rubinstein) binomial tree for futures and spot,
+    // whose option data carries the tree's Step.
+    BS = Bs,
+    Main = Bs,
+    C = Binomial,
+    RealTime = Binomial,
 }
 
 /// <summary>
@@ -138,6 +145,9 @@ public enum OptDirType
 {
     Buy = 1,
     Sell = 2,
+    // A call is the option to buy, a put the option to sell: the names the option charts give them.
+    Call = Buy,
+    Put = Sell,
 };
 
 public enum OptCalcField

@@ -1117,5 +1117,7 @@ namespace Weldalio.Sdk.ModuleModel
 		// 089's sector introduction: its leading stocks' rise rates and the sector's year-to-date change (Ruling 3: the
 		// held signed two-decimal form).
 		Text_AddPlus = QFWPct,
+		// 108's option underlying strip: the security's name as the reply gives it (Ruling 3: the held plain-text form).
+		enm_Ext = String,
 	}
 }

@@ -33,5 +33,20 @@ namespace Weldalio.Interface
         public bool IsBuy { get; set; }
 
         public bool IsAppendA { get; set; }
+
+        /// <summary>
+        /// The option's latest price, as the calculator last requested or was pushed it.
+        /// </summary>
+        public double OptLatest { get; set; }
+
+        /// <summary>
+        /// Whole days from today to the option's exercise day (0 once it has passed).
+        /// </summary>
+        public int LeftDays { get; set; }
+
+        /// <summary>
+        /// The underlying's smallest price move.
+        /// </summary>
+        public double PriceStep { get; set; }
     }
 }

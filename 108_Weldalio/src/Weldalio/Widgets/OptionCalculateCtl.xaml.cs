@@ -1,11 +1,11 @@
 using Flight.Base;
 using Weldalio.Api.Quotes;
-using Weldalio.Api.Quotes.Base;
-using Weldalio.Api.Quotes.Response.Data;
 using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
+using Weldalio.Table;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.OptionStrategy;

@@ -1,5 +1,6 @@
 using Weldalio.CompositeControl.OptionControl;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Interface;
 using Weldalio.Sdk.ModuleModel;
 using System;
@@ -60,6 +61,8 @@ public class OptionCalculateWidget : Widget, IOptionStrategySecuritiesSettable, 
 	{
 		base.Child = _optionCalculateCtl;
 	}
+
+	Security ISecuritySettable.Security { get => security; set => security = value; }
 
 	public Security security
 	{

@@ -20,7 +20,7 @@ namespace Weldalio.Widgets
         /// </summary>
         public override string GetTextFull<T>(T variable)
         {
-            FormattableValue<DateTime> value = variable as FormattableValue<DateTime>;
+            Value<DateTime> value = variable as Value<DateTime>;
             if (value != null)
             {
                 DateTime timeValue = value.Data;

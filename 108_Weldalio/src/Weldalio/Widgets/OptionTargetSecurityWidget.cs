@@ -12,15 +12,15 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Jalsavan.Sdk;
-using Weldalio.BusinessModule.FuturePro;
 using Flight.Base;
 using System.Linq.Expressions;
 using Weldalio.Interface;
+using Weldalio.DataModel.Business;
+using Weldalio.Table;
 using Weldalio.CompositeControl.OptionControl;
 using System.Windows.Media;
 using Weldalio.Api.Quotes;
 using System.Windows.Media.TextFormatting;
-using Jalsavan.Control;
 using static Weldalio.Sdk.ModuleModel.WidgetKeys;
 using System.Runtime.CompilerServices;
 
@@ -116,6 +116,8 @@ namespace Weldalio.Widgets
             get { return false; }
             set { }
         }
+
+        Security ISecuritySettable.Security { get => security; set => security = value; }
 
         public Security security
         {
@@ -294,7 +296,7 @@ namespace Weldalio.Widgets
                 return;
             }
             var pushData = new GenericSubscribePushData(rspV2 as DataResponseV2, this._subScribeFields);
-            var item = pushData.FindDataBySecurity(this.security);
+            var item = pushData.find_data_by_security(this.security);
 
             double plClosePercent = double.NaN;
             string lastText = string.Empty;
