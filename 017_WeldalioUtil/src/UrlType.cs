@@ -229,5 +229,8 @@ namespace Weldalio.Util
         BackTestingPageUrl,
         StrategyDetailsPageUrl,
         StrategyDetailsPageUrlWithBack,
+        // A futures contract's position and basis page (108 DiyPositionAnalysisWidget: code and theme name in its {0}-{1});
+        // no file gives the address, so it has no entry in ReplaceUrls.
+        GetPositionBasis,
     }
 }

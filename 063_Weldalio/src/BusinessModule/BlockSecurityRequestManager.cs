@@ -21,13 +21,20 @@ namespace Weldalio.BusinessModule
     public static class BlockSecurityRequestManager
     {
         /// <summary>
-        /// The self-stock list of the grid's window (the user's self-stocks; the watch-list kind, window
-        /// and source name the grid that asks, the list is the one the product keeps).
+        /// The self-stock list of the grid's window (the user's self-stocks; the window and source name
+        /// the grid that asks, the list is the one the product keeps). A grid of the futures favourites
+        /// gets the self-stocks of the futures markets, one of the stock favourites the others, any other
+        /// kind the whole list.
         /// </summary>
         public static Task<SortedSecurityReply> GetSortSelfSecurities(WatchListType watchListType, string windowId, bool isFromDiyWidget,
             bool isFromFuturesSmallWindow, string requestKey, SortArgs sortArgs)
         {
-            return GetSortListSecurities(SelfStockManager.instance.Query(), sortArgs);
+            var securities = SelfStockManager.instance.Query();
+            if (watchListType == WatchListType.Futures || watchListType == WatchListType.Stock)
+            {
+                securities = securities.Where(it => it.Market.IsFuturesSelf() == (watchListType == WatchListType.Futures)).ToList();
+            }
+            return GetSortListSecurities(securities, sortArgs);
         }
 
         /// <summary>

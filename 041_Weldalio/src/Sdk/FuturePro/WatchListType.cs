@@ -25,5 +25,15 @@ namespace Weldalio.Sdk.FuturePro
 		MyFolltow,
 		HKFolltow,
 		MyRecent,
+		// The DIY watch-list grid's kinds (108 DiyWatchListSecurityGridListWidget; Ruling 3: the next free numbers):
+		// the custom arbitrage combinations (its text the name the arbitrage page goes by), the futures and the
+		// stock favourites (the texts of the two lists above; not their aliases, since FuturesWatchList is 0, the
+		// kind of every grid that sets none, and the favourites' requests split the list by these two).
+		[Description("自定义套利")]
+		DiyArbitrage,
+		[Description("期货通自选")]
+		Futures,
+		[Description("汇盈自选")]
+		Stock,
 	}
 }

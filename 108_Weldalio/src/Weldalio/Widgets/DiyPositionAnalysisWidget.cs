@@ -14,7 +14,6 @@ using CefHwndHost = Weldalio.Widgets.CefHwndHost;
 using Grid = System.Windows.Controls.Grid;
 using System.Collections.Generic;
 using Flight.API;
-using Flight.API.Managers;
 using Weldalio.Sdk;
 
 
@@ -139,6 +138,9 @@ namespace Weldalio.Widgets
             // here.
             NavigateToWeb(security);
         }
+
+        // The framework casts securities through ISecuritySettable.Security.
+        Security ISecuritySettable.Security { get => security; set => security = value; }
 
         private Security _security;
         public Security security

@@ -1,8 +1,9 @@
-using Flight.API.WatchList;
+using WatchListType = Weldalio.Sdk.FuturePro.WatchListType;
 
 using Weldalio.BusinessModule;
 using Weldalio.CompositeControl;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
@@ -530,8 +531,8 @@ namespace Weldalio.Widgets
                     {
                         _lastSecurity = sec;
                         _container.SelectedSecurity = sec;
-                        var chartLinkagePara = _container.ChartLinkagePara;
-                        LinkageManager.GetInstance().NotifySecurityLinkage(chartLinkagePara, sec);
+                        var chartLinkagePara = _container.GetLinkageRangeParam();
+                        ChartLinkageManager.GetInstance().NotifySecurityLinkage(chartLinkagePara, sec);
                     }
                 }
             }
@@ -541,8 +542,8 @@ namespace Weldalio.Widgets
                 {
                     _lastSecurity = security;
                     _container.SelectedSecurity = security;
-                    var chartLinkagePara = _container.ChartLinkagePara;
-                    LinkageManager.GetInstance().NotifySecurityLinkage(chartLinkagePara, security);
+                    var chartLinkagePara = _container.GetLinkageRangeParam();
+                    ChartLinkageManager.GetInstance().NotifySecurityLinkage(chartLinkagePara, security);
                 }
             }
         }
@@ -557,7 +558,7 @@ namespace Weldalio.Widgets
 
         private void OnStockAdd(object sender, MouseButtonEventArgs e)
         {
-            Weldalio.BusinessModule.CommonHelpers.ShowBlockStockAddSecuritesWindow("Common.AddStock", Weldalio.UI.Controls.WeldalioWindow.GetParentWindow(this), this, Weldalio.Core.Blocks.my_favourite);
+            Helpers.ShowBlockStockAddSecuritesWindow("Common.AddStock", Weldalio.UI.Controls.WeldalioWindow.GetParentWindow(this), this, Blocks.my_favourite);
         }
 
         private void OnStockImport(object sender, MouseButtonEventArgs e)
@@ -594,7 +595,7 @@ namespace Weldalio.Widgets
             BlockStockPopupSecond.ShowDialog();
         }
 
-        private void OnSelfStockChanged(object sender, Jalsavan.Sdk.SelfStockChangedEventArgs args)
+        private void OnSelfStockChanged(object sender, Weldalio.Sdk.SelfStockChangedEventArgs args)
         {
             // Favourites changes only matter while the favourites block is current.
             if (!CurrentBlock.Equals(Blocks.my_favourite))
@@ -830,7 +831,7 @@ namespace Weldalio.Widgets
 
         public void OpenBlockStockManage()
         {
-            Weldalio.BusinessModule.CommonHelpers.ShowBlockStockAddSecuritesWindow("Common.AddStock", WeldalioWindow.GetParentWindow(this), this, Weldalio.Core.Blocks.my_favourite);
+            Helpers.ShowBlockStockAddSecuritesWindow("Common.AddStock", WeldalioWindow.GetParentWindow(this), this, Blocks.my_favourite);
         }
     }
 }

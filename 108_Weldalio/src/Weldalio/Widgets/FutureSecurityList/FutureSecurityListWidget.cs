@@ -19,7 +19,7 @@ namespace Weldalio.Widgets
     /// middle column shows <see cref="ItemFieldType"/>; a row of the commodity-code kind takes the list's.
     /// </summary>
     public class FutureSecurityListWidget : Widget, ISecuritiesSettable, IChangeCodeNotify, IDiyWidget, IkeyboardHandle,
-        IFuturesWatchListFilterConfig, IBlockSettable, ILocalSecuritiesSettable
+        IFuturesWatchListFilterConfig, IBlockSettable, ILocalSecuritiesSettable, ISecurityListSettable
     {
         private readonly ListBox _list = new ListBox
         {
@@ -93,6 +93,9 @@ namespace Weldalio.Widgets
 
         public void OnlySetSecurities(ICollection<Security> securities) => this.securities = securities;
 
+        /// <summary>The kind of watch list shown: the category filter is the futures favourites' (the DIY watch-list grid sets it).</summary>
+        public Weldalio.Sdk.FuturePro.WatchListType CurrentWatchListType { get; set; } = Weldalio.Sdk.FuturePro.WatchListType.Futures;
+
         private HashSet<int> _filterTagIndexSet = new HashSet<int> { 0 };
 
         /// <summary>
@@ -119,12 +122,12 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// The rows shown: all securities while "all" (0) or nothing is chosen, else those whose market
-        /// is in the chosen categories' markets.
+        /// The rows shown: all securities while "all" (0) or nothing is chosen or the list shows another kind than
+        /// the futures favourites, else those whose market is in the chosen categories' markets.
         /// </summary>
         private List<Security> FilterByCategory(IEnumerable<Security> list)
         {
-            if (_filterTagIndexSet.Count == 0 || _filterTagIndexSet.Contains(0))
+            if (_filterTagIndexSet.Count == 0 || _filterTagIndexSet.Contains(0) || CurrentWatchListType != Weldalio.Sdk.FuturePro.WatchListType.Futures)
             {
                 return list.ToList();
             }
