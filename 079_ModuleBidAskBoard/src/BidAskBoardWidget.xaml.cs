@@ -7,6 +7,11 @@ namespace Module.BidAskBoard
         Minus,
         Ride,
         Division,
+        // The names 089's NewBidAskBoardMTPlugin switches on (the same four operations).
+        plus = Add,
+        reduce = Minus,
+        times = Ride,
+        divide = Division,
     }
 
     public enum ImageType
@@ -14,6 +19,11 @@ namespace Module.BidAskBoard
         UpperRight,
         UpperLeft,
         LowerRight,
-        LowerLeft
+        LowerLeft,
+        // The Level-2 side images of 089's NewBidAskBoardMTPlugin (next free numbers).
+        Ask,
+        AskShirink,
+        Bid,
+        BidShirink,
     }
 }

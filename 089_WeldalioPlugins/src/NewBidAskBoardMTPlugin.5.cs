@@ -37,6 +37,7 @@ using Visibility = System.Windows.Visibility;
 using Weldalio.Core.Extension;
 
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using ImageType = Module.BidAskBoard.ImageType;
 namespace Weldalio.Plugins
 {
 	public partial class NewBidAskBoardMTPlugin

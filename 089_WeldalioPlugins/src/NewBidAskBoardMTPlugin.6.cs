@@ -38,6 +38,7 @@ using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 using bid_count_show_type = Weldalio.Sdk.bid_count_show_type;
 using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
+using operaType = Module.BidAskBoard.operaType;
 namespace Weldalio.Plugins
 {
     public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptions, NewBidAskBoardMTGeneralSettings,

@@ -43,6 +43,7 @@ using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 using bid_count_show_type = Weldalio.Sdk.bid_count_show_type;
 using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
+using BidAskBoardContextMenuManager = Weldalio.Widgets.BidAskBoard.BidAskBoardContextMenuManager;
 namespace Weldalio.Plugins;
 
 [PluginGuid("1a0be915-c77e-49e3-983a-5644875f1218")]

@@ -33,6 +33,7 @@ using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 using bid_count_show_type = Weldalio.Sdk.bid_count_show_type;
 using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
+using ImageType = Module.BidAskBoard.ImageType;
 namespace Weldalio.Plugins
 {
     public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptions, NewBidAskBoardMTGeneralSettings, NewBidAskBoardMTSecureSettings>, ISecuritySettable, ITradeInterface, IBidAskDateReplyed, ISetFields, IQuickTipInterface, ISetHeaderVisibility, ISetBidAskBoardSpecial, IBidCountShowTypeSettable, IShieldFunctionSettable
@@ -388,7 +389,6 @@ namespace Weldalio.Plugins
             tempImage.SetResourceReference(Border.BackgroundProperty, BrushKeys.F2);
         }
 
-        private Security _security = null;
         #region ISecuritySettable Members
         public Security Security
         {//改证券代码后的反应，用到了context，pane等不稳定的ui对象，必须在同一个Invoke里

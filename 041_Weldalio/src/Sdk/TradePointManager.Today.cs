@@ -104,7 +104,7 @@ namespace Weldalio.Sdk
                 tip.Append(order.htbh).Append(' ').Append(order.price.ToString(CultureInfo.CurrentCulture)).Append(' ')
                     .Append(order.wtsl.ToString(CultureInfo.CurrentCulture));
             }
-            return new TradeHandicapData { tooltip = tip.ToString(), wtsl = orders.Sum(order => order.wtsl) };
+            return new TradeHandicapData { tooltip = tip.ToString(), wtsl = orders.Sum(order => order.wtsl), TradeDatas = orders };
         }
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Weldalio.Core;
 
 namespace Weldalio.Sdk
@@ -37,5 +38,8 @@ namespace Weldalio.Sdk
 
         /// <summary>The ordered volume of those orders together.</summary>
         public double wtsl;
+
+        /// <summary>The orders themselves (a drag of the sign amends or cancels them).</summary>
+        public List<XiaDanTradeData> TradeDatas;
     }
 }

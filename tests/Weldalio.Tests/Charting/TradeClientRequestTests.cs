@@ -136,6 +136,7 @@ namespace Weldalio.Tests.Charting
                 Assert.Equal(4, manager.GetSecurityTodayDatas(security).Count);
                 var buys = manager.GetHandicapData(security, 10.5, "B");
                 Assert.Equal(300, buys.wtsl);
+                Assert.Equal(new[] { "1", "2" }, buys.TradeDatas.Select(order => order.htbh));
                 Assert.Null(manager.GetHandicapData(security, 10.5, "S"));
 
                 manager.ParseXml(Orders(Item("4", "S", 1, "11", 300)), 7);

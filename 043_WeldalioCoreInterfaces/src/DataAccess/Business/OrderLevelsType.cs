@@ -1,11 +1,12 @@
 namespace Weldalio.Core.Interfaces.DataAccess.Business
 {
     /// <summary>
-    /// How order levels are grouped; the values are fixed at 0 and 1.
+    /// How order levels are grouped (by level, by price, merged).
     /// </summary>
     public enum OrderLevelsType
     {
         OrderByLevel = 0,
         OrderByPrice = 1,
+        Merge = 2,
     }
 }

@@ -6,7 +6,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets.BidAskBoard;
-using PersonalizedPushChannel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;

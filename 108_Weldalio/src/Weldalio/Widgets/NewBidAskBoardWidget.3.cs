@@ -6,7 +6,6 @@ using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.ModuleModel;
-using SDKNetClient;
 using System;
 using System.Windows;
 using System.Windows.Controls;
@@ -19,7 +18,6 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Newtonsoft.Json;
 using System.Windows.Interop;
-using Special;
 using Weldalio.Widgets.BidAskBoard;
 using Path = System.IO.Path;
 using System.IO;
@@ -32,7 +30,6 @@ using UserControl = System.Windows.Controls.UserControl;
 using MessageBox = System.Windows.MessageBox;
 using SplitButton = Weldalio.Sdk.Buttons.SplitButton;
 using Common;
-using Setting = Common.Setting;
 
 namespace Weldalio.Widgets
 {

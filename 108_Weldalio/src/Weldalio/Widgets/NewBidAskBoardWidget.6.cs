@@ -12,13 +12,8 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets.BidAskBoard;
-using WeldalioExtention;
 using IWshRuntimeLibrary;
 using Newtonsoft.Json.Linq;
-using PersonalizedPush.Utils;
-using PersonalizedPushManager;
-using PersonalizedPushManager.Shortlinks;
-using PersonalizedPushManager.Views;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,6 +26,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 
+using operaType = Module.BidAskBoard.operaType;
 namespace Weldalio.Widgets
 {
 	public partial class NewBidAskBoardWidget : Widget, ISecuritySettable, ITradeInterface, IBidAskDateReplyed, ISetFields, IQuickTipInterface, ISetHeaderVisibility, ISetBidAskBoardSpecial, IBidCountShowTypeSettable, IShieldFunctionSettable

@@ -4,7 +4,6 @@ using Weldalio.Sdk;
 using Weldalio.Core;
 using Weldalio.Core.Common;
 using Weldalio.Core.DataModel;
-using Weldalio.Core.Common.Utiles;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.UI.Controls;

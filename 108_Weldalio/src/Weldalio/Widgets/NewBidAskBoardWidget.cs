@@ -1,6 +1,4 @@
 #nullable enable
-using GongSimulator.Models;
-using GongSimulator.Views;
 using Weldalio;
 using Weldalio.DataVisualization;
 using Weldalio.UI;
@@ -28,7 +26,6 @@ using System.Windows.Shapes;
 using Weldalio.Widgets.BidAskBoard;
 using Weldalio.Common;
 using System.Windows.Input;
-using GongSimulator;
 using CefSharp.WinForms;
 using Microsoft.VisualBasic;
 using System.Security.Cryptography;

@@ -10,6 +10,7 @@ namespace Weldalio.Widgets.Rank
     using System.Text.RegularExpressions;
     using Weldalio.Api.Quotes;
     using Weldalio.Core;
+    using Weldalio.Core.Interfaces;
     using Weldalio.Sdk.controls.Rank;
     using Weldalio.Sdk.Controls;
     using Weldalio.UI;
