@@ -32,7 +32,8 @@ namespace Weldalio.NanoApps.LegacyPages
 
         /// <summary>
         /// A claw entry's tab shows its widget container; the four tabs with a default layout open their
-        /// docking page (kept for <see cref="GetDockingManager"/>), the strategy tab the block strategy page,
+        /// docking page (kept for <see cref="GetDockingManager"/>), the limit-up review tab the favourites instance's
+        /// limit-up analysis page, the strategy tab the block strategy page,
         /// and any other tab a docking page under its own name, empty until the user lays it out.
         /// </summary>
         private FrameworkElement CreateTabItemContent(string quoteName, SaveableDragTabItem dragTabItem)
@@ -44,6 +45,10 @@ namespace Weldalio.NanoApps.LegacyPages
                 var container = LumiWidgetContainerManager.GetInstance().GetContainer(quoteName.Substring(ClawEntryPrefix.Length));
                 container.Tag = quoteName;
                 return container;
+            }
+            if (quoteName == DragTabMap.LimitUpReviewItem)
+            {
+                return FavoriteManager.Current.CreatelimitUpAnalyseGridCtrl;
             }
             if (quoteName == DragTabMap.StrageItem)
             {

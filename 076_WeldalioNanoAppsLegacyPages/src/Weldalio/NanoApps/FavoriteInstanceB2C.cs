@@ -1,3 +1,5 @@
+using Weldalio.NanoApps.LegacyPages;
+
 namespace Weldalio.NanoApps
 {
     /// <summary>

@@ -10,5 +10,8 @@ namespace Weldalio.Widgets
         ShowSciTech,
         ShowSTStocks,
         ShowIPO,
+        // The check box "GEM2STAR" selects the ChiNext (GEM) and STAR boards together (076 ReviewLimitUp).
+        ChiNext = ShowSciTech,
+        Star = ShowSciTech,
     }
 }
