@@ -397,6 +397,9 @@ namespace Weldalio.Sdk
         LeftDbClick = d_click,
         // 108's self-stock recommendation widget's records of a state change the user's operation led to: next free number (Ruling 3).
         ManualOpEvent = 13,
+        // 108's GDR width widget's click on the linked security and the mouse over it (Ruling 3: a click, a hover).
+        LButtonClck = click,
+        MouseEnter = hover,
     }
 
     public enum ChartGroupBarTypes
@@ -453,6 +456,9 @@ namespace Weldalio.Sdk
         SoloTrend,
         // The pop-up chart of the bottom index bar's index (108 NewQuoteBar): next free.
         InstANDQuotation,
+        // The pop-up charts of 108's CDR and GDR width widgets (the linked security's trend): next free.
+        SingleIndex,
+        Arbitrage,
         // The chart groups' name for a group on the multi-period page: its bar (an alias, last so the numbering above runs on).
         MutilPeriod = MultiPeriodMini,
         // 002's chart-bar factory's names of the bars above (aliases).

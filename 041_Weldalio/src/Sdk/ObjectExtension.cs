@@ -11,5 +11,15 @@ namespace Weldalio.Sdk
         {
             return (T)value;
         }
+
+        /// <summary>
+        /// `value.ApplyAction(p => ...)`: runs the action on the value and hands the value back, the fluent form 108's GDR
+        /// width widget sets its text blocks up in.
+        /// </summary>
+        public static T ApplyAction<T>(this T value, System.Action<T> action)
+        {
+            action(value);
+            return value;
+        }
     }
 }

@@ -7,6 +7,7 @@ using Weldalio.Context.Misc;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Sdk
 {
@@ -41,6 +42,28 @@ namespace Weldalio.Sdk
         public Task<List<KeyValuePair<string, string>>> GetStockLinkAsync(string section_name)
         {
             return Task.Run(() => GetStockLink(section_name));
+        }
+
+        /// <summary>
+        /// The other side of a GDR pair in a link section whose keys are the Shanghai A codes (16) and whose values the
+        /// London GDR codes ("parent market id:code" or the code alone): an A share's GDR, or a GDR's A share. False, and
+        /// linked left as it was, when the section holds no pair of the security.
+        /// </summary>
+        public bool GetGDRLinkedSecurity(string section_name, Security security, ref Security linked)
+        {
+            if (Security.IsNullOrBad(security))
+                return false;
+            var code = security.Code.ToString();
+            var is_a_share = security.Market.IsOneOfShanghaiShenzhenStockA();
+            foreach (var pair in GetStockLink(section_name))
+            {
+                var gdr_code = pair.Value.Split(':').Last();
+                if (is_a_share ? pair.Key != code : gdr_code != code)
+                    continue;
+                linked = is_a_share ? new Security(Markets.UKQBYG, gdr_code) : new Security(Markets.USHA, pair.Key);
+                return true;
+            }
+            return false;
         }
 
         /// <summary>Drops the table read so far and reads the file again; true when it holds a section.</summary>

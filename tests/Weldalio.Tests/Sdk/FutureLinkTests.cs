@@ -23,6 +23,21 @@ namespace Weldalio.Tests.Sdk
         }
 
         [Fact]
+        public void GdrAndAShareAreLinkedBothWaysThroughTheLinkFile()
+        {
+            File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"users\internal\StockLink.ini"),
+                "[Stock_16_F_SO]\r\n510050=a:10004567,b:10004568,bad\r\n[Stock_16_A_UK]\r\n601888=74:CTGD\r\n");
+            StockLinkClass.instance.RequestStockLink().Wait();
+            Security linked = null;
+
+            Assert.True(StockLinkClass.instance.GetGDRLinkedSecurity("Stock_16_A_UK", new Security(Markets.USHA, "601888"), ref linked));
+            Assert.Equal(new Security(Markets.UKQBYG, "CTGD"), linked);
+            Assert.True(StockLinkClass.instance.GetGDRLinkedSecurity("Stock_16_A_UK", new Security(Markets.UKQBYG, "CTGD"), ref linked));
+            Assert.Equal(new Security(Markets.USHA, "601888"), linked);
+            Assert.False(StockLinkClass.instance.GetGDRLinkedSecurity("Stock_16_A_UK", new Security(Markets.USHA, "600000"), ref linked));
+        }
+
+        [Fact]
         public void FundsAreOtcOrReitsByTheirBlocks()
         {
             var bondFund = new Security(Markets.ShanghaiFund, "000001");

@@ -4,6 +4,7 @@ namespace Weldalio.Widgets
     using Weldalio.Api.Quotes;
     using Weldalio.Context;
     using Weldalio.Core;
+    using Weldalio.Common;
     using Weldalio.Core.Extension;
     using Weldalio.Core.Protocols;
     using Weldalio.DataModel.Business;
@@ -21,6 +22,12 @@ namespace Weldalio.Widgets
     using Weldalio;
     using Weldalio.Resource.Cursors;
     using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+    using PageNames = Weldalio.Context.Misc.PageNames;
+    using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+    using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+    using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+    using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+    using static Weldalio.Table.PushJobsExtension;
     public class CDRWidthHsWidget : Widget, ISecuritySettable, IWeekEventFont
     {
         private TextBlock StrBlock1;
@@ -82,14 +89,14 @@ namespace Weldalio.Widgets
             PriceAndRisePercentageBlock = new System.Windows.Controls.TextBlock
             {
                 FontSize = 12,
-                Padding = Sdk.ThickNessHelper.zero,
+                Padding = ThickNessHelper.zero,
                 Text = "",
                 VerticalAlignment = System.Windows.VerticalAlignment.Center,
             };
             StrBlock2 = new System.Windows.Controls.TextBlock
             {
                 FontSize = 12,
-                Padding = Sdk.ThickNessHelper.zero,
+                Padding = ThickNessHelper.zero,
                 Text = "折溢率(A/H): ",
                 VerticalAlignment = System.Windows.VerticalAlignment.Center,
             };
@@ -293,7 +300,7 @@ namespace Weldalio.Widgets
             StopDataFeed();
             // Without the A/H comparison list, no linked security can be resolved, so nothing is
             // requested and the widget keeps its old text.
-            if (china_hongkong_compare_data.instance.stock_list == null)
+            if (await china_hongkong_compare_data.instance.get_stock_list() == null)
             {
                 return;
             }

@@ -19,6 +19,12 @@ using Weldalio.DataModel.Business;
 using Weldalio.Api.Quotes;
 using Weldalio.Core.Interfaces;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using static Weldalio.Table.PushJobsExtension;
 namespace Weldalio.Widgets
 {
     public class GDRWidthHsWidget : Widget, ISecuritySettable, IWeekEventFont
@@ -290,7 +296,7 @@ namespace Weldalio.Widgets
         {
             var uc = new UserControl();
             uc.Content = this.panel;
-            this.SetDefaultFontConfig(uc);
+            WidgetExtension.SetDefaultFontConfig(uc);
             return uc;
         }
 
