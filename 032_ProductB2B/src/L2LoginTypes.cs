@@ -13,6 +13,10 @@ namespace Product.B2B
         // The Level-2 sign-in by the trade client's id (EvriZo's login box): Ruling 3, the next free number.
         Clientid = 3,
         // The Level-2 sign-in by the fund account (LantaZo's login box): Ruling 3, the next free number.
-        FUND_CODE = 4
+        FUND_CODE = 4,
+        // The Level-2 sign-in of NorreTix's stock accounts and of GaltaLia's direct-connect ETF sign-in: Ruling 3, the
+        // next free numbers after 041's L2LoginTypes.大池 = 5 (which took 5 as the next after these).
+        Stock = 6,
+        直连登录ETF = 7
     }
 }

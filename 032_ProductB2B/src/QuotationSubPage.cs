@@ -8,7 +8,7 @@ namespace Product.B2B
         /// <summary>
         /// Builds the base layout, then hides btn_lgt in this edition.
         /// </summary>
-        public RecursiveLayouter MakeRootLayouter()
+        public FuturesLayout MakeRootLayouter()
         {
             var grid = base.MakeRootLayouter();
             btn_lgt.Visibility = Visibility.Collapsed;

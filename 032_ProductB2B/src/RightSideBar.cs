@@ -115,7 +115,7 @@ namespace Product.B2B
                 VeldaFenProfitMT.ContentId = "VeldaFenProfitMT";
                 VeldaFenProfitMT.CanClose = false;
                 VeldaFenProfitMT.CanFloat = false;
-                var VeldaFenProfitMTContent = PluginHelps.CreateCustomWidget("VeldaFenProfitMT", VeldaFenProfitMT);
+                var VeldaFenProfitMTContent = PluginHelps.CreateCustomWidget("VeldaFenProfitMT", VeldaFenProfitMT, null);
                 VeldaFenProfitMT.Content = VeldaFenProfitMTContent;
                 Pane4.Children.Add(VeldaFenProfitMT);
                 layoutPanel.Children.Add(Pane4);

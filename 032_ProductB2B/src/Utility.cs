@@ -282,6 +282,28 @@ namespace Product.B2B
         }
 
         /// <summary>
+        /// The entry <paramref name="name"/> of the passport's server information: its "M_ServerInfoJson" value is
+        /// URL-encoded Base64 of UTF-8 JSON (as the sign-in reads it, AuthCenterTcpB2B). Null where the passport has
+        /// no such value or entry, or the value is no such JSON.
+        /// </summary>
+        public Newtonsoft.Json.Linq.JToken ParseServerInfo(Weldalio.Core.Interfaces.Auth.IAuthPassport passport, string name)
+        {
+            if (passport?.PassportValueDictionary == null || !passport.PassportValueDictionary.TryGetValue("M_ServerInfoJson", out var value))
+            {
+                return null;
+            }
+            try
+            {
+                var json = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(Uri.UnescapeDataString(value)));
+                return (Newtonsoft.Json.Linq.JObject.Parse(json))[name];
+            }
+            catch (Exception ex) when (ex is FormatException || ex is JsonException)
+            {
+                return null;
+            }
+        }
+
+        /// <summary>
         /// The bytes of text in the client's own Base64 variant (<see cref="Weldalio.Util.GarvitiaBase64"/>), as another
         /// program's watch-list file keeps its encoded entry; length receives the decoded length. No text
         /// decodes to no bytes.

@@ -3,6 +3,7 @@ using System;
 using System.Windows.Controls;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
+using Weldalio.Sdk;
 using Weldalio.Sdk.Controls;
 using System.Xml;
 
@@ -35,7 +36,7 @@ namespace Product.B2B
             title.SetFontSizeKey(FontKeys.Smaller);
             title.set_ui_text(nameKey);
             DockPanel.SetDock(title, System.Windows.Controls.Dock.Top);
-            title.SetBackgroundKey(BrushKeys.BackgroundF2);
+            title.SetBackgroundKey(BrushKeys.Bar);
             Grid grid = new Grid() { Height = 52 };
             Weldalio.Sdk.Controls.controls_helper.set_grid_column_row(grid, 3, 2);
             Label label = new Label() { Padding = new System.Windows.Thickness(6, 3, 0, 0) };

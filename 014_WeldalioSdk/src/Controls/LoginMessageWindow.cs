@@ -13,7 +13,7 @@ namespace Weldalio.Sdk.Controls
         public StackPanel TextSpn { get; }
         public DockPanel MainDpn { get; }
         public DockPanel ButtonDpn { get; }
-        private WeldalioIconConst Image { get; }
+        public WeldalioIconConst Image { get; }
         public DockPanel BodyDpn { get; }
         public TextBlock MessageTbk { get; }
         public TextBlock MessageTbk2 { get; }

@@ -49,9 +49,9 @@ namespace Product.B2B.GaltaLiaLogin
             // language and the record locale.
             BlazerService.Instance.Language = Weldalio.UI.Theme.Languages.CurrentLanguageID switch
             {
-                "zh_tw" => Base.Language.ChiHk,
+                "zh_tw" => Base.Language.ZhTw,
                 "en_us" => Base.Language.EnUs,
-                _ => Base.Language.ChiCn
+                _ => Base.Language.ZhCn
             };
 
             BlazerService.Instance.TradeRecordData[TransferDataType.Record.ToString().ToLower()] = Weldalio.UI.Theme.Languages.CurrentLanguageID switch
@@ -140,7 +140,7 @@ namespace Product.B2B.GaltaLiaLogin
                 var result = await BlazerService.Instance.ResetPassword(model.Account, model.Certificate, model.Email, model.Phone);
                 if (result != null)
                 {
-                    if (result.Result == OperationResult.Success)
+                    if (result.Result == OperationResult.Ok)
                     {
                         var message = result.ReplyData.ToStringUtf8();
                         CreateMessage(b, message);
@@ -206,7 +206,7 @@ namespace Product.B2B.GaltaLiaLogin
                 messageWindow.MinimizeButton.Visibility = Visibility.Collapsed;
                 messageWindow.MaximizeButton.Visibility = Visibility.Collapsed;
             };
-            var button = new OkButton("LoginBox.DialogOK");
+            var button = new BaseControl.OkButton("LoginBox.DialogOK");
             messageWindow.ButtonDpn.LastChildFill = false;
             messageWindow.ButtonDpn.AddChild(button, System.Windows.Controls.Dock.Right);
             button.Click += (sender, e) =>

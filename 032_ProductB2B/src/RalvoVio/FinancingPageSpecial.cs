@@ -20,7 +20,7 @@ namespace Product.B2B.RalvoVio
                 if (webUrl == null)
                 {
                     string url = "https://mall-test.example:7997/mall_spa_pc/#/home";
-                    JToken serverInfo = Utility.Instance.ParseServerInfo(CurrentToken.Passport, "FinancialMarket");
+                    JToken serverInfo = Utility.Instance.ParseServerInfo(CurrentToken.AuthPassport, "FinancialMarket");
                     if (serverInfo != null && serverInfo.HasValues)
                     {
                         string webUrlTmp = serverInfo["WebURL"]?.ToString();

@@ -9,6 +9,7 @@ using Product.B2B;
 using static Weldalio.Sdk.NewProtocol;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Product.B2B.VirtualTest;
 
 namespace Product.B2B.RalvoVio
 {
@@ -32,7 +33,7 @@ namespace Product.B2B.RalvoVio
                     // The fallback is assigned before the lookup, so if ParseServerInfo throws,
                     // later reads return the fallback instead of retrying.
                     appid = "YOUR_APP_ID";
-                    JToken serverInfo = Utility.Instance.ParseServerInfo(CurrentToken.Passport, "FinancialMarket");
+                    JToken serverInfo = Utility.Instance.ParseServerInfo(CurrentToken.AuthPassport, "FinancialMarket");
                     if (serverInfo != null && serverInfo.HasValues)
                     {
                         string appidTmp = serverInfo["AppId"]?.ToString();
@@ -55,7 +56,7 @@ namespace Product.B2B.RalvoVio
                     // The URLs below append paths directly to this address, so any configured
                     // LoginURL must end with a slash.
                     httpServerAddress = "https://mall-test.example:7997/mall-gw/";
-                    JToken serverInfo = Utility.Instance.ParseServerInfo(CurrentToken.Passport, "FinancialMarket");
+                    JToken serverInfo = Utility.Instance.ParseServerInfo(CurrentToken.AuthPassport, "FinancialMarket");
                     if (serverInfo != null && serverInfo.HasValues)
                     {
                         string hostTmp = serverInfo["LoginURL"]?.ToString();
