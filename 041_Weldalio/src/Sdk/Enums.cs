@@ -896,9 +896,6 @@ namespace Weldalio.Sdk
         boardtype_option = call_option,
         // The favourites grid's board (FavoriteStockWidget): its header scheme is the header group it names, as the favourites' board.
         StockCenter = selfstock_type,
-        // The DIY watch-list grid's names for the default and the standard stock boards (the same boards).
-        DEFAULT = default_type,
-        A = STANDARD_STOCK,
     }
 
     public enum HandlingThread

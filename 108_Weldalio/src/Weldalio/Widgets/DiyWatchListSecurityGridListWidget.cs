@@ -205,7 +205,7 @@ namespace Weldalio.Widgets
             {
                 ReqBlock = Blocks.my_favourite,
                 IsSupportOrderMenuItem = true,
-                BoardType = board_type.DEFAULT,
+                BoardType = board_type.default_type,
                 SortField = QuoteFields.zero,
                 SortOrder = SortOrder.None,
                 DefaultFrozenColumnCount = 3,
@@ -225,7 +225,7 @@ namespace Weldalio.Widgets
             {
                 ReqBlock = Blocks.my_favourite,
                 IsSupportOrderMenuItem = true,
-                BoardType = board_type.A,
+                BoardType = board_type.STANDARD_STOCK,
                 SortField = QuoteFields.zero,
                 SortOrder = SortOrder.None,
                 DefaultFrozenColumnCount = 3,
