@@ -555,20 +555,20 @@ namespace Weldalio.NanoApps.LegacyPages
                             // The header texts here are also the keys of the annotation
                             // dictionary. Renaming a header drops its tooltip text unless the
                             // matching annotation key is renamed too.
-                            dictionary[new SoftDataGridColumnObject("时间", TextAlignment.Center)] = new SoftDataGridDataObject((object)DateTime.Parse(key).ToString("MM-dd"), (FieldValueFormat)0, (FieldValueColor)1);
-                            dictionary[new SoftDataGridColumnObject("涨停总数", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpAll"].ToString(), (FieldValueFormat)0, (FieldValueColor)8);
-                            dictionary[new SoftDataGridColumnObject("一板", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpOne"].ToString(), (FieldValueFormat)0, (FieldValueColor)8);
-                            dictionary[new SoftDataGridColumnObject("二板", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpTwo"].ToString(), (FieldValueFormat)0, (FieldValueColor)8);
-                            dictionary[new SoftDataGridColumnObject("三板", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpThree"].ToString(), (FieldValueFormat)0, (FieldValueColor)8);
-                            dictionary[new SoftDataGridColumnObject("四板", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpFour"].ToString(), (FieldValueFormat)0, (FieldValueColor)8);
-                            dictionary[new SoftDataGridColumnObject("五板及以上", TextAlignment.Center, 100.0)] = new SoftDataGridDataObject((object)jobject["lpFive"].ToString(), (FieldValueFormat)0, (FieldValueColor)8);
-                            dictionary[new SoftDataGridColumnObject("封板率", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpCloseRate"].ToString(), (FieldValueFormat)10, (FieldValueColor)8);
-                            dictionary[new SoftDataGridColumnObject("一进二连板率", TextAlignment.Center, 110.0)] = new SoftDataGridDataObject((object)jobject["lp12Rate"].ToString(), (FieldValueFormat)10, (FieldValueColor)8);
-                            dictionary[new SoftDataGridColumnObject("二进三连板率", TextAlignment.Center, 110.0)] = new SoftDataGridDataObject((object)jobject["lp23Rate"].ToString(), (FieldValueFormat)10, (FieldValueColor)8);
-                            dictionary[new SoftDataGridColumnObject("三进四连板率", TextAlignment.Center, 110.0)] = new SoftDataGridDataObject((object)jobject["lp34Rate"].ToString(), (FieldValueFormat)10, (FieldValueColor)8);
-                            dictionary[new SoftDataGridColumnObject("四进五连板率", TextAlignment.Center, 110.0)] = new SoftDataGridDataObject((object)jobject["lp45Rate"].ToString(), (FieldValueFormat)10, (FieldValueColor)8);
-                            dictionary[new SoftDataGridColumnObject("昨日涨停收益", TextAlignment.Center, 118.0)] = new SoftDataGridDataObject((object)jobject["ydHitProfitAvg"].ToString(), (FieldValueFormat)3, (FieldValueColor)16);
-                            dictionary[new SoftDataGridColumnObject("今日接板收益", TextAlignment.Center, 118.0)] = new SoftDataGridDataObject((object)jobject["tdHitProfitAvg"].ToString(), (FieldValueFormat)3, (FieldValueColor)16);
+                            dictionary[new SoftDataGridColumnObject("时间", TextAlignment.Center)] = new SoftDataGridDataObject((object)DateTime.Parse(key).ToString("MM-dd"), FieldValueFormat.None, FieldValueColor.Fixed_General);
+                            dictionary[new SoftDataGridColumnObject("涨停总数", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpAll"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("一板", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpOne"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("二板", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpTwo"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("三板", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpThree"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("四板", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpFour"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("五板及以上", TextAlignment.Center, 100.0)] = new SoftDataGridDataObject((object)jobject["lpFive"].ToString(), FieldValueFormat.None, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("封板率", TextAlignment.Center)] = new SoftDataGridDataObject((object)jobject["lpCloseRate"].ToString(), FieldValueFormat.Value_100, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("一进二连板率", TextAlignment.Center, 110.0)] = new SoftDataGridDataObject((object)jobject["lp12Rate"].ToString(), FieldValueFormat.Value_100, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("二进三连板率", TextAlignment.Center, 110.0)] = new SoftDataGridDataObject((object)jobject["lp23Rate"].ToString(), FieldValueFormat.Value_100, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("三进四连板率", TextAlignment.Center, 110.0)] = new SoftDataGridDataObject((object)jobject["lp34Rate"].ToString(), FieldValueFormat.Value_100, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("四进五连板率", TextAlignment.Center, 110.0)] = new SoftDataGridDataObject((object)jobject["lp45Rate"].ToString(), FieldValueFormat.Value_100, FieldValueColor.Default);
+                            dictionary[new SoftDataGridColumnObject("昨日涨停收益", TextAlignment.Center, 118.0)] = new SoftDataGridDataObject((object)jobject["ydHitProfitAvg"].ToString(), FieldValueFormat.Per_100, FieldValueColor.GeneralMark);
+                            dictionary[new SoftDataGridColumnObject("今日接板收益", TextAlignment.Center, 118.0)] = new SoftDataGridDataObject((object)jobject["tdHitProfitAvg"].ToString(), FieldValueFormat.Per_100, FieldValueColor.GeneralMark);
                             this.softspdata.Add((object)key, dictionary);
                         }
                     }

@@ -782,6 +782,9 @@ namespace Weldalio.Sdk.ModuleModel
 		Detail2 = StockCode,
 		Detail3 = Default,
 		Detail = None,
+		// 108's soft data grid cells (Ruling 3): a fixed grey (C2), the colour by the value's sign.
+		Fixed_General = C2,
+		GeneralMark = CompareBaseValue,
 	}
 	
 	/// <summary>
@@ -1126,5 +1129,9 @@ namespace Weldalio.Sdk.ModuleModel
 		Text_AddPlus = QFWPct,
 		// 108's option underlying strip: the security's name as the reply gives it (Ruling 3: the held plain-text form).
 		enm_Ext = String,
+		// 108's soft data grid cells (Ruling 3): a value already in percent ("12.35%", the next free number); a
+		// signed rate ("+1.23%", the held signed two-decimal form).
+		Value_100 = 167,
+		Per_100 = QFWPct,
 	}
 }

@@ -5,6 +5,8 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
 using Weldalio.Table.BaseModel;
 using Weldalio.Table;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 
 namespace Weldalio.Widgets
 {
