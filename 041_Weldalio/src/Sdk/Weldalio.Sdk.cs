@@ -500,12 +500,6 @@ namespace Weldalio.Sdk
 		/// <summary>The option call grid's board under the name the bid/ask click reads (the same board).</summary>
 		boardtype_option = call_option,
 
-		/// <summary>
-		/// The DIY watch-list grid's boards (108 DiyWatchListSecurityGridListWidget): its futures favourites on the
-		/// default board, its stock favourites on the standard stock board (the same boards).
-		/// </summary>
-		DEFAULT = default_type,
-		A = STANDARD_STOCK,
 		}
 }
 
