@@ -84,5 +84,7 @@ namespace Weldalio.Core
     QUAMEVIK = 26,
     /// <summary>The class of a level-2 field that 108's new header tags ask for by id (no file gives its number: the next free one).</summary>
     Level2 = 27,
+    /// <summary>The V1 sort parser's key class for the Chinese shares its rows hold: the stock class, as A.</summary>
+    CN = Stock,
   }
 }

@@ -117,5 +117,20 @@ namespace Weldalio.Tests.Quotes
             Assert.Equal(1234.0, data.TimeToDictionary[new DateTime(2023, 11, 14, 9, 31, 0)][QuoteFields.latest]);
             Assert.Equal(1250.0, data.TimeToDictionary[new DateTime(2023, 11, 14, 9, 32, 0)][QuoteFields.latest]);
         }
+
+        [Fact]
+        public void AMergedSortReplyGivesItsSecuritiesInOrderAndTheTotalItWasSortedFrom()
+        {
+            var parser = (ISortParser)Activator.CreateInstance(Library.GetType("App.Parsing.SortMarketParser", true), true);
+            var data = parser.CreateReplyData();
+            var empty = parser.CreateReplyData();
+
+            parser.Parse(new DataOrderResponseV1 { Securities = new[] { new Security("USZA000001"), new Security("USHA600000") }, Total = 40 }, data);
+            parser.Parse(new DataOrderResponseV1 { Total = 3 }, empty);
+
+            Assert.Equal(new[] { new Security("USZA000001"), new Security("USHA600000") }, data.securities);
+            Assert.Equal(40u, data.Total);
+            Assert.Empty(empty.securities);
+        }
     }
 }

@@ -46,7 +46,7 @@ namespace App.Parsing
                 // A bad data response leaves data untouched, with no error code set.
                 if (!dataResponse.IsBad)
                 {
-                    Parse(response, data);
+                    Parse(dataResponse, data);
                 }
             }
             else if (response is DataOrderResponseV1 dataOrderResponse)
@@ -57,7 +57,7 @@ namespace App.Parsing
             }
         }
 
-        private static void Parse(IResponse response, ISortMarketReplyData data)
+        private static void Parse(Weldalio.Core.Protocols.DataResponseV1 response, ISortMarketReplyData data)
         {
             List<Dictionary<Field, object>> dataTable = response.AsFieldDictionaries();
             if (dataTable != null)

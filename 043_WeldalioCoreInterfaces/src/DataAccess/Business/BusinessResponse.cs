@@ -52,6 +52,9 @@ namespace Weldalio.Core.Interfaces.DataAccess.Business
         CommunicationError = HttpContentIsNullError,
         /// <summary>The smart stock pick's name for TimeOut.</summary>
         BussinessTimeOut = TimeOut,
+        /// <summary>The V1 sort parser's names for a bad reply (Failed) and a timed-out one, which gave no data (APIFailedNoResult).</summary>
+        GetDataFailed = Failed,
+        DataUnavaible = APIFailedNoResult,
     }
 
     /// <summary>
