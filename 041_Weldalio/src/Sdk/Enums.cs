@@ -190,6 +190,8 @@ namespace Weldalio.Sdk
         NavigationNoChange = action,
         // 108's self-stock recommendation widget's records (Ruling 3: an action record).
         Interface = action,
+        // The KYC investment-image editor's record of an explicit edit (Ruling 3: an action record).
+        Explicit = action,
     }
 
     public enum BratenorInputDevice
@@ -278,6 +280,8 @@ namespace Weldalio.Sdk
         MouseBoard = KeyboardMouse,
         // 108's self-stock recommendation widget's records of its web-served state (opened, shut by the operations switch, a pick added): next free number (Ruling 3).
         Browser = 8,
+        // The KYC investment-image editor's name for the touch pad (Ruling 3).
+        Touch = touch_pad,
     }
 
     public enum BratenorUserInput
@@ -334,6 +338,8 @@ namespace Weldalio.Sdk
         // The user centre's names (Ruling 3): a left button press is a click; no input.
         LButtonDown = click,
         NoneInput = none,
+        // The KYC investment-image editor's name for no input (Ruling 3).
+        Noninput = none,
         // The ranking integration's names for a tab turned by a click and a shortcut key pressed (076 RankingIntegration, Ruling 3: a click).
         SYSTEM_TURN = click,
         // The star-sky canvas's name for an input it does not name (as unknown) (Ruling 3).

@@ -526,6 +526,8 @@ namespace Weldalio.Sdk
         // The chart group's futures position and resting-order lines (its special-config switch); next free.
         FuturePositionAndRestInfo_show,
         // The candle chart group's list of indicator keys that get no button (its special-config set); next free.
-        Indicators
+        Indicators,
+        // The KYC investment-image editor's demo switch (set: no greeting line); next free.
+        WEB_APP_DEMO_SWITCH
     }
 }

@@ -83,6 +83,16 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// Appends count rows of the default height (equal star shares), as the KYC result grids ask
+        /// for their one row.
+        /// </summary>
+        public static void AddRows(this Grid grid, int count)
+        {
+            for (int i = 0; i < count; i++)
+                grid.RowDefinitions.Add(new RowDefinition());
+        }
+
+        /// <summary>
         /// Appends count columns of the default width (equal star shares), as the chart settings'
         /// colour grid asks for its two columns.
         /// </summary>

@@ -779,6 +779,8 @@ namespace Weldalio.Sdk.ModuleModel
 		// 108's soft data grid cells (Ruling 3): a fixed grey (C2), the colour by the value's sign.
 		Fixed_General = C2,
 		GeneralMark = CompareBaseValue,
+		// 108's topic-tracking stock tags (Ruling 3): red or green by the previous close.
+		rise_compare_preclose = rise_fall_by_preclose,
 	}
 	
 	/// <summary>
@@ -1127,5 +1129,7 @@ namespace Weldalio.Sdk.ModuleModel
 		// signed rate ("+1.23%", the held signed two-decimal form).
 		Value_100 = 167,
 		Per_100 = QFWPct,
+		// 108's topic-tracking stock tags (Ruling 3): the rise in percent.
+		rise_precentage = percentage,
 	}
 }

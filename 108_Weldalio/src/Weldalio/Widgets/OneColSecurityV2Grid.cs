@@ -14,6 +14,7 @@ namespace Weldalio.Widgets
     using Weldalio.Table.BaseModel;
     using Weldalio.UI.Controls;
     using Timer = System.Timers.Timer;
+    using IBlockSettable = Weldalio.Context.IBlockSettable;
 
     public class OneColSecurityV2Grid: Weldalio.Sdk.ModuleModel.Widget, GridResultSettable
     {
@@ -73,8 +74,8 @@ namespace Weldalio.Widgets
 
         private readonly Dictionary<SecurityGridWenCaiType, GridBoardTypes> BoardTypeMapping = new()
         {
-            { SecurityGridWenCaiType.StockPool, GridBoardTypes.LeverStock },
-            { SecurityGridWenCaiType.MultitrayStockPool, GridBoardTypes.MultitrayStocks },
+            { SecurityGridWenCaiType.StockPool, GridBoardTypes.negative_stock_pool_type },
+            { SecurityGridWenCaiType.MultitrayStockPool, GridBoardTypes.multitray_stock_pool_type },
         };
 
         private readonly Dictionary<SecurityGridWenCaiType, int> OutData = new()
@@ -217,7 +218,7 @@ namespace Weldalio.Widgets
 
                 var widget = ModuleHost.CreateWidget(WidgetKeys.SecurityGrid);
                 var lw = new LoadingWrapper(widget, "",true);
-                v2 = new ModuleBlock("", lw);
+                v2 = new Weldalio.UI.Controls.ModuleBlock("", lw);
 
                 widget.CastGroup = WidgetGroups.InLayout;
                 Grid.AddElement(v2, 0, 0, 1, 1);

@@ -2,7 +2,6 @@ using Weldalio.Util;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Garnonex.YL.Log;
 
 using Weldalio.Widgets;
 using Weldalio.Sdk;
@@ -22,6 +21,8 @@ using Weldalio.Api.Quotes;
 using Weldalio.UI.Controls;
 using Weldalio.Table.BaseModel;
 using System.Text.Json;
+using JsonHelper = Weldalio.Sdk.Util.JsonHelper;
+using static Weldalio.Table.PushJobsExtension;
 namespace Weldalio.Widgets
 {
     /// <summary>

@@ -16,6 +16,10 @@ using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using System.Windows.Input;
 using Weldalio.Table.BaseModel;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Widgets
 {
@@ -115,7 +119,7 @@ namespace Weldalio.Widgets
             var tag = sender as SecurityTag;
             // A single click sets the stock on every stock-settable control in the same module
             // group.
-            foreach (ISecuritySettable x in ParentWidget.ParentLogicModuleGroupObject.FindVisualChildren<ISecuritySettable>())
+            foreach (ISecuritySettable x in ParentWidget.ParentModuleGroupObject.FindVisualChildren<ISecuritySettable>())
             {
                 x.Security = tag.Security;
             }

@@ -14,6 +14,7 @@ using Weldalio.Sdk.WebIntegration;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
+using JsonHelper = Weldalio.Sdk.Util.JsonHelper;
 
 namespace Weldalio.Widgets
 {
@@ -43,6 +44,12 @@ namespace Weldalio.Widgets
         private void Tb_message_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
             OpenUrl(main_title_url);
+        }
+
+        /// <summary>Opens the link in the shared news web window (no link, no window).</summary>
+        private void OpenUrl(string url)
+        {
+            WebWindowControl.OpenWebWindow(WebKeys.News, url)?.Show();
         }
 
         public override bool isLogicSealMember { get => false; set { } }
