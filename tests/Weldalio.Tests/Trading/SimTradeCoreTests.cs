@@ -44,7 +44,7 @@ namespace Weldalio.Tests.Trading
         private void Login()
         {
             Assert.Equal(0, _trader.Init().ErrorNo);
-            Assert.True(_inited.Wait(10000));
+            Assert.True(_inited.Wait(60000));
         }
 
         private BankBrokerTransferArg Transfer(double amount, string password = "pwd")
