@@ -1,7 +1,7 @@
 using System.ComponentModel;
 using System.Linq;
 using Weldalio.Core;
-using Weldalio.Model;
+using Weldalio.Context;
 
 namespace Weldalio.Sdk
 {

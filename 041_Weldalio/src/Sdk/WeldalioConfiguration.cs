@@ -12,6 +12,7 @@ using Weldalio.Core;
 using Weldalio.EventAggragetor;
 using Weldalio.Sdk.Config;
 using Weldalio.Sdk.Models;
+using SystemConfig = Weldalio.Sdk.Config.SystemConfig;
 
 namespace Weldalio.Sdk
 {

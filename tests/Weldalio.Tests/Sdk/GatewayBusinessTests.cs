@@ -29,6 +29,19 @@ namespace Weldalio.Tests.Sdk
         }
 
         [Fact]
+        public async Task TheConfigurationBusinessListsThePeriodsWithTheDay()
+        {
+            var query = Read("{\"cmd\":\"configuration\",\"context_id\":5,\"content\":{\"config_type\":\"QueryPeriod\"}}");
+            var reply = Reply(await new WeldalioConfiguration().DealQueryMessage(1, query));
+            Assert.Equal(5, reply.GetProperty("context_id").GetInt32());
+            var periods = reply.GetProperty("content").GetProperty("data").EnumerateArray();
+            Assert.Contains(periods, p => p.GetProperty("id").GetInt32() == Weldalio.Core.Periods.day.Id());
+
+            var noType = Read("{\"cmd\":\"configuration\",\"context_id\":6,\"content\":{}}");
+            Assert.Equal(1, Reply(await new WeldalioConfiguration().DealQueryMessage(1, noType)).GetProperty("status_code").GetInt32());
+        }
+
+        [Fact]
         public void BodiesAreReadAsTheBusinessModels()
         {
             var msg = Read("{\"cmd\":\"operation_page\",\"context_id\":3,\"content\":{\"operation_page_type\":\"GoToPage\",\"data\":{\"page_name\":\"QuotationPage\",\"stock\":{\"market\":\"USZA\",\"code\":\"000001\"}}}}");

@@ -147,6 +147,11 @@ namespace Weldalio.Sdk.Config
         public ListOperationItem RiseSpeedListOperationItem { get; set; } = new ListOperationItem();
         public ListOperationItem VolumeRatioListOperationItem { get; set; } = new ListOperationItem();
         public ListOperationItem ChangeHandsListOperationItem { get; set; } = new ListOperationItem { CompareValue = 5 };
+
+        /// <summary>
+        /// The quote grids' horizontal and vertical lines (set by the web gateway's configuration business).
+        /// </summary>
+        public DataGridLineSetting DataGridLineSetting { get; set; } = new DataGridLineSetting();
     }
 
     /// <summary>

@@ -1,3 +1,5 @@
+using Weldalio.UI.Controls;
+using Weldalio.DataModel.Business;
 using Weldalio.Core;
 using System;
 using Weldalio.Sdk.Controls;
