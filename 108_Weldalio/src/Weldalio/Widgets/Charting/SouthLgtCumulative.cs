@@ -57,7 +57,7 @@ namespace Weldalio.Widgets.Charting
             Lgtpack = new LGTPack(new SeriesVisual[] { lineSeries });
             Lgtpack.security = _security;
             Lgtpack.type = LGTType.ZJLJ;
-            Lgtpack.mode = SeriesPacks.DataMode.South;
+            Lgtpack.mode = DataMode.South;
             // The date is fixed when the panel is constructed and is not refreshed later.
             Lgtpack.Datetime = DateTime.Now;
 

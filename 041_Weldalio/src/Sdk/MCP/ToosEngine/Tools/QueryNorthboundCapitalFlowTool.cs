@@ -78,7 +78,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
         /// 构建扶摇区间数据请求
         /// 时间范围为截止日前六个月至截止日，后续再截取最近 N 日
         /// </summary>
-        private static RequestIntervalDataModel BuildRequest(DateTime start, DateTime end)
+        internal static RequestIntervalDataModel BuildRequest(DateTime start, DateTime end)
         {
             return new RequestIntervalDataModel
             {
@@ -105,7 +105,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
         /// <summary>
         /// 解析扶摇响应并生成 items
         /// </summary>
-        private static JArray ParseResponse(string response, int count, string toolId)
+        internal static JArray ParseResponse(string response, int count, string toolId)
         {
             var items = new JArray();
             // An empty or bad response still yields a success result with an empty items array.

@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Threading;
+using System.Threading.Tasks;
+using GalvoLin.Charting;
+using Weldalio.Core;
+using Weldalio.Sdk.DataApi;
+using Weldalio.Sdk.MCP.ToosEngine.Tools;
+
+namespace Weldalio.Widgets.SeriesPacks
+{
+    /// <summary>
+    /// What a Stock Connect money chart asks of the data service.
+    /// </summary>
+    public enum ReplyParseType
+    {
+        /// <summary>The daily main-money net buying of the Stock Connect index's stocks.</summary>
+        HistoryNetBuy,
+    }
+
+    /// <summary>
+    /// The Stock Connect money of one side (Direction) by field: the northbound history chart's daily
+    /// net buying, which the data service gives as the main-money net buying (lgt_main_money) of the
+    /// Stock Connect index (the request and reply of the northbound capital-flow tool), the 60 days
+    /// up to Datetime under lgt_money. No file names the southbound side's code, so South asks
+    /// nothing. It draws each series by its field as OffShoreFundPack does, so it takes its date and
+    /// drawing.
+    /// </summary>
+    public class NewLGTPack : OffShoreFundPack, ISeriesRequestable
+    {
+        public NewLGTPack(params GalvoLin.Abstractions.SeriesVisual[] packs) : base(packs)
+        {
+        }
+
+        public DataMode Direction { get; set; }
+
+        public ReplyParseType ReplyParse { get; set; }
+
+        public new async Task<SeriesReplyData> DoRequest(CancellationToken token)
+        {
+            var reply = this.BadReplyData as MultiReplyData<DateTime>;
+            var end = Datetime.Date;
+            if (Direction != DataMode.North || token.IsCancellationRequested)
+            {
+                return reply;
+            }
+            var text = await DataApiHelper.RequestTelsatixIntervalDataStringAsync(
+                QueryNorthboundCapitalFlowTool.BuildRequest(end.AddMonths(-6), end), "b2cweb-hsgtconnect");
+            if (token.IsCancellationRequested)
+            {
+                return reply;
+            }
+            try
+            {
+                reply.Data = ToPoints(text);
+            }
+            catch (Exception)
+            {
+                return reply;
+            }
+            reply.Success = true;
+            return reply;
+        }
+
+        /// <summary>
+        /// The reply's last 60 days as the tool reads them (date, mainNetBuy), each day's under lgt_money.
+        /// </summary>
+        public static Dictionary<DateTime, Dictionary<QuoteField, double>> ToPoints(string reply)
+        {
+            var points = new Dictionary<DateTime, Dictionary<QuoteField, double>>();
+            foreach (var item in QueryNorthboundCapitalFlowTool.ParseResponse(reply, 60, nameof(NewLGTPack)))
+            {
+                var date = DateTime.ParseExact(item.Value<string>("date"), "yyyy-MM-dd", CultureInfo.InvariantCulture);
+                points[date] = new Dictionary<QuoteField, double> { [QuoteFields.lgt_money] = item.Value<double>("mainNetBuy") };
+            }
+            return points;
+        }
+    }
+}
