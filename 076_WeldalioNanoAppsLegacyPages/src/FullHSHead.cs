@@ -10,9 +10,9 @@ namespace Weldalio.NanoApps.LegacyPages
     using System.Windows;
     using Weldalio.Sdk;
     using Weldalio.UI;
-    using Weldalio.Api.Quotes.Common;
     using Weldalio.Api.Quotes;
     using Weldalio.Core.Protocols;
+    using Weldalio.Table;
 
     /// <summary>
     /// Header strip showing the combined turnover of the Shanghai and Shenzhen indices, refreshed
@@ -92,7 +92,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 // Example: 3.1e11 from Shanghai plus 4.2e11 from Shenzhen gives 7.3e11, which
                 // FieldTextConverter formats as an amount.
                 double transaction_amount = this.value_sh + this.value_sz;
-                this.content.Content = FieldTextConverter.Convert(FieldDataType.amount, transaction_amount);
+                this.content.Content = FieldTextConverter.Convert(FieldDataType.Currency, transaction_amount);
             }
             catch (Exception)
             {
@@ -147,7 +147,7 @@ namespace Weldalio.NanoApps.LegacyPages
                             // The total always pairs the new Shanghai value with the latest stored
                             // Shenzhen value.
                             var amount = this.value_sh + this.value_sz;
-                            this.content.Content = FieldTextConverter.Convert(FieldDataType.amount, amount);
+                            this.content.Content = FieldTextConverter.Convert(FieldDataType.Currency, amount);
                         }
                     }
                     data = data_v3.find_data_by_security(releated_securites.sz_index);
@@ -158,7 +158,7 @@ namespace Weldalio.NanoApps.LegacyPages
                         {
                             this.value_sz = amount_sz;
                             var amount = this.value_sh + this.value_sz;
-                            this.content.Content = FieldTextConverter.Convert(FieldDataType.amount, amount);
+                            this.content.Content = FieldTextConverter.Convert(FieldDataType.Currency, amount);
                         }
                     }
                 }

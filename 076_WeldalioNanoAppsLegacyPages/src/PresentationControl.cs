@@ -112,7 +112,7 @@ namespace Weldalio.NanoApps.LegacyPages
                     var content = item.Content;
                     if (content != null)
                     {
-                        foreach (var s in content.find_logic_children<ISecuritySettable>())
+                        foreach (var s in content.FindLogicChildren<ISecuritySettable>())
                         {
                             s.Security = args.new_security;
                         }

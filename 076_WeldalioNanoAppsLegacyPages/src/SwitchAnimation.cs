@@ -64,7 +64,7 @@ namespace Weldalio.NanoApps.LegacyPages
                 {
                     StartPoint = new System.Windows.Point(0, 0),
                     EndPoint = new System.Windows.Point(1, 1)
-                }, TimeSpan.FromMilliseconds(TimeSpan.TotalMilliseconds / 2), TimeSpan.FromMilliseconds(TimeSpan.TotalMilliseconds / 10), tmpTimespan);
+                }, TimeSpan.FromMilliseconds(TimeSpan.TotalMilliseconds / 2), TimeSpan.FromMilliseconds(TimeSpan.TotalMilliseconds / 10), tmpTimespan, FlowType.FlowInFromStart);
             else if (AnimationType.HasFlag(AnimationType.FlowInCenter))
                 AnimationEx.AddFlowAnimation(Item2, storyboard2, new RadialGradientBrush()
                 {
@@ -72,11 +72,11 @@ namespace Weldalio.NanoApps.LegacyPages
                     GradientOrigin = new System.Windows.Point(0.5, 1),
                     RadiusX = 2,
                     RadiusY = 2
-                }, TimeSpan.FromMilliseconds(TimeSpan.TotalMilliseconds / 2), TimeSpan.FromMilliseconds(TimeSpan.TotalMilliseconds / 10), tmpTimespan);
+                }, TimeSpan.FromMilliseconds(TimeSpan.TotalMilliseconds / 2), TimeSpan.FromMilliseconds(TimeSpan.TotalMilliseconds / 10), tmpTimespan, FlowType.FlowInFromStart);
             // Fade-in is checked apart from the flow branches, so it can stack on top of either
             // flow reveal.
             if (AnimationType.HasFlag(AnimationType.FadeIn))
-                AnimationEx.AddFade(Item2, storyboard2, true);
+                AnimationEx.AddFade(Item2, storyboard2, true, tmpTimespan.TotalSeconds);
             // Begin with isControllable true lets Play later call SkipToFill on this storyboard.
             storyboard2.Begin(AnimationContainer, true);
         }
@@ -127,7 +127,7 @@ namespace Weldalio.NanoApps.LegacyPages
             {
               
                 if (AnimationType.HasFlag(AnimationType.FadeOut))
-                    AnimationEx.AddFade(item1, storyboard, false);
+                    AnimationEx.AddFade(item1, storyboard, false, TimeSpan.TotalSeconds / 2);
                 else if (AnimationType.HasFlag(AnimationType.Rotation3DOut))
                     ;
                 else if (AnimationType.HasFlag(AnimationType.FlowOutCenter))
@@ -137,7 +137,7 @@ namespace Weldalio.NanoApps.LegacyPages
                         GradientOrigin = new System.Windows.Point(0.5, 1),
                         RadiusX = 2,
                         RadiusY = 2
-                    }, TimeSpan.FromMilliseconds(TimeSpan.TotalMilliseconds / 2), TimeSpan.FromMilliseconds(TimeSpan.TotalMilliseconds / 10), TimeSpan.FromMilliseconds(0), FlowType.ShowBeginToEnd);
+                    }, TimeSpan.FromMilliseconds(TimeSpan.TotalMilliseconds / 2), TimeSpan.FromMilliseconds(TimeSpan.TotalMilliseconds / 10), TimeSpan.FromMilliseconds(0), FlowType.FlowOutFromStart);
             }
 
             // The storyboard may have no children, for example with Rotation3DOut; with no

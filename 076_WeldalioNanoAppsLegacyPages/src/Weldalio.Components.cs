@@ -33,7 +33,7 @@ namespace Weldalio.NanoApps.LegacyPages
         public int row_count;
         public int col_count;
         System.Windows.Controls.Primitives.Popup popup;
-        public Weldalio.Sdk.layoutSelector layout;
+        public Weldalio.Common.layoutSelector layout;
         readonly string head_name = "多股同列 | ";
         WeldalioIcon QuitImage;
         public Button layoutChanged;
@@ -115,7 +115,7 @@ namespace Weldalio.NanoApps.LegacyPages
                     // The event passes the column and row of the chosen layout and closes the
                     // popup; row_count and col_count are not updated here, so the owner has to set
                     // them.
-                    layout = new layoutSelector(true, 4);
+                    layout = new Weldalio.Common.layoutSelector(true, 4);
                     layout.layoutchanged += new EventHandler((object o, EventArgs e2) =>
                     {
                         layoutchanged?.Invoke(sender, new MutiStockCountChangeArgs
@@ -133,7 +133,7 @@ namespace Weldalio.NanoApps.LegacyPages
                     popup.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
                 }
 
-                layout.layout = new Weldalio.Sdk.layoutInfo(row_count, col_count);
+                layout.layout = new Weldalio.Common.layoutInfo(row_count, col_count);
                 popup.IsOpen = true;
             };
 

@@ -192,6 +192,8 @@ namespace Weldalio.Sdk
         Interface = action,
         // The KYC investment-image editor's record of an explicit edit (Ruling 3: an action record).
         Explicit = action,
+        // 076's multi-stock bar's record of its period, return and layout clicks (Ruling 3: an action record).
+        ConventionalIntensive = action,
     }
 
     public enum BratenorInputDevice
@@ -406,6 +408,8 @@ namespace Weldalio.Sdk
         // 108's GDR width widget's click on the linked security and the mouse over it (Ruling 3: a click, a hover).
         LButtonClck = click,
         MouseEnter = hover,
+        // 076's multi-stock bar's period, return and layout clicks (Ruling 3: a click).
+        Exit = click,
     }
 
     public enum ChartGroupBarTypes

@@ -134,6 +134,8 @@ namespace Weldalio.Sdk
         // its go-to-information (Ruling 3: the next free numbers).
         where_from_type_even_plate_ladder_grid = 89,
         where_from_type_stock_information = 90,
+        // 076's full-screen presentation: a security its keyboard elf casts to the chart page (Ruling 3: the next free number).
+        chart = 91,
         默认 = none,
         键盘精灵 = keyboard_elf,
         // The old names of held sources (058's trade-history lists).

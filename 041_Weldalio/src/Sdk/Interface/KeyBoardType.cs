@@ -6,6 +6,8 @@ namespace Weldalio.Sdk.Interface
 	public enum KeyBoardType
 	{
 		Default_type,
-		Only_Stocks
+		Only_Stocks,
+		// 076's full-screen presentation sets it on its keyboard elf (Ruling 3: the next free number).
+		Percent
 	}
 }

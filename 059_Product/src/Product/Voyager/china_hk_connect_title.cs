@@ -10,6 +10,7 @@ using System.Windows.Controls.Primitives;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Media;
 using Weldalio.Sdk.Quotes;
+using Weldalio.UI.Controls;
 
 namespace Product.Voyager
 {
