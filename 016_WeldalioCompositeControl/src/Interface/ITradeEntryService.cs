@@ -7,5 +7,8 @@ namespace Weldalio.Interface
     {
         /// <summary>Opens the arbitrage order window on a security given in its text form (market then code).</summary>
         void ShowArbitrageOrderWindow(string security);
+
+        /// <summary>Sends a message to the order program, first asking to sign in (and starting it with the start type and message) where it is not signed in.</summary>
+        void SendMessageWithLogin(Weldalio.Sdk.FuturePro.StartType startType, Weldalio.Sdk.FuturePro.MsgType msgType, string msg);
     }
 }

@@ -53,7 +53,10 @@ namespace Weldalio.Sdk.FuturePro
         /// <summary>
         /// 报价界面
         /// </summary>
-        ReqForQuote
+        ReqForQuote,
+        // The grid's price inquiry and its history (063's InquiryMenu, InquiryRecordMenu): the next free.
+        GridQueryDetail = 12,
+        GridQueryDetailRecord = 13
     }
 
     /// <summary>
@@ -208,6 +211,11 @@ namespace Weldalio.Sdk.FuturePro
         /// <summary>
         /// 定位到期货合约
         /// </summary>
-        LocateFutureCode = 602
+        LocateFutureCode = 602,
+
+        // The grid's price inquiry (063's InquiryMenu) sends an inquiry request; its history
+        // (InquiryRecordMenu) asks for the inquiry information: aliases of SendForQuote, ShowQryForQuote.
+        QuamevikQuote = SendForQuote,
+        QuamevikQuoteRecord = ShowQryForQuote
     }
 }

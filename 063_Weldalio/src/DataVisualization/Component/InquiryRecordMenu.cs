@@ -4,6 +4,7 @@ using Weldalio.Core;
 using Weldalio.DataModel.Business;
 using Weldalio.Interface;
 using Weldalio.Sdk;
+using Weldalio.Sdk.FuturePro;
 using Jalsavan.Sdk;
 
 namespace Weldalio.DataVisualization.Component
