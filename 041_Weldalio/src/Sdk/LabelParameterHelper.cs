@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Media;
 
-using Weldalio.Interface;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.UI;
 
 namespace Weldalio.Sdk
@@ -55,7 +55,7 @@ namespace Weldalio.Sdk
                 {
                     backRect = new Rect(new Point(rightX, mouseY - HALFHEIGHT), new Point(rightX + SMALLWIDTH, mouseY + HALFHEIGHT));
                 }
-                formattedText = Weldalio.Interface.ChartHelpers.GetFormattedText(text, Theme.Brushes[BrushKeys.C1], Theme.Fonts[FontKeys.Smaller]);
+                formattedText = ChartHelpers.GetFormattedText(text, Theme.Brushes[BrushKeys.C1], Theme.Fonts[FontKeys.Smaller]);
                 // Steps the font down once if the text does not fit with 2 units to spare; the
                 // smaller font is used even if it still overflows.
                 if (formattedText.Width > backRect.Width - 2)
@@ -73,15 +73,15 @@ namespace Weldalio.Sdk
                 {
                     backRect = new Rect(new Point(rightX, mouseY - HALFHEIGHT), new Point(rightX + MIDDLEWIDTH, mouseY + HALFHEIGHT));
                 }
-                formattedText = Weldalio.Interface.ChartHelpers.GetFormattedText(text, Theme.Brushes[BrushKeys.C1], Theme.Fonts[FontKeys.Small]);
+                formattedText = ChartHelpers.GetFormattedText(text, Theme.Brushes[BrushKeys.C1], Theme.Fonts[FontKeys.Small]);
                 // Middle labels may step down twice: Small, then Smaller, then Smallest.
                 if (formattedText.Width > backRect.Width - 2)
                 {
-                    formattedText = Weldalio.Interface.ChartHelpers.GetFormattedText(text, Theme.Brushes[BrushKeys.C1], Theme.Fonts[FontKeys.Smaller]);
+                    formattedText = ChartHelpers.GetFormattedText(text, Theme.Brushes[BrushKeys.C1], Theme.Fonts[FontKeys.Smaller]);
                 }
                 if (formattedText.Width > backRect.Width - 2)
                 {
-                    formattedText = Weldalio.Interface.ChartHelpers.GetFormattedText(text, Theme.Brushes[BrushKeys.C1], Theme.Fonts[FontKeys.Smallest]);
+                    formattedText = ChartHelpers.GetFormattedText(text, Theme.Brushes[BrushKeys.C1], Theme.Fonts[FontKeys.Smallest]);
                 }
             }
             else
@@ -96,14 +96,14 @@ namespace Weldalio.Sdk
                 }
                 // Big labels start at Normal and stop at Smaller, one step larger than the other
                 // sizes' last fallback.
-                formattedText = Weldalio.Interface.ChartHelpers.GetFormattedText(text, Theme.Brushes[BrushKeys.C1], Theme.Fonts[FontKeys.Normal]);
+                formattedText = ChartHelpers.GetFormattedText(text, Theme.Brushes[BrushKeys.C1], Theme.Fonts[FontKeys.Normal]);
                 if (formattedText.Width > backRect.Width - 2)
                 {
-                    formattedText = Weldalio.Interface.ChartHelpers.GetFormattedText(text, Theme.Brushes[BrushKeys.C1], Theme.Fonts[FontKeys.Small]);
+                    formattedText = ChartHelpers.GetFormattedText(text, Theme.Brushes[BrushKeys.C1], Theme.Fonts[FontKeys.Small]);
                 }
                 if (formattedText.Width > backRect.Width - 2)
                 {
-                    formattedText = Weldalio.Interface.ChartHelpers.GetFormattedText(text, Theme.Brushes[BrushKeys.C1], Theme.Fonts[FontKeys.Smaller]);
+                    formattedText = ChartHelpers.GetFormattedText(text, Theme.Brushes[BrushKeys.C1], Theme.Fonts[FontKeys.Smaller]);
                 }
             }
             // Centres the text in the box on both axes; text wider than the box gives an X left of
