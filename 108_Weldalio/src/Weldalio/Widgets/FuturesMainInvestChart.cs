@@ -14,6 +14,7 @@ using Weldalio.Widgets.Analysis.Piplines;
 using Weldalio.Widgets.Templates;
 using Weldalio.Widgets.SeriesPacks;
 using Rectangle = System.Windows.Shapes.Rectangle;
+using Range = GalvoLin.Range;
 
 namespace Weldalio.Widgets
 {
@@ -21,7 +22,7 @@ namespace Weldalio.Widgets
     /// Bar chart of how many main contracts fall in each price-change band; limit-up and limit-down
     /// counts are shown as text in the header instead of as bars.
     /// </summary>
-    internal class FuturesMainInvestChart : ChartWidget, INewThemeColorChangedInterface
+    internal class FuturesMainInvestChart : ChartPack, INewThemeColorChangedInterface
     {
         private DiscreteAxis _axisX;
         private ContinuousAxis _axisY;

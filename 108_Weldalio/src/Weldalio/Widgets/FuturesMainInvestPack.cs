@@ -31,7 +31,7 @@ namespace Weldalio.Widgets
         {
             // The request is not given the token, so cancellation is checked only after the
             // response arrives.
-            string responseText = await HttpHelper.HttpGetStringAsync(HttpManager.GetReplaceUrl(UrlType.FuturesMainInvestDetail));
+            string responseText = await HttpHelper.HttpGetStringAsync(HttpManager.GetReplaceUrl(UrlType.MainRiseFallOverViewUrl));
             var result = this.BadReplyData as SingleReplyData<FuturesMainRiseFallType>;
             if (token.IsCancellationRequested)
             {

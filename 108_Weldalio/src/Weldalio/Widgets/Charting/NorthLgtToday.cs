@@ -16,7 +16,6 @@ using Weldalio.Widgets.SeriesPacks;
 using GalvoLin;
 using GalvoLin.Abstractions;
 using GalvoLin.Charting;
-using GalvoLin.Data;
 
 namespace Weldalio.Widgets.Charting
 {
