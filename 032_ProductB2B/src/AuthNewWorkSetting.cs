@@ -4,6 +4,7 @@ using System.Net;
 using System.Threading.Tasks;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.Sdk.Interface;
+using Weldalio.Sdk.Abstractions;
 
 
 namespace Product.B2B

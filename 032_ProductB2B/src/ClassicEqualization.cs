@@ -83,7 +83,7 @@ namespace Product.B2B
         public static async Task SpeedB2BServerGroupItemAsync(DataServerGroup server)
         {
             var endPoints = new List<IPEndPoint>();
-            foreach (var ip in server.FixAddressList) 
+            foreach (var ip in await server.GetAddressList()) 
             {
                 endPoints.Add(new IPEndPoint(ip, server.Port));
             }
@@ -98,7 +98,7 @@ namespace Product.B2B
             }
             // The address list is replaced in place. Endpoints that got no result (null) are
             // dropped from it.
-            server.FixAddressList = result;
+            server.AddressList = result;
         }
 
         //排序

@@ -17,6 +17,10 @@ namespace Product.B2B
         // The Level-2 sign-in of NorreTix's stock accounts and of GaltaLia's direct-connect ETF sign-in: Ruling 3, the
         // next free numbers after 041's L2LoginTypes.大池 = 5 (which took 5 as the next after these).
         Stock = 6,
-        直连登录ETF = 7
+        直连登录ETF = 7,
+        // The B2B sign-in's names (AuthCenterTcpB2B) for the same two Level-2 sign-ins (Ruling 3, aliases): by the
+        // passport's Level-2 session (the automatic one asks for it) and by the Level-2 account.
+        BySessionId = LoginByAuto,
+        ByAccount = LoginByAccount
     }
 }

@@ -77,6 +77,7 @@ namespace Product.B2B
             {
                 NewProtocol.UserRecordHistory = new UserRecordHistoryB2B();
             }
+            AuthCenter.AuthAsync = AuthCenterB2BManager.Manager.AuthAsync;
             try
             {
                 UserRecordStorage.ImportB2BUserRecord();
@@ -351,6 +352,7 @@ namespace Product.B2B
                 NewProtocol.UserName = record.InputedUserName;
                 NewProtocol.Password = LoginModel.PasswordText;
                 record.Helper = GetLoginInfo(type);
+                AuthCenterB2BManager.Manager.Helper = record.Helper;
                 AuthTokenV1 token = null;
                 try
                 {

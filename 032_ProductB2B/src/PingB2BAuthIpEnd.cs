@@ -92,7 +92,7 @@ namespace Product.B2B
         {
             // Ordering happens before Distinct, so when one endpoint appears more than once, its
             // fastest entry decides its position.
-            return iPEndPointWithPingTimes.Where(it=> it.AuthCenterItem.IsSupportYwlb(ywlb))
+            return iPEndPointWithPingTimes.Where(it=> it.AuthCenterItem.IsSupportYwlb(WeituoHelper.GetYwlbTypesId(ywlb, TradeRoutingTypes.UnKnow)))
                 .OrderBy(ipWithTime => ipWithTime.PingTime)
                 .Select(ipEnd => ipEnd.IPEndPoint)
                 .Distinct()

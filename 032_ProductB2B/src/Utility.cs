@@ -163,6 +163,100 @@ namespace Product.B2B
             return HardWareHelper.GetMacAddress()?.Replace("-", separator);
         }
 
+        /// <summary>The machine's hardware code, as the hardware library (<see cref="HardInfoApiWrapper"/>) gives it.</summary>
+        public string GetHardwareCode()
+        {
+            return ReadHardInfo(HardInfoApiWrapper.HI_GetHardInfo);
+        }
+
+        /// <summary>The processor's serial, as the hardware library gives it.</summary>
+        public string GetProcessorId()
+        {
+            return ReadHardInfo(HardInfoApiWrapper.HI_GetCPUSerial);
+        }
+
+        /// <summary>The hard disk's information, as the hardware library gives it.</summary>
+        public string HDDInfo => ReadHardInfo(HardInfoApiWrapper.HI_GetHDDInfo);
+
+        /// <summary>This machine's local address, as the hardware library gives it.</summary>
+        public string GetLocalIP()
+        {
+            return ReadHardInfo(HardInfoApiWrapper.HI_GetLocalIP);
+        }
+
+        /// <summary>
+        /// The text a hardware library call writes into a buffer of <see cref="HardInfoSize"/> bytes (ANSI, ended
+        /// by a zero); empty where it writes none.
+        /// </summary>
+        private static string ReadHardInfo(Func<IntPtr, int, int> read)
+        {
+            var buffer = System.Runtime.InteropServices.Marshal.AllocHGlobal(HardInfoSize);
+            try
+            {
+                System.Runtime.InteropServices.Marshal.WriteByte(buffer, 0);
+                read(buffer, HardInfoSize);
+                return System.Runtime.InteropServices.Marshal.PtrToStringAnsi(buffer) ?? string.Empty;
+            }
+            finally
+            {
+                System.Runtime.InteropServices.Marshal.FreeHGlobal(buffer);
+            }
+        }
+
+        private const int HardInfoSize = 1024;
+
+        public string GetHostName()
+        {
+            return System.Net.Dns.GetHostName();
+        }
+
+        /// <summary>
+        /// This machine's first IPv4 address that is public (not loopback, private or link-local); empty behind a
+        /// router, since no file names a service that tells the outside address (Ruling 4).
+        /// </summary>
+        public string GetPublicIP()
+        {
+            foreach (var address in System.Net.Dns.GetHostAddresses(System.Net.Dns.GetHostName()))
+            {
+                var b = address.GetAddressBytes();
+                if (address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork && !System.Net.IPAddress.IsLoopback(address)
+                    && b[0] != 10 && !(b[0] == 172 && b[1] >= 16 && b[1] < 32) && !(b[0] == 192 && b[1] == 168) && !(b[0] == 169 && b[1] == 254))
+                {
+                    return address.ToString();
+                }
+            }
+            return string.Empty;
+        }
+
+        /// <summary>The drive the system is installed on ("C:\").</summary>
+        public string GetSystemDrive()
+        {
+            return Path.GetPathRoot(Environment.SystemDirectory);
+        }
+
+        /// <summary>The serial number of the drive's volume, in hexadecimal.</summary>
+        public string GetDiskVolume(string drive)
+        {
+            GetVolumeInformation(drive, null, 0, out uint serial, out _, out _, null, 0);
+            return serial.ToString("X8");
+        }
+
+        /// <summary>The drive's volume label.</summary>
+        public string GetVolumeName(string drive)
+        {
+            return new DriveInfo(drive).VolumeLabel;
+        }
+
+        [System.Runtime.InteropServices.DllImport("kernel32.dll", CharSet = System.Runtime.InteropServices.CharSet.Unicode)]
+        private static extern bool GetVolumeInformation(string rootPathName, System.Text.StringBuilder volumeName, int volumeNameSize,
+            out uint serialNumber, out uint maxComponentLength, out uint fileSystemFlags, System.Text.StringBuilder fileSystemName, int fileSystemNameSize);
+
+        /// <summary>The URL-encoded text decoded (a '+' stays, as in the passport's Base64 values).</summary>
+        public string DecodeUrl(string text)
+        {
+            return Uri.UnescapeDataString(text);
+        }
+
         /// <summary>
         /// Whether this program's version lies between the two versions, both included; an empty or
         /// unreadable bound does not limit (an announcement for every version gives none); the version is the

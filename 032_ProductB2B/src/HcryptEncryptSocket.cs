@@ -1,0 +1,30 @@
+using System;
+using System.Net;
+using System.Threading.Tasks;
+using Weldalio.Core.Protocols;
+
+namespace Product.B2B
+{
+    /// <summary>
+    /// STAND-IN (the guide: sign-in services are not rebuilt and get a plain stand-in that always refuses). The
+    /// sign-in server's encrypted socket: it would send the B2B sign-in's request and password block to an auth
+    /// server address and answer the server's encrypted reply, or time a server's answer for the network settings.
+    /// That server and its encryption were not shipped, so no server is reached: every request gets no reply (the
+    /// sign-in reads "no passport" and refuses) and every server counts as not answering.
+    /// </summary>
+    internal static class HcryptEncryptSocket
+    {
+        /// <summary>No reply: the sign-in server is not rebuilt.</summary>
+        public static Task<byte[]> StartSendDataTask(IPEndPoint endPoint, string otherData, string password)
+        {
+            Logger.Warning($"sign-in request to {endPoint}: the sign-in server is a stand-in, no reply");
+            return Task.FromResult<byte[]>(null);
+        }
+
+        /// <summary>No answer (<see cref="TimeSpan.MaxValue"/>): the sign-in server is not rebuilt.</summary>
+        public static Task<TimeSpan> StartSpeedAsyncTask(IPEndPoint endPoint, TimeSpan timeout)
+        {
+            return Task.FromResult(TimeSpan.MaxValue);
+        }
+    }
+}
