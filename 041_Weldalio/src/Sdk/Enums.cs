@@ -891,6 +891,8 @@ namespace Weldalio.Sdk
         futures,
         // The B2B held-stock panel's board (034 HoldStockWidget; Ruling 3: next free).
         pelselectivestock,
+        // The local strategy picks' grid (108 LocalStrategyGridWidget; Ruling 3: next free).
+        CustomLocalStrategyPicksGrid,
         None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,

@@ -67,7 +67,16 @@ namespace Weldalio.Sdk
         public Guid CurrentBlockId
         {
             get { return currentBlockId; }
-            set { currentBlockId = value; }
+            set
+            {
+                // The views showing the chosen block follow a change of it (LocalStrategyEvent).
+                var changed = currentBlockId != value;
+                currentBlockId = value;
+                if (changed)
+                {
+                    LocalStrategyEvent.Instanse.OnSelectedBlockChanged(value);
+                }
+            }
         }
 
         /// <summary>Adds the block at the end of the group (nothing when there is no such group).</summary>
@@ -217,6 +226,7 @@ namespace Weldalio.Sdk
                 }
                 block.Securities.AddRange(added);
                 Save();
+                LocalStrategyEvent.Instanse.OnBlockSecuritiesChanged(blockid);
                 return true;
             }
         }
@@ -232,6 +242,7 @@ namespace Weldalio.Sdk
                     return false;
                 }
                 Save();
+                LocalStrategyEvent.Instanse.OnBlockSecuritiesChanged(blockid);
                 return true;
             }
         }
@@ -250,6 +261,7 @@ namespace Weldalio.Sdk
                 {
                     block.Securities = securities.Select(security => security.ToString()).Distinct().ToList();
                     Save();
+                    LocalStrategyEvent.Instanse.OnBlockSecuritiesChanged(blockid);
                 }
             }
         }
@@ -341,6 +353,7 @@ namespace Weldalio.Sdk
                 list.Remove(drag.ToString());
                 list.Insert(list.IndexOf(target.ToString()) + after, drag.ToString());
                 Save();
+                LocalStrategyEvent.Instanse.OnBlockSecuritiesChanged(CurrentBlockId);
             }
         }
 
@@ -358,6 +371,7 @@ namespace Weldalio.Sdk
                 list.RemoveAll(moved.Contains);
                 list.AddRange(moved);
                 Save();
+                LocalStrategyEvent.Instanse.OnBlockSecuritiesChanged(CurrentBlockId);
             }
         }
 

@@ -13,5 +13,7 @@ namespace Weldalio.Sdk
         Replace = 4,
         // Sync the list with the server now (the security grid's; Ruling 3: the next free flag).
         Sync = 8,
+        /// <summary>The restore window's sync after a restore, without a dialog (next free flag, Ruling 3).</summary>
+        HideDialog = 16,
     }
 }

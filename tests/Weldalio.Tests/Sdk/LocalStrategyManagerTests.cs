@@ -66,5 +66,34 @@ namespace Weldalio.Tests.Sdk
             manager.AddNewBlock(Guid.NewGuid(), "nowhere");
             Assert.Equal(2, manager.GetAllGroups().Sum(g => g.Blocks.Count));
         }
+
+        [Fact]
+        public void The_strategy_grid_hears_of_the_chosen_block_and_of_its_securities()
+        {
+            var manager = new LocalStrategyManager(() => file);
+            var group = manager.AddNewGroup();
+            manager.AddNewBlock(group.GroupId, "a");
+            var blockId = manager.GetGroupBlocks(group.GroupId).Single().BlockId;
+            var heard = new System.Collections.Generic.List<string>();
+            Action<Guid> chosen = id => { if (id == blockId) heard.Add("chosen"); };
+            Action<Guid> securities = id => { if (id == blockId) heard.Add("securities"); };
+            LocalStrategyEvent.Instanse.SelectedBlockChanged += chosen;
+            LocalStrategyEvent.Instanse.BlockSecuritiesChanged += securities;
+            try
+            {
+                manager.CurrentBlockId = blockId;
+                manager.CurrentBlockId = blockId;
+                manager.AddSecurityToBlock(blockId, new[] { S("600000") });
+                manager.AddSecurityToBlock(blockId, new[] { S("600000") });
+                manager.RemoveSecuritiesFromBlock(blockId, new[] { S("600000") });
+            }
+            finally
+            {
+                LocalStrategyEvent.Instanse.SelectedBlockChanged -= chosen;
+                LocalStrategyEvent.Instanse.BlockSecuritiesChanged -= securities;
+            }
+
+            Assert.Equal(new[] { "chosen", "securities", "securities" }, heard);
+        }
     }
 }

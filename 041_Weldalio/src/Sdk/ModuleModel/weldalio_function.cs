@@ -175,5 +175,7 @@ namespace Weldalio.Sdk.ModuleModel
         trade_repeal,
         // The B2B held-stock panel's grid (034 HoldStockWidget: the trade function); next free.
         trade,
+        // The local strategy picks' grid (108 LocalStrategyGridWidget); next free.
+        Firm, Article, Command,
     }
 }

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using Weldalio.Widgets.WeldalioTable;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.Table
 {
@@ -82,19 +83,19 @@ namespace Weldalio.Table
             {
                 string hint = "Common.TipBox.NoMoreSelfStock";
 
-                parameters.ViewPanel.ShowDefaultTip(DirectionType.topright, Weldalio.UI.Attach.TipIconType.bell, hint);
+                parameters.ViewPanel.ShowDefaultTip(DirectionType.TopRight, Weldalio.UI.Attach.TipIconType.Warn, hint);
             }
             else if (parameters.SelectedSecurities.Count > 0)
             {
-                // The configured direction picks the insert position: Oldest passes true for the
-                // bottom flag, any other setting inserts at the top.
+                // The configured direction picks the insert position: Oldest adds at the bottom,
+                // any other setting inserts at the top.
                 if (Weldalio.Sdk.Config.SystemConfig.Instance.BaseSet.AddStockDirectionType == AddStockDirectionType.Oldest)
                 {
-                    TableInternalInstance.Instance.SelfStockService.AddRange(parameters.SelectedSecurities, true);
+                    TableInternalInstance.Instance.SelfStockService.AddRange(parameters.SelectedSecurities, addToBegin: false);
                 }
                 else
                 {
-                    TableInternalInstance.Instance.SelfStockService.AddRange(parameters.SelectedSecurities, isInsertToBottom: false);
+                    TableInternalInstance.Instance.SelfStockService.AddRange(parameters.SelectedSecurities, addToBegin: true);
                 }
 
                 parameters.MenuFunctionHandler?.SetDefaultSelectedItem();
@@ -137,7 +138,7 @@ namespace Weldalio.Table
         {
             if (parameters.SelectedSecurities.Count == 0)
                 return;
-            TableStaticFunction.RemoveFromBlocks(parameters.SelectedSecurities.First());
+            TableStaticFunction.RemoveFromBlocks(parameters.SelectedSecurities.First(), parameters.ViewPanel);
 
             parameters.MenuFunctionHandler?.SetDefaultSelectedItem();
             parameters.MenuFunctionHandler?.StartRequestAsync(true, true, true, true, true);
@@ -180,7 +181,7 @@ namespace Weldalio.Table
             window.Show();
         }
 
-        private static async Task GotoMultiStockPage(Block Block, List<Security> SelectedSecurities, int RowBeginIndex, SortOrder SortOrder, Field SortField, Func<int, int, SortOrder, Field, HashSet<Field>, Task<ListSecuritiesAndTotalCount>> func)
+        private static async Task GotoMultiStockPage(Block Block, IReadOnlyCollection<Security> SelectedSecurities, int RowBeginIndex, SortOrder SortOrder, Field SortField, Func<int, int, SortOrder, Field, HashSet<Field>, IRequestService, Task<ListSecuritiesAndTotalCount>> func)
         {
             // A minimized main window is restored first, so the page change below happens on a
             // visible window.
@@ -202,7 +203,7 @@ namespace Weldalio.Table
 
             // Asks for a window of 400 rows around the first visible row, clamped at zero: row 50
             // gives 0 to 400, row 500 gives 300 to 700.
-            var result = await func?.Invoke(Math.Max(0, RowBeginIndex - 200), (Math.Max(0, RowBeginIndex - 200) + 400), SortOrder, SortField, null);
+            var result = await func?.Invoke(Math.Max(0, RowBeginIndex - 200), (Math.Max(0, RowBeginIndex - 200) + 400), SortOrder, SortField, null, TableInternalInstance.Instance.RequestService);
             Block block = Block;
             // An empty reply falls back to the selected securities, so the page still gets a list.
             if(result.ListSecurities.Count == 0)
@@ -230,7 +231,7 @@ namespace Weldalio.Table
             if (parameters.Block.IsBad || Security.IsNullOrBad(parameters.SelectedSecurities.First()))
                 return;
 
-            var result = await parameters.GetSecuritiesHandler?.Invoke(0, 0, parameters.SortOrder, parameters.SortField, null);
+            var result = await parameters.GetSecuritiesHandler?.Invoke(0, 0, parameters.SortOrder, parameters.SortField, null, TableInternalInstance.Instance.RequestService);
 
             HandleGotoSecurityList(parameters, result.ListSecurities);
         }
@@ -241,7 +242,7 @@ namespace Weldalio.Table
         private void HandleGotoSecurityList(TableFunctionParameter parameters, List<Security> data, bool is_reply_sorted_collection = true)
         {
             TableStaticFunction.HandleGotoSecurityList(data, parameters.Block, parameters.SelectedSecurities.First(),
-                 parameters.SortOrder, parameters.SortField, is_reply_sorted_collection);
+                 parameters.SortOrder, parameters.SortField, null, is_reply_sorted_collection);
         }
 
         private void HandleGoToQuotationPage(Block OnBlock, List<Security> codes, TableFunctionParameter parameters)

@@ -148,7 +148,7 @@ namespace Weldalio.Widgets
             _tabControlLine.SelectionChanged += TabControlLine_SelectionChanged;
 
             _iconToolTip = new WeldalioIcon("Drawline.Tool.Tip") { SizePattern = IconSizePattern.Size14 };
-            _iconToolTip.text_tooltip = "BlockRestore.ToolTip";
+            _iconToolTip.set_text_tooltip("BlockRestore.ToolTip");
             _tabControlLine.RightSettingContent = _iconToolTip;
             #endregion
             var dockPanel = new StackPanel();
@@ -195,7 +195,7 @@ namespace Weldalio.Widgets
             
             var stackPanelIcon = new DockPanel();
             _tbTitle.SetForegroundKey(BrushKeys.C1);
-            _tbTitle.ui_text = "BlockRestore.Success";
+            _tbTitle.set_ui_text("BlockRestore.Success");
             stackPanelIcon.Children.Add(_brIcon);
             stackPanelIcon.Children.Add(_tbTitle);
 
@@ -213,14 +213,14 @@ namespace Weldalio.Widgets
             var weldalioIcon = new WeldalioIcon(tipInfo.IconKey) { SizePattern = IconSizePattern.Size14 };
             weldalioIcon.SetForegroundKey(tipInfo.ForegroundKey);
             _brIcon.Child = weldalioIcon;
-            _tbTitle.ui_text = tipInfo.TitleTextKey;
+            _tbTitle.set_ui_text(tipInfo.TitleTextKey);
             if (string.IsNullOrEmpty(tipInfo.TextKey))
             {
                 _tbText.Text = "";
             }
             else
             {
-                _tbText.ui_text = tipInfo.TextKey;
+                _tbText.set_ui_text(tipInfo.TextKey);
             }
             _panelFinish.Visibility = Visibility.Visible;
             _tipPanel.Visibility = Visibility.Visible;
@@ -486,7 +486,7 @@ namespace Weldalio.Widgets
             // preselected. Checking it fires Checked, which sets _selectVersionItem.
             if (item.DeadTime.Date == DataCenter.Current.ServerTimeV2.Date)
             {
-                tbLeft.ui_text = "BlockRestore.LastVersion";
+                tbLeft.set_ui_text("BlockRestore.LastVersion");
                 radioButtonLeft.IsChecked = true;
             }
             else

@@ -34,7 +34,7 @@ namespace Weldalio.Widgets
         /// </summary>
         /// <param name="security">触发事件的证券</param>
         /// <param name="IsCustomBusiness">要做特殊处理的业务布局</param>
-        public void CastSecurityChanged(Security security, bool IsCustomBusiness, IReadOnlySet<Security> SelectedSecurities)
+        public void CastSecurityChanged(Security security, bool IsCustomBusiness, IReadOnlyCollection<Security> SelectedSecurities)
         {
             //发送联动兼容处理
             Helpers._Security = security;
@@ -57,7 +57,7 @@ namespace Weldalio.Widgets
             if (BelongsWindow.Current.CanEidt()) 
                 SetBelongsHeader(false, SelectedSecurities);
         }
-        private static async Task SetBelongsHeader(bool isExpose, IReadOnlySet<Security> SelectedSecurities)
+        private static async Task SetBelongsHeader(bool isExpose, IReadOnlyCollection<Security> SelectedSecurities)
         {
             // The last item of the set is shown; a bad security leaves the header as it was.
             if (SelectedSecurities.Count >= 1)

@@ -1,5 +1,7 @@
 using Weldalio.Sdk.Controls;
 using Weldalio.Api.Quotes;
+using Weldalio.Core.Interfaces;
+using Weldalio.Core.Interfaces.Interface.Reponse;
 using System;
 using System.Collections.Generic;
 
@@ -17,7 +19,7 @@ namespace Weldalio.Widgets
         /// Returns the first exact volume match and the sum of the volumes before it, e.g. volumes
         /// 100, 200, 300 and volume 300 give offset 300; from is not used.
         /// </summary>
-        public (OrderLevelItem, long)? FirstOrDefault(long volume, DateTime from)
+        public (IOrderLevelItem Record, long Offset)? FirstOrDefault(long volume, DateTime from)
         {
             var offset = 0L;
             for (var i = 0; i < Volumes.Count; i++)

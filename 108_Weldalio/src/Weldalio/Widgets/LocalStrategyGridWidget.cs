@@ -13,6 +13,8 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
+using IBlockSettable = Weldalio.Context.IBlockSettable;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.Widgets
 {
@@ -203,7 +205,7 @@ namespace Weldalio.Widgets
 		{
 			//显示
 			var widget = ModuleHost.CreateWidget(WidgetKeys.SecurityGrid);
-			(widget as IBoardTypeSettable).SetDefaultFields(QuoteFields.zero, SortOrder.默认不排序);
+			(widget as IBoardTypeSettable).SetDefaultFields(QuoteFields.zero, SortOrder.None);
 			(widget as IFunctionSettable).weldalio_func = Weldalio.Sdk.ModuleModel.weldalio_function.Firm;
 			(widget as IBlockSettable).Block = Blocks.LocalStrategy;
 			(widget as IFunctionSettable).weldalio_func = Weldalio.Sdk.ModuleModel.weldalio_function.Article;

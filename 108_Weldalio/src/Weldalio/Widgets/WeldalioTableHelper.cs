@@ -124,6 +124,8 @@ namespace Weldalio.Widgets
                 _stockWarnService = stockWarnService;
 
                 SelfStockWrapper selfStockService = new SelfStockWrapper();
+                // The table's way out to the quotation page (a double-clicked row), handed on by InitConvert.
+                TableInternalInstance.Instance.TableBussinessFunction = new TableBussinessFunction();
                 TableServiceProvider.Instance.InitConvert(colorkeyService, textService, schemeService, selfStockService, stockWarnService, commonMenu);
 
                 TableServiceProvider.Instance.SelfStockPinEnabled = false;
