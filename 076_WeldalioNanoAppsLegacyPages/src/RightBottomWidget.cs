@@ -16,6 +16,7 @@ using static Weldalio.Sdk.ModuleModel.ModuleHost;
 using c = Weldalio.Sdk.ModuleModel.WidgetKeys;
 using Weldalio.Core;
 using Weldalio.Core.Protocols;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.NanoApps.LegacyPages
 {
@@ -63,7 +64,7 @@ namespace Weldalio.NanoApps.LegacyPages
             ModuleDictionary[c.CapitalFlow.ToString()] = capital_nav;
 
             finance_nav = CreateWidget(c.SecurityBriefBoard);
-            (finance_nav as i_mode_settable).mode = BriefBoardType.Assign;
+            (finance_nav as i_mode_settable).mode = brief_board_mode_type.finance;
             finance_nav.CastGroup = WidgetGroups.InLayout;
             ModuleDictionary[c.SecurityBriefBoard.ToString()] = finance_nav;
             ((FrameworkElement)finance_nav).VerticalAlignment = VerticalAlignment.Stretch;

@@ -194,6 +194,8 @@ namespace Weldalio.Sdk
         Explicit = action,
         // 076's multi-stock bar's record of its period, return and layout clicks (Ruling 3: an action record).
         ConventionalIntensive = action,
+        // 076's right-bottom widget's name for no type (Ruling 3).
+        无 = None,
     }
 
     public enum BratenorInputDevice
@@ -284,6 +286,8 @@ namespace Weldalio.Sdk
         Browser = 8,
         // The KYC investment-image editor's name for the touch pad (Ruling 3).
         Touch = touch_pad,
+        // 076's right-bottom widget's name for no device (Ruling 3).
+        无 = none,
     }
 
     public enum BratenorUserInput
@@ -410,6 +414,8 @@ namespace Weldalio.Sdk
         MouseEnter = hover,
         // 076's multi-stock bar's period, return and layout clicks (Ruling 3: a click).
         Exit = click,
+        // 076's right-bottom widget's name for no input (Ruling 3).
+        无 = none,
     }
 
     public enum ChartGroupBarTypes
