@@ -25,7 +25,8 @@ namespace Snapshots
         [System.Diagnostics.DebuggerBrowsable(System.Diagnostics.DebuggerBrowsableState.Never)]
         private static readonly List<IDataDispatcher> dispatchers = new List<IDataDispatcher>
         {
-            new CallAuctionDispatcher()
+            new CallAuctionDispatcher(),
+            new CallAuctionRequestDispatcher()
         };
 
         internal static List<IDataDispatcher> GetDispatchers() => dispatchers;

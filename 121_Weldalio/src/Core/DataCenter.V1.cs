@@ -57,6 +57,15 @@ namespace Weldalio.Core
             return securities != null && securities.All(security => security.Market.IsOneOfHongkong());
         }
 
+        /// <summary>
+        /// The fields the distributed cache answers (DistributeCacheService's cache fields), by name:
+        /// a request of only these asks nothing live, and a V1 realtime request asks them apart from the rest.
+        /// </summary>
+        public static IReadOnlyDictionary<string, QuoteField> Availables => _availables.Value;
+
+        private static readonly Lazy<Dictionary<string, QuoteField>> _availables = new Lazy<Dictionary<string, QuoteField>>(
+            () => Weldalio.Api.Quotes.Cache.DistributeCacheService.cacheFileds.ToDictionary(field => field.Name));
+
         /// <summary>The V1 sessions, one a V1 server group, routed by 023's DataSessionRouter.</summary>
         internal DataSessionRouter SessionDispatcherV1 { get; } = new DataSessionRouter();
 

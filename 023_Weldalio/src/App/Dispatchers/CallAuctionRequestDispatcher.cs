@@ -132,7 +132,7 @@ namespace App.Dispatchers
 				Priority.Low
 			};
 
-			var ret = await dc.RequestByMarketV1Async(security.Market, new List<Core.Security>
+			var ret = await dc.RequestMarketDataV1Async(security.Market, new List<Core.Security>
 			{
 				security
 			},

@@ -59,7 +59,7 @@ namespace App.Dispatchers
             responseMessages.Add(responseMessage);
             // The cast yields null for any other IDataCenter implementation, and the call then
             // throws a NullReferenceException.
-            var responses = await (dataCenter as DataCenter).RequestRealtimeV1Async(securities, fields, StringTable.Text379(), StringTable.Text62(), default, StringTable.Text64());
+            var responses = await (dataCenter as DataCenter).RequestGroupedRealtimeV1(securities, fields, StringTable.Text379(), StringTable.Text62(), default, StringTable.Text64());
             responseMessage.AddResponses(responses);
 
             return responseMessages;

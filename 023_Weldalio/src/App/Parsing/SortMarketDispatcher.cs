@@ -27,7 +27,7 @@ namespace App.Parsing
     {
         private bool isEnable = true;
         private ISortParser parserOperation = new SortMarketParser();
-        private System.Guid owenerUId = Define.ApiGuids.Sort;
+        private System.Guid owenerUId = Weldalio.Api.Quotes.Protocols.Api.Define.ApiGuids.Sort;
         private string name = UiStrings.Text03;
         /// <summary>
         /// Sorting by industry is never sent to the service; such requests always go to the
@@ -104,7 +104,7 @@ namespace App.Parsing
                     if (blockType == BlockType.Market)
                     {
                         var markets = AppAbilityControler.ApplicationAbility.DataProcesser.BlockAbility.GetMarkets(item.BlockID);
-                        res.AddResponses(await DataCenter.Current.GetData(markets, item));
+                        res.AddResponses(await DataCenter.Current.RequestDataForOrderAsync(markets, item));
                         continue;
                     }
 
@@ -112,7 +112,7 @@ namespace App.Parsing
                     if(blockType == BlockType.Bank)
                     {
                         var tasks = AppAbilityControler.ApplicationAbility.DataProcesser.BlockAbility.GetBlockConstituentStocksAsync(item.BlockID);
-                        res.AddResponses(await DataCenter.Current.GetData(tasks, item, timestamp: StringTable.Text64(), endTimestamp: null));
+                        res.AddResponses(await DataCenter.Current.RequestSecuirtyOrderV1(tasks, item, strSourceSystem: StringTable.Text64(), startTime: null));
                         continue;
                     }
                 }
@@ -123,7 +123,7 @@ namespace App.Parsing
                 {
                     // The data center passed in is cast to the concrete type; if it is some other
                     // implementation the cast yields null and the call throws.
-                    res.AddResponses(await (dataCenter as Weldalio.Core.DataCenter).GetData(item.Securities, item, timestamp: StringTable.Text64(), endTimestamp: null));
+                    res.AddResponses(await (dataCenter as Weldalio.Core.DataCenter).RequestSecuirtyOrderV1(item.Securities, item, strSourceSystem: StringTable.Text64(), startTime: null));
                 }
                 else
                 {

@@ -15,39 +15,10 @@ namespace Weldalio.Core
     using Weldalio.Core.Interfaces.Response;
     using Weldalio.Core.Protocols;
     using Weldalio.DataModel.Business;
+    using Weldalio.New.Internals;
 
     public static partial class DataCenterExtension
     {
-        public static async Task<DataResponseV2> RequestOptionArg(this DataCenter dataCenter, Market marketId, IEnumerable<Code> codes, IEnumerable<QuoteField> fields, string sourceSystem, DateTime? startTime = null)
-        {
-            // An invalid market or no codes returns an empty response without contacting the
-            // server.
-            if (Market.IsNullOrBad(marketId) || !codes.Any())
-            {
-                return new DataResponseV2();
-            }
-
-            // The start time defaults to now so the trace records when the request began if the
-            // caller gave none.
-            startTime = startTime ?? DateTime.Now;
-
-            var btRequest = JoinPair(StringTable.Text276(), StringTable.CachedString1076());
-            var btMarket = JoinPair(StringTable.Text81(), marketId.ToString());
-            var btCodes = Serialize(StringTable.GetString444(), codes.Select(x => x.ToString()), StringTable.Text345());
-            var btFields = Serialize(StringTable.GetString439(), fields.Select(x => x.Name), StringTable.Text345());
-
-            // Only fields flagged as full fields are listed a second time under their full names.
-            var fullFields = fields.Where(f => f.IsFullField).ToList();
-            var btFullFields = Serialize(StringTable.CachedString1077(), fullFields.Select(x => x.FullFieldName), StringTable.Text345());
-            var btOption = JoinPair(StringTable.CachedString1078(), StringTable.CachedString1079());
-
-            var parmeter = JoinAll(new[] { btRequest, btMarket, btCodes, btFields, btFullFields, btOption });
-
-            var traceInfo = CreateTraceInfo(parmeter, sourceSystem, startTime, StringTable.Text64());
-            var result = await dataCenter.RequestDataV2Async(parmeter, traceInfo);
-            return result;
-        }
-
         async static Task<DataResponseV1> RequestOptionArg(this DataCenter dataCenter, IDictionary<Market, IEnumerable<Security>> dictSecurity, QuoteQuery sortFields, string strInstanceId, DateTime? startTime, string sourceSystem)
         {
             if (dictSecurity == null || !dictSecurity.Any())
@@ -137,7 +108,7 @@ namespace Weldalio.Core
                 sortParameters.SetLimit(sortEnd);
                 sortParameters.SetOrder(sortQuoteParmeters.SortDirect);
                 sortParameters.SetSortType(OrderSortType.Sort);
-                sortParameters.SetDepth(sortQuoteParmeters.SortField.FieldID);
+                sortParameters.SetDepth((ushort)sortQuoteParmeters.SortField.FieldID);
                 var task = dataCenter.RequestOptionArg(dictMarket, sortParameters, StringTable.Text62(), null, StringTable.Text64());
                 sbTasks.Add(task);
             }
@@ -171,7 +142,7 @@ namespace Weldalio.Core
                 if (listResponse[0] != null && !listResponse[0].IsBad)
                 {
                     var listDictionary = listResponse[0].AsListDictionary();
-                    listSecurity = listDictionary.Select(m => (Security)m);
+                    listSecurity = listDictionary.Select(m => SecurityOfRow(m));
                 }
             }
             else
@@ -200,7 +171,7 @@ namespace Weldalio.Core
                 listFields.Add(QuoteFields.full_code);
             }
 
-            var dictSecurity = GroupByMarket(securities);
+            var dictSecurity = CategorizeCodesByMarket(securities);
             var sbTasks = new List<Task<DataResponseV2>>();
 
             startTime = startTime ?? DateTime.Now;

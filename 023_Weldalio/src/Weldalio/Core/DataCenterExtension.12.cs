@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using System.Linq;
 using App.Text;
 using DataProtocolHandlers;
+using Weldalio.New.Internals;
 
 namespace Weldalio.Core
 {
@@ -18,7 +19,7 @@ namespace Weldalio.Core
         /// <summary>
         /// 为了排序功能
         /// </summary>
-        private static async Task<IEnumerable<IResponse>> RequestDataForOrderAsync(this DataCenter dataCenter, IEnumerable<Market> markets, ISortQuoteParmeters sortQuoteParameter)
+        internal static async Task<IEnumerable<IResponse>> RequestDataForOrderAsync(this DataCenter dataCenter, IEnumerable<Market> markets, ISortQuoteParmeters sortQuoteParameter)
         {
             // With no markets the result is an empty list, not one response with a zero total.
             if (markets == null || !markets.Any())
@@ -44,7 +45,7 @@ namespace Weldalio.Core
                 desionAdapter.SetSortType(OrderSortType.Sort);
                 desionAdapter.SetTotal(sortQuoteParameter.SortField.FieldID);
 
-                financeOrders.Add(RequestDataV1Async(dataCenter, singleMarketSecuritys, desionAdapter, StringTable.Text62(), null, StringTable.Text64()));
+                financeOrders.Add(RequestOptionArg(dataCenter, singleMarketSecuritys, desionAdapter, StringTable.Text62(), null, StringTable.Text64()));
             }
             var responseList = (await Task.WhenAll(financeOrders)).ToList();
 
@@ -77,7 +78,7 @@ namespace Weldalio.Core
 
                 // Total is the sum of each good market's own count field. A market whose count is
                 // missing or not an Int32 adds nothing.
-                if (responseList[i].BuildFieldDictionary().TryGetValue(StringTable.CachedString1082(), out FieldValue countField) && countField.TryValueAsInt32(ref count))
+                if (responseList[i].BuildFieldDictionary().TryGetValue(StringTable.CachedString1082(), out FieldValue countField) && countField.TryValueAsInt32(out count))
                 {
                     total += count;
                 }
@@ -87,7 +88,7 @@ namespace Weldalio.Core
             // When every response was bad, the result has no securities and a total of 0.
             if (reversedDatasResultList != null)
             {
-                var allSecurities = reversedDatasResultList.Select(row => SelectorCache.Instance.SecurityFromFieldMapAlt(row));
+                var allSecurities = reversedDatasResultList.Select(row => SecurityOfRow(row));
                 // A single market's rows are already windowed by the server, so nothing is skipped
                 // here. Only the merged multi-market list still needs the SortBegin offset.
                 var skipCount = isSingleMarket ? 0 : sortQuoteParameter.SortBegin;
@@ -130,7 +131,7 @@ namespace Weldalio.Core
             var keyPrefix = StringTable.CachedString1087();
             var marketPart = string.Format(StringTable.GetString437(), target.Market);
             var codePart = string.Format(StringTable.GetString793(), target.Code);
-            var fieldsPart = JoinFieldList(StringTable.GetString439(), fields.Select(field => SelectorCache.Instance.FieldToV2Text(field)), StringTable.Text345());
+            var fieldsPart = JoinFieldList(StringTable.GetString439(), fields.Select(field => field.Name), StringTable.Text345());
             var payload = JoinAll(new[] { keyPrefix, marketPart, codePart, fieldsPart });
 
             var traceInfo = CreateTraceInfo(payload, token, requestTime, StringTable.Text64());
@@ -179,9 +180,9 @@ namespace Weldalio.Core
             // UTID_REALID is applied. The same id goes into both the payload id part and the head.
             int requestId = UltiDataConsts.UTID_REALID((short)InstanceIDProvider.GetNext() << 16);
             var idPart = string.Format(StringTable.GetString447(), requestId);
-            var codesPart = market.OldIdOrNewMarket + StringTable.GetString463() + string.Join(StringTable.Text345(), securities.Select(security => SelectorCache.Instance.SecurityToCode(security))) + StringTable.GetString464();
+            var codesPart = market.OldIdOrNewMarket + StringTable.GetString463() + string.Join(StringTable.Text345(), securities.Select(security => security.Code.ToString())) + StringTable.GetString464();
             var signature = JoinPair(StringTable.GetString589(), codesPart);
-            var fieldsPart = JoinFieldList(StringTable.GetString692(), fields.Select(field => SelectorCache.Instance.FieldToV1Text(field)), StringTable.Text345());
+            var fieldsPart = JoinFieldList(StringTable.GetString692(), fields.Select(field => field.FieldID.ToString()), StringTable.Text345());
             var tokenPart = JoinPair(StringTable.CachedString1081(), token);
             // Query parameters always follow the four fixed parts, in the order BuildParameters
             // yields them.

@@ -217,7 +217,7 @@ namespace Weldalio.Core
         /// <param name="requestTime"></param>
         /// <param name="batchId"></param>
         /// <returns></returns>
-        private static async Task<IEnumerable<DataResponseV1>> RequestGroupedRealtimeV1(DataCenter dataCenter, IEnumerable<Security> securities, IEnumerable<QuoteField> quoteFields, string traceTag, string requestId, DateTime? requestTime, string batchId)
+        internal static async Task<IEnumerable<DataResponseV1>> RequestGroupedRealtimeV1(this DataCenter dataCenter, IEnumerable<Security> securities, IEnumerable<QuoteField> quoteFields, string traceTag, string requestId, DateTime? requestTime, string batchId)
         {
             var responses = new List<DataResponseV1>();
             requestTime = requestTime == null ? DateTime.Now : requestTime;
@@ -260,7 +260,7 @@ namespace Weldalio.Core
                 {
                     // Empty groups are skipped so no request goes out with no fields.
                     if (fieldGroup == null || !(fieldGroup.Count() > 0)) continue;
-                    tasks.Add(RequestMarketRealtimeV1(dataCenter, marketGroup.Key, marketGroup.Value, fieldGroup.Distinct(), requestPacket, requestId, requestTime, batchId));
+                    tasks.Add(RequestMarketDataV1Async(dataCenter, marketGroup.Key, marketGroup.Value, fieldGroup.Distinct(), requestPacket, requestId, requestTime, batchId));
                 }
             }
             // Results keep task order: market groups outer, then calculated fields before

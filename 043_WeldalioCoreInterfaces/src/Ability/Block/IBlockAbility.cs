@@ -7,6 +7,8 @@ namespace Weldalio.Core.Interfaces.Ability.Block
         Market = 0,//市场代码
         Concept = 1,//概念代码
         Theme = 2,
+        /// <summary>A block sorted over its constituent stocks: the product's non-market blocks (Theme).</summary>
+        Bank = Theme,
     }
 
     /// <summary>

@@ -15,7 +15,7 @@ namespace Weldalio.Api.Quotes.Cache
     /// </summary>
     public class DistributeCacheService
     {
-        private static List<QuoteField> cacheFileds = new List<QuoteField>()
+        internal static List<QuoteField> cacheFileds = new List<QuoteField>()
         {
             QuoteFields.security_name,
             QuoteFields.upperlim,

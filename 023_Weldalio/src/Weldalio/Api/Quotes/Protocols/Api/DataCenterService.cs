@@ -525,8 +525,9 @@ namespace Weldalio.Api.Quotes.Protocols.Api
             RegisterInstance<IDataAccessor, IDataAccessor>(_indicatorProviderDataAccessorProxy.Create(new DataAccessor2(dataParameterFactory, dataProviderSet)));
 
             // RealtimeV2ParserOperation is CodeStatus' RealtimeV2Parser under the name of the built
-            // copy; the V1 parser is not registered: 121's DataCenter has no V1 sessions.
+            // copy; CodeStatus' RealtimeV1Parser parses the V1 sessions' realtime replies.
             RegisterSingleInstance<RealtimeV2ParserOperation, IRealtimeV2ParseOperation>();
+            RegisterSingleInstance<global::CodeStatus.RealtimeV1Parser, IRealtimeV1ParseOperation>();
             RegisterSingleInstance<IndicatorParserOperation, IIndicatorParserOperation>();
             RegisterSingleInstance<RealtimeV4ParserOperation, IRealtimeV4ParserOperation>();
 

@@ -58,7 +58,8 @@ namespace Weldalio.Api.Quotes.Protocols.Realtime
                 new RealtimeDataApiDispatcher(),
                 new RealtimeIndustryDispatcher(),
                 new global::App.Parsing.RealtimeQuoteDispatcher(),
-                new RealtimeV2Dispatcher()
+                new RealtimeV2Dispatcher(),
+                new RealtimeV1Dispatcher()
             };
 
             premarketDisp = new List<IDataDispatcher>

@@ -106,7 +106,8 @@ namespace Weldalio.Api.Quotes.Protocols.Sort
             new SortMarketDispatcher3(),
             new SortMarketDispatcher2(),
             new SortMarketRequestDispatcher(),
-            new SortDataDispatcher()
+            new SortDataDispatcher(),
+            new SortMarketDispatcher()
         };
 
         internal static async Task<ISortMarketReplyData> SortMarketAsync(this DataCenter dataCenter, ISortQuoteParmeters request)
