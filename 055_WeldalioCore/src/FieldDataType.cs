@@ -59,5 +59,9 @@ namespace Weldalio.Core
       Define = String,
       /// <summary>108's status-board loader's type for its board fields: a number shown in base 10, the floating type.</summary>
       Radix10 = Floating,
+      /// <summary>089's new bid/ask board's names: an amount of money in 万/亿 units (Amount, MoneyAmount), and 委比/委差 as numbers.</summary>
+      Amount = Currency,
+      MoneyAmount = Currency,
+      Number = Floating,
   }
 }

@@ -14,7 +14,10 @@ using System.Windows.Controls;
 using static Weldalio.Widgets.BidAskBoard.BidAskConstDefine;
 
 using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
+using Index_sorting = Weldalio.Widgets.Index_sorting;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 namespace Weldalio.Plugins
 { 
     public class BidQuickTip  
@@ -187,7 +190,7 @@ namespace Weldalio.Plugins
             fieldAndLayouts.fields_and_layouts = new SecurityFieldAndLayouts
             {
                 Fields = this.Key == "level2" ? new List<Field>() { new QuoteField(QuoteFields.Level2commission_ratio.FieldID, "委比", FieldDataType.Number, TradeClass.Cash), new QuoteField(QuoteFields.Level2commission_difference.FieldID, "委差", FieldDataType.Number, TradeClass.Cash) } : new List<Field> { QuoteFields.commission_ratio, QuoteFields.commission_difference },
-                LabelLayout = { column_count = 1, row_count = 2, label_configs = new List<LabelConfig> { new LabelConfig(value: double.NaN, foreground_color: FieldValueColor.Field, format: FieldValueFormat.Raw, align: FieldValueColor.Field, hide_label: false), new LabelConfig(value: double.NaN, foreground_color: FieldValueColor.Field, format: FieldValueFormat.Percent, align: FieldValueColor.Field, hide_label: false) } },
+                LabelLayout = { column_count = 1, row_count = 2, label_configs = new List<LabelConfig> { new LabelConfig(dx: double.NaN, color: FieldValueColor.FieldColor, format: FieldValueFormat.number, field_name_color: FieldValueColor.FieldColor, show_field_name: false), new LabelConfig(dx: double.NaN, color: FieldValueColor.FieldColor, format: FieldValueFormat.percentage, field_name_color: FieldValueColor.FieldColor, show_field_name: false) } },
             };
             return CommissionWidget;
         }

@@ -29,6 +29,11 @@ using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using bid_count_show_type = Weldalio.Sdk.bid_count_show_type;
 using IQuickTipFullSpeedInterface = Weldalio.Widgets.BidAskBoard.IQuickTipFullSpeedInterface;
 using security_list_base_infomation = Weldalio.Widgets.FuturePro.security_list_base_infomation;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorMouseInput = Weldalio.Sdk.BratenorMouseInput;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 namespace Weldalio.Plugins
 {	
 	public partial class FullSpeedBoard : Grid, ISecuritySettable, IBidAskDateReplyed, IQuickTipFullSpeedInterface
@@ -457,7 +462,7 @@ namespace Weldalio.Plugins
 						    {
 						        CornerRadius = new CornerRadius(2),
 						        BorderThickness = new Thickness(1),
-						        Background = Brushes.Transparent,
+						        Background = System.Windows.Media.Brushes.Transparent,
 						        Child = new_label,
 						    };
 

@@ -27,6 +27,13 @@ using Weldalio.Table.BaseModel;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using EntrustType = Weldalio.Sdk.EntrustType;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 namespace Weldalio.Plugins
 {
     public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptions, NewBidAskBoardMTGeneralSettings, NewBidAskBoardMTSecureSettings>,
@@ -201,9 +208,9 @@ namespace Weldalio.Plugins
             if (is_sell) X = "卖";
             else X = "买";
             WeldalioBratenor.Current.SendActionNew(25210, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, "个股", "盘口", "全速盘口", X + selectIndex, "快捷交易");
-            // Only entries that pass FHelper.Check are sent from both sides; selectIndex and
+            // Only real rows (not the filler prices) are sent from both sides; selectIndex and
             // is_sell tell the trade command which level and side were clicked.
-            trade_commands.instance.DoPKXiadan(cmd, Security, cache.BuyData.Where(d => FHelper.Check(d)).ToList(), cache.SellData.Where(d => FHelper.Check(d)).ToList(), selectIndex, is_sell);
+            trade_commands.instance.DoPKXiadan(cmd, Security, cache.BuyData.Where(it => it[QuoteFields.latest].ValueAsDouble() != double.MinValue).ToList(), cache.SellData.Where(it => it[QuoteFields.latest].ValueAsDouble() != double.MaxValue).ToList(), selectIndex, is_sell);
         }
         #endregion
         /// <summary>

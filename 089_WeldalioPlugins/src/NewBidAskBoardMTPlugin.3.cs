@@ -22,6 +22,10 @@ using Button = System.Windows.Controls.Button;
 
 using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 namespace Weldalio.Plugins
 {
     /// <summary>
@@ -157,7 +161,7 @@ namespace Weldalio.Plugins
         private void CreateBillboardSignBehavior(UserControl page)
         {
             // Lets the user drag levels within the list boxes on the page.
-            var dragbehavior = new DragSignBehavior<System.Windows.Controls.ListBox, System.Windows.Controls.ListBoxItem>();
+            var dragbehavior = new Weldalio.CompositeControl.DragSignBehavior<System.Windows.Controls.ListBox, System.Windows.Controls.ListBoxItem>();
 
             dragbehavior.Attach(page);
 
@@ -169,11 +173,11 @@ namespace Weldalio.Plugins
                 {
                     // The action event is sent only when the dragged item is a BidAskSignPanel.
                     WeldalioBratenor.Current.SendActionInPage(
-                        PageId: (int)BratenorActionPageIdEntry.BIDASK_PAGE,
-                        Device: BratenorInputDevice.Mouse,
-                        Input: BratenorUserInput.Normal,
-                        Buring: BratenorBurying.Default,
-                        args: new string[] { "买卖盘口档位", "买卖拖动" });
+                        id: (int)BratenorActionPageIdEntry.BIDASK_PAGE,
+                        op_type: BratenorInputDevice.Mouse,
+                        input_type: BratenorUserInput.Normal,
+                        burying_type: BratenorBurying.Default,
+                        action_name: new string[] { "买卖盘口档位", "买卖拖动" });
                 }
                 _isDraging = true;
                 this.fullSpeedAsk.IsDraging = true;
@@ -187,7 +191,7 @@ namespace Weldalio.Plugins
                 QuickTip.HideTip();
             };
             // Clears the drag flags so the full speed lists behave normally again.
-            dragbehavior.EndDragMoveAble += (item) =>
+            dragbehavior.EndDragMoveAble += (item, _) =>
             {
                 _isDraging = false;
                 this.fullSpeedAsk.IsDraging = false;

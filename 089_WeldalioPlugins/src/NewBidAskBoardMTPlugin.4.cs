@@ -35,6 +35,7 @@ using Weldalio.Context.Interface.MCP;
 
 using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using EntrustType = Weldalio.Sdk.EntrustType;
 namespace Weldalio.Plugins
 {
     public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptions, NewBidAskBoardMTGeneralSettings, NewBidAskBoardMTSecureSettings>,
@@ -85,7 +86,7 @@ namespace Weldalio.Plugins
             var response = new RealtimeReplyDataV3(await NewProtocol.DataCenter.RequestStatscalcRealtimeV3(new List<Security> { code }, new List<QuoteField> { QuoteFields.RiseLimitState }));
             if (response?.data != null && response.data.TryGetValue(code, out var item))
             {
-                return item[QuoteFields.RiseLimitState].RiseUpLimitStateText();
+                return FieldTextConverter.RiseUpLimitStateText(item[QuoteFields.RiseLimitState]);
             }
             return string.Empty;
         }

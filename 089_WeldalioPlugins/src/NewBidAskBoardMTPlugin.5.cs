@@ -38,6 +38,10 @@ using Weldalio.Core.Extension;
 
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using ImageType = Module.BidAskBoard.ImageType;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 namespace Weldalio.Plugins
 {
 	public partial class NewBidAskBoardMTPlugin
@@ -205,7 +209,7 @@ namespace Weldalio.Plugins
 			ask_LeftImage.MouseEnter += (_, _) => MouseEnter(L2AskImage);
 			ask_LeftImage.MouseLeave += (_, _) => MouseLeaves(L2AskImage);
 
-			ask_list_box = create_single_bid_ask_list_box(Index_sorting.discending);
+			ask_list_box = create_single_bid_ask_list_box(Index_sorting.discending, 10);
 
 			AskContextMenu = ask_list_box.ContextMenu;
 			ask_list_box.Name = "testListBox";
@@ -370,7 +374,7 @@ namespace Weldalio.Plugins
 			bid_LeftImage.MouseEnter += (_, _) => MouseEnter(L2bidImage);
 			bid_LeftImage.MouseLeave += (_, _) => MouseLeaves(L2bidImage);
 
-			bid_list_box = create_single_bid_ask_list_box(Index_sorting.ascending);
+			bid_list_box = create_single_bid_ask_list_box(Index_sorting.ascending, 10);
 			// The bid list starts collapsed; something else decides when it is shown.
 			bid_list_box.Visibility = Visibility.Collapsed; 	//报错5后，需要默认先隐藏用于显示涨停板明细数据表格,
 			BidContextMenu = bid_list_box.ContextMenu;

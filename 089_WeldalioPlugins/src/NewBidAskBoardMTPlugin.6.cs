@@ -39,6 +39,10 @@ using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using bid_count_show_type = Weldalio.Sdk.bid_count_show_type;
 using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
 using operaType = Module.BidAskBoard.operaType;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorMouseInput = Weldalio.Sdk.BratenorMouseInput;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 namespace Weldalio.Plugins
 {
     public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptions, NewBidAskBoardMTGeneralSettings,

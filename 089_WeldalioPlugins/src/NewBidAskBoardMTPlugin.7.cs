@@ -34,6 +34,10 @@ using Weldalio.Plugin.Interface;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using bid_count_show_type = Weldalio.Sdk.bid_count_show_type;
 using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
+using BratenorInputDevice = Weldalio.Sdk.BratenorInputDevice;
+using BratenorUserInput = Weldalio.Sdk.BratenorUserInput;
+using BratenorBurying = Weldalio.Sdk.BratenorBurying;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 namespace Weldalio.Plugins
 {
     public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptions,
@@ -147,7 +151,7 @@ namespace Weldalio.Plugins
         private void PushStop()
         {
             FivePushJob?.Stop();
-            push_jobs?.Stop();
+            Weldalio.Table.PushJobsExtension.Stop(push_jobs);
             push_jobs?.Clear();
         }
 

@@ -44,6 +44,7 @@ using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using bid_count_show_type = Weldalio.Sdk.bid_count_show_type;
 using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
 using BidAskBoardContextMenuManager = Weldalio.Widgets.BidAskBoard.BidAskBoardContextMenuManager;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 namespace Weldalio.Plugins;
 
 [PluginGuid("1a0be915-c77e-49e3-983a-5644875f1218")]
@@ -167,9 +168,9 @@ public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptio
     /// </summary>
     readonly Dictionary<ShowCountMode, WeldalioIcon> WeldalioIcons = new()
     {
-        { ShowCountMode.Five, UIResources.GetResource<WeldalioIcon>(Weldalio.UI.Components.WidgetKeys.BidAskBoard.FiveCountDrawBoard) },
-        { ShowCountMode.Ten, UIResources.GetResource<WeldalioIcon>(Weldalio.UI.Components.WidgetKeys.BidAskBoard.TenCountDrawBoard) },
-        { ShowCountMode.Full, UIResources.GetResource<WeldalioIcon>(Weldalio.UI.Components.WidgetKeys.BidAskBoard.NCountDrawBoard) }
+        { ShowCountMode.Five, new WeldalioIcon("DrawingGroup.FiveCountDrawBoard") },
+        { ShowCountMode.Ten, new WeldalioIcon("DrawingGroup.TenCountDrawBoard") },
+        { ShowCountMode.Full, new WeldalioIcon("DrawingGroup.NCountDrawBoard") }
     };
 
     /// <summary>
@@ -277,14 +278,14 @@ public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptio
     private Field retry_iwencai_field;
 
     /// <summary>
-    /// Five price/volume pairs per side plus the change, precision and limit fields this board
+    /// Five price/volume pairs per side plus the change and limit-state fields this board
     /// subscribes to.
     /// </summary>
     private readonly List<QuoteField> list_current_fields = new()
     {
-        Field.ASK1 ,Field.ASK1Volume ,Field.ASK2 ,Field.ASK2Volume ,Field.ASK3 ,Field.ASK3Volume ,Field.ASK4 ,Field.ASK4Volume ,Field.ASK5 ,Field.ASK5Volume ,
-        Field.BID1 ,Field.BID1Volume ,Field.BID2 ,Field.BID2Volume ,Field.BID3 ,Field.BID3Volume ,Field.BID4 ,Field.BID4Volume ,Field.BID5 ,Field.BID5Volume ,
-        Field.PriceChangedPercentValue,Field.DecimalPointDigitsLevel,Field.Top10LimitUpReason,Field.PRICELIMITSTATUS
+        QuoteFields.ask_price_1 ,QuoteFields.ask_count_1 ,QuoteFields.ask_price_2 ,QuoteFields.ask_count_2 ,QuoteFields.ask_price_3 ,QuoteFields.ask_count_3 ,QuoteFields.ask_price_4 ,QuoteFields.ask_count_4 ,QuoteFields.ask_price_5 ,QuoteFields.ask_count_5 ,
+        QuoteFields.bid_price_1 ,QuoteFields.bid_count_1 ,QuoteFields.bid_price_2 ,QuoteFields.bid_count_2 ,QuoteFields.bid_price_3 ,QuoteFields.bid_count_3 ,QuoteFields.bid_price_4 ,QuoteFields.bid_count_4 ,QuoteFields.bid_price_5 ,QuoteFields.bid_count_5 ,
+        QuoteFields.rise_percentage,QuoteFields.RiseLimitState
     };
 
     // ReSharper restore RedundantDefaultMemberInitializer

@@ -34,6 +34,8 @@ using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 using bid_count_show_type = Weldalio.Sdk.bid_count_show_type;
 using IQuickTipInterface = Weldalio.Widgets.BidAskBoard.IQuickTipInterface;
 using ImageType = Module.BidAskBoard.ImageType;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using CalloutPopup = Weldalio.Sdk.Controls.CalloutPopup;
 namespace Weldalio.Plugins
 {
     public partial class NewBidAskBoardMTPlugin : MTPluginBase<NewBidAskBoardMTOptions, NewBidAskBoardMTGeneralSettings, NewBidAskBoardMTSecureSettings>, ISecuritySettable, ITradeInterface, IBidAskDateReplyed, ISetFields, IQuickTipInterface, ISetHeaderVisibility, ISetBidAskBoardSpecial, IBidCountShowTypeSettable, IShieldFunctionSettable

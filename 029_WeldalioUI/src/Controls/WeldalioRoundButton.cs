@@ -23,6 +23,13 @@ namespace Weldalio.UI.Controls
 
         // ***** Properties *****
 
+        /// <summary>The data of the row the button marks (089's full-speed board: the level's row), with its row and column.</summary>
+        public object BindingContext { get; set; }
+
+        public int BindingContextRowIndex { get; set; }
+
+        public int BindingContextColumnIndex { get; set; }
+
         #region InsideRoundRadius
         /// <summary>
         /// Get or sets radius of inside round element.

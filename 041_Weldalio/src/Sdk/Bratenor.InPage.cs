@@ -30,4 +30,13 @@ namespace Weldalio.Sdk
         public const int QuotationPage_SelectIndicator_MainChart_Indicator = 458781;
         public const int QuotationPage_GuPage_Select_Category = 458782;
     }
+
+    /// <summary>
+    /// The analytics page ids that a board sends its in-page actions under (089's new bid/ask board: the drag of
+    /// an order sign). No file gives the number: the next free id after <see cref="BratenorAction"/>'s.
+    /// </summary>
+    public enum BratenorActionPageIdEntry
+    {
+        BIDASK_PAGE = 458783,
+    }
 }

@@ -73,6 +73,8 @@ namespace Weldalio.Sdk
         bidask_board = 11,
         // Battlefield's bid/ask board names its inner boards' kind so (Ruling 3: 079's name for the same boards).
         BidAskBoard = bid_ask_board,
+        // 089's new bid/ask board's name for the same inner boards.
+        BidBoard = bid_ask_board,
     }
 
     public enum BsHistoryRepairSource
@@ -406,6 +408,11 @@ namespace Weldalio.Sdk
         // 108's GDR width widget's click on the linked security and the mouse over it (Ruling 3: a click, a hover).
         LButtonClck = click,
         MouseEnter = hover,
+        // 089's new bid/ask board: the mouse over a full-speed row, the drop-down of a level's menu (Ruling 3: a hover, a click).
+        MouseMoveOn = hover,
+        Dropdown = click,
+        // 089's new bid/ask board's drag of an order sign (Ruling 3: a mouse action, the click).
+        Normal = click,
     }
 
     public enum ChartGroupBarTypes

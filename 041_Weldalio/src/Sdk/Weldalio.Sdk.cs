@@ -781,6 +781,12 @@ namespace Weldalio.Sdk.ModuleModel
 		GeneralMark = CompareBaseValue,
 		// 108's topic-tracking stock tags (Ruling 3): red or green by the previous close.
 		rise_compare_preclose = rise_fall_by_preclose,
+		// 089's new bid/ask board (Ruling 3): a level's name tag the header colour, its texts C1/C2, the rise levels'
+		// five-step red/green against the base value.
+		Tag_text = Header,
+		Text1 = C1,
+		Text2 = C2,
+		DynamicFiveStepRedGreenByCompareWhite = CompareBaseValue,
 	}
 	
 	/// <summary>
@@ -1131,5 +1137,8 @@ namespace Weldalio.Sdk.ModuleModel
 		Per_100 = QFWPct,
 		// 108's topic-tracking stock tags (Ruling 3): the rise in percent.
 		rise_precentage = percentage,
+		// 089's new bid/ask board (Ruling 3): prices in two decimals; the full-speed rows' plain text, coloured only.
+		F2 = precise,
+		ColorOnly = text,
 	}
 }

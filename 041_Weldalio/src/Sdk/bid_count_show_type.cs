@@ -13,6 +13,17 @@ namespace Weldalio.Sdk
         amount = money,
         BidCost = money,
         show_amount = money,
-        HowMoney = money
+        HowMoney = money,
+        // 089's new bid/ask board and its full-speed side: the lot count (volum, float_show, HandNum,
+        // total_count, Hand) and the money amount (secs, money_show, AmountNum, money_summary).
+        volum = hand,
+        float_show = hand,
+        HandNum = hand,
+        total_count = hand,
+        Hand = hand,
+        secs = money,
+        money_show = money,
+        AmountNum = money,
+        money_summary = money
     }
 }

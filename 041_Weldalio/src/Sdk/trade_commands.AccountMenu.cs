@@ -43,6 +43,20 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// The quick order from a full-speed (逐笔) level row: the price of the chosen row of the sell or buy rows
+        /// (its <c>latest</c> field), sent as the level form above sends it; a row past the list sends none.
+        /// </summary>
+        public void DoPKXiadan(string cmd, Weldalio.Core.Security security, System.Collections.Generic.List<System.Collections.Generic.Dictionary<Weldalio.Core.Field, Weldalio.Core.FieldValue>> buyRows,
+            System.Collections.Generic.List<System.Collections.Generic.Dictionary<Weldalio.Core.Field, Weldalio.Core.FieldValue>> sellRows, int selectIndex, bool is_sell)
+        {
+            var rows = is_sell ? sellRows : buyRows;
+            var price = selectIndex >= 0 && selectIndex < rows.Count && rows[selectIndex].TryGetValue(Weldalio.Core.QuoteFields.latest, out var value)
+                ? value.ValueAsDouble() : double.NaN;
+            var xml = double.IsNaN(price) ? string.Empty : "<price>" + price.ToString(System.Globalization.CultureInfo.InvariantCulture) + "</price>";
+            SendToXiadan(cmd, xml, security.Code.ToString());
+        }
+
+        /// <summary>
         /// Sends a command to the order window as the pages' fast calls do (shown, alerts closed);
         /// starts the client first when it is not running.
         /// </summary>

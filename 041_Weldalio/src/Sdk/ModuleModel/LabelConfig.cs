@@ -68,6 +68,13 @@ namespace Weldalio.Sdk.ModuleModel
             set;
         }
 
+        /// <summary>The label shows no tip (089's new bid/ask board's name): the reverse of <see cref="is_show_tip"/>.</summary>
+        public bool IgnoreToolTip
+        {
+            get => !is_show_tip;
+            set => is_show_tip = !value;
+        }
+
         public bool is_tip_fixed
         {
             get;

@@ -8,6 +8,8 @@ namespace Weldalio.Sdk
     {
         Buy,
         Sell,
-        Delegate
+        Delegate,
+        /// <summary>089's new bid/ask board's name for the sell side.</summary>
+        Sale = Sell
     }
 }

@@ -8,5 +8,7 @@ namespace Weldalio.Widgets
     {
         ascending,
         discending,
+        /// <summary>089's new bid/ask board's name for ascending.</summary>
+        Ascending = ascending,
     }
 }

@@ -20,9 +20,28 @@ namespace Weldalio.Widgets
     {
         private static WeldalioWindow _window;
 
+        /// <summary>The last detail shown, which <see cref="RefreshDetailWindows"/> shows again.</summary>
+        private static (FrameworkElement owner, Security security, EntrustType type, double price, string brushKey, Point point)? _lastDetail;
+
+        /// <summary>The full-depth (全档逐笔) window the new bid/ask boards open (their "view full quote" entry).</summary>
+        public static FiveHundredPriceWindow FiveHundredWindow { get; } = new FiveHundredPriceWindow();
+
+        /// <summary>
+        /// Shows the open detail pop-up again from fresh data (after a board changes how it shows volumes);
+        /// nothing when no pop-up is open.
+        /// </summary>
+        public static void RefreshDetailWindows()
+        {
+            if (_window != null && _lastDetail is { } d)
+            {
+                GetLevel2WindowAndShowDetail(d.owner, d.security, d.type, d.price, d.brushKey, d.point);
+            }
+        }
+
         public static async void GetLevel2WindowAndShowDetail(FrameworkElement owner, Security security, EntrustType type, double price, string brushKey, Point point)
         {
             if (Security.IsNullOrBad(security)) return;
+            _lastDetail = (owner, security, type, price, brushKey, point);
             var caches = new BidCaches { security = security };
             if (await caches.DoRequestMoreAsync(0, int.MaxValue, BidMode.Common) < 0) return;
             bool isBuy = type == EntrustType.Buy;
@@ -62,6 +81,60 @@ namespace Weldalio.Widgets
             _window.Left = point.X / scale;
             _window.Top = point.Y / scale;
             _window.Show();
+        }
+    }
+
+    /// <summary>
+    /// The one full-depth window (全档逐笔盘口) of the new bid/ask boards: the full-depth price widget
+    /// (<see cref="Weldalio.Sdk.ModuleModel.InternalKeys.FiveHundredPrice"/>) for the board's security, as 079's board opens it. A second
+    /// call restores the open window and moves it to the new security; its size is kept for the next window.
+    /// </summary>
+    public class FiveHundredPriceWindow
+    {
+        private WeldalioWindow _window;
+        private Weldalio.Sdk.ModuleModel.Widget _widget;
+        private double _width = -1;
+        private double _height = -1;
+
+        public void ShowFiveHundred(Security security, FrameworkElement owner)
+        {
+            if (_window == null)
+            {
+                _window = new WeldalioWindow(true);
+                _window.EnableEscapeQuit();
+                _widget ??= Weldalio.Sdk.ModuleModel.ModuleHost.GetViewableModule(Weldalio.Sdk.ModuleModel.InternalKeys.FiveHundredPrice).CreateWidget();
+                _window.Content = _widget;
+                _window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+                _window.Owner = Window.GetWindow(owner);
+                _window.ShowInTaskbar = true;
+                _window.Title = "全档逐笔盘口";
+                if (_width > 0 && _height > 0)
+                {
+                    _window.Width = _width;
+                    _window.Height = _height;
+                }
+                _window.Loaded += (s, e) =>
+                {
+                    _window.CaptionBar.Visibility = Visibility.Collapsed;
+                    _window.BorderThickness = new Thickness(1);
+                };
+                _window.Closing += (s, e) => _window.Content = null;
+                _window.Closed += (s, e) => _window = null;
+                _window.SizeChanged += (s, e) =>
+                {
+                    _height = e.NewSize.Height;
+                    _width = e.NewSize.Width;
+                };
+                _window.Show();
+            }
+            else
+            {
+                _window.WindowState = WindowState.Normal;
+            }
+            if (_widget is Weldalio.Sdk.ModuleModel.ISecuritySettable settable)
+            {
+                settable.Security = security;
+            }
         }
     }
 }

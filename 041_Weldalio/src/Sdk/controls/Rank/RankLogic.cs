@@ -129,6 +129,41 @@ namespace Weldalio.Sdk.controls.Rank
             return (sumHands, content);
         }
         /// <summary>
+        /// The user's open orders (reported or partly filled) of today at this exact price on the board's side, as
+        /// the queue display looks them up: the unfilled amount in shares, with no placing time held (any time
+        /// matches). The limit-up queue (Delegate) is the buy side. Empty unless a trade account is logged in.
+        /// </summary>
+        public static List<EntrustSimpleItem> GetEntrustItems(Security security, double price, Weldalio.Sdk.EntrustType type)
+        {
+            if (!TradeAccountManger.instance.IsTradeAccountLogin || Security.IsNullOrBad(security))
+            {
+                return new List<EntrustSimpleItem>();
+            }
+            var direct = type == Weldalio.Sdk.EntrustType.Sell ? EntrustType.S.ToString() : EntrustType.B.ToString();
+            return TradePointManager.instance.GetSecurityTodayDatas(security)
+                .Where(p => p.order_direct == direct && p.price == price && (p.order_status == 1 || p.order_status == 2))
+                .Select(p => new EntrustSimpleItem { WTAmount = (long)(p.wtsl - p.cjsl), WTTime = DelegateSearchIndexConst.MatchAny })
+                .ToList();
+        }
+
+        /// <summary>
+        /// Where the user's order stands in a price's queue: its record and the shares ahead of it, with those shares
+        /// as text in the board's unit (as <see cref="CaculeMarkInfo"/> writes them) and their money at the price.
+        /// Null when no order of that amount is in the queue.
+        /// </summary>
+        public static (Weldalio.Core.Interfaces.Interface.Reponse.IOrderLevelItem Record, long Offset, string FrontVolume, string FrontMoney)? GetFrontInfo(IDelegateIndex index, Security security, double price, long amount, DateTime time)
+        {
+            if (index?.FirstOrDefault(amount, time) is not { } found)
+            {
+                return null;
+            }
+            double hands = VolumePanle.ConvertToHands(found.Offset, security.Market.Info.ShareCountPerUnit);
+            string volume = (hands > 10000 ? $"{(hands / 10000).ToString("F2")}万" : hands.ToString("F0")) + Instance.GetSecurityUnit(security);
+            string money = FieldTextConverter.Convert(Core.FieldDataType.Money, price * found.Offset, null) + "元";
+            return (found.Record, found.Offset, volume, money);
+        }
+
+        /// <summary>
         /// Bond markets get no unit suffix; every other market shows 手.
         /// </summary>
         public string GetSecurityUnit(Security security)
