@@ -73,6 +73,8 @@ namespace Weldalio.Sdk
         bidask_board = 11,
         // Battlefield's bid/ask board names its inner boards' kind so (Ruling 3: 079's name for the same boards).
         BidAskBoard = bid_ask_board,
+        // 089's new bid/ask board's name for the same inner boards.
+        BidBoard = bid_ask_board,
     }
 
     public enum BsHistoryRepairSource
@@ -416,6 +418,11 @@ namespace Weldalio.Sdk
         Exit = click,
         // 076's right-bottom widget's name for no input (Ruling 3).
         无 = none,
+        // 089's new bid/ask board: the mouse over a full-speed row, the drop-down of a level's menu (Ruling 3: a hover, a click).
+        MouseMoveOn = hover,
+        Dropdown = click,
+        // 089's new bid/ask board's drag of an order sign (Ruling 3: a mouse action, the click).
+        Normal = click,
     }
 
     public enum ChartGroupBarTypes
