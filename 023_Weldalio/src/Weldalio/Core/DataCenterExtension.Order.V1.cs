@@ -10,7 +10,8 @@ using Weldalio.Core.Protocols;
 namespace Weldalio.Core
 {
     /// <summary>
-    /// What the V1 sort and realtime requests of DataCenterExtension.11/.12/.13 call and no file holds:
+    /// What the V1 sort and realtime requests of DataCenterExtension.11/.12/.13 (and the requests of the
+    /// other 023 partials) call and no file holds:
     /// the split of a sort request by market, the merge of the markets' sorted rows, the local sort
     /// of securities over the data pool, and the request text and trace forms (the last forward to
     /// 121's JoinKeyValuesV2/V3 and AddRequestLog, which do the same work under their names).
@@ -35,6 +36,14 @@ namespace Weldalio.Core
 
         private static HqStatisticTraceInfo NewStatisticInfo(string request, string pageId, DateTime? sendTime, string traceId)
             => AddRequestLog(request, pageId, sendTime, traceId);
+
+        private static HqStatisticTraceInfo GetDefaultHqStatisticRec(string request, string pageId, DateTime? sendTime, string traceId)
+            => AddRequestLog(request, pageId, sendTime, traceId);
+
+        private static HqStatisticTraceInfo CreateStatisticInfo(string request, string pageId, DateTime? sendTime)
+            => AddRequestLog(request, pageId, sendTime);
+
+        private static string JoinWrapped(string key, IEnumerable<string> values, string separator) => JoinFieldList(key, values, separator);
 
         /// <summary>A sort field that names nothing: none, or a field of id 0.</summary>
         private static bool IsNullOrEmpty(QuoteField field) => field == null || field.IsBad;
