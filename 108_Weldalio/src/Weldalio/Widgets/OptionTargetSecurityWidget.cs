@@ -192,12 +192,12 @@ namespace Weldalio.Widgets
 
         private void SecurityTb_MouseEnter(object sender, MouseEventArgs e)
         {
-            SmallWindowPopupManager.Instance.ShowPopupWithoutOwnerWindow(this.security, this._securityTb);
+            Weldalio.CompositeControl.MiniTrendWindowPopupManager.Instance.ShowPopUpWindow(this.security, this._securityTb, Weldalio.CompositeControl.MiniTrendWindowPopupManager.PopupStyle.SmallIndexControl);
         }
 
         private void SecurityTb_MouseLeave(object sender, MouseEventArgs e)
         {
-            SmallWindowPopupManager.Instance.ClosePopup();
+            Weldalio.CompositeControl.MiniTrendWindowPopupManager.Instance.ClosePopup();
         }
         #endregion
 

@@ -1,6 +1,7 @@
 using GalvoLin.Interface;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.Sdk.FuturePro;
@@ -329,7 +330,7 @@ namespace Weldalio.Common.FuturePro
                 // Minute chart setup: it shows only volume at first, holds one trend at a time,
                 // and takes the security's indicators from the small window settings.
                 IChartGroupAgent agent = ModuleHost.CreateObject(WidgetKeys.RefactoryChartGroup) as IChartGroupAgent;
-                miniTrendChartGroup = agent.MakeChartGroup(ChartFamily.Trend, false) as Widget;
+                miniTrendChartGroup = agent.MakeChartGroup(ChartFamily.Trend) as Widget;
 
                 miniTrendChartGroup.CastGroup = WidgetGroups.InLayout;
 
@@ -344,7 +345,7 @@ namespace Weldalio.Common.FuturePro
                 ((IRefactoryChartGroup)miniTrendChartGroup).is_have_cross_line = true;
                 ((IRefactoryChartGroup)miniTrendChartGroup).InitializeLayout();
                 ((IRefactoryChartGroup)miniTrendChartGroup).ShowIndicatorKeys = new HashSet<string>() { IndicatorKeys.VolumePack };
-                ((IChartGroupForMultiChart)miniTrendChartGroup).TitleEmptyWidth = _periodCmbWidth;
+                ((IChartGroupForMultiChart)miniTrendChartGroup).SetTitleEmptyWidth(_periodCmbWidth, true);
                 ((IChartGroupForMultiChart)miniTrendChartGroup).ShowSimpleTrendTitle = true;
                 //跟随小窗口设置展示指标
                 ((IRefactoryChartGroup)miniTrendChartGroup).IsLoadIndicatorsBySecurity = true;
@@ -359,7 +360,7 @@ namespace Weldalio.Common.FuturePro
                 // Candle chart setup: it starts at 60 minutes, is collapsed, lists only
                 // CandlePack, and has indicator management turned off.
                 IChartGroupAgent agent = ModuleHost.CreateObject(WidgetKeys.RefactoryChartGroup) as IChartGroupAgent;
-                miniFuturesCandleChartGroup = agent.MakeChartGroup(ChartFamily.Candle, false) as Widget;
+                miniFuturesCandleChartGroup = agent.MakeChartGroup(ChartFamily.Candle) as Widget;
                 ((IRefactoryChartGroup)miniFuturesCandleChartGroup).is_have_cross_line = true;
 
                 ((IRefactoryChartGroup)miniFuturesCandleChartGroup).IsTitleIndicatorSettingEnable = false;
@@ -379,7 +380,7 @@ namespace Weldalio.Common.FuturePro
                 ((IRefactoryChartGroup)miniFuturesCandleChartGroup).IsShowIndicatorManage = false;
 
 
-                ((IChartGroupForMultiChart)miniFuturesCandleChartGroup).TitleEmptyWidth = _periodCmbWidth;
+                ((IChartGroupForMultiChart)miniFuturesCandleChartGroup).SetTitleEmptyWidth(_periodCmbWidth, true);
                 ((IChartGroupForMultiChart)miniFuturesCandleChartGroup).ShowSimpleCandleTitle = true;
                 ((IRefactoryChartGroup)miniFuturesCandleChartGroup).module_period = Periods.sixty_min;
 
@@ -448,7 +449,7 @@ namespace Weldalio.Common.FuturePro
             {
                 if (miniFuturesCandleChartGroup != null)
                 {
-                    ((IIndicatorManage)miniFuturesCandleChartGroup).RestoreDefaultIndicators(indicator, "page");
+                    ((IIndicatorManage)miniFuturesCandleChartGroup).ReStoreDefaultIndicators(indicator.ToList(), "page");
                 }
             }
 
@@ -579,7 +580,7 @@ namespace Weldalio.Common.FuturePro
             var _tempPeriodList = Helpers.GetAllPeiods(true, true);
 
             _tempPeriodList.Remove(Periods.tick);
-            _periodList = Helpers.SortListPeriod(_tempPeriodList);
+            _periodList = Helpers.sort_list_period(_tempPeriodList);
 
             if (_periodList.IndexOf(Periods.trend) < 0)
             {
