@@ -805,12 +805,12 @@ namespace Weldalio.Widgets
         {
             if (!string.IsNullOrEmpty(codeStr))
             {
-                SmallWindowPopupManager.Instance.ShowPopupWithoutOwnerWindow(Security.FromString(codeStr), control);
+                MiniTrendWindowPopupManager.Instance.ShowPopUpWindow(Security.FromString(codeStr), control, MiniTrendWindowPopupManager.PopupStyle.SmallIndexControl);
             }
-            else if (SmallWindowPopupManager.Instance.IsPopupOpened())
+            else if (MiniTrendWindowPopupManager.Instance.IsPopupOpened())
             {
                 {
-                    SmallWindowPopupManager.Instance.ClosePopup();
+                    MiniTrendWindowPopupManager.Instance.ClosePopup();
                 }
             }
         }
