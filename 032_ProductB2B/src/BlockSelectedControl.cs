@@ -1,4 +1,5 @@
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
@@ -42,7 +43,7 @@ namespace Product.B2B
                     WeldalioBratenor.Current.SendActionInPage(25053, BratenorInputDevice.Mouse, BratenorUserInput.None, BratenorBurying.None, others);
 
                     // A click with a valid block re-raises BlockChanged for the same block.
-                    RadioChanged?.Invoke(this, new FavoriteEventArgs { type = FavoriteCommand.BlockChanged, block = current });
+                    RadioChanged?.Invoke(this, new FavoriteEventArgs { type = Weldalio.Sdk.FavoriteCommand.BlockChanged, block = current });
                 }
             };
             block_button.DropDownButton.Click += (object sender, RoutedEventArgs e) =>
@@ -98,7 +99,7 @@ namespace Product.B2B
                     {
                         current = new Block(this_block.id, this_block.name);
                         title.Text = this_block.name;
-                        RadioChanged?.Invoke(this, new FavoriteEventArgs { type = FavoriteCommand.BlockChanged, block = current });
+                        RadioChanged?.Invoke(this, new FavoriteEventArgs { type = Weldalio.Sdk.FavoriteCommand.BlockChanged, block = current });
 
                         string[] others = { "隐藏板块", "自定义板块" };
                         WeldalioBratenor.Current.SendActionInPage(25053, BratenorInputDevice.Mouse, BratenorUserInput.None, BratenorBurying.None, others);
@@ -197,7 +198,7 @@ namespace Product.B2B
             current = new Block(block.id, block.name);
             title.Text = block.name;
             // The event carries the block passed in, not the copy stored in current.
-            RadioChanged?.Invoke(this, new FavoriteEventArgs { type = FavoriteCommand.BlockChanged, block = block });
+            RadioChanged?.Invoke(this, new FavoriteEventArgs { type = Weldalio.Sdk.FavoriteCommand.BlockChanged, block = block });
         }
 
         public string Title
