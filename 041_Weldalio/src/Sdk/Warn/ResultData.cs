@@ -4,6 +4,7 @@ using Weldalio.Core;
 using Weldalio.Util;
 using Jalsavan;
 using Jalsavan.Sdk;
+using Weldalio.DataModel.Business;
 
 namespace Weldalio.Sdk.Warn
 {

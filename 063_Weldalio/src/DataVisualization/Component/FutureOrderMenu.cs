@@ -26,7 +26,7 @@ namespace Weldalio.DataVisualization.Component
             var service = AppService.GetService<IFutureOrderHelperService>();
             // The security is passed as a DTO because the service works on that form.
             service.WarnShowFutureWin(SelectedSecurity.ToDto());
-            BratenorControl.SendActionInPage(24916, BratenorKeyInput.NoneKey, BratenorMouseInput.LeftButtonDown, new[] { "右键", "下单" });
+            Weldalio.Sdk.BratenorControl.SendActionInPage(24916, BratenorKeyInput.NoneKey, BratenorMouseInput.LeftButtonDown, new[] { "右键", "下单" });
             await Task.CompletedTask;
         }
     }

@@ -128,6 +128,8 @@ namespace Weldalio.DataVisualization.Component
         {
             switch (menuType)
             {
+                case PaintGridMenuType.Order:
+                    return new FutureOrderMenu();
                 case PaintGridMenuType.GridScroll:
                     return new SmallWindowScrollMenu();
                 case PaintGridMenuType.SchemeButton:
