@@ -33,9 +33,9 @@ namespace Weldalio.Core
             // The page index is formatted with a table-supplied format string before it is
             // appended.
             var indexStr = StringTable.GetString783() + page.ToString(StringTable.Text76());
-            // Only OrderPositive selects the first sort token. Every other SortOrder value falls
+            // Only Ascending (the positive order) selects the first sort token. Every other SortOrder value falls
             // to the second.
-            var iwencaiSortOrder = StringTable.GetString788() + (sortOrder == SortOrder.OrderPositive ? StringTable.Text133() : StringTable.Text62());
+            var iwencaiSortOrder = StringTable.GetString788() + (sortOrder == SortOrder.Ascending ? StringTable.Text133() : StringTable.Text62());
             var extraStr = StringTable.CachedString1145();
             var tailStr = StringTable.CachedString1146();
 
