@@ -4,8 +4,10 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// The changes of the user's strategy picks that the views showing them follow (108's
-    /// LocalStrategyGridWidget): the block chosen to be shown, and a block's securities.
-    /// LocalStrategyManager raises both, with the block's id.
+    /// LocalStrategyGridWidget, LocalStrategyHelperBarWidget): the block chosen to be shown, a block's
+    /// securities, a group's or block's name (or expansion), and the groups whose blocks were added,
+    /// removed or moved (a group added, removed or moved among the groups counts too).
+    /// LocalStrategyManager raises them, with the ids.
     /// </summary>
     public class LocalStrategyEvent
     {
@@ -15,6 +17,12 @@ namespace Weldalio.Sdk
 
         public event Action<Guid> BlockSecuritiesChanged;
 
+        public event LocalStrategyGroupInfoChangedDelegate GroupInfoChanged;
+
+        public event LocalStrategyBlockInfoChangedDelegate BlockInfoChanged;
+
+        public event LocalStrategyBlockItemsChangedDelegate BlockItemsChanged;
+
         internal void OnSelectedBlockChanged(Guid blockId)
         {
             SelectedBlockChanged?.Invoke(blockId);
@@ -23,6 +31,21 @@ namespace Weldalio.Sdk
         internal void OnBlockSecuritiesChanged(Guid blockId)
         {
             BlockSecuritiesChanged?.Invoke(blockId);
+        }
+
+        internal void OnGroupInfoChanged(Guid groupId)
+        {
+            GroupInfoChanged?.Invoke(groupId);
+        }
+
+        internal void OnBlockInfoChanged(Guid blockId)
+        {
+            BlockInfoChanged?.Invoke(blockId);
+        }
+
+        internal void OnBlockItemsChanged(params Guid[] groupIds)
+        {
+            BlockItemsChanged?.Invoke(groupIds);
         }
     }
 }

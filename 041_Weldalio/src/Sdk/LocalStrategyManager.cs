@@ -13,14 +13,16 @@ namespace Weldalio.Sdk
     /// columns, and the block the strategy grid shows. Every change is saved at once to
     /// users\&lt;account&gt;\LocalStrategy.json (read back on first use).
     /// </summary>
-    public class LocalStrategyManager : IStrategyBlockSetable, IStrategyGroupSetable, IStrategyBlockSecuritiesSetable,
+    public partial class LocalStrategyManager : IStrategyBlockSetable, IStrategyGroupSetable, IStrategyBlockSecuritiesSetable,
         IStrategyBlockSchemeSetable, IStrategyDragSetable
     {
         /// <summary>No block (none chosen, or none left).</summary>
         public static readonly Guid EmptyId = Guid.Empty;
 
-        public static LocalStrategyManager Instanse { get; } = new LocalStrategyManager(
-            () => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", Helpers.GetCurUserName() ?? string.Empty, "LocalStrategy.json"));
+        /// <summary>The program's manager, with its windows (ILocalStrategyOther), made on first use.</summary>
+        public static LocalStrategyManager Instanse => instanse.Value;
+
+        private static readonly Lazy<LocalStrategyManager> instanse = new Lazy<LocalStrategyManager>(CreateInstanse);
 
         private readonly Func<string> path;
         private readonly object sync = new object();
@@ -96,6 +98,7 @@ namespace Weldalio.Sdk
                     Scheme = defs?.ToList(),
                 });
                 Save();
+                LocalStrategyEvent.Instanse.OnBlockItemsChanged(groupId);
             }
         }
 
@@ -108,6 +111,7 @@ namespace Weldalio.Sdk
                 {
                     block.Name = blockName;
                     Save();
+                    LocalStrategyEvent.Instanse.OnBlockInfoChanged(blockId);
                 }
             }
         }
@@ -141,6 +145,28 @@ namespace Weldalio.Sdk
             return index > 0 ? blocks[index - 1].BlockId : EmptyId;
         }
 
+        /// <summary>
+        /// Removes the block; when it was the chosen one, the next block (GetNextBlock) is chosen.
+        /// </summary>
+        public void DeleteBlock(Guid blockId)
+        {
+            lock (sync)
+            {
+                var group = GetParentGroup(blockId);
+                if (group == null)
+                {
+                    return;
+                }
+                if (CurrentBlockId == blockId)
+                {
+                    CurrentBlockId = GetNextBlock(blockId);
+                }
+                group.Blocks.RemoveAll(block => block.BlockId == blockId);
+                Save();
+                LocalStrategyEvent.Instanse.OnBlockItemsChanged(group.GroupId);
+            }
+        }
+
         #endregion
 
         #region groups
@@ -157,6 +183,7 @@ namespace Weldalio.Sdk
                 var group = new LocalStrategyGroup();
                 Groups.Insert(Math.Max(0, Math.Min(index, Groups.Count)), group);
                 Save();
+                LocalStrategyEvent.Instanse.OnBlockItemsChanged(group.GroupId);
                 return group;
             }
         }
@@ -172,6 +199,7 @@ namespace Weldalio.Sdk
                 }
                 group.Name = groupName;
                 Save();
+                LocalStrategyEvent.Instanse.OnGroupInfoChanged(groupId);
                 return true;
             }
         }
@@ -185,7 +213,31 @@ namespace Weldalio.Sdk
                 {
                     group.IsExpand = isexpand;
                     Save();
+                    LocalStrategyEvent.Instanse.OnGroupInfoChanged(groupId);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Removes the group with its blocks; when the chosen block was one of them, the first block
+        /// left is chosen (EmptyId when none is left).
+        /// </summary>
+        public void DeleteGroup(Guid groupId)
+        {
+            lock (sync)
+            {
+                var group = GetGroup(groupId);
+                if (group == null)
+                {
+                    return;
+                }
+                Groups.Remove(group);
+                if (group.Blocks.Any(block => block.BlockId == CurrentBlockId))
+                {
+                    CurrentBlockId = GetNextBlock(EmptyId);
+                }
+                Save();
+                LocalStrategyEvent.Instanse.OnBlockItemsChanged(groupId);
             }
         }
 
@@ -309,6 +361,7 @@ namespace Weldalio.Sdk
                 {
                     MoveTo(Groups, group, index);
                     Save();
+                    LocalStrategyEvent.Instanse.OnBlockItemsChanged(groupId);
                 }
             }
         }
@@ -324,9 +377,11 @@ namespace Weldalio.Sdk
                 {
                     return;
                 }
-                GetParentGroup(blockId).Blocks.Remove(block);
+                var parent = GetParentGroup(blockId);
+                parent.Blocks.Remove(block);
                 group.Blocks.Insert(Math.Max(0, Math.Min(index, group.Blocks.Count)), block);
                 Save();
+                LocalStrategyEvent.Instanse.OnBlockItemsChanged(parent.GroupId, groupId);
             }
         }
 

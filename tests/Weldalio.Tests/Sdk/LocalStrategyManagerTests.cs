@@ -95,5 +95,39 @@ namespace Weldalio.Tests.Sdk
 
             Assert.Equal(new[] { "chosen", "securities", "securities" }, heard);
         }
+    
+
+        [Fact]
+        public void The_helper_bar_deletes_a_block_or_group_and_the_next_block_is_chosen()
+        {
+            var manager = new LocalStrategyManager(() => file);
+            var first = manager.AddNewGroup();
+            var second = manager.AddNewGroup(1);
+            manager.AddNewBlock(first.GroupId, "a");
+            manager.AddNewBlock(first.GroupId, "b");
+            manager.AddNewBlock(second.GroupId, "c");
+            var ids = manager.GetAllGroups().SelectMany(g => g.Blocks).Select(b => b.BlockId).ToArray();
+            var touched = new System.Collections.Generic.List<Guid>();
+            LocalStrategyBlockItemsChangedDelegate items = groupIds => touched.AddRange(groupIds);
+            LocalStrategyEvent.Instanse.BlockItemsChanged += items;
+            try
+            {
+                manager.CurrentBlockId = ids[0];
+                manager.DeleteBlock(ids[0]);
+                Assert.Equal(ids[1], manager.CurrentBlockId);
+                manager.DeleteGroup(first.GroupId);
+                Assert.Equal(ids[2], manager.CurrentBlockId);
+                manager.DeleteBlock(ids[2]);
+                Assert.Equal(LocalStrategyManager.EmptyId, manager.CurrentBlockId);
+            }
+            finally
+            {
+                LocalStrategyEvent.Instanse.BlockItemsChanged -= items;
+            }
+
+            Assert.Equal(new[] { first.GroupId, first.GroupId, second.GroupId }, touched);
+            Assert.Equal(new[] { second.GroupId }, new LocalStrategyManager(() => file).GetAllGroups().Select(g => g.GroupId));
+            Assert.Empty(manager.GetGroupBlocks(second.GroupId));
+        }
     }
 }

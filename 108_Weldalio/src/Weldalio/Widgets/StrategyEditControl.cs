@@ -29,6 +29,36 @@ namespace Weldalio.Widgets
         public Action RenameBtnClickEvent;
         public Action DeleteBtnClickEvent;
 
+        /// <summary>
+        /// The name as text, or in a text box while editing, with the rename (save while editing)
+        /// and delete buttons at its right, shown on hover.
+        /// </summary>
+        public StrategyEditControl()
+        {
+            EditImage = new WeldalioIcon("DrawingGroup.Edit");
+            SaveImage = new WeldalioIcon("DrawingGroup.Save");
+            DeleImage = new WeldalioIcon("DrawingGroup.Delete");
+            EeitBtn = new Label { Padding = ThickNessHelper.zero, Width = 16, Content = EditImage, Cursor = Cursors.Hand };
+            DeleteBtn = new Label { Padding = ThickNessHelper.zero, Width = 16, Content = DeleImage, Cursor = Cursors.Hand };
+            EeitBtn.MouseLeftButtonDown += EeitBtn_MouseLeftButtonDown;
+            DeleteBtn.MouseLeftButtonDown += DeleteBtn_MouseLeftButtonDown;
+            RightPanel = new DockPanel { Visibility = Visibility.Hidden };
+            RightPanel.AddChild(DeleteBtn, Dock.Right);
+            RightPanel.AddChild(EeitBtn, Dock.Right);
+            DigestBlock = new ShowTipTextBlock { VerticalAlignment = VerticalAlignment.Center, TextTrimming = TextTrimming.CharacterEllipsis };
+            EditControl = new TextBox { VerticalAlignment = VerticalAlignment.Center, Visibility = Visibility.Collapsed };
+            ContentGrid = new Grid();
+            ContentGrid.ColumnDefinitions.Add(new ColumnDefinition());
+            ContentGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+            ContentGrid.Children.Add(DigestBlock);
+            ContentGrid.Children.Add(EditControl);
+            Grid.SetColumn(RightPanel, 1);
+            ContentGrid.Children.Add(RightPanel);
+            CanEdit = true;
+            Child = ContentGrid;
+            Loaded += StrategyEditControl_Loaded;
+        }
+
         //加载完成
         private void StrategyEditControl_Loaded(object sender, RoutedEventArgs e)
         {
