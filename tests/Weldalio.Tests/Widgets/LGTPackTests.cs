@@ -44,5 +44,21 @@ namespace Weldalio.Tests.Widgets
             Assert.Equal(new[] { 1.5, -2 }, points.Values.Select(it => it[QuoteFields.lgt_money]).ToArray());
             Assert.Empty(NewLGTPack.ToPoints("{\"status_code\":1}"));
         }
+
+        /// <summary>
+        /// The full-screen ratio chart's pack (108 LGTRatioPack): the holdings' share of the float
+        /// (id 2, in percent) as a fraction, days without it left out.
+        /// </summary>
+        [Fact]
+        public void ShareOfTheFloatAsAFraction()
+        {
+            var days = CandleLgtBaseHandler.ParseLgtReply("{\"errorcode\":0,\"result\":{"
+                + "\"20240301\":{\"1\":\"900\",\"2\":\"2.5\"},\"20240304\":{\"1\":\"7\"}}}");
+
+            var ratios = LGTRatioPack.ToRatios(days);
+
+            Assert.Equal(new DateTime(2024, 3, 1), Assert.Single(ratios).Key);
+            Assert.Equal(0.025, ratios[new DateTime(2024, 3, 1)], 10);
+        }
     }
 }
