@@ -60,5 +60,22 @@ namespace Weldalio.Tests.Widgets
             Assert.Equal(new DateTime(2024, 3, 1), Assert.Single(ratios).Key);
             Assert.Equal(0.025, ratios[new DateTime(2024, 3, 1)], 10);
         }
+
+        /// <summary>
+        /// The today chart's net inflow (108 NewLGTPack, NetInflow): each minute's total of the links it holds.
+        /// </summary>
+        [Fact]
+        public void EachMinutesInflowTotalSumsItsLinks()
+        {
+            var minutes = new System.Collections.Generic.Dictionary<DateTime, System.Collections.Generic.Dictionary<QuoteField, double>>
+            {
+                [new DateTime(2024, 3, 1, 9, 31, 0)] = new System.Collections.Generic.Dictionary<QuoteField, double> { [QuoteFields.hgt_money] = 3, [QuoteFields.sgt_money] = -1 },
+                [new DateTime(2024, 3, 1, 9, 32, 0)] = new System.Collections.Generic.Dictionary<QuoteField, double> { [QuoteFields.sgt_money] = 2 },
+            };
+
+            NewLGTPack.AddTotal(minutes);
+
+            Assert.Equal(new[] { 2.0, 2 }, minutes.Values.Select(it => it[QuoteFields.lgt_money]).ToArray());
+        }
     }
 }

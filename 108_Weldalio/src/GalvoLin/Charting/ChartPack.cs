@@ -305,6 +305,14 @@ namespace GalvoLin.Charting
             _pipelines.Add(pipeline);
         }
 
+        /// <summary>
+        /// Takes a pipeline out of the response chain (a chart that switches between two views).
+        /// </summary>
+        public void RemovePiplineFromResponse(Pipeline pipeline)
+        {
+            _pipelines.Remove(pipeline);
+        }
+
         public SeriesPackBase FindById(int id) => _packs.FirstOrDefault(it => it.Id == id);
 
         /// <summary>

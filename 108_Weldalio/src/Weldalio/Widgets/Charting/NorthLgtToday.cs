@@ -237,7 +237,7 @@ namespace Weldalio.Widgets.Charting
             if (!_haveInsertButtonPanel)
             {
                 //第一次添加按钮
-                DragDockPanel dockHeader = (from x in ChartTemplate.FindLogicChildren<ModuleBlock>()
+                DockPanel dockHeader = (from x in ChartTemplate.FindLogicChildren<ModuleBlock>()
                                             select x).FirstOrDefault().dock_header;
                 dockHeader.SizeChanged += (sender, e) =>
                 {

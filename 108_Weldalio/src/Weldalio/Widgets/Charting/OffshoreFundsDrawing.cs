@@ -250,6 +250,24 @@ namespace Weldalio.Widgets.Charting
                 if ( string.IsNullOrEmpty( str_xml_data ) )
                     return;
 
+                List<string> arr = ParseReasons( str_xml_data );
+                // An empty arr still clears the overlay, because UpdateReasonLabel always clears
+                // before it checks the length.
+                Dispatcher.Invoke( new Action( () =>
+                {
+                    (this.ChartTemplate as HSGTSpecialTemplate).UpdateReasonLabel(arr.ToArray());
+                }));
+            }
+            catch ( Exception )
+            {
+            }
+        }
+        /// <summary>
+        /// The closure lines of the Stock Connect closure file (/zx/hsgt.xml): one a record that
+        /// describes a closure (NorthLgtToday draws them too).
+        /// </summary>
+        public static List<string> ParseReasons( string str_xml_data )
+        {
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.LoadXml( str_xml_data );
 
@@ -264,23 +282,14 @@ namespace Weldalio.Widgets.Charting
                     // nothing.
                     FindReason( node_record, ref arr );
                 }
-                // An empty arr still clears the overlay, because UpdateReasonLabel always clears
-                // before it checks the length.
-                Dispatcher.Invoke( new Action( () =>
-                {
-                    (this.ChartTemplate as HSGTSpecialTemplate).UpdateReasonLabel(arr.ToArray());
-                }));
-            }
-            catch ( Exception )
-            {
-            }
+                return arr;
         }
         /// <summary>
         /// 沪股通,深股通选择性的显示
         /// </summary>
         /// <param name="record"></param>
         /// <param name="arr"></param>
-        private void FindReason( XmlNode record, ref List<string> arr )
+        private static void FindReason( XmlNode record, ref List<string> arr )
         {
             // The "//tradetype" path searches from the document root, so the first tradetype in
             // the whole file decides for every record.

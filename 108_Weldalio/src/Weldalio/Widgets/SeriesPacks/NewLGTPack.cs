@@ -17,6 +17,10 @@ namespace Weldalio.Widgets.SeriesPacks
     {
         /// <summary>The daily main-money net buying of the Stock Connect index's stocks.</summary>
         HistoryNetBuy,
+        /// <summary>The day's net buying by minute: no file gives its source, so it asks nothing.</summary>
+        NetBuy,
+        /// <summary>The day's net inflow by minute: OffShoreFundPack's file (each link) and their sum under lgt_money.</summary>
+        NetInflow,
     }
 
     /// <summary>
@@ -39,7 +43,25 @@ namespace Weldalio.Widgets.SeriesPacks
 
         public new async Task<SeriesReplyData> DoRequest(CancellationToken token)
         {
+            if (ReplyParse != ReplyParseType.HistoryNetBuy)
+            {
+                // The today charts show the trade day's minutes and read the day back from Datetime.
+                Datetime = await BusinessDataExtension.RequestTradeTime();
+            }
+            if (ReplyParse == ReplyParseType.NetInflow)
+            {
+                var inflow = await base.DoRequest(token);
+                if (inflow is MultiReplyData<DateTime> minutes && !minutes.IsBad)
+                {
+                    AddTotal(minutes.Data);
+                }
+                return inflow;
+            }
             var reply = this.BadReplyData as MultiReplyData<DateTime>;
+            if (ReplyParse == ReplyParseType.NetBuy)
+            {
+                return reply;
+            }
             var end = Datetime.Date;
             if (Direction != DataMode.North || token.IsCancellationRequested)
             {
@@ -75,6 +97,25 @@ namespace Weldalio.Widgets.SeriesPacks
                 points[date] = new Dictionary<QuoteField, double> { [QuoteFields.lgt_money] = item.Value<double>("mainNetBuy") };
             }
             return points;
+        }
+
+        /// <summary>
+        /// Each minute's northbound total under lgt_money: the sum of the links (hgt_money, sgt_money) it holds.
+        /// </summary>
+        public static void AddTotal(Dictionary<DateTime, Dictionary<QuoteField, double>> minutes)
+        {
+            foreach (var minute in minutes.Values)
+            {
+                double total = 0;
+                foreach (var link in new[] { QuoteFields.hgt_money, QuoteFields.sgt_money })
+                {
+                    if (minute.TryGetValue(link, out var value))
+                    {
+                        total += value;
+                    }
+                }
+                minute[QuoteFields.lgt_money] = total;
+            }
         }
     }
 }
