@@ -63,5 +63,8 @@ namespace Weldalio.Core
       Amount = Currency,
       MoneyAmount = Currency,
       Number = Floating,
+      /// <summary>108's new bid/ask board widget's names for the same money amounts (Ruling 3: as Amount).</summary>
+      AmountYuan = Currency,
+      MoneyValue = Currency,
   }
 }

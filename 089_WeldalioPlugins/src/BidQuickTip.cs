@@ -20,7 +20,7 @@ using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
 using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
 namespace Weldalio.Plugins
 { 
-    public class BidQuickTip  
+    public class BidQuickTip : IFullSpeedQuickTip
     {
         #region Stack field defeintion
         public StackPanel BidAskStack { get; set; } = new StackPanel { Orientation = Orientation.Vertical, VerticalAlignment = VerticalAlignment.Center };

@@ -30,6 +30,24 @@ namespace Weldalio.Plugins
         private const int RowCount = 10;
         private bool _rowsBuilt;
 
+        /// <summary>
+        /// A full-speed level's marker that a board hands back: { the level's row, its row index, its column }. The
+        /// orders at the row's price on its side (the ask side's rows are sells) show in the level-2 detail pop-up at
+        /// the point pressed in the board, as a level marker of the lists shows them. False when the row has no price.
+        /// </summary>
+        internal static bool ShowMarkerDetail(FrameworkElement board, FullSpeedBoard ask_side, Security security, object[] context, Point pressed)
+        {
+            if (context == null || context.Length == 0 || context[0] is not Dictionary<Field, FieldValue> row
+                || !row.TryGetValue(QuoteFields.latest, out var price))
+            {
+                return false;
+            }
+            bool is_sell = ask_side.cachedata != null && ask_side.cachedata.Contains(row);
+            Level2Window.GetLevel2WindowAndShowDetail(board, security, is_sell ? EntrustType.Sell : EntrustType.Buy,
+                price.ValueAsDouble(), is_sell ? BrushKeys.Green3 : BrushKeys.Red3, board.PointToScreen(pressed));
+            return true;
+        }
+
         public FullSpeedBoard()
         {
             labels = new Label[RowCount, 6];

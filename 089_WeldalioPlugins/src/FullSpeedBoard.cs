@@ -28,6 +28,8 @@ using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 
 using bid_count_show_type = Weldalio.Sdk.bid_count_show_type;
 using IQuickTipFullSpeedInterface = Weldalio.Widgets.BidAskBoard.IQuickTipFullSpeedInterface;
+using IFullSpeedBoardOwner = Weldalio.Widgets.BidAskBoard.IFullSpeedBoardOwner;
+using IFullSpeedQuickTip = Weldalio.Widgets.BidAskBoard.IFullSpeedQuickTip;
 using security_list_base_infomation = Weldalio.Widgets.FuturePro.security_list_base_infomation;
 using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
 using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
@@ -38,7 +40,7 @@ namespace Weldalio.Plugins
 {	
 	public partial class FullSpeedBoard : Grid, ISecuritySettable, IBidAskDateReplyed, IQuickTipFullSpeedInterface
 	{
-		public NewBidAskBoardMTPlugin BidAskBoard
+		public IFullSpeedBoardOwner BidAskBoard
 		{
 			get;
 			set;
@@ -123,7 +125,7 @@ namespace Weldalio.Plugins
 		private readonly TextBlock gotoinittext;
 		private readonly Border showallborder;
 		private readonly Border gotoinitborder;
-		private BidQuickTip QuickTip { get; set; }
+		private IFullSpeedQuickTip QuickTip { get; set; }
 
 		public void RefreshMoneyHandle(bool showMoney)
 		{
@@ -320,7 +322,7 @@ namespace Weldalio.Plugins
 			showallborder.VerticalAlignment = IndexSorting == Index_sorting.discending ? VerticalAlignment.Top : VerticalAlignment.Bottom;
 			showallborder.PreviewMouseLeftButtonDown += (sender, e) => 
 			{
-				Level2Window.FiveHundredWindow.ShowFiveHundred(Security, BidAskBoard);
+				Level2Window.FiveHundredWindow.ShowFiveHundred(Security, (FrameworkElement)BidAskBoard);
 			};
 			gotoinittext.SetFontSizeKey(FontKeys.Smaller);
 			gotoinittext.SetForegroundKey(BrushKeys.Gray8);

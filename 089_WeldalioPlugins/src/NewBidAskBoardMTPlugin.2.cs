@@ -200,7 +200,7 @@ namespace Weldalio.Plugins
 
         #region 全速盘口
 
-        internal void QuickXiaDanFullSpeed(string cmd, int selectIndex, bool is_sell)
+        public void QuickXiaDanFullSpeed(string cmd, int selectIndex, bool is_sell)
         {
             string X = string.Empty;
             // The side text plus level, such as the sell side at level 3, makes up the tracking

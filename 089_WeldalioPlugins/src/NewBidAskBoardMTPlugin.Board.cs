@@ -27,7 +27,7 @@ namespace Weldalio.Plugins
     /// commission bar and the level changes (as 108's NewBidAskBoardWidget draws them), and what the full-speed
     /// side hands on from a level's marker.
     /// </summary>
-    public partial class NewBidAskBoardMTPlugin
+    public partial class NewBidAskBoardMTPlugin : IFullSpeedBoardOwner
     {
         public NewBidAskBoardMTPlugin(IPluginDirectorCommon pluginDirector, string pluginGuid = "")
             : base(pluginDirector, pluginGuid)
@@ -113,24 +113,16 @@ namespace Weldalio.Plugins
             _markerSecurity = security;
         }
 
-        /// <summary>
-        /// A full-speed level's marker: { the level's row, its row index, its column }. The orders at the row's price
-        /// on its side (the ask board's rows are sells) show in the level-2 detail pop-up at the pressed point, as a
-        /// level marker of the lists shows them.
-        /// </summary>
+        /// <summary>A full-speed level's marker: its orders show at the pressed point (FullSpeedBoard.ShowMarkerDetail).</summary>
         public void TransferEvent(object[] context)
         {
-            if (!IfShowEllipse || context == null || context.Length == 0 || context[0] is not Dictionary<Field, FieldValue> row
-                || !row.TryGetValue(QuoteFields.latest, out var price))
+            if (IfShowEllipse && FullSpeedBoard.ShowMarkerDetail(this, fullSpeedAsk, _markerSecurity ?? Security, context, new Point(MouselocateX, MouselocateY)))
             {
-                return;
+                IfShowEllipse = false;
             }
-            IfShowEllipse = false;
-            bool is_sell = fullSpeedAsk.cachedata != null && fullSpeedAsk.cachedata.Contains(row);
-            var point = PointToScreen(new Point(MouselocateX, MouselocateY));
-            Level2Window.GetLevel2WindowAndShowDetail(this, _markerSecurity ?? Security, is_sell ? EntrustType.Sell : EntrustType.Buy,
-                price.ValueAsDouble(), is_sell ? BrushKeys.Green3 : BrushKeys.Red3, point);
         }
+
+        IFullSpeedQuickTip IFullSpeedBoardOwner.GetQuickTip() => GetQuickTip();
 
         #endregion
 

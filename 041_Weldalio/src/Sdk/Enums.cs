@@ -75,6 +75,8 @@ namespace Weldalio.Sdk
         BidAskBoard = bid_ask_board,
         // 089's new bid/ask board's name for the same inner boards.
         BidBoard = bid_ask_board,
+        // 108's new bid/ask board widget's name for the same inner boards.
+        BidAskWidget = bid_ask_board,
     }
 
     public enum BsHistoryRepairSource
@@ -92,6 +94,20 @@ namespace Weldalio.Sdk
         Waiting = WaitingReply,
         Timeout = WaitingTimeout,
         TimeoutPartial = WaitingTimeoutPartial,
+    }
+
+    /// <summary>
+    /// 108's new bid/ask board widget's page and show record ids: the ids 089's board sends for the same records
+    /// (its quote-detail click and its stock switch show).
+    /// </summary>
+    public enum UiPage
+    {
+        QuoteDetail = 24883,
+    }
+
+    public enum UiShow
+    {
+        QuoteStockSwitch = 25175,
     }
 
     public enum BratenorBurying
@@ -198,6 +214,11 @@ namespace Weldalio.Sdk
         ConventionalIntensive = action,
         // 076's right-bottom widget's name for no type (Ruling 3).
         无 = None,
+        // 108's new bid/ask board widget's records: its level hover and its quote-detail click (Ruling 3: an action
+        // record, as 089's board sends them), its amount switch (none, as 089's board sends it).
+        Hover = action,
+        HomeSiteLess = action,
+        CK1 = None,
     }
 
     public enum BratenorInputDevice
@@ -290,6 +311,11 @@ namespace Weldalio.Sdk
         Touch = touch_pad,
         // 076's right-bottom widget's name for no device (Ruling 3).
         无 = none,
+        // 108's new bid/ask board widget's devices: the keyboard of its level hover, none for its detail click and
+        // its amount switch (Ruling 3, as 089's board sends them).
+        KeyBoard = keyborad,
+        UnKown = none,
+        K1 = none,
     }
 
     public enum BratenorUserInput
@@ -418,6 +444,9 @@ namespace Weldalio.Sdk
         Exit = click,
         // 076's right-bottom widget's name for no input (Ruling 3).
         无 = none,
+        // 108's new bid/ask board widget's inputs: a click on its level, none for its amount switch (Ruling 3).
+        BtnClick = click,
+        C1 = none,
         // 089's new bid/ask board: the mouse over a full-speed row, the drop-down of a level's menu (Ruling 3: a hover, a click).
         MouseMoveOn = hover,
         Dropdown = click,

@@ -787,6 +787,15 @@ namespace Weldalio.Sdk.ModuleModel
 		Text1 = C1,
 		Text2 = C2,
 		DynamicFiveStepRedGreenByCompareWhite = CompareBaseValue,
+		// 108's new bid/ask board widget (Ruling 3): a level's price against the previous close, its change and the tip's
+		// rates by their sign, its name tags the header colour, its brief's titles C2/C3 and values grey.
+		CompareWithPreClose = rise_fall_by_preclose,
+		RiseFallByValue = CompareBaseValue,
+		PositiveNegativeWithoutLimit = CompareBaseValue,
+		DefaultTextBrush = Header,
+		Normal2 = C2,
+		Normal3 = C3,
+		Description = Grey,
 	}
 	
 	/// <summary>
@@ -1140,5 +1149,11 @@ namespace Weldalio.Sdk.ModuleModel
 		// 089's new bid/ask board (Ruling 3): prices in two decimals; the full-speed rows' plain text, coloured only.
 		F2 = precise,
 		ColorOnly = text,
+		// 108's new bid/ask board widget (Ruling 3): prices in two decimals, its counts (lots or money) and shares as
+		// volumes, its brief's coloured value as text.
+		FormatTwoDividePanWithNull = precise,
+		FormatSwitchByFlagWithNull = Volume,
+		Share = Volume,
+		StrongColor = text,
 	}
 }

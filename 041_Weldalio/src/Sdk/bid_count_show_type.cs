@@ -24,6 +24,9 @@ namespace Weldalio.Sdk
         secs = money,
         money_show = money,
         AmountNum = money,
-        money_summary = money
+        money_summary = money,
+        // 108's new bid/ask board widget: the money amount (jine) and the lot count (shou).
+        jine = money,
+        shou = hand
     }
 }

@@ -10,5 +10,7 @@ namespace Weldalio.Widgets
         discending,
         /// <summary>089's new bid/ask board's name for ascending.</summary>
         Ascending = ascending,
+        /// <summary>108's new bid/ask board widget's name for ascending (the plug-in's Ascending in the same place).</summary>
+        from_top_to_bottom = ascending,
     }
 }

@@ -13,12 +13,14 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
 
+using Weldalio.CompositeControl;
+using EntrustType = Weldalio.Sdk.EntrustType;
 namespace Weldalio.Widgets
 {
     public partial class NewBidAskBoardWidget : Widget, ISecuritySettable, ITradeInterface, IBidAskDateReplyed, ISetFields, IQuickTipInterface, ISetHeaderVisibility, ISetBidAskBoardSpecial, IBidCountShowTypeSettable, IShieldFunctionSettable
     {
         #region 快捷交易
-        internal void QuickXiaDanFullSpeed(string cmd, int selectIndex, bool is_sell)
+        public void QuickXiaDanFullSpeed(string cmd, int selectIndex, bool is_sell)
         {
             string action = string.Empty;
             if (is_sell)
@@ -276,7 +278,7 @@ namespace Weldalio.Widgets
                             var price = (double)ellipse.Tag;
                             WeldalioBratenor.Current.SendActionNew(28928, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown,
                                 new string[]{"个股_盘口_买卖档位","L2队列明细"});
-                            Level2Window.GetLevel2WindowAndShowDetail(this, "Level2OneByTenWidget.WeiBuy", Security, EntrustType.Buy, price, GetBrushKey(price), BrushKeys.Red3, point);
+                            Level2Window.GetLevel2WindowAndShowDetail(this, Security, EntrustType.Buy, price, BrushKeys.Red3, point);
                         });
 
                         // The dot is keyed by the count field id, not the price id, so it is
@@ -329,7 +331,7 @@ namespace Weldalio.Widgets
                             var price = (double)ellipse.Tag;
                             WeldalioBratenor.Current.SendActionNew(28928, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, 
                                 new string[]{"个股_盘口_买卖档位","L2队列明细"});
-                            Level2Window.GetLevel2WindowAndShowDetail(this, "Level2OneByTenWidget.WeiSell", Security, EntrustType.Sell, price, GetBrushKey(price), BrushKeys.Green3, point);
+                            Level2Window.GetLevel2WindowAndShowDetail(this, Security, EntrustType.Sell, price, BrushKeys.Green3, point);
                         });
                         ellipse.SetBackgroundKey(BrushKeys.DataFall);
 
@@ -520,7 +522,7 @@ namespace Weldalio.Widgets
 
             // Ending a drag clears the flag on the widget and both lists, in the same places that
             // StartDragMoveAble set it.
-            behavior.EndDragMoveAble += (filed_data, listBoxItem, listBox) =>
+            behavior.EndDragMoveAble += (filed_data, listBoxItem) =>
             {
                 _isDraging = false;
                 fullSpeedAsk.IsDraging = false;

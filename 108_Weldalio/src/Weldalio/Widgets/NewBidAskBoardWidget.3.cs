@@ -28,9 +28,9 @@ using System.Text.Json;
 using Control = System.Windows.Controls.Control;
 using UserControl = System.Windows.Controls.UserControl;
 using MessageBox = System.Windows.MessageBox;
-using SplitButton = Weldalio.Sdk.Buttons.SplitButton;
 using Common;
 
+using ImageType = Module.BidAskBoard.ImageType;
 namespace Weldalio.Widgets
 {
     public partial class NewBidAskBoardWidget : Widget, ISecuritySettable, ITradeInterface, IBidAskDateReplyed, ISetFields, IQuickTipInterface, ISetHeaderVisibility, ISetBidAskBoardSpecial, IBidCountShowTypeSettable, IShieldFunctionSettable

@@ -26,6 +26,9 @@ using System.Net.Http;
 using System.Windows.Controls.Primitives;
 #pragma warning disable IDE0051 // Remove unused private member
 #pragma warning disable IDE0052 // Remove unread private member
+using Weldalio.DataModel.Business;
+using operaType = Module.BidAskBoard.operaType;
+using PageNames = Weldalio.Context.Misc.PageNames;
 namespace Weldalio.Widgets
 {
     // 电脑股盘口控件
@@ -54,7 +57,7 @@ namespace Weldalio.Widgets
                     return;
                 }
 
-                CalloutPopup popup = new CalloutPopup
+                Weldalio.Sdk.Controls.CalloutPopup popup = new Weldalio.Sdk.Controls.CalloutPopup
                 {
                     FinalPoint = new Point(0.90, -0.25),
                     VerticalOffset = 16,
@@ -222,8 +225,8 @@ namespace Weldalio.Widgets
 
             // Denomination replaces only Hand, and only for the bond markets listed. Money stays
             // Money everywhere.
-            string orderType = bid_count_show_type == bid_count_show_type.Hand ? "Hand" : "Money";
-            if (bid_count_show_type == bid_count_show_type.Hand && Security.Market.IsOneOf(Markets.ShanghaiBond, Markets.ShenzhenBond, Markets.USTD))
+            string orderType = bid_count_show_type == Weldalio.Sdk.bid_count_show_type.Hand ? "Hand" : "Money";
+            if (bid_count_show_type == Weldalio.Sdk.bid_count_show_type.Hand && Security.Market.IsOneOf(Markets.ShanghaiBond, Markets.ShenzhenBond, Markets.USTD))
             {
                 orderType = "Denomination";
             }

@@ -27,6 +27,7 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 
 using operaType = Module.BidAskBoard.operaType;
+using Weldalio.DataModel.Business;
 namespace Weldalio.Widgets
 {
 	public partial class NewBidAskBoardWidget : Widget, ISecuritySettable, ITradeInterface, IBidAskDateReplyed, ISetFields, IQuickTipInterface, ISetHeaderVisibility, ISetBidAskBoardSpecial, IBidCountShowTypeSettable, IShieldFunctionSettable
@@ -82,25 +83,25 @@ namespace Weldalio.Widgets
 #pragma warning disable CA1854 // 尽可能使用 “Dictionary.TryGetValue(TKey, out TValue)” 而不是 “Dictionary.ContainsKey(TKey)”
             sfl.LabelLayout.label_configs = new List<LabelConfig>{
                 new LabelConfig(
-                    width:double.NaN,
-                    isShowTitle:true,
-                    titleColor:FieldValueColor.Normal3,
-                    valueFormat: FieldValueFormat.Text,
-                    valueColor:FieldValueColor.Description,
-                    bold:false
+                    dx:double.NaN,
+                    show_field_name:true,
+                    field_name_color:FieldValueColor.Normal3,
+                    format: FieldValueFormat.Text,
+                    color:FieldValueColor.Description
                 )
                 {
+                    bold_font = false,
                     margin_th=new Thickness(4,0,4,0)
                 },
             new LabelConfig(
-                    width:double.NaN,
-                    isShowTitle:true,
-                    titleColor:FieldValueColor.Normal2,
-                    valueFormat:FieldValueFormat.StrongColor,
-                    valueColor:FieldValueColor.Description,
-                    bold:false
+                    dx:double.NaN,
+                    show_field_name:true,
+                    field_name_color:FieldValueColor.Normal2,
+                    format:FieldValueFormat.StrongColor,
+                    color:FieldValueColor.Description
                 )
                 {
+                    bold_font = false,
                     margin_th=new Thickness(4,0,4,0)
                 }};
 #pragma warning restore CA1854 // 尽可能使用 “Dictionary.TryGetValue(TKey, out TValue)” 而不是 “Dictionary.ContainsKey(TKey)”
@@ -151,7 +152,7 @@ namespace Weldalio.Widgets
 				StopBrandStr = str;
 				// The detail widget gets the value only for Shenzhen A-shares, and only while it
 				// is visible.
-				if (Security.Market.IsOneOf(Core.Markets.ShenzhenStockA))
+				if (Security.Market.IsOneOf(Markets.ShenzhenStockA))
 				{
 					if (BidAskBoardManager.Current.WeiTuoDetailWidget != null && BidAskBoardManager.Current.WeiTuoDetailWidget.IsVisible)
 					{
@@ -425,12 +426,12 @@ namespace Weldalio.Widgets
 								string res2 = FieldTextConverter.Convert(Security, item.Key, data, config.ValueFormat);
                                 // In hand mode, the main label shows the lot text and the extra
                                 // label shows the money value; in money mode the two are swapped.
-                                if (bid_count_show_type == bid_count_show_type.hand)
+                                if (bid_count_show_type == Weldalio.Sdk.bid_count_show_type.hand)
 								{
 									label.Content = res2;
 									extra_label.Content = res;
 								}
-                                else if (bid_count_show_type == bid_count_show_type.money)
+                                else if (bid_count_show_type == Weldalio.Sdk.bid_count_show_type.money)
 								{
 									label.Content = res;
 									extra_label.Content = res2;
@@ -450,9 +451,9 @@ namespace Weldalio.Widgets
 
 					if (config != null)
 					{
-						if (config.ValueColor.is_single_color())
+						if (FieldColorKeyCoverter.is_single_color(config.ValueColor))
 						{
-							label.SetForegroundKey(config.ValueColor.get_single_brush());
+							label.SetForegroundKey(FieldColorKeyCoverter.get_single_brush(config.ValueColor));
 						}
 						else
 						{
@@ -700,8 +701,8 @@ namespace Weldalio.Widgets
 			}
 			return points;
 		}
-        private bid_count_show_type bid_count_show_type { get; set; }
-        private void SetShowType(bid_count_show_type type)
+        private Weldalio.Sdk.bid_count_show_type bid_count_show_type { get; set; }
+        private void SetShowType(Weldalio.Sdk.bid_count_show_type type)
 		{
 			bid_count_show_type = type;
 			SetTitle();
@@ -732,8 +733,8 @@ namespace Weldalio.Widgets
 
 
 		#region IBidCountShowTypeSettable
-		public bid_count_show_type? _fixedShowType { get; set; }
-		public bid_count_show_type? FixedShowType 
+		public Weldalio.Sdk.bid_count_show_type? _fixedShowType { get; set; }
+		public Weldalio.Sdk.bid_count_show_type? FixedShowType 
 		{ 
 			get { return _fixedShowType; } 
 			set 
@@ -743,9 +744,9 @@ namespace Weldalio.Widgets
 				{
                     // With no fixed type, the personal setting decides: "true" selects money, and
                     // anything else selects hand.
-                    bid_count_show_type = personal_center.instance.GetValue("basic_set/Keyboard/Money") == "true" ? bid_count_show_type.money : bid_count_show_type.hand;
+                    bid_count_show_type = personal_center.instance.GetValue("basic_set/Keyboard/Money") == "true" ? Weldalio.Sdk.bid_count_show_type.money : Weldalio.Sdk.bid_count_show_type.hand;
 				}
-				SetShowType((_fixedShowType == null) ? bid_count_show_type : (bid_count_show_type)_fixedShowType);
+				SetShowType((_fixedShowType == null) ? bid_count_show_type : (Weldalio.Sdk.bid_count_show_type)_fixedShowType);
 			}
 		}
 		#endregion

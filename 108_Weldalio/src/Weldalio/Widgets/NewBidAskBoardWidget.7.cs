@@ -28,6 +28,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
+using Weldalio.DataModel.Business;
+using Weldalio.Table;
 namespace Weldalio.Widgets;
 
 public partial class NewBidAskBoardWidget : Widget, ISecuritySettable, ITradeInterface, IBidAskDateReplyed, ISetFields, IQuickTipInterface, ISetHeaderVisibility, ISetBidAskBoardSpecial, IBidCountShowTypeSettable, IShieldFunctionSettable
@@ -459,7 +461,7 @@ public partial class NewBidAskBoardWidget : Widget, ISecuritySettable, ITradeInt
                         var format_text = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(Security, BidAskConstDefine.bid_diff_filed_id[i], diff_value.ToString(), config.ValueFormat, data);
                         // In amount mode the change is shown as money: volume change times that
                         // level's price. For example, +200 at 10.5 gives 2100.
-                        if (bid_count_show_type == bid_count_show_type.jine)
+                        if (bid_count_show_type == Weldalio.Sdk.bid_count_show_type.jine)
                         {
                             format_text = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(FieldDataType.MoneyValue, diff_value * get_field_value(BidAskConstDefine.bid_price_filed_id[i]), null);
                         }
@@ -495,7 +497,7 @@ public partial class NewBidAskBoardWidget : Widget, ISecuritySettable, ITradeInt
                             continue;
                         }
                         var format_text2 = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(Security, BidAskConstDefine.ask_diff_filed_id[j], diff_value2.ToString(), config2.ValueFormat, data);
-                        if (bid_count_show_type == bid_count_show_type.jine)
+                        if (bid_count_show_type == Weldalio.Sdk.bid_count_show_type.jine)
                         {
                             format_text2 = Weldalio.Sdk.ModuleModel.FieldTextConverter.Convert(FieldDataType.MoneyValue, diff_value2 * get_field_value(BidAskConstDefine.ask_price_filed_id[j]), null);
                         }
@@ -572,7 +574,7 @@ public partial class NewBidAskBoardWidget : Widget, ISecuritySettable, ITradeInt
                 sign_panel.Price = price;
                 sign_panel.ToolTip = tooltip;
                 sign_panel.HandicapData = handicapData;
-                var firstVisualChild = sign_panel.get_first_visual_child<Label>();
+                var firstVisualChild = Helpers.get_first_visual_child<Label>(sign_panel);
                 // The quantity label is shown in lots: wtsl divided by the shares per unit. The
                 // check on zero skips the division when that unit is unknown.
                 if (firstVisualChild != null && Security.Market.Info.ShareCountPerUnit != 0)
@@ -636,14 +638,14 @@ public partial class NewBidAskBoardWidget : Widget, ISecuritySettable, ITradeInt
     {
         // A fixed show type locks the display, so clicks never switch between lots and amount.
         if (FixedShowType != null) return;
-        if (bid_count_show_type == bid_count_show_type.shou)
+        if (bid_count_show_type == Weldalio.Sdk.bid_count_show_type.shou)
         {
-            SetShowType(bid_count_show_type.jine);
+            SetShowType(Weldalio.Sdk.bid_count_show_type.jine);
             WeldalioBratenor.Current.SendActionInPage(24991, BratenorInputDevice.K1, BratenorUserInput.C1, BratenorBurying.CK1, "买卖盘显示金额", "盘口");
         }
-        else if (bid_count_show_type == bid_count_show_type.jine)
+        else if (bid_count_show_type == Weldalio.Sdk.bid_count_show_type.jine)
         {
-            SetShowType(bid_count_show_type.shou);
+            SetShowType(Weldalio.Sdk.bid_count_show_type.shou);
         }
         Level2Window.RefreshDetailWindows();
     }
@@ -666,7 +668,7 @@ public partial class NewBidAskBoardWidget : Widget, ISecuritySettable, ITradeInt
         }
         if (selected_item != null)
         {
-            if (selected_item.get_first_visual_child<BidAskSignPanel>() is { } bidAskSignPanel)
+            if (Helpers.get_first_visual_child<BidAskSignPanel>(selected_item) is { } bidAskSignPanel)
             {
                 var price = bidAskSignPanel.Price;
                 // Dropping on a level sends an amend only when the new price is valid, nonzero and

@@ -14,8 +14,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using static Weldalio.Pub.StockShield.Model.EntrustData;
-using static Weldalio.UI.UIManager;
 
 namespace Weldalio.Widgets
 {

@@ -34,10 +34,11 @@ using Weldalio.Sdk.Apm;
 using System.Web;
 using System.Windows.Threading;
 using Weldalio.Api.Quotes;
-using static Weldalio.Sdk.trade_choice.trade_command;
 using System.Windows.Media.TextFormatting;
 using System.Xaml;
 
+using FullSpeedBoard = Weldalio.Plugins.FullSpeedBoard;
+using Weldalio.DataModel.Business;
 namespace Weldalio.Widgets
 {
     public partial class NewBidAskBoardWidget : Widget, ISecuritySettable, ITradeInterface, Weldalio.Sdk.IBidAskDateReplyed, ISetFields, BidAskBoard.IQuickTipInterface, ISetHeaderVisibility, ISetBidAskBoardSpecial, IBidCountShowTypeSettable, IShieldFunctionSettable

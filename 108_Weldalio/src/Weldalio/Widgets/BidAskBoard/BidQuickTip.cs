@@ -10,12 +10,14 @@ using Weldalio.UI.Controls;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 
+using IGloabalTipInterface = Weldalio.Sdk.IGloabalTipInterface;
+using GlobalToolTip = Weldalio.Sdk.Controls.GlobalToolTip;
 namespace Weldalio.Widgets.BidAskBoard {
     /// <summary>
     /// Builds and shows the hover tips of the order-book board in one shared GlobalToolTip. Nothing
     /// is shown until Initial has found that tip.
     /// </summary>
-    public class BidQuickTip
+    public class BidQuickTip : IFullSpeedQuickTip
     {
         public StackPanel BidAskStack { get; set; } = new StackPanel { Orientation = Orientation.Vertical, VerticalAlignment = VerticalAlignment.Center };
         /// <summary>
@@ -143,7 +145,7 @@ namespace Weldalio.Widgets.BidAskBoard {
             // column by 2 rows layout below.
             var stockConfig = new SecurityFieldAndLayouts
             {
-                Fields = Key == "level2" ? new System.Collections.Generic.List<Field>() { new QuoteField(QuoteFields.Level2commission_ratio.FieldID, "委比", FieldDataType.Ratio, CompareField: 1), new QuoteField(QuoteFields.Level2commission_difference.FieldID, "委差", FieldDataType.Ratio, CompareField: 1) } :
+                Fields = Key == "level2" ? new System.Collections.Generic.List<Field>() { new QuoteField(QuoteFields.Level2commission_ratio.FieldID, "委比", FieldDataType.Number, TradeClass.Cash), new QuoteField(QuoteFields.Level2commission_difference.FieldID, "委差", FieldDataType.Number, TradeClass.Cash) } :
                 new System.Collections.Generic.List<Field>() { QuoteFields.commission_ratio, QuoteFields.commission_difference }
             };
             stockConfig.LabelLayout.column_count = 1;
