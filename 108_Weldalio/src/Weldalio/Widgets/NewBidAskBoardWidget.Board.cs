@@ -18,8 +18,8 @@ namespace Weldalio.Widgets
 {
     /// <summary>
     /// The bid/ask board widget's members that its other parts call and no part holds (w25m): its constructor (the
-    /// parts that its fields name, the timers, the menus' states, the layout), the limit rows' texts and tags, the
-    /// full-speed sides' owner (089's FullSpeedBoard, shared with 089's board plug-in).
+    /// parts that its fields name, the timers, the layout; SetFields lays the board out and reads the menus' states),
+    /// the limit rows' texts and tags, the full-speed sides' owner (089's FullSpeedBoard, shared with 089's plug-in).
     /// </summary>
     public partial class NewBidAskBoardWidget : IFullSpeedBoardOwner
     {
@@ -72,11 +72,6 @@ namespace Weldalio.Widgets
             list_current_fields.AddRange(BidAskConstDefine.bid_count_filed_id);
             list_current_fields.Add(QuoteFields.rise_percentage);
             list_current_fields.Add(QuoteFields.RiseLimitState);
-
-            // The queue-detail and amount states as the user left them (the menus write them back).
-            is_ellipse_show = personal_center.instance.GetValue("basic_set/Keyboard/Detail") == "true";
-            DetailMenuItem.IsChecked = is_ellipse_show;
-            show_money_item.IsChecked = personal_center.instance.GetValue("basic_set/Keyboard/Money") == "true";
 
             _iwencai_timer = new Timer(2000);
             _iwencai_timer.Elapsed += TimerIwencaiDoTryEventHandler;
