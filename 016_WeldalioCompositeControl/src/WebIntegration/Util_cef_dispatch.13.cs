@@ -6,7 +6,6 @@ using Weldalio.Core.DataModel;
 using Weldalio.Sdk.Warn;
 using Weldalio.Interface;
 using Weldalio.Interface.Rpc;
-using Weldalio.Interface.Rpc.DataExchange;
 using CefSharp;
 using System.Linq;
 using Weldalio.Util;
@@ -86,9 +85,9 @@ namespace Weldalio.CompositeControl.WebIntegration
                 string multiScreenCountKeyValue = $"MultiScreenCount={count}";
                 // Local alerts are awaited before cloud alerts, so the two lookups run one after
                 // the other.
-                List<WarnDataModel> localWarnData = await WarnManager.GetWarnDataListAsync(WarnType.Local);
+                List<WarnDataModel> localWarnData = await WarnManager.GetWarnDataListAsync(Weldalio.Sdk.Warn.WarnType.Local);
                 var localWarnListKV = $"localWarnCount={(localWarnData.Count).ToString()}";
-                List<WarnDataModel> cloudWarnData = await WarnManager.GetWarnDataListAsync(WarnType.Cloud);
+                List<WarnDataModel> cloudWarnData = await WarnManager.GetWarnDataListAsync(Weldalio.Sdk.Warn.WarnType.Cloud);
                 var cloudWarnListKV = $"cloudWarnCount={(cloudWarnData.Count).ToString()}";
                 var isCefHwndKV = $"CefHwnd={isCefHwnd}";
                 // The page receives one pipe-separated string of key=value pairs in this fixed

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Threading.Tasks;
+using Weldalio.Interface.Rpc;
 using Weldalio.Sdk.StockWarn;
 
 namespace Weldalio.Sdk.Warn
@@ -27,5 +29,20 @@ namespace Weldalio.Sdk.Warn
             {WarnMode.Phone, false},
             {WarnMode.Always, false},
         };
+
+        /// <summary>The alerts of the given kind (local, cloud or all), as the alert service lists them.</summary>
+        public static async Task<List<WarnDataModel>> GetWarnDataListAsync(WarnType type)
+        {
+            return (await Jalsavan.Sdk.AppService.GetService<IWarnManagerService>().GetWarnDataListAsync(type)).ToModelList();
+        }
+
+        /// <summary>
+        /// A web page reports that its alert list changed: the warn module fetches the rules again
+        /// (its cloud sync reads the list itself, so the page's text is not parsed).
+        /// </summary>
+        public static void NotifyWarnDataListByFront(string type, string list)
+        {
+            _ = StockWarnModule.Warn.RefreshAsync();
+        }
     }
 }
