@@ -21,7 +21,8 @@ namespace Weldalio.Tests.Sdk
         private sealed class Store : IWarnStore
         {
             public List<WarnRule> Saved = new List<WarnRule>();
-            public Task<LocalWarnData> LoadAsync() => Task.FromResult(new LocalWarnData());
+            public LocalWarnData Loaded = new LocalWarnData();
+            public Task<LocalWarnData> LoadAsync() => Task.FromResult(Loaded);
             public Task SaveRulesAsync(IReadOnlyList<WarnRule> localRules) { Saved = localRules.ToList(); return Task.CompletedTask; }
             public Task SaveEventsAsync(IReadOnlyList<WarnMessageItem> localEvents, int defaultTriggerMode) => Task.CompletedTask;
             public Task SaveReadStatusAsync(IReadOnlyList<WarnMessageItem> allMessages) => Task.CompletedTask;
@@ -48,13 +49,18 @@ namespace Weldalio.Tests.Sdk
             public bool CheckAccess() => true;
         }
 
+        private static WarnService Module(Store store)
+        {
+            var clock = new Clock();
+            var monitor = new WarnMonitor(new Feed(), ConditionRegistry.WithBuiltins(), new TriggerPolicy(clock), clock, e => { });
+            return new WarnService(store, null, monitor, new Ui(), clock, null, null);
+        }
+
         [Fact]
         public async Task AnAlertIsAddedAsALocalRuleAndSwitchedOffByItsStatus()
         {
-            var clock = new Clock();
             var store = new Store();
-            var monitor = new WarnMonitor(new Feed(), ConditionRegistry.WithBuiltins(), new TriggerPolicy(clock), clock, e => { });
-            var warn = new WarnService(store, null, monitor, new Ui(), clock, null, null);
+            WarnService warn = Module(store);
             var service = new WarnManagerService(() => warn, () => null);
             var alert = new WarnDataModel
             {
@@ -83,6 +89,27 @@ namespace Weldalio.Tests.Sdk
 
             alert.WarnId = "gone";
             Assert.True((await service.UpdateWarnData(alert.ToDto())).IsError);
+        }
+    
+        [Fact]
+        public async Task TodaysLocalResultsAreListedNewestFirstAndUnread()
+        {
+            var store = new Store();
+            store.Loaded.Events = new List<WarnMessageItem>
+            {
+                new WarnMessageItem { Security = new Security("USHA600000"), Code = "600000", Name = "PF", MarketCode = "USHA", TouchTime = "2026/01/05 09:30:00", ResultValue = "10.5" },
+                new WarnMessageItem { Security = new Security("USHA600000"), Code = "600000", Name = "PF", MarketCode = "USHA", TouchTime = "2026/01/05 09:45:00", ResultValue = "10.6" },
+                new WarnMessageItem { Security = new Security("USHA600000"), Code = "600000", TouchTime = "2026/01/04 09:45:00" },
+            };
+            WarnService warn = Module(store);
+            await warn.StartAsync();
+            var service = new WarnManagerService(() => warn, () => null);
+
+            List<ResultDataDto> results = service.GetWarnResultDataList(WarnType.Local);
+            Assert.Equal(new[] { "10.6", "10.5" }, results.Select(r => r.ResultValue));
+            Assert.All(results, r => Assert.True(r.UnReaded));
+            Assert.Equal("600000 PF", results[0].ReusltName);
+            Assert.Empty(service.GetWarnResultDataList(WarnType.Cloud));
         }
     }
 }

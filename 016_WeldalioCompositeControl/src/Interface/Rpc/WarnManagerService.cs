@@ -167,7 +167,7 @@ namespace Weldalio.Interface.Rpc
                     comment = m.TouchText,
                     ResultValue = m.ResultValue,
                     StrTime = m.TouchTime,
-                    Time = DateTime.TryParse(m.TouchTime, out DateTime time) ? time : DateTime.MinValue,
+                    Time = DateTime.TryParse(m.TouchTime, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime time) ? time : DateTime.MinValue,
                     StockName = m.Name,
                     Stockmarket = m.MarketCode,
                     StockCode = m.Code,
