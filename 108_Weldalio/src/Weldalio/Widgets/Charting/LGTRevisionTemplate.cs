@@ -1,4 +1,3 @@
-using DrawLineTempCommon;
 using Weldalio.Core.Interfaces;
 using Weldalio.DataModel;
 using Weldalio.LayoutManager;
@@ -7,8 +6,6 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Widgets.Templates;
 using GalvoLin.Abstractions;
-using GalvoLin.Model.Series;
-using GalvoLin.Reflection.Visitors;
 using PrefabComponent.UI;
 using PrefabComponent.ViewModel;
 using System;
@@ -51,9 +48,30 @@ namespace Weldalio.Widgets.Charting
         private TextMessageBoxViewModel _closeMarketTipViewModel;
         private TextMessageBox _closeMarketTip;
 
-        #region 原沪深港通TextBlock内容块绘制函数保留
-        private InlineUIContainer MakeDynamicRunText(string text, string data = "", string fontSizeKey = FontKeys.Smaller)
+        /// <summary>
+        /// The northbound labels by default (SouthFundRevisonToday sets the southbound ones); the
+        /// header's chooser, help button and date label and the closure notice start hidden.
+        /// </summary>
+        public LGTRevisionTemplate(GalvoLin.Charting.ChartPack chart) : base(chart)
         {
+            sLGTTransVolDiff = " 陆股通成交额（沪+深）： ";
+            sHGTTransVolDiff = " 沪股通成交额： ";
+            sSGTTransVolDiff = " 深股通成交额： ";
+            sHSGTAjustment = "陆股通当日额度余额大于或等于30%时，显示“额度充足”；小于30%时，实时公布额度余额。";
+            sHGTBalance = " 沪股通当日余额：";
+            sSGTBalance = " 深股通当日余额：";
+            LgtFundsModel = new LgtFundsRevisedViewModel();
+            grid_drawing = new Grid();
+            close_reason = new StackPanel { HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center, Visibility = Visibility.Collapsed };
+            lgtFundsInflow = new WeldalioBorderComboBox();
+            help_button = new Label { Focusable = false, Width = 17, Height = 17, Visibility = Visibility.Collapsed };
+            lbDate = new Label { Visibility = Visibility.Collapsed };
+        }
+
+        #region 原沪深港通TextBlock内容块绘制函数保留
+        private InlineUIContainer MakeDynamicRunText(string text, string data = "", string fontSizeKey = null)
+        {
+            fontSizeKey ??= FontKeys.Smaller;
             TextBlock container = new TextBlock();
             Run normalText = new Run
             {
@@ -86,9 +104,10 @@ namespace Weldalio.Widgets.Charting
             return new InlineUIContainer(container);
         }
 
-        private InlineUIContainer MakePlainRunText(string text, string data = "", string foregroundKey = BrushKeys.C2,
-            string fontSizeKey = FontKeys.Smaller, bool dynamicColor = false)
+        private InlineUIContainer MakePlainRunText(string text, string data = "", string foregroundKey = null,
+            string fontSizeKey = null, bool dynamicColor = false)
         {
+            foregroundKey ??= BrushKeys.C2; fontSizeKey ??= FontKeys.Smaller;
             TextBlock container = new TextBlock();
             Run normalText = new Run
             {
@@ -168,8 +187,9 @@ namespace Weldalio.Widgets.Charting
         }
         #endregion 原沪深港通TextBlock内容块绘制函数保留
 
-        private static TextBlock MakeLGTFundsText(string text, string foregroundKey = BrushKeys.C2, string fontSizeKey = FontKeys.Smaller)
+        private static TextBlock MakeLGTFundsText(string text, string foregroundKey = null, string fontSizeKey = null)
         {
+            foregroundKey ??= BrushKeys.C2; fontSizeKey ??= FontKeys.Smaller;
             TextBlock fundsText = new TextBlock
             {
                 Margin = new Thickness(0, 4, 0, 0),

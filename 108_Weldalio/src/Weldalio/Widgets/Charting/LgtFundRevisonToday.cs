@@ -2,6 +2,7 @@ using Weldalio.Context;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.Core;
+using Weldalio.Core.Interfaces.DataAccess.Business;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.DataApi;
@@ -10,7 +11,6 @@ using Weldalio.Widgets.Analysis.Piplines;
 using Weldalio.Widgets.SeriesPacks;
 using GalvoLin;
 using GalvoLin.Abstractions;
-using GalvoLin.Chart.Abstractions;
 using GalvoLin.Charting;
 using System;
 using System.Collections.Generic;
@@ -52,7 +52,7 @@ namespace Weldalio.Widgets.Charting
         protected virtual DateTimeAxis axisX { get; } = new DateTimeAxis()
         {
             Name = "时间",
-            ValueDisplayScheme = DisplayFormattingFactory.CreateScheme(displayFormat: "{0:HH:mm}"),
+            ValueDisplayScheme = DisplayFormattingFactory.CreateScheme(format: "{0:HH:mm}"),
             IsInterregional = false,
             ShowGridLine = true,
             IsGridLineClose = true,
@@ -62,7 +62,7 @@ namespace Weldalio.Widgets.Charting
         {
             Name = "数据",
             ShowGridLine = true,
-            ValueDisplayScheme = DisplayFormattingFactory.CreateSelfJudgementNumberScheme(displayFormat: "{0:G4}亿"),
+            ValueDisplayScheme = DisplayFormattingFactory.CreateSelfJudgementNumberScheme(format: "{0:G4}亿"),
             SplitNum = 3
         };
 
@@ -89,7 +89,7 @@ namespace Weldalio.Widgets.Charting
 
         protected virtual void SendCbsaInfo(bool isFirst = true)
         {
-            WeldalioBratenor.Current.SendShow(25345, new string[2] { "陆股通资金小窗", isFirst ? "陆股通资金" : "主力净流入" });
+            Weldalio.Sdk.WeldalioBratenor.Current.SendShow(25345, new string[2] { "陆股通资金小窗", isFirst ? "陆股通资金" : "主力净流入" });
         }
 
         #endregion

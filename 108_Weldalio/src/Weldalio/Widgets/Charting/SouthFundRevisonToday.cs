@@ -43,7 +43,7 @@ namespace Weldalio.Widgets.Charting
         /// </summary>
         protected override void SendCbsaInfo(bool isFirst = true)
         {
-            WeldalioBratenor.Current.SendShow(25345, new string[] { "港股通资金小窗", isFirst ? "港股通资金" : "港股通净买入" });
+            Weldalio.Sdk.WeldalioBratenor.Current.SendShow(25345, new string[] { "港股通资金小窗", isFirst ? "港股通资金" : "港股通净买入" });
         }
 
 
@@ -119,7 +119,7 @@ namespace Weldalio.Widgets.Charting
                     new TimeOffset(9,20),
                     new TimeOffset(10,30),
                     new TimeOffset(11,30),
-                    new TimeOffset(14),
+                    new TimeOffset(14, 0),
                     new TimeOffset(15,30),
                     new TimeOffset(16,10),
                 }

@@ -21,6 +21,8 @@ namespace Weldalio.Widgets.SeriesPacks
         NetBuy,
         /// <summary>The day's net inflow by minute: OffShoreFundPack's file (each link) and their sum under lgt_money.</summary>
         NetInflow,
+        /// <summary>The day's main-money net inflow by minute: no file gives its source, so it asks nothing.</summary>
+        MainNetInflow,
     }
 
     /// <summary>
@@ -58,7 +60,7 @@ namespace Weldalio.Widgets.SeriesPacks
                 return inflow;
             }
             var reply = this.BadReplyData as MultiReplyData<DateTime>;
-            if (ReplyParse == ReplyParseType.NetBuy)
+            if (ReplyParse == ReplyParseType.NetBuy || ReplyParse == ReplyParseType.MainNetInflow)
             {
                 return reply;
             }
