@@ -16,6 +16,7 @@ namespace Weldalio.Tests.Core
     /// The login box's network settings, read back into the proxy that connections go through. The
     /// settings are process-wide, so each test leaves the proxy off.
     /// </summary>
+    [Collection(Weldalio.Tests.Widgets.ProxySettingsCollection.Name)]
     public class ProxyTests : IDisposable
     {
         private readonly TcpListener proxy = new TcpListener(IPAddress.Loopback, 0);

@@ -14,6 +14,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Weldalio.Sdk.Apm;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
 
 namespace Weldalio.Widgets
 {
@@ -636,11 +637,9 @@ namespace Weldalio.Widgets
 			var sliderGird = new Grid()
 			{
 				Margin = new Thickness(50, 0, 50, 0),
-			}.AddRow(new GridLength(20, GridUnitType.Star)).AddRow(GridLength.Auto)
-				.AddRow(new GridLength(12, GridUnitType.Pixel))
-				.AddColumn(new GridLength(10, GridUnitType.Star))
-				.AddColumn(GridLength.Auto)
-				.AddColumn(new GridLength(10, GridUnitType.Star));
+			};
+			sliderGird.AddRows(new GridLength(20, GridUnitType.Star), GridLength.Auto, new GridLength(12, GridUnitType.Pixel));
+			sliderGird.AddColumns(new GridLength(10, GridUnitType.Star), GridLength.Auto, new GridLength(10, GridUnitType.Star));
 
 			var dock = new DockPanel()
 			{
@@ -651,8 +650,8 @@ namespace Weldalio.Widgets
 			this.SetBackgroundKey(BrushKeys.F3);
 			Slider.SetBackgroundKey(BrushKeys.F3);
 
-			sliderGird.AddChild(Slider, 0, 3);
-			sliderGird.AddChild(TimeTbk, 0);
+			sliderGird.AddChild(Slider, 0, 0, 3);
+			sliderGird.AddChild(TimeTbk, 0, 1);
 			TimeTbk.SetForegroundKey(BrushKeys.Gray8);
 
 			var backTimeDock =
@@ -681,7 +680,7 @@ namespace Weldalio.Widgets
 			backTimeDock.AddChild(LblPlayPause, Dock.Left);
 			backTimeDock.AddChild(LblFast10Min, Dock.Left);
 			backTimeDock.AddChild(LblGoToEnd, Dock.Left);
-			sliderGird.AddChild(backTimeDock, 1);
+			sliderGird.AddChild(backTimeDock, 1, 1);
 
 			var speedLevelDock = new DockPanel()
 			{
@@ -698,7 +697,7 @@ namespace Weldalio.Widgets
 			CmbPleySpeed.SetForegroundKey(BrushKeys.Gray8);
 			speedLevelDock.AddChild(speedLevelTbk, Dock.Left);
 			speedLevelDock.AddChild(CmbPleySpeed, Dock.Left);
-			sliderGird.AddChild(speedLevelDock, 2);
+			sliderGird.AddChild(speedLevelDock, 2, 1);
 
 			InitSpeedLevel();
 			return dock;
