@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using Weldalio.Sdk;
@@ -10,11 +11,24 @@ using Xunit;
 namespace Weldalio.Tests.Programs
 {
     /// <summary>
-    /// What runs of Product.Voyager's start without PresentationCore: the product's settings from
-    /// Product.xml and GlobalSetting.json, and the copy-data records its main window receives.
+    /// What runs of Product.Voyager's start without PresentationCore: the product that the start
+    /// runs, found by the module host, the product's settings from Product.xml and
+    /// GlobalSetting.json, and the copy-data records its main window receives.
     /// </summary>
     public class VoyagerStartTests
     {
+        [Fact]
+        public void TheStartFindsTheProductItRuns()
+        {
+            // RunInstance hands the module host the product types of its own assembly, and RunProduct
+            // creates the one that ProductTypeName names. Under Mono a module type loads no further
+            // than its interfaces (its base class names WPF types), so the lookup is followed by hand.
+            var type = Assembly.Load("Product.Voyager").GetType(global::Product.Voyager.VoyagerApplication.ProductTypeName, false);
+
+            Assert.NotNull(type);
+            Assert.Contains(typeof(IProduct), type.GetInterfaces());
+        }
+
         [Fact]
         public void ProductSettingsComeFromProductXmlBeforeTheLoggerStarts()
         {
