@@ -22,7 +22,7 @@ namespace Module.FunctionSearch
     public class FunctionSearchWidget : Widget, ISetFunctionSearchSecurity
     {
         private readonly TextBox _input = new TextBox { Width = 120, VerticalContentAlignment = VerticalAlignment.Center };
-        private readonly ListBox _hits = new ListBox { MinWidth = 120, MaxHeight = 240, DisplayMemberPath = "_name" };
+        private readonly ListBox _hits = new ListBox { MinWidth = 120, MaxHeight = 240 };
         private readonly Popup _drop_down = new Popup { StaysOpen = false, Placement = PlacementMode.Bottom };
         private readonly F10_command_data _f10 = new F10_command_data();
 
@@ -49,7 +49,9 @@ namespace Module.FunctionSearch
         {
             var key = (text ?? string.Empty).Trim();
             List<IwencaiCommand> hits = key.Length == 0 ? new List<IwencaiCommand>() : local_function_command_provider.instance.get_Iwencai_command(key);
-            _hits.ItemsSource = hits;
+            _hits.Items.Clear();
+            foreach (var hit in hits)
+                _hits.Items.Add(new ListBoxItem { Content = hit._name, Tag = hit });
             if (hits.Count > 0)
                 _hits.SelectedIndex = 0;
             _drop_down.IsOpen = hits.Count > 0;
@@ -74,7 +76,7 @@ namespace Module.FunctionSearch
 
         private void RunSelected()
         {
-            var command = _hits.SelectedItem as IwencaiCommand;
+            var command = (_hits.SelectedItem as ListBoxItem)?.Tag as IwencaiCommand;
             _drop_down.IsOpen = false;
             if (command == null)
                 return;
