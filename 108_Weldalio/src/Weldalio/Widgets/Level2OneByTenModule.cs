@@ -1,6 +1,7 @@
 using Weldalio.DataModel.Business;
 using Weldalio.Sdk.ModuleModel;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Weldalio.Widgets
 {
@@ -30,6 +31,31 @@ namespace Weldalio.Widgets
         /// </summary>
         public int orderside { get; set; }
         public List<OrderLevelData> orderlevels { get; set; }
+
+        /// <summary>
+        /// Shapes an orders-by-levels reply for the widget: its levels by level number, each with
+        /// its first max_orders queued orders in lots (volume / share_count_per_unit, whole lots;
+        /// a unit of 0 counts shares).
+        /// </summary>
+        public static OneByTenData FromReply(Weldalio.Core.Interfaces.Interface.Reponse.IOrderLevelData reply, uint share_count_per_unit, int max_orders)
+        {
+            var unit = share_count_per_unit == 0 ? 1 : share_count_per_unit;
+            return new OneByTenData
+            {
+                market = reply.Market,
+                code = reply.Code,
+                orderside = reply.OrderSide,
+                orderlevels = (reply.OrderLevels ?? new List<Weldalio.Core.Interfaces.Interface.Reponse.IOrderLevel>())
+                    .OrderBy(level => level.OrderLevelId)
+                    .Select(level => new OrderLevelData
+                    {
+                        orderlevel = level.OrderLevelId,
+                        price = (double)level.Price,
+                        ordersque = (level.OrderQueue ?? new List<Weldalio.Core.Interfaces.Interface.Reponse.IOrderLevelItem>())
+                            .Take(max_orders).Select(order => (int)(order.Volume / unit)).ToList(),
+                    }).ToList(),
+            };
+        }
     }
     public class OrderLevelData
     {
