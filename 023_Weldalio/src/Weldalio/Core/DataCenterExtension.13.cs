@@ -207,6 +207,12 @@ namespace Weldalio.Core
         }
 
         /// <summary>
+        /// The grouped V1 realtime request of RealtimeQuoteV1Dispatcher: the batch id is the given Guid and
+        /// the begin time the request's send time; trace tag and request id are those RequestData sends.
+        /// </summary>
+        internal static Task<IEnumerable<DataResponseV1>> RequestRealtimeV1(this DataCenter dataCenter, IEnumerable<Security> securities, IEnumerable<QuoteField> fields, Guid batchId, DateTime? begintime)
+            => RequestGroupedRealtimeV1(dataCenter, securities, fields, StringTable.Text379(), StringTable.Text62(), begintime, batchId.ToString());
+        /// <summary>
         /// 按市场和字段分组请求实时行情
         /// </summary>
         /// <param name="dataCenter"></param>

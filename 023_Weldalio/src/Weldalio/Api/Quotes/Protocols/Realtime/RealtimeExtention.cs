@@ -59,7 +59,8 @@ namespace Weldalio.Api.Quotes.Protocols.Realtime
                 new RealtimeIndustryDispatcher(),
                 new global::App.Parsing.RealtimeQuoteDispatcher(),
                 new RealtimeV2Dispatcher(),
-                new RealtimeV1Dispatcher()
+                new RealtimeV1Dispatcher(),
+                new global::App.Parsing.RealtimeQuoteV1Dispatcher()
             };
 
             premarketDisp = new List<IDataDispatcher>
