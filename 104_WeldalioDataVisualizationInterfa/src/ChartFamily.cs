@@ -33,5 +33,7 @@ namespace Weldalio.DataVisualization.Interface
         k_line = Trend,
         // 016's strategy-run mini trend pop-up asks for the trend chart group so (an alias).
         TrendGroup = Trend,
+        // 063's ComponentAgent names the time-sharing (trend) chart so (an alias).
+        ChartFamily_ScheduleTrend = Trend,
     }
 }

@@ -107,6 +107,15 @@ namespace Weldalio.DataVisualization.Interface
         PriceAndVolume,
         // 063's multi-day trade points (ManyDaysBTSpoints, made beside BTSpoints) name their component so: the next free value.
         KLineBuySellPoint,
+        // 063's ComponentAgent names these kinds, which no built kind stands for: the next free values (README, issue 26 w26h).
+        NormalComponentType_QuamevikOrder,
+        NormalComponentType_MagneticDrawLine,
+        NormalComponentType_CandleMark,
+        NormalComponentType_TrendLatestPriceTag,
+        NormalComponentType_CountDown,
+        NormalComponentType_CandleBuySellMark,
+        NormalComponentType_CandleTimeBelt,
+        NormalComponentType_TimeMarking,
         // 063's LimitUpDownAndNoticeManagement (the limit-up analysis and important-notice tags) names it so (README, issue 26 wave 15).
         LimitUpDownAndImportant = LimitUpAnalysisNotice,
         // 063's K-line type menu item names its component so (README, issue 26 wave 15).
@@ -177,5 +186,31 @@ namespace Weldalio.DataVisualization.Interface
         GarvitiaCourierBox = GarviTiaCourier,
         ChipsPartition = StockChipDistributionChart,
         OverLapMenuItem = Overlapping,
+
+        // 063's ComponentAgent (the chart function factory behind WidgetKeys.RefactoryComponent) names the kinds so
+        // (README, issue 26 w26h): each an alias of the built kind that the function it makes stands for.
+        NormalComponentType_ZXGL = BussinessLine,
+        NormalComponentType_DrawLine = DrawLine,
+        NormalComponentType_BigFloatWindow = FloatWindow,
+        NormalComponentType_PositionLine = QuamevikPositionLine,
+        NormalComponentType_HistoryTrend = HistoryTrend,
+        NormalComponentType_IndicatorManageWin = IndicatorManagement,
+        NormalComponentType_IndicatorSettingManager = IndicatorSetting,
+        NormalComponentType_OverlapTitleManager = OverlapTile,
+        NormalComponentType_CandleCapTag = ShowCap,
+        NormalComponentType_LatestPriceTag = LastPriceTag,
+        NormalComponentType_ComponentType_IntervalStat = IntervalStatistic,
+        NormalComponentType_ChartZoomShadow = TimeAreaShadow,
+        NormalComponentType_ChipDistribution = ChipsPartition,
+        NormalComponentType_PreCloseTag = PreCloseTag,
+        NormalComponentType_LimitUpAxis = LimitUpAxisMenuItem,
+        NormalComponentType_IndicatorTitleWarnManager = IndicatorTitle,
+        NormalComponentType_TrendMeasurement = MeasureDistanceLine,
+        NormalComponentType_TrendBuySellMark = TrendBuySellMarkFunction,
+        NormalComponentType_LocateCandleTimeShadow = LocateCandleTimeShadow,
+        NormalComponentType_ProgressBarFunction = DiyArbitrageContractCalculateProgress,
+        NormalComponentType_ReplayingWaterMark = ChartReplayingWaterMark,
+        NormalComponentType_UnsupportedReplayPeriodWaterMark = ChartUnsupportedReplayPeriodWaterMark,
+        NormalComponentType_UnsupportedReplaySecurityWaterMark = ChartUnsupportedReplaySecurityWaterMark,
     }
 }

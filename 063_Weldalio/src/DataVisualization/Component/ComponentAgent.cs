@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Weldalio.Interface;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Core;
 using System.Windows.Controls;
 using Weldalio.Sdk;
@@ -200,7 +201,7 @@ namespace Weldalio.DataVisualization.Component
             // security and module_period are read from it below.
             if (widget != null && menu != null && widget is ISecuritySettable && widget is IRefactoryChartGroup)
             {
-                Security security = (widget as ISecuritySettable).security;
+                Security security = (widget as ISecuritySettable).Security;
                 if (security == null)
                 {
                     // Setting Handled makes WPF skip showing the menu, so a chart with no security
@@ -375,7 +376,7 @@ namespace Weldalio.DataVisualization.Component
                 }
                 else if (type == ComponentType.NormalComponentType_ChipDistribution)
                 {
-                    ChipsDistributionNewWidget chart = new ChipsDistributionNewWidget();
+                    ChipsContainer chart = new ChipsContainer();
                     fuctionList.Add(chart);
                 }
                 else if (type == ComponentType.NormalComponentType_CountDown)
@@ -390,7 +391,7 @@ namespace Weldalio.DataVisualization.Component
                 }
                 else if (type == ComponentType.NormalComponentType_LimitUpAxis)
                 {
-                    LimitUpAxis limitUpOrDown = new LimitUpAxis();
+                    LimitUpAxisMenuItem limitUpOrDown = new LimitUpAxisMenuItem();
                     fuctionList.Add(limitUpOrDown);
                 }
                 else if(type == ComponentType.NormalComponentType_IndicatorTitleWarnManager)
