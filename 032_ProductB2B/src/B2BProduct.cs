@@ -120,7 +120,7 @@ namespace Product.B2B
         /// The login window, which the application starts on (the main window, after the sign-in, takes
         /// the order client's messages); first the B2B session and commands with
         /// the order client, the news requests (which give the items the B2B page links), the watch
-        /// list's column schemes kept here, the edition's web-page dispatchers and web apps are put in place.
+        /// list's column schemes kept here, the user's watch groups (BlockStockB2B, read at the sign-in), the edition's web-page dispatchers and web apps are put in place.
         /// </summary>
         public Window CreateMainWindow()
         {
@@ -128,10 +128,14 @@ namespace Product.B2B
             trade_commands.instance = new TradeCommandsB2B();
             NewsCenter.Instanse = new NewsRequestB2B();
             NewProtocol.GroupHeader = new FavoriteHeaderSyncImplB2B();
+            var block_stock = new BlockStockB2B();
+            Jalsavan.Sdk.AppService.RegisterService<IBlockStockFun>(block_stock);
+            block_stock.SubscribeEvents(Weldalio.PPC.PersonalizedPushChannel.Instance.PPCAggragetorEvent);
             RegisterSepcialCefDispatch();
             ApplyWebApps(WeldalioContextHelper.WeldalioContext?.MiscHelper?.WebAppsData);
             var login_box = InstanceFactory.CreateLoginBoxInstance();
             login_box.LoginSuccess += (sender, e) => ShowMainWindow();
+            login_box.LoginSuccess += (sender, e) => _ = block_stock.Start();
             LoginWindow = new WeldalioWindow()
             {
                 Title = DisplayName,

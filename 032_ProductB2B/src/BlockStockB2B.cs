@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
+using Weldalio.PPC.InterfaceRequest;
 using Weldalio.Sdk;
 using Weldalio.Core;
 
@@ -25,7 +27,7 @@ namespace Product.B2B
 
             WatchListBlockCenter.Instance.SelfBlockSecuiritiesChanged += (id) =>
             {
-                this.BlockSecuiritiesChanged?.Invoke(id);
+                this.BlockSecuiritiesChanged?.Invoke(id, null, true);
             };
         }
 
@@ -67,6 +69,128 @@ namespace Product.B2B
 
             RaiseBlockStockChangedEvent(id);
             RaiseBlockNameChangedEvent(id);
+        }
+
+        public void InsertBlock(string name, int id, int index)
+        {
+            AddBlock(name, id);
+            SortBlockList(BlockIdsWithMovedTo(id, index));
+        }
+
+        public void InsertIwencaiBlock(string name, int id, string Xn, int index)
+        {
+            AddIwencaiBlock(name, id, Xn);
+            SortBlockList(BlockIdsWithMovedTo(id, index));
+        }
+
+        /// <summary>
+        /// The store's block order with the id put at the index (at the end past it).
+        /// </summary>
+        private List<int> BlockIdsWithMovedTo(int id, int index)
+        {
+            var ids = GetAllBlocksExpectWatchList().Select(b => b.BlockId).Where(i => i != id).ToList();
+            ids.Insert(Math.Max(0, Math.Min(index, ids.Count)), id);
+            return ids;
+        }
+
+        public string GetBlockName(int id)
+        {
+            return WatchListBlockCenter.Instance.GetBlockExceptWatcList(id)?.BlockName ?? string.Empty;
+        }
+
+        public List<Security> GetSecuritysFormBlock(int id)
+        {
+            return GetBlockSecurities(id);
+        }
+
+        /// <summary>
+        /// Reads the signed-in user's block file (once per user), then asks the cloud for its list.
+        /// </summary>
+        public Task Start()
+        {
+            WatchListBlockCenter.Instance.Load(WatchListBlockCenter.UserFilePath);
+            return DownloadRequest();
+        }
+
+        public void Stop()
+        {
+            SaveDoc();
+        }
+
+        public void SaveDoc()
+        {
+            WatchListBlockCenter.Instance.Save();
+        }
+
+        /// <summary>
+        /// Sends the blocks to the cloud when something changed locally (or when forced). Without a
+        /// cloud data source (none is set in this product) nothing is sent and the answer is false.
+        /// </summary>
+        public async Task<bool> UploadRequestCloud(bool forceUpload = false)
+        {
+            if (BlockDataSource == null || !forceUpload && !CheckIsChanged())
+                return false;
+            var respond = await BlockDataSource.UpdateBlockStockData(WatchListBlockCenter.Instance.GetBlockList());
+            isNetError = respond == null;
+            return respond?.IsSuccess == true;
+        }
+
+        /// <summary>
+        /// Takes the cloud's list of the version (-1: the latest) as the blocks. Without a cloud
+        /// data source the local blocks stay and the answer is false.
+        /// </summary>
+        public async Task<bool> DownloadRequest(long version = -1)
+        {
+            if (BlockDataSource == null)
+                return false;
+            var blockList = await BlockDataSource.FetchSelfBlocks(version);
+            isNetError = blockList == null;
+            if (blockList == null)
+                return false;
+            WatchListBlockCenter.Instance.Replace(blockList);
+            return true;
+        }
+
+        public async Task NotifyUpdate(int nofify_version)
+        {
+            await DownloadRequest(nofify_version);
+        }
+
+        public Task<bool> RevertCustomBlockVersion(long selectVersion)
+        {
+            return DownloadRequest(selectVersion);
+        }
+
+        /// <summary>
+        /// Whether the last cloud request got no answer.
+        /// </summary>
+        public bool IsNetError()
+        {
+            return isNetError;
+        }
+
+        private bool isNetError;
+
+        /// <summary>
+        /// A pushed scheme change (as FuturesSelfStock takes it) fetches the cloud's version.
+        /// </summary>
+        public void SubscribeEvents(IPPCAggragetorEvent aggragetorEvent)
+        {
+            aggragetorEvent.Subscribe<Weldalio.PPC.SchemeModifiedNotifyInfo>(info => _ = NotifyUpdate((int)info.Ver));
+        }
+
+        public void MoveSecuritiesAfter(int id, Security refer, List<Security> moveSecurities)
+        {
+            WatchListBlockCenter.Instance.MoveSecuritiesAfter(id, refer, moveSecurities.ToArray());
+
+            RaiseBlockStockChangedEvent(id);
+        }
+
+        public void MoveSecuritiesBefore(int id, Security refer, List<Security> moveSecurities)
+        {
+            WatchListBlockCenter.Instance.MoveSecuritiesBefor(id, refer, moveSecurities.ToArray());
+
+            RaiseBlockStockChangedEvent(id);
         }
 
         public void RemoveBlock(int id)
@@ -218,7 +342,7 @@ namespace Product.B2B
             }
 
             // Reorders the cache to follow the store's order, which SortBlockList sets.
-            blockStockSubItemsCache.Sort(new BlockStockListCoparision(existBlockIds.ToList()));
+            blockStockSubItemsCache.Sort(new Weldalio.Sdk.BlockStockListCoparision(existBlockIds.ToList()));
             // Hands out the live cache list itself, so later calls change what earlier callers
             // hold.
             return blockStockSubItemsCache;
@@ -275,7 +399,7 @@ namespace Product.B2B
                 }
             }
 
-            return Blocks.bad;
+            return Weldalio.DataModel.Business.Blocks.bad;
         }
 
         public bool IsSelfBlockOrStrategyBlock(Block block)
