@@ -42,19 +42,19 @@ namespace Product.Voyager
     {
         private static string[]? AppDrawingPaths = new string[]
             {
-                "pack://Application:,,,/Weldalio.Widgets;component/Drawings/Drawings.xaml",
-                "pack://Application:,,,/Weldalio.Widgets;component/Drawings/ModuleSvg.xaml",
-                "pack://Application:,,,/Weldalio.Widgets;component/Drawings/ThemeDrawings.xaml",
-                "pack://Application:,,,/Weldalio.Widgets;component/Drawings/ThemeDrawingsConst.xaml",
+                "pack://Application:,,,/Weldalio;component/Drawings/Drawings.xaml",
+                "pack://Application:,,,/Weldalio;component/Drawings/ModuleSvg.xaml",
+                "pack://Application:,,,/Weldalio;component/Drawings/ThemeDrawings.xaml",
+                "pack://Application:,,,/Weldalio;component/Drawings/ThemeDrawingsConst.xaml",
             };
         private static string[]? AppDefaultStylePaths = new string[]
         {
 
-                 "pack://application:,,,/Weldalio.Sdk;component/ThemeModuleStyles.xaml",
-                "pack://application:,,,/Weldalio.UIComponent;component/ThemeControlStyles.xaml"
-                , "pack://application:,,,/Weldalio.Plugins;component/Resources/PluginStyles.xaml",
-                "pack://application:,,,/Weldalio.LocalUI;component/WeldalioUI.xaml",
-                "pack://application:,,,/Weldalio.NanoApps;component/WidgetBoxStyle.xaml",
+                 "pack://application:,,,/Weldalio;component/ThemeModuleStyles.xaml",
+                "pack://application:,,,/Weldalio;component/ThemeControlStyles.xaml"
+                , "pack://application:,,,/Weldalio;component/Resources/PluginStyles.xaml",
+                "pack://application:,,,/Weldalio;component/WeldalioUI.xaml",
+                "pack://application:,,,/Weldalio;component/WidgetBoxStyle.xaml",
         };
 
         public static string ProductName { get; } = "远航版";
