@@ -29,7 +29,7 @@ namespace Weldalio.DataVisualization
     /// quote requests and their pushes, the auctions, the earlier days of a multi-day view (the
     /// add / reduce / restore buttons and the up and down keys), the crosshair and the titles.
     /// </summary>
-    public class TrendChartGroup : BaseChartGroup, ICreateTrendDataHandler, ITrendChartGroupSettable
+    public class TrendChartGroup : BaseChartGroup, ICreateTrendDataHandler, ITrendChartGroupSettable, IHistoryTrendOverlap
     {
         private readonly AsyncLock _multipleAsyncLock = new AsyncLock();
         private readonly List<IPushWrapper<IQuoteSubscribeData>> _trendPushes = new List<IPushWrapper<IQuoteSubscribeData>>();
@@ -406,9 +406,26 @@ namespace Weldalio.DataVisualization
                 crossLineController.CurrentDateTime = trendPack.GetLastShowTime();
             }
             await HandleAllIndicatorOtherRequest();
-            InitPushes(requested);
+            // A past day's trend is complete: it takes no pushes of today's trend.
+            if (!IsHistoryTrend)
+            {
+                InitPushes(requested);
+            }
             RaiseNotifyCustomizedEvent(EventType.StartDataflow, null);
             RaiseNotifyCustomizedEvent(EventType.DataFeedRefreshEnd, null);
+        }
+
+        /// <summary>
+        /// A past day (args.IsHistoryTrend, args.HistoryDate) or back to today: the trend handler asks
+        /// that day's trend at the next data feed, which the caller restarts.
+        /// </summary>
+        public void OnHistoryStatusChanged(HistoryTrendEventArgs args)
+        {
+            IsHistoryTrend = args.IsHistoryTrend;
+            HistoryTrendDate = args.HistoryDate;
+            NotShowAuction = args.NotShowAuction;
+            trendPack.TrendHandler.SetHistoryTrendState(args.IsHistoryTrend, args.HistoryDate, args.YesterdayStr ?? string.Empty,
+                args.YesterdayPreClose, args.IsLatestDay);
         }
 
         public override void StopDataFeed()
