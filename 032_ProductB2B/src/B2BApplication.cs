@@ -45,7 +45,8 @@ namespace Product.B2B
         /// hands the data center the B2B application's abilities (compression, cryptography, Base64,
         /// notices, which the library reads through AppAbilityControler) and loads the market table, as
         /// Voyager's InitialDataCenter does; then composes the exported modules, registers the products
-        /// of this assembly, the library's widget modules and the plug-in directors (as Voyager's LoadAssemblysInterface does), and hands the
+        /// of this assembly, the library's widget modules, this assembly's announcement widgets (with their page's web calls)
+        /// and the plug-in directors (as Voyager's LoadAssemblysInterface does), and hands the
         /// import page the reader of the other installed programs' watch lists.
         /// </summary>
         private static void StartModuleHost(B2BApplication application)
@@ -55,6 +56,8 @@ namespace Product.B2B
             Weldalio.Core.DataCenter.Current.InitMarketDataService();
             ModuleHost.InjectProct(ModuleHost.GetTypesByInterfaceFromFile<IProduct>(Assembly.GetExecutingAssembly()));
             Weldalio.Widgets.WidgetPluginService.Start(WeldalioContextHelper.WeldalioContext);
+            ModuleHost.InjectModules(new[] { typeof(AnnouncementContentModule), typeof(AnnouncementHistoryModule) });
+            Weldalio.Sdk.WebIntegration.CefWinformBrowser.RegisterNewDispatch(Weldalio.Sdk.WebIntegration.DispatchType.Announcement, typeof(AnnouncementCefDispatcher));
             RegistPluginDirectors(WeldalioContextHelper.WeldalioContext);
             Weldalio.Sdk.AutoImportWatchList.ProgramsUsersSecuritiesDataSource.GetDataFunc = ProgramWatchListDataSource.GetDatas;
             ModuleHost.start();
