@@ -34,6 +34,21 @@ using Weldalio.Widgets;
 using Weldalio.Widgets.TradeDetails;
 using Newtonsoft.Json.Linq;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using Weldalio.Core.Extension;
+using Weldalio.Table;
+using Weldalio.Widgets.TradeHistory;
+using SuperTransBuilder = Weldalio.Common.SuperTransBuilder;
+using AdRequester = Weldalio.Context.Misc.AdRequester;
+using AppAccessType = Weldalio.Common.AppAccessType;
+using UserAppAccess = Weldalio.Common.UserAppAccess;
+using OperationExtension = Weldalio.Common.OperationExtension;
+using OperationAccessWindowContent = Weldalio.Common.OperationAccessWindowContent;
+using Functions = Weldalio.Sdk.Functions;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using ExplorerHelper = Weldalio.Sdk.ExplorerHelper;
+using TradeHistoryReplyData = Weldalio.Context.Misc.TradeHistoryReplyData;
+using TradeHistroyDataItem = Weldalio.Context.Misc.TradeHistroyDataItem;
+using bid_count_show_type = Weldalio.Sdk.bid_count_show_type;
 
 namespace Weldalio.Plugins;
 
@@ -59,8 +74,8 @@ public partial class TradingHistoryMTPlugin : MTPluginBase<TradingHistoryMTOptio
     private double row_height;
     private DispatcherOperation _ReplyUIOperation;
     private readonly List<string> list_caption = new() { DEAL_TIME, PRICE, COUNT, BIDS_COUNT, COUNT2 };
-    private readonly List<QuoteField> TradeFields;
-    private readonly List<QuoteField> TradeFieldsKCB;
+    private readonly List<QuoteField> TradeFields = new() { QuoteFields.date_time, QuoteFields.volclass, QuoteFields.latest_transaction_volume, QuoteFields.latest, QuoteFields.transaction_count };
+    private readonly List<QuoteField> TradeFieldsKCB = new() { QuoteFields.date_time, QuoteFields.volclass, QuoteFields.latest_transaction_volume, QuoteFields.latest, QuoteFields.transaction_count, QuoteFields.QZXCCBHL };
     private int PreRowCount;
     private int RowCount;
     private int _FirstIndex;
@@ -89,7 +104,7 @@ public partial class TradingHistoryMTPlugin : MTPluginBase<TradingHistoryMTOptio
     private DateTime _CurTime;
     private Visibility _headerVisibility;
 
-    public TradingHistoryMTPlugin()
+    public TradingHistoryMTPlugin(IPluginDirectorCommon director) : base(director)
     {
         _newMessageAlert = null;
         EnableBindVisibleChangedHandle = true;
@@ -122,7 +137,7 @@ public partial class TradingHistoryMTPlugin : MTPluginBase<TradingHistoryMTOptio
             {
                 if (!Security.IsNullOrBad(TempSecurity))
                 {
-                    _security = new Security(TempSecurity);
+                    _security = new Security(TempSecurity.Market, TempSecurity.Code);
                 }
                 ResizeColumnWidth();
                 StartDataFeed();

@@ -114,6 +114,8 @@ namespace Weldalio.UI.Controls
         /// The trade list's new-trades tip: closed only by its owner, when the list shows the newest rows or stops (Ruling 3: the next free flag 0x80)
         /// </summary>
         noQuoteQuotation = 0x80,
+        // The trade-details plug-in's name for a tip closed by a click on it.
+        CloseTipOn = OnClick,
     }
 
     /// <summary>
@@ -172,5 +174,7 @@ namespace Weldalio.UI.Controls
         /// 气泡在遮罩的左边，顶端对齐 (the trade list's new-trades tip; the next free number)
         /// </summary>
         LeftTop = 9,
+        // Below the target, flush with its right edge (the trade-details plug-in's new-trades tip).
+        DownRight = 10,
     }
 }

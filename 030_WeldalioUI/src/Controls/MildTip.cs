@@ -271,7 +271,7 @@ namespace Weldalio.UI.Controls
 
         /// <summary>
         /// The top-left corner of a tip of the given size on the given side of the target:
-        /// outside it for Top/Bottom/Left/Right (TopRight: above it, flush with its right edge; LeftTop: left of it, flush with its top), inside its top or bottom edge for
+        /// outside it for Top/Bottom/Left/Right (TopRight: above it, flush with its right edge; DownRight: below it, flush with its right edge; LeftTop: left of it, flush with its top), inside its top or bottom edge for
         /// InnerTop/InnerBottom, over its middle for Center.
         /// </summary>
         private static Point PlaceBeside(Rect target, Size tip, DirectionType direction)
@@ -283,6 +283,7 @@ namespace Weldalio.UI.Controls
                 case DirectionType.Top: return new Point(centreX, target.Top - tip.Height - GapToTarget);
                 case DirectionType.TopRight: return new Point(target.Right - tip.Width, target.Top - tip.Height - GapToTarget);
                 case DirectionType.Bottom: return new Point(centreX, target.Bottom + GapToTarget);
+                case DirectionType.DownRight: return new Point(target.Right - tip.Width, target.Bottom + GapToTarget);
                 case DirectionType.Left: return new Point(target.Left - tip.Width - GapToTarget, centreY);
                 case DirectionType.LeftTop: return new Point(target.Left - tip.Width - GapToTarget, target.Top);
                 case DirectionType.Right: return new Point(target.Right + GapToTarget, centreY);

@@ -10,6 +10,9 @@ namespace Weldalio.Context.Misc
     {
         public string GetL2Url() => global::Weldalio.Common.AdRequester.GetInstance().get_l2_url();
 
+        // The trade-details plug-in's name for the same link.
+        public string l2_url => GetL2Url();
+
         /// <summary>
         /// The function argument is passed through as given to select the payment link.
         /// </summary>

@@ -16,6 +16,13 @@ namespace Weldalio.Common
         Limited = UsedOutTimes,
         // The trade list's name for the same super-trans free trial that the operation banner calls Trail (both label it free).
         LimitedTimeFree = Trail,
+        // The trade-details plug-in's names: the same free trial, and the states of an application
+        // for access (next free numbers, Ruling 3).
+        Free = Trail,
+        AndApplied = 6,
+        Apply = 7,
+        Applying = 8,
+        NoApply = 9,
     }
 
     /// <summary>

@@ -10,6 +10,12 @@ namespace Weldalio.Widgets
         KeyUp = 2,
         KeyDown = 3,
         Subscribe = 4,
-        Filter = 5
+        Filter = 5,
+        // The names the trade-details plug-in (089 TradingHistoryMTPlugin) uses for the same actions.
+        Start = None,
+        Up = KeyUp,
+        Down = KeyDown,
+        PushBack = Subscribe,
+        DragBar = Filter
     }
 }
