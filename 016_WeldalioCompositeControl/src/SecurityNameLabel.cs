@@ -37,6 +37,18 @@ namespace Weldalio.CompositeControl
         /// </summary>
         private double _noteLenth = 14;
 
+        /// <summary>Raised after a new CellDataText is shown (its name and note measured).</summary>
+        public event Action CellDataTextChanged;
+
+        /// <summary>
+        /// The width the name needs to show whole: its left margin, the measured name and, while
+        /// shown, the memo tag.
+        /// </summary>
+        public double NameLabelVirtualWidth
+        {
+            get { return ParentSecurityNamePanel.Margin.Left + _nameLength + (_isShowNote ? _noteLenth : 0); }
+        }
+
         public Grid MainGrid = new Grid();
         public AnimatableBell bell = new AnimatableBell() { HorizontalAlignment = HorizontalAlignment.Right, Visibility = Visibility.Collapsed };
 
@@ -525,6 +537,7 @@ namespace Weldalio.CompositeControl
                     }
                 }
                 t_securitylabel.AjustShow();
+                t_securitylabel.CellDataTextChanged?.Invoke();
             }
             catch
             {

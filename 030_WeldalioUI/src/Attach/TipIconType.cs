@@ -85,6 +85,11 @@ namespace Weldalio.UI.Attach
         /// 礼物 (the CME free-trial claim tip; Ruling 3: the next free number, shown without an icon of its own, as Hot)
         /// </summary>
         Gift = WarnDarkCircleFilled + 1,
+
+        /// <summary>
+        /// 高亮对勾 (the header's added-to-watchlist tip; Ruling 3: the next free number)
+        /// </summary>
+        HighlightCheck = Gift + 1,
         // The security grid's names for the failure and success icons.
         Bad = Failure,
         Right = Success,

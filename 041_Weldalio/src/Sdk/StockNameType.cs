@@ -16,5 +16,7 @@ namespace Weldalio.Sdk
         ShowCode = 115,
         /// <summary>The name in the program's language (059's MCP tools; the next free number).</summary>
         LocalizedChineseAndEnglishName = 117,
+        /// <summary>An index's full name (the security header's tooltip for US indexes; the next free number).</summary>
+        IndexFullName = 118,
     }
 }

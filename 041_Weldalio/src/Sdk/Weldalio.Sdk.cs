@@ -690,6 +690,10 @@ namespace Weldalio.Sdk.ModuleModel
 		Is_Latest = rise_fall_by_preclose,
 		Is_Rise = CompareBaseValue,
 		Is_Amount = plain,
+		// 108's new security header (Ruling 3, as 032's brief labels and 097's header): the latest price against the
+		// previous close, the rise and rise rate by their sign.
+		Latest = rise_fall_by_preclose,
+		Amount = CompareBaseValue,
 		// 097's quote header (Ruling 3: the held rules of those kinds): its rise and rise rate by their sign, its latest
 		// price against the previous close (or settlement), as the newer header colours them; its code in the main text colour.
 		storage_deifferent_color = CompareBaseValue,
@@ -1126,6 +1130,12 @@ namespace Weldalio.Sdk.ModuleModel
 		// (a decimal with thousands separators: no held form writes them, the next free number).
 		PercentageIntCaseA = QFWPct,
 		DecimalWithQianfenWei = 166,
+		// 108's new security header (Ruling 3, the held forms that print so): the name's own text, the signed rise, the
+		// signed two-decimal rise rate, the latest price shown as a placeholder.
+		Raw = String,
+		RiseAmount = QFWZAF,
+		Percent_2Decimal_Plus = QFWPct,
+		ContentTooTight = Price,
 		// 108's bottom index bar (Ruling 3, as 032's quote bar's brief labels): the latest price, the signed rise, the
 		// signed rise rate, the amount in money units.
 		CellText = Price,

@@ -1,10 +1,10 @@
+using Weldalio.CompositeControl;
 using Weldalio.Context;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
 using Weldalio.Core.Interfaces.Interface;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.Core.Interfaces.Interface.Models;
-using Weldalio.Core.Interfaces.Model.Quotes;
 using Weldalio.Core.Protocols;
 using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization;
@@ -13,6 +13,7 @@ using Weldalio.Sdk.Apm;
 using Weldalio.Sdk.Config;
 using Weldalio.Sdk.Controls;
 using Weldalio.Sdk.ModuleModel;
+using Weldalio.Sdk.SelfStockExtention;
 using Weldalio.Sdk.TradeData;
 using Weldalio.UI;
 using Weldalio.UI.Attach;
@@ -205,12 +206,12 @@ namespace Weldalio.Widgets
                         return;
                     }
                     SelfStockHelper.AddSecurity(Security);
-                    WeldalioBratenor.Current.SendActionNew(28928, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, new string[] { "个股", "加自选" });
+                    Weldalio.Sdk.WeldalioBratenor.Current.SendActionNew(28928, Weldalio.Sdk.WeldalioBratenor.NoneKey, Weldalio.Sdk.WeldalioBratenor.LeftButtonDown, new string[] { "个股", "加自选" });
                 }
                 else
                 {
                     NewProtocol.SelfStock.Remove(Security);
-                    WeldalioBratenor.Current.SendActionNew(28928, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, new string[] { "个股", "删自选" });
+                    Weldalio.Sdk.WeldalioBratenor.Current.SendActionNew(28928, Weldalio.Sdk.WeldalioBratenor.NoneKey, Weldalio.Sdk.WeldalioBratenor.LeftButtonDown, new string[] { "个股", "删自选" });
                 }
 
             };
@@ -277,7 +278,7 @@ namespace Weldalio.Widgets
                 if (RisePercentageLab.Content != null && RisePercentageLab.Content.ToString().TrimEnd('%').TryValueAsDouble(out var num))
                 {
                     var dic = new Dictionary<Field, object>() { { QuoteFields.rise_percentage, num } };
-                    RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.rise_percentage, dic, FieldValueColor.Amount));
+                    RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.rise_percentage, dic, Weldalio.Sdk.ModuleModel.FieldValueColor.Amount));
                 }
             }
         }
@@ -566,14 +567,14 @@ namespace Weldalio.Widgets
                 UpdateAvgHandle(dic[QuoteFields.rise_percentage].ValueAsDouble());
             }
 
-            var nametext = FieldTextConverter.Convert(Security, QuoteFields.security_name, dic, FieldValueFormat.Raw);
+            var nametext = FieldTextConverter.Convert(Security, QuoteFields.security_name, dic, Weldalio.Sdk.ModuleModel.FieldValueFormat.Raw);
             if (Security.Market.IsOption() || Security.IsOtcFund())
             {
                 await StockNameRequestManager.instance.RequestStockName(StockNameRequestManager.instance.GetMainMarket(Security));
             }
-            CodeLab.Text = Security.Market.IsOption() || Security.IsOtcFund() ? await StockNameCache.instance.AsyncGetOptionCodeByKey(Security) : Security.Code.ToString();
+            CodeLab.Text = Security.Market.IsOption() || Security.IsOtcFund() ? await Weldalio.Sdk.StockNameQuery.StockNameCache.instance.AsyncGetOptionCodeByKey(Security) : Security.Code.ToString();
             #region 使用中
-            var colorkey = FieldColorKeyCoverter.Convert(Security, QuoteFields.security_name, dic, FieldValueColor.Default);
+            var colorkey = FieldColorKeyCoverter.Convert(Security, QuoteFields.security_name, dic, Weldalio.Sdk.ModuleModel.FieldValueColor.Default);
             if (this.IsShiledFunction(ShieldFunctionType.ShiledNameColor))
             {
                 colorkey = Helpers.GetSelfStockBrushColorKeyNoCheck(Security);
@@ -687,7 +688,7 @@ namespace Weldalio.Widgets
                 // it differs from the short name.
                 Task.Run(() =>
                 {
-                    var name = StockNameCache.instance.GetStockNameByType(reqSecurity, StockNameType.IndexFullName);
+                    var name = Weldalio.Sdk.StockNameQuery.StockNameCache.instance.GetStockNameByType(reqSecurity, StockNameType.IndexFullName);
                     if (!string.IsNullOrWhiteSpace(name))
                     {
                         Weldalio.Core.Protocols.Logger.Info($"获取到了股票 {reqSecurity} 的全称为 {name}", true);
@@ -947,14 +948,14 @@ namespace Weldalio.Widgets
                 if(this.IsShiledFunction(ShieldFunctionType.ShieldFontBlink)==false &&
                 (Security.Market.IsOneOf(Markets.ShanghaiStockA, Markets.ShenzhenStockA,Markets.ShanghaiRisk, Markets.StockOff, Markets.QuitArrange)))
                 {
-                    var latest = Helpers.get_value(dic, QuoteFields.latest);
+                    var latest = dic.get_value(QuoteFields.latest);
                     var reply = await NewProtocol.DataCenter.RequestRealTimeV2WithCache(new List<Security>() { _security }, this.ListFields);
                     var serialData = new Weldalio.Core.RealtimeReplyDataWithCache(reply, ListFields);
 
                     if (serialData.Data != null && serialData.Data.TryGetValue(_security, out var data))
                     {
-                        double upperlim = Helpers.get_value(data, QuoteFields.upperlim);
-                        double lowerlim = Helpers.get_value(data, QuoteFields.lowerlim);
+                        double upperlim = data.get_value(QuoteFields.upperlim);
+                        double lowerlim = data.get_value(QuoteFields.lowerlim);
 
                         IsLimitUpOrLimitDown = Helpers.IsLimitUpOrLimitDown(latest, upperlim, lowerlim);
                     }
@@ -979,17 +980,17 @@ namespace Weldalio.Widgets
                 // the futures rise fields. All other markets use the plain rise fields.
                 if (Security.Market.IsOption() || Security.Market.IsCalRisePercentByPreSettle())
                 {
-                    price_rise = FieldTextConverter.Convert(Security, QuoteFields.futures_rise_amount, dic, FieldValueFormat.RiseAmount);
-                    percentage_rise = FieldTextConverter.Convert(Security, QuoteFields.futures_rise_percentage, dic, FieldValueFormat.RisePercentage);
-                    RiseAmountLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.futures_rise_amount, dic, FieldValueColor.Amount));
-                    RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.futures_rise_percentage, dic, FieldValueColor.Amount));
+                    price_rise = FieldTextConverter.Convert(Security, QuoteFields.futures_rise_amount, dic, Weldalio.Sdk.ModuleModel.FieldValueFormat.RiseAmount);
+                    percentage_rise = FieldTextConverter.Convert(Security, QuoteFields.futures_rise_percentage, dic, Weldalio.Sdk.ModuleModel.FieldValueFormat.RisePercentage);
+                    RiseAmountLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.futures_rise_amount, dic, Weldalio.Sdk.ModuleModel.FieldValueColor.Amount));
+                    RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.futures_rise_percentage, dic, Weldalio.Sdk.ModuleModel.FieldValueColor.Amount));
                 }
                 else
                 {
-                    price_rise = FieldTextConverter.Convert(Security, QuoteFields.rise_amount, dic, FieldValueFormat.RiseAmount);
-                    percentage_rise = FieldTextConverter.Convert(Security, QuoteFields.rise_percentage, dic, FieldValueFormat.Percent_2Decimal_Plus);
-                    RiseAmountLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.rise_amount, dic, FieldValueColor.Amount));
-                    RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.rise_percentage, dic, FieldValueColor.Amount));
+                    price_rise = FieldTextConverter.Convert(Security, QuoteFields.rise_amount, dic, Weldalio.Sdk.ModuleModel.FieldValueFormat.RiseAmount);
+                    percentage_rise = FieldTextConverter.Convert(Security, QuoteFields.rise_percentage, dic, Weldalio.Sdk.ModuleModel.FieldValueFormat.Percent_2Decimal_Plus);
+                    RiseAmountLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.rise_amount, dic, Weldalio.Sdk.ModuleModel.FieldValueColor.Amount));
+                    RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.rise_percentage, dic, Weldalio.Sdk.ModuleModel.FieldValueColor.Amount));
                 }
 
                 #region 延迟屏蔽字段
@@ -997,11 +998,11 @@ namespace Weldalio.Widgets
                 // RisePercentage format, even for markets that used the futures field above.
                 if (this.IsShiledFunction(ShieldFunctionType.ShieldQuoteDelayed))
                 {
-                    percentage_rise = FieldTextConverter.Convert(Security, QuoteFields.rise_percentage, dic, FieldValueFormat.RisePercentage);
+                    percentage_rise = FieldTextConverter.Convert(Security, QuoteFields.rise_percentage, dic, Weldalio.Sdk.ModuleModel.FieldValueFormat.RisePercentage);
                 }
                 #endregion
 
-                LatestPrice.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.latest, dic, FieldValueColor.Latest));
+                LatestPrice.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.latest, dic, Weldalio.Sdk.ModuleModel.FieldValueColor.Latest));
                 RiseAmountLab.Content = price_rise;
                 // A suspended security gets a percentage text containing the suspension word. The
                 // label is hidden in that case and its old content is left in place.
@@ -1211,7 +1212,7 @@ namespace Weldalio.Widgets
                     newCell.Lbl_StickyNote = sticky_note;
                 }
                 NameLab.CellDataText = newCell;
-                NameLab.SetSecurityNameResourceProperty(TextBlock.ForegroundProperty, FieldColorKeyCoverter.Convert(Security, QuoteFields.security_name, dic, FieldValueColor.Default));
+                NameLab.SetSecurityNameResourceProperty(TextBlock.ForegroundProperty, FieldColorKeyCoverter.Convert(Security, QuoteFields.security_name, dic, Weldalio.Sdk.ModuleModel.FieldValueColor.Default));
             }
             catch (Exception ex)
             {
@@ -1275,7 +1276,7 @@ namespace Weldalio.Widgets
                 if (value.IsBad() || value.ValueAsString() == "--" || value.ToString() == "")
                 {
                     LatestPrice.SetForegroundKey(BrushKeys.C2);
-                    LatestPrice.Text = FieldTextConverter.Convert(Security, QuoteFields.latest, FieldData, FieldValueFormat.ContentTooTight);
+                    LatestPrice.Text = FieldTextConverter.Convert(Security, QuoteFields.latest, FieldData, Weldalio.Sdk.ModuleModel.FieldValueFormat.ContentTooTight);
                     if (IsLimitUpOrLimitDown && !this.IsShiledFunction(ShieldFunctionType.ShieldFontBlink))
                     {
                         LatestPrice.TextDecorations = TextDecorations.Underline;
@@ -1320,7 +1321,7 @@ namespace Weldalio.Widgets
                 }
             }
             LatestPriceLaeContent = main_str;
-            LatestPrice.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.latest, FieldData, FieldValueColor.Latest));
+            LatestPrice.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.latest, FieldData, Weldalio.Sdk.ModuleModel.FieldValueColor.Latest));
         }
 
 
