@@ -72,7 +72,7 @@ namespace Weldalio.CompositeControl.WebIntegration
                 // account; the value is then a single space.
                 string commpanyKeyValue = "Commpany= ";
                 string counterKevValue = "Counter= ";
-                if (Jalsavan.Sdk.AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount() != null)
+                if (Jalsavan.Sdk.AppService.GetService<ITradeCallerManagerService>()?.GetMainBrokerAccount() != null)
                 {
                     ICompany company = CompanyCollection.GetCompany(Jalsavan.Sdk.AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount());
                     Counter counter = CompanyCollection.GetCounter(Jalsavan.Sdk.AppService.GetService<ITradeCallerManagerService>().GetMainBrokerAccount());
