@@ -40,8 +40,27 @@ namespace Weldalio.Plugins
         /// <summary>
         /// New instances start in group One.
         /// </summary>
+        /// <summary>
+        /// The monitored blocks: the block editor's JSON list (WatchAssistBlockConfig), kept with the
+        /// plug-in's settings; empty until blocks are chosen.
+        /// </summary>
+        public string BlockSetting
+        {
+            get { return _blockSetting; }
+            set
+            {
+                if (_blockSetting == value)
+                {
+                    return;
+                }
+                _blockSetting = value;
+                OnPropertyChanged("BlockSetting");
+            }
+        }
+
         private PluginGroupIDs _pluginGroupId = PluginGroupIDs.One;
         private ChannelIDs _channelId;
+        private string _blockSetting;
     }
 
     public class AuctionMonitorMTSecureSettings

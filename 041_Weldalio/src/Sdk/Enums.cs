@@ -939,6 +939,8 @@ namespace Weldalio.Sdk
         pelselectivestock,
         // The local strategy picks' grid (108 LocalStrategyGridWidget; Ruling 3: next free).
         CustomLocalStrategyPicksGrid,
+        // The auction monitor plug-in's table (089 AuctionMonitorMTPlugin; Ruling 3: next free).
+        最简竞价,
         None = Undefined,
         // The header schemes' name for the favourites' board (Ruling 3: the same board).
         self_stock = selfstock_type,

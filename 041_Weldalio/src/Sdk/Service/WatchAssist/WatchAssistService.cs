@@ -555,6 +555,33 @@ namespace Weldalio.Sdk.Service.WatchAssist
 
         public static async Task<List<Security>> GetBlockSecurity()
         {
+            var account = NewProtocol.CurrentToken.Info.Account;
+            // Block settings live per account, beneath the application folder. A missing file
+            // means no block stocks.
+            string filePath = AppDomain.CurrentDomain.BaseDirectory + "users\\" + account + "\\watchAssist_plateEdit.ini";
+            if (!File.Exists(filePath))
+            {
+                return new List<Security>();
+            }
+            string jsonContent;
+            try
+            {
+                jsonContent = File.ReadAllText(filePath);
+            }
+            catch (Exception ex)
+            {
+                Logger.Error($"加载板块配置失败: {ex.Message}");
+                return new List<Security>();
+            }
+            return await GetBlockSecurity(jsonContent);
+        }
+
+        /// <summary>
+        /// The securities of the blocks that a block setting (the block editor's JSON list of
+        /// WatchAssistBlockConfig) names; an unreadable setting gives none.
+        /// </summary>
+        public static async Task<List<Security>> GetBlockSecurity(string jsonContent)
+        {
             SortArgs args = new(
                 0,//起始位置
                 9999,//数量
@@ -564,18 +591,9 @@ namespace Weldalio.Sdk.Service.WatchAssist
                 null,
                 default(ExcludeBlockIds));
 
-            var account = NewProtocol.CurrentToken.Info.Account;
-            // Block settings live per account, beneath the application folder. A missing file
-            // means no block stocks.
-            string filePath = AppDomain.CurrentDomain.BaseDirectory + "users\\" + account + "\\watchAssist_plateEdit.ini";
-            if (!File.Exists(filePath))
-            {
-                return new List<Security>();
-            }
             var loadedStockSet = new HashSet<Security>();
             try
             {
-                string jsonContent = File.ReadAllText(filePath);
                 List<WatchAssistBlockConfig> wconfig_list = null;
                 bool res = JsonHelper.DeserializeObject(jsonContent, ref wconfig_list);
                 if (!res)
