@@ -13,6 +13,7 @@ namespace Weldalio.Tests.Products
     /// registers it for IBlockStockFun: blocks added and inserted, securities added (a repeat
     /// skipped), moved and deleted, read back in the user's order.
     /// </summary>
+    [Collection("BlockService")] // both register the block service (AppService) and edit its blocks
     public class B2BWatchGroupServiceTests
     {
         [Fact]
