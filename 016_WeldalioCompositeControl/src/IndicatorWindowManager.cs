@@ -13,6 +13,9 @@ using Weldalio.Sdk;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 using Jalsavan.Sdk;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
 
 
 namespace Weldalio.CompositeControl

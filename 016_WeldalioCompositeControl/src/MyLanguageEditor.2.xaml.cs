@@ -37,6 +37,7 @@ using Microsoft.Win32;
 using System.Linq;
 using System.Windows.Threading;
 using System.Security;
+using IndicatorCloudEnum = Weldalio.Sdk.IndicatorCloudEnum;
 
 namespace Weldalio.CompositeControl
 {

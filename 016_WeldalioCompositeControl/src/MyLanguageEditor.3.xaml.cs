@@ -16,6 +16,10 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.StandardWindows;
 using Weldalio.Util;
 using Jalsavan.Sdk;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
+using IndicatorCloudEnum = Weldalio.Sdk.IndicatorCloudEnum;
 
 namespace Weldalio.CompositeControl
 {
@@ -761,7 +765,7 @@ namespace Weldalio.CompositeControl
             RemoveIndicatorResultContainer();
             // The view model's own flag is set first, then the editor sets the flags across all
             // tabs.
-            vm.SetCurrentEditIndicatorItem(vm);
+            LeftTreeViewItemViewModel.SetCurrentEditIndicatorItem(vm);
             SetCurrentEditIndicatorItem(vm);
             vm.RestoreEnabled = false;
             TestResultContainer.Visibility = Visibility.Collapsed;

@@ -17,6 +17,9 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 using IndicatorTypeEnum = Weldalio.Sdk.IndicatorCloudEnum.IndicatorTypeEnum;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
 
 namespace Weldalio.CompositeControl
 {

@@ -16,6 +16,7 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using System.ComponentModel;
 using Weldalio.UI.Controls;
+using IndicatorCloudEnum = Weldalio.Sdk.IndicatorCloudEnum;
 
 namespace Weldalio.CompositeControl;
 

@@ -15,6 +15,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Markup;
 using Jalsavan.Sdk;
+using IndicatorHelper = Weldalio.Sdk.Indicator.IndicatorHelper;
 namespace Weldalio.CompositeControl;
 
 public partial class MyLanguageEditor : Border, IFuncEditor, IStyleConnector

@@ -11,6 +11,8 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Util;
 using Jalsavan.Sdk;
+using IndicatorHelper = Weldalio.Sdk.Indicator.IndicatorHelper;
+using IndicatorCloudEnum = Weldalio.Sdk.IndicatorCloudEnum;
 
 namespace Weldalio.CompositeControl;
 

@@ -35,8 +35,11 @@ using Jalsavan.Sdk;
 using Window = System.Windows.Window;
 using Weldalio.Sdk.IndicatorCloudModel;
 using IndicatorTypeEnum = Weldalio.Sdk.IndicatorCloudEnum.IndicatorTypeEnum;
-using ClassTypeEnum = Weldalio.Sdk.IndicatorCloudEnum.ClassTypeEnum;
 using DispatchType = Weldalio.Sdk.WebIntegration.DispatchType;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
+using IndicatorHelper = Weldalio.Sdk.Indicator.IndicatorHelper;
 namespace Weldalio.CompositeControl
 {
     public partial class MyLanguageEditor : Border, IFuncEditor

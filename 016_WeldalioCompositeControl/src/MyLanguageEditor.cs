@@ -24,6 +24,7 @@ using Weldalio.Core.DataModel;
 using Association = Weldalio.Sdk.Helper.Association;
 using Jalsavan.Sdk;
 using Weldalio.Sdk.IndicatorCloudModel;
+using IndicatorCloudEnum = Weldalio.Sdk.IndicatorCloudEnum;
 
 namespace Weldalio.CompositeControl
 {

@@ -28,6 +28,9 @@ using ContextMenu = System.Windows.Controls.ContextMenu;
 using MenuItem = System.Windows.Controls.MenuItem;
 using TreeView = System.Windows.Controls.TreeView;
 using Weldalio.Util;
+using FuncModel = Weldalio.DataVisualization.Component.FuncModel;
+using IndicatorFileManager = Weldalio.DataVisualization.Component.IndicatorFileManager;
+using IndicatorCloudEnum = Weldalio.Sdk.IndicatorCloudEnum;
 
 #endregion
 

@@ -90,6 +90,14 @@ public enum IndicatorManagerFromType
     IndicatorSelectorPopoup = 1, ///< "指标选择器弹窗"}
     IndicatorNoticePage = 2, ///< "指标消息中心页"}
     IndicatorSquarePage = 3, ///< "附图区指标广场页"}
+    // Named by the indicator window's openers (016 IndicatorWindowManager, MyLanguageEditor,
+    // the web dispatcher); no file gives their numbers, so they take the next free ones.
+    MainChart = 4,
+    DeputyChart = 5,
+    Option = 6,
+    ShowThirdPartyCustomIndicator = 7,
+    NormalEditor = 8,
+    WarningEditor = 9,
 };
 
 /**

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Weldalio.Sdk
 {
     /// <summary>
@@ -37,5 +39,49 @@ namespace Weldalio.Sdk
 
         /// <summary>The key the charts load it by (for a Pine Script: its prefixed id).</summary>
         public string IndicatorKey { get; set; }
+
+        /// <summary>The id the indicator cloud gives it (a temporary one while it is only local).</summary>
+        public string IndicatorId { get; set; }
+
+        /// <summary>Kept locally (IsCloudSyncEnum.Local, 0) or in the cloud (IsCloudSyncEnum.Cloud, 1).</summary>
+        public long IsCloudSync { get; set; }
+
+        /// <summary>The IndicatorCloudEnum.IndicatorTypeEnum description of its kind (system, custom, square...).</summary>
+        public string IndicatorType { get; set; }
+
+        /// <summary>For a main-chart indicator: 1 when it is drawn attached to the candles' own axis.</summary>
+        public int AttachedType { get; set; }
+
+        /// <summary>1 for a main-chart indicator, 0 for a deputy one, as the cloud stores it.</summary>
+        public int PositionPeriod { get; set; }
+
+        /// <summary>The decimal places its values show.</summary>
+        public int Digit { get; set; }
+
+        /// <summary>Its lines' styles, as JSON (IndicatorLineInfoModel by line, or by period).</summary>
+        public string LineStyles { get; set; }
+
+        /// <summary>The cloud version the last save was given; an upload of an older one is refused.</summary>
+        public int Version { get; set; }
+
+        /// <summary>The source is kept encrypted: the editor shows none of it.</summary>
+        public bool SourceCodeEncrypt { get; set; }
+
+        /// <summary>The IndicatorCloudEnum.IndicatorLanguageTypeEnum description of its source language.</summary>
+        public string SourceCodeLang { get; set; }
+
+        /// <summary>Its source calls trade functions, so it can be backtested.</summary>
+        public bool IsBacktesting { get; set; }
+
+        public bool IsUploadedToSquare { get; set; }
+
+        /// <summary>The notice functions its source calls.</summary>
+        public List<NoticeFunctionModel> NoticeFunctions { get; set; }
+
+        /// <summary>A copy with the same member values (lists shared).</summary>
+        public IndicatorModel ShallowCopy()
+        {
+            return (IndicatorModel)MemberwiseClone();
+        }
     }
 }

@@ -2,10 +2,20 @@ namespace Weldalio.Sdk.IndicatorCloudEnum;
 
 /// <summary>
 /// The kind of a cloud indicator, compared by its description with the indicator type the strategy
-/// pages hand over (016 StrategyBacktestingWindow.OpenStrategyDetailPage). No file gives the texts, so a
+/// pages hand over (016 StrategyBacktestingWindow.OpenStrategyDetailPage) and with a cloud or saved
+/// indicator's IndicatorType (016 MyLanguageEditor groups its tree by it). No file gives the texts, so a
 /// member carries no Description and GetDescription gives its name.
 /// </summary>
 public enum IndicatorTypeEnum
 {
     Strategy, // 策略
+    System,
+    Custom,
+    Square,
+    MyIndicator,
+    MYLANGUAGE,
+    UserDefine,
+    Paid,
+    CustomIndicatorType,
+    自编指标,
 }

@@ -36,7 +36,7 @@ namespace Weldalio.DataVisualization.Component
         /// The single node whose IsCurrentEditIndicator was last set by a double-click.
         /// </summary>
         private static LeftTreeViewItemViewModel _currentEditItem;
-        private ObservableCollection<LeftTreeViewItemViewModel> _childItems;
+        private RangeObservableCollection<LeftTreeViewItemViewModel> _childItems;
 
         private string _type = "MyLanguage";
         private string _nodeName;
@@ -82,6 +82,21 @@ namespace Weldalio.DataVisualization.Component
             _showLeftIndicatorIcon = !isGroup;
             _isDraft = isTxt;
         }
+        /// <summary>
+        /// A node of the cloud indicator tree (016 MyLanguageEditor): its kind is the
+        /// IndicatorCloudEnum.IndicatorTypeEnum description, and it carries the indicator's (or the
+        /// group's) id.
+        /// </summary>
+        public LeftTreeViewItemViewModel(string nodeName, bool isMain, string indicatorType, bool isGroup, string indicatorId)
+        {
+            _nodeName = nodeName;
+            _isMainIndicator = isMain;
+            IndicatorTypeVM = indicatorType;
+            _isGroup = isGroup;
+            _showLeftIndicatorIcon = !isGroup;
+            _isDraft = false;
+            IndicatorId = indicatorId;
+        }
         #endregion
 
         #region 属性
@@ -92,13 +107,13 @@ namespace Weldalio.DataVisualization.Component
         /// <summary>
         /// 子节点
         /// </summary>
-        public ObservableCollection<LeftTreeViewItemViewModel> ChildItems
+        public RangeObservableCollection<LeftTreeViewItemViewModel> ChildItems
         {
             get
             {
                 if (_childItems == null)
                 {
-                    _childItems = new ObservableCollection<LeftTreeViewItemViewModel>();
+                    _childItems = new RangeObservableCollection<LeftTreeViewItemViewModel>();
                 }
                 return _childItems;
             }
@@ -428,6 +443,99 @@ namespace Weldalio.DataVisualization.Component
 
        
 
+        #endregion
+
+        #region 云指标
+        private RangeObservableCollection<NoticeViewModel> _noticeVMCollection = new RangeObservableCollection<NoticeViewModel>();
+        private bool _isAddedToChart;
+        private bool _sourceCodeHasChanged;
+        private bool _isUploadToSquare;
+        private bool _isShowBacktestingIcon;
+        private bool _restoreEnabled = true;
+        private bool _isCanModify = true;
+
+        /// <summary>The indicator's cloud (or temporary) id; a group's id.</summary>
+        public string IndicatorId { get; set; }
+        /// <summary>The IndicatorCloudEnum.IndicatorTypeEnum description of the node's kind.</summary>
+        public string IndicatorTypeVM { get; set; }
+        /// <summary>The name of the group the indicator is listed in.</summary>
+        public string Category { get; set; }
+        /// <summary>IsCloudSyncEnum: 0 kept locally, 1 in the cloud.</summary>
+        public long IsCloudSync { get; set; }
+        public string Description { get; set; }
+        public string IndicatorKey { get; set; }
+        /// <summary>The indicator's name, which its node shows.</summary>
+        public string IndicatorName => NodeName;
+        /// <summary>A top node of a tree (main chart, deputy chart, custom, system, square).</summary>
+        public bool IsRootGroup { get; set; }
+        public int Digit { get; set; }
+        /// <summary>For a main-chart indicator: 1 when it is drawn on the candles' own axis.</summary>
+        public int AttachedType { get; set; }
+        public int IndicatorVersion { get; set; }
+        /// <summary>The placeholder row of an empty square group that invites adding one.</summary>
+        public bool IsShowSquareAddTip { get; set; }
+
+        /// <summary>The notice functions the indicator's source calls.</summary>
+        public RangeObservableCollection<NoticeViewModel> NoticeVMCollection
+        {
+            get { return _noticeVMCollection; }
+            set { OnPropertyChanged(value, ref _noticeVMCollection); }
+        }
+        /// <summary>The indicator is drawn on the chart the editor was opened from.</summary>
+        public bool IsAddedToChart
+        {
+            get { return _isAddedToChart; }
+            set { OnPropertyChanged(value, ref _isAddedToChart); }
+        }
+        /// <summary>The source was edited since it was last applied.</summary>
+        public bool SourceCodeHasChanged
+        {
+            get { return _sourceCodeHasChanged; }
+            set { OnPropertyChanged(value, ref _sourceCodeHasChanged); }
+        }
+        public bool IsUploadToSquare
+        {
+            get { return _isUploadToSquare; }
+            set { OnPropertyChanged(value, ref _isUploadToSquare); }
+        }
+        public bool IsShowBacktestingIcon
+        {
+            get { return _isShowBacktestingIcon; }
+            set { OnPropertyChanged(value, ref _isShowBacktestingIcon); }
+        }
+        /// <summary>A system indicator's restore-to-default is offered.</summary>
+        public bool RestoreEnabled
+        {
+            get { return _restoreEnabled; }
+            set { OnPropertyChanged(value, ref _restoreEnabled); }
+        }
+        /// <summary>The user may edit the indicator (not a system or encrypted one).</summary>
+        public bool IsCanModify
+        {
+            get { return _isCanModify; }
+            set { OnPropertyChanged(value, ref _isCanModify); }
+        }
+
+        /// <summary>Fills what an indicator node shows beside its name, without the file writes of the IsReadOnly setter.</summary>
+        public void InitOtherData(string category, bool isReadOnly, int digit, string sourceCode, string indicatorKey, int attachedType)
+        {
+            Category = category;
+            _isReadOnly = isReadOnly;
+            Digit = digit;
+            SourceCode = sourceCode;
+            IndicatorKey = indicatorKey;
+            AttachedType = attachedType;
+        }
+
+        /// <summary>Records the index of the group the indicator is listed in, telling the group picker only when asked.</summary>
+        public void SetCurrentGroup(int groupIndex, bool isNeedNotify)
+        {
+            _currentGroup = groupIndex;
+            if (isNeedNotify)
+            {
+                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(CurrentGroup)));
+            }
+        }
         #endregion
 
         #region PropertyChanged

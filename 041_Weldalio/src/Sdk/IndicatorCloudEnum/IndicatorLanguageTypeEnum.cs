@@ -1,0 +1,10 @@
+namespace Weldalio.Sdk.IndicatorCloudEnum;
+
+/// <summary>
+/// The source language of a cloud indicator, compared by its description (its name: no file gives the
+/// texts) with IndicatorModel.SourceCodeLang.
+/// </summary>
+public enum IndicatorLanguageTypeEnum
+{
+    Python,
+}
