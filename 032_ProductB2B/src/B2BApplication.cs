@@ -41,7 +41,8 @@ namespace Product.B2B
         }
 
         /// <summary>
-        /// Gives the core's log lines to the B2B logger (the log file named by the edition's id), as Voyager's start does; then
+        /// Registers the library's services in the shared context (WeldalioContextHelper, the user's
+        /// managers, the nano apps' context), as Voyager's start does before any GetInterface; gives the core's log lines to the B2B logger (the log file named by the edition's id), as Voyager's start does; then
         /// hands the data center the B2B application's abilities (compression, cryptography, Base64,
         /// notices, which the library reads through AppAbilityControler) and loads the market table, as
         /// Voyager's InitialDataCenter does; then composes the exported modules, registers the products
@@ -51,6 +52,7 @@ namespace Product.B2B
         /// </summary>
         private static void StartModuleHost(B2BApplication application)
         {
+            WeldalioInterfaceHelper.GetInstance().RegisterInterfaces();
             Weldalio.Core.Interfaces.LoggerAbilityControl.InitLogger(new LoggerAbility(application.ProductId));
             Weldalio.Core.DataCenter.Current.Initialize(new Weldalio.Api.Quotes.DataCenterSettings { ApplicationAbility = new ApplicationAbility() });
             Weldalio.Core.DataCenter.Current.InitMarketDataService();

@@ -179,6 +179,9 @@ namespace Product.B2B
                 Weldalio.Sdk.NotificationClient.Current = new NotificationClientToB(notification_server.URL);
                 Weldalio.Sdk.NotificationClient.Current.Start(DomainNameParser.Instance.GetIpsPortsByAddress(notification_server.Address, notification_server.Port), null);
             }
+            // The announcements in force pop up over the main window, where the edition enables them.
+            if (Config.EnableAnnouncement)
+                AnnouncementManager.Instanse.ShowEffectiveAnnouncementWindow();
         }
 
         /// <summary>

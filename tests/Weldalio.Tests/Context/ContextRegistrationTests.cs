@@ -47,5 +47,20 @@ namespace Weldalio.Tests.Context
             Assert.Same(factory.GetInterface<IAppBusiness>(), factory.GetInterface<IAppBusiness>());
             Assert.NotNull(factory.GetInterface<IUserBusiness>());
         }
+
+        [Fact]
+        public void StartRegistrationMakesTheSharedContextResolveTheLibrarysServices()
+        {
+            // The call with which the B2B start (B2BApplication.StartModuleHost) and Voyager's start register.
+            WeldalioInterfaceHelper.GetInstance().RegisterInterfaces();
+
+            IWeldalioContext context = WeldalioContextHelper.WeldalioContext;
+            Assert.Same(WeldalioInterfaceHelper.GetInstance().WeldalioContext, context);
+            Assert.Same(context, Weldalio.NanoApps.NanoContextHelper.WeldalioContext);
+            Assert.NotNull(context.MiscHelper.LegalJudge);
+            Assert.Same(context.AppBusiness, context.GetInterface<IAppBusiness>());
+            Assert.NotNull(WeldalioContextHelper.MarkManager);
+            Assert.Null(context.GetInterface<ILoginCommand>());
+        }
     }
 }

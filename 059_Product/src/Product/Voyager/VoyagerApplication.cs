@@ -1,6 +1,8 @@
 using Weldalio.Api.Quotes;
 using Weldalio.Api.Quotes.Protocols.Api;
 using Weldalio.Api.Quotes.Protocols.Api.Define;
+using Weldalio.Context;
+using Weldalio.ContextImpl;
 using Weldalio.Core;
 using Weldalio.Core.Auth.V1;
 using Weldalio.Core.Interfaces;
@@ -74,6 +76,7 @@ namespace Product.Voyager
         {
             InjectInfrastructure();
 
+            RegisterAppInterfaces(Singleton<WeldalioInterfaceFactory>.GetInstance());
             WeldalioInterfaceHelper.GetInstance().RegisterInterfaces();
             var productApplication = new VoyagerApplication();
             ProxyProvider.InitHttpAutoConfigProxy();
@@ -232,6 +235,60 @@ namespace Product.Voyager
                 Weldalio.Sdk.Apm.StatisticApmCenter.Instance.GenerateWidgetApmInfo(new Weldalio.Sdk.Apm.WidgetStatisticInfo() { WidgetName = "VoyagerProduct", Business = "HttpClientFactory" }, ex);
             }
 
+        }
+
+        /// <summary>
+        /// Voyager's own services, added first, so the SDK registration that follows cannot
+        /// replace them.
+        /// </summary>
+        private static void RegisterAppInterfaces(WeldalioInterfaceFactory factory)
+        {
+            factory.AddInterfaceResolver<Weldalio.Context.ILogger>(() =>
+            {
+                return Singleton<Weldalio.Context.Logger>.GetInstance();
+            });
+
+            factory.AddInterfaceResolver<IFunctionCommand>(() =>
+            {
+                return Singleton<FunctionCommand>.GetInstance();
+            });
+
+            factory.AddInterfaceResolver<ILeftSideBarCommand>(() =>
+            {
+                return Singleton<LeftSideBarCommand>.GetInstance();
+            });
+
+            factory.AddInterfaceResolver<ILoginCommand>(() =>
+            {
+                return Singleton<LoginCommand>.GetInstance();
+            });
+
+            factory.AddInterfaceResolver<IPageCommand>(() =>
+            {
+                return Singleton<PageCommand>.GetInstance();
+            });
+
+            factory.AddInterfaceResolver<IPluginCommand>(() =>
+            {
+                return Singleton<PluginCommand>.GetInstance();
+            });
+
+            factory.AddInterfaceResolver<ISupportCommand>(() =>
+            {
+                return Singleton<SupportCommand>.GetInstance();
+            });
+
+            factory.AddInterfaceResolver<ISystemSettingCommand>(() =>
+            {
+                return Singleton<SystemSettingCommand>.GetInstance();
+            });
+
+            factory.AddInterfaceResolver<IVersionCommand>(() =>
+            {
+                return Singleton<VersionCommand>.GetInstance();
+            });
+            factory.AddInterfaceResolver<IAppInfo>(() => Singleton<AppInfo>.GetInstance());
+            factory.AddInterfaceResolver<IClawEntry>(() => Singleton<ClawEntry>.GetInstance());
         }
 
         /// <summary>

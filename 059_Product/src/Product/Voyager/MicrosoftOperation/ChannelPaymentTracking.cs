@@ -1,3 +1,4 @@
+using Weldalio.ContextImpl;
 using Weldalio.Core.Operations;
 using Product.Voyager.Trade.TradeProtocol.TradeInterfaces;
 using System;

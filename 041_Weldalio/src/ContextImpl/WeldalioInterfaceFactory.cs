@@ -3,13 +3,13 @@ using Weldalio.Util;
 using System;
 using System.Collections.Concurrent;
 
-namespace Product.Voyager
+namespace Weldalio.ContextImpl
 {
     /// <summary>
     /// Lookup order: stored instances, then singleton types (created once and stored), then
     /// resolvers (called on every lookup, not stored).
     /// </summary>
-    class WeldalioInterfaceFactory : Singleton<WeldalioInterfaceFactory>, IInterfaceFactory
+    public class WeldalioInterfaceFactory : Singleton<WeldalioInterfaceFactory>, IInterfaceFactory
     {
         ConcurrentDictionary<Type, IWeldalioInterface> _interfaces = new ConcurrentDictionary<Type, IWeldalioInterface>();
         ConcurrentDictionary<Type, Func<IWeldalioInterface>> _interfacesFactory = new ConcurrentDictionary<Type, Func<IWeldalioInterface>>();
@@ -22,56 +22,6 @@ namespace Product.Voyager
         private WeldalioInterfaceFactory()
         {
         }
-
-        public void RegisterInterfaces()
-        {
-            AddInterfaceResolver<ILogger>(() =>
-            {
-                return Singleton<Logger>.GetInstance();
-            });
-
-            AddInterfaceResolver<IFunctionCommand>(() =>
-            {
-                return Singleton<FunctionCommand>.GetInstance();
-            });
-
-            AddInterfaceResolver<ILeftSideBarCommand>(() =>
-            {
-                return Singleton<LeftSideBarCommand>.GetInstance();
-            });
-
-            AddInterfaceResolver<ILoginCommand>(() =>
-            {
-                return Singleton<LoginCommand>.GetInstance();
-            });
-
-            AddInterfaceResolver<IPageCommand>(() =>
-            {
-                return Singleton<PageCommand>.GetInstance();
-            });
-
-            AddInterfaceResolver<IPluginCommand>(() =>
-            {
-                return Singleton<PluginCommand>.GetInstance();
-            });
-
-            AddInterfaceResolver<ISupportCommand>(() =>
-            {
-                return Singleton<SupportCommand>.GetInstance();
-            });
-
-            AddInterfaceResolver<ISystemSettingCommand>(() =>
-            {
-                return Singleton<SystemSettingCommand>.GetInstance();
-            });
-
-            AddInterfaceResolver<IVersionCommand>(() =>
-            {
-                return Singleton<VersionCommand>.GetInstance();
-            });
-            AddInterfaceResolver<IAppInfo>(() => Singleton<AppInfo>.GetInstance());
-            AddInterfaceResolver<IClawEntry>(() => Singleton<ClawEntry>.GetInstance());
-		}
 
         /// <summary>
         /// 获取接口实例

@@ -2,13 +2,13 @@ using Weldalio.Context;
 using Weldalio.Core.Interfaces.Interface.DataAccess;
 using Weldalio.Util;
 
-namespace Product.Voyager
+namespace Weldalio.ContextImpl
 {
     /// <summary>
     /// Every named service is looked up through the factory on each access, nothing is cached here.
     /// A type with no registration gives default (null).
     /// </summary>
-    class WeldalioContextImpl : Singleton<WeldalioContextImpl>,IWeldalioContext
+    public class WeldalioContextImpl : Singleton<WeldalioContextImpl>,IWeldalioContext
     {
         private IInterfaceFactory interfaceFactory => Singleton<WeldalioInterfaceFactory>.GetInstance();
 

@@ -1,15 +1,16 @@
 using Weldalio.Context;
+using Weldalio.ContextImpl;
 using Weldalio.NanoApps;
-using Weldalio.Sdk;
 using Weldalio.Util;
 
-namespace Product.Voyager
+namespace Weldalio.Sdk
 {
     /// <summary>
-    /// Call RegisterInterfaces once at startup, before any GetInterface. Running it again leaves
-    /// existing registrations in place because of TryAdd.
+    /// Call RegisterInterfaces once at startup, before any GetInterface, after the product has added
+    /// its own services to the factory. Running it again leaves existing registrations in place
+    /// because of TryAdd.
     /// </summary>
-    class WeldalioInterfaceHelper : Singleton<WeldalioInterfaceHelper>
+    public class WeldalioInterfaceHelper : Singleton<WeldalioInterfaceHelper>
     {
         /// <summary>
         /// 用户应用程序接口工厂
@@ -25,10 +26,6 @@ namespace Product.Voyager
         /// </summary>
         public void RegisterInterfaces()
         {
-            // App-level resolvers are added first, so the SDK registration that follows cannot
-            // replace them.
-            Singleton<WeldalioInterfaceFactory>.GetInstance().RegisterInterfaces();
-
             // 注册SDK库需要支持的接口
             WeldalioContextHelper.RegisterInterfaces(InterfaceFactory, WeldalioContext);
 
