@@ -291,6 +291,8 @@ namespace Weldalio.Sdk
                 var arguments = string.Format("Command=Normal Code={0} ParentWnd={1} LoginType={2} ParentSize={3} ParentPosition={4} MainTrendCode={5} OtherMsg={6} ParentProcessId={7} UdpPort={8}",
                     ForeceBillCode, wndHwnd.ToInt32()/*client窗口Handle*/, ((int)loginType).ToString(), wndPosition, wndLocation.ToString(), PositonLineSecurity.Code.ToString(),msg,processId/*父进程ID*/,WeldalioFutureAPI.Provider.QuoteClinetPort.ToString());
 
+                // The program reports its sign-in and positions on this link.
+                FlightCache.Listen(WeldalioFutureAPI.Provider);
                 Process.Start(exePath, arguments);
             }
             catch (Exception e)

@@ -11,6 +11,7 @@ namespace Weldalio.Tests.Widgets
     /// The futures position board keeps, from each report of the order program that
     /// FutureOrderHelper parses, only the positions of its own contract; a CLEAR report empties it.
     /// </summary>
+    [Collection("OrderProgramReports")]
     public class FuturePositionBoardTests
     {
         [Fact]

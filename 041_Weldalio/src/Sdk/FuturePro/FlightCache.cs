@@ -35,7 +35,9 @@ namespace Weldalio.Sdk.FuturePro
 
         /// <summary>
         /// ChangeFlightState carries the new state's number; TradeConnected (login succeeded) is
-        /// Logined and TradeDisConnected (login failed) NotLogin. Other messages leave the state.
+        /// Logined and TradeDisConnected (login failed) NotLogin. LinePositionRecive, the answer to
+        /// the position-line request, carries the positions and resting orders that
+        /// FutureOrderHelper parses. Other messages leave the state.
         /// </summary>
         public static void OnFlightMsg(MsgType msgType, string msg)
         {
@@ -50,6 +52,9 @@ namespace Weldalio.Sdk.FuturePro
                     break;
                 case MsgType.TradeDisConnected:
                     flightState = FlightState.NotLogin;
+                    break;
+                case MsgType.LinePositionRecive:
+                    FutureOrderHelper.RecivePositionAndResting(msg);
                     break;
             }
         }
