@@ -212,5 +212,8 @@ namespace Weldalio.DataVisualization.Interface
         NormalComponentType_ReplayingWaterMark = ChartReplayingWaterMark,
         NormalComponentType_UnsupportedReplayPeriodWaterMark = ChartUnsupportedReplayPeriodWaterMark,
         NormalComponentType_UnsupportedReplaySecurityWaterMark = ChartUnsupportedReplaySecurityWaterMark,
+        // 063's measuring tool (MeasurementChartFuntion, which ComponentAgent makes for NormalComponentType_TrendMeasurement)
+        // names its kind so: an alias of that kind.
+        特定图形工具 = MeasureDistanceLine,
     }
 }

@@ -19,5 +19,7 @@ namespace Weldalio.DataVisualization.Interface
         Create = Add,
         CreateCurd = Add,
         SVG = Add,
+        // 063's resting-order line adds its visuals under this name (an alias).
+        AddNew = Add,
     }
 }

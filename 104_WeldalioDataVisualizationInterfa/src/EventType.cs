@@ -738,6 +738,16 @@ namespace Weldalio.DataVisualization.Interface
         Btn88ColorChanged,
         Btn90ColorChanged,
         HistoryMinRefreshed,
+        // 063's measuring tool (MeasurementChartFuntion) waits for these: a sub-chart's pack changed on the master or a deputy
+        // chart, the deputy's or every chart's data loaded again, a sync, a click on the draw-line bar's measure button, and what
+        // it asks its host (the price line on the candles); no held event means them, so the next free values.
+        SubChartChanged,
+        DeputySubChartChanged,
+        DeputyReloadCompleted,
+        MasterReloadCompleted,
+        Sync,
+        DrawlineChartMouseUp,
+        ChangePriceLineInKLine,
         // Their other spelling of a held event; an alias, so it stays last.
         DataHandlerReset = DataHandlerReSet,
         // 063's components read the security change (SecurityChangedArgs) under these names (README, issue 26 wave 15).
@@ -877,5 +887,15 @@ namespace Weldalio.DataVisualization.Interface
         // The candle group raises the change of its x axis's dates (CandleDataHandler.OnXAxisSessionDataChanged) under
         // this name; the groups' event table holds it as OnXAxisChanged, which its functions ask for (README, issue 26 w23c).
         CandleChartGroupXAxisSessionDataChanged = OnXAxisChanged,
+        // 063's measuring tool names held events so: a sub-chart (pack) shown or removed, the data loaded again (as ChartReload),
+        // a deputy chart's mouse pressed and released, the chart's key sent to each function (KeyResultArgs), the cursor it
+        // asks of its host (CursorArgs, which the group sets on ChartCursor).
+        OpenSubChart = ShowChart,
+        CloseSubChart = RemoveChart,
+        ReloadCompleted = DataHandlerReSet,
+        ChartMouseDown = DeputyChartMouseDown,
+        ChartMouseUp = DeputyChartMouseUp,
+        KeyPress = ShortcutNotify,
+        ChangeMouseCursor = ChartCursor,
     }
 }

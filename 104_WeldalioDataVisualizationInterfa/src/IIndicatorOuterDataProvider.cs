@@ -8,5 +8,9 @@ namespace Weldalio.DataVisualization.Interface
         NumericAxis GetYAxis();
 
         double GetYValueByMouseY(double MouseY);
+
+        bool GetMouseYbyYValue(double YValue, out double mouseY);
+
+        string GetDigit();
     }
 }

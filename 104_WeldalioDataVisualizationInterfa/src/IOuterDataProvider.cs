@@ -21,5 +21,12 @@ namespace Weldalio.DataVisualization.Interface
         bool IsCandle { get; }
 
         bool IsTick { get; }
+
+        // 063's measuring tool and position line read the collections under these names.
+        ICandleOuterDataProvider CandleDataCollection { get; }
+
+        ITrendOuterDataProvider TrendDataCollection { get; }
+
+        IIndicatorOuterDataProvider IndicatorCollection { get; }
     }
 }

@@ -81,6 +81,12 @@ namespace Weldalio.DataVisualization.Interface
             }
         }
 
+        public ICandleOuterDataProvider CandleDataCollection => candleDataCollection;
+
+        public ITrendOuterDataProvider TrendDataCollection => trendDataCollection;
+
+        public IIndicatorOuterDataProvider IndicatorCollection => indicatorCollection;
+
         public OuterDataProvider()
         { }
     }

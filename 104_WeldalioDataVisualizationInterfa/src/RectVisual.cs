@@ -11,6 +11,9 @@ namespace Weldalio.DataVisualization.Interface
     {
         public List<RectParameter> rectParamter { get; set; } = new List<RectParameter>();
 
+        // 063's position line reads the list under this name.
+        public List<RectParameter> RectParamter => rectParamter;
+
         public void DoPlot()
         {
             // A null list keeps the previous content; an empty list clears it.

@@ -33,6 +33,10 @@ namespace Weldalio.DataVisualization.Interface
         INTERNAL_CHART_ADD_ON = Other,
         KLine = Other,
         TwoPartsRightScrollInMainArea = ImageVisual,
+        // 063's resting-order line adds its visuals so and draws them itself (an alias, as INTERNAL_CHART_ADD_ON).
+        Custom = Other,
+        // 063's measuring tool adds its graphic to the candle chart's draw-line layer so (an alias).
+        DrawlineInKLine = DrawLineVisual,
     }
 
     /// <summary>

@@ -15,7 +15,9 @@ namespace Weldalio.DrawLineLib
             Drawline,
             IntervalStatistics,
             Measurement,
-            DragYAxis
+            DragYAxis,
+            // 063's measuring tool names the idle state so (an alias).
+            Null = None,
         }
 
         private ChartFunctionName _currentChartFunction;

@@ -63,6 +63,11 @@ namespace Weldalio.Sdk
         //The HanfingSingleLine parameter setting
         public HanfingSingleLine HanfingSingleLine { get; set; }
 
+        // The sell-open and the close lines of the resting orders (063's QuamevikPositionLine; 041's ChartConfigManager gives their defaults)
+        public HanfingSingleLine HanfingSingleLineSellShort { get; set; }
+
+        public HanfingSingleLine HanfingSingleLineCloseOut { get; set; }
+
         //The CostLine parameter setting
         public CostLine CostLine { get; set; }
 

@@ -24,7 +24,12 @@ namespace Weldalio.Sdk
         /// <summary>
         /// 画线工具处于打开状态，但已经画完且线处于选中状态
         /// </summary>
-        OverAndSelected
-
+        OverAndSelected,
+        // 063's measuring tool names the states so (aliases): off, armed and waiting for the first point, dragging the
+        // second point, done.
+        UnDrawing = None,
+        Ready = ButtonClickNotStart,
+        DrawingType = Drawing,
+        Drawed = OverAndSelected,
     }
 }

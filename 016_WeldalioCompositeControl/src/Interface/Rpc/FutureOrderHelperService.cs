@@ -16,5 +16,13 @@ namespace Weldalio.Interface.Rpc
             FutureOrderHelper.SendFutureProcessStrMessage(security.ToModel());
             FutureOrderHelper.ShowFuturewMainWindow();
         }
+
+        public void RequestOpenOrder(SecurityDto security) => FutureOrderHelper.RequestPositionAndResting(security.ToModel());
+
+        public event System.Action<System.Collections.Generic.List<FutureRestingOrder>> RestingNotify
+        {
+            add { FutureOrderHelper.RestingNotify += value; }
+            remove { FutureOrderHelper.RestingNotify -= value; }
+        }
     }
 }

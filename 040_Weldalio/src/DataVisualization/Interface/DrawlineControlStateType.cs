@@ -22,7 +22,9 @@ namespace Weldalio.DataVisualization.Interface
         /// 畫線編輯功能面板狀態改變
         /// Drawline editing function panel status changed
         /// </summary>
-        DrawlineVisibleChanged
+        DrawlineVisibleChanged,
 
+        // 063's measuring tool syncs its button's checked state so (an alias: the bars check the named button).
+        Measure = SelectedChanged,
     }
 }

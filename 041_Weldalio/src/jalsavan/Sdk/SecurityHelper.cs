@@ -14,7 +14,7 @@ namespace Jalsavan.Sdk
         public static bool IsForbidQuamevikOrder(Security security) => FutureHelper.IsForbidQuamevikOrder(security);
 
         /// <summary>As above; a 9999 continuous code hands back the main contract to order against.</summary>
-        public static bool IsForbidQuamevikOrder(Security security, out Security convertSecurity) =>
+        public static bool IsForbidQuamevikOrder(this Security security, out Security convertSecurity) =>
             FutureHelper.IsForbidQuamevikOrder(security, out convertSecurity);
 
         /// <summary>

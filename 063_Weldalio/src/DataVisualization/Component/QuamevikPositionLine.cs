@@ -193,7 +193,7 @@ namespace Weldalio.DataVisualization.Component
                     // 必要时需转换代码
                     if (this.security.Code.ToString().Contains("9999"))
                     {
-                        var tmpSecurity = Jalsavan.Sdk.MainContractClass.Getinstance().GetMainSecurity(this.security);
+                        var tmpSecurity = MainContractClass.Getinstance().GetMainSecurity(this.security);
                         if (!position.Code.Equals(tmpSecurity.Code.ToString()))
                         {
                             continue;
@@ -391,11 +391,11 @@ namespace Weldalio.DataVisualization.Component
             // 订阅-挂单
             AppService.GetService<IFutureOrderHelperService>().RestingNotify += LoadRestingLine;
             // Changes to line styles or axis settings trigger a redraw via a fresh order request.
-            AppService.ConfigAccessor.Subscribe<Flight.Base.ChartShowConfig, Flight.Base.HanfingSingleLine>(s => s.HanfingSingleLine, ConfigChangedEvent);
-            AppService.ConfigAccessor.Subscribe<Flight.Base.ChartShowConfig, Flight.Base.HanfingSingleLine>(s => s.HanfingSingleLineSellShort, ConfigChangedEvent);
-            AppService.ConfigAccessor.Subscribe<Flight.Base.ChartShowConfig, Flight.Base.HanfingSingleLine>(s => s.HanfingSingleLineCloseOut, ConfigChangedEvent);
-            AppService.ConfigAccessor.Subscribe<Flight.Base.ChartShowConfig, bool>(s => s.KLineAxisOverTurn, ConfigChangedEvent);
-            AppService.ConfigAccessor.Subscribe<Flight.Base.ChartShowConfig, int>(s => s.KLinePositionSetting, ConfigChangedEvent);
+            AppService.ConfigAccessor.Subscribe<ChartShowConfig, HanfingSingleLine>(s => s.HanfingSingleLine, ConfigChangedEvent);
+            AppService.ConfigAccessor.Subscribe<ChartShowConfig, HanfingSingleLine>(s => s.HanfingSingleLineSellShort, ConfigChangedEvent);
+            AppService.ConfigAccessor.Subscribe<ChartShowConfig, HanfingSingleLine>(s => s.HanfingSingleLineCloseOut, ConfigChangedEvent);
+            AppService.ConfigAccessor.Subscribe<ChartShowConfig, bool>(s => s.KLineAxisOverTurn, ConfigChangedEvent);
+            AppService.ConfigAccessor.Subscribe<ChartShowConfig, int>(s => s.KLinePositionSetting, ConfigChangedEvent);
 
             this.InitVisual();
         }
@@ -404,11 +404,11 @@ namespace Weldalio.DataVisualization.Component
         {
             // 取消-挂单
             AppService.GetService<IFutureOrderHelperService>().RestingNotify -= LoadRestingLine;
-            AppService.ConfigAccessor.Unsubscribe<Flight.Base.ChartShowConfig, Flight.Base.HanfingSingleLine>(s => s.HanfingSingleLine, ConfigChangedEvent);
-            AppService.ConfigAccessor.Unsubscribe<Flight.Base.ChartShowConfig, Flight.Base.HanfingSingleLine>(s => s.HanfingSingleLineSellShort, ConfigChangedEvent);
-            AppService.ConfigAccessor.Unsubscribe<Flight.Base.ChartShowConfig, Flight.Base.HanfingSingleLine>(s => s.HanfingSingleLineCloseOut, ConfigChangedEvent);
-            AppService.ConfigAccessor.Unsubscribe<Flight.Base.ChartShowConfig, bool>(s => s.KLineAxisOverTurn, ConfigChangedEvent);
-            AppService.ConfigAccessor.Unsubscribe<Flight.Base.ChartShowConfig, int>(s => s.KLinePositionSetting, ConfigChangedEvent);
+            AppService.ConfigAccessor.Unsubscribe<ChartShowConfig, HanfingSingleLine>(s => s.HanfingSingleLine, ConfigChangedEvent);
+            AppService.ConfigAccessor.Unsubscribe<ChartShowConfig, HanfingSingleLine>(s => s.HanfingSingleLineSellShort, ConfigChangedEvent);
+            AppService.ConfigAccessor.Unsubscribe<ChartShowConfig, HanfingSingleLine>(s => s.HanfingSingleLineCloseOut, ConfigChangedEvent);
+            AppService.ConfigAccessor.Unsubscribe<ChartShowConfig, bool>(s => s.KLineAxisOverTurn, ConfigChangedEvent);
+            AppService.ConfigAccessor.Unsubscribe<ChartShowConfig, int>(s => s.KLinePositionSetting, ConfigChangedEvent);
 
             this.Containers.MasterChart.AdjustVisuals(this._restVisual, VisualType.Custom, VisualLevelType.AfterPlotDrawings, CurdType.Delete);
             this.Containers.MasterChart.AdjustVisuals(this._restTextVisual, VisualType.Custom, VisualLevelType.AfterPlotDrawings, CurdType.Delete);

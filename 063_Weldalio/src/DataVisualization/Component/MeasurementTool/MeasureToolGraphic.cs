@@ -1,5 +1,5 @@
 using Weldalio.DrawLineTool.Model;
-using Weldalio.DrawLineTool.Util;
+using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.Interface;
 using GalvoLin.Interface;
 using Weldalio.UI;

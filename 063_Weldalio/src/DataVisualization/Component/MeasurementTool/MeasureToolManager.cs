@@ -1,10 +1,12 @@
-using Weldalio.DrawLineTool;
+using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.DrawLineTool.Util;
 using Weldalio.Interface;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk;
 using System.Collections.Generic;
 using System.Windows.Controls;
+using ChartFunctionManager = Weldalio.DrawLineLib.ChartFunctionManager;
+using ChartFunctionName = Weldalio.DrawLineLib.ChartFunctionManager.ChartFunctionName;
 
 
 namespace Weldalio.DataVisualization.Component.MeasurementTool
@@ -44,7 +46,7 @@ namespace Weldalio.DataVisualization.Component.MeasurementTool
                 {
                     // Switching on makes measurement the active chart function, arms every chart
                     // and syncs the toolbar button; switching off reverses all three.
-                    ChartFunctionManager.GetInstance().CurrentChartFuntion = Flight.Base.ChartFunctionName.Measurement;
+                    ChartFunctionManager.GetInstance().CurrentChartFuntion = ChartFunctionName.Measurement;
                     MeasureChartfuntions.ForEach(x => x.StartDrawGraphic());
                     DrawlineManager.GetInstance().DrawlineContorlStateSync(new DrawlineControlStateChartEventArgs(null, DrawlineControlStateType.Measure)
                     {
@@ -54,7 +56,7 @@ namespace Weldalio.DataVisualization.Component.MeasurementTool
                 }
                 else
                 {
-                    ChartFunctionManager.GetInstance().CurrentChartFuntion = Flight.Base.ChartFunctionName.Null;
+                    ChartFunctionManager.GetInstance().CurrentChartFuntion = ChartFunctionName.Null;
                     MeasureChartfuntions.ForEach(x => x.RemoveGraphic());
                     DrawlineManager.GetInstance().DrawlineContorlStateSync(new DrawlineControlStateChartEventArgs(null, DrawlineControlStateType.Measure)
                     {

@@ -4,7 +4,7 @@ using Weldalio.Bratenor;
 using Weldalio.Core;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.DrawLineTool.Model;
-using Weldalio.DrawLineTool.Util;
+using Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using System;
@@ -15,6 +15,11 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Jalsavan.Sdk;
 using Weldalio.UI;
+using Weldalio.Resource.Cursors;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using ChartFunctionManager = Weldalio.DrawLineLib.ChartFunctionManager;
+using ChartFunctionName = Weldalio.DrawLineLib.ChartFunctionManager.ChartFunctionName;
 
 namespace Weldalio.DataVisualization.Component.MeasurementTool
 {
@@ -322,7 +327,7 @@ namespace Weldalio.DataVisualization.Component.MeasurementTool
                 return;
             }
             ChartEventArgs chartEventArgs = e as ChartEventArgs;
-            MouseEventArgs mouseArgs = chartEventArgs.RealEventArgs as MouseEventArgs;
+            MouseEventArgs mouseArgs = (chartEventArgs != null ? chartEventArgs.RealEventArgs : e) as MouseEventArgs;
             if (InsideCurrentChart(mouseArgs) == false)
             {
                 return;
@@ -333,7 +338,8 @@ namespace Weldalio.DataVisualization.Component.MeasurementTool
                 mosePoint.X = FixPointX(mosePoint.X);
                 _measureToolGraphic.SecondPoint = mosePoint;
                 _measureToolGraphic.RefreshDrawing();
-                chartEventArgs.IsDone = true;
+                if (chartEventArgs != null)
+                    chartEventArgs.IsDone = true;
             }
         }
         private void ChartMouseUp(EventArgs e)

@@ -172,6 +172,11 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 
 
         /// <summary>
+        /// The same sync with its values in one args object, as 063's measuring tool calls it.
+        /// </summary>
+        public void DrawlineContorlStateSync(DrawlineControlStateChartEventArgs args) => DrawlineContorlStateSync(args.DrawlineButtonStateType, args.IsVisible, args.SelectedButtonName, args.IsChecked, args.DrawlineControl);
+
+        /// <summary>
         /// 画线控件状态同步
         /// </summary>
         /// <param name="drawlineButtonStateType"></param>

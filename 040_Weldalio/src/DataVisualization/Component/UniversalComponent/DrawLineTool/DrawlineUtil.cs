@@ -20,6 +20,18 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
     public static class DrawlineUtil
     {
         /// <summary>
+        /// Read from the theme on each call: any theme but the light one counts as dark.
+        /// </summary>
+        public static bool IsDarkThemeColor => !Weldalio.UI.ResourcesManager.Current.ThemeName.Equals("ThemeLight");
+
+        public static System.Windows.Media.FormattedText GetFormattedText(string text, System.Windows.Media.Brush brush, double size) => Weldalio.DrawLineLib.HelperFunctions.GetFormattedText(text, brush, size);
+
+        /// <summary>
+        /// 0 solid (null), 1 dense dashes, 2 sparse dashes, as the chart settings draw them.
+        /// </summary>
+        public static System.Windows.Media.DashStyle GetDashStyle(int drawLineType) => Weldalio.Sdk.ChartConfigManager.GetDashStyle(drawLineType);
+
+        /// <summary>
         /// 通过直线两组端点，求出与坐标系矩形区域交点的坐标，排除重合的点
         /// </summary>
         public static List<Point> GetLineRectangleIntersections(Point A, Point B, Rect rect, double epsilon = 0.0001)
