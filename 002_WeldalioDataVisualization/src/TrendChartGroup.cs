@@ -428,6 +428,11 @@ namespace Weldalio.DataVisualization
                 args.YesterdayPreClose, args.IsLatestDay);
         }
 
+        public void RaiseOverlapEvent(EventType type, EventArgs e)
+        {
+            RaiseNotifyCustomizedEvent(type, e);
+        }
+
         public override void StopDataFeed()
         {
             ClosePushes();

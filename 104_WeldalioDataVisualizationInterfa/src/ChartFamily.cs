@@ -35,5 +35,7 @@ namespace Weldalio.DataVisualization.Interface
         TrendGroup = Trend,
         // 063's ComponentAgent names the time-sharing (trend) chart so (an alias).
         ChartFamily_ScheduleTrend = Trend,
+        // 063's HistoryTrendManagement asks its day's trend chart group so (an alias).
+        quote = Trend,
     }
 }

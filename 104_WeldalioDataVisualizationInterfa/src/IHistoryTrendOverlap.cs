@@ -8,5 +8,11 @@ namespace Weldalio.DataVisualization.Interface
     public interface IHistoryTrendOverlap
     {
         void OnHistoryStatusChanged(HistoryTrendEventArgs args);
+
+        /// <summary>
+        /// 063's HistoryTrendManagement hands the chart group an overlap event (the securities laid over the
+        /// day, or their removal) for the chart's functions.
+        /// </summary>
+        void RaiseOverlapEvent(EventType type, System.EventArgs e);
     }
 }

@@ -142,5 +142,18 @@ namespace Weldalio.Interface
         ShowDrawlineProperty,
         [HotKeyDescriptor("Ctrl+K", KeyTypeEnum.DrawLine, "连续画线", isGlobal: false)]
         SetDrawlineContinue,
+
+        // 063's chart menu (ComponentAgent) shows the keys of these five as its items' gesture texts; no file
+        // gives them a key, so they start unassigned ("无", which the settings screen and the menu treat as none).
+        [HotKeyDescriptor("无", KeyTypeEnum.Trade, "条件单")]
+        条件单,
+        [HotKeyDescriptor("无", KeyTypeEnum.Chart, "品种对比")]
+        品种对比,
+        [HotKeyDescriptor("无", KeyTypeEnum.Chart, "闪电标注")]
+        闪电标注,
+        [HotKeyDescriptor("无", KeyTypeEnum.Chart, "坐标轴翻转")]
+        坐标轴翻转,
+        [HotKeyDescriptor("无", KeyTypeEnum.Chart, "走势图纵轴")]
+        走势图纵轴,
     }
 }

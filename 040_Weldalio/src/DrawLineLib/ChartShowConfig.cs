@@ -24,6 +24,9 @@ namespace Weldalio.Sdk
         //The Lastest Marked Price parameter setting
         public LatestMarkedPrice LatestMarkedPrice { get; set; }
 
+        //分时最新价线: the trend chart's latest-price line (063's TrendLatestPriceTag draws it)
+        public TrendLatestPriceLineSetting TrendLatestPriceLineSetting { get; set; }
+
         //The Closeing Price parameter setting
         public CloseingPrice CloseingPrice { get; set; }
 
@@ -337,6 +340,18 @@ namespace Weldalio.Sdk
         public bool LatestMarkedPriceStatus { get; set; }
 
         public int LatestMarkedPriceStyle { get; set; }
+        public string BrushKey { get; set; }
+        public int LineThickness { get; set; }
+        public double Opacity { get; set; }
+        public int LineType { get; set; }
+    }
+
+    /// <summary>
+    /// The trend chart's latest-price line
+    /// </summary>
+    public class TrendLatestPriceLineSetting
+    {
+        public bool TrendPriceLineStatus { get; set; }
         public string BrushKey { get; set; }
         public int LineThickness { get; set; }
         public double Opacity { get; set; }

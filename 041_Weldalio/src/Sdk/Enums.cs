@@ -316,6 +316,8 @@ namespace Weldalio.Sdk
         KeyBoard = keyborad,
         UnKown = none,
         K1 = none,
+        // 063's history trend's name for the keyboard (the date command that opens it).
+        Keybord = keyborad,
     }
 
     public enum BratenorUserInput
@@ -452,6 +454,10 @@ namespace Weldalio.Sdk
         Dropdown = click,
         // 089's new bid/ask board's drag of an order sign (Ruling 3: a mouse action, the click).
         Normal = click,
+        // 063's history trend: the date command typed (a key pressed), and its super-trade panel shown by the
+        // program itself (Ruling 3: next free number).
+        Command = SHORTCUT_BUTTON,
+        Active_Exposure = 14,
     }
 
     public enum ChartGroupBarTypes

@@ -60,6 +60,15 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// Asks the trade client for the security's points of a trend day (ITradePoint's call; the flag says which,
+        /// as TradePointConstantInfo names them).
+        /// </summary>
+        public void SendNotifyTrendProtocol(Security code, string date, string flag)
+        {
+            TradeProtocolFactory.GetInstance().ShowTrendDate.CreateNotifyTrendProtocol(code, date, flag);
+        }
+
+        /// <summary>
         /// Keeps a trend request made before the account was known.
         /// </summary>
         public void EnqueuePendingTrendRequest(Security code, string date, string flag)

@@ -20,10 +20,11 @@ namespace Weldalio.Tests.Controls
             var hotkeys = Enum.GetValues(typeof(HotkeyEnum)).Cast<HotkeyEnum>().ToList();
             Assert.All(hotkeys, hotkey => Assert.NotEmpty(Descriptors(hotkey)));
 
-            // A key pressed is matched against every enabled command; two with one key match none.
+            // A key pressed is matched against every enabled command; two with one key match none
+            // ("无", no key, matches no press).
             var globals = hotkeys.Select(h => (Hotkey: h, Descriptor: Descriptors(h)[0])).Where(d => d.Descriptor.IsGlobal).ToList();
             Assert.All(globals, g => Assert.False(string.IsNullOrEmpty(g.Descriptor.DefaultKey), g.Hotkey.ToString()));
-            var shared = globals.GroupBy(g => g.Descriptor.DefaultKey).Where(g => g.Count() > 1).Select(g => g.Key).ToList();
+            var shared = globals.GroupBy(g => g.Descriptor.DefaultKey).Where(g => g.Count() > 1 && g.Key != "无").Select(g => g.Key).ToList();
             Assert.Empty(shared);
 
             Assert.False(Descriptors(HotkeyEnum.IsUserControlKey)[0].IsGlobal);

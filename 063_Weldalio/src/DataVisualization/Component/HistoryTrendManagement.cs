@@ -8,6 +8,7 @@ using System.Windows.Media;
 using Weldalio.Sdk;
 using Weldalio.Core;
 using Weldalio.Core.Extension;
+using Weldalio.DataModel.Business;
 using System.Windows;
 using Weldalio.Sdk.Misc;
 using Weldalio.Sdk.ModuleModel;

@@ -28,6 +28,11 @@ namespace Weldalio.DataVisualization.Component
 
         public bool IsNeedReverseNotify { get; set; } = true;
 
+        /// <summary>
+        /// Set by 063's HistoryTrendManagement for the titles on its day's trend chart.
+        /// </summary>
+        public bool IsHistoryTrend { get; set; }
+
         public List<EventType> NeededEvents { get; set; } = new List<EventType>() { EventType.OverlapTitle };
 
         public event ChartNotifyHostEventHandler NotifyHostEvent;

@@ -142,6 +142,12 @@ namespace Weldalio.Sdk
                 };
             }
 
+            // The trend's latest-price line starts off (the newer 041 manager's default).
+            if (null == chartConfig.TrendLatestPriceLineSetting)
+            {
+                chartConfig.TrendLatestPriceLineSetting = new TrendLatestPriceLineSetting() { TrendPriceLineStatus = false, BrushKey = BrushKeys.Cyan5, LineThickness = 1, Opacity = 1, LineType = 1 };
+            }
+
             if (null == chartConfig.CountDown)
             {
                 chartConfig.CountDown = new CountDownSetting()
