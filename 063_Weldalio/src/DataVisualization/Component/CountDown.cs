@@ -76,6 +76,71 @@ namespace Weldalio.DataVisualization.Component
             Replot();
         }
 
+        private void Replot()
+        {
+            if (Containers?.MasterChart == null || DataProvider?.candleDataCollection == null)
+            {
+                return;
+            }
+            if (!isInit)
+            {
+                isInit = true;
+                Containers.MasterChart.AdjustVisuals(textVisual, VisualType.RELATE_YAXIS, VisualLevelType.LEVEL_16, CurdType.CURD_ADD);
+            }
+            textVisual.DataParameter.Clear();
+            var config = ConfigAccessor.Get<ChartShowConfig>().CountDown;
+            var candles = DataProvider.candleDataCollection.GetAllCandleCacheData();
+            if (config != null && config.CountDownStatus && candles != null && candles.Count > 0)
+            {
+                var last = candles.Last();
+                TimeSpan? remaining = CountDownTime.GetRemaining(last.Key, DataProvider.candleDataCollection.KlinePeriod, DateTimeService.ServerTime);
+                if (remaining != null && last.Value.TryGetValue(QuoteFields.close, out FieldValue close)
+                    && DataProvider.candleDataCollection.GetMouseYbyYValue(close.ValueAsDouble(), out double mouseY))
+                {
+                    Rect plot = Containers.MasterChart.GetPlotAreaData().GetPlotArea();
+                    var text = ChartHelpers.GetFormattedText(CountDownTime.FormatRemaining(remaining.Value), Theme.Brushes[config.BrushKey ?? BrushKeys.Orange4], GetFontSize(config.CountDownStyle));
+                    textVisual.DataParameter.points.Add(new FormattedTextPoint(new Point(plot.Right - text.Width - 2, mouseY + 2), text));
+                }
+            }
+            textVisual.DoPlot();
+            // The timer runs only while a count-down is shown.
+            timer.IsEnabled = textVisual.DataParameter.points.Count > 0;
+        }
+
+        /// <summary>
+        /// The text size of the settings' style (CountDownType): small 12, middle 14, big 16.
+        /// </summary>
+        private static double GetFontSize(int style)
+        {
+            switch (style)
+            {
+                case CountDownType.Small: return 12;
+                case CountDownType.Middle: return 14;
+                default: return 16;
+            }
+        }
+
+        public void RegistComponent()
+        {
+            RemoveComponent();
+        }
+
+        public void RemoveComponent()
+        {
+            timer.Stop();
+            if (isInit)
+            {
+                Containers.MasterChart.AdjustVisuals(textVisual, VisualType.RELATE_YAXIS, VisualLevelType.LEVEL_16, CurdType.CURD_DELETE);
+                isInit = false;
+            }
+        }
+    }
+
+    /// <summary>
+    /// CountDown's rules (no WPF): the bar's length for a period, the time left until a bar closes, its text.
+    /// </summary>
+    public static class CountDownTime
+    {
         /// <summary>
         /// The length of one bar of a seconds or minutes period; null for the others (day and longer,
         /// trend, tick), which get no count-down.
@@ -129,65 +194,6 @@ namespace Weldalio.DataVisualization.Component
             // A part second left counts as a whole one, so the text reaches 00:01 and not 00:00 before the close.
             int seconds = (int)Math.Ceiling(remaining.TotalSeconds);
             return $"{seconds / 60:D2}:{seconds % 60:D2}";
-        }
-
-        private void Replot()
-        {
-            if (Containers?.MasterChart == null || DataProvider?.candleDataCollection == null)
-            {
-                return;
-            }
-            if (!isInit)
-            {
-                isInit = true;
-                Containers.MasterChart.AdjustVisuals(textVisual, VisualType.RELATE_YAXIS, VisualLevelType.LEVEL_16, CurdType.CURD_ADD);
-            }
-            textVisual.DataParameter.Clear();
-            var config = ConfigAccessor.Get<ChartShowConfig>().CountDown;
-            var candles = DataProvider.candleDataCollection.GetAllCandleCacheData();
-            if (config != null && config.CountDownStatus && candles != null && candles.Count > 0)
-            {
-                var last = candles.Last();
-                TimeSpan? remaining = GetRemaining(last.Key, DataProvider.candleDataCollection.KlinePeriod, DateTimeService.ServerTime);
-                if (remaining != null && last.Value.TryGetValue(QuoteFields.close, out FieldValue close)
-                    && DataProvider.candleDataCollection.GetMouseYbyYValue(close.ValueAsDouble(), out double mouseY))
-                {
-                    Rect plot = Containers.MasterChart.GetPlotAreaData().GetPlotArea();
-                    var text = ChartHelpers.GetFormattedText(FormatRemaining(remaining.Value), Theme.Brushes[config.BrushKey ?? BrushKeys.Orange4], GetFontSize(config.CountDownStyle));
-                    textVisual.DataParameter.points.Add(new FormattedTextPoint(new Point(plot.Right - text.Width - 2, mouseY + 2), text));
-                }
-            }
-            textVisual.DoPlot();
-            // The timer runs only while a count-down is shown.
-            timer.IsEnabled = textVisual.DataParameter.points.Count > 0;
-        }
-
-        /// <summary>
-        /// The text size of the settings' style (CountDownType): small 12, middle 14, big 16.
-        /// </summary>
-        private static double GetFontSize(int style)
-        {
-            switch (style)
-            {
-                case CountDownType.Small: return 12;
-                case CountDownType.Middle: return 14;
-                default: return 16;
-            }
-        }
-
-        public void RegistComponent()
-        {
-            RemoveComponent();
-        }
-
-        public void RemoveComponent()
-        {
-            timer.Stop();
-            if (isInit)
-            {
-                Containers.MasterChart.AdjustVisuals(textVisual, VisualType.RELATE_YAXIS, VisualLevelType.LEVEL_16, CurdType.CURD_DELETE);
-                isInit = false;
-            }
         }
     }
 }
