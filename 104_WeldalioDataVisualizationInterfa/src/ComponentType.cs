@@ -116,6 +116,10 @@ namespace Weldalio.DataVisualization.Interface
         NormalComponentType_CandleBuySellMark,
         NormalComponentType_CandleTimeBelt,
         NormalComponentType_TimeMarking,
+        // 063's chart context menu (ChartContextMenu.cs) names its function menu items so: the next free values.
+        DIYCodeStyleContextMenu,
+        LocateCandleTimeMenu,
+        FunctionVisibleSettingMenu,
         // 063's LimitUpDownAndNoticeManagement (the limit-up analysis and important-notice tags) names it so (README, issue 26 wave 15).
         LimitUpDownAndImportant = LimitUpAnalysisNotice,
         // 063's K-line type menu item names its component so (README, issue 26 wave 15).

@@ -877,5 +877,10 @@ namespace Weldalio.DataVisualization.Interface
         // The candle group raises the change of its x axis's dates (CandleDataHandler.OnXAxisSessionDataChanged) under
         // this name; the groups' event table holds it as OnXAxisChanged, which its functions ask for (README, issue 26 w23c).
         CandleChartGroupXAxisSessionDataChanged = OnXAxisChanged,
+        // 063's chart context menu (ChartContextMenu.cs) names held events so: the custom indicator's modify/close
+        // entry carries ModifyIndicatorSettingArgs, the locate-time entry LocateCandleTimeArgs (what the shadow reads).
+        DiyIndicatorManager = ModifyIndicatorSetting,
+        LocateCandleTime = GlobalEvent_LocateProduceTimeChanged,
+        LocateCandle = GlobalEvent_LocateProduceTimeChanged,
     }
 }

@@ -11,7 +11,7 @@ namespace Weldalio.DataVisualization.Interface
     {
         public DateTime StartDateTime { get; set; }
 
-        public DateTime EndDateTime { get; set; }
+        public DateTime? EndDateTime { get; set; }
 
         public CandleTimeBeltDragStatus dragStatus { get; set; }
     }

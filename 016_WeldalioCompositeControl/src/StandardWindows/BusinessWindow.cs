@@ -116,6 +116,15 @@ namespace Weldalio.UI.StandardWindows
             set => SizeToContent = value ? SizeToContent.WidthAndHeight : SizeToContent.Manual;
         }
 
+        /// <summary>
+        /// The window's width as one of the PopWindowWidthKeys sizes (with IsSizeToContentEnable off).
+        /// </summary>
+        public double WindowWidthKey
+        {
+            get => Width;
+            set => Width = value;
+        }
+
         public new StandardDialogResult ShowDialog()
         {
             base.ShowDialog();

@@ -272,6 +272,12 @@ namespace Weldalio.Sdk
         /// <summary>分时成交点标注: the trend chart's buy/sell marks, one switch for every account (063's menu item).</summary>
         public bool IsTrendBSMarkEnabled { get; set; }
 
+        /// <summary>日K成交点标注: the candle chart's buy/sell marks, one switch per broker account ID (063's menu item); none is on.</summary>
+        public Dictionary<string, bool> CandleBSMarkSwitchs { get; set; } = new Dictionary<string, bool>();
+
+        /// <summary>指标选择栏: whether the chart shows its indicator selection bar (063's function visibility menu).</summary>
+        public bool IsShowIndicatorPanel { get; set; }
+
         /// <summary>
         /// The handler is copied to a local so an unsubscribe between the null check and the call
         /// cannot leave it null.

@@ -396,7 +396,7 @@ namespace Weldalio.Sdk
 			return bsmarks;
 		}
 
-		public static async Task<List<BSMarkModel>> ConvertTransactionsToTrendMarks(List<TransactionInfo> transactionInfos, BrokerAccount account)
+		public static async Task<List<BSMarkModel>> ConvertTransactionsToTrendMarks(this List<TransactionInfo> transactionInfos, BrokerAccount account)
 		{
 			var bsmarks = new List<BSMarkModel>();
 			string marketCode = null, code = null;

@@ -197,6 +197,8 @@ namespace Weldalio.Sdk
 
         // 分时成交点标注: the trend buy/sell marks' switch (063's menu item); next free below 100.
         UpdateTrendBSMarkSwitch = 67,
+        // 日K成交点标注: 063's candle buy/sell mark menu item names the CandleBSMark setting's change so.
+        UpdateCandleBSMarkSwitch = CandleBSMark,
 
         /// <summary>
         /// Values 100 and 101 sit apart from the sequential chart settings; new chart items should

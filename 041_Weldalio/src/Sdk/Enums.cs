@@ -588,6 +588,8 @@ namespace Weldalio.Sdk
         UserMessage = PointParam,
         // Named by 063's trend buy/sell mark menu item (the futures helper's trend marks page); next free.
         TrendPointsMarking = PointParam + 1,
+        // Named by 063's candle buy/sell mark menu item (the futures helper's candle marks page); next free.
+        CandlePointsMarking = TrendPointsMarking + 1,
         // 063's condition lines name held messages so: ask for the condition orders, an order added/changed/deleted,
         // the toolbar's button state, the modify dialog (Ruling 3: aliases).
         RequestFuturesConditionOrder = RequestConditionOrder,

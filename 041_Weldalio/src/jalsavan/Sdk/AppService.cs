@@ -28,6 +28,9 @@ namespace Jalsavan.Sdk
             return services.TryGetValue(typeof(T), out var service) ? (T)service : null;
         }
 
+        /// <summary>The trade client's transactions; null while no trading host registered them.</summary>
+        public static Weldalio.Interface.ITradeDataCenter TradeDataCenter => GetService<Weldalio.Interface.ITradeDataCenter>();
+
         /// <summary>The application-wide notices: <see cref="ConsoleEvents"/> under this name, the same events.</summary>
         public abstract class ConsoleEvent : ConsoleEvents
         {

@@ -118,6 +118,9 @@ namespace Jalsavan.Sdk
 
         public static void InvokeApplyPeriod() => ApplyPeriod?.Invoke();
 
+        /// <summary>Asks the chart settings window to show its axis page (ChartConfigManager holds the event).</summary>
+        public static void InvokeShowChartConfigWindowToAxisSetting() => Weldalio.Sdk.ChartConfigManager.InvokeShowChartConfigWindowToAxisSetting();
+
         public static void InvokeScalableDockContextMenuOpenStatus(bool isOpen) => ScalableDockContextMenuOpenStatus?.Invoke(isOpen);
 
         public static void InvokeCancelStateNotifyHost(string chartFunctionName) => NotifyCancelChartFunctionState?.Invoke(chartFunctionName);

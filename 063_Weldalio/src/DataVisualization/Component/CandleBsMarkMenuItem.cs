@@ -2,16 +2,20 @@ using System.Windows;
 using System.Windows.Controls;
 using Flight.API;
 using Flight.Base;
-using Flight.TradeCenter;
 using Weldalio.Core;
 using Weldalio.Bratenor;
 using Weldalio.Sdk;
 using Weldalio.Sdk.FuturePro;
 using Jalsavan.Sdk;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
+using PageNames = Weldalio.Context.Misc.PageNames;
+using FlightState = Weldalio.Sdk.FuturePro.FlightState;
 
 namespace Weldalio.DataVisualization.Component
 {
-    internal class CandleBSMarkMenuItem : MenuItem, IMenuItem
+    internal class CandleBSMarkMenuItem : MultipleSelectMenuItem, IMenuItem
     {
         private string _headerTextKey = "Candle.BSMark";
      

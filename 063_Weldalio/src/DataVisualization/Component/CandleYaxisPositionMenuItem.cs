@@ -8,7 +8,8 @@ using Jalsavan.Sdk;
 using static Jalsavan.Sdk.AppService;
 using Weldalio.Sdk;
 using Weldalio.Bratenor;
-using Jalsavan.Sdk.Ui;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -43,6 +44,31 @@ namespace Weldalio.DataVisualization.Component
         }
 
         public Security CurSecurity { get; set; }
+
+        /// <summary>
+        /// The four position options and the settings entry under this item, headed as the analytics
+        /// labels of their clicks name them; the marks are synced each time the item shows.
+        /// </summary>
+        public CandleYaxisPositionMenuItem()
+        {
+            this.Header = "纵坐标轴";
+            _leftType = new MenuItem { Header = "左侧", IsCheckable = true };
+            _rightType = new MenuItem { Header = "右侧", IsCheckable = true };
+            _doubleType = new MenuItem { Header = "双侧", IsCheckable = true };
+            _noneType = new MenuItem { Header = "不显示", IsCheckable = true };
+            _goSetting = new MenuItem { Header = "相关设置" };
+            _leftType.Click += LeftType_Click;
+            _rightType.Click += RightType_Click;
+            _doubleType.Click += DoubleType_Click;
+            _noneType.Click += NoneType_Click;
+            _goSetting.Click += GoSetting_Click;
+            this.Items.Add(_leftType);
+            this.Items.Add(_rightType);
+            this.Items.Add(_doubleType);
+            this.Items.Add(_noneType);
+            this.Items.Add(_goSetting);
+            this.IsVisibleChanged += CandleYaxisPositionMenuItem_IsVisibleChanged;
+        }
 
         /// <summary>
         /// Opens the chart config window and then asks it to switch to the axis settings.

@@ -18,6 +18,11 @@ using Weldalio.Util;
 using Weldalio.UI.StandardWindows;
 using Weldalio.CompositeControl;
 using Weldalio.BusinessModule;
+using Weldalio.DataModel.Business;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -29,6 +34,11 @@ namespace Weldalio.DataVisualization.Component
     /// </summary>
     public class IndicatorModifyMenuItem : MenuItem, IMenuItem, IChartFunction
     {
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
+
         private string _HeaderTextKey = "MyLanguage.MainIndicatorModify";
 
         /// <summary>
@@ -156,7 +166,7 @@ namespace Weldalio.DataVisualization.Component
         /// <summary>
         /// 该组件内部设置的数据提供者
         /// </summary>
-        public Interface.DataProvider.IOuterDataProvider DataProvider { get; set; }
+        public IOuterDataProvider DataProvider { get; set; }
 
         /// <summary>
         /// 容器对象，能获取同屏中的其他组件
@@ -243,6 +253,11 @@ namespace Weldalio.DataVisualization.Component
     #region LocateCandleTimeMenuItem
     public class LocateCandleTimeMenuItem : MenuItem, IMenuItem, IChartFunction
     {
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
+
         private string _HeaderTextKey = "Charting.LocateCandle";
         /// <summary>
         /// Key of MenuItem Header text
@@ -319,7 +334,7 @@ namespace Weldalio.DataVisualization.Component
         /// <summary>
         /// 该组件内部设置的数据提供者
         /// </summary>
-        public Interface.DataProvider.IOuterDataProvider DataProvider { get; set; }
+        public IOuterDataProvider DataProvider { get; set; }
 
         /// <summary>
         /// 容器对象，能获取同屏中的其他组件
@@ -587,6 +602,11 @@ namespace Weldalio.DataVisualization.Component
     /// </summary>
     public class FunctionVisibleMenuItem : MenuItem, IMenuItem, IChartFunction
     {
+        // IChartFunction's default members (read and write through DataProvider); net48 has no default interface members.
+        ITrendOuterDataProvider IChartFunction.trendDataCollection { get => DataProvider.trendDataCollection; set => DataProvider.trendDataCollection = value; }
+        ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
+        ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
+
         private string _HeaderTextKey = "Charting.FunctionVisibleSetting";
 
         /// <summary>
@@ -702,7 +722,7 @@ namespace Weldalio.DataVisualization.Component
         /// <summary>
         /// 该组件内部设置的数据提供者
         /// </summary>
-        public Interface.DataProvider.IOuterDataProvider DataProvider { get; set; }
+        public IOuterDataProvider DataProvider { get; set; }
 
         /// <summary>
         /// 容器对象，能获取同屏中的其他组件

@@ -13,7 +13,7 @@ using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.DataVisualization.Component
 {
-    internal class TrendBSMarkMenuItem : MenuItem, IMenuItem
+    internal class TrendBSMarkMenuItem : MultipleSelectMenuItem, IMenuItem
     {
         private string _headerTextKey = "Trend.BSMark";
        

@@ -27,6 +27,16 @@ namespace Weldalio.Sdk
         public static event Action<ChartShowConfig> UpdateDataContext;
 
         /// <summary>
+        /// 右键指向图表设置-坐标轴设置: the chart settings window is asked to show its axis page (the newer 041 manager's).
+        /// </summary>
+        public static event Action ShowChartConfigWindowToAxisSetting;
+
+        public static void InvokeShowChartConfigWindowToAxisSetting()
+        {
+            ShowChartConfigWindowToAxisSetting?.Invoke();
+        }
+
+        /// <summary>
         /// Null until the property is first read or assigned. Assigning null makes the next read
         /// rebuild it.
         /// </summary>
