@@ -19,6 +19,8 @@ namespace Weldalio.DataVisualization
     {
         protected FloatElementMask floatElementMask = null;
         private readonly Grid MainGrid = new Grid() ;
+
+        public FrameworkElement ChartGrid => MainGrid;
         protected IChartCanvas chartCanvas = new ChartCanvas() { IsHitTestVisible = false };
         protected ElementMask elementMask = new ElementMask();
 

@@ -219,5 +219,8 @@ namespace Weldalio.DataVisualization.Interface
         // 063's measuring tool (MeasurementChartFuntion, which ComponentAgent makes for NormalComponentType_TrendMeasurement)
         // names its kind so: an alias of that kind.
         特定图形工具 = MeasureDistanceLine,
+        // 063's order-price line (OrderLineChartFunction, which ComponentAgent makes for NormalComponentType_QuamevikOrder)
+        // names its kind so: an alias of that kind.
+        OrderLine = NormalComponentType_QuamevikOrder,
     }
 }

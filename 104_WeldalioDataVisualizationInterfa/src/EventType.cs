@@ -748,6 +748,14 @@ namespace Weldalio.DataVisualization.Interface
         Sync,
         DrawlineChartMouseUp,
         ChangePriceLineInKLine,
+        // 063's order-price line (OrderLineChartFunction) waits for these: the master chart reset, slid and zoomed, and the
+        // chart control unloaded; no held event means them, so the next free values.
+        ResetMasterChart,
+        MasterChartSliding,
+        MasterChartZommed,
+        ControlUnLoaded,
+        // Its name for the master chart's finished plot.
+        CompleteDraw = MasterChartPlotFinish,
         // Their other spelling of a held event; an alias, so it stays last.
         DataHandlerReset = DataHandlerReSet,
         // 063's components read the security change (SecurityChangedArgs) under these names (README, issue 26 wave 15).

@@ -17,5 +17,8 @@ namespace Weldalio.DataVisualization.Interface
         IPlotArea GetPlotAreaData();
 
         IElementMask GetElementMask();
+
+        /// <summary>The grid that holds the chart's canvas and masks (063's OrderLineChartFunction asks whether it shows).</summary>
+        System.Windows.FrameworkElement ChartGrid { get; }
     }
 }

@@ -71,6 +71,9 @@ namespace Weldalio.Sdk
 
         public HanfingSingleLine HanfingSingleLineCloseOut { get; set; }
 
+        //委托价线: the line at the price of the order being entered (063's OrderLineChartFunction)
+        public OrderPriceLine OrderPriceLine { get; set; }
+
         //The CostLine parameter setting
         public CostLine CostLine { get; set; }
 
@@ -422,6 +425,18 @@ namespace Weldalio.Sdk
     public class HanfingSingleLine
     {
         public bool HanfingSingleLineStatus { get; set; }
+        public string BrushKey { get; set; }
+        public int LineThickness { get; set; }
+        public double Opacity { get; set; }
+        public int LineType { get; set; }
+    }
+
+    /// <summary>
+    /// The Order Price Line Parameter
+    /// </summary>
+    public class OrderPriceLine
+    {
+        public bool OrderLineStatus { get; set; }
         public string BrushKey { get; set; }
         public int LineThickness { get; set; }
         public double Opacity { get; set; }

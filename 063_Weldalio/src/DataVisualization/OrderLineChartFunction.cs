@@ -11,6 +11,8 @@ using System.Threading.Tasks;
 using System;
 using System.Windows;
 using System.Windows.Threading;
+using Weldalio.Sdk;
+using Weldalio.Table;
 
 namespace Weldalio.DataVisualization
 {

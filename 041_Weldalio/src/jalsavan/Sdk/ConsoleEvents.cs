@@ -114,6 +114,9 @@ namespace Jalsavan.Sdk
 
         public static event Action SmallWindowAwakeMainWindow;
 
+        /// <summary>The order-price line is to be drawn (true) or hidden (false): the order's price kind, its price, market and code.</summary>
+        public static event Action<bool, Weldalio.DataVisualization.Interface.OrderPriceType, double, string, string> DrawOrderLineEvent;
+
         public static void InvokeRiseTypeChanged() => RiseTypeChanged?.Invoke();
 
         public static void InvokeApplyPeriod() => ApplyPeriod?.Invoke();
@@ -159,5 +162,7 @@ namespace Jalsavan.Sdk
         public static void InvokeRestoreIndicatorPanel(HashSet<string> indicatorIds, string pageName) => RestoreIndicatorPanelHandler?.Invoke(indicatorIds, pageName);
 
         public static void InvokeOpenSmallWindow(int kind) => OpenSmallWindow?.Invoke(kind);
+
+        public static void InvokeDrawOrderLineEvent(bool startDrawing, Weldalio.DataVisualization.Interface.OrderPriceType orderPriceType, double price, string market, string code) => DrawOrderLineEvent?.Invoke(startDrawing, orderPriceType, price, market, code);
     }
 }

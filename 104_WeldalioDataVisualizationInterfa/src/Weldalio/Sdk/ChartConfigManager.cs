@@ -234,6 +234,12 @@ namespace Weldalio.Sdk
                 };
             }
 
+            // The order-price line starts on (the newer 041 manager's default).
+            if (null == chartConfig.OrderPriceLine)
+            {
+                chartConfig.OrderPriceLine = new OrderPriceLine() { OrderLineStatus = true, BrushKey = BrushKeys.Blue7, LineThickness = 1, Opacity = 1, LineType = 1 };
+            }
+
             if (null == chartConfig.CostLine)
             {
                 chartConfig.CostLine = new CostLine()

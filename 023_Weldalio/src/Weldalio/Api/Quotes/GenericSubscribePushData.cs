@@ -95,6 +95,9 @@ namespace Weldalio.Api.Quotes
             this.ExtraData = ExtraData;
         }
 
+        /// <summary>find_data_by_security under the name its newer callers use.</summary>
+        public Dictionary<Field, object> FindDataBySecurity(Security security) => find_data_by_security(security);
+
         public Dictionary<Field, object> find_data_by_security(Security security)
         {
             try
