@@ -53,7 +53,7 @@ namespace Weldalio.DataVisualization
         /// <summary>
         /// The server has no older candle than the first cached one.
         /// </summary>
-        public bool isDataToLeftEnd;
+        public bool isDataToLeftEnd { get; set; }
 
         public CandleLineDataSet MainCandleSeriesData { get; } = new CandleLineDataSet();
 
@@ -330,6 +330,71 @@ namespace Weldalio.DataVisualization
             foreach (var pair in values)
             {
                 cached[pair.Key] = ToFieldValue(pair.Value);
+            }
+        }
+
+        /// <summary>
+        /// Stores a candle reply's rows in cache (the caller's own) under their times: day and longer candles carry
+        /// their yyyyMMdd date, the others their time stamp. A reply for another security than security is not
+        /// stored. isClear empties cache first; toHandlerCache also stores the rows in this handler's cache, its
+        /// shown candles kept (as CacheReply), and isNotify then tells OnXAxisSessionDataChanged when dates were
+        /// added; an isFront (older candles) reply with fewer rows than requestCount reaches the oldest candle.
+        /// </summary>
+        public void CacheCandleData(CandleReplyDataV2 reply, Security security, SortedDictionary<DateTime, Dictionary<Field, FieldValue>> cache,
+            bool isClear, bool isFront, bool toHandlerCache, bool isNotify, int requestCount)
+        {
+            if (reply?.data == null || (!Security.IsNullOrBad(reply.RequestSecurity) && !reply.RequestSecurity.Equals(security)))
+            {
+                return;
+            }
+            if (isClear)
+            {
+                cache.Clear();
+            }
+            DateTime firstShown = IndexOfFirstKlineInCache >= 0 && IndexOfFirstKlineInCache < cacheKeys.Count ? cacheKeys[IndexOfFirstKlineInCache] : DateTime.MinValue;
+            int added = 0;
+            foreach (var row in reply.data)
+            {
+                if (row == null || !row.TryGetValue(QuoteFields.date_time, out var value))
+                {
+                    continue;
+                }
+                string text = value.ValueAsString();
+                DateTime time;
+                if (reply.period.IsMinute || reply.period.IsSecond)
+                {
+                    if (!long.TryParse(text, out long stamp))
+                    {
+                        continue;
+                    }
+                    time = Weldalio.Core.Protocols.WeldalioHelper.UnixTimeStampToDateTime(stamp);
+                }
+                else if (!DateTime.TryParseExact(text, "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out time))
+                {
+                    continue;
+                }
+                cache[time] = row;
+                if (toHandlerCache)
+                {
+                    added += candleCache.ContainsKey(time) ? 0 : 1;
+                    candleCache[time] = row;
+                }
+            }
+            if (toHandlerCache)
+            {
+                cacheKeys = candleCache.Keys.ToList();
+                if (firstShown != DateTime.MinValue)
+                {
+                    IndexOfFirstKlineInCache = cacheKeys.BinarySearch(firstShown);
+                }
+                if (isNotify && added > 0)
+                {
+                    OnXAxisSessionDataChanged?.Invoke(EventType.XAxisSessionDataChanged, EventArgs.Empty);
+                }
+            }
+            if (isFront && requestCount > 0 && reply.data.Count < requestCount)
+            {
+                isDataToLeftEnd = true;
             }
         }
 

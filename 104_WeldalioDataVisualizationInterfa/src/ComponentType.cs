@@ -120,6 +120,8 @@ namespace Weldalio.DataVisualization.Interface
         DIYCodeStyleContextMenu,
         LocateCandleTimeMenu,
         FunctionVisibleSettingMenu,
+        // 063's candle time belt (CandleTimeBelt) names its kind so: the next free value.
+        Normal,
         // 063's LimitUpDownAndNoticeManagement (the limit-up analysis and important-notice tags) names it so (README, issue 26 wave 15).
         LimitUpDownAndImportant = LimitUpAnalysisNotice,
         // 063's K-line type menu item names its component so (README, issue 26 wave 15).

@@ -754,6 +754,14 @@ namespace Weldalio.DataVisualization.Interface
         MasterChartSliding,
         MasterChartZommed,
         ControlUnLoaded,
+        // 063's candle time belt (CandleTimeBelt) waits for these: the chart switching, the candle data pushed, the candle cache
+        // grown by older data (BoolArgs: pushed), the shown candles moved, a candle request running (BoolArgs); no held event
+        // means them, so the next free values.
+        CHART_CHANGING,
+        RECEIVED_PUSH_DATA,
+        UPDATE_CACHE,
+        POSITION_CHANGED,
+        REQUESTING_CANDLE,
         // Its name for the master chart's finished plot.
         CompleteDraw = MasterChartPlotFinish,
         // Their other spelling of a held event; an alias, so it stays last.
@@ -910,5 +918,12 @@ namespace Weldalio.DataVisualization.Interface
         ChartMouseUp = DeputyChartMouseUp,
         KeyPress = ShortcutNotify,
         ChangeMouseCursor = ChartCursor,
+        // 063's candle time belt names held events so: the located time span (LocateCandleTimeArgs), the theme changed, the
+        // chart's data cleared, the mouse released and left the chart.
+        LOCATE_CANDLE_TIME = GlobalEvent_LocateProduceTimeChanged,
+        THEME_CHANGED = ThemeChanged,
+        CLEAR_DATA = MainChartClearData,
+        MOUSE_RELEASE = MouseUp,
+        MOUSE_LEAVE = MouseLeave,
     }
 }

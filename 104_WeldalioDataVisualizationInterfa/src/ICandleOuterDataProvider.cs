@@ -78,5 +78,16 @@ namespace Weldalio.DataVisualization.Interface
         double GetOpenPriceByDateTime(DateTime date);
 
         int GetIndexByDatetimeInCache(DateTime dateTime);
+
+        /// <summary>
+        /// True once the cache holds the oldest candle there is.
+        /// </summary>
+        bool isDataToLeftEnd { get; }
+
+        /// <summary>
+        /// Stores a candle reply's rows in cache under their times.
+        /// </summary>
+        void CacheCandleData(CandleReplyDataV2 reply, Security security, SortedDictionary<DateTime, Dictionary<Field, FieldValue>> cache,
+            bool isClear, bool isFront, bool toHandlerCache, bool isNotify, int requestCount);
     }
 }

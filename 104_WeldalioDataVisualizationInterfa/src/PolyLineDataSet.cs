@@ -15,6 +15,15 @@ namespace Weldalio.DataVisualization.Interface
             Value = value;
             DateTime = dateTime;
         }
+        public PolyLinePoint(double value, DateTime dateTime, int index) : this(value, dateTime)
+        {
+            Index = index;
+        }
+
+        /// <summary>
+        /// The point's place in its caller's data (063's candle time belt: in its close cache).
+        /// </summary>
+        public int Index { get; set; }
 
         public double Value { get; set; }
         public DateTime DateTime { get; set; }
@@ -27,6 +36,10 @@ namespace Weldalio.DataVisualization.Interface
     {
         public List<PolyLinePoint> Points = new List<PolyLinePoint>();
         public bool IsEmpty => Points.Count == 0;
+        // 063's candle time belt reads these under these names.
+        public List<PolyLinePoint> points => Points;
+        public double highest => Highest;
+        public double lowest => Lowest;
         public override void Clear()
         {
             Points.Clear();

@@ -31,6 +31,15 @@ namespace Weldalio.DataVisualization.Interface
 
         public bool IsCanDrawPath { get; set; }
         /// <summary>
+        /// 063's candle time belt names the area fill under the line so.
+        /// </summary>
+        public bool isTrend { get => IsCanDrawPath; set => IsCanDrawPath = value; }
+        /// <summary>
+        /// False fills the area with trendFillBrush (else the pen's brush) instead of the fading gradient.
+        /// </summary>
+        public bool IsTrendLinearBrush = true;
+        public Brush trendFillBrush;
+        /// <summary>
         /// Starts as an empty data set, so StepLineVisual skips it until points are added.
         /// </summary>
         public PolyLineDataSet series_data = new PolyLineDataSet();

@@ -159,9 +159,9 @@ namespace Weldalio.DataVisualization.Interface
                         // the catch closes the context.
                         if (current_parameter.IsCanDrawPath)
                         {
-                            if (IsDrawShadow)
+                            if (IsDrawShadow || !current_parameter.IsTrendLinearBrush)
                             {
-                                var brush = current_parameter.series_pen.Brush;
+                                var brush = current_parameter.trendFillBrush ?? current_parameter.series_pen.Brush;
                                 var streamClip = new StreamGeometry();
                                 using (var ctx = streamClip.Open())
                                 {

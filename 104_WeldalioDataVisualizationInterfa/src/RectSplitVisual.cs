@@ -12,6 +12,7 @@ namespace Weldalio.DataVisualization.Interface
     public class RectSplitVisual : DrawingVisual, IRectVisual
     {
         public List<RectParameter> rectParamter { get; set; } = new List<RectParameter>();
+        public List<RectParameter> RectParamter => rectParamter;
 
 
         public void DoPlot()

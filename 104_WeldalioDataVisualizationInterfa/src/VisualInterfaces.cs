@@ -80,6 +80,8 @@ namespace Weldalio.DataVisualization.Interface
     public interface IRectVisual : IPaintDrawingVisual
     {
         List<RectParameter> rectParamter { get; set; }
+        // 063's candle time belt reads the list under this name.
+        List<RectParameter> RectParamter { get; }
     }
 
     /// <summary>

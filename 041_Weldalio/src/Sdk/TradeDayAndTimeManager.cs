@@ -408,6 +408,22 @@ namespace Weldalio.Sdk
             return convertTimeArg;
         }
         static object _lock = new object();
+
+        /// <summary>
+        /// A candle request's end time for a shown candle time. Minute candles are shown converted by convertTimeArg
+        /// (null: the security's own, as the chart converts them), so they go back to the security's zone and are
+        /// asked as the packed protocol minute; the others keep their date, asked as yyyyMMdd.
+        /// </summary>
+        public string ConvertCandleRequestTime(ConvertTimeArg convertTimeArg, DateTime time, Security security, Period period)
+        {
+            if (!period.IsMinute)
+            {
+                return time.ToString("yyyyMMdd");
+            }
+            var shown = convertTimeArg ?? Helpers.GetTimeConvertArg(security, false, security);
+            var back = new ConvertTimeArg { Time = time, TimeZone = shown.TimeZoneConvert, IsDayLight = shown.IsDayLightConvert, TimeZoneConvert = shown.TimeZone, IsDayLightConvert = shown.IsDayLight };
+            return TimeConvertHelper.DateTimeToOtherDateTime(back).to_garvitia_time().ToString();
+        }
     }
 
     /// <summary>

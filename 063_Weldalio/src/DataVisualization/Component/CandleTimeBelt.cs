@@ -18,6 +18,7 @@ using Flight.Base;
 using Weldalio.UI.Controls;
 using Flight.Sdk;
 using Weldalio.Api.Quotes;
+using Weldalio.Resource.Cursors;
 
 namespace Weldalio.DataVisualization.Component
 {
@@ -286,9 +287,9 @@ namespace Weldalio.DataVisualization.Component
             var uri = ResourcesManager.Current.ThemeName == "ThemeLight" ?
                           "res/candle_time_slider_white.png" : "res/candle_time_slider_dark.png";
 
-            var leftImage = FlightHelpers.GetResImage(uri);
+            var leftImage = Helpers.GetResImage(uri);
 
-            var rightImage = FlightHelpers.GetResImage(uri);
+            var rightImage = Helpers.GetResImage(uri);
 
             _leftSlider.Content = leftImage;
             _rightSlider.Content = rightImage;
@@ -884,7 +885,7 @@ namespace Weldalio.DataVisualization.Component
             }
 
             //缓存数据
-            var convertTimeArg = JalsavanSdkHelper.GetTimeConvertArg(_security, false, _security);
+            var convertTimeArg = Helpers.GetTimeConvertArg(_security, false, _security);
             var candleData = new CandleReplyDataV2(result, tempPeriod, convertTimeArg);
             // A reply no larger than the count requested is taken as reaching the oldest data, so
             // _isDataToLeftEnd is set. This happens before the empty check, so an empty reply also
