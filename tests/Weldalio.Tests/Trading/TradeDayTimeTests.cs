@@ -31,5 +31,18 @@ namespace Weldalio.Tests.Trading
             }, monday);
             Assert.Equal(new[] { Tuple.Create(new DateTime(2026, 12, 11, 9, 0, 0), new DateTime(2026, 12, 11, 11, 30, 0)) }, friday);
         }
+
+        [Fact]
+        public void ACandleTimeBeltRequestGoesBackToTheSecuritysZoneForMinuteCandlesAndKeepsTheDateOtherwise()
+        {
+            var shownInLocalTime = new Weldalio.Core.ConvertTimeArg { TimeZone = 0, TimeZoneConvert = -28800 };
+            var manager = TradeDayAndTimeManager.GetInstance();
+
+            var minute = manager.ConvertCandleRequestTime(shownInLocalTime, new DateTime(2026, 12, 14, 17, 30, 0), Weldalio.Core.Security.BadSecurity, Weldalio.Core.Periods.one_min);
+            var day = manager.ConvertCandleRequestTime(shownInLocalTime, new DateTime(2026, 12, 14), Weldalio.Core.Security.BadSecurity, Weldalio.Core.Periods.day);
+
+            Assert.Equal(new DateTime(2026, 12, 14, 9, 30, 0).to_garvitia_time().ToString(), minute);
+            Assert.Equal("20261214", day);
+        }
     }
 }
