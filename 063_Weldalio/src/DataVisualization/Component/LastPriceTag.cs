@@ -23,7 +23,7 @@ namespace Weldalio.DataVisualization.Component
         ICandleOuterDataProvider IChartFunction.candleDataCollection { get => DataProvider.candleDataCollection; set => DataProvider.candleDataCollection = value; }
         ITickOuterDataProvider IChartFunction.tickDataCollection { get => DataProvider.tickDataCollection; set => DataProvider.tickDataCollection = value; }
 
-        public ComponentType componentType => ComponentType.LastPriceTag;
+        public virtual ComponentType componentType => ComponentType.LastPriceTag;
 
         public IOuterDataProvider DataProvider { get; set; }
 
@@ -85,12 +85,31 @@ namespace Weldalio.DataVisualization.Component
                     return price;
                 }
             }
+            return GetLastDataPrice();
+        }
+
+        /// <summary>
+        /// The last candle's close, NaN without candles.
+        /// </summary>
+        protected virtual double GetLastDataPrice()
+        {
             var candles = DataProvider.candleDataCollection?.GetAllCandleCacheData();
             if (candles != null && candles.Count > 0 && candles.Last().Value.TryGetValue(QuoteFields.close, out FieldValue close))
             {
                 return close.ValueAsDouble();
             }
             return double.NaN;
+        }
+
+        /// <summary>
+        /// The pen of the chart settings' latest-price line (LatestMarkedPrice), null while it is off.
+        /// </summary>
+        protected virtual Pen GetLinePen()
+        {
+            var config = ConfigAccessor.Get<ChartShowConfig>().LatestMarkedPrice;
+            return config.LatestMarkedPriceStatus
+                ? Pens.MakePen(SolidColorBrushes.MakeOpacityBrushKey(config.BrushKey, config.Opacity), config.LineThickness, ChartConfigManager.GetDashStyle(config.LineType))
+                : null;
         }
 
         private void Replot()
@@ -106,13 +125,13 @@ namespace Weldalio.DataVisualization.Component
                 lineVisual.ListLineParameter.Add(lineParam);
             }
             lineParam.Lines.Clear();
-            var config = ConfigAccessor.Get<ChartShowConfig>().LatestMarkedPrice;
+            Pen pen = GetLinePen();
             double price = GetLatestPrice();
-            if (config.LatestMarkedPriceStatus && !double.IsNaN(price) && GetMouseYByYValue(price, out double mouseY))
+            if (pen != null && !double.IsNaN(price) && GetMouseYByYValue(price, out double mouseY))
             {
                 Rect plot = Containers.MasterChart.GetPlotAreaData().GetPlotArea();
                 lineVisual.Clip = new RectangleGeometry(plot);
-                lineParam.LinePen = Pens.MakePen(SolidColorBrushes.MakeOpacityBrushKey(config.BrushKey, config.Opacity), config.LineThickness, ChartConfigManager.GetDashStyle(config.LineType));
+                lineParam.LinePen = pen;
                 lineParam.Lines.Add(new LinePoint(new Point(plot.Left, mouseY), new Point(plot.Right, mouseY)));
             }
             lineVisual.DoPlot();
