@@ -887,6 +887,11 @@ namespace Weldalio.DataVisualization.Interface
         // The candle group raises the change of its x axis's dates (CandleDataHandler.OnXAxisSessionDataChanged) under
         // this name; the groups' event table holds it as OnXAxisChanged, which its functions ask for (README, issue 26 w23c).
         CandleChartGroupXAxisSessionDataChanged = OnXAxisChanged,
+        // 063's chart context menu (ChartContextMenu.cs) names held events so: the custom indicator's modify/close
+        // entry carries ModifyIndicatorSettingArgs, the locate-time entry LocateCandleTimeArgs (what the shadow reads).
+        DiyIndicatorManager = ModifyIndicatorSetting,
+        LocateCandleTime = GlobalEvent_LocateProduceTimeChanged,
+        LocateCandle = GlobalEvent_LocateProduceTimeChanged,
         // 063's measuring tool names held events so: a sub-chart (pack) shown or removed, the data loaded again (as ChartReload),
         // a deputy chart's mouse pressed and released, the chart's key sent to each function (KeyResultArgs), the cursor it
         // asks of its host (CursorArgs, which the group sets on ChartCursor).
