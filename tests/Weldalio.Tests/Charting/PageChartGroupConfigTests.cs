@@ -49,6 +49,8 @@ namespace Weldalio.Tests.Charting
             Assert.True(config.GetTrendComponent(TrendComponentTypes.MiniTrendWithoutFloatWindow).SequenceEqual(new[] { ComponentType.IndicatorTitle }));
             Assert.True(config.GetCandleMenuItems(CandleMenuItemsTypes.SHSZ).SequenceEqual(new[] { IMenuItemsTypecs.ADD_BLOCK_SIMPLE, IMenuItemsTypecs.MENU_OVERLAP, IMenuItemsTypecs.ShowCap, IMenuItemsTypecs.KXYDMERIGE_ITEM,
                 IMenuItemsTypecs.CANDLE_REPORT, IMenuItemsTypecs.STOCK_NOTES, IMenuItemsTypecs.STOCK_WARN_ITEM }));
+            Assert.Contains(IMenuItemsTypecs.TrendPlayBack, config.GetTrendMenuItems(TrendMenuItemsTypes.SHSZ));
+            Assert.DoesNotContain(IMenuItemsTypecs.TrendPlayBack, config.GetTrendMenuItems(TrendMenuItemsTypes.Mini));
         }
     }
 }
