@@ -36,6 +36,10 @@ using System.Windows.Interop;
 using System.Windows.Media;
 using System.Windows.Threading;
 using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
+using FieldValueFormat = Weldalio.Sdk.ModuleModel.FieldValueFormat;
+using FieldValueColor = Weldalio.Sdk.ModuleModel.FieldValueColor;
+using WeldalioBratenor = Weldalio.Sdk.WeldalioBratenor;
+using StockNameCache = Weldalio.Sdk.StockNameQuery.StockNameCache;
 
 namespace Weldalio.Widgets
 {
@@ -206,12 +210,12 @@ namespace Weldalio.Widgets
                         return;
                     }
                     SelfStockHelper.AddSecurity(Security);
-                    Weldalio.Sdk.WeldalioBratenor.Current.SendActionNew(28928, Weldalio.Sdk.WeldalioBratenor.NoneKey, Weldalio.Sdk.WeldalioBratenor.LeftButtonDown, new string[] { "个股", "加自选" });
+                    WeldalioBratenor.Current.SendActionNew(28928, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, new string[] { "个股", "加自选" });
                 }
                 else
                 {
                     NewProtocol.SelfStock.Remove(Security);
-                    Weldalio.Sdk.WeldalioBratenor.Current.SendActionNew(28928, Weldalio.Sdk.WeldalioBratenor.NoneKey, Weldalio.Sdk.WeldalioBratenor.LeftButtonDown, new string[] { "个股", "删自选" });
+                    WeldalioBratenor.Current.SendActionNew(28928, WeldalioBratenor.NoneKey, WeldalioBratenor.LeftButtonDown, new string[] { "个股", "删自选" });
                 }
 
             };
@@ -278,7 +282,7 @@ namespace Weldalio.Widgets
                 if (RisePercentageLab.Content != null && RisePercentageLab.Content.ToString().TrimEnd('%').TryValueAsDouble(out var num))
                 {
                     var dic = new Dictionary<Field, object>() { { QuoteFields.rise_percentage, num } };
-                    RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.rise_percentage, dic, Weldalio.Sdk.ModuleModel.FieldValueColor.Amount));
+                    RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.rise_percentage, dic, FieldValueColor.Amount));
                 }
             }
         }
@@ -567,14 +571,14 @@ namespace Weldalio.Widgets
                 UpdateAvgHandle(dic[QuoteFields.rise_percentage].ValueAsDouble());
             }
 
-            var nametext = FieldTextConverter.Convert(Security, QuoteFields.security_name, dic, Weldalio.Sdk.ModuleModel.FieldValueFormat.Raw);
+            var nametext = FieldTextConverter.Convert(Security, QuoteFields.security_name, dic, FieldValueFormat.Raw);
             if (Security.Market.IsOption() || Security.IsOtcFund())
             {
                 await StockNameRequestManager.instance.RequestStockName(StockNameRequestManager.instance.GetMainMarket(Security));
             }
-            CodeLab.Text = Security.Market.IsOption() || Security.IsOtcFund() ? await Weldalio.Sdk.StockNameQuery.StockNameCache.instance.AsyncGetOptionCodeByKey(Security) : Security.Code.ToString();
+            CodeLab.Text = Security.Market.IsOption() || Security.IsOtcFund() ? await StockNameCache.instance.AsyncGetOptionCodeByKey(Security) : Security.Code.ToString();
             #region 使用中
-            var colorkey = FieldColorKeyCoverter.Convert(Security, QuoteFields.security_name, dic, Weldalio.Sdk.ModuleModel.FieldValueColor.Default);
+            var colorkey = FieldColorKeyCoverter.Convert(Security, QuoteFields.security_name, dic, FieldValueColor.Default);
             if (this.IsShiledFunction(ShieldFunctionType.ShiledNameColor))
             {
                 colorkey = Helpers.GetSelfStockBrushColorKeyNoCheck(Security);
@@ -688,7 +692,7 @@ namespace Weldalio.Widgets
                 // it differs from the short name.
                 Task.Run(() =>
                 {
-                    var name = Weldalio.Sdk.StockNameQuery.StockNameCache.instance.GetStockNameByType(reqSecurity, StockNameType.IndexFullName);
+                    var name = StockNameCache.instance.GetStockNameByType(reqSecurity, StockNameType.IndexFullName);
                     if (!string.IsNullOrWhiteSpace(name))
                     {
                         Weldalio.Core.Protocols.Logger.Info($"获取到了股票 {reqSecurity} 的全称为 {name}", true);
@@ -980,17 +984,17 @@ namespace Weldalio.Widgets
                 // the futures rise fields. All other markets use the plain rise fields.
                 if (Security.Market.IsOption() || Security.Market.IsCalRisePercentByPreSettle())
                 {
-                    price_rise = FieldTextConverter.Convert(Security, QuoteFields.futures_rise_amount, dic, Weldalio.Sdk.ModuleModel.FieldValueFormat.RiseAmount);
-                    percentage_rise = FieldTextConverter.Convert(Security, QuoteFields.futures_rise_percentage, dic, Weldalio.Sdk.ModuleModel.FieldValueFormat.RisePercentage);
-                    RiseAmountLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.futures_rise_amount, dic, Weldalio.Sdk.ModuleModel.FieldValueColor.Amount));
-                    RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.futures_rise_percentage, dic, Weldalio.Sdk.ModuleModel.FieldValueColor.Amount));
+                    price_rise = FieldTextConverter.Convert(Security, QuoteFields.futures_rise_amount, dic, FieldValueFormat.RiseAmount);
+                    percentage_rise = FieldTextConverter.Convert(Security, QuoteFields.futures_rise_percentage, dic, FieldValueFormat.RisePercentage);
+                    RiseAmountLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.futures_rise_amount, dic, FieldValueColor.Amount));
+                    RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.futures_rise_percentage, dic, FieldValueColor.Amount));
                 }
                 else
                 {
-                    price_rise = FieldTextConverter.Convert(Security, QuoteFields.rise_amount, dic, Weldalio.Sdk.ModuleModel.FieldValueFormat.RiseAmount);
-                    percentage_rise = FieldTextConverter.Convert(Security, QuoteFields.rise_percentage, dic, Weldalio.Sdk.ModuleModel.FieldValueFormat.Percent_2Decimal_Plus);
-                    RiseAmountLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.rise_amount, dic, Weldalio.Sdk.ModuleModel.FieldValueColor.Amount));
-                    RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.rise_percentage, dic, Weldalio.Sdk.ModuleModel.FieldValueColor.Amount));
+                    price_rise = FieldTextConverter.Convert(Security, QuoteFields.rise_amount, dic, FieldValueFormat.RiseAmount);
+                    percentage_rise = FieldTextConverter.Convert(Security, QuoteFields.rise_percentage, dic, FieldValueFormat.Percent_2Decimal_Plus);
+                    RiseAmountLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.rise_amount, dic, FieldValueColor.Amount));
+                    RisePercentageLab.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.rise_percentage, dic, FieldValueColor.Amount));
                 }
 
                 #region 延迟屏蔽字段
@@ -998,11 +1002,11 @@ namespace Weldalio.Widgets
                 // RisePercentage format, even for markets that used the futures field above.
                 if (this.IsShiledFunction(ShieldFunctionType.ShieldQuoteDelayed))
                 {
-                    percentage_rise = FieldTextConverter.Convert(Security, QuoteFields.rise_percentage, dic, Weldalio.Sdk.ModuleModel.FieldValueFormat.RisePercentage);
+                    percentage_rise = FieldTextConverter.Convert(Security, QuoteFields.rise_percentage, dic, FieldValueFormat.RisePercentage);
                 }
                 #endregion
 
-                LatestPrice.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.latest, dic, Weldalio.Sdk.ModuleModel.FieldValueColor.Latest));
+                LatestPrice.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.latest, dic, FieldValueColor.Latest));
                 RiseAmountLab.Content = price_rise;
                 // A suspended security gets a percentage text containing the suspension word. The
                 // label is hidden in that case and its old content is left in place.
@@ -1212,7 +1216,7 @@ namespace Weldalio.Widgets
                     newCell.Lbl_StickyNote = sticky_note;
                 }
                 NameLab.CellDataText = newCell;
-                NameLab.SetSecurityNameResourceProperty(TextBlock.ForegroundProperty, FieldColorKeyCoverter.Convert(Security, QuoteFields.security_name, dic, Weldalio.Sdk.ModuleModel.FieldValueColor.Default));
+                NameLab.SetSecurityNameResourceProperty(TextBlock.ForegroundProperty, FieldColorKeyCoverter.Convert(Security, QuoteFields.security_name, dic, FieldValueColor.Default));
             }
             catch (Exception ex)
             {
@@ -1276,7 +1280,7 @@ namespace Weldalio.Widgets
                 if (value.IsBad() || value.ValueAsString() == "--" || value.ToString() == "")
                 {
                     LatestPrice.SetForegroundKey(BrushKeys.C2);
-                    LatestPrice.Text = FieldTextConverter.Convert(Security, QuoteFields.latest, FieldData, Weldalio.Sdk.ModuleModel.FieldValueFormat.ContentTooTight);
+                    LatestPrice.Text = FieldTextConverter.Convert(Security, QuoteFields.latest, FieldData, FieldValueFormat.ContentTooTight);
                     if (IsLimitUpOrLimitDown && !this.IsShiledFunction(ShieldFunctionType.ShieldFontBlink))
                     {
                         LatestPrice.TextDecorations = TextDecorations.Underline;
@@ -1321,7 +1325,7 @@ namespace Weldalio.Widgets
                 }
             }
             LatestPriceLaeContent = main_str;
-            LatestPrice.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.latest, FieldData, Weldalio.Sdk.ModuleModel.FieldValueColor.Latest));
+            LatestPrice.SetForegroundKey(FieldColorKeyCoverter.Convert(Security, QuoteFields.latest, FieldData, FieldValueColor.Latest));
         }
 
 
