@@ -8,15 +8,15 @@ using Weldalio.Bratenor;
 using Weldalio.Api.Quotes;
 using Weldalio.UI;
 using Weldalio.Util;
-using Weldalio.Api.Quotes.MergeData;
 using Jalsavan.Sdk;
-using Weldalio.Api.AdditionalData;
-
-using Weldalio.Api.Quotes.ZtfData;
 
 
-using GalvoLin.Decorator;
+
 using System.Media;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.CompositeControl
 {

@@ -7,6 +7,7 @@ using Weldalio.UI;
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using FlightState = Weldalio.Sdk.FuturePro.FlightState;
 
 namespace Weldalio.CompositeControl
 {
@@ -203,7 +204,7 @@ namespace Weldalio.CompositeControl
                                 // client is not logged in, or there is no main trade caller or
                                 // broker account, the checkbox keeps whatever state it had. An
                                 // account with no stored entry reads as false and shows unchecked.
-                                if (FuturePro.FlightCache.flightState == FlightState.Logined)
+                                if (Weldalio.Sdk.FuturePro.FlightCache.flightState == FlightState.Logined)
                                 {
                                     if (TradeCallerManager.Main?.BrokerAccount != null)
                                     {

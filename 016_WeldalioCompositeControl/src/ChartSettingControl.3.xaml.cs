@@ -7,6 +7,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk;
 using Weldalio.DataVisualization.Interface;
+using ChartConfigEunm = Weldalio.Sdk.ChartConfigEunm;
 
 namespace Weldalio.CompositeControl
 {

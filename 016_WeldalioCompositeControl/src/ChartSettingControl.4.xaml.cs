@@ -10,6 +10,8 @@ using Weldalio.Util;
 using System.Windows.Markup;
 using System.Collections.Generic;
 using System.Linq;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
 
 namespace Weldalio.CompositeControl
 {

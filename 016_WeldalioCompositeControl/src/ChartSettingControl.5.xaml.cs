@@ -4,6 +4,10 @@ using Weldalio.UI;
 using System;
 using System.Windows;
 using System.Windows.Controls;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
+using PageNames = Weldalio.Context.Misc.PageNames;
 namespace Weldalio.CompositeControl
 {
     public partial class ChartSettingControl

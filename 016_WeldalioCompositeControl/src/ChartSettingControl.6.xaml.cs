@@ -5,6 +5,9 @@ using Weldalio.Sdk;
 using System.Windows;
 using Weldalio.Bratenor;
 using Weldalio.Interface;
+using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
+using BratenorBurying = Weldalio.Bratenor.BratenorBurying;
+using PageNames = Weldalio.Context.Misc.PageNames;
 
 namespace Weldalio.CompositeControl
 {

@@ -5,6 +5,7 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Jalsavan.Sdk;
 using Weldalio.DataVisualization.Interface;
+using ChartConfigEunm = Weldalio.Sdk.ChartConfigEunm;
 using System.Windows.Input;
 using System.Threading.Tasks;
 using Weldalio.UI.Controls;

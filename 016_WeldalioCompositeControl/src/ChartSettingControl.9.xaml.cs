@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Weldalio.DataVisualization.Interface;
+using ChartConfigEunm = Weldalio.Sdk.ChartConfigEunm;
 using Weldalio.Sdk;
 using Weldalio.UI;
 using UserControl = System.Windows.Controls.UserControl;

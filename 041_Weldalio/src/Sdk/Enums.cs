@@ -602,6 +602,8 @@ namespace Weldalio.Sdk
         Future = OperateConditionOrder,
         ConditionButtonStatusChanged = ConditionSetButtonStatus,
         ConditionsMotifyDialog = ShowConditionWindow,
+        // 016's chart settings panel: the candle marks page, as 063's candle buy/sell mark menu item asks it.
+        FutureCommandMessageType_AnalyseApp = CandlePointsMarking,
     }
 
     public enum ConvertMethod
@@ -692,6 +694,8 @@ namespace Weldalio.Sdk
         Load = Get,
         Request = SendMessage,
         OperateConditionOrder = ConditionOrder,
+        // 016's chart settings panel: the candle buy/sell marks switched on show the helper's page, as 063's menu item.
+        FutureCommandType_NormalGotoPage = Display,
     }
 
     /// <summary>

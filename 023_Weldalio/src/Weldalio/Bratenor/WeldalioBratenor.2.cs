@@ -31,7 +31,10 @@ namespace Weldalio.Bratenor
         // The buy/sell mark menu items' name for their report (a show) (Ruling 3).
         Displayed = show,
         // The futures news list's name for the click on an item (an action) (Ruling 3).
-        CLICK = action
+        CLICK = action,
+        // 016's chart settings panel: NONE is None; BlackList (the sub-chart flip's report), next free.
+        NONE = None,
+        BlackList = None + 1
     }
 
     public enum BratenorUserInput

@@ -15,6 +15,8 @@ namespace Weldalio.Api.Quotes
             RiseFallByPrevClose = ClosingPrice,
             RiseFallByPrevSettle = SettlementPrice,
             RiseFallByOpen = OpenPrice,
+            // 016's chart settings panel's names of the same three modes (Ruling 3).
+            Settlement_Price = SettlementPrice, This_Closing_Price = ClosingPrice, Open_Price = OpenPrice,
             // 108's paint grid's names: the quote mode shows futures rises (against the settlement), the contract mode
             // rises against the previous close, the open mode against the open.
             Quote = SettlementPrice,
