@@ -27,6 +27,14 @@ namespace Weldalio.Sdk
         //分时最新价线: the trend chart's latest-price line (063's TrendLatestPriceTag draws it)
         public TrendLatestPriceLineSetting TrendLatestPriceLineSetting { get; set; }
 
+        // The candle chart's latest-price label and its buy/sell labels (016's ChartSettingControl; 041's ChartConfigManager gives their defaults)
+        public LatestPriceLabelSetting LatestPriceLabelSetting { get; set; }
+
+        public BuySellLabelSetting BuySellLabelSetting { get; set; }
+
+        //分时最新价闪烁: the trend chart's latest price flashes on a change
+        public bool TrendLatestPriceFlashingStatus { get; set; }
+
         //The Closeing Price parameter setting
         public CloseingPrice CloseingPrice { get; set; }
 
@@ -80,6 +88,11 @@ namespace Weldalio.Sdk
         //The Profit And Stop parameter setting
         public ProfitAndStop ProfitAndStop { get; set; }
 
+        // 止盈/止损 set apart (041's ChartConfigManager copies them from ProfitAndStop when a file lacks them)
+        public StopProfit StopProfit { get; set; }
+
+        public StopLoss StopLoss { get; set; }
+
         //The Coordinate Switch 
         public int CoordinateSwitch { get; set; }
 
@@ -88,6 +101,26 @@ namespace Weldalio.Sdk
 
         //The ConditionSheet parameter setting
         public ConditionSheet ConditionSheet { get; set; }
+
+        // The sell-short, close-out and reverse condition-order lines (041's ChartConfigManager gives their defaults)
+        public ConditionSheet ConditionSheetSellShort { get; set; }
+
+        public ConditionSheet ConditionSheetCloseOut { get; set; }
+
+        public ConditionSheet ConditionSheetReverse { get; set; }
+
+        //波段高低点: the wave high/low marks and the swing that makes one
+        public WaveHighLowPoint WaveHighLow { get; set; }
+
+        //换月标识, K线分隔线, K线水印
+        public bool SwapMonthMark { get; set; }
+
+        public bool KLineSeparatorVisible { get; set; }
+
+        public bool KLineWaterMarkVisible { get; set; }
+
+        //进入画线时打开社区
+        public bool OpenCommunityWhenEnterDrawline { get; set; }
 
         //The PriceLimit Coordinates
         public bool PriceLimitCoordinatesStatus { get; set; }
@@ -444,6 +477,27 @@ namespace Weldalio.Sdk
     }
 
     /// <summary>
+    /// The Latest Price Label Parameter
+    /// </summary>
+    public class LatestPriceLabelSetting
+    {
+        public bool LatestPriceLabelStatus { get; set; }
+        public string BrushKey { get; set; }
+        public int SizeStyle { get; set; }
+    }
+
+    /// <summary>
+    /// The Buy Sell Label Parameter
+    /// </summary>
+    public class BuySellLabelSetting
+    {
+        public bool BuySellLabelStatus { get; set; }
+        public string BuyBrushKey { get; set; }
+        public string SellBrushKey { get; set; }
+        public int SizeStyle { get; set; }
+    }
+
+    /// <summary>
     /// The CostLine Parameter
     /// </summary>
     public class CostLine
@@ -475,6 +529,39 @@ namespace Weldalio.Sdk
         public int LineThickness { get; set; }
         public double Opacity { get; set; }
         public int LineType { get; set; }
+    }
+
+    /// <summary>
+    /// The Stop Profit Parameter
+    /// </summary>
+    public class StopProfit
+    {
+        public bool StopProfitStatus { get; set; }
+        public string BrushKey { get; set; }
+        public int LineThickness { get; set; }
+        public double Opacity { get; set; }
+        public int LineType { get; set; }
+    }
+
+    /// <summary>
+    /// The Stop Loss Parameter
+    /// </summary>
+    public class StopLoss
+    {
+        public bool StopLossStatus { get; set; }
+        public string BrushKey { get; set; }
+        public int LineThickness { get; set; }
+        public double Opacity { get; set; }
+        public int LineType { get; set; }
+    }
+
+    /// <summary>
+    /// The Wave High Low Point Parameter: WavePercent is the swing, as a fraction, that makes a high or a low
+    /// </summary>
+    public class WaveHighLowPoint
+    {
+        public bool IsShowWareHighAndLow { get; set; }
+        public double WavePercent { get; set; }
     }
 
     /// <summary>
@@ -593,9 +680,10 @@ namespace Weldalio.Sdk
     public class NormalKLine
     {
         /// <summary>
-        /// Holds only BodyFallBrush for the body, unlike AverageKLine and SolidKLine, which also
-        /// carry BodyRiseBrush; TowerKLine is the same as this class.
+        /// The defaults give no BodyRiseBrush (the rising body is hollow), unlike AverageKLine and
+        /// SolidKLine; TowerKLine is the same as this class. 016's ChartSettingControl reads and sets it.
         /// </summary>
+        public string BodyRiseBrush;
         public string BodyFallBrush;
         public string BorderRisePen;
         public string BorderFallPen;
@@ -645,6 +733,7 @@ namespace Weldalio.Sdk
     /// </summary>
     public class TowerKLine
     {
+        public string BodyRiseBrush;
         public string BodyFallBrush;
         public string BorderRisePen;
         public string BorderFallPen;

@@ -136,6 +136,27 @@ namespace Weldalio.Tests.Sdk
             Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", account, "ChartConfig", "ChartConfig.json")));
         }
 
+        [Fact]
+        public void AFreshChartConfigGivesTheRestingOrderLinesTheirOwnStyles()
+        {
+            SignIn();
+            ChartConfigManager.ChartShowConfig = null;
+            var config = ChartConfigManager.ChartShowConfig;
+            ChartConfigManager.ChartShowConfig = null;
+
+            // QuamevikPositionLine draws the buy, sell-short and close-out resting orders with these.
+            Assert.Equal(Weldalio.UI.BrushKeys.Blue7, config.HanfingSingleLine.BrushKey);
+            Assert.Equal(Weldalio.UI.BrushKeys.Green6, config.HanfingSingleLineSellShort.BrushKey);
+            Assert.Equal(Weldalio.UI.BrushKeys.Blue7, config.HanfingSingleLineCloseOut.BrushKey);
+            Assert.True(config.HanfingSingleLineSellShort.HanfingSingleLineStatus && config.HanfingSingleLineCloseOut.HanfingSingleLineStatus);
+            Assert.Equal(Weldalio.UI.BrushKeys.Green6, config.ConditionSheetSellShort.BrushKey);
+            // The shared profit-and-stop setting hands its look to the take-profit and stop-loss lines.
+            Assert.Equal(config.ProfitAndStop.LineType, config.StopProfit.LineType);
+            Assert.Equal(config.ProfitAndStop.BrushKey, config.StopLoss.BrushKey);
+            // No file yet: the wave high and low marks show.
+            Assert.True(config.WaveHighLow.IsShowWareHighAndLow);
+        }
+
         // The manager loads the signed-in user's file when it is first touched: not before the
         // test has signed in (a method of its own, compiled when it is called).
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

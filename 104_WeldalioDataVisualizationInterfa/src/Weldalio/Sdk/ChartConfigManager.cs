@@ -47,8 +47,8 @@ namespace Weldalio.Sdk
         {
             get
             {
-                // The cast throws InvalidCastException if the token's Info is not a BaseAuth.
-                string accountNo = ((BaseAuth)NewProtocol.CurrentToken.Info).Account;
+                // The signed-in session (an IAuthSession, as the newer 041 manager reads it) names the account.
+                string accountNo = NewProtocol.CurrentToken.Info.Account;
                 return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users\\" + accountNo + "\\personal_center\\personal_config.json");
             }
         }
@@ -77,6 +77,9 @@ namespace Weldalio.Sdk
         {
             // Captured before any rebuild so the chosen K-line type survives a reset.
             string KLineTypeName = string.Empty;
+            // Cleared when the buy line of a group is new: its sell-short, close-out and reverse
+            // lines then take their own defaults, else they copy the buy line (the newer 041 manager's rule).
+            bool b = true;
             if (null == chartConfig)
             {
                 // Reads the field, not the property: the property getter calls this method, so
@@ -103,6 +106,11 @@ namespace Weldalio.Sdk
                 KLineTypeName = chartConfig.KLineTypeName;
             }
 
+            if (chartConfig.MouseLeftControlCrosshairsShowOrHide == null)
+            {
+                chartConfig.MouseLeftControlCrosshairsShowOrHide = true;
+            }
+
             #region  价格线
             // Converts the older flag into TrendAxisType LimitType and clears it, so the
             // conversion happens once. Later passes then cannot overwrite a TrendAxisType chosen
@@ -115,6 +123,25 @@ namespace Weldalio.Sdk
             // From here on, each section is created only when null. A section that already exists
             // keeps its own values, even zero or empty ones, so fields inside it are never
             // defaulted.
+            // The axis labels of the three coordinate modes and the candle labels (the newer 041 manager's defaults).
+            if (chartConfig.KLineLeftAxisShow == null)
+            {
+                chartConfig.KLineLeftAxisShow = new KLineLeftAxisShow() { RealLeftAxisShow = 0, PercentageLeftAxisShow = 1, LogarithmLeftAxisShow = 0 };
+            }
+            if (chartConfig.KLineRightAxisShow == null)
+            {
+                chartConfig.KLineRightAxisShow = new KLineRightAxisShow() { RealRightAxisShow = 0, PercentageRightAxisShow = 1, LogarithmRightAxisShow = 0 };
+            }
+            if (chartConfig.LatestPriceLabelSetting == null)
+            {
+                chartConfig.LatestPriceLabelSetting = new LatestPriceLabelSetting() { LatestPriceLabelStatus = false, BrushKey = BrushKeys.Cyan5, SizeStyle = 2 };
+            }
+
+            if (chartConfig.BuySellLabelSetting == null)
+            {
+                chartConfig.BuySellLabelSetting = new BuySellLabelSetting() { BuySellLabelStatus = false, BuyBrushKey = BrushKeys.Red5, SellBrushKey = BrushKeys.Green4, SizeStyle = 2 };
+            }
+
             if (null == chartConfig.LatestMarkedPrice)
             {
                 chartConfig.LatestMarkedPrice = new LatestMarkedPrice()
@@ -224,6 +251,7 @@ namespace Weldalio.Sdk
 
             if (null == chartConfig.HanfingSingleLine)
             {
+                b = false;
                 chartConfig.HanfingSingleLine = new HanfingSingleLine()
                 {
                     HanfingSingleLineStatus = true,
@@ -233,6 +261,47 @@ namespace Weldalio.Sdk
                     LineType = DrawLineType.DottedLine1
                 };
             }
+
+            if (chartConfig.HanfingSingleLineSellShort == null)
+            {
+                //卖空成点
+                if (b)
+                {
+                    chartConfig.HanfingSingleLineSellShort = new HanfingSingleLine()
+                    {
+                        HanfingSingleLineStatus = chartConfig.HanfingSingleLine.HanfingSingleLineStatus,
+                        BrushKey = chartConfig.HanfingSingleLine.BrushKey,
+                        LineThickness = chartConfig.HanfingSingleLine.LineThickness,
+                        Opacity = chartConfig.HanfingSingleLine.Opacity,
+                        LineType = chartConfig.HanfingSingleLine.LineType,
+                    };
+                }
+                else
+                {
+                    chartConfig.HanfingSingleLineSellShort = new HanfingSingleLine() { HanfingSingleLineStatus = true, BrushKey = BrushKeys.Green6, LineThickness = 1, Opacity = 1, LineType = 1 };
+                }
+            }
+            if (chartConfig.HanfingSingleLineCloseOut == null)
+            {
+                //平仓成点
+                if (b)
+                {
+                    chartConfig.HanfingSingleLineCloseOut = new HanfingSingleLine()
+                    {
+                        HanfingSingleLineStatus = chartConfig.HanfingSingleLine.HanfingSingleLineStatus,
+                        BrushKey = chartConfig.HanfingSingleLine.BrushKey,
+                        LineThickness = chartConfig.HanfingSingleLine.LineThickness,
+                        Opacity = chartConfig.HanfingSingleLine.Opacity,
+                        LineType = chartConfig.HanfingSingleLine.LineType
+                    };
+                }
+                else
+                {
+                    chartConfig.HanfingSingleLineCloseOut = new HanfingSingleLine() { HanfingSingleLineStatus = true, BrushKey = BrushKeys.Blue7, LineThickness = 1, Opacity = 1, LineType = 1 };
+                }
+            }
+            //重置b
+            b = true;
 
             // The order-price line starts on (the newer 041 manager's default).
             if (null == chartConfig.OrderPriceLine)
@@ -266,6 +335,7 @@ namespace Weldalio.Sdk
 
             if (null == chartConfig.ConditionSheet)
             {
+                b = false;
                 chartConfig.ConditionSheet = new ConditionSheet()
                 {
                     ConditionSheetStatus = true,
@@ -274,6 +344,63 @@ namespace Weldalio.Sdk
                     Opacity = 1,
                     LineType = DrawLineType.DottedLine1
                 };
+            }
+            if (chartConfig.ConditionSheetSellShort == null)
+            {
+                //卖空条件线
+                if (b)
+                {
+                    chartConfig.ConditionSheetSellShort = new ConditionSheet()
+                    {
+                        ConditionSheetStatus = chartConfig.ConditionSheet.ConditionSheetStatus,
+                        BrushKey = chartConfig.ConditionSheet.BrushKey,
+                        LineThickness = chartConfig.ConditionSheet.LineThickness,
+                        Opacity = chartConfig.ConditionSheet.Opacity,
+                        LineType = chartConfig.ConditionSheet.LineType
+                    };
+                }
+                else
+                {
+                    chartConfig.ConditionSheetSellShort = new ConditionSheet() { ConditionSheetStatus = true, BrushKey = BrushKeys.Green6, LineThickness = 1, Opacity = 1, LineType = 1 };
+                }
+            }
+            if (chartConfig.ConditionSheetCloseOut == null)
+            {
+                //平仓条件线
+                if (b)
+                {
+                    chartConfig.ConditionSheetCloseOut = new ConditionSheet()
+                    {
+                        ConditionSheetStatus = chartConfig.ConditionSheet.ConditionSheetStatus,
+                        BrushKey = chartConfig.ConditionSheet.BrushKey,
+                        LineThickness = chartConfig.ConditionSheet.LineThickness,
+                        Opacity = chartConfig.ConditionSheet.Opacity,
+                        LineType = chartConfig.ConditionSheet.LineType
+                    };
+                }
+                else
+                {
+                    chartConfig.ConditionSheetCloseOut = new ConditionSheet() { ConditionSheetStatus = true, BrushKey = BrushKeys.Blue7, LineThickness = 1, Opacity = 1, LineType = 1 };
+                }
+            }
+            if (chartConfig.ConditionSheetReverse == null)
+            {
+                if (b)
+                {
+                    chartConfig.ConditionSheetReverse = new ConditionSheet()
+                    {
+                        ConditionSheetStatus = chartConfig.ConditionSheet.ConditionSheetStatus,
+                        BrushKey = chartConfig.ConditionSheet.BrushKey,
+                        LineThickness = chartConfig.ConditionSheet.LineThickness,
+                        Opacity = chartConfig.ConditionSheet.Opacity,
+                        LineType = chartConfig.ConditionSheet.LineType
+                    };
+                }
+                else
+                {
+                    //反手条件线
+                    chartConfig.ConditionSheetReverse = new ConditionSheet() { ConditionSheetStatus = true, BrushKey = BrushKeys.Blue7, LineThickness = 1, Opacity = 1, LineType = 1 };
+                }
             }
 
             if (null == chartConfig.VerticalAxisCoordinates)
@@ -378,10 +505,95 @@ namespace Weldalio.Sdk
                         LinePen = BrushKeys.Blue6,
                         LinearType = LinearType.Normal.ToString(),
                         LineThickness = 1
+                    },
+                    TowerKLine = new TowerKLine()
+                    {
+                        BodyFallBrush = BrushKeys.Green6,
+                        BorderRisePen = BrushKeys.Red6,
+                        BorderFallPen = BrushKeys.Green6
                     }
                 };
             }
+            else
+            {
+                // Configs that already have candle parameters can lack the tower candle part. Only
+                // that part is filled, so the other styles the user chose stay as they are.
+                if (chartConfig.KLineParameter.TowerKLine == null)
+                {
+                    chartConfig.KLineParameter.TowerKLine = new TowerKLine()
+                    {
+                        BodyFallBrush = BrushKeys.Green6,
+                        BorderRisePen = BrushKeys.Red6,
+                        BorderFallPen = BrushKeys.Green6
+                    };
+                }
+            }
             #endregion
+
+            #region 止盈止损 分开设置
+            // Older files hold one shared profit-and-stop setting. When the separate take-profit
+            // or stop-loss entry is missing, it is copied from the shared one. Only when both are
+            // missing does the built-in default apply.
+            if (chartConfig.StopProfit == null && chartConfig.ProfitAndStop != null)
+            {
+                //止盈和止损分开
+                chartConfig.StopProfit = new StopProfit()
+                {
+                    StopProfitStatus = chartConfig.ProfitAndStop.ProfitAndStopStatus,
+                    BrushKey = chartConfig.ProfitAndStop.BrushKey,
+                    LineThickness = chartConfig.ProfitAndStop.LineThickness,
+                    Opacity = chartConfig.ProfitAndStop.Opacity,
+                    LineType = chartConfig.ProfitAndStop.LineType
+                };
+            }
+            if (chartConfig.StopProfit == null)
+            {
+                chartConfig.StopProfit = new StopProfit()
+                {
+                    StopProfitStatus = true,
+                    BrushKey = BrushKeys.Red6,
+                    LineThickness = 1,
+                    Opacity = 1,
+                    LineType = 1
+                };
+            }
+
+            if (chartConfig.StopLoss == null && chartConfig.ProfitAndStop != null)
+            {
+                //止盈和止损分开
+                chartConfig.StopLoss = new StopLoss()
+                {
+                    StopLossStatus = chartConfig.ProfitAndStop.ProfitAndStopStatus,
+                    BrushKey = chartConfig.ProfitAndStop.BrushKey,
+                    LineThickness = chartConfig.ProfitAndStop.LineThickness,
+                    Opacity = chartConfig.ProfitAndStop.Opacity,
+                    LineType = chartConfig.ProfitAndStop.LineType
+                };
+            }
+            if (chartConfig.StopLoss == null)
+            {
+                chartConfig.StopLoss = new StopLoss()
+                {
+                    StopLossStatus = true,
+                    BrushKey = BrushKeys.Green6,
+                    LineThickness = 1,
+                    Opacity = 1,
+                    LineType = 1
+                };
+            }
+            #endregion
+
+            // Whether the user ever saved the older high and low flag is told by searching the raw
+            // file text for its key. If the key is there, that flag is carried over. If it is not,
+            // or there is no file, the wave high and low marks are shown. The default percent is
+            // 0.15.
+            if (chartConfig.WaveHighLow == null)
+            {
+                var configTxt = File.Exists(filePath) ? File.ReadAllText(filePath) : string.Empty;
+                var currentHighLow = configTxt.Contains("MarHighAndLowStatus");
+                var isShowWareHighAndLow = currentHighLow ? chartConfig.MarHighAndLowStatus : true;
+                chartConfig.WaveHighLow = new WaveHighLowPoint() { IsShowWareHighAndLow = isShowWareHighAndLow, WavePercent = 0.15 };
+            }
 
             // Returns the same instance that was passed in, now filled in, or a new one when null
             // was passed.
