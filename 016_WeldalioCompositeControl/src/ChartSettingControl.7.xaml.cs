@@ -9,6 +9,7 @@ using ChartConfigEunm = Weldalio.Sdk.ChartConfigEunm;
 using System.Windows.Input;
 using System.Threading.Tasks;
 using Weldalio.UI.Controls;
+using Weldalio.Util;
 using Flight.Base;
 using Weldalio.CompositeControl.FloatSetting;
 

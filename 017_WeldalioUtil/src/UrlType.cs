@@ -232,5 +232,8 @@ namespace Weldalio.Util
         // A futures contract's position and basis page (108 DiyPositionAnalysisWidget: code and theme name in its {0}-{1});
         // no file gives the address, so it has no entry in ReplaceUrls.
         GetPositionBasis,
+        // The chart settings help page (016 ChartSettingControl's K-line mode tip); no file gives the address, so it has no
+        // entry in ReplaceUrls.
+        ChartSet,
     }
 }

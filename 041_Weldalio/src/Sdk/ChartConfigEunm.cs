@@ -237,6 +237,8 @@ namespace Weldalio.Sdk
         IsSwapMonthMark = SwapMonthMark,
         TrendBS = TrendBSMark, IsTrendBSMarkEnabled = TrendBSMark,
         CandleBS = CandleBSMark, IsCandleBSMarkEnabled = CandleBSMark,
+        // AccountAnalyzeAgreementWindow: the candle marks switched off when the agreement is withdrawn.
+        OtherMarkInfoVisibleChange = CandleBSMark,
         OpenCommunityWhenEnterDrawline = OpenCommunityByDrawline,
         HanfingSingleLine = BuyLongPendingOrderLine, HanfingSingleLineStatus = BuyLongPendingOrderLine, HanfingLine = BuyLongPendingOrderLine, CloseoutPen = BuyLongPendingOrderLine,
         HanfingSingleLineSellShort = SellShortPendingOrderLine, HanfingSellShortLine = SellShortPendingOrderLine, CloseoutPen_SellShort = SellShortPendingOrderLine,

@@ -86,9 +86,10 @@ namespace Weldalio.Sdk
         public static IEnumerable<T> FindLogicWigetChildren<T>(this DependencyObject root) where T : class
             => LogicTreeHelpers.FindLogicWigetChildren<T>(root);
 
-        /// <summary>Adds every visual descendant of the type to the list, depth first.</summary>
+        /// <summary>Adds every visual descendant of the type to the list, depth first; the list is created when null
+        /// (016's chart settings panel hands in its unset lists), as VirtualTreeHelpers.FindChildControl does.</summary>
         public static void FindChildControl<T>(this DependencyObject parent, ref List<T> list) where T : DependencyObject
-            => list.AddRange(VirtualTreeHelpers.FindVisualChildren<T>(parent));
+            => (list = list ?? new List<T>()).AddRange(VirtualTreeHelpers.FindVisualChildren<T>(parent));
 
         /// <summary>The element under the mouse, or its closest visual ancestor of the type; null when none.</summary>
         public static T GetElementUnderMouse<T>() where T : class
