@@ -1,0 +1,14 @@
+namespace Weldalio.Sdk
+{
+    /// <summary>
+    /// The analytics ids that 016's ChartSettingControl sends its settings' clicks under (through
+    /// BratenorControl). No file gives their numbers: they take the next free ids after the
+    /// highest the program sends.
+    /// </summary>
+    public enum ModuleFunctionIDS
+    {
+        BasicInfoPage_ContractSettlementPriceClick = 458793,
+        QuotationPage_CoordinateSetting_SubChartEscape = 458794,
+        BasicInfoPage_DrawLineCrossPeriodClick = 458795,
+    }
+}
