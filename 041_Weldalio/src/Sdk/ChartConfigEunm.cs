@@ -265,7 +265,8 @@ namespace Weldalio.Sdk
         L2WhiteList = 76,
         CommonSetting_RiseAndFallShowApply = 77,
         CommonSetting_YAxisIsVisible = 78,
-        // The second part of a K-line source combo box's Tag (line type, area, baseline, line chart): next free.
+        // The second part of a K-line source combo box's Tag (line type, area, baseline, line chart), which its init reads
+        // as WarehouseKLineTypeParamList's source settings: next free.
         LinearLine = 79,
         AreaLine = 80,
         BaseLine = 81,

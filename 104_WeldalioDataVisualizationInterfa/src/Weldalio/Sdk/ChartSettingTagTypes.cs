@@ -3,8 +3,8 @@ namespace Weldalio.Sdk
     // The second part of a chart-settings control's Tag ("ChartConfigEunm name,number"), which
     // 016's ChartSettingControl compares with these members' numbers to pick the ChartShowConfig
     // value a colour, line or source picker shows and sets. No file gives their numbers: they
-    // count from 0 in the order the panel names them (the panel's XAML, which writes the Tags,
-    // was not shipped).
+    // count from 0 in the order the panel names them, save where one picker stands for several
+    // names (its init and its change handler read one Tag; noted at each).
 
     /// <summary>
     /// The K-line parameter a picker of the KLine setting stands for (KLineParameter's chart types).
@@ -23,29 +23,32 @@ namespace Weldalio.Sdk
         NormalKLineBorderFallPenSetting,
         NormalKLineLineRisePenSetting,
         NormalKLineLineFallPenSetting,
-        AverageKLineBodyRiseBrushSetting,
-        AverageKLineBodyFallBrushSetting,
-        AverageKLineBorderRisePenSetting,
-        AverageKLineBorderFallPenSetting,
-        AverageKLineLineRisePenSetting,
-        AverageKLineLineFallPenSetting,
-        SolidKLineBodyRiseBrushSetting,
-        SolidKLineBodyFallBrushSetting,
-        SolidKLineBorderRisePenSetting,
-        SolidKLineBorderFallPenSetting,
-        SolidKLineLineRisePenSetting,
-        SolidKLineLineFallPenSetting,
-        TowerKLineLineRisePenSetting,
-        TowerKLineBodyFallBrushSetting,
-        TowerKLineBorderRisePenSetting,
-        TowerKLineBorderFallPenSetting,
-        AreaMapLineSetting,
+        // The candle styles share the panel's one set of pickers (ColumnarKLinePanel), so each
+        // style's picker is the normal style's; the tower style's rise picker is the body's.
+        AverageKLineBodyRiseBrushSetting = NormalKLineBodyRiseBrushSetting,
+        AverageKLineBodyFallBrushSetting = NormalKLineBodyFallBrushSetting,
+        AverageKLineBorderRisePenSetting = NormalKLineBorderRisePenSetting,
+        AverageKLineBorderFallPenSetting = NormalKLineBorderFallPenSetting,
+        AverageKLineLineRisePenSetting = NormalKLineLineRisePenSetting,
+        AverageKLineLineFallPenSetting = NormalKLineLineFallPenSetting,
+        SolidKLineBodyRiseBrushSetting = NormalKLineBodyRiseBrushSetting,
+        SolidKLineBodyFallBrushSetting = NormalKLineBodyFallBrushSetting,
+        SolidKLineBorderRisePenSetting = NormalKLineBorderRisePenSetting,
+        SolidKLineBorderFallPenSetting = NormalKLineBorderFallPenSetting,
+        SolidKLineLineRisePenSetting = NormalKLineLineRisePenSetting,
+        SolidKLineLineFallPenSetting = NormalKLineLineFallPenSetting,
+        TowerKLineLineRisePenSetting = NormalKLineBodyRiseBrushSetting,
+        TowerKLineBodyFallBrushSetting = NormalKLineBodyFallBrushSetting,
+        TowerKLineBorderRisePenSetting = NormalKLineBorderRisePenSetting,
+        TowerKLineBorderFallPenSetting = NormalKLineBorderFallPenSetting,
+        AreaMapLineSetting = NormalKLineLineFallPenSetting + 1,
         BaseLineMapBaselineTopLineSetting,
         BaseLineMapBaselineBottomLineSetting,
-        AreaSourceSetting,
-        BaseLineMapSourceSetting,
-        LinearMapSourceSetting,
-        LinearTypeSetting
+        // A source combo box's change handler reads the same Tag against ChartConfigEunm's names.
+        AreaSourceSetting = (int)ChartConfigEunm.AreaLine,
+        BaseLineMapSourceSetting = (int)ChartConfigEunm.BaseLine,
+        LinearMapSourceSetting = (int)ChartConfigEunm.LineChart,
+        LinearTypeSetting = (int)ChartConfigEunm.LinearLine
     }
 
     /// <summary>
@@ -53,24 +56,26 @@ namespace Weldalio.Sdk
     /// </summary>
     public enum ColorChildType
     {
-        KlinecolorLine,
-        KlineBorderFall,
-        AreaShadowColor,
-        TopShadowColor,
-        BottomShadowColor,
-        BaselineColor,
-        DowningFilling,
-        KLineEmptyBorder,
-        DownBorder,
-        CenterLine,
-        DroppedCenterLine,
-        RisingMedium,
-        RisingExcel,
-        BuyingMarker,
-        SellingMark,
-        TopShadowLinesColor,
-        BottomShadowLineColor,
-        LineColor
+        // A picker's change handler reads the Tag that its init read against
+        // WarehouseKLineTypeParamList (or LabelColor), so each colour has that member's number.
+        KlinecolorLine = (int)WarehouseKLineTypeParamList.AmericanLineRiseSetting,
+        KlineBorderFall = (int)WarehouseKLineTypeParamList.AmericanLineFallSetting,
+        AreaShadowColor = (int)WarehouseKLineTypeParamList.AreaMapAreaFillColorSetting,
+        TopShadowColor = (int)WarehouseKLineTypeParamList.BaseLineMapBaselineTopFillColorSetting,
+        BottomShadowColor = (int)WarehouseKLineTypeParamList.BaseLineMapBaselineBottomFillColorSetting,
+        BaselineColor = (int)WarehouseKLineTypeParamList.BaseLineMapBaselinePenSetting,
+        DowningFilling = (int)WarehouseKLineTypeParamList.NormalKLineBodyFallBrushSetting,
+        KLineEmptyBorder = (int)WarehouseKLineTypeParamList.NormalKLineBorderRisePenSetting,
+        DownBorder = (int)WarehouseKLineTypeParamList.NormalKLineBorderFallPenSetting,
+        CenterLine = (int)WarehouseKLineTypeParamList.NormalKLineLineRisePenSetting,
+        DroppedCenterLine = (int)WarehouseKLineTypeParamList.NormalKLineLineFallPenSetting,
+        RisingMedium = (int)WarehouseKLineTypeParamList.NormalKLineBodyRiseBrushSetting,
+        RisingExcel = (int)WarehouseKLineTypeParamList.NormalKLineBodyRiseBrushSetting,
+        BuyingMarker = (int)LabelColor.buyColor,
+        SellingMark = (int)LabelColor.sellColor,
+        TopShadowLinesColor = (int)WarehouseKLineTypeParamList.BaseLineMapBaselineTopLineSetting,
+        BottomShadowLineColor = (int)WarehouseKLineTypeParamList.BaseLineMapBaselineBottomLineSetting,
+        LineColor = (int)WarehouseKLineTypeParamList.AreaMapLineSetting
     }
 
     /// <summary>
