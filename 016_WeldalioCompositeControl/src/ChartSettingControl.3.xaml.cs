@@ -86,7 +86,7 @@ namespace Weldalio.CompositeControl
                                     cs.BrushKey = ChartConfigManager.ChartShowConfig.KLineParameter.BaseLineMap?.BaselinePen;
                                 }
 
-                                else if (ChartConfigManager.ChartShowConfig.KLineTypeName == KLineType.Normal.ToString())
+                                else if (ChartConfigManager.ChartShowConfig.KLineTypeName == KLineType.NormalKLine.ToString())
                                 {
                                     if (type2 == ((int)WarehouseKLineTypeParamList.NormalKLineBodyRiseBrushSetting).ToString())
                                     {
@@ -113,7 +113,7 @@ namespace Weldalio.CompositeControl
                                         cs.BrushKey = ChartConfigManager.ChartShowConfig.KLineParameter.NormalKLine?.LineFallPen;
                                     }
                                 }
-                                else if (ChartConfigManager.ChartShowConfig.KLineTypeName == KLineType.Average.ToString())
+                                else if (ChartConfigManager.ChartShowConfig.KLineTypeName == KLineType.AverageKLine.ToString())
                                 {
                                     if (type2 == ((int)WarehouseKLineTypeParamList.AverageKLineBodyRiseBrushSetting).ToString())
                                     {
@@ -140,7 +140,7 @@ namespace Weldalio.CompositeControl
                                         cs.BrushKey = ChartConfigManager.ChartShowConfig.KLineParameter.AverageKLine?.LineFallPen;
                                     }
                                 }
-                                else if (ChartConfigManager.ChartShowConfig.KLineTypeName == KLineType.Solid.ToString())
+                                else if (ChartConfigManager.ChartShowConfig.KLineTypeName == KLineType.SolidKLine.ToString())
                                 {
                                     if (type2 == ((int)WarehouseKLineTypeParamList.SolidKLineBodyRiseBrushSetting).ToString())
                                     {
@@ -266,7 +266,7 @@ namespace Weldalio.CompositeControl
                                 // The area and linear views share one line-setting Tag value. The
                                 // active style decides which parameter block the control reads.
                                 // With any other style, the control keeps its current values.
-                                if (ChartConfigManager.ChartShowConfig.KLineTypeName == KLineType.Area.ToString())
+                                if (ChartConfigManager.ChartShowConfig.KLineTypeName == KLineType.AreaMap.ToString())
                                 {
                                     ct.BrushKey = ChartConfigManager.ChartShowConfig.KLineParameter.AreaMap?.LinePen;
                                     // LineThickness is read without the null-conditional, so when
@@ -275,7 +275,7 @@ namespace Weldalio.CompositeControl
                                     ct.LineThickness = ChartConfigManager.ChartShowConfig.KLineParameter.AreaMap.LineThickness;
                                 }
                                 //线形图
-                                else if (ChartConfigManager.ChartShowConfig.KLineTypeName == KLineType.Linear.ToString())
+                                else if (ChartConfigManager.ChartShowConfig.KLineTypeName == KLineType.LinearMap.ToString())
                                 {
                                     ct.BrushKey = ChartConfigManager.ChartShowConfig.KLineParameter.LinearMap?.LinePen;
                                     ct.LineThickness = ChartConfigManager.ChartShowConfig.KLineParameter.LinearMap.LineThickness;
@@ -601,7 +601,7 @@ namespace Weldalio.CompositeControl
                     LinearMapPanel.Visibility = Visibility.Collapsed;
                     switch ((KLineType)Enum.Parse(typeof(KLineType), kLineTypeName))
                     {
-                        case KLineType.Average:
+                        case KLineType.AverageKLine:
                             ColumnarKLinePanel.Visibility = Visibility.Visible;
                             //涨色  && 阳线
                             BodyRiseColorCtl.IsEnabled = true;
@@ -615,7 +615,7 @@ namespace Weldalio.CompositeControl
                             KlineCapCbx.IsEnabled = false;
                             tips = "(平均K线图)";
                             break;
-                        case KLineType.Solid:
+                        case KLineType.SolidKLine:
                             ColumnarKLinePanel.Visibility = Visibility.Visible;
                             //涨色
                             BodyRiseColorCtl.IsEnabled = true;
@@ -658,7 +658,7 @@ namespace Weldalio.CompositeControl
                             KlineCapCbx.IsEnabled = false;
                             tips = "(基准线图)";
                             break;
-                        case KLineType.Linear:
+                        case KLineType.LinearMap:
                             LinearMapPanel.Visibility = Visibility.Visible;
                             KlineCapCb.IsEnabled = false;
                             KlineCapCbx.IsEnabled = false;
@@ -668,14 +668,14 @@ namespace Weldalio.CompositeControl
                             // value.
                             InitColorAndThicknessControl();
                             break;
-                        case KLineType.Area:
+                        case KLineType.AreaMap:
                             AreaMapPanel.Visibility = Visibility.Visible;
                             KlineCapCb.IsEnabled = false;
                             KlineCapCbx.IsEnabled = false;
                             tips = "(面积图)";
                             InitColorAndThicknessControl();
                             break;
-                        case KLineType.Normal:
+                        case KLineType.NormalKLine:
                         default:
                             ColumnarKLinePanel.Visibility = Visibility.Visible;
                             InitColorSelectColorControl();

@@ -160,7 +160,7 @@ namespace Weldalio.CompositeControl
                                     ChartConfigManager.ChartShowConfig.KLineParameter.SolidKLine.LineFallPen = brushKey;
                                 }
                             }
-                            else if (ChartConfigManager.ChartShowConfig.KLineTypeName == KLineType.TowerKLine.ToString())
+                            else if (ChartConfigManager.ChartShowConfig.KLineTypeName == KLineType.Tower.ToString())
                             {
                                 // TowerKLine accepts only body-fall and border colours. Wick
                                 // colour tags do nothing here.

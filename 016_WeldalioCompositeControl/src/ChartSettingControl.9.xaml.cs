@@ -218,7 +218,7 @@ namespace Weldalio.CompositeControl
                                 cs.BrushKey = ChartConfigManager.ChartShowConfig.KLineParameter.BaseLineMap.BaselinePen;
                             }
                             else if (ChartConfigManager.ChartShowConfig.KLineTypeName ==
-                                     Weldalio.DataVisualization.Interface.KLineType.Normal.ToString())
+                                     Weldalio.DataVisualization.Interface.KLineType.NormalKLine.ToString())
                             {
                                 if (ee == ((int)EunmKTypeElementBrush.BodyRiseBrush).ToString())
                                 {
@@ -246,7 +246,7 @@ namespace Weldalio.CompositeControl
                                 }
                             }
                             else if (ChartConfigManager.ChartShowConfig.KLineTypeName ==
-                                     Weldalio.DataVisualization.Interface.KLineType.Average.ToString())
+                                     Weldalio.DataVisualization.Interface.KLineType.AverageKLine.ToString())
                             {
                                 if (ee == ((int)EunmKTypeElementBrush.BodyRiseBrush).ToString())
                                 {
@@ -274,7 +274,7 @@ namespace Weldalio.CompositeControl
                                 }
                             }
                             else if (ChartConfigManager.ChartShowConfig.KLineTypeName ==
-                                     Weldalio.DataVisualization.Interface.KLineType.Solid.ToString())
+                                     Weldalio.DataVisualization.Interface.KLineType.SolidKLine.ToString())
                             {
                                 if (ee == ((int)EunmKTypeElementBrush.BodyRiseBrush).ToString())
                                 {
@@ -401,13 +401,13 @@ namespace Weldalio.CompositeControl
                             // depending on the current candle style. Only the Area and Ling styles
                             // are read here. Under any other style, the picker keeps its values.
                             if (ChartConfigManager.ChartShowConfig.KLineTypeName ==
-                                Weldalio.DataVisualization.Interface.KLineType.Area.ToString())
+                                Weldalio.DataVisualization.Interface.KLineType.AreaMap.ToString())
                             {
                                 ct.BrushKey = ChartConfigManager.ChartShowConfig.KLineParameter.AreaMap.LinePen;
                                 ct.LineThickness = ChartConfigManager.ChartShowConfig.KLineParameter.AreaMap.LineThickness;
                             }
                             else if (ChartConfigManager.ChartShowConfig.KLineTypeName ==
-                                     Weldalio.DataVisualization.Interface.KLineType.Ling.ToString())
+                                     Weldalio.DataVisualization.Interface.KLineType.LinearMap.ToString())
                             {
                                 ct.BrushKey = ChartConfigManager.ChartShowConfig.KLineParameter.LinearMap.LinePen;
                                 ct.LineThickness = ChartConfigManager.ChartShowConfig.KLineParameter.LinearMap.LineThickness;

@@ -15,8 +15,5 @@ namespace Weldalio.DataVisualization.Interface
         Daily,
         // The tower (宝塔线) style 016's chart settings panel names: next free.
         Tower,
-        // The panel's short names of the styles above.
-        Normal = NormalKLine, Average = AverageKLine, Solid = SolidKLine, Area = AreaMap, Linear = LinearMap, Ling = LinearMap,
-        TowerKLine = Tower,
     }
 }
