@@ -143,6 +143,8 @@ namespace Weldalio.Tests.Sdk
             ChartConfigManager.ChartShowConfig = null;
             var config = ChartConfigManager.ChartShowConfig;
             ChartConfigManager.ChartShowConfig = null;
+            // The chart parts (QuamevikPositionLine) read the same config from the user config store.
+            Assert.Same(config, Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>());
 
             // QuamevikPositionLine draws the buy, sell-short and close-out resting orders with these.
             Assert.Equal(Weldalio.UI.BrushKeys.Blue7, config.HanfingSingleLine.BrushKey);

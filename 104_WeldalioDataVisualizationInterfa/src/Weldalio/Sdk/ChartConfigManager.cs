@@ -648,6 +648,8 @@ namespace Weldalio.Sdk
                         if (null == chartShowConfig)
                         {
                             bool isExists = File.Exists(filePath);
+                            // The program's user config store holds the one ChartShowConfig (its 063 readers ask it by type).
+                            chartShowConfig = Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>();
                         }
 
                         #region 默认配置处理当添加新的配置时兼容之前的配置
@@ -747,7 +749,7 @@ namespace Weldalio.Sdk
         /// </summary>
         public static void SaveChartConfigFile()
         {
-         
+            Jalsavan.Sdk.AppService.ConfigAccessor.Set(chartShowConfig);
         }
 
     }
