@@ -7,6 +7,8 @@ using System.Windows.Controls;
 using Microsoft.Win32;
 using CefSharp;
 using System.Runtime.CompilerServices;
+using static Weldalio.CompositeControl.WebIntegration.ThemeMgr;
+using HZLog = Weldalio.Core.Protocols;
 
 namespace Weldalio.CompositeControl.WebIntegration
 {
