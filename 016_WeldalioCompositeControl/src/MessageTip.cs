@@ -14,7 +14,7 @@ namespace Weldalio.CompositeControl
         /// </summary>
         /// <param name="title">标题</param>
         /// <param name="message">内容</param>
-        public static void SetError(string title, string message, BrokerAccount account)
+        public static void SetError(string title, string message, BrokerAccount account = null)
         {
             // Queued on the UI dispatcher so callers from any thread can post; the error text gets
             // a "原因：" prefix.
@@ -49,7 +49,7 @@ namespace Weldalio.CompositeControl
         /// </summary>
         /// <param name="title">标题</param>
         /// <param name="message">内容</param>
-        public static void SetWarn(string title, string message, BrokerAccount account)
+        public static void SetWarn(string title, string message, BrokerAccount account = null)
         {
             Application.Current.Dispatcher.InvokeAsync(() =>
             {

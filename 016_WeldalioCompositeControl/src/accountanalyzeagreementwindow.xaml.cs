@@ -12,6 +12,8 @@ using Flight.Base;
 using Flight.Company;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using FlightState = Weldalio.Sdk.FuturePro.FlightState;
+using CounterType = Flight.Base.CounterType;
 
 
 namespace Weldalio.CompositeControl

@@ -199,6 +199,8 @@ namespace Weldalio.Sdk
         UpdateTrendBSMarkSwitch = 67,
         // 日K成交点标注: 063's candle buy/sell mark menu item names the CandleBSMark setting's change so.
         UpdateCandleBSMarkSwitch = CandleBSMark,
+        // 016's account-analysis window names the same change so when a withdrawal turns the account's candle marks off.
+        OtherMarkInfoVisibleChange = CandleBSMark,
 
         /// <summary>
         /// Values 100 and 101 sit apart from the sequential chart settings; new chart items should

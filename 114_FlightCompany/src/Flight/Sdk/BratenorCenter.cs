@@ -10,7 +10,7 @@ namespace Flight.Sdk
     /// </summary>
     public static class BratenorCenter
     {
-        public static void SendBratenor(int id, FKeyInput keyInput, FMouseInput mouseInput, string[] actionNames)
+        public static void SendBratenor(int id, FKeyInput keyInput, FMouseInput mouseInput, params string[] actionNames)
         {
             WeldalioBratenor.Current.SendActionNew(id, ToKeyInput(keyInput), ToMouseInput(keyInput, mouseInput), actionNames);
         }
