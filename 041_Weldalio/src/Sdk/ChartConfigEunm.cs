@@ -237,8 +237,6 @@ namespace Weldalio.Sdk
         IsSwapMonthMark = SwapMonthMark,
         TrendBS = TrendBSMark, IsTrendBSMarkEnabled = TrendBSMark,
         CandleBS = CandleBSMark, IsCandleBSMarkEnabled = CandleBSMark,
-        // AccountAnalyzeAgreementWindow: the candle marks switched off when the agreement is withdrawn.
-        OtherMarkInfoVisibleChange = CandleBSMark,
         OpenCommunityWhenEnterDrawline = OpenCommunityByDrawline,
         HanfingSingleLine = BuyLongPendingOrderLine, HanfingSingleLineStatus = BuyLongPendingOrderLine, HanfingLine = BuyLongPendingOrderLine, CloseoutPen = BuyLongPendingOrderLine,
         HanfingSingleLineSellShort = SellShortPendingOrderLine, HanfingSellShortLine = SellShortPendingOrderLine, CloseoutPen_SellShort = SellShortPendingOrderLine,
@@ -271,6 +269,8 @@ namespace Weldalio.Sdk
         AreaLine = 80,
         BaseLine = 81,
         LineChart = 82,
+        // 016's account-analysis window names the same change so when a withdrawal turns the account's candle marks off.
+        OtherMarkInfoVisibleChange = CandleBSMark,
 
         /// <summary>
         /// Values 100 and 101 sit apart from the sequential chart settings; new chart items should
