@@ -187,7 +187,7 @@ namespace Weldalio.CompositeControl
                     // opened from Option, or when the security is a treasury future.
                     if (indicatorModel.IsMain 
                         || _indicatorManagerFromType == IndicatorManagerFromType.Option
-                        || !indicatorId.Equals(CandleFutureQZXIndicatorId) || _localSecurity.IsTreasuryFuture())
+                        || !indicatorId.Equals(IndicatorIds.CandleFutureQZXIndicatorId) || _localSecurity.IsTreasuryFuture())
                     {
                         vm.IsAddedToChart = true;
                         if (openingIndicatorId == indicatorModel.IndicatorId)
@@ -383,7 +383,7 @@ namespace Weldalio.CompositeControl
                                 string groupName = arr[0];
                                 if (!string.IsNullOrEmpty(groupName))
                                 {
-                                    List<string> orderList = arr[1].Split(',', StringSplitOptions.RemoveEmptyEntries).Select(x => x)
+                                    List<string> orderList = arr[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(x => x)
                                         .ToList();
                                     orderList = TransNameListToIds(orderList, allIndicatorList);
                                     oldList.Add(groupName);
@@ -455,7 +455,7 @@ namespace Weldalio.CompositeControl
                                 }
                                 else
                                 {
-                                    var orderList = arr[1].Split(',', StringSplitOptions.RemoveEmptyEntries)
+                                    var orderList = arr[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
                                         .Select(x => x)
                                         .ToList();
                                     orderList = TransNameListToIds(orderList, allIndicatorList);

@@ -15,6 +15,8 @@ using Weldalio.Sdk.IndicatorCloudModel;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.StandardWindows;
 using Weldalio.Util;
+using Weldalio.DataModel.Business;
+using Weldalio.DataVisualization.Interface;
 using Jalsavan.Sdk;
 using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
 using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
@@ -174,7 +176,7 @@ namespace Weldalio.CompositeControl
             // callers go ahead as if nothing needed writing.
             if (string.IsNullOrEmpty(vm.IndicatorId))
                 return true;
-            var changedModel = await SaveViewModelToIndicatorModelCache(vm, isAfterPlot);
+            var changedModel = await Save(vm, isAfterPlot);
             var unchangedModel = IndicatorConfig.GetIndicatorModelById(vm.IndicatorId);
             if (changedModel == null || unchangedModel == null)
                 return true;
@@ -596,7 +598,7 @@ namespace Weldalio.CompositeControl
             // Removal from the UI happens only after the indicator has been deleted successfully.
             var isDeleted = indicatorVM != null;
             if (isDeleted)
-                isDeleted = await DeleteIndicatorAsync(indicatorVM);
+                isDeleted = await ConfirmDeleteIndicatorAsync(indicatorVM);
             if (isDeleted)
                 await RemoveIndicatorInternal(indicatorVM);
         }

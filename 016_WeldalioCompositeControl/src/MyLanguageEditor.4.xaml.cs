@@ -700,7 +700,7 @@ namespace Weldalio.CompositeControl
         }
 
         //执行公式验证后，再执行测试功能
-        private async Task<bool> GetIndicatorParseAndCalResultAsync(MouseButtonEventArgs e)
+        private async Task<bool> GetIndicatorParseAndCalResultAsync(MouseButtonEventArgs e = null)
         {
             // The previous test output is cleared first so a failed validation does not leave
             // stale results on screen.

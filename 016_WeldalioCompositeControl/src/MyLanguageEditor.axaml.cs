@@ -470,7 +470,7 @@ namespace Weldalio.CompositeControl
                 // accepted.
                 if (sensiveList.Count > 0)
                 {
-                    MessageTipWindowShow.GlobalTipShow($"您输入的{string.Join<string>('、', sensiveList)}包含敏感词汇，请调整后再试",
+                    MessageTipWindowShow.GlobalTipShow($"您输入的{string.Join<string>("、", sensiveList)}包含敏感词汇，请调整后再试",
                         "GeometryGroup.Warning", null, TipShowPosEnum.ShowOnEditor);
                     return false;
                 }

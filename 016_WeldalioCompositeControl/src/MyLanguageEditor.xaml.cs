@@ -151,7 +151,7 @@ namespace Weldalio.CompositeControl
             // InitializeComponent, so the XAML can resolve those resources while it loads.
             Application.Current.Resources.MergedDictionaries.Add(new ResourceDictionary()
             {
-                Source = new Uri("pack://Application:,,,/Weldalio.CompositeControl;component/IndicatorEditor/MyLanguage/Resource/MyLanguageResourceDictionary.xaml")
+                Source = new Uri("pack://Application:,,,/Weldalio;component/IndicatorEditor/MyLanguage/Resource/MyLanguageResourceDictionary.xaml")
             });
             InitializeComponent();
             // The order of these calls matters: the collections are filled before InitOtherContorl

@@ -29,5 +29,8 @@ namespace Weldalio.CompositeControl.WebIntegration
 
         /// <summary>The new-block dialog over a page's window (<see cref="Weldalio.Sdk.Helpers.ShowCreateNewBlockWindow"/>).</summary>
         public static Weldalio.Core.Block ShowCreateNewBlockWindow(System.Windows.Window parentWindow) => Weldalio.Sdk.Helpers.ShowCreateNewBlockWindow(parentWindow);
+
+        /// <summary>The feedback window over a page's window (<see cref="Weldalio.Sdk.Helpers.ShowFeedbackWindow"/>).</summary>
+        public static WeldalioWindow ShowCommonFeedbackWindow(System.Windows.Window parentWindow) => Weldalio.Sdk.Helpers.ShowFeedbackWindow(parentWindow);
     }
 }

@@ -50,7 +50,7 @@ namespace Weldalio.CompositeControl.WebIntegration
             {
                 // The feedback window is created on the UI thread with the main window as its
                 // owner.
-                Weldalio.UI.Base.CefWindowHelper.ShowCommonFeedbackWindow(System.Windows.Application.Current.MainWindow);
+                CefWindowHelper.ShowCommonFeedbackWindow(System.Windows.Application.Current.MainWindow);
             });
         }
 

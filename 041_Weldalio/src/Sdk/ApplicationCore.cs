@@ -45,6 +45,7 @@ namespace Weldalio.Sdk
                         Jalsavan.Sdk.AppService.RegisterService<Weldalio.Interface.Rpc.ICodeDBAccessorService>(new Weldalio.Interface.Rpc.CodeDBAccessorService());
                         Jalsavan.Sdk.AppService.RegisterService<Weldalio.Interface.Rpc.IFutureOrderHelperService>(new Weldalio.Interface.Rpc.FutureOrderHelperService());
                         Jalsavan.Sdk.AppService.RegisterService<Weldalio.Interface.Rpc.IWarnManagerService>(new Weldalio.Interface.Rpc.WarnManagerService());
+                        Jalsavan.Sdk.AppService.RegisterService<Weldalio.Interface.Rpc.IWindowManageService>(new Weldalio.Interface.Rpc.WindowManageService());
                         Jalsavan.Sdk.AppService.RegisterService<Weldalio.Interface.ITradeEntryService>(new Weldalio.Interface.TradeEntryService());
                     }
                 }

@@ -44,5 +44,23 @@ namespace Weldalio.Sdk.Warn
         {
             _ = StockWarnModule.Warn.RefreshAsync();
         }
+
+        /// <summary>
+        /// A web page deleted alerts (their ids): the warn module fetches the rules again, as after
+        /// any change the page reports.
+        /// </summary>
+        public static void NotifyDeleteWarnDataByFront(string[] warnIdList)
+        {
+            _ = StockWarnModule.Warn.RefreshAsync();
+        }
+
+        /// <summary>
+        /// A web page read the alert trigger history: the module's messages are marked read, so the
+        /// bell stops flashing (the page's type names the list it showed).
+        /// </summary>
+        public static void NotifyWarnTriggerReadedByFront(string type)
+        {
+            _ = StockWarnModule.Warn.MarkAllReadAsync();
+        }
     }
 }

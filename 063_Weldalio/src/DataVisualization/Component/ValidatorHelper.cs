@@ -59,5 +59,17 @@ namespace Weldalio.DataVisualization.Component
             }
             return true;
         }
+
+        /// <summary>
+        /// The same walk; on a failure, message takes the failing rule's error text (the formula
+        /// editor shows it).
+        /// </summary>
+        public static bool TryGetIsValid(DependencyObject parent, out DependencyObject target, ref string message)
+        {
+            if (TryGetIsValid(parent, out target))
+                return true;
+            message = Validation.GetErrors(target).FirstOrDefault()?.ErrorContent?.ToString() ?? message;
+            return false;
+        }
     }
 }
