@@ -1,3 +1,4 @@
+using System.Linq;
 using Weldalio.UI.StandardWindows;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -23,6 +24,15 @@ namespace Weldalio.CompositeControl
         /// </summary>
         public static Run GlobalTipShow(string message,string tipIconKey = "DrawingGroup.Warning", string linkMess = null, int durationTime = 3)
         {
+            return GlobalTipShow(message, tipIconKey, linkMess, TipShowPosEnum.Default, durationTime);
+        }
+
+        /// <summary>
+        /// As above; ShowOnEditor puts the tip over the application's active window (the editor the user works in)
+        /// instead of the work-area corner.
+        /// </summary>
+        public static Run GlobalTipShow(string message, string tipIconKey, string linkMess, TipShowPosEnum showPos, int durationTime = 3)
+        {
             Run linkRun = null;
             MessageTipWindow win;
             // A null linkMess is what selects the plain variant. An empty string still builds a
@@ -42,6 +52,10 @@ namespace Weldalio.CompositeControl
             win.IconGeometryKey = tipIconKey;
             win.DurationTime = durationTime;
             win.IsAutoClose = true;
+            if (showPos == TipShowPosEnum.ShowOnEditor && System.Windows.Application.Current != null)
+            {
+                win.PlacementWindow = System.Windows.Application.Current.Windows.OfType<System.Windows.Window>().FirstOrDefault(w => w.IsActive);
+            }
             win.Show();
             return linkRun;
         }

@@ -72,7 +72,7 @@ namespace Weldalio.CompositeControl
                         // is cleared, so the indicator stays a plain local one.
                         vm.IsCloudSync = (long)IndicatorCloudEnum.IsCloudSyncEnum.Local;
                         vm.SourceCodeHasChanged = false;
-                        MessageTipWindowShow.GlobalTipShow("保存失败", Weldalio.UI.TipIconKeys.Fail);
+                        MessageTipWindowShow.GlobalTipShow("保存失败", TipIconKeys.Fail);
                         return;
                     }
                 }
@@ -81,7 +81,7 @@ namespace Weldalio.CompositeControl
                     if (!await SaveCurrentIndicatorAsync(vm))
                     {
                         vm.IsCloudSync = (long)IndicatorCloudEnum.IsCloudSyncEnum.Local;
-                        MessageTipWindowShow.GlobalTipShow("保存失败", Weldalio.UI.TipIconKeys.Fail);
+                        MessageTipWindowShow.GlobalTipShow("保存失败", TipIconKeys.Fail);
                         return;
                     }
                 }
@@ -146,7 +146,7 @@ namespace Weldalio.CompositeControl
                 }
                 else
                 {
-                    MessageTipWindowShow.GlobalTipShow("保存失败", Weldalio.UI.TipIconKeys.Fail);
+                    MessageTipWindowShow.GlobalTipShow("保存失败", TipIconKeys.Fail);
                 }
             }
             
@@ -562,7 +562,7 @@ namespace Weldalio.CompositeControl
             // The default group cannot be deleted. The name comparison ignores case.
             if (groupName.Equals(SelfIndicatorGroupName, StringComparison.OrdinalIgnoreCase))
             {
-                MessageTipWindowShow.GlobalTipShow("默认分组，无法删除", Weldalio.UI.TipIconKeys.Warning);
+                MessageTipWindowShow.GlobalTipShow("默认分组，无法删除", TipIconKeys.Warning);
                 return false;
             }
             var result = DialogWindowShow.Show("确认删除分组“" + groupName + "”及其中的所有指标？", "删除分组", "确认删除", "取消",

@@ -5,6 +5,7 @@ using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk.IndicatorCloudModel;
+using Weldalio.Sdk.Helper;
 using Weldalio.Util;
 using Microsoft.Win32;
 using System;

@@ -3,6 +3,7 @@ using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk.Indicator;
+using Weldalio.Sdk.Helper;
 using Weldalio.UI.Controls;
 using Weldalio.UI.StandardWindows;
 using Weldalio.Util;

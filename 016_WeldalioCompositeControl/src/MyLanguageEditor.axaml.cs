@@ -16,7 +16,7 @@ using Weldalio.Bratenor;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.CompositeControl.WebIntegration;
-using Weldalio.Api.Data.Quote;
+using Weldalio.Sdk.Helper;
 using Weldalio.Api.Quotes;
 using Weldalio.Interface;
 using Weldalio.Sdk;

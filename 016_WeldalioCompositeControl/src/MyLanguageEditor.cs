@@ -21,7 +21,7 @@ using ICSharpCode.AvalonEdit.Folding;
 using Microsoft.Xaml.Behaviors.Core;
 using Weldalio.Util;
 using Weldalio.Core.DataModel;
-using Association = Weldalio.Sdk.Helper.Association;
+using Weldalio.Sdk.Helper;
 using Jalsavan.Sdk;
 using Weldalio.Sdk.IndicatorCloudModel;
 using IndicatorCloudEnum = Weldalio.Sdk.IndicatorCloudEnum;

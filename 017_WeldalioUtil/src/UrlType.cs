@@ -232,5 +232,10 @@ namespace Weldalio.Util
         // A futures contract's position and basis page (108 DiyPositionAnalysisWidget: code and theme name in its {0}-{1});
         // no file gives the address, so it has no entry in ReplaceUrls.
         GetPositionBasis,
+        // The formula editor's back-test query of a cloud indicator (016 MyLanguageEditor: the indicator id in its {0})
+        // and the page telling the user why a self-made indicator was renamed (016 MyLanguageEditor's web window); no
+        // file gives the addresses, so they have no entry in ReplaceUrls.
+        BackTestIndicatorCloudInfo,
+        SelfIndicatorNameChangeTip,
     }
 }

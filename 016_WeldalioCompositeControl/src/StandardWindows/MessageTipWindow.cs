@@ -119,6 +119,9 @@ namespace Weldalio.UI.StandardWindows
 
         public bool IsAutoClose { get; set; }
 
+        /// <summary>The window the tip shows over, centred near its bottom; null puts it in the work-area corner.</summary>
+        public Window PlacementWindow { get; set; }
+
         public string LeftButtonText
         {
             get => leftButton.Content as string;
@@ -182,6 +185,11 @@ namespace Weldalio.UI.StandardWindows
             var area = SystemParameters.WorkArea;
             Left = area.Right - ActualWidth - 8;
             Top = area.Bottom - ActualHeight - 8;
+            if (PlacementWindow != null && PlacementWindow.IsLoaded)
+            {
+                Left = PlacementWindow.Left + (PlacementWindow.ActualWidth - ActualWidth) / 2;
+                Top = PlacementWindow.Top + PlacementWindow.ActualHeight - ActualHeight - 40;
+            }
             if (IsAutoClose && DurationTime > 0)
             {
                 var timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(DurationTime) };

@@ -7,7 +7,7 @@ namespace Weldalio.Sdk
     /// IndicatorKeyToPackName, each indicator key with the name of the pack that shows it (empty
     /// until the registry is filled), and the custom indicators by pack name.
     /// </summary>
-    public sealed class IndicatorConfig
+    public sealed partial class IndicatorConfig
     {
         public static IndicatorConfig Instance { get; } = new IndicatorConfig();
 

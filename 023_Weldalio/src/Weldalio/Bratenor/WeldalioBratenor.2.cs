@@ -31,7 +31,9 @@ namespace Weldalio.Bratenor
         // The buy/sell mark menu items' name for their report (a show) (Ruling 3).
         Displayed = show,
         // The futures news list's name for the click on an item (an action) (Ruling 3).
-        CLICK = action
+        CLICK = action,
+        // The formula editor's name for its save-button click report (an action) (Ruling 3).
+        Normal = action
     }
 
     public enum BratenorUserInput

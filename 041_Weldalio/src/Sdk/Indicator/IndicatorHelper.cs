@@ -116,6 +116,42 @@ namespace Weldalio.Sdk.Indicator
         }
 
         /// <summary>
+        /// Pre-parses the script and reads one flag of the pre-parse's answer (IsContainsTradeFunction,
+        /// IsContainsNoticeFunction, ...). isMatched tells whether the answer held the flag at all; the flag's
+        /// value is returned, false when there is none.
+        /// </summary>
+        public static bool IsPreParseContains(string sourceCode, string paramJson, string flagName, ref bool isMatched)
+        {
+            isMatched = false;
+            bool flagValue = false;
+            IntPtr handle = IntPtr.Zero;
+            try
+            {
+                handle = MyScriptParserDllImport.CreateParserInstance();
+                var sourceGcHandle = StringHelperClass.GetStrGCHandleWithLenUInt(sourceCode, out uint sourceData);
+                var paramGcHandle = StringHelperClass.GetStrGCHandleWithLenUInt(paramJson, out uint paramData);
+                var styleGcHandle = StringHelperClass.GetStrGCHandleWithLenUInt("", out uint styleData);
+                UInt32 length = 0;
+                var resultValue = MyScriptParserDllImport.GetPreParserValueCpp(handle, sourceGcHandle.AddrOfPinnedObject(), paramGcHandle.AddrOfPinnedObject(), styleGcHandle.AddrOfPinnedObject(), sourceData, paramData, styleData, ref length);
+                sourceGcHandle.Free();
+                paramGcHandle.Free();
+                styleGcHandle.Free();
+                if (length == 0)
+                {
+                    return false;
+                }
+                Newtonsoft.Json.Linq.JObject? respJson = JsonHelper.GetJObjectByString(StringHelperClass.GetStrFromHandle(resultValue, (int)length));
+                MyScriptParserDllImport.DeletePtrVal(resultValue);
+                isMatched = respJson?[flagName] != null && bool.TryParse(respJson[flagName].ToString(), out flagValue);
+            }
+            finally
+            {
+                MyScriptParserDllImport.DeleteParserInstance(handle);
+            }
+            return flagValue;
+        }
+
+        /// <summary>
         /// 是否包含提示函数
         /// </summary>
         /// <param name="sourceCode"></param>

@@ -30,7 +30,7 @@ namespace Jalsavan.Sdk
         /// A treasury-bond future: a contract of the financial-futures market whose code begins with
         /// T (T, TF, TS, TL), the rule the SDK's older block table gives the 国债期货 block.
         /// </summary>
-        public static bool IsTreasuryFuture(Security security) =>
+        public static bool IsTreasuryFuture(this Security security) =>
             !Security.IsNullOrBad(security) && security.Market.IsIndexFuture() && security.Code.ToString().StartsWith("T");
 
         /// <summary>

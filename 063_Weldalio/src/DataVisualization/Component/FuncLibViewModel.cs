@@ -39,6 +39,18 @@ namespace Weldalio.DataVisualization.Component
             _displayName = displayName;
             Description = description;
         }
+        /// <summary>
+        /// As above; isShowPopTeach says whether the node shows the function's teaching pop-up (the editor's
+        /// IsShowTradeFunctionTips setting).
+        /// </summary>
+        public FuncLibViewModel(string funcName, bool isFolder, FuncLibViewModel parent, string displayName, string description, bool isShowPopTeach)
+            : this(funcName, isFolder, parent, displayName, description)
+        {
+            IsShowPopTeach = isShowPopTeach;
+        }
+
+        public bool IsShowPopTeach { get; set; }
+
         public FuncLibViewModel()
         {
             Parent = null;

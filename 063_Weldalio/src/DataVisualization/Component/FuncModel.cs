@@ -16,6 +16,9 @@ namespace Weldalio.DataVisualization.Component
 
         public string ShortDefine { get; set; }
 
+        // The name the newer formula editor (016 MyLanguageEditor) reads the short define under.
+        public string short_define => ShortDefine;
+
 
         public string Category { get; set; }
 

@@ -104,6 +104,14 @@ namespace Weldalio.DataVisualization.Component
         }
 
         /// <summary>
+        /// GetSystemFunInfoList read off the caller's thread (the formula editor fills its function library with it).
+        /// </summary>
+        public static System.Threading.Tasks.Task<List<FuncModel>> GetSystemFunInfoListAsync()
+        {
+            return System.Threading.Tasks.Task.Run(() => GetSystemFunInfoList());
+        }
+
+        /// <summary>
         /// Fills the card from the folder named by id: the last .py file found becomes the source,
         /// the last .txt the description, and a subfolder's files the detail images, with the first
         /// as cover. A missing or empty folder leaves the card unchanged.
