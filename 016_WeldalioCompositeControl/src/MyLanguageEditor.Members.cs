@@ -288,10 +288,13 @@ namespace Weldalio.CompositeControl
             ClearPreviousTestResult();
         }
 
-        /// <summary>A tree item's right click opens the group menu or the indicator menu on that item.</summary>
+        /// <summary>
+        /// A tree item's right click opens the group menu or the indicator menu on that item (the
+        /// item is the clicked element's, so the trees take it for all their items).
+        /// </summary>
         private void TreeViewItem_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
         {
-            if (sender is not FrameworkElement element || element.DataContext is not LeftTreeViewItemViewModel viewModel || viewModel.IsRootGroup)
+            if (e.OriginalSource is not FrameworkElement element || element.DataContext is not LeftTreeViewItemViewModel viewModel || viewModel.IsRootGroup)
                 return;
             var menu = viewModel.IsGroup ? _groupMenu : _indicatorMenu;
             menu.DataContext = viewModel;
