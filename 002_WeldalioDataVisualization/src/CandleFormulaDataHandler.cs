@@ -91,6 +91,15 @@ namespace Weldalio.DataVisualization
         private static ConvertTimeArg _currentSecConvertTimeArgs;
 
         public bool IsTestMode { get; set; }
+
+        /// <summary>The line styles handed to the my-language pre-parse with the source (the formula editor's).</summary>
+        public string LineStyleStr { get; set; } = string.Empty;
+
+        /// <summary>The name a test run's error title carries in place of PackName (the formula editor's indicator).</summary>
+        public string TestModeIndicatorName { get; set; } = string.Empty;
+
+        /// <summary>The lines the formula drew last, by name.</summary>
+        public Dictionary<string, LineInfo> IndicatorLineInfos => List_Line_info;
         /// <summary>
         /// Python indicators expose the output table of their current PythonFunction. Every other
         /// case uses the handler's own table.

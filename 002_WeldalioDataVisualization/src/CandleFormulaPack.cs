@@ -52,6 +52,18 @@ namespace Weldalio.DataVisualization
             set => _formulaHandler.is_run_finish = value;
         }
 
+        public IFuncEditor CurFuncEditor { get; set; }
+        public string Params { get; set; }
+        public string ExtraYAxisParams { get; set; }
+
+        /// <summary>The formula editor's source; when set it is loaded in place of the saved one.</summary>
+        public string EditorSourceCode { get; set; } = string.Empty;
+        public bool IsLoadedSourceCode { get => _isSourceLoaded; set => _isSourceLoaded = value; }
+        public bool IsTestMode { get => _formulaHandler.IsTestMode; set => _formulaHandler.IsTestMode = value; }
+        public string LineStyleStr { get => _formulaHandler.LineStyleStr; set => _formulaHandler.LineStyleStr = value; }
+        public string TestModeIndicatorName { get => _formulaHandler.TestModeIndicatorName; set => _formulaHandler.TestModeIndicatorName = value; }
+        public System.Collections.Generic.Dictionary<string, LineInfo> IndicatorLineInfos => _formulaHandler.IndicatorLineInfos;
+
         /// <summary>
         /// Reads the source once; an empty source is read again on the next calculation.
         /// </summary>
@@ -61,7 +73,7 @@ namespace Weldalio.DataVisualization
             {
                 return;
             }
-            pythonCode = _formulaHandler.GetCustomIndicatorSourceCode(PackName, IsSystem, false, false, false);
+            pythonCode = !string.IsNullOrEmpty(EditorSourceCode) ? EditorSourceCode : _formulaHandler.GetCustomIndicatorSourceCode(PackName, IsSystem, false, false, false);
             _isSourceLoaded = true;
         }
 

@@ -116,7 +116,7 @@ namespace Weldalio.DataVisualization
                     pythonCode = pythonCode.Insert(pythonCode.Length, extraYAxisScript);
                 }
 
-                PreProcessMylanguageInternal(pythonCode, paramStr, string.Empty, req_fields);
+                PreProcessMylanguageInternal(pythonCode, paramStr, LineStyleStr, req_fields);
 
                 return pythonCode;
             }
@@ -230,6 +230,12 @@ namespace Weldalio.DataVisualization
 
         public bool isLoadedPythonCode { get; set; }
         public IFuncEditor CurFuncEditor { get; set; }  
+
+        // The interface's names for the editor's source and its load flag.
+        public string EditorSourceCode { get => EditorPythonCode; set => EditorPythonCode = value; }
+
+        public bool IsLoadedSourceCode { get => isLoadedPythonCode; set => isLoadedPythonCode = value; }
+
         
         private bool _isSystemIndicator;
 

@@ -82,7 +82,7 @@ namespace Weldalio.DataVisualization
                 pythonCode = pythonCode.Insert(pythonCode.Length, extraParams);
             }
 
-            PreProcessMylanguage(pythonCode, isPush, paramStr, string.Empty);
+            PreProcessMylanguage(pythonCode, isPush, paramStr, LineStyleStr);
 
             return pythonCode;
         }
@@ -156,7 +156,7 @@ namespace Weldalio.DataVisualization
                 var tmpInt = 0;
                 ScriptParserErrMsg.SplitErrMsgAndLine(ref errMsgStr, ref tmpInt);
 
-                _emptyTitleText = this.PackName + ":" + errMsgStr;
+                _emptyTitleText = (IsTestMode && !string.IsNullOrEmpty(TestModeIndicatorName) ? TestModeIndicatorName : this.PackName) + ":" + errMsgStr;
 
                 if (IsTestMode)
                 {

@@ -34,6 +34,18 @@ namespace Weldalio.DataVisualization
         /// </summary>
         public IFuncEditor CurFuncEditor { get; set; } = null;
 
+        // The interface's names for the editor's source and its load flag; the line styles, the test name and the
+        // drawn lines are the handler's.
+        public string EditorSourceCode { get => EditorPythonCode; set => EditorPythonCode = value; }
+
+        public bool IsLoadedSourceCode { get => isLoadedPythonCode; set => isLoadedPythonCode = value; }
+
+        public string LineStyleStr { get => candleFormulaDataHandler.LineStyleStr; set => candleFormulaDataHandler.LineStyleStr = value; }
+
+        public string TestModeIndicatorName { get => candleFormulaDataHandler.TestModeIndicatorName; set => candleFormulaDataHandler.TestModeIndicatorName = value; }
+
+        public Dictionary<string, LineInfo> IndicatorLineInfos => candleFormulaDataHandler.IndicatorLineInfos;
+
         /// <summary>
         /// 是否公式测试模式
         /// </summary>

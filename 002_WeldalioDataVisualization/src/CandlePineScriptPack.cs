@@ -24,6 +24,14 @@ namespace Weldalio.DataVisualization
         public string Params { get; set; }
         public string ExtraYAxisParams { get; set; }
 
+        /// <summary>The formula editor's source; when set it is loaded in place of the saved one.</summary>
+        public string EditorSourceCode { get; set; } = string.Empty;
+        public bool IsLoadedSourceCode { get => isLoadedPythonCode; set => isLoadedPythonCode = value; }
+        public bool IsTestMode { get => candleFormulaDataHandler.IsTestMode; set => candleFormulaDataHandler.IsTestMode = value; }
+        public string LineStyleStr { get => candleFormulaDataHandler.LineStyleStr; set => candleFormulaDataHandler.LineStyleStr = value; }
+        public string TestModeIndicatorName { get => candleFormulaDataHandler.TestModeIndicatorName; set => candleFormulaDataHandler.TestModeIndicatorName = value; }
+        public Dictionary<string, LineInfo> IndicatorLineInfos => candleFormulaDataHandler.IndicatorLineInfos;
+
         public bool IsSystem = true;
         private readonly ICandleInnerDataProvider _candleDataProvider;
         public override string PackKey { get; protected set; }
@@ -72,7 +80,7 @@ namespace Weldalio.DataVisualization
         {
             if (!isLoadedPythonCode)
             {
-                pythonCode = candleFormulaDataHandler.GetCustomIndicatorSourceCode(PackName, IsSystem, false, false, true);
+                pythonCode = !string.IsNullOrEmpty(EditorSourceCode) ? EditorSourceCode : candleFormulaDataHandler.GetCustomIndicatorSourceCode(PackName, IsSystem, false, false, true);
                 isLoadedPythonCode = true;
             }
         }

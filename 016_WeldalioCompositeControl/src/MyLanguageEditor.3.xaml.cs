@@ -12,6 +12,7 @@ using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk.IndicatorCloudModel;
+using Weldalio.Sdk.Helper;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.StandardWindows;
 using Weldalio.Util;

@@ -17,6 +17,7 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using Jalsavan.Sdk;
 using IndicatorHelper = Weldalio.Sdk.Indicator.IndicatorHelper;
+using LineInfo = Weldalio.DataVisualization.LineInfo;
 namespace Weldalio.CompositeControl;
 
 public partial class MyLanguageEditor : Border, IFuncEditor, IStyleConnector
