@@ -621,7 +621,7 @@ namespace Weldalio.DataVisualization
             // first, because the deputy-height code treats row 0 as the master and only touches
             // rows from 1 onward. The master weighs 8 stars against 3 per deputy; with two
             // deputies it gets 8/14 of the height, about 57%.
-            RowDefinition rowDefinition = new RowDefinition { Height = new GridLength(8, GridUnitType.Star) };
+            RowDefinition rowDefinition = new RowDefinition { Height = new GridLength(MasterRowWeight, GridUnitType.Star) };
             ChartGrid.RowDefinitions.Add(rowDefinition);
             Grid.SetRow(chart.AsFrameworkElement(), ChartGrid.RowDefinitions.Count - 1);
             // The master chart's element mask holds the functions' own controls (GetComponentsContainer): they hear when it
@@ -635,7 +635,7 @@ namespace Weldalio.DataVisualization
         {
             ChartGrid.Children.Add(chart.AsFrameworkElement());
             // Each deputy gets 3 stars, the same weight RusumeDeputyHeght restores.
-            RowDefinition rowDefinition = new RowDefinition { Height = new GridLength(3, GridUnitType.Star) };
+            RowDefinition rowDefinition = new RowDefinition { Height = new GridLength(DeputyRowWeight, GridUnitType.Star) };
             ChartGrid.RowDefinitions.Add(rowDefinition);
             Grid.SetRow(chart.AsFrameworkElement(), ChartGrid.RowDefinitions.Count - 1);
         }
@@ -1652,7 +1652,7 @@ namespace Weldalio.DataVisualization
                         // rows become Auto and shrink to zero once their charts are collapsed.
                         // With three deputies the expanded one gets 9 stars against the master's
                         // 8. Row 0, the master, is left alone.
-                        ChartGrid.RowDefinitions[i].Height = new GridLength(3 * count, GridUnitType.Star);
+                        ChartGrid.RowDefinitions[i].Height = new GridLength(DeputyRowWeight * count, GridUnitType.Star);
                     }
                     else
                     {
@@ -1692,7 +1692,7 @@ namespace Weldalio.DataVisualization
             for (int i = 1; i < ChartGrid.RowDefinitions.Count; i++)
             {
                 // Every non-master row goes back to 3 stars, matching AddDeputyChart.
-                ChartGrid.RowDefinitions[i].Height = new GridLength(3, GridUnitType.Star);
+                ChartGrid.RowDefinitions[i].Height = new GridLength(DeputyRowWeight, GridUnitType.Star);
             }
         }
 
@@ -2332,6 +2332,43 @@ namespace Weldalio.DataVisualization
         /// switch, so the flag is only kept for the pages that turn it off.
         /// </summary>
         public bool IsShowMainChartBtn { get; set; } = true;
+
+        private ChartGridLayoutParams _chartGridLayoutSetting;
+        private bool _isEnableIndicatorTitlePanel = true;
+
+        private double MasterRowWeight => _chartGridLayoutSetting?.MasterWeight ?? 8;
+
+        private double DeputyRowWeight => _chartGridLayoutSetting?.DeputyWeight ?? 3;
+
+        /// <summary>
+        /// The row weights of the master chart (row 0) and the deputies; setting it reweighs the rows there are and
+        /// those added later.
+        /// </summary>
+        public ChartGridLayoutParams ChartGridLayoutSetting
+        {
+            get => _chartGridLayoutSetting;
+            set
+            {
+                _chartGridLayoutSetting = value;
+                for (int i = 0; i < ChartGrid.RowDefinitions.Count; i++)
+                {
+                    if (ChartGrid.RowDefinitions[i].Height.IsStar)
+                        ChartGrid.RowDefinitions[i].Height = new GridLength(i == 0 ? MasterRowWeight : DeputyRowWeight, GridUnitType.Star);
+                }
+            }
+        }
+
+        /// <summary>Shows or hides the top title bar of every chart the group holds.</summary>
+        public bool IsEnableIndicatorTitlePanel
+        {
+            get => _isEnableIndicatorTitlePanel;
+            set
+            {
+                _isEnableIndicatorTitlePanel = value;
+                foreach (var chart in ChartGrid.Children.OfType<IChart>())
+                    chart.GetElementMask().HideTopTitleBar(value);
+            }
+        }
 
         /// <summary>
         /// Whether the panes' indicator lists (the combo boxes at the left of a pane's title) are shown; read when a

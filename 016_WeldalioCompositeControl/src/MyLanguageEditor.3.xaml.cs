@@ -11,6 +11,7 @@ using Weldalio.Core.Extension;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.DataVisualization.Component;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk.IndicatorCloudModel;
 using Weldalio.Sdk.Helper;
 using Weldalio.Sdk.ModuleModel;

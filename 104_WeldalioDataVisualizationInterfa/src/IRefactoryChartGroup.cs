@@ -43,6 +43,12 @@ namespace Weldalio.DataVisualization.Interface
 
         bool IsShowMainChartBtn { get; set; }
 
+        /// <summary>The row weights of the master and deputy charts; null keeps the group's own.</summary>
+        ChartGridLayoutParams ChartGridLayoutSetting { get; set; }
+
+        /// <summary>Whether the charts show their top title bar (the indicators' names and values).</summary>
+        bool IsEnableIndicatorTitlePanel { get; set; }
+
         bool IsShowIndicatorListBtn { get; set; }
 
         bool IsShowIndicatorSetBtn { get; set; }
