@@ -18,7 +18,6 @@ using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.StandardWindows;
 using Weldalio.Util;
 using Weldalio.DataModel.Business;
-using Weldalio.DataVisualization.Interface;
 using Jalsavan.Sdk;
 using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
 using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
@@ -725,7 +724,7 @@ namespace Weldalio.CompositeControl
             {
                 if (sec == null)
                     sec = new Security(Markets.ShenzhenStockA, "300033");
-                securitySettable.security = sec;
+                securitySettable.Security = sec;
             }
             chartGroupContainer.Child = _candleChartGroup;
         }
