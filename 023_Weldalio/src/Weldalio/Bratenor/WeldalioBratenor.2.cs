@@ -33,7 +33,10 @@ namespace Weldalio.Bratenor
         // The futures news list's name for the click on an item (an action) (Ruling 3).
         CLICK = action,
         // The formula editor's name for its save-button click report (an action) (Ruling 3).
-        Normal = action
+        Normal = action,
+        // 016's chart settings panel: NONE is None; BlackList (the sub-chart flip's report), next free.
+        NONE = None,
+        BlackList = None + 1
     }
 
     public enum BratenorUserInput
