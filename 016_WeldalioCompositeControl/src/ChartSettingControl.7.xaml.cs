@@ -5,9 +5,11 @@ using Weldalio.Sdk;
 using Weldalio.UI;
 using Jalsavan.Sdk;
 using Weldalio.DataVisualization.Interface;
+using ChartConfigEunm = Weldalio.Sdk.ChartConfigEunm;
 using System.Windows.Input;
 using System.Threading.Tasks;
 using Weldalio.UI.Controls;
+using Weldalio.Util;
 using Flight.Base;
 using Weldalio.CompositeControl.FloatSetting;
 
@@ -158,7 +160,7 @@ namespace Weldalio.CompositeControl
                                     ChartConfigManager.ChartShowConfig.KLineParameter.SolidKLine.LineFallPen = brushKey;
                                 }
                             }
-                            else if (ChartConfigManager.ChartShowConfig.KLineTypeName == KLineType.TowerKLine.ToString())
+                            else if (ChartConfigManager.ChartShowConfig.KLineTypeName == KLineType.Tower.ToString())
                             {
                                 // TowerKLine accepts only body-fall and border colours. Wick
                                 // colour tags do nothing here.
