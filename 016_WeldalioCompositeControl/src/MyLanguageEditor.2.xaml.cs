@@ -15,7 +15,7 @@ using Weldalio.UI;
 using Weldalio.UI.Controls;
 using Weldalio.Sdk.ModuleModel;
 using System.Windows.Media;
-using Jalsavan.Sdk.EventCenter;
+using ICandleChartGroupGettable = Weldalio.DataVisualization.Interface.ICandleChartGroupGettable;
 using Jalsavan.Sdk;
 using Security = Weldalio.Core.Security;
 using Weldalio.Api.Quotes;
@@ -28,8 +28,6 @@ using System.Xml;
 using Weldalio.Sdk;
 using Weldalio.DataVisualization.Component;
 using Weldalio.Util;
-using Jalsavan.Sdk.SecurityCenter;
-using Jalsavan.Sdk.DataModel;
 using Microsoft.Xaml.Behaviors;
 using Thread = System.Threading.Thread;
 using System.Collections.Concurrent;
@@ -187,7 +185,7 @@ namespace Weldalio.CompositeControl
                     // opened from Option, or when the security is a treasury future.
                     if (indicatorModel.IsMain 
                         || _indicatorManagerFromType == IndicatorManagerFromType.Option
-                        || !indicatorId.Equals(CandleFutureQZXIndicatorId) || _localSecurity.IsTreasuryFuture())
+                        || !indicatorId.Equals(IndicatorIds.CandleFutureQZXIndicatorId) || _localSecurity.IsTreasuryFuture())
                     {
                         vm.IsAddedToChart = true;
                         if (openingIndicatorId == indicatorModel.IndicatorId)
@@ -383,7 +381,7 @@ namespace Weldalio.CompositeControl
                                 string groupName = arr[0];
                                 if (!string.IsNullOrEmpty(groupName))
                                 {
-                                    List<string> orderList = arr[1].Split(',', StringSplitOptions.RemoveEmptyEntries).Select(x => x)
+                                    List<string> orderList = arr[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(x => x)
                                         .ToList();
                                     orderList = TransNameListToIds(orderList, allIndicatorList);
                                     oldList.Add(groupName);
@@ -455,7 +453,7 @@ namespace Weldalio.CompositeControl
                                 }
                                 else
                                 {
-                                    var orderList = arr[1].Split(',', StringSplitOptions.RemoveEmptyEntries)
+                                    var orderList = arr[1].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
                                         .Select(x => x)
                                         .ToList();
                                     orderList = TransNameListToIds(orderList, allIndicatorList);

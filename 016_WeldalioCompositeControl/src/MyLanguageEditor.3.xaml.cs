@@ -11,10 +11,13 @@ using Weldalio.Core.Extension;
 using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.DataVisualization.Component;
+using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk.IndicatorCloudModel;
+using Weldalio.Sdk.Helper;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI.StandardWindows;
 using Weldalio.Util;
+using Weldalio.DataModel.Business;
 using Jalsavan.Sdk;
 using BratenorKeyInput = Weldalio.Bratenor.BratenorKeyInput;
 using BratenorMouseInput = Weldalio.Bratenor.BratenorMouseInput;
@@ -72,7 +75,7 @@ namespace Weldalio.CompositeControl
                         // is cleared, so the indicator stays a plain local one.
                         vm.IsCloudSync = (long)IndicatorCloudEnum.IsCloudSyncEnum.Local;
                         vm.SourceCodeHasChanged = false;
-                        MessageTipWindowShow.GlobalTipShow("保存失败", Weldalio.UI.TipIconKeys.Fail);
+                        MessageTipWindowShow.GlobalTipShow("保存失败", TipIconKeys.Fail);
                         return;
                     }
                 }
@@ -81,7 +84,7 @@ namespace Weldalio.CompositeControl
                     if (!await SaveCurrentIndicatorAsync(vm))
                     {
                         vm.IsCloudSync = (long)IndicatorCloudEnum.IsCloudSyncEnum.Local;
-                        MessageTipWindowShow.GlobalTipShow("保存失败", Weldalio.UI.TipIconKeys.Fail);
+                        MessageTipWindowShow.GlobalTipShow("保存失败", TipIconKeys.Fail);
                         return;
                     }
                 }
@@ -146,7 +149,7 @@ namespace Weldalio.CompositeControl
                 }
                 else
                 {
-                    MessageTipWindowShow.GlobalTipShow("保存失败", Weldalio.UI.TipIconKeys.Fail);
+                    MessageTipWindowShow.GlobalTipShow("保存失败", TipIconKeys.Fail);
                 }
             }
             
@@ -174,7 +177,7 @@ namespace Weldalio.CompositeControl
             // callers go ahead as if nothing needed writing.
             if (string.IsNullOrEmpty(vm.IndicatorId))
                 return true;
-            var changedModel = await SaveViewModelToIndicatorModelCache(vm, isAfterPlot);
+            var changedModel = await Save(vm, isAfterPlot);
             var unchangedModel = IndicatorConfig.GetIndicatorModelById(vm.IndicatorId);
             if (changedModel == null || unchangedModel == null)
                 return true;
@@ -562,7 +565,7 @@ namespace Weldalio.CompositeControl
             // The default group cannot be deleted. The name comparison ignores case.
             if (groupName.Equals(SelfIndicatorGroupName, StringComparison.OrdinalIgnoreCase))
             {
-                MessageTipWindowShow.GlobalTipShow("默认分组，无法删除", Weldalio.UI.TipIconKeys.Warning);
+                MessageTipWindowShow.GlobalTipShow("默认分组，无法删除", TipIconKeys.Warning);
                 return false;
             }
             var result = DialogWindowShow.Show("确认删除分组“" + groupName + "”及其中的所有指标？", "删除分组", "确认删除", "取消",
@@ -596,7 +599,7 @@ namespace Weldalio.CompositeControl
             // Removal from the UI happens only after the indicator has been deleted successfully.
             var isDeleted = indicatorVM != null;
             if (isDeleted)
-                isDeleted = await DeleteIndicatorAsync(indicatorVM);
+                isDeleted = await ConfirmDeleteIndicatorAsync(indicatorVM);
             if (isDeleted)
                 await RemoveIndicatorInternal(indicatorVM);
         }
@@ -721,7 +724,7 @@ namespace Weldalio.CompositeControl
             {
                 if (sec == null)
                     sec = new Security(Markets.ShenzhenStockA, "300033");
-                securitySettable.security = sec;
+                securitySettable.Security = sec;
             }
             chartGroupContainer.Child = _candleChartGroup;
         }

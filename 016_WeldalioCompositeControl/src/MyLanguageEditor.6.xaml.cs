@@ -3,6 +3,7 @@ using Weldalio.Interface;
 using Weldalio.Sdk;
 using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk.Indicator;
+using Weldalio.Sdk.Helper;
 using Weldalio.UI.Controls;
 using Weldalio.UI.StandardWindows;
 using Weldalio.Util;
@@ -16,6 +17,7 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using Jalsavan.Sdk;
 using IndicatorHelper = Weldalio.Sdk.Indicator.IndicatorHelper;
+using LineInfo = Weldalio.DataVisualization.LineInfo;
 namespace Weldalio.CompositeControl;
 
 public partial class MyLanguageEditor : Border, IFuncEditor, IStyleConnector

@@ -16,7 +16,7 @@ using Weldalio.Bratenor;
 using Weldalio.Core;
 using Weldalio.Core.DataModel;
 using Weldalio.CompositeControl.WebIntegration;
-using Weldalio.Api.Data.Quote;
+using Weldalio.Sdk.Helper;
 using Weldalio.Api.Quotes;
 using Weldalio.Interface;
 using Weldalio.Sdk;
@@ -470,7 +470,7 @@ namespace Weldalio.CompositeControl
                 // accepted.
                 if (sensiveList.Count > 0)
                 {
-                    MessageTipWindowShow.GlobalTipShow($"您输入的{string.Join<string>('、', sensiveList)}包含敏感词汇，请调整后再试",
+                    MessageTipWindowShow.GlobalTipShow($"您输入的{string.Join<string>("、", sensiveList)}包含敏感词汇，请调整后再试",
                         "GeometryGroup.Warning", null, TipShowPosEnum.ShowOnEditor);
                     return false;
                 }
