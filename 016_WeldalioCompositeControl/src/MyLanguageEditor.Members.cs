@@ -7,6 +7,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using System.Windows.Markup;
+using System.Windows.Media;
 using Weldalio.Core;
 using Weldalio.DataVisualization.Component;
 using Weldalio.Sdk;
@@ -290,7 +292,8 @@ namespace Weldalio.CompositeControl
 
         /// <summary>
         /// A tree item's right click opens the group menu or the indicator menu on that item (the
-        /// item is the clicked element's, so the trees take it for all their items).
+        /// item is the clicked element's: the top tree takes it for all its items, the bottom
+        /// tree's item panels through .6's connection 21).
         /// </summary>
         private void TreeViewItem_MouseRightButtonUp(object sender, MouseButtonEventArgs e)
         {
@@ -357,6 +360,52 @@ namespace Weldalio.CompositeControl
             }
             _indicatorDetailWindow.OpenDetailPage(viewModel.IndicatorId, viewModel.IndicatorTypeVM);
             _indicatorDetailWindow.Show();
+        }
+
+        #endregion
+
+        #region template elements' connection ids
+
+        /// <summary>
+        /// The id of .6's IStyleConnector.Connect case that attaches a template element's handlers,
+        /// set on the element in MyLanguageEditor.xaml (the markup compiler only connects the
+        /// view's own elements).
+        /// </summary>
+        public static readonly DependencyProperty ConnectionIdProperty = DependencyProperty.RegisterAttached(
+            "ConnectionId", typeof(int), typeof(MyLanguageEditor), new PropertyMetadata(0, OnConnectionIdChanged));
+
+        public static int GetConnectionId(DependencyObject element)
+        {
+            return (int)element.GetValue(ConnectionIdProperty);
+        }
+
+        public static void SetConnectionId(DependencyObject element, int value)
+        {
+            element.SetValue(ConnectionIdProperty, value);
+        }
+
+        private static void OnConnectionIdChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (d is not FrameworkElement element)
+                return;
+            element.Loaded -= ConnectTemplateElement;
+            element.Loaded += ConnectTemplateElement;
+        }
+
+        /// <summary>
+        /// Hands a template element, once, to the editor it is loaded under, as the original view's
+        /// loader did for each template element carrying an event.
+        /// </summary>
+        private static void ConnectTemplateElement(object sender, RoutedEventArgs e)
+        {
+            var element = (FrameworkElement)sender;
+            DependencyObject parent = element;
+            while (parent != null && parent is not MyLanguageEditor)
+                parent = VisualTreeHelper.GetParent(parent);
+            if (parent is not IStyleConnector editor)
+                return;
+            element.Loaded -= ConnectTemplateElement;
+            editor.Connect(GetConnectionId(element), element);
         }
 
         #endregion
