@@ -61,9 +61,10 @@ public partial class MyLanguageEditor : Border, IFuncEditor, IStyleConnector
         {
             return false;
         }
+        IndicatorModel indicatorModel = IndicatorConfig.GetIndicatorModelById(viewModel.IndicatorId);
         IndicatorConfig.Instance.UserMyLanguagePackIdToIndicatorModelDic.Remove(viewModel.IndicatorId);
         await IndicatorParameterManager.Instance.RemoveIndicatorParameterAsync(viewModel.IndicatorId);
-        return await IndicatorFileHelper.TryDeleteCustomIndicatorModelFileAsync(IndicatorConfig.GetIndicatorModelById(viewModel.IndicatorId));
+        return await IndicatorFileHelper.TryDeleteCustomIndicatorModelFileAsync(indicatorModel);
     }
 
     private async Task<IndicatorModel> Save(LeftTreeViewItemViewModel vm, bool isAfterPlot)

@@ -111,12 +111,12 @@ namespace Weldalio.Sdk
             var config = Instance;
             lock (config)
             {
-                if (config.UserMyLanguagePackIdToIndicatorModelDic.TryGetValue(model.IndicatorId, out var cached))
-                {
-                    config.UserMyLanguagePackIdToIndicatorModelDic.Remove(model.IndicatorId);
-                    if (!string.IsNullOrEmpty(cached.Name) && config._userPackNameToIndicatorModel.TryGetValue(cached.Name, out var byName) && byName == cached)
-                        config._userPackNameToIndicatorModel.Remove(cached.Name);
-                }
+                // The id entry may be gone already (the editor takes it out before it deletes the indicator): the
+                // name entry of the same id goes then too.
+                var cached = config.UserMyLanguagePackIdToIndicatorModelDic.TryGetValue(model.IndicatorId, out var byId) ? byId : model;
+                config.UserMyLanguagePackIdToIndicatorModelDic.Remove(model.IndicatorId);
+                if (!string.IsNullOrEmpty(cached.Name) && config._userPackNameToIndicatorModel.TryGetValue(cached.Name, out var byName) && byName.IndicatorId == model.IndicatorId)
+                    config._userPackNameToIndicatorModel.Remove(cached.Name);
                 config._systemIdToIndicatorModel.Remove(model.IndicatorId);
             }
         }

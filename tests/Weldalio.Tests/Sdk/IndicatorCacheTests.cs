@@ -43,5 +43,18 @@ namespace Weldalio.Tests.Sdk
             Assert.Equal(cloudId, IndicatorConfig.Instance.ForceReplaceNameIndicatorDic["MyMa" + cloudId]);
             Assert.False(IndicatorConfig.IsSystemIndicator(model.IndicatorType));
         }
+
+        [Fact]
+        public void AnIndicatorTheEditorTookOutByIdLeavesItsNameEntryOnRemoval()
+        {
+            var id = Guid.NewGuid().ToString("N");
+            var model = new IndicatorModel { IndicatorId = id, Name = "Del" + id, IndicatorType = "MyIndicator" };
+            IndicatorConfig.AddIndicatorToCache(model);
+            IndicatorConfig.Instance.UserMyLanguagePackIdToIndicatorModelDic.Remove(id);
+
+            IndicatorConfig.RemoveCacheIndicatorModel(model);
+
+            Assert.Null(IndicatorConfig.GetIndicatorModel("Del" + id, false));
+        }
     }
 }
