@@ -44,12 +44,12 @@ namespace Weldalio.Core.Protocols
 
         public static void Error(string content, bool toPrompt = false) => LogHelper.Quote.LogError(content);
 
-        /// <summary>
-        /// Chart (K-line) tracing: a debug line, written to the file like Debug's when asked.
-        /// </summary>
         /// <summary>A debug line under its short name (016's Util dispatcher logs through HZLog.Logger.D).</summary>
         public static void D(string content) => Debug(content);
 
+        /// <summary>
+        /// Chart (K-line) tracing: a debug line, written to the file like Debug's when asked.
+        /// </summary>
         public static void KLineLog(string content, bool addLineFile = false) => Debug(content, addLineFile);
 
         public static void PerformanceOutput(string content) => LogHelper.Quote.PerformanceLog(content);
