@@ -279,7 +279,11 @@ namespace Weldalio.CompositeControl
         {
             _brushKeyOrOpacityChanged = false;
             if (sender is Window window)
+            {
                 window.Closing -= _colorPopup_Closed;
+                // The palette panel is the next window's content: a panel still held here could not be set there.
+                window.Content = null;
+            }
         }
 
         /// <summary>Closes the test chart panel and its result.</summary>
