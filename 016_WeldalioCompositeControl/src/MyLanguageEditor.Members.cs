@@ -177,7 +177,9 @@ namespace Weldalio.CompositeControl
                     }
                 }
             }
-            IndicatorConfig.Instance.UserMyLanguagePackIdToIndicatorModelDic.Remove(indicatorId);
+            // It leaves the cache under its name too (IndicatorConfig's removal), not by id alone.
+            if (IndicatorConfig.Instance.UserMyLanguagePackIdToIndicatorModelDic.TryGetValue(indicatorId, out var model))
+                IndicatorConfig.RemoveCacheIndicatorModel(model);
             if (_lastClickVM?.IndicatorId == indicatorId)
                 await OpenNewDragTabItemAsync(DragTabItemViewModels.LastOrDefault());
         }
