@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using Weldalio.Core.DataModel.XmlModel.MarketStruc;
 
 namespace Weldalio.Core.Data
 {
@@ -17,6 +18,18 @@ namespace Weldalio.Core.Data
         public static ConcurrentDictionary<string, Market> MarketCache { get; } = new ConcurrentDictionary<string, Market>();
 
         public static ConcurrentDictionary<Market, MarketInfo> MarketDictionary { get; } = new ConcurrentDictionary<Market, MarketInfo>();
+
+        /// <summary>
+        /// Puts each market of the market settings file at the path into MarketDictionary, in place of
+        /// any info that the market had.
+        /// </summary>
+        public static void LoadMarketDictionary(string path)
+        {
+            foreach (var market in WeldalioMarketInfoStruc.Load(path).MarketInfos)
+            {
+                MarketDictionary[Market.Parse(market.Id)] = market.ToMarketInfo();
+            }
+        }
 
         public static ConcurrentDictionary<QuoteField, WeldalioFieldInfo> QuoteFieldDictionary { get; } = new ConcurrentDictionary<QuoteField, WeldalioFieldInfo>();
 

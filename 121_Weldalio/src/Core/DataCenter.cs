@@ -556,10 +556,29 @@ namespace Weldalio.Core
             };
         }
 
+        /// <summary>
+        /// The market settings file beside the program, which Initialize loads into the data model's
+        /// market table.
+        /// </summary>
+        public const string MarketSettingsFileName = "MarketInfo.xml";
+
+        /// <summary>
+        /// Takes the application's abilities, builds the data services and loads the market settings
+        /// (each market's old id, unit, decimal digits, scale and trade time, which Market.Info and the
+        /// old-id lookups read); a missing or unreadable settings file is logged and leaves the table as it is.
+        /// </summary>
         public void Initialize(DataCenterSettings settings)
         {
             AppAbilityControler.ApplicationAbility = settings.ApplicationAbility;
             DataCenterService.Current.Build();
+            try
+            {
+                Weldalio.Core.Data.DataModelConstants.LoadMarketDictionary(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, MarketSettingsFileName));
+            }
+            catch (Exception e)
+            {
+                Protocols.Logger.Error("market settings: " + e.Message, true);
+            }
         }
 
 

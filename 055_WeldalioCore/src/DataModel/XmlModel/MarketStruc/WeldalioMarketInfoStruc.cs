@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Xml.Serialization;
 
 namespace Weldalio.Core.DataModel.XmlModel.MarketStruc
@@ -28,6 +29,17 @@ namespace Weldalio.Core.DataModel.XmlModel.MarketStruc
         {
             get => _marketInfos;
             set => _marketInfos = value;
+        }
+
+        /// <summary>
+        /// Reads the market settings file at the path.
+        /// </summary>
+        public static WeldalioMarketInfoStruc Load(string path)
+        {
+            using (var stream = File.OpenRead(path))
+            {
+                return (WeldalioMarketInfoStruc)new XmlSerializer(typeof(WeldalioMarketInfoStruc)).Deserialize(stream);
+            }
         }
     }
 
@@ -106,6 +118,42 @@ namespace Weldalio.Core.DataModel.XmlModel.MarketStruc
         {
             get => _shortPrompt;
             set => _shortPrompt = value;
+        }
+
+        /// <summary>
+        /// The entry as the data model's market info. An absent old id is 0 (the market has none), absent
+        /// texts are empty and an absent trade time is an empty table; TradeTime lists start and stop
+        /// times in turn, comma-separated, each as HH:mm:ss.fff.
+        /// </summary>
+        public MarketInfo ToMarketInfo()
+        {
+            var times = string.IsNullOrEmpty(TradeTime) ? new string[0] : TradeTime.Split(',');
+            var tradeTime = new TradeTimeSpanCollection();
+            for (int i = 0; i + 1 < times.Length; i += 2)
+            {
+                tradeTime.Add(TradeTimeSpan.from_field_string(times[i], times[i + 1]));
+            }
+            return new MarketInfo
+            {
+                OldID = string.IsNullOrEmpty(OldId) ? (short)0 : short.Parse(OldId),
+                Name = ToMuiString(Name),
+                ShortPrompt = ToMuiString(ShortPrompt),
+                ShareCountPerUnit = uint.Parse(ShareCountPerUnit),
+                DecimalDigits = uint.Parse(DecimalDigits),
+                DefaultAxisYType = (AxisYType)System.Enum.Parse(typeof(AxisYType), DefaultAxisYType),
+                TradeTime = tradeTime,
+            };
+        }
+
+        private static MuiString ToMuiString(NameStruc text)
+        {
+            return new MuiString
+            {
+                Zh_Cn = text?.ZhCn ?? string.Empty,
+                Zh_Tw = text?.ZhTw ?? string.Empty,
+                En_Us = text?.EnUs ?? string.Empty,
+                Ja_Jp = text?.JaJp ?? string.Empty,
+            };
         }
     }
 
