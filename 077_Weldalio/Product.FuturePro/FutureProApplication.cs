@@ -7,8 +7,9 @@ using Weldalio.Widgets;
 namespace Product.FuturePro
 {
     /// <summary>
-    /// The FuturePro application, which the 077 launcher runs: it composes the modules and runs the
-    /// product that ProductTypeName names through the module host.
+    /// The FuturePro application, which the 077 launcher runs: it registers the library's services in
+    /// the shared context and hands the data center its settings, as the other products' starts do,
+    /// then composes the modules and runs the product that ProductTypeName names through the module host.
     /// </summary>
     public class FutureProApplication : Application
     {
@@ -17,6 +18,8 @@ namespace Product.FuturePro
         public static void RunInstance()
         {
             var application = new FutureProApplication();
+            WeldalioInterfaceHelper.GetInstance().RegisterInterfaces();
+            Weldalio.Core.DataCenter.Current.Initialize(new Weldalio.Api.Quotes.DataCenterSettings());
             ModuleHost.InjectProct(ModuleHost.GetTypesByInterfaceFromFile<IProduct>(Assembly.GetExecutingAssembly()));
             ModuleHost.start();
             // The library's widget modules (the start page's futures list among them), as the
