@@ -31,10 +31,12 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
+using System.Text;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Interop;
 using System.Windows.Media;
+using System.Xml.Linq;
 using Logger = Weldalio.Core.Protocols.Logger;
 using ApmReport = Weldalio.Sdk.ApmReport;
 
@@ -107,7 +109,10 @@ namespace Product.Voyager
             HttpClientFactoryInit();
             InitialAuthCenter();
             InitialDataCenter();
-            ModuleHost.RunProduct(Current, ProductTypeName);
+            if (Task.Run(SignInAsync).GetAwaiter().GetResult())
+            {
+                ModuleHost.RunProduct(Current, ProductTypeName);
+            }
 
             WeldalioContextHelper.WeldalioContext.GetInterface<Weldalio.Context.IClawEntry>()?.Save();
             PipeServiceHost.Instance.SendCommandAsync("notify", "Close");
@@ -202,6 +207,45 @@ namespace Product.Voyager
 
             PluginLoadersHelper.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PluginSdks"));
             PrefabComponent.PrefabLibraryClass.Initialize(WeldalioContextImpl.GetInstance());
+        }
+
+        /// <summary>
+        /// Signs in before the main widget, which reads the signed-in token, is made: the active account
+        /// of the saved history (its password kept in Base64), else the guest account of this machine.
+        /// The token becomes the current one and the data center starts its sessions on it. False, with
+        /// the reason logged, where the sign-in or the data center's start fails.
+        /// </summary>
+        private static async Task<bool> SignInAsync()
+        {
+            var history = NewProtocol.UserRecordHistory;
+            if (File.Exists(NewProtocol.UserHistoryMD5Path))
+            {
+                var text = AppAbilityControler.Base64.Decode(Base64Type.URLSafe, File.ReadAllText(NewProtocol.UserHistoryMD5Path));
+                history.ImportConfig(XElement.Parse(Encoding.UTF8.GetString(text)));
+            }
+            var record = history.GetActiveUser();
+            var password = record == null ? null : Encoding.ASCII.GetString(Convert.FromBase64String(record.SavedPassword));
+            if (record == null)
+            {
+                record = await history.GetGuestUser();
+                password = record.SavedPassword;
+            }
+            NewProtocol.UserName = record.InputedUserName;
+            NewProtocol.Password = password;
+            var token = await AuthCenter.AuthAsync(new AuthLoginTokenV1 { Account = record.InputedUserName, AccountToken = password });
+            if (token == null)
+            {
+                Logger.Error("sign-in failed: " + AuthCenter.ErrorMessage.LastOrDefault());
+                return false;
+            }
+            NewProtocol.CurrentToken = token;
+            DataCenter.Current.UserToken = token;
+            if (!await DataCenter.Current.TryStartAsync())
+            {
+                Logger.Error("the data center did not start");
+                return false;
+            }
+            return true;
         }
 
         private static void RegisterDispatcher()
