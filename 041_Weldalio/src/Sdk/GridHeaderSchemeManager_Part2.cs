@@ -138,7 +138,7 @@ namespace Weldalio.Sdk
         private void BuildSchemeNode(XmlDocument xml, XmlNode commSchemeNode, KeyValuePair<board_type, List<RelatedQuotationDefinition>> scheme)
         {
             XmlElement schemeNode = xml.CreateElement(ListHeadConstStrings.scheme);
-            CreateAttributeNodeValue(xml, schemeNode, ListHeadConstStrings.name, Enum.GetName(typeof(board_type), scheme.Key));
+            CreateAttributeNodeValue(xml, schemeNode, ListHeadConstStrings.name, scheme.Key.FirstDeclaredName());
             commSchemeNode.AppendChild(schemeNode);
 
             if (scheme.Value != null)
@@ -170,8 +170,8 @@ namespace Weldalio.Sdk
             // Colour and format are stored by enum name, which the loaders read back with
             // Enum.Parse. A value with no name is stored as empty, and that empty value fails to
             // parse on the next load.
-            CreateAttributeNodeValue(xml, node, ListHeadConstStrings.color, Enum.GetName(typeof(FieldValueColor), Convert.ToInt32(item.m_color)) ?? string.Empty);
-            CreateAttributeNodeValue(xml, node, ListHeadConstStrings.format, Enum.GetName(typeof(FieldValueFormat), Convert.ToInt32(item.m_format)) ?? string.Empty);
+            CreateAttributeNodeValue(xml, node, ListHeadConstStrings.color, item.m_color.FirstDeclaredName() ?? string.Empty);
+            CreateAttributeNodeValue(xml, node, ListHeadConstStrings.format, item.m_format.FirstDeclaredName() ?? string.Empty);
             CreateAttributeNodeValue(xml, node, ListHeadConstStrings.width, item.width.ToString());
 
             // Default alignment is left out, and a missing attribute loads as the default.
@@ -209,7 +209,7 @@ namespace Weldalio.Sdk
             foreach (var boardPinned in _userBoardPinnedCountDic)
             {
                 XmlElement node = xml.CreateElement(ListHeadConstStrings.Item);
-                CreateAttributeNodeValue(xml, node, ListHeadConstStrings.name, Enum.GetName(typeof(board_type), boardPinned.Key) ?? string.Empty);
+                CreateAttributeNodeValue(xml, node, ListHeadConstStrings.name, boardPinned.Key.FirstDeclaredName() ?? string.Empty);
                 CreateAttributeNodeValue(xml, node, ListHeadConstStrings.count, boardPinned.Value.ToString());
 
                 // 如果节点不存在，需要创建并添加到文档中

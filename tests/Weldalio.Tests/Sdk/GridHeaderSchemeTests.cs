@@ -49,7 +49,7 @@ namespace Weldalio.Tests.Sdk
             };
             manager.InsertData(board_type.watchlist_type, columns);
             columns.RemoveAt(1);
-            manager.InsertData(board_type.watchlist_type, new List<RelatedQuotationDefinition>(columns) { new RelatedQuotationDefinition("涨幅", 199112, FieldValueColor.custom, FieldValueFormat.text, 70) });
+            manager.InsertData(board_type.watchlist_type, new List<RelatedQuotationDefinition>(columns) { new RelatedQuotationDefinition("涨幅", 199112, FieldValueColor.rise_fall_by_preclose, FieldValueFormat.precise, 70) });
 
             var watch = Stopwatch.StartNew();
             while (UgcVersionConfigManager.Instance.GetVersion(UgcBizTypes.SecurityGridHeaderSettingBizType, UgcBizTypes.SecurityGridHeaderDataModule) == 0 && watch.ElapsedMilliseconds < 10000)
@@ -63,6 +63,9 @@ namespace Weldalio.Tests.Sdk
             Assert.Equal("涨幅", read[1].name);
             var cloud = await UgcWebHelper.QueryAsync(UgcBizTypes.SecurityGridHeaderSettingBizType, new List<string> { UgcBizTypes.SecurityGridHeaderDataModule });
             Assert.Contains("199112", cloud.Data[0].JsonString);
+            // The colour and format are saved under their own names, not under a later alias of the same value.
+            var saved = (string)Newtonsoft.Json.Linq.JArray.Parse(cloud.Data[0].JsonString)[0]["value"];
+            Assert.Contains("color=\"rise_fall_by_preclose\" format=\"precise\"", saved);
         }
     }
 }

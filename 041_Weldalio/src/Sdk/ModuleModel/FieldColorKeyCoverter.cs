@@ -456,7 +456,7 @@ namespace Weldalio.Sdk.ModuleModel
         /// </summary>
         public static FieldValueColor ToSdkColor(Weldalio.Table.BaseModel.FieldValueColor color)
         {
-            return Enum.TryParse(color.ToString(), out FieldValueColor sdk) ? sdk : FieldValueColor.plain;
+            return Enum.TryParse(color.FirstDeclaredName(), out FieldValueColor sdk) ? sdk : FieldValueColor.plain;
         }
 
         public static string Convert(Security security, Field id, IReadOnlyDictionary<Field, object> fields_data, Weldalio.Table.BaseModel.FieldValueColor cell_color, ConvertStatus convertStatus = ConvertStatus.Normal)

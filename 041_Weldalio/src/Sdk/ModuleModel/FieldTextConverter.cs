@@ -1340,7 +1340,7 @@ namespace Weldalio.Sdk.ModuleModel
         /// </summary>
         public static FieldValueFormat ToSdkFormat(Weldalio.Table.BaseModel.FieldValueFormat format)
         {
-            return Enum.TryParse(format.ToString(), out FieldValueFormat sdk) ? sdk : FieldValueFormat.text;
+            return Enum.TryParse(format.FirstDeclaredName(), out FieldValueFormat sdk) ? sdk : FieldValueFormat.text;
         }
 
         public static List<string> IsChangeBackGroud(Weldalio.Core.Security security, Weldalio.Core.Field id, IDictionary<Weldalio.Core.Field, object> fields_data, Weldalio.Table.BaseModel.FieldValueColor cell_color)

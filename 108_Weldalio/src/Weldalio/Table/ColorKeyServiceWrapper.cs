@@ -16,7 +16,7 @@ namespace Weldalio.Table
         public string GetBrushKey(Security security, Field field, IDictionary<Field, object> fieldsData, IDDtos def)
         {
             // The scheme's colour rule is the table model's enum; the converter takes the SDK's one of the same name.
-            Enum.TryParse(def.Color.ToString(), out Weldalio.Sdk.ModuleModel.FieldValueColor color);
+            Enum.TryParse(def.Color.FirstDeclaredName(), out Weldalio.Sdk.ModuleModel.FieldValueColor color);
             return FieldColorKeyCoverter.Convert(security, field, fieldsData as IReadOnlyDictionary<Field, object>, color);
         }
 

@@ -16,7 +16,7 @@ namespace Weldalio.Table
             // fields_data must also implement IReadOnlyDictionary; otherwise the "as" cast passes
             // null to the converter.
             // The scheme's format is the table model's enum; the converter takes the SDK's one of the same name.
-            Enum.TryParse(def.Format.ToString(), out Weldalio.Sdk.ModuleModel.FieldValueFormat format);
+            Enum.TryParse(def.Format.FirstDeclaredName(), out Weldalio.Sdk.ModuleModel.FieldValueFormat format);
             return FieldTextConverter.Convert(security, id, fields_data as IReadOnlyDictionary<Field, object>, format);
         }
 

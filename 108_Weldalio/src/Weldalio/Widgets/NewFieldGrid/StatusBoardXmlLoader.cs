@@ -391,8 +391,8 @@ namespace Weldalio.Widgets.NewFieldGrid
         {
             newnode.SetAttribute("name", row.name);
             newnode.SetAttribute("id", row.id.ToString());
-            newnode.SetAttribute("color", row.m_color.ToString());
-            newnode.SetAttribute("format", row.m_format.ToString());
+            newnode.SetAttribute("color", row.m_color.FirstDeclaredName() ?? row.m_color.ToString());
+            newnode.SetAttribute("format", row.m_format.FirstDeclaredName() ?? row.m_format.ToString());
             return newnode;
         }
         private void SaveUserConfig()
