@@ -726,7 +726,7 @@ namespace Module.SecurityBriefBoard
                 FieldValueColor f_color;
                 if (!FieldConvertors.ColorMap.TryGetValue(item, out f_color))
                 {
-                    f_color = FieldValueColor.Default;
+                    f_color = FieldValueColor.CompareAgainstPreClose;
                 }
                 var fsize = Theme.ResourceAsBaseType<double>("FontSize.Normal");
                 var name = item.FieldUniqueID;
