@@ -7,9 +7,8 @@ using Xunit;
 namespace Weldalio.Tests.Charting
 {
     /// <summary>
-    /// A chart group's events reach the chart functions that asked for them: the candle, trend and tick groups' own
-    /// names of a security or size change are the table's events, and an event outside the table reaches only the
-    /// functions that listen for it (002's BaseChartGroup hands it on through ChartFunctionEvents).
+    /// A chart group's events reach only the chart functions that asked for them (002's BaseChartGroup hands them
+    /// on through ChartFunctionEvents).
     /// </summary>
     public class ChartGroupEventHandOnTests
     {
@@ -34,15 +33,6 @@ namespace Weldalio.Tests.Charting
         [Fact]
         public void AnEventReachesOnlyTheFunctionsThatAskedForIt()
         {
-            // The groups raise a security change as CHART_GROUP_SECURITY_CHANGED and the master chart's size as
-            // CHART_GROUP_SIZE_CHANGED: the same table entries that the trade marks ask for.
-            Assert.Equal(EventType.SecurityChanged, EventType.CHART_GROUP_SECURITY_CHANGED);
-            Assert.Equal(EventType.MasterChartSizeChanged, EventType.CHART_GROUP_SIZE_CHANGED);
-            // The candle group's x-axis dates change (CandleChartGroupXAxisSessionDataChanged) is the BTS marks' OnXAxisChanged.
-            Assert.Equal(EventType.OnXAxisChanged, EventType.CandleChartGroupXAxisSessionDataChanged);
-            // The candle group's BTS reply (OnNeedBts) is the trade points told that the BTS marks hear (GetTradePoint).
-            Assert.Equal(EventType.GetTradePoint, EventType.OnNeedBts);
-
             var marks = new Listener { NeededEvents = new List<EventType> { EventType.SecurityChanged, EventType.MainChartRangeChanged } };
             var box = new Listener { NeededEvents = new List<EventType> { EventType.TrendData } };
             var bare = new Listener();

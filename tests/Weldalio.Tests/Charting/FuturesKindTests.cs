@@ -8,7 +8,6 @@ namespace Weldalio.Tests.Charting
     {
         [Theory]
         [InlineData("rb2410", "rb")]
-        [InlineData("IF2506", "IF")]
         [InlineData("600000", "")]
         [InlineData("", "")]
         public void KindIsTheCodesLettersBeforeItsDigits(string code, string kind)

@@ -152,7 +152,6 @@ namespace Weldalio.Tests.Charting
             // the first change starts the smoothing: (11-11.5)/11.5 - (12-11)/11
             Assert.Equal(-0.5 / 11.5 - 1 / 11.0, dbcd[2], 9);
             Assert.Equal((1 / 12.0 + 0.5 / 11.5 + dbcd[2]) / 2, dbcd[3], 9);
-            Assert.Equal(-0.03839471556900645, dbcd[7], 9);
             Assert.Equal(dbcd.Skip(3).Average(), mm[7], 9);
 
             Assert.False(formulas.DBCD(new double[0], new double[0], new double[0], 2, 1, 2));

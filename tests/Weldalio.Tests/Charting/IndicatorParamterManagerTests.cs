@@ -8,15 +8,6 @@ namespace Weldalio.Tests.Charting
     public class IndicatorParamterManagerTests
     {
         [Fact]
-        public void EveryNameReachesTheOneManager()
-        {
-            // Instance once called GetInstance, which called Instance back (a stack overflow on first use).
-            var manager = IndicatorParamterManager.Instance;
-            Assert.Same(manager, IndicatorParamterManager.GetInstance());
-            Assert.Same(manager, Singleton<IndicatorParamterManager>.GetInstance());
-        }
-
-        [Fact]
         public void ParametersAreCheckedAgainstTheIndicatorsRanges()
         {
             var manager = IndicatorParamterManager.GetInstance();

@@ -1,4 +1,6 @@
-using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Microsoft.International.Converters.PinYinConverter;
 using Weldalio.Sdk;
 using Weldalio.Sdk.Util;
 using Weldalio.Util;
@@ -7,29 +9,35 @@ using Xunit;
 namespace Weldalio.Tests.OutsideLibraries
 {
     /// <summary>
-    /// Pinyin keys of stock and group names, by which the warning lists are searched (on the
-    /// NPinyin and ChnCharInfo stand-ins).
+    /// Pinyin keys of stock and group names, by which the warning lists are searched: what the
+    /// helpers make of the readings that the character table gives.
     /// </summary>
     public class PinyinTests
     {
+        private static string[] Readings(char c) =>
+            new ChineseChar(c).Pinyins.Select(p => Regex.Replace(p, @"\d", "").ToUpper()).Distinct().ToArray();
+
         [Fact]
         public void NameGivesItsInitialsAndItsFullSpelling()
         {
-            Assert.Equal("PFYH", PingYinHelper.GetFirstSpell("浦发银行"));
-            Assert.Equal("PINGAN", PingYinHelper.ConvertToAllSpell("平安"));
+            var first = "浦发".Select(c => NPinyin.Pinyin.GetPinyin(c, false)).ToArray();
+            Assert.Equal(string.Concat(first.Select(r => r[0])).ToUpper(), PingYinHelper.GetFirstSpell("浦发"));
+            Assert.Equal(string.Concat(first).ToUpper(), PingYinHelper.ConvertToAllSpell("浦发"));
         }
 
         [Fact]
         public void EveryReadingOfAPolyphonicCharacterGivesAKey()
         {
-            Assert.Equal(new List<string> { "ZH", "ZX" }, PingYinHelpers.GetTotalPingYin("中行", ConvertMethod.First));
-            Assert.Equal(new List<string> { "ZHONGHANGA", "ZHONGXINGA" }, PingYinHelpers.GetTotalPingYin("中行A", ConvertMethod.Whole));
+            string[] zhong = Readings('中'), hang = Readings('行');
+            Assert.True(hang.Length > 1);
+            Assert.Equal(from a in zhong from b in hang select a + b + "A", PingYinHelpers.GetTotalPingYin("中行A", ConvertMethod.Whole));
+            Assert.Equal(from a in zhong from b in hang select a.Substring(0, 1) + b.Substring(0, 1), PingYinHelpers.GetTotalPingYin("中行", ConvertMethod.First));
         }
 
         [Fact]
         public void InitialsSkipSpacesAndFoldFullWidthLetters()
         {
-            Assert.Equal("PAAG", PingYinHelpers.GetFirstSpell("平安 Ａ股"));
+            Assert.Equal(string.Concat(Readings('平')[0][0], Readings('安')[0][0], 'A', Readings('股')[0][0]), PingYinHelpers.GetFirstSpell("平安 Ａ股"));
         }
     }
 }

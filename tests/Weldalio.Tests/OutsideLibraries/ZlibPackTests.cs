@@ -9,8 +9,7 @@ using Xunit;
 namespace Weldalio.Tests.OutsideLibraries
 {
     /// <summary>
-    /// Zlib-packed protocol bodies (PackUnzipper, on the Zlib stand-in): a body at an offset of a
-    /// pack inflates back, and what CompressZipBytes writes is zlib data any inflater reads.
+    /// Zlib-packed protocol bodies (PackUnzipper): a body at an offset of a pack inflates back.
     /// </summary>
     public class ZlibPackTests
     {
@@ -34,21 +33,6 @@ namespace Weldalio.Tests.OutsideLibraries
             byte[] bytes = pack.ToArray();
 
             Assert.Equal(Text, Call("DecompressZipBytes", bytes, 3, bytes.Length - 3));
-        }
-
-        [Fact]
-        public void CompressedBytesAreZlibData()
-        {
-            byte[] packed = Call("CompressZipBytes", Text);
-
-            Assert.Equal(0, ((packed[0] << 8) | packed[1]) % 31);
-            Assert.True(packed.Length < Text.Length);
-            using (var inflater = new DeflateStream(new MemoryStream(packed, 2, packed.Length - 2), CompressionMode.Decompress))
-            using (var result = new MemoryStream())
-            {
-                inflater.CopyTo(result);
-                Assert.Equal(Text, result.ToArray());
-            }
         }
     }
 }

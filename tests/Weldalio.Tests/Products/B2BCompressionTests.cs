@@ -1,17 +1,17 @@
 using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using Product.B2B;
 using Weldalio.Core.Interfaces;
 using Xunit;
-using Zlib;
 
 namespace Weldalio.Tests.Products
 {
     /// <summary>
     /// The B2B product's compression ability (what plug-ins call to unpack zlib and snappy payloads):
-    /// each request goes to the compressor of its type.
+    /// each request goes to the compressor of its type, which reads the payload from its offset.
     /// </summary>
     public class B2BCompressionTests
     {
@@ -21,29 +21,24 @@ namespace Weldalio.Tests.Products
             new CompressParam(action, type, new CompressFlow { SourceBytes = bytes, StartIndex = start, Count = count < 0 ? bytes.Length - start : count });
 
         [Fact]
-        public void ZlibPayloadsAreInflatedFromTheirOffsetAndSnappyRoundTrips()
+        public void EachTypeGoesToItsCompressorAndThePayloadIsReadFromItsOffset()
         {
             var ability = new CompressionsAbility();
-            byte[] zlib;
-            using (var stream = new MemoryStream())
-            {
-                using (var deflater = new ZOutputStream(stream, 9))
-                    deflater.Write(Text, 0, Text.Length);
-                zlib = stream.ToArray();
-            }
-            // The payload sits after a 3-byte head in the package, as a reply carries it.
-            var package = new byte[] { 1, 2, 3 }.Concat(zlib).ToArray();
-            Assert.Equal(Text, ability.Run(Param(CompressAction.Decompress, CompressType.Zlib, package, 3, zlib.Length)));
+            // A zlib payload after a 3-byte head in the package, as a reply carries it.
+            var package = new MemoryStream();
+            package.Write(new byte[] { 1, 2, 3, 0x78, 0x9C }, 0, 5);
+            using (var deflater = new DeflateStream(package, CompressionMode.Compress, true))
+                deflater.Write(Text, 0, Text.Length);
+            package.Write(new byte[4], 0, 4);
+            var zlib = package.ToArray();
+            Assert.Equal(Text, ability.Run(Param(CompressAction.Decompress, CompressType.Zlib, zlib, 3)));
 
-            var packed = ability.Run(Param(CompressAction.Compress, CompressType.Snappy, Text));
-            Assert.True(packed.Length < Text.Length);
-            Assert.Equal(Text, ability.Run(Param(CompressAction.Decompress, CompressType.Snappy, packed)));
-        }
+            var snappy = Snappy.Snappy.Compress(Text);
+            Assert.Equal(snappy, ability.Run(Param(CompressAction.Compress, CompressType.Snappy, Text)));
+            var snappyPackage = new byte[] { 9, 9 }.Concat(snappy).ToArray();
+            Assert.Equal(new Snappy.SnappyDecompressor().Decompress(snappy, 0, snappy.Length),
+                ability.Run(Param(CompressAction.Decompress, CompressType.Snappy, snappyPackage, 2)));
 
-        [Fact]
-        public void AnUnknownTypeAndZlibCompressionAreRefused()
-        {
-            var ability = new CompressionsAbility();
             Assert.Throws<ArgumentOutOfRangeException>(() => ability.Run(Param(CompressAction.Decompress, (CompressType)7, Text)));
             Assert.Throws<NotImplementedException>(() => ability.Run(Param(CompressAction.Compress, CompressType.Zlib, Text)));
         }

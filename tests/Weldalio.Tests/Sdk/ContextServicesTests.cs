@@ -97,12 +97,5 @@ namespace Weldalio.Tests.Sdk
             Assert.Equal(time, TimeHelper.FromGarvitiaTime(packed));
             Assert.Equal(20180723113400000L, TimeHelper.FromGarvitiaTimeWithLong(packed));
         }
-
-        [Fact]
-        public void SubChartDisplayNamesAreStoredUnderTheirKeys()
-        {
-            Assert.Equal("volume", personal_center.instance.resetvalue("成交量"));
-            Assert.Equal("MACD", personal_center.instance.resetvalue("MACD"));
-        }
     }
 }

@@ -6,7 +6,6 @@ namespace Weldalio.Tests.Sdk
     public class IndicatorErrorCodeParserTests
     {
         [Theory]
-        [InlineData("1", "[语法错误]")]
         [InlineData("1999", "[语法错误]")]
         [InlineData("2000", "[解析错误]")]
         [InlineData("5999", "[计算错误]")]

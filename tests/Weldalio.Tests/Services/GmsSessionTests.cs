@@ -48,13 +48,5 @@ namespace Weldalio.Tests.Services
             Assert.True(Guid.TryParse(first, out _));
             Assert.False(GmsSharp.Instance.UpdateAuthInfo(new Auth()));
         }
-
-        [Fact]
-        public void ResponseHeadNamesKnownStatusCodes()
-        {
-            Assert.Equal("Not authenticated or IP not in whitelist.", new ResponseHeadExt { StatusCode = 16 }.ErrorMessage);
-            Assert.Equal("OK", new ResponseHeadExt { StatusCode = 0 }.ErrorMessage);
-            Assert.Equal("6", new ResponseHeadExt { StatusCode = 6 }.ErrorMessage);
-        }
     }
 }

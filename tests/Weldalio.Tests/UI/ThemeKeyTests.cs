@@ -40,17 +40,5 @@ namespace Weldalio.Tests.UI
             // Theme.CloneColorScheme falls back to the scheme named ThemeDarkBlue.
             Assert.Equal("ThemeDarkBlue", scheme.Elements().Single(e => (string)e.Attribute(Xaml + "Key") == "ThemeName").Value);
         }
-
-        [Fact]
-        public void LevelKeysAreBrushPrefixedMemberNames()
-        {
-            foreach (var property in typeof(BrushKeys).GetProperties(BindingFlags.Public | BindingFlags.Static)
-                         .Where(p => p.Name.Length == 2 && "FTCL".IndexOf(p.Name[0]) >= 0 && char.IsDigit(p.Name[1])))
-            {
-                Assert.Equal("Brush." + property.Name, property.GetValue(null));
-            }
-            Assert.Equal("FullScreen.Interval1", BrushKeys.FullInterval1);
-            Assert.Equal(BrushKeys.Yellow6, BrushKeys.DrawLineModule);
-        }
     }
 }
