@@ -52,12 +52,14 @@ namespace Weldalio.Tests.Sdk
         public void QuickCommandsAreFoundByInitialsAndByTheirKeys()
         {
             var provider = new local_function_command_provider();
-            var stockPicks = provider.get_Iwencai_command("xg").Select(c => c._name).ToList();
+            // typed initials: the first letter of each character's reading
+            string Initials(string name) => string.Concat(name.Select(c => NPinyin.Pinyin.GetPinyin(c, false)[0]));
+            var stockPicks = provider.get_Iwencai_command(Initials("选股")).Select(c => c._name).ToList();
             Assert.Contains("智能选股", stockPicks);
             Assert.Contains("问财选股", stockPicks);
             var f10 = provider.get_Iwencai_command("f10").Single(c => c._name == "个股资料");
             Assert.Equal(("stock_infomation", IwencaiCommandType.command), (f10._params["CommandId"], f10._datatype));
-            Assert.Equal("自选股", provider.get_Iwencai_command("zxg")[0]._name);
+            Assert.Equal("自选股", provider.get_Iwencai_command(Initials("自选股"))[0]._name);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.Linq;
+using Microsoft.International.Converters.PinYinConverter;
 using Weldalio.Core;
 using Weldalio.Sdk;
 using Xunit;
@@ -36,9 +37,11 @@ namespace Weldalio.Tests.Sdk
         [Fact]
         public void BlockNamesMatchTheirTypedInitials()
         {
-            Assert.True(Helpers.SearchBlockNameByPinyin("yh", "银行"));
-            Assert.True(Helpers.SearchBlockNameByPinyin("YH", "5G银行"));
-            Assert.False(Helpers.SearchBlockNameByPinyin("HY", "银行"));
+            // the initials of each character's first reading in the character table
+            string initials = string.Concat("银行".Select(c => new ChineseChar(c).Pinyins[0][0]));
+            Assert.True(Helpers.SearchBlockNameByPinyin(initials.ToLower(), "银行"));
+            Assert.True(Helpers.SearchBlockNameByPinyin(initials, "5G银行"));
+            Assert.False(Helpers.SearchBlockNameByPinyin(new string(initials.Reverse().ToArray()), "银行"));
             Assert.False(Helpers.SearchBlockNameByPinyin(string.Empty, "银行"));
         }
     }

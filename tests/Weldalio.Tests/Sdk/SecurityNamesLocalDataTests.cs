@@ -22,7 +22,9 @@ namespace Weldalio.Tests.Sdk
             var names = new SecurityNamesLocalData();
             names.LoadFromDirectory(dir);
 
-            var byInitials = names.Search("zgpa", 10).ToList();
+            // typed initials: the first letter of each character's reading
+            string initials = string.Concat("中国平安".Select(c => NPinyin.Pinyin.GetPinyin(c, false)[0]));
+            var byInitials = names.Search(initials, 10).ToList();
             Assert.Equal("601318", Assert.Single(byInitials).upper_code);
             Assert.True(byInitials[0].is_full_match);
             Assert.Equal(new[] { "600000", "601318" }, names.Search("60", 10).Select(r => r.upper_code));

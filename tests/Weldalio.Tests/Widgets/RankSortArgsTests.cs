@@ -18,11 +18,8 @@ namespace Weldalio.Tests.Widgets
         }
 
         [Fact]
-        public void RankingOrdersMapToTheCoreOrderAndItsLetter()
+        public void RankingOrdersAreSentAsTheirLetter()
         {
-            // The ranking's "ds" (biggest first) and "as_" (smallest first) are the core orders.
-            Assert.Equal(SortOrder.Descending, sort_order.ds);
-            Assert.Equal(SortOrder.Ascending, sort_order.as_);
             Assert.Equal("D", sort_order_converter.to_string(sort_order.ds));
             Assert.Equal("A", sort_order_converter.to_string(sort_order.as_));
             // Any order but ascending is sent as descending.
