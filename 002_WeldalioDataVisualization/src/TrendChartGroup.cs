@@ -22,10 +22,9 @@ using BratenorKeyInput = Weldalio.Sdk.BratenorKeyInput;
 namespace Weldalio.DataVisualization
 {
     /// <summary>
-    /// The intraday (分时) chart group, which no shipped file holds; the chart-group agent makes it
-    /// for the trend family, the main chart page and the mini charts show it. Written from its
-    /// callers after the candle group's core and the super-trade group, its nearest copy: the
-    /// trend pane (<see cref="TrendPack"/>) with the volume pane under it, the day's trend and
+    /// The intraday (分时) chart group; the chart-group agent makes it for the trend family, the
+    /// main chart page and the mini charts show it. It works as the candle group's core and the
+    /// super-trade group do: the trend pane (<see cref="TrendPack"/>) with the volume pane under it, the day's trend and
     /// quote requests and their pushes, the auctions, the earlier days of a multi-day view (the
     /// add / reduce / restore buttons and the up and down keys), the crosshair and the titles.
     /// </summary>

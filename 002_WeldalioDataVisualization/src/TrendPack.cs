@@ -19,10 +19,10 @@ using static Weldalio.DataVisualization.Interface.ChartHelpers;
 namespace Weldalio.DataVisualization
 {
     /// <summary>
-    /// The intraday (trend) chart's main pane, which no shipped file holds: the price and average
+    /// The intraday (trend) chart's main pane: the price and average
     /// lines of the shown day (and of the earlier days of a multi-day view), the opening and
-    /// closing auction areas, over the built <see cref="TrendDataHandler"/>. Its drawing follows
-    /// the super-trade pack, its copy; the data come from the handler's own requests.
+    /// closing auction areas, over the built <see cref="TrendDataHandler"/>. It draws as the
+    /// super-trade pack does; the data come from the handler's own requests.
     /// </summary>
     public class TrendPack : TrendBasePack
     {

@@ -2,8 +2,7 @@ namespace Weldalio.DataVisualization
 {
     /// <summary>
     /// The analytics ids of the chart groups' key zoom, page operation, indicator switch and
-    /// price-condition actions. No file gives their numbers: they take the next free ids after the
-    /// highest the program sends (Ruling 3).
+    /// price-condition actions.
     /// </summary>
     public static class WeldalioBratenorEvent
     {

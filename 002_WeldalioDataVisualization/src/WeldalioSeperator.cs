@@ -2,7 +2,7 @@ namespace Weldalio.DataVisualization
 {
     /// <summary>
     /// Separators of the script parser's lists. No file gives the character: a comma, as the
-    /// indicators' parameter lists are joined (README, issue 26 wave 14).
+    /// indicators' parameter lists are joined.
     /// </summary>
     public static class WeldalioSeperator
     {

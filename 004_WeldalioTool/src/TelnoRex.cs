@@ -12,7 +12,7 @@ public enum LogLevel
 	Info,
 	Prompt,
 	Debug,
-	// The levels Voyager's loggers (059 LoggerAbility, Context/Logger) write under, the names the log line shows (Ruling 3: the next free numbers).
+	// The levels Voyager's loggers (059 LoggerAbility, Context/Logger) write under, the names the log line shows.
 	ERROR,
 	WARNING,
 	DEBUG,

@@ -6,7 +6,7 @@ namespace Weldalio.CompositeControl
     {
         /// <summary>
         /// The window's browser (the part its constructor and close handler call): the page dispatchers that 016's
-        /// other pop-up pages register (Ruling 4), its title followed by the window.
+        /// other pop-up pages register, its title followed by the window.
         /// </summary>
         private CefWinformBrowser MakeWinformBrowser()
         {

@@ -169,22 +169,22 @@ namespace Weldalio.CompositeControl
         /// 套利
         /// </summary>
         Arbitrage,
-        // The commands the B2B shell's pages (076 FuturesPage, HkPage) give their buttons (Ruling 3: the next free numbers).
+        // The commands the B2B shell's pages (076 FuturesPage, HkPage) give their buttons.
         Link,
         Open,
         ChangeLocalSecurities,
         Weldalio_bh,
-        // The command 089's HotBlockMTPlugin gives its block buttons (Ruling 3: the next free number).
+        // The command 089's HotBlockMTPlugin gives its block buttons.
         ChangeBlock,
-        // The commands the new three board and bonds pages (076) give their block buttons (Ruling 3: the next free numbers).
+        // The commands the new three board and bonds pages (076) give their block buttons.
         Set,
         SwitchBlock,
-        // The commands 089's all-A-shares plug-in gives its plate, bond, fund and option buttons (Ruling 3: the next free numbers).
+        // The commands 089's all-A-shares plug-in gives its plate, bond, fund and option buttons.
         PlateChanged,
         BondChanged,
         FundationsChanged,
         MarketChanged,
-        // The moves and the radio change of a third bar that 076's favourites page takes the block of (Ruling 3: the next free numbers).
+        // The moves and the radio change of a third bar that 076's favourites page takes the block of.
         UP,
         DOWN,
         SHIFT_LEFT,

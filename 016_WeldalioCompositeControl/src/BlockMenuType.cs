@@ -11,7 +11,7 @@ namespace Weldalio.CompositeControl
         Region,
         Industry,
         Idea,
-        // The star-sky widget's name for the concept blocks (概念): Idea's (Ruling 3).
+        // The star-sky widget's name for the concept blocks (概念): Idea's.
         Concept = Idea
     }
 }

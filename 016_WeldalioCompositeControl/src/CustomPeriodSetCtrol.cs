@@ -10,7 +10,7 @@ using Weldalio.UI.Controls;
 namespace Weldalio.CompositeControl
 {
     /// <summary>
-    /// The custom-period dialog's content, written from its callers (the chart grid's and the period
+    /// The custom-period dialog's content (opened by the chart grid's and the period
     /// panel's "自定义" buttons, CustomPeriodLeftModule): the user's custom periods on the left, and on
     /// the right a count and a unit that add a new one. isChanged tells the caller, after the dialog,
     /// that the saved periods changed; CurrentPeriod holds the periods added in this dialog.
@@ -71,7 +71,7 @@ namespace Weldalio.CompositeControl
         }
 
         /// <summary>
-        /// Adds the period of count units (Ruling 4: a whole number from 1 to 999; one already listed
+        /// Adds the period of count units (a whole number from 1 to 999; one already listed
         /// is not added twice) and gives the line to show under the button.
         /// </summary>
         string AddPeriod(string count_text, int unit_index)

@@ -9,7 +9,7 @@ namespace Weldalio.CompositeControl
     /// <summary>
     /// A DIY container's tab header from its widget's name: the names are "title_..._needSearch"
     /// (the container reads the fourth part as the search switch), so the header is the part before
-    /// the first underscore (Ruling 4).
+    /// the first underscore.
     /// </summary>
     public class ContainerItemHeaderConverter : IValueConverter
     {
@@ -28,7 +28,7 @@ namespace Weldalio.CompositeControl
 
     /// <summary>
     /// The DIY container's link-group square: filled in the group button's colour (C2) while the
-    /// container is in a group, clear when it is in none (Ruling 3).
+    /// container is in a group, clear when it is in none.
     /// </summary>
     public class GroupToBackgroundConverter : IValueConverter
     {

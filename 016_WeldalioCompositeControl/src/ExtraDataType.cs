@@ -9,7 +9,7 @@ namespace Weldalio.CompositeControl
         /// 当前证券
         /// </summary>
         CurrentSecurity,
-        // The code typed in, which a futures page's open button carries (076 FuturesPage; Ruling 3: the next free number).
+        // The code typed in, which a futures page's open button carries (076 FuturesPage).
         CurrentInputCode,
     }
 }

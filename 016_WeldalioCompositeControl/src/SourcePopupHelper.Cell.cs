@@ -20,7 +20,7 @@ namespace Weldalio.CompositeControl
 
         public static ShowPopInfo CustomShowPopInfo { get; } = new ShowPopInfo();
 
-        /// <summary>Added to the offset of a tip moved above the cursor (Ruling 3: 0, the tip's bottom at the cursor).</summary>
+        /// <summary>Added to the offset of a tip moved above the cursor (0, the tip's bottom at the cursor).</summary>
         public static double CustomCellOffset { get; set; }
 
         /// <summary>Set by a cell that placed the tip at its own point; the delayed open then places it again from CustomShowPopInfo.</summary>

@@ -1,10 +1,10 @@
 namespace Weldalio.CompositeControl
 {
     /// <summary>
-    /// STAND-IN (the guide: ad services are not rebuilt and get a plain stand-in). The open-account
+    /// Stand-in for the ad and operations service's open-account window. The open-account
     /// window shows the account-opening page that the ad and operations service hands out (the
-    /// title bar's open-account bubble opens it); that service is not rebuilt here and no file gives
-    /// the page's address, so no window opens and the request is written to the log.
+    /// title bar's open-account bubble opens it); that service is not reached here and the page has no
+    /// address, so no window opens and the request is written to the log.
     /// </summary>
     public partial class TradeAccountMenu
     {

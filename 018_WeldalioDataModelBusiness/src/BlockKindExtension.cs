@@ -3,13 +3,13 @@ using Weldalio.Core;
 namespace Weldalio.DataModel.Business
 {
     /// <summary>
-    /// The kinds of block the paint grid's request functions tell apart (written from their callers).
+    /// The kinds of block the paint grid's request functions tell apart.
     /// </summary>
     public static class BlockKindExtension
     {
         /// <summary>
         /// A block that stands for the grid's list of markets (Blocks.market_type, the market list):
-        /// its rows are the markets' securities, asked of the server by market (Ruling 4).
+        /// its rows are the markets' securities, asked of the server by market.
         /// </summary>
         public static bool IsMultiMarketsBlock(this Block block)
         {
@@ -17,7 +17,7 @@ namespace Weldalio.DataModel.Business
         }
 
         /// <summary>
-        /// A block whose rows the grid itself holds and orders (Ruling 4): its local list
+        /// A block whose rows the grid itself holds and orders: its local list
         /// (Blocks.local_securities), its list of markets, or the option watch board's items.
         /// </summary>
         public static bool IsLocalSecuritiesBlock(this Block block)
@@ -35,7 +35,7 @@ namespace Weldalio.DataModel.Business
 
         /// <summary>
         /// A foreign (outside) market's block: the blocks Blocks lists under its outside-markets region,
-        /// and the outside futures' continuous block (Ruling 4).
+        /// and the outside futures' continuous block.
         /// </summary>
         public static bool isForeignBlock(this Block block)
         {

@@ -208,7 +208,7 @@ namespace Weldalio.DataModel.Business
         /// </summary>
         public static readonly Block HoldStock = new Block(-60, "持仓股");
         /// <summary>
-        /// 期权异动: the option watch board's client-side list (the next free client id)
+        /// 期权异动: the option watch board's client-side list
         /// </summary>
         public static readonly Block OptionWatchAssist = new Block(-61, "期权异动");
         /// <summary>
@@ -1522,8 +1522,7 @@ namespace Weldalio.DataModel.Business
         /// </summary>
         public static readonly Block ZQM = new Block(53988, "债券(美ETF)");
         /// <summary>
-        /// TAS合约: the TAS contracts' block (TasContractClass asks the server for it; no file gives its id: the
-        /// next free server id)
+        /// TAS合约: the TAS contracts' block (TasContractClass asks the server for it)
         /// </summary>
         public static readonly Block TasSecurities = new Block(61438, "TAS合约");
         /// <summary>

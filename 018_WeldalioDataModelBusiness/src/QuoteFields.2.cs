@@ -3,9 +3,8 @@ using Weldalio.Core.Data;
 namespace Weldalio.Core
 {
 	/// <summary>
-	/// The fields that 009's calculators and 057's trade-type filter name and no file gives. No
-	/// file gives their ids, so each takes the next free id of the client-defined range
-	/// (8000001-8000008, 8000101-8000102), in the order below (DESIGN.md Ruling 3). The inputs
+	/// The fields that 009's calculators and 057's trade-type filter name, with ids of the
+	/// client-defined range (8000001-8000008, 8000101-8000102), in the order below. The inputs
 	/// (ExerciseMethod, TypesOfSecurities, Stock_Trade_Type) are server fields whose ids are not
 	/// known, so no server fills them and what reads them finds nothing.
 	/// </summary>

@@ -3,10 +3,9 @@ using Weldalio.Core.Data;
 namespace Weldalio.Core
 {
 	/// <summary>
-	/// The fields that 023's calculators compute and no file gives: the rise against the previous
+	/// The fields that 023's calculators compute: the rise against the previous
 	/// close or the open (as the grid header schemes switch them) and the position increase (PRE).
-	/// Like QuoteFields.2.cs, each takes the next free id of the client-defined range (DESIGN.md
-	/// Ruling 3), in the order below.
+	/// Like QuoteFields.2.cs, each takes an id of the client-defined range, in the order below.
 	/// </summary>
 	public static partial class QuoteFields
 	{
@@ -20,15 +19,14 @@ namespace Weldalio.Core
 		public static QuoteField rise_percentage_byOpen { get; } = DataModelConstants.GetQuoteField(8000113, TradeClass.Stock);
 		/// <summary>持仓增幅(日)-PRE</summary>
 		public static QuoteField position_increase_daily_percent { get; } = DataModelConstants.GetQuoteField(8000114, TradeClass.Stock);
-		/// <summary>分时缩略图: the grid's mini-trend (thumbnail) column, drawn by the grid and filled by no server (next free id)</summary>
+		/// <summary>分时缩略图: the grid's mini-trend (thumbnail) column, drawn by the grid and filled by no server</summary>
 		public static QuoteField MiniTrend { get; } = DataModelConstants.GetQuoteField(8000115, TradeClass.Stock);
 		/// <summary>原始代码: an arbitrage or option contract's code as its exchange writes it (the option
-		/// chain's and the futures list's text column; a server field whose id no file gives: next free id)</summary>
+		/// chain's and the futures list's text column)</summary>
 		public static QuoteField original_code { get; } = DataModelConstants.GetQuoteField(8000116, TradeClass.Stock);
 		/// <summary>期权到期剩余天数: the option boards' days-left column (OptionCommon.OptionExpireLeftDays, id 900001)</summary>
 		public static QuoteField option_left_day { get; } = DataModelConstants.GetQuoteField(900001, TradeClass.Stock);
-		// The grid header setting's columns (016 GridHeaderSetting): server fields whose ids no file gives, each the
-		// next free client id, in this order.
+		// The grid header setting's columns (016 GridHeaderSetting), with client ids, in this order.
 		/// <summary>分组标记 (the stock's group mark column)</summary>
 		public static QuoteField StockGroupMark { get; } = DataModelConstants.GetQuoteField(8000117, TradeClass.Stock);
 		/// <summary>30日涨幅%</summary>

@@ -2022,8 +2022,8 @@ namespace Weldalio.Core
 		public static QuoteField FinanceDataYearOnYear { get; } = new QuoteField(900120, "", FieldDataType.String, TradeClass.Stock);
 
 		/// <summary>
-		/// The position-profit chart's two series keys, the account's current and opening equity (no file gives an
-		/// id: the next free local ids, 900121 and 900122).
+		/// The position-profit chart's two series keys, the account's current and opening equity (local ids
+		/// 900121 and 900122).
 		/// </summary>
 		public static QuoteField TradeCurrentBalance { get; } = new QuoteField(900121, "", FieldDataType.String, TradeClass.Stock);
 		public static QuoteField TradePreBalance { get; } = new QuoteField(900122, "", FieldDataType.String, TradeClass.Stock);

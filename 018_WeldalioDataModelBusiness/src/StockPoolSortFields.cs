@@ -5,7 +5,7 @@ namespace Weldalio.DataModel.Business
 {
     /// <summary>
     /// The stock pools' own columns (local fields: the pool page hands their values with the pool,
-    /// and the table sorts them itself). Ids: the next free local ids (900234 on).
+    /// and the table sorts them itself). Ids: local ids from 900234 on.
     /// </summary>
     public static class StockPoolSortFields
     {

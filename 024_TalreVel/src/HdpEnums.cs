@@ -1,9 +1,7 @@
 namespace TalreVel
 {
-    // The enums that the client, its options and events and 023's Hdp classes name, and that no
-    // file of the first commit holds. Members are the ones the callers name; where the native SDK or
-    // the gateway reads a value and no file gives it, the value is the next free one (DESIGN.md
-    // Ruling 3; the README lists each).
+    // The enums that the client, its options and events and 023's Hdp classes name. Members are the
+    // ones the callers name.
 
     /// <summary>Client state; a new client is Disconnected.</summary>
     public enum HdpConnectionState

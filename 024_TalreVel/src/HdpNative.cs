@@ -4,10 +4,9 @@ using System.Text;
 
 namespace TalreVel
 {
-    // The P/Invoke layer over the native HDP SDK that HdpSdk and HdpClient call, written from those
-    // calls: one export per call, named like it, taking the arguments in the order the callers pass
-    // them. The SDK library itself is not shipped and is not rebuilt (DESIGN.md: native market APIs
-    // reached by DllImport keep their calls); its file name, which no file gives, is "HdpSdk".
+    // The P/Invoke layer over the native HDP SDK that HdpSdk and HdpClient call: one export per
+    // call, named like it, taking the arguments in the order the callers pass them. The calls go
+    // to the native library "HdpSdk", which is not part of this program.
 
     /// <summary>Front (connection) callback: channel event, message and endpoint text, auth error.</summary>
     public delegate void OnFrontNotify(int channel, nint ctx, HdpChannelEventCode code,

@@ -41,7 +41,7 @@ namespace Weldalio.Core
         地域 = 2,
         行业 = 3,
         其他 = 4,
-        /// <summary>An exchange's own block (the block-name reply's type code 0; no file gives its number: the next free one).</summary>
+        /// <summary>An exchange's own block (the block-name reply's type code 0).</summary>
         StockExchange = 5,
         /// <summary>The same categories under the names 108's belongs widget gives them.</summary>
         MyFavourite = 自选股,

@@ -72,7 +72,7 @@ namespace Weldalio.UI
         public static string L5 { get; } = "Brush.L5";
 
         /// <summary>
-        /// The faint inner border of a board's cells (Battlefield's bid/ask board): the first line brush (Ruling 3).
+        /// The faint inner border of a board's cells (Battlefield's bid/ask board): the first line brush.
         /// </summary>
         public static string InnerLight => L1;
 

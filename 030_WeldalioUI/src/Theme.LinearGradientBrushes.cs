@@ -12,7 +12,7 @@ namespace Weldalio.UI
 
     /// <summary>
     /// A gradient brush of the theme by key. No theme dictionary ships one for the quote rows' flash, so
-    /// "AnimationRise" and "AnimationFall" are made from the theme's rise and fall colours (Ruling 3): the
+    /// "AnimationRise" and "AnimationFall" are made from the theme's rise and fall colours: the
     /// colour at a third of its strength on the left, fading out to the right. Any other key the theme
     /// does not hold gives a transparent brush.
     /// </summary>

@@ -1,9 +1,9 @@
 namespace Product.B2B
 {
     /// <summary>
-    /// STAND-IN (the guide: sign-in services are not rebuilt and get a plain stand-in that always refuses). Reads
-    /// the sign-in server's encrypted reply into its passport text. The server's encryption was not shipped, so no
-    /// reply is read: every one is refused with an error code and no passport.
+    /// Stand-in for the sign-in server's reply decryption, which always refuses. It would read the sign-in
+    /// server's encrypted reply into its passport text; no reply is read: every one is refused with an error
+    /// code and no passport.
     /// </summary>
     internal static class HcryptBentchsession
     {

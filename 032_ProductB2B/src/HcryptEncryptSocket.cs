@@ -6,10 +6,9 @@ using Weldalio.Core.Protocols;
 namespace Product.B2B
 {
     /// <summary>
-    /// STAND-IN (the guide: sign-in services are not rebuilt and get a plain stand-in that always refuses). The
-    /// sign-in server's encrypted socket: it would send the B2B sign-in's request and password block to an auth
+    /// Stand-in for the sign-in server's encrypted socket, which always refuses. The socket would send the B2B sign-in's request and password block to an auth
     /// server address and answer the server's encrypted reply, or time a server's answer for the network settings.
-    /// That server and its encryption were not shipped, so no server is reached: every request gets no reply (the
+    /// No server is reached: every request gets no reply (the
     /// sign-in reads "no passport" and refuses) and every server counts as not answering.
     /// </summary>
     internal static class HcryptEncryptSocket

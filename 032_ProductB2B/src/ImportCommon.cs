@@ -19,7 +19,7 @@ namespace Product.B2B
         private const string WatchListKey = "21";
 
         /// <summary>
-        /// The block file under the program's install folder (Ruling 3: the guest folder and file name of
+        /// The block file under the program's install folder (the guest folder and file name of
         /// the product's configuration, <c>guest</c> and <c>StockBlock.ini</c>); an edition names its own.
         /// </summary>
         protected virtual string StockBlockRelativePath => @"\guest\StockBlock.ini";

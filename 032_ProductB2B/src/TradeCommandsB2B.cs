@@ -11,16 +11,16 @@ namespace Product.B2B
     /// </summary>
     public class TradeCommandsB2B : trade_commands
     {
-        /// <summary>The command that opens a menu of the order client (Ruling 3: the callers' name for it).</summary>
+        /// <summary>The command that opens a menu of the order client (the callers' name for it).</summary>
         public const string JumpMenuCommand = "JumpMenu";
 
-        /// <summary>The command that sets the order window's show mode (Ruling 3: the callers' name for it).</summary>
+        /// <summary>The command that sets the order window's show mode (the callers' name for it).</summary>
         public const string ShowModeCommand = "MinMax";
 
-        /// <summary>The command that asks the order client for a trade token (Ruling 3: the callers' name for it).</summary>
+        /// <summary>The command that asks the order client for a trade token (the callers' name for it).</summary>
         public const string TradeTokenCommand = "TradeToken";
 
-        /// <summary>The command that asks the order client for the cleared stocks' review (Ruling 3: the callers' name for it).</summary>
+        /// <summary>The command that asks the order client for the cleared stocks' review (the callers' name for it).</summary>
         public const string ClearanceStockReviewCommand = "ClearanceStockReivew";
 
         /// <summary>

@@ -36,8 +36,8 @@ namespace Product.B2B
                 account_trade_code = trade_code;
             }
             handle_xiadan = hWnd;
-            // The commands queued while no order window ran go to the one that logged in, but the guide
-            // page's click notices (as Voyager's login handler does); each once, even if the window goes.
+            // The commands queued while no order window ran go to the one that logged in, but the
+            // XD_ZYY_BTNCLICKED click notices (as Voyager's login handler does); each once, even if the window goes.
             if (!m_list_xiadan_queue.IsEmpty && IntradeUtility.IsActiveWindow(hWnd))
             {
                 for (int left = m_list_xiadan_queue.Count; left > 0 && m_list_xiadan_queue.TryDequeue(out var queued); left--)

@@ -469,9 +469,9 @@ namespace Weldalio.Core.Interfaces
         OptionBlockSubscribe = 310,
 
         // The members below are named by callers and given by no file. Where the same request is
-        // written in another copy with a held value or a number, that value is taken (Ruling 3);
+        // written in another copy with a held value or a number, that value is taken;
         // each group of names that copies use for one request shares one value; the others take
-        // the next free numbers.
+        //.
         CurveDataQueryService = HqBase,
         StockWatch = StockWatchSubscribe,
         OptionBlock = OptionBlockSubscribe,

@@ -49,7 +49,7 @@ namespace Weldalio.Context
 				SecondContinuousAuction,
 				AfterHoursBiddingStart,
 				AfterHoursBiddingEnd,
-				// The AI context's names of the realtime states (Ruling 3: the same states).
+				// The AI context's names of the realtime states (the same states).
 				Raised = Up,
 				Drop = Down,
 				Blown = Bomb,

@@ -18,7 +18,7 @@ namespace Weldalio.Context
     public class NumberMark
     {
         /// <summary>
-        /// No number mark: -1, as the mark resources read it (Ruling 3).
+        /// No number mark: -1, as the mark resources read it.
         /// </summary>
         public static readonly NumberMark InvalidMark = new NumberMark(-1);
 

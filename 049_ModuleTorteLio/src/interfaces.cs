@@ -41,7 +41,7 @@
         /// Compared with NoResult, this adds the edit mode context.
         /// </summary>
         NoResultEditMode,
-        // A strategy being edited that found nothing yet (Ruling 3: the held edit-mode no-result state).
+        // A strategy being edited that found nothing yet (the held edit-mode no-result state).
         FirstIn = NoResultEditMode
     }
     interface IRequestable

@@ -13,7 +13,7 @@ namespace Weldalio.Core
     MoneyEffect,
     CustomIndex,
     PercentOnly,
-    // The chart engine of 108's Weldalio.Widgets names these scales; the next free values.
+    // The chart engine of 108's Weldalio.Widgets names these scales.
     DeltaRateWithBase,
     IndexPoint,
     LogScalePercent,
@@ -29,20 +29,20 @@ namespace Weldalio.Core
     single_axis,
     stock,
     // The chart group's names: the same scales (percent, arithmetic, logarithmic, limit-up), and the
-    // offshore-funds chart's own scale at the next free value.
+    // offshore-funds chart's own scale at.
     Percentage = Percent,
     ArithMetic = Default,
     LOG = Logarithm,
     LIMIT_UP = LimitUp,
     ForOffShoreFunds = 22,
     // The trend packs' names for the same scales (rise percent, ordinary, limit-up), and the trend
-    // axis' kept "singular point" scale at the next free value.
+    // axis' kept "singular point" scale at.
     RisePercent = Percent,
     普通 = Default,
     涨跌停 = LimitUp,
     奇点 = 23,
-    // The older trend partials' names (w9i): the log, ordinary and limit-up scales; the USA trend's
-    // whole-number value scale and the land-connect money pane's volume scale at the next free values.
+    // The older trend partials' names: the log, ordinary and limit-up scales; the USA trend's
+    // whole-number value scale and the land-connect money pane's volume scale at.
     Log = Logarithm,
     Standard = Default,
     Percentage4 = LimitUp,

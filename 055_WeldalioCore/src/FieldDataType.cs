@@ -41,7 +41,7 @@ namespace Weldalio.Core
     DATATYPE_DOUBLE = Floating,
     /// <summary>059's trade-client handler's name for a 64-bit floating field (the V1 wire's double, SF_DOUBLE).</summary>
     FLOAT64 = Floating,
-      // The security grid's names: a number, and raw bytes (Ruling 3: the next free number).
+      // The security grid's names: a number, and raw bytes.
       NUMERIC = Floating,
       BINARY = 14,
       /// <summary>An amount of money shown in 万/亿 units (the trade lists' amount columns; the converter's floating case splits it so).</summary>
@@ -49,7 +49,7 @@ namespace Weldalio.Core
       Decimal = Floating,
       /// <summary>076's turnover widget's name for an amount in 万/亿 units: the same amount type.</summary>
       AMOUNT_ZH = Currency,
-      /// <summary>No declared type: 089's field panel's label, shown as its text (Ruling 3: the next free number).</summary>
+      /// <summary>No declared type: 089's field panel's label, shown as its text.</summary>
       None = 15,
       /// <summary>The option chain's and the older grids' name for a floating value.</summary>
       Float = Floating,
@@ -63,7 +63,7 @@ namespace Weldalio.Core
       Amount = Currency,
       MoneyAmount = Currency,
       Number = Floating,
-      /// <summary>108's new bid/ask board widget's names for the same money amounts (Ruling 3: as Amount).</summary>
+      /// <summary>108's new bid/ask board widget's names for the same money amounts (as Amount).</summary>
       AmountYuan = Currency,
       MoneyValue = Currency,
   }

@@ -14,7 +14,7 @@ namespace Weldalio.Core
     Inactive,
     /// <summary>
     /// Adjustment modes that the candle handlers ask the server for and no file gives a code or
-    /// number for (Ruling 3: the next free numbers): the financial-data requests' Immortal and
+    /// number for: the financial-data requests' Immortal and
     /// EntireBackward, the TAS volume pane's RightDefault, the old engine's Forbidden.
     /// </summary>
     Immortal,
@@ -72,7 +72,7 @@ namespace Weldalio.Core
     Normal = Exclude,
     FuQuan = Forward,
     Opened = Forward,
-    // The candle chart group's rights menu (wave 15).
+    // The candle chart group's rights menu.
     NoneRight = Exclude,
     FrontRight = Forward,
     BackRight = Backward,

@@ -72,7 +72,7 @@ namespace Weldalio.Core
     Simple = 24,
     /// <summary>The cash (spot) market's class, as the AI-similarity page looks its columns up: the stock class.</summary>
     cash = Stock,
-      // The security grid's names for a share's class (A shares, equity, the normal cash trade) and its text columns' own class (Ruling 3: the next free number).
+      // The security grid's names for a share's class (A shares, equity, the normal cash trade) and its text columns' own class.
       A = Stock,
       EQUITY = Stock,
       CASH_NORMAL = Stock,

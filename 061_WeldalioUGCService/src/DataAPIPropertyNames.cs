@@ -2,7 +2,7 @@ namespace Weldalio.Table.BaseModel
 {
     /// <summary>
     /// The keys of a data-API column's attributes in the web pages' column objects (DataAPIData),
-    /// in the pages' snake_case form (Ruling 3: each key is its name).
+    /// in the pages' snake_case form (each key is its name).
     /// </summary>
     public static class DataAPIPropertyNames
     {

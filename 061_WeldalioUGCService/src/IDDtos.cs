@@ -188,7 +188,7 @@ namespace Weldalio.Table.BaseModel
         // The table-head MCP tool's format of a new column: text (the value 0's format).
         NoFormat = text,
         // The grid header charts' formats (DataToChartConfig: those whose charts take "%" as their unit or the
-        // except_vol_unit rule): a percentage, the others the next free numbers.
+        // except_vol_unit rule): a percentage, the others.
         PERCENT = percentage,
         PERCENT_WITH_SIGN = 66,
         STOCK_VERUNIT = 67,

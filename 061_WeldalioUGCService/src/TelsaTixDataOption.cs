@@ -5,7 +5,7 @@ namespace Weldalio.Table.BaseModel
     /// <summary>
     /// The option bits of a Telsatix column that the web header editor sets, on the bits HeadDefines
     /// gives (show detail/more, data separation, data colour); DetailShowMark takes the free bit
-    /// between DATA_COLOR and SHOW_UNIT (Ruling 3).
+    /// between DATA_COLOR and SHOW_UNIT.
     /// </summary>
     [Flags]
     public enum TelsaTixDataOption

@@ -5,7 +5,7 @@ using Weldalio.PPC.PushDataModel;
 namespace Weldalio.PPC
 {
     /// <summary>
-    /// The personalized push channel, written from its callers (the first commit does not hold it).
+    /// The personalized push channel.
     /// One instance per process: it holds the event bus that push subscribers use, the client's
     /// init info and self-stock version that the strategies filter by, and the parser that reads a
     /// business key's pushed data.

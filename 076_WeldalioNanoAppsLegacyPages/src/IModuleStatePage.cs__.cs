@@ -16,7 +16,7 @@ namespace Weldalio.NanoApps.LegacyPages
         LeftLayoutButtonClick,
         CloseAll,
         OpenAll,
-        // The quotation page's and its layout's messages (QuotationPage, QuotationLayout; Ruling 3: the next free numbers).
+        // The quotation page's and its layout's messages (QuotationPage, QuotationLayout).
         QuotationPagesGotoHistoryPageFailed,
         RightLayouterVisibleChanged,
         LeftLayouterVisibleChanged,

@@ -10,7 +10,7 @@ namespace Weldalio.NanoApps.LegacyPages
     {
         /// <summary>
         /// Whether the pages hide the part of their bottom tabs that only Shanghai and Shenzhen A shares have data for
-        /// (research reports, industry, related quotes, AI similarity): every other market, and none known (Ruling 4).
+        /// (research reports, industry, related quotes, AI similarity): every other market, and none known.
         /// </summary>
         public static bool IsHideBottomPartialTag(this Market market)
         {

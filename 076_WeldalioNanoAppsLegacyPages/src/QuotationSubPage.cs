@@ -355,7 +355,7 @@ namespace Weldalio.NanoApps.LegacyPages
         /// Hands the page's messages (the right column's button, ...) to the layout that holds it.
         /// </summary>
         /// <summary>
-        /// Records the user's switch to a tab of a sub-page (Ruling 4: the record the fund sub-page
+        /// Records the user's switch to a tab of a sub-page (the record the fund sub-page
         /// sends for its bottom tabs, id 24842 with "个股", "底部" and the tab's header). A selection
         /// change that bubbled up from a selector inside the tab (its source is not the tab's own tab
         /// control) is no switch and sends nothing.

@@ -11,8 +11,8 @@ using Weldalio.Sdk.ModuleModel;
 namespace Module.FunctionSearch
 {
     /// <summary>
-    /// The title bar's function search (032's and 059's title bars create it by WidgetKeys.FunctionSearch;
-    /// written from its callers, since no file holds it): a box whose text is looked up among the quick
+    /// The title bar's function search (032's and 059's title bars create it by WidgetKeys.FunctionSearch):
+    /// a box whose text is looked up among the quick
     /// commands of local_function_command_provider, the hits shown in a drop-down; Enter or a click runs the
     /// chosen one. A command goes to the application's command_respond as its command_id (the title bar and
     /// the help board answer it), a page to create_page_command under its page id, and the F10 command

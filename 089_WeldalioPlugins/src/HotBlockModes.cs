@@ -1,7 +1,7 @@
 namespace Weldalio.Plugins
 {
     /// <summary>
-    /// The mode of HotBlockMTPlugin (its bar's buttons and tables). Numbers chosen (Ruling 3): BlockA, the
+    /// The mode of HotBlockMTPlugin (its bar's buttons and tables). Numbers chosen: BlockA, the
     /// plug-in's default branch, first, then the others in the order of their callers.
     /// </summary>
     public enum HotBlockModes
@@ -13,7 +13,7 @@ namespace Weldalio.Plugins
     }
 
     /// <summary>
-    /// The check items of HotBlockMTPlugin's context menu (Ruling 3: in the order the menu adds them).
+    /// The check items of HotBlockMTPlugin's context menu (in the order the menu adds them).
     /// </summary>
     public enum HotBlockMenuItemType
     {

@@ -18,7 +18,7 @@ namespace Weldalio.Plugins
     /// </summary>
     public enum RankInfoReqType
     {
-        /// <summary>All stocks (全部股票热度排名): Ruling 3, the first number; the only list the plug-in shows.</summary>
+        /// <summary>All stocks (全部股票热度排名): the only list the plug-in shows.</summary>
         All = 0,
     }
 
@@ -29,7 +29,7 @@ namespace Weldalio.Plugins
     /// </summary>
     public class PopularRankingMTPlugin : MTPluginBase<PopularRankingMTOptions, PopularRankingMTGeneralSettings, PopularRankingMTSecureSettings>, ISecuritySettable
     {
-        /// <summary>The index the ranking is taken against: the Shanghai composite (Ruling 3).</summary>
+        /// <summary>The index the ranking is taken against: the Shanghai composite.</summary>
         private static readonly Security RankIndex = new Security("USHI1A0001");
 
         private readonly PopularRankingData _data = new PopularRankingData();

@@ -9,8 +9,8 @@ using Weldalio.UI.Controls;
 namespace Weldalio.Plugins
 {
     /// <summary>
-    /// The main part of the theme editor plug-in, which no shipped file held: written from what
-    /// ThemeDiyMTPlugin.cs, its director and ThemeDiyMTPluginServer call. It shows one tab per theme (the
+    /// The main part of the theme editor plug-in, which ThemeDiyMTPlugin.cs, its director and
+    /// ThemeDiyMTPluginServer call. It shows one tab per theme (the
     /// built-in ones, then the user's), registers the user's themes with the theme engine, saves when an
     /// editor's Save is pressed, and answers the theme server's queries and edits of the user themes
     /// (the settings' ListThemeCells).

@@ -52,9 +52,9 @@ namespace Weldalio.DataVisualization.Interface
         REITs_B2B_NorreTix,
         MiniCandleWithoutTool,
         MiniCandleWithoutFloatWindow,
-        // The candle chart of 002's mini chart group in its candle-in-trend mode (Ruling 3: next free).
+        // The candle chart of 002's mini chart group in its candle-in-trend mode.
         Asset,
-        // The no-float candle chart of 032's B2B mini chart plug-in view (Ruling 3: next free).
+        // The no-float candle chart of 032's B2B mini chart plug-in view.
         CandleMiniNoFloatB2BPlugin,
     }
 }

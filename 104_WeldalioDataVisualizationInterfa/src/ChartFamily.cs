@@ -9,7 +9,7 @@ namespace Weldalio.DataVisualization.Interface
         Candle,
         Tick,//AKA. Trend&Candle
         SuperTrade,
-        // 002's ChartGroupAgent makes its chart groups by these: the next free values (README, issue 26 wave 14).
+        // 002's ChartGroupAgent makes its chart groups by these.
         UNKNOWN,
         MULTIDAYS,
         MULTIPERIOD,

@@ -39,7 +39,7 @@ namespace Weldalio.DataVisualization.Interface
         IndexLayout,
         MinuteLayout,
         CandleChartGroup,
-        // 108's NewChart modules (the after-hours, super-trade and US pre/post-market groups) set this: the next free value (README, issue 26 wave 14).
+        // 108's NewChart modules (the after-hours, super-trade and US pre/post-market groups) set this.
         台基,
     }
 }

@@ -69,7 +69,7 @@ namespace Weldalio.DataVisualization.Interface
         TrendOrderLine,
         TrendOrderLineBidMenuItem,
         TrendOrderLineAskMenuItem,
-        // Named by 063's chart components and held by no file: the next free values.
+        // Named by 063's chart components and held by no file.
         ShowVolumeChart,
         ShowOrHideAverageLine,
         NEW_STOCK_ISSUE_PRICE,
@@ -88,7 +88,7 @@ namespace Weldalio.DataVisualization.Interface
         ChartUnsupportedReplaySecurityWaterMark,
         OverIndicatorComponent,
         DiyArbitrageContractCalculateProgress,
-        // 002's chart groups and main chart page name these: the next free values (README, issue 26 wave 14).
+        // 002's chart groups and main chart page name these.
         DrawLine,
         DrawLineCursor,
         IntervalStatistic,
@@ -98,16 +98,16 @@ namespace Weldalio.DataVisualization.Interface
         TotalAmountRepeated,
         TrendLine,
         ValueHelpBuyAndSell,
-        // 063's bid and ask order-line menu items of the trend chart (BiddingPriceMenuItem.cs): the next free values.
+        // 063's bid and ask order-line menu items of the trend chart (BiddingPriceMenuItem.cs).
         TrendBidOrderLineMenuItem,
         TrendAskOrderLineMenuItem,
-        // 063's replay water mark (the replay mode's picture): the next free value.
+        // 063's replay water mark (the replay mode's picture).
         ChartReplayingWaterMark,
-        // 063's delegate (order distribution) menu item names its component so: the next free value.
+        // 063's delegate (order distribution) menu item names its component so.
         PriceAndVolume,
-        // 063's multi-day trade points (ManyDaysBTSpoints, made beside BTSpoints) name their component so: the next free value.
+        // 063's multi-day trade points (ManyDaysBTSpoints, made beside BTSpoints) name their component so.
         KLineBuySellPoint,
-        // 063's ComponentAgent names these kinds, which no built kind stands for: the next free values (README, issue 26 w26h).
+        // 063's ComponentAgent names these kinds, which no built kind stands for.
         NormalComponentType_QuamevikOrder,
         NormalComponentType_MagneticDrawLine,
         NormalComponentType_CandleMark,
@@ -116,17 +116,17 @@ namespace Weldalio.DataVisualization.Interface
         NormalComponentType_CandleBuySellMark,
         NormalComponentType_CandleTimeBelt,
         NormalComponentType_TimeMarking,
-        // 063's chart context menu (ChartContextMenu.cs) names its function menu items so: the next free values.
+        // 063's chart context menu (ChartContextMenu.cs) names its function menu items so.
         DIYCodeStyleContextMenu,
         LocateCandleTimeMenu,
         FunctionVisibleSettingMenu,
-        // 063's candle time belt (CandleTimeBelt) names its kind so: the next free value.
+        // 063's candle time belt (CandleTimeBelt) names its kind so.
         Normal,
-        // 063's LimitUpDownAndNoticeManagement (the limit-up analysis and important-notice tags) names it so (README, issue 26 wave 15).
+        // 063's LimitUpDownAndNoticeManagement (the limit-up analysis and important-notice tags) names it so.
         LimitUpDownAndImportant = LimitUpAnalysisNotice,
-        // 063's K-line type menu item names its component so (README, issue 26 wave 15).
+        // 063's K-line type menu item names its component so.
         KLineTypeMenuItem = KLineType,
-        // 063's overlaid-indicator title manager names its component so (README, issue 26 wave 15).
+        // 063's overlaid-indicator title manager names its component so.
         OverIndicatorTitleManager = OverIndicatorTitle,
         // 063's trend playback component names its component so.
         TrendLiveDataPlayback = TrendPlayback,
@@ -187,14 +187,14 @@ namespace Weldalio.DataVisualization.Interface
         BTS = BTSpoints,
 
         // 063's F10 box, courier box, chip container (the candle group asks its chip view of the
-        // StockChipDistributionChart function) and overlay menu item name themselves so (README, issue 26 w22d).
+        // StockChipDistributionChart function) and overlay menu item name themselves so.
         FullDelegateF10 = SimpleF10,
         GarvitiaCourierBox = GarviTiaCourier,
         ChipsPartition = StockChipDistributionChart,
         OverLapMenuItem = Overlapping,
 
         // 063's ComponentAgent (the chart function factory behind WidgetKeys.RefactoryComponent) names the kinds so
-        // (README, issue 26 w26h): each an alias of the built kind that the function it makes stands for.
+        //: each an alias of the built kind that the function it makes stands for.
         NormalComponentType_ZXGL = BussinessLine,
         NormalComponentType_DrawLine = DrawLine,
         NormalComponentType_BigFloatWindow = FloatWindow,

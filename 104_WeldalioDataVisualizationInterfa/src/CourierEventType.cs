@@ -7,7 +7,7 @@ namespace Weldalio.DataVisualization.Interface
         /// </summary>
         HideCourierWindow,
         CourierClosedForFirstTime,
-        // The chart group's Esc closes the courier window (wave 15): next free.
+        // The chart group's Esc closes the courier window.
         CloseCourierWindow,
         // 063's CourierBox: the hint that the closed courier can be opened again, shown when it is first closed.
         CloseCourierWindowNotify = CourierClosedForFirstTime,

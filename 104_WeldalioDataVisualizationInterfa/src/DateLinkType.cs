@@ -10,7 +10,7 @@ namespace Weldalio.DataVisualization.Interface
         /// </summary>
         DatePoint,
         DateRange,
-        // The candle chart group's link after a zoom (wave 15): next free.
+        // The candle chart group's link after a zoom.
         ZoomIn,
         // 002's multi-period page's names of the two links above (aliases).
         TimeNode = DatePoint,

@@ -456,7 +456,7 @@ namespace Weldalio.DataVisualization.Interface
         /// An indicator title asks its host to delete its pack (IndicatorInfo.PackKey names it).
         /// </summary>
         PackDeleteRequest,
-        // Named by 063's chart components and held by no file: the next free values.
+        // Named by 063's chart components and held by no file.
         OPEN_MALINECOLORSETTING,
         AVERAGELINE_SHOW_OR_HIDE,
         YAxisValueTypeChanged,
@@ -576,7 +576,7 @@ namespace Weldalio.DataVisualization.Interface
         ChartEditRegionClosed,
         ParameterUpdate,
         // 002's chart groups (BaseChartGroup, the CandleChartGroup partials, TickChartGroup, SuperTradeChartGroups,
-        // MainChartGroup) raise these: appended, the next free values (README, issue 26 wave 14).
+        // MainChartGroup) raise these: appended.
         AddOverlapMessage,
         AllowFloatWinDragSetNotify,
         AllowFloatWinIinDragSetNotify,
@@ -683,64 +683,63 @@ namespace Weldalio.DataVisualization.Interface
         Visibility,
         Visibility2,
         XAxisSessionDataChanged,
-        // 063's LimitUpDownAndNoticeManagement waits for these: the next free values (README, issue 26 wave 15).
+        // 063's LimitUpDownAndNoticeManagement waits for these.
         AddChartFunction,
         RemoveChartFunction,
         PlotAreaChanged,
-        // 063's KLineTypeMenuItem tells its chart group the chosen candle drawing (KLineTypeChangedArgs): the next free value.
+        // 063's KLineTypeMenuItem tells its chart group the chosen candle drawing (KLineTypeChangedArgs).
         KLineTypeChanged,
-        // 063's TrendBigTrade (the big-trade bubbles on the trend chart) waits for these: the next free values.
+        // 063's TrendBigTrade (the big-trade bubbles on the trend chart) waits for these.
         ContainerChanged,
         VisibleChanged,
         DarkThemeChanged,
         None,
         ThemeAnimationFinished,
         // 063's CandlePriceLimits (the limit-day marks on the candles) waits for these: no held event means the realtime
-        // limit-state reply or all candles fetched, so the next free values.
+        // limit-state reply or all candles fetched, so.
         RealtimeStateProberResponse,
         GetAllCandleFinish,
         // The draw-line chart function (063 DrawLineTool/DrawLineChartFunction) waits for these: the cross-period
         // line setting changed, an indicator pane's data updated, and what it asks its host (the cross line at the
-        // drawing, a picture of the chart, the plan's period and security); no held event means them, so the next free values.
+        // drawing, a picture of the chart, the plan's period and security); no held event means them, so.
         CrossPeriodLineSettingChanged,
         IndicatorDataUpdated,
         SetPositionCross,
         ChartScreenShot,
         SetOwnerPeriod,
         SetOwnerSecurity,
-        // 063's replay water mark hears the replay mode turned on or off (BoolArgs) so: the next free value.
+        // 063's replay water mark hears the replay mode turned on or off (BoolArgs) so.
         ReplayingFlagChanged,
         // 063's delegate detail waits for these: the orders closed, the chart's lines added or removed, a replot of
-        // every chart; no held event means them, so the next free values.
+        // every chart; no held event means them, so.
         CloseOrders,
         ChartlinesAdded,
         ChartlinesRemoved,
         ReplotAll,
         // 063's position line and trade condition line (the order lines on the charts) wait for these: the positions,
         // the condition orders, the sign-in result, the trend and candle order lines and the account's equity changed;
-        // no held event means them, so the next free values.
+        // no held event means them, so.
         POSITION_UPDATED,
         ConditionTradesChanged,
         LoginDoneResult,
         TrendOrderLineChanged,
         CandleOrderLineChanged,
         EquityChanged,
-        // 063's multi-day trade points (ManyDaysBTSpoints) clear their marks on this; no held event means it, so the next free value.
+        // 063's multi-day trade points (ManyDaysBTSpoints) clear their marks on this; no held event means it, so.
         NormalPointUp,
 
         // 063's business-line controller pushes its lines' data again when every chart's data is cleared or loaded;
-        // no held event means them, so the next free values.
+        // no held event means them, so.
         ClearData_GlobalAll,
         LoadData_GlobalAll,
 
-        // 063's ChipsContainer hands these on to its chip distribution beside the candle data's own events; no held
-        // event names them (README, issue 26 w22d: the next free values).
+        // 063's ChipsContainer hands these on to its chip distribution beside the candle data's own events.
         Btn88ColorChanged,
         Btn90ColorChanged,
         HistoryMinRefreshed,
         // 063's measuring tool (MeasurementChartFuntion) waits for these: a sub-chart's pack changed on the master or a deputy
         // chart, the deputy's or every chart's data loaded again, a sync, a click on the draw-line bar's measure button, and what
-        // it asks its host (the price line on the candles); no held event means them, so the next free values.
+        // it asks its host (the price line on the candles); no held event means them, so.
         SubChartChanged,
         DeputySubChartChanged,
         DeputyReloadCompleted,
@@ -749,14 +748,14 @@ namespace Weldalio.DataVisualization.Interface
         DrawlineChartMouseUp,
         ChangePriceLineInKLine,
         // 063's order-price line (OrderLineChartFunction) waits for these: the master chart reset, slid and zoomed, and the
-        // chart control unloaded; no held event means them, so the next free values.
+        // chart control unloaded; no held event means them, so.
         ResetMasterChart,
         MasterChartSliding,
         MasterChartZommed,
         ControlUnLoaded,
         // 063's candle time belt (CandleTimeBelt) waits for these: the chart switching, the candle data pushed, the candle cache
         // grown by older data (BoolArgs: pushed), the shown candles moved, a candle request running (BoolArgs); no held event
-        // means them, so the next free values.
+        // means them, so.
         CHART_CHANGING,
         RECEIVED_PUSH_DATA,
         UPDATE_CACHE,
@@ -766,12 +765,12 @@ namespace Weldalio.DataVisualization.Interface
         CompleteDraw = MasterChartPlotFinish,
         // Their other spelling of a held event; an alias, so it stays last.
         DataHandlerReset = DataHandlerReSet,
-        // 063's components read the security change (SecurityChangedArgs) under these names (README, issue 26 wave 15).
+        // 063's components read the security change (SecurityChangedArgs) under these names.
         SecuritySet = SecurityChanged,
         ContractChanged = SecurityChanged,
         // The candle, trend and tick chart groups raise their own security, load, visibility, price-range and master-chart
         // size changes under these names; the groups' event table (BaseChartGroup.InitializeEventDic) holds them under
-        // the names their functions ask for, so they are those events (README, issue 26 w22k).
+        // the names their functions ask for, so they are those events.
         CHART_GROUP_SECURITY_CHANGED = SecurityChanged,
         CHART_GROUP_LOADED = Loaded,
         VISIBLE_CHANGED = IsVisibleChanged,
@@ -839,7 +838,7 @@ namespace Weldalio.DataVisualization.Interface
         // tick push, the component container shown (the layer puts itself on the mask again).
         GetTradePoint = TradeNotice,
         // The candle group's BTS reply (ICandleBTSDateReplyed.BTSCandleDateReply, when the trade client's points arrive) is
-        // the trade points told (README, issue 26 w23n).
+        // the trade points told.
         OnNeedBts = TradeNotice,
         ReceiveTradePoint = SecurityChanged,
         ReceiveDayKlineUpdated = CandleReplotNotify,
@@ -875,7 +874,7 @@ namespace Weldalio.DataVisualization.Interface
         // 063's overlay menu and picker (OverLapMenuItem, VarityOverlappingControl) tell the chart group that the
         // overlay settings (041's OverlapManager) changed, after they stored the change: a security added (one, or the
         // shown security's list by code), removed, cleared, its line hidden or shown. The candle group draws its
-        // overlays again from the settings on these (README, issue 26 w22d).
+        // overlays again from the settings on these.
         VarityOverlapping = AddOverlapMessage,
         OverlappingRequestDataUpdate = AddOverlapMessage,
         OverlappingRequestDataByCode = OverlapManyMessage,
@@ -901,7 +900,7 @@ namespace Weldalio.DataVisualization.Interface
         NewTickRefreshed = CandlePushTypeNotify,
         UserColorChanged = KLineColorSettingChanged,
         // The candle group raises the change of its x axis's dates (CandleDataHandler.OnXAxisSessionDataChanged) under
-        // this name; the groups' event table holds it as OnXAxisChanged, which its functions ask for (README, issue 26 w23c).
+        // this name; the groups' event table holds it as OnXAxisChanged, which its functions ask for.
         CandleChartGroupXAxisSessionDataChanged = OnXAxisChanged,
         // 063's chart context menu (ChartContextMenu.cs) names held events so: the custom indicator's modify/close
         // entry carries ModifyIndicatorSettingArgs, the locate-time entry LocateCandleTimeArgs (what the shadow reads).

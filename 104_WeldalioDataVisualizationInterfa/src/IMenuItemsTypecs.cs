@@ -3,7 +3,7 @@ namespace Weldalio.DataVisualization.Interface
     /// <summary>
     /// The chart context-menu items a page's menu configuration lists by name (FuncComponentConfigManager and
     /// SubPageChartGroupConfig parse each configured value with Enum.Parse; ComponentsHelpers makes the item).
-    /// The members are the names the callers use, in the order they first name them (Ruling 3).
+    /// The members are the names the callers use, in the order they first name them.
     /// </summary>
     public enum IMenuItemsTypecs
     {

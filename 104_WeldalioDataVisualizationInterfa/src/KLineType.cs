@@ -13,7 +13,7 @@ namespace Weldalio.DataVisualization.Interface
         LinearMap,
         AreaMap,
         Daily,
-        // The tower (宝塔线) style 016's chart settings panel names: next free.
+        // The tower (宝塔线) style 016's chart settings panel names.
         Tower,
     }
 }

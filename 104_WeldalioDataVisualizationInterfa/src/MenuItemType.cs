@@ -2,7 +2,7 @@ namespace Weldalio.DataVisualization.Interface
 {
     /// <summary>
     /// The kinds of a chart group's context-menu entries that 063's ComponentAgent.InitMenuItems makes, in the
-    /// order it lists them (numbers: the next free values, README issue 26 w26h).
+    /// order it lists them.
     /// </summary>
     public enum MenuItemType
     {

@@ -160,7 +160,7 @@ namespace Weldalio.DataVisualization.Interface
         /// </summary>
         KxydShortKey = 30,
 
-        // 002's chart groups, its main chart page and its multi-period page send these keys: the next free numbers (README, issue 26 wave 14).
+        // 002's chart groups, its main chart page and its multi-period page send these keys.
         ADD_SELF_GROUP = 31,
         ALT_P = 32,
         ALT_Year = 33,

@@ -18,18 +18,18 @@ namespace Weldalio.DataVisualization.Interface
         AuxiiaryTextVisual,
         RELATE_YAXIS,
         KLineTargetVisual,
-        // 063's time-locate shadow adds its rectangle so (Ruling 3: the next free value).
+        // 063's time-locate shadow adds its rectangle so.
         Rectangle,
-        // 063's interval statistics add their range rectangle so (Ruling 3: the next free value).
+        // 063's interval statistics add their range rectangle so.
         IntervalStatitistic,
-        // 063's delegate detail adds its order-volume bars so (Ruling 3: the next free value).
+        // 063's delegate detail adds its order-volume bars so.
         Other,
-        // 063's underlying-stock and valuation lines add their lines so (Ruling 3: the next free value).
+        // 063's underlying-stock and valuation lines add their lines so.
         Grid,
-        // 063's trend order line names the chart's own visuals so (Ruling 3: an alias).
+        // 063's trend order line names the chart's own visuals so (an alias).
         chartObject = MainVisual,
         // 063's position line, trade condition line and quick-trade icon add their visuals so and draw them themselves
-        // (Ruling 3: aliases; no replot list, as the delegate detail's bars; the icon is an image).
+        // (aliases; no replot list, as the delegate detail's bars; the icon is an image).
         INTERNAL_CHART_ADD_ON = Other,
         KLine = Other,
         TwoPartsRightScrollInMainArea = ImageVisual,

@@ -1,5 +1,5 @@
-// MaiKeText: one of the preset firms' text classes that were not shipped (DESIGN.md Ruling 2).
-// Each member reads its key from the preset texts (PresetTexts); no text is written here.
+// MaiKeText: one of the preset firms' text classes.
+// Each member reads its key from the preset texts (PresetTexts).
 namespace Flight.Company
 {
     public static class MaiKeText

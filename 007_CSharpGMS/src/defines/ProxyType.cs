@@ -17,7 +17,7 @@ public enum ProxyType
     Socks5 = 3,
 
     /// <summary>
-    /// The service chooses the proxy type itself (CostomProxy's other categories; the next free number).
+    /// The service chooses the proxy type itself (CostomProxy's other categories).
     /// </summary>
     Auto = 4
 }

@@ -6,8 +6,7 @@ using Serilog.Events;
 namespace Weldalio.Util.Logs
 {
     /// <summary>
-    /// The client log's current settings, as the debug monitor reads them (written from its callers:
-    /// no file held it). The log itself is LogHelper's; this only reports its state.
+    /// The client log's current settings, as the debug monitor reads them. The log itself is LogHelper's; this only reports its state.
     /// </summary>
     public static class LogManager
     {

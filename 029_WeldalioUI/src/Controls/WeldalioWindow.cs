@@ -515,7 +515,7 @@ namespace Weldalio.UI.Controls
             RaiseSecurityCaches,
             icon_stocklist_seletedchanged,
             icon_stocklist_last,
-            // The tables' name for the last securities' change (Ruling 3: the same event).
+            // The tables' name for the last securities' change (the same event).
             LastChange = LastSecuritesChanged,
             // The paint grid's multi-stock menu's names: the list the multi-stock page shows, and its grid size
             // (the same events).

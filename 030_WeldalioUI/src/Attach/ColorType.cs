@@ -42,7 +42,7 @@ namespace Weldalio.UI.Attach
         DarkRed,
 
         /// <summary>
-        /// The level-2 expiry tip's renew button (059 UserLevel2DaysIsNotSupplyTip): next free (Ruling 3).
+        /// The level-2 expiry tip's renew button (059 UserLevel2DaysIsNotSupplyTip).
         /// </summary>
         Profit
     }

@@ -57,12 +57,12 @@ namespace Weldalio.UI.Attach
         SMSErrors,
 
         /// <summary>
-        /// 热门 (the CME free-trial tip; Ruling 3: the next free number, shown without an icon of its own)
+        /// 热门 (the CME free-trial tip; shown without an icon of its own)
         /// </summary>
         Hot,
 
         /// <summary>
-        /// 深色实心圆警告图标 (Ruling 3: the next free number, drawn as the warning tip)
+        /// 深色实心圆警告图标 (drawn as the warning tip)
         /// </summary>
         WarnDarkCircleFilled,
 
@@ -82,12 +82,12 @@ namespace Weldalio.UI.Attach
         Important = BigWarning,
 
         /// <summary>
-        /// 礼物 (the CME free-trial claim tip; Ruling 3: the next free number, shown without an icon of its own, as Hot)
+        /// 礼物 (the CME free-trial claim tip; shown without an icon of its own, as Hot)
         /// </summary>
         Gift = WarnDarkCircleFilled + 1,
 
         /// <summary>
-        /// 高亮对勾 (the header's added-to-watchlist tip; Ruling 3: the next free number)
+        /// 高亮对勾 (the header's added-to-watchlist tip)
         /// </summary>
         HighlightCheck = Gift + 1,
         // The security grid's names for the failure and success icons.

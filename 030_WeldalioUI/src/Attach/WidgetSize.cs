@@ -36,18 +36,18 @@ namespace Weldalio.UI.Attach
         LargeNP,
 
         /// <summary>
-        /// The multi-stock comparison bar's buttons (108 StockCompareBar): next free (Ruling 3).
+        /// The multi-stock comparison bar's buttons (108 StockCompareBar).
         /// </summary>
         Small1,
 
         /// <summary>
         /// The user centre's account buttons, which fill their bar (059 UserInfoCenterPopuoControl):
-        /// next free (Ruling 3); no standard padding, as the NP sizes.
+        ///; no standard padding, as the NP sizes.
         /// </summary>
         Full,
 
         /// <summary>
-        /// The candle chart group's indicator buttons (002 CandleChartGroup): the small mode (Ruling 3).
+        /// The candle chart group's indicator buttons (002 CandleChartGroup): the small mode.
         /// </summary>
         minisize = Small
     }

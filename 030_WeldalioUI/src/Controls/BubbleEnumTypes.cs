@@ -91,7 +91,7 @@ namespace Weldalio.UI.Controls
         OnTargetUICollapsed = 0x40,
 
         /// <summary>
-        /// The title bar's open-account bubble: closed by its owner when the trade (open-account) menu is clicked (Ruling 3: the free flag 0x20)
+        /// The title bar's open-account bubble: closed by its owner when the trade (open-account) menu is clicked (the free flag 0x20)
         /// </summary>
         OpenAccountMenuClicked = 0x20,
 
@@ -111,7 +111,7 @@ namespace Weldalio.UI.Controls
         // The note bubble of the table's name cell: closes when its container hides or the mouse leaves.
         InvisibleCloseParentMouseLeaveAndMoveCursorOut = OnTargetUICollapsed | OnLeaveTarget,
         /// <summary>
-        /// The trade list's new-trades tip: closed only by its owner, when the list shows the newest rows or stops (Ruling 3: the next free flag 0x80)
+        /// The trade list's new-trades tip: closed only by its owner, when the list shows the newest rows or stops (flag 0x80)
         /// </summary>
         noQuoteQuotation = 0x80,
         // The trade-details plug-in's name for a tip closed by a click on it.
@@ -171,7 +171,7 @@ namespace Weldalio.UI.Controls
         TopCenter = Top,
 
         /// <summary>
-        /// 气泡在遮罩的左边，顶端对齐 (the trade list's new-trades tip; the next free number)
+        /// 气泡在遮罩的左边，顶端对齐 (the trade list's new-trades tip)
         /// </summary>
         LeftTop = 9,
         // Below the target, flush with its right edge (the trade-details plug-in's new-trades tip).

@@ -16,12 +16,12 @@ namespace Weldalio.UI.Controls
         LineTopTabItem,
 
         /// <summary>
-        /// 左侧选项卡（next free value, BlockStockRestore's tabs）
+        /// 左侧选项卡（BlockStockRestore's tabs）
         /// </summary>
         Left,
 
         /// <summary>
-        /// 首页风格选项卡（next free value, the stock warn window's condition tabs）
+        /// 首页风格选项卡（the stock warn window's condition tabs）
         /// </summary>
         StockHomeTab,
 
@@ -31,7 +31,7 @@ namespace Weldalio.UI.Controls
         LineTop = LineTopTabItem,
 
         /// <summary>
-        /// 表头下划线选项卡（next free value, 063's my-creation tabs）
+        /// 表头下划线选项卡（063's my-creation tabs）
         /// </summary>
         HeaderUnderline = 4,
 

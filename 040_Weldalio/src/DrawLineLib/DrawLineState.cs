@@ -13,7 +13,7 @@ namespace Weldalio.DrawLineLib
         DrawingFourthPoint,
         OverAndSelected,
         AutoShow, // 从全部画线工具弹窗选中工具后各图表的状态（无文件给出其值：取下一个）
-        // 063's interval statistics tools step through these while a range is drawn (no file gives their values: the next free ones).
+        // 063's interval statistics tools step through these while a range is drawn.
         StartOneCreate,
         AfterOneClicked,
         AfterOneCreated,

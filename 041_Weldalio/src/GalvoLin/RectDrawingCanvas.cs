@@ -9,7 +9,7 @@ using Weldalio.Sdk.ModuleModel;
 namespace GalvoLin
 {
     /// <summary>
-    /// The canvas that one or more charts draw on (written from its callers: 041's GenericCanvasContainer
+    /// The canvas that one or more charts draw on (041's GenericCanvasContainer
     /// and 108's analysis drawings). Replot lays each chart out in the canvas's size and draws again; Plot
     /// draws again as laid out. A canvas made without interaction lets the mouse through to what is under it.
     /// </summary>

@@ -5,7 +5,7 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// The shared double animations the widgets ask for: the table's cache (068 TableAnimationCacheHelper, one
-    /// animation per from, to, duration and freeze flag). Without a duration it is 200 ms, the table's (Ruling 3).
+    /// animation per from, to, duration and freeze flag). Without a duration it is 200 ms, the table's.
     /// </summary>
     public static class AnimationCacheHelper
     {

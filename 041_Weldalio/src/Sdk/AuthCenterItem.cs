@@ -7,7 +7,7 @@ namespace Weldalio.Sdk
     /// reads it (AuthCenterItemB2B): its <see cref="Url"/> ("tcp://host:port") and the business kinds
     /// (<see cref="Type"/>, comma-separated ywlb numbers; empty for every kind) it serves. Written from
     /// those callers: Product.xml holds <c>&lt;AuthCenterItems&gt;&lt;AuthCenterItem Url="..." Type="..."/&gt;</c>
-    /// under its Product element (Ruling 3, as its component items carry their Type).
+    /// under its Product element (as its component items carry their Type).
     /// </summary>
     public class AuthCenterItem
     {

@@ -44,15 +44,15 @@ namespace Weldalio.Sdk
             二次输入 = 67,
             直接输入 = 68,
             input_mode_type_ask = 69,
-            // 079's bid/ask board's name for its flash-trade click (Ruling 3: a left mouse click).
+            // 079's bid/ask board's name for its flash-trade click (a left mouse click).
             Pointer = MOUSE_L_CLICK,
-            // 015's watch assistant opening the mini window (Ruling 3: next free number).
+            // 015's watch assistant opening the mini window.
             action_mini_app_watch_assist = 70,
-            // 070's super-funds windows: their share click is a button click, none no input mode; the calculation, started by the button or the Enter key, the next free number (Ruling 3).
+            // 070's super-funds windows: their share click is a button click, none no input mode; the calculation, started by the button or the Enter key.
             click = BUTTON_CLICK,
             HuaCode = BUTTON_CLICK,
             none = DEFAULT,
-            // 070's transaction-details title opening the super-funds window from its tool-bar button (Ruling 3: a button click).
+            // 070's transaction-details title opening the super-funds window from its tool-bar button (a button click).
             right_tool_bar = BUTTON_CLICK,
             both_have = 71,
         }

@@ -18,7 +18,7 @@ namespace Weldalio.Sdk
         L2HKP1 = 2,
         L2HKP2 = 3,
         UnlistedStock = 5,
-        // The modes the brief boards, order books and pages name (Ruling 3: the next free numbers).
+        // The modes the brief boards, order books and pages name.
         差异化 = 6,
         单行 = 7,
         完整 = 8,
@@ -31,7 +31,7 @@ namespace Weldalio.Sdk
         trade = 15,
         bid_ask_board = 16,
         bidask_board = 17,
-        // The index page's brief board (076 ChinaIndexSubPage; Ruling 3: the next free number).
+        // The index page's brief board (076 ChinaIndexSubPage).
         index = 18
     }
 }

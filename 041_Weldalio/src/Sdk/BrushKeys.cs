@@ -261,7 +261,7 @@ namespace Weldalio.Sdk
         /// </summary>
         public static string HighLightBorder { get; } = "Brush.WeldalioTag.HighLightBorder";
         /// <summary>
-        /// The accent colour of a border or check (the express news' "只看要闻" box): the highlight border's colour (Ruling 3).
+        /// The accent colour of a border or check (the express news' "只看要闻" box): the highlight border's colour.
         /// </summary>
         public static string AccentBorder { get; } = "Brush.WeldalioTag.HighLightBorder";
         public static string OtherBorder { get; } = "Brush.WeldalioTag.OtherBorder";

@@ -201,7 +201,7 @@ namespace Weldalio.Sdk
         UpdateCandleBSMarkSwitch = CandleBSMark,
         // 016's chart settings panel (ChartSettingControl) names the settings above in its own forms: the
         // control's Tag is read by its init under one name and by its change handler under another, and
-        // Dispose drops the constructor's subscriptions under a third (Ruling 3: aliases).
+        // Dispose drops the constructor's subscriptions under a third (aliases).
         CrosshairsStatus = Crosshairs, SightLinePen = Crosshairs,
         LatestMarkedPriceStatus = LatestMarkedPrice, CommonSetting_LatestMarkedPrice = LatestMarkedPrice, SwitchPointPen = LatestMarkedPrice,
         CloseingPriceStatus = CloseingPrice, ClosingPen = CloseingPrice,
@@ -264,7 +264,7 @@ namespace Weldalio.Sdk
         CommonSetting_RiseAndFallShowApply = 77,
         CommonSetting_YAxisIsVisible = 78,
         // The second part of a K-line source combo box's Tag (line type, area, baseline, line chart), which its init reads
-        // as WarehouseKLineTypeParamList's source settings: next free.
+        // as WarehouseKLineTypeParamList's source settings.
         LinearLine = 79,
         AreaLine = 80,
         BaseLine = 81,

@@ -27,9 +27,9 @@ namespace Weldalio.Sdk
         Contrast, ChartGroup_5_Multi_Period, ChartGroup_6_Multi_StockType, quotation, product, in_software_float_over_right_bottom_with_oneMinute_realTimeQuote_chart,
         IndexSetCombox_Bar, Index_bar, Quotation_MultiPeriod, TimeChart_not_CollectionLog, Main, Mutil,
         RedGreenPositive, mulity_trend, CandleChart, xyaxis_title_padding_4,
-        // The chart group's quick-analysis and same-column multi-stock groups; next free.
+        // The chart group's quick-analysis and same-column multi-stock groups.
         快速分析, 多股同列,
-        // The single-contract futures trend and candle groups (108 ChartGroupWidget's position requests); next free.
+        // The single-contract futures trend and candle groups (108 ChartGroupWidget's position requests).
         futures_single_trend, futures_single_candle,
     }
 }

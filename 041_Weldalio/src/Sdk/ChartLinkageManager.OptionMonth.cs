@@ -6,7 +6,7 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// The option boards' kind-and-month linkage (108 OptionDataBoardWidget registers for it and notifies it): a board's
-    /// new choice goes to the other visible boards of its group, or to the boards of its own container (Ruling 4, the
+    /// new choice goes to the other visible boards of its group, or to the boards of its own container (the
     /// group rule of this linkage: the flexible group follows every group; otherwise the same non-empty group on the same
     /// page, the container's window).
     /// </summary>

@@ -33,12 +33,12 @@ namespace Weldalio.Sdk
         MarkManagement = 1 << 4,
 
         /// <summary>
-        /// 063's chart mark menu (Ruling 3: the next free flag)
+        /// 063's chart mark menu
         /// </summary>
         Mark = 1 << 5,
 
         /// <summary>
-        /// 108's limit-up ladder's mark menu over its security cells (Ruling 3: the next free flag)
+        /// 108's limit-up ladder's mark menu over its security cells
         /// </summary>
         SecurityPage = 1 << 6,
     }

@@ -8,8 +8,8 @@ namespace Weldalio.Sdk
     /// <summary>
     /// The danmaku state shared by every chart: the canvases the comments are drawn on, the open
     /// switch, the user's own choice (saved under "danmaku/is_open"), the playing state the views
-    /// share and the id that numbers each request's batch. Written from its callers (DanmakuView,
-    /// the chart widgets, the danmaku widget and controller).
+    /// share and the id that numbers each request's batch. DanmakuView, the chart widgets, the danmaku
+    /// widget and controller read it.
     /// </summary>
     public class DanmakuInstance
     {

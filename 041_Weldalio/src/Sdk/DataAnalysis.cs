@@ -71,18 +71,18 @@ namespace Weldalio.Sdk
         FullScreenLgtMoney = FullScreenOffshoreFundsDrawing,
         SouthLgtNetToday = SouthLgtToday,
         NorthNetInflow = NorthLgtToday,
-        // 076's Shanghai-Shenzhen turnover widget's pop-up: the turnover chart under its name (Ruling 3).
+        // 076's Shanghai-Shenzhen turnover widget's pop-up: the turnover chart under its name.
         TopN_Volume = HSTurnover60,
-        // 108's header tags' pop-ups (Ruling 3): the financing balance and the securities-lending (short) chart of the
+        // 108's header tags' pop-ups: the financing balance and the securities-lending (short) chart of the
         // margin tag, the Stock Connect running total of its tag (as the grid cells' pop-up shows).
         RZYEDataChart = FinancingBalance,
         RQYEDataChart = SellingShort,
         NorthernFundsChart = LgtCumulative,
-        // The same pop-ups of 108's new header tags (Ruling 3, as the older header's).
+        // The same pop-ups of 108's new header tags (as the older header's).
         Rongzi = FinancingBalance,
         Rongquan = SellingShort,
         Lgt = LgtCumulative,
-        // 108's quotation page's left list rows: their minute and daily mini charts (Ruling 3: the mini trend and candle).
+        // 108's quotation page's left list rows: their minute and daily mini charts (the mini trend and candle).
         MiniMinute = MiniTrend,
         MiniDaily60 = MiniCandle,
     }

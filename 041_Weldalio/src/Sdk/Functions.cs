@@ -523,11 +523,11 @@ namespace Weldalio.Sdk
         KForecastWidget,
         多显示证券名称,
         Index_License_Signal_Border,
-        // The chart group's futures position and resting-order lines (its special-config switch); next free.
+        // The chart group's futures position and resting-order lines (its special-config switch).
         FuturePositionAndRestInfo_show,
-        // The candle chart group's list of indicator keys that get no button (its special-config set); next free.
+        // The candle chart group's list of indicator keys that get no button (its special-config set).
         Indicators,
-        // The KYC investment-image editor's demo switch (set: no greeting line); next free.
+        // The KYC investment-image editor's demo switch (set: no greeting line).
         WEB_APP_DEMO_SWITCH
     }
 }

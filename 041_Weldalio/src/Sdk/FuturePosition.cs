@@ -3,7 +3,6 @@ namespace Weldalio.Sdk
     /// <summary>
     /// One futures position as the order program reports it (FutureOrderHelper parses
     /// "code|volume|side|cost|floating profit"); the chart group draws its cost line and box.
-    /// Written from its callers.
     /// </summary>
     public class FuturePosition
     {

@@ -3,7 +3,6 @@ namespace Weldalio.Sdk
     /// <summary>
     /// One pending futures order as the order program reports it (FutureOrderHelper parses
     /// "code|volume|direction|side|price"); the chart group draws its price line and box.
-    /// Written from its callers.
     /// </summary>
     public class FutureRestingOrder
     {

@@ -2,7 +2,7 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// One futures stop order (take profit or stop loss) that the chart group draws as a price line
-    /// and box. Written from its callers.
+    /// and box.
     /// </summary>
     public class FutureStopOrder
     {

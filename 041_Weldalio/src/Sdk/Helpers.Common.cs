@@ -17,7 +17,7 @@ namespace Weldalio.Sdk
 
 		/// <summary>
 		/// The sample text whose height sizes a list's rows (108's entrust-detail widget); seven of the
-		/// wide character that the other lists measure (Ruling 3).
+		/// wide character that the other lists measure.
 		/// </summary>
 		public static readonly string TestStr7 = "国国国国国国国";
 
@@ -45,7 +45,7 @@ namespace Weldalio.Sdk
 			return GetSelfStockBrushColorKeyNoCheck(security);
 		}
 
-		/// <summary>The title of a note window, with the security's code for {0} (Ruling 3: the code alone).</summary>
+		/// <summary>The title of a note window, with the security's code for {0} (the code alone).</summary>
 		public static string StickyNotesTitle { get; } = "{0}";
 
 		/// <summary>

@@ -8,7 +8,7 @@ namespace Weldalio.Sdk
 {
     public static partial class Helpers
     {
-        /// <summary>The new-listing sign's text (Ruling 4: the field is a flag, 新上市标志; a set flag reads 新上市).</summary>
+        /// <summary>The new-listing sign's text (the field is a flag, 新上市标志; a set flag reads 新上市).</summary>
         public const string NewListingText = "新上市";
 
         /// <summary>An image of the picture at <paramref name="path"/> under the program's folder.</summary>
@@ -21,7 +21,7 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
-        /// A custom title's width (Ruling 4, from IHelpers' comment): a Chinese character or full-width bracket counts
+        /// A custom title's width (from IHelpers' comment): a Chinese character or full-width bracket counts
         /// two, a letter, digit or bracket one; a title holding any other character gives -1.
         /// </summary>
         public static int GetTextLength(string text)
@@ -41,7 +41,7 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// The text of the new-listing sign (QuoteFields.NewListingSign, 新上市标志): a flag, so a set one ("1", any
-        /// non-zero number) reads 新上市 and an unset or empty one nothing (Ruling 4; no file gives other codes).
+        /// non-zero number) reads 新上市 and an unset or empty one nothing.
         /// </summary>
         public static string GetNewListingSignText(string sign)
         {

@@ -8,8 +8,8 @@ namespace Weldalio.Sdk
     {
         /// <summary>
         /// The fields whose label shows another header: Item1 stands for the field's name and Item2 follows
-        /// it in a smaller font (FieldGrid, 075's brief board). Ruling 2: no file gives its entries, so none
-        /// are written here; a field not in it keeps its own name.
+        /// it in a smaller font (FieldGrid, 075's brief board). It holds no entries, so a field keeps its own
+        /// name.
         /// </summary>
         public static Dictionary<Field, Tuple<string, string>> ExtentionField { get; } = new Dictionary<Field, Tuple<string, string>>();
     }

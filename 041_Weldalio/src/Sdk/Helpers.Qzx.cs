@@ -8,7 +8,7 @@ namespace Weldalio.Sdk
         /// <summary>
         /// Whether a security is a stock-index future, the securities the index-future layouts give
         /// their QZX volume packs (IndicatorConfigManager) and whose QZXCCBHL field is shown as a whole
-        /// number (Ruling 4: the rule that the QZX packs' place implies).
+        /// number (the rule that the QZX packs' place implies).
         /// </summary>
         public static bool IsQzxFuture(this Security security)
         {

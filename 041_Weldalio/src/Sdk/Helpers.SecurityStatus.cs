@@ -7,7 +7,7 @@ namespace Weldalio.Sdk
     {
         /// <summary>
         /// Whether the stop brand marks the security as suspended (its callers show 停牌 or
-        /// 临时停牌 and stop treating it as trading when this is true). Ruling 4, from the codes
+        /// 临时停牌 and stop treating it as trading when this is true), by the codes
         /// the header widgets decode: on Shanghai a first letter 'P'; on Shenzhen a first letter
         /// 'H' (临时停牌); elsewhere, Shenzhen included, a second character '1'. Shanghai uses
         /// the second character for phases ("C1", "T1"), so it is not read there.

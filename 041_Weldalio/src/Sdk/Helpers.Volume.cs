@@ -1,7 +1,7 @@
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// A volume or amount as the chart axes label it (written from its callers: the star-sky legend,
+    /// A volume or amount as the chart axes label it (for the star-sky legend,
     /// the chart groups' axis slider, the trade condition line), by the unit rule of 108's
     /// numeric_axis.get_unit: the value counted in unit_scale (a lot's shares, 1 for plain numbers),
     /// then in 亿 when max passes 100000000 units, in 万 when it passes 10000, else as it is.

@@ -8,9 +8,8 @@ namespace Weldalio.Sdk
     /// The share codes (花口令) that reach the client: a code's text is a HuaCode document whose root
     /// carries the header (version, user, function, product, compress, encode) that
     /// <see cref="HuaCodeHead"/> reads; the function's own data follows in it. A good code is handed
-    /// to the listeners (the page of its function opens it). Written from its callers: resolving a
-    /// short code through the share server and uploading codes are the server's side, which no file
-    /// gives, so they are not written.
+    /// to the listeners (the page of its function opens it). Resolving a short code through the
+    /// share server and uploading codes are the server's side and are not done here.
     /// </summary>
     public partial class HuaCodeManager : IHuaCodeManager
     {

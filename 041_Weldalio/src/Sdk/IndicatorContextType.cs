@@ -2,7 +2,7 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// The kinds of indicator script whose files IndicatorFileHelper keeps (the flag of
-    /// GetUserCustomIndicatorPath). No file gives the numbers: the plain order (README, issue 26 wave 14).
+    /// GetUserCustomIndicatorPath). No file gives the numbers: the plain order.
     /// </summary>
     public enum IndicatorContextType : uint
     {

@@ -10,7 +10,7 @@ namespace Weldalio.Sdk
     /// </summary>
     public partial class IndicatorFileHelper
     {
-        /// <summary>The source a new indicator starts with, which the editor clears when the user begins (Ruling 3).</summary>
+        /// <summary>The source a new indicator starts with, which the editor clears when the user begins.</summary>
         public const string DefaultSource = "//请在此输入指标代码";
 
         /// <summary>The status code of a save that did not reach its file (a local indicator).</summary>

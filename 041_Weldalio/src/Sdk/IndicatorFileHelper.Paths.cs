@@ -5,7 +5,7 @@ using Weldalio.Core;
 
 namespace Weldalio.Sdk
 {
-    // The script-path helpers of IndicatorFileHelper, moved here from IndicatorFileHelper.cs (w10a): they
+    // The script-path helpers of IndicatorFileHelper, moved here from IndicatorFileHelper.cs: they
     // need nothing of the indicator model that the rest of the class waits for, and the formula packs and
     // the chart group read them.
     public partial class IndicatorFileHelper

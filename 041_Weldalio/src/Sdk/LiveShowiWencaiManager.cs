@@ -3,7 +3,7 @@ namespace Weldalio.Sdk
     /// <summary>
     /// The live show's stored flags for the iWencai circle (such as "is_guanzhu": "true" while the
     /// user follows it, which the followed-anchors list reads to show the circle's card). They
-    /// stand among the user's personal settings under "live_show_iwencai/" + key (Ruling 4), as
+    /// stand among the user's personal settings under "live_show_iwencai/" + key, as
     /// MiniAppManager keeps the mini apps' settings; a key never written reads as
     /// personal_center.bad_value.
     /// </summary>

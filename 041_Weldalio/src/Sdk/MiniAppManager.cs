@@ -3,7 +3,7 @@ namespace Weldalio.Sdk
     /// <summary>
     /// The mini apps' settings (such as "window_set": "only" or "always", whether a jump from a
     /// mini-app window brings the main window up). They stand among the user's personal settings
-    /// under "mini_app/" + key (Ruling 4); a key never written reads as personal_center.bad_value.
+    /// under "mini_app/" + key; a key never written reads as personal_center.bad_value.
     /// </summary>
     public class MiniAppManager
     {
@@ -30,7 +30,7 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// The address a mini app opens: the one given, else the one kept under the app type's name
-        /// (Ruling 4); null when neither is set.
+        ///; null when neither is set.
         /// </summary>
         public string AddressOf(MinAppType type, string url)
         {

@@ -15,9 +15,9 @@ namespace Weldalio.Sdk
         TabSelectionChanged,
         TabFirstSelected,
         SelectionChanged,
-        // What the security grid tells a mini app (108 SecurityGridWidget; Ruling 3: the next free numbers).
+        // What the security grid tells a mini app (108 SecurityGridWidget).
         ChangeStock, FutureStock, MA_Info_GetHoldingStockValid, newstock,
-        // The watch assistant's security for the mini map while the main window is minimised (015; Ruling 3: next free).
+        // The watch assistant's security for the mini map while the main window is minimised (015).
         type_minimap
     }
 }

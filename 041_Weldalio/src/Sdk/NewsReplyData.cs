@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// One page of a security's news list (written from its callers: the news box, the B2B news
-    /// request, the MCP stock-events tool). offset is what the next page is asked with; an empty
+    /// One page of a security's news list (as the news box, the B2B news
+    /// request, the MCP stock-events tool read it). offset is what the next page is asked with; an empty
     /// offset means the list has no more pages.
     /// </summary>
     public class NewsReplyData

@@ -17,7 +17,7 @@ namespace Weldalio.Sdk
     /// </summary>
     public class NewsRequest : INewsRequestInterface
     {
-        /// <summary>Items a page holds (Ruling 3: no caller gives a page size).</summary>
+        /// <summary>Items a page holds (no caller gives a page size).</summary>
         public const int PageSize = 20;
 
         /// <summary>The information list of one kind for a security; an empty reply when the request fails.</summary>
@@ -79,7 +79,7 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
-        /// The kind's name that the products key their page links on (Ruling 4): notices 公告,
+        /// The kind's name that the products key their page links on: notices 公告,
         /// research reports 研报, every other kind 资讯.
         /// </summary>
         protected static string GetItemType(InfoType info_field)
@@ -115,7 +115,7 @@ namespace Weldalio.Sdk
         /// A page turn (or a report page with an offset) gives the page after the items held; a
         /// timer refresh (Earliest) gives again as many items as are held, newest first; any other
         /// request the first page. The offset is the count held after this page, empty when the
-        /// page is empty (Ruling 4).
+        /// page is empty.
         /// </summary>
         private static List<T> TakePage<T>(List<T> items, NewsRequestType newsRequestType, string reqOffset, out string offset)
         {

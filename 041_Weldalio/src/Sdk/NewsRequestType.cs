@@ -8,7 +8,7 @@ namespace Weldalio.Sdk
         FirstRequest,//首次请求
         Update,//下拉刷新
         PageTurn,//上拉加载
-        // The news box's and report widget's names (Ruling 3): the newest page is a refresh, the
+        // The news box's and report widget's names: the newest page is a refresh, the
         // next page a page turn; a timer refresh keeps what the list holds (Earliest), and the
         // report list pages with its offset.
         Latest = Update,

@@ -78,11 +78,11 @@ namespace Weldalio.Sdk
         // The strategy board's names (049) for its plain tip box.
         Simple = Normal,
         Description = Normal,
-        // 046's block manager's save-or-not question: the normal box, as YesNo (Ruling 3).
+        // 046's block manager's save-or-not question: the normal box, as YesNo.
         Confirm = Normal,
-        // 063's indicator manager's notice box (CommonPackName.MakeNotifyBox): the normal box (Ruling 3).
+        // 063's indicator manager's notice box (CommonPackName.MakeNotifyBox): the normal box.
         Error = Normal,
-        // 070's super-funds windows' network-error notice with one OK button: the normal box (Ruling 3).
+        // 070's super-funds windows' network-error notice with one OK button: the normal box.
         OkBox = Normal,
         OkButton = Normal
     }

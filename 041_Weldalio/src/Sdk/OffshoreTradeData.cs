@@ -9,7 +9,7 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// The currency that a security trades in where it is not its market's own (108's header tags show it on their
-    /// currency label). Ruling 4: the quotes server's currency blocks (人民币, 美元, 欧元, 英镑, 日元) name the securities
+    /// currency label). The quotes server's currency blocks (人民币, 美元, 欧元, 英镑, 日元) name the securities
     /// of each currency, as SecurityToBlock reads 人民币 for the Hong Kong CNY counter. The blocks are asked for once,
     /// on the first question, and kept until a restart asks for them again; a restart tells ReceiveDataChanged.
     /// </summary>

@@ -20,13 +20,13 @@ namespace Weldalio.Sdk
         {
             Open,
             Close,
-            // 002's chart groups open the right page by these: each opens it, as Open does (README, issue 26 wave 16).
+            // 002's chart groups open the right page by these: each opens it, as Open does.
             OpenQuotePageRight = Open,
             IndicatorEditor = Open,
             ADD_INDICATOR = Open,
-            // 063's indicator lists open a Pine Script indicator there to edit it: the right page opens on it, as Open (issue 26 wave 17).
+            // 063's indicator lists open a Pine Script indicator there to edit it: the right page opens on it, as Open.
             Edit = Open,
-            // 076's level-2 A-share page hides its right editor layer by this: a close (Ruling 3).
+            // 076's level-2 A-share page hides its right editor layer by this: a close.
             Hide = Close,
         }
     }

@@ -7,7 +7,7 @@ namespace Weldalio.Sdk
     {
         Bid = 1,//买入
         Ask = 2,//卖出
-        // 063's trend order-line menu items name them so (Ruling 3: the same directions).
+        // 063's trend order-line menu items name them so (the same directions).
         buy = Bid,
         sell = Ask,
         // 059's CopyHqDataHandler names the entrust lines' directions so.

@@ -59,7 +59,7 @@ namespace Weldalio.Sdk
         HStock = HongKongStock,
         Conversion = ConvertibleBond,
         // The A share that the menu's B/H entry lists beside the H share and the bond; the manager finds none for an
-        // A-share chart (no built kind means it: the next free number, README w22d).
+        // A-share chart.
         AStock = 17,
     }
 

@@ -60,7 +60,7 @@ namespace Weldalio.Sdk
         public List<AuthCenterItem> AuthCenterItems { get; private set; } = new List<AuthCenterItem>();
 
         /// <summary>
-        /// The components as the update check sends them: their names joined by commas (Ruling 3).
+        /// The components as the update check sends them: their names joined by commas.
         /// </summary>
         public string GetComponent()
         {

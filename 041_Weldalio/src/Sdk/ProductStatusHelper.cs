@@ -19,7 +19,7 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// A temporary suspension: a Shenzhen stop brand starting with 'H', the code the header
-        /// widgets show as 临时停牌 (Ruling 4).
+        /// widgets show as 临时停牌.
         /// </summary>
         public bool IsTemporayStop()
         {

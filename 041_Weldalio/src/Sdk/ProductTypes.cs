@@ -12,7 +12,7 @@ namespace Weldalio.Sdk
         WeldalioB2C = 0,
         WeldalioFuturePro,
         WeldalioB2B,
-        /// <summary>Battlefield's bid/ask board opens the futures order helper only in the futures trading product (Ruling 3).</summary>
+        /// <summary>Battlefield's bid/ask board opens the futures order helper only in the futures trading product.</summary>
         Trade = WeldalioFuturePro,
     }
 }

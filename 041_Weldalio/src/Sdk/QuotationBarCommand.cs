@@ -17,7 +17,7 @@ namespace Weldalio.Sdk
         LeftButtonClick,
         RightButtonClick,
         Empty,
-        // 002's main chart page's tabs: its layout tab (Ruling 3: next free), then its names of the commands above (aliases;
+        // 002's main chart page's tabs: its layout tab, then its names of the commands above (aliases;
         // the diagnosis tab is the "诊股" stock dig).
         Layout,
         TrendTab = Trend,

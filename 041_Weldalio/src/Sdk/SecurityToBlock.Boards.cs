@@ -4,7 +4,7 @@ using Weldalio.DataModel.Business;
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// The board checks of 108's header tags (Ruling 4: membership of the quotes server's block of that name).
+    /// The board checks of 108's header tags (membership of the quotes server's block of that name).
     /// </summary>
     public partial class SecurityToBlock
     {

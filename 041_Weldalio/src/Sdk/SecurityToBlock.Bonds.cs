@@ -6,7 +6,7 @@ namespace Weldalio.Sdk
     public partial class SecurityToBlock
     {
         /// <summary>
-        /// A convertible bond of any board (Ruling 4: the 沪深, 北证 and 股转 convertible-bond blocks),
+        /// A convertible bond of any board (the 沪深, 北证 and 股转 convertible-bond blocks),
         /// as the bond pages and plug-ins ask before showing a bond's conversion fields.
         /// </summary>
         public bool IsAnyKZZSecurity(Security security) => IsKZZSecurity(security)

@@ -5,7 +5,7 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// The fund, Stock Connect and Hong Kong boards that 089's MarketKeyHelper asks for to choose a
-    /// security's key-statistics fields (Ruling 4: each the block of its name).
+    /// security's key-statistics fields (each the block of its name).
     /// </summary>
     public partial class SecurityToBlock
     {

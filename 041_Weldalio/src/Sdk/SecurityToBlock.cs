@@ -46,7 +46,7 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// The security's board mark for the margin-trading column: "KCDR" for a CDR on the STAR market, "CDR" for
-        /// another CDR, "K" for a STAR share, else empty (Ruling 4: the marks the security grid tests).
+        /// another CDR, "K" for a STAR share, else empty (the marks the security grid tests).
         /// </summary>
         public string GetSymbol(Security security)
         {

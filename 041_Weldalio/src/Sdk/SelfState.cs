@@ -8,7 +8,7 @@ namespace Weldalio.Sdk
         Default = 0,
         Uploading = 1,
         Uploaded = 2,
-        /// <summary>The upload failed; the edit stays queued for the next one (the next free number, Ruling 3).</summary>
+        /// <summary>The upload failed; the edit stays queued for the next one.</summary>
         Failure = 3,
     }
 }

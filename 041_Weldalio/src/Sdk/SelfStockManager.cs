@@ -7,7 +7,7 @@ using FavoriteXml = Weldalio.Context.FavoriteXml;
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// The self-stock list as the grids show it (written from its callers: no file held it): the
+    /// The self-stock list as the grids show it: the
     /// user's self-stocks (the product's self-stock service, <see cref="NewProtocol.SelfStock"/>), put
     /// in the order the chosen sort asks for, and the number and colour marks set on them (kept, saved
     /// and synchronised by the user's mark file, <see cref="FavoriteXml"/>).
@@ -36,7 +36,7 @@ namespace Weldalio.Sdk
         /// Drops what is no good security and orders the rest by the sort: the default keeps the
         /// given order; the number (colour) sort puts the marked securities first, by their mark's
         /// index, then the unmarked ones, each in the given order; the mark sort (WithUp) puts every marked
-        /// security first in the given order (Ruling 4).
+        /// security first in the given order.
         /// </summary>
         public List<Security> CheckSort(List<Security> list)
         {
@@ -69,7 +69,7 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// Sets a number mark. With <paramref name="save"/> the marks are saved and the listeners told
-        /// at once; a caller marking several securities passes false and saves after (Ruling 4).
+        /// at once; a caller marking several securities passes false and saves after.
         /// </summary>
         public void set_number_check(string combine_code, int index, bool save = true)
         {

@@ -9,11 +9,11 @@ namespace Weldalio.Sdk
         none = 0,
         RollBack = 1,
         NeedNotifyChanged = 2,
-        /// <summary>The user centre's sync when its pop-up opens with local changes (next free flag, Ruling 3).</summary>
+        /// <summary>The user centre's sync when its pop-up opens with local changes.</summary>
         Replace = 4,
-        // Sync the list with the server now (the security grid's; Ruling 3: the next free flag).
+        // Sync the list with the server now (the security grid's).
         Sync = 8,
-        /// <summary>The restore window's sync after a restore, without a dialog (next free flag, Ruling 3).</summary>
+        /// <summary>The restore window's sync after a restore, without a dialog.</summary>
         HideDialog = 16,
     }
 }

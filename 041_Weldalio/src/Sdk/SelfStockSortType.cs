@@ -9,12 +9,12 @@ namespace Weldalio.Sdk
         DefaultSort = 0,
         NumberCheckSort = 1,
         ColorCheckSort = 2,
-        // The favourites table's names: the default sort, and the list's own order (Ruling 3: the
+        // The favourites table's names: the default sort, and the list's own order (the
         // next free number; no mark sort applies to it).
         default_sort = DefaultSort,
         self_sort = 3,
         // The security grid's names: the same sorts; the list's reversed order, a column's current sort, by
-        // security type and by the block manager's order (Ruling 3: the next free numbers).
+        // security type and by the block manager's order.
         None = DefaultSort,
         sort_number = NumberCheckSort,
         sort_color = ColorCheckSort,
@@ -29,10 +29,10 @@ namespace Weldalio.Sdk
         // The grid menus' name for the list's stored order with no sort (the default sort).
         Normal = DefaultSort,
         // The paint grid's request function's smart sort: the list reordered by CheckSort, not
-        // paged (Ruling 3: the next free number).
+        // paged.
         智能排序 = 8,
         // The header-setting menu's mark sort: the marked securities (a number or a colour mark) go up
-        // (Ruling 3: the next free number).
+        //.
         WithUp = 9,
         // The sort-restore link's name for the list's own (custom) order.
         by通达讯自定义 = self_sort,

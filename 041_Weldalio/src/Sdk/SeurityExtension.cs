@@ -22,7 +22,7 @@ namespace Weldalio.Sdk
         /// <summary>A Shanghai depositary receipt (the Shanghai CDR market).</summary>
         public static bool IsShanghaiCDR(this Security security) => !Security.IsNullOrBad(security) && security.Market.Equals(Markets.ShanghaiCDR);
 
-        // The market classes below (Ruling 4 where noted): the index and A-share sets are the ones the
+        // The market classes below: the index and A-share sets are the ones the
         // overlay manager's main-chart rules name.
 
         /// <summary>An index: the index markets of Hong Kong, Shanghai, Shenzhen, the US, the program's own and its industry tree, the US sectors, the China-concept and China indices, the New Third Board index.</summary>
@@ -41,13 +41,13 @@ namespace Weldalio.Sdk
         public static bool IsHSJFundBonds(this Security security) =>
             !Security.IsNullOrBad(security) && (security.Market.IsOneOfFund() || security.Market.IsOneOf(Markets.ShanghaiBond, Markets.ShenzhenBond));
 
-        /// <summary>Tick-by-tick details exist for the securities of the Shanghai and Shenzhen exchanges (Ruling 4).</summary>
+        /// <summary>Tick-by-tick details exist for the securities of the Shanghai and Shenzhen exchanges.</summary>
         public static bool IsSupportTradeDetails(this Security security) => !Security.IsNullOrBad(security) && security.Market.IsOneOfSHSZ();
 
-        /// <summary>The day chart's date marks are shown for the Shanghai and Shenzhen securities (Ruling 4).</summary>
+        /// <summary>The day chart's date marks are shown for the Shanghai and Shenzhen securities.</summary>
         public static bool IsSupportCandleState(this Security security) => !Security.IsNullOrBad(security) && security.Market.IsOneOfSHSZ();
 
-        /// <summary>The candle report and its export are offered for any valid security (Ruling 4).</summary>
+        /// <summary>The candle report and its export are offered for any valid security.</summary>
         public static bool CanShowKLineReportExport(this Security security) => !Security.IsNullOrBad(security);
     }
 }

@@ -12,7 +12,7 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// The candle chart's zoom-lock button tips, unlocked and locked. No file gives their text
-        /// (README, issue 26 wave 16).
+        ///.
         /// </summary>
         public const string LockZoomScaleTips = "锁定K线缩放比例";
         public const string LockZoomScaleOpenTips = "解除K线缩放比例锁定";

@@ -10,9 +10,9 @@ namespace Weldalio.Sdk
         EnalbeBlurry = 2,
         NoTitle = NoneTitle,
         Blurry = EnalbeBlurry,
-        // 108's header tags' chart pop-ups (Ruling 3): the plain template, as the grid cells' same pop-up sets.
+        // 108's header tags' chart pop-ups: the plain template, as the grid cells' same pop-up sets.
         Display = Default,
-        // 108's new header tags' chart pop-ups (Ruling 3): the plain template, which has the title.
+        // 108's new header tags' chart pop-ups: the plain template, which has the title.
         WithTitle = Default,
     }
 }

@@ -11,7 +11,7 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// A short message shown in a popup beside (or over) an element and closed after some seconds
-    /// (written from its callers): the text of a resource key, then a plain text, either may be
+    ///: the text of a resource key, then a plain text, either may be
     /// empty. With no element the popup is placed by the mode alone (MousePoint: at the mouse).
     /// </summary>
     public class TippBox : UserControl

@@ -41,7 +41,7 @@ namespace Weldalio.Sdk
         /// The icon of a bar's points: "DrawingGroup.B" when only buys filled, ".S" when only sells, ".T"
         /// when both; a buy's icon stands under the bar (isShowUp), a sell's over it, a mixed one under it.
         /// The bar's close and rise do not change it. No file gives a hover drawing, so the icon keeps its
-        /// drawing on hover (Ruling 3).
+        /// drawing on hover.
         /// </summary>
         public TradePointDrawingInfo GetKLineDrawingInfo(List<TradePoint> points, double close, double up_rises = double.NaN)
         {

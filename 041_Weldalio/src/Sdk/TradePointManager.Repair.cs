@@ -33,7 +33,7 @@ namespace Weldalio.Sdk
     /// still completes the repair (<see cref="ManualBsHistoryRefreshLateCompleted"/>).
     /// </para>
     /// <para>
-    /// Reply form (Ruling 3: no file gives it): <c>/reply/request/param</c> repeats the request's qsid and zjzh;
+    /// Reply form (no file gives it): <c>/reply/request/param</c> repeats the request's qsid and zjzh;
     /// <c>/reply/kline_bst_data_reply</c> (history) or <c>/reply/kline_bst_data_reply_cache</c> holds a JSON
     /// object <c>{"err_code", "total", "last_request_date", "data"}</c>, Base64 of its UTF-8 text when the reply is
     /// <c>encode="1"</c> as the request asks; <c>data</c> is the points in the BSData files' JSON form.
@@ -41,7 +41,7 @@ namespace Weldalio.Sdk
     /// </summary>
     public partial class TradePointManager
     {
-        /// <summary>The quiet time after a history packet before the batch is taken as whole (Ruling 3).</summary>
+        /// <summary>The quiet time after a history packet before the batch is taken as whole.</summary>
         private static readonly TimeSpan BsHistoryPacketQuietPeriod = TimeSpan.FromSeconds(2);
 
         /// <summary>A manual repair may finish with at most 5 records and 1% missing (the accumulator's example).</summary>
@@ -61,7 +61,7 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// The trade client reports buy/sell points for the Shanghai, Shenzhen and Beijing shares, funds and
-        /// bonds that it trades (Ruling 4).
+        /// bonds that it trades.
         /// </summary>
         public bool IsSupportBTSPoint(Security security)
         {

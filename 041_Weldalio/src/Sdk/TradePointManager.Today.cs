@@ -14,7 +14,7 @@ namespace Weldalio.Sdk
     /// one it sent before; the boards then draw their order signs again (<see cref="OnBidAskNofity"/>).
     /// <para>
     /// Item form: the handler reads <c>add/data/item</c> with <c>code</c> and <c>market</c> (an old market id);
-    /// the order's other children carry the names of <see cref="XiaDanTradeData"/>'s fields (Ruling 3: no file
+    /// the order's other children carry the names of <see cref="XiaDanTradeData"/>'s fields (no file
     /// gives them).
     /// </para>
     /// </summary>

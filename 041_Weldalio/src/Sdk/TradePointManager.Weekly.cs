@@ -15,7 +15,7 @@ namespace Weldalio.Sdk
     /// BsWeeklyRefreshPolicy.CheckInterval the policy decides whether this week's refresh runs now. It runs
     /// while the K-line account is known, during the Shanghai market's trade time (the trade client is up
     /// then), with the user away from the keyboard and mouse for a check interval, and with no repair
-    /// running (Ruling 4); once this week's refresh has written the files it waits for the next week.
+    /// running; once this week's refresh has written the files it waits for the next week.
     /// </summary>
     public partial class TradePointManager
     {

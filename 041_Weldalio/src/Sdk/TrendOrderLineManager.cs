@@ -6,7 +6,7 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// The trend chart's order lines (the orders placed at a price of the intraday chart through the
-    /// order window). Held by no file; written from its callers: the order client's entrust lines
+    /// order window): the order client's entrust lines
     /// come in (059's CopyHqDataHandler), 063's trend order line draws the shown security's, and the
     /// bid/ask order-line menu items ask which securities take such an order.
     /// </summary>

@@ -427,7 +427,7 @@ namespace Weldalio.Sdk
 		/// <summary>
 		/// The boards that 041's GridHeaderSchemeManager keys its header schemes by and no file gave: the
 		/// watch list, the Singapore iron-ore futures, the commodity indexes, the index-futures contracts,
-		/// the option ranking and the custom arbitrage list (Ruling 3: the next free numbers).
+		/// the option ranking and the custom arbitrage list.
 		/// </summary>
 		watchlist_type = 189,
 		futures_stock_type_tl = 190,
@@ -438,7 +438,7 @@ namespace Weldalio.Sdk
 
 		/// <summary>
 		/// The option boards' grids (016 OptionControl): the call list, the whole-chain call and put
-		/// sides, the titled put side of the chain, the option quote board's columns (Ruling 3: the
+		/// sides, the titled put side of the chain, the option quote board's columns (the
 		/// next free numbers).
 		/// </summary>
 		call_option = 195,
@@ -450,7 +450,7 @@ namespace Weldalio.Sdk
 		/// <summary>
 		/// The grid header setting's boards (016 GridHeaderSetting: stock, futures, foreign exchange, arbitrage and the
 		/// futures watch list's field sets; GridHeaderSettingWindow's menu: the watch list, domestic futures, the
-		/// spread list, stocks, indexes, foreign exchange) (Ruling 3: the next free numbers).
+		/// spread list, stocks, indexes, foreign exchange).
 		/// </summary>
 		_STOCK_ = 200,
 		_FUTURES_ = 201,
@@ -466,7 +466,7 @@ namespace Weldalio.Sdk
 
 		/// <summary>
 		/// 108's paint grid's boards (NewSecurityGrid: the boards whose rise columns follow the rise mode, the custom
-		/// arbitrage list, the Zhengzhou sugar options' contracts) (Ruling 3: the next free numbers).
+		/// arbitrage list, the Zhengzhou sugar options' contracts).
 		/// </summary>
 		board_type_percentageoften = 211,
 		board_type_plate_rise_descent_rate = 212,
@@ -484,14 +484,14 @@ namespace Weldalio.Sdk
 
 		/// <summary>
 		/// The simulated-trading (QQ) board, whose sorted list may hold other securities than the grid's (the
-		/// paint grid's jump to the quotation page; Ruling 3: the next free number).
+		/// paint grid's jump to the quotation page).
 		/// </summary>
 		PointareaQQ = 224,
 		
-		/// <summary>The DIY block grid's futures board (108 DiyBlockSecurityGridListWidget; Ruling 3: the next free number).</summary>
+		/// <summary>The DIY block grid's futures board (108 DiyBlockSecurityGridListWidget).</summary>
 		futures = 225,
 
-		// The B2B held-stock panel's grid (034 HoldStockWidget; Ruling 3: the next free number).
+		// The B2B held-stock panel's grid (034 HoldStockWidget).
 		pelselectivestock = 226,
 
 		/// <summary>The custom arbitrage list under the name the header-setting function reads (the same board).</summary>
@@ -582,11 +582,11 @@ namespace Weldalio.Sdk.ModuleModel
 		/// <summary>
 		/// The names the newer colour converter (FieldColorKeyCoverter, ColorConvert), the label configs and
 		/// the head schemes it parses by name use; no file gives their numbers, so each takes the next free
-		/// one (Ruling 3).
+		/// one.
 		/// </summary>
 		Default = 30,
 		None = 31,
-		// The tables' name for no colour rule (Ruling 3: the same as None).
+		// The tables' name for no colour rule (the same as None).
 		Nothing = None,
 		Normal = 32,
 		Header = 33,
@@ -647,9 +647,9 @@ namespace Weldalio.Sdk.ModuleModel
 		Grey = 83,
 		Percentage = 84,
 		Price = 85,
-		// Named by BottomPanel's index labels; next free.
+		// Named by BottomPanel's index labels.
 		QuoteDynamic = 86,
-		// The limit-up gene's next-day statistics (089 GeneFields) alternate these two; next free.
+		// The limit-up gene's next-day statistics (089 GeneFields) alternate these two.
 		HighUp = 87,
 		HighDown = 88,
 		// The security grid's names: no colour, by the sign against zero, and its coloured-text column (next free).
@@ -657,18 +657,18 @@ namespace Weldalio.Sdk.ModuleModel
 		Number_By_Zero = rise_fall_by_zero,
 		CaiZiDuan = 89,
 		// The fund-info board's (108 OtcFundInfoWidget): its plain rows, which carry no field, in the main text colour,
-		// and its rise and rise-rate rows by their sign against zero (Ruling 3: the held rules of those names).
+		// and its rise and rise-rate rows by their sign against zero (the held rules of those names).
 		PriceColor = C1,
 		RiseAmountColor = CompareBaseValue,
 		// The level-2 big-trade title's latest price (against the previous close) and its rise rate (by the sign
-		// against zero): the held rules of that kind (Ruling 3).
+		// against zero): the held rules of that kind.
 		bg2 = Default,
 		bg4 = CompareBaseValue,
-		// The futures best bid/ask panel's average-price colour: the rule the field tables give that field (Ruling 3).
+		// The futures best bid/ask panel's average-price colour: the rule the field tables give that field.
 		K线颜色_自定义 = PosColor2,
-		// The market-movement panel's stock tags colour their rise rate by its sign (Ruling 3: the held rule).
+		// The market-movement panel's stock tags colour their rise rate by its sign (the held rule).
 		RedOrGreen = CompareBaseValue,
-		// The flash-news items' stock tags: their rise rate's text coloured by its sign (Ruling 3: the held rule).
+		// The flash-news items' stock tags: their rise rate's text coloured by its sign (the held rule).
 		ColoredText = CompareBaseValue,
 		// The older names 076's level-2 Hong Kong page gives its brief boards: a fixed plain colour and green are the held
 		// ones; bold and orange have none (next free).
@@ -677,24 +677,24 @@ namespace Weldalio.Sdk.ModuleModel
 		Bold = 90,
 		Orange = 91,
 		// 103's limit-up gene: its next-day rates and averages, as 089's newer copy colours the same fields; its fixed
-		// red and white; its limit-up close column by the sign against zero (Ruling 3: the held rules of those kinds).
+		// red and white; its limit-up close column by the sign against zero (the held rules of those kinds).
 		NEGATIVE_PRIMARY = HighDown,
 		NEGATIVE_SECONDARY = HighUp,
 		RED = RISE,
 		WHITE = white,
 		RankColor = CompareBaseValue,
-		// FieldGrid's index-futures average left uncoloured while no settlement price came (Ruling 3: the next free number).
+		// FieldGrid's index-futures average left uncoloured while no settlement price came.
 		OffsetF = 92,
-		// 032's quote bar's brief labels (Ruling 3, the held rules of those kinds): the latest price against the previous
+		// 032's quote bar's brief labels (the held rules of those kinds): the latest price against the previous
 		// close, the rise and rise rate by their sign, the amount in the plain colour.
 		Is_Latest = rise_fall_by_preclose,
 		Is_Rise = CompareBaseValue,
 		Is_Amount = plain,
-		// 108's new security header (Ruling 3, as 032's brief labels and 097's header): the latest price against the
+		// 108's new security header (as 032's brief labels and 097's header): the latest price against the
 		// previous close, the rise and rise rate by their sign.
 		Latest = rise_fall_by_preclose,
 		Amount = CompareBaseValue,
-		// 097's quote header (Ruling 3: the held rules of those kinds): its rise and rise rate by their sign, its latest
+		// 097's quote header (the held rules of those kinds): its rise and rise rate by their sign, its latest
 		// price against the previous close (or settlement), as the newer header colours them; its code in the main text colour.
 		storage_deifferent_color = CompareBaseValue,
 		apply_last_tick_change_label_color = Default,
@@ -702,23 +702,23 @@ namespace Weldalio.Sdk.ModuleModel
 		color_of_basic_text_content = C1,
 		// The futures list rows (108 FutureSecurityList/ItemViewModel): the name by whether it is a self stock, the
 		// code's own colour, the latest price against the previous close or settlement, the rise rate by its sign and,
-		// for an extra field with no rule of its own, the plain data colour (Ruling 3: the held rules of those kinds).
+		// for an extra field with no rule of its own, the plain data colour (the held rules of those kinds).
 		SecurityName = ChangeState,
-		// 089's sector introduction's leading stocks: the name in the self-stock colour, redrawn on a self-stock change (Ruling 3).
+		// 089's sector introduction's leading stocks: the name in the self-stock colour, redrawn on a self-stock change.
 		TextColor = ChangeState,
-		// 108's limit-up ladder's name cells: in the self-stock colour, redrawn after a favourites change (Ruling 3).
+		// 108's limit-up ladder's name cells: in the self-stock colour, redrawn after a favourites change.
 		Value = ChangeState,
 		SecurityFullCode = StockCode,
 		RealtimeLatest = Default,
 		LatestChg = CompareBaseValue,
 		Basic = None,
-		// The grid header setting's: its order-number column in the plain fixed colour (Ruling 3: Normal), and its
+		// The grid header setting's: its order-number column in the plain fixed colour (Normal), and its
 		// margin-trading text column's colour (the next free number).
 		Middle = Normal,
 		Start = 93,
 		// 108's paint grid: a security name coloured by its kind (an option's call or put side) (the next free number).
 		G_Color_DirectionSecurityTypeSensitive = 94,
-		// 079's bid/ask board (Ruling 3, the held rules of those kinds): its prices against the previous close, its
+		// 079's bid/ask board (the held rules of those kinds): its prices against the previous close, its
 		// commission ratio and difference by their sign, its field names in the header colour, its counts in the main and
 		// the secondary text colour, its fifth-level money tip in the main text colour, its plain tip colour.
 		RiseOrFall = Default,
@@ -728,9 +728,9 @@ namespace Weldalio.Sdk.ModuleModel
 		LabelSmallValueColor = C2,
 		Highlight = C1,
 		neutral = Normal,
-		// 075's brief board: a field with no colour of its own, against the previous close (Ruling 3: Default).
+		// 075's brief board: a field with no colour of its own, against the previous close (Default).
 		CompareAgainstPreClose = Default,
-		// 108's futures bid/ask board (Ruling 3, as 079's board colours the same columns): its prices against the
+		// 108's futures bid/ask board (as 079's board colours the same columns): its prices against the
 		// previous close, its field names in the header colour, its counts in the main text colour, its differences by sign.
 		F4 = Default,
 		// 108's status-board loader: a field known to neither of its lists gets the generic (通用) colour.
@@ -738,7 +738,7 @@ namespace Weldalio.Sdk.ModuleModel
 		F2 = Header,
 		F3 = C1,
 		F7 = CompareBaseValue,
-		// Battlefield's bid/ask board (Ruling 3, as 079's built board colours the same columns): its prices against the
+		// Battlefield's bid/ask board (as 079's built board colours the same columns): its prices against the
 		// previous close, its counts in the main text colour, its differences by sign; its commission brief in the third
 		// text colour; its side briefs' average price against the previous close and total count in the main text colour;
 		// its blank fifth-level tip in the plain colour.
@@ -749,16 +749,16 @@ namespace Weldalio.Sdk.ModuleModel
 		BidAskUp = Default,
 		BidAskDown = C1,
 		Indeterminacy = Normal,
-		// 002's mini chart bars (Ruling 3, the held rules of those kinds): the high and latest prices against the
+		// 002's mini chart bars (the held rules of those kinds): the high and latest prices against the
 		// previous close, the security name in the main text colour.
 		high = Default,
 		ComparePreClose = Default,
 		Title = C1,
-		// 108's header tags' brief pop-up (Ruling 3, as the label colours): the values in the main text colour, the
+		// 108's header tags' brief pop-up (as the label colours): the values in the main text colour, the
 		// field names in the header colour.
 		V5 = C1,
 		V4 = Header,
-		// 048's security list (Ruling 3): a field's own colour and the code (against the previous close), the name in the
+		// 048's security list: a field's own colour and the code (against the previous close), the name in the
 		// main text colour, the rise rate by its sign, the volume in the main text colour, the field names' greys.
 		FieldColor = Default,
 		FieldColor3 = C1,
@@ -766,32 +766,32 @@ namespace Weldalio.Sdk.ModuleModel
 		Digit1 = C1,
 		Gray7 = C3,
 		Gray2 = C2,
-		// 108's new header tags (Ruling 3): the sector's rise rate by its sign; the brief pop-up's values in the main text
+		// 108's new header tags: the sector's rise rate by its sign; the brief pop-up's values in the main text
 		// colour and its field names in the header colour (as the older header's V5/V4).
 		WithData = CompareBaseValue,
 		WithoutSpecialColor = C1,
 		HighlightText = Header,
-		// 108's bottom index bar (Ruling 3): its rise rate by its sign.
+		// 108's bottom index bar: its rise rate by its sign.
 		Text = CompareBaseValue,
-		// 108's quotation page's left list rows (Ruling 3): the rise rate by its sign, the code's own colour, the latest
+		// 108's quotation page's left list rows: the rise rate by its sign, the code's own colour, the latest
 		// price against the previous close, an added field with no rule of its own in the plain data colour (as the
 		// futures list rows' Basic).
 		Average = CompareBaseValue,
 		Detail2 = StockCode,
 		Detail3 = Default,
 		Detail = None,
-		// 108's soft data grid cells (Ruling 3): a fixed grey (C2), the colour by the value's sign.
+		// 108's soft data grid cells: a fixed grey (C2), the colour by the value's sign.
 		Fixed_General = C2,
 		GeneralMark = CompareBaseValue,
-		// 108's topic-tracking stock tags (Ruling 3): red or green by the previous close.
+		// 108's topic-tracking stock tags: red or green by the previous close.
 		rise_compare_preclose = rise_fall_by_preclose,
-		// 089's new bid/ask board (Ruling 3): a level's name tag the header colour, its texts C1/C2, the rise levels'
+		// 089's new bid/ask board: a level's name tag the header colour, its texts C1/C2, the rise levels'
 		// five-step red/green against the base value.
 		Tag_text = Header,
 		Text1 = C1,
 		Text2 = C2,
 		DynamicFiveStepRedGreenByCompareWhite = CompareBaseValue,
-		// 108's new bid/ask board widget (Ruling 3): a level's price against the previous close, its change and the tip's
+		// 108's new bid/ask board widget: a level's price against the previous close, its change and the tip's
 		// rates by their sign, its name tags the header colour, its brief's titles C2/C3 and values grey.
 		CompareWithPreClose = rise_fall_by_preclose,
 		RiseFallByValue = CompareBaseValue,
@@ -1024,7 +1024,7 @@ namespace Weldalio.Sdk.ModuleModel
 		Percentage = 146,
 		StringContext = 147,
 		// The older label configs' names (HistorySuperTraderPage's status board): two and three decimals are
-		// precise and precise_3; no decimals and the count in hundred-million lots are the next free values.
+		// precise and precise_3; no decimals and the count in hundred-million lots are.
 		d2 = precise,
 		d3 = precise_3,
 		d0 = 148,
@@ -1037,12 +1037,12 @@ namespace Weldalio.Sdk.ModuleModel
 		Float1 = 153,
 		Float_Percent = 154,
 		// The level-2 big-trade title's latest price (three decimals) and rise rate (two decimals, signed): the held
-		// forms that print so (Ruling 3).
+		// forms that print so.
 		Float3 = QFWStock,
 		Percent2 = QFWPct,
-		// The futures best bid/ask panel's default for a field the tables do not list: text (Ruling 3).
+		// The futures best bid/ask panel's default for a field the tables do not list: text.
 		Text = text,
-		// The market-movement panel's stock tags show a rise rate: the held signed two-decimal form (Ruling 3).
+		// The market-movement panel's stock tags show a rise rate: the held signed two-decimal form.
 		General = QFWPct,
 		// Named by the option board's futures quote: a price with its rise sign, and a plain price at the
 		// security's decimals.
@@ -1064,11 +1064,11 @@ namespace Weldalio.Sdk.ModuleModel
 		FMT_BILLION = Hundred_million_Format,
 		FMT_PERCENT_EX = 158,
 		FMT_BOARD = 159,
-		// 103's limit-up gene grid: the held signed two-decimal form (Ruling 3).
+		// 103's limit-up gene grid: the held signed two-decimal form.
 		Decimal2Percentage = QFWPct,
-		// 101's limit-up grid's rise column (Ruling 3: the next free number).
+		// 101's limit-up grid's rise column.
 		Percentage3 = 160,
-		// 032's quote bar's brief labels (Ruling 3, the held forms of those kinds): the price, one decimal, the signed
+		// 032's quote bar's brief labels (the held forms of those kinds): the price, one decimal, the signed
 		// two-decimal percentage, the amount in money units.
 		Is_Latest = Price,
 		Is_Float_1 = Float1,
@@ -1078,35 +1078,35 @@ namespace Weldalio.Sdk.ModuleModel
 		// shows option prices in (the next free number).
 		OptionPreciseFormat = option_precise,
 		FiveDecimal = 161,
-		// 097's quote header (Ruling 3): the rise as a signed price, the rise rate as a signed two-decimal percentage,
+		// 097's quote header: the rise as a signed price, the rise rate as a signed two-decimal percentage,
 		// the value's own text (the held forms that print so); a latest time with its date has none (next free).
 		Price_Always_Flush_With_Sign = QFWZAF,
 		Format_As_Condition = QFWPct,
 		Value_As_Specified = String,
 		Date_Yymmdd_With_Hhmm = 162,
 		// The futures list rows: the latest price at the contract's decimals (the previous close or settlement while no
-		// trade came) and the signed rise rate (Ruling 3: the held forms; no held percentage form draws an arrow).
+		// trade came) and the signed rise rate (the held forms; no held percentage form draws an arrow).
 		Realtime_BothLatest_V2 = QFWPriceType,
 		ContractChgperAndArrow_V2 = QFWPct,
-		// 079's bid/ask board (Ruling 3, the held forms): its prices, its counts, its commission ratio in the plain form
+		// 079's bid/ask board (the held forms): its prices, its counts, its commission ratio in the plain form
 		// and its commission difference as a volume.
 		FiveHundredPrice = Price,
 		SecurityVolume = Volume,
 		general = Normal,
 		bid_ask_board = Volume,
-		// 108's futures bid/ask board (Ruling 3, as 079's board): its prices, its counts and differences.
+		// 108's futures bid/ask board (as 079's board): its prices, its counts and differences.
 		Native = Price,
 		S11111 = Volume,
 		// 108's paint grid's text columns, not sorted as numbers: a date and a time are the held forms; a time with
-		// milliseconds and a branch name have none (Ruling 3: the next free numbers); its trading-halt form is Stop.
+		// milliseconds and a branch name have none; its trading-halt form is Stop.
 		YYYYMMDD = Date,
 		HHMMSS = time,
 		HHMMSSEF = 163,
 		Branch = 164,
 		StopBrand = Stop,
-		// 075's brief board: its financial report's period (a year and month; Ruling 3: the next free number).
+		// 075's brief board: its financial report's period (a year and month).
 		SecurityTimeMonth = 165,
-		// Battlefield's bid/ask board (Ruling 3, as 079's built board formats the same columns): its prices, its counts
+		// Battlefield's bid/ask board (as 079's built board formats the same columns): its prices, its counts
 		// and differences; its side briefs' average price and total count; its commission brief's second column (the
 		// commission difference, a lot count, as 079's bid_ask_board).
 		Final = Price,
@@ -1114,52 +1114,52 @@ namespace Weldalio.Sdk.ModuleModel
 		MillionVolume = Price,
 		MillionPcsStd = Volume,
 		春节彩蛋 = Volume,
-		// 108's header tags: the dates of a board's brief in their pop-up (Ruling 3: the held date form).
+		// 108's header tags: the dates of a board's brief in their pop-up (the held date form).
 		Datetime = Date,
-		// 108's candle report's cells (Ruling 3): the candle rows' code decimals, as CandleDataConverter shows them.
+		// 108's candle report's cells: the candle rows' code decimals, as CandleDataConverter shows them.
 		Easy = QFWSimpleRaisePercent,
-		// 048's security list (Ruling 3): the latest price, the margin-trading amounts and the total volume (counts),
+		// 048's security list: the latest price, the margin-trading amounts and the total volume (counts),
 		// the signed rise rate.
 		Latest = Price,
 		BigNumber = Volume,
 		TotalVolume = Volume,
 		RisePercentage = QFWPct,
-		// 016's DIY container's title: the latest price (Ruling 3: the held price form).
+		// 016's DIY container's title: the latest price (the held price form).
 		FlowPrice = Price,
-		// 108's new header tags (Ruling 3): the sector's signed rise rate (as RisePercentage); the brief pop-up's values
+		// 108's new header tags: the sector's signed rise rate (as RisePercentage); the brief pop-up's values
 		// (a decimal with thousands separators: no held form writes them, the next free number).
 		PercentageIntCaseA = QFWPct,
 		DecimalWithQianfenWei = 166,
-		// 108's new security header (Ruling 3, the held forms that print so): the name's own text, the signed rise, the
+		// 108's new security header (the held forms that print so): the name's own text, the signed rise, the
 		// signed two-decimal rise rate, the latest price shown as a placeholder.
 		Raw = String,
 		RiseAmount = QFWZAF,
 		Percent_2Decimal_Plus = QFWPct,
 		ContentTooTight = Price,
-		// 108's bottom index bar (Ruling 3, as 032's quote bar's brief labels): the latest price, the signed rise, the
+		// 108's bottom index bar (as 032's quote bar's brief labels): the latest price, the signed rise, the
 		// signed rise rate, the amount in money units.
 		CellText = Price,
 		CellTextWithSymbol = QFWZAF,
 		CellTextWithPercent = QFWPct,
 		CellTextWithUnit = no_demo_money,
-		// 108's quotation page's left list rows (Ruling 3): the margin amount in money units, the signed rise rate.
+		// 108's quotation page's left list rows: the margin amount in money units, the signed rise rate.
 		Amount = no_demo_money,
 		RisePercent = QFWPct,
-		// 089's sector introduction: its leading stocks' rise rates and the sector's year-to-date change (Ruling 3: the
+		// 089's sector introduction: its leading stocks' rise rates and the sector's year-to-date change (the
 		// held signed two-decimal form).
 		Text_AddPlus = QFWPct,
-		// 108's option underlying strip: the security's name as the reply gives it (Ruling 3: the held plain-text form).
+		// 108's option underlying strip: the security's name as the reply gives it (the held plain-text form).
 		enm_Ext = String,
-		// 108's soft data grid cells (Ruling 3): a value already in percent ("12.35%", the next free number); a
+		// 108's soft data grid cells: a value already in percent ("12.35%", the next free number); a
 		// signed rate ("+1.23%", the held signed two-decimal form).
 		Value_100 = 167,
 		Per_100 = QFWPct,
-		// 108's topic-tracking stock tags (Ruling 3): the rise in percent.
+		// 108's topic-tracking stock tags: the rise in percent.
 		rise_precentage = percentage,
-		// 089's new bid/ask board (Ruling 3): prices in two decimals; the full-speed rows' plain text, coloured only.
+		// 089's new bid/ask board: prices in two decimals; the full-speed rows' plain text, coloured only.
 		F2 = precise,
 		ColorOnly = text,
-		// 108's new bid/ask board widget (Ruling 3): prices in two decimals, its counts (lots or money) and shares as
+		// 108's new bid/ask board widget: prices in two decimals, its counts (lots or money) and shares as
 		// volumes, its brief's coloured value as text.
 		FormatTwoDividePanWithNull = precise,
 		FormatSwitchByFlagWithNull = Volume,

@@ -17,11 +17,11 @@ namespace Weldalio.Sdk
         hlz = 8,
         trade = 9,
         zdjs = 10,
-        // The old engine's time axis (051) and the watch tools name these three; the next free ids.
+        // The old engine's time axis (051) and the watch tools name these three.
         normal_stock = 11,
         hg_nd = 12,
         SH_Index = 13,
-        // The chart engine of 108's Weldalio.Widgets (its series, axes, packs and mask) names these; the next free ids.
+        // The chart engine of 108's Weldalio.Widgets (its series, axes, packs and mask) names these.
         N6 = 14,
         PHASE = 15,
         Stock = 16,
@@ -37,7 +37,7 @@ namespace Weldalio.Sdk
         pen_series = 26,
         radar_chart = 27,
         section = 28,
-        // The packs and series of 108's engine name these (the panes' own families); the next free ids (README, issue 26 w8b).
+        // The packs and series of 108's engine name these (the panes' own families).
         single_chart = 29,
         right_bottom = 30,
         mobile = 31,
@@ -68,7 +68,7 @@ namespace Weldalio.Sdk
         quotation = 56,
         系列 = 57,
         vision = 58,
-        // The chart group (ChartGroupWidget) and HistorySuperTraderPage name these; the next free ids.
+        // The chart group (ChartGroupWidget) and HistorySuperTraderPage name these.
         Main = 59,
         business_pie = 60,
         f_analysis_chart = 61,
@@ -82,16 +82,16 @@ namespace Weldalio.Sdk
         track_analy = 69,
         transaction_trends = 70,
         f10 = 71,
-        // The land-connect money pane's volume family and the ADTM pane's family (w9i): the next free ids.
+        // The land-connect money pane's volume family and the ADTM pane's family.
         family_system_volume = 72,
         a = 73,
-        // The money bargain-hunting pane (051's CandleFundBarginHuntingPack, w9i): the next free id.
+        // The money bargain-hunting pane (051's CandleFundBarginHuntingPack).
         Family_ZiJinChaoDi = 74,
-        // The A/H panel's trend popup (081's HkWidthHsWidget): the next free id.
+        // The A/H panel's trend popup (081's HkWidthHsWidget).
         Us = 75,
         // 103's limit-up gene: the history trend popup of a limit-up day (the next free id).
         dayhistory_with_jalsavan_amp = 76,
-        // 108's tick panes (TickVolumePack, TickPositionPack: as 051's candle DMI pane) and the big-money trend pane's arrows: the next free ids.
+        // 108's tick panes (TickVolumePack, TickPositionPack: as 051's candle DMI pane) and the big-money trend pane's arrows.
         finance = 77,
         multi_arrows = 78,
         // Their other names for held families.

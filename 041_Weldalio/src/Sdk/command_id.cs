@@ -50,8 +50,7 @@ namespace Weldalio.Sdk
         compare_sh_hk = 38,
         sh_stocks_through_page = 39,
         index_futures = 40,
-        // The title bar's answers to the application command (059 TitleBarWidget.HandleCommandRespond; Ruling 3:
-        // the next free numbers).
+        // The title bar's answers to the application command (059 TitleBarWidget.HandleCommandRespond).
         CheckUpdate = 41,
         ShowAbout = 42,
         TelnoRex = 43,

@@ -16,11 +16,11 @@ namespace Weldalio.Sdk
     /// (selfstock_type) shows the user's scheme in use, else the system's columns. Its user schemes
     /// (GetUserComm) are the self-stock schemes, each a header group of its own id. A block's columns
     /// stand under "block_" + its id: the block's own scheme, its default columns ("default") and the
-    /// scheme the block uses (UsedID), Ruling 4.
+    /// scheme the block uses (UsedID).
     /// </summary>
     public sealed class list_head_scheme_manager : IHeaderSchemeManager
     {
-        /// <summary>Column ids the page's header editor cannot show (no file lists one: empty, Ruling 4).</summary>
+        /// <summary>Column ids the page's header editor cannot show (no file lists one: empty).</summary>
         public static List<uint> UnSurportIds { get; } = new List<uint>();
 
         private readonly string userPath;
@@ -250,12 +250,12 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// The header group of the recent-stock list: the favourites' scheme in use (the recent page makes its
-        /// first tab with favorite_type and takes the tab of recent_type again), Ruling 4.
+        /// first tab with favorite_type and takes the tab of recent_type again).
         /// </summary>
         public string recent_type => favorite_type;
 
         /// <summary>
-        /// The header group a self block's grid shows (Ruling 4): the scheme the block uses, else the
+        /// The header group a self block's grid shows: the scheme the block uses, else the
         /// favourites' scheme in use.
         /// </summary>
         public string get_block_type(int blockId)

@@ -31,7 +31,7 @@ namespace Weldalio.Sdk
         /// <summary>
         /// The quick order from a quote level (盘口下单: the bid/ask boards, the big-trade list, the pages'
         /// fast orders): the command (XD_MAIRU buy, XD_MAICHU sell) for the security's code with the price
-        /// the quote field of that level holds now, as "&lt;price&gt;" (Ruling 3: the callers name it a
+        /// the quote field of that level holds now, as "&lt;price&gt;" (the callers name it a
         /// price level); with no price held, none is sent and the order window asks for one. Sent as
         /// <see cref="SendToXiadan"/> sends.
         /// </summary>

@@ -11,8 +11,7 @@ namespace Weldalio.Sdk
     /// <summary>
     /// The chart's order lines (063's position line, trade condition line and quick-trade icon) hand their orders
     /// to the order window: a condition order at a price, an order at the price line, a resting order's new price,
-    /// a condition order changed or cancelled. No file gives these commands' names: they are named in the form of
-    /// the built ones (XD_MAIRU, XD_MAICHU, XD_CHEDAN; Ruling 3, README issue 26 wave 22).
+    /// a condition order changed or cancelled. They are named in the form of XD_MAIRU, XD_MAICHU and XD_CHEDAN.
     /// </summary>
     public partial class trade_commands
     {

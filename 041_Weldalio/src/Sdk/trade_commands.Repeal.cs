@@ -30,7 +30,7 @@ namespace Weldalio.Sdk
         /// <summary>
         /// The orders as "&lt;data&gt;&lt;item&gt;…&lt;/item&gt;&lt;/data&gt;", each item with the children that the
         /// order client's own list of today's orders carries (<see cref="TradePointManager.ParseXml"/> reads
-        /// them, with the order's security or else the command's: Ruling 3, no file gives the cancel's form),
+        /// them, with the order's security or else the command's),
         /// after "&lt;stockname&gt;" when a name is given.
         /// </summary>
         public static string MakeTradeRepealXml(Weldalio.Core.Security security, List<XiaDanTradeData> datas, string name)

@@ -4,8 +4,8 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// Which of the quick-order commands the order client takes (the bid/ask boards' right-click menus show or drop
-    /// their entries by them): each is its setting NAME=1 in [SYSTEM] of the order client's xiadan.ini (Ruling 4; no
-    /// file gives the switches, so without them a board offers no order that the client cannot take).
+    /// their entries by them): each is its setting NAME=1 in [SYSTEM] of the order client's xiadan.ini (without
+    /// them a board offers no order that the client cannot take).
     /// </summary>
     public partial class trade_commands
     {

@@ -63,7 +63,7 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// The add-account flow: accounts are added in the order client, so its window is brought up,
-        /// or the client started (no file gives a switch of its own for it: Ruling 4).
+        /// or the client started.
         /// </summary>
         public void AddAccount()
         {

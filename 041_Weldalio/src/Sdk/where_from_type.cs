@@ -37,7 +37,7 @@ namespace Weldalio.Sdk
         IsFromMultiStock = 24,
         IsFromKeyBoardF10 = 25,
         CandleBlockConceptIndex = 26,
-        // The sources the newer callers name (WhereFromType): the next free numbers.
+        // The sources the newer callers name (WhereFromType).
         hx_cef = 27,
         switch_block_cef = 28,
         SecurityPaintGrid = 29,
@@ -59,33 +59,32 @@ namespace Weldalio.Sdk
         FromMOREDATA = 45,
         FromLocal = 46,
         CyeRankingView = 47,
-        // A block opened from the keyboard elf's list (076 FuturesPage; Ruling 3: the next free number).
+        // A block opened from the keyboard elf's list (076 FuturesPage).
         keyboardelf_OpenBlock = 48,
         // The quote tables' sources: the info page after a double-click, the quick index, the grid collection
-        // (108 TableBussinessFunction, GoToQuotationPageStrategy, TableStaticFunction; Ruling 3: the next free numbers).
+        // (108 TableBussinessFunction, GoToQuotationPageStrategy, TableStaticFunction).
         quotation_info = 49,
         quotation_from_quick_index = 50,
         GRID_COLLECTION = 51,
-        // Opened from the keyboard elf (041 DrawLineShareHelper, 108 chart_group_Widget, 059, 111; Ruling 3:
-        // the next free number).
+        // Opened from the keyboard elf (041 DrawLineShareHelper, 108 chart_group_Widget, 059, 111).
         keyboard_elf = 52,
-        // Opened from the forward-looking news calendar (108 InfoRecord; Ruling 3: the next free number).
+        // Opened from the forward-looking news calendar (108 InfoRecord).
         fin_news = 53,
-        // The order-detail tools' jump to a security's quote page (108 weituotools; Ruling 3: the next free number).
+        // The order-detail tools' jump to a security's quote page (108 weituotools).
         auto_chect_turnover_rate_for_security = 73,
-        // The chart group's cross line found no candle under the mouse (Ruling 3: the next free number).
+        // The chart group's cross line found no candle under the mouse.
         kline_area_cross_not_find = 54,
-        // Opened from another page's list (036's news calendar; Ruling 3: the next free number).
+        // Opened from another page's list (036's news calendar).
         other_page = 55,
-        // A security picked in a table header's search box (108 SecuritySearch; Ruling 3: the next free number).
+        // A security picked in a table header's search box (108 SecuritySearch).
         gs = 56,
         // A page opened through the context's page command, and a jump from the title bar's stock detail
-        // (059 PageCommand, TitleBarWidget; Ruling 3: the next free numbers).
+        // (059 PageCommand, TitleBarWidget).
         other = 57,
         product_adapter = 58,
-        // A block picked in the security's belongs list (108 SecurityBelongsWidget; Ruling 3: the next free number).
+        // A block picked in the security's belongs list (108 SecurityBelongsWidget).
         SAB = 59,
-        // The security grid's sources of a jump (108 SecurityGridWidget; Ruling 3: the next free numbers).
+        // The security grid's sources of a jump (108 SecurityGridWidget).
         enter = 60,
         from_menu_chart = 61,
         price_volume_distribution = 62,
@@ -93,7 +92,7 @@ namespace Weldalio.Sdk
         whole_market = 64,
         // The quotation page's sources: its next/previous security, the AI data models, the industry quadrant list, a
         // page switch, the keyboard elf's navigation, a navigation button, the block module, the chart's top-left tag
-        // (076 QuotationPage; Ruling 3: the next free numbers).
+        // (076 QuotationPage).
         QuotationNextPage = 65,
         AIDataModelManager = 66,
         IndustryQuadrantListToQuotation = 67,
@@ -102,39 +101,39 @@ namespace Weldalio.Sdk
         NavigationButtonClick = 70,
         BlockModule = 71,
         Chart_TL = 72,
-        // A limit-up day picked in 103's limit-up gene list, opening its candle (Ruling 3: the next free number).
+        // A limit-up day picked in 103's limit-up gene list, opening its candle.
         link_to = 74,
-        // A security opened from 101's limit-up grid (Ruling 3: the next free number).
+        // A security opened from 101's limit-up grid.
         limit_up_gird = 75,
-        // 094's keyboard elf: a shortcut code (03, 04 and the like) and a security searched for (Ruling 3: the next
+        // 094's keyboard elf: a shortcut code (03, 04 and the like) and a security searched for (the next
         // free numbers); its default source is none, and its own source is keyboard_elf.
         快捷操作 = 76,
         搜索 = 77,
-        // A security opened from 032's quote bar (Ruling 3: the next free number).
+        // A security opened from 032's quote bar.
         table_view = 78,
-        // 070's test tools casting a security they searched for to the quotation page (Ruling 3: the next free numbers).
+        // 070's test tools casting a security they searched for to the quotation page.
         Smart = 79,
         TransactionDetails_Page = 80,
         // 048's security list: its own cast of a row picked by key, and the sources it tests (the recent-visit bar, the
-        // K-line, the self-selected list) (Ruling 3: the next free numbers).
+        // K-line, the self-selected list).
         respond_keyboard = 81,
         recent_visit_bar = 82,
         kkline = 83,
         self_select = 84,
-        // 002's mini chart group's double click that opens the quotation page (Ruling 3: the next free number).
+        // 002's mini chart group's double click that opens the quotation page.
         f_k_m_o_t_c_cx = 85,
         // The bottom index bar's cast of its index to the quotation page (108 NewQuoteBar): a source that shows no
-        // security list (Ruling 3: the next free number).
+        // security list.
         NonSecurityWidget = 86,
-        // 059's trade client handler: the order window asking the quote side to show a code (Ruling 3: the next free number).
+        // 059's trade client handler: the order window asking the quote side to show a code.
         gaojiquan = 87,
-        // 076's favourites page: a strategy block opened from another market page (Ruling 3: the next free number).
+        // 076's favourites page: a strategy block opened from another market page.
         other_dapan = 88,
         // 108's limit-up ladder (EvenPlateLadderGridWidget): its cast of the picked security to the quotation page, and
-        // its go-to-information (Ruling 3: the next free numbers).
+        // its go-to-information.
         where_from_type_even_plate_ladder_grid = 89,
         where_from_type_stock_information = 90,
-        // 076's full-screen presentation: a security its keyboard elf casts to the chart page (Ruling 3: the next free number).
+        // 076's full-screen presentation: a security its keyboard elf casts to the chart page.
         chart = 91,
         默认 = none,
         键盘精灵 = keyboard_elf,

@@ -82,7 +82,7 @@ namespace Weldalio.Context.Misc
         /// </summary>
         ShowCode = 115,
 
-        // The context's name for the short name (证券简称) its callers ask for: the table's security name (Ruling 3).
+        // The context's name for the short name (证券简称) its callers ask for: the table's security name.
         Abbreviation = SecurityName,
     }
 }

@@ -46,7 +46,7 @@ namespace Weldalio.Context.Misc
         Flash = Flashing,
         RED_BELL = Warning,
         /// <summary>
-        /// The title bar's bell for an alert just received: the flashing bell (Ruling 3).
+        /// The title bar's bell for an alert just received: the flashing bell.
         /// </summary>
         AlertGet = Warning,
         /// <summary>
@@ -74,7 +74,7 @@ namespace Weldalio.Context.Misc
         WarnData,
         WarnIcon,
         sf,
-        // Named by the chart's alert lines (a price-alert result, which they leave alone): the next free value.
+        // Named by the chart's alert lines (a price-alert result, which they leave alone).
         PriceWarn,
     }
 

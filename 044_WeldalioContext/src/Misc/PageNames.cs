@@ -150,7 +150,7 @@ namespace Weldalio.Context.Misc
 
         public static readonly string ExpandTradePage = "TransactionExPage";
 
-        // The ETF-zone and business web pages the B2B editions show (Ruling 3: the pages' own names).
+        // The ETF-zone and business web pages the B2B editions show (the pages' own names).
         public static readonly string EtfZonePage = "EtfZonePage";
 
         public static readonly string BusinessPage = "BusinessPage";

@@ -11,7 +11,7 @@ namespace Weldalio.Context.Misc
         public static readonly string DefaultBrowser = "DrawingGroup.DefaultBrowser";
         public static readonly string Xxjk = "DrawingGroup.Xxjk";
         /// <summary>
-        /// 防非提示 (the editions' fraud-warning page): Ruling 3, a key in its siblings' form.
+        /// 防非提示 (the editions' fraud-warning page).
         /// </summary>
         public static readonly string WebAlert = "DrawingGroup.WebAlert";
         /// <summary>

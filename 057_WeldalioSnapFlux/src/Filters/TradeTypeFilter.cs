@@ -7,7 +7,7 @@ namespace Weldalio.SnapFlux.Filters
 {
     /// <summary>
     /// Drops the pre- and post-market trades (trade type 6 or 102, read from Stock_Trade_Type) from
-    /// the tick details, as TickDataTranscoder's comment gives the rule (DESIGN.md Ruling 4). A
+    /// the tick details, as TickDataTranscoder's comment gives the rule. A
     /// snapshot without a trade type passes.
     /// </summary>
     public class TradeTypeFilter : ISnapFluxFilter

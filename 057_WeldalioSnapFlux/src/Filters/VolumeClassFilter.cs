@@ -7,7 +7,7 @@ namespace Weldalio.SnapFlux.Filters
 {
     /// <summary>
     /// Drops the pre- and post-market ticks (volume class 8 and 9) from the minute candles, the rule
-    /// that the intraday tick dispatchers keep (DESIGN.md Ruling 4). A snapshot without a volume
+    /// that the intraday tick dispatchers keep. A snapshot without a volume
     /// class passes.
     /// </summary>
     public class VolumeClassFilter : ISnapFluxFilter

@@ -4,7 +4,7 @@ namespace Weldalio
     /// The layer a chart visual is placed on (IChartCanvas.AdjustVisuals); VisualLevelManager ranks
     /// the layers it lists. It stands in the root namespace, as IMenuItem does: its users in the
     /// chart handlers, components and managers' namespaces all see it there. The members are the
-    /// names the callers use (Ruling 3): Default first, then VisualLevelManager's list in its
+    /// names the callers use: Default first, then VisualLevelManager's list in its
     /// order, then the others in name order.
     /// </summary>
     public enum VisualLevelType

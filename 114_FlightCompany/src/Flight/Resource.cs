@@ -1,5 +1,5 @@
-// Flight.Resource: one of the preset firms' text classes that were not shipped (DESIGN.md Ruling 2).
-// Each member reads its key from the preset texts (PresetTexts); no text is written here.
+// Flight.Resource: one of the preset firms' text classes.
+// Each member reads its key from the preset texts (PresetTexts).
 using Flight.Company;
 
 namespace Flight

@@ -1,11 +1,10 @@
 namespace App.Text
 {
     /// <summary>
-    /// The entries of this string table that the program's files read and the first commit does not
-    /// hold. The table's encoded bytes were not shipped, so no offset, length or text is known for
-    /// them: each entry reads only its own cache slot, in the form of the held entries, and gives
-    /// what was put in that slot (nothing is decoded here). The MethodNameFor* entries, whose slots
-    /// no file gives, take the next free slots after the highest numbered entry.
+    /// Entries of this string table that the program's files read. Each reads only its own cache slot,
+    /// because the table's encoded bytes were not shipped: no offset, length or text is known for them,
+    /// each entry, in the form of the other entries, gives what was put in its slot, and nothing is
+    /// decoded here.
     /// </summary>
     internal partial class StringTable
     {

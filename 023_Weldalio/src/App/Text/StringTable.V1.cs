@@ -1,10 +1,9 @@
 namespace App.Text
 {
     /// <summary>
-    /// Named entries of this table that the V1 reply (DataResponseV1) reads and no file holds
-    /// (Ruling 1): the keys, formats and texts of its field dictionary, XML and push keys. As in
-    /// StringTable.Entries.cs, each reads only its own cache slot (the next free slots after
-    /// StringTable.c2-app.cs's); no offset, length or text is known, and nothing is decoded here.
+    /// Entries of this table that the V1 reply (DataResponseV1) reads: the keys, formats and texts of its
+    /// field dictionary, XML and push keys. Each reads only its own cache slot, because the table's bytes
+    /// were not shipped; no offset, length or text is known, and nothing is decoded here.
     /// </summary>
     internal partial class StringTable
     {

@@ -1,10 +1,9 @@
 namespace App.Text
 {
     /// <summary>
-    /// Named entries of this table that the app area's request providers read and no file holds
-    /// (Ruling 1): the transaction keys of the pre- and post-market trend and tick requests. As in
-    /// StringTable.Entries.cs, each reads only its own cache slot (the next free slots after
-    /// DefaultMethodName); no offset, length or text is known, and nothing is decoded here.
+    /// Entries of this table that the app area's request providers read: the transaction keys of the
+    /// pre- and post-market trend and tick requests. Each reads only its own cache slot, because the
+    /// table's bytes were not shipped; no offset, length or text is known, and nothing is decoded here.
     /// </summary>
     internal partial class StringTable
     {

@@ -177,8 +177,7 @@ namespace Weldalio.Bratenor
 
         public static BratenorField Security_Market = new BratenorField(15);   //证券市场，取值：sse/sse_virtual/szse/szse_virtual
 
-        // The input device and the input kind of the older record rule (BratenorData): 13, the
-        // unassigned number, and 20, the next free one.
+        // The input device and the input kind of the older record rule (BratenorData).
         public static BratenorField Op_Type = new BratenorField(13);
         public static BratenorField Input_Type = new BratenorField(20);
 

@@ -16,25 +16,25 @@ namespace Weldalio.Bratenor
         None,
         // The name the SDK enum gives action (ScalableDockPanel's menu logging).
         Click = action,
-        // The update check's name for the click on its manual check (Ruling 3).
+        // The update check's name for the click on its manual check.
         BdMp = action,
         // The system settings' name for the page view of a tab (a show), and the keyboard
-        // assistant's for its add-to-favourites click (an action) (Ruling 3).
+        // assistant's for its add-to-favourites click (an action).
         PAGE = show,
         Async = action,
-        // The name of a control's event (a click, or a setting's box reported as ticked) (Ruling 3).
+        // The name of a control's event (a click, or a setting's box reported as ticked).
         Control = action,
-        // The settings report's name for each setting sent with its current value (a status) (Ruling 3).
+        // The settings report's name for each setting sent with its current value (a status).
         AttachParams = status,
-        // The header-setting menu's name for its add-securities click (an action) (Ruling 3).
+        // The header-setting menu's name for its add-securities click (an action).
         DoubleClickMinimize = action,
-        // The buy/sell mark menu items' name for their report (a show) (Ruling 3).
+        // The buy/sell mark menu items' name for their report (a show).
         Displayed = show,
-        // The futures news list's name for the click on an item (an action) (Ruling 3).
+        // The futures news list's name for the click on an item (an action).
         CLICK = action,
-        // The formula editor's name for its save-button click report (an action) (Ruling 3).
+        // The formula editor's name for its save-button click report (an action).
         Normal = action,
-        // 016's chart settings panel: NONE is None; BlackList (the sub-chart flip's report), next free.
+        // 016's chart settings panel: NONE is None; BlackList (the sub-chart flip's report).
         NONE = None,
         BlackList = None + 1
     }

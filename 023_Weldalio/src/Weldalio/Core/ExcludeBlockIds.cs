@@ -19,7 +19,7 @@ namespace Weldalio.Core
         none = None,
         NONE = None,
         no = None,
-        // The security grid's exclusions (ChiNext, STAR, ST and STAR, long options; Ruling 3: the next free flags).
+        // The security grid's exclusions (ChiNext, STAR, ST and STAR, long options).
         NotCyb = 16,
         NotKcb = 32,
         ExcludeSTAndStar = 64,

@@ -21,9 +21,9 @@ namespace Weldalio.Core
         BLOCK_ID = ByBlockIds,
         codeAndBlockId = ByCodesAndBockIds,
         BOTH = ByCodesAndBockIds,
-        // The security grid's exclusion of one-stop lists (Ruling 3: the next free number).
+        // The security grid's exclusion of one-stop lists.
         EXCLUDE_ONE_STOP = 4,
-        // The hot block page's sort of the futures-linked stocks (076 hot_block_page; Ruling 3: the next free number).
+        // The hot block page's sort of the futures-linked stocks (076 hot_block_page).
         NoStopPrice = 5,
     }
 }

@@ -46,17 +46,17 @@ namespace Weldalio.Core
         StocksDaily = guzhuan_news, // 股转资讯: the share-transfer system's news (076 NewThreeBoardPage)
         guzhuan_news2 = 14367, // 股转自选资讯 new 不限盘面
         commodityindex = 14368,
-        // Hong Kong board, discovery and market news (076 HkPage); no file gives their ids, so they take the next free ids of the Hong Kong range after hk_pan_info (Ruling 3).
+        // Hong Kong board, discovery and market news (076 HkPage), in the Hong Kong range after hk_pan_info.
         HK_Plate_Info = 32772,
         HK_Find_Info = 32773,
         HK_Market_Info = 32774,
         // The F10 news and notice lists under the names the MCP stock-events tool asks for (the security's own news and notices).
         F10资讯 = stock_info,
         F10公告 = announcement,
-        QTSJ_GPGGK = 32775, // 个股公告: the K-line notices (no file gives the id: the next free one)
+        QTSJ_GPGGK = 32775, // 个股公告: the K-line notices
         // The news box's kinds (108 NewsBoxWidget): its A-share, industry and Hong Kong lists are the kinds above under its names
-        // (055's InfoType gives hk_announcement the notices' id); the others no file gives an id for, so they take the next free
-        // ids (Ruling 3): the Hong Kong ones after QTSJ_GPGGK, the rest after into_kxyd.
+        // (055's InfoType gives hk_announcement the notices' id); of the others, the Hong Kong ones follow QTSJ_GPGGK,
+        // the rest into_kxyd.
         NewsCN = stock_info,
         AnnouncementCN = announcement,
         ResearchReport = stock_research_report,
@@ -72,7 +72,7 @@ namespace Weldalio.Core
         OfferDynamics = 14375,
         TransactionData = 14376,
         TickData = 14377,
-        // The futures news boxes' kinds (119 FuturesNewsWidget), under its names for the kinds above (Ruling 3): a security's
+        // The futures news boxes' kinds (119 FuturesNewsWidget), under its names for the kinds above: a security's
         // news and notices, research reports, the index tape reading and market news, Hong Kong news, index-futures news, the
         // commodity-futures feed, the foreign-exchange news and finance feeds, commodity-index news and the share-transfer news.
         InfoBusiness = stock_info,

@@ -9,8 +9,7 @@ namespace Weldalio.Core
         V1 = 1,
         V2 = 2,
         V3 = 3,
-        // A server of the B2B configuration that is no V2 or V3 quote server (032's B2BServerGroupsItem):
-        // Ruling 3, the next free number.
+        // A server of the B2B configuration that is no V2 or V3 quote server (032's B2BServerGroupsItem).
         B2B = 4,
     }
 }

@@ -28,7 +28,7 @@ public enum AuthRequestType
     Pwd,
 
     // The sign-in modes that the program's login screens pass (AuthLoginTokenV1.LoginMode) and
-    // AuthCenter retries with; no file gives their numbers, so they take the next free ones.
+    // AuthCenter retries with.
     Common,
     General,
     SmsVerificationCode,

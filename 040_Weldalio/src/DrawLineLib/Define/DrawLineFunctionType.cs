@@ -27,7 +27,7 @@ namespace Weldalio.DrawLineLib.Define
 		Enable_Drawline_Async = 1 << 2,
 
 		/// <summary>
-		/// The vertical-line tool, which the Voyager main widget enables (no file gives its bit: the next free one).
+		/// The vertical-line tool, which the Voyager main widget enables.
 		/// </summary>
 		VerticalLine = 1 << 3,
 

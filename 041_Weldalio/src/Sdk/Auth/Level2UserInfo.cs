@@ -19,8 +19,8 @@ namespace Weldalio.Sdk.Auth
     public enum L2LoginTypes
     {
         LoginNoLevel2 = 0,
-        // The sign-in of the big pool, for which the component library offers the market cloud map:
-        // Ruling 3, the next free number after 032's L2LoginTypes (0-4).
+        // The sign-in of the big pool, for which the component library offers the market cloud map
+        // (032's L2LoginTypes take 0-4).
         大池 = 5
     }
 }

@@ -11,7 +11,7 @@ namespace Weldalio.Sdk.BsHistory
         Success = 2,  // 运行成功
         Warning = 3,  // 运行成功，但是存在警告(会继续往下走)
         Failed = 4,   // 运行失败
-        // The history repair's name for a failed step (Ruling 3).
+        // The history repair's name for a failed step.
         Fail = Failed,
     }
 }

@@ -29,7 +29,7 @@ namespace Weldalio.Sdk.Config
         auto = Auto,
         enable = Visable,
         disable = Hidden,
-        // The super-trade pack's name for the auction shown (wave 15).
+        // The super-trade pack's name for the auction shown.
         Open = Visable,
         // The super-trader page's names: the auction only (shown) or the whole day without it (hidden), as its IsShowAution says.
         JustAuction = Visable,

@@ -6,7 +6,7 @@ using Microsoft.Win32;
 namespace Weldalio.Sdk.Config
 {
     /// <summary>
-    /// The "start with Windows" box of the base settings (written from its callers: the settings view
+    /// The "start with Windows" box of the base settings (the settings view
     /// and <see cref="GeneralPreferencesSettings"/>). The program starts with the user's session when
     /// the current user's Run key holds a value under the product's name with the program's path;
     /// ticking the box writes that value, clearing it removes it.

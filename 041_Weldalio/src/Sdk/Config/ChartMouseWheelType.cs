@@ -13,7 +13,7 @@ namespace Weldalio.Sdk.Config
         /// 鼠标滚轮组合Ctrl键
         /// </summary>
         CtrlMouseWheel,
-        // The chart groups' names for the zoom gesture (wave 15): the plain wheel, Ctrl and the wheel.
+        // The chart groups' names for the zoom gesture: the plain wheel, Ctrl and the wheel.
         PureWheelForZoom = MouseWheel,
         AltWheelForZoom = CtrlMouseWheel
     }

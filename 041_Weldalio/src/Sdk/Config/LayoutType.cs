@@ -21,7 +21,7 @@ namespace Weldalio.Sdk.Config
         /// 默认空模式
         /// </summary>
         Special = 0x4,
-        // 002's multi-period page's names of the modes above (aliases, Ruling 3): a rows-by-columns grid, a left and a
+        // 002's multi-period page's names of the modes above (aliases): a rows-by-columns grid, a left and a
         // right column, a top and a bottom row, one big chart with the small ones round it.
         Fixed = Rank,
         ColFixed = LeftRight,

@@ -4,8 +4,7 @@ using Weldalio.Core;
 
 namespace Weldalio.Sdk.DataApi
 {
-    // The range calculator's request and reply, written from their callers (CalculatorApi, 002's CandleBlockHandler):
-    // only the members they use; the names on the wire follow the held reply models (cal_result, data_list, status_code).
+    // The range calculator's request and reply as CalculatorApi and 002's CandleBlockHandler use them; the names on the wire follow the reply models (cal_result, data_list, status_code).
 
     /// <summary>
     /// A range calculation over a block's members: the request id, the time range, the fields and the members.

@@ -6,7 +6,7 @@ namespace Weldalio.Sdk.DataToChart
 {
     /// <summary>
     /// One chart of a grid header field, as DataToChartConfig builds it and the chart page reads it (in the
-    /// "list" of a ChartList). Names in the snake case of its siblings (Ruling 3).
+    /// "list" of a ChartList). Names in the snake case of its siblings.
     /// </summary>
     [XmlType(TypeName = "list")]
     public class WebChartItem
@@ -71,7 +71,7 @@ namespace Weldalio.Sdk.DataToChart
 {
     /// <summary>
     /// The data the grid sends a chart page (108's RequestChartData): the fields (IDList) and one row of values per
-    /// security (DataList). Names in the snake case of the request's own (Ruling 3).
+    /// security (DataList). Names in the snake case of the request's own.
     /// </summary>
     public class ChartDataModel
     {

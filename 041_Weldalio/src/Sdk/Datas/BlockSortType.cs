@@ -7,7 +7,7 @@ namespace Weldalio.Sdk.Datas
     {
         TableSort,
         SideBarJump,
-        // The security grid's names: a table's sort, and a block's list from the HTTP block service (Ruling 3: the next free number).
+        // The security grid's names: a table's sort, and a block's list from the HTTP block service.
         normal = TableSort,
         HttpBlock = 2,
     }

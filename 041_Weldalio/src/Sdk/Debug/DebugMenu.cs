@@ -6,7 +6,7 @@ using System.Windows.Controls;
 namespace Weldalio.Sdk.Debug
 {
     /// <summary>
-    /// The title bar's debug menu (no file held it; written from its callers): it lists, for each quote
+    /// The title bar's debug menu: it lists, for each quote
     /// page, the security the page last moved to, which the quote pages push with <see cref="PushTestEvent"/>.
     /// </summary>
     public class DebugMenu : ContextMenu

@@ -54,7 +54,7 @@ namespace Weldalio.Sdk.FuturePro
         /// 报价界面
         /// </summary>
         ReqForQuote,
-        // The grid's price inquiry and its history (063's InquiryMenu, InquiryRecordMenu): the next free.
+        // The grid's price inquiry and its history (063's InquiryMenu, InquiryRecordMenu).
         GridQueryDetail = 12,
         GridQueryDetailRecord = 13
     }

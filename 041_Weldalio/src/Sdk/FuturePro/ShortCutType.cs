@@ -36,7 +36,7 @@ namespace Weldalio.Sdk.FuturePro
         DrawConditionLine,
         ConditionOrder,
         StopLossOpen,
-        // The chart group's shortcuts (indicator panes, overlay, the measure warning); next free.
+        // The chart group's shortcuts (indicator panes, overlay, the measure warning).
         ShowTopKIndicator,
         HideTopKIndicator,
         SwitchTopKIndicator,
@@ -46,7 +46,7 @@ namespace Weldalio.Sdk.FuturePro
         Overlap,
         ShowMeasureWarn,
         // 002's main chart page's futures keys (a period to the left or right, the year candles, the
-        // intraday-spread period); next free.
+        // intraday-spread period).
         Left,
         Right,
         AltYear,

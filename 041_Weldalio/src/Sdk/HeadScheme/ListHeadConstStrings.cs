@@ -33,7 +33,7 @@ namespace Weldalio.Sdk.HeadScheme
         /// stay as written.
         /// </summary>
         public static readonly string SchemeName = "scheme_name";
-        /// <summary>A board's pinned column count (Ruling 3: the plain name, as name and width are).</summary>
+        /// <summary>A board's pinned column count (the plain name, as name and width are).</summary>
         public static readonly string count = "count";
 
     }

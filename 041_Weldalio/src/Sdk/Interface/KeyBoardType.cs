@@ -7,7 +7,7 @@ namespace Weldalio.Sdk.Interface
 	{
 		Default_type,
 		Only_Stocks,
-		// 076's full-screen presentation sets it on its keyboard elf (Ruling 3: the next free number).
+		// 076's full-screen presentation sets it on its keyboard elf.
 		Percent
 	}
 }

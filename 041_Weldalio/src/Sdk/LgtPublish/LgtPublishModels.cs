@@ -4,7 +4,7 @@ namespace Weldalio.Sdk.LgtPublish
 {
     // The publish request and the two replies that LgtPublishManager reads, written from its calls
     // in the form of the models beside them (LandgentData.cs). No file gives their JSON names: they
-    // follow the siblings' lower-case names (README, issue 27, wave 12).
+    // follow the siblings' lower-case names.
 
     /// <summary>
     /// A post about a security for the community feed: the security's code and market id, the

@@ -5,10 +5,10 @@ using Weldalio.Core.Data;
 namespace Weldalio.Sdk.ModuleModel
 {
     /// <summary>
-    /// The columns of 108's candle report (the K-line table page): Ruling 4, the candle request's own fields (002's
+    /// The columns of 108's candle report (the K-line table page): the candle request's own fields (002's
     /// CandleDataHandler asks for the time, open, high, low, close, volume and amount) in that order, each under its
     /// plain name, and for a period of a day or longer the date followed by its day of the week (the report writes
-    /// the week cell from the date). Ruling 3: the week column is the next free client field id, 8000129; the time
+    /// the week cell from the date). The week column is client field id 8000129; the time
     /// column is 130 wide where it holds the minute, the week column 40; the others take the report's minimum.
     /// </summary>
     public static partial class CandleDataConverter

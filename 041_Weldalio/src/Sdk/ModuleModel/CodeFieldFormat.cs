@@ -24,7 +24,7 @@ namespace Weldalio.Sdk.ModuleModel
         /// </summary>
         CodeDataTimeyyyyMMddmm, //DataTime YYYYMMDDmm
         // The security grid's names: the same text, number and date forms, a yyyy-MM-dd HH:mm:ss time, and
-        // its own code columns' kinds (Ruling 3: the next free numbers).
+        // its own code columns' kinds.
         Code = CodeString,
         Double = CodeDouble,
         YYMDTime = CodeDataTimeyyyyMMdd,

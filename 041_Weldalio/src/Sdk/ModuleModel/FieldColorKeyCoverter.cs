@@ -472,25 +472,25 @@ namespace Weldalio.Sdk.ModuleModel
             NotSystemSet = 2,
             //实时行情的着色（统计表的证券行），不读用户的列表着色
             RealTime = 3,
-            //表格单元格的着色（证券表格的单元格，同正常着色；Ruling 3: the next free number）
+            //表格单元格的着色（证券表格的单元格，同正常着色）
             Format = 4,
-            //Dark-theme colouring (the fund-info board); it does not read the user's list colours (Ruling 3: the next free number)
+            //Dark-theme colouring (the fund-info board); it does not read the user's list colours
             DarkMode = 5,
-            //Foreground colouring of a title's labels (the level-2 big-trade title); as DarkMode (Ruling 3: the next free number)
+            //Foreground colouring of a title's labels (the level-2 big-trade title); as DarkMode
             Forgournd = 6,
-            //The colouring of a panel's labels (the futures best bid/ask panel); as DarkMode (Ruling 3: the next free number)
+            //The colouring of a panel's labels (the futures best bid/ask panel); as DarkMode
             UseParent = 7,
-            //108's futures bid/ask board's labels: as the futures best bid/ask panel's (Ruling 3)
+            //108's futures bid/ask board's labels: as the futures best bid/ask panel's
             BidAskBoard = UseParent,
-            //108's new header tags' sector rise rate, recoloured when the list settings change: the normal colouring, which reads them (Ruling 3)
+            //108's new header tags' sector rise rate, recoloured when the list settings change: the normal colouring, which reads them
             Data = Normal,
-            //The bottom index bar's rise-rate colour (108 NewQuoteBar), the bar's own key without the user's list colours (Ruling 3: the next free number)
+            //The bottom index bar's rise-rate colour (108 NewQuoteBar), the bar's own key without the user's list colours
             ColorKey = 8,
-            //108's quotation page's left list rows' colouring (Ruling 3: the next free number)
+            //108's quotation page's left list rows' colouring
             Answer = 9,
-            //089's sector introduction's leading stocks' names: without the user's list colours (Ruling 3: the next free number)
+            //089's sector introduction's leading stocks' names: without the user's list colours
             Bare = 10,
-            //108's limit-up ladder's name cells recoloured after a favourites change: the normal colouring (Ruling 3)
+            //108's limit-up ladder's name cells recoloured after a favourites change: the normal colouring
             Font = Normal
         }
     }

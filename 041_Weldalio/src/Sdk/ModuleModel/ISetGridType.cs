@@ -2,9 +2,8 @@ namespace Weldalio.Sdk.ModuleModel
 {
     /// <summary>
     /// Which limit-up list a limit-up grid shows (101's LimitUpperGridWidget; 076's yesterday-limit-up
-    /// page sets one on each of its three grids). Ruling 3: the widget's kinds in the order it first
-    /// names them; the page's names for the same lists stand beside them, and its run of two boards is
-    /// the next free number.
+    /// page sets one on each of its three grids): the widget's kinds in the order it first names them;
+    /// the page's names for the same lists stand beside them, then its run of two boards.
     /// </summary>
     public enum LimitUpperType
     {

@@ -2,7 +2,7 @@ namespace Weldalio.Sdk.ModuleModel
 {
     /// <summary>
     /// A limit-up gene view whose gene rows can be hidden (101's limit-up grid sets false on its
-    /// hover preview); written from its callers and implementers (103's widget, 089's plug-in).
+    /// hover preview); 103's widget and 089's plug-in implement it.
     /// </summary>
     public interface IShowGene
     {

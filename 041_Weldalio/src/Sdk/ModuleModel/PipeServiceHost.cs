@@ -173,9 +173,9 @@ namespace Weldalio.Sdk.ModuleModel
 
         /// <summary>
         /// A frame from the client, in the notifications' form {"type", "name", "data"}: a
-        /// NavigationState one (Ruling 4: the name of the state it carries) replaces the kept state.
+        /// NavigationState one (the name of the state it carries) replaces the kept state.
         /// A call, {"type": "request", "requestId", "api", "parameters"} or {"type": "McpCall",
-        /// "requestId", "toolName", "parameters"} (the call governor's two kinds, Ruling 4), goes to
+        /// "requestId", "toolName", "parameters"} (the call governor's two kinds), goes to
         /// <see cref="PipeServiceCallGovernor"/>, which answers on the pipe it came by. Other frames,
         /// and frames that are no such JSON, change nothing.
         /// </summary>

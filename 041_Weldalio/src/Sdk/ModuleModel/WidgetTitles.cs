@@ -40,7 +40,7 @@ namespace Weldalio.Sdk.ModuleModel
         public static string RecentStockWidget { get; } = "最近浏览";
 
         /// <summary>
-        /// 分析图(小图): the mini chart group (Ruling 3: the name 059's component table gives it).
+        /// 分析图(小图): the mini chart group (the name 059's component table gives it).
         /// </summary>
         public static string MiniChartGroupWidget { get; } = "分析图(小图)";
 

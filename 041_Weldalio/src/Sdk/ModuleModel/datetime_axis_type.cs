@@ -17,7 +17,7 @@ namespace Weldalio.Sdk.ModuleModel
 		CommodityIndex,
 		IndexFuture,
 		UsaIndex,
-		// The chart engine of 108's Weldalio.Widgets names these axis types; the next free values.
+		// The chart engine of 108's Weldalio.Widgets names these axis types.
 		days,
 		future_real_day,
 		future_real_year_day,

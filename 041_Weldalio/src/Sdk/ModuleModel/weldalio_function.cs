@@ -74,11 +74,11 @@ namespace Weldalio.Sdk.ModuleModel
         NotifyBeginEdit,
         NotifyEndEdit,
         ReSelectSecurity,
-        // The functions the B2B shell's pages (076 FuturesPage, HkPage, OptionPage) give their lists (Ruling 3: the next free numbers).
+        // The functions the B2B shell's pages (076 FuturesPage, HkPage, OptionPage) give their lists.
         dr_mouse_click_by_cx,
         HK_USA_future_double_click,
         ClearStatusWithLeaveblock,
-        // The functions 076's HKWoLunPage gives its warrant grid (Ruling 3: the next free numbers).
+        // The functions 076's HKWoLunPage gives its warrant grid.
         grid,
         security_list,
         future_header_click_by_cx,
@@ -95,7 +95,7 @@ namespace Weldalio.Sdk.ModuleModel
         F15_EH2_FUNC_DEFINE_F_I_0,
         F16_EH2_FUNC_DEFINE_F_I_0,
         F17_EH2_FUNC_DEFINE_F_I_0,
-        // The functions the modules' pools and lists give their grids (031, 049, 111; Ruling 3: the next free numbers).
+        // The functions the modules' pools and lists give their grids (031, 049, 111).
         F10,
         open,
         HF_AchievementProfitUpList,
@@ -104,7 +104,7 @@ namespace Weldalio.Sdk.ModuleModel
         HF_AchievementProfitInfo,
         hot_keys,
         ADD_DEL_FROM_NEW_BLOCK,
-        // Named by the chart group and HistorySuperTraderPage; next free.
+        // Named by the chart group and HistorySuperTraderPage.
         Nothing,
         chart_no_legend,
         chart_period_1_day,
@@ -113,16 +113,16 @@ namespace Weldalio.Sdk.ModuleModel
         price_ratio,
         trend,
         trend_for_trade,
-        // The trade trend pack's function (TradeTrendAndMaPack.weldalio_func); next free.
+        // The trade trend pack's function (TradeTrendAndMaPack.weldalio_func).
         株时间设置,
-        // The chart grid's trend group in the quotation page and in the waterfall view (ChartGridWidget); next free.
+        // The chart grid's trend group in the quotation page and in the waterfall view (ChartGridWidget).
         quotes,
         waterfall,
-        // The results pool's grid function (108 AchievementExpectedIncreaselPoolWidget); next free.
+        // The results pool's grid function (108 AchievementExpectedIncreaselPoolWidget).
         Level1,
-        // The multi-period page's trend charts (MutilPeirodStock); next free.
+        // The multi-period page's trend charts (MutilPeirodStock).
         multi_trend_chart,
-        // The foreign exchange and new three board pages' grids (076 ForeignExchangePage, NewThreeBoardPage); next free.
+        // The foreign exchange and new three board pages' grids (076 ForeignExchangePage, NewThreeBoardPage).
         index_quote,
         foreign_exchange_quote,
         rmb_main,
@@ -131,7 +131,7 @@ namespace Weldalio.Sdk.ModuleModel
         USTDDoubleClick,
         DeleteCode,
         // The quotation sub-pages' grids and tabs (076 BlockSubPage, GlobalIndexSubPage, ChinaIndexSubPage, BeiJingASubPage,
-        // releted_page, AiSimilarityPage, the A-share pages, NewAwkwardnessVoteGridWidget's columns); next free.
+        // releted_page, AiSimilarityPage, the A-share pages, NewAwkwardnessVoteGridWidget's columns).
         self_select,
         trivial,
         depth_hot,
@@ -149,33 +149,33 @@ namespace Weldalio.Sdk.ModuleModel
         命名,
         代码,
         涨跌幅,
-        // The security grid's functions (108 SecurityGridWidget; Ruling 3: the next free numbers).
+        // The security grid's functions (108 SecurityGridWidget).
         MainPlate, MoneyFlow, OverBoundsForce, SecuritiesScreening, SelfstockPage, WELDALIO_FUNCTION_GET_SPECIAL_QUANTIZATION,
         _market_heat_index, business_type_rise_ratio, call_put_option, mainfollow, mm_stk_intro, optimal, option_exe_price,
         ranged_quote, stock_rate, toplist_beb, total_member_ranking, wind_curve, first_overview,
-        // The limit-up grid's switches (108 ChangeGridWidget; Ruling 3: the next free numbers).
+        // The limit-up grid's switches (108 ChangeGridWidget).
         super_pen, key_elf, flexible_operator,
-        // The US home page's block lists (076 UsaHomePage); next free.
+        // The US home page's block lists (076 UsaHomePage).
         Name, last_deal,
-        // The hot block page's grids (076 hot_block_page); next free.
+        // The hot block page's grids (076 hot_block_page).
         快捷键1, 快捷键8, 快捷键11, 快捷键13_期股联动, 快捷键01_置顶选中项,
-        // 032's quote bar's pop-up trend chart; next free.
+        // 032's quote bar's pop-up trend chart.
         quote_bar_trend,
-        // The B2B global market page's grids (032 GlobalMarketPage); next free.
+        // The B2B global market page's grids (032 GlobalMarketPage).
         weldalio_arbitrage_settle_price, weldalio_all,
-        // Voyager's status bar's system status board (108 NewStatusBarWidget); next free.
+        // Voyager's status bar's system status board (108 NewStatusBarWidget).
         static_widget_market_selection,
-        // 076's favourites page's ranking grids: the grid head's key-code function, then the ranking itself; next free.
+        // 076's favourites page's ranking grids: the grid head's key-code function, then the ranking itself.
         KeyCode, Ranking,
-        // The B2B Shanghai gold exchange page's quote list (032 ShangHaiGoldPage); next free.
+        // The B2B Shanghai gold exchange page's quote list (032 ShangHaiGoldPage).
         bonds_market,
-        // The B2B trade panels' grids (032 IntradeBaseGridMTPlugin: the trade function; the position and deal grids); next free.
+        // The B2B trade panels' grids (032 IntradeBaseGridMTPlugin: the trade function; the position and deal grids).
         h_trade, guill,
-        // The B2B can-repeal grid's function (032 IntradeCanRepealGridMTPlugin: a double-click cancels); next free.
+        // The B2B can-repeal grid's function (032 IntradeCanRepealGridMTPlugin: a double-click cancels).
         trade_repeal,
-        // The B2B held-stock panel's grid (034 HoldStockWidget: the trade function); next free.
+        // The B2B held-stock panel's grid (034 HoldStockWidget: the trade function).
         trade,
-        // The local strategy picks' grid (108 LocalStrategyGridWidget); next free.
+        // The local strategy picks' grid (108 LocalStrategyGridWidget).
         Firm, Article, Command,
     }
 }

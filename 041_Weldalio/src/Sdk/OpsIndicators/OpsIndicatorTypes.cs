@@ -2,7 +2,7 @@ namespace Weldalio.Sdk.OpsIndicators
 {
     /// <summary>
     /// The option indicators of the optioncalc service (OpsIndicatorMapper's map to the quote fields), in the
-    /// map's order (Ruling 3: numbered from 0).
+    /// map's order (numbered from 0).
     /// </summary>
     public enum OpsIndicator
     {
@@ -21,7 +21,7 @@ namespace Weldalio.Sdk.OpsIndicators
         IntrinsicValue,
     }
 
-    /// <summary>The period kinds of the optioncalc protocol (PeriodEncoder), shortest first (Ruling 3: numbered from 0).</summary>
+    /// <summary>The period kinds of the optioncalc protocol (PeriodEncoder), shortest first (numbered from 0).</summary>
     public enum PeriodType
     {
         Minute,

@@ -11,7 +11,7 @@ namespace Weldalio.Sdk.TradeData
     /// its callers, the position and condition-order managers: no file held it). RequstCodeName asks
     /// the product's stock search (the IStockSearchProvider the tools use) for each code and keeps
     /// the hits; Find picks among the kept hits of a code the one with the trade's stock name, else
-    /// the code's only hit (Ruling 4); with none it gives the bad security, and the callers drop the
+    /// the code's only hit; with none it gives the bad security, and the callers drop the
     /// row.
     /// </summary>
     public static class CodeMatcher

@@ -7,7 +7,7 @@ namespace Weldalio.Sdk.WebIntegration
     {
         /// <summary>
         /// The range of default block ids a page's new block may take: from the stock-pick (iwencai) blocks to the
-        /// strategy blocks (Ruling 3: 35 to 323, the range 016's copy of the same dispatcher walks).
+        /// strategy blocks (35 to 323, the range 016's copy of the same dispatcher walks).
         /// </summary>
         public enum BlockManagerType
         {

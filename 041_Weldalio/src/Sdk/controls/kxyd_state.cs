@@ -8,7 +8,7 @@ namespace Weldalio.Sdk.Controls
 		default_type,
 		normal,
 		hide,
-		// The chart engine of 108's Weldalio.Widgets names these states; the next free values.
+		// The chart engine of 108's Weldalio.Widgets names these states.
 		kxyd_pre,
 		kxyd_end,
 		Point,

@@ -14,7 +14,7 @@ namespace Weldalio.Sdk.Controls
 		/// </summary>
 		OK = yes,
 		/// <summary>
-		/// A tip closed by its one button (032's Iwencai consent tip; Ruling 3: the next free number).
+		/// A tip closed by its one button (032's Iwencai consent tip).
 		/// </summary>
 		colse = FuturesExit + 1,
 		// The drawing widget's name for the yes/no pair.

@@ -14,7 +14,7 @@ namespace Weldalio.DataVisualization.Component
             /// A row of the overlay list (the constructor its partial did not ship, written from the two lists
             /// that make rows): the code and name (DisplayName, shown in the current language once loaded),
             /// whether the overlay holds for the current stock only or for the securities of its market
-            /// (a same-market row starts on the second, Ruling 4), and the delete icon at the right.
+            /// (a same-market row starts on the second), and the delete icon at the right.
             /// </summary>
             public ResultListBoxItem(string code, Security se, string name, int ind, bool isSameMarketSecurity)
             {

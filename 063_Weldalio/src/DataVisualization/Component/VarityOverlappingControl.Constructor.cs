@@ -9,8 +9,8 @@ using static Weldalio.UI.Theme;
 namespace Weldalio.DataVisualization.Component
 {
     /// <summary>
-    /// The overlay picker's constructor, which its file did not ship (written from its callers, 063's OverLapMenuItem
-    /// and VarityOverlappingManage, and the fields it sets): the shown security, the overlap manager, the common
+    /// The overlay picker's constructor (063's OverLapMenuItem and VarityOverlappingManage make the picker): it sets
+    /// the shown security, the overlap manager, the common
     /// indices panel's list and the recent-picks popup's parts; the picker builds the rest when it first loads.
     /// </summary>
     public partial class VarityOverlappingControl

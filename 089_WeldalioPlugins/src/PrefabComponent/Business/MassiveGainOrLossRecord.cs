@@ -22,7 +22,7 @@ namespace PrefabComponent.Business
     /// </summary>
     public class MassiveGainOrLossRecord
     {
-        /// <summary>Days kept (Ruling 3: the 20 trading days the market components' calendar offers).</summary>
+        /// <summary>Days kept (the 20 trading days the market components' calendar offers).</summary>
         public const int DayCount = 20;
 
         public SortedDictionary<string, List<MassiveGainOrLossPoint>> Days { get; set; } = new SortedDictionary<string, List<MassiveGainOrLossPoint>>(StringComparer.Ordinal);

@@ -38,7 +38,7 @@ namespace PrefabComponent.Business
         };
 
         /// <summary>
-        /// A Shanghai/Shenzhen main-board share (Ruling 4): a Shanghai A share but the STAR Market's 68xxxx, a
+        /// A Shanghai/Shenzhen main-board share: a Shanghai A share but the STAR Market's 68xxxx, a
         /// Shenzhen A share but ChiNext's 30xxxx; Beijing shares are no main board.
         /// </summary>
         public static bool IsMainBoard(Security security)

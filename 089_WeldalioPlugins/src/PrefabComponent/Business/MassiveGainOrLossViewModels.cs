@@ -23,7 +23,7 @@ namespace PrefabComponent.Business
     /// </summary>
     public abstract class MassiveGainOrLossViewModelBase : RefreshingViewModel
     {
-        /// <summary>More than the A shares there are (Ruling 3), so that the sort hands all of them.</summary>
+        /// <summary>More than the A shares there are, so that the sort hands all of them.</summary>
         private const int ShareCount = 10000;
         private static readonly QuoteField[] Fields = { QuoteFields.rise_percentage, QuoteFields.latest, QuoteFields.high, QuoteFields.low, QuoteFields.upperlim, QuoteFields.lowerlim };
         private static readonly string RecordPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "users", "MassiveGainOrLoss.json");

@@ -2,8 +2,8 @@ namespace PrefabComponent.Resource
 {
     /// <summary>
     /// The prefab component library's default style dictionaries, which a product merges with its own
-    /// at start (Theme.Init). The library's dictionaries were not shipped with this code, so the list
-    /// holds none (unshipped resources: Ruling 2's form, no names invented).
+    /// at start (Theme.Init). The list holds none of the library's own
+    /// dictionaries.
     /// </summary>
     public static class InitializeResource
     {

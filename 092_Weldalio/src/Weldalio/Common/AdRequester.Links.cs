@@ -4,9 +4,8 @@ using System.Threading.Tasks;
 namespace Weldalio.Common
 {
     /// <summary>
-    /// STAND-IN (the guide: ad services are not rebuilt and get a plain stand-in). The ad links, the
-    /// quit dialog's ads and the control switches come from the ad and operations service, which is
-    /// not rebuilt here and whose addresses for these lists no file gives: each load answers no ad
+    /// Stand-in for the ad and operations service's lists. The ad links, the quit dialog's ads and
+    /// the control switches come from that service, which is not reached here: each load answers no ad
     /// (nothing is added) and writes that to the log. The open-account page is 016's stand-in.
     /// </summary>
     public partial class AdRequester

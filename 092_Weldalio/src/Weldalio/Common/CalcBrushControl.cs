@@ -472,7 +472,7 @@ namespace Weldalio.Common
         /// <summary>
         /// A palette's colours under the theme keys this tool applies its shades to (ApplyBtn_Click): the
         /// first four shades are F1-F4, and L1, L2 take the third and fourth. No file keys the further
-        /// shades, so they are left out (Ruling 4). Keys are the scheme's brush keys, values "#rrggbb".
+        /// shades, so they are left out. Keys are the scheme's brush keys, values "#rrggbb".
         /// </summary>
         public static Dictionary<string, string> CalcColors(List<List<float>> ListHSB, int[] BaseRgb)
         {

@@ -27,7 +27,7 @@ namespace Weldalio.Common
 
         /// <summary>
         /// "true" while the trend chart's value axis is scaled to the limit-up/limit-down prices (the chart
-        /// group's menu item sets and reads it); "false" until the user turns it on (Ruling 3).
+        /// group's menu item sets and reads it); "false" until the user turns it on.
         /// </summary>
         public static string limit_up { get; set; } = "false";
     }

@@ -7,7 +7,7 @@ namespace Weldalio.Common
         /// </summary>
         Ad,
         Quit,
-        // Named by AdRequester (the operation slot's click) and held by no file: next free.
+        // Named by AdRequester (the operation slot's click) and held by no file.
         Live,
         // The B2B status bar's ad link (next free).
         WeldalioB2b,

@@ -7,7 +7,7 @@ using Weldalio.Core;
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// The indicator settings as schemes (written from their callers, 063's indicator dialogs and delegate settings):
+    /// The indicator settings as schemes, as 063's indicator dialogs and delegate settings use them:
     /// a pack's settings a period, built from the same table and user files as GetParamList/GetLineInfoList, edited by
     /// the dialogs and written back to those files by Dispose in the form LoadParam reads.
     /// </summary>

@@ -7,7 +7,7 @@ namespace Weldalio.Common
         IsAccessable,
         IsExpired,
         Default,
-        // The names the operation banner's access switch uses (Ruling 3): a trial is the next free
+        // The names the operation banner's access switch uses: a trial is the next free
         // number, the others are the states above under their other names.
         Trail,
         None = NoPermission,
@@ -17,7 +17,7 @@ namespace Weldalio.Common
         // The trade list's name for the same super-trans free trial that the operation banner calls Trail (both label it free).
         LimitedTimeFree = Trail,
         // The trade-details plug-in's names: the same free trial, and the states of an application
-        // for access (next free numbers, Ruling 3).
+        // for access.
         Free = Trail,
         AndApplied = 6,
         Apply = 7,

@@ -91,13 +91,13 @@ namespace Weldalio.Common
         None,                           //无走势图组件
         MiniTrendWithoutTool,           //Mini版走势图
         MiniTrendWithoutFloatWindow,    //Mini版走势图(去除浮窗)
-        // The trend charts of 002's mini chart group's solo multi-period, candle-in-trend and multi-stock modes (Ruling 3: next free).
+        // The trend charts of 002's mini chart group's solo multi-period, candle-in-trend and multi-stock modes.
         SoloMultiPeriod,
         Win20,
         Win17,
-        // 108's super-trade chart module asks its components (linked and not linked) so (Ruling 3: next free).
+        // 108's super-trade chart module asks its components (linked and not linked) so.
         LinkedAndNoLinked,
-        // 032's B2B mini chart plug-in view asks its mini, no-float and multi-stock trend components so (Ruling 3: next free).
+        // 032's B2B mini chart plug-in view asks its mini, no-float and multi-stock trend components so.
         MiniTrendB2BPlugin,
         MiniTrendNoFloatB2BPlugin,
         MiniTrendMultiStockB2BPlugin,

@@ -189,7 +189,7 @@ namespace Weldalio.Common
         public bool IsCompanyUsers() => InnerUser.IsInner();
 
         /// <summary>
-        /// The users who see the debugging figures and tools: the same inner users (Ruling 4).
+        /// The users who see the debugging figures and tools: the same inner users.
         /// </summary>
         public bool IsSuperUsers() => InnerUser.IsInner();
 

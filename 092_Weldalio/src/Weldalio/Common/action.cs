@@ -8,9 +8,9 @@ namespace Weldalio.Common
         openUrl,
         switchPage,
         nothing,
-        // The B2B status bar's ad links open their address (Ruling 3: the URL action under that name).
+        // The B2B status bar's ad links open their address (the URL action under that name).
         url = openUrl,
-        // Voyager's status bar's own link (a web page) opens its address (Ruling 3: the URL action).
+        // Voyager's status bar's own link (a web page) opens its address (the URL action).
         web_page = openUrl
     }
 }

@@ -20,12 +20,12 @@ namespace Weldalio.Interface
         FastTrade = 12,
         GridScroll = 13,
         SchemeButton = 14,
-        // The "replace with" entry of the self-stock, block and recent lists (063's ReplaceSecurityMenu): the next free.
+        // The "replace with" entry of the self-stock, block and recent lists (063's ReplaceSecurityMenu).
         ReplaceSecurity = 15,
-        // The number and colour marks of the chosen securities (063's MarkMenu): the next free.
+        // The number and colour marks of the chosen securities (063's MarkMenu).
         Mark = 16,
         // The self-stock and block entries of 063 (JoinFavouriteMenu, RemoveFavouriteMenu, JoinMyBlockMenu, RemoveFromBlockMenu,
-        // SetTopMenu, SetBottomMenu): the next free.
+        // SetTopMenu, SetBottomMenu).
         JoinFavourite = 17,
         RemoveFavourite = 18,
         JoinMyBlock = 19,

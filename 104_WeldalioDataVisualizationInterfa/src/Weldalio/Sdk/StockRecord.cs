@@ -5,7 +5,7 @@ namespace Weldalio.Sdk
     /// <summary>
     /// What a chart's prompt tag (limit-up/limit-down analysis, breaking news) shows for one security:
     /// the security, its name, whether the tag is to be shown, whether the user closed it, and the page
-    /// it opens. Written from its callers (108's PromptTag and chart group, 063's ChartPromtTag).
+    /// it opens (read by 108's PromptTag and chart group and 063's ChartPromtTag).
     /// </summary>
     public class StockRecord
     {

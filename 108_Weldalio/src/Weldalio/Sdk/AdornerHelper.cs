@@ -6,9 +6,9 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// A "new" mark on an element (the red dot that the chart group's new indicator buttons, the strategy
-    /// helper's recommended-strategy button and the danmaku borders carry): two attached properties,
-    /// written from their callers. IsShowAdorner shows the mark at the element's top right corner;
-    /// HasAdorner set to false takes it off whatever IsShowAdorner says (Ruling 4: the callers set both
+    /// helper's recommended-strategy button and the danmaku borders carry): two attached properties.
+    /// IsShowAdorner shows the mark at the element's top right corner;
+    /// HasAdorner set to false takes it off whatever IsShowAdorner says (the callers set both
     /// together, or only IsShowAdorner). An element not yet in a window gets it once loaded.
     /// </summary>
     public static class AdornerHelper

@@ -27,7 +27,7 @@ namespace Weldalio.Table
 
         /// <summary>
         /// A name or code is drawn in the favourites' colour when the security is a favourite; the
-        /// selected row keeps that key (Ruling 4: no other selected colour is named).
+        /// selected row keeps that key (no other selected colour is named).
         /// </summary>
         public string GetSecurityColorKey(Security security, bool isSelected)
         {

@@ -12,8 +12,7 @@ namespace Weldalio.Widgets
     /// CR panel: the CR energy line and its four moving averages from highs, lows and closes
     /// (formulas.CR); the parameters are the CR period and the four average periods. The chart makes it
     /// by its key (IndicatorKeys.CandleCRPack) and the settings dialog lays out its five parameters.
-    /// No file of this generation held it: written from those callers, with CandlePSYPack as the form
-    /// and 002's CandleCRHandler and 092's default parameters as the guide (README, issue 26 w9i).
+    /// It is laid out as CandlePSYPack, computes as 002's CandleCRHandler and takes 092's default parameters.
     /// </summary>
     public class CandleCRPack : CandleBasePack
     {

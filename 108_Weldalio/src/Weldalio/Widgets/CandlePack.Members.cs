@@ -1,5 +1,5 @@
 // Members of the candle pack that its partials call and no shipped partial of this generation holds;
-// written from those callers (README, issue 26 w9i).
+// written from those callers.
 namespace Weldalio.Widgets
 {
     public sealed partial class CandlePack

@@ -7,7 +7,7 @@ using Weldalio.UI;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The panel one chart of this part's engine draws on (written from its callers: the packs,
+    /// The panel one chart of this part's engine draws on (for the packs,
     /// series, axes and the cross-line mask). It holds the series as visual children, the two value
     /// axes and the time axis, and lays out the plot area with the value-axis columns beside it,
     /// the opening-auction area on its left and the closing-auction and STAR-market after-hours

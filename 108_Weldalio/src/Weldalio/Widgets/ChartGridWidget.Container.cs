@@ -20,10 +20,9 @@ using FuturesDetailFilter = Weldalio.Common.FuturesDetailFilter;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The chart grid's constructor and the members of this generation that no shipped partial holds:
-    /// written from the partials' calls, with the older grid (051's Module.Charting.ChartGridWidget)
-    /// as the guide where it holds an older form (the constructor, MakeChartContainer, set_focus,
-    /// on_applied, on_aync_applied).
+    /// The chart grid's constructor and the members its other partials call; the constructor,
+    /// MakeChartContainer, set_focus, on_applied and on_aync_applied work as in the older grid
+    /// (051's Module.Charting.ChartGridWidget).
     /// </summary>
     public partial class ChartGridWidget
     {

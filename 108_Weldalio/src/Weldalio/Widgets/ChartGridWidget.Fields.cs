@@ -13,8 +13,8 @@ using QuotationBar = Weldalio.CompositeControl.QuotationBar;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The chart grid's fields, which no shipped partial of this generation declares: written from the partials'
-    /// uses, with the older grid (051's Module.Charting.ChartGridWidget) as the guide for their first values.
+    /// The chart grid's fields that its partials use, with the first values of the older grid (051's
+    /// Module.Charting.ChartGridWidget).
     /// </summary>
     public partial class ChartGridWidget
     {

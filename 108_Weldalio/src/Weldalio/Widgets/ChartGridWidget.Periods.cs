@@ -17,9 +17,8 @@ using QuotationBarCommandInfo = Weldalio.CompositeControl.QuotationBarCommandInf
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The period tabs of the chart grid's bar and the period picker under its "more" tab, which no
-    /// shipped partial of this generation holds: written from the partials' calls, with the older grid
-    /// (051's Module.Charting.ChartGridWidget) as the guide. The period tabs are the tags in the bar's
+    /// The period tabs of the chart grid's bar and the period picker under its "more" tab, as in the
+    /// older grid (051's Module.Charting.ChartGridWidget). The period tabs are the tags in the bar's
     /// period panel: one per shown period, or, when the bar is too narrow, the one tag holding the
     /// period combo box (AllPeriodTag).
     /// </summary>

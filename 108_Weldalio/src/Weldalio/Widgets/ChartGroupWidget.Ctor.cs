@@ -31,9 +31,8 @@ using Newtonsoft.Json;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The chart group's constructor, which no shipped partial holds: it builds the parts that the other
-    /// partials' fields name and CreateDefaultLayout lays out (the older chart_group_Widget's field
-    /// initializers are the guide), then hooks the group's handlers of the "token" region
+    /// The chart group's constructor: it builds the parts that the other partials' fields name and
+    /// CreateDefaultLayout lays out (as the older chart_group_Widget's field initializers do), then hooks the group's handlers of the "token" region
     /// (ChartGroupWidget.16) and the keyboard and wheel (ChartGroupWidget.Input).
     /// </summary>
     public partial class ChartGroupWidget

@@ -8,8 +8,8 @@ using Weldalio.Sdk;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The members of the chart group's grid that its partials, packs and masks call and that no shipped
-    /// partial of this class declares (the older chart_group_Widget's are the guide): the
+    /// The members of the chart group's grid that its partials, packs and masks call (as the older
+    /// chart_group_Widget's): the
     /// tests whether a point or the mouse is off the charts, the cross line at the mouse, the float window updates, the
     /// trend axis shared with the other charts, the candle chart's title bar.
     /// </summary>

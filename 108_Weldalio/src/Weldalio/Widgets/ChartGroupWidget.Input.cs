@@ -8,8 +8,8 @@ using ChuQuanOpt = Weldalio.Core.RightArgs;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The chart group's keyboard, wheel, auction-area and visibility members that its partials call and no shipped
-    /// partial declares, written from those callers with the older chart_group_Widget as the guide: the
+    /// The chart group's keyboard, wheel, auction-area and visibility members that its partials call (as the older
+    /// chart_group_Widget's): the
     /// zoom buttons raise Up/Down key presses (ChartGroupWidget.10/.11), the group's wheel handler and the
     /// floating box's key handler forward here, and a new security shows or hides the auction area.
     /// </summary>

@@ -11,8 +11,8 @@ namespace Weldalio.Widgets
 {
     /// <summary>
     /// The chart group's settings that its interfaces name and that its other partials read and write
-    /// over the backing fields declared in ChartGroupWidget.xaml.cs (this partial was not shipped; it is
-    /// written from its callers, with the older chart_group_Widget's properties as the guide): what the
+    /// over the backing fields declared in ChartGroupWidget.xaml.cs (as the older chart_group_Widget's
+    /// properties): what the
     /// menus switch (cross line, average line, auctions, info-mine bar, gaps, rise type, simple F10),
     /// the tags on the trend chart, and the date moves of IChangeTrendCanldeSettable.
     /// </summary>

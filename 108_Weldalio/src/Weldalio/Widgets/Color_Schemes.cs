@@ -44,7 +44,7 @@ namespace Weldalio.Widgets
         COLORSTICK_Wide = 1007,
 
         /// <summary>
-        /// The scheme the engine's callers name as default; the next free value.
+        /// The scheme the engine's callers name as default.
         /// </summary>
         DEFAULT = 1008
     }

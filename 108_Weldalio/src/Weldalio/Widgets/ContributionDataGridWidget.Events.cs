@@ -2,7 +2,7 @@ namespace Weldalio.Widgets
 {
     /// <summary>
     /// The contribution table asks its owner for one sorted page: the sort field's id, the order and the
-    /// first row (written from the table's raise calls, README issue 26 w9i).
+    /// first row.
     /// </summary>
     public delegate void RequsetDateEventHandler(uint field_id, string sort_order, int sort_begin);
 

@@ -1,7 +1,7 @@
-// F10_box: the trend chart's simple-F10 box, written from its callers (Chart.xaml.cs makes it over the chart's
+// F10_box: the trend chart's simple-F10 box (Chart.xaml.cs makes it over the chart's
 // canvas; the chart group shows or hides it, places it above or below the price and gives it the security).
-// The company figures that the box summarises come from an F10 source that no file of the project holds: the box
-// names the security it is shown for (README, issue 26 w7a).
+// The company figures that the box summarises come from an F10 source that is not reached here: the box
+// names the security it is shown for.
 using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Core;

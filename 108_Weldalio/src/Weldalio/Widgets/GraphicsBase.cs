@@ -122,7 +122,7 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// The guide while a line is being placed on a candle chart: a dotted line in the
+        /// The snapping line while a line is being placed on a candle chart: a dotted line in the
         /// drawing's colour from the point to the candle price it snaps to; none when is_clear, or
         /// when no candle price is near.
         /// </summary>

@@ -6,7 +6,7 @@ using System.Windows.Media;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The line segment drawing (tool id 16, "线段"), written from its callers: ToolLine places it with
+    /// The line segment drawing (tool id 16, "线段"): ToolLine places it with
     /// a click and drags its end, ToolObject uses an empty one to show the dashed snapping guide, and
     /// PropertiesGraphicsLine saves and rebuilds it from its two ends. It draws, hits and moves as
     /// the other two-point drawings of this generation (GraphicsArrowLine without the arrowhead).

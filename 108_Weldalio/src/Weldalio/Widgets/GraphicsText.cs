@@ -6,7 +6,7 @@ using System.Windows.Media;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// A text note drawn on a chart (tool id 67, "文本"), written from its callers: ToolText places
+    /// A text note drawn on a chart (tool id 67, "文本"): ToolText places
     /// it with a click and opens a text box over its box, DrawingCanvas.HideTextbox writes the typed
     /// text back, sizes the box to the text box and calls UpdateRectangle, and PropertiesGraphicsText
     /// saves it. It draws its text at the box's top left in its colour and font, and is hit anywhere

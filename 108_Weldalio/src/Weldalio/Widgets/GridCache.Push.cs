@@ -8,7 +8,7 @@ using GenericSubscribePushData = Weldalio.Api.Quotes.GenericSubscribePushData;
 
 namespace Weldalio.Widgets
 {
-    // The cache members the security grid calls and its file does not hold (written from their callers).
+    // The cache members the security grid calls and its file does not hold.
     public partial class GridCache
     {
         /// <summary>

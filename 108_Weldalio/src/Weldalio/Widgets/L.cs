@@ -1,4 +1,4 @@
-// L: a float-share (circulating A-share) change on a candle's date, written from its callers (CandlePack fills
+// L: a float-share (circulating A-share) change on a candle's date (CandlePack fills
 // DictionaryTimeToL from the candle reply's DQLTG fields; candle_event.Draw_L marks each change on the chart).
 using System;
 

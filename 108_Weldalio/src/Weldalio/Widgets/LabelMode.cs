@@ -14,7 +14,7 @@ namespace Weldalio.Widgets {
         normal       = 1,
 
         /// <summary>
-        /// The chart engine's third mode (its callers name it); the next free value.
+        /// The chart engine's third mode (its callers name it).
         /// </summary>
         auto = 2,
     }

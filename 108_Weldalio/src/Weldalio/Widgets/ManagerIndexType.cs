@@ -7,7 +7,7 @@ namespace Weldalio.Widgets
     {
         myIndex = 1,
         wholeIndex = 2,
-        // 063's indicator manager's two other tabs, my creations and the combinations (Ruling 3: the next free values).
+        // 063's indicator manager's two other tabs, my creations and the combinations.
         myCreation = 3,
         indexCombination = 4
     }

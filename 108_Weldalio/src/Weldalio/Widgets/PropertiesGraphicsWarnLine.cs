@@ -3,7 +3,7 @@ using WarnData = Weldalio.Sdk.StockWarn.WarnData;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The saved form of a price-alert line (GraphicsWarnLine), written from its callers: the alert it
+    /// The saved form of a price-alert line (GraphicsWarnLine): the alert it
     /// stands for, with the line's width, colour and adjustment. The canvas does not write alert lines with
     /// the drawings (DrawingCanvas skips them): it builds them again from the alerts (LoadWarnLine).
     /// </summary>

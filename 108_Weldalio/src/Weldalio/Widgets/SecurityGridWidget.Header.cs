@@ -26,7 +26,7 @@ namespace Weldalio.Widgets
     {
         /// <summary>
         /// The limit-up pools (limit-up list, consecutive boards, limit-down, sprint, opened boards): the blocks
-        /// of their boards (Ruling 4: the grid's limit-up board types name these five).
+        /// of their boards (the grid's limit-up board types name these five).
         /// </summary>
         public bool IsLimitUpPool
         {

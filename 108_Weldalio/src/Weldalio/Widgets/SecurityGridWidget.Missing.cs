@@ -23,8 +23,8 @@ using CheckSettingControl = Weldalio.CompositeControl.CheckSettingControl;
 
 namespace Weldalio.Widgets
 {
-    // Members that this grid's pieces call and none holds, written from their callers (SetColumnHeaderTextAlignment
-    // is the body of the grid's B2B copy, 034 IntradeGridWidget.4).
+    // Members that this grid's pieces call (SetColumnHeaderTextAlignment is the body of the grid's B2B copy,
+    // 034 IntradeGridWidget.4).
     public partial class SecurityGridWidget
     {
         /// <summary>

@@ -36,7 +36,7 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// Whether the user may rearrange the header (Ruling 4: the columns' drag-reordering).
+        /// Whether the user may rearrange the header (the columns' drag-reordering).
         /// </summary>
         public bool IsHeadEditable
         {

@@ -6,8 +6,7 @@ using Weldalio.Widgets.HttpModel;
 
 namespace Weldalio.Widgets
 {
-    // The smart stock-pick view model's (SmartStockPickVM) models that no file holds, written from their callers and
-    // in the form of their siblings (SmartStockIndex, SmartStockHotPlateModel, SmartStockMarketWebModel): JSON names
+    // The smart stock-pick view model's (SmartStockPickVM) models, in the form of their siblings (SmartStockIndex, SmartStockHotPlateModel, SmartStockMarketWebModel): JSON names
     // in the replies' snake case, client-only state not serialized.
 
     /// <summary>A view command that runs its action with the command parameter, when its rule (if any) allows.</summary>

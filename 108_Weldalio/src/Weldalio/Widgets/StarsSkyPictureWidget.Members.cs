@@ -15,9 +15,8 @@ using Weldalio.Widgets.StarSkyChart.Dto;
 namespace Weldalio.Widgets;
 
 /// <summary>
-/// The star-sky widget's constructor, which the shipped file does not hold: it builds the parts the
-/// rest of the widget lays out and fills (the older 071 widget is the guide for the timers, the
-/// check boxes and the left column), starts on the axes its combo buttons name, and lays itself out.
+/// The star-sky widget's constructor: it builds the parts the rest of the widget lays out and fills
+/// (the timers, the check boxes and the left column as in the older 071 widget), starts on the axes its combo buttons name, and lays itself out.
 /// </summary>
 public partial class StarsSkyPictureWidget
 {
@@ -31,7 +30,7 @@ public partial class StarsSkyPictureWidget
 		innerCanvas.out_canvas = outCanvas;
 		outCanvas.inner_canvas = innerCanvas;
 		mainPanel = new DockPanel { LastChildFill = true };
-		// The operation bar shows the chosen source as it is (Ruling 3: the plainest format).
+		// The operation bar shows the chosen source as it is (the plainest format).
 		operationText = "{0}";
 		operationTextBlock = new TextBlock { VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(10.0, 0.0, 0.0, 0.0) };
 		namecheckBox = new CheckBox { Margin = new Thickness(10.0, 20.0, 0.0, 8.0), IsChecked = true };

@@ -3,8 +3,7 @@ namespace Weldalio.Widgets
     /// <summary>
     /// The index a pack sends in TitleBarDataNotifyEventArgs to tell the chart group how its title is
     /// finished, as CandleLgtMoneyPack sends it. The group already reads 1 (no matching rows) and 2 (the
-    /// period is not supported) from the formula packs; these take the next free values (Ruling 3,
-    /// README issue 26 w9i).
+    /// period is not supported) from the formula packs; these follow them.
     /// </summary>
     public enum TitleBarNotifyID
     {

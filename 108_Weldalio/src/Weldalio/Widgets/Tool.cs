@@ -6,7 +6,6 @@ namespace Weldalio.Widgets
     /// A drawing tool of this part's draw-line engine: DrawingCanvas picks one by ToolType and hands it
     /// the mouse press, move, release and right press, its cursor, the automatic lines (pressure and
     /// golden-section analysis) and graphics made from data (the interval statistic's rectangle).
-    /// Written from its callers (DrawingCanvas, drawline_Widget) and subclasses (ToolObject and the tools).
     /// </summary>
     public abstract class Tool
     {

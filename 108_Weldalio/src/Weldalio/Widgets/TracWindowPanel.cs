@@ -9,7 +9,7 @@ using System.Windows.Controls.Primitives;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The order-trace (成交跟踪) window's content, written from its callers (Level2Bidding's
+    /// The order-trace (成交跟踪) window's content (shown by Level2Bidding's
     /// OrderPanel, TradeDetails/TraceWindow, ArcPanel): the four tracking rows (total, filled,
     /// queued, cancelled), the order and cancel rows, the active/passive split, the pie of the
     /// order's shares and the table of the order's ticks.

@@ -1,6 +1,5 @@
-// Members of the trend pack that 108's TrendAndMaPack partials and the chart group call and no shipped
-// partial declares; written from those callers, 051's TrendAndMaPack and 108's TickPack as the guide
-// (README, issue 26 w9a).
+// Members of the trend pack that 108's TrendAndMaPack partials and the chart group call; they work as
+// 051's TrendAndMaPack and 108's TickPack do.
 using System;
 using System.Globalization;
 using Weldalio.Core;

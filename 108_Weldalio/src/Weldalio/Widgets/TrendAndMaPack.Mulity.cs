@@ -3,8 +3,7 @@ using Weldalio.Sdk;
 using System;
 
 // The trend pack's multi-day redraw, which its partials and the chart group call
-// (on_mulity_update_replied, mulity_update_replied) and no shipped partial of this generation holds;
-// written from those callers, with TradeTrendAndMaPack's same members as the guide (README, issue 26 w9i).
+// (on_mulity_update_replied, mulity_update_replied), as TradeTrendAndMaPack's same members do it.
 namespace Weldalio.Widgets
 {
     public sealed partial class TrendAndMaPack

@@ -1,5 +1,5 @@
-// TrendAndMaPack's overlay records: the part of the pack that was not shipped with 108, written from the callers in
-// TrendAndMaPack.cs and its partials (051's Module.Charting copy is the guide) (README, issue 26 w7a).
+// TrendAndMaPack's overlay records, which TrendAndMaPack.cs and its partials use (as 051's Module.Charting
+// copy does).
 using System.Collections.Generic;
 using System.Windows.Controls;
 using Weldalio.Core;
@@ -12,7 +12,7 @@ namespace Weldalio.Widgets
     {
         /// <summary>
         /// An overlaid security's range over the trend: the overlay axis' max and min, and the day's high,
-        /// low and previous close (NaN until known); 051's TrendAndMaPack.7 is the guide. (.8 names it linse_info)
+        /// low and previous close (NaN until known), as in 051's TrendAndMaPack.7. (.8 names it linse_info)
         /// </summary>
         internal class lap_info
         {

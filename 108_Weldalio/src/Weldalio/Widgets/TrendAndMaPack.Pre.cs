@@ -7,8 +7,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 // The trend pack's answer to its pre-request (the day's snapshot before the minutes), which
-// do_pre_request calls and no shipped partial of this generation holds; written from that caller,
-// with TradeTrendAndMaPack's same members as the guide (README, issue 26 w9i).
+// do_pre_request calls, as TradeTrendAndMaPack's same members answer it.
 namespace Weldalio.Widgets
 {
     public sealed partial class TrendAndMaPack

@@ -6,7 +6,7 @@ using System.Windows;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// State the candle charts share (written from its callers): each chart group's candle_info
+    /// State the candle charts share: each chart group's candle_info
     /// (zoom, first visible candle, request state), made on the group's first ask; the locked
     /// zoom; the candle drag in progress (one at a time, whichever pack it started on); when each
     /// group last asked for ticks; and which codes the server marked as margin-trading or

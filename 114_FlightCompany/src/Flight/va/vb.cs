@@ -1,7 +1,5 @@
-// The obfuscator's string table that the broker presets read as va.vb.Xx() (Flight.va.vb;
-// the files that import it as "using va;" now import Flight.va). The table's bytes were not
-// shipped: each entry is declared in the held tables' form but reads only its own cache slot, with
-// no offset, length, text or decoder, so every entry is null (DESIGN.md Ruling 1; README, issue 40).
+// The obfuscator's string table that the broker presets read as va.vb.Xx(): its entries read only their
+// cache slot, because the table's bytes were not shipped, so every entry is null.
 namespace Flight.va
 {
     internal static class vb

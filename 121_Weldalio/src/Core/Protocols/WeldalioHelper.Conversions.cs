@@ -12,7 +12,7 @@ using System.Text.RegularExpressions;
 namespace Weldalio.Core.Protocols
 {
     /// <summary>
-    /// More of the protocol helpers, written from their callers: the time stamps of replies and
+    /// More of the protocol helpers: the time stamps of replies and
     /// pushes in a security's time zone (through 055's TimeConvertHelper, whose stamps count from
     /// 1970-01-01 08:00, the servers' zone), the INI and key=value texts of the login and request
     /// packs, struct bytes, RSA and Base64 for the auth packs, and the client's own facts.

@@ -1,8 +1,8 @@
 namespace Weldalio.Core.Protocols
 {
     /// <summary>
-    /// The V1 requests' business subtypes (a head's nSubType). No file numbers them: they take the
-    /// next free subtypes after those the V1 requests give as numbers (1, 2, 3, 9, 15, 0x20).
+    /// The V1 requests' business subtypes (a head's nSubType), beside those the V1 requests give as
+    /// numbers (1, 2, 3, 9, 15, 0x20).
     /// </summary>
     public enum EBusinessID : short
     {

@@ -5,7 +5,7 @@ namespace Weldalio.Sdk.DataToChart.Cef
 {
     /// <summary>
     /// The index detail service's reply to DataToChartConfig.RequestHeaderIndexInfoAsync: its "data" holds the
-    /// "index_info" list (Ruling 3: the snake case of the request's own names).
+    /// "index_info" list (the snake case of the request's own names).
     /// </summary>
     public class GridHeaderIndexModel
     {

@@ -8,7 +8,7 @@ namespace Weldalio.Sdk.TradeProtocol.Protocols
     /// and its parameters, the form of the K-line points request (request/cmd, request/param/qsid and
     /// zjzh, which the client's replies echo). The security goes as market and stockcode, the names the
     /// client's own requests use. The page notification's command name is given by no file:
-    /// "page_changed" (Ruling 3, after INotifyPageChanged).
+    /// "page_changed" (after INotifyPageChanged).
     /// </summary>
     public sealed class ProtocolData
     {

@@ -21,7 +21,7 @@ namespace Weldalio.Api.Web
         /// <summary>
         /// How the store path of a request is encoded: as given, or (F10) Base64-encoded by the
         /// caller. Sent as the form's <c>storetype</c>: 2 for Normal, as 026's client sends, and 3,
-        /// the next free value, for F10 (README, issue 28).
+        /// the next free value, for F10.
         /// </summary>
         public enum QueryEncoding
         {

@@ -9,8 +9,8 @@ namespace Battlefield.Standard.Widgets
     /// <summary>
     /// One line of a chart: its values, drawn by PlotCanvas in the chart's plot area as a
     /// polyline from left to right, evenly spaced, scaled between their own lowest and highest
-    /// value (top = highest). Written from its callers (QuoteChart's main series, ChartScript,
-    /// PlotCanvas.FullPlot), with the chart's helpers (ChartingHelpers, NumericRange).
+    /// value (top = highest). QuoteChart's main series, ChartScript and PlotCanvas.FullPlot use it,
+    /// with the chart's helpers (ChartingHelpers, NumericRange).
     /// </summary>
     public class Series : IChartElement
     {

@@ -24,7 +24,7 @@ namespace Weldalio.Widgets.Charting
         private BarSeriesWithSameGapVisual barSeries;
         private System.Timers.Timer timer;
 
-        /// <summary>The band labels under the bars (Ruling 3: each band's range in percent).</summary>
+        /// <summary>The band labels under the bars (each band's range in percent).</summary>
         private static readonly Dictionary<QuoteChangeType, string> BandNames = new Dictionary<QuoteChangeType, string>
         {
             { QuoteChangeType.GTEP30, "≥30" },

@@ -23,7 +23,7 @@ namespace Weldalio.Widgets.LineUp
 
     /// <summary>
     /// The widgets' resource table ResXTexts.resx beside this file, read by key. Its texts were not
-    /// shipped, so the table holds no entries and every key reads null (Ruling 2: no text written).
+    /// shipped, so the table holds no entries and every key reads null (no text written).
     /// </summary>
     internal static class ResXTexts
     {

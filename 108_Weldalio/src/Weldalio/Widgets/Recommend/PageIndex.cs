@@ -3,7 +3,7 @@ namespace Weldalio.Widgets.Recommend
     /// <summary>
     /// The analytics ids that the self-stock recommendation widget sends its page actions with
     /// (WeldalioBratenor.SendActionInPage). No file gives their numbers: they take the next free ids
-    /// after the highest the program sends (Ruling 3).
+    /// after the highest the program sends.
     /// </summary>
     public enum PageIndex
     {

@@ -2,7 +2,7 @@ namespace Weldalio.Widgets.SeriesPacks
 {
     /// <summary>
     /// The fifteen bands of the day's price-change distribution (MarketUpsAndDowns), highest rise
-    /// first, as its grouping fills them (Ruling 3: numbered in that order). Their names are the
+    /// first, as its grouping fills them (numbered in that order). Their names are the
     /// chart's category keys.
     /// </summary>
     public enum QuoteChangeType

@@ -1,7 +1,7 @@
 namespace Weldalio.Widgets.SeriesPacks
 {
     /// <summary>
-    /// The daily financing net amount (the financing charts' pack, written from their callers): the
+    /// The daily financing net amount (the financing charts' pack): the
     /// day-on-day change of the financing balance, drawn as RQJEpack draws the securities-lending one.
     /// </summary>
     public class RZJEpack : RQJEpack

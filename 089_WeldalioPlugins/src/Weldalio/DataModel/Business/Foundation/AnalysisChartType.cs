@@ -12,7 +12,7 @@ namespace Weldalio.DataModel.Business.Foundation
         Bond,
         Fixed,
         BlockCandle,
-        /// <summary>The candles of the pinned security (076's favourites page's index charts; Ruling 3: the next free number).</summary>
+        /// <summary>The candles of the pinned security (076's favourites page's index charts).</summary>
         candle
     }
 }

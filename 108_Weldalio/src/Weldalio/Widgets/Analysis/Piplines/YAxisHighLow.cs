@@ -23,7 +23,7 @@ namespace Weldalio.Widgets.Analysis.Piplines
 
     /// <summary>
     /// The values on an axis, read from the replies of the series packs mapped to it (the data
-    /// analysis charts' pipelines, written from their callers): one value per point, or with Type
+    /// analysis charts' pipelines): one value per point, or with Type
     /// set only that field of each point; bad numbers are left out.
     /// </summary>
     public static class AxisValues
@@ -97,7 +97,7 @@ namespace Weldalio.Widgets.Analysis.Piplines
 
     /// <summary>
     /// An axis from its data's low to its high (of the Type field only, when set), holding what
-    /// the source asks (Ruling 4): zero, zero with a tenth of the span as space beyond the far end,
+    /// the source asks: zero, zero with a tenth of the span as space beyond the far end,
     /// or the first value as the base.
     /// </summary>
     public class YAxisHighLow : Pipeline

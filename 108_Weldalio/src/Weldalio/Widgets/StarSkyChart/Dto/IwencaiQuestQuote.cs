@@ -5,7 +5,7 @@ namespace Weldalio.Widgets.StarSkyChart.Dto
     /// <summary>
     /// A Wencai question that a star-sky coordinate menu entry can carry as its tag. Its quote field
     /// is the question's own text, which Field.Query turns into the Wencai field, as for an entry
-    /// whose tag is the question string itself (Ruling 4).
+    /// whose tag is the question string itself.
     /// </summary>
     public class IwencaiQuestQuote
     {

@@ -11,9 +11,8 @@ using Weldalio.Core.Protocols;
 namespace Weldalio.Api.Quotes.Protocols.OptionBlock
 {
     /// <summary>
-    /// The option block-trade subscription API (held by no file; written from its callers,
-    /// DataCenterService's dispatcher map and DataAccessor2.SubscribeOptionBlock, in the form of
-    /// the trend subscriptions of TrendExtention): the registered dispatchers, and the subscription
+    /// The option block-trade subscription API (for DataCenterService's dispatcher map and
+    /// DataAccessor2.SubscribeOptionBlock, in the form of the trend subscriptions of TrendExtention): the registered dispatchers, and the subscription
     /// that collects a push job from each of them.
     /// </summary>
     internal static class OptionBlockExtention
