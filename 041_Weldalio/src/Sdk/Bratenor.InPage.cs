@@ -20,8 +20,7 @@ namespace Weldalio.Sdk
     }
 
     /// <summary>
-    /// The analytics ids of the quotation page's chart actions that the chart group sends by name. No file
-    /// gives their numbers: they take the next free ids after the highest the program sends.
+    /// The analytics ids of the quotation page's chart actions that the chart group sends by name.
     /// </summary>
     public static class BratenorAction
     {
@@ -33,7 +32,7 @@ namespace Weldalio.Sdk
 
     /// <summary>
     /// The analytics page ids that a board sends its in-page actions under (089's new bid/ask board: the drag of
-    /// an order sign). No file gives the number: the next free id after <see cref="BratenorAction"/>'s.
+    /// an order sign), after <see cref="BratenorAction"/>'s.
     /// </summary>
     public enum BratenorActionPageIdEntry
     {

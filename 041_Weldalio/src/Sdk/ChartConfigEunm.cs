@@ -195,7 +195,7 @@ namespace Weldalio.Sdk
         //分时最新价横线
         TrendLatestPriceLine = 66,
 
-        // 分时成交点标注: the trend buy/sell marks' switch (063's menu item); next free below 100.
+        // 分时成交点标注: the trend buy/sell marks' switch (063's menu item).
         UpdateTrendBSMarkSwitch = 67,
         // 日K成交点标注: 063's candle buy/sell mark menu item names the CandleBSMark setting's change so.
         UpdateCandleBSMarkSwitch = CandleBSMark,
@@ -251,7 +251,7 @@ namespace Weldalio.Sdk
         TrendPriceLabelFlashingStatus = TrendLatestPriceFlashing, IsTrendLatestPriceFlashingEnabled = TrendLatestPriceFlashing,
         TrendPriceLineLabel = TrendLatestPriceLine, TrendLatestPriceLineSetting = TrendLatestPriceLine, TrendLatestPriceLinePen = TrendLatestPriceLine,
         IsShowIndicatorPanel = IndicatorPanel,
-        // The panel's own events and switches that no setting above holds: next free below 100.
+        // The panel's own events and switches that no setting above holds, below 100.
         TradeLoginStatus = 68, RealtimeTransStatusSetting = TradeLoginStatus,
         ResetDefaultConfig = 69,
         RefreshPeriodCross = 70,

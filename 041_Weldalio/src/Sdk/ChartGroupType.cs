@@ -2,10 +2,9 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// The style of an old-engine chart group (chart_style_type of 051's and 108's chart group
-    /// widgets and packs): the members their callers name, two generations in one enum. No file
-    /// gives the numbers or the order that their few range tests (for example "up to three_min")
-    /// assume: the members take the next free numbers in the order the files name them, the
-    /// older module (051) first.
+    /// widgets and packs): the members their callers name, two generations in one enum, in the
+    /// order the files name them, the older module (051) first; a few range tests compare them (for
+    /// example "up to three_min").
     /// </summary>
     public enum ChartGroupType
     {

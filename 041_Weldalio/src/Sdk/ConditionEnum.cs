@@ -91,7 +91,7 @@ public enum IndicatorManagerFromType
     IndicatorNoticePage = 2, ///< "指标消息中心页"}
     IndicatorSquarePage = 3, ///< "附图区指标广场页"}
     // Named by the indicator window's openers (016 IndicatorWindowManager, MyLanguageEditor,
-    // the web dispatcher); no file gives their numbers, so they take the next free ones.
+    // the web dispatcher).
     MainChart = 4,
     DeputyChart = 5,
     Option = 6,
@@ -168,7 +168,7 @@ public enum OptCalcField
 	Theta = 6,
     Rho = 7,
     Rlvra = 8,
-    // The error-code slot, which OptionSenseFieldCalc reads as no value (the next free number).
+    // The error-code slot, which OptionSenseFieldCalc reads as no value.
     OCF_ERROR_CODE = 9
 };
 

@@ -239,7 +239,7 @@ namespace Weldalio.Sdk
         // A device the caller does not know (the trade-detail cache's 'Unknown').
         Unknown = none,
         Others = none,
-        // The chart group's names: a mouse click, no device, keyboard or mouse (next free).
+        // The chart group's names: a mouse click, no device, keyboard or mouse.
         Click = mouse,
         IT_Click = mouse,
         left_click = mouse,
@@ -351,7 +351,7 @@ namespace Weldalio.Sdk
         SingleClick = click,
         // 063's my-creation list's name for a click.
         UserClick = click,
-        // The chart group's names: a click, no input, a right click (next free).
+        // The chart group's names: a click, no input, a right click.
         Mouse = click,
         Left = click,
         UT_Common = click,
@@ -392,7 +392,7 @@ namespace Weldalio.Sdk
         SHOW_QUOTEABOUT = hover,
         DO_NOTHING = none,
         KeyDown = SHORTCUT_BUTTON,
-        // The security grid's names: a key let go, a button clicked (a click for the button; next free for the key).
+        // The security grid's names: a key let go, a button clicked (a click for the button).
         Button_Click = click,
         KeyUp = 11,
         // The candle chart group's name for an action the program takes itself.
@@ -491,7 +491,7 @@ namespace Weldalio.Sdk
         Usa,
         UsaIndustry,
         main_chart,
-        // The chart groups' other bars (next free).
+        // The chart groups' other bars.
         risk,
         wave,
         // The popup chart of 108's futures-chain boxes (PlotRectangle).
@@ -929,7 +929,7 @@ namespace Weldalio.Sdk
         A_COLUMN, BoardType_customstock, BoardType_sharstock, C2, CustomBlock, CustomMyFavourite, CustomStrategy,
         Financial_opvalue, Financial_opvalue_no_du, Future, Futures, Futures_LNG, GLOBAL_QUOTE_LIST, New, ScreenBoard,
         SecurityHqbGrid, Stock, WencaiFormula, abnormalstock, store_block,
-        // The limit-up pools' boards (the limit-up list, consecutive boards, limit-down, sprint, opened boards; next free).
+        // The limit-up pools' boards (the limit-up list, consecutive boards, limit-down, sprint, opened boards).
         涨停列表, 连板池, 跌停板, 涨停冲刺, 开板池,
         // The older board_type names that had no board here, so that each maps by its name (GridIdentity).
         selfstock_type2, selfstock_type3, selfstock_type4, selfstock_type5, OptionWatch, market_b, market_c,

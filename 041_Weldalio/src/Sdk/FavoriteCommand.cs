@@ -38,11 +38,11 @@ namespace Weldalio.Sdk
         /// </summary>
         ShowBlockManagerSet,
         /// <summary>
-        /// The recent-stock page selects its tab's block again (after a header scheme change; the next free number)
+        /// The recent-stock page selects its tab's block again (after a header scheme change)
         /// </summary>
         SelectChanged,
         /// <summary>
-        /// A block tag of the block bar was clicked (BlockStockBarModuleItem; the next free number)
+        /// A block tag of the block bar was clicked (BlockStockBarModuleItem)
         /// </summary>
         Add,
         /// <summary>

@@ -2,8 +2,7 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// The analytics ids that 016's ChartSettingControl sends its settings' clicks under (through
-    /// BratenorControl). No file gives their numbers: they take the next free ids after the
-    /// highest the program sends.
+    /// BratenorControl).
     /// </summary>
     public enum ModuleFunctionIDS
     {

@@ -9,8 +9,8 @@ namespace Weldalio.Sdk
         DefaultSort = 0,
         NumberCheckSort = 1,
         ColorCheckSort = 2,
-        // The favourites table's names: the default sort, and the list's own order (the
-        // next free number; no mark sort applies to it).
+        // The favourites table's names: the default sort, and the list's own order (no
+        // mark sort applies to it).
         default_sort = DefaultSort,
         self_sort = 3,
         // The security grid's names: the same sorts; the list's reversed order, a column's current sort, by

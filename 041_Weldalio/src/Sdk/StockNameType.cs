@@ -14,9 +14,9 @@ namespace Weldalio.Sdk
         HistoryName = 104,
         FullName = 102,
         ShowCode = 115,
-        /// <summary>The name in the program's language (059's MCP tools; the next free number).</summary>
+        /// <summary>The name in the program's language (059's MCP tools).</summary>
         LocalizedChineseAndEnglishName = 117,
-        /// <summary>An index's full name (the security header's tooltip for US indexes; the next free number).</summary>
+        /// <summary>An index's full name (the security header's tooltip for US indexes).</summary>
         IndexFullName = 118,
     }
 }

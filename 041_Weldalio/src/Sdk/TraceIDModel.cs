@@ -2,8 +2,7 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// Service codes of the trace records (<see cref="TraceIDControl.AddTraceID(string, long, string, string, string, double)"/>)
-    /// that callers name; no file gives their numbers, so each is the next free one after the codes the
-    /// project sends (10000699).
+    /// that callers name, after the codes the project sends (10000699).
     /// </summary>
     public enum TraceIDModel : long
     {

@@ -12,7 +12,7 @@ namespace Weldalio.Sdk
         PostMarket = 3,
         ClosedMarket = 4,
         UnKnow = 5,
-        /// <summary>The call-auction phase (StockTradeStatusInfo.IsCallAuction): the next free value.</summary>
+        /// <summary>The call-auction phase (StockTradeStatusInfo.IsCallAuction).</summary>
         PhaseCall = 6,
     }
 }

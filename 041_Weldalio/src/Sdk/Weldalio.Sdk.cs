@@ -402,7 +402,7 @@ namespace Weldalio.Sdk
 		hq_hk_etf = 184,
 
 		/// <summary>
-		/// The option watch board's list of unusual option events (the next free number).
+		/// The option watch board's list of unusual option events.
 		/// </summary>
 		OptionWatch = 185,
 
@@ -410,17 +410,17 @@ namespace Weldalio.Sdk
 		board_type_option_assist = OptionWatch,
 
 		/// <summary>
-		/// The achievement-expected-increase pool's board (049; the next free number).
+		/// The achievement-expected-increase pool's board (049).
 		/// </summary>
 		THIRD_PARTY = 186,
 
 		/// <summary>
-		/// The negative stock pool's board (049; the next free number).
+		/// The negative stock pool's board (049).
 		/// </summary>
 		market_b = 187,
 
 		/// <summary>
-		/// The multi-tray stock pool's board (049; the next free number).
+		/// The multi-tray stock pool's board (049).
 		/// </summary>
 		market_c = 188,
 
@@ -438,8 +438,7 @@ namespace Weldalio.Sdk
 
 		/// <summary>
 		/// The option boards' grids (016 OptionControl): the call list, the whole-chain call and put
-		/// sides, the titled put side of the chain, the option quote board's columns (the
-		/// next free numbers).
+		/// sides, the titled put side of the chain, the option quote board's columns.
 		/// </summary>
 		call_option = 195,
 		TOTAL_OPTION_CALL = 196,
@@ -581,8 +580,7 @@ namespace Weldalio.Sdk.ModuleModel
 
 		/// <summary>
 		/// The names the newer colour converter (FieldColorKeyCoverter, ColorConvert), the label configs and
-		/// the head schemes it parses by name use; no file gives their numbers, so each takes the next free
-		/// one.
+		/// the head schemes it parses by name use.
 		/// </summary>
 		Default = 30,
 		None = 31,
@@ -617,9 +615,9 @@ namespace Weldalio.Sdk.ModuleModel
 		PriceAgainstPreSettlement = 58,
 		PriceFormat = 59,
 		Color = 60,
-		/// <summary>A rise-limit cell (FieldTextConverter shows "limitup" there in its own colour): the next free value.</summary>
+		/// <summary>A rise-limit cell (FieldTextConverter shows "limitup" there in its own colour).</summary>
 		RISE_UP_LIMIT = 61,
-		// The colour rules of the SDK's field tables (FieldConvertors.ColorMap): the next free values, in name order.
+		// The colour rules of the SDK's field tables (FieldConvertors.ColorMap), in name order.
 		AutoStockColor = 62,
 		ColorBlack = 63,
 		ColorGreen = 64,
@@ -631,18 +629,18 @@ namespace Weldalio.Sdk.ModuleModel
 		SelfRiseValue = 70,
 		SelfRiseValueK1Blue = 71,
 		ZGJGColor = 72,
-		// Named by the stock warn views; next free values in name order.
+		// Named by the stock warn views.
 		Black = 73,
 		Blue = 74,
 		NormalNoRaise = 75,
 		Quote = 76,
 		RaiseRed = 77,
 		Rise = 78,
-		// Named by HistorySuperTraderPage's status board; next free values in name order.
+		// Named by HistorySuperTraderPage's status board.
 		NeutralAxisLabel = 79,
 		Positive_Negative_neutral = 80,
 		Volume = 81,
-		// Named by the older stock warn views (WarnCreateWidget, the message list); next free, name order.
+		// Named by the older stock warn views (WarnCreateWidget, the message list).
 		Change = 82,
 		Grey = 83,
 		Percentage = 84,
@@ -652,7 +650,7 @@ namespace Weldalio.Sdk.ModuleModel
 		// The limit-up gene's next-day statistics (089 GeneFields) alternate these two.
 		HighUp = 87,
 		HighDown = 88,
-		// The security grid's names: no colour, by the sign against zero, and its coloured-text column (next free).
+		// The security grid's names: no colour, by the sign against zero, and its coloured-text column.
 		No_Color = None,
 		Number_By_Zero = rise_fall_by_zero,
 		CaiZiDuan = 89,
@@ -671,7 +669,7 @@ namespace Weldalio.Sdk.ModuleModel
 		// The flash-news items' stock tags: their rise rate's text coloured by its sign (the held rule).
 		ColoredText = CompareBaseValue,
 		// The older names 076's level-2 Hong Kong page gives its brief boards: a fixed plain colour and green are the held
-		// ones; bold and orange have none (next free).
+		// ones; bold and orange have none.
 		Stable = Normal,
 		Green = green,
 		Bold = 90,
@@ -713,10 +711,10 @@ namespace Weldalio.Sdk.ModuleModel
 		LatestChg = CompareBaseValue,
 		Basic = None,
 		// The grid header setting's: its order-number column in the plain fixed colour (Normal), and its
-		// margin-trading text column's colour (the next free number).
+		// margin-trading text column's colour.
 		Middle = Normal,
 		Start = 93,
-		// 108's paint grid: a security name coloured by its kind (an option's call or put side) (the next free number).
+		// 108's paint grid: a security name coloured by its kind (an option's call or put side).
 		G_Color_DirectionSecurityTypeSensitive = 94,
 		// 079's bid/ask board (the held rules of those kinds): its prices against the previous close, its
 		// commission ratio and difference by their sign, its field names in the header colour, its counts in the main and
@@ -922,8 +920,7 @@ namespace Weldalio.Sdk.ModuleModel
 		
 		DefineText = 53,  //自定义文本
 		
-		// The formats that FieldTextConverter and LabelConfig name and no file lists: the next free
-		// values, in name order.
+		// The formats that FieldTextConverter and LabelConfig name in name order.
 		Automation = 54,
 		DefinedText = 55,
 		HH_MM = 56,
@@ -988,11 +985,11 @@ namespace Weldalio.Sdk.ModuleModel
 		ZC003_DefineText = 115,
 		ZYIndex = 116,
 		ZYSub5 = 117,
-		/// <summary>The plain value (the stock-warn tag labels' default format): the next free value.</summary>
+		/// <summary>The plain value (the stock-warn tag labels' default format).</summary>
 		Value = 118,
-		// FuturesChain's price cells (the next free value).
+		// FuturesChain's price cells.
 		DoNotShowLargerNumber = 119,
-		// The formats of the SDK's field tables (FieldConvertors.TextMap): the next free values, in name order.
+		// The formats of the SDK's field tables (FieldConvertors.TextMap), in name order.
 		ChangeStockRatio = 120,
 		ColorStockUnit = 121,
 		ColorVolume = 122,
@@ -1015,7 +1012,7 @@ namespace Weldalio.Sdk.ModuleModel
 		// The Telsatix field types' formats (FieldTypeConvert): the value as sent, and a number.
 		Original = 139,
 		Number = 140,
-		// Named by the stock warn views; next free values in name order.
+		// Named by the stock warn views.
 		BlackNormal = 141,
 		CtrlGDotP = 142,
 		Decimal2 = 143,
@@ -1029,11 +1026,11 @@ namespace Weldalio.Sdk.ModuleModel
 		d3 = precise_3,
 		d0 = 148,
 		yi_shou = 149,
-		// Named by the older stock warn views (WarnCreateWidget, the message list); next free, name order.
+		// Named by the older stock warn views (WarnCreateWidget, the message list).
 		Default = 150,
 		OptionalStock = 151,
 		Standard = 152,
-		// Named by BottomPanel's index labels; next free, name order.
+		// Named by BottomPanel's index labels.
 		Float1 = 153,
 		Float_Percent = 154,
 		// The level-2 big-trade title's latest price (three decimals) and rise rate (two decimals, signed): the held
@@ -1049,14 +1046,14 @@ namespace Weldalio.Sdk.ModuleModel
 		Symbol = QFWZAF,
 		Base = QFWPriceType,
 		// The security grid's names: a whole number, a percentage; the rise rate, the trading-halt and the full-code
-		// columns' own formats (next free).
+		// columns' own formats.
 		Integer = d0,
 		Percent = percentage,
 		RiseRate = 155,
 		Stop = 156,
 		FullCode = 157,
 		// The older names 076's level-2 Hong Kong page gives its brief boards: plain, two decimals, a number, a percentage
-		// and hundred millions are the held forms; the extended percentage and the board name have none (next free).
+		// and hundred millions are the held forms; the extended percentage and the board name have none.
 		FMT_NORMAL = Normal,
 		FMT_DATA_2 = precise,
 		FMT_DEC = number,
@@ -1075,11 +1072,11 @@ namespace Weldalio.Sdk.ModuleModel
 		Is_Add_Percent_2 = QFWPct,
 		Is_Amount_5 = no_demo_money,
 		// The option chain's names: the option price format (期权保留4位小数) and the five-decimal form it
-		// shows option prices in (the next free number).
+		// shows option prices in.
 		OptionPreciseFormat = option_precise,
 		FiveDecimal = 161,
 		// 097's quote header: the rise as a signed price, the rise rate as a signed two-decimal percentage,
-		// the value's own text (the held forms that print so); a latest time with its date has none (next free).
+		// the value's own text (the held forms that print so); a latest time with its date has none.
 		Price_Always_Flush_With_Sign = QFWZAF,
 		Format_As_Condition = QFWPct,
 		Value_As_Specified = String,
@@ -1127,7 +1124,7 @@ namespace Weldalio.Sdk.ModuleModel
 		// 016's DIY container's title: the latest price (the held price form).
 		FlowPrice = Price,
 		// 108's new header tags: the sector's signed rise rate (as RisePercentage); the brief pop-up's values
-		// (a decimal with thousands separators: no held form writes them, the next free number).
+		// (a decimal with thousands separators).
 		PercentageIntCaseA = QFWPct,
 		DecimalWithQianfenWei = 166,
 		// 108's new security header (the held forms that print so): the name's own text, the signed rise, the
@@ -1150,7 +1147,7 @@ namespace Weldalio.Sdk.ModuleModel
 		Text_AddPlus = QFWPct,
 		// 108's option underlying strip: the security's name as the reply gives it (the held plain-text form).
 		enm_Ext = String,
-		// 108's soft data grid cells: a value already in percent ("12.35%", the next free number); a
+		// 108's soft data grid cells: a value already in percent ("12.35%"); a
 		// signed rate ("+1.23%", the held signed two-decimal form).
 		Value_100 = 167,
 		Per_100 = QFWPct,

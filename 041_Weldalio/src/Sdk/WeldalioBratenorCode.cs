@@ -2,7 +2,6 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// Analytics ids of the stock warn's new-condition clicks (the older create widget's condition rows).
-    /// No file gives them: the next free ids after the highest the program sends.
     /// </summary>
     public enum WeldalioBratenorCode
     {

@@ -89,7 +89,7 @@ namespace Weldalio.Sdk
         Family_ZiJinChaoDi = 74,
         // The A/H panel's trend popup (081's HkWidthHsWidget).
         Us = 75,
-        // 103's limit-up gene: the history trend popup of a limit-up day (the next free id).
+        // 103's limit-up gene: the history trend popup of a limit-up day.
         dayhistory_with_jalsavan_amp = 76,
         // 108's tick panes (TickVolumePack, TickPositionPack: as 051's candle DMI pane) and the big-money trend pane's arrows.
         finance = 77,

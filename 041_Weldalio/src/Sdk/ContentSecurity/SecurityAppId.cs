@@ -50,7 +50,7 @@ namespace Weldalio.Sdk.ContentSecurity
         /// </summary>
         [Description("顶部右上角搜索框")]
         SearchBox =382,
-        // The discovery's app rename (the application name app), and its added web address (next free).
+        // The discovery's app rename (the application name app), and its added web address.
         QuickLaunch = DiscoverApplicationName,
         Discovery_Search = 383,
         // The quotation page's handicap tabs check their new names under this name: the custom tab name scene.

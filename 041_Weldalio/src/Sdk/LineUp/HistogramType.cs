@@ -15,7 +15,7 @@ namespace Weldalio.Sdk.LineUp
         /// </summary>
         TwoWayHistogram = 1,
         /// <summary>
-        /// 以0为基坐标的柱状图 (GridCellVisual's plain bar from zero; the next free number)
+        /// 以0为基坐标的柱状图 (GridCellVisual's plain bar from zero)
         /// </summary>
         NormalHistogram = 2
     }

@@ -26,7 +26,7 @@ namespace Weldalio.Sdk.LineUp
         DigitalHistogram = 3,
 
         /// <summary>
-        /// 不展示图形 (the code cell's and GridCellVisual's "no visual"; next free number)
+        /// 不展示图形 (the code cell's and GridCellVisual's "no visual")
         /// </summary>
         None = 4,
 

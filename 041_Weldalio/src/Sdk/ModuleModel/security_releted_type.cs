@@ -4,7 +4,7 @@ namespace Weldalio.Sdk.ModuleModel
     /// How a chart group maps the security it is given before showing it: not at all, to its related
     /// index, to its Hong Kong counterpart, ... The members are the names the chart groups of both
     /// generations use: the spellings of "no relation" share 0, the value an unset
-    /// releted_type has; the others take the next free numbers in the order the files name them.
+    /// releted_type has; the others follow in the order the files name them.
     /// </summary>
     public enum security_releted_type
     {

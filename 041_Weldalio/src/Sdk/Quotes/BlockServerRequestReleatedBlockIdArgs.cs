@@ -18,9 +18,9 @@ namespace Weldalio.Sdk.Quotes
         /// <summary>The blocks a security belongs to, "id,name,index code,count;..." (RequestSecurityBlockNamesV2).</summary>
         get_sercurity_belongs_block = 18,
         BlockBelongReq = 18,
-        /// <summary>A block-server function on a block name (102's select-stock button; the next free funcid).</summary>
+        /// <summary>A block-server function on a block name (102's select-stock button).</summary>
         ActiveFetchInitOptional = 23,
-        /// <summary>The header of a block by its name (070's test tool; the next free funcid).</summary>
+        /// <summary>The header of a block by its name (070's test tool).</summary>
         Get_Current_Block_Hender = 24,
         /// <summary>A market's session, trade date and time zone (RequestTodayTimeInfoV2), which time_zone_market_info_service keeps.</summary>
         BLOCK_TIME_INFO = BlockServerRequestReleatedBlockIdArgs.TimeInfoRequestId,

@@ -20,8 +20,8 @@ namespace Weldalio.Api.Web
     {
         /// <summary>
         /// How the store path of a request is encoded: as given, or (F10) Base64-encoded by the
-        /// caller. Sent as the form's <c>storetype</c>: 2 for Normal, as 026's client sends, and 3,
-        /// the next free value, for F10.
+        /// caller. Sent as the form's <c>storetype</c>: 2 for Normal, as 026's client sends, and 3
+        /// for F10.
         /// </summary>
         public enum QueryEncoding
         {
