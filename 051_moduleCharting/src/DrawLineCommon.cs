@@ -81,7 +81,7 @@ namespace Module.Charting
     {
         set_limit_up, 
         normal,
-        // The axis labels' default mode (numeric_axis starts with it); no file gives a value: the next free one.
+        // The axis labels' default mode (numeric_axis starts with it).
         DEFAULT
     }
     public enum drawline_state

@@ -14,7 +14,7 @@ namespace Weldalio.Core
     String,
     VALUE,
     UnsignedFixedPoint2,
-    /// <summary>A time value (the sort reply's time columns; the next free number).</summary>
+    /// <summary>A time value (the sort reply's time columns).</summary>
     DateTime = 9,
     /// <summary>The name the sort replies give floating-point values.</summary>
     Double = Floating,
@@ -22,11 +22,11 @@ namespace Weldalio.Core
     unknown = UserDefined,
     /// <summary>The beat pane's name for a text value (its empty opening-price placeholder).</summary>
     STRING_MATCH = String,
-    /// <summary>Whole numbers shown in 万/亿 units, 32-bit ones and prices (FieldTextConverter's cases; the next free numbers).</summary>
+    /// <summary>Whole numbers shown in 万/亿 units, 32-bit ones and prices (FieldTextConverter's cases).</summary>
     Int64 = 10,
     Int32 = 11,
     Price = 12,
-    /// <summary>UTF-8 text (the Python formulas' request fields; the next free number).</summary>
+    /// <summary>UTF-8 text (the Python formulas' request fields).</summary>
     String_UTF8 = 13,
     /// <summary>The name the Telsatix field types give 64-bit whole numbers (FieldTypeConvert).</summary>
     Long = Int64,

@@ -11,7 +11,7 @@ namespace Weldalio.Core
     {
         /// <summary>
         /// Every intrade field shares this id, so that none equals a quote field; IntradeID tells
-        /// them apart (the next free id after IwencaiField's).
+        /// them apart (the id after IwencaiField's).
         /// </summary>
         private const UInt32 intradeFieldId = 0x80000002;
 

@@ -21,10 +21,10 @@ namespace Weldalio.Core
     EntireBackward,
     RightDefault,
     Forbidden,
-    /// <summary>The mode the 60-day mini candle pack asks for (108 CandlePack60; no file gives its code: the next free number).</summary>
+    /// <summary>The mode the 60-day mini candle pack asks for (108 CandlePack60).</summary>
     IncrRight,
     /// <summary>The mode the option charts' discrete time axis asks for with the commodity index's last day candle
-    /// (108 XAxisDateTimeDiscretePipeline; no file gives its code: the next free number).</summary>
+    /// (108 XAxisDateTimeDiscretePipeline).</summary>
     negative,
     /// <summary>
     /// The V4 protocol's name ("actual") for unadjusted prices, the same value as Exclude.

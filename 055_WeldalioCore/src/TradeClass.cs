@@ -27,7 +27,7 @@ namespace Weldalio.Core
     SH_SELL_QUEUE,
     /// <summary>The class that the tick (trade-by-trade) reply's fields are registered under.</summary>
     By_trade,
-    /// <summary>The session the V2 tick dispatcher requests as trade history rather than as a US pre/post-market range (no file gives its number: the next free one).</summary>
+    /// <summary>The session the V2 tick dispatcher requests as trade history rather than as a US pre/post-market range.</summary>
     QMT = 18,
     /// <summary>The exchange's regular trade: the pool that quotes are merged into, where the stock fields are read.</summary>
     ExchangeTrade = Stock,
@@ -58,17 +58,17 @@ namespace Weldalio.Core
     Shanghai = Stock,
     /// <summary>The pre- and post-market sessions together, the class the US extended-hours tick requests are made for (no file gives its number: a free one).</summary>
     PrePostMarkets = 19,
-    /// <summary>The class the quote tables create their header columns' fields under (no file gives its number: the next free one).</summary>
+    /// <summary>The class the quote tables create their header columns' fields under.</summary>
     Future = 20,
     /// <summary>The class the quote tables' real-time columns are made under (068's cell factory): the stock class, as the quote fields are.</summary>
     RealTime = Stock,
-    /// <summary>The class of the pools' own columns that no quote server gives (108's results pool, its forecast column; no file gives its number: the next free one).</summary>
+    /// <summary>The class of the pools' own columns that no quote server gives (108's results pool, its forecast column).</summary>
     Other = 21,
-    /// <summary>The class of the finance chart's cash-flow rows (108 Charting/FinanceData; no file gives its number: the next free one).</summary>
+    /// <summary>The class of the finance chart's cash-flow rows (108 Charting/FinanceData).</summary>
     Finance = 22,
-    /// <summary>The class of an extended field that the main widget asks for by its id (no file gives its number: the next free one).</summary>
+    /// <summary>The class of an extended field that the main widget asks for by its id.</summary>
     Extend = 23,
-    /// <summary>The class of the plain fields that the trade client's quote requests name (no file gives its number: the next free one).</summary>
+    /// <summary>The class of the plain fields that the trade client's quote requests name.</summary>
     Simple = 24,
     /// <summary>The cash (spot) market's class, as the AI-similarity page looks its columns up: the stock class.</summary>
     cash = Stock,
@@ -80,9 +80,9 @@ namespace Weldalio.Core
     /// <summary>The names the script (formula) indicator handlers give the cash market's class when they look their extra fields up: the stock class, as cash.</summary>
     Cash = Stock,
     SPOT = Stock,
-    /// <summary>The class of the fields a Python indicator asks for by id (no file gives its number: the next free one).</summary>
+    /// <summary>The class of the fields a Python indicator asks for by id.</summary>
     QUAMEVIK = 26,
-    /// <summary>The class of a level-2 field that 108's new header tags ask for by id (no file gives its number: the next free one).</summary>
+    /// <summary>The class of a level-2 field that 108's new header tags ask for by id.</summary>
     Level2 = 27,
     /// <summary>The V1 sort parser's key class for the Chinese shares its rows hold: the stock class, as A.</summary>
     CN = Stock,

@@ -17,19 +17,19 @@ namespace Weldalio.Table.BaseModel
         telsatix,
         telsatix_index,
         intrade,
-        /// <summary>A data-API column (its code in DataAPIData; the next free number).</summary>
+        /// <summary>A data-API column (its code in DataAPIData).</summary>
         DataAPI,
-        /// <summary>The row-number column a favourites' scheme leads with (the next free number).</summary>
+        /// <summary>The row-number column a favourites' scheme leads with.</summary>
         排序,
-        /// <summary>A column of several numbers (the security grid's; the next free number).</summary>
+        /// <summary>A column of several numbers (the security grid's).</summary>
         DoubleArray,
-        /// <summary>The smart stock pick's iwencai and Telsatix-indicator columns (the next free numbers).</summary>
+        /// <summary>The smart stock pick's iwencai and Telsatix-indicator columns.</summary>
         Wencai,
         TelsatixIc,
         // The wencai header search's name for an iwencai field column (RelatedObj the IwencaiField, as iwc).
         IWencai = iwc,
         // The table-head MCP tool's names: an iwencai and a Telsatix column, and for a column the field library lacks,
-        // one with an id (custom) and one without (the next free numbers).
+        // one with an id (custom) and one without.
         IwencaiField = iwc,
         TelsaTixField = telsatix,
         CustomField = 11,
@@ -51,7 +51,7 @@ namespace Weldalio.Table.BaseModel
         // The names the 108 table's header and helper test an alignment by (none: not set).
         none = Auto, RIGHT = Right, CENTER = Center,
         Default = Auto,
-        // The option chain's: text columns (code, name, industry) left, every other column right (the next free number).
+        // The option chain's: text columns (code, name, industry) left, every other column right.
         Unify = 4,
     }
 
@@ -91,21 +91,20 @@ namespace Weldalio.Table.BaseModel
         COMMON,
         /// <summary>The name the Wencai cells give the colour by the value's sign against zero.</summary>
         ZeroColor = rise_fall_by_zero,
-        // The security grid's names (108 SecurityGridWidget): no colour and its coloured-text column (the next free
-        // numbers), the colour by the sign against zero.
+        // The security grid's names (108 SecurityGridWidget): no colour and its coloured-text column, the colour by the sign against zero.
         No_Color = 32,
         // 108's field item's starting colour: no colour (the same as No_Color).
         None = No_Color,
         CaiZiDuan = 33,
         Number_By_Zero = rise_fall_by_zero,
-        // The smart stock pick's colour of an iwencai column's second value (the next free number).
+        // The smart stock pick's colour of an iwencai column's second value.
         COLOR_INDEX_VALUE2 = 34,
-        // The wencai header search's colour of an added iwencai column (the next free number).
+        // The wencai header search's colour of an added iwencai column.
         cwTip = 35,
         // The table-head MCP tool's colours of a new column: the common colour.
         Default = plain,
         Normal = plain,
-        // 108's new header tags' sector rise rate, by its sign (the next free number; the SDK colour of that name).
+        // 108's new header tags' sector rise rate, by its sign (the SDK colour of that name).
         WithData = 36,
     }
 
@@ -175,7 +174,7 @@ namespace Weldalio.Table.BaseModel
         /// <summary>The name the Wencai cells give the percentage format.</summary>
         Percentage = percentage,
         // The security grid's names (108 SecurityGridWidget): a whole number, the rise rate, the trading-halt and
-        // the full-code columns' formats (the next free numbers), a percentage.
+        // the full-code columns' formats, a percentage.
         Integer = 61,
         RiseRate = 62,
         Stop = 63,
@@ -183,7 +182,7 @@ namespace Weldalio.Table.BaseModel
         Percent = percentage,
         // The smart stock pick's default format: text (the value 0's format).
         DEFAULT = text,
-        // The wencai header search's format of an added iwencai column (the next free number).
+        // The wencai header search's format of an added iwencai column.
         cw_100 = 65,
         // The table-head MCP tool's format of a new column: text (the value 0's format).
         NoFormat = text,

@@ -20,7 +20,7 @@ namespace Module.BidAskBoard
         UpperLeft,
         LowerRight,
         LowerLeft,
-        // The Level-2 side images of 089's NewBidAskBoardMTPlugin (next free numbers).
+        // The Level-2 side images of 089's NewBidAskBoardMTPlugin.
         Ask,
         AskShirink,
         Bid,

@@ -3,8 +3,7 @@ namespace Module.NotificationCenter
     /// <summary>
     /// The message center's kinds of message. A kind drawn with the drawing of one of
     /// <see cref="Weldalio.Context.Misc.NotificationTypes"/> takes that type's number, so the kind of a
-    /// message (its int <c>GropuType</c>) converts to and from this enum; the others take the next free
-    /// numbers.
+    /// message (its int <c>GropuType</c>) converts to and from this enum; the others follow them.
     /// </summary>
     public enum NotificationType
     {

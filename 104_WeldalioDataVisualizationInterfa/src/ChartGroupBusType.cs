@@ -14,8 +14,8 @@ namespace Weldalio.DataVisualization.Interface
         /// </summary>
         DiyPageGroup,
         /// <summary>
-        /// The chart groups' and linkage managers' finer kinds, named by their callers; no file
-        /// gives their numbers, so they take the next free ones in the order the files name them.
+        /// The chart groups' and linkage managers' finer kinds, named by their callers, in the
+        /// order the files name them.
         /// </summary>
         NoDIYAreaInDIYPage,
         NoDIYAreaInMultiStock,

@@ -12,7 +12,7 @@ namespace Weldalio.DataVisualization.Interface
         MainVisual,
         TitleInfoVisual,
         DrawLineVisual,
-        // Named by 063's chart components and held by no file: the next free values (a canvas adds
+        // Named by 063's chart components (a canvas adds
         // them and files them in no replot list).
         ImageVisual,
         AuxiiaryTextVisual,

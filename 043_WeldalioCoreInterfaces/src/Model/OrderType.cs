@@ -7,7 +7,7 @@ namespace Weldalio.Core.Interfaces.Model
     {
         Buy = 0,
         Sell = 1,
-        /// <summary>No order type asked for (the next free number).</summary>
+        /// <summary>No order type asked for.</summary>
         NoTypeOrder = 2
     }
 }

@@ -105,12 +105,12 @@ namespace Weldalio.Context.Misc
         Notification_Center,
 
         /// <summary>
-        /// The helper bar switch that BlockStrategyBarContainer reads (next free value).
+        /// The helper bar switch that BlockStrategyBarContainer reads.
         /// </summary>
         EASTMONEYHELPERBAR,
 
         /// <summary>
-        /// The wencai result view's auto-refresh and local-sync switches (the Sdk's names, next free values).
+        /// The wencai result view's auto-refresh and local-sync switches (the Sdk's names).
         /// </summary>
         SELFSYNC_ONWITHLOGOUT,
         IWENCAI_STRATEGY_LOCALSYNC

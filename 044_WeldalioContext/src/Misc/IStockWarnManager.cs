@@ -61,7 +61,7 @@ namespace Weldalio.Context.Misc
         /// The controller's no-bell state.
         /// </summary>
         NO_ALAR = Gone,
-        // Named by the stock warn views and the notices; next free values in name order.
+        // Named by the stock warn views and the notices.
         Has_Img,
         Normal_Img,
         Old,

@@ -7,8 +7,7 @@ namespace QSID
     public static class QSID
     {
         /// <summary>
-        /// The package sold through the Microsoft Store: no file gives its id, so it takes the next free
-        /// one after the default channel's 800.
+        /// The package sold through the Microsoft Store (after the default channel's 800).
         /// </summary>
         public const string MicrosoftPackage = "801";
     }

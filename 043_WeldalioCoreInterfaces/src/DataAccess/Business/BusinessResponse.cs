@@ -15,7 +15,7 @@ namespace Weldalio.Core.Interfaces.DataAccess.Business
         Unknow = 5,
         /// <summary>The name 023's call-auction parser gives ResponseSourceFormatError (its other version's name).</summary>
         FormatError = ResponseSourceFormatError,
-        /// <summary>The request's arguments were refused before it was sent (next free numbers after the reply parsers' 6-10).</summary>
+        /// <summary>The request's arguments were refused before it was sent (after the reply parsers' 6-10).</summary>
         InvalidArgument = 11,
         /// <summary>The server answered with nothing.</summary>
         EmptyServerResponse = 12,
@@ -33,14 +33,14 @@ namespace Weldalio.Core.Interfaces.DataAccess.Business
         ResponseTimeout = TimeOut,
         Fail = Failed,
         Failure = Failed,
-        /// <summary>Codes the reply parsers set that no file gives a number for: the next free numbers.</summary>
+        /// <summary>Codes the reply parsers set.</summary>
         APIFailedNoResult = 6,
         ResponseSourceFormatError = 7,
         DATAEXCEPTION = 8,
         OTHER = 9,
         Errors = 10,
         UnknowError = Unknow,
-        /// <summary>Codes the data providers set (next free numbers): the service answered with an error status,
+        /// <summary>Codes the data providers set: the service answered with an error status,
         /// a request or reply could not be (de)serialized, no reply came, a reply could not be read, an empty body.</summary>
         ParseError = 14,
         SerializeError = 15,

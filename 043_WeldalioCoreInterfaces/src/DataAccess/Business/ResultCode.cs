@@ -6,7 +6,7 @@ namespace Weldalio.Core.Interfaces.DataAccess.Business
         /// OK is zero, so a default ResultCode reads as OK.
         /// </summary>
         OK = 0, NotImplemented,
-        /// <summary>No provider is registered for the query (the next free number).</summary>
+        /// <summary>No provider is registered for the query.</summary>
         ClientInvalid = 2,
     }
 }

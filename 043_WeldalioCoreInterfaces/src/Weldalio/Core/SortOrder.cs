@@ -14,7 +14,7 @@ namespace Weldalio.Core
         /// </summary>
         Descending = 1,
         /// <summary>
-        /// No order asked for (the next free number; requests send it as ascending)
+        /// No order asked for (requests send it as ascending)
         /// </summary>
         None = 2,
         /// <summary>

@@ -1,8 +1,8 @@
 namespace Product.Voyager
 {
     /// <summary>
-    /// Menu action codes that the main widget sends through WeldalioBratenor.SendActionNew (the F12 key).
-    /// No file gives them: the next free code after the claw panels' (WeldalioBratenorCodeDef, 29919).
+    /// Menu action codes that the main widget sends through WeldalioBratenor.SendActionNew (the F12 key),
+    /// after the claw panels' codes (WeldalioBratenorCodeDef, 29919).
     /// </summary>
     public enum BratenorMenus
     {

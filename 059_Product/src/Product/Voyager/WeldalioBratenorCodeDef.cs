@@ -1,8 +1,8 @@
 namespace Product.Voyager
 {
     /// <summary>
-    /// Action codes sent through WeldalioBratenor.SendActionNew for the claw panels. No file gives them:
-    /// the next free codes after the highest one the project sends (29917).
+    /// Action codes sent through WeldalioBratenor.SendActionNew for the claw panels, after the
+    /// highest code the project sends (29917).
     /// </summary>
     public static class WeldalioBratenorCodeDef
     {

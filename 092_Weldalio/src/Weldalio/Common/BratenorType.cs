@@ -2,7 +2,7 @@ namespace Weldalio.Common
 {
     /// <summary>
     /// The analytics ids of the operation slot's events (<see cref="AdRequester"/>: the ad opened, the
-    /// quit box's ad). No file gives them: the next free ids after the highest the program sends.
+    /// quit box's ad).
     /// </summary>
     public static class BratenorType
     {

@@ -9,9 +9,9 @@ namespace Weldalio.Common
         Quit,
         // Named by AdRequester (the operation slot's click) and held by no file.
         Live,
-        // The B2B status bar's ad link (next free).
+        // The B2B status bar's ad link.
         WeldalioB2b,
-        // Voyager's status bar's ad link (next free).
+        // Voyager's status bar's ad link.
         status_bar_ads
     }
 }

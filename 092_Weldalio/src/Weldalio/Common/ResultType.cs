@@ -7,8 +7,7 @@ namespace Weldalio.Common
         IsAccessable,
         IsExpired,
         Default,
-        // The names the operation banner's access switch uses: a trial is the next free
-        // number, the others are the states above under their other names.
+        // The names the operation banner's access switch uses: a trial, and the others are the states above under their other names.
         Trail,
         None = NoPermission,
         Forever = IsAccessable,

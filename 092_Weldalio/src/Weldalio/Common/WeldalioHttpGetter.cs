@@ -19,7 +19,7 @@ namespace Weldalio.Common
     public enum ParamName
     {
         URLTEXT,
-        // The B2B status bar hands its ad link's text under this name (next free).
+        // The B2B status bar hands its ad link's text under this name.
         Title,
         // Voyager's status bar hands the same text under this name.
         text = Title

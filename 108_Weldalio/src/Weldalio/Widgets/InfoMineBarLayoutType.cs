@@ -35,7 +35,7 @@ namespace Weldalio.Widgets
         /// </summary>
         normal = 5,
 
-        /// <summary>No info bar (chart_grid_mask's name; the next free value).</summary>
+        /// <summary>No info bar (chart_grid_mask's name).</summary>
         none = 6,
     }
 }

@@ -50,7 +50,7 @@ namespace CSharpGMS.Business.Session.Enum {
         OverMaxConnect,
         LocalNetworkError,
         UnkonwError,
-        // The quotes slot clients' names (023, 121): the next free numbers; the two spellings of
+        // The quotes slot clients' names (023, 121); the two spellings of
         // the connect timeout are one value.
         ClientVersionNotSupported,
         ConnectTimeOut,

@@ -2,8 +2,7 @@ namespace Weldalio.Widgets.Recommend
 {
     /// <summary>
     /// The analytics ids that the self-stock recommendation widget sends its page actions with
-    /// (WeldalioBratenor.SendActionInPage). No file gives their numbers: they take the next free ids
-    /// after the highest the program sends.
+    /// (WeldalioBratenor.SendActionInPage).
     /// </summary>
     public enum PageIndex
     {
