@@ -603,7 +603,7 @@ namespace Weldalio.DataVisualization
     }
 
     /// <summary>
-    /// The candle chart group's core, which no shipped partial holds: the security and its data
+    /// The candle chart group's core: the security and its data
     /// feed (the candle request and the intraday candle subscription), the crosshair and title,
     /// the mouse (crosshair, dragging the candles), the arrow keys and the wheel, the charts'
     /// calculate / bind / draw passes, and the interfaces' indicator calls.

@@ -8,7 +8,7 @@ namespace Weldalio.DataVisualization
     /// <summary>
     /// A candle sub-chart that runs a Python formula indicator (the candle chart group makes it for
     /// a Python pack): the twin of <see cref="CandlePineScriptPack"/> over the built
-    /// <see cref="CandlePythonFormulaDataHandler"/>. No file holds it.
+    /// <see cref="CandlePythonFormulaDataHandler"/>.
     /// </summary>
     public class CandleFormulaPack : CandleBasePack, IFormulaGettable
     {

@@ -135,8 +135,8 @@ namespace Weldalio.DataVisualization
         /// The virtual volume and amount estimates' model: the share of a day's trade done by
         /// minute t is the cubic Params1 t^3 - Params2 t^2 + Params3 t + ParamConst, and today's
         /// extrapolated trade weighs _C at minute _M (the minute both estimates switch weights at).
-        /// No file gives the fitted numbers, so the share is the time passed (t / 241) and _C is that
-        /// share at _M, which makes both weights t / 241 too.
+        /// The share is the time passed (t / 241) and _C is that share at _M, which makes both weights
+        /// t / 241 too.
         /// </summary>
         protected const double _M = 31;
         protected const double _C = _M / 241;

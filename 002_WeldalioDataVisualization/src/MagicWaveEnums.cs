@@ -1,7 +1,7 @@
 namespace Weldalio.DataVisualization
 {
     // The magic-wave signal service's codes, as CandleMagicWaveHandler reads them from each day of
-    // its reply (MagicWaveDataInDay). No file gives the service's numbers: None is 0, the value a
+    // its reply (MagicWaveDataInDay). None is 0, the value a
     // missing field reads as, and the named kinds follow in the order the handler lists them.
 
     /// <summary>

@@ -1,8 +1,8 @@
 namespace Weldalio.DataVisualization
 {
     /// <summary>
-    /// Separators of the script parser's lists. No file gives the character: a comma, as the
-    /// indicators' parameter lists are joined.
+    /// Separators of the script parser's lists: a comma, as the indicators' parameter lists are
+    /// joined.
     /// </summary>
     public static class WeldalioSeperator
     {

@@ -8,8 +8,8 @@ namespace Weldalio.CompositeControl
 {
     /// <summary>
     /// The level-2 settings box's right column (323 wide): the examples of what level-2 shows, one
-    /// under another in a scrolling list. The examples themselves (their pictures and texts) were
-    /// not shipped, so the list holds only what a caller adds to <see cref="Items"/>.
+    /// under another in a scrolling list. The list holds only what a caller adds to
+    /// <see cref="Items"/>.
     /// </summary>
     public class Level2ExampleItems : UserControl
     {

@@ -10,7 +10,7 @@ namespace Weldalio.CompositeControl
     {
         public static void ShowOpenAccountWindow()
         {
-            Weldalio.Core.Protocols.Logger.Info("[TradeAccountMenu] open-account window asked: the ad service that gives its page is a stand-in, nothing to show");
+            Weldalio.Core.Protocols.Logger.Info("[TradeAccountMenu] open-account window asked: the ad service that gives its page is not reached, nothing to show");
         }
     }
 }

@@ -195,49 +195,49 @@ namespace Weldalio.Util
         StrategyBacktestingSquareDetail,
         DomainWhiteList,
         GlobalsettingBindTelephoneUrl,
-        // The feedback window's share address (092 CommonHelpers); no file gives the address, so it has no entry in ReplaceUrls.
+        // The feedback window's share address (092 CommonHelpers); it has no entry in ReplaceUrls.
         sys_feedback_ys_share,
-        // The F10 page's futures address (092 F10WebPage); no file gives the address, so it has no entry in ReplaceUrls.
+        // The F10 page's futures address (092 F10WebPage); it has no entry in ReplaceUrls.
         FutureIndex,
-        // A security's trade days and sessions over a date range (041 TradeDayAndTimeManager); no file gives the address, so it has no entry in ReplaceUrls.
+        // A security's trade days and sessions over a date range (041 TradeDayAndTimeManager); it has no entry in ReplaceUrls.
         GetTradeTimeList,
-        // The live view's page (108 LiveViewWidget, a theme name in its {0}); no file gives the address, so it has no entry in ReplaceUrls.
+        // The live view's page (108 LiveViewWidget, a theme name in its {0}); it has no entry in ReplaceUrls.
         LiveView,
         // The option board's analysis page (016 OptionDataBoardCtl: month, kind, money kind and the board's id in its
-        // {0}-{3}); no file gives the address, so it has no entry in ReplaceUrls.
+        // {0}-{3}); it has no entry in ReplaceUrls.
         OptionAnalysisWebPage,
         // A futures contract's spot prices (041 CommodityDataManager: code, spot id, count and period in its {0}-{3})
-        // and the spot list of the futures kinds; no file gives the addresses, so they have no entry in ReplaceUrls.
+        // and the spot list of the futures kinds; they have no entry in ReplaceUrls.
         CommodityDataV2,
         CommodityDataInfoV2,
-        // The option indicators' gateway (041 OpsIndicatorClientManager), as host:port; no file gives the address, so
-        // it has no entry in ReplaceUrls (the workspace's HttpReplaceConfig.json points it at a gateway).
+        // The option indicators' gateway (041 OpsIndicatorClientManager), as host:port; it has no entry in ReplaceUrls
+        // (the workspace's HttpReplaceConfig.json points it at a gateway).
         Gateway_OpsIndicator,
         // The AI F10 page (092 F10WebPage, in the normal F10's form: the address, the market's old id and the code);
-        // no file gives the address, so it has no entry in ReplaceUrls.
+        // it has no entry in ReplaceUrls.
         AiF10,
-        // The version history's base address (016 VersionHistory, which appends its query to it); no file gives the
-        // address, so it has no entry in ReplaceUrls.
+        // The version history's base address (016 VersionHistory, which appends its query to it); it has no entry in
+        // ReplaceUrls.
         upgrade_base_path,
-        // The trace service's statistics upload (041 Net.TraceSend, gzipped, the app id as a query parameter); no file
-        // gives the address, so it has no entry in ReplaceUrls.
+        // The trace service's statistics upload (041 Net.TraceSend, gzipped, the app id as a query parameter); it has no
+        // entry in ReplaceUrls.
         TraceStatistic,
         // The strategy back-testing home page (016 StrategyBacktestingWindow.OpenHomePage: code, market id, market name,
         // code name and theme in its {0}-{4}) and the strategy details page, without and with the back-test id (code,
-        // code name, market id, theme, indicator id, version, type, from and back id in its {0}-{8}); no file gives
-        // the addresses, so they have no entry in ReplaceUrls.
+        // code name, market id, theme, indicator id, version, type, from and back id in its {0}-{8}); they have no
+        // entry in ReplaceUrls.
         BackTestingPageUrl,
         StrategyDetailsPageUrl,
         StrategyDetailsPageUrlWithBack,
         // A futures contract's position and basis page (108 DiyPositionAnalysisWidget: code and theme name in its {0}-{1});
-        // no file gives the address, so it has no entry in ReplaceUrls.
+        // it has no entry in ReplaceUrls.
         GetPositionBasis,
-        // The chart settings help page (016 ChartSettingControl's K-line mode tip); no file gives the address, so it has no
-        // entry in ReplaceUrls.
+        // The chart settings help page (016 ChartSettingControl's K-line mode tip); it has no entry in
+        // ReplaceUrls.
         ChartSet,
         // The formula editor's back-test query of a cloud indicator (016 MyLanguageEditor: the indicator id in its {0})
-        // and the page telling the user why a self-made indicator was renamed (016 MyLanguageEditor's web window); no
-        // file gives the addresses, so they have no entry in ReplaceUrls.
+        // and the page telling the user why a self-made indicator was renamed (016 MyLanguageEditor's web window); they
+        // have no entry in ReplaceUrls.
         BackTestIndicatorCloudInfo,
         SelfIndicatorNameChangeTip,
     }

@@ -412,8 +412,7 @@ namespace Weldalio.DataModel.Business
 
         /// <summary>
         /// 均价期货: the domestic futures market whose contracts are not among the four exchanges with
-        /// level-2 order quotes (IsProOrderFuture), that is 上海黄金 (no file names the market;
-        /// its codes are cut to their letters, not to a main contract's variety).
+        /// level-2 order quotes (IsProOrderFuture), that is 上海黄金 (its codes are cut to their letters, not to a main contract's variety).
         /// </summary>
         public static bool IsAvgFutures(this Market market) => market.IsDomesticFuture() && !market.IsProOrderFuture();
 

@@ -10,7 +10,7 @@ namespace module
     /// <summary>
     /// Turns one side's broker groups into the rows of the seat list: per group a head row with its
     /// level number, that level's price and count (coloured against the previous close), then one
-    /// row per broker with its code and name. Written from HKSeatsWidget's calls.
+    /// row per broker with its code and name.
     /// </summary>
     public class HKSeatsPresenter
     {

@@ -3,8 +3,8 @@ using System;
 namespace Weldalio.Core
 {
     /// <summary>
-    /// The half of MonitorService that the native engine held. Stand-in: the engine's network
-    /// monitor is not in the source, so its state (the monitor switch, the request/push filter and
+    /// Stand-in for the native engine's half of MonitorService: the engine's network
+    /// monitor is not part of this program, so its state (the monitor switch, the request/push filter and
     /// the package counters) is kept here in managed memory. Nothing in this build captures
     /// packages (the engine did), so the counters read zero.
     /// </summary>

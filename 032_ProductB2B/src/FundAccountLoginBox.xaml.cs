@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Product.B2B
 {
     /// <summary>
-    /// The login box of the editions whose instance factories make one that no file held (CyriVio, DalteNo, JalviRen,
+    /// The login box of the editions whose instance factories make this shared one (CyriVio, DalteNo, JalviRen,
     /// LorroZa, QuameNo, SydeNo, TorbeVel, ZalvoTro, ZenriZo: each edition's LoginBoxContentSpecial is this box;
     /// CyraRio's, ZalmeVo's and TorlaRio's offer their older boxes' kinds): a fund account
     /// verified by the drawn code or a certificate, the pair most editions offer.

@@ -16,7 +16,7 @@ namespace Product.B2B
         /// <summary>No reply: the sign-in server is not rebuilt.</summary>
         public static Task<byte[]> StartSendDataTask(IPEndPoint endPoint, string otherData, string password)
         {
-            Logger.Warning($"sign-in request to {endPoint}: the sign-in server is a stand-in, no reply");
+            Logger.Warning($"sign-in request to {endPoint}: the sign-in server is not reached, no reply");
             return Task.FromResult<byte[]>(null);
         }
 

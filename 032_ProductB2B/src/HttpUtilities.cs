@@ -7,7 +7,7 @@ using System.Threading.Tasks;
 namespace Product.B2B
 {
     /// <summary>
-    /// The HTTP calls of the B2B product's web requests, which its callers name and no file held: a GET of an
+    /// The HTTP calls of the B2B product's web requests, which its callers name: a GET of an
     /// address's text goes through the library's shared HTTP client (proxy and logging as everywhere else), and
     /// so do the POSTs of a form or a JSON body.
     /// </summary>

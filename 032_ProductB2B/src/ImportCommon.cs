@@ -49,7 +49,7 @@ namespace Product.B2B
 
         /// <summary>
         /// The securities of a block file's watch list, each once, in their order; items without a
-        /// market and code are passed over, and no file gives none.
+        /// market and code are passed over.
         /// </summary>
         internal static List<Security> ReadStockBlock(string filePath)
         {

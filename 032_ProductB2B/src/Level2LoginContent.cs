@@ -73,8 +73,8 @@ namespace Product.B2B
 
         protected async void SaveBtn_Click(object sender, RoutedEventArgs e)
         {
-            // Any mode other than Level2 closes the dialog with DialogResult true and never checks
-            // the credentials.
+            // Any mode other than the sign-in by account (LoginByAccount) closes the dialog with
+            // DialogResult true and never checks the credentials.
             if (this.Model.L2LoginTypes != L2LoginTypes.LoginByAccount)
             {
                 CloseWindow();

@@ -3,8 +3,8 @@ namespace Product.B2B
     /// <summary>
     /// 登录类型: what a sign-in asks for (quotes and trading, trading only, a guest's quotes, ...)
     /// and the environment it goes to. The trading login request sends it as one character
-    /// (WeituoHelper's login_type). No file gives the characters, so they are the digits in the
-    /// order the callers name the kinds; the behaviour records' names (GuestView,
+    /// (WeituoHelper's login_type): the digits in the order the callers
+    /// name the kinds; the behaviour records' names (GuestView,
     /// MarketAndTrade, OnlyTrade, OnlyMarket) are the same kinds under their other names.
     /// </summary>
     public enum LoginTypes

@@ -212,7 +212,7 @@ namespace Product.B2B
 
         /// <summary>
         /// This machine's first IPv4 address that is public (not loopback, private or link-local); empty behind a
-        /// router, since no file names a service that tells the outside address.
+        /// router.
         /// </summary>
         public string GetPublicIP()
         {

@@ -13,7 +13,7 @@ namespace Weldalio.CompositeControl.WatchAssistParameterModel
         /// <summary>Big trades: the hand count and the multiple of the average trade.</summary>
         public const double FuturesBigBuySellDefaultHand = 10;
         public const double FuturesBigBuySellDefaultMultiple = 5;
-        /// <summary>No file gives the option defaults: they stay at the type's default.</summary>
+        /// <summary>The options stay at the type's default.</summary>
         public const double OptionBigBuySellDefaultHand = default;
         public const double OptionBigBuySellDefaultMultiple = default;
 

@@ -6,8 +6,7 @@ namespace Weldalio.Util.IPC
 {
     /// <summary>
     /// The kinds of message on the shared-memory channel. RPC requests, replies and callbacks are
-    /// 7, 8 and 9 (the channel's own comments); CategoryBarRequest, the kind its debug log shows,
-    /// takes.
+    /// 7, 8 and 9 (the channel's own comments); CategoryBarRequest is the kind its debug log shows.
     /// </summary>
     public enum IPCDataType
     {

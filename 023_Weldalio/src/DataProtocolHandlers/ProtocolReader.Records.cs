@@ -11,7 +11,7 @@ using Weldalio.DataModel.Business;
 namespace DataProtocolHandlers
 {
     /// <summary>
-    /// The record reading of ProtocolReader that no file held (ReadRecords, CreateTable,
+    /// The record reading of ProtocolReader (ReadRecords, CreateTable,
     /// ReadStockOrders, which its rows, data set and order list call): the HD file in the buffer is
     /// the one 121's HxFile/HdFile read for V2 replies, so the values are read as HxFile reads
     /// them (the V1 reader's own field types and text reading first), a push (Ascending) with the

@@ -3,8 +3,8 @@ using Weldalio.Core.Protocols;
 namespace PackLayouts
 {
     /// <summary>
-    /// The part of UltiDataPackLayout (BinaryPack.cs) that no file held: the check of a record file
-    /// once ParseFiile has copied it out of the pack, written from that one caller.
+    /// The part of UltiDataPackLayout (BinaryPack.cs) that checks a record file
+    /// once ParseFiile has copied it out of the pack.
     /// </summary>
     internal partial class UltiDataPackLayout
     {

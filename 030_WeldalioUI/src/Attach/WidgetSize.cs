@@ -42,7 +42,7 @@ namespace Weldalio.UI.Attach
 
         /// <summary>
         /// The user centre's account buttons, which fill their bar (059 UserInfoCenterPopuoControl):
-        ///; no standard padding, as the NP sizes.
+        /// no standard padding, as the NP sizes.
         /// </summary>
         Full,
 

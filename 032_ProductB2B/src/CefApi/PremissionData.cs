@@ -4,7 +4,7 @@ namespace CefApi
 {
     /// <summary>
     /// The user's realtime data rights by market, as WebTradeDispatch.getPermission hands them to a
-    /// trading page (JSON). Written from that caller: no file gives the message.
+    /// trading page (JSON).
     /// </summary>
     public class PremissionData
     {

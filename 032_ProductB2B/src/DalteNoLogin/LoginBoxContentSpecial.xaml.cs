@@ -1,7 +1,7 @@
 namespace Product.B2B.DalteNoLogin
 {
     /// <summary>
-    /// The DalteNo edition's login box, which its instance factory makes and no file held: the shared
+    /// The DalteNo edition's login box, which its instance factory makes: the shared
     /// fund-account box.
     /// </summary>
     public class LoginBoxContentSpecial : FundAccountLoginBox

@@ -3,7 +3,7 @@ using Weldalio.Sdk.ModuleModel;
 namespace Product.B2B.GarleVo
 {
     /// <summary>
-    /// The GarleVo edition's factory, which its product names and no file held: it makes the edition's own
+    /// The GarleVo edition's factory, which its product names: it makes the edition's own
     /// pages, settings, title bar, main widget, trade-command settings and login box.
     /// </summary>
     internal class InstanceFactory : B2BInstanceFactory

@@ -3,7 +3,7 @@ using Weldalio.Sdk.ModuleModel;
 namespace Product.B2B.JalviRen
 {
     /// <summary>
-    /// The JalviRen edition's factory, which its product names and no file held: the edition's own Hong Kong and
+    /// The JalviRen edition's factory, which its product names: the edition's own Hong Kong and
     /// Iwencai pages, main widget and title bar; the base settings and pages otherwise, the information page of
     /// the siblings' four news tabs, and the shared fund-account login box.
     /// </summary>

@@ -3,7 +3,7 @@ using Weldalio.Sdk.ModuleModel;
 namespace Product.B2B.MelleTor
 {
     /// <summary>
-    /// The MelleTor edition's factory, which its product names and no file held: the edition's own pages, tab and
+    /// The MelleTor edition's factory, which its product names: the edition's own pages, tab and
     /// key settings and login box; the base shell (main widget, title bar) and favourites and Iwencai pages.
     /// </summary>
     internal class InstanceFactory : B2BInstanceFactory

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Product.B2B.NormeVikLogin
 {
     /// <summary>
-    /// The NormeVik edition's login box, which its instance factory makes and no file held: the shared
+    /// The NormeVik edition's login box, which its instance factory makes: the shared
     /// fund-account box with the accounts and verification of the edition's older box (LoginBoxWidget.YH).
     /// </summary>
     public class LoginBoxContentSpecial : FundAccountLoginBox

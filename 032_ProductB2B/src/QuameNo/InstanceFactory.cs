@@ -3,7 +3,7 @@ using Weldalio.Sdk.ModuleModel;
 namespace Product.B2B.QuameNo
 {
     /// <summary>
-    /// The QuameNo edition's factory, which its product names and no file held: the edition's own favourites,
+    /// The QuameNo edition's factory, which its product names: the edition's own favourites,
     /// Hong Kong and information pages; the base shell (main widget, title bar), settings and pages otherwise,
     /// and the shared fund-account login box.
     /// </summary>

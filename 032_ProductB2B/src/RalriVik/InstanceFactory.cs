@@ -3,7 +3,7 @@ using Weldalio.Sdk.ModuleModel;
 namespace Product.B2B.RalriVik
 {
     /// <summary>
-    /// The RalriVik edition's factory, which its product names and no file held: it makes the edition's own
+    /// The RalriVik edition's factory, which its product names: it makes the edition's own
     /// pages (its futures page the four-quadrant overview), settings, main widget and login box (it has no
     /// title bar of its own: the base one).
     /// </summary>

@@ -3,7 +3,7 @@ using Weldalio.Sdk.ModuleModel;
 namespace Product.B2B.TorlaRio
 {
     /// <summary>
-    /// The TorlaRio edition's factory, which its product names and no file held: the base shell (main widget,
+    /// The TorlaRio edition's factory, which its product names: the base shell (main widget,
     /// title bar), settings and pages, the information page of the siblings' four news tabs, and the fund-account
     /// login box with the verification of the edition's older box.
     /// </summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Product.B2B.TorlaRioLogin
 {
     /// <summary>
-    /// The TorlaRio edition's login box, which its instance factory makes and no file held: the shared
+    /// The TorlaRio edition's login box, which its instance factory makes: the shared
     /// fund-account box with the account and verification kinds of the edition's older box (LoginBoxWidget.GD).
     /// </summary>
     public class LoginBoxContentSpecial : FundAccountLoginBox

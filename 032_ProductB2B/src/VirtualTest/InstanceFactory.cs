@@ -3,7 +3,7 @@ using Weldalio.Sdk.ModuleModel;
 namespace Product.B2B.VirtualTest
 {
     /// <summary>
-    /// The VirtualTest edition's factory, which its product names and no file held: the edition's own market
+    /// The VirtualTest edition's factory, which its product names: the edition's own market
     /// page, tab and key settings and login box; the base shell (main widget, title bar) and pages otherwise, and
     /// the information page of the siblings' four news tabs.
     /// </summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Product.B2B.ZalmeVoLogin
 {
     /// <summary>
-    /// The ZalmeVo edition's login box, which its instance factory makes and no file held: the shared
+    /// The ZalmeVo edition's login box, which its instance factory makes: the shared
     /// fund-account box with the accounts and verification of the edition's older box (LoginBoxWidget.SG).
     /// </summary>
     public class LoginBoxContentSpecial : FundAccountLoginBox

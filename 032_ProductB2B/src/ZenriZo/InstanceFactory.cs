@@ -3,7 +3,7 @@ using Weldalio.Sdk.ModuleModel;
 namespace Product.B2B.ZenriZo
 {
     /// <summary>
-    /// The ZenriZo edition's factory, which its product names and no file held: the base shell (main widget,
+    /// The ZenriZo edition's factory, which its product names: the base shell (main widget,
     /// title bar), settings and pages, the information page of the siblings' four news tabs, and the shared
     /// fund-account login box.
     /// </summary>

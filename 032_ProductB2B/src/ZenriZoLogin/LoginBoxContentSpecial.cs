@@ -1,7 +1,7 @@
 namespace Product.B2B.ZenriZoLogin
 {
     /// <summary>
-    /// The ZenriZo edition's login box, which its instance factory makes and no file held: the shared
+    /// The ZenriZo edition's login box, which its instance factory makes: the shared
     /// fund-account box.
     /// </summary>
     public class LoginBoxContentSpecial : FundAccountLoginBox

@@ -11,7 +11,7 @@ namespace Weldalio.Core
 {
     /// <summary>
     /// What the V1 sort and realtime requests of DataCenterExtension.11/.12/.13 (and the requests of the
-    /// other 023 partials) call and no file holds:
+    /// other 023 partials) call:
     /// the split of a sort request by market, the merge of the markets' sorted rows, the local sort
     /// of securities over the data pool, and the request text and trace forms (the last forward to
     /// 121's JoinKeyValuesV2/V3 and AddRequestLog, which do the same work under their names).

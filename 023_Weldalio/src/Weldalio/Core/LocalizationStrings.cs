@@ -4,9 +4,8 @@ namespace Weldalio.Core
 {
     /// <summary>
     /// The sign-in texts (messages, and the form values the auth requests carry) that AuthCenter
-    /// reads by name. They are the program's resources "Weldalio.Core.LocalizationStrings", which
-    /// were not shipped: no text is written here, each member reads its resource by its own name,
-    /// and a read throws MissingManifestResourceException until the resources are present.
+    /// reads by name. They are the program's resources "Weldalio.Core.LocalizationStrings": each
+    /// member reads its resource by its own name, and a read throws MissingManifestResourceException until the resources are present.
     /// </summary>
     public static class LocalizationStrings
     {

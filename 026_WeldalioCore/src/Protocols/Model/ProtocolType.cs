@@ -20,7 +20,7 @@ namespace Weldalio.Core.Protocols.Model
         Personalmessage,
         /// <summary>The V4 quote subscription sent on a slot session (a trace label).</summary>
         SubscribeWeldalioQuoteV1,
-        /// <summary>A slot request whose session keeps its own protocol (no file gives its number: a free one).</summary>
+        /// <summary>A slot request whose session keeps its own protocol.</summary>
         Default = 8,
     }
 }

@@ -6,8 +6,8 @@ namespace Weldalio.DrawLineLib.Graphics
 	/// Tool IDs that GraphicsBase tests by name. The four lines are the two-point lines whose
 	/// start/end extension and arrows DrawLineCommon turns into the saved left/right sides and back
 	/// (WeldalioDrawLineType's horizontal, horizontal ray, vertical and ray lines); GraphicsBase tests
-	/// them only together. 外盘主连 and 内盘主连 are kept from cloud sync: no file gives their IDs and
-	/// no graphic of this code carries them, so they lie past ToolType.Max, where no tool is.
+	/// them only together. 外盘主连 and 内盘主连 are kept from cloud sync: no graphic
+	/// of this code carries them, so they lie past ToolType.Max, where no tool is.
 	/// </summary>
 	public enum FtnPredefined
 	{

@@ -4,7 +4,7 @@ using App.Parsing;
 namespace Weldalio.Core.Protocols;
 
 /// <summary>
-/// The push reader DataSessionV1 calls; no file held it.
+/// The push reader DataSessionV1 calls.
 /// </summary>
 public partial class DataResponseV1
 {
@@ -13,7 +13,7 @@ public partial class DataResponseV1
     /// valid <see cref="UltiDataHead"/> and its data), dest is that block in a whole pack (head, then
     /// body), which the session reads as it reads a reply, and the result is true. The compressed
     /// quote (PACKET_PUSH_QUOTE) and market-field (PACKET_MARKET_FIELD) pushes of the later push
-    /// versions have a layout that no file gives, so they are not decoded: dest stays empty and the
+    /// versions are not decoded: dest stays empty and the
     /// session keeps its first reading of the pack, as it does for any push it cannot read.
     /// </summary>
     internal static unsafe bool ParsePackSynPush(byte* pszPack, int iLen, PushVer pushVer, out byte[] dest)

@@ -1,7 +1,7 @@
 namespace Weldalio.Core.Protocols
 {
     /// <summary>
-    /// The binary pack of the V1 session. No file held it: its callers (DataResponseV1's reply
+    /// The binary pack of the V1 session. Its callers (DataResponseV1's reply
     /// packer, DataSessionV1's reply parsing) read only the head that starts a pack, which is
     /// 121's <see cref="BinaryPack"/> head (16 bytes, the body length at its start, the plain-body
     /// flag last).

@@ -5,7 +5,7 @@ namespace Weldalio.Core.Protocols
 
     /// <summary>
     /// One entry of an HD file's index (<see cref="HdV1IndexHead"/>): the security of a run of
-    /// records. No file of the project held it; its fields are the ones ProtocolReader reads
+    /// records. Its fields are the ones ProtocolReader reads
     /// (market, code, first record, record count), laid out as 121's HdFile reads the same entry
     /// of a V2 order file: 24 bytes, the market id byte, 15 bytes of ASCII code (zero-padded), two ints.
     /// </summary>

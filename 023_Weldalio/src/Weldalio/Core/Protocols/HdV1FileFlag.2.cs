@@ -3,7 +3,7 @@ using System.Collections.Generic;
 namespace Weldalio.Core.Protocols
 {
     /// <summary>
-    /// The parts of an HD file past its flag that ProtocolReader asks for and no file held: the
+    /// The parts of an HD file past its flag that ProtocolReader asks for: the
     /// field descriptors, and the index (or block head) that follows them when the head is longer
     /// than the flag and descriptors (StructHeadSize), as 121's HxFile and HdFile read them.
     /// </summary>

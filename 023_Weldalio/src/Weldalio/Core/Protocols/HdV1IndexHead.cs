@@ -6,7 +6,7 @@ namespace Weldalio.Core.Protocols
     /// <summary>
     /// The index of an HD file, past its field descriptors (HdV1FileFlag.GetFileIndexHead): an int
     /// count, then that many <see cref="HdV1BucketIndex"/>, as 121's HdFile reads the index of a V2
-    /// order file. No file of the project held it; written from ProtocolReader, its one reader.
+    /// order file. ProtocolReader reads it.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public unsafe struct HdV1IndexHead

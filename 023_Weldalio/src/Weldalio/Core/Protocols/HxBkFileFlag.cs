@@ -2,7 +2,7 @@ namespace Weldalio.Core.Protocols
 {
     /// <summary>
     /// The head of a block record file, which HdV1FileFlag.GetFileBKFileHead finds past the field
-    /// descriptors. No file of the project held it and no reader takes a field of it: its one
+    /// descriptors. No reader takes a field of it: its one
     /// caller (ProtocolReader.TryGetBuckets) asks it only for the index head at the place it points to.
     /// </summary>
     public unsafe struct HxBkFileFlag

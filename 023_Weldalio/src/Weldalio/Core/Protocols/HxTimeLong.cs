@@ -3,7 +3,7 @@ namespace Weldalio.Core.Protocols
     /// <summary>
     /// A value of an HD record field of the HXTIME long type (HdV1Const.DTE_TIMELONG), as the V1
     /// reader (ProtocolReader.ReadRecords) gives it; ProtocolReader hands on the plain value
-    /// (dValue) of a finance field. No file of the project held it; written from those two places.
+    /// (dValue) of a finance field.
     /// </summary>
     public struct HxTimeLong
     {

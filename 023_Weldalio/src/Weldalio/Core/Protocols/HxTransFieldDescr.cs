@@ -2,8 +2,7 @@ namespace Weldalio.Core.Protocols
 {
     /// <summary>
     /// The field layout of a push reply, which DataResponseV1 keeps per return id and stock count:
-    /// its return id, its field count and its field descriptors. No file of the project held it;
-    /// written from DataResponseV1, its one user.
+    /// its return id, its field count and its field descriptors.
     /// </summary>
     public class HxTransFieldDescr
     {

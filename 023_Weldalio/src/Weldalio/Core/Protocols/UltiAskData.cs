@@ -3,8 +3,8 @@ namespace Weldalio.Core.Protocols
     using System;
 
     /// <summary>
-    /// The text of one V1 request block, written after its <see cref="UltiDataHead"/>. No file held
-    /// it: LegacyRequestCodec makes it from the request text, and the block takes the form a reply
+    /// The text of one V1 request block, written after its <see cref="UltiDataHead"/>.
+    /// LegacyRequestCodec makes it from the request text, and the block takes the form a reply
     /// block has (<see cref="UltiReplyData"/>: the data length and the text length, then the text),
     /// a request carrying text only.
     /// </summary>

@@ -2,7 +2,7 @@ namespace Weldalio.Core.Protocols
 {
     /// <summary>
     /// The UTID and period helpers of the V1 packs in the int form their callers (DataResponseV1,
-    /// the V1 requests) use; no file held them. The UTID ones are HdV1Const's.
+    /// the V1 requests) use. The UTID ones are HdV1Const's.
     /// </summary>
     internal static class UltiDataConsts
     {

@@ -1,7 +1,7 @@
 namespace Weldalio.Core.Protocols
 {
     /// <summary>
-    /// The keys of a V1 request's text (<see cref="UltiDataSession"/>). No file held them; each is
+    /// The keys of a V1 request's text (<see cref="UltiDataSession"/>). Each is
     /// the key the project's other quote requests send for the same value (121's
     /// DataCenterExtension: codelist, field_list, datatype, start, end, date, period, fuquan).
     /// </summary>

@@ -6,7 +6,7 @@ namespace Weldalio.Core.Protocols
     /// <summary>
     /// The values of one V1 request, keyed by <see cref="UltiDataFormat"/>, which DataCenterExtension's
     /// V1 requests fill and DataCenter.RequestDataV1Async sends under an <see cref="UltiDataHead"/>.
-    /// No file held it; its text is the request form LegacyRequestCodec reads: key=value lines.
+    /// Its text is the request form LegacyRequestCodec reads: key=value lines.
     /// </summary>
     public class UltiDataSession
     {

@@ -1,8 +1,8 @@
 namespace Weldalio.Gms.Protocolton.Common
 {
     /// <summary>
-    /// Protocol names that request models put in their [Protocol] attribute (written from those
-    /// callers): V4 is the name WeldalioSerialization serializes as a V4 request.
+    /// Protocol names that request models put in their [Protocol] attribute:
+    /// V4 is the name WeldalioSerialization serializes as a V4 request.
     /// </summary>
     public static class ProtocolVersion
     {
