@@ -3,8 +3,8 @@ using Weldalio.DataVisualization.Interface;
 
 namespace Weldalio.Interface
 {
-    // The chart linkage's parameters and the parts a linked chart or widget implements, written from
-    // their callers (ChartLinkageManager, 016 DiyWidgetContainer): only the members they use.
+    // The chart linkage's parameters and the parts a linked chart or widget implements, as
+    // ChartLinkageManager and 016 DiyWidgetContainer use them.
 
     /// <summary>
     /// Where a linkage comes from or goes to: the kind of chart group, the candle chart group's hash

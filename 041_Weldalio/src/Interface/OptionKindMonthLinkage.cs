@@ -4,7 +4,7 @@ using Weldalio.Core;
 namespace Weldalio.Interface
 {
     // The option kind-and-month linkage of a custom page's option boards (108 OptionDataBoardWidget), in the newer
-    // chart linkage (ChartLinkageManager), written from the board's calls: only the members it uses.
+    // chart linkage (ChartLinkageManager), as the board uses it.
 
     /// <summary>A widget whose option kind, month and security can be set from another board of its group.</summary>
     public interface IOptionKindMonthSettable

@@ -18,8 +18,8 @@ namespace Weldalio.Screenshot.Helpers
     }
 
     /// <summary>
-    /// Takes screenshots: the pixels of the screen area asked for, as a frozen bitmap. The cutting and
-    /// drawing window of the tool was not shipped, so the whole area is taken and no figure is drawn
+    /// Takes screenshots: the pixels of the screen area asked for, as a frozen bitmap. No cutting or
+    /// drawing window is shown: the whole area is taken and no figure is drawn
     /// (<see cref="ScreenshotConfigModel.FigureCount"/> stays 0).
     /// </summary>
     public class ScreenshotHelper

@@ -5,7 +5,7 @@ namespace Weldalio.Sdk
     /// <summary>
     /// An advert comment that the danmaku controller sends through ConsoleCommands.DanmakuSendCommand
     /// when an ad barrage trigger fires: its text, what a click on it does, and the operation slot's
-    /// business key and id (written from DanmakuController, its one maker).
+    /// business key and id (used by DanmakuController).
     /// </summary>
     public class AdvertisingDanmuInfo
     {

@@ -4,7 +4,7 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// Counts how often each named timer callback ran (its callers pass their timer's name on each
-    /// tick, from pool threads). Written from those callers.
+    /// tick, from pool threads).
     /// </summary>
     public class BaseDotNetControlInstance
     {

@@ -19,7 +19,7 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// The web side's grant of the unusual big trades to users without Level-2 (063's big-trade chart function and
-        /// menu item read it beside the Level-2 check). No file sets it, so it stays off and the Level-2 check decides.
+        /// menu item read it beside the Level-2 check). It stays off, so the Level-2 check decides.
         /// </summary>
         public bool IsWebOpenUnusualBigTrade { get; set; }
 

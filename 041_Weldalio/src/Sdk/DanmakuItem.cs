@@ -5,8 +5,7 @@ namespace Weldalio.Sdk
     /// <summary>
     /// One danmaku comment as the danmaku server's list gives it (type, id, uid, ctime, content, the
     /// font's colour index, animate, agree_num, agree_key), with the security it was asked for.
-    /// Written from DanmakuView, which fills and draws it, and the controller that echoes a sent
-    /// comment.
+    /// DanmakuView fills and draws it, and the controller echoes a sent comment.
     /// </summary>
     public class DanmakuItem
     {

@@ -2,8 +2,7 @@ using Flight.Base;
 
 namespace Weldalio.Sdk
 {
-    // What 016's DIY container hands the widgets of its tabs, written from that caller: only the
-    // members it uses.
+    // What 016's DIY container hands the widgets of its tabs.
 
     /// <summary>A widget of a DIY container's tab that follows the container's link group.</summary>
     public interface IMainChartGroupPageInteractive

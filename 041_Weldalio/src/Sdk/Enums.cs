@@ -476,7 +476,7 @@ namespace Weldalio.Sdk
         MyLanguageIndex,
         TrendColor,
         MoneyMakingEffect,
-        // Named by 063's time-area shadow (a spread chart's bar) and held by no file.
+        // Named by 063's time-area shadow (a spread chart's bar).
         Spread,
         // The bars the legacy pages (076) ask for.
         ChinaIndex,
@@ -576,7 +576,7 @@ namespace Weldalio.Sdk
         OperateConditionOrder,
         ConditionSetButtonStatus,
         SmallWindowRequestPosition,
-        // Named by 063's place-order menu and held by no file.
+        // Named by 063's place-order menu.
         trading_command,
         // Named by the chart group's futures position lines and order menu.
         Card,
@@ -668,7 +668,7 @@ namespace Weldalio.Sdk
         RegitEvent,
         CancelEvent,
         SendMessage,
-        // Named by 063's place-order menu and held by no file.
+        // Named by 063's place-order menu.
         shell,
         // Named by the chart group (subscribe to an event, ask for its state, refresh the cost and resting
         // lines, order from the chart).

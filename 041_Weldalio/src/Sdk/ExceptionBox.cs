@@ -6,7 +6,6 @@ namespace Weldalio.Sdk
     /// <summary>
     /// A modal error box for an exception caught in a UI handler (UIDemoCommand's plug-in load and run, 108's
     /// RankControl): the caller's caption as the title, the exception's message and, below it, its full text.
-    /// Written from those callers, which pass a caption and the exception.
     /// </summary>
     public static class ExceptionBox
     {

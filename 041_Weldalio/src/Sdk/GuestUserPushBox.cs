@@ -9,8 +9,8 @@ using Weldalio.UI.Controls;
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// The prompt a guest user gets where a feature needs a registered account (written from the
-    /// callers of Helpers.ShowGuestUserMessageBox): either the given lines, one a paragraph, or one
+    /// The prompt a guest user gets where a feature needs a registered account (shown by
+    /// Helpers.ShowGuestUserMessageBox): either the given lines, one a paragraph, or one
     /// message whose highlighted words take the highlight brush; a button closes it.
     /// </summary>
     public class GuestUserPushBox : UserControl

@@ -5,7 +5,7 @@ using Weldalio.UI.Controls;
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// A line's colour button for a settings grid (written from its caller, 063's delegate settings form): the button
+    /// A line's colour button for a settings grid (used by 063's delegate settings form): the button
     /// shows the brush key at the line's opacity, and cb, what goes into the grid's cell, holds it centred there.
     /// </summary>
     public static partial class Helpers

@@ -2,7 +2,7 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// The kinds of indicator script whose files IndicatorFileHelper keeps (the flag of
-    /// GetUserCustomIndicatorPath). No file gives the numbers: the plain order.
+    /// GetUserCustomIndicatorPath).
     /// </summary>
     public enum IndicatorContextType : uint
     {

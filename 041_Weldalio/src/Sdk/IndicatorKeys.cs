@@ -185,7 +185,7 @@ namespace Weldalio.Sdk
         /// </summary>
         public static readonly string TickPositionPack = "TickPositionPack";
 
-        // Keys that callers name and no file gives a value for: each is its own name, as its siblings'
+        // Keys that callers name: each is its own name, as its siblings'
         // are (051's pack tables and 108's CompareManager use "TradeTrendAndMaPack", "fenshi9zhuan").
         public static readonly string AfterVolumePack = "AfterVolumePack";
         public static readonly string BbiPack = "BbiPack";

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// A quick command of the function search (written from local_function_command_provider and the
-    /// F10 command data): its shown name, what it does (open a page, a web page or run a command) and
+    /// A quick command of the function search (as local_function_command_provider and the
+    /// F10 command data give it): its shown name, what it does (open a page, a web page or run a command) and
     /// its parameters ("pageid" for a page, "CommandId" for a command).
     /// </summary>
     public class IwencaiCommand

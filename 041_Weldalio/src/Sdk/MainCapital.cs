@@ -4,8 +4,8 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// Stand-in (billing): the main-capital indicator's ("主力密码") purchase and feature pages.
-    /// They are the billing service's web pages, opened like MagicWave's, but no file gives their
-    /// addresses, so here each call only logs that the page is not available. The indicator stays
+    /// They are the billing service's web pages, opened like MagicWave's; without their
+    /// addresses, each call only logs that the page is not available. The indicator stays
     /// behind its right check (AuthTokenExtension.IsMainCapital), which nothing here passes.
     /// </summary>
     public static class MainCapital

@@ -29,8 +29,8 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
-        /// The address a mini app opens: the one given, else the one kept under the app type's name
-        ///; null when neither is set.
+        /// The address a mini app opens: the one given, else the one kept under the app type's name;
+        /// null when neither is set.
         /// </summary>
         public string AddressOf(MinAppType type, string url)
         {

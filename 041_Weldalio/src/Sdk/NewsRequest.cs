@@ -8,8 +8,8 @@ using Weldalio.Core.Protocols;
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// The news and information requests on the data centre's information service (written from its
-    /// callers: <see cref="NewsCenter"/>, the B2B product's <c>NewsRequestB2B</c>, which gives the
+    /// The news and information requests on the data centre's information service (used by
+    /// <see cref="NewsCenter"/>, the B2B product's <c>NewsRequestB2B</c>, which gives the
     /// items their page links, the news box, the report widget and the futures news widget).
     /// A security's list of one kind comes whole from the server; it is handed out in pages of
     /// <see cref="PageSize"/> items, and a page's offset is the number of items the caller then

@@ -8,7 +8,7 @@ namespace Weldalio.Sdk
         Normal = 0,
         Condition = 1,
         // The order client's entrust lines (059's CopyHqDataHandler): a normal entrust is Normal, a
-        // withdrawal.
+        // withdrawal WithdrawOrder.
         Currencyorder = Normal,
         WithdrawOrder = 2,
         // 063's trade condition line reads the entrust line's kind so: an order at the trend chart's price is a normal

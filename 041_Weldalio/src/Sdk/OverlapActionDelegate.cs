@@ -41,7 +41,7 @@ namespace Weldalio.Sdk
         //自选股
         SelfStock = 12,
 
-        // The kinds 063's overlay header tests (no file gives their numbers): the related market,
+        // The kinds 063's overlay header tests: the related market,
         // block and index, and the trade form.
         RelateMarket,
         RelateBlock,

@@ -31,8 +31,7 @@ namespace Weldalio.Sdk
         // The paint grid's request function's smart sort: the list reordered by CheckSort, not
         // paged.
         智能排序 = 8,
-        // The header-setting menu's mark sort: the marked securities (a number or a colour mark) go up
-        //.
+        // The header-setting menu's mark sort: the marked securities (a number or a colour mark) go up.
         WithUp = 9,
         // The sort-restore link's name for the list's own (custom) order.
         by通达讯自定义 = self_sort,

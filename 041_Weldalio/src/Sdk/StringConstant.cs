@@ -11,8 +11,7 @@ namespace Weldalio.Sdk
         public static string CurrentPath = Path.GetDirectoryName((Assembly.GetEntryAssembly()).Location);
 
         /// <summary>
-        /// The candle chart's zoom-lock button tips, unlocked and locked. No file gives their text
-        ///.
+        /// The candle chart's zoom-lock button tips, unlocked and locked.
         /// </summary>
         public const string LockZoomScaleTips = "锁定K线缩放比例";
         public const string LockZoomScaleOpenTips = "解除K线缩放比例锁定";

@@ -10,8 +10,8 @@ using Weldalio.UI.Controls;
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// A short message shown in a popup beside (or over) an element and closed after some seconds
-    ///: the text of a resource key, then a plain text, either may be
+    /// A short message shown in a popup beside (or over) an element and closed after some seconds:
+    /// the text of a resource key, then a plain text, either may be
     /// empty. With no element the popup is placed by the mode alone (MousePoint: at the mouse).
     /// </summary>
     public class TippBox : UserControl

@@ -8,8 +8,8 @@ using Weldalio.Sdk.Config;
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// The trade client's sync messages as the main widget and the trade protocol handlers hand them on
-    /// (written from those callers): the account of the K-line points ("qsid=...&amp;zjzh=..."), the
+    /// The trade client's sync messages as the main widget and the trade protocol handlers hand them on:
+    /// the account of the K-line points ("qsid=...&amp;zjzh=..."), the
     /// client's buy/sell-point states, clearing the points when the client logs out or the account
     /// changes, and the charts told to draw their points again (<see cref="BtsPonitReplotEvent"/>: the
     /// "DAY" period for the candle charts, the trend for the others).

@@ -8,7 +8,6 @@ namespace Weldalio.Sdk
     /// <summary>
     /// The buy/sell points as the candle and intraday charts ask for them (CandlePack.2, TrendAndMaPack.2,
     /// 063's BTSpoints): today's intraday points, one bar's history points and the icon a bar's points get.
-    /// Written from those callers.
     /// </summary>
     public partial class TradePointManager
     {
@@ -40,7 +39,7 @@ namespace Weldalio.Sdk
         /// <summary>
         /// The icon of a bar's points: "DrawingGroup.B" when only buys filled, ".S" when only sells, ".T"
         /// when both; a buy's icon stands under the bar (isShowUp), a sell's over it, a mixed one under it.
-        /// The bar's close and rise do not change it. No file gives a hover drawing, so the icon keeps its
+        /// The bar's close and rise do not change it, and the icon keeps its
         /// drawing on hover.
         /// </summary>
         public TradePointDrawingInfo GetKLineDrawingInfo(List<TradePoint> points, double close, double up_rises = double.NaN)

@@ -21,8 +21,8 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// The one-year repair of the K-line buy/sell points (063's "fix trade mark data" menu) and the trade
-    /// client's get_kline_bst replies (059's copy-data handler hands them to <see cref="ParseJson"/>), written
-    /// from the repair's shipped halves (TradePointManager.cs, .2.cs, TradePointManager2.cs) and their callers.
+    /// client's get_kline_bst replies (059's copy-data handler hands them to <see cref="ParseJson"/>), beside the
+    /// repair's other halves (TradePointManager.cs, .2.cs, TradePointManager2.cs).
     /// <para>
     /// A repair asks the trade client for the account's last year and waits for its history reply, which may
     /// come in several packets: each is added to the request's accumulator, and a quiet period after the last
@@ -33,7 +33,7 @@ namespace Weldalio.Sdk
     /// still completes the repair (<see cref="ManualBsHistoryRefreshLateCompleted"/>).
     /// </para>
     /// <para>
-    /// Reply form (no file gives it): <c>/reply/request/param</c> repeats the request's qsid and zjzh;
+    /// Reply form: <c>/reply/request/param</c> repeats the request's qsid and zjzh;
     /// <c>/reply/kline_bst_data_reply</c> (history) or <c>/reply/kline_bst_data_reply_cache</c> holds a JSON
     /// object <c>{"err_code", "total", "last_request_date", "data"}</c>, Base64 of its UTF-8 text when the reply is
     /// <c>encode="1"</c> as the request asks; <c>data</c> is the points in the BSData files' JSON form.

@@ -12,10 +12,9 @@ namespace Weldalio.Sdk
     /// The trade client's buy/sell points on the charts. This part holds the account the K-line
     /// points belong to (broker id and fund account), the days whose order lines the multi-day trend
     /// shows, the points kept per security, and the trend requests that wait for the account.
-    /// The other parts (the one-year history repair) are still out, and the parsers that fill the
-    /// account and the points from the trade client's replies (ParseCnadleBSAccountInfo, ParseXml,
-    /// ParseJson) were not shipped: until they come, no account is known and every trend request
-    /// waits in the queue.
+    /// The other parts fill the account and the points from the trade client's replies
+    /// (ParseCnadleBSAccountInfo, ParseXml, ParseJson); until the account is known, every trend
+    /// request waits in the queue.
     /// </summary>
     public partial class TradePointManager
     {

@@ -2,8 +2,8 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// An entrust the order client shows as a line on the trend chart: the security's code, the
-    /// price, the direction and whether it is an entrust or its withdrawal. Held by no file; written
-    /// from its callers (059's CopyHqDataHandler makes it, 063's trend order line reads it).
+    /// price, the direction and whether it is an entrust or its withdrawal
+    /// (059's CopyHqDataHandler makes it, 063's trend order line reads it).
     /// </summary>
     public class TrendOrderLineData
     {

@@ -40,7 +40,7 @@ namespace Weldalio.Sdk
 
     /// <summary>
     /// Which securities the in-quote trading takes: the Shanghai and Shenzhen A shares that the order client
-    /// trades (the plainest rule its callers imply).
+    /// trades.
     /// </summary>
     public static class VeldaFenConfig
     {

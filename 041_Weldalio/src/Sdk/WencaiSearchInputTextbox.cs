@@ -6,7 +6,7 @@ using Weldalio.UI.Controls;
 namespace Weldalio.Sdk
 {
     /// <summary>
-    /// The question box of the wencai header search (written from <see cref="WencaiInputNewModule"/>):
+    /// The question box of the wencai header search (used by <see cref="WencaiInputNewModule"/>):
     /// the text box, the search button at its right and, between them, the delete icon, shown
     /// while a question is typed (<see cref="ShowIcon"/>) and hidden while the box is empty or shows
     /// its placeholder (<see cref="HideIcon"/>).

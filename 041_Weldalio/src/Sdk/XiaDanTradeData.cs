@@ -5,7 +5,7 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// One of today's orders of the trade client (下单), as the bid/ask boards, the rank queue, the chart's
-    /// order lines and the cancel commands read it. Written from those callers.
+    /// order lines and the cancel commands read it.
     /// </summary>
     public class XiaDanTradeData
     {

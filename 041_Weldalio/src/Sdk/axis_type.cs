@@ -3,8 +3,7 @@ namespace Weldalio.Sdk
     /// <summary>
     /// How a value axis of the old chart engine shows its values (price, percent, log, ...). The
     /// chart groups save the chosen name as text ("function_set/axis_type/change_axis_type"), so the
-    /// names are what matters; no file gives numbers, so each name takes the next value in the order
-    /// its callers (041, 045, 051, 108) name it.
+    /// names are what matters; the values follow the order its callers (041, 045, 051, 108) name them.
     /// </summary>
     public enum axis_type
     {

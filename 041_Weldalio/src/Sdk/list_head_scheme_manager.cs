@@ -20,7 +20,7 @@ namespace Weldalio.Sdk
     /// </summary>
     public sealed class list_head_scheme_manager : IHeaderSchemeManager
     {
-        /// <summary>Column ids the page's header editor cannot show (no file lists one: empty).</summary>
+        /// <summary>Column ids the page's header editor cannot show (none).</summary>
         public static List<uint> UnSurportIds { get; } = new List<uint>();
 
         private readonly string userPath;

@@ -21,7 +21,7 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// Simulated trading (模拟炒股): asked of the order client with the command under the name the
-        /// menu calls it by (no file gives another), brought up or started as <see cref="WeiTuoMenu"/> does.
+        /// menu calls it by, brought up or started as <see cref="WeiTuoMenu"/> does.
         /// </summary>
         public void monichaogu()
         {

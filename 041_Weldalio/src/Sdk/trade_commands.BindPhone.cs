@@ -5,8 +5,8 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// The order client's copy-data commands that the main widget answers with the program's own pages
-    /// (guest registration, phone binding), and the phone-binding page's address (written from the
-    /// main widget's calls). No file gives the texts the client sends, so each command is its own name.
+    /// (guest registration, phone binding), and the phone-binding page's address. Each
+    /// command is its own name.
     /// </summary>
     public partial class trade_commands
     {

@@ -15,7 +15,7 @@ namespace Weldalio.Interface
     }
 
     /// <summary>
-    /// The option board's leg rules (the plainest rule the names give). Leg i of a strategy is a call
+    /// The option board's leg rules. Leg i of a strategy is a call
     /// when First[i] is true and buys when Second[i] is true (a strategy without those lists takes any option);
     /// the chosen legs fill the strategy's legs in order, each the first free leg of its kind.
     /// </summary>

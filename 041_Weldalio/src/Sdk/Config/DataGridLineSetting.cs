@@ -1,8 +1,8 @@
 namespace Weldalio.Sdk.Config
 {
     /// <summary>
-    /// 列表网格线设置: whether the quote grids draw their horizontal and vertical lines. Written from its one
-    /// caller, WeldalioConfiguration's SetGridLine, which sets both and then publishes DataGridPlotEvent.
+    /// 列表网格线设置: whether the quote grids draw their horizontal and vertical lines.
+    /// WeldalioConfiguration's SetGridLine sets both and then publishes DataGridPlotEvent.
     /// </summary>
     public class DataGridLineSetting
     {

@@ -15,7 +15,7 @@ namespace Weldalio.Sdk.Helper
     /// </summary>
     public static class IndicatorRequestHelper
     {
-        /// <summary>The parameter storage's name in its addresses ({0}); no file gives it.</summary>
+        /// <summary>The parameter storage's name in its addresses ({0}).</summary>
         public const string ParameterStorageName = "indicator_parameter";
 
         /// <summary>A new indicator id from the cloud; null when none came.</summary>

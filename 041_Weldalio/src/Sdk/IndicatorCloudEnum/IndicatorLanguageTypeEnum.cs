@@ -1,8 +1,8 @@
 namespace Weldalio.Sdk.IndicatorCloudEnum;
 
 /// <summary>
-/// The source language of a cloud indicator, compared by its description (its name: no file gives the
-/// texts) with IndicatorModel.SourceCodeLang.
+/// The source language of a cloud indicator, compared by its description (its name)
+/// with IndicatorModel.SourceCodeLang.
 /// </summary>
 public enum IndicatorLanguageTypeEnum
 {

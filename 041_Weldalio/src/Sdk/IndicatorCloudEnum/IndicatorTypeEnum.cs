@@ -3,8 +3,8 @@ namespace Weldalio.Sdk.IndicatorCloudEnum;
 /// <summary>
 /// The kind of a cloud indicator, compared by its description with the indicator type the strategy
 /// pages hand over (016 StrategyBacktestingWindow.OpenStrategyDetailPage) and with a cloud or saved
-/// indicator's IndicatorType (016 MyLanguageEditor groups its tree by it). No file gives the texts, so a
-/// member carries no Description and GetDescription gives its name.
+/// indicator's IndicatorType (016 MyLanguageEditor groups its tree by it). A member
+/// carries no Description and GetDescription gives its name.
 /// </summary>
 public enum IndicatorTypeEnum
 {

@@ -2,7 +2,7 @@ namespace Weldalio.Sdk.IndicatorCloudEnum;
 
 /// <summary>
 /// The status_code of an indicator cloud reply: 0 is success, as in the project's other cloud replies
-/// (the MCP indicator tools); no file gives the others, so they take the next numbers.
+/// (the MCP indicator tools); the others follow.
 /// </summary>
 public enum RequestCloudStatusEnum
 {

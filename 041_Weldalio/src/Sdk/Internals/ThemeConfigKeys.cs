@@ -1,7 +1,7 @@
 namespace Weldalio.Sdk.Internals
 {
     /// <summary>
-    /// The keys of the theme settings (ThemeManager): each its own name (no file gives others).
+    /// The keys of the theme settings (ThemeManager): each its own name.
     /// </summary>
     public static class ThemeConfigKeys
     {

@@ -2,9 +2,8 @@ using System.Text.Json.Serialization;
 
 namespace Weldalio.Sdk.LgtPublish
 {
-    // The publish request and the two replies that LgtPublishManager reads, written from its calls
-    // in the form of the models beside them (LandgentData.cs). No file gives their JSON names: they
-    // follow the siblings' lower-case names.
+    // The publish request and the two replies that LgtPublishManager reads, in the form of the
+    // models beside them (LandgentData.cs): their JSON names are lower-case, as the siblings'.
 
     /// <summary>
     /// A post about a security for the community feed: the security's code and market id, the

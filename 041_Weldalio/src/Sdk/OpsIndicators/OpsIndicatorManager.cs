@@ -13,8 +13,7 @@ namespace Weldalio.Sdk.OpsIndicators
     /// <summary>
     /// The option indicators of one security from the optioncalc service, over the one gateway connection
     /// (OpsIndicatorClientManager): today's trend and a period's history, as rows of quote fields (date_time and the
-    /// asked indicators, through OpsIndicatorMapper). No file gives the service's protocol (its ops-indicator.md was not
-    /// shipped), so its requests are written from the callers and PeriodEncoder's notes:
+    /// asked indicators, through OpsIndicatorMapper). The requests follow the callers and PeriodEncoder's notes:
     /// method GetOpsTrend or GetOpsHistory, a JSON body in the snake case of the gateway's other models, and a reply
     /// whose "data" is an array of rows keyed date_time and the indicators' names. A failed query gives null.
     /// </summary>

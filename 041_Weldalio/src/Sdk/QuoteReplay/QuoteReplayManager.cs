@@ -5,9 +5,8 @@ namespace Weldalio.Sdk.QuoteReplay
 {
     /// <summary>
     /// Which windows show replayed quotes, and who in a window listens for it entering replay (the
-    /// grids stop their live requests while their window replays). The replay player that switches
-    /// a window over was not shipped: no file enters a window into replay, so every window reads as
-    /// live and no listener is called.
+    /// grids stop their live requests while their window replays). Nothing enters a window into
+    /// replay, so every window reads as live and no listener is called.
     /// </summary>
     public static class QuoteReplayManager
     {

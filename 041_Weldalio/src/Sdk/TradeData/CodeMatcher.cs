@@ -7,8 +7,8 @@ using Weldalio.Core;
 namespace Weldalio.Sdk.TradeData
 {
     /// <summary>
-    /// Finds the quote security of a code that the trade client sent with a bad market (written from
-    /// its callers, the position and condition-order managers: no file held it). RequstCodeName asks
+    /// Finds the quote security of a code that the trade client sent with a bad market (used by
+    /// the position and condition-order managers). RequstCodeName asks
     /// the product's stock search (the IStockSearchProvider the tools use) for each code and keeps
     /// the hits; Find picks among the kept hits of a code the one with the trade's stock name, else
     /// the code's only hit; with none it gives the bad security, and the callers drop the

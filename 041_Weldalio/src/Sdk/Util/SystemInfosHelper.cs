@@ -56,8 +56,8 @@ namespace Weldalio.Sdk.Util
 
         public static string MulGetHardwareInfo(HardwareEnum hardType, string keyName = "") => WMIinfo.MulGetHardwareInfo(hardType, keyName);
 
-        // The servers' public key, as the danmaku client holds it (not shipped: the encryption
-        // fails and the id stays empty).
+        // The servers' public key, as the danmaku client holds it (a placeholder: the
+        // encryption fails and the id stays empty).
         private const string ImeiPublicKey = "-----BEGIN PUBLIC KEY-----\r\n<RSA_PUBLIC_KEY_PLACEHOLDER>\r\n-----END PUBLIC KEY-----";
 
         private static string s_rsaImei = string.Empty;

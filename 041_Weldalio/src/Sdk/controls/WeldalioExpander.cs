@@ -9,7 +9,7 @@ namespace Weldalio.Sdk.Controls
     /// A list of indicator rows (108 FuncEditor's system and user lists): a row click selects the
     /// indicator, a row's icon edits it, and a delete (asked first) removes a user's row and its
     /// pack from the page's saved set. Every row in DataPanel is also kept in DiyItemPanleList.
-    /// Written from FuncEditor's calls; 063's Expander is the newer form.
+    /// 063's Expander is the newer form.
     /// </summary>
     public class WeldalioExpander : UserControl
     {

@@ -9,7 +9,7 @@ namespace Weldalio.Sdk.Controls
     /// <summary>
     /// One row of a WeldalioExpander (108 FuncEditor's indicator lists): the indicator's name
     /// ("(草稿)" after a draft's) and, in the user's list, an edit icon shown while the row is
-    /// hovered (never on a pack from the indicator market). Written from FuncEditor's calls;
+    /// hovered (never on a pack from the indicator market).
     /// 063's ExpanderItem is the newer form.
     /// </summary>
     public class WeldalioExpanderItem : UserControl

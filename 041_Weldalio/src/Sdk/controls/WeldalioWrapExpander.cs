@@ -14,7 +14,7 @@ namespace Weldalio.Sdk.Controls
     /// lists). Every tile in DataPanel is also kept in DiyItemPanleList. In a chart list
     /// (系统预置) a tile whose icon is clicked leaves the list, and a "restore" label sits in the
     /// header; in the pending list a tile already on a chart is hidden. Tiles can be dragged to
-    /// reorder them. Written from IndexManager's calls; 063's WrapExpander is the newer form.
+    /// reorder them. 063's WrapExpander is the newer form.
     /// </summary>
     public class WeldalioWrapExpander : UserControl
     {

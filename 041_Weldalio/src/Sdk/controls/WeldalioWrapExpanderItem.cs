@@ -10,7 +10,7 @@ namespace Weldalio.Sdk.Controls
     /// One indicator tile of a WeldalioWrapExpander (108 IndexManager's lists): its name, an
     /// add/remove icon shown on hover, a left edge coloured for the main or the sub chart. A
     /// formula (txt) tile shows an edit icon, half faded, and its icon click runs the edit handler.
-    /// Written from IndexManager's calls; 063's WrapExpanderItem is the newer form.
+    /// 063's WrapExpanderItem is the newer form.
     /// </summary>
     public class WeldalioWrapExpanderItem : UserControl, IDragMoveAble
     {

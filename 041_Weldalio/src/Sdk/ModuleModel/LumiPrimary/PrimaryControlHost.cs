@@ -6,7 +6,7 @@ namespace Weldalio.Sdk.ModuleModel.LumiPrimary;
 
 /// <summary>
 /// Plain stand-in for the control session with the Lumi shell, a host program that is not part
-/// of this project and whose control messages no file gives. It holds what the runtime hands it;
+/// of this project. It holds what the runtime hands it;
 /// with no shell to answer, RunAsync ends at once without authenticating, Disconnected is raised,
 /// and no lifecycle change is confirmed, so the runtime falls back as it does on a lost shell.
 /// </summary>

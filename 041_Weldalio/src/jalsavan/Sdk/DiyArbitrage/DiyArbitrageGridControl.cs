@@ -9,8 +9,8 @@ using Blocks = Weldalio.DataModel.Business.Blocks;
 namespace Jalsavan.Sdk.DiyArbitrage
 {
     /// <summary>
-    /// The custom arbitrage list (written from its caller, 108's DiyWatchListSecurityGridListWidget, since no
-    /// file held it): the user's combinations as the local securities of a paint grid on the custom arbitrage
+    /// The custom arbitrage list (used by 108's DiyWatchListSecurityGridListWidget):
+    /// the user's combinations as the local securities of a paint grid on the custom arbitrage
     /// board (its add-combination menu on), listed again whenever a combination is saved; the row the user
     /// picks is raised as <see cref="SelectionChanged"/>.
     /// </summary>

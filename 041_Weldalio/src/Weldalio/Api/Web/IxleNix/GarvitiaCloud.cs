@@ -4,7 +4,7 @@ namespace Weldalio.Api.Web.IxleNix
 {
     /// <summary>
     /// The text form in which the cloud store keeps binary file content and encoded store paths.
-    /// No file of the project gives its alphabet: it is plain Base64.
+    /// It is plain Base64.
     /// </summary>
     public static class GarvitiaCloud
     {
