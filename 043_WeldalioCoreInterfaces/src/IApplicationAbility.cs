@@ -468,10 +468,9 @@ namespace Weldalio.Core.Interfaces
         StockWatchSubscribe = 307,
         OptionBlockSubscribe = 310,
 
-        // The members below are named by callers and given by no file. Where the same request is
-        // written in another copy with a held value or a number, that value is taken;
-        // each group of names that copies use for one request shares one value; the others take
-        //.
+        // The members below are named by callers. Where the same request is written in another copy
+        // with a value or a number, that value is taken; each group of names that copies use for one
+        // request shares one value.
         CurveDataQueryService = HqBase,
         StockWatch = StockWatchSubscribe,
         OptionBlock = OptionBlockSubscribe,

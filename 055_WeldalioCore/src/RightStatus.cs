@@ -13,8 +13,8 @@ namespace Weldalio.Core
     /// </summary>
     Inactive,
     /// <summary>
-    /// Adjustment modes that the candle handlers ask the server for and no file gives a code or
-    /// number for: the financial-data requests' Immortal and
+    /// Adjustment modes that the candle handlers ask the server for:
+    /// the financial-data requests' Immortal and
     /// EntireBackward, the TAS volume pane's RightDefault, the old engine's Forbidden.
     /// </summary>
     Immortal,

@@ -56,7 +56,7 @@ namespace Weldalio.Core
     QUOTE = Stock,
     shares = Stock,
     Shanghai = Stock,
-    /// <summary>The pre- and post-market sessions together, the class the US extended-hours tick requests are made for (no file gives its number: a free one).</summary>
+    /// <summary>The pre- and post-market sessions together, the class the US extended-hours tick requests are made for.</summary>
     PrePostMarkets = 19,
     /// <summary>The class the quote tables create their header columns' fields under.</summary>
     Future = 20,

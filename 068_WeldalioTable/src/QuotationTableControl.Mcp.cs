@@ -12,8 +12,8 @@ namespace Weldalio.Table
 {
     /// <summary>
     /// The quote table as an MCP component: 041's tableAction tool finds the shown tables through
-    /// <see cref="TableServiceProvider.VisibleTables"/> and runs their actions. No file gives a table's own
-    /// actions, so it offers the one every component offers, get_component_data: the securities it lists,
+    /// <see cref="TableServiceProvider.VisibleTables"/> and runs their actions. A table offers the
+    /// one every component offers, get_component_data: the securities it lists,
     /// in the form the favourites component gives them.
     /// </summary>
     public partial class QuotationTableControl : IMcpComponentInstance

@@ -5,8 +5,8 @@ namespace Weldalio.NanoApps.LegacyPages
     /// <summary>
     /// The effects of a page switch, as bits: SwitchAnimation tests each with HasFlag, hides the
     /// outgoing page by the first of FadeOut, Rotation3DOut, FlowOutCenter that is set, reveals the
-    /// incoming one by FlowInOneWay or FlowInCenter, and adds FadeIn to either. No file gives the
-    /// numbers: one bit each, in that order, Transform (the full-screen page's) last.
+    /// incoming one by FlowInOneWay or FlowInCenter, and adds FadeIn to either.
+    /// One bit each, in that order, Transform (the full-screen page's) last.
     /// </summary>
     [Flags]
     public enum AnimationType

@@ -1,7 +1,7 @@
 namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>
-    /// The custom page's view, which the main widget's <c>new CustomPage(name)</c> names and no file held: the page is
+    /// The custom page's view, which the main widget's <c>new CustomPage(name)</c> names: the page is
     /// the claw-entry tab strip of its own page name (the claw entry's name), whose tabs make their content when first
     /// chosen.
     /// </summary>

@@ -12,7 +12,7 @@ namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>
     /// The favourites page's view, which the main widget's <c>new FavouritePage { Name = ... }</c> and the
-    /// code-behind's handlers name and no file held: the page is the claw-entry tab strip of its page name,
+    /// code-behind's handlers name: the page is the claw-entry tab strip of its page name,
     /// whose tabs make their content when first chosen (the favourites, same-column, limit-up and auction
     /// docking pages from their default layouts, the block strategy page, a claw entry's container).
     /// </summary>

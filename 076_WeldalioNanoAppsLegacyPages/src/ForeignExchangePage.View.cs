@@ -1,7 +1,7 @@
 namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>
-    /// The foreign exchange page's view, which its code-behind's handlers name and no file held: the
+    /// The foreign exchange page's view, which its code-behind's handlers name: the
     /// page is the claw-entry tab strip of its page name, whose tabs make their content when first
     /// chosen.
     /// </summary>

@@ -5,7 +5,7 @@ using PageNames = Weldalio.Context.Misc.PageNames;
 namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>
-    /// The global market page's view, which its code-behind's handlers and its cache of made grids name and no file held:
+    /// The global market page's view, which its code-behind's handlers and its cache of made grids name:
     /// the page is the claw-entry tab strip of its page name, whose tabs make their content when first chosen.
     /// </summary>
     public partial class GlobalMarketPage

@@ -3,7 +3,7 @@ using PageNames = Weldalio.Context.Misc.PageNames;
 namespace Weldalio.NanoApps.LegacyPages;
 
 /// <summary>
-/// The Hong Kong page's view, which its code-behind's handlers name and no file held: the page is the
+/// The Hong Kong page's view, which its code-behind's handlers name: the page is the
 /// claw-entry tab strip of its page name, whose tabs make their content when first chosen.
 /// </summary>
 public partial class HkPage

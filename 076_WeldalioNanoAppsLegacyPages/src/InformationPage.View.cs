@@ -4,7 +4,7 @@ using PageNames = Weldalio.Context.Misc.PageNames;
 namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>
-    /// The information page's view, which its code-behind's handlers name and no file held: the page
+    /// The information page's view, which its code-behind's handlers name: the page
     /// is the claw-entry tab strip of its page name; a request to show one of its tabs
     /// (<see cref="ConsoleCommands.active_sub_page_tabitem"/>) selects it.
     /// </summary>

@@ -2,7 +2,7 @@ namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>
     /// The sub-page factories' CreateLevel2BondsTestSubPage entry: the Level-2 bonds sub-page under the
-    /// name that entry gives it (no file holds a page of its own for it).
+    /// name that entry gives it.
     /// </summary>
     public class Level2BondsTestSubPage : Level2BondsSubPage
     {

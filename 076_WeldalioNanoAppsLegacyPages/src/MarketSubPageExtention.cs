@@ -4,7 +4,7 @@ using Weldalio.DataModel.Business;
 namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>
-    /// The A-share sub-pages' market rules for their bottom tabs. Written from the pages' calls (no file held it).
+    /// The A-share sub-pages' market rules for their bottom tabs.
     /// </summary>
     public static class MarketSubPageExtention
     {

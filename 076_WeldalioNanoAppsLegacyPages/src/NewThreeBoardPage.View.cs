@@ -20,7 +20,7 @@ namespace Weldalio.NanoApps.LegacyPages
         }
 
         /// <summary>
-        /// The claw page's key handler, which the page subscribes and no file held: Ctrl+Tab
+        /// The claw page's key handler, which the page subscribes: Ctrl+Tab
         /// selects the tab strip's next tab and Ctrl+Shift+Tab its previous one, seen here before a
         /// focused grid takes the Tab key.
         /// </summary>

@@ -14,7 +14,7 @@ namespace Weldalio.NanoApps.LegacyPages
     /// The quotation tab of the new-three-board (over-the-counter) securities, under the
     /// NewThreeBoard and NewThreeBoardT keys (QuoteSubPageFactory): the chart grid with a news tab
     /// under it, and on the right the security's header and its brief quote board; no constituent
-    /// grid or analysis tab. Written from Voyager's page of the same name (its handlers and widgets)
+    /// grid or analysis tab, as Voyager's page of the same name (its handlers and widgets),
     /// in the form of this part's sub-pages (a constructor taking the layout key).
     /// </summary>
     public class NewThreeBoardSubPage : QuotationSubPage, ISubPageHandlers

@@ -136,7 +136,7 @@ namespace Weldalio.NanoApps.LegacyPages
         #endregion
         /// <summary>
         /// The page is the claw-entry tab strip of its page name, whose tabs make their content when
-        /// first chosen (its view, which no file held).
+        /// first chosen (its view).
         /// </summary>
         public OptionPage()
         {

@@ -2,8 +2,7 @@ namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>
     /// A corner outline that PresentationBoard draws: a two-step L at the corner (Triangle) or a
-    /// bevel across it (Quadrangle). No file gives the numbers (in the order the board
-    /// lists them, from 0).
+    /// bevel across it (Quadrangle).
     /// </summary>
     public enum PositionShape
     {

@@ -2,7 +2,7 @@ namespace Weldalio.NanoApps.LegacyPages
 {
     /// <summary>
     /// The pack URI of a file that the pages' assembly (<c>Weldalio</c>) carries as a resource, which the
-    /// favourites page's help icon names (<c>Resource.pack("DragTabResource/tip.png")</c>). Held by no file.
+    /// favourites page's help icon names (<c>Resource.pack("DragTabResource/tip.png")</c>).
     /// </summary>
     internal static class Resource
     {

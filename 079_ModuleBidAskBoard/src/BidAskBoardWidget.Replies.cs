@@ -10,8 +10,8 @@ using ReplyData = Weldalio.Sdk.ReplyData;
 namespace Module.BidAskBoard
 {
     /// <summary>
-    /// The board's reply handlers that its request code names (do_request, change_status_self), written from
-    /// those callers: the snapshot's reply is drawn like a push, a failed snapshot leaves the board blank as
+    /// The board's reply handlers that its request code names (do_request, change_status_self):
+    /// the snapshot's reply is drawn like a push, a failed snapshot leaves the board blank as
     /// the cache mode draws it, and the price distribution keeps the row at the latest (limit) price.
     /// </summary>
     public partial class BidAskBoardWidget

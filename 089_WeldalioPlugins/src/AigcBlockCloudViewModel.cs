@@ -11,7 +11,7 @@ using Weldalio.DataModel.Business;
 namespace Weldalio.Plugins
 {
     /// <summary>
-    /// 板块云图: the block cloud's data, written from its plug-in and BlockCloudItem. The blocks of the chosen
+    /// 板块云图: the block cloud's data, for its plug-in and BlockCloudItem. The blocks of the chosen
     /// kind (the Jalsavan, industry or concept indexes, the blocks the hot-block plug-in lists under the same
     /// names) that have stocks at their limit, the most first, each as an item "name(count)". A click on an item
     /// hands its block on through ClickHandler. Asked while the plug-in is shown, again every minute.

@@ -7,8 +7,8 @@ using Security = Weldalio.Core.Security;
 namespace Weldalio.Plugins
 {
     /// <summary>
-    /// 资金 (capital flow) plug-in, written from its director, its settings and the pages that make
-    /// it by id: the capital-flow module's widget (005's module, key CapitalFlow) in the plug-in
+    /// 资金 (capital flow) plug-in, made by its director and by the pages
+    /// by its id: the capital-flow module's widget (005's module, key CapitalFlow) in the plug-in
     /// frame. The security set on the plug-in, or cast to it by a plug-in of its group, goes to the
     /// widget; the art canvas switches of the pages (IShowArtCanvas) and the data feed are the
     /// widget's.

@@ -11,8 +11,8 @@ using ISecuritySettable = Weldalio.Sdk.ModuleModel.ISecuritySettable;
 namespace Weldalio.Plugins
 {
     /// <summary>
-    /// The finance plug-in's construction (its other part holds the data and MCP jobs): written from
-    /// that part, its director and 108's FinancePageWidget, the widget form of the same page. The
+    /// The finance plug-in's construction (its other part holds the data and MCP jobs), as
+    /// 108's FinancePageWidget, the widget form of the same page, lays it out. The
     /// diagnosis notes sit above the report board; the title bar's icon swaps the board for the
     /// finance chart and the "图解" button opens the report's diagram page.
     /// </summary>

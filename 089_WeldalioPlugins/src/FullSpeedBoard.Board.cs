@@ -17,7 +17,7 @@ using bid_count_show_type = Weldalio.Sdk.bid_count_show_type;
 namespace Weldalio.Plugins
 {
     /// <summary>
-    /// The full-speed (全速) side of the new bid/ask board that its other part calls and no part holds: its
+    /// The full-speed (全速) side of the new bid/ask board that its other part calls: its
     /// constructor (the parts its fields name, the rows built once the board's side is known) and the row
     /// renderer. Ten rows scroll over the side's levels and an end row (the base line): the ask side runs from its
     /// highest level down to the best ask with the end row on top, the bid side from the best bid down with the

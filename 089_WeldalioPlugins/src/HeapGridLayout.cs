@@ -10,7 +10,7 @@ using static Weldalio.UI.Theme;
 namespace Weldalio.Plugins
 {
     /// <summary>
-    /// The new-watch plug-in's board (written from NewWatchMTPlugin, its only caller): 089's HeapGrid showing the
+    /// The new-watch plug-in's board (used by NewWatchMTPlugin): 089's HeapGrid showing the
     /// key-statistics fields chosen for the market key (KeyStaticsConfigManager), headed by the plug-in's title bar.
     /// Its settings menu lists the market's fields, the chosen ones checked; checking one in or out saves the choice
     /// and tells the plug-in, which casts it to its other boards. 108's HeapGridLayout is an older form (QuoteFields

@@ -64,7 +64,7 @@ namespace Weldalio.Plugins
         public override bool isLogicSealMember { get; set; }
 
         /// <summary>
-        /// Written from the plug-in's members and 103's widget form: the grids and the pop-up's frame
+        /// As in 103's widget form: the grids and the pop-up's frame
         /// are made, the panel is laid out once, and the feedback link shows where the special
         /// config allows it.
         /// </summary>

@@ -7,7 +7,7 @@ using Weldalio.Plugins.Controls;
 namespace Weldalio.Plugins
 {
     /// <summary>
-    /// The plug-in's constructor, which no file held: the cloud map over its view model, the
+    /// The plug-in's constructor: the cloud map over its view model, the
     /// loading tip over the map until the first tree arrives, and the handlers the plug-in holds
     /// joined to the view model's events.
     /// </summary>

@@ -13,7 +13,7 @@ namespace Weldalio.Plugins
     /// 分析图(小图) plug-in (id MiniChartGroupMT): the mini chart group (002's <c>MiniChartGroupView</c>, made by the
     /// mini chart group module as the pages' small charts are) under the plug-in's title bar. Security, period, chart
     /// types and date moves go on to the chart; <see cref="SaveConfig"/> keeps the chart's indicators and period under
-    /// its page. Written from its director, the B2B subclass and <c>PluginHelps.CreateCustomMinichartGroupWidget</c>.
+    /// its page. Its director, the B2B subclass and <c>PluginHelps.CreateCustomMinichartGroupWidget</c> make it.
     /// </summary>
     public class MiniChartGroupMTPlugin : MTPluginBase<MiniChartGroupMTOptions, MiniChartGroupMTGeneralSettings, MiniChartGroupMTSecureSettings>,
         ISecuritySettable, IChartGuidSettable, IChangeTrendCanldeSettable

@@ -21,7 +21,7 @@ using operaType = Module.BidAskBoard.operaType;
 namespace Weldalio.Plugins
 {
     /// <summary>
-    /// The new bid/ask board's members that its other parts call and no part holds: its constructor (the
+    /// The new bid/ask board's members that its other parts call: its constructor (the
     /// parts that its fields name, the analysis rows' controls, the timers, the menus' states), the limit state
     /// of the levels (change_status_self, after 108's NewBidAskBoardWidget, on this board's analysis rows), the
     /// commission bar and the level changes (as 108's NewBidAskBoardWidget draws them), and what the full-speed

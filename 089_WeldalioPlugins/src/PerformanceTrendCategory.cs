@@ -2,7 +2,7 @@ namespace Weldalio.Plugins
 {
     /// <summary>
     /// The set of securities a performance-trend pane stands for (076's finance layout lays one pane out for each).
-    /// No file gives the securities of a set, so the pane names its set in its header; its figure is its security's.
+    /// The pane names its set in its header; its figure is its security's.
     /// Numbered in the order the layout names them.
     /// </summary>
     public enum PerformanceTrendCategory

@@ -19,8 +19,8 @@ namespace Weldalio.Plugins
     /// price-to-book ratio or its net profit's growth on the year before, <see cref="PerformanceTrendMetric"/>), drawn
     /// as a line over the last <see cref="PerformanceTrendData.DayCount"/> daily candles, with the set the pane stands
     /// for, the figure's name and its last value above it. 076's finance layout sets the set and the figure of each
-    /// pane (<see cref="CurPerformanceTrendCategory"/>, <see cref="CurPerformanceTrendMetric"/>). Written from those
-    /// callers in the form of the other one-security plug-ins.
+    /// pane (<see cref="CurPerformanceTrendCategory"/>, <see cref="CurPerformanceTrendMetric"/>). It has
+    /// the form of the other one-security plug-ins.
     /// </summary>
     public class PerformanceTrendMTPlugin : MTPluginBase<PerformanceTrendMTOptions, PerformanceTrendMTGeneralSettings, PerformanceTrendMTSecureSettings>, ISecuritySettable
     {

@@ -25,7 +25,7 @@ namespace Weldalio.Plugins
     /// <summary>
     /// 人气排名 plug-in (id PopularRankingMT): the followed security's place in the day's popularity ranking, its
     /// change, and the top of the ranking; a click on a ranked stock casts it to the plug-ins of its group.
-    /// Written from its director and the ranking data it reads (<see cref="PopularRankingData"/>).
+    /// It reads the ranking data (<see cref="PopularRankingData"/>).
     /// </summary>
     public class PopularRankingMTPlugin : MTPluginBase<PopularRankingMTOptions, PopularRankingMTGeneralSettings, PopularRankingMTSecureSettings>, ISecuritySettable
     {

@@ -26,7 +26,7 @@ namespace Weldalio.Plugins
 
     /// <summary>
     /// Starts and stops the helper processes TclawLifecycle runs (TClaw, StockData, the MCP server).
-    /// Written from that caller: a child starts without inheriting this program's handles, with
+    /// A child starts without inheriting this program's handles, with
     /// its own environment block when one is given.
     /// </summary>
     public static class ProcessHelper

@@ -2,7 +2,7 @@ namespace Weldalio.Plugins
 {
     /// <summary>
     /// The suspension server's answer that the bid/ask board reads (089's NewBidAskBoardMTPlugin): a status
-    /// (-1 asks for one more try, -3 for a new request next time) and the suspension's data. Written from that caller.
+    /// (-1 asks for one more try, -3 for a new request next time) and the suspension's data.
     /// </summary>
     public class SuspensionReplyModel
     {

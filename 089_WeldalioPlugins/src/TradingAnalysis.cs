@@ -6,7 +6,7 @@ namespace Weldalio.Plugins
 {
     /// <summary>
     /// The rows of the bid/ask board's limit-up, limit-down and suspension analysis (089's NewBidAskBoardMTPlugin,
-    /// which keys them by these enums and stacks their panels). Written from that caller.
+    /// which keys them by these enums and stacks their panels).
     /// </summary>
     public enum LimitAnalysisType
     {

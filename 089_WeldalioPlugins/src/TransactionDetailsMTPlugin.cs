@@ -21,8 +21,7 @@ namespace Weldalio.Plugins
     /// 逐笔成交 plug-in (id TradingDetailsMT): the trades of the followed security, newest at the bottom, laid
     /// out column-major on 108's <see cref="TradeDetailVisual"/> (time, price, volume or amount, the buy order
     /// and the sell order). Consecutive trades of one level-2 order number are drawn as one merged block
-    /// (<see cref="CombineOrder"/>). Written from the parts that no other file uses (the TradeDetails cache,
-    /// plug-in adapter, merged orders and visual), its director and the B2B edition's subclass.
+    /// (<see cref="CombineOrder"/>).
     /// </summary>
     public class TransactionDetailsMTPlugin : MTPluginBase<TransactionDetailsMTOptions, TransactionDetailsMTGeneralSettings, TransactionDetailsMTSecureSettings>, ISecuritySettable
     {

@@ -6,7 +6,7 @@ namespace Weldalio.Plugins
 {
     /// <summary>
     /// The director of the short-term event plug-in ("WatchAssistMT", which the ranking pages, the tab panel and
-    /// the watch widget create through PluginInfoFactory): no file held it; written in the form of the other directors.
+    /// the watch widget create through PluginInfoFactory), in the form of the other directors.
     /// </summary>
     public class WatchAssistMTDirector : PluginDirectorBase
     {

@@ -69,7 +69,7 @@ namespace Weldalio.DataVisualization.Interface
         TrendOrderLine,
         TrendOrderLineBidMenuItem,
         TrendOrderLineAskMenuItem,
-        // Named by 063's chart components and held by no file.
+        // Named by 063's chart components.
         ShowVolumeChart,
         ShowOrHideAverageLine,
         NEW_STOCK_ISSUE_PRICE,
@@ -193,8 +193,8 @@ namespace Weldalio.DataVisualization.Interface
         ChipsPartition = StockChipDistributionChart,
         OverLapMenuItem = Overlapping,
 
-        // 063's ComponentAgent (the chart function factory behind WidgetKeys.RefactoryComponent) names the kinds so
-        //: each an alias of the built kind that the function it makes stands for.
+        // 063's ComponentAgent (the chart function factory behind WidgetKeys.RefactoryComponent) names the kinds so:
+        // each an alias of the built kind that the function it makes stands for.
         NormalComponentType_ZXGL = BussinessLine,
         NormalComponentType_DrawLine = DrawLine,
         NormalComponentType_BigFloatWindow = FloatWindow,

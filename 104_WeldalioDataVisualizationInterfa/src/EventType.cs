@@ -456,7 +456,7 @@ namespace Weldalio.DataVisualization.Interface
         /// An indicator title asks its host to delete its pack (IndicatorInfo.PackKey names it).
         /// </summary>
         PackDeleteRequest,
-        // Named by 063's chart components and held by no file.
+        // Named by 063's chart components.
         OPEN_MALINECOLORSETTING,
         AVERAGELINE_SHOW_OR_HIDE,
         YAxisValueTypeChanged,
@@ -695,13 +695,13 @@ namespace Weldalio.DataVisualization.Interface
         DarkThemeChanged,
         None,
         ThemeAnimationFinished,
-        // 063's CandlePriceLimits (the limit-day marks on the candles) waits for these: no held event means the realtime
-        // limit-state reply or all candles fetched, so.
+        // 063's CandlePriceLimits (the limit-day marks on the candles) waits for these: the realtime limit-state reply
+        // and all candles fetched.
         RealtimeStateProberResponse,
         GetAllCandleFinish,
         // The draw-line chart function (063 DrawLineTool/DrawLineChartFunction) waits for these: the cross-period
         // line setting changed, an indicator pane's data updated, and what it asks its host (the cross line at the
-        // drawing, a picture of the chart, the plan's period and security); no held event means them, so.
+        // drawing, a picture of the chart, the plan's period and security).
         CrossPeriodLineSettingChanged,
         IndicatorDataUpdated,
         SetPositionCross,
@@ -711,25 +711,23 @@ namespace Weldalio.DataVisualization.Interface
         // 063's replay water mark hears the replay mode turned on or off (BoolArgs) so.
         ReplayingFlagChanged,
         // 063's delegate detail waits for these: the orders closed, the chart's lines added or removed, a replot of
-        // every chart; no held event means them, so.
+        // every chart.
         CloseOrders,
         ChartlinesAdded,
         ChartlinesRemoved,
         ReplotAll,
         // 063's position line and trade condition line (the order lines on the charts) wait for these: the positions,
-        // the condition orders, the sign-in result, the trend and candle order lines and the account's equity changed;
-        // no held event means them, so.
+        // the condition orders, the sign-in result, the trend and candle order lines and the account's equity changed.
         POSITION_UPDATED,
         ConditionTradesChanged,
         LoginDoneResult,
         TrendOrderLineChanged,
         CandleOrderLineChanged,
         EquityChanged,
-        // 063's multi-day trade points (ManyDaysBTSpoints) clear their marks on this; no held event means it, so.
+        // 063's multi-day trade points (ManyDaysBTSpoints) clear their marks on this.
         NormalPointUp,
 
-        // 063's business-line controller pushes its lines' data again when every chart's data is cleared or loaded;
-        // no held event means them, so.
+        // 063's business-line controller pushes its lines' data again when every chart's data is cleared or loaded.
         ClearData_GlobalAll,
         LoadData_GlobalAll,
 
@@ -739,7 +737,7 @@ namespace Weldalio.DataVisualization.Interface
         HistoryMinRefreshed,
         // 063's measuring tool (MeasurementChartFuntion) waits for these: a sub-chart's pack changed on the master or a deputy
         // chart, the deputy's or every chart's data loaded again, a sync, a click on the draw-line bar's measure button, and what
-        // it asks its host (the price line on the candles); no held event means them, so.
+        // it asks its host (the price line on the candles).
         SubChartChanged,
         DeputySubChartChanged,
         DeputyReloadCompleted,
@@ -748,14 +746,13 @@ namespace Weldalio.DataVisualization.Interface
         DrawlineChartMouseUp,
         ChangePriceLineInKLine,
         // 063's order-price line (OrderLineChartFunction) waits for these: the master chart reset, slid and zoomed, and the
-        // chart control unloaded; no held event means them, so.
+        // chart control unloaded.
         ResetMasterChart,
         MasterChartSliding,
         MasterChartZommed,
         ControlUnLoaded,
         // 063's candle time belt (CandleTimeBelt) waits for these: the chart switching, the candle data pushed, the candle cache
-        // grown by older data (BoolArgs: pushed), the shown candles moved, a candle request running (BoolArgs); no held event
-        // means them, so.
+        // grown by older data (BoolArgs: pushed), the shown candles moved, a candle request running (BoolArgs).
         CHART_CHANGING,
         RECEIVED_PUSH_DATA,
         UPDATE_CACHE,

@@ -3,7 +3,7 @@ namespace Weldalio.DataVisualization.Interface
     /// <summary>
     /// A chart group that can lay a past day's intraday trend over its own: the callers (089's
     /// limit-up gene pop-up, 108's ChangeGridWidget) hand it the day through HistoryTrendEventArgs
-    /// and then restart its data feed. Written from those callers.
+    /// and then restart its data feed.
     /// </summary>
     public interface IHistoryTrendOverlap
     {

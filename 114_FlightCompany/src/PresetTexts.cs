@@ -5,8 +5,8 @@ namespace Flight.Company
 {
     /// <summary>
     /// The preset firms' texts (names, IDs, broker and auth codes, server addresses), read by key
-    /// ("class.member") from the resource table PresetTexts.resx beside this file. The firms' text
-    /// classes were not shipped, so the table holds no entries and every key reads null.
+    /// ("class.member") from the resource table PresetTexts.resx beside this file. The table holds no
+    /// entries, so every key reads null.
     /// </summary>
     internal static class PresetTexts
     {

@@ -3,9 +3,9 @@ using System.Collections.Generic;
 namespace Flight.Company
 {
     /// <summary>
-    /// A firm that CompanyCollection lists and whose preset file was not shipped. Like the other
+    /// A firm that CompanyCollection lists without a preset file of its own. Like the other
     /// presets it reads its category, ID and name from its texts (the preset texts under its class
-    /// name); its counters were set in the missing file, so its counter list is empty.
+    /// name); its counter list is empty.
     /// </summary>
     public abstract class UnshippedCompany : ICompany
     {

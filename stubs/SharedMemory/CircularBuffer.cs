@@ -1,5 +1,5 @@
 // Stand-in for the SharedMemory library's CircularBuffer (no registry serves the library): only
-// the members the project calls, written from its one caller (017 SharedMemoryIPCChannel).
+// the members 017's SharedMemoryIPCChannel calls.
 using System;
 using System.Collections.Concurrent;
 using System.IO.MemoryMappedFiles;

@@ -1,5 +1,5 @@
 // Stand-in for GatewayClient of the native gateway SDK (Weldalio.Sdk.GatewayPro), which no machine
-// here has. It is a working TCP client written from the project's calls: one connection per client,
+// here has. It is a working TCP client: one connection per client,
 // a sign-in frame on connect, queries matched to their replies by id, topic pushes handed to the
 // subscriber's callback, and a reconnect every few seconds after a lost connection until Disconnect.
 // The gateway server is not rebuilt. Frames are a little-endian int32 length and a body written by

@@ -4,7 +4,7 @@ using Weldalio.Core;
 namespace Weldalio.SnapFlux.Filters
 {
     /// <summary>
-    /// The manager's first filter (the plainest rule its name gives): a snapshot
+    /// The manager's first filter: a snapshot
     /// that carries no latest price at all is dropped. A latest that is NaN or the no-change marker
     /// (double.MinValue) passes: the realtime transcoder fills it from the pool.
     /// </summary>

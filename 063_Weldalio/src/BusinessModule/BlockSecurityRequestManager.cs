@@ -12,7 +12,7 @@ using Weldalio.Sdk.Internals;
 namespace Weldalio.BusinessModule
 {
     /// <summary>
-    /// The paint grids' block requests (written from the request functions, its callers): one page of
+    /// The paint grids' block requests (used by the request functions): one page of
     /// a block's securities in the grid's sort. A list the client holds (the user's self-stocks, a
     /// self-defined block, the recent list, a grid's local list) is sorted and paged by the quote
     /// server; with no sort field (QuoteFields.zero) it comes back whole and in its own order, and the

@@ -1,7 +1,7 @@
 namespace Weldalio.PPC.PushDataModel
 {
     /// <summary>
-    /// Published when the personalized channel has logged in (written from its subscribers, which
+    /// Published when the personalized channel has logged in (its subscribers
     /// rebuild their push subscriptions when LoginSuccess is set).
     /// </summary>
     public class PersonalLoginSuccess

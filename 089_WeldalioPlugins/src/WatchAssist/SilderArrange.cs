@@ -7,8 +7,8 @@ using Weldalio.Sdk;
 namespace Weldalio.Plugins.WatchAssist
 {
     /// <summary>
-    /// The range setting of a watch assist condition (the rise/fall speed band), written from what
-    /// WatchAssistConfigContentItem sets and reads, since no file held it: the condition's name, a slider
+    /// The range setting of a watch assist condition (the rise/fall speed band), which
+    /// WatchAssistConfigContentItem sets and reads: the condition's name, a slider
     /// for the start and one for the end of the range, and the range as text. The start never passes the
     /// end; with IsInfiniteMax the end at its maximum means "no upper bound" and reads as "以上".
     /// </summary>

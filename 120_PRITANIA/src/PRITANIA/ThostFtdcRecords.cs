@@ -1,9 +1,8 @@
 using System.Runtime.InteropServices;
 
 // The managed records that the CTP/Kingstar callbacks and requests carry (copied from and to the
-// native records with Marshal.PtrToStructure/StructureToPtr). Their fields follow the native API's
-// headers, which were not shipped, and no code of the project reads or sets one, so each record is
-// declared without fields.
+// native records with Marshal.PtrToStructure/StructureToPtr). No code of the project reads or sets
+// a field, so each record is declared without fields.
 namespace PRITANIA
 {
     [StructLayout(LayoutKind.Sequential)]

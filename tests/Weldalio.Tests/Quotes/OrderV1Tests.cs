@@ -11,7 +11,7 @@ namespace Weldalio.Tests.Quotes
 {
     /// <summary>
     /// The V1 sort and realtime requests of 023's DataCenterExtension.11/.12/.13 on the paths that send
-    /// nothing (a V1 request's id and keys are hidden StringTable entries, Ruling 1): the local sort
+    /// nothing (a V1 request's id and keys are hidden StringTable entries): the local sort
     /// and the merge of the markets' sorted rows.
     /// </summary>
     public class OrderV1Tests

@@ -5,8 +5,8 @@ using Weldalio.Sdk;
 namespace Product.Voyager
 {
     /// <summary>
-    /// The program's request channel as the side bar's mini-app buttons use it (written from that caller:
-    /// <c>App.Irp.Ask(IrpCommands.MSDUrl, false, url)</c>).
+    /// The program's request channel as the side bar's mini-app buttons use it
+    /// (<c>App.Irp.Ask(IrpCommands.MSDUrl, false, url)</c>).
     /// </summary>
     internal static class App
     {

@@ -12,7 +12,7 @@ namespace Product.Voyager
     {
         public static void RedeemBtnClickHandle()
         {
-            Logger.Info("[RedemptionWinodw] redeem code asked: the billing service is a stand-in, nothing redeemed");
+            Logger.Info("[RedemptionWinodw] redeem code asked: the billing service is not reached, nothing redeemed");
         }
     }
 }

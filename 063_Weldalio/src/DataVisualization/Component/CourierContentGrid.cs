@@ -11,7 +11,7 @@ using Weldalio.UI.Controls;
 namespace Weldalio.DataVisualization.Component
 {
     /// <summary>
-    /// The courier box's content (written from CourierBoxControl, its one user): one line with the newest event's
+    /// The courier box's content (used by CourierBoxControl): one line with the newest event's
     /// category and text; a click opens the courier window below it with every event of the security, newest first
     /// (date, category, text). The box closes the window when it hides, when no event is left and on the chart
     /// group's Esc, and tells the group when the window shows or hides (the window's IsVisibleChanged).

@@ -16,7 +16,7 @@ using Logger = Weldalio.Core.Protocols.Logger;
 namespace Weldalio.DataVisualization.Component
 {
     /// <summary>
-    /// The simple-F10 box of the trend chart (written from 063's F10Box and CourierBox, its users): it floats on the
+    /// The simple-F10 box of the trend chart (used by 063's F10Box and CourierBox): it floats on the
     /// chart's element mask (Container) and names the security with its industry, the two brief-profile fields of the
     /// realtime quote. It shows while is_show (the "simple F10" setting, not in mini mode) is on and the quote gave a
     /// name; like the courier box it is full while the mouse is over it or a state sets it so, and fades out after

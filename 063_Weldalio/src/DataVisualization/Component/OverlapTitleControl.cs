@@ -10,8 +10,8 @@ using Weldalio.UI.Controls;
 namespace Weldalio.DataVisualization.Component
 {
     /// <summary>
-    /// The title of a line laid over a chart (an overlaid indicator or security), written from
-    /// OverIndicatorTitleManager, which puts it on the chart mask: the title's texts in the line's
+    /// The title of a line laid over a chart (an overlaid indicator or security), which
+    /// OverIndicatorTitleManager puts on the chart mask: the title's texts in the line's
     /// colour, a button that hides or shows the line and one that deletes it. The buttons only tell
     /// the owner (DeleteAction, HideAction, ShowAction); the owner removes the line and the title.
     /// A hidden line's title stays, greyed.

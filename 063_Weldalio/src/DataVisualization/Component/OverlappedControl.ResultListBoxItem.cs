@@ -11,7 +11,7 @@ namespace Weldalio.DataVisualization.Component
         public partial class ResultListBoxItem
         {
             /// <summary>
-            /// A row of the overlay list (the constructor its partial did not ship, written from the two lists
+            /// A row of the overlay list (its constructor, for the two lists
             /// that make rows): the code and name (DisplayName, shown in the current language once loaded),
             /// whether the overlay holds for the current stock only or for the securities of its market
             /// (a same-market row starts on the second), and the delete icon at the right.

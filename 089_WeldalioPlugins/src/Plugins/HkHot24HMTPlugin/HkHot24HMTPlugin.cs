@@ -13,7 +13,7 @@ using Weldalio.UI.Controls;
 namespace Weldalio.Plugins.Plugins.HkHot24HMTPlugin
 {
     /// <summary>
-    /// 港股24H热门 plug-in, written from its director and settings: the Hong Kong popularity list
+    /// 港股24H热门 plug-in: the Hong Kong popularity list
     /// (HkHot24HViewModel), one row a stock (place, name, move in the list in the rise/fall colour); a click
     /// casts the stock to the plug-ins of its group.
     /// </summary>

@@ -9,7 +9,7 @@ using PrefabComponent.UI;
 namespace Weldalio.Plugins.Plugins.TradingStatusMTPlugin
 {
     /// <summary>
-    /// 港股交易状态 plug-in, written from its director and settings: the Hong Kong market's trading state
+    /// 港股交易状态 plug-in: the Hong Kong market's trading state
     /// (TradingStatusViewModel) in the plug-in frame; it follows no security, and its data feed is the view
     /// model's.
     /// </summary>

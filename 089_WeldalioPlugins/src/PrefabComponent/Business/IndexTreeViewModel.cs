@@ -14,7 +14,7 @@ using Weldalio.Sdk;
 namespace PrefabComponent.Business
 {
     /// <summary>
-    /// 指数热力图: the index heat map's data, written from the plug-in that shows it. Three groups under the
+    /// 指数热力图: the index heat map's data, for the plug-in that shows it. Three groups under the
     /// names of the plug-in's environment: the Jalsavan indexes, the sector (industry) indexes and the concept
     /// indexes, the blocks the hot-block plug-in lists under the same three names. Each group shows its
     /// indexes of the largest turnover; a tile's area is its turnover, its value its change. A click or a double

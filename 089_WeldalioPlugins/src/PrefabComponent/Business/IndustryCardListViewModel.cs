@@ -34,7 +34,7 @@ namespace PrefabComponent.Business
 
     /// <summary>
     /// 港股领涨板块: the Hong Kong industry indexes (Blocks.HK_HY, the hot-block plug-in's 港股行业) that rise
-    /// most, written from the industry card plug-in. A click on a card hands its index on through
+    /// most, for the industry card plug-in. A click on a card hands its index on through
     /// HandleSecurityChanged (the plug-in casts it to its group), a double click through HandleAction (the
     /// plug-in opens it on the quotation page). Asked on start and every minute while running.
     /// </summary>

@@ -40,7 +40,7 @@ namespace PrefabComponent.Business
     }
 
     /// <summary>
-    /// 大盘异动, written from the market-volatility plug-in: the market-move file that 108's watch-tools widget
+    /// 大盘异动, for the market-volatility plug-in: the market-move file that 108's watch-tools widget
     /// reads (a list of moves: maintitle, stocklist as "code:value" pairs, rtime), shown as a timeline of the
     /// selected day, newest first, each move with a tag per stock (name and live rise rate; its security as the
     /// tag's extension, which a click hands on through HandleAction). Asked on start and every 30 seconds while

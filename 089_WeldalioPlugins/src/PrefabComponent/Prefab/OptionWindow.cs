@@ -8,7 +8,7 @@ using Weldalio.UI.Controls;
 namespace PrefabComponent.Prefab
 {
     /// <summary>
-    /// The key statistics board's field editor, in its plainest working form: the available fields on the left, the
+    /// The key statistics board's field editor: the available fields on the left, the
     /// shown ones (in board order) on the right; add, remove, up and down move the picked field, reset puts the
     /// system's choice back, confirm hands the lists to the view model (which tells the plug-in) and closes, cancel
     /// closes and keeps the saved choice.

@@ -12,7 +12,7 @@ namespace Weldalio.Common
     {
         public Task InitAdLink() => NoAdService("ad links");
 
-        /// <summary>The ad links loaded so far (none while the service is the stand-in); Voyager's status bar asks for them.</summary>
+        /// <summary>The ad links loaded so far (none while the service is not reached); Voyager's status bar asks for them.</summary>
         public List<Link> GetLinks() => links;
 
         public Task InitQuitData() => NoAdService("quit dialog ads");
@@ -26,7 +26,7 @@ namespace Weldalio.Common
 
         private static Task NoAdService(string what)
         {
-            Weldalio.Core.Protocols.Logger.Info("[AdRequester] " + what + " asked: the ad service is a stand-in, no ad");
+            Weldalio.Core.Protocols.Logger.Info("[AdRequester] " + what + " asked: the ad service is not reached, no ad");
             return Task.CompletedTask;
         }
     }

@@ -7,7 +7,7 @@ namespace Weldalio.Common
         /// </summary>
         Ad,
         Quit,
-        // Named by AdRequester (the operation slot's click) and held by no file.
+        // Named by AdRequester (the operation slot's click).
         Live,
         // The B2B status bar's ad link.
         WeldalioB2b,

@@ -57,7 +57,7 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// Puts the period's scheme back to the table's defaults: each parameter's default value and show flag, each
-        /// line width 1 with its default colour and show flag (as LoadParam does when no file gives them).
+        /// line width 1 with its default colour and show flag (as LoadParam does when the user files give none).
         /// </summary>
         public void RestorSchemeToDefault(string packKey, Period period, int schemeId)
         {

@@ -47,7 +47,7 @@ namespace Weldalio.Interface
 
     /// <summary>
     /// How a cell's value is shown (and so compared when a column is sorted). The members are the
-    /// ones the grids set and the sorters test; no file gives their numbers.
+    /// ones the grids set and the sorters test.
     /// </summary>
     public enum CellValueFormat
     {

@@ -2,7 +2,7 @@ namespace Weldalio.Sdk
 {
     // The second part of a chart-settings control's Tag ("ChartConfigEunm name,number"), which
     // 016's ChartSettingControl compares with these members' numbers to pick the ChartShowConfig
-    // value a colour, line or source picker shows and sets. No file gives their numbers: they
+    // value a colour, line or source picker shows and sets. They
     // count from 0 in the order the panel names them, save where one picker stands for several
     // names (its init and its change handler read one Tag; noted at each).
 

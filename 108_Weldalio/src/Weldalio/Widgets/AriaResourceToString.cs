@@ -1,6 +1,5 @@
-// AriaResourceToString: the security grid's text class for its menu and tip keys ("STR_CLOSE", "STRING_SET_TOP"...),
-// which was not shipped. It reads the key from the application's string resources; no text is
-// written here, so a key that no loaded resource holds reads empty.
+// AriaResourceToString: the security grid's text class for its menu and tip keys ("STR_CLOSE", "STRING_SET_TOP"...).
+// It reads the key from the application's string resources, so a key that no loaded resource holds reads empty.
 using Weldalio.Sdk;
 
 namespace Weldalio.Widgets

@@ -8,7 +8,7 @@ using Weldalio.Sdk;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// A drawing on a ChartCanvas (a line, columns, candles, the axes, the grid), written from the
+    /// A drawing on a ChartCanvas (a line, columns, candles, the axes, the grid), the base of the
     /// series of this part's engine. Each series draws its data into the canvas' plot area;
     /// setting new data draws it again unless the canvas is in edit mode. The helpers place a
     /// value and a time (or a candle index) in the plot area, and decide whether the keyboard

@@ -11,7 +11,7 @@ namespace Weldalio.Widgets
     /// NewBidAskBoardMTPlugin and FullSpeedBoard): the buy or sell flag of the theme, then what the caller docks
     /// (the bordered label with the volume of the user's own orders at that price). It holds the level's price
     /// and those orders, so a drag of the sign to another level amends them (IBidAskSignDragMoveAble, which the
-    /// boards' DragSignBehavior picks up). Written from those callers.
+    /// boards' DragSignBehavior picks up).
     /// </summary>
     public class BidAskSignPanel : DockPanel, IBidAskSignDragMoveAble
     {

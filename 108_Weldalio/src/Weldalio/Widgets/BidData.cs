@@ -7,8 +7,8 @@ namespace Weldalio.Widgets
 {
     /// <summary>
     /// One level-2 order (委托) or cancellation (撤单) row, or the merged volume of one price level,
-    /// with the text and colour rules the order lists and the tracking panels share. Written from its
-    /// callers (BidCaches, the order rows of Level2Bidding, the tracking panels): volumes are in lots
+    /// with the text and colour rules the order lists and the tracking panels share (BidCaches, the
+    /// order rows of Level2Bidding, the tracking panels): volumes are in lots
     /// except OringinVolume and the tick, cancel and active/passive volumes of the detail reply, which
     /// are in shares; times are the quote server's second timestamps.
     /// </summary>

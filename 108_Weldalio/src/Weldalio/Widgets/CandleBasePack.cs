@@ -8,8 +8,8 @@ using Weldalio.Sdk.ModuleModel;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// Base of the candle (K-line) chart's packs (written from the packs that derive from it and
-    /// the chart groups): the main CandlePack holds the group's candles, and every indicator pane
+    /// Base of the candle (K-line) chart's packs (the packs derive from it, and
+    /// the chart groups use it): the main CandlePack holds the group's candles, and every indicator pane
     /// of the group draws from that cache. UpdateSeriseFromMainSeries takes the main pack's
     /// candles, recalculates the pack's values when the visible candles are not all calculated
     /// yet (or when asked), builds the visible points (GetSeriesData, which also gives min and max

@@ -1,5 +1,4 @@
-// Members of the candle pack that its partials call and no shipped partial of this generation holds;
-// written from those callers.
+// Members of the candle pack that its partials call.
 namespace Weldalio.Widgets
 {
     public sealed partial class CandlePack

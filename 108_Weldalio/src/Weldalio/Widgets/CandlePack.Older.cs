@@ -31,7 +31,7 @@ namespace Weldalio.Widgets {
 	///</summary>
 	public sealed partial class CandlePack : CandleBasePack {
 		// Three methods moved here from CandlePack.cs, out of the build: nothing calls them, and
-		// they stand on pieces of another generation that no file holds: the multi-pack pane CandleDDKTPack,
+		// they stand on pieces of another generation that the program lacks: the multi-pack pane CandleDDKTPack,
 		// the news-entry decoder Quick.QuickDecoder with kline_instance's base data (and the news fields
 		// GGXX, DZGG, CQCX, SSCP, GRAZJY of a candle reply), and the coordinate system
 		// CurrentCoordinateSystem with its RangeIndex.

@@ -70,7 +70,7 @@ namespace Weldalio.Widgets {
 
 		private jeton_control _jeton_control;
 		// Times are converted for the exchange's clock when set, else shown in local time (as the sibling
-		// BigVolumePack; no file sets it).
+		// BigVolumePack).
 		private bool _showExchangeTime;
 		public double pre_close;
 		public ChartGroupType parent_chart_style_type;

@@ -41,7 +41,7 @@ namespace Weldalio.Widgets
 {
     /// <summary>
     /// The tools menu's company-only test windows, moved as they stood out of MakeToolsMenu: out of the
-    /// build while their windows are (HotStocks is held by no file, ResearchReportSelector is out, and
+    /// build while their windows are (HotStocks is missing, ResearchReportSelector is out, and
     /// BigTradeAnlysis3 stands as 070's NewBigTradeAnlysis3); the menu is built without them meanwhile.
     /// </summary>
     public partial class ChartGridWidget

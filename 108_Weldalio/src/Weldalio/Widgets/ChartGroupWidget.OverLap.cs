@@ -5,8 +5,8 @@ using System.Windows.Controls;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The chart group's answer to an overlay removed on its candle chart (CandlePack.6's delete button, which
-    /// no shipped partial declares): written from that caller.
+    /// The chart group's answer to an overlay removed on its candle chart (CandlePack.6's delete
+    /// button).
     /// </summary>
     public partial class ChartGroupWidget
     {

@@ -6,7 +6,7 @@ namespace Weldalio.Widgets
     /// A buy/sell point's icon on a chart series: 014's ChartCandleSeriesIcon (the normal and hover
     /// drawings by key, the tip opened on hover) under the name the candle and trend packs use, with the
     /// side it stands on: IsUp puts it under the bar's low, otherwise above its high (candle_series
-    /// places it so). Written from those callers.
+    /// places it so).
     /// </summary>
     public class ChartSeriesIcon : ChartCandleSeriesIcon
     {

@@ -14,8 +14,8 @@ namespace Weldalio.Widgets
 {
     /// <summary>
     /// One chart of a chart group (the trend, candle or tick view, or one of the panes under it),
-    /// the widget ChartModule makes for WidgetKeys.Charting; written from the chart groups that
-    /// use it. It shows a Chart, and its pack (the series, data requests and pushes of one
+    /// the widget ChartModule makes for WidgetKeys.Charting, for the chart groups.
+    /// It shows a Chart, and its pack (the series, data requests and pushes of one
     /// indicator) is chosen by name: the indicator keys name the pack classes of this
     /// namespace, so set_series_pack makes the SecuritySeriesPack of that name. The security,
     /// data feed, zoom and cross-line summaries go to the pack.

@@ -8,7 +8,7 @@ using Weldalio.UI.Controls;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// One parameter group in a pack's settings dialog (written from the dialog code in
+    /// One parameter group in a pack's settings dialog (made by the dialog code in
     /// SecuritySeriesPack): the group's name in _label, checked while it is the group in use.
     /// A group that CanRename shows a close button (the dialog deletes the group) and is renamed
     /// by a double click: the name turns into a text box, and Enter or leaving it raises

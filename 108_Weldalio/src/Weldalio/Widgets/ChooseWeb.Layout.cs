@@ -10,7 +10,7 @@ using Weldalio.UI;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The news-event window's constructor, which no shipped partial of ChooseWeb holds (chart_func_canvas
+    /// The news-event window's constructor (chart_func_canvas
     /// makes it for a clicked K-line news label): the list of the chart's news on the left, the page (or,
     /// without a link, the title and summary) of the selected one on the right.
     /// </summary>

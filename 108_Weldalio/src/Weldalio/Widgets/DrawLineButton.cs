@@ -7,7 +7,7 @@ using Weldalio.Sdk;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The chart grid's draw-line button, written from the grid's calls: a press on its "画线" part
+    /// The chart grid's draw-line button: a press on its "画线" part
     /// raises DrawLineEvent (the draw-line tools open), and the arrow beside it drops a menu whose
     /// "画线预警" item raises WarningDrawLineEvent (the warning-line tool is chosen).
     /// </summary>

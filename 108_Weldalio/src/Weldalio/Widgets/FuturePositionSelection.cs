@@ -8,8 +8,8 @@ namespace Weldalio.Widgets
     /// <summary>
     /// The positions of one contract that the futures position board (FuturePositionWidget) shows:
     /// each report of FutureOrderHelper.PositionNotify replaces them with the reported positions of
-    /// the board's security. Written from the board's callers (076's index-futures page, 108's DIY
-    /// brief board).
+    /// the board's security. The board stands in 076's index-futures page and 108's DIY
+    /// brief board.
     /// </summary>
     public class FuturePositionSelection
     {

@@ -15,7 +15,7 @@ namespace Weldalio.Widgets
     /// The futures position board: a header and one line per position that the order program reports
     /// (FutureOrderHelper.PositionNotify) for the cast contract: side, volume, cost and floating
     /// profit. 076's index-futures page docks it above the trades; 108's DIY brief board shows it for
-    /// futures, spot, option and arbitrage securities, without its header. Written from those callers.
+    /// futures, spot, option and arbitrage securities, without its header.
     /// </summary>
     public class FuturePositionWidget : Widget, ISecuritySettable, IDiyWidget, IHeaderSettable, IDiyMenuItemSettable
     {

@@ -8,8 +8,8 @@ using Weldalio.UI;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// A line drawn on a chart by the user (a trend line, a ruler, a channel, ...), written from
-    /// the drawings of this part that derive from it: each draws itself into this visual, tells
+    /// A line drawn on a chart by the user (a trend line, a ruler, a channel, ...), the base of
+    /// the drawings of this part: each draws itself into this visual, tells
     /// whether a point hits it, gives its grip handles (drawn while it is selected) and moves as a
     /// whole, by a handle, or left when new candles push the chart. Its saved form is a
     /// PropertiesGraphicsBase.

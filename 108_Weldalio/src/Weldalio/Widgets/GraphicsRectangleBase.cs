@@ -4,8 +4,8 @@ using System.Windows.Input;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The base of the drawings kept as a box (GraphicsRectangle, GraphicsEllipse), written from
-    /// those and from ToolRectangleBase, which drags handle 5 (the corner opposite the first click)
+    /// The base of the drawings kept as a box (GraphicsRectangle, GraphicsEllipse), also driven
+    /// by ToolRectangleBase, which drags handle 5 (the corner opposite the first click)
     /// while a box is drawn: the box's four edges, its eight grip handles (corners and edge
     /// middles, clockwise from the top left), moves by a handle or as a whole. Subclasses draw and
     /// hit-test their shape inside the box.

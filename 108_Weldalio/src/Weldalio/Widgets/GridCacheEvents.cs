@@ -17,8 +17,8 @@ namespace Weldalio.Widgets
     public delegate void TelsatixHeaderEventHandler(List<TelsatixField> changeFields);
 
     /// <summary>
-    /// The kind of grid a cache serves, set through GridCache.SetGridType; no file names a kind yet,
-    /// so it has no members.
+    /// The kind of grid a cache serves, set through GridCache.SetGridType; it has no
+    /// members.
     /// </summary>
     public enum GridType
     {

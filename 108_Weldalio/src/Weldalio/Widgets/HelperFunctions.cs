@@ -8,8 +8,8 @@ using System.Windows.Media;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The commands DrawingCanvas and the tools run over the canvas's drawings, written from their
-    /// calls: select or unselect all, delete one, the selection or all, bring the selection to the
+    /// The commands DrawingCanvas and the tools run over the canvas's drawings:
+    /// select or unselect all, delete one, the selection or all, bring the selection to the
     /// front or back, and apply the canvas's line width, colour and text font to the selected
     /// drawings (when asked, a change is saved with the other drawings of the security).
     /// </summary>

@@ -6,7 +6,7 @@ namespace Weldalio.Widgets
     /// <summary>
     /// The settings a multi-stock comparison shares with each of its chart cells (ChartCoupleView) and its bar:
     /// CompareManager sets one on itself and pushes it, by this interface's property of that name, to every
-    /// observed cell. Written from those implementers and that push.
+    /// observed cell.
     /// </summary>
     public interface IChartGroupDataViewModel
     {

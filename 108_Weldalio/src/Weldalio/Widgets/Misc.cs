@@ -8,7 +8,7 @@ namespace Weldalio.Widgets
     /// <summary>
     /// Layout and pixel helpers of the chart engine (axes, grid lines and series of this part):
     /// ratio lists that cut an axis into sections, and coordinates snapped to whole pixels or
-    /// pixel centres so that one-pixel lines stay sharp. Written from the engine's callers.
+    /// pixel centres so that one-pixel lines stay sharp.
     /// </summary>
     public static class Misc
     {

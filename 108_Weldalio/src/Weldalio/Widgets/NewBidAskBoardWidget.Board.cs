@@ -17,7 +17,7 @@ using FullSpeedBoard = Weldalio.Plugins.FullSpeedBoard;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The bid/ask board widget's members that its other parts call and no part holds: its constructor (the
+    /// The bid/ask board widget's members that its other parts call: its constructor (the
     /// parts that its fields name, the timers, the layout; SetFields lays the board out and reads the menus' states),
     /// the limit rows' texts and tags, the full-speed sides' owner (089's FullSpeedBoard, shared with 089's plug-in).
     /// </summary>

@@ -21,9 +21,9 @@ namespace Weldalio.Widgets
     /// <summary>
     /// The bottom index bar's settings board in the form the status bar (NewStatusBarWidget) uses: the status bar
     /// builds the dialog window, its buttons and the saving, and fills the board with drag tags; the board gives the
-    /// chosen-index panel (top) and the search box with the common-index panel (middle), and keeps the choice. Written
-    /// from the status bar's calls (no file held this form; NewQuoteBarConfigBoard.xaml.cs is the older self-contained
-    /// dialog). An index found by the search is a network index (Default -1): the board tells the status bar through
+    /// chosen-index panel (top) and the search box with the common-index panel (middle), and keeps the choice.
+    /// NewQuoteBarConfigBoard.xaml.cs is the older self-contained
+    /// dialog. An index found by the search is a network index (Default -1): the board tells the status bar through
     /// AddNetModel/RemoveNetModel, which edit its cached collection.
     /// </summary>
     public class NewQuoteBarConfigBoard

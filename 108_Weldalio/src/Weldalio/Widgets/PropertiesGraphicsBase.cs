@@ -9,8 +9,8 @@ using Weldalio.Sdk;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The saved form of a drawn line (written from the saved forms of this part and the canvas
-    /// that writes and reads them): tool id, name, width, colour, price adjustment and the line's
+    /// The saved form of a drawn line (the base of this part's saved forms, which the canvas
+    /// writes and reads): tool id, name, width, colour, price adjustment and the line's
     /// points as list_time_with_price. init_param saves a line: the first point in view by its
     /// time, the others as a count of bars after it (so they keep their place when candles are
     /// added), each with its price and that bar's open price; CreateGraphics builds the line

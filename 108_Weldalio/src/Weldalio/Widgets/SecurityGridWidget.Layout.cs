@@ -3,7 +3,7 @@ using Weldalio.Sdk.ModuleModel;
 
 namespace Weldalio.Widgets
 {
-    // The grid's own layout, which its constructor shows (this.Child = CreateDefaultLayout()) and no file held: the
+    // The grid's own layout, which its constructor shows (this.Child = CreateDefaultLayout()): the
     // base Widget's gives null, so the grid showed nothing. The body of its B2B copy (034 IntradeGridWidget.4).
     public partial class SecurityGridWidget
     {

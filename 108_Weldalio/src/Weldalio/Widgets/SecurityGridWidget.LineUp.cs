@@ -23,7 +23,7 @@ namespace Weldalio.Widgets
         public SecuritiesGridType SecuritiesGridMode { get; set; } = SecuritiesGridType.GridVisualization;
 
         /// <summary>
-        /// Rule (no file sets it): the quote list (ranged_quote), whose pages are blocks, offers the
+        /// The quote list (ranged_quote), whose pages are blocks, offers the
         /// data-to-chart windows, which are keyed by the page's block.
         /// </summary>
         public bool SupportDataToChart => weldalio_func == weldalio_function.ranged_quote;

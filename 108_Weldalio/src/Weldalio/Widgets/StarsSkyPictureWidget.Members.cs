@@ -30,7 +30,7 @@ public partial class StarsSkyPictureWidget
 		innerCanvas.out_canvas = outCanvas;
 		outCanvas.inner_canvas = innerCanvas;
 		mainPanel = new DockPanel { LastChildFill = true };
-		// The operation bar shows the chosen source as it is (the plainest format).
+		// The operation bar shows the chosen source as it is.
 		operationText = "{0}";
 		operationTextBlock = new TextBlock { VerticalAlignment = VerticalAlignment.Center, Margin = new Thickness(10.0, 0.0, 0.0, 0.0) };
 		namecheckBox = new CheckBox { Margin = new Thickness(10.0, 20.0, 0.0, 8.0), IsChecked = true };

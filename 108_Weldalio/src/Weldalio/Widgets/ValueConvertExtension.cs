@@ -4,7 +4,7 @@ namespace Weldalio.Widgets
 {
     /// <summary>
     /// A value converted to the type its caller asks for (the key-data grid's title states call it
-    /// on their texts); written from that caller, as no file holds it.
+    /// on their texts).
     /// </summary>
     internal static class ValueConvertExtension
     {

@@ -1,8 +1,8 @@
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The candle zoom the quotation page keeps while it is locked (written from CandlePack's lock
-    /// and unlock and its readers): the zoom step and the candle width and gap it gives. Widths of
+    /// The candle zoom the quotation page keeps while it is locked (set by CandlePack's lock
+    /// and unlock): the zoom step and the candle width and gap it gives. Widths of
     /// -1 mean unlocked, the state it starts in.
     /// </summary>
     public class lock_candle_zoom_info

@@ -97,8 +97,8 @@ namespace Weldalio.Widgets
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// A line through a series' points (prices, averages, indicator values), written from the
-    /// packs that draw with it. A point's x comes from its time on the canvas' time axis, its y
+    /// A line through a series' points (prices, averages, indicator values), which the
+    /// packs draw with. A point's x comes from its time on the canvas' time axis, its y
     /// from the left value axis (against base_value_for_y_percent on a percent axis), held inside
     /// the plot area; NaN values break the line. With over_lap_y_min and over_lap_y_max set, the
     /// line is an overlaid security scaled on its own range; big-trade data is drawn about the

@@ -1,8 +1,8 @@
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// One saved point of a drawn line (written from the drawings and the canvas that saves and
-    /// loads them): time is the first point's time (yyyyMMddHHmm on candle charts, the packed
+    /// One saved point of a drawn line (the canvas saves and loads
+    /// them with the drawings): time is the first point's time (yyyyMMddHHmm on candle charts, the packed
     /// time elsewhere) and, for the other points, a signed count of bars after it; prices are
     /// saved with the open price of that bar, so that a change of price adjustment can rescale
     /// them.

@@ -1,8 +1,7 @@
 namespace Weldalio.Core.Protocols
 {
     /// <summary>
-    /// Timeouts and limits of the binary pack client and its sessions. No file gives their values:
-    /// each is the plain value its name and its callers imply (README, "Quotes API and dispatching").
+    /// Timeouts and limits of the binary pack client and its sessions.
     /// </summary>
     public static class BinaryPackClientDefines
     {

@@ -6,8 +6,8 @@ using Weldalio.UI.Controls;
 namespace Product.Voyager.Injection
 {
     /// <summary>
-    /// The share editor's window that <see cref="OpenShareWebDialog"/> fills and shows (written from that
-    /// caller: no file held this half): one web page in a window over the main window, made on first use and
+    /// The share editor's window that <see cref="OpenShareWebDialog"/> fills and shows:
+    /// one web page in a window over the main window, made on first use and
     /// kept while open (the page hides it when done, <c>isHideWindow</c>); once closed the next share makes it again.
     /// </summary>
     partial class DrawlineShareManager

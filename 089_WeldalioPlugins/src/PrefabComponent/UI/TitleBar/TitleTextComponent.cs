@@ -3,7 +3,7 @@ using System.Windows.Controls;
 namespace PrefabComponent.UI.TitleBar
 {
     /// <summary>
-    /// A component's title text (written from its one reader, Voyager's LayoutAnalyzer, which names a
+    /// A component's title text (used by Voyager's LayoutAnalyzer, which names a
     /// widget after the text of the <see cref="TextBlock"/> this control holds): the title shown as its content.
     /// </summary>
     public class TitleTextComponent : ContentControl

@@ -13,7 +13,7 @@ namespace Weldalio.Widgets.BidAskBoard
     /// and their double-click quick orders. The menu of a list holds the entries BidAskBoardMenuConfig keeps for the
     /// page type of the board's security (each entry the buy and the sell command of the trade client, as the
     /// Battlefield bid/ask board's menu sends them); a click orders the chosen level (the list item's Tag, its price
-    /// field) of that security. Written from those callers.
+    /// field) of that security.
     /// </summary>
     public class BidAskBoardContextMenuManager
     {

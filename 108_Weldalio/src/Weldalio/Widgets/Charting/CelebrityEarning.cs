@@ -14,8 +14,8 @@ namespace Weldalio.Widgets.Charting
     /// <summary>
     /// 名人收益: the earning of a celebrity's pick (the security the host hands it) through the
     /// trading day, as its move against the previous close beside the Shanghai index's
-    /// (TrendPercentagePack, as YesterdayBoomStock sets a basket against the index). No file gives a
-    /// celebrity portfolio's own returns, so the pick's own move is its earning.
+    /// (TrendPercentagePack, as YesterdayBoomStock sets a basket against the index). The pick's own
+    /// move is its earning.
     /// DataAnalysisFactory makes it for DataAnalysis.CelebrityEarning.
     /// </summary>
     public class CelebrityEarning : ChartPack, ISecuritySettable

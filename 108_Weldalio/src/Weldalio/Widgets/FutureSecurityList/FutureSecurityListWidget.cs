@@ -12,8 +12,8 @@ using Weldalio.Widgets.FutureSecurityList;
 namespace Weldalio.Widgets
 {
     /// <summary>
-    /// The futures list (the widget under <see cref="WidgetKeys.FutureSecurityList"/>, written from its
-    /// modules, its rows and its view model, since no file held it): one <see cref="FutureQuotationPageLeftItem"/>
+    /// The futures list (the widget under <see cref="WidgetKeys.FutureSecurityList"/>):
+    /// one <see cref="FutureQuotationPageLeftItem"/>
     /// row per security set on it, in a virtualised list whose visible rows
     /// (<see cref="VisibilityReporterBehavior"/>) the view model asks quotes and pushes for. The rows'
     /// middle column shows <see cref="ItemFieldType"/>; a row of the commodity-code kind takes the list's.

@@ -17,11 +17,11 @@ namespace Weldalio.Widgets.SeriesPacks
     {
         /// <summary>The daily main-money net buying of the Stock Connect index's stocks.</summary>
         HistoryNetBuy,
-        /// <summary>The day's net buying by minute: no file gives its source, so it asks nothing.</summary>
+        /// <summary>The day's net buying by minute: it asks nothing.</summary>
         NetBuy,
         /// <summary>The day's net inflow by minute: OffShoreFundPack's file (each link) and their sum under lgt_money.</summary>
         NetInflow,
-        /// <summary>The day's main-money net inflow by minute: no file gives its source, so it asks nothing.</summary>
+        /// <summary>The day's main-money net inflow by minute: it asks nothing.</summary>
         MainNetInflow,
     }
 
@@ -29,7 +29,7 @@ namespace Weldalio.Widgets.SeriesPacks
     /// The Stock Connect money of one side (Direction) by field: the northbound history chart's daily
     /// net buying, which the data service gives as the main-money net buying (lgt_main_money) of the
     /// Stock Connect index (the request and reply of the northbound capital-flow tool), the 60 days
-    /// up to Datetime under lgt_money. No file names the southbound side's code, so South asks
+    /// up to Datetime under lgt_money. South asks
     /// nothing. It draws each series by its field as OffShoreFundPack does, so it takes its date and
     /// drawing.
     /// </summary>
