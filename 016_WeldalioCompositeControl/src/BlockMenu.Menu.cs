@@ -10,7 +10,7 @@ using Blocks = Weldalio.DataModel.Business.Blocks;
 namespace Weldalio.CompositeControl
 {
     /// <summary>
-    /// The block menu's drop-down, which the shipped part does not hold: the star-sky widget puts it
+    /// The block menu's drop-down: the star-sky widget puts it
     /// in a submenu of its source button ("行业", "概念", "区域") and listens to its two choices.
     /// </summary>
     public partial class BlockMenu

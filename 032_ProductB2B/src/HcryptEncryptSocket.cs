@@ -13,14 +13,14 @@ namespace Product.B2B
     /// </summary>
     internal static class HcryptEncryptSocket
     {
-        /// <summary>No reply: the sign-in server is not rebuilt.</summary>
+        /// <summary>No reply: the sign-in server is not reached.</summary>
         public static Task<byte[]> StartSendDataTask(IPEndPoint endPoint, string otherData, string password)
         {
             Logger.Warning($"sign-in request to {endPoint}: the sign-in server is not reached, no reply");
             return Task.FromResult<byte[]>(null);
         }
 
-        /// <summary>No answer (<see cref="TimeSpan.MaxValue"/>): the sign-in server is not rebuilt.</summary>
+        /// <summary>No answer (<see cref="TimeSpan.MaxValue"/>): the sign-in server is not reached.</summary>
         public static Task<TimeSpan> StartSpeedAsyncTask(IPEndPoint endPoint, TimeSpan timeout)
         {
             return Task.FromResult(TimeSpan.MaxValue);

@@ -1,6 +1,6 @@
 // Stand-in for the account SDK's helper, the client of the futures account-analysis service (its
 // fund keys, its statements' first upload date, its parameter encryption). The service and its
-// keys are not here, so it is not rebuilt: no account is registered with it, so no account has a
+// keys are not reached here: no account is registered with it, so no account has a
 // fund key or an uploaded statement, and the callers (041's HistoryTransactionDataCenter) take
 // their "no key" paths. Only the members the project calls.
 using System;

@@ -1,4 +1,4 @@
-// Stand-in for the cloud-settings (UGC) server's web client. The server is not rebuilt: each
+// Stand-in for the cloud-settings (UGC) server's web client. The server is not reached: each
 // business type's modules are kept as one JSON file under StoreDirectory on this machine, with a
 // version per module. A change is taken only from a client that holds the module's current
 // version, and it raises the version by one; a query gives each module's version and its values.

@@ -2,7 +2,7 @@
 // here has. It is a working TCP client: one connection per client,
 // a sign-in frame on connect, queries matched to their replies by id, topic pushes handed to the
 // subscriber's callback, and a reconnect every few seconds after a lost connection until Disconnect.
-// The gateway server is not rebuilt. Frames are a little-endian int32 length and a body written by
+// The gateway server is not part of this program. Frames are a little-endian int32 length and a body written by
 // BinaryWriter: a kind byte, then its fields (strings as BinaryWriter writes them):
 //   1 sign-in  client: client name, version, user id, user name, passport, plugin; server: code, message
 //   2 query    client: id, service, method, data;                                server: id, code, data

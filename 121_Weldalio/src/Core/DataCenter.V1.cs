@@ -16,9 +16,9 @@ namespace Weldalio.Core
 {
     /// <summary>
     /// The V1 (legacy quotes) side of the data center: its setting, its sessions and server groups,
-    /// its requests and subscriptions and their ids. 023's copy of this class held the V1 session router; this one, the one built, had
-    /// none, so the V1 members its callers (023's DataCenterExtension V1 requests and dispatchers,
-    /// 041's StockNameSqlite) name are written here from them.
+    /// its requests and subscriptions and their ids. It holds the V1 members that
+    /// 023's DataCenterExtension V1 requests and dispatchers and 041's StockNameSqlite call, as 023's
+    /// copy of this class held the V1 session router.
     /// </summary>
     public partial class DataCenter
     {

@@ -20,7 +20,7 @@ using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets
 {
-    // The header and stock-pool members that this grid's pieces call and none holds: the bodies of its B2B
+    // The header and stock-pool members that this grid's pieces call: the bodies of its B2B
     // copy (034 IntradeGridWidget.12), which keeps the same grid members.
     public partial class SecurityGridWidget
     {

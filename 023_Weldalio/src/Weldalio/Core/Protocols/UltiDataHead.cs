@@ -4,8 +4,8 @@ namespace Weldalio.Core.Protocols
 
     /// <summary>
     /// The head of one V1 reply or request block: an <see cref="UltiReplyData"/> follows it at
-    /// nHeadLength bytes from its start (UltiDataPackLayout, PackMessage). No file of the project
-    /// held it; its fields are the ones those readers take, in the order they read them, each the
+    /// nHeadLength bytes from its start (UltiDataPackLayout, PackMessage). Its fields
+    /// are the ones those readers take, in the order they read them, each the
     /// width its name and its readers give (n: 16 bits, l: 32 bits), packed like UltiReplyData.
     /// </summary>
     [StructLayout(LayoutKind.Sequential, Pack = 1)]

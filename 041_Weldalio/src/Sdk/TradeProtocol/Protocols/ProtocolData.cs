@@ -7,7 +7,7 @@ namespace Weldalio.Sdk.TradeProtocol.Protocols
     /// The XML requests the terminal sends the trade client: a request element holding the command
     /// and its parameters, the form of the K-line points request (request/cmd, request/param/qsid and
     /// zjzh, which the client's replies echo). The security goes as market and stockcode, the names the
-    /// client's own requests use. The page notification's command name is given by no file:
+    /// client's own requests use. The page notification's command name is
     /// "page_changed" (after INotifyPageChanged).
     /// </summary>
     public sealed class ProtocolData

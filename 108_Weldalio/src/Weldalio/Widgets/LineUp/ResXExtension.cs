@@ -22,8 +22,8 @@ namespace Weldalio.Widgets.LineUp
     }
 
     /// <summary>
-    /// The widgets' resource table ResXTexts.resx beside this file, read by key. Its texts were not
-    /// shipped, so the table holds no entries and every key reads null (no text written).
+    /// The widgets' resource table ResXTexts.resx beside this file, read by key. The table holds no
+    /// entries, so every key reads null.
     /// </summary>
     internal static class ResXTexts
     {
