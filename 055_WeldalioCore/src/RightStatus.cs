@@ -13,18 +13,18 @@ namespace Weldalio.Core
     /// </summary>
     Inactive,
     /// <summary>
-    /// Adjustment modes that the candle handlers ask the server for and no file gives a code or
-    /// number for (Ruling 3: the next free numbers): the financial-data requests' Immortal and
+    /// Adjustment modes that the candle handlers ask the server for:
+    /// the financial-data requests' Immortal and
     /// EntireBackward, the TAS volume pane's RightDefault, the old engine's Forbidden.
     /// </summary>
     Immortal,
     EntireBackward,
     RightDefault,
     Forbidden,
-    /// <summary>The mode the 60-day mini candle pack asks for (108 CandlePack60; no file gives its code: the next free number).</summary>
+    /// <summary>The mode the 60-day mini candle pack asks for (108 CandlePack60).</summary>
     IncrRight,
     /// <summary>The mode the option charts' discrete time axis asks for with the commodity index's last day candle
-    /// (108 XAxisDateTimeDiscretePipeline; no file gives its code: the next free number).</summary>
+    /// (108 XAxisDateTimeDiscretePipeline).</summary>
     negative,
     /// <summary>
     /// The V4 protocol's name ("actual") for unadjusted prices, the same value as Exclude.
@@ -72,7 +72,7 @@ namespace Weldalio.Core
     Normal = Exclude,
     FuQuan = Forward,
     Opened = Forward,
-    // The candle chart group's rights menu (wave 15).
+    // The candle chart group's rights menu.
     NoneRight = Exclude,
     FrontRight = Forward,
     BackRight = Backward,

@@ -18,18 +18,18 @@ namespace Weldalio.Plugins
     /// </summary>
     public enum RankInfoReqType
     {
-        /// <summary>All stocks (全部股票热度排名): Ruling 3, the first number; the only list the plug-in shows.</summary>
+        /// <summary>All stocks (全部股票热度排名): the only list the plug-in shows.</summary>
         All = 0,
     }
 
     /// <summary>
     /// 人气排名 plug-in (id PopularRankingMT): the followed security's place in the day's popularity ranking, its
     /// change, and the top of the ranking; a click on a ranked stock casts it to the plug-ins of its group.
-    /// Written from its director and the ranking data it reads (<see cref="PopularRankingData"/>).
+    /// It reads the ranking data (<see cref="PopularRankingData"/>).
     /// </summary>
     public class PopularRankingMTPlugin : MTPluginBase<PopularRankingMTOptions, PopularRankingMTGeneralSettings, PopularRankingMTSecureSettings>, ISecuritySettable
     {
-        /// <summary>The index the ranking is taken against: the Shanghai composite (Ruling 3).</summary>
+        /// <summary>The index the ranking is taken against: the Shanghai composite.</summary>
         private static readonly Security RankIndex = new Security("USHI1A0001");
 
         private readonly PopularRankingData _data = new PopularRankingData();

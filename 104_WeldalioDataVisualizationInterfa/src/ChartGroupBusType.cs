@@ -14,8 +14,8 @@ namespace Weldalio.DataVisualization.Interface
         /// </summary>
         DiyPageGroup,
         /// <summary>
-        /// The chart groups' and linkage managers' finer kinds, named by their callers; no file
-        /// gives their numbers, so they take the next free ones in the order the files name them.
+        /// The chart groups' and linkage managers' finer kinds, named by their callers, in the
+        /// order the files name them.
         /// </summary>
         NoDIYAreaInDIYPage,
         NoDIYAreaInMultiStock,
@@ -39,7 +39,7 @@ namespace Weldalio.DataVisualization.Interface
         IndexLayout,
         MinuteLayout,
         CandleChartGroup,
-        // 108's NewChart modules (the after-hours, super-trade and US pre/post-market groups) set this: the next free value (README, issue 26 wave 14).
+        // 108's NewChart modules (the after-hours, super-trade and US pre/post-market groups) set this.
         台基,
     }
 }

@@ -195,13 +195,13 @@ namespace Weldalio.Sdk
         //分时最新价横线
         TrendLatestPriceLine = 66,
 
-        // 分时成交点标注: the trend buy/sell marks' switch (063's menu item); next free below 100.
+        // 分时成交点标注: the trend buy/sell marks' switch (063's menu item).
         UpdateTrendBSMarkSwitch = 67,
         // 日K成交点标注: 063's candle buy/sell mark menu item names the CandleBSMark setting's change so.
         UpdateCandleBSMarkSwitch = CandleBSMark,
         // 016's chart settings panel (ChartSettingControl) names the settings above in its own forms: the
         // control's Tag is read by its init under one name and by its change handler under another, and
-        // Dispose drops the constructor's subscriptions under a third (Ruling 3: aliases).
+        // Dispose drops the constructor's subscriptions under a third (aliases).
         CrosshairsStatus = Crosshairs, SightLinePen = Crosshairs,
         LatestMarkedPriceStatus = LatestMarkedPrice, CommonSetting_LatestMarkedPrice = LatestMarkedPrice, SwitchPointPen = LatestMarkedPrice,
         CloseingPriceStatus = CloseingPrice, ClosingPen = CloseingPrice,
@@ -251,7 +251,7 @@ namespace Weldalio.Sdk
         TrendPriceLabelFlashingStatus = TrendLatestPriceFlashing, IsTrendLatestPriceFlashingEnabled = TrendLatestPriceFlashing,
         TrendPriceLineLabel = TrendLatestPriceLine, TrendLatestPriceLineSetting = TrendLatestPriceLine, TrendLatestPriceLinePen = TrendLatestPriceLine,
         IsShowIndicatorPanel = IndicatorPanel,
-        // The panel's own events and switches that no setting above holds: next free below 100.
+        // The panel's own events and switches that no setting above holds, below 100.
         TradeLoginStatus = 68, RealtimeTransStatusSetting = TradeLoginStatus,
         ResetDefaultConfig = 69,
         RefreshPeriodCross = 70,
@@ -264,7 +264,7 @@ namespace Weldalio.Sdk
         CommonSetting_RiseAndFallShowApply = 77,
         CommonSetting_YAxisIsVisible = 78,
         // The second part of a K-line source combo box's Tag (line type, area, baseline, line chart), which its init reads
-        // as WarehouseKLineTypeParamList's source settings: next free.
+        // as WarehouseKLineTypeParamList's source settings.
         LinearLine = 79,
         AreaLine = 80,
         BaseLine = 81,

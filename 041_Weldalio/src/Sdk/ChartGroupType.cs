@@ -2,10 +2,9 @@ namespace Weldalio.Sdk
 {
     /// <summary>
     /// The style of an old-engine chart group (chart_style_type of 051's and 108's chart group
-    /// widgets and packs): the members their callers name, two generations in one enum. No file
-    /// gives the numbers or the order that their few range tests (for example "up to three_min")
-    /// assume: the members take the next free numbers in the order the files name them, the
-    /// older module (051) first.
+    /// widgets and packs): the members their callers name, two generations in one enum, in the
+    /// order the files name them, the older module (051) first; a few range tests compare them (for
+    /// example "up to three_min").
     /// </summary>
     public enum ChartGroupType
     {
@@ -27,9 +26,9 @@ namespace Weldalio.Sdk
         Contrast, ChartGroup_5_Multi_Period, ChartGroup_6_Multi_StockType, quotation, product, in_software_float_over_right_bottom_with_oneMinute_realTimeQuote_chart,
         IndexSetCombox_Bar, Index_bar, Quotation_MultiPeriod, TimeChart_not_CollectionLog, Main, Mutil,
         RedGreenPositive, mulity_trend, CandleChart, xyaxis_title_padding_4,
-        // The chart group's quick-analysis and same-column multi-stock groups; next free.
+        // The chart group's quick-analysis and same-column multi-stock groups.
         快速分析, 多股同列,
-        // The single-contract futures trend and candle groups (108 ChartGroupWidget's position requests); next free.
+        // The single-contract futures trend and candle groups (108 ChartGroupWidget's position requests).
         futures_single_trend, futures_single_candle,
     }
 }

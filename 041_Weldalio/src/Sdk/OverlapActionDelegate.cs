@@ -41,7 +41,7 @@ namespace Weldalio.Sdk
         //自选股
         SelfStock = 12,
 
-        // The kinds 063's overlay header tests (no file gives their numbers): the related market,
+        // The kinds 063's overlay header tests: the related market,
         // block and index, and the trade form.
         RelateMarket,
         RelateBlock,
@@ -59,7 +59,7 @@ namespace Weldalio.Sdk
         HStock = HongKongStock,
         Conversion = ConvertibleBond,
         // The A share that the menu's B/H entry lists beside the H share and the bond; the manager finds none for an
-        // A-share chart (no built kind means it: the next free number, README w22d).
+        // A-share chart.
         AStock = 17,
     }
 

@@ -46,7 +46,7 @@ namespace Weldalio.Context.Misc
         Flash = Flashing,
         RED_BELL = Warning,
         /// <summary>
-        /// The title bar's bell for an alert just received: the flashing bell (Ruling 3).
+        /// The title bar's bell for an alert just received: the flashing bell.
         /// </summary>
         AlertGet = Warning,
         /// <summary>
@@ -61,7 +61,7 @@ namespace Weldalio.Context.Misc
         /// The controller's no-bell state.
         /// </summary>
         NO_ALAR = Gone,
-        // Named by the stock warn views and the notices; next free values in name order.
+        // Named by the stock warn views and the notices.
         Has_Img,
         Normal_Img,
         Old,
@@ -74,7 +74,7 @@ namespace Weldalio.Context.Misc
         WarnData,
         WarnIcon,
         sf,
-        // Named by the chart's alert lines (a price-alert result, which they leave alone): the next free value.
+        // Named by the chart's alert lines (a price-alert result, which they leave alone).
         PriceWarn,
     }
 

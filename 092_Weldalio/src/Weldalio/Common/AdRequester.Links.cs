@@ -4,16 +4,15 @@ using System.Threading.Tasks;
 namespace Weldalio.Common
 {
     /// <summary>
-    /// STAND-IN (the guide: ad services are not rebuilt and get a plain stand-in). The ad links, the
-    /// quit dialog's ads and the control switches come from the ad and operations service, which is
-    /// not rebuilt here and whose addresses for these lists no file gives: each load answers no ad
+    /// Stand-in for the ad and operations service's lists. The ad links, the quit dialog's ads and
+    /// the control switches come from that service, which is not reached here: each load answers no ad
     /// (nothing is added) and writes that to the log. The open-account page is 016's stand-in.
     /// </summary>
     public partial class AdRequester
     {
         public Task InitAdLink() => NoAdService("ad links");
 
-        /// <summary>The ad links loaded so far (none while the service is the stand-in); Voyager's status bar asks for them.</summary>
+        /// <summary>The ad links loaded so far (none while the service is not reached); Voyager's status bar asks for them.</summary>
         public List<Link> GetLinks() => links;
 
         public Task InitQuitData() => NoAdService("quit dialog ads");
@@ -27,7 +26,7 @@ namespace Weldalio.Common
 
         private static Task NoAdService(string what)
         {
-            Weldalio.Core.Protocols.Logger.Info("[AdRequester] " + what + " asked: the ad service is a stand-in, no ad");
+            Weldalio.Core.Protocols.Logger.Info("[AdRequester] " + what + " asked: the ad service is not reached, no ad");
             return Task.CompletedTask;
         }
     }

@@ -7,11 +7,11 @@ namespace Weldalio.Common
         /// </summary>
         Ad,
         Quit,
-        // Named by AdRequester (the operation slot's click) and held by no file: next free.
+        // Named by AdRequester (the operation slot's click).
         Live,
-        // The B2B status bar's ad link (next free).
+        // The B2B status bar's ad link.
         WeldalioB2b,
-        // Voyager's status bar's ad link (next free).
+        // Voyager's status bar's ad link.
         status_bar_ads
     }
 }

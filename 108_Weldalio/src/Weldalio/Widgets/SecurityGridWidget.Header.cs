@@ -20,13 +20,13 @@ using Weldalio.DataModel.Business;
 
 namespace Weldalio.Widgets
 {
-    // The header and stock-pool members that this grid's pieces call and none holds: the bodies of its B2B
+    // The header and stock-pool members that this grid's pieces call: the bodies of its B2B
     // copy (034 IntradeGridWidget.12), which keeps the same grid members.
     public partial class SecurityGridWidget
     {
         /// <summary>
         /// The limit-up pools (limit-up list, consecutive boards, limit-down, sprint, opened boards): the blocks
-        /// of their boards (Ruling 4: the grid's limit-up board types name these five).
+        /// of their boards (the grid's limit-up board types name these five).
         /// </summary>
         public bool IsLimitUpPool
         {
