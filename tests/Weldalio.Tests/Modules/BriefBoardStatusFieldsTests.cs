@@ -14,7 +14,7 @@ namespace Weldalio.Tests.Modules
         [Fact]
         public void TheStatusFieldsAreTheStatusPageColumnsInOrder()
         {
-            var path = Path.Combine(Path.GetTempPath(), "w17g_tape_" + Path.GetRandomFileName() + ".json");
+            var path = Path.Combine(Path.GetTempPath(), "test_tape_" + Path.GetRandomFileName() + ".json");
             File.WriteAllText(path, @"[
   { ""ModuleKey"": ""BidAskBoard"", ""ModuleName"": ""买卖档口"", ""fields"": [ { ""name"": ""latest"", ""id"": 10 } ] },
   { ""ModuleKey"": ""StatusBoard"", ""ModuleName"": ""盘口数据"", ""fields"": [ { ""name"": ""open"", ""id"": 7 }, { ""name"": ""latest"", ""id"": 10 } ] }

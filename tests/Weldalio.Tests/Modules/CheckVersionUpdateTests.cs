@@ -25,7 +25,7 @@ namespace Weldalio.Tests.Modules
         [Fact]
         public void ThePackageIsExtractedOverTheOldFilesAndABadPackageFails()
         {
-            string root = Path.Combine(Path.GetTempPath(), "w9g_update_" + System.Guid.NewGuid().ToString("N"));
+            string root = Path.Combine(Path.GetTempPath(), "test_update_" + System.Guid.NewGuid().ToString("N"));
             string target = Path.Combine(root, "5.7.0.0");
             string zip = Path.Combine(root, "5.7.0.0.zip");
             Directory.CreateDirectory(Path.Combine(target, "bin"));

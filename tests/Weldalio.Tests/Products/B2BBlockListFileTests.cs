@@ -17,7 +17,7 @@ namespace Weldalio.Tests.Products
         [Fact]
         public void BlocksAndTheirSecuritiesSurviveTheFileAndNoFileGivesNoList()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "w7f-blocks-" + Path.GetRandomFileName());
+            var folder = Path.Combine(Path.GetTempPath(), "test-blocks-" + Path.GetRandomFileName());
             var file = Path.Combine(folder, "sub", "blocks.xml");
             var security = new Security("USHA600000");
             var saved = new BlockList { BlocksVersion = 7 };

@@ -13,7 +13,7 @@ namespace Weldalio.Tests.Products
     /// </summary>
     public class B2BIntradeCenterTests
     {
-        private const string Account = "w20d-880011";
+        private const string Account = "acct-880011";
 
         [Fact]
         public async Task ARequestGoesToItsAccountsWindowAndGetsItsReply()
@@ -69,7 +69,7 @@ namespace Weldalio.Tests.Products
             IntradeAccountManager.Instanse.AddAccount(Account + "-send", 4344);
             var center = new IntradeCenter((hwnd, json) => false);
 
-            Assert.True((await center.RequestDealCountAsync("w20d-nobody")).IsBadHwnd);
+            Assert.True((await center.RequestDealCountAsync("acct-nobody")).IsBadHwnd);
             var failed = await center.RequestEntrustCountAsync(Account + "-send", EntrustType.ONLY_CAN_REPEAL);
             Assert.True(failed.IsSendFail);
             Assert.True(new PositionInfoItem(failed).IsBad);

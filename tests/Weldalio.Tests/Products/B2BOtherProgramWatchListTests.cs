@@ -15,7 +15,7 @@ namespace Weldalio.Tests.Products
         [Fact]
         public void AListWithoutAccountsIsTheGuestsList()
         {
-            var file = Path.Combine(Path.GetTempPath(), "w16d-StockBlock-" + Path.GetRandomFileName() + ".ini");
+            var file = Path.Combine(Path.GetTempPath(), "test-StockBlock-" + Path.GetRandomFileName() + ".ini");
             File.WriteAllText(file, "[BLOCK_STOCK_CONTEXT]\r\n21=USHA:600000,USZA:000001,bad,USHA:600000\r\n");
             try
             {

@@ -14,7 +14,7 @@ namespace Weldalio.Tests.Products
         [Fact]
         public void WatchListEntryGivesEachSecurityOnceAndNoFileGivesNone()
         {
-            var file = Path.Combine(Path.GetTempPath(), "w13h-StockBlock-" + Path.GetRandomFileName() + ".ini");
+            var file = Path.Combine(Path.GetTempPath(), "test-StockBlock-" + Path.GetRandomFileName() + ".ini");
             File.WriteAllText(file, "[USER_INFO]\r\n21=ignored\r\n[BLOCK_STOCK_CONTEXT]\r\n21=USHA:600000,USZA:000001,,bad,USHA:600000,:1,USZA:300750\r\n");
             try
             {

@@ -13,7 +13,7 @@ namespace Weldalio.Tests.Products
         [Fact]
         public async Task TheCountAndTheSubscriptionGoToTheAccountsOrderWindow()
         {
-            IntradeAccountManager.Instanse.AddAccount("w21d-7001", 5151);
+            IntradeAccountManager.Instanse.AddAccount("acct-7001", 5151);
             var sent = new System.Collections.Generic.List<Newtonsoft.Json.Linq.JObject>();
             IntradeCenter center = null;
             center = new IntradeCenter((hwnd, json) =>
@@ -24,8 +24,8 @@ namespace Weldalio.Tests.Products
                 return hwnd == 5151;
             });
 
-            var count = new NewEpisodesItem(await center.RequestNewEpisodesInfoAsync("w21d-7001"));
-            await center.RequestNewEpisodesWindowAsync("w21d-7001");
+            var count = new NewEpisodesItem(await center.RequestNewEpisodesInfoAsync("acct-7001"));
+            await center.RequestNewEpisodesWindowAsync("acct-7001");
 
             Assert.Equal("2", count.Data.Count);
             Assert.Equal(new[] { "getitemcount", IntradeConst.UNIT_JYSG_STATUS }, sent.ConvertAll(r => (string)r["extra"]["cmd"]));

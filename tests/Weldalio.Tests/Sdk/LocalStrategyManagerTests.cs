@@ -10,7 +10,7 @@ namespace Weldalio.Tests.Sdk
     /// <summary>The user's strategy blocks: edited, ordered and read back from the user's file.</summary>
     public class LocalStrategyManagerTests : IDisposable
     {
-        private readonly string file = Path.Combine(Path.GetTempPath(), "w7d-strategy-" + Guid.NewGuid() + ".json");
+        private readonly string file = Path.Combine(Path.GetTempPath(), "test-strategy-" + Guid.NewGuid() + ".json");
 
         public void Dispose()
         {

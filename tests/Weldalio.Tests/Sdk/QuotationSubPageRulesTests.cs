@@ -41,7 +41,7 @@ namespace Weldalio.Tests.Sdk
         [Fact]
         public void TheRowNumberColumnIsFoundByItsIdElseMinusOne()
         {
-            var dir = Path.Combine(Path.GetTempPath(), "w12f_order_" + Guid.NewGuid().ToString("N"));
+            var dir = Path.Combine(Path.GetTempPath(), "test_order_" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(dir);
             try
             {

@@ -10,7 +10,7 @@ namespace Weldalio.Tests.Web
 {
     public class HeadSchemeManagerTests : IDisposable
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "w6d_heads_" + Guid.NewGuid().ToString("N"));
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "test_heads_" + Guid.NewGuid().ToString("N"));
         private string UserPath => Path.Combine(dir, "users", "head_scheme.json");
         private string SystemPath => Path.Combine(dir, "head_scheme.json");
 

@@ -13,7 +13,7 @@ namespace Weldalio.Tests.Widgets
     /// </summary>
     public class FavoriteStockSchemeTests : IDisposable
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "w21f_fav_" + Guid.NewGuid().ToString("N"));
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "test_fav_" + Guid.NewGuid().ToString("N"));
 
         public void Dispose()
         {

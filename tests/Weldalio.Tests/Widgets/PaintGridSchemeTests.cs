@@ -14,7 +14,7 @@ namespace Weldalio.Tests.Widgets
     /// </summary>
     public class PaintGridSchemeTests : IDisposable
     {
-        private readonly string dir = Path.Combine(Path.GetTempPath(), "w17e_paint_" + Guid.NewGuid().ToString("N"));
+        private readonly string dir = Path.Combine(Path.GetTempPath(), "test_paint_" + Guid.NewGuid().ToString("N"));
 
         private list_head_scheme_manager NewManager() => new list_head_scheme_manager(Path.Combine(dir, "users.json"), Path.Combine(dir, "system.json"));
 
