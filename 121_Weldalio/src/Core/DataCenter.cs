@@ -570,7 +570,6 @@ namespace Weldalio.Core
         public void Initialize(DataCenterSettings settings)
         {
             AppAbilityControler.ApplicationAbility = settings.ApplicationAbility;
-            DataCenterService.Current.Build();
             try
             {
                 Weldalio.Core.Data.DataModelConstants.LoadMarketDictionary(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, MarketSettingsFileName));
@@ -579,6 +578,7 @@ namespace Weldalio.Core
             {
                 Protocols.Logger.Error("market settings: " + e.Message, true);
             }
+            DataCenterService.Current.Build();
         }
 
 
