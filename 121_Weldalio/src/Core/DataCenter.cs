@@ -563,9 +563,10 @@ namespace Weldalio.Core
         public const string MarketSettingsFileName = "MarketInfo.xml";
 
         /// <summary>
-        /// Takes the application's abilities, builds the data services and loads the market settings
-        /// (each market's old id, unit, decimal digits, scale and trade time, which Market.Info and the
-        /// old-id lookups read); a missing or unreadable settings file is logged and leaves the table as it is.
+        /// Takes the application's abilities, loads the market settings (each market's old id, unit,
+        /// decimal digits, scale and trade time, which Market.Info and the old-id lookups read; a
+        /// missing or unreadable settings file is logged and leaves the table as it is), then builds
+        /// the data services.
         /// </summary>
         public void Initialize(DataCenterSettings settings)
         {
