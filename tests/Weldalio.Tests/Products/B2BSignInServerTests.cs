@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
+using System.Threading.Tasks;
 using System.Xml.Linq;
+using AuthCenter.Server;
 using Product.B2B;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
@@ -53,6 +55,47 @@ namespace Weldalio.Tests.Products
                 {
                     B2BSpeedAuthEndPoint.IPEndPointList.RemoveAll(ends.Contains);
                 }
+            }
+        }
+
+        /// <summary>A sign-in on the stand-in, its reply read into a passport as AuthCenterTcpB2B reads it.</summary>
+        private static async Task<AuthPassportB2B> SignInAsync(AuthCenterServer server, string password)
+        {
+            var data = await HcryptEncryptSocket.StartSendDataTask(server.EndPoint, "sup=2&lg_account=alice&lg_account_type=0&login_mode=0&yyb_id=&dynpwdtype=0",
+                "wt_jymm=" + password + "&wt_txmm=&dynpwd=&dynpwd2=&lg_account=alice");
+            int code = 0;
+            string message = string.Empty;
+            var passport = PassportParser.ParseRspContent(HcryptBentchsession.OnSessionNotify(data, ref code, ref message));
+            return AuthPassportB2B.LoadFromAuthCenterResponse($"<verify><ret code=\"{code}\" msg=\"{message}\"/><item passport=\"{passport}\" signature=\"\"/></verify>");
+        }
+
+        [Fact]
+        public async Task TheStandInSignsInAnAccountWithAPasswordAndItsPassportExpires()
+        {
+            var server = new AuthCenterServer(0, "127.0.0.1:18601:", TimeSpan.FromHours(24));
+            var expiring = new AuthCenterServer(0, "127.0.0.1:18601:", TimeSpan.FromHours(-1));
+            server.Start();
+            expiring.Start();
+            try
+            {
+                Assert.NotEqual(TimeSpan.MaxValue, await HcryptEncryptSocket.StartSpeedAsyncTask(server.EndPoint, TimeSpan.FromSeconds(5)));
+                var passport = await SignInAsync(server, "secret");
+                Assert.False(passport.IsBad);
+                Assert.Equal("alice", passport.PassportValueDictionary["userid"]);
+                Assert.False(AuthPassportB2B.IsDateExpired(passport.PassportValueDictionary["signvalid"]));
+                Assert.False(passport.IsExpired);
+                Assert.Equal("127.0.0.1:18601", string.Join(",", passport.ServerGroupsV2.Select(it => it.HostOrIp + ":" + it.Port)));
+
+                Assert.True((await SignInAsync(server, string.Empty)).IsBad);
+
+                var expired = await SignInAsync(expiring, "secret");
+                Assert.True(AuthPassportB2B.IsDateExpired(expired.PassportValueDictionary["signvalid"]));
+                Assert.True(expired.IsExpired);
+            }
+            finally
+            {
+                server.Stop();
+                expiring.Stop();
             }
         }
 
