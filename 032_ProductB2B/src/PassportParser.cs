@@ -622,9 +622,11 @@ namespace Product.B2B
 
     /// <summary>
     /// The configuration that the signed-in user's passport carries: the servers and web pages
-    /// named for this user. <see cref="ParseRspContent"/> reads a passport (JSON, each entry under
-    /// the name of its property here) and makes its configuration the current one; until a
-    /// passport is read every entry is null, so the pages and services keep their own defaults.
+    /// named for this user. <see cref="ParseRspContent"/> reads a passport ('|'-separated
+    /// key=value entries; the configuration is its M_ServerInfoJson entry: URL-encoded Base64 of
+    /// UTF-8 JSON, each entry under the name of its property here) and makes its configuration the
+    /// current one; until a passport is read every entry is null, so the pages and services keep
+    /// their own defaults.
     /// </summary>
     public class PassportParser
     {
@@ -663,21 +665,25 @@ namespace Product.B2B
         public NoticeSpecial NoticeSpecial { get; set; }
 
         /// <summary>
-        /// Reads the passport that the sign-in's reply carries and hands it on as it came. A reply
-        /// with no passport or one that is no configuration leaves the current configuration.
+        /// Reads the configuration of the passport that the sign-in's reply carries and hands the
+        /// passport on as it came. A passport with no configuration entry, or one that does not
+        /// read, leaves the current configuration.
         /// </summary>
         public static string ParseRspContent(string content)
         {
-            if (string.IsNullOrWhiteSpace(content))
+            var entry = (content ?? string.Empty).Split('|').Select(it => it.Split('='))
+                .LastOrDefault(it => it.Length == 2 && it[0] == "M_ServerInfoJson");
+            if (entry == null)
             {
                 return content;
             }
 
             try
             {
-                Current = JsonSerializer.Deserialize<PassportParser>(content, _options) ?? Current;
+                var json = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(Utility.Instance.DecodeUrl(entry[1])));
+                Current = JsonSerializer.Deserialize<PassportParser>(json, _options) ?? Current;
             }
-            catch (JsonException ex)
+            catch (Exception ex) when (ex is JsonException || ex is FormatException)
             {
                 Logger.Warning("passport configuration not read: " + ex.Message);
             }

@@ -1,3 +1,5 @@
+using System;
+using System.Text;
 using Product.B2B;
 using Xunit;
 
@@ -11,29 +13,33 @@ namespace Weldalio.Tests.Products
     [Collection("SignedInUser")]
     public class B2BPassportTests
     {
+        /// <summary>A passport whose configuration entry holds <paramref name="json"/>, as the sign-in server writes it.</summary>
+        internal static string Passport(string json) =>
+            "userid=u1|M_ServerInfoJson=" + Uri.EscapeDataString(Convert.ToBase64String(Encoding.UTF8.GetBytes(json))) + "|signvalid=2099010100";
+
         [Fact]
         public void ThePassportsServersReplaceTheEditionsDefaultsAndABrokenOneIsPassedOn()
         {
             var melleTor = new Product.B2B.MelleTor.PublicKeyConfigSpecial();
             try
             {
-                PassportParser.ParseRspContent("{}");
+                PassportParser.ParseRspContent(Passport("{}"));
                 Assert.Equal("YOUR_USER_BEHAVIOR_APP_KEY", melleTor.UserBehaviorAppKey);
                 Assert.False(PassportFeedbackConfig.EnableFeedback());
 
-                const string passport = "{\"BratenorServer\":{\"URL\":\"http://127.0.0.1:8/\",\"AppKey\":\"k1\"}," +
-                                        "\"MiddleServer\":{\"URL\":\"http://127.0.0.1:9/\"},\"NetHall\":{\"WebURL\":\"http://127.0.0.1:7/hall\"}}";
+                string passport = Passport("{\"BratenorServer\":{\"URL\":\"http://127.0.0.1:8/\",\"AppKey\":\"k1\"}," +
+                                        "\"MiddleServer\":{\"URL\":\"http://127.0.0.1:9/\"},\"NetHall\":{\"WebURL\":\"http://127.0.0.1:7/hall\"}}");
                 Assert.Equal(passport, PassportParser.ParseRspContent(passport));
                 Assert.Equal("k1", melleTor.UserBehaviorAppKey);
                 Assert.Equal("http://127.0.0.1:7/hall", PassportParser.Current.NetHall.WebURL);
                 Assert.Equal("http://127.0.0.1:9/operationapi/pc/feedback/commit", PassportFeedbackConfig.SuggestUploadUrl);
 
-                Assert.Equal("not json", PassportParser.ParseRspContent("not json"));
+                Assert.Equal(Passport("not json"), PassportParser.ParseRspContent(Passport("not json")));
                 Assert.Equal("k1", melleTor.UserBehaviorAppKey);
             }
             finally
             {
-                PassportParser.ParseRspContent("{}");
+                PassportParser.ParseRspContent(Passport("{}"));
             }
         }
     }

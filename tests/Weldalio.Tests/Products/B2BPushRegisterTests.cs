@@ -16,7 +16,7 @@ namespace Weldalio.Tests.Products
         {
             try
             {
-                PassportParser.ParseRspContent("{\"TcpClientServer\":{\"GuestUid\":\"guest7\",\"StationType\":\"ZX\"}}");
+                PassportParser.ParseRspContent(B2BPassportTests.Passport("{\"TcpClientServer\":{\"GuestUid\":\"guest7\",\"StationType\":\"ZX\"}}"));
                 var register = new PushRegister(false);
                 Assert.Equal("guest7", register.UserId);
                 Assert.StartsWith("{\"uid\":\"guest7\",\"status\":1,\"stationType\":\"ZX\",\"appCode\":\"jalsavan\",", register.ToJson());
@@ -28,7 +28,7 @@ namespace Weldalio.Tests.Products
             }
             finally
             {
-                PassportParser.ParseRspContent("{}");
+                PassportParser.ParseRspContent(B2BPassportTests.Passport("{}"));
             }
         }
     }
