@@ -27,7 +27,9 @@ namespace Product.B2B
     /// process) and the lists of account kinds and verify methods; this class joins them to the
     /// login models and signs in through the auth centre. LoginSuccess is raised only when the auth
     /// centre has handed back a sound token and the data centre has started on it. A view whose box
-    /// has a password field names it PasswordTextBox.
+    /// has a password field names it PasswordTextBox, and only there is a password asked for; a view
+    /// without one (an account box and a verify control) signs in with the account and the verify
+    /// method's code.
     /// </summary>
     public abstract class LoginContentBase : UserControl, ILoginable
     {
@@ -65,6 +67,8 @@ namespace Product.B2B
         private NewUserNameTextBox UserNameControl => FindName("UserNameTextBox") as NewUserNameTextBox;
 
         private LoadingProcess ProcessControl => FindName("process") as LoadingProcess;
+
+        private bool HasPasswordBox => FindName("PasswordTextBox") is NewPasswordTextBox;
 
         /// <summary>
         /// Called by the edition's constructor once its view is made: reads the saved accounts, joins
@@ -295,7 +299,7 @@ namespace Product.B2B
         {
             if (e.Key == Key.Return)
             {
-                if (string.IsNullOrEmpty(UserName) || string.IsNullOrEmpty(Password))
+                if (string.IsNullOrEmpty(UserName) || (HasPasswordBox && string.IsNullOrEmpty(Password)))
                 {
                     (Keyboard.FocusedElement as UIElement)?.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
                 }
@@ -426,7 +430,7 @@ namespace Product.B2B
                 LoginModel.SetAccountInputBoxFocus();
                 return null;
             }
-            if (string.IsNullOrEmpty(Password))
+            if (HasPasswordBox && string.IsNullOrEmpty(Password))
             {
                 ShowMessage("密码不能为空");
                 LoginModel.SetPasswordInputBoxFocus();
