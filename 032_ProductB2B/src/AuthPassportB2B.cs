@@ -31,7 +31,7 @@ namespace Product.B2B
 
         /// <summary>
         /// Whether a passport's "signvalid" time (yyyyMMddHH, local time, as the cookie requests send it) has passed.
-        /// No time, or one that does not read, counts as expired (Ruling 4), so a saved passport is then asked for again.
+        /// No time, or one that does not read, counts as expired, so a saved passport is then asked for again.
         /// </summary>
         public static bool IsDateExpired(string signValid)
         {
