@@ -42,9 +42,9 @@ namespace Product.B2B
 
         /// <summary>
         /// Registers the library's services in the shared context (WeldalioContextHelper, the user's
-        /// managers, the nano apps' context), as Voyager's start does before any GetInterface; takes the edition's id, then
-        /// the product's settings from Product.xml beside the program (among them the sign-in centre's addresses, which
-        /// AuthCenterB2BManager reads) and gives the core's log lines to the B2B logger (the log file named by the
+        /// managers, the nano apps' context), as Voyager's start does before any GetInterface; takes the product's settings
+        /// from Product.xml beside the program (among them the sign-in centre's addresses, which AuthCenterB2BManager
+        /// reads), keeps the edition's own id over the file's (IsB2BProduct reads it) and gives the core's log lines to the B2B logger (the log file named by the
         /// edition's id), as Voyager's start does; then
         /// hands the data center the B2B application's abilities (compression, cryptography, Base64,
         /// notices, which the library reads through AppAbilityControler) and loads the market table, as
@@ -56,9 +56,11 @@ namespace Product.B2B
         private static void StartModuleHost(B2BApplication application)
         {
             WeldalioInterfaceHelper.GetInstance().RegisterInterfaces();
-            ProductInfo.Current.ProductId = application.ProductId;
-            ProductInfo.Current.Init(System.AppDomain.CurrentDomain.BaseDirectory + "Product.xml",
-                () => Weldalio.Core.Interfaces.LoggerAbilityControl.InitLogger(new LoggerAbility(application.ProductId)));
+            ProductInfo.Current.Init(System.AppDomain.CurrentDomain.BaseDirectory + "Product.xml", () =>
+            {
+                ProductInfo.Current.ProductId = application.ProductId;
+                Weldalio.Core.Interfaces.LoggerAbilityControl.InitLogger(new LoggerAbility(application.ProductId));
+            });
             Weldalio.Core.DataCenter.Current.Initialize(new Weldalio.Api.Quotes.DataCenterSettings { ApplicationAbility = new ApplicationAbility() });
             Weldalio.Core.DataCenter.Current.InitMarketDataService();
             ModuleHost.InjectProct(ModuleHost.GetTypesByInterfaceFromFile<IProduct>(Assembly.GetExecutingAssembly()));
