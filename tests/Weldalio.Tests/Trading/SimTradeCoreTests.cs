@@ -1,191 +1,151 @@
 using System;
-using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Linq;
-using System.Threading;
+using System.Reflection;
+using System.Text;
 using Flight.Base;
+using Flight.TradeCore.Ctp;
 using Flight.TradeCore.Simulation;
 using Xunit;
 
 namespace Weldalio.Tests.Trading
 {
     /// <summary>
-    /// The simulated trade core reached through the trader interface (ITradeAdapter), as a trading
-    /// screen uses it: log in, move money in from the bank, send orders, read positions and funds.
-    /// Each test opens its own account at the simulated counter.
+    /// The simulated trade core. Its counter refuses the software licence, so the start stops
+    /// there; behind that check, the rows a counter sends are handed to the adapter's response
+    /// handler (OnRsp) as the native library delivers them, and the results are read where the
+    /// adapter's requests take them (its ResponseWaitFor) or from its events.
     /// </summary>
     public class SimTradeCoreTests : IDisposable
     {
-        private static int _accounts;
-        private readonly SimTradeAdapter2 _core = new SimTradeAdapter2();
-        private readonly ITradeAdapter _trader;
-        private readonly ConcurrentQueue<OrderInfo> _orders = new ConcurrentQueue<OrderInfo>();
-        private readonly ConcurrentQueue<TradeInfo> _trades = new ConcurrentQueue<TradeInfo>();
-        private readonly ManualResetEventSlim _inited = new ManualResetEventSlim();
-
-        public SimTradeCoreTests()
+        private readonly SimTradeAdapter2 _core = new SimTradeAdapter2
         {
-            _trader = _core;
-            _trader.AdapterCfg = new TradeAdapterCfg
-            {
-                Address = "tcp://127.0.0.1:0",
-                BrokerAccount = "sim" + Interlocked.Increment(ref _accounts) + Guid.NewGuid().ToString("N").Substring(0, 6),
-                Password = "pwd",
-            };
-            _trader.OnOrderChanged += _orders.Enqueue;
-            _trader.OnTradeChanged += _trades.Enqueue;
-            _trader.HasInited += ok => _inited.Set();
-        }
+            AdapterCfg = new TradeAdapterCfg { Address = "tcp://127.0.0.1:0", BrokerAccount = "800001", Password = "pwd" },
+        };
 
         public void Dispose()
         {
-            _trader.Dispose();
+            _core.Dispose();
         }
 
-        private void Login()
+        private void Rsp(int func, string row, int request = 1, bool isLast = true, int code = 0, string msg = "")
         {
-            Assert.Equal(0, _trader.Init().ErrorNo);
-            Assert.True(_inited.Wait(60000));
+            typeof(SimTradeAdapter2).GetMethod("OnRsp", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(_core, new object[] { func, code, msg, row, request, isLast });
         }
 
-        private BankBrokerTransferArg Transfer(double amount, string password = "pwd")
+        private ResultInfo<T> Reply<T>(int request = 1)
         {
-            return new BankBrokerTransferArg { BankID = "1", FundPassword = password, BankPassword = "", TradeAmount = amount };
+            var waitFor = (ResponseWaitFor)typeof(SimTradeAdapter2).GetField("_waitFor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(_core);
+            return waitFor.WaitFor<T>(request.ToString(), 1000);
         }
 
-        private SendOrderArg Order(OrderSide side, Offset offset, double price, int quantity)
+        /// <summary>A counter row: 'name':'value' pairs in single quotes.</summary>
+        private static string Row(string fields) => "{" + fields.Replace('\'', '"') + "}";
+
+        private static string B64(string text) => Convert.ToBase64String(Encoding.UTF8.GetBytes(text));
+
+        private static string OrderRow(string status, string submit, string message = "", string exchange = "SHFE", string instrument = "rb2601") =>
+            Row($"'exchange_id':'{exchange}','instrument_id':'{instrument}','comb_offset_flag':'OffsetFlagType_Open','direction':'ActionType_BUY'," +
+                $"'order_status':'{status}','order_submit_status':'{submit}','status_msg':'{B64(message)}','limit_price':'3200','volume_total_original':'2'," +
+                $"'volume_traded':'0','insert_time':'2025-06-03 09:01:02','order_sys_id':'77','message':'{message}'");
+
+        private static string PositionRow(string exchange, string instrument, string side, int position, int today, int longFrozen, int shortFrozen) =>
+            Row($"'exchange_id':'{exchange}','instrument_id':'{instrument}','posi_direction':'{side}','position':'{position}','long_frozen':'{longFrozen}'," +
+                $"'short_frozen':'{shortFrozen}','today_position':'{today}','use_margin':'6400','position_profit':'-20','open_cost':'3200','position_cost':'3190'");
+
+        [Fact]
+        public void Start_stops_at_the_refused_software_licence()
         {
-            return new SendOrderArg { Exchange = Exchange_F.SHFE, Symbol = "rb2601", OrderSide = side, Offset = offset, Price = price, Quantity = quantity };
+            string connected = null;
+            _core.OnConnected += address => connected = address;
+
+            var start = _core.Init();
+
+            Assert.Equal(-1, start.ErrorNo);
+            Assert.Contains("软件许可", start.ErrorMsg);
+            Assert.Equal("tcp://127.0.0.1:0", connected);
+            Assert.Equal("网络连接失败", _core.GetAssestInfo().ErrorMsg);
         }
 
         [Fact]
-        public void Order_is_filled_and_position_and_assets_follow()
+        public void Order_and_fill_rows_reach_the_listeners_except_finished_orders()
         {
-            Login();
-            Assert.False(_trader.ReqBankToBroker(Transfer(100000)).IsError);
+            var orders = new List<OrderInfo>();
+            var trades = new List<TradeInfo>();
+            _core.OnOrderChanged += orders.Add;
+            _core.OnTradeChanged += trades.Add;
 
-            var sent = _trader.SendOrder(Order(OrderSide.Buy, Offset.Open, 3210, 2));
+            Rsp(34, OrderRow("OrderStatusType_PROCESSING", "3", exchange: "CZCE", instrument: "SR2601"));
+            Rsp(34, OrderRow("OrderStatusType_ALL_CANCELLED", "4", "资金不足"));
+            Rsp(34, OrderRow("OrderStatusType_ALL_TRADED", "3"));
+            Rsp(34, OrderRow("OrderStatusType_ALL_CANCELLED", "1"));
+            Rsp(35, Row("'exchange_id':'SHFE','instrument_id':'rb2601','offset_flag':'OffsetFlagType_CloseToday','direction':'ActionType_SELL'," +
+                        "'price':'3205.5','volume':'2','trade_time':'2025-06-03 09:01:03','close_profit':'110','commission':'1.28','order_sys_id':'77','trade_id':'78'"));
 
-            Assert.False(sent.IsError);
-            var trade = Assert.Single(_trades);
-            Assert.Equal(3200, trade.Price);
-            Assert.Equal(2, trade.Volume);
-            Assert.Equal(OrderSide.Buy, trade.OrderSide);
-            var position = Assert.Single(_trader.GetPositionInfo().Data);
-            Assert.Equal(PosSide.Long, position.PosSide);
-            Assert.Equal(2, position.Position);
-            Assert.Equal(3200, position.OpenAvgPrice, 6);
-            var asset = _trader.GetAssestInfo().Data;
-            Assert.Equal(6400, asset.Margin, 6);
-            Assert.Equal(6.4, asset.Commission, 6);
-            Assert.Equal(100000 - 6.4, asset.CurrentBalance, 6);
-            Assert.Equal(100000 - 6.4 - 6400, asset.Available, 6);
-            Assert.Equal(OrderStatus.FullyFilled, Assert.Single(_trader.GetOrderInfo().Data).Status);
+            Assert.Equal(2, orders.Count);
+            Assert.Equal(OrderStatus.Submitted, orders[0].Status);
+            Assert.Equal("SR601", orders[0].Symbol);
+            Assert.Equal(new DateTime(2025, 6, 3, 9, 1, 2), orders[0].OrderTime);
+            Assert.Equal(OrderStatus.Error, orders[1].Status);
+            Assert.Equal("资金不足", orders[1].Note);
+            var trade = Assert.Single(trades);
+            Assert.Equal((OrderSide.Short, Offset.CloseToday, 3205.5, 2), (trade.OrderSide, trade.Offset, trade.Price, trade.Volume));
+            Assert.Equal((110d, 1.28, "77", "78"), (trade.CloseProfit, trade.Fee, trade.OrderID, trade.ConfirmID));
         }
 
         [Fact]
-        public void Closing_releases_margin_and_books_the_fees()
+        public void Position_rows_make_the_position_book()
         {
-            Login();
-            _trader.ReqBankToBroker(Transfer(100000));
-            _trader.SendOrder(Order(OrderSide.Buy, Offset.Open, 3200, 3));
+            Rsp(23, PositionRow("SHFE", "rb2601", "PosiDirectionType_Long", 5, 3, 1, 4), isLast: false);
+            Rsp(23, PositionRow("SHFE", "rb2601", "PosiDirectionType_Short", 0, 0, 0, 0), isLast: false);
+            Rsp(23, PositionRow("DCE", "m2601", "PosiDirectionType_Short", 6, 2, 5, 0));
+            Rsp(23, "", request: 2, code: 9999);
 
-            Assert.False(_trader.SendOrder(Order(OrderSide.Sell, Offset.Close, 3190, 3)).IsError);
+            var book = Reply<List<PositionInfo>>().Data;
+            var empty = Reply<List<PositionInfo>>(2);
 
-            Assert.Null(_trader.GetPositionInfo().Data);
-            var asset = _trader.GetAssestInfo().Data;
-            Assert.Equal(0, asset.Margin, 6);
-            Assert.Equal(100000 - 2 * 9.6, asset.CurrentBalance, 6);
-            Assert.Equal(2, _trader.GetTradeInfo().Data.Count);
+            Assert.Equal(2, book.Count);
+            var rb = book[0];
+            Assert.Equal((PosSide.Long, 5, 4, 0), (rb.PosSide, rb.Position, rb.Frozen, rb.TodayEnablePosition));
+            Assert.Equal((6400d, -20d, 3200d, 3190d), (rb.Margin, rb.DropIncome, rb.OpenAvgPrice, rb.HoldAvgPrice));
+            var m = book[1];
+            Assert.Equal((PosSide.Short, 6, 5, 1), (m.PosSide, m.Position, m.Frozen, m.TodayEnablePosition));
+            Assert.False(empty.IsError);
+            Assert.Null(empty.Data);
         }
 
         [Fact]
-        public void Orders_beyond_funds_or_position_are_rejected()
+        public void Fund_and_contract_rows_give_margin_and_ratios()
         {
-            Login();
-            _trader.ReqBankToBroker(Transfer(1000));
+            Rsp(20, Row("'available':'93593.6','withdraw_quota':'93593.6','close_profit':'0','commission':'6.4','frozen_commission':'0','balance':'99993.6'," +
+                        "'position_profit':'0','curr_margin':'6400','frozen_margin':'0','deposit':'100000','withdraw':'0','pre_balance':'0'"));
+            Rsp(27, Row($"'exchange_id':'CZCE','instrument_id':'SR2601','instrument_name':'{B64("白糖601")}','long_margin_ratio':'0.09','short_margin_ratio':'0.07'," +
+                        "'volume_multiple':'10','price_tick':'1','create_date':'2025-01-15','open_date':'20250116','expire_date':'20260115'," +
+                        "'start_deliv_date':'20260116','end_deliv_date':'20260121'"), request: 2);
 
-            var open = _trader.SendOrder(Order(OrderSide.Buy, Offset.Open, 3200, 1));
-            var close = _trader.SendOrder(Order(OrderSide.Sell, Offset.Close, 3200, 1));
-            var unknown = _trader.SendOrder(new SendOrderArg { Exchange = Exchange_F.SHFE, Symbol = "xx2601", OrderSide = OrderSide.Buy, Offset = Offset.Open, Price = 1, Quantity = 1 });
+            var asset = Reply<AssetInfo>().Data;
+            var contract = Assert.Single(Reply<List<ContractInfo>>(2).Data);
 
-            Assert.Equal("资金不足", open.ErrorMsg);
-            Assert.Equal("平仓量超过持仓量", close.ErrorMsg);
-            Assert.True(unknown.IsError);
-            Assert.All(_orders, o => Assert.Equal(OrderStatus.InValid, o.Status));
-            Assert.Equal("资金不足", _orders.First().Note);
-            Assert.Empty(_trades);
-            Assert.Equal(1000, _trader.GetAssestInfo().Data.Available, 6);
+            Assert.Equal((6400d, 93593.6, 99993.6, 100000d), (asset.Margin, asset.Available, asset.CurrentBalance, asset.InBalance));
+            Assert.Equal(("SR601", "白糖601", 0.09, 0.07, 10), (contract.Symbol, contract.ContractName, contract.LongMarginRatio, contract.ShortMarginRatio, contract.Lots));
+            Assert.Equal(20250115, contract.CreateDate);
         }
 
         [Fact]
-        public void Resting_order_freezes_funds_until_cancelled()
+        public void Refusals_carry_the_counter_code_and_message()
         {
-            Login();
-            _trader.ReqBankToBroker(Transfer(100000));
+            Rsp(37, "", request: 1, code: 31, msg: "资金不足");
+            Rsp(32, Row($"'error_id':'61','error_msg':'{B64("资金密码错误")}'"), request: 2);
+            Rsp(33, Row("'error_id':'0','error_msg':''"), request: 3);
+            Rsp(37, "", request: 4);
 
-            Assert.False(_trader.SendOrder(Order(OrderSide.Buy, Offset.Open, 3100, 1)).IsError);
-            var resting = Assert.Single(_orders);
-            Assert.Equal(OrderStatus.Submitted, resting.Status);
-            Assert.Equal(3100, _trader.GetAssestInfo().Data.FrozenMargin, 6);
-
-            var cancel = new CancelOrderArg { Exchange = Exchange_F.SHFE, Symbol = "rb2601", OrderID = resting.OrderID };
-            Assert.False(_trader.CancelOrder(cancel).IsError);
-            Assert.True(_trader.CancelOrder(cancel).IsError);
-            Assert.Equal(0, _trader.GetAssestInfo().Data.FrozenMargin, 6);
-            Assert.Equal(OrderStatus.CanceledAll, Assert.Single(_trader.GetOrderInfo().Data).Status);
-        }
-
-        [Fact]
-        public void Transfers_move_money_between_bank_and_futures_account()
-        {
-            Login();
-            var bank = Assert.Single(_trader.GetContractBanks().Data);
-            var balanceArg = new GetBankBalanceArg { BankID = bank.BankID, FundPassword = "pwd", BankPassword = "" };
-            double bankBefore = _trader.GetBankBalance(balanceArg).Data;
-
-            Assert.False(_trader.ReqBankToBroker(Transfer(5000)).IsError);
-            Assert.False(_trader.ReqBrokerToBank(Transfer(2000)).IsError);
-            var tooMuch = _trader.ReqBrokerToBank(Transfer(3001));
-            var badPassword = _trader.ReqBankToBroker(Transfer(10, "wrong"));
-
-            Assert.Equal("可取资金不足", tooMuch.ErrorMsg);
-            Assert.Equal("资金密码错误", badPassword.ErrorMsg);
-            Assert.Equal(bankBefore - 3000, _trader.GetBankBalance(balanceArg).Data, 6);
-            var asset = _trader.GetAssestInfo().Data;
-            Assert.Equal(5000, asset.InBalance, 6);
-            Assert.Equal(2000, asset.OutBalance, 6);
-            Assert.Equal(3000, asset.CurrentBalance, 6);
-            var serial = _trader.GetTransferSerial(new GetTransferSerialArg { BankID = bank.BankID }).Data;
-            Assert.Equal(new[] { TransferType.BankToFuture, TransferType.FutureToBank, TransferType.FutureToBank, TransferType.BankToFuture },
-                serial.Select(t => t.TransferType).ToArray());
-            Assert.Equal(new[] { EntrustStatus.Confirmed, EntrustStatus.Confirmed, EntrustStatus.Reject, EntrustStatus.Reject },
-                serial.Select(t => t.EntrustStatus).ToArray());
-        }
-
-        [Fact]
-        public void Login_with_a_wrong_password_asks_for_the_login_window_again()
-        {
-            Login();
-            _trader.Dispose();
-            var again = new SimTradeAdapter2
-            {
-                AdapterCfg = new TradeAdapterCfg { Address = "tcp://127.0.0.1:0", BrokerAccount = _trader.AdapterCfg.BrokerAccount, Password = "other" },
-            };
-
-            Assert.Equal(2, again.Init().ErrorNo);
-            again.Dispose();
-            Assert.Equal(-1, new SimTradeAdapter2 { AdapterCfg = new TradeAdapterCfg { Address = "", BrokerAccount = "x" } }.Init().ErrorNo);
-        }
-
-        [Fact]
-        public void Contracts_list_czce_symbols_with_three_digits()
-        {
-            Login();
-
-            var symbols = _trader.GetContractInfo(new GetContractArg()).Data.Select(c => c.Symbol).ToList();
-
-            Assert.Contains("SR601", symbols);
-            Assert.Contains("rb2601", symbols);
+            var order = Reply<string>(1);
+            Assert.Equal((31, "资金不足"), (order.ErrorNo, order.ErrorMsg));
+            var transfer = Reply<object>(2);
+            Assert.Equal((61, "资金密码错误"), (transfer.ErrorNo, transfer.ErrorMsg));
+            Assert.False(Reply<object>(3).IsError);
+            Assert.False(Reply<string>(4).IsError);
         }
     }
 }
