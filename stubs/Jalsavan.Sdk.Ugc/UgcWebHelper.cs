@@ -1,5 +1,5 @@
 // Stand-in for the cloud-settings (UGC) server's web client. The server is not rebuilt: each
-// business type's modules are kept as one JSON file under StoreDirectory on this machine, with a
+// business type's modules are kept as one JSON file in ugc_store beside the program, with a
 // version per module. A change is taken only from a client that holds the module's current
 // version, and it raises the version by one; a query gives each module's version and its values.
 using System;
@@ -32,8 +32,8 @@ namespace Jalsavan.Sdk.Ugc
     {
         private static readonly object _lock = new object();
 
-        /// <summary>Where the modules are kept; beside the program unless set.</summary>
-        public static string StoreDirectory { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ugc_store");
+        /// <summary>Where the modules are kept: beside the program.</summary>
+        private static readonly string StoreDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ugc_store");
 
         private class StoredModule
         {

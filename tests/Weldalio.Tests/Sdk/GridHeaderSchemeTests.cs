@@ -22,7 +22,7 @@ namespace Weldalio.Tests.Sdk
         public GridHeaderSchemeTests()
         {
             AppService.ConfigAccessor = new UserConfigStore(Path.Combine(dir, "config"));
-            UgcWebHelper.StoreDirectory = Path.Combine(dir, "ugc");
+            DeleteCloudStore();
             AppService.RegisterService<IConsoleEventService>(new ConsoleEventService());
         }
 
@@ -34,6 +34,17 @@ namespace Weldalio.Tests.Sdk
             if (Directory.Exists(userDir))
             {
                 Directory.Delete(userDir, true);
+            }
+            DeleteCloudStore();
+        }
+
+        /// <summary>The cloud copy is kept beside the program; each run starts without one.</summary>
+        private static void DeleteCloudStore()
+        {
+            var store = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ugc_store");
+            if (Directory.Exists(store))
+            {
+                Directory.Delete(store, true);
             }
         }
 
