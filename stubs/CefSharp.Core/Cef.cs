@@ -1,5 +1,5 @@
 // Stand-in for CefSharp.Core: engine start-up (Cef, CefSettings) and per-browser settings. No web
-// engine runs; start-up records the settings and the cookie store keeps what is set in it.
+// engine runs; start-up happens once and the cookie store keeps what is set in it.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -10,25 +10,22 @@ namespace CefSharp
     {
         private static readonly CookieManager cookies = new CookieManager();
 
-        public static bool IsInitialized { get; private set; }
-        public static CefSettings Settings { get; private set; }
-        public static bool HighDpiSupport { get; private set; }
+        private static bool initialized;
 
         public static bool Initialize(CefSettings settings, bool performDependencyCheck)
         {
-            if (IsInitialized)
+            if (initialized)
             {
                 return false;
             }
-            Settings = settings;
-            IsInitialized = true;
+            initialized = true;
             return true;
         }
 
         public static Task<bool> InitializeAsync(CefSettings settings, bool performDependencyCheck, object browserProcessHandler)
             => Task.FromResult(Initialize(settings, performDependencyCheck));
 
-        public static void EnableHighDPISupport() => HighDpiSupport = true;
+        public static void EnableHighDPISupport() { }
 
         public static ICookieManager GetGlobalCookieManager() => cookies;
 
@@ -59,9 +56,7 @@ namespace CefSharp
         public string BrowserSubprocessPath { get; set; }
         public LogSeverity LogSeverity { get; set; }
         public IDictionary<string, string> CefCommandLineArgs { get; } = new Dictionary<string, string>();
-        public IList<CefCustomScheme> CefCustomSchemes { get; } = new List<CefCustomScheme>();
-
-        public void RegisterScheme(CefCustomScheme scheme) => CefCustomSchemes.Add(scheme);
+        public void RegisterScheme(CefCustomScheme scheme) { }
     }
 
     public class CefCustomScheme

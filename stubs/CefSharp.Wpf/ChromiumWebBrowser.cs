@@ -34,8 +34,6 @@ namespace CefSharp.Wpf.Internals
         public event DependencyPropertyChangedEventHandler TitleChanged;
         public event EventHandler<FrameLoadStartEventArgs> FrameLoadStart;
         public event EventHandler<FrameLoadEndEventArgs> FrameLoadEnd;
-        public event EventHandler<LoadErrorEventArgs> LoadError;
-        public event EventHandler<LoadingStateChangedEventArgs> LoadingStateChanged;
 
         public string Address
         {
@@ -58,13 +56,10 @@ namespace CefSharp.Wpf.Internals
         public bool IsDisposed { get; private set; }
         public bool CanExecuteJavascriptInMainFrame => IsBrowserInitialized && !IsDisposed;
         public IJavascriptObjectRepository JavascriptObjectRepository { get; } = new JavascriptObjectRepository();
-        public IBrowserSettings BrowserSettings { get; set; } = new BrowserSettings();
         public IRequestHandler RequestHandler { get; set; }
         public ILifeSpanHandler LifeSpanHandler { get; set; }
         public IKeyboardHandler KeyboardHandler { get; set; }
         public IDownloadHandler DownloadHandler { get; set; }
-        public IDialogHandler DialogHandler { get; set; }
-        public IContextMenuHandler MenuHandler { get; set; }
 
         protected abstract void OnIsBrowserInitializedChanged(DependencyPropertyChangedEventArgs e);
 
@@ -105,10 +100,8 @@ namespace CefSharp.Wpf.Internals
         private void Show(string url)
         {
             Address = url;
-            LoadingStateChanged?.Invoke(this, new LoadingStateChangedEventArgs(browser, true));
             FrameLoadStart?.Invoke(this, new FrameLoadStartEventArgs(browser, browser.MainFrame));
             FrameLoadEnd?.Invoke(this, new FrameLoadEndEventArgs(browser, browser.MainFrame, 200));
-            LoadingStateChanged?.Invoke(this, new LoadingStateChangedEventArgs(browser, false));
             Title = url;
         }
     }

@@ -1,7 +1,6 @@
 // Stand-in for CefSharp (the core library): the browser, frame and script-binding members that the
-// project calls. No web engine runs: a load shows an empty page, scripts are not run. A page's
-// calls into the bound .NET objects are made through JavascriptObjectRepository.CallMethod, and the
-// page's functions that .NET calls back are JavascriptCallback.
+// project calls. No web engine runs: a load shows an empty page, scripts are not run, and no page
+// calls the bound .NET objects.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -71,7 +70,6 @@ namespace CefSharp
         JavascriptBindingSettings Settings { get; }
         IJavascriptNameConverter NameConverter { get; set; }
         void Register(string name, object objectToBind, BindingOptions options = null);
-        bool IsBound(string name);
         void UnRegisterAll();
     }
 
@@ -91,80 +89,7 @@ namespace CefSharp
             objects.Add(name, objectToBind);
         }
 
-        public bool IsBound(string name) => objects.ContainsKey(name);
-
         public void UnRegisterAll() => objects.Clear();
-
-        /// <summary>
-        /// The page's side of the binding: what a script's <c>objectName.methodName(...)</c> does.
-        /// The public method of that name on the object bound under objectName runs with the
-        /// arguments as a page hands them over (script objects as IDictionary&lt;string, object&gt;,
-        /// arrays as List&lt;object&gt;, functions as IJavascriptCallback); parameters the page leaves
-        /// out take their defaults. Its return value is the response's Result; an unbound name, an
-        /// unknown method or a method that throws gives a failed response with the reason.
-        /// </summary>
-        public JavascriptResponse CallMethod(string objectName, string methodName, params object[] parameters)
-        {
-            parameters = parameters ?? new object[0];
-            if (!objects.TryGetValue(objectName, out var bound))
-            {
-                return new JavascriptResponse { Message = objectName + " is not bound" };
-            }
-            var method = Array.Find(bound.GetType().GetMethods(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance),
-                m => m.Name == methodName && m.GetParameters().Length >= parameters.Length
-                     && Array.TrueForAll(m.GetParameters(), p => p.Position < parameters.Length || p.IsOptional));
-            if (method == null)
-            {
-                return new JavascriptResponse { Message = objectName + "." + methodName + " takes no " + parameters.Length + " arguments" };
-            }
-            var arguments = new object[method.GetParameters().Length];
-            foreach (var parameter in method.GetParameters())
-            {
-                arguments[parameter.Position] = parameter.Position < parameters.Length ? parameters[parameter.Position] : parameter.DefaultValue;
-            }
-            try
-            {
-                var result = method.Invoke(bound, arguments);
-                if (result is Task task)
-                {
-                    task.GetAwaiter().GetResult();
-                    result = task.GetType().IsGenericType ? task.GetType().GetProperty("Result").GetValue(task) : null;
-                }
-                return new JavascriptResponse { Success = true, Result = result };
-            }
-            catch (System.Reflection.TargetInvocationException e)
-            {
-                return new JavascriptResponse { Message = e.InnerException.Message };
-            }
-        }
-    }
-
-    /// <summary>
-    /// A page's script function handed to .NET (a "success" or "error" callback): each call runs the
-    /// function with the arguments .NET passes and answers with what it returns.
-    /// </summary>
-    public class JavascriptCallback : IJavascriptCallback
-    {
-        private readonly Func<object[], object> function;
-
-        public JavascriptCallback(Func<object[], object> function)
-        {
-            this.function = function;
-        }
-
-        public bool IsDisposed { get; private set; }
-        public bool CanExecute => !IsDisposed;
-
-        public Task<JavascriptResponse> ExecuteAsync(params object[] parms)
-        {
-            if (!CanExecute)
-            {
-                return Task.FromResult(new JavascriptResponse { Message = "The function's context is gone." });
-            }
-            return Task.FromResult(new JavascriptResponse { Success = true, Result = function(parms) });
-        }
-
-        public void Dispose() => IsDisposed = true;
     }
 
     /// <summary>Calls made on any browser control or browser.</summary>
@@ -184,7 +109,7 @@ namespace CefSharp
 
         public static void ShowDevTools(this IBrowser browser) => browser.GetHost().ShowDevTools();
 
-        public static DevTools.DevToolsClient GetDevToolsClient(this IWebBrowser browser) => new DevTools.DevToolsClient(browser.GetBrowser());
+        public static DevTools.DevToolsClient GetDevToolsClient(this IWebBrowser browser) => new DevTools.DevToolsClient();
     }
 }
 
@@ -223,7 +148,6 @@ namespace CefSharp.Internals
         public IFrame MainFrame => Frame;
         public bool IsDisposed { get; private set; }
         public bool CanGoBack => current > 0;
-        public bool DevToolsShown { get; private set; }
 
         /// <summary>Adds the address to the history (dropping what lay ahead) and shows it.</summary>
         public void Navigate(string url)
@@ -259,7 +183,7 @@ namespace CefSharp.Internals
 
         public IBrowserHost GetHost() => this;
 
-        public void ShowDevTools() => DevToolsShown = true;
+        public void ShowDevTools() { }
 
         public void GetNavigationEntries(INavigationEntryVisitor visitor, bool currentOnly)
         {

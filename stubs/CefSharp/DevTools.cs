@@ -1,5 +1,5 @@
 // Stand-in for CefSharp (the core library): the DevTools client members the project calls. No web
-// engine runs; an override is kept on the client for the browser it was made for.
+// engine runs, so an override changes nothing.
 using System;
 using System.Threading.Tasks;
 
@@ -7,14 +7,7 @@ namespace CefSharp.DevTools
 {
     public sealed class DevToolsClient : IDisposable
     {
-        public DevToolsClient(IBrowser browser)
-        {
-            Browser = browser;
-            Network = new Network.NetworkClient();
-        }
-
-        public IBrowser Browser { get; }
-        public Network.NetworkClient Network { get; }
+        public Network.NetworkClient Network { get; } = new Network.NetworkClient();
 
         public void Dispose() { }
     }
@@ -24,13 +17,8 @@ namespace CefSharp.DevTools.Network
 {
     public sealed class NetworkClient
     {
-        public string UserAgentOverride { get; private set; }
-
         public Task SetUserAgentOverrideAsync(string userAgent, string acceptLanguage = null, string platform = null, object userAgentMetadata = null)
-        {
-            UserAgentOverride = userAgent;
-            return Task.CompletedTask;
-        }
+            => Task.CompletedTask;
     }
 }
 

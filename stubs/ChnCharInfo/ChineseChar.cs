@@ -15,11 +15,8 @@ namespace Microsoft.International.Converters.PinYinConverter
 
         public ChineseChar(char ch)
         {
-            ChineseCharacter = ch;
             Pinyins = new ReadOnlyCollection<string>(Table.Value.TryGetValue(ch, out var readings) ? readings : new string[0]);
         }
-
-        public char ChineseCharacter { get; }
 
         public ReadOnlyCollection<string> Pinyins { get; }
 

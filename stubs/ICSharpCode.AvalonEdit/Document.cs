@@ -53,14 +53,13 @@ namespace ICSharpCode.AvalonEdit.Document
         public DocumentChangeEventArgs(int offset, string removedText, string insertedText)
         {
             Offset = offset;
-            RemovedText = new TextSource(removedText);
+            RemovalLength = removedText.Length;
             InsertedText = new TextSource(insertedText);
         }
 
         public int Offset { get; }
-        public ITextSource RemovedText { get; }
         public ITextSource InsertedText { get; }
-        public int RemovalLength => RemovedText.Text.Length;
+        public int RemovalLength { get; }
         public int InsertionLength => InsertedText.Text.Length;
     }
 

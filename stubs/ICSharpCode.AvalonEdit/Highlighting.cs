@@ -1,6 +1,5 @@
 // Stand-in for ICSharpCode.AvalonEdit: syntax highlighting definitions. A definition is read from
-// its XSHD file and kept by the manager under its name; the TextBox-based editor does not colour
-// text.
+// its XSHD file with its name; the TextBox-based editor does not colour text.
 using System;
 using System.Collections.Generic;
 using System.Xml;
@@ -13,10 +12,7 @@ namespace ICSharpCode.AvalonEdit.Highlighting
         string Name { get; }
     }
 
-    public interface IHighlightingDefinitionReferenceResolver
-    {
-        IHighlightingDefinition GetDefinition(string name);
-    }
+    public interface IHighlightingDefinitionReferenceResolver { }
 
     internal sealed class XshdDefinition : IHighlightingDefinition
     {
@@ -25,23 +21,9 @@ namespace ICSharpCode.AvalonEdit.Highlighting
         public string Name { get; }
     }
 
-    /// <summary>The definitions loaded with it as resolver, by name.</summary>
     public class HighlightingManager : IHighlightingDefinitionReferenceResolver
     {
-        private readonly Dictionary<string, IHighlightingDefinition> definitions = new Dictionary<string, IHighlightingDefinition>();
-
         public static HighlightingManager Instance { get; } = new HighlightingManager();
-
-        public IHighlightingDefinition GetDefinition(string name)
-            => name != null && definitions.TryGetValue(name, out var definition) ? definition : null;
-
-        internal void Register(IHighlightingDefinition definition)
-        {
-            if (!string.IsNullOrEmpty(definition.Name))
-            {
-                definitions[definition.Name] = definition;
-            }
-        }
     }
 }
 
@@ -57,9 +39,7 @@ namespace ICSharpCode.AvalonEdit.Highlighting.Xshd
             {
                 throw new XmlException("Not a highlighting definition: the root element is " + root.Name.LocalName + ".");
             }
-            var definition = new XshdDefinition((string)root.Attribute("name"));
-            (resolver as HighlightingManager)?.Register(definition);
-            return definition;
+            return new XshdDefinition((string)root.Attribute("name"));
         }
     }
 }

@@ -28,7 +28,6 @@ namespace ICSharpCode.AvalonEdit
 
         public TextLocation Location { get; }
         public int Line => Location.Line;
-        public int Column => Location.Column;
     }
 
     public class TextEditor : ContentControl

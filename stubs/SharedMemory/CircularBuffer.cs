@@ -56,9 +56,9 @@ namespace SharedMemory
             view = Attach();
         }
 
-        public int NodeCount => *(int*)start;
+        int NodeCount => *(int*)start;
 
-        public int NodeBufferSize => *(int*)(start + 4);
+        int NodeBufferSize => *(int*)(start + 4);
 
         long* Written => (long*)(start + 8);
 
