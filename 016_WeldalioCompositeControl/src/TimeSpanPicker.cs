@@ -27,10 +27,20 @@ namespace Weldalio.CompositeControl
         /// The value last reported through TimeChanged, used to suppress repeated notifications.
         /// </summary>
         private TimeSpan lastTimeSpan = TimeSpan.Zero;
-        public TimeSpanPicker()
+        public TimeSpanPicker() : this(true)
         {
-            GotFocus += TimeSpanPicker_GotFocus;
-            LostFocus += TimeSpanPicker_LostFocus;
+        }
+
+        /// <summary>
+        /// focusBorder: whether the border takes the focus colour while the picker has the focus.
+        /// </summary>
+        public TimeSpanPicker(bool focusBorder)
+        {
+            if (focusBorder)
+            {
+                GotFocus += TimeSpanPicker_GotFocus;
+                LostFocus += TimeSpanPicker_LostFocus;
+            }
         }
 
         private void TimeSpanPicker_LostFocus(object sender, RoutedEventArgs e)
@@ -54,7 +64,7 @@ namespace Weldalio.CompositeControl
         /// <summary>
         /// 时间
         /// </summary>
-        public TimeSpan TimeSpan
+        public virtual TimeSpan TimeSpan
         {
             get
             {

@@ -60,6 +60,16 @@ namespace Product.B2B
             return Task.FromResult<SchemeDataDto>(null);
         }
 
+        public async Task<bool> TableSaveView(string name, string category, string viewId, string schemeCategory)
+        {
+            return await Task.FromResult(list_head_scheme_manager.instance.SaveTableView(name, category, viewId, schemeCategory));
+        }
+
+        public async Task<bool> TableSavePage(string name, string category, string schemeId, string layoutId)
+        {
+            return await Task.FromResult(list_head_scheme_manager.instance.SaveTablePage(name, category, schemeId, layoutId));
+        }
+
         public async Task<bool> UpdateHeaderGroup(SchemeDto schemeDto)
         {
             return await Task.FromResult(list_head_scheme_manager.instance.UpdateScheme(schemeDto));

@@ -32,6 +32,10 @@ namespace Weldalio.UGC.Service
         [JsonProperty("used_id")]
         public string UsedID { get; set; }
 
+        /// <summary>The categories of the tables' views and pages kept with these schemes.</summary>
+        [JsonProperty("categories", NullValueHandling = NullValueHandling.Ignore)]
+        public List<SchemeCategory> Categories { get; set; }
+
         /// <summary>
         /// True for a null object, a null list or an empty list, so one check covers failures and
         /// empty accounts.

@@ -278,6 +278,14 @@ namespace Weldalio.Table.BaseModel
         [JsonProperty("ids")]
         public List<IDDtos> IDDtos { get; set; }
 
+        /// <summary>The table the scheme is made for; null for a header group of the quote lists.</summary>
+        [JsonProperty("identity", NullValueHandling = NullValueHandling.Ignore)]
+        public SchemeIdentity Identity { get; set; }
+
+        /// <summary>The category the scheme is saved under among its table's views.</summary>
+        [JsonProperty("category", NullValueHandling = NullValueHandling.Ignore)]
+        public string Category { get; set; }
+
         [JsonIgnore]
         public SchemePreviewStates SchemePreviewState { get; set; }
 

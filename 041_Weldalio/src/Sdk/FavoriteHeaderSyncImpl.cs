@@ -494,6 +494,19 @@ namespace Weldalio.Sdk
         }
 
         /// <summary>
+        /// The tables' views and pages are kept in the local store; nothing is uploaded.
+        /// </summary>
+        public Task<bool> TableSaveView(string name, string category, string viewId, string schemeCategory)
+        {
+            return Task.FromResult(list_head_scheme_manager.instance.SaveTableView(name, category, viewId, schemeCategory));
+        }
+
+        public Task<bool> TableSavePage(string name, string category, string schemeId, string layoutId)
+        {
+            return Task.FromResult(list_head_scheme_manager.instance.SaveTablePage(name, category, schemeId, layoutId));
+        }
+
+        /// <summary>
         /// The scheme first goes into the local store under its local ID. On success the server's
         /// ID replaces it in the store and in the object, and the caches are rebuilt.
         /// </summary>

@@ -245,6 +245,33 @@ namespace Weldalio.Sdk
             save();
         }
 
+        /// <summary>
+        /// The category of the table's views and that of its pages, among the categories kept with
+        /// the user's schemes; null for either that the table has none of.
+        /// </summary>
+        public (SchemeCategory view, SchemeCategory layout) GetCategoriesByIdebtity(SchemeIdentity identity)
+        {
+            if (identity == null)
+            {
+                return (null, null);
+            }
+            var categories = TableCategories(identity.Name, identity.Category).ToList();
+            return (categories.FirstOrDefault(it => it.Type == SchemeCategory.ViewType),
+                    categories.FirstOrDefault(it => it.Type == SchemeCategory.LayoutType));
+        }
+
+        /// <summary>Saves the scheme category in the table's view category of that id; false when the table has none.</summary>
+        public bool SaveTableView(string name, string category, string viewId, string schemeCategory)
+        {
+            return SaveTableItem(name, category, viewId, SchemeCategory.ViewType, schemeCategory);
+        }
+
+        /// <summary>Saves the scheme's id in the table's page category of that id; false when the table has none.</summary>
+        public bool SaveTablePage(string name, string category, string schemeId, string layoutId)
+        {
+            return SaveTableItem(name, category, layoutId, SchemeCategory.LayoutType, schemeId);
+        }
+
         /// <summary>The id of the favourites' scheme in use.</summary>
         public string favorite_type => GetUserComm().UsedID;
 
@@ -437,6 +464,28 @@ namespace Weldalio.Sdk
         private IEnumerable<SchemeDataDto> Boards()
         {
             return userSchemes.Value.Where(it => !it.Key.StartsWith("block_") && it.Value?.Schemes != null).Select(it => it.Value).ToList();
+        }
+
+        private IEnumerable<SchemeCategory> TableCategories(string name, string category)
+        {
+            return userSchemes.Value.Values.Where(it => it?.Categories != null).SelectMany(it => it.Categories)
+                .Where(it => it?.Identity != null && it.Identity.Is(name, category));
+        }
+
+        private bool SaveTableItem(string name, string category, string categoryId, string type, string item)
+        {
+            var target = TableCategories(name, category).FirstOrDefault(it => it.ID == categoryId && it.Type == type);
+            if (target == null)
+            {
+                return false;
+            }
+            target.Items ??= new List<string>();
+            if (!target.Items.Contains(item))
+            {
+                target.Items.Add(item);
+                save();
+            }
+            return true;
         }
 
         private SchemeDataDto Board(string key)

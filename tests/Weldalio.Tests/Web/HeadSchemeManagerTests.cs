@@ -96,5 +96,41 @@ namespace Weldalio.Tests.Web
             Assert.Equal(new[] { "s9", "c1" }, reloaded.GetUserComm().Schemes.Select(it => it.ID));
             Assert.Equal(new[] { 1 }, reloaded.GetBlockItems(9).Select(it => it.ID));
         }
+
+        [Fact]
+        public void SavedSchemeGoesIntoItsTablesViewAndPageCategoriesOnly()
+        {
+            // the page's saveScheme: GetCategoriesByIdebtity(scheme.Identity), then TableSaveView/TableSavePage
+            Directory.CreateDirectory(Path.GetDirectoryName(UserPath));
+            File.WriteAllText(UserPath, JsonConvert.SerializeObject(new
+            {
+                tables = new
+                {
+                    list = new[] { new { id = "s1", name = "mine", identity = new { name = "grid", category = "hs" }, category = "c1", ids = new object[0] } },
+                    categories = new object[]
+                    {
+                        new { id = "v0", type = "view", identity = new { name = "grid", category = "us" } },
+                        new { id = "v1", type = "view", identity = new { name = "grid", category = "hs" } },
+                        new { id = "p1", type = "layout", identity = new { name = "grid", category = "hs" } },
+                    },
+                },
+            }));
+            var manager = NewManager();
+            var scheme = manager.GetSchemeById("s1");
+            var (view, layout) = manager.GetCategoriesByIdebtity(scheme.Identity);
+            Assert.Equal(("v1", "p1"), (view.ID, layout.ID));
+            Assert.Equal((null, null), manager.GetCategoriesByIdebtity(null));
+
+            Assert.True(manager.SaveTableView("grid", "hs", view.ID, scheme.Category));
+            Assert.True(manager.SaveTablePage("grid", "hs", scheme.ID, layout.ID));
+            Assert.True(manager.SaveTablePage("grid", "hs", scheme.ID, layout.ID));
+            // another table's category, or a view id given as a page, takes nothing
+            Assert.False(manager.SaveTableView("grid", "hs", "v0", scheme.Category));
+            Assert.False(manager.SaveTablePage("grid", "hs", scheme.ID, view.ID));
+
+            var (savedView, savedLayout) = NewManager().GetCategoriesByIdebtity(new SchemeIdentity { Name = "grid", Category = "hs" });
+            Assert.Equal(new[] { "c1" }, savedView.Items);
+            Assert.Equal(new[] { "s1" }, savedLayout.Items);
+        }
     }
 }

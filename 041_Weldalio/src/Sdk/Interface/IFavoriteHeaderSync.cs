@@ -53,5 +53,15 @@ namespace Weldalio.Sdk.Interface
         /// 新增方案 增量上传
         /// </summary>
         Task<bool> AddScheme(SchemeDto schemeDto);
+
+        /// <summary>
+        /// 保存表格视图: the scheme category in the view category (viewId) of the table (name, category)
+        /// </summary>
+        Task<bool> TableSaveView(string name, string category, string viewId, string schemeCategory);
+
+        /// <summary>
+        /// 保存表格页面: the scheme in the page category (layoutId) of the table (name, category)
+        /// </summary>
+        Task<bool> TableSavePage(string name, string category, string schemeId, string layoutId);
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Weldalio.CompositeControl.WebIntegration;
 
 namespace Weldalio.Sdk.WebIntegration
 {

@@ -14,6 +14,7 @@ using Weldalio.Sdk.Util;
 using Weldalio.UI;
 using Weldalio.UI.Controls;
 using static Weldalio.UI.Theme;
+using MouseDir = Weldalio.DataVisualization.MouseWheelDirection;
 
 using System.Windows;
 using System.Windows.Controls;
@@ -35,7 +36,7 @@ namespace Weldalio.Widgets
         /// <summary>
         /// Each row is the normal text height plus 4 pixels of padding.
         /// </summary>
-        private double RowHeight {get{ return Fonts.GetTextHeight(FontKeys.Normal) + 4;}}
+        private double RowHeight {get{ return Weldalio.UI.Theme.Fonts.GetTextHeight(FontKeys.Normal) + 4;}}
         
        
         /// <summary>
@@ -52,7 +53,7 @@ namespace Weldalio.Widgets
         private List<UnitPanel> ListPanles = new List<UnitPanel>();
         private FivePanel LeftBuy = new FivePanel { IsBuy = true };
         private FivePanel LeftSell = new FivePanel { IsBuy = false };
-        private WindowCaptionBar Bar = new WindowCaptionBar("FiveHundredPrice") {FontSize = Fonts.Bigger};
+        private WindowCaptionBar Bar = new WindowCaptionBar("FiveHundredPrice") {FontSize = Weldalio.UI.Theme.Fonts.Bigger};
         private DockPanel TitlePanel = new DockPanel();
         private DataPushJob OtherPushJob;
         private DataPushJob FivePushJob;
@@ -448,7 +449,7 @@ namespace Weldalio.Widgets
                     {
                         double count;
                         buy_data = BuyList[(int)item.Index];
-                        buy_data[QuoteFields.latest].TryValueAsDouble(ref buy_latest);
+                        buy_data[QuoteFields.latest].TryValueAsDouble(out buy_latest);
                         if (!LegalJudge.GetLegalDouble(buy_data, QuoteFields.transaction_volume, out count))
                         {
                             return;
@@ -478,7 +479,7 @@ namespace Weldalio.Widgets
                     {
                         double count;
                         sell_data = SellList[(int)item.Index];
-                        sell_data[QuoteFields.latest].TryValueAsDouble(ref sell_latest);
+                        sell_data[QuoteFields.latest].TryValueAsDouble(out sell_latest);
                         if (!LegalJudge.GetLegalDouble(sell_data, QuoteFields.transaction_volume, out count))
                         {
                             return;
@@ -600,7 +601,7 @@ namespace Weldalio.Widgets
                     && LegalJudge.GetLegalDouble(securityDatas, QuoteFields.all_sell_count, out sellVolume)
                     && LegalJudge.GetLegalDouble(securityDatas, QuoteFields.avg_buy_price, out buyPrice)
                     && LegalJudge.GetLegalDouble(securityDatas, QuoteFields.all_buy_count, out buyVolume)
-                    && LegalJudge.GetLegalString(securityDatas, QuoteFields.security_name, ref codeName))
+                    && LegalJudge.GetLegalString(securityDatas, QuoteFields.security_name, out codeName))
                 {
                     var allVolume = sellVolume + buyVolume;
                     // Quote replies may complete off the UI thread, so the panels and the caption

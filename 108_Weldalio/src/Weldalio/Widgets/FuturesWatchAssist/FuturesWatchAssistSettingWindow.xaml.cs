@@ -91,7 +91,7 @@ namespace Weldalio.Widgets.FuturesWatchAssist
             BossKey.Current.BossCome += BossComeHandle;
             BossKey.Current.BossLeave += BossLeaveHandle;
 
-            Base.Title = title;
+            base.Title = title;
 
             // Restores the panels for the items that were highlighted last time, one pass per
             // page.

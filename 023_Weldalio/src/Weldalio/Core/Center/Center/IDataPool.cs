@@ -8,14 +8,13 @@ namespace Weldalio.Core.Center.Center
     /// <summary>
     /// 数据缓存池接口
     /// </summary>
+    /// <remarks>
+    /// Data is stored under a key, and a separate index list is kept for filtering. An index
+    /// can remain after its data expires, so Get and GetBatch can miss keys that
+    /// GetAllDataIndexs still returns.
+    /// </remarks>
     public interface IDataPool
     {
-        /// <summary>
-        /// Data is stored under a key, and a separate index list is kept for filtering. An index
-        /// can remain after its data expires, so Get and GetBatch can miss keys that
-        /// GetAllDataIndexs still returns.
-        /// </summary>
-        const string LogPrefix = "DataCenter";
         /// <summary>
         /// 初始化详细见 具体实现
         /// </summary>
@@ -64,5 +63,13 @@ namespace Weldalio.Core.Center.Center
         /// <returns></returns>
         IEnumerable<DataIndex> GetAllDataIndexs();
 
+    }
+
+    /// <summary>
+    /// The constants of the data pool's interface.
+    /// </summary>
+    public static class DataPoolConstants
+    {
+        public const string LogPrefix = "DataCenter";
     }
 }

@@ -10,7 +10,6 @@ namespace Weldalio.Core.Center.Manage
     /// </summary>
     public interface IDataService
     {
-        const string LogPrefix = "DataService";
         /// <summary>
         /// 预处理本地计算的数据
         /// </summary>
@@ -35,5 +34,13 @@ namespace Weldalio.Core.Center.Manage
         /// <param name="dto"></param>
         /// <returns></returns>
         IEnumerable<DataPushJob> SubscribeRealtime(SubScribeDto dto);
+    }
+
+    /// <summary>
+    /// The constants of the data service's interface.
+    /// </summary>
+    public static class DataServiceConstants
+    {
+        public const string LogPrefix = "DataService";
     }
 }
