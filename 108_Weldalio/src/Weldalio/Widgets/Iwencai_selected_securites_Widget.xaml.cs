@@ -14,8 +14,6 @@ using System.Windows.Media.Effects;
 using Weldalio.Api.Quotes;
 using Weldalio.DataVisualization.Interface;
 using Weldalio.Sdk.ModuleModel;
-using HOP.SDK.Localization;
-using HOP.SDK.ThirdPartyIntegration;
 using Newtonsoft.Json;
 
 namespace Weldalio.Widgets

@@ -94,12 +94,14 @@ namespace Weldalio.Widgets
         }
     }
 
-    /// <summary>A chosen condition of the pick: its mark and its text (empty: the mark's condition was cleared).</summary>
+    /// <summary>A chosen condition of the pick: its mark, its text (empty: the mark's condition was cleared) and its title.</summary>
     public class SelectionInfoModel
     {
         public string Marking { get; set; }
 
         public string Content { get; set; }
+
+        public string Title { get; set; }
     }
 
     /// <summary>A condition's chart background reply.</summary>

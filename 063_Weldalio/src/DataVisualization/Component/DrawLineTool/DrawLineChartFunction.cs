@@ -53,7 +53,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
     private System.Timers.Timer _timer = new System.Timers.Timer(300.0);
     private GraphicsOwnerVisual _drawlineOwnerVisual;
     private GraphicsCixi _ciXiVisual;
-#if DRAWLINE_PLAN_SHARE // the shared plans: 063's plan manager (DrawlinePlanShareManager, ChangeLocalPlanTipBox) is out with the share server's plan models (README, issue 26)
+#if DRAWLINE_PLAN_SHARE // the shared plans: the plan manager (DrawlinePlanShareManager, ChangeLocalPlanTipBox) needs the share server's addresses and plan models
     private ChangeLocalPlanTipBox _tipBox;
 #endif
     private int _tradeMinutes;
@@ -450,7 +450,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       // The compat period ID (+1 for the 20480, 24576 and 28672 periods) is the one used as the
       // key for plans and storage.
       string periodId = this.GetPeriodID(true);
-#if DRAWLINE_PLAN_SHARE // the shared plans: 063's plan manager (DrawlinePlanShareManager, ChangeLocalPlanTipBox) is out with the share server's plan models (README, issue 26)
+#if DRAWLINE_PLAN_SHARE // the shared plans: the plan manager (DrawlinePlanShareManager, ChangeLocalPlanTipBox) needs the share server's addresses and plan models
       long appliedPlanShareId = DrawlinePlanShareManager.GetInstance().GetAppliedPlanShareID(market, code, periodId);
       this.AppliedPlanShareID = appliedPlanShareId;
 #else
@@ -735,7 +735,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
       {
         if (this.IsAppliedLocalPlan)
           DrawlineCloudStorageManager.GetInstance().LoadGraphicsFromFile(this, true);
-#if DRAWLINE_PLAN_SHARE // the shared plans: 063's plan manager (DrawlinePlanShareManager, ChangeLocalPlanTipBox) is out with the share server's plan models (README, issue 26)
+#if DRAWLINE_PLAN_SHARE // the shared plans: the plan manager (DrawlinePlanShareManager, ChangeLocalPlanTipBox) needs the share server's addresses and plan models
         else
           DrawlinePlanShareManager.GetInstance().LoadSharedGraphics(this);
 #endif
@@ -1097,7 +1097,7 @@ namespace Weldalio.DataVisualization.Component.UniversalComponent.DrawLineTool
 
     public void ShowChangeLocalPlanTip()
     {
-#if DRAWLINE_PLAN_SHARE // the shared plans: 063's plan manager (DrawlinePlanShareManager, ChangeLocalPlanTipBox) is out with the share server's plan models (README, issue 26)
+#if DRAWLINE_PLAN_SHARE // the shared plans: the plan manager (DrawlinePlanShareManager, ChangeLocalPlanTipBox) needs the share server's addresses and plan models
       if (this._tipBox == null)
         this._tipBox = new ChangeLocalPlanTipBox();
       this._tipBox.Market = this.CurrentSecurity.Market.ToString();
