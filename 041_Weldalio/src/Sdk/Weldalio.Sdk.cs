@@ -800,6 +800,10 @@ namespace Weldalio.Sdk.ModuleModel
 		Normal2 = C2,
 		Normal3 = C3,
 		Description = Grey,
+		// 108's title bar item: its latest price against the previous close, its rise and rise rate by the rise rate
+		// (the held rules of those kinds).
+		amount = rise_fall_by_preclose,
+		rise_percentage = rise_fall_by_rise_percentage,
 	}
 	
 	/// <summary>
@@ -1165,5 +1169,7 @@ namespace Weldalio.Sdk.ModuleModel
 		FormatSwitchByFlagWithNull = Volume,
 		Share = Volume,
 		StrongColor = text,
+		// 108's title bar item: the security name as the reply gives it (the held plain-text form).
+		original = String,
 	}
 }

@@ -4,10 +4,12 @@ using System.Windows;
 using System.Windows.Controls;
 using Weldalio.Api.Quotes;
 using Weldalio.Core;
+using Weldalio.Core.Extension;
 using Weldalio.Core.Protocols;
 using Weldalio.Sdk;
 using Weldalio.Sdk.ModuleModel;
 using Weldalio.UI;
+using Weldalio.UI.Controls;
 
 namespace Weldalio.Widgets {
   internal partial class TitleBarItemView : Widget, ISecuritySettable {
@@ -16,6 +18,26 @@ namespace Weldalio.Widgets {
     /// </summary>
     public static TitleBarItemView CreateTitleBarView() {
       return new TitleBarItemView(null);
+    }
+    /// <summary>
+    /// The name, the latest price, the rise arrow, the rise amount and the rise percentage in one
+    /// row; fields asks them in that order (the name first, then the three that are pushed).
+    /// </summary>
+    public TitleBarItemView(ViewableModule parent_module) : base(parent_module) {
+      namelab = new Label();
+      pricelab = new Label();
+      arrowlab = new Label { Visibility = Visibility.Collapsed };
+      riseamoutlab = new Label();
+      riseperclab = new Label();
+      IconRise = new Weldalio.UI.Controls.WeldalioIcon("DrawingGroup.TradeDetail.RiseMark");
+      IconFall = new Weldalio.UI.Controls.WeldalioIcon("DrawingGroup.TradeDetail.DownMark");
+      var row = new StackPanel { Orientation = Orientation.Horizontal };
+      foreach (var label in new[] { namelab, pricelab, arrowlab, riseamoutlab, riseperclab }) {
+        label.VerticalContentAlignment = VerticalAlignment.Center;
+        row.Children.Add(label);
+      }
+      Child = row;
+      _req_field = new List<QuoteField> { QuoteFields.security_name, QuoteFields.latest, QuoteFields.rise_amount, QuoteFields.rise_percentage };
     }
     public Security Security { get; set; }
     public IEnumerable<QuoteField> fields {
