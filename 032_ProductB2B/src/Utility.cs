@@ -228,17 +228,28 @@ namespace Product.B2B
             return string.Empty;
         }
 
-        /// <summary>The drive the system is installed on ("C:\").</summary>
+        /// <summary>
+        /// The drive the system is installed on ("C:\"); where the runtime names no system folder (Mono), the root of
+        /// the runtime's own folder.
+        /// </summary>
         public string GetSystemDrive()
         {
-            return Path.GetPathRoot(Environment.SystemDirectory);
+            var systemDirectory = Environment.SystemDirectory;
+            return Path.GetPathRoot(string.IsNullOrEmpty(systemDirectory) ? System.Runtime.InteropServices.RuntimeEnvironment.GetRuntimeDirectory() : systemDirectory);
         }
 
-        /// <summary>The serial number of the drive's volume, in hexadecimal.</summary>
+        /// <summary>The serial number of the drive's volume, in hexadecimal; empty where the system has no such call.</summary>
         public string GetDiskVolume(string drive)
         {
-            GetVolumeInformation(drive, null, 0, out uint serial, out _, out _, null, 0);
-            return serial.ToString("X8");
+            try
+            {
+                GetVolumeInformation(drive, null, 0, out uint serial, out _, out _, null, 0);
+                return serial.ToString("X8");
+            }
+            catch (Exception ex) when (ex is EntryPointNotFoundException || ex is DllNotFoundException)
+            {
+                return string.Empty;
+            }
         }
 
         /// <summary>The drive's volume label.</summary>

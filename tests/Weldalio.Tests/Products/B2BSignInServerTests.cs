@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Reflection.Emit;
 using System.Threading.Tasks;
 using System.Xml.Linq;
 using AuthCenter.Server;
@@ -58,42 +62,152 @@ namespace Weldalio.Tests.Products
             }
         }
 
-        /// <summary>A sign-in on the stand-in, its reply read into a passport as AuthCenterTcpB2B reads it.</summary>
-        private static async Task<AuthPassportB2B> SignInAsync(AuthCenterServer server, string password)
+        /// <summary>
+        /// The B2B sign-in as AuthCoreAsync runs it, in a domain of its own whose entry is a program, as the launcher is
+        /// for the product: the request names the program's version (Helpers.GetExeVersion reads the entry assembly),
+        /// which the test runner's domain has none of.
+        /// </summary>
+        public sealed class ProgramDomainSignIn : MarshalByRefObject
         {
-            var data = await HcryptEncryptSocket.StartSendDataTask(server.EndPoint, "sup=2&lg_account=alice&lg_account_type=0&login_mode=0&yyb_id=&dynpwdtype=0",
-                "wt_jymm=" + password + "&wt_txmm=&dynpwd=&dynpwd2=&lg_account=alice");
+            private readonly WeituoHelper helper = new WeituoHelper { account = "alice" };
+
+            public ProgramDomainSignIn()
+            {
+                AuthCenterB2BManager.Manager.Helper = helper;
+            }
+
+            /// <summary>Lists the server as the product file's auth item does; chosen for the business kind, or measured.</summary>
+            public void UseServer(IPEndPoint server, bool chosen)
+            {
+                AuthCenterB2BManager.Manager.AuthCenterUrlList = AuthCenterItemB2B.ParseToB2B(new List<AuthCenterItem> { Item($"tcp://{server}", "") });
+                B2BSpeedAuthEndPoint.SetChooseAuthEndPoint(chosen ? server : null, helper.YwlbTypesId);
+            }
+
+            /// <summary>Whether the sign-in gave a token.</summary>
+            public bool SignIn(string account, string password) => AuthCenterTcpB2B.GetAuthPassportAsync(account, password).GetAwaiter().GetResult() != null;
+
+            /// <summary>A domain whose entry is a program (written to <paramref name="file"/>) that does nothing, with this one made in it.</summary>
+            public static (AppDomain, ProgramDomainSignIn) Create(string file)
+            {
+                var program = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("SignInHost"), AssemblyBuilderAccess.Save, Path.GetDirectoryName(file));
+                var type = program.DefineDynamicModule("SignInHost", Path.GetFileName(file)).DefineType("Program");
+                var main = type.DefineMethod("Main", MethodAttributes.Public | MethodAttributes.Static, typeof(void), Type.EmptyTypes);
+                main.GetILGenerator().Emit(OpCodes.Ret);
+                type.CreateType();
+                program.SetEntryPoint(main);
+                program.Save(Path.GetFileName(file));
+                var domain = AppDomain.CreateDomain("sign-in", null, AppDomain.CurrentDomain.SetupInformation);
+                domain.ExecuteAssembly(file);
+                return (domain, (ProgramDomainSignIn)domain.CreateInstanceAndUnwrap(typeof(ProgramDomainSignIn).Assembly.FullName, typeof(ProgramDomainSignIn).FullName));
+            }
+        }
+
+        /// <summary>
+        /// Passes each sign-in request on to the server and its reply back, keeping both; a connection that sends nothing
+        /// (the speed test) is let go.
+        /// </summary>
+        private sealed class Relay
+        {
+            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            private readonly IPEndPoint server;
+
+            public List<(Dictionary<string, string> Request, string Password, byte[] Reply)> Exchanges { get; } = new List<(Dictionary<string, string>, string, byte[])>();
+
+            public Relay(IPEndPoint server)
+            {
+                this.server = server;
+                listener.Start();
+                _ = RelayAsync();
+            }
+
+            public IPEndPoint EndPoint => (IPEndPoint)listener.LocalEndpoint;
+
+            public void Stop() => listener.Stop();
+
+            private async Task RelayAsync()
+            {
+                while (true)
+                {
+                    using (var client = await listener.AcceptTcpClientAsync())
+                    {
+                        var reader = new BinaryReader(client.GetStream());
+                        string otherData, password;
+                        try
+                        {
+                            otherData = reader.ReadString();
+                            password = reader.ReadString();
+                        }
+                        catch (EndOfStreamException)
+                        {
+                            continue;
+                        }
+                        var reply = await HcryptEncryptSocket.StartSendDataTask(server, otherData, password);
+                        lock (Exchanges)
+                        {
+                            Exchanges.Add((otherData.Split('&').Select(it => it.Split(new[] { '=' }, 2)).GroupBy(it => it[0]).ToDictionary(it => it.Key, it => it.First().ElementAtOrDefault(1)), password, reply));
+                        }
+                        await client.GetStream().WriteAsync(reply, 0, reply.Length);
+                    }
+                }
+            }
+        }
+
+        /// <summary>A reply read into a passport as AuthCenterTcpB2B reads it.</summary>
+        private static AuthPassportB2B Passport(byte[] reply)
+        {
             int code = 0;
             string message = string.Empty;
-            var passport = PassportParser.ParseRspContent(HcryptBentchsession.OnSessionNotify(data, ref code, ref message));
+            var passport = PassportParser.ParseRspContent(HcryptBentchsession.OnSessionNotify(reply, ref code, ref message));
             return AuthPassportB2B.LoadFromAuthCenterResponse($"<verify><ret code=\"{code}\" msg=\"{message}\"/><item passport=\"{passport}\" signature=\"\"/></verify>");
         }
 
+        /// <summary>
+        /// The sign-in sends the account, its password and this machine's hardware details to the server that the end
+        /// points give, and the server's reply carries a passport for a good password only. The token is not made here:
+        /// reading its public key part needs the hidden key names (AuthPublicKeyV1), so no sign-in gives one.
+        /// </summary>
         [Fact]
-        public async Task TheStandInSignsInAnAccountWithAPasswordAndItsPassportExpires()
+        public void ASignInSendsTheMachinesDetailsAndGetsAPassportForAGoodPasswordOnly()
         {
             var server = new AuthCenterServer(0, "127.0.0.1:18601:", TimeSpan.FromHours(24));
             var expiring = new AuthCenterServer(0, "127.0.0.1:18601:", TimeSpan.FromHours(-1));
             server.Start();
             expiring.Start();
+            var relay = new Relay(server.EndPoint);
+            var expiringRelay = new Relay(expiring.EndPoint);
+            var program = Path.Combine(Path.GetTempPath(), "weldalio-signin-" + Guid.NewGuid().ToString("N") + ".exe");
+            var (domain, signIn) = ProgramDomainSignIn.Create(program);
             try
             {
-                Assert.NotEqual(TimeSpan.MaxValue, await HcryptEncryptSocket.StartSpeedAsyncTask(server.EndPoint, TimeSpan.FromSeconds(5)));
-                var passport = await SignInAsync(server, "secret");
+                signIn.UseServer(relay.EndPoint, false);
+                Assert.False(signIn.SignIn("alice", "secret"));
+                Assert.False(signIn.SignIn("alice", string.Empty));
+                signIn.UseServer(expiringRelay.EndPoint, true);
+                Assert.False(signIn.SignIn("alice", "secret"));
+
+                Assert.Equal(2, relay.Exchanges.Count);
+                var (request, password, reply) = relay.Exchanges[0];
+                Assert.Equal("alice", request["lg_account"]);
+                Assert.Equal("wt_jymm=secret&wt_txmm=&dynpwd=&dynpwd2=&lg_account=alice", password);
+                Assert.NotEmpty(request["hardwarecode"]);
+                Assert.Equal(Utility.Instance.GetHardwareCode(), request["hardwarecode"]);
+                Assert.Equal(Utility.Instance.GetProcessorId(), request["cpuid"]);
+                Assert.Equal(Utility.Instance.GetLocalIP().Replace('.', '_'), request["localip"]);
+
+                var passport = Passport(reply);
                 Assert.False(passport.IsBad);
                 Assert.Equal("alice", passport.PassportValueDictionary["userid"]);
-                Assert.False(AuthPassportB2B.IsDateExpired(passport.PassportValueDictionary["signvalid"]));
                 Assert.False(passport.IsExpired);
                 Assert.Equal("127.0.0.1:18601", string.Join(",", passport.ServerGroupsV2.Select(it => it.HostOrIp + ":" + it.Port)));
-
-                Assert.True((await SignInAsync(server, string.Empty)).IsBad);
-
-                var expired = await SignInAsync(expiring, "secret");
-                Assert.True(AuthPassportB2B.IsDateExpired(expired.PassportValueDictionary["signvalid"]));
-                Assert.True(expired.IsExpired);
+                Assert.True(Passport(relay.Exchanges[1].Reply).IsBad);
+                Assert.True(Passport(expiringRelay.Exchanges.Single().Reply).IsExpired);
             }
             finally
             {
+                AppDomain.Unload(domain);
+                File.Delete(program);
+                relay.Stop();
+                expiringRelay.Stop();
                 server.Stop();
                 expiring.Stop();
             }
