@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -7,6 +8,7 @@ using System.Net.Sockets;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Threading.Tasks;
+using System.Web;
 using System.Xml.Linq;
 using AuthCenter.Server;
 using Product.B2B;
@@ -111,7 +113,7 @@ namespace Weldalio.Tests.Products
             private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
             private readonly IPEndPoint server;
 
-            public List<(Dictionary<string, string> Request, string Password, byte[] Reply)> Exchanges { get; } = new List<(Dictionary<string, string>, string, byte[])>();
+            public List<(NameValueCollection Request, string Password, byte[] Reply)> Exchanges { get; } = new List<(NameValueCollection, string, byte[])>();
 
             public Relay(IPEndPoint server)
             {
@@ -144,7 +146,7 @@ namespace Weldalio.Tests.Products
                         var reply = await HcryptEncryptSocket.StartSendDataTask(server, otherData, password);
                         lock (Exchanges)
                         {
-                            Exchanges.Add((otherData.Split('&').Select(it => it.Split(new[] { '=' }, 2)).GroupBy(it => it[0]).ToDictionary(it => it.Key, it => it.First().ElementAtOrDefault(1)), password, reply));
+                            Exchanges.Add((HttpUtility.ParseQueryString(otherData), password, reply));
                         }
                         await client.GetStream().WriteAsync(reply, 0, reply.Length);
                     }
