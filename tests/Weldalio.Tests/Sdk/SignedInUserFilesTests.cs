@@ -155,7 +155,8 @@ namespace Weldalio.Tests.Sdk
             // The shared profit-and-stop setting hands its look to the take-profit and stop-loss lines.
             Assert.Equal(config.ProfitAndStop.LineType, config.StopProfit.LineType);
             Assert.Equal(config.ProfitAndStop.BrushKey, config.StopLoss.BrushKey);
-            // No file yet: the wave high and low marks show.
+            // No file yet: the opening, high and low, average price and wave high and low marks show.
+            Assert.True(config.OpeningStatus && config.MarHighAndLowStatus && config.TimeAverageStatus);
             Assert.True(config.WaveHighLow.IsShowWareHighAndLow);
         }
 

@@ -47,6 +47,9 @@ namespace Jalsavan.Sdk
 
         public bool Set<T>(T model) where T : class, new() => Set(model, typeof(T).Name);
 
+        /// <summary>Whether a model of the type has been saved (its file exists).</summary>
+        public bool IsSaved<T>() where T : class => File.Exists(FileOf(typeof(T).Name));
+
         public bool Set<T>(T model, string name) where T : class, new()
         {
             bool saved;

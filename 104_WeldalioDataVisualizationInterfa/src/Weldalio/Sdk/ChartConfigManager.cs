@@ -77,9 +77,6 @@ namespace Weldalio.Sdk
         {
             // Captured before any rebuild so the chosen K-line type survives a reset.
             string KLineTypeName = string.Empty;
-            // Cleared when the buy line of a group is new: its sell-short, close-out and reverse
-            // lines then take their own defaults, else they copy the buy line (the newer 041 manager's rule).
-            bool b = true;
             if (null == chartConfig)
             {
                 // Reads the field, not the property: the property getter calls this method, so
@@ -249,9 +246,11 @@ namespace Weldalio.Sdk
                 };
             }
 
-            if (null == chartConfig.HanfingSingleLine)
+            // Where the buy line of a group is new, its sell-short, close-out and reverse lines take their own
+            // defaults; else they copy the buy line (the newer 041 manager's rule).
+            bool newHanfingSingleLine = null == chartConfig.HanfingSingleLine;
+            if (newHanfingSingleLine)
             {
-                b = false;
                 chartConfig.HanfingSingleLine = new HanfingSingleLine()
                 {
                     HanfingSingleLineStatus = true,
@@ -261,47 +260,20 @@ namespace Weldalio.Sdk
                     LineType = DrawLineType.DottedLine1
                 };
             }
-
-            if (chartConfig.HanfingSingleLineSellShort == null)
-            {
-                //卖空成点
-                if (b)
+            HanfingSingleLine SiblingHanfingSingleLine(string ownBrushKey) => newHanfingSingleLine
+                ? new HanfingSingleLine() { HanfingSingleLineStatus = true, BrushKey = ownBrushKey, LineThickness = 1, Opacity = 1, LineType = 1 }
+                : new HanfingSingleLine()
                 {
-                    chartConfig.HanfingSingleLineSellShort = new HanfingSingleLine()
-                    {
-                        HanfingSingleLineStatus = chartConfig.HanfingSingleLine.HanfingSingleLineStatus,
-                        BrushKey = chartConfig.HanfingSingleLine.BrushKey,
-                        LineThickness = chartConfig.HanfingSingleLine.LineThickness,
-                        Opacity = chartConfig.HanfingSingleLine.Opacity,
-                        LineType = chartConfig.HanfingSingleLine.LineType,
-                    };
-                }
-                else
-                {
-                    chartConfig.HanfingSingleLineSellShort = new HanfingSingleLine() { HanfingSingleLineStatus = true, BrushKey = BrushKeys.Green6, LineThickness = 1, Opacity = 1, LineType = 1 };
-                }
-            }
-            if (chartConfig.HanfingSingleLineCloseOut == null)
-            {
-                //平仓成点
-                if (b)
-                {
-                    chartConfig.HanfingSingleLineCloseOut = new HanfingSingleLine()
-                    {
-                        HanfingSingleLineStatus = chartConfig.HanfingSingleLine.HanfingSingleLineStatus,
-                        BrushKey = chartConfig.HanfingSingleLine.BrushKey,
-                        LineThickness = chartConfig.HanfingSingleLine.LineThickness,
-                        Opacity = chartConfig.HanfingSingleLine.Opacity,
-                        LineType = chartConfig.HanfingSingleLine.LineType
-                    };
-                }
-                else
-                {
-                    chartConfig.HanfingSingleLineCloseOut = new HanfingSingleLine() { HanfingSingleLineStatus = true, BrushKey = BrushKeys.Blue7, LineThickness = 1, Opacity = 1, LineType = 1 };
-                }
-            }
-            //重置b
-            b = true;
+                    HanfingSingleLineStatus = chartConfig.HanfingSingleLine.HanfingSingleLineStatus,
+                    BrushKey = chartConfig.HanfingSingleLine.BrushKey,
+                    LineThickness = chartConfig.HanfingSingleLine.LineThickness,
+                    Opacity = chartConfig.HanfingSingleLine.Opacity,
+                    LineType = chartConfig.HanfingSingleLine.LineType
+                };
+            //卖空成点
+            chartConfig.HanfingSingleLineSellShort ??= SiblingHanfingSingleLine(BrushKeys.Green6);
+            //平仓成点
+            chartConfig.HanfingSingleLineCloseOut ??= SiblingHanfingSingleLine(BrushKeys.Blue7);
 
             // The order-price line starts on (the newer 041 manager's default).
             if (null == chartConfig.OrderPriceLine)
@@ -333,9 +305,9 @@ namespace Weldalio.Sdk
                 };
             }
 
-            if (null == chartConfig.ConditionSheet)
+            bool newConditionSheet = null == chartConfig.ConditionSheet;
+            if (newConditionSheet)
             {
-                b = false;
                 chartConfig.ConditionSheet = new ConditionSheet()
                 {
                     ConditionSheetStatus = true,
@@ -345,63 +317,22 @@ namespace Weldalio.Sdk
                     LineType = DrawLineType.DottedLine1
                 };
             }
-            if (chartConfig.ConditionSheetSellShort == null)
-            {
-                //卖空条件线
-                if (b)
+            ConditionSheet SiblingConditionSheet(string ownBrushKey) => newConditionSheet
+                ? new ConditionSheet() { ConditionSheetStatus = true, BrushKey = ownBrushKey, LineThickness = 1, Opacity = 1, LineType = 1 }
+                : new ConditionSheet()
                 {
-                    chartConfig.ConditionSheetSellShort = new ConditionSheet()
-                    {
-                        ConditionSheetStatus = chartConfig.ConditionSheet.ConditionSheetStatus,
-                        BrushKey = chartConfig.ConditionSheet.BrushKey,
-                        LineThickness = chartConfig.ConditionSheet.LineThickness,
-                        Opacity = chartConfig.ConditionSheet.Opacity,
-                        LineType = chartConfig.ConditionSheet.LineType
-                    };
-                }
-                else
-                {
-                    chartConfig.ConditionSheetSellShort = new ConditionSheet() { ConditionSheetStatus = true, BrushKey = BrushKeys.Green6, LineThickness = 1, Opacity = 1, LineType = 1 };
-                }
-            }
-            if (chartConfig.ConditionSheetCloseOut == null)
-            {
-                //平仓条件线
-                if (b)
-                {
-                    chartConfig.ConditionSheetCloseOut = new ConditionSheet()
-                    {
-                        ConditionSheetStatus = chartConfig.ConditionSheet.ConditionSheetStatus,
-                        BrushKey = chartConfig.ConditionSheet.BrushKey,
-                        LineThickness = chartConfig.ConditionSheet.LineThickness,
-                        Opacity = chartConfig.ConditionSheet.Opacity,
-                        LineType = chartConfig.ConditionSheet.LineType
-                    };
-                }
-                else
-                {
-                    chartConfig.ConditionSheetCloseOut = new ConditionSheet() { ConditionSheetStatus = true, BrushKey = BrushKeys.Blue7, LineThickness = 1, Opacity = 1, LineType = 1 };
-                }
-            }
-            if (chartConfig.ConditionSheetReverse == null)
-            {
-                if (b)
-                {
-                    chartConfig.ConditionSheetReverse = new ConditionSheet()
-                    {
-                        ConditionSheetStatus = chartConfig.ConditionSheet.ConditionSheetStatus,
-                        BrushKey = chartConfig.ConditionSheet.BrushKey,
-                        LineThickness = chartConfig.ConditionSheet.LineThickness,
-                        Opacity = chartConfig.ConditionSheet.Opacity,
-                        LineType = chartConfig.ConditionSheet.LineType
-                    };
-                }
-                else
-                {
-                    //反手条件线
-                    chartConfig.ConditionSheetReverse = new ConditionSheet() { ConditionSheetStatus = true, BrushKey = BrushKeys.Blue7, LineThickness = 1, Opacity = 1, LineType = 1 };
-                }
-            }
+                    ConditionSheetStatus = chartConfig.ConditionSheet.ConditionSheetStatus,
+                    BrushKey = chartConfig.ConditionSheet.BrushKey,
+                    LineThickness = chartConfig.ConditionSheet.LineThickness,
+                    Opacity = chartConfig.ConditionSheet.Opacity,
+                    LineType = chartConfig.ConditionSheet.LineType
+                };
+            //卖空条件线
+            chartConfig.ConditionSheetSellShort ??= SiblingConditionSheet(BrushKeys.Green6);
+            //平仓条件线
+            chartConfig.ConditionSheetCloseOut ??= SiblingConditionSheet(BrushKeys.Blue7);
+            //反手条件线
+            chartConfig.ConditionSheetReverse ??= SiblingConditionSheet(BrushKeys.Blue7);
 
             if (null == chartConfig.VerticalAxisCoordinates)
             {
@@ -505,36 +436,23 @@ namespace Weldalio.Sdk
                         LinePen = BrushKeys.Blue6,
                         LinearType = LinearType.Normal.ToString(),
                         LineThickness = 1
-                    },
-                    TowerKLine = new TowerKLine()
-                    {
-                        BodyFallBrush = BrushKeys.Green6,
-                        BorderRisePen = BrushKeys.Red6,
-                        BorderFallPen = BrushKeys.Green6
                     }
                 };
             }
-            else
+            // Configs that already have candle parameters can lack the tower candle part. Only
+            // that part is filled, so the other styles the user chose stay as they are.
+            chartConfig.KLineParameter.TowerKLine ??= new TowerKLine()
             {
-                // Configs that already have candle parameters can lack the tower candle part. Only
-                // that part is filled, so the other styles the user chose stay as they are.
-                if (chartConfig.KLineParameter.TowerKLine == null)
-                {
-                    chartConfig.KLineParameter.TowerKLine = new TowerKLine()
-                    {
-                        BodyFallBrush = BrushKeys.Green6,
-                        BorderRisePen = BrushKeys.Red6,
-                        BorderFallPen = BrushKeys.Green6
-                    };
-                }
-            }
+                BodyFallBrush = BrushKeys.Green6,
+                BorderRisePen = BrushKeys.Red6,
+                BorderFallPen = BrushKeys.Green6
+            };
             #endregion
 
             #region 止盈止损 分开设置
-            // Older files hold one shared profit-and-stop setting. When the separate take-profit
-            // or stop-loss entry is missing, it is copied from the shared one. Only when both are
-            // missing does the built-in default apply.
-            if (chartConfig.StopProfit == null && chartConfig.ProfitAndStop != null)
+            // Older files hold one shared profit-and-stop setting (given its default above). When the
+            // separate take-profit or stop-loss entry is missing, it is copied from the shared one.
+            if (chartConfig.StopProfit == null)
             {
                 //止盈和止损分开
                 chartConfig.StopProfit = new StopProfit()
@@ -546,19 +464,8 @@ namespace Weldalio.Sdk
                     LineType = chartConfig.ProfitAndStop.LineType
                 };
             }
-            if (chartConfig.StopProfit == null)
-            {
-                chartConfig.StopProfit = new StopProfit()
-                {
-                    StopProfitStatus = true,
-                    BrushKey = BrushKeys.Red6,
-                    LineThickness = 1,
-                    Opacity = 1,
-                    LineType = 1
-                };
-            }
 
-            if (chartConfig.StopLoss == null && chartConfig.ProfitAndStop != null)
+            if (chartConfig.StopLoss == null)
             {
                 //止盈和止损分开
                 chartConfig.StopLoss = new StopLoss()
@@ -570,29 +477,13 @@ namespace Weldalio.Sdk
                     LineType = chartConfig.ProfitAndStop.LineType
                 };
             }
-            if (chartConfig.StopLoss == null)
-            {
-                chartConfig.StopLoss = new StopLoss()
-                {
-                    StopLossStatus = true,
-                    BrushKey = BrushKeys.Green6,
-                    LineThickness = 1,
-                    Opacity = 1,
-                    LineType = 1
-                };
-            }
             #endregion
 
-            // Whether the user ever saved the older high and low flag is told by searching the raw
-            // file text for its key. If the key is there, that flag is carried over. If it is not,
-            // or there is no file, the wave high and low marks are shown. The default percent is
-            // 0.15.
+            // The wave high and low marks carry over the older high and low flag, which a saved config always
+            // holds and a fresh one has on. The default percent is 0.15.
             if (chartConfig.WaveHighLow == null)
             {
-                var configTxt = File.Exists(filePath) ? File.ReadAllText(filePath) : string.Empty;
-                var currentHighLow = configTxt.Contains("MarHighAndLowStatus");
-                var isShowWareHighAndLow = currentHighLow ? chartConfig.MarHighAndLowStatus : true;
-                chartConfig.WaveHighLow = new WaveHighLowPoint() { IsShowWareHighAndLow = isShowWareHighAndLow, WavePercent = 0.15 };
+                chartConfig.WaveHighLow = new WaveHighLowPoint() { IsShowWareHighAndLow = chartConfig.MarHighAndLowStatus, WavePercent = 0.15 };
             }
 
             // Returns the same instance that was passed in, now filled in, or a new one when null
@@ -649,7 +540,15 @@ namespace Weldalio.Sdk
                         {
                             bool isExists = File.Exists(filePath);
                             // The program's user config store holds the one ChartShowConfig (its 063 readers ask it by type).
-                            chartShowConfig = Jalsavan.Sdk.AppService.ConfigAccessor.Get<ChartShowConfig>();
+                            // One it has not saved yet is a fresh config, whose shown flags start on, as
+                            // GetNotNullDefaultChartShowConfig gives a new one.
+                            var store = Jalsavan.Sdk.AppService.ConfigAccessor;
+                            bool isSaved = store.IsSaved<ChartShowConfig>();
+                            chartShowConfig = store.Get<ChartShowConfig>();
+                            if (!isSaved)
+                            {
+                                chartShowConfig.OpeningStatus = chartShowConfig.MarHighAndLowStatus = chartShowConfig.TimeAverageStatus = true;
+                            }
                         }
 
                         #region 默认配置处理当添加新的配置时兼容之前的配置
