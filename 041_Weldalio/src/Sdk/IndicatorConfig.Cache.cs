@@ -240,7 +240,7 @@ namespace Weldalio.Sdk
             {
                 byPeriod = new JObject();
                 if (stored is JArray storedList)
-                    byPeriod["ALL"] = storedList;
+                    byPeriod[IndicatorParameterManager.AllPeriodKey] = storedList;
             }
             if (string.IsNullOrWhiteSpace(periodJson))
                 byPeriod.Remove(periodKey);

@@ -38,7 +38,7 @@ namespace Weldalio.Sdk
             else
             {
                 var response = await IndicatorRequestHelper.SaveIndicatorAsync(indicatorModel);
-                if (response != null && response.StatusCode == (int)IndicatorCloudEnum.RequestCloudStatusEnum.Success)
+                if (IndicatorRequestHelper.IsSuccess(response))
                     IndicatorConfig.DeleteCloudDraftIndicator(indicatorModel.IndicatorId);
                 return response;
             }

@@ -4,12 +4,6 @@ namespace Weldalio.Sdk
 {
     public static class IndicatorHelper
     {
-        /// <summary>The formula editor's pre-parse flag lookup; the parser call is Indicator.IndicatorHelper's.</summary>
-        public static bool IsPreParseContains(string sourceCode, string paramJson, string flagName, ref bool isMatched)
-        {
-            return Indicator.IndicatorHelper.IsPreParseContains(sourceCode, paramJson, flagName, ref isMatched);
-        }
-
         /// <summary>
         /// Any key that is not main counts as a sub-chart key, except the two candle keys, which
         /// are neither.

@@ -123,7 +123,7 @@ namespace Weldalio.Sdk.Helper
             public string Params { get; set; }
         }
 
-        private static bool IsSuccess(IndicatorCommonResponseModel response)
+        internal static bool IsSuccess(IndicatorCommonResponseModel response)
         {
             return response != null && response.StatusCode == (int)IndicatorCloudEnum.RequestCloudStatusEnum.Success;
         }

@@ -159,37 +159,8 @@ namespace Weldalio.Sdk.Indicator
         /// <returns></returns>
         public static bool IsContainsNoticeFuction(string sourceCode, string paramJson)
         {
-            bool isContainsNoticeFuction = false;
-            IntPtr handle = IntPtr.Zero;
-            try
-            {
-                handle = MyScriptParserDllImport.CreateParserInstance();
-                var sourceGcHandle = StringHelperClass.GetStrGCHandleWithLenUInt(sourceCode, out uint sourceData);
-                var paramGcHandle = StringHelperClass.GetStrGCHandleWithLenUInt(paramJson, out uint paramData);
-                var styleGcHandle = StringHelperClass.GetStrGCHandleWithLenUInt("", out uint styleData);
-                UInt32 length = 0;
-                var resultValue = MyScriptParserDllImport.GetPreParserValueCpp(handle, sourceGcHandle.AddrOfPinnedObject(), paramGcHandle.AddrOfPinnedObject(), styleGcHandle.AddrOfPinnedObject(), sourceData, paramData, styleData, ref length);
-                sourceGcHandle.Free();
-                paramGcHandle.Free();
-                styleGcHandle.Free();
-                if (length == 0)
-                {
-                    return isContainsNoticeFuction;
-                }
-                Newtonsoft.Json.Linq.JObject? respJson = JsonHelper.GetJObjectByString(StringHelperClass.GetStrFromHandle(resultValue, (int)length));
-                if (respJson == null)
-                {
-                    return isContainsNoticeFuction;
-                }
-                // An unparsable flag leaves the result false.
-                bool.TryParse(respJson["IsContainsNoticeFunction"]?.ToString(), out isContainsNoticeFuction);
-                MyScriptParserDllImport.DeletePtrVal(resultValue);
-            }
-            finally
-            {
-                MyScriptParserDllImport.DeleteParserInstance(handle);
-            }
-            return isContainsNoticeFuction;
+            bool isMatched = false;
+            return IsPreParseContains(sourceCode, paramJson, "IsContainsNoticeFunction", ref isMatched);
         }
     }
 }
