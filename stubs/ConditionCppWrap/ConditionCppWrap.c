@@ -6,7 +6,7 @@
  * authentication (Login_C) then refuses the licence that was kept, whatever it is, with the
  * authentication error code 5004 and its message through the response callback (function 3), so
  * no session opens. Requests that need a session return -1, as a lost connection does.
- * Built by stubs/ConditionCppWrap/ConditionCppWrap.targets as libConditionCppWrap.so, which Mono
+ * Built by stubs/NativeStub.targets as libConditionCppWrap.so, which Mono
  * loads for "ConditionCppWrap.dll".
  */
 #include <stdint.h>

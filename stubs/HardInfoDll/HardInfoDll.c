@@ -6,7 +6,7 @@
  * bytes, cut to fit and ended by a zero, and returns the length written (-1 without a buffer):
  * the disk that holds "/", the processor's signature, the network adapters' addresses, the first local
  * IPv4 address, and a hardware code made from the first three.
- * Built by stubs/HardInfoDll/HardInfoDll.targets as libHardInfoDll.dll.so, which Mono loads for
+ * Built by stubs/NativeStub.targets as libHardInfoDll.dll.so, which Mono loads for
  * "HardInfoDll.dll".
  */
 #define _GNU_SOURCE
