@@ -22,7 +22,7 @@ namespace Product.B2B
                     return reader.ReadString();
                 }
             }
-            catch (Exception ex) when (ex is EndOfStreamException || ex is IOException || ex is FormatException)
+            catch (Exception ex) when (ex is IOException || ex is FormatException)
             {
                 errorCode = -1;
                 errorMessage = "认证回包无法读取: " + ex.Message;

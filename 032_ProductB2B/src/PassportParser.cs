@@ -680,8 +680,7 @@ namespace Product.B2B
 
             try
             {
-                var json = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(Utility.Instance.DecodeUrl(entry[1])));
-                Current = JsonSerializer.Deserialize<PassportParser>(json, _options) ?? Current;
+                Current = JsonSerializer.Deserialize<PassportParser>(Utility.Instance.DecodeServerInfo(entry[1]), _options) ?? Current;
             }
             catch (Exception ex) when (ex is JsonException || ex is FormatException)
             {

@@ -268,6 +268,12 @@ namespace Product.B2B
             return Uri.UnescapeDataString(text);
         }
 
+        /// <summary>The JSON text of the passport's "M_ServerInfoJson" value (URL-encoded Base64 of UTF-8).</summary>
+        public string DecodeServerInfo(string value)
+        {
+            return System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(DecodeUrl(value)));
+        }
+
         /// <summary>
         /// Whether this program's version lies between the two versions, both included; an empty or
         /// unreadable bound does not limit (an announcement for every version gives none); the version is the
@@ -399,8 +405,7 @@ namespace Product.B2B
             }
             try
             {
-                var json = System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(Uri.UnescapeDataString(value)));
-                return (Newtonsoft.Json.Linq.JObject.Parse(json))[name];
+                return (Newtonsoft.Json.Linq.JObject.Parse(DecodeServerInfo(value)))[name];
             }
             catch (Exception ex) when (ex is FormatException || ex is JsonException)
             {

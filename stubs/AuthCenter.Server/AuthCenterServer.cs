@@ -85,7 +85,7 @@ namespace AuthCenter.Server
                     var reply = Answer(reader.ReadString(), reader.ReadString());
                     stream.Write(reply, 0, reply.Length);
                 }
-                catch (Exception ex) when (ex is IOException || ex is EndOfStreamException)
+                catch (IOException)
                 {
                     // A connection that sends no whole request (the clients' speed test) gets no answer.
                 }

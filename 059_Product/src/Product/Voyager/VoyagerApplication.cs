@@ -224,8 +224,12 @@ namespace Product.Voyager
                 history.ImportConfig(XElement.Parse(Encoding.UTF8.GetString(text)));
             }
             var record = history.GetActiveUser();
-            var password = record == null ? null : Encoding.ASCII.GetString(Convert.FromBase64String(record.SavedPassword));
-            if (record == null)
+            string password;
+            if (record != null)
+            {
+                password = Encoding.ASCII.GetString(Convert.FromBase64String(record.SavedPassword));
+            }
+            else
             {
                 record = await history.GetGuestUser();
                 password = record.SavedPassword;
