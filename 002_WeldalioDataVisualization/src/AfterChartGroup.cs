@@ -255,7 +255,12 @@ namespace Weldalio.DataVisualization
             _AfterTradingPushJobs?.Stop();
             _AfterTradingPushJobs?.Clear();
 
-            await (OthersTrendPack as AfterTradingPack).RequestTrendDataAsync(this.Security);
+            Security requestedSecurity = this.Security;
+            await (OthersTrendPack as AfterTradingPack).RequestTrendDataAsync(requestedSecurity);
+            if (requestedSecurity != this.Security)
+            {
+                return;
+            }
             DataPushJob job = (OthersTrendPack as AfterTradingPack).GetAfterTradingPushJob(this.Security);
             _AfterTradingPushJobs.Add(job);
             job.Pushed += Job_Pushed;
@@ -325,6 +330,12 @@ namespace Weldalio.DataVisualization
         public override void StopDataFeed()
         {
             GlobalTimers.Instance.UnRegistry(this);
+            foreach (DataPushJob pushJob in _AfterTradingPushJobs)
+            {
+                pushJob.Pushed -= Job_Pushed;
+            }
+            _AfterTradingPushJobs?.Stop();
+            _AfterTradingPushJobs?.Clear();
         }
 
 
