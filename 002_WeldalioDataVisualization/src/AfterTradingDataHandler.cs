@@ -86,7 +86,7 @@ namespace Weldalio.DataVisualization
             trend_series_data.Points.Clear();
             List<QuoteField> TrendFieldList = new List<QuoteField>
             {
-                QuoteFields.trade_time,QuoteFields.latest,QuoteFields.latest_transaction_volume
+                QuoteFields.date_time,QuoteFields.latest,QuoteFields.latest_transaction_volume
             };
 
             // This also rebuilds the x axis as a side effect; default times come back when the
@@ -138,7 +138,7 @@ namespace Weldalio.DataVisualization
             }
             YSingleRange yRange = new YSingleRange();
             //1、检查绘图区及上下限是否有效
-            if (!ChartHelpers.IsPlotAreaValid(plotAreaData) || _trendMaxValue == double.MinValue || _trendMinValue == double.MaxValue)
+            if (!ChartHelpers.IsPlotAreaValid(plotAreaData) || trendMax == double.MinValue || trendMin == double.MaxValue)
             {
                 return yRange;
             }
@@ -257,9 +257,8 @@ namespace Weldalio.DataVisualization
                     {
                         trend_series_data.Points.Add(new PolyLinePoint(latestVal, startEndTimeSpan.Item1.AddMinutes(i)));
                     }
-                    // This checks currentItem.date_time while the point added uses the
-                    // minute-truncated time.
-                    if (!trend_series_data.Points.Contains(new PolyLinePoint(latestVal, currentItem.date_time)))
+                    // This checks the minute-truncated time, the same time the point added uses.
+                    if (!trend_series_data.Points.Any(p => p.DateTime == dateTime))
                     {
                         trend_series_data.Points.Add(new PolyLinePoint(latestVal, dateTime));
                     }
@@ -276,8 +275,12 @@ namespace Weldalio.DataVisualization
             // current minute.
             if (IsInTradeLine(DataCenter.Current.ServerTimeV2))
             {
-                trend_series_data.Points.Add(new PolyLinePoint(latestVal, new DateTime(DataCenter.Current.ServerTimeV2.Year, DataCenter.Current.ServerTimeV2.Month,
-                   DataCenter.Current.ServerTimeV2.Day, DataCenter.Current.ServerTimeV2.Hour, DataCenter.Current.ServerTimeV2.Minute, 0)));
+                var serverMinute = new DateTime(DataCenter.Current.ServerTimeV2.Year, DataCenter.Current.ServerTimeV2.Month,
+                   DataCenter.Current.ServerTimeV2.Day, DataCenter.Current.ServerTimeV2.Hour, DataCenter.Current.ServerTimeV2.Minute, 0);
+                if (!trend_series_data.Points.Any(p => p.DateTime == serverMinute))
+                {
+                    trend_series_data.Points.Add(new PolyLinePoint(latestVal, serverMinute));
+                }
             }
         }
 
