@@ -147,6 +147,10 @@ namespace Weldalio.DataVisualization
                 // Each bar is compared with the trade just before it, not with the opening or
                 // previous close.
                 lastPrice = latest;
+                if (v == double.MinValue)
+                {
+                    continue;
+                }
                 // The bar is a vertical segment from 0 up to the scaled volume at the trade's
                 // time.
                 Point[] linePoint = this.GetLinePoint(dots.date_time, 0, v / sec.Market.Info.ShareCountPerUnit);
@@ -184,11 +188,11 @@ namespace Weldalio.DataVisualization
                 foreach (TradeHistroyDataItem dots in trend_replied.data)
                 {
                     double latest = dots.values[QuoteFields.latest].ValueAsDouble();
-                    // NaN stands for a missing volume. Its point and bar are built from NaN rather
-                    // than skipped.
+                    // NaN stands for a missing volume or one holding the double.MinValue no-value
+                    // mark. Its point and bar are built from NaN rather than skipped.
                     double v_temp = double.NaN;
                     FieldValue tmpTransVolume;
-                    if (dots.values.TryGetValue(QuoteFields.latest_transaction_volume, out tmpTransVolume))
+                    if (dots.values.TryGetValue(QuoteFields.latest_transaction_volume, out tmpTransVolume) && tmpTransVolume.ValueAsDouble() != double.MinValue)
                     {
                         v_temp = tmpTransVolume.ValueAsDouble();
                     }
