@@ -86,11 +86,11 @@ public class BackgroundVisual : DrawingVisual, IPaintDrawingVisual
 
         int offsety = _dataProvider.HeaderHeight;
 
-        // Equal ends mean zero or one matching row, and no band is drawn for either.
-        if (calll != callr)
+        // A band is drawn whenever at least one row matches, including a single row.
+        if (calls.Count > 0)
         {
-            // The height adds the header offset again, so the band extends one header height below
-            // the last call row; e.g. header 20, row 18, rows 2..4 give y 56 and height 74.
+            // The band spans from the first to the last call row; e.g. header 20, row 18, rows
+            // 2..4 give y 56 and height 54.
             dc.DrawRectangle(
                 OptionDataProvider.InMoneyBackground,
                 null,
@@ -98,11 +98,11 @@ public class BackgroundVisual : DrawingVisual, IPaintDrawingVisual
                     0,
                     offsety + calll * _dataProvider.RowHeight,
                     _owner.DrawingArea.Width,
-                    offsety + (callr - calll + 1) * _dataProvider.RowHeight
+                    (callr - calll + 1) * _dataProvider.RowHeight
                 ));
         }
 
-        if (putr != putl)
+        if (puts.Count > 0)
         {
             dc.DrawRectangle(
                 OptionDataProvider.OutMoneyBackground,
@@ -111,7 +111,7 @@ public class BackgroundVisual : DrawingVisual, IPaintDrawingVisual
                     0,
                     offsety + putl * _dataProvider.RowHeight,
                     _owner.DrawingArea.Width,
-                    offsety + (putr - putl + 1) * _dataProvider.RowHeight
+                    (putr - putl + 1) * _dataProvider.RowHeight
                 ));
         }
     }
@@ -123,8 +123,8 @@ public class BackgroundVisual : DrawingVisual, IPaintDrawingVisual
         // separate; e.g. row height 18.4 gives 18.
         double rectHeight = Math.Ceiling(_dataProvider.RowHeight) - 1;
 
-        // The upper bound includes RowCount itself, so a hover one past the last row still paints.
-        if (_dataProvider.MouseEnterRowIndex >= 0 && _dataProvider.MouseEnterRowIndex <= _dataProvider.RowCount)
+        // The upper bound excludes RowCount, so only a hover over an existing row paints.
+        if (_dataProvider.MouseEnterRowIndex >= 0 && _dataProvider.MouseEnterRowIndex < _dataProvider.RowCount)
         {
             double rowY = Math.Round(headerOffsetY + _dataProvider.RowHeight * _dataProvider.MouseEnterRowIndex);
             dc.DrawRectangle(Theme.Brushes[BrushKeys.T1], null,

@@ -112,14 +112,14 @@ namespace Weldalio.Widgets.NewSecurityGrid
             int maxY1 = outMoneyRowIndex.Count > 0 ? outMoneyRowIndex.Max() : 0;
 
             int headerHeight = _dataProvider.HeaderHeight;
-            // Equal bounds skip the band, which covers both an empty list and a single matching
-            // row. For example, rows 3 and 7 with RowHeight 20 give a band from HeaderHeight + 60
-            // that is 100 high.
-            if (minY != maxY)
+            // A band is drawn whenever at least one row matches, including a single row. For
+            // example, rows 3 and 7 with RowHeight 20 give a band from HeaderHeight + 60 that is
+            // 100 high.
+            if (inMoneyRowIndex.Count > 0)
             {
                 dc.DrawRectangle(OptionDataProvider.InMoneyBackground, null, new Rect(0, headerHeight + minY * _dataProvider.RowHeight, DrawingArea.Width, (maxY - minY + 1) * _dataProvider.RowHeight));
             }
-            if (minY1 != maxY1)
+            if (outMoneyRowIndex.Count > 0)
             {
                 dc.DrawRectangle(OptionDataProvider.OutMoneyBackground, null, new Rect(0, headerHeight + minY1 * _dataProvider.RowHeight, DrawingArea.Width, (maxY1 - minY1 + 1) * _dataProvider.RowHeight));
             }
