@@ -837,12 +837,10 @@ namespace Weldalio.DataVisualization
         {
             if (this.IsVisible && this._security != null && args != null)
             {
-                if (args?.Added?.Contains(this._security) == true && args != null)
+                if (args?.Added?.Contains(this._security) == true ||
+                    args?.Removed?.Contains(this._security) == true)
                 {
-                    if (args?.Removed?.Contains(this._security) == true)
-                    {
-                        this.UpdateTitleInfo();
-                    }
+                    this.UpdateTitleInfo();
                 }
             }
         }
@@ -1062,7 +1060,7 @@ namespace Weldalio.DataVisualization
             await Task.Run(() =>
             {
                 var waitTime = 0;
-                while (!IsAllPlotAreaValid())
+                while (!Dispatcher.Invoke(new Func<bool>(IsAllPlotAreaValid)))
                 {
                     System.Threading.Thread.Sleep(50);
                     waitTime += 1;
