@@ -145,13 +145,13 @@ namespace Weldalio.DataVisualization
             {
                 if (re.Length == 0)
                 {
-                    min = 0;
+                    min = Math.Min(min, 0);
                     continue;
                 }
                 var list1 = re.Where(it => !double.IsNaN(it)).ToList();
                 if (list1.Count == 0)
                 {
-                    min = 0;
+                    min = Math.Min(min, 0);
                     continue;
                 }
                 var min1 = list1.Min();
@@ -182,13 +182,13 @@ namespace Weldalio.DataVisualization
             {
                 if (re.Length == 0)
                 {
-                    max = 0;
+                    max = Math.Max(max, 0);
                     continue;
                 }
                 var list1 = re.Where(it => !double.IsNaN(it)).ToList();
                 if (list1.Count == 0)
                 {
-                    max = 0;
+                    max = Math.Max(max, 0);
                     continue;
                 }
                 var max1 = list1.Max();
