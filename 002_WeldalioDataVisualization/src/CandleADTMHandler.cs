@@ -76,17 +76,29 @@ namespace Weldalio.DataVisualization
                     double open_value = item.Value[QuoteFields.open].ValueAsDouble();
                     open_values.Add(open_value);
                 }
+                else
+                {
+                    open_values.Add(double.NaN);
+                }
 
                 if (item.Value.ContainsKey(QuoteFields.high))
                 {				
                     double high_value = item.Value[QuoteFields.high].ValueAsDouble();
                     high_values.Add(high_value);
                 }
+                else
+                {
+                    high_values.Add(double.NaN);
+                }
 
                 if (item.Value.ContainsKey(QuoteFields.low))
                 {	
                     double low_value = item.Value[QuoteFields.low].ValueAsDouble();
                     low_values.Add(low_value);
+                }
+                else
+                {
+                    low_values.Add(double.NaN);
                 }
             }
 
@@ -95,8 +107,8 @@ namespace Weldalio.DataVisualization
             // the same position in quote_list.
             double[] adtmRes = new double[open_values.Count];
             double[] adtmMaRes = new double[open_values.Count];
-            // The three price lists are passed in parallel, so a quote missing open, high or low
-            // shifts the later values of that list against the others and against quote_list.
+            // The three price lists are passed in parallel; a quote missing open, high or low holds
+            // NaN in that list, so every list stays aligned with the others and with quote_list.
             formulas.ADTM(open_values.ToArray(), high_values.ToArray(), low_values.ToArray(), adtmRes, adtmMaRes, paramList[0], paramList[1]);
 
             this.DataDic.Clear();

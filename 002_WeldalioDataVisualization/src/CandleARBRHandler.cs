@@ -56,8 +56,8 @@ namespace Weldalio.DataVisualization
         }
 
         /// <summary>
-        /// Each price list only gets a value when its field is present, so a row missing a field
-        /// shifts that list against the others and the lists can end up with different lengths.
+        /// A row missing a price field holds NaN in that list, so the four lists stay aligned with
+        /// each other and with the keys of calData.
         /// </summary>
         private void CalcARBRData(List<CandlePoint> plotData, SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData,
           List<int> paramList)
@@ -74,11 +74,19 @@ namespace Weldalio.DataVisualization
                     double close = item.Value[QuoteFields.close].ValueAsDouble();
                     closeList.Add(close);
                 }
+                else
+                {
+                    closeList.Add(double.NaN);
+                }
 
                 if (item.Value.ContainsKey(QuoteFields.high))
                 {
                     double high = item.Value[QuoteFields.high].ValueAsDouble();
                     highList.Add(high);
+                }
+                else
+                {
+                    highList.Add(double.NaN);
                 }
 
                 if (item.Value.ContainsKey(QuoteFields.low))
@@ -86,16 +94,24 @@ namespace Weldalio.DataVisualization
                     double low = item.Value[QuoteFields.low].ValueAsDouble();
                     lowList.Add(low);
                 }
+                else
+                {
+                    lowList.Add(double.NaN);
+                }
 
                 if (item.Value.ContainsKey(QuoteFields.open))
                 {
                     double open = item.Value[QuoteFields.open].ValueAsDouble();
                     openList.Add(open);
                 }
+                else
+                {
+                    openList.Add(double.NaN);
+                }
             }
 
             // Output arrays are sized by the close count, so indicator index j lines up with the
-            // j-th key of calData only when every row has a close.
+            // j-th key of calData.
             var nARList = new double[closeList.Count];
             var nBRList = new double[closeList.Count];
 

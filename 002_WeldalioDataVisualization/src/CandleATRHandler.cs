@@ -57,9 +57,8 @@ namespace Weldalio.DataVisualization
         }
         private void CalcATRData(List<CandlePoint> plotData, SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData, List<int> paramList)
         {
-            // The three price lists are filled independently. A row missing one field shifts that
-            // list against the others and against the time keys, so all three fields are assumed
-            // present in every row.
+            // A row missing one field holds NaN in that list, so the three lists stay aligned with
+            // each other and with the time keys.
             var closeData = new List<double>();
             var highData = new List<double>();
             var lowData = new List<double>();
@@ -71,20 +70,32 @@ namespace Weldalio.DataVisualization
                     double d1 = item[QuoteFields.close].ValueAsDouble();
                     closeData.Add(d1);
                 }
+                else
+                {
+                    closeData.Add(double.NaN);
+                }
                 if (item.ContainsKey(QuoteFields.high))
                 {
                     double d1 = item[QuoteFields.high].ValueAsDouble();
                     highData.Add(d1);
+                }
+                else
+                {
+                    highData.Add(double.NaN);
                 }
                 if (item.ContainsKey(QuoteFields.low))
                 {
                     double d1 = item[QuoteFields.low].ValueAsDouble();
                     lowData.Add(d1);
                 }
+                else
+                {
+                    lowData.Add(double.NaN);
+                }
             }
 
-            // Output arrays follow the close count, and result indexes below are positions in the
-            // time keys; both only agree when every row has a close.
+            // Output arrays follow the close count, which is the count of time keys, so result
+            // indexes below are positions in the time keys.
             double[] trs = new double[closeData.Count];
             double[] atr = new double[closeData.Count];
             formulas.ATR(closeData.ToArray(), highData.ToArray(), lowData.ToArray(), trs, atr, paramList[0]);

@@ -52,8 +52,8 @@ namespace Weldalio.DataVisualization
 
         private void CalcB3612Data(List<CandlePoint> plotData, SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData)
         {
-            // Close, high and low are collected separately; a bar missing a field shifts only that
-            // list, so list positions line up with calData only while every bar has close.
+            // Close, high and low are collected separately; a bar missing a field holds NaN in that
+            // list, so list positions line up with calData.
             List<double> recentClose = new List<double>();
             List<double> recentHigh = new List<double>();
             List<double> recentLow = new List<double>();
@@ -66,13 +66,25 @@ namespace Weldalio.DataVisualization
                 {
                     recentClose.Add(barData[QuoteFields.close].ValueAsDouble());
                 }
+                else
+                {
+                    recentClose.Add(double.NaN);
+                }
                 if (barData.ContainsKey(QuoteFields.high))
                 {
                     recentHigh.Add(barData[QuoteFields.high].ValueAsDouble());
                 }
+                else
+                {
+                    recentHigh.Add(double.NaN);
+                }
                 if (barData.ContainsKey(QuoteFields.low))
                 {
                     recentLow.Add(barData[QuoteFields.low].ValueAsDouble());
+                }
+                else
+                {
+                    recentLow.Add(double.NaN);
                 }
             }
 

@@ -131,8 +131,8 @@ namespace Weldalio.DataVisualization
             SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData, List<int> paramList)
         {
 
-            // Each field list grows only when its key is present, so a bar missing high or low
-            // shifts later values against close; the result arrays are sized by the close count.
+            // A bar missing close, high or low holds NaN in that list, so the three lists stay
+            // aligned with each other and with the calculation keys.
             var calClose = new List<double>();
             var calHigh = new List<double>();
             var CalLow = new List<double>();
@@ -143,13 +143,25 @@ namespace Weldalio.DataVisualization
                 {
                     calClose.Add(quoteMap[QuoteFields.close].ValueAsDouble());
                 }
+                else
+                {
+                    calClose.Add(double.NaN);
+                }
                 if (quoteMap.ContainsKey(QuoteFields.high))
                 {
                     calHigh.Add(quoteMap[QuoteFields.high].ValueAsDouble());
                 }
+                else
+                {
+                    calHigh.Add(double.NaN);
+                }
                 if (quoteMap.ContainsKey(QuoteFields.low))
                 {
                     CalLow.Add(quoteMap[QuoteFields.low].ValueAsDouble());
+                }
+                else
+                {
+                    CalLow.Add(double.NaN);
                 }
             }
             var calDataValue1 = new double[calClose.Count];

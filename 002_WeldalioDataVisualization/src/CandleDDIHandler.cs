@@ -67,13 +67,16 @@ namespace Weldalio.DataVisualization
                 var quotesDic = pair.Value;
                 if (quotesDic.ContainsKey(QuoteFields.high))
                     listHigh.Add(quotesDic[QuoteFields.high].ValueAsDouble());
+                else
+                    listHigh.Add(double.NaN);
                 if (quotesDic.ContainsKey(QuoteFields.low))
                     listLow.Add(quotesDic[QuoteFields.low].ValueAsDouble());
+                else
+                    listLow.Add(double.NaN);
             }
 
-            // The output arrays are sized from the count of highs. If some bars lack a low field,
-            // the high and low arrays differ in length and their positions no longer match the
-            // same dates.
+            // The output arrays are sized from the count of highs. A bar lacking a high or low
+            // field holds NaN there, so both arrays keep one position per date.
             var ddi = new double[listHigh.Count];
             var adx = new double[listHigh.Count];
             var adxr = new double[listHigh.Count];

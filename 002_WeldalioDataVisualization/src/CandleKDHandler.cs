@@ -66,14 +66,14 @@ namespace Weldalio.DataVisualization
 			var close = new List<double>();
 			var high = new List<double>();
 			var low = new List<double>();
-			// A bar that lacks close, high or low is skipped only in that list, so the three
-			// arrays can differ in length and shift against each other.
+			// A bar that lacks close, high or low holds NaN in that list, so the three arrays
+			// stay aligned with each other and with the keys of calData.
 			foreach (var item in calData)
 			{
 				var map_data = item.Value;
-				if (map_data.ContainsKey(QuoteFields.close)) close.Add(map_data[QuoteFields.close].ValueAsDouble());
-				if (map_data.ContainsKey(QuoteFields.high)) high.Add(map_data[QuoteFields.high].ValueAsDouble());
-				if (map_data.ContainsKey(QuoteFields.low)) low.Add(map_data[QuoteFields.low].ValueAsDouble());
+				close.Add(map_data.ContainsKey(QuoteFields.close) ? map_data[QuoteFields.close].ValueAsDouble() : double.NaN);
+				high.Add(map_data.ContainsKey(QuoteFields.high) ? map_data[QuoteFields.high].ValueAsDouble() : double.NaN);
+				low.Add(map_data.ContainsKey(QuoteFields.low) ? map_data[QuoteFields.low].ValueAsDouble() : double.NaN);
 
 			}
 			

@@ -119,16 +119,22 @@ namespace Weldalio.DataVisualization
                 var temp = item.Value;
                 if (temp.ContainsKey(QuoteFields.high))
                     high.Add(temp[QuoteFields.high].ValueAsDouble());
+                else
+                    high.Add(double.NaN);
                 if (temp.ContainsKey(QuoteFields.low))
                     low.Add(temp[QuoteFields.low].ValueAsDouble());
+                else
+                    low.Add(double.NaN);
                 if (temp.ContainsKey(QuoteFields.close))
                     close.Add(temp[QuoteFields.close].ValueAsDouble());
+                else
+                    close.Add(double.NaN);
                 if (temp.ContainsKey(QuoteFields.transaction_volume))
                     volume.Add(temp[QuoteFields.transaction_volume].ValueAsDouble());
             }
-            // Both outputs are sized by the count of high values, so the four price and volume
-            // lists are expected to be equally long; a row missing one field shifts the later
-            // values out of step.
+            // Both outputs are sized by the count of high values. A row missing a price field
+            // holds NaN in that list; a row missing its volume shifts the later volumes out of
+            // step.
             double[] long_line = new double[high.Count];
             double[] ma_line = new double[high.Count];
             CalcLine(close.ToArray(), high.ToArray(), low.ToArray(), volume.ToArray(), long_line, ma_line);

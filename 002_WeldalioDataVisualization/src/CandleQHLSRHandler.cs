@@ -68,14 +68,14 @@ namespace Weldalio.DataVisualization
             foreach (var item in calData)
             {
                 var quote_item = item.Value;
-                if (quote_item.ContainsKey(QuoteFields.close)) close_list.Add(quote_item[QuoteFields.close].ValueAsDouble());
-                if (quote_item.ContainsKey(QuoteFields.high)) high_list.Add(quote_item[QuoteFields.high].ValueAsDouble());
-                if (quote_item.ContainsKey(QuoteFields.low)) low_list.Add(quote_item[QuoteFields.low].ValueAsDouble());
+                close_list.Add(quote_item.ContainsKey(QuoteFields.close) ? quote_item[QuoteFields.close].ValueAsDouble() : double.NaN);
+                high_list.Add(quote_item.ContainsKey(QuoteFields.high) ? quote_item[QuoteFields.high].ValueAsDouble() : double.NaN);
+                low_list.Add(quote_item.ContainsKey(QuoteFields.low) ? quote_item[QuoteFields.low].ValueAsDouble() : double.NaN);
                 if (quote_item.ContainsKey(QuoteFields.transaction_volume)) volume_list.Add(quote_item[QuoteFields.transaction_volume].ValueAsDouble());
             }
 
-            // Both outputs are sized by the close count. The four input lists match in length only
-            // if every row carries close, high, low and volume.
+            // Both outputs are sized by the close count. A row missing a price field holds NaN in
+            // that list; the volume list matches in length only if every row carries volume.
             double[] qhl5 = new double[close_list.Count];
             double[] qhl10 = new double[close_list.Count];
 

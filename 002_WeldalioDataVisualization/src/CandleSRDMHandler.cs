@@ -77,14 +77,22 @@ namespace Weldalio.DataVisualization
                 {
                     highList.Add(data[QuoteFields.high].ValueAsDouble());
                 }
+                else
+                {
+                    highList.Add(double.NaN);
+                }
 
                 if (data.ContainsKey(QuoteFields.low))
                 {
                     lowList.Add(data[QuoteFields.low].ValueAsDouble());
                 }
+                else
+                {
+                    lowList.Add(double.NaN);
+                }
             }
-            // Both outputs are sized from the high count. A row with a high but no low would leave
-            // lowList shorter than highList, and the two would no longer line up index for index.
+            // Both outputs are sized from the high count. A row missing a high or low holds NaN in
+            // that list, so the two line up index for index.
             double[] output1 = new double[highList.Count];
             double[] output2 = new double[highList.Count];
             formulas.SRDM(highList.ToArray(), lowList.ToArray(), output1, output2, paramList[0]);
