@@ -372,6 +372,11 @@ public abstract class CandleAuctionIndicatorHandlerBase<TResponse> : CandleIndic
             // thread started from CalcPlotData.
             Application.Current?.Dispatcher.Invoke(() =>
             {
+                if (security != _candleDataHandler.curSecurity)
+                {
+                    return;
+                }
+
                 _lastRequestTime = DateTime.Now;
                 if (isResponseValid)
                 {
