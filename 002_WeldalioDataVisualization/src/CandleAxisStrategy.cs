@@ -153,7 +153,7 @@ namespace Weldalio.DataVisualization
             {
                 // While fewer than max_count slots are used, the new security is appended. After
                 // that, cur_index names the slot to evict next.
-                if (cur_index >= ListSecurity.Count && cur_index <= max_count - 1)
+                if (ListSecurity.Count < max_count)
                 {
                     ListSecurity.Add(sec);
                     DicSecToData[sec] = new SortedDictionary<DateTime, Dictionary<Field, FieldValue>>(cache_dic);
@@ -227,7 +227,7 @@ namespace Weldalio.DataVisualization
                     else
                     {
                         var result = DateTime.TryParseExact(endtime, "yyyyMMdd",
-                            System.Globalization.CultureInfo.CurrentCulture,
+                            System.Globalization.CultureInfo.InvariantCulture,
                             System.Globalization.DateTimeStyles.None, out DateTime endDate);
                         if (result)
                         {

@@ -60,5 +60,30 @@ namespace Weldalio.Tests.Charting
             var noClose = new Dictionary<Field, FieldValue> { { QuoteFields.open, new FieldValue(1.0) } };
             Assert.Null(CandleDataHandler.ToCandlePoint(DateTime.Today, noClose));
         }
+
+        [Fact]
+        public void AFullQueueEmptiedOneSecurityAtATimeTakesANewSecurity()
+        {
+            var queue = new CandleQueue();
+            var rows = new SortedDictionary<DateTime, Dictionary<Field, FieldValue>>
+            {
+                { new DateTime(2024, 3, 5), new Dictionary<Field, FieldValue> { { QuoteFields.close, new FieldValue(10.5) } } }
+            };
+            var securities = new List<Security>();
+            for (int i = 0; i < 30; i++)
+            {
+                securities.Add(new Security(Markets.ShanghaiStockA, (600000 + i).ToString()));
+                queue.SetCacheData(securities[i], rows);
+            }
+            foreach (var security in securities)
+            {
+                queue.ClearCacheData(security);
+            }
+
+            var next = new Security(Markets.ShenzhenStockA, "000001");
+            queue.SetCacheData(next, rows);
+
+            Assert.Single(queue.GetCacheData(next));
+        }
     }
 }
