@@ -233,6 +233,7 @@ namespace Weldalio.DataVisualization
             static readonly string QueryUrl = @"http://futures-api.example/ljapi/futures/basisalgorithm/indexpc/?contractCode";
             static HttpClient HttpClient = new HttpClient { Timeout = TimeSpan.FromSeconds(3) };
             static Dictionary<Security, string> _basisDictionary = new Dictionary<Security, string>();
+            static Dictionary<Security, DateTime> _basisFetchDay = new Dictionary<Security, DateTime>();
             
             public static SortedDictionary<DateTime, BasisItemData> GetBasisResponse(Security security)
             {                
@@ -292,12 +293,13 @@ namespace Weldalio.DataVisualization
             }
 
             /// <summary>
-            /// Returns without fetching when this security already has cached text, so
-            /// GetBasisResponse then parses the stored body instead of a new download.
+            /// Returns without fetching when this security already has cached text fetched today
+            /// that held basis data, so GetBasisResponse then parses the stored body instead of a
+            /// new download.
             /// </summary>
             public static async System.Threading.Tasks.Task SetBasisData(Security security)
             {
-                if (_basisDictionary.ContainsKey(security))
+                if (_basisDictionary.ContainsKey(security) && _basisFetchDay.TryGetValue(security, out var fetchDay) && fetchDay == DateTime.Today)
                 {
                     return;
                 }
@@ -315,7 +317,11 @@ namespace Weldalio.DataVisualization
                             // response headers, so the text must arrive GBK-encoded for the
                             // Chinese fields to survive.
                             var str = WeldalioHelper.GbkEncoding.GetString(data);
-                            _basisDictionary.TryAdd(security, str);
+                            _basisDictionary[security] = str;
+                            if (GetBasisResponse(security).Count > 0)
+                            {
+                                _basisFetchDay[security] = DateTime.Today;
+                            }
                         }
                     }
                 }
