@@ -48,6 +48,7 @@ namespace Weldalio.DataVisualization
             // security or period on screen.
             _adtmSeriesData.Points.Clear();
             _adtmMaSeriesData.Points.Clear();
+            this.DataDic.Clear();
             SortedDictionary<DateTime, Dictionary<Field, FieldValue>> quoteHistory;
             CandleLineDataSet plotRawData;
             List<int> paramList;

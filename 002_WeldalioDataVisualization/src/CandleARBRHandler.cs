@@ -47,6 +47,7 @@ namespace Weldalio.DataVisualization
         {
             this._arSeriesData.Points.Clear();
             this._brSeriesData.Points.Clear();
+            this.DataDic.Clear();
 
             if (!this.IsDataLegalWithParamsList(IndicatorKeys.CandleARBRPack, out var calData, out var plotData, out var paramList))
               return;

@@ -48,6 +48,7 @@ namespace Weldalio.DataVisualization
         {
             _trSeriesData.Points.Clear();
             _atrSeriesData.Points.Clear();
+            DataDic.Clear();
             // Both series are cleared first, so when the data check fails the lines are drawn
             // empty rather than keeping stale points.
             if (!IsDataLegalWithParamsList(Sdk.IndicatorKeys.CandleATRPack, 

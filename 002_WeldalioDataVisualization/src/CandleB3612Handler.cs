@@ -42,6 +42,7 @@ namespace Weldalio.DataVisualization
         {
             _b36SeriesData.Points.Clear();
             _b612SeriesData.Points.Clear();
+            DataDic.Clear();
 
             if (!IsDataLegal(out var calData, out var plotData) || calData == null || plotData == null)
             {

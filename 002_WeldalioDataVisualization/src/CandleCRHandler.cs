@@ -111,11 +111,12 @@ namespace Weldalio.DataVisualization
             this._crMa2SeriesData.Points.Clear();
             this._crMa3SeriesData.Points.Clear();
             this._crMa4SeriesData.Points.Clear();
+            DataDic.Clear();
             SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData;
             CandleLineDataSet plotData;
             List<int> paramList;
-            // Nothing is plotted when the data or parameters are not usable; the series were
-            // already cleared above, so the pane then draws empty.
+            // Nothing is plotted when the data or parameters are not usable; the series and the
+            // date map were already cleared above, so the pane then draws empty.
             if (!this.IsDataLegalWithParamsList(IndicatorKeys.CandleCRPack, out calData, out plotData, out paramList) || calData == null || plotData == null)
             {
                 return;

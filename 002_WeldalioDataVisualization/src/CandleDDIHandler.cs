@@ -43,6 +43,7 @@ namespace Weldalio.DataVisualization
             _addiSeriesData.Points.Clear();
             _adSeriesData.Points.Clear();
             _ddiSeriesData.points.Clear();
+            DataDic.Clear();
             if (!IsDataLegalWithParamsList(IndicatorKeys.CandleDDIPack,
                 out var calData, out var plotData, out var paramList) || calData == null || plotData == null)
             {

@@ -45,6 +45,7 @@ namespace Weldalio.DataVisualization
 		{
 			_kSeriesData.Points.Clear();
 			_dSeriesData.Points.Clear();
+			DataDic.Clear();
 			SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData;
 			CandleLineDataSet candleSeries;
 

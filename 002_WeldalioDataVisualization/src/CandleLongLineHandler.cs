@@ -98,6 +98,7 @@ namespace Weldalio.DataVisualization
             _longSeriesData.Points.Clear();
             _maSeriesData.Points.Clear();
             _longColumnSeriesData.points.Clear();
+            DataDic.Clear();
 
             if (!IsDataLegal(out var calData, out var plotData) || calData == null || plotData == null)
             {

@@ -55,6 +55,7 @@ namespace Weldalio.DataVisualization
             // than stale ones.
             _difSeriesData.Points.Clear();
             _micdSeriesData.Points.Clear();
+            DataDic.Clear();
 
             if (!IsDataLegalWithParamsList(PackKey, out var calData
                 , out var plotData, out var paramList) || calData is null || plotData is null)

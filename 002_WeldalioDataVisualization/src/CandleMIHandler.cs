@@ -51,6 +51,7 @@ namespace Weldalio.DataVisualization
             // than stale ones.
             _aSeriesData.Points.Clear();
             _miSeriesData.Points.Clear();
+            DataDic.Clear();
             if (!IsDataLegalWithParamsList(IndicatorKeys.CandleMIPack, out var calData
                 , out var plotData, out var paramList) || calData is null || plotData is null)
                 return;

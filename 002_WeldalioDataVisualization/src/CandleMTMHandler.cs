@@ -50,6 +50,7 @@ namespace Weldalio.DataVisualization
         {
             _mtmSeriesData.Points.Clear();
             _mtmmaSeriesData.Points.Clear();
+            DataDic.Clear();
 
             // Both series were cleared first, so a failed check leaves the panel empty rather than
             // showing stale lines.

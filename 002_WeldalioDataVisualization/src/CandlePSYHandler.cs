@@ -44,6 +44,7 @@ namespace Weldalio.DataVisualization
         {
             _psySeriesData.Points.Clear();
             _psyMaSeriesData.Points.Clear();
+            DataDic.Clear();
             // The two pack parameters are used as the PSY period and the MA period, in that order.
             if(!IsDataLegalWithParamsList(IndicatorKeys.CandlePSYPack, out SortedDictionary<DateTime, 
                     Dictionary<Core.Field, Core.FieldValue>> calData, out CandleLineDataSet plotData, out List<int> paramList)

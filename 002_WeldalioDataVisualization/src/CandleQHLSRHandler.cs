@@ -53,6 +53,7 @@ namespace Weldalio.DataVisualization
             // empty rather than showing stale points.
             _qhl5SeriesData.Points.Clear();
             _qhl10SeriesData.Points.Clear();
+            DataDic.Clear();
             if (!IsDataLegal(out SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData, out CandleLineDataSet plotData) || calData == null || plotData == null) return;
 
             CalcQHLSRData(plotData.points, calData);

@@ -39,6 +39,7 @@ namespace Weldalio.DataVisualization
 		{
 			_rccdSeriesData.Points.Clear();
 			_difSeriesData.Points.Clear();
+			DataDic.Clear();
 
 			List<int> dictionary;
 			if (!this.IsDataLegalWithParamsList(IndicatorKeys.CandleRCCDPack, out System.Collections.Generic.SortedDictionary<System.DateTime, Dictionary<Field, FieldValue>> calData,

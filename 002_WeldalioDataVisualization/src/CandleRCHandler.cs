@@ -37,6 +37,7 @@ namespace Weldalio.DataVisualization
 		public override void CalcPlotData(Security calSecurity, bool isPush = false)
 		{
 			_arcSeriesData.Points.Clear();
+			DataDic.Clear();
 			List<int> dictionary;
 			if (!this.IsDataLegalWithParamsList(IndicatorKeys.CandleRCPack, out System.Collections.Generic.SortedDictionary<System.DateTime, Dictionary<Field, FieldValue>> calData,
 				out CandleLineDataSet lineDataSet, out dictionary) || calData == null || lineDataSet == null)

@@ -57,6 +57,7 @@ namespace Weldalio.DataVisualization
         {
             _rocSeriesData.Points.Clear();
             _rocMaSeriesData.Points.Clear();
+            this.DataDic.Clear();
             if (!IsDataLegalWithParamsList(IndicatorKeys.CandleROCPack, out SortedDictionary<DateTime, Dictionary<Field, Core.FieldValue>> rawData, out CandleLineDataSet plotData, out List<int> paramList)
                 || rawData == null
                 || plotData == null)

@@ -47,6 +47,7 @@ namespace Weldalio.DataVisualization
         {
             _srdmSeriesData.Points.Clear();
             _asrdmSeriesData.Points.Clear();
+            DataDic.Clear();
 
             SortedDictionary<DateTime, Dictionary<Field, FieldValue>> localCalData;
             CandleLineDataSet localCandleSeriesData;

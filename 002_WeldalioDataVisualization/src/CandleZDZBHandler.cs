@@ -64,6 +64,7 @@ namespace Weldalio.DataVisualization
         {
             _bSeriesData.Points.Clear();
             _dSeriesData.Points.Clear();
+            DataDic.Clear();
             SortedDictionary<DateTime, Dictionary<Field, FieldValue>> _k_data;
             CandleLineDataSet _k_candle_data;
             List<int> params_list;
