@@ -68,9 +68,9 @@ namespace Weldalio.DataVisualization
             if (packKey.Equals(IndicatorKeys.candle_volume_pack))
             {
                 ChartGrid.Children.Add(chart.AsFrameworkElement());
-                // RowDefinitionVolume is appended at the end of the row list but the chart is
-                // placed in row 1; the shift below is what keeps the indexes and the rows in step.
-                ChartGrid.RowDefinitions.Add(RowDefinitionVolume);
+                // RowDefinitionVolume is inserted at index 1 where the chart is placed; the shift
+                // below is what keeps the indexes and the rows in step.
+                ChartGrid.RowDefinitions.Insert(1, RowDefinitionVolume);
                 Grid.SetRow(chart.AsFrameworkElement(), 1);
                 // Only charts tracked in RowDefinitions are shifted; the volume chart is not added
                 // to that dictionary, so it is never moved by later inserts.
@@ -617,7 +617,7 @@ namespace Weldalio.DataVisualization
                 var yhbFileList = IndicatorFileHelper.GetFormulaPathFileListWithSuffix(
                     true,
                     ".yhb");
-                return yhbFileList.Any(f => f.PackName == indicatorName);
+                return yhbFileList.Any(f => f.PackName == indicatorName && f.IsMainPack == isMain);
             }
         }
 
