@@ -299,11 +299,12 @@ namespace Weldalio.DataVisualization {
                 if (!Security.IsHSJStock() && !Security.Market.IsOneOf(new Market[] { Markets.ShanghaiIndex, Markets.ShenzhenIndex })) {
                     return (zoomIndex, width, interval, showCount);
                 }
-                // Keeps shrinking the width until count bars fit. wIndex goes past the end of
-                // stickWidths, so interval stays at the last table value. The divisor grows with
-                // the steps past the table: with a table of length 5 and wIndex 6, the width is
-                // halved and then divided by 2, so it drops to a quarter.
-                while ((candlePack.PlotAreaData.GetPlotArea().Width - ChartHelpers.KlineDefaultMargin) / wValue < count) {
+                // Keeps shrinking the width until count bars fit, unless the plot has no usable
+                // width. wIndex goes past the end of stickWidths, so interval stays at the last
+                // table value. The divisor grows with the steps past the table: with a table of
+                // length 5 and wIndex 6, the width is halved and then divided by 2, so it drops to
+                // a quarter.
+                while (candlePack.PlotAreaData.GetPlotArea().Width - ChartHelpers.KlineDefaultMargin > 0 && (candlePack.PlotAreaData.GetPlotArea().Width - ChartHelpers.KlineDefaultMargin) / wValue < count) {
                     wIndex++;
                     wValue = wValue / 2 / (wIndex == ChartHelpers.stickIntervals.Length - 1 ? 1 : wIndex - ChartHelpers.stickWidths.Length + 1);
                 }
