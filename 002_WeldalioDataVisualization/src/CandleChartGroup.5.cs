@@ -440,9 +440,8 @@ namespace Weldalio.DataVisualization {
 
             foreach (var kvp in candleSeriesData) {
                 var item = new JObject();
-                // The date is always written as a date only, even for intraday periods, so
-                // intraday bars that share a day have equal "date" strings.
-                item["date"] = kvp.Key.ToString("yyyy-MM-dd");
+                // Intraday bars carry their time of day, so bars that share a day stay apart.
+                item["date"] = kvp.Key.TimeOfDay == TimeSpan.Zero ? kvp.Key.ToString("yyyy-MM-dd") : kvp.Key.ToString("yyyy-MM-dd HH:mm:ss");
 
                 foreach (var fieldValue in kvp.Value) {
                     var fieldName = fieldValue.Key.GetFieldDisplayName() ?? "";

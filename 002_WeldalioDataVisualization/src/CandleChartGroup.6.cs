@@ -66,7 +66,7 @@ namespace Weldalio.DataVisualization
                 var candleItem = new JObject();
 
                 // 添加日期字段（总是第一个）
-                candleItem["date"] = kvp.Key.ToString("yyyy-MM-dd");
+                candleItem["date"] = kvp.Key.TimeOfDay == TimeSpan.Zero ? kvp.Key.ToString("yyyy-MM-dd") : kvp.Key.ToString("yyyy-MM-dd HH:mm:ss");
 
                 // 添加其他K线字段
                 foreach (var fieldKvp in kvp.Value)
@@ -347,10 +347,11 @@ namespace Weldalio.DataVisualization
 
                     // 检查是否包含指定指标类型
                     var lowerModuleName = moduleName.ToLower();
-                    foreach (var kvp in DeputyIndicatorBtnChartDic)
+                    foreach (var kvp in DeputyIndicatorBtnChartDic.OrderBy(k => k.Key.ToLower() == lowerModuleName ? 0 : 1))
                     {
                         // This is a case-insensitive substring match, so a short name like "ma"
-                        // can hit several keys. The first one in enumeration order wins.
+                        // can hit several keys. An exact name match is tried first; otherwise the
+                        // first one in enumeration order wins.
                         if (kvp.Key.ToLower().Contains(lowerModuleName))
                         {
                             var mcpChart = kvp.Value;
