@@ -114,9 +114,9 @@ namespace Weldalio.DataVisualization
             DateTime startDateTime = series_data.points[0].date_time;
             
             var list = IndicatorParamterManager.GetInstance().GetParamList(IndicatorKeys.CandleDmiPack, _candleDataHandler.KlinePeriod);
-            // The larger of N and M is passed so the cache includes that many extra bars before
-            // the displayed range, giving the sums and averages history to work from.
-            int total = Math.Max(list[0], list[1]);
+            // N plus twice M is passed so the cache includes that many extra bars before the
+            // displayed range: N for the DI sums, M for the ADX average and M more for ADXR.
+            int total = list[0] + list[1] * 2;
             var cacheData = _candleDataHandler.GetPartialCacheData(total);
 
 
