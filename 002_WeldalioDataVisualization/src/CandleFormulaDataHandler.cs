@@ -466,6 +466,7 @@ namespace Weldalio.DataVisualization
                 // being stored as empty entries.
                 if (temp.Count > 0)
                     dataCalculateNeeded[item.Key] = temp;
+                index++;
             }
             return dataCalculateNeeded;
         }
@@ -512,13 +513,13 @@ namespace Weldalio.DataVisualization
         public void CalculateDataByPineScript(Security calSecurity, string pythonCode, bool IsPush, ScriptTimeRange timeRange)
         {
             // Only one PineScript request may be in flight at a time. Push updates, hidden
-            // indicators and a refused time range return immediately. The flag is set inside the
-            // task, so two calls in quick succession can both pass this check.
+            // indicators and a refused time range return immediately. The flag is set before the
+            // task starts, so a second call cannot pass this check while one is running.
             if (IsPush || _isGettingPineResult || !IsVisible || timeRange == null)
                 return;
+            _isGettingPineResult = true;
             Task.Run(async () =>
             {
-                _isGettingPineResult = true;
                 try
                 {
                     var scriptContnet = pythonCode;
@@ -932,9 +933,8 @@ namespace Weldalio.DataVisualization
                     _cachedSecurity = calSecurity;
                     _cachedPeriod = _candleDataHandler.KlinePeriod;
                     
-                    // IsFirst is cleared before plotting. The closure below reads it, so the first
-                    // strategy result is merged instead of fully plotted.
-                    IsFirst = false;
+                    // IsFirst is cleared on the UI thread after plotting, so the first strategy
+                    // result is fully plotted.
 
                     if (cts.Token.IsCancellationRequested) return;
 
@@ -1029,6 +1029,7 @@ namespace Weldalio.DataVisualization
                             PlotStrategy(returnData);
                         else
                             MergeStrategyData(returnData);
+                        IsFirst = false;
                     });
                 }
                 catch (OperationCanceledException)
@@ -1083,9 +1084,12 @@ namespace Weldalio.DataVisualization
             if (newData == null || newData.Count == 0)
                 return;
 
-            // Series are matched by name. ToDictionary throws if _lineDataList holds two series
-            // with the same name, and the caller's catch would then drop the whole update.
-            var existingByName = _lineDataList.ToDictionary(s => s.name, s => s);
+            // Series are matched by name. Series without a name are not matched, and when two
+            // series share a name the first one is used.
+            var existingByName = _lineDataList
+                .Where(s => !string.IsNullOrEmpty(s.name))
+                .GroupBy(s => s.name)
+                .ToDictionary(g => g.Key, g => g.First());
             foreach (var series in newData)
             {
                 if (string.IsNullOrEmpty(series.name))
@@ -1292,7 +1296,8 @@ namespace Weldalio.DataVisualization
                 .ToDictionary(s => s.type, s => s);
             var namedSeries = _lineDataList
                 .Where(s => s.type != LineType.StrategyBuy && s.type != LineType.StrategySell && !string.IsNullOrEmpty(s.name))
-                .ToDictionary(s => s.name, s => s);
+                .GroupBy(s => s.name)
+                .ToDictionary(g => g.Key, g => g.First());
 
             foreach (var series in newData)
             {
@@ -1572,8 +1577,8 @@ namespace Weldalio.DataVisualization
             else
                 val += 0.001;
             // Column charts are anchored at zero. All-positive data runs from 0 to val.
-            // All-negative data passes (val, 0). Mixed signs give a range that is symmetric around
-            // zero, using the unpadded magnitude.
+            // All-negative data runs from -val to 0. Mixed signs give a range that is symmetric
+            // around zero, using the unpadded magnitude.
             if (type == LineType.Column)
             {
                 if (max >= 0 && min >= 0)
@@ -1583,8 +1588,8 @@ namespace Weldalio.DataVisualization
                 }
                 else if (max <= 0 && min <= 0)
                 {
-                    HandleYAxisRange(val, 0);
-                    BaseYAxisHandler.SetYaSingleRange(val, 0);
+                    HandleYAxisRange(-val, 0);
+                    BaseYAxisHandler.SetYaSingleRange(-val, 0);
                 }
                 else
                 {
@@ -2203,7 +2208,7 @@ namespace Weldalio.DataVisualization
                                             if (line.ColorSechm == "VOLSTICK" || line.ColorSechm == "VOLSTICK_WIDE")
                                             {
                                                 //有一类成交量颜色 要按照另一个Pricecurve的收盘开盘价决定 主要针对 要计算涨跌幅的指标：
-                                                if (currentItem.ListOtherData.Count >= 2)
+                                                if (currentItem.ListOtherData.Count >= 5)
                                                 {
                                                     string bardrawZchmFlag = currentItem.ListOtherData[2] <= currentItem.ListOtherData[4]
                                                         ? BrushKeys.CandleRise

@@ -796,9 +796,12 @@ namespace Weldalio.DataVisualization
             if (newData == null || newData.Count == 0 || _lineDataList == null)
                 return;
 
-            // ToDictionary throws if two existing series share a name, and a series with a null
-            // name also throws, so every series in the list needs a unique, non-null name.
-            var idMap = _lineDataList.ToDictionary(s => s.name, s => s);
+            // Series without a name are not matched, and when two series share a name the first
+            // one is used.
+            var idMap = _lineDataList
+                .Where(s => !string.IsNullOrEmpty(s.name))
+                .GroupBy(s => s.name)
+                .ToDictionary(g => g.Key, g => g.First());
             
             foreach (var newSeries in newData)
             {

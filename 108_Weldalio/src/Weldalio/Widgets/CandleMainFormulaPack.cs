@@ -301,10 +301,9 @@ namespace Weldalio.Widgets
                                     }
                                     else if (item.ColorSechm == "VOLSTICK")
                                     {
-                                        // With at least two extra values, entries at offsets 2 and
-                                        // 4 decide the colour. The Count check alone does not
-                                        // ensure that index 4 exists.
-                                        if (now_temp_item.ListOtherData.Count >= 2)
+                                        // With at least five extra values, entries at offsets 2
+                                        // and 4 decide the colour.
+                                        if (now_temp_item.ListOtherData.Count >= 5)
                                         {
                                             //处理多个指标，每个指标颜色不一样的情况
                                             if (now_temp_item.ListOtherData[line_no + 2] <= now_temp_item.ListOtherData[line_no + 4])
@@ -496,7 +495,7 @@ namespace Weldalio.Widgets
                                     }
                                     else if (item.ColorSechm == "VOLSTICK")
                                     {
-                                        if (now_temp_item.ListOtherData.Count >= 2)
+                                        if (now_temp_item.ListOtherData.Count >= 5)
                                         {
                                             //处理多个指标，每个指标颜色不一样的情况
                                             if (now_temp_item.ListOtherData[line_no + 2] <= now_temp_item.ListOtherData[line_no + 4])
@@ -731,7 +730,7 @@ namespace Weldalio.Widgets
                                     }
                                     else if (item.ColorSechm == "VOLSTICK")
                                     {
-                                        if (now_temp_item.ListOtherData.Count >= 2)
+                                        if (now_temp_item.ListOtherData.Count >= 5)
                                         {
                                             //处理多个指标，每个指标颜色不一样的情况
                                             if (now_temp_item.ListOtherData[line_no + 2] <= now_temp_item.ListOtherData[line_no + 4])
