@@ -174,6 +174,8 @@ namespace Weldalio.DataVisualization
         /// </summary>
         public void CalcKdjData(CandleLineDataSet candleSeriesData)
         {
+            highest = double.MinValue;
+            lowest = double.MaxValue;
             foreach (var candlePoint in candleSeriesData.points)
             {
                 DateTime date_time = candlePoint.date_time;
