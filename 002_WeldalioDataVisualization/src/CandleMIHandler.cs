@@ -62,13 +62,17 @@ namespace Weldalio.DataVisualization
             , SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData, List<int> paramList)
         {
             List<double> result = new List<double>();
+            List<DateTime> closeKeys = new List<DateTime>();
             //截取数据
             foreach (KeyValuePair<DateTime, Dictionary<Field, FieldValue>> pair in calData)
             {
-                // Bars without a close are skipped, so close indices match calData keys only when
-                // every bar has a close.
+                // Bars without a close are skipped; closeKeys keeps the time of each kept close so
+                // indices stay aligned.
                 if (pair.Value.ContainsKey(QuoteFields.close))
+                {
                     result.Add(pair.Value[QuoteFields.close].ValueAsDouble());
+                    closeKeys.Add(pair.Key);
+                }
             }
             var close = result.ToArray();
             double[] aArray = new double[close.Length];
@@ -76,7 +80,7 @@ namespace Weldalio.DataVisualization
             // Only paramList[0] is used; aArray and miArray come back aligned with close by index.
             formulas.MI(close, aArray, miArray, paramList[0]);
             DataDic.Clear();
-            List<DateTime> c_keys = calData.Keys.ToList();
+            List<DateTime> c_keys = closeKeys;
             int start = 0;
             int end = 0;
             foreach (var item in plotData)
@@ -92,8 +96,8 @@ namespace Weldalio.DataVisualization
                 {
                     end += 1;
                 }
-                // IndexOf returns -1 for a time missing from calData, and end can reach past
-                // aArray when closes were skipped; such bars get no point.
+                // IndexOf returns -1 for a time missing from calData or without a close; such bars
+                // get no point.
                 if (end < aArray.Length && end != -1)
                 {
                     index_item_data item_ForDic = new index_item_data { value1 = aArray[end], value2 = miArray[end] };
