@@ -62,14 +62,16 @@ namespace Weldalio.DataVisualization
         private void CalcMTMData(List<CandlePoint> plotData, SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData, List<int> paramList)
         {
             var valueList = new List<double>();
+            var closeDates = new List<DateTime>();
 
-            // Bars without a close are skipped, so valueList can be shorter than calData and later
-            // indices can drift from the dates.
+            // Bars without a close are skipped together with their dates, so indices into valueList
+            // stay aligned with closeDates.
             foreach (var item in calData)
             {
                 if (item.Value.ContainsKey(QuoteFields.close))
                 {
                     valueList.Add(item.Value[QuoteFields.close].ValueAsDouble());
+                    closeDates.Add(item.Key);
                 }
             }
 
@@ -82,7 +84,7 @@ namespace Weldalio.DataVisualization
 
             DataDic.Clear();
 
-            var dateIndice = calData.Keys.ToList();
+            var dateIndice = closeDates;
             var sampleNum = 0;
 
             var dateIndex = 0;
@@ -90,8 +92,7 @@ namespace Weldalio.DataVisualization
             {
                 var date = point.date_time;
 
-                // Only the first plotted date is looked up; after that the index just steps by
-                // one, assuming plotData is a contiguous run of calData keys in the same order.
+                // sampleNum is never changed, so every plotted date looks up its own index.
                 if (sampleNum == 0)
                 {
                     dateIndex = dateIndice.IndexOf(date);
@@ -101,9 +102,7 @@ namespace Weldalio.DataVisualization
                     dateIndex++;
                 }
 
-                // A first date missing from calData gives -1; since later points only increment,
-                // they are skipped until the index reaches 0, which would pair values with the
-                // wrong dates.
+                // A date missing from calData or without a close gives -1 and gets no point.
                 if (dateIndex < value1.Length && dateIndex != -1)
                 {
                     var thisIdd = new index_item_data()
