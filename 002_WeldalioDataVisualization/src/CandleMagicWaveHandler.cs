@@ -211,7 +211,7 @@ namespace Weldalio.DataVisualization
                     // signal date instead of the offset date.
                     if (offest == CandleConfig.KeyLeftEnd || offest == CandleConfig.KeyRightEnd)
                     {
-                        data = offest == CandleConfig.KeyRightEnd ? _dicMagicWaveData.LastOrDefault() : _dicMagicWaveData.FirstOrDefault();
+                        data = offest == CandleConfig.KeyRightEnd ? _dicMagicWaveData.OrderBy(p => p.Key).LastOrDefault() : _dicMagicWaveData.OrderBy(p => p.Key).FirstOrDefault();
                     }
 
                     var point = this.plotAreaData.GetPlotArea().TopLeft;
@@ -470,10 +470,10 @@ namespace Weldalio.DataVisualization
                     // earliest cached date is requested. With candles from 20230101 to 20230630
                     // and cache from 20230301 to 20230630, the request is 20230101 to 20230301 and
                     // the cache is kept.
-                    var magicWaveDataEndDate = _dicMagicWaveData.Last().Key;
+                    var magicWaveDataEndDate = _dicMagicWaveData.Keys.Max();
                     if (magicWaveDataEndDate >= stockDataEndDate)
                     {
-                        endDate = _dicMagicWaveData.First().Key;
+                        endDate = _dicMagicWaveData.Keys.Min();
                         clearCache = false;
                     }
                     else
@@ -504,7 +504,13 @@ namespace Weldalio.DataVisualization
                     _dicMagicWaveData.Clear();
                 }
 
+                var requestCode = _candleDataHandler.curSecurity.Code;
                 string strReplyData = await Globals.HttpGetStringAsync(queryString);
+                // A reply for a stock that is no longer shown is dropped.
+                if (Security.IsNullOrBad(_candleDataHandler.curSecurity) || !Equals(requestCode, _candleDataHandler.curSecurity.Code))
+                {
+                    return;
+                }
                 if (!String.IsNullOrEmpty(strReplyData))
                 {
                     ParseReplyData(strReplyData);
