@@ -147,18 +147,20 @@ namespace Weldalio.DataVisualization
             this.ma5poLyLinePlotter.listParameter.Clear();
             var parameter = new PolylineParameter() { isCandle = true };
             var lineInfoList = Singleton<IndicatorParamterManager>.GetInstance().GetLineInfoList(IndicatorKeys.CandleMainPack, this._candleDataHandler.KlinePeriod);
-            // When the first line is hidden, the method returns before the column parameter is
-            // built, so columnPlotter keeps its previous parameter.
-            if (!lineInfoList[0].IsShow) { return; }
-            parameter.series_pen = lineInfoList[0].pen;
-            parameter.plot_area = this.plotAreaData.GetPlotArea();
-            parameter.series_data = this.ma5poLyLineSeriesData;
-            parameter.axis_x = this.BaseXAxisHandler.GetXAxis();
-            parameter.axis_y = this.BaseYAxisHandler.GetYAxis();
-            parameter.stickInterval = this._candleDataHandler.GetCandleSeriesData().stickInterval;
-            parameter.stickWidth = this._candleDataHandler.GetCandleSeriesData().stickWidth;
-            parameter.leftDefaultMargin = this._candleDataHandler.GetCandleSeriesData().leftDefaultMargin;
-            this.ma5poLyLinePlotter.listParameter.Add(parameter);
+            // When the first line is hidden, only the average line parameter is skipped; the
+            // column parameter is still built.
+            if (lineInfoList[0].IsShow)
+            {
+                parameter.series_pen = lineInfoList[0].pen;
+                parameter.plot_area = this.plotAreaData.GetPlotArea();
+                parameter.series_data = this.ma5poLyLineSeriesData;
+                parameter.axis_x = this.BaseXAxisHandler.GetXAxis();
+                parameter.axis_y = this.BaseYAxisHandler.GetYAxis();
+                parameter.stickInterval = this._candleDataHandler.GetCandleSeriesData().stickInterval;
+                parameter.stickWidth = this._candleDataHandler.GetCandleSeriesData().stickWidth;
+                parameter.leftDefaultMargin = this._candleDataHandler.GetCandleSeriesData().leftDefaultMargin;
+                this.ma5poLyLinePlotter.listParameter.Add(parameter);
+            }
 
             MainCandleColumnLineParameter columnParam = new MainCandleColumnLineParameter();
             columnParam.plot_area = this.plotAreaData.GetPlotArea();
@@ -271,6 +273,10 @@ namespace Weldalio.DataVisualization
             List<double> JMT_ma = new List<double>();
             List<double> AVE_LINE = new List<double>();
             List<double> vol_ma = new List<double>();
+            all_ZDMR.Clear();
+            all_ZDMC.Clear();
+            all_BDMR.Clear();
+            all_BDMC.Clear();
             try
             {
                 SortedDictionary<DateTime, Dictionary<Field, FieldValue>> main_cacheData = this.series_cache_dic;
@@ -306,9 +312,8 @@ namespace Weldalio.DataVisualization
                         continue;
                     }
 
-                    // These dictionaries are fields and are never cleared, so values stored on an
-                    // earlier pass stay for dates that are still present; each date's value is
-                    // overwritten whenever the cache holds it.
+                    // These dictionaries are cleared at the start of each pass, so they hold only
+                    // the dates the cache holds on this pass.
                     all_ZDMR[date] = GetFieldDoubleValue(main_cacheData[date], QuoteFields.ZDMR);
                     all_ZDMC[date] = GetFieldDoubleValue(main_cacheData[date], QuoteFields.ZDMC);
                     all_BDMR[date] = GetFieldDoubleValue(main_cacheData[date], QuoteFields.BDMR);
