@@ -148,7 +148,7 @@ namespace Weldalio.DataVisualization
             {
                 var errMsgStr = IndicatorErrorCodeParser.GetErrorMsg(errCodeStr);
                 var errType = IndicatorErrorCodeParser.GetErrorType(errCodeStr);
-                errMsgStr = string.Format(errType + root["ExtraMsg"] + errMsgStr);
+                errMsgStr = errType + root["ExtraMsg"] + errMsgStr;
 
                 var errLineStr = root["ErrLine"].ToString();
                 ScriptParserErrMsg.AddErrLineToErrMsg(ref errMsgStr, errLineStr);
