@@ -285,10 +285,9 @@ namespace Weldalio.DataVisualization
                     {
                         foreach (var item in aiIndexSeries.Data)
                         {
-                            // A series without a title gets a process-wide counter name such as
-                            // "Series7". A repeat run therefore produces a new name and adds a new
-                            // line instead of merging into the old one.
-                            var uniqueName = string.IsNullOrEmpty(item.Title) ? GenerateUniqueName("Series") : item.Title;
+                            // A series without a title is named after its position in the result,
+                            // such as "Series2", so a repeat run merges into the same line.
+                            var uniqueName = string.IsNullOrEmpty(item.Title) ? "Series" + (returnData.Count + 1).ToString() : item.Title;
                             
                             var temp = new SeriesListPoint
                             {
@@ -345,7 +344,7 @@ namespace Weldalio.DataVisualization
                             temp.high = highest;
                             temp.low = lowest;
 
-                            if (item.Color.StartsWith("#"))
+                            if (item.Color.StartsWith("#") && temp.color != default(Color))
                             {
                                 temp.color = (Color)ColorConverter.ConvertFromString(item.Color);
                             }
@@ -426,6 +425,7 @@ namespace Weldalio.DataVisualization
                         else
                         {
                             _lineDataList.Add(newSeries);
+                            existingSeriesMap[newSeries.name] = newSeries;
                         }
                     }
                 }
