@@ -69,9 +69,8 @@ namespace Weldalio.DataVisualization
                 // be mapped back to what the user wrote.
                 _preAddLineNumber = 0;
 
-                // Only CRLF splits lines; with LF-only text the whole script is one line and only
-                // the first match is seen.
-                List<string> line_list = pythonCode.Split(new string[] { "\r\n" }, StringSplitOptions.None).ToList();
+                // CRLF and LF both split lines, so each line's match is seen.
+                List<string> line_list = pythonCode.Split(new string[] { "\r\n", "\n" }, StringSplitOptions.None).ToList();
 
                 bool isCodingLine = false;
                 foreach (string line in line_list)
@@ -89,10 +88,18 @@ namespace Weldalio.DataVisualization
                     {
                         int indexIndex = line.IndexOf(",", lineIndex);
                         // Takes the text between "get_by_id(" (10 characters) and the next comma
-                        // as a numeric field id; a line without a comma, or a non-number, throws
-                        // and stops the scan.
+                        // as a numeric field id; a line without a comma, or a non-number, is
+                        // skipped.
+                        if (indexIndex < lineIndex + 10)
+                        {
+                            continue;
+                        }
                         string fidStr = line.Substring(lineIndex + 10, indexIndex - (lineIndex + 10));
-                        postSubscribefids.Add(Convert.ToInt32(fidStr));
+                        int fidValue;
+                        if (int.TryParse(fidStr, out fidValue))
+                        {
+                            postSubscribefids.Add(fidValue);
+                        }
                         continue;
                     }
 
@@ -101,6 +108,10 @@ namespace Weldalio.DataVisualization
                     if (getindex >= 0)
                     {
                         int columnIndex = line.IndexOf(",", getindex);
+                        if (columnIndex < getindex + 6)
+                        {
+                            continue;
+                        }
                         // Skips "get(" plus one quote character and drops the closing one; e.g.
                         // get("close", ...) yields close.
                         string fieldStr = line.Substring(getindex + 5, columnIndex - (getindex + 6));

@@ -44,5 +44,17 @@ namespace Weldalio.Tests.Charting
             set.demical("MA5", "#F1");
             Assert.Equal("#F1", lines["MA5"].demical);
         }
+
+        [Fact]
+        public void APythonScriptWithLfLineEndsSubscribesTheFieldOfEveryLine()
+        {
+            var handler = (CandlePythonFormulaDataHandler)System.Runtime.Serialization.FormatterServices
+                .GetUninitializedObject(typeof(CandlePythonFormulaDataHandler));
+            var fields = new List<Weldalio.Core.QuoteField>();
+            handler.PreProcessing("a = get_by_id(5, 0)\nb = get_by_id(7, 0)\n", fields, false, "", "", false);
+
+            Assert.Equal(2, fields.Count);
+            Assert.Contains(fields, f => f.FieldID == 7);
+        }
     }
 }
