@@ -136,8 +136,7 @@ namespace Weldalio.DataVisualization
             double vMax = double.MinValue;
             double vMin = double.MaxValue;
 
-            // Only the volume and the first two averages widen the vertical range. The third line
-            // is plotted but does not set vMin or vMax.
+            // The volume and all three averages widen the vertical range.
             foreach (var item in candleSeriesData.points)
             {
                 DateTime dt = item.date_time;
@@ -172,6 +171,12 @@ namespace Weldalio.DataVisualization
                 {
                     vMax = Math.Max(vMax, itemData.value3);
                     vMin = Math.Min(vMin, itemData.value3);
+                }
+
+                if (!double.IsNaN(itemData.value4))
+                {
+                    vMax = Math.Max(vMax, itemData.value4);
+                    vMin = Math.Min(vMin, itemData.value4);
                 }
             }
 
