@@ -69,13 +69,17 @@ namespace Weldalio.DataVisualization
             , SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData, List<int> paramList)
         {
             List<double> result = new List<double>();
+            List<DateTime> c_keys = new List<DateTime>();
             //截取数据
             foreach (KeyValuePair<DateTime, Dictionary<Field, FieldValue>> pair in calData)
             {
-                // Bars without a close are skipped, so close indices match calData keys only when
-                // every bar has a close.
+                // Bars without a close are skipped together with their keys, so close indices
+                // match c_keys.
                 if (pair.Value.ContainsKey(QuoteFields.close))
+                {
                     result.Add(pair.Value[QuoteFields.close].ValueAsDouble());
+                    c_keys.Add(pair.Key);
+                }
             }
             var close = result.ToArray();
             double[] dif = new double[close.Length];
@@ -84,7 +88,6 @@ namespace Weldalio.DataVisualization
             // by index.
             CalcLines(close, dif, dem, paramList[0], paramList[1], paramList[2]);
             DataDic.Clear();
-            List<DateTime> c_keys = calData.Keys.ToList();
             int start = 0;
             int end = 0;
             foreach (var item in plotData)
@@ -101,8 +104,7 @@ namespace Weldalio.DataVisualization
                     end += 1;
                 }
 
-                // IndexOf returns -1 for a time missing from calData, and end can reach past dif
-                // when closes were skipped; such bars get no point.
+                // IndexOf returns -1 for a time with no close in calData; such bars get no point.
                 if (end < dif.Length && end != -1)
                 {
                     index_item_data item_ForDic = new index_item_data { value1 = dif[end], value2 = dem[end] };

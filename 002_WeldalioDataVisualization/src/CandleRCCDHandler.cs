@@ -51,14 +51,19 @@ namespace Weldalio.DataVisualization
 		private void CalcRCCDData(List<CandlePoint> plotData, System.Collections.Generic.SortedDictionary<System.DateTime, Dictionary<Field, FieldValue>> calData, List<int> paramList)
 		{
 			List<double> closeData = new List<double>();
+			List<System.DateTime> cur_keys = new List<System.DateTime>();
+			// Entries without a close are skipped together with their keys, so index i of the
+			// closes lines up with cur_keys[i].
 			foreach (KeyValuePair<System.DateTime, Dictionary<Field, FieldValue>> kv in calData)
 			{
 				if (kv.Value.ContainsKey(QuoteFields.close))
+				{
 					closeData.Add(kv.Value[QuoteFields.close].ValueAsDouble());
+					cur_keys.Add(kv.Key);
+				}
 			}
 
-			// Both output arrays match the number of closes, so index i lines up with the i-th
-			// calData key only when every entry has a close field.
+			// Both output arrays match the number of closes.
 			double[] outReal = new double[closeData.Count];
 			double[] outReal2 = new double[closeData.Count];
 
@@ -66,7 +71,6 @@ namespace Weldalio.DataVisualization
 			// throws here.
 			formulas.RCCD(closeData.ToArray(), outReal, outReal2, paramList[0], paramList[1], paramList[2]);
 			DataDic.Clear();
-			List<System.DateTime> cur_keys = calData.Keys.ToList();
 			int start = 0;
 			int index = 0;
 			foreach (CandlePoint cp in plotData)
@@ -82,7 +86,7 @@ namespace Weldalio.DataVisualization
 				{
 					index++;
 				}
-				// Candles whose date is absent from calData get index -1 and are skipped, so they
+				// Candles whose date is absent from cur_keys get index -1 and are skipped, so they
 				// have no line point and no title entry.
 				if (index < outReal.Length && index != -1)
 				{

@@ -48,10 +48,16 @@ namespace Weldalio.DataVisualization
 		private void CalcRCData(List<CandlePoint> plotData, System.Collections.Generic.SortedDictionary<System.DateTime, Dictionary<Field, FieldValue>> calData, List<int> paramList)
 		{
 			List<double> closeData = new List<double>();
+			List<System.DateTime> cur_keys = new List<System.DateTime>();
+			// Entries without a close are skipped together with their keys, so index i of the
+			// closes lines up with cur_keys[i].
 			foreach (KeyValuePair<System.DateTime, Dictionary<Field, FieldValue>> kv in calData)
 			{
 				if (kv.Value.ContainsKey(QuoteFields.close))
+				{
 					closeData.Add(kv.Value[QuoteFields.close].ValueAsDouble());
+					cur_keys.Add(kv.Key);
+				}
 			}
 
 			double[] outReal = new double[closeData.Count];
@@ -59,7 +65,6 @@ namespace Weldalio.DataVisualization
 			// Only the first setting is used; the output has one value per close.
 			formulas.RC(closeData.ToArray(), outReal, paramList[0]);
 			DataDic.Clear();
-			List<System.DateTime> cur_keys = calData.Keys.ToList();
 			int start = 0;
 			int index = 0;
 
@@ -75,7 +80,7 @@ namespace Weldalio.DataVisualization
 				{
 					index++;
 				}
-				// Candles missing from calData are skipped and get no point.
+				// Candles missing from cur_keys are skipped and get no point.
 				if (index < outReal.Length && index != -1)
 				{
 					index_item_data item = new index_item_data { value1 = outReal[index] };

@@ -69,11 +69,15 @@ namespace Weldalio.DataVisualization
             var priceList = new List<double>();
             foreach (var item in calData)
             {
-                // Entries without a close are skipped, so priceList can be shorter than calData;
+                // Entries without a close take NaN, so priceList stays aligned with calData;
                 // later indices into outArray assume the two stay aligned.
                 if (item.Value.ContainsKey(QuoteFields.close))
                 {
                     priceList.Add(item.Value[QuoteFields.close].ValueAsDouble());
+                }
+                else
+                {
+                    priceList.Add(double.NaN);
                 }
             }
 
