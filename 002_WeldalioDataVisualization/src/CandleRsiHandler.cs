@@ -296,8 +296,8 @@ namespace Weldalio.DataVisualization
                 {
                     area_cur = null;
                 }
-                // The third line's title color is fixed to Blue6 instead of coming from lineInfo.
-                var mainTitle = new MainTitleArgs(string.Format("RSI{0}:{1}", paramterList[2], value3), BrushKeys.Blue6, area_cur, ChartHelpers.DefaultParamThickness);
+                // The third line's title color comes from lineInfo.
+                var mainTitle = new MainTitleArgs(string.Format("RSI{0}:{1}", paramterList[2], value3), lineInfo[2].ColorIndex, area_cur, ChartHelpers.DefaultParamThickness);
                 titleArgsList.Add(mainTitle);
             }
 
