@@ -90,9 +90,9 @@ namespace Weldalio.DataVisualization
         {
             var virtualValue = GetVirtualVolume();
             // Returns early when no usable estimate exists. GetVirtualVolume yields NaN on any
-            // failure, and NaN never compares equal to anything, so the NaN test here never
-            // matches. A NaN estimate continues past this guard.
-            if (double.IsInfinity(virtualValue) || virtualValue == double.NaN)
+            // failure, and NaN never compares equal to anything, so it is tested with
+            // double.IsNaN.
+            if (double.IsInfinity(virtualValue) || double.IsNaN(virtualValue))
             {
                 return;
             }
@@ -310,9 +310,8 @@ namespace Weldalio.DataVisualization
             List<double> unFormatHr = new List<double>();
             foreach (var key in data)
             {
-                // The check is on transaction_amount, yet transaction_volume is what gets read. A
-                // bar that has an amount but no volume throws on the next line.
-                if (!key.Value.ContainsKey(QuoteFields.transaction_amount))
+                // The check is on transaction_volume, the field that gets read on the next line.
+                if (!key.Value.ContainsKey(QuoteFields.transaction_volume))
                 {
                     return false;
                 }
