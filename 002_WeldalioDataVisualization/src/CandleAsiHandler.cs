@@ -36,6 +36,7 @@ namespace Weldalio.DataVisualization
         {
             this.ma5_series_data.Points.Clear();
             this.ma10_series_data.Points.Clear();
+            this.kdj_dic.Clear();
 
             var plotData = this._candleDataHandler.GetCandleSeriesData();
             if (plotData == null || plotData.points == null || plotData.points.Count == 0) return;

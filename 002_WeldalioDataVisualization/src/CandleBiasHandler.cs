@@ -73,6 +73,7 @@ namespace Weldalio.DataVisualization
             CandleLineDataSet candleSeriesData = _candleDataHandler.GetCandleSeriesData();
             if (candleSeriesData == null || candleSeriesData.points == null || candleSeriesData.points.Count == 0)
             {
+                kdj_dic.Clear();
                 return;
             }
             // Must run before CalcKdjData, which indexes kdj_dic by every shown candle time.

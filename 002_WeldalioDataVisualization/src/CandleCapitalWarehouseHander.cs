@@ -41,6 +41,7 @@ namespace Weldalio.DataVisualization
         public override void CalcPlotData(Security calSecurity, bool isPush = false)
         {
             CapitalWarehouseSeriesData.points.Clear();
+            kdj_dic.Clear();
             CandleLineDataSet candleDataSeris = ((ICandleOuterDataProvider)_candleDataHandler).GetCandleSeriesData();
             if (candleDataSeris == null || candleDataSeris.points == null || candleDataSeris.points.Count == 0)
                 return;

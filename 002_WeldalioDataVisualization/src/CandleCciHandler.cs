@@ -46,6 +46,7 @@ namespace Weldalio.DataVisualization
             var ksds = _candleDataHandler.GetCandleSeriesData();
             if (ksds == null || ksds.points == null || ksds.points.Count == 0)
             {
+                kdj_dic.Clear();
                 return;
             }
             InitPreData();

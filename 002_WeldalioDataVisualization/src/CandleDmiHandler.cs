@@ -56,6 +56,7 @@ namespace Weldalio.DataVisualization
             ma2_series_data.Points.Clear();
             ma3_series_data.Points.Clear();
             ma4_series_data.Points.Clear();
+            kdj_dic.Clear();
             var series_data = _candleDataHandler.GetCandleSeriesData();
             if (series_data == null || series_data.points == null || series_data.points.Count == 0)
                 return;

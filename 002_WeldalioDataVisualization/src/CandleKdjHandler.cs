@@ -59,6 +59,7 @@ namespace Weldalio.DataVisualization
             CandleLineDataSet candleSeriesData = _candleDataHandler.GetCandleSeriesData();
             if (candleSeriesData == null || candleSeriesData.points == null || candleSeriesData.points.Count == 0)
             {
+                kdj_dic.Clear();
                 return;
             }
 

@@ -95,6 +95,7 @@ namespace Weldalio.DataVisualization
             // Every derived set is emptied first. An early return below then leaves nothing from
             // the previous security or period on screen.
             dic_di_bl_index_to_a1.Clear();
+            macd_dic.Clear();
             diff_series_data.Points.Clear();
             dea_series_data.Points.Clear();
             macd_series_data.points.Clear();

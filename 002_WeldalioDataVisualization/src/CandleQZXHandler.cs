@@ -62,6 +62,7 @@ namespace Weldalio.DataVisualization
             CandleLineDataSet candleSeriesData = _candleDataHandler.GetCandleSeriesData();
             if (candleSeriesData == null || candleSeriesData.points == null || candleSeriesData.points.Count == 0)
             {
+                DataDic.Clear();
                 return;
             }
 

@@ -65,6 +65,7 @@ namespace Weldalio.DataVisualization
             rsi6_series_data.Points.Clear();
             rsi12_series_data.Points.Clear();
             rsi24_series_data.Points.Clear();
+            rsi_dic.Clear();
             CandleLineDataSet plotData = _candleDataHandler.GetCandleSeriesData();
             if (plotData == null || plotData.points == null || plotData.points.Count == 0)
                 return;

@@ -68,6 +68,7 @@ namespace Weldalio.DataVisualization
         public override void CalcPlotData(Security calSecurity, bool isPush = false)
         {
             vrSeriesData.Points.Clear();
+            kdj_dic.Clear();
             var candleData = _candleDataHandler.GetCandleSeriesData();
             if (candleData == null || candleData.points == null || candleData.points.Count == 0)
                 return;

@@ -67,6 +67,7 @@ namespace Weldalio.DataVisualization
 
             if (_k_candle_data == null || _k_candle_data.points == null || _k_candle_data.points.Count == 0)
             {
+                kdj_dic.Clear();
                 return;
             }
             // Must run before the loop below, which indexes the cache by every visible candle date

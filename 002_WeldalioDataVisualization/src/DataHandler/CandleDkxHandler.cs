@@ -43,6 +43,7 @@ namespace Weldalio.DataVisualization.DataHandler
         {
             ma1PolyLineData.Points.Clear();
             ma2PolyLineData.Points.Clear();
+            kdj_dic.Clear();
 
             // An empty or missing series leaves both point lists empty and the shared price range
             // untouched.

@@ -47,6 +47,7 @@ namespace Weldalio.DataVisualization.DataHandler
             ma1PolyLineData.Points.Clear();
             ma2PolyLineData.Points.Clear();
             ma3PolyLineData.Points.Clear();
+            kdj_dic.Clear();
 
             var klindData = _candleDataHandler.GetCandleSeriesData();
             if (klindData == null || klindData.points == null || klindData.points.Count == 0)

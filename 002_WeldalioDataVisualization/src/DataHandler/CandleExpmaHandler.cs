@@ -52,6 +52,8 @@ namespace Weldalio.DataVisualization.DataHandler
             // drawn empty.
             for (int i = 0; i < 8; i++)
                 dataList[i].Points.Clear();
+            for (int k = 0; k < 8; k++)
+                kdj_dic[k].Clear();
             CandleLineDataSet set = _candleDataHandler.GetCandleSeriesData();
             if (set == null || set.points == null || set.points.Count == 0)
                 return;

@@ -58,6 +58,7 @@ namespace Weldalio.DataVisualization.DataHandler.Candle
                 data.Points.Clear();
             }
             macd_series_data.points.Clear();
+            DataDic.Clear();
 
             CandleLineDataSet candleSeriesData = _candleDataHandler.GetCandleSeriesData();
             if (candleSeriesData == null || candleSeriesData.points == null || candleSeriesData.points.Count == 0)
