@@ -77,18 +77,20 @@ namespace Weldalio.DataVisualization
 
         /// <summary>
         /// The result arrays are indexed by position among the closes. Bars without a close are
-        /// left out, which shifts the alignment with calData keys.
+        /// left out, and their keys are left out of the lookup list as well.
         /// </summary>
         private void CalcZDZBData(List<CandlePoint> plotData, SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData, List<int> paramList)
         {
             #region 计算需要的数据
 
             List<double> current_close = new List<double>();
+            List<DateTime> closeKeys = new List<DateTime>();
             foreach (var data in calData)
             {
                 if (data.Value.ContainsKey(QuoteFields.close))
                 {
                     current_close.Add(data.Value[QuoteFields.close].ValueAsDouble());
+                    closeKeys.Add(data.Key);
                 }
             }
             #endregion
@@ -98,7 +100,7 @@ namespace Weldalio.DataVisualization
             Weldalio.Sdk.Misc.formulas.ZDZB(current_close.ToArray(), res1, res2, paramList[0], paramList[1], paramList[2]);
 
             DataDic.Clear();
-            List<DateTime> totalKeys = calData.Keys.ToList();
+            List<DateTime> totalKeys = closeKeys;
             int i = 0;
             int realStart = 0;
             foreach (var point in plotData)
@@ -149,7 +151,7 @@ namespace Weldalio.DataVisualization
                 res2_toUse = res2;
                 StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo()
                 {
-                    WidgetName =nameof(CandleVolumeHandler),
+                    WidgetName =nameof(CandleZDZBHandler),
                     Business =nameof(CalcZDZBData)
                 },ex);
             }
