@@ -88,6 +88,15 @@ namespace Weldalio.DataVisualization
         {
             AlgData = data;
             closes = AlgData.CloseValues;
+            if (A2 != null)
+            {
+                A2.Clear(); A2.AddRange(GetA2());
+                A5.Clear(); A5.AddRange(GetA5());
+                A10.Clear(); A10.AddRange(GetA10());
+                A20.Clear(); A20.AddRange(GetA20());
+                A30.Clear(); A30.AddRange(GetA30());
+                A60.Clear(); A60.AddRange(GetA60());
+            }
         }
 
         private double filterDoubleType(double dble)
@@ -122,6 +131,7 @@ namespace Weldalio.DataVisualization
                 // construction once this has run.
                 A2[i] = filterDoubleType(A2[i]);
                 A5[i] = filterDoubleType(A5[i]);
+                A10[i] = filterDoubleType(A10[i]);
                 A20[i] = filterDoubleType(A20[i]);
                 A30[i] = filterDoubleType(A30[i]);
                 A60[i] = filterDoubleType(A60[i]);

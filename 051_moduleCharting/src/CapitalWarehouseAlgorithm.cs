@@ -17,16 +17,8 @@ namespace Module.Charting
 		private List<double> closes = new List<double>();
 		public CapitalWarehouseAlgorithm(AlgorithmData data)
 		{
-			// Closes must be set before the averages are built, since each GetMAs call reads them.
+			// Sets the closes and builds the averages from them.
 			SetalgorithmData(data);
-
-			a2 = GetA2();
-			a5 = GetA5();
-			a10 = GetA10();
-			a20 = GetA20();
-			a30 = GetA30();
-			a60 = GetA60();
-
 		}
 		private List<double> a2;
 		private List<double> a5;
@@ -95,6 +87,12 @@ namespace Module.Charting
 		{
 			this.AlgData = data;
 			closes = AlgData.CloseValues;
+			a2 = GetA2();
+			a5 = GetA5();
+			a10 = GetA10();
+			a20 = GetA20();
+			a30 = GetA30();
+			a60 = GetA60();
 		}
 
 		/// <summary>
@@ -126,9 +124,10 @@ namespace Module.Charting
 			{
 
 				// Rounds the stored averages in place, so A2 to A60 are changed for later readers
-				// too. A10 is left unrounded.
+				// too.
 				A2[i] = filterDoubleType(A2[i]);
 				A5[i] = filterDoubleType(A5[i]);
+				A10[i] = filterDoubleType(A10[i]);
 				A20[i] = filterDoubleType(A20[i]);
 				A30[i] = filterDoubleType(A30[i]);
 				A60[i] = filterDoubleType(A60[i]);

@@ -36,5 +36,13 @@ namespace Weldalio.Tests.Charting
             var closes = Enumerable.Range(1, 69).Select(i => (double)i).Concat(new[] { 65.0 });
             Assert.Equal(80, Scores(closes).Last());
         }
+
+        [Fact]
+        public void TheTenBarAverageIsComparedAtTwoDecimalsLikeTheClose()
+        {
+            // as above with 69.04 for 69: A10 is 65.004, level with the close 65 at two decimals
+            var closes = Enumerable.Range(1, 68).Select(i => (double)i).Concat(new[] { 69.04, 65.0 });
+            Assert.Equal(80, Scores(closes).Last());
+        }
     }
 }

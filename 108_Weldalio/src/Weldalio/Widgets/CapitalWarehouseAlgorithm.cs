@@ -11,18 +11,12 @@ namespace Weldalio.Widgets
     public class CapitalWarehouseAlgorithm : ISetAlgorithmData<AlgorithmData>
     {
         /// <summary>
-        /// The moving averages are computed once, here, from the closes passed in. Changing the
-        /// data later through SetalgorithmData does not recompute them.
+        /// The moving averages are computed by SetalgorithmData from the closes passed in, here
+        /// and on every later call.
         /// </summary>
         public CapitalWarehouseAlgorithm(AlgorithmData data)
         {
             SetalgorithmData(data);
-            a2 = GetA2();
-            a5 = GetA5();
-            a10 = GetA10();
-            a20 = GetA20();
-            a30 = GetA30();
-            a60 = GetA60();
         }
 
         //复制出一份数据
@@ -175,6 +169,12 @@ namespace Weldalio.Widgets
             AlgData = data;
             //close
             closes = AlgData.CloseValues;
+            a2 = GetA2();
+            a5 = GetA5();
+            a10 = GetA10();
+            a20 = GetA20();
+            a30 = GetA30();
+            a60 = GetA60();
         }
         #endregion
 
@@ -216,9 +216,10 @@ namespace Weldalio.Widgets
                 for (int i = 0; i < closes.Count; i++)
                 {
                     // The averages are rounded to two decimals in place. This changes the lists
-                    // exposed by the properties, and A10 is left unrounded.
+                    // exposed by the properties.
                     A2[i] = filterDoubleType(A2[i]);
                     A5[i] = filterDoubleType(A5[i]);
+                    A10[i] = filterDoubleType(A10[i]);
                     A20[i] = filterDoubleType(A20[i]);
                     A30[i] = filterDoubleType(A30[i]);
                     A60[i] = filterDoubleType(A60[i]);
