@@ -338,7 +338,7 @@ namespace Weldalio.DataVisualization
                         Popup blurryPopUp = MakeBluryPopUp(indexBox);
                         TrendBlurry = blurryPopUp;
                     }
-                    (((TrendBlurry.Child as UserControl).Content as IndexBoxControl)).DefaultSelectedIndicators = MiniTrendIndicator;
+                    (((TrendBlurry.Child as UserControl).Content as IndexBoxControl)).DefaultSelectedIndicators = MiniTrendIndicator ?? ChartGroupFactory.GetIntance().MiniTrendIndicator;
                     break;
                 case chart_family.candle:
                     if (this.CandleBlurry == null)
@@ -348,7 +348,7 @@ namespace Weldalio.DataVisualization
                         Popup blurryPopUp = MakeBluryPopUp(indexBox);
                         this.CandleBlurry = blurryPopUp;
                     }
-                    (((CandleBlurry.Child as UserControl).Content as IndexBoxControl)).DefaultSelectedIndicators = MiniCandleIndicator;
+                    (((CandleBlurry.Child as UserControl).Content as IndexBoxControl)).DefaultSelectedIndicators = MiniCandleIndicator ?? ChartGroupFactory.GetIntance().MiniCandleIndicator;
                     break;
                 default:
                     break;

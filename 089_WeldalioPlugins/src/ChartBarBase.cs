@@ -248,7 +248,7 @@ namespace Weldalio.Plugins
                         var p = MakeBluryPopUp(indexBox);
                         TrendBlurry = p;
                     }
-                    ((TrendBlurry.Child as UserControl).Content as IndexBoxControl).DefaultSelectedIndicators = MiniTrendIndicator;
+                    ((TrendBlurry.Child as UserControl).Content as IndexBoxControl).DefaultSelectedIndicators = MiniTrendIndicator == null ? ChartGroupFactory.GetIntance().MiniTrendIndicator : MiniTrendIndicator;
                     break;
                 case chart_family.Candle:
                     if (CandleBlurry == null)
@@ -263,7 +263,7 @@ namespace Weldalio.Plugins
                         var p = MakeBluryPopUp(indexBoxViewModel);
                         CandleBlurry = p;
                     }
-                    ((CandleBlurry.Child as UserControl).Content as IndexBoxControl).DefaultSelectedIndicators = MiniCandleIndicator;
+                    ((CandleBlurry.Child as UserControl).Content as IndexBoxControl).DefaultSelectedIndicators = MiniCandleIndicator == null ? ChartGroupFactory.GetIntance().MiniCandleIndicator : MiniCandleIndicator;
                     break;
             }
         }

@@ -359,7 +359,7 @@ namespace Weldalio.Plugins
                         indexBoxControl.OnSelectionChanged += indicatorSelectionChanged;
                         var popup = MakePopup(indexBoxControl);
                         TrendBlurry = popup;
-                        (TrendBlurry.Child as IndexBoxControl).DefaultSelectedIndicators = MiniTrendIndicator;
+                        (TrendBlurry.Child as IndexBoxControl).DefaultSelectedIndicators = MiniTrendIndicator ?? ChartGroupFactory.GetIntance().MiniTrendIndicator;
                     }
                     break;
                 case chart_family.candlestick:
@@ -373,7 +373,7 @@ namespace Weldalio.Plugins
                         indexBoxControl.OnSelectionChanged += indicatorSelectionChanged;
                         var popup = MakePopup(indexBoxControl);
                         CandleBlurry = popup;
-                        (CandleBlurry.Child as IndexBoxControl).DefaultSelectedIndicators = MiniCandleIndicator;
+                        (CandleBlurry.Child as IndexBoxControl).DefaultSelectedIndicators = MiniCandleIndicator ?? ChartGroupFactory.GetIntance().MiniCandleIndicator;
 
 
                     }
