@@ -77,6 +77,8 @@ namespace Weldalio.DataVisualization
                 var fields = new List<QuoteField> { QuoteFields.security_name };
                 // The request is awaited off the UI thread, so the title update below is
                 // marshalled back through the Dispatcher.
+                try
+                {
                 RealtimeReplyDataWithCache dataReplyWithCache = new RealtimeReplyDataWithCache(await NewProtocol.DataCenter.RequestRealTimeV2WithCache(ListSecurities, fields), fields);
                 if (dataReplyWithCache.Data != null)
                 {
@@ -86,6 +88,11 @@ namespace Weldalio.DataVisualization
                         if (dataReplyWithCache.Data[item].ContainsKey(QuoteFields.security_name))
                         { MapViewContext[item] = dataReplyWithCache.Data[item][QuoteFields.security_name].ToString(); }
                     }
+                }
+                }
+                catch (System.Exception ex)
+                {
+                    System.Diagnostics.Trace.TraceError(ex.ToString());
                 }
             }
             Dispatcher.BeginInvoke(
