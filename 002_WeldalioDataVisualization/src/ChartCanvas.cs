@@ -162,6 +162,7 @@ namespace Weldalio.DataVisualization
                     // Remove and Insert each raise OnVisualChildrenChanged, so the visual is
                     // inserted again into the sorted list by z-index.
                     Visuals.Remove((visual as IPaintDrawingVisual).AsDrawingVisual());
+                    _sortedVisuals.Remove((visual as IPaintDrawingVisual).AsDrawingVisual());
                     Visuals.Insert(index - 1 < 0 ? 0 : index - 1, (visual as IPaintDrawingVisual).AsDrawingVisual());
 
                     break;
