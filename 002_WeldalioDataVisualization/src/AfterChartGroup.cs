@@ -143,7 +143,7 @@ namespace Weldalio.DataVisualization
             _chart.GetPlotAreaData().TitleBarHeight = ChartHelpers.NoneTitleBarHeight;
             TrendBasePack barpack;
 
-            TrendVolumePack vol_pack = new TrendVolumePack(key, this.Name);
+            TrendVolumePack vol_pack = new TrendVolumePack(key, name);
             // When the volume pack cannot use the master pack's data handler, no panel is added.
             if (!vol_pack.CreateDataHandler(OthersTrendPack.DataHandler))
             {

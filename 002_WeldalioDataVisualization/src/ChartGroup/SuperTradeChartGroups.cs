@@ -345,9 +345,8 @@ namespace Weldalio.DataVisualization.ChartGroup
                     next = date;
                 }
             }
-            // Walks backward under the same minute rule. The condition index > 0 means index 0 is
-            // never visited.
-            for (var index = searchResult - 1; index > 0; index--)
+            // Walks backward under the same minute rule, down to and including index 0.
+            for (var index = searchResult - 1; index >= 0; index--)
             {
                 var date = dates[index];
                 if (date.Year != Tradetime.Year || date.Month != Tradetime.Month || date.Day != Tradetime.Day ||
@@ -612,7 +611,7 @@ namespace Weldalio.DataVisualization.ChartGroup
             Chart chart = new Chart();
             chart.GetPlotAreaData().TitleBarHeight = ChartHelpers.NoneTitleBarHeight;
             TrendBasePack TBPack;
-            var VolumnTemp = new TrendVolumePack(key, Name);
+            var VolumnTemp = new TrendVolumePack(key, name);
             if (!VolumnTemp.CreateDataHandler(trendPack.DataHandler))
             {
                 return;
