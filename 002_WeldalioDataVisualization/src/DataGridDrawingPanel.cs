@@ -309,6 +309,7 @@ namespace Weldalio.DataVisualization
             _dragStartPoint = point;
             _dragStartMouseX = point.X;
             _isDragging = false;
+            _selectedEndIndex = -1;
             // Drag state starts from the type set by the last hover, so a press after hovering a
             // splitter begins a resize even before hit testing below.
             _dragOperation = _selectedType;
@@ -550,7 +551,7 @@ namespace Weldalio.DataVisualization
         {
             // The header drag only begins once the pointer has moved more than the hit width from
             // the press position.
-            var moveDistance = Math.Abs(currentPointX - (_dragStartMouseX - _dataProvider.HorizontalOffset));
+            var moveDistance = Math.Abs(currentPointX - _dragStartMouseX);
 
             if (moveDistance > _hitWidth)  // Is moved column => change column order and refresh table header
             {
@@ -726,7 +727,8 @@ namespace Weldalio.DataVisualization
             {
                 _columnMinWidth = _nameFieldMinWidth;
             }
-            else if (field.FieldID == QuoteFields.zero.FieldID && field.DisplayName == _filterFieldName)
+            else if (field.FieldID == QuoteFields.zero.FieldID && _dataProvider.ColumnDefinitions.ContainsKey(field)
+                     && _dataProvider.ColumnDefinitions[field].name == _filterFieldName)
             {
                 _columnMinWidth = _filterFieldMinWidth;
             }
@@ -985,7 +987,7 @@ namespace Weldalio.DataVisualization
             GridRowVisual visual;
             
             // 使用回收池中的 Visual
-            if (_recycledRowVisuals.Count > 0 && _recycledRowVisuals.Count < MaxRecycledVisualCount)
+            if (_recycledRowVisuals.Count > 0)
             {
                 visual = _recycledRowVisuals.Dequeue();
                 visual.SetRowIndex(rowIndex);
@@ -1153,7 +1155,7 @@ namespace Weldalio.DataVisualization
             // When the height does not divide evenly the row height is stretched so the whole rows
             // fill the area exactly; 300 pixels below the header at 26 pixels gives 11 rows of
             // about 27.27 each.
-            if(drawingHegiht % rowHeight == 0)
+            if(drawingHegiht % rowHeight == 0 || _dataProvider.RowCount <= 0)
                 _dataProvider.SetRowHeight(rowHeight);
             else
                 _dataProvider.SetRowHeight(drawingHegiht / _dataProvider.RowCount);
