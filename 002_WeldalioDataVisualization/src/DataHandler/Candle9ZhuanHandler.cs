@@ -113,6 +113,7 @@ namespace Weldalio.DataVisualization.DataHandler
                                 _candleDataHandler.GetMouseYbyYValue(kdj_dic[m_date].value2, out z);
                                 // The highlight sits 32 px above the high, matching the up-count
                                 // text offset in InitData.
+                                fillgonDataSet.Polygons.Clear();
                                 fillgonDataSet.Polygons.Add(CreatePolygonPara(xx - 8, z - 32, Theme.Pens.MakePen(BrushKeys.Green6), 9));
                                 fillVisual.DoPlot();
                                 break;
@@ -125,6 +126,7 @@ namespace Weldalio.DataVisualization.DataHandler
                                 _candleDataHandler.GetMouseYbyYValue(kdj_dic[m_date].value2, out y);
                                 // Down counts sit 12 px below the low here but InitData uses +12
                                 // with x - 4; the polygon builder then adds its own 2 px shift.
+                                fillgonDataSet.Polygons.Clear();
                                 fillgonDataSet.Polygons.Add(CreatePolygonPara(x - 4, y + 11, Theme.Pens.MakePen(BrushKeys.DataRise), -9));
                                 fillVisual.DoPlot();
                                 break;
