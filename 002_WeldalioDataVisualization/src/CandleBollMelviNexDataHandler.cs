@@ -80,11 +80,11 @@ namespace Weldalio.DataVisualization
             int num = 0;
             foreach (CandlePoint point in candleSeriesData.points)
             {
-                // Only the first visible candle is located by date lookup; every later candle
-                // assumes the next position in the cache. This relies on the visible candles being
-                // consecutive and in the same order as the cache keys. If the first candle's date
-                // is not found, num stays -1 and the next candle is then taken as position 0.
-                if (num == 0)
+                // Candles are located by date lookup until one is found past the first position;
+                // every later candle assumes the next position in the cache. This relies on the
+                // visible candles being consecutive and in the same order as the cache keys. While
+                // a date is not found, num is -1 and the next candle is looked up again.
+                if (num <= 0)
                 {
                     num = list.IndexOf(point.date_time);
                 }

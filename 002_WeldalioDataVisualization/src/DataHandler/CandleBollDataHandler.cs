@@ -127,12 +127,11 @@ namespace Weldalio.DataVisualization.DataHandler
             var index = 0;
             foreach (var e in _seriesdata.points)
             {
-                if (index == 0)
+                if (index <= 0)
                 {
-                    // Alignment is found once, from the first candle shown; every later candle is
-                    // assumed to be the next key in order. If the first date is not in keys, index
-                    // is -1, and the next candle sets it again because index is still... no, -1 is
-                    // not 0, so it counts on from -1 to 0, 1, ...
+                    // Alignment is looked up by date until a candle is found past the first key;
+                    // every later candle is assumed to be the next key in order. While a date is
+                    // not in keys, index is -1 and the next candle is looked up again.
                     index = keys.IndexOf(e.date_time);
                 }
                 else
