@@ -113,8 +113,8 @@ namespace Weldalio.DataVisualization.DataHandler
                 list.Add(close);
             }
 
-            // formulas.get_ene_data fills upper, medium and lower, which are stored as value1,
-            // value2 and value3 in that order.
+            // formulas.get_ene_data fills medium, upper and lower, which are stored as value1,
+            // value2 and value3 in that order, the order of the lines ENE, UPPER and LOWER.
             double[] upper = new double[list.Count];
             double[] medium = new double[list.Count];
             double[] lower = new double[list.Count];
@@ -133,7 +133,7 @@ namespace Weldalio.DataVisualization.DataHandler
                 }
                 else 
                 {
-                    index_item_data data = new index_item_data() { value1 = upper[index ], value2 = medium[index], value3 = lower[index] };
+                    index_item_data data = new index_item_data() { value1 = medium[index], value2 = upper[index], value3 = lower[index] };
                     kdj_dic[key] = data;
                     index++;
                 }
