@@ -22,6 +22,8 @@ namespace Weldalio.DataVisualization.DataHandler
         public List<PolyLineDataSet> seriesDataList { get; set; } = new List<PolyLineDataSet>();
         private List<List<double>> list_result = new List<List<double>>();
 
+        private readonly int[] firstCandleIndex = new int[8];
+
         private readonly List<MainTitleArgs> titleArgsList = new List<MainTitleArgs>();
         private readonly MainTitleArgs titleArgs = new MainTitleArgs("均线", BrushKeys.Gray8, null, new Thickness(0, 0, 0, 0));
 
@@ -82,19 +84,23 @@ namespace Weldalio.DataVisualization.DataHandler
                     {
                         int k = 0;
                         int offset = 0;
+                        int candleIndex = 0;
                         foreach (var item in set.points)
                         {
-                            // Only the first candle is searched for. Later candles are taken as
-                            // the next cached bars in order, which assumes the candles and the
-                            // cache list the same dates in the same order without gaps.
+                            // Candles are searched for until one is found in the cache. Later
+                            // candles are taken as the next cached bars in order, which assumes the
+                            // candles and the cache list the same dates in the same order without
+                            // gaps.
                             if (k == 0)
                             {
-                                // If the first candle's date is not in the cache, BinarySearch
-                                // returns a negative value. The bounds check below then drops
-                                // points until the offset reaches zero, so the line shifts against
-                                // the dates.
+                                // If the candle's date is not in the cache, BinarySearch
+                                // returns a negative value. That candle gets no point and the
+                                // next candle is searched for.
                                 offset = dateTimeIndex.BinarySearch(item.date_time);
-                                k++;
+                                if (offset >= 0)
+                                {
+                                    k++;
+                                }
                             }
                             else
                             {
@@ -105,8 +111,13 @@ namespace Weldalio.DataVisualization.DataHandler
                             // hold fewer points than there are candles.
                             if (offset <= list_result[i].Count - 1 && offset >= 0)
                             {
+                                if (seriesDataList[i].Points.Count == 0)
+                                {
+                                    firstCandleIndex[i] = candleIndex;
+                                }
                                 seriesDataList[i].Points.Add(new PolyLinePoint(list_result[i][offset], item.date_time));
                             }
+                            candleIndex++;
                         }
                         // Widens the chart's price range to this line; only lines that were
                         // computed and aligned take part.
@@ -142,9 +153,11 @@ namespace Weldalio.DataVisualization.DataHandler
             bool? compareInfo = null;
             for (int i = 0; i < 8; ++i)
             {
+                int pointIndex = index - firstCandleIndex[i];
+                int prePointIndex = preIndex - firstCandleIndex[i];
                 // Both indexes must fall within this line's points, since a short line, as above,
                 // would otherwise throw.
-                if (line_list[i].IsShow && param_list[i] != 0 && seriesDataList[i].Points.Count > index && seriesDataList[i].Points.Count > preIndex)
+                if (line_list[i].IsShow && param_list[i] != 0 && pointIndex >= 0 && prePointIndex >= 0 && seriesDataList[i].Points.Count > pointIndex && seriesDataList[i].Points.Count > prePointIndex)
                 {
                     string digit = "0.00";
                     if (seriesDataList[i].Points.Count != 0)
@@ -153,24 +166,24 @@ namespace Weldalio.DataVisualization.DataHandler
                         // decimals. A NaN value shows as "0.00".
                         string precision = string.IsNullOrEmpty(_candleDataHandler.GetDigit()) ? "F2" : _candleDataHandler.GetDigit();
 
-                        if (seriesDataList[i].Points.Count == 0 || double.IsNaN(seriesDataList[i].Points[index].Value))
+                        if (seriesDataList[i].Points.Count == 0 || double.IsNaN(seriesDataList[i].Points[pointIndex].Value))
                         {
                             digit = "0.00";
                         }
                         else
                         {
-                            digit = DirtyFunction.DirtyMissingAccuracy(seriesDataList[i].Points[index].Value, 5).ToString(precision);
+                            digit = DirtyFunction.DirtyMissingAccuracy(seriesDataList[i].Points[pointIndex].Value, 5).ToString(precision);
                         }
                         // Direction is up when the value is above the previous bar's, down when
                         // below, and none when equal. Per-line state is reset each time, so no
                         // line inherits another's arrow.
-                        if (seriesDataList[i].Points[index].Value != seriesDataList[i].Points[preIndex].Value)
+                        if (seriesDataList[i].Points[pointIndex].Value != seriesDataList[i].Points[prePointIndex].Value)
                         {
-                            if (seriesDataList[i].Points[index].Value > seriesDataList[i].Points[preIndex].Value)
+                            if (seriesDataList[i].Points[pointIndex].Value > seriesDataList[i].Points[prePointIndex].Value)
                             {
                                 compareInfo = true;
                             }
-                            else if (seriesDataList[i].Points[index].Value < seriesDataList[i].Points[preIndex].Value)
+                            else if (seriesDataList[i].Points[pointIndex].Value < seriesDataList[i].Points[prePointIndex].Value)
                             {
                                 compareInfo = false;
                             }
