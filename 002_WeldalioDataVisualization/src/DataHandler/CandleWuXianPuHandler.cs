@@ -201,7 +201,7 @@ namespace Weldalio.DataVisualization.DataHandler
             bool? isUp;
             if (infolist[0].IsShow)
             {
-                if (lastData != null && indexItemData.value1 != lastData.value2)
+                if (lastData != null && indexItemData.value1 != lastData.value1)
                 {
                     if (indexItemData.value1 > lastData.value1)
                     {
@@ -222,7 +222,7 @@ namespace Weldalio.DataVisualization.DataHandler
 
             if (infolist[1].IsShow)
             {
-                if (lastData != null && indexItemData.value2 != lastData.value3)
+                if (lastData != null && indexItemData.value2 != lastData.value2)
                 {
                     isUp = indexItemData.value2 > lastData.value2;
                 }
@@ -236,7 +236,7 @@ namespace Weldalio.DataVisualization.DataHandler
 
             if (infolist[2].IsShow)
             {
-                if (lastData != null && indexItemData.value3 != lastData.value1)
+                if (lastData != null && indexItemData.value3 != lastData.value3)
                 {
                     isUp = indexItemData.value3 > lastData.value3;
                 }
