@@ -419,7 +419,12 @@ namespace Weldalio.DataVisualization
             {
                 return new TradeHistoryReplyData(rsp_v2);
             });
-            if (!tickHisData.Code.Equals(this.security) || tickHisData.data == null || tickHisData.data.Count <= 0) return;
+            if (!tickHisData.Code.Equals(this.security)) return;
+            if (tickHisData.data == null || tickHisData.data.Count <= 0)
+            {
+                isDataToLeftEnd = true;
+                return;
+            }
             isDataToLeftEnd = false;
             // A short page means the history is exhausted. Four ticks of slack are allowed: a
             // request for 130 that gets 125 back counts as the end, while 126 or more does not.
@@ -840,6 +845,7 @@ namespace Weldalio.DataVisualization
                         {
                             IndexOfFirstKlineInCache = 0;
                         }
+                        zoom = false;
                         return;
                     }
                 }

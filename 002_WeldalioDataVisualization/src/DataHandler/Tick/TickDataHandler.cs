@@ -224,7 +224,8 @@ namespace Weldalio.DataVisualization.DataHandler.Tick
             int time = GetFirstTimeStamp();
             await RequestTickData(security, quoteFields, time, reqCount, true);
             var padCount = tick_series_cache_dic.Count - dicCount < 0 ? 0 : tick_series_cache_dic.Count - dicCount;
-            IndexOfFirstKlineInCache += padCount;
+            if (IndexOfFirstKlineInCache >= 0)
+                IndexOfFirstKlineInCache += padCount;
         }
         /// <summary>
         /// Moves the first index by one and keeps it inside the cache. Values other than ±1 are
@@ -263,12 +264,13 @@ namespace Weldalio.DataVisualization.DataHandler.Tick
             {
                 return new TradeHistoryReplyData(rsp_v2);
             });
-            if (tempSecurity != security || !reply.Code.Equals(security))
+            if (tempSecurity != this.security || !reply.Code.Equals(security))
             {
                 return;
             }
             if (reply.data == null || reply.data.Count <= 0)
             {
+                isDataToLeftEnd = true;
                 return;
             }
             isDataToLeftEnd = false;
@@ -583,6 +585,7 @@ namespace Weldalio.DataVisualization.DataHandler.Tick
                         {
                             this.IndexOfFirstKlineInCache = 0;
                         }
+                        zoom = false;
                         return;
                     }
                 }
