@@ -52,7 +52,7 @@ namespace Weldalio.DataVisualization.DataHandler.Trend
                 // The exact pattern must match, for example "2024-01-02 10:31:00". Any other shape
                 // throws during deserialization, and that exception is caught in RequestData,
                 // which then returns null.
-                set { Time = DateTime.ParseExact(value, "yyyy-MM-dd HH:mm:ss", CultureInfo.CurrentCulture); }
+                set { Time = DateTime.ParseExact(value, "yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture); }
             }
 
             /// <summary>
@@ -318,13 +318,15 @@ namespace Weldalio.DataVisualization.DataHandler.Trend
                 result = await RequestData();
             }
 
-            // Only a successful response replaces the list. A failed or null result keeps whatever
-            // is already cached.
+            // Only a successful response replaces the list, keeping points pushed meanwhile. A
+            // failed or null result keeps whatever is already cached.
             if (result is { IsSuccess: true })
             {
                 lock (_aiPointsLock)
                 {
-                    _aiTopBottomDatas = result.Data;
+                    if (_aiTopBottomDatas is not null && result.Data is not null)
+                        result.Data.AddRange(_aiTopBottomDatas.Where(p => !result.Data.Any(t => IsTrendSameTime(t.Time, p.Time))).ToList());
+                    _aiTopBottomDatas = result.Data ?? _aiTopBottomDatas;
                 }
             }
         }
