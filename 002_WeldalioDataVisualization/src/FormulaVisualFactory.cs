@@ -560,7 +560,7 @@ namespace Weldalio.DataVisualization
         {
             // Draws one dashed line across the whole plot width, at the first item's value.
             StraightLineVisual visual = new StraightLineVisual();
-            if (double.IsNaN(seires.ListData[0].ListData[0]))
+            if (seires.ListData.Count == 0 || double.IsNaN(seires.ListData[0].ListData[0]))
             {
                 return visual;
             }
@@ -788,7 +788,7 @@ namespace Weldalio.DataVisualization
             // Places one text label per item at its bar and value. Bars that are not found are
             // skipped.
             FormattedTextVisual visual = new FormattedTextVisual();
-            if (double.IsNaN(series.ListData[0].ListData[0]))
+            if (series.ListData.Count == 0 || double.IsNaN(series.ListData[0].ListData[0]))
             {
                 return visual;
             }
@@ -900,15 +900,15 @@ namespace Weldalio.DataVisualization
                     }
 
                     // Vertically, text is clamped inside the plot instead of dropped. The check
-                    // uses half the text height as a margin.
+                    // at the top uses half the text height as a margin.
                     var offsetY = formText.Height * 0.5;
                     if (point.Y - offsetY < plotArea.TopLeft.Y)
                     {
                         point.Y = plotArea.TopLeft.Y;
                     }
-                    else if (point.Y + offsetY > plotArea.BottomLeft.Y)
+                    else if (point.Y + formText.Height > plotArea.BottomLeft.Y)
                     {
-                        point.Y = plotArea.BottomLeft.Y - offsetY;
+                        point.Y = plotArea.BottomLeft.Y - formText.Height;
                     }
                     param.drawPoint = point;
                     if (plotArea.Contains(point))
@@ -1032,7 +1032,7 @@ namespace Weldalio.DataVisualization
             // plot.
             FormattedTextVisual visual = new FormattedTextVisual();
 
-            if (double.IsNaN(seires.ListData[0].ListData[0]))
+            if (seires.ListData.Count == 0 || double.IsNaN(seires.ListData[0].ListData[0]))
             {
                 return visual;
             }
@@ -1296,7 +1296,7 @@ namespace Weldalio.DataVisualization
             // Pairs of items give dashed, unfilled rectangles. The left item sets the time and
             // start value, and the right item sets the end value.
             IColumnVisual visual = new CandleColumnVisual();
-            if (double.IsNaN(seires.ListData[0].ListData[0]))
+            if (seires.ListData.Count == 0 || double.IsNaN(seires.ListData[0].ListData[0]))
             {
                 return visual;
             }
@@ -1421,7 +1421,7 @@ namespace Weldalio.DataVisualization
                         isfill = true;
                     }
                 }
-                else
+                else if (beginValue <= endValue)
                 {
                     pen = ChartHelpers.RisePen;
                     isfill = false;

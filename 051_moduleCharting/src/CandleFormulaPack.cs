@@ -1284,9 +1284,8 @@ namespace Weldalio.Widgets
         void DrawStraightDotLine(SeriesListPoint seires)
         {
             // The horizontal dotted line takes its level from the first point's first value alone.
-            // NaN there means nothing is drawn. An empty ListData throws into the catch in
-            // DrawPack.
-            if (double.IsNaN(seires.ListData[0].ListData[0])) { return; }
+            // An empty ListData or NaN there means nothing is drawn.
+            if (seires.ListData.Count == 0 || double.IsNaN(seires.ListData[0].ListData[0])) { return; }
             basic_series.plot_straight_dot_curve(seires.ListData[0].ListData[0], seires.color ,seires.high, seires.low);
         }
         /// <summary>
@@ -1296,9 +1295,9 @@ namespace Weldalio.Widgets
         void DrawStraightLine(SeriesListPoint seires)
         {
             // Only element 0 of the first point is checked for NaN before drawing. A series whose
-            // first point is NaN is skipped entirely, even if later points hold values. An empty
-            // ListData throws, and DrawPack's catch swallows it, which also skips CloseRender.
-            if (double.IsNaN(seires.ListData[0].ListData[0])) { return; }
+            // first point is NaN is skipped entirely, even if later points hold values, and so is
+            // an empty ListData.
+            if (seires.ListData.Count == 0 || double.IsNaN(seires.ListData[0].ListData[0])) { return; }
             basic_series.plot_straight_curve(seires.ListData, seires.high, seires.low);
         }
 
@@ -1308,9 +1307,9 @@ namespace Weldalio.Widgets
         /// <param name="seires"></param>
         void DrawText(SeriesListPoint seires)
         {
-            // Text is drawn only when the first point's first value is a number. The check throws
-            // on an empty ListData, and the exception ends in DrawPack's catch.
-            if (double.IsNaN(seires.ListData[0].ListData[0])) { return; }
+            // Text is drawn only when the first point's first value is a number; an empty
+            // ListData draws nothing.
+            if (seires.ListData.Count == 0 || double.IsNaN(seires.ListData[0].ListData[0])) { return; }
             basic_series.plot_text(seires.ListData, seires.high, seires.low);
         }
 
@@ -1320,9 +1319,9 @@ namespace Weldalio.Widgets
         /// <param name="seires"></param>
         void DrawDotRectangle(SeriesListPoint seires)
         {
-            // The rectangle is skipped when the first point's first value is NaN. The series' high
-            // and low are passed through for the series' own vertical scaling.
-            if (double.IsNaN(seires.ListData[0].ListData[0])) { return; }
+            // The rectangle is skipped when ListData is empty or the first point's first value is
+            // NaN. The series' high and low are passed through for its own vertical scaling.
+            if (seires.ListData.Count == 0 || double.IsNaN(seires.ListData[0].ListData[0])) { return; }
             basic_series.plot_dot_rectangle(seires.ListData, seires.high, seires.low);
         }
 
