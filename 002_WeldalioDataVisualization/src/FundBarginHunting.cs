@@ -73,10 +73,10 @@ namespace Weldalio.DataVisualization
 		private double upValue = 80; //上线的值
 
 		/// <summary>
-		/// DealData also reads QuoteFields.DQLTG from the cache, but that field is not in this
+		/// DealData also reads QuoteFields.DQLTG from the cache, so that field is in this
 		/// request list.
 		/// </summary>
-		private readonly List<QuoteField> request_fields = new List<QuoteField>() { QuoteFields.ZDMR, QuoteFields.ZDMC, QuoteFields.BDMR, QuoteFields.BDMC };
+		private readonly List<QuoteField> request_fields = new List<QuoteField>() { QuoteFields.ZDMR, QuoteFields.ZDMC, QuoteFields.BDMR, QuoteFields.BDMC, QuoteFields.DQLTG };
 		//缓存接收到的技术序列
 		private SortedDictionary<DateTime, Dictionary<Field, FieldValue>> series_cache_dic = new SortedDictionary<DateTime, Dictionary<Field, FieldValue>>();
 

@@ -372,10 +372,10 @@ namespace Weldalio.Widgets
             public bool isBuy_value;
         }
         /// <summary>
-        /// Large-order buy and sell fields are requested here. Outstanding shares are read from the
-        /// data only if they are present.
+        /// Large-order buy and sell fields and the outstanding shares that GetDDJL divides by are
+        /// requested here.
         /// </summary>
-        private readonly List<Field> request_fields = new List<Field> { QuoteFields.ZDMR, QuoteFields.ZDMC, QuoteFields.BDMR, QuoteFields.BDMC };
+        private readonly List<Field> request_fields = new List<Field> { QuoteFields.ZDMR, QuoteFields.ZDMC, QuoteFields.BDMR, QuoteFields.BDMC, QuoteFields.DQLTG };
         /// <summary>
         /// Returns null because this pack's fields are requested through request_fields instead.
         /// </summary>
