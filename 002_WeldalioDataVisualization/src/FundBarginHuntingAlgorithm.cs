@@ -87,7 +87,7 @@ namespace Weldalio.DataVisualization
 			if (list_low.Contains(low))
 			{
 				var index_low = list_low.IndexOf(low);
-				llv_low = index_low >= 8 ? list_low.GetRange(index_low - 8, 8).Min() : list_low.Min();
+				llv_low = index_low >= 8 ? list_low.GetRange(index_low - 8, 8).Min() : list_low.Take(index_low).DefaultIfEmpty(low).Min();
 			}
 
 			return llv_low;
@@ -99,7 +99,7 @@ namespace Weldalio.DataVisualization
 			if (list_high.Contains(high))
 			{
 				var index_high = list_high.IndexOf(high);
-				hhv_high = index_high >= 8 ? list_high.GetRange((index_high - 8), 8).Max() : list_high.Max();
+				hhv_high = index_high >= 8 ? list_high.GetRange((index_high - 8), 8).Max() : list_high.Take(index_high).DefaultIfEmpty(high).Max();
 			}
 
 			return hhv_high;
@@ -128,13 +128,13 @@ namespace Weldalio.DataVisualization
 		{
 			var SMAFORMAX = getSMAForMAX(close, refclose);
 			var SMAFORABS = getSMAForABS(close, refclose);
+			if (double.IsNaN(refclose) || double.IsNaN(close))
+				return double.NaN;
 			pre_rsi_list[index * 2] = getSMA(SMAFORMAX, n, m, pre_rsi_list[index * 2]);
 			pre_rsi_list[index * 2 + 1] = getSMA(SMAFORABS,n,m,pre_rsi_list[index*2+1]);
 			// This ratio of smoothed gains to smoothed absolute moves gives 0 to 100. It is 0
 			// until any move has been seen.
 			var rsi = pre_rsi_list[index * 2 + 1] != 0 ? pre_rsi_list[index * 2] / pre_rsi_list[index * 2 + 1] * 100 : 0;
-			if (double.IsNaN(refclose)||double.IsNaN(close))
-				rsi = double.NaN;
 			return rsi;
 		}
 

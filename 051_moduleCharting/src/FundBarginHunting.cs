@@ -138,7 +138,7 @@ namespace Weldalio.Widgets
                 }
                 else
                 {
-                    v = list_low.Min();
+                    v = list_low.Take(index).DefaultIfEmpty(low).Min();
                 }
             }
             return v;
@@ -157,7 +157,7 @@ namespace Weldalio.Widgets
                 }
                 else
                 {
-                    v = list_high.Max();
+                    v = list_high.Take(index).DefaultIfEmpty(high).Max();
                 }
             }
             return v;
@@ -176,13 +176,14 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// RSI-style ratio of smoothed gain to smoothed absolute move, times 100. It updates the
-        /// state pair for this index even when the result is discarded.
+        /// RSI-style ratio of smoothed gain to smoothed absolute move, times 100. A NaN price gives
+        /// NaN and leaves the state pair for this index as it was.
         /// </summary>
         public double GetRSI(int n, int m, double refclose, double close, int index)
         {
             double hm = getSMAForMAX(close, refclose);
             double z = getSMAForABS(close, refclose);
+            if (double.IsNaN(refclose) || double.IsNaN(close)) return double.NaN;
 
 
             pre_rsi_list[index * 2] = getSMA(hm, n, m, pre_rsi_list[index * 2]);
@@ -191,9 +192,6 @@ namespace Weldalio.Widgets
             // A zero smoothed move, as on a flat first bar, gives 0 here instead of dividing by
             // zero.
             double hmz = pre_rsi_list[index * 2 + 1] != 0 ? (pre_rsi_list[index * 2] / pre_rsi_list[index * 2 + 1] * 100) : 0;
-            // The state has already been updated above, so a NaN price still advances the
-            // smoothing.
-            if (double.IsNaN(refclose) || double.IsNaN(close)) hmz = double.NaN;
 
             return hmz;
         }

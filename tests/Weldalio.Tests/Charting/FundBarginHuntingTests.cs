@@ -65,5 +65,14 @@ namespace Weldalio.Tests.Charting
             Assert.False(algorithm.getCD1(15, 11, 10, algorithm.GetDDJL(100, 300, 50, 50, 1000)));
             Assert.Equal(0, algorithm.filterDoubleType(double.NaN));
         }
+
+        [Fact]
+        public void ABarWithoutAPreviousCloseGivesNoStrengthAndTheNextBarStillDoes()
+        {
+            var algorithm = new FundBarginHuntingAlgorithm();
+            Assert.True(double.IsNaN(algorithm.GetXDQR(10, double.NaN)));
+            // A rise from 10 to 11 is all gain, so every smoothed strength is 100.
+            Assert.Equal(100, algorithm.GetXDQR(11, 10), 6);
+        }
     }
 }
