@@ -84,9 +84,9 @@ public class GridHeaderVisual : DrawingVisual, IPaintDrawingVisual
                 continue;
 
             RelatedQuotationDefinition define = _dataProvider.ColumnDefinitions[headCell.Field];
-            // A column is skipped only when its left edge lies outside the area. A column starting
+            // A column is skipped only when it lies wholly outside the area. A column starting
             // just before the frozen width is drawn and then clipped.
-            if (left < minX || left > maxX)
+            if (left + define.width < minX || left > maxX)
             {
                 left += define.width;
                 continue;
@@ -113,9 +113,9 @@ public class GridHeaderVisual : DrawingVisual, IPaintDrawingVisual
 
             //判断是否被固定
             uint fieldId = cell.Field is IwencaiField ? (uint)(cell.Field as IwencaiField).IwcId : cell.Field.FieldID;
-            // A column with no entry in ColumnBelongFixed counts as fixed here, but it is not
-            // skipped by the scrollable pass either.
-            if (_dataProvider.ColumnBelongFixed.TryGetValue(fieldId, out bool flag) && !flag)
+            // A column with no entry in ColumnBelongFixed counts as scrollable here, matching
+            // the scrollable pass.
+            if (!_dataProvider.ColumnBelongFixed.TryGetValue(fieldId, out bool flag) || !flag)
                 continue;
 
             RelatedQuotationDefinition define = _dataProvider.ColumnDefinitions[cell.Field];
