@@ -224,6 +224,7 @@ namespace Weldalio.DataVisualization
             {
                 IndexPanel.Children.Remove(btn);
             }
+            ResizePanel();
         }
 
         public ToggleButton GetSelectedBtn()
