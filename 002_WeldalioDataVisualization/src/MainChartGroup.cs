@@ -593,16 +593,18 @@ namespace Weldalio.DataVisualization
             InitChartTabBar(trendEnable, candleEnable);
             InitDrawLineView();
             this.Child = chartMainPanel;
-            ConsoleCommands.quotation_active_sub_page_tabitem.command_binding.Executed +=
-                (object sender, ExecutedRoutedEventArgs e) =>
-                {
-                    SetSelItemByCommand(QuotationBarCommand.TrendTab);
-                };
-            ConsoleCommands.quotation_period_change_command.command_binding.Executed +=
-                (object sender, ExecutedRoutedEventArgs e) =>
-                {
-                    ChangePeriodAndButton(e.Parameter as Period);
-                };
+            ConsoleCommands.quotation_active_sub_page_tabitem.command_binding.Executed += OnActiveSubPageTabItemExecuted;
+            ConsoleCommands.quotation_period_change_command.command_binding.Executed += OnPeriodChangeCommandExecuted;
+        }
+
+        private void OnActiveSubPageTabItemExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            SetSelItemByCommand(QuotationBarCommand.TrendTab);
+        }
+
+        private void OnPeriodChangeCommandExecuted(object sender, ExecutedRoutedEventArgs e)
+        {
+            ChangePeriodAndButton(e.Parameter as Period);
         }
 
         private DrawlineControl DrawLineControl;
@@ -2805,7 +2807,7 @@ namespace Weldalio.DataVisualization
         public async Task<JArray> GetDataToMcpServiceAsync(string moduleName = "kline", bool includeDataConfig = false, bool includeCurrentData = false)
         {
             // The candle group is checked first, then trend, and tick otherwise. If the tick group
-            // was never created this last branch calls on null.
+            // was never created this last branch returns an empty array.
             if (_candleChartGroup.IsVisible)
             {
                 var mainCandleChartGroup = _candleChartGroup as IMcpGetDataInterface;
@@ -2821,6 +2823,10 @@ namespace Weldalio.DataVisualization
             else
             {
                 var mainTickChartGroup = _tickChartGroup as IMcpGetDataInterface;
+                if (mainTickChartGroup == null)
+                {
+                    return new JArray();
+                }
 
                 return await mainTickChartGroup.GetDataToMcpServiceAsync(moduleName, includeDataConfig, includeCurrentData);
             }
@@ -2943,6 +2949,8 @@ namespace Weldalio.DataVisualization
             (_trendChartGroup as IDisposable)?.Dispose();
             (_candleChartGroup as IDisposable)?.Dispose();
             (_tickChartGroup as IDisposable)?.Dispose();
+            ConsoleCommands.quotation_active_sub_page_tabitem.command_binding.Executed -= OnActiveSubPageTabItemExecuted;
+            ConsoleCommands.quotation_period_change_command.command_binding.Executed -= OnPeriodChangeCommandExecuted;
             GC.SuppressFinalize(this);
         }
         #endregion
