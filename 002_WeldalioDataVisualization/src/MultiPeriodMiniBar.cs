@@ -416,7 +416,7 @@ namespace Weldalio.DataVisualization
                     trendBox.OnSelectionChanged += indicatorSelectionChanged;
                     var trendPop = MakePopup(trendBox);
                     TrendBlurry = trendPop;
-                    (TrendBlurry.Child as IndexBoxControl).DefaultSelectedIndicators = MiniTrendIndicator;
+                    (TrendBlurry.Child as IndexBoxControl).DefaultSelectedIndicators = MiniTrendIndicator ?? ChartGroupFactory.GetIntance().MiniTrendIndicator;
                     break;
                 case chart_family.candle:
                     var candleBox = new IndexBoxControl(chart_Family, true)
@@ -430,7 +430,7 @@ namespace Weldalio.DataVisualization
                     candleBox.OnSelectionChanged += indicatorSelectionChanged;
                     var candlePop = MakePopup(candleBox);
                     CandleBlurry = candlePop;
-                    (CandleBlurry.Child as IndexBoxControl).DefaultSelectedIndicators = MiniCandleIndicator;
+                    (CandleBlurry.Child as IndexBoxControl).DefaultSelectedIndicators = MiniCandleIndicator ?? ChartGroupFactory.GetIntance().MiniCandleIndicator;
                     break;
             }
         }
