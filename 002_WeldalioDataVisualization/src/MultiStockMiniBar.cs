@@ -297,6 +297,7 @@ namespace Weldalio.DataVisualization
         public void Dispose()
         {
             NewProtocol.SelfStock.SelfStockChanged -= new SelfStockChangedEventHandler(SelfStock_SelfStockChanged);
+            StopDataFeed();
         }
     }
 }

@@ -389,8 +389,8 @@ namespace Weldalio.Plugins
         private bool _disposed;
 
         /// <summary>
-        /// Only the self-stock handler is detached here; the feed and mark handlers are released by
-        /// StopDataFeed.
+        /// The self-stock handler is detached here, and StopDataFeed releases the feed and mark
+        /// handlers.
         /// </summary>
         protected virtual void Dispose(bool disposing)
         {
@@ -399,6 +399,7 @@ namespace Weldalio.Plugins
                 if (disposing)
                 {
                     NewProtocol.SelfStock.SelfStockChanged -= SelfStock_SelfStockChanged;
+                    StopDataFeed();
                 }
 
                 _disposed = true;
