@@ -88,11 +88,13 @@ namespace Weldalio.DataVisualization
         /// Called from native code with a time and a market/code pair; it returns an int flag for
         /// trade time.
         /// </summary>
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         private delegate int CheckIsInTradeTimeDelegate(long currTime, string marketStr, string codeStr);
 
         [DllImport(ScriptDllName, EntryPoint = "set_get_trade_time_callback", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
         private static extern int SetIsInTradeTimeCallback(string uniqueName, CheckIsInTradeTimeDelegate func);
 
+        [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
         private delegate double GetExtraDataDelegate(string fieldName, string marketStr, string codeStr);
 
         [DllImport(ScriptDllName, EntryPoint = "set_get_extra_data_callback", CharSet = CharSet.Unicode, CallingConvention = CallingConvention.Cdecl)]
