@@ -393,7 +393,7 @@ namespace Weldalio.DataVisualization
                             if (!Security.IsNullOrBad(security) && security.Market.IsOption())
                             {
                                 var tmpSec1 = await OptionCommon.GetTargetSecurityAsync(security);
-                                if (!Security.IsNullOrBad(tmpSec1) && !securitySettable.security.Equals(tmpSec1))
+                                if (!Security.IsNullOrBad(tmpSec1) && (securitySettable.security == null || !securitySettable.security.Equals(tmpSec1)))
                                 {
                                     securitySettable.security = tmpSec1;
                                 }

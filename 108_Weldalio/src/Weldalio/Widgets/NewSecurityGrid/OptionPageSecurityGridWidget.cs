@@ -568,7 +568,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                             Security targetSecurity = await OptionCommon.GetTargetSecurityAsync(security);
                             // The view is only reset when the underlying differs from what it
                             // already shows.
-                            if (!Security.IsNullOrBad(targetSecurity) && !security_settable.Security.Equals(targetSecurity))
+                            if (!Security.IsNullOrBad(targetSecurity) && (security_settable.Security == null || !security_settable.Security.Equals(targetSecurity)))
                             {
                                 security_settable.Security = targetSecurity;
                             }

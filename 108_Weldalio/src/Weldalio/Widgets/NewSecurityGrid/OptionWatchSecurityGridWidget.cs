@@ -697,8 +697,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                         }
                     }
 
-                    // Ungrouped widgets get the underlying of the option, not the contract; this
-                    // may throw if such a widget has no security set.
+                    // Ungrouped widgets get the underlying of the option, not the contract.
                     if (groupable.CastGroup == WidgetGroups.NoGroup && !object.ReferenceEquals(groupable, this))
                     {
                         if (!Security.IsNullOrBad(security) && security.Market.IsOption())
@@ -706,7 +705,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
                             Security targetSecurity = await OptionCommon.GetTargetSecurityAsync(security);
                             if (!Security.IsNullOrBad(targetSecurity))
                             {
-                                if (!security_settable.Security.Equals(targetSecurity))
+                                if (security_settable.Security == null || !security_settable.Security.Equals(targetSecurity))
                                 {
                                     security_settable.Security = targetSecurity;
                                 }
