@@ -159,19 +159,20 @@ namespace Weldalio.DataVisualization
             {
                 if (_isFilterChanged)
                 {
-                    _securitiyListCache.Clear();
+                    _securitiyListCache = new List<Security>();
                 }
 
+                List<Security> cache = _securitiyListCache;
                 // A scroll only re-slices the cache when it holds entries; an empty cache, or any
                 // other trigger, refetches from the server.
-                if (source == SecuritiesRequestSource.ScrollBarChanged && _securitiyListCache.Any())
+                if (source == SecuritiesRequestSource.ScrollBarChanged && cache.Any())
                 {
                     // Both indices are clamped so GetRange never throws. With 30 cached,
                     // OrderBegin 25 and RowCount 10, start is 25 and count is 5; with OrderBegin
                     // 40, start is 30 and count is 0.
-                    int startIndex = Math.Min(_dataProvider.OrderBegin, _securitiyListCache.Count);
-                    int rangeCount = Math.Max(0, Math.Min(_dataProvider.RowCount, _securitiyListCache.Count - startIndex));
-                    DisplayedSecurities = _securitiyListCache.GetRange(startIndex, rangeCount);
+                    int startIndex = Math.Min(_dataProvider.OrderBegin, cache.Count);
+                    int rangeCount = Math.Max(0, Math.Min(_dataProvider.RowCount, cache.Count - startIndex));
+                    DisplayedSecurities = cache.GetRange(startIndex, rangeCount);
                 }
                 else
                 {
@@ -206,7 +207,7 @@ namespace Weldalio.DataVisualization
 
                     int startIndex = Math.Min(_dataProvider.OrderBegin, securities.Count);
                     int validCount = Math.Max(0, Math.Min(_dataProvider.RowCount, securities.Count - startIndex));
-                    DisplayedSecurities = _securitiyListCache.GetRange(startIndex, validCount);
+                    DisplayedSecurities = securities.GetRange(startIndex, validCount);
                 }
             }
             catch (Exception ex)
@@ -266,7 +267,7 @@ namespace Weldalio.DataVisualization
                     if (tempComponent.CastGroup == WidgetGroups.NoGroup && tempComponent != this && !Security.IsNullOrBad(security) && security.Market.IsOption())
                     {
                         var otherSecurity = await OptionCommon.GetTargetSecurityAsync(security);
-                        if (!Security.IsNullOrBad(otherSecurity) && !componet.security.Equals(otherSecurity))
+                        if (!Security.IsNullOrBad(otherSecurity) && (componet.security == null || !componet.security.Equals(otherSecurity)))
                         {
                             componet.security = otherSecurity;
                         }

@@ -152,15 +152,16 @@ public class OptionRankSecurityGridWidget : SecurityPaintGridBaseWidget, IOption
             // keeps a scroll request from paging stale rows.
             if (_isFilterChanged)
             {
-                _securitiyListCache.Clear();
+                _securitiyListCache = new List<Security>();
             }
-            if(source == SecuritiesRequestSource.ScrollBarChanged && _securitiyListCache.Any())
+            List<Security> cache = _securitiyListCache;
+            if(source == SecuritiesRequestSource.ScrollBarChanged && cache.Any())
             {
                 // On a scroll, page from the cached filtered list instead of re-requesting;
                 // OrderBegin past the end of the cache makes count negative and GetRange throws,
                 // which the catch only logs.
-                var count = Math.Min(_dataProvider.RowCount, _securitiyListCache.Count - _dataProvider.OrderBegin);
-                DisplayedSecurities = _securitiyListCache.GetRange(_dataProvider.OrderBegin, count);
+                var count = Math.Min(_dataProvider.RowCount, cache.Count - _dataProvider.OrderBegin);
+                DisplayedSecurities = cache.GetRange(_dataProvider.OrderBegin, count);
                 return;
             }
             var filterList = new List<Security>();
@@ -183,7 +184,7 @@ public class OptionRankSecurityGridWidget : SecurityPaintGridBaseWidget, IOption
                 ((ISecurityGridScrollBar)this).SetScrollbarMaxValue(filterList.Count, false);
                 _isFilterChanged = false;
             }
-            DisplayedSecurities = _securitiyListCache.GetRange(_dataProvider.OrderBegin, Math.Min(_dataProvider.RowCount, filterList.Count - _dataProvider.OrderBegin));
+            DisplayedSecurities = filterList.GetRange(_dataProvider.OrderBegin, Math.Min(_dataProvider.RowCount, filterList.Count - _dataProvider.OrderBegin));
 
         }
         catch (Exception e)
@@ -238,7 +239,7 @@ public class OptionRankSecurityGridWidget : SecurityPaintGridBaseWidget, IOption
                     var mapSecurity = await OptionCommon.GetTargetSecurityAsync(security);
                     if (!Security.IsNullOrBad(mapSecurity))
                     {
-                        if (!security_settable.Security.Equals(mapSecurity))
+                        if (security_settable.Security == null || !security_settable.Security.Equals(mapSecurity))
                         {
                             security_settable.Security = mapSecurity;
                         }
