@@ -324,7 +324,7 @@ namespace Weldalio.DataVisualization
         {
             base.UpdateLayoutRows();
             // 滚动条刷新
-            SetScrollbarMaxValue(AllDateTimeList.Count);
+            SetScrollbarMaxValue(AllDateTimeList?.Count ?? 0);
         }
 
         protected override async Task RequestDisplayedDataAsync(List<Security> securitesForRequest, List<Field> reqFields)

@@ -328,7 +328,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
             }
 
             base.UpdateLayoutRows();
-            SetScrollbarMaxValue(AllDateTimeList.Count, false);
+            SetScrollbarMaxValue(AllDateTimeList?.Count ?? 0, false);
         }
 
         protected override async Task RequestDisplayedDataAsync(List<Security> securitesForRequest, List<Field> reqFields, bool needRedrawFixedData = true)
