@@ -190,9 +190,9 @@ namespace Weldalio.DataVisualization
             var wait_time = is_first_run ? 10000 : 3000;       //第一次运行要返回所有线段，所以要多给点时间， 不是第一次运行就不用返回所有数据，主要是保存历次运行结果，所以不需要等待结束
             task.Wait(wait_time);
 
-            // False only while the task is still in the Running state. A task that finished,
-            // faulted or has not yet started counts as finished.
-            is_run_finish = task.Status != TaskStatus.Running;
+            // True only once the task has finished, faulted or been cancelled. A task still
+            // running or not yet started does not count as finished.
+            is_run_finish = task.IsCompleted;
             // A script that calls Exit / 结束运行 throws an exception with this message. That counts
             // as a normal stop and is not rethrown.
             if (pyException != null && pyException.Message != "ExitCurPython")
@@ -264,7 +264,8 @@ namespace Weldalio.DataVisualization
                             }
                             else
                             {
-                                InterpretedFrameInfo[] ada = (InterpretedFrameInfo[])thisDictEntry.Value;
+                                InterpretedFrameInfo[] ada = thisDictEntry.Value as InterpretedFrameInfo[];
+                                if (ada == null) continue;
                                 if(ada.Length < 1) break;
                                 // The first frame may belong to the host rather than the script.
                                 // In that case the second frame's line is used.
@@ -503,7 +504,7 @@ namespace Weldalio.DataVisualization
                                     Type = color[3],
                                     Width = Convert.ToInt32(color[4]),
                                     IsShow = ((color[5] == "True") ? 1 : 0) == 1 ? true : false,
-                                    demical = color[6]
+                                    demical = color.Length > 6 ? color[6] : ""
                                 };
                                 
                                 ListLineParam.Add(info);
@@ -547,7 +548,7 @@ namespace Weldalio.DataVisualization
                         Regex paramvalue = new Regex(@"\d+");                       //对跟的参数取值
                         int param = Convert.ToInt32(paramvalue.Match(match.Value).Value);
 
-                        string name = s.Substring(0, s2.IndexOf("=Param"));
+                        string name = s2.Substring(0, s2.IndexOf("=Param"));
                         ListNameToParam.Add(new KeyValuePair<string, int>(name, param));
                     }
                 }
@@ -738,13 +739,15 @@ namespace Weldalio.DataVisualization
                 SeriesListPoint tp = null;
                 if (DicNameToOutPutValue.TryGetValue(Field_Name, out tp))
                 {
-                    if (i >= tp.ListData.Count)
+                    int pos = i - begin_index;
+                    if (pos < 0 || pos >= tp.ListData.Count)
                     {
                         return double.NaN;
                     }    
-                    // Indexes the saved points by position, not by bar. This matches bar i only
-                    // when the series was saved for every bar from index 0.
-                    return tp.ListData[i].ListData[0];
+                    // Indexes the saved points by position from begin_index, since save drops bars
+                    // before it. This matches bar i only when the series was saved for every bar
+                    // from begin_index.
+                    return tp.ListData[pos].ListData[0];
                 }
 
                 List<double> tp_temp;
@@ -837,6 +840,7 @@ namespace Weldalio.DataVisualization
             var titles = doc.DocumentNode.SelectNodes("//div[starts-with(@class,'f14  newconcept')]"); //找到5个a标签有的后缀是1 有的后缀是2
             
             string output_string = " 所属概念:";
+            if (titles != null)
             foreach (var t in titles)
             {
                 foreach (var t1 in t.ChildNodes)
@@ -855,6 +859,7 @@ namespace Weldalio.DataVisualization
             var docs1 = web.Load(url);
             var node = docs1.DocumentNode.SelectSingleNode("//*[@id=\"liftban\"]/div[2]/div/table/tbody");
             
+            if (node != null)
             foreach (var tr in node.ChildNodes)
             {
                 var arr = tr.InnerText.Split(new char[] { '\r', '\n', '\t', ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -950,7 +955,8 @@ namespace Weldalio.DataVisualization
             string output_string = "";
             string url = "http://basic.10jqka.com.cn/" + CurSecurity.Code + "/equity.html";
             var docs1 = web.Load(url);
-            var nodes = docs1.DocumentNode.SelectSingleNode("//*[@id=\"liftban\"]/div[2]/div/table/tbody").ChildNodes;
+            var liftban_node = docs1.DocumentNode.SelectSingleNode("//*[@id=\"liftban\"]/div[2]/div/table/tbody");
+            var nodes = liftban_node != null ? liftban_node.ChildNodes : null;
             if (nodes != null)
             {
                 foreach (var tr in nodes)
@@ -1569,8 +1575,8 @@ namespace Weldalio.DataVisualization
             if (i == 0 || param == 1)
             {
                 if(!last_value_dic.Keys.Contains(now_index))
-                    last_value_dic[now_index] = Convert.ToDouble(value_list[0]);
-                now_value_temp = Convert.ToDouble(value_list[0]);
+                    last_value_dic[now_index] = Convert.ToDouble(value_list[i]);
+                now_value_temp = Convert.ToDouble(value_list[i]);
                 return now_value_temp;
             }
 
@@ -2225,14 +2231,26 @@ namespace Weldalio.DataVisualization
         {
             if (List_Line_info.Count > 0)
             {
-                List_Line_info[name].UnitType = type;
+                GetOrAddLineInfo(name).UnitType = type;
             }
+        }
+
+        private LineInfo GetOrAddLineInfo(string name)
+        {
+            LineInfo info = null;
+            if (!List_Line_info.TryGetValue(name, out info))
+            {
+                info = new LineInfo();
+                info.LineName = name;
+                List_Line_info[name] = info;
+            }
+            return info;
         }
         public void SetDemical(string name, string type)
         {
             if(List_Line_info.Count > 0)
             {
-                List_Line_info[name].demical = type;
+                GetOrAddLineInfo(name).demical = type;
             }
         }
 

@@ -326,7 +326,7 @@ namespace Weldalio.Sdk
                                 String[] list_temp = new_val.Split(',');
                                 if (list_temp.Length > 5)
                                 {
-                                    LineInfo temp = new LineInfo() { LineName = list_temp[0], ColorSechm = list_temp[1], Color = list_temp[2], Type = list_temp[3], Width = Convert.ToInt32(list_temp[4]), IsShow = list_temp[5] == "True" ? true : false, demical = list_temp[6] };
+                                    LineInfo temp = new LineInfo() { LineName = list_temp[0], ColorSechm = list_temp[1], Color = list_temp[2], Type = list_temp[3], Width = Convert.ToInt32(list_temp[4]), IsShow = list_temp[5] == "True" ? true : false, demical = list_temp.Length > 6 ? list_temp[6] : "" };
                                     ListLineParam.Add(temp);
                                 }
                             }
@@ -372,7 +372,7 @@ namespace Weldalio.Sdk
                             //匹配参数
                             Regex reg_rg = new Regex(@"\d+");
                             int param = Convert.ToInt32(reg_rg.Match(match.Value).Value);
-                            string name = text.Substring(0, val.IndexOf("=Param"));
+                            string name = val.Substring(0, val.IndexOf("=Param"));
                             ListNameToParam.Add(new KeyValuePair<string, Int32>(name, param));
                         }
                     }
@@ -553,12 +553,14 @@ namespace Weldalio.Sdk
                 SeriesListPoint point_value;
                 if (DicNameToOutPutValue.TryGetValue(Field_Name, out point_value))
                 {
-                    // Indexes by position among saved points, not by bar date.
-                    if (i >= point_value.ListData.Count)
+                    // Indexes by position among saved points from begin_index, since save drops
+                    // bars before it.
+                    int pos = i - begin_index;
+                    if (pos < 0 || pos >= point_value.ListData.Count)
                     {
                         return Double.NaN;
                     }
-                    return point_value.ListData[i].ListData[0];
+                    return point_value.ListData[pos].ListData[0];
                 }
                 List<Double> temp_value;
                 if (DicNameToTempValue.TryGetValue(Field_Name, out temp_value))
@@ -1098,18 +1100,30 @@ namespace Weldalio.Sdk
         //设置单位
         private void SetUnit(String name, string type)
         {
-            // The name must already have a line entry, for example one created by set_color.
+            // A name with no line entry yet, for example one not set by set_color, gets its own.
             if (List_Line_info.Count > 0)
             {
-                List_Line_info[name].UnitType = type;
+                GetOrAddLineInfo(name).UnitType = type;
             }
+        }
+
+        private LineInfo GetOrAddLineInfo(String name)
+        {
+            LineInfo info;
+            if (!List_Line_info.TryGetValue(name, out info))
+            {
+                info = new LineInfo();
+                info.LineName = name;
+                List_Line_info[name] = info;
+            }
+            return info;
         }
         //设置所绘制线段的小数点位数
         private void SetDemical(String name, string type)
         {
             if (List_Line_info.Count > 0)
             {
-                List_Line_info[name].demical = type;
+                GetOrAddLineInfo(name).demical = type;
             }
         }
 

@@ -38,5 +38,21 @@ namespace Weldalio.Tests.Charting
             Assert.Equal(4.0, bridge.HHV(close, 10, 3));
             Assert.Equal(1.0, bridge.LLV(close, 10, 1));
         }
+
+        [Fact]
+        public void AOneBarAverageIsTheBarItself()
+        {
+            var bridge = new PythonFunction();
+            Assert.Equal(14.0, bridge.EMA(Series(10, 12, 14), 1, 2));
+        }
+
+        [Fact]
+        public void AUnitForALineWithNoStyleYetGivesItOne()
+        {
+            var bridge = new PythonFunction();
+            bridge.List_Line_info["ma5"] = new LineInfo { LineName = "ma5" };
+            bridge.SetUnit("ma10", "%");
+            Assert.Equal("%", bridge.List_Line_info["ma10"].UnitType);
+        }
     }
 }

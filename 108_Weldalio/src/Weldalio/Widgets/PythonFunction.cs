@@ -37,9 +37,9 @@ namespace Weldalio.Widgets
             // running in the background and the outputs gathered so far are returned with
             // is_run_finish set to false.
             await System.Threading.Tasks.Task.WhenAny(task, System.Threading.Tasks.Task.Delay(8000));
-            // Only a task that is still Running counts as unfinished. A task that completed or
-            // faulted counts as finished.
-            if (task.Status != System.Threading.Tasks.TaskStatus.Running)
+            // Only a task that completed, faulted or was cancelled counts as finished. A task still
+            // running or not yet started counts as unfinished.
+            if (task.IsCompleted)
             {
                 is_task_finish = true;
             }
@@ -121,7 +121,9 @@ namespace Weldalio.Widgets
                                 break;
                             }
 
-                            Microsoft.Scripting.Interpreter.InterpretedFrameInfo[] val = (Microsoft.Scripting.Interpreter.InterpretedFrameInfo[])item.Value;
+                            Microsoft.Scripting.Interpreter.InterpretedFrameInfo[] val = item.Value as Microsoft.Scripting.Interpreter.InterpretedFrameInfo[];
+                            if (val == null)
+                                continue;
                             if (val.Length < 1)
                                 break;
                             // If the top interpreted frame has no debug info, the next frame down
@@ -519,7 +521,7 @@ namespace Weldalio.Widgets
                                     if (arry_param.Length > 5)
                                     {
                                         LineInfo info = new LineInfo() { LineName = arry_param[0], ColorSechm = arry_param[1], Color = arry_param[2], Type = arry_param[3],
-                                            Width = Convert.ToInt32(arry_param[4]) , IsShow = arry_param[5] == "True" ? true : false, demical = arry_param[6] };
+                                            Width = Convert.ToInt32(arry_param[4]) , IsShow = arry_param[5] == "True" ? true : false, demical = arry_param.Length > 6 ? arry_param[6] : "" };
                                         ListLineParam.Add(info);
                                     }
 
@@ -565,7 +567,7 @@ namespace Weldalio.Widgets
                             {
                                 Regex r2 = new Regex(@"\d+");
                                 int nNum = Convert.ToInt32(r2.Match(m.Value).Value);
-                                string strName = str.Substring(0,str_trim.IndexOf("=Param"));
+                                string strName = str_trim.Substring(0,str_trim.IndexOf("=Param"));
                                 ListNameToParam.Add(new KeyValuePair<string, int>(strName, nNum));
                             }
                         }
@@ -779,13 +781,14 @@ namespace Weldalio.Widgets
             SeriesListPoint list_point = null;
             if (DicNameToOutPutValue.TryGetValue(Field_Name, out list_point))
             {
-                // Saved series are indexed by the order of saving, not by bar index, so they line
-                // up only when saving started at bar 0.
-                if (i >= list_point.ListData.Count)
+                // Saved series are indexed by the order of saving from begin_index, since save
+                // drops bars before it, so they line up only when saving started at begin_index.
+                int pos = i - begin_index;
+                if (pos < 0 || pos >= list_point.ListData.Count)
                 {
                     return double.NaN;
                 }
-                return list_point.ListData[i].ListData[0];
+                return list_point.ListData[pos].ListData[0];
             }
 
             //回测 调试参数时要用的数据
@@ -877,6 +880,7 @@ namespace Weldalio.Widgets
             HtmlAgilityPack.HtmlNodeCollection collection = htmldoc.DocumentNode.SelectNodes("//div[starts-with(@class,'f14  newconcept')]");
 
             strResult += " 所属概念:";
+            if (collection != null)
             foreach (HtmlAgilityPack.HtmlNode node in collection)
             {
                 foreach (HtmlAgilityPack.HtmlNode nodeChild in node.ChildNodes)
@@ -890,10 +894,11 @@ namespace Weldalio.Widgets
 
             var htmldoc2 = web.Load(sUrl + "equity.html");
 
-            HtmlAgilityPack.HtmlNodeCollection collection2 = htmldoc2.DocumentNode.SelectSingleNode("//*[@id=\"liftban\"]/div[2]/div/table/tbody").ChildNodes;
+            HtmlAgilityPack.HtmlNodeCollection collection2 = htmldoc2.DocumentNode.SelectSingleNode("//*[@id=\"liftban\"]/div[2]/div/table/tbody")?.ChildNodes;
             //解禁：
             strResult += "\r\n\r\n";
 
+            if (collection2 != null)
             foreach (HtmlAgilityPack.HtmlNode node in collection2)
             {
                 string strRealInnerText = node.InnerText;
@@ -991,7 +996,7 @@ namespace Weldalio.Widgets
                 string output_string="";
 
                 bool nolift = true;
-                HtmlAgilityPack.HtmlNodeCollection collection = htmldoc.DocumentNode.SelectSingleNode("//*[@id=\"liftban\"]/div[2]/div/table/tbody").ChildNodes;
+                HtmlAgilityPack.HtmlNodeCollection collection = htmldoc.DocumentNode.SelectSingleNode("//*[@id=\"liftban\"]/div[2]/div/table/tbody")?.ChildNodes;
                 if (collection != null)
                 {
                     foreach (HtmlAgilityPack.HtmlNode node in collection)
@@ -1800,10 +1805,10 @@ namespace Weldalio.Widgets
             if (i == 0|| param==1)
             {
                 if (!DicStepToValue.Keys.Contains(sStepKey))
-                    DicStepToValue[sStepKey] = Convert.ToDouble(value_list[0]);
+                    DicStepToValue[sStepKey] = Convert.ToDouble(value_list[i]);
                 //上一个步骤的EMA值
 
-                emaVal = Convert.ToDouble(value_list[0]);
+                emaVal = Convert.ToDouble(value_list[i]);
                 return emaVal;
             }
             
@@ -2510,19 +2515,30 @@ namespace Weldalio.Widgets
         }
         public void SetUnit(string name, string type)
         {
-            // This applies only once some line info exists, and then the name must already be
-            // present or it throws.
+            // This applies only once some line info exists; a name not yet present gets its own.
             if (List_Line_info.Count > 0)
             {
-                List_Line_info[name].UnitType = type;
+                GetOrAddLineInfo(name).UnitType = type;
             }
 
+        }
+
+        private LineInfo GetOrAddLineInfo(string name)
+        {
+            LineInfo info = null;
+            if (!List_Line_info.TryGetValue(name, out info))
+            {
+                info = new LineInfo();
+                info.LineName = name;
+                List_Line_info[name] = info;
+            }
+            return info;
         }
         public void SetDemical(string name, string type)
         {
             if(List_Line_info.Count>0)
             {
-                List_Line_info[name].demical = type;
+                GetOrAddLineInfo(name).demical = type;
             }
 
 
