@@ -361,6 +361,7 @@ namespace Weldalio.DataVisualization
 
 		private enum PendingReplotType { None, DataGrid, SpecificRows, Background }
 		private PendingReplotType _pendingReplotType = PendingReplotType.None;
+		private readonly HashSet<int> _pendingReplotRows = new();
 
 		private readonly Dictionary<PaintGridEventType, GridNotifyEventHandler> _eventHandlerDic = new Dictionary<PaintGridEventType, GridNotifyEventHandler>();
 		private readonly Dictionary<IPaintGridFunction, HashSet<PaintGridEventType>> _functionEventMap = new Dictionary<IPaintGridFunction, HashSet<PaintGridEventType>>();
@@ -514,6 +515,8 @@ namespace Weldalio.DataVisualization
 			if (this._requestAgaintimer != null)
 			{
 				this._requestAgaintimer.Elapsed -= this.RequestAgaintimer_Request;
+				this._requestAgaintimer.Stop();
+				this._requestAgaintimer.Dispose();
 				this._requestAgaintimer = null;
 			}
 		}
@@ -1158,38 +1161,41 @@ namespace Weldalio.DataVisualization
 
 		private void BackgroundRefreshTimer_Elapsed(object sender, ElapsedEventArgs e)
 		{
-			if (_backgroundCheckList.Count == 0)
-			{
-				return;
-			}
 			var replotSecurities = new List<Security>();
 			var expiredSecurities = new List<Security>();
-			foreach (var item in _backgroundCheckList)
+			lock (_backgroundCheckList)
 			{
-				// 价格变动的背景色保持3秒后清除
-				if ((DateTime.Now - item.Value).TotalMilliseconds >= 3000)
+				if (_backgroundCheckList.Count == 0)
 				{
-					// The clearing is tied to the latest column only, since only that field sets a
-					// flash background in UpdateCellData.
-					if (_dataProvider.AllDisplayedData.TryGetValue(item.Key, out var cellDataDict)
-						&& cellDataDict.TryGetValue(QuoteFields.latest.FieldID, out var cellData)
-						&& !string.IsNullOrEmpty(cellData.BackgroundBrushKey))
+					return;
+				}
+				foreach (var item in _backgroundCheckList)
+				{
+					// 价格变动的背景色保持3秒后清除
+					if ((DateTime.Now - item.Value).TotalMilliseconds >= 3000)
 					{
-						cellData.BackgroundBrushKey = string.Empty;
+						// The clearing is tied to the latest column only, since only that field sets a
+						// flash background in UpdateCellData.
+						if (_dataProvider.AllDisplayedData.TryGetValue(item.Key, out var cellDataDict)
+							&& cellDataDict.TryGetValue(QuoteFields.latest.FieldID, out var cellData)
+							&& !string.IsNullOrEmpty(cellData.BackgroundBrushKey))
+						{
+							cellData.BackgroundBrushKey = string.Empty;
+							replotSecurities.Add(item.Key);
+						}
+						expiredSecurities.Add(item.Key);
+					}
+					else
+					{
 						replotSecurities.Add(item.Key);
 					}
-					expiredSecurities.Add(item.Key);
 				}
-				else
+				// Removal runs after the loop because a Dictionary cannot be changed while it is
+				// enumerated.
+				foreach (var expired in expiredSecurities)
 				{
-					replotSecurities.Add(item.Key);
+					_backgroundCheckList.Remove(expired);
 				}
-			}
-			// Removal runs after the loop because a Dictionary cannot be changed while it is
-			// enumerated.
-			foreach (var expired in expiredSecurities)
-			{
-				_backgroundCheckList.Remove(expired);
 			}
 			if (replotSecurities.Count > 0)
 			{
@@ -1853,7 +1859,10 @@ namespace Weldalio.DataVisualization
 						}
 						// Recording the time hands the cell to BackgroundRefreshTimer_Elapsed,
 						// which keeps redrawing it and clears the background after 3000 ms.
-						_backgroundCheckList[repliedSecurity] = DateTime.Now;
+						lock (_backgroundCheckList)
+						{
+							_backgroundCheckList[repliedSecurity] = DateTime.Now;
+						}
 					}
 					cellDataModel.SourceData = tempD;
 				}
@@ -2409,6 +2418,10 @@ namespace Weldalio.DataVisualization
 		{
 			try
 			{
+				lock (_pendingReplotRows)
+				{
+					_pendingReplotRows.UnionWith(rowIndexs);
+				}
 				AbortPushUIOperation(PendingReplotType.SpecificRows);
 				_pendingReplotType = PendingReplotType.SpecificRows;
 				_pushUIOperation = Dispatcher.InvokeAsync(() =>
@@ -2419,8 +2432,13 @@ namespace Weldalio.DataVisualization
 						this._isPlotedGridLine = true;
 						this._dataGridPanel.ReplotGridLines(this.IsDrawGridHeaderLines, this.IsDrawGridDataLines);
 					}
-					// The row list is copied when the queued delegate runs on the UI thread.
-					var ary = rowIndexs.ToArray();
+					// Rows gathered since the last row redraw are taken when the queued delegate runs on the UI thread.
+					int[] ary;
+					lock (_pendingReplotRows)
+					{
+						ary = _pendingReplotRows.ToArray();
+						_pendingReplotRows.Clear();
+					}
 					_dataGridPanel.ReplotSpecificRows(ary);
 				});
 			}
@@ -2558,9 +2576,9 @@ namespace Weldalio.DataVisualization
 		private void SaveScheme()
 		{
 			// Saves within 500 ms of each other collapse into one; the debouncer is static and
-			// uses one key, so saves from every grid instance share it.
+			// uses one key per board type, so saves from grids of the same board type share it.
 			_debouncer.Debounce(
-			    key: SAVE_SCHEME_KEY,
+			    key: SAVE_SCHEME_KEY + "_" + this._mBoardType.ToString(),
 			    action: () => ExecuteSaveSchemeAsync(),
 			    delay: TimeSpan.FromMilliseconds(500)); // 500ms防抖延迟
 		}
@@ -3976,6 +3994,8 @@ namespace Weldalio.DataVisualization
 			if (this._requestAgaintimer != null)
 			{
 				this._requestAgaintimer.Elapsed -= this.RequestAgaintimer_Request;
+				this._requestAgaintimer.Stop();
+				this._requestAgaintimer.Dispose();
 				this._requestAgaintimer = null;
 			}
 			if (this._requestOptionArgTimer != null)
@@ -3995,12 +4015,9 @@ namespace Weldalio.DataVisualization
 			_functionEventMap.Clear();
 			_dataGridPanel.RecycleAllVisuals();
 
-			// Unsubscribes from block changes only if the block still exists in the list; this
-			// matches the condition under which RequestBlockSecurities subscribed.
-			if (BlockStockManager.current.GetBlockList().FirstOrDefault(a => a.id.Equals(GridBlock.id)) != null)
-			{
-				DistributedEventBus.Instance.Unsubscribe<BlockStockSubItemChangedArg>(BloclStockChangeds);
-			}
+			// Unsubscribes from block changes even if the block no longer exists in the list;
+			// removing a handler that was never added is harmless.
+			DistributedEventBus.Instance.Unsubscribe<BlockStockSubItemChangedArg>(BloclStockChangeds);
 			QuoteReplayManager.UnsubscribeEnterReplayEvent(_ownWindowId, HandleQuoteReplayBehaviorEvent);
 			base.Dispose();
 		}

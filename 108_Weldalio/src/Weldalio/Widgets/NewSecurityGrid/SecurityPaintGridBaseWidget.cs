@@ -2303,6 +2303,8 @@ namespace Weldalio.Widgets.NewSecurityGrid
             if (_requestAgaintimer != null)
             {
                 _requestAgaintimer.Elapsed -= RequestAgaintimer_Request;
+                _requestAgaintimer.Stop();
+                _requestAgaintimer.Dispose();
                 _requestAgaintimer = null;
             }
         }
@@ -2518,6 +2520,8 @@ namespace Weldalio.Widgets.NewSecurityGrid
             if (_requestAgaintimer != null)
             {
                 _requestAgaintimer.Elapsed -= RequestAgaintimer_Request;
+                _requestAgaintimer.Stop();
+                _requestAgaintimer.Dispose();
                 _requestAgaintimer = null;
             }
             QuoteReplayManager.UnsubscribeEnterReplayEvent(_ownWindowId, this.HandleQuoteReplayBehaviorEvent);
