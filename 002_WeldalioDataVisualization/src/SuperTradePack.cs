@@ -383,7 +383,7 @@ namespace Weldalio.DataVisualization
         {
             _auctionTrendPolyLinePlotter.IsDrawtEllpsesPoint = flag;
             _auctionMaPolyLinePlotter.IsDrawtEllpsesPoint = flag;
-            _auctionCloseTrendPolyLinePlotter.IsDrawtEllpsesPoint = true;
+            _auctionCloseTrendPolyLinePlotter.IsDrawtEllpsesPoint = flag;
         }
 
         private void SetCloseAuctionRectangleParameters(double auctionCloseWidth)

@@ -220,7 +220,7 @@ namespace Weldalio.DataVisualization
         {
             _auctionTrendPolyLinePlotter.IsDrawtEllpsesPoint = flag;
             _auctionMaPolyLinePlotter.IsDrawtEllpsesPoint = flag;
-            _auctionCloseTrendPolyLinePlotter.IsDrawtEllpsesPoint = true;
+            _auctionCloseTrendPolyLinePlotter.IsDrawtEllpsesPoint = flag;
         }
 
         /// <summary>
