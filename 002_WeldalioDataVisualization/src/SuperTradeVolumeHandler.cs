@@ -265,12 +265,12 @@ namespace Weldalio.DataVisualization
                         {
                             _volumeSeriesData.Points.Add(new PolyLinePoint(firstValue / _trendDataHandler.security.Market.Info.ShareCountPerUnit,
                                 dateTime));
+                            _listVolumePointsInfo.Add(new PointInfo(dateTime, firstValue, pen));
                         }
                         // Adding the bar and the imbalance and then a 20% margin keeps the tallest
                         // stacked bar below the top of the axis. For example 800 + 200 shares at
                         // 100 per unit gives 12.
-                        _auctionMax = Math.Max((firstValue + askVolume) * 1.2 / _trendDataHandler.security.Market.Info.ShareCountPerUnit, _auctionMax);
-                        _listVolumePointsInfo.Add(new PointInfo(dateTime, firstValue, pen));
+                        _auctionMax = Math.Max(((double.IsNaN(firstValue) ? 0 : firstValue) + askVolume) * 1.2 / _trendDataHandler.security.Market.Info.ShareCountPerUnit, _auctionMax);
                         if (isNormal)
                         {
                             _listBidPointsInfo.Add(new PointInfo(dateTime, askVolume, pen));
