@@ -256,6 +256,7 @@ namespace Weldalio.DataVisualization
                 }
                 DateTime date = this.tickPack.GetLastShowTime();
                 double mouseX = this.tickPack.GetMouseXByDatetime(date);
+                e.Handled = true;
                 // The anchor x is taken from the last shown time so that this tick keeps its
                 // screen position across the zoom.
                 if (await this.tickPack.ZoomIn(date, mouseX))
@@ -264,7 +265,6 @@ namespace Weldalio.DataVisualization
                     this.InitAllParameter();
                     this.ReplotAllChart();
                 }
-                e.Handled = true;
 
                 WeldalioBratenor.Current.SendActionOnce(24994, "candle_button_small", PageNames.QuotationPage, BratenorInputDevice.Unknown, BratenorUserInput.Unknown, BratenorBurying.Unknown, new string[] { "K线缩小" });
             };
@@ -485,6 +485,7 @@ namespace Weldalio.DataVisualization
                 e.Handled = true;
                 return;
             }
+            e.Handled = true;
             // Moving past the visible range may scroll the view. In that case all charts are
             // recomputed before the cross line is placed.
             if (await this.tickPack.IsNeedReplotWhenTickMoved(offest, crossLineController.CurrentDateTime))
@@ -495,7 +496,6 @@ namespace Weldalio.DataVisualization
             }
             
             UpdateCrossLineAndTitle(mouseOveredChart, offest,  crossLineController.CurrentDateTime );
-            e.Handled = true;
         }
 
         /// <summary>
