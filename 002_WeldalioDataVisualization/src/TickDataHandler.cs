@@ -276,13 +276,12 @@ namespace Weldalio.DataVisualization
                 }
             }
 
-            // Captured before the await. The reply is applied only if the security it names is
-            // still in the handler's data, so a reply that returns after the security changed is
-            // discarded.
+            // Captured before the await. The reply is applied only while that security is still
+            // the handler's, so a reply that returns after the security changed is discarded.
             var capturedSecurity = security;
             var reply = new RealtimeReplyData(await DataCenterWrap.RequestRealtimeV2(200, se.Market,
                 new List<Code>() { se.Code }, preFields), se, preFields);
-            if (Security.IsNullOrBad(capturedSecurity) || !reply.data.TryGetValue(capturedSecurity, out var values)) return;
+            if (Security.IsNullOrBad(capturedSecurity) || this.security != capturedSecurity || !reply.data.TryGetValue(capturedSecurity, out var values)) return;
             if (values.TryGetValue(QuoteFields.security_name, out var name) && name != null)
             {
                 _securityName = name.ToString();
@@ -366,7 +365,8 @@ namespace Weldalio.DataVisualization
             // Guards against a shrinking cache, which would otherwise pull the window start
             // backwards.
             if (nResultCount < 0) nResultCount = 0;
-            IndexOfFirstKlineInCache += nResultCount;
+            if (IndexOfFirstKlineInCache >= 0)
+                IndexOfFirstKlineInCache += nResultCount;
         }
 
         /// <summary>
@@ -979,7 +979,7 @@ namespace Weldalio.DataVisualization
             string name = _securityName;
             if (security.Market.IsOption() || security.IsOtcFund())
             {
-                CodeDBHelper.GetOptionDisplayCode(security);
+                name = CodeDBHelper.GetOptionDisplayCode(security);
             }
             tick_series_cache_dic.TryGetValue(dateTime, out Dictionary<Field, FieldValue> data);
             if (data == null)

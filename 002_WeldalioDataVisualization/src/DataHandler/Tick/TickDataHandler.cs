@@ -156,7 +156,7 @@ namespace Weldalio.DataVisualization.DataHandler.Tick
 
             var rsp_protocol = await NewProtocol.DataCenter.RequestRealtimeV2(200, se.Market, new List<Code> { se.Code }, pre_fields, "");
             var rsp = new RealtimeReplyData(rsp_protocol, se, pre_fields);
-            if (rsp.data.ContainsKey(se))
+            if (se == this.security && rsp.data.ContainsKey(se))
             {
                 var d = rsp.data[se];
                 _securityName = d[QuoteFields.security_name].ToString();
