@@ -47,7 +47,7 @@ namespace Weldalio.DataVisualization
                 // Always reads the left axis, so both sides show the same values and differ only
                 // in position.
                 double showValue = axis_y.ConvertRatioToValue(yRatio.YRatioValue);
-                FormattedText formattedText = ChartHelpers.GetFormattedText(GetDisplayValue(i, valueUnit, showValue, yAxisValueDisplay), Theme.Brushes[BrushKeys.Gray8], ChartHelpers.LabelFontSize);
+                FormattedText formattedText = ChartHelpers.GetFormattedText(GetDisplayValue(i, valueUnit, showValue, yAxisValueDisplay), yRatio.YRatioColor ?? Theme.Brushes[BrushKeys.Gray8], ChartHelpers.LabelFontSize);
                 Point drawPoint;
                 if (axis_Position == AxisPosition.Left)
                 {
