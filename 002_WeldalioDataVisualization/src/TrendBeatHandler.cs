@@ -117,6 +117,10 @@ namespace Weldalio.DataVisualization
                     double current = f1.ValueAsDouble();
                     double new_value = f2.ValueAsDouble();
                     double ccount = new_value - preValue2;
+                    if (ccount < 0)
+                    {
+                        ccount = new_value;
+                    }
                     preValue2 = new_value;
                     if (!double.IsNaN(new_value) && double.IsNaN(ccount))
                     {
