@@ -270,13 +270,13 @@ namespace Weldalio.DataVisualization
             {
                 return;
             }
+            // The cache is cleared only after the reply's code is checked, so a foreign reply
+            // keeps the current bars.
+            volumeCacheDic.Clear();
             if (replyData.data == null || replyData.data.Count <= 0)
             {
                 return;
             }
-            // The cache is cleared only after the reply is checked, so an empty or foreign reply
-            // keeps the current bars.
-            volumeCacheDic.Clear();
 
             int indexListLen = replyData.data.Count;
             for (int i = 0; i < indexListLen; i++)
@@ -398,6 +398,7 @@ namespace Weldalio.DataVisualization
                     else
                     {
                         volumeCacheDic[useTime].Volume += dVolume;
+                        volumeCacheDic[useTime].Latest = latest;
                     }
                 }
             }

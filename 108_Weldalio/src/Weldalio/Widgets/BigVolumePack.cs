@@ -164,12 +164,13 @@ namespace Weldalio.Widgets
             {
                 return;
             }
-            // An empty reply returns before the cache is cleared, so the previous cache is kept.
+            // The cache is cleared before an empty reply returns, so no bars of the previous
+            // security are kept.
+            volumeCacheDic.Clear();
             if (replyData_historyTrend.data == null || replyData_historyTrend.data.Count <= 0)
             {
                 return;
             }
-            volumeCacheDic.Clear();
             foreach (var item in replyData_historyTrend.data)
             {
                 double v = item.values[QuoteFields.latest_transaction_volume].ValueAsDouble();
