@@ -85,9 +85,10 @@ namespace Weldalio.DataVisualization
                 if (TryGetFieldValueAsDouble(item.field_values, QuoteFields.latest, out close_value))
                 {
                     // A push marker with no update is replaced by the running value cur_val, which
-                    // is never reassigned here, so such prices always become 0.
+                    // holds the most recent price kept so far.
                     if (close_value.IsPushNoUpdate())
                         close_value = cur_val;
+                    cur_val = close_value;
                     this.bbi_series.Points.Add(new PolyLinePoint(0, item.date_time));
                     this.upr_series.Points.Add(new PolyLinePoint(0, item.date_time));
                     this.dwn_series.Points.Add(new PolyLinePoint(0, item.date_time));
