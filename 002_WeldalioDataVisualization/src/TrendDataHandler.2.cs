@@ -307,15 +307,15 @@ namespace Weldalio.DataVisualization
                     return;
                 }
                 var rep = await Weldalio.Core.DataCenter.DataAccessor.RequestCallAuctionDataAsync(parameters);
-                // A failed reply for a security that is still current still reaches the handler
-                // below, so the cache can be replaced by an error reply or by null.
-                if (rep != null && rep.ErrorCode != BussinessResponseCode.Succeeded)
+                // A failed or null reply, or a reply for a security that is no longer current,
+                // never reaches the handler below.
+                if (rep == null || rep.ErrorCode != BussinessResponseCode.Succeeded)
                 {
-                    if (!reqSecurity.Equals(security))
-                    {
-                        return;
-                    }
-
+                    return;
+                }
+                if (!reqSecurity.Equals(security))
+                {
+                    return;
                 }
 
                 // The reply replaces the opening or closing cache as a whole; nothing is merged
