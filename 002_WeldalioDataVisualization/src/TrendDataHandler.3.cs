@@ -453,9 +453,9 @@ namespace Weldalio.DataVisualization
             else if (historyTrendReplyData.data_ex.ContainsKey(QuoteFields.prev_close) ||
                      historyTrendReplyData.data_ex.ContainsKey(QuoteFields.pre_settlement))
             {
-                // This indexer assumes prev_close exists, but the branch can also be entered when
-                // only pre_settlement is present.
-                var resultValueTemp = historyTrendReplyData.data_ex[QuoteFields.prev_close];
+                // This indexer falls back to pre_settlement when prev_close is absent, because the
+                // branch can also be entered when only pre_settlement is present.
+                var resultValueTemp = historyTrendReplyData.data_ex[historyTrendReplyData.data_ex.ContainsKey(QuoteFields.prev_close) ? QuoteFields.prev_close : QuoteFields.pre_settlement];
                 double resultValue = resultValueTemp.ValueAsDouble();
                 // Options and markets whose change is measured against settlement use
                 // pre_settlement when it is available.

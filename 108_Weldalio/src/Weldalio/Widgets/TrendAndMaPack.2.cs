@@ -805,7 +805,7 @@ namespace Weldalio.Widgets
             {
                 if (trend_replied.data_ex.ContainsKey(Core.QuoteFields.prev_close) || trend_replied.data_ex.ContainsKey(Core.QuoteFields.pre_settlement))
                 {
-                    var prev_close = trend_replied.data_ex[Core.QuoteFields.prev_close].ValueAsDouble();
+                    var prev_close = trend_replied.data_ex[trend_replied.data_ex.ContainsKey(Core.QuoteFields.prev_close) ? Core.QuoteFields.prev_close : Core.QuoteFields.pre_settlement].ValueAsDouble();
                     // Futures, spot and options take the previous settlement when present and fall
                     // back to the previous close.
                     if (_security.Market.IsFutureOrSpot() || _security.Market.IsOption())
