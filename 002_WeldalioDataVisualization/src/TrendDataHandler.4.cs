@@ -140,7 +140,7 @@ namespace Weldalio.DataVisualization
             }
             foreach (var trendReplyDataItem in trendReplyDataItems)
             {
-                double latestPrice = trendReplyDataItem.field_values[QuoteFields.latest].ValueAsDouble();
+                double latestPrice = trendReplyDataItem.field_values.ContainsKey(QuoteFields.latest) ? trendReplyDataItem.field_values[QuoteFields.latest].ValueAsDouble() : Double.NaN;
                 if (!double.IsNaN(latestPrice))
                 {
                     if (latestPrice > trendMax) trendMax = latestPrice;
@@ -179,10 +179,10 @@ namespace Weldalio.DataVisualization
         {
             bool result = false;
             // Only the last trade session of the market matters for the futures restart check.
-            // This line expects Market.Info to be non-null.
-            var tradeTime = CalSecurity.Market.Info.TradeTime.LastOrDefault();
+            // Without Market.Info there is no session stop to compare against.
+            var tradeTime = CalSecurity.Market.Info != null ? CalSecurity.Market.Info.TradeTime.LastOrDefault() : default;
             if (!IsRecalculateBySecurity(CalSecurity) && GetFormattedDateTimeStr(PreTime) != GetFormattedDateTimeStr(DataItem.date_time)
-                || (IsRecalculateBySecurity(CalSecurity) && PreTime.Hour.Equals(tradeTime.stop.Hour) && PreTime.Minute.Equals(tradeTime.stop.Minute)))
+                || (IsRecalculateBySecurity(CalSecurity) && CalSecurity.Market.Info != null && PreTime.Hour.Equals(tradeTime.stop.Hour) && PreTime.Minute.Equals(tradeTime.stop.Minute)))
             {
                 result = true;
             }
@@ -416,11 +416,11 @@ namespace Weldalio.DataVisualization
                         {
                             double tempInteger = 0.0;
                             double tempLastVol = 0.0;
-                            // The walk runs over as many points as maSeriesData holds but reads
-                            // them from trendSeriesData by index, so it assumes both lists were
-                            // filled in step. compensated is always true here, so the early break
+                            // The walk reads the points from trendSeriesData by the index of
+                            // maSeriesData and stops at the end of the shorter of the two lists.
+                            // compensated is always true here, so the early break
                             // is never taken.
-                            for (int i = 0; i < maSeriesData.Points.Count; i++)
+                            for (int i = 0; i < maSeriesData.Points.Count && i < trendSeriesData.Points.Count; i++)
                             {
                                 if (!compensated && i == (maSeriesData.Points.Count - 1))
                                 {
@@ -687,7 +687,7 @@ namespace Weldalio.DataVisualization
                             {
                                 max_hlz_value = risetrend;
                             }
-                            trendSortedDict.Add(trendReplyDataItem.date_time, risetrend);
+                            trendSortedDict[trendReplyDataItem.date_time] = risetrend;
                         }
                     }
                     // Markets for which IsNeedReveal is true plot their average line without
