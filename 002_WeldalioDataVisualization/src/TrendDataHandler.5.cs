@@ -669,6 +669,7 @@ namespace Weldalio.DataVisualization
             AuctionSeriesData.Points.Clear();
             AuctionLeadIndexData.Points.Clear();
             AuctionCloseSeriesData.Points.Clear();
+            AuctionCloseLeadIndexData.Points.Clear();
             this.bidReplyData = null;
             this.auctionCloseReplyData = null;
             this.PreRealtimeCache?.Clear();
