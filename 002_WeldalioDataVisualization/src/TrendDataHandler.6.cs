@@ -170,7 +170,7 @@ namespace Weldalio.DataVisualization
 
 			var reply_data = new TrendReplyData(dataResponses, convertArgs);
 			//当天的交易日，请求获取均价线数据（昨收价）
-			if (string.IsNullOrEmpty(date))
+			if (string.IsNullOrEmpty(date) || (date == "0" && !_isHistoryTrend))
 			{
 				var dataResponse = await NewProtocol.DataCenter.RequestRealtimeV2(security, dataExFields);
 				RealtimeReplyData replied_data = new RealtimeReplyData(dataResponse, null);
@@ -463,9 +463,9 @@ namespace Weldalio.DataVisualization
 			// Maps the first timestamp of each day to its trading day before the merge, while both
 			// lists still hold their own first items.
 			_futuresMultipleTrendTimeIndex.TryAdd(repliedData.data[0].date_time, tradeDay);
-			var tradeDayCache = GetTradeDay(trendReplyDataCache.data);
 			if (trendReplyDataCache.data.Count > 0)
 			{
+				var tradeDayCache = GetTradeDay(trendReplyDataCache.data);
 				_futuresMultipleTrendTimeIndex.TryAdd(trendReplyDataCache.data[0].date_time, tradeDayCache);
 			}
 
