@@ -210,12 +210,13 @@ namespace Weldalio.DataVisualization
                     // Stepping past the last open auction point goes to the first trend point.
                     // While the open auction is still running, or when there is no trend data yet,
                     // it stays on the last auction point.
-                    polyLinePoint1 = this.IsInAuctionDuration(0) || this.trend_series_data.Points == null || !this.trend_series_data.Points.Any<PolyLinePoint>() ? this.AuctionSeriesData.Points.Last<PolyLinePoint>() : this.trend_series_data.Points.First<PolyLinePoint>();
+                    polyLinePoint1 = this.IsInAuctionDuration(0) || this.trend_series_data.Points == null || !this.trend_series_data.Points.Any<PolyLinePoint>() ? this.AuctionSeriesData.Points.LastOrDefault<PolyLinePoint>() : this.trend_series_data.Points.First<PolyLinePoint>();
                 }
                 else
                 {
                     int num2 = Math.Max(0, Math.Min(num, this.AuctionSeriesData.Points.Count - 1));
-                    polyLinePoint1 = this.AuctionSeriesData.Points[num2];
+                    if (this.AuctionSeriesData.Points.Count > 0)
+                        polyLinePoint1 = this.AuctionSeriesData.Points[num2];
                 }
             }
             else if (this._isAuctionShow && this.trend_series_data.Points != null && (this.trend_series_data.Points.Any<PolyLinePoint>() && polyLinePoint1 == null && date == this.trend_series_data.Points.First<PolyLinePoint>().DateTime && (this.AuctionSeriesData.Points != null && this.AuctionSeriesData.Points.Any<PolyLinePoint>())) && offset == -1)
@@ -255,7 +256,7 @@ namespace Weldalio.DataVisualization
                     // Stepping forward stays on the last trend point when it is in the same minute
                     // as date. Otherwise it wraps to the first point of the last multi-day series,
                     // or of the open auction series, or of the trend series.
-                    polyLinePoint1 = !(date.Minute == polyLinePoint2.DateTime.Minute) ? (this.MultipleTrendSeriesData.Count <= 0 ? (!this._isAuctionShow || this.AuctionSeriesData.Points == null || !this.AuctionSeriesData.Points.Any<PolyLinePoint>() ? this.trend_series_data.Points.FirstOrDefault<PolyLinePoint>() : this.AuctionSeriesData.Points.FirstOrDefault<PolyLinePoint>()) : (this.MultipleTrendSeriesData.LastOrDefault<PolyLineDataSet>() is PolyLineDataSet lastSeries ? lastSeries.Points.FirstOrDefault<PolyLinePoint>() : this.trend_series_data.Points.FirstOrDefault<PolyLinePoint>())) : polyLinePoint2;
+                    polyLinePoint1 = !(date.Date == polyLinePoint2.DateTime.Date && date.Hour == polyLinePoint2.DateTime.Hour && date.Minute == polyLinePoint2.DateTime.Minute) ? (this.MultipleTrendSeriesData.Count <= 0 ? (!this._isAuctionShow || this.AuctionSeriesData.Points == null || !this.AuctionSeriesData.Points.Any<PolyLinePoint>() ? this.trend_series_data.Points.FirstOrDefault<PolyLinePoint>() : this.AuctionSeriesData.Points.FirstOrDefault<PolyLinePoint>()) : (this.MultipleTrendSeriesData.LastOrDefault<PolyLineDataSet>() is PolyLineDataSet lastSeries ? lastSeries.Points.FirstOrDefault<PolyLinePoint>() : this.trend_series_data.Points.FirstOrDefault<PolyLinePoint>())) : polyLinePoint2;
                 }
                 if (polyLinePoint1 == null)
                     return new Tuple<System.Windows.Point, DateTime>(new System.Windows.Point(0.0, 0.0), date);
