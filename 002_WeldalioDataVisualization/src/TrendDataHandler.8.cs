@@ -107,7 +107,7 @@ namespace Weldalio.DataVisualization
                 }
 
                 // IndexOf needs an exact match and gives -1 when dateTime is not in scales.
-                return scales.IndexOf(dateTime);
+                return scales == null ? -1 : scales.IndexOf(dateTime);
             }
 
             return trendXAxisHandler.GetIndexByDatetime(dateTime);
