@@ -518,7 +518,7 @@ namespace Weldalio.DataVisualization
                 // The baseline is stored per overlay so later drawing can compute rise and fall
                 // against the same value used for the range here.
                 this.SecurityToPreCloseDic[sec] = prevClose;
-                yRange = GetYAxisRange(sec, true, thresholdValueFromPreclose, calculateData.TrendMax, calculateData.TrendMin);
+                yRange = GetYAxisRange(sec, true, prevClose, calculateData.TrendMax, calculateData.TrendMin);
             }
             catch (Exception ex)
             {
