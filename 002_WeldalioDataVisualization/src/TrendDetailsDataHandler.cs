@@ -231,42 +231,49 @@ public class TrendDetailsDataHandler : TrendDataHandler
       Security lastReqSecurity = reqSecurity;
       TrendReplyData perDayRequestData = await this.GetPerDayRequestAsync(reqSecurity);
       if (perDayRequestData.data == null || perDayRequestData.data_ex == null)
-        return;
-      DataResponseV2WithCacheInfo v2WithCacheInfo = await DataCenterExtension.RequestRealTimeV2WithCache(Weldalio.Sdk.NewProtocol.DataCenter, (IEnumerable<Security>) new List<Security>()
       {
-        reqSecurity
-      }, (IEnumerable<QuoteField>) this.GetPreRequestField(reqSecurity), "");
-      // Drop the reply if the date or security changed during the awaits, so an older request
-      // cannot overwrite newer state.
-      if (lastReqDate != this._historyTrendDate || lastReqSecurity != reqSecurity)
-        return;
-      this.preReplyData = new RealtimeReplyDataWithCache(v2WithCacheInfo, (IEnumerable<Security>) new List<Security>()
-      {
-        reqSecurity
-      }, (ICollection<QuoteField>) this.GetPreRequestField(reqSecurity));
-      this.CachePreRealtimeData((Dictionary<Security, Dictionary<Field, object>>) this.preReplyData.Data, this.security, false);
-      // The key lookup below reads prev_close directly, so it assumes prev_close is present
-      // whenever this branch is entered.
-      if (perDayRequestData.data_ex.ContainsKey((Field) QuoteFields.prev_close) || perDayRequestData.data_ex.ContainsKey((Field) QuoteFields.pre_settlement))
-      {
-        double num = perDayRequestData.data_ex[(Field) QuoteFields.prev_close].ValueAsDouble();
-        // Futures-style and option markets measure change against the previous settlement, falling
-        // back to the previous close when no settlement is returned.
-        if (this.security.Market.IsCalRisePercentByPreSettle() || this.security.Market.IsOption())
-          num = perDayRequestData.data_ex[(Field) (perDayRequestData.data_ex.ContainsKey((Field) QuoteFields.pre_settlement) ? QuoteFields.pre_settlement : QuoteFields.prev_close)].ValueAsDouble();
-        this.GridBaseLineValue = num;
-        // The value range starts at the base line and is widened later by the day's high and low.
-        this._trendMaxValue = this.GridBaseLineValue;
-        this._trendMinValue = this.GridBaseLineValue;
-        this.pre_settlement = this.GridBaseLineValue;
-        this.pre_close = this.GridBaseLineValue;
+        if (lastReqDate != this._historyTrendDate || !lastReqSecurity.Equals(this.security))
+          return;
+        this.TempTrendReplyData = (TrendReplyData) null;
       }
-      List<TrendReplyDataItem> replyDataItemList = new List<TrendReplyDataItem>();
-      foreach (TrendReplyDataItem trendReplyDataItem in perDayRequestData.data)
-        replyDataItemList.Add(trendReplyDataItem);
-      perDayRequestData = new TrendReplyData(replyDataItemList, perDayRequestData.data_ex);
-      this.TempTrendReplyData = perDayRequestData;
-      this.CalcaulateTradeTsc();
+      else
+      {
+        DataResponseV2WithCacheInfo v2WithCacheInfo = await DataCenterExtension.RequestRealTimeV2WithCache(Weldalio.Sdk.NewProtocol.DataCenter, (IEnumerable<Security>) new List<Security>()
+        {
+          reqSecurity
+        }, (IEnumerable<QuoteField>) this.GetPreRequestField(reqSecurity), "");
+        // Drop the reply if the date or security changed during the awaits, so an older request
+        // cannot overwrite newer state.
+        if (lastReqDate != this._historyTrendDate || !lastReqSecurity.Equals(this.security))
+          return;
+        this.preReplyData = new RealtimeReplyDataWithCache(v2WithCacheInfo, (IEnumerable<Security>) new List<Security>()
+        {
+          reqSecurity
+        }, (ICollection<QuoteField>) this.GetPreRequestField(reqSecurity));
+        this.CachePreRealtimeData((Dictionary<Security, Dictionary<Field, object>>) this.preReplyData.Data, this.security, false);
+        // The key lookup below reads prev_close when present and the previous settlement
+        // otherwise.
+        if (perDayRequestData.data_ex.ContainsKey((Field) QuoteFields.prev_close) || perDayRequestData.data_ex.ContainsKey((Field) QuoteFields.pre_settlement))
+        {
+          double num = perDayRequestData.data_ex[(Field) (perDayRequestData.data_ex.ContainsKey((Field) QuoteFields.prev_close) ? QuoteFields.prev_close : QuoteFields.pre_settlement)].ValueAsDouble();
+          // Futures-style and option markets measure change against the previous settlement, falling
+          // back to the previous close when no settlement is returned.
+          if (this.security.Market.IsCalRisePercentByPreSettle() || this.security.Market.IsOption())
+            num = perDayRequestData.data_ex[(Field) (perDayRequestData.data_ex.ContainsKey((Field) QuoteFields.pre_settlement) ? QuoteFields.pre_settlement : QuoteFields.prev_close)].ValueAsDouble();
+          this.GridBaseLineValue = num;
+          // The value range starts at the base line and is widened later by the day's high and low.
+          this._trendMaxValue = this.GridBaseLineValue;
+          this._trendMinValue = this.GridBaseLineValue;
+          this.pre_settlement = this.GridBaseLineValue;
+          this.pre_close = this.GridBaseLineValue;
+        }
+        List<TrendReplyDataItem> replyDataItemList = new List<TrendReplyDataItem>();
+        foreach (TrendReplyDataItem trendReplyDataItem in perDayRequestData.data)
+          replyDataItemList.Add(trendReplyDataItem);
+        perDayRequestData = new TrendReplyData(replyDataItemList, perDayRequestData.data_ex);
+        this.TempTrendReplyData = perDayRequestData;
+        this.CalcaulateTradeTsc();
+      }
     }
     catch (Exception ex)
     {
@@ -340,7 +347,7 @@ public class TrendDetailsDataHandler : TrendDataHandler
         ICallAuctionReplyData data = await Weldalio.Core.DataCenter.DataAccessor.RequestCallAuctionDataAsync(baseParameters);
         // Same stale-reply check as in RequestDataAsync: a reply for an older date or security is
         // discarded.
-        if (lastReqDate != this._historyTrendDate || lastReqSecurity != reqSecurity)
+        if (lastReqDate != this._historyTrendDate || !lastReqSecurity.Equals(this.security))
           return;
         if (data != null && data.ListDictionary != null)
         {
@@ -373,7 +380,7 @@ public class TrendDetailsDataHandler : TrendDataHandler
       IBaseTimeRange andBuild = ParamFactory.Builders.CreateTimeRange().From(this.AuctionCloseTradeTimeSpan.start).To(this.AuctionCloseTradeTimeSpan.stop.AddMinutes(1.0)).Build();
       ICallAuctionParameters baseParameters = !this.IsLastTradeDate ? Weldalio.Core.DataCenter.DataAccessor.ParameterFactory.CallAuction.CreateHistoryClosingAuction(reqSecurity, (IReadOnlyCollection<QuoteField>) quoteFieldArray, andBuild) : Weldalio.Core.DataCenter.DataAccessor.ParameterFactory.CallAuction.CreateClosingAuction(reqSecurity, (IReadOnlyCollection<QuoteField>) quoteFieldArray, andBuild);
       ICallAuctionReplyData data = await Weldalio.Core.DataCenter.DataAccessor.RequestCallAuctionDataAsync(baseParameters);
-      if (lastReqDate != this._historyTrendDate || lastReqSecurity != reqSecurity)
+      if (lastReqDate != this._historyTrendDate || !lastReqSecurity.Equals(this.security))
         return;
       this.auctionCloseReplyData = data;
     }
