@@ -2,6 +2,7 @@ namespace Weldalio.DataVisualization
 {
     using System;
     using System.Collections.Generic;
+    using System.Runtime.InteropServices;
     using System.Text;
     using System.Text.Json.Nodes;
     using System.Windows;
@@ -115,17 +116,19 @@ namespace Weldalio.DataVisualization
             }
 
             string returnMsg;
+            GCHandle code = default, market = default, exchange = default, timeZone = default;
+            GCHandle sourceCode = default, param = default, lineStyle = default;
             try
             {
                 // 交易所 市场 证券 时区
-                var code = StringHelperClass.GetStrGCHandleWithLenUInt(TrendDataHandler.security.Code.ToString(),
+                code = StringHelperClass.GetStrGCHandleWithLenUInt(TrendDataHandler.security.Code.ToString(),
                     out var codeLen);
-                var market = StringHelperClass.GetStrGCHandleWithLenUInt(TrendDataHandler.security.Market.ToString(),
+                market = StringHelperClass.GetStrGCHandleWithLenUInt(TrendDataHandler.security.Market.ToString(),
                     out var marketLen);
-                var exchange = StringHelperClass.GetStrGCHandleWithLenUInt(string.Empty,
+                exchange = StringHelperClass.GetStrGCHandleWithLenUInt(string.Empty,
                     out var exchangeLen);
                 string defaultTimeZone = TimeZoneInfo.Local.ToString();
-                var timeZone = StringHelperClass.GetStrGCHandleWithLenUInt(defaultTimeZone, out var timeZoneLen);
+                timeZone = StringHelperClass.GetStrGCHandleWithLenUInt(defaultTimeZone, out var timeZoneLen);
                 // The security has to be set on the parser handle before the pre-parse call,
                 // because the parse runs against it.
                 MyScriptParserDllImport.SetSecurityInfoCpp(_parserHandle, Periods.trend.GetRealId(),
@@ -134,9 +137,9 @@ namespace Weldalio.DataVisualization
                     codeLen, marketLen, exchangeLen, timeZoneLen);
 
 
-                var sourceCode = StringHelperClass.GetStrGCHandleWithLenUInt(_sourceCode, out var sourceCodeLen);
-                var param = StringHelperClass.GetStrGCHandleWithLenUInt(_paramStr, out var paramLen);
-                var lineStyle = StringHelperClass.GetStrGCHandleWithLenUInt(_lineStyleStr, out var lineStyleLen);
+                sourceCode = StringHelperClass.GetStrGCHandleWithLenUInt(_sourceCode, out var sourceCodeLen);
+                param = StringHelperClass.GetStrGCHandleWithLenUInt(_paramStr, out var paramLen);
+                lineStyle = StringHelperClass.GetStrGCHandleWithLenUInt(_lineStyleStr, out var lineStyleLen);
                 //int* 返回解析之后字符串的长度
                 uint ptrLen = 0;
                 // The native side reports the length of the result string through ptrLen; a length
@@ -146,8 +149,8 @@ namespace Weldalio.DataVisualization
                     sourceCodeLen, paramLen, lineStyleLen, ref ptrLen);
                 if (ptrLen == 0)
                 {
-                    // This early return, like any exception, skips the Free calls below, so the
-                    // pinned handles stay allocated.
+                    // This early return, like any exception, skips the Free calls below; the
+                    // finally block releases the pinned handles then.
                     return;
                 }
 
@@ -168,6 +171,16 @@ namespace Weldalio.DataVisualization
             {
                 LogHelper.Quote.LogError($"PreParser Indicator error. {e}");
                 return;
+            }
+            finally
+            {
+                if (code.IsAllocated) code.Free();
+                if (market.IsAllocated) market.Free();
+                if (exchange.IsAllocated) exchange.Free();
+                if (timeZone.IsAllocated) timeZone.Free();
+                if (sourceCode.IsAllocated) sourceCode.Free();
+                if (param.IsAllocated) param.Free();
+                if (lineStyle.IsAllocated) lineStyle.Free();
             }
 
             if (string.IsNullOrEmpty(returnMsg))
@@ -272,9 +285,8 @@ namespace Weldalio.DataVisualization
                 if (dateToTrendRealTimeDataDic.TryGetValue("0", out var latestTrendData))
                 {
                     _trendIndicatorParser.Calculate(Periods.one_min, GetCalNeededData(calSecurity, latestTrendData), false, isReplay);
-                    // For the live day endIndex is Count - 1, while the history loop below passes
-                    // Count.
-                    UpdateCalculateResult("0", calSecurity, 0, latestTrendData.data.Count - 1, isPush,
+                    // For the live day endIndex is Count, the same as the history loop below.
+                    UpdateCalculateResult("0", calSecurity, 0, latestTrendData.data.Count, isPush,
                         tAllSeriesTempList, tLineListInfoDic, tLineWithBaseInfoDic);
                 }
 
@@ -365,12 +377,14 @@ namespace Weldalio.DataVisualization
                 if (lineWithBaseInfoDic.ContainsKey(lineName))
                 {
                     //添加覆盖
+                    var mergedDic = new Dictionary<DateTime, IndicatorTitleData>(lineWithBaseInfoDic[lineName]);
                     foreach (var plotPair in pair.Value)
                     {
                         // Values for existing dates are overwritten and new dates are added;
                         // values for other dates are kept.
-                        lineWithBaseInfoDic[lineName][plotPair.Key] = plotPair.Value;
+                        mergedDic[plotPair.Key] = plotPair.Value;
                     }
+                    lineWithBaseInfoDic[lineName] = mergedDic;
                 }
                 else
                 {
