@@ -105,9 +105,9 @@ namespace Weldalio.DataVisualization {
 					}
 
 					//动态计算Y坐标
-					var min = d.Length == 0 ? 0 : d.Min();
-					var max = d.Length == 0 ? 0 : d.Max();
-					// Min or Max returns NaN when any D value is NaN, and NaN would break the
+					var min = d.Length == 0 ? 0 : k.Concat(d).Concat(j).Min();
+					var max = d.Length == 0 ? 0 : k.Concat(d).Concat(j).Max();
+					// Min or Max returns NaN when any K, D or J value is NaN, and NaN would break the
 					// axis, so it falls back to 0.
 					min = double.IsNaN(min) ? 0 : min;
 					max = double.IsNaN(max) ? 0 : max;
