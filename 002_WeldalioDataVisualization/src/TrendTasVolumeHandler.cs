@@ -37,6 +37,7 @@ namespace Weldalio.DataVisualization
         public override void ClearData()
         {
             volumePlotter.ListLineParameter.Clear();
+            _volumeSeriesData.Points.Clear();
         }
 
         public override void CalcPlotData(Security calSecurity, bool isPush = false)
@@ -103,8 +104,8 @@ namespace Weldalio.DataVisualization
             BaseYAxisHandler.SetYaSingleRange(min, max);
 
 
-            // Second pass for the bars. lastTjl is not reset here, so it continues from the last
-            // value of the first pass.
+            // Second pass for the bars. lastTjl is reset here, so the first bar counts in full.
+            lastTjl = 0;
             foreach (TrendReplyDataItem item in trend_replied.data)
             {
 
