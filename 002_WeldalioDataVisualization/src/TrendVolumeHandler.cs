@@ -248,7 +248,8 @@ namespace Weldalio.DataVisualization
 
                     // The auction axis maximum leaves 20% headroom above volume plus imbalance,
                     // measured in units. For example, (800 + 200) * 1.2 / 100 = 12.
-                    _auctionMax = Math.Max((sgjjyVolumeT + bolAbsT) * 1.2 / _trendDataHandler.security.Market.Info.ShareCountPerUnit, _auctionMax);
+                    if (!double.IsNaN(sgjjyVolumeT))
+                        _auctionMax = Math.Max((sgjjyVolumeT + bolAbsT) * 1.2 / _trendDataHandler.security.Market.Info.ShareCountPerUnit, _auctionMax);
 
                     if (bidSideValid)
                     {
@@ -407,8 +408,8 @@ namespace Weldalio.DataVisualization
                 double prevOpenPrice = 0;
                 if (trend_replied.data.Count > 0)
                 {
-                    var prevOpenDate = trend_replied.data[0].field_values[QuoteFields.latest];
-                    prevOpenPrice = prevOpenDate.ValueAsDouble();
+                    if (trend_replied.data[0].field_values.TryGetValue(QuoteFields.latest, out var prevOpenDate))
+                        prevOpenPrice = prevOpenDate.ValueAsDouble();
                 }
 
                 var auction = IsAuctionShow();
@@ -423,9 +424,11 @@ namespace Weldalio.DataVisualization
                     if (!TryGetFieldValueAsDouble(item.field_values, QuoteFields.transaction_volume, out var currentTransactionVolume))
                         currentTransactionVolume = double.NaN;
 
-                    // Unlike CalcVolumeData, this does not reset when the cumulative total goes
-                    // down, so such a bar can come out negative.
+                    // Like CalcVolumeData, this resets when the cumulative total goes down, so
+                    // such a bar uses the current total.
                     var curTransactionVol = currentTransactionVolume - prevTransactionVolume;
+                    if (curTransactionVol < 0)
+                        curTransactionVol = currentTransactionVolume;
                     prevTransactionVolume = currentTransactionVolume;
 
                     if (!double.IsNaN(currentTransactionVolume) && double.IsNaN(curTransactionVol))
@@ -553,11 +556,10 @@ namespace Weldalio.DataVisualization
                 point = pointList[result.Item1];
             }
 
-            // The end keys jump to the first or last point in insertion order, which ignores the
-            // sort above.
+            // The end keys jump to the first or last point in time order, using the sort above.
             if (offest == CandleConfig.KeyLeftEnd || offest == CandleConfig.KeyRightEnd)
             {
-                point = offest == CandleConfig.KeyRightEnd ? _volumeSeriesData.Points.LastOrDefault() : _volumeSeriesData.Points.FirstOrDefault();
+                point = offest == CandleConfig.KeyRightEnd ? pointList.LastOrDefault() : pointList.FirstOrDefault();
             }
 
             // When nothing was found, the series end in the direction of travel is used. An empty
