@@ -72,7 +72,7 @@ namespace Weldalio.DataVisualization
             }
             List<double> valList = new List<double>();
             List<DateTime> timeList = new List<DateTime>();
-            double preValue = 0;
+            double preVolume = 0;
             // Counts elapsed minutes from 1; it also advances on rows without a volume value so
             // later points keep their minute position.
             int dataCount = 1;
@@ -83,9 +83,8 @@ namespace Weldalio.DataVisualization
                     dataCount++;
                     continue;
                 }
-                // A push that carries no update reuses the previous point's value; note that
-                // preValue holds the computed ratio, not the raw volume.
-                if (se2.IsPushNoUpdate()) se2 = preValue;
+                // A push that carries no update reuses the previous row's raw volume.
+                if (se2.IsPushNoUpdate()) se2 = preVolume;
                 // Caps the elapsed-minute count at the day's minutes so extra rows past the
                 // session never shrink the ratio below full-day scale.
                 if (dataCount >= tradeMinutes) dataCount = tradeMinutes - 1;
@@ -98,7 +97,7 @@ namespace Weldalio.DataVisualization
                 volumn_series.Points.Add(new PolyLinePoint(currentValue, item.date_time));
                 timeList.Add(item.date_time);
                 valList.Add(currentValue);
-                preValue = currentValue;
+                preVolume = se2;
                 data_dic[item.date_time] = new index_item_data { value1 = currentValue };
                 dataCount++;
             }
