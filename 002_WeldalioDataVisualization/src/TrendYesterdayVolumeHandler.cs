@@ -232,6 +232,7 @@ namespace Weldalio.DataVisualization
                 {
                     _yestertodayPolyLineDataSet.Points.RemoveAt(i);
                     _yestertodayResult.RemoveAt(i);
+                    i--;
                 }
             }
 
@@ -273,7 +274,7 @@ namespace Weldalio.DataVisualization
         {
             // A zero or NaN on either side would give a meaningless or infinite rate, so it is
             // shown as unchanged 0.00%.
-            if (d_value == 0 || k_value == 0 || double.IsNaN(k_value) || double.IsNaN(d_value) || k_value == double.MinValue || k_value == double.MinValue)
+            if (d_value == 0 || k_value == 0 || double.IsNaN(k_value) || double.IsNaN(d_value) || k_value == double.MinValue || d_value == double.MinValue)
             {
                 brushKey = BrushKeys.DataUnchanged;
                 return "0.00%";

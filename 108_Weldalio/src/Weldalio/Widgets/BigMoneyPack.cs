@@ -486,6 +486,7 @@ namespace Weldalio.Widgets
                             {
                                 this.sell_series_data.points.RemoveAt(i);
                                 yestoday_result.RemoveAt(i);
+                                i--;
                             }
                         }
                     }
@@ -859,7 +860,7 @@ namespace Weldalio.Widgets
         /// </summary>
         private summary_value get_bhl(double k_value, double d_value)
         {
-            if (d_value == 0 || k_value == 0 || double.IsNaN(k_value) || double.IsNaN(d_value) || k_value == double.MinValue || k_value == double.MinValue)
+            if (d_value == 0 || k_value == 0 || double.IsNaN(k_value) || double.IsNaN(d_value) || k_value == double.MinValue || d_value == double.MinValue)
             {
                 return new summary_value("变化率: 0.00%", BrushKeys.DataUnchanged, SeriesMark.None, "", "", false);
             }

@@ -429,12 +429,12 @@ namespace Weldalio.Widgets
                     {
                         // The guard requires at least one element after index i, so the final
                         // point is never removed. Removing at i shifts the next element into slot
-                        // i, and the loop does not recheck it, so two adjacent off-axis points
-                        // leave the second one in place.
+                        // i, and the loop steps back to check it too.
                         if (yestoday_series_data.points.Count - 1 > i && yestoday_result.Count - 1 > i && !t_scales.Contains(yestoday_series_data.points[i].date_time))
                         {
                             yestoday_series_data.points.RemoveAt(i);
                             yestoday_result.RemoveAt(i);
+                            i--;
                         }
                     }
                     // With no data for yesterday, the keys come from today's points and d_value is
@@ -779,7 +779,7 @@ namespace Weldalio.Widgets
         private summary_value get_bhl(double k_value, double d_value)
         {
             if (d_value == 0 || k_value == 0 || double.IsNaN(k_value) || double.IsNaN(d_value)
-                || k_value == double.MinValue || k_value == double.MinValue)
+                || k_value == double.MinValue || d_value == double.MinValue)
                 return new summary_value("变化率: 0.00%", BrushKeys.DataUnchanged, SeriesMark.NONE);
 
             double bhl = ((k_value - d_value) / d_value) * 100;
