@@ -110,8 +110,8 @@ namespace Weldalio.DataVisualization
             var chart = new Chart();
             chart.GetPlotAreaData().TitleBarHeight = ChartHelpers.NoneTitleBarHeight;
 
-            // This passes the group's Name, not the name parameter.
-            var trendVolumePack = new TrendVolumePack(key, Name);
+            // This passes the name parameter as the volume chart's title.
+            var trendVolumePack = new TrendVolumePack(key, name);
             if (!trendVolumePack.CreateDataHandler(OthersTrendPack.DataHandler))
             {
                 return;
