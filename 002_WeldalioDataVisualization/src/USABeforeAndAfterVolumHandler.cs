@@ -100,15 +100,10 @@ namespace Weldalio.DataVisualization
                 }
             }
 
-            // The loop stops before the last item, so the last minute is checked here against the
-            // one before it.
-            var lastDateTimeNoSecond = source[length - 2].date_time.AddSeconds(-source[length - 2].date_time.Second);
-            var lastDateTime = source[length - 1].date_time.AddSeconds(-source[length - 1].date_time.Second);
-            if (lastDateTimeNoSecond != lastDateTime)
-            {
-                result.Add(source[length - 1]);
-                result[result.Count - 1].date_time = result[result.Count - 1].date_time.AddSeconds(-result[result.Count - 1].date_time.Second);
-            }
+            // The loop stops before the last item, which is always the last reply of its minute,
+            // so it is kept here.
+            result.Add(source[length - 1]);
+            result[result.Count - 1].date_time = result[result.Count - 1].date_time.AddSeconds(-result[result.Count - 1].date_time.Second);
             return result;
         }
 
@@ -192,13 +187,21 @@ namespace Weldalio.DataVisualization
 
             // The second pass starts again from the data_ex baseline, so its bar heights match the
             // series above.
-            lastBalanceField = lastBalanceFieldTemp.ValueAsDouble();
+            lastBalanceField = double.IsNaN(lastBalanceFieldTemp.ValueAsDouble()) ? 0 : lastBalanceFieldTemp.ValueAsDouble();
 
             foreach (var item in trendReplyDatasList)
             {
+                if (!item.field_values.ContainsKey(QuoteFields.transaction_volume) || item.field_values[QuoteFields.transaction_volume].ValueAsDouble() == double.MinValue)
+                {
+                    continue;
+                }
                 var price = item.field_values.ContainsKey(QuoteFields.latest) ? item.field_values[QuoteFields.latest].ValueAsDouble() : 0;
                 var totalVolume = item.field_values.ContainsKey(QuoteFields.transaction_volume) ? item.field_values[QuoteFields.transaction_volume].ValueAsDouble() : 0;
                 var volume = totalVolume - lastBalanceField;
+                if (volume < 0)
+                {
+                    volume = totalVolume;
+                }
 
                 lastBalanceField = totalVolume;
                 if (!double.IsNaN(totalVolume) && double.IsNaN(volume))

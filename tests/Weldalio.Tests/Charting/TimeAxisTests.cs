@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Weldalio.Core;
+using Weldalio.DataModel.Business;
 using Weldalio.DataVisualization.Interface;
 using Xunit;
 
@@ -39,6 +44,21 @@ namespace Weldalio.Tests.Charting
             Assert.Equal(-1, axis.GetFirstBigerTimeIndex(day.AddHours(9), true));
 
             Assert.Equal(new DateTime(), new DateTimeDiscreteAxis().get_last_DateTime());
+        }
+
+        [Fact]
+        public void PreAndAfterHoursVolumeKeepsTheLastReplyOfEachMinuteUpToTheNewest()
+        {
+            // USABeforeAndAfterVolumHandler puts one reply a minute on the axis, the minute's last.
+            var minute = new DateTime(2026, 12, 11, 9, 30, 0);
+            var replies = new[] { 10, 50, 65, 100 }
+                .Select(s => new TrendReplyDataItem(minute.AddSeconds(s), new Dictionary<QuoteField, FieldValue>())).ToList();
+            var handler = FormatterServices.GetUninitializedObject(typeof(Weldalio.DataVisualization.USABeforeAndAfterVolumHandler));
+            var kept = (List<TrendReplyDataItem>)typeof(Weldalio.DataVisualization.USABeforeAndAfterVolumHandler)
+                .GetMethod("DataClean", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(handler, new object[] { replies });
+
+            Assert.Equal(new[] { minute, minute.AddMinutes(1) }, kept.Select(r => r.date_time));
+            Assert.Same(replies[3], kept[1]);
         }
     }
 }

@@ -46,8 +46,6 @@ namespace Weldalio.Widgets
                 return source;
             }
 
-            var max = source[count - 1].date_time;
-
             // An item is kept only when the next item falls in a different minute. With items at
             // 09:30:10, 09:30:40 and 09:31:05, the 09:30:40 item is kept as 09:30:00.
             for (int i = 0; i < count - 1; i++)
@@ -67,18 +65,10 @@ namespace Weldalio.Widgets
             }
 
             //保留最后的数据
-            var last = source[count - 2].date_time;
-            var _last = last.AddSeconds(-source[count - 2].date_time.Second);
-            var __last = max.AddSeconds(-source[count - 1].date_time.Second);
-
-            // The loop never looks at the last item, so it is added here unless it shares a minute
-            // with the one before it. That earlier item was also skipped by the loop, so the final
-            // minute's bar comes from the last item whichever way this goes.
-            if (_last != __last)
-            {
-                res.Add(source[count - 1]);
-                res[res.Count - 1].date_time = res[res.Count - 1].date_time.AddSeconds(-res[res.Count - 1].date_time.Second);
-            }
+            // The loop never looks at the last item, which is always the last one of its minute,
+            // so it is added here.
+            res.Add(source[count - 1]);
+            res[res.Count - 1].date_time = res[res.Count - 1].date_time.AddSeconds(-res[res.Count - 1].date_time.Second);
             return res;
         }
 
