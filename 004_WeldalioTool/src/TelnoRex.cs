@@ -83,6 +83,8 @@ public static class TelnoRex
 			format = format
 		};
 		LogItems.Enqueue(item);
+		// The writer may have closed meanwhile; restart it so the message is written.
+		if (DefaultWriter == null) init();
 		WriteEvent.Set();
 	}
 	private static void init()
@@ -132,12 +134,16 @@ public static class TelnoRex
 				}
 				else
 				{
-					// Queue is drained; closing sets DefaultWriter null, ending the loop, and
+					// Queue is drained; closing sets DefaultWriter null, this thread returns, and
 					// resets KeepWrite so a later message restarts logging.
 					DefaultWriter.Close();
 					DefaultWriter.Dispose();
 					DefaultWriter = null;
 					KeepWrite = true;
+					// A message queued while closing starts a new writer thread; this one stops.
+					Thread.MemoryBarrier();
+					if (!LogItems.IsEmpty) init();
+					return;
 				}
 			}
 
@@ -161,15 +167,18 @@ public static class TelnoRex
 					return false;
 				}
 				//日志文件大小正常情况下够用1天（1天打印100M?没那么夸张）全天不重启系统的方法也不现实，故暂不考虑
-				DefaultWriter.Flush();
-				DefaultWriter.Close();
-				DefaultWriter.Dispose();
-				DefaultWriter = null;
-				File.Delete(LastLogPath);
-				LastClearLogTime = DateTime.Now;
-				// Reopens a fresh file and starts a new writer thread, so this thread must return.
-				init();
-				return true;
+				lock (_sync)
+				{
+					DefaultWriter.Flush();
+					DefaultWriter.Close();
+					DefaultWriter.Dispose();
+					DefaultWriter = null;
+					File.Delete(LastLogPath);
+					LastClearLogTime = DateTime.Now;
+					// Reopens a fresh file and starts a new writer thread, so this thread must return.
+					init();
+					return true;
+				}
 			}
 			catch (Exception) { LastClearLogTime = DateTime.Now; }
 		}
