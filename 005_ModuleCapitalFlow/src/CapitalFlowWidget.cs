@@ -254,7 +254,8 @@ namespace Module.CapitalFlow
                 Dispatcher.BeginInvoke(new Action(() =>
                 {
                     arc_chart.main_panel.Visibility = System.Windows.Visibility.Visible;
-                    do_sum_is_zero(new CapitalFlowData());
+                    _lastedData = new CapitalFlowData();
+                    do_sum_is_zero(_lastedData);
                 }));
                 return;
             }

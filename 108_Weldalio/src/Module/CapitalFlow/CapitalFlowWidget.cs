@@ -473,7 +473,8 @@ namespace Module.CapitalFlow
                     () =>
                     {
                         arc_chart.main_panel.Visibility = Visibility.Visible;
-                        do_sum_is_zero(new CapitalFlowData());
+                        _lastedData = new CapitalFlowData();
+                        do_sum_is_zero(_lastedData);
                     }
                 ));
 
