@@ -144,7 +144,7 @@ public partial class SessionClient:IDisposable
 
     private void OnResponseDelegate(IntPtr pContent, int result, IntPtr header, uint headLength, IntPtr body, uint bodyLength)
     {
-        // A nonzero result yields a pack with only IsBad set: no head, body or ContextId.
+        // A nonzero result yields a pack with only IsBad and ContextId set: no head or body.
         if (result == 0)
         {
             var responseBodyStr = Marshal.PtrToStringUTF8(body, (int)bodyLength);
@@ -160,7 +160,8 @@ public partial class SessionClient:IDisposable
         {
             DataPackReceived?.Invoke(new ResponsePack
             {
-                IsBad = true
+                IsBad = true,
+                ContextId = pContent
             }); //返回失败
         }
 
@@ -187,8 +188,7 @@ public partial class SessionClient:IDisposable
 
     public static int CreateInstanceID()
     {
-        Interlocked.Increment(ref _instanceId);
-        return _instanceId;
+        return Interlocked.Increment(ref _instanceId);
     }
 
     /// <summary>

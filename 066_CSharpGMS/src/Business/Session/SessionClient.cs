@@ -221,8 +221,8 @@ namespace CSharpGMS.Business.Session
         }
 
         /// <summary>
-        /// Runs on a native thread; a non-zero result raises a pack with IsBad set and no head,
-        /// body or context.
+        /// Runs on a native thread; a non-zero result raises a pack with IsBad and ContextId set and
+        /// no head or body.
         /// </summary>
         private void OnResponseDelegate(IntPtr pContent, Int32 result, IntPtr header, UInt32 headLength, IntPtr body, UInt32 bodyLength)
         {
@@ -235,7 +235,7 @@ namespace CSharpGMS.Business.Session
             }
             else
             {
-                DataPackReceived?.Invoke(new ResponsePack() { IsBad = true});
+                DataPackReceived?.Invoke(new ResponsePack() { IsBad = true, ContextId = pContent });
             }
         }
 
@@ -255,13 +255,11 @@ namespace CSharpGMS.Business.Session
 
         
         /// <summary>
-        /// Thread-safe increment, but the value is read again afterwards, so two concurrent callers
-        /// can receive the same id.
+        /// Thread-safe increment; each caller receives the value its own increment produced.
         /// </summary>
         public static Int32 CreateInstanceID()
         {
-            Interlocked.Increment(ref _instanceId);
-            return _instanceId;
+            return Interlocked.Increment(ref _instanceId);
         }
         
         /// <summary>
