@@ -151,7 +151,7 @@ internal class GmsInitial
         // Proxy and auth run even if init failed. The proxy is then skipped, but auth is still
         // sent.
         InitialProxy(setting.ProxyHandler);
-        return InitAuth(setting.AuthHandler);
+        return InitAuth(setting.AuthHandler) && isSuccess;
 
     }
 

@@ -145,8 +145,8 @@ namespace CSharpGMS
         private  IntPtr LoggerDelegateIntptr { get; set; }
 
         /// <summary>
-        /// Returns false on a second call; otherwise the result of InitAuth, which reflects auth
-        /// setup rather than SDK start-up.
+        /// Returns false on a second call; otherwise true only when both SDK start-up and auth
+        /// setup succeed.
         /// </summary>
         internal bool InitSDK(GmsSetting setting)
         {
@@ -178,7 +178,7 @@ namespace CSharpGMS
             }
             // Proxy and auth setup run even if InitSdkW failed or threw.
             InitialProxy(setting.ProxyHandler);
-            return  InitAuth(setting.AuthHandler);
+            return  InitAuth(setting.AuthHandler) && IsInitialized;
         }
         
         internal bool IsInitialized { get; set; }
