@@ -81,7 +81,7 @@ public class GmsSharp
         // Stored before init so LoggerInfo and UpdateAuthInfo can use it.
         Settings = settings; //脏数据
         _InitialControler.InitSDK(settings); //SDK的初始化
-        return false;
+        return _InitialControler.IsInitialized;
     }
 
     /// <summary>

@@ -71,9 +71,7 @@ namespace CSharpGMS
             Settings = settings;
 
             _InitialControler.InitSDK(settings);
-            // Always returns false, so callers must check IsInitialized() to learn whether
-            // start-up worked.
-            return false;
+            return _InitialControler.IsInitialized;
         }
 
         /// <summary>
