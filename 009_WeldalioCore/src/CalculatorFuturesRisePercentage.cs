@@ -44,6 +44,10 @@ namespace Weldalio.Core
                         calcPrevClose = (double)pre_settlement;
                     }
                     double latest = (double)latestValue;
+                    if (calcPrevClose != 0 && latest == 0)
+                    {
+                        return double.NaN;
+                    }
                     if (calcPrevClose != 0)
                     {
                         // Dividing by the absolute value keeps the sign of the change when the

@@ -44,8 +44,8 @@ namespace Weldalio.Core
 					double latest = (double)val;
 					// With the absolute value, the sign follows the price direction even for a
 					// negative base. For example, 9 against 10 gives -10. A NaN base passes this
-					// test and yields NaN.
-					if (prevValue != 0)
+					// test and yields NaN, and so does a zero latest price.
+					if (prevValue != 0 && latest != 0)
 					{
 						return (latest - prevValue) / Math.Abs(prevValue) * 100;
 					}

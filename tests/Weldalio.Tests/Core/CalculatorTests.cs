@@ -59,6 +59,19 @@ namespace Weldalio.Tests.Core
         }
 
         [Fact]
+        public void AContractNotTradedYetShowsNoChangeRatherThanAFullFall()
+        {
+            // no trade yet: latest is 0 while the settlement base is known
+            Security futures = Quote("UCFSrb2505", QuoteFields.latest, 0.0, QuoteFields.pre_settlement, 3500.0, QuoteFields.prev_close, 3480.0);
+            Assert.True(double.IsNaN((double)Make("CalculatorFuturesRiseAmount").Calculator(futures)));
+            Assert.True(double.IsNaN((double)Make("CalculatorFuturesRisePercentage").Calculator(futures)));
+            Assert.True(double.IsNaN(Convert.ToDouble(Make("CalculatorRisePercentage").Calculator(futures))));
+
+            Security traded = Quote("UCFSrb2506", QuoteFields.latest, 3570.0, QuoteFields.pre_settlement, 3500.0);
+            Assert.Equal(2.0, (double)Make("CalculatorFuturesRisePercentage").Calculator(traded), 9);
+        }
+
+        [Fact]
         public void ConvertibleBondStatusesAreReadFromTheBusinessStatusCharacters()
         {
             Security bond = Quote("USHD113001", QuoteFields.BusinessStatus, "NNTF");

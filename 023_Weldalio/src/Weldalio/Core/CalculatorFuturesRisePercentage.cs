@@ -39,7 +39,7 @@ namespace Weldalio.Core
 					double latestvalue = (double)latest;
 
                     //柜台品种 当昨收和现价都是0 显示--的bug
-                    if (last != 0 && !double.IsNaN(last))
+                    if (latestvalue != 0 && last != 0 && !double.IsNaN(last))
                     {
                         // Dividing by the absolute reference keeps the sign of the change right.
                         // Example: latest 3570 against reference 3500 gives 2.

@@ -40,7 +40,7 @@ namespace Weldalio.Core {
 					}
 
 					double latestvalue = (double)latest;
-                    if (last != 0 && !double.IsNaN(last))
+                    if (latestvalue != 0 && last != 0 && !double.IsNaN(last))
                     {
                         // The absolute divisor keeps the sign of the change. Example: latest 9
                         // against reference 10 gives -10.
