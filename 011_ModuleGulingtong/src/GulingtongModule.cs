@@ -123,6 +123,8 @@ namespace Module.Gulingtong
 			var ptr = Marshal.AllocCoTaskMem(Marshal.SizeOf(data));
 
             Marshal.StructureToPtr(data, ptr, false);
+			Marshal.DestroyStructure(ptr, typeof(Weldalio.Sdk.CopyData.COPYDATASTRUCT_C_SHARP));
+			Marshal.FreeCoTaskMem(ptr);
 		}
 	}
 }

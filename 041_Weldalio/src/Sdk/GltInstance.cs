@@ -151,6 +151,7 @@ namespace Weldalio.Sdk
             // Flag 2 is SMTO_ABORTIFHUNG and the timeout is 100 ms, so a hung target cannot block
             // the UI thread for long.
             SendMessageTimeoutA(this.m_hGltWnd, 0x4a, ptr2.ToInt32(), ptr.ToInt32(), 2, 100, ref lpdwResult);
+            Marshal.DestroyStructure(ptr, typeof(CopyData.COPYDATASTRUCT_C_SHARP));
             Marshal.FreeCoTaskMem(ptr);
         }
 

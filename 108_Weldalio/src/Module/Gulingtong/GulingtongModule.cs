@@ -126,6 +126,7 @@ namespace Module.Gulingtong
             cds.lpData = xmlstr;
             IntPtr ptrCopyData = Marshal.AllocCoTaskMem(Marshal.SizeOf(cds));
             Marshal.StructureToPtr(cds, ptrCopyData, false);
+            Marshal.DestroyStructure(ptrCopyData, typeof(COPYDATASTRUCT_C_SHARP));
             Marshal.FreeCoTaskMem(ptrCopyData);
         }
     }

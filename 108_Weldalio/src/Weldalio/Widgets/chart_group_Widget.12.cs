@@ -669,6 +669,7 @@ namespace Weldalio.Widgets
 
 			Marshal.StructureToPtr(cs, ptrCopyData, false);
 
+			Marshal.DestroyStructure(ptrCopyData, typeof(CopyData.COPYDATASTRUCT_C_SHARP));
 			Marshal.FreeCoTaskMem(ptrCopyData);
 		}
 
