@@ -3,6 +3,7 @@ using Weldalio.UI.Controls;
 using Weldalio.UI.Theming;
 using System;
 using System.IO;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -38,7 +39,7 @@ namespace Weldalio.Sdk.Controls
             get
             {
                 var header = WebTitle;
-                Label IcomImag = new Label { Width = 20, Height = 20, Content = new System.Windows.Controls.Image { Source = (IconImg.Content as System.Windows.Controls.Image).Source } };
+                Label IcomImag = new Label { Width = 20, Height = 20, Content = new System.Windows.Controls.Image { Source = (IconImg.Content as System.Windows.Controls.Image)?.Source } };
                 return new DiyTabItem(header,IcomImag) { Width = ActualWidth, Height = ActualHeight };
             }
         }
@@ -188,14 +189,19 @@ namespace Weldalio.Sdk.Controls
                 IconImg.Content = new WeldalioIconConst("DrawingGroup.DefaultBrowser") { SizePattern = IconSizePattern.Mini };
             }
         }
+        [DllImport("user32.dll", SetLastError = true)]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         private void SetDefaultImage(MemoryStream ms)
         {
-            IntPtr iconHwnd = new System.Drawing.Bitmap(ms).GetHicon();
+            IntPtr iconHwnd;
+            using (var bitmap = new System.Drawing.Bitmap(ms))
+                iconHwnd = bitmap.GetHicon();
             var source = Imaging.CreateBitmapSourceFromHIcon(iconHwnd, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
             IconImg.Content = new System.Windows.Controls.Image() { Source = source };
             // GetHicon creates an unmanaged icon handle that must be released after the WPF copy
             // is made.
-            WinApi.DeleteObject(iconHwnd);
+            DestroyIcon(iconHwnd);
         }
         #endregion
     }

@@ -204,13 +204,16 @@ namespace Weldalio.Widgets
             this.SetBackgroundKey(BrushKeys.Transparent);
         }
 
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        private static extern bool DestroyIcon(IntPtr hIcon);
+
         private void SetDefaultImage(MemoryStream ms)
         {
             // Any decode failure leaves the current child in place, which is the default icon set
             // in InitDefault.
             try
             {
-                var bitmap = new System.Drawing.Bitmap(ms);
+                using var bitmap = new System.Drawing.Bitmap(ms);
                 // GetHicon creates an unmanaged icon handle. It is released below once the WPF
                 // BitmapSource has been created from it, and the source no longer depends on the
                 // handle.
@@ -223,7 +226,7 @@ namespace Weldalio.Widgets
                     Height = 90
                 };
                 MainImage.BorderThickness = new Thickness(1);
-                WinApi.DeleteObject(iconHandle);
+                DestroyIcon(iconHandle);
             }
             catch
             {
