@@ -139,7 +139,7 @@ namespace Weldalio.Sdk.Controls
             SelectedBrushIndexChaged = hander;
 
             Label l = new Label() { Padding = new Thickness(5, 3, 5, 3) };
-            l.SetResourceReference(TextBlock.TextProperty, "IndexedPalette.Pallet");
+            l.SetResourceReference(ContentControl.ContentProperty, "IndexedPalette.Pallet");
 
             l.SetBackgroundKey(BrushKeys.F3);
             l.SetForegroundKey(BrushKeys.C2);
