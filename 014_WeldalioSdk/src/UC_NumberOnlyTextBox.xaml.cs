@@ -71,8 +71,9 @@ namespace Weldalio.Sdk
             }
         }
         /// <summary>
-        /// Clamps on every change. Writing Text raises TextChanged again, but the clamped value is
-        /// already in range, so it settles after one more pass.
+        /// Clamps on every change, except that a value below _min is left alone while the box has
+        /// keyboard focus and is clamped when focus leaves. Writing Text raises TextChanged again, but
+        /// the clamped value is already in range, so it settles after one more pass.
         /// </summary>
         private void TextChangedEventHandler(object sender, TextChangedEventArgs e)
         {
@@ -84,7 +85,7 @@ namespace Weldalio.Sdk
                     Text = _max.ToString();
                     return;
                 }
-                if (count < _min)
+                if (count < _min && !IsKeyboardFocusWithin)
                 {
                     Text = _min.ToString();
                 }

@@ -120,6 +120,8 @@ namespace Weldalio.CompositeControl
                     }
                     else if (d < Min)
                     {
+                        // While the box has keyboard focus, a value below Min waits for LostFocus.
+                        if (this.IsKeyboardFocusWithin) return;
                         var tmp = Min;
                         this.Text = tmp.ToString();
                         d = Min;
@@ -141,6 +143,8 @@ namespace Weldalio.CompositeControl
                     }
                     else if (k < Min)
                     {
+                        // While the box has keyboard focus, a value below Min waits for LostFocus.
+                        if (this.IsKeyboardFocusWithin) return;
                         var tmp = Min;
                         this.Text = tmp.ToString();
                         k = Min;
