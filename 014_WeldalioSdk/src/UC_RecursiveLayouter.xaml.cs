@@ -99,10 +99,13 @@ namespace Weldalio.Sdk
         /// <returns></returns>
         public List<RecursiveLayouter> DivideToChilds(Dock dock_position, GridLength part1_length, GridLength part2_length)
         {
-            // Old cells are not removed here, so splitting a second time adds more definitions and
-            // children on top of the first split.
+            // Old cells, content and definitions are removed here, so splitting a second time
+            // replaces the first split.
             if (DefaultPrompt != null) ActualGrid.Children.Remove(DefaultPrompt);
             ActualGrid.Children.Remove(Splitter);
+            ActualGrid.Children.Clear();
+            ActualGrid.RowDefinitions.Clear();
+            ActualGrid.ColumnDefinitions.Clear();
             List<RecursiveLayouter> cells = new List<RecursiveLayouter>();
             // Each new cell is itself a RecursiveLayouter, so it can be split again.
             var part1 = new RecursiveLayouter(); // part1

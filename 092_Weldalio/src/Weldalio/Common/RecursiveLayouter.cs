@@ -29,7 +29,7 @@ namespace Weldalio.Common
 
         /// <summary>
         /// The child layouters sit at indexes 0 and 2, with the splitter at index 1. This holds
-        /// only after one DivideToChilds call on an empty grid and no later SetContent.
+        /// after a DivideToChilds call with no later SetContent.
         /// </summary>
         public RecursiveLayouter ChildCell_0 { get { return ActualGrid.Children[0] as RecursiveLayouter; } }
         public RecursiveLayouter ChildCell_1 { get { return ActualGrid.Children[2] as RecursiveLayouter; } }
@@ -57,8 +57,8 @@ namespace Weldalio.Common
 
         /// <summary>
         /// Adds three rows (Top/Bottom) or three columns (Left/Right): part1, an Auto-sized
-        /// splitter, and part2. Definitions are appended, so calling this twice on the same
-        /// layouter leaves extra rows or columns. Any other dock value returns an empty list. Top
+        /// splitter, and part2. Old cells, content and definitions are removed first, so a second
+        /// call replaces the first split. Any other dock value returns an empty list. Top
         /// and Bottom give the same result, and so do Left and Right.
         /// </summary>
         public List<RecursiveLayouter> DivideToChilds(Dock dock_position, GridLength part1_length, GridLength part2_length)
@@ -70,6 +70,9 @@ namespace Weldalio.Common
 
             // Removes the splitter before re-adding it, because the same instance is reused.
             ActualGrid.Children.Remove(Splitter);
+            ActualGrid.Children.Clear();
+            ActualGrid.RowDefinitions.Clear();
+            ActualGrid.ColumnDefinitions.Clear();
 
             List<RecursiveLayouter> result = new List<RecursiveLayouter>();
 
