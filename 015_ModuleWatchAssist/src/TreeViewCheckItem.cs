@@ -182,6 +182,7 @@ namespace Module.WatchAssist
             else if (no == 0)
             {
                 treeitem.check_box.IsChecked = true;
+                treeitem.check_box.SetBackgroundKey("OptionMark.MouseOver.Background");
             }
             else
             {

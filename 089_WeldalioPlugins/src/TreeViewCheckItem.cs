@@ -149,13 +149,12 @@ namespace Weldalio.Plugins
             if (count_checked == 0)
             {
                 treeitem.check_box.IsChecked = false;
-                // The background is only set on the unchecked and mixed paths, so a node that goes
-                // from mixed to fully checked keeps the mixed-state highlight.
                 treeitem.check_box.SetBackgroundKey(UI.BrushKeys.F4);
             }
             else if (count_unchecked == 0)
             {
                 treeitem.check_box.IsChecked = true;
+                treeitem.check_box.SetBackgroundKey(UI.BrushKeys.F4);
             }
             else
             {

@@ -158,13 +158,14 @@ namespace Weldalio.Widgets
             if (checkCount == 0)//如果全都没勾
             {
                 treeitem.check_box.IsChecked = false;
-                // The all-checked branch sets no background, so it keeps whatever key was set
-                // last.
                 treeitem.check_box.SetBackgroundKey(BrushKeys.F4);
                 
             }
             else if (unCheckCount == 0)//如果全都勾
+            {
                 treeitem.check_box.IsChecked = true;
+                treeitem.check_box.SetBackgroundKey(BrushKeys.F4);
+            }
             else//如果有勾有没勾
             {
                 // A null IsChecked puts the parent checkbox in its partial state when only some
