@@ -215,15 +215,20 @@ namespace Module.WatchAssist
             string name = configuration_key[1];
             try
             {
+                bool found = false;
                 foreach (XmlElement node in xml_doc.SelectSingleNode("watch_assist").SelectSingleNode(section).ChildNodes)
                 {
-                    // Only existing items are updated. An unknown name is silently ignored, yet
-                    // the file is still saved and true is returned.
+                    // Existing items are updated; an unknown name is added as a new item below.
                     if (node.GetAttribute("name") == name)
                     {
                         node.SetAttribute("value", value);
+                        found = true;
                         break;
                     }
+                }
+                if (!found)
+                {
+                    xml_doc.SelectSingleNode("watch_assist").SelectSingleNode(section).AppendChild(get_XmlElement(name, value));
                 }
                 xml_doc.Save(file_path);
                 // Queues the file for sync by appending its relative path to a shared string;

@@ -290,15 +290,20 @@ namespace Weldalio.Plugins.WatchAssist
             {
                 XmlNode watch_assist = xml_doc.SelectSingleNode("watch_assist");
                 XmlNode XN_node = watch_assist.SelectSingleNode(node);
-                // An unknown name is not added; the file is still saved and queued for upload
-                // unchanged.
+                // An unknown name is added as a new item.
+                bool found = false;
                 foreach (XmlElement item in XN_node.ChildNodes)
                 {
                     if (item.GetAttribute("name") == name)
                     {
                         item.SetAttribute("value", value);
+                        found = true;
                         break;
                     }
+                }
+                if (!found)
+                {
+                    XN_node.AppendChild(get_XmlElement(name, value));
                 }
 
                 xml_doc.Save(file_path);

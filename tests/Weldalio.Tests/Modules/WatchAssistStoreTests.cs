@@ -39,6 +39,11 @@ namespace Weldalio.Tests.Modules
             // A key without its section is no key.
             Assert.Equal(WatchAssistManager.BAD_VALUE, store.GetValue(WatchKeys.TDZDBUY));
             Assert.False(store.SetValue(WatchKeys.TDZDBUY, WatchAssistManager.TRUE));
+
+            // A key saved before it was ever read keeps the saved value, not its default.
+            string savedFirst = "check_node/saved_first";
+            Assert.True(store.SetValue(savedFirst, WatchAssistManager.TRUE));
+            Assert.Equal(WatchAssistManager.TRUE, store.GetValue(savedFirst));
         }
     }
 }
