@@ -1110,7 +1110,11 @@ namespace Module.WatchAssist
         private void UpdataFavouriteData()
         {
             FavourteDataList.Clear();
-            List<item_data> temp_list = AllDataList.Where(item => my_favourite_list.Contains(Security.FromString(item.fullcode))).ToList();
+            List<item_data> temp_list;
+            lock (_sync)
+            {
+                temp_list = AllDataList.Where(item => my_favourite_list.Contains(Security.FromString(item.fullcode))).ToList();
+            }
             int i = 0;
             foreach (item_data data in temp_list)
             {
@@ -2337,7 +2341,11 @@ namespace Module.WatchAssist
                 }
             }
 
-            List<item_data> fav_list = temp_list.Where(item => my_favourite_list.Contains(Security.FromString(item.fullcode))).ToList();
+            List<item_data> fav_list;
+            lock (_sync)
+            {
+                fav_list = temp_list.Where(item => my_favourite_list.Contains(Security.FromString(item.fullcode))).ToList();
+            }
             foreach (item_data data1 in fav_list)
             {
                 FavourteDataList.Add(data1);
@@ -2368,7 +2376,7 @@ namespace Module.WatchAssist
             // Stays pinned when the list barely overflows, or when the old FirstIndex was the old
             // tail. Example: 40 items, 30 visible, 5 new: the old tail was 5, and 40 - 30 - 5 = 0
             // is not 5, so the tip appears unless FirstIndex was 5.
-            if (showcount <= 1 || FirstIndex == IndexCount-ViewCount-count)
+            if (showcount <= 1 || FirstIndex == Math.Max(0, IndexCount-ViewCount-count))
             {
                 FirstIndex = GetCurrentDataCount() - ViewCount;
             }
