@@ -57,9 +57,11 @@ namespace Weldalio.CompositeControl
             string result = "";
             try
             {
-                HttpClient client = new HttpClient();
-                client.Timeout = TimeSpan.FromSeconds(3);//超时时间为3秒
-                result = await client.GetStringAsync(address);
+                using (HttpClient client = new HttpClient())
+                {
+                    client.Timeout = TimeSpan.FromSeconds(3);//超时时间为3秒
+                    result = await client.GetStringAsync(address);
+                }
             }
             catch (Exception ex)
             {
@@ -149,6 +151,7 @@ namespace Weldalio.CompositeControl
             };
             MainGrid.Children.Add(CheckTab);
             MainGrid.Children.Add(downIcon);
+            CheckTab.Items.Clear();
             CheckTab.Items.Add(MakeCheckingContent("欢迎使用" + ProductInfo.Current.ProductName + "在线更新", "正在检查更新，请耐心等待..."));
             CheckTab.Items.Add(MakeTopTipContent("无需更新 ", "当前已是最新版本 " + ApplicationHelper.GetExeVersion() + "，无需更新"));
             CheckTab.Items.Add(MakeTopTipContent("无需升级 ", "当前您的Windows版本较老，为Window7 SP0及以下，\r\n高版本期货通不支持此Windows版本。\r\n有疑问请在右上角反馈中联系我们。"));
