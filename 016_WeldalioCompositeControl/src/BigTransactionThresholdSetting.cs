@@ -29,8 +29,8 @@ namespace Weldalio.CompositeControl
         private WeldalioWindow _bigTransactionSettingWindow;
 
         /// <summary>
-        /// Average trade size per security from the last daily candle; an entry of 0 means the
-        /// request came back without the expected two candles.
+        /// Average trade size per security from the last daily candle; a security is absent when
+        /// the request came back without the expected two candles.
         /// </summary>
         private Dictionary<Security, int> _previousTransactionVolumeCache = new Dictionary<Security, int>();
 
@@ -286,6 +286,12 @@ namespace Weldalio.CompositeControl
                 return value;
             }
 
+            var savedConfig = GetUserSelectedConfig(security.Code.ToString()).Split(':');
+            if (savedConfig[0] == "1" && double.TryParse(savedConfig[1], out var savedValue))
+            {
+                return savedValue;
+            }
+
             // Read without the lock for speed; rechecked under the lock because another caller may
             // have filled the cache meanwhile.
             if (_previousTransactionVolumeCache.TryGetValue(security,out int result))
@@ -352,7 +358,7 @@ namespace Weldalio.CompositeControl
                     new List<QuoteField>() {QuoteFields.transaction_count, QuoteFields.transaction_volume}, new RightArgs() {Status = RightStatus.UnModified}), Periods.day, null);
 
                 // Averages only when exactly two daily bars come back and uses the first; any
-                // other count caches 0.
+                // other count caches nothing.
                 if (replyDataV2.data.Count == 2)
                 {
                     int tc = replyDataV2.data[0][QuoteFields.transaction_count].ValueAsInt32();
@@ -371,9 +377,9 @@ namespace Weldalio.CompositeControl
                     {
                         yestertodayAverageTransactionCount = (int)(tv / tc);
                     }
+                    // Cached only after a full reply, so a failed lookup is tried again later.
+                    _previousTransactionVolumeCache[requestSecurity] = yestertodayAverageTransactionCount;
                 }
-                // Cached even when 0, so a failed lookup is not retried for this security.
-                _previousTransactionVolumeCache[requestSecurity] = yestertodayAverageTransactionCount;
 
                 LoadUserSelectedConfig();
             }
