@@ -76,7 +76,7 @@ namespace Weldalio.CompositeControl.FloatSetting
 
             // Opacity is stored as a fraction and the slider runs in percent, rounded up: 0.855
             // becomes 86. The value is set before the opacity handler is attached.
-            this.silderSetting.slider.Value = Math.Ceiling(ChartConfigManager.ChartShowConfig.CrossFloat.FloatOpacoty * 100);
+            this.silderSetting.slider.Value = Math.Ceiling(Math.Round(ChartConfigManager.ChartShowConfig.CrossFloat.FloatOpacoty * 100, 6));
             this.silderSetting.OpacityChangedEvent += SilderSetting_OpacityChangedEvent;
             this.silderSetting.ColorControl.BrushKeyChangedEvent += SilderSetting_BrushKeyChangedEvent;
             this.silderSetting.ColorControl.BrushKey = ChartConfigManager.ChartShowConfig.CrossFloat.FloatBrush;

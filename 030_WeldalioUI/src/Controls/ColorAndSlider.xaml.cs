@@ -24,7 +24,7 @@ namespace Weldalio.UI.Controls
                     ColorControl.boderOut.Opacity = opacity;
                     // Rounds up to whole percent, e.g. 0.371 sets the slider to 38, while Opacity
                     // keeps the unrounded 0.371.
-                    slider.Value = Math.Ceiling(opacity * 100);
+                    slider.Value = Math.Ceiling(Math.Round(opacity * 100, 6));
                 }
             }
         }

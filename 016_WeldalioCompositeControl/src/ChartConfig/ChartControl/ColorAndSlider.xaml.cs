@@ -37,7 +37,7 @@ namespace Weldalio.CompositeControl.ChartConfig.ChartControl
                     // Writing the slider raises slider_ValueChanged, which sets Opacity to the
                     // value already stored and stops at the equality check. For example, 0.456
                     // gives 46, which comes back as 0.46.
-                    this.slider.Value = Math.Ceiling(this.opacity * 100);
+                    this.slider.Value = Math.Ceiling(Math.Round(this.opacity * 100, 6));
                 }
             }
         }

@@ -31,7 +31,7 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
                     ColorControl.boderOut.Opacity = opacity;
                     // Setting the slider re-enters slider_ValueChanged, which assigns newValue /
                     // 100.0 back to Opacity; for example 0.333 becomes 34 and then 0.34.
-                    slider.Value = Math.Ceiling(opacity * 100);
+                    slider.Value = Math.Ceiling(Math.Round(opacity * 100, 6));
                 }
             }
         }
