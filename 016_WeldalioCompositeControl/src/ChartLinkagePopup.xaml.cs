@@ -139,13 +139,16 @@ namespace Weldalio.CompositeControl
             this.chkPeriod.Click -= ChkPeriod_Click;
             this.chkSecurity.Click -= ChkSecurity_Click;
             this.chkTimeRange.Click -= ChkTimeRange_Click;
+            this.rbtCurrentGroup.Checked -= RbtCurrentGroup_Checked;
+            this.rbtCurrentWindow.Checked -= RbtCurrentWindow_Checked;
+            this.rbtWhole.Checked -= RbtWhole_Checked;
      
         }
 
         /// <summary>
-        /// The radio Checked handlers are added here but never removed in UnSubChecked. Each open
-        /// therefore attaches another copy, and one selection runs its handler once per open so
-        /// far. The writes are idempotent, so the stored value is unaffected.
+        /// The radio Checked handlers are added here and removed in UnSubChecked, like the Click
+        /// handlers. Each open therefore keeps a single copy, and one selection runs its handler
+        /// once. The writes are idempotent, so the stored value is unaffected.
         /// </summary>
         private void SubChecked()
         {
