@@ -115,9 +115,10 @@ namespace Weldalio.CompositeControl
                             }
                             else if (chartTypeId == "11") //彩色线
                             {
-                                // Unlike the branches above, this one dereferences LinearMap
-                                // without a null check. A null map throws into the catch, and the
-                                // box keeps its old selection.
+                                // Like the branches above, LinearMap is checked for null first,
+                                // and the box keeps its old selection when the map is missing.
+                                if (ChartConfigManager.ChartShowConfig.KLineParameter.LinearMap != null)
+                                {
                                 if (!string.IsNullOrEmpty(ChartConfigManager.ChartShowConfig.KLineParameter.LinearMap.LinearType))
                                 {
                                     cb.SelectedValue = ChartConfigManager.ChartShowConfig.KLineParameter.LinearMap.LinearType;
@@ -127,6 +128,7 @@ namespace Weldalio.CompositeControl
                                     // An empty LinearType falls back to the first item instead of
                                     // leaving the box unselected.
                                     cb.SelectedIndex = 0;
+                                }
                                 }
                             }
                             break;
