@@ -599,6 +599,11 @@ namespace Weldalio.CompositeControl
                     BaseLineMapPanel.Visibility = Visibility.Collapsed;
                     ColumnarKLinePanel.Visibility = Visibility.Collapsed;
                     LinearMapPanel.Visibility = Visibility.Collapsed;
+                    YxTextBlock.Visibility = Visibility.Visible;
+                    YxRaiseColorSelect.Visibility = Visibility.Visible;
+                    YxRaiseText.Visibility = Visibility.Visible;
+                    YxFailColorSelect.Visibility = Visibility.Visible;
+                    YxFailText.Visibility = Visibility.Visible;
                     switch ((KLineType)Enum.Parse(typeof(KLineType), kLineTypeName))
                     {
                         case KLineType.AverageKLine:
@@ -639,8 +644,8 @@ namespace Weldalio.CompositeControl
                             InitColorSelectColorControl();
                             //涨色
                             BodyRiseColorCtl.IsEnabled = false;                          
-                            // Tower also hides the Yx colour controls. No branch here shows them
-                            // again, so they stay hidden after switching to another style.
+                            // Tower also hides the Yx colour controls. They are shown again before
+                            // the switch, so other styles display them.
                             BodyRiseColorTb.Foreground = Theme.Brushes[BrushKeys.Gray6];
 
                             KlineCapCb.IsEnabled = false;
