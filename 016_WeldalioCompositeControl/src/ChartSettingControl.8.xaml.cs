@@ -55,12 +55,12 @@ namespace Weldalio.CompositeControl
             foreach (CheckableCombobox checkableCombobox in list)
             {
                 // The saved range list is read again on every pass. When nothing is stored yet,
-                // the default "2" is applied to the current box and the loop ends.
+                // the default "2" is applied to the current box and the loop moves to the next box.
                 var str = Weldalio.Sdk.FuturePro.FlightCache.User.Configuration["ChartSetting-PanelId-RangeList"];
                 if (str == null)
                 {
                     checkableCombobox.SelectedValue = "2";
-                    break;
+                    continue;
                 }
                 else
                 {
