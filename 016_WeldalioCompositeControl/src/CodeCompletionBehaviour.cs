@@ -246,6 +246,7 @@ namespace Weldalio.CompositeControl
                 // typed prefix.
                 if (end > start)
                 {
+                    this.CloseCompletionWindow();
                     CompletionWindow window = this.GetCompletionWindow();
                     bool find = this.FillTheCompletionData(textArea.Document.GetText(start, end - start),
                         window.CompletionList.CompletionData);
@@ -330,7 +331,8 @@ namespace Weldalio.CompositeControl
                     int index = input.IndexOf('(');
                     input = input.Substring(0, index);
 
-                    if (this.AssociatedObject.TextArea.Caret.Offset > 0)
+                    if (this.AssociatedObject.TextArea.Caret.Offset > 0 &&
+                        (e.InsertedText.Text == "(" || e.InsertedText.Text.EndsWith("()")))
                     {
                         // Moves the caret back inside the brackets. Document.Changed fires during
                         // the insertion, before TextEntered, so a typed "(" leaves the caret just

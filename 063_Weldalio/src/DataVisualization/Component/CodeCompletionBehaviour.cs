@@ -213,6 +213,7 @@ namespace Weldalio.DataVisualization.Component
             }
             if (offset > start)
             {
+                CloseCompletionWindow();
                 CompletionWindow completionWindow = GetCompletionWindow();
                 // The list opens only if at least one function matches the typed word.
                 if (start >= 0 && FillTheCompletionData(textArea.Document.GetText(start, offset - start), completionWindow.CompletionList.CompletionData))
@@ -293,7 +294,8 @@ namespace Weldalio.DataVisualization.Component
                     // Only the text before "(" is looked up, so a lone typed "(" gives an empty
                     // name and no tip.
                     insertionText = insertionText.Substring(0, lParenthesesIndex);
-                    if (AssociatedObject.TextArea.Caret.Offset > 0)
+                    if (AssociatedObject.TextArea.Caret.Offset > 0 &&
+                        (e.InsertedText.Text == "(" || e.InsertedText.Text.EndsWith("()")))
                     {
                         AssociatedObject.TextArea.Caret.Offset -= 1;
                     }
