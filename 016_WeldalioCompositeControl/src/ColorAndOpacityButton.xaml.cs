@@ -119,7 +119,7 @@ namespace Weldalio.CompositeControl
                         _palettePop.BoderIn.Opacity = _opacity;
                         // The slider works in percent. Rounding up means an opacity of 0.355 shows
                         // as 36.
-                        _palettePop.OpacitySlider.Value = Math.Ceiling(_opacity * 100);
+                        _palettePop.OpacitySlider.Value = Math.Ceiling(Math.Round(_opacity * 100, 6));
                     }
                 }
             }
@@ -311,7 +311,7 @@ namespace Weldalio.CompositeControl
                     // Setting the slider here raises ValueChanged, which is already hooked up.
                     // This sets BrushOpacity again to a value that may be rounded up by as much as
                     // 0.01.
-                    _palettePop.OpacitySlider.Value = Math.Ceiling(_opacity * 100);
+                    _palettePop.OpacitySlider.Value = Math.Ceiling(Math.Round(_opacity * 100, 6));
                 }
             }
         }

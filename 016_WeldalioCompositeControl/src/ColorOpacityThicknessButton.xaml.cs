@@ -68,7 +68,7 @@ namespace Weldalio.CompositeControl
                         // The slider takes the value in percent, rounded up. Its handler then
                         // feeds the value back as whole percent. For example, 0.355 becomes 36 and
                         // then 0.36.
-                        _palettePop.OpacitySlider.Value = Math.Ceiling(_opacity * 100);
+                        _palettePop.OpacitySlider.Value = Math.Ceiling(Math.Round(_opacity * 100, 6));
                     }
 
                     boderOut.Opacity = _opacity;
@@ -204,7 +204,7 @@ namespace Weldalio.CompositeControl
                 {
                     // 透明度控件初始化
                     _palettePop.BoderIn.Opacity = _opacity;
-                    _palettePop.OpacitySlider.Value = Math.Ceiling(_opacity * 100);
+                    _palettePop.OpacitySlider.Value = Math.Ceiling(Math.Round(_opacity * 100, 6));
                 }
                 // A thickness of 0 means it was never set, so the popup keeps its default
                 // selection.

@@ -89,7 +89,7 @@ namespace Weldalio.CompositeControl
                         // The slider works in whole percent, rounded up. For example, 0.355
                         // becomes 36. The slider then reports 36, and its handler sets
                         // ColorOpacity to 0.36, so the value settles after one round trip.
-                        _palettePop.OpacitySlider.Value = Math.Ceiling(_colorOpacity * 100);
+                        _palettePop.OpacitySlider.Value = Math.Ceiling(Math.Round(_colorOpacity * 100, 6));
                     }
                 }
             }
@@ -281,7 +281,7 @@ namespace Weldalio.CompositeControl
                 {
                     // 透明度控件初始化
                     _palettePop.BoderIn.Opacity = _colorOpacity;
-                    _palettePop.OpacitySlider.Value = Math.Ceiling(_colorOpacity * 100);
+                    _palettePop.OpacitySlider.Value = Math.Ceiling(Math.Round(_colorOpacity * 100, 6));
                 }
             }
         }

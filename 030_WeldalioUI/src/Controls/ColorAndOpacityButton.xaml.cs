@@ -73,7 +73,7 @@ namespace Weldalio.UI.Controls
             }
             set {
                 //save opacity
-                var value2 = Math.Ceiling(value * 100) / 100;
+                var value2 = Math.Ceiling(Math.Round(value * 100, 6)) / 100;
                 // Raised before the value is stored and on every set, even when the value is
                 // unchanged.
                 OpacityChangedEvent?.Invoke(this, value2);
@@ -264,7 +264,7 @@ namespace Weldalio.UI.Controls
                 // percentage.
                 if (!Double.IsNaN(_opacity)) {
                     _palettePop.BoderIn.Opacity = _opacity;
-                    _palettePop.OpacitySlider.Value = Math.Ceiling(_opacity * 100);
+                    _palettePop.OpacitySlider.Value = Math.Ceiling(Math.Round(_opacity * 100, 6));
                 }
             }
         }

@@ -59,7 +59,7 @@ namespace Weldalio.UI.Controls
                     {
                         _palettePop.BoderIn.Opacity = _opacity;
                         // Slider works in whole percent; rounding up turns 0.505 into 51.
-                        _palettePop.OpacitySlider.Value = Math.Ceiling(_opacity * 100);
+                        _palettePop.OpacitySlider.Value = Math.Ceiling(Math.Round(_opacity * 100, 6));
                     }
                     boderOut.Opacity = _opacity;
                     lineOut.Opacity = _opacity;
@@ -184,7 +184,7 @@ namespace Weldalio.UI.Controls
                 if (!double.IsNaN(_opacity))
                 {
                     _palettePop.BoderIn.Opacity = _opacity;
-                    _palettePop.OpacitySlider.Value = Math.Ceiling(_opacity * 100);
+                    _palettePop.OpacitySlider.Value = Math.Ceiling(Math.Round(_opacity * 100, 6));
                 }
 
                 if (_lineThickness > 0)

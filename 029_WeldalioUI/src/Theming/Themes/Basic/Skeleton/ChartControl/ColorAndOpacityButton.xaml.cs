@@ -107,7 +107,7 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
             {
                 // Rounds up to two decimals, e.g. 0.123 becomes 0.13, so the value matches whole
                 // slider percentages.
-                var temp = Math.Ceiling(value * 100) / 100;
+                var temp = Math.Ceiling(Math.Round(value * 100, 6)) / 100;
                 // Subscribers are notified before the field and visuals change, and on every set
                 // even when the value is unchanged.
                 OpacityChangedEvent?.Invoke(this, temp);
@@ -263,7 +263,7 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
                 {
                     _palettePop.BoderIn.Opacity = _opacity;
                     // Ceiling keeps the slider in step with BrushOpacity's rounding up.
-                    _palettePop.OpacitySlider.Value = Math.Ceiling(_opacity * 100d);
+                    _palettePop.OpacitySlider.Value = Math.Ceiling(Math.Round(_opacity * 100d, 6));
                 }
             }
         }

@@ -68,7 +68,7 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
                         // The slider runs 0 to 100. Ceiling turns 0.335 into 34, and the slider's
                         // ValueChanged then sets BrushOpacity to 0.34, raising OpacityChangedEvent
                         // a second time.
-                        _palettePop.OpacitySlider.Value = Math.Ceiling(_opacity * 100);
+                        _palettePop.OpacitySlider.Value = Math.Ceiling(Math.Round(_opacity * 100, 6));
                     }
                     boderOut.Opacity = _opacity;
                     lineOut.Opacity = _opacity;
@@ -187,7 +187,7 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
                 if (!double.IsNaN(_opacity))
                 {
                     _palettePop.BoderIn.Opacity = _opacity;
-                    _palettePop.OpacitySlider.Value = Math.Ceiling(_opacity * 100);
+                    _palettePop.OpacitySlider.Value = Math.Ceiling(Math.Round(_opacity * 100, 6));
                 }
                 if (_lineThickness > 0)
                 {

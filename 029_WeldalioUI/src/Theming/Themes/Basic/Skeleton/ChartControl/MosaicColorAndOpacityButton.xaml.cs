@@ -102,7 +102,7 @@ namespace Weldalio.UI.Controls
                         // round up, so 0.333 gives 34, which sets ColorOpacity to 0.34 and raises
                         // OpacityChangedEvent a second time. The equality check above ends the
                         // loop once the values agree.
-                        _palettePop.OpacitySlider.Value = Math.Ceiling(_colorOpacity * 100);
+                        _palettePop.OpacitySlider.Value = Math.Ceiling(Math.Round(_colorOpacity * 100, 6));
                     }
                 }
             }
@@ -293,7 +293,7 @@ namespace Weldalio.UI.Controls
                 if (!Double.IsNaN(_colorOpacity))
                 {
                     _palettePop.BoderIn.Opacity = _colorOpacity;
-                    _palettePop.OpacitySlider.Value = Math.Ceiling(_colorOpacity * 100);
+                    _palettePop.OpacitySlider.Value = Math.Ceiling(Math.Round(_colorOpacity * 100, 6));
                 }
             }
         }
