@@ -308,8 +308,8 @@ namespace Weldalio.CompositeControl
             {
                 border.BorderBrush = Theme.Brushes[BrushKeys.L2];
                 border.Background = Theme.Brushes[BrushKeys.F1];
-                // Clears every thickness highlight and does not mark the current one again.
-                lineBorders?.ForEach(o => { o.Background = Theme.Brushes[BrushKeys.F1]; });
+                // Marks the current thickness again and clears the other rows.
+                SelectLineBorder(lineThickness);
 
                 boderIn.Background = Theme.Brushes[brushKey];
                 lineIn.Background = Theme.Brushes[brushKey];

@@ -401,12 +401,9 @@ namespace Weldalio.DataVisualization.Component
                 border.BorderBrush = Theme.Brushes[BrushKeys.L2];
                 border.Background = Theme.Brushes[BrushKeys.F1];
 
-                // All rows get the plain background here, but the selected row is not highlighted
-                // again.
-                lineBorders?.ForEach(o =>
-                {
-                    o.Background = Theme.Brushes[BrushKeys.F1];
-                });
+                // The current row is highlighted again and the other rows get the plain
+                // background.
+                this.SelectLineBorder(lineThickness);
 
                 boderIn.Background = Theme.Brushes[brushKey];
                 lineIn.Background = Theme.Brushes[brushKey];
