@@ -52,20 +52,20 @@ namespace Weldalio.CompositeControl
             // Anchor 24 units below the border's top-left, in physical screen pixels, which are
             // divided back into device-independent units for the scaled desktop.
             Point point = border.PointToScreen(new Point(0, 24));
+            // Screen lookup takes device pixels, so the monitor is found before the point is
+            // scaled.
+            WF.Screen screen = WF.Screen.FromPoint(new System.Drawing.Point((int)point.X, (int)point.Y));
             point = new Point(point.X / _colorOpacityDpiScale, point.Y / _colorOpacityDpiScale);
 
-            // Screen lookup takes whole pixels, so the scaled point is truncated; on a secondary
-            // monitor this picks the screen that contains it.
-            WF.Screen screen = WF.Screen.FromPoint(new System.Drawing.Point((int)point.X, (int)point.Y));
             var width = screen.Bounds.Width / _colorOpacityDpiScale;
             var height = screen.Bounds.Height / _colorOpacityDpiScale;
             //当stackpanel的padding变化时也需要修改offset
-            var offset = 273 + HorizontalOffset - screen.Bounds.X - (width - point.X);
+            var offset = 273 + HorizontalOffset - screen.Bounds.X / _colorOpacityDpiScale - (width - point.X);
             // When the pop-up fits, the pointer stays at its default x of 20 to 30.
             offset = offset < 0 ? 0 : offset;
             // 370 matches the pop-up grid height; when less than that remains below the anchor on
             // this screen, the pointer is drawn on the bottom edge instead.
-            if (height - (point.Y - screen.Bounds.Y) < 370)
+            if (height - (point.Y - screen.Bounds.Y / _colorOpacityDpiScale) < 370)
             {
                 // Rounded 266 by 359 outline with 4-unit corner arcs; this figure points down from
                 // the bottom edge at y 369.

@@ -145,21 +145,21 @@ namespace Weldalio.CompositeControl
             
             // 确定弹出层显示区域大小
             System.Windows.Point lowerLeft = palettePop.PointToScreen(new System.Windows.Point(0, 24)); // 弹出框左下角坐标
+            Screen sc = Screen.FromPoint(new System.Drawing.Point((int)lowerLeft.X, (int)lowerLeft.Y));
             // Turns the physical screen point into device-independent units, so 1500 px at a scale
             // of 1.5 becomes 1000.
             lowerLeft = new System.Windows.Point(lowerLeft.X / _dpiScale, lowerLeft.Y / _dpiScale);
-            Screen sc = Screen.FromPoint(new System.Drawing.Point((int)lowerLeft.X, (int)lowerLeft.Y));
             double width = sc.Bounds.Width / _dpiScale;
             double height = sc.Bounds.Height / _dpiScale;
             // How far the popup would run past the right edge of the screen, with 273 being the
             // popup width plus one; 0 when it fits. This also moves the frame's pointer to the
             // right to stay under the control.
-            double offsetX = 273 + palettePop.HorizontalOffset - sc.Bounds.X - (width - lowerLeft.X);
+            double offsetX = 273 + palettePop.HorizontalOffset - sc.Bounds.X / _dpiScale - (width - lowerLeft.X);
             if (offsetX < 0) offsetX = 0;
 
             // When less than the popup's 370 height is left below the control, the frame is drawn
             // with the pointer on its bottom edge; otherwise the pointer is on the top edge.
-            if (height - (lowerLeft.Y - sc.Bounds.Y) < 370)
+            if (height - (lowerLeft.Y - sc.Bounds.Y / _dpiScale) < 370)
             {
                 PathFigure borderFigure = new PathFigure();
                 borderFigure.StartPoint = new System.Windows.Point(5, 5);

@@ -80,22 +80,23 @@ namespace Weldalio.CompositeControl
             // Measures from 24 units below the border's top-left, where the popup is expected to
             // appear.
             var locationBack = border.PointToScreen(new System.Windows.Point(0.0, 24.0));
+            var xtremeScreen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)locationBack.X, (int)locationBack.Y));
             //运用多条件多屏幕的相对布局
             locationBack = new System.Windows.Point(locationBack.X / _colorThicknessPopDpiScale, locationBack.Y / _colorThicknessPopDpiScale); //除以dpi缩放比例
-            var xtremeScreenWidth = (double)System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)locationBack.X, (int)locationBack.Y)).Bounds.Width / _colorThicknessPopDpiScale;
-            var xtremeScreenHeigth = (double)System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)locationBack.X, (int)locationBack.Y)).Bounds.Height / _colorThicknessPopDpiScale;
+            var xtremeScreenWidth = (double)xtremeScreen.Bounds.Width / _colorThicknessPopDpiScale;
+            var xtremeScreenHeigth = (double)xtremeScreen.Bounds.Height / _colorThicknessPopDpiScale;
             // 273 is the popup width of 272 plus one, widened by any horizontal offset.
             var xAdjustDvalue = 273 + HorizontalOffset;
             // Amount by which the popup would run past the screen's right edge; the arrow is
             // shifted by this much. Example: width 273, bounds X 0, screen width 1280, anchor X
             // 1100 gives 273 - 0 - 180 = 93.
-            var horizontalPlus = xAdjustDvalue - (double)System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)locationBack.X, (int)locationBack.Y)).Bounds.X - (xtremeScreenWidth - locationBack.X);
+            var horizontalPlus = xAdjustDvalue - (double)xtremeScreen.Bounds.X / _colorThicknessPopDpiScale - (xtremeScreenWidth - locationBack.X);
             // When the popup fits, the arrow stays at its default position near the left.
             if (horizontalPlus < 0)
             {
                 horizontalPlus = 0;
             }
-            var yDvalue = (double)System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)locationBack.X, (int)locationBack.Y)).Bounds.Y;
+            var yDvalue = (double)xtremeScreen.Bounds.Y / _colorThicknessPopDpiScale;
             // With less than the popup height of 370 left below the anchor, the outline is drawn
             // with its arrow on the bottom edge.
             if (xtremeScreenHeigth - (locationBack.Y - yDvalue) < 370)

@@ -33,18 +33,18 @@ namespace Weldalio.CompositeControl
             // Takes the point 24 units below the button's top-left corner, which is the bottom
             // edge for the default 24-unit button height.
             Point borderPoint = border.PointToScreen(new Point(0, 24));
-            borderPoint = new Point(borderPoint.X / _lineThicknessDpiScale, borderPoint.Y / _lineThicknessDpiScale);
-
             // Screen.FromPoint finds the monitor holding the button, so the fit checks below use
             // that monitor's own size.
             var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)borderPoint.X, (int)borderPoint.Y));
+            borderPoint = new Point(borderPoint.X / _lineThicknessDpiScale, borderPoint.Y / _lineThicknessDpiScale);
+
             var width = screen.Bounds.Width / _lineThicknessDpiScale;
             var height = screen.Bounds.Height / _lineThicknessDpiScale;
             // How far the pointer moves right inside the popup: with a popup width of about 102,
             // offX grows by as much as the popup would reach past the screen's right edge.
             // Example: width 1920, borderPoint.X 1880, X and HorizontalOffset 0 gives 102 - 40 =
             // 62.
-            var offX = 102 + this.PalettePop.HorizontalOffset - screen.Bounds.X - (width - borderPoint.X);
+            var offX = 102 + this.PalettePop.HorizontalOffset - screen.Bounds.X / _lineThicknessDpiScale - (width - borderPoint.X);
             // When the popup fits there is no shift, and the pointer keeps its resting spot near
             // the left.
             if (offX < 0)
@@ -54,7 +54,7 @@ namespace Weldalio.CompositeControl
 
             // When fewer than 145 units, the popup's height, are left below the button, the shape
             // is drawn with the pointer on its bottom edge and aiming down.
-            if (height - (borderPoint.Y - screen.Bounds.Y) < 145)
+            if (height - (borderPoint.Y - screen.Bounds.Y / _lineThicknessDpiScale) < 145)
             {
                 var pathFigure = new System.Windows.Media.PathFigure();
                 pathFigure.StartPoint = new Point(5, 5);

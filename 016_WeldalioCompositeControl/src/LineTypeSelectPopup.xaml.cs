@@ -35,15 +35,15 @@ namespace Weldalio.CompositeControl
             // Takes the point 24 units below the button's top-left corner, which is the bottom
             // edge for the default 24-unit button height.
             Point borderPoint = border.PointToScreen(new Point(0, 24));
+            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)borderPoint.X, (int)borderPoint.Y));
             borderPoint = new Point(borderPoint.X / _lineTypeDpiScale, borderPoint.Y / _lineTypeDpiScale);
 
-            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)borderPoint.X, (int)borderPoint.Y));
             var width = screen.Bounds.Width / _lineTypeDpiScale;
             var height = screen.Bounds.Height / _lineTypeDpiScale;
             // How far the pointer moves right inside the popup: with a popup width of about 102,
             // offX grows by as much as the popup would reach past the screen's right edge.
             // Example: width 1920, borderPoint.X 1880 gives 102 - 40 = 62.
-            var offX = 102 + this.HorizontalOffset - screen.Bounds.X - (width - borderPoint.X);
+            var offX = 102 + this.HorizontalOffset - screen.Bounds.X / _lineTypeDpiScale - (width - borderPoint.X);
             if (offX < 0)
             {
                 offX = 0;
@@ -51,7 +51,7 @@ namespace Weldalio.CompositeControl
 
             // When fewer than 110 units, the popup's height, are left below the button, the shape
             // is drawn with the pointer on its bottom edge and aiming down.
-            if (height - (borderPoint.Y - screen.Bounds.Y) < 110)
+            if (height - (borderPoint.Y - screen.Bounds.Y / _lineTypeDpiScale) < 110)
             {
                 var pathFigure = new System.Windows.Media.PathFigure();
                 pathFigure.StartPoint = new Point(5, 5);

@@ -43,10 +43,10 @@ namespace Weldalio.UI.Controls
             // Measures from 24 units below the button's top-left, matching the button's default
             // height, so the popup anchors at its bottom edge.
             Point transdPoint = border.PointToScreen(new Point(0, 24));
+            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)transdPoint.X, (int)transdPoint.Y));
             // PointToScreen returns device pixels; dividing by the DPI scale gives
             // device-independent units, e.g. 300 px at scale 1.5 is 200.
             Point location = new Point(transdPoint.X / _colorOpacityDpiScale, transdPoint.Y / _colorOpacityDpiScale);
-            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)location.X, (int)location.Y));
 
             // Screen bounds are in device pixels too, so they are scaled the same way before
             // comparing with the anchor point.
@@ -57,7 +57,7 @@ namespace Weldalio.UI.Controls
             double contentMidpoint = 273 + HorizontalOffset;
             // How far the popup would run past the screen's right edge; the arrow moves right by
             // that much so it stays under the button when the popup is pushed back on screen.
-            double arrowTriangleSize = contentMidpoint - screen.Bounds.X - (screenWidth - location.X);
+            double arrowTriangleSize = contentMidpoint - screen.Bounds.X / _colorOpacityDpiScale - (screenWidth - location.X);
             // Zero means the popup fits, and the arrow stays at its leftmost position.
             if (arrowTriangleSize < 0)
             {
@@ -66,7 +66,7 @@ namespace Weldalio.UI.Controls
 
             // Under 370 units below the anchor, the popup opens above the button, so the arrow is
             // drawn on the bottom edge pointing down.
-            if (screenHeight - (location.Y - screen.Bounds.Y) < 370)
+            if (screenHeight - (location.Y - screen.Bounds.Y / _colorOpacityDpiScale) < 370)
             {
                 PathFigure figure = new PathFigure();
                 figure.StartPoint = new Point(5, 5);

@@ -88,23 +88,23 @@ namespace Weldalio.UI.Controls
 
             // The point 24 units below the button's top-left corner, taken as the panel's anchor.
             Point point = border.PointToScreen(new Point(0, 24));
+            // Screen.FromPoint takes device pixels, so the monitor is found before the point is
+            // divided.
+            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)point.X, (int)point.Y));
             // Converts device pixels to device-independent units. Example: at scale 1.5, a screen
             // point of (600, 300) becomes (400, 200).
             point = new Point(point.X / this._colorThicknessPopDpiScale, point.Y / this._colorThicknessPopDpiScale);
-            // Screen.FromPoint is given the divided point, so on a scaled display the monitor
-            // lookup uses mixed units.
-            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)point.X, (int)point.Y));
             var width = screen.Bounds.Width / this._colorThicknessPopDpiScale;
             var height = screen.Bounds.Height / this._colorThicknessPopDpiScale;
             // How far the 273-wide panel would spill past the screen's right edge. The arrow is
             // moved right by this much so it stays over the button. Example: width 1280, X 1200,
             // offset 0 gives 273 - 80 = 193.
-            double xDifLeft = (273 + this.HorizontalOffset) - ((screen.Bounds.X) + (width - point.X));
+            double xDifLeft = (273 + this.HorizontalOffset) - ((screen.Bounds.X / this._colorThicknessPopDpiScale) + (width - point.X));
             if (xDifLeft < 0)
             {
                 xDifLeft = 0;
             }
-            var yDiff = point.Y - (screen.Bounds.Y);
+            var yDiff = point.Y - (screen.Bounds.Y / this._colorThicknessPopDpiScale);
             // Less than 370 units (the panel height) below the anchor, so the panel goes above the
             // button and the arrow points down from its bottom edge.
             if (height - yDiff < 370)

@@ -21,10 +21,10 @@ namespace Weldalio.UI.Controls
             // Takes the screen point 24 units below the border's top-left corner, which is where
             // the popup opens because of Placement="Bottom".
             Point borderPoint = border.PointToScreen(new Point(0, 24));
+            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)borderPoint.X, (int)borderPoint.Y));
             // Divides by the DPI scale to turn device pixels from PointToScreen into
             // device-independent units, which the path coordinates use.
             borderPoint = new Point(borderPoint.X / _lineThicknessDpiScale, borderPoint.Y / _lineThicknessDpiScale);
-            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)borderPoint.X, (int)borderPoint.Y));
             var screenWidth = screen.Bounds.Width / _lineThicknessDpiScale;
             var screenHeight = screen.Bounds.Height / _lineThicknessDpiScale;
 
@@ -34,7 +34,7 @@ namespace Weldalio.UI.Controls
             // tx is how far the arrow moves right so it still points at the button when the popup
             // is pushed left. For example, with a 1920-wide screen at X 0, a button at X 1850 and
             // no offset, tx = 102 - 0 - 70 = 32, so the arrow spans 52 to 62.
-            var tx = hw - screen.Bounds.X - (screenWidth - borderPoint.X);
+            var tx = hw - screen.Bounds.X / _lineThicknessDpiScale - (screenWidth - borderPoint.X);
             // When there is enough room on the right, tx is clamped to 0 so the arrow stays at its
             // default left position.
             tx = tx < 0 ? 0 : tx;
@@ -42,7 +42,7 @@ namespace Weldalio.UI.Controls
             PathGeometry pathGeometry;
             // 145 is the popup height. With less room than that below the button, the popup opens
             // above it, so the arrow is drawn on the bottom edge pointing down.
-            if (screenHeight - (ty - screen.Bounds.Y) < 145)
+            if (screenHeight - (ty - screen.Bounds.Y / _lineThicknessDpiScale) < 145)
             {
                 pathGeometry = new PathGeometry()
                 {

@@ -20,9 +20,9 @@ namespace Weldalio.UI.Controls
             // The point 24 units below the border's top-left corner is where a Placement="Bottom"
             // popup opens.
             Point borderPoint = border.PointToScreen(new Point(0, 24));
+            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)borderPoint.X, (int)borderPoint.Y));
             // Converts device pixels to device-independent units to match the path coordinates.
             borderPoint = new Point(borderPoint.X / _lineTypeDpiScale, borderPoint.Y / _lineTypeDpiScale);
-            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)borderPoint.X, (int)borderPoint.Y));
             var screenWidth = screen.Bounds.Width / _lineTypeDpiScale;
             var screenHeight = screen.Bounds.Height / _lineTypeDpiScale;
             // 102 is about the popup width of 97 plus a margin, used to test for overflow past the
@@ -31,7 +31,7 @@ namespace Weldalio.UI.Controls
             // tx shifts the arrow right by as much as the popup would run past the right edge, so
             // it still points at the button. For example, on a screen of width 1920 at X 0 with a
             // button at X 1850, tx = 102 - 70 = 32.
-            var tx = hw - screen.Bounds.X - (screenWidth - borderPoint.X);
+            var tx = hw - screen.Bounds.X / _lineTypeDpiScale - (screenWidth - borderPoint.X);
             // When nothing would overflow on the right, tx is clamped to 0 so the arrow stays at
             // its default left position.
             tx = tx < 0 ? 0 : tx;
@@ -39,7 +39,7 @@ namespace Weldalio.UI.Controls
             PathGeometry pathGeometry;
             // 110 is this popup's height. With less room than that below the button, the popup
             // opens above it and the arrow is drawn along the bottom edge, pointing down.
-            if (screenHeight - (ty - screen.Bounds.Y) < 110)
+            if (screenHeight - (ty - screen.Bounds.Y / _lineTypeDpiScale) < 110)
             {
                 pathGeometry = new PathGeometry()
                 {

@@ -40,16 +40,17 @@ namespace Weldalio.DataVisualization.Component
             // Takes the screen point 24 units below the popup origin, the height of the preview
             // strip, and converts it to device-independent units.
             var point = this.PointToScreen(new Point(0, 24));
-            point = new Point(point.X / _dpiScale, point.Y / _dpiScale);
-            // The screen is looked up with the scaled point, cast to whole pixels by truncation.
+            // The screen is looked up with the device-pixel point, cast to whole pixels by
+            // truncation.
             var scr = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)point.X, (int)point.Y));
+            point = new Point(point.X / _dpiScale, point.Y / _dpiScale);
             var maxWidth = scr.Bounds.Width / _dpiScale;
             var maxHeight = scr.Bounds.Height / _dpiScale;
             // 273 is the popup width of 272 plus one unit for the stroke. offsetX is how far the
             // popup would run past the right edge; with maxWidth 1920 and point.X 1800 an offset
             // of 273 gives offsetX 153, which shifts the pointer right so it still sits under the
             // control.
-            var offset = 273 + HorizontalOffset - scr.Bounds.X;
+            var offset = 273 + HorizontalOffset - scr.Bounds.X / _dpiScale;
             var offsetX = offset - (maxWidth - point.X);
             // When the popup fits, the pointer stays at its default spot 20 to 30 units from the
             // left edge.
@@ -59,7 +60,7 @@ namespace Weldalio.DataVisualization.Component
             }
             // With fewer than 370 units free below the anchor (the Grid height), the popup is
             // taken to open upward, so the pointer is drawn on the bottom edge pointing down.
-            if ((maxHeight - (point.Y - scr.Bounds.Y)) < 370)
+            if ((maxHeight - (point.Y - scr.Bounds.Y / _dpiScale)) < 370)
             {
                 PathFigure pathFigure = new PathFigure();
                 pathFigure.StartPoint = new Point(5, 5);

@@ -219,11 +219,11 @@ namespace Weldalio.DataVisualization.Component
         {
             palettePop.IsOpen = !palettePop.IsOpen;
             var point = palettePop.PointToScreen(new Point(0, 24));
-            point = new Point(point.X / _dpiScale, point.Y / _dpiScale);
             var scr = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)point.X, (int)point.Y));
+            point = new Point(point.X / _dpiScale, point.Y / _dpiScale);
             var maxWidth = scr.Bounds.Width / _dpiScale;
             var maxHeight = scr.Bounds.Height / _dpiScale;
-            var offset = 273 + palettePop.HorizontalOffset - scr.Bounds.X;
+            var offset = 273 + palettePop.HorizontalOffset - scr.Bounds.X / _dpiScale;
             var offsetX = offset - (maxWidth - point.X);
             if (offsetX < 0)
             {
@@ -231,7 +231,7 @@ namespace Weldalio.DataVisualization.Component
             }
             // When less than the popup height is free below the anchor, the pointer goes on the
             // bottom edge.
-            if ((maxHeight - (point.Y - scr.Bounds.Y)) < 370)
+            if ((maxHeight - (point.Y - scr.Bounds.Y / _dpiScale)) < 370)
             {
                 PathFigure pathFigure = new PathFigure();
                 pathFigure.StartPoint = new Point(5, 5);

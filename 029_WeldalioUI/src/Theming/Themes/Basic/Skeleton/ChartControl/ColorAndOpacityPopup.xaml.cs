@@ -41,24 +41,24 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
             // Takes the screen point 24 units below the target border's top, which matches the
             // button's default height.
             System.Windows.Point pLeftTop = border.PointToScreen(new System.Windows.Point(0, 24));
+            var curScreen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)pLeftTop.X, (int)pLeftTop.Y));
             // PointToScreen returns device pixels; dividing by the scale gives DIPs, e.g. 1500 at
             // scale 1.5 becomes 1000.
             pLeftTop = new Point(pLeftTop.X / _colorOpacityDpiScale, pLeftTop.Y / _colorOpacityDpiScale);
 
-            var curScreen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)pLeftTop.X, (int)pLeftTop.Y));
             double screenWidth = curScreen.Bounds.Width / _colorOpacityDpiScale;
             double screenHeight = curScreen.Bounds.Height / _colorOpacityDpiScale;
 
             // How far the popup, about 273 wide, would overrun the screen's right edge; the arrow
             // shifts right by that amount to keep pointing at the button.
-            double arrowMoveX = 273 + HorizontalOffset - curScreen.Bounds.X - (screenWidth - pLeftTop.X);
+            double arrowMoveX = 273 + HorizontalOffset - curScreen.Bounds.X / _colorOpacityDpiScale - (screenWidth - pLeftTop.X);
             // With room to spare the arrow stays at its default position near the left.
             if (arrowMoveX < 0)
             {
                 arrowMoveX = 0;
             }
 
-            double pos1 = pLeftTop.Y - curScreen.Bounds.Y;
+            double pos1 = pLeftTop.Y - curScreen.Bounds.Y / _colorOpacityDpiScale;
             double diffY = screenHeight - pos1;
             // With under 370 DIPs below the button the popup is taken to open upward, so the arrow
             // goes on the bottom edge pointing down.

@@ -77,12 +77,12 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
             this.IsOpen = !this.IsOpen;
             //notes：打开后UI其实并没有加载，border.ActualHeight实际上为0,私以默认高度为24
             Point p = border.PointToScreen(new System.Windows.Point(0, 24));
+            Forms.Screen _currentScreen = Forms.Screen.FromPoint(new Drawing.Point(((int)p.X), ((int)p.Y)));
             // PointToScreen gives device pixels; dividing by the DPI scale gives the same units as
             // the popup's geometry. At 150%, a device Y of 900 becomes 600.
             p = new System.Windows.Point(p.X / _colorThicknessPopDpiScale, p.Y / _colorThicknessPopDpiScale);
             #region Path
 
-            Forms.Screen _currentScreen = Forms.Screen.FromPoint(new Drawing.Point(((int)p.X), ((int)p.Y)));
             // Screen bounds are in device pixels and are scaled here to match p.
             double _width = _currentScreen.Bounds.Width / _colorThicknessPopDpiScale;
             double _height = _currentScreen.Bounds.Height / _colorThicknessPopDpiScale;
@@ -90,7 +90,7 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
             // screen's right edge. The arrow moves right by that amount so it stays over the
             // button. For example, with a 1920-wide screen at X 0, p.X = 1800 and no offset, the
             // result is 273 - 120 = 153.
-            var _l1 = 273 + HorizontalOffset - _currentScreen.Bounds.X - (_width - p.X);
+            var _l1 = 273 + HorizontalOffset - _currentScreen.Bounds.X / _colorThicknessPopDpiScale - (_width - p.X);
             // When the popup fits on screen, the arrow stays at its default spot, 20 to 30 from
             // the left.
             if (_l1 < 0)
@@ -98,7 +98,7 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
                 _l1 = 0;
             }
             //notes:当黑色弹窗出现于界面中靠下的部分的时候基于弹窗按钮的产品效果
-            if (_height - (p.Y - _currentScreen.Bounds.Y) < 370)
+            if (_height - (p.Y - _currentScreen.Bounds.Y / _colorThicknessPopDpiScale) < 370)
             {
                 var _data = new System.Windows.Media.PathFigure() { StartPoint = new System.Windows.Point(_curve + 1, _curve + 1) };
                 _data.Segments.Add(new System.Windows.Media.LineSegment(new Point(267, _curve + 1), true));

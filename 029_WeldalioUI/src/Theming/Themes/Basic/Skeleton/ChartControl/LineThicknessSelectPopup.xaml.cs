@@ -28,22 +28,20 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
             IsOpen = !IsOpen;
 
             Point point = border.PointToScreen(new Point(0, 24));
-            point = new Point(point.X / _lineThicknessDpiScale, point.Y / _lineThicknessDpiScale);
-
-
             WinForms.Screen screen = WinForms.Screen.FromPoint(new System.Drawing.Point((int)point.X, (int)point.Y));
+            point = new Point(point.X / _lineThicknessDpiScale, point.Y / _lineThicknessDpiScale);
 
             double screenWidth = screen.Bounds.Width / _lineThicknessDpiScale;
             double screenHeight = screen.Bounds.Height / _lineThicknessDpiScale;
 
             // Position of the arrow
             double arrowPositionX = 102 + PalettePop.HorizontalOffset;
-            double arrowPositionXOffset = arrowPositionX - screen.Bounds.X - (screenWidth - point.X);
+            double arrowPositionXOffset = arrowPositionX - screen.Bounds.X / _lineThicknessDpiScale - (screenWidth - point.X);
             if (arrowPositionXOffset < 0)
             {
                 arrowPositionXOffset = 0;
             }
-            if (screenHeight - (point.Y - screen.Bounds.Y) < 145)
+            if (screenHeight - (point.Y - screen.Bounds.Y / _lineThicknessDpiScale) < 145)
             {
                 #region not enough room below the current position, arrow at the bottom
                 var pathFigure = new PathFigure();

@@ -30,8 +30,8 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
             // 24. PointToScreen returns device pixels, so dividing by the DPI scale turns the
             // point into WPF units.
             var center = border.PointToScreen(new Point(0, 24));
-            center = new Point(center.X / _lineTypeDpiScale, center.Y / _lineTypeDpiScale);
             Screen sm = Screen.FromPoint(new System.Drawing.Point((int)center.X, (int)center.Y));
+            center = new Point(center.X / _lineTypeDpiScale, center.Y / _lineTypeDpiScale);
 
             // Screen.Bounds is in device pixels, so the screen size is scaled the same way. right
             // and bottom are the screen's width and height, not its edge coordinates.
@@ -43,7 +43,7 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
             // Example: offset 0, Bounds.X 0, right 1920, center.X 1850 gives 102 - 70 = 32, so the
             // top arrow's tip moves from x=25 to x=57. A negative result is clamped to 0, which
             // keeps the arrow at its default place near the left corner.
-            double arrowOffsetX = fourbHorizontalOffset - sm.Bounds.X - (right - center.X);
+            double arrowOffsetX = fourbHorizontalOffset - sm.Bounds.X / _lineTypeDpiScale - (right - center.X);
             if (arrowOffsetX < 0)
             {
                 arrowOffsetX = 0;
@@ -52,7 +52,7 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
             // button, the arrow is drawn on the bottom edge, pointing down at the button.
             // Otherwise it sits on the top edge, pointing up. Only the outline changes here; where
             // the popup lands is left to WPF's Bottom placement.
-            if (bottom - (center.Y - sm.Bounds.Y) < 110)
+            if (bottom - (center.Y - sm.Bounds.Y / _lineTypeDpiScale) < 110)
             {
                 // The outline is a rounded box from x 0 to 96 and y 5 to 104 with corner radius 4,
                 // drawn clockwise from (5,5). The arrow is a 10-wide, 5-tall notch cut into the
