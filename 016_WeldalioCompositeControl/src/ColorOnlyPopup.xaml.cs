@@ -48,21 +48,21 @@ namespace Weldalio.CompositeControl
             // Screen point 24 units below the border's top-left, which is the default button
             // height, so it lands just under the button.
             Point point = border.PointToScreen(new Point(0, 24));
-            point = new Point(point.X / _colorPopDpiScale, point.Y / _colorPopDpiScale);
             var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)point.X, (int)point.Y));
+            point = new Point(point.X / _colorPopDpiScale, point.Y / _colorPopDpiScale);
             double width = screen.Bounds.Width / _colorPopDpiScale;
             double height = screen.Bounds.Height / _colorPopDpiScale;
             // 273 is one unit wider than the 272-wide popup grid.
             double x = 273 + this.HorizontalOffset;
             //调整逻辑，如果出现颜色框超出左侧，将颜色框在屏幕最左侧显示
-            double xx = x - screen.Bounds.X - (width - point.X);
+            double xx = x - screen.Bounds.X / _colorPopDpiScale - (width - point.X);
             if (xx < 0)
             {
                 xx = 0;
             }
             // Fewer than 300 units (the popup height) below the point means the popup is drawn
             // above the button, so the arrow goes on the bottom edge pointing down.
-            if (height - (point.Y - screen.Bounds.Y) < 300)
+            if (height - (point.Y - screen.Bounds.Y / _colorPopDpiScale) < 300)
             {
                 PathFigure position1 = new PathFigure();
                 position1.StartPoint = new Point(5, 5);

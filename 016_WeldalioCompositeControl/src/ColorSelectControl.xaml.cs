@@ -119,20 +119,20 @@ namespace Weldalio.CompositeControl
 
             // 确定弹出层显示区域大小
             System.Windows.Point lowerLeft = palettePop.PointToScreen(new System.Windows.Point(0, 24)); // 弹出框左下角坐标
+            Screen sc = Screen.FromPoint(new System.Drawing.Point((int)lowerLeft.X, (int)lowerLeft.Y));
             // Turns the physical screen point into device-independent units, so 1500 px at a scale
             // of 1.5 becomes 1000.
             lowerLeft = new System.Windows.Point(lowerLeft.X / _dpiScale, lowerLeft.Y / _dpiScale);
-            Screen sc = Screen.FromPoint(new System.Drawing.Point((int)lowerLeft.X, (int)lowerLeft.Y));
             double width = sc.Bounds.Width / _dpiScale;
             double height = sc.Bounds.Height / _dpiScale;
             // How far the popup would run past the right edge of the screen, with 273 being the
             // popup width plus one; 0 when it fits. This shifts the pointer to the right.
-            double offsetX = 273 + palettePop.HorizontalOffset - sc.Bounds.X - (width - lowerLeft.X);
+            double offsetX = 273 + palettePop.HorizontalOffset - sc.Bounds.X / _dpiScale - (width - lowerLeft.X);
             if (offsetX < 0) offsetX = 0;
 
             // The 300 here matches this popup's Grid height; with less room than that below the
             // control, the pointer goes on the bottom edge.
-            if (height - (lowerLeft.Y - sc.Bounds.Y) < 300)
+            if (height - (lowerLeft.Y - sc.Bounds.Y / _dpiScale) < 300)
             {
                 PathFigure borderFigure = new PathFigure();
                 borderFigure.StartPoint = new System.Windows.Point(5, 5);

@@ -30,11 +30,11 @@ namespace Weldalio.CompositeControl
             this.IsOpen = !this.IsOpen;
             Point pOS = this.PointToScreen(new Point(0, 24));
 
-            // Screen.FromPoint works in physical pixels while the popup point is scaled here, so
-            // the lookup can land on a neighbouring monitor when scaling is not 1.
-            pOS = new Point(pOS.X / _dpiScale, pOS.Y / _dpiScale);
-
+            // Screen.FromPoint works in physical pixels, so the monitor is found before the popup
+            // point is scaled.
             var scr = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)pOS.X, (int)pOS.Y));
+
+            pOS = new Point(pOS.X / _dpiScale, pOS.Y / _dpiScale);
 
             var scr_with = scr.Bounds.Width / _dpiScale;//水平副屏的大小（有多宽）
             var scr_Height = scr.Bounds.Height / _dpiScale;//垂直副屏的大小(有多高）
@@ -42,14 +42,14 @@ namespace Weldalio.CompositeControl
             // 273 is close to the 276 grid width; the pointer shifts right by however far the
             // popup would run past the screen's right edge.
             var doubleId = 273 + HorizontalOffset;
-            var horizontalOffsetX = doubleId - scr.Bounds.X - (scr_with - pOS.X);
+            var horizontalOffsetX = doubleId - scr.Bounds.X / _dpiScale - (scr_with - pOS.X);
             if (horizontalOffsetX < 0)
             {
                 horizontalOffsetX = 0;
             }
             // When less than 300 units remain below the anchor, the frame is drawn with its
             // pointer on the bottom edge instead of the top.
-            if (scr_Height - (pOS.Y - scr.Bounds.Y) < 300)
+            if (scr_Height - (pOS.Y - scr.Bounds.Y / _dpiScale) < 300)
             {
                 PathFigure star = new PathFigure();
                 star.StartPoint = new Point(5, 5);

@@ -105,19 +105,19 @@ namespace Weldalio.UI.Controls
             // Takes the point 24 units below the control's top-left corner, roughly its bottom
             // edge where the popup attaches.
             System.Windows.Point p = border.PointToScreen(new System.Windows.Point(0, 24));
+            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)(p.X), (int)(p.Y)));
             p = new System.Windows.Point(p.X / _colorPopDpiScale, p.Y / _colorPopDpiScale);
 
-            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)(p.X), (int)(p.Y)));
             double pheight = screen.Bounds.Width / _colorPopDpiScale;
             double height = screen.Bounds.Height / _colorPopDpiScale;
             // Offset of the pointer notch, in units from the popup's left edge. For example, with
             // a 1920-wide screen at X 0, scale 1, no offset and p.X 1800: 273 - 120 = 153.
             // Negative results clamp to 0 at the left edge.
-            double left = 273 + HorizontalOffset - screen.Bounds.X - (pheight - p.X);
+            double left = 273 + HorizontalOffset - screen.Bounds.X / _colorPopDpiScale - (pheight - p.X);
             left = left < 0 ? 0 : left;
             // Fewer than 300 units (the popup height) below the anchor, so the frame is drawn with
             // its notch on the bottom edge, pointing down at the control.
-            if ((height - (p.Y - screen.Bounds.Y)) < 300)
+            if ((height - (p.Y - screen.Bounds.Y / _colorPopDpiScale)) < 300)
             {
                 PathFigure pf = new PathFigure();
                 pf.StartPoint = new System.Windows.Point(5, 5);

@@ -135,16 +135,17 @@ namespace Weldalio.DataVisualization.Component
 
             var pointInWpf = this.palettePop.PointToScreen(new Point(0,24));
             // Screen position at 24 units below the popup origin, in device pixels divided by the
-            // DPI scale, used to find the screen and the room left on it.
+            // DPI scale, used to find the room left on the screen, which is looked up in device
+            // pixels.
             var pointInWin = new Point(pointInWpf.X / _dpiScale , pointInWpf.Y /_dpiScale);
-            var screensByHwnd = WinF.Screen.FromPoint(new System.Drawing.Point((int)pointInWin.X, (int)pointInWin.Y));            
+            var screensByHwnd = WinF.Screen.FromPoint(new System.Drawing.Point((int)pointInWpf.X, (int)pointInWpf.Y));            
             double maxWidth = screensByHwnd.Bounds.Width / _dpiScale;
             double maxHeight = screensByHwnd.Bounds.Height / _dpiScale;
             double offsetOrg = 273 + palettePop.HorizontalOffset;
             // How far the 273-wide popup runs past the right edge of the current screen; the arrow
             // moves right by that much so it stays under the button. Example: screen at X 0, width
             // 1920, point at X 1800, no offset: 273 - 0 - 120 = 153.
-            double offset = offsetOrg - screensByHwnd.Bounds.X - (maxWidth - pointInWin.X);
+            double offset = offsetOrg - screensByHwnd.Bounds.X / _dpiScale - (maxWidth - pointInWin.X);
             if (offset < 0)
             {
                 offset = 0;
@@ -152,7 +153,7 @@ namespace Weldalio.DataVisualization.Component
             // Under 300 units left below the point, the popup will open upward, so the arrow is
             // drawn on the bottom edge pointing down; otherwise it is drawn on the top edge
             // pointing up.
-            if ((maxHeight - (pointInWin.Y - screensByHwnd.Bounds.Y)) < 300)
+            if ((maxHeight - (pointInWin.Y - screensByHwnd.Bounds.Y / _dpiScale)) < 300)
             {
                 // Rounded outline 271 by 294 with radius 4 corners, drawn clockwise from the top
                 // left; the points below form a 10-wide, 5-deep notch on the bottom edge.

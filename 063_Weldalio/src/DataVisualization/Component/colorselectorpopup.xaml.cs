@@ -39,20 +39,20 @@ namespace Weldalio.DataVisualization.Component
             this.IsOpen = !IsOpen;
             var pointInWpf = this.PointToScreen(new Point(0, 24));
             var pointInWin = new Point(pointInWpf.X / _dpiScale, pointInWpf.Y / _dpiScale);
-            var screensByHwnd = WinF.Screen.FromPoint(new System.Drawing.Point((int)pointInWin.X, (int)pointInWin.Y));          
+            var screensByHwnd = WinF.Screen.FromPoint(new System.Drawing.Point((int)pointInWpf.X, (int)pointInWpf.Y));          
             double maxWidth = screensByHwnd.Bounds.Width / _dpiScale;
             double maxHeight = screensByHwnd.Bounds.Height / _dpiScale;
             double offsetOrg = 273 + this.HorizontalOffset;
             // Shift of the arrow when the 273-wide popup would run past the right edge; never
             // below 0, so on screens with room it stays at the left.
-            double offset = offsetOrg - screensByHwnd.Bounds.X - (maxWidth - pointInWin.X);
+            double offset = offsetOrg - screensByHwnd.Bounds.X / _dpiScale - (maxWidth - pointInWin.X);
             if (offset < 0)
             {
                 offset = 0;
             }
             // Less than 300 units below the point means the popup opens upward, so the arrow goes
             // on the bottom edge.
-            if ((maxHeight - (pointInWin.Y - screensByHwnd.Bounds.Y)) < 300)
+            if ((maxHeight - (pointInWin.Y - screensByHwnd.Bounds.Y / _dpiScale)) < 300)
             {
                 // Outline 271 by 294 with radius 4 corners; the three points below draw the
                 // downward notch between x 20 and 30 plus the shift.

@@ -45,16 +45,16 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
             IsOpen = !(IsOpen);
             // The button is 24 high, so this is its bottom-left corner, where the popup opens.
             Point borderPoint = border.PointToScreen(new Point(0, 24));
+            System.Windows.Forms.Screen myScreen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)borderPoint.X, (int)borderPoint.Y));
             // PointToScreen gives device pixels; dividing by the DPI scale brings them to the same
             // units as the 276x300 layout.
             borderPoint = new Point(borderPoint.X / _colorPopDpiScale, borderPoint.Y / _colorPopDpiScale);
-            System.Windows.Forms.Screen myScreen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)borderPoint.X, (int)borderPoint.Y));
             double myScreenWidth = myScreen.Bounds.Width / _colorPopDpiScale;
             double myScreenHeight = myScreen.Bounds.Height / _colorPopDpiScale;
             // tmpX is how far the popup is pushed left by the right screen edge, used to move the
             // pointer right so it stays under the button. At scale 1 on a 1920-wide screen at X 0,
             // a button at X 1800 gives 273 - 120 = 153, so the pointer spans 173 to 183.
-            double tmpX = 273 + HorizontalOffset - myScreen.Bounds.X - (myScreenWidth - borderPoint.X);
+            double tmpX = 273 + HorizontalOffset - myScreen.Bounds.X / _colorPopDpiScale - (myScreenWidth - borderPoint.X);
             // When the popup fits to the right, the pointer stays at its default 20 to 30.
             if (tmpX < 0)
             {
@@ -63,7 +63,7 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
 
             // Fewer than 300 units (the popup height) below the anchor means the popup ends up
             // above the button, so the pointer goes on the bottom edge.
-            if (myScreenHeight - (borderPoint.Y - myScreen.Bounds.Y) < 300)
+            if (myScreenHeight - (borderPoint.Y - myScreen.Bounds.Y / _colorPopDpiScale) < 300)
             {
                 //Work Area
                 PathFigure pathFigured = new PathFigure();
