@@ -76,11 +76,11 @@ namespace Weldalio.CompositeControl
             this.IsOpen = !this.IsOpen;
             // Get Pointer Point which is on the Border
             Point pt = border.PointToScreen(new Point(0, 24));
+            // Get the current Screen of Point
+            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)pt.X, (int)pt.Y));
             // PointToScreen returns device pixels; dividing by the scale brings the point back to
             // WPF units. At a scale of 1.5, a screen y of 600 becomes 400.
             pt = new Point(pt.X / _colorOpThickDpiScale, pt.Y / _colorOpThickDpiScale);
-            // Get the current Screen of Point
-            System.Windows.Forms.Screen screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)pt.X, (int)pt.Y));
 
             //To get the current screen width/height
             double width = screen.Bounds.Width / _colorOpThickDpiScale;
@@ -91,16 +91,17 @@ namespace Weldalio.CompositeControl
             // This is how far the popup's right edge would pass the screen's right edge. It sets
             // where the arrow sits along the edge. For example, 273 + 0 - 0 - (1920 - 1800) gives
             // 153, so the arrow moves 153 units right.
-            double offsetX = _horizontaloffset + this.HorizontalOffset - screen.Bounds.X - (width - pt.X);
+            double offsetX = _horizontaloffset + this.HorizontalOffset - screen.Bounds.X / _colorOpThickDpiScale - (width - pt.X);
             // A popup that fits keeps the arrow at its default position near the left corner.
             if (offsetX < 0)
                 offsetX = 0;
             // 1. when the current position is not enough to display this popup,
             //      then let this popup display upside of the target
-            double availableBottomHeight = height - pt.Y - ColorOpacityThicknessPopup.POPUPHEIGHT;
+            double screenTop = screen.Bounds.Y / _colorOpThickDpiScale;
+            double availableBottomHeight = height - (pt.Y - screenTop) - ColorOpacityThicknessPopup.POPUPHEIGHT;
             // The 24 matches the y used in PointToScreen above, so this space is measured from the
             // top of the button.
-            double availableTopHeight = pt.Y - 24 - ColorOpacityThicknessPopup.POPUPHEIGHT;
+            double availableTopHeight = pt.Y - screenTop - 24 - ColorOpacityThicknessPopup.POPUPHEIGHT;
             // The popup flips upward only when it does not fit below and there is more room above.
             // Otherwise it stays below, even if it is clipped.
             if (availableBottomHeight < 0 && availableTopHeight > availableBottomHeight)

@@ -53,12 +53,12 @@ namespace Weldalio.UI.Controls
 
             // gets the point relevant to the parameter border
             Point point = border.PointToScreen(new Point(0, 24));
+            // gets the screen location that the border parameter is a part of
+            Screen currentWin = Screen.FromPoint(new System.Drawing.Point((int)point.X, (int)point.Y));
             // PointToScreen returns physical pixels; dividing by the DPI scale puts the point in
             // the same units as the 273 and 431 popup constants. At 150% scaling, a screen Y of
             // 900 becomes 600.
             point = new Point(point.X / _colorOpThickDpiScale, point.Y / _colorOpThickDpiScale);
-            // gets the screen location that the border parameter is a part of
-            Screen currentWin = Screen.FromPoint(new System.Drawing.Point((int)point.X, (int)point.Y));
 
             double screenWidth, screenHeight, leftWidth, remainOfDown, remainOfTop;
             // the total screen width of the screen that the border parameter is a part of
@@ -66,7 +66,7 @@ namespace Weldalio.UI.Controls
             // the total screen height of the screen that the border parameter is a part of
             screenHeight = currentWin.Bounds.Height / _colorOpThickDpiScale;
             // how far the popup reaches past the right edge of the screen, used to shift the pointer
-            leftWidth = 273 + palettePop.HorizontalOffset - currentWin.Bounds.X - (screenWidth - point.X);
+            leftWidth = 273 + palettePop.HorizontalOffset - currentWin.Bounds.X / _colorOpThickDpiScale - (screenWidth - point.X);
             // Clamped so the pointer triangle never moves left of its default position when the
             // popup fits on screen.
             if (leftWidth < 0)
@@ -74,9 +74,9 @@ namespace Weldalio.UI.Controls
                 leftWidth = 0;
             }
             // the available screen height under the border parameter
-            remainOfDown = screenHeight - point.Y - 431;
+            remainOfDown = screenHeight - (point.Y - currentWin.Bounds.Y / _colorOpThickDpiScale) - 431;
             // the available screen height above the border parameter
-            remainOfTop = point.Y - 24 - 431;
+            remainOfTop = point.Y - currentWin.Bounds.Y / _colorOpThickDpiScale - 24 - 431;
 
             // Flips upward only when there is not enough room below and more room above than
             // below; when both sides are short, the side with less shortfall wins.

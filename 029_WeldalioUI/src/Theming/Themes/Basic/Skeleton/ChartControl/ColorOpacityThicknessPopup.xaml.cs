@@ -52,13 +52,13 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
             IsOpen = !(IsOpen);
             // The button is 24 high, so this is its bottom-left corner in device pixels.
             Point borderPoint = border.PointToScreen(new Point(0, 24));
-            borderPoint = new Point(borderPoint.X / _colorOpThickDpiScale, borderPoint.Y / _colorOpThickDpiScale);
             System.Windows.Forms.Screen myScreen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)borderPoint.X, (int)borderPoint.Y));
+            borderPoint = new Point(borderPoint.X / _colorOpThickDpiScale, borderPoint.Y / _colorOpThickDpiScale);
             double myScreenWidth = myScreen.Bounds.Width / _colorOpThickDpiScale;
             double myScreenHeight = myScreen.Bounds.Height / _colorOpThickDpiScale;
             // As in ColorOnlyPopup, tmpX moves the pointer right by the amount the right screen
             // edge pushes the 276-wide popup left, and it is clamped at zero.
-            double tmpX = 273 + palettePop.HorizontalOffset - myScreen.Bounds.X - (myScreenWidth - borderPoint.X);
+            double tmpX = 273 + palettePop.HorizontalOffset - myScreen.Bounds.X / _colorOpThickDpiScale - (myScreenWidth - borderPoint.X);
             if (tmpX < 0)
             {
                 tmpX = 0;
@@ -66,11 +66,11 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
 
             // wax is the room left below the anchor after a 431-high popup; negative means the
             // popup does not fit below.
-            double wax = myScreenHeight - borderPoint.Y - 431;
+            double wax = myScreenHeight - (borderPoint.Y - myScreen.Bounds.Y / _colorOpThickDpiScale) - 431;
             // man is the room above the button (its 24 excluded) after the popup. When nothing
             // fits below and there is more room above, the popup sits above and the pointer goes
             // on the bottom.
-            double man = borderPoint.Y - 24 - 431;
+            double man = borderPoint.Y - myScreen.Bounds.Y / _colorOpThickDpiScale - 24 - 431;
 
             //Work Area
             if (wax < 0 && man > wax)
