@@ -47,7 +47,7 @@ namespace Weldalio.CompositeControl
                     // Converts from a 0 to 1 fraction to the slider's 0 to 100 scale; e.g. 0.555
                     // becomes 56. The slider handler then writes back a value that may differ,
                     // such as 0.56.
-                    this.OpacitySlider.Value = Math.Ceiling(value * 100);
+                    this.OpacitySlider.Value = Math.Ceiling(Math.Round(value * 100, 10));
                 }
             }
         }
