@@ -57,12 +57,16 @@ namespace Weldalio.CompositeControl
         public string ExtraText
         {
             get => _extraText;
-            // Setting ExtraText to empty leaves the previous combined ComboboxText unchanged.
+            // Setting ExtraText to empty resets ComboboxText to the display text alone.
             set
             {
                 if (!string.IsNullOrEmpty(value))
                 {
                     ComboboxText = $"{_displayText}({value})";
+                }
+                else
+                {
+                    ComboboxText = _displayText ?? string.Empty;
                 }
 
                 OnPropertyChanged(value, ref _extraText);
