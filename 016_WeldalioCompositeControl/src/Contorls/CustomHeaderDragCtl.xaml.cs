@@ -199,6 +199,15 @@ namespace Weldalio.CompositeControl.Contorls
         /// </summary>
         private void MainGrid_MouseUp(object sender, MouseButtonEventArgs e)
         {
+            if (!DraggedItemPopup.IsOpen)
+            {
+                MainGrid.ReleaseMouseCapture();
+                if (_selectedItem != null)
+                {
+                    _selectedItem.IsSelected = false;
+                }
+                _selectedItem = null;
+            }
             if (DraggedItemPopup.IsOpen)
             {
                 Cursor = _handCursor;
@@ -369,10 +378,11 @@ namespace Weldalio.CompositeControl.Contorls
                 if (itemModel != null)
                 {
                     // Remove and then Insert at 0 makes the item the first column and shifts the
-                    // pinned range down by one. This path does not raise ConfigurationChanged.
+                    // pinned range down by one. This path then raises ConfigurationChanged.
                     SelectedItems.Remove(itemModel);
                     SelectedItems.Insert(0, itemModel);
                     UpdatePinnedContainerPosition();
+                    NotifyConfigurationChanged();
                 }
 
             }
@@ -445,6 +455,17 @@ namespace Weldalio.CompositeControl.Contorls
             if (items.Count == 0) return null;
 
             double scrollOffset = isUnselectArea ? UnselectScrollView.VerticalOffset : SelectScrollView.VerticalOffset;
+            var itemsControl = isUnselectArea ? UnselectItemsControl : SelectedItemControl;
+            var scrollView = isUnselectArea ? UnselectScrollView : SelectScrollView;
+            // 按实际容器位置查找鼠标下方的项（包含边距和常驻列间隔）
+            for (int i = 0; i < items.Count; i++)
+            {
+                var container = itemsControl.ItemContainerGenerator.ContainerFromIndex(i) as FrameworkElement;
+                if (container == null) continue;
+                double bottom = container.TranslatePoint(new Point(0, container.ActualHeight), scrollView).Y;
+                if (point.Y <= bottom) return items[i];
+            }
+
             double adjustedY = point.Y + scrollOffset;
 
             // 计算大概的索引位置
@@ -674,7 +695,7 @@ namespace Weldalio.CompositeControl.Contorls
                     VerticalAlignment = VerticalAlignment.Center,
                     CornerRadius = new CornerRadius(2),
                 };
-                extraBorder.SetResourceReference(SolidColorBrush.ColorProperty, "Color.Blue6");
+                extraBorder.Background = DraggedItemExtraBd.Background;
 
                 var extraTextBlock = new TextBlock
                 {
