@@ -180,6 +180,10 @@ public class MultiRowColGrid : Grid, IHotKeyboardGlobal, IDisposable
         // Uses the last hovered cell rather than the focused one. The lookup clamps the indexes
         // into range.
         var control = GetControlWithRowColIndex(_mouseRowIndex, _mouseColumnIndex);
+        if (control != null && !_isFullScreen)
+        {
+            SetContentCtlFocus(control);
+        }
         _fullScreenControl = control;
         SetMultiRowColFullScreenState(!_isFullScreen);
     }
@@ -549,10 +553,12 @@ public class MultiRowColGrid : Grid, IHotKeyboardGlobal, IDisposable
                 // Pixel sizes saved after a drag are reused here as star weights, so the
                 // proportions are kept when the grid is resized.
                 RowDefinitions[i].Height = new GridLength(RowHeights[i], GridUnitType.Star);
+                RowDefinitions[i].MinHeight = RowMinHeight;
             }
             else
             {
                 RowDefinitions[i].Height = new GridLength(0);
+                RowDefinitions[i].MinHeight = 0;
             }
         }
         for (int i = 0; i < ColumnDefinitions.Count; i++)
@@ -560,10 +566,12 @@ public class MultiRowColGrid : Grid, IHotKeyboardGlobal, IDisposable
             if (i < ColumnsCount)
             {
                 ColumnDefinitions[i].Width = new GridLength(ColumnWidths[i], GridUnitType.Star);
+                ColumnDefinitions[i].MinWidth = ColumnMinWidth;
             }
             else
             {
                 ColumnDefinitions[i].Width = new GridLength(0);
+                ColumnDefinitions[i].MinWidth = 0;
             }
         }
         UpdateControlsLayout();
@@ -744,6 +752,7 @@ public class MultiRowColGrid : Grid, IHotKeyboardGlobal, IDisposable
             if (i != rowIndex)
             {
                 RowDefinitions[i].Height = new GridLength(0);
+                RowDefinitions[i].MinHeight = 0;
             }
         }
         for (int i = 0; i < ColumnsCount; i++)
@@ -763,6 +772,7 @@ public class MultiRowColGrid : Grid, IHotKeyboardGlobal, IDisposable
             if (i != colIndex)
             {
                 ColumnDefinitions[i].Width = new GridLength(0);
+                ColumnDefinitions[i].MinWidth = 0;
             }
         }
         foreach (UIElement contentControl in ContentControls)
