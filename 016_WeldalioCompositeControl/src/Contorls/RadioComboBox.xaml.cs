@@ -130,10 +130,11 @@ namespace Weldalio.CompositeControl.Contorls
 
         private void ComboBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
-            if (_isManualOperateCombox)
+            if (_isManualOperateCombox && ComboBox.SelectedItem != null && ComboBox.SelectedItem != this.MoreItemItem)
             {
                 // A pick made in the inner drop-down is pushed back as this control's selection.
-                // During PartialButtons this can also push the "更多" placeholder through.
+                // The "更多" placeholder, and the empty selection the drop-down shows when the
+                // control's selection is one of the buttons, are never pushed through.
                 base.SelectedItem = ComboBox.SelectedItem;
                 IsComboBoxSelected = true;
             }
@@ -221,7 +222,8 @@ namespace Weldalio.CompositeControl.Contorls
                         // 使ComboBox的SelectedItem与RadioComboBox当前的SelectedItem保持一致
                         ComboBox.SetBinding(ComboBox.SelectedItemProperty, new Binding
                         {
-                            Source = base.SelectedItem,
+                            Source = this,
+                            Path = new PropertyPath(SelectedItemProperty),
                             Mode = BindingMode.OneWay
                         });
                     }
@@ -229,7 +231,7 @@ namespace Weldalio.CompositeControl.Contorls
                 case DisplayMode.PartialButtons:
                     {
                         //计算显示单选按钮的数量
-                        var maxButtonsCount = (int)Math.Floor((this.ActualWidth - ComboBoxWidth - ComboBoxMargin.Left - ComboBoxMargin.Right) / ButtonWidth);
+                        var maxButtonsCount = (int)Math.Floor((this.ActualWidth - ComboBoxWidth - ComboBoxMargin.Left - ComboBoxMargin.Right) / (ButtonWidth + ButtonMargin.Left + ButtonMargin.Right));
                         // The button count is clamped to at least one and at most Items.Count - 1,
                         // so the drop-down always holds one real option besides "更多". Example:
                         // width 120, ComboBoxWidth 45, zero margins, ButtonWidth 30 gives floor(75
@@ -258,7 +260,8 @@ namespace Weldalio.CompositeControl.Contorls
                                 // 使ComboBox的SelectedItem与RadioComboBox当前的SelectedItem保持一致
                                 ComboBox.SetBinding(ComboBox.SelectedItemProperty, new Binding
                                 {
-                                    Source = base.SelectedItem,
+                                    Source = this,
+                                    Path = new PropertyPath(SelectedItemProperty),
                                     Mode = BindingMode.OneWay
                                 });
                             }
