@@ -147,6 +147,7 @@ namespace Weldalio.CompositeControl.Contorls
 		const string COLUMN_NAME = "名称";
 
 		string _kindName;
+		int _marketSelectionVersion;
 		System.Collections.ObjectModel.ObservableCollection<MarketWithSubKindItem> _collectionMarket;
 		System.Collections.Generic.Dictionary<string, System.Collections.ObjectModel.ObservableCollection<KindSelectionContractListItem>> _kindContract;
 		KindSelectionContractListItem _selectedContract;
@@ -182,6 +183,7 @@ namespace Weldalio.CompositeControl.Contorls
 		{
 			try
 			{
+				var version = ++_marketSelectionVersion;
 				if (_treeMarket.SelectedItem != null)
 				{
 					// Headers are exchange descriptions for top-level items and variety names for
@@ -225,6 +227,10 @@ namespace Weldalio.CompositeControl.Contorls
 							// row index i and collection index i refer to the same contract in
 							// ContractGridSelectionChanged.
 							var optionKind = await OptionCommon.ContainedOptionSecutrityAsync(QuerySupport.ConvertSymbolToSecurity(kind.Symbol));
+							if (version != _marketSelectionVersion)
+							{
+								return;
+							}
 							if (optionKind)
 							{
 								var row = _tableContract.Rows.Add(new object[] { });
@@ -311,7 +317,7 @@ namespace Weldalio.CompositeControl.Contorls
 		}
 		private void ContractGridSelectionChanged(object ob, System.EventArgs e)
         {
-			var selectIndex = _gridContract.SelectedIndex;
+			var selectIndex = (_gridContract.SelectedItem as DataRowView) != null ? _tableContract.Rows.IndexOf(((DataRowView)_gridContract.SelectedItem).Row) : -1;
 
 			// 拓展市场
 			if(_treeMarket.SelectedItem != null)
@@ -406,7 +412,7 @@ namespace Weldalio.CompositeControl.Contorls
 		{
 			// sender is the item the handler is attached to, which is a top-level exchange item.
 			var tree = sender as System.Windows.Controls.TreeViewItem;
-			if (tree != null)
+			if (tree != null && e.OriginalSource == tree)
 			{
 				tree.IsSelected = false;
 				// The exchange item is deselected and its expansion toggled, so clicking an
@@ -491,10 +497,8 @@ namespace Weldalio.CompositeControl.Contorls
 				Flight.Base.VarietyInfo varietyInfo;
 				if (!VarietyManager.VarietyInfos.TryGetValue(contract.VarietyCode, out varietyInfo))
 				{
-					// Returning here on an unknown variety code stops the whole rebuild. Any
-					// contracts after this one are not added, extra markets are not loaded, and
-					// the table is not cleared.
-					return;
+					// An unknown variety code skips only this contract.
+					continue;
 				}
 				candidate.Type = varietyInfo.Name;
 
