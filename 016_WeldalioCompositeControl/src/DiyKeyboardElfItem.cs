@@ -48,11 +48,11 @@ namespace Weldalio.CompositeControl
         {
             this.Padding = new Thickness(2, 2, 0, 2);
 
-            DockPanel.SetDock(format_panel, Dock.Left);
+            DockPanel.SetDock(CodeTextBlock, Dock.Left);
             CodeTextBlock.SetForegroundKey(Weldalio.UI.BrushKeys.SecurityName);
             format_panel.Children.Add(CodeTextBlock);
 
-            DockPanel.SetDock(format_panel, Dock.Left);
+            DockPanel.SetDock(NameDockPanel, Dock.Left);
             NameTextBlock.MouseEnter += OnNameMouseEnetr;
             NameTextBlock.SetForegroundKey(Weldalio.UI.BrushKeys.SecurityName);
 
@@ -66,7 +66,7 @@ namespace Weldalio.CompositeControl
 
             format_panel.Children.Add(NameDockPanel);
 
-            DockPanel.SetDock(format_panel, Dock.Right);
+            DockPanel.SetDock(MarketTextBlock, Dock.Right);
             MarketTextBlock.SetForegroundKey(Weldalio.UI.BrushKeys.C4);
             format_panel.Children.Add(MarketTextBlock);
 
@@ -93,7 +93,11 @@ namespace Weldalio.CompositeControl
                     NameDockPanel.Width = 192;
                 }
                 else
+                {
+                    CodeTextBlock.Visibility = Visibility.Visible;
+                    NameDockPanel.Width = 128;
                     CodeTextBlock.Text = value.code_display;
+                }
 
                 NameTextBlock.Text = value.name;
                 Security sec = new Security(market, value.code);

@@ -471,19 +471,19 @@ namespace Module.BlockStockSetPanel
             Padding = new Thickness(2, 2, 0, 2);
 
 
-            DockPanel.SetDock(format_panel, Dock.Left);
+            DockPanel.SetDock(CodeTextBlock, Dock.Left);
             CodeTextBlock.SetForegroundKey("Brush.SecurityCode");
             format_panel.Children.Add(CodeTextBlock);
-            DockPanel.SetDock(format_panel, Dock.Left);
+            DockPanel.SetDock(NameTextBlock, Dock.Left);
             NameTextBlock.SetForegroundKey("Brush.SecurityName");
             format_panel.Children.Add(NameTextBlock);
             // LastChildFill is false, so TipLabel is held at the right edge rather than stretched.
             DockPanel.SetDock(TipLabel, Dock.Right);
             format_panel.Children.Add(TipLabel);
-            DockPanel.SetDock(format_panel, Dock.Right);
+            DockPanel.SetDock(MarketTextBlock, Dock.Right);
             MarketTextBlock.SetForegroundKey("Brush.SecurityMarket");
-            // MarketTextBlock has no Dock of its own, so it takes the default Left and follows the
-            // name. Widths 64+120+45+52 = 281 fit the 300-wide list.
+            // MarketTextBlock sits at the right, just before TipLabel. Widths 64+120+45+52 = 281
+            // fit the 300-wide list.
             format_panel.Children.Add(MarketTextBlock);
 
 

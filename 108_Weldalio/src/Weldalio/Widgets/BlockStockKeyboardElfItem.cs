@@ -43,17 +43,17 @@ namespace Weldalio.Widgets
 
             };
             Padding = new Thickness(2, 2, 0, 2);
-            DockPanel.SetDock(format_panel, Dock.Left);
+            DockPanel.SetDock(CodeTextBlock, Dock.Left);
             CodeTextBlock.SetForegroundKey(BrushKeys.SecurityName);
             format_panel.Children.Add(CodeTextBlock);
-            DockPanel.SetDock(format_panel, Dock.Left);
+            DockPanel.SetDock(NameTextBlock, Dock.Left);
             NameTextBlock.SetForegroundKey(BrushKeys.SecurityName);
             format_panel.Children.Add(NameTextBlock);
-            // Only TipLabel is docked right; the other children take the default left dock in add
-            // order, so MarketTextBlock ends up after the name and before the right-docked label.
+            // TipLabel is docked right first, so MarketTextBlock, docked right after it, sits just
+            // before the label.
             DockPanel.SetDock(TipLabel, Dock.Right);
             format_panel.Children.Add(TipLabel);
-            DockPanel.SetDock(format_panel, Dock.Right);
+            DockPanel.SetDock(MarketTextBlock, Dock.Right);
             MarketTextBlock.SetForegroundKey(BrushKeys.C4);
             format_panel.Children.Add(MarketTextBlock);
             tipText.SetFontSizeKey(FontKeys.Smaller);
