@@ -61,7 +61,7 @@ namespace Weldalio.CompositeControl
                     double dx = left_value_min_dx;
                     Canvas.SetLeft(btn_left, dx);
                     Canvas.SetLeft(lb_left, dx - 10);
-                    lb_left.Text = get_cur_time(dx, sp.Width);
+                    lb_left.Text = value.ToString("HH:mm");
                     double dx_left = get_cur_dx_by_time(left_value, sp.Width);
                     double dx_right = get_cur_dx_by_time(right_value, sp.Width);
                     // The highlighted span is kept at least 1 px wide, even when the times are out
@@ -84,7 +84,7 @@ namespace Weldalio.CompositeControl
                     double dx = right_value_max_dx;
                     Canvas.SetLeft(btn_right, dx);
                     Canvas.SetLeft(lb_right, dx - 10);
-                    lb_right.Text = get_cur_time(dx, sp.Width);
+                    lb_right.Text = value.ToString("HH:mm");
                     double dx_left = get_cur_dx_by_time(left_value, sp.Width);
                     double dx_right = get_cur_dx_by_time(right_value, sp.Width);
                     // A negative span is skipped, so the highlight keeps its previous width.
@@ -282,7 +282,7 @@ namespace Weldalio.CompositeControl
             {
                 btn_left.ReleaseMouseCapture();
                 // Listeners are told only on release, not on every move.
-                LeftValueChanged();
+                LeftValueChanged?.Invoke();
                 e.Handled = true;
                 pop_trend.IsOpen = false;
             };
@@ -343,9 +343,8 @@ namespace Weldalio.CompositeControl
                     Canvas.SetLeft(btn_right, dx);
                     Canvas.SetLeft(lb_right, dx - 10);
                     sp_left.Width = dx - dx_left;
-                    // Uses the width measured at the last layout rather than the width just
-                    // assigned.
-                    Canvas.SetLeft(sp_left, dx - sp_left.ActualWidth);
+                    // Uses the width just assigned.
+                    Canvas.SetLeft(sp_left, dx - sp_left.Width);
                     DateTime time;
                     time = new DateTime();
                     // Uses the measured track width here, while the left handle uses the assigned
@@ -358,7 +357,7 @@ namespace Weldalio.CompositeControl
             btn_right.PreviewMouseLeftButtonUp += (sender, e) =>
             {
                 btn_right.ReleaseMouseCapture();
-                RightValueChanged();
+                RightValueChanged?.Invoke();
                 e.Handled = true;
                 pop_trend.IsOpen = false;
             };

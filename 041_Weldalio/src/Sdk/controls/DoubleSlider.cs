@@ -38,7 +38,7 @@ namespace Weldalio.Sdk.Controls
                     double dx = left_value_min_dx;
                     btn_left.SetValue(Canvas.LeftProperty, dx);
                     lb_left.SetValue(Canvas.LeftProperty, dx - 10);
-                    lb_left.Text = get_cur_time(dx, sp.Width);
+                    lb_left.Text = value.ToString("HH:mm");
 
                     var len_left = get_cur_dx_by_time(left_value, sp.Width);
                     var len_right = get_cur_dx_by_time(right_value, sp.Width);
@@ -62,7 +62,7 @@ namespace Weldalio.Sdk.Controls
                     double dx = right_value_max_dx;
                     btn_right.SetValue(Canvas.LeftProperty, dx);
                     lb_right.SetValue(Canvas.LeftProperty, dx - 10);
-                    lb_right.Text = get_cur_time(dx, sp.Width);
+                    lb_right.Text = value.ToString("HH:mm");
 
                     var len_left = get_cur_dx_by_time(left_value, sp.Width);
                     var len_right = get_cur_dx_by_time(right_value, sp.Width);
