@@ -38,7 +38,7 @@ namespace Weldalio.CompositeControl
             if (e.Text == ".")
             {
                 // A second point is rejected, but pasted text does not pass through this check.
-                if (box.Text.IndexOf('.') >= 0)
+                if (box.Text.Remove(box.SelectionStart, box.SelectionLength).IndexOf('.') >= 0)
                 {
                     e.Handled = true;
                 }
