@@ -104,12 +104,12 @@ namespace Weldalio.CompositeControl
                             {
                                 popup.IsOpen = true;
                             }
-                            Size size = new Size((moveable_item as FrameworkElement).ActualWidth, (moveable_item as FrameworkElement).ActualHeight);
+                            // The popup's own size, as in mouse_move, so the first frame sits where
+                            // the moves keep it.
+                            Size size = new Size(popup.ActualWidth, popup.ActualHeight);
                             Point point = e.GetPosition(this.AssociatedObject);
 
                             var jg = size.Height / 2;
-                            // Example: cursor at (200, 150), grab offset (30, 20), height 60 gives
-                            // a rectangle top-left of (170, 100).
                             popup.PlacementRectangle = new Rect(point.X - offPoint.X, point.Y - jg - offPoint.Y, size.Width, size.Height);
 
                             OldCursor = this.AssociatedObject.Cursor;
@@ -135,8 +135,6 @@ namespace Weldalio.CompositeControl
             {
                 popup.IsOpen = true;
             }
-            // Uses the popup's size from here on, because the hidden tile's size was only needed
-            // to place the first frame.
             Size size = new Size(popup.ActualWidth, popup.ActualHeight);
             Point point = e.GetPosition(this.AssociatedObject);
             if (!point.Equals(MouseDownPoint))

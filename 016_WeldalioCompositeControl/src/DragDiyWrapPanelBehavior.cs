@@ -80,12 +80,12 @@ namespace Weldalio.CompositeControl
                         }
 
 
-                        var rect_size = new System.Windows.Size((drag_item as FrameworkElement).ActualWidth, (drag_item as FrameworkElement).ActualHeight);
+                        // A popup has no layout size, so the rectangle is empty and the popup,
+                        // placed below it, keeps the grab point under the pointer as mouse_move
+                        // does.
+                        var rect_size = new System.Windows.Size(popup.ActualWidth, popup.ActualHeight);
                         var ms_point = e.GetPosition(AssociatedObject);
                         var offset_y = rect_size.Height / 2;
-                        // The popup rectangle is placed so the grab point stays under the pointer,
-                        // less half the tile height; e.g. pointer y 100, grab y 10, height 40
-                        // gives top 70.
                         popup.PlacementRectangle = new Rect(ms_point.X - (offPoint.X), ms_point.Y - offset_y - (offPoint.Y), rect_size.Width, rect_size.Height);
                         OldCursor = AssociatedObject.Cursor;
                         AssociatedObject.Cursor = Cursors.Hand;

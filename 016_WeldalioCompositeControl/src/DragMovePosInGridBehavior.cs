@@ -102,7 +102,9 @@ namespace Weldalio.CompositeControl
                             {
                                 popup.IsOpen = true;
                             }
-                            Size size = new Size((moveable_item as FrameworkElement).ActualWidth, (moveable_item as FrameworkElement).ActualHeight);
+                            // The popup's own size, as in mouse_move, so the first frame sits where
+                            // the moves keep it.
+                            Size size = new Size(popup.ActualWidth, popup.ActualHeight);
                             Point point = e.GetPosition(this.AssociatedObject);
 
                             var jg = size.Height / 2;

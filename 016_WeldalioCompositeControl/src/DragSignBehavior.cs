@@ -101,7 +101,9 @@ namespace Weldalio.CompositeControl
                                 // compares against the point where the drag opened.
                                 MouseDownPoint = e.GetPosition(this.AssociatedObject);
                             }
-                            Size size = new Size((moveable_item as FrameworkElement).ActualWidth, (moveable_item as FrameworkElement).ActualHeight);
+                            // The popup's own size, as in mouse_move, so the first frame sits where
+                            // the moves keep it.
+                            Size size = new Size(popup.ActualWidth, popup.ActualHeight);
                             Point point = e.GetPosition(this.AssociatedObject);
 
                             var jg = size.Height / 2;
