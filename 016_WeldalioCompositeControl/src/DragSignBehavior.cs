@@ -225,6 +225,7 @@ namespace Weldalio.CompositeControl
             // The dragged item is cleared only after EndDragMoveAble and Refresh have been raised
             // with it.
             target_item = null;
+            selected_item = null;
             popup.IsOpen = false;
 
         }
