@@ -69,6 +69,7 @@ namespace Weldalio.CompositeControl
             content.BorderThickness = new Thickness(0);
             content.Padding = new Thickness(7);
             this.Content = content;
+            this.icon = content;
             return content;
         }
 
