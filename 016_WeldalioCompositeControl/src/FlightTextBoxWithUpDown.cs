@@ -499,11 +499,11 @@ namespace Weldalio.CompositeControl
             if (this.Text.Substring(indexNotZero, 1) == ".") return;
 
             //3.简写
-            if (double.TryParse(this.Text, out double v))
+            if (double.TryParse(this.Text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double v))
             {
-                // Example: "00.50" becomes "0.5"; parsing uses the current culture, so the result
-                // follows its decimal separator.
-                this.Text = v.ToString();
+                // Example: "00.50" becomes "0.5"; parsing and output use the invariant culture, so
+                // the dot stays the decimal separator.
+                this.Text = v.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
         }
         #endregion
