@@ -53,6 +53,7 @@ namespace Weldalio.CompositeControl.FloatSetting
                 // Clearing DataContext and setting it again forces the bindings to refresh after a
                 // theme change.
                 this.showinfo.DataContext = null;
+                this.showinfo.DataContext = this.showinfo;
                 this.DataContext = this;
                 this.rb_normal.BorderBrush = _Palette.C25;
                 this.rb_normal_chosen.Foreground = _Palette.C0;
