@@ -114,6 +114,7 @@ namespace Weldalio.CompositeControl.FloatSetting
         #region Esc 窗口关闭事件响应
         void EscCloseWindow_Event(object sender, EventArgs e)
         {
+            SendActionBratenorWhenClosing();
             WeldalioWindow.HideLayer();
             _visible = false;
             WeldalioWindow.Visibility = Visibility.Collapsed;
