@@ -251,7 +251,10 @@ namespace Weldalio.CompositeControl.FloatSetting
                     {
                         ShowInfo.Remove(hiddenItem);
                     }
-                    (button.DataContext as FloatInfoSettingItem).ItemVis = Visibility.Visible;
+                    if (!ShowInfo.Any(a => a.Text == (button.DataContext as FloatInfoSettingItem).Text))
+                    {
+                        (button.DataContext as FloatInfoSettingItem).ItemVis = Visibility.Visible;
+                    }
                 }
             }
             else if (IsStayBorder(leftBorder, leftpoint))
@@ -261,7 +264,11 @@ namespace Weldalio.CompositeControl.FloatSetting
                     if (button is FloatLeftButton)
                     {
                         // Dropping below the last row moves the dragged item to the end.
-                        ShowInfo.Move(ShowInfo.IndexOf(button.DataContext as FloatInfoSettingItem), ShowInfo.Count - 1);
+                        int dragIndex = ShowInfo.IndexOf(button.DataContext as FloatInfoSettingItem);
+                        if (dragIndex >= 0)
+                        {
+                            ShowInfo.Move(dragIndex, ShowInfo.Count - 1);
+                        }
                         (button.DataContext as FloatInfoSettingItem).ItemVis = Visibility.Visible;
                     }
                     else if (button is FloatRightButton)
@@ -321,11 +328,15 @@ namespace Weldalio.CompositeControl.FloatSetting
             // Every row is 35 high, which must match the item template Height. With Y=80 and
             // offset 30, the index is 110/35 = 3.
             int index = (int)(point.Y + leftScrollviewerOffset) / 35;
+            if (index < 0)
+            {
+                index = 0;
+            }
             if (ShowInfo.Count <= index)
             {
                 return null;
             }
-            return ShowInfo[(int)(point.Y + leftScrollviewerOffset) / 35];
+            return ShowInfo[index];
         }
 
         bool IsStayBorder(Border border, Point point)
