@@ -49,7 +49,9 @@ namespace Weldalio.CompositeControl
                         // Selection is matched by the string form, so a value like 14.5 only
                         // selects an item if the list has a matching value; otherwise the list
                         // ends up with no selection.
+                        _fontPopup.FontSizeLB.SelectionChanged -= FontSizeLB_SelectionChanged;
                         _fontPopup.FontSizeLB.SelectedValue = value.ToString();
+                        _fontPopup.FontSizeLB.SelectionChanged += FontSizeLB_SelectionChanged;
                     }
                 }
             }
