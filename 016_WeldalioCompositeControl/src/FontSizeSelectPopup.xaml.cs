@@ -38,7 +38,7 @@ namespace Weldalio.CompositeControl
             // with the popup layout. At 150% scale, a pixel x of 900 becomes 600.
             btnPoint = new Point(btnPoint.X / _fontSizeSelectDpiScale, btnPoint.Y / _fontSizeSelectDpiScale);//除以windows屏幕缩放比例
             //获得border所在的屏幕
-            Screen btnScreen = Screen.FromPoint(new System.Drawing.Point((int)btnPoint.X, (int)btnPoint.Y));
+            Screen btnScreen = Screen.FromPoint(new System.Drawing.Point((int)(btnPoint.X * _fontSizeSelectDpiScale), (int)(btnPoint.Y * _fontSizeSelectDpiScale)));
             //得到btn所在屏幕的宽度和高度
             double screenWidth = btnScreen.Bounds.Width / _fontSizeSelectDpiScale;
             // Screen bounds are in device pixels as well, so they are scaled the same way.
@@ -46,7 +46,7 @@ namespace Weldalio.CompositeControl
             //计算展示字体大小列表的三角形横坐标
             double horizontalOffsetAdjust = 25 + 25 + HorizontalOffset;
             //三角形正好在border中间
-            double horizontalSJX = horizontalOffsetAdjust - btnScreen.Bounds.Left - (screenWidth - btnPoint.X);
+            double horizontalSJX = horizontalOffsetAdjust - btnScreen.Bounds.Left / _fontSizeSelectDpiScale - (screenWidth - btnPoint.X);
 
             // Clamped so the pointer never moves left of its default spot, 20 to 30 on the x axis.
             if (horizontalSJX < 0)
@@ -54,7 +54,7 @@ namespace Weldalio.CompositeControl
                 horizontalSJX = 0;
             }
             //如果border下方到屏幕底部的高度小于该popup的高度 即需要三角形在下侧
-            if ((screenheight - (btnPoint.Y - btnScreen.Bounds.Top)) < 243)
+            if ((screenheight - (btnPoint.Y - btnScreen.Bounds.Top / _fontSizeSelectDpiScale)) < 243)
             {
                 PathFigure figure = new PathFigure();
                 figure.StartPoint = new Point(5, 5);

@@ -41,7 +41,7 @@ namespace Weldalio.UI.Controls
             // 缩放
             center = new Point(center.X / _fontSizeSelectDpiScale, center.Y / _fontSizeSelectDpiScale);
             // 获取当前屏幕
-            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)center.X, (int)center.Y));
+            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)(center.X * _fontSizeSelectDpiScale), (int)(center.Y * _fontSizeSelectDpiScale)));
             // Screen bounds are in device pixels; dividing by the scale puts them in the same
             // units as center, e.g. 1920 at scale 1.5 gives 1280.
             double screenWidth = screen.Bounds.Width / _fontSizeSelectDpiScale;
@@ -50,7 +50,7 @@ namespace Weldalio.UI.Controls
             double x = 50 + HorizontalOffset;
             // Shift of the pointer notch from its default spot, taken from how close the border
             // lies to the right edge; it is clamped to zero so the notch never moves left.
-            double mainLeft = x - screen.Bounds.X - (screenWidth - center.X);
+            double mainLeft = x - screen.Bounds.X / _fontSizeSelectDpiScale - (screenWidth - center.X);
             if (mainLeft < 0)
             {
                 mainLeft = 0;
@@ -59,7 +59,7 @@ namespace Weldalio.UI.Controls
             // If fewer than 243 units remain below the border, the 242-unit-tall outline is drawn
             // with the notch at the bottom, for a popup opening above; otherwise the notch is at
             // the top.
-            if (screenHeigth - (center.Y - screen.Bounds.Y) < 243)
+            if (screenHeigth - (center.Y - screen.Bounds.Y / _fontSizeSelectDpiScale) < 243)
             {
                 PathFigure myPath = new PathFigure();
                 myPath.StartPoint = new Point(5, 5);

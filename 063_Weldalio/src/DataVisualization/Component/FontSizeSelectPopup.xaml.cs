@@ -33,7 +33,7 @@ namespace Weldalio.DataVisualization.Component
             var mPoint = this.PointToScreen(new Point(0, 24));
             mPoint = new Point(mPoint.X / _dpiScale, mPoint.Y / _dpiScale);
             // The coordinates are truncated to int for the Forms API.
-            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)mPoint.X, (int)mPoint.Y));
+            var screen = System.Windows.Forms.Screen.FromPoint(new System.Drawing.Point((int)(mPoint.X * _dpiScale), (int)(mPoint.Y * _dpiScale)));
 
             // Screen size scaled by the same factor as mPoint, so the two can be compared.
             double OutSideWidth = screen.Bounds.Width / _dpiScale;
@@ -43,7 +43,7 @@ namespace Weldalio.DataVisualization.Component
             // This is how far the arrow shifts right. With HorizontalOffset 0, a screen at X 0 and
             // width 1920, and mPoint.X 1900, it gives 50 - 0 - 20 = 30. With mPoint.X 1800 it
             // gives -70, which is clamped to 0.
-            double offSetX = screenX - screen.Bounds.X - (OutSideWidth - mPoint.X);
+            double offSetX = screenX - screen.Bounds.X / _dpiScale - (OutSideWidth - mPoint.X);
             if (offSetX < 0) offSetX = 0;//防止越界
 
             double screenY = mPoint.Y;
@@ -51,7 +51,7 @@ namespace Weldalio.DataVisualization.Component
             {
                 // 243 covers the body, which ends at y 237, plus the arrow tip at y 242. With less
                 // room than that below, the arrow is drawn on the bottom edge.
-                if (OutSideHeight - (screenY - screen.Bounds.Y) < 243)
+                if (OutSideHeight - (screenY - screen.Bounds.Y / _dpiScale) < 243)
                 {
                     #region 箭头向下弹出
                     //箭头向下弹出

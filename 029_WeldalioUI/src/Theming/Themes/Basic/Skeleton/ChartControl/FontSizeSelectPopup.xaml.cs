@@ -30,19 +30,19 @@ namespace Weldalio.UI.Theming.Themes.Basic.Skeleton.ChartControl
             Point point = border.PointToScreen(new Point(0, 24));
             point = new Point(point.X / _fontSizeSelectDpiScale, point.Y / _fontSizeSelectDpiScale);
 
-            WinForms.Screen screen = WinForms.Screen.FromPoint(new System.Drawing.Point((int)point.X, (int)point.Y));
+            WinForms.Screen screen = WinForms.Screen.FromPoint(new System.Drawing.Point((int)(point.X * _fontSizeSelectDpiScale), (int)(point.Y * _fontSizeSelectDpiScale)));
 
             double screenWidth = screen.Bounds.Width / _fontSizeSelectDpiScale;
             double screenHeight = screen.Bounds.Height / _fontSizeSelectDpiScale;
 
             // Position of the arrow
             double arrowPositionX = 50 + HorizontalOffset;
-            double arrowPositionXOffset = arrowPositionX - screen.Bounds.X - (screenWidth - point.X);
+            double arrowPositionXOffset = arrowPositionX - screen.Bounds.X / _fontSizeSelectDpiScale - (screenWidth - point.X);
             if (arrowPositionXOffset < 0)
             {
                 arrowPositionXOffset = 0;
             }
-            if (screenHeight - (point.Y - screen.Bounds.Y) < 243)
+            if (screenHeight - (point.Y - screen.Bounds.Y / _fontSizeSelectDpiScale) < 243)
             {
                 #region not enough room below the current position, arrow at the bottom
                 var pathFigure = new PathFigure();
