@@ -943,7 +943,9 @@ namespace Weldalio.CompositeControl
 
         private void RestoreToPreviousState()
         {
-            _dragSettingCtl.UpdateSelectedFields(_previousUnselectedItems, _previousSelectedItems, _pinnedColumnCount);
+            LoadPinnedCount(_currentBoardType);
+            LoadConfig(_currentBoardType);
+            _isPinnedCountChanged = false;
         }
 
         /// <summary>
@@ -1028,8 +1030,8 @@ namespace Weldalio.CompositeControl
                     }
                     if (baseColumn != null)
                     {
-                        // This writes into the shared static definition, so the carried-over width
-                        // stays on it for every later save and every board type.
+                        // A copy carries the width, so the shared static definition keeps its own.
+                        header = header.Copy();
                         header.width = baseColumn.width;
                     }
                     final.Add(header);
