@@ -46,11 +46,11 @@ namespace Weldalio.CompositeControl
             _indicatorId = indicatorId;
             // The title listener must attach to whichever inner browser is active, hosted in an
             // HWND or not, or page titles never reach the window.
-            if (CefWPFBrowser.UseHwnd)
+            if (_indicatorSquareCefBrowser != null && CefWPFBrowser.UseHwnd)
             {
                 _indicatorSquareCefBrowser.CefWebBrowserHwnd.TitleChanged += CefWebBrowser_TitleChanged;
             }
-            else
+            else if (_indicatorSquareCefBrowser != null)
             {
                 _indicatorSquareCefBrowser.CefWebBrowser.TitleChanged += CefWebBrowser_TitleChanged;
             }
@@ -100,7 +100,7 @@ namespace Weldalio.CompositeControl
             Dispatcher.InvokeAsync(() =>
             {
                 var url = String.Format(HttpManager.GetReplaceUrl(UrlType.IndicatorPublishToSquareUrl), indicatorId, type, themeName);
-                _indicatorSquareCefBrowser.nagevite(url);
+                _indicatorSquareCefBrowser?.nagevite(url);
             }, System.Windows.Threading.DispatcherPriority.ApplicationIdle);
         }
 
