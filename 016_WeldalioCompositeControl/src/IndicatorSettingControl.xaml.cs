@@ -29,7 +29,11 @@ namespace Weldalio.CompositeControl
         {
             // The language resource dictionary is merged into application resources before
             // InitializeComponent. This lets the controls resolve its keys at load time.
-            Application.Current.Resources.MergedDictionaries.Add(new ResourceDictionary() { Source = new Uri("pack://Application:,,,/Weldalio.CompositeControl;component/IndicatorEditor/MyLanguage/Resource/MyLanguageResourceDictionary.xaml") });
+            Uri languageDictionaryUri = new Uri("pack://Application:,,,/Weldalio.CompositeControl;component/IndicatorEditor/MyLanguage/Resource/MyLanguageResourceDictionary.xaml");
+            if (!Application.Current.Resources.MergedDictionaries.Any(d => d.Source == languageDictionaryUri))
+            {
+                Application.Current.Resources.MergedDictionaries.Add(new ResourceDictionary() { Source = languageDictionaryUri });
+            }
             this._indicatorSettingArgs = indicatorSettingArg;
 
             InitializeComponent();
@@ -85,7 +89,10 @@ namespace Weldalio.CompositeControl
             this.LoadCurrentLineStyle();
             this.UpdateBtnAvailableStatus();
 
-            (this.Parent as WeldalioWindow)?.SetTitleContent(_currentSelectedVM.NodeName + " (" + this._indicatorSettingArgs.period.name + ") 指标设置");
+            if (_currentSelectedVM != null)
+            {
+                (this.Parent as WeldalioWindow)?.SetTitleContent(_currentSelectedVM.NodeName + " (" + this._indicatorSettingArgs.period.name + ") 指标设置");
+            }
         }
 
         private void UpdateBtnAvailableStatus()
@@ -414,7 +421,7 @@ namespace Weldalio.CompositeControl
             {
                 // The group index follows the tree layout: 0 for the main chart, 1 for the sub
                 // chart.
-                var groupIndex = _currentSelectedVM.IsMainIndicator ? 0 : 1;
+                var groupIndex = currentViewModel.IsMainIndicator ? 0 : 1;
                 var index = _treeViewCollections[groupIndex].ChildItems.IndexOf(currentViewModel);
                 if (index > -1)
                 {
@@ -487,14 +494,18 @@ namespace Weldalio.CompositeControl
         #endregion
 
         #region 编辑公式
-        private void editorSourceCodeBtn_PreviewMouseDown(object sender, MouseButtonEventArgs e)
+        private async void editorSourceCodeBtn_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
             if (this._currentSelectedVM == null)
             {
                 return;
             }
 
-            this.ShowCustomConfirmWindowAsync();
+            bool isSure = await this.ShowCustomConfirmWindowAsync();
+            if (!isSure || this._currentSelectedVM == null)
+            {
+                return;
+            }
             this._currentSettingHasModified = false;
             this._openIndicatorManagerHandler?.Invoke(this._currentSelectedVM.NodeName, this._currentSelectedVM.IsMainIndicator, IndicatorConfig.IsSystemIndicator(this._currentSelectedVM.IndicatorTypeVM), this._currentSelectedVM.IndicatorId);
         }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -59,11 +60,15 @@ namespace Weldalio.DataVisualization.Component
         public IndicatorSettingControl(IndicatorSettingArgs indicatorSettingArg,Action<string, bool, bool>? openIndicatorManagerHandler, Action<IndicatorSettingArgs>? replotIndicatorHandler)
         {
             // 添加语言资源字典  
-            Application.Current.Resources.MergedDictionaries.Add(
-                new System.Windows.ResourceDictionary
-                {
-                    Source = new Uri("pack://Application:,,,/Weldalio.DataVisualization.Component;component/IndicatorManager/MyLanguage/Resource/MyLanguageResourceDictionary.xaml")
-                });
+            var languageDictionaryUri = new Uri("pack://Application:,,,/Weldalio.DataVisualization.Component;component/IndicatorManager/MyLanguage/Resource/MyLanguageResourceDictionary.xaml");
+            if (!Application.Current.Resources.MergedDictionaries.Any(d => d.Source == languageDictionaryUri))
+            {
+                Application.Current.Resources.MergedDictionaries.Add(
+                    new System.Windows.ResourceDictionary
+                    {
+                        Source = languageDictionaryUri
+                    });
+            }
             _indicatorSettingArgs = indicatorSettingArg;
             InitializeComponent();
             // Trend and tick periods show only the opened indicator, with the tree and the source
@@ -104,7 +109,10 @@ namespace Weldalio.DataVisualization.Component
             LoadCurrentIndicatorParameter();
             LoadCurrentLineStyle();
             UpdateBtnAvailableStatus();
-            (this.Parent as WeldalioWindow)?.SetTitleContent(_currentSelectedVM.NodeName + " (" + _indicatorSettingArgs.period.name + ") 指标设置");
+            if (_currentSelectedVM != null)
+            {
+                (this.Parent as WeldalioWindow)?.SetTitleContent(_currentSelectedVM.NodeName + " (" + _indicatorSettingArgs.period.name + ") 指标设置");
+            }
         }
 
         /// <summary>
@@ -424,7 +432,7 @@ namespace Weldalio.DataVisualization.Component
             {
                 // The root index follows the tree layout: main-chart root at 0, sub-chart root at
                 // 1.
-                int rootIndex = _currentSelectedVM.IsMainIndicator ? 0 : 1;
+                int rootIndex = currentViewModel.IsMainIndicator ? 0 : 1;
                 int currentIndex = _treeViewCollections[rootIndex].ChildItems.IndexOf(currentViewModel);
                 if (currentIndex>-1)
                 {
@@ -495,9 +503,11 @@ namespace Weldalio.DataVisualization.Component
                 return;
             }
 
-            // The prompt's result is ignored and the flag cleared, so the editor opens whether the
-            // user saved or not.
-            ShowCustomConfirmWindow();
+            // The editor opens only once the user has saved or discarded the edits.
+            if (!ShowCustomConfirmWindow())
+            {
+                return;
+            }
             _currentSettingHasModified = false;
             _openIndicatorManagerHandler?.Invoke(_currentSelectedVM.NodeName, _currentSelectedVM.IsMainIndicator,
                 _currentSelectedVM.IsSystemGroup);
