@@ -76,7 +76,7 @@ namespace Weldalio.CompositeControl
             Dispatcher.InvokeAsync(() =>
             {
                 var url = string.Format(HttpManager.GetReplaceUrl(UrlType.IndicatorSquareUrl), themeName);
-                _indicatorSquareCefBrowser.nagevite(url);
+                _indicatorSquareCefBrowser?.nagevite(url);
             }, System.Windows.Threading.DispatcherPriority.ApplicationIdle);
         }
 
