@@ -317,6 +317,7 @@ namespace Weldalio.CompositeControl
             {
                 APMLogger.AddQuoteExceptionAndLocal(ex, "IndicatorManageWindow_Closing error ");
                 e.Cancel = false;
+                CleanupAndCloseWindow();
             }
         }
         /// <summary>
@@ -343,6 +344,9 @@ namespace Weldalio.CompositeControl
                 {
                     try
                     {
+                        // The shared editor is released first, so a later window can take it
+                        // even where Close throws.
+                        windowToClose.Content = null;
                         windowToClose.Close();
                     }
                     catch (Exception closeEx)
