@@ -34,13 +34,13 @@ namespace Weldalio.CompositeControl
         {
             this.Padding = new Thickness(2, 2, 0, 0);
 
-            DockPanel.SetDock(format_panel, Dock.Left);
+            DockPanel.SetDock(code_text, Dock.Left);
             format_panel.Children.Add(code_text);
 
-            DockPanel.SetDock(format_panel, Dock.Left);
+            DockPanel.SetDock(name_text, Dock.Left);
             format_panel.Children.Add(name_text);
 
-            DockPanel.SetDock(format_panel, Dock.Right);
+            DockPanel.SetDock(market_text, Dock.Right);
             format_panel.Children.Add(market_text);
 
             this.Content = format_panel;

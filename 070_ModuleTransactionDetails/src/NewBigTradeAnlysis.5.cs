@@ -135,13 +135,11 @@ namespace Module.TransactionDetails
             public WarnKeyboardElfItem(NewBigTradeAnlysis parent_control)
             {
                 this.Padding = new Thickness(2, 2, 0, 0);
-                // The DockPanel.SetDock calls target format_panel itself, not the child text
-                // blocks.
-                DockPanel.SetDock(format_panel, Dock.Left);
+                DockPanel.SetDock(this.code_text, Dock.Left);
                 format_panel.Children.Add(this.code_text);
-                DockPanel.SetDock(format_panel, Dock.Left);
+                DockPanel.SetDock(this.name_text, Dock.Left);
                 format_panel.Children.Add(this.name_text);
-                DockPanel.SetDock(format_panel, Dock.Right);
+                DockPanel.SetDock(this.market_text, Dock.Right);
                 format_panel.Children.Add(this.market_text);
                 this.Content = this.format_panel;
                 this.MouseLeftButtonDown += delegate(object sender, MouseButtonEventArgs e)

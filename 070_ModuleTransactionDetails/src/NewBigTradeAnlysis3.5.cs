@@ -96,15 +96,13 @@ namespace Module.TransactionDetails
             {
                 Padding = new Thickness(2, 2, 0, 0);
 
-                // The dock is set on format_panel itself rather than on the added children, so
-                // these calls do not position the individual TextBlocks.
-                DockPanel.SetDock(format_panel, Dock.Left);
+                DockPanel.SetDock(code_text, Dock.Left);
                 format_panel.Children.Add(code_text);
 
-                DockPanel.SetDock(format_panel, Dock.Left);
+                DockPanel.SetDock(name_text, Dock.Left);
                 format_panel.Children.Add(name_text);
 
-                DockPanel.SetDock(format_panel, Dock.Right);
+                DockPanel.SetDock(market_text, Dock.Right);
                 format_panel.Children.Add(market_text);
 
                 Content = format_panel;

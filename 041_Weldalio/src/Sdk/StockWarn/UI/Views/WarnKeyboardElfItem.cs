@@ -46,6 +46,7 @@ public class WarnKeyboardElfItem : UserControl
         _marketText.SetForegroundKey("Brush.C4");
         _row.Children.Add(_codeText);
         _row.Children.Add(_nameText);
+        DockPanel.SetDock(_marketText, Dock.Right);
         _row.Children.Add(_marketText);
         Content = _row;
         // A click passes this row to the owner; with no owner the click does nothing.
