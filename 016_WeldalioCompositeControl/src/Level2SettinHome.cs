@@ -47,19 +47,20 @@ namespace Weldalio.CompositeControl
                 if (File.Exists(iconFile))
                 {
                     userImage = new Image();
-                    FileStream fs = File.Open(iconFile, FileMode.Open, FileAccess.Read);
-                    StreamReader reader = new StreamReader(fs);
-
-                    _userBitMap = new BitmapImage();
-                    _userBitMap.BeginInit();
-                    _userBitMap.StreamSource = reader.BaseStream;
-                    // OnLoad decodes fully in EndInit, which is why the streams can be closed
-                    // right after.
-                    _userBitMap.CacheOption = BitmapCacheOption.OnLoad;
-                    _userBitMap.EndInit();
-                    _userBitMap.Freeze();
-                    reader.Close();
-                    fs.Close();
+                    using (FileStream fs = File.Open(iconFile, FileMode.Open, FileAccess.Read))
+                    using (StreamReader reader = new StreamReader(fs))
+                    {
+                        _userBitMap = new BitmapImage();
+                        _userBitMap.BeginInit();
+                        _userBitMap.StreamSource = reader.BaseStream;
+                        // OnLoad decodes fully in EndInit, which is why the streams can be closed
+                        // right after.
+                        _userBitMap.CacheOption = BitmapCacheOption.OnLoad;
+                        _userBitMap.EndInit();
+                        _userBitMap.Freeze();
+                        reader.Close();
+                        fs.Close();
+                    }
 
                     userImage.Source = _userBitMap.Clone();
                 }
@@ -88,6 +89,16 @@ namespace Weldalio.CompositeControl
             }
             catch (Exception)
             {
+                // A cached file that cannot be decoded is removed, so the next call downloads the
+                // avatar again.
+                _userBitMap = null;
+                try
+                {
+                    File.Delete(iconFile);
+                }
+                catch (Exception)
+                {
+                }
                 userImage = new WeldalioIconConst("DrawingGroup.User")
                 {
                     Height = height
