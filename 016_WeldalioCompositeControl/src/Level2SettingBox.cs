@@ -71,7 +71,8 @@ namespace Weldalio.CompositeControl
                         level1.Visibility = Visibility.Visible;
                     }
                 });
-            });
+            }).Unwrap().ContinueWith(t => this.Dispatcher.Invoke(() =>
+                MessageBox.Show(t.Exception.GetBaseException().Message)), TaskContinuationOptions.OnlyOnFaulted);
         }
     }
 }
