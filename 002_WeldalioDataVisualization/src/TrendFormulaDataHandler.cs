@@ -149,8 +149,8 @@ namespace Weldalio.DataVisualization
                     sourceCodeLen, paramLen, lineStyleLen, ref ptrLen);
                 if (ptrLen == 0)
                 {
-                    // This early return, like any exception, skips the Free calls below; the
-                    // finally block releases the pinned handles then.
+                    // The finally block releases the pinned handles on this return as on every
+                    // other way out.
                     return;
                 }
 
@@ -158,14 +158,6 @@ namespace Weldalio.DataVisualization
                 // The native buffer is released right after it is copied into a managed string and
                 // is not touched again.
                 MyScriptParserDllImport.DeletePtrVal(ptr);
-
-                code.Free();
-                market.Free();
-                exchange.Free();
-                timeZone.Free();
-                sourceCode.Free();
-                param.Free();
-                lineStyle.Free();
             }
             catch (Exception e)
             {
