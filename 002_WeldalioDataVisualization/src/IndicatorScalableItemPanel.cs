@@ -218,12 +218,7 @@ namespace Weldalio.DataVisualization
 
         public void RemoveBtn(ToggleButton btn)
         {
-            if (this.IndexBtnList.Contains(btn))
-                this.IndexBtnList.Remove(btn);
-            if (this.IndexPanel.Children.Contains(btn))
-            {
-                IndexPanel.Children.Remove(btn);
-            }
+            IndexBtnList.Remove(btn);
             ResizePanel();
         }
 
