@@ -244,12 +244,11 @@ namespace Weldalio.DataVisualization
                             sgjjyVolumeT / _trendDataHandler.security.Market.Info.ShareCountPerUnit,
                             dateTime));
                         _listVolumePointsInfo.Add(new PointInfo(dateTime, sgjjyVolumeT, bothSidePenTemp));
-                    }
 
-                    // The auction axis maximum leaves 20% headroom above volume plus imbalance,
-                    // measured in units. For example, (800 + 200) * 1.2 / 100 = 12.
-                    if (!double.IsNaN(sgjjyVolumeT))
+                        // The auction axis maximum leaves 20% headroom above volume plus imbalance,
+                        // measured in units. For example, (800 + 200) * 1.2 / 100 = 12.
                         _auctionMax = Math.Max((sgjjyVolumeT + bolAbsT) * 1.2 / _trendDataHandler.security.Market.Info.ShareCountPerUnit, _auctionMax);
+                    }
 
                     if (bidSideValid)
                     {
