@@ -126,10 +126,10 @@ namespace Weldalio.DataVisualization
 		}
 		public double GetRSI(int n, int m, double refclose, double close, int index)
 		{
-			var SMAFORMAX = getSMAForMAX(close, refclose);
-			var SMAFORABS = getSMAForABS(close, refclose);
 			if (double.IsNaN(refclose) || double.IsNaN(close))
 				return double.NaN;
+			var SMAFORMAX = getSMAForMAX(close, refclose);
+			var SMAFORABS = getSMAForABS(close, refclose);
 			pre_rsi_list[index * 2] = getSMA(SMAFORMAX, n, m, pre_rsi_list[index * 2]);
 			pre_rsi_list[index * 2 + 1] = getSMA(SMAFORABS,n,m,pre_rsi_list[index*2+1]);
 			// This ratio of smoothed gains to smoothed absolute moves gives 0 to 100. It is 0

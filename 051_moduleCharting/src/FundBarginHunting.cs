@@ -181,9 +181,9 @@ namespace Weldalio.Widgets
         /// </summary>
         public double GetRSI(int n, int m, double refclose, double close, int index)
         {
+            if (double.IsNaN(refclose) || double.IsNaN(close)) return double.NaN;
             double hm = getSMAForMAX(close, refclose);
             double z = getSMAForABS(close, refclose);
-            if (double.IsNaN(refclose) || double.IsNaN(close)) return double.NaN;
 
 
             pre_rsi_list[index * 2] = getSMA(hm, n, m, pre_rsi_list[index * 2]);
