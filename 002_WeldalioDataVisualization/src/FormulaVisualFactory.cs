@@ -564,10 +564,7 @@ namespace Weldalio.DataVisualization
             {
                 return visual;
             }
-            if (seires.ListData.Count > 0)
-            {
-                _isHasData = true;
-            }
+            _isHasData = true;
 
             var parameter = new LineParameter();
             var plotArea = _plotAreaData.GetPlotArea();
@@ -793,10 +790,7 @@ namespace Weldalio.DataVisualization
                 return visual;
             }
 
-            if (series.ListData.Count > 0)
-            {
-                _isHasData = true;
-            }
+            _isHasData = true;
             
             try
             {
@@ -1036,10 +1030,7 @@ namespace Weldalio.DataVisualization
             {
                 return visual;
             }
-            if (seires.ListData.Count > 0)
-            {
-                _isHasData = true;
-            }
+            _isHasData = true;
             try
             {
                 var plotArea = _plotAreaData.GetPlotArea();
@@ -1301,10 +1292,7 @@ namespace Weldalio.DataVisualization
                 return visual;
             }
 
-            if (seires.ListData.Count > 0)
-            {
-                _isHasData = true;
-            }
+            _isHasData = true;
             try
             {
                 var seriesData = new ColumnDataSet();
