@@ -28,9 +28,6 @@ namespace Weldalio.DataVisualization
         private IPolyLineVisual dpoLyLinePlotter = new PolyLineVisual();
         private IPolyLineVisual jpoLyLinePlotter = new PolyLineVisual();
 
-        private double highest;
-        private double lowest;
-
         #endregion
         private readonly List<MainTitleArgs> titleArgsList = new List<MainTitleArgs>();
         private Dictionary<DateTime, index_item_data> kdj_dic = new Dictionary<DateTime, index_item_data>();
@@ -175,8 +172,8 @@ namespace Weldalio.DataVisualization
         /// </summary>
         public void CalcKdjData(CandleLineDataSet candleSeriesData)
         {
-            highest = double.MinValue;
-            lowest = double.MaxValue;
+            double highest = double.MinValue;
+            double lowest = double.MaxValue;
             foreach (var candlePoint in candleSeriesData.points)
             {
                 DateTime date_time = candlePoint.date_time;
