@@ -304,7 +304,8 @@ namespace Weldalio.DataVisualization {
                 // table value. The divisor grows with the steps past the table: with a table of
                 // length 5 and wIndex 6, the width is halved and then divided by 2, so it drops to
                 // a quarter.
-                while (candlePack.PlotAreaData.GetPlotArea().Width - ChartHelpers.KlineDefaultMargin > 0 && (candlePack.PlotAreaData.GetPlotArea().Width - ChartHelpers.KlineDefaultMargin) / wValue < count) {
+                double usableWidth = candlePack.PlotAreaData.GetPlotArea().Width - ChartHelpers.KlineDefaultMargin;
+                while (usableWidth > 0 && usableWidth / wValue < count) {
                     wIndex++;
                     wValue = wValue / 2 / (wIndex == ChartHelpers.stickIntervals.Length - 1 ? 1 : wIndex - ChartHelpers.stickWidths.Length + 1);
                 }
