@@ -423,6 +423,14 @@ namespace Weldalio.DataVisualization {
         }
 
         /// <summary>
+        /// The "date" string of a bar: the date alone for a bar at midnight, otherwise also its
+        /// time of day, so intraday bars that share a day stay apart.
+        /// </summary>
+        private static string FormatMcpDate(DateTime d) {
+            return d.TimeOfDay == TimeSpan.Zero ? d.ToString("yyyy-MM-dd") : d.ToString("yyyy-MM-dd HH:mm:ss");
+        }
+
+        /// <summary>
         /// 新增分离方法：只返回K线数据
         /// </summary>
         /// <param name="candleSeriesData">K线数据</param>
@@ -441,8 +449,7 @@ namespace Weldalio.DataVisualization {
 
             foreach (var kvp in candleSeriesData) {
                 var item = new JObject();
-                // Intraday bars carry their time of day, so bars that share a day stay apart.
-                item["date"] = kvp.Key.TimeOfDay == TimeSpan.Zero ? kvp.Key.ToString("yyyy-MM-dd") : kvp.Key.ToString("yyyy-MM-dd HH:mm:ss");
+                item["date"] = FormatMcpDate(kvp.Key);
 
                 foreach (var fieldValue in kvp.Value) {
                     var fieldName = fieldValue.Key.GetFieldDisplayName() ?? "";

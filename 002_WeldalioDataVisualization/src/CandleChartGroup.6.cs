@@ -66,7 +66,7 @@ namespace Weldalio.DataVisualization
                 var candleItem = new JObject();
 
                 // 添加日期字段（总是第一个）
-                candleItem["date"] = kvp.Key.TimeOfDay == TimeSpan.Zero ? kvp.Key.ToString("yyyy-MM-dd") : kvp.Key.ToString("yyyy-MM-dd HH:mm:ss");
+                candleItem["date"] = FormatMcpDate(kvp.Key);
 
                 // 添加其他K线字段
                 foreach (var fieldKvp in kvp.Value)
