@@ -44,12 +44,12 @@ namespace Weldalio.Core
                         calcPrevClose = (double)pre_settlement;
                     }
                     double latest = (double)latestValue;
-                    if (calcPrevClose != 0 && latest == 0)
-                    {
-                        return double.NaN;
-                    }
                     if (calcPrevClose != 0)
                     {
+                        if (latest == 0)
+                        {
+                            return double.NaN;
+                        }
                         // Dividing by the absolute value keeps the sign of the change when the
                         // base price is negative; for example 11 against 10 gives 10.
                         return ((latest - calcPrevClose) / Math.Abs(calcPrevClose) * 100.0);
