@@ -37,7 +37,6 @@ namespace Weldalio.DataVisualization
         private GridHeaderVisual _gridHeaderVisual;
         private BackgroundVisual _gridBackgroundVisual;
         private DragVisual _dragVisual;
-        private const int MaxRecycledVisualCount = 50;
         private MouseSelectedType _selectedType = MouseSelectedType.None;
         private double _lastMouseX;
         private int _selectedFieldWidth;
