@@ -112,7 +112,6 @@ namespace Weldalio.DataVisualization
             // NaN in that list, so every list stays aligned with the others and with quote_list.
             formulas.ADTM(open_values.ToArray(), high_values.ToArray(), low_values.ToArray(), adtmRes, adtmMaRes, paramList[0], paramList[1]);
 
-            this.DataDic.Clear();
             var quote_list = calData.Keys.ToList();
             int scale = 0;
             int start_index = 0;

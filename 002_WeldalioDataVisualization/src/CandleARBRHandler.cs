@@ -63,7 +63,6 @@ namespace Weldalio.DataVisualization
         private void CalcARBRData(List<CandlePoint> plotData, SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData,
           List<int> paramList)
         {
-            this.DataDic.Clear();
             var closeList = new List<double>();
             var highList = new List<double>();
             var lowList = new List<double>();

@@ -100,7 +100,6 @@ namespace Weldalio.DataVisualization
             double[] trs = new double[closeData.Count];
             double[] atr = new double[closeData.Count];
             formulas.ATR(closeData.ToArray(), highData.ToArray(), lowData.ToArray(), trs, atr, paramList[0]);
-            DataDic.Clear();
             var timeList = calData.Keys.ToList();
             int count = 0;
             int result = 0;

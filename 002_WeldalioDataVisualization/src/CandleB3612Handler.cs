@@ -95,10 +95,6 @@ namespace Weldalio.DataVisualization
             // Both output arrays have one slot per close value and are filled in place in calData
             // order.
             formulas.B3612(recentClose.ToArray(), grsValue1, grsValue2);
-            // Cleared before refilling so titles never show values from a previous security or
-            // range.
-            DataDic.Clear();
-
             var dataDate = calData.Keys.ToList();
             int timeBefindex = 0;
             int index = 0;

@@ -175,9 +175,6 @@ namespace Weldalio.DataVisualization
             formulas.CR(calClose.ToArray(), calHigh.ToArray(), CalLow.ToArray(), calDataValue1, calDataValue2,
                 calDataValue3, calDataValue4, calDataValue5, paramList[0], paramList[1], paramList[2], paramList[3], paramList[4]);
 
-            // Rebuilt on every calculation so title lookups only see dates of the current visible
-            // range.
-            DataDic.Clear();
             var datetimeList = calData.Keys.ToList();
             int i = 0;
             int calInIndex = 0;

@@ -82,7 +82,6 @@ namespace Weldalio.DataVisualization
             var adx = new double[listHigh.Count];
             var adxr = new double[listHigh.Count];
             formulas.DDI(listHigh.ToArray(), listLow.ToArray(), ddi, adx, adxr, paramList[0], paramList[1], paramList[2], paramList[3]);
-            DataDic.Clear();
             var keys = calData.Keys.ToList();
             int j = 0, index = 0;
             foreach (var pd in plotData)

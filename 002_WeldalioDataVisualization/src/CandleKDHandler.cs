@@ -63,7 +63,6 @@ namespace Weldalio.DataVisualization
 		/// </summary>
 		void CalcKDData(List<CandlePoint> plotData, SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData, List<int> paramList)
 		{
-			DataDic.Clear();
 			var close = new List<double>();
 			var high = new List<double>();
 			var low = new List<double>();

@@ -140,7 +140,6 @@ namespace Weldalio.DataVisualization
             double[] ma_line = new double[high.Count];
             CalcLine(close.ToArray(), high.ToArray(), low.ToArray(), volume.ToArray(), long_line, ma_line);
 
-            DataDic.Clear();
             var orderKeys = calData.Keys.ToList();
             int index1 = 0;
             int index2 = 0;

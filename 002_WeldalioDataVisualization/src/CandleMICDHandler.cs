@@ -87,7 +87,6 @@ namespace Weldalio.DataVisualization
             // paramList must hold at least three entries; dif and dem come back aligned with close
             // by index.
             CalcLines(close, dif, dem, paramList[0], paramList[1], paramList[2]);
-            DataDic.Clear();
             int start = 0;
             int end = 0;
             foreach (var item in plotData)

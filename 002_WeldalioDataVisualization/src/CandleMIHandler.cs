@@ -79,7 +79,6 @@ namespace Weldalio.DataVisualization
             double[] miArray = new double[close.Length];
             // Only paramList[0] is used; aArray and miArray come back aligned with close by index.
             formulas.MI(close, aArray, miArray, paramList[0]);
-            DataDic.Clear();
             List<DateTime> c_keys = closeKeys;
             int start = 0;
             int end = 0;

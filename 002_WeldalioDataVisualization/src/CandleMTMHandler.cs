@@ -82,8 +82,6 @@ namespace Weldalio.DataVisualization
             // paramList[0] and paramList[1] are passed through as the two MTM parameters.
             Weldalio.Sdk.Misc.formulas.MTM(valueList.ToArray(), value1, value2, paramList[0], paramList[1]);
 
-            DataDic.Clear();
-
             var dateIndice = closeDates;
             var sampleNum = 0;
 

@@ -57,7 +57,6 @@ namespace Weldalio.DataVisualization
             SortedDictionary<DateTime, Dictionary<Core.Field, Core.FieldValue>> calData, 
             List<int> paramList)
         {
-            DataDic.Clear();
             List<double> closeList = new List<double>();
             foreach (var item in calData)
             {

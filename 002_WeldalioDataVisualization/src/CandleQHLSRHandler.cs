@@ -82,9 +82,6 @@ namespace Weldalio.DataVisualization
 
             formulas.QHLSR(close_list.ToArray(), high_list.ToArray(), low_list.ToArray(), volume_list.ToArray(), qhl5, qhl10);
 
-            // DataDic is rebuilt on each calculation, so title lookups only see dates from the
-            // latest data.
-            DataDic.Clear();
             var calDataDate = calData.Keys.ToList();
             int index = 0;
             int formula_index = 0;

@@ -70,7 +70,6 @@ namespace Weldalio.DataVisualization
 			// The three settings are passed in list order; a list with fewer than three entries
 			// throws here.
 			formulas.RCCD(closeData.ToArray(), outReal, outReal2, paramList[0], paramList[1], paramList[2]);
-			DataDic.Clear();
 			int start = 0;
 			int index = 0;
 			foreach (CandlePoint cp in plotData)

@@ -64,7 +64,6 @@ namespace Weldalio.DataVisualization
 
 			// Only the first setting is used; the output has one value per close.
 			formulas.RC(closeData.ToArray(), outReal, paramList[0]);
-			DataDic.Clear();
 			int start = 0;
 			int index = 0;
 

@@ -86,7 +86,6 @@ namespace Weldalio.DataVisualization
             // paramList[0] and paramList[1] are read without a length check; the parameter list
             // must hold at least two entries.
             formulas.ROC(priceList.ToArray(), outArray, outArray2, paramList[0], paramList[1]);
-            this.DataDic.Clear();
             var dataList = calData.Keys.ToList();
             int index = 0;
             int lastIndex = 0;

@@ -98,9 +98,6 @@ namespace Weldalio.DataVisualization
             double[] output2 = new double[highList.Count];
             formulas.SRDM(highList.ToArray(), lowList.ToArray(), output1, output2, paramList[0]);
          
-            // DataDic is rebuilt on every recalculation, so titles never show values from an
-            // earlier data set.
-            DataDic.Clear(); 
             List<DateTime> dateList = calData.Keys.ToList();
             int index = 0;
             int loopIndex = 0;

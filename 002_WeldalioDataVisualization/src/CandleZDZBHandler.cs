@@ -99,7 +99,6 @@ namespace Weldalio.DataVisualization
             double[] res2 = new double[current_close.Count];
             Weldalio.Sdk.Misc.formulas.ZDZB(current_close.ToArray(), res1, res2, paramList[0], paramList[1], paramList[2]);
 
-            DataDic.Clear();
             List<DateTime> totalKeys = closeKeys;
             int i = 0;
             int realStart = 0;
