@@ -77,7 +77,6 @@ namespace Weldalio.DataVisualization
 
         private void InitPreData()
         {
-            this.kdj_dic.Clear();
             var plotData = this._candleDataHandler.GetCandleSeriesData();
             if (plotData == null || plotData.points == null || plotData.points.Count == 0) return;
 

@@ -82,7 +82,6 @@ namespace Weldalio.DataVisualization
         /// </summary>
         void InitPreData()
         {
-            kdj_dic.Clear();
             CandleLineDataSet candleDataSeris = ((ICandleOuterDataProvider)_candleDataHandler).GetCandleSeriesData();
             if (candleDataSeris == null || candleDataSeris.points == null || candleDataSeris.points.Count == 0)
                 return;

@@ -108,7 +108,6 @@ namespace Weldalio.DataVisualization
 
         private void InitPreData()
         {
-            kdj_dic.Clear();
             var series_data = _candleDataHandler.GetCandleSeriesData();
             if (series_data == null || series_data.points == null || series_data.points.Count == 0)
                 return;

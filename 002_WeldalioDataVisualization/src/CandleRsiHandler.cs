@@ -79,7 +79,6 @@ namespace Weldalio.DataVisualization
 
         private void InitPreData()
         {
-            rsi_dic.Clear();
             CandleLineDataSet plotData = _candleDataHandler.GetCandleSeriesData();
             if (plotData == null || plotData.points == null || plotData.points.Count == 0)
                 return;

@@ -104,7 +104,6 @@ namespace Weldalio.DataVisualization
         }
         private void InitPreData()
         {
-            kdj_dic.Clear();
             var candleData = _candleDataHandler.GetCandleSeriesData();
             if (candleData == null || candleData.points == null || candleData.points.Count == 0)
             {

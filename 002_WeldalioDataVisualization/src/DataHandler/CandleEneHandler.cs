@@ -93,7 +93,6 @@ namespace Weldalio.DataVisualization.DataHandler
 
         private void InitPreData()
         {
-            kdj_dic.Clear();
             var klindData = _candleDataHandler.GetCandleSeriesData();
             if (klindData == null || klindData.points == null || klindData.points.Count == 0)
                 return;

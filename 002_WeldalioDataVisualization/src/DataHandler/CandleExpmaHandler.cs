@@ -48,12 +48,13 @@ namespace Weldalio.DataVisualization.DataHandler
 
         public override void CalcPlotData(Core.Security calSecurity, bool isPush = false)
         {
-            // Points are cleared before the empty-data check, so with no candles every line is
-            // drawn empty.
+            // Points and cached values are cleared before the empty-data check, so with no candles
+            // every line is drawn empty.
             for (int i = 0; i < 8; i++)
+            {
                 dataList[i].Points.Clear();
-            for (int k = 0; k < 8; k++)
-                kdj_dic[k].Clear();
+                kdj_dic[i].Clear();
+            }
             CandleLineDataSet set = _candleDataHandler.GetCandleSeriesData();
             if (set == null || set.points == null || set.points.Count == 0)
                 return;
@@ -94,8 +95,6 @@ namespace Weldalio.DataVisualization.DataHandler
         /// </summary>
         private void InitPreData()
         {
-            for(int k = 0; k < 8; k++)
-                kdj_dic[k].Clear();
             CandleLineDataSet set = _candleDataHandler.GetCandleSeriesData();
             if (set == null || set.points == null || set.points.Count == 0)
                 return;
