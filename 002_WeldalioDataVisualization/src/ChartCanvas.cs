@@ -45,6 +45,13 @@ namespace Weldalio.DataVisualization
 
         protected override void OnVisualChildrenChanged(DependencyObject visualAdded, DependencyObject visualRemoved)
         {
+            // A visual removed from Visuals leaves the sorted list too, so GetVisualChild never
+            // returns it.
+            if (visualRemoved is Visual removed)
+            {
+                _sortedVisuals.Remove(removed);
+            }
+
             var visual = visualAdded as Visual;
             if (visual != null)
             {
@@ -98,11 +105,8 @@ namespace Weldalio.DataVisualization
             }
             else if (curd == CurdType.Remove)
             {
+                // Removing from Visuals raises OnVisualChildrenChanged, which prunes the sorted list.
                 Visuals.Remove(visual.AsDrawingVisual());
-
-                // The sorted list is not updated on removal by the base callback above, so it must
-                // be pruned here or GetVisualChild would still return the removed visual.
-                _sortedVisuals.Remove(visual.AsDrawingVisual());
 
                 if (visualType == VisualType.MainVisual)
                 {
@@ -139,7 +143,6 @@ namespace Weldalio.DataVisualization
 
             CanvasLayered.SetZIndex(paintVisual, TrendCandleZIndexValue.Default);
             Visuals.Remove(paintVisual);
-            _sortedVisuals.Remove(paintVisual);
             Visuals.Insert(0, paintVisual);
             // The add callback placed it after the visuals of its layer; the bottom is the first place.
             _sortedVisuals.Remove(paintVisual);
@@ -159,10 +162,9 @@ namespace Weldalio.DataVisualization
                 {
                     int index = Visuals.IndexOf(v);
 
-                    // Remove and Insert each raise OnVisualChildrenChanged, so the visual is
-                    // inserted again into the sorted list by z-index.
+                    // Remove and Insert each raise OnVisualChildrenChanged, so the visual leaves
+                    // the sorted list and is inserted again by z-index.
                     Visuals.Remove((visual as IPaintDrawingVisual).AsDrawingVisual());
-                    _sortedVisuals.Remove((visual as IPaintDrawingVisual).AsDrawingVisual());
                     Visuals.Insert(index - 1 < 0 ? 0 : index - 1, (visual as IPaintDrawingVisual).AsDrawingVisual());
 
                     break;
