@@ -43,14 +43,14 @@ namespace Weldalio.DataVisualization
         public override YAxisHandler BaseYAxisHandler => deputyChartNormalYAxisHandler;
 
         /// <summary>
-        /// Fetch first, then read the cache; the clear only empties the old map before it is
-        /// replaced by a fresh instance.
+        /// Fetch first, then take the parsed cache; the clear only empties the old map before it
+        /// is replaced by a fresh instance.
         /// </summary>
         public override async System.Threading.Tasks.Task RequestOtherData()
         {
-            await BasisData.SetBasisData(_candleDataHandler.curSecurity);
+            var basisItemDataList = await BasisData.SetBasisData(_candleDataHandler.curSecurity);
             _basisItemDataList.Clear();
-            _basisItemDataList = BasisData.GetBasisResponse(_candleDataHandler.curSecurity);
+            _basisItemDataList = basisItemDataList;
         }
 
         public override void ClearData()
@@ -235,7 +235,7 @@ namespace Weldalio.DataVisualization
             static Dictionary<Security, string> _basisDictionary = new Dictionary<Security, string>();
             static Dictionary<Security, DateTime> _basisFetchDay = new Dictionary<Security, DateTime>();
             
-            public static SortedDictionary<DateTime, BasisItemData> GetBasisResponse(Security security)
+            private static SortedDictionary<DateTime, BasisItemData> GetBasisResponse(Security security)
             {                
                 try
                 {
@@ -293,15 +293,15 @@ namespace Weldalio.DataVisualization
             }
 
             /// <summary>
-            /// Returns without fetching when this security already has cached text fetched today
-            /// that held basis data, so GetBasisResponse then parses the stored body instead of a
-            /// new download.
+            /// Returns the parsed cached text. Parses without fetching when this security already
+            /// has cached text fetched today that held basis data; a failed download leaves the
+            /// old text to be parsed.
             /// </summary>
-            public static async System.Threading.Tasks.Task SetBasisData(Security security)
+            public static async System.Threading.Tasks.Task<SortedDictionary<DateTime, BasisItemData>> SetBasisData(Security security)
             {
-                if (_basisDictionary.ContainsKey(security) && _basisFetchDay.TryGetValue(security, out var fetchDay) && fetchDay == DateTime.Today)
+                if (_basisFetchDay.TryGetValue(security, out var fetchDay) && fetchDay == DateTime.Today)
                 {
-                    return;
+                    return GetBasisResponse(security);
                 }
 
                 var url = QueryUrl + "=" + security.Code;
@@ -318,10 +318,13 @@ namespace Weldalio.DataVisualization
                             // Chinese fields to survive.
                             var str = WeldalioHelper.GbkEncoding.GetString(data);
                             _basisDictionary[security] = str;
-                            if (GetBasisResponse(security).Count > 0)
+                            var basisItemData = GetBasisResponse(security);
+                            if (basisItemData.Count > 0)
                             {
                                 _basisFetchDay[security] = DateTime.Today;
                             }
+
+                            return basisItemData;
                         }
                     }
                 }
@@ -335,6 +338,8 @@ namespace Weldalio.DataVisualization
                         Message = "获取基差数据失败"
                     }, ex);
                 }
+
+                return GetBasisResponse(security);
             }
         }
 
