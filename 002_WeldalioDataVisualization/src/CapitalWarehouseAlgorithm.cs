@@ -18,22 +18,14 @@ namespace Weldalio.DataVisualization
         public CapitalWarehouseAlgorithm(AlgorithmData data)
         {
             SetalgorithmData(data);
-            // Every average list has the same length as closes, which the score loop relies on
-            // when indexing by i.
-            A2 = GetA2();
-            A5 = GetA5();
-            A10 = GetA10();
-            A20 = GetA20();
-            A30 = GetA30();
-            A60 = GetA60();
         }
 
-        public List<double> A2 { get; }
-        public List<double> A5 { get; }
-        public List<double> A10 { get; }
-        public List<double> A20 { get; }
-        public List<double> A30 { get; }
-        public List<double> A60 { get; }
+        public List<double> A2 { get; } = new List<double>();
+        public List<double> A5 { get; } = new List<double>();
+        public List<double> A10 { get; } = new List<double>();
+        public List<double> A20 { get; } = new List<double>();
+        public List<double> A30 { get; } = new List<double>();
+        public List<double> A60 { get; } = new List<double>();
 
         /// <summary>
         /// Simple moving average over the last cycle closes; entries before the first full window
@@ -88,15 +80,14 @@ namespace Weldalio.DataVisualization
         {
             AlgData = data;
             closes = AlgData.CloseValues;
-            if (A2 != null)
-            {
-                A2.Clear(); A2.AddRange(GetA2());
-                A5.Clear(); A5.AddRange(GetA5());
-                A10.Clear(); A10.AddRange(GetA10());
-                A20.Clear(); A20.AddRange(GetA20());
-                A30.Clear(); A30.AddRange(GetA30());
-                A60.Clear(); A60.AddRange(GetA60());
-            }
+            // Every average list has the same length as closes, which the score loop relies on
+            // when indexing by i.
+            A2.Clear(); A2.AddRange(GetA2());
+            A5.Clear(); A5.AddRange(GetA5());
+            A10.Clear(); A10.AddRange(GetA10());
+            A20.Clear(); A20.AddRange(GetA20());
+            A30.Clear(); A30.AddRange(GetA30());
+            A60.Clear(); A60.AddRange(GetA60());
         }
 
         private double filterDoubleType(double dble)
@@ -128,7 +119,7 @@ namespace Weldalio.DataVisualization
             for (int i = 0; i < closes.Count; i++)
             {
                 // The lists are rounded in place, so they differ from their state straight after
-                // construction once this has run.
+                // SetalgorithmData once this has run.
                 A2[i] = filterDoubleType(A2[i]);
                 A5[i] = filterDoubleType(A5[i]);
                 A10[i] = filterDoubleType(A10[i]);
