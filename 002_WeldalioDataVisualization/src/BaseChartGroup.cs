@@ -1054,20 +1054,13 @@ namespace Weldalio.DataVisualization
 
         public async Task ChartSizechangedComleted()
         {
-            // Polls on a pool thread every 50 ms and gives up after 5 tries, so the wait is at
-            // most about 250 ms. The task completes the same way whether or not the plot areas
-            // became valid.
-            await Task.Run(() =>
+            // Callers run on the UI thread, which the check needs. Polls every 50 ms without
+            // blocking the UI thread and gives up after 5 tries, so the wait is at most about
+            // 250 ms. The task completes the same way whether or not the plot areas became valid.
+            for (int i = 0; i < 5 && !IsAllPlotAreaValid(); i++)
             {
-                var waitTime = 0;
-                while (!Dispatcher.Invoke(new Func<bool>(IsAllPlotAreaValid)))
-                {
-                    System.Threading.Thread.Sleep(50);
-                    waitTime += 1;
-                    if (waitTime >= 5)
-                        break;
-                }
-            });
+                await Task.Delay(50);
+            }
         }
 
         public bool IsAllPlotAreaValid()
