@@ -334,8 +334,8 @@ namespace Weldalio.DataVisualization
             {
                 pushJob.Pushed -= Job_Pushed;
             }
-            _AfterTradingPushJobs?.Stop();
-            _AfterTradingPushJobs?.Clear();
+            _AfterTradingPushJobs.Stop();
+            _AfterTradingPushJobs.Clear();
         }
 
 
