@@ -512,6 +512,14 @@ namespace Weldalio.DataVisualization
 		public override void StopDataFeed()
 		{
 			this.PushStop();
+			this.DisposeRequestAgainTimer();
+		}
+
+		/// <summary>
+		/// Unhooks, stops and disposes the request-again timer, if any, and drops it.
+		/// </summary>
+		private void DisposeRequestAgainTimer()
+		{
 			if (this._requestAgaintimer != null)
 			{
 				this._requestAgaintimer.Elapsed -= this.RequestAgaintimer_Request;
@@ -3991,13 +3999,7 @@ namespace Weldalio.DataVisualization
 			this.ContextMenu?.Items?.Clear();
 			this.ContextMenu = null;
 
-			if (this._requestAgaintimer != null)
-			{
-				this._requestAgaintimer.Elapsed -= this.RequestAgaintimer_Request;
-				this._requestAgaintimer.Stop();
-				this._requestAgaintimer.Dispose();
-				this._requestAgaintimer = null;
-			}
+			this.DisposeRequestAgainTimer();
 			if (this._requestOptionArgTimer != null)
 			{
 				this._requestOptionArgTimer.Stop();

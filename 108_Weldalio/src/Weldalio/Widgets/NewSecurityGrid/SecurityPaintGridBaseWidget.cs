@@ -2300,6 +2300,14 @@ namespace Weldalio.Widgets.NewSecurityGrid
         public override void StopDataFeed()
         {
             PushStop();
+            DisposeRequestAgainTimer();
+        }
+
+        /// <summary>
+        /// Unhooks, stops and disposes the request-again timer, if any, and drops it.
+        /// </summary>
+        private void DisposeRequestAgainTimer()
+        {
             if (_requestAgaintimer != null)
             {
                 _requestAgaintimer.Elapsed -= RequestAgaintimer_Request;
@@ -2517,13 +2525,7 @@ namespace Weldalio.Widgets.NewSecurityGrid
             }
             this.ContextMenu?.Items?.Clear();
             this.ContextMenu = null;
-            if (_requestAgaintimer != null)
-            {
-                _requestAgaintimer.Elapsed -= RequestAgaintimer_Request;
-                _requestAgaintimer.Stop();
-                _requestAgaintimer.Dispose();
-                _requestAgaintimer = null;
-            }
+            DisposeRequestAgainTimer();
             QuoteReplayManager.UnsubscribeEnterReplayEvent(_ownWindowId, this.HandleQuoteReplayBehaviorEvent);
 
             base.Dispose();
