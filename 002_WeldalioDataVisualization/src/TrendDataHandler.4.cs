@@ -140,7 +140,8 @@ namespace Weldalio.DataVisualization
             }
             foreach (var trendReplyDataItem in trendReplyDataItems)
             {
-                double latestPrice = trendReplyDataItem.field_values.ContainsKey(QuoteFields.latest) ? trendReplyDataItem.field_values[QuoteFields.latest].ValueAsDouble() : Double.NaN;
+                // A missing price field gives NaN, so the item is skipped.
+                TryGetFieldValueAsDouble(trendReplyDataItem.field_values, QuoteFields.latest, out double latestPrice);
                 if (!double.IsNaN(latestPrice))
                 {
                     if (latestPrice > trendMax) trendMax = latestPrice;
@@ -180,9 +181,10 @@ namespace Weldalio.DataVisualization
             bool result = false;
             // Only the last trade session of the market matters for the futures restart check.
             // Without Market.Info there is no session stop to compare against.
-            var tradeTime = CalSecurity.Market.Info != null ? CalSecurity.Market.Info.TradeTime.LastOrDefault() : default;
+            var marketInfo = CalSecurity.Market.Info;
+            var tradeTime = marketInfo?.TradeTime.LastOrDefault();
             if (!IsRecalculateBySecurity(CalSecurity) && GetFormattedDateTimeStr(PreTime) != GetFormattedDateTimeStr(DataItem.date_time)
-                || (IsRecalculateBySecurity(CalSecurity) && CalSecurity.Market.Info != null && PreTime.Hour.Equals(tradeTime.stop.Hour) && PreTime.Minute.Equals(tradeTime.stop.Minute)))
+                || (IsRecalculateBySecurity(CalSecurity) && marketInfo != null && PreTime.Hour.Equals(tradeTime.stop.Hour) && PreTime.Minute.Equals(tradeTime.stop.Minute)))
             {
                 result = true;
             }
