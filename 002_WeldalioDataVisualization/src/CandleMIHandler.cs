@@ -62,16 +62,16 @@ namespace Weldalio.DataVisualization
             , SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData, List<int> paramList)
         {
             List<double> result = new List<double>();
-            List<DateTime> closeKeys = new List<DateTime>();
+            List<DateTime> c_keys = new List<DateTime>();
             //截取数据
             foreach (KeyValuePair<DateTime, Dictionary<Field, FieldValue>> pair in calData)
             {
-                // Bars without a close are skipped; closeKeys keeps the time of each kept close so
+                // Bars without a close are skipped; c_keys keeps the time of each kept close so
                 // indices stay aligned.
                 if (pair.Value.ContainsKey(QuoteFields.close))
                 {
                     result.Add(pair.Value[QuoteFields.close].ValueAsDouble());
-                    closeKeys.Add(pair.Key);
+                    c_keys.Add(pair.Key);
                 }
             }
             var close = result.ToArray();
@@ -79,7 +79,6 @@ namespace Weldalio.DataVisualization
             double[] miArray = new double[close.Length];
             // Only paramList[0] is used; aArray and miArray come back aligned with close by index.
             formulas.MI(close, aArray, miArray, paramList[0]);
-            List<DateTime> c_keys = closeKeys;
             int start = 0;
             int end = 0;
             foreach (var item in plotData)

@@ -62,16 +62,16 @@ namespace Weldalio.DataVisualization
         private void CalcMTMData(List<CandlePoint> plotData, SortedDictionary<DateTime, Dictionary<Field, FieldValue>> calData, List<int> paramList)
         {
             var valueList = new List<double>();
-            var closeDates = new List<DateTime>();
+            var dateIndice = new List<DateTime>();
 
             // Bars without a close are skipped together with their dates, so indices into valueList
-            // stay aligned with closeDates.
+            // stay aligned with dateIndice.
             foreach (var item in calData)
             {
                 if (item.Value.ContainsKey(QuoteFields.close))
                 {
                     valueList.Add(item.Value[QuoteFields.close].ValueAsDouble());
-                    closeDates.Add(item.Key);
+                    dateIndice.Add(item.Key);
                 }
             }
 
@@ -82,7 +82,6 @@ namespace Weldalio.DataVisualization
             // paramList[0] and paramList[1] are passed through as the two MTM parameters.
             Weldalio.Sdk.Misc.formulas.MTM(valueList.ToArray(), value1, value2, paramList[0], paramList[1]);
 
-            var dateIndice = closeDates;
             var sampleNum = 0;
 
             var dateIndex = 0;

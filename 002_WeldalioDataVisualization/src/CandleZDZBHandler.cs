@@ -84,13 +84,13 @@ namespace Weldalio.DataVisualization
             #region 计算需要的数据
 
             List<double> current_close = new List<double>();
-            List<DateTime> closeKeys = new List<DateTime>();
+            List<DateTime> totalKeys = new List<DateTime>();
             foreach (var data in calData)
             {
                 if (data.Value.ContainsKey(QuoteFields.close))
                 {
                     current_close.Add(data.Value[QuoteFields.close].ValueAsDouble());
-                    closeKeys.Add(data.Key);
+                    totalKeys.Add(data.Key);
                 }
             }
             #endregion
@@ -99,7 +99,6 @@ namespace Weldalio.DataVisualization
             double[] res2 = new double[current_close.Count];
             Weldalio.Sdk.Misc.formulas.ZDZB(current_close.ToArray(), res1, res2, paramList[0], paramList[1], paramList[2]);
 
-            List<DateTime> totalKeys = closeKeys;
             int i = 0;
             int realStart = 0;
             foreach (var point in plotData)
