@@ -114,7 +114,8 @@ namespace Weldalio.DataVisualization
             var trendReplyDatasList = DataClean(trendReplyData.data);
 
             trendReplyData.data_ex.TryGetValue(QuoteFields.transaction_volume, out var lastBalanceFieldTemp);
-            double lastBalanceField = double.IsNaN(lastBalanceFieldTemp.ValueAsDouble()) ? 0 : lastBalanceFieldTemp.ValueAsDouble();
+            double startBalance = double.IsNaN(lastBalanceFieldTemp.ValueAsDouble()) ? 0 : lastBalanceFieldTemp.ValueAsDouble();
+            double lastBalanceField = startBalance;
             double volumeMax = double.MinValue;
             double volumeMin = double.MaxValue;
 
@@ -187,16 +188,20 @@ namespace Weldalio.DataVisualization
 
             // The second pass starts again from the data_ex baseline, so its bar heights match the
             // series above.
-            lastBalanceField = double.IsNaN(lastBalanceFieldTemp.ValueAsDouble()) ? 0 : lastBalanceFieldTemp.ValueAsDouble();
+            lastBalanceField = startBalance;
 
             foreach (var item in trendReplyDatasList)
             {
-                if (!item.field_values.ContainsKey(QuoteFields.transaction_volume) || item.field_values[QuoteFields.transaction_volume].ValueAsDouble() == double.MinValue)
+                if (!item.field_values.ContainsKey(QuoteFields.transaction_volume))
+                {
+                    continue;
+                }
+                var totalVolume = item.field_values[QuoteFields.transaction_volume].ValueAsDouble();
+                if (totalVolume == double.MinValue)
                 {
                     continue;
                 }
                 var price = item.field_values.ContainsKey(QuoteFields.latest) ? item.field_values[QuoteFields.latest].ValueAsDouble() : 0;
-                var totalVolume = item.field_values.ContainsKey(QuoteFields.transaction_volume) ? item.field_values[QuoteFields.transaction_volume].ValueAsDouble() : 0;
                 var volume = totalVolume - lastBalanceField;
                 if (volume < 0)
                 {
