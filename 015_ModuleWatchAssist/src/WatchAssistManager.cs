@@ -228,7 +228,8 @@ namespace Module.WatchAssist
                 }
                 if (!found)
                 {
-                    xml_doc.SelectSingleNode("watch_assist").SelectSingleNode(section).AppendChild(get_XmlElement(name, value));
+                    AddOneConfiguration(configuration, value);
+                    return true;
                 }
                 xml_doc.Save(file_path);
                 // Queues the file for sync by appending its relative path to a shared string;
