@@ -12,7 +12,6 @@ namespace Weldalio.Sdk
     /// </summary>
     public class RecursiveLayouter : Border
     {
-        private Label DefaultPrompt { get; set; }
         /// <summary>
         /// The splitter is disabled, so it is only a visual divider and the user cannot drag it.
         /// </summary>
@@ -101,8 +100,6 @@ namespace Weldalio.Sdk
         {
             // Old cells, content and definitions are removed here, so splitting a second time
             // replaces the first split.
-            if (DefaultPrompt != null) ActualGrid.Children.Remove(DefaultPrompt);
-            ActualGrid.Children.Remove(Splitter);
             ActualGrid.Children.Clear();
             ActualGrid.RowDefinitions.Clear();
             ActualGrid.ColumnDefinitions.Clear();

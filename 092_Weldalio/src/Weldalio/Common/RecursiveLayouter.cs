@@ -63,13 +63,6 @@ namespace Weldalio.Common
         /// </summary>
         public List<RecursiveLayouter> DivideToChilds(Dock dock_position, GridLength part1_length, GridLength part2_length)
         {
-            if (DefaultPrompt != null)
-            {
-                ActualGrid.Children.Remove(DefaultPrompt);
-            }
-
-            // Removes the splitter before re-adding it, because the same instance is reused.
-            ActualGrid.Children.Remove(Splitter);
             ActualGrid.Children.Clear();
             ActualGrid.RowDefinitions.Clear();
             ActualGrid.ColumnDefinitions.Clear();
@@ -131,8 +124,6 @@ namespace Weldalio.Common
 
             return result;
         }
-
-        Label DefaultPrompt { get; set; }
 
         Grid MakeRootGrid()
         {
