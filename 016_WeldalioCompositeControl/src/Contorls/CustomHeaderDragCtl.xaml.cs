@@ -208,7 +208,7 @@ namespace Weldalio.CompositeControl.Contorls
                 }
                 _selectedItem = null;
             }
-            if (DraggedItemPopup.IsOpen)
+            else
             {
                 Cursor = _handCursor;
                 DraggedItemPopup.IsOpen = false;
