@@ -60,7 +60,6 @@ namespace Weldalio.CompositeControl
                 if (str == null)
                 {
                     checkableCombobox.SelectedValue = "2";
-                    continue;
                 }
                 else
                 {
