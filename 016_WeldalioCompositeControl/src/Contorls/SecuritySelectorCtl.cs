@@ -317,7 +317,7 @@ namespace Weldalio.CompositeControl.Contorls
 		}
 		private void ContractGridSelectionChanged(object ob, System.EventArgs e)
         {
-			var selectIndex = (_gridContract.SelectedItem as DataRowView) != null ? _tableContract.Rows.IndexOf(((DataRowView)_gridContract.SelectedItem).Row) : -1;
+			var selectIndex = _gridContract.SelectedItem is DataRowView drv ? _tableContract.Rows.IndexOf(drv.Row) : -1;
 
 			// 拓展市场
 			if(_treeMarket.SelectedItem != null)
