@@ -46,13 +46,16 @@ namespace Weldalio.CompositeControl
             _indicatorId = indicatorId;
             // The title listener must attach to whichever inner browser is active, hosted in an
             // HWND or not, or page titles never reach the window.
-            if (_indicatorSquareCefBrowser != null && CefWPFBrowser.UseHwnd)
+            if (_indicatorSquareCefBrowser != null)
             {
-                _indicatorSquareCefBrowser.CefWebBrowserHwnd.TitleChanged += CefWebBrowser_TitleChanged;
-            }
-            else if (_indicatorSquareCefBrowser != null)
-            {
-                _indicatorSquareCefBrowser.CefWebBrowser.TitleChanged += CefWebBrowser_TitleChanged;
+                if (CefWPFBrowser.UseHwnd)
+                {
+                    _indicatorSquareCefBrowser.CefWebBrowserHwnd.TitleChanged += CefWebBrowser_TitleChanged;
+                }
+                else
+                {
+                    _indicatorSquareCefBrowser.CefWebBrowser.TitleChanged += CefWebBrowser_TitleChanged;
+                }
             }
         }
 
