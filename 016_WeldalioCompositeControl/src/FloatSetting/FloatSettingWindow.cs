@@ -94,10 +94,7 @@ namespace Weldalio.CompositeControl.FloatSetting
         /// </summary>
         private void WeldalioWindow_Closing(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            SendActionBratenorWhenClosing();
-            WeldalioWindow.HideLayer();
-            _visible = false;
-            WeldalioWindow.Visibility = Visibility.Collapsed;
+            ReportAndHide();
             e.Cancel = true;
         }
         #endregion
@@ -113,6 +110,15 @@ namespace Weldalio.CompositeControl.FloatSetting
 
         #region Esc 窗口关闭事件响应
         void EscCloseWindow_Event(object sender, EventArgs e)
+        {
+            ReportAndHide();
+        }
+
+        /// <summary>
+        /// Reports the changed settings, clears the overlay and collapses the window. Used by both
+        /// the Esc handler and Closing.
+        /// </summary>
+        void ReportAndHide()
         {
             SendActionBratenorWhenClosing();
             WeldalioWindow.HideLayer();
