@@ -104,13 +104,7 @@ namespace Weldalio.CompositeControl
                             {
                                 popup.IsOpen = true;
                             }
-                            // The popup's own size, as in mouse_move, so the first frame sits where
-                            // the moves keep it.
-                            Size size = new Size(popup.ActualWidth, popup.ActualHeight);
-                            Point point = e.GetPosition(this.AssociatedObject);
-
-                            var jg = size.Height / 2;
-                            popup.PlacementRectangle = new Rect(point.X - offPoint.X, point.Y - jg - offPoint.Y, size.Width, size.Height);
+                            PlacePopup(e.GetPosition(this.AssociatedObject));
 
                             OldCursor = this.AssociatedObject.Cursor;
                             this.AssociatedObject.Cursor = CursorManager.WeldalioHand;
@@ -124,6 +118,17 @@ namespace Weldalio.CompositeControl
             }
         }
 
+        /// <summary>
+        /// Places the popup, sized by its own ActualWidth/ActualHeight, so the grab point stays
+        /// under the pointer less half the popup height. Used for the first frame and every move.
+        /// </summary>
+        private void PlacePopup(Point point)
+        {
+            Size size = new Size(popup.ActualWidth, popup.ActualHeight);
+            var jg = size.Height / 2;
+            popup.PlacementRectangle = new Rect(point.X - offPoint.X, point.Y - jg - offPoint.Y, size.Width, size.Height);
+        }
+
         private void mouse_move(object sender, MouseEventArgs e)
         {
             if (!_mouse_down)
@@ -135,14 +140,12 @@ namespace Weldalio.CompositeControl
             {
                 popup.IsOpen = true;
             }
-            Size size = new Size(popup.ActualWidth, popup.ActualHeight);
             Point point = e.GetPosition(this.AssociatedObject);
             if (!point.Equals(MouseDownPoint))
             {
                 isTranstantMessage = false;
             }
-            var jg = size.Height / 2;
-            popup.PlacementRectangle = new Rect(point.X - offPoint.X, point.Y - jg - offPoint.Y, size.Width, size.Height);
+            PlacePopup(point);
 
             var result = this.AssociatedObject.InputHitTest(e.GetPosition(this.AssociatedObject));
             if (result != null)

@@ -80,13 +80,7 @@ namespace Weldalio.CompositeControl
                         }
 
 
-                        // A popup has no layout size, so the rectangle is empty and the popup,
-                        // placed below it, keeps the grab point under the pointer as mouse_move
-                        // does.
-                        var rect_size = new System.Windows.Size(popup.ActualWidth, popup.ActualHeight);
-                        var ms_point = e.GetPosition(AssociatedObject);
-                        var offset_y = rect_size.Height / 2;
-                        popup.PlacementRectangle = new Rect(ms_point.X - (offPoint.X), ms_point.Y - offset_y - (offPoint.Y), rect_size.Width, rect_size.Height);
+                        PlacePopup(e.GetPosition(AssociatedObject));
                         OldCursor = AssociatedObject.Cursor;
                         AssociatedObject.Cursor = Cursors.Hand;
                         // Capturing the mouse keeps move and button-up events coming to the panel
@@ -99,6 +93,17 @@ namespace Weldalio.CompositeControl
             }
         }
 
+        /// <summary>
+        /// A popup has no layout size, so the rectangle is empty and the popup, placed below it,
+        /// keeps the grab point under the pointer. Used for the first frame and every move.
+        /// </summary>
+        private void PlacePopup(Point ms_point)
+        {
+            var rect_size = new System.Windows.Size(popup.ActualWidth, popup.ActualHeight);
+            var offset_y = rect_size.Height / 2;
+            popup.PlacementRectangle = new Rect(ms_point.X - (offPoint.X), ms_point.Y - offset_y - (offPoint.Y), rect_size.Width, rect_size.Height);
+        }
+
         private void mouse_move(object sender, MouseEventArgs e)
         {
             if (!_mouse_down)
@@ -108,15 +113,12 @@ namespace Weldalio.CompositeControl
             {
                 popup.IsOpen = true;
             }
-            var rect_size = new System.Windows.Size(popup.ActualWidth, popup.ActualHeight);
-           
             var ms_point = e.GetPosition(AssociatedObject);
             //区分短暂鼠标移动和拖运动
             if (!ms_point.Equals(this.MouseDownPoint)) {
                 isTranstantMessage = false;
             }
-            var offset_y = rect_size.Height / 2;
-            popup.PlacementRectangle = new Rect(ms_point.X - (offPoint.X), ms_point.Y - offset_y - (offPoint.Y), rect_size.Width, rect_size.Height);
+            PlacePopup(ms_point);
 
             var t_item = AssociatedObject.InputHitTest(e.GetPosition(AssociatedObject));
             if (t_item != null)

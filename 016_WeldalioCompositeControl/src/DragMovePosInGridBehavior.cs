@@ -102,13 +102,7 @@ namespace Weldalio.CompositeControl
                             {
                                 popup.IsOpen = true;
                             }
-                            // The popup's own size, as in mouse_move, so the first frame sits where
-                            // the moves keep it.
-                            Size size = new Size(popup.ActualWidth, popup.ActualHeight);
-                            Point point = e.GetPosition(this.AssociatedObject);
-
-                            var jg = size.Height / 2;
-                            popup.PlacementRectangle = new Rect(point.X - offPoint.X, point.Y - jg - offPoint.Y, size.Width, size.Height);
+                            PlacePopup(e.GetPosition(this.AssociatedObject));
 
                             OldCursor = this.AssociatedObject.Cursor;
                             this.AssociatedObject.Cursor = CursorManager.WeldalioHand;
@@ -124,6 +118,19 @@ namespace Weldalio.CompositeControl
 
 
 
+        /// <summary>
+        /// Places the popup, sized by its own ActualWidth/ActualHeight, so the grab point stays
+        /// under the pointer less half the popup height. Used for the first frame and every move.
+        /// </summary>
+        private void PlacePopup(Point point)
+        {
+            Size size = new Size(popup.ActualWidth, popup.ActualHeight);
+            var jg = size.Height / 2;
+            // Example: cursor at (200, 150), offset (30, 20), popup height 60 places the copy at
+            // (170, 100).
+            popup.PlacementRectangle = new Rect(point.X - offPoint.X, point.Y - jg - offPoint.Y, size.Width, size.Height);
+        }
+
         private void mouse_move(object sender, MouseEventArgs e)
         {
 
@@ -136,16 +143,12 @@ namespace Weldalio.CompositeControl
             {
                 popup.IsOpen = true;
             }
-            Size size = new Size(popup.ActualWidth, popup.ActualHeight);
             Point point = e.GetPosition(this.AssociatedObject);
             if (!point.Equals(MouseDownPoint))
             {
                 isTranstantMessage = false;
             }
-            var jg = size.Height / 2;
-            // Example: cursor at (200, 150), offset (30, 20), popup height 60 places the copy at
-            // (170, 100).
-            popup.PlacementRectangle = new Rect(point.X - offPoint.X, point.Y - jg - offPoint.Y, size.Width, size.Height);
+            PlacePopup(point);
 
             var result = this.AssociatedObject.InputHitTest(e.GetPosition(this.AssociatedObject));
             if (result != null)

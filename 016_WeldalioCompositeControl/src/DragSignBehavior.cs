@@ -101,13 +101,7 @@ namespace Weldalio.CompositeControl
                                 // compares against the point where the drag opened.
                                 MouseDownPoint = e.GetPosition(this.AssociatedObject);
                             }
-                            // The popup's own size, as in mouse_move, so the first frame sits where
-                            // the moves keep it.
-                            Size size = new Size(popup.ActualWidth, popup.ActualHeight);
-                            Point point = e.GetPosition(this.AssociatedObject);
-
-                            var jg = size.Height / 2;
-                            popup.PlacementRectangle = new Rect(point.X - offPoint.X, point.Y - jg - offPoint.Y, size.Width, size.Height);
+                            PlacePopup(e.GetPosition(this.AssociatedObject));
 
                             OldCursor = this.AssociatedObject.Cursor;
                             this.AssociatedObject.Cursor = CursorManager.WeldalioHand;
@@ -123,6 +117,17 @@ namespace Weldalio.CompositeControl
 
 
 
+        /// <summary>
+        /// Places the popup, sized by its own ActualWidth/ActualHeight, so the grab point stays
+        /// under the pointer less half the popup height. Used for the first frame and every move.
+        /// </summary>
+        private void PlacePopup(Point point)
+        {
+            Size size = new Size(popup.ActualWidth, popup.ActualHeight);
+            double jg = size.Height / 2;
+            popup.PlacementRectangle = new Rect(point.X - offPoint.X, point.Y - jg - offPoint.Y, size.Width, size.Height);
+        }
+
         private void mouse_move(object sender, MouseEventArgs e)
         {
             // 判断鼠标左键按下标志
@@ -135,8 +140,6 @@ namespace Weldalio.CompositeControl
             {
                 popup.IsOpen = true;
             }
-            // 设置popup大小
-            Size size = new Size(popup.ActualWidth, popup.ActualHeight);
             Point point = e.GetPosition(this.AssociatedObject);
             // 设置滑动判断标志
             if (!point.X.Equals(MouseDownPoint.X) || !point.Y.Equals(MouseDownPoint.Y))
@@ -144,8 +147,7 @@ namespace Weldalio.CompositeControl
                 isTranstantMessage = false;
             }
             // 设置popup坐标
-            double jg = size.Height / 2;
-            popup.PlacementRectangle = new Rect(point.X - offPoint.X, point.Y - jg - offPoint.Y, size.Width, size.Height);
+            PlacePopup(point);
 
             // 获取坐标点子元素
             var result = this.AssociatedObject.InputHitTest(point);
