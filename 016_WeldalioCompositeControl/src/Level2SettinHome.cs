@@ -48,18 +48,15 @@ namespace Weldalio.CompositeControl
                 {
                     userImage = new Image();
                     using (FileStream fs = File.Open(iconFile, FileMode.Open, FileAccess.Read))
-                    using (StreamReader reader = new StreamReader(fs))
                     {
                         _userBitMap = new BitmapImage();
                         _userBitMap.BeginInit();
-                        _userBitMap.StreamSource = reader.BaseStream;
-                        // OnLoad decodes fully in EndInit, which is why the streams can be closed
+                        _userBitMap.StreamSource = fs;
+                        // OnLoad decodes fully in EndInit, which is why the stream can be closed
                         // right after.
                         _userBitMap.CacheOption = BitmapCacheOption.OnLoad;
                         _userBitMap.EndInit();
                         _userBitMap.Freeze();
-                        reader.Close();
-                        fs.Close();
                     }
 
                     userImage.Source = _userBitMap.Clone();
