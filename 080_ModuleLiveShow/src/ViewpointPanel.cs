@@ -179,10 +179,10 @@ namespace Module.LiveShow
     /// </summary>
     private void on_show_web_window(string url)
     {
-      WeldalioWindow web_window = new WeldalioWindow(true, false);
-      web_window.EnableEscapeQuit();
       if (_browser_control == null)
       {
+        WeldalioWindow web_window = new WeldalioWindow(true, false);
+        web_window.EnableEscapeQuit();
         _browser_control = new WebControl(ModuleHost.GetViewableModule(InternalKeys.LiveShow));
         web_window.Content = _browser_control;
         // Navigation waits for Loaded, because the control is not ready to navigate before it is
@@ -278,9 +278,19 @@ namespace Module.LiveShow
               this.RecordListBox.Items.Add(record);
               ViewPointData data = new ViewPointData();
               LiveShowCacheData.ListViewPointData.Add(data);
-              foreach (var item2 in item1.Children())
+              try
               {
-                analysis_json(LiveShowCacheData.ListViewPointData.Count - 1, item2);
+                foreach (var item2 in item1.Children())
+                {
+                  analysis_json(LiveShowCacheData.ListViewPointData.Count - 1, item2);
+                }
+              }
+              catch (Exception)
+              {
+                LiveShowCacheData.ListViewPointRecord.Remove(record);
+                this.RecordListBox.Items.Remove(record);
+                LiveShowCacheData.ListViewPointData.Remove(data);
+                continue;
               }
               record.CurrentPointData = data;
             }            
@@ -293,19 +303,27 @@ namespace Module.LiveShow
     }
     
     /// <summary>
-    /// Asks for up to five posts newer than the newest loaded one, whose pid is at index 0. This
-    /// throws if the list is empty when the timer fires.
+    /// Asks for up to five posts newer than the newest loaded one, whose pid is at index 0. If
+    /// the list is empty when the timer fires, the first load is repeated instead.
     /// </summary>
     private void _timer_elapsed(object sender, System.Timers.ElapsedEventArgs e)
     {
-      string url = LiveShowCacheData.view_point_url + this.Fid;
-      string pid = LiveShowCacheData.ListViewPointData[0].PID;
-      http_RequestArgs req = new http_RequestArgs(url+"&pid="+pid + "&sort=down&pagesize=5" );
-      DataService.Current.Provider.SendRequest(req).DoneUI((e_new, e1) =>
+      Dispatcher.BeginInvoke(new Action(() =>
       {
-        RefreshViewPointPanel(e1);
-        GC_Timer_Instance.GetInstance().AddNewRequest(e_new);
-      });
+        if (LiveShowCacheData.ListViewPointData.Count == 0)
+        {
+          GetViewPointByFid(Fid);
+          return;
+        }
+        string url = LiveShowCacheData.view_point_url + this.Fid;
+        string pid = LiveShowCacheData.ListViewPointData[0].PID;
+        http_RequestArgs req = new http_RequestArgs(url+"&pid="+pid + "&sort=down&pagesize=5" );
+        DataService.Current.Provider.SendRequest(req).DoneUI((e_new, e1) =>
+        {
+          RefreshViewPointPanel(e1);
+          GC_Timer_Instance.GetInstance().AddNewRequest(e_new);
+        });
+      }));
     }
     private void RefreshViewPointPanel(ReplyData e)
     {
@@ -315,9 +333,10 @@ namespace Module.LiveShow
         if (httpdata == null) return;
         var responselist = httpdata["result"];
         int index = -1;
-        // The guard compares against the last element, the oldest post, not index 0. Any id above
-        // the oldest passes, so posts already shown can be inserted again.
-        int.TryParse(LiveShowCacheData.ListViewPointData[LiveShowCacheData.ListViewPointData.Count-1].PID, out index);
+        int added = 0;
+        // The guard compares against index 0, the newest post, so only posts newer than every
+        // shown post pass.
+        int.TryParse(LiveShowCacheData.ListViewPointData[0].PID, out index);
         foreach (var item1 in responselist.Children())
         {
           int newid = -1;
@@ -332,17 +351,28 @@ namespace Module.LiveShow
               this.RecordListBox.Items.Insert(0, record);
               ViewPointData data = new ViewPointData();
               LiveShowCacheData.ListViewPointData.Insert(0, data);
-              foreach (var item2 in item1.Children())
+              try
               {
-                analysis_json(0, item2);
+                foreach (var item2 in item1.Children())
+                {
+                  analysis_json(0, item2);
+                }
+              }
+              catch (Exception)
+              {
+                LiveShowCacheData.ListViewPointRecord.Remove(record);
+                this.RecordListBox.Items.Remove(record);
+                LiveShowCacheData.ListViewPointData.Remove(data);
+                continue;
               }
               record.CurrentPointData = data;
+              added++;
             }
           }
         }
         // Only raises the new-posts button when the user has scrolled away from the top and would
         // not see the insert.
-        if ( !is_ScrollViewTop) Panel.SetZIndex(NewMsgbutton, 2);
+        if (added > 0 && !is_ScrollViewTop) Panel.SetZIndex(NewMsgbutton, 2);
       }
       catch
       { 
@@ -355,7 +385,7 @@ namespace Module.LiveShow
     }
     /// <summary>
     /// Assigning an anchor resets multi-host mode and rebuilds the team strip. A TeamCount of zero
-    /// returns early, which leaves LeftImagePanel visibility unchanged for that anchor.
+    /// builds no team strip.
     /// </summary>
     public Anchor NowAnchor
     {
@@ -375,12 +405,11 @@ namespace Module.LiveShow
                 int teamcount = 0;
                 if (int.TryParse(_NowAnchor.TeamCount, out teamcount))
                 {
-                    if (teamcount == 0)
+                    if (teamcount != 0)
                     {
-                        return;
+                        isMulitMode = true;
+                        InitMultiTeamPanel(teamcount);
                     }
-                    isMulitMode = true;
-                    InitMultiTeamPanel(teamcount);
                 }
             }
             else

@@ -155,13 +155,12 @@ namespace Module.LiveShow
 
         private void on_show_web_window(string url)
         {
-            // Builds a new window on every call, but it is shown only when no browser exists yet.
-            // Otherwise the open browser is pointed at the new url and the new window is never
-            // shown.
-            WeldalioWindow web_window = new WeldalioWindow(true,false);
-            web_window.EnableEscapeQuit();
+            // A window is built only when no browser exists yet. Otherwise the open browser is
+            // pointed at the new url.
             if (_browser_control ==null)
             {   
+                WeldalioWindow web_window = new WeldalioWindow(true,false);
+                web_window.EnableEscapeQuit();
                 _browser_control = new WebControl(ModuleHost.GetViewableModule(InternalKeys.LiveShow));
 
                 web_window.Content = _browser_control;
@@ -319,7 +318,8 @@ namespace Module.LiveShow
                 JToken obj = root["result"];
                 //获取当前PID
                 int last_PID = -1;
-                int.TryParse(LiveShowCacheData.ListViewPointData[LiveShowCacheData.ListViewPointData.Count - 1].PID,out last_PID);
+                int added = 0;
+                int.TryParse(LiveShowCacheData.ListViewPointData[0].PID,out last_PID);
 
                 foreach (JToken item in obj.Children())
                 {   
@@ -343,11 +343,12 @@ namespace Module.LiveShow
                         }
                         //双向绑定数据
                         view_point_record.CurrentPointData = point_data;
+                        added++;
                     }
                 }
 
                 // 如果SCROLLVIEW不在顶端则显示新观点按钮
-                if (!is_ScrollViewTop)
+                if (added > 0 && !is_ScrollViewTop)
                 {
                     Panel.SetZIndex(NewMsgbutton, 2);
                 }
@@ -379,17 +380,15 @@ namespace Module.LiveShow
                 
                 isMulitMode = false;
                 // The team bar is rebuilt only for multi-live anchors with a parsable, non-zero
-                // TeamCount. A zero count returns early and skips the LeftImagePanel visibility
-                // update below.
+                // TeamCount.
                 if (_NowAnchor.IsMutiLive == "1" && _NowAnchor.TeamCount != null){
                     MultiTeamPanel.Children.Clear();
                     int teamCount = 0;
                     if (int.TryParse(_NowAnchor.TeamCount,out teamCount)){
-                        if (teamCount == 0) {
-                            return;
+                        if (teamCount != 0) {
+                            isMulitMode = true;
+                            InitMultiTeamPanel(teamCount);
                         }
-                        isMulitMode = true;
-                        InitMultiTeamPanel(teamCount);
                     }
                 }else {
                     MultiTeamPanel.Children.Clear();

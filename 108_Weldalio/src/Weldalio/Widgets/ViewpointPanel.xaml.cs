@@ -333,12 +333,13 @@ namespace Weldalio.Widgets
                     return;
                 }
                 int pid = -1;
-                int.TryParse(LiveShowCacheData.ListViewPointData[LiveShowCacheData.ListViewPointData.Count - 1].PID, out pid);
+                int added = 0;
+                int.TryParse(LiveShowCacheData.ListViewPointData[0].PID, out pid);
                 foreach (var item in result.EnumerateObject())
                 {
                     int num = -1;
                     // An item is inserted only when its id parses and is greater than the PID held
-                    // by the last entry.
+                    // by the first entry, the newest post.
                     if (int.TryParse(item.Value.GetProperty("id").ToString(), out num) && num != -1 && pid != -1 && num > pid)
                     {
                         ViewpointRecord viewpointRecord = new ViewpointRecord();
@@ -355,11 +356,12 @@ namespace Weldalio.Widgets
                             this.analysis_json(0, current2);
                         }
                         viewpointRecord.CurrentPointData = viewPointData;
+                        added++;
                     }
                 }
-                // The button is raised above MainScroll (z-index 2) only when the user is away
-                // from the top and cannot already see the new posts.
-                if (!this.is_ScrollViewTop)
+                // The button is raised above MainScroll (z-index 2) only when posts were inserted
+                // and the user is away from the top and cannot already see them.
+                if (added > 0 && !this.is_ScrollViewTop)
                 {
                     Panel.SetZIndex(this.NewMsgbutton, 2);
                 }
@@ -409,15 +411,13 @@ namespace Weldalio.Widgets
                     bool flag3 = int.TryParse(this._NowAnchor.TeamCount, out num);
                     if (flag3)
                     {
-                        // A team count of zero returns here, before the topic icon's visibility
-                        // below is updated.
-                        bool flag4 = num == 0;
+                        // A team count of zero builds no team strip.
+                        bool flag4 = num != 0;
                         if (flag4)
                         {
-                            return;
+                            this.isMulitMode = true;
+                            this.InitMultiTeamPanel(num);
                         }
-                        this.isMulitMode = true;
-                        this.InitMultiTeamPanel(num);
                     }
                 }
                 else
