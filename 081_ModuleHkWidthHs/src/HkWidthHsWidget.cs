@@ -123,9 +123,10 @@ namespace Module.HkWidthHs {
 		public Security security {
 			get { return _security; }
 			set {
-				// Clears the previous link before the new security is stored, so a click or hover
-				// never uses a stale link.
+				// Clears the previous link and stops the previous feeds before the new security is
+				// stored, so a click, hover or pending reply never uses a stale link.
 				Init();
+				StopDataFeed();
 				_security = value;
 				if (value.Market.IsOneOfHongkong()) {
 					StrBlock1.Text = "A股: ";
