@@ -83,10 +83,9 @@ namespace Module.NotificationCenter
                 }
                 else if (value.Equals(NotificationType.Require))
                 {
-                    // Require replaces TypeImg with a new instance instead of calling SetDrawing,
-                    // so the Width, Height and VerticalAlignment from the field initializer are
-                    // not carried over.
-                    TypeImg = new WeldalioIconConst("DrawingGroup.NotifyMustRead");
+                    // Require sets its drawing on the existing TypeImg, so the Width, Height and
+                    // VerticalAlignment from the field initializer are carried over.
+                    TypeImg.SetDrawing("DrawingGroup.NotifyMustRead");
                 }
                 else if (value.Equals(NotificationType.HuaCode))
                 {

@@ -30,8 +30,7 @@ namespace Module.NotificationCenter
 
         /// <summary>
         /// Choosing the type picks the icon drawing. The constructor sets this before TypeImg is
-        /// docked, so the TRADE_WARNING branch, which replaces the TypeImg instance, still ends up
-        /// with its icon shown. Types not listed keep the default drawing.
+        /// docked. Types not listed keep the default drawing.
         /// </summary>
         public NotificationType GropuType
         {
@@ -61,7 +60,7 @@ namespace Module.NotificationCenter
                 }
                 else if (value.Equals(NotificationType.TRADE_WARNING))
                 {
-                    TypeImg = new WeldalioIconConst("DrawingGroup.NotifyMustRead");//必读通知
+                    TypeImg.SetDrawing("DrawingGroup.NotifyMustRead");//必读通知
                 }
                 else if (value.Equals(NotificationType.HUA_CODE))
                 {
@@ -71,8 +70,6 @@ namespace Module.NotificationCenter
                 {
                     TypeImg.SetDrawing("DrawingGroup.NotifyCeLueGC");//策略宝
                 }
-                // Applied after the branch so the margin also lands on a replaced TypeImg
-                // instance.
                 TypeImg.Margin = new Thickness(0, 5, 5, 0);
             }
         }
