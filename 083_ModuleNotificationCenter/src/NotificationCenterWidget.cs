@@ -53,6 +53,7 @@ namespace Module.NotificationCenter
             PageIcon.AddChild(TitleIcon, Dock.Left);
             PageIcon.AddChild(TitleLab, Dock.Left);
             PageIcon.AddChild(backlab, Dock.Right);
+            PageIcon.AddChild(ClearAllLab, Dock.Right);
 
             ScrollViewer PageInfosScrolllView = new ScrollViewer() { VerticalScrollBarVisibility = ScrollBarVisibility.Auto, HorizontalScrollBarVisibility=ScrollBarVisibility.Hidden };
             MiddleContainer.InnerTab.Background = Brushes.Transparent;
@@ -295,6 +296,7 @@ namespace Module.NotificationCenter
                     tempList.Add(t);
                 }
             }
+            tempList.Sort((a, b) => Grid.GetRow(a).CompareTo(Grid.GetRow(b)));
             // If no shown group matches the incoming type, the existing order is kept and only
             // renumbered.
             if (FirtstList!=null)
@@ -429,7 +431,7 @@ namespace Module.NotificationCenter
                         if ((mitem as MenuItem).Tag != null)
                         {
                             ServerInfo info = (ServerInfo)(mitem as MenuItem).Tag;
-                            if ( current.ip.Equals(info.ip))
+                            if ( current.ip != null && current.ip.Equals(info.ip))
                             {
                                 if (IsOnline)
                                 {

@@ -86,6 +86,7 @@ namespace Module.NotificationCenter
             titlePanel.AddChild(icoLab, Dock.Left);
             titlePanel.AddChild(TitleLab, Dock.Left);
             titlePanel.AddChild(backlab, Dock.Right);
+            titlePanel.AddChild(ClearAllLab, Dock.Right);
             var MessageView = new ScrollViewer
             {
                 VerticalScrollBarVisibility = ScrollBarVisibility.Auto,
@@ -318,6 +319,7 @@ namespace Module.NotificationCenter
                 else
                     Glist.Add(NG1);
             }
+            Glist.Sort((a, b) => Grid.GetRow(a).CompareTo(Grid.GetRow(b)));
             // A group is moved only when one of the existing children has the incoming type.
             if(NG != null)
             Glist.Insert(0, NG);
@@ -440,7 +442,7 @@ namespace Module.NotificationCenter
                     if (t is MenuItem && (t as MenuItem).Tag != null)
                     {
                         var t1 = (ServerInfo)(t as MenuItem).Tag;
-                        if (currsver.ip.Equals(t1.ip) && IsOnline)
+                        if (currsver.ip != null && currsver.ip.Equals(t1.ip) && IsOnline)
                             (t as MenuItem).IsChecked = true;
                         else
                             (t as MenuItem).IsChecked = false;
