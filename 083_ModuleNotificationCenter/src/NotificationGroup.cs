@@ -104,9 +104,10 @@ namespace Module.NotificationCenter
                     this.BlockListPanle.Children.Add((UIElement)new NotificationBlockItem(data, new RoutedEventHandler(this.RemoveBlockItem)));
                 if (value.Count > this.DefaultViewCount)
                     this.DownLab.Visibility = Visibility.Visible;
-                this.ExPandLab.Visibility = Visibility.Visible;
+                if (!this.GropuType.Equals((object)NotificationType.ShowDocument))
+                    this.ExPandLab.Visibility = Visibility.Visible;
                 this.SetItemVisibility(this.DefaultViewCount);
-                this.SetUpOrDown(value.Count);
+                this.SetUpOrDown(this.BlockListPanle.Children.Count);
                 this.TitleBlock.Text = this.GetCountStr();
             }
         }
