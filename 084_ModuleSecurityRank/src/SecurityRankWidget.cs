@@ -332,6 +332,7 @@ namespace Module.SecurityRank
                         }
                         else
                         {
+                            --visiable_begin_index;
                             return;
                         }
                     }
@@ -354,6 +355,7 @@ namespace Module.SecurityRank
                 {
                     // Clamps at rank 0, so pressing up on the first row of the top page still
                     // reloads but shows the same page.
+                    int prev_begin_index = visiable_begin_index;
                     visiable_begin_index = visiable_begin_index - 1 >= 0 ? visiable_begin_index - 1 : 0;
                     if (e.IsRepeat)
                     {
@@ -363,6 +365,7 @@ namespace Module.SecurityRank
                         }
                         else
                         {
+                            visiable_begin_index = prev_begin_index;
                             return;
                         }
                     }
@@ -873,7 +876,7 @@ namespace Module.SecurityRank
             foreach (var item in reply.data)
             {
                 if (j >= data_table.Rows.Count)
-                    return;
+                    break;
                 Dictionary<Field, FieldValue> dict = item.Value;
                 string security_name = string.Empty;
                 string security_code = string.Empty;
@@ -918,6 +921,11 @@ namespace Module.SecurityRank
 
             RealtimeRequestArgs args_sub = new RealtimeRequestArgs(securities, fields);
 
+            if (real_time_data_requestor != null)
+            {
+                real_time_data_requestor.Cancel();
+                real_time_data_requestor = null;
+            }
             real_time_data_requestor = DataService.Current.Provider.SendRequest(args_sub);
 
             real_time_data_requestor.DoneUI((s, data) =>
