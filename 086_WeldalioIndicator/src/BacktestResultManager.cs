@@ -145,9 +145,8 @@ namespace Weldalio.Indicator
         /// <returns>哈希值字符串</returns>
         public string ComputeScriptTextHash(string scriptText)
         {
-            // string.GetHashCode is randomised per process in .NET 5, so these keys only match
-            // within one run; distinct texts can also collide and share a cached result.
-            return scriptText.GetHashCode().ToString("x");
+            // SHA-256 of the UTF-8 text, so distinct texts get distinct keys.
+            return ComputeScriptHash(scriptText);
         }
 
         /// <summary>
@@ -384,6 +383,8 @@ namespace Weldalio.Indicator
                     _cache.Remove(key);
                 }
             }
+            _cache.Compact(1.0);
+            _cache.Dispose();
             // _subscriberMap is not cleared here, so Unsubscribe by an old id still finds the
             // subscriber but no list.
             _subscribers.Clear();
