@@ -274,7 +274,7 @@ namespace Weldalio.Indicator
             var script = _pineScriptManager?.GetScriptByID(scriptId);
             if (script == null)
             {
-                _Logger.Error($"_pineScriptManager 无法找到 {scriptId} 的指标!");
+                _Logger?.Error($"_pineScriptManager 无法找到 {scriptId} 的指标!");
                 return new ApiResponse() { StatusCode = -1, Msg = $"_pineScriptManager 无法找到 {scriptId} 的指标!" };
             }
 
@@ -601,16 +601,16 @@ namespace Weldalio.Indicator
             // 去掉井号
             string hex = rgbaHex.TrimStart('#');
 
-            // 处理3位简写格式（RGB -> RRGGBB -> RRGGBBFF）
+            // 处理3位简写格式（RGB -> RRGGBB -> FFRRGGBB）
             if (hex.Length == 3)
             {
-                // For example "#abc" becomes "aabbccFF", then "#AABBCCFF".
-                hex = $"{hex[0]}{hex[0]}{hex[1]}{hex[1]}{hex[2]}{hex[2]}FF";
+                // For example "#abc" becomes "FFaabbcc", then "#FFAABBCC".
+                hex = $"FF{hex[0]}{hex[0]}{hex[1]}{hex[1]}{hex[2]}{hex[2]}";
             }
             // 6位格式，补上透明度 FF
             else if (hex.Length == 6)
             {
-                hex += "FF";
+                hex = "FF" + hex;
             }
             // 8位格式，RGBA -> ARGB（后两位提前到前两位）
             else if (hex.Length == 8)
@@ -812,10 +812,9 @@ namespace Weldalio.Indicator
                         // 转换为纽约时间
                         var nyTime = TimeZoneInfo.ConvertTime(timestamp, timeZone);
 
-                        // Only the New York calendar date is kept, so rows within one New York day
-                        // share a timestamp; for example 2 a.m. UTC falls on the previous New York
-                        // day.
-                        var date = nyTime.DateTime.Date;
+                        // The New York local date and time is kept, so each row keeps its own
+                        // timestamp; for example 2 a.m. UTC falls on the previous New York day.
+                        var date = nyTime.DateTime;
 
                         for (int i = 0; i < plotIds.Count; i++)
                         {

@@ -59,5 +59,12 @@ namespace Weldalio.Tests.Charting
             Assert.Equal(5, bare.Version);
             Assert.Throws<ArgumentException>(() => PineScript.Parse("  "));
         }
+
+        [Fact]
+        public void ColoursAreWrittenAlphaFirst()
+        {
+            Assert.Equal("#FFFF0000", IndictorEngine.ConvertRgbaToArgb("#FF0000"));
+            Assert.Equal("#FF112233", IndictorEngine.ConvertRgbaToArgb("#123"));
+        }
     }
 }
