@@ -86,9 +86,9 @@ public partial class PineScript
         _inputs.Clear();
 
         // 匹配 input.xxx() 或 input() 形式
-        var pattern = @"(\w+)\s*=\s*input(?:\.(\w+))?\s*\(([^)]+)\)";
-        // The argument capture stops at the first ')', so a call like input.int(f(1), title="x")
-        // yields only "f(1" and the later arguments are not seen.
+        var pattern = @"(\w+)\s*=\s*input(?:\.(\w+))?\s*\(((?:[^()]|(?<o>\()|(?<-o>\)))+(?(o)(?!)))\)";
+        // The argument capture balances nested parentheses, so a call like input.int(f(1), title="x")
+        // yields all of its arguments.
         var matches = Regex.Matches(SourceText, pattern);
 
         foreach (Match match in matches)
@@ -125,6 +125,11 @@ public partial class PineScript
             // example defval=14, the raw "defval=14" is stored here and then replaced by the
             // named-argument pass below. An explicit defval therefore always wins.
             input.DefaultValue = args[0].Trim().Trim('"', '\'');
+        }
+
+        if (args.Count > 1 && !Regex.IsMatch(args[1], @"^\s*\w+\s*="))
+        {
+            input.Title = args[1].Trim().Trim('"', '\'');
         }
 
         // 解析命名参数
@@ -252,7 +257,7 @@ public partial class PineScript
             if (!inString && (c == '(' || c == '['))
             {
                 // Parentheses and brackets are counted together. A negative count, from an
-                // unbalanced ')' left by the capture above, stops all later splitting.
+                // unbalanced ')', stops all later splitting.
                 bracketCount++;
                 currentArg += c;
                 continue;

@@ -26,7 +26,7 @@ namespace Weldalio.Tests.Charting
             Assert.Equal(PineScriptType.Strategy, script.ScriptType);
             Assert.Equal("Cross", script.Title);
             Assert.True(script.Overlay);
-            Assert.Equal(new[] { "Fast", "src", "mult", "Show", "Mode" }, script.Inputs.Select(i => i.Title));
+            Assert.Equal(new[] { "Fast", "Source", "mult", "Show", "Mode" }, script.Inputs.Select(i => i.Title));
             Assert.Equal(PineInputType.Source, script.Inputs[1].InputType);   // plain input() with a series default
             Assert.Equal(PineInputType.Float, script.Inputs[2].InputType);    // plain input() with a number
             Assert.Equal("50", script.Inputs[0].MaxValue);
@@ -36,7 +36,7 @@ namespace Weldalio.Tests.Charting
             Assert.Equal(9, values["Fast"]);
             Assert.Equal(2.5, values["mult"]);
             Assert.Equal(true, values["Show"]);
-            Assert.Equal("close", values["src"]);
+            Assert.Equal("close", values["Source"]);
         }
 
         [Fact]
@@ -58,6 +58,16 @@ namespace Weldalio.Tests.Charting
             Assert.Equal("Untitled", bare.Title);
             Assert.Equal(5, bare.Version);
             Assert.Throws<ArgumentException>(() => PineScript.Parse("  "));
+        }
+
+        [Fact]
+        public void AnInputWhoseDefaultIsACallKeepsItsLaterArguments()
+        {
+            var input = PineScript.Parse("len = input.int(math.max(1, 2), title=\"Length\", minval=1)\n").Inputs[0];
+
+            Assert.Equal("Length", input.Title);
+            Assert.Equal("math.max(1, 2)", input.DefaultValue);
+            Assert.Equal("1", input.MinValue);
         }
 
         [Fact]
