@@ -52,9 +52,9 @@ namespace Weldalio.Serialization.Property
         {
             JArray jarr = new JArray();
             JProperty jpty = new JProperty(NodeName, jarr);
-            // The property must hold a List<ISerializer> itself; any other type makes the cast
+            // The property must hold a sequence of ISerializer items; any other type makes the cast
             // yield null.
-            var valueList = info.GetValue(obj) as System.Collections.Generic.List<ISerializer>;
+            var valueList = info.GetValue(obj) as System.Collections.Generic.IEnumerable<ISerializer>;
             foreach (var item in valueList)
             {
                 // Each child is converted separately, in list order, so the array keeps the list's

@@ -44,9 +44,9 @@ namespace Weldalio.Serialization.Property
         {
             var list = new JArray();
             JProperty pro = new JProperty(NodeName, list);
-            // Only a declared List of ISerializer converts; any other list type becomes null here
-            // and the loop throws.
-            var items = info.GetValue(obj) as List<ISerializer>;
+            // The property must hold a sequence of ISerializer items; any other type makes the cast
+            // yield null.
+            var items = info.GetValue(obj) as IEnumerable<ISerializer>;
             foreach (var it in items)
             {
                 list.Add(WeldalioSerialization.GetJObject(it));

@@ -148,6 +148,24 @@ namespace Weldalio.Tests.Core
             }
         }
 
+        [Protocol("V4")]
+        [ProtocolJsonGMSReq("sort")]
+        public class AppendsRequest : ISerializer
+        {
+            [NormalSubscribeSubModelItems("appends", "req")]
+            public IList<ISerializer> Appends { get; set; }
+        }
+
+        [Fact]
+        public void SubModelItemsHeldInAnyListAreWrittenInOrder()
+        {
+            var request = new AppendsRequest { Appends = new ISerializer[] { new Subscription { Group = "a" }, new Subscription { Group = "b" } } };
+
+            JObject json = JObject.Parse(request.ToSerializer());
+
+            Assert.Equal(new[] { "a", "b" }, json["req"]["appends"].Select(m => (string)m["group"]).ToArray());
+        }
+
         [Fact]
         public void PeriodsAreNamedByTheirUnitAndCount()
         {
