@@ -31,11 +31,11 @@ namespace Weldalio.Serialization.Property
         public string NodeName { get; set; }
         private bool _isIgnoreNullOrDefault;
         /// <summary>
-        /// Never leaves the entry out; a null list throws in ToJsonElement.
+        /// Leaves the entry out when the ignore-null flag is set and the list is null.
         /// </summary>
         public bool IsIgnoreNullOrDefault(ISerializer obj, PropertyInfo info)
         {
-            return false;
+            return _isIgnoreNullOrDefault && info.GetValue(obj) == null;
         }
         public string ToKeyValueString()
         {
