@@ -55,11 +55,11 @@ namespace Weldalio.Serialization.Property
         public string NodeName { get; set; }
 
         /// <summary>
-        /// Always returns false, so the ignore flag passed to the constructor has no effect here.
+        /// Returns true when the ignore flag passed to the constructor is set and the value is null.
         /// </summary>
         public bool IsIgnoreNullOrDefault(ISerializer obj, PropertyInfo info)
         {
-            return false;
+            return _isIgnoreNullOrDefault && info.GetValue(obj) == null;
         }
         public JProperty ToJsonElement(ISerializer obj, PropertyInfo info)
         {
