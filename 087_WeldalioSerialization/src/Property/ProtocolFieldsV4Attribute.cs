@@ -41,11 +41,12 @@ namespace Weldalio.Serialization.Property
         public string NodeName { get; set; }
         private bool _isIgnoreNullOrDefault;
         /// <summary>
-        /// Never leaves the entry out, so a null or unsupported value reaches the throw below.
+        /// Leaves the entry out when isIgnoreNull was set and the value is null; otherwise a null
+        /// or unsupported value reaches the throw below.
         /// </summary>
         public bool IsIgnoreNullOrDefault(ISerializer obj, PropertyInfo info)
         {
-            return false;
+            return _isIgnoreNullOrDefault && info.GetValue(obj) == null;
         }
         public string ToKeyValueString()
         {
