@@ -195,5 +195,11 @@ namespace Weldalio.Plugins
         public override void StopDataFeed()
         {
         }
+
+        public override void Closed()
+        {
+            base.Closed();
+            Weldalio.Sdk.ConsoleCommands.WebBrowserChangeCommand.command_binding.Executed -= OnLoadAimiQuestion;
+        }
     }
 }
