@@ -374,9 +374,9 @@ namespace Weldalio.Plugins
             if (sortedReplyData.securities.Count == 0)
                 return false;
 
-            // When the total is below the end of the requested page, for example total 95 and rows
-            // 90 to 109, the request counts as failed and the old rows remain.
-            if (sortedReplyData.total < beginIndex + rowCount)
+            // Only a page that starts at or beyond the total counts as failed; a partial page, for
+            // example total 95 and rows 90 to 109, is still used.
+            if (sortedReplyData.total <= beginIndex)
                 return false;
 
             SetSecurities(sortedReplyData.securities);
@@ -481,17 +481,20 @@ namespace Weldalio.Plugins
         /// <param name="widget"></param>
         private void SubScribeData(Widget widget)
         {
-            ResetPushJobs();
-            if (IsVisible)
+            lock (_pushJobs)
             {
-                if (_securities == null || _securities.Count == 0)
-                    return;
-                // One subscription can return several jobs; each one is kept so ResetPushJobs can
-                // stop it later.
-                foreach (var job in NewProtocol.DataCenter.SubscribeRealtimeV2(_securities, _rankListFields))
+                ResetPushJobs();
+                if (IsVisible)
                 {
-                    _pushJobs.Add(job);
-                    job.Pushed += HandlePushedData;
+                    if (_securities == null || _securities.Count == 0)
+                        return;
+                    // One subscription can return several jobs; each one is kept so ResetPushJobs can
+                    // stop it later.
+                    foreach (var job in NewProtocol.DataCenter.SubscribeRealtimeV2(_securities, _rankListFields))
+                    {
+                        _pushJobs.Add(job);
+                        job.Pushed += HandlePushedData;
+                    }
                 }
             }
         }
@@ -535,8 +538,11 @@ namespace Weldalio.Plugins
         {
             // Stops every job before clearing the list; clearing alone would leave them pushing
             // into HandlePushedData.
-            _pushJobs?.Stop();
-            _pushJobs?.Clear();
+            lock (_pushJobs)
+            {
+                _pushJobs?.Stop();
+                _pushJobs?.Clear();
+            }
         }
 
         private IEnumerable<QuoteField> _rankListFields => _dataColumns.Select(item => item.Field as QuoteField);
