@@ -63,14 +63,13 @@ namespace Weldalio.Plugins
             BidAskStack = CreatePopupPanel(out textBlocks);
             BidAskStackContainer = CreateContainer(BidAskStack);
             Service = targetElement;
+            // Key is assigned here, before CreateCommissionWidget reads this.Key.
+            Key = targetElement._key;
             CommissionWidget = CreateCommissionWidget(targetElement.IsDataFromSuperTradeCache);
             CommissionWidgeContainer = CreateContainer(CommissionWidget);
             // The commission widget is handed to the target as its security_part, so the target is
             // expected to set the security on it.
             targetElement.security_part = CommissionWidget as Weldalio.Context.ISecuritySettable;
-
-            // Key is assigned here, after CreateCommissionWidget has already read this.Key.
-            Key = targetElement._key;
 
             // Callers can check this flag before showing a tip, because the containers and text
             // blocks are null until this point.
@@ -429,6 +428,10 @@ namespace Weldalio.Plugins
         }
         public void UpdatePopup(int index, bool needResizeContainer = true)
         {
+            if (needResizeContainer)
+            {
+                BidAskStackContainer.Height = double.NaN;
+            }
             string bid = UI.Theme.Strings[BidKey], sell = UI.Theme.Strings[SellKey];
             var DataCach = FullSpeedService.GetDataCach().ToList();
             // Latest prices equal to double.MaxValue or double.MinValue are replaced with 0 so

@@ -46,14 +46,13 @@ namespace Weldalio.Widgets.BidAskBoard {
             BidAskStack = CreatePopupPanel(out textBlocks);
             BidAskStackContainer = CreateContainer(BidAskStack);
             this.Service = targetElement;
-            // The commission widget is created before Key is assigned, so CreateCommissionWidget
-            // sees the Key from any earlier call, not targetElement._key.
+            // Key is assigned before CreateCommissionWidget reads it.
+            Key = targetElement._key;
             CommissionWidget = CreateCommissionWidget(targetElement.IsDataFromSuperTradeCache);
             CommissionWidgeContainer = CreateContainer(CommissionWidget);
             // The board writes the security into this widget through security_part. The reference
             // is null if the widget does not implement ISecuritySettable.
             targetElement.security_part = CommissionWidget as ISecuritySettable;
-            Key = targetElement._key;
             IsInitialed = true;
         }
 
@@ -346,6 +345,8 @@ namespace Weldalio.Widgets.BidAskBoard {
         {
             if (this.GlobalTip == null)
                 return;
+            if (needResizeContainer)
+                this.BidAskStackContainer.Height = double.NaN;
             string BidTextGet = Theme.Strings["Common.Action.Bid"];
             string SellTextGet = Theme.Strings["Common.Action.Sel"];
             var data = FullSpeedService.GetDataCach().ToList();
