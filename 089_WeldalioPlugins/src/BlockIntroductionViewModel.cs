@@ -211,14 +211,17 @@ namespace Weldalio.Plugins
 
         internal void UnSubscribe()
         {
-            foreach (var job in _pushJobs)
+            lock (_pushJobs)
             {
-                // The handler is detached before the job stops, so a late push cannot reach
-                // ParsePushData.
-                job.Pushed -= ParsePushData;
-                job.Stop();
+                foreach (var job in _pushJobs)
+                {
+                    // The handler is detached before the job stops, so a late push cannot reach
+                    // ParsePushData.
+                    job.Pushed -= ParsePushData;
+                    job.Stop();
+                }
+                _pushJobs.Clear();
             }
-            _pushJobs.Clear();
         }
 
         private void Subscribe(List<Security> securities, List<QuoteField> fields)
@@ -752,17 +755,24 @@ namespace Weldalio.Plugins
 
         private async void                         YTDRequestCallBack(object sender, System.Timers.ElapsedEventArgs e)
         {
-            if (await GetIsInTradeTime(DataCenter.Current.ServerTimeV2, releated_securites.sh_index))
+            try
             {
-                var fields = new List<QuoteField>
+                if (await GetIsInTradeTime(DataCenter.Current.ServerTimeV2, releated_securites.sh_index))
                 {
-                   QuoteFields.NCZJ
-                };
-                var data = new RealtimeReplyData(await DataCenter.Current.RequestRealtimeV2(Security, fields), fields);
-                if (data != null && data.data != null && data.data.TryGetValue(Security, out var fieldData))
-                {
-                    RefreshBlockYTD(fieldData);
+                    var fields = new List<QuoteField>
+                    {
+                       QuoteFields.NCZJ
+                    };
+                    var data = new RealtimeReplyData(await DataCenter.Current.RequestRealtimeV2(Security, fields), fields);
+                    if (data != null && data.data != null && data.data.TryGetValue(Security, out var fieldData))
+                    {
+                        RefreshBlockYTD(fieldData);
+                    }
                 }
+            }
+            catch (Exception ex)
+            {
+                Logger.Error(ex.ToString(), true);
             }
         }
 
