@@ -176,7 +176,7 @@ namespace Weldalio.Plugins
 			// Re-adding an existing block moves its registration time to 2 s after the newest one,
 			// or to now if that is later, so its 10-minute cycle restarts without clashing with
 			// other blocks.
-			if (item != null && action != null)
+			if (item != null)
 			{
 				// Removing before adding keeps the same handler from being attached twice.
 				item.UpdateAction -= action;
@@ -217,7 +217,7 @@ namespace Weldalio.Plugins
 			var item = _autoRefreshPercentList.FirstOrDefault(it => it.BlockId == id);
 			// A null action on an existing id changes nothing; on a new id it adds an entry with
 			// no callback.
-			if (item != null && action != null)
+			if (item != null)
 			{
 				item.UpdateAction -= action;
 				item.UpdateAction += action;
