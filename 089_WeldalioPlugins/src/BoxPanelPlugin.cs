@@ -73,7 +73,7 @@ namespace Weldalio.Plugins
 
         private void ListConfigChanged(ListSettingEvent argEvent)
         {
-            if (IsVisible)
+            if (IsVisible && _Items != null)
             {
                 foreach (var drawingBoardItem in _Items)
                 {
