@@ -47,9 +47,9 @@ namespace Weldalio.Plugins
                 // open blank; skipped when that security is null or bad.
                 if (!Core.Security.IsNullOrBad(Sdk.Helpers._Security))
                 {
-                    // Unlike the lines above, this dereference has no null guard, so it runs only
+                    // Like the lines above, this dereference is null-guarded, so it runs only
                     // when the creator returned a plugin.
-                    if (_prefabPlugin.PluginContent is FrameworkElement frameworkElement)
+                    if (_prefabPlugin?.PluginContent is FrameworkElement frameworkElement)
                     {
                         if (frameworkElement.DataContext is Context.ISecuritySettable securitySettable)
                         {
@@ -189,7 +189,7 @@ namespace Weldalio.Plugins
                 MenuItemSettings = new PluginSubTitleBarSettings
                 {
                     PluginGroupID = this.MTOptions.GeneralSettings.SubPluginGroupID,
-                    ChannelID =this.MTOptions.GeneralSettings.ChannelID
+                    ChannelID =this.MTOptions.GeneralSettings.SubChannelID
                 }
             };
             pluginGroupSetMenuItem.PluginGroupSettingChanged += GroupSetMenuItem_PluginGroupSettingChanged;
@@ -233,6 +233,10 @@ namespace Weldalio.Plugins
             if (args is GlobalPrefabPluginMessageArgs globalPrefabPluginMessageArgs)
             {
                 this.MessageReceived?.Invoke(globalPrefabPluginMessageArgs.PrefabPluginMessage);
+            }
+            if (args is SameTypePrefabPluginMessageArgs sameTypePrefabPluginMessageArgs)
+            {
+                this.MessageReceived?.Invoke(sameTypePrefabPluginMessageArgs.PrefabPluginMessage);
             }
             if (args is GroupPrefabPluginMessageArgs groupPrefabPluginMessageArgs)
             {
