@@ -134,6 +134,7 @@ namespace Weldalio.Plugins
                 // Only one security is requested, so the first value set in the reply belongs to
                 // it.
                 var dic = reply.Data?.Values?.FirstOrDefault();
+                if (ViewDataContext.ChartType != DataModel.Business.Foundation.AnalysisChartType.Fixed || !Equals(ViewDataContext.Security, security)) return;
                 if (dic is not null && dic.TryGetValue(QuoteFields.security_name, out var value))
                 {
                     _pluginTitleBar?.TitleLabel.SetText($"{Weldalio.UI.Theme.Languages.GetCurrentLanguageText($"始终显示：{security.Code} {value}")}");
