@@ -91,6 +91,7 @@ namespace Weldalio.Plugins{
 				if (isChanged && PosChanged != null) {
 					this.PosChanged(this.AssociatedObject,new System.EventArgs());
 				}
+				this.isChanged = false;
 				AssociatedObject.ReleaseMouseCapture();
 				this.AssociatedObject.Cursor = this.OldCursor;
 			}
