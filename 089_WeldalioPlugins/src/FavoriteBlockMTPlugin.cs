@@ -244,7 +244,7 @@ namespace Weldalio.Plugins
                 ["ComponentId"] = ComponentId,
                 ["ComponentName"] = "自选股",
                 ["VisibleSecurites"] = _favoriteGrid.Securities?.Any() == true ? $"[{string.Join("、", _favoriteGrid.Securities.Select(item => item.ToString()))}]" : "[]",
-                ["SelectedSecurity"] = _favoriteGrid.LastSecurity.ToString(),
+                ["SelectedSecurity"] = _favoriteGrid.LastSecurity?.ToString() ?? "",
                 ["SelectedHeaderScheme"] = _favoriteGrid.HeaderSchemeIdentityName,
                 ["SortField"] = _favoriteGrid.SortField.ToString(),
                 ["SortOrder"] = _favoriteGrid.SortOrder.ToString(),
@@ -645,6 +645,8 @@ namespace Weldalio.Plugins
                 // 执行切换
                 ChangeBlock(targetBlock);
                 (bar as BlockStockBarWidget)?.SelectItem(targetBlock);
+                MTOptions.GeneralSettings.BlockId = targetBlock.id;
+                SaveSettings();
 
                 return new JObject
                 {
