@@ -190,6 +190,14 @@ namespace Weldalio.Plugins
                 // Only Rows is set: columns follow, e.g. 7 items in 2 rows give 4 columns.
                 cols = (int)Math.Ceiling(items.Count / (double)Math.Max(1, rows));
             }
+            else if ((long)rows * cols < items.Count)
+            {
+                // Both set but too small: grow the dimension along the fill direction.
+                if (this.Orientation == Orientation.Horizontal)
+                    rows = (int)Math.Ceiling(items.Count / (double)cols);
+                else
+                    cols = (int)Math.Ceiling(items.Count / (double)rows);
+            }
 
             // ---- Create row + column definitions ----
             for (int r = 0; r < rows; r++)
@@ -213,9 +221,8 @@ namespace Weldalio.Plugins
 
                 // Element index in the grid
                 int row, col;
-                // When both Rows and Columns are set and too small for the items, positions run
-                // past the last definition and WPF clamps them into the last row or column, so
-                // cells overlap.
+                // When both Rows and Columns are set and too small for the items, the dimension
+                // along the fill direction was grown above, so every position has a definition.
                 if (this.Orientation == Orientation.Horizontal)
                 {
                     // Fill left->right, then next row
