@@ -83,6 +83,7 @@ namespace Weldalio.Plugins
         /// </summary>
         public async Task RefreshFilter(FilterBlock filterBlock, int listedDays)
         {
+            _filterBlock = filterBlock;
             UpdateUI(filterBlock);
             filterControl.UpdateUI(new FilterSpecialStockMode(filterBlock, listedDays));
             await SecurityGridFilterCondationUpdate(filterBlock, listedDays);
@@ -97,9 +98,16 @@ namespace Weldalio.Plugins
                 // 第一次切换时，进行数据刷新
                 if (_isFirst)
                 {
-                    // Uses the flags loaded in InitData and the days held by the dialog, because
-                    // no dialog confirm may have happened yet.
-                    await SecurityGridFilterCondationUpdate(_filterBlock, filterControl.FilterSpecialStockMode.listedDays);
+                    // Uses the current flags (from InitData or a later filter) and the days held
+                    // by the dialog, because no dialog confirm may have happened yet.
+                    try
+                    {
+                        await SecurityGridFilterCondationUpdate(_filterBlock, filterControl.FilterSpecialStockMode.listedDays);
+                    }
+                    catch (Exception)
+                    {
+                        return;
+                    }
                     // Cleared only after the await completes, so a second switch during the query
                     // can run the update again.
                     _isFirst = false;
@@ -133,6 +141,7 @@ namespace Weldalio.Plugins
             weldalioWindow.SetTitleContentByKey("FilterStock.Title");
             weldalioWindow.ShowInTaskbar = false;
             weldalioWindow.ShowDialog();
+            weldalioWindow.Content = null;
         }
 
         private async void FilterControl_OnClick(FilterSpecialStockMode arg)
@@ -141,7 +150,14 @@ namespace Weldalio.Plugins
             // update is awaited.
             _filterBlock = arg.filterBlock;
             UpdateUI(arg.filterBlock);
-            await SecurityGridFilterCondationUpdate(arg.filterBlock, arg.listedDays);
+            try
+            {
+                await SecurityGridFilterCondationUpdate(arg.filterBlock, arg.listedDays);
+            }
+            catch (Exception)
+            {
+                return;
+            }
             // Saved only after the grid update finishes; if the query throws, the choice is not
             // persisted.
             UpdateSetting(arg.filterBlock, arg.listedDays);
