@@ -177,13 +177,20 @@ namespace Weldalio.Plugins
         private delegate void WidthChanged(double width);
 
         /// <summary>
-        /// This event is static and shared by all instances; every panel created adds a handler,
-        /// and none is removed.
+        /// This event is static and shared by all instances; each panel adds a handler while it is
+        /// loaded and removes it when unloaded.
         /// </summary>
         private static event WidthChanged OnWidthChanged;
 
+        /// <summary>
+        /// The last width sent, applied again when a panel is loaded, since an unloaded panel
+        /// misses the changes.
+        /// </summary>
+        private static double? _lastWidth;
+
         public static void Trigger(double width)
         {
+            _lastWidth = width;
             OnWidthChanged?.Invoke(width);
         }
 
@@ -209,9 +216,11 @@ namespace Weldalio.Plugins
             // floored at 0; for example a width of 300 leaves 232.
             rightblock.Width = Math.Max(0,width - border.Width-border.Margin.Left-border.Margin.Right); 
 
-            OnWidthChanged += (double new_width) => { 
+            WidthChanged width_handler = (double new_width) => { 
                 rightblock.Width = Math.Max(0, new_width - border.Width - border.Margin.Left - border.Margin.Right); 
             };
+            panel.Loaded += (object sender, RoutedEventArgs e) => { OnWidthChanged -= width_handler; OnWidthChanged += width_handler; if (_lastWidth.HasValue) width_handler(_lastWidth.Value); };
+            panel.Unloaded += (object sender, RoutedEventArgs e) => { OnWidthChanged -= width_handler; };
 
             rightblock.SizeChanged += (object sender, SizeChangedEventArgs e)=> {
                 // Text taller than 20 means it has wrapped, so the badge moves to the top to line

@@ -30,8 +30,14 @@ namespace Weldalio.Widgets
         public bool Is_red => _properties == "财务亮点";
         delegate void WidthChanged(double width);
         static event WidthChanged OnWidthChanged;
+        /// <summary>
+        /// The last width sent, applied again when a panel is loaded, since an unloaded panel
+        /// misses the changes.
+        /// </summary>
+        static double? _lastWidth;
         public static void Trigger(double width)
         {
+            _lastWidth = width;
             OnWidthChanged?.Invoke(width);
         }
         public StackPanel CreatePanel(double width)
@@ -44,10 +50,11 @@ namespace Weldalio.Widgets
             // Text width is the given width minus the tag's 60 plus its 4 + 4 side margins,
             // floored at zero; for example a width of 300 leaves 232.
             var rightblock = new TextBlock() { VerticalAlignment = VerticalAlignment.Center, TextWrapping = TextWrapping.Wrap, TextTrimming= TextTrimming.WordEllipsis, MaxHeight = 40, Width = Math.Max(0, width - border.Width - border.Margin.Left - border.Margin.Right) };
-            // The handler is added to a static event and never removed, so every panel built keeps
-            // receiving width changes for as long as the process runs; Trigger resizes all of them
-            // together.
-            OnWidthChanged += new_width => rightblock.Width = Math.Max(0, new_width - border.Width - border.Margin.Left - border.Margin.Right);
+            // The handler is on the static event only while the panel is loaded; Trigger resizes
+            // all loaded panels together.
+            WidthChanged width_handler = new_width => rightblock.Width = Math.Max(0, new_width - border.Width - border.Margin.Left - border.Margin.Right);
+            panel.Loaded += (sender, e) => { OnWidthChanged -= width_handler; OnWidthChanged += width_handler; if (_lastWidth.HasValue) width_handler(_lastWidth.Value); };
+            panel.Unloaded += (sender, e) => OnWidthChanged -= width_handler;
             rightblock.SizeChanged += (sender, e) =>
               border.VerticalAlignment = e.NewSize.Height > 20 ? VerticalAlignment.Top : VerticalAlignment.Center;
             TextBlockExtension.SetFontSizeKey(rightblock, FontKeys.Smaller);
