@@ -55,7 +55,7 @@ namespace Weldalio.Plugins
 			{
 				// Setting an equal or null/bad security is ignored, so the view model is not reset
 				// and no reload happens.
-				if (value.Equals(_security))
+				if (object.Equals(value, _security))
 				{
 					return;
 				}
