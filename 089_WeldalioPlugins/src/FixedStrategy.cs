@@ -290,6 +290,7 @@ namespace Weldalio.Plugins
             // sent.
             CodeListReplyData reply = new(await NewProtocol.DataCenter.RequestQuerySecuritiesV2(
                 Languages.GetSimplifiedStr(query_key), ""));
+            if (query_key != _weldalioSearchBox.Text) { return; }
             FillOptionsFromCodeListItems(reply);
         }
 
