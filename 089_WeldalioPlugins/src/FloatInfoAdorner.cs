@@ -90,7 +90,7 @@ namespace Weldalio.Plugins
             var width = visibleRect.Width;
             var height = visibleRect.Height;
             _margin = margin;
-            double middlePosition = width / 2;
+            double middlePosition = visibleRect.X + width / 2;
             // The icon width depends on the margin stored just above, so _margin must be set
             // first.
             double iconWidth = GetIconWidth();//需要通过传进来的图标节点大小或者文本大小判断
@@ -109,17 +109,17 @@ namespace Weldalio.Plugins
 
             if (inflatedRect.Contains(mousePosition))
             {
-                // The side positions ignore visibleRect.X. At exactly the middle the tag stays
+                // The side positions are offset by visibleRect.X. At exactly the middle the tag stays
                 // centred.
                 if (mousePosition.X < middlePosition)
                 {
-                    _gridPosition = new Point(width - w, _gridPosition.Y);
+                    _gridPosition = new Point(visibleRect.X + width - w, _gridPosition.Y);
                     _tipsPosition = new Point(_gridPosition.X + iconWidth + margin, _gridPosition.Y + 5);
                     _gridRect = new Rect(this._gridPosition.X, this._gridPosition.Y, w, h);
                 }
                 else if (mousePosition.X > middlePosition)
                 {
-                    _gridPosition = new Point(margin, _gridPosition.Y);
+                    _gridPosition = new Point(visibleRect.X + margin, _gridPosition.Y);
                     _tipsPosition = new Point(_gridPosition.X + iconWidth + margin, _gridPosition.Y + 5);
                     _gridRect = new Rect(this._gridPosition.X, this._gridPosition.Y, w, h);
                 }
