@@ -154,7 +154,7 @@ namespace Weldalio.Plugins
 					return;
 				}
 
-				if ((listBox.SelectedItem as ListBoxItem).Content is Grid)
+				if ((listBox.SelectedItem as ListBoxItem)?.Content is Grid)
 				{
 					BidAskBoard.QuickXiaDanFullSpeed(
 						"XD_MAIRU",
@@ -176,7 +176,7 @@ namespace Weldalio.Plugins
 					return;
 				}
 
-				if ((listBox.SelectedItem as ListBoxItem).Content is Grid)
+				if ((listBox.SelectedItem as ListBoxItem)?.Content is Grid)
 				{
 					BidAskBoard.QuickXiaDanFullSpeed(
 						"XD_MAICHU",
@@ -347,7 +347,7 @@ namespace Weldalio.Plugins
 				return;
 			}
 
-			if ((listBox.SelectedItem as ListBoxItem).Content is Grid)
+			if ((listBox.SelectedItem as ListBoxItem)?.Content is Grid)
 			{
 				BidAskBoard.QuickXiaDanFullSpeed(
 					IndexSorting == Index_sorting.discending ? "XD_MAIRU" : "XD_MAICHU",
@@ -489,7 +489,7 @@ namespace Weldalio.Plugins
 						case 3:
 							labels[i, column].HorizontalAlignment = HorizontalAlignment.Center;
 							labels[i, column].Visibility = Visibility.Hidden;
-							labels[i, column].HorizontalAlignment = HorizontalAlignment;
+							labels[i, column].HorizontalContentAlignment = HorizontalAlignment.Center;
 							var LabelClip = labels[i, column];
 							var ellipse = new WeldalioRoundButton { Width = 12, Height = 12, InsideRoundRadius = 6, OutsideRoundRadius = 12, VerticalAlignment = VerticalAlignment.Center };
 							if (IndexSorting == Index_sorting.discending)
