@@ -128,9 +128,9 @@ namespace Weldalio.Plugins
             id_name_map.TryGetValue(id, out var name);
             if (name != null)
             {
-                // This resolves to the (id, color) overload, so the mapped name is stored in Color
-                // and not used as the field name.
-                return new GeneField(id, name);
+                // The constructor looks the mapped name up again from the ID and uses it as the
+                // field name.
+                return new GeneField(id);
             }
             else
             {
