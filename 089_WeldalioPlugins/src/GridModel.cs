@@ -83,7 +83,7 @@ namespace Weldalio.Plugins
                     };
 
                     //内容过长，提示框提示
-                    if (text.Length >= column.ColumnAttribute.MaxWords)
+                    if (text.Length > column.ColumnAttribute.MaxWords)
                     {
                         border.ToolTip = new TextBlock()
                         {
@@ -187,9 +187,8 @@ namespace Weldalio.Plugins
                 };
                 tb.SetFontSizeKey(column.GridAttribute.FontSize);
                 tb.HorizontalAlignment = HorizontalAlignment.Center;
-                // This adds one RowDefinition for each column, not for each header row, so the
-                // grid ends up with extra rows.
-                RowDefinitions.Add(new RowDefinition());
+                // One RowDefinition is added for the header row, on the first column only.
+                if (columnI == 0) RowDefinitions.Add(new RowDefinition());
                 var border = new System.Windows.Controls.Border()
                 {
                     BorderThickness = gf.GetBorderThickness(columnI,  0, 1,Columns.Count)
@@ -206,9 +205,10 @@ namespace Weldalio.Plugins
             AddElement(headerGrid, 0, 0, Columns.Count, 1);
 
 
-            // The data rows are placed only once the header is loaded. This handler is added again
-            // on every render, so it can run several times.
+            // The data rows are placed once the header is loaded and visible. These handlers are
+            // added again on every render, so they can run several times.
             headerGrid.Loaded += RenderData;
+            headerGrid.IsVisibleChanged += (s, args) => RenderData(s, EventArgs.Empty);
 
         }
 
@@ -216,14 +216,14 @@ namespace Weldalio.Plugins
         {
             Grid headerGrid = sender as Grid;
             // Rows are only placed while the header is visible. If the header is hidden at load
-            // time, nothing is placed.
+            // time, the rows are placed once it becomes visible.
             if (headerGrid!=null && headerGrid.IsVisible)
             {
                 int rowI = 1;
                 foreach (var row in DataRows)
                 {
                     RowDefinition rowDefinition = new RowDefinition();
-                    RowDefinitions.Add(rowDefinition);
+                    if (RowDefinitions.Count <= rowI) RowDefinitions.Add(rowDefinition);
                     row.Width = headerGrid.Width;
                     int columnI = 0;
                     foreach (ColumnDefinition definition in row.ColumnDefinitions)

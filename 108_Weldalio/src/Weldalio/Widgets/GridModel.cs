@@ -81,7 +81,7 @@ namespace Weldalio.Widgets
                     };
                     // Truncation runs after formatting, so MaxWords limits the final displayed
                     // text.
-                    if (cell_displaystr.Length >= cell.ColumnAttribute.MaxWords)
+                    if (cell_displaystr.Length > cell.ColumnAttribute.MaxWords)
                         cell_displaystr = cell_displaystr.Substring(0, cell.ColumnAttribute.MaxWords) + "...";
 
                     border.SetBorderBrushKey(BrushKeys.L1);
@@ -152,8 +152,7 @@ namespace Weldalio.Widgets
         }
 
         /// <summary>
-        /// Clears column definitions and builds a fresh header row. Each header cell adds a row
-        /// definition, so RowDefinitions grows by one per column.
+        /// Clears column definitions and builds a fresh header row with one row definition.
         /// </summary>
         public void RenderHeader()
         {
@@ -176,7 +175,7 @@ namespace Weldalio.Widgets
                 content.SetFontSizeKey(item.GridAttribute.FontSize);
                 content.HorizontalAlignment = HorizontalAlignment.Center;//中间对齐
 
-                RowDefinitions.Add(new RowDefinition());
+                if (i == 0) RowDefinitions.Add(new RowDefinition());
                 Border border = new Border()
                 {
                     BorderThickness = GridExtension.GetBorderThickness(gf, i, 0, 1, Columns.Count)
@@ -189,9 +188,10 @@ namespace Weldalio.Widgets
                 i++;
             }
             AddElement(headersGrid, 0, 0, Columns.Count);
-            // Data rows attach only once the header loads and is visible, since rows take the
-            // header's width and column widths.
+            // Data rows attach once the header is loaded and visible, since rows take the header's
+            // width and column widths.
             headersGrid.Loaded += RenderData;
+            headersGrid.IsVisibleChanged += (s, args) => RenderData(s, EventArgs.Empty);
         }
         double lastWidth = 0;
         public void RenderData(object sender, EventArgs e)
@@ -203,7 +203,7 @@ namespace Weldalio.Widgets
                 foreach (var item in DataRows)
                 {
                     RowDefinition rd = new RowDefinition();
-                    RowDefinitions.Add(rd);
+                    if (RowDefinitions.Count <= y) RowDefinitions.Add(rd);
                     item.Width = headersGrid.Width;
                     int ii = 0;
                     foreach (var cd in item.ColumnDefinitions)
@@ -213,6 +213,7 @@ namespace Weldalio.Widgets
                         cd.Width = ColumnDefinitionList[ii].Width;
                         ii++;
                     }
+                    if (Children.Contains(item)) Children.Remove(item);
                     AddElement(item, 0, y, Columns.Count);
                     y++;
                 }
