@@ -72,8 +72,8 @@ namespace Weldalio.Plugins
                     fieldId = 0;
                 }
 
-                // When Type is neither DataApi nor QuoteField nor empty, field stays null, and
-                // that null is still added to both lists.
+                // When Type is neither DataApi nor QuoteField nor empty, field stays null, and the
+                // item is left out of the board and of FieldList.
                 QuoteField field = null;
                 if (key.Type == KeyStaticsDataType.DataApi)
                 {
@@ -83,6 +83,9 @@ namespace Weldalio.Plugins
                 {
                     field = new QuoteField(fieldId, "", FieldDataType.String, TradeClass.None);
                 }
+
+                if (field == null)
+                    continue;
 
                 DrawingBoardItem DrawingBoardItem = new DrawingBoardItem { @field = field, Title = key.Name, forgroudKey = key.FieldColor, fieldValueFormat = key.FieldFormat };
                 DrawingBoardItems.Add(DrawingBoardItem);
@@ -127,10 +130,9 @@ namespace Weldalio.Plugins
             // The width, font key and column changes happen between BeginEdit and EndEdit, so the
             // board takes them in as one change.
             drawingBoard.BeginEdit();
-            // Spacing is taken from the column count held before this resize, but the divisor is
-            // the new column count. For example, width 500, an old count of 2, spacing 8 and a new
-            // count of 3 give (500 - 8) / 3 = 164.
-            drawingBoard.ItemWidth = (width - (drawingBoard.ColumnCount - 1) * drawingBoard.DefaultSpacing) / Math.Max(1, column);
+            // Spacing and the divisor both use the new column count. For example, width 500,
+            // spacing 8 and a new count of 3 give (500 - 16) / 3 ≈ 161.3.
+            drawingBoard.ItemWidth = (width - (columnShow - 1) * drawingBoard.DefaultSpacing) / Math.Max(1, column);
             drawingBoard.DrawingBoardFontKeys = "FontSize.Normal";
             //列数改变了
             if (drawingBoard.ColumnCount != columnShow)

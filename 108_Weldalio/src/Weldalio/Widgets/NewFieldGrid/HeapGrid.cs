@@ -196,9 +196,8 @@ namespace Weldalio.Widgets.NewFieldGrid
             ColActualCount = Math.Max(1, calcColCount);
             // BeginEdit and EndEdit batch the width, font and column changes into one layout pass.
             drawingBoard.BeginEdit();
-            // Spacing here uses the column count from before this resize, because ColumnCount is
-            // updated only below.
-            drawingBoard.ItemWidth = (width - (drawingBoard.ColumnCount - 1) * drawingBoard.DefaultSpacing) / Math.Max(1, calcColCount); ;
+            // Spacing and the divisor both use the new column count.
+            drawingBoard.ItemWidth = (width - (ColActualCount - 1) * drawingBoard.DefaultSpacing) / Math.Max(1, calcColCount); ;
             drawingBoard.DrawingBoardFontKeys = FontKeys.Normal;
             if (drawingBoard.ColumnCount != ColActualCount)
             {
