@@ -95,7 +95,7 @@ namespace Weldalio.Plugins
                     }
                 }
                 // A non-string or missing value leaves the text unchanged.
-                if (value is string)
+                if (value is string && (_block == default(Block) || _block == Blocks.industry_type))
                 {
                    this.Text = Languages.GetCurrentLanguageText(value as string);
                 }
