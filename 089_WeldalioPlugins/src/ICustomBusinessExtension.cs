@@ -38,8 +38,12 @@ namespace Weldalio.Plugins
                 customBusiness.MTPluginContextMenu.Items.Remove(customBusiness.DeleteMenuItem);
             }
 
-            // The separator is added only when other items remain; on repeated calls an earlier
-            // separator is not removed, so separators can pile up.
+            if (customBusiness.MTPluginContextMenu.Items.Contains(customBusiness.MTPluginSeparator))
+            {
+                customBusiness.MTPluginContextMenu.Items.Remove(customBusiness.MTPluginSeparator);
+            }
+
+            // The separator is added only when other items remain.
             if (customBusiness.MTPluginContextMenu.Items.Count > 0)
             {
                 customBusiness.MTPluginContextMenu.Items.Add(customBusiness.MTPluginSeparator);
