@@ -77,6 +77,7 @@ namespace Weldalio.Plugins
         /// </summary>
         private async void IndustrySummaryRankPlugin_Loaded(object sender, RoutedEventArgs e)
         {
+            Loaded -= IndustrySummaryRankPlugin_Loaded;
             _industryList = await RequestIndustry(_mode);
             LoadComboxItem();
         }
@@ -222,12 +223,15 @@ namespace Weldalio.Plugins
                 }
                 item.Click += MenuItem_Click;
             }
-            // A new Opened handler is attached on every rebuild, so after several rebuilds the
-            // extra items load once per attached handler.
-            _industryMenu.Opened += (s, e) =>
-            {
-                LoadAdditionalMenuItems();
-            };
+            // The Opened handler is detached before it is attached, so only one stays attached
+            // however often the menu is rebuilt.
+            _industryMenu.Opened -= IndustryMenu_Opened;
+            _industryMenu.Opened += IndustryMenu_Opened;
+        }
+
+        private void IndustryMenu_Opened(object sender, RoutedEventArgs e)
+        {
+            LoadAdditionalMenuItems();
         }
 
         /// <summary>
