@@ -131,8 +131,8 @@ namespace Weldalio.Plugins
             {
                 name = realTimeData.data.FirstOrDefault().Value[QuoteFields.security_name] as string; 
             }
-            // The name is placed into the URL without encoding.
-            var url = $"{_baseUrl}&code={_security.Code}&market={_security.Market.OldIdOrNewMarket}&name={name}&theme={GetTheme()}";
+            // The name is escaped before it is placed into the URL.
+            var url = $"{_baseUrl}&code={_security.Code}&market={_security.Market.OldIdOrNewMarket}&name={Uri.EscapeDataString(name ?? string.Empty)}&theme={GetTheme()}";
             // Navigation is skipped when the URL is unchanged, so a repeated call does not reload
             // the page.
             if (_cefWinformBrowser.Url == url) return;
