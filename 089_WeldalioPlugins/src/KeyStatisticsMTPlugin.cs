@@ -867,6 +867,7 @@ namespace Weldalio.Plugins
                     var systemSelected = KeyStaticsConfigManager.KeyStaticsManagerInstance.GetSystemSelectedConfig(MarketKey);
                     KeyStaticsConfigManager.KeyStaticsManagerInstance.IndicatorChanged(systemSelected.ToArray(), MarketKey);
                     _KeyStatisticsViewModel.UpdateAcrossItem();
+                    this.CastMessage(new KeyStatisticsFieldsArgs(this, null) { MarketKey = this.MarketKey });
                     return new Newtonsoft.Json.Linq.JObject { ["success"] = true };
                 }
 
@@ -906,6 +907,7 @@ namespace Weldalio.Plugins
 
                     KeyStaticsConfigManager.KeyStaticsManagerInstance.IndicatorChanged(itemsToSet.ToArray(), MarketKey);
                     _KeyStatisticsViewModel.UpdateAcrossItem();
+                    this.CastMessage(new KeyStatisticsFieldsArgs(this, null) { MarketKey = this.MarketKey });
                     return new Newtonsoft.Json.Linq.JObject { ["success"] = true };
                 }
 
