@@ -807,9 +807,9 @@ namespace Weldalio.Plugins
 			//数字x数字 2x2 3x3
 			if (string.IsNullOrWhiteSpace(layoutName)) return null;
 
-			// This test is case-sensitive and runs before lowercasing, so only a lowercase 'x'
-			// enters the grid branch. Text such as "2X3" goes on to the enum lookup.
-			if (layoutName.Contains("x"))
+			// This test runs on the lowercased text, so either 'x' or 'X' enters the grid branch.
+			// Text such as "2X3" is parsed as a grid, the same as in Generate.
+			if (layoutName.ToLower().Contains("x"))
 			{
 				var rowcolcount = layoutName.ToLower().Split('x');
 				if (rowcolcount.Length == 2)
