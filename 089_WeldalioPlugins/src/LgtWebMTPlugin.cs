@@ -31,6 +31,7 @@ namespace Weldalio.Plugins
         /// Must be set before StartDataFeed needs a URL, since it is called without a null check.
         /// </summary>
         public GetUrlDelegate OnGetUrl;
+        private bool _isUrlBuilt;
         protected readonly CefWinformBrowser _cefWinformBrowser = new();
         public override bool isLogicSealMember { get; set; } = true;
 
@@ -93,13 +94,14 @@ namespace Weldalio.Plugins
                     _SubscribeRTKData(sec);
                 }
             }
-            // Reloads only after a security change or when no URL is set yet, so a plain restart
+            // Reloads only after a security change or when no URL has been built yet, so a plain restart
             // of the feed keeps the page where it is.
-            if (IsSecurityChanged|| Url == null)
+            if (IsSecurityChanged|| Url == null || (!_isUrlBuilt && OnGetUrl != null))
             {
                 Url = OnGetUrl(PluginSecurity);
                 SetMainUrl(Url);
                 IsSecurityChanged = false;
+                _isUrlBuilt = true;
             }
         }
 
