@@ -405,13 +405,12 @@ namespace Weldalio.Plugins
             get
             {
                 DateTime serveTime = DataCenter.Current.ServerTimeV2;
-                // Compares against Date, which only SetDate assigns; SelectedDate, used for the
-                // request URL, is also assigned in StartDataFeed. Until SetDate has run, Date is
-                // DateTime.MinValue and this returns false, which also stops the timer refresh and
-                // the auction-time masking.
-                return Date.Year == serveTime.Year
-                  && Date.Month == serveTime.Month
-                  && Date.Day == serveTime.Day;
+                // Compares against SelectedDate, the date used for the request URL, which both
+                // SetDate and StartDataFeed assign. This result gates the timer refresh and the
+                // auction-time masking.
+                return SelectedDate.Year == serveTime.Year
+                  && SelectedDate.Month == serveTime.Month
+                  && SelectedDate.Day == serveTime.Day;
             }
         }
     }
