@@ -726,7 +726,7 @@ namespace Weldalio.Plugins
                     }
                     else if (reader.TokenType == JsonTokenType.Number)
                     {
-                        return reader.GetString() + "%"; //以百分比的形式显示
+                        return Encoding.UTF8.GetString(reader.ValueSpan.ToArray()) + "%"; //以百分比的形式显示
                     }
                 }
                 catch (Exception e)
@@ -780,7 +780,12 @@ namespace Weldalio.Plugins
                 return;
             }
 
-            var xmlreply = await Globals.HttpGetStringAsync(string.Format(urlFormat, "21", this._security.Code), false);
+            var requestSecurity = this._security;
+            var xmlreply = await Globals.HttpGetStringAsync(string.Format(urlFormat, "21", requestSecurity.Code), false);
+            if (requestSecurity != this._security)
+            {
+                return;
+            }
 
             update_data(xmlreply, false);
 
