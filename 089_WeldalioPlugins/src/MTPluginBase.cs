@@ -111,7 +111,7 @@ namespace Weldalio.Plugins
                     }
                 }
                 _mTPluginContent = value;
-                if (MTPluginTitleBar !=null)
+                if (MTPluginTitleBar !=null && !this.mainDockPanel.Children.Contains(MTPluginTitleBar))
                 {
                     Weldalio.UI.Controls.DockPanelExtension.AddChild(this.mainDockPanel, MTPluginTitleBar, Dock.Top);
                 }
