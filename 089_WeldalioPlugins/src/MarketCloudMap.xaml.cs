@@ -134,13 +134,17 @@ namespace Weldalio.Plugins
 
         private void MarketCloudMap_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
+            if (e.OldValue is MarketCloudMapViewModel oldViewModel)
+            {
+                oldViewModel.PropertyChanged -= ViewModel_PropertyChanged;
+            }
             var marketCloudMapViewModel = e.NewValue as MarketCloudMapViewModel;
             if (marketCloudMapViewModel != null)
             {
-                EventAggregator = marketCloudMapViewModel.MultiLevelTreeMapViewModel.EventAggregator;
                 // Unsubscribing first keeps the handlers from being registered twice when the data
                 // context is set again with the same aggregator.
                 UnSubscribeEvent();
+                EventAggregator = marketCloudMapViewModel.MultiLevelTreeMapViewModel.EventAggregator;
                 SubscribeEvent();
 
                 InitBackGridButton(marketCloudMapViewModel.MultiLevelTreeMapViewModel.DataModel.TreeData);
@@ -500,8 +504,8 @@ namespace Weldalio.Plugins
             var newScaleY = Math.Max(1, Math.Min(10, currentScaleY + zoomStep));
 
             // 计算缩放中心点的偏移
-            var dx = (mouseWheelPos.X - TranslateTransform.X) / currentScaleX;
-            var dy = (mouseWheelPos.Y - TranslateTransform.Y) / currentScaleY;
+            var dx = mouseWheelPos.X;
+            var dy = mouseWheelPos.Y;
 
             // 调整平移值以保持中心点位置
             var deltaX = dx * newScaleX;
