@@ -37,6 +37,8 @@ using PrefabComponent.ViewModel;
 using PrefabComponent.Model;
 using Weldalio.Context.Interface.MCP;
 using Newtonsoft.Json.Linq;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using System.Collections.Generic;
 using PageNames = Weldalio.Context.Misc.PageNames;
 using Weldalio.Plugins.Controls;
@@ -458,7 +460,7 @@ namespace Weldalio.Plugins
             // back empty rather than throwing.
             var componentData = ExecuteGetComponentData();
             var data = new Newtonsoft.Json.Linq.JArray();
-            if (componentData["fullTree"] != null)
+            if (componentData["fullTree"] != null && componentData["fullTree"].Type != JTokenType.Null)
                 data.Add(componentData["fullTree"]);
             return data;
         }
@@ -859,7 +861,7 @@ namespace Weldalio.Plugins
             if (treeData is TreeNode<IconNodeViewModel> treeNode)
             {
                 var dto = ConvertToDto(treeNode);
-                return JToken.FromObject(dto);
+                return JToken.FromObject(dto, JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new DefaultContractResolver { NamingStrategy = new CamelCaseNamingStrategy() } }));
             }
             return null;
         }
