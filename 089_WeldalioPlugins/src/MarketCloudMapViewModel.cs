@@ -442,8 +442,13 @@ namespace Weldalio.Plugins
                 dataDictionary[item.Key] = val;
             }
 
-            _tipsData[security] = dataDictionary;
-            HandleDisplayValue(security, nodeNode, requestList);
+            // The tip data, tip cells and node dictionaries are written on the UI thread, where
+            // the timed tree update writes them too.
+            await Application.Current.Dispatcher.InvokeAsync(() =>
+            {
+                _tipsData[security] = dataDictionary;
+                HandleDisplayValue(security, nodeNode, requestList);
+            });
 
             return requestList.Select(field =>
             {
@@ -543,8 +548,11 @@ namespace Weldalio.Plugins
                 // still published below.
                 if (response.StatusCode == 0 && response.Data != null)
                 {
-                    ParseData(rootNode, response.Data, updateData);
-                    MultiLevelTreeMapViewModel.DataModel.TreeData = rootNode;
+                    await Application.Current.Dispatcher.InvokeAsync(() =>
+                    {
+                        ParseData(rootNode, response.Data, updateData);
+                        MultiLevelTreeMapViewModel.DataModel.TreeData = rootNode;
+                    });
                 }
             }
             catch (Exception e)
@@ -562,9 +570,9 @@ namespace Weldalio.Plugins
             var quoteFields = new List<QuoteField>();
 
             // The position of each known indicator name decides which value in a block's list
-            // belongs to which field. Unknown names are dropped, so the list can be shorter than
-            // the indicator list. ParseNodeData then requires each value list to be no longer than
-            // this field list.
+            // belongs to which field. Unknown names keep their position with no field, and
+            // ParseNodeData skips their values. ParseNodeData requires each value list to be no
+            // longer than this field list.
             foreach (var quoteName in industryData.Indicators)
             {
                 switch (quoteName)
@@ -590,6 +598,12 @@ namespace Weldalio.Plugins
                     case "price_change_ratio_pct":
                     {
                         quoteFields.Add(QuoteFields.rise_percentage);
+                        break;
+                    }
+
+                    default:
+                    {
+                        quoteFields.Add(null);
                         break;
                     }
                 }
@@ -662,7 +676,9 @@ namespace Weldalio.Plugins
                                 continue;
                             }
 
-                            nodeModel.UpdateTime = DateTime.Now;
+                            // Batch updates are stamped as already due, so only tooltip
+                            // refreshes hold a leaf back.
+                            nodeModel.UpdateTime = DateTime.Now.AddMinutes(-5);
                             ParseNodeData(nodeModel, quoteFields, stock.Value);
                         }
                     }
@@ -742,11 +758,14 @@ namespace Weldalio.Plugins
             foreach (var data in dataList)
             {
                 var quoteField = quoteFields[index];
-                var displayValue = FormatDisplayValue(quoteField, data);
+                if (quoteField != null)
+                {
+                    var displayValue = FormatDisplayValue(quoteField, data);
 
 
-                model.DisplayDataDirectory[quoteField] = displayValue;
-                model.NodeDataDirectory[quoteField] = data;
+                    model.DisplayDataDirectory[quoteField] = displayValue;
+                    model.NodeDataDirectory[quoteField] = data;
+                }
 
                 index++;
             }
