@@ -148,6 +148,8 @@ namespace Weldalio.Plugins
 
         private async Task SetTitleTextAsync()
         {
+            try
+            {
             if (!MapViewContext.Any())
             {
                 List<QuoteField> fields = new List<QuoteField> { QuoteFields.security_name };
@@ -163,6 +165,10 @@ namespace Weldalio.Plugins
                         }
                     }
                 }
+            }
+            }
+            catch (Exception)
+            {
             }
 
             // The work after the await may finish off the UI thread, so the label is set through

@@ -95,6 +95,8 @@ namespace Weldalio.Plugins
 
             // Fetches names only while the cache is empty; a failed or empty reply leaves it
             // empty, so the next change retries.
+            try
+            {
             if (MapViewContext.Count <= 0)
             {
                 var fields = new List<QuoteField>() { QuoteFields.security_name };
@@ -110,9 +112,17 @@ namespace Weldalio.Plugins
                     }
                 }
             }
+            }
+            catch (Exception)
+            {
+            }
 
             this.Dispatcher.BeginInvoke(new Action(()=> 
             {
+                if (!ListSecurities.Contains(this.ViewDataContext.Security))
+                {
+                    return;
+                }
                 // Shows "--" when the name is missing or empty.
                 var intradayTitle = this.MapViewContext.ContainsKey(this.ViewDataContext.Security) && this.MapViewContext[this.ViewDataContext.Security] != string.Empty ? this.MapViewContext[this.ViewDataContext.Security] : "--";
                 _pluginTitleBar.TitleLabel.SetText(Languages.GetCurrentLanguageText("分析图（"+ intradayTitle + "）", false, false));
