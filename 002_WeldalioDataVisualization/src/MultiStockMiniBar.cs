@@ -185,7 +185,7 @@ namespace Weldalio.DataVisualization
                 dic.TryGetValue(QuoteFields.rise_percentage, out value);
                 // The arrow follows the raw percentage value and not the formatted text, so a
                 // value that prints as "--" can still show an arrow unless it is NaN or zero.
-                SetArrow((double)value);
+                SetArrow(value.ValueAsDouble());
             }
         }
         private void SetArrow(double value)
@@ -210,6 +210,8 @@ namespace Weldalio.DataVisualization
             if (!IsVisible)
                 return;
             var reply = new RealtimeReplyData(await NewProtocol.DataCenter.RequestRealtimeV2(security, fields), _req_field.ToList(), null);
+            if (!IsVisible)
+                return;
             // The push subscription starts only after a snapshot for this security came back, so
             // live values always land on labels that were filled first.
             if (reply.data.TryGetValue(security, out var dic))

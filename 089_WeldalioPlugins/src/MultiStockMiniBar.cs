@@ -255,11 +255,10 @@ namespace Weldalio.Plugins
                 // bare.
                 riseperclab.Content = risep == "--" ? risep : risep + "%";
                 riseperclab.SetForegroundKey(FieldColorKeyCoverter.Convert(security, QuoteFields.rise_percentage, dic, FieldValueColor.Data));
-                // result is the boxed rise percentage and is cast straight to double, so a value
-                // of another type or null throws here even though the text above was formatted
-                // through ValueAsDouble.
+                // result is the boxed rise percentage and is converted through ValueAsDouble, as
+                // for the text above.
                 dic.TryGetValue(QuoteFields.rise_percentage, out var result);
-                SetArrow((double)result);
+                SetArrow(result.ValueAsDouble());
             }
         }
         private void BindMarkEvent(bool value)
@@ -296,6 +295,8 @@ namespace Weldalio.Plugins
             // after this await is not returned to any caller; the view may also have been hidden
             // or switched security by the time the reply arrives.
             var datas = await NewProtocol.DataCenter.RequestRealtimeV2(security, fields, "");
+            if (IsVisible == false)
+                return;
             UpdateNumberOrTextMark();
             RealtimeReplyData datadic = new RealtimeReplyData(datas, _req_field);
 
