@@ -236,6 +236,12 @@ namespace Weldalio.Plugins
                 {
                     data[QuoteFields.stop_brand] =
                         reply.find_data_by_security_and_field(Security, QuoteFields.stop_brand);
+                    var stopBrandNew = data[QuoteFields.stop_brand].ValueAsString();
+                    if (stopBrandNew.Length >= 2)
+                    {
+                        stopBrandNew = stopBrandNew.Substring(0, 2);
+                    }
+                    Dispatcher.Invoke(new Action(() => StopBrandStr = stopBrandNew));
                 }
             }
         }
@@ -287,9 +293,13 @@ namespace Weldalio.Plugins
                     }
                 }
 
-                // do_request is not awaited, so its errors are handled inside it rather than by
-                // the catch here, and the subscription starts before the first reply arrives.
-                do_request();
+                // do_request is not awaited, so its errors are reported by the continuation rather
+                // than by the catch here, and the subscription starts before the first reply arrives.
+                do_request().ContinueWith(t => StatisticApmCenter.Instance.GenerateWidgetApmInfo(new WidgetStatisticInfo
+                {
+                    WidgetName = nameof(NewBidAskBoardMTPlugin),
+                    Business = nameof(do_request)
+                }, t.Exception), TaskContinuationOptions.OnlyOnFaulted);
                 do_subscription();
             }
             catch (Exception ex)
