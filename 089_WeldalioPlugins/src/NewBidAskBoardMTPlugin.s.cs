@@ -338,9 +338,23 @@ namespace Weldalio.Plugins
                 VeldaFenManager.Switcher.IsSwitchOn = !VeldaFenManager.Switcher.IsSwitchOn;
             };
 
-            // This handler subscribes to a static event and is never removed here, so the manager
-            // holds a reference to this plugin for as long as it lives.
-            VeldaFenManager.OnEntryNeedTips += () =>
+            // This handler subscribes to a static event while the plugin is loaded and is removed
+            // on unload, so the manager holds no reference to a plugin that has left the tree.
+            Loaded += (s, e) =>
+            {
+                VeldaFenManager.OnEntryNeedTips -= ShowInnerTradeEntryTips;
+                VeldaFenManager.OnEntryNeedTips += ShowInnerTradeEntryTips;
+            };
+            Unloaded += (s, e) => VeldaFenManager.OnEntryNeedTips -= ShowInnerTradeEntryTips;
+            if (IsLoaded)
+            {
+                VeldaFenManager.OnEntryNeedTips -= ShowInnerTradeEntryTips;
+                VeldaFenManager.OnEntryNeedTips += ShowInnerTradeEntryTips;
+            }
+        }
+
+        private void ShowInnerTradeEntryTips()
+        {
             {
                 // The tip is shown only while the switch icon is visible, otherwise the popup
                 // would point at a collapsed element.
@@ -356,7 +370,7 @@ namespace Weldalio.Plugins
                 toolTip.PlacementTarget = InnerTradeSwitch;
                 // The tip text stays for 5, in the units CalloutPopup.Show uses.
                 toolTip.Show("记得来这里找我哦~", 5);
-            };
+            }
         }
 
         private static WeldalioIcon InitRightImage(ImageType imageType)

@@ -49,7 +49,22 @@ namespace Weldalio.Widgets
                 VeldaFenManager.Switcher.IsSwitchOn = !VeldaFenManager.Switcher.IsSwitchOn;
             };
 
-            VeldaFenManager.OnEntryNeedTips += () =>
+            // The tip handler is held by the static manager only while the widget is loaded.
+            Loaded += (s, e) =>
+            {
+                VeldaFenManager.OnEntryNeedTips -= ShowInnerTradeEntryTips;
+                VeldaFenManager.OnEntryNeedTips += ShowInnerTradeEntryTips;
+            };
+            Unloaded += (s, e) => VeldaFenManager.OnEntryNeedTips -= ShowInnerTradeEntryTips;
+            if (IsLoaded)
+            {
+                VeldaFenManager.OnEntryNeedTips -= ShowInnerTradeEntryTips;
+                VeldaFenManager.OnEntryNeedTips += ShowInnerTradeEntryTips;
+            }
+        }
+
+        private void ShowInnerTradeEntryTips()
+        {
             {
                 // The tip is shown only next to a visible switch.
                 if (InnerTradeSwitch.Visibility != Visibility.Visible)
@@ -71,7 +86,7 @@ namespace Weldalio.Widgets
                 popup.PlacementTarget = InnerTradeSwitch;
                 // The popup closes after the given duration of 5.
                 popup.Show("记得来这里找我哦~", 5);
-            };
+            }
         }
 
         WeldalioIcon InitRightImage(ImageType imageType)
