@@ -78,7 +78,7 @@ namespace Weldalio.Plugins
             {
                 return;
             }
-            templateGrid.ShowGridLines = true;
+            templateGrid.ShowGridLines = false;
 
             // GridLength equality compares both value and unit. Only columns sized exactly 1* keep
             // their width; all others, including 2* or Auto, are collapsed to zero.
