@@ -33,9 +33,9 @@ namespace Weldalio.Plugins
 
         public string Title
         {
-            // Throws if the content was never set, because the parameterless constructor leaves
-            // Content null.
-            get { return _titleLabel.Content.ToString(); }
+            // Returns an empty title if the content was never set, because the parameterless
+            // constructor leaves Content null.
+            get { return _titleLabel.Content == null ? string.Empty : _titleLabel.Content.ToString(); }
 
             set { _titleLabel.Content = value; }
         }
