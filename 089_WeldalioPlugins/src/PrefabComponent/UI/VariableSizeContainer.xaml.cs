@@ -19,6 +19,7 @@ namespace PrefabComponent.UI {
     {
         private RecursiveLayouter _mainContent;
         private List<RecursiveLayouter> _childs;
+        private readonly List<System.Action> _sizeChangedRemovals = new List<System.Action>();
 
 
         #region public
@@ -88,8 +89,8 @@ namespace PrefabComponent.UI {
         /// UIElement集合
         /// </summary>
         public List<RecursiveLayouter> Contents {
-            get => (List<RecursiveLayouter>)GetValue(ConfigProperty);
-            set => SetValue(ConfigProperty, value);
+            get => (GetValue(ContentsProperty) as List<UIElement>)?.OfType<RecursiveLayouter>().ToList();
+            set => SetValue(ContentsProperty, value?.Cast<UIElement>().ToList());
         }
 
 
@@ -134,6 +135,7 @@ namespace PrefabComponent.UI {
                             // Every row and column height or width change, including splitter
                             // drags, goes to LayoutOnSizeChanged.
                             dpd.AddValueChanged(row, LayoutOnSizeChanged);
+                            _sizeChangedRemovals.Add(() => dpd.RemoveValueChanged(row, LayoutOnSizeChanged));
                         }
 
                         layouter.ActualGrid.Children.Add(new_child);
@@ -164,6 +166,7 @@ namespace PrefabComponent.UI {
                         if (dpd != null)
                         {
                             dpd.AddValueChanged(col, LayoutOnSizeChanged);
+                            _sizeChangedRemovals.Add(() => dpd.RemoveValueChanged(col, LayoutOnSizeChanged));
                         }
 
                         layouter.ActualGrid.ColumnDefinitions.Add(col);
@@ -291,6 +294,11 @@ namespace PrefabComponent.UI {
         private void OnConfigChanged(LayoutModel layoutConfig)
         {
             // The old tree's children are released before the new one is built.
+            foreach (var removeHandler in _sizeChangedRemovals)
+            {
+                removeHandler();
+            }
+            _sizeChangedRemovals.Clear();
             _mainContent?.ActualGrid.Children.Clear();
             InitGird(layoutConfig);
 
