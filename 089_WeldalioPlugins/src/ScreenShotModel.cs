@@ -119,7 +119,28 @@ namespace Weldalio.Plugins
                 PixelFormats.Default);
 
             // Rendering is at 96 DPI, so one device-independent unit maps to one pixel.
-            renderBitmap.Render(element); // 进行渲染
+            if (scaleFactor == 1.0)
+            {
+                renderBitmap.Render(element); // 进行渲染
+            }
+            else
+            {
+                // Other scale factors draw the view through a scale transform so it fills the
+                // scaled bitmap.
+                var scaledVisual = new DrawingVisual();
+                using (var scaledContext = scaledVisual.RenderOpen())
+                {
+                    scaledContext.PushTransform(new ScaleTransform(scaleFactor, scaleFactor));
+                    var viewRect = new Rect(0, 0, element.ActualWidth, element.ActualHeight);
+                    scaledContext.DrawRectangle(new VisualBrush(element)
+                    {
+                        Viewbox = viewRect,
+                        ViewboxUnits = BrushMappingMode.Absolute
+                    }, null, viewRect);
+                }
+
+                renderBitmap.Render(scaledVisual);
+            }
 
             // The 60-pixel bottom padding makes room for the header band, since the captured image
             // is drawn shifted 60 pixels down.
