@@ -61,8 +61,16 @@ public class StockNoteContentView : UserControl
     {
         DataContextChanged += (s, e) =>
         {
+            if (e.OldValue is StockNoteViewModel oldVm)
+            {
+                oldVm.Notes.CollectionChanged -= SubscribeNotesCollectionChanged;
+            }
             if (e.NewValue is StockNoteViewModel vm)
             {
+                if (!Core.Security.IsNullOrBad(_curSecurity))
+                {
+                    vm.Security = _curSecurity;
+                }
                 // Removing before adding keeps a single subscription when the same view model is
                 // assigned again, so each added note creates only one item view.
                 vm.Notes.CollectionChanged -= SubscribeNotesCollectionChanged;
@@ -193,6 +201,22 @@ public class StockNoteContentView : UserControl
         // The title group is docked right so it can be hidden on its own when the bar gets narrow.
         _mainConfirmPanel.AddChild(_titlePanel, Dock.Right);
         DependencyPropertyDescriptor.FromProperty(FrameworkElement.ActualWidthProperty, typeof(DockPanel)).AddValueChanged(_mainConfirmPanel, OnWidthChanged);
+        Loaded += (s, e) =>
+        {
+            var widthDescriptor = DependencyPropertyDescriptor.FromProperty(FrameworkElement.ActualWidthProperty, typeof(DockPanel));
+            widthDescriptor.RemoveValueChanged(_mainConfirmPanel, OnWidthChanged);
+            widthDescriptor.AddValueChanged(_mainConfirmPanel, OnWidthChanged);
+            OnWidthChanged(_mainConfirmPanel, EventArgs.Empty);
+            var colorDescriptor = DependencyPropertyDescriptor.FromProperty(TagProperty, typeof(ColorOnlyButton));
+            colorDescriptor.RemoveValueChanged(selectColorControl, OnColorChanged);
+            colorDescriptor.AddValueChanged(selectColorControl, OnColorChanged);
+            OnColorChanged(selectColorControl, EventArgs.Empty);
+        };
+        Unloaded += (s, e) =>
+        {
+            DependencyPropertyDescriptor.FromProperty(FrameworkElement.ActualWidthProperty, typeof(DockPanel)).RemoveValueChanged(_mainConfirmPanel, OnWidthChanged);
+            DependencyPropertyDescriptor.FromProperty(TagProperty, typeof(ColorOnlyButton)).RemoveValueChanged(selectColorControl, OnColorChanged);
+        };
         return _mainConfirmPanel;
     }
 
