@@ -118,6 +118,8 @@ namespace Weldalio.Plugins
 
             _currentSecurity = marketCode;
             string securityName = await GetSecurityNamesync(sec);
+            if (!string.Equals(_currentSecurity, marketCode, StringComparison.Ordinal))
+                return;
             // Code 600000 and name ABC give "600000 ABC"; an empty name leaves a trailing space.
             _currentSecurityName = $"{sec.Code} {securityName}";
             Refresh(false);
