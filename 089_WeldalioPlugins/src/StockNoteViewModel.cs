@@ -303,9 +303,8 @@ namespace Weldalio.Plugins
             }
             if (!GeneralSettings.IsGlobalMode)
             {
-                // In per-stock mode current may be null; CreateStockNoteList would then throw on
-                // item.Security, so callers rely on the store returning an entry for any security.
-                list.Add(current);
+                // In per-stock mode current may be null; it is then left out of the list.
+                if (current != null) list.Add(current);
             }
             else
             {
@@ -320,10 +319,9 @@ namespace Weldalio.Plugins
             }
             var lastSecurity = security;
             var noteNameList = await CreateStockNoteList(list);
-            // LoadNotes can be re-entered while the name lookup is awaited, but lastSecurity is a
-            // copy of the parameter, so this check never returns early; a slower older call can
-            // still clear and refill Notes after a newer one.
-            if (lastSecurity != security) return;
+            // LoadNotes can be re-entered while the name lookup is awaited; in per-stock mode a
+            // call whose stock is no longer current returns without touching Notes.
+            if (!GeneralSettings.IsGlobalMode && lastSecurity != Security) return;
             Notes.Clear();
             if (noteNameList != null)
             {
@@ -344,18 +342,17 @@ namespace Weldalio.Plugins
                 if (!Core.Security.IsNullOrBad(security))
                 {
                     var request = await GetSecurityName(new List<Core.Security>() { security });
-                    // Same as above: _last and security are both the parameter, so the check
-                    // cannot detect that Security changed during the await.
-                    if (_last != security) return;
-                    // For a valid security the placeholder is tied to the store's existing entry,
-                    // which may be null; for a bad security it keeps the fresh SecurityStickyNote
-                    // built above.
-                    stickyNote = PluginHelps.StickyNoteManager.GetStickyNote(security);
+                    // Same as above: in per-stock mode a call whose stock is no longer current
+                    // returns without adding the placeholder.
+                    if (!GeneralSettings.IsGlobalMode && _last != Security) return;
+                    // For a valid security the placeholder is tied to the store's existing entry
+                    // when there is one; otherwise it keeps the fresh SecurityStickyNote built above.
+                    stickyNote = PluginHelps.StickyNoteManager.GetStickyNote(security) ?? stickyNote;
                     securityName = request[security];
                 }
                 var item = new StockNoteItem()
                 {
-                    TimeStamp = DateTime.Now.ToString("yyyy年MM月dd日 tt HH:mm:ss"),
+                    TimeStamp = DateTime.Now.ToString("yyyy年MM月dd日 tt HH:mm:ss", CultureInfo.GetCultureInfo("zh-CN")),
                     Content = string.Empty,
                     Title = string.Empty,
                     SecurityCode = Security,
@@ -374,13 +371,15 @@ namespace Weldalio.Plugins
         }
         public async void AddNewNoteToList()
         {
-            // Also async void; a stock change during the name lookup makes Security differ between
-            // the lookup and request[Security], which would throw KeyNotFoundException.
+            // Also async void; a stock change during the name lookup ends the call without
+            // adding a note.
+            var security = Security;
             var request = await GetSecurityName(new List<Core.Security>() { Security });
+            if (security != Security) return;
             var note = PluginHelps.StickyNoteManager.GetStickyNote(Security);
             var newItem = new StockNoteItem()
             {
-                TimeStamp = DateTime.Now.ToString("yyyy年MM月dd日 tt HH:mm:ss"),
+                TimeStamp = DateTime.Now.ToString("yyyy年MM月dd日 tt HH:mm:ss", CultureInfo.GetCultureInfo("zh-CN")),
                 Content = string.Empty,
                 Title = string.Empty,
                 SecurityCode = Security,
@@ -388,7 +387,7 @@ namespace Weldalio.Plugins
                 SecurityColor = Sdk.Helpers.GetSelfStockBrushColorKey(Security),
                 IsVisible = true,
                 IsModified = true,
-                StickyNote = note
+                StickyNote = note ?? new SecurityStickyNote(Security)
             };
             Notes.Add(newItem);
             IsTitleModified = false;
@@ -400,7 +399,7 @@ namespace Weldalio.Plugins
         {
             var notes = Notes.Where(it => it.SecurityCode == security);
             var note = notes.FirstOrDefault();
-            if(note!=null && note.StickyNote.Title!=Title)
+            if(note!=null && note.Title!=Title)
             {
                 foreach (var item in notes)
                 {

@@ -247,7 +247,7 @@ namespace Weldalio.Sdk.MCP.ToosEngine.Tools
             // The timestamp string is the only key for a note: update and delete match it by exact
             // string equality. Two adds within the same second for one stock therefore get equal
             // keys, and a later update or delete acts on whichever FirstOrDefault finds first.
-            var timeStamp = DateTime.Now.ToString("yyyy年MM月dd日 tt HH:mm:ss");
+            var timeStamp = DateTime.Now.ToString("yyyy年MM月dd日 tt HH:mm:ss", System.Globalization.CultureInfo.GetCultureInfo("zh-CN"));
             var notesToAdd = new List<StickyNote>
             {
                 new StickyNote
