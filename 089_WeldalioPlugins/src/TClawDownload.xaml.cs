@@ -26,6 +26,7 @@ namespace Weldalio.Plugins
         /// </summary>
         private async void TClawDownload_Loaded(object sender, RoutedEventArgs e)
         {
+            Loaded -= TClawDownload_Loaded;
             LauncherConfig.Load();
             await _vm.RunAsync();
         }
