@@ -177,7 +177,7 @@ namespace Weldalio.Plugins
                 }
                 await Task.Run(delegate
                 {
-                    _mcpServerProcess = ProcessHelper.StartProcessNoInherit((exePath ?? ""), "", Path.Combine(baseDir, "modules\\StockData"), 0);
+                    _mcpServerProcess = ProcessHelper.StartProcessNoInherit((exePath ?? ""), "", Path.Combine(baseDir, "modules\\MCPServer"), 0);
                 });
             }
             catch (Exception ex)
