@@ -105,7 +105,7 @@ public class TextFormattingHelper
         }
         FormattedText tempFormattedText = new FormattedText(Weldalio.UI.Theme.Languages.GetCurrentLanguageText(Text, useJupName: true), 
                 System.Globalization.CultureInfo.CurrentCulture, FlowDirection, Typeface, FontSize, Foreground, 
-                pixelsPerDip: VisualTreeHelper.GetDpi(System.Windows.Application.Current.MainWindow).PixelsPerDip);
+                pixelsPerDip: System.Windows.Application.Current.MainWindow is Window mainWindow ? VisualTreeHelper.GetDpi(mainWindow).PixelsPerDip : 1.0);
 
         // Zero or negative sizes are not applied, because FormattedText rejects them, so an
         // unmeasured box leaves the text unconstrained.
@@ -130,7 +130,7 @@ public class TextFormattingHelper
         // 尝试不同的字体大小，找到一个适合的FontSize
         
         // 初始字体大小
-        double bestFontSize  = MaxFontSize;
+        double bestFontSize  = MinFontSize;
 
         // 二分法调整字体大小
         double minFontSize = MinFontSize;
@@ -149,8 +149,8 @@ public class TextFormattingHelper
                 System.Globalization.CultureInfo.CurrentCulture, FlowDirection, Typeface, midFontSize, Foreground, 
                 pixelsPerDip: VisualTreeHelper.GetDpi(System.Windows.Application.Current.MainWindow).PixelsPerDip);
 
-            // Both width and height must fit; if no size fits, bestFontSize stays at MaxFontSize
-            // rather than MinFontSize.
+            // Both width and height must fit; if no size fits, bestFontSize stays at MinFontSize
+            // rather than MaxFontSize.
             if (tempFormattedText.Width <= availableWidth && tempFormattedText.Height <= availableHeight)
             {
                 // 适合的最大字体大小
