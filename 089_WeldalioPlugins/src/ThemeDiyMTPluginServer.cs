@@ -112,6 +112,10 @@ namespace Weldalio.Plugins
             win.EnableEscapeQuit();
             win.HideMaxAndMinBtn();
             win.SetTitleContent("主题管理");
+            if (LogicalTreeHelper.GetParent(Plugin) is System.Windows.Controls.Panel oldPanel)
+            {
+                oldPanel.Children.Remove(Plugin);
+            }
             win.Content = Plugin;
             win.Show();
         }
