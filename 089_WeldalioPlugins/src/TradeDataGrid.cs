@@ -209,7 +209,7 @@ namespace Weldalio.Plugins
                 return;
             }
 
-            double currentYPosition = rect.Height;
+            double currentYPosition = Math.Floor(rect.Height / RowHeight + 1e-6) * RowHeight;
             // The last table row sits at the bottom; the loop stops once the space above is used
             // up, so older rows are clipped.
             for (int i = sourceTable.Rows.Count - 1; i >= 0 && currentYPosition > 0; currentYPosition -= RowHeight, i--)
@@ -232,7 +232,7 @@ namespace Weldalio.Plugins
                         var dataOfRow = item as TradeHistoryItemDataValue;
                         var value = dataOfRow.m_value;
                         var foreground = Theme.Brushes[dataOfRow.foreground_key];
-                        var font = Theme.Fonts[FontKeys.Normal];
+                        var font = Theme.Fonts[column.fontSize];
                         var formattedText = Theme.Fonts.MakeFormattedText(value, foreground, font);
                         var Y = ChartHelpers.fix_delta_value(currentYPosition - RowHeight + (RowHeight - formattedText.Height) / 2);
                         // A 4-unit padding keeps the text off the column edge.

@@ -21,8 +21,8 @@ namespace Weldalio.Widgets.TradeHistory
             }
 			Brush brush = Theme.Brushes[BrushKeys.T2];
 
-			// Index is counted from the top, while TradeSeries fills rows from the bottom. The two
-			// line up only when the height is an exact multiple of rowHeight.
+			// Index is counted from the top, and TradeSeries places its rows on the same whole
+			// multiples of rowHeight.
 			dc.DrawRectangle(brush, null, new Rect(0, (Index * rowHeight).fix_delta_value(), rect.Width, rowHeight));
             dc.Close();
         }

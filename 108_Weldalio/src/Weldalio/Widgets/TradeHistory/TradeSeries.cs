@@ -16,8 +16,8 @@ namespace Weldalio.Widgets.TradeHistory
     class TradeSeries : DrawingVisual
     {
         /// <summary>
-        /// Draws rows from the last table row upward, filling from the bottom of rect. The newest
-        /// row sits at the bottom, and older rows are dropped once the height runs out. Each row's
+        /// Draws rows from the last table row upward, filling from the last whole row of rect. The
+        /// newest row sits at the bottom, and older rows are dropped once the height runs out. Each row's
         /// ItemArray is matched to columns by position, so a row with more items than columns
         /// throws.
         /// </summary>
@@ -29,9 +29,9 @@ namespace Weldalio.Widgets.TradeHistory
                 dc.Close();
                 return;
             }
-            var tmpheight = rect.Height;
-            // tmpheight is the bottom edge of the current row. A partially visible top row is
-            // still drawn and gets clipped.
+            var tmpheight = Math.Floor(rect.Height / RowHeight + 1e-6) * RowHeight;
+            // tmpheight is the bottom edge of the current row. Rows start at whole multiples of
+            // RowHeight from the top, where the selection and hover bands are drawn.
             for (var i = sourceTable.Rows.Count - 1; i >= 0 && tmpheight > 0; tmpheight -= RowHeight, i--)
             {
                 // This is an int, and width is truncated to whole pixels when added, so columns
@@ -54,7 +54,7 @@ namespace Weldalio.Widgets.TradeHistory
                     {
                         if (item is TradeHistoryItemDataValue itemValue)
                         {
-                            var text = Theme.Fonts.MakeFormattedText(itemValue.m_value, Theme.Brushes[itemValue.foreground_key], Theme.Fonts[FontKeys.Normal]);
+                            var text = Theme.Fonts.MakeFormattedText(itemValue.m_value, Theme.Brushes[itemValue.foreground_key], Theme.Fonts[column.fontSize]);
                             var textoffsetY = (tmpheight - RowHeight + (RowHeight - text.Height) / 2).fix_delta_value();
                             // Right-aligned text gets a 4 px inset. For example, Width 80 and text
                             // width 30 at tmpwidth 0 place it at X=46.
