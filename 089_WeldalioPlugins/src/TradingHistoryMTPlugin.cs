@@ -607,9 +607,12 @@ public partial class TradingHistoryMTPlugin : MTPluginBase<TradingHistoryMTOptio
             time = RowCount - 1;
         }
 
-        if (key == Key.Up && !IsKeyOrPageUp)
+        if (key == Key.Up)
         {
-            DoKeyUp(time);
+            if (!IsKeyOrPageUp)
+            {
+                DoKeyUp(time);
+            }
         }
         else
         {
@@ -670,9 +673,15 @@ public partial class TradingHistoryMTPlugin : MTPluginBase<TradingHistoryMTOptio
                 _fields = TradeFieldsKCB;
             }
 
+            Security requestSecurity = _security;
             DataResponseV2 rsp_v2 = await NewProtocol.DataCenter.RequestTradeHistoryV2(_security, curInfo.Key, count + 2,
                 _fields);
             TradeHistoryReplyData reply = await Task.Run(() => TrendDetailsDataCache.FromDataResponseV2(rsp_v2));
+            if (!requestSecurity.Equals(_security))
+            {
+                IsKeyOrPageUp = false;
+                return;
+            }
             // 加载数据过程中通过服务器推送返回了数据
             int oldBigCount = GetBigDataListCount();
             DoHistoryData(reply, KeyAction.Up);
