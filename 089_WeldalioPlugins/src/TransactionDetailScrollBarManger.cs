@@ -43,6 +43,7 @@ namespace Weldalio.Plugins
                     return;
 
                 _viewport_size = value;
+                _value = Math.Max(0, Math.Min(_value, maximum));
 
                 OnPropertyChanged("actual_maximum");
                 OnPropertyChanged("viewport_size");
@@ -64,6 +65,7 @@ namespace Weldalio.Plugins
                     return;
 
                 _maximum = value;
+                _value = Math.Max(0, Math.Min(_value, maximum));
 
                 OnPropertyChanged("actual_maximum");
                 OnPropertyChanged("maximum");
