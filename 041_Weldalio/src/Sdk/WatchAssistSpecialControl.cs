@@ -214,7 +214,7 @@ namespace Weldalio.Sdk
 
         /// <summary>
         /// The setters only ever set this to true. The import methods write the backing fields
-        /// directly, so they leave it as it was, apart from the Tick assignment in ImportConfig.
+        /// directly, so they leave it as it was.
         /// </summary>
         public bool IsUpdated { get; set; }
 
@@ -263,8 +263,7 @@ namespace Weldalio.Sdk
             _endValue = GetValue(xe.Attribute("EndValue").Value as string, ValueType);
             _minValue = GetValue(xe.Attribute("MinValue").Value as string, ValueType);
             _maxValue = GetValue(xe.Attribute("MaxValue").Value as string,ValueType);
-            // This goes through the property setter, so importing sets IsUpdated to true.
-            Tick = GetValue(xe.Attribute("Tick").Value as string,ValueType);
+            _tick = GetValue(xe.Attribute("Tick").Value as string,ValueType);
             _type = xe.Attribute("Type").Value as string;          
             _decimal = GetValue(xe.Attribute("Decimal").Value as string,"int");
 

@@ -7,8 +7,7 @@ namespace Weldalio.Plugins.WatchAssist
 {
     /// <summary>
     /// Every setter below raises IsUpdated; ImportConfig and ImportMergedConfig write the backing
-    /// fields directly, so loading a config leaves IsUpdated untouched, except for Tick on plain
-    /// import.
+    /// fields directly, so loading a config leaves IsUpdated untouched.
     /// </summary>
     public class WatchAssistSpecialControl : DynamicParameterBase, IConfig<XElement>
     {
@@ -238,9 +237,9 @@ namespace Weldalio.Plugins.WatchAssist
             _endValue = GetValue(xe.Attribute("EndValue").Value, ValueType);
             _minValue = GetValue(xe.Attribute("MinValue").Value, ValueType);
             _maxValue = GetValue(xe.Attribute("MaxValue").Value, ValueType);
-            // This goes through the Tick setter, so unlike the other fields a plain import marks
-            // the control as updated.
-            Tick = GetValue(xe.Attribute("Tick").Value, ValueType);
+            // This writes the backing field, so like the other fields a plain import leaves
+            // IsUpdated untouched.
+            _tick = GetValue(xe.Attribute("Tick").Value, ValueType);
             _type = xe.Attribute("Type").Value;
             _decimal = GetValue(xe.Attribute("Decimal").Value, "int");
         }
