@@ -94,8 +94,8 @@ namespace Weldalio.Plugins.WatchAssist
             Dictionary<string, string> BlocksArr = new Dictionary<string, string>();
             foreach (var b in DiyBlocksPool.InitDiyBlocks())
             {
-                if (b.Key.Blockid.ToUpper().Contains(query_key) ||
-                    b.Value.ToUpper().Contains(query_key) ||
+                if (b.Key.Blockid.ToUpper().Contains(query_key.ToUpper()) ||
+                    b.Value.ToUpper().Contains(query_key.ToUpper()) ||
                     Helpers.SearchBlockNameByPinyin(query_key, b.Value))
                 {
                     BlocksArr.Add(b.Key.Nativeid, b.Value);
@@ -129,7 +129,7 @@ namespace Weldalio.Plugins.WatchAssist
                 {
                     break;
                 }
-                if (blocks.Key.ToUpper().Contains(query_key))
+                if (blocks.Key.ToUpper().Contains(query_key.ToUpper()))
                 {
                     Core.Security sec = new Core.Security("UFIH", blocks.Key);
                     SToBdic.TryGetValue(sec, out var tt);
@@ -144,7 +144,7 @@ namespace Weldalio.Plugins.WatchAssist
                     }
                 }
             }
-            if (BlocksArr.Count != 0 || array.Count != 0)
+            if (BlocksArr.Count != 0 || array.Count != 0 || index != 0)
             {
                 border.Visibility = Visibility.Visible;
                 ScreenTree.Visibility = Visibility.Collapsed;

@@ -153,7 +153,7 @@ namespace Weldalio.Widgets.WatchAssist
             {
                 // A local block matches when its id or name contains the query text, or when the
                 // pinyin helper matches the query against the name.
-                if (item.Key.Blockid.ToUpper().IndexOf(query_key) >= 0 || item.Value.ToUpper().IndexOf(query_key) >= 0 || Helpers.SearchBlockNameByPinyin(query_key, item.Value))
+                if (item.Key.Blockid.ToUpper().IndexOf(query_key.ToUpper()) >= 0 || item.Value.ToUpper().IndexOf(query_key.ToUpper()) >= 0 || Helpers.SearchBlockNameByPinyin(query_key, item.Value))
                 {
                     diyBlocks.Add(item.Key.Nativeid, item.Value);
                 }
@@ -198,7 +198,7 @@ namespace Weldalio.Widgets.WatchAssist
                 // Only stock links whose key contains the query are considered. A row is added
                 // only when the key maps to a block in `dic` and that block id resolves to a
                 // non-empty name.
-                if (item.Key.ToUpper().IndexOf(query_key) >= 0)
+                if (item.Key.ToUpper().IndexOf(query_key.ToUpper()) >= 0)
                 {
                     Security security = new Security("UFIH", item.Key);
                     dic.TryGetValue(security, out Block blok);
@@ -217,7 +217,7 @@ namespace Weldalio.Widgets.WatchAssist
                 }
             }
             //隐藏网格和显示搜索框
-            if (diyBlocks.Count != 0 || result_list.Count != 0)
+            if (diyBlocks.Count != 0 || result_list.Count != 0 || nums != 0)
             {
                 border.Visibility = System.Windows.Visibility.Visible;
                 ScreenTree.Visibility = Visibility.Collapsed;
