@@ -142,11 +142,22 @@ namespace Weldalio.Plugins
             {
                 _lastTotalCount = _caches.OrderData.Count;
             }
-            int result = await _caches.DoRequestMoreAsync(_valueFilterMin, _valueFilterMax, CurrentFilterMode, IsFromButtonClick);
+            try
+            {
+                int result = await _caches.DoRequestMoreAsync(_valueFilterMin, _valueFilterMax, CurrentFilterMode, IsFromButtonClick);
 
-            OnRequestReturn(result, _btnMore, _isTopToEnd);
-
-            _isRequestingMore = false;
+                OnRequestReturn(result, _btnMore, _isTopToEnd);
+                _isTopToEnd = (0 <= result && result < 7000);
+            }
+            catch
+            {
+                Dispatcher.Invoke(() => { _btnMore.IsEnabled = true; });
+                throw;
+            }
+            finally
+            {
+                _isRequestingMore = false;
+            }
         }
 
         /// <summary>
@@ -176,11 +187,22 @@ namespace Weldalio.Plugins
                 _lastTotalCountCheDan = _caches.CheDanData.Count;
             }
 
-            int result = await _caches.DoRequestMoreCheDanAsync(_valueFilterMin, _valueFilterMax, CurrentFilterMode, IsFromButtonClick);
+            try
+            {
+                int result = await _caches.DoRequestMoreCheDanAsync(_valueFilterMin, _valueFilterMax, CurrentFilterMode, IsFromButtonClick);
 
-            OnRequestReturn(result, _btnMoreCheDan, _isTopToEndCheDan);
-
-            _isRequestingCDMore = false;
+                OnRequestReturn(result, _btnMoreCheDan, _isTopToEndCheDan);
+                _isTopToEndCheDan = (0 <= result && result < 7000);
+            }
+            catch
+            {
+                Dispatcher.Invoke(() => { _btnMoreCheDan.IsEnabled = true; });
+                throw;
+            }
+            finally
+            {
+                _isRequestingCDMore = false;
+            }
         }
 
         /// <summary>
@@ -189,8 +211,8 @@ namespace Weldalio.Plugins
         /// </summary>
         private void OnRequestReturn(int returnCount, WeldalioTextButton button, bool itTopToEnd)
         {
-            // This assigns the by-value parameter only. _isTopToEnd and _isTopToEndCheDan are not
-            // changed by it.
+            // This assigns the by-value parameter only; the callers record the same result in
+            // _isTopToEnd and _isTopToEndCheDan.
             itTopToEnd = (0 <= returnCount && returnCount < 7000);
             Dispatcher.Invoke(() =>
             {
