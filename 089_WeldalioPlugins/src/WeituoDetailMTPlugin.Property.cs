@@ -315,8 +315,8 @@ namespace Weldalio.Plugins
             CDScrollBar.DataContext = CDManger;
             CDScrollBar.Orientation = Orientation.Vertical;
             CDScrollBar.SmallChange = 1;
-            // The cancel bar's visibility is bound to the manager. The mouse handlers below also
-            // set it directly.
+            // The cancel bar's visibility is bound to the manager. The mouse handlers below
+            // collapse it on leave and restore the binding on enter.
             var cdViewBinding = new Binding("visibility");
             CDScrollBar.SetBinding(UIElement.VisibilityProperty, cdViewBinding);
             var cdBinding = new Binding("value") { Mode = BindingMode.TwoWay };
@@ -404,11 +404,11 @@ namespace Weldalio.Plugins
                 Canvas.SetLeft(CDScrollBar, width - CDScrollBar.Width - 2);
             };
 
-            CDScrollBar.Visibility = Visibility.Visible;
+            CDScrollBar.SetBinding(UIElement.VisibilityProperty, cdViewBinding);
             //滚动条自动隐藏
             canvasPanel.MouseEnter += (sender, e) =>
             {
-                CDScrollBar.Visibility = Visibility.Visible;
+                CDScrollBar.SetBinding(UIElement.VisibilityProperty, cdViewBinding);
             };
             canvasPanel.MouseLeave += (sender, e) =>
             {
@@ -571,7 +571,7 @@ namespace Weldalio.Plugins
             _lastSelectOrderPanel.UnFocus();
             int nextIndex = -1;
             // Moving up past the first row wraps to the bottom of the previous column.
-            if (row + count <= 0)
+            if (row + count < (column == 0 ? 1 : 0))
             {
                 column--;
                 if (column < 0)
@@ -659,6 +659,7 @@ namespace Weldalio.Plugins
             if (width <= DefaultPanelWidth)
             {
                 _orderUniformGrid.Width = DefaultPanelWidth;
+                _cdPanel.Visibility = Visibility.Collapsed;
                 _orderGridPanel.MinWidth = 100;
                 _orderUniformGrid.MinWidth = 100;
                 columns = 1;
@@ -836,7 +837,7 @@ namespace Weldalio.Plugins
             else
             {
                 //移除多余的
-                for (int i = 0; i < CDPanelsList.Count - _viewCount; i++)
+                for (int i = 0, removeCount = CDPanelsList.Count - _viewCount; i < removeCount; i++)
                 {
                     if (_cheDanUniformGrid.Children[_cheDanUniformGrid.Children.Count - 1] is OrderPanel p)
                     {
