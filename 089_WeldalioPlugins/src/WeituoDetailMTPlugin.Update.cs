@@ -17,30 +17,35 @@ namespace Weldalio.Plugins
     public partial class WeiTuoDetailMTPlugin
     {
         #region UI
+        private int _latestWeiTuoPushCount;
+        private int _latestCheDanPushCount;
+
         /// <summary>
-        /// Coalesces pushes. While one redraw is still pending, later pushes are dropped, and the
-        /// pending one shows the count it was given.
+        /// Coalesces pushes. While one redraw is still pending, later pushes are merged into it,
+        /// and the pending one shows the latest count.
         /// </summary>
         private void UpdateWeiTuoUIPushChangedHandle(PushArgs args)
         {
+            this._latestWeiTuoPushCount = args.DataCount;
             if (this._updateWeiTuoUIPushChangedDisOp != null && this._updateWeiTuoUIPushChangedDisOp.Status == DispatcherOperationStatus.Pending)
                 return;
 
             this._updateWeiTuoUIPushChangedDisOp = Dispatcher.BeginInvoke(new System.Action(() =>
             {
-                this.UpdateWeiTuoPushUI(args.DataCount);
+                this.UpdateWeiTuoPushUI(this._latestWeiTuoPushCount);
                 UpdateConditionMarkCache(_valueMarkMin, _valueMarkMax, CurrentMarkMode);
             }), DispatcherPriority.Background);
         }
 
         private void UpdateCheDanUIPushChangedHandle(PushArgs args)
         {
+            this._latestCheDanPushCount = args.DataCount;
             if (this._updateCheDanUIPushChangedDisOp != null && this._updateCheDanUIPushChangedDisOp.Status == DispatcherOperationStatus.Pending)
                 return;
 
             this._updateCheDanUIPushChangedDisOp = Dispatcher.BeginInvoke(new System.Action(() =>
             {
-                this.UpdateCheDanPushUI(args.DataCount);
+                this.UpdateCheDanPushUI(this._latestCheDanPushCount);
                 UpdateConditionMarkCache(_valueMarkMin, _valueMarkMax, CurrentMarkMode);
             }), DispatcherPriority.Background);
         }
