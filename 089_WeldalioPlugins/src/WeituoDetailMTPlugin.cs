@@ -793,9 +793,9 @@ namespace Weldalio.Plugins
             if (order.MoneyLab.Tag is OrderPanelTagInfo tag)
             {
                 double moneyValue = tag.Value;
-                // Inputs of about 214,748 or more overflow the int multiply. Negative bounds stay
-                // negative, so they still mean unset.
-                if (IsValueValid(_valueMarkMin * 10000, _valueMarkMax * 10000, moneyValue))
+                // The multiply is done in double, so large inputs keep their value. Negative bounds
+                // stay negative, so they still mean unset.
+                if (IsValueValid(_valueMarkMin * 10000d, _valueMarkMax * 10000d, moneyValue))
                 {
                     order.MoneyLab.SetForegroundKey(BrushKeys.Pink8);
                 }

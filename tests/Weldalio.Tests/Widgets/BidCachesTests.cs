@@ -75,6 +75,22 @@ namespace Weldalio.Tests.Widgets
         }
 
         [Fact]
+        public async System.Threading.Tasks.Task A_money_filter_of_three_hundred_thousand_wan_keeps_no_smaller_order()
+        {
+            var security = new Security("USHA600000");
+            int unit = (int)security.Market.Info.ShareCountPerUnit;
+            var caches = new BidCaches { security = security };
+            caches.InitAllData(new List<Dictionary<Field, FieldValue>>
+            {
+                Row(1, 1, 10.5, 3 * unit, 1700000000),
+            }, isPush: false, isRequestMore: false);
+
+            await caches.UpdateConditionCache(300000, -1, BidMode.FilterMoney);
+
+            Assert.Empty(caches.FilterOrderDataMoney);
+        }
+
+        [Fact]
         public void Row_texts_follow_side_limits_and_amount_scale()
         {
             var buy = new BidData(10, 10.0) { Volclass = 1 };

@@ -667,9 +667,9 @@ namespace Weldalio.Widgets
                             {
                                 // The money bounds are the filter values times 10000. For example,
                                 // min 5 and max 20 keep amounts from 50000 to 200000.
-                                if (bd.Money >= FilterMin * 10000)
+                                if (bd.Money >= FilterMin * 10000d)
                                 {
-                                    if (FilterMax == -1 || bd.Money <= FilterMax * 10000)
+                                    if (FilterMax == -1 || bd.Money <= FilterMax * 10000d)
                                     {
                                         _filterOrderDataMoney.Add(new BidData(bd));
                                         addCount++;
@@ -820,9 +820,9 @@ namespace Weldalio.Widgets
                             }
                             else if (Mode.Equals(BidMode.FilterMoney))
                             {
-                                if (bd.Money >= FilterMin * 10000)
+                                if (bd.Money >= FilterMin * 10000d)
                                 {
-                                    if (FilterMax == -1 || bd.Money <= FilterMax * 10000)
+                                    if (FilterMax == -1 || bd.Money <= FilterMax * 10000d)
                                     {
                                         _filterCheDanDataMoney.Add(new BidData(bd));
                                         addCount++;
@@ -893,13 +893,13 @@ namespace Weldalio.Widgets
                     {
                         // Uses the parameters min and max, which equal FilterMin and FilterMax set
                         // just above.
-                        _filterOrderDataMoney = _orderData.Where(item => item.Money >= min * 10000 && (FilterMax == -1 || item.Money <= max * 10000)).Select((item) => new BidData(item)).ToList();
+                        _filterOrderDataMoney = _orderData.Where(item => item.Money >= min * 10000d && (FilterMax == -1 || item.Money <= max * 10000d)).Select((item) => new BidData(item)).ToList();
                         DoListSort(ref _filterOrderDataMoney, false, false);
                     }
                     //2)datd数据结构化并挑选重写赋值_filterCheDanDataMoney
                     lock (_cheDanSync)
                     {
-                        _filterCheDanDataMoney = _cheDanData.Where(item => item.Money >= min * 10000 && (FilterMax == -1 || item.Money <= max * 10000)).Select((item) => new BidData(item)).ToList();
+                        _filterCheDanDataMoney = _cheDanData.Where(item => item.Money >= min * 10000d && (FilterMax == -1 || item.Money <= max * 10000d)).Select((item) => new BidData(item)).ToList();
                         DoListSort(ref _filterCheDanDataMoney);
                     }
                 }
