@@ -176,13 +176,16 @@ namespace Module.SecurityBrief {
 
 			        var ax = new CandleRequestArgs(security, Periods.candle_financial, "0", 0L,
                     new RightArgs { Status = RightStatus.no_right }, fs, true);
-					var kx1 = DataService.Current.Provider.SendRequest(ax);
-					// user_data is set after SendRequest. The reply handler returns early if it
+					// user_data is set before SendRequest. The reply handler returns early if it
 					// finds no tuple in user_data.
 					ax.user_data = new Tuple<string, string, string, string>(GDZSTime, gdzsString, ZYYWTime,zyywlrString);
+					var kx1 = DataService.Current.Provider.SendRequest(ax);
 					kx1.RequestReplied(handle_cw_request_sub_request);
 
-					kx1.FailUI((_, a) => MessageBox.Show(a.message));
+					kx1.FailUI((a, data) => {
+						MessageBox.Show(data.message);
+						GC_Timer_Instance.GetInstance().AddNewRequest(a);
+					});
 				}
 
                 // This timer is built and given a handler, but nothing shown here starts it.
@@ -201,6 +204,7 @@ namespace Module.SecurityBrief {
         void handle_cw_request_sub_request(Requestor r, ReplyData d)
         {
             CandleRequestArgs it = r.request_args as CandleRequestArgs;
+            GC_Timer_Instance.GetInstance().AddNewRequest(r);
             var prev_args = it.user_data as Tuple<string, string, string, string>;
             if (prev_args == null)
             {
@@ -341,9 +345,9 @@ namespace Module.SecurityBrief {
 				var ax = new CandleRequestArgs(t, Periods.candle_financial, "0", 0L,
 					new RightArgs { Status = RightStatus.no_right }, req_fields, true);
 
+				ax.user_data = new Tuple<Dictionary<Field, FieldValue>, List<Field>>(prev_data, extra_field);
 				var kx2 = DataService.Current.Provider.SendRequest(ax);
 
-				ax.user_data = new Tuple<Dictionary<Field, FieldValue>, List<Field>>(prev_data, extra_field);
 				kx2.RequestReplied(handle_cw_request);
 			}
 
