@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 
 /// <summary>
 /// Brokerage account record that serializes to one XML item element and compares by account, usekey
@@ -64,15 +65,32 @@ public class AccountInfo
 	public string GetAccountStringXml()
 	{
 		// Builds a single self-closing item element with a fixed attribute order, placing each
-		// field's value directly inside its quotes.
-		return "<item account=\"" + account + "\" accounttype=\""
-			+ accounttype + "\" cursel=\""
-			+ cursel + "\" drawsel = \"" + drawsel + "\" lastsel =\"" +
-			lastsel + "\" pwd=\"" + pwd
-			+ "\" qsid=\"" + qsid
-			+ "\" qsname=\"" + qsname + "\" rzrqtype=\""
-			+ rzrqtype + "\" status=\"" + status + "\" usekey=\"" +
-			usekey + "\" username=\"" + username + "\" yybrid=\"" + yybrid + "\"/>";
+		// field's escaped value inside its quotes.
+		return "<item account=\"" + Esc(account) + "\" accounttype=\""
+			+ Esc(accounttype) + "\" cursel=\""
+			+ Esc(cursel) + "\" drawsel = \"" + Esc(drawsel) + "\" lastsel =\"" +
+			Esc(lastsel) + "\" pwd=\"" + Esc(pwd)
+			+ "\" qsid=\"" + Esc(qsid)
+			+ "\" qsname=\"" + Esc(qsname) + "\" rzrqtype=\""
+			+ Esc(rzrqtype) + "\" status=\"" + Esc(status) + "\" usekey=\"" +
+			Esc(usekey) + "\" username=\"" + Esc(username) + "\" yybrid=\"" + Esc(yybrid) + "\"/>";
+	}
+
+	private static string Esc(string value)
+	{
+		return value == null ? null : SecurityElement.Escape(value);
+	}
+
+	public override int GetHashCode()
+	{
+		unchecked
+		{
+			int hash = 17;
+			hash = hash * 31 + (account ?? string.Empty).GetHashCode();
+			hash = hash * 31 + (usekey ?? string.Empty).GetHashCode();
+			hash = hash * 31 + (qsname ?? string.Empty).GetHashCode();
+			return hash;
+		}
 	}
 
 	public override bool Equals(Object obj)

@@ -1,4 +1,5 @@
 using System;
+using System.Security;
 
 namespace Weldalio.Context.Misc
 {
@@ -8,11 +9,11 @@ namespace Weldalio.Context.Misc
     public class AccountInfo
     {
         /// <summary>
-        /// Builds an XML item by plain concatenation; values are inserted without escaping.
+        /// Builds an XML item by plain concatenation, each value escaped for its attribute.
         /// </summary>
         public string GetAccountStringXml()
         {
-            return "<item account=\"" + Account + "\" accounttype=\"" + Accounttype + "\" cursel=\"" + Cursel + "\" drawsel = \"" + Drawsel + "\" lastsel =\"" + Lastsel + "\" pwd=\"" + Pwd + "\" qsid=\"" + Qsid + "\" qsname=\"" + Qsname + "\" rzrqtype=\"" + Rzrqtype + "\" status=\"" + Status + "\" usekey=\"" + Usekey + "\" username=\"" + Username + "\" yybrid=\"" + Yybrid + "\"/>";
+            return "<item account=\"" + SecurityElement.Escape(Account) + "\" accounttype=\"" + SecurityElement.Escape(Accounttype) + "\" cursel=\"" + SecurityElement.Escape(Cursel) + "\" drawsel = \"" + SecurityElement.Escape(Drawsel) + "\" lastsel =\"" + SecurityElement.Escape(Lastsel) + "\" pwd=\"" + SecurityElement.Escape(Pwd) + "\" qsid=\"" + SecurityElement.Escape(Qsid) + "\" qsname=\"" + SecurityElement.Escape(Qsname) + "\" rzrqtype=\"" + SecurityElement.Escape(Rzrqtype) + "\" status=\"" + SecurityElement.Escape(Status) + "\" usekey=\"" + SecurityElement.Escape(Usekey) + "\" username=\"" + SecurityElement.Escape(Username) + "\" yybrid=\"" + SecurityElement.Escape(Yybrid) + "\"/>";
         }
 
         /// <summary>

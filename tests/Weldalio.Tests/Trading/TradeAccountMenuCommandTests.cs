@@ -26,5 +26,16 @@ namespace Weldalio.Tests.Trading
             Assert.Equal(("weituo_menu", "", "<account id=\"1\"/>"), (queued[0].str_cmd, queued[0].str_StockCode, queued[0].str_XMLData));
             Assert.Equal("monichaogu", queued[1].str_cmd);
         }
+
+        [Fact]
+        public void An_accounts_item_reads_back_values_with_quotes_and_ampersands()
+        {
+            var info = new global::AccountInfo("10086", "0", "1", "", "", "p\"w&d", "356", "A&B", "0", "1", "k1", "u", "");
+
+            var item = System.Xml.Linq.XElement.Parse(info.GetAccountStringXml());
+
+            Assert.Equal("p\"w&d", item.Attribute("pwd").Value);
+            Assert.Equal("A&B", item.Attribute("qsname").Value);
+        }
     }
 }
