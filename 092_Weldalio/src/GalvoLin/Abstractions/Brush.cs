@@ -33,8 +33,8 @@ namespace GalvoLin.Abstractions
                 return;
             }
 
-            // No pen was made, so Pen stays null; the looked-up brush is discarded.
-            _ = Weldalio.UI.Theme.Brushes[key];
+            // No pen was made, so build one from the looked-up brush.
+            Pen = new Pen { Brush = Weldalio.UI.Theme.Brushes[key] as Brush };
         }
     }
 
