@@ -134,5 +134,13 @@ namespace Weldalio.Tests.Charting
             Assert.Equal("1.2万亿", DisplayFormattingFactory.CreateSelfJudgementNumberScheme("{0:0.##}亿").GetTextFull(new Value<double>(12000)));
             Assert.Equal("3万亿", DisplayFormattingFactory.CreateSpecialSelfJudgementNumberScheme("{0:G4}").GetTextFull(new Value<double>(3e12)));
         }
+
+        [Fact]
+        public void PlainLabelsAreFormattedInTheSchemesCulture()
+        {
+            var scheme = new GalvoLin.Abstractions.GenericScheme(new System.Globalization.CultureInfo("de-DE")) { ValueFormat = "{0:0.00}" };
+
+            Assert.Equal("1,50", scheme.GetValueText(new Value<double>(1.5)));
+        }
     }
 }

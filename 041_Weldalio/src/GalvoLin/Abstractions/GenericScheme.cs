@@ -23,14 +23,14 @@ namespace GalvoLin.Abstractions
             // precedence over the formatted value.
             if (TextMappings != null && TextMappings.TryGetValue((IVariable)variable, out string text)) return text;
 
-            return string.Format(ValueFormat, variable, FormatProvider);
+            return string.Format(FormatProvider, ValueFormat, variable);
         }
 
         public override string GetValueText<T>(T variable)
         {
             if (TextMappings != null && TextMappings.TryGetValue((IVariable)variable, out string text)) return text;
 
-            return string.Format(ValueFormat, variable, FormatProvider);
+            return string.Format(FormatProvider, ValueFormat, variable);
         }
 
         public override string GetTextColor<T>(T variable)

@@ -24,7 +24,7 @@ namespace GalvoLin.Abstractions
                 if (TextMappings.TryGetValue(variable, out var displayText))
                     return displayText;
             }
-            return String.Format(ValueFormat, variable, FormatProvider);
+            return String.Format(FormatProvider, ValueFormat, variable);
         }
         public override string GetValueText<T>(T variable)
         {
@@ -33,7 +33,7 @@ namespace GalvoLin.Abstractions
                 if (TextMappings.TryGetValue(variable, out var displayText))
                     return displayText;
             }
-            return String.Format(ValueFormat, variable, FormatProvider);
+            return String.Format(FormatProvider, ValueFormat, variable);
         }
     }
 }
