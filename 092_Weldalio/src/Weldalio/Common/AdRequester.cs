@@ -226,7 +226,7 @@ namespace Weldalio.Common
         {
             lock (profiles_locker)
             {
-                return profiles;
+                return new List<QuitProfile>(profiles);
             }
         }
 
@@ -354,6 +354,7 @@ namespace Weldalio.Common
             else
             {
                 browser.nagevite(url);
+                web_window = Window.GetWindow(browser) as WeldalioWindow ?? web_window;
             }
             return web_window;
         }
