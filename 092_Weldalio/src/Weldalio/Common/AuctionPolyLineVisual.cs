@@ -51,9 +51,9 @@ namespace Weldalio.Common
                         }
                         else
                         {
-                            // Points are unsorted at this stage, so this is the last earlier point
-                            // in list order, which may not be the latest in time.
-                            var point = polyLineDataSet.points.LastOrDefault(f => f.date_time < time);
+                            // Points are unsorted at this stage, so the earlier points are ordered
+                            // by time to take the latest one.
+                            var point = polyLineDataSet.points.Where(f => f.date_time < time).OrderBy(f => f.date_time).LastOrDefault();
                             if (point != null && DataCenter.ServerTimeV2 > time)
                             {
                                 PolyLinePoint copyPoint = new PolyLinePoint(point.value, time);
@@ -125,12 +125,10 @@ namespace Weldalio.Common
                             }
                         }
                     }
-                    // Returns on the first parameter with no visible points, so any later
-                    // parameters are not drawn.
+                    // Skips a parameter with no visible points and goes on with the later ones.
                     if (logicalPoints.Count == 0)
                     {
-                        cxt.Close();
-                        return;
+                        continue;
                     }
 
                     fig.StartPoint = logicalPoints[0];
