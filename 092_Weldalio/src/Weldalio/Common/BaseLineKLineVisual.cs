@@ -113,6 +113,14 @@ namespace Weldalio.Common
 
                 ++i;
             }
+            if (list_top_point.Count > 0 && !list_top_point_list.Contains(list_top_point))
+            {
+                list_top_point_list.Add(list_top_point);
+            }
+            if (list_bottom_point.Count > 0 && !list_bottom_point_list.Contains(list_bottom_point))
+            {
+                list_bottom_point_list.Add(list_bottom_point);
+            }
 
             if (list_all_point.Count == 0)
             {
@@ -227,7 +235,7 @@ namespace Weldalio.Common
             g.DrawGeometry(gradient, null, streamGeoBackground);
 
 
-            // Two points only when the first visible bar ran through the i == 0 branch and added
+            // Two points only when the first visible bar ran through the first-point branch and added
             // the starting point.
             if (baseline_point.Count == 2)
             {
@@ -277,12 +285,12 @@ namespace Weldalio.Common
                     y = ChartHelpers.fix_delta_value((int)(height * (1.0 - ((ContinousAxis<double>)CandleParameter.axis_y).ConvertValueToRatio((point_data.high + point_data.low) / 2, current_series_data.points[0].open, IsUsePercentage)) + topleft.Y));
                     break;
                 case KLineSourcePrice.TRIPLE_QUALITY:
-                    // These cases always pass false rather than IsUsePercentage.
-                    y = ChartHelpers.fix_delta_value((int)(height * (1.0 - ((ContinousAxis<double>)CandleParameter.axis_y).ConvertValueToRatio((point_data.high + point_data.low + point_data.close) / 3, current_series_data.points[0].open, false)) + topleft.Y));
+                    // These cases average several prices.
+                    y = ChartHelpers.fix_delta_value((int)(height * (1.0 - ((ContinousAxis<double>)CandleParameter.axis_y).ConvertValueToRatio((point_data.high + point_data.low + point_data.close) / 3, current_series_data.points[0].open, IsUsePercentage)) + topleft.Y));
                     break;
                 case KLineSourcePrice.PRE_QUALITY:
                 case KLineSourcePrice.LEVEL_4_SUMMARY:
-                    y = ChartHelpers.fix_delta_value((int)(height * (1.0 - ((ContinousAxis<double>)CandleParameter.axis_y).ConvertValueToRatio((point_data.high + point_data.low + point_data.open + point_data.close) / 4, current_series_data.points[0].open, false)) + topleft.Y));
+                    y = ChartHelpers.fix_delta_value((int)(height * (1.0 - ((ContinousAxis<double>)CandleParameter.axis_y).ConvertValueToRatio((point_data.high + point_data.low + point_data.open + point_data.close) / 4, current_series_data.points[0].open, IsUsePercentage)) + topleft.Y));
                     break;
                 default:
                     y = ChartHelpers.fix_delta_value((int)(height * (1.0 - ((ContinousAxis<double>)CandleParameter.axis_y).ConvertValueToRatio(point_data.close, current_series_data.points[0].open, IsUsePercentage)) + topleft.Y));
@@ -293,7 +301,7 @@ namespace Weldalio.Common
 
             // The first point opens the baseline segment and the background polygon at the
             // baseline, and starts whichever run, top or bottom, matches its side.
-            if (i == 0)
+            if (list_all_point.Count == 1)
             {
                 baseline_point.Add(new Point(x, baseline_y));
                 if (y <= baseline_y)
@@ -312,14 +320,13 @@ namespace Weldalio.Common
             }
             else
             {
+                Point prev_point = list_all_point[list_all_point.Count - 2];
                 // Screen Y grows downward, so y <= baseline_y means the price is at or above the
                 // baseline.
                 if (y <= baseline_y)
                 {
-                    // Indexing list_all_point by i assumes one point per earlier index. If a NaN
-                    // close or a negative realindex skipped a point, the lookup shifts or can go
-                    // out of range.
-                    if (list_all_point[i - 1].Y <= baseline_y)
+                    // The previous point is the one added to list_all_point just before this one.
+                    if (prev_point.Y <= baseline_y)
                     {
                         list_top_point.Add(new Point(x, y));
                     }
@@ -328,7 +335,7 @@ namespace Weldalio.Common
                         // The line crossed upward, so the bottom run ends at the crossing point
                         // and a new top run starts from it. Both runs share that point, so they
                         // meet with no gap.
-                        double corssPointX = GetCorssPointX(list_all_point[i - 1].X, list_all_point[i - 1].Y, x, y, baseline_y);
+                        double corssPointX = GetCorssPointX(prev_point.X, prev_point.Y, x, y, baseline_y);
 
                         list_bottom_point.Add(new Point(corssPointX, baseline_y));
                         list_bottom_point_list.Add(list_bottom_point);
@@ -350,10 +357,10 @@ namespace Weldalio.Common
                 }
                 else
                 {
-                    if (list_all_point[i - 1].Y < baseline_y)
+                    if (prev_point.Y < baseline_y)
                     {
                         //上个点在上面，这个点在下面，那么交叉点一定不相等，就不需要判断是否不相等了
-                        double corssPointX = GetCorssPointX(list_all_point[i - 1].X, list_all_point[i - 1].Y, x, y, baseline_y);
+                        double corssPointX = GetCorssPointX(prev_point.X, prev_point.Y, x, y, baseline_y);
 
                         list_top_point.Add(new Point(corssPointX, baseline_y));
                         list_top_point_list.Add(list_top_point);
@@ -365,11 +372,11 @@ namespace Weldalio.Common
                             list_bottom_point.Add(new Point(x, y));
                         }
                     }
-                    else if (list_all_point[i - 1].Y == baseline_y)
+                    else if (prev_point.Y == baseline_y)
                     {
                         list_top_point_list.Add(list_top_point);
                         list_top_point = new List<Point>();
-                        list_bottom_point.Add(list_all_point[i - 1]);
+                        list_bottom_point.Add(prev_point);
                         list_bottom_point.Add(new Point(x, y));
                     }
                     else
