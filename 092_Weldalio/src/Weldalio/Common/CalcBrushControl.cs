@@ -154,6 +154,7 @@ namespace Weldalio.Common
             ApplyBtn.Click+= ApplyBtn_Click;
             Radio1.Checked+= Radio_Checked;
             Radio2.Checked += Radio_Checked;
+            MakeItemPanel();
             this.Content = doc_root;
         }
 
