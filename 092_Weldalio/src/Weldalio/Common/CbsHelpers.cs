@@ -245,9 +245,8 @@ namespace Weldalio.Common
                         sb.Append(value.key);
                         sb.Append("=");
                         sb.Append(current_value);
-                        // In this branch the sb text is built but not passed along; only
-                        // statusName is sent.
-                        BratenorControl.SendActionAnywhere(24592, value.page, BratenorKeyInput.NoneKey, BratenorMouseInput.NoneMouse, BratenorBurying.AttachParams, null, statusName);
+                        // In this branch the sb text is sent as the value, along with statusName.
+                        BratenorControl.SendActionAnywhere(24592, value.page, BratenorKeyInput.NoneKey, BratenorMouseInput.NoneMouse, BratenorBurying.AttachParams, null, sb.ToString(), statusName);
                     }
                     else if (current_value != "-1")
                     {
