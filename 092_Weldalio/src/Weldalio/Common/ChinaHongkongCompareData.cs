@@ -124,10 +124,12 @@ namespace Weldalio.Common
             var all_list = new List<Security>();
             lock (_async)
             {
-                // Throws if called before get_stock_list has loaded the lists, since both start as
-                // null.
-                all_list.AddRange(this.stock_securites);
-                all_list.AddRange(this.stock_hk_securites);
+                // Returns an empty list if called before get_stock_list has loaded the lists, since
+                // both start as null.
+                if (this.stock_securites != null)
+                    all_list.AddRange(this.stock_securites);
+                if (this.stock_hk_securites != null)
+                    all_list.AddRange(this.stock_hk_securites);
             }
 
             return all_list;
@@ -270,6 +272,7 @@ namespace Weldalio.Common
             lock (_async)
             {
                 // Returns a copy so callers cannot modify the cached list.
+                if (stock_hk_securites != null)
                 foreach (var s in stock_hk_securites)
                 {
                     hk_list.Add(s);
@@ -300,12 +303,12 @@ namespace Weldalio.Common
         public async System.Threading.Tasks.Task<List<Security>> get_stock_list(Market market)
         {
             // Each market is requested only once and cached. If the reply has no entries for it,
-            // nothing is cached and the indexer below throws KeyNotFoundException.
+            // nothing is cached and an empty list is returned.
             if (!stock_future_securites.ContainsKey(market))
             {
                 var result = await Sdk.StockDataCorrelation.BlockRequestSecurityClass.GetListSecuritiesByMarket(new List<Market>() { market });
                 var pr = result.FirstOrDefault((it) => it.Key.Equals(market));
-                if (!pr.Equals(default(KeyValuePair<String, Security>)))
+                if (pr.Value != null)
                 {
                     if (pr.Value.Any())
                     {
@@ -322,7 +325,8 @@ namespace Weldalio.Common
                     });
                 }
             }
-            return stock_future_securites[market];
+            List<Security> cached;
+            return stock_future_securites.TryGetValue(market, out cached) ? cached : new List<Security>();
         }
 
         private Dictionary<Market, List<Security>> stock_future_securites = new Dictionary<Market, List<Security>>();
