@@ -133,7 +133,7 @@ namespace Weldalio.Util {
             object output = Activator.CreateInstance( source.GetType() );
 
             //get all public and non-public fields
-            foreach ( var field in source.GetType().GetFields( BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static ) ) {
+            foreach ( var field in source.GetType().GetFields( BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance ) ) {
                 try {
                     //fill all fields in the output
                     field.SetValue( output, DeepCopy<object>( field.GetValue( source ) ) );

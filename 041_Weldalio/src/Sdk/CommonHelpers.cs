@@ -85,11 +85,10 @@ namespace Weldalio.Sdk
             // types without one, and that throw is not caught.
             var op = Activator.CreateInstance(source.GetType());
 
-            // Static fields are included, so each one is written back onto the shared static slot
-            // of the type.
+            // Only instance fields are copied; static fields stay shared by the type.
             var fieldinfos = source.GetType().
                 GetFields(
-                BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
+                BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance);
             foreach (FieldInfo fi in fieldinfos)
             {
                 try

@@ -253,5 +253,27 @@ namespace Weldalio.Tests.Core
                 Directory.Delete(dir, true);
             }
         }
+
+        [Fact]
+        public void A_deep_copy_leaves_the_types_static_fields_alone()
+        {
+            var shared = CopiedWithStatic.Shared;
+
+            var copy = Weldalio.Sdk.Helpers.DeepCopy(new CopiedWithStatic { Name = "a" });
+
+            Assert.Equal("a", copy.Name);
+            Assert.Same(shared, CopiedWithStatic.Shared);
+        }
+
+        public class CopiedWithStatic
+        {
+            public static SharedPart Shared = new SharedPart();
+            public string Name;
+        }
+
+        public class SharedPart
+        {
+            public int Value;
+        }
     }
 }

@@ -271,10 +271,10 @@ namespace Weldalio.Sdk
 			{
 				return source;
 			}
-			// Needs a public parameterless constructor on the runtime type; static fields are
-			// included and reassigned on every copy.
+			// Needs a public parameterless constructor on the runtime type; only instance fields
+			// are copied.
 			object obj = Activator.CreateInstance(source.GetType());
-			FieldInfo[] fields = source.GetType().GetFields(BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public);
+			FieldInfo[] fields = source.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
 			foreach (FieldInfo fieldInfo in fields)
 			{
 				try
