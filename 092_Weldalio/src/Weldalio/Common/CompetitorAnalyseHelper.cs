@@ -373,8 +373,10 @@ namespace Weldalio.Common
             }
             foreach (var item in paths)
             {
-                // The base and sub keys are opened without being disposed.
-                var localKey = RegistryKey.OpenBaseKey(isInLocalMachine ? RegistryHive.LocalMachine : RegistryHive.CurrentUser, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32).OpenSubKey(item);
+                // The base and sub keys are disposed when the scan of this path ends.
+                using (var baseKey = RegistryKey.OpenBaseKey(isInLocalMachine ? RegistryHive.LocalMachine : RegistryHive.CurrentUser, Environment.Is64BitOperatingSystem ? RegistryView.Registry64 : RegistryView.Registry32))
+                using (var localKey = baseKey.OpenSubKey(item))
+                {
                 if (localKey == null)
                 {
                     continue;
@@ -382,7 +384,8 @@ namespace Weldalio.Common
                 var localMachine64 = localKey;
                 foreach (var keyName in localMachine64.GetSubKeyNames())
                 {
-                    var key = localMachine64.OpenSubKey(keyName);
+                    using (var key = localMachine64.OpenSubKey(keyName))
+                    {
                     try
                     {
                         string displayName = key.GetValue("DisplayName", "").ToString();
@@ -394,6 +397,8 @@ namespace Weldalio.Common
                     {
 
                     }
+                    }
+                }
                 }
             }
         }
