@@ -70,8 +70,8 @@ namespace Weldalio.ContextImpl
             if (securities != null)
             {
                 securities.RemoveAll(remove_addition);
-                // Needs more than 20 sectors after filtering; otherwise the result is empty.
-                if (securities.Count > 20)
+                // Needs at least 20 sectors after filtering; otherwise the result is empty.
+                if (securities.Count >= 20)
                 {
                     securities = securities.GetRange(0, 20);
                     // From those 20, takes nine ranked by five-day rise percentage.

@@ -72,9 +72,9 @@ namespace Weldalio.Common
             if (recent_handler.securities != null)
             {
                 recent_handler.securities.RemoveAll(remove_addition);
-                // This needs more than 20 sectors after filtering; at exactly 20 nothing is sent
+                // This needs at least 20 sectors after filtering; with fewer nothing is sent
                 // and the callbacks stay queued.
-                if (recent_handler.securities.Count > 20)
+                if (recent_handler.securities.Count >= 20)
                 {
                     recent_handler.securities = recent_handler.securities.GetRange(0, 20);
                     var today_sort_args = new SortArgs(0, 9, SortOrder.Desc, QuoteFields.ZHANGDIFU_5D);
