@@ -142,6 +142,7 @@ namespace Weldalio.Common.FuturePro
             // where the market allows it.
             ReloadPeriodCmb(security);
             timerShowPopup.Stop();
+            timerClosePopup.Stop();
 
             // Hides the popup at the previous row. It reopens at the new offset when the show
             // timer fires.
