@@ -73,6 +73,7 @@ namespace Weldalio.Common
         /// </summary>
         void _window_Closed(object sender, EventArgs e)
         {
+            _window.Content = null;
             _window = null;
             (_widget as IFutureDetailFilter).ResetDataGridHeaderSortState();
         }

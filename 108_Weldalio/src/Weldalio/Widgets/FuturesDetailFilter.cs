@@ -61,7 +61,9 @@ namespace Weldalio.Widgets
         }
         private void _window_Closed(object sender, EventArgs e)
         {
-            // Nulling the window makes the next ShowWindow build a new one around the same widget.
+            // The widget leaves the closed window, and nulling the window makes the next
+            // ShowWindow build a new one around the same widget.
+            _window.Content = null;
             _window = null;
             // Sort state would otherwise carry over into the next opening.
             _widget.ResetDataGridHeaderSortState();
