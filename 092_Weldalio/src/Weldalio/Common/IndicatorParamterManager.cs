@@ -54,6 +54,7 @@ namespace Weldalio.Sdk
         /// 默认的参数集
         /// </summary>
         Dictionary<string, IndicatorSetParamter> DefualtParamterDic = new Dictionary<string, IndicatorSetParamter>();
+        private bool _isLoadingDefaultMa = false;
         /// <summary>
         /// Fills the default table once, when the singleton is created. The lookups below read only
         /// this table, so a pack key not registered here behaves as unknown everywhere.
@@ -631,7 +632,11 @@ namespace Weldalio.Sdk
                 // LoadParam fills this entry on every path that reaches the file. It returns
                 // without filling it when the pack key has no pack name or the directory cannot be
                 // created.
-                return setParamter.ParamDic[period];
+                if (setParamter.ParamDic.TryGetValue(period, out var loadedList))
+                {
+                    return loadedList;
+                }
+                return setParamter.GetDefaultParam();
             }
             return new List<int>();
         }
@@ -916,7 +921,7 @@ namespace Weldalio.Sdk
                     // used instead of the built-in ones. A failed copy is ignored and the load
                     // still runs again.
                     string defaultpath = Weldalio.Sdk.Directories.Portable + "\\document\\default_param\\NEW_" + packName + ".ini";
-                    if (System.IO.File.Exists(defaultpath))
+                    if (System.IO.File.Exists(defaultpath) && !_isLoadingDefaultMa)
                     {
                         try
                         {
@@ -927,7 +932,15 @@ namespace Weldalio.Sdk
                         {
 
                         }
-                        LoadParam(packKey, period);
+                        _isLoadingDefaultMa = true;
+                        try
+                        {
+                            LoadParam(packKey, period);
+                        }
+                        finally
+                        {
+                            _isLoadingDefaultMa = false;
+                        }
                         return;
                     }
                 }
