@@ -64,14 +64,14 @@ namespace Weldalio.Common
                 CandlePoint point_data = enumerator.Current;
                 // A NaN close still uses up its slot, so later points keep their x position and
                 // the line joins across the gap. A NaN can move i past maxPointNum, so this skip
-                // comes before the == check.
+                // comes before the >= check.
                 if (double.IsNaN(point_data.close))
                 {
                     ++i;
                     continue;
                 }
-                // The limit compares equality on the slot index, not the count of drawn points.
-                if (i == maxPointNum)
+                // The limit compares against the slot index, not the count of drawn points.
+                if (i >= maxPointNum)
                     break;
                 CalculatePointToList(dc, i, point_data, current_series_data, CandleParameter.plot_area, highest, lowest); 
                 i = i + 1;
