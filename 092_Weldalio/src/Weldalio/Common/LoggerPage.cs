@@ -49,23 +49,40 @@ namespace Weldalio.Common
 
 
             // The event can arrive from any thread, so the write to the box is marshalled to the
-            // UI thread. The handler is never removed, so the event keeps this page alive.
-            LogHelper.Quote.LogOutput += (string log_content, LogEventLevel LogLevel) =>
+            // UI thread. The handler is removed when the window that holds the page closes, so
+            // lines keep arriving while another tab is shown.
+            LogHelper.Quote.LogOutput += OnLogOutput;
+            this.Loaded += (s, e) =>
             {
-                this.Dispatcher.BeginInvoke(new Action(() =>
+                Window window = Window.GetWindow(this);
+                if (window != null)
                 {
-                    // An empty range at ContentEnd appends text, and the colour applies only to
-                    // that new text. The level is padded to seven characters so the messages line
-                    // up.
-                    new System.Windows.Documents.TextRange(LogBox.Document.ContentEnd, LogBox.Document.ContentEnd)
-                    {
-                        Text = @"【" + LogLevel.ToString().PadRight(7, ' ') + @"】-- " + log_content
-                    }.ApplyPropertyValue(TextElement.ForegroundProperty, LogBrushDictionary[LogLevel]);
-                }));
+                    window.Closed -= OnWindowClosed;
+                    window.Closed += OnWindowClosed;
+                }
             };
 
 
             this.Content = LogBox;
+        }
+
+        private void OnWindowClosed(object sender, EventArgs e)
+        {
+            LogHelper.Quote.LogOutput -= OnLogOutput;
+        }
+
+        private void OnLogOutput(string log_content, LogEventLevel LogLevel)
+        {
+            this.Dispatcher.BeginInvoke(new Action(() =>
+            {
+                // An empty range at ContentEnd appends text, and the colour applies only to
+                // that new text. The level is padded to seven characters so the messages line
+                // up.
+                new System.Windows.Documents.TextRange(LogBox.Document.ContentEnd, LogBox.Document.ContentEnd)
+                {
+                    Text = @"【" + LogLevel.ToString().PadRight(7, ' ') + @"】-- " + log_content
+                }.ApplyPropertyValue(TextElement.ForegroundProperty, LogBrushDictionary[LogLevel]);
+            }));
         }
     }
 }

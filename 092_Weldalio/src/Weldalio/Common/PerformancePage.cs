@@ -48,22 +48,38 @@ namespace Weldalio.Common
             LogBox.Resources.Add(typeof(Paragraph), p);
 
             // The event can be raised off the UI thread, so the change is queued on the
-            // dispatcher. The subscription lasts as long as LogHelper.Quote.
-            LogHelper.Quote.POutput += (string log_content, LogEventLevel LogLevel) =>
+            // dispatcher. The handler is removed when the window that holds the page closes.
+            LogHelper.Quote.POutput += OnPOutput;
+            this.Loaded += (s, e) =>
             {
-                this.Dispatcher.InvokeAsync(new Action(() =>
+                Window window = Window.GetWindow(this);
+                if (window != null)
                 {
-                    // Text set on an empty range at the document end is appended, and only it gets
-                    // the level colour.
-                    new System.Windows.Documents.TextRange(LogBox.Document.ContentEnd, LogBox.Document.ContentEnd)
-                    {
-                        Text = log_content
-                    }.ApplyPropertyValue(TextElement.ForegroundProperty, LogBrushDictionary[LogLevel]);
-                }));
+                    window.Closed -= OnWindowClosed;
+                    window.Closed += OnWindowClosed;
+                }
             };
 
 
             this.Content = LogBox;
+        }
+
+        private void OnWindowClosed(object sender, EventArgs e)
+        {
+            LogHelper.Quote.POutput -= OnPOutput;
+        }
+
+        private void OnPOutput(string log_content, LogEventLevel LogLevel)
+        {
+            this.Dispatcher.InvokeAsync(new Action(() =>
+            {
+                // Text set on an empty range at the document end is appended, and only it gets
+                // the level colour.
+                new System.Windows.Documents.TextRange(LogBox.Document.ContentEnd, LogBox.Document.ContentEnd)
+                {
+                    Text = log_content
+                }.ApplyPropertyValue(TextElement.ForegroundProperty, LogBrushDictionary[LogLevel]);
+            }));
         }
     }
 }
