@@ -118,6 +118,9 @@ namespace Weldalio.Common
 
             // The scroll bar's viewport is one page, so the thumb reflects the visible fraction.
             L_Manger.viewport_size = this.ViewRowCount;
+
+            // Re-clamp the first row for the new page size and repaint the resized table.
+            this.FirstIndex = this.FirstIndex;
         }
 
         /// <summary>
