@@ -228,9 +228,8 @@ namespace Weldalio.Sdk
                             string aid = (msg["aid"]).ToString();
                             string protocol = (msg["protocol"]).ToString();
                             var Items = JToken.Parse(protocol);
-                            // This flag belongs to the whole message, not to each item. Once one
-                            // item turns it off, later items of the same message also arrive
-                            // without a popup.
+                            // The flag is set again for each item, so only an item that is
+                            // already effective arrives without a popup.
                             bool ispopu = true;
                             if (aid == "1001")
 
@@ -254,6 +253,7 @@ namespace Weldalio.Sdk
                                     {
                                         effectTime = Misc.converter.to_datetime(long.Parse(effectivetime));
                                     }
+                                    ispopu = true;
                                     if (servertime >= effectTime)
                                     {
                                         ispopu = false;
@@ -289,9 +289,10 @@ namespace Weldalio.Sdk
                                                 {
                                                     ImgUrl = imageurl
                                                 };
+                                                bool itemPopu = ispopu;
                                                 _tag.Dispatcher.BeginInvoke(new Action(() =>
                                                 {
-                                                    NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = ispopu });//向消息中心添加消息
+                                                    NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = itemPopu });//向消息中心添加消息
                                                 }), System.Windows.Threading.DispatcherPriority.Normal);
                                             }
                                         }
@@ -347,6 +348,7 @@ namespace Weldalio.Sdk
                                     {
                                         effectTime = Misc.converter.to_datetime(long.Parse(effectivetime));
                                     }
+                                    ispopu = true;
                                     // Both conditions must hold to suppress the popup. Day is only
                                     // the day of the month, so with time on the 31st and the
                                     // server on the 1st, 1 >= 31 fails and the popup stays on.
@@ -358,9 +360,10 @@ namespace Weldalio.Sdk
                                     string expand1 = (arr["expand1"]).ToString();
                                     string expand2 = (arr["expand2"]).ToString();
                                     var nofidata = new NotifyData(SelfStockInfo, title, mesage, url, time1.ToString(NotifyData.TimeFormatProvider), id,"", function, expand1, expand2);
+                                    bool itemPopu = ispopu;
                                     _tag.Dispatcher.BeginInvoke(new Action(() =>
                                     {
-                                        NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = ispopu });//向消息中心添加消息
+                                        NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = itemPopu });//向消息中心添加消息
                                     }), System.Windows.Threading.DispatcherPriority.Normal);
                                 }
                             }
@@ -458,6 +461,7 @@ namespace Weldalio.Sdk
                                     {
                                         effectTime = Misc.converter.to_datetime(long.Parse(effectivetime));
                                     }
+                                    ispopu = true;
                                     if (servertime >= effectTime)
                                     {
                                         ispopu = false;
@@ -468,9 +472,10 @@ namespace Weldalio.Sdk
                                     {
                                         ImgUrl = imageurl
                                     };
+                                    bool itemPopu = ispopu;
                                     _tag.Dispatcher.BeginInvoke(new Action(() =>
                                     {
-                                        NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = ispopu });//向消息中心添加消息
+                                        NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = itemPopu });//向消息中心添加消息
                                     }), System.Windows.Threading.DispatcherPriority.Normal);
                                 }
                             }
@@ -515,6 +520,7 @@ namespace Weldalio.Sdk
                                     {
                                         effectTime = Misc.converter.to_datetime(long.Parse(effectivetime));
                                     }
+                                    ispopu = true;
                                     if (servertime >= effectTime)
                                     {
                                         ispopu = false;
@@ -547,9 +553,10 @@ namespace Weldalio.Sdk
                                                 {
                                                     ImgUrl = imageurl
                                                 };
+                                                bool itemPopu = ispopu;
                                                 _tag.Dispatcher.BeginInvoke(new Action(() =>
                                                 {
-                                                    NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = ispopu });//向消息中心添加消息
+                                                    NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = itemPopu });//向消息中心添加消息
                                                 }), System.Windows.Threading.DispatcherPriority.Normal);
                                             }
                                         }

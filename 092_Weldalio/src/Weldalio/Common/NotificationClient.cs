@@ -248,9 +248,9 @@ namespace Weldalio.Common
                         {
                             dt = converter.to_datetime(long.Parse(ttttt));
                         }
-                        // ispopu is set once per message and never reset inside the loop, so once
-                        // any item is already effective (server time at or past its effectivetime)
-                        // every later item in the same push is delivered without a popup.
+                        // ispopu is reset for each item, so only an item that is already effective
+                        // (server time at or past its effectivetime) is delivered without a popup.
+                        ispopu = true;
                         if(ss >= dt)
                         {
                             ispopu = false;
@@ -306,6 +306,7 @@ namespace Weldalio.Common
                         {
                             dt = converter.to_datetime(long.Parse(ttttt));
                         }
+                        ispopu = true;
                         if (ss >= dt)
                         {
                             ispopu = false;
