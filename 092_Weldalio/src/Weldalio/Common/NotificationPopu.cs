@@ -501,6 +501,8 @@ namespace Weldalio.Common
                 // closed window.
                 web_window = null;
             };
+            web_window.Show();
+            web_window.Activate();
         }
 
         /// <summary>
