@@ -223,8 +223,7 @@ namespace Weldalio.Common
 
         private bool enable;
         /// <summary>
-        /// The setter only switches the two panels. It never writes the backing field, so the
-        /// getter keeps returning false.
+        /// The setter stores the value and switches the two panels.
         /// </summary>
         public bool Enable
         {
@@ -235,6 +234,7 @@ namespace Weldalio.Common
 
             set
             {
+                enable = value;
                 if (value)
                 {
                     dock_slave.Visibility = System.Windows.Visibility.Hidden;
