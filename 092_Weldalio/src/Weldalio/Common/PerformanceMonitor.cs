@@ -23,8 +23,8 @@ namespace Weldalio.Common
         bool IsMonitoring = false;
         private TextBlock VersionTextBlock { get; } = new TextBlock() { Width = 64, Foreground = Brushes.Cyan };
         /// <summary>
-        /// Only VersionTextBlock is added to the content panel. These two text blocks are updated
-        /// but never placed in the visual tree.
+        /// These two text blocks are added to the content panel after VersionTextBlock and are
+        /// updated by the monitor loop.
         /// </summary>
         private TextBlock CpuPercentageLabel { get; } = new TextBlock { Width = 64 };
         private TextBlock MemorySizeTextBlock { get; } = new TextBlock { Width = 80 };
@@ -43,7 +43,7 @@ namespace Weldalio.Common
         {
             VersionTextBlock.Text = "v" + ApplicationHelper.GetExeVersion() + " ";
             this.VerticalContentAlignment = VerticalAlignment.Center;
-            this.Content = new StackPanel { Orientation = Orientation.Horizontal, Children = { VersionTextBlock } };
+            this.Content = new StackPanel { Orientation = Orientation.Horizontal, Children = { VersionTextBlock, CpuPercentageLabel, MemorySizeTextBlock } };
 
             // Runs for the life of the process. The loop never exits.
             MonitorTask = Task.Run(new Action(this.CreateMonitorTask));
