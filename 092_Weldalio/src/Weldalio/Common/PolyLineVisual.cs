@@ -158,7 +158,7 @@ namespace Weldalio.Common
 
 
                     // 绘制趋势
-                    if (true == listParameter[0].isTrend)
+                    if (true == parameter.isTrend && points.Count > 0)
                     {
                         LinearGradientBrush gradientBrush = new LinearGradientBrush();
                         gradientBrush.StartPoint = new Point(0.5, 0);
@@ -190,8 +190,8 @@ namespace Weldalio.Common
                             }
 
                             // Closes the polygon down to the plot bottom under the last and first
-                            // points so the area beneath the line is filled. An empty points list
-                            // makes Last() throw, which the catch below swallows.
+                            // points so the area beneath the line is filled. The points list is
+                            // never empty here.
                             context.LineTo(new Point(points.Last().X, parameter.plot_area.Top + parameter.plot_area.Height), true, false);
                             context.LineTo(new Point(points.First().X, parameter.plot_area.Top + parameter.plot_area.Height), true, false);
                             context.LineTo(points.First(), true, false);
