@@ -59,7 +59,7 @@ namespace Weldalio.Common
                         {
                             pen = polygon.pen;
                         }
-                        dc.DrawGeometry(pen.Brush, pen, streamGeometry);
+                        dc.DrawGeometry(pen?.Brush, pen, streamGeometry);
                     }
 
 
