@@ -244,8 +244,9 @@ namespace WelmeVan
             InitDataGrid();
             Content = root;
 
-            // This handler is static and shared, so every page created adds its own refresh to it.
-            ReceiveResponseHandler += (SecurityPackage packge) =>
+            // The handler is static and shared: a page adds its refresh and removes it when the
+            // window that holds it closes, so replies keep arriving while another tab is shown.
+            ReceiveResponseDelegate onResponse = (SecurityPackage packge) =>
             {
                 lock (_sync)
                 {
@@ -260,6 +261,17 @@ namespace WelmeVan
                             UpdateDetailView(packge);
                         }
                     }
+                }
+            };
+            ReceiveResponseHandler += onResponse;
+            EventHandler onWindowClosed = (s, args) => { ReceiveResponseHandler -= onResponse; };
+            Loaded += (s, args) =>
+            {
+                Window window = Window.GetWindow(this);
+                if (window != null)
+                {
+                    window.Closed -= onWindowClosed;
+                    window.Closed += onWindowClosed;
                 }
             };
 
@@ -587,8 +599,8 @@ namespace WelmeVan
                     foreach (XmlNode node in nodeList)
                     {
                         // business, message and analysis must exist. A missing one throws into the
-                        // empty catch, which stops reading further items but keeps those already
-                        // added.
+                        // catch, which stops reading further items, keeps those already added and
+                        // says so.
                         string biz = node.SelectSingleNode("business").InnerText;
                         // operation and suggestion are optional and may be null.
                         string opera = node.SelectSingleNode("operation")?.InnerText;
@@ -600,9 +612,9 @@ namespace WelmeVan
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
-
+                MessageBox.Show("加载 DataPushJob.xml 失败：" + ex.Message);
             }
         }
         //清理

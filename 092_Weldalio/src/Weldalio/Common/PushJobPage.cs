@@ -178,7 +178,7 @@ namespace Weldalio.Common
             InitDataGrid();
             Content = main_panle;
 
-            ReceiveResponseHandler += (packge) =>
+            ReceiveResponseDelegate onResponse = (packge) =>
             {
                 lock (_sync)
                 {
@@ -187,6 +187,19 @@ namespace Weldalio.Common
                     {
                         UpdateDetailView(packge);
                     }
+                }
+            };
+            // The handler is static and shared: the page removes its refresh when the window that
+            // holds it closes, so replies keep arriving while another tab is shown.
+            ReceiveResponseHandler += onResponse;
+            EventHandler onWindowClosed = (s, args) => { ReceiveResponseHandler -= onResponse; };
+            Loaded += (s, args) =>
+            {
+                Window window = Window.GetWindow(this);
+                if (window != null)
+                {
+                    window.Closed -= onWindowClosed;
+                    window.Closed += onWindowClosed;
                 }
             };
 
@@ -522,8 +535,10 @@ namespace Weldalio.Common
                     }
                 }
             }
-            catch
-            { }
+            catch (Exception ex)
+            {
+                MessageBox.Show("加载 DataPushJob.xml 失败：" + ex.Message);
+            }
         }
 
         private void ClearRightPanel(bool ClearCurrentIndex = false)
