@@ -47,8 +47,8 @@ namespace Weldalio.Common.Recovery
         public DataContract DecodeFromFile()
         {
             // A missing file returns BadValue rather than null, so callers check IsBad.
-            if (!File.Exists(Contract.FileName)) return DataContract.BadValue;
-            var file1 = new FileStream(Contract.FileName, FileMode.Open, FileAccess.Read, FileShare.None);
+            if (!File.Exists(AppDomain.CurrentDomain.BaseDirectory + Contract.FileName)) return DataContract.BadValue;
+            var file1 = new FileStream(AppDomain.CurrentDomain.BaseDirectory + Contract.FileName, FileMode.Open, FileAccess.Read, FileShare.None);
             var file2 = new StreamReader(file1, Encoding.UTF8);
             var dataContract = JsonHelper.DeserializeObjectByString<DataContract>(file2.ReadToEnd(), false);
             file2.Dispose();
