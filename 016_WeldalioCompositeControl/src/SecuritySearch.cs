@@ -237,13 +237,17 @@ namespace Weldalio.CompositeControl
             e.Handled = true;
         }
 
+        private int query_seq = 0;
         /// <summary>
-        /// async void: a slower reply for an older query can arrive after a newer one and overwrite
-        /// its list, since nothing cancels or orders the requests.
+        /// async void: a slower reply for an older query can arrive after a newer one; only the
+        /// reply for the latest query fills the list.
         /// </summary>
         private async void query_and_fill_options(string query_key)
         {
+            int seq = ++query_seq;
             var response = await NewProtocol.DataCenter.RequestQuerySecuritiesV2(query_key);
+            if (seq != query_seq)
+                return;
             var reply = new CodeListReplyData(response);
             fill_options_from_code_list_items(reply, query_key);
         }

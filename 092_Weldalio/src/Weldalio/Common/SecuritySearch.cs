@@ -215,13 +215,17 @@ namespace Weldalio.Common
             //自己处理每个文本的选定
             e.Handled = true;
         }
+        private int query_seq = 0;
         /// <summary>
         /// async void: the request cannot be awaited or cancelled by the caller. When replies for
-        /// earlier keystrokes arrive late, whichever completes last refills the list.
+        /// earlier keystrokes arrive late, only the reply for the latest query refills the list.
         /// </summary>
         private async void query_and_fill_options(string query_key)
         {
+            int seq = ++query_seq;
             var items = new CodeListReplyData(await NewProtocol.DataCenter.RequestQuerySecuritiesV2(query_key));
+            if (seq != query_seq)
+                return;
             fill_options_from_code_list_items(items, query_key);
         }
         private void on_text_change(object obj, TextChangedEventArgs e)
