@@ -116,18 +116,18 @@ namespace Weldalio.Common
                 {
                     if (!CanNavigateSecurity)
                     {
-                        // A security the page cannot show is replaced by BadSecurity but still
-                        // navigated with its code.
+                        // A security the page cannot show is replaced by BadSecurity and not
+                        // navigated.
                         _security = Security.BadSecurity;
+                        return;
                     }
                     if (ActualWebControl == null)
                     {
                         ActualWebControl = new Sdk.WebIntegration.WebControl();
                     }
                     var path = Path.Combine(BaseUrl, _security.Code.ToString());
-                    // Only UKQBYG uses the OldID form here, while the visibility handler also
-                    // includes UZZI.
-                    if (_security.Market.IsOneOf(Markets.UKQBYG))
+                    // UKQBYG and UZZI use the OldID form here, as in the visibility handler.
+                    if (_security.Market.IsOneOf(Markets.UKQBYG, Markets.UZZI))
                     { //新版财经日历对数据进行分类
                         if (Market.IsNullOrBad(_security.Market))
                         {
