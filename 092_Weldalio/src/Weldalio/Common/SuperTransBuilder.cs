@@ -27,15 +27,15 @@ namespace Weldalio.Common
         Security _security = Security.BadSecurity;
         public Security security
         {
-            // The getter reads the search box, while the setter compares against _security. A
-            // change made by typing in the box is therefore not seen by the equality check.
+            // The getter reads the search box, while the setter compares against both _security and
+            // the box. A change made by typing in the box is therefore seen by the equality check.
             get
             {
                 return tb_security.current_security;
             }
             set
             {
-                if (_security == value)
+                if (_security == value && tb_security.current_security == value)
                     return;
 
                 _security = value;
