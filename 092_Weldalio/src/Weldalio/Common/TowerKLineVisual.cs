@@ -620,16 +620,17 @@ namespace Weldalio.Common
 
                         if (isRiseCurrent)
                         {
-                            // A rising close that is not above the previous close is still drawn
+                            // A rising close that is not above the end close is still drawn
                             // in the fall colour, and in that case the start close is left
                             // unchanged.
-                            if (point_data.close <=preclose )
+                            if (point_data.close <= _towerEndClose)
                             {
                                 list_fall_line.Add(new LinePoint
                                     {
                                         Start = _pointTopLeftXline,
                                         End = _pointBootmRightXline,
                                     });
+                                _towerEndClose = point_data.close;
                             }
                             else
                             {
@@ -638,19 +639,22 @@ namespace Weldalio.Common
                                     Start = _pointTopLeftXline,
                                     End = _pointBootmRightXline,
                                 });
+                                double tempVal = _towerStartClose;
                                 _towerStartClose = point_data.close;
+                                _towerEndClose = tempVal;
                             }
                            
                         }
                         else
                         {
-                            if (point_data.close >=preclose )
+                            if (point_data.close >= _towerEndClose)
                             {
                                 list_rise_line.Add(new LinePoint
                                 {
                                     Start = _pointTopLeftXline,
                                     End = _pointBootmRightXline,
                                 });
+                                _towerEndClose = point_data.close;
                             }
                             else
                             {
@@ -659,7 +663,9 @@ namespace Weldalio.Common
                                     Start = _pointTopLeftXline,
                                     End = _pointBootmRightXline,
                                 });
+                                double tempVal = _towerStartClose;
                                 _towerStartClose = point_data.close;
+                                _towerEndClose = tempVal;
                             }
                         }
 
