@@ -25,9 +25,9 @@ namespace Weldalio.Common
             }
             set
             {
-                // Setting a config appends a fresh set of rows; the rows already added stay in the
-                // panel.
+                // Setting a config replaces the rows already in the panel with a fresh set.
                 _replaceConfig = value;
+                this.Children.Clear();
                 CreateControl();
             }
         }
