@@ -105,6 +105,10 @@ namespace Weldalio.Common
             try
             {
                 AccessToken = responseData;
+                if (LoginTime == DateTime.MinValue && !current_is_bad)
+                {
+                    LoginTime = NewProtocol.DataCenter.ServerTimeV2;
+                }
             }
             catch (Exception ex)
             {
@@ -159,6 +163,7 @@ namespace Weldalio.Common
                     }
                     if (response.StatusCode == HttpStatusCode.Unauthorized)
                     {
+                        response.Dispose();
                         await UserLogin();
                         continue;
                     }
@@ -214,6 +219,7 @@ namespace Weldalio.Common
                     }
                     if (response.StatusCode == HttpStatusCode.Unauthorized)
                     {
+                        response.Dispose();
                         await UserLogin();
                         continue;
                     }
@@ -271,6 +277,7 @@ namespace Weldalio.Common
                     }
                     if (response.StatusCode == HttpStatusCode.Unauthorized)
                     {
+                        response.Dispose();
                         await UserLogin();
                         continue;
                     }
