@@ -950,6 +950,10 @@ namespace Weldalio.Common
                             {
                                 ip_item.Header = ip_str + " 无响应";
                             }
+                            finally
+                            {
+                                ping.Dispose();
+                            }
                         }
                     };
 
