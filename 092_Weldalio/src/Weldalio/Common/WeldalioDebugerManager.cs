@@ -96,9 +96,9 @@ namespace Weldalio.Common
             {
                 box.LeftButton.Visibility = Visibility.Visible;
                 box.LeftButton.Content = "打开";
-                // The file or folder is opened as soon as a path is given, before the dialog is
-                // shown, not when the "打开" button is pressed.
-                ShellExecute(IntPtr.Zero, "open", path, null, null, 5);
+                // The file or folder is opened when the "打开" button is pressed. The box's own
+                // handler marks that click handled, so this one asks for handled clicks too.
+                box.LeftButton.AddHandler(System.Windows.Controls.Primitives.ButtonBase.ClickEvent, new RoutedEventHandler((s, e) => ShellExecute(IntPtr.Zero, "open", path, null, null, 5)), true);
             }
             WeldalioWindow window = box.MakeNotifyWindow(box, 322, 170, WindowStartupLocation.CenterScreen, Application.Current.MainWindow, "提示");
             // ShowDialog returns a nullable bool; the cast throws if the dialog ever closes with a
