@@ -150,7 +150,7 @@ namespace WelmeVan
                     }
                     catch (System.Exception ex)
                     {
-                        var item_key = (string)item;
+                        var item_key = item as string;
                     }
                 }
             }
@@ -196,7 +196,7 @@ namespace WelmeVan
                     }
                     catch (System.Exception ex)
                     {
-                        var item_key = (string)item;
+                        var item_key = item as string;
                     }
                 }
             }
@@ -350,8 +350,8 @@ namespace WelmeVan
                     // Fallback when the icon cannot be built. If the resource is a Geometry, it is
                     // drawn as a Path filled with the C2 brush, with its name in a 12 pt caption
                     // below. Resources that are neither are dropped.
-                    var item_key = (string)item;
-                    Geometry geometry = img_res[item_key] as Geometry;
+                    var item_key = item as string;
+                    Geometry geometry = item_key != null ? img_res[item_key] as Geometry : null;
 
                     if (geometry != null)
                     {

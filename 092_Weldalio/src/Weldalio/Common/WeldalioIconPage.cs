@@ -148,8 +148,8 @@ namespace Weldalio.Common
 
                     // Fallback when the icon cannot be built: if the resource is a geometry, it is
                     // drawn as a filled path with its key below.
-                    String resKey = (String)key;
-                    var geometry = colorResources[resKey] as Geometry;
+                    String resKey = key as String;
+                    var geometry = resKey != null ? colorResources[resKey] as Geometry : null;
 
                     if (geometry != null)
                     {
