@@ -267,7 +267,11 @@ namespace WelmeVan
         /// </summary>
         private void ApplyBtn_Click(object sender, RoutedEventArgs e)
         {
-            var newitems = ListToolItems.Where(i => i.OriginalBrush.ToString() != i.CurrentColor.ToString());
+            // Invalid text shows its message while the edits are collected, and then nothing is
+            // written.
+            var newitems = ListToolItems.Where(i => i.OriginalBrush.ToString() != i.CurrentColor.ToString()).ToList();
+            if (ListToolItems.Any(i => !IsValidColorText(i.BrushValueBox.Text)))
+                return;
             var sc = Theme.CloneColorScheme(Theme.LastThemeName);
             // Runs before the edits so that colours typed by hand override the rise/fall colours
             // for any key both of them touch.
@@ -288,6 +292,18 @@ namespace WelmeVan
             }
             Theme.ApplyColorScheme(System.Windows.Application.Current.Resources, sc);
             Theme.RaiseThemeColorChanged(true);
+        }
+
+        private static bool IsValidColorText(string text)
+        {
+            try
+            {
+                return ColorConverter.ConvertFromString(text) is Color;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         /// <summary>

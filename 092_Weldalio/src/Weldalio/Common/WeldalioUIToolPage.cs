@@ -248,8 +248,10 @@ namespace Weldalio.Common
         private void ApplyBtn_Click(object sender, RoutedEventArgs e)
         {
             // CurrentColor parses the text box on every read. Invalid text shows a message box and
-            // yields the last colour that parsed.
-            var tempUIcontrollist = ListToolItems.Where(i => i.OriginalBrush.ToString() != i.CurrentColor.ToString());
+            // yields the last colour that parsed; the apply then stops without writing anything.
+            var tempUIcontrollist = ListToolItems.Where(i => i.OriginalBrush.ToString() != i.CurrentColor.ToString()).ToList();
+            if (ListToolItems.Any(i => !IsValidColorText(i.BrushValueBox.Text)))
+                return;
             ThemeColorScheme optemp = Theme.CloneColorScheme(ResourcesManager.Current.ThemeName);
             foreach (var item in tempUIcontrollist)
             {
@@ -264,6 +266,18 @@ namespace Weldalio.Common
             }
             ResourcesManager.Current.ApplyColorScheme(Application.Current.Resources, optemp);
             Weldalio.UI.Theme.RaiseThemeColorChanged();
+        }
+
+        private static bool IsValidColorText(string text)
+        {
+            try
+            {
+                return ColorConverter.ConvertFromString(text) is Color;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
         }
 
         public void HandleThemeColorChanged()
@@ -439,9 +453,8 @@ namespace Weldalio.Common
                 {
                     Test.ColorBlock.SetForegroundKey(BrushKeys.Gray2);
                 }
-                // Only these two labels are theme-dependent at build time. DataTrendLine is
-                // corrected on the next theme change.
-                if (item.Key == BrushKeys.SecurityName || item.Key.Equals(BrushKeys.CandleFall))
+                // These three labels are theme-dependent at build time.
+                if (item.Key == BrushKeys.SecurityName || item.Key.Equals(BrushKeys.CandleFall) || item.Key.Equals(BrushKeys.DataTrendLine))
                 {
                     Test.ColorBlock.Text = "=>" + WeldalioUIToolPage.GetSpecilLinkBrushKey(item.Key);
                 }
