@@ -302,8 +302,9 @@ namespace Weldalio.Common
 
         public async System.Threading.Tasks.Task<List<Security>> get_stock_list(Market market)
         {
-            // Each market is requested only once and cached. If the reply has no entries for it,
-            // nothing is cached and an empty list is returned.
+            // Each market is requested until it is cached; two calls that both pass the check both
+            // fetch and the later result is kept. If the reply has no entries for it, nothing is
+            // cached and an empty list is returned.
             if (!stock_future_securites.ContainsKey(market))
             {
                 var result = await Sdk.StockDataCorrelation.BlockRequestSecurityClass.GetListSecuritiesByMarket(new List<Market>() { market });
@@ -313,7 +314,7 @@ namespace Weldalio.Common
                     if (pr.Value.Any())
                     {
                         // Null and bad securities are filtered out before caching.
-                        stock_future_securites.Add(market, pr.Value.Where(it => !Security.IsNullOrBad(it)).ToList());
+                        stock_future_securites[market] = pr.Value.Where(it => !Security.IsNullOrBad(it)).ToList();
                     }
                 }
 

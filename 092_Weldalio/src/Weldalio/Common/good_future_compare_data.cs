@@ -129,11 +129,15 @@ namespace Weldalio.Common
         public async Task<List<Security>> get_stock_list(Block block)
         {
             // Two calls for the same block can both pass this check before either adds to the
-            // dictionary, and then the second Add throws on the duplicate key.
-            if (!stock_future_securites.ContainsKey(block))
+            // dictionary; both then fetch and the later result is kept.
+            bool cached;
+            lock (stock_future_securites)
+                cached = stock_future_securites.ContainsKey(block);
+            if (!cached)
             {
                 var result = await BlockRequestSecurityClass.GetSecurity(new SecurityRequestModel(block, Weldalio.Sdk.StockDataCorrelation.Enum.RequestTypeEnum.ByBlockId));
-                stock_future_securites.Add(block,result);
+                lock (stock_future_securites)
+                    stock_future_securites[block] = result;
                 if (receive_data_changed != null)
                 {
                     // Invoke blocks the caller until the handlers run on the WPF dispatcher
@@ -144,7 +148,8 @@ namespace Weldalio.Common
                 }
             }
 
-            return stock_future_securites[block];
+            lock (stock_future_securites)
+                return stock_future_securites[block];
         }
 
 
