@@ -368,9 +368,10 @@ namespace Weldalio.Common
         }
         /// <summary>
         /// pt is in physical pixels, while Left and Top are in device-independent units, hence the
-        /// division by dpi_scale. The screen size is scaled the other way, so the edge tests
-        /// compare pixel values. Example: at dpi_scale 1.5 and pt.X 2700 on a 1920-unit-wide screen
-        /// (2880 px), 2700 + 264 &gt; 2880, so the window goes to 2700/1.5 - 274 = 1526.
+        /// division by dpi_scale. The screen size and the window size are scaled the other way, so
+        /// the edge tests compare pixel values. Example: at dpi_scale 1.5 and pt.X 2700 on a
+        /// 1920-unit-wide screen (2880 px), 2700 + 264 * 1.5 &gt; 2880, so the window goes to
+        /// 2700/1.5 - 274 = 1526.
         /// </summary>
         public void SetPosition(Point pt)
         {
@@ -388,7 +389,7 @@ namespace Weldalio.Common
 
             // Here 264 is used as the window width in the edge test. An extra 10 units of gap keep
             // the window off the point when it flips to the left.
-            if (pt.X + 264 > w)
+            if (pt.X + 264 * OS.dpi_scale > w)
             {
                 double lx = point.X - 264 - 10;
                 point.X = lx;
@@ -396,7 +397,7 @@ namespace Weldalio.Common
 
             // The window is flipped above the point when its assumed height, MinHeight plus 2 for
             // the border, would pass the bottom of the primary screen.
-            if (pt.Y + wh > h)
+            if (pt.Y + wh * OS.dpi_scale > h)
             {
                 double ty = point.Y - wh;
                 point.Y = ty;
