@@ -1,3 +1,7 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using Weldalio.Sdk;
 using Xunit;
 
@@ -36,6 +40,27 @@ namespace Weldalio.Tests.Trading
 
             Assert.Equal("p\"w&d", item.Attribute("pwd").Value);
             Assert.Equal("A&B", item.Attribute("qsname").Value);
+        }
+
+        [Fact]
+        public void Saved_accounts_stay_when_the_order_client_sends_an_unreadable_menu()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "accountMenu_" + Guid.NewGuid().ToString("N") + ".xml");
+            const string saved = "<root><item account=\"1\"/></root>";
+            File.WriteAllText(path, saved);
+            try
+            {
+                var manager = (TradeAccountManger)FormatterServices.GetUninitializedObject(typeof(TradeAccountManger));
+                typeof(TradeAccountManger).GetField("accountMenupath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, path);
+
+                manager.SaveTradeAccount("<root><item");
+
+                Assert.Equal(saved, File.ReadAllText(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
         }
     }
 }

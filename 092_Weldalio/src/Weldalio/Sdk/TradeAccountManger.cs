@@ -145,17 +145,17 @@ namespace Weldalio.Sdk
             LogHelper.Quote.LogInfo("xmldata length=" + (xmldata == null ? 0 : xmldata.Length));
             try
             {
-                // The old file is deleted before xmldata is parsed. Invalid or null data leaves no
-                // file, and no event is raised.
+                // xmldata is parsed before the old file is deleted. Invalid or null data leaves the
+                // old file in place, and no event is raised.
+                XmlDocument xmlDocument = new XmlDocument();
+                // Without a resolver, DTDs and external entities in xmldata are not fetched.
+                xmlDocument.XmlResolver = null;
+                xmlDocument.LoadXml(xmldata);
                 if (File.Exists(accountMenupath))
                 {
                     File.Delete(accountMenupath);
                 }
                 LogHelper.Quote.LogInfo("删除" + accountMenupath + "文件");
-                XmlDocument xmlDocument = new XmlDocument();
-                // Without a resolver, DTDs and external entities in xmldata are not fetched.
-                xmlDocument.XmlResolver = null;
-                xmlDocument.LoadXml(xmldata);
                 xmlDocument.Save(accountMenupath);
                 // Listeners get the list reloaded from the file just written.
                 var accounts = GetTradeAccountList();
