@@ -723,7 +723,7 @@ namespace Module.KeyboardElf {
           personal_center.instance.GetValue("basic_set/Keyboard/JiuCuo") == "true") {
         CorrectionBlock.Visibility = Visibility.Collapsed;
         IsKeyUp                    = false;
-        var search_code = new http_RequestArgs(string.Format("http://search.example/transfer/index/index?app=18&q={0}&source=2", inputbox.Text));
+        var search_code = new http_RequestArgs(string.Format("http://search.example/transfer/index/index?app=18&q={0}&source=2", Uri.EscapeDataString(inputbox.Text)));
         var requestor   = Weldalio.Sdk.DataService.Current.Provider.SendRequest(search_code);
         requestor.DoneUI((requestor1, weldalioDataReply) => {
                            try {
@@ -748,7 +748,9 @@ namespace Module.KeyboardElf {
                              IsKeyUp = true;
                            }
                            catch (Exception) {
-
+                             CorrectionBlock.Text = string.Format("{0}未找到匹配项", "\"" + inputbox.Text + "\"");
+                             CorrectionBlock.Visibility = option_listbox.Items.Count == 0 ? Visibility.Visible : Visibility.Collapsed;
+                             IsKeyUp = true;
                            }
                          });
       }
@@ -775,6 +777,7 @@ namespace Module.KeyboardElf {
       if (reply.data != null && reply.data.Count > 0 && !dic_cache.ContainsKey(query_key)) {
         dic_cache.Add(query_key, reply);
       }
+      if (!inputbox.Text.Equals(tip)) return;
       foreach (var data in reply.data) {
         // CorrectData stops the same security from being added twice when several suggested terms
         // return it.
