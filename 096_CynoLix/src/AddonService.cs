@@ -342,8 +342,7 @@ namespace CynoLix
             string lastError = string.Empty;
 
             // Up to 3 attempts with a 1-second pause between them. Every exception is retried,
-            // HTTP error status included, but a cancelled token makes the next GetAsync throw
-            // again at once.
+            // HTTP error status included, except cancellation of the token, which propagates.
             for (int attempt = 1; attempt <= maxRetries; attempt++)
             {
                 try
@@ -386,7 +385,7 @@ namespace CynoLix
                     Helps.OutPut($"下载完成: {resource.Name}, 大小: {totalBytesRead} bytes");
                     return true;
                 }
-                catch (Exception ex)
+                catch (Exception ex) when (!(ex is OperationCanceledException && cancellationToken.IsCancellationRequested))
                 {
                     lastError = ex.Message;
                     Helps.OutPut($"下载 [第{attempt}/{maxRetries}次] 失败: {resource.Name}, {ex.Message}");
@@ -400,7 +399,7 @@ namespace CynoLix
                     // 重试之间等待，给网络恢复时间
                     if (attempt < maxRetries)
                     {
-                        await Task.Delay(1000);
+                        await Task.Delay(1000, cancellationToken);
                     }
                 }
             }
