@@ -379,7 +379,7 @@ namespace CynoLix
                     Name = a.Name,
                     Version = a.Version,
                     TargetFolder = a.TargetFolder,
-                    InstallPath = Path.Combine(_binDir, a.TargetFolder),
+                    InstallPath = Path.Combine(Directory.GetParent(_binDir).FullName, a.TargetFolder),
                     DownloadUrl = a.DownloadUrl,
                     MD5 = a.MD5,
                     InstalledTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss")

@@ -505,6 +505,8 @@ namespace CynoLix
                         }
                         foreach (var file in Directory.GetFiles(extractedDir))
                         {
+                            if (string.Equals(file, zipPath, StringComparison.OrdinalIgnoreCase))
+                                continue;
                             var destFile = Path.Combine(finalTargetPath, Path.GetFileName(file));
                             if (File.Exists(destFile))
                                 File.Delete(destFile);
@@ -629,7 +631,7 @@ namespace CynoLix
                         existing.Version = addon.Version;
                         existing.Name = addon.Name;
                         existing.TargetFolder = addon.TargetFolder;
-                        existing.InstallPath = Path.Combine(_userBinDir, addon.TargetFolder);
+                        existing.InstallPath = Path.Combine(Directory.GetParent(_userBinDir)!.FullName, addon.TargetFolder);
                         existing.DownloadUrl = addon.DownloadUrl;
                         existing.MD5 = addon.MD5;
                         existing.InstalledTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
@@ -642,7 +644,7 @@ namespace CynoLix
                             Name = addon.Name,
                             Version = addon.Version,
                             TargetFolder = addon.TargetFolder,
-                            InstallPath = Path.Combine(_userBinDir, addon.TargetFolder),
+                            InstallPath = Path.Combine(Directory.GetParent(_userBinDir)!.FullName, addon.TargetFolder),
                             DownloadUrl = addon.DownloadUrl,
                             MD5 = addon.MD5,
                             InstalledTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss")

@@ -203,6 +203,47 @@ namespace Weldalio.Tests.Programs
         }
 
         [Fact]
+        public async Task PluginUpdateMovesTheUnpackedFilesButNotItsDownloadIntoTheAddonFolder()
+        {
+            var package = Zip("tool.exe");
+            var installDir = Path.Combine(_dir, "install");
+            WriteFile("install/tool/tool.exe", "old");
+
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            var url = $"http://127.0.0.1:{((IPEndPoint)probe.LocalEndpoint).Port}/";
+            probe.Stop();
+            var listener = new HttpListener();
+            listener.Prefixes.Add(url);
+            listener.Start();
+            var serving = Task.Run(async () =>
+            {
+                var context = await listener.GetContextAsync();
+                context.Response.ContentLength64 = package.Length;
+                context.Response.OutputStream.Write(package, 0, package.Length);
+                context.Response.Close();
+            });
+
+            var layout = (PluginUpdateLayout)FormatterServices.GetUninitializedObject(typeof(PluginUpdateLayout));
+            typeof(PluginUpdateLayout).GetField("_httpClient", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(layout, new System.Net.Http.HttpClient());
+            var tool = new AddonResource { Key = "tool", Name = "Tool", TargetFolder = "tool", DownloadUrl = url + "tool.zip", MD5 = Md5(package), Version = "2.0" };
+            bool updated;
+            try
+            {
+                updated = await (Task<bool>)typeof(PluginUpdateLayout).GetMethod("UpdateAddonAsync", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(layout, new object[] { tool, installDir });
+            }
+            finally
+            {
+                listener.Close();
+            }
+
+            Assert.True(updated);
+            Assert.Equal(new[] { "tool.exe" }, Directory.GetFiles(Path.Combine(installDir, "tool")).Select(Path.GetFileName));
+            Assert.Equal("new tool.exe", File.ReadAllText(Path.Combine(installDir, "tool", "tool.exe")));
+        }
+
+        [Fact]
         public void NewBinIsMovedOverTheInstalledOneKeepingTheUsersOtherFiles()
         {
             WriteFile("bin/happ.exe", "old");
