@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Linq;
+using System.Globalization;
 
 namespace CynoLix
 {
@@ -36,7 +37,7 @@ namespace CynoLix
                 // case, not "1".
                 this.IsUpdate = bool.Parse(isUpdate);
                 this.ForceUpdate = bool.Parse(forceUpdate);
-                this.UpdateSize = double.Parse(updateSize);
+                this.UpdateSize = double.Parse(updateSize, CultureInfo.InvariantCulture);
             }
             catch (Exception ee)
             {

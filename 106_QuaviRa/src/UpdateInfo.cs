@@ -51,9 +51,8 @@ namespace QuaviRa
                 // "1" throws and the reply is treated as no update.
                 IsUpdate = Boolean.Parse(updateflag);
                 ForceUpdate = Boolean.Parse(forceupdateflag);
-                // Double.Parse uses the current culture, so the decimal separator in UpdateSize
-                // must match the machine's culture or this throws.
-                UpdateSize=Double.Parse(updateSizex);
+                // UpdateSize is read with the invariant culture, whatever the machine's culture.
+                UpdateSize=Double.Parse(updateSizex, System.Globalization.CultureInfo.InvariantCulture);
 
                 // History must be loaded before InitComponents, because the component comparison
                 // reads HistoryRootXe.

@@ -78,6 +78,25 @@ namespace Weldalio.Tests.Programs
             Assert.Equal("2.0", unreadable.TargetVersion);
         }
 
+        [Fact]
+        public void UpdateSizeIsReadAlikeWhereTheDecimalSeparatorIsAComma()
+        {
+            const string reply = "<Reply><WeldalioUpdate><UpdateUrl>u</UpdateUrl><UpdateDescription>d</UpdateDescription><IsUpdate>true</IsUpdate>"
+                + "<ForceUpdate>false</ForceUpdate><UpdateSize>12.5</UpdateSize><MD5Value>M</MD5Value><TargetVersion>2.0</TargetVersion></WeldalioUpdate></Reply>";
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+            try
+            {
+                var info = new CynoLix.UpdateInfo(reply);
+                Assert.True(info.IsUpdate);
+                Assert.Equal(12.5, info.UpdateSize);
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
         private static List<string> NeedUpdate(List<InstalledAddon> local, List<AddonResource> remote, bool forceRepair = false)
         {
             // The constructor runs the whole plug-in update and exits the process, so the comparison is taken alone.
