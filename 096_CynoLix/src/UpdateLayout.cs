@@ -436,8 +436,8 @@ namespace CynoLix
             if (Directory.Exists(userTransactionDir) && Directory.Exists(userTransactionDirNew))
             {
                 //迁移本地用户交易
-                Helps.DirctoryCopyOverWrite_False(userTransactionDir, userTransactionDirNew);
-                Helps.OutPut("迁移交易数据result={result}");
+                var result = Helps.DirctoryCopyOverWrite_False(userTransactionDir, userTransactionDirNew);
+                Helps.OutPut($"迁移交易数据result={result}");
             }
             else
             {
@@ -507,6 +507,7 @@ namespace CynoLix
             catch (Exception e)
             {
                 Helps.OutPut(e.ToString() ?? "");
+                status = false;
             }
             return status;
         }

@@ -314,8 +314,8 @@ namespace CynoLix
                 // This copy targets only the case where both the installed and the packaged trade
                 // folders exist. The method name suggests existing files in the package are not
                 // overwritten, so packaged files win over the user's.
-                Helps.DirctoryCopyOverWrite_False(userTransactionDir, userTransactionCopyTo);
-                Helps.OutPut("迁移交易数据result={result}", Array.Empty<object>());
+                var result = Helps.DirctoryCopyOverWrite_False(userTransactionDir, userTransactionCopyTo);
+                Helps.OutPut($"迁移交易数据result={result}", Array.Empty<object>());
             }
             else
             {
@@ -397,9 +397,8 @@ namespace CynoLix
                                 var copyResult = Helps.CopyFile(sourceFilePath, destFilePath);
                                 Helps.OutPut($"{fileproperty.FileName} copyResult={copyResult}", Array.Empty<object>());
                                 // A failed copy marks the result false but does not stop the loop,
-                                // so the remaining files are still processed. An exception,
-                                // however, abandons the rest of the files while the result stays
-                                // true.
+                                // so the remaining files are still processed. An exception
+                                // abandons the rest of the files and marks the result false.
                                 if (!copyResult)
                                 {
                                     returnValue = false;
@@ -414,6 +413,7 @@ namespace CynoLix
             catch (Exception ex)
             {
                 Helps.OutPut(ex.ToString() ?? "", Array.Empty<object>());
+                returnValue = false;
             }
 
             return returnValue;
