@@ -395,6 +395,11 @@ namespace CynoLix
                     updateResult = false;
                     return;
                 }
+                var runningFilePath = string.Empty;
+                if (IsRunHapp(Directory.GetParent(userBinDir).FullName, ref runningFilePath))
+                {
+                    await Task.Delay(1500);
+                }
                 MoveUserData(cacheCurrentVerDir, userBinDir, userTransactionDir);
                 updateResult = await UpdateExeAsync(cacheDir, userBinDir, userTransactionDir);
                 _updateTime.Stop();

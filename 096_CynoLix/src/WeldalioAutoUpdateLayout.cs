@@ -168,9 +168,8 @@ namespace CynoLix
                     //升级用户埋点
                     SendMaiDian(UpdateStatues.Failed);
 
-                    // The call is not awaited because SendErrorReportAsync returns void. The
-                    // shutdown below can therefore happen before the report is sent.
-                    SendErrorReportAsync();
+                    // The error report is awaited, so that it is sent before the shutdown below.
+                    await SendErrorReportAsync();
                 }
 
                 // These reports are awaited before Shutdown, so that they are sent before the
@@ -245,6 +244,11 @@ namespace CynoLix
                 }
 
                 //移动行情客户端用户数据
+                var runningFilePath = string.Empty;
+                if (IsRunHapp(Directory.GetParent(userBinDir).FullName, ref runningFilePath, Path.Combine(userBinDir, "UpdateWorking")))
+                {
+                    await Task.Delay(1500);
+                }
                 MoveUserData(cacheCurrentVerDir, userBinDir, userTransactionDir);
 
                 //升级程序
@@ -561,6 +565,8 @@ namespace CynoLix
                 // backup folder.
                 if (!transactionResult)
                 {
+                    var restoreResult = Helps.ShellExecute(backuptransactionDir, userTransactionDir, FO_Func.FO_MOVE);
+                    Helps.OutPut($"restoreTransactionResult={restoreResult}", Array.Empty<object>());
                     Helps.OutPut("交易升级失败", Array.Empty<object>());
                     return false;
                 }
@@ -741,9 +747,9 @@ namespace CynoLix
                 var url = "http://stat.vendor.example/q?ts=" + timeStamp + "&ld=client&id=" + GetId(statue);
                 using (HttpClient client = new HttpClient())
                 {
-                    // The request is started but not awaited, and the client is disposed right
-                    // after.
-                    _ = client.GetAsync(url);
+                    // The request is waited for before the client is disposed. A failed request
+                    // is ignored.
+                    try { client.GetAsync(url).Wait(); } catch { }
                 }
             }
         }
@@ -751,7 +757,7 @@ namespace CynoLix
         /// <summary>
         /// 升级失败错误上报
         /// </summary>
-        private async void SendErrorReportAsync()
+        private async Task SendErrorReportAsync()
         {
             //tmp目录
 
@@ -935,9 +941,9 @@ namespace CynoLix
                         localAddon.Version = addon.Version;
                         localAddon.Name = addon.Name;
                         localAddon.TargetFolder = addon.TargetFolder;
-                        // InstallPath is recorded under bin, while the add-ons were installed
-                        // under the install root (userInstallDir).
-                        localAddon.InstallPath = Path.Combine(_userBinDir, addon.TargetFolder);
+                        // InstallPath is recorded under the install root (userInstallDir), where
+                        // the add-ons were installed.
+                        localAddon.InstallPath = Path.Combine(Directory.GetParent(_userBinDir).FullName, addon.TargetFolder);
                         localAddon.DownloadUrl = addon.DownloadUrl;
                         localAddon.MD5 = addon.MD5;
                         localAddon.InstalledTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
@@ -950,7 +956,7 @@ namespace CynoLix
                             Name = addon.Name,
                             Version = addon.Version,
                             TargetFolder = addon.TargetFolder,
-                            InstallPath = Path.Combine(_userBinDir, addon.TargetFolder),
+                            InstallPath = Path.Combine(Directory.GetParent(_userBinDir).FullName, addon.TargetFolder),
                             DownloadUrl = addon.DownloadUrl,
                             MD5 = addon.MD5,
                             InstalledTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss")
@@ -1343,9 +1349,6 @@ namespace CynoLix
 
                         Directory.Move(lumiDir, backupDir);
                         Helps.OutPut($"[LumiUpdate] 旧 Lumi 已备份到: {backupDir}", Array.Empty<object>());
-                        // The cleanup runs in the background and matches every lumi.bak_* folder,
-                        // including the backup just created above.
-                        CleanupOldLumiBackupsAsync(userInstallDir);
                     }
 
                     Directory.CreateDirectory(lumiDir);
@@ -1363,6 +1366,9 @@ namespace CynoLix
                     }
 
                     SaveLumiInstalledRecord(config);
+                    // The cleanup runs in the background once the new files are in place, and
+                    // matches every lumi.bak_* folder, including the backup created above.
+                    CleanupOldLumiBackupsAsync(userInstallDir);
                     Helps.OutPut("[LumiUpdate] Lumi 直接更新成功: " + config.Version, Array.Empty<object>());
                 }
             }
@@ -1546,7 +1552,7 @@ namespace CynoLix
                     localAddon.Version = config.Version;
                     localAddon.Name = config.Name;
                     localAddon.TargetFolder = config.TargetFolder;
-                    localAddon.InstallPath = Path.Combine(_userBinDir, config.TargetFolder);
+                    localAddon.InstallPath = Path.Combine(Directory.GetParent(_userBinDir).FullName, config.TargetFolder);
                     localAddon.DownloadUrl = config.DownloadUrl;
                     localAddon.MD5 = config.MD5;
                     localAddon.InstalledTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
@@ -1559,7 +1565,7 @@ namespace CynoLix
                         Name = config.Name,
                         Version = config.Version,
                         TargetFolder = config.TargetFolder,
-                        InstallPath = Path.Combine(_userBinDir, config.TargetFolder),
+                        InstallPath = Path.Combine(Directory.GetParent(_userBinDir).FullName, config.TargetFolder),
                         DownloadUrl = config.DownloadUrl,
                         MD5 = config.MD5,
                         InstalledTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss")
