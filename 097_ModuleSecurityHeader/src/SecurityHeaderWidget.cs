@@ -190,6 +190,8 @@ namespace Module.SecurityHeader
             // through the SetXxxProperty helpers and not through plain properties.
             this.Loaded += delegate (object sender, RoutedEventArgs e)
             {
+                DataService.Current.Provider.selfstock.changed_ui -= OnSelfStockChangedUi;
+                DataService.Current.Provider.selfstock.changed_ui += OnSelfStockChangedUi;
                 NameLab.SetSecurityNameValueProperty(Control.FontWeightProperty, FontWeights.Bold);
                 NameLab.SetSecurityNameValueProperty(Control.MarginProperty, new Thickness(0));
                 NameLab.SetSecurityNameResourceProperty(Control.PaddingProperty, new Thickness(0, 2, 0, 0));
@@ -260,31 +262,36 @@ namespace Module.SecurityHeader
             };
             // Runs on any watchlist change. The tip box is shown every time, which may include
             // changes that did not come from this button.
-            DataService.Current.Provider.selfstock.changed_ui += delegate (SelfStock sender, SelfStockSecuritiesDataPack e)
+            DataService.Current.Provider.selfstock.changed_ui += OnSelfStockChangedUi;
+            this.Unloaded += delegate (object sender, RoutedEventArgs e)
             {
-                // Before any security has been set, the handler skips so that the button and tip
-                // stay as they are.
-                if (!_security.IsBad)
-                {
-                    if (DataService.Current.selfstock.contains(this.security))
-                    {
-                        is_add_selfcode = false;
-                        BtnSelfCode.Content = StrDeleSelf;
-                        BtnSelfCode.Name = StrDeleSelf;
-                        NameLab.SetForegroundKey("Brush.TextHighlight");
-                        new TippBox("Common.TipBox.AddedFavorite", BtnSelfCode).Show();
-                    }
-                    else
-                    {
-                        is_add_selfcode = true;
-                        BtnSelfCode.Content = StrAddSelf;
-                        BtnSelfCode.Name = StrAddSelf;
-                        NameLab.SetForegroundKey("Brush.SecurityName");
-                        new TippBox("Common.TipBox.DeletedFavorite", BtnSelfCode).Show();
-                    }
-                }
+                DataService.Current.Provider.selfstock.changed_ui -= OnSelfStockChangedUi;
             };
             ThemeColorEventMananger.AddListener(Theme.current, this);
+        }
+        private void OnSelfStockChangedUi(SelfStock sender, SelfStockSecuritiesDataPack e)
+        {
+            // Before any security has been set, the handler skips so that the button and tip
+            // stay as they are.
+            if (!_security.IsBad)
+            {
+                if (DataService.Current.selfstock.contains(this.security))
+                {
+                    is_add_selfcode = false;
+                    BtnSelfCode.Content = StrDeleSelf;
+                    BtnSelfCode.Name = StrDeleSelf;
+                    NameLab.SetForegroundKey("Brush.TextHighlight");
+                    new TippBox("Common.TipBox.AddedFavorite", BtnSelfCode).Show();
+                }
+                else
+                {
+                    is_add_selfcode = true;
+                    BtnSelfCode.Content = StrAddSelf;
+                    BtnSelfCode.Name = StrAddSelf;
+                    NameLab.SetForegroundKey("Brush.SecurityName");
+                    new TippBox("Common.TipBox.DeletedFavorite", BtnSelfCode).Show();
+                }
+            }
         }
         /// <summary>
         /// On a theme change the drawing cache is cleared. The arrow key is then reassigned so its
@@ -589,7 +596,7 @@ namespace Module.SecurityHeader
                     {
                         // For futures and spot, the arrow compares against pre_settlement when it
                         // is present, and falls back to the previous close when it is NaN.
-                        double temp = FieldData[QuoteField.pre_settlement].ValueAs<double>();
+                        double temp = FieldData.TryGetValue(QuoteField.pre_settlement, out fieldValue) ? fieldValue.ValueAs<double>() : double.NaN;
                         if (!double.IsNaN(temp))
                         {
                             prevclose = temp;
