@@ -16,6 +16,7 @@ namespace WelmeVan.Handler
         private Process Process;
         public int WindowHwnd = 0;
         private bool HasSend = false;
+        private readonly object CheckLock = new();
         public void StartWork(Process process, int windowHwnd)
         {
             Process = process;
@@ -35,17 +36,26 @@ namespace WelmeVan.Handler
                     SendMessageTimer.Stop();
                     return;
                 }
-                if (HasSend)
+                if (!System.Threading.Monitor.TryEnter(CheckLock))
                     return;
-                // Responding is cached on the Process object, so Refresh is needed for each tick
-                // to see the window's current state.
-                Process.Refresh();
-                if (!Process.Responding)
+                try
                 {
-                    // Set before queuing the upload so later ticks return early and the hang is
-                    // reported only once.
-                    HasSend = true;
-                    Task.Run(async () => await CaptureThread());
+                    if (HasSend)
+                        return;
+                    // Responding is cached on the Process object, so Refresh is needed for each tick
+                    // to see the window's current state.
+                    Process.Refresh();
+                    if (!Process.Responding)
+                    {
+                        // Set before queuing the upload so later ticks return early and the hang is
+                        // reported only once.
+                        HasSend = true;
+                        Task.Run(async () => await CaptureThread());
+                    }
+                }
+                finally
+                {
+                    System.Threading.Monitor.Exit(CheckLock);
                 }
             }
             catch (Exception) { }
