@@ -147,7 +147,7 @@ namespace Module.FiveHundredPrice
                 int Rcount = OneColumnCount - count;
                 for (int index = 0; index < Manger.viewport_size; ++index)
                 {
-                    int lo = 0, ro = 1;
+                    int lo = 1, ro = 0;
                     for (int i = 0; i < OneColumnCount; ++i)
                     {
                         int temp = index * OneColumnCount + i;
@@ -158,8 +158,8 @@ namespace Module.FiveHundredPrice
                         if (i < count)
                         {
                             // Sell indices run downward within a column so the highest sell index
-                            // sits on top. With count = 4 and firstindex = 0 the sell rows read 4,
-                            // 3, 2, 1; with firstindex = 1 they read 8, 7, 6, 5.
+                            // sits on top. With count = 4 and firstindex = 0 the sell rows read 3,
+                            // 2, 1, 0; with firstindex = 1 they read 7, 6, 5, 4.
                             ListPanles[temp].Index = (firstindex + 1) * count - lo;
                             ListPanles[temp].IsBuy = false;
                             lo++;
@@ -167,7 +167,7 @@ namespace Module.FiveHundredPrice
                         else
                         {
                             // Buy indices run upward from the middle. With Rcount = 4 and
-                            // firstindex = 1 the buy rows read 5, 6, 7, 8.
+                            // firstindex = 1 the buy rows read 4, 5, 6, 7.
                             ListPanles[temp].Index = firstindex * Rcount + ro;
                             ListPanles[temp].IsBuy = true;
                             ro++;
@@ -357,7 +357,7 @@ namespace Module.FiveHundredPrice
             // It runs before UpdateValueUI, which also resets the scroll value to 0.
             for (int index = 0; index < columns; ++index)
             {
-                int lo = 0, ro = 1;
+                int lo = 1, ro = 0;
                 for (int i = 0; i < OneColumnCount; ++i)
                 {
                     int temp = index * OneColumnCount + i;

@@ -169,8 +169,8 @@ namespace Weldalio.Widgets
             PanelBar.SetBinding(ScrollBar.MaximumProperty, bind_maximum);
             // The scroll value is the index of the first visible column. Each visible column is
             // renumbered from it with the same scheme as in WidgetLayout. For example, with 7 sell
-            // rows, value 2 gives the first column sell indexes 21 down to 15 and buy indexes 15
-            // to 21.
+            // rows, value 2 gives the first column sell indexes 20 down to 14 and buy indexes 14
+            // to 20.
             PanelBar.ValueChanged += async (sender, e) =>
             {
                 int extent_vertical = (int)e.NewValue;
@@ -178,8 +178,8 @@ namespace Weldalio.Widgets
                 int count_buy = OneColumnCount - count_sell;
                 for (int item_index = 0; item_index < Manger.viewport_size; item_index++)
                 {
-                    int start_index = 0;//卖的
-                    int start_index_buy = 1;//买的
+                    int start_index = 1;//卖的
+                    int start_index_buy = 0;//买的
                     for (int l = 0; l < OneColumnCount; l++)
                     {
                         int i = item_index * OneColumnCount + l;
@@ -374,8 +374,8 @@ namespace Weldalio.Widgets
 
             for (int item_index = 0; item_index < Row; item_index++)
             {
-                int start_index = 0;//卖的
-                int start_index_buy = 1;//买的
+                int start_index = 1;//卖的
+                int start_index_buy = 0;//买的
                 for (int j = 0; j < OneColumnCount; j++)
                 {
                     int i = item_index * OneColumnCount + j;
@@ -383,16 +383,16 @@ namespace Weldalio.Widgets
                     if (j < count_sell)
                     {
                         // Sell indexes run downward within a column, so the price nearest the
-                        // spread sits next to the divider. With 7 sells, column 0 shows 7 down to
-                        // 1 and column 1 shows 14 down to 8.
+                        // spread sits next to the divider. With 7 sells, column 0 shows 6 down to
+                        // 0 and column 1 shows 13 down to 7.
                         item.Index = (item_index + 1) * count_sell - start_index;
                         item.IsBuy = false;
                         ++start_index;
                     }
                     else
                     {
-                        // Buy indexes run upward from the divider. With 7 buys, column 0 shows 1
-                        // to 7 and column 1 shows 8 to 14.
+                        // Buy indexes run upward from the divider. With 7 buys, column 0 shows 0
+                        // to 6 and column 1 shows 7 to 13.
                         item.Index = item_index * count_buy + start_index_buy;
                         item.IsBuy = true;
                         ++start_index_buy;
