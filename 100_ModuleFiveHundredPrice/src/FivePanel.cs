@@ -86,7 +86,7 @@ namespace Module.FiveHundredPrice
             PriceData.SetForegroundKey(BrushKey);
             // Zero volume or zero allvolume shows "--" for both, which also keeps the ratio from
             // dividing by zero.
-            if (double.IsNaN(volume) || double.IsNaN(price) || volume == 0 || allvolume == 0)
+            if (double.IsNaN(volume) || double.IsNaN(allvolume) || volume == 0 || allvolume == 0)
             {
                 CountData.Content = "--";
                 RatioData.Content = "--";

@@ -129,7 +129,7 @@ namespace Module.FiveHundredPrice
             }
             PriceData.Content = tem1;
             PriceData.SetForegroundKey(BrushKey);
-            if (double.IsNaN(volume) || double.IsNaN(price) || volume==0 || allvolume == 0)
+            if (double.IsNaN(volume) || double.IsNaN(allvolume) || volume==0 || allvolume == 0)
             {
                 CountData.Content = "--";
                 RatioData.Content = "--";

@@ -97,9 +97,9 @@ namespace Weldalio.Widgets
             // Only the average price takes the caller's brush; the volume and ratio keep the
             // data-field brush set in the constructor.
             PriceData.SetForegroundKey(BrushKey);
-            // A NaN price blanks the volume and ratio too, and a zero total volume blanks both so
-            // the ratio never divides by zero.
-            if (double.IsNaN(volume) || double.IsNaN(price) || volume == 0 || allvolume == 0)
+            // A NaN or zero volume or total volume blanks the volume and ratio, so the ratio never
+            // divides by zero.
+            if (double.IsNaN(volume) || double.IsNaN(allvolume) || volume == 0 || allvolume == 0)
             {
                 CountData.Content = "--";
                 RatioData.Content = "--";
