@@ -123,7 +123,7 @@ namespace Module.LimitupGene
             {
                 return null;
             }
-            return new GeneField(id, text);
+            return new GeneField(id);
         }
 
         public string ShowTextKey { get; set; }

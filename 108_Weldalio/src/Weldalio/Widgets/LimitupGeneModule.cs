@@ -128,7 +128,7 @@ namespace Weldalio.Widgets
 			id_name_map.TryGetValue(id, out string name);
 			if (name == null)
 				return null;
-			return new GeneField(id, name);
+			return new GeneField(id);
 		}
 
 		public string ShowTextKey { get; set; }
