@@ -213,8 +213,9 @@ namespace Module.LimitupGene.GridEx
                 headercontent.SetFontSizeKey(item.GridAttribute.FontSize);
                 headercontent.HorizontalAlignment = HorizontalAlignment.Center;
 
-                // One row definition is added per column here, not one in total.
-                this.RowDefinitions.Add(new RowDefinition());
+                // Only one row definition, for the header, is added here.
+                if (this.RowDefinitions.Count == 0)
+                    this.RowDefinitions.Add(new RowDefinition());
                 var b = new Border() {
                     BorderThickness = gf.GetBorderThickness(colindex,0,1,Columns.Count),
                 };
