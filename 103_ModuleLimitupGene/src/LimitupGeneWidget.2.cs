@@ -97,8 +97,9 @@ namespace Module.LimitupGene
 
         /// <summary>
         /// Converter attached to LimitupData.desc. It passes a string token through unchanged and
-        /// turns a float token into its text with "%" appended, so 9.98 becomes "9.98%". A null
-        /// token is accepted only for a nullable target, and every other token type throws.
+        /// turns a float or integer token into its text with "%" appended, so 9.98 becomes "9.98%".
+        /// A null token is accepted for a nullable or reference target, and every other token type
+        /// throws.
         /// </summary>
         public class MuliplyConvert : JsonConverter
         {
@@ -114,7 +115,7 @@ namespace Module.LimitupGene
  
                 if (reader.TokenType == JsonToken.Null)
                 {
-                    if (!IsNullableType(objectType))
+                    if (objectType.IsValueType && !IsNullableType(objectType))
                         throw new System.Exception(string.Format("不能转换Null value to {0}", objectType));
                     return null;
                 }
@@ -124,7 +125,7 @@ namespace Module.LimitupGene
                     {
                         return reader.Value.ToString();
                     }
-                    else if(reader.TokenType == JsonToken.Float)
+                    else if(reader.TokenType == JsonToken.Float || reader.TokenType == JsonToken.Integer)
                     {
                         return reader.Value.ToString()+"%";
                     }
@@ -785,7 +786,7 @@ namespace Module.LimitupGene
             switch (type)
             {
                 case ValueType.percentage:
-                    result = (value as string) + "%";
+                    result = Convert.ToString(value) + "%";
                     break;
             }
             return result;
