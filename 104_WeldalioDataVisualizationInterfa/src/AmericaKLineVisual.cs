@@ -266,10 +266,10 @@ namespace Weldalio.DataVisualization.Interface
                 {
                     if (!CandleParameter.auto_line_width && stick_width > 5)
                     {
-                        // The open and close ticks become small rectangles: a left one at the top
-                        // y and a right one at the bottom y, each (width-1)/3 tall.
-                        list_rise_rectangle.Add(new PointGroup { Start = pt1, End = new Point(stick_center_top_p.X - (stick_width - 1) / 6, pt1.Y + (stick_width - 1) / 3) });
-                        list_rise_rectangle.Add(new PointGroup { Start = new Point(stick_center_top_p.X + (stick_width - 1) / 6, pt2.Y - (stick_width - 1) / 3), End = pt2 });
+                        // The open and close ticks become small rectangles: a left one at the bottom
+                        // y and a right one at the top y, each (width-1)/3 tall.
+                        list_rise_rectangle.Add(new PointGroup { Start = new Point(pt1.X, pt2.Y - (stick_width - 1) / 3), End = new Point(stick_center_top_p.X - (stick_width - 1) / 6, pt2.Y) });
+                        list_rise_rectangle.Add(new PointGroup { Start = new Point(stick_center_top_p.X + (stick_width - 1) / 6, pt1.Y), End = new Point(pt2.X, pt1.Y + (stick_width - 1) / 3) });
                     }
                     else
                     {
