@@ -245,7 +245,7 @@ namespace Module.Charting
 				}
 				// 绘制的数量应等于指定数量.
 
-				if (draw_count == stick_count)
+				if (draw_count >= stick_count)
 				{
 					break;
 				}

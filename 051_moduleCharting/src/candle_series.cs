@@ -178,7 +178,7 @@ namespace Module.Charting
 					i++;
 					continue;
 				}
-				if (i == drawCount)
+				if (i >= drawCount)
 				{
 					break;
 				}

@@ -53,9 +53,9 @@ namespace Weldalio.DataVisualization.Interface
                     continue;
                 }
 
-                // The break test comes after the NaN skip, so a NaN point sitting exactly at the
-                // capacity index does not stop the loop.
-                if (i == eachWidith)
+                // The break test comes after the NaN skip, so it also stops once NaN skips have
+                // carried i past the capacity index.
+                if (i >= eachWidith)
                     break;
 
                 CalculatePointToList(dc, i, point_data, series_data, CandleParameter.plot_area);

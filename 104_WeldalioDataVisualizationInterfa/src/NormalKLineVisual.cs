@@ -79,7 +79,7 @@ namespace Weldalio.DataVisualization.Interface
 					continue;
 				}
 
-				if (index == stick_count)
+				if (index >= stick_count)
 				{
 					break;
 				}

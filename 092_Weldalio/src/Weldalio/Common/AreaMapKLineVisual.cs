@@ -64,7 +64,7 @@ namespace Weldalio.Common
                     continue;
 				}
 
-				if (i == count)
+				if (i >= count)
 				{
 					break;
 				}

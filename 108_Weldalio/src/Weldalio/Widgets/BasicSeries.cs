@@ -435,7 +435,7 @@ namespace Weldalio.Widgets
                     continue;
                 }
                
-                if (index == adjusted_count)
+                if (index >= adjusted_count)
                 {
                     break;
                 }

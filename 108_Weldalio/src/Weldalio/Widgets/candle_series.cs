@@ -404,9 +404,9 @@ namespace Weldalio.Widgets
 
                 // Drawing stops once the slot index reaches the number of slots that fit. Later
                 // points are not plotted at all.
-                if (i == maxCandleToDraw)                 // 遍历k线点
+                if (i >= maxCandleToDraw)                 // 遍历k线点
                 {
-                    break;                                      // i == maxCandleToDraw
+                    break;                                      // i >= maxCandleToDraw
                 }
 
                 // Points whose index is not a multiple of the step are skipped. Their range is
