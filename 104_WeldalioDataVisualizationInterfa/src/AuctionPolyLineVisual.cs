@@ -100,12 +100,11 @@ namespace Weldalio.DataVisualization.Interface
                             }
                         }
                     }
-                    // Closes and returns on the first series with no visible points, so later
-                    // series in the list are not drawn.
+                    // Skips a series with no visible points, so later series in the list are
+                    // still drawn.
                     if (pointCollections.Count == 0)
                     {
-                        dc.Close();
-                        return;
+                        continue;
                     }
                     figure.StartPoint = pointCollections[0];
                     var segcollect = new PathSegmentCollection();
