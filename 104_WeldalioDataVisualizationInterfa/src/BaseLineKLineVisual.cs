@@ -83,7 +83,7 @@ namespace Weldalio.DataVisualization.Interface
 					continue;
 				}
 
-				if (index == stick_count)
+				if (index >= stick_count)
 				{
 					break;
 				}
@@ -91,8 +91,21 @@ namespace Weldalio.DataVisualization.Interface
 				CalculatePointToList(dc, index, point_data, series_data, CandleParameter.plot_area, baseline_y, stick_count - 1);
 				index++;
 			}
-			// Assumes at least one point was added; if every close is NaN or maps to a negative
-			// index, this indexing throws.
+			if (list_all_point.Count == 0)
+			{
+				dc.Close();
+				return;
+			}
+			// Close the last run when its final point was not the last one in the series.
+			if (!list_top_point_list.Contains(list_top_point))
+			{
+				list_top_point_list.Add(list_top_point);
+			}
+			if (!list_bottom_point_list.Contains(list_bottom_point))
+			{
+				list_bottom_point_list.Add(list_bottom_point);
+			}
+			// At least one point was added by here.
 			baseline_point.Add(new Point(list_all_point[list_all_point.Count - 1].X, baseline_y));
 			// Closing the background polygon back along the reference level to the first x turns
 			// line plus level into a fillable shape.
@@ -255,7 +268,7 @@ namespace Weldalio.DataVisualization.Interface
 
 			list_all_point.Add(new Point(x, y));
 			// Smaller y means higher on screen, so y <= baseline_y counts as above the level.
-			if (i == 0)
+			if (list_all_point.Count == 1)
 			{
 				baseline_point.Add(new Point(x, baseline_y));
 				if (y <= baseline_y)
@@ -274,17 +287,17 @@ namespace Weldalio.DataVisualization.Interface
 			}
 			else
 			{
+				// Uses the entry before the current one, which is the previous drawn point.
+				Point prev = list_all_point[list_all_point.Count - 2];
 				if (y <= baseline_y)
 				{
-					// Uses list_all_point[i - 1], which assumes one entry per earlier index;
-					// skipped NaN or negative-index points break that pairing.
-					if (list_all_point[i - 1].Y <= baseline_y)
+					if (prev.Y <= baseline_y)
 					{
 						list_top_point.Add(new Point(x, y));
 					}
 					else
 					{
-						double crossX = GetCorssPointX(list_all_point[i - 1].X, list_all_point[i - 1].Y, x, y, baseline_y);
+						double crossX = GetCorssPointX(prev.X, prev.Y, x, y, baseline_y);
 						list_bottom_point.Add(new Point(crossX, baseline_y));
 						list_bottom_point_list.Add(list_bottom_point);
 						list_bottom_point = new List<Point>();
@@ -296,8 +309,8 @@ namespace Weldalio.DataVisualization.Interface
 							list_top_point.Add(new Point(x, y));
 						}
 					}
-					// A run is only pushed to the list when it closes at a crossing or at the last
-					// drawable index.
+					// Within this method a run is only pushed to the list when it closes at a
+					// crossing or at the last drawable index.
 					if (i == endIndex || i == (current_series_data.points.Count - 1))
 					{
 						list_top_point_list.Add(list_top_point);
@@ -305,9 +318,9 @@ namespace Weldalio.DataVisualization.Interface
 				}
 				else
 				{
-					if (list_all_point[i - 1].Y < baseline_y)
+					if (prev.Y < baseline_y)
 					{
-						double crossX = GetCorssPointX(list_all_point[i - 1].X, list_all_point[i - 1].Y, x, y, baseline_y);
+						double crossX = GetCorssPointX(prev.X, prev.Y, x, y, baseline_y);
 						list_top_point.Add(new Point(crossX, baseline_y));
 						list_top_point_list.Add(list_top_point);
 						list_top_point = new List<Point>();
@@ -319,11 +332,11 @@ namespace Weldalio.DataVisualization.Interface
 							list_bottom_point.Add(new Point(x, y));
 						}
 					}
-					else if (list_all_point[i - 1].Y == baseline_y)
+					else if (prev.Y == baseline_y)
 					{
 						list_top_point_list.Add(list_top_point);
 						list_top_point = new List<Point>();
-						list_bottom_point.Add(list_all_point[i - 1]);
+						list_bottom_point.Add(prev);
 						list_bottom_point.Add(new Point(x, y));
 					}
 					else

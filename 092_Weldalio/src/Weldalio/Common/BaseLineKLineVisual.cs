@@ -103,7 +103,7 @@ namespace Weldalio.Common
                     i++;
                     continue;
                 }
-                if (i == total_stick)
+                if (i >= total_stick)
                 {
                     break;
                 }
