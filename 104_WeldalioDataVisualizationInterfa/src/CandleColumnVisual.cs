@@ -38,6 +38,7 @@ namespace Weldalio.DataVisualization.Interface
             }
             var tempCount = 0;
             Point[] straightLinePoints = null;
+            Pen straightLinePen = null;
             foreach (var ppt in columnParameter.series_data.points)
             {
                 var index = columnParameter.axis_x.value_to_index(ppt.date_time, false);
@@ -82,6 +83,7 @@ namespace Weldalio.DataVisualization.Interface
                     if (drawInterval > 0 && tempCount % drawInterval != 0)
                     {
                         tempCount++;
+                        straightLinePen = ppt.Pen;
                         var middlePointX = index * (columnParameter.stickWidth + columnParameter.stickInterval) + columnParameter.leftDefaultMargin + offset_point.X + columnParameter.stickWidth / 2;
                         //第一个点需要先生成一条线段
                         if (straightLinePoints == null)
@@ -123,6 +125,10 @@ namespace Weldalio.DataVisualization.Interface
 
                 }
                 tempCount++;
+            }
+            if (straightLinePoints != null)
+            {
+                dc.DrawLine(straightLinePen, straightLinePoints[0], straightLinePoints[1]);
             }
             dc.Close();
         }
