@@ -93,11 +93,20 @@ namespace Weldalio.DataVisualization.Interface
         ///<summary> 硬调颜色并反映到笔和刷，一旦调色，这个函数包含三个笔全部改变，整个图会重绘</summary>
         public static void ReloadPenAndBrush()
         {
-            // Returns early while NormalPen's brush still has the same RGB as the L1 theme brush,
-            // so a theme change that leaves L1 the same rebuilds no pen, the trend pens or the
-            // trade pens.
-            if (NormalPen != null && NormalPen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.L1]))
+            // Returns early while every pen built here still has the same RGB as its theme brush;
+            // the trend and trade pens are still refreshed before that return.
+            if (NormalPen != null && NormalPen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.L1])
+                && TextHighLight.Brush.EqualsRGB(Theme.Brushes[BrushKeys.C1])
+                && RisePen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.DataRise])
+                && FallPen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.DataFall])
+                && CandleRisePen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.CandleRise])
+                && CandleFallPen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.CandleFall])
+                && DataWhitePen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.DataUnchanged])
+                && BollMidPen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.Yellow6])
+                && ExclaimationPen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.Gold6]))
             {
+                TrendConfig.ReloadPen();
+                TradeConfing.ReloadPen();
                 return;
             }
             // The pens come from Theme.Pens.MakePen, so all of them change together on a color
@@ -112,8 +121,8 @@ namespace Weldalio.DataVisualization.Interface
             DataWhitePen = Theme.Pens.MakePen(BrushKeys.DataUnchanged);
             BollMidPen = Theme.Pens.MakePen(BrushKeys.Yellow6);
             ExclaimationPen = Theme.Pens.MakePen(BrushKeys.Gold6);
-            // The trend and trade configs rebuild their own pens here, so they follow the same
-            // early return and only refresh when the L1 color changes.
+            // The trend and trade configs rebuild their own pens here, and also on the early
+            // return above.
             TrendConfig.ReloadPen();
             TradeConfing.ReloadPen();
         }
