@@ -117,9 +117,9 @@ namespace Weldalio.DataVisualization.Interface
                             currentPolyData.Segment.Points.Add(plotPoint);
                         }
                     }
-                    // Stops at the first series with no coloured runs, so later series are not
+                    // Skips a series with no coloured runs; later series are still
                     // drawn.
-                    if (colorfulDataList.Count == 0) { dc.Close(); return; }
+                    if (colorfulDataList.Count == 0) { continue; }
                     foreach (var data in colorfulDataList)
                     {
                         PathFigure figure = new PathFigure() { IsClosed = false, IsFilled = false };
