@@ -65,8 +65,8 @@ namespace Weldalio.DataVisualization.Interface
 
                     var pen = DataParameter.pen != null ? DataParameter.pen : polygon.pen;
                     // Fill falls back to the polygon's pen brush when no shared brush is set.
-                    var brush = DataParameter.Brush == null ? polygon.pen.Brush : DataParameter.Brush;
-                    dc.DrawGeometry(brush, pen, pthGeometry);
+                    var brush = DataParameter.Brush == null ? polygon.pen?.Brush : DataParameter.Brush;
+                    dc.DrawGeometry(brush, pen, pthGeometry.Clone());
                 }
 
                 var ft = ChartHelpers.GetFormattedText(Math.Abs(9).ToString(), DataParameter.Brush == null
