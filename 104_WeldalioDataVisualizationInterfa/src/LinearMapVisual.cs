@@ -57,7 +57,7 @@ namespace Weldalio.DataVisualization.Interface
 					continue;
 				}
 
-				if (index == stick_count)
+				if (index >= stick_count)
 				{
 					break;
 				}
@@ -125,8 +125,11 @@ namespace Weldalio.DataVisualization.Interface
 				case LinearType.Trapezoid:
 					using (var sgc = streamGeoLine.Open())
 					{
-						// Throws on an empty list, which happens when no point was drawable.
-						sgc.BeginFigure(list_trapezoid_point[0], false, false);
+						// Skipped on an empty list, which happens when no point was drawable.
+						if (list_trapezoid_point.Count > 0)
+						{
+							sgc.BeginFigure(list_trapezoid_point[0], false, false);
+						}
 						for (var i = 1; i < list_trapezoid_point.Count; i++)
 						{
 							sgc.LineTo(list_trapezoid_point[i], true, false);
