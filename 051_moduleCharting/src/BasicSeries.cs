@@ -389,9 +389,9 @@ namespace Module.Charting
 			if ((!is_has_draw_highest || is_need_replot_higest) && (highest == point_data.high))
 			{
 				// The label goes to the right with a left arrow when 60 units plus one fit before
-				// the plot width; otherwise it goes to the left with a right arrow. The comparison
-				// mixes absolute x with the area width.
-				if (dx >= (Misc.fix_position_value(x0) + offset_point.X + 1 + 60))
+				// the plot width; otherwise it goes to the left with a right arrow. The area width
+				// is compared with the x inside the area.
+				if (dx >= (Misc.fix_position_value(x0) + 1 + 60))
 				{
 					FormattedText ft = Misc.make_formatted_text("←" + highest.ToString(parent_canvas.axis_y.format_string),
 							QuickBrushes.DataAxisLabel, Constants.LabelFontSize);
@@ -422,7 +422,7 @@ namespace Module.Charting
 
 			if ((!is_has_draw_lowest || is_need_replot_lowest) && (lowest == point_data.low))
 			{
-				if (dx >= (Misc.fix_position_value(x1) + offset_point.X + 1 + 60))
+				if (dx >= (Misc.fix_position_value(x1) + 1 + 60))
 				{
 					FormattedText ft = Misc.make_formatted_text("←" + lowest.ToString(parent_canvas.axis_y.format_string),
 							QuickBrushes.DataAxisLabel, Constants.LabelFontSize);

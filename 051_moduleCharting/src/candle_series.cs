@@ -471,7 +471,7 @@ namespace Module.Charting
 			if ((!is_has_draw_highest || is_need_replot_higest) && highest == point_data.high)
 			{
 				// if current highest price, draw in right of highest price pos
-				if (dx >= Misc.fix_position_value(middle) + offset_point.X + 1 + 60)
+				if (dx >= Misc.fix_position_value(middle) + 1 + 60)
 				{
 					var text = Misc.make_formatted_text("←" + highest.ToString(this.parent_canvas.axis_y.format_string), QuickBrushes.DataAxisLabel, Constants.LabelFontSize);
 					var position = new Point(Misc.fix_position_value(middle) + offset_point.X + 1, Misc.fix_delta_value(delta_high) + offset_point.Y - 6);
@@ -502,7 +502,7 @@ namespace Module.Charting
 			if ((!is_has_draw_lowest || is_need_replot_lowest) && lowest == point_data.low)
 			{
 				// if current lowest, then draw in right of pos
-				if (dx >= Misc.fix_position_value(x2) + offset_point.X + 1 + 60)
+				if (dx >= Misc.fix_position_value(x2) + 1 + 60)
 				{
 					var text = Misc.make_formatted_text("←" + lowest.ToString(this.parent_canvas.axis_y.format_string), QuickBrushes.DataAxisLabel, Constants.LabelFontSize);
 					var position = new Point(Misc.fix_position_value(x2) + offset_point.X + 1, Misc.fix_delta_value(delta_low) + offset_point.Y - 6);

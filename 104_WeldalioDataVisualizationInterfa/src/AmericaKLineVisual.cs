@@ -310,9 +310,9 @@ namespace Weldalio.DataVisualization.Interface
             if (CandleParameter.IsShowMinMax &&!is_has_draw_highest && highest == point_data.high)
             {
                 // The label goes right of the bar with a left arrow when about 60 px remain;
-                // otherwise it goes left with a right arrow. The comparison mixes the plot width
-                // with an absolute x.
-                if (plot_area_width >= (hight_stick_center_x + plot_area_top_left.X + 60))
+                // otherwise it goes left with a right arrow. The plot width is compared with the
+                // x inside the plot area.
+                if (plot_area_width >= (hight_stick_center_x + 60))
                 {
                     FormattedText ft = ChartHelpers.GetFormattedText("←" + highest.ToString(CandleParameter.MinMaxDecimal), Theme.Brushes[BrushKeys.F2], Theme.Fonts.Smallest);
                     Point p = new Point(hight_stick_center_x + plot_area_top_left.X + 1, hight_stick_y + plot_area_top_left.Y - HighestArrowYOffset);
@@ -332,7 +332,7 @@ namespace Weldalio.DataVisualization.Interface
             //画最小值
             if (CandleParameter.IsShowMinMax && !is_has_draw_lowest && lowest == point_data.low)
             {
-                if (plot_area_width >= (stick_center_x + plot_area_top_left.X + 60))
+                if (plot_area_width >= (stick_center_x + 60))
                 {
                     FormattedText ft = ChartHelpers.GetFormattedText("←" + lowest.ToString(CandleParameter.MinMaxDecimal), Theme.Brushes[BrushKeys.F2], Theme.Fonts.Smallest);
                     Point p = new Point(stick_center_x + plot_area_top_left.X + 1, low_stick_y + plot_area_top_left.Y - LowestArrowYOffset);

@@ -233,7 +233,7 @@ namespace Weldalio.DataVisualization.Interface
             //画最大值
             if (CandleParameter.IsShowMinMax && !is_has_draw_highest && highest == point_data.high)
             {
-                if (plot_area_width >= (hight_stick_center_x + plot_area_top_left.X + 60))
+                if (plot_area_width >= (hight_stick_center_x + 60))
                 {
                     // The labels here use a fixed two-decimal format rather than MinMaxDecimal.
                     FormattedText ft = ChartHelpers.GetFormattedText("←" + highest.ToString("F2"), Theme.Brushes[BrushKeys.F2], Theme.Fonts.Smallest);
@@ -253,7 +253,7 @@ namespace Weldalio.DataVisualization.Interface
             //画最小值
             if (CandleParameter.IsShowMinMax && !is_has_draw_lowest && lowest == point_data.low)
             {
-                if (plot_area_width >= (stick_center_x + plot_area_top_left.X + 60))
+                if (plot_area_width >= (stick_center_x + 60))
                 {
                     FormattedText ft = ChartHelpers.GetFormattedText("←" + lowest.ToString("F2"), Theme.Brushes[BrushKeys.F2], Theme.Fonts.Smallest);
                     Point p = new Point(stick_center_x + plot_area_top_left.X + 1, low_stick_y + plot_area_top_left.Y - LowestArrowYOffset);

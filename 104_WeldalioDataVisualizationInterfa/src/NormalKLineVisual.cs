@@ -71,6 +71,7 @@ namespace Weldalio.DataVisualization.Interface
 			var index = 0; //时间轴上的k线位置标识符
 
 			CandlePoint sumRisePoint = null;
+			var sumRiseIndex = 0;
 			foreach (CandlePoint point_data in series_data.points)
 			{
 				if (double.IsNaN(point_data.close))
@@ -88,6 +89,7 @@ namespace Weldalio.DataVisualization.Interface
 				// extended over the group.
 				if (skipIndex > 0 && (index % skipIndex != 0))
 				{
+					sumRiseIndex = index;
 					index++;
 					if (sumRisePoint == null)
 					{
@@ -129,6 +131,11 @@ namespace Weldalio.DataVisualization.Interface
 
 				index++;
 
+			}
+			if (sumRisePoint != null)
+			{
+				CalculatePointToList(dc, sumRiseIndex, sumRisePoint, series_data, CandleParameter.plot_area);
+				sumRisePoint = null;
 			}
 			dc.Close();
 		}
@@ -209,7 +216,7 @@ namespace Weldalio.DataVisualization.Interface
 			{
 				// Label goes to the right only when about 60 px of room is left, otherwise it is
 				// right-aligned to the left of the wick.
-				if (plot_width >= centerMargin + plot_topLeft.X + 60)
+				if (plot_width >= centerMargin + 60)
 				{
 					//最高价文本在k线的右边手边
 					var high_text = ChartHelpers.GetFormattedText("←" + (current_series_data.IsOverLap ? current_series_data.OverLapHighest : current_series_data.highest).ToString(CandleParameter.MinMaxDecimal), Theme.Brushes[BrushKeys.Gray8], Theme.Fonts.Smallest);
@@ -232,7 +239,7 @@ namespace Weldalio.DataVisualization.Interface
 			//绘制最低价文本标识
 			if (CandleParameter.IsShowMinMax && !is_has_draw_lowest && current_series_data.lowest == point_data.low)
 			{
-				if (plot_width >= lineYEnd + plot_topLeft.X + 60)
+				if (plot_width >= lineYEnd + 60)
 				{
 					//最低价文本在k线的右边手边
 					var low_text = ChartHelpers.GetFormattedText("←" + (current_series_data.IsOverLap ? current_series_data.OverLapLowest : current_series_data.lowest).ToString(CandleParameter.MinMaxDecimal), Theme.Brushes[BrushKeys.Gray8], Theme.Fonts.Smallest);

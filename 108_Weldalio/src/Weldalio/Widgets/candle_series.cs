@@ -916,7 +916,7 @@ namespace Weldalio.Widgets
             {
                 // When 60 px of room remain to the right, the label points left from the wick.
                 // Otherwise it is placed left of the wick and points right.
-                if (dx >= Misc.fix_position_value(middle_x) + offset_point.X + 1 + 60)
+                if (dx >= Misc.fix_position_value(middle_x) + 1 + 60)
                 {
                     FormattedText highest_text = Theme.Fonts.MakeFormattedText("←" + highest.ToString(parent_canvas.axis_y.format_string), Theme.Brushes[BrushKeys.C2], Constants.LabelFontSize);
                     Point highest_text_point = new Point(Misc.fix_position_value(middle_x) + offset_point.X + 1, Misc.fix_delta_value(last_top) + offset_point.Y - 6);
@@ -951,7 +951,7 @@ namespace Weldalio.Widgets
             //*******************绘制最小值标记******************************/
             if ((!is_has_draw_lowest || is_need_replot_lowest) && lowest == point_data.low)
             {
-                if (dx >= Misc.fix_position_value(last_x) + offset_point.X + 1 + 60)
+                if (dx >= Misc.fix_position_value(last_x) + 1 + 60)
                 {
                     FormattedText lowest_text = Theme.Fonts.MakeFormattedText("←" + lowest.ToString(parent_canvas.axis_y.format_string), Theme.Brushes[BrushKeys.C2], Constants.LabelFontSize);
                     Point lowest_text_point = new Point(Misc.fix_position_value(middle_x) + offset_point.X + 1, Misc.fix_delta_value(last_bottom) + offset_point.Y - 6);
