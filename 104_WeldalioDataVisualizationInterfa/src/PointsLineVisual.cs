@@ -54,12 +54,15 @@ namespace Weldalio.DataVisualization.Interface
             return new Point(_x, _y);
         }
         /// <summary>
-        /// With an axis of one value the divisor is zero and the ratio becomes infinite or NaN.
+        /// With an axis of one value there is no span to divide by, so the point sits at ratio zero.
         /// </summary>
         private static double GetTimeRatio(PolyLinePoint ppt, PolylineParameter paramter)
         {
+            var count = paramter.axis_x.get_count();
+            if (count <= 1)
+                return 0.0;
             return (double)paramter.axis_x.value_to_index(ppt.DateTime)
-                    / (paramter.axis_x.get_count() - 1);
+                    / (count - 1);
         }
         /// <summary>
         /// 是否抽稀绘制
