@@ -120,8 +120,9 @@ namespace Weldalio.DataVisualization
             int index = (BaseXAxisHandler.GetXAxis() as DiscreteAxis<DateTime>).value_to_index(date);
 
             // Pixel x grows linearly with axis index: with width 600 and 101 scales, index 50
-            // lands at 300 plus the left edge; one scale makes the divisor zero.
-            show_point.X = plotAreaData.PlotAreaWidth * index / (BaseXAxisHandler.GetXAxis().get_count() - 1) + TopLeft.X;
+            // lands at 300 plus the left edge; with one scale the bar sits at the left edge.
+            int count = BaseXAxisHandler.GetXAxis().get_count();
+            show_point.X = (count > 1 ? plotAreaData.PlotAreaWidth * index / (count - 1) : 0) + TopLeft.X;
             // Ratio is inverted because screen y grows downward; value1 is 0 here, the bar base.
             show_point.Y = plotAreaData.PlotAreaHeight * (1 - (BaseYAxisHandler.GetYAxis() as ContinousAxis<double>).ConvertValueToRatio(value1, double.NaN, false)) + TopLeft.Y;
 

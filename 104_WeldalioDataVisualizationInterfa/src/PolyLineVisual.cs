@@ -56,8 +56,13 @@ namespace Weldalio.DataVisualization.Interface
         }
         private static double GetTimeRatio(PolyLinePoint ppt, PolylineParameter paramter)
         {
+            int count = paramter.axis_x.get_count();
+            if (count <= 1)
+            {
+                return 0.0;
+            }
             return (double)paramter.axis_x.value_to_index(ppt.DateTime)
-                    / (paramter.axis_x.get_count() - 1);
+                    / (count - 1);
         }
         /// <summary>
         /// 是否抽稀绘制
@@ -155,9 +160,8 @@ namespace Weldalio.DataVisualization.Interface
                             ctx.Close();
                         }
                         dc.DrawGeometry(current_parameter.series_pen.Brush, current_parameter.series_pen, stream);
-                        // The fill uses points_pts, so with no drawable point Last() throws and
-                        // the catch closes the context.
-                        if (current_parameter.IsCanDrawPath)
+                        // The fill uses points_pts, so it is skipped when there is no drawable point.
+                        if (current_parameter.IsCanDrawPath && points_pts.Count > 0)
                         {
                             if (IsDrawShadow || !current_parameter.IsTrendLinearBrush)
                             {

@@ -68,9 +68,14 @@ namespace Weldalio.DataVisualization.Interface
 
         private static double GetTimeRatio(PolyLinePoint ppt, PolylineParameter paramter)
         {
-            // Index over the last index, e.g. index 50 of 101 slots gives 0.5. A count of one
-            // makes the divisor zero, which gives NaN or infinity.
-            double timeratio = ((double)paramter.axis_x.value_to_index(ppt.DateTime, false) / ((double)paramter.axis_x.get_count() - 1));
+            // Index over the last index, e.g. index 50 of 101 slots gives 0.5. With a count of
+            // one there is no span to divide by, so the point sits at ratio zero.
+            int count = paramter.axis_x.get_count();
+            if (count <= 1)
+            {
+                return 0.0;
+            }
+            double timeratio = ((double)paramter.axis_x.value_to_index(ppt.DateTime, false) / ((double)count - 1));
             return timeratio;
         }
         public DrawingVisual AsDrawingVisual()

@@ -59,7 +59,11 @@ namespace Weldalio.Common
         private double GetTimeRatio(PolyLinePoint ppt, PolylineParameter paramter)
         {
             // Maps the time index onto 0..1 across the axis. With count 241, index 120 gives 0.5.
-            // A count of 1 divides by zero and yields NaN or Infinity, not an exception.
+            // With a count of 1 there is no span to divide by, so the point sits at ratio zero.
+            if (paramter.axis_x.count <= 1)
+            {
+                return 0.0;
+            }
             double ratio = (double)paramter.axis_x.value_to_index(ppt.date_time) / (double)(paramter.axis_x.count - 1);
             return ratio;
         }
