@@ -52,9 +52,9 @@ namespace Weldalio.DataVisualization.Interface
                     pathFigureCollection.Add(pf);
                     PathGeometry pthGeometry = new PathGeometry { Figures = pathFigureCollection };
 
-                    // A null pen in both places throws, and the catch ends the remaining polygons.
+                    // With a null pen in both places the polygon gets no brush, so nothing is drawn for it.
                     var pen = DataParameter.pen != null ? DataParameter.pen : polygon.pen;
-                    dc.DrawGeometry(pen.Brush, null, pthGeometry);
+                    dc.DrawGeometry(pen?.Brush, null, pthGeometry);
                 }
             }
             catch (Exception err)
