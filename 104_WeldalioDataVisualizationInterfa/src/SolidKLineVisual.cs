@@ -235,7 +235,7 @@ namespace Weldalio.DataVisualization.Interface
             {
                 // Label points right of the bar when there are at least 60 units of room,
                 // otherwise it is placed left of the bar with the arrow on its right.
-                if (width >= x_center + topleft.X + 60)
+                if (width >= x_center + 60)
                 {
                     FormattedText highText = ChartHelpers.GetFormattedText("←" + highest.ToString("F2"), Theme.Brushes[BrushKeys.F2], Theme.Fonts.Smallest);
                     Point point = new Point(x_center + topleft.X + 1, y_high + topleft.Y - HighestArrowYOffset);
@@ -252,7 +252,7 @@ namespace Weldalio.DataVisualization.Interface
             }
             if (CandleParameter.IsShowMinMax && !is_has_draw_lowest && lowest == point_data.low)
             {
-                if (width >= x_low + topleft.X + 60)
+                if (width >= x_low + 60)
                 {
                     FormattedText highText = ChartHelpers.GetFormattedText("←" + lowest.ToString("F2"), Theme.Brushes[BrushKeys.F2], Theme.Fonts.Smallest);
                     Point point = new Point(x_low + topleft.X + 1, y_low + topleft.Y - LowestArrowYOffset);
