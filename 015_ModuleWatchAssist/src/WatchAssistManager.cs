@@ -86,8 +86,9 @@ namespace Module.WatchAssist
                 }
                 if (!File.Exists(file_path))
                 {
-                    // If xml_doc already holds a root element, appending a second root throws, and
-                    // the catch hides it.
+                    // The document is emptied first, so a file removed while the program runs is
+                    // written again with defaults and xml_doc holds those defaults.
+                    xml_doc.RemoveAll();
                     XmlElement xml_root = xml_doc.CreateElement("watch_assist");
                     xml_doc.AppendChild(xml_root);
                     XmlElement xml_check_node = xml_doc.CreateElement("check_node");
@@ -168,7 +169,10 @@ namespace Module.WatchAssist
                 }
                 string section = configuration_key[0];
                 string name = configuration_key[1];
-                foreach (XmlElement node in xml_doc.SelectSingleNode("watch_assist").SelectSingleNode(section).ChildNodes)
+                // A missing section is left to AddOneConfiguration below, which creates it.
+                XmlNode section_node = xml_doc.SelectSingleNode("watch_assist").SelectSingleNode(section);
+                if (section_node != null)
+                foreach (XmlElement node in section_node.ChildNodes)
                 {
 
                     string tt = node.GetAttribute("name");
@@ -189,9 +193,8 @@ namespace Module.WatchAssist
             }
             catch (Exception)
             {
-                // Any failure, such as a missing section, wipes the in-memory document and
-                // rebuilds the file, which resets every user choice; the caller then gets
-                // BAD_VALUE.
+                // Any failure wipes the in-memory document and rebuilds the file, which resets
+                // every user choice; the caller then gets BAD_VALUE.
                 xml_doc.RemoveAll();
                 new_configuration_file();
                 return value;

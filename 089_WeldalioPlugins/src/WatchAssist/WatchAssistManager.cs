@@ -118,6 +118,7 @@ namespace Weldalio.Plugins.WatchAssist
                 //若配置文件不存在，创建配置文件并写入初始化数据
                 if (!File.Exists(file_path))
                 {
+                    xml_doc.RemoveAll();
                     //主节点
                     XmlElement watch_assist = xml_doc.CreateElement("watch_assist");
                     // Everything hangs under the single "watch_assist" root, which GetValue,
@@ -214,8 +215,8 @@ namespace Weldalio.Plugins.WatchAssist
             string result = BAD_VALUE;
             try
             {
-                // Recreates the file if it was removed while the program was running, but does not
-                // reload it into xml_doc.
+                // Recreates the file with defaults if it was removed while the program was running,
+                // and xml_doc then holds those defaults.
                 create_xml();
                 string[] configs = configuration.Split('/');
                 // A key with no "/" yields one part and returns BAD_VALUE; only the first two
@@ -229,8 +230,8 @@ namespace Weldalio.Plugins.WatchAssist
                 string name = configs[1];
                 XmlNode watch_assist = xml_doc.SelectSingleNode("watch_assist");
                 XmlNode XN_node = watch_assist.SelectSingleNode(node);
-                // Throws if the section node is missing; the catch below then resets the whole
-                // file.
+                // A missing section is left to AddOneConfiguration below, which creates it.
+                if (XN_node != null)
                 foreach (XmlElement item in XN_node.ChildNodes)
                 {
                     if (item.GetAttribute("name") == name)

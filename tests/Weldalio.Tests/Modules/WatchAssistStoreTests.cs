@@ -45,5 +45,37 @@ namespace Weldalio.Tests.Modules
             Assert.True(store.SetValue(savedFirst, WatchAssistManager.TRUE));
             Assert.Equal(WatchAssistManager.TRUE, store.GetValue(savedFirst));
         }
+
+        private static WatchAssistManager Store(out string path)
+        {
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            WatchAssistManager store;
+            try { store = WatchAssistManager.instance; }
+            finally { SynchronizationContext.SetSynchronizationContext(context); }
+            path = (string)typeof(WatchAssistManager).GetField("file_path",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            return store;
+        }
+
+        [Fact]
+        public void AKeyOfASectionTheFileLacksGetsItsDefaultAndTheOtherChoicesStay()
+        {
+            var store = Store(out _);
+            Assert.True(store.SetValue(WatchKeys.C_TDZDBUY, WatchAssistManager.FALSE));
+
+            Assert.Equal("false", store.GetValue("new_node/new_alert"));
+            Assert.Equal(WatchAssistManager.FALSE, store.GetValue(WatchKeys.C_TDZDBUY));
+        }
+
+        [Fact]
+        public void ASettingsFileRemovedWhileRunningIsWrittenAgainOnTheNextRead()
+        {
+            var store = Store(out var path);
+            File.Delete(path);
+
+            store.GetValue(WatchKeys.C_TDZDBUY);
+            Assert.True(File.Exists(path));
+        }
     }
 }
