@@ -323,18 +323,15 @@ namespace Module.SecurityRank
             {
                 if (data_grid.SelectedIndex == (data_grid.Items.Count - 1))
                 {
+                    // A repeat dropped by the throttle leaves the window where it is.
+                    if (e.IsRepeat && !is_ui_deal)
+                    {
+                        return;
+                    }
                     ++visiable_begin_index;
                     if (e.IsRepeat)
                     {
-                        if (is_ui_deal)
-                        {
-                            is_ui_deal = false;
-                        }
-                        else
-                        {
-                            --visiable_begin_index;
-                            return;
-                        }
+                        is_ui_deal = false;
                     }
                     else
                     {
@@ -353,21 +350,17 @@ namespace Module.SecurityRank
             {
                 if (data_grid.SelectedIndex == 0)
                 {
+                    // A repeat dropped by the throttle leaves the window where it is.
+                    if (e.IsRepeat && !is_ui_deal)
+                    {
+                        return;
+                    }
                     // Clamps at rank 0, so pressing up on the first row of the top page still
                     // reloads but shows the same page.
-                    int prev_begin_index = visiable_begin_index;
                     visiable_begin_index = visiable_begin_index - 1 >= 0 ? visiable_begin_index - 1 : 0;
                     if (e.IsRepeat)
                     {
-                        if (is_ui_deal)
-                        {
-                            is_ui_deal = false;
-                        }
-                        else
-                        {
-                            visiable_begin_index = prev_begin_index;
-                            return;
-                        }
+                        is_ui_deal = false;
                     }
                     else
                     {
