@@ -21,7 +21,6 @@ namespace Weldalio.Plugins
 {
     public class LimitUpStrengthMTPlugin : MTPluginBase<LimitUpStrengthMTOptions, LimitUpStrengthMTGeneralSettings, LimitUpStrengthMTSecureSettings>, ITimerCallBackSettable
     {
-        private DateTime Date;
         private const string _requestPrefix = "http://quotes.example/limit_up/focus_limit_up/v1/limit_strength?";
         private string SelectedMarket;
         private DateTime SelectedDate;
@@ -120,9 +119,8 @@ namespace Weldalio.Plugins
         public void SetDate(DateTime date)
         {
             this.SelectedDate = date;
-            this.Date=date;
             // Restarting the feed re-reads the date: in a docking layout StartDataFeed sets
-            // SelectedDate to the local current date, while Date keeps the value given here.
+            // SelectedDate to the local current date.
             base.RestartDataFeed();
         }
 
