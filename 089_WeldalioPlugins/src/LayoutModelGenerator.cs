@@ -807,19 +807,10 @@ namespace Weldalio.Plugins
 			//数字x数字 2x2 3x3
 			if (string.IsNullOrWhiteSpace(layoutName)) return null;
 
-			// This test runs on the lowercased text, so either 'x' or 'X' enters the grid branch.
-			// Text such as "2X3" is parsed as a grid, the same as in Generate.
-			if (layoutName.ToLower().Contains("x"))
-			{
-				var rowcolcount = layoutName.ToLower().Split('x');
-				if (rowcolcount.Length == 2)
-				{
-					// A malformed grid string does not return here. It still gets a chance to
-					// match a preset name below.
-					if (int.TryParse(rowcolcount[0], out int row) && int.TryParse(rowcolcount[1], out int col))
-						return GetLayoutModel(LayoutModelType.Uniform, row, col);
-				}
-			}
+			// Grid text is parsed by Generate, so "2X3" is a grid as well. A malformed grid string
+			// gives null there and still gets a chance to match a preset name below.
+			var gridLayout = Generate(layoutName);
+			if (gridLayout != null) return gridLayout;
 
 			// The lookup ignores case, so "oneuptwodown" matches OneUpTwoDown. Enum.TryParse also accepts digit
 			// strings as underlying values, so a bare number can select a type.
