@@ -211,12 +211,21 @@ namespace Weldalio.Plugins
 
         /// <summary>
         /// Nulls are removed before the cast, so only entries that are not KeyStaticsItem can reach
-        /// the array as null. The fields message always carries this panel's MarketKey, and
-        /// receivers refresh only when their own key matches.
+        /// the array as null.
         /// </summary>
         void OptionChanged(List<Object> availableItems, List<Object> selectedItems)
         {
-            KeyStaticsConfigManager.KeyStaticsManagerInstance.IndicatorChanged(selectedItems.Where(item => item != null).Select(item => item as KeyStaticsItem).ToArray(), this.MarketKey);
+            SetSelectedFields(selectedItems.Where(item => item != null).Select(item => item as KeyStaticsItem).ToArray());
+        }
+
+        /// <summary>
+        /// Saves the selection for this panel's MarketKey, rebuilds the items and tells the other
+        /// panels. The fields message always carries this panel's MarketKey, and receivers refresh
+        /// only when their own key matches.
+        /// </summary>
+        private void SetSelectedFields(KeyStaticsItem[] selectedItems)
+        {
+            KeyStaticsConfigManager.KeyStaticsManagerInstance.IndicatorChanged(selectedItems, this.MarketKey);
 
             // 重置初始化 然后发命令数据初始化
             _KeyStatisticsViewModel.UpdateAcrossItem();
@@ -865,9 +874,7 @@ namespace Weldalio.Plugins
                     // Reset writes the system default selection for the current MarketKey as the
                     // user selection.
                     var systemSelected = KeyStaticsConfigManager.KeyStaticsManagerInstance.GetSystemSelectedConfig(MarketKey);
-                    KeyStaticsConfigManager.KeyStaticsManagerInstance.IndicatorChanged(systemSelected.ToArray(), MarketKey);
-                    _KeyStatisticsViewModel.UpdateAcrossItem();
-                    this.CastMessage(new KeyStatisticsFieldsArgs(this, null) { MarketKey = this.MarketKey });
+                    SetSelectedFields(systemSelected.ToArray());
                     return new Newtonsoft.Json.Linq.JObject { ["success"] = true };
                 }
 
@@ -905,9 +912,7 @@ namespace Weldalio.Plugins
                     if (invalidFieldIds.Count > 0)
                         return new Newtonsoft.Json.Linq.JObject { ["success"] = false, ["error"] = $"部分字段ID无效: {string.Join(", ", invalidFieldIds)}" };
 
-                    KeyStaticsConfigManager.KeyStaticsManagerInstance.IndicatorChanged(itemsToSet.ToArray(), MarketKey);
-                    _KeyStatisticsViewModel.UpdateAcrossItem();
-                    this.CastMessage(new KeyStatisticsFieldsArgs(this, null) { MarketKey = this.MarketKey });
+                    SetSelectedFields(itemsToSet.ToArray());
                     return new Newtonsoft.Json.Linq.JObject { ["success"] = true };
                 }
 
