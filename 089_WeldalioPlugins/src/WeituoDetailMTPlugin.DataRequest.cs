@@ -146,8 +146,7 @@ namespace Weldalio.Plugins
             {
                 int result = await _caches.DoRequestMoreAsync(_valueFilterMin, _valueFilterMax, CurrentFilterMode, IsFromButtonClick);
 
-                OnRequestReturn(result, _btnMore, _isTopToEnd);
-                _isTopToEnd = (0 <= result && result < 7000);
+                _isTopToEnd = OnRequestReturn(result, _btnMore);
             }
             catch
             {
@@ -191,8 +190,7 @@ namespace Weldalio.Plugins
             {
                 int result = await _caches.DoRequestMoreCheDanAsync(_valueFilterMin, _valueFilterMax, CurrentFilterMode, IsFromButtonClick);
 
-                OnRequestReturn(result, _btnMoreCheDan, _isTopToEndCheDan);
-                _isTopToEndCheDan = (0 <= result && result < 7000);
+                _isTopToEndCheDan = OnRequestReturn(result, _btnMoreCheDan);
             }
             catch
             {
@@ -207,19 +205,20 @@ namespace Weldalio.Plugins
 
         /// <summary>
         /// A reply with 0 to 6999 rows means the start of the data has been reached, so the button
-        /// is disabled. A negative count or a count of 7000 or more keeps it enabled.
+        /// is disabled. A negative count or a count of 7000 or more keeps it enabled. Returns
+        /// whether the start was reached; the callers record it in _isTopToEnd and
+        /// _isTopToEndCheDan.
         /// </summary>
-        private void OnRequestReturn(int returnCount, WeldalioTextButton button, bool itTopToEnd)
+        private bool OnRequestReturn(int returnCount, WeldalioTextButton button)
         {
-            // This assigns the by-value parameter only; the callers record the same result in
-            // _isTopToEnd and _isTopToEndCheDan.
-            itTopToEnd = (0 <= returnCount && returnCount < 7000);
+            var itTopToEnd = (0 <= returnCount && returnCount < 7000);
             Dispatcher.Invoke(() =>
             {
                 button.IsEnabled = !itTopToEnd;
             });
 
             UpdateConditionMarkCache(_valueMarkMin, _valueMarkMax, CurrentMarkMode);
+            return itTopToEnd;
         }
     }
 }
