@@ -25,11 +25,13 @@ namespace Weldalio.Plugins
 
                 // Clamped to [0, maximum]. With content 100 and viewport 30, maximum is 70, so
                 // setting 90 stores 70.
-                _value = Math.Max(0, Math.Min(value, maximum));
+                _value = ClampToRange(value);
 
                 OnPropertyChanged("value");
             }
         }
+
+        double ClampToRange(double v) => Math.Max(0, Math.Min(v, maximum));
 
         double _viewport_size = 0;
         double _maximum = 0;
@@ -43,7 +45,7 @@ namespace Weldalio.Plugins
                     return;
 
                 _viewport_size = value;
-                _value = Math.Max(0, Math.Min(_value, maximum));
+                _value = ClampToRange(_value);
 
                 OnPropertyChanged("actual_maximum");
                 OnPropertyChanged("viewport_size");
@@ -65,7 +67,7 @@ namespace Weldalio.Plugins
                     return;
 
                 _maximum = value;
-                _value = Math.Max(0, Math.Min(_value, maximum));
+                _value = ClampToRange(_value);
 
                 OnPropertyChanged("actual_maximum");
                 OnPropertyChanged("maximum");
