@@ -110,15 +110,7 @@ namespace Weldalio.Plugins
 
                 if (d.Value.ContainsKey(QuoteFields.stop_brand))
                 {
-                    var stopBrandNew = d.Value[QuoteFields.stop_brand].ValueAsString();
-                    // Only the first two characters of the stop brand are kept; shorter strings
-                    // pass through unchanged.
-                    if (stopBrandNew.Length >= 2)
-                    {
-                        stopBrandNew = stopBrandNew.Substring(0, 2);
-                    }
-
-                    StopBrandStr = stopBrandNew;
+                    StopBrandStr = StopBrandPrefix(d.Value[QuoteFields.stop_brand]);
                 }
 
                 // update_data and SetJjHelayoiut run under _syc so a request reply cannot
@@ -142,6 +134,20 @@ namespace Weldalio.Plugins
                     Business = nameof(do_request)
                 }, ex);
             }
+        }
+
+        /// <summary>
+        /// Only the first two characters of the stop brand are kept; shorter strings pass through
+        /// unchanged.
+        /// </summary>
+        private static string StopBrandPrefix(object stopBrand)
+        {
+            var stopBrandNew = stopBrand.ValueAsString();
+            if (stopBrandNew.Length >= 2)
+            {
+                stopBrandNew = stopBrandNew.Substring(0, 2);
+            }
+            return stopBrandNew;
         }
 
 
@@ -236,11 +242,7 @@ namespace Weldalio.Plugins
                 {
                     data[QuoteFields.stop_brand] =
                         reply.find_data_by_security_and_field(Security, QuoteFields.stop_brand);
-                    var stopBrandNew = data[QuoteFields.stop_brand].ValueAsString();
-                    if (stopBrandNew.Length >= 2)
-                    {
-                        stopBrandNew = stopBrandNew.Substring(0, 2);
-                    }
+                    var stopBrandNew = StopBrandPrefix(data[QuoteFields.stop_brand]);
                     Dispatcher.Invoke(new Action(() => StopBrandStr = stopBrandNew));
                 }
             }
