@@ -185,7 +185,8 @@ public class StockNoteContentView : UserControl
         var selectColorControl = new ColorOnlyButton() { Tag = BrushKeys.Cyan6, BrushKey = BrushKeys.Cyan6, Margin = new Thickness(0, 0, 8, 0) };
         selectColorControl.BrushKeyChangedEvent += SelectColorControl_BrushKeyChanged;
         selectColorControl.SetBinding(TagProperty, new Binding("LabelColor") { Mode = BindingMode.OneWay });
-        DependencyPropertyDescriptor.FromProperty(TagProperty, typeof(ColorOnlyButton)).AddValueChanged(selectColorControl, OnColorChanged);
+        var colorDescriptor = DependencyPropertyDescriptor.FromProperty(TagProperty, typeof(ColorOnlyButton));
+        colorDescriptor.AddValueChanged(selectColorControl, OnColorChanged);
 
         DockPanel.SetDock(_newNoteButton, Dock.Left);
         DockPanel.SetDock(_saveNoteButton, Dock.Left);
@@ -200,22 +201,21 @@ public class StockNoteContentView : UserControl
         _titlePanel.Children.Add(titleLabel);
         // The title group is docked right so it can be hidden on its own when the bar gets narrow.
         _mainConfirmPanel.AddChild(_titlePanel, Dock.Right);
-        DependencyPropertyDescriptor.FromProperty(FrameworkElement.ActualWidthProperty, typeof(DockPanel)).AddValueChanged(_mainConfirmPanel, OnWidthChanged);
+        var widthDescriptor = DependencyPropertyDescriptor.FromProperty(FrameworkElement.ActualWidthProperty, typeof(DockPanel));
+        widthDescriptor.AddValueChanged(_mainConfirmPanel, OnWidthChanged);
         Loaded += (s, e) =>
         {
-            var widthDescriptor = DependencyPropertyDescriptor.FromProperty(FrameworkElement.ActualWidthProperty, typeof(DockPanel));
             widthDescriptor.RemoveValueChanged(_mainConfirmPanel, OnWidthChanged);
             widthDescriptor.AddValueChanged(_mainConfirmPanel, OnWidthChanged);
             OnWidthChanged(_mainConfirmPanel, EventArgs.Empty);
-            var colorDescriptor = DependencyPropertyDescriptor.FromProperty(TagProperty, typeof(ColorOnlyButton));
             colorDescriptor.RemoveValueChanged(selectColorControl, OnColorChanged);
             colorDescriptor.AddValueChanged(selectColorControl, OnColorChanged);
             OnColorChanged(selectColorControl, EventArgs.Empty);
         };
         Unloaded += (s, e) =>
         {
-            DependencyPropertyDescriptor.FromProperty(FrameworkElement.ActualWidthProperty, typeof(DockPanel)).RemoveValueChanged(_mainConfirmPanel, OnWidthChanged);
-            DependencyPropertyDescriptor.FromProperty(TagProperty, typeof(ColorOnlyButton)).RemoveValueChanged(selectColorControl, OnColorChanged);
+            widthDescriptor.RemoveValueChanged(_mainConfirmPanel, OnWidthChanged);
+            colorDescriptor.RemoveValueChanged(selectColorControl, OnColorChanged);
         };
         return _mainConfirmPanel;
     }
