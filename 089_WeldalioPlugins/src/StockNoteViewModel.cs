@@ -352,7 +352,7 @@ namespace Weldalio.Plugins
                 }
                 var item = new StockNoteItem()
                 {
-                    TimeStamp = DateTime.Now.ToString("yyyy年MM月dd日 tt HH:mm:ss", CultureInfo.GetCultureInfo("zh-CN")),
+                    TimeStamp = DateTime.Now.ToString(TimeStampFormat, TimeStampCulture),
                     Content = string.Empty,
                     Title = string.Empty,
                     SecurityCode = Security,
@@ -379,7 +379,7 @@ namespace Weldalio.Plugins
             var note = PluginHelps.StickyNoteManager.GetStickyNote(Security);
             var newItem = new StockNoteItem()
             {
-                TimeStamp = DateTime.Now.ToString("yyyy年MM月dd日 tt HH:mm:ss", CultureInfo.GetCultureInfo("zh-CN")),
+                TimeStamp = DateTime.Now.ToString(TimeStampFormat, TimeStampCulture),
                 Content = string.Empty,
                 Title = string.Empty,
                 SecurityCode = Security,
@@ -501,12 +501,19 @@ namespace Weldalio.Plugins
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
+        /// <summary>
+        /// Note stamps are written by LoadNotes and AddNewNoteToList and read by ParseTimeStamp in
+        /// this one format and culture.
+        /// </summary>
+        private const string TimeStampFormat = "yyyy年MM月dd日 tt HH:mm:ss";
+        private static CultureInfo TimeStampCulture => CultureInfo.GetCultureInfo("zh-CN");
+
         internal static DateTime ParseTimeStamp(StockNoteItem it)
         {
             // Parsing uses the zh-CN culture because the stored stamps contain the 年/月/日
             // characters and a tt designator, which must match the format written by LoadNotes and
             // AddNewNoteToList.
-            if (DateTime.TryParseExact(it.TimeStamp, "yyyy年MM月dd日 tt HH:mm:ss", CultureInfo.GetCultureInfo("zh-CN"), DateTimeStyles.None, out var result))
+            if (DateTime.TryParseExact(it.TimeStamp, TimeStampFormat, TimeStampCulture, DateTimeStyles.None, out var result))
             {
                 return result;
             }
