@@ -317,11 +317,10 @@ namespace Weldalio.Plugins
                     list.AddRange(noteList.Where(it=>(it.StickyNotes != null && it.StickyNotes.Any())||!string.IsNullOrEmpty(it.Title)));
                 }
             }
-            var lastSecurity = security;
             var noteNameList = await CreateStockNoteList(list);
             // LoadNotes can be re-entered while the name lookup is awaited; in per-stock mode a
             // call whose stock is no longer current returns without touching Notes.
-            if (!GeneralSettings.IsGlobalMode && lastSecurity != Security) return;
+            if (!GeneralSettings.IsGlobalMode && security != Security) return;
             Notes.Clear();
             if (noteNameList != null)
             {
@@ -336,7 +335,6 @@ namespace Weldalio.Plugins
             // to type into; it is marked unmodified so it does not count in HasModifiedNotes.
             if (Notes.Count <= 0)
             {
-                Core.Security _last = security;
                 string securityName = string.Empty;
                 var stickyNote = new SecurityStickyNote(security);
                 if (!Core.Security.IsNullOrBad(security))
@@ -344,7 +342,7 @@ namespace Weldalio.Plugins
                     var request = await GetSecurityName(new List<Core.Security>() { security });
                     // Same as above: in per-stock mode a call whose stock is no longer current
                     // returns without adding the placeholder.
-                    if (!GeneralSettings.IsGlobalMode && _last != Security) return;
+                    if (!GeneralSettings.IsGlobalMode && security != Security) return;
                     // For a valid security the placeholder is tied to the store's existing entry
                     // when there is one; otherwise it keeps the fresh SecurityStickyNote built above.
                     stickyNote = PluginHelps.StickyNoteManager.GetStickyNote(security) ?? stickyNote;
