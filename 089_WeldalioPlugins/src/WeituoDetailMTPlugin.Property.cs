@@ -404,7 +404,6 @@ namespace Weldalio.Plugins
                 Canvas.SetLeft(CDScrollBar, width - CDScrollBar.Width - 2);
             };
 
-            CDScrollBar.SetBinding(UIElement.VisibilityProperty, cdViewBinding);
             //滚动条自动隐藏
             canvasPanel.MouseEnter += (sender, e) =>
             {
