@@ -655,10 +655,10 @@ namespace Weldalio.Plugins
             var isQueDan = ShowCancelOrderPanel;
             int columns = 0;
 
+            _cdPanel.Visibility = Visibility.Collapsed;
             if (width <= DefaultPanelWidth)
             {
                 _orderUniformGrid.Width = DefaultPanelWidth;
-                _cdPanel.Visibility = Visibility.Collapsed;
                 _orderGridPanel.MinWidth = 100;
                 _orderUniformGrid.MinWidth = 100;
                 columns = 1;
@@ -681,7 +681,6 @@ namespace Weldalio.Plugins
                     columns = (int)Math.Floor(width / DefaultPanelWidth);
                 }
 
-                _cdPanel.Visibility = Visibility.Collapsed;
                 if (columns >= 2)
                 {
                     if (ShowCancelOrderPanel)
