@@ -66,19 +66,14 @@ public class AccountInfo
 	{
 		// Builds a single self-closing item element with a fixed attribute order, placing each
 		// field's escaped value inside its quotes.
-		return "<item account=\"" + Esc(account) + "\" accounttype=\""
-			+ Esc(accounttype) + "\" cursel=\""
-			+ Esc(cursel) + "\" drawsel = \"" + Esc(drawsel) + "\" lastsel =\"" +
-			Esc(lastsel) + "\" pwd=\"" + Esc(pwd)
-			+ "\" qsid=\"" + Esc(qsid)
-			+ "\" qsname=\"" + Esc(qsname) + "\" rzrqtype=\""
-			+ Esc(rzrqtype) + "\" status=\"" + Esc(status) + "\" usekey=\"" +
-			Esc(usekey) + "\" username=\"" + Esc(username) + "\" yybrid=\"" + Esc(yybrid) + "\"/>";
-	}
-
-	private static string Esc(string value)
-	{
-		return value == null ? null : SecurityElement.Escape(value);
+		return "<item account=\"" + SecurityElement.Escape(account) + "\" accounttype=\""
+			+ SecurityElement.Escape(accounttype) + "\" cursel=\""
+			+ SecurityElement.Escape(cursel) + "\" drawsel = \"" + SecurityElement.Escape(drawsel) + "\" lastsel =\"" +
+			SecurityElement.Escape(lastsel) + "\" pwd=\"" + SecurityElement.Escape(pwd)
+			+ "\" qsid=\"" + SecurityElement.Escape(qsid)
+			+ "\" qsname=\"" + SecurityElement.Escape(qsname) + "\" rzrqtype=\""
+			+ SecurityElement.Escape(rzrqtype) + "\" status=\"" + SecurityElement.Escape(status) + "\" usekey=\"" +
+			SecurityElement.Escape(usekey) + "\" username=\"" + SecurityElement.Escape(username) + "\" yybrid=\"" + SecurityElement.Escape(yybrid) + "\"/>";
 	}
 
 	public override int GetHashCode()
