@@ -50,7 +50,7 @@ namespace Weldalio.Common
         {
             if (File.Exists(zipPathFile))
             {
-                using (var zipStream = File.Open(zipPathFile, FileMode.Open, FileAccess.Read, FileShare.Read))
+                using (var zipStream = File.OpenRead(zipPathFile))
                 {
                     using (var unzipStream = new MemoryStream())
                     {
