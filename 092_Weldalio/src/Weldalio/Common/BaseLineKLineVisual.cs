@@ -107,17 +107,16 @@ namespace Weldalio.Common
                 {
                     break;
                 }
-                // The last visible slot is passed in so that the open run can be flushed when the
-                // loop stops at the plot edge.
-                CalculatePointToList(g, i, point_data, series_data, CandleParameter.plot_area, baseline_y, total_stick - 1);
+                CalculatePointToList(g, i, point_data, series_data, CandleParameter.plot_area, baseline_y);
 
                 ++i;
             }
-            if (list_top_point.Count > 0 && !list_top_point_list.Contains(list_top_point))
+            // The runs still open when the loop ends are the last ones.
+            if (list_top_point.Count > 0)
             {
                 list_top_point_list.Add(list_top_point);
             }
-            if (list_bottom_point.Count > 0 && !list_bottom_point_list.Contains(list_bottom_point))
+            if (list_bottom_point.Count > 0)
             {
                 list_bottom_point_list.Add(list_bottom_point);
             }
@@ -257,7 +256,7 @@ namespace Weldalio.Common
             return this;
         }
 
-        private void CalculatePointToList(DrawingContext dc, int i, CandlePoint point_data, CandleLineDataSet current_series_data, Rect plot_area, double baseline_y, int endIndex)
+        private void CalculatePointToList(DrawingContext dc, int i, CandlePoint point_data, CandleLineDataSet current_series_data, Rect plot_area, double baseline_y)
         {
             Point topleft = plot_area.TopLeft;
             double height = plot_area.Height;
@@ -348,12 +347,6 @@ namespace Weldalio.Common
                             list_top_point.Add(new Point(x, y));
                         }
                     }
-                    // Flushes the last run when the loop reaches either the plot edge or the end
-                    // of the data.
-                    if (i == endIndex || i == current_series_data.points.Count - 1)
-                    {
-                        list_top_point_list.Add(list_top_point);
-                    }
                 }
                 else
                 {
@@ -382,10 +375,6 @@ namespace Weldalio.Common
                     else
                     {
                         list_bottom_point.Add(new Point(x, y));
-                    }
-                    if (i == endIndex || i == current_series_data.points.Count - 1)
-                    {
-                        list_bottom_point_list.Add(list_bottom_point);
                     }
                 }
                 list_background_point.Add(new Point(x, y));
