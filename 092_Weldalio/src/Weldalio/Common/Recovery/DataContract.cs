@@ -8,6 +8,11 @@ namespace Weldalio.Common.Recovery
     public static class Contract
     {
         public static string FileName { get; } = "Recovery.bin";
+
+        /// <summary>
+        /// The record sits beside the executable; writing and reading both use this path.
+        /// </summary>
+        public static string FilePath => AppDomain.CurrentDomain.BaseDirectory + FileName;
     }
 
     /// <summary>
@@ -38,7 +43,7 @@ namespace Weldalio.Common.Recovery
             var bytes = Encoding.UTF8.GetBytes(json);
 
             // FileMode.Create overwrites any earlier record with the UTF-8 JSON text.
-            using (var stream = new FileStream(AppDomain.CurrentDomain.BaseDirectory +Contract.FileName, FileMode.Create, FileAccess.Write))
+            using (var stream = new FileStream(Contract.FilePath, FileMode.Create, FileAccess.Write))
             {
                 stream.Write(bytes, 0, bytes.Length);
             }
@@ -47,8 +52,8 @@ namespace Weldalio.Common.Recovery
         public DataContract DecodeFromFile()
         {
             // A missing file returns BadValue rather than null, so callers check IsBad.
-            if (!File.Exists(AppDomain.CurrentDomain.BaseDirectory + Contract.FileName)) return DataContract.BadValue;
-            var file1 = new FileStream(AppDomain.CurrentDomain.BaseDirectory + Contract.FileName, FileMode.Open, FileAccess.Read, FileShare.None);
+            if (!File.Exists(Contract.FilePath)) return DataContract.BadValue;
+            var file1 = new FileStream(Contract.FilePath, FileMode.Open, FileAccess.Read, FileShare.None);
             var file2 = new StreamReader(file1, Encoding.UTF8);
             var dataContract = JsonHelper.DeserializeObjectByString<DataContract>(file2.ReadToEnd(), false);
             file2.Dispose();
