@@ -372,6 +372,7 @@ namespace CynoLix
                 var config = File.Exists(configPath)
                     ? JsonSerializer.Deserialize<InstalledAddonsConfig>(File.ReadAllText(configPath)) ?? new InstalledAddonsConfig()
                     : new InstalledAddonsConfig();
+                var installDir = Directory.GetParent(_binDir).FullName;
                 config.InstalledAddons.RemoveAll(local => installed.Any(a => a.Key.Equals(local.Key, StringComparison.OrdinalIgnoreCase)));
                 config.InstalledAddons.AddRange(installed.Select(a => new InstalledAddon
                 {
@@ -379,7 +380,7 @@ namespace CynoLix
                     Name = a.Name,
                     Version = a.Version,
                     TargetFolder = a.TargetFolder,
-                    InstallPath = Path.Combine(Directory.GetParent(_binDir).FullName, a.TargetFolder),
+                    InstallPath = Path.Combine(installDir, a.TargetFolder),
                     DownloadUrl = a.DownloadUrl,
                     MD5 = a.MD5,
                     InstalledTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss")

@@ -607,6 +607,7 @@ namespace CynoLix
             {
                 var configPath = Path.Combine(_userBinDir, "addon_installed.json");
                 var installedAddons = new InstalledAddonsConfig();
+                var userInstallDir = Directory.GetParent(_userBinDir)!.FullName;
 
                 if (File.Exists(configPath))
                 {
@@ -631,7 +632,7 @@ namespace CynoLix
                         existing.Version = addon.Version;
                         existing.Name = addon.Name;
                         existing.TargetFolder = addon.TargetFolder;
-                        existing.InstallPath = Path.Combine(Directory.GetParent(_userBinDir)!.FullName, addon.TargetFolder);
+                        existing.InstallPath = Path.Combine(userInstallDir, addon.TargetFolder);
                         existing.DownloadUrl = addon.DownloadUrl;
                         existing.MD5 = addon.MD5;
                         existing.InstalledTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
@@ -644,7 +645,7 @@ namespace CynoLix
                             Name = addon.Name,
                             Version = addon.Version,
                             TargetFolder = addon.TargetFolder,
-                            InstallPath = Path.Combine(Directory.GetParent(_userBinDir)!.FullName, addon.TargetFolder),
+                            InstallPath = Path.Combine(userInstallDir, addon.TargetFolder),
                             DownloadUrl = addon.DownloadUrl,
                             MD5 = addon.MD5,
                             InstalledTime = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss")
