@@ -228,9 +228,6 @@ namespace Weldalio.Sdk
                             string aid = (msg["aid"]).ToString();
                             string protocol = (msg["protocol"]).ToString();
                             var Items = JToken.Parse(protocol);
-                            // The flag is set again for each item, so only an item that is
-                            // already effective arrives without a popup.
-                            bool ispopu = true;
                             if (aid == "1001")
 
                             {
@@ -253,7 +250,9 @@ namespace Weldalio.Sdk
                                     {
                                         effectTime = Misc.converter.to_datetime(long.Parse(effectivetime));
                                     }
-                                    ispopu = true;
+                                    // Each item has its own flag, so only an item that is already
+                                    // effective arrives without a popup.
+                                    bool ispopu = true;
                                     if (servertime >= effectTime)
                                     {
                                         ispopu = false;
@@ -289,10 +288,9 @@ namespace Weldalio.Sdk
                                                 {
                                                     ImgUrl = imageurl
                                                 };
-                                                bool itemPopu = ispopu;
                                                 _tag.Dispatcher.BeginInvoke(new Action(() =>
                                                 {
-                                                    NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = itemPopu });//向消息中心添加消息
+                                                    NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = ispopu });//向消息中心添加消息
                                                 }), System.Windows.Threading.DispatcherPriority.Normal);
                                             }
                                         }
@@ -323,7 +321,7 @@ namespace Weldalio.Sdk
                                     var nofidata = new NotifyData(TradeChance, title, mesage, url, time1, id);
                                     _tag.Dispatcher.BeginInvoke(new Action(() =>
                                     {
-                                        NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = ispopu });//向消息中心添加消息
+                                        NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = true });//向消息中心添加消息
                                     }));
                                 }
                             }
@@ -348,7 +346,7 @@ namespace Weldalio.Sdk
                                     {
                                         effectTime = Misc.converter.to_datetime(long.Parse(effectivetime));
                                     }
-                                    ispopu = true;
+                                    bool ispopu = true;
                                     // Both conditions must hold to suppress the popup. Day is only
                                     // the day of the month, so with time on the 31st and the
                                     // server on the 1st, 1 >= 31 fails and the popup stays on.
@@ -360,10 +358,9 @@ namespace Weldalio.Sdk
                                     string expand1 = (arr["expand1"]).ToString();
                                     string expand2 = (arr["expand2"]).ToString();
                                     var nofidata = new NotifyData(SelfStockInfo, title, mesage, url, time1.ToString(NotifyData.TimeFormatProvider), id,"", function, expand1, expand2);
-                                    bool itemPopu = ispopu;
                                     _tag.Dispatcher.BeginInvoke(new Action(() =>
                                     {
-                                        NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = itemPopu });//向消息中心添加消息
+                                        NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = ispopu });//向消息中心添加消息
                                     }), System.Windows.Threading.DispatcherPriority.Normal);
                                 }
                             }
@@ -461,7 +458,7 @@ namespace Weldalio.Sdk
                                     {
                                         effectTime = Misc.converter.to_datetime(long.Parse(effectivetime));
                                     }
-                                    ispopu = true;
+                                    bool ispopu = true;
                                     if (servertime >= effectTime)
                                     {
                                         ispopu = false;
@@ -472,10 +469,9 @@ namespace Weldalio.Sdk
                                     {
                                         ImgUrl = imageurl
                                     };
-                                    bool itemPopu = ispopu;
                                     _tag.Dispatcher.BeginInvoke(new Action(() =>
                                     {
-                                        NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = itemPopu });//向消息中心添加消息
+                                        NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = ispopu });//向消息中心添加消息
                                     }), System.Windows.Threading.DispatcherPriority.Normal);
                                 }
                             }
@@ -499,7 +495,6 @@ namespace Weldalio.Sdk
                             string aid = (msg["aid"]).ToString();
                             string protocol = (msg["protocol"]).ToString();
                             var Items = JToken.Parse(protocol);
-                            bool ispopu = true;
                             if (aid == "4001")//期货资讯推送
 
                             {
@@ -520,7 +515,7 @@ namespace Weldalio.Sdk
                                     {
                                         effectTime = Misc.converter.to_datetime(long.Parse(effectivetime));
                                     }
-                                    ispopu = true;
+                                    bool ispopu = true;
                                     if (servertime >= effectTime)
                                     {
                                         ispopu = false;
@@ -553,10 +548,9 @@ namespace Weldalio.Sdk
                                                 {
                                                     ImgUrl = imageurl
                                                 };
-                                                bool itemPopu = ispopu;
                                                 _tag.Dispatcher.BeginInvoke(new Action(() =>
                                                 {
-                                                    NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = itemPopu });//向消息中心添加消息
+                                                    NotificationManager.NotifyIncomeFirst?.Invoke(this, new NotifyIncomeArgs() { data = nofidata, IsPopu = ispopu });//向消息中心添加消息
                                                 }), System.Windows.Threading.DispatcherPriority.Normal);
                                             }
                                         }
