@@ -88,7 +88,7 @@ namespace Weldalio.DataVisualization.Interface
 					break;
 				}
 
-				CalculatePointToList(dc, index, point_data, series_data, CandleParameter.plot_area, baseline_y, stick_count - 1);
+				CalculatePointToList(dc, index, point_data, series_data, CandleParameter.plot_area, baseline_y);
 				index++;
 			}
 			if (list_all_point.Count == 0)
@@ -96,15 +96,9 @@ namespace Weldalio.DataVisualization.Interface
 				dc.Close();
 				return;
 			}
-			// Close the last run when its final point was not the last one in the series.
-			if (!list_top_point_list.Contains(list_top_point))
-			{
-				list_top_point_list.Add(list_top_point);
-			}
-			if (!list_bottom_point_list.Contains(list_bottom_point))
-			{
-				list_bottom_point_list.Add(list_bottom_point);
-			}
+			// The open runs are closed here; CalculatePointToList only pushes a run at a crossing.
+			list_top_point_list.Add(list_top_point);
+			list_bottom_point_list.Add(list_bottom_point);
 			// At least one point was added by here.
 			baseline_point.Add(new Point(list_all_point[list_all_point.Count - 1].X, baseline_y));
 			// Closing the background polygon back along the reference level to the first x turns
@@ -211,7 +205,7 @@ namespace Weldalio.DataVisualization.Interface
 		/// Adds one point and sorts it into runs above or below the reference level, inserting the
 		/// crossing point whenever the line passes the level so both runs meet on it.
 		/// </summary>
-		private void CalculatePointToList(DrawingContext dc, int i, CandlePoint point_data, CandleLineDataSet current_series_data, Rect plot_area, Double baseline_y, int endIndex)
+		private void CalculatePointToList(DrawingContext dc, int i, CandlePoint point_data, CandleLineDataSet current_series_data, Rect plot_area, Double baseline_y)
 		{
 			var plot_topLeft = plot_area.TopLeft;
 			var plot_width = plot_area.Width;
@@ -309,12 +303,6 @@ namespace Weldalio.DataVisualization.Interface
 							list_top_point.Add(new Point(x, y));
 						}
 					}
-					// Within this method a run is only pushed to the list when it closes at a
-					// crossing or at the last drawable index.
-					if (i == endIndex || i == (current_series_data.points.Count - 1))
-					{
-						list_top_point_list.Add(list_top_point);
-					}
 				}
 				else
 				{
@@ -342,10 +330,6 @@ namespace Weldalio.DataVisualization.Interface
 					else
 					{
 						list_bottom_point.Add(new Point(x, y));
-					}
-					if (i == endIndex || i == (current_series_data.points.Count - 1))
-					{
-						list_bottom_point_list.Add(list_bottom_point);
 					}
 				}
 
