@@ -93,9 +93,9 @@ namespace Weldalio.DataVisualization.Interface
         ///<summary> 硬调颜色并反映到笔和刷，一旦调色，这个函数包含三个笔全部改变，整个图会重绘</summary>
         public static void ReloadPenAndBrush()
         {
-            // Returns early while every pen built here still has the same RGB as its theme brush;
-            // the trend and trade pens are still refreshed before that return.
-            if (NormalPen != null && NormalPen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.L1])
+            // The pens built here are kept while every one still has the same RGB as its theme
+            // brush.
+            bool pensCurrent = NormalPen != null && NormalPen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.L1])
                 && TextHighLight.Brush.EqualsRGB(Theme.Brushes[BrushKeys.C1])
                 && RisePen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.DataRise])
                 && FallPen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.DataFall])
@@ -103,26 +103,23 @@ namespace Weldalio.DataVisualization.Interface
                 && CandleFallPen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.CandleFall])
                 && DataWhitePen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.DataUnchanged])
                 && BollMidPen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.Yellow6])
-                && ExclaimationPen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.Gold6]))
+                && ExclaimationPen.Brush.EqualsRGB(Theme.Brushes[BrushKeys.Gold6]);
+            if (!pensCurrent)
             {
-                TrendConfig.ReloadPen();
-                TradeConfing.ReloadPen();
-                return;
+                // The pens come from Theme.Pens.MakePen, so all of them change together on a color
+                // change and the whole chart has to redraw.
+                NormalPen = Theme.Pens.MakePen(BrushKeys.L1);
+                BoldPen = Theme.Pens.MakePen(BrushKeys.L1, 3, null);
+                TextHighLight = Theme.Pens.MakePen(BrushKeys.C1);
+                RisePen = Theme.Pens.MakePen(BrushKeys.DataRise);
+                FallPen = Theme.Pens.MakePen(BrushKeys.DataFall);
+                CandleRisePen = Theme.Pens.MakePen(BrushKeys.CandleRise);
+                CandleFallPen = Theme.Pens.MakePen(BrushKeys.CandleFall);
+                DataWhitePen = Theme.Pens.MakePen(BrushKeys.DataUnchanged);
+                BollMidPen = Theme.Pens.MakePen(BrushKeys.Yellow6);
+                ExclaimationPen = Theme.Pens.MakePen(BrushKeys.Gold6);
             }
-            // The pens come from Theme.Pens.MakePen, so all of them change together on a color
-            // change and the whole chart has to redraw.
-            NormalPen = Theme.Pens.MakePen(BrushKeys.L1);
-            BoldPen = Theme.Pens.MakePen(BrushKeys.L1, 3, null);
-            TextHighLight = Theme.Pens.MakePen(BrushKeys.C1);
-            RisePen = Theme.Pens.MakePen(BrushKeys.DataRise);
-            FallPen = Theme.Pens.MakePen(BrushKeys.DataFall);
-            CandleRisePen = Theme.Pens.MakePen(BrushKeys.CandleRise);
-            CandleFallPen = Theme.Pens.MakePen(BrushKeys.CandleFall);
-            DataWhitePen = Theme.Pens.MakePen(BrushKeys.DataUnchanged);
-            BollMidPen = Theme.Pens.MakePen(BrushKeys.Yellow6);
-            ExclaimationPen = Theme.Pens.MakePen(BrushKeys.Gold6);
-            // The trend and trade configs rebuild their own pens here, and also on the early
-            // return above.
+            // The trend and trade configs rebuild their own pens on every call.
             TrendConfig.ReloadPen();
             TradeConfing.ReloadPen();
         }
