@@ -135,7 +135,6 @@ namespace Weldalio.DataVisualization.Interface
 			if (sumRisePoint != null)
 			{
 				CalculatePointToList(dc, sumRiseIndex, sumRisePoint, series_data, CandleParameter.plot_area);
-				sumRisePoint = null;
 			}
 			dc.Close();
 		}
