@@ -15,15 +15,7 @@ namespace Weldalio.Tests.Modules
         [Fact]
         public void AChangedChoiceIsSavedAndAnUnknownKeyIsAddedWithItsDefault()
         {
-            // The store reads the account through DataService.Current; made here without the
-            // runner's context, it posts no UI notices to a context that other tests do not run on.
-            var context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(null);
-            WatchAssistManager store;
-            try { store = WatchAssistManager.instance; }
-            finally { SynchronizationContext.SetSynchronizationContext(context); }
-            var path = (string)typeof(WatchAssistManager).GetField("file_path",
-                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+            var store = Store(out var path);
 
             Assert.True(store.SetValue(WatchKeys.C_TDZDBUY, WatchAssistManager.FALSE));
             Assert.Equal(WatchAssistManager.FALSE, store.GetValue(WatchKeys.C_TDZDBUY));
@@ -48,6 +40,8 @@ namespace Weldalio.Tests.Modules
 
         private static WatchAssistManager Store(out string path)
         {
+            // The store reads the account through DataService.Current; made here without the
+            // runner's context, it posts no UI notices to a context that other tests do not run on.
             var context = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(null);
             WatchAssistManager store;
