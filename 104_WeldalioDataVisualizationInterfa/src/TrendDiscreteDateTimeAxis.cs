@@ -405,7 +405,7 @@ namespace Weldalio.DataVisualization.Interface
             if (ListCloseAuctionDateTime != null && ListCloseAuctionDateTime.Count > 0)
             {
                 double hStart = startX + leftWidth + midWidth;
-                double spanX = auctionCloseWidth / (ListCloseAuctionDateTime.Count - 1);
+                double spanX = ListCloseAuctionDateTime.Count > 1 ? auctionCloseWidth / (ListCloseAuctionDateTime.Count - 1) : 0;
 
                 for (int i = 0; i < ListCloseAuctionDateTime.Count; i++)
                 {
