@@ -31,9 +31,21 @@ namespace Domain.Shared.Const
                 {
                     foreach (var item in valuePairs)
                     {
-                        // JObject.Add throws if a key already exists at the root, so extra pairs
+                        // JObject.Add throws if a key already exists at its level, so extra pairs
                         // cannot override file values.
-                        Objs.Add(item.Key, item.Value);
+                        var parts = item.Key.Split(':');
+                        JObject target = Objs;
+                        for (int i = 0; i < parts.Length - 1; i++)
+                        {
+                            var child = target[parts[i]] as JObject;
+                            if (child == null)
+                            {
+                                child = new JObject();
+                                target.Add(parts[i], child);
+                            }
+                            target = child;
+                        }
+                        target.Add(parts[parts.Length - 1], item.Value);
                     }
                 }
             }
