@@ -28,9 +28,9 @@ namespace Domain.Shared.Const
             // A path not ending in "json" adds no file source, leaving only the in-memory pairs.
             if (path.EndsWith("json"))
             {
-                // The reloadOnchange flag controls whether the file is optional; file reload is
-                // always off.
-                builder.AddJsonFile(path, optional: reloadOnchange,reloadOnChange:false);
+                // The reloadOnchange flag controls whether the file is reloaded on change; the file
+                // is always required.
+                builder.AddJsonFile(path, optional: false,reloadOnChange:reloadOnchange);
             }
             if (valuePairs != null)
             {
