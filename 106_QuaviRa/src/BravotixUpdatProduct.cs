@@ -71,7 +71,7 @@ namespace QuaviRa
                         string type;
                         if (ComponentName.Length > 0 && Helps.GetComponentType(Type, out type))
                         {
-                            DicComponents.Add(ComponentName, type);
+                            DicComponents[ComponentName] = type;
                         }
                     }
                 }
@@ -83,7 +83,7 @@ namespace QuaviRa
             catch (Exception arg)
             {
                 Helps.OutPut(arg.ToString());
-                System.Environment.Exit(0);
+                System.Environment.Exit(1);
             }
         }
     }
