@@ -22,7 +22,7 @@ namespace QuaviRa
                 else
                 {
                     string valuestr = s;
-                    Add(entry, valuestr);
+                    this[entry] = valuestr;
                 }
             }
 

@@ -42,6 +42,14 @@ namespace Weldalio.Tests.Programs
         }
 
         [Fact]
+        public void ARepeatedSwitchKeepsItsLastValue()
+        {
+            var args = new CommandLineArgs(new[] { "--UserId", "1", "--BinPath", @"C:\app\bin", "--UserId", "2" });
+            Assert.Equal("2", args["UserId"]);
+            Assert.Equal(@"C:\app\bin", args["BinPath"]);
+        }
+
+        [Fact]
         public void UsersTradeDataIsCopiedIntoTheNewTradeFolderWithoutOverwritingIt()
         {
             var user = Path.Combine(_dir, "transaction");
