@@ -21,7 +21,7 @@ namespace QuaviRa
         {
             if (!IsQuotablePath(source_file))
                 return false;
-            bool is_succeeded = ExecuteCommand($"del \"{source_file}\" /s /q");
+            bool is_succeeded = ExecuteCommand($"del \"{source_file}\" /q");
             return is_succeeded;
         }
         public static bool CopyFile(string source_file, string target_file)
@@ -66,10 +66,12 @@ namespace QuaviRa
             };
 
             Console.WriteLine($"WeldalioAdmin > {full_command}");
-            Process process = Process.Start(process_start_info);
-            process.WaitForExit();
-            int exitCode = process.ExitCode == 0 ? 0 : 1;
-            return exitCode == 0;
+            using (Process process = Process.Start(process_start_info))
+            {
+                process.WaitForExit();
+                int exitCode = process.ExitCode == 0 ? 0 : 1;
+                return exitCode == 0;
+            }
         }
         #endregion
 
@@ -162,7 +164,10 @@ namespace QuaviRa
                     var now = DateTime.Now;
                     var strT = now.ToString(@"[yyyy-MM-dd HH:mmm:ss,fff] - ");
                     default_writer.Write(strT);
-                    default_writer.WriteLine(format, args);
+                    if (args == null || args.Length == 0)
+                        default_writer.WriteLine(format);
+                    else
+                        default_writer.WriteLine(format, args);
                     default_writer.Flush();
                     loggerStr += strT + format + "\r\n";
                 }
@@ -179,6 +184,11 @@ namespace QuaviRa
             {
                 try
                 {
+                    if (default_writer != null)
+                    {
+                        default_writer.Dispose();
+                        default_writer = null;
+                    }
                     if (File.Exists(path))
                     {
                         File.Delete(path);
