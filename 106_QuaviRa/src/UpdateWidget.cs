@@ -101,7 +101,7 @@ namespace QuaviRa
                 || !arg1.ContainsKey("TradePath"))
             {
                 Helps.OutPut("缺少必要参数");
-                SendErrorReportAsync();
+                Task.Run(() => SendErrorReportAsync()).Wait();
                 Environment.Exit(0);
             }
 
@@ -230,7 +230,7 @@ namespace QuaviRa
             SendErrorReportAsync();
         }
 
-        private async void SendErrorReportAsync()
+        private async Task SendErrorReportAsync()
         {
             if (ProductInfo.Current.ProductId == "WeldalioB2C" ||
                ProductInfo.Current.ProductId == "WeldalioFuturePro")
@@ -359,6 +359,7 @@ namespace QuaviRa
             var handle = new WebRequestHandler();
             var httpClient = new HttpClient(handle);
             httpClient.Timeout = TimeSpan.FromSeconds(15);
+            HttpResponseMessage response = null;
             try
             {
                 if (File.Exists(to))
@@ -366,7 +367,7 @@ namespace QuaviRa
                     File.Delete(to);
                 }
                 Helps.OutPut("开始获取头信息");
-                HttpResponseMessage response = await httpClient.GetAsync(Url, HttpCompletionOption.ResponseHeadersRead);
+                response = await httpClient.GetAsync(Url, HttpCompletionOption.ResponseHeadersRead);
 
                 var contentlength = response.Content.Headers.ContentLength;
 
@@ -393,7 +394,7 @@ namespace QuaviRa
                     stream.Write(bArry, 0, size);
                     //计算当前下载的大小
                     AllSize += size;
-                    downloadage = (MaxValue * AllSize) / contentlength.Value;
+                    downloadage = contentlength > 0 ? (MaxValue * AllSize) / contentlength.Value : 0;
                     UpdateProgressLab.Dispatcher.Invoke(
                         new ProgressBarsetter(SetProgressBar),
                         percentage + downloadage);
@@ -410,6 +411,8 @@ namespace QuaviRa
             {
                 responseStream?.Close();
                 stream?.Close();
+                response?.Dispose();
+                httpClient.Dispose();
             }
             sucess = true;
             return sucess;
@@ -597,7 +600,7 @@ namespace QuaviRa
             SetProgressBar(percentage);
 
             CloseBtn.IsEnabled = false;
-            Helps.OutPut("开始杀死happ.exe={path}\\happ.exe***hand={Hand}");
+            Helps.OutPut($"开始杀死happ.exe={binpath}\\happ.exe***hand={Hand}");
             SendMessage(Hand, WM_WELDALIO_WINDOW_CLOSE, 13, 14);
             Helps.OutPut("happ.exe成功杀死");
 
@@ -660,6 +663,7 @@ namespace QuaviRa
                 Helps.OutPut($"保存旧的组件信息");
             }
 
+            DoOtherTimer.Stop();
             await Task.Run(() =>
             {
                 while (percentage <= 100)
@@ -1033,7 +1037,12 @@ namespace QuaviRa
                 var time = DateTime.Now;
                 var httpstr = $"http://stat.weldalio.example/q?ts={time.ToString()}&ld=client&id={ GetId(statue)}";
                 var mailrequest = new HttpClient();
-                var r = mailrequest.GetAsync(httpstr);
+                var r = mailrequest.GetAsync(httpstr).ContinueWith(t =>
+                {
+                    if (t.Status == TaskStatus.RanToCompletion)
+                        t.Result.Dispose();
+                    mailrequest.Dispose();
+                });
             }
         }
 
