@@ -708,6 +708,10 @@ namespace CynoLix
                 catch
                 {
                 }
+                finally
+                {
+                    item.Dispose();
+                }
             }
             return result;
         }

@@ -667,6 +667,10 @@ namespace CynoLix
                     {
 
                     }
+                    finally
+                    {
+                        process.Dispose();
+                    }
                 }
                 return isrunning;
             }

@@ -958,6 +958,10 @@ namespace QuaviRa
                 }
                 catch
                 { }
+                finally
+                {
+                    item.Dispose();
+                }
             }
             return false;
         }

@@ -128,6 +128,10 @@ namespace QuaviRa
                     {
 
                     }
+                    finally
+                    {
+                        process.Dispose();
+                    }
                 }
             }
             catch(System.Exception)
