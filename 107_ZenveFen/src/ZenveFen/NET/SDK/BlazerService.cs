@@ -486,9 +486,9 @@ namespace ZenveFen.NET.SDK
         private void UnSubscript(IQuotationSubscription subscription)
         {
             QuotationFieldsDataSubscript subscript = subscription as QuotationFieldsDataSubscript;
-            // The unlocked Contains is a quick filter; the check is repeated under the lock before
-            // disposing, so two calls cannot dispose the same subscription twice.
-            if (subscript != null && _subscriptsPool.Contains(subscript))
+            // The pool is checked under the lock, so two calls cannot dispose the same
+            // subscription twice.
+            if (subscript != null)
             {
                 lock (_subscriptsPool)
                 {
