@@ -95,7 +95,7 @@ namespace ZenveFen.NET.SDK
                     rightStatus = RightStatus.back_right;
                     break;
             }
-            Weldalio.Core.Protocols.Logger.Info($"交易日志：KLine请求数据: security:{security}, period:{period}, requestCount:{getCount}, endTime:{endTime}, fields:{fields.Select(item => item.ToString())}", true);
+            Weldalio.Core.Protocols.Logger.Info($"交易日志：KLine请求数据: security:{security}, period:{period}, requestCount:{getCount}, endTime:{endTime}, fields:{string.Join(",", fields.Select(item => item.ToString()))}", true);
 
             var kLineDataResponse = new KlineDataResponse();
 
