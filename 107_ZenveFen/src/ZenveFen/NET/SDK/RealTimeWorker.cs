@@ -31,7 +31,16 @@ namespace ZenveFen.NET.SDK
         public async Task<QuotationResponse> DoWork(ByteString byteString)
         {
             ParseByteString.ParseRealtimeRequest(byteString, out var requestSecurities, out var requestFields);
-            var dataV2 = await RequestQuotationFieldsData(requestSecurities, requestFields);
+            IEnumerable<DataResponseV2> dataV2;
+            try
+            {
+                dataV2 = await RequestQuotationFieldsData(requestSecurities, requestFields);
+            }
+            catch (Exception e)
+            {
+                // A failed request is answered with its error, so the page still gets a reply.
+                return new QuotationResponse() { ErrorMessage = e.Message };
+            }
             return ParseQuotationFieldsData(dataV2, requestSecurities, requestFields);
         }
 
@@ -64,6 +73,7 @@ namespace ZenveFen.NET.SDK
             catch (Exception e)
             {
                 Logger.Error("交易请求行情数据异常，Message: " + e.ToString(), true);
+                throw;
             }
             return result;
         }
