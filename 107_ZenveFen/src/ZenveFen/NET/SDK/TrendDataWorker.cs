@@ -29,7 +29,7 @@ namespace ZenveFen.NET.SDK
         public async Task<QuotationResponse> DoWork(ByteString byteString)
         {
             ParseByteString.ParseTrendDataRequest(byteString, out var security, out var fields);
-            Weldalio.Core.Protocols.Logger.Info($"交易日志：Trend请求数据: securities:{security}, fields:{fields.Select(item => item.ToString())}", true);
+            Weldalio.Core.Protocols.Logger.Info($"交易日志：Trend请求数据: securities:{security}, fields:{string.Join(",", fields.Select(item => item.ToString()))}", true);
 
             var trendDataResponse = new TrendDataResponse();
 
