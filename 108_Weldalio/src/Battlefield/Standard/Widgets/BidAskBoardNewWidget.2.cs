@@ -311,6 +311,7 @@ namespace Battlefield.Standard.Widgets {
 			ListBox list_box = new ListBox();
 			list_box.SetValue(ScrollViewer.VerticalScrollBarVisibilityProperty, ScrollBarVisibility.Disabled);
 			var ctx = CreateBidAskContextMenu();
+			list_box.ContextMenu = ctx;
 			ctx.Opened += (sender, e) => {
 				Market market = this.security.Market;
 				if (market.Equals(Markets.ShangHaiGold))
