@@ -327,7 +327,7 @@ namespace Module.BidAskBoard
 
             AskMainStackPanel.RenderTransform = transform;
             // Clicking the toggle hides the ask list and shows the summary panel in its place. The
-            // panel's contents slide in from the right, starting from an offset of the bid panel
+            // panel's contents slide in from the right, starting from an offset of the ask panel
             // width minus the toggle width and ending at 0.
             ask_LeftImage.MouseLeftButtonDown += (sender, e) =>
             {
@@ -342,9 +342,8 @@ namespace Module.BidAskBoard
                 // under the same key.
                 Weldalio.Sdk.personal_center.instance.SetValue("function_set/LimitAnalysis/AskShinkPanel_HideKey", "TRUE", true);
 
-                // Widths are read when the click happens. If the bid panel has not been measured
-                // yet, ActualWidth is 0 and the slide starts from a negative offset.
-                TransDoubleAnimation.From = bid_panel.ActualWidth - ask_LeftImage.ActualWidth;
+                // Widths are read when the click happens.
+                TransDoubleAnimation.From = ask_panel.ActualWidth - ask_LeftImage.ActualWidth;
                 TransDoubleAnimation.To = 0;
 
                 transform.BeginAnimation(TranslateTransform.XProperty, TransDoubleAnimation);
@@ -718,10 +717,9 @@ namespace Module.BidAskBoard
                 IsBidShinkPanelVisible = true;
                 Weldalio.Sdk.personal_center.instance.SetValue("function_set/LimitAnalysis/BidShinkPanel_HideKey", "TRUE", true);
 
-                // The slide-in starts from the ask panel width minus the toggle width. This
-                // mirrors the ask side, which uses the bid panel width, so the two sides behave
-                // the same way.
-                TransDoubleAnimationBidImage.From = ask_panel.ActualWidth - bid_LeftImage.ActualWidth;
+                // The slide-in starts from the bid panel width minus the toggle width, as on the
+                // ask side.
+                TransDoubleAnimationBidImage.From = bid_panel.ActualWidth - bid_LeftImage.ActualWidth;
                 TransDoubleAnimationBidImage.To = 0;
 
                 transformBidImage.BeginAnimation(TranslateTransform.XProperty, TransDoubleAnimationBidImage);

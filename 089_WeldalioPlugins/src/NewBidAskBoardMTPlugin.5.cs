@@ -188,9 +188,8 @@ namespace Weldalio.Plugins
 			ask_LeftImage.MouseLeftButtonDown += (_, _) =>  //点击伸缩箭头
 			{
 				// Starts the content one panel width to the right (minus the arrow's width) and
-				// slides it in to 0. The bid panel's width is used as the reference for both
-				// sides.
-				var animation = AnimationCacheHelper.GetDoubleAnimation(bid_panel.ActualWidth - ask_LeftImage.ActualWidth, 0);
+				// slides it in to 0.
+				var animation = AnimationCacheHelper.GetDoubleAnimation(ask_panel.ActualWidth - ask_LeftImage.ActualWidth, 0);
 				IsAskShinkPanelVisible = true;
 				transform.BeginAnimation(TranslateTransform.XProperty, animation);
 

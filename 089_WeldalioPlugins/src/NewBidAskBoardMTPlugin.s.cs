@@ -87,7 +87,7 @@ namespace Weldalio.Plugins
 
             ask_LeftImage.MouseLeftButtonDown += (sender, e) =>
             {
-                var doubleAnimation = AnimationCacheHelper.GetDoubleAnimation(bid_panel.ActualWidth - ask_LeftImage.ActualWidth, 0, 500, false);
+                var doubleAnimation = AnimationCacheHelper.GetDoubleAnimation(ask_panel.ActualWidth - ask_LeftImage.ActualWidth, 0, 500, false);
                 // The shrink panel is made visible before the animation starts so the transform
                 // animates an element that is already laid out.
                 IsAskShinkPanelVisible = true;

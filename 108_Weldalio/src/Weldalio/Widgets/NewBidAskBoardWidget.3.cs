@@ -313,7 +313,7 @@ namespace Weldalio.Widgets
                 // The folded content starts shifted right by the panel width minus the toggle
                 // width, then slides to 0. For example, with a width of 300 and a toggle 20 wide,
                 // it slides in from 280.
-                var animation = AnimationCacheHelper.GetDoubleAnimation(bid_panel.ActualWidth - ask_LeftImage.ActualWidth, 0);
+                var animation = AnimationCacheHelper.GetDoubleAnimation(ask_panel.ActualWidth - ask_LeftImage.ActualWidth, 0);
                 // The list panel is collapsed before the folded panel is shown, so the two sides
                 // never appear at the same time.
                 ask_panel.Visibility = Visibility.Collapsed;

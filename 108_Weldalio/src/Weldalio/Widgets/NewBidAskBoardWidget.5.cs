@@ -265,9 +265,8 @@ namespace Weldalio.Widgets
             ask_LeftImage.MouseLeftButtonDown += (sender, e) =>
             {
                 // Animates the strip contents in from the right edge over 500 ms; the start offset
-                // is the panel width less the toggle image, using bid_panel's width as the
-                // reference for both sides.
-                var da = AnimationCacheHelper.GetDoubleAnimation(this.bid_panel.ActualWidth - this.ask_LeftImage.ActualWidth, 0, 500);
+                // is the panel width less the toggle image.
+                var da = AnimationCacheHelper.GetDoubleAnimation(this.ask_panel.ActualWidth - this.ask_LeftImage.ActualWidth, 0, 500);
                 this.ask_panel.Visibility = Visibility.Collapsed;
                 ShirinkPanel.Visibility = Visibility.Visible;
                 IsAskShinkPanelVisible = true;

@@ -291,7 +291,7 @@ namespace Battlefield.Standard.Widgets
             // ms.
             ask_LeftImage.MouseLeftButtonDown += (sender, e) =>
             {
-                DoubleAnimation leftDoubleAnimation = AnimationCacheHelper.GetDoubleAnimation(bid_panel.ActualWidth - ask_LeftImage.ActualWidth, 0, 500, false);
+                DoubleAnimation leftDoubleAnimation = AnimationCacheHelper.GetDoubleAnimation(ask_panel.ActualWidth - ask_LeftImage.ActualWidth, 0, 500, false);
                 ask_panel.Visibility = Visibility.Collapsed;
                 ShirinkPanel.Visibility = Visibility.Visible;
                 IsAskShinkPanelVisible = true;

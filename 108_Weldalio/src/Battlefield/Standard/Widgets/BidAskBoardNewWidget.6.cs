@@ -282,9 +282,7 @@ namespace Battlefield.Standard.Widgets
             {
                 // Slides the analysis content in from the right, starting one panel width minus
                 // the icon width away (for example 300 − 20 = 280 px) and ending at 0 over 500 ms.
-                // The width is read from bid_panel, on the assumption that it has the same width
-                // as ask_panel.
-                DoubleAnimation doubleAnimation = AnimationCacheHelper.GetDoubleAnimation(bid_panel.ActualWidth - ask_LeftImage.ActualWidth, 0, 500, false);
+                DoubleAnimation doubleAnimation = AnimationCacheHelper.GetDoubleAnimation(ask_panel.ActualWidth - ask_LeftImage.ActualWidth, 0, 500, false);
                 ask_panel.Visibility = Visibility.Collapsed;
                 ShirinkPanel.Visibility = Visibility.Visible;
                 IsAskShinkPanelVisible = true;
@@ -590,7 +588,7 @@ namespace Battlefield.Standard.Widgets
             {
                 // Mirrors the ask expand, but here the panel height is also set directly, because
                 // IsVisibleChanged only fires after the Visibility change that follows.
-                DoubleAnimation doubleAnimation = AnimationCacheHelper.GetDoubleAnimation(ask_panel.ActualWidth - bid_LeftImage.ActualWidth, 0, 500, false);
+                DoubleAnimation doubleAnimation = AnimationCacheHelper.GetDoubleAnimation(bid_panel.ActualWidth - bid_LeftImage.ActualWidth, 0, 500, false);
                 // The −2 here and in the IsVisibleChanged handler below must stay equal, or the
                 // panel height jumps once the panel is shown.
                 BidShirinkPanel.Height = ask_list_box.ActualHeight - 2;
