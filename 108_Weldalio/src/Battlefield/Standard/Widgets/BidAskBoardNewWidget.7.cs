@@ -195,6 +195,7 @@ namespace Battlefield.Standard.Widgets
                 if (queryField == null && queryValue.ToString().Equals("--"))
                 {
                     resultDic = null;
+                    return;
                 }
                 var _resultDic = reply.data?.FirstOrDefault(q => q[queryField].ToString() == queryValue.ToString());
                 if (_resultDic != null)
