@@ -42,6 +42,7 @@ namespace Battlefield.Standard.Widgets
 
         protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
         {
+            base.OnRenderSizeChanged(sizeInfo);
             if (sizeInfo.WidthChanged || sizeInfo.HeightChanged)
             {
                 Replot();
